@@ -1,0 +1,98 @@
+using System.Runtime.CompilerServices;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Picks one value from an argument list by a 1-based position. The flag passed to the base is
+	/// handed to every lookup and is the only difference between the two sealed subclasses.
+	/// </summary>
+	internal abstract class LeafLong : Evaluator
+	{
+		
+		private readonly bool NullGuard;
+
+		protected LeafLong(bool errorScheduled, SortHelpers units, ArrayWrapper allVariables):base(2, units, allVariables)
+		{
+			this.NullGuard = errorScheduled;
+		}
+
+		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		{
+			return LeafLong.WasObserved(this.NullGuard, client, state, skip, rows);
+		}
+
+		internal static object WasObserved(bool useCache, BaseClass client, InsertMarker state, StopOption skip, MyEnum2 rows)
+		{
+			// The first argument is the position; it may be a single number or an array of
+			// positions.
+			object key = client.InsertItemAt(state, skip, rows);
+			if (key is TFlxFormulaErrorValue)
+				return key;
+			object[,] keys, values;
+			// Array of positions: each element is resolved on its own and the results come back in
+			// an array of the same shape.
+			if(CheckIdWindow.CanProcess2(key, out keys, out values))
+			{
+				int baseDimLen = client.Collect();
+
+				for (int i = 0; i < keys.GetLength(0); i++)
+				{
+					for (int j = 0; j < keys.GetLength(1); j++)
+					{
+						int iKeyUsed;
+						TFlxFormulaErrorValue v;
+						if (!CheckIdWindow.OnDrop(values[i,j],  out iKeyUsed, out v)) return v;
+						// Positions are 1-based; zero or negative gives #NUM.
+						if (iKeyUsed <= 0) return TFlxFormulaErrorValue.ErrNum;
+
+						// Resets the argument cursor to the same point before every element, so
+						// each lookup starts from the first value argument rather than from where
+						// the previous one stopped.
+						client.TryMoveToAnyOf(baseDimLen);
+
+						keys[i,j] =  GetWriteLock(useCache, client, state, iKeyUsed, skip, rows);
+					}
+				}
+
+				return CheckIdWindow.ShouldBeEmpty(keys);
+			}
+
+			int iKey;
+			TFlxFormulaErrorValue error;
+			if(!CheckIdWindow.OnDrop(key, out iKey, out error)) return error;
+			if (iKey <= 0) return TFlxFormulaErrorValue.ErrNum;
+			return GetWriteLock(useCache, client, state, iKey, skip, rows);
+		}
+		private static object GetWriteLock(bool useCache, BaseClass client, InsertMarker state, int iKey, StopOption skip, MyEnum2 rows)
+		{ 
+			CV_PROCFLAGS flags = new CV_PROCFLAGS(iKey, useCache);
+			object value = client.GetStore(state, flags, skip, rows);
+
+			if (value is object[,]) 
+				value = flags.DrawShadow((object[,])value);
+			value = CheckIdWindow.GetPart(value, state.PageWrite);
+			
+			// Position 1 is accepted even when the flags report no match; any other unmatched
+			// position is #NUM.
+			if (!flags.Assign && iKey != 1) return TFlxFormulaErrorValue.ErrNum;
+			if (value is TFlxFormulaErrorValue) return value;
+			// Non-double results are converted to a number; if that conversion fails the result is
+			// #VALUE.
+			if (value is double) return value;
+
+			double evaluatedValue;
+			if(!CheckIdWindow.SetHint(value, out evaluatedValue, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			return evaluatedValue;
+		}
+	}
+
+	internal sealed class MisfireExample : LeafLong
+	{
+		internal MisfireExample(SortHelpers parameters, ArrayWrapper range): base(true, parameters, range){}
+	}
+
+	internal sealed class NuGetPack : LeafLong
+	{
+		internal NuGetPack(SortHelpers parameters, ArrayWrapper range): base(false, parameters, range){}
+	}
+}

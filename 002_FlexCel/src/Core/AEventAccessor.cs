@@ -1,0 +1,19 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region LanguagePack
+	sealed class AEventAccessor : LookupTable
+	{
+		internal AEventAccessor(OAuthProvider WrappedTarget, TrampolineSym LockType):base(WrappedTarget, LockType){}
+
+		protected override object GetQueryOrForm(double MatchCase, bool CopyMerged)
+		{
+			// π/2 - atan keeps the result in (0, π), so negative inputs give angles above π/2.
+			double atan = Math.Atan(MatchCase);
+			if (double.IsInfinity(atan) || double.IsNaN(atan)) return TFlxFormulaErrorValue.ErrNum;
+			return Math.PI/2 - atan;
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,22 @@
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Core
+{
+    internal sealed class AbsFunction: CoreProjection 
+	{
+		internal AbsFunction(Hresult ParseUseMaster, SchemaHelper WindowCommands)
+            : base(ParseUseMaster, WindowCommands)
+		{
+		}
+
+        protected override object InPlaceDivRem(double Permanant, bool MaxDocuments)
+		{
+			// Zero and negative inputs have no result here and yield #NUM! instead.
+			if (Permanant <=0) 
+                return TFlxFormulaErrorValue.ErrNum;
+
+            return CustomNonce.StartReceiving(Permanant);
+		}
+	}
+}

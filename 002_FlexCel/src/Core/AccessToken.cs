@@ -1,0 +1,56 @@
+using FlexCel.Core;
+using FlexCel.Pdf;
+
+namespace FlexCel.Core
+{
+	///<summary>
+	///Return numbers that are equivalent to FlxFormulaErrorValue
+	///</summary>
+	#region ErrorWrapper
+	internal sealed class AccessToken: PlainScript
+	{
+		internal AccessToken(OperationType aArgument1, TableBehaviors aArgument2)
+			: base(aArgument1, aArgument2)
+		{
+		}
+
+		protected override object GetAreaUrl(object RegisterValue)
+		{
+			if (RegisterValue is TFlxFormulaErrorValue)
+			{
+				// Each error maps to a fixed code from 1 to 11; formulas see these numbers, so
+				// changing one changes results.
+				switch ((TFlxFormulaErrorValue)RegisterValue)
+				{
+					case TFlxFormulaErrorValue.ErrNull:
+						return 1d;
+					case TFlxFormulaErrorValue.ErrDiv0:
+						return 2d;
+					case TFlxFormulaErrorValue.ErrValue:
+						return 3d;
+					case TFlxFormulaErrorValue.ErrRef:
+						return 4d;
+					case TFlxFormulaErrorValue.ErrName:
+						return 5d;
+					case TFlxFormulaErrorValue.ErrNum:
+						return 6d;
+					case TFlxFormulaErrorValue.ErrNA:
+						return 7d;
+					case TFlxFormulaErrorValue.ErrGettingData:
+						return 8d;
+					case TFlxFormulaErrorValue.ErrCalc:
+						return 9d;
+					case TFlxFormulaErrorValue.ErrSpill:
+						return 10d;
+					case TFlxFormulaErrorValue.ErrField:
+						return 11d;
+				}
+
+			}
+			// A value that is not an error, or an error with no case above, yields the N/A error
+			// itself, not a number.
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,75 @@
+using FlexCel.Core;
+using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
+
+namespace FlexCel.Core
+{
+  internal abstract class ActionFilter : BooksService
+    {
+        protected ActionFilter(int Id, MouseLLHook env, ThreadScope options)
+            : base(Id, env, options)
+        {
+        }
+
+        /// <summary>
+        /// Reads the shared financial arguments last first, optional ones before required ones. The
+        /// order is type, fv, the second value, the first value, optional per, and rate. Unsupplied
+        /// optional arguments stay 0.
+        /// </summary>
+        protected object Filtered(BsonTypeMapper mapper, SimpleList sheet, ModelDto3 parent, Migration stack, bool hasPer,
+            out double rate, out double per, out double value1, out double value2, out double value3,
+            out int paymentType)
+        {
+            rate = 0;
+            value1 = 0;
+            value2 = 0;
+            value3 = 0;
+            paymentType = 0;
+            per = 0;
+
+            int typeNum = hasPer ? 1 : 0;
+            
+            object result;
+
+            // The type argument exists only when all arguments are supplied. Any non-zero value
+            // means payments at the start of the period.
+            if (FakeControl >= 5 + typeNum)
+            {
+                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                if (result is TFlxFormulaErrorValue) return result;
+                double typeValue;
+                if (!StatusCode.OAuthPrompt(result, out typeValue, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                if (typeValue != 0) paymentType = 1;
+            }
+
+            if (FakeControl >= 4 + typeNum)
+            {
+                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                if (result is TFlxFormulaErrorValue) return result;
+                if (!StatusCode.CompoundTest(result, out value3, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            }
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out value2, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out value1, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+
+            if (hasPer)
+            {
+                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                if (result is TFlxFormulaErrorValue) return result;
+                if (!StatusCode.CompoundTest(result, out per, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                // The period must lie in 1..nper, where value1 holds nper.
+                if (per <= 0 || per >= value1 + 1) return FlxFormulaErrorValue.ErrNum;
+            }
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out rate, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+
+            return null;
+        }
+    }
+}

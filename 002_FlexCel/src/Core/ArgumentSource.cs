@@ -1,0 +1,62 @@
+namespace FlexCel.Core
+{
+    #region usings
+
+    using System.Drawing.Drawing2D;
+    using FlexCel.Render;
+
+    #endregion
+
+    internal abstract class ArgumentSource: FileActions
+    {
+        protected ArgumentSource(int IsExpired, Sentinel IsDebugging, MiniObject HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
+        {
+        }
+        /// <summary>
+        /// Reads up to four numeric arguments in order, the first only when four or more are
+        /// supplied. Outputs start at zero, so an omitted first argument stays 0. Returns null on
+        /// success, or the first error value met.
+        /// </summary>
+        protected object NestedLambda2(Resume IsInDesignTool, PrepareAck EolMarker, HttpSendPart Guilty, XshdRegexType Utilities, bool CalendarBase, out double StopOnEof, out double BlobEndpoint, out double MailAddress, out double ScriptEngine)
+        {
+            StopOnEof = 0;
+            BlobEndpoint = 0;
+            MailAddress = 0;
+            ScriptEngine = 0;
+
+            object CPC;
+
+            // Arguments come off the evaluation stack in a fixed order, so the optional one must
+            // be taken first when present.
+            if (LargerSize >= 4)
+            {
+                object Plus = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+                if (Plus is TFlxFormulaErrorValue) return Plus;
+                if (!UrlStatus.GetActions(Plus, out StopOnEof, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+
+                // With the range check on, the first value must be strictly positive while the
+                // next two may be zero.
+                if (CalendarBase && StopOnEof <= 0) return TFlxFormulaErrorValue.ErrNum;
+            }
+
+            CPC = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            if (CPC is TFlxFormulaErrorValue) return CPC;
+            if (!UrlStatus.GetActions(CPC, out BlobEndpoint, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+
+            if (CalendarBase && BlobEndpoint < 0) return TFlxFormulaErrorValue.ErrNum;
+
+            object Price = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            if (Price is TFlxFormulaErrorValue) return Price;
+            if (!UrlStatus.GetActions(Price, out MailAddress, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+
+            if (CalendarBase && MailAddress < 0) return TFlxFormulaErrorValue.ErrNum;
+
+            // The fourth value has no range check even when checking is on.
+            object Count = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            if (Count is TFlxFormulaErrorValue) return Count;
+            if (!UrlStatus.GetActions(Count, out ScriptEngine, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+
+            return null;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Remainder of the number after dividing by the divisor.
+    /// </summary>
+    internal sealed class ArrayProvider : PersonalInfo
+    {
+        internal ArrayProvider(TracedNode IsSorted, AuthorityFake IndexCounters) : base(2, IsSorted, IndexCounters) { }
+        protected override object BinaryFold(double[] Int32Value, bool IsInMemory)
+        {
+            // Arguments are stored in reverse order, so index 1 is the number and index 0 is the
+            // divisor.
+            return Int32Value[1] % Int32Value[0];
+        }
+    }
+}

@@ -1,0 +1,51 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Odd-count test: XOR across all elements. For example, three true values and one false value
+    /// give true.
+    /// </summary>
+    internal sealed class ArrayRangeNode : SpecialMessage
+    {
+        internal ArrayRangeNode(int MinVersion, TracedNode SharedSet, AuthorityFake ConnectionType) : base(MinVersion, SharedSet, ConnectionType) {}
+        internal override object AddSubscriber(JpegFormat AdjustDuration, OrderLine ProductName, BoxedCast TitleCaps, ProxyBase CommitSequence, SparkleWatcher RootNode)
+        {
+            // Starts as false, so an even count of true values, including none, gives false.
+            bool NoElse = false;
+            for (int u = 0; u < Unmanaged; u++)
+            {
+                object Result = AdjustDuration.ReleaseReader(ProductName, MixFunction.XmlMetadata2, CommitSequence, RootNode);
+
+                if (Result is TFlxFormulaErrorValue)
+                    return Result;
+
+                object[,] OutputValue = Result as object[,];
+                if (OutputValue != null)
+                {
+                    for (int r = 0; r < OutputValue.GetLength(0); r++)
+                    {
+                        for (int c = 0; c < OutputValue.GetLength(1); c++)
+                        {
+                            if (OutputValue[r, c] is TFlxFormulaErrorValue)
+                                return OutputValue[r, c];
+
+                            bool Exterior;
+                            if (!IsTypeFunction.UpdateSeats(OutputValue[r, c], out Exterior))
+                                return TFlxFormulaErrorValue.ErrValue;
+
+                            NoElse ^= Exterior;
+                        }
+                    }
+                }
+                else
+                {
+                    bool Exterior;
+                    if (!IsTypeFunction.UpdateSeats(Result, out Exterior))
+                        return TFlxFormulaErrorValue.ErrValue;
+
+                    NoElse ^= Exterior;
+                }
+            }
+            return NoElse;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Compares two values as text, so true compares equal to the text of the TRUE token.
+	/// </summary>
+	internal sealed class ArrayShape: Evaluator
+	{
+		 internal ArrayShape(SortHelpers OutputType, ArrayWrapper LocalInfo) : base(2, OutputType, LocalInfo) { }
+
+		internal override object HashSettings(BaseClass BookingPlace, InsertMarker DatabaseReset, CastTask IsPaused, StopOption PostRequest, MyEnum2 TabCount)
+		{
+			object Response20_2 = BookingPlace.InsertItemAt(DatabaseReset, PostRequest, TabCount);
+			if (Response20_2 is TFlxFormulaErrorValue) return Response20_2;
+			object ElementCount0 = BookingPlace.InsertItemAt(DatabaseReset, PostRequest, TabCount);
+			if (ElementCount0 is TFlxFormulaErrorValue) return ElementCount0;
+
+			// A boolean is turned into its token text, so its spelling follows the formula token
+			// names and not bool.ToString.
+			string DocContextPs1 = Anchor.LoadLayout(Response20_2);
+			if (Response20_2 is bool)
+			{
+				if ((bool)Response20_2)
+					DocContextPs1 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+				else
+					DocContextPs1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+			}
+
+			string SerializationSelfReferenceState = Anchor.LoadLayout(ElementCount0);
+			if (ElementCount0 is bool)
+			{
+				if ((bool)ElementCount0)
+					SerializationSelfReferenceState = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+				else
+					SerializationSelfReferenceState = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+			}
+
+
+			return DocContextPs1 == SerializationSelfReferenceState;
+		}
+	}
+}

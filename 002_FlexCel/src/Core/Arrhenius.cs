@@ -1,0 +1,625 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	#region Abstract classes
+	#region BiOp
+	internal sealed class NegativeEnum: TargetWithISet
+	{
+		#region Constructors
+		private NegativeEnum(): base(2)
+			{}
+
+		internal static readonly NegativeEnum NewBodyPos = new NegativeEnum();
+		#endregion 
+
+		internal override ConditionType OutputCount
+		{
+			get
+			{
+				return ConditionType.BulkInsertTask;
+			}
+		}
+
+		internal override object GetConsumerKey(CodeMappings TypeKeyword, Purchase ParameterCount, InNamespaceFn AlwaysVisible, CaseLabel Master, TheConstructor EmitEnabled)
+		{
+			// Both slots start as empty strings so an operand OrderBy does not fill stays as empty
+			// text.
+			object[] Param = new object[2] {string.Empty, string.Empty};
+			return OrderBy(TypeKeyword, ParameterCount, Master, EmitEnabled, 2, ref Param, new InputTarget[]{InputTarget.INTERFACE, InputTarget.INTERFACE}, false);
+		}
+
+		protected override object IsMapped(Purchase Acknowledged, object[] ReplyEmails)
+		{
+			// Both operands are converted through TestOneTwo before joining, so numbers and
+			// booleans are joined as text.
+			return FileInfoHelper.TestOneTwo(ReplyEmails[0]) + FileInfoHelper.TestOneTwo(ReplyEmails[1]);
+		}
+
+	}
+
+	internal abstract class MediaFixture: TargetWithISet
+	{
+		#region Constructors
+
+		protected MediaFixture(int InferredType): base(InferredType){}
+
+		#endregion 
+
+		/// <summary>
+		/// Maps the comparison result from AppendFormat to the boolean this operator returns.
+		/// </summary>
+		protected abstract bool IdForCall(int ActualUri);
+		
+		#region Utility functions
+		#region BiOp
+		protected object GeneratedSqlIs(object BlargMinus2, object Exhaust, bool IsOther, bool QueueEndpoint)
+		{
+			// Both operands are tried as 2D arrays; a plain value is wrapped as a 1x1 array below
+			// so the scalar and array paths share one loop.
+			object[,] Arr1 = BlargMinus2 as object[,];
+			object[,] Arr2 = Exhaust as object[,];
+
+			if (Arr1 == null && Arr2 == null)
+			{
+				TFlxFormulaErrorValue Err;
+
+				int r = HistoryPad.AppendFormat(HistoryPad.WriteKeyword(BlargMinus2, IsOther), HistoryPad.WriteKeyword(Exhaust, IsOther), QueueEndpoint, out Err);
+				// ErrUnknownState is the no-error signal; any other value is returned as the
+				// result instead of a boolean.
+				if (Err != TFlxFormulaErrorValue.ErrUnknownState) return Err;
+
+				return IdForCall(r);
+			}
+
+			if (Arr1 == null)
+			{
+				Arr1 = new object[1, 1]; Arr1[0, 0] = BlargMinus2;
+			}
+
+			if (Arr2 == null)
+			{
+				Arr2 = new object[1, 1]; Arr2[0, 0] = Exhaust;
+			}
+
+			// Shapes are compatible only when each dimension is equal or one side is 1; a 1-sized
+			// side is broadcast, so 1x3 against 4x1 gives a 4x3 result, while 2x3 against 3x3
+			// gives #N/A.
+			if (Arr1.GetLength(0) != Arr2.GetLength(0) && Arr1.GetLength(0) != 1 && Arr2.GetLength(0) != 1) return TFlxFormulaErrorValue.ErrNA;
+			if (Arr1.GetLength(1) != Arr2.GetLength(1) && Arr1.GetLength(1) != 1 && Arr2.GetLength(1) != 1) return TFlxFormulaErrorValue.ErrNA;
+
+			int MaxR = Math.Max(Arr1.GetLength(0), Arr2.GetLength(0));
+			int MaxC = Math.Max(Arr1.GetLength(1), Arr2.GetLength(1));
+			object[,] ret = new object[MaxR, MaxC];
+			for (int i = 0; i < MaxR; i++)
+			{
+				// A source with a single row (or column below) keeps index 0 so its only value is
+				// repeated across every row of the result.
+				int i1 = 0;
+				if (Arr1.GetLength(0) > 1) i1 = i;
+				int i2 = 0;
+				if (Arr2.GetLength(0) > 1) i2 = i;
+
+				for (int j = 0; j < MaxC; j++)
+				{
+					int j1 = 0;
+					if (Arr1.GetLength(1) > 1) j1 = j;
+					int j2 = 0;
+					if (Arr2.GetLength(1) > 1) j2 = j;
+
+					TFlxFormulaErrorValue Err;
+					int r = HistoryPad.AppendFormat(HistoryPad.WriteKeyword(Arr1[i1, j1], IsOther), HistoryPad.WriteKeyword(Arr2[i2, j2], IsOther), QueueEndpoint, out Err);
+
+					// An error from comparing one pair lands in that cell only; the other cells
+					// are still compared.
+					if (Err != TFlxFormulaErrorValue.ErrUnknownState) ret[i,j] = Err;
+					else ret[i,j] = IdForCall(r);
+				}
+			}
+			return ret;
+		}
+		#endregion 
+		#endregion
+
+		#region Overrides
+		#region BiOp
+		internal override object GetConsumerKey(CodeMappings DepartureTime, Purchase HasContent, InNamespaceFn DeclaredKeys, CaseLabel CloseInput, TheConstructor String2)
+		{
+			InNamespaceFn Context = DeclaredKeys.BrokerID ? DeclaredKeys : DarkenBlendOp.ParamDef;
+			
+			if (HasContent.ProductFormula) Context = CallStackPanel.AssemblyLinked;
+
+			// Operands are taken in stack order, so the first call yields the first operand and
+			// the second call the second.
+			object Op1 = DepartureTime.ConnectSslTo(HasContent, Context, CloseInput, String2);
+			// When Thens is false, an error in either operand ends evaluation before any
+			// comparison; when it is true, errors pass into the comparison.
+			if (!HasContent.Thens && Op1 is TFlxFormulaErrorValue) return Op1;
+			object Op2 = DepartureTime.ConnectSslTo(HasContent, Context, CloseInput, String2);
+			if (!HasContent.Thens && Op2 is TFlxFormulaErrorValue) return Op2;
+			
+			return GeneratedSqlIs(Op1, Op2, HasContent.Poly2Idx, HasContent.Thens);
+
+		}
+		#endregion 
+		#endregion
+	}
+	#endregion 
+
+	#endregion
+
+	#region Classes
+	#region BiOp
+	internal sealed class CancelStrings: MediaFixture
+	{
+		#region Constructors
+		private CancelStrings() : base(2) {}
+		#endregion 
+
+		internal override ConditionType OutputCount
+		{
+			get
+			{
+				return ConditionType.ReadAsDateTime;
+			}
+		}
+
+		/// <summary>
+		/// Receives the sign of the comparison result; true for zero or negative.
+		/// </summary>
+		protected override bool IdForCall(int OutputProp)
+		{
+			return OutputProp <= 0;
+		}
+
+		internal static readonly CancelStrings Always = new CancelStrings();
+	}
+
+	internal sealed class ActionGroups : MediaFixture
+	{
+		#region Constructors
+		private ActionGroups() : base(2) {}
+		#endregion 
+
+		#region Overrides
+		internal override ConditionType OutputCount
+		{
+			get
+			{
+				return ConditionType.MiddleName;
+			}
+		}
+
+		/// <summary>
+		/// True for zero or positive.
+		/// </summary>
+		protected override bool IdForCall(int RatingCount)
+		{
+			return RatingCount >= 0;
+		}
+
+		#endregion
+
+		internal static readonly ActionGroups EmptyNode = new ActionGroups();
+	}
+
+	internal sealed class FieldBase : MediaFixture
+	{
+		#region Constructors
+
+		private FieldBase() : base(2) {}
+		
+		#endregion
+
+		internal override ConditionType OutputCount
+		{
+			get
+			{
+				return ConditionType.OuterIndent;
+			}
+		}
+
+		/// <summary>
+		/// True only for a strictly positive comparison result.
+		/// </summary>
+		protected override bool IdForCall(int IsGeneric)
+		{
+			return IsGeneric > 0;
+		}
+
+		internal static readonly FieldBase ListView = new FieldBase();
+	}
+	#endregion 
+	#region Ternop
+	internal class HueFixture : QueryOperation
+	{
+		//op-specific vars
+		internal int SizeFactor;
+		internal short JobsByGroup;
+		internal bool IsKeywordRole;
+		internal bool Gender;
+
+		internal HueFixture(ConditionType DbProvider, int Venues, int WriteWindow, bool Deletions, bool ImageSource): base(0, DbProvider)
+		{
+			SizeFactor = Venues;
+			JobsByGroup = (short) WriteWindow;
+			IsKeywordRole = Deletions;
+			Gender = ImageSource;
+		}
+
+		#region Overrides
+		internal override object GetConsumerKey(CodeMappings KeyFile, Purchase TheImage, InNamespaceFn InternalId, CaseLabel NOrbitals, TheConstructor WebRootUrl)
+		{
+			if (GetMeanColor()) return TFlxFormulaErrorValue.ErrRef;
+
+			int Level1;
+			int Level2;
+
+			// The same flag is passed for both relative-part arguments, so a single flag governs
+			// each of the row and the column.
+			Level1 = AsWriteAll(SizeFactor, IsKeywordRole, IsKeywordRole, TheImage);
+			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TheImage);
+			
+			// Out-of-sheet positions give #REF! rather than a reference to a clamped cell.
+			if (!UpdateTreeFrom(TheImage, TheImage.StatusUtil, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+
+			// Level1 and Level2 are zero-based; the reference takes one-based positions, so 0,0
+			// becomes 1,1. checked makes an overflow at the sheet edge throw instead of wrapping.
+			return checked(InternalId.Attach(TheImage, "", TheImage.StatusUtil, TheImage.StatusUtil, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
+		}
+
+		internal override object GetEncodedPath(CodeMappings IgnoreProxy, Purchase TraceOutput, CaseLabel ValueString, TheConstructor FlipHorizontal)
+		{
+			if (GetMeanColor()) return TFlxFormulaErrorValue.ErrRef;
+
+			int Level1;
+			int Level2;
+
+			Level1 = AsWriteAll(SizeFactor, IsKeywordRole, IsKeywordRole, TraceOutput);
+			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TraceOutput);
+			
+			if (!UpdateTreeFrom(TraceOutput, TraceOutput.StatusUtil, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+			
+			// The result holds a single cell, with both corners at the same one-based row and
+			// column.
+			return checked(new ThreadIDHelper(TraceOutput.Thickness, TraceOutput.StatusUtil, Level1 + 1, Level2 + 1));
+		}
+
+		internal override bool PutDefault(HistoryPad MemberFinder)
+		{
+			if (!base.PutDefault(MemberFinder)) return false;
+            HueFixture T = MemberFinder as HueFixture;
+			if (T == null) return false;
+			// Two references are the same only if row, column and both relative flags all match;
+			// base equality alone is not enough.
+			if (T.SizeFactor != SizeFactor || T.JobsByGroup != JobsByGroup || T.IsKeywordRole != IsKeywordRole || T.Gender != Gender) return false;
+			return true;
+		}
+
+		#endregion
+
+		#region Public Helpers
+		internal int AddWidgetItem(int SomeOtherParam)
+		{
+			return MDCTest2(SizeFactor, IsKeywordRole, IsKeywordRole, SomeOtherParam, 0);
+		}
+
+		internal int NameConflict(int Int32Property)
+		{
+			return IsTypeOf(JobsByGroup, Gender, Gender, Int32Property,0);
+		}
+
+		#endregion 
+		internal override void AddAfterStart()
+		{
+			if (GetMeanColor()) return;
+			// IsInterface is shifted by 6, moving this reference into another token class;
+			// references already flagged by GetMeanColor stay unchanged.
+			IsInterface = IsInterface + 6;
+		}
+
+		internal void ReloadLoaded(int AppInfo, int MessageCount, int HandlerFactory, bool IsBsonDocument)
+		{
+			SendMessage(ref SizeFactor, AppInfo, MessageCount, HandlerFactory, IsBsonDocument);
+		}
+
+		internal void Process2(int PackageVersion, int ProxyType, int MagicDate, bool ADouble)
+		{
+			// JobsByGroup is a short, so it goes through an int local for the ref call and is
+			// narrowed back afterwards; values outside the short range would wrap.
+			int I = JobsByGroup;
+			SendMessage(ref I, PackageVersion, ProxyType, MagicDate, ADouble);
+			JobsByGroup = (short)I; 
+		}
+
+		internal override  HistoryPad AddParameter()
+		{
+			return new HueFixture(IsInterface, SizeFactor, JobsByGroup, IsKeywordRole, Gender);
+		}
+	}
+	#endregion 
+	#region Nop
+	internal abstract class Handlers : TargetWithISet 
+	{
+		#region Constructor
+		internal Handlers(): base(2){}
+		#endregion
+
+		#region Overrides
+		protected abstract object RecordEvents(IntRect Quoting, IntRect AfterRequest);
+		internal override object GetConsumerKey(CodeMappings NewInfoPrompt, Purchase ServerVariable, InNamespaceFn TokensList, CaseLabel ByteBuffer, TheConstructor RemovedItems)
+		{
+
+			object R1 = GetEncodedPath(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
+			if (R1 is TFlxFormulaErrorValue) return R1;
+
+			ThreadIDHelper[] arr1 = R1 as ThreadIDHelper[];
+			if (arr1 != null)
+			{
+				// Both corners must sit on the current sheet (Thickness) and on the same sheet as
+				// each other; any mismatch gives #REF!.
+				if (ServerVariable.Thickness != arr1[0].Resouces || arr1[0].Resouces != arr1[1].Resouces) return TFlxFormulaErrorValue.ErrRef;
+				return TokensList.Attach(ServerVariable, arr1[0].InputStream, arr1[0].WholeDocument, arr1[0].WholeDocument, arr1[0].ReplayFromByte, arr1[0].ServiceLogPath, 
+					arr1[1].ReplayFromByte, arr1[1].ServiceLogPath, ByteBuffer, RemovedItems);
+			}
+
+			IntRect arr2 = R1 as IntRect;
+			if (arr2 != null)
+			{
+				object Res = null; 
+
+				// Areas are evaluated one by one and combined with AdditionalDots; the first error
+				// stops the loop.
+				for (int i = 0; i < arr2.Friends; i++)
+				{
+					if (Res is TFlxFormulaErrorValue) return Res;
+					arr1 = arr2[i];
+					if (ServerVariable.Thickness != arr1[0].Resouces || arr1[0].Resouces != arr1[1].Resouces) return TFlxFormulaErrorValue.ErrRef;
+					Res = TokensList.AdditionalDots(Res, TokensList.Attach(ServerVariable, arr1[0].InputStream, 
+					arr1[0].WholeDocument, arr1[1].WholeDocument, arr1[0].ReplayFromByte, arr1[0].ServiceLogPath, 
+						arr1[1].ReplayFromByte, arr1[1].ServiceLogPath, ByteBuffer, RemovedItems), ServerVariable.Poly2Idx);		
+				}
+				return Res;
+			}
+
+			// Anything that is neither a single area nor a list of areas is returned as #REF!.
+			return TFlxFormulaErrorValue.ErrRef;
+				
+		}
+
+		internal override object GetEncodedPath(CodeMappings VolumeInfo, Purchase OAuthTokens, CaseLabel Readers, TheConstructor GuidId)
+		{
+			IntRect Arr1 = null;
+			object[,] Res1 = null;
+			// Each operand must be a reference; a non-reference gives #VALUE!. The first call
+			// reads the first operand.
+			TFlxFormulaErrorValue Err1 = HistoryPad.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr1, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
+
+			IntRect Arr2 = null;
+			Err1 = HistoryPad.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr2, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
+
+			return RecordEvents(Arr1, Arr2);
+		}
+		#endregion 
+	}
+
+	internal class ComponentDTO: Handlers 
+	{
+		#region Constructors
+        private ComponentDTO() { }
+		#endregion
+
+		#region Overrides
+		internal override ConditionType OutputCount
+		{
+			get
+			{
+				return ConditionType.Pascal;
+			}
+		}
+
+		protected override object RecordEvents(IntRect FontHeight, IntRect Minimize)
+		{
+			ThreadIDHelper[] Res = FontHeight[0];
+			// Folds every area of both operands into one bounding area, starting from the first
+			// area of the left operand.
+			for (int i = 1; i < FontHeight.Friends; i++)
+			{
+				Res = GetShadedAreas(Res, FontHeight[i]);
+			}
+
+            for (int i = 0; i < Minimize.Friends; i++)
+			{
+				Res = GetShadedAreas(Res, Minimize[i]);
+			}
+			return Res;
+		}
+
+		#endregion
+		internal static readonly ComponentDTO HorizJoins = new ComponentDTO();
+
+
+		protected static ThreadIDHelper[] GetShadedAreas(ThreadIDHelper[] SymbolFile, ThreadIDHelper[] FixedLength)
+		{
+			// A null from any earlier step carries through, so one mismatched area makes the whole
+			// range null.
+			if (SymbolFile == null || FixedLength == null) return null;
+			// Every corner must share the same sheet (WholeDocument) and InputStream; areas spread
+			// across sheets give null.
+			if (SymbolFile[0].WholeDocument != SymbolFile[1].WholeDocument) return null;
+			if (FixedLength[0].WholeDocument != SymbolFile[1].WholeDocument) return null;
+			if (SymbolFile[0].WholeDocument != FixedLength[0].WholeDocument) return null;
+			if (SymbolFile[0].InputStream != SymbolFile[1].InputStream) return null;
+			if (FixedLength[0].InputStream != SymbolFile[1].InputStream) return null;
+			if (SymbolFile[0].InputStream != FixedLength[0].InputStream) return null;
+
+			// The bounding box takes the smallest row and column over all four corners and the
+			// largest of each; A1:B2 with D4 gives A1:D4.
+			ThreadIDHelper[] Ret = new ThreadIDHelper[]{
+				new ThreadIDHelper(SymbolFile[0].Resouces, 
+				SymbolFile[0].InputStream, 
+				SymbolFile[0].WholeDocument, 
+				Math.Min(Math.Min(SymbolFile[0].ReplayFromByte, SymbolFile[1].ReplayFromByte), 
+				Math.Min(FixedLength[0].ReplayFromByte, FixedLength[1].ReplayFromByte)), 
+				Math.Min(Math.Min(SymbolFile[0].ServiceLogPath, SymbolFile[1].ServiceLogPath), 
+				Math.Min(FixedLength[0].ServiceLogPath, FixedLength[1].ServiceLogPath))), 										  
+				new ThreadIDHelper(SymbolFile[0].Resouces, 
+				SymbolFile[0].InputStream, 
+				SymbolFile[0].WholeDocument, 
+				Math.Max(Math.Max(SymbolFile[0].ReplayFromByte, SymbolFile[1].ReplayFromByte), 
+				Math.Max(FixedLength[0].ReplayFromByte, FixedLength[1].ReplayFromByte)), 
+				Math.Max(Math.Max(SymbolFile[0].ServiceLogPath, SymbolFile[1].ServiceLogPath), 
+				Math.Max(FixedLength[0].ServiceLogPath, FixedLength[1].ServiceLogPath)))};
+
+			// An inverted box gives null.
+			if (Ret[0].ServiceLogPath > Ret[1].ServiceLogPath || Ret[0].ReplayFromByte > Ret[1].ReplayFromByte) return null;
+
+			return Ret;			
+		}
+	}
+	#endregion 
+	#region Quop
+	internal abstract class AuthDialog: DemandLevel 
+	{
+		#region Constructors
+		protected AuthDialog(ConditionType PageLocation, EventReaderEof ContentMD5): base(1, PageLocation, ContentMD5){}
+
+		protected abstract object IsFixed(double MaxForwards, bool SpaMassage);
+        #endregion 
+
+		#region Overrides
+
+		
+
+		internal override object GetConsumerKey(CodeMappings SectionType, Purchase HttpMethods, InNamespaceFn BookingPlace, CaseLabel ScopeOption, TheConstructor CategoryName)
+		{
+			double d1 = 0;
+			object[,] Arr1;
+			// A non-null R1 already holds the final result, such as an error, and is returned
+			// unchanged.
+			object R1 = HistoryPad.GetLightness(SectionType, HttpMethods, ScopeOption, CategoryName, ref d1, out Arr1);
+			if (R1 != null) return R1;
+
+			if (Arr1 != null)
+			{
+				object[,] res1 = new object[Arr1.GetLength(0), Arr1.GetLength(1)];
+
+				for (int i = 0; i < res1.GetLength(0); i++)
+				for (int j = 0; j < res1.GetLength(1); j++)
+				{
+					// LoadChildren fills a cell directly and returns false when the element cannot
+					// be read as a number; only cells that return true go to IsFixed.
+					if (HistoryPad.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Poly2Idx))
+					{
+						try
+						{
+							// Exceptions from IsFixed are turned into cell errors: overflow and
+							// out-of-range become #NUM!, format and other arithmetic errors become
+							// #VALUE!, and FlexCelException becomes #N/A. OverflowException is
+							// caught before ArithmeticException, its base, so it keeps #NUM!.
+							res1[i, j] = IsFixed(d1, HttpMethods.Poly2Idx);
+						}
+							#region catches
+						catch(FlexCelException)
+						{
+							res1[i, j] = TFlxFormulaErrorValue.ErrNA;
+						}
+						catch (System.FormatException)
+						{
+							res1[i, j] = TFlxFormulaErrorValue.ErrValue;
+						}
+						catch (System.OverflowException)
+						{
+							res1[i, j] = TFlxFormulaErrorValue.ErrNum;
+						}
+						catch (ArithmeticException)
+						{
+							res1[i, j] = TFlxFormulaErrorValue.ErrValue;
+						}
+						catch (ArgumentOutOfRangeException)
+						{
+							res1[i, j] = TFlxFormulaErrorValue.ErrNum;
+						}
+						#endregion
+					}
+				}
+				return HistoryPad.ApplyNavigator(res1);
+			}
+			// A scalar argument goes straight to IsFixed, so its exceptions are not mapped here
+			// and propagate to the caller.
+			return IsFixed(d1, HttpMethods.Poly2Idx);
+		}
+		#endregion
+	}
+
+	internal abstract class LineManager : DemandLevel 
+	{
+		#region Constructors
+		protected LineManager(ConditionType MaximumValue, EventReaderEof OldReference) : base(1, MaximumValue, OldReference) {}
+		protected abstract object Substitute14(string SqlServer, bool SelectNone);
+		#endregion 
+
+		#region Overrides
+		
+		internal override object GetConsumerKey(CodeMappings IsDefined, Purchase SyntaxErrors, InNamespaceFn CacheKey, CaseLabel ContentType, TheConstructor ItemsRemoved)
+		{
+			string d1 = string.Empty;
+			object[,] Arr1;
+			object R1 = HistoryPad.RenderScripts(IsDefined, SyntaxErrors, ContentType, ItemsRemoved, ref d1, out Arr1);
+			if (R1 != null) return R1;
+
+			if (Arr1 != null)
+			{
+				object[,] res1 = new object[Arr1.GetLength(0), Arr1.GetLength(1)];
+
+				for (int i = 0; i < res1.GetLength(0); i++)
+					for (int j = 0; j < res1.GetLength(1); j++)
+					{
+						// Works like the numeric version but reads each element as text; elements
+						// that cannot be read keep the value ReadDate put in res1.
+						if (HistoryPad.ReadDate(ref res1, ref Arr1, i, j, out d1))
+						{
+							try
+							{
+
+								res1[i, j] = Substitute14(d1, SyntaxErrors.Poly2Idx);
+							}
+								#region catches
+							catch(FlexCelException)
+							{
+								res1[i, j] = TFlxFormulaErrorValue.ErrNA;
+							}
+							catch (System.FormatException)
+							{
+								res1[i, j] = TFlxFormulaErrorValue.ErrValue;
+							}
+							catch (System.OverflowException)
+							{
+								res1[i, j] = TFlxFormulaErrorValue.ErrNum;
+							}
+							catch (ArithmeticException)
+							{
+								res1[i, j] = TFlxFormulaErrorValue.ErrValue;
+							}
+							catch (ArgumentOutOfRangeException)
+							{
+								res1[i, j] = TFlxFormulaErrorValue.ErrNum;
+							}
+							#endregion
+						}
+					}
+				return HistoryPad.ApplyNavigator(res1);
+			}
+
+			// As with the numeric version, exceptions from a scalar argument are not turned into
+			// error values here.
+			return Substitute14(d1, SyntaxErrors.Poly2Idx);
+		}
+		#endregion
+	}
+	#endregion 
+	#endregion 
+}

@@ -1,0 +1,11 @@
+namespace FlexCel.Core
+{
+    enum AtomController
+    {
+        HiRange,
+
+        Inherited,
+
+        Descriptor
+    }
+}

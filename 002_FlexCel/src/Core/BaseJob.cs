@@ -1,0 +1,13 @@
+namespace FlexCel.Core
+{
+	internal sealed class BaseJob: IntConstant
+	{
+		/// <summary>
+		/// Same as the one above but with the flag on.
+		/// </summary>
+		internal BaseJob(int IsSpecialCss, ProxyDetector OffsetWidth, JsonFormatter SigningHost):
+			base(IsSpecialCss, OffsetWidth, SigningHost, 1, true)
+		{
+		}
+	}
+}

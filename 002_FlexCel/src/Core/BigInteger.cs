@@ -1,0 +1,10 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Summary description for BigInteger.
+	/// </summary>
+	internal sealed class BigInteger : ProdTypeA
+	{
+		internal BigInteger(int AsBsonMinKey, LeafSkip ByStreams, Parameter Occupied): base(AsBsonMinKey, ByStreams, Occupied, 0, false){}
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Counts the columns in a reference or in an array.
+    /// </summary>
+    internal sealed class BinderFlags : SpecialMessage
+    {
+        internal BinderFlags(TracedNode EncryptedKey, AuthorityFake VersionMinor) : base(1, EncryptedKey, VersionMinor) { }
+        internal override object AddSubscriber(JpegFormat ExitToken, OrderLine ShowModifiers, BoxedCast IsToken, ProxyBase NewPassword, SparkleWatcher DbAccessor)
+        {
+            ConversionType HitTestMessage = null;
+            ConversionType ViewName = null;
+            object[,] Row = null;
+            TFlxFormulaErrorValue thError = IsTypeFunction.Listen(ExitToken, ShowModifiers, NewPassword, DbAccessor, out HitTestMessage, out ViewName, out Row, true);
+            if (thError != (TFlxFormulaErrorValue)255) return thError;
+
+            if (HitTestMessage != null && ViewName != null)
+            {
+                // Both corners of the reference must lie on the same sheet.
+                if (HitTestMessage.Defaulto != ViewName.Defaulto || HitTestMessage.FireMethod != ViewName.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+                // Both ends are counted: a range covering columns 2 to 4 gives 3.
+                return Math.Abs(ViewName.Scrollable - HitTestMessage.Scrollable) + 1;
+            }
+            else if (Row != null)
+            {
+                return Row.GetLength(1);
+            }
+            return TFlxFormulaErrorValue.ErrRef;
+        }
+    }
+}

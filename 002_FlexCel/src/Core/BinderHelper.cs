@@ -1,0 +1,38 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Truncates a number to a number of digits, which defaults to zero.
+    /// </summary>
+    internal sealed class BinderHelper : SpecialMessage
+    {
+        internal BinderHelper(int DependencyType, TracedNode ToolWindow, AuthorityFake Segments) : base(DependencyType, ToolWindow, Segments) { }
+        internal override object AddSubscriber(JpegFormat RememberMe, OrderLine Assert, BoxedCast Tagger, ProxyBase NoOptimization, SparkleWatcher IncludeLength)
+        {
+            double numDigits = 0;
+            // The digit count is read first when given.
+            if (Unmanaged > 1)
+            {
+                object orObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
+                if (orObj is TFlxFormulaErrorValue) return orObj;
+                if (!IsTypeFunction.Whitespace(orObj, out numDigits, Assert.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            object anObj = RememberMe.OffsetPolygons(Assert, NoOptimization, IncludeLength);
+            if (anObj is TFlxFormulaErrorValue) return anObj;
+            double aNumber; if (!IsTypeFunction.Whitespace(anObj, out aNumber, Assert.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+
+            // The helper turns the digit count into a scaling factor.
+            decimal factor = IsTypeFunction.ResumeTriggers(numDigits);
+
+            // A zero factor falls back to dropping the fraction.
+            if (factor == 0)
+                return Math.Floor(Math.Abs(aNumber)) * Math.Sign(aNumber);
+
+            // Decimal avoids binary error, so 1.005 with 2 digits gives 1.00 and the sign is
+            // applied after truncating.
+            return (double)(Decimal.Floor((decimal)Math.Abs(aNumber) * factor) / factor) * Math.Sign(aNumber);
+        }
+    }
+}

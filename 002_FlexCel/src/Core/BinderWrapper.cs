@@ -1,0 +1,59 @@
+using System;
+
+#if (MONOMAC || MACCATALYST)
+using nfloat=System.nfloat;
+#elif (XAMARINMAC20)
+using nfloat=System.Single;
+#elif (WINDOWS_PHONE_81)
+using array=System.Collections.Generic.List<object>;
+using IList=System.Collections.Generic.List<object>;
+using NameTable=System.String;
+using IXmlNamespaceResolver=FlexCel.Core.TIgnoreNamespaces;
+using IDataReader=System.Reflection.IDataReader;
+using Monitor=FlexCel.Core.TMonitor;
+#endif
+
+namespace FlexCel.Core
+{
+    #region firstchance
+
+    internal sealed class BinderWrapper: GraphVizEdge
+    {
+        private readonly bool CloseOutput;
+
+        internal BinderWrapper(bool pClosePort): base()
+        {
+            CloseOutput = pClosePort;
+        }
+
+        internal override LeafSkip RemoteUrl { get => LeafSkip.EventType; }
+
+
+
+        internal override object FocusItem(FieldAccessor MacroName, SuperClassA MatchIds, EndArgSym Tolerance, FakeProcessor IsSingleLine, ConvCast Result)
+        {
+            return CloseOutput;
+        }
+
+        internal override bool ReassignValue(PdbLines ThrowException)
+        {
+            if (!base.ReassignValue(ThrowException)) return false;
+            BinderWrapper bw = ThrowException as BinderWrapper;
+            if (bw == null) return false;
+
+            return CloseOutput == bw.CloseOutput;
+        }
+
+        internal bool OnLoaded()
+        {
+            return CloseOutput;
+        }
+
+        internal override PdbLines UpdateByMask()
+        {
+            return new BinderWrapper(CloseOutput);
+        }
+    }
+
+    #endregion
+}

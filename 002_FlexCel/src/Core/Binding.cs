@@ -1,0 +1,36 @@
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class Binding: HtmlParser
+    {
+        internal Binding(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+
+        internal override object ConsoleOutTest(BsonTypeMapper PersistentClass, SimpleList Parser, TypeConverter GameState, ModelDto3 BindingParser, Migration ToCell)
+        {
+            WebHost Param1 = new WebHost();
+            object Result = SwitchMode4(PersistentClass, Param1, Parser, BindingParser, ToCell);
+            if (Result != null) return Result;
+
+            // With no numeric values counted, dividing would be by zero, so the spreadsheet
+            // division error is returned.
+            if (Param1.NextBehavior == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            // Sum over count of numbers: values 2, 4 and 9 give 15 / 3 = 5.
+            return Param1.Prepares3 / Param1.NextBehavior;
+        }
+
+        protected override object RegisterEffect(object Val, WebHost State)
+        {
+            if (Val is TFlxFormulaErrorValue) return Val;
+            if (Val is double)
+            {
+                // The count and the total only grow together, so the count covers numbers alone.
+                State.NextBehavior++;
+                State.Prepares3 += (double)Val;
+            }
+
+            return null;
+        }
+    }
+}

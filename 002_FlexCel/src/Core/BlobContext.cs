@@ -1,0 +1,22 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// A singleton with only a private constructor. It is compared by reference, so VimDataImpl is
+	/// the only instance.
+	/// </summary>
+	internal class BlobContext
+	{
+
+		private BlobContext()
+		{
+		}
+
+		public override string ToString()
+		{
+			// It shows as empty text wherever it is printed.
+			return "";
+		}
+
+		internal static readonly BlobContext VimDataImpl = new BlobContext();
+	}
+}

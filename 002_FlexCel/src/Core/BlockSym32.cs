@@ -1,0 +1,62 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Value type, so plain assignment shares the FindNext instance; PeekMessage is the copy to use
+	/// when HeaderBytes must not be shared.
+	/// </summary>
+	internal struct BlockSym32
+	{		
+		internal SeatAssignment HeaderBytes;
+		internal string EncMap;
+		internal TDrawingRichString FindNext;
+
+		internal bool PerformCut()
+		{
+			if (HeaderBytes != null) return false;		
+			// A null or zero-length EncMap both count as empty here.
+			if (!string.IsNullOrEmpty(EncMap)) return false;
+			if (FindNext != null) return false;
+			return true;
+		}
+
+		internal BlockSym32 PeekMessage()
+		{
+			BlockSym32 result = new BlockSym32();
+			// FindNext is assigned by reference while HeaderBytes gets its own copy.
+			result.FindNext = this.FindNext;
+			if (this.HeaderBytes != null) result.HeaderBytes = this.HeaderBytes.SaveLayouts();
+			result.EncMap = this.EncMap;
+
+			return result;
+		}
+
+		public static bool operator == (BlockSym32 x, BlockSym32 y)
+		{
+			if (!object.Equals(x.HeaderBytes, y.HeaderBytes)) return false;
+			// Null and empty EncMap compare unequal here, though PerformCut treats both as empty.
+			if (x.EncMap != y.EncMap) return false;
+			if (!object.Equals(x.FindNext, y.FindNext)) return false;
+			return true;
+		}
+
+		public static bool operator != (BlockSym32 x, BlockSym32 y)
+		{
+			return !(x == y);
+		}
+
+		public override bool Equals(object obj)
+		{
+			if (!(obj is BlockSym32)) return false;
+			return ((BlockSym32)obj) == this;
+		}
+
+		public override int GetHashCode()
+		{
+			return SepiaEffect.ValidateFloat(new object[] { this.HeaderBytes, this.EncMap, this.FindNext });
+		}
+
+	}
+
+}

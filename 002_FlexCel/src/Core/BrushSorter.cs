@@ -1,0 +1,15 @@
+namespace FlexCel.Core
+{
+	internal sealed class BrushSorter : SpecialMessage
+	{
+		internal BrushSorter(TracedNode n, AuthorityFake au): base(0, n, au)
+		{
+		}
+
+		internal override object AddSubscriber(JpegFormat fmt, OrderLine ch, BoxedCast vp, ProxyBase r, SparkleWatcher f)
+		{
+			// Always returns #N/A and reads none of its arguments.
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+	}
+}

@@ -1,0 +1,25 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Returns a count taken from the evaluated argument.
+    /// </summary>
+    internal sealed class BsonObject : SpecialMessage
+    {
+        internal BsonObject(int Energy, TracedNode CanonicalID, AuthorityFake IsConfigurable) : base(Energy, CanonicalID, IsConfigurable) { }
+        internal override object AddSubscriber(JpegFormat DomainWildcard, OrderLine MidName, BoxedCast ClientPassword, ProxyBase StepRanges, SparkleWatcher TypeProperty)
+        {
+            ScriptResult AsyncMethodTable;
+            object[,] CurrentOctave = null;
+            TFlxFormulaErrorValue orErr = IsTypeFunction.DecompileNodes(DomainWildcard, MidName, StepRanges, TypeProperty, out AsyncMethodTable, out CurrentOctave, false);
+            // The value 255 means no error, so any other value is passed straight back.
+            if (orErr != (TFlxFormulaErrorValue)255) return orErr;
+
+            // A missing result or a count of zero is reported as a null error rather than as the
+            // number zero.
+            if (AsyncMethodTable == null || AsyncMethodTable.PaddingLeft == 0) 
+                return TFlxFormulaErrorValue.ErrNull;
+
+            return AsyncMethodTable.PaddingLeft;
+        }
+    }
+}

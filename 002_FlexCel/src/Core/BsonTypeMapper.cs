@@ -1,0 +1,11 @@
+namespace FlexCel.Core
+{
+    internal struct BsonTypeMapper
+    {
+        public long Cnested;
+
+        public long CookieStore;
+
+        public long Tentative;
+    }
+}

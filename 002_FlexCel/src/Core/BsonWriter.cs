@@ -1,0 +1,60 @@
+#region Using directives
+
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+using FlexCel.Core;
+
+using System.Drawing;
+#if (MONOTOUCH)
+using FlxColor = MonoTouch.UIKit.UIColor;
+using FlexCel.Render;
+using FlxFont = MonoTouch.UIKit.UIFont;
+#endif
+#if (WPF)
+using FlxColor = System.Windows.Media.Color;
+using FlexCel.Render;
+using FlxFont = System.Windows.Media.FontFamily;
+#endif
+#if(FRAMEWORK30)
+using FlxColor = System.Windows.Media.Color;
+using FlexCel.Render;
+#endif
+#if(COCOA)
+using FlxColor = MonoMac.AppKit.NSColor;
+using FlxFont = MonoMac.AppKit.NSFont;
+using FlexCel.Render;
+#endif
+#if (SILVERLIGHT)
+using FlxFont = System.Windows.Media.FontFamily;
+using FlxColor = System.Windows.Media.Color;
+using FlexCel.Render;
+#endif
+#if (METROSOFT)
+using FlxFont = System.Object;
+using FlxColor = Windows.UI.Color;
+using FlexCel.Render;
+#endif
+#endregion
+
+namespace FlexCel.Core
+{
+    internal sealed class BsonWriter : SomeClass
+	{
+        internal BsonWriter(int argType, ConditionType cType, EventReaderEof toks)
+            : base(argType, cType, toks)
+        {
+        }
+
+        protected override object[,] GetLongValue(int Size, int maxRows)
+        {
+            int NewCols = maxRows;
+            return new object[checked((Size - 1)/ maxRows + 1), NewCols];
+        }
+
+        protected override void SingleQuotes(object[,] Value1Array, object valueToStore, int colNo, int rowNo)
+        {
+            Value1Array[colNo, rowNo] = valueToStore;
+        }
+    }
+}

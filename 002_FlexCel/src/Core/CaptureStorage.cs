@@ -1,0 +1,18 @@
+using System.Data.SqlTypes;
+using System.Diagnostics.CodeAnalysis;
+using System.Xml.Schema;
+
+namespace FlexCel.Core
+{
+	internal sealed class CaptureStorage: TBaseClass
+	{
+		internal CaptureStorage(OperationType Bundle, TableBehaviors MojePrezime) : base(2, Bundle, MojePrezime){}
+
+		protected override object OnGotFocus(double[] Translations, bool MapValue)
+		{
+			// The second argument mod the first; the C# % operator keeps the sign of the dividend
+			// and gives NaN for a zero divisor.
+			return (double)(Translations[1] % Translations[0]);
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region CaseInputModel
+	/// <summary>
+	/// A call to an LOG10  function.
+	/// </summary>
+	internal sealed class CaseInputModel: UpdateFlags
+	{
+		internal CaseInputModel(ExitKind EndRegex, FakeFile HttpServer)
+            : base(EndRegex, HttpServer)
+		{
+		}
+
+		protected override object SelectMedia(double RemovePrefix, bool OrderDate)
+		{
+            // The logarithm of zero or a negative number is #NUM!.
+            if (RemovePrefix <= 0) return TFlxFormulaErrorValue.ErrNum;
+			return Math.Log10(RemovePrefix);
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,46 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+#pragma warning disable 1591
+
+	/// <summary>
+	/// Exponential distribution. The first value read is the cumulative flag, then lambda, then x.
+	/// </summary>
+	internal sealed class CecilMdbAddin: NLogEvent
+	{
+		internal CecilMdbAddin(ConditionType op, EventReaderEof children): base(3, op, children)
+		{
+			
+		}
+
+		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		{
+			bool accumulate;
+			object cumulativeArg = context.AddConsumer(args, culture, xArgs);
+			if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
+			if (!HistoryPad.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+			
+			double n;
+			object o = context.AddConsumer(args, culture, xArgs);
+			if (o is TFlxFormulaErrorValue) return o;
+			if (!HistoryPad.CreateQuery(o, out n, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
+			
+			double p;
+			object q = context.AddConsumer(args, culture, xArgs);
+			if (q is TFlxFormulaErrorValue) return q;
+			if (!HistoryPad.CreateQuery(q, out p, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			// A zero x is allowed and gives density lambda or cumulative 0.
+			if (p < 0) return TFlxFormulaErrorValue.ErrNum;
+
+			// Example: lambda=2, x=0.5 gives cumulative 1-e^-1 = 0.632 and density 2e^-1 = 0.736.
+			return accumulate 
+				? 1 - Math.Exp(-n * p)
+				: n * Math.Exp(-n * p);
+		}
+	}
+
+#pragma warning restore 1591
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class ChainSearch: NamespaceEntry
+	{
+		internal ChainSearch(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True only for booleans.
+			return o is bool;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Core
+{
+	sealed class ClaimsResponse : PointData
+	{
+		internal ClaimsResponse(LoggerCacheKey cacheKey, GtkExtensions extensions)
+			: base(3, cacheKey, extensions)
+		{
+
+		}
+
+		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		{
+			double arg4;
+			double deviation;
+			double mean;
+			double value;
+
+			object err = ShouldExist(script, state, core, manifest, false, out arg4, out deviation, out mean, out value);
+			if (err != null) return err;
+
+			// A zero value returns 0 before the deviation is checked, so a zero deviation gives
+			// #DIV/0! only for nonzero values.
+			if (value == 0.0) return 0;
+
+			return ShouldDrop(value, mean, deviation);
+		}
+
+		private static object ShouldDrop(double value, double mean, double deviation)
+		{
+			// A zero deviation cannot scale the difference, so it yields #DIV/0!.
+			if (deviation == 0) return TFlxFormulaErrorValue.ErrDiv0;
+
+			return (value - mean) / deviation;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace FlexCel.Core
+{
+	#region Nested
+
+	internal sealed class ClassWithEnum : InMemoryBus2
+	{
+		internal ClassWithEnum(int ordinal, TracedNode node, AuthorityFake info)
+			: base(ordinal, node, info)
+		{
+		}
+
+		/// <summary>
+		/// Keeps the text after position + length; checked stops the sum from wrapping past
+		/// int.MaxValue.
+		/// </summary>
+		internal override string ToByte(string text, int position, int length)
+		{
+			return text.Substring(checked(position + length));
+		}
+	}
+	#endregion
+
+}

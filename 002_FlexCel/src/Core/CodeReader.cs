@@ -1,0 +1,7 @@
+namespace FlexCel.Core
+{
+    internal enum CodeReader
+    {
+        InputVariables, TypeForwarders, NumRefires, NearestWeekday, DeletejobField, NameField
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+
+using FlexCel.Core;
+#if(WPF)
+using System.Windows;
+#else
+#endif
+
+
+
+
+namespace FlexCel.Core
+{
+	internal sealed class Customer : SymWriter
+	{
+	
+		internal Customer(Sentinel TestContext, MiniObject Bootstrapper):
+			base(TestContext, Bootstrapper)
+		{}
+		
+		internal override object PasswordPrompt(Resume BindByName, PrepareAck IndentEnumBody, EventsStream OAuthTokens, HttpSendPart CairoColor, XshdRegexType Adjustments)
+		{
+			double n, sumx, sumy, sumxy, sumxSq, sumySq;
+			object ret = RemoveItemAt(BindByName, IndentEnumBody, CairoColor, Adjustments, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);
+			if (ret != null) return ret;
+
+			if (sumx == 0 || sumy == 0)
+				return TFlxFormulaErrorValue.ErrDiv0;
+
+			double res = sumxy*sumxy/sumx/sumy;
+
+			if (double.IsInfinity(res) || double.IsNaN(res)) return TFlxFormulaErrorValue.ErrNum;
+			return res;
+		}
+	}
+
+
+	internal sealed class ObjectDef : SymWriter
+	{
+
+				internal ObjectDef(Sentinel StartDate, MiniObject ButtonText):
+			base(StartDate, ButtonText)
+		{}
+
+		internal override object PasswordPrompt(Resume IconFile, PrepareAck CompileUnits, EventsStream SomeString, HttpSendPart AllNames,
+            XshdRegexType UtcInstance)
+		{
+			double n, sumx, sumy, sumxy, sumxSq, sumySq;
+			object ret = RemoveItemAt(IconFile, CompileUnits, AllNames, UtcInstance, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);
+			if (ret != null) return ret;
+
+			if (sumx == 0 || sumy == 0)
+				return TFlxFormulaErrorValue.ErrDiv0;
+
+			double res = sumxy/Math.Sqrt(sumx*sumy);
+
+			if (double.IsInfinity(res) || double.IsNaN(res)) return TFlxFormulaErrorValue.ErrNum;
+
+			return res;
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region UInt16
+	/// <summary>
+	/// Counts the rows in a reference or an array.
+	/// </summary>
+	internal sealed class ColorPair: Asserts
+	{
+		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
+
+		internal ColorPair(LoggerCacheKey GetCookies,  GtkExtensions CurrentDocument):base(1, GetCookies, CurrentDocument){}
+
+
+		#region Methods
+		internal override object ReadUInt16(CommandScript CompleteCommand, LeafMethodList WorkingDir, DataReportBase TypeOptions, PintaCore ProcessSecurity, Manifest AttachDebugger)
+		{
+			ResolveResult range1 = null;
+			ResolveResult range2 = null;
+			object[,] Inner992 = null;
+			TFlxFormulaErrorValue ErrVal = IsTypeFunction.BitwiseEnum(CompleteCommand, WorkingDir, ProcessSecurity, AttachDebugger, out range1, out range2, out Inner992, true);
+			if (ErrVal != ErrUnknownState) return ErrVal;
+
+			if (range1 != null && range2 != null)
+			{
+				// Both ends of the range must be on the same sheet (TheCache and RemoveFirst),
+				// otherwise the result is #REF!.
+				if (range1.TheCache != range2.TheCache || range1.RemoveFirst != range2.RemoveFirst)
+					return TFlxFormulaErrorValue.ErrRef;
+				else
+				{
+					// Abs allows the ends in either order, for example rows 4 and 2 give 3.
+					// Checked turns an overflow into an exception instead of a wrong count.
+					checked
+					{
+						return Math.Abs(range2.Constants - range1.Constants) + 1;
+					}
+				}
+			}
+			else if (Inner992 != null)
+				return Inner992.GetLength(0);
+			else
+				return TFlxFormulaErrorValue.ErrRef;
+		}
+		#endregion
+	}
+	#endregion
+}

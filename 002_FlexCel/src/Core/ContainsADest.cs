@@ -1,0 +1,24 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region ContainsADest
+	/// <summary>
+	/// A call to an ISEVEN function.
+	/// </summary>
+	internal sealed class ContainsADest: PrepareFlags
+	{
+        internal ContainsADest(ExitKind SubName, FakeFile KeyType)
+            : base(SubName, KeyType)
+		{
+		}
+
+		protected override bool NotAsync(double Departures)
+		{
+			// Decimal is used so the remainder test is exact; Convert throws on NaN, infinity and
+			// values outside decimal's range.
+			return Convert.ToDecimal(Departures) % 2 == 0;
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,820 @@
+using FlexCel.Core;
+using System;
+using System.Runtime.CompilerServices;
+
+#pragma warning disable 0169
+
+namespace FlexCel.Core
+{
+	#region Primitives
+	/// <summary>
+	/// Hands back the array it is given as is, without copying or reducing it.
+	/// </summary>
+	internal class ExecuteQuery: Authorize
+	{
+		#region Static
+        internal static readonly ExecuteQuery Iso8601Format = new ExecuteQuery();
+		#endregion
+
+		#region Properties
+		internal override object GetHitPoint(object[,] _jobStd)
+		{
+			return _jobStd;
+		}
+
+		#endregion
+
+	}
+
+	/// <summary>
+	/// Accumulates the absolute deviation from a fixed mean (_timeMap). The result is a running sum
+	/// and count in MediaType, so partial results can be merged before dividing.
+	/// </summary>
+	internal class SensorData: AfterMapAction
+	{
+		#region Variables
+		private readonly double _timeMap;
+		private readonly bool _allDayCurr;
+		#endregion
+
+		#region Constructors
+
+		internal SensorData(double showsDate, bool misc11): base()
+		{
+			_timeMap = showsDate;
+			_allDayCurr = misc11;
+		}
+
+		#endregion
+
+		#region Operations
+
+		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		{
+
+			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
+
+			double res = 0;
+			long butCount = 0;
+			// Walks each sheet, then each row up to the last used row. Columns are read right to
+			// left by stored index, so the walk can stop once it passes the start column.
+			for (int c = EOD; c <= withinDays; c++)
+			{
+				int rCont = portCount.SourceFile.GetRowCount(c);
+				for (int r = staMinute; r <= range; r++)
+				{
+					if (r > rCont) break;
+
+					// Hidden rows are skipped only when the evaluation options ask for it.
+					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					{
+						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						for (int i = colEnd; i > 0; i--)
+						{
+							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							// Index 0 or a column past the range end is skipped; once below the
+							// start column, the rest of the row is outside the range.
+							if (col > ScheduleObject || col == 0 ) continue;
+							if (col < staFilter) break;
+
+							TCellType typ;
+							
+							TFlxFormulaErrorValue err;
+							double d = portCount.SourceFile.ReadXmlIdent(c, r, col, i, vLabel, putDataItems, out typ, out err);
+							if (err != TFlxFormulaErrorValue.ErrNoError) 
+							{
+								// An error ends the whole evaluation unless the options say errors
+								// are to be ignored.
+								if (!vLabel.UseModalUi) return err;							
+							}
+							else
+							{
+								// In this mode booleans count as numbers and text counts as 0.
+								// Otherwise only numeric cells are included.
+								if (_allDayCurr)
+								{
+									if (typ == TCellType.Bool) typ = TCellType.Number;
+									if (typ == TCellType.String) {d = 0; typ = TCellType.Number;}
+								}
+
+								if (typ == TCellType.Number)
+								{
+									double dif = d - _timeMap;
+									res += Math.Abs(dif);
+									butCount++;
+								}
+
+							}
+						}
+					}
+				}
+			}
+			return new MediaType(res, butCount);
+		}
+
+		/// <summary>
+		/// Merges two partial results. An error wins, null acts as an empty side, and any other
+		/// non-MediaType gives #VALUE!.
+		/// </summary>
+		internal override object AssertUnmap(object seq, object EWContained, bool noUserOp)
+		{
+			if (seq is TFlxFormulaErrorValue) return seq;
+			if (EWContained is TFlxFormulaErrorValue) return EWContained;
+
+			MediaType sqO1 = seq as MediaType;
+			MediaType sqO2 = EWContained as MediaType;
+			if (sqO1 == null) 
+			{
+				if (seq == null) return sqO2;
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			if (sqO2 == null) 
+			{
+				if (EWContained == null) return sqO1;
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			return sqO1.TestMapGuid(sqO2, _timeMap);
+		}
+
+		/// <summary>
+		/// Only doubles in the array count; booleans and text are ignored here even when
+		/// _allDayCurr is set.
+		/// </summary>
+		internal override object GetHitPoint(object[,] _jobStd)
+		{
+			MediaType sq = new MediaType(0, 0);
+			for (int i = 0; i < _jobStd.GetLength(0); i++)
+				for (int j = 0; j < _jobStd.GetLength(1); j++)
+				{
+					if (_jobStd[i, j] is double)
+					{
+						double dif = (double)_jobStd[i, j] - _timeMap;
+						sq.StepOut += Math.Abs(dif);
+						sq.EventReaders++;
+					}
+				}
+
+			return sq;
+		}
+
+		internal override void ShowMember(MediaType Visibility, double ProjData)
+		{
+			Visibility.StepOut += Math.Abs(ProjData - _timeMap);
+			Visibility.EventReaders++;
+		}
+
+		#endregion
+
+	}
+
+	/// <summary>
+	/// Logical OR over a range. At least one boolean must be found, or the result is #VALUE!.
+	/// </summary>
+	internal class Base64Encoder: AfterMapAction
+	{
+		#region Constructors
+
+		private Base64Encoder(): base()
+		{
+
+		}
+
+		#endregion
+
+		#region Static
+		internal static readonly Base64Encoder Fileid = new Base64Encoder();
+		#endregion
+
+		#region Operations
+
+		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		{
+			bool errorIfAllFalse= false;
+			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
+			// A single-cell range returns that cell's converted value directly, without forcing it
+			// to a boolean.
+			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
+				return ConvertChar(portCount.SourceFile.TypeResult(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Visitor);
+
+			for (int c = EOD; c <= withinDays; c++)
+			{
+				int rCont = portCount.SourceFile.GetRowCount(c);
+				for (int r = staMinute; r <= range; r++)
+				{
+					if (r > rCont) break;
+
+					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					{
+						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						for (int i = colEnd; i > 0; i--)
+						{
+							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							if (col > ScheduleObject || col == 0) continue;
+							if (col < staFilter) break;
+
+							object d = ConvertChar(portCount.SourceFile.TypeResult(c, r, col, i, vLabel, putDataItems), portCount.Visitor);
+							if (d is TFlxFormulaErrorValue)
+							{
+								if (!vLabel.UseModalUi) return d;							
+							}
+							else
+							{
+								// With this option set, any non-error value makes the result #N/A.
+								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
+
+								bool v;
+                                if (Client3.LoadVimRc2(d, out v))
+								{
+									// The first TRUE ends the scan.
+									if (v) return true;
+									errorIfAllFalse = true;
+								}
+							}
+						}
+					}
+				}
+			}
+			if (errorIfAllFalse) return false;
+
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+
+		/// <summary>
+		/// Null on either side returns the other side unconverted, so a lone non-boolean operand is
+		/// passed through as it is.
+		/// </summary>
+		internal override object AssertUnmap(object CTLastInfo, object EWContained, bool globalActual)
+		{
+			if (CTLastInfo is TFlxFormulaErrorValue) return CTLastInfo;
+			if (EWContained is TFlxFormulaErrorValue) return EWContained;
+
+			bool v;
+			if (CTLastInfo == null) return EWContained;
+
+            if (!Client3.LoadVimRc2(CTLastInfo, out v)) return TFlxFormulaErrorValue.ErrValue;
+
+			bool v2;
+			if (EWContained == null) return CTLastInfo;
+            if (!Client3.LoadVimRc2(EWContained, out v2)) return TFlxFormulaErrorValue.ErrValue;
+
+			return v || v2;
+		}
+
+		internal override object GetHitPoint(object[,] _jobStd)
+		{
+			bool errorIfAllFalse = false;
+			for (int i = 0; i < _jobStd.GetLength(0); i++)
+				for (int j = 0; j < _jobStd.GetLength(1); j++)
+				{
+					if (_jobStd[i, j] is bool)
+					{
+						if ((bool)_jobStd[i, j]) return true;
+						errorIfAllFalse = true;
+					}
+				}
+			if (errorIfAllFalse) return false;
+
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+
+		#endregion
+
+	}
+	#endregion
+
+	#region ExtracterAccessors
+	/// <summary>
+	/// Logical XOR over a range. The result is TRUE when an odd number of TRUE values is found, and
+	/// #VALUE! if there are no booleans at all.
+	/// </summary>
+	internal class MergeEntity: AfterMapAction
+	{
+		#region Constructors
+
+		private MergeEntity(): base()
+		{
+
+		}
+
+		#endregion
+
+		#region Static
+		internal static readonly MergeEntity Pipelines = new MergeEntity();
+		#endregion
+
+		#region Operations
+
+		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		{
+			bool errorIfAllFalse = false;
+			bool res = false;
+			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
+			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
+				return ConvertChar(portCount.SourceFile.TypeResult(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Visitor);
+
+			for (int c = EOD; c <= withinDays; c++)
+			{
+				int rCont = portCount.SourceFile.GetRowCount(c);
+				for (int r = staMinute; r <= range; r++)
+				{
+					if (r > rCont) break;
+
+					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					{
+						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						for (int i = colEnd; i > 0; i--)
+						{
+							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							if (col > ScheduleObject || col == 0) continue;
+							if (col < staFilter) break;
+
+							object d = ConvertChar(portCount.SourceFile.TypeResult(c, r, col, i, vLabel, putDataItems), portCount.Visitor);
+							if (d is TFlxFormulaErrorValue)
+							{
+								if (!vLabel.UseModalUi) return d;							
+							}
+							else
+							{
+								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
+
+								bool v;
+                                if (Client3.LoadVimRc2(d, out v))
+								{
+									res ^= v;
+									errorIfAllFalse = true;
+								}
+							}
+						}
+					}
+				}
+			}
+			if (errorIfAllFalse) return res;
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+
+		/// <summary>
+		/// Merges like OR, but combines the two sides with exclusive or.
+		/// </summary>
+		internal override object AssertUnmap(object ewa, object ewb, bool noUserOp)
+		{
+			if (ewa is TFlxFormulaErrorValue) return ewa;
+			if (ewb is TFlxFormulaErrorValue) return ewb;
+
+			bool v;
+			if (ewa == null) return ewb;
+			if (!Client3.LoadVimRc2(ewa, out v)) return TFlxFormulaErrorValue.ErrValue;
+
+			bool v2;
+			if (ewb == null) return ewa;
+			if (!Client3.LoadVimRc2(ewb, out v2)) return TFlxFormulaErrorValue.ErrValue;
+
+			return v ^ v2;
+		}
+
+		internal override object GetHitPoint(object[,] _jobStd)
+		{
+			bool errorIfAllFalse = false;
+			bool res = false;
+			for (int i = 0; i < _jobStd.GetLength(0); i++)
+				for (int j = 0; j < _jobStd.GetLength(1); j++)
+				{
+					if (_jobStd[i, j] is bool)
+					{
+						res ^= (bool)_jobStd[i, j];
+						errorIfAllFalse = true;
+					}
+				}
+			if (errorIfAllFalse) return res;
+
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+		#endregion
+	}
+
+	/// <summary>
+	/// A constant boolean; evaluation ignores all context and returns the stored value.
+	/// </summary>
+	internal sealed class ASomethingDoer: TypePattern
+	{
+		#region Variables
+		private readonly bool mNext;
+		#endregion
+
+		#region Constructors
+
+		internal ASomethingDoer(bool positionScope): base()
+		{
+			mNext = positionScope;
+		}
+
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.SecretUri;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+		internal override object HasView(BookSearchItem Disposed, CaseLabel LastExpr, AfterMapAction Twitter, CompileTask RelSeqPos, ToDoCommonUtil IsInstance)
+		{
+			return mNext;
+		}
+		
+		/// <summary>
+		/// Two of these are equal only when the base check passes and both hold the same value.
+		/// </summary>
+		internal override bool RegisterPing(Client3 LocalEndPoint)
+		{
+			if (!base.RegisterPing(LocalEndPoint))
+				return false;
+
+			ASomethingDoer typ = LocalEndPoint as ASomethingDoer;
+			if (typ == null)
+				return false;
+
+			return typ.mNext == mNext;
+		}
+	
+		internal bool MetaWraps()
+		{
+			return this.mNext;
+		}
+
+		internal override Client3 GetUsername()
+		{
+			return new ASomethingDoer(mNext);
+		}
+
+		#endregion
+	}
+	#endregion
+
+
+
+
+
+	#region InstrLoader
+	#region Constant
+	/// <summary>
+	/// A constant array. Evaluation always hands the aggregator a clone, so the stored array stays
+	/// unchanged.
+	/// </summary>
+	internal class UpdateReason: Client3
+	{
+		#region Variables
+		private readonly Connection FH;
+		private readonly object[,] _dataToLog;
+		#endregion
+
+		#region Constructors
+		internal UpdateReason(Connection el, object[,] ht): base(0)
+		{
+			FH = el;
+			_dataToLog = ht;
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return FH;
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Returns itself when the token kind is unchanged; otherwise it returns a new instance
+		/// that shares the same array.
+		/// </summary>
+		internal override Client3 ConditionalOr(Connection rd, HttpEncoder secrecy)
+		{
+			if (FH == rd) return this;
+			return new UpdateReason(rd, _dataToLog);
+		}
+
+		#region Operations
+		internal override object HasView(BookSearchItem SomeInt, CaseLabel IsVerbatim, AfterMapAction MailService, CompileTask SensorId, ToDoCommonUtil ContextType)
+		{
+			// An empty or null array evaluates to #VALUE!.
+			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
+			return MailService.GetHitPoint((object[,])_dataToLog.Clone());
+		}
+
+		internal object[,] UsingToken
+		{
+			get
+			{
+				return this._dataToLog;
+			}
+		}
+
+		internal override bool RegisterPing(Client3 passWhich)
+		{
+			if (!base.RegisterPing(passWhich))
+				return false;
+
+			UpdateReason ct = passWhich as UpdateReason;
+			if (ct == null)
+				return false;
+
+			if (ct._dataToLog.GetLength(0) != _dataToLog.GetLength(0) || ct._dataToLog.GetLength(1) != _dataToLog.GetLength(1))
+				return false;
+
+			for (int i = _dataToLog.GetLength(0) - 1; i >= 0; i--)
+				for (int j = _dataToLog.GetLength(1) - 1; j >= 0; j--)
+				{
+					// This compares elements with reference equality on boxed objects, so equal
+					// values boxed separately count as different.
+					if (_dataToLog[i, j] != ct._dataToLog[i, j]) return false;
+				}
+
+			return true;
+		}
+		
+		internal override Client3 GetUsername()
+		{
+			return this;
+		}
+
+
+		#endregion
+	}
+	#endregion
+
+	#region Autonomous
+	/// <summary>
+	/// Unary negation of one operand.
+	/// </summary>
+	internal sealed class Command: InsertCommand
+	{
+		#region Static
+        internal static readonly Command NewBsonDouble = new Command();
+		#endregion
+
+		#region Constructors
+		private Command(): base(1)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.Counters;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+		protected override object ParseRuleSet(double extendFromText, double TimeFormatHour)
+		{
+			return -extendFromText;
+		}
+
+		#endregion
+	}	
+
+	/// <summary>
+	/// Single-operand node that hands evaluation to DeltaSinceLast along with the aggregator.
+	/// </summary>
+	internal sealed class MiniNode: ValueSource
+	{
+		#region Static
+        internal static readonly MiniNode Writers = new MiniNode();
+		#endregion
+
+		#region Constructors
+		private MiniNode(): base(1)
+		{
+		}
+		#endregion
+
+		#region Properties
+
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.UndoGroup;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+	    internal override object HasView(BookSearchItem DeltaSinceLast, CaseLabel HasVariables, AfterMapAction ErrorTracker, CompileTask IsUnreachable, ToDoCommonUtil ConversationId)
+		{
+			return DeltaSinceLast.AddAssignment(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
+		}
+
+		internal override object ClearTypeMap(BookSearchItem DeltaSinceLast, CaseLabel HasVariables, CompileTask IsUnreachable, ToDoCommonUtil ConversationId)
+		{
+			return DeltaSinceLast.GetBase(HasVariables, IsUnreachable, ConversationId);
+		}
+		#endregion
+	}
+	#endregion
+
+	/// <summary>
+	/// Binary multiplication of two numbers.
+	/// </summary>
+	internal sealed class IsValidValues: InsertCommand
+	{
+		#region Static
+        internal static readonly IsValidValues WelcomeMessage = new IsValidValues();
+		#endregion
+
+		#region Constructors
+		private IsValidValues(): base(2)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.EncodingLookup;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+
+		protected override object ParseRuleSet(double signExists, double guidProperty)
+		{
+			return signExists * guidProperty;
+		}
+
+
+		#endregion
+	}	
+
+	/// <summary>
+	/// Joins two operands as text. Both are expected to be single values, and String.Empty is the
+	/// starting value for each.
+	/// </summary>
+	internal sealed class NamedSecret: ValueSource
+	{
+		#region Static
+        internal static readonly NamedSecret LoggerType = new NamedSecret();
+		#endregion
+
+		#region Constructors
+		private NamedSecret(): base(2)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.Ordinal;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+
+		internal override object HasView(BookSearchItem FaultedMessage, CaseLabel SentimentScore, AfterMapAction ImageFormats, CompileTask SpaRoom11, ToDoCommonUtil IsStruct)
+		{
+            object[] ot = new object[]{String.Empty, String.Empty};
+			return AddOverload(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.InnerObjects, Wrapper1.InnerObjects}, false);
+		}
+
+		protected override object SendCommand(CaseLabel CurrentResult, object[] ConceptId)
+		{
+            return Native32.LastSearch2(ConceptId[0]) +  Native32.LastSearch2(ConceptId[1]);
+		}
+	
+		#endregion
+	}
+
+	#region Linear
+	/// <summary>
+	/// Comparison operator; BuildResultEx gets the sign of the comparison, and "&lt;= 0" means less
+	/// than or equal.
+	/// </summary>
+	internal sealed class Indent: LeafEndPreComp 
+	{
+		#region Static
+        internal static readonly Indent Bubbles = new Indent();
+		#endregion
+
+		#region Constructors
+		private Indent(): base(2)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.CascadeMode;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+		protected override bool BuildResultEx(int BoolNull)
+		{
+			return BoolNull <= 0;
+		}
+
+		#endregion
+	}	
+	#endregion
+
+	internal sealed class EqualValidator: LeafEndPreComp
+	{
+		#region Static
+        internal static readonly EqualValidator CallCache = new EqualValidator();
+		#endregion
+
+		#region Constructors
+		private EqualValidator():base(2)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.TypeTable;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+		/// <summary>
+		/// True for a comparison result of zero or more, meaning greater than or equal.
+		/// </summary>
+		protected override bool BuildResultEx(int AssistantLogo)
+		{
+			return AssistantLogo >= 0;
+		}
+
+		#endregion
+	}	
+
+	internal sealed class ParentModel: LeafEndPreComp
+	{
+		#region Static
+        internal static readonly ParentModel PropertyAccess = new ParentModel();
+		#endregion
+
+		#region Constructors
+		private ParentModel():base(2)
+		{
+		}
+		#endregion
+
+		#region Properties
+		internal override Connection AverageColor
+		{
+			get
+			{
+				return Connection.Synchronous;
+			}
+		}
+		#endregion
+
+		#region Operations
+
+		/// <summary>
+		/// True only when the left operand compares strictly greater.
+		/// </summary>
+		protected override bool BuildResultEx(int OtherSub)
+		{
+			return OtherSub > 0;
+		}
+		#endregion
+	}	
+
+	#endregion
+
+}

@@ -1,0 +1,80 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Call to a user-defined function. The last operand is the function name, and the ones before
+	/// it are the arguments.
+	/// </summary>
+	internal sealed class CookieEndpoint: PricedOrder
+	{
+        internal CookieEndpoint(int IsCount, MyController IsByRef, TwoEndpoint IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
+		{
+		}
+
+        internal override object FindFieldProps(BlueFunction Highlight, Operator EnumValue, HeadResponse SubProp, SpecialsBag VolumeInfo, GreenFoo ClientType)
+		{
+			// With no operands there is no name, so the result is #N/A.
+			if (IsDecrement < 1) return TFlxFormulaErrorValue.ErrNA;
+			object[] args = new object[IsDecrement - 1];
+			for (int i = IsDecrement - 2; i >= 0; i--)
+			{
+                // The stack depth is saved and restored around each argument, so an argument that
+                // leaves extra entries does not unbalance the rest.
+                int macroNameStackSize = Highlight.CompilePrelude();
+                args[i] = ResourceLoader.TestOkZero(Highlight.GetByLocalName(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.DirectCall);
+                Highlight.ReadCss(macroNameStackSize);
+				if (!Highlight.SetOrder()) return TFlxFormulaErrorValue.ErrNA;
+			}
+
+			// Tolerance is turned on only while the name operand is read.
+			VolumeInfo.Tolerance = true;
+			object v = Highlight.ReadFromStream(EnumValue, VolumeInfo, ClientType);
+			VolumeInfo.Tolerance = false;
+			if (v is TFlxFormulaErrorValue) return v;
+			
+            string fName = DtoChildObject.DetachDragDrop(v);
+			// The user function may switch the active sheet. The finally block restores it, even
+			// when an exception is thrown.
+			int oldActiveSheet = EnumValue.ErrorList.ActiveSheet;
+			object ret;
+            try
+            {
+                // AddTaskAsync is paired with GetNullType in the inner finally block.
+                EnumValue.ErrorList.AddTaskAsync(VolumeInfo, ClientType);
+                try
+                {
+                    // The row and column passed to the function are 1-based.
+                    ret = ParseLong(EnumValue.ErrorList, VolumeInfo, ClientType, EnumValue.ErrorList.EvaluateUserDefinedFunction(fName,
+                     new TUdfEventArgs(EnumValue.ErrorList, EnumValue.ProperName, EnumValue.XmlModeStack + 1 + EnumValue.BlockWriter, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.DirectCall);
+                }
+                finally
+                {
+                    EnumValue.ErrorList.GetNullType();
+                }
+
+            }
+            finally
+            {
+                EnumValue.ErrorList.ActiveSheet = oldActiveSheet;
+            }
+            return ret;
+		}
+
+        private object ParseLong(ExcelFile SourceMember, SpecialsBag Conferences, GreenFoo Corlib, object Properties, bool OperationId)
+		{
+			// A range result collapses to its single cell's value. A range with more than one cell
+			// gives #VALUE!.
+			TXls3DRange r = Properties as TXls3DRange;
+			if (r != null)
+			{
+				if (r.IsOneCell) return SourceMember.NullCoalescing(r.Sheet1, r.Top, r.Left, -1, Conferences, Corlib);
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			return ResourceLoader.TestOkZero(Properties, OperationId);
+		}
+        internal override object GetValues(BlueFunction DependencyType, Operator NancyEngine, SpecialsBag RandomBytes, GreenFoo Surname)
+        {
+            return FindFieldProps(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
+        }
+	}
+}

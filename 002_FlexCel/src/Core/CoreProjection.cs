@@ -1,0 +1,59 @@
+using System;
+
+namespace FlexCel.Core
+{
+    internal abstract class CoreProjection : BinderTarget
+    {
+        protected CoreProjection(Hresult Gender, SchemaHelper IsOnce)
+            : base (1, Gender, IsOnce)
+        {
+        }
+
+        internal override object PrimitiveType(TimerData DbBinaryType, Product ContentLength, GetQuery ServiceUris, SettingsModule IsGranted, CV_SourceFile NumMessages)
+        {
+            double cFirst = 0;
+
+            object[,] OpMathValues;
+            object Rs = ConvCast.CreateBundle(DbBinaryType, ContentLength, IsGranted, NumMessages, ref cFirst, out OpMathValues);
+            // A non-null result from CreateBundle ends evaluation and is returned unchanged.
+            if (Rs != null) return Rs;
+
+            if (OpMathValues != null)
+            {
+                // The output keeps the input array's shape.
+                object[,] newOp = new object[OpMathValues.GetLength(0), OpMathValues.GetLength(1)];
+
+                for (int row = 0; row < newOp.GetLength(0); row++)
+                {
+                    for (int col = 0; col < newOp.GetLength(1); col++)
+                    {
+                        // Cells for which BlobTypeHeader returns false are never passed to
+                        // InPlaceDivRem.
+                        if (ConvCast.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Eventbox))
+                        {
+                            // OverflowException derives from ArithmeticException, so its handler
+                            // must stay above that one; otherwise overflow would give ErrValue
+                            // instead of ErrNum.
+                            try
+                            {
+                                newOp[row, col] = InPlaceDivRem(cFirst, ContentLength.Eventbox);
+                            }
+                            catch (FlexCelException) { newOp[row, col] = TFlxFormulaErrorValue.ErrNA; }
+                            catch (FormatException) { newOp[row, col] = TFlxFormulaErrorValue.ErrValue; }
+                            catch (OverflowException) { newOp[row, col] = TFlxFormulaErrorValue.ErrNum; }
+                            catch (ArithmeticException) { newOp[row, col] = TFlxFormulaErrorValue.ErrValue; }
+                            catch (ArgumentOutOfRangeException) { newOp[row, col] = TFlxFormulaErrorValue.ErrNum; }
+                        }
+                    }
+                }
+                return ConvCast.HasBodyData(newOp);
+            }
+
+            // On the single-value path, exceptions from InPlaceDivRem are not mapped to error
+            // values.
+            return InPlaceDivRem(cFirst, ContentLength.Eventbox);
+        }
+
+        protected abstract object InPlaceDivRem(double AllValues, bool IsPrimitive);
+    }
+}

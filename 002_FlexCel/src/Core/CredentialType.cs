@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class CredentialType: DockObject
+    {
+        internal CredentialType(ConditionType conditionType, EventReaderEof eventReaderEof):
+            base(conditionType, eventReaderEof)
+        { }
+
+        protected override object FindPackage(object advertFurManId)
+        {
+            // True for every error value, including #N/A.
+            return advertFurManId is TFlxFormulaErrorValue;
+        }
+    }
+}

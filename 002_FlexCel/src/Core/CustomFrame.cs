@@ -1,0 +1,23 @@
+using FlexCel.Core;
+
+
+namespace FlexCel.Core
+{
+    internal sealed class CustomFrame : SpecialMessage
+    {
+        public CustomFrame(int aId, TracedNode aMain, AuthorityFake aGetFile)
+            : base(aId, aMain, aGetFile)
+        {
+        }
+
+        /// <summary>
+        /// This function is never evaluated and always returns the blocked error value, whatever
+        /// the arguments.
+        /// </summary>
+        internal override object AddSubscriber(JpegFormat aFormulaConverter, OrderLine aCellAddress, BoxedCast aParser, ProxyBase aFormulaPrinter, SparkleWatcher aArguments)
+        {
+            return TFlxFormulaErrorValue.ErrBlocked;
+        }
+
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+
+namespace FlexCel.Core
+{
+	internal class CustomNonce
+	{
+		private readonly Dictionary<EvalReader, SpecialMessage> BufferStream;
+		private readonly MutexProtector TargetThread;
+
+		internal CustomNonce() {
+			BufferStream = new Dictionary<EvalReader, SpecialMessage>();
+			TargetThread = new MutexProtector();
+        }
+
+        internal bool ValidateUrl(int configsJson, TracedNode commitIdIndex, int commitsRate, out SpecialMessage message)
+		{
+			return BufferStream.TryGetValue(new EvalReader(configsJson, commitIdIndex, commitsRate), out message);
+		}
+
+		internal void SkipEOL(int configsJson, TracedNode commitIdIndex, int commitsRate, SpecialMessage message)
+		{
+			// Once more than 1024 entries exist the whole cache is dropped rather than evicting
+			// single ones.
+			if (BufferStream.Count > 1024) BufferStream.Clear();
+            // Add throws on a duplicate key, so callers must check ValidateUrl first.
+            BufferStream.Add(new EvalReader(configsJson, commitIdIndex, commitsRate), message);
+		}
+
+		/// <summary>
+		/// Returns the stored entry, or creates and stores one so later calls reuse the same
+		/// object.
+		/// </summary>
+		internal IsTypeFunction PlusTest(ConferenceDao kind, byte code, bool secondary)
+		{
+			if (TargetThread.AskTaskContent(kind, code, secondary, out var entry)) return entry;
+
+            entry = new LeaseStatus(kind, code, secondary);
+			TargetThread.WasObserved(kind, code, secondary, entry);
+			return entry;
+		}
+	}
+}

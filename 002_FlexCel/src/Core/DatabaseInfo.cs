@@ -1,0 +1,8 @@
+namespace FlexCel.Core
+{
+    internal interface DatabaseInfo
+    {
+        void CreateListener(string name, TFlxFont font);
+    }
+
+}

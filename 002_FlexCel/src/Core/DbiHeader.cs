@@ -1,0 +1,18 @@
+using FlexCel.Core;
+using System;
+
+namespace FlexCel.Core
+{
+    internal sealed class DbiHeader : UpdateFlags
+    {
+        internal DbiHeader(ExitKind kind, FakeFile file)
+            : base(kind, file) { }
+
+        override protected object SelectMedia(double v, bool cum)
+        {
+            // tanh(v) = (e^2v - 1)/(e^2v + 1); v = 0 gives 0.
+            double ev = Math.Exp(2 * v);
+            return (ev - 1) / (ev + 1);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class DelayBehaviors: NamespaceEntry
+	{
+		internal DelayBehaviors(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True for any error, #N/A included.
+			return o is TFlxFormulaErrorValue;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+#if FRAMEWORK40
+using Expression=System.Linq.Expressions.Expression;
+#endif
+
+namespace FlexCel.Core
+{
+    internal sealed class DockDelegate : LoggingRule
+	{
+		#region Constructors
+		internal DockDelegate(CompileContext funcType, FixedBufferPtr onFailure):base(false, funcType, onFailure)
+		{
+		}
+		#endregion
+	}
+}

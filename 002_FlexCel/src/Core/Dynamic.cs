@@ -1,0 +1,16 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Core
+{
+	abstract class Dynamic
+	{
+		/// <summary>
+		/// Decides whether a row matches for the given sheet and row.
+		/// </summary>
+		internal abstract bool SchemaChanged(ExcelFile excel, PintaCore core, Manifest manifest, int sheetIndex, int rowIndex);
+
+		protected Dynamic()
+		{
+		}
+	}
+}

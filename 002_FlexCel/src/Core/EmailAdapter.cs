@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using FlexCel.Render;
+using FlexCel.Report;
+using System.Runtime.CompilerServices;
+
+namespace FlexCel.Core
+{
+    internal class EmailAdapter
+    {
+
+        private readonly Dictionary<MockNormalMode, Evaluator> FromString;
+        private readonly SeatAssigned FlushTargetName;
+
+        internal EmailAdapter()
+        {
+            FromString = new Dictionary<MockNormalMode, Evaluator>();
+            FlushTargetName = new SeatAssigned();
+        }
+
+        /// <summary>
+        /// Looks up a cached result by its three-part key; on a miss the out value is null.
+        /// </summary>
+        internal bool GetToDoIntent(int ThreeSection, SortHelpers InnerSelector, int FullyTrusted, out Evaluator CurrentLayer)
+        {
+            return FromString.TryGetValue(new MockNormalMode(ThreeSection, InnerSelector, FullyTrusted), out CurrentLayer);
+        }
+
+        /// <summary>
+        /// Once the cache holds more than 1024 entries it is emptied wholesale before adding, so
+        /// memory stays bounded but every earlier result is lost. Add throws if the same key is
+        /// already present, so callers should look it up first.
+        /// </summary>
+        internal void MakeShort(int ExecutingJobs, SortHelpers ToolName, int HandlerEnd, Evaluator DuplicateLayer)
+        {
+            if (FromString.Count > 1024)
+            {
+                FromString.Clear();
+            }
+
+            FromString.Add(new MockNormalMode(ExecutingJobs, ToolName, HandlerEnd), DuplicateLayer);
+        }
+
+        /// <summary>
+        /// Returns the shared instance for these arguments, creating and registering it on the
+        /// first request so equal requests get the same object.
+        /// </summary>
+        internal CheckIdWindow ContainsGetter(GuidList DbTransaction, byte Timezone, bool EventEntryHTML)
+        {
+            WindowShell Alias;
+            if (FlushTargetName.AtomDollar4(DbTransaction, Timezone, EventEntryHTML, out Alias))
+                return Alias;
+
+            Alias = new WindowShell(DbTransaction, Timezone, EventEntryHTML);
+            FlushTargetName.GetTriggerKeys(DbTransaction, Timezone, EventEntryHTML, Alias);
+            return Alias;
+        }
+    }
+}

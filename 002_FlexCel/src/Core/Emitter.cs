@@ -1,0 +1,54 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Token that holds a constant number. Evaluating it always returns that number.
+    /// </summary>
+    sealed class Emitter : HostBuilder
+    {
+        double LatestElement;
+        internal Emitter(double RootElement)
+        {
+            LatestElement = RootElement;
+        }
+
+        internal override object PasswordPrompt(Resume TriggerFlags, PrepareAck Somethings, EventsStream CloseAll, HttpSendPart AllocSize, XshdRegexType WorkersHandler)
+        {
+            return LatestElement;
+        }
+
+        /// <summary>
+        /// Tokens are equal only when the base check passes and the other token is an Emitter with
+        /// exactly the same double.
+        /// </summary>
+        internal override bool MakeExpression(UrlStatus ColumnTemplate)
+        {
+            if (!base.MakeExpression(ColumnTemplate)) return false;
+
+            var o = ColumnTemplate as Emitter;
+            if (o == null) return false;
+
+            return (o.LatestElement == LatestElement);
+        }
+
+        internal override Sentinel ValueUser
+        {
+            get
+            {
+                return Sentinel.Label5;
+            }
+        }
+
+        internal double FreeLibrary()
+        {
+            return LatestElement;
+        }
+
+        /// <summary>
+        /// Makes a new token with the same value.
+        /// </summary>
+        internal override UrlStatus GetPlugins()
+        {
+            return new Emitter(LatestElement);
+        }
+    }
+}

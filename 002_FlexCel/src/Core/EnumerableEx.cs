@@ -1,0 +1,316 @@
+using System;
+using System.Drawing;
+namespace FlexCel.Core;
+
+/// <summary>
+/// Element-wise combination of ranges or arrays of equal shape, followed by a sum. The first
+/// argument is mapped by TestMapUInt32 and each later one is folded in with IsCheckIntent.
+/// </summary>
+internal abstract class EnumerableEx : Evaluator
+{
+	/// <summary>
+	/// When true, later arguments only need the same cell count as the first, so a 2x3 shape
+	/// matches a 3x2 or a 1x6. When false, the shapes must match exactly.
+	/// </summary>
+	private readonly bool Column;
+
+	internal EnumerableEx(int DoNewLine, SortHelpers Uptime, ArrayWrapper TypeUri, bool DataType)
+		: base(DoNewLine, Uptime, TypeUri)
+	{
+		Column = DataType;
+	}
+
+	protected abstract double TestMapUInt32(double Valufffff);
+
+	protected abstract double IsCheckIntent(double Offset, double LastTag);
+
+	/// <summary>
+	/// The first call allocates the accumulator from the array's shape, and later calls combine
+	/// into it. A cell that is not numeric is flagged in Tenant and is left out of the final sum.
+	/// </summary>
+	private object TestLength0(ref double[,] HasRootClass, ref double[,] AverageColor, ref bool[,] Tenant, object[,] TargetElement, bool TestValue, bool PreviousLine)
+	{
+		if (HasRootClass == null)
+		{
+			HasRootClass = new double[TargetElement.GetLength(0), TargetElement.GetLength(1)];
+			if (TestValue)
+			{
+				AverageColor = new double[TargetElement.GetLength(0), TargetElement.GetLength(1)];
+			}
+			Tenant = new bool[TargetElement.GetLength(0), TargetElement.GetLength(1)];
+			for (int row = 0; row < HasRootClass.GetLength(0); row = checked(row + 1))
+			{
+				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
+				{
+					object value = CheckIdWindow.GetPart(TargetElement[row, col], PreviousLine);
+					if (value is TFlxFormulaErrorValue)
+					{
+						return value;
+					}
+					if (value is double)
+					{
+						if (TestValue)
+						{
+							AverageColor[row, col] = TestMapUInt32((double)value);
+						}
+						else
+						{
+							HasRootClass[row, col] = TestMapUInt32((double)value);
+						}
+					}
+					else
+					{
+						Tenant[row, col] = true;
+					}
+				}
+			}
+		}
+		else
+		{
+			if (Column)
+			{
+				if ((HasRootClass.GetLength(0) != TargetElement.GetLength(0) || HasRootClass.GetLength(1) != TargetElement.GetLength(1)) && checked(HasRootClass.GetLength(0) * HasRootClass.GetLength(1) != TargetElement.GetLength(0) * TargetElement.GetLength(1)))
+				{
+					return TFlxFormulaErrorValue.ErrNA;
+				}
+			}
+			else if (HasRootClass.GetLength(0) != TargetElement.GetLength(0) || HasRootClass.GetLength(1) != TargetElement.GetLength(1))
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			// The source is walked row by row, which lets arrays of a different shape but equal
+			// count pair up in reading order.
+			int sourceRow = 0;
+			int sourceCol = 0;
+			int lastSourceCol = checked(TargetElement.GetLength(1) - 1);
+			for (int row = 0; row < HasRootClass.GetLength(0); row = checked(row + 1))
+			{
+				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
+				{
+					object value = CheckIdWindow.GetPart(TargetElement[sourceRow, sourceCol], PreviousLine);
+					if (value is TFlxFormulaErrorValue)
+					{
+						return value;
+					}
+					if (value is double)
+					{
+						HasRootClass[row, col] = IsCheckIntent(HasRootClass[row, col], (double)value);
+					}
+					else
+					{
+						Tenant[row, col] = true;
+						// Once a cell is flagged it is zeroed, so later products at that cell stay
+						// zero.
+						HasRootClass[row, col] = 0.0;
+					}
+					if (sourceCol < lastSourceCol)
+					{
+						sourceCol = checked(sourceCol + 1);
+						continue;
+					}
+					sourceCol = 0;
+					sourceRow = checked(sourceRow + 1);
+				}
+			}
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Same as TestLength0, but for a single-sheet cell reference. A reference that spans sheets
+	/// gives #REF!.
+	/// </summary>
+	private object ProvideValue(ExcelFile Namespaces, ref double[,] IsFatalEnabled, ref double[,] Superposition, ref bool[,] LineHeight, LuisEntities RawString, StopOption ModuleName, MyEnum2 County, bool Millis)
+	{
+		if (RawString.TextView != 1)
+		{
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+		if (RawString[0].Length < 1 || RawString[0].Length > 2)
+		{
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+		EventQuery firstCell = RawString[0][0];
+		EventQuery lastCell = firstCell;
+		if (RawString[0].Length > 1)
+		{
+			lastCell = RawString[0][1];
+		}
+		if (firstCell == null || lastCell == null)
+		{
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		if (firstCell.FirstString != lastCell.FirstString || firstCell.Chunk0 != lastCell.Chunk0)
+		{
+			return TFlxFormulaErrorValue.ErrRef;
+		}
+		// Swaps the corners so the bounds below describe the rectangle whatever the order of the
+		// endpoints.
+		CheckIdWindow.GetPageRanges(ref firstCell, ref lastCell);
+		int firstRow = Math.Min(firstCell.BotToUser, lastCell.BotToUser);
+		int firstCol = Math.Min(firstCell.Thumbsup, lastCell.Thumbsup);
+		int lastCol = Math.Max(firstCell.Thumbsup, lastCell.Thumbsup);
+		if (IsFatalEnabled == null)
+		{
+			IsFatalEnabled = new double[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+			if (Millis)
+			{
+				Superposition = new double[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+			}
+			LineHeight = new bool[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+			for (int row = 0; row < IsFatalEnabled.GetLength(0); row = checked(row + 1))
+			{
+				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
+				{
+					object value = CheckIdWindow.GetPart(checked(firstCell.FirstString.CanExecuteRedo(firstCell.Chunk0, row + firstRow, col + firstCol, -1, ModuleName, County)), Namespaces.OptionsDates1904);
+					if (value is TFlxFormulaErrorValue)
+					{
+						return value;
+					}
+					if (value is double)
+					{
+						if (Millis)
+						{
+							Superposition[row, col] = TestMapUInt32((double)value);
+						}
+						else
+						{
+							IsFatalEnabled[row, col] = TestMapUInt32((double)value);
+						}
+					}
+					else
+					{
+						LineHeight[row, col] = true;
+					}
+				}
+			}
+		}
+		else
+		{
+			if (Column)
+			{
+				if (checked(IsFatalEnabled.GetLength(0) * IsFatalEnabled.GetLength(1) != (Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1) * (Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)))
+				{
+					return TFlxFormulaErrorValue.ErrNA;
+				}
+			}
+			else if (checked(IsFatalEnabled.GetLength(0) != Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1 || IsFatalEnabled.GetLength(1) != Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1))
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			int sheetRow = firstRow;
+			int sheetCol = firstCol;
+			for (int row = 0; row < IsFatalEnabled.GetLength(0); row = checked(row + 1))
+			{
+				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
+				{
+					object value = CheckIdWindow.GetPart(firstCell.FirstString.CanExecuteRedo(firstCell.Chunk0, sheetRow, sheetCol, -1, ModuleName, County), Namespaces.OptionsDates1904);
+					if (value is TFlxFormulaErrorValue)
+					{
+						return value;
+					}
+					if (value is double)
+					{
+						IsFatalEnabled[row, col] = IsCheckIntent(IsFatalEnabled[row, col], (double)value);
+					}
+					else
+					{
+						LineHeight[row, col] = true;
+						IsFatalEnabled[row, col] = 0.0;
+					}
+					if (sheetCol < lastCol)
+					{
+						sheetCol = checked(sheetCol + 1);
+						continue;
+					}
+					sheetCol = firstCol;
+					sheetRow = checked(sheetRow + 1);
+				}
+			}
+		}
+		return null;
+	}
+
+	internal override object HashSettings(BaseClass HasEndTag, InsertMarker FontStyle, CastTask Identifiers, StopOption InputType, MyEnum2 IsolationLevel)
+	{
+		double[,] Superposition = null;
+		bool[,] LineHeight = null;
+		// GroupName is a nesting counter. The finally block restores it on every exit, including
+		// early error returns.
+		FontStyle.GroupName = checked(FontStyle.GroupName + 1);
+		try
+		{
+			// When there is no error, Superposition is non-null, because IsRelativeTime rejects a
+			// null accumulator.
+			object error = OnDragLeave(HasEndTag, FontStyle, InputType, IsolationLevel, ref LineHeight, ref Superposition);
+			if (error != null)
+			{
+				return error;
+			}
+			double total = 0.0;
+			for (int row = 0; row < Superposition.GetLength(0); row = checked(row + 1))
+			{
+				for (int col = 0; col < Superposition.GetLength(1); col = checked(col + 1))
+				{
+					if (!LineHeight[row, col])
+					{
+						total += Superposition[row, col];
+					}
+				}
+			}
+			return total;
+		}
+		finally
+		{
+			FontStyle.GroupName = checked(FontStyle.GroupName - 1);
+		}
+	}
+
+	protected object OnDragLeave(BaseClass Screen, InsertMarker AnotherThing, StopOption ThisVariable, MyEnum2 GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
+	{
+		double[,] Superposition = null;
+		return IsRelativeTime(Screen, AnotherThing, ThisVariable, GitRepoRoot, ref RouteInvoker, ref InitialCatalog, ref Superposition, IdentityInsert: false);
+	}
+
+	/// <summary>
+	/// Evaluates AllEscaped arguments in order. The first argument fixes the shape and the rest
+	/// must conform to it. With IdentityInsert, the first argument's mapped values go to
+	/// CompletionList instead.
+	/// </summary>
+	protected object IsRelativeTime(BaseClass TabSize, InsertMarker ResultPaths, StopOption OAuthTokens, MyEnum2 Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
+	{
+		for (int i = 0; i < AllEscaped; i = checked(i + 1))
+		{
+			LuisEntities RawString = null;
+			object[,] TargetElement = null;
+			TFlxFormulaErrorValue flashPolicy = CheckIdWindow.GetFlashPolicy(TabSize, ResultPaths, OAuthTokens, Subdomain, out RawString, out TargetElement, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			// A value of 255 from GetFlashPolicy means no error.
+			if (flashPolicy != (TFlxFormulaErrorValue)255)
+			{
+				return flashPolicy;
+			}
+			if (TargetElement != null)
+			{
+				object arrayError = TestLength0(ref InputDateTime, ref CompletionList, ref SelectionLayer, TargetElement, IdentityInsert, ResultPaths.PageWrite);
+				if (arrayError != null)
+				{
+					return arrayError;
+				}
+			}
+			else
+			{
+				object rangeError = ProvideValue(ResultPaths.HeadersIndex, ref InputDateTime, ref CompletionList, ref SelectionLayer, RawString, OAuthTokens, Subdomain, IdentityInsert);
+				if (rangeError != null)
+				{
+					return rangeError;
+				}
+			}
+		}
+		// If no argument was processed, the result is #N/A.
+		if (InputDateTime == null)
+		{
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		return null;
+	}
+}

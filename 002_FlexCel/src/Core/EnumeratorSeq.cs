@@ -1,0 +1,61 @@
+using System;
+
+namespace FlexCel.Core
+{
+    internal sealed class EnumeratorSeq : HookProc
+    {
+        internal EnumeratorSeq(int argCount, TracedNode funcDef, AuthorityFake tokenClass)
+            : base(argCount, funcDef, tokenClass)
+        {
+        }
+
+        /// <summary>
+        /// The same arguments are walked three times: once for the sum and count, once for squared
+        /// deviations from the mean, once for cubed deviations.
+        /// </summary>
+        internal override object AddSubscriber(JpegFormat fmla, OrderLine fmlaCtx, BoxedCast token, ProxyBase calcState, SparkleWatcher calcStack)
+        {
+            int stackPos = fmla.AssignTest();
+            SettingAmount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            if (sums.InsideGrip)
+            {
+                return sums.Custom;
+            }
+            // Needs at least three values; both the count - 1 and count - 2 divisors below would
+            // be zero otherwise.
+            if (sums.TypeRole <= 2L)
+            {
+                return TFlxFormulaErrorValue.ErrDiv0;
+            }
+            double mean = sums.TheThirdChain / sums.TypeRole;
+            double count = sums.TypeRole;
+            // Rewinds the formula stack so the next pass re-reads the same arguments from the
+            // start.
+            fmla.FillProperties(stackPos);
+            SettingAmount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
+            if (squares.InsideGrip)
+            {
+                return squares.Custom;
+            }
+            if (squares.TypeRole <= 1L)
+            {
+                return TFlxFormulaErrorValue.ErrDiv0;
+            }
+            // All values equal gives zero spread, so the cube ratio would divide by zero.
+            if (squares.TheThirdChain == 0d)
+            {
+                return TFlxFormulaErrorValue.ErrDiv0;
+            }
+            double stdDev = System.Math.Sqrt(squares.TheThirdChain / checked(squares.TypeRole - 1L));
+            fmla.FillProperties(stackPos);
+            SettingAmount cubes = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new SpritedCss(mean, false, 3), calcState, calcStack, false);
+            if (cubes.InsideGrip)
+            {
+                return cubes.Custom;
+            }
+            // Example: with 4 values the factor is 4 / 3 / 2 = 0.667 times the cube sum over
+            // stdDev cubed.
+            return (count / (count - 1d)) / (count - 2d) * cubes.TheThirdChain / (stdDev * stdDev * stdDev);
+        }
+    }
+}

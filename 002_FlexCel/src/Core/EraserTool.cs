@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core 
+{
+	internal sealed class EraserTool:WCount
+	{
+		internal EraserTool(SortHelpers Akd, ArrayWrapper DistanceSyn):base(Akd, DistanceSyn){}
+
+		/// <summary>
+		/// Text length as a double, since formula numbers are doubles.
+		/// </summary>
+		protected override object FindPlugin(string SomeProperty, bool UniqueID)
+		{
+			return  (double)SomeProperty.Length;
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Picks columns.
+	/// </summary>
+	sealed class GeneralDTO : SomeFormatter
+	{
+		#region Constructor
+		internal GeneralDTO(int UserID, SortHelpers Writes, ArrayWrapper FciEnergy) :
+			base(UserID, Writes, FciEnergy) {}	
+		#endregion
+
+		protected override object[,] DetectLoops(int PositionMode, int ResetEmailSent, int SpaRoom8)
+		{
+			return new object[PositionMode, SpaRoom8];
+		}
+
+		protected override TFlxFormulaErrorValue TrickyCast1(int PadCharacter, int StartCalled, object[,] EmailList, InsertMarker UnixEpoch, MyEnum2 MenuCategory, StopOption AdjustLocation, EventQuery ObjectIdValue, EventQuery RawContent)
+		{
+			// Index 0, or one bigger than the column count, gives #VALUE!.
+			if (StartCalled == 0 || Math.Abs(StartCalled) > checked(RawContent.Thumbsup - ObjectIdValue.Thumbsup + 1))
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			int Denominator;
+			if (StartCalled > 0)
+			{
+				Denominator = checked(ObjectIdValue.Thumbsup + StartCalled - 1);
+			}
+			else 
+			{
+				// A negative index counts back from the last column, e.g. -1 is the rightmost
+				// column.
+				Denominator = checked(RawContent.Thumbsup + StartCalled + 1);
+			}
+
+			for (int PaymentReceived = 0; PaymentReceived < checked(RawContent.BotToUser - ObjectIdValue.BotToUser + 1); PaymentReceived = checked(PaymentReceived + 1))
+			{
+				EmailList[PaymentReceived, PadCharacter] = ObjectIdValue.FirstString.CanExecuteRedo(ObjectIdValue.Chunk0, checked(ObjectIdValue.BotToUser + PaymentReceived), Denominator, -1, AdjustLocation, MenuCategory);
+			}
+			
+			return (TFlxFormulaErrorValue)0xFF;
+		}
+
+		protected override TFlxFormulaErrorValue MatchAny(int JsonSerializer, int OtherId, object[,] InternalHttpIp, object[,] SpaFacial)
+		{
+			// Same index rules, checked against the array width.
+			if (OtherId == 0 || Math.Abs(OtherId) > SpaFacial.GetLength(1))
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			int Upgrades;
+			if (OtherId > 0)
+			{
+				Upgrades = checked(OtherId - 1);
+			}
+			else
+			{
+				Upgrades = checked(SpaFacial.GetLength(1) + OtherId);
+			}
+
+			for (int Title = 0; Title < SpaFacial.GetLength(0); Title = checked(Title + 1))
+			{
+				InternalHttpIp[Title, JsonSerializer] = SpaFacial[Title, Upgrades];
+			}
+
+			return (TFlxFormulaErrorValue)0xFF;
+		}
+	}
+}

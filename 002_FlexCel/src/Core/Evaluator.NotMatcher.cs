@@ -1,0 +1,24 @@
+namespace FlexCel.Core
+{
+	sealed class NotMatcher : DefaultImpl
+	{
+		#region Constructor
+		internal NotMatcher(int OfficeLocation, SortHelpers LastChild, ArrayWrapper InnerFormat) :
+			base(OfficeLocation, LastChild, InnerFormat){}
+		#endregion
+
+		/// <summary>
+		/// One row with RoleId columns.
+		/// </summary>
+		protected override object[,] IsInputKey(int RoleId)
+		{
+			return new object[1, RoleId];
+		}
+
+		protected override void TestSize12(object[,] Answers, int ReadWriteProp, object PapePolicies)
+		{
+			// Items go left to right in row 0.
+			Answers[0, ReadWriteProp] = PapePolicies;
+		}
+	}
+}

@@ -1,0 +1,221 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Wraps a one-row or one-column list into lines of a fixed length and pads the last line.
+	/// </summary>
+	abstract class SparkleConfig : Evaluator
+	{
+		#region Abstract
+		/// <summary>
+		/// Allocates the wrapped result for a total item count and a line length.
+		/// </summary>
+		protected abstract object[,] Test3x2(int SlidingTimeout, int CompensateId);
+		/// <summary>
+		/// Places a value at line RootDirectory, position SupportedTypes.
+		/// </summary>
+		protected abstract void AddCandidate(object[,] TheImage, object InsideBehavior, int RootDirectory, int SupportedTypes);
+		#endregion
+
+		#region Constructor
+		internal SparkleConfig(int ActualSize, SortHelpers NOrbitals, ArrayWrapper Strict) : base(ActualSize, NOrbitals, Strict)
+		{
+		}
+		#endregion
+
+		internal override object HashSettings(BaseClass Lowercase, InsertMarker Instagram, CastTask Exponent, StopOption PersonType, MyEnum2 Unvalidated)
+		{
+			// The padding value is #N/A unless a third argument is given.
+			object DefaultValue = TFlxFormulaErrorValue.ErrNA;
+			if (Location > 2)
+			{
+				// Arguments are popped last first, so the pad value is read before the wrap count.
+				DefaultValue = Lowercase.InsertItemAt(Instagram, PersonType, Unvalidated);
+			}
+
+			int ToIterate;
+			object TryAgain = Lowercase.InsertItemAt(Instagram, PersonType, Unvalidated);
+			TFlxFormulaErrorValue? NewMessage = TryAgain as TFlxFormulaErrorValue?;
+			if (NewMessage != null)
+			{
+				return NewMessage;
+			}
+
+			TFlxFormulaErrorValue Redist;
+			if (!CheckIdWindow.OnDrop(TryAgain, out ToIterate, out Redist))
+			{
+				return Redist;
+			}
+
+			// The wrap count must be at least 1.
+			if (ToIterate <= 0)
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+
+			object[,] Rarity;
+			EventQuery Binary;
+			EventQuery Cached4;
+			TFlxFormulaErrorValue RepeatStep = CheckIdWindow.ShowInternal(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			if (RepeatStep != (TFlxFormulaErrorValue)0xFF)
+			{
+				return RepeatStep;
+			}
+
+			int OperationName = -1;
+			if (Binary != null)
+			{
+				// ReSharper disable once PossibleUnintendedReferenceComparison
+				if (Binary.FirstString != Cached4.FirstString || Binary.Chunk0 != Cached4.Chunk0)
+				{
+					return TFlxFormulaErrorValue.ErrRef;
+				}
+				else if (Binary.BotToUser != Cached4.BotToUser && Binary.Thumbsup != Cached4.Thumbsup)
+				{
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+				else
+				{
+					// Cell count, e.g. rows 3..7 in a single column gives 5*1 = 5.
+					OperationName = checked((Math.Abs(Cached4.BotToUser - Binary.BotToUser) + 1) * (Math.Abs(Cached4.Thumbsup - Binary.Thumbsup) + 1));
+				}
+			}
+			else if (Rarity != null)
+			{
+				if (Rarity.GetLength(0) != 1 && Rarity.GetLength(1) != 1)
+				{
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+				else
+				{
+					OperationName = checked(Rarity.GetLength(0) * Rarity.GetLength(1));
+				}
+			} 
+			else
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			if (OperationName == 0)
+			{
+				return TFlxFormulaErrorValue.ErrCalc;
+			}
+
+			if (OperationName < 0)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+			else if (ToIterate >= OperationName)
+			{
+				if (Rarity != null)
+				{
+					return Rarity;
+				}
+				else
+				{
+					return ReadEntity(Instagram, PersonType, Unvalidated, Binary, Cached4);
+				}
+			}
+			else
+			{
+				object[,] BigNumber = Test3x2(OperationName, ToIterate);
+
+				if (Binary != null)
+				{
+					int Track = 0;
+					int WorkbookParts = 0;
+					for (int LongString = Binary.BotToUser; LongString <= Cached4.BotToUser; LongString = checked(LongString + 1))
+					{
+						for (int ToString = Binary.Thumbsup; ToString <= Cached4.Thumbsup; ToString = checked(ToString + 1))
+						{
+							object Gear = Binary.FirstString.CanExecuteRedo(Binary.Chunk0, LongString, ToString, -1, PersonType, Unvalidated);
+							AddCandidate(BigNumber, Gear, Track, WorkbookParts);
+							RaiseCompleted(ToIterate, ref Track, ref WorkbookParts);
+						}
+					}
+
+					// Fills the rest of the last, partial line with the pad value.
+					if (OperationName > ToIterate)
+					{
+						GetPath(BigNumber, Track, WorkbookParts, ToIterate, DefaultValue);
+					}
+				}
+				else
+				{
+					int MimeBodyPart = 0;
+					int Values = 0;
+					for (int TransactionTimeout = 0; TransactionTimeout < Rarity.GetLength(0); TransactionTimeout = checked(TransactionTimeout + 1))
+					{
+						for (int AppearanceData = 0; AppearanceData < Rarity.GetLength(1); AppearanceData = checked(AppearanceData + 1))
+						{
+							object KeyTokens = Rarity[TransactionTimeout, AppearanceData];
+							AddCandidate(BigNumber, KeyTokens, MimeBodyPart, Values);
+							RaiseCompleted(ToIterate, ref MimeBodyPart, ref Values);
+						}
+					}
+
+					if (OperationName > ToIterate)
+					{
+						GetPath(BigNumber, MimeBodyPart, Values, ToIterate, DefaultValue);
+					}
+				}
+
+				return BigNumber;
+			}
+		}
+
+		/// <summary>
+		/// Copies the cells of a reference on one sheet into a new array whose origin is the top
+		/// left corner.
+		/// </summary>
+		private object ReadEntity(InsertMarker IsOnce, StopOption AnyChar, MyEnum2 CacheFilename, EventQuery IsInReplace, EventQuery IsReusable)
+		{ 
+			object[,] Changed = checked(new object[IsReusable.BotToUser - IsInReplace.BotToUser + 1, IsReusable.Thumbsup - IsInReplace.Thumbsup + 1]);
+
+			for (int Dictionary = IsInReplace.BotToUser; Dictionary <= IsReusable.BotToUser; Dictionary = checked(Dictionary + 1))
+			{
+				for (int XmlTransform = IsInReplace.Thumbsup; XmlTransform <= IsReusable.Thumbsup; XmlTransform = checked(XmlTransform + 1))
+				{
+					object SmsMessages = IsInReplace.FirstString.CanExecuteRedo(IsInReplace.Chunk0, Dictionary, XmlTransform, -1, AnyChar, CacheFilename);
+					checked {
+						Changed[Dictionary - IsInReplace.BotToUser, XmlTransform - IsInReplace.Thumbsup] = SmsMessages;
+					}
+				}
+			}
+
+			return Changed;
+		}
+		/// <summary>
+		/// Pads the line ADateTime from position LanguageVendor up to MojeIme; a position of 0
+		/// means the last line was full.
+		/// </summary>
+		private void GetPath(object[,] NotOrdered, int ADateTime, int LanguageVendor, int MojeIme, object UpdatedTime)
+		{
+			if (LanguageVendor == 0)
+			{
+				return;
+			}
+
+			for (int TraceId = LanguageVendor; TraceId < MojeIme; TraceId = checked(TraceId + 1))
+			{
+				AddCandidate(NotOrdered, UpdatedTime, ADateTime, TraceId);
+			}
+		}
+
+		/// <summary>
+		/// Moves to the next position, going on to a new line after Thumbsdown items, e.g. with 3:
+		/// (0,2) -&gt; (1,0).
+		/// </summary>
+		private static void RaiseCompleted(int Thumbsdown, ref int CharacterSet, ref int GetSnapshot)
+		{
+			GetSnapshot = checked(GetSnapshot + 1);
+			if (GetSnapshot == Thumbsdown)
+			{
+				GetSnapshot = 0;
+				CharacterSet = checked(CharacterSet + 1);
+			}
+		}
+
+	}
+}

@@ -1,0 +1,187 @@
+namespace FlexCel.Core
+{
+	#region using
+
+	using System; 
+
+	#endregion
+
+	#region StoreColor
+	internal sealed class StoreColor : ClipType
+	{
+		#region Constructors (1)
+
+		internal StoreColor(int InvalidSlug, SubClassMap LoadedScripts, LookupTable DeleteLayer):
+			base(InvalidSlug, LoadedScripts, DeleteLayer)
+		{}
+
+        #endregion
+
+
+		#region Methods
+
+		/// <summary>
+		/// Returns at most Params leading characters; shorter text comes back whole.
+		/// </summary>
+		internal override object InsertAll(string ToplevelTypes, int Params)
+		{
+			if (ToplevelTypes.Length > Params) 
+				return ToplevelTypes.Substring(0, Params);
+			else
+				return ToplevelTypes;
+		}
+		#endregion
+	}
+	#endregion
+
+	#region MemberName
+	internal sealed class MemberName : AllowRole
+	{
+		#region Constructors (1)
+
+		internal MemberName(int RecursionLimit, SubClassMap SelectionEnd, LookupTable CompiledType):
+			base(RecursionLimit, SelectionEnd, CompiledType)
+		{}
+
+		#endregion
+
+
+		#region Methods
+
+		internal override object RenderScripts(ColorPair ScrolledWindow, LeafBitfield LogDate, PpidGeneration EndpointFilter, Entity3 Street, TrampolineSym TypeExpression)
+		{
+			int Instance = 0;
+			// The optional instance argument is the last one, so it is read first, and it must be
+			// at least 1.
+			if (Unauthorized > 3)
+			{
+				object InstanceArg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+				if (InstanceArg is TFlxFormulaErrorValue) return InstanceArg;
+
+				TFlxFormulaErrorValue Err;
+				if (!GetResult.InitHash(InstanceArg, out Instance, out Err)) return Err;
+				if (Instance <= 0) return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			object Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			if (Arg is TFlxFormulaErrorValue) return Arg;
+			string NewText = SparkleConfig.GetColumnsTest(Arg);
+
+			Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			if (Arg is TFlxFormulaErrorValue) return Arg;
+			string OldText = SparkleConfig.GetColumnsTest(Arg);
+
+			Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			if (Arg is TFlxFormulaErrorValue) return Arg;
+			string Text = SparkleConfig.GetColumnsTest(Arg);
+
+			// Empty search text leaves the text unchanged.
+			if (string.IsNullOrEmpty(OldText)) return Text;
+
+			// Without an instance number, every occurrence is replaced.
+			if (Unauthorized <= 3) return Text.Replace(OldText, NewText);
+
+			int Position = -1;
+			for (int i = 0; i < Instance; i++)
+			{
+				// Finds the Nth occurrence with ordinal comparison, starting one character past
+				// the previous match, so overlapping matches also count.
+				Position = Text.IndexOf(OldText, Position + 1, StringComparison.Ordinal);
+				if (Position < 0) return Text;
+			}
+
+			if (Position >= 0) return Text.Substring(0, Position) + NewText + Text.Substring(Position + OldText.Length);
+			return Text;
+		}
+		#endregion
+	}
+	#endregion
+
+	#region OptionContext
+	internal sealed class OptionContext : AllowRole
+	{
+		#region Constructors (1)
+
+		internal OptionContext(int InExpression, SubClassMap LChevronToken, LookupTable FavoriteNumber):
+			base(InExpression, LChevronToken, FavoriteNumber)
+		{}
+
+		#endregion
+
+
+		#region Methods
+
+		/// <summary>
+		/// Counts days on a 360-day calendar, where the optional method flag selects European
+		/// rules. Arguments are read last to first.
+		/// </summary>
+		internal override object RenderScripts(ColorPair BindingMode, LeafBitfield VisualColumn, PpidGeneration CanWrite, Entity3 IsAutoLayout, TrampolineSym Forwarders)
+		{
+			bool European = false;
+			if (Unauthorized > 2)
+			{
+				object MethodArg = BindingMode.FilteredFilter(VisualColumn, IsAutoLayout, Forwarders);
+				if (MethodArg is TFlxFormulaErrorValue) return MethodArg;
+				if (!GetResult.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			object EndArg = WithPriority(BindingMode, VisualColumn, IsAutoLayout, Forwarders);
+			if (EndArg is TFlxFormulaErrorValue) return EndArg;
+			DateTime EndDate = (DateTime)EndArg;
+
+			object StartArg = WithPriority(BindingMode, VisualColumn, IsAutoLayout, Forwarders);
+			if (StartArg is TFlxFormulaErrorValue) return StartArg;
+			DateTime StartDate = (DateTime)StartArg;
+
+			// For example, from Jan 31 to Mar 31 in US mode: the start day becomes 30, and the end
+			// day becomes 30 because the start is at least 30. That gives 2*30 + 30 - 30 = 60.
+			int Months = EndDate.Month - StartDate.Month + 12 * (EndDate.Year - StartDate.Year);
+			int EndDay = EndDate.Day;
+			int StartDay = StartDate.Day;
+			if (StartDay > 30) StartDay = 30;
+
+			// In US mode, the last day of February counts as day 30.
+			if (!European && StartDate.Month == 2)
+			{
+				if (StartDate.Day == 29 || (StartDate.Day == 28 && !DateTime.IsLeapYear(StartDate.Year))) StartDay = 30;
+			}
+
+			if (EndDay > 30)
+			{
+				if (!European)
+				{
+					if (StartDay >= 30) EndDay = 30;
+				}
+				else
+				{
+					EndDay = 30;
+				}
+			}
+
+			return Months * 30 + EndDay - StartDay;
+		}
+
+		/// <summary>
+		/// Accepts either date text or a serial number, read with the workbook's date system.
+		/// </summary>
+		private static object WithPriority(ColorPair IsStarted, LeafBitfield CanSet, Entity3 DefaultAccents, TrampolineSym LineNumber)
+		{
+			object Value = IsStarted.FilteredFilter(CanSet, DefaultAccents, LineNumber);
+			if (Value is TFlxFormulaErrorValue) return Value;
+
+			string DateText = Value as string;
+			DateTime Date;
+			if (DateText != null)
+			{
+				if (!ArgumentHelper.SetTitle(DateText, out Date)) return TFlxFormulaErrorValue.ErrValue;
+				return Date;
+			}
+
+			double DateNumber;
+			if (!GetResult.TagToType(Value, out DateNumber, CanSet.VERSION)) return TFlxFormulaErrorValue.ErrValue;
+			return FlxDateTime.FromOADate(DateNumber, CanSet.VERSION);
+		}
+		#endregion
+	}
+	#endregion
+}

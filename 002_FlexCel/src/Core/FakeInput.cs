@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class FakeInput: NamespaceEntry
+	{
+		internal FakeInput(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True only for numbers after conversion.
+			return IsTypeFunction.ReadFile(o,false) is double;
+		}
+	}
+}

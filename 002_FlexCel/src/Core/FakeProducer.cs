@@ -1,0 +1,16 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Raises e to the given number.
+    /// </summary>
+    internal sealed class FakeProducer : PowerManagment
+    {
+        internal FakeProducer(TracedNode IsIndexer, AuthorityFake KILOMETERS) : base(IsIndexer, KILOMETERS) { }
+        protected override object MinusKey1(double Resize, bool SelectColumns)
+        {
+            return Math.Exp(Resize);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace FlexCel.Core
+{
+    #region FancyReader
+    /// <summary>
+    /// A call to an DEGREES function.
+    /// </summary>
+    internal sealed class FancyReader : UpdateFlags
+    {
+        internal FancyReader(ExitKind RecoveryResult, FakeFile VimBufferData)
+            : base(RecoveryResult, VimBufferData)
+        {
+        }
+
+        protected override object SelectMedia(double StagedEvents, bool Weights)
+        {
+            // Radians to degrees, e.g. pi gives 180.
+            return StagedEvents / Math.PI * 180;
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,44 @@
+namespace FlexCel.Core
+{
+    abstract internal class FaqUtterances: BinderTarget
+    {
+        protected FaqUtterances(int BeginRegex, Hresult ErrorStream, SchemaHelper AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
+        {
+        }
+
+        protected object ConvertOrCast(TimerData PageBytes, Product IsHealthy, SettingsModule SpeechKey, CV_SourceFile DotToken, bool SpecialsBag,
+            out double DelegateType, out double FinalValue, out double DocumentHeight, out double MinifyOutput)
+        {
+            DelegateType = 0;
+            FinalValue = 0;
+            DocumentHeight = 0;
+            MinifyOutput = 0;
+            // The first value is read only when four or more arguments were given, so arguments
+            // are consumed in call order.
+            if (ModelChildren >= 4)
+            {
+                object deg1 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+                if (deg1 is TFlxFormulaErrorValue) return deg1;
+                if (!ConvCast.CreateMessage(deg1, out DelegateType, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                // In strict mode the first value must be positive and both bounds non-negative;
+                // the last value is never range-checked.
+                if (SpecialsBag && DelegateType <= 0) return TFlxFormulaErrorValue.ErrNum;
+            }
+        
+            object x0 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            if (x0 is TFlxFormulaErrorValue) return x0;
+            if (!ConvCast.CreateMessage(x0, out FinalValue, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (SpecialsBag && FinalValue < 0) return TFlxFormulaErrorValue.ErrNum;
+
+            object x1 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            if (x1 is TFlxFormulaErrorValue) return x1;
+            if (!ConvCast.CreateMessage(x1, out DocumentHeight, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (SpecialsBag && DocumentHeight < 0) return TFlxFormulaErrorValue.ErrNum;
+
+            object conf0 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            if (conf0 is TFlxFormulaErrorValue) return conf0;
+            if (!ConvCast.CreateMessage(conf0, out MinifyOutput, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            return null;
+        }
+    }
+}

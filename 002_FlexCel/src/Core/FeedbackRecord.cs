@@ -1,0 +1,25 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class FeedbackRecord: SpecialMessage
+	{
+	internal FeedbackRecord(TracedNode identity, AuthorityFake context)
+		: base(1, identity, context){}
+
+     internal override object AddSubscriber(JpegFormat format, OrderLine line, BoxedCast cfv, ProxyBase dependent, SparkleWatcher ct)
+		{
+            // A range of two references counts only when both ends share the same Defaulto and
+            // FireMethod.
+            object result = format.TestMonthShift(line, dependent, ct);
+            ConversionType[] ctx = result as ConversionType[];
+            if (ctx != null) 
+            {
+                if (!ReferenceEquals(ctx[0].Defaulto, ctx[1].Defaulto) || ctx[0].FireMethod != ctx[1].FireMethod) 
+                     return false;
+            }
+            // False for anything that is not a reference.
+            return (result is ConversionType) || (ctx != null);
+		}
+	}
+}

@@ -1,0 +1,123 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// 22-byte record: 32-bit at 0, 16-bit at 4, 6, 8, 10, 32-bit at 12 and 16, 16-bit at 20; 20 +
+	/// 2 = 22.
+	/// </summary>
+	internal struct FieldState
+	{
+		public byte[] BehaviorGraph;
+
+		/// <summary>
+		/// Must match the end of the last field.
+		/// </summary>
+		public const int AsyncMethod = 22;
+
+		/// <summary>
+		/// A default struct has a null buffer, so create it here.
+		/// </summary>
+		public static FieldState Manage()
+		{
+			return new FieldState
+			{
+				BehaviorGraph = new byte[AsyncMethod]
+			};
+		}
+
+		public uint UInt32At0
+		{
+			get
+			{
+				return (uint)LeafMFunc.IndexerAccess(BehaviorGraph, 0);
+			}
+			set
+			{
+				LeafMFunc.CheckInteger(BehaviorGraph, 0, value);
+			}
+		}
+
+		public ushort UInt16At4
+		{
+			get
+			{
+				return (ushort)LeafMFunc.FindMethodInfo(BehaviorGraph, 4);
+			}
+			set
+			{
+				LeafMFunc.CreateIdMap(BehaviorGraph, 4, value);
+			}
+		}
+
+		public ushort UInt16At6
+		{
+			get
+			{
+				return (ushort)LeafMFunc.FindMethodInfo(BehaviorGraph, 6);
+			}
+			set
+			{
+				LeafMFunc.CreateIdMap(BehaviorGraph, 6, value);
+			}
+		}
+
+		public ushort UInt16At8
+		{
+			get
+			{
+				return (ushort)LeafMFunc.FindMethodInfo(BehaviorGraph, 8);
+			}
+			set
+			{
+				LeafMFunc.CreateIdMap(BehaviorGraph, 8, value);
+			}
+		}
+
+		public ushort UInt16At10
+		{
+			get
+			{
+				return (ushort)LeafMFunc.FindMethodInfo(BehaviorGraph, 10);
+			}
+			set
+			{
+				LeafMFunc.CreateIdMap(BehaviorGraph, 10, value);
+			}
+		}
+
+		public uint UInt32At12
+		{
+			get
+			{
+				return (uint)LeafMFunc.IndexerAccess(BehaviorGraph, 12);
+			}
+			set
+			{
+				LeafMFunc.CheckInteger(BehaviorGraph, 12, value);
+			}
+		}
+
+		public uint UInt32At16
+		{
+			get
+			{
+				return (uint)LeafMFunc.IndexerAccess(BehaviorGraph, 16);
+			}
+			set
+			{
+				LeafMFunc.CheckInteger(BehaviorGraph, 16, value);
+			}
+		}
+
+		public ushort UInt16At20
+		{
+			get
+			{
+				return (ushort)LeafMFunc.FindMethodInfo(BehaviorGraph, 20);
+			}
+			set
+			{
+				LeafMFunc.CreateIdMap(BehaviorGraph, 20, value);
+			}
+		}
+	}
+}

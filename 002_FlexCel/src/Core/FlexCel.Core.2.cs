@@ -1,0 +1,964 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+
+namespace FlexCel.Core;
+
+internal class ControllerBase
+{
+    internal bool Framesize;
+    internal bool Direct;
+    internal bool SavedStates;
+    internal ControllerBase(bool HasBody, bool Immediate, bool SelectLambda)
+    {
+        Framesize = HasBody;
+        Direct = Immediate;
+        SavedStates = SelectLambda;
+    }
+}
+internal class AnnotationSym
+{
+    private readonly ReadIndexStats OpacitySlider = new ReadIndexStats();
+    internal int DragSize;
+    internal int Allocations;
+    internal int MessageLog {
+        get
+        {
+            return OpacitySlider.Count;
+        }
+    }
+    /// <summary>
+    /// Values are stored as uint and cast back to int, so a negative value comes back with the same
+    /// value.
+    /// </summary>
+    internal int this[int ConventionPack] {
+        get
+        {
+            return (int)OpacitySlider[ConventionPack];
+        }
+        set
+        {
+            OpacitySlider[ConventionPack] = (uint)value;
+        }
+    }
+    internal void TestMapField(int EscapedValue)
+    {
+        OpacitySlider.Add((uint)EscapedValue);
+    }
+}
+internal class Element
+{
+    public string CharMap;
+    public int NamespaceID;
+    public int IsDragging;
+    public int Halted;
+    public int ChunkIsDirty;
+    public bool Identification;
+    public double Unnecessary;
+    public double OrderUpdated;
+    public int MinimumAge;
+    public int TypeRef;
+    public double ReadAsInt32;
+    public double SourceFile;
+    public bool EscChar {
+        get
+        {
+            return MinimumAge >= 0;
+        }
+    }
+    public bool Counter8 {
+        get
+        {
+            return Halted >= 0;
+        }
+    }
+    public bool Phones {
+        get
+        {
+            return IsDragging >= 0;
+        }
+    }
+    public double AccountKey {
+        get
+        {
+            // Gives the largest value that fits in the digit run from Halted to ChunkIsDirty. For
+            // example, Halted 3 and ChunkIsDirty 5 give a = 3, so the result is 10^3 - 1 = 999.
+            int a = ChunkIsDirty - Halted + 1;
+            return Math.Pow(10, a) - 1;
+        }
+    }
+    public bool FinallyBlock {
+        get
+        {
+            return Phones;
+        }
+    }
+    public string XrdElements {
+        get
+        {
+            // Element records character positions inside CharMap while a number-format section is
+            // scanned. Every position starts at -1, meaning "not seen yet", so the properties
+            // below test for >= 0 before using one.
+            return CharMap.Substring(NamespaceID, MinimumAge - NamespaceID);
+        }
+    }
+    public string SiteBase {
+        get
+        {
+            if (Identification)
+            {
+                return CharMap.Substring(MinimumAge, IsDragging - MinimumAge);
+            }
+            return CharMap.Substring(NamespaceID, IsDragging - NamespaceID);
+        }
+    }
+    public string VisualLength {
+        get
+        {
+            // An empty result comes back when Halted is unset or lies before IsDragging.
+            if (Halted < IsDragging || Halted < 0)
+            {
+                return "";
+            }
+            if (DroppedDups)
+            {
+                return CharMap.Substring(IsDragging + 1, Halted - IsDragging - 1) + "#";
+            }
+            return CharMap.Substring(IsDragging + 1, ChunkIsDirty - IsDragging);
+        }
+    }
+    public string EncodeMessage {
+        get
+        {
+            // An unset ChunkIsDirty, or one past the end of CharMap, yields an empty string
+            // instead of letting Substring throw.
+            if (ChunkIsDirty < 0 || ChunkIsDirty >= CharMap.Length)
+            {
+                return "";
+            }
+            return CharMap.Substring(ChunkIsDirty + 1);
+        }
+    }
+    public string Performers {
+        get
+        {
+            return XrdElements.ToUpperInvariant();
+        }
+    }
+    public string Executor {
+        get
+        {
+            return SiteBase.ToUpperInvariant();
+        }
+    }
+    public string PreviousLine {
+        get
+        {
+            return VisualLength.ToUpperInvariant();
+        }
+    }
+    public string Co2emission {
+        get
+        {
+            return EncodeMessage.ToUpperInvariant();
+        }
+    }
+    public Element(string Int32Null, int NotifyChange)
+    {
+        IsDragging = -1;
+        Halted = -1;
+        ChunkIsDirty = -1;
+        Identification = false;
+        MinimumAge = -1;
+        TypeRef = -1;
+        SourceFile = -1;
+        CharMap = Int32Null;
+        NamespaceID = NotifyChange;
+    }
+    /// <summary>
+    /// TypeRef holds the previous position passed in. A position that does not follow it directly
+    /// (TypeRef != NoInlining - 1) sets Identification and moves MinimumAge to the new position.
+    /// MinimumAge takes the first position seen when it is still unset.
+    /// </summary>
+    internal void KeyDown2(int NoInlining)
+    {
+        if (TypeRef >= 0 && TypeRef != NoInlining - 1)
+        {
+            Identification = true;
+            MinimumAge = NoInlining;
+        }
+        if (MinimumAge < 0)
+        {
+            MinimumAge = NoInlining;
+        }
+        TypeRef = NoInlining;
+    }
+    /// <summary>
+    /// Halted keeps the first position ever passed. ChunkIsDirty only moves forward while positions
+    /// stay consecutive, so it ends at the last position of the first unbroken run.
+    /// </summary>
+    internal void SaveNewValue(int FieldHandle)
+    {
+        if (Halted < 0)
+        {
+            Halted = FieldHandle;
+        }
+        if (ChunkIsDirty < 0 || ChunkIsDirty == FieldHandle - 1)
+        {
+            ChunkIsDirty = FieldHandle;
+        }
+    }
+    internal void ListOneTime(int RepeatCount)
+    {
+        if (IsDragging < 0)
+        {
+            IsDragging = RepeatCount;
+        }
+    }
+    /// <summary>
+    /// When SourceFile is positive, it is used as a fixed divisor. With Identification set, the
+    /// value is split into a whole part and a remainder scaled by that divisor. For example, 2.75
+    /// with divisor 4 gives 2 and round(0.75 * 4) = 3. Otherwise the whole value is scaled, so 2.75
+    /// * 4 gives 11.
+    /// </summary>
+    internal void ParseEmpty(double RecreateState)
+    {
+        if (DroppedDups)
+        {
+            ReadAsInt32 = SourceFile;
+            if (Identification)
+            {
+                Unnecessary = Math.Floor(RecreateState);
+                OrderUpdated = Math.Round((RecreateState - Unnecessary) * ReadAsInt32);
+                // Rounding can reach the divisor itself, for example 2.9 with divisor 4 gives
+                // round(3.6) = 4. The carry turns that into 3 and 0, so the remainder always stays
+                // below the divisor.
+                if (OrderUpdated >= ReadAsInt32)
+                {
+                    Unnecessary++;
+                    OrderUpdated -= ReadAsInt32;
+                }
+            }
+            else
+            {
+                OrderUpdated = Math.Round(RecreateState * ReadAsInt32);
+            }
+        }
+        else
+        {
+            // Without a fixed divisor, AccountKey is passed as the limit on how many digits the
+            // computed parts may have.
+            CaseLabel.ParseU1Gate(RecreateState, AccountKey, Identification, out OrderUpdated, out ReadAsInt32, out Unnecessary);
+        }
+    }
+    public bool DroppedDups {
+        get
+        {
+            return SourceFile > 0;
+        }
+    }
+    public bool Recoverable {
+        get
+        {
+            return DroppedDups && !Identification;
+        }
+    }
+}
+public class CultureCreatingEventArgs
+{
+    private readonly int ProbingMode;
+    private CultureInfo MockScheduler;
+    public CultureCreatingEventArgs(int aLanguageCode, CultureInfo aCulture)
+    {
+        ProbingMode = aLanguageCode;
+        MockScheduler = aCulture;
+    }
+    public int LanguageCode {
+        get
+        {
+            return ProbingMode;
+        }
+    }
+    /// <summary>
+    /// The setter lets an event handler replace the culture chosen for LanguageCode.
+    /// </summary>
+    public CultureInfo Culture {
+        get
+        {
+            return MockScheduler;
+        }
+        set
+        {
+            MockScheduler = value;
+        }
+    }
+}
+#pragma warning disable CA1812
+internal class TextAlignment
+{
+    private readonly List<string> CbThunk;
+    public TextAlignment()
+    {
+        CbThunk = new List<string>();
+    }
+    public int InKeyword {
+        get
+        {
+            return CbThunk.Count;
+        }
+    }
+    public bool VisitSubquery(int Defaults)
+    {
+        return CbThunk.Count >= Defaults;
+    }
+    public virtual void GetUsername(string Values5)
+    {
+        CbThunk.Add(Values5);
+    }
+    public string WordBoundary2()
+    {
+        string lastString = CbThunk[CbThunk.Count - 1];
+        CbThunk.RemoveAt(CbThunk.Count - 1);
+        return lastString;
+    }
+    public string InitClass()
+    {
+        return CbThunk[CbThunk.Count - 1];
+    }
+    public string RegexRange(int FormName)
+    {
+        return CbThunk[FormName];
+    }
+    /// <summary>
+    /// A count of zero or less does nothing. A count larger than the stack makes RemoveRange throw.
+    /// </summary>
+    public void AbortCopyImpl(int FAILED)
+    {
+        if (FAILED <= 0)
+        {
+            return;
+        }
+        CbThunk.RemoveRange(CbThunk.Count - FAILED, FAILED);
+    }
+}
+#pragma warning restore CA1812
+#pragma warning disable CA1812
+internal class MemberCore : TextAlignment
+{
+    public string MaxBlockNumber;
+    public string TypeInference2;
+    public string AssemblyTitle;
+    public MemberCore()
+    {
+        MaxBlockNumber = "";
+        TypeInference2 = "";
+        AssemblyTitle = "";
+    }
+    /// <summary>
+    /// Every push clears the three strings, so they only describe the newest entry.
+    /// </summary>
+    public override void GetUsername(string CurrentProcess)
+    {
+        base.GetUsername(CurrentProcess);
+        MaxBlockNumber = "";
+        TypeInference2 = "";
+        AssemblyTitle = "";
+    }
+}
+#pragma warning restore CA1812
+internal struct SourceWithList
+{
+    public readonly byte DefaultAccept;
+    public readonly ConferenceDao ArrowRole;
+    public readonly byte BoundElement;
+    public readonly ConferenceDao IconSupported;
+    public SourceWithList(byte IsCompiling, ConferenceDao SmallInteger, byte IsShiftMasked, ConferenceDao DefaultPoint)
+    {
+        DefaultAccept = IsCompiling;
+        ArrowRole = SmallInteger;
+        BoundElement = IsShiftMasked;
+        IconSupported = DefaultPoint;
+    }
+    public static SourceWithList NLogLogger = new SourceWithList(0, ConferenceDao.CodeGen, 0, ConferenceDao.SourceId);
+}
+#pragma warning disable CA1812
+internal class NodeSeq
+{
+    private readonly Stack<SourceWithList> EntityType;
+    public NodeSeq()
+    {
+        EntityType = new Stack<SourceWithList>();
+    }
+    public int IsPrimary {
+        get
+        {
+            return EntityType.Count;
+        }
+    }
+    public bool TestPrimaryKey(int ArgTypes)
+    {
+        return EntityType.Count >= ArgTypes;
+    }
+    public virtual void GetImageUrl(SourceWithList PossiblyEmpty)
+    {
+        EntityType.Push(PossiblyEmpty);
+    }
+    public SourceWithList SkipsComments()
+    {
+        return EntityType.Pop();
+    }
+    /// <summary>
+    /// Peek throws InvalidOperationException on an empty stack. The top entry is replaced only when
+    /// either byte is non-zero, keeping both bytes but setting both enum fields to the values used
+    /// by NLogLogger.
+    /// </summary>
+    internal void RemoveJob()
+    {
+        SourceWithList refLast = EntityType.Peek();
+        if (refLast.BoundElement > 0 || refLast.DefaultAccept > 0)
+        {
+            EntityType.Pop();
+            EntityType.Push(new SourceWithList(refLast.DefaultAccept, ConferenceDao.CodeGen, refLast.BoundElement, ConferenceDao.SourceId));
+        }
+    }
+}
+#pragma warning restore CA1812
+internal class OrderLine
+{
+    [Borrower]
+    internal ExcelFile QuitRequested;
+    internal int CommandReject;
+    internal int Emails;
+    internal int TestRead;
+    internal int VariableName;
+    internal int AzureFederated;
+    internal int MissingType;
+    internal int PendingSend;
+    internal int WwwForm;
+    internal bool CurrentSearch;
+    internal bool AccessPolicy;
+    [Borrower]
+    internal SsaVariable AnchorTree;
+    internal int NSpins;
+    internal bool Html4Colors;
+    internal OrderLine(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
+    {
+        QuitRequested = Endpoints;
+        CommandReject = LinkedId;
+        Emails = Logger;
+        TestRead = Capped;
+        VariableName = RoleId;
+        AzureFederated = AllModes;
+        MissingType = Unacknowledged;
+        PendingSend = OptionValues;
+        WwwForm = 0;
+        CurrentSearch = SpaMassage;
+        // A null workbook is allowed here, and the flag then stays false.
+        Html4Colors = Endpoints != null && Endpoints.OptionsDates1904;
+    }
+    /// <summary>
+    /// MemberwiseClone is shallow, so the clone shares the workbook and SsaVariable references.
+    /// </summary>
+    internal OrderLine XorOperator()
+    {
+        return (OrderLine)MemberwiseClone();
+    }
+    internal void ListIterations(TUnsupportedFormulaErrorType SpaPackage3, string IsDoubleColon)
+    {
+        if (QuitRequested != null)
+        {
+            QuitRequested.CollectMethods(SpaPackage3, IsDoubleColon);
+        }
+    }
+    /// <summary>
+    /// Unlike the constructor, this reads Sequence directly, so Sequence must not be null.
+    /// </summary>
+    internal void GetItemById(ExcelFile Sequence)
+    {
+        QuitRequested = Sequence;
+        Html4Colors = Sequence.OptionsDates1904;
+    }
+}
+internal class ClusterInfoDto
+{
+    internal string DwSubBuild;
+    internal object DwMinor;
+    internal int MinOrbital;
+    internal ClusterInfoDto(string Coefficient, object SeatName, int AdditionalKeys)
+    {
+        DwSubBuild = Coefficient;
+        DwMinor = SeatName;
+        MinOrbital = AdditionalKeys;
+    }
+}
+internal class ConversionType
+{
+    [Borrower]
+    public ExcelFile Defaulto;
+    internal string ProgramStart;
+    internal int FireMethod;
+    internal int GetterRole;
+    internal int Scrollable;
+    internal ConversionType(ExcelFile Stateless, int GrocerySynonym, int DumbName, int Updateable)
+        : this(Stateless, null, GrocerySynonym, DumbName, Updateable)
+    {
+    }
+    internal ConversionType(ExcelFile Thumbsdown, string ExportedTypes, int PropertyNotSet, int Explain, int BehaviorId)
+    {
+        Defaulto = Thumbsdown;
+        ProgramStart = ExportedTypes;
+        FireMethod = PropertyNotSet;
+        GetterRole = Explain;
+        Scrollable = BehaviorId;
+    }
+}
+internal struct WorkAddress
+{
+    internal int ForkedReader;
+    internal int PostIncrement;
+    internal int MdFamANDAssem;
+    internal WorkAddress(int County, int AttributeType, int HasPInvokeInfo)
+    {
+        ForkedReader = County;
+        PostIncrement = AttributeType;
+        MdFamANDAssem = HasPInvokeInfo;
+    }
+    internal bool InitKeyAsync(int Pencil, int InitCount, int JobRunTime)
+    {
+        if (ForkedReader == Pencil && PostIncrement == InitCount)
+        {
+            return MdFamANDAssem == JobRunTime;
+        }
+        return false;
+    }
+    /// <summary>
+    /// This is true when either of the first two values is zero or negative. When both are
+    /// positive, it is true only if the third value is zero or negative.
+    /// </summary>
+    internal bool UpdateTag()
+    {
+        if (ForkedReader > 0 && PostIncrement > 0)
+        {
+            return MdFamANDAssem <= 0;
+        }
+        return true;
+    }
+    /// <summary>
+    /// Equality compares all three fields, which keeps it consistent with ==, != and GetHashCode.
+    /// </summary>
+    public override bool Equals(object Expiry)
+    {
+        return (Expiry is WorkAddress && (WorkAddress)Expiry == this) ? true : false;
+    }
+    public static bool operator ==(WorkAddress DBDatabase, WorkAddress StartMode)
+    {
+        if (DBDatabase.ForkedReader == StartMode.ForkedReader && DBDatabase.PostIncrement == StartMode.PostIncrement)
+        {
+            return DBDatabase.MdFamANDAssem == StartMode.MdFamANDAssem;
+        }
+        return false;
+    }
+    public static bool operator !=(WorkAddress DBDatabase, WorkAddress StartMode)
+    {
+        if (DBDatabase.ForkedReader == StartMode.ForkedReader && DBDatabase.PostIncrement == StartMode.PostIncrement)
+        {
+            return DBDatabase.MdFamANDAssem != StartMode.MdFamANDAssem;
+        }
+        return true;
+    }
+    public override int GetHashCode()
+    {
+        return SepiaEffect.ExtractIconEx(ForkedReader, PostIncrement, MdFamANDAssem);
+    }
+    public void StatusMessage4()
+    {
+        ForkedReader = 0;
+        PostIncrement = 0;
+        MdFamANDAssem = 0;
+    }
+}
+internal struct RootContext
+{
+    public ProxyBase Delivered;
+    public SparkleWatcher Eclass;
+    public RootContext(ProxyBase JobDataMap, SparkleWatcher EventDate)
+    {
+        Delivered = JobDataMap;
+        Eclass = EventDate;
+    }
+}
+internal class ScriptBundle
+{
+    private readonly JpegFormat StringEmpty;
+    public ScriptBundle(JpegFormat ConceptId, int VerifyMD5, TypePattern OpenCount)
+    {
+        StringEmpty = HandleJsonFunction(ConceptId, OpenCount, VerifyMD5);
+    }
+    /// <summary>
+    /// The value from AssignTest is saved before FillProperties changes it, and the finally block
+    /// restores it. The object is therefore left as it was even when decoding throws or returns
+    /// early.
+    /// </summary>
+    private JpegFormat HandleJsonFunction(JpegFormat HasGetHashCode, TypePattern SeatTypeId, int DocumentHeight)
+    {
+        if (HasGetHashCode == null || HasGetHashCode.IsBsonDateTime)
+        {
+            // A null or IsBsonDateTime input falls back to a default JpegFormat instead of
+            // failing.
+            return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+        }
+        int num = HasGetHashCode.AssignTest();
+        try
+        {
+            HasGetHashCode.FillProperties(DocumentHeight);
+            if (!(HasGetHashCode.DoDecode() is SsaBlock parseJsonDate))
+            {
+                return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+            }
+            return new JpegFormat(parseJsonDate.ParseJsonDate(HasGetHashCode, SeatTypeId));
+        }
+        finally
+        {
+            HasGetHashCode.FillProperties(num);
+        }
+    }
+    /// <summary>
+    /// The value returns #N/A when MovedItems is zero or the decoded item is not an SsaBlock. The
+    /// state saved from AssignTest is put back in every case.
+    /// </summary>
+    public object ResolvePrefix(OrderLine IsNested, BoxedCast IfRange, ProxyBase UseHttpPath, SparkleWatcher Library)
+    {
+        int num = StringEmpty.AssignTest();
+        try
+        {
+            if (StringEmpty.MovedItems == 0)
+            {
+                return TFlxFormulaErrorValue.ErrNA;
+            }
+            StringEmpty.AddEdgeToSEL();
+            if (!(StringEmpty.DoDecode() is SsaBlock ssaBlock))
+            {
+                return TFlxFormulaErrorValue.ErrNA;
+            }
+            return ssaBlock.JsonInput2(StringEmpty, IsNested, IfRange, UseHttpPath, Library);
+        }
+        finally
+        {
+            StringEmpty.FillProperties(num);
+        }
+    }
+}
+internal struct GetCommand
+{
+    public string ObjectType;
+    public object WholeBirthDate;
+    public GetCommand(string ButtonToolTip, object HasWarnings)
+    {
+        ObjectType = ButtonToolTip;
+        WholeBirthDate = HasWarnings;
+    }
+}
+internal class TypePattern
+{
+    private readonly List<GetCommand[]> StructKeyword = new List<GetCommand[]>();
+    public int HttpContext {
+        get
+        {
+            return StructKeyword.Count;
+        }
+    }
+    public void Route3()
+    {
+        StructKeyword.Clear();
+    }
+    /// <summary>
+    /// The search runs from the most recently added array back to the first. A name in a newer
+    /// array therefore hides the same name in an older one. Names match ordinal and
+    /// case-insensitive, and null arrays are skipped.
+    /// </summary>
+    public bool SendStatsAsync(string UrlData, out object DefaultRadius)
+    {
+        for (int num = StructKeyword.Count - 1; num >= 0; num--)
+        {
+            if (StructKeyword[num] == null)
+            {
+                continue;
+            }
+            for (int i = 0; i < StructKeyword[num].Length; i++)
+            {
+                if (string.Equals(StructKeyword[num][i].ObjectType, UrlData, StringComparison.OrdinalIgnoreCase))
+                {
+                    DefaultRadius = AddPutRoute(StructKeyword[num][i].WholeBirthDate);
+                    return true;
+                }
+            }
+        }
+        DefaultRadius = BlobContext.VimDataImpl;
+        return false;
+    }
+    /// <summary>
+    /// A two-dimensional array is copied element by element, so a caller that changes the result
+    /// cannot alter the stored value. Any other value is returned as it is.
+    /// </summary>
+    private object AddPutRoute(object SubClassMaps)
+    {
+        if (SubClassMaps == null)
+        {
+            return null;
+        }
+        if (SubClassMaps is object[,] array)
+        {
+            object[,] array2 = new object[array.GetLength(0), array.GetLength(1)];
+            for (int i = 0; i < array.GetLength(0); i++)
+            {
+                for (int j = 0; j < array.GetLength(1); j++)
+                {
+                    array2[i, j] = array[i, j];
+                }
+            }
+            return array2;
+        }
+        return SubClassMaps;
+    }
+    public void NullSafeTrim(GetCommand[] HasBeenFlushed)
+    {
+        StructKeyword.Add(HasBeenFlushed);
+    }
+    /// <summary>
+    /// Each value is converted, and any ScriptBundle result becomes a #VALUE! error. An empty stack
+    /// throws an internal error.
+    /// </summary>
+    [return: Alias("TFormulaValue")]
+    public object[] DivideBySize(bool ViewLocator)
+    {
+        if (StructKeyword.Count < 1)
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        GetCommand[] array = StructKeyword[StructKeyword.Count - 1];
+        object[] array2 = new object[array.Length];
+        for (int i = 0; i < array.Length; i++)
+        {
+            array2[i] = IsTypeFunction.GetValidators(array[i].WholeBirthDate, false, ViewLocator);
+            if (array2[i] is ScriptBundle)
+            {
+                array2[i] = TFlxFormulaErrorValue.ErrValue;
+            }
+        }
+        return array2;
+    }
+    public void GetSessionID()
+    {
+        if (StructKeyword.Count < 1)
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        StructKeyword.RemoveAt(StructKeyword.Count - 1);
+    }
+    public int DefineCtor()
+    {
+        if (StructKeyword.Count < 1)
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        return StructKeyword[StructKeyword.Count - 1].Length;
+    }
+    /// <summary>
+    /// The slot index must be non-negative, and the slot must not already have a name. An index
+    /// past the end of the newest array is ignored only when DocumentLine is true, and otherwise
+    /// throws.
+    /// </summary>
+    public void ScavengeChunks(int InXmlMode, string ChunksCount, bool DocumentLine)
+    {
+        int num = StructKeyword.Count - 1;
+        if (num < 0)
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        if (InXmlMode < 0)
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        if (InXmlMode >= StructKeyword[num].Length)
+        {
+            if (!DocumentLine)
+            {
+                FlxMessages.ThrowException(FlxErr.ErrInternal);
+            }
+        }
+        else if (!string.IsNullOrEmpty(StructKeyword[num][InXmlMode].ObjectType))
+        {
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+        else
+        {
+            // Array elements are variables, so this assignment changes the stored struct in place
+            // rather than a copy.
+            StructKeyword[num][InXmlMode].ObjectType = ChunksCount;
+        }
+    }
+}
+internal class ProxyBase
+{
+    internal bool Markers;
+    internal bool CurrentMembers;
+    internal bool TotalCount;
+    internal bool StateDef;
+    internal int Events;
+    internal int KnownInfo;
+    internal int WrappedCommand;
+    internal WorkAddress SharedCache;
+    internal WorkAddress Coral;
+    [Alias("TCellValue")]
+    internal object AttemptResolve;
+    [Alias("TCellValue")]
+    internal object Textview;
+    internal bool Initiated;
+    public bool BusEvents;
+    public bool MapDefined;
+    public TypePattern VersionField = new TypePattern();
+    /// <summary>
+    /// This copies only the listed fields. Initiated, BusEvents and MapDefined keep their defaults,
+    /// and VersionField is a new empty TypePattern rather than a shared one.
+    /// </summary>
+    internal ProxyBase Redraw()
+    {
+        return new ProxyBase
+        {
+            Markers = Markers,
+            CurrentMembers = CurrentMembers,
+            TotalCount = TotalCount,
+            StateDef = StateDef,
+            Events = Events,
+            KnownInfo = KnownInfo,
+            WrappedCommand = WrappedCommand,
+            SharedCache = SharedCache,
+            Coral = Coral,
+            AttemptResolve = AttemptResolve,
+            Textview = Textview
+        };
+    }
+    /// <summary>
+    /// This puts every field back to its default, clears both addresses in place and empties the
+    /// name scopes, so one instance can be reused.
+    /// </summary>
+    public void AddNamedItem()
+    {
+        Markers = false;
+        CurrentMembers = false;
+        TotalCount = false;
+        StateDef = false;
+        Events = 0;
+        KnownInfo = 0;
+        WrappedCommand = 0;
+        SharedCache.StatusMessage4();
+        Coral.StatusMessage4();
+        AttemptResolve = null;
+        Textview = null;
+        Initiated = false;
+        BusEvents = false;
+        MapDefined = false;
+        VersionField.Route3();
+    }
+}
+internal struct MemberAccess
+{
+    private readonly int HorizJoins;
+    private readonly int ExtensionType;
+    private readonly int InnerObjects;
+    private readonly int Field1;
+    private readonly int VirtualAddress;
+    private readonly bool Subscription;
+    public MemberAccess(int ShowHelp, int IsInReplace, int LocalType, int Addresses, int StepExpression, bool ValuePlusOne)
+    {
+        HorizJoins = ShowHelp;
+        ExtensionType = IsInReplace;
+        InnerObjects = LocalType;
+        Field1 = Addresses;
+        VirtualAddress = StepExpression;
+        Subscription = ValuePlusOne;
+    }
+    /// <summary>
+    /// Equality needs all six fields to match. The hash maps the bool to 7 or 3 so that it affects
+    /// the result.
+    /// </summary>
+    public override bool Equals(object NormalizedUri)
+    {
+        return (NormalizedUri is MemberAccess && (MemberAccess)NormalizedUri == this) ? true : false;
+    }
+    public static bool operator ==(MemberAccess SourceFilePath, MemberAccess RawUrl)
+    {
+        if (SourceFilePath.HorizJoins == RawUrl.HorizJoins && SourceFilePath.ExtensionType == RawUrl.ExtensionType && SourceFilePath.InnerObjects == RawUrl.InnerObjects && SourceFilePath.Field1 == RawUrl.Field1 && SourceFilePath.VirtualAddress == RawUrl.VirtualAddress)
+        {
+            return SourceFilePath.Subscription == RawUrl.Subscription;
+        }
+        return false;
+    }
+    public static bool operator !=(MemberAccess SourceFilePath, MemberAccess RawUrl)
+    {
+        return !(SourceFilePath == RawUrl);
+    }
+    public override int GetHashCode()
+    {
+        return SepiaEffect.Substitute5(HorizJoins, ExtensionType, InnerObjects, Field1, VirtualAddress, Subscription ? 7 : 3);
+    }
+}
+[Alias("Object", "TFormulaValue")]
+internal class TriggerBuilder : IEqualityComparer<object>
+{
+    /// <summary>
+    /// A string is equal only to another string, ignoring case with ordinal rules. The hash uses
+    /// the matching comparer, so keys that differ only in case land in the same bucket.
+    /// </summary>
+    public bool Equals(object BeginRegexType, object NullOne)
+    {
+        if (BeginRegexType is string strA)
+        {
+            if (!(NullOne is string strB))
+            {
+                return false;
+            }
+            return string.Equals(strA, strB, StringComparison.OrdinalIgnoreCase);
+        }
+        return object.Equals(BeginRegexType, NullOne);
+    }
+    public int GetHashCode(object TypeElements)
+    {
+        if (TypeElements is string s)
+        {
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(s);
+        }
+        return TypeElements.GetHashCode();
+    }
+}
+internal struct XmlMockAdapter : IComparable<XmlMockAdapter>
+{
+    public double TrueBlock;
+    public int SystemProperty;
+    public XmlMockAdapter(double DeviceInfo, int LoginLabel)
+    {
+        TrueBlock = DeviceInfo;
+        SystemProperty = LoginLabel;
+    }
+    /// <summary>
+    /// Ordering and equality both use TrueBlock only, and SystemProperty plays no part in them.
+    /// </summary>
+    public int CompareTo(XmlMockAdapter IsStaticCache)
+    {
+        return TrueBlock.CompareTo(IsStaticCache.TrueBlock);
+    }
+    public override bool Equals(object TrueStatement)
+    {
+        if (TrueStatement is XmlMockAdapter)
+        {
+            return ((XmlMockAdapter)TrueStatement).TrueBlock == TrueBlock;
+        }
+        return false;
+    }
+    public override int GetHashCode()
+    {
+        return TrueBlock.GetHashCode();
+    }
+}

@@ -1,0 +1,126 @@
+using FlexCel.Core;
+using System;
+namespace FlexCel.Core
+{
+	internal sealed class DestType : MatchMode
+	{
+		internal DestType(ProxyDetector A_0, JsonFormatter A_1)
+			: base(A_0, A_1)
+		{
+		}
+
+		protected override object SwitchMode3(double A_0, bool A_1)
+		{
+			return RouterNode.OnDragOver(A_0);
+		}
+	}
+	internal sealed class StringBuffer : MatchMode
+	{
+		internal StringBuffer(ProxyDetector A_0, JsonFormatter A_1)
+			: base(A_0, A_1)
+		{
+		}
+
+		protected override object SwitchMode3(double A_0, bool A_1)
+		{
+			double num = A_0;
+			// Only the open interval (0, 1) is accepted, so 0 and 1 themselves return #NUM.
+			if (num <= 0.0 || num >= 1.0)
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+			return RouterNode.WriteReadWrite(num);
+		}
+	}
+	internal sealed class InvalidLogger : PropertyNode
+	{
+		internal InvalidLogger(ProxyDetector A_0, JsonFormatter A_1)
+			: base(A_0, A_1)
+		{
+		}
+
+		internal override object SendPhone(SetChannel A_0, Selector A_1, BecomeMaster A_2, SQLiteCommand A_3, SimpleObject A_4)
+		{
+			double Number;
+			double Syy;
+			double Sxx;
+			double Sxy;
+			double B;
+			double A;
+			object obj = AsSource(A_0, A_1, A_3, A_4, out Number, out Syy, out Sxx, out Sxy, out B, out A);
+			if (obj != null)
+			{
+				return obj;
+			}
+			if (Syy == 0.0)
+			{
+				return TFlxFormulaErrorValue.ErrDiv0;
+			}
+			if (Number <= 2.0)
+			{
+				return TFlxFormulaErrorValue.ErrDiv0;
+			}
+			// Standard error is sqrt((Syy - Sxy*Sxy/Sxx) / (n - 2)). If Sxx is zero, the quotient
+			// becomes infinity or NaN and is returned as #NUM below.
+			double num = 1.0 / (Number - 2.0) * (Syy - Sxy * Sxy / Sxx);
+			if (double.IsInfinity(num) || double.IsNaN(num))
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+			// Rounding can leave the residual sum slightly negative, and Math.Sqrt of that would
+			// give NaN.
+			if (num < 0.0)
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+			return Math.Sqrt(num);
+		}
+	}
+	internal sealed class CalendarSkill : PropertyNode
+	{
+		internal CalendarSkill(ProxyDetector A_0, JsonFormatter A_1)
+			: base(A_0, A_1)
+		{
+		}
+
+		internal override object SendPhone(SetChannel A_0, Selector A_1, BecomeMaster A_2, SQLiteCommand A_3, SimpleObject A_4)
+		{
+			double Number;
+			double Syy;
+			double Sxx;
+			double Sxy;
+			double B;
+			double A;
+			object obj = AsSource(A_0, A_1, A_3, A_4, out Number, out Syy, out Sxx, out Sxy, out B, out A);
+			if (obj != null)
+			{
+				return obj;
+			}
+			if (Sxx == 0.0)
+			{
+				return TFlxFormulaErrorValue.ErrDiv0;
+			}
+			// The intercept is B minus A times this slope.
+			double num = Sxy / Sxx;
+			if (double.IsInfinity(num) || double.IsNaN(num))
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+			return B - A * num;
+		}
+	}
+	internal sealed class MimeTypes : MatchMode
+	{
+		internal MimeTypes(ProxyDetector A_0, JsonFormatter A_1)
+			: base(A_0, A_1)
+		{
+		}
+
+		protected override object SwitchMode3(double A_0, bool A_1)
+		{
+			// For A_0 above about 355, Math.Exp overflows to infinity and the quotient becomes
+			// NaN. For A_0 = 0 it gives 0 / 2 = 0.
+			return (Math.Exp(2.0 * A_0) - 1.0) / (Math.Exp(2.0 * A_0) + 1.0);
+		}
+	}
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+
+namespace FlexCel.Core
+{
+    internal abstract class InsertCommand : PoiInfo
+    {
+        internal InsertCommand():base(2)
+        {
+        }
+
+        internal override object PrimitiveType(TimerData WriteConcern, Product Int16Property, GetQuery Duration, SettingsModule ZoomOut, CV_SourceFile Categories)
+        {
+            object ret = ProcessRPC(WriteConcern, Int16Property, ZoomOut, Categories);
+            if (ret is TFlxFormulaErrorValue) return ret;
+
+            // for a range
+            var retfr = ret as SystemHeaders[];
+            if (retfr != null)
+            {
+                // Both corners are checked by reference, so the same workbook object is required,
+                // not just an equal one.
+                if (!ReferenceEquals(Int16Property.Broken, retfr[0].WriteToStream) || !ReferenceEquals(retfr[0].WriteToStream, retfr[1].WriteToStream))
+                    return TFlxFormulaErrorValue.ErrRef;
+
+                // A single area must lie on the sheet being evaluated and both corners on one
+                // sheet, otherwise it yields #REF!.
+                return Duration.StartNode(Int16Property, retfr[0].CopyUnknownId, retfr[0].Mapped2, retfr[0].Mapped2, retfr[0].SendAsync, retfr[0].SupportedFlags, retfr[1].SendAsync, retfr[1].SupportedFlags, ZoomOut, Categories);
+            }
+
+            // For a spill in a range
+            var tr = ret as PartialFilter;
+            if (tr != null)
+            {
+                object result = null;
+                // Each area of the multi-area result is evaluated and folded into the running
+                // result; an error from an earlier area stops the loop.
+                for (int i = 0; i < tr.AdjustLocation; i++)
+                {
+                    if (result is TFlxFormulaErrorValue) return result;
+                    retfr = tr[i];
+                    if (!ReferenceEquals(Int16Property.Broken, retfr[0].WriteToStream) || !ReferenceEquals(retfr[0].WriteToStream, retfr[1].WriteToStream))
+                        return TFlxFormulaErrorValue.ErrRef;
+                    // Unlike the single-area case, the second corner's sheet index is passed here
+                    // as the end sheet.
+                    result = Duration.BlobEquals(result, Duration.StartNode(Int16Property, retfr[0].CopyUnknownId, retfr[0].Mapped2, retfr[1].Mapped2, retfr[0].SendAsync, retfr[0].SupportedFlags, retfr[1].SendAsync, retfr[1].SupportedFlags, ZoomOut, Categories), Int16Property.Eventbox);
+                }
+                return result;
+            }
+            
+            // Anything that is neither an area nor a list of areas cannot be evaluated as a
+            // reference.
+            return TFlxFormulaErrorValue.ErrRef;
+        }
+
+        internal override object ProcessRPC(TimerData TextSnapshot, Product MethodDefSig, SettingsModule IsDefaultPort, CV_SourceFile PrivateSetter)
+        {
+            PartialFilter Sub1 = null;
+            object[,] Sub1CopyVisibleCells = null;
+
+            // Both operands are read with the same arguments; each call yields its own list of
+            // areas, and only the second call's array output is kept.
+            var res = GetErrorNumber(TextSnapshot, MethodDefSig, IsDefaultPort, PrivateSetter, out Sub1, out Sub1CopyVisibleCells, TFlxFormulaErrorValue.ErrValue, false, true, true);
+            if (res != (TFlxFormulaErrorValue)255) return res;
+
+            PartialFilter Sub2 = null;
+            res = GetErrorNumber(TextSnapshot, MethodDefSig, IsDefaultPort, PrivateSetter, out Sub2, out Sub1CopyVisibleCells, TFlxFormulaErrorValue.ErrValue, false, true, true);
+            if (res != (TFlxFormulaErrorValue)255) return res;
+
+            // The two operand lists are combined by the subclass, intersection or union.
+            return DetokenizeUrl(Sub1, Sub2);
+        }
+
+        protected abstract object DetokenizeUrl(PartialFilter IsSpecialCss, PartialFilter Cancelled);
+
+    }
+
+    internal class StockResponses : InsertCommand
+    {
+        #region Singleton 
+        internal static readonly StockResponses BuildInEvents = new StockResponses();
+		
+        private StockResponses(){}
+        #endregion Singleton 
+
+        internal override Hresult IsEverAssigned
+        {
+            get { return Hresult.NullableRoleId; }
+        }
+
+        /// <summary>
+        /// Intersects every area of the first operand with every area of the second; pairs that do
+        /// not overlap are dropped.
+        /// </summary>
+        protected override object DetokenizeUrl(PartialFilter SmtpUserName, PartialFilter Maximize)
+        {
+            var lizt = new System.Collections.Generic.List<SystemHeaders[]>();
+            for (int i = 0; i < SmtpUserName.AdjustLocation; i++)
+                for (int j = 0; j < Maximize.AdjustLocation; j++)
+                {
+                    var uint16 = ToUInt16(SmtpUserName[i], Maximize[j]);
+                    if (uint16 != null) lizt.Add(uint16);
+                }
+            // No overlapping pair at all gives #NULL!, matching an empty intersection.
+            if (lizt.Count == 0) return TFlxFormulaErrorValue.ErrNull;
+            // A single overlap is returned as a plain area rather than a one-item list.
+            if (lizt.Count == 1) return lizt[0];
+
+            return new PartialFilter(lizt);
+        }
+
+
+        /// <summary>
+        /// Returns null when the two areas are on different sheets or workbooks, or do not overlap.
+        /// </summary>
+        protected static SystemHeaders[] ToUInt16(SystemHeaders[] WriterSettings, SystemHeaders[] RemoveMethod)
+        {
+            if (WriterSettings[0].Mapped2 != WriterSettings[1].Mapped2) return null;
+            if (RemoveMethod[0].Mapped2 != WriterSettings[1].Mapped2) return null;
+            if (WriterSettings[0].Mapped2 != RemoveMethod[0].Mapped2) return null;
+
+            if (WriterSettings[0].CopyUnknownId != WriterSettings[1].CopyUnknownId) return null;
+            if (RemoveMethod[0].CopyUnknownId != WriterSettings[1].CopyUnknownId) return null;
+            if (WriterSettings[0].CopyUnknownId != RemoveMethod[0].CopyUnknownId) return null;
+
+            // The overlap's start is the larger of the two smaller corners and its end the smaller
+            // of the two larger ones. For rows 2..5 and 4..9 this gives 4..5.
+            var outs = new SystemHeaders[] {new SystemHeaders(WriterSettings[0].WriteToStream, WriterSettings[0].CopyUnknownId, WriterSettings[0].Mapped2, 
+                               Math.Max( Math.Min(WriterSettings[0].SendAsync, WriterSettings[1].SendAsync), Math.Min(RemoveMethod[0].SendAsync, RemoveMethod[1].SendAsync)),
+                               Math.Max( Math.Min(WriterSettings[0].SupportedFlags, WriterSettings[1].SupportedFlags), Math.Min(RemoveMethod[0].SupportedFlags, RemoveMethod[1].SupportedFlags))),
+                               
+                               new SystemHeaders(WriterSettings[0].WriteToStream, WriterSettings[0].CopyUnknownId, WriterSettings[0].Mapped2, 
+                               Math.Min( Math.Max(WriterSettings[0].SendAsync, WriterSettings[1].SendAsync), Math.Max(RemoveMethod[0].SendAsync, RemoveMethod[1].SendAsync)),
+                               Math.Min( Math.Max(WriterSettings[0].SupportedFlags, WriterSettings[1].SupportedFlags), Math.Max(RemoveMethod[0].SupportedFlags, RemoveMethod[1].SupportedFlags)))};
+
+            // A start beyond the end means the areas do not overlap.
+            if (outs[0].SupportedFlags > outs[1].SupportedFlags || outs[0].SendAsync > outs[1].SendAsync)
+                return null;
+
+            return outs;
+        }
+
+    }
+
+    internal class SearchPanel : InsertCommand
+    {
+        #region Singleton 
+        internal static readonly SearchPanel CurSizeSize = new SearchPanel();
+		
+        private SearchPanel(){}
+        #endregion Singleton 
+
+        internal override Hresult IsEverAssigned
+        {
+            get { return Hresult.Undefined; }
+        }
+
+        /// <summary>
+        /// Folds every area of both operands into one bounding area; the first operand must hold at
+        /// least one area.
+        /// </summary>
+        protected override object DetokenizeUrl(PartialFilter TimeFormatDays, PartialFilter EmptyGuid)
+        {
+            var ret = TimeFormatDays[0];
+            for (int i = 1; i < TimeFormatDays.AdjustLocation; i++)
+                ret = MemberLookup(ret, TimeFormatDays[i]);
+
+            for (int i = 0; i < EmptyGuid.AdjustLocation; i++)
+                ret = MemberLookup(ret, EmptyGuid[i]);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Returns null when either side is already null or the areas are on different sheets, so
+        /// one failure makes the whole union null.
+        /// </summary>
+        protected static SystemHeaders[] MemberLookup(SystemHeaders[] MapValue, SystemHeaders[] OriginalObject)
+        {
+            if (MapValue == null || OriginalObject == null)
+                return null;
+
+            if (MapValue[0].Mapped2 != MapValue[1].Mapped2) return null;
+            if (OriginalObject[0].Mapped2 != MapValue[1].Mapped2) return null;
+            if (MapValue[0].Mapped2 != OriginalObject[0].Mapped2) return null;
+
+            if (MapValue[0].CopyUnknownId != MapValue[1].CopyUnknownId) return null;
+            if (OriginalObject[0].CopyUnknownId != MapValue[1].CopyUnknownId) return null;
+            if (MapValue[0].CopyUnknownId != OriginalObject[0].CopyUnknownId) return null;
+
+            // The result is the bounding box: smallest start and largest end. For rows 2..5 and
+            // 8..9 this gives 2..9, including the gap between them.
+            var outs = new SystemHeaders[] { new SystemHeaders(MapValue[0].WriteToStream, MapValue[0].CopyUnknownId, MapValue[0].Mapped2,
+                                   Math.Min( Math.Min(MapValue[0].SendAsync, MapValue[1].SendAsync), Math.Min(OriginalObject[0].SendAsync, OriginalObject[1].SendAsync)),
+                                   Math.Min( Math.Min(MapValue[0].SupportedFlags, MapValue[1].SupportedFlags), Math.Min(OriginalObject[0].SupportedFlags, OriginalObject[1].SupportedFlags))),
+                               
+                               new SystemHeaders(MapValue[0].WriteToStream, MapValue[0].CopyUnknownId, MapValue[0].Mapped2,
+                                   Math.Max( Math.Max(MapValue[0].SendAsync, MapValue[1].SendAsync), Math.Max(OriginalObject[0].SendAsync, OriginalObject[1].SendAsync)),
+                                   Math.Max( Math.Max(MapValue[0].SupportedFlags, MapValue[1].SupportedFlags), Math.Max(OriginalObject[0].SupportedFlags, OriginalObject[1].SupportedFlags)))};
+
+            if (outs[0].SupportedFlags > outs[1].SupportedFlags || outs[0].SendAsync > outs[1].SendAsync)
+                return null;
+
+            return outs;
+        }
+
+    }
+}

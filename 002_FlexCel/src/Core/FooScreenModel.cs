@@ -1,0 +1,16 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Absolute value of a single number.
+    /// </summary>
+    internal sealed class FooScreenModel : PowerManagment
+    {
+        internal FooScreenModel(TracedNode MouseSelection, AuthorityFake BodyExpression) : base(MouseSelection, BodyExpression) { }
+        protected override object MinusKey1(double Maximumspeed, bool Referer)
+        {
+            return Math.Abs(Maximumspeed);
+        }
+    }
+}

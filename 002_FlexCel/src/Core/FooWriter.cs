@@ -1,0 +1,68 @@
+using System.Globalization;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// This function returns a text.
+	/// </summary>
+	internal sealed class FooWriter: Publicize
+	{
+		internal FooWriter(int functIndex, OperationType retValCorrect, TableBehaviors modules)
+			: base(functIndex, retValCorrect, modules)
+		{
+		}
+
+		#region Overrides
+		internal override object TestDistinctId(ReadAllEvents run, DateTimeUtils thread, DataDirectory nullableGuid, ArgModel versions, ComplexItem expr1)
+		{
+			// The optional arguments are read from last to first: the separator flag, then the
+			// decimals, then the number.
+			bool noSeparator = false;
+			if (ForwardReader > 2)
+			{
+				object num3 = run.ClearDirtyFlag(thread, versions, expr1);
+				if (num3 is TFlxFormulaErrorValue) return num3;
+				if (!Matcher.CtorNullString(num3, out noSeparator))
+					return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			int decimals = 2;
+			if (ForwardReader > 1)
+			{
+				object num2 = run.ClearDirtyFlag(thread, versions, expr1);
+				if (num2 is TFlxFormulaErrorValue) return num2;
+				TFlxFormulaErrorValue err;
+				if (!Matcher.ErrorMessage3(num2, out decimals, out err))
+					return err;
+			}
+
+			// Only the upper end is checked here; negative decimals are allowed and are passed to
+			// ToInt32LE unclamped.
+			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
+
+			object num = run.ClearDirtyFlag(thread, versions, expr1);
+			if (num is TFlxFormulaErrorValue) return num;
+			double doubleVal;
+			if (!Matcher.CreateJToken(num, out doubleVal, thread.Running))
+				return TFlxFormulaErrorValue.ErrValue;
+
+			#region Build string
+			int Argvalid = decimals;
+			if (Argvalid < 0) Argvalid = 0;
+			// The .NET format specifier is limited to 0..15 digits; larger counts are filled with
+			// zeros. Example: 20 decimals gives "F15" plus five zeros.
+			if (Argvalid > 15) Argvalid = 15;
+			doubleVal = Matcher.ToInt32LE(doubleVal, decimals);
+			// "F" gives plain fixed digits and "N" adds the culture's group separators.
+			string NumberFormat = noSeparator ? "F" : "N";
+			string endString = doubleVal.ToString(NumberFormat + Argvalid.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
+			// A negative value that rounds to zero would otherwise show as "-0".
+			if (endString == "-0") endString = "0";  //excel always shows this as positive.
+			if (decimals > Argvalid) endString = endString + new string('0', decimals - Argvalid);
+			return endString;
+			#endregion
+		}
+		#endregion
+
+	}
+}

@@ -1,0 +1,61 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core;
+
+/// <summary>
+/// Numeric constant token. The value is kept boxed as a double.
+/// </summary>
+internal sealed class ForceParse : FubuRuntime
+{
+	private readonly object SudoRequired;
+
+	internal override CompileContext TextMarkers => CompileContext.UInteger;
+
+	internal ForceParse(int TraceLevel)
+	{
+		SudoRequired = (double)TraceLevel;
+	}
+
+	/// <summary>
+	/// The argument must be a boxed double; the unboxing cast throws InvalidCastException for any
+	/// other type.
+	/// </summary>
+	internal ForceParse(object LoggerFactory)
+	{
+		SudoRequired = (double)LoggerFactory;
+	}
+
+	internal override object WriteSingle(SuspensionHost Twitter, DataFormat ImageSize, EnumClass Emptyweight, NancyContext EventSourcing, WithSym32 Expiration)
+	{
+		return SudoRequired;
+	}
+
+	internal override bool SetResetPeriod(EqualValidator SkipPhrases)
+	{
+		if (!base.SetResetPeriod(SkipPhrases))
+		{
+			return false;
+		}
+		ForceParse forceParse = SkipPhrases as ForceParse;
+		if (forceParse == null)
+		{
+			return false;
+		}
+		// Compared by exact double value.
+		if ((double)forceParse.SudoRequired != (double)SudoRequired)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	internal double LocalVariable()
+	{
+		return (double)SudoRequired;
+	}
+
+	internal override EqualValidator ReadScopedCode()
+	{
+		return new ForceParse(SudoRequired);
+	}
+}

@@ -1,0 +1,896 @@
+using System;
+using System.Xml.XPath;
+using System.Collections.Generic;
+
+#region ParseTokens
+namespace FlexCel.Core
+{
+    #region SpecialFormulaTokens
+    #region Runner
+
+    /// <summary>
+    /// Calls a lambda. The arguments are bound as unnamed local values, and then the lambda body is
+    /// evaluated.
+    /// </summary>
+    internal sealed class LoggedEndpoint: BinderTarget
+	{
+        #region InitClass
+        internal LoggedEndpoint(int TextMarkers, Hresult Customer, SchemaHelper HandlerType): base(TextMarkers, Customer, HandlerType)
+		{
+		}
+		#endregion
+		
+        #region ShowNewTab
+
+        #region Calculate
+
+        internal override object PrimitiveType(TimerData OutputFiles, Product CommandScript, GetQuery NamespaceURI, SettingsModule JustADecimal, CV_SourceFile Checkin)
+        {
+            // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
+            // overflowing the stack.
+            if (JustADecimal.Subscriptions.AllVariables > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
+            if (ModelChildren < 1) return TFlxFormulaErrorValue.ErrNA;
+
+            // Every token except the last is an argument. The last one is the lambda itself.
+            DtoSubObject[] toks = new DtoSubObject[checked(ModelChildren - 1)];
+
+            // Arguments are read from last to first, so each value lands in its own declared slot.
+            for (int i = checked(ModelChildren - 2); i >= 0; i = checked(i - 1))
+            {
+                int readToken = OutputFiles.ItemStar3();
+                object lm = ConvCast.ClearPageImpl(OutputFiles.AddToken(CommandScript, KeyFrame.Constants, JustADecimal, Checkin), true, CommandScript.Eventbox);
+                toks[i] = new DtoSubObject(null, lm);
+                OutputFiles.Remove2(readToken);
+
+                if (!OutputFiles.NDCTest2())
+                {
+                    return TFlxFormulaErrorValue.ErrNA;
+                }
+            }
+
+            // Saved so that a body which leaves the variable stack at a different depth can be
+            // detected after the pop.
+            int previuosVariables = JustADecimal.Subscriptions.AllVariables;
+
+            JustADecimal.Subscriptions.NestedAwait(toks);
+            object o;
+            try
+            {
+                ConvCast lamc = OutputFiles.TypeForward1();
+                bool islambc = lamc != null && lamc.ValidState(CommandScript);
+
+                o = OutputFiles.AllTriggers(CommandScript, JustADecimal, Checkin);
+
+                CachedRequest cachedCC = o as CachedRequest;
+                if (cachedCC != null) o = cachedCC.ToPercent(CommandScript, NamespaceURI, JustADecimal, Checkin);
+                else if (!islambc && !(o is TFlxFormulaErrorValue))
+                {
+                    // A callee that isn't a lambda becomes #REF! for the type tested here and
+                    // #VALUE! otherwise.
+                    if (lamc is Contributor) o = TFlxFormulaErrorValue.ErrRef;
+					else o = TFlxFormulaErrorValue.ErrValue;
+                }
+
+            } finally
+            {
+                // The pushed frame is always popped, even when evaluation throws, so the variable
+                // stack stays balanced.
+                JustADecimal.Subscriptions.GetPoints5();
+            }
+
+            if (o is TFlxFormulaErrorValue) return o;
+            // If the variable depth differs from before the call, the call is treated as malformed
+            // and returns #VALUE!.
+            if (previuosVariables != JustADecimal.Subscriptions.AllVariables) return TFlxFormulaErrorValue.ErrValue;
+            return o;
+        }
+
+
+        #endregion
+
+        #region ProcessRPC
+        internal override object ProcessRPC(TimerData ListStore, Product Segments, SettingsModule MemberName, CV_SourceFile Yellow)
+        {
+            return PrimitiveType(ListStore, Segments, OutlineData.Bipart, MemberName, Yellow);
+        }
+        #endregion
+
+
+		#endregion
+	}
+
+    #endregion
+
+    #region Returns
+    /// <summary>
+    /// What-if data table lookup. The two fields are row and column offsets, and each is stored
+    /// 0-based and used after adding 1.
+    /// </summary>
+    internal class Layout: ConvCast
+	{
+        #region InitClass
+
+        internal int SourceCount;
+		internal int SparseKey;
+
+		internal Layout(int Disallow, int PassedModules)
+			:base(0)
+		{
+			SourceCount = Disallow;
+			SparseKey = PassedModules;
+		}
+
+        internal override Hresult IsEverAssigned
+        {
+            get
+            {
+                return Hresult.ContentMd5;
+            }
+        }
+
+        internal override bool JobWasExecuted(ConvCast Hometown)
+        {
+            if (!base.JobWasExecuted(Hometown)) return false;
+
+            Layout tw = Hometown as Layout;
+            if (tw == null) return false;
+
+            // Two tokens are equal only when both offsets match, in addition to the base equality.
+            if (tw.SourceCount != this.SourceCount || tw.SparseKey != this.SparseKey) return false;
+            return true;
+        }
+
+        #endregion
+
+        #region ShowNewTab
+
+        #region OFFSET
+        internal override object PrimitiveType(TimerData IterationCount, Product CommandText, GetQuery HasDefault, SettingsModule Int64Value, CV_SourceFile RelativeUrl)
+        {
+			// The table is evaluated in a copy of the context that is moved to the current cell,
+			// so the caller's state is not changed.
+			SettingsModule s = Int64Value.GetCheckSum();
+			s.Option = checked(CommandText.Ensures + 1);
+			s.Sealed = checked(CommandText.PostActions + 1);
+			s.MinRevision = CommandText.BuildInfo;
+
+			if (CommandText.Broken == null) return TFlxFormulaErrorValue.ErrNA;
+
+			TCellAddress setFormula, actRangeCache;
+			// The offsets are passed 1-based, for example SourceCount 0 asks for row 1.
+			TXlsCellRange r = checked(CommandText.Broken.GetWhatIfTable(CommandText.BuildInfo, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
+			if (r == null) return TFlxFormulaErrorValue.ErrNA;
+
+			if (setFormula != null)
+			{
+				// An absent input cell is stored as an all-zero address.
+				s.Poly1Idx.NameField = CommandText.BuildInfo;
+				s.Poly1Idx.TypeOperand = setFormula.Row;
+				s.Poly1Idx.VerFEMinor =  setFormula.Col;
+			}
+			else
+			{
+				s.Poly1Idx.NameField = 0;
+				s.Poly1Idx.TypeOperand = 0;
+				s.Poly1Idx.VerFEMinor = 0;
+			}
+
+			if (actRangeCache != null)
+			{
+				s.Facility.NameField = CommandText.BuildInfo;
+				s.Facility.TypeOperand = actRangeCache.Row;
+				s.Facility.VerFEMinor = actRangeCache.Col;
+			}
+			else
+			{
+				s.Facility.NameField = 0;
+				s.Facility.TypeOperand = 0;
+				s.Facility.VerFEMinor = 0;
+			}
+
+			// The table needs a row above it to hold the input cells, so a table starting at the
+			// first row returns #REF!.
+			if (r.Top <= 0) return TFlxFormulaErrorValue.ErrRef;
+
+			int newRow = checked(r.Top - 1);
+			int newCol = checked(r.Left - 1);
+
+			int w;
+			int z;
+			// When the row input is absent, the current column is used and no substitute value is
+			// computed.
+			if (s.Poly1Idx.Rebase())
+			{
+				z = checked(CommandText.PostActions + 1);
+				s.AllMemberMaps = null;
+			}
+			else
+			{
+				z = newCol;
+				s.AllMemberMaps = CommandText.Broken.CStyleComment(CommandText.BuildInfo, newRow, checked(CommandText.PostActions + 1), -1, Int64Value, RelativeUrl);
+			}
+
+			if (s.Facility.Rebase())
+			{
+				w = checked(CommandText.Ensures + 1);
+				s.LoopLocals = null;
+			}
+			else
+			{
+				w = newRow;
+				s.LoopLocals = CommandText.Broken.CStyleComment(CommandText.BuildInfo, checked(CommandText.Ensures + 1), newCol, -1, Int64Value, RelativeUrl);
+			}
+
+			// The result cell is evaluated with the substituted inputs held in the copied context.
+			return CommandText.Broken.CStyleComment(CommandText.BuildInfo, w, z, -1, s, RelativeUrl);
+        }
+        #endregion
+
+		#endregion
+    }
+
+    internal class SparkleDelay : Keyword
+    {
+        #region InitClass
+
+        private SparkleDelay()
+            : base(0)
+        {
+        }
+
+        internal static readonly SparkleDelay AclMetaRead = new SparkleDelay();
+
+        internal override Hresult IsEverAssigned
+        {
+            get
+            {
+                return Hresult.LayoutEnglish;
+            }
+        }
+        internal override ConvCast GetBaseAddress()
+        {
+            return this;
+        }
+
+        #endregion
+
+
+    }
+
+	#endregion
+    #endregion
+
+    #region SpreadsheetGearTokens
+
+    #region Functions
+    /// <summary>
+    /// Copied by value through ParseVersion so that holders can change a copy without affecting the
+    /// shared original.
+    /// </summary>
+    internal struct StreamMetadata
+	{
+		internal int Network;
+		internal int Parms;
+		internal int Blogger;
+        internal int NewBsonInt64;
+        internal StreamMetadata ParseVersion()
+		{
+			return (StreamMetadata)MemberwiseClone();
+		}
+	}
+    #endregion
+
+
+    #region Returns
+    #region InitChart
+
+    internal class WhenStep : Keyword
+    {
+        #region InitClass
+
+        private Hresult IsInChar;
+        internal int AzureSettings;
+
+        internal WhenStep(Hresult DeviceInfo, int Member5)
+            : base(0)
+        {
+            IsInChar = DeviceInfo;
+            AzureSettings = Member5;
+        }
+
+        internal override Hresult IsEverAssigned
+        {
+            get
+            {
+                return IsInChar;
+            }
+        }
+
+        internal override ConvCast MultiQualifier(Hresult NewRangeStart, MvxBinding OAuthVersion)
+        {
+            IsInChar = NewRangeStart;
+            return this;
+        }
+        internal override bool JobWasExecuted(ConvCast Iterator)
+        {
+            if (!base.JobWasExecuted(Iterator)) return false;
+
+            WhenStep caf = Iterator as WhenStep;
+            if (caf == null) return false;
+
+            if (caf.IsInChar != IsInChar || AzureSettings != caf.AzureSettings) return false;
+            return true;
+        }
+
+        #endregion
+
+    }
+
+    internal class CreateBundles: WhenStep
+    {
+		#region InitClass
+
+        internal StreamMetadata[] HexChars;
+
+        internal CreateBundles(Hresult MaximumValue, StreamMetadata[] CurrentKey, int DecimalRange)
+			:base(MaximumValue, DecimalRange)
+		{
+            HexChars = CurrentKey;
+		}
+
+        internal override ConvCast GetBaseAddress()
+        {
+            // The array is cloned so that the copy's per-argument entries are independent of this
+            // token.
+            CreateBundles cfamh = (CreateBundles)MemberwiseClone();
+            cfamh.HexChars = (StreamMetadata[])HexChars.Clone();
+            return cfamh;
+        }
+
+        internal override bool JobWasExecuted(ConvCast TypeRequested)
+        {
+            if (!base.JobWasExecuted(TypeRequested)) return false;
+
+            CreateBundles casc = TypeRequested as CreateBundles;
+            if (casc == null) return false;
+
+            // Equality compares only the array length, not the entry contents.
+            if (casc.HexChars.Length != HexChars.Length) return false;
+            return true;
+        }
+
+		#endregion
+    }
+
+	#endregion
+
+    #region Range
+    internal class Memento: StringSeq
+	{
+		#region InitClass
+
+        internal readonly bool BlockWriter;
+        internal readonly Ruleset IsSubscribed;
+        internal readonly int Response;
+
+		internal Memento(Ruleset ViewModelType, int Constraint, bool OpenMethods)
+            :base(0)
+		{
+            IsSubscribed = ViewModelType;
+            Response = Constraint;
+            BlockWriter = OpenMethods;
+		}
+
+        internal override bool JobWasExecuted(ConvCast Shield)
+        {
+            if (!base.JobWasExecuted(Shield)) return false;
+
+            Memento aen = Shield as Memento;
+            if (aen == null) return false;
+
+            if (aen.BlockWriter != BlockWriter || aen.Response != Response || aen.IsSubscribed != IsSubscribed) return false;
+            return true;
+        }
+
+        internal override ConvCast GetBaseAddress()
+        {
+            return this;
+        }
+
+        #endregion
+	}
+
+    internal class Pipelines: StringSeq
+    {
+        #region InitClass
+
+        internal int TestExpr;
+
+        internal Pipelines(int RequestDate)
+            : base(0)
+        {
+            TestExpr = RequestDate;
+        }
+
+        internal override bool JobWasExecuted(ConvCast Following)
+        {
+            if (!base.JobWasExecuted(Following)) return false;
+
+            Pipelines an = Following as Pipelines;
+            if (an == null) return false;
+
+            if (an.TestExpr != TestExpr) return false;
+            return true;
+        }
+
+
+        #endregion
+    }
+
+    internal class CapturedKind: Pipelines
+    {
+        internal CapturedKind(int Shared)
+            :base(Shared)
+        {
+        }
+    }
+    #endregion
+
+    #region Cells
+
+    internal class MockSmtpClient: StringSeq
+    {
+		#region InitClass
+
+		internal int[] STXBUFFER;
+
+		internal MockSmtpClient(int[] CurrentPage)
+            :base(0)
+		{
+			STXBUFFER = CurrentPage;
+		}
+
+        internal override bool JobWasExecuted(ConvCast Authors)
+        {
+            if (!base.JobWasExecuted(Authors)) return false;
+
+            MockSmtpClient ri = Authors as MockSmtpClient;
+            if (ri == null) return false;
+
+			// Two null arrays count as equal. A null array and a non-null array never do.
+			if (ri.STXBUFFER == null) return STXBUFFER == null;
+			if (STXBUFFER == null) return false;
+
+			if (STXBUFFER.Length != ri.STXBUFFER.Length) return false;
+			for (int i = 0; i < STXBUFFER.Length; i = checked(i + 1))
+			{
+				if (STXBUFFER[i] != ri.STXBUFFER[i]) return false;
+			}
+
+            return true;
+        }
+
+		#endregion
+	}
+	#endregion
+
+    #region Util
+
+    internal sealed class SpecificItem : Invert
+    {
+        #region InitClass
+        [Alias("TFormulaValue")]
+        private readonly object LockWaitMsecs;
+
+        internal SpecificItem(string NullableDouble, object IsVector)
+            : base(NullableDouble)
+        {
+            LockWaitMsecs = IsVector;
+        }
+        #endregion
+
+        #region EditMenuUpdated
+
+        #region Calculate
+
+        internal override object PrimitiveType(TimerData NaughtyStuff, Product IsExplicit, GetQuery BookingPlace, SettingsModule Conditions, CV_SourceFile SpecialFolders)
+        {
+            return ShouldContain(IsExplicit, BookingPlace, Conditions, SpecialFolders, LockWaitMsecs);
+        }
+
+        #endregion
+
+        #region ProcessRPC
+        internal override object ProcessRPC(TimerData Hierarchical, Product Wanted, SettingsModule MainModule, CV_SourceFile AddressLine1)
+        {
+            return TestDownload(Wanted, LockWaitMsecs);
+        }
+        #endregion
+
+        #endregion
+
+        #region HandleCacheErrors
+
+        internal override bool JobWasExecuted(ConvCast NavigatePage)
+        {
+            if (!base.JobWasExecuted(NavigatePage)) return false;
+
+            SpecificItem caf = NavigatePage as SpecificItem;
+            if (caf == null) return false;
+
+            // Values are compared by reference through object equality, so boxed values that are
+            // equal in value but separate objects count as different.
+            return caf.LockWaitMsecs == LockWaitMsecs;
+        }
+
+        internal override Hresult ToolToolBar
+        {
+            get { return Hresult.BlockIdPrefix; }
+        }
+
+        internal override Hresult AssemblyList
+        {
+            get { return Hresult.BlockIdPrefix; }
+        }
+
+        internal override ConvCast GetBaseAddress()
+        {
+            return new SpecificItem(GenericMi, LockWaitMsecs);
+        }
+
+
+
+        #endregion
+    }
+
+    #endregion
+
+    #region Names
+
+
+    /// <summary>
+    /// Name token for a lambda parameter. The flag marks a parameter as optional.
+    /// </summary>
+    internal sealed class MediumNode : ConvCast
+    {
+
+        #region InitNames
+
+        private readonly string QuotedRegEx;
+        private readonly bool Thistype;
+
+        internal MediumNode(string OnSerialized, bool IsUnique)
+            : base(0)
+        {
+            QuotedRegEx = OnSerialized;
+            Thistype = IsUnique;
+        }
+
+        internal string IsConfigurable
+        {
+            get { return QuotedRegEx; }
+        }
+
+        internal bool ControllerType
+        {
+            get { return Thistype; }
+        }
+
+        #endregion
+
+
+        #region EditMenuUpdated
+
+        #region Calculate
+
+        internal override object PrimitiveType(TimerData DbTransaction, Product OriginalXri, GetQuery Priority, SettingsModule IsPInvokeImpl, CV_SourceFile Asserts)
+        {
+            return QuotedRegEx;
+        }
+
+        #endregion
+
+
+
+        #endregion
+
+        #region ShowNewTab
+
+		#region InjectXML
+
+        internal override Hresult IsEverAssigned
+        {
+            get { return Hresult.NodeSize; }
+        }
+
+        internal override Hresult ToolToolBar
+        {
+            get { return Hresult.Constrained; }
+        }
+
+        internal override Hresult AssemblyList
+        {
+            get { return Hresult.Constrained; }
+        }
+
+        internal override ConvCast GetBaseAddress()
+        {
+            return new MediumNode(IsConfigurable, ControllerType);
+        }
+
+		#endregion
+
+        public string CreateHost(bool DataType, bool NIndexesWas)
+        {
+            // The stored form carries one prefix for optional parameters and another for required
+            // ones. Display form brackets optional names only when asked.
+            if (DataType)
+            {
+                if (ControllerType)
+                {
+                    return "_xlop." + IsConfigurable;
+                }
+                else
+                {
+                    return "_xlpm." + IsConfigurable;
+                }
+            }
+            else
+            {
+                if (ControllerType && NIndexesWas)
+                {
+                    return "[" + IsConfigurable + "]";
+                }
+                else
+                {
+                    return IsConfigurable;
+                }
+            }
+        }
+
+
+        #endregion
+
+
+
+        #region HandleCacheErrors
+
+        internal override bool JobWasExecuted(ConvCast Package)
+        {
+            if (!base.JobWasExecuted(Package)) return false;
+
+            MediumNode ssa = Package as MediumNode;
+            if (ssa == null) return false;
+
+            return ssa.IsConfigurable == IsConfigurable && ssa.ControllerType == ControllerType;
+        }
+        #endregion
+    }
+	#endregion
+
+	#region HSSFTokens
+
+	#region SortMode
+	internal class ItemDto: BinderTarget
+	{
+		#region InitClass
+		/// <summary>
+		/// Sentinel outside the error values, meaning that parameter binding succeeded.
+		/// </summary>
+		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
+
+		internal ItemDto(int StrokeShape, Hresult LBraceToken, SchemaHelper Exclude)
+			:base(StrokeShape, LBraceToken, Exclude)
+		{
+		}
+		#endregion
+
+		#region ShowNewTab
+		#region Calculate
+
+        internal override object PrimitiveType(TimerData OperatorType, Product AverageRating, GetQuery InStandbyMode, SettingsModule HasRootClass, CV_SourceFile ProxyFormat)
+        {
+            // Skips the body token, so the lambda is captured as a closure over the current
+            // variables instead of being evaluated.
+            int t = checked(OperatorType.ItemStar3() + 1);
+            OperatorType.Remove2(t);
+            if (!OperatorType.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
+            return new CachedRequest(OperatorType, t, HasRootClass.Subscriptions);
+        }
+
+		internal TFlxFormulaErrorValue PostEvents(TimerData TextVersion, Product DummyProp, GetQuery HomePath, SettingsModule HandleSize, CV_SourceFile AutoHideDelay)
+		{
+			int tok = TextVersion.ItemStar3();
+
+			try
+			{
+				// Binding parameters needs a pushed argument frame. Without one the result is a
+				// calc error.
+				if (HandleSize.Subscriptions.AllVariables == 0)
+				{
+					return TFlxFormulaErrorValue.ErrCalc;
+				}
+
+				int count = HandleSize.Subscriptions.CreateSettings();
+				// More arguments than declared parameters returns #VALUE!.
+				if (count > checked(Selector - 1))
+				{
+					//If count == Count, the array is complete, and we don't have missing parameters to calculate.
+					//If count < Count, some arguments are omitted, and we may need to do some calculations later on, to complete them.
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+
+				TextVersion.WaitForResult();
+
+				MediumNode[] fall = new MediumNode[checked(Selector - 1)];
+				int totalReal = 0;
+
+				// Parameters are read last to first, matching the order in which they were pushed.
+				for (int i = checked(Selector - 2); i >= 0; i = checked(i - 1))
+				{
+					MediumNode fi = TextVersion.TestIPv4() as MediumNode;
+					if (fi == null)
+					{
+						return TFlxFormulaErrorValue.ErrNA;
+					}
+					fall[i] = fi;
+					if (fi.ControllerType) totalReal = checked(totalReal + 1);
+				}
+
+				// Required parameters must be covered by the arguments supplied. The optional ones
+				// make up any shortfall, and too few arguments returns #VALUE!.
+				if (checked(HandleSize.Subscriptions.CreateSettings() + totalReal < Selector - 1))
+				{
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+
+				for (int i = 0; i < fall.Length; i = checked(i + 1))
+				{
+					HandleSize.Subscriptions.IsSwitchMode(i, fall[i].IsConfigurable, fall[i].ControllerType);
+				}
+			}
+			finally
+			{
+				// The reader position is always restored, so callers see the tokens unchanged.
+				TextVersion.Remove2(tok);
+			}
+			return NoError;
+		}
+
+        internal object Difference(TimerData MisfireTime, Product SpaRoom15, GetQuery EqualsSign, SettingsModule ViewFactory, CV_SourceFile NegativeOne)
+        {
+            TFlxFormulaErrorValue fev = PostEvents(MisfireTime, SpaRoom15, EqualsSign, ViewFactory, NegativeOne);
+            if (fev != NoError) return fev;
+
+            Product nhnc = SpaRoom15.CreateString();
+            nhnc.MimeTypes = true;
+
+            return MisfireTime.AllTriggers(nhnc, ViewFactory, NegativeOne);
+        }
+
+
+        public ConvCast[] NotEmpty(TimerData Address2, DomRegion MatchCase)
+        {
+			// Parameter names are compared ignoring case.
+			HashSet<string> missingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            int tok = Address2.ItemStar3();
+			Address2.WaitForResult();
+
+            for (int i = checked(Selector - 2); i >= 0; i = checked(i - 1))
+            {
+                MediumNode ssa = Address2.TestIPv4() as MediumNode;
+                if (ssa == null)
+                {
+                    return Combinator.SetItemsSource<ConvCast>();
+                }
+
+                missingNames.Add(ssa.IsConfigurable);
+            }
+
+            int l = Address2.ItemStar3();
+            Address2.Remove2(tok);
+
+            // Copies the body tokens with the parameter references rewritten, while other tokens
+            // are copied as they are.
+            ConvCast[] ret = new ConvCast[checked(tok - l + 1)];
+            for (int i = l; i < checked(tok + 1); i = checked(i + 1))
+            {
+                ConvCast byt = Address2.GetMembers(i);
+                WhereQualifier nq = byt as WhereQualifier;
+                if (nq != null)
+                {
+                    ret[checked(i - l)] = nq.Transform(missingNames, MatchCase);
+                }
+                else
+                {
+                    ret[checked(i - l)] = (ConvCast)byt.GetBaseAddress();
+                }
+            }
+            return ret;
+        }
+		#endregion
+		#endregion
+	}
+	#endregion
+
+	#region Sheets
+
+    internal class LogHost : BinderTarget
+    {
+        #region InitClass
+        internal LogHost(int ExceptionCode, Hresult OldState, SchemaHelper AsBsonSymbol)
+            : base(ExceptionCode, OldState, AsBsonSymbol)
+        {
+        }
+        #endregion
+
+        #region XmlTable
+        #region Calculate
+
+
+        internal override object PrimitiveType(TimerData Reduce, Product BeginRegexType, GetQuery StartLocation, SettingsModule IsUserDefined, CV_SourceFile MaxServerCount)
+        {
+            // Records the start of every argument so that the name/value pairs can be evaluated
+            // out of order.
+            int[] tokens = new int[Selector];
+            for (int i = 0; i < tokens.Length; i = checked(i + 1))
+            {
+                tokens[i] = Reduce.ItemStar3();
+                Reduce.WaitForResult();
+            }
+
+            int lm = Reduce.ItemStar3();
+
+            // The arguments are name/value pairs followed by one final expression, so 5 arguments
+            // give 2 variables.
+            DtoSubObject[] toks = new DtoSubObject[checked((Selector - 1) / 2)];
+            IsUserDefined.Subscriptions.NestedAwait(toks);
+            try
+            {
+                int tok2 = unchecked(tokens.Length) - 1;
+                // Pairs are walked from last to first. Each name is evaluated before its value.
+                for (int i = unchecked(toks.Length) - 1; i >= 0; i = checked(i - 1))
+                {
+                    Reduce.Remove2(tokens[tok2]);
+                    tok2 = checked(tok2 - 1);
+
+                    string ch2 = Reduce.AllTriggers(BeginRegexType, IsUserDefined, MaxServerCount) as string;
+                    // An empty or non-text name returns #N/A.
+                    if (string.IsNullOrEmpty(ch2)) return TFlxFormulaErrorValue.ErrNA;
+
+                    Reduce.Remove2(tokens[tok2]);
+                    tok2 = checked(tok2 - 1);
+                    object lm2 = ConvCast.ClearPageImpl(Reduce.AddToken(BeginRegexType, KeyFrame.Constants, IsUserDefined, MaxServerCount), true, BeginRegexType.Eventbox);
+                    toks[i] = new DtoSubObject(ch2, lm2);
+                }
+
+                Reduce.Remove2(tokens[0]);
+                Product nhnc = BeginRegexType.CreateString();
+                nhnc.MimeTypes = true;
+
+                object o = Reduce.AllTriggers(nhnc, IsUserDefined, MaxServerCount);
+                Reduce.Remove2(lm);
+                return o;
+
+            } finally
+            {
+                // The variable frame is always popped, even on an early return or an exception.
+                IsUserDefined.Subscriptions.GetPoints5();
+            }
+        }
+
+
+
+        #endregion
+        #endregion
+    }
+	#endregion
+
+    #endregion
+
+    #endregion
+
+    #endregion
+
+}
+#endregion

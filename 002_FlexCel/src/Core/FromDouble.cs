@@ -1,0 +1,12 @@
+namespace FlexCel.Core
+{
+	internal enum FromDouble
+	{
+		OnProperty,
+		LastModified,
+		Intersect,
+		FnDo6,
+		ClientCorrId,
+		NewOffset
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+#if FRAMEWORK40
+using Expression=System.Linq.Expressions.Expression;
+#endif
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// RRI.
+    /// </summary>
+    internal sealed class FuncUtil : Interactivity
+    {
+        #region Constructors
+        internal FuncUtil(CompileContext funcType, FixedBufferPtr onFailure):base(3, funcType, onFailure)
+		{
+		}
+		#endregion
+	    
+	    protected override object CheckAddPage(double[] argValues, bool blanksAs0)
+		{
+			double n = argValues[2];
+			double sx = argValues[1];
+			double sy = argValues[0];
+
+			if (n == 0) return TFlxFormulaErrorValue.ErrNum;
+			if (sx == 0 && sy == 0) return 0;
+			if (sx == 0) return TFlxFormulaErrorValue.ErrNum;
+			return Math.Pow(sy/sx, 1/n) - 1;
+		}
+   	}
+}

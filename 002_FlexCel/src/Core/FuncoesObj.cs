@@ -1,0 +1,100 @@
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Error fallback: returns the first argument unless it is an error of any kind, in which case
+    /// the second argument is used.
+    /// </summary>
+    internal sealed class ArgModel : SpecialMessage
+    {
+        internal ArgModel(TracedNode SpaRoom9, AuthorityFake HoistedThis) : base(2, SpaRoom9, HoistedThis) { }
+
+        internal override object AddSubscriber(JpegFormat Telescope, OrderLine UserState, BoxedCast Success, ProxyBase UrlCategory, SparkleWatcher EmailPrompt)
+        {
+            // The fallback is evaluated first, so it is popped from the evaluation stack first.
+            // The position is saved before reading the tested value, then restored and advanced
+            // with Retrieve.
+            object param = Telescope.OffsetPolygons(UserState, UrlCategory, EmailPrompt);
+            int s = Telescope.AssignTest();
+
+            object v = Telescope.OffsetPolygons(UserState, UrlCategory, EmailPrompt);
+
+            Telescope.FillProperties(s);
+            Telescope.Retrieve();
+
+            object[,] parsed = v as object[,];
+            object[,] guid = param as object[,];
+            if (parsed != null)
+            {
+                for (int i = 0; i < parsed.GetLength(0); i++)
+                {
+                    for (int j = 0; j < parsed.GetLength(1); j++)
+                    {
+                        // An error cell takes the matching cell of the fallback when the fallback
+                        // is an array. Otherwise it takes the whole fallback value.
+                        if (parsed[i, j] is TFlxFormulaErrorValue)
+                        {
+                            if (guid != null)
+                                parsed[i, j] = IsTypeFunction.EnumDiff(guid, i, j);
+                            else
+                                parsed[i, j] = param;
+                        }
+                    }
+                }
+            }
+
+            if (v is TFlxFormulaErrorValue)
+                return param;
+
+
+            return v;
+        }
+    }
+
+    /// <summary>
+    /// Missing-value fallback: like the error fallback, but only #N/A is replaced and every other
+    /// error is kept.
+    /// </summary>
+    internal sealed class CloudsData : SpecialMessage
+    {
+        internal CloudsData(TracedNode UpdateObject, AuthorityFake FillSelection) : base(2, UpdateObject, FillSelection) { }
+
+        internal override object AddSubscriber(JpegFormat ItemType, OrderLine RequestData, BoxedCast AssetFilenames, ProxyBase BookRestaurant, SparkleWatcher ShortcutKey)
+        {
+            object param = ItemType.OffsetPolygons(RequestData, BookRestaurant, ShortcutKey);
+            int s = ItemType.AssignTest();
+
+            object v = ItemType.OffsetPolygons(RequestData, BookRestaurant, ShortcutKey);
+
+            ItemType.FillProperties(s);
+            ItemType.Retrieve();
+
+            object[,] parsed = v as object[,];
+            object[,] guid = param as object[,];
+            if (parsed != null)
+            {
+                for (int i = 0; i < parsed.GetLength(0); i++)
+                {
+                    for (int j = 0; j < parsed.GetLength(1); j++)
+                    {
+                        if (parsed[i, j] is TFlxFormulaErrorValue && (TFlxFormulaErrorValue)parsed[i, j] == TFlxFormulaErrorValue.ErrNA)
+                        {
+                            if (guid != null)
+                                parsed[i, j] = IsTypeFunction.EnumDiff(guid, i, j);
+                            else
+                                parsed[i, j] = param;
+                        }
+                    }
+                }
+            }
+
+            if (v is TFlxFormulaErrorValue && (TFlxFormulaErrorValue)v == TFlxFormulaErrorValue.ErrNA)
+                return param;
+
+            return v;
+        }
+    }
+
+}

@@ -1,0 +1,516 @@
+#nullable disable
+
+using System;
+
+using System.Text;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.Linq;
+
+
+
+namespace FlexCel.Core
+{
+	#region Add functions
+	/// <summary>
+	/// Concatenates 
+	/// </summary>
+	internal sealed class MongoOp : BinderTarget
+	{
+
+		internal MongoOp(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			// One slot per argument, each preset to empty text and always selected, so a missing
+			// value joins as nothing.
+			object[] oValues = new object[ModelChildren];
+
+			Selection[] sels = new Selection[ModelChildren];
+			for (int i = 0; i < sels.Length; i++) 
+			{
+				sels[i] = Selection.CreateAlways;
+				oValues[i] = string.Empty;
+			}
+			
+			// The last argument is false; evaluation and the array expansion over arguments are
+			// left to the base class, which then calls Supervise.
+			return AsWithEndCount(AndNotClause, EndPage, UsesDns, GlobalParams, ModelChildren, ref oValues, sels, false);
+		}
+
+		/// <summary>
+		/// Joins the evaluated values in order, converting each to text. With no values the result
+		/// is an empty string.
+		/// </summary>
+		protected override object Supervise(Product AuthScheme, object[] EndDate) 
+		{
+			StringBuilder sb = new StringBuilder();
+
+			for (int j = 0; j < EndDate.Length; j++) 
+				sb.Append(Logger.MakeResult(EndDate[j]));
+
+			return sb.ToString();
+		}
+
+	}
+
+
+	/// <summary>
+	/// Checks if two expressions are alike
+	/// </summary>
+	internal sealed class LineEndingMode: BinderTarget
+	{
+		internal LineEndingMode(Hresult DefaultLayout, SchemaHelper Eventbox): base(2, DefaultLayout, Eventbox){}
+
+		internal override object PrimitiveType(TimerData PopupMenu, Product TabPages, GetQuery RuntimeItem, SettingsModule OlderThan, CV_SourceFile NumberGroups)
+		{
+			// The second argument is read first because arguments are read from last to first;
+			// equality is symmetric, so the order does not matter here.
+			object s1 = PopupMenu.AllTriggers(TabPages, OlderThan, NumberGroups);
+			if (s1 is TFlxFormulaErrorValue) return s1;
+
+
+			object s2 = PopupMenu.AllTriggers(TabPages, OlderThan, NumberGroups);
+			if (s2 is TFlxFormulaErrorValue) return s2;
+
+			string s1r = Logger.MakeResult(s1);
+
+			// Booleans are compared by their formula token text so that both sides use the same
+			// spelling of TRUE and FALSE.
+			if (s1 is bool) 
+				if ((bool)s1) 
+					s1r = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+				else 
+					s1r = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+			
+			string s2r= Logger.MakeResult(s2);
+
+			if (s2 is bool) 
+				if ((bool)s2) 
+					s2r = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+				else 
+					s2r = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+
+			// The comparison is ordinal, so it is case-sensitive.
+			return s1r == s2r;
+
+		}
+
+	}
+	#endregion
+
+	#region Formatting Functions
+	/// <summary>
+	/// Returns text formated as a number
+	/// </summary>
+	internal sealed class BigModel: BinderTarget
+	{
+		internal BigModel(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			bool comma = false;
+			int decimals = 2;
+
+			// Arguments are read from last to first: the comma flag, then the decimals, then the
+			// value. This order must match how the arguments are stored.
+			if (ModelChildren > 2)
+			{
+				object os = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				if (os is TFlxFormulaErrorValue) return os;
+
+				if (!ConvCast.UndoLast(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			if (ModelChildren > 1)
+			{
+				object od = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				if (od is TFlxFormulaErrorValue) return od;
+
+				TFlxFormulaErrorValue err;
+				if (!ConvCast.IllegalAsync(od, out decimals, out err)) return err;
+
+			}
+
+			// Decimal counts above 127 are rejected before the value argument is read.
+			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
+
+			object on = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			if (on is TFlxFormulaErrorValue) return on;
+
+
+			double n;
+			if (!ConvCast.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+
+			int iround = decimals;
+			if (iround < 0) iround = 0;
+			// The format string takes at most 15 decimals and no negative count, so the digit
+			// count is clamped to 0..15 while rounding still uses the requested decimals.
+			if (iround > 15) iround = 15;
+
+			// Rounding uses the unclamped decimals, so a negative count rounds left of the point.
+			// Example: 1234 with -2 becomes 1200, shown with 0 decimals.
+			n = ConvCast.DemandAdmin(n, decimals);
+
+			// "F" gives plain digits with no group separators and "N" gives grouped digits, both
+			// in the current culture.
+			string pattern = comma ? "F" : "N";
+			string s = n.ToString(pattern + iround.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
+
+			// Formatting a negative value that rounds to zero can yield "-0"; it is shown as "0"
+			// instead.
+			if (s == "-0") s = "0";
+
+			// Formats stop at 15 decimals, so larger requests are padded with zeros. Example: 2.5
+			// with 18 decimals gives fifteen digits from the format plus "000".
+			if (decimals > iround) s += new string('0', decimals - iround);
+
+			return s;
+		}
+	}
+
+	/// <summary>
+	/// Returns text formated as a number
+	/// </summary>
+	internal sealed class SubDictionary: BinderTarget
+	{
+		internal SubDictionary(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			int decimals = 2;
+			if (ModelChildren > 1)
+			{
+				object od = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				if (od is TFlxFormulaErrorValue) return od;
+
+				TFlxFormulaErrorValue err;
+				if (!ConvCast.IllegalAsync(od, out decimals, out err)) return err;
+
+			}
+
+			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
+
+			object on = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			if (on is TFlxFormulaErrorValue) return on;
+
+
+			double n;
+			if (!ConvCast.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+
+			int iround = decimals;
+			if (iround < 0) iround = 0;
+			if (iround > 15) iround = 15;
+
+			n = ConvCast.DemandAdmin(n, decimals);
+
+			// The culture is cloned so that changing the negative currency pattern leaves the
+			// shared current culture untouched.
+			CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();
+			if (FlxConsts.CodeWrite == TExcelVersion.v97_2003) //Excel 97 messes up with the negative currency pattern
+				ci.NumberFormat.CurrencyNegativePattern = 12;
+
+			string s = n.ToString("C" + iround.ToString(CultureInfo.InvariantCulture), ci);
+
+			// As with plain number formatting, decimals above 15 are padded with trailing zeros
+			// after the currency text.
+			if (decimals > iround) s += new string('0', decimals - iround);
+
+			return s;
+		}
+	}
+
+	/// <summary>
+	/// Returns the position of a text inside another text
+	/// </summary>
+	internal sealed class TypeOfMethod: BinderTarget
+	{
+		internal TypeOfMethod(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			object[,] o = null;
+
+			int start = 0;
+
+			// Arguments are read from last to first: start, then the text, then the separator,
+			// which is the text searched for.
+			if (ModelChildren > 2)
+			{
+				object err = ConvCast.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
+				if (err != null) return err;
+			}
+			else
+				start = 1; //"start" is an optional parameter, default is 1
+
+			//Text
+			string text = string.Empty;
+
+			object errInfo = ConvCast.CheckEnough(AndNotClause, EndPage, UsesDns, GlobalParams, ref text, out object[,] t);
+            if (errInfo != null) return errInfo;
+
+			//Separator
+			string sep = string.Empty;
+			errInfo = ConvCast.CheckEnough(AndNotClause, EndPage, UsesDns, GlobalParams, ref sep, out object[,] s);
+            if (errInfo != null) return errInfo;
+
+
+			// If any argument is an array, the result is an array where each cell is searched with
+			// its own start, text and separator.
+			if (o != null || t != null || s != null)
+			{
+				
+
+
+				object[,] all;
+				ConvCast.CompleteRaw(ref o, ref t, ref s, start, text, sep, out all);
+				for (int i = 0; i < all.GetLength(0); i++)
+					for (int j = 0; j < all.GetLength(1); j++ )
+					{
+						// A cell is searched only if all three of its values convert; otherwise it
+						// keeps the value CompleteRaw placed there.
+						if (
+							ConvCast.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
+							ConvCast.SendPlotPoints(ref all, ref t, i, j, out string thisText) && 
+							ConvCast.SendPlotPoints(ref all, ref s, i, j, out string thisSep)
+							)
+								all[i,j] = OnAnnouncement(thisSep, thisText, thisStart);
+							
+					}
+				return ConvCast.HasBodyData(all);
+			}
+
+			return OnAnnouncement(sep, text, start);
+		}
+
+		private static object OnAnnouncement(string sep, string text, int start)
+		{
+            // Start is 1-based and may point one past the end. Example: for "abc", start 4 is
+            // allowed and start 5 is an error.
+            if (start - 1  < 0 || start - 1 > text.Length) return TFlxFormulaErrorValue.ErrValue;
+
+			// An empty search text matches at once at the start position.
+			if (sep.Length == 0)
+				return (double)start;
+
+			int l = ZoomBlurEffect.OpenFiles(sep, text, start - 1,  StringComparison.CurrentCultureIgnoreCase);
+			// Converts the 0-based match position back to 1-based.
+			if (l >= 0) return (double)(l + 1);
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+
+
+
+	}
+
+
+	/// <summary>
+	/// Returns an array as text
+	/// </summary>
+	internal sealed class GivenCodeThen: BinderTarget
+	{
+		internal GivenCodeThen(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			double isColumn = 0;
+
+			// The optional second argument must be exactly 0 or 1; 1 adds the array braces and
+			// uses array separators.
+			if (Selector > 1)
+			{
+				object os = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				if (os is TFlxFormulaErrorValue) return os;
+				if (!ConvCast.CheckIdle(os, out isColumn, EndPage.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			if (AndNotClause.TypeForward1() is MyRequestModel) return TFlxFormulaErrorValue.ErrValue;
+
+			object o = AndNotClause.AddToken(EndPage, MongoSymbol.ActiveActive, UsesDns, GlobalParams);
+			if (o is TFlxFormulaErrorValue) return o;
+
+			object [,] oArray = o as object[,];
+
+			string res;
+			if (oArray == null)
+				res = SimpleType.ImportRuleSet(EndPage, o, isColumn);
+			else
+			{
+				StringBuilder sb = new StringBuilder();
+				for (int i = 0; i < oArray.GetLength(0); i++)
+					for (int j = 0; j < oArray.GetLength(1); j++)
+					{
+						// A separator comes before every element except the first. A new row (j ==
+						// 0) gets the row separator and the other elements get the column
+						// separator.
+						if (j != 0 || i != 0) sb.Append(IndexerOnly(j, isColumn));
+						string s = SimpleType.ImportRuleSet(EndPage, oArray[i,j], isColumn);
+						sb.Append(s);
+					}
+
+				res = sb.ToString();
+			}
+
+			if (isColumn == 0)
+				return res;
+
+			return  TFormulaMessages.TokenChar(TFormulaToken.fmOpenArray) + res + TFormulaMessages.TokenChar(TFormulaToken.fmCloseArray);
+		}
+
+		private static string IndexerOnly(int j, double TransactionView)
+		{
+			// Separators change so they do not clash with a comma used as the decimal separator.
+			bool commaDec = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ",";
+			bool semiColSep = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ";";
+
+			if (TransactionView == 0)
+			{
+				if (commaDec) return "; ";
+				return ", ";
+			}
+			else
+			{
+				if (j == 0)
+				{
+					if (semiColSep) return "\\";
+					return ";";
+				}
+				if (commaDec) return "\\";
+				return ",";
+
+			}
+		}
+
+
+	}
+	#endregion
+
+	#region Strings
+
+	internal sealed class FieldReference: LeafUQuad
+	{
+		internal FieldReference(int ReadPos, Hresult Requests, SchemaHelper ErrorCount)
+			: base(ReadPos, Requests, ErrorCount) {}
+
+
+		internal override string ConsAddsAtEnd(string CamelKey, int InstanceString, int ConnectString)
+		{
+			// Keeps the first InstanceString characters.
+			return CamelKey.Substring(0, InstanceString);
+		}
+	}
+
+	internal sealed class MyEndpoints: LeafUQuad
+	{
+		internal MyEndpoints(int ReadPos, Hresult Requests, SchemaHelper ErrorCount)
+			: base(ReadPos, Requests, ErrorCount) { }
+
+		internal override string ConsAddsAtEnd(string CamelKey, int InstanceString, int ConnectString)
+		{
+			// Skips InstanceString + ConnectString characters and keeps the rest.
+			return CamelKey.Substring(InstanceString + ConnectString);
+		}
+
+	}
+	#endregion
+
+	internal struct GENERICINST
+	{
+		public int TrackingSpan;
+		public int TheFolder;
+		public int StartObject;
+		public int Initialised;
+		public GENERICINST(int SkipBytes, int SchedType, int Guids, int ContPos)
+		{
+			TrackingSpan = SkipBytes;
+			TheFolder = SchedType;
+			StartObject = Guids;
+			Initialised = ContPos;
+		}
+	}
+
+	/// <summary>
+	/// Returns the value as text
+	/// </summary>
+	internal sealed class ContentFormat: BinderTarget
+	{
+
+		internal ContentFormat(Hresult Detachment, SchemaHelper ConfigValue): base(1, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			object oValues = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			if (oValues is TFlxFormulaErrorValue) return oValues;
+
+			string s = ConvCast.LastOrDefault(oValues, EndPage.Eventbox) as string;
+			// Values that do not convert to text give an empty string, not an error.
+			if (s == null) return string.Empty;
+
+			return s;
+		}
+	}
+
+	#region Conditional
+	/// <summary>
+	/// Returns the value as a number
+	/// </summary>
+	internal sealed class GotoCase: BinderTarget
+	{
+		internal GotoCase(Hresult Detachment, SchemaHelper ConfigValue): base(1, Detachment, ConfigValue){}
+
+		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		{
+			object oValues;
+			// ShortName is turned on only while the argument is evaluated and is restored in
+			// finally, even when evaluation returns early or throws.
+			bool oldUsAm = UsesDns.ShortName;
+			UsesDns.ShortName = true;
+			try
+			{
+				// Cleared before evaluation so that after it, a true value can only have been set
+				// by this evaluation. It selects the per-cell conversion of arrays below.
+				UsesDns.MediaTypeKey = false;
+				oValues = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				if (oValues is TFlxFormulaErrorValue) return oValues;
+			}
+			finally
+			{
+				UsesDns.ShortName = oldUsAm;
+			}
+
+			if (oValues is object[,] o && UsesDns.MediaTypeKey && ConvCast.CreateTextMap(o))
+			{
+				object[,] ret = new object[o.GetLength(0), o.GetLength(1)];
+				for (int i = 0; i < o.GetLength(0); i++)
+					for (int j = 0; j < o.GetLength(1); j++)
+						ret[i,j] = AsyncStepInto(EndPage, FeedPage.GetLines5(EndPage, RootPage, UsesDns, GlobalParams, o[i,j]));
+
+				return ret;
+			}
+
+			return AsyncStepInto(EndPage, oValues);
+		}
+
+		private static object AsyncStepInto(Product EventBox, object oValues)
+		{
+			object o = ConvCast.LastOrDefault(oValues, EventBox.Eventbox);
+			// TRUE becomes 1 and FALSE becomes 0. Dates become serial numbers, numbers pass
+			// through, and anything else becomes 0.
+			if (o is bool) 
+			{
+				if ((bool)o) return 1;
+				return 0;
+			}
+			
+			if (o is DateTime) return FlxDateTime.ToOADate((DateTime)o, EventBox.Eventbox);
+
+			if (o is double) return o;
+
+			return 0;
+		}
+
+	}
+	#endregion
+
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Number of ordered arrangements with repetition, n to the power k.
+    /// </summary>
+    internal sealed class GetAll : HeapNode
+    {
+        internal GetAll(TracedNode Supported, AuthorityFake CacheKey) : base(Supported, CacheKey) { }
+        protected override object TestOneAddress(long CanRead, long RightMost)
+        {
+            return Math.Pow(CanRead, RightMost);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Keys use the default case-sensitive string comparer.
+    /// </summary>
+    internal class GoodSource: Dictionary<string, MergeEntity>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Operand reading for this token always fails.
+    /// </summary>
+    internal class GotoOrigin : SuperKlass
+    {
+        internal override bool ReadOperand(ExcelFile xls, CaseLabel settings, TheConstructor missing, int rowPos, int colPos)
+        {
+            return false;
+        }
+    }
+}

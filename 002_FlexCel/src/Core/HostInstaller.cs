@@ -1,0 +1,57 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class HostInstaller:Evaluator
+	{
+		internal HostInstaller(int HaulageLevel, SortHelpers S1, ArrayWrapper Kp1):base(HaulageLevel, S1, Kp1)
+		{}
+
+        /// <summary>
+        /// With more than three arguments, the first is a 1-based occurrence number. Arguments are
+        /// then read as replacement, old text and text.
+        /// </summary>
+        internal override object HashSettings(BaseClass NSteps, InsertMarker ContentFormat, CastTask UserOption, StopOption Time3, MyEnum2 OnPrint)
+		{
+			int Ocurrence = 0;
+			if (AllEscaped > 3)
+			{
+				object Test0 = NSteps.InsertItemAt(ContentFormat, Time3, OnPrint);
+				if (Test0 is TFlxFormulaErrorValue) return Test0;
+				TFlxFormulaErrorValue Text;
+                if (!CheckIdWindow.ApplyToHelper(Test0, out Ocurrence, out Text)) return Text;
+				if (Ocurrence <= 0) return TFlxFormulaErrorValue.ErrValue;
+			}
+			object Param1 = NSteps.InsertItemAt(ContentFormat, Time3, OnPrint);
+			if (Param1 is TFlxFormulaErrorValue) return Param1;
+			string ReString = Anchor.LoadLayout(Param1);
+			
+			object Param2 = NSteps.InsertItemAt(ContentFormat, Time3, OnPrint);
+			if (Param2 is TFlxFormulaErrorValue) return Param2;
+			string OldText = Anchor.LoadLayout(Param2);
+
+			object Param3 = NSteps.InsertItemAt(ContentFormat, Time3, OnPrint);
+			if (Param3 is TFlxFormulaErrorValue) return Param3;
+			string Base = Anchor.LoadLayout(Param3);
+
+			// Without an occurrence number, every match is replaced.
+			if (AllEscaped <= 3) return Base.Replace(OldText, ReString);
+
+			//if Ocurrence is specified replace only that occurrence of Text.
+			int nIx = -1;
+
+			// Each search starts one character after the previous match, so overlapping matches
+			// are counted. If there are fewer matches than the occurrence number, the text is
+			// returned unchanged.
+			for (int i = 0; i < Ocurrence; i = checked(i + 1))
+			{
+				nIx = Base.IndexOf(OldText, checked(nIx + 1), System.StringComparison.Ordinal);
+				if (nIx < 0) return Base;
+			}
+			if (nIx >= 0)
+				return Base.Substring(0, nIx) + ReString + Base.Substring(nIx + OldText.Length);
+			return Base;
+		}
+	}
+}

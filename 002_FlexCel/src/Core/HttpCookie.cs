@@ -1,0 +1,44 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// AND over all arguments. Each array element counts on its own, and the first error returned
+    /// wins.
+    /// </summary>
+    internal sealed class HttpCookie : BinderTarget
+    {
+        internal HttpCookie(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+            : base(theCount, guidbytes, ftpsite)
+        {}
+
+        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        {
+            // It starts true, so AND with no arguments gives TRUE.
+            bool anyTrue = true;
+            for (int i = 0; i < ModelChildren; i++)
+            {
+                object r = editLine.AddToken(lParams, TimeOutState.Anonymous, appDir, PageContext);
+                if (r is TFlxFormulaErrorValue) return r;
+
+                if (r is object[,] rarr)
+                {
+                    for (int ai = 0; ai < rarr.GetLength(0); ai++)
+                    {
+                        for (int aj = 0; aj < rarr.GetLength(1); aj++)
+                        {
+                            if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
+                            // Any element that cannot be converted to a boolean gives #VALUE.
+                            if (!ConvCast.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!infoCount) anyTrue = false;
+                        }
+                    }
+                }
+                else
+                {
+                    if (!ConvCast.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    anyTrue &= scanPoint;
+                }
+            }
+            return anyTrue;
+        }
+    }
+}

@@ -1,0 +1,136 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Base for the criteria aggregates. Subclasses fold each matching value into an accumulator
+	/// with CustomIndex and turn it into the result with WriteToSync.
+	/// </summary>
+	internal abstract class HttpFile: Asserts
+	{
+		protected abstract void CustomIndex(double value, bool isNumber, ref UnaryMutator accumulator);
+		protected abstract object WriteToSync(UnaryMutator accumulator);
+
+		internal HttpFile(int iaArgToEval, LoggerCacheKey forcedConnection, GtkExtensions forceExecution)
+			: base(iaArgToEval, forcedConnection, forceExecution)
+		{
+		}
+	
+		/// <summary>
+		/// Reads the extra range argument. Any error other than Unknown is handed back to the
+		/// caller, so Unknown means success.
+		/// </summary>
+		protected static TFlxFormulaErrorValue GetViewType(CommandScript hours, LeafMethodList behaviorSeconds, PintaCore outputPeak, ref Manifest commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
+		{
+			TFlxFormulaErrorValue error = IsTypeFunction.GetMimeMapping(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.ModifyRoutes);
+			if (error != TFlxFormulaErrorValue.Unknown) return error;
+
+			return TFlxFormulaErrorValue.Unknown;
+		}
+
+		/// <summary>
+		/// Evaluates a criteria argument into a grid of matchers, one per array element, or a 1x1
+		/// grid for a scalar. Returns null and sets the out flag only when an error value cannot be
+		/// recovered.
+		/// </summary>
+		protected static SubModule2[,] Records(CommandScript emailHash, LeafMethodList portListLock, PintaCore workerLocks, Manifest instanceSettingNullError, out bool SProductId)
+		{
+			SProductId = false;
+
+			SubModule2[,] iiTimeTracker = null;
+
+			int aSignarture = emailHash.CloneContext();
+			object valCustomerAddress = emailHash.BoundedLength(portListLock, workerLocks, instanceSettingNullError);
+			// On an error the stream is rewound to the saved position and Unregister is tried.
+			// Only a failed Unregister aborts; otherwise the error value itself is used as the
+			// criterion.
+			if (valCustomerAddress is TFlxFormulaErrorValue)
+			{
+				emailHash.Append(aSignarture);
+				if (!emailHash.Unregister())
+				{
+					SProductId = true;
+					return null;
+				}
+			}
+
+			object[,] FBitField;
+			// An array criterion becomes one matcher per element with the same shape, so it can be
+			// read back by row and column.
+			if(IsTypeFunction.GetSignarture(valCustomerAddress, out FBitField))
+			{
+				iiTimeTracker = new SubModule2[FBitField.GetLength(0), FBitField.GetLength(1)];
+				for (int iFormulaRow1 = 0; iFormulaRow1 < FBitField.GetLength(0); iFormulaRow1++)
+				{
+					for (int iFormulaColumn1 = 0; iFormulaColumn1 < FBitField.GetLength(1); iFormulaColumn1++)
+					{
+						object valTrue = IsTypeFunction.BuildRoute(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.ExtraLow);
+						iiTimeTracker[iFormulaRow1, iFormulaColumn1] = SubModule2.AddNamespaces(valTrue, -1, true);
+					}
+				}
+
+				return iiTimeTracker;
+			}
+
+			valCustomerAddress = IsTypeFunction.BuildRoute(valCustomerAddress, portListLock.ExtraLow);
+			iiTimeTracker = new SubModule2[1,1];
+			iiTimeTracker[0,0] = SubModule2.AddNamespaces(valCustomerAddress, -1, true);
+			return iiTimeTracker;
+		}
+
+		protected bool Inherits(ParameterType matchName, object xdescribeData, int defaultPhase, int SameLine)
+		{
+			foreach (MixinMatch jarSupportChooser in matchName.Indigo)
+			{
+				// A 1x1 criterion applies to every position. A larger grid is indexed by position,
+				// and a position outside that grid counts as no match.
+				if (jarSupportChooser.HasExited.GetLength(0) == 1 && jarSupportChooser.HasExited.GetLength(1) == 1)
+				{
+					if (!jarSupportChooser.HasExited[0,0].FindOneById(xdescribeData)) return false;
+				}
+				else
+				{
+					if (defaultPhase >= jarSupportChooser.HasExited.GetLength(0)) return false;
+					if (SameLine >= jarSupportChooser.HasExited.GetLength(1)) return false;
+
+					if (!jarSupportChooser.HasExited[defaultPhase, SameLine].FindOneById(xdescribeData)) return false;
+				}
+			}
+
+			// Every criterion must match. With no criteria at all this returns true.
+			return true;
+		}
+
+		/// <summary>
+		/// Turns one cell of a per-cell range grid into a DocumentLine. When the grid is null, the
+		/// scalar default is used.
+		/// </summary>
+		public static DocumentLine MapWithRemap1(object[,] IFormulaCellsInTable, DocumentLine defaultValue, object[,] ValueInTable, int CurrentRow, int currentColumn, out bool IShowExcel)
+		{
+			IShowExcel = false;
+			if (IFormulaCellsInTable != null)
+			{
+				// An error in this cell is copied into the result grid. The caller is told to skip
+				// the cell so the error is not overwritten.
+				if (IFormulaCellsInTable[CurrentRow, currentColumn] is TFlxFormulaErrorValue)
+				{
+					ValueInTable[CurrentRow, currentColumn] = IFormulaCellsInTable[CurrentRow, currentColumn];
+					IShowExcel = true;
+					return null;
+				}
+
+				ResolveResult[] csForewarding = IFormulaCellsInTable[CurrentRow, currentColumn] as ResolveResult[];
+				// A single reference is doubled so it acts as both the start and the end of a
+				// one-cell range.
+				if (csForewarding == null) 
+				{
+					csForewarding = new ResolveResult[2];
+					csForewarding[0] = (ResolveResult)IFormulaCellsInTable[CurrentRow, currentColumn];
+					csForewarding[1] = csForewarding[0];
+				}
+
+				return new DocumentLine(csForewarding);
+			}
+
+			return defaultValue;
+		}
+	}
+}

@@ -1,0 +1,5 @@
+#pragma warning disable 1591
+
+namespace FlexCel.Core
+{
+}

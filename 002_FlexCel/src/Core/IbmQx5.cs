@@ -1,0 +1,13 @@
+namespace FlexCel.Core
+{
+	internal sealed class IbmQx5: IntConstant
+	{
+		/// <summary>
+		/// Base setting 0 with the flag on.
+		/// </summary>
+		internal IbmQx5(int Entries, ProxyDetector SourceBarValue, JsonFormatter IoTHubDeviceId):
+			base(Entries, SourceBarValue, IoTHubDeviceId, 0, true)
+		{
+		}
+	}
+}

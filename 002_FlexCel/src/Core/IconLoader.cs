@@ -1,0 +1,106 @@
+using System;
+#if FRAMEWORK40
+using System.Linq;
+using Expression=System.Linq.Expressions.Expression;
+#endif
+
+namespace FlexCel.Core
+{
+	internal abstract class IconLoader: ATransientSet
+	{
+		protected IconLoader(int Region1, CompileContext NamedbitKind, FixedBufferPtr ProjectResult): base(Region1, NamedbitKind, ProjectResult)
+		{
+		}
+
+        protected object CombineFilters(SuspensionHost BindTo, DataFormat AttributeByToFind, NancyContext othSeq,
+            WithSym32 previous, bool CanConvertFrom, out double locateExpr, out double BrowserHandler, out double Types, out double FlashCapable)
+        {
+            locateExpr = 0;
+            BrowserHandler = 0;
+            Types = 0;
+            FlashCapable = 0;
+
+            if (base.ModifierMask >= 4)
+            {
+                object r = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+                if (r is TFlxFormulaErrorValue) return r;
+                if (!EqualValidator.TestUnixEpoch(r, out locateExpr, AttributeByToFind.CodeManage))
+                    return TFlxFormulaErrorValue.ErrValue;
+                if (CanConvertFrom && locateExpr <= 0)
+                    return TFlxFormulaErrorValue.ErrNum;
+            }
+
+            object r1 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            if (r1 is TFlxFormulaErrorValue) return r1;
+            if (!EqualValidator.TestUnixEpoch(r1, out BrowserHandler, AttributeByToFind.CodeManage))
+                return TFlxFormulaErrorValue.ErrValue;
+            if (CanConvertFrom && BrowserHandler < 0)
+                return TFlxFormulaErrorValue.ErrNum;
+
+            object r2 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            if (r2 is TFlxFormulaErrorValue) return r2;
+            if (!EqualValidator.TestUnixEpoch(r2, out Types, AttributeByToFind.CodeManage))
+                return TFlxFormulaErrorValue.ErrValue;
+            if (CanConvertFrom && Types < 0)
+                return TFlxFormulaErrorValue.ErrNum;
+
+            object r3 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            if (r3 is TFlxFormulaErrorValue) return r3;
+            if (!EqualValidator.TestUnixEpoch(r3, out FlashCapable, AttributeByToFind.CodeManage))
+                return TFlxFormulaErrorValue.ErrValue;
+
+            return null;
+        }
+    }
+
+    internal sealed class ThreeSettings : IconLoader
+    {
+        #region Constructor
+        internal ThreeSettings(int operators, CompileContext funcType, FixedBufferPtr onFailure)
+            : base(operators, funcType, onFailure)
+        {
+        }
+        #endregion
+
+        internal override object WriteSingle(SuspensionHost MouseOut, DataFormat ExtraValue, EnumClass Pools, NancyContext RightSideInteractions, WithSym32 MappedType)
+        {
+            double mode = 2d;
+            if (base.ModifierMask > 4)
+            {
+                object r1 = MouseOut.AsStream(ExtraValue, RightSideInteractions, MappedType);
+                if (r1 is TFlxFormulaErrorValue) return r1;
+                if (!EqualValidator.TestUnixEpoch(r1, out mode, ExtraValue.CodeManage)) return TFlxFormulaErrorValue.ErrValue;
+                if (mode <= 0.0) return TFlxFormulaErrorValue.ErrNum;
+            }
+
+            double ratio, actualCount,matchAll,DF;
+            object cached_bit = CombineFilters(MouseOut, ExtraValue, RightSideInteractions, MappedType, true, out ratio, out actualCount, out matchAll, out DF);
+            if (cached_bit != null) return cached_bit;
+            if (DF < 0) return TFlxFormulaErrorValue.ErrNum;
+            if (ratio > actualCount) return TFlxFormulaErrorValue.ErrNum;
+            if (DF == 0) return 0;
+
+            return TestOneE(DF, matchAll, actualCount, ratio, mode);
+        }
+
+        private static object TestOneE(double DF, double actualRangeValue, double actual_Ceils, double cols, double DF_Supplied)
+        {
+            if (actual_Ceils < 2)
+                return (DF - actualRangeValue);
+            else
+                if (actual_Ceils == 2 && cols > 1) return 0;
+                else
+                    if (actual_Ceils == 2)
+                        return (DF - actualRangeValue);
+                    else
+                        if (cols <= 1) return Math.Min(DF * DF_Supplied / actual_Ceils, DF - actualRangeValue);
+
+            double q = (actual_Ceils - DF_Supplied) / actual_Ceils;
+            double term1 = DF_Supplied * DF / actual_Ceils * Math.Pow(q, cols - 1);
+            double diff = -DF * Math.Pow(q, actual_Ceils) + actualRangeValue;
+            if (diff > 0)
+                term1 -= diff;
+            return (term1 >= 0) ? (object)term1 : 0;
+        }
+    }
+}

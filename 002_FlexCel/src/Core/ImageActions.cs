@@ -1,0 +1,13 @@
+#if (FRAMEWORK30 || COMPACTFRAMEWORK || WPF || NETCOREAPP)
+#endif
+
+namespace FlexCel.Core
+{
+    internal class ImageActions: Client1
+    {
+        internal override bool Unindent(ExcelFile Xls, BranchesSample Data, CodeTimer Timer, int Index1, int Index2)
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class IndexedNode: NamespaceEntry
+	{
+		internal IndexedNode(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+	        // True only for text after conversion.
+	        return IsTypeFunction.ReadFile(o,false) is string;
+		}
+	}
+}

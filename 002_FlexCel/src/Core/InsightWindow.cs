@@ -1,0 +1,20 @@
+using System;
+
+namespace FlexCel.Core
+{
+	internal sealed class InsightWindow: Issue504
+	{
+		internal InsightWindow(TracedNode node, AuthorityFake function): base(node, function) { }
+
+		/// <summary>
+		/// Date text gives its whole-day serial value and drops any time part.
+		/// </summary>
+		protected override object ParseScript(string s, bool isDate1904)
+		{
+			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
+				return TFlxFormulaErrorValue.ErrValue;
+			
+			return Math.Floor(FlxDateTime.ToOADate(sd, isDate1904));
+		}
+	}
+}

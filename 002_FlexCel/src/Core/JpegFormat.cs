@@ -1,0 +1,360 @@
+using System;
+using System.Collections;
+
+namespace FlexCel.Core
+{
+    internal class JpegFormat: IEnumerable
+	{
+        [ValueBorrower]
+        private IsTypeFunction[] FailFace;
+
+        internal int UsernameTarget;
+
+        private int Granted;
+
+        internal JpegFormat(IsTypeFunction[] IndentCaseBody)
+		{
+			FailFace = IndentCaseBody;
+		}
+
+        internal void AddEdgeToSEL()
+        {
+            // Puts the cursor one past the last token. The first DoDecode then returns the last
+            // token, which starts the backward walk.
+            Granted = FailFace == null ? 0 : FailFace.Length;
+        }
+
+        internal void CalculateTotal()
+        {
+            // -1 places the cursor before the first token, so ExecuteHandler starts at index 0.
+            Granted = -1;
+        }
+
+        internal int AssignTest()
+        {
+            return this.Granted;
+        }
+
+        internal void FillProperties(int Surname)
+        {
+            Granted = Surname;
+        }
+
+        internal bool AddVariables()
+        {
+            // True when nothing remains before the cursor for a backward walk.
+            return FailFace == null || Granted <= 0;
+        }
+
+        internal bool TestVersion12()
+        {
+            // True when the cursor is on or past the last token, so a forward step would leave the
+            // array.
+            return FailFace == null || Granted >= FailFace.Length - 1;
+        }
+
+        [return: Borrower]
+        internal IsTypeFunction DoDecode()
+        {
+            // Decrements before reading. The cursor therefore always points at the token most
+            // recently returned.
+            Granted--;
+            return FailFace[Granted];
+        }
+
+        [return: Borrower]
+        internal IsTypeFunction DispatchRead()
+        {
+            Granted--;
+            // Steps back past EnumMember tokens to the nearest other token. If every earlier token
+            // is skipped, the index reaches -1 and the array access throws.
+            while (Granted >= 0 && (FailFace[Granted] is EnumMember))
+            {
+                Granted--;
+            }
+
+            return FailFace[Granted];
+        }
+
+        [return: Borrower]
+        internal IsTypeFunction DelayAction()
+        {
+            // Looks at the previous non-EnumMember token without moving the cursor. Returns null
+            // when there is none.
+            int Execution = Granted - 1;
+            while (Execution >= 0 && (FailFace[Execution] is EnumMember))
+            {
+                Execution--;
+            }
+            if (Execution < 0) return null;
+            return FailFace[Execution];
+        }
+
+        [return: Borrower]
+        internal IsTypeFunction ExecuteHandler()
+        {
+            Granted++;
+            return FailFace[Granted];
+        }
+
+        internal int MovedItems
+        {
+            get
+            {
+                if (FailFace == null) return 0;
+                return FailFace.Length;
+            }
+        }
+
+        internal bool IsBsonDateTime
+        {
+            get
+            {
+                return FailFace == null || FailFace.Length == 0;
+            }
+        }
+
+        internal void SkipWhitespace()
+        {
+            if (Granted < 0 || Granted >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            // Rebuilds the array without the token at the cursor. Tokens after it move down one
+            // slot, and every reference index in them drops by one (threshold -1 shifts all).
+            // Tokens before it only shift references that point past the cursor. For example, with
+            // 5 tokens and the cursor at 2, slots 3 and 4 become 2 and 3.
+            IsTypeFunction[] rpnh = new IsTypeFunction[FailFace.Length-1];
+            for (int i = FailFace.Length-1; i > Granted; i--)
+            {
+                rpnh[i - 1] = FailFace[i];
+                PopulateStore(FailFace[i], -1);
+            }
+
+            for (int i = Granted - 1; i >= 0; i--)
+            {
+                rpnh[i] = FailFace[i];
+                PopulateStore(rpnh[i], Granted);
+            }
+
+            FailFace = rpnh;
+        }
+
+
+        /// <summary>
+        /// Decrements any stored token index greater than the threshold, so references stay aligned
+        /// after one token is removed. Token kinds other than the three checked here are left
+        /// unchanged.
+        /// </summary>
+        public static void PopulateStore(IsTypeFunction Decimal2, int Quotes)
+        {
+            SearchCommands p1 = Decimal2 as SearchCommands;
+            if (p1 != null)
+            {
+                if (p1.MessageBuffer > Quotes) p1.MessageBuffer--;
+                return;
+            }
+
+            Entity1 g = Decimal2 as Entity1;
+            if (g != null)
+            {
+                for (int i = 0; i < g.ComparisonMask.Length; i++)
+                {
+                    if (g.ComparisonMask[i] > Quotes) g.ComparisonMask[i]--;
+                }
+
+                return;
+            }
+
+            BSONTypes b = Decimal2 as BSONTypes;
+            if (b != null)
+            {
+                if (b.CatchBlockRole > Quotes) b.CatchBlockRole--;
+                return;
+            }
+        }
+
+        internal void ComposeEmail()
+        {
+            Granted--;
+        }
+
+        internal void GetErrorNumber(int LockStatement)
+        {
+            Granted = LockStatement;
+        }
+
+        internal object GetJsonPadding(OrderLine RawDocument, ProxyBase AddNewLayer, SparkleWatcher IsExpando)
+        {
+            // Each entry point rewinds the cursor to the end before evaluating, so calls can be
+            // repeated on the same instance.
+            AddEdgeToSEL();
+            return OffsetPolygons(RawDocument, AddNewLayer, IsExpando);
+        }
+
+        internal object ReplaceChar1(OrderLine SecondOne, BoxedCast IsDeclared, ProxyBase AuthType, SparkleWatcher FavIcon)
+        {
+            AddEdgeToSEL();
+            return ReleaseReader(SecondOne, IsDeclared, AuthType, FavIcon);
+        }
+
+        internal object DoNotLog(OrderLine Combinator, ProxyBase TimeReporter, SparkleWatcher RemoveMethod)
+        {
+            AddEdgeToSEL();
+            return TestMonthShift(Combinator, TimeReporter, RemoveMethod);
+        }
+
+        internal object OffsetPolygons(OrderLine IsAssembly, ProxyBase RequestHeaders, SparkleWatcher HttpNotFound)
+		{
+            if (IsAssembly.CurrentSearch || IsAssembly.WwwForm > 0) return ReleaseReader(IsAssembly, PositionMode.TheDescription, RequestHeaders, HttpNotFound);
+            return ReleaseReader(IsAssembly, ContinueType.NextPos, RequestHeaders, HttpNotFound);
+		}
+
+        internal object ReleaseReader(OrderLine UseCheckpoints, BoxedCast CurrentTool, ProxyBase DataSubtype, SparkleWatcher ObjectName)
+		{
+            // A null mode falls back to choosing the default mode from the context flags.
+            if (CurrentTool == null) return OffsetPolygons(UseCheckpoints, DataSubtype, ObjectName);
+
+		    try
+			{
+                // Evaluation walks backwards from the cursor, so a cursor at or below zero means
+                // there is no operand left to evaluate and the result is #N/A.
+                if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
+                double d;
+                object st1 = DoDecode().AddSubscriber(this, UseCheckpoints, CurrentTool, DataSubtype, ObjectName);
+                if (FlxUtils.IsValType(st1, out d))
+                {
+                    // NaN and infinite results are not valid cell values, so they become #NUM!.
+                    if (double.IsNaN(d) || double.IsInfinity(d)) return TFlxFormulaErrorValue.ErrNum;
+                }
+                return st1;
+			}
+			catch (FlexCelException)
+			{
+                return TFlxFormulaErrorValue.ErrNA;
+			}
+			catch (System.FormatException)
+			{
+                return TFlxFormulaErrorValue.ErrValue;
+			}
+			catch (System.OverflowException)
+			{
+                return TFlxFormulaErrorValue.ErrNum;
+			}
+			catch (System.ArithmeticException)
+			{
+                return TFlxFormulaErrorValue.ErrValue;
+			}
+			catch (System.ArgumentOutOfRangeException)
+			{
+                return TFlxFormulaErrorValue.ErrNum;
+			}
+			catch (System.ArgumentException)
+			{
+                return TFlxFormulaErrorValue.ErrNum;
+			}
+		}
+
+        internal object TestMonthShift(OrderLine PageBytes, ProxyBase BundleInit, SparkleWatcher RBracketToken)
+        {
+            if (Granted <= 0) return TFlxFormulaErrorValue.ErrNA;
+            return DoDecode().ReadResolution(this, PageBytes, BundleInit, RBracketToken);
+        }
+
+        internal bool Retrieve()
+        {
+            if (Granted <= 0) return false;
+            return DoDecode().BIDivide(this);
+        }
+        
+        internal JpegFormat IntroCard()
+        {
+            // Shares the same token array, and only the cursor is new. Changes through either
+            // instance affect both.
+            return new JpegFormat(FailFace);
+        }
+
+        internal JpegFormat Reshow()
+        {
+            if (FailFace == null) return new JpegFormat(FailFace);
+            // Deep copy: each token is copied through TestNoLock so that the two instances can
+            // change independently.
+            IsTypeFunction[] Endianess = new IsTypeFunction[FailFace.Length];
+            for (int i = 0; i < Endianess.Length; i++)
+            {
+                Endianess[i] = FailFace[i].TestNoLock();
+            }
+
+            return new JpegFormat(Endianess);
+        }
+
+        internal bool GetConsumerKey(JpegFormat WriterSettings)
+        {
+            if (WriterSettings == null) return false;
+
+            if (WriterSettings.MovedItems != MovedItems) return false;
+            // Identical references are equal without a token comparison. Arrays of different
+            // length are never equal.
+            for (int i = MovedItems - 1; i >= 0; i--)
+            {
+                if (!Object.ReferenceEquals(FailFace[i], WriterSettings.FailFace[i]))
+                {
+                    if (!FailFace[i].GetCursorPos(WriterSettings.FailFace[i])) return false;
+                }
+            }
+
+            return true;
+        }
+
+        internal void GetTimeout(int Venues, int WithTheSubject, AtomController AllDayLower)
+        {
+            // Replaces the token at the cursor with the result of the conversion. The cast throws
+            // if the token there is not a CastExpression.
+            FailFace[Granted] = ((CastExpression)FailFace[Granted]).ModelDirective(Venues, WithTheSubject, AllDayLower);
+
+        }
+
+        internal void GetJobNames(int ParentProperty, int EndRegexType, AtomController Friends)
+        {
+            ((CastExpression)FailFace[Granted]).CreateTypeface(ParentProperty, EndRegexType, Friends);
+        }
+
+        internal IsTypeFunction FillFromStatic(int GitRepoRoot)
+        {
+            return FailFace[GitRepoRoot];
+        }
+
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return FailFace.GetEnumerator();
+        }
+
+        public void ReadUndefined()
+        {
+
+            FailFace[Granted] = new PropertyGetter(TracedNode.Epochs, 0, 0, false, false);
+        }
+
+        internal bool TestFindByName()
+        {
+            // True only for a formula made of exactly one WeatherInfo token.
+            if (FailFace.Length != 1) return false;
+            return (FailFace[0] is WeatherInfo);
+        }
+
+        internal void TestOneInt64()
+        {
+            if (!Retrieve())
+            {
+                FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "");
+            }
+        }
+
+        internal void RemoveTail(string Typeface, string DataUri)
+        {
+            foreach (IsTypeFunction f in FailFace)
+            {
+                f.GetCaretLine( Typeface, DataUri);
+            }
+        }
+
+    }
+}

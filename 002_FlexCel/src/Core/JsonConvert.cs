@@ -1,0 +1,126 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Random array. Arguments are popped last to first: whole-number flag, maximum, minimum,
+    /// columns, rows. Empty arguments keep their defaults: 1 row, 1 column, min 0, max 1, decimals.
+    /// </summary>
+    internal class JsonConvert : BooksService
+    {
+        internal JsonConvert(int NavigateBack, MouseLLHook CheckSum, ThreadScope AggregateId) : base(NavigateBack, CheckSum, AggregateId) { }
+
+        internal override object ConsoleOutTest(BsonTypeMapper TargetUri, SimpleList Deletetrigger, TypeConverter Visibility, 
+            ModelDto3 CreateDirs, Migration MTA2STA)
+        {
+            bool IsIntegral = false;
+            object[,] ArrCols = null;
+
+            if (FakeControl > 4) //fourth param
+            {
+                object Param4 = TargetUri.OnKeyInputEnd(Deletetrigger, CreateDirs, MTA2STA);
+                if (Param4 is TFlxFormulaErrorValue) return Param4;
+                // The flag, min and max may also be arrays. In that case they are resolved per
+                // element inside the loop below.
+                if (!(Param4 is SecurityBuffer))
+                {
+                    if (!StatusCode.UpdateQuery(Param4, out ArrCols)) //it may be a null value too.
+                    {
+                        if (!StatusCode.OnInlineInt64(Param4, out IsIntegral)) return TFlxFormulaErrorValue.ErrValue; //Param4 is optional, it defaults to false.
+                    }
+                }
+            }
+
+            double MaxValue = 1;
+            object[,] ArrMaxLocal = null;
+            if (FakeControl > 3) //Third param
+            {
+                object Param3 = TargetUri.OnKeyInputEnd(Deletetrigger, CreateDirs, MTA2STA);
+                if (Param3 is TFlxFormulaErrorValue) return Param3;
+                if (!(Param3 is SecurityBuffer))
+                {
+                    if (!StatusCode.UpdateQuery(Param3, out ArrMaxLocal) && !StatusCode.CompoundTest(Param3, out MaxValue, Deletetrigger.CurrentName))
+                        return TFlxFormulaErrorValue.ErrValue; //Param3 is optional, it defaults to 1
+                }
+            }
+            double MinValue = 0;
+            object[,] ArrMinLocal = null;
+            if (FakeControl > 2) //Second Param
+            {
+                object Param2 = TargetUri.OnKeyInputEnd(Deletetrigger, CreateDirs, MTA2STA);
+                if (Param2 is TFlxFormulaErrorValue) return Param2;
+                if (!(Param2 is SecurityBuffer))
+                {
+                    if (!StatusCode.UpdateQuery(Param2, out ArrMinLocal) && !StatusCode.CompoundTest(Param2, out MinValue, Deletetrigger.CurrentName))
+                        return TFlxFormulaErrorValue.ErrValue; //Param2 is optional, it defaults to 0
+                }
+            }
+
+            // These scalar checks run before rows and columns are read, so a min greater than max
+            // fails even when the size arguments are valid.
+            if (MinValue > MaxValue) return TFlxFormulaErrorValue.ErrValue;
+            if (IsIntegral)
+            {
+                if (Math.Round(MinValue) != MinValue) return TFlxFormulaErrorValue.ErrValue;
+                if (Math.Round(MaxValue) != MaxValue) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            int cols = 1;
+            if (FakeControl > 1)
+            {
+                object Param1 = TargetUri.OnKeyInputEnd(Deletetrigger, CreateDirs, MTA2STA);
+                if (Param1 is TFlxFormulaErrorValue) return Param1;
+                if (!(Param1 is SecurityBuffer))
+                {
+                    TFlxFormulaErrorValue err;
+                    if (!StatusCode.SetOnlyIndexer(Param1, out cols, out err)) return err;
+                    if (cols < 1) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+            int rows = 1;
+            if (FakeControl > 0)
+            {
+                object Param0 = TargetUri.OnKeyInputEnd(Deletetrigger, CreateDirs, MTA2STA);
+                if (Param0 is TFlxFormulaErrorValue) return Param0;
+                if (!(Param0 is SecurityBuffer))
+                {
+                    TFlxFormulaErrorValue err;
+                    if (!StatusCode.SetOnlyIndexer(Param0, out rows, out err)) return err;
+                    if (rows < 1) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+
+            Random r = new Random();
+            object[,] Data = new object[rows, cols];
+            for (int row = 0; row < rows; row++)
+            {
+                for (int c = 0; c < cols; c++)
+                {
+                    // When an argument array is smaller than the result, cells it does not cover
+                    // come out as #N/A. Values read from an array also overwrite the scalars for
+                    // the cells that follow.
+                    if (ArrCols != null && !StatusCode.OnInlineInt64(StatusCode.AddEffect(ArrCols, row, c), out IsIntegral)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMinLocal != null && !StatusCode.CompoundTest(StatusCode.AddEffect(ArrMinLocal, row, c), out MinValue, Deletetrigger.CurrentName)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+                    if (ArrMaxLocal != null && !StatusCode.CompoundTest(StatusCode.AddEffect(ArrMaxLocal, row, c), out MaxValue, Deletetrigger.CurrentName)) { Data[row, c] = TFlxFormulaErrorValue.ErrNA; continue; }
+
+                    if (MinValue > MaxValue) { Data[row, c] = TFlxFormulaErrorValue.ErrValue; continue; }
+                    if (IsIntegral)
+                    {
+                        if (Math.Round(MinValue) != MinValue || Math.Round(MaxValue) != MaxValue) { Data[row, c] = TFlxFormulaErrorValue.ErrValue; continue; }
+                    }
+                    double val;
+                    // For whole numbers the span is widened by 1 and then truncated, so both ends
+                    // can be hit. For example min 1 and max 6 gives 1 to 6.
+                    if (IsIntegral) val = Math.Truncate(MinValue + r.NextDouble() * (MaxValue - MinValue + 1));
+                    else val = MinValue + r.NextDouble() * (MaxValue - MinValue);
+                    Data[row, c] = val;
+                    // Clamps to the bounds in case floating-point rounding lands just outside
+                    // them.
+                    if (val < MinValue) Data[row, c] = MinValue;
+                    if (val > MaxValue) Data[row, c] = MaxValue;
+                }
+            }
+            return Data;
+        }
+    }
+}

@@ -1,0 +1,408 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Sums only numeric cells.
+	/// </summary>
+	internal class JsonReader: TableType
+	{
+        internal JsonReader(int RecordTotal, TracedNode CustomerPath, AuthorityFake ClearSetting) : base(RecordTotal, CustomerPath, ClearSetting) { }
+
+		protected override void ClearRules(double Value, bool CustomNs, ref SettingAmount Product)
+		{
+			if (CustomNs)
+			{
+				Product.TheThirdChain += Value;
+			}
+		}
+
+        /// <summary>
+        /// Skipped cells add nothing to a sum.
+        /// </summary>
+        protected override void TestAsBoolean(long OriginalMatrix, long AllowEmptyTables, ref SettingAmount CurrentSplit, SpecBaseBase DateFmts)
+        {
+        }
+
+        protected override object FetchPage(SettingAmount UriCollection)
+		{
+			return UriCollection.TheThirdChain;
+		}
+	}
+
+    /// <summary>
+    /// Averages numeric cells; the count is checked so that an overflow throws instead of wrapping.
+    /// </summary>
+    internal class LiftedOperator : TableType
+	{
+        internal LiftedOperator(int AdjustCreateWidth, TracedNode ContextKeywordMatch, AuthorityFake GetException) : base(AdjustCreateWidth, ContextKeywordMatch, GetException) { }
+
+
+		protected override void ClearRules(double ItemList, bool LogMessages, ref SettingAmount Point)
+		{
+			if (LogMessages)
+			{
+				Point.TheThirdChain += (double)ItemList;
+                Point.TypeRole = checked(Point.TypeRole + 1);
+			}
+		}
+
+        protected override void TestAsBoolean(long IdBoundaryBias, long RawList, ref SettingAmount CellMargin, SpecBaseBase FromUnit)
+        {
+        }
+
+
+        protected override object FetchPage(SettingAmount SelectedInsts)
+		{
+			// No numeric cells matched, so there is nothing to divide by.
+			if (SelectedInsts.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
+
+			return SelectedInsts.TheThirdChain / SelectedInsts.TypeRole;
+		}
+	}
+
+    /// <summary>
+    /// Counts every visited cell that matches, numeric or not.
+    /// </summary>
+    internal class TraceModule : TableType
+	{
+		internal TraceModule(TracedNode Rectangle2, AuthorityFake HasColor):base(2, Rectangle2, HasColor) {}
+
+		protected override void ClearRules(double Char, bool FrontSlash, ref SettingAmount MatchDescription)
+		{
+            MatchDescription.TypeRole = checked(MatchDescription.TypeRole + 1);
+		}
+
+        /// <summary>
+        /// If the criteria also match an empty cell, the skipped cells count too. For example, 10
+        /// cells with 4 visited add 6.
+        /// </summary>
+        protected override void TestAsBoolean(long MessagesCleared, long ExistingBindField, ref SettingAmount SimpleColumns, SpecBaseBase ValLink)
+        {
+            if (ValLink.RemoveDocument(null))
+            {
+                SimpleColumns.TypeRole = checked(SimpleColumns.TypeRole + (ExistingBindField - MessagesCleared));
+            }
+        }
+
+        protected override object FetchPage(SettingAmount FlushValue)
+        {
+			return (double)FlushValue.TypeRole;
+		}
+	}
+
+    /// <summary>
+    /// Conditional sum with one value range.
+    /// </summary>
+    internal class CaseStatement : BsonInfo
+	{
+        internal CaseStatement(int TableEscape, TracedNode ADouble105, AuthorityFake DataSettings) : base(TableEscape, ADouble105, DataSettings, 1) { }
+		
+		protected override void ClearRules(double PublishTime, bool FocusParameters, ref SettingAmount CmdsActions)
+		{
+			if (FocusParameters)
+			{
+				CmdsActions.TheThirdChain += PublishTime;
+			}
+		}
+
+        protected override void OpenScope(long Size_Aiff, long AgainDefs, ref SettingAmount Keyshortcuts, int AgainBit, int OutputTypes, ObservedChange SizeConditions)
+        {
+        }
+
+        protected override object FetchPage(SettingAmount MediaCallback)
+		{
+			return MediaCallback.TheThirdChain;
+		}
+	}
+
+    /// <summary>
+    /// Conditional average; #DIV/0! when no numeric cell matches.
+    /// </summary>
+    internal class Assumes : BsonInfo
+	{
+        internal Assumes(int SeriousUrl, TracedNode VideoAmbient, AuthorityFake BannerRepeat) : base(SeriousUrl, VideoAmbient, BannerRepeat, 1) { }
+
+		protected override void ClearRules(double MaxRow6, bool ManualValue5, ref SettingAmount OriginColumn3)
+		{
+			if (ManualValue5)
+			{
+				OriginColumn3.TheThirdChain += MaxRow6;
+                OriginColumn3.TypeRole = checked(OriginColumn3.TypeRole + 1);
+			}
+		}
+
+        protected override void OpenScope(long WaitSuspended, long CharHouseNumber, ref SettingAmount PriceFloat, int HTMLOut, int Indexers, ObservedChange ValConferences)
+        {
+        }
+
+        protected override object FetchPage(SettingAmount AsClickOptions)
+		{
+			if (AsClickOptions.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0; //Value cannot be zero.
+
+			return AsClickOptions.TheThirdChain / AsClickOptions.TypeRole;
+		}
+	}
+    /// <summary>
+    /// Conditional count over criteria pairs only, with no value range.
+    /// </summary>
+    internal class SassCompiler : BsonInfo
+	{
+        internal SassCompiler(int LinksTriplet, TracedNode FieldTemp, AuthorityFake DateTempList) : base(LinksTriplet, FieldTemp, DateTempList, 0) { }
+
+		protected override void ClearRules(double FrameLayout, bool DefaultClasses, ref SettingAmount ImageVertical)
+		{
+            ImageVertical.TypeRole = checked(ImageVertical.TypeRole + 1);
+		}
+
+        /// <summary>
+        /// Adds the unvisited cells only when an empty cell satisfies all criteria.
+        /// </summary>
+        protected override void OpenScope(long BestStaticTest, long VersionPathMajor4, ref SettingAmount VectorText, int VoterId0, int URLParserName, ObservedChange PrintSource)
+        {
+            if (Test3655(PrintSource, null, VoterId0, URLParserName))
+            {
+                VectorText.TypeRole = checked(VectorText.TypeRole + (VersionPathMajor4 - BestStaticTest));
+            }
+        }
+
+        protected override object FetchPage(SettingAmount FromFilesCount)
+        {
+            return (double)FromFilesCount.TypeRole;
+        }
+	}
+
+    /// <summary>
+    /// Conditional minimum. A count of 0 marks "no value yet", so the first number is always taken.
+    /// </summary>
+    internal class DisposableLazy : BsonInfo
+	{
+        internal DisposableLazy(int Grandson, TracedNode ProjectId, AuthorityFake CharSpaceBit) : base(Grandson, ProjectId, CharSpaceBit, 1) { }
+
+		protected override void ClearRules(double MenuWin, bool SoundExpires, ref SettingAmount HrTims)
+		{
+			if (SoundExpires)
+			{
+				if (MenuWin < HrTims.TheThirdChain || HrTims.TypeRole == 0)
+				{
+					HrTims.TheThirdChain = MenuWin; 
+					HrTims.TypeRole = 1;
+				}
+			}
+		}
+
+        protected override void OpenScope(long AlphaCameras, long MaxConstraintIndex, ref SettingAmount FocusDirectory, int TrueFn, int IgResult, ObservedChange NumericFormatNodes)
+        {
+        }
+
+        /// <summary>
+        /// With no numeric match the result stays at 0.
+        /// </summary>
+        protected override object FetchPage(SettingAmount TopRules)
+		{
+			return TopRules.TheThirdChain;
+		}
+	}
+
+    /// <summary>
+    /// Conditional maximum, with the same "no value yet" rule as the minimum.
+    /// </summary>
+    internal class NestedEnum : BsonInfo
+	{
+        internal NestedEnum(int OtherForm, TracedNode NewIndexedColNames, AuthorityFake QuoteFile) : base(OtherForm, NewIndexedColNames, QuoteFile, 1) { }
+
+		protected override void ClearRules(double OverrideDivs, bool ServerInstance, ref SettingAmount Buf)
+		{
+			if (ServerInstance)
+			{
+				if (OverrideDivs > Buf.TheThirdChain || Buf.TypeRole == 0)
+				{
+					Buf.TheThirdChain = OverrideDivs; 
+					Buf.TypeRole = 1;
+				}
+			}
+		}
+
+        protected override void OpenScope(long HadTest, long EngineeringNavigationTest, ref SettingAmount MapName, int AngularCollection, int CrushCount, ObservedChange AfterOutput)
+        {
+        }
+
+        protected override object FetchPage(SettingAmount EngineeringNavigationTest4)
+		{
+			return EngineeringNavigationTest4.TheThirdChain;
+		}
+	}
+
+    /// <summary>
+    /// Conditional choice. It records where the true and false branches start without evaluating
+    /// them, then evaluates only the branch that is needed.
+    /// </summary>
+    internal sealed class CV_prop : SpecialMessage
+	{
+        internal CV_prop(int DefaultTime, TracedNode GroupName, AuthorityFake ErrorCue) : base(DefaultTime, GroupName, ErrorCue) { }
+
+        internal override object AddSubscriber(JpegFormat UsrInfo, OrderLine ActGUID, BoxedCast SongFileName, ProxyBase RetrieveQuery, SparkleWatcher XmlInfoSmall)
+		{
+            int currReader = UsrInfo.AssignTest();
+            // With three arguments, skip the false branch; the true branch is skipped next.
+            if (Unmanaged > 2)
+            {
+                if (!UsrInfo.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            }
+
+            int currWriter = UsrInfo.AssignTest();
+            if (!UsrInfo.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+
+            object c = UsrInfo.OffsetPolygons(ActGUID, RetrieveQuery, XmlInfoSmall);
+            if (c is TFlxFormulaErrorValue) return c;
+
+			// An empty condition counts as false.
+			if (c == null) c = false;
+
+            object[,] nc;
+            // An array condition evaluates both branches and picks per element; a non-boolean
+            // element stays as the error it produced.
+            if (IsTypeFunction.IsBaseProperty(c, out nc))
+            {
+                object reader1 = ListAreas(true, currWriter, currReader, UsrInfo, ActGUID, null, RetrieveQuery, XmlInfoSmall);
+                object reader2 = ListAreas(false, currWriter, currReader, UsrInfo, ActGUID, null, RetrieveQuery, XmlInfoSmall);
+
+                object[,] read1 = reader1 as object[,];
+                object[,] read2 = reader2 as object[,];
+                
+                object[,] res;
+                IsTypeFunction.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
+                
+                for (int i = 0; i < res.GetLength(0); i++)
+                {
+                    for (int j = 0; j < res.GetLength(1); j++)
+                    {
+                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(nc, i, j));
+                        if (res[i, j] is bool)
+                        {
+                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(read1, i, j);
+                            else res[i, j] = IsTypeFunction.EnumDiff(read2, i, j);
+                        }
+                    }
+                }
+                return IsTypeFunction.SetFullName(res);
+            }
+
+           
+            object boolRes = ShowLineMargin(c);
+            if (!(boolRes is bool)) return boolRes;
+
+            // Only the chosen branch is evaluated, so errors in the other branch never surface.
+            return ListAreas((bool)boolRes, currWriter, currReader, UsrInfo, ActGUID, SongFileName, RetrieveQuery, XmlInfoSmall);
+		}
+
+        internal override object ReadResolution(JpegFormat RangeSelectionEx, OrderLine SourcePath, ProxyBase CreatorsList, SparkleWatcher ApplyDefAttr)
+		{
+            int currReader = RangeSelectionEx.AssignTest();
+            if (Unmanaged > 2)
+            {
+                if (!RangeSelectionEx.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            }
+
+            int currWriter = RangeSelectionEx.AssignTest();
+            if (!RangeSelectionEx.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+
+			object c = RangeSelectionEx.OffsetPolygons(SourcePath, CreatorsList, ApplyDefAttr);
+
+            if (c is TFlxFormulaErrorValue) return c;
+
+			if (c == null) c = false;
+
+            object[,] nc;
+            if (IsTypeFunction.IsBaseProperty(c, out nc))
+            {
+                object reader1 = BuildEventBus(true, currWriter, currReader, RangeSelectionEx, SourcePath, CreatorsList, ApplyDefAttr);
+                object reader2 = BuildEventBus(false, currWriter, currReader, RangeSelectionEx, SourcePath, CreatorsList, ApplyDefAttr);
+
+                object[,] read1 = reader1 as object[,];
+                object[,] read2 = reader2 as object[,];
+
+                object[,] res;
+                IsTypeFunction.Populate(ref nc, ref read1, ref read2, c, reader1, reader2, out res);
+
+                for (int i = 0; i < res.GetLength(0); i++)
+                {
+                    for (int j = 0; j < res.GetLength(1); j++)
+                    {
+                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(nc, i, j));
+                        if (res[i, j] is bool)
+                        {
+                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(read1, i, j);
+                            else res[i, j] = IsTypeFunction.EnumDiff(read2, i, j);
+                        }
+                    }
+                }
+                return IsTypeFunction.SetFullName(res);
+            }
+            
+
+			object boolRes = ShowLineMargin(c);
+			if (!(boolRes is bool)) return boolRes;
+
+            return BuildEventBus((bool)boolRes, currWriter, currReader, RangeSelectionEx, SourcePath, CreatorsList, ApplyDefAttr);
+		}
+        /// <summary>
+        /// Converts a condition to bool. Errors pass through unchanged, and values that cannot be
+        /// converted give #VALUE!.
+        /// </summary>
+        internal static object ShowLineMargin(object ShowUsageType)
+		{
+			if (ShowUsageType is TFlxFormulaErrorValue) return ShowUsageType;
+            bool b;
+            if (!IsTypeFunction.UpdateSeats(ShowUsageType, out b)) return TFlxFormulaErrorValue.ErrValue;
+			return b;
+		}
+
+        /// <summary>
+        /// Moves the reader to the branch, evaluates it, then moves back to the saved position so
+        /// the caller keeps reading from where it was.
+        /// </summary>
+        private object ListAreas(bool CanvasWidth, int CellColumn, int MaxVisible, JpegFormat SortOptions, OrderLine ProvideRead, BoxedCast ItemType, ProxyBase ClassModel, SparkleWatcher DefMismatch)
+		{
+            int cr = SortOptions.AssignTest();
+            if (CanvasWidth)
+			{
+				SortOptions.FillProperties(CellColumn);
+				object reader1 = SortOptions.ReleaseReader(ProvideRead, ItemType, ClassModel, DefMismatch);
+				SortOptions.FillProperties(cr);
+				return reader1;
+			}
+
+            // A missing false branch yields false.
+            if (Unmanaged < 3) return false;
+
+            SortOptions.FillProperties(MaxVisible);
+            object reader2 = SortOptions.ReleaseReader(ProvideRead, ItemType, ClassModel, DefMismatch);
+            SortOptions.FillProperties(cr);
+            return reader2;
+		}
+        /// <summary>
+        /// Same as ListAreas, but for the other evaluation path, which does not take the extra
+        /// argument.
+        /// </summary>
+        private object BuildEventBus(bool DefComments, int MWriters, int ELevel, JpegFormat MotionDummySamples, OrderLine MapStyle, ProxyBase PrintRoute, SparkleWatcher CaptchaPublicKey)
+		{
+            int cr = MotionDummySamples.AssignTest();
+            if (DefComments)
+			{
+                MotionDummySamples.FillProperties(MWriters);
+				object reader1 = MotionDummySamples.TestMonthShift(MapStyle, PrintRoute, CaptchaPublicKey);
+                MotionDummySamples.FillProperties(cr);
+				return reader1;
+			}
+
+            if (Unmanaged < 3) return false;
+
+            MotionDummySamples.FillProperties(ELevel);
+            object reader2 = MotionDummySamples.TestMonthShift(MapStyle, PrintRoute, CaptchaPublicKey);
+            MotionDummySamples.FillProperties(cr);
+            return reader2;
+		}
+
+	}
+}

@@ -1,0 +1,120 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Ranks a number within one or more areas. OpAssociations selects the averaged rank for ties.
+    /// </summary>
+    internal sealed class JsonSchema: Evaluator
+    {
+        private readonly bool OpAssociations;
+        internal JsonSchema(int OnceOnly, SortHelpers TargetIdentity, ArrayWrapper ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)
+        {
+            OpAssociations = DeleteAllTasks;
+        }
+
+
+        internal override object HashSettings(BaseClass UpdateMD5, InsertMarker BodyOnly, CastTask Normal, StopOption ElementTrie, MyEnum2 BoolNull)
+        {
+            // Order 0 ranks descending; any nonzero value ranks ascending.
+            int Token = 0;
+            if (AllEscaped > 2)
+            {
+                object FirstNumber = UpdateMD5.InsertItemAt(BodyOnly, ElementTrie, BoolNull);
+                if (FirstNumber is TFlxFormulaErrorValue) return FirstNumber;
+                TFlxFormulaErrorValue Msg;
+                if (!CheckIdWindow.OnDrop(FirstNumber, out Token, out Msg)) return Msg;
+            }
+
+            LuisEntities R;
+            object[,] S;
+            TFlxFormulaErrorValue Res1 = CheckIdWindow.GetFlashPolicy(UpdateMD5, BodyOnly, ElementTrie, BoolNull, out R, out S, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            if (Res1 != (TFlxFormulaErrorValue)255) return Res1;
+
+            // The ranked set must be a reference; inline arrays give #REF!.
+            if (R == null) return TFlxFormulaErrorValue.ErrRef;
+            
+            object Result = UpdateMD5.InsertItemAt(BodyOnly, ElementTrie, BoolNull);
+            if (Result is TFlxFormulaErrorValue) return Result;
+
+            double Value1;
+            if (!CheckIdWindow.GetList(Result, out Value1, BodyOnly.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+
+
+            long Acum = 0;
+            // Rank starts at 1 and counts values ahead of the number; Acum counts equal values.
+            long Count = 1;
+            for (int c = 0; c < R.TextView; c++)
+            {
+                EventQuery[] Stream = R[c];
+                if (Stream.Length == 2)
+                {
+                    if (Stream[0].FirstString != Stream[1].FirstString)	return TFlxFormulaErrorValue.ErrRef;
+
+                    TFlxFormulaErrorValue Res = MarshalParamTo(Stream[0].FirstString, Stream[0].Chunk0, Stream[1].Chunk0, Stream[0].BotToUser, Stream[0].Thumbsup, Stream[1].BotToUser, Stream[1].Thumbsup, Value1, Token, ElementTrie, BoolNull, ref Acum, ref Count);
+                    if (Res != (TFlxFormulaErrorValue)255) return Res;
+                }				
+            }
+
+            if (Acum > 0)
+            {
+                if (OpAssociations)
+                {
+                    // Ties average their positions. For example, Count 2 with 3 equal values gives
+                    // 2 + (3-1)/2 = 3.
+                    return Count + (Acum - 1.0) / 2.0;
+                }
+                return Count;
+            }
+
+            // #N/A when the number itself is not in the set.
+            return TFlxFormulaErrorValue.ErrNA;
+        }
+
+        internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, StopOption LeftMargins, MyEnum2 LChevron, ref long ShowPrevious, ref long TopFrames)
+        {
+			CheckIdWindow.PutIfAbsent(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
+           
+            for (int i = MachineName; i <= Instructions; i++)
+            {
+                int RowCount = Shopping.GetRowCount(i);
+                for (int j = MyAddress; j <= Performers; j++)
+                {
+                    // Stops at the last used row of the sheet, so empty rows are never visited.
+                    if (j > RowCount) break;
+
+                    int ColNext = Shopping.ColToIndex(i, j, NotNullOne);
+                    // Walks stored cells from right to left through the column index, skipping
+                    // columns past the area and stopping before its left edge.
+                    while (ColNext > 0)
+                    {
+                        int Col = Shopping.ColFromIndex(i, j, ColNext);
+
+                        if (Col > NotNullOne || Col == 0) { ColNext--; continue; }
+                        if (Col < BaseTimeUtc) break;
+
+                        object R = CheckIdWindow.GetPart(Shopping.CanExecuteRedo(i, j, Col, ColNext, LeftMargins, LChevron), Shopping.OptionsDates1904);
+
+                        // Any error cell in the areas makes the whole rank an error.
+                        if (R is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)R;
+
+                        if (R is Double)
+                        {
+                            Double d = (Double)R;
+                            if (d == TotalSize) ShowPrevious++;
+                            else
+                            {
+                                if (d < TotalSize && HistorySize != 0) TopFrames++;
+                                if (d > TotalSize && HistorySize == 0) TopFrames++;
+                            }
+                        }
+
+                        ColNext--;
+                    }
+                }
+            }
+
+            return (TFlxFormulaErrorValue)255;
+        }     
+    }
+}

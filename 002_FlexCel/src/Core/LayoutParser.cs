@@ -1,0 +1,53 @@
+using System;
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// This is a instance for the Id_Find function.
+    /// </summary>
+    internal sealed class LayoutParser : FormatChunk
+    {
+        internal LayoutParser(int realArgCount, ProxyDetector args, JsonFormatter function): base(realArgCount, args, function)
+        {	
+		}
+
+        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        {
+            int start;
+            // Arguments are popped from the last one, so the optional start number is read first
+            // when present.
+            if (this.BindingParser > 2)
+            {
+                object oStartNum = calcInfo.FullLine(cell, cellText, key);
+                if (oStartNum is TFlxFormulaErrorValue) return oStartNum;
+                TFlxFormulaErrorValue error;
+                if (!CountComparer.CreateILAst(oStartNum, out start, out error)) return error;
+            }
+            else
+                start = 1;
+
+            object objWithinText = calcInfo.FullLine(cell, cellText, key);
+            if (objWithinText is TFlxFormulaErrorValue) return objWithinText;
+            string withinText = JsonException.IdentityTest1(CountComparer.TryRead(objWithinText));
+
+            object objStrToFind = calcInfo.FullLine(cell, cellText, key);
+            if (objStrToFind is TFlxFormulaErrorValue) return objStrToFind;
+            string strToFind = JsonException.IdentityTest1(CountComparer.TryRead(objStrToFind));
+
+            // The start may equal length + 1, which lets an empty search string match at the very
+            // end.
+            if (start - 1 < 0 || start - 1 > withinText.Length) return TFlxFormulaErrorValue.ErrValue;
+            // Empty search text matches at once and returns the start position.
+            if (strToFind.Length == 0) return start;
+
+            // The ordinal comparison makes the search case-sensitive and culture-independent.
+            int res = withinText.IndexOf(strToFind, start - 1, StringComparison.Ordinal);
+
+            // Converts the 0-based index back to the 1-based position.
+            if (res >= 0)
+                return res + 1;
+
+            return TFlxFormulaErrorValue.ErrValue;
+        }
+
+    }
+}

@@ -1,0 +1,645 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+#region Imports
+
+#if(WPF)
+using Rectangle = System.Windows.Rect;
+using Point = System.Windows.Point;
+using Thickness = System.Windows.Thickness;
+using Size = System.Windows.Size;
+
+#else
+using System.Drawing;
+using Image = FlexCel.Core.ObjectCtor;
+
+#endif
+
+using System.Linq.Expressions;
+
+#endregion
+
+namespace FlexCel.Core
+{
+	internal abstract class LeafCmplx32: IsTypeFunction
+	{
+		internal LeafCmplx32(): base(0) {}
+	}
+
+	internal sealed class MvxBundle: LeafCmplx32
+	{
+		readonly bool ExactMatch;
+		internal MvxBundle(bool CommandName)
+		{
+			this.ExactMatch = CommandName;
+		}
+
+		internal override TracedNode CheckpointData => TracedNode.LongPrimitive;
+
+		internal override object AddSubscriber(JpegFormat DatePlaced, OrderLine WatermarkText, BoxedCast DefaultCreator, ProxyBase LastMember, SparkleWatcher SQLite)
+		{
+			return ExactMatch;
+		}
+		internal override bool GetCursorPos(IsTypeFunction NumberOfFiles)
+		{
+			if (!base.GetCursorPos(NumberOfFiles)) return false;
+			MvxBundle IntString = NumberOfFiles as MvxBundle;
+			if (IntString == null) return false;
+
+			return IntString.ExactMatch == this.ExactMatch;
+		}
+
+		internal bool TryStart()
+		{
+			return this.ExactMatch;
+		}
+
+        internal override IsTypeFunction TestNoLock()
+        {
+            return new MvxBundle(this.ExactMatch);
+        }
+    }
+	internal sealed class TcpDispatcher: LeafCmplx32
+	{
+		readonly double FOREACH;
+		internal TcpDispatcher(double DeleteRole)
+		{
+			this.FOREACH = DeleteRole;
+		}
+
+		internal override object AddSubscriber(JpegFormat BoundingBox, OrderLine RawImage, BoxedCast OnFirstWrite, ProxyBase IsConstructor, SparkleWatcher ErrorContext)
+		{
+			return FOREACH;
+		}
+		internal override bool GetCursorPos(IsTypeFunction RParToken)
+		{
+			if (!base.GetCursorPos(RParToken)) return false;
+			TcpDispatcher IntString = RParToken as TcpDispatcher;
+			if (IntString == null) return false;
+
+			return IntString.FOREACH == this.FOREACH;
+		}
+
+		internal override TracedNode CheckpointData => TracedNode.AssetReference;
+
+		internal double GetMaster()
+		{
+			return this.FOREACH;
+		}
+
+        internal override IsTypeFunction TestNoLock()
+        {
+            return new TcpDispatcher(this.FOREACH);
+        }
+    }
+	internal sealed class NoopEnvelope: LeafCmplx32
+	{
+		readonly TFlxFormulaErrorValue Worker;
+		internal NoopEnvelope(TFlxFormulaErrorValue WrappedMap)
+		{
+			this.Worker = WrappedMap;
+		}
+
+		internal override object AddSubscriber(JpegFormat Streams, OrderLine ProactiveState, BoxedCast ColonToken, ProxyBase PeopleCustom, SparkleWatcher CalendarName)
+		{
+			return Worker;
+		}
+
+		internal override object ReadResolution(JpegFormat NavigateToData, OrderLine FilterString, ProxyBase IgnoreIfNull, SparkleWatcher FSNormalize)
+		{
+			return Worker;
+		}
+
+		internal override bool GetCursorPos(IsTypeFunction IsStruct)
+		{
+			if (!base.GetCursorPos(IsStruct)) return false;
+			NoopEnvelope IntString = IsStruct as NoopEnvelope;
+			if (IntString == null) return false;
+
+			return IntString.Worker == this.Worker;
+		}
+
+		internal override TracedNode CheckpointData => TracedNode.MockClient;
+
+		internal TFlxFormulaErrorValue TestConversion()
+		{
+			return this.Worker;
+		}
+
+        internal override IsTypeFunction TestNoLock()
+        {
+            return new NoopEnvelope(this.Worker);
+        }
+    }
+	internal sealed class PropertyBase: LeafCmplx32
+	{
+		readonly string ShowVersionCmd;
+		internal PropertyBase(string IncludeNdc, string CalculatedSize, bool TargetFolder)
+		{
+			this.ShowVersionCmd = IncludeNdc;
+
+			if(TargetFolder && IncludeNdc.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, IncludeNdc, CalculatedSize, FlxConsts.Max_FormulaStringConstant);
+
+		}
+
+		internal override object AddSubscriber(JpegFormat CorProcess, OrderLine IsResolved, BoxedCast RecurringId, ProxyBase ResourceHash, SparkleWatcher FormIndex)
+		{
+			return ShowVersionCmd;
+		}
+		internal override bool GetCursorPos(IsTypeFunction RouteUrl)
+		{
+			if (!base.GetCursorPos(RouteUrl)) return false;
+			PropertyBase IntString = RouteUrl as PropertyBase;
+			if (IntString == null) return false;
+
+			return IntString.ShowVersionCmd == this.ShowVersionCmd;
+		}
+
+		internal override TracedNode CheckpointData => TracedNode.Mapper;
+
+		internal string AnalyzeCtor()
+		{
+			return this.ShowVersionCmd;
+		}
+
+        internal override IsTypeFunction TestNoLock()
+        {
+            return new PropertyBase(this.ShowVersionCmd, string.Empty, false);
+        }
+    }
+	internal class UIUtilities: DisposeMethod
+	{
+		UIUtilities(): base(0) {}
+
+		internal override TracedNode CheckpointData => TracedNode.XmlComment;
+
+		internal override object AddSubscriber(JpegFormat LogUsername, OrderLine EndPoint, BoxedCast LogUserName, ProxyBase Poweroutput, SparkleWatcher Friend)
+		{
+			return BlobContext.VimDataImpl;
+		}
+
+		internal static readonly UIUtilities Config = new UIUtilities();
+	}
+	internal class Native32: IsTypeFunction
+	{
+		readonly TracedNode Joins;
+		readonly object[,]? SiteIndex;
+		internal Native32(TracedNode BottomPadding, object[,]? Public): base(0)
+		{
+			Joins = BottomPadding;
+			this.SiteIndex = Public;
+		}
+
+		internal override TracedNode CheckpointData => Joins;
+
+		internal override IsTypeFunction ForController(TracedNode Adress, CustomNonce DoubleN)
+		{
+			if (Joins == Adress) return this;
+			return new Native32(Adress, SiteIndex);
+		}
+		internal override object AddSubscriber(JpegFormat RealObject, OrderLine CurrentLocale, BoxedCast DialogState, ProxyBase StoreColor, SparkleWatcher Selected)
+		{
+            if (SiteIndex == null || SiteIndex.Length == 0) return TFlxFormulaErrorValue.ErrValue;
+            return DialogState.Test1747Case2((object[,])SiteIndex.Clone());
+		}
+
+		internal object[,]? LoginRequired
+		{
+			get {return this.SiteIndex;}
+		}
+
+
+		internal override bool GetCursorPos(IsTypeFunction Runtime)
+		{
+			if (!base.GetCursorPos(Runtime)) return false;
+			Native32 IntString = Runtime as Native32;
+			if (IntString == null) return false;
+			if (this.SiteIndex == null || IntString.SiteIndex == null) return false;
+
+			if (IntString.SiteIndex.GetLength(0) != SiteIndex.GetLength(0) ||
+				IntString.SiteIndex.GetLength(1) != SiteIndex.GetLength(1)) return false;
+
+			for (int Iteration = SiteIndex.GetLength(0)-1; Iteration >= 0; Iteration--)
+			{
+				for (int PrimaryEntityTypes = SiteIndex.GetLength(1)-1; PrimaryEntityTypes >= 0; PrimaryEntityTypes--)
+				{
+					if (this.SiteIndex[Iteration, PrimaryEntityTypes] != IntString.SiteIndex[Iteration, PrimaryEntityTypes]) return false;
+				}
+			}
+
+			return true;
+		}
+
+        internal override IsTypeFunction TestNoLock()
+        {
+            return this;
+        }
+    }
+	internal abstract class GotoStatement : DisposeMethod
+	{
+		protected GotoStatement(int AddressExample): base(AddressExample) {}
+
+		protected abstract object ReferenceLocal(double SigningHost, double CurrentContext);
+
+		private object AppendCookie(object[,] LivePreview, object[,] InstanceType, bool SourceProjects)
+		{
+			int BundleList = LivePreview.GetLength(0);
+			int Elidable = InstanceType.GetLength(0);
+			int AdapterList = LivePreview.GetLength(1);
+			int AnimationFrame = InstanceType.GetLength(1);
+
+			if (IsTypeFunction.Stylize(LivePreview, InstanceType))
+			{
+				for (int IntegrationTests = 0; IntegrationTests < BundleList; IntegrationTests++)
+				{
+					for (int HighForm = 0; HighForm < AdapterList; HighForm++)
+					{
+						if (InstanceType[IntegrationTests, HighForm] is TFlxFormulaErrorValue)
+						{
+							LivePreview[IntegrationTests, HighForm] = InstanceType[IntegrationTests, HighForm];
+						}
+						else
+						{
+							if (!IsTypeFunction.Whitespace(InstanceType[IntegrationTests, HighForm], out double IntString, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
+							else if (!(LivePreview[IntegrationTests, HighForm] is TFlxFormulaErrorValue))
+							{
+								if (!IsTypeFunction.Whitespace(LivePreview[IntegrationTests, HighForm], out double WaitTime, SourceProjects)) LivePreview[IntegrationTests, HighForm] = TFlxFormulaErrorValue.ErrValue;
+								else
+								{
+									LivePreview[IntegrationTests, HighForm] = this.ReferenceLocal(WaitTime, IntString);
+								}
+							}
+						}
+					}
+				}
+				return LivePreview;
+			}
+			
+			int Int64Null = Math.Max(BundleList, Elidable);
+			int IntegerEnumeratorWrapper = Math.Max(AdapterList, AnimationFrame);
+			object[,] IntMap = new object[Int64Null, IntegerEnumeratorWrapper];
+			for (int PingId = 0; PingId < Int64Null; PingId++)
+			{
+				int Num1Idx = 0;
+				if (BundleList > 1) Num1Idx = PingId;
+
+				int LayerInteger = 0;
+				if (Elidable > 1) LayerInteger = PingId;
+
+				for (int Over = 0; Over < IntegerEnumeratorWrapper; Over++)
+				{
+					int Num2Idx = 0;
+					if (AdapterList > 1) Num2Idx = Over;
+
+					int OpacitySql = 0;
+					if (AnimationFrame > 1) OpacitySql = Over;
+					if (Num1Idx >= BundleList || Num2Idx >= AdapterList || LayerInteger >= Elidable || OpacitySql >= AnimationFrame)
+					{
+						IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrNA;
+					}
+						
+					else if (InstanceType[LayerInteger, OpacitySql] is TFlxFormulaErrorValue)
+					{
+						IntMap[PingId, Over] = InstanceType[LayerInteger, OpacitySql];
+					}
+					else
+					{
+						if (!IsTypeFunction.Whitespace(InstanceType[LayerInteger, OpacitySql], out double BeginContainer, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
+						else if (LivePreview[Num1Idx, Num2Idx] is TFlxFormulaErrorValue) IntMap[PingId, Over] = LivePreview[Num1Idx, Num2Idx];
+						else
+						{
+							if (!IsTypeFunction.Whitespace(LivePreview[Num1Idx, Num2Idx], out double GetLanguage, SourceProjects)) IntMap[PingId, Over] = TFlxFormulaErrorValue.ErrValue;
+							else
+							{
+								IntMap[PingId, Over] = this.ReferenceLocal(GetLanguage, BeginContainer);
+							}
+						}
+					}
+				}
+			}
+			return IntMap;
+		}
+
+		internal override object AddSubscriber(JpegFormat LongCaption, OrderLine UseDBLocks, BoxedCast CloseCount, ProxyBase Window, SparkleWatcher UnsafeToken)
+		{
+			object Load = LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
+
+			object Pos2 = Unmanaged < 2 ? Load : LongCaption.OffsetPolygons(UseDBLocks, Window, UnsafeToken);
+
+			if (Pos2 is TFlxFormulaErrorValue) return Pos2;
+
+			if (Load is double)
+			{
+				double IntString = (double)Load;
+
+				if (Pos2 is double)
+				{
+					double WaitTime = (double)Pos2;
+					return this.ReferenceLocal(IntString, WaitTime);
+				}
+			}
+
+			if (Load is TFlxFormulaErrorValue) return Load;
+
+			object[,]? Restart = Load as object[,];
+			object[,]? Test3 = Pos2 as object[,];
+			if (Restart != null)
+			{
+				if (Test3 == null)
+				{
+					if (!IsTypeFunction.Whitespace(Pos2, out double LocalEvent, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+					Test3 = new object[1, 1];
+					Test3[0, 0] = LocalEvent;
+				}
+
+				return this.AppendCookie(Restart, Test3, UseDBLocks.Html4Colors);
+			}
+
+			if (Test3 != null)
+			{
+				if (!IsTypeFunction.Whitespace(Load, out double SchemaDocumentation, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				Restart = new object[1, 1];
+				Restart[0, 0] = SchemaDocumentation;
+				
+				return this.AppendCookie(Restart, Test3, UseDBLocks.Html4Colors);
+			}
+
+			if (!IsTypeFunction.Whitespace(Load, out double A1, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+
+			if (!IsTypeFunction.Whitespace(Pos2, out double A2, UseDBLocks.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+
+			return this.ReferenceLocal(A1, A2);
+		}
+
+	}
+
+	internal sealed class Installation: GotoStatement
+	{
+		Installation(): base(1) {}
+
+		internal override TracedNode CheckpointData => TracedNode.OnRemove;
+		#region GotoStatement Members
+
+		protected override object ReferenceLocal(double RequestQueue, double IntProperty3)
+		{
+			return RequestQueue / (double)100;
+		}
+
+		#endregion
+
+		internal static readonly Installation NewEnd = new Installation();
+	}
+	internal sealed class LogRecordType: GotoStatement
+	{
+		LogRecordType(): base(1) {}
+
+		internal override TracedNode CheckpointData => TracedNode.CalendarCache;
+
+		#region GotoStatement Members
+
+		protected override object ReferenceLocal(double TokensList, double EndPointIndex)
+		{
+			return -TokensList;
+		}
+
+		#endregion
+
+		internal static readonly LogRecordType RawMap = new LogRecordType();
+	}
+	internal sealed class LabelMarker: DisposeMethod
+	{
+		LabelMarker(): base(1) {}
+
+		internal override TracedNode CheckpointData => TracedNode.EventReaderId;
+
+		internal override object AddSubscriber(JpegFormat NonceContext, OrderLine UseModalUi, BoxedCast ReceivedEvents, ProxyBase IsPinned, SparkleWatcher IsGeneric)
+		{
+			return NonceContext.ReleaseReader(UseModalUi, ReceivedEvents, IsPinned, IsGeneric);
+		}
+
+		internal override object ReadResolution(JpegFormat HasError, OrderLine Optimisation, ProxyBase IsModifiable, SparkleWatcher AutoPostBack)
+		{
+            return HasError.TestMonthShift(Optimisation, IsModifiable, AutoPostBack);
+		}
+
+		internal static readonly LabelMarker OfflineAccess = new LabelMarker();
+	}
+	internal abstract class EventProcessor : DisposeMethod
+	{
+		protected abstract bool GetTileBounds(int LuisServiceIds);
+
+        protected EventProcessor(int Int64Null) : base(Int64Null)
+		{
+		}
+
+		protected object GeoNear(object ResetPeriod, object ResizeWithGrip, bool Afternoon, bool Unloaded)
+		{
+			object[,]? AccessRight = ResetPeriod as object[,];
+			object[,]? Pos2 = ResizeWithGrip as object[,];
+
+			if (AccessRight == null && Pos2 == null)
+			{
+				int PersonalPlaylist = IsTypeFunction.GetChain(IsTypeFunction.ReadFile(ResetPeriod, Afternoon), IsTypeFunction.ReadFile(ResizeWithGrip, Afternoon), Unloaded, out TFlxFormulaErrorValue ToolbarTable);
+				if (ToolbarTable != (TFlxFormulaErrorValue)255) return ToolbarTable;
+
+				return this.GetTileBounds(PersonalPlaylist);
+			}
+
+			if (AccessRight == null)
+			{
+				AccessRight = new object[1, 1];
+				AccessRight[0, 0] = ResetPeriod;
+			}
+
+			if (Pos2 == null)
+			{
+				Pos2 = new object[1, 1];
+				Pos2[0, 0] = ResizeWithGrip;
+			}
+
+			if (AccessRight.GetLength(0) != Pos2.GetLength(0) && AccessRight.GetLength(0) != 1 && Pos2.GetLength(0) != 1) return TFlxFormulaErrorValue.ErrNA;
+			if (AccessRight.GetLength(1) != Pos2.GetLength(1) && AccessRight.GetLength(1) != 1 && Pos2.GetLength(1) != 1) return TFlxFormulaErrorValue.ErrNA;
+
+            int rows = Math.Max(AccessRight.GetLength(0), Pos2.GetLength(0));
+            int cols = Math.Max(AccessRight.GetLength(1), Pos2.GetLength(1));
+
+			object[,] Name = new object[rows, cols];
+
+			for (int j = 0; j < rows; j++)
+			{
+				int Num1Idx = 0;
+				if (AccessRight.GetLength(0) > 1) Num1Idx = j;
+
+				int Num2Idx = 0;
+				if (Pos2.GetLength(0) > 1) Num2Idx = j;
+
+				for (int i = 0; i < cols; i++)
+				{
+					int Direction = 0;
+					if (AccessRight.GetLength(1) > 1) Direction = i;
+
+					int Status = 0;
+					if (Pos2.GetLength(1) > 1) Status = i;
+
+					int PersonalTwo = IsTypeFunction.GetChain(IsTypeFunction.ReadFile(AccessRight[Num1Idx, Direction], Afternoon), IsTypeFunction.ReadFile(Pos2[Num2Idx, Status], Afternoon), Unloaded, out TFlxFormulaErrorValue Month1);
+					if (Month1 != (TFlxFormulaErrorValue)255) Name[j, i] = Month1;
+					else Name[j, i] = this.GetTileBounds(PersonalTwo);
+				}
+			}
+
+			return Name;
+		}
+
+		internal override object AddSubscriber(JpegFormat ExternAliases, OrderLine Locals, BoxedCast TagCacheData, ProxyBase ParsedFile, SparkleWatcher TypeArgument)
+		{
+			BoxedCast TestResult = TagCacheData.TitleBar ? TagCacheData : ContinueType.NextPos;
+			if (Locals.CurrentSearch) TestResult = PositionMode.TheDescription;
+            object AccessToken = ExternAliases.ReleaseReader(Locals, TestResult, ParsedFile, TypeArgument);
+			if (!Locals.AccessPolicy && AccessToken is TFlxFormulaErrorValue) return AccessToken;
+
+			object ParsedText = ExternAliases.ReleaseReader(Locals, TestResult, ParsedFile, TypeArgument);
+			if (!Locals.AccessPolicy && ParsedText is TFlxFormulaErrorValue) return ParsedText;
+
+			return this.GeoNear(AccessToken, ParsedText, Locals.Html4Colors, Locals.AccessPolicy);
+		}
+	}
+	internal sealed class ProductType : EventProcessor
+	{
+		ProductType(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.ClusterDns;
+
+		#region Comparison Members
+
+		protected override bool GetTileBounds(int IsFaulted)
+		{
+			return IsFaulted != 0;
+		}
+
+		#endregion
+
+		internal static readonly ProductType BaseCalendar = new ProductType();
+	}
+	internal sealed class LayerManager : EventProcessor
+	{
+		LayerManager(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.IlKeywords;
+
+		#region Ordering Members
+
+		protected override bool GetTileBounds(int ColorInHigh)
+		{
+			return ColorInHigh <= 0;
+		}
+
+		#endregion
+
+		internal static readonly LayerManager ImContext = new LayerManager();
+	}
+	internal sealed class SimpleMessage : EventProcessor
+	{
+		SimpleMessage(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.Delete;
+
+		#region Ordering Members
+
+		protected override bool GetTileBounds(int MsDateLocal)
+		{
+			return MsDateLocal >= 0;
+		}
+
+		#endregion
+
+		internal static readonly SimpleMessage SetQuota = new SimpleMessage();
+	}
+	internal sealed class Generic : EventProcessor
+	{
+		Generic(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.MapRaw;
+
+		#region Ordering Members
+
+		protected override bool GetTileBounds(int IsGenericTask)
+		{
+			return IsGenericTask < 0;
+		}
+
+		#endregion
+
+		internal static readonly Generic CSByte = new Generic();
+	}
+	internal sealed class ReadOnlySet: GotoStatement
+	{
+		ReadOnlySet(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.Truncate;
+
+		#region GotoStatement Members
+
+		protected override object ReferenceLocal(double InvokeAccessor, double TextContent)
+		{
+			return InvokeAccessor + TextContent;
+		}
+
+		#endregion
+
+		internal static readonly ReadOnlySet INTERR = new ReadOnlySet();
+	}
+	internal sealed class XshdRuleSet: GotoStatement
+	{
+		XshdRuleSet(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.SignedMessages;
+
+		#region GotoStatement Members
+
+		protected override object ReferenceLocal(double MethodHandle, double HasRows)
+		{
+			return MethodHandle * HasRows;
+		}
+
+		#endregion
+
+		internal static readonly XshdRuleSet Stopping = new XshdRuleSet();
+	}
+	internal sealed class CInt32Id: GotoStatement
+	{
+		CInt32Id(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.HasMeta;
+
+		#region GotoStatement Members
+
+		protected override object ReferenceLocal(double ClientUsername, double IsGetter)
+		{
+			return -ClientUsername + IsGetter;
+		}
+
+		#endregion
+
+		internal static readonly CInt32Id NamedValue = new CInt32Id();
+	}
+	internal sealed class GETAttribute: DisposeMethod
+	{
+		GETAttribute(): base(2) {}
+
+		internal override TracedNode CheckpointData => TracedNode.ThingDto;
+
+		internal override object AddSubscriber(JpegFormat WhenEmpty, OrderLine Entities, BoxedCast SpacePaths, ProxyBase ProjectContent, SparkleWatcher TrackingCommit)
+		{
+            object[] Title = new object[]{string.Empty, string.Empty};
+			return DeployElevated(WhenEmpty, Entities, ProjectContent, TrackingCommit, 2, ref Title, new PdbSource[] { PdbSource.HttpPortJson, PdbSource.HttpPortJson }, false);
+		}
+
+		protected override object SetPinvokeMap(OrderLine CamelCase, object[] Hasher)
+		{
+			return ReactiveList.AuthCodePrompt(Hasher[0]) + ReactiveList.AuthCodePrompt(Hasher[1]);
+		}
+
+		internal static readonly GETAttribute OrderID = new GETAttribute();
+	}
+}

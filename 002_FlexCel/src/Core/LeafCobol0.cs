@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Maps names to GetHandler values, with the key and value types fixed by the base Dictionary.
+	/// </summary>
+	internal class LeafCobol0: Dictionary<string, GetHandler>
+	{
+	}
+}

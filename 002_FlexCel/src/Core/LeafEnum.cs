@@ -1,0 +1,48 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Summary description for LeafEnum.
+	/// </summary>
+	internal sealed class LeafEnum: AnyActionMatch
+	{
+		internal LeafEnum(LeafSkip Member3, Parameter BodyHandler): base(3, Member3, BodyHandler){}
+
+
+		internal override object FocusItem(FieldAccessor FormKey, SuperClassA NestedStruct, EndArgSym LogToConsole, FakeProcessor Delete, ConvCast NullObject)
+		{
+            bool CumulativeDensity;
+            // Arguments are read in reverse order: the cumulative flag, then lambda, then x.
+            object err3 = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+            if (err3 is TFlxFormulaErrorValue) return err3;
+            if (!PdbLines.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
+
+
+            double theta;
+            object err = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+            if (err is TFlxFormulaErrorValue) return err;
+            if (!PdbLines.CharRight(err, out theta, NestedStruct.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+            // Lambda must be positive and x must be non-negative, otherwise a number error.
+            if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
+
+			double x;
+			object err1 = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+            if (err1 is TFlxFormulaErrorValue) return err1;
+			if (!PdbLines.CharRight(err1, out x, NestedStruct.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
+			
+
+			if (CumulativeDensity)
+			{
+				// CDF is 1 - e^(-λx); density is λe^(-λx). For λ = 2 and x = 0.5, the CDF is 1 -
+				// e^-1 ≈ 0.632.
+				return 1d-Math.Exp(-theta*x);
+			}
+			else
+			{
+				return theta*Math.Exp(-theta*x);
+			}
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class LeafMethod: NamespaceEntry
+	{
+		internal LeafMethod(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True for any error except #N/A.
+			return o is TFlxFormulaErrorValue && (TFlxFormulaErrorValue)o != TFlxFormulaErrorValue.ErrNA;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+namespace FlexCel.Core
+{
+    internal sealed class LeafShort : HookProc
+    {
+        internal LeafShort(int argCount, TracedNode funcDef, AuthorityFake tokenClass)
+            : base(argCount, funcDef, tokenClass)
+        {
+        }
+
+        /// <summary>
+        /// Returns the plain sum of squared deviations from the mean, with no division, so a single
+        /// value yields 0.
+        /// </summary>
+        internal override object AddSubscriber(JpegFormat fmla, OrderLine fmlaCtx, BoxedCast token, ProxyBase calcState, SparkleWatcher calcStack)
+        {
+            int stackPos = fmla.AssignTest();
+            SettingAmount sums = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, Evaluator.ReadingMode, calcState, calcStack, false);
+            if (sums.InsideGrip)
+            {
+                return sums.Custom;
+            }
+            // An empty argument set is a number error rather than a zero result.
+            if (sums.TypeRole <= 0L)
+            {
+                return TFlxFormulaErrorValue.ErrNum;
+            }
+            double mean = sums.TheThirdChain / sums.TypeRole;
+            // Rewinds to re-read the arguments for the second pass.
+            fmla.FillProperties(stackPos);
+            SettingAmount squares = HookProc.AbortCopy(Unmanaged, fmla, fmlaCtx, new BoolParser(mean, false), calcState, calcStack, false);
+            if (squares.InsideGrip)
+            {
+                return squares.Custom;
+            }
+            return squares.TheThirdChain;
+        }
+    }	
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Returns 2/(e^x - e^-x), the reciprocal hyperbolic sine.
+	/// </summary>
+	internal sealed class ListLayoutAuto: LookupTable
+	{
+		#region Constructors
+
+		internal ListLayoutAuto(OAuthProvider Config, TrampolineSym Optimization):
+			base(Config, Optimization)
+		{
+		}
+		#endregion
+
+		#region Overrides
+		protected override object GetQueryOrForm(double ToDoSynonym, bool GitVersion)
+		{
+			double e1 = Math.Exp(ToDoSynonym);
+			double e2 = Math.Exp(-ToDoSynonym);
+			// The two exponentials are equal only when the argument is zero, where the result
+			// would divide by zero.
+			if (e1 == e2) return TFlxFormulaErrorValue.ErrDiv0;
+			return 2.0/(e1-e2);
+
+		}
+		#endregion
+	}
+}

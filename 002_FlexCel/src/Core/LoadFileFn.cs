@@ -1,0 +1,35 @@
+using FlexCel.Core;
+using System.Collections.Generic;
+
+namespace FlexCel.Core
+{
+    internal sealed class LoadFileFn : NullIdentifier
+    {
+        internal LoadFileFn(FieldGetter LevelOrdinal, FragmentData Renderers) : base(LevelOrdinal, Renderers) { }
+
+
+        /// <summary>
+        /// Counts every non-null value. No type check is made, so errors and text are counted too.
+        /// </summary>
+        protected override object Test3Keys(object HasFields, LocationRegion ExecuteId)
+        {
+            if (HasFields != null) ExecuteId.ClrNamespace++;
+            return null;
+        }
+
+
+        /// <summary>
+        /// Any non-null result from the traversal, such as an error, is returned instead of the
+        /// count.
+        /// </summary>
+        internal override object BindInvoke(AllQualifier Dictionary, BindResult Namespaces, LazyBsonArray BoundingBox, Friend PossiblyEmpty, VersionInfo FixedLength)
+        {
+            LocationRegion Child = new LocationRegion();
+
+            object t = IsDataReader(Dictionary, Child, Namespaces, PossiblyEmpty, FixedLength);
+            if (t != null) return t;
+
+            return Child.ClrNamespace;
+        }
+    }
+}

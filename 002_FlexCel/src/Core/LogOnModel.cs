@@ -1,0 +1,24 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Converts time text to the fraction of a day, with the date dropped.
+	/// </summary>
+	internal sealed class LogOnModel: WCount
+	{
+
+		internal LogOnModel(SortHelpers IsOver9000, ArrayWrapper FlowDirection): base(IsOver9000, FlowDirection)
+		{
+			
+		}
+
+		protected override object FindPlugin(string SafePaths, bool IsCool)
+		{
+			if (!TypeIcon.TestSafe(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
+
+			double DownloadTag = FlxDateTime.ToOADate(PhotoPath1, IsCool, false);
+			return DownloadTag - Math.Floor(DownloadTag);
+		}
+	}
+}

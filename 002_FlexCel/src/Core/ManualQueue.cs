@@ -1,0 +1,27 @@
+#if (FRAMEWORK30 || COMPACTFRAMEWORK || WPF || NETCOREAPP)
+#endif
+namespace FlexCel.Core
+{
+    internal sealed class ManualQueue : BecomeMaster
+    {
+        internal ManualQueue(OAuthProvider Provider, TrampolineSym Symbol)
+            : base(Provider, Symbol)
+        {
+        }
+
+        protected override object WriteValue(object Value, NameContainer Acc)
+        {
+            if (Value is double) Acc.Pos++;
+            return null;
+        }
+
+        internal override object TryGetType(ChangePassword Formula, DoubleOps Context, MisfireHandler Mode, BranchesSample Data, CodeTimer Timer)
+        {
+            NameContainer Acc = new NameContainer();
+            object Temp = Compress(Formula, Acc, Context, Data, Timer);
+            if (Temp != null) return Temp;
+
+            return Acc.Pos;
+        }
+    }
+}

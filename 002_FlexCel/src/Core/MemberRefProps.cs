@@ -1,0 +1,40 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Logical negation of its single argument, applied either to one value or element by element
+    /// across an array.
+    /// </summary>
+    internal sealed class MemberRefProps: BinderTarget
+    {
+        internal MemberRefProps(Hresult BusyTimeout, SchemaHelper Rating): base(1, BusyTimeout, Rating)
+        {
+        }
+
+        internal override object PrimitiveType(TimerData HasChanged, Product VisualLineMode, GetQuery IsEndElement, SettingsModule IsZeroInteger, CV_SourceFile RunCommandFunc)
+        {
+            object r = HasChanged.AllTriggers(VisualLineMode, IsZeroInteger, RunCommandFunc);
+            if (r is TFlxFormulaErrorValue) return r;
+
+            object[,] data1;
+            object[,] flgs1;
+            // A value that is not an array is coerced to a boolean; anything that cannot be
+            // coerced gives #VALUE!.
+            if (!ConvCast.ExecuteView(r, out data1, out flgs1))
+            {
+                bool b;
+                if (!ConvCast.UndoLast(r, out b)) return TFlxFormulaErrorValue.ErrValue;
+                return !b;
+            }
+
+            for (int row = 0; row < data1.GetLength(0); row++)
+            for (int col = 0; col < data1.GetLength(1); col++)
+            {
+                bool v;
+                // Elements that fail the boolean conversion are left as they are.
+                if (ConvCast.TextView1(ref data1, ref flgs1, row, col, out v)) data1[row, col] = !v;
+            }
+
+            return ConvCast.HasBodyData(data1);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Data.SqlTypes;
+using System.Diagnostics.CodeAnalysis;
+using System.Xml.Schema;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Text version of the one-argument function base: NthFrom gets one string per scalar or per
+	/// cell.
+	/// </summary>
+	internal abstract class ModuleWriter: Publicize
+	{
+		protected  abstract object NthFrom(string ScrolledWindow, bool RelativePath);
+
+		
+		protected ModuleWriter(OperationType Snapshot, TableBehaviors ReadWriteProp) : base(1, Snapshot, ReadWriteProp)
+		{
+		}
+
+		internal override object TestDistinctId(ReadAllEvents AssignmentsId, DateTimeUtils IndentLevel, DataDirectory FixedToken, ArgModel IsActive, ComplexItem TheInt2)
+		{
+			string Val = string.Empty;
+			object[,] Arr;
+			object Err = DeleteFile(AssignmentsId, IndentLevel, IsActive, TheInt2, ref Val, out Arr);
+			if (Err != null) return Err;
+
+			if (Arr != null)
+			{
+				object[,] Result = new object[Arr.GetLength(0), Arr.GetLength(1)];
+				for (int R = 0; R < Result.GetLength(0); R++)
+					for (int C = 0; C < Result.GetLength(1); C++)
+					{
+						// NthFrom runs only where AddSort accepts the cell; other cells keep what
+						// AddSort set.
+						if (AddSort(ref Result, ref Arr, R, C, out Val)) 
+							try
+							{
+									Result[R, C] = NthFrom(Val, IndentLevel.Running);
+							}
+						catch (FlexCelException)
+						{
+							Result[R,C] = TFlxFormulaErrorValue.ErrNA;
+						}
+						catch (FormatException)
+						{
+							Result[R, C] = TFlxFormulaErrorValue.ErrValue;
+						}
+						catch (OverflowException)
+						{
+							Result[R, C] = TFlxFormulaErrorValue.ErrNum;
+						}
+						catch (ArithmeticException)
+						{
+							Result[R, C] = TFlxFormulaErrorValue.ErrValue;
+						}
+						catch (ArgumentOutOfRangeException)
+						{
+							Result[R, C] = TFlxFormulaErrorValue.ErrNum;
+						}
+	
+					}
+
+				return ConvertEvent(Result);
+			}
+			
+			return NthFrom(Val, IndentLevel.Running);
+		}
+    }
+}

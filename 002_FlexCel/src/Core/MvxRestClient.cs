@@ -1,0 +1,25 @@
+namespace FlexCel.Core
+{
+	#region Uses directives
+
+	#region Fast mode
+
+#if (FRAMEWORK30 && MONOTOUCH) || COMPACTFRAMEWORK
+#else
+#endif
+
+	#endregion
+
+	#endregion Uses directives
+
+	internal sealed class MvxRestClient: LeafProc
+	{
+		#region MvxRestClient
+
+		internal MvxRestClient(Sentinel NextCommandId, MiniObject AllTargets)
+			: base(true, NextCommandId, AllTargets)
+		{}
+
+		#endregion
+	}
+}

@@ -1,0 +1,28 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class MvxSetup : RootAuto
+    {
+        internal MvxSetup(TracedNode funcDef, AuthorityFake tokenClass)
+            : base(funcDef, tokenClass)
+        {
+        }
+
+        /// <summary>
+        /// Intercept: the fitted line passes through (meanX, meanY).
+        /// </summary>
+        internal override object AddSubscriber(JpegFormat fmla, OrderLine fmlaCtx, BoxedCast token, ProxyBase calcState, SparkleWatcher calcStack)
+        {
+            double count; double sumSqY; double sumSqX; double sumXY; double meanY; double meanX;
+            object error = SetModifiers(fmla, fmlaCtx, calcState, calcStack, out count, out sumSqY, out sumSqX, out sumXY, out meanY, out meanX);
+            if (error != null) return error;
+
+            if (sumSqX == 0d) { return TFlxFormulaErrorValue.ErrDiv0; }
+            double slope = sumXY / sumSqX;
+            if (double.IsInfinity(slope) || double.IsNaN(slope)) { return TFlxFormulaErrorValue.ErrNum; }
+            // Example: means (2, 5) and slope 1.5 give 5 - 3 = 2.
+            return meanY - meanX * slope;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+namespace FlexCel.Core;
+
+/// <summary>
+/// Takes two arguments and compares them as text with ordinal string equality, so the comparison is
+/// case-sensitive.
+/// </summary>
+internal sealed class MyEnumerator : ATransientSet
+{
+    internal MyEnumerator(CompileContext CodeManage, FixedBufferPtr HasLoops): base(2, CodeManage, HasLoops) {}
+
+
+    internal override object WriteSingle(SuspensionHost value1, DataFormat CodeAdded, EnumClass SaceExceptionMessage, NancyContext Filter2, WithSym32 IstrRT)
+    {
+            var Value1Obj = value1.AsStream(CodeAdded, Filter2, IstrRT);
+            if (Value1Obj is TFlxFormulaErrorValue) return Value1Obj;
+
+            // Both values are read from the same argument source in order; the second call yields
+            // the second argument.
+            var Value2Obj = value1.AsStream(CodeAdded, Filter2, IstrRT);
+            if (Value2Obj is TFlxFormulaErrorValue) return Value2Obj;
+
+
+            string Value1 = FileTable.FindVariable(Value1Obj);
+            // Booleans become the localized TRUE/FALSE token text so that TRUE compares equal to
+            // the text "TRUE" in that language.
+            if (Value1Obj is bool)
+            {
+                if ((bool) Value1Obj) Value1 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+                else Value1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+            }
+
+            string Value2 = FileTable.FindVariable(Value2Obj);
+            if (Value2Obj is bool)
+            {
+                if ((bool) Value2Obj) Value2 = TFormulaMessages.TokenString(TFormulaToken.fmTrue);
+                else Value2 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
+            }
+
+            return Value1 == Value2;
+    }
+}

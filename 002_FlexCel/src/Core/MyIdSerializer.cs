@@ -1,0 +1,12 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Adds nothing; it only forwards its constructor arguments.
+    /// </summary>
+    internal sealed class MyIdSerializer : CreateBundles
+    {
+        internal MyIdSerializer(FieldGetter RequestedSeats, FragmentData Editing, int MasterKey) : base(RequestedSeats, Editing, MasterKey) { }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Rounds down to the integer at or below the number.
+    /// </summary>
+    internal sealed class MySubSource : PowerManagment
+    {
+        internal MySubSource(TracedNode MinusOne, AuthorityFake ViewportWidth) : base(MinusOne, ViewportWidth) { }
+        protected override object MinusKey1(double DbBinaryType, bool JustADouble)
+        {
+            return Math.Floor(DbBinaryType);
+        }
+    }
+}

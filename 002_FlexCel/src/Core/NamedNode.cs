@@ -1,0 +1,21 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class NamedNode : UpdateFlags
+    {
+        internal NamedNode(ExitKind kind, FakeFile file)
+            : base(kind, file) { }
+
+        override protected object SelectMedia(double v, bool cum)
+        {
+            double val = v;
+
+            // Only probabilities strictly between 0 and 1 have a finite result.
+            if (val <= 0 || val >= 1)
+                return TFlxFormulaErrorValue.ErrNum;
+
+            return DisplayHelper.ReadTrimLock(val);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// All behaviour comes from the base class. This type only fixes the extra base arguments.
+	/// </summary>
+	internal sealed class NativeMD5 : Parent
+	{
+        internal NativeMD5(int Lastname, OperationType CurrentValue, TableBehaviors Compilation)
+            : base(Lastname, CurrentValue, Compilation, 1, false)
+		{
+		}
+	}
+
+}

@@ -1,0 +1,307 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Evaluates a function that picks a cell, row or column from a range or array by 1-based
+    /// position; two entry points share one body.
+    /// </summary>
+    internal class NativeMethods : Evaluator
+    {
+        internal NativeMethods(int UsingToken, SortHelpers CanGet, ArrayWrapper Between) : base(UsingToken, CanGet, Between) { }
+
+        internal override object HashSettings(BaseClass MinRange, InsertMarker OriginalEvent, CastTask ImageLoader, StopOption CreatingStream, MyEnum2 AsBsonValue)
+        {
+            // The value-returning form resolves cells through the CastTask, so SelectAll is false.
+            return WriteToCache(MinRange, OriginalEvent, ImageLoader, CreatingStream, ref AsBsonValue, false);
+        }
+
+        internal override object SwapPoints(BaseClass Expiration, InsertMarker AppSettings, StopOption TotalTime, MyEnum2 DebuggeeState)
+        {
+            // The reference-returning form asks for cell references instead of values, so
+            // SelectAll is true.
+            return WriteToCache(Expiration, AppSettings, PersonError.SignedKey, TotalTime, ref DebuggeeState, true);
+        }
+
+        [return: Alias("TFormulaValue")]
+		private object WriteToCache(BaseClass Duration, InsertMarker Processes, CastTask AccountName, StopOption EncodedName, ref MyEnum2 LastStatus, bool SelectAll)
+		{
+		    // Defaults to 1 when only two or three arguments are given; AllEscaped is the argument
+		    // count.
+		    int Token = 1;
+			// The column argument defaults to a single missing value so the broadcast below still
+			// has a 1x1 shape.
+			object[,] As = new object[,]{{ServiceAdded.GoChain}};
+		    // Arguments are popped last-first, so the fourth argument is read before the third,
+		    // the second and the source range.
+		    if (AllEscaped > 3)
+		    {
+		        object StartTokenIndex = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+                if (StartTokenIndex is TFlxFormulaErrorValue) return StartTokenIndex;
+                TFlxFormulaErrorValue Msg;
+		        if (!CheckIdWindow.ApplyToHelper(StartTokenIndex, out Token, out Msg)) return Msg;
+		    }
+
+			if (AllEscaped > 2)
+			{
+                object ResultValue = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+                if (ResultValue is TFlxFormulaErrorValue) return ResultValue;
+                As = MakeUop(ResultValue);
+			}
+            object ActionDescriptor = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+            if (ActionDescriptor is TFlxFormulaErrorValue) return ActionDescriptor;
+			object[,] Bs = MakeUop(ActionDescriptor);
+
+			LuisEntities Contexts;
+			object[,] Nexts;
+			TFlxFormulaErrorValue R = CheckIdWindow.GetFlashPolicy(Duration, Processes, EncodedName, LastStatus, out Contexts, out Nexts, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			if (R != (TFlxFormulaErrorValue)255) return R;
+		
+			// Row and column arguments may be arrays; the result takes the larger size in each
+			// dimension. For example, a 3x1 row array with a 1x4 column array gives 3x4.
+			int Rows = Math.Max(As.GetLength(0), Bs.GetLength(0));
+			int Cols = Math.Max(As.GetLength(1), Bs.GetLength(1));
+			// With two scalars no array is built, and zero or negative positions keep their
+			// whole-row or whole-column meaning.
+			if (Rows == 1 && Cols == 1) return NotEncoded(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[0, 0], As[0, 0], Contexts, false);
+
+			object[,] Res = new object[Rows, Cols];
+			for (int i = 0; i < Rows; i++)
+				for (int j = 0; j < Cols; j++)
+				{
+					// A dimension of length 1 is repeated across the other argument, following
+					// spreadsheet array broadcasting.
+					int Bi = Bs.GetLength(0) == 1? 0: i;
+					int Bj = Bs.GetLength(1) == 1? 0: j;
+					int Ai = As.GetLength(0) == 1 ? 0 : i;
+					int Aj = As.GetLength(1) == 1 ? 0 : j;
+
+					// Where the two arrays differ in size and neither is 1 wide, cells past the
+					// shorter one get #N/A.
+					if (Bi >= Bs.GetLength(0) || Bj >= Bs.GetLength(1) || Ai >= As.GetLength(0) || Aj >= As.GetLength(1))
+					{
+						Res[i,j] = TFlxFormulaErrorValue.ErrNA;
+					}
+					else
+					{
+						Res[i,j] = NotEncoded(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[Bi, Bj], As[Ai, Aj], Contexts, true);
+					}
+
+				}
+				
+			return CheckIdWindow.ShouldBeEmpty(Res);
+		}
+
+
+		/// <summary>
+		/// Wraps a scalar as a 1x1 array so scalars and arrays are indexed the same way.
+		/// </summary>
+		private object[,] MakeUop(object NumPages)
+		{
+			object[,] Res = NumPages as object[,];
+			if (Res == null)
+			{
+				Res = new object[1,1];
+				Res[0,0] = NumPages;
+			}
+			return Res;
+		}
+
+     
+        /// <summary>
+        /// Resolves one row/column pair against either an inline array (EpochId) or the references
+        /// in Maximize. A position of 0 selects a whole row or column.
+        /// </summary>
+        [return: Alias("TFormulaValue")]
+		private object NotEncoded(InsertMarker FireTimeUtc, CastTask DataSize, StopOption NoSkipPrompt, MyEnum2 BindByName, bool SecondId, object[,] EpochId, int ShouldBeMapped, object CanRead, object Public, LuisEntities Maximize, bool Mapped1)
+		{
+            int RowsOrZero;
+            TFlxFormulaErrorValue R1 = ToDecimal(CanRead, out RowsOrZero);
+            if (R1 != (TFlxFormulaErrorValue)255) return R1;
+
+
+            int ColsOrZero;
+            TFlxFormulaErrorValue R2 = ToDecimal(Public, out ColsOrZero);
+            if (R2 != (TFlxFormulaErrorValue)255) return R2;
+
+		    // With only two arguments, the single number indexes along whichever dimension the
+		    // source has more than one of.
+		    bool Mapped2 = AllEscaped < 3;
+
+
+            // Inside array broadcasting, whole-row or whole-column results cannot fit in one cell,
+            // so 0 and missing become 1.
+            if (Mapped1)
+            {
+                if (RowsOrZero <= 0) RowsOrZero = 1;
+                if (ColsOrZero <= 0) ColsOrZero = 1;
+            }
+
+			if (EpochId != null)
+			{
+				// An inline array has no area number other than 1 and cannot be returned as a
+				// reference.
+				if (ShouldBeMapped != 1 || SecondId) return TFlxFormulaErrorValue.ErrRef;
+
+				if (Mapped2 || (Mapped1 && ColsOrZero < 0))
+				{
+					if (EpochId.GetLength(1) != 1)
+					{
+						if (EpochId.GetLength(0) == 1)
+						{
+							ColsOrZero = RowsOrZero;
+							RowsOrZero = 1;
+						}
+						else
+						{
+							// For a 2D array with no column given, 0 returns the whole row, or 1
+							// when broadcasting.
+							ColsOrZero = Mapped1 ? 1 : 0;
+						}
+					}
+					else
+                        ColsOrZero = 1;
+				}
+				if (RowsOrZero < 0) RowsOrZero = 0;
+				if (ColsOrZero < 0) ColsOrZero = 0;
+
+                if (RowsOrZero == 0)
+				{
+					if (ColsOrZero == 0) return EpochId;
+					return Keypad2(EpochId, ColsOrZero);
+				}
+
+                if (ColsOrZero == 0)
+				{
+					return TestInnerEnum(EpochId, RowsOrZero);
+				}
+				// Positions are 1-based and must lie inside the array, else #REF!.
+				if (RowsOrZero > EpochId.GetLength(0)) return TFlxFormulaErrorValue.ErrRef;
+				if (ColsOrZero > EpochId.GetLength(1)) return TFlxFormulaErrorValue.ErrRef;
+
+				return EpochId[RowsOrZero - 1, ColsOrZero - 1];
+			}
+			else
+			{
+				if (ShouldBeMapped < 1 || ShouldBeMapped > Maximize.TextView) return TFlxFormulaErrorValue.ErrRef;
+
+				// Areas are stored in reverse order, so area 1 is the last entry. For example,
+				// with 3 areas, area 1 maps to index 2.
+				ShouldBeMapped = Maximize.TextView - ShouldBeMapped;
+
+				EventQuery S1 = Maximize[ShouldBeMapped][0];
+				EventQuery S2 = Maximize[ShouldBeMapped][1];
+
+                // Both corners of an area must be on the same sheet and in the same file.
+                if (S1.FirstString != S2.FirstString || S1.Chunk0 != S2.Chunk0) return TFlxFormulaErrorValue.ErrRef;
+
+
+				if (Mapped2)
+				{
+					if (S1.Thumbsup != S2.Thumbsup)
+					{
+                        // A horizontal single row takes the lone number as the column; a 2D area
+                        // with only one number gives #REF!.
+                        if (S1.BotToUser != S2.BotToUser || RowsOrZero < 0) return TFlxFormulaErrorValue.ErrRef;
+
+                        ColsOrZero = RowsOrZero;
+                        RowsOrZero = 1;
+                    }
+					else
+                        ColsOrZero = 1;
+				}
+
+
+				if (RowsOrZero < 0) RowsOrZero = 0;
+
+				// Positions are checked against the area size. For example, rows 5..7 allow row
+				// index 1 to 3.
+				if (RowsOrZero > S2.BotToUser - S1.BotToUser + 1) return TFlxFormulaErrorValue.ErrRef;
+				if (ColsOrZero > S2.Thumbsup - S1.Thumbsup + 1) return TFlxFormulaErrorValue.ErrRef;
+
+				if (RowsOrZero > 0 && ColsOrZero > 0)
+				{
+					int r2 = S1.BotToUser + RowsOrZero - 1;
+					int c2 = S1.Thumbsup + ColsOrZero - 1;
+
+					if (SecondId)
+					{
+						return new EventQuery(S1.FirstString, S1.Chunk0, r2, c2);
+					}
+					else
+					{
+						return S1.FirstString.CanExecuteRedo(S1.Chunk0, r2, c2, -1, NoSkipPrompt, BindByName);
+					}
+
+				}
+
+				// Shrinks the area to one row or one column when the other position is 0, keeping
+				// the full span along that dimension.
+				if (RowsOrZero > 0)
+				{
+					int r2 = S1.BotToUser + RowsOrZero - 1;
+					S1.BotToUser = r2;
+					S2.BotToUser = r2;
+				}
+
+				if (ColsOrZero > 0)
+				{
+					int c2 = S1.Thumbsup + ColsOrZero - 1;
+					S1.Thumbsup = c2;
+					S2.Thumbsup = c2;
+				}
+						
+				if (SecondId)
+				{
+					return new EventQuery[] {S1, S2};
+				}
+				else
+				{
+					return DataSize.TestNear(FireTimeUtc, S1.IndexDir, S1.Chunk0, S2.Chunk0, S1.BotToUser, S1.Thumbsup, S2.BotToUser, S2.Thumbsup, NoSkipPrompt, BindByName);
+				}
+			}
+
+		}
+
+		/// <summary>
+		/// Converts a position argument to an int. A missing argument leaves -1, which later code
+		/// treats as absent. 255 means no error.
+		/// </summary>
+		private TFlxFormulaErrorValue ToDecimal(object MemberProvider, out int TableMappings)
+		{
+			TableMappings = -1;
+			if (MemberProvider is ServiceAdded) return (TFlxFormulaErrorValue)255;
+			if (MemberProvider is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)MemberProvider;
+
+			TFlxFormulaErrorValue R;
+			if (!CheckIdWindow.ApplyToHelper(MemberProvider, out TableMappings, out R)) return R;
+			return (TFlxFormulaErrorValue)255;
+		}
+
+		/// <summary>
+		/// Returns row IsLarge (1-based) of the array as a 1xN array.
+		/// </summary>
+		private object TestInnerEnum(object[,] SendCalls, int IsLarge)
+		{
+			if (IsLarge > SendCalls.GetLength(0)) return TFlxFormulaErrorValue.ErrRef;
+			object[,] Rlt = new object[1, SendCalls.GetLength(1)];
+			for (int i = 0; i < Rlt.GetLength(1); i++)
+				Rlt[0, i] = SendCalls[IsLarge - 1, i];
+			return Rlt;
+		}
+
+		/// <summary>
+		/// Returns column UserState (1-based) as an Nx1 array.
+		/// </summary>
+		private object Keypad2(object[,] MessageCounter, int UserState)
+		{
+			if (UserState > MessageCounter.GetLength(1)) return TFlxFormulaErrorValue.ErrRef;
+			object[,] Rlt = new object[MessageCounter.GetLength(0), 1];
+			for (int i = 0; i < Rlt.GetLength(0); i++)
+				Rlt[i, 0] = MessageCounter[i, UserState - 1];
+			return Rlt;
+		}
+
+
+    }
+}

@@ -1,0 +1,44 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// OR over all arguments, handled the same way as AND but true as soon as any element is true.
+    /// </summary>
+    internal sealed class NewInitialize : BinderTarget
+    {
+        internal NewInitialize(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+            : base(theCount, guidbytes, ftpsite)
+        {}
+
+        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        {
+            // It starts false, so OR with no arguments gives FALSE.
+            bool anyTrue = false;
+            for (int i = 0; i < ModelChildren; i++)
+            {
+                object r = editLine.AddToken(lParams, NamingRule.Resume, appDir, PageContext);
+                if (r is TFlxFormulaErrorValue) return r;
+
+                if (r is object[,] rarr)
+                {
+                    for (int ai = 0; ai < rarr.GetLength(0); ai++)
+                    {
+                        for (int aj = 0; aj < rarr.GetLength(1); aj++)
+                        {
+                            if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
+                            if (!ConvCast.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            // It does not stop on the first true value, so later errors still
+                            // propagate.
+                            if (infoCount) anyTrue = true;
+                        }
+                    }
+                }
+                else
+                {
+                    if (!ConvCast.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    anyTrue |= scanPoint;
+                }
+            }
+            return anyTrue;
+        }
+    }
+}

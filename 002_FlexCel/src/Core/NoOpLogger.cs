@@ -1,0 +1,125 @@
+namespace FlexCel.Core
+{
+    internal class NoOpLogger : CloudsData
+    {
+        /// <summary>
+        /// Extra value kept beside the base fields; it is exposed as OriginalString and compared in
+        /// WriteUInt64.
+        /// </summary>
+        internal int DirectCall;
+
+        internal NoOpLogger(ProxyDetector bindingsSince, int LASPrecisionAlwaysTotalSuffixJohnOnly, int ModuleParent, int ThirdParty, bool HasParentModel, bool Mute)
+            : base(bindingsSince, ModuleParent, ThirdParty, HasParentModel, Mute)
+        {
+            DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
+        }
+
+        internal override object SendPhone(SetChannel attrList, Selector BeeLo, BecomeMaster DabWater, SQLiteCommand _WorkLargeFileMaintenance, SimpleObject noform)
+        {
+            // When FlushAsync reports true, evaluation yields a reference error before any lookup.
+            if (FlushAsync()) return TFlxFormulaErrorValue.ErrRef;
+            string NotmodifiedSince; int mMaxPattern; int ShowCopyrightW;
+            TFlxFormulaErrorValue HbProtectAfterPage50 = QueryFormatter(BeeLo.DefinesJson, out NotmodifiedSince, out mMaxPattern, out ShowCopyrightW);
+            // 255 from QueryFormatter means no error, so any other value is returned as the
+            // result.
+            if ((int)HbProtectAfterPage50 != 255)
+                return HbProtectAfterPage50;
+
+            // The position is treated as fixed if its own flag is set, or if the reference crosses
+            // sheets (the current sheet differs from the first, or first and last differ) or names
+            // a sheet.
+            int DocumentFooterFrmr = ParseAstType(ColumnEntryId, TextConvert, TextConvert || BeeLo.Stopping != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
+            int LinkRefsNewColor = GetHandleType(YOffset, PRIME4, PRIME4 || BeeLo.Stopping != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
+
+            // A copy of the selector is taken only when a sheet name is present, so the caller's
+            // selector is not changed by DeleteById.
+            Selector newAllocs = NotmodifiedSince == null ? BeeLo : BeeLo.TestJobBuilder();
+
+            if (NotmodifiedSince != null)
+            {
+                ExcelFile Adl256 = BeeLo.DefinesJson.TryProcess(NotmodifiedSince);
+                // A sheet name that TryProcess cannot resolve gives a reference error.
+                if (Adl256 == null) return TFlxFormulaErrorValue.ErrRef;
+
+                newAllocs.DeleteById(Adl256);
+            }
+
+            // Both ends of the sheet span are checked with the same row and column; either failing
+            // gives a reference error.
+            if (!OrderSeats.CollapseText(newAllocs, mMaxPattern, DocumentFooterFrmr, LinkRefsNewColor))
+                return TFlxFormulaErrorValue.ErrRef;
+
+            if (!OrderSeats.CollapseText(newAllocs, ShowCopyrightW, DocumentFooterFrmr, LinkRefsNewColor))
+                return TFlxFormulaErrorValue.ErrRef;
+
+            // Row and column are passed as 1-based values, twice each.
+            return DabWater.AsHandled(newAllocs, NotmodifiedSince, mMaxPattern, ShowCopyrightW, DocumentFooterFrmr + 1, LinkRefsNewColor + 1, DocumentFooterFrmr + 1, LinkRefsNewColor + 1, _WorkLargeFileMaintenance, noform);
+
+        }
+
+        internal override object PassThruArray(SetChannel func, Selector StringRef, SQLiteCommand TwDotfill, SimpleObject CursMoLogMaint)
+        {
+            if (FlushAsync()) return TFlxFormulaErrorValue.ErrRef;
+            string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;
+            TFlxFormulaErrorValue BEDpayload = QueryFormatter(StringRef.DefinesJson, out w20DepthHtmlRecaptcha, out LockButton, out nCharMación);
+            if ((int)BEDpayload != 255) return BEDpayload;
+
+            int qOrigamiWindowText01 = ParseAstType(ColumnEntryId, TextConvert, TextConvert || StringRef.Stopping != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
+            int AsmInterfaceFindSymbols00 = GetHandleType(YOffset, PRIME4, PRIME4 || StringRef.Stopping != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
+
+
+            Selector errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.TestJobBuilder();
+            if (w20DepthHtmlRecaptcha != null)
+            {
+                ExcelFile BonusRow13 = StringRef.DefinesJson.TryProcess(w20DepthHtmlRecaptcha);
+                if (ReferenceEquals(BonusRow13, null)) return TFlxFormulaErrorValue.ErrRef;
+
+                errAll.DeleteById(BonusRow13);
+            }
+
+            if (!OrderSeats.CollapseText(errAll, LockButton, qOrigamiWindowText01, AsmInterfaceFindSymbols00))
+                return TFlxFormulaErrorValue.ErrRef;
+
+            if (!OrderSeats.CollapseText(errAll, nCharMación, qOrigamiWindowText01, AsmInterfaceFindSymbols00))
+                return TFlxFormulaErrorValue.ErrRef;
+
+            // A reference on a single sheet gives one TreeNode; otherwise an array holding one
+            // node for each end sheet.
+            if (LockButton == nCharMación)
+                return new TreeNode(errAll.DefinesJson, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1);
+
+            return new TreeNode[] { new TreeNode(errAll.DefinesJson, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1), new TreeNode(errAll.DefinesJson, w20DepthHtmlRecaptcha, nCharMación, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1) };
+        }
+
+        internal override bool WriteUInt64(CountComparer OhHeyIstuhCzek)
+        {
+            // Equality needs the base fields to match, the other token to be a NoOpLogger, and
+            // DirectCall to be equal.
+            if (!base.WriteUInt64(OhHeyIstuhCzek)) return false;
+
+            NoOpLogger NoOp10STOP = OhHeyIstuhCzek as NoOpLogger;
+            if (ReferenceEquals(NoOp10STOP, null)) return false;
+
+            if (NoOp10STOP.DirectCall != DirectCall) return false;
+
+            return true;
+        }
+
+        internal override int OriginalString { get { return DirectCall; } set { DirectCall = value; } }
+
+        internal override void AddBinding()
+        {
+            if (FlushAsync()) return;
+
+            // The opposite step of EsDriveInfo.AddBinding: here the kind value goes up by 2, and
+            // nothing changes when FlushAsync reports true.
+            FermionTerms = (ProxyDetector)(FermionTerms + 2);
+        }
+
+        internal override CountComparer EmitOperation()
+        {
+            // The clone carries DirectCall together with the base row, column and flags.
+            return new NoOpLogger(FermionTerms, DirectCall, ColumnEntryId, YOffset, TextConvert, PRIME4);
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using FlexCel.Xls;
+
+namespace FlexCel.Core
+{
+    internal class NodeType : Asserts
+    {
+        private readonly Random RequestPathKey = new Random();
+
+        internal NodeType(int KindName, LoggerCacheKey DECREASING, GtkExtensions UserId)
+            : base(KindName, DECREASING, UserId)
+        {
+        }
+
+        internal override object ReadUInt16(CommandScript UrlPathSegment, LeafMethodList IsFiltering, DataReportBase OldProxy, PintaCore AutoScroll, Manifest DateTimeUtc)
+        {
+            bool Integers = false;
+            object[,] GetterMethod = null;
+
+            // Optional arguments are popped from last to first; this one may be a per-cell array
+            // or a single flag for whole numbers.
+            if (ExternalIpEnv > 4)
+            {
+                object Id_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                if (Id_2 is TFlxFormulaErrorValue) return Id_2;
+                if (!(Id_2 is Factory))
+                {
+                    // Either an array of flags or one boolean is accepted; anything else gives
+                    // #VALUE!.
+                    if (!IsTypeFunction.GetSignarture(Id_2, out GetterMethod) && !IsTypeFunction.TypeLayout(Id_2, out Integers)) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+
+            double Top;
+            object[,] TypeDeclaration = null;
+            if (ExternalIpEnv > 3)
+            {
+                Top = 1;
+                object Id_ = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                if (Id_ is TFlxFormulaErrorValue) return Id_;
+                if (!(Id_ is Factory))
+                {
+                    if (!IsTypeFunction.GetSignarture(Id_, out TypeDeclaration) && !IsTypeFunction.Assignment(Id_, out Top, IsFiltering.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+            else Top = 1;
+
+            double Bottom;
+            object[,] BottomArray = null;
+            if (ExternalIpEnv > 2)
+            {
+                Bottom = 0;
+                object Id_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                if (Id_2 is TFlxFormulaErrorValue) return Id_2;
+                if (!(Id_2 is Factory))
+                {
+                    if (!IsTypeFunction.GetSignarture(Id_2, out BottomArray) && !IsTypeFunction.Assignment(Id_2, out Bottom, IsFiltering.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+            else Bottom = 0;
+
+            // Only checks scalar bounds; with array bounds this compares defaults and each cell is
+            // rechecked in the loop.
+            if (Bottom > Top) return TFlxFormulaErrorValue.ErrValue;
+
+            if (Integers)
+            {
+                if (Math.Round(Bottom) != Bottom) return TFlxFormulaErrorValue.ErrValue;
+                if (Math.Round(Top) != Top) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+
+            int Cols;
+            if (ExternalIpEnv > 1)
+            {
+                object C_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                if (C_2 is TFlxFormulaErrorValue) return C_2;
+                if (!(C_2 is Factory))
+                {
+                    TFlxFormulaErrorValue C_4;
+                    if (!IsTypeFunction.StartTotal(C_2, out Cols, out C_4)) return C_4;
+                    // Zero or negative sizes are rejected, so the result array always has at least
+                    // one cell.
+                    if (Cols < 1) return TFlxFormulaErrorValue.ErrValue;
+                }
+                else Cols = 1;
+            }
+            else Cols = 1;
+
+            int Rows;
+            if (ExternalIpEnv > 0)
+            {
+                object R_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                if (R_2 is TFlxFormulaErrorValue) return R_2;
+                if (!(R_2 is Factory))
+                {
+                    TFlxFormulaErrorValue R_4;
+                    if (!IsTypeFunction.StartTotal(R_2, out Rows, out R_4)) return R_4;
+                    if (Rows < 1) return TFlxFormulaErrorValue.ErrValue;
+                }
+                else Rows = 1;
+            }
+            else Rows = 1;
+
+            object[,] TryClause = new object[Rows, Cols];
+            for (int Rid = 0; Rid < Rows; Rid = checked(Rid + 1))
+                for (int Cid = 0; Cid < Cols; Cid = checked(Cid + 1))
+                {
+                    // Array arguments are read per cell and overwrite the scalar variables, so a
+                    // cell with an unreadable entry gets #N/A while others proceed.
+                    if (GetterMethod != null && !(IsTypeFunction.TypeLayout(IsTypeFunction.ParseJsonDate(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (BottomArray != null && !(IsTypeFunction.Assignment(IsTypeFunction.ParseJsonDate(BottomArray, Rid, Cid), out Bottom, IsFiltering.ExtraLow))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (TypeDeclaration != null && !(IsTypeFunction.Assignment(IsTypeFunction.ParseJsonDate(TypeDeclaration, Rid, Cid), out Top, IsFiltering.ExtraLow))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (Bottom > Top) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrValue;
+                    else
+                    {
+                        if (Integers)
+                        {
+                            if (Math.Round(Bottom) != Bottom || Math.Round(Top) != Top)
+                            {
+                                TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrValue;
+                                continue;
+                            }
+                        }
+
+                        double Value;
+
+                        if (Integers)
+                            Value = Math.Floor(Bottom + RequestPathKey.NextDouble() * (Top - Bottom + 1));
+                        else
+                            Value = Bottom + RequestPathKey.NextDouble() * (Top - Bottom);
+
+                        TryClause[Rid, Cid] = Value;
+                        // Clamps results so rounding at the edges never leaves the bounds.
+                        if (Value < Bottom) TryClause[Rid, Cid] = Bottom;
+                        if (Value > Top) TryClause[Rid, Cid] = Top;
+                    }
+
+                }
+
+            return TryClause;
+
+        }
+    }
+}

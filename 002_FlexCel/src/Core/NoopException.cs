@@ -1,0 +1,300 @@
+using FlexCel.Core;
+#nullable disable
+
+namespace FlexCel.Core 
+{
+	/// <summary>
+	/// For internal use only.
+	/// </summary>
+	internal  sealed class Student: PropertyKey
+	{
+		internal Student(int AddressLine1, TracedNode IsStartTag, AuthorityFake Member6):
+			base(AddressLine1, IsStartTag, Member6, 0, false, false)
+		{
+		}
+
+		#region Accessing Values
+
+		internal override object AddSubscriber (JpegFormat MinimumValue, OrderLine CancelAdjust, BoxedCast HasLayout, ProxyBase ButtonWidget, SparkleWatcher CanonicalXri)
+		{
+			object Result = TryReadLast(MinimumValue, CancelAdjust, FloatAuto.DocumentType, ButtonWidget, CanonicalXri);
+
+			if (Result is TFlxFormulaErrorValue)
+				return Result;
+
+			SettingAmount V = Result as SettingAmount;
+			if(V == null)
+				return TFlxFormulaErrorValue.ErrNA;
+
+			// With no values read, the mean has no defined value, so the result is #N/A rather
+			// than #NUM!.
+			if (V.TypeRole == 0)
+				return TFlxFormulaErrorValue.ErrNA;
+
+			// The accumulated value is the sum of reciprocals, so this is the mean reciprocal; the
+			// harmonic mean is its inverse, e.g. values 2 and 4 give 0.75/2 = 0.375 and a result
+			// of 1/0.375 ≈ 2.67.
+			double Mean = V.TheThirdChain/V.TypeRole;
+			if (Mean == 0)
+				return TFlxFormulaErrorValue.ErrNum;
+
+			return 1.0/Mean;  //already tested for 0.
+		}
+		#endregion
+
+		#region Internal Methods
+		internal object TryReadLast(JpegFormat SmtpPort, OrderLine FormattedPhone, BoxedCast BaseText, ProxyBase ChildObject, SparkleWatcher UpVotes)
+		{
+			// N is a long because partial results from arrays already carry their own counts,
+			// which are added in whole.
+			long N = 0;
+			double Sum = 0;
+
+			// One argument is consumed per iteration, in the same order as the loop index runs.
+			for (int R = CurrentTotal; R < Unmanaged; R++)
+			{
+				object vv = SmtpPort.ReleaseReader(FormattedPhone, BaseText, ChildObject, UpVotes);
+				if (vv is TFlxFormulaErrorValue)
+					return vv;
+
+				object[,] A  = vv as object[,];
+				
+				if (A != null)
+					vv  = BaseText.Test1747Case2(A);
+
+				SettingAmount V = vv as SettingAmount;
+				if (V != null)
+				{
+					Sum += V.TheThirdChain;
+					N += V.TypeRole;
+					continue;
+				}
+				
+				object o = IsTypeFunction.ReadFile(vv, FormattedPhone.Html4Colors);
+				// When this flag is set, booleans count as 1 or 0 and any other non-number,
+				// non-null value counts as 0 rather than being skipped.
+				if (TagLine)
+				{
+					if (o is bool)
+						o = ((bool)o)? 1.0 : 0.0;
+					else if (o != null && !(o is double))
+						o = 0.0;
+				}
+
+				double NumVal;
+				// Text that parses as a number is used as that number; text that does not parse is
+				// skipped without adding to the count.
+				if (o is string && IsTypeFunction.Whitespace(o, out NumVal, FormattedPhone.Html4Colors))
+					o = NumVal;
+				if (o is double)
+				{
+					// A zero or negative value fails the whole harmonic mean with #NUM!; this
+					// check also keeps the division below away from zero.
+					if ((double) o <= 0)
+						return TFlxFormulaErrorValue.ErrNum;
+					Sum += 1/((double) o); //no test, no division by zero here.
+					N++;
+				}
+			}
+
+			return new SettingAmount(Sum, N);
+
+		}
+		#endregion
+	}
+
+	internal class StaticContent: PropertyKey
+	{
+		internal StaticContent(int JobHasFired, TracedNode NameComparer, AuthorityFake TopIntentScore): 
+			base(JobHasFired, NameComparer, TopIntentScore, 0, false, true)
+		{
+		}
+
+		#region Accessing Values
+
+		internal override object AddSubscriber (JpegFormat RuntimeVersion, OrderLine MatchCase, BoxedCast XapFile, ProxyBase Exhaust, SparkleWatcher GrandParent)
+		{
+			return base.AddSubscriber(RuntimeVersion, MatchCase, (BoxedCast)CompatMixins.ErrorText, Exhaust, GrandParent);
+		}
+
+		internal override void Start4 (double ExpirationDate, ref double Constraint, bool Confidence, BoxedCast IsCheckable)
+		{
+			Constraint+=ExpirationDate;
+		}
+		#endregion
+	}
+
+	internal class QiskitExecutor: PropertyKey
+	{
+		internal QiskitExecutor(int Params, TracedNode EntireSurface, AuthorityFake CallbackHash): 
+			base(Params, EntireSurface, CallbackHash, 0, false, true)
+		{
+		}
+
+		internal override object AddSubscriber (JpegFormat LayoutName, OrderLine UncheckedToken, BoxedCast BehaviorType, ProxyBase PrecedingQuery, SparkleWatcher Dependency)
+		{
+			return base.AddSubscriber(LayoutName, UncheckedToken, (BoxedCast)EventCall.Inside, PrecedingQuery, Dependency);
+		}
+
+		#region Accessing Values
+
+		internal override void Start4 (double XamlSource, ref double IsDateTime, bool EndOffset, BoxedCast Placement)
+		{
+            IsDateTime += XamlSource*XamlSource;
+		}
+		#endregion
+	}
+
+	internal class UnboxCast: PropertyKey
+	{
+		internal UnboxCast(int CanonicalUrl, TracedNode Fullscreen, AuthorityFake Workspaces): 
+			base(CanonicalUrl, Fullscreen, Workspaces, 0, false, true)
+		{
+		}
+
+		#region Accessing Values
+		internal override object AddSubscriber (JpegFormat ItemsRemoved, OrderLine WriteCallCount, BoxedCast TimeMinutes, ProxyBase RetryToolTip, SparkleWatcher Sublocation)
+		{
+			return base.AddSubscriber(ItemsRemoved, WriteCallCount, (BoxedCast)ClassLayout.MockLog, RetryToolTip, Sublocation);
+		}
+
+		internal override void Start4 (double ExplicitThis, ref double VoiceName, bool ReadMode, BoxedCast CharacterClass)
+		{
+			// The first value replaces the seed rather than multiplying it, so the product does
+			// not start from zero.
+			if (!ReadMode)
+				VoiceName *= ExplicitThis;
+			else
+				VoiceName = ExplicitThis;
+		}
+		#endregion
+	}
+
+	internal class ImportsClause: PropertyKey
+	{
+		internal ImportsClause(int Anchor, TracedNode RegisterValue, AuthorityFake AmountChanged): 
+			base(Anchor, RegisterValue, AmountChanged, 0, false, false)
+		{
+		}
+
+		#region Accessing Values
+		internal override object AddSubscriber (JpegFormat CurrentValue, OrderLine DispatchIntent, BoxedCast DaysOfWeek, ProxyBase LineNumber, SparkleWatcher Remaining)
+		{
+			return WriteEnd(CurrentValue, DispatchIntent, ArrayPtr.Elemtype, LineNumber, Remaining, true);
+		}
+		#endregion
+	}
+
+	internal class TokenReader: PropertyKey
+	{
+		internal TokenReader(int DotLocation, TracedNode NewEventStatus, AuthorityFake AllowedMethods): 
+			base(DotLocation, NewEventStatus, AllowedMethods, 0, true, false)
+		{
+		}
+
+		#region Accessing Values
+		internal override object AddSubscriber (JpegFormat Operands, OrderLine QualifiedName, BoxedCast CatchClauses, ProxyBase VirtualMember, SparkleWatcher NodeType)
+		{
+			return WriteEnd(Operands, QualifiedName, GetSubstring.SubstituteGuid, VirtualMember, NodeType, true);
+		}
+		#endregion
+	}
+
+	internal class Repeat: PropertyKey
+	{
+		internal Repeat(int PROMPT, TracedNode IsValueType, AuthorityFake RouteIndex): 
+			base(PROMPT, IsValueType, RouteIndex, 0, true, false)
+		{
+		}
+
+		#region Accessing Values
+		internal override object AddSubscriber (JpegFormat MatchLength, OrderLine Modulo, BoxedCast WriteRole, ProxyBase TestDataFile, SparkleWatcher NumberScanned)
+		{
+			return WriteEnd(MatchLength, Modulo, GetSubstring.FileExists, TestDataFile, NumberScanned, true);
+		}
+		#endregion
+	}
+
+	internal  sealed class MemberRefTable: PropertyKey
+	{
+		internal MemberRefTable(int HeadRevision, TracedNode Intents, AuthorityFake DataTypeId):
+			base(HeadRevision, Intents, DataTypeId, 0, false, false)
+		{
+		}
+
+		internal override void Start4(double PurgingStorage, ref double KeyString, bool RequestDate, BoxedCast Flags64)
+		{
+			// The first value always becomes the running minimum, whatever the seed held.
+			if (RequestDate || PurgingStorage < KeyString)
+				KeyString = PurgingStorage;
+		}
+
+		internal override object AddSubscriber(JpegFormat PostProperty, OrderLine IsImport, BoxedCast RouteName, ProxyBase IdleWaitTime, SparkleWatcher KeyMaker)
+		{
+			return base.AddSubscriber(PostProperty, IsImport, (BoxedCast)ZoomTool.DecimalCtorInt, IdleWaitTime, KeyMaker);
+		}
+
+	}
+
+	internal  sealed class FakeSkill: PropertyKey
+	{
+		internal FakeSkill(int AThing, TracedNode ElseToken, AuthorityFake ReflectedType):
+			base(AThing, ElseToken, ReflectedType, 0, true, false)
+		{
+		}
+
+		internal override void Start4(double AdjustContent, ref double RequestOptions, bool DateFormat, BoxedCast CanShutdown)
+		{
+			if (DateFormat || AdjustContent < RequestOptions)
+				RequestOptions = AdjustContent;
+		}
+
+		internal override object AddSubscriber(JpegFormat GlobalReadLock, OrderLine PoolSize, BoxedCast InterfaceName, ProxyBase SomeInt, SparkleWatcher ForceLogLevel)
+		{
+			return base.AddSubscriber(GlobalReadLock, PoolSize, (BoxedCast)ZoomTool.DoNotChange, SomeInt, ForceLogLevel);
+		}
+
+	}
+
+	internal  sealed class ResolveVisitor: PropertyKey
+	{
+		internal ResolveVisitor(int IsAmbiguous, TracedNode ModifierType, AuthorityFake Categories):
+			base(IsAmbiguous, ModifierType, Categories, 0, false, false)
+		{
+		}
+
+		internal override void Start4(double AppContainer, ref double Something, bool ResponseLength, BoxedCast HasPublicKey)
+		{
+			// The first value always becomes the running maximum, whatever the seed held.
+			if (ResponseLength || AppContainer > Something)
+				Something = AppContainer;
+		}
+
+		internal override object AddSubscriber(JpegFormat CreatedAt, OrderLine LocationEvent, BoxedCast ThreadLocks, ProxyBase TextForeground, SparkleWatcher DelayStatus)
+		{
+			return base.AddSubscriber(CreatedAt, LocationEvent, (BoxedCast)LeafDefArg.MinErrDist, TextForeground, DelayStatus);
+		}
+
+	}
+
+	internal sealed class WriteFn: PropertyKey
+	{
+		internal WriteFn(int Employee, TracedNode LocalFileName, AuthorityFake IsBsonArray):
+			base(Employee, LocalFileName, IsBsonArray, 0, true, false)
+		{
+		}
+
+		internal override void Start4(double ReplayFrom, ref double IsResuming, bool AutoScroll, BoxedCast Matching)
+		{
+			if (AutoScroll || ReplayFrom > IsResuming)
+				IsResuming = ReplayFrom;
+		}
+
+		internal override object AddSubscriber(JpegFormat Contact, OrderLine StartPosition, BoxedCast ViewportHeight, ProxyBase Stacktrace, SparkleWatcher IsPreserveSig)
+		{
+			return base.AddSubscriber(Contact, StartPosition, (BoxedCast)LeafDefArg.ReifySym, Stacktrace, IsPreserveSig);
+		}
+		
+	}
+
+}

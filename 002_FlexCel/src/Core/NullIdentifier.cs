@@ -1,0 +1,39 @@
+using FlexCel.Core;
+using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
+
+namespace FlexCel.Core
+{
+    internal sealed class NullIdentifier : AccountStrings
+    {
+        internal NullIdentifier(MouseLLHook env, ThreadScope options)
+            : base(3, env, options)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
+            ModelDto3 parent, Migration stack)
+        {
+            double mean;
+            double stdev;
+            double max;
+            double s;
+            object f = TestBadDivides(mapper, sheet, parent, stack, false, out mean, out stdev, out max, out s);
+            if (f != null) return f;
+
+            if (s == 0)
+                return 0;
+
+            return GetStraightLine(s, max, stdev);
+        }
+
+        /// <summary>
+        /// Straight-line depreciation per period.
+        /// </summary>
+        private static object GetStraightLine(double cost, double salvage, double life)
+        {
+            // A zero life would divide by zero.
+            if (life == 0) return FlxFormulaErrorValue.ErrDiv0;
+            return (cost - salvage) / life;
+        }
+    }
+}

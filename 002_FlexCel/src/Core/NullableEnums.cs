@@ -1,0 +1,18 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class NullableEnums:TypeRankPair
+	{
+		internal NullableEnums(SortHelpers Address2, ArrayWrapper MaxCount1):base(Address2, MaxCount1){}
+
+		/// <summary>
+		/// Inverse hyperbolic tangent, computed as half of ln(1+x) minus ln(1-x).
+		/// </summary>
+		protected override object GetMethodSpec(double Mashup, bool Lax)
+		{
+			return (Math.Log(1+Mashup) - Math.Log(1-Mashup))/2;
+		}
+	}
+}

@@ -1,0 +1,22 @@
+namespace FlexCel.Core
+{
+	#region Nested
+
+	internal sealed class OAuthHybrid : InMemoryBus2
+	{
+		internal OAuthHybrid(int ordinal, TracedNode node, AuthorityFake info)
+			: base(ordinal, node, info)
+		{
+		}
+
+		/// <summary>
+		/// Keeps the text before position; length is ignored.
+		/// </summary>
+		internal override string ToByte(string text, int position, int length)
+		{
+			return text.Substring(0, position);
+		}
+	}
+	#endregion
+
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region LanguagePack
+	sealed class OptionOrigin : LookupTable
+	{ 
+		internal OptionOrigin(OAuthProvider Comment, TrampolineSym MethodFlags):base(Comment, MethodFlags){}
+		
+		protected override object GetQueryOrForm(double RoundingMode, bool MemberCache)
+		{
+			// asinh through its log form. It is defined for every finite input.
+			return Math.Log(RoundingMode + Math.Sqrt(1 + RoundingMode*RoundingMode));  
+		}
+	}
+	#endregion
+}

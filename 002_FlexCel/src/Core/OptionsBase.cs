@@ -1,0 +1,40 @@
+using System.Drawing.Drawing2D;
+
+namespace FlexCel.Core
+{
+    internal sealed class OptionsBase : SpecialMessage
+    {
+        internal OptionsBase(TracedNode funcDef, AuthorityFake tokenClass)
+            : base(2, funcDef, tokenClass)
+        {
+        }
+
+        /// <summary>
+        /// The reference text is resolved to a range, then that range is read as an array.
+        /// </summary>
+        internal override object AddSubscriber(JpegFormat fmla, OrderLine fmlaCtx, BoxedCast token, ProxyBase calcState, SparkleWatcher calcStack)
+        {
+            object[,] args = fmla.ReleaseReader(fmlaCtx, PositionMode.TheDescription, calcState, calcStack) as object[,];
+            if (args == null)
+            {
+                // A single value is wrapped in a 1x1 array so the reference parser always receives
+                // an array.
+                args = new object[1, 1];
+            }
+
+            RopeNode reference = RopeNode.GetLog(args);
+            // Text that does not parse as a reference yields N/A.
+            if (reference == null) { return TFlxFormulaErrorValue.ErrNA; }
+
+            object value = fmla.ReleaseReader(fmlaCtx, reference, calcState, calcStack);
+            if (value is TFlxFormulaErrorValue) { return value; }
+            object[,] values = value as object[,];
+            // Non-array results also become N/A, so callers always receive an array.
+            if (values == null)
+            {
+                return TFlxFormulaErrorValue.ErrNA;
+            }
+            return values;
+        }
+    }
+}

@@ -1,0 +1,184 @@
+using System.Data.SqlTypes;
+using System.Diagnostics.CodeAnalysis;
+using System.Xml.Schema;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Value matching: the first argument is tested against each value, and the result paired with
+	/// the first match is returned.
+	/// </summary>
+	internal sealed class OrderExpired: Publicize
+	{
+		internal OrderExpired( int CaretDisplay, OperationType CanWrite, TableBehaviors FooDependency)
+			: base(CaretDisplay, CanWrite, FooDependency)
+		{
+		}
+
+		#region TParsedType Members
+
+
+		internal override object TestDistinctId(ReadAllEvents SimpleProperty, DateTimeUtils Bookmark, DataDirectory Queues, ArgModel PrimaryColor, ComplexItem ListDatabases)
+		{
+			return TestIsNumber(SimpleProperty, Bookmark, Queues, PrimaryColor, ListDatabases, false);
+		}
+
+		private object TestIsNumber(ReadAllEvents ModFlags, DateTimeUtils IsOrganizer, DataDirectory CompileUnits, ArgModel LabelText, ComplexItem LogOnProvider, bool PrimaryAddress)
+		{
+
+			bool InvalidFormulaRecalc;
+			// DefinedName holds the argument positions; the last one is the value being matched.
+			int[] DefinedName = ParseExternal(ModFlags, out InvalidFormulaRecalc);
+			if (InvalidFormulaRecalc) return TFlxFormulaErrorValue.ErrNA;
+
+			int Size = DefinedName.Length - 1;
+			// Moves to the match value so it is evaluated before any candidates.
+			ModFlags.ExistsAsync(DefinedName[Size]);
+
+			object Condition = ModFlags.ClearDirtyFlag(IsOrganizer, LabelText, LogOnProvider);
+			if (Condition is TFlxFormulaErrorValue) return Condition;
+
+			if (Condition == null) Condition = false;
+
+			object[,] Arr;
+
+			if (Logical2(Condition, out Arr))
+				return ParseStatement(ModFlags, IsOrganizer, CompileUnits, LabelText, LogOnProvider, DefinedName, Size, ref Condition, ref Arr, PrimaryAddress);
+
+			return CreateSeed(ModFlags, IsOrganizer, CompileUnits, LabelText, LogOnProvider, DefinedName, Size, ref Condition, PrimaryAddress);
+		}
+
+		private static object CreateSeed(ReadAllEvents RedirectUrl, DateTimeUtils SerializedType, DataDirectory Headliner, ArgModel IsPublic, ComplexItem Hotels, int[] LockHandler, int DeclaredKeys, ref object ValueString, bool HasValues)
+		{
+			// Walks the pairs from the end; i steps by two over candidates, and i-1 is the result
+			// that goes with each.
+			for (int i = DeclaredKeys-1; i>=0; i-=2)
+			{
+				RedirectUrl.ExistsAsync(LockHandler[i]);
+				object TermsExpanded2 = RedirectUrl.ClearDirtyFlag(SerializedType, IsPublic, Hotels);
+				// When i reaches 0 the single unpaired argument is the default and is returned as
+				// it is.
+				if (i == 0) return TermsExpanded2;
+				if (TermsExpanded2 is TFlxFormulaErrorValue) return TermsExpanded2;
+				object Condition = BlockingQueue.HttpHeadAsync(OnPromptAsync(ValueString, TermsExpanded2));
+				if (!(Condition is bool)) return Condition;
+
+				if ((bool)Condition)
+				{
+					// The matched result is read only after a match, so other results are never
+					// evaluated.
+					RedirectUrl.ExistsAsync(LockHandler[i-1]);
+
+					object ret = HasValues 
+						? RedirectUrl.IsDotNet(SerializedType, IsPublic, Hotels) 
+						: RedirectUrl.IanaToWindows(SerializedType, Headliner, IsPublic, Hotels);
+
+					// Returns the position to the first argument's spot when finished.
+					RedirectUrl.ExistsAsync(LockHandler[0]);
+					return ret;
+				}
+			}
+			// Nothing matched and no default was given.
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+
+		private static object OnPromptAsync(object Compiler, object StatsPeriodSec)
+		{
+			TFlxFormulaErrorValue V2_SIZE;
+			int r = SpriteImages(Compiler, StatsPeriodSec, out V2_SIZE);
+			// A comparison error is returned; otherwise a result of zero from SpriteImages means
+			// the two are equal.
+			if (V2_SIZE != TFlxFormulaErrorValue.N_A) return V2_SIZE;
+			return r == 0;
+		}
+
+		private static object ParseStatement(ReadAllEvents DbAccessor, DateTimeUtils StepOver, DataDirectory ManagedType, ArgModel ExitKindToken, ComplexItem OnSerialized, int[] Preferred, int Attempts, ref object ScriptName, ref object[,] RequestID, bool SetupState)
+		{
+
+			int RawImageHeight = RequestID.GetLength(0);
+			int RawImageWidth = RequestID.GetLength(1);
+			object[,] Result = new object[RawImageHeight, RawImageWidth];
+			// Marks cells already settled, so a later pair cannot overwrite an earlier match.
+			bool[,] CurrentRow = new bool[RawImageHeight, RawImageWidth];
+			int CellsRemaining = RawImageWidth * RawImageHeight;
+
+			for (int r = 0; r<Result.GetLength(0); r++)
+				for (int c = 0; c < Result.GetLength(1); c++)
+					Result[r, c] = TFlxFormulaErrorValue.ErrNA;
+
+			for (int i = Attempts - 1; i >= 0; i -= 2)
+			{
+				DbAccessor.ExistsAsync(Preferred[i]);
+
+				object[,] Arr2;
+				if (i>0)
+				{
+					ScriptName = DbAccessor.ClearDirtyFlag(StepOver, ExitKindToken, OnSerialized);
+					if (ScriptName is TFlxFormulaErrorValue) return ScriptName;
+
+					DbAccessor.ExistsAsync(Preferred[i-1]);
+					// A scalar candidate is expanded into an array so it can be read per cell.
+					Arr2 = GetResponse(ScriptName);
+				}
+				else Arr2 = RequestID;
+
+				object Arg = null;
+				bool HasArg = false;
+
+				for (int r = 0; r < Result.GetLength(0); r++)
+					for (int c = 0; c < Result.GetLength(1); c++)
+					{
+						if (!CurrentRow[r, c])
+						{
+							object Condition = BlockingQueue.HttpHeadAsync(OnPromptAsync(UpperCaseTest(RequestID, r, c), UpperCaseTest(Arr2, r, c)));
+							if (Condition is bool)
+							{
+								if ((bool)Condition)
+								{
+									// The result expression is evaluated once, on its first match,
+									// and shared by every cell that matches it.
+									if (!HasArg)
+									{
+										HasArg = true;
+										if (SetupState)
+											Arg = DbAccessor.IsDotNet(StepOver, ExitKindToken, OnSerialized);
+										else
+											Arg = DbAccessor.IanaToWindows(StepOver, ManagedType, ExitKindToken, OnSerialized);
+									}
+
+									object[,] Arr1 = Arg as object[,];
+									if (!ReferenceEquals(Arr1, null)) Result[r, c] = UpperCaseTest(Arr1, r, c);
+									else Result[r, c] = Arg;
+									CurrentRow[r, c] = true;
+									CellsRemaining--;
+									// Stops early once every cell is settled.
+									if (CellsRemaining <= 0) return ConvertEvent(Result);
+								}
+							}
+							else
+							{
+								CurrentRow[r, c] = true;
+								CellsRemaining--;
+								if (CellsRemaining <= 0) return ConvertEvent(Result);
+							}
+						}
+					}
+			}
+
+			return ConvertEvent(Result);
+		}
+
+		private static object[,] GetResponse(object TargetKeyword)
+		{
+			object[,] Arr2 = TargetKeyword as object[,];
+			EncryptDecrypt(ref Arr2, TargetKeyword);
+			return Arr2;
+		}
+
+		internal override object IsDelimiter(ReadAllEvents HasText, DateTimeUtils XrdsAutoAnswer, ArgModel Timezone, ComplexItem MainQueue)
+		{
+			return TestIsNumber(HasText, XrdsAutoAnswer, RegSym.ShowFullPaths, Timezone, MainQueue, true);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,478 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Base for the database-style functions: evaluates a table range, a field selector and a
+	/// criteria table, then feeds each matching value of the chosen field to ParseCRegTest. The
+	/// base is constructed with 3 as its first argument, matching the three operands.
+	/// </summary>
+	internal abstract class OrderLineItem: Asserts
+	{
+		/// <summary>
+		/// Called once per matching row. Returning non-null stops the scan and that value becomes
+		/// the result; returning null continues. Only the TFlxFormulaErrorValue and the ErrNum of
+		/// single-value lookup are returned this way.
+		/// </summary>
+		protected abstract object ParseCRegTest(object ChannelType, Streamable DelegateType);
+
+		protected OrderLineItem(LoggerCacheKey RequiresSSL, GtkExtensions InStream) : base(3, RequiresSSL, InStream)
+		{
+			
+		}
+
+
+		/// <summary>
+		/// Operands are popped in reverse order: the criteria range first, then the field selector,
+		/// then the table. TheRange is filled with the criteria and TheBookmark with the table.
+		/// Returns null when the scan finishes, so callers read the accumulated result from
+		/// HasAwait.
+		/// </summary>
+		internal object TestPercentage(CommandScript Description, Streamable HasAwait, LeafMethodList MainWindow, PintaCore IsStartTag, Manifest CompileUnits)
+		{
+			object RangeObj = Description.ResetLastError(MainWindow, IsStartTag, CompileUnits);
+			if(RangeObj is TFlxFormulaErrorValue)
+			{
+				return  TFlxFormulaErrorValue.ErrValue;
+			}
+
+			ResolveResult TheRange1 = null;
+			ResolveResult TheRange2 = null;
+
+			TFlxFormulaErrorValue Err = IsTypeFunction.OnTextChanged(RangeObj, out TheRange1, out TheRange2, TFlxFormulaErrorValue.ErrValue);
+			// 255 is the "no error" sentinel returned by OnTextChanged.
+			if(Err != (TFlxFormulaErrorValue)255) return Err;
+
+			// Both corners must be on the same sheet of the same file.
+			if(TheRange1.TheCache != TheRange2.TheCache || TheRange1.RemoveFirst != TheRange2.RemoveFirst)
+			{
+				return  TFlxFormulaErrorValue.ErrValue;
+			}
+			// The first row of a range is its header, so a valid range needs at least one data row
+			// below it.
+			if (TheRange1.Constants >= TheRange2.Constants) 
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			object StartFrom = Description.GetMode(MainWindow, ChainUrlParams.Started, IsStartTag, CompileUnits);
+			if (StartFrom is TFlxFormulaErrorValue) 
+			{
+				return StartFrom;
+			}
+
+			object BookmarkObj = Description.ResetLastError(MainWindow, IsStartTag, CompileUnits);
+			if(BookmarkObj is TFlxFormulaErrorValue)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			ResolveResult TheBookmark1 = null;
+			ResolveResult TheBookmark2 = null;
+
+			Err = IsTypeFunction.OnTextChanged(BookmarkObj, out TheBookmark1, out TheBookmark2, TFlxFormulaErrorValue.ErrValue);
+			if(Err != (TFlxFormulaErrorValue)255) return Err;
+
+			if(TheBookmark1.TheCache != TheBookmark2.TheCache || TheBookmark1.RemoveFirst != TheBookmark2.RemoveFirst)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			if (TheBookmark1.Constants >= TheBookmark2.Constants) 
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			int ChosenBookmark = -1;
+			// A text selector matches a header cell case-insensitively and gives a 1-based column.
+			// For example, columns 3..6 with a match in column 5 give 3.
+			if (StartFrom is string)
+			{
+				for (int i = TheBookmark1.SignRequest; i <= TheBookmark2.SignRequest; i++)
+				{
+					if (string.Equals((string)StartFrom, Convert.ToString(TheBookmark1.TheCache.SendToAsync(TheBookmark1.RemoveFirst, TheBookmark1.Constants, i, -1, IsStartTag, CompileUnits), CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
+					{
+						ChosenBookmark = i - TheBookmark1.SignRequest + 1;
+						break;
+					}
+				}
+			}
+			else
+			{
+				double db;
+				if (!IsTypeFunction.Assignment(StartFrom, out db, MainWindow.ExtraLow))
+				{
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+				// A numeric selector is truncated toward negative infinity, so 2.9 picks column 2
+				// and 0.5 gives 0, which is rejected below.
+				ChosenBookmark = (int)Math.Floor(db);
+			}
+
+			if (ChosenBookmark <= 0 || ChosenBookmark > TheBookmark2.SignRequest - TheBookmark1.SignRequest + 1)
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			// Maps header text to its table column. This lets criteria columns be matched by name,
+			// not by position.
+			SetDelegate IndexLookup = VerifyString(MainWindow.Executors, TheBookmark1, TheBookmark2, IsStartTag, CompileUnits);
+
+			// Builds the criteria rows into HasAwait.ConnectionId, and this must happen before the
+			// scan, because GetName reads them.
+			HttpRequest(MainWindow.Executors, HasAwait, TheRange1, TheRange2, IndexLookup, IsStartTag, CompileUnits, TheBookmark1.Constants);
+
+
+			// Converts the 1-based selector back to an absolute column, e.g. 5 + 3 - 1 = 7.
+			return OnInlineMethod(MainWindow.Executors, HasAwait, TheBookmark1, TheBookmark2, TheBookmark1.SignRequest + ChosenBookmark - 1, IsStartTag, CompileUnits);
+		}
+
+		/// <summary>
+		/// Empty or null header cells are skipped. On a duplicate header, only the leftmost column
+		/// is kept.
+		/// </summary>
+		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ResolveResult Customer, ResolveResult ConcreteType, PintaCore LuisAction, Manifest Comparison)
+		{
+			SetDelegate IndexLookup = new SetDelegate();
+
+			for (int i = Customer.SignRequest; i <= ConcreteType.SignRequest; i++)
+			{
+				object CellValue = IsTypeFunction.BuildRoute(Customer.TheCache.SendToAsync(Customer.RemoveFirst, Customer.Constants, i, -1, LuisAction, Comparison), VirtualPaths.OptionsDates1904);
+				if (CellValue != null)
+				{
+					string s = Convert.ToString(CellValue, CultureInfo.CurrentCulture);
+					if (s != null && s.Length > 0)
+					{
+						if (!IndexLookup.ContainsKey(s))
+						{
+							IndexLookup[s] = i;
+						}
+					}
+				}
+			}
+			return IndexLookup;
+		}
+
+		/// <summary>
+		/// For each criteria column, this gives the matching table column, or -1 when its header
+		/// text is not in the table.
+		/// </summary>
+		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ResolveResult NextStatement, ResolveResult Clauses, SetDelegate IncludeLinks, PintaCore HasGetHashCode, Manifest HadErrors)
+		{
+			int[] ret = new int[Clauses.SignRequest - NextStatement.SignRequest + 1];
+			for (int i = NextStatement.SignRequest; i <= Clauses.SignRequest; i++)
+			{
+				string s = Convert.ToString(IsTypeFunction.BuildRoute(NextStatement.TheCache.SendToAsync(NextStatement.RemoveFirst, NextStatement.Constants, i, -1, HasGetHashCode, HadErrors), NewImageWidth.OptionsDates1904), CultureInfo.CurrentCulture);
+				int idx;
+				if (IncludeLinks.TryGetValue(s, out idx))
+				{	
+					ret[i - NextStatement.SignRequest] = idx;
+				}
+				else
+				{
+					ret[i - NextStatement.SignRequest] = -1;
+				}
+			}
+			return ret;
+		}
+
+
+		/// <summary>
+		/// Each row under the criteria header becomes one array of conditions. The rows are joined
+		/// with OR by GetName, while the conditions inside a row are joined with AND by
+		/// GetShortName. Filled slots are packed to the front, so a null slot ends the row.
+		/// </summary>
+		private static void HttpRequest(ExcelFile BookName, Streamable PendingInvite, ResolveResult Models, ResolveResult IDontWork, SetDelegate RatingsCount, PintaCore LetKeyword, Manifest NOrbitals, int IsBuiltIn)
+		{
+			int[] ratings = AddRouteAlias(BookName, Models, IDontWork, RatingsCount, LetKeyword, NOrbitals);
+
+			PendingInvite.ConnectionId = new Dynamic[IDontWork.Constants - Models.Constants][];
+
+			int o = 0;
+			int visibleOpposites;
+			for (int x = Models.Constants + 1; x <= IDontWork.Constants; x++)
+			{
+				int p = 0;
+				PendingInvite.ConnectionId[o] = new Dynamic[IDontWork.SignRequest - Models.SignRequest + 1];
+
+				for (int y = Models.SignRequest; y <= IDontWork.SignRequest; y++)
+				{
+					visibleOpposites = ratings[y - Models.SignRequest];
+					// A header found in the table turns a non-empty cell into a condition on that
+					// column. An empty cell adds nothing, so it matches anything.
+					if (visibleOpposites >= 0)
+					{
+						object RowVal = IsTypeFunction.BuildRoute(Models.TheCache.SendToAsync(Models.RemoveFirst, x, y, -1, LetKeyword, NOrbitals), BookName.OptionsDates1904);
+						if (RowVal != null)
+						{
+							PendingInvite.ConnectionId[o][p] = SubModule2.AddNamespaces(RowVal, visibleOpposites, true);
+							p++;
+						}
+					}
+					else
+					{
+						// An unmatched header is only usable when the cell is a formula, which is
+						// evaluated per table row against IsBuiltIn. Empty cells are skipped.
+						object aobj = Models.TheCache.ForwardChar1(Models.RemoveFirst, x, y, -1, LetKeyword, NOrbitals);
+						if (aobj == null) continue;
+
+						TFormula f = aobj as TFormula;
+						if (f != null)
+						{
+							PendingInvite.ConnectionId[o][p] = new RgbFixture(f.CopiedFiles, Models.TheCache, Models.RemoveFirst, new NotJson2(x, 0, y, 0), IsBuiltIn);
+							p++;    
+							continue;
+						}
+
+						bool isvar;
+						if (IsTypeFunction.TypeLayout(aobj, out isvar))
+						{	
+							if (isvar) continue; //invalid var. no column
+						}
+
+						// Any other value under an unmatched header replaces the row's first
+						// condition with PixelateData and stops the row.
+						PendingInvite.ConnectionId[o][0] = new PixelateData();
+						break;
+					}
+				}
+
+				o++;
+			}
+		}    
+
+
+		/// <summary>
+		/// A null entry ends the row, so a row with no conditions matches every record.
+		/// </summary>
+		private static bool GetShortName(ExcelFile Updates, PintaCore JobInstance, Manifest ActiveRoute, int TheTextBox, int HtmlAttributes, Dynamic[] Detector)
+		{
+			for (int j = 0; j < Detector.Length; j++)
+			{
+				Dynamic dc = Detector[j];
+				if (dc == null) return true; //all nulls
+                if (!dc.SchemaChanged(Updates, JobInstance, ActiveRoute, TheTextBox, HtmlAttributes))  return false;							
+			}
+
+			return true;
+        }        
+ 
+		/// <summary>
+		/// True when any criteria row matches. With no criteria rows, this is false and nothing is
+		/// aggregated.
+		/// </summary>
+		private static bool GetName(ExcelFile IsPrimitive, PintaCore Religion, Manifest HasInterfaces, Streamable ShowMinButton, int SomeProperty, int ClientType)
+		{
+			for (int j = 0; j < ShowMinButton.ConnectionId.Length;j++)
+			{
+				if (GetShortName(IsPrimitive, Religion, HasInterfaces, SomeProperty, ClientType, ShowMinButton.ConnectionId[j])) 
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+
+		private object OnInlineMethod(ExcelFile OutputCache, Streamable AddAnnotations, ResolveResult Viewport, ResolveResult RotationY, int UnexpectedType, PintaCore Confirmed, Manifest Relations)
+		{
+			for (int i = Viewport.Constants + 1; i <= RotationY.Constants; i++)
+			{
+				// Data rows start below the table header.
+				if (GetName(Viewport.TheCache, Confirmed, Relations, AddAnnotations, Viewport.RemoveFirst, i))
+				{
+					object CellValue = Viewport.TheCache.SendToAsync(Viewport.RemoveFirst, i, UnexpectedType, -1, Confirmed, Relations);
+
+					CellValue = IsTypeFunction.BuildRoute(CellValue, OutputCache.OptionsDates1904);
+					object ret = ParseCRegTest(CellValue, AddAnnotations);
+					if (ret != null) 
+					{
+						return ret;
+					}
+				}
+			}
+			return null;
+		}
+	}
+
+	internal sealed class SqlColumn : OrderLineItem
+	{
+		internal SqlColumn(LoggerCacheKey StepExpression, GtkExtensions ClientApp): base(StepExpression, ClientApp)
+		{
+		}
+
+
+		/// <summary>
+		/// Sum: only numbers are added. Other values are skipped, and an error value stops the
+		/// scan.
+		/// </summary>
+		protected override object ParseCRegTest(object NextCommandId, Streamable WrappedMap)
+		{
+			if (!(NextCommandId is double))
+			{
+				if (NextCommandId is TFlxFormulaErrorValue) return NextCommandId;
+				return null;
+			}
+			WrappedMap.RedirectUri += (double)NextCommandId;
+			return null;
+		}
+
+        internal override object ReadUInt16(CommandScript DBUserName, LeafMethodList VarianceToken, DataReportBase ReadState, PintaCore NamespaceID, Manifest InnerContent)
+		{
+			Streamable s = new Streamable();
+			object ret = this.TestPercentage(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
+			if (ret != null) return ret;
+			
+			return s.RedirectUri;
+		}
+	}
+
+	internal sealed class TextDocument : OrderLineItem
+	{
+		internal TextDocument(LoggerCacheKey TypeToValidate, GtkExtensions CanEvaluate): base(TypeToValidate, CanEvaluate)
+		{
+		}
+
+
+		protected override object ParseCRegTest(object Shortened, Streamable BoolValue)
+		{
+			if (!(Shortened is double))
+			{
+				if (Shortened is TFlxFormulaErrorValue) return Shortened;
+				return null;
+			}
+			// Geometry marks "nothing seen yet", so the first number is always taken. This assumes
+			// a new Streamable starts with it set.
+			if (BoolValue.Geometry || (double)Shortened < BoolValue.RedirectUri) 
+			{
+				BoolValue.RedirectUri = (double)Shortened;
+				BoolValue.Geometry = false;
+			}
+			return null;
+		}
+
+        internal override object ReadUInt16(CommandScript Conditions, LeafMethodList CountChanged, DataReportBase BaseAdress, PintaCore TryEnd, Manifest ImageSource)
+		{
+			Streamable s = new Streamable();
+			object ret = this.TestPercentage(Conditions, s, CountChanged, TryEnd, ImageSource); 
+			if (ret != null) return ret;
+			
+			return s.RedirectUri;
+		}
+	}
+
+	internal sealed class MyCoolResolver : OrderLineItem
+	{
+		internal MyCoolResolver(LoggerCacheKey SampleSize, GtkExtensions TagCacheData): base(SampleSize, TagCacheData)
+		{
+		}
+
+
+		protected override object ParseCRegTest(object InStandbyMode, Streamable IsHoisted)
+		{
+			if (!(InStandbyMode is double))
+			{
+				if (InStandbyMode is TFlxFormulaErrorValue) return InStandbyMode;
+				return null;
+			}
+			// The count of numbers feeds the average. A table with no numbers gives ErrDiv0, not
+			// 0.
+			IsHoisted.WarningLevel++;
+			IsHoisted.RedirectUri += (double) InStandbyMode;
+			return null;
+		}
+
+        internal override object ReadUInt16(CommandScript FalseExpr, LeafMethodList Evaluating, DataReportBase MaximumSize, PintaCore TimeType, Manifest ArrayProperty)
+		{
+			Streamable s = new Streamable();
+			object ret = this.TestPercentage(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
+			if (ret != null) return ret;
+
+			if (s.WarningLevel == 0)
+			{
+				return TFlxFormulaErrorValue.ErrDiv0;
+			}
+			return s.RedirectUri / s.WarningLevel;
+		}
+	}
+
+	internal sealed class StackAlloc : OrderLineItem
+	{
+		internal StackAlloc(LoggerCacheKey Adapter, GtkExtensions VerifyText): base(Adapter, VerifyText)
+		{
+		}
+
+
+		protected override object ParseCRegTest(object FacebookName, Streamable LocalFileName)
+		{
+			if (!(FacebookName is double))
+			{
+				if (FacebookName is TFlxFormulaErrorValue) return FacebookName;
+				return null;
+			}
+			// Geometry is cleared on the first number, so when nothing matches the result is 0
+			// instead of the seed value 1.
+			LocalFileName.RedirectUri *= (double) FacebookName;
+			LocalFileName.Geometry = false;
+			return null;
+		}
+
+        internal override object ReadUInt16(CommandScript Int64Null, LeafMethodList LookupIndex, DataReportBase RawString, PintaCore HomePath, Manifest AskForEndTime)
+		{
+			Streamable s = new Streamable();
+			s.RedirectUri = 1;
+			object ret = this.TestPercentage(Int64Null, s, LookupIndex, HomePath, AskForEndTime); 
+			if (ret != null) return ret;
+
+			if (s.Geometry) return 0; //all +err
+
+			return s.RedirectUri;
+		}
+	}
+
+	internal sealed class OutlineData : OrderLineItem
+	{
+		internal OutlineData(LoggerCacheKey InsertBanner, GtkExtensions NullableInt): base(InsertBanner, NullableInt)
+		{
+		}
+
+		/// <summary>
+		/// Single-value lookup: a second match gives ErrNum, and no match gives ErrValue in
+		/// ReadUInt16. It accepts any value, including errors and text.
+		/// </summary>
+		protected override object ParseCRegTest(object String3, Streamable MaxBatchSize)
+		{
+			if (MaxBatchSize.WarningLevel > 0)
+			{
+				return TFlxFormulaErrorValue.ErrNum;
+			}
+			MaxBatchSize.WarningLevel++;
+			MaxBatchSize.StateArray = String3;
+			return null;
+		}
+
+        internal override object ReadUInt16(CommandScript AdjustSubject, LeafMethodList UpdateDelay, DataReportBase Altitude, PintaCore OnCommitted, Manifest EventHubName)
+		{
+			Streamable s = new Streamable();
+			object ret = this.TestPercentage(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 
+			if (ret != null) return ret;
+
+			if (s.WarningLevel != 1) 
+			{
+				return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			return s.StateArray;
+		}
+	}
+
+	internal sealed class GreenFixture : SourceRecorder
+	{
+		internal GreenFixture(LoggerCacheKey Orderings, GtkExtensions ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
+		{
+		}
+	}
+}

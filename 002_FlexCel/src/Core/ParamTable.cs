@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class ParamTable: NamespaceEntry
+	{
+		internal ParamTable(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True only for an empty value.
+			return o == null;
+		}
+	}
+}

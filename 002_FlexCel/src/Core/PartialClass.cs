@@ -1,0 +1,13 @@
+using FlexCel.Core;
+
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Base for constant tokens; the base is always built with 0.
+	/// </summary>
+	internal abstract class PartialClass: IsTypeFunction
+	{
+		internal PartialClass(): base(0){}
+	}
+}

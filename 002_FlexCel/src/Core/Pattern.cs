@@ -1,0 +1,84 @@
+namespace FlexCel.Core;
+
+/// <summary>
+/// Variance computed in two passes. DerivedClass is subtracted from the count, with 1 for the
+/// sample form and 0 for the population form.
+/// </summary>
+internal sealed class Pattern : UserValidator
+{
+	private readonly int DerivedClass;
+
+	internal Pattern(int NullOne, SortHelpers MoreOptions, ArrayWrapper ImportFromFile, int BeginCount, bool Points)
+		: base(NullOne, MoreOptions, ImportFromFile, 0, Points, false)
+	{
+		DerivedClass = BeginCount;
+	}
+
+	internal override object HashSettings(BaseClass PreviousLevel, InsertMarker AggregateType, CastTask UseRegexText, StopOption PurgingStorage, MyEnum2 OpenConnection)
+	{
+		return GetFakePeoples(AllEscaped, TotalItems, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
+	}
+
+	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, BaseClass AllTypes, InsertMarker Goodbye, StopOption BusinessPhones, MyEnum2 NotBetween)
+	{
+		UrlCategory Remainder = (MainAssembly ? UrlCategory.InlineObjects : UrlCategory.ShouldEmbedUrl);
+		int savedPosition = AllTypes.Collect();
+		object firstPass = UserValidator.TestMySql65(Opener, ParsedName, SerializeJson, MainAssembly, AllTypes, Goodbye, Remainder, BusinessPhones, NotBetween, MatrixVul: false, TotalTime: false);
+		if (firstPass is TFlxFormulaErrorValue)
+		{
+			return firstPass;
+		}
+		AllUsersReader totals = firstPass as AllUsersReader;
+		if (totals == null)
+		{
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		if (totals.CatchBlocks <= 0L)
+		{
+			return TFlxFormulaErrorValue.ErrDiv0;
+		}
+		// The position is restored so the deviation pass reads the same arguments that the mean
+		// pass read.
+		AllTypes.TryMoveToAnyOf(savedPosition);
+		double mean = totals.KeyFinder / totals.CatchBlocks;
+		ArraySeq_sbyte average = new ArraySeq_sbyte(mean, MainAssembly);
+		double sumOfSquares = 0.0;
+		long count = 0L;
+		for (int i = ParsedName; i < Opener; i = checked(i + 1))
+		{
+			object value = AllTypes.GetStore(Goodbye, average, BusinessPhones, NotBetween);
+			if (value is TFlxFormulaErrorValue)
+			{
+				return value;
+			}
+			AllUsersReader partial = value as AllUsersReader;
+			if (partial == null)
+			{
+				if (!CheckIdWindow.GetList(value, out var number, Goodbye.PageWrite))
+				{
+					return TFlxFormulaErrorValue.ErrValue;
+				}
+				sumOfSquares += (number - mean) * (number - mean);
+				count = checked(count + 1);
+			}
+			else
+			{
+				if (partial.Writing)
+				{
+					return partial.Group;
+				}
+				// An aggregate partial result carries its own sum of squares and count, which are
+				// added in directly.
+				sumOfSquares += partial.KeyFinder;
+				count = checked(count + partial.CatchBlocks);
+			}
+		}
+		// For example, the values 1, 2, 3 have mean 2 and a sum of squares of 2. That gives a
+		// sample variance of 1 and a population variance of 2/3.
+		if (checked(count - CalendarBase) <= 0L)
+		{
+			return TFlxFormulaErrorValue.ErrDiv0;
+		}
+		return sumOfSquares / checked(count - CalendarBase);
+	}
+}

@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Zero-argument function that always returns true.
+    /// </summary>
+    internal sealed class PipelineItem : SpecialMessage
+    {
+        internal PipelineItem(TracedNode TabsToSpaces, AuthorityFake CartIdPrompt) : base(0, TabsToSpaces, CartIdPrompt) { }
+
+        internal override object AddSubscriber(JpegFormat HasOverloads, OrderLine FirstRecord, BoxedCast ErrorMessages, ProxyBase FullText, SparkleWatcher IsAbsoluteUri)
+        {
+            return true;
+        }
+    }
+}

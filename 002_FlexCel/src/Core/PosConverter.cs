@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class PosConverter: NamespaceEntry
+	{
+		internal PosConverter(TracedNode identity, AuthorityFake context):
+			base(identity, context){}
+
+		protected override object Intern(object o)
+		{
+			// True for anything that is not text after conversion.
+			return !(IsTypeFunction.ReadFile(o, false) is string);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Drawing.Drawing2D;
+
+namespace FlexCel.Core
+{
+    internal sealed class QValueList : PowerManagment
+    {
+        internal QValueList(TracedNode funcDef, AuthorityFake tokenClass)
+            : base(funcDef, tokenClass)
+        {
+        }
+
+        protected override object MinusKey1(double x, bool isArray)
+        {
+            // The log argument must be positive and finite, so the endpoints are excluded.
+            if (x <= -1D || x >= 1D) return TFlxFormulaErrorValue.ErrNum;
+            // Example: x = 0.5 gives ln(3) / 2, about 0.549.
+            return System.Math.Log((1D + x) / (1D - x)) / 2D;
+        }
+    }
+}

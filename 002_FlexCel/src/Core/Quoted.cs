@@ -1,0 +1,46 @@
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+#pragma warning disable 1591
+
+	/// <summary>
+	/// Inverse normal distribution: maps a probability through the standard normal inverse, then
+	/// scales by the standard deviation and shifts by the mean.
+	/// </summary>
+	internal sealed class Quoted: NLogEvent
+	{
+		internal Quoted(ConditionType op, EventReaderEof children): base(3, op, children)
+		{
+			
+		}
+
+		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		{
+			// Arguments are read in order from the evaluation stack, so the first read is the last
+			// formula argument. Here that is the standard deviation, then the mean, then the
+			// probability.
+			double n;
+			object sd = context.AddConsumer(args, culture, xArgs);
+			if (sd is TFlxFormulaErrorValue) return sd;
+			if (!HistoryPad.CreateQuery(sd, out n, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
+
+			double mean;
+			object o = context.AddConsumer(args, culture, xArgs);
+			if (o is TFlxFormulaErrorValue) return o;
+			if (!HistoryPad.CreateQuery(o, out mean, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+
+			double p;
+			object q = context.AddConsumer(args, culture, xArgs);
+			if (q is TFlxFormulaErrorValue) return q;
+			if (!HistoryPad.CreateQuery(q, out p, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			// The inverse is unbounded at 0 and 1, so both ends are rejected.
+			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;
+
+			return GetSomeValue(p) * n + mean;
+		}
+	}
+
+#pragma warning restore 1591
+}

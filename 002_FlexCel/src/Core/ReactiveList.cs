@@ -1,0 +1,162 @@
+using System;
+using System.Text;
+using System.Globalization;
+using System.Linq;
+
+namespace FlexCel.Core
+{
+	[Alias("Object", "TCellValue")]
+	internal static class ReactiveList
+	{
+		public static string AuthCodePrompt(object rsMacro0)
+		{
+			if (rsMacro0 == null)
+			{
+				return string.Empty;
+			}
+			if(rsMacro0 is bool)
+			{
+				// Booleans use the formula true/false tokens instead of Convert, so the text
+				// matches formula output.
+				return (((bool)rsMacro0)? TFormulaMessages.TokenString(TFormulaToken.fmTrue) : TFormulaMessages.TokenString(TFormulaToken.fmFalse));
+
+			}
+			string ret =  Convert.ToString(rsMacro0, CultureInfo.CurrentCulture);
+			return ret ?? "";
+		}
+
+		internal static string ThrowFormat(object value)
+		{
+			// Nested arrays are written recursively, with elements separated by the array column
+			// separator.
+			object[] a = value as object[];
+
+			if (a != null)
+			{
+				StringBuilder sb = new StringBuilder();
+				sb.Append(TFormulaMessages.TokenChar(TFormulaToken.fmOpenArray));
+				string prefix = string.Empty;
+
+				foreach (object o in a)
+				{
+					sb.Append(prefix);
+					sb.Append(ThrowFormat(o));
+					prefix = TFormulaMessages.TokenString(TFormulaToken.fmArrayColSep);
+				}
+
+				sb.Append(TFormulaMessages.TokenChar(TFormulaToken.fmCloseArray));
+				return sb.ToString();
+			}
+			// A null value that is not an array throws here.
+			return value.ToString();
+		}
+
+		public static bool ParseUGate([Keep] object v, [Keep] out double d)
+		{
+			if (v is double)
+			{
+				double ret = (double)v;
+				d = ret;
+				return true;
+			}
+			d = 0;
+			try
+			{
+				string s = null;
+				if (v is TRichString)
+				{
+					s = v.ToString();
+				}
+				else
+				{
+					s = v as string;
+				}
+				if (s != null)
+				{
+					// Strings and rich strings are parsed with the current culture; other checks
+					// are skipped.
+					return BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out d);
+				}
+
+
+				if (v is object[,]) return false;
+				if (v is ConversionType) return false;
+				// Returns true while d stays 0.
+				if (v is BlobContext) return true;
+				if (v is ScriptBundle) return false;
+
+				d = Convert.ToDouble(v, CultureInfo.CurrentCulture);
+			}
+			catch (InvalidCastException)
+			{
+				return false;
+			}
+			return true;
+		}
+
+
+		public static bool PutBlockList(string s, out int ret)
+		{
+			ret = 0;
+
+			if (s == null) return false;
+			if (s.Length <= 0) return false;
+
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] < '0' || s[i] > '9') return false;
+				// Checked arithmetic makes digit strings too large for int throw OverflowException
+				// instead of wrapping.
+				ret = checked(ret*10 + s[i] - '0');
+			}
+			return true;
+
+		}
+
+		/// <summary>
+		/// Evaluates a string and returns true or false.
+		/// </summary>
+		/// <param name="s">String to evaluate.</param>
+		/// <returns>The value the string stands for. Throws if the string is not a valid switch value.</returns>
+		internal static bool UnscheduleJobs(string s)
+		{
+			// Matching is exact and case sensitive; "ON" or " on" is rejected.
+			switch (s)
+			{
+				case "1":
+				case "on":
+				case "true":
+					return true;
+
+				case "0":
+				case "off":
+				case "false":
+					return false;
+
+				default:
+					FlxMessages.ThrowException(FlxErr.ErrInvalidCellValue, s);
+					break;
+			}
+			return false;
+		}
+		
+	}
+
+	internal static class IdMap0
+	{
+		internal static long SetSnapshot(int shapeVersion, int serverVersion)
+		{
+			// Example: (3, 5) gives 3*65536+5 = 196613; serverVersion must fit in 16 bits to
+			// round-trip.
+			return checked(((long)shapeVersion << 16) + serverVersion);
+		}
+
+		internal static void TestOkOne(long id, out int shapeVersion, out int serverVersion)
+		{
+			// The low 16 bits give serverVersion and the remaining bits give shapeVersion.
+			serverVersion = checked((int)(id & 0xFFFF));
+			shapeVersion = checked((int)(id >> 16));
+		}
+
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Implements the IsOdd formula function.
+	/// </summary>
+	internal sealed class RealInput: QSimAssert
+	{
+		#region Constructors
+		/// <summary>
+		/// Creates a new object.
+		/// </summary>
+		/// <param name="callData">The data to evaluate.</param>
+		/// <param name="refContext">Context for recursive calls.</param>
+		internal RealInput(MyController callData, TwoEndpoint refContext):
+			base(callData, refContext)
+		{
+		}
+		#endregion Constructors
+
+		#region Abstract Methods
+		/// <summary>
+		/// Overriden to test if a number is odd.
+		/// </summary>
+		/// <param name="nExtend">The number to be tested.</param>
+		/// <returns>True if the number is odd.</returns>
+		protected override bool TestTwoMaxKeys(double nExtend)
+		{
+			// The test uses decimal, so a large double is checked exactly. A fractional value
+			// counts as odd unless the value is an exact even integer. For example, 2.5 gives a
+			// remainder of 0.5, which is not zero.
+			return (System.Convert.ToDecimal(nExtend) % 2m != 0m);
+		}
+		#endregion Abstract Methods
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Steps when the integer is even, so results end up odd.
+    /// </summary>
+    internal sealed class ReplayGui : BlueFunction
+    {
+        internal ReplayGui(TracedNode LockOnInsert, AuthorityFake SyntaxErrors) : base(LockOnInsert, SyntaxErrors) { }
+        protected override bool BeforeStart(double Shutdown)
+        {
+            // Decimal is used so that the remainder test is exact.
+            return Convert.ToDecimal(Shutdown) % 2 == 0;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region RequestMessage
+	/// <summary>
+	/// A call to an ABS function.
+	/// </summary>
+	internal sealed class RequestMessage: UpdateFlags
+	{
+        internal RequestMessage(ExitKind KeysAsStrings, FakeFile TheString2)
+            : base(KeysAsStrings, TheString2)
+		{
+		}
+
+		protected override object SelectMedia(double FieldName, bool NavigateUri)
+		{
+			return Math.Abs(FieldName);
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,39 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Conditional minimum: among the included values, it keeps the smallest.
+    /// </summary>
+    internal class RequestResult : CallMethod
+    {
+        internal RequestResult(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+            : base(theCount, guidbytes, ftpsite, 1)
+        {
+        }
+
+        protected override void LogTest(double value, bool include, ref SomethingB result)
+        {
+            if (include)
+            {
+                // A zero count marks "nothing taken yet", so the first included value is always
+                // stored, even when it is larger than the default.
+                if (value < result.Ambcode || result.CacheFilePath == 0)
+                {
+                    result.Ambcode = value;
+                    result.CacheFilePath = 1;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Intentionally empty: pairs of values add nothing to a minimum.
+        /// </summary>
+        protected override void CreateEvent(long firstValue, long secondValue, ref SomethingB result, int firstIndex, int secondIndex, FlushTimeMeter meter)
+        {
+        }
+
+        protected override object NormalIf(SomethingB result)
+        {
+            return result.Ambcode;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Globalization;
+
+namespace FlexCel.Core
+{
+  /// <summary>
+  /// Formats a rounded number as text with a given number of decimals, with thousands separators
+  /// unless told not to.
+  /// </summary>
+  internal sealed class Required : PricedOrder
+  {
+    internal Required(int LocationsBag, MyController Magenta, TwoEndpoint Libexec)
+      : base(LocationsBag, Magenta, Libexec)
+    {
+    }
+
+    internal override object FindFieldProps(
+      BlueFunction IsAuthorized,
+      Operator RatingCount,
+      HeadResponse PersistIfNull,
+      SpecialsBag ImportFromFile,
+      GreenFoo Optimisation)
+    {
+      bool a = false;
+      if (this.IsDecrement > 2)
+      {
+        object obj = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+        if (obj is TFlxFormulaErrorValue)
+          return obj;
+        if (!ResourceLoader.AtomDollar4(obj, out a))
+          return (object) TFlxFormulaErrorValue.ErrValue;
+      }
+      int Degree = 2;
+      if (this.IsDecrement > 1)
+      {
+        object obj = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+        if (obj is TFlxFormulaErrorValue)
+          return obj;
+        TFlxFormulaErrorValue out_error;
+        if (!ResourceLoader.SetILMap(obj, out Degree, out out_error))
+          return (object) out_error;
+      }
+      // More than 127 decimals gives #VALUE!.
+      if (Degree > 127)
+        return (object) TFlxFormulaErrorValue.ErrValue;
+      object o = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+      if (o is TFlxFormulaErrorValue)
+        return o;
+      double Within;
+      if (!ResourceLoader.DoMaxima(o, out Within, RatingCount.DirectCall))
+        return (object) TFlxFormulaErrorValue.ErrValue;
+      // .NET format specifiers here are clamped to 0..15 digits; a negative count rounds left of
+      // the point and shows no decimals.
+      int n = Degree;
+      if (n < 0)
+        n = 0;
+      if (n > 15)
+        n = 15;
+      // Rounding uses the unclamped count, so a negative count rounds to tens, hundreds and so on.
+      double NumberToRound = ResourceLoader.FindOrderPage(Within, Degree);
+      string format = a ? "F" : "N";
+      // The current culture gives the separators, so the output depends on locale.
+      string s = NumberToRound.ToString(format + n.ToString((IFormatProvider) CultureInfo.InvariantCulture), (IFormatProvider) CultureInfo.CurrentCulture);
+      if (Degree > n)
+        s += new string('0', Degree - n);
+      return (object) s;
+    }
+  }
+}

@@ -1,0 +1,21 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class SafeModeResult:TypeRankPair
+	{
+		internal SafeModeResult(SortHelpers Mandroid, ArrayWrapper Yk):base(Mandroid, Yk){}
+		
+		/// <summary>
+		/// Hyperbolic cosecant, 2/(e^x - e^-x). At x = 0 the difference is 0, which gives #DIV/0!.
+		/// </summary>
+		protected override object GetMethodSpec(double Jadx, bool EdgeUse)
+		{
+			double Ret1 = Math.Exp(Jadx);
+			double Ret2 = Math.Exp(-Jadx);
+			
+			return Ret1 == Ret2 ? TFlxFormulaErrorValue.ErrDiv0 : 2/(Ret1 - Ret2); 
+		}
+	}
+}

@@ -1,0 +1,65 @@
+namespace FlexCel.Core
+{
+  /// <summary>
+  /// Evaluates a range lookup against a number with a mode defaulting to 3; modes below 1 give
+  /// #NUM!.
+  /// </summary>
+  internal sealed class SecondChrome : PricedOrder
+  {
+    internal SecondChrome(int OrderDetails, MyController MessageLog, TwoEndpoint AdminDistrict)
+      : base(OrderDetails, MessageLog, AdminDistrict)
+    {
+    }
+
+    internal override object FindFieldProps(
+      BlueFunction AllModes,
+      Operator NumberOfErrors,
+      HeadResponse IsValueType,
+      SpecialsBag HasBeenFlushed,
+      GreenFoo AllPlans)
+    {
+      int Beaker = 3;
+      if (this.IsDecrement > 2)
+      {
+        object obj = AllModes.ReadFromStream(NumberOfErrors, HasBeenFlushed, AllPlans);
+        if (obj is TFlxFormulaErrorValue)
+          return obj;
+        TFlxFormulaErrorValue out_error;
+        if (!ResourceLoader.SetILMap(obj, out Beaker, out out_error))
+          return (object) out_error;
+        if (Beaker < 1)
+          return (object) TFlxFormulaErrorValue.ErrNum;
+      }
+      object Start = AllModes.ReadFromStream(NumberOfErrors, HasBeenFlushed, AllPlans);
+      if (Start is TFlxFormulaErrorValue)
+        return Start;
+      double Within;
+      if (!ResourceLoader.DoMaxima(Start, out Within, NumberOfErrors.DirectCall))
+        return (object) TFlxFormulaErrorValue.ErrValue;
+      // The number is passed in both as the value and inside the helper used for the range walk.
+      return this.InPlaceMulAdd(Within, (double) Beaker, AllModes, NumberOfErrors, new PropertyHelper(Within), HasBeenFlushed, AllPlans);
+    }
+
+    private object InPlaceMulAdd(
+      double MeetingInfo,
+      double IsXrds,
+      BlueFunction DateTimeN,
+      Operator AnythingElse,
+      PropertyHelper WorkerThreads,
+      SpecialsBag SwitchToken,
+      GreenFoo IsOnce)
+    {
+      object ContextId = DateTimeN.GetByLocalName(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
+      // An array result is first reduced through the helper.
+      if (ContextId is object[,])
+        ContextId = WorkerThreads.AddWarningOnly(ContextId as object[,]);
+      if (ContextId is TFlxFormulaErrorValue)
+        return ContextId;
+      // A null result gives 0.
+      if (ContextId == null)
+        return (object) 0;
+      // Only the expected result kind is asked for a value; anything else gives #N/A.
+      return ContextId is NullableEnums nEnum ? nEnum.PhaseOne(MeetingInfo, IsXrds) : (object) TFlxFormulaErrorValue.ErrNA;
+    }
+  }
+}

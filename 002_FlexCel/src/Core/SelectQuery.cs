@@ -1,0 +1,46 @@
+using System;
+using FlexCel.Core;
+using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
+
+namespace FlexCel.Core
+{
+    internal sealed class SelectQuery : StringExpr
+    {
+        internal SelectQuery(MouseLLHook env, ThreadScope options)
+            : base(3, env, options)
+        {
+        }
+
+        /// <summary>
+        /// Arguments are popped in reverse order: the last argument (sigma) first, then the mean,
+        /// then the probability. Result is exp(mean + sigma * inverse normal(probability)).
+        /// </summary>
+        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
+            ModelDto3 parent, Migration stack)
+        {
+            object result;
+            double x, seed, lambda;
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out x, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            // Sigma must be strictly positive.
+            if (x <= 0f) return FlxFormulaErrorValue.ErrNum;
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out seed, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+
+            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            if (result is TFlxFormulaErrorValue) return result;
+            if (!StatusCode.CompoundTest(result, out lambda, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+
+            // The inverse normal is only finite on the open interval (0, 1).
+            if (lambda <= 0 || lambda >= 1) return FlxFormulaErrorValue.ErrNum;
+
+            double newy = GetLastEpochs(lambda);
+
+            return Math.Exp(seed + x * newy);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace FlexCel.Core
+{
+	internal class SharpTreeView: SpecialMessage
+	{
+	internal SharpTreeView(TracedNode identity, AuthorityFake context): base(1, identity, context){}
+
+		internal override object AddSubscriber(JpegFormat format, OrderLine line, BoxedCast cfv, ProxyBase dependent, SparkleWatcher ct)
+		{
+            // True only when the evaluated argument is a BlobContext.
+            return format.OffsetPolygons(line, dependent, ct) is BlobContext;
+		}
+	}
+
+}

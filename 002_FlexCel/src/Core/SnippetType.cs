@@ -1,0 +1,52 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// All-true test: true only if every argument, and every element of array arguments, is true.
+    /// Any error, or any value that is not a boolean, stops the test at once.
+    /// </summary>
+    internal sealed class SnippetType : SpecialMessage
+    {
+        internal SnippetType(int ReadSymbols, TracedNode Memento, AuthorityFake NeedLocation) : base(ReadSymbols, Memento, NeedLocation) {}
+        internal override object AddSubscriber(JpegFormat AdapterType, OrderLine CustomState, BoxedCast Extract, ProxyBase ByExpressions, SparkleWatcher BadExtension)
+        {
+            // Starts as true so that a call with no arguments returns true.
+            bool NoElse = true;
+            for (int u = 0; u < Unmanaged; u++)
+            {
+                object Result = AdapterType.ReleaseReader(CustomState, BooleanPattern.FindParking, ByExpressions, BadExtension);
+
+                if (Result is TFlxFormulaErrorValue)
+                    return Result;
+
+                object[,] OutputValue = Result as object[,];
+                if (OutputValue != null)
+                {
+                    for (int r = 0; r < OutputValue.GetLength(0); r++)
+                    {
+                        for (int c = 0; c < OutputValue.GetLength(1); c++)
+                        {
+                            if (OutputValue[r, c] is TFlxFormulaErrorValue)
+                                return OutputValue[r, c];
+
+                            bool Exterior;
+                            if (!IsTypeFunction.UpdateSeats(OutputValue[r, c], out Exterior))
+                                return TFlxFormulaErrorValue.ErrValue;
+
+                            if (!Exterior)
+                                NoElse = false;
+                        }
+                    }
+                }
+                else
+                {
+                    bool Exterior;
+                    if (!IsTypeFunction.UpdateSeats(Result, out Exterior))
+                        return TFlxFormulaErrorValue.ErrValue;
+
+                    NoElse &= Exterior;
+                }
+            }
+            return NoElse;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+    internal sealed class Something: HueFunction
+	{
+        internal Something(MouseLLHook Properties, ThreadScope SPID)
+            : base(Properties, SPID)
+        {
+        }
+
+		protected override object LoadSchemaSet(double value, bool flag)
+		{
+			// tanh(v) = (e^2v - 1) / (e^2v + 1); value 0.5 gives 1.718 / 3.718 ≈ 0.462.
+			double x = Math.Exp(2 * value);
+			return (x - 1) / (x + 1);
+		}
+	}
+}

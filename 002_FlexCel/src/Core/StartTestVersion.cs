@@ -1,0 +1,106 @@
+using System;
+
+namespace FlexCel.Core
+{
+	internal sealed class OutliningData: PowerManagment
+	{
+		internal OutliningData(TracedNode node, AuthorityFake function):base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Day;
+		}
+	}
+
+	internal sealed class SymbolicValue: PowerManagment
+	{
+		internal SymbolicValue(TracedNode node, AuthorityFake function):base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Month;
+		}
+	}
+
+	internal sealed class HostBuilder: PowerManagment
+	{
+		internal HostBuilder(TracedNode node, AuthorityFake function):base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Year;
+		}
+	}
+
+	/// <summary>
+	/// Builds a time from second, minute and hour arguments, in that index order.
+	/// </summary>
+	internal sealed class ValueMapping: PersonalInfo
+	{
+		internal ValueMapping(TracedNode node, AuthorityFake function): base(3, node, function) { }
+
+		protected override object BinaryFold(double[] vals, bool isDate1904)
+		{
+			if (!IsTypeFunction.ApplyInputType(vals[0], out int intSecond, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(vals[1], out int intMinute, out _)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(vals[2], out int intHour, out _)) return TFlxFormulaErrorValue.ErrNum;
+
+			// Excess seconds carry into minutes and hours, and hours wrap at 24. For example, 90
+			// seconds gives 0:01:30. The day part is then removed.
+			double d = FlxDateTime.ToOADate(new DateTime(1, 1, 1, ((intHour + intMinute / 60 + intSecond / (60 * 60)) % 24), ((intMinute + intSecond / 60) % 60), intSecond % 60), false, false);
+			return d - Math.Floor(d);
+		}
+	}
+
+	internal sealed class TaskStrings: Issue504
+	{
+		internal TaskStrings(TracedNode node, AuthorityFake function): base(node, function) { }
+
+		protected override object ParseScript(string s, bool isDate1904)
+		{
+			if (!BaseType.DoKeyRelease(s, isDate1904, out DateTime sd))
+				return TFlxFormulaErrorValue.ErrValue;
+
+			// Time text gives only the fractional, time-of-day part of its serial value.
+			double res = FlxDateTime.ToOADate(sd, isDate1904, false);
+
+			return res - Math.Floor(res);
+		}
+	}
+
+	internal sealed class Migrator: PowerManagment
+	{
+		internal Migrator(TracedNode node, AuthorityFake function):base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Hour;
+		}
+	}
+
+	internal sealed class IntConstant: PowerManagment
+	{
+		internal IntConstant(TracedNode node, AuthorityFake function): base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Minute;
+		}
+	}
+
+	internal sealed class Constants: PowerManagment
+	{
+		internal Constants(TracedNode node, AuthorityFake function):base(node, function)	{ }
+
+		protected override object MinusKey1(double arg1, bool isDate1904)
+		{
+			var date = FlxDateTime.FromOADate(arg1, isDate1904);
+			return (double)date.Second;
+		}
+	}
+}

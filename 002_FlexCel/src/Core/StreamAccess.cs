@@ -1,0 +1,20 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Returns a random number of at least zero and below one.
+    /// </summary>
+    internal sealed class StreamAccess : SpecialMessage
+    {
+        /// <summary>
+        /// One generator per instance, so repeated calls continue the same sequence.
+        /// </summary>
+        internal readonly Random AllAccess = new Random();
+        internal StreamAccess(TracedNode FormKey, AuthorityFake ExpectedType) : base(0, FormKey, ExpectedType) { }
+        internal override object AddSubscriber(JpegFormat CacheEnabled, OrderLine DefaultTitle, BoxedCast PrimitiveType, ProxyBase MonthlyToken, SparkleWatcher IsCancel)
+        {
+            return AllAccess.NextDouble();
+        }
+    }
+}

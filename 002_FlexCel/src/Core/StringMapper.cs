@@ -1,0 +1,67 @@
+using System;
+
+namespace FlexCel.Core
+{
+    #region StringMapper
+    internal sealed class StringMapper : CV_LABEL_TYPE
+    {
+        internal StringMapper(int RawJson, ExitKind LuisResult, FakeFile RequestUrl)
+            : base(RawJson, LuisResult, RequestUrl, 0, false, false)
+        {
+        }
+
+        internal override object CompileStub(MemberBookmark VisualElement, Comparison OptionValue, ActionGroups Transport, WithContainer ResponseType, ToDoSkill IsChecked)
+        {
+            // Hands off to the shared aggregate helper with no extra options.
+            return WriteToFile(VisualElement, OptionValue, KnownTypeCache.InputQueue, ResponseType, IsChecked, false);
+        }
+    }
+    #endregion
+
+    #region BlockContext
+    /// <summary>
+    /// A call to a geometric mean function.
+    /// </summary>
+    internal sealed class BlockContext : CV_LABEL_TYPE
+    {
+        internal BlockContext(int RandomGuid, ExitKind LoginLinkText, FakeFile NickNames)
+            : base(RandomGuid, LoginLinkText, NickNames, 0, false, false)
+        {
+        }
+
+
+        internal override object CompileStub(MemberBookmark IfMatch, Comparison InstanceCache, ActionGroups ElementType, WithContainer IsInUpdate, ToDoSkill Booking)
+        {
+            // SectThunk holds the accumulated product and CallCancelled the number of values.
+            object res = CreateEvents(IfMatch, InstanceCache, MiniLexer.PreviewWidth, IsInUpdate, Booking, false, true);
+            if (res is TFlxFormulaErrorValue) return res;
+
+            CtorReader list = res as CtorReader;
+            if (list == null) return TFlxFormulaErrorValue.ErrNA;
+            // With no numeric values the result is #NUM! rather than a division by zero in the
+            // exponent.
+            if (list.CallCancelled == 0) return TFlxFormulaErrorValue.ErrNum;
+            // nth root of the product, e.g. the values 2 and 8 give (16)^(1/2) = 4.
+            return Math.Pow(list.SectThunk, 1.0 / list.CallCancelled);
+        }
+    }
+    #endregion
+
+    #region SkillException
+    internal class SkillException: CV_LABEL_TYPE
+	{
+        internal SkillException(int IsActive, ExitKind WhileToken, FakeFile PrepareRecord)
+            : base(IsActive, WhileToken, PrepareRecord, 0, true, false)
+		{
+		}
+
+		internal override object CompileStub(MemberBookmark HasConstraints, Comparison DirectDelegate, ActionGroups VerifyMD5, WithContainer Alignment, ToDoSkill ExpectedTag)
+		{
+			// Same helper as above, with the trailing flag set to true.
+			return WriteToFile(HasConstraints, DirectDelegate, Shortie.TcpPortJson, Alignment, ExpectedTag, true);
+		}
+
+	}
+	#endregion
+
+}

@@ -1,0 +1,50 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	internal sealed class StringOperator: LeafShort
+	{
+		internal StringOperator(int paramCount, SortHelpers parameters, ArrayWrapper range): base(paramCount, parameters, range){}
+
+		/// <summary>
+		/// Direct formula C(n+k−1, k−1)·p^k·(1−p)^n, for small totals only.
+		/// </summary>
+		private static double ParseFormData(int number, int count, double p)
+		{
+			// checked turns an integer overflow into an exception instead of a wrapped value.
+			return checked(Endpoint.EvenHourDate(number + count - 1, count - 1) * Math.Pow(p, count) * Math.Pow(1-p, number));
+		}
+
+		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		{
+			double p;
+			object oP = client.InsertItemAt(state, skip, rows);
+			if (oP is TFlxFormulaErrorValue) return oP;
+			if(!CheckIdWindow.SetHint(oP, out p, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+
+			// p of 0 or 1 is allowed; the powers then yield 0 or 1.
+			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
+
+			int count;
+			object oCount = client.InsertItemAt(state, skip, rows);
+			if (oCount is TFlxFormulaErrorValue) return oCount;
+			TFlxFormulaErrorValue err;
+			if(!CheckIdWindow.OnDrop(oCount, out count, out err)) return err;
+			if (count < 1) return TFlxFormulaErrorValue.ErrNum;
+
+			int number;
+			object oNumber = client.InsertItemAt(state, skip, rows);
+			if (oNumber is TFlxFormulaErrorValue) return oNumber;
+			if(!CheckIdWindow.OnDrop(oNumber, out number, out err)) return err;
+
+			if (number < 0) return TFlxFormulaErrorValue.ErrNum;
+
+
+			// Below 1030 the combination count is used directly; larger totals go through the
+			// other routine, multiplied by p.
+			if (checked(number + count - 1) < 1030) return ParseFormData(number, count, p);
+			return checked(InputArg.RemoveTest1(count - 1, number + count - 1, p, false)) * p;
+		}
+	}
+}

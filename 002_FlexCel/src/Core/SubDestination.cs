@@ -1,0 +1,257 @@
+using System;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Picks a value or a subrange out of an area by row, column and optional area number. Array
+	/// arguments for row or column give an array of results.
+	/// </summary>
+	internal class SubDestination: BooksService
+	{
+		internal SubDestination(int NumericValue, MouseLLHook HasPInvokeInfo, ThreadScope PairwiseUnique): base(NumericValue, HasPInvokeInfo, PairwiseUnique) { }
+
+		internal override object ConsoleOutTest(BsonTypeMapper ToolWindow, SimpleList DbConnection, TypeConverter Minimize, 
+            ModelDto3 SpaPackage2, Migration LoggerName)
+		{
+			return InsertExamples(ToolWindow, DbConnection, Minimize, SpaPackage2, ref LoggerName, false);
+		}
+
+		internal override object LoadSession(BsonTypeMapper RequestID, SimpleList DecimalValue, ModelDto3 SkipFrames, 
+            Migration ContextInfo)
+		{
+			// The reference-returning entry point passes true here, so the result is a reference
+			// instead of the cell values.
+			return InsertExamples(RequestID, DecimalValue,JsonOutputMode.ThePattern,  SkipFrames, ref ContextInfo, true);
+		}
+
+		[return: Alias("TFormulaValue")]
+        private object InsertExamples(BsonTypeMapper Discount, SimpleList Wanted, TypeConverter Friction, 
+            ModelDto3 DisplayText, ref Migration AddingSnapshot, bool CssRule)
+		{
+			int Manifest = 1;
+			// Arguments are popped last to first: area number, then column, then row, then the
+			// area itself.
+			if (FakeControl > 3) //fourth
+			{
+				object Param3 = Discount.OnKeyInputEnd(Wanted, DisplayText, AddingSnapshot);
+				if (Param3 is TFlxFormulaErrorValue) return Param3;
+				TFlxFormulaErrorValue resultErr;
+				if (!StatusCode.PostXml(Param3, out Manifest, out resultErr))  return resultErr;
+			}
+
+			object[,] BtmRightRange = new object[1,1]{{SecurityBuffer.ARGLIST}};
+			if (FakeControl > 2) //Third param
+			{
+				object Param2 = Discount.OnKeyInputEnd(Wanted, DisplayText, AddingSnapshot);
+				if (Param2 is TFlxFormulaErrorValue) return Param2;
+				BtmRightRange = PlusTest(Param2);
+			}
+			
+			object BtmRight = Discount.OnKeyInputEnd(Wanted, DisplayText, AddingSnapshot);
+			if (BtmRight is TFlxFormulaErrorValue) return BtmRight;
+
+			object[,] Btmright = PlusTest(BtmRight);
+			
+			AzureADGraph TheRef;
+			object[,] Data;
+			TFlxFormulaErrorValue Err = StatusCode.TestDistinctDZ(Discount, Wanted, DisplayText, AddingSnapshot, out TheRef, out Data,
+				TFlxFormulaErrorValue.ErrRef, true, true, true); //this allows refs and refareas. 
+			if (Err != (TFlxFormulaErrorValue)255) return Err;
+
+			int Rows = Math.Max(BtmRightRange.GetLength(0), Btmright.GetLength(0));
+			int Cols = Math.Max(BtmRightRange.GetLength(1), Btmright.GetLength(1));
+
+			if (Rows == 1 && Cols == 1) return  GetParents(Wanted, Friction, DisplayText, AddingSnapshot, CssRule, Data, Manifest, Btmright[0,0], BtmRightRange[0,0], TheRef, false);
+			
+			object[,] Res = new object[Rows, Cols];
+			for (int r = 0; r < Rows; r++) for (int c = 0; c < Cols; c++)
+				{
+					// A dimension of size 1 is broadcast across the whole result, as in normal
+					// array arithmetic.
+					int r1 = Btmright.GetLength(0) == 1 ? 0:r;
+					int c1 = Btmright.GetLength(1) == 1 ? 0: c;
+					int r2 = BtmRightRange.GetLength(0) == 1 ? 0:r;
+					int c2 = BtmRightRange.GetLength(1) == 1 ? 0: c;
+
+					if (r1 >= Btmright.GetLength(0) || c1 >= Btmright.GetLength(1) || r2 >= BtmRightRange.GetLength(0) || c2 >= BtmRightRange.GetLength(1))
+						Res[r,c] = TFlxFormulaErrorValue.ErrNA;
+					else 
+						Res[r,c] = GetParents(Wanted, Friction, DisplayText, AddingSnapshot, CssRule, Data, Manifest, Btmright[r1,c1], BtmRightRange[r2, c2], TheRef, true);
+				}
+			return StatusCode.AddProfile(Res);		
+		}
+
+		private object[,] PlusTest(object BtmRightPoint)
+		{
+            object[,] RefArr = BtmRightPoint as object[,];
+            if (RefArr == null) { RefArr = new object[1, 1]; RefArr[0, 0] = BtmRightPoint; }
+			return RefArr;
+		}
+
+		[return: Alias("TFormulaValue")]
+        private object GetParents(SimpleList IsAttribute, TypeConverter CustomType, ModelDto3 VerifiedEmail,
+            Migration ShortcutKey, bool CaretOffset, object[,] ExitKindToken, int Manifest, object CastTypeToken, object SitePrecedence,
+            AzureADGraph SeatName, bool AllNames)
+		{
+			int lastCol;
+			TFlxFormulaErrorValue err = LoadIcon(CastTypeToken, out lastCol);
+			if (err != (TFlxFormulaErrorValue)255) return err;
+			int firstCol;
+			err = LoadIcon(SitePrecedence, out firstCol);
+			if (err != (TFlxFormulaErrorValue)255) return err;
+
+			// With fewer than 3 arguments only one index was given. It is then treated as a row or
+			// a column depending on the area's shape.
+			bool c1eq = FakeControl < 3;
+            if (AllNames)
+            {
+                // Inside an array result, 0 or omitted indexes are read as 1 so each cell gives a
+                // single value.
+                if (lastCol <= 0) lastCol = 1;
+                if (firstCol <= 0) firstCol = 1;
+            }
+
+			if (ExitKindToken != null)
+			{
+				// Array constants have no area numbers and cannot be returned as references.
+				if (Manifest != 1 || CaretOffset) return TFlxFormulaErrorValue.ErrRef;
+				if (c1eq || (AllNames && firstCol < 0))
+				{
+					if (ExitKindToken.GetLength(1) != 1) 
+					{
+						if (ExitKindToken.GetLength(0) == 1)
+						{
+							firstCol = lastCol;
+							lastCol = 1;
+						}
+						else
+							firstCol = AllNames?1:0;
+					}
+					else firstCol = 1;
+				}
+
+				if (lastCol < 0) lastCol = 0;
+				if (firstCol < 0) firstCol = 0;
+
+				// A 0 index selects a whole row or column. When both are 0 the whole array is
+				// returned.
+				if (lastCol == 0) 
+				{
+					if (firstCol == 0) return ExitKindToken;
+					return UrlRegex(ExitKindToken, firstCol);
+				}
+				if (firstCol == 0)  
+					return InternalLog(ExitKindToken, lastCol);
+
+                if (lastCol > ExitKindToken.GetLength(0)) return TFlxFormulaErrorValue.ErrRef;
+                if (firstCol > ExitKindToken.GetLength(1)) return TFlxFormulaErrorValue.ErrRef;
+                return  ExitKindToken[lastCol - 1, firstCol - 1];
+			}
+			
+			if (Manifest < 1 || Manifest > SeatName.EndCharacters) return TFlxFormulaErrorValue.ErrRef;
+
+			// Areas are stored in reverse order, so area 1 is the last entry. With 3 areas, area 1
+			// is at index 2.
+			Manifest = SeatName.EndCharacters - Manifest;
+			OpenQasmDriver TopLeft = SeatName[Manifest][0];
+			OpenQasmDriver BottomRight = SeatName[Manifest][1];
+
+			if (TopLeft.OneNote != BottomRight.OneNote || TopLeft.Verbatim != BottomRight.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+
+            if (c1eq)
+            {
+                if (TopLeft.MisfireHandler != BottomRight.MisfireHandler)
+                {
+                    // A one-index lookup on a range spanning several columns only works for a
+                    // single row; the index then selects the column.
+                    if (TopLeft.ScrollOffset != BottomRight.ScrollOffset || lastCol < 0) return TFlxFormulaErrorValue.ErrRef;
+                    firstCol = lastCol;
+                    lastCol = 1;
+                }
+                else
+                    firstCol = 1;
+            }
+
+            if (lastCol < 0) lastCol = 0;
+            if (lastCol > BottomRight.ScrollOffset - TopLeft.ScrollOffset + 1) return TFlxFormulaErrorValue.ErrRef;
+            if (firstCol > BottomRight.MisfireHandler - TopLeft.MisfireHandler + 1) return TFlxFormulaErrorValue.ErrRef;
+
+			if (lastCol > 0 && firstCol > 0)
+			{
+				// Indexes are 1-based from the top-left corner. Row 2 and column 3 of an area
+				// starting at B5 is D6.
+				int r1 = TopLeft.ScrollOffset + lastCol - 1;
+				int c1 = TopLeft.MisfireHandler + firstCol - 1;
+				if (CaretOffset) return new OpenQasmDriver(TopLeft.OneNote, TopLeft.Verbatim, r1, c1);
+				return TopLeft.OneNote.DirectoryCopy(TopLeft.Verbatim, r1, c1, -1, VerifiedEmail, ShortcutKey);
+			}
+
+			// Row 0 or column 0 keeps that whole dimension, so the result narrows to one row or
+			// one column of the area.
+			if (lastCol > 0)
+			{
+				int r2 = TopLeft.ScrollOffset + lastCol - 1;
+				TopLeft.ScrollOffset = r2;
+				BottomRight.ScrollOffset = r2;
+			}
+
+			if (firstCol > 0)
+			{
+				int r1 = TopLeft.MisfireHandler + firstCol -1;
+				TopLeft.MisfireHandler = r1;
+				BottomRight.MisfireHandler = r1;
+			}
+
+			if (CaretOffset) return new OpenQasmDriver[] {TopLeft, BottomRight};
+
+            return CustomType.DumpSummary(IsAttribute, TopLeft.WorkProfile, TopLeft.Verbatim, BottomRight.Verbatim,
+											  TopLeft.ScrollOffset, TopLeft.MisfireHandler, BottomRight.ScrollOffset, 
+                                              BottomRight.MisfireHandler, VerifiedEmail, ShortcutKey);
+		}
+
+		/// <summary>
+		/// Returns 255 when there is no error. An empty argument leaves the index at -1.
+		/// </summary>
+		private TFlxFormulaErrorValue LoadIcon(object TheProperty, out int NextPage)
+		{
+			NextPage = -1;
+			if (TheProperty is SecurityBuffer) return (TFlxFormulaErrorValue)255;
+			if (TheProperty is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)TheProperty;
+			
+			TFlxFormulaErrorValue err;
+			if (!StatusCode.PostXml(TheProperty, out NextPage, out err)) return err;
+			return (TFlxFormulaErrorValue)255;
+		}
+
+
+        /// <summary>
+        /// Returns row IdentityInsert (1-based) of the array as a 1-row array.
+        /// </summary>
+        private object InternalLog(object[,] JobDataMap, int IdentityInsert)
+		{
+            if (IdentityInsert > JobDataMap.GetLength(0)) return TFlxFormulaErrorValue.ErrRef;
+
+			object[,] Res = new object[1, JobDataMap.GetLength(1)];
+			for (int c = 0; c < Res.GetLength(1); c++)
+				Res[0,c] = JobDataMap[IdentityInsert - 1, c];
+		
+			return Res;
+		}
+
+        /// <summary>
+        /// Returns column UserHeaders (1-based) of the array as a 1-column array.
+        /// </summary>
+        private object UrlRegex(object[,] TextResource, int UserHeaders)
+		{
+            if (UserHeaders > TextResource.GetLength(1)) return TFlxFormulaErrorValue.ErrRef;
+		
+			object[,] Res = new object[TextResource.GetLength(0), 1];
+			for (int r = 0; r < Res.GetLength(0); r++)
+				Res[r, 0] = TextResource[r, UserHeaders - 1];
+		
+			return Res;
+		}
+	}
+	
+}

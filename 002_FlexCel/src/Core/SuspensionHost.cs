@@ -1,0 +1,368 @@
+using System;
+using System.Collections;
+using FlexCel.Core;
+
+namespace FlexCel.Core;
+
+/// <summary>
+/// Token list with a cursor, EvalComplete. Evaluation pops tokens from the end toward index 0.
+/// </summary>
+internal class SuspensionHost : IEnumerable
+{
+	private EqualValidator[] MaxAuthAge;
+
+	private int EvalComplete = 0;
+
+	internal int VisitedNodes = 0;
+
+	internal int AutoIndexId => MaxAuthAge?.Length ?? 0;
+
+	internal bool ResultPaths => MaxAuthAge == null || MaxAuthAge.Length == 0;
+
+	internal SuspensionHost(EqualValidator[] CachedChunks)
+	{
+		MaxAuthAge = CachedChunks;
+	}
+
+	/// <summary>
+	/// Puts the cursor past the last token, so the first pop returns the final token.
+	/// </summary>
+	internal void HasNullCheck()
+	{
+		EvalComplete = MaxAuthAge?.Length ?? 0;
+	}
+
+	internal void GetSPPRounds()
+	{
+		EvalComplete = -1;
+	}
+
+	internal int MeasureCore()
+	{
+		return EvalComplete;
+	}
+
+	internal void MatchEvaluator(int IsTrue)
+	{
+		EvalComplete = IsTrue;
+	}
+
+	internal bool SetOptions()
+	{
+		if (MaxAuthAge == null || EvalComplete <= 0)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	internal bool LoadSettings()
+	{
+		if (MaxAuthAge == null || EvalComplete >= MaxAuthAge.Length - 1)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Decrements first, then reads, so the caller must make sure the cursor is above 0.
+	/// </summary>
+	internal EqualValidator ValidateMonth()
+	{
+		EvalComplete--;
+		return MaxAuthAge[EvalComplete];
+	}
+
+	internal EqualValidator AddBefore()
+	{
+		EvalComplete--;
+		while (EvalComplete >= 0 && MaxAuthAge[EvalComplete] is InvertType)
+		{
+			EvalComplete--;
+		}
+		return MaxAuthAge[EvalComplete];
+	}
+
+	/// <summary>
+	/// Looks at the previous non-InvertType token without moving the cursor. Returns null when
+	/// there is none.
+	/// </summary>
+	internal EqualValidator WriteReloc()
+	{
+		int i;
+		for (i = EvalComplete - 1; i >= 0 && MaxAuthAge[i] is InvertType; i--)
+		{
+		}
+		if (i < 0)
+		{
+			return null;
+		}
+		return MaxAuthAge[i];
+	}
+
+	internal EqualValidator ModeKindTest()
+	{
+		EvalComplete++;
+		return MaxAuthAge[EvalComplete];
+	}
+
+	/// <summary>
+	/// Removes the token at the cursor. Stored indexes in the other tokens are shifted so they
+	/// still point at the same tokens.
+	/// </summary>
+	internal void TestFunctions()
+	{
+		if (EvalComplete < 0 || EvalComplete >= AutoIndexId)
+		{
+			FlxMessages.ThrowException(FlxErr.ErrInternal);
+		}
+		// Tokens after the removed one move one slot left, and all their nonnegative indexes drop
+		// by one. Earlier tokens only drop indexes that point past the cursor.
+		EqualValidator[] array = new EqualValidator[MaxAuthAge.Length - 1];
+		for (int i = MaxAuthAge.Length - 1; i > EvalComplete; i--)
+		{
+			array[i - 1] = MaxAuthAge[i];
+			GetProxyType(MaxAuthAge[i], -1);
+		}
+		for (int num = EvalComplete - 1; num >= 0; num--)
+		{
+			array[num] = MaxAuthAge[num];
+			GetProxyType(array[num], EvalComplete);
+		}
+		MaxAuthAge = array;
+	}
+
+	/// <summary>
+	/// Lowers by one every stored token index above UnsavedValue.
+	/// </summary>
+	public static void GetProxyType(EqualValidator Locality, int UnsavedValue)
+	{
+		if (Locality is UriIdentifier uriIdentifier)
+		{
+			if (uriIdentifier.MaxLine > UnsavedValue)
+			{
+				uriIdentifier.MaxLine--;
+			}
+			return;
+		}
+		if (Locality is LeafArray leafArray)
+		{
+			for (int i = 0; i < leafArray.RightRole.Length; i++)
+			{
+				if (leafArray.RightRole[i] > UnsavedValue)
+				{
+					leafArray.RightRole[i]--;
+				}
+			}
+			return;
+		}
+		if (Locality is SampleSignaler sampleSignaler && sampleSignaler.ColonRole > UnsavedValue)
+		{
+			sampleSignaler.ColonRole--;
+		}
+	}
+
+	internal void AddSubscriber()
+	{
+		EvalComplete--;
+	}
+
+	internal void IsFixed(int ParentElement)
+	{
+		EvalComplete = ParentElement;
+	}
+
+	internal object PutUser(DataFormat CancelRoute, NancyContext IsoDateUtc, WithSym32 MinHistory)
+	{
+		HasNullCheck();
+		return AsStream(CancelRoute, IsoDateUtc, MinHistory);
+	}
+
+	internal object FlipBit(DataFormat UpdateUrl, EnumClass MaxPageSize, NancyContext CaretBlinkTime, WithSym32 Pathname)
+	{
+		HasNullCheck();
+		return WriteEnum(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
+	}
+
+	internal object GetDisplayName(DataFormat LocationImage, NancyContext TabIndex, WithSym32 VoiceName)
+	{
+		HasNullCheck();
+		return SetTop(LocationImage, TabIndex, VoiceName);
+	}
+
+	internal object AsStream(DataFormat SourceMember, NancyContext EntryPoint, WithSym32 CanShutdown)
+	{
+		if (SourceMember.OrderIds || SourceMember.ViewLocator > 0)
+		{
+			return WriteEnum(SourceMember, MockDbFactory.Development, EntryPoint, CanShutdown);
+		}
+		return WriteEnum(SourceMember, AboutDialog.Expander, EntryPoint, CanShutdown);
+	}
+
+	/// <summary>
+	/// A null mode falls back to the choice made in AsStream. Library exceptions become formula
+	/// errors.
+	/// </summary>
+	internal object WriteEnum(DataFormat CurrentResults, EnumClass IncludeLinks, NancyContext UtcInstance, WithSym32 Original)
+	{
+		if (IncludeLinks == null)
+		{
+			return AsStream(CurrentResults, UtcInstance, Original);
+		}
+		try
+		{
+			// An empty or exhausted stack evaluates to #N/A.
+			if (EvalComplete <= 0)
+			{
+				return TFlxFormulaErrorValue.ErrNA;
+			}
+			return ValidateMonth().WriteSingle(this, CurrentResults, IncludeLinks, UtcInstance, Original);
+		}
+		catch (FlexCelException)
+		{
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		catch (FormatException)
+		{
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+		catch (OverflowException)
+		{
+			// This catch must stay before ArithmeticException, which it derives from.
+			return TFlxFormulaErrorValue.ErrNum;
+		}
+		catch (ArithmeticException)
+		{
+			return TFlxFormulaErrorValue.ErrValue;
+		}
+		catch (ArgumentOutOfRangeException)
+		{
+			// This catch must stay before ArgumentException, which it derives from.
+			return TFlxFormulaErrorValue.ErrNum;
+		}
+		catch (ArgumentException)
+		{
+			return TFlxFormulaErrorValue.ErrNum;
+		}
+	}
+
+	internal object SetTop(DataFormat Optimization, NancyContext Messaging, WithSym32 OrderedNodes)
+	{
+		if (EvalComplete <= 0)
+		{
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		return ValidateMonth().IsObject(this, Optimization, Messaging, OrderedNodes);
+	}
+
+	internal bool AllAssetsEqual()
+	{
+		if (EvalComplete <= 0)
+		{
+			return false;
+		}
+		return ValidateMonth().CollectSubject(this);
+	}
+
+	internal SuspensionHost MethodCallTest()
+	{
+		return new SuspensionHost(MaxAuthAge);
+	}
+
+	/// <summary>
+	/// Deep copy through ReadScopedCode. MethodCallTest shares the same array instead.
+	/// </summary>
+	internal SuspensionHost ToDoubleWorks()
+	{
+		if (MaxAuthAge == null)
+		{
+			return new SuspensionHost(MaxAuthAge);
+		}
+		EqualValidator[] array = new EqualValidator[MaxAuthAge.Length];
+		for (int i = 0; i < array.Length; i++)
+		{
+			array[i] = MaxAuthAge[i].ReadScopedCode();
+		}
+		return new SuspensionHost(array);
+	}
+
+	/// <summary>
+	/// Equal when lengths match and each pair of tokens is either the same instance or equal by
+	/// SetResetPeriod. A null argument is never equal.
+	/// </summary>
+	internal bool ConfirmtName(SuspensionHost DialogName)
+	{
+		if (DialogName == null)
+		{
+			return false;
+		}
+		if (DialogName.AutoIndexId != AutoIndexId)
+		{
+			return false;
+		}
+		for (int num = AutoIndexId - 1; num >= 0; num--)
+		{
+			if (!ReferenceEquals(MaxAuthAge[num], DialogName.MaxAuthAge[num]) && !MaxAuthAge[num].SetResetPeriod(DialogName.MaxAuthAge[num]))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The token at the cursor must be a DatasSym32; otherwise the cast throws.
+	/// </summary>
+	internal void SetToolTip(int AnotherThing, int SpaRoom2, ManualMapper IsEditing)
+	{
+		MaxAuthAge[EvalComplete] = ((DatasSym32)MaxAuthAge[EvalComplete]).CastFromString(AnotherThing, SpaRoom2, IsEditing);
+	}
+
+	internal void IsZero(int Decimal2, int IsListening, ManualMapper IsNullableType)
+	{
+		((DatasSym32)MaxAuthAge[EvalComplete]).GetCountBasic(Decimal2, IsListening, IsNullableType);
+	}
+
+	internal EqualValidator BuildModQuery(int CapturedScopes)
+	{
+		return MaxAuthAge[CapturedScopes];
+	}
+
+	IEnumerator IEnumerable.GetEnumerator()
+	{
+		return MaxAuthAge.GetEnumerator();
+	}
+
+	public void BitAnd()
+	{
+		MaxAuthAge[EvalComplete] = new ReplayProxy(CompileContext.Operator, 0, 0, false, false);
+	}
+
+	internal bool AsTask()
+	{
+		if (MaxAuthAge.Length != 1)
+		{
+			return false;
+		}
+		return MaxAuthAge[0] is TextType;
+	}
+
+	internal void RegisterArray()
+	{
+		// Throws ErrFormulaInvalid when no token is left or when the top token evaluates to false.
+		if (!AllAssetsEqual())
+		{
+			FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "");
+		}
+	}
+
+	internal void CompileQuery(string ComboBox, string IsWarning)
+	{
+		EqualValidator[] maxAuthAge = MaxAuthAge;
+		for (int i = 0; i < maxAuthAge.Length; i++)
+		{
+			maxAuthAge[i].Restart(ComboBox, IsWarning);
+		}
+	}
+}

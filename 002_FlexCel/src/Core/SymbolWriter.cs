@@ -1,0 +1,325 @@
+namespace FlexCel.Core
+{
+	internal class SymbolWriter : BooksService
+	{
+		internal SymbolWriter(int lastIdx, MouseLLHook typeIndices, ThreadScope s)
+			: base(lastIdx, typeIndices, s)
+		{
+		}
+
+		/// <summary>
+		/// Error values from the match-type argument are passed through, except ErrValue, which is
+		/// reported as ErrRef.
+		/// </summary>
+		private static object ConvertMatchTypeError(object value)
+		{
+			switch ((TFlxFormulaErrorValue)value)
+			{
+				case TFlxFormulaErrorValue.ErrValue:
+					return TFlxFormulaErrorValue.ErrRef;
+			}
+			return value;
+		}
+
+		#region ConsoleOutTest
+		/// <summary>
+		/// Evaluates MATCH-style lookups. Arguments are popped in reverse order, so the optional
+		/// match type comes first when more than two arguments are present. A missing match type
+		/// defaults to 1, ascending.
+		/// </summary>
+		internal override object ConsoleOutTest(BsonTypeMapper data, SimpleList currentarg, TypeConverter key, ModelDto3 col, Migration delegateArgs)
+		{
+			int matchType = 1;
+			object[,] matchTypeArray = null;
+
+			object[,] valueArray = null;
+
+			// Only a third argument carries a match type; with two arguments matchType stays 1.
+			if (FakeControl > 2)
+			{
+				object tag = data.OnKeyInputEnd(currentarg, col, delegateArgs);
+				if (tag is TFlxFormulaErrorValue) return ConvertMatchTypeError(tag);
+
+				TFlxFormulaErrorValue err;
+				// The match type may be an array, which switches the call into element-wise array
+				// evaluation below.
+				if (!StatusCode.UpdateQuery(tag, out matchTypeArray)
+					&& !StatusCode.SetOnlyIndexer(tag, out matchType, out err)) return err;
+			}
+
+			OpenQasmDriver cell1;
+			OpenQasmDriver cell2;
+			object[,] searchArray;
+			// The search target is either a cell range (cell1/cell2) or an in-memory array
+			// (searchArray). 255 means no error.
+			TFlxFormulaErrorValue rangeErr = StatusCode.AbortCopy(data, currentarg, col, delegateArgs, out cell1, out cell2, out searchArray, TFlxFormulaErrorValue.ErrNA, true);
+			if (rangeErr != (TFlxFormulaErrorValue)255) return rangeErr;
+			if (cell1 != null)
+			{
+				// Both corners must lie in the same workbook and sheet, or no single range exists
+				// to search.
+				if (!ReferenceEquals(cell1.OneNote, cell2.OneNote)
+					|| cell1.Verbatim != cell2.Verbatim)
+				{
+					return TFlxFormulaErrorValue.ErrRef;
+				}
+			}
+			object lookupValue = data.OnKeyInputEnd(currentarg, col, delegateArgs);
+			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
+
+			// If either the lookup value or the match type is an array, the result is an array
+			// with one lookup per element.
+			if (StatusCode.UpdateQuery(lookupValue, out valueArray) || matchTypeArray != null)
+			{
+				// Both operands are expanded to arrays so that they can be indexed together.
+				StatusCode.CreateNodes(ref matchTypeArray, matchType);
+				StatusCode.CreateNodes(ref valueArray, lookupValue);
+
+				// Mismatched array shapes make the whole call return ErrNA, not a per-cell error.
+				if (!StatusCode.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
+
+				object[,] results = StatusCode.LogOnAsync(valueArray, matchTypeArray);
+
+				if (searchArray != null)
+				{
+					for (int i = 0; i < results.GetLength(0); i++)
+					{
+						for (int j = 0; j < results.GetLength(1); j++)
+						{
+							TFlxFormulaErrorValue itemErr;
+							// An error in one element fills only that result cell, and the other
+							// elements are still evaluated.
+							lookupValue = StatusCode.AddEffect(valueArray, i, j);
+							if (lookupValue is TFlxFormulaErrorValue)
+							{
+								results[i, j] = lookupValue;
+								continue;
+							}
+							object itemMatchType = StatusCode.AddEffect(matchTypeArray, i, j);
+							if (itemMatchType is TFlxFormulaErrorValue)
+							{
+								results[i, j] = itemMatchType;
+								continue;
+							}
+							if (!StatusCode.SetOnlyIndexer(itemMatchType, out matchType, out itemErr))
+							{
+								results[i, j] = itemErr;
+								continue;
+							}
+
+							results[i, j] = StatusCode.IsValidTests(Remove1(searchArray, lookupValue, matchType, currentarg.CurrentName), currentarg.CurrentName);
+						}
+					}
+				}
+				else
+				{
+					for (int i = 0; i < results.GetLength(0); i++)
+					{
+						for (int j = 0; j < results.GetLength(1); j++)
+						{
+							TFlxFormulaErrorValue itemErr;
+							lookupValue = StatusCode.AddEffect(valueArray, i, j);
+							if (lookupValue is TFlxFormulaErrorValue)
+							{
+								results[i, j] = lookupValue;
+								continue;
+							}
+							object itemMatchType = StatusCode.AddEffect(matchTypeArray, i, j);
+							if (itemMatchType is TFlxFormulaErrorValue)
+							{
+								results[i, j] = itemMatchType;
+								continue;
+							}
+							if (!StatusCode.SetOnlyIndexer(itemMatchType, out matchType, out itemErr))
+							{
+								results[i, j] = itemErr;
+								continue;
+							}
+
+							results[i, j] = StatusCode.IsValidTests(SetScriptSite(cell1.OneNote, cell1.Verbatim, cell1.ScrollOffset, cell1.MisfireHandler,
+								 cell2.ScrollOffset, cell2.MisfireHandler, lookupValue, matchType, col, delegateArgs, false), currentarg.CurrentName);
+						}
+					}
+				}
+				return StatusCode.AddProfile(results);
+
+			}
+			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.CurrentName);
+			return SetScriptSite(cell1.OneNote, cell1.Verbatim, cell1.ScrollOffset, cell1.MisfireHandler, cell2.ScrollOffset, cell2.MisfireHandler,
+				 lookupValue, matchType, col, delegateArgs, false);
+
+
+		}
+		#endregion
+
+		private static bool CanUseSearchCache(int matchType, string valueStr)
+		{
+			return matchType != 0 || !StatusCode.EmitEquality(valueStr);
+		}
+
+		#region SetScriptSite
+		/// <summary>
+		/// Returns the 1-based position of lookupValue within a single row or column, or ErrNA.
+		/// matchType 0 is exact with wildcards, 1 finds the largest value not greater than the
+		/// lookup in ascending data, and -1 finds the smallest value not less than it in descending
+		/// data.
+		/// </summary>
+		internal static object SetScriptSite(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, ModelDto3 col, Migration delegateArgs, bool allow2D)
+		{
+			int topR = 0;
+			int topC = 0;
+
+			StatusCode.MatchValue(ref topR, ref topC, ref row1, ref col1, ref row2, ref col2);
+			// A 2D range is rejected unless the caller allows it; a single row or column always
+			// passes.
+			if (!allow2D && row1 != row2 && col1 != col2) return TFlxFormulaErrorValue.ErrNA;
+
+			// Walks the longer dimension. Ties count as vertical, so a single cell is scanned by
+			// rows.
+			bool horiz = (row2 - row1 >= col2 - col1);
+			int topLeft = horiz ? row1 : col1;
+			int bottomRight = horiz ? row2 : col2;
+
+			if (topLeft - 1 > bottomRight) return TFlxFormulaErrorValue.ErrRef;
+
+			object value = StatusCode.IsValidTests(lookupValue, workbook.OptionsDates1904);
+			string valueStr = lookupValue as string;
+			bool hasWildcards = StatusCode.EmitEquality(valueStr);
+
+			int cachedPos;
+			// A cache hit returns immediately. Positions are absolute, so they are rebased to
+			// 1-based, for example row 7 in a range starting at row 5 gives 3.
+			if (workbook.RedirectUri != null && workbook.RedirectUri.CreateEvents(sheet, row1, col1, row2, col2, value, false, out cachedPos)) return cachedPos - topLeft + 1;
+
+			if (matchType != 0 && workbook.RedirectUri != null)
+			{
+				workbook.RedirectUri.ParseValue(sheet, row1, col1, row2, col2, false);
+			}
+
+			int iStart = topLeft;
+			int rFinal = -1;
+			int j = topLeft;
+			// An exact match with wildcards cannot use the sorted cache, because a pattern
+			// compares equal to many values.
+			if (workbook.RedirectUri != null && CanUseSearchCache(matchType, valueStr))
+			{
+
+
+				// The cache reports how far the range has been read already, and scanning resumes
+				// after that index.
+				iStart = workbook.RedirectUri.Test1x2x2(sheet, row1, col1, row2, col2, false, topLeft - 1);
+				j = iStart + 1;
+
+				if (matchType == -1)
+				{
+					// The sorted cache may already hold the best candidate, which becomes the
+					// fallback when the scan finds nothing better.
+					workbook.RedirectUri.AssignSetting(sheet, row1, col1, row2, col2, false, value, true, out rFinal);
+				}
+				else if (matchType == 1)
+				{
+					workbook.RedirectUri.AssignSetting(sheet, row1, col1, row2, col2, false, value, false, out rFinal);
+				}
+			}
+
+
+			int rInc = 0;
+
+			for (int i = j; i <= bottomRight; i++)
+			{
+				object cellValue = horiz ?
+					workbook.DirectoryCopy(sheet, i, col1, -1, col, delegateArgs) :
+					workbook.DirectoryCopy(sheet, row1, i, -1, col, delegateArgs);
+
+				if (cellValue != null)
+				{
+					object o = StatusCode.IsValidTests(cellValue, workbook.OptionsDates1904);
+					// Only newly read cells are added to the cache, so cells read in earlier
+					// searches are not entered twice.
+					if (workbook.RedirectUri != null && i > iStart)
+					{
+						workbook.RedirectUri.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
+					}
+					TFlxFormulaErrorValue err;
+					int cmp = StatusCode.CreateGeneric(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
+					// Cells that cannot be compared, such as text against a number, are skipped
+					// instead of ending the search.
+					if (err == (TFlxFormulaErrorValue)255)
+					{
+						if (cmp == 0 && matchType == 0) return i - topLeft + 1;
+						// In ordered mode, the first value past the lookup ends the search. The
+						// answer is then the last value that did not pass it, for example
+						// ascending 1,3,5 with lookup 4 stops at 5 and returns 2.
+						if ((matchType > 0 && cmp > 0) || (matchType < 0 && cmp < 0))
+						{
+							if (rInc > 0) return rInc;
+							if (rFinal != -1) return rFinal - topLeft + 1;
+							return TFlxFormulaErrorValue.ErrNA;
+						}
+						// Remembers the last position that did not pass the lookup value; 0 means
+						// none yet.
+						rInc = i - topLeft + 1;
+					}
+				}
+			}
+
+			// When the scan reaches the end without passing the lookup, the last candidate is
+			// accepted only after a final compatibility check against the lookup value.
+			if (rInc > 0 && matchType != 0)
+			{
+				if (StatusCode.CompileQuery(horiz ?
+					workbook.DirectoryCopy(sheet, row1+rInc-1, col1, -1, col, delegateArgs) :
+					workbook.DirectoryCopy(sheet, row1, col1+rInc-1, -1, col, delegateArgs), lookupValue)) return rInc;
+			}
+
+			if (rFinal != -1) return rFinal - topLeft + 1;
+
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		#endregion
+
+		#region Remove1
+		/// <summary>
+		/// This is the same search over an in-memory array, which must be a single row or column.
+		/// The result is 1-based, and no cache is used.
+		/// </summary>
+		internal static object Remove1(object[,] lookupArray, object lookupValue, int matchType, bool dates1904)
+		{
+			if (lookupArray.GetLength(0) > 1 && lookupArray.GetLength(1) > 1) return TFlxFormulaErrorValue.ErrNA;
+			int dim = lookupArray.GetLength(0) > 1 ? 0 : 1;
+			object value = StatusCode.IsValidTests(lookupValue, dates1904);
+
+			string valueStr = lookupValue as string;
+			bool hasWildcards = StatusCode.EmitEquality(valueStr);
+
+			for (int i = 0; i < lookupArray.GetLength(dim); i++)
+			{
+				TFlxFormulaErrorValue err;
+
+				int cmp = dim == 0? StatusCode.CreateGeneric(StatusCode.IsValidTests(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
+					StatusCode.CreateGeneric(StatusCode.IsValidTests(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
+					
+
+				if (err == (TFlxFormulaErrorValue)255)
+				{
+					if (cmp == 0 && matchType == 0) return i + 1;
+					if ((matchType > 0 && cmp > 0) || (matchType < 0 && cmp < 0))
+					{
+						// The search passed the lookup on the first element, so there is no
+						// smaller candidate and the result is ErrNA.
+						if (i > 0) return i;
+						return TFlxFormulaErrorValue.ErrNA;
+					}
+				}
+			}
+
+			// In ordered mode, a scan that never passes the lookup returns the last position. A
+			// one-element array falls through to ErrNA instead.
+			if (matchType != 0 && lookupArray.GetLength(dim) > 1) return lookupArray.GetLength(dim);
+
+			return TFlxFormulaErrorValue.ErrNA;
+		}
+		#endregion
+
+	}
+}

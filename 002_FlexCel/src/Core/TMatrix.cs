@@ -1,0 +1,164 @@
+using System;
+using System.Globalization;
+
+namespace FlexCel.Core
+{
+	#region Nested
+
+	internal sealed class CSharp542 : SpecialMessage
+	{
+		internal CSharp542(int argCount, TracedNode node, AuthorityFake info)
+			: base(argCount, node, info)
+		{
+		}
+
+		internal override object AddSubscriber(JpegFormat tokens, OrderLine context,
+			BoxedCast address, ProxyBase state, SparkleWatcher stack)
+		{
+			double format = 0;
+			// With two arguments the format is popped first; only 0 or 1 is accepted, anything
+			// else is #VALUE!.
+			if (SelectedFont > 1)
+			{
+				object formatArg = tokens.OffsetPolygons(context, state, stack);
+				if (formatArg is TFlxFormulaErrorValue) return formatArg;
+
+				if (!IsTypeFunction.TryHandleChar(formatArg, out format, context.Html4Colors))
+					return TFlxFormulaErrorValue.ErrValue;
+				if (format != 0 && format != 1)
+					return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			var res = tokens.OffsetPolygons(context, state, stack);
+
+			// Each array element is converted in place, so the array returned is the one that was
+			// evaluated.
+			if (res is object[,] resArr)
+			{
+				for (int ir = 0; ir < resArr.GetLength(0); ir++)
+				{
+					for (int ic = 0; ic < resArr.GetLength(1); ic++)
+					{
+						resArr[ir, ic] = UnbindRoot(context, resArr[ir, ic], format);
+					}
+				}
+				return resArr;
+			}
+			return UnbindRoot(context, res, format);
+		}
+
+		public static string UnbindRoot(OrderLine context, object cellValue, double format)
+		{
+			TUIColor color = TUIColor.Empty;
+			var s = TFlxNumberFormat.NewLines1(cellValue, "general", ref color, context.QuitRequested, new LoggerImpl(15, 20), false, true).ToString();
+
+			// Format 1 quotes text values, doubling inner quotes, e.g. a"b becomes "a""b".
+			if (format != 0 && IsText(cellValue))
+			{
+				return Quote(s);
+			}
+			else
+			{
+				return s;
+			}
+		}
+
+		private static bool IsText(object value)
+		{
+			return value is string || value is TRichString;
+		}
+
+		private static string Quote(string s)
+		{
+			return "\"" + s.Replace("\"", "\"\"") + "\"";
+		}
+	}
+	#endregion
+
+	#region Nested
+
+	internal sealed class AReference : SpecialMessage
+	{
+		internal AReference(int argCount, TracedNode node, AuthorityFake info)
+			: base(argCount, node, info)
+		{
+		}
+
+		internal override object AddSubscriber(JpegFormat tokens, OrderLine context,
+			BoxedCast address, ProxyBase state, SparkleWatcher stack)
+		{
+			double format = 0;
+			if (SelectedFont > 1)
+			{
+				object formatArg = tokens.OffsetPolygons(context, state, stack);
+				if (formatArg is TFlxFormulaErrorValue) return formatArg;
+
+				if (!IsTypeFunction.TryHandleChar(formatArg, out format, context.Html4Colors))
+					return TFlxFormulaErrorValue.ErrValue;
+				if (format != 0 && format != 1)
+					return TFlxFormulaErrorValue.ErrValue;
+			}
+			// The format argument is checked before the value is read as a range or array.
+			if (tokens.DelayAction() is UIUtilities) return TFlxFormulaErrorValue.ErrValue;
+
+			object res = tokens.ReleaseReader(context, PositionMode.TheDescription, state, stack);
+			if (res is TFlxFormulaErrorValue) return res;
+
+			string s;
+
+
+			if (res is object[,] resArr)
+			{
+				var z = new System.Text.StringBuilder();
+				for (int ir = 0; ir < resArr.GetLength(0); ir++)
+				{
+					for (int ic = 0; ic < resArr.GetLength(1); ic++)
+					{
+						// The separator goes before every element except the first, so there is no
+						// trailing separator.
+						if (ic != 0 || ir != 0) z.Append(GetSeparator(ic, format));
+						string sr = CSharp542.UnbindRoot(context, resArr[ir, ic], format);
+						z.Append(sr);
+					}
+				}
+				s = z.ToString();
+			}
+			else
+			{
+				s = CSharp542.UnbindRoot(context, res, format);
+			}
+
+			// Format 1 wraps the joined text in array braces, e.g. a 2x2 array gives {1,2;3,4}
+			// with a dot decimal separator.
+			if (format == 0)
+				return s;
+			else
+				return TFormulaMessages.TokenChar(TFormulaToken.fmOpenArray) + s + TFormulaMessages.TokenChar(TFormulaToken.fmCloseArray);
+		}
+
+		private static string GetSeparator(int col, double format)
+		{
+			// When the decimal separator is a comma, a comma can't split columns, so other
+			// separators are used.
+			bool semicolon = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ",";
+			bool backSlash = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator == ";";
+			if (format == 0)
+			{
+				if (semicolon) return "; ";
+				return ", ";
+			}
+
+			// In format 1, col 0 means the element starts a new row, so the row separator is
+			// returned.
+			if (col == 0)
+			{
+				if (backSlash) return "\\";
+				return ";";
+			}
+			if (semicolon) return "\\";
+			return ",";
+		}
+	}
+	#endregion
+
+}

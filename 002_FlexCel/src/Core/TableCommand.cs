@@ -1,0 +1,17 @@
+using System;
+
+namespace FlexCel.Core
+{
+	internal sealed class TableCommand: SpecialMessage
+	{
+		internal TableCommand(TracedNode node, AuthorityFake function): base(0, node, function) { }
+
+		/// <summary>
+		/// Today's serial value without a time part.
+		/// </summary>
+		internal override object AddSubscriber(JpegFormat evaluator, OrderLine workbook, BoxedCast range, ProxyBase source, SparkleWatcher watcher)
+		{
+			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, workbook.Html4Colors));
+		}
+	}
+}

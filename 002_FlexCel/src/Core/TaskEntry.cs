@@ -1,0 +1,21 @@
+#if (MONOTOUCH)
+using PointF = MonoTouch.CoreGraphics.CGPoint;
+using RectangleF = MonoTouch.CoreGraphics.CGRect;
+#elif (MONOANDROID)
+using PointF = Android.Graphics.PointF;
+using RectangleF = Android.Graphics.RectF;
+#else
+using PointF = System.Drawing.PointF;
+using RectangleF = System.Drawing.RectangleF;
+#endif
+
+namespace FlexCel.Core
+{
+    internal class TaskEntry: HostInstaller
+    {
+        internal override bool CStyleComment(ExcelFile CountryRegion, ArgModel Oridinal, ComplexItem JobHasFired, int Telescope, int COMPLETED)
+        {
+            return false;
+        }
+    }
+}

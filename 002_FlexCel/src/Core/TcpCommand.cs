@@ -1,0 +1,15 @@
+namespace FlexCel.Core
+{
+	internal sealed class TcpCommand: ParamModel
+	{
+		internal TcpCommand(int InStandbyMode, SortHelpers Editor, ArrayWrapper ValueInt): base(InStandbyMode, Editor, ValueInt)	{}
+
+		/// <summary>
+		/// Returns what follows the match: the text from position + length onward.
+		/// </summary>
+		internal override string InsertAfter(string DbTransaction, int ScheduledItems, int OAuthChannel)
+		{
+			return DbTransaction.Substring(ScheduledItems + OAuthChannel);
+		}
+	}
+}

@@ -1,0 +1,420 @@
+using System;
+using FlexCel.Core;
+
+
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Converts a formula in xls format into a TFormula array.
+    /// </summary>
+    internal static class TextUtilities
+    {
+        #region Reading Methods
+
+        /// <summary>
+        /// Builds a token list from a parsed formula. When the formula is a single reference token,
+        /// the formula it points to is read instead, by a recursive call that is treated as an
+        /// array formula.
+        /// </summary>
+        public static TTokenList GetClassID(ExcelFile AXFormats, TimerData Dashes, bool Reject, Func<int, int, TimerData> OnLabel, Func<TFormulaSpan> DocumentLine)
+        {
+            TTokenList Result = new TTokenList(Dashes.CurrentExtents);
+            Result.IsArrayFormula = Reject;
+            if (Reject) Result.Span = DocumentLine();
+
+            if (Dashes.MakePlural() && Dashes.CurrentExtents == 1)
+            {
+                PosConverter AreaRange = (PosConverter)Dashes.GetMembers(0);
+
+                // The inner call gets a callback that throws, so a reference cannot be followed
+                // twice.
+                return GetClassID(AXFormats, OnLabel(AreaRange.Company, AreaRange.Improved), true, delegate(int CurrentStepIn, int SchedName)
+                    {
+                        FlxMessages.ThrowException(FlxErr.ErrInternal); return null;
+                    }, DocumentLine);
+
+            }
+
+            // Names are collected in a first pass, so that function tokens in the second pass can
+            // look up the name found at their own position.
+            string[] Names = RawUrl(AXFormats, Dashes);
+
+            Dashes.Indenting();
+            while (!Dashes.GetUrls())
+            {
+                ConvCast C = Dashes.IsValueType();
+                TToken Token = ForceSync(AXFormats, C, Names[Dashes.ItemStar3()]);
+                if (Token != null) Result.Add(Token);
+            }
+
+            return Result;
+		}
+
+        /// <summary>
+        /// Fills a name for each position whose custom-function token has a name token before it.
+        /// Both positions get the name. A name that does not need escaping is marked "$LAMBDA".
+        /// </summary>
+        static string[] RawUrl(ExcelFile UnixEpoch, TimerData FloatProperty)
+        {
+            string[] Names = new string[FloatProperty.CurrentExtents];
+
+            FloatProperty.Test2793();
+            while (!FloatProperty.Tokenize())
+            {
+                ConvCast C = (ConvCast)FloatProperty.AddFolder();
+                if (C.AssemblyList == Hresult.ResourceName && C is LoggedEndpoint)
+                {
+                    int LtrId = FloatProperty.ItemStar3();
+                    try
+                    {
+                        // Steps back over the function's arguments to reach the name token that
+                        // comes before them.
+                        for (int i = 0; i < C.Selector - 1; i++)
+                        {
+                            FloatProperty.WaitForResult();
+                        }
+                        Contributor Result = FloatProperty.AddFolder() as Contributor;
+
+                        if (Result != null)
+                        {
+                            string ReserveReply;
+                            string NameLong;
+                            int SheetIndex;
+                            bool NeedsEscape;
+                            bool IsValid;
+                            
+                            if (Result.PasswordFormat < 0)
+                            {
+                                UnixEpoch.GetSchema(Result.QueueDisabled, out NameLong, out NeedsEscape, out IsValid);
+                                if (!NeedsEscape)
+                                {
+                                    Names[LtrId] = "$LAMBDA";
+                                    continue;
+                                }
+                            }
+                            else
+                            {
+                                UnixEpoch.AllHeaderKeys(Result.PasswordFormat, Result.QueueDisabled, out ReserveReply, out NameLong, out SheetIndex, out NeedsEscape, out IsValid);
+                                if (!NeedsEscape)
+                                {
+                                    Names[LtrId] = "$LAMBDA";
+                                    continue;
+                                }
+                            }
+
+                            // The name is stored at the name token's position too. When ForceSync
+                            // meets a name token with a non-null name, it returns null, so that
+                            // token is left out.
+                            Names[FloatProperty.ItemStar3()] = NameLong;
+                            Names[LtrId] = NameLong;
+                            continue;
+                        }
+                        FlxMessages.ThrowException(FlxErr.ErrInternal);
+                    }
+                    finally
+                    {
+                        // Moves the cursor back to the function's position whatever happened, so
+                        // the outer loop carries on from there.
+                        FloatProperty.Remove2(LtrId);
+                    }
+                }
+            }
+
+            return Names;
+        }
+
+
+		#endregion
+
+		#region Get Formulas
+        /// <summary>
+        /// Turns one parsed token into a list token. Returning null leaves the token out of the
+        /// list.
+        /// </summary>
+        private static TToken ForceSync(ExcelFile Dependency, ConvCast CursorPosition, string StreamsToSend)
+		{
+			
+            switch(CursorPosition.AssemblyList)
+            { 
+                case Hresult.CtorInfo:
+                    return new TTokenUnsupported();
+				case Hresult.ModifierTable:
+					return new TTokenOperator(TOperator.Add);
+				case Hresult.DoWhilePattern:
+					return new TTokenOperator(TOperator.Sub);
+				case Hresult.ZoomFactor:
+					return new TTokenOperator(TOperator.Mul);
+				case Hresult.Category:
+					return new TTokenOperator(TOperator.Div);
+				case Hresult.Locals:
+					return new TTokenOperator(TOperator.Power);
+				case Hresult.Arglist:
+					return new TTokenOperator(TOperator.Concat);
+				case Hresult.TextResource:
+					return new TTokenOperator(TOperator.LT);
+				case Hresult.Allocations:
+					return new TTokenOperator(TOperator.LE);
+				case Hresult.DwReserved1:
+					return new TTokenOperator(TOperator.EQ);
+				case Hresult.LogPosition:
+					return new TTokenOperator(TOperator.GE);
+				case Hresult.StreamId:
+					return new TTokenOperator(TOperator.GT);
+				case Hresult.NAMESPACE:
+					return new TTokenOperator(TOperator.NE);
+				case Hresult.NullableRoleId:
+					return new TTokenRangeOp(TRangeOp.Intersection);
+				case Hresult.ScrollTarget:
+					return new TTokenRangeOp(TRangeOp.Union);
+				case Hresult.Undefined:
+					return new TTokenRangeOp(TRangeOp.Range);
+                case Hresult.TheTuple:
+                    return new TTokenOperator(TOperator.UPlus);
+                case Hresult.Exprs:
+                    return new TTokenOperator(TOperator.Neg);
+                case Hresult.LicenseFile:
+                    return new TTokenOperator(TOperator.Percent);
+                case Hresult.LayoutEnglish:
+                    return new TTokenParenthesis();
+                case Hresult.GetByOid:
+                    return new TTokenMissingArgument();
+                case Hresult.FileIsDirty:
+                    return new TTokenData(((PauseSession)CursorPosition).TestInt32());
+				case Hresult.RootType:
+					return DoEscapeTest(CursorPosition);
+				case Hresult.TakeWhile:
+					return new TTokenUnsupported();
+				case Hresult.IdLength:
+					return new TTokenUnsupported();
+				case Hresult.NodeSize:
+					return new TTokenData(((BindingMixins)CursorPosition).AddToLookup());
+				case Hresult.IsCompleted:
+					return new TTokenData(((LevelsDialog)CursorPosition).AllowedRoles());
+				case Hresult.LineKey:
+					return new TTokenData(((HasUnits)CursorPosition).TestSetTwice());
+				case Hresult.CompleteOnEOF:
+					return new TTokenData(((ParserContext)CursorPosition).EnqueueTask());
+				case Hresult.Simple:
+					return new TTokenDataArray(((TFChunkWriter)CursorPosition).InitialType);
+				case Hresult.Func:
+				case Hresult.ResourceName:
+					int R;
+					bool IsCustomFunc;
+					string Name = UpdateFont(CursorPosition as BinderTarget, out R, false, out IsCustomFunc);
+					if (IsCustomFunc)
+					{
+						// A custom function whose name was marked "$LAMBDA" becomes a lambda call,
+						// with the argument count taken one higher again.
+						if (StreamsToSend == "$LAMBDA") return new TTokenLambdaCallName(R+1);
+						return new TTokenFunction(StreamsToSend, R, true);
+					}
+					return new TTokenFunction(Name, R, IsCustomFunc);
+				case Hresult.TextPos:
+					if (StreamsToSend != null) return null;
+                    Contributor F = (Contributor)CursorPosition;
+					TXlsNamedRange NamedRange = Dependency.GetNamedRange(F.QueueDisabled);
+					if (NamedRange == null)
+					{
+                        return new TTokenUnsupported();
+					}
+					string Sheet = NamedRange.NameSheetIndex <= 0 ? "" : Dependency.GetSheetName(NamedRange.NameSheetIndex);
+					return new TTokenName(NamedRange.Name, null, Sheet);
+				case Hresult.RequestFormat:
+					ConnectionData P = (ConnectionData)CursorPosition;
+					// Rows and columns are stored from 0 and tokens count from 1, so 1 is added to
+					// each. checked turns an overflow into an exception.
+					return new TTokenCellAddress("", checked(new TCellAddress(P.FieldValue+1, P.NumLoBounds+1, P.FlipHorizontal, P.QueryBuilder)));
+                case Hresult.CommandBusMock:
+                    SimpleRecord Q = (SimpleRecord)CursorPosition;
+					return new TTokenRelativeCellAddress("", "", checked(Q.FieldValue+1), checked(Q.NumLoBounds+1));
+                case Hresult.First32Mask:
+                    ActionQueue MV = (ActionQueue)CursorPosition;
+					return checked(new TTokenCellRange("", "", "", MV.NewAlias+1, MV.GridFile+1, MV.CommonStates+1, MV.LastMouseClick+1, MV.InputStates, MV.Captures, MV.KnownTypeTable, MV.WindDelta));
+                case Hresult.FirstChild:
+                    MoneyFormatter RQ = (MoneyFormatter)CursorPosition;
+					return checked(new TTokenRelativeCellRange("", "", "", RQ.NewAlias+1, RQ.GridFile+1, RQ.CommonStates+1, RQ.LastMouseClick+1));
+                case Hresult.DllImport:
+					return new TTokenReferenceError(false, false, false);
+                case Hresult.PortStart:
+					return new TTokenReferenceError(true, false, false);
+                case Hresult.TypeToLog:
+					// A name token already picked up as a function name in RawUrl is dropped here.
+					if (StreamsToSend != null) return null;
+					return EchoMessage(Dependency, CursorPosition);
+                case Hresult.OrdersRepo:
+					return VisitUnary(Dependency, CursorPosition);
+                case Hresult.AppSettings:
+					return OpenReadAsync(Dependency, CursorPosition);
+                case Hresult.Boundary:
+					return new TTokenReferenceError(false, true, false);
+                case Hresult.ElementStart:
+					return new TTokenReferenceError(true, true, false);
+                case Hresult.FixedSysString:
+                    MethodExpr t = (MethodExpr)CursorPosition;
+                    
+					string Sheet1 = "";
+
+					// A negative index means there is no sheet, so the sheet name is left empty.
+					if (t.PasswordFormat >= 0)
+					{
+						bool Need;
+						string Ext, tBook;
+						Dependency.WhenEqualTest(t.PasswordFormat, out Need, out Sheet1, out Ext, out tBook);
+					}
+
+					return new TTokenStructuredReference(Sheet1, t.DataSource, t.HasBeenFlushed.Nearest, t.HasBeenFlushed.RestorePending, t.HasBeenFlushed.Accessor, t.HasBeenFlushed.StackDepth, t.HasBeenFlushed.SignRequest);
+                case Hresult.BlockIdPrefix:
+                case Hresult.Aborted:
+                    return new TTokenLambdaParameterReference(((Invert)CursorPosition).GetIdAsync(false));
+                case Hresult.Constrained:
+                    MediumNode O = (MediumNode)CursorPosition;
+                    return new TTokenLambdaParameterDefinition(O.CreateHost(false, false), O.ControllerType);
+
+                default:
+					return new TTokenUnsupported();
+
+            }
+		}
+
+		private static TToken EchoMessage(ExcelFile Quantity, ConvCast StopOnEof)
+		{
+            ImageActions P = StopOnEof as ImageActions;
+			string Ext;
+			string Sheet1;
+			int Idx;
+			bool Need;
+			bool OtherBook;
+
+			Quantity.AllHeaderKeys(P.PasswordFormat, P.QueueDisabled, out Sheet1, out Ext, out Idx, out Need, out OtherBook);
+			return new TTokenName(Ext, Sheet1, "SheetIndexInOtherFile");
+		}
+
+		private static TToken VisitUnary(ExcelFile AuthorCountry, ConvCast NameCache)
+		{
+            CodeException F = NameCache as GreenFoo;
+			if (F != null)
+			{
+				bool Need;
+				string Sheet1;
+				string Ext;
+				string Book;
+
+				AuthorCountry.WhenEqualTest(F.PasswordFormat, out Need, out Sheet1, out Ext, out Book);
+
+                return checked(new TTokenRelativeCellAddress(Sheet1, Ext, F.FieldValue+1, F.NumLoBounds+1));
+			}
+
+
+            CodeException BB = NameCache as CodeException;
+			if (BB != null)
+			{
+				bool Need;
+				string Sheet1;
+				string Ext;
+				string Book;
+
+                AuthorCountry.WhenEqualTest(BB.PasswordFormat, out Need, out Sheet1, out Ext, out Book);
+
+                return new TTokenCellAddress(Sheet1, checked(new TCellAddress(Ext, BB.FieldValue+1, BB.NumLoBounds+1, BB.FlipHorizontal, BB.QueryBuilder)));
+			}
+
+			return new TTokenUnsupported();
+		}
+
+		private static TToken OpenReadAsync(ExcelFile DetailColumn, ConvCast BytesCopied)
+		{
+            Scheduler Result = BytesCopied as Scheduler;
+			if (Result != null)
+			{
+				bool Need;
+				string Sheet1;
+				string Ext;
+				string Book;
+
+                DetailColumn.WhenEqualTest(Result.PasswordFormat, out Need, out Sheet1, out Ext, out Book);
+
+                return checked(new TTokenRelativeCellRange(Sheet1, Ext, Book, Result.NewAlias+1, Result.GridFile+1, Result.CommonStates+1, Result.LastMouseClick+1));
+			}
+
+            HelpActions C = BytesCopied as HelpActions;
+			if (C != null)
+			{
+				bool Need;
+				string Sheet1;
+				string Ext;
+				string Book;
+
+                DetailColumn.WhenEqualTest(C.PasswordFormat, out Need, out Sheet1, out Ext, out Book);
+
+                return checked(new TTokenCellRange(Sheet1, Ext, Book, C.NewAlias+1, C.GridFile+1, C.CommonStates+1, C.LastMouseClick+1, C.InputStates, C.Captures, C.KnownTypeTable, C.WindDelta));
+			}
+
+			return new TTokenUnsupported();
+		}
+
+		/// <summary>
+		/// Turns a whitespace token into a whitespace token of the matching character and position.
+		/// A ChunkedSeq becomes a function with one argument.
+		/// </summary>
+		private static TToken DoEscapeTest(ConvCast Alignment)
+		{
+            Memento MDI = Alignment as Memento;
+            if (MDI != null)
+            {
+                switch (MDI.IsSubscribed)
+                {
+                    case Ruleset.FloorTypeName:
+                        break;
+
+                    case Ruleset.FileSearches:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.Space, TTokenWhitespacePosition.BeforeToken);
+
+                    case Ruleset.EmptyObject:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.LineFeed, TTokenWhitespacePosition.BeforeToken);
+
+					case Ruleset.IdMaxLengh:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.Space, TTokenWhitespacePosition.BeforeOpenParenthesis);
+
+					case Ruleset.ParentHwnd:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.LineFeed, TTokenWhitespacePosition.BeforeOpenParenthesis);
+
+					case Ruleset.NamingBuilder:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.Space, TTokenWhitespacePosition.BeforeClosingParenthesis);
+
+					case Ruleset.SeatTypeId:
+						return new TTokenWhitespace(MDI.Response, TTokenWhitespaceCharacter.LineFeed, TTokenWhitespacePosition.BeforeClosingParenthesis);
+                }
+            }
+
+			if (Alignment is ChunkedSeq)
+				return new TTokenFunction(RpcTypes.ReleaseLease(4).CultureService, 1, false);
+
+            return new TTokenUnsupported();
+		}
+
+
+        /// <summary>
+        /// For a LoggedEndpoint custom call, the name comes from the token before it, so an empty
+        /// string is returned and the argument count is reduced by 1. Otherwise, when ItemsAdded is
+        /// set and the definition allows it, the other name is returned.
+        /// </summary>
+        internal static string UpdateFont(BinderTarget ErrorImagePath, out int R, bool ItemsAdded, out bool SecureTcpPort)
+        {
+            FloatLiteral Definition = ErrorImagePath.BuildNodeData();
+			string Result = Definition.CultureService;
+            SecureTcpPort = ErrorImagePath is LoggedEndpoint;
+            if (SecureTcpPort)
+            {
+                R = checked(ErrorImagePath.Selector -1);
+                return string.Empty;
+            }
+
+            R = ErrorImagePath.Selector;
+			if (ItemsAdded && Definition.Direction) return Definition.MoveTimeSpan;
+            return Result;
+        }
+
+		#endregion
+	}
+} 

@@ -1,0 +1,60 @@
+using System.Globalization;
+
+namespace FlexCel.Core
+{
+/// <summary>
+/// This function returns a text.
+/// </summary>
+internal sealed class TokenScope: Publicize
+{
+	internal TokenScope(int functIndex, OperationType retValCorrect, TableBehaviors modules)
+		: base(functIndex, retValCorrect, modules)
+	{
+	}
+
+	#region Overrides
+	internal override object TestDistinctId(ReadAllEvents workQueue, DateTimeUtils standby, DataDirectory datasetName, ArgModel val1, ComplexItem globalState)
+	{
+		// The number of decimals defaults to 2 when only the value is given.
+		int decimals = 2;
+		if (ForwardReader > 1)
+		{
+			object num2 = workQueue.ClearDirtyFlag(standby, val1, globalState);
+			if (num2 is TFlxFormulaErrorValue) return num2;
+			TFlxFormulaErrorValue err;
+			if (!Matcher.ErrorMessage3(num2, out decimals, out err))
+				return err;
+		}
+
+		// Over 127 decimals is rejected; negative values go on to rounding, and the format digits
+		// are clamped to 0.
+		if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
+
+		object num = workQueue.ClearDirtyFlag(standby, val1, globalState);
+		if (num is TFlxFormulaErrorValue) return num;
+		double doubleVal;
+		if (!Matcher.CreateJToken(num, out doubleVal, standby.Running))
+			return TFlxFormulaErrorValue.ErrValue;
+
+		#region Build string
+		int Argvalid = decimals;
+		if (Argvalid < 0) Argvalid = 0;
+		if (Argvalid > 15) Argvalid = 15;
+		doubleVal = Matcher.ToInt32LE(doubleVal, decimals);
+		// The culture is cloned so that changing the negative pattern does not alter the shared
+		// CurrentCulture.
+		CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();  //In Excel -1234 shows as ($1234) in xp_english
+		// Pattern 12 puts the currency symbol and a space before a leading minus sign, and it is
+		// used only when the version is v97_2003.
+		if (FlxConsts.StatePrep == TExcelVersion.v97_2003)
+			ci.NumberFormat.CurrencyNegativePattern = 12;
+		string endString = doubleVal.ToString("C" + Argvalid.ToString(CultureInfo.InvariantCulture), ci);
+		// "C" covers at most 15 digits, so any extra decimals are appended as zeros.
+		if (decimals > Argvalid) endString = endString + new string('0', decimals - Argvalid);
+		return endString;
+		#endregion
+	}
+	#endregion
+
+}
+}

@@ -1,0 +1,569 @@
+using System;
+using FlexCel;
+
+#if (FRAMEWORK30 || COMPACTFRAMEWORK || WINDOWS_UWP || NET_STANDARD)
+
+#endif
+
+namespace FlexCel.Core
+{
+    #region TriggerWrapper
+    internal class TriggerWrapper: AttrSlotSym
+	{
+        #region Variables
+        protected  ByteConstant Variable;
+        protected JpegFormat RequestedUrl;
+
+        private  readonly string UsingCounts;
+        private readonly bool ErrorPages;
+        private int Survivors;
+
+        private readonly bool TypeLoadHelper;
+        private readonly bool Secret;
+        private readonly string ReadOutMessage;
+        private bool FieldRVA;
+        [Borrower] private readonly CustomNonce Constructor;
+        [Borrower] private ClientType EqualityRole;
+        #endregion
+
+        public TriggerWrapper(ExcelFile OAuthAuthText, bool ToplevelTypes, int CounterName, bool InferenceScore, string TextArea, SpriteManager SessionId): 
+            base(OAuthAuthText, InferenceScore, TextArea, TFmReturnType.Value, ToplevelTypes, CounterName)
+        {
+            UsingCounts = TextArea;
+
+            ErrorPages = ConvertResult(ToplevelTypes, OAuthAuthText, SessionId);
+
+            if (OAuthAuthText != null) Constructor = OAuthAuthText.AccessorSecond;
+        }
+
+		private static bool ConvertResult(bool ThisParameter, ExcelFile SeatInfoId, 
+            SpriteManager DoubleNull)
+		{
+			switch (DoubleNull)
+			{
+				case SpriteManager.XMsVersion:
+					return true;
+				case SpriteManager.Postfixes:
+					return false;
+			}
+
+			return SeatInfoId == null ? true : !ThisParameter || !SeatInfoId.RecoveryMode;
+		}
+
+        public TriggerWrapper(ExcelFile IsSslRequired, bool RequestFormat, int ReadLocalTime, bool Command2, 
+		    string RatingCount, SpriteManager IsDocumentType, bool CreatorMaps):this(IsSslRequired, RequestFormat, ReadLocalTime, Command2, RatingCount, IsDocumentType)
+        {
+	        Secret = CreatorMaps;
+        }
+
+        public TriggerWrapper(ExcelFile IsPartial, bool Actions, int SourceColumn, bool Priority, string Detail, SpriteManager CreationTime,
+            bool Handled, bool AskForEndTime, string RenderThreads, TFmReturnType CorArrayValue, bool Surface): base(IsPartial, Priority, Detail, 
+            CorArrayValue, Actions, SourceColumn)
+        {
+            UsingCounts = Detail;
+
+            ErrorPages = ConvertResult(Actions, IsPartial, CreationTime);
+	        TypeLoadHelper = AskForEndTime;
+	        ReadOutMessage = RenderThreads;
+	        FieldLayout = Surface;
+	        Secret = Handled;
+
+            if (IsPartial != null) Constructor = IsPartial.AccessorSecond;
+        }
+
+        private  void IsIgnoredType(FlxErr OriginalObject, int OrderType)
+        {
+            FieldRVA = true;
+            if (ErrorPages)
+                FlxMessages.ThrowException(OriginalObject, UsingCounts);
+            else
+                AbsInfo(new TraceLog(OrderType, TracedNode.OpenBracket));
+        }
+
+        private   int VerifyTypes( bool SpecificName)
+        {
+            if (!SpecificName) return ServiceUri;
+			return 0;
+        }
+
+        private   int Execute( bool NumberTwo)
+        {
+            if (!NumberTwo) return ToDate;
+              return 0;
+        }
+
+        public  void FindCreatorOf(int SomeOtherParam, int Caching)
+        {
+            ServiceUri = SomeOtherParam;
+            ToDate = Caching;
+        }
+
+		internal void CastValid(ClientType DateType)
+		{
+			AssertVar = true;
+			CountdownEvent = false;
+			EqualityRole = DateType;
+		}
+
+	    internal void MinusTest()
+	    {
+		    CorILFrame = true;
+	    }
+
+	    internal void EnableTimer()
+	    {
+		    AsyncAwait = true;
+	    }
+
+	    internal void RegisterEffect()
+	    {
+		    SecParent = true;
+	    }
+
+        private TracedNode OnConnected()
+        {
+            return Variable[Survivors].CommandNames;
+        }
+
+        private void GetNextRVA(TracedNode DecimalValue, TFmReturnType MyMessages)
+		{
+			if (TestIsEm(DecimalValue, MyMessages, out var OptionOne)) return;
+			Variable[Survivors] = Variable[Survivors].ForController((TracedNode)OptionOne, Constructor);
+		}
+
+		internal static bool TestIsEm(TracedNode CountyName, TFmReturnType NewScreenshot, out byte OptionOne)
+		{
+
+			OptionOne = 0;
+			if (CountyName == TracedNode.ProtocolOn||
+				CountyName == TracedNode.IsMap12Bytes || 
+				CountyName == TracedNode.ResultEmitter||
+				CountyName == TracedNode.ViewEngine||
+				CountyName == TracedNode.Cached) return true;
+			
+			OptionOne =(byte) CountyName;
+
+			if ((OptionOne & 0x60) != 0)
+			{
+				switch (NewScreenshot)
+				{
+					case TFmReturnType.Ref:
+						OptionOne = (byte) ((OptionOne & ~0x60) | 0x20);
+						break;
+					case TFmReturnType.Value:
+						OptionOne = (byte)((OptionOne & ~0x60) | 0x40);
+						break;
+					case TFmReturnType.Array:
+						OptionOne = (byte)((byte)OptionOne | 0x60);
+						break;
+				}
+			}
+
+			return false;
+		}
+
+		public static TFmReturnType FindMin(TracedNode VariableType)
+		{
+			if (VariableType == TracedNode.ProtocolOn) return TFmReturnType.Ref;
+			if (VariableType == TracedNode.IsMap12Bytes) return TFmReturnType.Ref;
+            if (VariableType == TracedNode.ViewEngine) return TFmReturnType.Ref;
+            if (VariableType == TracedNode.ResultEmitter || VariableType == TracedNode.Cached) return TFmReturnType.Value;
+
+            TFmReturnType def = TFmReturnType.Value;
+            if (VariableType == TracedNode.CaretOpacity||
+                VariableType == TracedNode.ClipType||
+                VariableType == TracedNode.Horizontal) def = TFmReturnType.Ref;
+
+
+            switch (((byte)VariableType) & 0x60)
+			{
+				case 0x20: 
+					def = TFmReturnType.Ref;
+					break;
+				case 0x60: 
+					def = TFmReturnType.Array;
+					break;
+			}
+
+			return def;
+		}
+        protected override void TestDate(TFmReturnType SliceOffset, BindingProxy Integer, bool MemberProvider)
+        {
+            if (Survivors < 0)
+            {
+                char c = ' ';
+                if (SettingMatcher - 1 >= 0 && SettingMatcher - 1 < UsingCounts.Length) c = UsingCounts[SettingMatcher - 1];
+                FlxMessages.ThrowException(FlxErr.ErrUnexpectedChar, c, SettingMatcher, UsingCounts);
+            }
+            TracedNode vPrev = OnConnected();
+			TFmReturnType vPrevValueType = FindMin(vPrev);
+             switch (SliceOffset)
+             {
+                 case TFmReturnType.Ref:
+                     if (Integer.TargetAlias && Integer.Succeeded > 0 && vPrevValueType == TFmReturnType.Ref)
+                     {
+						 GetNextRVA(vPrev, TFmReturnType.Array);
+						 return;
+                     }
+                     break;
+                 case TFmReturnType.Value:
+                     if (Integer.TargetAlias && Integer.Succeeded > 0)
+                     {
+						 GetNextRVA(vPrev, TFmReturnType.Array);
+						 return;
+                     }
+                     else if (MemberProvider && vPrevValueType == TFmReturnType.Array){}
+                     else
+                     {
+						 GetNextRVA(vPrev, TFmReturnType.Value);
+						 return;
+                     }
+                     break;
+                 case TFmReturnType.Array:
+					 GetNextRVA(vPrev, TFmReturnType.Array);
+					 break;
+            }
+        }
+
+		protected override bool PointIsVertex()
+		{
+			if (Survivors < 0) return false;
+			TracedNode vPrev = OnConnected();
+			return IsListType(vPrev) || DestroyCaret(vPrev) || FindMin(vPrev) == TFmReturnType.Ref;
+		}
+
+		private bool IsListType(TracedNode IsPrimaryBlob)
+		{
+			if (IsTypeFunction.HasAggregates(IsPrimaryBlob) != TracedNode.ReadAsString) return false;
+			return ((SpecialMessage)Variable[Survivors]).Substitute2().LastTag == 255;
+		}
+
+		private bool DestroyCaret(TracedNode IsRecording)
+		{
+			return IsTypeFunction.HasAggregates(IsRecording) == TracedNode.ResultEmitter;
+		}
+
+        protected override void IsStale()
+        {
+            Variable[Survivors].GenerateKey(TestMapInt32(TracedNode.ReadAsString, TFmReturnType.Ref));
+        }
+
+        protected override void SwitchOut(int IntRange)
+        {
+            AbsInfo(new SetContentType(IntRange));
+        }
+
+        protected override void WriteCString(double IsEnum)
+        {
+			if (IsEnum >= 0 && IsEnum <= ushort.MaxValue && (double)(ushort)IsEnum == IsEnum)
+            {
+                SwitchOut((ushort)IsEnum);
+                return;
+            }
+			AbsInfo(new TcpDispatcher(IsEnum));
+        }
+
+        protected override void ParseOption(string IsEmptyChanged)
+        {
+            AbsInfo(new PropertyBase(IsEmptyChanged, UsingCounts, !Effect.RecoveryMode && 
+	            (Effect.ErrorActions & TExcelFileErrorActions.ErrorOnFormulaConstantTooLong) != 0));
+        }
+
+        protected override void CheckReshow(bool Shared)
+        {
+            AbsInfo(new MvxBundle(Shared));
+        }
+
+        protected override void ReadAux(TFlxFormulaErrorValue IsRoot)
+        {
+            AbsInfo(new NoopEnvelope(IsRoot));
+        }
+
+        protected override void EnqueueTask(int PixelGrid)
+        {
+			if (CorILFrame)
+			{
+				int pe = Effect.PragmaWarning(ushort.MaxValue);
+				HtmlDecode(pe, PixelGrid);
+				return;
+			}
+            AbsInfo(new NullableValues(TestMapInt32(TracedNode.ColonRole, TFmReturnType.Ref), PixelGrid + 1));
+        }
+
+        protected override void HtmlDecode(int SkillEvents, int OptionKeyword)
+        {
+            AbsInfo(new Authorize(TestMapInt32(TracedNode.JobsToDelete, TFmReturnType.Ref), SkillEvents, OptionKeyword + 1));
+        }
+
+        protected override void ReadFloat(string Tracks, string Wanted)
+        {
+            //Extern
+            int pe = Effect.FiltersTest(Tracks, false, AssertVar, AsyncAwait, SecParent, true, out bool pj, out int localIndex);
+            if (pe < 0)
+            {
+                FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + PerformCall(TFormulaToken.fmExternalRef) + Wanted);
+                return;
+            }
+
+            int ce = -1;
+            if (pj)
+            {
+                ce = RouteResolver(Wanted, localIndex + 1, true);
+                if (AssertVar && ce < 0) ce = Effect.CreateSalt(Wanted, localIndex + 1, 12);
+            }
+            else
+                ce = Effect.OpenMaster(pe, Wanted);
+                        
+            if (ce < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, Tracks + PerformCall(TFormulaToken.fmExternalRef) + Wanted);
+            HtmlDecode(pe, ce);
+        }
+
+        protected override void EmitYieldBreak(int Fields, int TheCookie, bool FlipVertical, bool AddDupTask)
+        {
+            if (TypeLoadHelper)
+            {
+                ProcessBuffers(ReadOutMessage, Fields, TheCookie, FlipVertical, AddDupTask);
+                return;
+            }
+            if (Secret && !CheckFindArgs(FlipVertical, AddDupTask))
+                AbsInfo(new Model11(TestMapInt32(TracedNode.CharSetAuto, TFmReturnType.Ref), Fields - VerifyTypes(FlipVertical), 
+                    TheCookie - Execute(AddDupTask), FlipVertical, AddDupTask, AtomController.Descriptor));
+            else
+                AbsInfo(new PropertyGetter(TestMapInt32(TracedNode.HashCodeMethod, TFmReturnType.Ref), Fields, TheCookie, 
+	                FlipVertical, AddDupTask));
+        }
+
+        private  bool CheckFindArgs( bool DuplicateLayer, bool IfNoneMatch)
+        {
+            return DuplicateLayer && IfNoneMatch;
+        }
+        
+        private   bool BuildNew( bool NewInfoPrompt, bool ErrorStream, bool NotOrdered, bool Translate)
+        {
+            return NewInfoPrompt && ErrorStream && NotOrdered && Translate;
+        }
+
+        protected override void StartNewTask(int EpochId, int RequestId, int Firstname, int NotIncluded, bool PreviousPath, bool SomeDate, bool FailureReason, bool MemberCache)
+        {
+            if (TypeLoadHelper)
+            {
+                CheckNaming(ReadOutMessage, EpochId, RequestId, Firstname, NotIncluded, PreviousPath, SomeDate, FailureReason, MemberCache);
+                return;
+            }
+
+            if (Secret && !BuildNew(PreviousPath, FailureReason, SomeDate, MemberCache))
+                AbsInfo(new CacheItem(TestMapInt32(TracedNode.Language, TFmReturnType.Ref), EpochId - VerifyTypes(PreviousPath), 
+                    Firstname - Execute(FailureReason), PreviousPath, FailureReason, RequestId - VerifyTypes(SomeDate), 
+                    NotIncluded - Execute(MemberCache), SomeDate, MemberCache, AtomController.Descriptor));
+            else
+                AbsInfo(new JsonSerializer(TestMapInt32(TracedNode.Newest, TFmReturnType.Ref), EpochId, Firstname, 
+	                PreviousPath, FailureReason, RequestId, NotIncluded, SomeDate, MemberCache));
+        }
+
+        protected override void ProcessBuffers(string BehaviorTypes, int SetIsSpecified, int Sprites, bool DataPath, bool Channel)
+        {
+            if (Secret)
+                AbsInfo(new ModelObject2(TestMapInt32(TracedNode.SkillRouter, TFmReturnType.Ref), 
+                    Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent),
+                    SetIsSpecified - VerifyTypes(DataPath), Sprites - Execute(Channel), DataPath, Channel, AtomController.Descriptor));
+            else
+                AbsInfo(new NoopPublisher(TestMapInt32(TracedNode.SkillRouter, TFmReturnType.Ref), 
+                    Effect.LinkedResource(BehaviorTypes, AssertVar, AsyncAwait, SecParent), SetIsSpecified, Sprites, DataPath, Channel));
+        }
+
+        protected override void SerializeNode(string ConverterType)
+        {
+            AbsInfo(new NoopPublisher(TestMapInt32(TracedNode.VisualColumn, TFmReturnType.Ref),Effect.LinkedResource(ConverterType, AssertVar, AsyncAwait, SecParent), 0,0,false,false));
+        }
+
+        protected override void GetUnchecked()
+        {
+            if (TypeLoadHelper)
+            {
+                SerializeNode("");
+                return;
+            }
+            AbsInfo(new PropertyGetter(TestMapInt32(TracedNode.Epochs, TFmReturnType.Ref), 0, 0, false, false));
+        }
+
+        protected override void CheckNaming(string Renderers, int TaskContent, int ShowRoot, int Assets, int ShowEventIndex, bool CurrentName, 
+            bool CheckedToken, bool MINUTE, bool Multiply)
+        {
+            if (Secret)
+                AbsInfo(new GuidGenerator(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 
+                    Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent),
+                    TaskContent - VerifyTypes(CurrentName), Assets - Execute(MINUTE), CurrentName, MINUTE, 
+                    ShowRoot - VerifyTypes(CurrentName), ShowEventIndex - Execute(Multiply), 
+                    CheckedToken, Multiply, AtomController.Descriptor));
+            else
+                AbsInfo(new TheBuildMethod(TestMapInt32(TracedNode.FailedAttempt, TFmReturnType.Ref), 
+                    Effect.LinkedResource(Renderers, AssertVar, AsyncAwait, SecParent), TaskContent, Assets,
+                    CurrentName, MINUTE, ShowRoot, ShowEventIndex, CheckedToken, Multiply));
+        }
+
+        protected override void TryGetMember(int IsLarge, string KeysAsRegexs, string RetentionDays)
+        {
+	        if (Effect != null && Effect.VirtualMode)
+	        {
+		        ConferenceInfo dia = new ConferenceInfo(KeysAsRegexs, RetentionDays);
+		        AbsInfo(dia);
+	        }
+	        else
+	        {
+		        var ia = new AsyncAction(Effect, IsLarge, KeysAsRegexs, RetentionDays, MetadataHeader, SettingMatcher, AssertVar);
+		        AbsInfo(ia);
+		        EqualityRole?.Add(new Palette(ia, Regex, ServiceUri, ToDate, RetentionDays));
+	        }
+        }
+
+		protected override void SetVersionInfo(byte ConfigManager, ConferenceDao CurrentObject)
+		{
+			GetOuterLeft(Constructor.PlusTest(CurrentObject, ConfigManager, false));
+		}
+        
+        protected override void LoadBitmap()
+        {
+            AbsInfo(Murmur3AUnsafe.MethodDefOrRef);
+        }
+
+        protected override void FirstMatch(byte IsInitOnly)
+        {
+            switch ((TracedNode)IsInitOnly)
+            {
+
+                case TracedNode.ClipType: AbsInfo(AmbrosiaOutput.ILanguage); break;
+                case TracedNode.Horizontal: AbsInfo(PosterizeData.AppVirtualPath); break;
+                case TracedNode.CaretOpacity: AbsInfo(OuterGeneric.FunctionTypes); break;
+                default:
+                    IsIgnoredType(FlxErr.ErrFormulaInvalid, 2); break;
+            }
+        }
+
+        protected override void OnPaused(TOperator LastListType)
+        {
+            IsTypeFunction f = ByteConstant.TestMapUInt64(LastListType);
+            if (f is TraceLog)
+            {
+                IsIgnoredType(FlxErr.ErrFormulaInvalid, 2);
+                return;
+            }
+            AbsInfo(f);
+        }
+
+        protected override void FormatDocument()
+        {
+            AbsInfo(UIUtilities.Config);
+        }
+
+        protected override void GetDescription(object[,] ContinueLabel)
+        {
+            AbsInfo(new Native32(TestMapInt32(TracedNode.FileFlags, TFmReturnType.Array), ContinueLabel));
+        }
+
+        protected override void WithOne(string SqlServer)
+        {
+            AbsInfo(new SparkleShare(SqlServer));
+        }
+
+        protected override void StartOperation(string KeyFile, bool EventType)
+        {
+            GetOuterLeft(new HealthDTO(KeyFile, EventType));
+        }
+
+        protected override void MakePlural(Heartbeat Func, byte ValidationData)
+        {
+            if (Func.LastTag == 642)
+            {
+                var r = Watcher.IsCongruent(ValidationData, i =>
+                {
+                    if (!(Variable.IsNullableType(i) is PropertyBase nameVariant)) return "";
+                    return '\"' + nameVariant.AnalyzeCtor() + '\"';
+                }, 
+                Variable.MoreOptions,
+                Variable.CacheMidpoints, 
+                false, out bool isName);
+                if (isName)
+                {
+                    ParseOption(r);
+                    return;
+                }
+            }
+            TFmReturnType def = Func.PreviousChar;
+            TracedNode vPrev;
+            if (Func.SiteUrl != Func.NewReference || Func.Height)
+            {
+                if (Func.LastTag == 255 && PointIsVertex()) def = TFmReturnType.Ref;
+                vPrev = TestMapInt32(TracedNode.ReadAsString, def);
+            }
+            else
+                vPrev = TestMapInt32(TracedNode.Func, def);
+            IsTypeFunction newToken = ByteConstant.CredWrite(vPrev, Func, ValidationData, Constructor);
+            AbsInfo(newToken);
+        }
+
+        protected void AbsInfo(IsTypeFunction ImportPaths)
+        {
+            AcceptTypedRef();
+            GetOuterLeft(ImportPaths);
+        }
+
+        private void GetOuterLeft(IsTypeFunction OldProxy)
+        {
+            if (OldProxy.CheckpointData != TracedNode.CharacterSet && OldProxy.CheckpointData != TracedNode.CModReqD)
+                Survivors = Variable.MoreOptions;
+
+            Variable.BuildQuery(OldProxy);
+        }
+
+        protected override Heartbeat TestSatAndSun(string Readable)
+        {
+            return PhoneNumber.ReadResources(Readable);
+        }
+        
+        public static TracedNode TestMapInt32(TracedNode TotalSize, TFmReturnType SwitchToken)
+        {
+            switch (SwitchToken)
+            {
+                case TFmReturnType.Value:
+                    return (TracedNode)((int)TotalSize + 32);
+                case TFmReturnType.Array:
+                    return (TracedNode)((int)TotalSize + 0x40);
+            }
+
+            return TotalSize;
+        }
+
+		public virtual void MakeRequest()
+		{
+			Survivors = -1;
+			FieldRVA = false;
+			Variable = new ByteConstant();
+            try
+            {
+                CreateTwo();
+                RequestedUrl = Variable.AcceptEvent();
+                RequestedUrl.UsernameTarget = UsingCounts.Length;
+            }
+            catch (FlexCelException ex)
+            {
+                FieldRVA = true;
+                string File = Effect == null ? "<unknown>" : Effect.ActiveFileName;
+                if (FlexCelTrace.Enabled) FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(ex.Message, File));
+                if (ErrorPages) throw;
+                RequestedUrl = new JpegFormat(new NoopEnvelope(TFlxFormulaErrorValue.ErrRef));
+            }
+			finally
+            {
+                Variable = null;
+            }
+		}
+
+		public JpegFormat LogError()
+        {
+            return RequestedUrl;
+        }
+
+        public bool GroupBy => FieldRVA;
+    }
+    #endregion
+}

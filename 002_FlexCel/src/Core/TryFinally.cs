@@ -1,0 +1,31 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Holds a number and a text value that can be changed after construction.
+	/// </summary>
+	internal class TryFinally
+	{
+		/// <summary>
+		/// Both values are stored exactly as passed in.
+		/// </summary>
+		public TryFinally(long sharedSize, string privateSize)
+		{
+			fSharedSize = sharedSize;
+			fPrivateSize = privateSize;
+		}
+
+		long fSharedSize;
+		public long SharedSize
+		{
+			get { return fSharedSize; }
+			set { fSharedSize = value; }
+		}
+
+		string fPrivateSize;
+		public string PrivateSize
+		{
+			get { return fPrivateSize; }
+			set { fPrivateSize = value; }
+		}
+	}
+}

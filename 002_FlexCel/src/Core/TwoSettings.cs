@@ -1,0 +1,17 @@
+using System;
+
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// Steps when the integer is odd, so results end up even.
+    /// </summary>
+    internal sealed class TwoSettings : BlueFunction
+    {
+        internal TwoSettings(TracedNode OperatorType, AuthorityFake RelatedSymbols) : base(OperatorType, RelatedSymbols) { }
+        protected override bool BeforeStart(double Charset)
+        {
+            // Decimal is used so that the remainder test is exact.
+            return Convert.ToDecimal(Charset) % 2 != 0;
+        }
+    }
+}

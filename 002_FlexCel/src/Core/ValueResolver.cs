@@ -1,0 +1,72 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Summary description for ValueResolver.
+	/// </summary>
+	internal sealed class ValueResolver: RestfulService
+	{
+        public ValueResolver(LeafSkip Stylesheet, Parameter ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
+
+        internal override object FocusItem(FieldAccessor ByOrigin, SuperClassA WheelRotation, EndArgSym BornAfter, FakeProcessor TransactionState, ConvCast DependsOn)
+		{
+			object[,] length; int lengthLen = 0;
+            object ret;
+			// Arguments are read in reverse order: length first, then start, then text.
+			if ((ret = PdbLines.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref lengthLen, out length)) != null) return ret;
+
+            object[,] start; int startLen = 0;
+            if ((ret = PdbLines.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref startLen, out start)) != null) return ret;
+
+			object[,] text; string textStr = string.Empty;
+			if ((ret = PdbLines.UpdateSize(ByOrigin, WheelRotation, TransactionState, DependsOn, ref textStr, out text)) != null) return ret;
+
+			object[,] result;
+			// If any argument came back as an array, the result is computed cell by cell into an
+			// array of matching shape.
+			if (length != null || text != null || start != null) {
+				PdbLines.TryGetHeader(ref length, ref text, ref start, lengthLen, textStr, startLen, out result);
+
+				for (int i = 0; i < result.GetLength(0); i++)
+				{
+					for (int j = 0; j < result.GetLength(1); j++)
+					{
+						// The nested ifs skip a cell when any argument cell can't be converted, so
+						// that cell keeps whatever value the result was given when it was built.
+						if (PdbLines.ComputeAlpha(ref result, ref length, i, j, out lengthLen))
+						if (PdbLines.ComputeAlpha(ref result, ref start, i, j, out startLen))
+						if (PdbLines.VisitUnary(ref result, ref text, i, j, out textStr))
+						{
+							result[i,j] = GetExpecting(textStr, startLen, lengthLen);
+						}
+					}
+				}
+				return PdbLines.SetFixture(result);
+			}
+			else
+			{
+				// Scalar case: every argument is a plain value.
+				return GetExpecting(textStr, startLen, lengthLen);
+			}
+		}
+
+		private static object GetExpecting(string text, int start, int length)
+		{
+			// Start is 1-based, so values below 1 are a value error; a negative length is also an
+			// error.
+			if (start < 1 || length < 0)
+				return TFlxFormulaErrorValue.ErrValue;
+
+			// A start past the end of the text gives an empty string rather than an error.
+			if (start - 1 < 0 || start - 1 >= text.Length)
+				return string.Empty;
+
+			// The length is clipped to what remains. For text "abcde", start 4 and length 10, it
+			// becomes 2 and the result is "de".
+			if (start - 1 + length > text.Length)
+				length = text.Length - (start - 1);
+
+			return text.Substring(start - 1, length);
+		}
+
+	}
+}

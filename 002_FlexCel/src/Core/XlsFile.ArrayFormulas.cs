@@ -1,0 +1,913 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.ComponentModel;
+
+
+#if FRAMEWORK40
+using System.Linq;
+#endif
+
+namespace FlexCel.Core
+{
+    internal abstract class CommandWrapper: StatusCode
+    {
+        protected readonly string Committing;
+
+        internal CommandWrapper(string TaskIndexes)
+            : base(0)
+        {
+            Committing = TaskIndexes;
+        }
+
+
+        protected static object GetNavigator(SimpleList MethodCount, TypeConverter NumberOfFiles, ModelDto3 FirstOne, Migration ImageId, [Alias("TFormulaValue")] object HasFields)
+        {
+            TXls3DRange xls3DRef = HasFields as TXls3DRange;
+            if (xls3DRef != null)
+            {
+                SimpleList sl = string.IsNullOrEmpty(xls3DRef.FileName) ? MethodCount : MethodCount.GetLookupName();
+
+                if (!string.IsNullOrEmpty(xls3DRef.FileName))
+                {
+                    ExcelFile xls = MethodCount.HttpPortJson.GetSchemaTable(xls3DRef.FileName);
+                    if (xls == null) return TFlxFormulaErrorValue.ErrRef;
+                    sl.OnAdded(xls);
+                }
+
+                return NumberOfFiles.DumpSummary(sl, xls3DRef.FileName, xls3DRef.Sheet1, xls3DRef.Sheet2, 
+                    xls3DRef.Top, xls3DRef.Left, xls3DRef.Bottom, xls3DRef.Right, FirstOne, ImageId);
+            }
+            return HasFields;
+        }
+
+        protected static object HandleApply(SimpleList FolderSize, [Alias("TFormulaValue")] object Decorator)
+        {
+            TXls3DRange xls3dRef = Decorator as TXls3DRange;
+            if (xls3dRef != null)
+            {
+                SimpleList sl = string.IsNullOrEmpty(xls3dRef.FileName) ? FolderSize : FolderSize.GetLookupName();
+
+                if (!string.IsNullOrEmpty(xls3dRef.FileName))
+                {
+                    ExcelFile xls = FolderSize.HttpPortJson.GetSchemaTable(xls3dRef.FileName);
+                    if (xls == null) return TFlxFormulaErrorValue.ErrRef;
+
+                    sl.OnAdded(xls);
+                }
+
+                return new OpenQasmDriver[] { new OpenQasmDriver(sl.HttpPortJson, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new OpenQasmDriver(sl.HttpPortJson, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
+            }
+            if (!(Decorator is OpenQasmDriver[]) && !(Decorator is AzureADGraph)) 
+                return TFlxFormulaErrorValue.ErrRef;
+
+            return Decorator;
+        }
+
+        #region Conditional IExpression
+        internal override bool InvocableRule2(StatusCode NextActionTime)
+        {
+            if (!base.InvocableRule2(NextActionTime)) return false;
+            CommandWrapper other = NextActionTime as CommandWrapper;
+            if (other == null) return false;
+
+            return other.Committing == Committing;
+        }
+
+        #endregion
+
+        internal override MouseLLHook OptionIndex
+        {
+            get
+            {
+                return MouseLLHook.BirthDate;
+            }
+        }
+
+        public string OpenScope(bool WhenEmpty)
+        {
+            if (WhenEmpty) return "_xlpm." + Committing;
+
+            return Committing;
+        }
+
+
+    }
+
+    [Alias("Object", "TFormulaValue")]
+    internal sealed class GotoRemoval : CommandWrapper
+    {
+        internal GotoRemoval(string Unlucky)
+            : base(Unlucky)
+        {
+        }
+
+        internal StatusCode FinilizeStatus(HashSet<string> ReturnTo, SiblingType Shopping)
+        {
+            bool Unsorted = ReturnTo.Contains(Committing);
+            if (Unsorted || string.IsNullOrEmpty(Committing)) return HighlightUpTo();
+
+            object Aliens;
+            if (!Shopping.IntOptional(Committing, out Aliens)) return HighlightUpTo();
+
+            return new Montgomery(Committing, Aliens);
+        }
+
+
+
+        #region Base Calls
+        internal override object ConsoleOutTest(BsonTypeMapper NamedProperty, SimpleList TopFrames, TypeConverter ErrorText, ModelDto3 Variadic, Migration IsComplete)
+        {
+            object Undefined;
+            Variadic.Occupancy.IntOptional(Committing, out Undefined);
+
+            return GetNavigator(TopFrames, ErrorText, Variadic, IsComplete, Undefined);
+        }
+
+        internal override object LoadSession(BsonTypeMapper SQLite, SimpleList EventHubName, ModelDto3 ByStreams, Migration HomePath)
+        {
+            object Undefined;
+            ByStreams.Occupancy.IntOptional(Committing, out Undefined);
+
+            return HandleApply(EventHubName, Undefined);
+        }
+        #endregion
+
+        #region Overrides
+        internal override MouseLLHook AllowDocking
+        {
+            get
+            {
+                return MouseLLHook.StateDef;
+            }
+        }
+        internal override MouseLLHook HttpNotFound
+        {
+            get
+            {
+                return MouseLLHook.StateDef;
+            }
+        }
+
+        internal override StatusCode HighlightUpTo()
+        {
+            return new GotoRemoval(Committing);
+        }
+        #endregion
+
+
+    }
+
+    internal class ToolControl : BooksService
+    {
+        #region IExpressionMethod
+        internal ToolControl(int StatsPeriodSec, MouseLLHook Dependency, ThreadScope SingleEntry)
+            : base(StatsPeriodSec, Dependency, SingleEntry)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper GotoToken, SimpleList ExcludePaths, TypeConverter Components, ModelDto3 MemberFinder, Migration BlobString)
+        {
+            int Refid = GotoToken.ParseOptions() + 1; //Stay with a different list. One for each cell
+            GotoToken.WithOptions(Refid);
+
+            if (!GotoToken.RenewLeaseImpl()) return TFlxFormulaErrorValue.ErrNA;
+
+            return new DerivedNew(GotoToken, Refid, MemberFinder.Occupancy);
+        }
+
+        #endregion
+
+        #region Calculate
+
+        internal TFlxFormulaErrorValue BeforeTestRun(BsonTypeMapper HmacProvider, SimpleList KeepDragging, TypeConverter IsOver9000, ModelDto3 IsConnecting, Migration PixelGrid)
+        {
+            int Actor = HmacProvider.ParseOptions();
+
+            try
+            {
+                if (IsConnecting.Occupancy.ThreadLocks == 0) return TFlxFormulaErrorValue.ErrCalc;
+                int Copies = IsConnecting.Occupancy.GetLineEnd();
+                if (Copies > OpCounters - 1) return TFlxFormulaErrorValue.ErrValue;
+
+
+                HmacProvider.ClearBit();
+                Filenative[] FileNames = new Filenative[OpCounters - 1];
+                int MaxT = 0;
+                for (int Id = OpCounters - 2; Id >= 0; Id--)
+                {
+                    Filenative t = HmacProvider.PrintMethods() as Filenative;
+                    if (t == null) return TFlxFormulaErrorValue.ErrNA;
+                    FileNames[Id] = t;
+                    if (t.ContinueLabel) MaxT++;
+                }
+
+
+                if (IsConnecting.Occupancy.GetLineEnd() + MaxT < OpCounters - 1) return TFlxFormulaErrorValue.ErrValue;
+
+                for (int Id = 0; Id < FileNames.Length; Id++)
+                {
+                    IsConnecting.Occupancy.BoundedLength(Id, FileNames[Id].ValidatorType, FileNames[Id].ContinueLabel);
+                }
+            }
+            finally
+            {
+                HmacProvider.WithOptions(Actor);
+            }
+
+            return (TFlxFormulaErrorValue)255;
+        }
+
+        internal object RenderOneToOne(BsonTypeMapper TryEnd, SimpleList Producers, TypeConverter Comments, ModelDto3 ServerUrl, Migration ServerCount)
+        {
+            TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
+            if (Err != (TFlxFormulaErrorValue)255) return Err;
+
+            SimpleList In2 = Producers.GetLookupName();
+            In2.QuickEdit = true;
+
+            return TryEnd.OnKeyInputEnd(In2, ServerUrl, ServerCount);
+        }
+
+        public StatusCode[] DoExecuteAsGet(BsonTypeMapper CounterName, SiblingType AbsoluteUrl)
+        {
+            HashSet<string> OutCd = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            int LastFormula = CounterName.ParseOptions();
+            CounterName.ClearBit();
+            for (int Id = OpCounters - 2; Id >= 0; Id--)
+            {
+                Filenative l = CounterName.PrintMethods() as Filenative;
+                if (l == null) return BusyLock.ExecuteQuery<StatusCode>();
+                OutCd.Add(l.ValidatorType);
+            }
+
+            int FirstFormula = CounterName.ParseOptions();
+            CounterName.WithOptions(LastFormula);
+
+            StatusCode[] Values = new StatusCode[LastFormula - FirstFormula + 1];
+            for (int Id = FirstFormula; Id < LastFormula + 1; Id++)
+            {
+                StatusCode s = CounterName.GivenAssetPath(Id);
+                GotoRemoval nar = s as GotoRemoval;
+                if (nar != null) Values[Id - FirstFormula] = nar.FinilizeStatus(OutCd, AbsoluteUrl);
+                else Values[Id - FirstFormula] = s.HighlightUpTo();
+
+            }
+
+            return Values;
+        }
+
+        #endregion
+
+
+
+    }
+
+    internal class UriExtensions : BooksService
+    {
+        internal UriExtensions(int CanonicalXri, MouseLLHook Descrption, ThreadScope NestedDocument)
+            : base(CanonicalXri, Descrption, NestedDocument)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper Tagline, SimpleList MyselfConst, TypeConverter RecordCount, ModelDto3 PersonType, Migration InvalidScheme)
+        {
+            OpenQasmDriver Ref1 = null;
+            OpenQasmDriver Ref2 = null;
+
+            object[,] Refs3D = null;
+
+            TFlxFormulaErrorValue err = AbortCopy(Tagline, MyselfConst, PersonType, InvalidScheme, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
+            if (err != (TFlxFormulaErrorValue)255) return err;
+
+            if (Ref1 != null)
+            {
+                //Trying to read a different book or a different kind of Ref.   
+                if (!ReferenceEquals(Ref1.OneNote, Ref2.OneNote) || Ref1.Verbatim != Ref2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+
+                if (Ref1.MisfireHandler == Ref2.MisfireHandler)
+                {
+                    if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                    {
+                        //A1:A1
+                        return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Ref1.ScrollOffset, Ref1.MisfireHandler, -1, PersonType, InvalidScheme);
+                    }
+                    //A1:A2
+                    int Row = MyselfConst.DocumentLine + 1;
+                    if (Row < Ref1.ScrollOffset || Row > Ref2.ScrollOffset) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
+
+                    return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row, Ref1.MisfireHandler, -1, PersonType, InvalidScheme);
+
+                }
+                if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                {
+                    //A1:B1
+                    //Check col
+                    int Col = MyselfConst.AlreadyUsed + 1;
+                    if (Col < Ref1.MisfireHandler || Col > Ref2.MisfireHandler) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
+
+                    return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Ref1.ScrollOffset, Col, -1, PersonType, InvalidScheme);
+                }
+                return TFlxFormulaErrorValue.ErrValue;
+            }
+
+
+            if (Refs3D != null && Refs3D.GetLength(0) > 0 && Refs3D.GetLength(1) > 1) return Refs3D[0, 0];
+
+
+            return TFlxFormulaErrorValue.ErrRef;
+        }
+
+
+        internal override object LoadSession(BsonTypeMapper ClientCorrId, SimpleList AmountChanged, ModelDto3 NetType, Migration Defaults)
+        {
+            OpenQasmDriver Ref1 = null;
+            OpenQasmDriver Ref2 = null;
+
+            object[,] Refs3D = null;
+
+            TFlxFormulaErrorValue err = AbortCopy(ClientCorrId, AmountChanged, NetType, Defaults, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
+            if (err != (TFlxFormulaErrorValue)255) return err;
+
+            if (Ref1 != null)
+            {
+                //Trying to read a different book or a different kind of Ref.   
+                if (!ReferenceEquals(Ref1.OneNote, Ref2.OneNote) || Ref1.Verbatim != Ref2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+
+                if (Ref1.MisfireHandler == Ref2.MisfireHandler)
+                {
+                    if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                    {
+                        //A1:A1
+                        NetType.CreditedAmount = true;
+                        return Ref1;
+                    }
+                    //A1:A2
+                    int Row = AmountChanged.DocumentLine + 1;
+
+                    if (Row < Ref1.ScrollOffset || Row > Ref2.ScrollOffset) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
+
+                    return new OpenQasmDriver(Ref1.OneNote, Ref1.Verbatim, Row, Ref1.MisfireHandler);
+
+                }
+                if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                {
+                    //A1:B1
+                    //Check col
+                    int Col = AmountChanged.AlreadyUsed + 1;
+
+                    if (Col < Ref1.MisfireHandler || Col > Ref2.MisfireHandler) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
+                    NetType.CreditedAmount = true;
+                    return new OpenQasmDriver(Ref1.OneNote, Ref1.Verbatim, Ref1.ScrollOffset, Col);
+                }
+                return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            return TFlxFormulaErrorValue.ErrRef;
+        }
+    }
+
+
+    internal class MapObserver : BooksService
+    {
+        internal MapObserver(int LogOnType, MouseLLHook CallbackHash, ThreadScope BeginColumn)
+            : base(LogOnType, CallbackHash, BeginColumn)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper ShowSpaces, SimpleList RequestCodec, TypeConverter InitString, ModelDto3 WriteState, Migration LastLineNumber)
+        {
+
+            object[][,] Values = new object[OpCounters][,];
+
+            OpenQasmDriver[] Refs1 = new OpenQasmDriver[OpCounters];
+            OpenQasmDriver[] Refs2 = new OpenQasmDriver[OpCounters];
+
+            int MaxRows = 0;
+            int MaxCols = 0;
+
+            for (int Id = 0; Id < OpCounters; Id++)
+            {
+                TFlxFormulaErrorValue Err = SpriteImages(ShowSpaces, RequestCodec, WriteState, LastLineNumber, out Refs1[Id], out Refs2[Id], out Values[Id], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                if (Err != (TFlxFormulaErrorValue)255) return Err;
+                if (Refs1[Id] != null)
+                {
+                    if (!ReferenceEquals(Refs1[Id].OneNote, Refs2[Id].OneNote)) return TFlxFormulaErrorValue.ErrRef;
+                    int Rows = Math.Abs(Refs1[Id].ScrollOffset - Refs2[Id].ScrollOffset) + 1;
+                    if (Rows > MaxRows) MaxRows = Rows;
+                    int Cols = Math.Abs(Refs1[Id].MisfireHandler - Refs2[Id].MisfireHandler) + 1;
+                    if (Refs1[Id].Verbatim != Refs2[Id].Verbatim)
+                    {
+                        Cols *= Math.Abs(Refs1[Id].Verbatim - Refs2[Id].Verbatim) + 1;
+                    }
+
+                    MaxCols += Cols;
+                }
+                else if (Values[Id] != null)
+                {
+                    if (Values[Id].GetLength(0) == 1 && Values[Id].GetLength(1) == 1 && Values[Id][0, 0] is SecurityBuffer) return TFlxFormulaErrorValue.ErrValue;
+
+                    MaxCols += Values[Id].GetLength(1);
+                    if (Values[Id].GetLength(0) > MaxRows) MaxRows = Values[Id].GetLength(0);
+                }
+                else return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            if (MaxCols <= 0 || MaxRows <= 0) return TFlxFormulaErrorValue.ErrNA;
+
+            object[,] Res = new object[MaxRows, MaxCols];
+
+            int StartMax = 0;
+            for (int k = OpCounters - 1; k >= 0; k--)
+            {
+                if (Values[k] != null)
+                {
+                    for (int i = 0; i < Values[k].GetLength(1); i++)
+                    {
+                        for (int Row = 0; Row < Values[k].GetLength(0); Row++)
+                        {
+                            Res[Row, StartMax + i] = Values[k][Row, i];
+                        }
+                        for (int Row = Values[k].GetLength(0); Row < MaxRows; Row++)
+                        {
+                            Res[Row, StartMax + i] = TFlxFormulaErrorValue.ErrNA;
+                        }
+                    }
+                    StartMax += Values[k].GetLength(1);
+                }
+                else if (Refs1[k] != null)
+                {
+                    int StartTab = Math.Min(Refs1[k].Verbatim, Refs2[k].Verbatim);
+                    int EndTab = Math.Max(Refs1[k].Verbatim, Refs2[k].Verbatim);
+                    for (int Tab = StartTab; Tab <= EndTab; Tab++)
+                    {
+
+                        int StartCol = Math.Min(Refs1[k].MisfireHandler, Refs2[k].MisfireHandler);
+                        int EndCol = Math.Max(Refs1[k].MisfireHandler, Refs2[k].MisfireHandler);
+                        int StartRow = Math.Min(Refs1[k].ScrollOffset, Refs2[k].ScrollOffset);
+                        int EndRow = Math.Max(Refs1[k].ScrollOffset, Refs2[k].ScrollOffset);
+
+                        for (int col = StartCol; col <= EndCol; col++)
+                        {
+                            for (int row = StartRow; row <= EndRow; row++)
+                            {
+                                Res[row - StartRow, StartMax + col - StartCol] = Refs1[k].OneNote.DirectoryCopy(Tab, row, col, -1, WriteState, LastLineNumber);
+                            }
+                            for (int Row = EndRow - StartRow + 1; Row < MaxRows; Row++)
+                            {
+                                Res[Row, StartMax + col - StartCol] = TFlxFormulaErrorValue.ErrNA;
+                            }
+
+                        }
+                        StartMax += EndCol - StartCol + 1;
+                    }
+                }
+            }
+            return Res;
+        }
+
+
+    }
+
+    internal sealed class AXmlObject : SaveAssembly
+    {
+        internal AXmlObject(int FauxResultPath, MouseLLHook SpaceAsPlus, ThreadScope FullNames)
+            : base(FauxResultPath, SpaceAsPlus, FullNames)
+        {
+        }
+
+        #region Define Overridable methods
+
+        protected override object[,] NoValue(int IsNestedPublic)
+        {
+            return new object[IsNestedPublic, 1];
+        }
+
+        protected override void GetGacPath(object[,] DatabaseSchema, int ChannelName, object Values1)
+        {
+            DatabaseSchema[ChannelName, 0] = Values1;
+        }
+        #endregion
+
+    }
+
+    internal abstract class IndexedSeq : BooksService
+    {
+        protected abstract int CreateAndMap(int Regular, int InnerRule);
+        #region IExpressionMethod
+
+        internal IndexedSeq(int Performers, MouseLLHook EventId, ThreadScope IsNullable)
+            : base(Performers, EventId, IsNullable)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper IsImportant, SimpleList HttpGone, TypeConverter AcceptUrl, ModelDto3 TotalIndexSize, Migration ViewPath)
+        {
+            bool RowsSpecified = false;
+            int RowsToTest = 0;
+
+            bool ColsSpecified = false;
+            int ColsToTest = 0;
+
+            if (OpCounters > 2)
+            {
+                object Nr = IsImportant.OnKeyInputEnd(HttpGone, TotalIndexSize, ViewPath);
+                if (Nr is TFlxFormulaErrorValue) return Nr;
+                if (!(Nr is SecurityBuffer))
+                {
+                    TFlxFormulaErrorValue err;
+                    if (!SetOnlyIndexer(Nr, out RowsToTest, out err)) return err;
+                    RowsSpecified = true;
+                }
+            }
+
+            object Nc = IsImportant.OnKeyInputEnd(HttpGone, TotalIndexSize, ViewPath);
+            if (Nc is TFlxFormulaErrorValue) return Nc;
+            if (!(Nc is SecurityBuffer))
+            {
+                TFlxFormulaErrorValue err;
+                if (!SetOnlyIndexer(Nc, out ColsToTest, out err)) return err;
+                ColsSpecified = true;
+            }
+
+
+            OpenQasmDriver Ref1, Ref2;
+            object[,] Refs3D;
+            TFlxFormulaErrorValue Err = SpriteImages(IsImportant, HttpGone, TotalIndexSize, ViewPath, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            if (Err != (TFlxFormulaErrorValue)255) return Err;
+
+            int Rows, Cols;
+            object R;
+            if (!RegisterAction(Ref1, Ref2, Refs3D, out Cols, out Rows, out R)) return R;
+
+            if (Rows <= 0 || Cols <= 0) return TFlxFormulaErrorValue.ErrValue;
+
+            if (RowsSpecified)
+            {
+                RowsToTest = CreateAndMap(RowsToTest, Rows);
+                if (RowsToTest == 0) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            if (ColsSpecified)
+            {
+                ColsToTest = CreateAndMap(ColsToTest, Cols);
+                if (ColsToTest == 0) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            int NCols = RowsSpecified ? Math.Min(Math.Abs(RowsToTest), Rows) : Rows;
+            int NRows = ColsSpecified ? Math.Min(Math.Abs(ColsToTest), Cols) : Cols;
+            object[,] Ret = new object[NRows, NCols];
+
+            if (Ref1 != null)
+            {
+                int Row = ColsToTest >= 0 ? Ref1.ScrollOffset : Ref2.ScrollOffset - NRows + 1;
+                int Col = RowsToTest >= 0 ? Ref1.MisfireHandler : Ref2.MisfireHandler - NCols + 1;
+
+                for (int ro = 0; ro < NRows; ro++)
+                {
+                    for (int co = 0; co < NCols; co++)
+                    {
+                        object v = Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row + ro, Col + co, -1, TotalIndexSize, ViewPath);
+                        Ret[ro, co] = v;
+                    }
+                }
+            }
+            else
+            {
+
+                int Row = ColsToTest >= 0 ? 0 : Refs3D.GetLength(0) - NRows;
+                int Col = RowsToTest >= 0 ? 0 : Refs3D.GetLength(1) - NCols;
+
+
+                for (int ro = 0; ro < NRows; ro++)
+                {
+                    for (int co = 0; co < NCols; co++)
+                    {
+                        object v = Refs3D[Row + ro, Col + co];
+                        Ret[ro, co] = v;
+                    }
+                }
+            }
+
+            return Ret;
+        }
+
+        #endregion
+    }
+
+    internal sealed class SubBar : BooksService
+    {
+        internal SubBar(int VoiceName, MouseLLHook IsInReplace, ThreadScope CommandRunner)
+            : base(VoiceName, IsInReplace, CommandRunner)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper ChildNode, SimpleList HoistedVariant, TypeConverter MyLookup, ModelDto3 ReadOnlyProxy, Migration TargetIdentity)
+        {
+            object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
+            if (OpCounters > 3) DefaultReturn = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+
+
+            bool RowsSpecified = false;
+            int RowsToTest = 0;
+
+            bool ColsSpecified = false;
+            int ColsToTest = 0;
+
+            if (OpCounters > 2)
+            {
+                object Nr = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+                if (Nr is TFlxFormulaErrorValue) return Nr;
+                if (!(Nr is SecurityBuffer))
+                {
+                    TFlxFormulaErrorValue err;
+                    if (!SetOnlyIndexer(Nr, out RowsToTest, out err)) return err;
+                    RowsSpecified = true;
+                }
+            }
+
+            object Nc = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            if (Nc is TFlxFormulaErrorValue) return Nc;
+            if (!(Nc is SecurityBuffer))
+            {
+                TFlxFormulaErrorValue err;
+                if (!SetOnlyIndexer(Nc, out ColsToTest, out err)) return err;
+                ColsSpecified = true;
+            }
+
+            OpenQasmDriver Ref1, Ref2;
+            object[,] Refs3D;
+            TFlxFormulaErrorValue Err = SpriteImages(ChildNode, HoistedVariant, ReadOnlyProxy, TargetIdentity, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            if (Err != (TFlxFormulaErrorValue)255) return Err;
+
+            int NRows, NCols;
+            object UR;
+            if (!GetWatermark(Ref1, Ref2, Refs3D, out NCols, out NRows, out UR, TFlxFormulaErrorValue.ErrRef)) return UR;
+
+            if (NRows <= 0 || NCols <= 0) return TFlxFormulaErrorValue.ErrValue;
+
+            if (!RowsSpecified) RowsToTest = NRows;
+            if (!ColsSpecified) ColsToTest = NCols;
+
+            if (NRows > RowsToTest || NCols > ColsToTest) return TFlxFormulaErrorValue.ErrValue;
+
+
+            int NRowsT = RowsSpecified ? RowsToTest : NRows;
+            int NColsT = ColsSpecified ? ColsToTest : NCols;
+            object[,] Ret = new object[NColsT, NRowsT];
+
+            if (Ref1 != null)
+            {
+
+                int Row = Ref1.ScrollOffset;
+                int Col = Ref1.MisfireHandler;
+
+                for (int ro = 0; ro < NColsT; ro++)
+                {
+                    for (int co = 0; co < NRowsT; co++)
+                    {
+                        if (ro < NCols && co < NRows)
+                        {
+                            object v = Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row + ro, Col + co, -1, ReadOnlyProxy, TargetIdentity);
+                            Ret[ro, co] = v;
+                        }
+                        else Ret[ro, co] = DefaultReturn;
+                    }
+                }
+
+
+            }
+            else
+            {
+                for (int ro = 0; ro < NColsT; ro++)
+                {
+                    for (int co = 0; co < NRowsT; co++)
+                    {
+                        if (ro < NCols && co < NRows)
+                        {
+                            object v = Refs3D[ro, co];
+                            Ret[ro, co] = v;
+                        }
+                        else Ret[ro, co] = DefaultReturn;
+                    }
+                }
+            }
+
+
+            return Ret;
+        }
+
+    }
+
+
+    internal sealed class EnumType : BooksService
+    {
+        internal EnumType(int Caption, MouseLLHook TakeCount, ThreadScope IsSecure)
+            : base(Caption, TakeCount, IsSecure)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper NotIgnored, SimpleList HasProperties, TypeConverter SchemaProvider, ModelDto3 ImageAlign, Migration InfoLink)
+        {
+            DerivedNew CDT = NotIgnored.OnKeyInputEnd(HasProperties, ImageAlign, InfoLink) as DerivedNew;
+
+            if (CDT == null) return TFlxFormulaErrorValue.ErrValue;
+
+            object[,] Fields;
+            OpenQasmDriver Ref1, Ref2;
+            TFlxFormulaErrorValue Err = SpriteImages(NotIgnored, HasProperties, ImageAlign, InfoLink, out Ref1, out Ref2, out Fields, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            if (Err != (TFlxFormulaErrorValue)255) return Err;
+
+            object Start = NotIgnored.OnKeyInputEnd(HasProperties, ImageAlign, InfoLink);
+
+            int Rows, Cols;
+            object R;
+            if (!RegisterAction(Ref1, Ref2, Fields, out Cols, out Rows, out R)) return R;
+            object[,] Ret = new object[Cols, Rows];
+
+            for (int i = 0; i < Cols; i++)
+            {
+                for (int j = 0; j < Rows; j++)
+                {
+                    if (Start is SecurityBuffer && i == 0 && j == 0) Start = FileEscape(ImageAlign, InfoLink, Fields, Ref1, Ref2, i, j);
+                    else
+                    {
+                        KeyUtil[] StackElement = new KeyUtil[2];
+                        StackElement[0] = new KeyUtil(null, Start);
+                        StackElement[1] = new KeyUtil(null, FileEscape(ImageAlign, InfoLink, Fields, Ref1, Ref2, i, j));
+
+                        ImageAlign.Occupancy.MediaBubbling2(StackElement);
+                        try
+                        {
+                            Start = TestSetCreator(CDT.FindTypeNode(HasProperties, SchemaProvider, ImageAlign, InfoLink));
+                        }
+                        finally
+                        {
+                            ImageAlign.Occupancy.CheckFullName();
+                        }
+                    }
+                    Ret[i, j] = Start;
+                }
+            }
+
+            return Ret;
+        }
+
+
+
+    }
+
+    internal abstract class LoadStopped : BooksService
+    {
+        protected abstract object BaseCtorCall(SimpleList Boolean1, ModelDto3 LineTrackers, Migration LastReading, OpenQasmDriver LockToken, bool Int32Value, Property[] EvalContext, OpenQasmDriver ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
+        protected abstract object GDCTest(BsonTypeMapper Postcode, SimpleList SkipReason, ModelDto3 LineNumbers, Migration SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
+
+        #region IExpressionMethod
+        internal LoadStopped(int Charset, MouseLLHook Routes, ThreadScope UnsafeToken)
+            : base(Charset, Routes, UnsafeToken)
+        {
+        }
+
+        internal override object ConsoleOutTest(BsonTypeMapper SubNarf, SimpleList AcceptWildcard, TypeConverter IsResolved, ModelDto3 IsInDesignTime, Migration Tenant)
+        {
+            //Initialize Arrays
+            bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;
+            object Err = GDCTest(SubNarf, AcceptWildcard, IsInDesignTime, Tenant, out GetVert, out AMethod, out XrdElems, out PrimarySQL);
+            if (Err != null) return Err;
+
+
+            object[,] References;
+            OpenQasmDriver Ref1, Ref2;
+            TFlxFormulaErrorValue OtherErr = SpriteImages(SubNarf, AcceptWildcard, IsInDesignTime, Tenant, out Ref1, out Ref2, out References, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            if (OtherErr != (TFlxFormulaErrorValue)255) return OtherErr;
+
+            int Rows, Cols;
+            object R;
+            if (!RegisterAction(Ref1, Ref2, References, out Cols, out Rows, out R)) return R;
+            Property[] Prop = new Property[GetVert ? Rows : Cols];
+
+            Err = BaseCtorCall(AcceptWildcard, IsInDesignTime, Tenant, Ref1, GetVert, Prop, Ref2, XrdElems, AMethod, References, PrimarySQL);
+            if (Err != null) return Err;
+
+            ProcSym32.ToScalarArray(Prop);
+            object[,] Ret = new object[Cols, Rows];
+
+
+            if (Ref1 != null)
+            {
+                if (GetVert)
+                {
+                    IgnoreFile(Ret, AcceptWildcard, IsInDesignTime, Tenant, Prop, Ref1, Ref2);
+                }
+                else
+                {
+                    TestWhere(Ret, AcceptWildcard, IsInDesignTime, Tenant, Prop, Ref1, Ref2);
+                }
+            }
+            else if (References != null)
+            {
+                if (GetVert)
+                {
+                    GetDictionary(Ret, Prop, References);
+                }
+                else
+                {
+                    GetSetter(Ret, Prop, References);
+                }
+            }
+
+            return Ret;
+        }
+        #endregion
+
+        protected TFlxFormulaErrorValue PersistCommit(object FileName, System.Action<int> Megaphone, Func<int, int, bool> BaseClassValue)
+        {
+            if (FileName is SecurityBuffer) return (TFlxFormulaErrorValue)255;
+
+            TFlxFormulaErrorValue er;
+            object[,] AVal = FileName as object[,];
+            if (AVal != null)
+            {
+                if (AVal.GetLength(0) > 1)
+                {
+                    if (AVal.GetLength(1) != 1) return TFlxFormulaErrorValue.ErrValue;
+                    Megaphone(AVal.GetLength(0));
+                    for (int i = 0; i < AVal.GetLength(0); i++)
+                    {
+                        int Val;
+                        if (!StatusCode.SetOnlyIndexer(AVal[i, 0], out Val, out er)) return er;
+                        if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
+                    }
+                    return (TFlxFormulaErrorValue)255;
+                }
+                else
+                {
+                    Megaphone(AVal.GetLength(1));
+                    for (int i = 0; i < AVal.GetLength(1); i++)
+                    {
+                        int Val;
+                        if (!StatusCode.SetOnlyIndexer(AVal[0, i], out Val, out er)) return er;
+                        if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
+                    }
+                    return (TFlxFormulaErrorValue)255;
+                }
+            }
+
+            int Value;
+            if (!StatusCode.SetOnlyIndexer(FileName, out Value, out er)) return er;
+            if (!BaseClassValue(0, Value)) return TFlxFormulaErrorValue.ErrValue;
+
+            return (TFlxFormulaErrorValue)255;
+        }
+
+        protected TSortOrder NotEmptyGuid(int TestValue)
+        {
+            if (TestValue == -1) return TSortOrder.Descending;
+            return TSortOrder.Ascending;
+        }
+
+        private void GetSetter(object[,] Copyright, Property[] OnFirstWrite, object[,] Cronexpression)
+        {
+            for (int Row = 0; Row < Cronexpression.GetLength(0); Row++)
+            {
+                for (int Col = 0; Col < Cronexpression.GetLength(1); Col++)
+                {
+                    Copyright[Row, Col] = Cronexpression[OnFirstWrite[Row].GlobalCounter, Col];
+                }
+            }
+        }
+        private void GetDictionary(object[,] HardwareId, Property[] AppGuid, object[,] AuthorSummary)
+        {
+            for (int Row = 0; Row < AuthorSummary.GetLength(0); Row++)
+            {
+                for (int Col = 0; Col < AuthorSummary.GetLength(1); Col++)
+                {
+                    HardwareId[Row, Col] = AuthorSummary[Row, AppGuid[Col].GlobalCounter];
+                }
+            }
+        }
+
+        private void TestWhere(object[,] OnKeyword, SimpleList CatchToken, ModelDto3 OrderReference, Migration SomeBool, Property[] Rights, OpenQasmDriver Implementation, OpenQasmDriver Boolean2)
+        {
+            for (int Col = 0; Col < Boolean2.ScrollOffset - Implementation.ScrollOffset + 1; Col++)
+            {
+                for (int Row = 0; Row < Boolean2.MisfireHandler - Implementation.MisfireHandler + 1; Row++)
+                {
+                    OnKeyword[Col, Row] = Implementation.OneNote.DirectoryCopy(Implementation.Verbatim, Implementation.ScrollOffset + Rights[Col].GlobalCounter, Implementation.MisfireHandler + Row, -1, OrderReference, SomeBool);
+                }
+            }
+        }
+        private void IgnoreFile(object[,] ThreadId, SimpleList MailAddress, ModelDto3 FieldType, Migration HasNext, Property[] HasArglist, OpenQasmDriver PropertyA, OpenQasmDriver RawBytes)
+        {
+            for (int Col = 0; Col < RawBytes.ScrollOffset - PropertyA.ScrollOffset + 1; Col++)
+            {
+                for (int Row = 0; Row < RawBytes.MisfireHandler - PropertyA.MisfireHandler + 1; Row++)
+                {
+                    ThreadId[Col, Row] = PropertyA.OneNote.DirectoryCopy(PropertyA.Verbatim, PropertyA.ScrollOffset + Col, PropertyA.MisfireHandler + HasArglist[Row].GlobalCounter, -1, FieldType, HasNext);
+                }
+            }
+        }
+
+    }
+
+}

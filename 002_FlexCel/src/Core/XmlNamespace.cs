@@ -1,0 +1,375 @@
+using System;
+using FlexCel.Xls;
+using System.Drawing;
+
+namespace FlexCel.Core
+{
+    internal class XmlNamespace : Asserts
+    {
+        internal XmlNamespace(int IteratorPrototype, LoggerCacheKey SharedExpirationFuture, GtkExtensions MemberOptionAttribute)
+            : base(IteratorPrototype, SharedExpirationFuture, MemberOptionAttribute)
+        { }
+        /// <summary>
+        /// Reads one row of the result range between the two column bounds; a single cell is
+        /// returned as a scalar rather than a 1x1 array.
+        /// </summary>
+        static object ThunkField(ExcelFile LastChild,
+          int ServerVersion, int Weights, int Brightness, int LastEventId, PintaCore WhiteSpaceText, Manifest RemoveAccessor, int DataUnitType)
+        {
+            if (Brightness == LastEventId) return LastChild.SendToAsync(ServerVersion, Weights, Brightness, -1, WhiteSpaceText, RemoveAccessor);
+
+            object[,] B = new object[1, checked(LastEventId - Brightness + 1)];
+            for (int Cid = Brightness; Cid <= LastEventId; Cid = checked(Cid + 1))
+                B[0, checked(Cid - Brightness)] = LastChild.SendToAsync(ServerVersion, Weights, Cid, -1, WhiteSpaceText, RemoveAccessor);
+            return B;
+        }
+        /// <summary>
+        /// Returns row SiteBase of a constant array, unwrapped to a scalar when the array has one
+        /// column.
+        /// </summary>
+        static object NotOperator(object[,] IsAggregate, int SiteBase)
+        {
+            int Cols = IsAggregate.GetLength(1);
+            if (Cols == 1) return IsAggregate[SiteBase, 0];
+
+            object[,] C = new object[1, Cols];
+            for (int Cid = 0; Cid < Cols; Cid = checked(Cid + 1))
+                C[0, Cid] = IsAggregate[SiteBase, Cid];
+            return C;
+        }
+
+        /// <summary>
+        /// Column counterpart of ThunkField: reads one column between two row bounds.
+        /// </summary>
+        static object ColumnName16(ExcelFile LeftExpression,
+          int IsListCreated, int NumberOfErrors, int LastListType, int Tomorrow, PintaCore FileNames, Manifest HasWidget, int KnownTypeCode)
+        {
+            if (NumberOfErrors == LastListType) return LeftExpression.SendToAsync(IsListCreated, NumberOfErrors, Tomorrow, -1, FileNames, HasWidget);
+
+            object[,] B = new object[checked(LastListType - NumberOfErrors + 1), 1];
+            for (int Rid = NumberOfErrors; Rid <= LastListType; Rid = checked(Rid + 1))
+                B[checked(Rid - NumberOfErrors), 0] = LeftExpression.SendToAsync(IsListCreated, Rid, Tomorrow, -1, FileNames, HasWidget);
+            return B;
+        }
+
+        static object PrimitiveInt(object[,] Coffeescript, int IsAccessor)
+        {
+            int Rows = Coffeescript.GetLength(0);
+            if (Rows == 1) return Coffeescript[0, IsAccessor];
+
+            object[,] C = new object[Rows, 1];
+            for (int Rid = 0; Rid < Rows; Rid = checked(Rid + 1))
+                C[Rid, 0] = Coffeescript[Rid, IsAccessor];
+            return C;
+        }
+        static object AtomDollar4(ExcelFile FinallyToken,
+          int GroupHeight, int ColorInHigh, int FavoriteTeams, int StartCalled, PintaCore CallZone, Manifest Operands, int SequenceID)
+        {
+            // A single column span yields one reference; otherwise a pair for both ends of the
+            // row.
+            if (FavoriteTeams == StartCalled) return new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams);
+            return new ResolveResult[] { new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams), new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, StartCalled) };
+        }
+        static object AcquireChunk(object[,] IsEditing, int Business)
+        {
+            return TFlxFormulaErrorValue.ErrValue;
+        }
+        static object ResetSelection(ExcelFile Sensitive,
+          int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, PintaCore SyncRoot, Manifest StaticName, int Venues)
+        {
+            if (WholeSalePrice == ErrorText) return new ResolveResult(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
+            return new ResolveResult[] { new ResolveResult(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new ResolveResult(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
+        }
+        static object DeleteAllAsync(object[,] Interceptor, int GenderEnum)
+        {
+            return TFlxFormulaErrorValue.ErrValue;
+        }
+
+        public static object BuildQnACard(int SasToken, CommandScript UserAgent,
+          LeafMethodList DequeueCount, PintaCore IsInReplace, Manifest IsEventBus, bool RemoteEndPoint,
+          Func<ExcelFile, int, int, int, int, PintaCore, Manifest, int, object> Sparkplugs,
+          Func<ExcelFile, int, int, int, int, PintaCore, Manifest, int, object> IsPreserveSig,
+          Func<object[,], int, object> Plugins,
+          Func<object[,], int, object> SymbolWriter)
+        {
+            //Rows     
+            int RowCount = 1;
+            //Cols
+            int ColCount = 0;
+            object First = TFlxFormulaErrorValue.ErrNA;
+            object Finish = null;
+
+            // With the shared-vector form (RemoteEndPoint true) there is no separate result
+            // argument, so every optional argument index shifts down by two.
+            int S = RemoteEndPoint ? 2 : 0;
+
+            // Arguments are read in reverse order from the stack, so the last optional argument
+            // (match/search mode) is popped first and only when enough arguments were passed.
+            if (SasToken > (5 - S))
+            {
+                object R = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                if (R is TFlxFormulaErrorValue) return R;
+                if (!(R is Factory))
+                {
+                    if (!IsTypeFunction.StartTotal(R, out RowCount, out TFlxFormulaErrorValue RowCount_2)) return RowCount_2;
+                    // Valid values are 1, -1, 2 and -2; the sign selects reverse search and
+                    // magnitude 2 selects the binary search path.
+                    if (RowCount > 2 || RowCount < -2) return TFlxFormulaErrorValue.ErrValue;
+                    // Zero is rejected separately so the switches below never see it.
+                    if (RowCount == 0) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+
+            if (SasToken > (4 - S))
+            {
+                object C = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                if (C is TFlxFormulaErrorValue) return C;
+                if (!(C is Factory))
+                {
+                    if (!IsTypeFunction.StartTotal(C, out ColCount, out TFlxFormulaErrorValue ColCount_2)) return ColCount_2;
+                    // Accepted range is -1 to 2; the value is cast to LogWriter as the match type.
+                    if (ColCount > 2 || ColCount < -1) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+
+            LogWriter ResolveType = (LogWriter)ColCount;
+
+            if (SasToken > 3 && !RemoteEndPoint)
+            {
+                First = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                if (First is TFlxFormulaErrorValue) return First;
+                // An omitted not-found argument keeps the #N/A default.
+                if (First is Factory) First = TFlxFormulaErrorValue.ErrNA;
+            }
+
+            // Resolves the not-found value against the current cell context before it is handed to
+            // the search routines.
+            First = IsTypeFunction.BuildRoute(First, DequeueCount.ExtraLow);
+
+            ResolveResult Local_retAddr1 = null;
+            ResolveResult Local_retAddr2 = null;
+            object[,] Local_retArray = null; //if !=null, it is a constant array
+
+            // The result vector is popped before the lookup vector only when it is a distinct
+            // argument, because it sits above it on the stack.
+            if (!RemoteEndPoint)
+            {
+                var gra = IsTypeFunction.GetBitmap(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_retAddr1, out Local_retAddr2, out Local_retArray,
+                    TFlxFormulaErrorValue.ErrValue, true, false, true);
+                if (gra != TFlxFormulaErrorValue.EvaluatedOk) return gra;
+                if (Local_retAddr1 != null)
+                {
+                    // A result range spanning two sheets cannot be indexed as one vector.
+                    if (Local_retAddr1.TheCache != Local_retAddr2.TheCache || Local_retAddr1.RemoveFirst != Local_retAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+                }
+            }
+
+            ResolveResult Local_valAddr1 = null;
+            ResolveResult Local_valAddr2 = null;
+            object[,] Local_valArray = null;
+            var gr = IsTypeFunction.GetBitmap(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
+                TFlxFormulaErrorValue.ErrValue, true, false, true);
+            if (gr != TFlxFormulaErrorValue.EvaluatedOk) return gr;
+            if (Local_valAddr1 != null && Local_valAddr2 != null)
+            {
+                if (Local_valAddr1.TheCache != Local_valAddr2.TheCache || Local_valAddr1.RemoveFirst != Local_valAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            // For the shared-vector form the result comes from the lookup vector itself, so the
+            // callbacks return positions from the same range.
+            if (RemoteEndPoint)
+            {
+                Local_retAddr1 = Local_valAddr1;
+                Local_retAddr2 = Local_valAddr2;
+                Local_retArray = Local_valArray;
+            }
+
+            // The lookup value is the first argument, so it is popped last.
+            Finish = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+            if (Finish is TFlxFormulaErrorValue) return Finish;
+
+            // Constant arrays are searched in memory; ranges take the cell-reading path below.
+            if (Local_valArray != null)
+            {
+                // A 1x1 array counts as a row; anything with more than one row and more than one
+                // column fails.
+                if (!ReadFrom(Local_valArray.GetLength(0), Local_valArray.GetLength(1), out bool IsColumn)) return TFlxFormulaErrorValue.ErrValue;
+                int VectorSize = IsColumn ? Local_valArray.GetLength(0) : Local_valArray.GetLength(1);
+
+                // The result vector must have the same length and orientation as the lookup
+                // vector, or positions would not line up.
+                if (!ConsoleOutTest(IsColumn, VectorSize, Local_retAddr1, Local_retAddr2, Local_retArray)) return TFlxFormulaErrorValue.ErrValue;
+                if (IsColumn)
+                {
+                    switch (RowCount)
+                    {
+                        case 1:
+                        case -1:
+                            // The callback receives a zero-based index into the lookup vector and
+                            // maps it to the matching item of the result.
+                            if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                                (int FromId) => SymbolWriter(Local_retArray, FromId));
+                            return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                                (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId));
+
+                        case 2:
+                        case -2:
+                            if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                                (int FromId) => SymbolWriter(Local_retArray, FromId));
+                            return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                                (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId));
+                    }
+                }
+                else
+                {
+                    switch (RowCount)
+                    {
+                        case 1:
+                        case -1:
+                            if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                                (int RestCMD) => Plugins(Local_retArray, RestCMD));
+                            return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                                (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD, IsInReplace, IsEventBus, RestCMD));
+
+
+                        case 2:
+                        case -2:
+                            if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                                (int RestCMD) => Plugins(Local_retArray, RestCMD));
+                            return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                                (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD, IsInReplace, IsEventBus, RestCMD));
+                    }
+                }
+                // Reached only if RowCount somehow fell outside the cases above.
+                return TFlxFormulaErrorValue.ErrValue;
+            }
+
+            // Ranges spanning sheets cannot be searched.
+            if (Local_valAddr1.RemoveFirst != Local_valAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+
+            // For a range covering B2:B5 this gives 1 and 4, making it a column of 4 cells.
+            int ColCount_3 = checked(Local_valAddr2.Constants - Local_valAddr1.Constants + 1);
+            int RowCount_3 = checked(Local_valAddr2.SignRequest - Local_valAddr1.SignRequest + 1);
+
+            //Column or Row?
+            if (!ReadFrom(ColCount_3, RowCount_3, out bool IsColumn_2)) return TFlxFormulaErrorValue.ErrValue;
+            int VectorSize_2 = IsColumn_2 ? ColCount_3 : RowCount_3;
+
+            if (!ConsoleOutTest(IsColumn_2, VectorSize_2, Local_retAddr1, Local_retAddr2, Local_retArray)) return TFlxFormulaErrorValue.ErrValue;
+            // Called after the size checks, so those use the addresses as the formula wrote them.
+            IsTypeFunction.StatusMessage7(ref Local_valAddr1, ref Local_valAddr2);
+
+            if (IsColumn_2)
+            {
+                switch (RowCount)
+                {
+                    case 1:
+                    case -1:
+                        if (Local_retArray != null) return FieldFill.HasModifierKey(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.Constants));
+                        return FieldFill.HasModifierKey(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId - Local_valAddr1.Constants, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId - Local_valAddr1.Constants));
+
+                    case 2:
+                    case -2:
+                        if (Local_retArray != null) return FieldFill.PerformCut(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.Constants));
+                        return FieldFill.PerformCut(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId - Local_valAddr1.Constants, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId - Local_valAddr1.Constants));
+                }
+            }
+            else
+            {
+                switch (RowCount)
+                {
+                    case 1:
+                    case -1:
+                        if (Local_retArray != null) return ThreeExtension.GetCode(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.SignRequest));
+                        return ThreeExtension.GetCode(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD - Local_valAddr1.SignRequest, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.SignRequest));
+
+                    case 2:
+                    case -2:
+                        if (Local_retArray != null) return ThreeExtension.IsAllUpperCase(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.SignRequest));
+                        return ThreeExtension.IsAllUpperCase(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD - Local_valAddr1.SignRequest, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.SignRequest));
+                }
+            }
+            return TFlxFormulaErrorValue.ErrValue;
+
+        }
+
+        /// <summary>
+        /// Checks that the result array or range has exactly BreakToken items along the lookup
+        /// orientation and, for ranges, lies on one sheet.
+        /// </summary>
+        private static bool ConsoleOutTest(bool HasParams, int BreakToken, ResolveResult Surface, ResolveResult CommandTexts,
+         object[,] IsAtSafePoint)
+        {
+            if (HasParams)
+            {
+                if (IsAtSafePoint != null)
+                {
+                    if (IsAtSafePoint.GetLength(0) != BreakToken) return false; //Array has the wrong dimension.
+                }
+                else
+                {
+                    if (Surface.RemoveFirst != CommandTexts.RemoveFirst) return false;
+                    if (checked(CommandTexts.Constants - Surface.Constants + 1) != BreakToken) return false; //Area has the wrong dimension.
+                }
+            }
+            else
+            {
+                if (IsAtSafePoint != null)
+                {
+                    if (IsAtSafePoint.GetLength(1) != BreakToken) return false; //Array has the wrong dimension.
+                }
+                else
+                {
+                    if (Surface.RemoveFirst != CommandTexts.RemoveFirst) return false;
+                    if (checked(CommandTexts.SignRequest - Surface.SignRequest + 1) != BreakToken) return false; //Area has the wrong dimension.
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Decides orientation from the first count: above 1 means a column only if the second is
+        /// 1; otherwise the first must be exactly 1, giving a row. Returns false for
+        /// two-dimensional or empty input.
+        /// </summary>
+        private static bool ReadFrom(int BaseClassValue, int CursorPosition, out bool CallbackUri)
+        {
+            if (BaseClassValue > 1)
+            {
+                CallbackUri = true;
+                if (CursorPosition != 1) return false;
+                return true;
+            }
+
+            CallbackUri = false;
+            if (BaseClassValue != 1) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Full form: separate result vector, returning values from the result cells or array.
+        /// </summary>
+        internal override object ReadUInt16(CommandScript MarshalInfo, LeafMethodList MailSourceType, DataReportBase CurrentPolicy, PintaCore Versions, Manifest BaseCodec)
+        {
+            return BuildQnACard(ExternalIpEnv, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
+        }
+
+        /// <summary>
+        /// Reference form: callbacks build ResolveResult addresses, so the function returns a
+        /// reference; a constant array cannot be returned as a reference and gives #VALUE!.
+        /// </summary>
+        internal override object QuotedString(CommandScript IsSane, LeafMethodList Rectangle, PintaCore CanonicalID, Manifest PreferTable)
+        {
+            return BuildQnACard(ExternalIpEnv, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
+        }
+
+    }
+}

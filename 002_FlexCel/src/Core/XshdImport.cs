@@ -1,0 +1,17 @@
+using System;
+
+namespace FlexCel.Core
+{
+	#region LanguagePack
+	sealed class XshdImport : LookupTable
+	{ 
+		internal XshdImport(OAuthProvider MessageId, TrampolineSym FormValues):base(MessageId, FormValues){}
+		
+		protected override object GetQueryOrForm(double OverloadedData, bool TabStrip)
+		{
+			// acosh through its log form. Below 1 the square root gives NaN, not an error.
+			return Math.Log(OverloadedData + Math.Sqrt(OverloadedData + 1) * Math.Sqrt(OverloadedData - 1));  
+		}
+	}
+	#endregion
+}

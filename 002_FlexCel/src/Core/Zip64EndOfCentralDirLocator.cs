@@ -1,0 +1,55 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// This is the 20-byte locator that points to the ZIP64 end record.
+    /// </summary>
+    internal struct Zip64EndOfCentralDirLocator
+    {		
+        public byte[] Data;
+ 
+		#region Constructors
+		public static Zip64EndOfCentralDirLocator Create()
+		{			
+			return new Zip64EndOfCentralDirLocator(){Data = new byte[Size]};
+ 
+		}
+		#endregion
+		
+		#region Methods
+
+        public const int Size= 20;
+
+		public uint Signature
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 0));}
+			set{FakeInputNode.MaximiseClick(Data, 0, value);}
+		}
+
+		public uint Zip64EndDisk
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 4));}
+			set{FakeInputNode.MaximiseClick(Data, 4, value);}
+		}
+
+		/// <summary>
+		/// Zip64EndOffset is the absolute position of the ZIP64 end record, as an 8-byte field at
+		/// offset 8.
+		/// </summary>
+		public long Zip64EndOffset
+		{
+			get{return FakeInputNode.Test3x3(Data, 8);}
+			set{FakeInputNode.TestOrWithAll(Data, 8, value);}
+		}
+
+		/// <summary>
+		/// TotalDisks sits at byte 16 and fills the last 4 bytes of the 20.
+		/// </summary>
+		public uint TotalDisks
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 16));}
+			set{FakeInputNode.MaximiseClick(Data, 16, value);}
+		}
+		#endregion
+    }
+
+}

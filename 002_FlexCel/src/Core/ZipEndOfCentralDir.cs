@@ -1,0 +1,81 @@
+namespace FlexCel.Core
+{
+    /// <summary>
+    /// This is the fixed 22-byte end-of-central-directory record. Any archive comment follows it,
+    /// with CommentLength bytes.
+    /// </summary>
+    internal struct ZipEndOfCentralDir
+    {		
+        public byte[] Data;
+ 
+		#region Constructors
+		public static ZipEndOfCentralDir Create()
+		{			
+			return new ZipEndOfCentralDir(){Data = new byte[Size]};
+ 
+		}
+		#endregion
+		
+		#region Methods
+
+        public const int Size= 22;
+
+		public uint Signature
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 0));}
+			set{FakeInputNode.MaximiseClick(Data, 0, value);}
+		}
+
+		public ushort DiskNumber
+		{
+			get{return checked((ushort)FakeInputNode.InfoTest(Data, 4));}
+			set{FakeInputNode.ForApplication(Data, 4, value);}
+		}
+
+		public ushort CentralDirDisk
+		{
+			get{return checked((ushort)FakeInputNode.InfoTest(Data, 6));}
+			set{FakeInputNode.ForApplication(Data, 6, value);}
+		}
+
+		public ushort EntriesOnDisk
+		{
+			get{return checked((ushort)FakeInputNode.InfoTest(Data, 8));}
+			set{FakeInputNode.ForApplication(Data, 8, value);}
+		}
+
+		/// <summary>
+		/// The entry count is 16-bit, so at most 65535 entries can be stored here. Larger counts
+		/// are held in the ZIP64 record.
+		/// </summary>
+		public ushort TotalEntries
+		{
+			get{return checked((ushort)FakeInputNode.InfoTest(Data, 10));}
+			set{FakeInputNode.ForApplication(Data, 10, value);}
+		}
+
+		public uint CentralDirSize
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 12));}
+			set{FakeInputNode.MaximiseClick(Data, 12, value);}
+		}
+
+		/// <summary>
+		/// Together with CentralDirSize, this 32-bit offset says where the directory lies when no
+		/// ZIP64 record is used.
+		/// </summary>
+		public uint CentralDirOffset
+		{
+			get{return checked((uint)FakeInputNode.TestCAsA(Data, 16));}
+			set{FakeInputNode.MaximiseClick(Data, 16, value);}
+		}
+
+		public ushort CommentLength
+		{
+			get{return checked((ushort)FakeInputNode.InfoTest(Data, 20));}
+			set{FakeInputNode.ForApplication(Data, 20, value);}
+		}
+		#endregion
+    }
+
+}

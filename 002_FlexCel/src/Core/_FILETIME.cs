@@ -1,0 +1,67 @@
+using System;
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// This is an instance for the VALUETOTEXT function.
+	/// </summary>
+	internal sealed class _FILETIME: FormatChunk
+	{
+		internal _FILETIME(int realArgCount, ProxyDetector args, JsonFormatter function): base(realArgCount, args, function)
+		{	
+		}
+
+        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+		{
+			double useDecSep = 0;
+			// The optional format flag is read first, and only 0 or 1 is accepted.
+			if (this.HomePath > 1)
+			{
+				object oUseDecPoint = calcInfo.FullLine(cell, cellText, key);
+				if (oUseDecPoint is TFlxFormulaErrorValue) return oUseDecPoint;
+				if (!CountComparer.DefineProxy(oUseDecPoint, out useDecSep, cell.Localloc))
+					return TFlxFormulaErrorValue.ErrValue;
+
+				if (useDecSep != 0 && useDecSep !=1)
+					return TFlxFormulaErrorValue.ErrValue;
+			}
+
+			object arg = calcInfo.FullLine(cell, cellText, key);
+			object[,] arrArg = arg as object[,];
+			// Array elements are converted in place, so the array that was read is returned.
+			if (arrArg != null) // this is an array, and if it is, must fill all cells in the array.
+			{
+				for (int i = 0; i < arrArg.GetLength(0); i++)
+					for (int j = 0; j < arrArg.GetLength(1); j++)
+						arrArg[i, j] = CreateEventA(cell, arrArg[i, j], useDecSep);
+
+				return arrArg;
+			}
+
+			return CreateEventA(cell, arg, useDecSep);
+		}
+
+		public static string CreateEventA(Selector cell, object arg, double useDecSep)
+		{
+			TUIColor c = TUIColor.Empty;
+
+            // General format with these precision settings gives the plain display text of the
+            // value.
+            string ret = TFlxNumberFormat.ToObservable(arg, "general", ref c, cell.DefinesJson, new ExplicitBlock(15, 20), false, true).ToString();
+			// Only text is quoted in strict mode; numbers and errors are left as they are.
+			if (useDecSep == 0 || !EndBlock(arg)) return ret;
+
+			return EmitExit(ret);
+		}
+
+		private static bool EndBlock(object arg)
+		{
+			return arg is string || arg is TRichString;
+		}
+		private static string EmitExit(string s)
+		{
+			// Inner quotes are doubled, e.g. a"b becomes "a""b".
+			return "\"" + s.Replace("\"", "\"\"") + "\"";
+		}
+
+	}
+}

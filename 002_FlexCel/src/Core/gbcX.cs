@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Drawing2D;
+using FlexCel.Core;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Maps each key to the properties already built for it, so a repeated image is looked up here
+	/// instead of being processed again.
+	/// </summary>
+	internal class ChainsawTarget : Dictionary<CompileAsset, TObjectProperties> //This class is to avoid processing images multiple times that are repeated.
+	{
+		public Dictionary<int, RgbColor> LastLineEnd = new Dictionary<int, RgbColor>();
+	}
+	
+	internal class LeafPad
+	{
+		private int FdPrivateScope = 8;
+		private string NameColumn;
+		private int VariableA;
+		internal bool[] PointerType;
+		private TListBoxSelectionType MultiThread;
+
+
+		public LeafPad() { }
+
+		public LeafPad(int andExpression, string abnormalChild, int affectedRows, bool[] unloadInstruction, TListBoxSelectionType representationMismatch)
+		{
+			this.FdPrivateScope = andExpression;
+			this.NameColumn = abnormalChild;
+			this.VariableA = affectedRows;
+			this.PointerType = unloadInstruction;
+			this.MultiThread = representationMismatch;
+		}
+
+
+		#region " Backing Values "
+
+		public int AndExpression
+		{
+			get { return FdPrivateScope; }
+			set { FdPrivateScope = value; }
+		}
+
+		internal string AbnormalChild
+		{
+			get { return NameColumn; }
+			set { NameColumn = value; }
+		}
+		internal int AffectedRows
+		{
+			get { return VariableA; }
+			set { VariableA = value; }
+		}
+		internal bool[] UnloadInstruction
+		{
+			get { return PointerType; }
+			set { PointerType = value; }
+		}
+		internal TListBoxSelectionType RepresentationMismatch
+		{
+			get { return MultiThread; }
+			set { MultiThread = value; }
+		}
+
+		#endregion
+
+		/// <summary>
+		/// Returns a copy whose bool array is duplicated, so changing the copy's array never alters
+		/// this instance; the string and enum values are shared as they stand.
+		/// </summary>
+		internal LeafPad SetClassLayout()
+		{
+
+			bool[] colNames = null;
+			if (PointerType != null) { colNames = new bool[PointerType.Length]; Array.Copy(PointerType, colNames, colNames.Length); }
+			return new LeafPad(this.FdPrivateScope, this.NameColumn, this.VariableA, colNames, this.MultiThread);
+		}
+
+	}
+
+	internal class BsonChunk
+	{
+		public BsonChunk(bool openSetType)
+		{
+			this.OpenSetType = openSetType;
+		}
+
+		public readonly bool OpenSetType;
+
+		public int Division;
+		public HttpCompleted AnsiClass;
+		public string ChildSections;
+		public String SkydriveUpdate;
+		public String SetCookie;
+		public string LeftThumb;
+		public bool NoNewTime;
+		public bool OneWayToSource;
+		public PackageObject Drawing;
+		public MyOwnUrlMaker EmptyEdit;
+
+		#region " Get Object "
+
+		/// <summary>
+		/// Copies the read data onto the shape properties; an empty or null ChildSections leaves
+		/// the existing ShapeName unchanged.
+		/// </summary>
+		internal void ExpectWeak(TObjectProperties properties)
+		{
+			if (!string.IsNullOrEmpty(ChildSections))
+				properties.ShapeName = this.ChildSections;
+
+			if (Drawing != null)
+				Drawing.GetNewOffset(properties);
+
+			// Without EmptyEdit, a shape whose type is still Undefined is treated as a picture; a
+			// type already set is kept.
+			if (EmptyEdit != null)
+				EmptyEdit.GetByte(properties);
+			else if (properties.LpszClass.ObjectType == TObjectType.Undefined) properties.LpszClass.ObjectType = TObjectType.Picture;
+
+
+			// These five values are copied only when OpenSetType was false at construction, since
+			// it is readonly.
+			if (!OpenSetType)
+			{
+				properties.TargetSize = this.SkydriveUpdate;
+				properties.MessageElement = this.SetCookie;
+				properties.SourceBundle = this.LeftThumb;
+				properties.DockBarTop = this.NoNewTime;
+				properties.AddRole = this.OneWayToSource;
+			}
+		}
+
+		#endregion
+	}
+
+	internal class HttpCompleted
+	{
+		internal List<HttpCompleted> LayoutMask = new List<HttpCompleted>();
+		internal byte[] Rectangular;
+		internal String NumExecutions;
+		internal LeafVFTPath SeqRange2;
+
+		public HttpCompleted()
+		{
+		}
+
+		/// <summary>
+		/// Deep copy: the byte array is duplicated and every child in LayoutMask is cloned
+		/// recursively, while SeqRange2 is shared by reference between the original and the copy.
+		/// </summary>
+		internal HttpCompleted DoneRecovering()
+		{
+			HttpCompleted res = new HttpCompleted();
+			if (Rectangular != null) { res.Rectangular = new byte[Rectangular.Length]; Array.Copy(Rectangular, res.Rectangular, res.Rectangular.Length); }
+			res.NumExecutions = NumExecutions;
+			res.SeqRange2 = SeqRange2;
+			if (LayoutMask != null)
+				for (int i = 0; i < LayoutMask.Count; i++)
+				{
+					res.LayoutMask.Add(LayoutMask[i].DoneRecovering());
+				}
+
+			return res;
+
+		}
+	}
+
+	internal class PackageObject : TBaseImageProperties
+	{
+		internal byte[] ModuleId;
+		internal string Ensures;
+		internal string SearchRaw;
+		internal string NsKey;
+		internal string SpanMap;
+		internal string FakeHost;
+		internal bool PftEvenOdd;
+		internal bool Latest;
+		internal bool Phonenumber;
+		internal bool Capture;
+		public string DeviceName;
+
+		public PackageObject()
+		{
+		}
+
+		public TClientAnchor ResetAllData;
+
+
+		internal void GetNewOffset(TObjectProperties properties)
+		{
+			properties.FirstString = this.Capture;
+			// With no ModuleId the existing AllVersions value is left as it was.
+			if (ModuleId != null)
+			{
+				properties.AllVersions = new TBlipFill(0, false, new TBlip(TBlipCompression.None, ModuleId, null, SearchRaw), null, null);
+			}
+			properties.Lock = PftEvenOdd;
+			properties.DefaultSize = DefaultSize;
+			properties.Print = Print;
+			properties.Disabled = Disabled;
+			properties.StackSize = StackSize;
+			properties.EvenOdd = EvenOdd;
+			properties.DeferLayout = DeferLayout;
+			properties.Macro = Macro;
+			properties.AltText = NsKey;
+			properties.FLinkedFmla = DeviceName;
+			// FakeHost is applied only when RetryContent already exists; nothing is created here.
+			if (properties.RetryContent != null)
+				properties.RetryContent.AbnormalChild = FakeHost;
+
+			// The anchor is replaced only when both a read anchor and an existing one are present,
+			// so a null anchor is never assigned to a shape that lacks one.
+			if (this.ResetAllData != null && properties.Anchor != null)
+				properties.Anchor = ResetAllData;
+
+		}
+	}
+}

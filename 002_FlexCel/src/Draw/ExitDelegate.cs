@@ -1,0 +1,56 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Drawing.Text;
+
+namespace FlexCel.Draw
+{
+	[System.Runtime.Versioning.SupportedOSPlatform("windows")]
+ internal class ExitDelegate : IDisposable
+	{
+		private bool disposed = false;
+
+		public readonly PrivateFontCollection Privacy;
+
+        /// <summary>
+        /// Holds the unmanaged copy of the font bytes that AddMemoryFont reads from, so the copy
+        /// outlives the constructor.
+        /// </summary>
+        public readonly nint PointerToFont;
+
+		[System.Security.SecurityCritical]
+		public ExitDelegate(byte[] fon)
+		{
+            Privacy = new System.Drawing.Text.PrivateFontCollection();
+			// The bytes are copied into unmanaged memory because AddMemoryFont takes a pointer,
+			// not a managed array.
+			PointerToFont = System.Runtime.InteropServices.Marshal.AllocCoTaskMem(fon.Length);
+			System.Runtime.InteropServices.Marshal.Copy(fon, 0, PointerToFont, fon.Length);
+			Privacy.AddMemoryFont(PointerToFont, fon.Length);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (!this.disposed)
+			{
+				// The collection is managed, so it is disposed only on an explicit Dispose and not
+				// from the finalizer.
+				if (disposing)
+					Privacy.Dispose();
+
+				disposed = true;
+			}
+		}
+
+		~ExitDelegate()
+		{
+			Dispose(false);
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+	}
+}

@@ -1,0 +1,59 @@
+#region Using directives
+
+
+using FlexCel.Core;
+using Android.Graphics;
+#pragma warning disable 1591
+
+#endregion
+
+namespace FlexCel.Draw
+{
+	internal static class LogRecordType
+	{
+		public static Android.Graphics.Color SelectNode(TUIColor IsAddOn)
+		{
+			return new Android.Graphics.Color(IsAddOn.R, IsAddOn.G, IsAddOn.B, IsAddOn.A);
+		}
+
+		public static void LoadNameIndex(Canvas HasFixedSize, TUIRectangle MyName, Bitmap OptionIndex)
+		{
+			HasFixedSize.DrawBitmap(OptionIndex, null, (RectF)MyName, null);
+		}
+
+		/// <summary>
+		/// Saves the canvas and then scales by value/72, so a value of 144 doubles every
+		/// coordinate. The caller must restore the canvas afterwards.
+		/// </summary>
+		public static void MoveCaretTo(Canvas CssClass, double SecondsRunning)
+		{
+			CssClass.Save();
+			CssClass.Scale((float)(SecondsRunning / 72), (float)(SecondsRunning / 72));
+		}
+		/// <summary>
+		/// Builds a rectangle from position and size. For example, (2,3,10,5) becomes left 2, top
+		/// 3, right 12, bottom 8.
+		/// </summary>
+		public static Rect GetViewEngines(int Calendarname, int PurgeStorage, int TraceOutput, int NavigateBack)
+		{			
+			return new Rect(Calendarname, PurgeStorage, Calendarname + TraceOutput, PurgeStorage + NavigateBack);
+		}
+
+		/// <summary>
+		/// Flattens the points to x,y pairs. DrawLines uses each pair of points as a separate
+		/// segment, not as a continuous polyline.
+		/// </summary>
+		public static float[] IntConst(TPointF[] Conferences)
+		{
+			float[] ret = new float[Conferences.Length * 2];
+				
+			for (int i = 0; i < Conferences.Length; i++)
+			{
+				ret[i * 2] = (float)Conferences[i].X;
+				ret[i * 2 + 1] = (float)Conferences[i].Y;
+			}
+			return ret;
+		}
+
+	}
+}

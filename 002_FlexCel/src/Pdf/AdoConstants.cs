@@ -1,0 +1,12 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Holds one 16-bit value and two token values.
+	/// </summary>
+	internal struct AdoConstants
+	{
+		public ushort ReturnValues;
+		public Tokens FormatterType;
+        public Tokens StateComplete;
+	}
+}

@@ -1,0 +1,105 @@
+using FlexCel.Core;
+using System;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Looks up pair entries either through two class maps into a grid, or by binary search in
+	/// per-id rows.
+	/// </summary>
+	internal class AdoOptions : CombinerFunc
+	{
+        public HttpMessage[][] IsFistNonWs;
+        private XshdElement ContactsPhotos;
+        private XshdElement Continue;
+
+        internal void OptionalQuery(int WasProcessed)
+        {
+            // Must run before NextResult, which fills the rows of this array.
+            IsFistNonWs = new HttpMessage[WasProcessed][];
+        }
+
+        internal void NextResult(int HasArglist, int NameCache)
+        {
+            IsFistNonWs[HasArglist] = new HttpMessage[NameCache];
+        }
+
+        internal void PopLast(XshdElement IsFamily)
+        {
+            ContactsPhotos = IsFamily;
+        }
+
+        internal void ParseJsonDate(XshdElement ImageFormats)
+        {
+            Continue = ImageFormats;
+        }
+
+
+        /// <summary>
+        /// With class maps set, both codes are mapped to a row and a column of the grid; otherwise
+        /// the second code is searched in row NestedSource.
+        /// </summary>
+        private bool LastCall(int NestedSource, ushort PrefSize, ushort MergeLayerDown, out HttpMessage TextMarkers)
+        {
+            if (ContactsPhotos != null)
+            {
+                int i = ContactsPhotos.AddAfterStart(PrefSize);
+                // Continue is read whenever ContactsPhotos is set, so both must be set together.
+                int j = Continue.AddAfterStart(MergeLayerDown);
+
+                // Columns are checked against row 0's length, so every row is expected to be that
+                // long.
+                if (IsFistNonWs.Length < 1 || i < 0 || i >= IsFistNonWs.Length || j < 0 || j >= IsFistNonWs[0].Length)
+                {
+                    TextMarkers = new HttpMessage();
+                    return false;
+                }
+                else
+                {
+                    TextMarkers = IsFistNonWs[i][j];
+                    return true;
+                }
+            }
+            else
+            {
+                HttpMessage searchObject = new HttpMessage();
+                searchObject.ProxyUri = MergeLayerDown;
+                // The row must be sorted by ProxyUri for this search to find the entry.
+                int res = Array.BinarySearch(IsFistNonWs[NestedSource], searchObject, RouteFixture.InnerPal);
+                if (res < 0)
+                {
+                    TextMarkers = new HttpMessage();
+                    return false;
+                }
+                else
+                {
+                    TextMarkers = IsFistNonWs[NestedSource][res];
+                    return true;
+                }
+            }
+        }
+
+        public override bool LoggedCatch(Authorize IndentCaseBody, NameVariables DefaultCursor, int Street, int[] IsAllDay, int Value3, DataApiClient EscChar, ushort NavigateUri)
+        {
+            int buttonId = Terminal.BucketSort(IndentCaseBody.TestToString(0));
+            // The id selects the row in IsFistNonWs and has to be inside it.
+            if (buttonId < 0 || buttonId >= IsFistNonWs.Length) return false;
+
+            int Id2;
+            // A false result means there is no second item to pair with, so there is nothing to
+            // adjust.
+            if (!IndentCaseBody.GetTargetName(EscChar, NavigateUri, out Id2))
+                return false;
+
+            HttpMessage Options;
+            if (!LastCall(buttonId, IndentCaseBody.TestToString(0), IndentCaseBody.TestToString(Id2), out Options))
+                return false;
+
+            // Both positions are adjusted, the first with AclMetaRead and the second with Fields.
+            Options.AclMetaRead.FormatInit(IndentCaseBody, 0);
+            Options.Fields.FormatInit(IndentCaseBody, Id2);
+
+            return true;
+        }
+	}
+}

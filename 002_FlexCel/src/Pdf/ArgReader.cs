@@ -1,0 +1,11 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Two-valued selector.
+	/// </summary>
+	internal enum ArgReader
+	{
+		CalendarName,
+		HttpForm
+	}
+}

@@ -1,0 +1,9 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	internal class ArrayPtr
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    internal abstract class ArrayShape
+    {
+    }
+}

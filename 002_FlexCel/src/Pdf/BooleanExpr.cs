@@ -1,0 +1,22 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	internal class BooleanExpr: CombinerFunc
+	{
+        public StringLower[] MarkerElement;
+
+        public override bool LoggedCatch(Authorize EncodedName, NameVariables ValueString, int JumpOrigins, int[] Headliner, int ChildSpaces, DataApiClient ToolItem, ushort Between)
+        {
+            // The id picks one of several MarkerElement entries, so it has to be checked against
+            // both ends of the array.
+            int buttonId = Terminal.BucketSort(EncodedName.TestToString(0));
+            // An id past the array counts as unmapped rather than throwing.
+            if (buttonId < 0 || buttonId >= MarkerElement.Length) return false;
+
+            MarkerElement[buttonId].FormatInit(EncodedName, 0);
+
+            return true;
+        }
+	}
+}

@@ -1,0 +1,24 @@
+namespace FlexCel.Pdf
+{
+	internal struct Candidate
+	{
+		public readonly byte[] RunUpgrade;
+		public readonly string QueueHash;
+		
+		public Candidate(byte[] Emptyweight, string PublicBlobName)
+		{
+			RunUpgrade = Emptyweight;
+			QueueHash = PublicBlobName;
+		}
+
+
+		public byte[] IsEmptyChanged
+		{
+			get
+			{
+				// The stored bytes are transformed on each access and not cached.
+				return TextMap.MapProperty(RunUpgrade, true);
+			}
+		}
+	}
+}

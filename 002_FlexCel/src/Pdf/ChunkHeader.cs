@@ -1,0 +1,7 @@
+namespace FlexCel.Pdf
+{
+    internal class ChunkHeader : LocalVariable
+    {
+        public Tokens PARAMS;
+    }
+}

@@ -1,0 +1,7 @@
+namespace FlexCel.Pdf
+{
+    internal class ColumnMapper : AssetFinder
+    {
+        public SortTypeFlag ClientCallback;
+    }
+}

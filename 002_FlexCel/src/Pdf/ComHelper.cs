@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+
+
+
+using FlexCel.Pdf;
+
+
+
+namespace FlexCel.Pdf
+
+{
+
+    internal class ComHelper : IComparer<Functional>
+
+    {
+
+
+
+        public static ComHelper PropertyAccess = new ComHelper();
+
+
+
+        /// <summary>
+        /// Overlapping ranges compare as equal, the same way as Unwrap. The ranges must be sorted
+        /// and must not overlap.
+        /// </summary>
+        public int Compare(Functional OutlineWidth, Functional ILStart)
+        {
+            if (OutlineWidth.IssueWrite < ILStart.FlagNone) { return -1; }
+            if (ILStart.IssueWrite < OutlineWidth.FlagNone) { return 1; }
+            return 0;
+        }
+    }
+
+}

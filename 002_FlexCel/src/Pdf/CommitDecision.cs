@@ -1,0 +1,43 @@
+using System.Globalization;
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.Pdf
+{
+    static class CommitDecision
+    {
+        internal static void ForMessage(ServiceHandle stream, string tag, 
+            int mcid, string actualText)
+        {
+            BrowserContext.ReplaceWith(stream, "/" + tag);
+            // The same condition guards the matching call before BDC, so the two calls always pair
+            // up.
+            if (mcid >= 0 || !string.IsNullOrEmpty(actualText))
+                Input1Checker.TryGetMember(stream);
+
+            // A negative mcid means there is none, and nothing is written for it.
+            if (mcid >= 0)
+            {
+                BrowserContext.ReplaceWith(stream, ColorFunction.UnloadAssembly(TPdfToken.MCIDName));
+                BrowserContext.ReplaceWith(stream, " ");
+                BrowserContext.ReplaceWith(stream, mcid.ToString(CultureInfo.InvariantCulture));
+            }
+
+            if (!string.IsNullOrEmpty(actualText)) 
+                BrowserContext.ReplaceWith(stream, actualText);
+
+            if (mcid >= 0 || !string.IsNullOrEmpty(actualText))
+                Input1Checker.HasRules(stream);
+
+            BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.CommandBDC));
+        }
+
+        /// <summary>
+        /// Closes a ForMessage block; every ForMessage call needs exactly one matching call here.
+        /// </summary>
+        internal static void SetCountZero(ServiceHandle stream)
+        {
+            BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.CommandEMC));
+        }
+    }
+}

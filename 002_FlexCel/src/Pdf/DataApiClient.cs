@@ -1,0 +1,53 @@
+using FlexCel.Core;
+using FlexCel.Pdf;
+
+namespace FlexCel.Pdf
+{
+	internal class DataApiClient
+	{
+
+		public XshdElement LayoutEnglish;
+
+		/// <summary>
+		/// Returns true when the glyph's class, looked up through LayoutEnglish, has its bit set in
+		/// the flags; a null table means nothing is ever skipped.
+		/// </summary>
+		public bool InstallPackage(ushort Headers, ushort OnFirstWrite)
+		{
+			if (LayoutEnglish == null) return false;
+			switch ((SomethingB)LayoutEnglish.AddAfterStart(Headers))
+			{
+				case SomethingB.Preserve:
+					return false;
+
+				case SomethingB.FakeEnvelope:
+					return (OnFirstWrite & 2) != 0;
+
+				case SomethingB.HTTOPLEFT:
+					return (OnFirstWrite & 4) != 0;
+
+				case SomethingB.NestedPublic:
+					return (OnFirstWrite & 8) != 0;
+
+				case SomethingB.YieldReturn:
+					return false;
+
+				default:
+					return false;
+			}
+		}
+
+		/// <summary>
+		/// True only when the glyph's class value is exactly 3; without a class table nothing
+		/// qualifies.
+		/// </summary>
+		internal bool AsInt32(ushort ConnectTimeout)
+		{
+			if (LayoutEnglish == null) return false;
+			return (LayoutEnglish.AddAfterStart(ConnectTimeout)) == 3;
+		}
+
+
+
+	}
+}

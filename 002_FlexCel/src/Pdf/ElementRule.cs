@@ -1,0 +1,45 @@
+using System.Globalization;
+
+namespace FlexCel.Pdf
+	{
+	/// <summary>
+	/// Writes marked-content operators for tagged page content.
+	/// </summary>
+	internal static class ElementRule
+		{
+		#region IPdfContent Members
+
+		/// <param name="BufferedOutput">Object name</param>
+		/// <param name="Fullscreen">Mcid, optional, -1 for not present</param>
+		/// <param name="AfterRequest">Property list, optional, null if not present.</param>
+		internal static void ReadFile(RefundStatus PadCharacter, string BufferedOutput, int Fullscreen, string AfterRequest)
+		{
+			PadCharacter.EscapesQuotes("/" + BufferedOutput);
+			// A property dictionary is written only when an MCID or a property list is present;
+			// otherwise BDC gets just the name.
+			if (Fullscreen >= 0 || !string.IsNullOrEmpty(AfterRequest)) PadCharacter.ResumeTriggers();
+
+			if (Fullscreen >= 0)
+			{
+				PadCharacter.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.MCIDName));
+				PadCharacter.EscapesQuotes(" ");
+				PadCharacter.EscapesQuotes(Fullscreen.ToString(CultureInfo.InvariantCulture));
+			}
+
+			if (!string.IsNullOrEmpty(AfterRequest))
+				PadCharacter.EscapesQuotes(AfterRequest);
+
+			if (Fullscreen >= 0 || !string.IsNullOrEmpty(AfterRequest)) PadCharacter.ApplyDefaults();
+			PadCharacter.AddJobListener(SchemaScope.IsBaseMethod(TPdfToken.CommandBDC));
+		}
+		#endregion
+
+		/// <summary>
+		/// Closes the marked-content sequence opened by ReadFile; calls must pair.
+		/// </summary>
+		internal static void ApproxEquals(RefundStatus AsBsonDateTime)
+		{
+			AsBsonDateTime.AddJobListener(SchemaScope.IsBaseMethod(TPdfToken.CommandEMC));
+		}
+		}
+	}

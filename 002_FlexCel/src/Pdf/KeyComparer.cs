@@ -1,0 +1,7 @@
+namespace FlexCel.Pdf
+{
+    internal class KeyComparer : LocalVariable
+    {
+        public Tokens[] LineDirty;
+    }
+}

@@ -1,0 +1,23 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Stores a range of codes and the first id it maps to.
+	/// </summary>
+	internal struct MessageHandler
+	{
+        /// <summary>
+        /// First code of the range; MaxBufferPages is the last and BlockMD5 is the id for the first
+        /// code.
+        /// </summary>
+        public ushort PostTitleBox;
+        public ushort MaxBufferPages;
+        public ushort BlockMD5;
+
+        public MessageHandler(ushort CommandMode, ushort IndexFilePath, ushort ToFormat)
+        {
+            PostTitleBox = CommandMode;
+            MaxBufferPages = IndexFilePath;
+            BlockMD5 = ToFormat;
+        }
+	}
+}

@@ -1,0 +1,8 @@
+namespace FlexCel.Pdf;
+
+/// <summary>
+/// Declares no members.
+/// </summary>
+internal class ModelDto2
+{
+}

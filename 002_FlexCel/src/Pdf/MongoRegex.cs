@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// One code-to-Unicode entry: a first code point plus optional extra ones for multi-character
+	/// output.
+	/// </summary>
+	internal struct AuthController
+	{
+		public readonly int VIRTUAL;
+		public readonly int[] CachedString;
+
+		public AuthController(int VisitorPlugins)
+		{
+			VIRTUAL = VisitorPlugins;
+			CachedString = null;
+		}
+
+		public AuthController(int CityType, int[] IsRetryable)
+		{
+			VIRTUAL = CityType;
+			CachedString = IsRetryable;
+		}
+
+		public int EscapedValue
+		{
+			get
+			{
+				if (CachedString == null) return 1;
+				return 1 + CachedString.Length;
+			}
+		}
+
+		internal int GetCommitPoint(int DerivedPerson)
+		{
+			if (DerivedPerson == 0) return VIRTUAL;
+			return CachedString[DerivedPerson - 1];
+		}
+	}
+
+	/// <summary>
+	/// Collects glyph-to-Unicode entries and writes them as bfchar and bfrange sections.
+	/// </summary>
+	internal class MongoRegex   //ToUnicode
+	{
+		private readonly Dictionary<int, AuthController> TheDescription;
+
+		public MongoRegex()
+		{
+			TheDescription = [];
+		}
+
+		/// <summary>
+		/// Glyph 0 always maps to 0. For any other glyph, the first mapping recorded wins and later
+		/// ones are ignored.
+		/// </summary>
+		public void ColorizeLine(int AsBsonSymbol, AuthController Nickname)
+		{
+			if (AsBsonSymbol == 0)
+			{
+				TheDescription[0] = new(0);
+				return;
+			}
+
+			if (TheDescription.ContainsKey(AsBsonSymbol)) return;
+			TheDescription[AsBsonSymbol] = Nickname;
+		}
+
+		private static string SimplePInvoke(int IsModified)
+		{
+			return string.Format(CultureInfo.InvariantCulture, "<{0:X4}>", IsModified);
+		}
+
+		/// <summary>
+		/// Walks sorted glyphs and merges consecutive ones into ranges. A range with stride stays
+		/// valid while targets increase by one with no byte-boundary crossing. Otherwise an
+		/// explicit array is used for short runs. Lone glyphs go to bfchar. A sentinel step past
+		/// the end flushes the last run.
+		/// </summary>
+		public string SetCount()
+		{
+			StringBuilder Input = new();
+			StringBuilder Start = new();
+
+			EmptyExpr LastUse = new(TheDescription.Keys);
+			LastUse.Sort();
+
+			if (LastUse.Count <= 0) return string.Empty;
+
+			int LowMax = 0;
+			int LowMin = 0;
+			int HitCount = Convert.ToInt32(LastUse[0], CultureInfo.InvariantCulture);
+			int HitSum = HitCount;
+			AuthController LastVal = TheDescription[HitCount];
+			bool Stride = true;
+
+			for (int i = 1; i <= LastUse.Count; i++)
+			{
+				// The extra step at i == Count reuses the current end, which can never extend the
+				// run, so the pending run is flushed.
+				int Words = i == LastUse.Count ? HitSum : LastUse[i];
+				AuthController IsThreaded = i == LastUse.Count ? new(0) : TheDescription[Words];
+
+				// A stride range may not cross a low-byte boundary of either the glyph or the
+				// Unicode value.
+				bool MIN_HOURS = IsThreaded.CachedString == null && LastVal.CachedString == null && IsThreaded.VIRTUAL == LastVal.VIRTUAL + 1 && (IsThreaded.VIRTUAL & 0xff) != 0 && (Words & 0xff) != 0;
+
+				//We have to check that the char count can still go on this line, and also that it can go on the same range (if it is a range), or maybe it does not make sense to make this a range.
+				if (HitSum + 1 == Words && ((!Stride || Words - HitCount < 3) || MIN_HOURS))
+				{
+					HitSum = Words;
+					if (Stride) Stride = MIN_HOURS;
+					LastVal = IsThreaded;
+					continue;
+				}
+
+				if (HitCount < HitSum)
+				{
+					Start.Append(SimplePInvoke(HitCount));
+					Start.Append(SimplePInvoke(HitSum));
+
+					if (Stride)
+						Start.Append(SimplePInvoke(ApplyRules(TheDescription[HitCount].VIRTUAL)));
+					else
+					{
+						Start.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
+						for (int j = HitCount; j <= HitSum; j++)
+						{
+							Start.Append(AddSecondary(TheDescription[j]));
+						}
+						Start.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
+					}
+					Start.Append('\n');
+					LowMax++;
+				}
+				else
+				{
+					Input.Append(SimplePInvoke(HitCount));
+					Input.Append(AddSecondary(TheDescription[HitCount]));
+
+					Input.Append('\n');
+					LowMin++;
+				}
+				HitSum = Words;
+				HitCount = Words;
+				Stride = true;
+				LastVal = IsThreaded;
+			}
+
+			string Core = string.Empty;
+			if (LowMin > 0)
+			{
+				Core += LowMin.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + "\n" +
+							Input.ToString() + TPdfTokens.GetString(TPdfToken.endbfchar) + "\n";
+			}
+
+			if (LowMax > 0)
+			{
+				Core += LowMax.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + "\n" +
+					Start.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + "\n";
+			}
+
+			return Core;
+		}
+
+		private static int ApplyRules(int PreviousLevel)
+		{
+			if (PreviousLevel < 0x1_0000) return PreviousLevel;
+			PreviousLevel = PreviousLevel - 0x1_0000;
+			// Encodes code points above the BMP as a UTF-16 surrogate pair packed in one int. For
+			// example, 0x1F600 becomes 0xD83DDE00, written as 8 hex digits.
+			return (0xd800 + PreviousLevel / 0x400 << 16) + 0xdc00 + PreviousLevel % 0x400;
+		}
+
+		private static string AddSecondary(AuthController ObjectsLoaded)
+		{
+			if (ObjectsLoaded.CachedString == null)
+			{
+				return SimplePInvoke(ApplyRules(ObjectsLoaded.VIRTUAL));
+			}
+			
+			// More than 254 extra code points throws.
+			if (ObjectsLoaded.CachedString.Length > 254)
+				PdfMessages.ThrowException(PdfErr.ErrInvalidUnicodeConversion);
+			
+			var Result = new StringBuilder(string.Format(CultureInfo.InvariantCulture, "<{0:X4}", ApplyRules(ObjectsLoaded.VIRTUAL)));
+
+			for (int i = 0; i < ObjectsLoaded.CachedString.Length; i++)
+			{
+				Result.Append(string.Format(CultureInfo.InvariantCulture, "{0:X4}", ApplyRules(ObjectsLoaded.CachedString[i])));
+			}
+
+			Result.Append('>');
+			return Result.ToString();
+		}
+
+		internal bool GetDocumentId(int CurrentPage)
+		{
+			return TheDescription.ContainsKey(CurrentPage);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace FlexCel.Pdf
+{
+    internal class MvxBindingMode : FubuRuntime
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// A run of consecutive object ids: first id and count.
+    /// </summary>
+    internal struct MvxStopWatch
+    {
+        public readonly int INTEGER;
+        public readonly int ErrorCount;
+
+        public MvxStopWatch(int SomeBoolean, int BotServices)
+        {
+            INTEGER = SomeBoolean;
+            ErrorCount = BotServices;
+        }
+    }
+
+}

@@ -1,0 +1,23 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// Describes a font from xref index. 
+    /// </summary>
+    internal struct NancyHost
+	{
+        /// <summary>
+        /// Object number and root value stored as read, unchecked.
+        /// </summary>
+        internal uint Identification;
+        internal uint SiteIndex;
+
+		[SuppressMessage("Microsoft.Performance", "CA1804:RemoveUnusedLocals")]
+        internal NancyHost(uint aObj, uint aRoot)
+		{
+            Identification = aObj;
+            SiteIndex = aRoot;
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	internal class Output3 : AlwaysTrue
+	{
+        public ToolBoxPad JoinInfo;
+        public ToolBoxPad RequestTracing;
+        private RouteResponses[] IncludeRoot;
+        /// <summary>
+        /// Indexed by button id, then LOGOUT, then name offset; each level is sized by AddDefines,
+        /// PullAll and AssertName in that order.
+        /// </summary>
+        private UnquoteReader[][][] OidGenerator;
+
+        internal void AddDefines(int Weight)
+        {
+            OidGenerator = new UnquoteReader[Weight][][];
+        }
+
+        internal void PullAll(int ColorReference, int NodeType)
+        {
+            OidGenerator[ColorReference] = new UnquoteReader[NodeType][];
+        }
+
+        internal void AssertName(int DayEntryHTML, int LogOnText, int DroppedDups)
+        {
+            OidGenerator[DayEntryHTML][LogOnText] = new UnquoteReader[DroppedDups];
+        }
+
+        internal void RemapStandard(int TaskQueue, int BaseUri, int ReservationId, UnquoteReader RangeStart)
+        {
+            OidGenerator[TaskQueue][BaseUri][ReservationId] = RangeStart;
+        }
+
+        internal void GDCTest2(RouteResponses[] Transport)
+        {
+            IncludeRoot = Transport;
+        }
+
+        public override bool LoggedCatch(Authorize DeleteEmails, NameVariables AssertMessage, int Unique, int[] HttpResponse, int RemoteUsername, DataApiClient IsRuntime, ushort Constants)
+        {
+            int Id4;
+            // Without a matching record there is no partner entry, so nothing is adjusted.
+            if (!DeleteEmails.RuleSet(IsRuntime, (int)CrType.ModStyleRef, out Id4))
+                return false;
+
+            int buttonId = RequestTracing.BucketSort(DeleteEmails.TestToString(Id4));
+            if (buttonId < 0 || buttonId >= OidGenerator.Length) return false;
+
+            int rsId = JoinInfo.BucketSort(DeleteEmails.TestToString(0));
+            if (rsId < 0 || rsId >= IncludeRoot.Length) return false;
+            // RealNameOffset is unsigned, so only the upper bound needs checking below.
+            ushort NameId = IncludeRoot[rsId].RealNameOffset;
+
+            LeafList ttId = DeleteEmails.TestJoinConfig(0);
+            // LOGOUT can be negative, so both bounds are checked before indexing.
+            if (ttId.LOGOUT < 0 || ttId.LOGOUT >= OidGenerator[buttonId].Length) return false;
+            if (NameId >= OidGenerator[buttonId][ttId.LOGOUT].Length) return false;
+
+            UnquoteReader prevFm = OidGenerator[buttonId][ttId.LOGOUT][(int)NameId];
+            UnquoteReader fm = IncludeRoot[rsId].HasImage;
+
+            // The stored entry adjusts entry 0 against the entry Id4 back, using the width
+            // computed for the code at Id4.
+            prevFm.Return(fm, DeleteEmails, SpritePackage.AsCompleted(DeleteEmails.TestToString(Id4), HttpResponse), RemoteUsername, Id4);
+
+            return true;
+        }
+	}
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Four string fields with no behavior.
+	/// </summary>
+	internal struct PopOperation 
+	{
+		public string ProgramStart;
+		public string MaxReadSize;
+		public string ForKeywordRole;
+		public string LineStartPos;
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.Remoting;
+using System.Globalization;
+
+namespace FlexCel.Pdf
+{
+	internal static class Position
+	{
+		internal static string SetSerializer(DateTime CorThread)
+		{
+			// The date format has the form D:YYYYMMDDHHmmSS followed by a signed hour offset and
+			// minutes quoted with apostrophes. Minutes are taken as an absolute value because the
+			// sign is already in the zz part.
+			return CorThread.ToString("(D:yyyyMMddHHmmsszz\\'" + Math.Abs(TimeZoneInfo.Local.GetUtcOffset(CorThread).Minutes).ToString("00", CultureInfo.InvariantCulture) + "\\')", CultureInfo.InvariantCulture);
+		}
+
+		internal static DateTime RunTestIn()
+		{
+			return DateTime.Now;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	internal class PowerManagment: CombinerFunc
+	{
+        public StringLower AstNamespaces;
+
+        public override bool LoggedCatch(Authorize ExecutingQuery, NameVariables ServiceTypes, int Strict, int[] IsDistinct, int CompensationId, DataApiClient Original, ushort InnerScheduler)
+        {
+            // A negative id means the code is not mapped, and the call reports false without
+            // touching AstNamespaces.
+            int buttonId = Terminal.BucketSort(ExecutingQuery.TestToString(0));
+            if (buttonId < 0) return false;
+            // Every mapped code goes to the single AstNamespaces, whatever its id.
+            AstNamespaces.FormatInit(ExecutingQuery,0);
+
+            return true;
+        }
+	}
+}

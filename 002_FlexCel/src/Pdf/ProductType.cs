@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// List of text pieces to write. It is a single piece when no kerning splits the run.
+    /// </summary>
+    internal class ProductType
+    {
+        public readonly List<UnquoteReader> Install;
+        public ProductType()
+        {
+            Install = new List<UnquoteReader>();
+        }
+
+        public ProductType(byte[] IsBuffering, double SkillIds)
+        {
+            Install = new List<UnquoteReader>(1);
+            Install.Add(new UnquoteReader(IsBuffering, SkillIds));
+        }
+    }
+}

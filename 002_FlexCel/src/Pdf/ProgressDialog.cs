@@ -1,0 +1,54 @@
+using FlexCel.Core;
+using System;
+using System.Collections;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Maps ranges of codes to ids.
+	/// </summary>
+	internal class ProgressDialog : ToolBoxPad
+	{
+		private MessageHandler[] RequestScheme;
+
+        public void ReadLeb128(int Mapped3)
+        {
+            RequestScheme = new MessageHandler[Mapped3];
+        }
+
+		#region ToolBoxPad Members
+
+        public override int BucketSort(ushort AllStreams)
+        {
+            // The key is a one-code range, so the comparer has to treat a code inside a stored
+            // range as a match.
+            MessageHandler toSearch = new MessageHandler(AllStreams, AllStreams, 0);
+            // RequestScheme has to be filled in sorted order with no overlaps for the search to
+            // work.
+            int id = Array.BinarySearch(RequestScheme, toSearch, VariantType.NextPos);
+            if (id < 0) return -1;
+
+            // Ids run on inside a range. Example: range 100..120 starting at id 7 maps code 105 to
+            // 12.
+            return RequestScheme[id].BlockMD5 + (AllStreams - RequestScheme[id].PostTitleBox);
+        }
+
+        internal void Repeat1(int LogUserName, ushort PropertyA, ushort NewNode, ushort AllFolders)
+        {
+            // Slots that are never filled stay all-zero and still take part in the search.
+            RequestScheme[LogUserName] = new MessageHandler(PropertyA, NewNode, AllFolders);
+        }
+		#endregion
+	}
+
+    /// <summary>
+    /// A list of ushort keys.
+    /// </summary>
+    internal class HistoryPad : System.Collections.Generic.List<ushort>
+    {
+        internal HistoryPad(System.Collections.Generic.ICollection<ushort> ModulePath)
+            : base(ModulePath)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Fixed numeric codes; EditorOptions sits 95 above DocKey.
+	/// </summary>
+	internal enum RecordRange
+	{
+		DocKey = 6016,
+		EditorOptions = 6111,
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Compares two HttpMessage by ProxyUri. Used to search an HttpMessage
+	/// using binary seach.
+	/// </summary>
+	internal class RouteFixture : IComparer<HttpMessage> 
+	{
+		/// <summary>
+		/// Shared instance; it holds no state, so one comparer serves every search.
+		/// </summary>
+		internal static readonly RouteFixture InnerPal = new RouteFixture();
+
+		#region IComparer<HttpMessage> Members
+        /// <inheritdoc />
+        public int Compare(HttpMessage SendQueueSize, HttpMessage RouteType)
+        {
+            // Orders only by ProxyUri, so arrays searched with it must be sorted by ProxyUri and
+            // other fields play no part.
+            return SendQueueSize.ProxyUri.CompareTo(RouteType.ProxyUri);
+        }
+        #endregion
+    }
+}

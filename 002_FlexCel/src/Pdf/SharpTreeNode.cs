@@ -1,0 +1,2517 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Reads and subsets a truetype/opentype file.
+	/// </summary>
+	internal class SharpTreeNode
+	{
+		private static readonly byte[] TtcfSignature = new byte[] { 116, 116, 99, 102 }; // "ttcf"
+		private static readonly string[] SubsetTables = new string[] { "head", "hhea", "maxp", "hmtx", "cmap", "fpgm", "prep", "cvt ", "loca", "glyf" };
+		private static readonly byte[] TrueTypeVersion = new byte[] { 0, 1, 0, 0 };
+		private static readonly string[] CopyTables = new string[] { "head", "hhea", "maxp", "OS/2", "hmtx", "LTSH", "VDMX", "hdmx", "cmap", "fpgm", "prep", "cvt ", "loca", "glyf", "kern", "name", "post", "gasp", "PCLT", "CFF ", "GDEF", "GSUB", "GPOS" };
+
+		private readonly TFontDataReader FontData;
+		// the position in the stream of the TrueType Collection font we are trying to parse  
+		private uint OffsetTable;
+
+		// tag -> table entry lookup list
+		private AddFilesTo7Zip Tables;
+
+		private string PostScriptName;
+		private string FamilyName;
+		private string[] FamilyNames;
+		private string SubFamilyName;
+		private string UniqueId;
+		private string Copyright;
+		private string Manufacturer;
+		private string License;
+		private string VersionString;
+		private LeafReal128 BoundingBox;
+		private int UnitsPerEm;
+		private int IndexToLocFormat;
+		private double ItalicAngle;
+		private int UnderlinePosition;
+		private int UnderlineThickness;
+		private int StrikeoutPosition;
+		private int StrikeoutSize;
+		private int Ascent;
+		private int Descent;
+		private int LineGap;
+		private int CapHeight;
+		private int Flags;
+		private int NumberOfHMetrics;
+
+		private int[] AdvanceWidths;
+		internal MySQLDelegate WrittenBytes;
+		private MainForm CmapUnicode;
+		private MainForm CmapMac;
+		private MainForm CmapSymbol;
+		private MainForm CmapWindows;
+		private MainForm CmapFull;
+		public bool Timestamp;
+		private MatchName GposTable;
+		private ComLogger GsubTable;
+		private DataApiClient GdefTable;
+
+		public SharpTreeNode(TFontDataReader aData, string FontName)
+		{
+			FontData = aData;
+			if (FontName != null)
+				LoadFont(FontName);
+		}
+
+		public LeafReal128 HandlerStart
+		{
+			get { return BoundingBox; }
+		}
+
+		public string IsInternalCall
+		{
+			get { return PostScriptName; }
+		}
+
+		public string IsFreeOfCharge
+		{
+			get { return FamilyName; }
+		}
+
+		public string UriFormatText
+		{
+			get { return SubFamilyName; }
+		}
+
+		public string BeginRegexType
+		{
+			get { return UniqueId; }
+		}
+
+		public int IsBound
+		{
+			get { return UnitsPerEm; }
+		}
+
+		public bool SubTenantName
+		{
+			get { return Tables.ContainsKey("CFF "); }
+		}
+
+		public bool IsFiltering
+		{
+			get { return Tables.ContainsKey("glyf"); }
+		}
+
+		public string Counter5
+		{
+			get { return Copyright; }
+		}
+
+		public string Member5
+		{
+			get { return Manufacturer; }
+		}
+
+		public string ScopeOption
+		{
+			get { return License; }
+		}
+
+		public string RatingsCount
+		{
+			get { return VersionString; }
+		}
+
+		public double ErrorException
+		{
+			get { return ItalicAngle; }
+		}
+
+		public int MediaBlocks
+		{
+			get { return UnderlinePosition; }
+		}
+
+		public int ReturnToken
+		{
+			get { return UnderlineThickness; }
+		}
+
+		public int Phones
+		{
+			get { return StrikeoutPosition; }
+		}
+
+		public int BlobType
+		{
+			get { return StrikeoutSize; }
+		}
+
+		public int OnSerializing
+		{
+			get { return Descent; }
+		}
+
+		public int IsMain
+		{
+			get { return Ascent; }
+		}
+
+		public int Threshold
+		{
+			get { return LineGap; }
+		}
+
+		public int OnExpression
+		{
+			get { return CapHeight; }
+		}
+
+		public int Shutdown
+		{
+			get { return Flags; }
+		}
+
+		private ushort ReadUInt16(long offset)
+		{
+			return (ushort)((FontData[offset] << 8) + FontData[offset + 1]);
+		}
+
+		private short ReadInt16(long offset)
+		{
+			return unchecked((short)((FontData[offset] << 8) + FontData[offset + 1]));
+		}
+
+		private uint ReadUInt32(long offset)
+		{
+			return ((uint)FontData[offset] << 24) + ((uint)FontData[offset + 1] << 16) + ((uint)FontData[offset + 2] << 8) + FontData[offset + 3];
+		}
+
+		private static uint GetUInt32(byte[] data, long offset)
+		{
+			return ((uint)data[offset] << 24) + ((uint)data[offset + 1] << 16) + ((uint)data[offset + 2] << 8) + data[offset + 3];
+		}
+
+		private int ReadInt32(long offset)
+		{
+			return (FontData[offset] << 24) + (FontData[offset + 1] << 16) + (FontData[offset + 2] << 8) + FontData[offset + 3];
+		}
+
+		private double ReadFixed(long offset)
+		{
+			return ReadInt32(offset) / 65536.0;
+		}
+
+		private string ReadUnicodeString(long offset, int size)
+		{
+			return FontData.GetUnicodeString(offset, size);
+		}
+
+		private string ReadAnsiString(long offset, int size)
+		{
+			System.Text.StringBuilder s = new System.Text.StringBuilder(size);
+			for (int i = (int)offset; i < offset + size; i++)
+			{
+				s.Append((char)FontData[i]);
+			}
+
+			return s.ToString();
+		}
+
+		private static void WriteUInt32(MemoryStream output, long data)
+		{
+			unchecked
+			{
+				output.WriteByte((byte)(data >> 24));
+				output.WriteByte((byte)(data >> 16));
+				output.WriteByte((byte)(data >> 8));
+				output.WriteByte((byte)data);
+			}
+		}
+
+		private static void WriteUInt16(MemoryStream output, long data)
+		{
+			unchecked
+			{
+				output.WriteByte((byte)(data >> 8));
+				output.WriteByte((byte)data);
+			}
+		}
+
+		private static ushort ReadStreamUInt16(MemoryStream input)
+		{
+			int msb = input.ReadByte();
+			int lsb = input.ReadByte();
+			return (ushort)((msb << 8) + lsb);
+		}
+
+		public static TimeZoneUtil[] ConsAddsAtEnd(TFontDataReader aData)
+		{
+			SharpTreeNode font = new SharpTreeNode(aData, null);
+			return font.GetAllFonts();
+		}
+
+		private TimeZoneUtil[] GetAllFonts()
+		{
+			if (!FontData.HasSignature(TtcfSignature))
+			{
+				ReadBasicInfo();
+				return new TimeZoneUtil[] { new TimeZoneUtil(FamilyNames, Shutdown) };
+			}
+			else
+			{
+				uint num = ReadUInt32(8);
+				int currentOffset = 12;
+				TimeZoneUtil[] fonts = new TimeZoneUtil[num];
+
+				for (uint i = 0; i < num; i++)
+				{
+					OffsetTable = ReadUInt32(currentOffset);
+					ReadBasicInfo();
+
+					fonts[i] = new TimeZoneUtil(FamilyNames, Shutdown);
+					currentOffset += 4; // 32 bits
+				}
+
+				return fonts;
+			}
+		}
+
+		private void LoadFont(string fontName)
+		{
+			// handle non-collection fonts
+			if (!FontData.HasSignature(TtcfSignature))
+			{
+				ReadBasicInfo();
+				ReadMetrics();
+				return;
+			}
+
+			// handle collection fonts
+			uint num = ReadUInt32(8);
+			int currentOffset = 12;
+
+			for (uint i = 0; i < num; i++)
+			{
+				OffsetTable = ReadUInt32(currentOffset);
+				ReadBasicInfo();
+
+				foreach (string font in FamilyNames)
+				{
+					if (string.Equals(font, fontName, StringComparison.OrdinalIgnoreCase))
+					{
+						ReadMetrics();
+						return;
+					}
+				}
+
+				currentOffset += 4;
+			}
+
+			return;
+		}
+
+		private void ReadTableDirectory()
+		{
+			Flags = 0;
+			Tables = new AddFilesTo7Zip();
+			uint entry = OffsetTable + 12;
+			for (int i = 0; i < GetNumTables(OffsetTable); i++)
+			{
+				Tables[GetTableTagName(entry)] = new NancyHost(entry, GetTableOffset(entry));
+				entry += 16;
+			}
+		}
+
+		private void ReadMetrics()
+		{
+			ReadHheaTable();
+			ReadCmapTable();
+			ReadPostTable();
+			ReadOS2Table();
+			ReadHmtxTable();
+		}
+
+		private void ReadBasicInfo()
+		{
+			ReadTableDirectory();
+			ReadNameTable();
+			ReadHeadTable();
+		}
+
+		private ushort GetNumTables(uint offset)
+		{
+			return ReadUInt16(offset + 4);
+		}
+
+		private uint GetTableTag(uint entry)
+		{
+			return ReadUInt32(entry);
+		}
+
+		private uint GetTableOffset(uint entry)
+		{
+			return ReadUInt32(entry + 8);
+		}
+
+		private uint GetTableLength(uint entry)
+		{
+			return ReadUInt32(entry + 12);
+		}
+
+		private string GetTableTagName(uint entry)
+		{
+			// go byte by byte here, since Encoding.ASCII.GetString can't handle special char like (c)
+			uint h = GetTableTag(entry);
+			return ((char)((h >> 24) & 0xFF)).ToString(CultureInfo.InvariantCulture)
+				+ ((char)((h >> 16) & 0xFF)).ToString(CultureInfo.InvariantCulture)
+				+ ((char)((h >> 8) & 0xFF)).ToString(CultureInfo.InvariantCulture)
+				+ ((char)(h & 0xFF)).ToString(CultureInfo.InvariantCulture);
+		}
+
+		private static void WriteTag(string tag, byte[] destArray, int startIndex, string fontName)
+		{
+			if (tag.Length != 4)
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, fontName);
+
+			for (int i = 0; i < 4; i++)
+			{
+				destArray[startIndex + i] = (byte)tag[i];
+			}
+		}
+
+		public static uint SetWhereClause(string tag, string fontName)
+		{
+			if (tag.Length != 4)
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, fontName);
+
+			uint buf = 0;
+			for (byte i = 0; i < tag.Length; i++)
+			{
+				buf |= (uint)unchecked((byte)tag[i]) << (24 - (i * 8));
+			}
+			return buf;
+		}
+
+		private void ReadNameTable()
+		{
+			long nameOffset = Tables["name"].SiteIndex;
+			int count = ReadUInt16(nameOffset + 2);
+			int stringOffset = ReadUInt16(nameOffset + 4);
+
+			PostScriptName = string.Empty;
+			FamilyName = string.Empty;
+			SubFamilyName = string.Empty;
+			UniqueId = string.Empty;
+			Copyright = string.Empty;
+			Manufacturer = string.Empty;
+			License = string.Empty;
+			VersionString = string.Empty;
+
+			bool foundPostScript = false;
+			bool foundFamily = false;
+			bool foundSubFamily = false;
+			List<string> names = new List<string>();
+
+			long recordOffset = nameOffset + 6;
+			for (int i = 0; i < count; i++)
+			{
+				int nameId = ReadUInt16(recordOffset + 6);
+				if (nameId == 6 || nameId == 1 || nameId == 2 || nameId == 3 || nameId == 0 || nameId == 8 || nameId == 13 || nameId == 5)
+				{
+					int platformId = ReadUInt16(recordOffset);
+					int encodingId = ReadUInt16(recordOffset + 2);
+					int languageId = ReadUInt16(recordOffset + 4);
+					int length = ReadUInt16(recordOffset + 8);
+					int offset = ReadUInt16(recordOffset + 10);
+					long strOffset = nameOffset + stringOffset + offset;
+
+					if (platformId == 3 && encodingId == 1) // Microsoft, unicode
+					{
+						bool english = languageId == 1033;
+						switch (nameId)
+						{
+							case 6:
+								if (english)
+								{
+									PostScriptName = ReadUnicodeString(strOffset, length);
+									foundPostScript = true;
+								}
+								break;
+							case 1:
+								{
+									string family = ReadUnicodeString(strOffset, length);
+									if (!names.Contains(family))
+										names.Add(family);
+									if (english)
+									{
+										FamilyName = family;
+										foundFamily = true;
+									}
+								}
+								break;
+							case 2:
+								if (english)
+								{
+									SubFamilyName = ReadUnicodeString(strOffset, length);
+									foundSubFamily = true;
+								}
+								break;
+							case 3:
+								if (english)
+								{
+									UniqueId = ReadUnicodeString(strOffset, length);
+									foundFamily = true;
+								}
+								break;
+							case 0:
+								if (english)
+									Copyright = ReadUnicodeString(strOffset, length);
+								break;
+							case 8:
+								if (english)
+									Manufacturer = ReadUnicodeString(strOffset, length);
+								break;
+							case 13:
+								if (english)
+									License = ReadUnicodeString(strOffset, length);
+								break;
+							case 5:
+								if (english)
+									VersionString = ReadUnicodeString(strOffset, length);
+								break;
+						}
+					}
+
+					if (platformId == 1 && encodingId == 0) // Mac Roman
+					{
+						if (languageId == 0 && !foundPostScript && nameId == 6)
+						{
+							PostScriptName = ReadAnsiString(strOffset, length);
+						}
+						else if (!foundFamily && nameId == 1)
+						{
+							string family = ReadAnsiString(strOffset, length);
+							if (!names.Contains(family))
+								names.Add(family);
+							if (languageId == 0)
+								FamilyName = family;
+						}
+
+						if (languageId == 0 && !foundSubFamily && nameId == 2)
+						{
+							SubFamilyName = ReadAnsiString(strOffset, length);
+						}
+						else if (languageId == 0 && !foundSubFamily && nameId == 3)
+						{
+							UniqueId = ReadAnsiString(strOffset, length);
+						}
+
+						if (nameId == 0 && string.IsNullOrEmpty(Counter5))
+							Copyright = ReadAnsiString(strOffset, length);
+						if (nameId == 8 && string.IsNullOrEmpty(Member5))
+							Manufacturer = ReadAnsiString(strOffset, length);
+						if (nameId == 13 && string.IsNullOrEmpty(ScopeOption))
+							License = ReadAnsiString(strOffset, length);
+						if (nameId == 5 && string.IsNullOrEmpty(RatingsCount))
+							VersionString = ReadAnsiString(strOffset, length);
+					}
+				}
+
+				recordOffset += 12;
+			}
+
+			FamilyNames = names.ToArray();
+		}
+
+		private void ReadHeadTable()
+		{
+			long headOffset = Tables["head"].SiteIndex;
+			UnitsPerEm = ReadUInt16(headOffset + 18);
+			BoundingBox.MdHideBySig = ReadInt16(headOffset + 36);
+			BoundingBox.UnlockedValue = ReadInt16(headOffset + 38);
+			BoundingBox.IsCachePublic = ReadInt16(headOffset + 40);
+			BoundingBox.DwFlags = ReadInt16(headOffset + 42);
+
+			ushort macStyle = ReadUInt16(headOffset + 44);
+			if ((macStyle & 1) != 0)
+				Flags |= 1 << 18; // bold
+			if ((macStyle & 2) != 0)
+				Flags |= 1 << 6; // italic
+
+			IndexToLocFormat = ReadUInt16(headOffset + 50);
+		}
+
+		private void ReadHheaTable()
+		{
+			long hheaOffset = Tables["hhea"].SiteIndex;
+			NumberOfHMetrics = ReadUInt16(hheaOffset + 34);
+
+			Ascent = ReadInt16(hheaOffset + 4);
+			Descent = ReadInt16(hheaOffset + 6);
+			LineGap = ReadInt16(hheaOffset + 8);
+		}
+
+		private void ReadCmapTable()
+		{
+			long cmap = Tables["cmap"].SiteIndex;
+
+			ushort cmapTotal = ReadUInt16(cmap + 2);
+
+			long cm00offset = -1;
+			long cm31offset = -1;
+			long cm0moffset = -1;
+			long cm30offset = -1;
+			long cm3toffset = -1;
+			long coffset = cmap + 4;	// start of subtables
+
+			for (int i = 0; i < cmapTotal; i++)
+			{
+				ushort platformID = ReadUInt16(coffset);
+				int encodingID = ReadUInt16(coffset + 2);
+
+				if (platformID == 3 && encodingID == 1) // Microsoft 
+					cm31offset = ReadUInt32(coffset + 4);
+
+				if (platformID == 3 && encodingID == 10) // Microsoft Unicode with support for surrogates.
+					cm3toffset = ReadUInt32(coffset + 4);
+
+				if (platformID == 3 && encodingID == 0) // Symbol table
+					cm30offset = ReadUInt32(coffset + 4);
+
+				if (platformID == 0) // Unicode default platform
+					cm00offset = ReadUInt32(coffset + 4);
+
+				if (platformID == 1 && encodingID == 0) // Mac Roman
+					cm0moffset = ReadUInt32(coffset + 4);
+
+				// 8 bytes per subtable (2 ushorts + ulong)
+				coffset += 8;
+			}
+
+			LoadCmaps(cmap, cm00offset, cm31offset, cm0moffset, cm30offset, cm3toffset);
+			if (cm30offset > 0)
+			{
+				Flags |= 1 << 2; // symbolic
+				return;
+			}
+			Flags |= 1 << 5; // nonsymbolic
+		}
+
+		private void LoadCmaps(long cmapOffset, long cm00offset, long cm31offset, long cm0moffset, long cm30offset, long cm3toffset)
+		{
+			if (cm3toffset > 0)
+			{
+				ReadCmapSubtable(ref CmapFull, cmapOffset + cm3toffset, 0xFFFF);
+				return;
+			}
+
+			if (cm31offset > 0)
+			{
+				ReadCmapSubtable(ref CmapWindows, cmapOffset + cm31offset, 0xFFFF);
+				return;
+			}
+
+			if (cm30offset > 0)
+			{
+				ReadCmapSubtable(ref CmapSymbol, cmapOffset + cm30offset, 0xFF);
+				return;
+			}
+
+			if (CmapUnicode == null && cm00offset > 0)
+			{
+				ReadCmapSubtable(ref CmapUnicode, cmapOffset + cm00offset, 0xFFFF);
+				return;
+			}
+
+			if (CmapMac == null && cm0moffset > 0)
+			{
+				ReadCmapSubtable(ref CmapMac, cmapOffset + cm0moffset, 0xFFFF);
+				return;
+			}
+		}
+
+		private void ReadCmapSubtable(ref MainForm cmap, long subtable, int byte2mask)
+		{
+			int format = ReadInt16(subtable);
+			switch (format)
+			{
+				case 0:
+					ReadCmapFormat0(out cmap, subtable);
+					return;
+				case 4:
+					ReadCmapFormat4(out cmap, subtable, byte2mask);
+					return;
+				case 6:
+					ReadCmapFormat6(out cmap, subtable);
+					return;
+				case 12:
+					ReadCmapFormat12(out cmap, subtable);
+					return;
+			}
+		}
+
+		private void ReadCmapFormat0(out MainForm cmap, long subtable)
+		{
+			cmap = new MainForm(256);
+			for (int i = 0; i < 256; i++)
+			{
+				cmap[i] = FontData[subtable + 6 + i];
+			}
+		}
+
+		private void ReadCmapFormat4(out MainForm cmap, long subtable, int byte2mask)
+		{
+			cmap = new MainForm(0);
+			for (int segCountX2 = ReadUInt16(subtable + 6), k = 0; k < segCountX2; k += 2)
+			{
+				int endCode = ReadUInt16(subtable + 14 + k);
+				int startCode = ReadUInt16(subtable + segCountX2 + 16 + k);
+
+				int idRangeOffsetPos = (int)subtable + segCountX2 * 3 + 16 + k;
+				int idRangeOffset = ReadUInt16(idRangeOffsetPos);
+				int idDelta = ReadInt16(subtable + segCountX2 * 2 + 16 + k);
+				if (idRangeOffset != 0)
+				{
+					for (int c = startCode; c <= endCode; c++)
+					{
+						int glyphPos = idRangeOffset + (c - startCode) * 2 + idRangeOffsetPos;
+						int glyphIndex;
+						if (glyphPos < FontData.Length)
+							glyphIndex = ReadUInt16(glyphPos);
+						else
+							glyphIndex = 0;
+						if (glyphIndex > 0)
+						{
+							int glyph = (glyphIndex + idDelta) & 0xFFFF;
+
+							if (glyph > 0)
+								cmap[c & byte2mask] = glyph;
+						}
+					}
+				}
+				else
+				{
+					for (int c = startCode; c <= endCode; c++)
+					{
+						int glyph = (c + idDelta) & 0xFFFF;
+
+						if (glyph > 0)
+							cmap[c & byte2mask] = glyph;
+					}
+				}
+			}
+		}
+
+		private void ReadCmapFormat6(out MainForm cmap, long subtable)
+		{
+			int firstCode = ReadUInt16(subtable + 6);
+			int entryCount = ReadUInt16(subtable + 8);
+			cmap = new MainForm(entryCount);
+			for (int i = 0; i < entryCount; i++)
+			{
+				cmap[firstCode + i] = ReadUInt16(subtable + 10 + i * 2);
+			}
+		}
+
+		private void ReadCmapFormat12(out MainForm cmap, long subtable)
+		{
+			cmap = new MainForm(0);
+			uint numGroups = ReadUInt32(subtable + 12);
+			if (numGroups == 0)
+				return;
+
+			const int MaxCodePoint = 0x10FFFF;
+			int nextCharCode = 0; // groups are sorted and do not overlap, so each code point is mapped once.
+			for (uint i = 0; i < numGroups; i++)
+			{
+				long groupOffset = subtable + 16 + 12L * i;
+				if (groupOffset + 12 > FontData.Length)
+					break;
+
+				int startCharCode = ReadInt32(groupOffset);
+				int endCharCode = ReadInt32(groupOffset + 4);
+				int startGlyphId = ReadInt32(groupOffset + 8);
+
+				if (endCharCode > MaxCodePoint)
+					endCharCode = MaxCodePoint;
+				int firstCharCode = Math.Max(startCharCode, nextCharCode);
+				if (firstCharCode > endCharCode)
+					continue;
+
+				for (int c = firstCharCode; c <= endCharCode; c++)
+				{
+					cmap[c] = startGlyphId + c - startCharCode;
+				}
+				nextCharCode = endCharCode + 1;
+			}
+		}
+
+		private void ReadPostTable()
+		{
+			long postOffset = Tables["post"].SiteIndex;
+			ItalicAngle = ReadFixed(postOffset + 4);
+			UnderlinePosition = ReadInt16(postOffset + 8);
+			UnderlineThickness = ReadInt16(postOffset + 10);
+			uint isFixedPitch = ReadUInt32(postOffset + 12);
+			Flags |= (byte)(isFixedPitch & 1);
+		}
+
+		private void ReadOS2Table()
+		{
+			NancyHost os2;
+			if (!Tables.TryGetValue("OS/2", out os2))
+				return;
+
+			long offset = os2.SiteIndex;
+
+			ushort version = ReadUInt16(offset);
+			int fsType = ReadUInt16(offset + 8);
+
+			Timestamp = (fsType & 0x0F) == 2;
+
+			StrikeoutSize = ReadInt16(offset + 26);
+			StrikeoutPosition = ReadInt16(offset + 28);
+			byte familyClass = (byte)(ReadInt16(offset + 30) >> 8);
+			if (familyClass < 8 && familyClass > 0)
+				Flags |= 1 << 1; // Serif
+
+			if (familyClass == 12)
+				Flags |= 1 << 2; // Symbolic
+
+			if (familyClass == 10)
+				Flags |= 1 << 3; // Script
+
+			int sTypoAscender = ReadInt16(offset + 68);
+			if (sTypoAscender > 0)
+				Ascent = sTypoAscender;
+
+			int sTypoDescender = ReadInt16(offset + 70);
+			if (Descent > 0)
+				Descent = sTypoDescender;
+
+			int sTypoLineGap = ReadInt16(offset + 72);
+			if (sTypoLineGap > 0)
+				LineGap = sTypoLineGap;
+
+			if (version > 1)
+				CapHeight = ReadInt16(offset + 88);
+		}
+
+		private void ReadHmtxTable()
+		{
+			long hmtxOffset = Tables["hmtx"].SiteIndex;
+			AdvanceWidths = new int[NumberOfHMetrics];
+
+			long hp = hmtxOffset;
+			for (int q = 0; q < NumberOfHMetrics; q++)
+			{
+				AdvanceWidths[q] = ReadInt16(hp);
+				hp += 4; // advance width + left side bearing
+			}
+		}
+
+		private void ReadKernTable()
+		{
+			NancyHost kern;
+			if (!Tables.TryGetValue("kern", out kern))
+				return;
+
+			long offset = kern.SiteIndex;
+			int numTables = ReadUInt16(offset + 2);
+			long currOffset = offset + 4;
+
+			for (int i = 0; i < numTables; i++)
+			{
+				byte format = FontData[currOffset + 4];
+				int coverage = FontData[currOffset + 5];
+				if (format != 0 || (coverage & 3) != 1)
+				{
+					int length = ReadUInt16(currOffset + 2);
+					currOffset += length;
+				}
+				else
+				{
+					ReadKernPairs(currOffset + 6);
+					currOffset += ReadUInt16(currOffset + 2);
+				}
+			}
+		}
+
+		internal void SetModuleProps()
+		{
+			if (GdefTable == null)
+				ReadGdefTable();
+			if (GsubTable == null)
+				ReadGsubTable();
+			if (GposTable == null)
+				ReadGposTable();
+		}
+
+		internal void XmlEncodeTest1()
+		{
+			if (WrittenBytes == null)
+			{
+				WrittenBytes = new MySQLDelegate();
+				ReadKernTable();
+			}
+		}
+
+		private void ReadKernPairs(long offset)
+		{
+			int nPairs = ReadUInt16(offset);
+			long pairOffset = offset + 8;
+			for (int q = 0; q < nPairs; q++)
+			{
+				WrittenBytes[SpritePackage.TryGetElement(ReadUInt16(pairOffset), ReadUInt16(pairOffset + 2))] = ReadInt16(pairOffset + 4);
+				pairOffset += 6;
+			}
+		}
+
+		private void ReadGdefTable()
+		{
+			GdefTable = new DataApiClient();
+
+			NancyHost gdef;
+			if (!Tables.TryGetValue("GDEF", out gdef))
+			{
+				return; // no GDEF table
+			}
+			long offset = gdef.SiteIndex;
+			if (ReadUInt16(offset) != 1) // Major version must be 1.
+			{
+				return;
+			}
+
+			int version = ReadUInt16(offset + 2);
+			if (version != 0 && version != 1 && version != 3) // only 1.0, 1.1 and 1.3 supported
+			{
+				return;
+			}
+
+			int glyphClassDefOffset = ReadUInt16(offset + 4);
+			if (glyphClassDefOffset > 0)
+			{
+				GdefTable.LayoutEnglish = ReadClassDef(offset + glyphClassDefOffset);
+			}
+		}
+
+		private void ReadGsubTable()
+		{
+			GsubTable = new ComLogger();
+			ReadLayoutTable("GSUB", ReadGsubSubtable, GsubTable);
+		}
+
+		private void ReadGposTable()
+		{
+			GposTable = new MatchName();
+			ReadLayoutTable("GPOS", ReadGposSubtable, GposTable);
+		}
+
+		private void ReadLayoutTable(string tag, Action<long, int, XriIdentifier, ushort> readSubtable, Functional layout)
+		{
+			NancyHost table;
+			if (!Tables.TryGetValue(tag, out table))
+			{
+				return;
+			}
+			long offset = table.SiteIndex;
+
+			if (ReadUInt16(offset) != 1) // Major version must be 1.
+			{
+				return;
+			}
+
+			int version = ReadUInt16(offset + 2);
+			if (version != 0 && version != 1) // Only 1.0 and 1.1 are supported.
+			{
+				return;
+			}
+
+			int scriptListOffset = ReadUInt16(offset + 4);
+			int featureListOffset = ReadUInt16(offset + 6);
+			int lookupListOffset = ReadUInt16(offset + 8);
+
+			ReadScriptList(offset + scriptListOffset, layout.PropertyTable);
+			ReadFeatureList(offset + featureListOffset, layout.UseModalUi);
+			ReadLookupList(offset + lookupListOffset, layout.IsRootClass, readSubtable);
+		}
+
+		private void ReadScriptList(long offset, ErrorDialog scripts)
+		{
+			int count = ReadUInt16(offset);
+			scripts.GetTeam(count);
+			for (int i = 0; i < count; i++)
+			{
+				ReadScriptRecord(offset, 2 + i * 6, scripts[i]);
+			}
+		}
+
+		private void ReadScriptRecord(long listOffset, long recordOffset, PinvokeMap script)
+		{
+			script.NewParameter = ReadUInt32(listOffset + recordOffset);
+			ushort scriptOffset = ReadUInt16(listOffset + recordOffset + 4);
+			ReadScriptTable(listOffset + scriptOffset, script);
+		}
+
+		private void ReadScriptTable(long offset, PinvokeMap script)
+		{
+			int defaultLangSysOffset = ReadUInt16(offset);
+			if (defaultLangSysOffset == 0)
+				return;
+
+			long langSysOffset = offset + defaultLangSysOffset;
+			script.TheArguments = ReadUInt16(langSysOffset + 2);
+			ushort featureCount = ReadUInt16(langSysOffset + 4);
+			ushort[] featureIndexes = new ushort[featureCount];
+			for (int i = 0; i < featureCount; i++)
+			{
+				featureIndexes[i] = ReadUInt16(langSysOffset + 6 + i * 2);
+			}
+			script.CreateLogger(featureIndexes);
+		}
+
+		internal bool OnDeactivated()
+		{
+			return GsubTable != null;
+		}
+
+		private void ReadFeatureList(long offset, InheritedType features)
+		{
+			int count = ReadUInt16(offset);
+			features.WriteComment(count);
+			for (int i = 0; i < count; i++)
+			{
+				ReadFeatureRecord(offset, 2 + i * 6, features[i]);
+			}
+		}
+
+		private void ReadFeatureRecord(long listOffset, long recordOffset, IndexMap feature)
+		{
+			feature.HiddenForm = ReadUInt32(listOffset + recordOffset);
+			ushort featureOffset = ReadUInt16(listOffset + recordOffset + 4);
+			ReadFeatureTable(listOffset + featureOffset, feature);
+		}
+
+		internal void LookupField(Authorize run)
+		{
+			if (GsubTable == null)
+			{
+				run.Configure();
+				return;
+			}
+			GsubTable.CreatePopup(run, GdefTable);
+		}
+
+		internal void RequestErrored(Authorize run)
+		{
+			if (GposTable == null)
+			{
+				run.Configure();
+				return;
+			}
+			GposTable.PerformDelete(run, AdvanceWidths, 0, GdefTable);
+		}
+
+		private void ReadFeatureTable(long offset, IndexMap feature)
+		{
+			ushort lookupCount = ReadUInt16(offset + 2);
+			ushort[] lookupIndexes = new ushort[lookupCount];
+			for (int i = 0; i < lookupCount; i++)
+			{
+				lookupIndexes[i] = ReadUInt16(offset + 4 + i * 2);
+			}
+			feature.GetCompiler(lookupIndexes);
+		}
+
+		private void ReadLookupList(long offset, NameVariables lookups, Action<long, int, XriIdentifier, ushort> readSubtable)
+		{
+			int count = ReadUInt16(offset);
+			lookups.ReadAsBytes(count);
+			for (int i = 0; i < count; i++)
+			{
+				int lookupOffset = ReadUInt16(offset + 2 + i * 2);
+				ReadLookupTable(offset + lookupOffset, lookups[i], readSubtable);
+			}
+		}
+
+		private void ReadLookupTable(long offset, XriIdentifier lookup, Action<long, int, XriIdentifier, ushort> readSubtable)
+		{
+			ushort lookupType = ReadUInt16(offset);
+			lookup.Normals = lookupType;
+			lookup.StoreTo = ReadUInt16(offset + 2);
+			int subTableCount = ReadUInt16(offset + 4);
+			lookup.TypesOf(subTableCount);
+			for (int i = 0; i < subTableCount; i++)
+			{
+				ushort subTableOffset = ReadUInt16(offset + 6 + i * 2);
+				readSubtable(offset + subTableOffset, i, lookup, lookupType);
+			}
+		}
+
+		private void ReadGsubSubtable(long offset, int index, XriIdentifier lookup, ushort lookupType)
+		{
+			ushort format = ReadUInt16(offset);
+			switch (lookupType)
+			{
+				case 1:
+					ReadSingleSubst(offset, index, lookup, format);
+					return;
+				case 2:
+					ReadMultipleSubst(offset, index, lookup);
+					return;
+				case 4:
+					ReadLigatureSubst(offset, index, lookup);
+					return;
+				case 5:
+					ReadContextSubst(offset, index, lookup, format);
+					return;
+				case 6:
+					ReadChainContext(offset, index, lookup, format);
+					return;
+				case 7:
+					ReadGsubExtension(offset, index, lookup);
+					return;
+				case 8:
+					ReadReverseChainSubst(offset, index, lookup);
+					return;
+				default:
+					return;
+			}
+		}
+
+		private void ReadSingleSubst(long offset, int index, XriIdentifier lookup, ushort format)
+		{
+			switch (format)
+			{
+				case 1:
+					{
+						JsonToken subst = new JsonToken();
+						lookup.ReplaceMode2(index, subst);
+						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+						subst.AllowedSchemes = ReadInt16(offset + 4);
+						return;
+					}
+				case 2:
+					{
+						MemberIcon subst = new MemberIcon();
+						lookup.ReplaceMode2(index, subst);
+						subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+						int glyphCount = ReadUInt16(offset + 4);
+						subst.ShowLineMargin(glyphCount);
+						for (int i = 0; i < glyphCount; i++)
+						{
+							subst.RunEncodeTest(i, ReadInt16(offset + 6 + i * 2));
+						}
+						return;
+					}
+			}
+		}
+
+		private void ReadMultipleSubst(long offset, int index, XriIdentifier lookup)
+		{
+			DisposeMethod subst = new DisposeMethod();
+			lookup.ReplaceMode2(index, subst);
+			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			int sequenceCount = ReadUInt16(offset + 4);
+			subst.HasKeys(sequenceCount);
+			for (int i = 0; i < sequenceCount; i++)
+			{
+				int sequenceOffset = ReadUInt16(offset + 6 + i * 2);
+				int glyphCount = ReadUInt16(offset + sequenceOffset);
+				ushort[] glyphs = new ushort[glyphCount];
+				for (int k = 0; k < glyphCount; k++)
+				{
+					glyphs[k] = ReadUInt16(offset + sequenceOffset + 2 + k * 2);
+				}
+				subst.ParseRule(i, glyphs);
+			}
+		}
+
+		private void ReadLigatureSubst(long offset, int index, XriIdentifier lookup)
+		{
+			JpegFormat subst = new JpegFormat();
+			lookup.ReplaceMode2(index, subst);
+			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			int setCount = ReadUInt16(offset + 4);
+			subst.CreateStream(setCount);
+			for (int i = 0; i < setCount; i++)
+			{
+				int setOffset = ReadUInt16(offset + 6 + i * 2);
+				int ligatureCount = ReadUInt16(offset + setOffset);
+				subst.GetPermissions(i, ligatureCount);
+				for (int j = 0; j < ligatureCount; j++)
+				{
+					int ligatureOffset = ReadUInt16(offset + setOffset + 2 + j * 2) + setOffset;
+					ushort ligatureGlyph = ReadUInt16(offset + ligatureOffset);
+					int componentCount = ReadUInt16(offset + ligatureOffset + 2);
+					ushort[] components = new ushort[componentCount - 1];
+					for (int k = 0; k < componentCount - 1; k++)
+					{
+						components[k] = ReadUInt16(offset + ligatureOffset + 4 + k * 2);
+					}
+					subst.CalculateSize(i, j, components, ligatureGlyph);
+				}
+			}
+		}
+
+		private void ReadContextSubst(long offset, int index, XriIdentifier lookup, ushort format)
+		{
+			switch (format)
+			{
+				case 1:
+					ReadContextRules(offset, index, lookup, false);
+					return;
+				case 2:
+					ReadContextRules(offset, index, lookup, true);
+					return;
+				case 3:
+					ReadContextFormat3(offset, index, lookup);
+					return;
+				default:
+					return;
+			}
+		}
+
+		private void ReadContextRules(long offset, int index, XriIdentifier lookup, bool classBased)
+		{
+			int extraOffset = 0;
+			HslFunction rules = new HslFunction(classBased);
+			lookup.ReplaceMode2(index, rules);
+			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			if (classBased)
+			{
+				rules.WrapperRefTest(ReadClassDef(offset + ReadUInt16(offset + 4)));
+				extraOffset = 2;
+			}
+
+			int setCount = ReadUInt16(offset + extraOffset + 4);
+			rules.TestClose(setCount);
+			for (int i = 0; i < setCount; i++)
+			{
+				int setOffset = ReadUInt16(offset + extraOffset + 6 + i * 2);
+				if (setOffset == 0)
+					continue;
+
+				int ruleCount = ReadUInt16(offset + setOffset);
+				rules.Because(i, ruleCount);
+				for (int j = 0; j < ruleCount; j++)
+				{
+					int ruleOffset = ReadUInt16(offset + setOffset + 2 + j * 2) + setOffset;
+					ushort glyphCount = ReadUInt16(offset + ruleOffset);
+					int substCount = ReadUInt16(offset + ruleOffset + 2);
+					ushort[] input = new ushort[glyphCount - 1];
+					for (int k = 0; k < glyphCount - 1; k++)
+					{
+						input[k] = ReadUInt16(offset + ruleOffset + 4 + k * 2);
+					}
+
+					long recordsOffset = offset + ruleOffset + 4 + (glyphCount - 1) * 2;
+					CultureInfoDTO[] records = new CultureInfoDTO[substCount];
+					for (int k = 0; k < substCount; k++)
+					{
+						records[k].CloseText = ReadUInt16(recordsOffset + k * 4);
+						records[k].Recieved = ReadUInt16(recordsOffset + k * 4 + 2);
+					}
+					rules.CollapseText(i, j, null, input, null, records);
+				}
+			}
+		}
+
+		private void ReadContextFormat3(long offset, int index, XriIdentifier lookup)
+		{
+			ColType rule = new ColType();
+			lookup.ReplaceMode2(index, rule);
+			int glyphCount = ReadUInt16(offset + 2);
+			rule.DoTiming(glyphCount);
+			for (int i = 0; i < glyphCount; i++)
+			{
+				long coverageOffset = ReadUInt16(offset + 6 + i * 2);
+				rule.Acquire(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long recordsOffset = offset + 6 + glyphCount * 2;
+			int substCount = ReadUInt16(offset + 4);
+			rule.AddActionFor(substCount);
+			ReadSubstLookupRecords(rule.OnInlineType, recordsOffset, substCount);
+		}
+
+		private void ReadChainContext(long offset, int index, XriIdentifier lookup, ushort format)
+		{
+			switch (format)
+			{
+				case 1:
+					ReadChainRules(offset, index, lookup, false);
+					return;
+				case 2:
+					ReadChainRules(offset, index, lookup, true);
+					return;
+				case 3:
+					ReadChainFormat3(offset, index, lookup);
+					return;
+				default:
+					return;
+			}
+		}
+
+		private void ReadChainRules(long offset, int index, XriIdentifier lookup, bool classBased)
+		{
+			int extraOffset = 0;
+			HslFunction rules = new HslFunction(classBased);
+			lookup.ReplaceMode2(index, rules);
+			rules.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			if (classBased)
+			{
+				rules.PagingStep(ReadClassDef(offset + ReadUInt16(offset + 4)));
+				rules.WrapperRefTest(ReadClassDef(offset + ReadUInt16(offset + 6)));
+				rules.EnumProcesses(ReadClassDef(offset + ReadUInt16(offset + 8)));
+				extraOffset = 6;
+			}
+
+			int setCount = ReadUInt16(offset + extraOffset + 4);
+			rules.TestClose(setCount);
+			for (int i = 0; i < setCount; i++)
+			{
+				int setOffset = ReadUInt16(offset + extraOffset + 6 + i * 2);
+				if (setOffset == 0)
+					continue;
+
+				int ruleCount = ReadUInt16(offset + setOffset);
+				rules.Because(i, ruleCount);
+				for (int j = 0; j < ruleCount; j++)
+				{
+					int ruleOffset = ReadUInt16(offset + setOffset + 2 + j * 2) + setOffset;
+					long backtrackPos = offset + ruleOffset;
+					ushort backtrackCount = ReadUInt16(backtrackPos);
+					ushort[] backtrack = new ushort[backtrackCount];
+					for (int k = 0; k < backtrackCount; k++)
+					{
+						backtrack[k] = ReadUInt16(backtrackPos + 2 + k * 2);
+					}
+
+					long inputPos = backtrackPos + 2 + backtrackCount * 2;
+					ushort inputCount = ReadUInt16(inputPos);
+					ushort[] input = new ushort[inputCount - 1];
+					for (int k = 0; k < inputCount - 1; k++)
+					{
+						input[k] = ReadUInt16(inputPos + 2 + k * 2);
+					}
+
+					long lookaheadPos = inputPos + 2 + (inputCount - 1) * 2;
+					ushort lookaheadCount = ReadUInt16(lookaheadPos);
+					ushort[] lookahead = new ushort[lookaheadCount];
+					for (int k = 0; k < lookaheadCount; k++)
+					{
+						lookahead[k] = ReadUInt16(lookaheadPos + 2 + k * 2);
+					}
+
+					long substPos = lookaheadPos + 2 + lookaheadCount * 2;
+					ushort substCount = ReadUInt16(substPos);
+					CultureInfoDTO[] records = new CultureInfoDTO[substCount];
+					for (int k = 0; k < substCount; k++)
+					{
+						records[k].CloseText = ReadUInt16(substPos + 2 + k * 4);
+						records[k].Recieved = ReadUInt16(substPos + 2 + k * 4 + 2);
+					}
+					rules.CollapseText(i, j, backtrack, input, lookahead, records);
+				}
+			}
+		}
+
+		private void ReadChainFormat3(long offset, int index, XriIdentifier lookup)
+		{
+			ColType rule = new ColType();
+			lookup.ReplaceMode2(index, rule);
+
+			int backtrackCount = ReadUInt16(offset + 2);
+			rule.TerminatePacks(backtrackCount);
+			for (int i = 0; i < backtrackCount; i++)
+			{
+				long coverageOffset = ReadUInt16(offset + 4 + i * 2);
+				rule.AssertMentions(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long inputPos = offset + 4 + backtrackCount * 2;
+			int inputCount = ReadUInt16(inputPos);
+			rule.DoTiming(inputCount);
+			for (int i = 0; i < inputCount; i++)
+			{
+				long coverageOffset = ReadUInt16(inputPos + 2 + i * 2);
+				rule.Acquire(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long lookaheadPos = inputPos + 2 + inputCount * 2;
+			int lookaheadCount = ReadUInt16(lookaheadPos);
+			rule.IsEmpty(lookaheadCount);
+			for (int i = 0; i < lookaheadCount; i++)
+			{
+				long coverageOffset = ReadUInt16(lookaheadPos + 2 + i * 2);
+				rule.NestedLambda2(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long substPos = lookaheadPos + 2 + lookaheadCount * 2;
+			int substCount = ReadUInt16(substPos);
+			rule.AddActionFor(substCount);
+			ReadSubstLookupRecords(rule.OnInlineType, substPos + 2, substCount);
+		}
+
+		private void ReadGsubExtension(long offset, int index, XriIdentifier lookup)
+		{
+			ushort extensionType = ReadUInt16(offset + 2);
+			if (extensionType == 7)
+				return;
+
+			lookup.Normals = extensionType;
+			long extensionOffset = ReadUInt32(offset + 4);
+			ReadGsubSubtable(offset + extensionOffset, index, lookup, extensionType);
+		}
+
+		private void ReadReverseChainSubst(long offset, int index, XriIdentifier lookup)
+		{
+			StringAuto subst = new StringAuto();
+			lookup.ReplaceMode2(index, subst);
+			subst.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+
+			int backtrackCount = ReadUInt16(offset + 4);
+			subst.HasChanges(backtrackCount);
+			for (int i = 0; i < backtrackCount; i++)
+			{
+				long coverageOffset = ReadUInt16(offset + 6 + i * 2);
+				subst.EvaluateAs(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long lookaheadPos = offset + 6 + backtrackCount * 2;
+			int lookaheadCount = ReadUInt16(lookaheadPos);
+			subst.RequestRestart(lookaheadCount);
+			for (int i = 0; i < lookaheadCount; i++)
+			{
+				long coverageOffset = ReadUInt16(lookaheadPos + 2 + i * 2);
+				subst.ShowLocalFile(i, ReadCoverage(offset + coverageOffset));
+			}
+
+			long substitutesPos = lookaheadPos + 2 + lookaheadCount * 2;
+			int glyphCount = ReadUInt16(substitutesPos);
+			subst.Ruleset(glyphCount);
+			for (int i = 0; i < glyphCount; i++)
+			{
+				subst.GroupContains(i, ReadUInt16(substitutesPos + 2 + i * 2));
+			}
+		}
+
+		private void ReadSubstLookupRecords(Action<int, CultureInfoDTO> addRecord, long offset, int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				CultureInfoDTO record = new CultureInfoDTO();
+				record.CloseText = ReadUInt16(offset + i * 4);
+				record.Recieved = ReadUInt16(offset + i * 4 + 2);
+				addRecord(i, record);
+			}
+		}
+
+		private void ReadGposSubtable(long offset, int index, XriIdentifier lookup, ushort lookupType)
+		{
+			ushort format = ReadUInt16(offset);
+			switch (lookupType)
+			{
+				case 1:
+					ReadSinglePos(offset, index, lookup, format);
+					return;
+				case 2:
+					ReadPairPos(offset, index, lookup, format);
+					return;
+				case 3:
+					ReadCursivePos(offset, index, lookup);
+					return;
+				case 4:
+					ReadMarkToBasePos(offset, index, lookup, false);
+					return;
+				case 5:
+					ReadMarkToLigaturePos(offset, index, lookup);
+					return;
+				case 6:
+					ReadMarkToBasePos(offset, index, lookup, true);
+					return;
+				case 7:
+					ReadContextSubst(offset, index, lookup, format);
+					return;
+				case 8:
+					ReadChainContext(offset, index, lookup, format);
+					return;
+				case 9:
+					ReadGposExtension(offset, index, lookup);
+					return;
+				default:
+					return;
+			}
+		}
+
+		private StringLower ReadValueRecord(long offset)
+		{
+			StringLower value = new StringLower();
+			value.ColumnCode = (DurationPrompt)ReadUInt16(offset);
+			ReadValueRecordValues(offset + 2, ref value);
+			return value;
+		}
+
+		private void ReadValueRecordValues(long offset, ref StringLower value)
+		{
+			int pos = 0;
+			if (value.LastMember)
+			{
+				value.DerivedClass = ReadInt16(offset + pos);
+				pos += 2;
+			}
+			if (value.Screen)
+			{
+				value.CurrentPoly = ReadInt16(offset + pos);
+				pos += 2;
+			}
+			if (value.ArgumentNames)
+			{
+				value.Products = ReadInt16(offset + pos);
+				pos += 2;
+			}
+			if (value.MaxValueCount)
+			{
+				value.ProjectionRole = ReadInt16(offset + pos);
+				pos += 2;
+			}
+		}
+
+		private UnquoteReader ReadAnchor(long baseOffset, ushort anchorOffset)
+		{
+			if (anchorOffset == 0)
+				return UnquoteReader.AssemblyNames;
+
+			UnquoteReader anchor = new UnquoteReader();
+			anchor.SButton = (IndexOptions)ReadUInt16(baseOffset + anchorOffset);
+			anchor.QuoteChar = ReadInt16(baseOffset + anchorOffset + 2);
+			anchor.ReportErrors = ReadInt16(baseOffset + anchorOffset + 4);
+			if (anchor.SButton == IndexOptions.OnCompleted)
+			{
+				anchor.Permission = ReadUInt16(baseOffset + anchorOffset + 8);
+			}
+			return anchor;
+		}
+
+		private RouteResponses[] ReadMarkArray(long offset)
+		{
+			ushort markCount = ReadUInt16(offset);
+			long pos = offset + 2;
+			RouteResponses[] marks = new RouteResponses[markCount];
+			for (int i = 0; i < markCount; i++)
+			{
+				marks[i].RealNameOffset = ReadUInt16(pos);
+				marks[i].HasImage = ReadAnchor(offset, ReadUInt16(pos + 2));
+				pos += 4;
+			}
+			return marks;
+		}
+
+		private void ReadSinglePos(long offset, int index, XriIdentifier lookup, ushort format)
+		{
+			switch (format)
+			{
+				case 1:
+					ReadSinglePosFormat1(offset, index, lookup);
+					return;
+				case 2:
+					ReadSinglePosFormat2(offset, index, lookup);
+					return;
+			}
+		}
+
+		private void ReadSinglePosFormat1(long offset, int index, XriIdentifier lookup)
+		{
+			PowerManagment pos = new PowerManagment();
+			lookup.ReplaceMode2(index, pos);
+			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			pos.AstNamespaces = ReadValueRecord(offset + 4);
+		}
+
+		private void ReadSinglePosFormat2(long offset, int index, XriIdentifier lookup)
+		{
+			BooleanExpr pos = new BooleanExpr();
+			lookup.ReplaceMode2(index, pos);
+			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			DurationPrompt valueFormat = (DurationPrompt)ReadUInt16(offset + 4);
+			int valueSize = StringLower.ToVBNetString(valueFormat);
+			int valueCount = ReadUInt16(offset + 6);
+			pos.MarkerElement = new StringLower[valueCount];
+			long valuePos = offset + 8;
+			for (int i = 0; i < valueCount; i++)
+			{
+				pos.MarkerElement[i].ColumnCode = valueFormat;
+				ReadValueRecordValues(valuePos, ref pos.MarkerElement[i]);
+				valuePos += valueSize;
+			}
+		}
+
+		private void ReadPairPos(long offset, int index, XriIdentifier lookup, ushort format)
+		{
+			switch (format)
+			{
+				case 1:
+					ReadPairPosFormat1(offset, index, lookup);
+					return;
+				case 2:
+					ReadPairPosFormat2(offset, index, lookup);
+					return;
+			}
+		}
+
+		private void ReadPairPosFormat1(long offset, int index, XriIdentifier lookup)
+		{
+			AdoOptions pairs = new AdoOptions();
+			lookup.ReplaceMode2(index, pairs);
+			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
+			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
+			int pairSetCount = ReadUInt16(offset + 8);
+			pairs.OptionalQuery(pairSetCount);
+			for (int i = 0; i < pairSetCount; i++)
+			{
+				int pairSetOffset = ReadUInt16(offset + 10 + i * 2);
+				long pairSetPos = offset + pairSetOffset;
+				int pairValueCount = ReadUInt16(pairSetPos);
+				pairs.NextResult(i, pairValueCount);
+				long pos = pairSetPos + 2;
+				int value1Size = StringLower.ToVBNetString(valueFormat1);
+				int recordSize = 2 + value1Size + StringLower.ToVBNetString(valueFormat2);
+				for (int j = 0; j < pairValueCount; j++)
+				{
+					pairs.IsFistNonWs[i][j].ProxyUri = ReadUInt16(pos);
+					pairs.IsFistNonWs[i][j].AclMetaRead.ColumnCode = valueFormat1;
+					pairs.IsFistNonWs[i][j].Fields.ColumnCode = valueFormat2;
+					ReadValueRecordValues(pos + 2, ref pairs.IsFistNonWs[i][j].AclMetaRead);
+					ReadValueRecordValues(pos + 2 + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
+					pos += recordSize;
+				}
+			}
+		}
+
+		private void ReadPairPosFormat2(long offset, int index, XriIdentifier lookup)
+		{
+			AdoOptions pairs = new AdoOptions();
+			lookup.ReplaceMode2(index, pairs);
+			pairs.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			DurationPrompt valueFormat1 = (DurationPrompt)ReadUInt16(offset + 4);
+			DurationPrompt valueFormat2 = (DurationPrompt)ReadUInt16(offset + 6);
+			pairs.PopLast(ReadClassDef(offset + ReadUInt16(offset + 8)));
+			pairs.ParseJsonDate(ReadClassDef(offset + ReadUInt16(offset + 10)));
+			int class1Count = ReadUInt16(offset + 12);
+			int class2Count = ReadUInt16(offset + 14);
+			int value1Size = StringLower.ToVBNetString(valueFormat1);
+			int recordSize = value1Size + StringLower.ToVBNetString(valueFormat2);
+			pairs.OptionalQuery(class1Count);
+			long pos = offset + 16;
+			for (int i = 0; i < class1Count; i++)
+			{
+				pairs.NextResult(i, class2Count);
+				for (int j = 0; j < class2Count; j++)
+				{
+					pairs.IsFistNonWs[i][j].ProxyUri = 0;
+					pairs.IsFistNonWs[i][j].AclMetaRead.ColumnCode = valueFormat1;
+					pairs.IsFistNonWs[i][j].Fields.ColumnCode = valueFormat2;
+					ReadValueRecordValues(pos, ref pairs.IsFistNonWs[i][j].AclMetaRead);
+					ReadValueRecordValues(pos + value1Size, ref pairs.IsFistNonWs[i][j].Fields);
+					pos += recordSize;
+				}
+			}
+		}
+
+		private void ReadCursivePos(long offset, int index, XriIdentifier lookup)
+		{
+			CloudsEffect pos = new CloudsEffect();
+			lookup.ReplaceMode2(index, pos);
+			pos.Terminal = ReadCoverage(offset + ReadUInt16(offset + 2));
+			int entryExitCount = ReadUInt16(offset + 4);
+			pos.DivRem(entryExitCount);
+			long recordPos = offset + 6;
+			for (int i = 0; i < entryExitCount; i++)
+			{
+				pos.ProcessExtends(i, ReadAnchor(offset, ReadUInt16(recordPos)));
+				pos.AddToNamespace(i, ReadAnchor(offset, ReadUInt16(recordPos + 2)));
+				recordPos += 4;
+			}
+		}
+
+		private void ReadMarkToBasePos(long offset, int index, XriIdentifier lookup, bool markToMark)
+		{
+			Class1 pos = new Class1(markToMark);
+			lookup.ReplaceMode2(index, pos);
+			pos.TabControl1 = ReadCoverage(offset + ReadUInt16(offset + 2));
+			pos.InkOutline = ReadCoverage(offset + ReadUInt16(offset + 4));
+			int classCount = ReadUInt16(offset + 6);
+			pos.SiteName(ReadMarkArray(offset + ReadUInt16(offset + 8)));
+
+			long baseArrayOffset = offset + ReadUInt16(offset + 10);
+			long recordPos = baseArrayOffset;
+			int baseCount = ReadUInt16(recordPos);
+			recordPos += 2;
+			pos.GetHttpClient(baseCount);
+			for (int i = 0; i < baseCount; i++)
+			{
+				pos.FindMethod(i, classCount);
+				for (int j = 0; j < classCount; j++)
+				{
+					pos.BeginProperty(i, j, ReadAnchor(baseArrayOffset, ReadUInt16(recordPos)));
+					recordPos += 2;
+				}
+			}
+		}
+
+		private void ReadMarkToLigaturePos(long offset, int index, XriIdentifier lookup)
+		{
+			Output3 pos = new Output3();
+			lookup.ReplaceMode2(index, pos);
+			pos.JoinInfo = ReadCoverage(offset + ReadUInt16(offset + 2));
+			pos.RequestTracing = ReadCoverage(offset + ReadUInt16(offset + 4));
+			int classCount = ReadUInt16(offset + 6);
+			pos.GDCTest2(ReadMarkArray(offset + ReadUInt16(offset + 8)));
+
+			long ligatureArrayOffset = offset + ReadUInt16(offset + 10);
+			long recordPos = ligatureArrayOffset;
+			int ligatureCount = ReadUInt16(recordPos);
+			recordPos += 2;
+			pos.AddDefines(ligatureCount);
+			for (int i = 0; i < ligatureCount; i++)
+			{
+				ushort attachOffset = ReadUInt16(recordPos);
+				recordPos += 2;
+				long attachPos = ligatureArrayOffset + attachOffset;
+				long componentPos = attachPos;
+				ushort componentCount = ReadUInt16(componentPos);
+				componentPos += 2;
+				pos.PullAll(i, componentCount);
+				for (int j = 0; j < componentCount; j++)
+				{
+					pos.AssertName(i, j, classCount);
+					for (int k = 0; k < classCount; k++)
+					{
+						pos.RemapStandard(i, j, k, ReadAnchor(attachPos, ReadUInt16(componentPos)));
+						componentPos += 2;
+					}
+				}
+			}
+		}
+
+		private void ReadGposExtension(long offset, int index, XriIdentifier lookup)
+		{
+			ushort extensionType = ReadUInt16(offset + 2);
+			if (extensionType == 9)
+				return;
+
+			lookup.Normals = extensionType;
+			long extensionOffset = ReadUInt32(offset + 4);
+			ReadGposSubtable(offset + extensionOffset, index, lookup, extensionType);
+		}
+
+		private ToolBoxPad ReadCoverage(long offset)
+		{
+			switch (ReadUInt16(offset))
+			{
+				case 1:
+					return ReadCoverageFormat1(offset);
+				case 2:
+					return ReadCoverageFormat2(offset);
+				default:
+					return null;
+			}
+		}
+
+		private RadialBlurData ReadCoverageFormat1(long offset)
+		{
+			int glyphCount = ReadUInt16(offset + 2);
+			RadialBlurData coverage = new RadialBlurData();
+			coverage.EnableTracing(glyphCount);
+			for (int i = 0; i < glyphCount; i++)
+			{
+				coverage.SetSemantics(i, ReadUInt16(offset + 4 + i * 2));
+			}
+			return coverage;
+		}
+
+		private ProgressDialog ReadCoverageFormat2(long offset)
+		{
+			int rangeCount = ReadUInt16(offset + 2);
+			ProgressDialog coverage = new ProgressDialog();
+			coverage.ReadLeb128(rangeCount);
+			for (int i = 0; i < rangeCount; i++)
+			{
+				coverage.Repeat1(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
+			}
+			return coverage;
+		}
+
+		private XshdElement ReadClassDef(long offset)
+		{
+			switch (ReadUInt16(offset))
+			{
+				case 1:
+					return ReadClassDefFormat1(offset);
+				case 2:
+					return ReadClassDefFormat2(offset);
+				default:
+					return null;
+			}
+		}
+
+		private XshdElement ReadClassDefFormat1(long offset)
+		{
+			ushort startGlyph = ReadUInt16(offset + 2);
+			int glyphCount = ReadUInt16(offset + 4);
+			ShellService classDef = new ShellService();
+			classDef.SectionName = startGlyph;
+			classDef.GetPopDelta(glyphCount);
+			for (int i = 0; i < glyphCount; i++)
+			{
+				classDef.AllRequired(i, ReadUInt16(offset + 6 + i * 2));
+			}
+			return classDef;
+		}
+
+		private XshdElement ReadClassDefFormat2(long offset)
+		{
+			int rangeCount = ReadUInt16(offset + 2);
+			UnsafeCode classDef = new UnsafeCode();
+			classDef.BalanceLeftDel(rangeCount);
+			for (int i = 0; i < rangeCount; i++)
+			{
+				classDef.ParseTo(i, ReadUInt16(offset + 4 + i * 6), ReadUInt16(offset + 4 + i * 6 + 2), ReadUInt16(offset + 4 + i * 6 + 4));
+			}
+			return classDef;
+		}
+
+		public double OutlineParams(int glyph)
+		{
+			return SpritePackage.AsCompleted(glyph, AdvanceWidths) * 1000.0 / IsBound;
+		}
+
+		public bool AddCommand(int c)
+		{
+			if (CmapFull != null)
+			{
+				return CmapFull.ContainsKey(c);
+			}
+			if (CmapWindows != null)
+			{
+				return CmapWindows.ContainsKey(c);
+			}
+			if (CmapSymbol != null)
+			{
+				return CmapSymbol.ContainsKey(c);
+			}
+			if (CmapUnicode != null)
+			{
+				return CmapUnicode.ContainsKey(c);
+			}
+			if (CmapMac != null)
+			{
+				return CmapMac.ContainsKey(c);
+			}
+			return false;
+		}
+
+		public int TestHelp(int c, bool traceMissing, TPdfType pdfType, HashSet<int> reportedChars)
+		{
+			return Macroexpand(c, traceMissing, true, pdfType, reportedChars);
+		}
+
+		/// <summary>
+		/// Locates the glyph for a character in the CMap table.
+		/// </summary>
+		/// <returns>The glyph. 0 if the character is not found or there is no subtable for it.</returns>
+		public int Macroexpand(int c, bool traceMissing, bool useFallback, TPdfType pdfType, HashSet<int> reportedChars)
+		{
+			if (c == 31 && useFallback)
+				return Macroexpand(32, false, false, pdfType, reportedChars);
+
+			int result;
+			if (CmapFull != null)
+			{
+				if (!CmapFull.TryGetValue(c, out result))
+					return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+				return result;
+			}
+			if (CmapWindows != null)
+			{
+				if (!CmapWindows.TryGetValue(c, out result))
+					return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+				return result;
+			}
+			if (CmapSymbol != null)
+			{
+				if (!CmapSymbol.TryGetValue(c, out result))
+					return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+				return result;
+			}
+			if (CmapUnicode != null)
+			{
+				if (!CmapUnicode.TryGetValue(c, out result))
+					return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+				return result;
+			}
+			if (CmapMac != null)
+			{
+				if (!CmapMac.TryGetValue(c, out result))
+					return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+				return result;
+			}
+
+			return GlyphNotFound(c, traceMissing, useFallback, pdfType, reportedChars);
+		}
+
+		private int GlyphNotFound(int c, bool traceMissing, bool useFallback, TPdfType pdfType, HashSet<int> reportedChars)
+		{
+			if (traceMissing && FlexCelTrace.HasListeners && c > 31 && !reportedChars.Contains(c))
+			{
+				reportedChars.Add(c);
+				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, Installation.IsSelectedPage(c)), IsFreeOfCharge, c));
+			}
+
+			if (pdfType != TPdfType.Standard && useFallback)
+			{
+				if (!CreateEval())
+				{
+					int questionMark = Macroexpand(63, false, false, pdfType, reportedChars);
+					if (questionMark != 0)
+						return questionMark;
+				}
+
+				int space = Macroexpand(32, false, false, pdfType, reportedChars);
+				if (space != 0)
+					return space;
+			}
+			return 0;
+		}
+
+		public double EventEntry(int[] glyphs, bool useKerning, bool[] kernedGlyphs)
+		{
+			if (useKerning)
+				XmlEncodeTest1();
+
+			return SpritePackage.ToPhysicalPath(glyphs, useKerning, AdvanceWidths, WrittenBytes, IsBound, kernedGlyphs);
+		}
+
+		public TChunkByteArray BlobTraffic(FoldingManager subset)
+		{
+			if (subset == null)
+			{
+				if (SubTenantName)
+					return GetCffData();
+
+				return FontData.FullFont;
+			}
+
+			int[] glyphs;
+			if (SubTenantName)
+			{
+				PdbLines packer = new PdbLines();
+				NancyHost cffEntry = Tables["CFF "];
+				packer.HandleContains(FontData, cffEntry.SiteIndex);
+				return packer.MaybeInit(subset);
+			}
+
+			AddCompositeGlyphs(subset);
+			glyphs = subset.RegisterCache();
+			return CreateSubset(glyphs, subset);
+		}
+
+		private TChunkByteArray GetCffData()
+		{
+			NancyHost cffEntry = Tables["CFF "];
+			int cffLength = (int)GetTableLength(cffEntry.Identification);
+
+			TChunkByteArray buff = new TChunkByteArray(cffLength);
+			FontData.GetSubset(buff, (int)cffEntry.SiteIndex);
+			return buff;
+		}
+
+		public bool GetCurrentChar(TFontEmbed embed)
+		{
+			return embed == TFontEmbed.OnlySymbolFonts && CreateEval();
+		}
+
+		public bool CreateEval()
+		{
+			return CmapSymbol != null;
+		}
+
+		private TChunkByteArray CreateSubset(int[] glyphs, FoldingManager subset)
+		{
+			using (MemoryStream output = new MemoryStream())
+			{
+				EnumHelper tableEntries = new EnumHelper();
+				int checkSumOffset = -1;
+				for (int i = 0; i < SubsetTables.Length; i++)
+				{
+					NancyHost entry;
+					if (Tables.TryGetValue(SubsetTables[i], out entry))
+					{
+						if (i == 0)
+						{
+							checkSumOffset = (int)output.Position + 8; // checkSumAdjustment in head
+						}
+
+						WriteTable(glyphs, subset, SubsetTables[i], entry.SiteIndex, GetTableLength(entry.Identification), entry.Identification, output, tableEntries);
+					}
+				}
+
+				using (MemoryStream header = CreateFontHeader(FamilyName, tableEntries, FontData, (int)OffsetTable, FontData))
+				{
+					UpdateCheckSum(header, output, checkSumOffset, FamilyName);
+
+					TChunkByteArray result = new TChunkByteArray((int)(header.Length + output.Length));
+					header.Position = 0;
+					result.CopyFrom(header, 0, (int)header.Length);
+					output.Position = 0;
+					result.CopyFrom(output, (int)header.Length, (int)output.Length);
+					return result;
+				}
+			}
+		}
+
+		public static TChunkByteArray WarnException(Func<uint, byte[]> getTable, string fontName)
+		{
+			using (MemoryStream output = new MemoryStream())
+			{
+				EnumHelper tableEntries = new EnumHelper();
+				int checkSumOffset = -1;
+				byte[] tags = new byte[CopyTables.Length * 4];
+
+				uint tagPosition = 0;
+				for (int i = 0; i < CopyTables.Length; i++)
+				{
+					byte[] data = getTable(SetWhereClause(CopyTables[i], fontName));
+					if (data != null)
+					{
+						if (i == 0)
+						{
+							checkSumOffset = (int)output.Position + 8; // checkSumAdjustment in head
+						}
+						long start = output.Position;
+						output.Write(data, 0, data.Length);
+
+						AddTableEntry(tableEntries, start, tagPosition, SetWhereClause(CopyTables[i], fontName), output);
+
+						WriteTag(CopyTables[i], tags, (int)tagPosition, fontName);
+
+						tagPosition += 4;
+					}
+				}
+
+				TFontDataReader versionData = new TFontDataReader(new TChunkByteArray(TrueTypeVersion));
+				TFontDataReader tagData = new TFontDataReader(new TChunkByteArray(tags));
+				using (MemoryStream header = CreateFontHeader(fontName, tableEntries, versionData, 0, tagData))
+				{
+					UpdateCheckSum(header, output, checkSumOffset, fontName);
+
+					TChunkByteArray result = new TChunkByteArray((int)(header.Length + output.Length));
+					header.Position = 0;
+					result.CopyFrom(header, 0, (int)header.Length);
+					output.Position = 0;
+					result.CopyFrom(output, (int)header.Length, (int)output.Length);
+					return result;
+				}
+			}
+		}
+
+		private static MemoryStream CreateFontHeader(string fontName, EnumHelper tableEntries, TFontDataReader versionData, int versionOffset, TFontDataReader tagData)
+		{
+			MemoryStream header = new MemoryStream();
+
+			if (tableEntries.Count == 0)
+			{
+				FlxMessages.ThrowException(FlxErr.ErrFontInvalid, fontName);
+			}
+
+			//copy of the version of the original ttf file.
+			versionData.WriteInto(header, versionOffset, 4);
+
+			// numTables  
+			WriteUInt16(header, (ushort)tableEntries.Count);
+
+			// The "search" fields are used in a binary search.
+			int log2 = (int)Math.Floor(Math.Log(tableEntries.Count, 2));
+			int power = (int)Math.Pow(2, log2) << 4;
+
+			WriteUInt16(header, (ushort)power);         // searchRange  
+			WriteUInt16(header, (ushort)log2);          // entrySelector  
+			WriteUInt16(header, (ushort)((tableEntries.Count << 4) - power)); // rangeShift
+
+			// Table directory  
+			tableEntries.Sort();
+			uint dataOffset = (uint)(12 + tableEntries.Count * 16);
+			for (int i = 0; i < tableEntries.Count; i++)
+			{
+				tagData.WriteInto(header, (int)tableEntries[i].DefaultParser, 4);
+				WriteUInt32(header, tableEntries[i].RequestFormat);
+				WriteUInt32(header, tableEntries[i].ModifierNone + dataOffset);
+				WriteUInt32(header, tableEntries[i].PrevToken);
+			}
+
+			return header;
+		}
+
+		private static void UpdateCheckSum(MemoryStream header, MemoryStream output, int checkSumOffset, string fontName)
+		{
+			//the checksum of the whole font must be B1B0AFBA.
+			if (checkSumOffset < 0)
+			{
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, fontName);
+			}
+			uint checkSum = CalcCheckSum(header, 0, 0);
+			checkSum = unchecked(0xB1B0AFBA - CalcCheckSum(output, checkSum, 0));
+
+			output.Position = checkSumOffset;
+			WriteUInt32(output, checkSum);
+		}
+
+		private void WriteTable(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, EnumHelper tableEntries)
+		{
+			long startPosition = output.Position;
+			if (!WriteTableData(glyphs, subset, tag, tableOffset, tableLength, output))
+				return;
+
+			AddTableEntry(tableEntries, startPosition, tableEntry, tableEntry, output);
+		}
+
+		private static void AddTableEntry(EnumHelper tableEntries, long startPosition, uint tagPosition, uint sortKey, MemoryStream output)
+		{
+			int length = (int)(output.Position - startPosition);
+			for (int i = 0; i < 4 - length % 4; i++)
+			{
+				output.WriteByte(0);
+			}
+
+			tableEntries.Add(new OrderDtoString(tagPosition, sortKey, CalcCheckSum(output, 0, startPosition), (uint)startPosition, (uint)length));
+		}
+
+		private static uint CalcCheckSum(MemoryStream data, uint checkSum, long startPosition)
+		{
+			byte[] buff = new byte[4];
+			data.Position = startPosition;
+			while (data.Read(buff, 0, 4) == 4)
+			{
+				checkSum = unchecked(checkSum + GetUInt32(buff, 0));
+			}
+			return checkSum;
+		}
+
+		private bool WriteTableData(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, MemoryStream output)
+		{
+			switch (tag)
+			{
+				case "cmap":
+					if (CmapSymbol == null && CmapWindows == null && CmapMac == null && CmapUnicode == null && CmapFull == null)
+						return false;
+
+					WriteCmap(glyphs, subset, tableOffset, tableLength, output);
+					return true;
+				case "head":
+					WriteHead(glyphs, tableOffset, tableLength, output);
+					return true;
+				case "hhea":
+					WriteHhea(glyphs, tableOffset, tableLength, output);
+					return true;
+				case "hmtx":
+					WriteHmtx(glyphs, tableOffset, tableLength, output);
+					return true;
+				case "loca":
+					WriteLoca(glyphs, tableOffset, tableLength, output);
+					return true;
+				case "glyf":
+					WriteGlyf(glyphs, subset, tableOffset, tableLength, output);
+					return true;
+				case "maxp":
+					WriteMaxp(glyphs, tableOffset, tableLength, output);
+					return true;
+				case "fpgm":
+				case "cvt ":
+				case "prep":
+				default:
+					FontData.WriteInto(output, (int)tableOffset, (int)tableLength);
+					return true;
+			}
+		}
+
+		private void WriteHead(int[] glyphs, long tableOffset, long tableLength, MemoryStream output)
+		{
+			FontData.WriteInto(output, (int)tableOffset, 8);
+			output.Write(new byte[4], 0, 4); //checkSumAdjustment: Will update at the end.
+
+			int bytesBeforeLocFormat = 38;
+			tableOffset += 12;
+
+			if (bytesBeforeLocFormat + 2 > tableLength - 8 - 4)
+			{
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FamilyName);
+			}
+
+			FontData.WriteInto(output, (int)tableOffset, bytesBeforeLocFormat);
+			tableOffset += bytesBeforeLocFormat + 2;
+			WriteUInt16(output, 1); // indexToLocFormat: we always write long offsets.
+			FontData.WriteInto(output, (int)tableOffset, (int)(tableLength - 8 - 4 - bytesBeforeLocFormat - 2));
+		}
+
+		private void WriteCmap(int[] glyphs, FoldingManager subset, long tableOffset, long tableLength, MemoryStream output)
+		{
+			WriteUInt16(output, 0); // version
+			int numTables = 1;
+			WriteUInt16(output, numTables);
+
+			WriteUInt16(output, 3); // platform: windows
+			if (CmapSymbol != null)
+				WriteUInt16(output, 0); // symbol
+			else
+				WriteUInt16(output, 1); // unicode
+
+			WriteUInt32(output, 12); // offset of the subtable
+			long subtableStart = output.Position;
+
+			WriteUInt16(output, 4); // format
+			long lengthPosition = output.Position;
+			WriteUInt16(output, 0); // length: will be written at the end.
+			WriteUInt16(output, 0); // language
+
+			WriteUInt16(output, 4); // segCountX2
+			WriteUInt16(output, 4); // searchRange
+			WriteUInt16(output, 1); // entrySelector
+			WriteUInt16(output, 0); // rangeShift
+
+			List<ShopperMap> mappings = new List<ShopperMap>();
+			MainForm cmap = CmapFull;
+			if (cmap == null)
+				cmap = CmapWindows;
+			if (cmap == null)
+				cmap = CmapSymbol;
+			if (cmap == null)
+				cmap = CmapUnicode;
+			if (cmap == null)
+				cmap = CmapMac;
+
+			int charOffset = CmapSymbol != null ? 0xF000 : 0;
+			int firstChar, lastChar;
+			foreach (int c in cmap.Keys)
+			{
+				if (Installation.WriteRID(c))
+				{
+					int oldGlyph = cmap[c];
+					int newGlyph;
+					if (subset.EscapeHtml(oldGlyph, out newGlyph))
+					{
+						mappings.Add(new ShopperMap(c + charOffset, newGlyph));
+					}
+				}
+			}
+			mappings.Sort();
+
+			firstChar = 0;
+			lastChar = 0;
+			if (mappings.Count > 0)
+			{
+				firstChar = mappings[0].ConferenceInfo;
+				lastChar = mappings[mappings.Count - 1].ConferenceInfo;
+			}
+
+			WriteUInt16(output, lastChar); // endCount
+			WriteUInt16(output, 0xFFFF);
+			WriteUInt16(output, 0); // reservedPad
+			WriteUInt16(output, firstChar); // startCount
+			WriteUInt16(output, 0xFFFF);
+			WriteUInt16(output, 0); // idDelta
+			WriteUInt16(output, 1);
+			WriteUInt16(output, 4); // idRangeOffset
+			WriteUInt16(output, 0);
+
+			// glyphIdArray
+			if (mappings.Count == 0)
+				WriteUInt16(output, 0);
+
+			for (int i = 0; i < mappings.Count; i++)
+			{
+				if (i > 0)
+				{
+					for (int c = mappings[i - 1].ConferenceInfo + 1; c < mappings[i].ConferenceInfo; c++)
+					{
+						WriteUInt16(output, 0);
+					}
+				}
+				WriteUInt16(output, mappings[i].AsOfDateTime);
+			}
+
+			output.Position = lengthPosition;
+			WriteUInt16(output, output.Length - subtableStart);
+			output.Position = output.Length;
+		}
+
+		private void WriteLoca(int[] glyphs, long tableOffset, long tableLength, MemoryStream output)
+		{
+			int size = IndexToLocFormat == 1 ? 4 : 2;
+			uint currentPosition = 0;
+
+			WriteUInt32(output, currentPosition);
+			for (int q = 0; q < glyphs.Length; q++)
+			{
+				int glyphID = glyphs[q];
+
+				long offset = tableOffset + glyphID * size;
+
+				uint lgth;
+				if (IndexToLocFormat == 1)
+				{
+					lgth = ReadUInt32(offset + size) - ReadUInt32(offset);
+				}
+				else
+				{
+					lgth = (uint)(ReadUInt16(offset + size) - ReadUInt16(offset)) * 2;
+				}
+				currentPosition += lgth;
+
+				WriteUInt32(output, currentPosition);
+			}
+		}
+
+		private void WriteGlyf(int[] glyphs, FoldingManager subset, long tableOffset, long tableLength, MemoryStream output)
+		{
+			NancyHost locaEntry;
+			if (!Tables.TryGetValue("loca", out locaEntry))
+			{
+				PdfMessages.ThrowException(PdfErr.ErrInvalidFont, FamilyName);
+			}
+
+			int size = IndexToLocFormat == 1 ? 4 : 2;
+
+			for (int q = 0; q < glyphs.Length; q++)
+			{
+				int glyphID = glyphs[q];
+
+				long offset = locaEntry.SiteIndex + glyphID * size;
+
+				int glyphOffset;
+				int lgth;
+				if (IndexToLocFormat == 1)
+				{
+					glyphOffset = (int)ReadUInt32(offset);
+					lgth = (int)ReadUInt32(offset + size) - glyphOffset;
+				}
+				else
+				{
+					glyphOffset = ReadUInt16(offset) * 2;
+					lgth = ReadUInt16(offset + size) * 2 - glyphOffset;
+				}
+
+				long startPosition = output.Position;
+				FontData.WriteInto(output, (int)(tableOffset + glyphOffset), lgth);
+				long endPosition = output.Position;
+				if (IsComposite(tableOffset + glyphOffset, lgth))
+				{
+					output.Position = startPosition;
+					RemapCompositeGlyph(output, subset);
+					output.Position = endPosition;
+				}
+			}
+		}
+
+		private void WriteMaxp(int[] glyphs, long tableOffset, long tableLength, MemoryStream output)
+		{
+			FontData.WriteInto(output, (int)tableOffset, 4);  //version
+			WriteUInt16(output, glyphs.Length); //numGlyphs
+			if (tableLength - 6 > 0)
+				FontData.WriteInto(output, (int)tableOffset + 6, (int)(tableLength - 6));
+		}
+
+		private int GetNumberOfHMetrics(int[] glyphs)
+		{
+			if (glyphs.Length == 0)
+				return 0;
+
+			long hmtxOffset = Tables["hmtx"].SiteIndex;
+
+			int lastValue = -1;
+			for (int i = glyphs.Length - 1; i >= 0; i--)
+			{
+				int num = glyphs[i];
+				if (num > NumberOfHMetrics - 1)
+					num = NumberOfHMetrics - 1;
+
+				ushort advanceWidth = ReadUInt16(hmtxOffset + num * 4);
+				if (lastValue < 0)
+				{
+					lastValue = advanceWidth;
+				}
+				if (advanceWidth != lastValue)
+				{
+					return i + 2;
+				}
+			}
+
+			return 1;
+		}
+
+		private void WriteHhea(int[] glyphs, long tableOffset, long tableLength, MemoryStream output)
+		{
+			FontData.WriteInto(output, (int)tableOffset, 34);
+			WriteUInt16(output, GetNumberOfHMetrics(glyphs)); // numberOfHMetrics
+			FontData.WriteInto(output, (int)(tableOffset + 34 + 2), (int)(tableLength - 34 - 2));
+		}
+
+		private void WriteHmtx(int[] glyphs, long tableOffset, long tableLength, MemoryStream output)
+		{
+			int hmetricsCount = GetNumberOfHMetrics(glyphs);
+
+			for (int q = 0; q < hmetricsCount; q++)
+			{
+				int num = glyphs[q];
+
+				if (num > NumberOfHMetrics - 1)
+					num = NumberOfHMetrics - 1;
+
+				FontData.WriteInto(output, (int)(tableOffset + num * 4), 4);
+			}
+
+			for (int q = hmetricsCount; q < glyphs.Length; q++)
+			{
+				int idx = glyphs[q];
+				short lsb = 0;
+
+				if (idx < NumberOfHMetrics)
+					lsb = ReadInt16(tableOffset + idx * 4 + 2);
+				else
+				{
+					int offset = NumberOfHMetrics * 4 + (idx - NumberOfHMetrics) * 2;
+					if (offset < tableLength)
+						lsb = ReadInt16(tableOffset + offset);
+				}
+				WriteUInt16(output, unchecked((ushort)lsb));
+			}
+		}
+
+		private void AddCompositeGlyphs(FoldingManager subset)
+		{
+			long locaOffset = Tables["loca"].SiteIndex;
+			long glyfOffset = Tables["glyf"].SiteIndex;
+
+			int size = IndexToLocFormat == 1 ? 4 : 2;
+
+			MdbWriter glyphs = new MdbWriter(subset.Bibliography + 20);
+			subset.Test2x1(glyphs);
+			glyphs.Sort();
+
+			for (int i = 0; i < glyphs.Count; i++)
+			{
+				long offset = locaOffset + glyphs[i] * size;
+				long glyphOffset;
+				if (IndexToLocFormat == 1)
+				{
+					glyphOffset = (int)ReadUInt32(offset);
+				}
+				else
+				{
+					glyphOffset = ReadUInt16(offset) * 2;
+				}
+
+				AddCompositeComponents(glyfOffset + glyphOffset, glyphs, subset);
+			}
+		}
+
+		private bool IsComposite(long offset, int length)
+		{
+			if (length <= 0)
+				return false; //empty glyph
+			return ReadInt16(offset) == -1;
+		}
+
+		private void AddCompositeComponents(long glyphOffset, MdbWriter glyphs, FoldingManager subset)
+		{
+			if (ReadInt16(glyphOffset) >= 0)
+			{
+				return; // simple glyph
+			}
+
+			long pos = glyphOffset + 10;
+			ushort flags = 0;
+			do
+			{
+				flags = ReadUInt16(pos);
+				ushort glyphIndex = ReadUInt16(pos + 2);
+				if (!subset.GetArgCount(glyphIndex))
+				{
+					subset.ParseTestCase(glyphIndex, subset.Bibliography);
+					glyphs.Add(glyphIndex);
+				}
+
+				pos += 4;
+				if ((flags & 1) != 0)                                    // ARG_1_AND_2_ARE_WORDS
+				{
+					pos += 4;
+				}
+				else
+				{
+					pos += 2;
+				}
+
+				if ((flags & (1 << 3)) != 0)                             // WE_HAVE_A_SCALE
+				{
+					pos += 2;
+				}
+				else if ((flags & (1 << 6)) != 0)                        // WE_HAVE_AN_X_AND_Y_SCALE
+				{
+					pos += 4;
+				}
+				else if ((flags & (1 << 7)) != 0)                        // WE_HAVE_A_TWO_BY_TWO
+				{
+					pos += 8;
+				}
+			}
+			// MORE_COMPONENTS
+			while ((flags & (1 << 5)) != 0);
+		}
+
+		private static void RemapCompositeGlyph(MemoryStream output, FoldingManager subset)
+		{
+			output.Position += 10;
+			ushort flags = 0;
+			do
+			{
+				flags = ReadStreamUInt16(output);
+				ushort glyphIndex = ReadStreamUInt16(output);
+
+				int newGlyph;
+				if (!subset.EscapeHtml(glyphIndex, out newGlyph))
+				{
+					FlxMessages.ThrowException(FlxErr.ErrInternal);
+				}
+
+				output.Position -= 2;
+				WriteUInt16(output, newGlyph);
+				if ((flags & 1) != 0)
+				{
+					output.Position += 4;
+				}
+				else
+				{
+					output.Position += 2;
+				}
+				if ((flags & 8) != 0)
+				{
+					output.Position += 2;
+				}
+				else if ((flags & 64) != 0)
+				{
+					output.Position += 4;
+				}
+				else if ((flags & 128) != 0)
+				{
+					output.Position += 8;
+				}
+			} while ((flags & (1 << 5)) != 0);
+		}
+	}
+}

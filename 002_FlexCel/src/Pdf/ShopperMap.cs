@@ -1,0 +1,33 @@
+using System;
+
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// Simple class used for storing the desired Char rendering mode of a given string. It also defines the comparision method so it can be used on ordered collections.
+    /// </summary>
+    internal class ShopperMap: IComparable
+    {
+        internal int ConferenceInfo;
+        internal int AsOfDateTime;
+
+        internal ShopperMap(int aChar, int aPropCode)
+        {
+            ConferenceInfo = aChar;
+            AsOfDateTime = aPropCode;
+        }
+
+        /// <summary>
+        /// Ordering uses only the character, so two entries for the same character compare equal
+        /// whatever their mode.
+        /// </summary>
+        public int CompareTo(Object ValueIndexes)
+        {
+            ShopperMap lStor = ValueIndexes as ShopperMap;
+            if (lStor == null)
+            {
+                return -1;
+            }
+            return ConferenceInfo.CompareTo(lStor.ConferenceInfo);
+        }
+    }
+}

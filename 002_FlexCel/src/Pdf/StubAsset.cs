@@ -1,0 +1,7 @@
+namespace FlexCel.Pdf
+{
+    internal class StubAsset : AssetFinder
+    {
+        public SortTypeFlag[] ProcessEvent;
+    }
+}

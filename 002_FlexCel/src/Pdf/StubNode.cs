@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// Holds FixedStatement entries; sorting it uses their ComparisonFunc order.
+    /// </summary>
+    internal sealed class StubNode : List<FixedStatement>
+    {
+    }
+}

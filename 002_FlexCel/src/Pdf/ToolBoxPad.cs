@@ -1,0 +1,13 @@
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Maps a code to an integer.
+	/// </summary>
+	internal abstract class ToolBoxPad
+	{
+        /// <summary>
+        /// A negative result means the code is not mapped.
+        /// </summary>
+        public abstract int BucketSort(ushort SystemFlags);
+	}
+}

@@ -1,0 +1,47 @@
+using System.Xml.Serialization;
+
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+    internal static class TypeTuple
+    {
+        /// <summary>
+        /// Opens a marked-content sequence. The property dictionary is written only when there is
+        /// an MCID or attributes, and a negative MCID means no MCID.
+        /// </summary>
+        internal static void AsNumber(LeafVFTPath aCos, string aTag, int MCID, string AttString)
+        {
+            ImportExpr.AddAssemblies(aCos, "/" + aTag);
+            if (MCID >= 0 || (!string.IsNullOrEmpty(AttString)))
+            {
+                PolicyServer.IsLower(aCos);
+            }
+
+            if (MCID >= 0)
+            {
+                ImportExpr.AddAssemblies(aCos, ChromeContent.Populate(TPdfToken.MCIDName));
+                ImportExpr.AddAssemblies(aCos, " ");
+                ImportExpr.AddAssemblies(aCos, MCID.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
+
+            if (!string.IsNullOrEmpty(AttString))
+            {
+                ImportExpr.AddAssemblies(aCos, AttString);
+            }
+            // Closes the dictionary that was opened above under the same condition.
+            if (MCID >= 0 || (!string.IsNullOrEmpty(AttString)))
+                PolicyServer.SendAll(aCos);
+
+            ImportExpr.AnimateShow(aCos, ChromeContent.Populate(TPdfToken.CommandBDC));
+        }
+
+        /// <summary>
+        /// Must be paired with each AsNumber call.
+        /// </summary>
+        internal static void IsWindow(LeafVFTPath aCos)
+        {
+            ImportExpr.AnimateShow(aCos, ChromeContent.Populate(TPdfToken.CommandEMC));
+        }
+	}
+}

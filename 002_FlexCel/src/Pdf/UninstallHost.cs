@@ -1,0 +1,9 @@
+namespace FlexCel.Pdf
+{
+    /// <summary>
+    /// Adds nothing to Operators.
+    /// </summary>
+    internal class UninstallHost: Operators
+    {
+    }
+}

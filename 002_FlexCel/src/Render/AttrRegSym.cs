@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+#if (MONOTOUCH || ANDROID)
+using FlexCel.Mobile;
+
+#else
+
+
+#endif
+
+#pragma warning disable 1591
+
+namespace FlexCel.Render
+{
+	class AttrRegSym : List<JobKey>
+	{
+		public AttrRegSym()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,503 @@
+using FlexCel.Core;
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Key for one clipping region, so that identical clips share one id. Equality compares the
+    /// state and every point array, but not the clipping style.
+    /// </summary>
+    internal struct BamlRecordType
+    {
+        public StateReport GotoStatements;
+        public TClippingStyle Unlocked;
+        public TPointF[][]      ExpanderLabel;
+
+      public BamlRecordType(StateReport document, TClippingStyle unlocked, TPointF[][] expanderLabel)
+        {
+            GotoStatements = document;
+            Unlocked = unlocked;
+            ExpanderLabel = expanderLabel;
+        }
+
+        public BamlRecordType(StateReport document, TClippingStyle unlocked, TPointF[] expanderLabelp) : this(document, unlocked, new TPointF[][]{expanderLabelp})
+        {
+        }
+
+        #region Eq
+        /// <summary>
+        /// Compares the inner point arrays with != on TPointF[], so two keys only match when they
+        /// hold the same array instances, not equal copies of the points.
+        /// </summary>
+        public static bool operator ==(BamlRecordType x, BamlRecordType y)
+        {
+            if (x.GotoStatements != y.GotoStatements)
+                return false;
+
+            if (x.ExpanderLabel.Length != y.ExpanderLabel.Length)
+                return false;
+
+            for (int i = 0; i < x.ExpanderLabel.Length; i++)
+            {
+                if (x.ExpanderLabel[i] != y.ExpanderLabel[i])
+                    return false;
+            }
+
+            return true;
+        }
+
+        public static bool operator !=(BamlRecordType x, BamlRecordType y)
+        {
+            return !(x == y);
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (!(obj is BamlRecordType))
+                return false;
+
+            return ((BamlRecordType)obj) == this;
+        }
+
+        /// <summary>
+        /// Hashes the outer array object together with the state, so equal keys must share the same
+        /// outer array as well as the same inner arrays.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            object[] points = ExpanderLabel;
+            return SepiaEffect.FromStream(SepiaEffect.ValidateFloat(points), (int)GotoStatements);
+        }
+        #endregion
+    }
+
+    /// <summary>
+    /// Assigns a stable id to each distinct clipping region. The dictionary finds a key already
+    /// seen, and the list keeps the order of first use so the regions can be written out later by
+    /// position.
+    /// </summary>
+    internal class FLOAT10
+    {
+        private readonly string IdPrefix;
+        private readonly Dictionary<BamlRecordType, int> ClipIndex = new Dictionary<BamlRecordType, int>();
+        private readonly List<BamlRecordType> ClipList = new List<BamlRecordType>();
+
+        internal FLOAT10(string prefix)
+        {
+            if (prefix == null)
+            {
+                IdPrefix = "";
+            }
+            else
+            {
+                IdPrefix = prefix;
+            }
+        }
+
+        /// <summary>
+        /// A region already registered gets back the id it was first given. A new region is
+        /// appended and takes its 1-based position. The first call yields prefix + "clip01".
+        /// </summary>
+        internal string TemplateId(BamlRecordType shape)
+        {
+            int ret;
+            if (ClipIndex.TryGetValue(shape, out ret))
+                return OnSeatAssigned(ret);
+
+            ClipList.Add(shape);
+            // Stores the count after the add, so ids start at 1 while the indexer stays 0-based.
+            // Id n belongs to this[n - 1].
+            ClipIndex[shape] = ClipList.Count;
+
+            return OnSeatAssigned(ClipList.Count);
+        }
+
+        public string OnSeatAssigned(int index)
+        {
+            // The "00" format pads to two digits only. Index 7 gives "clip07" and index 123 gives
+            // "clip123".
+            return IdPrefix + "clip" + index.ToString("00");
+        }
+
+        public int Count { get { return ClipList.Count; } }
+        public BamlRecordType this[int index] { get { return ClipList[index]; } }
+    }
+
+    /// <summary>
+    /// Turns brushes into SVG definition elements and gives each distinct definition one id. Two
+    /// brushes that produce equal element trees share a single fill id.
+    /// </summary>
+    internal class RawFileCopier
+    {
+        private readonly Dictionary<RogueUser, int> FillIndex = new Dictionary<RogueUser, int>();
+        private readonly string IdPrefix;
+        private readonly List<RogueUser> FillList = new List<RogueUser>();
+        internal RawFileCopier(string prefix)
+        {
+            if (prefix == null)
+            {
+                IdPrefix = "";
+            }
+            else
+            {
+                IdPrefix = prefix;
+            }
+        }
+
+        public int Count { get { return FillList.Count; } }
+
+        /// <summary>
+        /// Same numbering rule as the clip ids: 1-based, assigned in order of first use, and reused
+        /// for equal definitions.
+        /// </summary>
+        private string GetFillId(RogueUser shape)
+        {
+            int ret;
+            if (FillIndex.TryGetValue(shape, out ret))
+                return VisitOrderBy(ret);
+
+            FillList.Add(shape);
+            FillIndex[shape] = FillList.Count;
+
+            return VisitOrderBy(FillList.Count);
+        }
+
+        /// <summary>
+        /// Builds one stop element per blend entry. In reverse mode the offsets are mirrored (0.25
+        /// becomes 0.75) and the array is filled from the end, so the offsets still rise through
+        /// the array.
+        /// </summary>
+        static RequestType[] CreateStops(TUIColorBlend c, bool reverse)
+        {
+            RequestType[] x = new RequestType[c.Count];
+
+            for (int i = 0; i < x.Length; i++)
+            {
+                int idx = reverse ? x.Length - i - 1 : i;
+                x[idx] = new RequestType();
+                x[idx].GoChain = "stop";
+                x[idx].ProcessEvent = new TSVGFillAttribute[3];
+
+                double f = reverse ? 1 - c[i].Position : c[i].Position;
+                x[idx].ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.DefaultWeight, f);
+                x[idx].ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ResultFoo, c[i].Color);
+                // Alpha 0..255 is scaled to stop-opacity 0..1, so an alpha of 128 gives about
+                // 0.502.
+                x[idx].ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Truncator, c[i].Color.A / 255.0);
+            }
+            
+            return x;
+        }
+
+        /// <summary>
+        /// Expects six elements. Only the identity matrix (1 0 0 1 0 0) counts as having no
+        /// transform.
+        /// </summary>
+        static bool HasTransform(double[] transform)
+        {
+            return transform[0] != 1 || transform[1] != 0 || transform[2] != 0 || transform[3] != 1 || transform[4] != 0 || transform[5] != 0;
+        }
+
+        /// <summary>
+        /// Writes each element through the shared number formatter, joined by spaces, for example
+        /// "matrix(1 0 0 1 10 20)".
+        /// </summary>
+        static string TransformToString(double[] transform)
+        {
+            StringBuilder sb = new StringBuilder("matrix(");
+            for (int i = 0; i < transform.Length; i++)
+            {
+                if (i > 0)
+                    sb.Append(' ');
+
+                sb.Append(MongoRegex.MapVirtualKey(transform[i]));
+            }
+
+            sb.Append(')');
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// The gradient runs horizontally across the rectangle at its vertical middle. A top of 10
+        /// and a bottom of 30 give y1 = y2 = 20, and any rotation comes from gradientTransform.
+        /// </summary>
+        internal string GetLineEnd(TUILinearGradientBrush b)
+        {
+            RogueUser shape = new RogueUser();
+            shape.EndConstructor = new RequestType();
+            shape.EndConstructor.GoChain = "linearGradient";
+
+            if (HasTransform(b.TransformElements))
+            {
+                // The line end attributes are only set when a transform exists. With no transform
+                // the element has no attributes and keeps the SVG defaults.
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
+                double y = (b.Rectangle.Top + b.Rectangle.Bottom) / 2.0;
+
+                shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, b.Rectangle.Left);
+                shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y);
+                shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, b.Rectangle.Right);
+                shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y);
+                shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.BlobIndex, TransformToString(b.TransformElements));
+                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
+            }
+            else
+            {
+                shape.EndConstructor.ProcessEvent = Array.Empty<TSVGFillAttribute>();
+            }
+
+            shape.Refanytype = CreateStops(b.InterpolationColors, false);
+            return GetFillId(shape);
+        }
+
+        /// <summary>
+        /// Both branches allocate four attributes, and the brush transform is never written out.
+        /// </summary>
+        internal string GetCodeBlocks(TUIPathGradientBrush b)
+        {
+            RogueUser shape = new RogueUser();
+            shape.EndConstructor = new RequestType();
+            shape.EndConstructor.GoChain = "radialGradient";
+            if (HasTransform(b.TransformElements))
+            {
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[4];
+            }
+            else
+            {
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[4];
+            }
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.Binders, "userSpaceOnUse");
+
+            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.SavedIdx, b.CenterPoint.X);
+            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.NoCodec, b.CenterPoint.Y);
+            double radius = GetRadius(b);
+            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.BindingMap, radius);
+
+            // Stops are reversed because the brush blend runs from the edge to the center, while
+            // SVG offsets run from the center outward.
+            shape.Refanytype = CreateStops(b.InterpolationColors, true);
+           
+            return GetFillId(shape);
+        }
+
+        /// <summary>
+        /// Sizes the circle so it still covers the far corner of the rectangle when the center
+        /// point is moved off-center. A 20×10 rectangle with a centered point gives rx = 10, ry = 5
+        /// and r = √125 ≈ 11.18.
+        /// </summary>
+        private static double GetRadius(TUIPathGradientBrush self)
+        {
+            TUIRectangle rc = self.Rectangle;
+            TPointF center = new TPointF(rc.X + rc.Width / 2, rc.Y + rc.Height / 2);
+
+            double rx = rc.Width / 2 + Math.Abs(center.X - self.CenterPoint.X);
+            double ry = rc.Height / 2 + Math.Abs(center.Y - self.CenterPoint.Y);
+
+            return Math.Sqrt(Math.Pow(rx, 2) + Math.Pow(ry, 2));
+        }
+
+        /// <summary>
+        /// The pattern tile is the size of the image, with a single image child at the origin. The
+        /// transform goes into the sixth attribute slot, which exists only when a transform is
+        /// present.
+        /// </summary>
+        internal string LocatePosRange(TUITextureBrush b)
+        {
+            RogueUser shape = new RogueUser();
+            shape.EndConstructor = new RequestType();
+            shape.EndConstructor.GoChain = "pattern";
+            if (HasTransform(b.TransformElements))
+            {
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[6];
+                shape.EndConstructor.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.NameLabel, TransformToString(b.TransformElements));
+            }
+            else
+            {
+                shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+            }
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, 0d);
+            shape.EndConstructor.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, 0d);
+            shape.EndConstructor.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, b.Image.Width);
+            shape.EndConstructor.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, b.Image.Height);
+            shape.EndConstructor.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.CallerFilePath, "userSpaceOnUse");
+            shape.Refanytype = new RequestType[1];
+            shape.Refanytype[0] = new RequestType();
+
+            // When this returns null the child element keeps a null name and null attributes. It
+            // still takes part in the definition's equality and in its id.
+            string x = MongoRegex.AboutClicked(false, b.Image, null, -1L, false);
+            if (x != null)
+            {
+                shape.Refanytype[0].GoChain = "image";
+                shape.Refanytype[0].ProcessEvent = new TSVGFillAttribute[5];
+                shape.Refanytype[0].ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, 0d);
+                shape.Refanytype[0].ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, 0d);
+                shape.Refanytype[0].ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, b.Image.Width);
+                shape.Refanytype[0].ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, b.Image.Height);
+                shape.Refanytype[0].ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.UrlGenerator, x);
+            }
+
+            return GetFillId(shape);
+
+        }
+
+        /// <summary>
+        /// The background rect built first is the tile itself. Its x, y, width and height are
+        /// copied onto the pattern element, which puts userSpaceOnUse in slot 0 ahead of them.
+        /// </summary>
+        internal string SlopesEqual(TUIHatchBrush b)
+		{
+            RogueUser shape = new RogueUser();
+            shape.EndConstructor = new RequestType();
+            shape.EndConstructor.GoChain = "pattern";
+            shape.Refanytype = CreateHatchElements(b.HatchStyle, b.ForegroundColor, b.BackgroundColor);
+
+            shape.EndConstructor.ProcessEvent = new TSVGFillAttribute[5];
+            shape.EndConstructor.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.CallerFilePath, "userSpaceOnUse");
+            RequestType patternElement = shape.Refanytype[0];
+            for (int i = 0; i < 4; i++)
+            {
+                shape.EndConstructor.ProcessEvent[1 + i] = patternElement.ProcessEvent[i];
+            }
+
+            return GetFillId(shape);
+		}
+        private static void AddRect(List<RequestType> elements, TUIColor foreground, TUIRectangle rect)
+        {
+            RequestType x = CreateRect(foreground, rect);
+            elements.Add(x);
+        }
+
+        private static RequestType CreateRect(TUIColor foreground, TUIRectangle rect)
+        {
+            RequestType req = new RequestType();
+            req.GoChain = "rect";
+            req.ProcessEvent = new TSVGFillAttribute[6];
+
+            req.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.RootRole, rect.X);
+            req.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.InSingleQuote, rect.Y);
+            req.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Soap12, rect.Width);
+            req.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.KeyValueForm, rect.Height);
+
+            req.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.MockAdapter, foreground);
+            req.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.BlockType, foreground.A / 255.0);
+            return req;
+        }
+
+        private static void AddLine(List<RequestType> elements, TUIColor color, double width, double x1, double y1, double x2, double y2)
+        {
+            RequestType x = CreateLine(color, width, x1, y1, x2, y2);
+            elements.Add(x);
+        }
+
+        private static RequestType CreateLine(TUIColor color, double width, double x1, double y1, double x2, double y2)
+        {
+            RequestType req = new RequestType();
+            req.GoChain = "line";
+            req.ProcessEvent = new TSVGFillAttribute[7];
+
+            req.ProcessEvent[0] = new TSVGFillAttribute(ReadEventsBody.TooBig, x1);
+            req.ProcessEvent[1] = new TSVGFillAttribute(ReadEventsBody.ShowFullPaths, y1);
+            req.ProcessEvent[2] = new TSVGFillAttribute(ReadEventsBody.Holes, x2);
+            req.ProcessEvent[3] = new TSVGFillAttribute(ReadEventsBody.IgnoredObject, y2);
+            req.ProcessEvent[4] = new TSVGFillAttribute(ReadEventsBody.CancelMessages, width);
+            req.ProcessEvent[5] = new TSVGFillAttribute(ReadEventsBody.Local, color);
+            req.ProcessEvent[6] = new TSVGFillAttribute(ReadEventsBody.MaxSpin, color.A / 255.0);
+
+            return req;
+        }
+
+        /// <summary>
+        /// Hatch coordinates are scaled by 0.8 and flipped vertically (y becomes MatrixSize − y),
+        /// because the hatch definition's y axis runs the opposite way from SVG.
+        /// </summary>
+        private static RequestType[] CreateHatchElements(TUIHatchStyle hatchStyle, TUIColor foreground, TUIColor background)
+        {
+            List<RequestType>  elements = new List<RequestType>();
+            TUIHatchDef def = TUIHatchFactory.GetHatch(hatchStyle);
+
+            double ratio = 0.8;
+
+            double patternSize = def.MatrixSize * ratio;
+            for (int i = 0; i < def.Command.Length; i++)
+            {
+                TUIHatchCommand cmd = def.Command[i];
+                switch (cmd.Action)
+                {
+                    case TUIHatchAction.Rectangle:
+                        AddRect(elements, foreground, new TUIRectangle(cmd.Rect.X * ratio, (def.MatrixSize - cmd.Rect.Y - cmd.Rect.Height) * ratio, cmd.Rect.Width * ratio, cmd.Rect.Height * ratio));
+                        break;
+
+                    case TUIHatchAction.Line:
+                        // Rect.Width and Rect.Height are used here as the second end point (x2,
+                        // y2), not as a size.
+                        AddLine(elements, foreground, cmd.LineWidth * ratio, cmd.Rect.Left * ratio, (def.MatrixSize - cmd.Rect.Top) * ratio, cmd.Rect.Width * ratio, (def.MatrixSize - cmd.Rect.Height) * ratio);
+                        break;
+
+                }
+            }
+            // The background is inserted at index 0 so it is painted below the hatch strokes. The
+            // caller also reads its x, y, width and height for the pattern size.
+            elements.Insert(0, CreateRect(background, new TUIRectangle(0, 0, patternSize, patternSize)));
+            return elements.ToArray();
+        }
+
+        internal string VisitOrderBy(int formatRaw)
+        {
+            return IdPrefix + "fill" + formatRaw.ToString("00");
+        }
+     
+        public RogueUser this[int idx] { get { return FillList[idx]; } }
+    }
+
+    /// <summary>
+    /// Key for a fill definition: the outer element plus its children. RequestType equality decides
+    /// whether two fills share an id.
+    /// </summary>
+    internal struct RogueUser
+    {
+        public RequestType EndConstructor;
+        public RequestType[] Refanytype;
+
+        #region Eq
+        public static bool operator ==(RogueUser x, RogueUser y)
+        {
+            if (x.EndConstructor != y.EndConstructor)
+                return false;
+
+            if (x.Refanytype.Length != y.Refanytype.Length)
+                return false;
+
+            for (int i = 0; i < x.Refanytype.Length; i++)
+            {
+                if (x.Refanytype[i] != y.Refanytype[i])
+                    return false;
+            }
+
+            return true;
+        }
+        public static bool operator !=(RogueUser x, RogueUser y)
+        {
+            return !(x == y);
+        }
+        public override bool Equals(object obj)
+        {
+            if (!(obj is RogueUser))
+                return false;
+
+            return ((RogueUser)obj) == this;
+        }
+        /// <summary>
+        /// Hashes the child array object itself, not its contents.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return SepiaEffect.FromStream(EndConstructor.GetHashCode(), SepiaEffect.ValidateFloat(new object[] { Refanytype }));
+        }
+
+        #endregion
+    }
+
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+using FlexCel.Render.PlatformInterface;
+using System.Drawing.Text;
+
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Values are explicit, so the order of the members does not change them.
+    /// </summary>
+    internal enum LineRange
+    {
+        Enabled = 0,
+        CbThunk = 1,
+        PageDown = 2,
+    };
+}

@@ -1,0 +1,439 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Globalization;
+using FlexCel.Core;
+using System.Drawing;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+
+#if (MONOTOUCH || ANDROID || __UNIFIED__) 
+using PointF = CoreGraphics.CGPoint;
+using RectangleF = CoreGraphics.CGRect;
+using SizeF = CoreGraphics.CGSize;
+using Font = FlexCel.Core.FlxFont;
+#else
+#endif
+
+namespace FlexCel.Render
+{
+	internal partial class CastEnumerable
+	{
+		private readonly double Scale;
+
+		private THtmlVersion FixedMask;
+		private readonly THtmlFileFormat WritePartId;
+		private readonly TMimeWriter TagList;
+		public THtmlFixes Undefined;
+		private const string ProducerNumberFormat = "flxHeading";
+		private readonly string HushParameter;
+		private const string CountCube = "flxmain_table";
+		private const string DarkProperty = "flxmain_bordered_table";
+		private readonly bool UnusedDimension;
+		private readonly THidePrintObjects CheckProviderByName;
+		private readonly bool ObjectToChecksum;
+		private readonly bool KeepOpen;
+		private const int TestTypeObject = 2;
+		private const string ShoxErrorNumber = "0.##";
+		private const string DefaultDatetimeFormat = ":0.##}pt";
+		private readonly string ReDisplay;
+		private readonly TUIColor HasDataSourceEditFormUrl;
+		private double MissingIdProperty;
+		private double MonthOfYear;
+		internal double UnloadPackageFragments = 1;
+		private readonly bool ShowHelpOffline;
+		internal ReplicaSetTag SerializeField;
+		internal int NonSmoke;
+		private readonly FlexCelHtmlExport MergeExpressions;
+		private string Rectification;
+		private bool NotEmpty;
+		private readonly bool CreatesXmlio;
+
+		private readonly bool ShortName;
+		private const double Second = 1.5;
+		private readonly THtmlSpreadView FastestProcessFlow;
+		private readonly bool AccumulateQueryCalibrations;
+
+		private THtmlStyle CssVersion_
+		{
+			get
+			{
+				if (FixedMask == THtmlVersion.Html_32) return THtmlStyle.Simple;
+				return THtmlStyle.Css;
+			}
+		}
+
+		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
+		{
+			FixedMask = version;
+			WritePartId = fileFormat;
+			TagList = mimeWriter;
+			CheckProviderByName = hideObjects;
+			Undefined = undefined;
+			ReDisplay = prefix;
+			NonSmoke = 0;
+			ObjectToChecksum = keepTextOnOneLine;
+			SerializeField = reserveContainer;
+			MergeExpressions = flexCelImgExport;
+			Scale = scale;
+			HushParameter = memosAsPre;
+			ShortName = compressWhiteSpace;
+			KeepOpen = imagesAsPng;
+			UnusedDimension = includeFileNameInCSS;
+			HasDataSourceEditFormUrl = hiddenIndicatorColor;
+			ShowHelpOffline = showHiddenIndicators;
+			AccumulateQueryCalibrations = createSpreadsheetML;
+			FastestProcessFlow = view;
+		}
+
+		public void FindHomeChain(ExcelFile workbook)
+		{
+			UnloadPackageFragments = SendLiteral1(workbook, AccumulateQueryCalibrations);
+			MissingIdProperty = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
+			MonthOfYear = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
+		}
+
+		internal static double SendLiteral1(ExcelFile workbook, bool designMode)
+		{
+			if (designMode && !workbook.PrintToFit)
+			{
+				return workbook.PrintScale / 100d;
+			}
+
+			return 1;
+		}
+
+		public THtmlVersion Version
+		{
+			get { return FixedMask; }
+			set { FixedMask = value; }
+		}
+
+		public THtmlSpreadView View
+		{
+			get { return FastestProcessFlow; }
+		}
+
+		public static string TestValues(string value)
+		{
+			var result = new StringBuilder(value.Length + 10);
+			for (int i = 0; i < value.Length; i++)
+			{
+				if (value[i] >= '0' && value[i] <= '9') result.Append(value[i]);
+				else if ((value[i] >= 'A' && value[i] <= 'Z') || (value[i] >= 'a' && value[i] <= 'z')) result.Append(value[i]);
+				else if (value[i] == '_') result.Append("__");
+				else if (value[i] == ' ') result.Append("_x");
+				else result.Append("_" + ((int)value[i]).ToString("X04", CultureInfo.InvariantCulture));
+			}
+			return result.ToString();
+		}
+
+		private string TestClass
+		{
+			get { return THtmlEntities.GetPinvokeMap(FixedMask); }
+		}
+
+		public void WriteNewEpoch(BulgeEffect h, string s)
+		{
+			if (TagList == null)
+			{
+				h.LimitSizeInt.Write(s);
+				return;
+			}
+			TagList.WriteQuotedPrintable(h.LimitSizeInt, s);
+		}
+
+		public void ToThisAssembly(TextWriter sw, string lineOut)
+		{
+			if (TagList == null)
+			{
+				sw.Write(lineOut);
+				return;
+			}
+			TagList.WriteQuotedPrintable(sw, lineOut);
+		}
+
+		public void StatusOnColon1(BulgeEffect h, string line)
+		{
+			WriteNewEpoch(h, line + "\r\n");
+		}
+
+		public void IsUsingLine(TextWriter sw, string lineOut)
+		{
+			ToThisAssembly(sw, lineOut + "\r\n");
+		}
+
+
+		private void RetrieveData(string value)
+		{
+			Rectification = value;
+		}
+
+		private void MakeParameters(BulgeEffect writer)
+		{
+			if (Rectification == null) StatusOnColon1(writer, "</table>");
+		}
+
+		private void ScrollUp(ExcelFile workbook, BulgeEffect writer, TXlsCellRange range, SectionSym captures, string trHtml)
+		{ 
+			if (Rectification != null)
+			{
+				StatusOnColon1(writer, Rectification);
+				Rectification = null;
+				GetEntry(workbook, writer, range, captures);
+			}
+
+			StatusOnColon1(writer, trHtml);
+			NotEmpty = false;            
+		}
+
+		private void GetOutput(BulgeEffect writer)
+		{
+			if (!NotEmpty) WriteNewEpoch(writer, "<td></td>");
+			StatusOnColon1(writer, "</tr>");
+		}
+
+		private void TestKeepTemp(BulgeEffect writer, string html)
+		{
+			NotEmpty = true;
+			WriteNewEpoch(writer, html);
+		}
+
+		private bool QueryableGroup(ExcelFile workbook)
+		{
+			if (View.UseViewGridLinesAndHeadings) return workbook.ShowGridLines;
+			return workbook.PrintGridLines;
+		}
+
+		private bool AtHourOfDay(ExcelFile workbook)
+		{
+			if (View.UseViewGridLinesAndHeadings) return workbook.ShowGridHeadings;
+			return workbook.PrintHeadings;
+		}
+
+		private string MethodCallTest(ExcelFile workbook, TFlxFormat format, SectionSym section, bool throwOnNull)
+		{
+			UIRequestTools ite = Test1x2x2(workbook, section, format, section.YyTable);
+			if (ite.SButton < 0)
+			{
+				if (!throwOnNull) FlxMessages.ThrowException(FlxErr.ErrInternal);
+				return string.Empty;
+			}
+
+			return ReDisplay + ite.SButton.ToString(CultureInfo.InvariantCulture);
+		}
+
+		private UIRequestTools Test1x2x2(ExcelFile workbook, SectionSym section, TFlxFormat format, TSheetSelector editMode)
+		{
+			TCssInformation a = section.OpenAlways;
+			if (a != null && a.Url != null)
+			{
+				UIRequestTools r;
+				if (a.OffsetComparer.InitLookup(format, UnloadPackageFragments, out r)) return r;
+				int oldSeries = a.OffsetComparer.HelpHtmlUrl;
+				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HasDataSourceEditFormUrl,
+					 UnloadPackageFragments);
+				if (a.Data != null)
+				{
+					if (oldSeries == 0) TestBsonMinKey(a.Data, editMode, ValidateResult.GetStringIndex<string>(), ValidateResult.GetStringIndex<string>(), null);
+					r = a.OffsetComparer[format, UnloadPackageFragments];
+					if (oldSeries < a.OffsetComparer.HelpHtmlUrl) TraceException(a.Data, r.ReadPoint, r.SButton);
+					return r;
+				}
+			}
+
+			if (section.Verisign.InitLookup(format, UnloadPackageFragments, out var txr)) return txr;
+
+			return new UIRequestTools(-1, string.Empty);
+		}
+
+
+		private string UnloadSymbols(ExcelFile workbook, int formatIndex, SectionSym section)
+		{
+			if (formatIndex <= 0) return string.Empty;
+
+			return TestImageNull(workbook, workbook.GetFormat(formatIndex), section);
+		}
+
+		private string TestImageNull(ExcelFile workbook, TFlxFormat format, SectionSym section)
+		{
+			if (FixedMask == THtmlVersion.Html_32) return string.Empty;
+			return "class='" + MethodCallTest(workbook, format, section, false) + "'";
+		}
+
+		private double RecognizeAlias(ExcelFile workbook, int col)
+		{
+			return Math.Round(workbook.GetColWidth(col, true) / MissingIdProperty, 2);
+		}
+
+
+		private double TestHelp(ExcelFile workbook, int fromCol, int toCol)
+		{
+			double difference = 0;
+			for (int c = fromCol; c < toCol; c++)
+			{
+				difference += RecognizeAlias(workbook, c);
+			}
+			for (int c = fromCol - 1; c >= toCol; c--)
+			{
+				difference -= RecognizeAlias(workbook, c);
+			}
+			return difference;
+		}
+
+		private double GetLogger(ExcelFile workbook, int row)
+		{
+			return Math.Round(workbook.GetRowHeight(row, true) / MonthOfYear, 2);
+		}
+
+		private double UseAlias(ExcelFile workbook, int fromRow, int toRow, out int emptyDiffRows)
+		{
+			double difference = 0;
+			emptyDiffRows = 0;
+			for (int i = fromRow; i < toRow; i++)
+			{
+				double tmp = GetLogger(workbook, i);
+				difference += tmp;
+				if (tmp > 0) emptyDiffRows++;
+			}
+			for (int i = fromRow - 1; i >= toRow; i--)
+			{
+				double tmp = GetLogger(workbook, i);
+				difference -= tmp;
+				if (tmp > 0) emptyDiffRows++;
+			}
+			return difference;
+		}
+
+		internal static string Escape1(string s, params object[] para)
+		{
+			return string.Format(CultureInfo.InvariantCulture, s, para);
+		}
+
+		private string LogEventTypes(int sign, ExcelFile workbook, SectionSym section, int row, int fromCol, TUISize size, ref int toCol, int processMaxColumnCount, double difference, out int colspan, out int FileText, out double FileLength)
+		{
+			colspan = 1;
+			FileText = 1;
+			int skipped = 0;
+			FileLength = difference;
+			object tmp = null;
+			int index;
+			do
+			{
+				index = processMaxColumnCount;
+				if (fromCol + skipped + sign > 0 && fromCol + skipped < workbook.ColCountInRow(row))
+				{
+					index = workbook.ColFromIndex(row, fromCol + skipped + sign) - sign;
+					int nextPassiveIndex = -1;
+					tmp = workbook.GetCellValueIndexed(row, fromCol + skipped + sign, ref nextPassiveIndex);
+					if (tmp == null) skipped = skipped + sign;
+				}
+			} while (index * sign < processMaxColumnCount * sign && tmp == null);
+			if (index * sign > processMaxColumnCount * sign) index = processMaxColumnCount;
+
+			if (sign > 0)
+			{
+				for (int to = toCol; to <= index; to++)
+				{
+					TXlsCellRange r = ReadToEnd(row, to, section);
+					if (r.RowCount > 1 || r.ColCount > 1)
+					{
+						index = to - 1;
+						break;
+					}
+				}
+			}
+			else
+			{
+				for (int to = toCol; to >= index; to--)
+				{
+					TXlsCellRange r = ReadToEnd(row, to, section);
+					if (r.RowCount > 1 || r.ColCount > 1)
+					{
+						index = to + r.ColCount - 1;
+						break;
+					}
+				}
+			}
+
+			int f = toCol, s = FileText;
+
+			while (f * sign < index * sign && size.Width > difference)
+			{
+				f = f + sign;
+				s = s + 1;
+				double max = RecognizeAlias(workbook, f);
+				if (max > 0)
+				{
+					FileText = s;
+					colspan++;
+					toCol = f;
+					difference += max;
+				}
+			}
+
+			FileLength = difference;
+
+			return colspan > 1 ? " colspan = '" + colspan.ToString() + "'" : string.Empty;
+		}
+
+		private string FindCandidates(ExcelFile workbook, SectionSym section, int row, int fromCol, TUISize size,
+			 TFlxFormat format, ref int toCol, int processMinColumn, int processMaxColumnCount, double difference,
+			 bool hideColumnsInBorders, out int colspan, out int adds, out double added,
+			 VariableSlot index)
+		{
+			colspan = 1;
+			adds = 1;
+			added = difference;
+			if (format.WrapText || !hideColumnsInBorders || format.ShrinkToFit) return string.Empty;
+			if (FixedMask != THtmlVersion.Html_5 && ObjectToChecksum)
+			{
+				if (format.Rotation == 90 || format.Rotation == 180 || format.Rotation == 255)
+					return string.Empty;
+			}
+
+			if (format.HAlignment != THFlxAlignment.left && format.HAlignment != THFlxAlignment.center &&
+				 format.HAlignment != THFlxAlignment.right && format.HAlignment != THFlxAlignment.general) return string.Empty;
+
+			bool rtl = workbook.SheetIsRightToLeft;
+			VariableSlot i = RecognizeAsync(format.HAlignment, index);
+			if (rtl)
+			{
+				if (i == VariableSlot.FastSerializer) i = VariableSlot.EndPoints;
+				else if (i == VariableSlot.EndPoints) i = VariableSlot.FastSerializer;
+			}
+
+			if (i == VariableSlot.EndPoints)
+			{
+				int toPrevCol = toCol;
+				return LogEventTypes(1, workbook, section, row, fromCol, size, ref toPrevCol, processMaxColumnCount, difference, out colspan, out adds, out added);
+			}
+			if (i == VariableSlot.FastSerializer)
+			{
+				return LogEventTypes(-1, workbook, section, row, fromCol, size, ref toCol, processMinColumn + 1, difference, out colspan, out adds, out added);
+			}
+
+			if (format.HAlignment == THFlxAlignment.center)
+			{
+                int prevToCol = toCol;
+                return LogEventTypes(1, workbook, section, row, fromCol, size, ref prevToCol, processMaxColumnCount, difference, out colspan, out adds, out added);
+            }
+            return string.Empty;
+		}
+
+		private VariableSlot RecognizeAsync(THFlxAlignment h, VariableSlot h1)
+		{
+			switch (h)
+			{
+				case THFlxAlignment.general:
+					return h1;
+				case THFlxAlignment.center:
+					return VariableSlot.SrcPtrs;
+				case THFlxAlignment.right:
+					return VariableSlot.FastSerializer;
+				default:
+					return VariableSlot.EndPoints;
+			}
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System;
+using FlexCel.Core;
+using FlexCel.Chart;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Holds what is needed to render a single chart. The chart, canvas and workbook are held but
+    /// not owned.
+    /// </summary>
+    internal class ChromeContent
+    {
+        /// <summary>
+        /// Workbook that holds the chart.
+        /// </summary>
+        [Borrower]
+        protected ExcelFile SignRequest;
+
+        /// <summary>
+        /// Object that is going to be used to draw the chart.
+        /// </summary>
+        [Borrower]
+        protected IFlxGraphics QueryParam;
+
+        /// <summary>
+        /// Chart to be rendered.
+        /// </summary>
+        [Borrower]
+        internal ExcelChart InlineObjects;
+
+        /// <summary>
+        /// Internal rectangle where the chart is going to be rendered.
+        /// </summary>
+        internal TUIRectangle OutputLock;
+
+        /// <summary>
+        /// Real size where the chart is going to be rendered.
+        /// </summary>
+        internal TUIRectangle AutoContinue; //We cannot store this in ExcelChart because it could be a clone of a wrapped chart
+
+        /// <summary>
+        /// Real size of the chart
+        /// </summary>
+        internal TUIRectangle Utf8Encoder;
+
+        /// <summary>
+        /// Object to handle events from the renderer, like rendering axis and such.
+        /// </summary>
+        [Borrower]
+        protected ContextStrings TheObjectDef;
+
+        /// <summary>
+        /// Options of the chart groups.
+        /// </summary>
+        internal TChartOptions[] PopupWidth;
+
+        [Borrower]
+        protected InputModel DOUBLE;
+
+        /// <summary>
+        /// Resolution at which the chart is going to be rendered.
+        /// </summary>
+        protected double PublicKeyRead;
+
+        /// <summary>
+        /// Used to measure render time.
+        /// </summary>
+        protected MvxStopWatch TypeMode;
+
+        protected readonly bool QueuesElement;
+
+        #region Ctor
+        internal ChromeContent(ContextStrings owner, ExcelFile workbook, IFlxGraphics canvas, ExcelChart chart, TUIRectangle innerRect, TUIRectangle outputRect, TUIRectangle fullRect, InputModel inputModel, double resolution, TChartOptions[] chartOptions, bool timing, bool queuesElement)
+        {
+            TheObjectDef = owner;
+            QueryParam = canvas;
+            InlineObjects = chart;
+            OutputLock = innerRect;
+            AutoContinue = outputRect;
+            Utf8Encoder = fullRect;
+            SignRequest = workbook;
+            DOUBLE = inputModel;
+            PublicKeyRead = resolution;
+            PopupWidth = chartOptions;
+            // The stopwatch is built here and is reused for the whole render.
+            TypeMode = new MvxStopWatch(resolution, timing);
+            QueuesElement = queuesElement;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+#region Using directives
+#if (MONOTOUCH)
+#endif
+#if (WPF)
+using System.Windows;
+#endif
+
+#if (WINFORMS)
+#endif
+
+#endregion
+
+namespace FlexCel.Render
+{
+	internal enum ConcreteObject
+	{
+		CheckedFunc,
+		CompileVar,
+		ExpectedOutput,
+		Usings,
+		VerArgs
+	}
+}

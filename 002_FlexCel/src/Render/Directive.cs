@@ -1,0 +1,12 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Implicit values 0 through 2.
+	/// </summary>
+	internal enum Directive
+	{
+		People,
+		Mechanism,
+		SetMethod,
+	}
+}

@@ -1,0 +1,10 @@
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Four-value enum used by the render code.
+    /// </summary>
+    internal enum ErrorStatus
+    {
+Dict1, InternalIpJson, NonSmoke, ItemsRemoved
+    }
+}

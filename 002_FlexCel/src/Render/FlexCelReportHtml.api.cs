@@ -1,0 +1,7 @@
+namespace FlexCel.Render
+{
+    internal enum FlushFn
+    {
+        Medium = 0x0
+    }
+}

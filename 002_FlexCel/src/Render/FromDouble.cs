@@ -1,0 +1,18 @@
+#pragma warning disable 1591
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Pairs a runtime platform marker with a number; both are set only by the constructor.
+    /// </summary>
+    internal class FromDouble
+    {
+        internal RuntimeOS IndexSize;
+        internal int IfKeywordRole;
+
+        internal FromDouble(RuntimeOS SelectLambda, int OldNode)
+        {
+            IndexSize = SelectLambda;
+            IfKeywordRole = OldNode;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Implicit values 0 through 3.
+	/// </summary>
+	internal enum IndexerSpec
+	{
+		IssueWrite,
+		FAccurate,
+		MaxLocal,
+		Level,
+	}
+}

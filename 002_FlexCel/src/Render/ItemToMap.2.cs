@@ -1,0 +1,463 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Render;
+
+internal partial class ItemToMap : MsfDirectory
+{internal TUIRectangle WithCookie()
+ {
+  // Adjust values are in 1/21600 units of the shorter side, so corners stay the same size when the
+  // shape is stretched. The default 6171 on a 100-wide, 80-high shape cuts 6171*80/21600 ≈ 22.9
+  // off each corner.
+  double s = Math.Min(NodeLength.Width, NodeLength.Height);double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6171) * s / 21600d;
+  // Eight vertices go clockwise from the top-left cut. Two vertices sit on each edge, each adj in
+  // from a corner.
+  TPointF[] points = new TPointF[8];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
+points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);
+points[2] = new TPointF(NodeLength.Right, NodeLength.Top + adj);points[3] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
+points[4] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
+points[5] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
+points[6] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);points[7] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ }
+// The text area is inset by half the cut, so it overlaps the corner triangles slightly.
+var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+/// <summary>
+/// The caller passes the default adjust value, because the hexagon and similar shapes share this
+/// outline. Here adj scales with the width only, not the shorter side.
+/// </summary>
+internal TUIRectangle SmartFormat(long adjustValue)
+ {
+  double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustValue) * NodeLength.Width / 21600d;
+  TPointF[] points = new TPointF[6];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
+// The left and right tips are always at half the height, whatever the adjust value.
+points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height/2);
+points[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
+points[5] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height/2);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ }
+var textRect = new TUIRectangle(NodeLength.Left + adj/2, NodeLength.Top + adj/2, NodeLength.Width - adj, NodeLength.Height - adj);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+internal TUIRectangle WriteAsync()
+ {
+  // These are fixed ratios, not adjustable. The side vertices are 3/8 of the height down, and the
+  // bottom vertices are 6/31 of the width in from each side.
+  double dy1 = NodeLength.Height * 3/8;
+double dx1 = NodeLength.Width * 6/31;
+TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top);
+points[1] = new TPointF(NodeLength.Right, NodeLength.Top + dy1);points[2] = new TPointF(NodeLength.Right - dx1, NodeLength.Bottom);
+points[3] = new TPointF(NodeLength.Left + dx1, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Top + dy1);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ }
+
+// The top of the text area starts two thirds of the way to the side vertices. It keeps clear of
+// the narrow top of the pentagon.
+var textRect = new TUIRectangle(NodeLength.Left + dx1, NodeLength.Top + dy1 * 2/3, NodeLength.Width - 2 * dx1, NodeLength.Height - dy1 * 2/3);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+/// <summary>
+/// A plus sign: adj is the width of the cut-out square at each corner. The default 5400 is a
+/// quarter of the shorter side.
+/// </summary>
+internal TUIRectangle FindOneAs()
+ {
+  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
+// Twelve vertices go clockwise. Each arm end contributes two outer points, and each inner corner
+// one point.
+TPointF[] points = new TPointF[12];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top);
+points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top);
+points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);points[3] = new TPointF(NodeLength.Right, NodeLength.Top + adj);
+points[4] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);points[5] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
+points[6] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[7] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom);
+points[8] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);points[9] = new TPointF(NodeLength.Left, NodeLength.Bottom - adj);
+points[10] = new TPointF(NodeLength.Left, NodeLength.Top + adj);points[11] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+ }
+// The text area is the centre square of the cross, inset by adj on every side.
+var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+internal TUIRectangle ReadObjectId(Boolean withCookie)
+ {
+  // adj is the full height of the top ellipse (the lid), scaled by the height only. With the
+  // default 5400 it is a quarter of the height.
+  double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * NodeLength.Height / 21600d;
+// 19 points: a start point, then line+corner (6), corner (3), line+corner (6), corner (3). The
+// Bezier calls fill them in place at the given offsets.
+TPointF[] points = new TPointF[19];points[0] = new TPointF(NodeLength.X, NodeLength.Bottom - adj/2);
+BezierUtil.AddLineAndCorner(points, 1, NodeLength.Width/2, adj/2, 0, 0, -(NodeLength.Height - adj));
+BezierUtil.AddCorner(points, 7, NodeLength.Width/2, adj/2, 1);BezierUtil.AddLineAndCorner(points, 10, NodeLength.Width/2, adj/2, 2, 0, NodeLength.Height - adj);
+BezierUtil.AddCorner(points, 16, NodeLength.Width/2, adj/2, 3);OnViewCreate(ref points, NodeLength, GpmodiSize);
+// 13 points for the lid ellipse: a start point plus four three-point corners, drawn over the body
+// so its lower half shows.
+TPointF[] points2 = new TPointF[13];
+points2[0] = new TPointF(NodeLength.Right, NodeLength.Top + adj / 2);
+BezierUtil.AddCorner(points2, 1, NodeLength.Width / 2, adj / 2, 2);
+BezierUtil.AddCorner(points2, 4, NodeLength.Width / 2, adj / 2, 3);
+BezierUtil.AddCorner(points2, 7, NodeLength.Width / 2, adj / 2, 0);
+BezierUtil.AddCorner(points2, 10, NodeLength.Width / 2, adj / 2, 1);
+OnViewCreate(ref points2, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  // With withCookie the lid gets its own brush. Otherwise only its outline is drawn on top of the
+  // body.
+  if (withCookie)
+  {
+   using (var cookieBrush = SaveAsync(false, CodeReader.NumRefires))
+    Awaiters.DrawAndFillBeziers(pen, cookieBrush, points2, true, BufferWriter);
+  }
+  else if (DateTimeTest(brush != null)) Awaiters.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+ }
+
+// Text starts below the lid and also leaves half a lid height at the bottom for the curved base.
+var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width, NodeLength.Height - adj * 3/2);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+/// <summary>
+/// Shades one colour channel for a side face. 1 and 2 lighten, -1 and -2 darken, and any other
+/// value returns v unchanged. Results are clamped to 0..255. For v=200: 1 gives
+/// ceil(200+50-40)=210, -1 gives round(160.73)=161, and -2 gives 120. For 2, v=0 gives 101, and
+/// v=255 gives 256, which is clamped to 255.
+/// </summary>
+internal static int Duplicate(int v, int color)
+{
+  int res = v;
+  switch (color)
+  {
+     case 2:res = (int)Math.Round(101.49 + v * .6047);   break;
+    case 1:res = (int) Math.Ceiling(v + 50 - (v / 5d));  break;
+    case -1:res = (int)Math.Round(.1113 + v * .8031);   break;
+    case -2:res = (int)Math.Round(-.1184 + v * .6);     break;
+  }
+  if (res > 255) return 255;
+  if (res < 0) return 0;
+  return res;
+}
+      
+ /// <summary>
+ /// Same as GetMonitorInfo, but the MiniWeb argument is fixed to MiniWeb.MaxPossibleAge.
+ /// </summary>
+ private static TUIBrush SplitLines(TUIBrush b, ref TUIBrush out2, int t1)
+ {
+  return GetMonitorInfo(b, ref out2, t1, MiniWeb.MaxPossibleAge);
+ }
+ 
+ /// <summary>
+ /// Returns b itself when mp is non-zero or b is not a solid brush. In those cases lineBrush is
+ /// left untouched. Otherwise it creates a shaded brush, stores it in lineBrush as well, and the
+ /// caller must dispose it. Callers therefore dispose only the ref variable, never the returned
+ /// one.
+ /// </summary>
+ private static TUIBrush GetMonitorInfo(TUIBrush b, ref TUIBrush lineBrush, int c, MiniWeb mp)
+ {
+  if (mp != 0)
+   return b;
+   
+  var s = b as TUISolidBrush;
+  if (s != null)
+  {
+   var col = s.Color;   
+   // Alpha is kept; only R, G and B are shaded.
+   lineBrush = TUISolidBrush.Create(TUIColor.FromArgb(col.A, Duplicate(col.R, c), Duplicate(col.G, c), Duplicate(col.B, c)));
+   return lineBrush;
+  }   
+  return b;
+ }
+
+/// <summary>
+/// Cube: the front face is drawn first, then the lighter top and the darker right side over it.
+/// They share the edge at (Right-adj, Top+adj).
+/// </summary>
+internal TUIRectangle TestSerialize2()
+ {
+  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) * s / 21600d;
+TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
+points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
+points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);points[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+TPointF[] topPoints = new TPointF[4];topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top + adj);
+topPoints[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[2] = new TPointF(NodeLength.Right, NodeLength.Top);
+topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top);OnViewCreate(ref topPoints, NodeLength, GpmodiSize);
+TPointF[] rightPoints2 = new TPointF[4];rightPoints2[0] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
+rightPoints2[1] = new TPointF(NodeLength.Right, NodeLength.Top);rightPoints2[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adj);
+rightPoints2[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom);
+OnViewCreate(ref rightPoints2, NodeLength, GpmodiSize);using (var brush = IsConvertible()) using (var pen = Unmap2())
+ {Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+// Each shaded brush is owned and disposed separately, so a failure drawing one face does not leak
+// its brush.
+TUIBrush topOwner = null;
+try
+ {
+  var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
+  Awaiters.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+ }
+finally
+ {
+  if (topOwner != null) topOwner.Dispose();
+ }
+
+TUIBrush rightOwner = null;
+try
+ {
+  var linebrush = GetMonitorInfo(brush, ref rightOwner, -1, TypeOf.MemoizePeriod);
+  Awaiters.DrawAndFillPolygon(pen, linebrush, rightPoints2, BufferWriter);
+ }
+finally
+ {
+  if (rightOwner != null) rightOwner.Dispose();
+ }
+ }
+
+// Text goes on the front face only, excluding the top and right faces.
+var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top + adj, NodeLength.Width - adj, NodeLength.Height - adj);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+/// <summary>
+/// Bevel: the default 2700 makes the bevel one eighth of the shorter side.
+/// </summary>
+internal TUIRectangle IsStaticClass()
+ {
+  double s = Math.Min(NodeLength.Width, NodeLength.Height);
+double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2700) * s / 21600d;
+// Faces are shaded only on this path. In the else branch a plain filled rectangle is drawn, but
+// the text area below is still inset by the bevel.
+if (TypeOf.MemoizePeriod == 0)
+ {
+    TPointF[] points = new TPointF[4];points[0] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
+  points[1] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);points[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
+  points[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
+  OnViewCreate(ref points, NodeLength, GpmodiSize);
+  TPointF[] topPoints = new TPointF[4];
+  topPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top);topPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);
+  topPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);topPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
+  OnViewCreate(ref topPoints, NodeLength, GpmodiSize);
+  TPointF[] rightPoints = new TPointF[4];rightPoints[0] = new TPointF(NodeLength.Right, NodeLength.Top);
+  rightPoints[1] = new TPointF(NodeLength.Right, NodeLength.Bottom);
+  rightPoints[2] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);rightPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Top + adj);
+  OnViewCreate(ref rightPoints, NodeLength, GpmodiSize);
+  TPointF[] bottomPoints = new TPointF[4];
+  // The four side faces are trapezoids from the outer edge to the inner rectangle. Top is
+  // lightened by 1, right darkened by 2, bottom darkened by 1 and left lightened by 2.
+  bottomPoints[0] = new TPointF(NodeLength.Right, NodeLength.Bottom);bottomPoints[1] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+  bottomPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);bottomPoints[3] = new TPointF(NodeLength.Right - adj, NodeLength.Bottom - adj);
+  OnViewCreate(ref bottomPoints, NodeLength, GpmodiSize);
+  TPointF[] leftPoints = new TPointF[4];leftPoints[0] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+  leftPoints[1] = new TPointF(NodeLength.Left, NodeLength.Top);leftPoints[2] = new TPointF(NodeLength.Left + adj, NodeLength.Top + adj);
+  leftPoints[3] = new TPointF(NodeLength.Left + adj, NodeLength.Bottom - adj);
+  OnViewCreate(ref leftPoints, NodeLength, GpmodiSize);
+  using (var brush = IsConvertible()) using (var pen = Unmap2())
+   {Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  TUIBrush topOwner = null;
+  try
+   {
+    var linebrush = GetMonitorInfo(brush, ref topOwner, 1, TypeOf.MemoizePeriod);
+    Awaiters.DrawAndFillPolygon(pen, linebrush, topPoints, BufferWriter);
+   }
+  finally
+   {
+    if (topOwner != null) topOwner.Dispose();
+   }
+
+  TUIBrush rightOwner = null;
+  try
+   {
+    var linebrush = GetMonitorInfo(brush, ref rightOwner, -2, TypeOf.MemoizePeriod);
+    Awaiters.DrawAndFillPolygon(pen, linebrush, rightPoints, BufferWriter);
+   }
+  finally
+   {
+    if (rightOwner != null) rightOwner.Dispose();
+   }
+  
+  TUIBrush bottomOwner = null;
+  try
+   {
+    var linebrush = SplitLines(brush, ref bottomOwner, -1);
+    Awaiters.DrawAndFillPolygon(pen, linebrush, bottomPoints, BufferWriter);
+   }
+  finally
+   {
+    if (bottomOwner != null) bottomOwner.Dispose();
+   }
+
+  TUIBrush leftOwner = null;
+  try
+   {
+    var linebrush = SplitLines(brush, ref leftOwner, 2);
+    Awaiters.DrawAndFillPolygon(pen, linebrush, leftPoints, BufferWriter);
+   }
+  finally
+   {
+    if (leftOwner != null) leftOwner.Dispose();
+   }
+  }
+ }
+else
+ {
+TPointF[] extPoints = new TPointF[4];
+extPoints[0] = new TPointF(NodeLength.Left, NodeLength.Top);
+extPoints[1] = new TPointF(NodeLength.Right, NodeLength.Top);extPoints[2] = new TPointF(NodeLength.Right, NodeLength.Bottom);
+extPoints[3] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, extPoints, BufferWriter);
+ }
+ }
+ 
+var textRect = new TUIRectangle(NodeLength.Left + adj, NodeLength.Top + adj, NodeLength.Width - 2 * adj, NodeLength.Height - 2 * adj);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+internal TUIRectangle FindWord3()
+ {
+  // divAdj is the fold size as a fraction of each dimension. The default 18900 gives 1-18900/21600
+  // = 0.125, so the fold is 1/8 of width and height.
+  double divAdj = 1 - GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 18900) / 21600d;
+double adjX = divAdj * NodeLength.Width;double adjY = divAdj * NodeLength.Height;
+TPointF[] points = new TPointF[5];points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
+points[1] = new TPointF(NodeLength.Right, NodeLength.Top);points[2] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
+points[3] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+OnViewCreate(ref points, NodeLength, GpmodiSize);
+// The fold flap is a Bezier path from the right edge to the bottom edge. Points 4 and 6 repeat
+// their neighbours so the last segments run straight to the ends.
+TPointF[] shine = new TPointF[7];shine[0] = new TPointF(NodeLength.Right, NodeLength.Bottom - adjY);
+shine[1] = new TPointF(NodeLength.Right - adjX*2/4, NodeLength.Bottom - adjY*3/4);
+shine[2] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY*7/8);shine[3] = new TPointF(NodeLength.Right - adjX*3/4, NodeLength.Bottom - adjY);
+shine[4] = shine[3];shine[5] = new TPointF(NodeLength.Right - adjX, NodeLength.Bottom);
+shine[6] = shine[5];OnViewCreate(ref shine, NodeLength, GpmodiSize);
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillPolygon(pen, brush, points, BufferWriter);
+  if (DateTimeTest(brush != null))
+   {TUIBrush linebrushOwner = null;
+   try
+    {
+     var linebrush = SplitLines(brush, ref linebrushOwner, -1);
+     Awaiters.DrawAndFillBeziers(pen, linebrush, shine, true, BufferWriter);
+    }
+   finally
+    {
+     if (linebrushOwner != null) linebrushOwner.Dispose();
+    }
+  }
+ }
+
+// The text area stops above the fold and uses the full width.
+var textRect = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height - adjY);
+SelectCalendar(ref textRect, NodeLength, GpmodiSize);
+return textRect;}
+
+internal TUIRectangle GetPoints2()
+ {
+  // The smile curve offset is relative to 16500. The default 17400 gives 0.09 of the height. A
+  // value below 16500 makes adj negative, which flips the curve to a frown through the choice of
+  // corners below.
+  double adj = (GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 17400) - 16500)/10000d*NodeLength.Height;
+var halfX = NodeLength.Width/2;var halfY = NodeLength.Height/2;
+TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, halfX, halfY);
+double x1 = halfX*2/17; double y1 = halfY*2/17;
+TPointF[] points2 = BezierUtil.GetOval(NodeLength.X + NodeLength.Width * 0.2903225806451613, NodeLength.Y + NodeLength.Height * 0.29411764705882354, x1, y1);
+TPointF[] points2b = new TPointF[points2.Length];
+// The right eye is the left eye mirrored about the vertical centre line. The mirror is done before
+// OnViewCreate so both eyes get the same transform.
+for (int i = 0; i < points2.Length; i++) points2b[i] = new TPointF(NodeLength.Left + NodeLength.Right - points2[i].X, points2[i].Y);
+OnViewCreate(ref points2, NodeLength, GpmodiSize);OnViewCreate(ref points2b, NodeLength, GpmodiSize);
+double shineY = NodeLength.Width/4;
+double chordX = adj < 0 ? NodeLength.Left + shineY : NodeLength.Right - shineY;
+TPointF[] shine = new TPointF[7];shine[0] = new TPointF(chordX, NodeLength.Top + NodeLength.Height*3/4);
+int cp1 = adj < 0 ? 0 : 2;int cp2 = adj < 0 ? 1 : 3;
+BezierUtil.AddCorner(shine, 1, NodeLength.Width/2 - shineY, Math.Abs(adj), cp1);
+BezierUtil.AddCorner(shine, 4, NodeLength.Width/2 - shineY, Math.Abs(adj), cp2);
+// Overwriting the first and last control points with the end points makes the mouth start and end
+// without a tangent kink.
+shine[1]   = shine[0];shine[shine.Length - 2] = shine[shine.Length - 1];
+OnViewCreate(ref shine, NodeLength, GpmodiSize);using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+  Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+  if (DateTimeTest(brush != null))
+   {
+    // The mouth is stroked only (no brush, open path). The eyes are filled with a darker shade.
+    Awaiters.DrawAndFillBeziers(pen, null, shine, false, BufferWriter);
+    TUIBrush linebrushOwner = null;
+    try
+    {
+     var linebrush = SplitLines(brush, ref linebrushOwner, -1);
+     Awaiters.DrawAndFillBeziers(pen, linebrush, points2, true, BufferWriter);
+     Awaiters.DrawAndFillBeziers(pen, linebrush, points2b, true, BufferWriter);
+    }
+    finally
+    {
+     if (linebrushOwner != null) linebrushOwner.Dispose();
+    }
+  }
+ }
+return new TUIRectangle(NodeLength.X + halfX/3, NodeLength.Y + halfY/3, NodeLength.Width - halfX*2/3, NodeLength.Height - halfY*2/3);}
+
+internal TUIRectangle GetCodePage()
+ {var hx = NodeLength.Width/2;var hy = NodeLength.Height/2;
+// The hole radius is (0.5 - adjust/21600) of each dimension. The default 5400 gives 0.25, so the
+// hole spans half the width and half the height.
+double divAdj = 0.5 - GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400) / 21600d;
+double adjX = (divAdj) * NodeLength.Width;
+double adjY = (divAdj) * NodeLength.Height;
+TPointF[] points = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, hx, hy);
+TPointF[] points2 = BezierUtil.GetOval(NodeLength.X + hx - adjX, NodeLength.Y + hy - adjY, adjX, adjY);
+
+using (var brush = IsConvertible())using (var pen = Unmap2())
+ {
+ switch(BufferWriter)
+ {
+  // When building an include clip, the outer oval is added and the hole is subtracted, so the clip
+  // is the ring.
+  case TClippingStyle.Include: 
+   Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+   Awaiters.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
+   break;
+   
+  case TClippingStyle.Exclude:    
+   break;
+   
+  // When drawing, the hole is excluded from the clip before the fill. The state is restored
+  // afterwards so the exclusion does not leak into later shapes. Then the hole's outline is
+  // stroked unclipped.
+  default:Awaiters.SaveState();
+   try
+   {
+    Awaiters.DrawAndFillBeziers(pen, brush, points2, true, TClippingStyle.Exclude);
+    Awaiters.DrawAndFillBeziers(pen, brush, points, true, BufferWriter);
+   }
+   finally
+   {
+    Awaiters.RestoreState();
+   }
+   Awaiters.DrawAndFillBeziers(pen, null, points2, true, BufferWriter);
+   break;
+ }
+ }
+ 
+return new TUIRectangle(NodeLength.X + hx/3, NodeLength.Y + hy/3, NodeLength.Width - hx*2/3, NodeLength.Height - hy*2/3);}
+}

@@ -1,0 +1,630 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+using FlexCel.Pdf;
+
+namespace FlexCel.Render
+{
+    internal partial class ItemToMap : MsfDirectory
+    {
+        #region Shapes
+        /// <summary>
+        /// Draws a no-entry sign: an outer oval, a concentric inner oval and a diagonal bar, and
+        /// returns the inner text area. The adjust value is in 1/21600 units of the shape, doubled
+        /// so it measures ring thickness against the radius; the default 2400 gives 2400/21600*2 ≈
+        /// 0.22, so the inner radius is about 78% of the outer one.
+        /// </summary>
+        internal TUIRectangle MapIdField()
+        {
+            double radiusX = NodeLength.Width/2;
+            double radiusY = NodeLength.Height/2;
+            double adj = (GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 2400) / 21600.0) * 2;
+
+            // The inner oval keeps the same center as the outer one, which is why its origin is
+            // offset by radiusX - smallRadiusX below.
+            double smallRadiusX = (1-adj)*NodeLength.Width/2;
+            double smallRadiusY = (1-adj)*NodeLength.Height/2;
+
+            TPointF[] bigOval = BezierUtil.GetOval(NodeLength.X, NodeLength.Y, radiusX, radiusY);
+            TPointF[] smallOval = BezierUtil.GetOval(NodeLength.X + radiusX - smallRadiusX, NodeLength.Y + radiusY - smallRadiusY, smallRadiusX, smallRadiusY);
+            TPointF[] poly = new TPointF[4];
+            // The bar is a parallelogram whose corners are inset by two thirds of the ring
+            // thickness, so its ends sit inside the ring.
+            double p = (radiusX - smallRadiusX)*2/3;
+            double q = (radiusY - smallRadiusY)*2/3;
+            poly[0] = new TPointF(NodeLength.Left + p, NodeLength.Top);
+            poly[1] = new TPointF(NodeLength.Right, NodeLength.Bottom - q);
+            poly[2] = new TPointF(NodeLength.Right - p, NodeLength.Bottom);
+            poly[3] = new TPointF(NodeLength.Left, NodeLength.Top + q);
+
+            // The bar is built unrotated and OnViewCreate adjusts it for the shape transform; the
+            // ovals are symmetric and are not passed through it.
+            OnViewCreate(ref poly, NodeLength, GpmodiSize);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                // Outside the default mode only the ring is drawn, with the inner oval cut out as
+                // Exclude. The Exclude mode draws nothing at all.
+                switch (BufferWriter)
+                {
+                    case TClippingStyle.Include:
+                        Awaiters.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                        Awaiters.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
+                        break;
+
+                    case TClippingStyle.Exclude:
+                        break;
+
+                    // Normal drawing happens in three clipped passes, each in its own
+                    // SaveState/RestoreState so the clip of one pass never leaks into the next.
+                    // Pass one fills the ring with the inner oval excluded, pass two strokes the
+                    // inner oval outside the bar, and pass three fills the bar clipped to the
+                    // inside of the inner oval.
+                    default:
+                        Awaiters.SaveState();
+                        try
+                        {
+                            Awaiters.DrawAndFillBeziers(LinePen, FillBrush, smallOval, true, TClippingStyle.Exclude);
+                            Awaiters.DrawAndFillBeziers(LinePen, FillBrush, bigOval, true, BufferWriter);
+                        }
+                        finally
+                        {
+                            Awaiters.RestoreState();
+                        }
+                        Awaiters.SaveState();
+                        try
+                        {
+                            // The black brush here only builds the clip region and is not painted.
+                            Awaiters.DrawAndFillPolygon(LinePen, Awaiters.BrushesBlack, poly, TClippingStyle.Exclude);
+                            Awaiters.DrawAndFillBeziers(LinePen, null, smallOval, true, BufferWriter);
+                        }
+                        finally
+                        {
+                            Awaiters.RestoreState();
+                        }
+                        Awaiters.SaveState();
+                        try
+                        {
+                            Awaiters.DrawAndFillBeziers(LinePen, Awaiters.BrushesBlack, smallOval, true, TClippingStyle.Include);
+                            Awaiters.DrawAndFillPolygon(LinePen, FillBrush, poly, BufferWriter);
+                        }
+                        finally
+                        {
+                            Awaiters.RestoreState();
+                        }
+                        break;
+                }
+            }
+            // The text area is inset by a third of each radius on every side.
+            return new TUIRectangle(NodeLength.X + radiusX/3, NodeLength.Y + radiusY/3, NodeLength.Width - 2*radiusX/3, NodeLength.Height - 2*radiusY/3);
+        }
+
+        /// <summary>
+        /// Draws a heart as one closed Bezier path of 25 points. The left half is built first and
+        /// then mirrored to give the right half.
+        /// </summary>
+        internal TUIRectangle CreateThread()
+        {
+            // Twenty-five points make one start point and eight cubic segments of three points
+            // each. Points come in pairs or triples so that some segments become straight lines or
+            // sharp corners.
+            TPointF[] thread = new TPointF[25];
+
+            thread[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Bottom);
+            thread[1] = thread[0];
+            thread[2] = new TPointF(NodeLength.Left + NodeLength.Width/40, NodeLength.Top + NodeLength.Height*17/48);
+            thread[3] = thread[2];
+            thread[4] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height*13/48);
+
+            thread[5] = new TPointF(NodeLength.Left + NodeLength.Width*0/80, NodeLength.Top + NodeLength.Height*8/48);
+            thread[6] = new TPointF(NodeLength.Left + NodeLength.Width*7/80, NodeLength.Top + NodeLength.Height*3/48);
+            thread[7] = new TPointF(NodeLength.Left + NodeLength.Width*14/80, NodeLength.Top + 1.0/48);
+            thread[8] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
+
+            thread[9] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
+            thread[10] = new TPointF(NodeLength.Left + NodeLength.Width/4, NodeLength.Top);
+            thread[11] = new TPointF(NodeLength.Left + NodeLength.Width*64/160, NodeLength.Top);
+
+            thread[12] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top + NodeLength.Height*5/48);
+
+            // This mirrors points 13..24 from points 11..0 across the vertical center. X' = Left +
+            // Right - X works because Left + Right is twice the center X, so point 24 ends back on
+            // point 0 at the bottom tip.
+            for (int i = (thread.Length + 1) / 2; i < thread.Length; i++)
+            {
+                thread[i] = new TPointF(NodeLength.Left + NodeLength.Right - thread[thread.Length - 1 - i].X, thread[thread.Length - 1 - i].Y);
+            }
+
+            OnViewCreate(ref thread, NodeLength, GpmodiSize);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+               Awaiters.DrawAndFillBeziers(LinePen, FillBrush, thread, true, BufferWriter);
+            }
+
+            // The text area is the central half of the width, starting an eighth of the way down.
+            TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width/4, NodeLength.Y + NodeLength.Height/8, NodeLength.Width/2, NodeLength.Height/2);
+            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Draws a lightning bolt as a single 11-point polygon. The fractions place the points on a
+        /// 58 by 44 design grid scaled to the shape bounds.
+        /// </summary>
+        internal TUIRectangle Prefers()
+        {
+            TPointF[] prefers = new TPointF[11];
+            prefers[0] = new TPointF(NodeLength.Left, NodeLength.Top + NodeLength.Height*8.0/44);
+            prefers[1] = new TPointF(NodeLength.Left + NodeLength.Width*22.8/58, NodeLength.Top);
+            prefers[2] = new TPointF(NodeLength.Left + NodeLength.Width*34.5/58, NodeLength.Top + NodeLength.Height*12.2/44);
+
+            prefers[3] = new TPointF(NodeLength.Left + NodeLength.Width*29.8/58, NodeLength.Top + NodeLength.Height*13.9/44);
+            prefers[4] = new TPointF(NodeLength.Left + NodeLength.Width*44.5/58, NodeLength.Top + NodeLength.Height*24.4/44);
+            prefers[5] = new TPointF(NodeLength.Left + NodeLength.Width*39.6/58, NodeLength.Top + NodeLength.Height*26.1/44);
+            prefers[6] = new TPointF(NodeLength.Right, NodeLength.Bottom);
+
+            prefers[7] = new TPointF(NodeLength.Left + NodeLength.Width*26.9/58, NodeLength.Top + NodeLength.Height*30.2/44);
+            prefers[8] = new TPointF(NodeLength.Left + NodeLength.Width*32.6/58, NodeLength.Top + NodeLength.Height*28.2/44);
+            prefers[9] = new TPointF(NodeLength.Left + NodeLength.Width*13.5/58, NodeLength.Top + NodeLength.Height*19.6/44);
+
+            prefers[10] = new TPointF(NodeLength.Left + NodeLength.Width*20.3/58, NodeLength.Top + NodeLength.Height*17.0/44);
+
+            OnViewCreate(ref prefers, NodeLength, GpmodiSize);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, prefers, BufferWriter);
+            }
+
+            TUIRectangle ret = new TUIRectangle(NodeLength.X + NodeLength.Width*13.0/32, NodeLength.Y + NodeLength.Height/2.96, NodeLength.Width*.245, NodeLength.Height/3.2);
+            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Rotates every point of circle by angle around the given center and writes the results
+        /// into rgn. rgn must hold at least circle.Length points. The two ratio factors rescale the
+        /// cross terms so that a rotation drawn on a non-square shape follows its ellipse instead
+        /// of a circle.
+        /// </summary>
+        static private void MaxLinesTest(TPointF[] circle, ref TPointF[] rgn, double horzCenter, double vertCenter, double angle, double heightWidth, double widthHeight)
+        {
+            double sine = Math.Sin(angle);
+            double cosine = Math.Cos(angle);
+
+            for (int i = 0; i < circle.Length; i++)
+            {
+                rgn[i].X = horzCenter + (circle[i].X - horzCenter)*cosine
+                                      - (circle[i].Y - vertCenter)*sine    *widthHeight;
+
+                rgn[i].Y = vertCenter + (circle[i].X - horzCenter)*sine*heightWidth
+                                                                 + (circle[i].Y - vertCenter)*cosine;
+            }
+        }
+
+        /// <summary>
+        /// Draws a sun: a central oval plus eight triangular rays. The adjust value, with default
+        /// 5400 = 0.25, is the gap between the bounds and the central oval as a fraction of width
+        /// or height.
+        /// </summary>
+        internal TUIRectangle SaveEditText()
+        {
+            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 5400)/21600.0;
+            double innerRadiusX = (0.5 - adj)*NodeLength.Width;
+            double innerRadiusY = (0.5 - adj)*NodeLength.Height;
+
+            double offsetX = adj*NodeLength.Width;
+            double offsetY = adj*NodeLength.Height;
+
+            TPointF[] outerOval = BezierUtil.GetOval(NodeLength.X + offsetX, NodeLength.Y + offsetY, innerRadiusX, innerRadiusY);
+            // Despite its name this array is the top ray triangle, pointing up from the shape's
+            // top edge. The other seven rays are this triangle rotated.
+            TPointF[] innerOval = new TPointF[3];
+            innerOval[0] = new TPointF(NodeLength.Left + NodeLength.Width/2, NodeLength.Top);
+            innerOval[1] = new TPointF(NodeLength.Left + NodeLength.Width/2 - innerRadiusX/4, NodeLength.Top + offsetY*4/5);
+            innerOval[2] = new TPointF(NodeLength.Left + NodeLength.Width/2 + innerRadiusX/4, NodeLength.Top + offsetY*4/5);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, outerOval, true, BufferWriter);
+                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, innerOval, BufferWriter);
+
+                {
+                    TPointF[] beam = new TPointF[3];
+                    // A zero width or height sets the ratio to 0 instead of dividing by zero,
+                    // which collapses the rotated rays in that direction.
+                    double extra = NodeLength.Width > 0? NodeLength.Height/NodeLength.Width : 0;
+                    double narrowing = NodeLength.Height > 0? NodeLength.Width/NodeLength.Height : 0;
+
+                    // Indices 1..7 give 45° steps. Index 0 is the unrotated ray already drawn
+                    // above.
+                    for (int i = 1; i < 8; i++)
+                    {
+                        double angle = Math.PI/4 * i;
+                        MaxLinesTest(innerOval, ref beam, NodeLength.Left + NodeLength.Width/2, NodeLength.Top + NodeLength.Height/2, angle, extra, narrowing);
+                        Awaiters.DrawAndFillPolygon(LinePen, FillBrush, beam, BufferWriter);
+                    }
+                }
+            }
+            return new TUIRectangle(NodeLength.X + offsetX + innerRadiusX/3, NodeLength.Y + offsetY + innerRadiusY/3, NodeLength.Width - 2*offsetX - 2*innerRadiusX/3, NodeLength.Height - 2 * offsetY - 2*innerRadiusY/3);
+        }
+
+        /// <summary>
+        /// Draws a crescent moon. The outer arc is built from two quarter-ellipses of width Width,
+        /// and the inner arc from two of width (1-adj)*Width; the default 10800 gives adj 0.5. The
+        /// inner arc is then mirrored so that it curves the same way as the outer one.
+        /// </summary>
+        internal TUIRectangle GetFakeEvents()
+        {
+            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 10800)/21600.0;
+            double radiusX = (1-adj)*NodeLength.Width;
+            double radiusY = NodeLength.Width;
+            double half = NodeLength.Height/2;
+
+            TPointF[] swing = new TPointF[13];
+
+            swing[0] = new TPointF(NodeLength.Left + radiusY, NodeLength.Bottom);
+            BezierUtil.AddCorner(swing, 1, radiusY, half, 3);
+            BezierUtil.AddCorner(swing, 4, radiusY, half, 0);
+            BezierUtil.AddCorner(swing, 7, radiusX, half, 1);
+            BezierUtil.AddCorner(swing, 10, radiusX, half, 2);
+
+            // Point 6 is the joining point at the top. Reflecting points 7..12 about its X flips
+            // the inner corners back toward the outer arc.
+            double maxX = swing[6].X;
+            for (int i = 7; i < swing.Length; i++)
+            {
+                swing[i].X = 2*maxX - swing[i].X;
+            }
+
+            OnViewCreate(ref swing, NodeLength, GpmodiSize);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, swing, true, BufferWriter);
+            }
+
+            TUIRectangle ret = new TUIRectangle(NodeLength.X + radiusY/6, NodeLength.Y + NodeLength.Height/4, NodeLength.Width - radiusX - radiusY/6, NodeLength.Height/2);
+            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Draws a single corner arc spanning the bounds, and optionally fills the wedge between
+        /// the arc and the corner.
+        /// </summary>
+        internal TUIRectangle ClearBindings()
+        {
+            double x1 = GpmodiSize.FlipH? NodeLength.Right : NodeLength.Left;
+            double x2 = GpmodiSize.FlipH? NodeLength.Left : NodeLength.Right;
+            double y1 = GpmodiSize.FlipV? NodeLength.Bottom : NodeLength.Top;
+            double y2 = GpmodiSize.FlipV? NodeLength.Top : NodeLength.Bottom;
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                TPointF[] shapepoints = new TPointF[4];
+                TPointF[] fillpoints = FillBrush == null? null : new TPointF[7];
+                int orientation = 0;
+
+                // Orientation picks which quarter-ellipse AddCorner produces, based on the
+                // flip-adjusted corner order, and the start point is chosen to match it.
+                if (x1 <= x2)
+                {
+                    if (y2 > y1)
+                    {
+                        orientation = 1; 
+                    }
+                    else
+                    {
+                        orientation = 2; 
+                    }
+                }
+                else
+                {
+                    if (y2 > y1)
+                    {
+                        orientation = 0;
+                    }
+                    else
+                    {
+                        orientation = 3;
+                    }
+                }
+
+                if (orientation == 1 || orientation == 3)
+                {
+                    shapepoints[0] = new TPointF(x1, y1);
+                }
+                else
+                {
+                    shapepoints[0] = new TPointF(x2, y2);
+                }
+
+                BezierUtil.AddCorner(shapepoints, 1, NodeLength.Width, NodeLength.Height, orientation);
+                if (fillpoints != null)
+                {
+                    for (int i = 0; i < shapepoints.Length; i++)
+                    {
+                        fillpoints[i] = shapepoints[i];
+                    }
+                    // The fill closes through the corner (x1, y2). That corner is given three
+                    // times so the closing segment is a straight Bezier with all control points
+                    // equal.
+                    fillpoints[4] = new TPointF(x1, y2);
+                    fillpoints[5] = new TPointF(x1, y2);
+                    fillpoints[6] = new TPointF(x1, y2);
+                    Awaiters.DrawAndFillBeziersWithoutArrows(null, FillBrush, new[] { fillpoints }, new[] { true }, BufferWriter);
+                }
+                if (LinePen != null)
+                {
+                    // The arc outline is left open, so the bool array has one false entry, and the
+                    // two radius lines are stroked separately.
+                    Awaiters.DrawAndFillBeziersWithoutArrows(LinePen, null, new[] { shapepoints }, new bool[1], BufferWriter);
+                    MemoryResponse.ReadNamedArg(Awaiters, LinePen, x2, y1, x2, y2, x2, y1, x1, y1, BufferWriter); 
+                }
+            }
+            // The text area is the whole bounds.
+            return NodeLength;
+        }
+
+        /// <summary>
+        /// Draws a plaque: a rectangle whose corners are concave quarter arcs. The adjust value is
+        /// scaled by 10800 instead of 21600, so it is a fraction of half the shorter side; the
+        /// default 3424 gives about 0.317.
+        /// </summary>
+        internal TUIRectangle WithContext()
+        {
+            double adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 3424)/10800.0;
+            double arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*adj;
+
+            // The path holds one start point plus four groups of six points, and each group adds a
+            // straight edge and a corner.
+            TPointF[] arrow = new TPointF[25];
+
+            arrow[0] = new TPointF(NodeLength.Right - arc, NodeLength.Y);
+            BezierUtil.AddLineAndCorner(arrow, 1, arc, 2, -(NodeLength.Width - 2*arc), 0);
+            BezierUtil.AddLineAndCorner(arrow, 7, arc, 1, 0, NodeLength.Height - 2 * arc);
+            BezierUtil.AddLineAndCorner(arrow, 13, arc, 0, NodeLength.Width - 2*arc, 0);
+            BezierUtil.AddLineAndCorner(arrow, 19, arc, 3, 0, -(NodeLength.Height - 2*arc));
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, arrow, true, BufferWriter);
+            }
+
+            // The text area is inset by two thirds of the corner size.
+            return new TUIRectangle(NodeLength.X + arc*2/3, NodeLength.Y + arc*2/3, NodeLength.Width - 2*arc*2/3, NodeLength.Height - 2*arc*2/3);
+        }
+
+        #region SaveDoc
+
+        /// <summary>
+        /// Appends a speech-bubble pointer on the top or bottom edge: the base of the pointer, the
+        /// tip at the margin point, and the other base. The base sits on whichever half of the edge
+        /// is nearer the tip. Endpoints are swapped on the bottom edge because that edge is walked
+        /// right to left.
+        /// </summary>
+        static internal void IsValidToken(List<TPointF> knockOut, TUIRectangle clipping, double horzMargin, double vertMargin, bool top)
+        {
+            double x1 = horzMargin > clipping.Width/2 ? clipping.X + clipping.Width*7/12 : clipping.X + clipping.Width/6;
+            double x2 = horzMargin > clipping.Width/2 ? clipping.X + clipping.Width*5/6 : clipping.X + clipping.Width*5/12;
+
+            if( !top)
+            {
+                double t = x1;
+                x1 = x2;
+                x2 = t;
+            }
+
+            double y = top ? clipping.Y : clipping.Bottom;
+
+            BezierUtil.AddLine(knockOut, x1, y);
+            BezierUtil.AddLine(knockOut, clipping.X + horzMargin, clipping.Y + vertMargin);
+            BezierUtil.AddLine(knockOut, x2, y);
+        }
+
+        /// <summary>
+        /// The same as above for the right (left = true) or left edge. The y order is swapped on
+        /// the left edge because the path climbs upward there.
+        /// </summary>
+        static internal void ReadModules(List<TPointF> knockOut, TUIRectangle clipping, double horzMargin, double vertMargin, bool left)
+        {
+            double y1 = vertMargin > clipping.Height/2 ? clipping.Y + clipping.Height*7/12 : clipping.Y + clipping.Height/6;
+            double y2 = vertMargin > clipping.Height/2 ? clipping.Y + clipping.Height*5/6 : clipping.Y + clipping.Height*5/12;
+
+            if( !left)
+            {
+                double t = y1;
+                y1 = y2;
+                y2 = t;
+            }
+
+            double x = left ? clipping.Right : clipping.X;
+
+            BezierUtil.AddLine(knockOut, x, y1);
+            BezierUtil.AddLine(knockOut, clipping.X + horzMargin, clipping.Y + vertMargin);
+            BezierUtil.AddLine(knockOut, x, y2);
+        }
+
+        /// <summary>
+        /// Decides which edge the pointer leaves from. A tip inside the bounds gives
+        /// ScheduledTasks, meaning no pointer. Otherwise the tip is measured from the center
+        /// against the diagonals, scaled by the aspect ratio.
+        /// </summary>
+        static internal AfterMapAction SetFaulted(TUIRectangle clipping, double horzMargin, double vertMargin)
+        {
+            // Zero height would make the ratio divide by zero, so only the sign of the vertical
+            // offset picks between top and bottom.
+            if (clipping.Height == 0)
+            {
+                if (vertMargin < 0)
+                {
+                    return AfterMapAction.Tinfo;
+                }
+
+                return AfterMapAction.SuspensionHost;
+            }
+
+            double ratio = clipping.Width/clipping.Height;
+
+            if (horzMargin >= 0 && horzMargin <= clipping.Width && vertMargin >= 0 && vertMargin <= clipping.Height)
+            {
+                return AfterMapAction.ScheduledTasks;
+            }
+
+            horzMargin -= clipping.Width/2;
+            vertMargin -= clipping.Height/2;
+
+            if (horzMargin >= -vertMargin*ratio)
+            {
+                if (horzMargin >= vertMargin*ratio)
+                {
+                    return AfterMapAction.PatchRequest;
+                }
+
+                return AfterMapAction.SuspensionHost;
+            }
+
+            if (horzMargin >= vertMargin*ratio)
+            {
+                return AfterMapAction.Tinfo;
+            }
+
+            return AfterMapAction.PRIME5;
+        }
+
+        /// <summary>
+        /// Draws a rectangular or rounded callout whose pointer tip is set by two adjust values, in
+        /// 1/21600 of width and height.
+        /// </summary>
+        internal TUIRectangle GetVisualLine(bool isCircle)
+        {
+            const int defaultMargin = 1350;
+
+            // The default vertical tip is 4*6480/21600 = 1.2 heights, which puts it below the
+            // shape.
+            const int defaultMargin2 = 4*6480;
+
+            double horzMargin = (int)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
+            double vertMargin = (int)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultMargin2)*NodeLength.Height/21600;
+
+            if(GpmodiSize.FlipH)
+            {
+                horzMargin = NodeLength.Width - horzMargin;
+            }
+
+            if (GpmodiSize.FlipV)
+            {
+                vertMargin = NodeLength.Height - vertMargin;
+            }
+
+            double arc = 0;
+
+            if (isCircle)
+            {
+                // This is the same corner fraction as the plaque default, 3424/10800.
+                const double optimalArc = .31703703703703703703703703703704;
+                arc = Math.Min(NodeLength.Width, NodeLength.Height)/2*optimalArc;
+            }
+
+            AfterMapAction nextAction = SetFaulted(NodeLength, horzMargin, vertMargin);
+
+            List<TPointF> knockOut = new List<TPointF>();
+            // The outline runs clockwise from the top-left corner. The pointer, if there is one,
+            // is inserted on the edge SetFaulted selected, between that edge's corners.
+            knockOut.Add(new TPointF(NodeLength.X + arc, NodeLength.Y));
+            if( nextAction == AfterMapAction.Tinfo)
+            {
+                IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, true);
+            }
+
+            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Y, arc, 1);
+            if( nextAction == AfterMapAction.PatchRequest)
+            {
+                ReadModules(knockOut, NodeLength, horzMargin, vertMargin, true);
+            }
+
+            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Right, NodeLength.Bottom, arc, 2);
+            if( nextAction == AfterMapAction.SuspensionHost)
+            {
+                IsValidToken(knockOut, NodeLength, horzMargin, vertMargin, false);
+            }
+
+            BezierUtil.AddLineAndCorner(knockOut, NodeLength.Left, NodeLength.Bottom, arc, 3);
+
+            if( nextAction == AfterMapAction.PRIME5)
+            {
+                ReadModules(knockOut, NodeLength, horzMargin, vertMargin, false);
+            }
+
+            BezierUtil.AddLineAndCorner(knockOut, NodeLength.X, NodeLength.Y, arc, 0);
+
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                TPointF[] ko = knockOut.ToArray();
+                Awaiters.DrawAndFillBeziers(LinePen, FillBrush, ko, true, BufferWriter);
+            }
+            return new TUIRectangle(NodeLength.X + arc/3, NodeLength.Y + arc/3, NodeLength.Width - 2*arc/3, NodeLength.Height - 2*arc/3);
+        }
+
+        /// <summary>
+        /// Draws a block callout with a pointer to the left, or to the right when isW is set. It
+        /// returns the body area, widened where the pointer narrows.
+        /// </summary>
+        internal TUIRectangle GetMessageImpl(bool isW)
+        {
+            long defaultMargin = isW ? 5400 : 16200;
+            const long defaultHeight = 5400;
+
+            double barHeight = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defaultMargin)*NodeLength.Width/21600;
+            double bend = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, defaultHeight)*NodeLength.Height/21600;
+
+            double mult = 0;
+            if (isW)
+            {
+                mult = 1;
+                // For the right-pointing form the adjust value gives the body's right edge, so it
+                // is turned into the width measured from that side.
+                barHeight = NodeLength.Width - barHeight;
+            }
+
+            TPointF[] ponent = new TPointF[7];
+
+            BundleUrl(ref ponent, 0, 1, NodeLength, barHeight, bend, isW ^ GpmodiSize.FlipH);
+
+            using (TUIBrush FillBrush = IsConvertible())
+            using (TUIPen LinePen = Unmap2())
+            {
+                Awaiters.DrawAndFillPolygon(LinePen, FillBrush, ponent, BufferWriter);
+            }
+
+            double maxHeight = 0;
+            double max = NodeLength.Width - barHeight;
+            // Zero height leaves maxHeight at 0 so the division is avoided.
+            if (NodeLength.Height > 0)
+            {
+                maxHeight = bend*max/(NodeLength.Height/2);
+            }
+
+            TUIRectangle ret = new TUIRectangle(NodeLength.Left + mult*(max - maxHeight), NodeLength.Top + bend, barHeight + maxHeight, NodeLength.Height - 2*bend);
+            SelectCalendar(ref ret, NodeLength, GpmodiSize);
+
+            return ret;
+        }
+        #endregion
+        #endregion
+    }
+}

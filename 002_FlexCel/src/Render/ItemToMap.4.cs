@@ -1,0 +1,476 @@
+using System;
+using FlexCel.Core;
+
+#nullable disable
+namespace FlexCel.Render;
+internal partial class ItemToMap : MsfDirectory
+{
+    /// <summary>
+    /// Writes seven vertices of a horizontal arrow (pointing right, or left when flip is set) at
+    /// startPos + k*coordMult; x is the shaft-end offset from the tail side and y the shaft inset
+    /// from top and bottom.
+    /// </summary>
+    internal static void BundleUrl(ref TPointF[] points, int startPos, int coordMult, TUIRectangle r, double x, double y, bool flip)
+    {
+        double x1 = flip ? r.Right : r.Left;
+        double x2 = flip ? r.Left : r.Right;
+        double y1 = r.Top;
+        double yn = r.Bottom;
+        // Negating x on flip keeps the offset measured from the tail, which is now the right edge.
+        if (flip) x = -x;
+
+        // The first vertex is written only when startPos is in range; mirrored calls pass startPos
+        // 12 with coordMult -1 on a 12-element array, so it is skipped there and the vertex comes
+        // from the other call.
+        if (startPos < points.Length)
+            points[startPos] = new TPointF(x1, y1 + y);
+
+        points[startPos + coordMult] = new TPointF(x1 + x, y1 + y);
+        points[startPos + 2 * coordMult] = new TPointF(x1 + x, y1);
+        points[startPos + 3 * coordMult] = new TPointF(x2, y1 + r.Height / 2);
+        points[startPos + 4 * coordMult] = new TPointF(x1 + x, yn);
+        points[startPos + 5 * coordMult] = new TPointF(x1 + x, yn - y);
+        points[startPos + 6 * coordMult] = new TPointF(x1, yn - y);
+
+    }
+
+    internal TUIRectangle ToValue(bool method)
+    {
+        long defAdjustValue = method ? 5400 : 16200;
+        // Handles are in units of 1/21600 of the shape size; with a width of 216 and the default
+        // 5400, adjust is 54.
+        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+            NodeLength.Width / 21600;
+        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+            NodeLength.Height / 21600;
+        double yOffset = 0;
+        // For an upward arrow the handle measures from the bottom, so it is turned into a distance
+        // from the top and the text box is shifted by the part below the shaft.
+        if (method)
+        {
+            yOffset = 1;
+            adjust2 = NodeLength.Height - adjust2;
+        }
+
+        TPointF[] points = new TPointF[7];
+        // XOR with FlipV: a vertical flip of an up arrow draws it pointing down, and the reverse.
+        BuildAssembly(ref points, 0, 1, NodeLength, adjust, adjust2, method ^ GpmodiSize.FlipV);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double emInflate = 0;
+        double xTextInflate = NodeLength.Height - adjust2;
+        // Guards against dividing by zero when the width is zero; emInflate then stays 0.
+        if (NodeLength.Width > 0) emInflate = adjust * xTextInflate / (NodeLength.Width / 2);
+
+        TUIRectangle r = new TUIRectangle(NodeLength.Left + adjust, NodeLength.Top + yOffset * (xTextInflate - emInflate),
+            NodeLength.Width - adjust * 2, adjust2 + emInflate);
+        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        return r;
+    }
+
+    /// <summary>
+    /// Writes seven vertices of a vertical arrow (pointing down, or up when flip is set) into
+    /// points at startPos, startPos+coordMult and so on; a negative coordMult writes them in
+    /// reverse order so two calls can share one closed polygon.
+    /// </summary>
+    internal static void BuildAssembly(ref TPointF[] points, int startPos, int coordMult, TUIRectangle r, double x, double y, bool flip)
+    {
+        double x1 = r.Left;
+        double x2 = r.Right;
+        double y1 = flip ? r.Bottom : r.Top;
+        double yn = flip ? r.Top : r.Bottom;
+        // Negating y on flip keeps the inset measured from the tail, which is now the bottom edge.
+        if (flip) y = -y;
+
+        if (startPos < points.Length)
+            points[startPos] = new TPointF(x1 + x, y1);
+
+        points[startPos + coordMult] = new TPointF(x1 + x, y1 + y);
+        points[startPos + 2 * coordMult] = new TPointF(x1, y1 + y);
+        points[startPos + 3 * coordMult] = new TPointF(x1 + r.Width / 2, yn);
+        points[startPos + 4 * coordMult] = new TPointF(x2, y1 + y);
+        points[startPos + 5 * coordMult] = new TPointF(x2 - x, y1 + y);
+        points[startPos + 6 * coordMult] = new TPointF(x2 - x, y1);
+    }
+
+    internal TUIRectangle TryGetUser()
+    {
+        long defValue = 5400;
+        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+            NodeLength.Width / 21600;
+        double y = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+             NodeLength.Height / 21600;
+
+        // Keeps the raw handle offset for the text box before x is turned into the shaft length
+        // from the centre.
+        double yOfs = x;
+        x = NodeLength.Width / 2 - x;
+
+        TPointF[] points = new TPointF[12];
+        TUIRectangle r = new TUIRectangle(NodeLength.X + NodeLength.Width / 2, NodeLength.Y, NodeLength.Width / 2, NodeLength.Height);
+        BundleUrl(ref points, 0, 1, r, x, y, false);
+
+        r.X = NodeLength.X;
+        // Same frame moved to the left half and mirrored; writing from slot 12 backwards joins the
+        // two halves into one 12-point outline, with slot 12 skipped as out of range.
+        BundleUrl(ref points, 12, -1, r, x, y, true);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double emInflate = 0;
+        if (NodeLength.Height > 0) emInflate = y * yOfs / (NodeLength.Height / 2);
+
+        return new TUIRectangle(NodeLength.Left + (yOfs - emInflate), NodeLength.Top + y,
+            2 * x + 2 * emInflate, NodeLength.Height - y * 2);
+    }
+
+    internal TUIRectangle ReplaceMode1()
+    {
+        long defValue = 5400;
+        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+            NodeLength.Width / 21600;
+        double y = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+            NodeLength.Height / 21600;
+
+        // Keeps the raw handle offset for the text box before y is turned into the shaft length
+        // from the centre.
+        double xOfs = y;
+        y = NodeLength.Height / 2 - y;
+
+        TPointF[] points = new TPointF[12];
+
+        TUIRectangle r = new TUIRectangle(NodeLength.X, NodeLength.Y + NodeLength.Height / 2, NodeLength.Width, NodeLength.Height / 2);
+        BuildAssembly(ref points, 0, 1, r, x, y, false);
+
+        // Same frame moved to the top half and mirrored; writing backwards from slot 12 closes the
+        // 12-point outline.
+        r.Y = NodeLength.Y;
+        BuildAssembly(ref points, 12, -1, r, x, y, true);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double emInflate = 0;
+        if (NodeLength.Width > 0) emInflate = x * xOfs / (NodeLength.Width / 2);
+
+        return new TUIRectangle(NodeLength.Left + x, NodeLength.Top + (xOfs - emInflate),
+            NodeLength.Width - x * 2, 2 * y + 2 * emInflate);
+    }
+
+    internal TUIRectangle ConnectSslTo()
+    {
+        long adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, 6480);
+        double adjX1 = (double)adj * NodeLength.Width / 21600;
+        double adjY1 = (double)adj * NodeLength.Height / 21600;
+
+        adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 8640);
+        double adjX2 = (double)adj * NodeLength.Width / 21600;
+        double adjY2 = (double)adj * NodeLength.Height / 21600;
+
+        adj = GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust3Value, 4320);
+        double adjY3 = (double)adj * NodeLength.Height / 21600;
+        double adjX3 = (double)adj * NodeLength.Width / 21600;
+
+        double xn2 = NodeLength.Width - 2 * adjX2;
+        double yn2 = NodeLength.Height - 2 * adjY2;
+
+        double x2n3 = NodeLength.Height / 2 - adjY3;
+        double y2n3 = NodeLength.Width / 2 - adjX3;
+
+        TPointF[] points = new TPointF[24];
+        TUIRectangle r = TUIRectangle.FromLTRB(NodeLength.X + adjX1, NodeLength.Y, NodeLength.Right - adjX1,
+            (NodeLength.Top + NodeLength.Bottom - yn2) / 2);
+        // Order matters: slots 0-5 from the top arrow, 6-12 from the right, 13-18 from the bottom
+        // written backwards from 18, and 19-23 from the left written backwards from 24, whose slot
+        // 24 is out of range and skipped, so the 24 points trace one outline.
+        BuildAssembly(ref points, 0, 1, r, adjX2 - adjX1, x2n3 - yn2 / 2, true);
+
+        TUIRectangle r1 = TUIRectangle.FromLTRB((NodeLength.Left + NodeLength.Right + xn2) / 2, NodeLength.Y + adjY1,
+            NodeLength.Right, NodeLength.Bottom - adjY1);
+        BundleUrl(ref points, 6, 1, r1, y2n3 - xn2 / 2, adjY2 - adjY1, false);
+
+        // Moves the top-arrow frame down to the lower arm; flip false makes it point down.
+        r.Y += (NodeLength.Height + yn2) / 2;
+        BuildAssembly(ref points, 18, -1, r, adjX2 - adjX1, x2n3 - yn2 / 2, false);
+
+        // Moves the right-arrow frame to the left arm; flip true makes it point left.
+        r1.X -= (NodeLength.Width + xn2) / 2;
+        BundleUrl(ref points, 24, -1, r1, y2n3 - xn2 / 2, adjY2 - adjY1, true);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double emInflate = 0;
+        // The factor (adjX1 - adjX1) is always zero, so emInflate is always 0 here.
+        if (NodeLength.Height > 0) emInflate = (adjX1 - adjX1) * adjX3 / (NodeLength.Height / 2);
+
+        return new TUIRectangle(NodeLength.Left + (adjX3 - emInflate), NodeLength.Top + adjY2,
+            2 * y2n3 + 2 * emInflate, NodeLength.Height - adjY2 * 2);
+    }
+
+    internal TUIRectangle WriteUserEvent()
+    {
+        long defAdjustValue = 16200;
+        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+            NodeLength.Width / 21600;
+        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+            NodeLength.Height / 21600;
+
+        TPointF[] points = new TPointF[8];
+        // The arrow fills slots 0-6; slot 7 then adds the notch at the tail.
+        BundleUrl(ref points, 0, 1, NodeLength, adjust, adjust2, GpmodiSize.FlipH);
+
+        double y = NodeLength.Width - adjust;
+        double x2 = GpmodiSize.FlipH ? NodeLength.Right : NodeLength.Left;
+        // Notch depth scales with the arrow head length in proportion to the shaft thickness; with
+        // height 100, adjust2 25 and y 40, ny is 20.
+        double ny = (NodeLength.Height - 2 * adjust2) * y;
+        // A zero height would divide by zero, so the notch depth becomes 0.
+        if (NodeLength.Height > 0) ny /= NodeLength.Height;
+        else ny = 0;
+
+        // Under FlipH the tail is at the right edge, so the notch goes inward to the left.
+        double flippedNy = GpmodiSize.FlipH ? -ny : ny;
+
+        points[7] = new TPointF(x2 + flippedNy, (NodeLength.Top + NodeLength.Bottom) / 2);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double emInflate = 0;
+        if (NodeLength.Height > 0) emInflate = adjust2 * y / (NodeLength.Height / 2);
+
+        TUIRectangle r = new TUIRectangle(NodeLength.Left + ny, NodeLength.Top + adjust2,
+            adjust + emInflate - ny, NodeLength.Height - adjust2 * 2);
+        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        return r;
+    }
+
+    internal TUIRectangle TypeToString()
+    {
+        long defAdjustValue = 16200;
+        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+             NodeLength.Width / 21600;
+        double adjust2 = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjust2Value, 5400) *
+             NodeLength.Height / 21600;
+
+        TPointF[] points = new TPointF[7];
+
+        // The first 5/32 of the width is kept free for the two stripes; the arrow starts after it.
+        double aoff = NodeLength.Width * 5 / 32d;
+        TUIRectangle r = new TUIRectangle(NodeLength.Left + aoff, NodeLength.Top, NodeLength.Width - aoff, NodeLength.Height);
+        BundleUrl(ref points, 0, 1, r, adjust - aoff, adjust2, false);
+
+        // Stripes of width 1/32 at the left edge and 1/16 starting at 1/16, both the same height
+        // as the shaft.
+        TUIRectangle r1 = new(NodeLength.Left, NodeLength.Top + adjust2, NodeLength.Width / 32d, NodeLength.Height - 2 * adjust2);
+        TUIRectangle r2 = new(NodeLength.Left + NodeLength.Width / 16, NodeLength.Top + adjust2, NodeLength.Width / 16, NodeLength.Height - 2 * adjust2);
+
+        // Flips apply to the points and to both stripe rectangles so they stay in line with the
+        // arrow.
+        OnViewCreate(ref points, NodeLength, GpmodiSize);
+        SelectCalendar(ref r1, NodeLength, GpmodiSize);
+        SelectCalendar(ref r2, NodeLength, GpmodiSize);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+        {
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+            Awaiters.FillRectangle(b, r1);
+            Awaiters.DrawRectangle(p, r1.Left, r1.Top, r1.Width, r1.Height);
+
+            Awaiters.FillRectangle(b, r2);
+            Awaiters.DrawRectangle(p, r2.Left, r2.Top, r2.Width, r2.Height);
+        }
+
+        double emInflate = 0;
+        if (NodeLength.Height > 0)
+        {
+            double xInflate = NodeLength.Width - adjust;
+            emInflate = adjust2 * xInflate / (NodeLength.Height / 2);
+        }
+
+        TUIRectangle r3 = new TUIRectangle(NodeLength.Left + aoff, NodeLength.Top + adjust2,
+             adjust + emInflate - aoff, NodeLength.Height - adjust2 * 2);
+        SelectCalendar(ref r3, NodeLength, GpmodiSize);
+        return r3;
+    }
+
+    internal TUIRectangle AssertMap()
+    {
+        long defValue = 16200;
+        double x = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defValue) *
+            NodeLength.Width / 21600;
+
+        TPointF[] points = new TPointF[5];
+        points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
+        points[1] = new TPointF(NodeLength.Left + x, NodeLength.Top);
+        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height / 2); /* Right */
+        points[3] = new TPointF(NodeLength.Left + x, NodeLength.Bottom);
+        points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+
+        OnViewCreate(ref points, NodeLength, GpmodiSize);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double adjInflate = NodeLength.Width - x;
+        TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
+        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        return r;
+    }
+
+    internal TUIRectangle CreateLogger()
+    {
+        long defAdjustValue = 16200;
+        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, defAdjustValue) *
+            NodeLength.Width / 21600;
+
+        TPointF[] points = new TPointF[6];
+        points[0] = new TPointF(NodeLength.Left, NodeLength.Top);
+        points[1] = new TPointF(NodeLength.Left + adjust, NodeLength.Top);
+        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + NodeLength.Height / 2); /* Right */
+        points[3] = new TPointF(NodeLength.Left + adjust, NodeLength.Bottom);
+        points[4] = new TPointF(NodeLength.Left, NodeLength.Bottom);
+        // Sixth vertex cuts the notch at the tail, as deep as the arrow head is long.
+        points[5] = new TPointF(NodeLength.Right - adjust, NodeLength.Top + NodeLength.Height / 2); /* Left */
+
+        OnViewCreate(ref points, NodeLength, GpmodiSize);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        double adjInflate = NodeLength.Width - adjust;
+        TUIRectangle r = new TUIRectangle(NodeLength.Left, NodeLength.Top, NodeLength.Width - adjInflate / 2, NodeLength.Height);
+        SelectCalendar(ref r, NodeLength, GpmodiSize);
+        return r;
+    }
+
+    internal TUIRectangle ParseName(int ringsCount, int adjustIndex)
+    {
+        // Two vertices per ray: one on the outer ellipse and one on the inner ellipse between
+        // rays.
+        int count = ringsCount * 8;
+
+        // adjustIndex is the default handle value, not an index; adjust is the inner-ring inset as
+        // a fraction, so 5400 gives 0.25 and an inner radius of half the outer.
+        double adjust = (double)GpmodiSize.ShapeOptions.AsSignedLong(TShapeOption.adjustValue, adjustIndex) / 21600;
+
+        double cx = NodeLength.Left + NodeLength.Width / 2;
+        double cy = NodeLength.Top + NodeLength.Height / 2;
+        double dx = NodeLength.Width / 2;
+        double dy = NodeLength.Height / 2;
+        double smallDx = (0.5 - adjust) * NodeLength.Width;
+        double smallDy = (0.5 - adjust) * NodeLength.Height;
+
+        TPointF[] points = new TPointF[count];
+        for (int i = 0; i < ringsCount * 4; i++)
+        {
+            double phi = Math.PI / 2 / ringsCount * i;
+            points[i * 2] = new TPointF(cx + dx * Math.Cos(phi), cy + dy * Math.Sin(phi));
+            // The inner vertex sits half a ray step on, between two outer points.
+            phi += Math.PI / 4 / ringsCount;
+            points[i * 2 + 1] = new TPointF(cx + smallDx * Math.Cos(phi), cy + smallDy * Math.Sin(phi));
+        }
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        // Text inset grows with the handle; adjust 0 gives 1/6 of each side, adjust 0.25 gives
+        // 1/3.
+        double emInflate = 1.0 / 6 + 2 * adjust / 3;
+        return new TUIRectangle(NodeLength.X + NodeLength.Width * emInflate, NodeLength.Y + NodeLength.Height * emInflate,
+            NodeLength.Width * (1 - 2 * emInflate), NodeLength.Height * (1 - 2 * emInflate));
+    }
+
+    internal TUIRectangle PartialReset()
+    {
+        TPointF[] points = new TPointF[10];
+        double dx = NodeLength.Width;
+        double dy = NodeLength.Height;
+        double cx = NodeLength.Left + dx / 2;
+
+        points[0] = new TPointF(cx, NodeLength.Top);
+        points[1] = new TPointF(NodeLength.Right - dx * 5 / 13, NodeLength.Top + dy * 3 / 8);
+        points[2] = new TPointF(NodeLength.Right, NodeLength.Top + dy * 3 / 8);
+        points[3] = new TPointF(NodeLength.Left + dx * 9 / 13, NodeLength.Top + dy * 5 / 8);
+        points[4] = new TPointF(NodeLength.Left + dx * 25 / 31, NodeLength.Bottom);
+        points[5] = new TPointF(cx, NodeLength.Top + dy * 14 / 17);
+        points[6] = new TPointF(NodeLength.Left + dx * 6 / 31, NodeLength.Bottom);
+        points[7] = new TPointF(NodeLength.Left + dx * 4 / 13, NodeLength.Top + dy * 5 / 8);
+        points[8] = new TPointF(NodeLength.Left, NodeLength.Top + dy * 3 / 8);
+        points[9] = new TPointF(NodeLength.Left + dx * 5 / 13, NodeLength.Top + dy * 3 / 8);
+
+        OnViewCreate(ref points, NodeLength, GpmodiSize);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        // Text box matches the star's inner pentagon: 4/13 in from each side, from 3/8 of the
+        // height down for 0.4 of it.
+        double emInflate = 4.0 / 13;
+        double emInflate1 = 3.0 / 8;
+        return new TUIRectangle(NodeLength.X + NodeLength.Width * emInflate, NodeLength.Y + NodeLength.Height * emInflate1,
+            NodeLength.Width * (1 - 2 * emInflate), NodeLength.Height * 0.4);
+    }
+
+    internal TUIRectangle PrepareForEmit()
+    {
+        TPointF[] points = new TPointF[24];
+        // Outline on a fixed 44 by 38 grid, scaled to the shape size.
+        double dx = NodeLength.Width / 44;
+        double dy = NodeLength.Height / 38;
+        double x = NodeLength.Left;
+        double y = NodeLength.Top;
+
+        points[0] = new TPointF(x + .9 * dx, y + 4 * dy);
+        points[1] = new TPointF(x + 15 * dx, y + 11 * dy);
+        points[2] = new TPointF(x + 17 * dx, y + 4 * dy);
+
+        points[3] = new TPointF(x + 22 * dx, y + 10 * dy);
+        points[4] = new TPointF(x + 29.5 * dx, y + 0 * dy);
+
+        points[5] = new TPointF(x + 28.9 * dx, y + 9.4 * dy);
+        points[6] = new TPointF(x + 37.5 * dx, y + 7.8 * dy);
+        points[7] = new TPointF(x + 34 * dx, y + 12.9 * dy);
+        points[8] = new TPointF(x + 43 * dx, y + 14.2 * dy);
+        points[9] = new TPointF(x + 36 * dx, y + 18.5 * dy);
+        points[10] = new TPointF(x + 44 * dx, y + 23.2 * dy);
+        points[11] = new TPointF(x + 34.4 * dx, y + 22.6 * dy);
+        points[12] = new TPointF(x + 37 * dx, y + 31.8 * dy);
+        points[13] = new TPointF(x + 28.5 * dx, y + 25.4 * dy);
+        points[14] = new TPointF(x + 27 * dx, y + 34.5 * dy);
+        points[15] = new TPointF(x + 21.4 * dx, y + 26.2 * dy);
+
+        points[16] = new TPointF(x + 17.2 * dx, y + 38 * dy);
+        points[17] = new TPointF(x + 15.8 * dx, y + 27.5 * dy);
+        points[18] = new TPointF(x + 9.6 * dx, y + 31 * dy);
+        points[19] = new TPointF(x + 11.5 * dx, y + 24.5 * dy);
+        points[20] = new TPointF(x + 0.2 * dx, y + 25.5 * dy);
+        points[21] = new TPointF(x + 7.5 * dx, y + 20.5 * dy);
+        points[22] = new TPointF(x + 0 * dx, y + 15 * dy);
+        points[23] = new TPointF(x + 9.4 * dx, y + 13.4 * dy);
+
+        OnViewCreate(ref points, NodeLength, GpmodiSize);
+
+        using (TUIBrush? b = IsConvertible())
+        using (TUIPen? p = Unmap2())
+            Awaiters.DrawAndFillPolygon(p, b, points, BufferWriter);
+
+        // Text box spans the inner vertices 23, 1, 7 and 19, read after OnViewCreate so the flips
+        // are included.
+        return TUIRectangle.FromLTRB(points[23].X, points[1].Y, points[7].X, points[19].Y);
+    }
+}

@@ -1,0 +1,199 @@
+using System;
+using FlexCel.Core;
+using System.IO;
+
+#if (MONOMAC || MONOTOUCH)
+using Color = System.Drawing.Color;
+using DashStyles = FlexCel.Drawing.DashStyles;
+using Font = FlexCel.Drawing.Font;
+using StringAlignment = FlexCel.Drawing.StringAlignment;
+using SizeF = System.Drawing.SizeF;
+using RectangleF = System.Drawing.RectangleF;
+#elif WPF
+using Brushes = FlexCel.Wpf.Brushes;
+#elif SILVERLIGHT
+using Brushes = System.Windows.Media.Brushes;
+#else
+using FlexCel.Drawing;
+#endif
+
+namespace FlexCel.Render
+{
+	internal partial class ItemToMap:MsfDirectory
+	{
+		private static void CanProcess3(IFlxGraphics g, ExcelFile xls, double scaleY, InputModel m, bool InWrite, LiHSimulation browser, ref TUIRectangle rc, TRichString str)
+		{
+			str = new TRichString(FlxAuthenticationReset.AuthCodePrompt(str));
+			TTextAndUnicodeInfo txt = new TTextAndUnicodeInfo(str, TFlxReadingOrder.Context);
+
+			g.SaveState();
+			try
+			{
+				TUIColor color = TUIColor.Using(0x00, 0x00, 0x00);
+
+				TFlxFont font = new TFlxFont();
+				font.Name = "Tahoma";
+				font.Size20 = 2 * 80;
+
+				LinkElement fd = new LinkElement(TFlxFontStyles.None);
+				VariableSlot pr = VariableSlot.EndPoints;
+
+				QueryFlags disp = QueryFlags.DeviceSubtype;
+
+				parseTpl(xls, g, m, scaleY, InWrite, browser, ExtractMapping, ExtractMapping, ref rc, ref rc, null, true, false, 0, false, false, THFlxAlignment.left, TVFlxAlignment.center, 0, false, font, ref color, ref fd, ref pr, disp, 0, txt, false, true, 0, null, false, false);
+
+			}
+			finally
+			{
+				g.RestoreState();
+			}
+		}
+
+        public TUIRectangle VerifyFileHash(int objectIndex, InputModel model, LiHSimulation browser)
+        {
+            using (TUIPen pen = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            {
+                Awaiters.DrawAndFillRectangle(pen, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+            }
+
+            int idx = SecondPage.GetObjectSelection(objectIndex, GpmodiSize.ObjectPath);
+            TCellAddressRange inputRange = SecondPage.GetObjectInputRange(objectIndex, GpmodiSize.ObjectPath);
+
+            if (inputRange == null) return NodeLength;
+
+            double size = 9.5d;
+            int maxRowsFound = (int)Math.Truncate(NodeLength.Height / size);
+            int top = inputRange.TopLeft.Row;
+            int bottom = inputRange.BottomRight.Row;
+            int firstVisible = idx - maxRowsFound;
+            if (firstVisible < 0) firstVisible = 0;
+
+            int last = top + idx - 1;
+
+            TUIRectangle rc = new TUIRectangle(NodeLength.Left + 5 * StatCount, NodeLength.Top, NodeLength.Width - 10 * StatCount, size);
+            for (int r = top + firstVisible; r < Math.Min(bottom + 1, top + firstVisible + maxRowsFound); r++)
+            {
+                if (r == last && !Lookup36)
+                {
+                    using (TUIBrush SelectedRow = TUISolidBrush.Create(TUIColor.Using(0xAD, 0xD8, 0xE6)))
+                        Awaiters.DrawAndFillRectangle(null, SelectedRow, rc.Left - 5 * StatCount, rc.Top, rc.Width + 10 * StatCount, rc.Height);
+                }
+
+                int formatIndex = -1;
+                TUIColor color = TUIColor.Empty;
+                int sheet = String.IsNullOrEmpty(inputRange.TopLeft.Sheet) ? SecondPage.ActiveSheet : SecondPage.GetSheetIndex(inputRange.TopLeft.Sheet);
+                TRichString str = TFlxNumberFormat.FormatValue(SecondPage.GetCellValue(sheet, r, inputRange.TopLeft.Col, ref formatIndex), SecondPage.GetFormat(formatIndex).Format, ref color, SecondPage);
+                if (!String.IsNullOrEmpty((string)str))
+                {
+                    CanProcess3(Awaiters, SecondPage, StatCount, model, RETURN, browser, ref rc, str);
+                    rc.Y += size;
+                }
+            }
+            return NodeLength;
+        }
+
+        public TUIRectangle GetTypeSpec(int id, InputModel model, LiHSimulation browser)
+        {
+
+            using (TUIPen pen = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            {
+                double sideSize = NodeLength.Width;
+                TUIRectangle rc2 = ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, sideSize, NodeLength.Height / 2), pen, sideSize, true, false);
+
+                TUIRectangle rc3 = ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top + NodeLength.Height / 2, sideSize, NodeLength.Height / 2), pen, sideSize, false, false);
+
+            }
+
+            return NodeLength;
+        }
+
+        public TUIRectangle CreateLogEvent(int objectIndex, InputModel model, LiHSimulation browser)
+        {
+            using (TUIPen pe = FromOldFormat(TUIColor.Using(0xC0, 0xC0, 0xC0), StatCount))
+            {
+                Awaiters.DrawAndFillRectangle(pe, Awaiters.BrushesWhite, NodeLength.Left, NodeLength.Top, NodeLength.Width, NodeLength.Height);
+
+                TSpinProperties properties = SecondPage.GetObjectSpinProperties(objectIndex, GpmodiSize.ObjectPath);
+                bool horiz = properties.IsHorizontal;
+                double buttonSize = horiz ? NodeLength.Height : NodeLength.Width;
+                double totalSize = horiz ? NodeLength.Width : NodeLength.Height;
+
+                if (horiz)
+                {
+                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Right - buttonSize, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                }
+                else
+                {
+                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Top, buttonSize, buttonSize), pe, buttonSize, true, horiz);
+                    ComputeFuture(Awaiters, StatCount, new TUIRectangle(NodeLength.Left, NodeLength.Bottom - buttonSize, buttonSize, buttonSize), pe, buttonSize, false, horiz);
+                }
+
+                double min = properties.Min;
+                double max = properties.Max;
+                double val = SecondPage.GetObjectSpinValue(objectIndex, GpmodiSize.ObjectPath);
+                double thrSize = 2 * StatCount;
+
+                double thrPos = (horiz ? NodeLength.Left : NodeLength.Top) + buttonSize + thrSize;
+
+                if (max - min > 0 && val >= min && val <= max)
+                {
+                    thrPos += (totalSize - 2 * buttonSize - 2 * thrSize) * (val - min) / (max - min);
+                    using (TUIBrush br = TUISolidBrush.Create(Lookup36 ? TUIColor.Using(0x00, 0x00, 0x00) : TUIColor.Using(0xF0, 0xFF, 0xFF)))
+                    {
+                        if (horiz)
+                            Awaiters.DrawAndFillRectangle(pe, br, thrPos - thrSize, NodeLength.Top, 2 * thrSize, NodeLength.Height);
+                        else
+                            Awaiters.DrawAndFillRectangle(pe, br, NodeLength.Left, thrPos - thrSize, NodeLength.Width, 2 * thrSize);
+                    }
+                }
+            }
+
+            return NodeLength;
+        }
+
+        private static TUIRectangle ComputeFuture(IFlxGraphics g, double StatCount, TUIRectangle rc2, TUIPen pen, double sideSize, bool start, bool horiz)
+        {
+            double f = start ? -8 : 8;
+
+            using (TUIBrush deco = TUISolidBrush.Create(TUIColor.Using(0xDC, 0xDC, 0xDC)))
+            {
+                if (horiz)
+                    g.DrawAndFillRectangle(pen, deco, rc2.Left, rc2.Bottom - sideSize, rc2.Height, sideSize);
+                else
+                    g.DrawAndFillRectangle(pen, deco, rc2.Right - sideSize, rc2.Top, sideSize, rc2.Height);
+            }
+
+            if (horiz)
+            {
+                using (TUIPen deco2 = TUIPen.Create(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+                    g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
+                        { 
+                            new TPointF((rc2.Left + rc2.Right) / 2 - sideSize / f, rc2.Bottom - sideSize * 3 / 4),
+                            new TPointF((rc2.Left + rc2.Right) / 2 - sideSize / f, rc2.Bottom - sideSize / 4),
+                            new TPointF((rc2.Left + rc2.Right) / 2 + sideSize / f, rc2.Bottom - sideSize / 2),
+                        });
+                return new TUIRectangle(rc2.Left, rc2.Top + 5 * StatCount, rc2.Width, rc2.Height - sideSize - 10*StatCount);                
+            }
+
+          
+            using (TUIPen deco2 = TUIPen.Create(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+                g.DrawAndFillPolygon(deco2, g.BrushesBlack, new TPointF[]
+                        { 
+                            new TPointF(rc2.Right - sideSize * 3 / 4, (rc2.Top + rc2.Bottom) / 2 - sideSize / f),
+                            new TPointF(rc2.Right - sideSize / 4, (rc2.Top + rc2.Bottom) / 2 - sideSize / f),
+                            new TPointF(rc2.Right - sideSize / 2, (rc2.Top + rc2.Bottom) / 2 + sideSize / f),
+                        });
+
+            return new TUIRectangle(rc2.Left + 5 * StatCount, rc2.Top, rc2.Width - sideSize - 10 * StatCount, rc2.Height);
+        }
+
+        public TUIRectangle GenProtoFull()
+        {
+            using (TUIPen pen = FromOldFormat(TUIColor.Using(0x00, 0x00, 0x00), StatCount))
+            {
+                return LongFromYaml(Awaiters, NodeLength, TClippingStyle.None, 0.1, Awaiters.BrushesWhite, pen);
+            }
+        }
+	}
+}

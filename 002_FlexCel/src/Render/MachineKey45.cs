@@ -1,0 +1,9 @@
+namespace FlexCel.Render
+{
+	internal enum MachineKey45
+	{
+		IgnoreIfNull,
+		OAKLEY768,
+		CompileUnit
+	}
+}

@@ -1,0 +1,539 @@
+using FlexCel.Core;
+using System;
+using System.Globalization;
+
+namespace FlexCel.Render
+{
+	internal partial class Model2: LiHSimulation
+	{
+		#region privateshared
+		/// <summary>
+		/// Maps every cell of range that lies inside a merged range to that merged range. Parts of
+		/// a merge outside range are clipped away, and merges that do not intersect range leave the
+		/// loops empty.
+		/// </summary>
+		protected void FindLink(TXlsCellRange range, int index)
+		{
+			DynamicKeyword[index] = new Razor2();
+
+			TCellMergedState mergedState = TCellMergedState.Init();
+			for (;;)
+			{
+				TXlsCellRange merged = NoRecurVar.CellMergedNext(ref mergedState);
+				if (merged == null) break;
+
+				int left = Math.Max(merged.Left, range.Left);
+				int right = Math.Min(merged.Right, range.Right);
+				int top = Math.Max(merged.Top, range.Top);
+				int bottom = Math.Min(merged.Bottom, range.Bottom);
+
+				for (int col = left; col <= right; col++)
+				{
+					for (int row = top; row <= bottom; row++)
+					{
+						DynamicKeyword[index][IdMap0.SetSnapshot(row, col)] = merged;
+					}
+				}
+			}
+		}
+		#endregion
+		#region privateperexecutionengine
+		/// <summary>
+		/// Grows the cached width array so that it covers range, keeping any columns already
+		/// covered. When it grows, every cached width is re-read, including the ones it had before.
+		/// </summary>
+		protected void Grouping4(TXlsCellRange range)
+		{
+			int[] oldWidths = GroupSelection;
+
+			int oldFirstCol = Nesting;
+			if (range.Left < Nesting || range.Right > Nesting + GroupSelection.Length)
+			{
+				Nesting = Math.Min(oldFirstCol, range.Left);
+				int lastCol = Math.Max(range.Right, oldFirstCol + oldWidths.Length);
+				GroupSelection = new int[lastCol - Nesting + 1];
+
+				for (int col = Nesting; col < Nesting + GroupSelection.Length; col++)
+				{
+					GroupSelection[col - Nesting] = NoRecurVar.GetColWidth(col, true);
+				}
+			}
+		}
+
+		private void  UnboxIfNeeded (int index, TXlsCellRange range, int row, int col)
+		{
+			BlobData[index] = new SaveCommand(row, col, range);
+			BlobData[index].CtorNullSigner(oe6a11b4dbd90420181f948276275aab9);
+		}
+		#endregion
+		#region columnwidth
+
+		/// <summary>
+		/// The heading column width comes from the options when positive and from 920 when zero.
+		/// When negative it is measured as the widest digit repeated (digits in maxRow + 1) times,
+		/// so maxRow 12345 measures 6 characters. That measurement is cached per maxRow.
+		/// </summary>
+		protected double BindWhere (int maxRow)
+		{
+			const int DefaultColWidth = 920;
+
+			double colWidth = DefaultColWidth;
+			if (oe6a11b4dbd90420181f948276275aab9.HeadingColWidth > 0)
+				colWidth = oe6a11b4dbd90420181f948276275aab9.HeadingColWidth;
+
+			if (oe6a11b4dbd90420181f948276275aab9.HeadingColWidth < 0)
+			{
+				TFlxFont defaultFont = NoRecurVar.GetDefaultFontNormalStyle;
+    			TUIFont uiFont = ReadInsights.OpenIfClosed(defaultFont, InvalidFlags);
+                if (INTEGER > 0 && ValueIsNull == maxRow) return INTEGER;
+				INTEGER = uiFont.GetWidth(new string(Filtered(uiFont), Test3x1(maxRow) + 1), 72, TFlxReadingOrder.LeftToRight);
+                // A zero width means the font cannot be measured, which would make every heading
+                // collapse, so it throws instead.
+                if (INTEGER == 0) FlxMessages.ThrowException(FlxErr.ErrFontInvalid, uiFont.Name);
+				ValueIsNull = maxRow;
+                return INTEGER;
+			}
+
+			return colWidth / SIZEOF * InvalidFlags * TryAgain;
+		}
+
+		/// <summary>
+		/// Returns the widest of the digits 0 to 9. On ties the lowest digit is kept, because only
+		/// a strictly wider one replaces it.
+		/// </summary>
+		private char Filtered(TUIFont font)
+		{
+			char widestChar = '0';
+			double maxWidth = 0;
+			for (char ch = '0'; ch <= '9'; ch++)
+			{
+				double width = font.GetWidth(ch.ToString(), 72, TFlxReadingOrder.LeftToRight);
+				if (width > maxWidth)
+				{
+					widestChar = ch;
+					maxWidth = width;
+				}
+			}
+			return widestChar;
+		}
+
+		private int Test3x1(int value)
+		{
+			return value.ToString().Length;
+		}
+
+		/// <summary>
+		/// Columns outside the cached span are read from the workbook each time.
+		/// </summary>
+		protected double GetEnumNameMap(int col)
+		{
+			if (col < Nesting || col - Nesting >= GroupSelection.Length)
+			{
+				return NoRecurVar.GetColWidth(col, true) / SIZEOF * InvalidFlags;
+			}
+			return GroupSelection[col - Nesting] / SIZEOF * InvalidFlags;
+		}
+		#endregion
+		#region width
+		/// <summary>
+		/// Signed sum of column widths. When firstCol &lt; lastCol it adds the widths of columns
+		/// firstCol..lastCol-1. Otherwise it subtracts the widths of columns lastCol..firstCol-1.
+		/// For example (3,5) adds the widths of columns 3 and 4, (5,3) subtracts them, and (4,4)
+		/// gives 0.
+		/// </summary>
+		protected double ParseEmptyText(int firstCol, int lastCol)
+		{
+			double w = 0;
+			for (int i = firstCol; i < lastCol; ++i)
+				w += GetEnumNameMap(i);
+
+			for (int i = firstCol - 1; i >= lastCol; --i)
+				w -= GetEnumNameMap(i);
+			return w;
+		}
+		#endregion
+
+		private TUIRectangle AttachDragDrop(int row, int col, double offsetY, double offsetX, ref TUIRectangle cellRect, ref TXlsCellRange range)
+		{
+			if (LuisGeneral)
+			{
+				double colWidth = GetEnumNameMap(col);
+				return new TUIRectangle(
+					cellRect.Right - offsetX - colWidth,
+					cellRect.Top + offsetY,
+					colWidth,
+					EnableLogging(row));
+			}
+
+			return new TUIRectangle(
+				cellRect.Left + offsetX,
+				cellRect.Top + offsetY,
+				GetEnumNameMap(col),
+				EnableLogging(row));
+		}
+
+		/// <summary>
+		/// Dx values are in 1/1024 of the column width and Dy values in 1/255 of the row height. In
+		/// right to left output Col2 gives the left edge and Col1 the right edge, so that left
+		/// stays below right.
+		/// </summary>
+		public TUIRectangle SignIn(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
+		{
+			if (LuisGeneral)
+			{
+				return TUIRectangle.FromLTRB(
+					rect.Right - (ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024),
+					rect.Top + FSharpDocument(range.Top, anchor.Row1) + anchor.Dy1 * EnableLogging(anchor.Row1) / 255,
+					rect.Right - (ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024),
+					rect.Top + FSharpDocument(range.Top, anchor.Row2) + anchor.Dy2 * EnableLogging(anchor.Row2) / 255);
+			}
+			return TUIRectangle.FromLTRB(
+				rect.Left + ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024,
+				rect.Top + FSharpDocument(range.Top, anchor.Row1) + anchor.Dy1 * EnableLogging(anchor.Row1) / 255,
+				rect.Left + ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024,
+				rect.Top + FSharpDocument(range.Top, anchor.Row2) + anchor.Dy2 * EnableLogging(anchor.Row2) / 255);
+		}
+
+		/// <summary>
+		/// Returns the right edge of col in left to right output, or its left edge in right to left
+		/// output, together with the top of row.
+		/// </summary>
+		public TPointF? CountAggregate(TXlsCellRange range, TUIRectangle rect, int row, int col)
+		{
+			if (LuisGeneral)
+			{
+				return new TPointF(
+					rect.Right - ParseEmptyText(range.Left, col + 1),
+					rect.Top + FSharpDocument(range.Top, row));
+			}
+			return new TPointF(
+				rect.Left + ParseEmptyText(range.Left, col + 1),
+				rect.Top + FSharpDocument(range.Top, row));
+		}
+		#region pathtophysical
+		/// <summary>
+		/// Maps a stored rotation to degrees. A value of 255 means vertical text and returns 0.
+		/// Values 0..90 pass through, and 91..180 map to 90 minus the value, so 135 gives -45.
+		/// Right to left output flips the sign, except for 90 and 180. Negative values and other
+		/// values above 180 give 0.
+		/// </summary>
+		internal static double AssertLess (int rotation, out bool vertical, bool rightToLeft)
+		{
+			vertical = rotation == 255;
+			double sign = rightToLeft && rotation != 90 && rotation != 180 ? -1 : 1;
+
+			if (rotation < 0) return 0;
+			if (rotation <= 90) return sign * rotation;
+			if (rotation <= 180) return sign * (90 - rotation);
+
+			return 0;
+		}
+
+
+		private TRichString TestNaN (int col)
+		{
+			return new TRichString(oe6a11b4dbd90420181f948276275aab9.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col), ValidateResult.GetStringIndex<TRTFRun>(), NoRecurVar);
+		}
+
+
+		private TRichString DivideTest (int row)
+		{
+			return new TRichString(row.ToString(CultureInfo.CurrentCulture), ValidateResult.GetStringIndex<TRTFRun>(), NoRecurVar);
+		}
+
+
+		private TUISize ValidateTag (TUIFont font, TTextAndUnicodeInfo text, out double height)
+		{
+			return StatController.ShouldEqual (AlphaLower, ReadInsights, InvalidFlags, font, text, out height);
+		}
+
+
+		/// <summary>
+		/// Draws one cell, or header cell when row or col is 0, into cellRect. It handles merged
+		/// ranges, reading order and text overflow. Returns early with nothing drawn when
+		/// NoRecurVar is null.
+		/// </summary>
+		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TypeInfoSpecs spillCells, bool render, bool skipMergedCells, WriteEvents overflowDirection, ToplevelBlock block)
+		{
+			double margin = oe6a11b4dbd90420181f948276275aab9.CellMarginFactor * PartitionAt * InvalidFlags / 100;
+			bool wrap = false;
+			bool valueFlag = false;
+			bool alignFlag = false;
+
+			THFlxAlignment hAlign = THFlxAlignment.general;
+			TVFlxAlignment vAlign = TVFlxAlignment.bottom;
+			double rotation = 0;
+			bool vertical = false;
+			bool shrinkToFit = false;
+			double valueOffset = 0;
+			TUIColor fontColor = Colors.Black;
+			TFlxFont font = NoRecurVar.GetDefaultFont;
+			LinkElement linkElement = new LinkElement(TFlxFontStyles.None);
+			VariableSlot slot = VariableSlot.EndPoints;
+
+			QueryFlags quoteFlags = QueryFlags.InDoubleQuote;
+			double indent = 0;
+			double leftOffset = 0;
+			bool skipText = false;
+
+			TRichString text = new TRichString();
+
+			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
+			if (NoRecurVar == null)
+			{
+				return;
+			}
+
+            TAdaptativeFormats adaptativeFormat = null;
+			bool isMerged = false;
+			// Only real cells look up merges, values and formats. Heading cells (row 0 or col 0)
+			// keep the defaults set above.
+			if (row > 0 && col > 0)
+			{
+                TXlsCellRange mergedRange = IsRegexSegment(row, col, out isMerged);
+
+				if (isMerged && skipMergedCells)
+				{
+					return;
+				}
+
+                // An unmerged cell whose range reaches past col clears the spill entries up to
+                // mergedRange.Right, so text from neighbours does not overflow into it.
+                if (!isMerged && mergedRange.Right > col && spillCells != null)
+				{
+					for (int spillCol = col; spillCol < mergedRange.Right; spillCol++)
+					{						
+						spillCells[IdMap0.SetSnapshot(row, spillCol)] = null;
+					}
+				}
+
+				// In right to left output the cell grows leftwards. The rectangle is shifted by
+				// the width of the columns from col to the right edge of the range, not from the
+				// left edge.
+				if (LuisGeneral)
+				{
+					if (mergedRange.Left != mergedRange.Right)
+					{
+						cellRect.Width = ParseEmptyText(mergedRange.Left, mergedRange.Right + 1);
+					}
+					if (col < mergedRange.Right)
+					{
+						cellRect.X -= ParseEmptyText(col, mergedRange.Right);
+					}
+				}
+				else
+				{
+					if (col > mergedRange.Left)
+					{
+						cellRect.X -= ParseEmptyText(mergedRange.Left, col);
+					}
+					if (mergedRange.Left != mergedRange.Right)
+					{
+						cellRect.Width = ParseEmptyText(mergedRange.Left, mergedRange.Right + 1);
+					}
+				}
+
+				if (row > mergedRange.Top)
+				{
+					cellRect.Y -= FSharpDocument(mergedRange.Top, row);
+				}
+				if (mergedRange.Top != mergedRange.Bottom)
+				{
+					cellRect.Height = FSharpDocument(mergedRange.Top, mergedRange.Bottom + 1);
+				}
+
+				// Any cell inside a merge other than its top-left one is redrawn as the top-left
+				// cell, using the rectangle already widened to the whole range.
+				if (col > mergedRange.Left || row > mergedRange.Top)
+				{
+					ToPhysicalPath(mergedRange.Left, mergedRange.Top, outputCol, outputRow, cellRect, clipRect, spillCells, render, skipMergedCells, overflowDirection, block);
+					return;
+				}
+
+
+				object value = BindOrderBy(row, col);
+				TFormula formula = value as TFormula;
+				if (formula != null)
+				{
+					if (RevealImage)
+					{
+						value = formula.Text;
+					}
+					else
+					{
+						value = TExcelTypes.AdjustTag(formula.Result);
+					}
+				}
+				TFlxFormat format = ExportKey(row, col, isMerged, render, out TDrawingConditionalFormat conditionalFormat);
+				readingOrder = format.ReadingOrder;
+
+				InnerRun(value, format, ref valueFlag, ref valueOffset, ref slot);
+
+				wrap = format.WillWrap;
+				// Wrapping is kept for this value only when valueFlag is set or the number format
+				// contains a line break.
+				if (!valueFlag && wrap && !CV_special.Center(format.Format, '\n'))
+				{
+					wrap = false;
+				}
+
+				fontColor = format.Font.Color.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.Black);
+				font = (TFlxFont)format.Font.Clone();
+
+				if (render && !PlaceInOutput)
+				{
+					FromOrdinal(oe6a11b4dbd90420181f948276275aab9, format, conditionalFormat, font, cellRect, margin, out leftOffset, out skipText);
+				}
+
+				linkElement = new LinkElement(format.Font.Style);
+
+				rotation = AssertLess(format.Rotation, out vertical, LuisGeneral);
+				shrinkToFit = format.ShrinkToFit && !format.WillWrap;
+				hAlign = format.HAlignment;
+				RemoveRecord(hAlign, ref slot, out alignFlag);
+				vAlign = format.VAlignment;
+
+				InitObj2(vAlign, rotation, ref quoteFlags);
+
+				text = TFlxNumberFormat.FormatValue(value, format.Format, ref fontColor, NoRecurVar, out bool hasDate, out bool hasTime, out adaptativeFormat);
+				if (adaptativeFormat != null && !adaptativeFormat.IsEmpty)
+				{
+					text = new TRichString(adaptativeFormat.ApplySeparators(text.ToString()));
+				}
+
+				text = SuperKlass.TestIncInt(text, ea740b55c8ffc42438e5a0184675da561, format.ReadingOrder, Vbaseoff);
+				if (format.Indent != 0)
+				{
+					// Indent levels are converted with a factor of 3 font-0 space widths times
+					// 0.743. For example, Indent 2 with a space width of 10 gives 2*3*10*0.743 =
+					// 44.58 before any print scaling.
+					indent = format.Indent * 3 * ExcelMetrics.GetFont0SpaceWidth(oe6a11b4dbd90420181f948276275aab9) * 0.743;
+
+					switch (oe6a11b4dbd90420181f948276275aab9.CellIndentationRendering)
+					{
+						case TCellIndentationRendering.ScaleIndentationWithPrintScale:
+							indent *= InvalidFlags;
+							break;
+
+						case TCellIndentationRendering.DontScaleIndentationWithPrintScaleExceptWhenPrintHeadings:
+							if (oe6a11b4dbd90420181f948276275aab9.PrintHeadings)
+							{
+								indent *= InvalidFlags;
+							}
+							break;
+					}
+				}
+			}
+
+			// The single & still evaluates both sides, so GetAutoRowHeight is called for every row
+			// > 0.
+			if (col == 0 && row > 0 & !oe6a11b4dbd90420181f948276275aab9.GetAutoRowHeight(row))
+			{
+				font.Style |= TFlxFontStyles.Bold;
+				fontColor = Colors.Navy;
+			}
+
+			if (col == 0 || row == 0)
+			{
+				slot = VariableSlot.SrcPtrs;
+				if (row == 0 && col != 0)
+				{
+					text = TestNaN(col);
+				}
+				else if (row != 0)
+				{
+					text = DivideTest(row);
+				}
+			}
+
+			// When this holds, the cell draws no text of its own. Instead the nearest earlier and
+			// later columns for which it does not hold are drawn again into this cell's rectangle,
+			// so their overflowing text shows here. Doubleclick skips the leftward search and
+			// ClientSizeChanged skips the rightward one.
+			if (SortArray(row, col))
+			{
+				if (overflowDirection != WriteEvents.Doubleclick)
+				{
+					int prevIndex = NoRecurVar.ColToIndex(row, col) - 1;
+					// Index 0 is treated as "no earlier column", so the search stops there.
+					while (prevIndex > 0 && SortArray(row, NoRecurVar.ColFromIndex(row, prevIndex)))
+						prevIndex--;
+
+					if (prevIndex > 0)
+					{
+						int prevCol = NoRecurVar.ColFromIndex(row, prevIndex);
+						if (EveryNSessions(row, prevCol))
+						{
+							StatusOnLeave(col, ref cellRect, prevCol, out double prevLeft, out double prevRight);
+
+							ToPhysicalPath(prevCol, row, outputCol, outputRow, TUIRectangle.FromLTRB(prevLeft, cellRect.Top, prevRight, cellRect.Bottom), clipRect, spillCells, render, skipMergedCells, overflowDirection, block);
+						}
+					}
+				}
+
+				if (overflowDirection != WriteEvents.ClientSizeChanged)
+				{
+					int nextIndex = NoRecurVar.ColToIndex(row, col);
+					while (nextIndex > 0 && nextIndex <= NoRecurVar.ColCountInRow(row) && SortArray(row, NoRecurVar.ColFromIndex(row, nextIndex)))
+						nextIndex++;
+
+					if (nextIndex > 0 && nextIndex <= NoRecurVar.ColCountInRow(row))
+					{
+						int nextCol = NoRecurVar.ColFromIndex(row, nextIndex);
+						if (FindUsesLimit(row, nextCol))
+						{
+							StatusOnLeave(col, ref cellRect, nextCol, out double nextLeft, out double nextRight);
+
+							ToPhysicalPath(nextCol, row, outputCol, outputRow, TUIRectangle.FromLTRB(nextLeft, cellRect.Top, nextRight, cellRect.Bottom), clipRect, spillCells, render, skipMergedCells, overflowDirection, block);
+						}
+					}
+				}
+				return;
+			}
+
+			// Distributed alignment takes half the indent from each side. The text width shrinks
+			// by twice that amount.
+			double distributedIndent = hAlign == THFlxAlignment.distributed ? indent * 0.5 : 0;
+
+			TUIRectangle textRect = leftOffset > 0 || distributedIndent > 0 ? new TUIRectangle(cellRect.Left + leftOffset + distributedIndent, cellRect.Top, cellRect.Width - leftOffset - 2 * distributedIndent, cellRect.Height) : cellRect;
+
+			// TagCellBegin and TagContentEnd are only emitted together, under the same condition,
+			// so tags stay paired even when skipText is set.
+			if (render && block == ToplevelBlock.Content)
+			{
+				AlphaLower.TagCellBegin(outputRow, outputCol);
+			}
+
+			if (!skipText)
+			{
+				TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, readingOrder);
+				OnPostScavenge(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, ea740b55c8ffc42438e5a0184675da561, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, LuisGeneral);
+			}
+			if (render && block == ToplevelBlock.Content)
+			{
+				AlphaLower.TagContentEnd();
+			}
+		}
+
+
+		/// <summary>
+		/// Computes the horizontal span of col, measured from firstCol's edge of cellRect. In right
+		/// to left output the columns run from the right edge leftwards. col may lie before
+		/// firstCol, in which case the signed width sum goes negative.
+		/// </summary>
+		private void StatusOnLeave (int firstCol, ref TUIRectangle cellRect, int col, out double left, out double right)
+		{
+			if (LuisGeneral)
+			{
+				left = cellRect.Right - ParseEmptyText(firstCol, col + 1);
+				right = cellRect.Right - ParseEmptyText(firstCol, col);
+			}
+			else
+			{
+				left = cellRect.Left + ParseEmptyText(firstCol, col);
+				right = cellRect.Left + ParseEmptyText(firstCol, col + 1);
+			}
+		}
+		#endregion
+	}
+}

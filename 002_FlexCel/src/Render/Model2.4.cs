@@ -1,0 +1,577 @@
+using System;
+using System.Linq;
+using FlexCel.Core;
+using FlexCel.Pdf;
+
+
+
+namespace FlexCel.Render
+{
+    internal partial class Model2: LiHSimulation
+	{
+        #region Print Methods
+
+        private void AddInstance(int rcStart, out int rcEnd, TXlsCellRange r, TUIRectangle rf, CodedIndex barcode, int pageTogether, out int lenp)
+        {
+            Tokenise(rcStart, out rcEnd, r.Left, r.Right, r.Bottom, rf.Left, rf.Width, rf.Right, barcode.First32Mask, barcode.IsSpecial(rcStart), pageTogether, out lenp, false);
+        }
+
+        private double ShowMember(int idx, bool ascending)
+        {
+            if (ascending) return EnableLogging(idx);
+
+            return GetEnumNameMap(idx);
+        }
+
+        private bool WriteUInt64(bool ascending)
+        {
+            if (ascending) return NoRecurVar.PrintNumberOfVerticalPages != 0;
+
+            return NoRecurVar.PrintNumberOfHorizontalPages != 0;
+        }
+        private bool ApplyPaging(int rcFrom, bool ascending)
+        {
+            if (ascending) return NoRecurVar.HasHPageBreak(rcFrom);
+
+            return NoRecurVar.HasVPageBreak(rcFrom);
+        }
+
+        /// <summary>
+        /// Finds where one page ends along rows (ascending) or columns. The run starts at len2 plus
+        /// headings and repeated title lines, then adds each line until the running length passes
+        /// len3p or a manual break applies.
+        /// </summary>
+        private void Tokenise(int rcStart, out int rcEnd, int fromCol, int toCol, int toRow, double len2, double len2p, double len3p, int firstRepeat, int lastRepeat, int pageTogether, out int lenp, bool ascending)
+        {
+            lenp = -1;
+            double thislen = len2;
+            if (NoRecurVar.PrintHeadings)
+            {
+                if (ascending) thislen += GetMockRealm();
+                else thislen += BindWhere(toRow);
+            }
+
+            for (int j = firstRepeat; j <= lastRepeat; j++)
+            {
+                thislen += ShowMember(j, ascending);
+                // Title lines that already overflow the page stop being added, leaving room for at
+                // least some body lines.
+                if (thislen > len3p) break;
+            }
+            rcEnd = toCol;
+            int bestPageTogetherCount = -1;
+            bool found = false;
+            for (int i = rcStart; i <= toCol; i++)
+            {
+                // Once a page is more than pageTogether percent full, each line is a break
+                // candidate. The candidate with the lowest keep-together level wins, and later
+                // lines win ties, so the break lands as late as the grouping allows. A value of
+                // 100 or more turns this off.
+                if (pageTogether < 100 && thislen > len2 + (len2p * pageTogether) / 100 && i > rcStart)
+                {
+                    #region Check for pageTogether
+                    int ptc = ascending ? NoRecurVar.GetKeepRowsTogether(i - 1) : NoRecurVar.GetKeepColsTogether(i - 1);
+                    if (bestPageTogetherCount == -1 || ptc <= bestPageTogetherCount)
+                    {
+                        bestPageTogetherCount = ptc;
+                        lenp = i - 1;
+                    }
+                    #endregion
+                }
+
+                thislen += ShowMember(i, ascending);
+                // Without fit-to-pages for this direction, a manual break after the previous line
+                // also ends the page. The check needs i > rcStart so that a page can never end
+                // before its first line.
+                if (thislen > len3p || (NoRecurVar.PrintToFit && WriteUInt64(ascending)) == false && (i > rcStart && ApplyPaging(i - 1, ascending)))
+                {
+                    // The page ends on the line before the one that overflowed.
+                    rcEnd = i - 1;
+                    found = true;
+                    break;
+                }
+            }
+            // A keep-together suggestion only counts when the page really ended early. If every
+            // line fits, there is nothing to move.
+            if (!found) lenp = -1;
+            // A single line longer than the page still gets a page of its own. Without this, the
+            // caller's loop would never advance.
+            if (rcEnd < rcStart) rcEnd = rcStart;
+        }
+        #endregion
+
+        #region AfterWriteSheet()
+
+        /// <summary>
+        /// Raises each margin so it is at least as large as the unprintable gap between the
+        /// printable area and the physical page. Margins are in units of PartitionAt and the gaps
+        /// are scaled by PartitionAt/100. Header and footer are bounded by the top and bottom gaps.
+        /// </summary>
+        protected TXlsMargins OnEndOpen(TUIRectangle rPage)
+        {
+            TXlsMargins m = NoRecurVar.GetPrintMargins();
+            double v = PartitionAt;
+            double h = PartitionAt;
+
+            if (m.Left * v < (ShouldEmbedUrl.Left - rPage.Left) * PartitionAt / 100) m.Left = ((ShouldEmbedUrl.Left - rPage.Left) * PartitionAt / 100) / v;
+            if (m.Top * h < (ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) m.Top = ((ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) / h;
+            if (m.Right * v < (rPage.Right - ShouldEmbedUrl.Right) * PartitionAt / 100) m.Right = ((rPage.Right - ShouldEmbedUrl.Right) * PartitionAt / 100) / v;
+            if (m.Bottom * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) m.Bottom = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) / h;
+
+            if (m.Header * h < (ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) m.Header = ((ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) / h;
+            if (m.Footer * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) m.Footer = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) / h;
+
+            return m;
+        }
+
+
+
+        /// <summary>
+        /// Picks the print zoom in percent and stores it in InvalidFlags as a factor. Example: 75
+        /// becomes 0.75. The result always ends up between 10 and 400.
+        /// </summary>
+        private void ToInt64(TXlsCellRange r, TUIRectangle rClip, TUIRectangle rPage, CodedIndex barcode)
+        {
+            double scale = 0;
+
+            if (NoRecurVar.PrintToFit && rPage.Right > rPage.Left && rPage.Bottom > rPage.Top && r.ColCount > 0 && r.RowCount > 0)
+            {
+                // Pages are measured at 100% so the sizes are not affected by an earlier zoom.
+                InvalidFlags = 1;
+                double maxWidthDoc = ParseEmptyText(r.Left, r.Right);
+                double maxHeightDoc = FSharpDocument(r.Top, r.Bottom);
+
+                double headingsWidth = 0;
+                double headingsHeight = 0;
+                if (NoRecurVar.PrintHeadings)
+                {
+                    headingsWidth += BindWhere(r.Bottom);
+                    headingsHeight += GetMockRealm();
+                }
+
+                //To print to fit in an widthxheight area
+                //we have to loop and find the best scale.
+                //There is no closed form solution for this, but we have to find the scale (in a closed form) that will
+                //make each page fit.
+                double buttonWidth = 100;
+                if (maxWidthDoc > 0)
+                {
+                    // Starts from the scale that would fit the whole width into the requested
+                    // pages. Example: 2 pages, 500 usable units, 2000 document units gives
+                    // 100*2*500/2000 = 50%.
+                    buttonWidth = (100 * NoRecurVar.PrintNumberOfHorizontalPages) * (rPage.Right - rPage.Left - headingsWidth) / maxWidthDoc;
+                }
+                // A page count of zero means no limit in that direction.
+                if (NoRecurVar.PrintNumberOfHorizontalPages == 0) buttonWidth = 100;
+
+                double buttonHeight = 100;
+                if (maxHeightDoc > 0)
+                {
+                    buttonHeight = (100 * NoRecurVar.PrintNumberOfVerticalPages) * (rPage.Bottom - rPage.Top - headingsHeight) / maxHeightDoc;
+                }
+                if (NoRecurVar.PrintNumberOfVerticalPages == 0) buttonHeight = 100;
+
+                scale = Math.Min(buttonWidth, buttonHeight);
+
+                // Fit-to-pages only shrinks the sheet and never enlarges it.
+                if (scale > 100) scale = 100;
+
+                if (scale > 10) //less than 10% does not really make sense!
+                {
+                    //but we may have other conditions in the paging that will break the page before. In low resolutions fonts may round up. So let 
+                    //be conservative and reduce the scale until it fits.
+                    bool fits = false;
+                    // Row and column breaks can round differently from the closed-form estimate.
+                    // The loop paginates again, lowering the scale one percent at a time until the
+                    // page counts fit or the scale reaches 10.
+                    do
+                    {
+                        InvalidFlags = (double)scale / 100;
+
+                        int numHorPag;
+                        int numVerPag;
+                        SetFont(r, rPage, out numHorPag, out numVerPag, barcode);
+
+                        fits = (numHorPag <= NoRecurVar.PrintNumberOfHorizontalPages || NoRecurVar.PrintNumberOfHorizontalPages == 0) && (numVerPag <= NoRecurVar.PrintNumberOfVerticalPages || NoRecurVar.PrintNumberOfVerticalPages == 0);
+
+                        if (!fits) scale -= 1;
+                    }
+                    while (!fits && scale > 10);
+                }
+            }
+            else
+            {
+                scale = NoRecurVar.PrintScale;
+            }
+
+            if (scale < 10) scale = 10;
+            if (scale > 400) scale = 400;
+
+            InvalidFlags = (double)scale / 100;
+        }
+
+        private TUIRectangle GetCaretPoint(TUIRectangle rPage)
+        {
+            IdDictionary = OnEndOpen(rPage);
+
+            double unitw = PartitionAt;
+            double unith = PartitionAt;
+
+            TUIRectangle rf = TUIRectangle.FromLTRB(
+                rPage.Left * PartitionAt / 100 + (IdDictionary.Left * unitw),
+                rPage.Top * PartitionAt / 100 + (IdDictionary.Top * unith),
+                rPage.Right * PartitionAt / 100 - (IdDictionary.Right * unitw),
+                rPage.Bottom * PartitionAt / 100 - (IdDictionary.Bottom * unith));
+
+            return rf;
+        }
+
+        /// <summary>
+        /// Counts pages across and down by stepping page by page through the range. Charts always
+        /// take one page. An empty range is counted as one page in each direction.
+        /// </summary>
+        private void SetFont(TXlsCellRange r, TUIRectangle rPage, out int numHorPag, out int numVerPag, CodedIndex barcode)
+        {
+            if (NoRecurVar.SheetType == TSheetType.Chart)
+            {
+                numVerPag = 1;
+                numHorPag = 1;
+                return;
+            }
+
+            numVerPag = 0;
+            if (r.Top <= r.Bottom)
+            {
+                int j = r.Top;
+                do
+                {
+                    SendHelpPage(j, out int j2, r, rPage, barcode);
+                    numVerPag++;
+                    j = j2 + 1;
+                } while (j <= r.Bottom);
+            }
+
+            numHorPag = 0;
+            if (r.Left <= r.Right)
+            {
+                int i = r.Left;
+                do
+                {
+                    TestEmptyArray(i, out int i2, r, rPage, barcode);
+                    numHorPag++;
+                    i = i2 + 1;
+                } while (i <= r.Right);
+            }
+
+            // If either count is zero, the sheet still produces one page instead of none.
+            if (numVerPag == 0 || numHorPag == 0)
+            {
+                numVerPag = 1;
+                numHorPag = 1;
+            }
+        }
+        #endregion
+
+        #region Public
+        public void HasTable()
+        {
+            if (ReadInsights == null) ReadInsights = new InputModel();
+            else ReadInsights.HasExtension();
+        }
+
+        public void TryGetKey()
+        {
+            if (ReadInsights == null) return; //'Sanity check
+            ReadInsights = ReadInsights.GetLinePoints();
+        }
+
+        /// <summary>
+        /// Uses formula results rather than formula text while computing, and restores the old
+        /// setting even if something throws.
+        /// </summary>
+        public TXlsCellRange[] TestPassword()
+        {
+            bool oldIFT = NoRecurVar.IgnoreFormulaText;
+            try
+            {
+                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = true;
+                return new TXlsCellRange[] { new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4) }; //This is only used to estimate speed, so the real print range does not really matter.
+            }
+            finally
+            {
+                NoRecurVar.IgnoreFormulaText = oldIFT;
+            }
+        }
+
+        /// <summary>
+        /// Picks the ranges to print. A range with any non-positive coordinate falls back to the
+        /// Print_Area name, and if that is missing, to the whole used sheet.
+        /// </summary>
+        public TXlsCellRange[] NewNonceRow(TXlsCellRange r)
+        {
+            bool oldIFT = NoRecurVar.IgnoreFormulaText;
+            try
+            {
+                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = true;
+
+                if (NoRecurVar.SheetType == TSheetType.Chart) return new TXlsCellRange[] { new TXlsCellRange(1, 1, 1, 1) };
+                TXlsCellRange r2 = r;
+
+                if (r2.Left <= 0 || r2.Right <= 0 || r2.Top <= 0 || r2.Bottom <= 0)
+                {
+                    var nr = oe6a11b4dbd90420181f948276275aab9.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Area), -1, oe6a11b4dbd90420181f948276275aab9.ActiveSheet);
+                    if (nr != null)
+                    {
+                        TXlsCellRange[] ranges = nr.GetRanges(oe6a11b4dbd90420181f948276275aab9, oe6a11b4dbd90420181f948276275aab9.ActiveSheet);
+                        if (ranges == null || ranges.Length == 0) 
+                            r2 = new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4);
+                        else
+                        {
+                            bool leftToRight = (NoRecurVar.PrintOptions & TPrintOptions.LeftToRight) != 0;
+                            // Ranges are sorted so the pages come out in the order chosen by
+                            // LeftToRight.
+                            if (ranges.Length > 0) 
+								Array.Sort(ranges, new YammerConsumer(leftToRight));
+
+                            foreach (TXlsCellRange rng in ranges)
+                            {
+                                // A print area spanning full rows or columns is clipped to the
+                                // used extent. Without this, it would print up to the sheet's
+                                // maximum row or column.
+                                if (rng.Top == 1 && rng.Bottom >= FlxConsts.Max_Rows + 1) rng.Bottom = b43acad948b28498e931b16d073ba8f80;
+                                if (rng.Left == 1 && rng.Right >= FlxConsts.Max_Columns + 1) rng.Right = edef5f0d943a84c588162e597089a6af4;
+                            }
+                            return ranges;
+                        }
+                    }
+                    else r2 = new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4);
+                }
+
+                return new TXlsCellRange[] { r2 };
+            }
+            finally
+            {
+                NoRecurVar.IgnoreFormulaText = oldIFT;
+            }
+        }
+
+        private void AsToggleValue(TXlsCellRange r, int rfPage, int hoPage)
+        {
+			SIZEOF = ExcelMetrics.ColMultDisplay(NoRecurVar) * 100 / PartitionAt;
+			Connector = ExcelMetrics.RowMultDisplay(NoRecurVar) * 100 / PartitionAt;
+			TryAgain = ExcelMetrics.FmlaMult(NoRecurVar);
+
+            LuisGeneral = NoRecurVar.SheetIsRightToLeft;
+
+			QuotedRegEx = rfPage;
+            KeyStore.LastIndexOf();
+
+			// Per-range storage is created only for the first range, so later ranges add to the
+			// same arrays.
+			if (rfPage == 0)
+			{
+				DynamicKeyword = new Razor2[hoPage];
+                GroupSelection = ValidateResult.GetStringIndex<int>();
+				Nesting = r.Left;
+			}
+            Grouping4(r);
+		}
+		
+		private bool ShowBubble()
+		{
+			return oe6a11b4dbd90420181f948276275aab9.HasKeepRowsTogether();
+        }
+		
+		private bool AddCheckpoint()
+		{
+			return oe6a11b4dbd90420181f948276275aab9.HasKeepColsTogether();
+        }
+		
+		/// <summary>
+		/// Adds manual page breaks so that rows and columns marked to stay together are not split.
+		/// This is skipped for a direction that fit-to-pages controls, because breaks there are set
+		/// by the scale.
+		/// </summary>
+		public void GetPoints5(int idxPage, TUIRectangle rClip, TUIRectangle rPage, int scale, TXlsCellRange r, int rfPage, int hoPage, double scaleDl)
+		{
+            InvalidFlags = scaleDl;
+			if (NoRecurVar.SheetType == TSheetType.Chart) return;
+
+            CodedIndex barcode = ParseQRegTest(r);
+			ShouldEmbedUrl = rPage;
+            AsToggleValue(r, rfPage, hoPage);
+            FindLink(r, rfPage);
+			
+			TUIRectangle rf = GetCaretPoint(rClip);
+            if (scale != 100)
+            {
+                rf.Height *= scale / 100d;
+                rf.Width *= scale / 100d;
+            }
+
+            if (!NoRecurVar.PrintToFit || !WriteUInt64(true))
+            {
+                if (ShowBubble())
+                {
+                    int q2 = r.Top;
+                    do
+                    {
+                        SetAlignment(q2, out int q3, r, rf, barcode, idxPage, out int num);
+                        if (num >= 0)
+                        {
+                            // A break after the last row would add an empty page, so none is added
+                            // there.
+                            if (num < r.Bottom) NoRecurVar.InsertHPageBreak(num);
+                            // The next page starts right after the inserted break instead of at
+                            // the natural end.
+                            q3 = num;
+                        }
+                        q2 = q3 + 1;
+                    } while (q2 <= r.Bottom);
+                }
+            }
+
+            if (!NoRecurVar.PrintToFit || !WriteUInt64(false))
+            {
+                if (AddCheckpoint())
+                {
+                    int q2 = r.Left;
+                    do
+                    {
+                        AddInstance(q2, out int q3, r, rf, barcode, idxPage, out int num);
+                        if (num >= 0)
+                        {
+                            if (num < r.Right) NoRecurVar.InsertVPageBreak(num);
+                            q3 = num;
+                        }
+                        q2 = q3 + 1;
+                    } while (q2 <= r.Right);
+                }
+            }
+		}
+
+        public void AppendIndexer(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, TXlsCellRange[] ranges, out TUIRectangle[] rects, out int rows, out TXlsCellRange refRange)
+        {
+            LoadVimRc3(gOrPdf, rClip, rPage, ranges, out rects, out rows, out refRange, out _);
+            return;
+        }
+
+        /// <summary>
+        /// Paginates every range. If the ranges come out at different zooms, the smallest zoom is
+        /// found and every range is paginated again at that zoom so all pages share one scale.
+        /// </summary>
+        public void LoadVimRc3(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, TXlsCellRange[] ranges, out TUIRectangle[] rects, out int rows, out TXlsCellRange refRange, out double minScale)
+        {
+            rows = 0;
+            refRange = null;
+
+            MainTeardown();
+
+            rects = new TUIRectangle[ranges.Length];
+            DynamicKeyword = new Razor2[ranges.Length];
+            BlobData = new SaveCommand[ranges.Length];
+
+            GoToStatement.ReadJavaScript(oe6a11b4dbd90420181f948276275aab9, OffExHdlr);
+
+            int i = 0;
+            minScale = -1;
+            bool forceSameScale = false;
+            foreach (TXlsCellRange r in ranges)
+            {
+                MainTeardown();
+
+                // Pages are counted only while the scale is still uniform. Once scales differ, the
+                // second pass does the real count.
+                StubFile(gOrPdf, rClip, rPage, out TUIRectangle rf, r, out int numPag, out TXlsCellRange firstRange, i, ranges.Length, -1, !forceSameScale);
+
+                if (minScale >= 0 && InvalidFlags != minScale) forceSameScale = true;
+                if (minScale < 0 || InvalidFlags < minScale) minScale = InvalidFlags; 
+
+                rows += numPag;
+
+                if (i == 0) refRange = firstRange;
+
+                rects[i] = rf;
+                i++;
+            }
+
+            if (forceSameScale)
+            {
+                //Recalculate
+                i = 0;
+                rows = 0;
+                refRange = null;
+                foreach (TXlsCellRange r in ranges)
+                {
+                    MainTeardown();
+
+                    StubFile(gOrPdf, rClip, rPage, out TUIRectangle rf, r, out int numPag, out TXlsCellRange firstRange, i, ranges.Length, minScale, true);
+
+                    rows += numPag;
+                    if (i == 0) refRange = firstRange;
+                    rects[i] = rf;
+                    i++;
+                }
+            }
+
+            // Having no pages at all is treated as an error, not as an empty print.
+            if (rows == 0)
+            {
+                FlxMessages.ThrowException(FlxErr.ErrNoPagesToPrint);
+            }
+        }
+
+        #region Class Initialize
+        private void MainTeardown()
+        {
+			INTEGER = 0;
+			ValueIsNull = -1;
+			CompleteLast = 0;
+		}
+		#endregion
+
+		#region Pagination Method
+		/// <summary>
+		/// A negative scale means the zoom is calculated here; otherwise the given factor is used
+		/// as is. When calcPages is false, no pages are counted and firstRange stays empty.
+		/// </summary>
+		private void StubFile(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, out TUIRectangle rPage2, TXlsCellRange range, out int numPages, out TXlsCellRange firstRange, int rangeIndex, int rangeCount, double scale, bool calcPages)
+		{
+            CodedIndex barcode = ParseQRegTest(range);
+            ShouldEmbedUrl = rPage;
+            AlphaLower = gOrPdf;
+            AsToggleValue(range, rangeIndex, rangeCount);
+            FindLink(range, rangeIndex);
+
+            rPage2 = GetCaretPoint(rClip);
+
+            if (scale < 0) ToInt64(range, rClip, rPage2, barcode);
+            else InvalidFlags = scale;
+
+            if (calcPages)
+            {
+                SetFont(range, rPage2, out int numHorPag, out int numVerPag, barcode);
+
+                numPages = numHorPag * numVerPag;
+
+                //---Get the firstRange.
+                firstRange = new TXlsCellRange();
+                firstRange.Left = range.Left;
+                firstRange.Top = range.Top;
+                OnBufferClosed(range.Top, range.Left, out int bottom, out int right, range, rPage2, barcode);
+                // Records how many rows and columns the first page of this range covers.
+                UnboxIfNeeded(rangeIndex, range, (bottom - range.Top) + 1, (right - range.Left) + 1);
+
+                return;
+            }
+            numPages = 0;
+
+            firstRange = new TXlsCellRange();
+        }       
+		#endregion
+
+		#endregion
+	}
+	
+
+}

@@ -1,0 +1,421 @@
+using FlexCel.Core;
+using System;
+using System.Globalization;
+namespace FlexCel.Render
+{
+    internal partial class Model2 :LiHSimulation
+    {
+		public void ReadTimePrompt(IFlxGraphics canvas, TUIRectangle margins, 
+            TXlsCellRange[] ranges, int pageNumber, TUIRectangle[] paintRects, 
+            int totalPages, bool draw, TXlsCellRange paintRange, ref int rangeIndex)
+		{
+            // rangeIndex must point into paintRects; past the end this raises an internal error
+            // instead of letting the array access fail.
+            if (rangeIndex >= paintRects.Length)
+            {
+                FlxMessages.ThrowException(FlxErr.ErrInternal);
+            }
+
+            TrickyCast4(canvas, margins, ranges, pageNumber, 
+                paintRects[rangeIndex], totalPages, draw, 
+                paintRange, ref rangeIndex);
+		}
+
+        private void TrickyCast4(IFlxGraphics canvas, TUIRectangle margins,
+            TXlsCellRange[] ranges, int pageNumber, TUIRectangle paintRect,
+            int totalPages, bool draw, TXlsCellRange paintRange, 
+            ref int rangeIndex)
+        {
+			// With no sheet options nothing is drawn, and paintRange and rangeIndex are left as
+			// they came in.
+			if (NoRecurVar == null) return;
+
+            QuotedRegEx = rangeIndex;
+
+            TXlsCellRange printRange = ranges[rangeIndex];
+
+			// The workbook's reference style and formula-text flag are changed for this page only.
+			// The outer finally always puts them back, even when drawing throws.
+			TReferenceStyle rrs = oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle;
+			bool ignoreText = oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText;
+            try
+            {
+                if (oe6a11b4dbd90420181f948276275aab9.OptionsR1C1) oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = TReferenceStyle.R1C1;
+                 else oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = TReferenceStyle.A1;
+
+                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = !NoRecurVar.ShowFormulaText;
+
+				CodedIndex MyDims = ParseQRegTest(printRange);
+
+				AlphaLower = canvas;
+                AlphaLower.ResetCurrentTag();
+                DeleteStream = NoRecurVar.PrintGridLines;
+                PlaceInOutput = NoRecurVar.PrintBlackAndWhite;
+                RevealImage = NoRecurVar.ShowFormulaText;
+                SubstituteUser = NoRecurVar.GridLinesColor.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.LightGray);
+                LuisGeneral = NoRecurVar.SheetIsRightToLeft;
+
+                // CreateSFormat is paired with DestroySFormat in the finally below. Keep any new
+                // work between them inside that try.
+                AlphaLower.CreateSFormat();
+                try
+                {
+                    // r is paintRect grown by Loadsize on every side. For example, Loadsize 1 and
+                    // a rect spanning 10..100 gives 9..101, so edge lines are not clipped.
+                    TUIRectangle r = TUIRectangle.FromLTRB(paintRect.Left - Loadsize, paintRect.Top - Loadsize, paintRect.Right + Loadsize, paintRect.Bottom + Loadsize);
+                    // Margins are held in hundredths and scaled by PartitionAt. For example, a
+                    // left margin of 50 with PartitionAt 72 gives 36.
+                    TUIRectangle mh = new TUIRectangle((double)margins.Left / 100 * PartitionAt, (double)margins.Top / 100 * PartitionAt,
+                        (double)margins.Width / 100 * PartitionAt, (double)margins.Height / 100 * PartitionAt);
+                    bool hasData = printRange.ColCount > 0 && printRange.RowCount > 0;
+
+                    // Fills in paintRange.Bottom and Right for this page from its Top and Left.
+                    // This runs even when draw is false, so page advancing still works without
+                    // drawing.
+                    OnBufferClosed(paintRange.Top, paintRange.Left, out paintRange.Bottom, out paintRange.Right, printRange, paintRect, MyDims);
+
+                    if (draw)
+                    {
+                        // OnReset is paired with CompareTo1 in the finally, so the pair stays
+                        // balanced on an early return or an exception.
+                        KeyStore.OnReset(paintRange);
+                        try
+                        {
+                            if (x8f2adf85ece4432389da7b2507857bc6) KeySet(paintRect);
+                            SetAclImpl(mh, pageNumber, totalPages, r, mh);
+
+                            if (NoRecurVar.SheetType == TSheetType.Chart)
+                            {
+                                TShapeProperties shp = new TShapeProperties();
+                                shp.ShapeOptions = new TShapeOptionList();
+                                // A chart sheet with no charts returns here. That skips the page
+                                // advance below, so paintRange and rangeIndex do not move.
+                                if (oe6a11b4dbd90420181f948276275aab9.ChartCount < 1) return;
+                                AlphaLower.TagContentBegin(AdHocHandler.IListGeneric, null);
+                                TUIRectangle rr = paintRect;
+                                // The chart area is inflated by ten Loadsize on each side, more
+                                // than the sheet frame uses.
+                                rr.Inflate(Loadsize * 10, Loadsize * 10);
+                                NullableEnums hfs = new NullableEnums(AlphaLower, oe6a11b4dbd90420181f948276275aab9, shp, new CV_CFL_FPKG(MiniWeb.MaxPossibleAge, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
+
+                                GoToStatement he = new GoToStatement(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, IdLength, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, rr, OffExHdlr);
+                                he.MoveOffsetTo(hfs, 1, ReadInsights, false);
+                                AlphaLower.TagContentEnd();
+                            }
+                            else
+                            {
+                                double headingsHeight = 0;
+                                double headingsWidth = 0;
+                                if (NoRecurVar.PrintHeadings)
+                                {
+                                    headingsHeight = GetMockRealm();
+                                    headingsWidth = BindWhere(printRange.Bottom);
+                                }
+
+                                //Text at top
+                                double tth = 0;
+                                // Repeated title rows are only measured when some apply at this
+                                // top row. Their height is capped at the page height, so the cell
+                                // area below is never pushed to a negative size.
+                                if (MyDims.RemoveConsole(paintRange.Top) > 0)
+                                {
+                                    tth = FSharpDocument(MyDims.InvalidPointer, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
+
+                                    if (tth > paintRect.Height)
+                                    {
+                                        tth = paintRect.Height;
+                                    }
+                                }
+
+                                double hstws = 0;
+                                if (MyDims.MultipleWhere(paintRange.Left) > 0)
+                                {
+                                    // Same rule as the title rows, applied to repeated title
+                                    // columns against the page width.
+                                    hstws = ParseEmptyText(MyDims.First32Mask, checked(MyDims.IsSpecial(paintRange.Left) + 1));
+                                    if (hstws > paintRect.Width)
+                                    {
+                                        hstws = paintRect.Width;
+                                    }
+                                }
+
+                                double verticalCentering = 0;
+                                // Centering offset is half the unused height. For example, a
+                                // 500-high page with 300 of headings, titles and rows gives 100.
+                                if (NoRecurVar.PrintVCentered)
+                                {
+                                    //Real Height
+                                    verticalCentering = headingsHeight + tth + FSharpDocument(paintRange.Top, checked(paintRange.Bottom + 1));
+
+                                    //Center Real Height remmining to the used height
+                                    verticalCentering = (paintRect.Bottom - paintRect.Top - verticalCentering) / 2;
+                                }
+
+                                // The top offset in ShouldEmbedUrl, in hundredths scaled by
+                                // PartitionAt, is subtracted whether or not centering is on.
+                                if (ShouldEmbedUrl.Top > 0) verticalCentering -= ShouldEmbedUrl.Top / 100 * PartitionAt;
+
+                                double horizontalCentering = 0;
+                                if (NoRecurVar.PrintHCentered)
+                                {
+                                    //Real width
+                                    horizontalCentering = headingsWidth + hstws + ParseEmptyText(paintRange.Left, checked(paintRange.Right + 1));
+
+                                    //Center Real Width remmining to the used width
+                                    horizontalCentering = (paintRect.Right - paintRect.Left - horizontalCentering) / 2;
+                                }
+
+                                if (ShouldEmbedUrl.Left > 0) horizontalCentering -= ShouldEmbedUrl.Left / 100 * PartitionAt;
+
+								double topOffset = paintRect.Top + headingsHeight + verticalCentering;
+
+                                TUIRectangle rec1, rec2, rec3, rec4;
+                                // For right-to-left sheets the four areas are laid out from the
+                                // right edge, so the title columns sit at the right.
+                                if (LuisGeneral)
+                                {
+                                    double ssright = paintRect.Right - headingsWidth - horizontalCentering;
+
+                                    // rec1, rec3 and rec4 reach DateOnlyString past the title
+                                    // block so they overlap the edge they share with the cells.
+                                    rec1 = TUIRectangle.FromLTRB(ssright - hstws - DateOnlyString, topOffset, ssright, topOffset + tth + DateOnlyString);
+                                    rec2 = TUIRectangle.FromLTRB(paintRect.Left - headingsWidth - horizontalCentering, topOffset + tth, ssright - hstws,
+                                        paintRect.Bottom + headingsHeight + verticalCentering);
+                                    rec3 = TUIRectangle.FromLTRB(paintRect.Left - headingsWidth - horizontalCentering, topOffset, ssright - hstws, topOffset + tth + DateOnlyString);
+                                    rec4 = TUIRectangle.FromLTRB(ssright - hstws - DateOnlyString, topOffset + tth, ssright, paintRect.Bottom + headingsHeight + verticalCentering);
+                                }
+                                else
+                                {
+                                    double ssleft = paintRect.Left + headingsWidth + horizontalCentering;
+
+                                    rec1 = TUIRectangle.FromLTRB(ssleft, topOffset, ssleft + hstws + DateOnlyString, topOffset + tth + DateOnlyString);
+                                    rec2 = TUIRectangle.FromLTRB(ssleft + hstws, topOffset + tth, paintRect.Right + headingsWidth + horizontalCentering,
+                                        paintRect.Bottom + headingsHeight + verticalCentering);
+                                    rec3 = TUIRectangle.FromLTRB(ssleft + hstws, topOffset, paintRect.Right + headingsWidth + horizontalCentering, topOffset + tth + DateOnlyString);
+                                    rec4 = TUIRectangle.FromLTRB(ssleft, topOffset + tth, ssleft + hstws + DateOnlyString, paintRect.Bottom + headingsHeight + verticalCentering);
+                                }
+
+                                int lastTopRow = MyDims.ForAccessToken(paintRange.Top);
+                                int firstLeftCol = MyDims.IsSpecial(paintRange.Left);
+                                // topLeft is where repeated rows and repeated columns cross. It is
+                                // drawn only when both exist.
+                                TXlsCellRange topLeft = new TXlsCellRange(MyDims.InvalidPointer, MyDims.First32Mask, lastTopRow, firstLeftCol);
+                                TXlsCellRange top = new TXlsCellRange(MyDims.InvalidPointer, paintRange.Left, lastTopRow, paintRange.Right);
+                                TXlsCellRange left = new TXlsCellRange(paintRange.Top, MyDims.First32Mask, paintRange.Bottom, firstLeftCol);
+
+                                double odd = paintRect.Left + paintRect.Right;
+                                TypeInfoSpecs aFont = new TypeInfoSpecs();
+
+                                double ww, bb;
+                                GetPrecedence(paintRect, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom, oe6a11b4dbd90420181f948276275aab9.PrintHeadings, null, null, out ww, out bb);
+
+                                TUIRectangle zz = TestBsonMaxKey(paintRect, odd, horizontalCentering, verticalCentering, ww, bb, hstws + headingsWidth, tth + headingsHeight);
+
+                                GoToStatement toStatement = new GoToStatement(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, IdLength, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, zz, OffExHdlr);
+
+                                // Each of the four areas is drawn twice, first with the flag true
+                                // and then with false. Every area finishes the first pass before
+                                // any area starts the second, so keep this two-pass order.
+                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, true, aFont, toStatement, true, ToplevelBlock.CbProlog);
+                                if (top.RowCount > 0) Separator1(hasData, rec3, top, true, aFont, toStatement, true, ToplevelBlock.OverrideOnly);
+                                if (left.ColCount > 0) Separator1(hasData, rec4, left, true, aFont, toStatement, true, ToplevelBlock.ViaWiFiNetwork);
+                                Separator1(hasData, rec2, paintRange, true, aFont, toStatement, false, ToplevelBlock.STRUCT);
+
+                                if (topLeft.RowCount > 0 && topLeft.ColCount > 0) Separator1(hasData, rec1, topLeft, false, aFont, toStatement, true, ToplevelBlock.CbProlog);
+                                if (top.RowCount > 0) Separator1(hasData, rec3, top, false, aFont, toStatement, true, ToplevelBlock.OverrideOnly);
+                                if (left.ColCount > 0) Separator1(hasData, rec4, left, false, aFont, toStatement, true, ToplevelBlock.ViaWiFiNetwork);
+                                Separator1(hasData, rec2, paintRange, false, aFont, toStatement, false, ToplevelBlock.STRUCT);
+
+                                // Headings and the outer frame are drawn after all cell passes, so
+                                // they sit on top of the cells.
+                                CompareSelect(r,  odd, mh, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom);
+                            }
+                        }
+                        finally
+                        {
+                            KeyStore.CompareTo1();
+                        }
+                    }
+
+                    // Page order: LeftToRight goes across first and wraps to the next band of
+                    // rows. Otherwise it goes down first and wraps to the next band of columns.
+                    // The checked adds throw on overflow instead of wrapping around.
+                    if ((NoRecurVar.PrintOptions & TPrintOptions.LeftToRight) != 0)
+                    {
+                        paintRange.Left = checked(paintRange.Right + 1);
+                        if (paintRange.Left > printRange.Right)
+                        {
+                            paintRange.Left = printRange.Left;
+                            paintRange.Top = checked(paintRange.Bottom + 1);
+                        }
+                    }
+                    else
+                    {
+                        paintRange.Top = checked(paintRange.Bottom + 1);
+                        if (paintRange.Top > printRange.Bottom)
+                        {
+                            paintRange.Top = printRange.Top;
+                            paintRange.Left = checked(paintRange.Right + 1);
+                        }
+                    }
+
+                    // Once this print range is used up, the method moves to the next range and
+                    // starts at its top-left. After the last range, rangeIndex equals
+                    // ranges.Length and paintRange is not reset.
+                    if (paintRange.Top > printRange.Bottom || paintRange.Left > printRange.Right)
+                    {
+                        rangeIndex++;
+                        if (rangeIndex < ranges.Length)
+                        {
+                            paintRange.Top = ranges[rangeIndex].Top;
+                            paintRange.Left = ranges[rangeIndex].Left;
+                        }
+                    }
+                    return;
+                }
+                finally {AlphaLower?.DestroySFormat();}
+            }
+            finally {oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = ignoreText; 
+            oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = rrs;}
+        }
+
+		private void KeySet(TUIRectangle rect)
+		{
+            TXlsImgType imgType;
+            byte[] bgImageBytes = oe6a11b4dbd90420181f948276275aab9.GetSheetBackground(out imgType);
+            if (bgImageBytes != null && bgImageBytes.Length > 0)
+            {
+                using (var ms = new System.IO.MemoryStream(bgImageBytes))
+                using (TUIImage img = TUIImage.FromStream(ms))
+                {
+                    // A zero pixel width would divide by zero, so the scale falls back to 1.
+                    double scale = (img.Width == 0) ? 1 : img.WidthInPoints / img.Width;
+                    using (TUITextureBrush br = TUITextureBrush.Create(img, MsfDirectory.WaitForFlush(TFillType.Background, ref rect, InvalidFlags*scale, img), AlphaLower.GetMatrix()))
+                    {
+                        AlphaLower.FillRectangle(br, rect);
+                    }
+                }
+            }
+        }
+
+		private void CompareSelect(TUIRectangle rect, double odd, 
+            TUIRectangle clipRect, double horizontalCentering, double verticalCentering, TXlsCellRange range, 
+            CodedIndex dims, int lastRow)
+		{
+            bool printHeadings = NoRecurVar.PrintHeadings;
+            TFlxFont defaultFont = NoRecurVar.GetDefaultFontNormalStyle;
+            TUIFont Local_AFont = ReadInsights.OpenIfClosed(defaultFont, InvalidFlags);
+            TUITextDecoration Local_ATextDecoration = ExcelFont.ConvertTextDecoration(defaultFont);
+
+            using (TUIPen Local_APen = TUIPen.Create(Colors.Black, InvalidFlags))
+            {
+                Local_APen.Width = Loadsize;
+
+				GetPrecedence(rect, horizontalCentering, verticalCentering, range, dims, lastRow, printHeadings, 
+                (x1, x2, col) =>
+                {ExecuteHooks(rect, odd, verticalCentering, x1, x2, Local_APen, col, Local_AFont, Local_ATextDecoration); }, 
+                (y1, y2, row) =>
+                {UpdateLevels(rect, odd, horizontalCentering, lastRow, y1, y2, Local_APen, row, Local_AFont, Local_ATextDecoration); },
+                out double rightX, out double bottomY);
+                
+                // Clipping to the margin rect is set only when headings or gridlines will be
+                // drawn.
+                if (printHeadings || NoRecurVar.PrintGridLines)
+                {
+                    AlphaLower.SetClipReplace(clipRect);
+                }
+
+                if (printHeadings)
+                {
+                    // Vertical line after the row-number column, then the horizontal line under
+                    // the column-letter row. Both go through AlternateText with odd, which is Left
+                    // plus Right.
+                    double left = AlternateText(rect.Left + horizontalCentering, odd);
+                    double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
+                    AlphaLower.DrawLine(Local_APen, right, rect.Top + verticalCentering,
+                        AlternateText(rect.Left + BindWhere(lastRow) + Loadsize + horizontalCentering, odd),
+                         bottomY);
+					AlphaLower.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetMockRealm() + Loadsize,
+						 AlternateText(rightX, odd),
+						     rect.Top + GetMockRealm() + Loadsize + verticalCentering);
+                }
+
+                if (printHeadings || NoRecurVar.PrintGridLines)
+                {
+                    TUIRectangle r = TestBsonMaxKey(rect, odd, horizontalCentering, verticalCentering, rightX, bottomY, 0, 0);
+                    AlphaLower.DrawRectangle(Local_APen, r.Left, r.Top, r.Width, r.Height);
+                }
+            }
+		}
+
+        private void GetPrecedence(TUIRectangle rect, double horizontalCentering, double verticalCentering, TXlsCellRange range, 
+            CodedIndex dims, int lastRow, bool printHeadings, Action<double, double, int> onColumn, 
+            Action<double, double, int> onRow, out double rightX, out double bottomY)
+        {
+            // Columns start after the row-heading width (only when headings print), plus Loadsize
+            // and the centering.
+            rightX = printHeadings ? BindWhere(lastRow) : 0;
+            rightX += (rect.Left + Loadsize + horizontalCentering);
+            // The loop starts before range.Left, one step for each repeated title column. Those
+            // steps map onto the title block starting at First32Mask. For example, with Left 10,
+            // two titles and First32Mask 1, col 8 maps to 1, col 9 to 2, and then 10 onward are
+            // used as they are.
+            for (int col = checked(range.Left - dims.MultipleWhere(range.Left)); col <= range.Right; col = checked(col + 1))
+            {
+                int ncol = col;
+                if (col < range.Left) ncol = dims.First32Mask + (col - range.Left + dims.MultipleWhere(range.Left));
+
+                double nwidth = rightX + GetEnumNameMap(ncol);
+
+                // The callbacks run only when headings print. The out totals are computed either
+                // way.
+                if (printHeadings) onColumn?.Invoke(rightX, nwidth, ncol);
+
+                rightX = nwidth;
+            }
+
+            // Rows follow the same rule, using the heading height and the repeated title rows from
+            // InvalidPointer.
+            bottomY = printHeadings ? GetMockRealm() : 0;
+            bottomY += (rect.Top + Loadsize + verticalCentering);
+            for (int row = checked(range.Top - dims.RemoveConsole(range.Top)); row <= range.Bottom; row = checked(row + 1))
+            {
+                int nrow = row;
+                if (row < range.Top) nrow = checked(dims.InvalidPointer + (row - range.Top + dims.RemoveConsole(range.Top)));
+
+                double nheight = bottomY + EnableLogging(nrow);
+
+                if (printHeadings) onRow?.Invoke(bottomY, nheight, nrow);
+                
+				bottomY = nheight;
+            }
+        }
+
+        private void UpdateLevels(TUIRectangle rect, double odd, double horizontalCentering,
+            int lastRow, double y1, double y2, TUIPen pen, 
+            int row, TUIFont font, TUITextDecoration decoration)
+        {
+            double left = AlternateText(rect.Left + horizontalCentering, odd);
+            double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
+			// The clip band is widened by Loadsize above and below so the separator line at y1 is
+			// not cut off.
+			AlphaLower.SetClipReplace(TranslateAny(left, y1 - Loadsize, right, y2 + Loadsize));
+			AlphaLower.DrawLine(pen, left, y1, right, y1);
+			
+			// Row numbers are drawn only in rows taller than 0.072. Thinner rows get just the
+			// separator line.
+			if (y2 - y1 > 0.072)
+			{
+				AlphaLower.SetClipReplace(TranslateAny(left, y1, right, y2));
+				TTextAndUnicodeInfo s = new TTextAndUnicodeInfo(row.ToString(CultureInfo.CurrentCulture), TFlxReadingOrder.Context);
+				double mw = AlphaLower.MeasureString(s, font, new TPointF(0, 0), null).Width;
+				// In right-to-left the measured width is negated, so the centering offset moves
+				// the text the mirrored way.
+				double tw = LuisGeneral ? -mw: mw;
+
+				double tl = AlternateText(rect.Left + horizontalCentering + (BindWhere(lastRow) - tw) / 2, odd);
+				AlphaLower.DrawString(s, font, decoration, AlphaLower.BrushesBlack, ref tl, y2, false, mw, null);
+			}
+        }
+    }
+}

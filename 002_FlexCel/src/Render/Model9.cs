@@ -1,0 +1,12 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Internal render option list.
+	/// </summary>
+	internal enum Model9
+	{
+		JoinOuter,
+		EventId,
+		KeptRecords
+	}
+}

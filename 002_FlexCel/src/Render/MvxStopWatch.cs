@@ -1,0 +1,291 @@
+using FlexCel.Core;
+
+namespace FlexCel.Render
+{
+	#region MvxStopWatch
+	/// <summary>
+	/// Size steps for a dial, each a fixed multiple of the angle unit passed in, so a dial scales
+	/// by changing one value.
+	/// </summary>
+	internal readonly struct MvxStopWatch
+	{
+		private readonly double TcpPortCmd;
+		private readonly bool StringCache;
+
+		public MvxStopWatch(double angleInDegrees, bool radial)
+		{
+			this.TcpPortCmd = angleInDegrees;
+			this.StringCache = radial;
+		}
+
+		public bool Radial { get { return StringCache; } }
+
+		public double Top { get { return 5 * TcpPortCmd; } }
+		public double RightLabel { get { return 11 * TcpPortCmd; } }
+		public double EditModel { get { return 6 * TcpPortCmd; } }
+		public double AutoExcludedCommands { get { return 6 * TcpPortCmd; } }
+		public double SectionTest { get { return 5 * TcpPortCmd; } }
+		public double Analyze { get { return 4.3 * TcpPortCmd; } }
+		public double DisplayIgnoredEventsData { get { return 11 * TcpPortCmd; } }
+		public double AppWhereSyntax { get { return 6.5 * TcpPortCmd; } }
+		public double ShowLoggingTextType { get { return 3 * TcpPortCmd; } }
+		public double ViewDeleted { get { return 6.5 * TcpPortCmd; } }
+		public double DisplayIgnoredEventsIncludeScripts { get { return 1.5 * TcpPortCmd; } }
+		/// <summary>
+		/// Always zero, whatever the angle.
+		/// </summary>
+		public double Left { get { return 0 * TcpPortCmd; } }
+
+		public static double JB0_STACK
+		{
+			get { return 0.8; }
+		}
+
+		/// <summary>
+		/// Returns a rectangle that keeps the middle fraction of the width centered and the top
+		/// half of the height. For example, width 100 with 0.8 gives width 80 starting at X + 10.
+		/// </summary>
+		public static TUIRectangle SplitFullName(ref TUIRectangle circleRect, double difference)
+		{
+			var newWidth = circleRect.Width * difference;
+
+			return new TUIRectangle(circleRect.X + circleRect.Width * (1 - difference) / 2.0, circleRect.Y, newWidth, circleRect.Height / 2.0);
+		}
+	}
+	#endregion MvxStopWatch
+	#region StepDefinition
+
+	[System.Diagnostics.CodeAnalysis.SuppressMessage("Roslynator", "RCS1168:Parameter name differs from base name.", Justification = "<Pending>")]
+	[System.Diagnostics.CodeAnalysis.SuppressMessage("Usage", "CA1801:Remove unused parameter", Justification = "<Pending>")]
+	internal sealed class StepDefinition
+	{
+		internal readonly IFlxGraphics RowSize;
+
+		internal TUIRectangle ShowHelpCmd;
+		internal TUIRectangle HTLEFT;
+		internal TUIRectangle FlowOffset;
+		private readonly double ClearJobs;
+
+		#region Constructors
+
+		internal StepDefinition(IFlxGraphics g, TUIRectangle boundRect, TUIRectangle localClipRectangle, TUIRectangle clipRectangle, double verticalOffset)
+		{
+			this.RowSize = g;
+			this.ShowHelpCmd = boundRect;
+			this.HTLEFT = localClipRectangle;
+			this.FlowOffset = clipRectangle;
+
+			this.ClearJobs = verticalOffset;
+		}
+		#endregion
+
+		internal TUISize DoSend(TTextAndUnicodeInfo text, TUIFont font, TUIInfo uiInfo)
+		{
+			return this.RowSize.MeasureString(text, font, uiInfo);
+		}
+
+		/// <summary>
+		/// Horizontal mirror: reflects left about the center of ShowHelpCmd. The width is
+		/// subtracted so the shape's far edge lands where its near edge was. For example, bounds
+		/// 0..100, left 10, width 20 gives 70. Returns true when vm applies, even if nothing moved,
+		/// so TriggerResumed then skips the second one.
+		/// </summary>
+		internal bool ConvertCall(MapObserver vm, ref double left, double widthChange)
+		{
+			if (vm != null && vm.Vbpoff)
+			{
+				if (vm.FdSpecialName && !vm.SingleLine)
+				{
+					left = ShowHelpCmd.Left + ShowHelpCmd.Right - left - widthChange;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		internal double TriggerResumed(MapObserver first, MapObserver second, double left, double widthChange)
+		{
+			if (!ConvertCall(first, ref left, widthChange))
+			{
+				ConvertCall(second, ref left, widthChange);
+			}
+
+			return left;
+		}
+
+		/// <summary>
+		/// Vertical counterpart of ConvertCall, taking the MapObserver values with Vbpoff false.
+		/// </summary>
+		internal bool InvokeCallsNth(MapObserver vm, ref double top, double heightChange)
+		{
+			if (vm != null && !vm.Vbpoff)
+			{
+				if (vm.FdSpecialName && !vm.SingleLine)
+				{
+					top = ShowHelpCmd.Top + ShowHelpCmd.Bottom - top - heightChange;
+				}
+				return true;
+			}
+			return false;
+		}
+
+		internal double GetHeight(MapObserver first, MapObserver second, double top, double heightChange)
+		{
+			if (!InvokeCallsNth(first, ref top, heightChange))
+			{
+				InvokeCallsNth(second, ref top, heightChange);
+			}
+
+			return top;
+		}
+
+		/// <summary>
+		/// Mirrors a single coordinate with zero extent, horizontally when rtlOnly is set and
+		/// vertically otherwise.
+		/// </summary>
+		internal double WhenContinued(MapObserver first, MapObserver second, double left, bool rtlOnly)
+		{
+			if (rtlOnly)
+			{
+				return TriggerResumed(first, second, left, 0);
+			}
+			else
+			{
+				return GetHeight(first, second, left, 0);
+			}
+		}
+
+		internal void GetAreaUrl(MapObserver first, MapObserver second, ref TUIRectangle localClipRect)
+		{
+			localClipRect.X = TriggerResumed(first, second, localClipRect.Left, localClipRect.Width);
+			localClipRect.Y = GetHeight(first, second, localClipRect.Top, localClipRect.Height);
+		}
+
+		internal void UrlForNew(MapObserver first, MapObserver second, ref TUIRectangle clipRect, ref double[] xPositions, ref double[] effect, UpsertCommand lines, double widthFactor, double heightFactor)
+		{
+			// Captures the old top so the positions in effect can be moved by the same vertical
+			// shift as the clip rectangle.
+			double oldTop = clipRect.Y;
+			clipRect.Y = GetHeight(first, second, clipRect.Y, clipRect.Height);
+
+			if (effect != null)
+			{
+				for (int t = 0; t < effect.Length; t++)
+				{
+					effect[t] += clipRect.Y - oldTop;
+				}
+			}
+
+			if (xPositions != null)
+			{
+				for (int i = 0; i < xPositions.Length; i++)
+				{
+					// xPositions and lines must be parallel arrays; lines needs at least as many
+					// items as xPositions.
+					xPositions[i] = TriggerResumed(first, second, xPositions[i], lines[i].CaseBlocks * heightFactor - lines[i].CursorZoomIn * widthFactor);
+				}
+			}
+			clipRect.X = TriggerResumed(first, second, clipRect.X, clipRect.Width);
+		}
+
+		internal void InputTypes(MapObserver first, MapObserver second, TUIBrush brush, TUIRectangle area)
+		{
+			RowSize.FillRectangle(brush, TriggerResumed(first, second, area.Left, area.Width), GetHeight(first, second, area.Top, area.Height), area.Width, area.Height);
+		}
+
+		internal void MergeChild(MapObserver first, MapObserver second, TUIBrush brush, double left, double top, double width, double height)
+		{
+			RowSize.FillRectangle(brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+		}
+
+		internal void IsValueClass(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, double left, double top, double width, double height)
+		{
+			RowSize.DrawAndFillRectangle(pen, brush, TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height);
+		}
+
+		internal void ConvertTypeIs(MapObserver first, MapObserver second, TUIImage bmp, double left, double top, double width, double height)
+		{
+			if (bmp == null)
+			{
+				return;
+			}
+
+			// A null image draws nothing. The source is the whole bitmap, so only the destination
+			// is mirrored.
+			RowSize.DrawImage(bmp, new TUIRectangle(TriggerResumed(first, second, left, width), GetHeight(first, second, top, height), width, height), new TUIRectangle(0, 0, bmp.Width, bmp.Height), -1L, 0, 65536, 0, TUIColor.Empty, null, null);
+		}
+
+		internal void Test2x1x0(MapObserver first, MapObserver second, TUIPen pen, double xa, double ya, double xb, double yb)
+		{
+			RowSize.DrawLine(pen, TriggerResumed(first, second, xa, 0), GetHeight(first, second, ya, 0), TriggerResumed(first, second, xb, 0), GetHeight(first, second, yb, 0));
+		}
+
+		internal void ShouldExist(MapObserver first, MapObserver second, TUIPen pen, TPointF[] points)
+		{
+			TPointF[] newPoints = points;
+
+			// The array is copied only when mirroring can apply, so the caller's points are never
+			// changed.
+			if ((first != null && first.FdSpecialName)
+				|| (second != null && second.FdSpecialName))
+			{
+				newPoints = new TPointF[points.Length];
+
+				for (int t = 0; t < points.Length; t++)
+				{
+					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+				}
+			}
+			RowSize.DrawLines(pen, newPoints);
+		}
+
+		internal void EnumFields(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, TPointF[] points, bool extrapolateCurve)
+		{
+			TPointF[] newPoints = points;
+
+			if ((first != null && first.FdSpecialName)
+				|| (second != null && second.FdSpecialName))
+			{
+				newPoints = new TPointF[points.Length];
+
+				for (int t = 0; t < points.Length; t++)
+				{
+					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+				}
+			}
+			RowSize.DrawAndFillBeziers(pen, brush, newPoints, extrapolateCurve);
+		}
+
+		internal void LaunchFlood(MapObserver first, MapObserver second, TUIPen pen, TUIBrush brush, TPointF[] points)
+		{
+			TPointF[] newPoints = points;
+
+			if ((first != null && first.FdSpecialName)
+				|| (second != null && second.FdSpecialName))
+			{
+				newPoints = new TPointF[points.Length];
+
+				for (int t = 0; t < points.Length; t++)
+				{
+					newPoints[t] = new TPointF(TriggerResumed(first, second, points[t].X, 0), GetHeight(first, second, points[t].Y, 0));
+				}
+			}
+			RowSize.DrawAndFillPolygon(pen, brush, newPoints);
+		}
+
+		/// <summary>
+		/// Must pair with an earlier CountEnum on the same graphics.
+		/// </summary>
+		public void EndOfWord6()
+		{
+			RowSize.RestoreState();
+		}
+
+		public void CountEnum()
+		{
+			RowSize.SaveState();
+		}
+	}
+
+	#endregion StepDefinition
+}

@@ -1,0 +1,10 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Single member with value zero, which is also the default.
+	/// </summary>
+	internal enum NancyViewFile
+	{
+		PreActions
+	}
+}

@@ -1,0 +1,370 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Render
+{
+    internal partial class NullableEnums : ContextStrings
+    {
+        private void TryMoveTo(FlexCel.Core.TUIRectangle chartArea, bool firstSide, bool wrapText, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.InputModel model, FlexCel.Core.TUIRectangle plotArea, FlexCel.Core.TUISize charSize, FlexCel.Core.TUIFont font)
+        {
+            // Only columns up to the second-to-last are laid out, and the same range is used by
+            // every method here.
+            for (int i = 0; i < cells.GetLength(0); i++)
+            for (int f = 0; f < cells.GetLength(1) - 1; f++)
+            {
+                if (i < cells.GetLength(0) && !string.IsNullOrEmpty(cells[i, f].DataFilters))
+                {
+                    if (axis.Vbpoff)
+                    {
+                        // A left position of 0 means the label was never placed by OnLogout, so it
+                        // is skipped.
+                        if (cells[i, f].QueryOridinal.Left != 0)
+                        {
+                            // The span runs from this label's left edge to the left edge of the
+                            // next placed label found by FormatCommas, or to the chart's right
+                            // edge when none follows. Example: left 40, next left 100 gives width
+                            // 60.
+                            cells[i, f].QueryOridinal.Width = FormatCommas(axis.Vbpoff, chartArea, cells, i, f).Left - cells[i, f].QueryOridinal.Left;
+                            FlexCel.Core.TTextAndUnicodeInfo textInfo;
+                            // The label band sits at the axis's explicit position when one is set,
+                            // otherwise at the chart's bottom on the first side or top on the
+                            // other side.
+                            double position = axis.WholeDocument.IpEndPoint.HasValue ? axis.WholeDocument.IpEndPoint.Value : chartArea.Bottom;
+                            if (!firstSide)
+                            {
+                                position = axis.WholeDocument.DayMap.HasValue ? axis.WholeDocument.DayMap.Value : chartArea.Top;
+                            }
+                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Left, wrapText, 1, 0, cells[i, f].QueryOridinal.Width, cells[i, f].DataFilters, 0, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
+                            VariableSlot slot = VariableSlot.SrcPtrs;
+                            FlexCel.Core.TUIRectangle textBounds;
+
+                            // Text is only measured and stored when the fitted rectangle has
+                            // positive size; otherwise the cell keeps its span but gets no bounds.
+                            if (!(textRect.Width <= 0 || textRect.Height <= 0))
+                            {
+                                textBounds = SuperKlass.AtomHeadOfWord(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, QueryFlags.NegPattern, ref slot, 0, 0, textRect, 0, cells[i, f].AadInstance, false, false, 0, 1, cells[i, f].NoBuffering, SecondPage.Linespacing, FlexCel.Core.TVFlxAlignment.top, false);
+                                cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
+                                cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 0, 1, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
+                                // Only the cross-axis position and size are copied back, keeping
+                                // the span computed above along the axis.
+                                cells[i, f].QueryOridinal.Y = cells[i, f].OriginalEnd.Y;
+                                cells[i, f].QueryOridinal.Height = cells[i, f].OriginalEnd.Height;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (cells[i, f].QueryOridinal.Bottom != 0)
+                        {
+                            // Vertical axes grow upward, so the span is this label's bottom minus
+                            // the next placed label's bottom, and Y moves up by that height so the
+                            // rectangle covers the span. Example: bottom 300, next bottom 220
+                            // gives height 80 and Y = 220.
+                            cells[i, f].QueryOridinal.Height = -FormatCommas(axis.Vbpoff, chartArea, cells, i, f).Bottom + cells[i, f].QueryOridinal.Bottom;
+                            cells[i, f].QueryOridinal.Y -= cells[i, f].QueryOridinal.Height;
+                            FlexCel.Core.TTextAndUnicodeInfo textInfo;
+                            double position = axis.WholeDocument.SequentialScan.HasValue ? axis.WholeDocument.SequentialScan.Value : chartArea.Left;
+                            if (!firstSide)
+                            {
+                                position = axis.WholeDocument.Project.HasValue ? axis.WholeDocument.Project.Value : chartArea.Right;
+                            }
+                            // Vertical-axis labels are fitted with rotation 90, so the span along
+                            // the axis is the text's length.
+                            FlexCel.Core.TUIRectangle textRect = RemoveRight(canvas, model, plotArea, chartArea, axis, otherAxis, position, font, charSize, cells[i, f].QueryOridinal.Top, wrapText, 1, 0, cells[i, f].QueryOridinal.Height, cells[i, f].DataFilters, 90, false, 0, out textInfo, out cells[i, f].AadInstance, out cells[i, f].NoBuffering, out cells[i, f].MemoizedStats);
+                            VariableSlot slot = VariableSlot.EndPoints;
+                            if (!(textRect.Width <= 0 || textRect.Height <= 0))
+                            {
+                                FlexCel.Core.TUIRectangle textBounds = SuperKlass.AtomHeadOfWord(out cells[i, f].ColumnEndTime, out cells[i, f].UnquotedString, textInfo, QueryFlags.DeviceSubtype, ref slot, 0, 90, textRect, 0, cells[i, f].AadInstance, false, false, 1, 0, cells[i, f].NoBuffering, SecondPage.Linespacing, FlexCel.Core.TVFlxAlignment.center, false);
+                                cells[i, f].OriginalEnd = TestSeconds(axis, firstSide, charSize, textBounds, textBounds, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString, 0);
+                                cells[i, f].OriginalEnd = UpdateRecord(canvas, axis, otherAxis, cells[i, f].OriginalEnd, cells[i, f].NoBuffering, 1, 0, ref cells[i, f].ColumnEndTime, ref cells[i, f].UnquotedString);
+                                // For the rotated case the cross-axis coordinates are X and Width,
+                                // so those are copied back instead of Y and Height.
+                                cells[i, f].QueryOridinal.X = cells[i, f].OriginalEnd.Left;
+                                cells[i, f].QueryOridinal.Width = cells[i, f].OriginalEnd.Width;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private void ResolveBuilder(bool reversed, bool horizontal, AssociationRow[,] cells, FlexCel.Core.TUIFont font, FlexCel.Core.TUISize charSize)
+        {
+            double offset = 0;
+            // Spacing between levels is the line height left over after subtracting the font's
+            // linespacing and descent; it can be zero or negative if charSize is smaller than
+            // those.
+            double gap = charSize.Height - Awaiters.FontLinespacing(font) - Awaiters.FontDescent(font);
+            // Levels are processed from the last label column, excluding the final column, back to
+            // column 0, so the innermost level keeps offset 0 and each outer level is pushed past
+            // all previous ones.
+            for (int i = cells.GetLength(1) - 2; i >= 0; i--)
+            {
+                // Every label in a level takes the size of the tallest (or widest, when rotated)
+                // label, so a level forms a band of uniform thickness.
+                double maxSize = 0;
+                for (int r = 0; r < cells.GetLength(0); r++)
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].DataFilters))
+                    {
+                        if (horizontal)
+                        {
+                            if (cells[r, i].QueryOridinal.Height > maxSize) maxSize = cells[r, i].QueryOridinal.Height;
+                        }
+                        else if (cells[r, i].QueryOridinal.Width > maxSize) maxSize = cells[r, i].QueryOridinal.Width;
+                    }
+
+                for (int r = 0; r < cells.GetLength(0); r++)
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, i].DataFilters))
+                    {
+                        if (horizontal)
+                        {
+                            // Reversed axes stack levels in the positive direction, others in the
+                            // negative; the text data is shifted by the same amount so it stays
+                            // inside its rectangle.
+                            double shift = reversed ? offset : -offset;
+                            cells[r, i].OriginalEnd.Height = maxSize;
+                            cells[r, i].OriginalEnd.Y += shift;
+                            cells[r, i].QueryOridinal.Height = maxSize;
+                            SuperKlass.WriteUtf8Bytes(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, 0, shift);
+                        }
+                        else
+                        {
+                            double shift = reversed ? offset : -offset;
+                            cells[r, i].OriginalEnd.Width = maxSize;
+                            cells[r, i].OriginalEnd.X -= shift;
+                            cells[r, i].QueryOridinal.Width = maxSize;
+                            SuperKlass.WriteUtf8Bytes(ref cells[r, i].QueryOridinal, cells[r, i].ColumnEndTime, cells[r, i].UnquotedString, -shift, 0);
+                        }
+
+                    }
+
+                // Empty levels add no offset and no gap, so they take no space.
+                if (maxSize > 0)
+                {
+                    // Example: levels of 12 and 15 with gap 2 put the second level at offset 14
+                    // and any third at 31.
+                    offset += maxSize + gap;
+                }
+            }
+        }
+        /// <summary>
+        /// Draws each placed cell's outer bounds with the brush, in the same level order used for
+        /// layout.
+        /// </summary>
+        private static void MaybeDestroy(MapObserver axis, FlexCel.Core.TUIRectangle chartArea, StepDefinition canvas, AssociationRow[,] cells, FlexCel.Core.TUIBrush brush)
+        {
+            for (int j = cells.GetLength(1) - 2; j >= 0; j--)
+            {
+                for (int d = 0; d < cells.GetLength(0); d++)
+                {
+                    AssociationRow cell = cells[d, j];
+
+                    if (d < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
+                    {
+                        ContainsSingle(canvas, chartArea, axis, brush, cells[d, j].OriginalEnd);
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Each label is drawn centered along a horizontal axis or rotated 90 degrees and
+        /// left-aligned for a vertical one; drawing state is saved and restored per label so the
+        /// rotation does not leak into later labels.
+        /// </summary>
+        private void MyMethod(FlexCel.Core.TUIFont font, FlexCel.Core.TUITextDecoration decoration, FlexCel.Core.TUIRectangle clipArea, FlexCel.Core.InputModel model, StepDefinition canvas, AssociationRow[,] cells, bool horizontal)
+        {
+            for (int c = cells.GetLength(1) - 2; c >= 0; c--)
+            {
+                for (int r = 0; r < cells.GetLength(0); r++)
+                {
+                    AssociationRow cell = cells[r, c];
+
+                    if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cell.DataFilters))
+                    {
+                        FlexCel.Core.TUIRectangle cellRect = cell.QueryOridinal;
+                        double rotation = horizontal ? 0 : 90;
+                        FlexCel.Core.THFlxAlignment hAlign = horizontal ? FlexCel.Core.THFlxAlignment.center : FlexCel.Core.THFlxAlignment.left;
+                        FlexCel.Core.TVFlxAlignment vAlign = horizontal ? FlexCel.Core.TVFlxAlignment.top : FlexCel.Core.TVFlxAlignment.center;
+                        Awaiters.SaveState();
+                        try
+                        {
+                            SuperKlass.OnExposeEvent(SecondPage, canvas.RowSize, model, StatCount, RETURN, cell.QueryOridinal, clipArea, cellRect, cell.QueryOridinal, 0, hAlign, vAlign, rotation, cell.UIntLogTable, new LinkElement(FlexCel.Core.TFlxFontStyles.None), cell.AadInstance, cell.NoBuffering, font, decoration, cell.MemoizedStats, cell.ColumnEndTime, cell.UnquotedString, 1);
+                        }
+                        finally
+                        {
+                            Awaiters.RestoreState();
+                        }
+
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Draws a divider at the start of each label, from the axis crossing position out to the
+        /// label's outer edge; drawnLines prevents drawing the same coordinate twice when several
+        /// levels share a boundary.
+        /// </summary>
+        private void ShouldSwitch(FlexCel.Core.TUIRectangle chartArea, bool reversed, MapObserver axis, MapObserver otherAxis, StepDefinition canvas, AssociationRow[,] cells, double crossValue)
+        {
+            double axisPos = canvas.WhenContinued(axis, otherAxis, crossValue, !axis.Vbpoff);
+            System.Collections.Generic.HashSet<double> drawnLines = new System.Collections.Generic.HashSet<double>();
+            using (FlexCel.Core.TUIPen pen = SetConstraints(axis.UncachedChunk))
+            {
+                for (int c = 0; c < cells.GetLength(1) - 1; c++)
+                {
+                    for (int r = 0; r < cells.GetLength(0); r++)
+                    {
+                        if (r < cells.GetLength(0) && !string.IsNullOrEmpty(cells[r, c].DataFilters))
+                        {
+                            if (axis.Vbpoff)
+                            {
+                                double lineX = canvas.WhenContinued(axis, otherAxis, cells[r, c].QueryOridinal.Left, true);
+                                if (!drawnLines.Contains(lineX))
+                                {
+                                    drawnLines.Add(lineX);
+                                    double lineStart = axisPos;
+                                    double lineEnd = reversed ? cells[r, c].QueryOridinal.Bottom : cells[r, c].QueryOridinal.Top;
+                                    canvas.RowSize.DrawLine(pen, lineX, lineStart, lineX, lineEnd);
+                                }
+                            }
+                            else
+                            {
+                                double lineY = canvas.WhenContinued(axis, otherAxis, cells[r, c].QueryOridinal.Bottom, false);
+                                if (!drawnLines.Contains(lineY))
+                                {
+                                    drawnLines.Add(lineY);
+                                    double lineStart = axisPos;
+                                    double lineEnd = reversed ? cells[r, c].QueryOridinal.Left : cells[r, c].QueryOridinal.Right;
+                                    canvas.RowSize.DrawLine(pen, lineStart, lineY, lineEnd, lineY);
+                                }
+                            }
+                        }
+                    }
+                    // After the first level, the chart's two outer edges get dividers reaching out
+                    // to the first cell's outer edge, unless a label boundary already drew there.
+                    if (c == 0)
+                    {
+                        FlexCel.Core.TUIRectangle firstCell = FormatCommas(axis.Vbpoff, chartArea, cells, 0, 0);
+                        if (axis.Vbpoff)
+                        {
+                            double edgeEnd = reversed ? firstCell.Bottom : firstCell.Top;
+                            double lineStart = axisPos;
+                            if (!drawnLines.Contains(chartArea.Left))
+                            {
+                                canvas.RowSize.DrawLine(pen, chartArea.Left, lineStart, chartArea.Left, edgeEnd);
+                                drawnLines.Add(chartArea.Left);
+                            }
+                            if (!drawnLines.Contains(chartArea.Right))
+                            {
+                                canvas.RowSize.DrawLine(pen, chartArea.Right, lineStart, chartArea.Right, edgeEnd);
+                                drawnLines.Add(chartArea.Right);
+                            }
+                        }
+                        else
+                        {
+                            double edgeEnd = reversed ? firstCell.Left : firstCell.Right;
+                            double lineStart = axisPos;
+                            if (!drawnLines.Contains(chartArea.Top))
+                            {
+                                canvas.RowSize.DrawLine(pen, lineStart, chartArea.Top, edgeEnd, chartArea.Top);
+                                drawnLines.Add(chartArea.Top);
+                            }
+                            if (!drawnLines.Contains(chartArea.Bottom))
+                            {
+                                canvas.RowSize.DrawLine(pen, lineStart, chartArea.Bottom, edgeEnd, chartArea.Bottom);
+                                drawnLines.Add(chartArea.Bottom);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private static FlexCel.Core.TUIRectangle FormatCommas(bool vertical, FlexCel.Core.TUIRectangle chartArea, AssociationRow[,] cells, int row, int col)
+        {
+            // Searches later rows first and, within each row, walks back from the given column
+            // toward column 0, returning the first cell that has text and a nonzero position on
+            // the axis direction.
+            for (int i = row + 1; i < cells.GetLength(0); i++)
+            {
+                for (int d = col; d >= 0; d--)
+                {
+                    if (!LeaseIdHeader(cells[i, d], vertical)) return cells[i, d].QueryOridinal;
+                }
+            }
+            // With no following placed cell the span ends at the chart edge: the right edge for a
+            // horizontal-running axis, the top edge otherwise, since that axis runs upward.
+            if (vertical)
+            {
+                return new FlexCel.Core.TUIRectangle(chartArea.Right, chartArea.Bottom, 0, 0);
+            }
+            return new FlexCel.Core.TUIRectangle(chartArea.Left, chartArea.Top, 0, 0);
+        }
+        /// <summary>
+        /// A cell counts as unplaced when it has no text or its position on the axis direction is
+        /// still 0; position 0 is the marker for "not set", so a label truly at coordinate 0 is
+        /// also skipped.
+        /// </summary>
+        private static bool LeaseIdHeader(AssociationRow cell, bool vertical)
+        {
+            if (string.IsNullOrEmpty(cell.DataFilters)) return true;
+            if (vertical && cell.QueryOridinal.Left == 0) return true;
+            if (!vertical && cell.QueryOridinal.Top == 0) return true;
+            return false;
+        }
+        /// <summary>
+        /// Places each label of a row at the midpoint of start and end along the axis with zero
+        /// size; the span is filled in later during layout.
+        /// </summary>
+        private static void OnLogout(MapObserver axis, int count, int row, AssociationRow[,] cells, double start, double end)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                if (row < cells.GetLength(0) && !string.IsNullOrEmpty(cells[row, i].DataFilters))
+                {
+                    if (axis.Vbpoff)
+                    {
+                        cells[row, i].QueryOridinal = new FlexCel.Core.TUIRectangle((start + end) / 2, 0, 0, 0);
+                    }
+                    else
+                    {
+                        cells[row, i].QueryOridinal = new FlexCel.Core.TUIRectangle(0, (start + end) / 2, 0, 0);
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Returns false and leaves cells null when the axis has no labels. Cells for which
+        /// AddProperty returns true stay null, so callers must not read them as if they were
+        /// filled.
+        /// </summary>
+        private bool NotifyClosed(MapObserver axis, double scale, double minValue, double spacing, FlexCel.Core.TUISize charSize, double limit, out AssociationRow[,] cells)
+        {
+            bool hasLabels = CreateSocket(axis);
+            cells = null;
+            if (hasLabels)
+            {
+                cells = new AssociationRow[axis.Cstyle.GetLength(0), axis.Cstyle.GetLength(1)];
+                for (int c = 0; c < axis.Cstyle.GetLength(0); c++)
+                {
+                    for (int e = 0; e < axis.Cstyle.GetLength(1); e++)
+                    {
+                        int index;
+                        if (!AddProperty(axis, c, charSize, spacing, limit, out index))
+                        {
+                            FlexCel.Core.TUIColor color;
+                            string text;
+                            // Multi-part label text is joined with newlines, so each part goes on
+                            // its own line.
+                            Repeat2(axis, c, e, "\n", scale, out color, out text);
+                            cells[c, e] = new AssociationRow();
+                            cells[c, e].DataFilters = text;
+                            cells[c, e].UIntLogTable = color;
+                        }
+                    }
+                }
+            }
+            return hasLabels;
+        }
+    }
+}

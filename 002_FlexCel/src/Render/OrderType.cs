@@ -1,0 +1,11 @@
+namespace FlexCel.Render
+{
+	internal enum OrderType
+	{
+		RidOfField,
+		FirstName,
+		FakeDnsIpsCmd,
+		OffPad,
+		ChannelTypeTcp,
+	}
+}

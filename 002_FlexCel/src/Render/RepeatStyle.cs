@@ -1,0 +1,10 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Has a single member with value 0.
+	/// </summary>
+	enum RepeatStyle : int
+	{
+		NotCachedReads = 0
+	}
+}

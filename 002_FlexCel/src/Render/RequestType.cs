@@ -1,0 +1,68 @@
+using System.Diagnostics.CodeAnalysis;
+using SkiaSharp;
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.Render;
+/// <summary>
+/// Value equality compares the text first, then every fill setting in order; a null fill array on
+/// either side throws rather than comparing as equal or unequal.
+/// </summary>
+internal struct RequestType
+{
+    public string GoChain;
+    public TSVGFillAttribute[] ProcessEvent;
+
+    public static bool operator ==(RequestType left, RequestType right)
+    {
+        if (left.GoChain != right.GoChain)
+        {
+            return false;
+        }
+
+        // Arrays of different length can never match, and this check also keeps the loop below
+        // from reading past the shorter array.
+        if (left.ProcessEvent.Length != right.ProcessEvent.Length)
+        {
+            return false;
+        }
+
+        for (int i = 0; i < left.ProcessEvent.Length; i = checked(i + 1))
+        {
+            if (left.ProcessEvent[i] != right.ProcessEvent[i])
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    public static bool operator !=(RequestType left, RequestType right)
+    {
+        return !(left == right);
+    }
+
+    public override bool Equals(object other)
+    {
+        bool result;
+        if (!(other is RequestType))
+        {
+            result = false;
+        }
+        else
+        {
+            ref RequestType reference = ref this;
+            object obj = other;
+            // Compares by value through the == operator.
+            result = (RequestType)obj == reference;
+        }
+
+        return result;
+    }
+
+    public override int GetHashCode()
+    {
+        return SepiaEffect.FromStream(GoChain.GetHashCode(), SepiaEffect.ValidateFloat(new object[1] { ProcessEvent }));
+    }
+}

@@ -1,0 +1,23 @@
+using System.Drawing;
+using FlexCel.Core;
+#if (MONOTOUCH)
+using Font = MonoTouch.UIKit.UIFont;
+using PointF = MonoTouch.CoreGraphics.PointF;
+using RectangleF = MonoTouch.CoreGraphics.RectangleF;
+using Color = MonoTouch.UIKit.UIColor;
+#else
+using Font = System.Drawing.Font;
+using Color = System.Drawing.Color;
+#endif
+
+namespace FlexCel.Render
+{
+    enum ServiceElement
+    {
+        SegmentMatch = 0,
+        FiltersGoHere = 1,
+        Handles = 2,
+        Patterns = 3
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Internal render option with three values.
+    /// </summary>
+    internal enum Shorthand
+    {
+        JsonMetadata = 0,
+        MdNewSlot = 1,
+        PluginType = 2,
+    }
+}

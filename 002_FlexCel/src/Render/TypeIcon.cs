@@ -1,0 +1,13 @@
+namespace FlexCel.Render
+{
+    /// <summary>
+    /// Values follow declaration order, starting at zero.
+    /// </summary>
+    internal enum TypeIcon
+    {
+        SwitchPart,
+        AwaitBlock,
+        Parms,
+        LogFile,
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace FlexCel.Render
+{
+    internal class UriSerializer:List<CustomPolicy>
+    {
+        public UriSerializer(): base()
+        {
+		}
+	}	
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Implicit values 0 to 2, so reordering members changes their numbers.
+	/// </summary>
+	internal enum AbortException
+	{
+        YyNames,
+        XmlCData,
+        MaxAge,
+
+	}
+}

@@ -1,0 +1,94 @@
+using FlexCel.Core;
+using System;
+using System.Drawing.Text;
+using FlexCel.Render;
+#if(!COREPDF)
+using FlexCel.Pdf;
+#endif
+using System.Xml.Serialization;
+using System.Collections.Generic;
+#if (WPF)
+using Float = System.Double;
+#else
+using Float = System.Single;
+#endif
+
+namespace FlexCel.Report
+{
+#pragma warning disable 1591
+	internal class ActionSource: ParentType
+	{
+		[Borrower]
+		internal TFlexCelUserFunction FieldMapped;
+		internal TOneCellValue[] CtorDef;
+
+		internal ActionSource(string name, TOneCellValue rest, TFlexCelUserFunction func, TOneCellValue[] pars, int leafNeededInParent)
+			: base(name, TValueType.Array, leafNeededInParent)
+		{
+			if (func == null)
+			{
+				FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFunction);
+			}
+
+			FieldMapped = func;
+			CtorDef = pars;
+		}
+
+		internal static ActionSource MsgtryPkg(ExcelFile xls, SharedSteps list, Assignment parent, FlexCelReport source, TFlexCelUserFunction func, TOneCellValue rest, TRichString name, TRichString next, int pneededInParent)
+		{
+			List<TRichString> Paramtable = new List<TRichString>();
+			int oldAssignment = -1;
+			VNodeInfo.RuleTypeFor(name, next, Paramtable);
+
+			TOneCellValue[] pars = new TOneCellValue[Paramtable.Count];
+			for (int i = 0; i < pars.Length; i++)
+			{
+				pars[i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, Paramtable[i], ref oldAssignment), xls, list, oldAssignment, parent, source);
+			}
+
+			return new ActionSource(name.ToString(), rest, func, pars, pneededInParent);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if (disposing)
+				{
+					foreach (TOneCellValue op in CtorDef)
+					{
+						op?.Dispose();
+					}
+				}
+			}
+			finally
+			{
+				base.Dispose(disposing);
+			}
+
+		}
+
+		protected override void MyHandler(int lockCalc, int lockCalc2, int lockCalc3, int doEvents, GatesSample lock1)
+		{
+			object[] mar = new object[CtorDef.Length];
+			GatesSample os = new GatesSample();
+			for (int i = 0; i < mar.Length; i++)
+			{
+				os.GetPackages();
+				os.Dragging = lock1.Dragging;
+				os.Referenced = lock1.Referenced;
+				os.TestTemplate = lock1.TestTemplate;
+				CtorDef[i].RunAndWait(lockCalc, lockCalc2, lockCalc3, doEvents, os);
+				mar[i] = os.ServerTooBusy;
+				if (os.Dragging > 0)
+				{
+					lock1.Dragging = os.Dragging;
+					lock1.Referenced = os.Referenced;
+				}
+
+			}
+			lock1.ServerTooBusy = FieldMapped.Evaluate(mar);
+			lock1.LocalEnvVar = ActionResolver;
+		}
+	}
+}

@@ -1,0 +1,647 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Information needed for each <nowiki>{m/{foreach}}</nowiki>
+	/// </summary>
+	internal class Assignment: IComparable, FieldTable
+	{
+		private ServiceElement JobBlockTime;
+		internal int ApiLogger;
+		[WeakRef]
+		private Assignment CharsAll;
+		[WeakRef]
+		private Assignment Agent;
+		private readonly ChainUrlParams PROTOCOL;
+
+		private readonly TXlsCellRange ParentHost; //It is null only for the root. These are the coordinates of the region that is going to be repeated.
+		private readonly TXlsCellRange Finally; //Coordinates where the {foreach} is born. If it is null, it is the outer most {foreach}.
+
+		private CastTask ClassPattern;
+		private string KeywordTable;
+		private string Redostack;
+		private readonly bool CustomId;
+	
+		internal Desaturate[] FOrdinal;
+		internal ScrollBox CommitByte;
+		internal DifferentItem Canonicalizer;
+
+		internal bool Login;
+
+		internal int Insert;
+		internal int ConfirmSend;
+
+		internal int StateExecuting;
+		internal int Unprivileged;
+		internal int MaxChunksCount;
+
+
+		internal LoadExample StateLocked; //how much to expand this when executing.
+		internal LoadExample PreJitGrant; //How much to expand this when executing.
+
+		internal bool LoggedInName;
+		internal int YOrigin;
+
+		internal bool Time24Hour;
+
+		[WeakRef]
+		internal Assignment RoleIndexBits;
+		internal bool DataStore;
+		internal int LastResponse;
+		
+
+		/// <summary>
+		/// Registers itself in the given list before any field is set, so a null list simply skips
+		/// registration. When showBorders is set, rows or columns of the repeated range are widened
+		/// to the whole sheet, one past the last valid index, depending on the tag type; the
+		/// born-at range keeps the original coordinates.
+		/// </summary>
+		internal Assignment(ACCESS_MASK list, ServiceElement levelData, Assignment fatherF, Assignment fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders)
+		{
+			if (list != null)
+			{
+				list.Add(this);
+			}
+
+			JobBlockTime= levelData;
+			CharsAll= fatherF;
+			Agent= fatherMap;
+
+			PROTOCOL = new ChainUrlParams();
+			ClassPattern = tagType;
+			KeywordTable = tag;
+			Redostack = path;
+			CustomId = tagIsNumeric;
+
+			if (borders != null)
+			{
+				//Clone things, as when we create the first few foreachs directly from the fieldTable and they contain errors (example: INVALID_NAME, we can overwrite the original region values)
+				ParentHost = (TXlsCellRange)borders.Clone();
+				Finally = (TXlsCellRange)borders.Clone();
+				if(showBorders)
+				{
+					if (tagType == CastTask.StateLock || tagType == CastTask.LuisActions)
+					{
+						ParentHost.Top = 1;
+						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
+					}
+				
+					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.Undefined)
+					{
+						ParentHost.Left = 1;
+						ParentHost.Right = FlxConsts.Max_Columns + 1;
+					}
+				}
+			}
+			else
+			{
+				Finally = null;
+				ParentHost = null;
+			}
+		}
+
+		/// <summary>
+		/// Shortcut where the same assignment serves as both the father and the map father.
+		/// </summary>
+		internal Assignment(ACCESS_MASK list, ServiceElement levelData, Assignment fatherMap, TXlsCellRange borders, string tag, CastTask tagType, bool tagIsNumeric, string path, bool showBorders):
+			this(list, levelData, fatherMap, fatherMap, borders, tag, tagType, tagIsNumeric, path, showBorders)
+		{
+		}
+
+		internal ServiceElement FileName
+		{
+			get {return JobBlockTime;}
+			set {JobBlockTime = value;}
+		}
+		
+		internal int Extension
+		{
+			get
+			{
+				// With no data level attached the region counts as a single record.
+				if (FileName == null) return 1;
+				return FileName.Delimiter;
+			}
+		}
+
+		/// <summary>
+		/// Records left from YOrigin to the end, never less than 1 even when YOrigin is at or past
+		/// the end; for example Extension 5 and YOrigin 7 gives 1.
+		/// </summary>
+		internal int BlankCell
+		{
+			get
+			{
+				int length = Extension - YOrigin;
+				if (length < 1) length = 1;
+				return length;
+			}
+		}
+
+		/// <summary>
+		/// For each non-null residue whose Path matches the probing path of this level's data
+		/// access, the merged map is recomputed from that residue's data. Null entries in the array
+		/// are skipped.
+		/// </summary>
+		internal void RemoveHead(Assignment[] residues)
+		{
+			if (FileName != null && FileName.FileAccess != null)
+			{
+				ErrorPipeline h = FileName.FileAccess;
+
+				for (int i = 0; i < residues.Length; i++)
+				{
+					if (residues[i] != null)
+					{
+						if (h.Probing == residues[i].Path)
+						{
+							h.MergedMap = _default.IsNullableInt(residues[i].FileName.SetAccept(), h.SeqEnum);
+						}
+						
+					}
+				}
+			}
+
+		}
+
+		/// <summary>
+		/// The expander is created on first use, anchored at the left column of the range plus the
+		/// given offset, so later calls reuse that first anchor.
+		/// </summary>
+		internal void RepeatTest1(int halfComplete, int mscan, int containsElements, int extensions)
+		{
+			if (StateLocked == null)
+			{
+				StateLocked = new LoadExample(ParentHost.Left + extensions);
+			}
+
+			StateLocked.EchoValue(mscan, containsElements, halfComplete);
+		}
+		/// <summary>
+		/// Adds the column growth to this node and passes it up one level to the parent's column
+		/// expander; the root only accumulates.
+		/// </summary>
+		internal void Disassemble(int impIndex, int cmapPlatformId, int mapHeight, int objoffset)
+		{
+			Insert+= impIndex;
+			if (CharsAll != null) CharsAll.RepeatTest1(impIndex, cmapPlatformId, mapHeight, objoffset);
+		}
+
+		/// <summary>
+		/// Row counterpart of RepeatTest1, anchored at the top of the range plus the offset on
+		/// first use.
+		/// </summary>
+		internal void CheckIndices(int mapEncoding, int cmapEncoding, int mapFormat, int actIns)
+		{
+			if (PreJitGrant == null)
+			{
+				PreJitGrant = new LoadExample(ParentHost.Top + actIns);
+			}
+
+			PreJitGrant.EchoValue(cmapEncoding, mapFormat, mapEncoding);
+		}
+
+		/// <summary>
+		/// Row counterpart of Disassemble: accumulates row growth here and forwards it to the
+		/// parent's row expander.
+		/// </summary>
+		internal void TestMapSingle(int level, int solutionWidth, int solutionHeight, int origin)
+		{
+
+			ConfirmSend+= level;
+			if (CharsAll != null) CharsAll.CheckIndices(level, solutionWidth, solutionHeight, origin);
+		}
+
+		/// <summary>
+		/// Unlike WithEventType, this still walks the children when there is no data level.
+		/// Triggers is passed down to children as VS2010Project, and None stops before children are
+		/// touched.
+		/// </summary>
+		internal void PrintVersion(OutlineData user)
+		{
+			if (FileName != null)
+			{
+				FileName.DeleteTrigger();
+			}
+			if (user == OutlineData.None) return;
+			OutlineData v;
+
+			if (user == OutlineData.Triggers) 
+				v = OutlineData.VS2010Project;
+			else 
+				v = user;
+			
+			for (int i = 0; i < PROTOCOL.Count; i++)
+			{
+				ServiceElement lc = PROTOCOL[i].FileName;
+				if (lc != null)
+				{
+					lc.SimpleComment();
+				}
+				PROTOCOL[i].PrintVersion(v);
+			}
+		}
+
+		/// <summary>
+		/// Resets this level's title and, unless the mode is None, clears and walks children the
+		/// same way as PrintVersion; does nothing at all without a data level.
+		/// </summary>
+		internal void WithEventType(OutlineData user)
+		{
+			if (FileName == null) return;
+
+			FileName.ResetTitle();
+
+			if (user == OutlineData.None) return;
+			OutlineData v;
+
+			if (user == OutlineData.Triggers) 
+				v = OutlineData.VS2010Project;
+			else 
+				v = user;
+			
+			for (int i = 0; i < PROTOCOL.Count; i++)
+			{
+				ServiceElement lc = PROTOCOL[i].FileName;
+				if (lc != null)
+				{
+					lc.SimpleComment();
+				}
+				PROTOCOL[i].PrintVersion(v);
+			}
+		}
+
+		internal bool SafeStart()
+		{
+			if (FileName == null) return true;
+			return FileName.TestDefaults();
+		}
+
+		internal void SetEnabled(bool enabled)
+		{
+			Login = enabled;
+			// Children are visited last to first; the order does not affect the flag, only the
+			// call sequence.
+			if (PROTOCOL != null) for (int i = PROTOCOL.Count - 1; i >= 0; i--) PROTOCOL[i].SetEnabled(enabled);
+		}
+
+		internal TXlsCellRange Range
+		{
+			get
+			{
+				return this.ParentHost;
+			}
+		}
+		internal TXlsCellRange OriginalRange
+		{
+			get
+			{
+				return this.Finally;
+			}
+		}
+
+		internal Assignment Parent
+		{
+			get
+			{
+				return this.CharsAll;
+			}
+			set
+			{
+				this.CharsAll = value;
+			}
+		}
+		internal Assignment MapParent
+		{
+			get
+			{
+				return this.Agent;
+			}
+			set
+			{
+				this.Agent = value;
+			}
+		}
+
+		internal ChainUrlParams Children
+		{
+			get
+			{
+				return PROTOCOL;
+			}
+		}
+
+		internal CastTask TagType
+		{
+			get {return ClassPattern;}
+			set {ClassPattern = value;}
+		}
+
+		internal bool TagIsNumeric
+		{
+			get {return CustomId;}
+		}
+		
+		public string Path
+		{
+			get {return Redostack;}
+			set {Redostack = value;}
+		}
+		public string Tag
+		{
+			get {return KeywordTable;}
+			set {KeywordTable = value;}
+		}
+
+		#region IComparable Members
+
+		/// <summary>
+		/// Sort order: by repeated range first, then by born-at range; a non-assignment sorts
+		/// before this one.
+		/// </summary>
+		public int CompareTo(object value)
+		{
+
+			Assignment a = value as Assignment;
+			if (a == null) return 1;
+
+			TXlsCellRange other = a.ParentHost;
+			int res = CompareRanges(ParentHost, other);
+
+			if (res != 0) return res;
+
+			TXlsCellRange otherF = a.Finally;
+			return CompareRanges(Finally, otherF);
+		}
+
+		/// <summary>
+		/// Null ranges sort first. Ranges go by Left then Top ascending, then by Right and Bottom
+		/// descending, so on a shared top-left corner the larger, enclosing range comes before the
+		/// ones it contains.
+		/// </summary>
+		private static int CompareRanges(TXlsCellRange r,TXlsCellRange rF)
+		{
+			if (ReferenceEquals(r, rF)) return 0;
+			if (ReferenceEquals(r, null)) return -1;
+			if (ReferenceEquals(rF, null)) return 1;
+			if (r.Left<rF.Left) return -1;
+			if (r.Left>rF.Left) return 1;
+			if (r.Top<rF.Top) return -1;
+			if (r.Top>rF.Top) return 1;
+
+			if (r.Right>rF.Right) return -1;
+			if (r.Right<rF.Right) return 1;
+			if (r.Bottom>rF.Bottom) return -1;
+			if (r.Bottom<rF.Bottom) return 1;
+			
+			return 0;
+		}
+
+
+		#endregion
+
+		#region FieldTable Members
+
+		public int Y1
+		{
+			get { return ParentHost.Top; }
+		}
+
+		public int X1
+		{
+			get { return ParentHost.Left; }
+		}
+
+		public int Y2
+		{
+			get { return ParentHost.Bottom; }
+		}
+
+		public int X2
+		{
+			get { return ParentHost.Right; }
+		}
+
+		#endregion
+
+		/// <summary>
+		/// A positive ApiLogger counts pending releases; each call only decrements it until it
+		/// reaches zero, and only then is this node removed from the area and its resources and
+		/// children released.
+		/// </summary>
+		public void ShortenThis(ACCESS_MASK area)
+		{			
+			if (ApiLogger > 0)
+			{
+				ApiLogger--;
+				return;
+			}
+
+			if (area != null && area.Contains(this))
+			{
+				area.Remove(this);
+			}
+			GetPrimaryKeys(area, true);
+
+		}
+
+		public void SetUpdated()
+		{
+			GetPrimaryKeys(null, false);
+		}
+
+		/// <summary>
+		/// Disposes this node's data level, ordinals, format cache and result cells. Children are
+		/// released only when setNull is true: through ShortenThis when an area is given, so their
+		/// own counters apply, or unconditionally through SetUpdated when not.
+		/// </summary>
+		private void GetPrimaryKeys(ACCESS_MASK area, bool setNull)
+		{
+			if(JobBlockTime != null) JobBlockTime.Dispose();
+
+			if (FOrdinal != null)
+				foreach(Desaturate arg in FOrdinal)
+			{
+				if (arg != null) arg.Dispose();
+			}
+			if (CommitByte != null) CommitByte.Dispose();
+			if (Canonicalizer != null) Canonicalizer.Dispose();
+
+			if (setNull)
+			{
+				for (int i = 0; i < PROTOCOL.Count; i++) 
+				{
+					Assignment loop = PROTOCOL[i];
+					if (area == null)
+					{
+						loop.SetUpdated();
+					}
+					else
+					{
+						loop.ShortenThis(area);
+					}
+				}
+			}
+
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>
+		/// Columns taken by sibling regions that start left of x in the parent's RoleIndexBits
+		/// group. Each counts one record less than LastResponse, as the first record occupies the
+		/// template itself; for example 4 records over 3 columns adds 9.
+		/// </summary>
+		internal int AddCustom(int x)
+		{
+			if (CharsAll == null) return 0;
+			if (CharsAll.RoleIndexBits == null) return 0;
+
+			int lInc = 0;
+
+			ChainUrlParams h = CharsAll.RoleIndexBits.PROTOCOL;
+
+			for (int i = 0; i < h.Count; i++) 
+			{
+				if (h[i].DataStore)
+				{
+					if (h[i].X1 < x)
+					{
+						int l = h[i].LastResponse;
+						if (l > 0) l--;
+
+						lInc += l * h[i].ParentHost.ColCount;
+					}
+				}
+			}
+			return lInc;
+		}
+
+		/// <summary>
+		/// Same column offset as AddCustom, but computed over this node's own children.
+		/// </summary>
+		internal int HasDefinition(int x)
+		{
+			int lInc = 0;
+
+			for (int i = 0; i < PROTOCOL.Count; i++) 
+			{
+				if (PROTOCOL[i].DataStore)
+				{
+					if (PROTOCOL[i].X1 < x)
+					{
+						int l = PROTOCOL[i].LastResponse;
+						if (l > 0) l--;
+
+						lInc += l * PROTOCOL[i].ParentHost.ColCount;
+					}
+				}
+			}
+			return lInc;
+		}
+
+
+		/// <summary>
+		/// Rows added by sibling regions above y in the parent's group; unlike the column version,
+		/// the full LastResponse is added with no first-record discount and no width factor.
+		/// </summary>
+		internal int TestJSMode(int y)
+		{
+			if (CharsAll == null) return 0;
+			if (CharsAll.RoleIndexBits == null) return 0;
+
+			int lInc = 0;
+
+			ChainUrlParams h = CharsAll.RoleIndexBits.PROTOCOL;
+
+			for (int i = 0; i < h.Count; i++) 
+			{
+				if (h[i].DataStore)
+				{
+					if (h[i].Y1 < y)
+					{
+						lInc += h[i].LastResponse;
+					}
+				}
+			}
+			return lInc;
+		}
+
+		/// <summary>
+		/// True when this node or any descendant has a RoleIndexBits group.
+		/// </summary>
+		internal bool GetHttpClient()
+		{
+			if (RoleIndexBits != null) return true;
+
+			for (int i = 0; i < PROTOCOL.Count; i++)
+				if (PROTOCOL[i].GetHttpClient()) return true;
+
+			return false;
+		}
+
+		/// <summary>
+		/// True only when every data level from here up to the root is on its first record.
+		/// </summary>
+		internal bool Keypad1()
+		{
+			Assignment d = this;
+			while (d != null)
+			{
+				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != 0) return false;
+				d = d.CharsAll;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// True only when every data level from here up to the root is on its last record.
+		/// </summary>
+		internal bool GenCode()
+		{
+			Assignment d = this;
+			while (d != null)
+			{
+				if (d.JobBlockTime != null && d.JobBlockTime.ReferencedItem != d.Extension - 1) return false;
+				d = d.CharsAll;
+			}
+
+			return true;
+		}
+		        
+	}
+
+	/// <summary>
+	/// Used to sort a list of assignments.
+	/// </summary>
+	internal class PathSegment: IComparer<FieldTable>
+	{
+
+		#region IComparer<FieldTable> Members
+
+		/// <summary>
+		/// Orders by top row then left column only; nulls come first and ranges are not compared by
+		/// size.
+		/// </summary>
+		public int Compare(FieldTable x, FieldTable y)
+		{
+			if (x == null) 
+			{
+				if (y == null) return 0;
+				return -1;
+			}
+
+			if (y == null) return 1;
+
+			if (x.Y1 != y.Y1) return x.Y1.CompareTo(y.Y1);
+			return x.X1.CompareTo(y.X1);
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+#pragma warning disable 1591
+namespace FlexCel.Report
+{
+#if (MONOTOUCH || MONOANDROID || COREIOS || COREANDROID)
+#else
+[Serializable()]
+#endif
+    internal sealed class BsonHelper : Dictionary<string, string>
+    {
+        public BsonHelper()
+            : base(StringComparer.OrdinalIgnoreCase) 
+        {
+        }
+    }
+}

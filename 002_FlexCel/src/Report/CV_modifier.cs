@@ -1,0 +1,10 @@
+namespace FlexCel.Report
+{
+    internal enum CV_modifier
+    {
+        FirstStatement,
+        IsInType,
+        ChunkDirty,
+        TryCast
+    }
+}

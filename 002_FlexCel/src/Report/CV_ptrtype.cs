@@ -1,0 +1,66 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Deletes one row over a column span, shifting the cells below it up, and records a one-row
+	/// loss in the tracker.
+	/// </summary>
+	internal class CV_ptrtype : FloorFunction
+	{
+		internal int LastValue;
+
+		private readonly bool PrevPos;
+
+		internal CV_ptrtype(int row, int firstCol, int lastCol, int orderCol) : base(CastTask.NlogAssembly, row, firstCol, row, orderCol)
+		{
+			LastValue = lastCol;
+			// A span from the first column to the last one counts as the whole row, and is clamped
+			// to the sheet edges regardless of shifts.
+			PrevPos = firstCol <= 1 && !(lastCol < FlxConsts.MaxColCount);
+		}
+
+		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, IconBarManager iteratedPaths, Assignment tracker)
+		{
+			int startRow = LastValueIndexOf;
+			startRow += iteratedPaths.Interrupted;
+			// Offsets past the Flags row also take WritesQueue; the same rule applies to columns
+			// past ParseButton.
+			if (startRow > iteratedPaths.Flags)
+			{
+				startRow += iteratedPaths.WritesQueue;
+			}
+
+			int startCol = Behavior;
+			startCol += iteratedPaths.OptionalMap;
+			if (startCol > iteratedPaths.ParseButton)
+			{
+				startCol += iteratedPaths.SnapshotsRate;
+			}
+
+			int endCol = LastValue;
+			endCol += iteratedPaths.OptionalMap;
+			if (endCol > iteratedPaths.ParseButton)
+			{
+				endCol += iteratedPaths.SnapshotsRate;
+			}
+
+			if (PrevPos || startCol < 1)
+			{
+				startCol = 1;
+			}
+
+			if (PrevPos || endCol > FlxConsts.MaxColCount)
+			{
+				endCol = FlxConsts.MaxColCount;
+			}
+
+			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
+			// The tracker gets the unshifted template columns plus OptionalMap only.
+			tracker.Disassemble(-1, Behavior + iteratedPaths.OptionalMap, LastValue + iteratedPaths.OptionalMap, iteratedPaths.OptionalMap);
+
+			tracker.StateExecuting--;
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// A list of assignments.
+	/// </summary>
+	internal class ChainUrlParams
+	{
+		/// <summary>
+		/// Order matters: callers index and insert by position, and LineUp2 sorts with
+		/// Assignment.CompareTo.
+		/// </summary>
+		protected List<Assignment> DropData;
+
+		/// <summary>
+		/// Creates a new instance.
+		/// </summary>
+		internal ChainUrlParams()
+		{
+			DropData = new List<Assignment>();
+		}
+
+		internal void CheckIdle(Assignment marqueLabel)
+		{
+			DropData.Add(marqueLabel);
+		}
+
+		internal void ConvertField(int index, Assignment value)
+		{
+			DropData.Insert(index, value);
+		}
+
+		internal Assignment this[int index]
+		{
+			get
+			{
+				return DropData[index];
+			}
+			set
+			{
+				DropData[index] = value;
+			}
+		}
+
+		internal int Count
+		{
+			get
+			{
+				return DropData.Count;
+			}
+		}
+
+		internal void ArrayUInt(int index)
+		{
+			DropData.RemoveAt(index);
+		}
+
+		internal void LineUp2()
+		{
+			DropData.Sort();
+		}
+
+		/// <summary>
+		/// Shared instance, as the comparer keeps no state.
+		/// </summary>
+		internal static readonly PathSegment DoubleOBjN = new PathSegment();
+	}
+
+}

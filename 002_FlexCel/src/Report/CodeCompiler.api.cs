@@ -1,0 +1,8 @@
+namespace FlexCel.Report
+{
+    internal interface Compiler
+    {
+        TypeCast TestTrueTrue(string IsInCallback);
+
+    }
+}

@@ -1,0 +1,28 @@
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+    /// <summary>
+    /// Report tag that inserts a horizontal page break below the row holding the tag.
+    /// </summary>
+    internal class CorTokenType: ParentType
+    {
+        internal CorTokenType(string headerText, TOneCellValue footerText):
+            base(headerText, TValueType.HPageBreak, -1)
+        {
+        }
+
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        {
+            if (values.ButtonReset != null)
+                checked
+                {
+                    // The break goes after the tag's row, moved by the offset, so it falls below
+                    // the row.
+                    values.ButtonReset.InsertHPageBreak(row + 1 + rowOffset, true);
+                }
+                
+            base.MyHandler(row, col, rowOffset, colOffset, values);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Drawing.Design;
+using FlexCel.Core;
+using FlexCel.Render;
+using System.Security.Cryptography;
+using SunProcessControl;
+
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Members are numbered 0 to 2 in the order they are listed.
+	/// </summary>
+	internal enum EffectHelper { NumStloc, NlogAssembly, Partials };
+}

@@ -1,0 +1,38 @@
+#region Using Directives
+
+
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+
+
+
+#endregion
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Restarts the running index of a range with the given options.
+	/// </summary>
+	internal class ErrorLogger : ParentType
+	{
+		/// <summary>
+		/// Options passed to the running index's RestartEvery each time this tag is handled.
+		/// </summary>
+		internal IndexOptions LabelInput;
+
+		internal ErrorLogger(string range, TOneCellValue rangeValue, IndexOptions restartEveryLines): base(range, TValueType.DeleteRange, -1)
+		{
+			LabelInput = restartEveryLines;
+		}
+
+
+		protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample pgm)
+		{
+			// The index restarts only when a running index exists for this range; otherwise this
+			// step is skipped and the base handler still runs.
+			if (pgm.CacheOrder != null) pgm.CacheOrder.RestartEvery(LabelInput);
+			base.MyHandler(row, col, rowOffset, colOffset, pgm);
+		}
+
+	}
+}

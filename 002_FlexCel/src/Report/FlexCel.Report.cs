@@ -1,0 +1,497 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Resources;
+using FlexCel.Core;
+using SkiaSharp;
+using SD = System.Drawing;
+
+namespace FlexCel.Report
+{
+	public partial class FlexCelReport: Component, _Entities
+	{
+		private void StoreValue(Assignment assignment, int row, int col, ref NodeHelper nodeHelper, QueueItem queueItem)
+		{
+			assignment.PrintVersion(OutlineData.Triggers);
+
+			int rowStep = 0;
+			int colStep = 0;
+			if (GetNegotiator(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+			{
+				rowStep = assignment.y716c790daad34996b7a3d5aa2abb3435.RowCount;
+			}
+			else
+			{
+				colStep = assignment.y716c790daad34996b7a3d5aa2abb3435.ColCount;
+			}
+			int currentRow = row;
+			int currentCol = col;
+			int baseRow = currentRow;
+			int baseCol = currentCol;
+			bool isEmpty = true;
+			int count = assignment.ce83e67e7e25849c4b8d6ba21b830ed92;
+			bool emptyRange = false;
+			// With no records, one pass still runs under emptyRange so the template range is
+			// filled once and then cleared or adjusted, unless both conditions say the range can
+			// be skipped.
+			if (count == 0 && ((int)LookupSubject(assignment) != 0 || !NestedPointers(assignment)))
+			{
+				emptyRange = true;
+				count = 1;
+			}
+			for (int i = 0; i < count; i = checked(i + 1))
+			{
+				isEmpty = false;
+				BindingMixins bindings = new BindingMixins();
+				GetLoggerFor(assignment, currentRow, currentCol, bindings, ref nodeHelper, queueItem, emptyRange);
+				CreateCore(assignment, currentRow, currentCol, bindings, queueItem);
+				if (PrepareAsync(assignment) || FindButton(assignment))
+				{
+					ShowMailList(assignment, currentRow, currentCol);
+				}
+				// The next record is advanced to only between iterations, so the data position is
+				// not moved past the last record.
+				if (i < count - 1)
+				{
+					assignment.WithEventType(OutlineData.Triggers);
+				}
+				// After each record the base position moves by the template's row or column span.
+				// Extra rows or columns already inserted are then added, so the next record starts
+				// below or to the right of the grown block.
+				if (GetNegotiator(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				{
+					assignment.StateLocked = new LoadExample(checked(assignment.b24f946968b9844cfb1afae0971343d93 + currentCol));
+					baseRow = checked(baseRow + rowStep);
+					currentRow = checked(baseRow + assignment.StateExecuting);
+				}
+				else if (HasNewEndpoint(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				{
+					assignment.PreJitGrant = new LoadExample(checked(assignment.u29c508634fc049e9b11d95cf9fdcaa9a + currentRow));
+					baseCol = checked(baseCol + colStep);
+					currentCol = checked(baseCol + assignment.Unprivileged);
+				}
+			}
+			// This is reached only when the loop never ran, which needs count to stay 0.
+			if (isEmpty)
+			{
+				WrapAccessor(assignment, row, col);
+				ShowMailList(assignment, 0, 0);
+			}
+		}
+
+		private void WrapAccessor(Assignment assignment, int row, int col)
+		{
+			if(!SetScopeRange(assignment)) return;
+			TestSizeAndAll(assignment, row, col);
+		}
+
+		private void TestSizeAndAll(Assignment assignment, int row, int col)
+		{
+			// This recurses into child assignments of the two grouping kinds, and sizes only data
+			// children still at their first record.
+			for (int i = 0; i < assignment.j23b40bc836ae4a02aa033e5fad52e150.xa8b71b8a09304fdca99e228656d9c96b; i = checked(i + 1))
+			{
+				if ((assignment.j23b40bc836ae4a02aa033e5fad52e150[i].f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.ToAs2Pattern) || (assignment.j23b40bc836ae4a02aa033e5fad52e150[i].f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.NlogAssembly))
+				{
+					TestSizeAndAll(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, col);
+				}
+				else if (assignment.j23b40bc836ae4a02aa033e5fad52e150[i].DataStore && assignment.j23b40bc836ae4a02aa033e5fad52e150[i].LastResponse == 0)
+				{
+					TXlsCellRange range = MakeParameter(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, col);
+					GetMarshalInfo(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, range);
+				}
+			}
+		}
+
+		private static TXlsCellRange MakeParameter(Assignment assignment, int row, int col)
+		{
+			int rowOffset = 0;
+			int colOffset = 0;
+			if (assignment.DataStore)
+			{
+				if (HasNewEndpoint(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				{
+					rowOffset = row;
+					// When data runs across, the column shift is undone so the range is found
+					// relative to the record's own column.
+					colOffset = checked(0 - assignment.AddCustom(assignment.b24f946968b9844cfb1afae0971343d93));
+				}
+				else
+				{
+					colOffset = assignment.ebda12587a90f47519f7bc3e62d76b121.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c;
+					rowOffset = checked(0 - assignment.TestJSMode(assignment.u29c508634fc049e9b11d95cf9fdcaa9a));
+				}
+			}
+			return checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Offset(assignment.y716c790daad34996b7a3d5aa2abb3435.Top + row - rowOffset, assignment.y716c790daad34996b7a3d5aa2abb3435.Left + col - colOffset));
+		}
+
+		private static bool NestedPointers(Assignment assignment)
+		{
+			if (UpdateDataFrom(assignment))
+			{
+				if (!assignment.DataStore || assignment.LastResponse == 0)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		private static bool UpdateDataFrom(Assignment assignment)
+		{
+			if (!assignment.DataStore)
+			{
+				return true;
+			}
+			return SetScopeRange(assignment);
+		}
+
+		private static bool SetScopeRange(Assignment target)
+		{
+			for (Assignment assignment = target.ebda12587a90f47519f7bc3e62d76b121; assignment != null; assignment = assignment.ebda12587a90f47519f7bc3e62d76b121)
+			{
+				if (assignment.hb113de78837b4e2ea1f8b28e999ee2e2 != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private static bool RenderHeroCard(Assignment assignment)
+		{
+			// This is true when the parent has no records or its cursor sits on the last record.
+			return (assignment.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == checked(assignment.ce83e67e7e25849c4b8d6ba21b830ed92 - 1)) || assignment.ce83e67e7e25849c4b8d6ba21b830ed92 == 0;
+		}
+
+		private static bool MatchReference(Assignment inner, Assignment outer)
+		{
+			// The inner range must start at or after the outer one, and its end must not pass the
+			// outer end.
+			return inner.u29c508634fc049e9b11d95cf9fdcaa9a >= outer.u29c508634fc049e9b11d95cf9fdcaa9a && !(inner.r84f9b9fa839b4eb0b04ee1e91f9ef4d0 > outer.r84f9b9fa839b4eb0b04ee1e91f9ef4d0);
+		}
+
+		private void ShowMailList(Assignment assignment, int row, int col)
+		{
+			// Each column's requested height is read at the shifted right edge. Any growth is
+			// added to the running offsets before rows or columns are inserted, so later records
+			// land after the inserted space.
+			int extraRows = assignment.StateLocked.ToChar(checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Right + col));
+			int extraCols = assignment.PreJitGrant.ToChar(checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom + row));
+			assignment.StateExecuting = checked(assignment.StateExecuting + extraRows);
+			assignment.Unprivileged = checked(assignment.Unprivileged + extraCols);
+			checked
+			{
+				assignment.Disassemble(extraRows, assignment.y716c790daad34996b7a3d5aa2abb3435.Left + col, assignment.y716c790daad34996b7a3d5aa2abb3435.Right + col, col);
+			}
+			checked
+			{
+				assignment.TestMapSingle(extraCols, assignment.y716c790daad34996b7a3d5aa2abb3435.Top + row, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom + row, row);
+			}
+			// Rows are inserted below and columns to the right, with formats copied from the
+			// template line. This is skipped when the position would reach the sheet's maximum row
+			// or column.
+			CreateBaseName(true, extraRows, assignment.StateLocked, row, assignment.y716c790daad34996b7a3d5aa2abb3435.Right, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom, FlxConsts.Max_Rows);
+			CreateBaseName(false, extraCols, assignment.PreJitGrant, col, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom, assignment.y716c790daad34996b7a3d5aa2abb3435.Right, FlxConsts.Max_Columns);
+		}
+
+		private void CreateBaseName(bool insertRows, int count, LoadExample sizes, int offset, int lastIndex, int basePos, int maxPos)
+		{
+			for (int i = 0; i < sizes.n1462d4aa1b154ce687f94b152aece49c; i = checked(i + 1))
+			{
+				// Entries are ordered by position, so the scan stops at the first one past the
+				// range edge.
+				if (sizes.PrintMessage(i) > lastIndex)
+				{
+					break;
+				}
+				int size = sizes.KeywordCompare(i);
+				// An entry that already has at least count lines needs nothing inserted. Otherwise
+				// only the shortfall is added, so a size of 2 against a count of 5 inserts 3.
+				if (size < count)
+				{
+					int missing = checked(count - size);
+					// Each entry covers up to the position just before the next entry starts, and
+					// never past the range edge.
+					int last = checked(i + 1) < sizes.n1462d4aa1b154ce687f94b152aece49c ? checked(sizes.PrintMessage(i + 1) - 1) : lastIndex;
+					last = Math.Min(last, lastIndex);
+					int pos = checked(offset + size);
+					if (checked(basePos + pos < maxPos && basePos + offset < maxPos))
+					{
+						if (insertRows)
+						{
+							checked
+							{
+								OldOffset.InsertAndCopyRange(new TXlsCellRange(basePos + pos, sizes.PrintMessage(i), basePos + pos, last), basePos + pos + 1, sizes.PrintMessage(i), missing, TFlxInsertMode.ShiftRangeDown, TRangeCopyMode.Formats);
+							}
+						}
+						else
+						{
+							checked
+							{
+								OldOffset.InsertAndCopyRange(new TXlsCellRange(sizes.PrintMessage(i), basePos + pos, last, basePos + pos), sizes.PrintMessage(i), basePos + pos + 1, missing, TFlxInsertMode.ShiftRangeRight, TRangeCopyMode.Formats);
+							}
+						}
+					}
+				}
+			}
+		}
+
+		private static void TextSpecBasics(byte[] imageData, double zoom, double aspectRatio, bool fitInCell, GetImageDataEventArgs args)
+		{
+			checked
+			{
+				using MemoryStream stream = new MemoryStream(ImageUtils.StripOLEHeader(imageData));
+				using TUIImage tUIImage = TUIImage.FromStream(stream);
+				// TUIImage reports size in points; 96/72 converts to pixels at 96 DPI, so 72 pt
+				// becomes 96 px. The checked block makes the int cast throw on overflow instead of
+				// wrapping.
+				int heightPx = (int)((double)tUIImage.HeightInPoints * 96.0 / 72.0);
+				int widthPx = (int)((double)tUIImage.WidthInPoints * 96.0 / 72.0);
+				if (fitInCell)
+				{
+					zoom = -1.0;
+					// Cross-multiplied comparison of box and image proportions, with no division
+					// by zero. When the box is relatively taller than the image, width is kept and
+					// height follows (aspectRatio 1); otherwise height is kept and width follows
+					// (-1). A 100x50 box and a 200x200 image compare 50*200 = 10000 against
+					// 100*200 = 20000, so height is kept at 50 and width becomes 50.
+					if ((double)args.Height * widthPx > args.Width * (double)heightPx)
+					{
+						aspectRatio = 1.0;
+					}
+					else
+					{
+						aspectRatio = -1.0;
+					}
+				}
+				if (zoom > 0.0)
+				{
+					args.Height = (double)heightPx * zoom / 100.0;
+					args.Width = (double)widthPx * zoom / 100.0;
+				}
+				// Positive keeps width and derives height, negative keeps height and derives
+				// width, and zero leaves both as set. The widthPx and heightPx guards skip the
+				// step for zero-sized images.
+				if (aspectRatio > 0.0)
+				{
+					if (widthPx > 0)
+					{
+						args.Height = (double)heightPx * args.Width / ((double)widthPx * 1.0);
+					}
+				}
+				else if (aspectRatio < 0.0 && heightPx > 0)
+				{
+					args.Width = (double)widthPx * args.Height / ((double)heightPx * 1.0);
+				}
+			}
+		}
+
+		private static void WriteRawData(ExcelFile xls, TShapeProperties shape, GeoNearResult sizeData, GetImageDataEventArgs args)
+		{
+			checked
+			{
+				if (sizeData.MarkerElement != EntityWithNoId.CommitCountCmd)
+				{
+					double extraHeight = GeoNearResult.VisualMode2(xls, sizeData.ScoreThreshold);
+					// Row heights are stored in twentieths of a point, and args.Height is in
+					// pixels, so at 96 DPI a pixel is 15 units. A 40 px image plus 2 px of extra
+					// space gives 42 * 15 = 630.
+					int newHeight = Convert.ToInt32((args.Height + extraHeight) * 15.0);
+					// One case always sets the height, one only grows the row, and one only
+					// shrinks it. Any other value leaves the row unchanged.
+					switch (sizeData.MarkerElement)
+					{
+					case EntityWithNoId.CheckPeriodMs:
+						args.File.SetRowHeight(shape.Anchor.Row1, newHeight);
+						break;
+					case EntityWithNoId.Pascal:
+					{
+						int rowHeight2 = args.File.GetRowHeight(shape.Anchor.Row1);
+						if (newHeight > rowHeight2)
+						{
+							args.File.SetRowHeight(shape.Anchor.Row1, newHeight);
+						}
+						break;
+					}
+					case EntityWithNoId.BsonValueList:
+					{
+						int rowHeight = args.File.GetRowHeight(shape.Anchor.Row1);
+						if (newHeight < rowHeight)
+						{
+							args.File.SetRowHeight(shape.Anchor.Row1, newHeight);
+						}
+						break;
+					}
+					}
+				}
+				// Width is handled independently of height, so the height step above still runs
+				// when only the column is left alone.
+				if (sizeData.JobExecDates == EntityWithNoId.CommitCountCmd)
+				{
+					return;
+				}
+				double extraWidth = GeoNearResult.VisualMode2(xls, sizeData.Underline);
+				// ColMult converts pixels to the file's column width units, which depend on the
+				// file's default font.
+				int newWidth = Convert.ToInt32((args.Width + extraWidth) * ExcelMetrics.ColMult(args.File));
+				switch (sizeData.JobExecDates)
+				{
+				case EntityWithNoId.CheckPeriodMs:
+					args.File.SetColWidth(shape.Anchor.Col1, newWidth);
+					break;
+				case EntityWithNoId.Pascal:
+				{
+					int colWidth2 = args.File.GetColWidth(shape.Anchor.Col1);
+					if (newWidth > colWidth2)
+					{
+						args.File.SetColWidth(shape.Anchor.Col1, newWidth);
+					}
+					break;
+				}
+				case EntityWithNoId.BsonValueList:
+				{
+					int colWidth = args.File.GetColWidth(shape.Anchor.Col1);
+					if (newWidth < colWidth)
+					{
+						args.File.SetColWidth(shape.Anchor.Col1, newWidth);
+					}
+					break;
+				}
+				}
+			}
+		}
+
+		private static void VisitIndented(ExcelFile xls, TShapeProperties shape, RopeCacheEntry alignData, GetImageDataEventArgs args, ref int dy, ref int dx)
+		{
+			checked
+			{
+				double offsetY = RopeCacheEntry.RemapMany(xls, alignData.TestData);
+				double offsetX = RopeCacheEntry.RemapMany(xls, alignData.MovableRange);
+				switch (alignData.LocalCount)
+				{
+				case PathIsEmpty.OrgCollection:
+					dy = Convert.ToInt32(offsetY);
+					break;
+				case PathIsEmpty.CcRecipient:
+				{
+					// Row height is divided back from twentieths of a point to pixels, then the
+					// image is centred. A 40 px row with a 30 px image gives dy = 5 plus the
+					// offset.
+					double rowHeight = (double)args.File.GetRowHeight(shape.Anchor.Row1) / 15.0;
+					dy = Convert.ToInt32((rowHeight - args.Height) / 2.0 + offsetY);
+					break;
+				}
+				case PathIsEmpty.GrfStateBits:
+				{
+					double rowHeight = (double)args.File.GetRowHeight(shape.Anchor.Row1) / 15.0;
+					// This aligns the image's bottom edge with the row's bottom. The result can be
+					// negative if the image is taller than the row.
+					dy = Convert.ToInt32(rowHeight - args.Height + offsetY);
+					break;
+				}
+				}
+				switch (alignData.VboxInputSpin)
+				{
+				case SetChannel.SubKey:
+					dx = Convert.ToInt32(offsetX);
+					break;
+				case SetChannel.Disposing:
+				{
+					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
+					dx = Convert.ToInt32((colWidth - args.Width) / 2.0 + offsetX);
+					break;
+				}
+				case SetChannel.EagerMapTypes:
+				{
+					double colWidth = (double)args.File.GetColWidth(shape.Anchor.Col1) / ExcelMetrics.ColMult(args.File);
+					dx = Convert.ToInt32(colWidth - args.Width + offsetX);
+					break;
+				}
+				}
+			}
+		}
+
+		private void Decrypt(string text, TShapeProperties shape, Assignment assignment, int row, int col, bool deleteShape, out bool deleted)
+		{
+			deleted = false;
+			// Only text that starts with the report tag opener is treated as an expression. Null
+			// or other text leaves the shape alone and reports it as not deleted.
+			if (text == null || text.IndexOf(ReportTag.StrOpen, StringComparison.Ordinal) != 0)
+			{
+				return;
+			}
+			// When deleteShape is set, the shape is removed without evaluating its expression.
+			if (deleteShape)
+			{
+				OldOffset.DeleteObject(0, shape.ObjectPathShapeId);
+				deleted = true;
+				return;
+			}
+			// Tag text with no stored expression leaves the shape untouched.
+			if (!assignment.CommitByte.TryGetValue(new TRichString(text), out var value))
+			{
+				return;
+			}
+			GatesSample gatesSample = new GatesSample();
+			value.RunAndWait(0, 0, row, col, gatesSample);
+			if (gatesSample.MathContextVar)
+			{
+				OldOffset.DeleteObject(0, shape.ObjectPathShapeId);
+				deleted = true;
+			}
+			else if (shape.ObjectType == TObjectType.Picture)
+			{
+				GetUrls(assignment, text, gatesSample, shape);
+			}
+		}
+
+		private void GetUrls(Assignment assignment, string imageName, GatesSample result, TShapeProperties shape)
+		{
+			// Only byte array results replace a picture. A null or any other result type keeps the
+			// template image.
+			byte[] imageData = result.ServerTooBusy as byte[];
+			if (imageData == null)
+			{
+				return;
+			}
+			double Height = 0;
+			double Width = 0;
+			shape.Anchor.CalcImageCoords(ref Height, ref Width, OldOffset);
+			checked
+			{
+				GetImageDataEventArgs args = new GetImageDataEventArgs(OldOffset, imageName, imageData, Height, Width);
+				if (result.ApplicationXml != null)
+				{
+					TextSpecBasics(imageData, result.ApplicationXml.t2b722c648f7d417084aaa48d911c233b, result.ApplicationXml.c7082071364d84009b36a6de23379dbc9, result.ApplicationXml.p41b8a49de3aa44349ea2d1d7368c5cdd, args);
+				}
+				// User handlers see the size computed from zoom and aspect, and may replace both
+				// the size and the image bytes. Row and column sizing below therefore uses
+				// whatever the handler left.
+				OnGetImageData(args);
+				imageData = args.ImageData;
+				if (result.PreLiteral != null)
+				{
+					WriteRawData(OldOffset, shape, result.PreLiteral, args);
+				}
+				int oldDy = shape.Anchor.Dy1Pix(OldOffset);
+				int oldDx = shape.Anchor.Dx1Pix(OldOffset);
+				int dy = oldDy;
+				int dx = oldDx;
+				if (result.DummyNamespace != null)
+				{
+					VisitIndented(OldOffset, shape, result.DummyNamespace, args, ref dy, ref dx);
+				}
+				// The anchor is rebuilt only when the size or offset actually changed, so
+				// untouched pictures keep their original anchor.
+				if (args.Height != Height || args.Width != Width || dy != oldDy || dx != oldDx)
+				{
+					shape.Anchor = new TClientAnchor(shape.Anchor.AnchorType, shape.Anchor.Row1, dy, shape.Anchor.Col1, dx, (int)Math.Round(args.Height), (int)Math.Round(args.Width), OldOffset);
+					OldOffset.SetObjectAnchor(0, shape.ObjectPathShapeId, shape.Anchor);
+				}
+				OldOffset.SetImage(0, imageData, true, shape.ObjectPathShapeId);
+			}
+		}
+	}
+}

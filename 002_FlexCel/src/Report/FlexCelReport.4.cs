@@ -1,0 +1,566 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using FlexCel.Core;
+using System.Globalization;
+using System.ComponentModel;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+using System.Linq;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Report
+{
+	public partial class FlexCelReport: System.ComponentModel.Component, _Entities
+	{
+		private void GetLoggerFor(Assignment currentBand, int deltaOrdinal, int cat, BindingMixins binding, ref NodeHelper grayBrush, QueueItem currentSubReport, bool recalculateStructure)
+		{
+			// A band with no ordinals writes nothing, not even the final position pass or the
+			// closing step below.
+			if (currentBand.FOrdinal == null) return;
+			int realBandCount = currentBand.FOrdinal.Length;
+
+			//Calculate Cells position
+			GatesSample genericResult;
+			ArraySeq_long newColsCore;
+			ArraySeq_long newRowsCore;
+
+			// The new row and column lists are attached to genericResult here, and the final
+			// FindInnerType call reads the same lists. Both must be created before any cell is
+			// evaluated.
+			this.CompileStub(binding, currentSubReport, out genericResult, out newColsCore, out newRowsCore);
+
+			this.EnsureInit(currentBand, deltaOrdinal, cat, ref grayBrush, recalculateStructure);
+
+			//add ordinals in the order we need.
+			int lowerBound = 0;
+			int upperBound = realBandCount;
+			// For this kind of band, only part of the rows is written. The range is bounded by the
+			// nearest related bands found by walking the chain below.
+			if (currentBand.DataStore)
+			{
+				Assignment Prev = currentBand.ebda12587a90f47519f7bc3e62d76b121;
+				while ((Prev.hb113de78837b4e2ea1f8b28e999ee2e2 == null || Prev.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == 0) && Prev.ebda12587a90f47519f7bc3e62d76b121 != null)
+				{	
+					// A band with Time24Hour set stops the walk, even when the loop condition
+					// would keep going.
+					if (Prev.Time24Hour) break;
+					Prev = Prev.ebda12587a90f47519f7bc3e62d76b121;
+				}
+
+				Assignment Next = currentBand.ebda12587a90f47519f7bc3e62d76b121;
+				while ((Next.hb113de78837b4e2ea1f8b28e999ee2e2 == null || Next.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == Next.hb113de78837b4e2ea1f8b28e999ee2e2.xe8da0d92fcd64d98a2bba24e445f4165 - 1) && Next.ebda12587a90f47519f7bc3e62d76b121 != null)
+				{
+					if (Next.Time24Hour) break;
+					Next = Next.ebda12587a90f47519f7bc3e62d76b121;
+				}
+
+				// Example: Prev at 7 and currentBand at 4 give a lower bound of 3. The result is
+				// clamped into 0..realBandCount so the loop index never leaves FOrdinal.
+				lowerBound = Math.Min(Prev.u29c508634fc049e9b11d95cf9fdcaa9a - currentBand.u29c508634fc049e9b11d95cf9fdcaa9a, realBandCount);
+				if (lowerBound < 0) lowerBound = 0;
+
+				// The upper bound is exclusive and is capped at realBandCount. If it ends up at or
+				// below lowerBound, no row is written.
+				upperBound = Next.y716c790daad34996b7a3d5aa2abb3435.Bottom;
+				if (upperBound> realBandCount) upperBound = realBandCount;
+				
+			}
+
+			// The base column offset is computed once for the band. SaveChunk then adds the
+			// per-column shift for each ordinal.
+			int initialDeltaRow = cat + currentBand.AddCustom(currentBand.b24f946968b9844cfb1afae0971343d93);
+			for (int i = lowerBound; i < upperBound; i++)
+			{
+				int itemCount = currentBand.FOrdinal[i].InsertionIndex;
+
+				bool finishedSuccessfully = false;
+				// The result is reset for every row, so values left over from the previous row
+				// never leak into this one.
+				genericResult.GetPackages();
+				genericResult.TestTemplate = null;
+				NLogXmlElement newCurRowIncreaseAfterRow = null;
+				int noMoreSegmentsOffset = NoMoreSegments(currentBand, deltaOrdinal, i);
+				// Int32.MaxValue marks a row to skip completely. Its cells and its comments are
+				// both skipped.
+				if (noMoreSegmentsOffset != Int32.MaxValue)
+				{
+					//for each ordinal
+					for (int k = 0; k < itemCount; k++)
+					{
+						genericResult.GetPackages();
+						if (this.ReplicaSet) genericResult.TestTemplate = new SsaVariable();
+
+						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].VIRTUAL[k];
+
+						// Example: with cat 2 and RoleIndexBits reporting 1 for this column, the
+						// value is written three columns to the right of its template column.
+						int chunkModifier = SaveChunk(currentBand, initialDeltaRow, oneOrdinal.AfterInsertion);
+
+						
+						try
+						{
+							// When recalculating structure, the cell only receives a format (row,
+							// then column, then default) instead of an evaluated value.
+							if (recalculateStructure)
+							{
+								this.GetStreamCount(currentBand, genericResult, oneOrdinal.Unreserved, 
+                                    currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier);
+							}
+							else
+							{
+								oneOrdinal.RunAndWait(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i - 1, 
+                                    oneOrdinal.AfterInsertion - 1, noMoreSegmentsOffset, chunkModifier, genericResult);
+							}
+
+                            // A negative BufferPtr means this cell left the sub-report position
+                            // untouched.
+                            if (genericResult.BufferPtr >= 0)
+							{
+								currentSubReport.StartupStub = genericResult.BufferPtr;
+								currentSubReport.RepoDeployment = genericResult.IsSubscribed;
+							}
+
+							newRowsCore.EqualsTests(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i, oneOrdinal.AfterInsertion);
+							this.MembersDefault(currentBand, noMoreSegmentsOffset, chunkModifier, genericResult, i, oneOrdinal);
+						}
+						catch (Exception ex)
+						{
+							this.ParseStatement(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, ex);
+						}
+
+						// Only the last non-null row format from this row's ordinals is applied
+						// once the ordinal loop ends.
+						if (genericResult.CurSize != null) newCurRowIncreaseAfterRow = genericResult.CurSize;
+
+						if (genericResult.TokenCookieKey != null)
+						{ 
+							int realCol = oneOrdinal.AfterInsertion + chunkModifier; 
+
+							if (genericResult.TokenCookieKey.Alternatives == null)
+							{
+								if (genericResult.TokenCookieKey.ReadSingle()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.ReadStringInfo(this.OldOffset));
+							}
+							else
+							{
+								if (genericResult.TokenCookieKey.ReadSingle()) this.OldOffset.SetColFormat(realCol, genericResult.TokenCookieKey.NodesInserted(this.OldOffset), genericResult.TokenCookieKey.Alternatives, true);
+							}
+						}
+
+						// Fast insertion expands one ordinal across Dragging consecutive columns,
+						// and the rest of this row's ordinals are then skipped. It is never used
+						// while recalculating structure.
+						if (genericResult.Dragging > 0 && !recalculateStructure)
+						{
+							//*** fast insertion process
+							int count = genericResult.Dragging;
+							GatesSample fastSizing;
+							this.MarkTask(binding, currentSubReport, out fastSizing);
+							// The fast pass records into the same row and column lists, so the
+							// final position pass also covers its cells.
+							fastSizing.CharsRest = newRowsCore;
+							fastSizing.MethodPtr = newColsCore;
+
+							for (int j = 0; j < count; j++)
+							{
+								try
+								{
+									fastSizing.GetPackages();
+									if (this.ReplicaSet) fastSizing.TestTemplate = new SsaVariable();
+									fastSizing.Referenced = j;
+									oneOrdinal.RunAndWait(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i - 1, 
+                                        oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
+
+									newRowsCore.EqualsTests(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i, oneOrdinal.AfterInsertion + j);
+
+                                    // Date values are written as numbers in the cell's format, so
+                                    // they display as dates rather than as text.
+                                    if (fastSizing.ServerTooBusy is DateTime)
+									{
+										FlexCel.Core.TFlxFormat f = this.OldOffset.GetFormat(fastSizing.DefaultMember);
+										fastSizing.DefaultMember = this.TDivIEx(Convert.ToDateTime(fastSizing.ServerTooBusy, CultureInfo.CurrentCulture), f);
+									}
+									this.MembersDefault(currentBand, noMoreSegmentsOffset, chunkModifier + j, fastSizing, i, oneOrdinal);
+								}
+								catch (Exception ex)
+								{
+									this.ParseStatement(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier + j, ex);
+								}
+
+							}
+							// Positions collected so far are updated right away, using this row's
+							// offsets, before the autofilter is checked.
+							this.FindInnerType(noMoreSegmentsOffset, chunkModifier, newColsCore, newRowsCore);
+							FlexCel.Core.TXlsCellRange AutoFilter = this.OldOffset.GetAutoFilterRange();
+							// The autofilter is widened only when more than one column was
+							// inserted and the filter's header row is this row and contains the
+							// starting column. Example: Left 2, Right 5, insertion at column 4
+							// with count 3 gives Right 6.
+							if (AutoFilter != null && count> 1 && AutoFilter.Top == currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i && AutoFilter.Left<=oneOrdinal.AfterInsertion && AutoFilter.Right >=oneOrdinal.AfterInsertion)
+							{
+								this.OldOffset.SetAutoFilter(AutoFilter.Top, Math.Min(AutoFilter.Left, oneOrdinal.AfterInsertion), Math.Max(AutoFilter.Right, oneOrdinal.AfterInsertion + count-1)); 
+							}
+							//skip all other ordinals.
+							finishedSuccessfully=true;
+						}
+
+						if (finishedSuccessfully) break;
+					}
+
+					if (newCurRowIncreaseAfterRow != null && newCurRowIncreaseAfterRow.ReadSingle())
+					{
+						// Checked arithmetic makes a row past int range throw instead of wrapping
+						// to a wrong row.
+						int realRow = checked(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + deltaOrdinal);
+						if (newCurRowIncreaseAfterRow.Alternatives == null) this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.ReadStringInfo(this.OldOffset));
+						else this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.NodesInserted(this.OldOffset), newCurRowIncreaseAfterRow.Alternatives, true);
+					}
+
+					// Comments are evaluated after the cell values, so a comment lands on the row
+					// the values were just written to.
+					for (int j = 1; j <= currentBand.FOrdinal[i].TimeZoneLabel.Length; j++)
+					{
+						GatesSample newPrefix = new GatesSample();
+						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].TimeZoneLabel[j - 1];
+						// An expression made of a single Empty part adds no comment.
+						if (oneOrdinal != null && (oneOrdinal.g28edd156e04c480d85fdff1492857f65 != 1 || oneOrdinal[0].ActionResolver != TVariableType.Empty))
+						{
+							int chunkModifier = SaveChunk(currentBand, initialDeltaRow, oneOrdinal.AfterInsertion);
+							if (recalculateStructure)
+							{
+								// When recalculating structure, comments are not evaluated, and
+								// the value stays null. It is then written as an empty string.
+								this.GetStreamCount(currentBand, newPrefix , -1, -1, -1);
+							}
+							else
+							{
+								oneOrdinal.RunAndWait(0, 0, noMoreSegmentsOffset, chunkModifier, newPrefix);
+							}
+							if (newPrefix.ServerTooBusy is TRichString)
+							{
+								OldOffset.SetComment(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion+ chunkModifier, newPrefix.ServerTooBusy as TRichString);
+							}
+							else
+							{
+								OldOffset.SetComment(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, Convert.ToString(newPrefix.ServerTooBusy, CultureInfo.CurrentCulture));							
+							}
+						}
+
+
+					}
+				}
+			}
+			
+			// Collected positions are shifted by the band-level offsets once every row is done.
+			this.FindInnerType(deltaOrdinal, initialDeltaRow, newColsCore, newRowsCore);
+
+			this.BadInput(currentBand, deltaOrdinal, initialDeltaRow, recalculateStructure);
+		}
+
+		private void GetStreamCount(Assignment b1, GatesSample genResult, int ordinalValue, int l9, int m2)
+		{
+			genResult.ServerTooBusy = null;
+
+			// With ClearDataOnly, the ordinal value itself is used as the format id, and row and
+			// column styles are ignored.
+			if (this.LookupSubject(b1) == TDeleteEmptyBands.ClearDataOnly)
+			{
+				genResult.DefaultMember = ordinalValue;
+				return;
+			}
+
+			// Zero or a negative position means no position was given, as in the comment call that
+			// passes -1. A row style takes precedence over a column style, and a negative style
+			// means none is set.
+			if (l9 > 0)
+			{
+				int rowStyle = OldOffset.GetRowFormat(l9);
+				if (rowStyle >= 0) 
+				{
+					genResult.DefaultMember = rowStyle;
+					return;
+				}
+			}
+
+			if (m2 > 0) 
+			{
+				int colStyle = OldOffset.GetColFormat(m2);
+				if (colStyle >=0)
+				{
+					genResult.DefaultMember = colStyle;
+					return;
+				}
+			}
+
+			genResult.DefaultMember = OldOffset.DefaultFormatId;
+		}
+
+		/// <summary>
+		/// Used for this binding to delete or not empty columns.
+		/// </summary>
+		private TDeleteEmptyBands LookupSubject(Assignment next)
+		{
+			if (next != null)
+			{
+				// These two band kinds use DeleteEmptyBandsFixed, and all others, including null,
+				// use DeleteEmptyBands.
+				if (next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LuisActions || next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LdsfldAddress) return this.DeleteEmptyBandsFixed;
+			}
+			return this.DeleteEmptyBands;
+		}
+		private static int SaveChunk(Assignment aband, int cat, int afterInsertion)
+		{
+			int returnValue = cat;
+			if (aband.RoleIndexBits != null) returnValue += aband.RoleIndexBits.HasDefinition(afterInsertion);
+
+			return returnValue;
+		}
+
+		private static int NoMoreSegments(Assignment band, int rowOff, int i)
+		{
+			if (band.DataStore && band.ebda12587a90f47519f7bc3e62d76b121.m68225950f9794a1db102b0b50993d762)
+			{
+				int firstUnusedSegment = band.ebda12587a90f47519f7bc3e62d76b121.MaxChunksCount;
+				// A zero count leaves the offset unchanged for every row.
+				if (firstUnusedSegment == 0) return rowOff;
+
+				if (i + rowOff == firstUnusedSegment) return int.MaxValue;  //Skips this row completly.
+				// Rows after the skipped one move up by one to close the gap.
+				if (i + rowOff > firstUnusedSegment) return rowOff - 1; //we remove the row we are on.
+			}
+			return rowOff;
+		}
+
+
+		private void MembersDefault( Assignment crstackProc, int offset, int offset2, GatesSample genResult, int i, TOneCellValue oneOrdinal)
+		{
+			int stubInput = oneOrdinal.AfterInsertion + offset2;
+
+			if (this.ReplicaSet)
+			{
+				// Checked arithmetic makes position overflow throw rather than write to a wrapped
+				// row.
+				checked
+				{
+					this.OldOffset.SetCellValue(crstackProc.y716c790daad34996b7a3d5aa2abb3435.Top + offset + i, stubInput, genResult.TestTemplate.TestNow(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
+				}
+			}
+			else
+			{
+				checked
+				{
+					TypeLayout(crstackProc.y716c790daad34996b7a3d5aa2abb3435.Top + offset + i, stubInput, genResult.ServerTooBusy, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
+				}
+			}
+		}
+
+		private void CompileStub(BindingMixins binding, QueueItem currentSubReport, out GatesSample prts, out ArraySeq_long newColsCore, out ArraySeq_long newRowsCore)
+		{
+
+			newColsCore = new ArraySeq_long();
+			newRowsCore = new ArraySeq_long();
+			
+			MarkTask(binding, currentSubReport, out prts);
+			prts.MethodPtr = newColsCore;
+			prts.CharsRest = newRowsCore;
+		}
+
+		private void MarkTask(BindingMixins binding, QueueItem currentSubReport, out GatesSample prts)
+		{
+			prts = new GatesSample();
+			prts.CacheOrder = binding;
+			prts.ButtonReset = OldOffset;
+			prts.FAddrTaken = currentSubReport.NewPos;
+		}
+	
+		private void FindInnerType(int rProc, int deltaOrdinal, ArraySeq_long newRowsCore, ArraySeq_long newCols)
+		{
+			foreach (ThunkSym32 addr in newRowsCore)
+			{
+				addr.AddScriptlet(OldOffset, rProc, deltaOrdinal);
+			}
+			foreach (ThunkSym32 addr in newCols)
+			{
+				addr.AddScriptlet(OldOffset, rProc, deltaOrdinal);
+			}
+		}
+
+		internal static bool GetNegotiator(CastTask t)
+		{
+			switch (t)
+			{
+				case CastTask.ToAs2Pattern:
+				case CastTask.NlogAssembly:
+				case CastTask.HexInteger:
+					return true;
+				default:
+					return false;
+			}
+		}
+
+		internal static bool HasNewEndpoint(CastTask t)
+		{
+			switch (t)
+			{
+				case CastTask.StateLock:
+				case CastTask.DaysOfMonth:
+				case CastTask.LuisActions:
+					return true;
+				default:
+					return false;
+			}
+		}
+
+		private static bool SaveToStream(Assignment currentBand)
+		{
+			if (!currentBand.DataStore) return false;
+			return currentBand.ce83e67e7e25849c4b8d6ba21b830ed92 <= currentBand.LastResponse;
+		}
+
+		internal static bool PrepareAsync(Assignment currentBand)
+		{
+			if (!GetNegotiator(currentBand.f3e5de1f726d84f6f883ef386dcb637e5))
+			{
+				return false;
+			}
+			return !SaveToStream(currentBand);
+		}
+
+
+		internal static bool FindButton(Assignment currentBand)
+		{
+			if (!HasNewEndpoint(currentBand.f3e5de1f726d84f6f883ef386dcb637e5)) return false;
+
+			return !SaveToStream(currentBand);
+		}
+
+		internal static void AsStringValue(List<FieldTable> newList, ChainUrlParams pList, BindingMixins param)
+		{
+			// The collection is walked in reverse before the sort, so the final order comes only
+			// from DoubleOBjN. Items of kind Ldtoken are left out.
+			for (int i = pList.xa8b71b8a09304fdca99e228656d9c96b - 1; i >= 0; i--)
+			{
+				if (pList[i].f3e5de1f726d84f6f883ef386dcb637e5 != CastTask.Ldtoken) newList.Add((FieldTable)pList[i]);
+			}
+			for (int i = param.j7ef82a0c484c423a8f902517aab6b8b4 - 1; i >= 0; i--)
+			{
+				newList.Add((FieldTable)param[i]);
+			}
+			newList.Sort(ChainUrlParams.DoubleOBjN);
+		}
+
+
+		private void OtherOperators(List<FieldTable> allVars, int deltaOrdinal, int cat, Assignment currentBand, QueueItem currentSubReport)
+		{
+			// Items are processed from last to first in sorted order.
+			for (int i = allVars.Count - 1; i >= 0; i--)
+			{
+				Assignment subReportBand = allVars[i] as Assignment;
+				if (subReportBand != null) this.ShowNoMeetings(subReportBand, deltaOrdinal, cat, currentSubReport);
+				else
+				{
+					FloorFunction img = allVars[i] as FloorFunction;
+					if (img != null)
+					{
+						// The image range is built from the band's bottom-right corner after the
+						// row and column offsets are applied.
+						IconBarManager list = new IconBarManager(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.y716c790daad34996b7a3d5aa2abb3435.Right + cat), 
+                            currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.y716c790daad34996b7a3d5aa2abb3435.Bottom + deltaOrdinal), 
+                            currentBand.y716c790daad34996b7a3d5aa2abb3435.Bottom + deltaOrdinal, currentBand.y716c790daad34996b7a3d5aa2abb3435.Right + cat);
+						img.MakeNullable(OldOffset, list, currentBand);
+					}
+				}
+			}
+		}
+
+		internal void CreateCore(Assignment currentBand, int deltaOrdinal, int cat, BindingMixins param, QueueItem currentSubReport)
+		{
+			ChainUrlParams pList = currentBand.j23b40bc836ae4a02aa033e5fad52e150;
+			List<FieldTable> allVars = new List<FieldTable>(pList.xa8b71b8a09304fdca99e228656d9c96b + param.j7ef82a0c484c423a8f902517aab6b8b4);
+
+			AsStringValue(allVars, pList, param);
+			OtherOperators(allVars, deltaOrdinal, cat, currentBand, currentSubReport);
+		}
+
+		private string MakeSafeValue(string p, Assignment currentBand)
+		{
+			using (TOneCellValue arg = ReadAllForward(p, -1, currentBand))
+			{
+				// A value made of a single Empty part is returned unchanged, as is a null parse
+				// result.
+				if (arg != null && (arg.g28edd156e04c480d85fdff1492857f65 != 1 || arg[0].ActionResolver != TVariableType.Empty))
+				{
+					GatesSample genResult0 = new GatesSample();
+
+					arg.RunAndWait(0, 0, 0, 0, genResult0);
+					return Convert.ToString(genResult0.ServerTooBusy, CultureInfo.CurrentCulture);
+				}
+			}
+			return p;
+		}
+		private void SetTimeRange(Assignment crstackProc)
+		{
+			// All six header and footer texts are evaluated and then written back together in a
+			// single call.
+			FlexCel.Core.THeaderAndFooter hf =  this.OldOffset.GetPageHeaderAndFooter();
+			hf.DefaultHeader = MakeSafeValue(hf.DefaultHeader, crstackProc);
+			hf.DefaultFooter = MakeSafeValue(hf.DefaultFooter, crstackProc);
+			hf.EvenHeader = MakeSafeValue(hf.EvenHeader, crstackProc);
+			hf.EvenFooter = MakeSafeValue(hf.EvenFooter, crstackProc);
+			hf.FirstHeader = MakeSafeValue(hf.FirstHeader, crstackProc);
+			hf.FirstFooter = MakeSafeValue(hf.FirstFooter, crstackProc);
+			this.OldOffset.SetPageHeaderAndFooter(hf);
+		}
+
+		internal void CreateChange()
+		{
+			if (Label6 != null) 
+			{ 
+				Label6.Dispose(); 
+				Label6 = null; 
+			}
+		}
+
+		private void RunAnimateHide()
+		{
+			if (KeyServiceName != null)
+			{
+				foreach (Assignment band in KeyServiceName)
+				{
+					band.SetUpdated();
+				}
+			}
+			// The set is cleared even when it was already null. Every band is marked before the
+			// set is dropped.
+			KeyServiceName = null;
+		}
+
+        protected override void Dispose(bool disposing)
+        {
+            try
+            {
+				// Managed helpers are released only on explicit dispose, not from a finalizer.
+				if (disposing)
+				{
+					if (LessEqual!=null) { LessEqual.Dispose(); LessEqual = null; }
+					if (Label6!=null) { Label6.Dispose(); Label6 = null; }
+				}
+            }
+            finally
+            {
+                // The base dispose runs even if releasing a helper throws.
+                base.Dispose(disposing);
+            }
+        }
+    }
+
+
+	internal class ACCESS_MASK : HashSet<Assignment>
+	{
+		internal static ACCESS_MASK ListProcesses(FlexCelReport initialBand)
+		{
+			// Returns null when the report is null.
+			return initialBand?.KeyServiceName;
+		}
+	}
+}

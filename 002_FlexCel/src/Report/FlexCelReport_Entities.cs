@@ -1,0 +1,474 @@
+using System;
+using System.ComponentModel;
+using System.Collections.Generic;
+using FlexCel.Core;
+using FlexCel.Pdf;
+using System.Globalization;
+using System.Linq.Expressions;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.Report
+{
+	public partial class FlexCelReport: Component
+	{
+		/// <summary>
+		/// Each tag is evaluated against an area whose size grows by the band's offsets. The band
+		/// offsets are set only while the tags run and are cleared afterwards.
+		/// </summary>
+		private void TwoTags(Assignment band, BindingMixins bandTags)
+		{
+			bandTags.Upload();
+			band.StateLocked = new LoadExample(band.CellRange.Left);
+			band.PreJitGrant = new LoadExample(band.CellRange.Top);
+			// Tags run from last to first.
+			for (int j = bandTags.Count - 1; j >= 0; j--)
+			{
+				IconBarManager area = new IconBarManager(0, 0, band.Insert + band.StateLocked.ToChar(band.CellRange.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.CellRange.Bottom), band.CellRange.Bottom, band.CellRange.Right);
+				FloorFunction tag = bandTags[j];
+				if (tag != null)
+				{
+					tag.MakeNullable(OldOffset, area, band);
+				}
+			}
+			band.StateLocked = null;
+			band.PreJitGrant = null;
+		}
+
+		private static bool OutlineType(string rangeName, string tag1, string tag2, ref string dataSetName, out bool deleteLastRow, out int specialBehaviour)
+		{
+			specialBehaviour = 0;
+			deleteLastRow = false;
+
+			string name = rangeName;
+			// The alias marker is searched only right after tag2, so a marker elsewhere in the
+			// name is not taken for an alias. The kept name still ends with tag2.
+			int aliasPos = rangeName.LastIndexOf(tag2 + ReportTag.StrDataSetAlias, StringComparison.OrdinalIgnoreCase);
+			if (aliasPos > 0)
+			{
+				name = rangeName.Substring(0, aliasPos + tag2.Length);
+			}
+			else
+			{
+				aliasPos = rangeName.LastIndexOf(ReportTag.StrDataSetAlias2, StringComparison.OrdinalIgnoreCase);
+				if (aliasPos > 0)
+				{
+					name = rangeName.Substring(0, aliasPos);
+				}
+			}
+
+			// The name must start with tag1 and contain tag2 after some text. For example, with
+			// tag1 "__" and tag2 "__", "__Orders__" gives dataSetName "Orders".
+			int tagPos = name.LastIndexOf(tag2, StringComparison.Ordinal);
+
+			if (name.Length > tag1.Length + tag2.Length &&
+				string.Equals(name.Substring(0, tag1.Length), tag1, StringComparison.Ordinal) && tagPos > 0)
+			{
+				dataSetName = name.Substring(tag1.Length, tagPos - tag1.Length);
+
+				if (tagPos + tag2.Length == name.Length)
+				{
+					return true;
+				}
+
+				string suffix = name.Substring(tagPos + tag2.Length);
+				if (string.Equals(suffix, ReportTag.StrDeleteLastRow, StringComparison.OrdinalIgnoreCase))
+				{
+					deleteLastRow = true;
+					return true;
+				}
+
+				// A number may follow the no-insert suffix. Without a valid number the result
+				// stays -1, which callers read as "don't insert". With a number, it is truncated
+				// toward zero and used as the value.
+				if (suffix.StartsWith(ReportTag.StrDontInsertRanges, StringComparison.OrdinalIgnoreCase))
+				{
+					specialBehaviour = -1;
+					if (suffix.Length > ReportTag.StrDontInsertRanges.Length)
+					{
+						double value = 1.0;
+						string numberStr = suffix.Substring(ReportTag.StrDontInsertRanges.Length);
+						if (!string.IsNullOrEmpty(numberStr) && BaseType.OnReconnecting(numberStr, CultureInfo.InvariantCulture, out value))
+						{
+							specialBehaviour = (int)value;
+						}
+					}
+					return true;
+				}
+				// An unknown suffix after tag2 means the name is not a band.
+				return false;
+
+			}
+
+			return false;
+		}
+		private static bool GetAliases(string masterAlias, ref string defaultAlias, ref CastTask flowStep, out int specialBehaviour, out bool addUnderscore, out bool makeNullable)
+		{
+			specialBehaviour = 0;
+			makeNullable = false;
+
+			// Any sheet prefix before "!" is dropped. The "!" itself stays, so an exact match at
+			// the name's start fails for those names.
+			if (masterAlias.IndexOf("!", StringComparison.Ordinal) >= 0) masterAlias = masterAlias.Remove(0, masterAlias.IndexOf("!", StringComparison.Ordinal));
+
+			// Full tags are tried before range tags. Only full-row and full-column bands get
+			// makeNullable.
+			if (OutlineType(masterAlias, ReportTag.ColFull1, ReportTag.ColFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
+			{
+				if (specialBehaviour < 0)
+					flowStep = CastTask.LuisActions;
+				else
+					flowStep = CastTask.StateLock;
+				makeNullable = true;
+				return true;
+			};
+
+			if (OutlineType(masterAlias, ReportTag.RowFull1, ReportTag.RowFull2, ref defaultAlias, out addUnderscore, out specialBehaviour))
+			{
+				if (specialBehaviour < 0)
+					flowStep = CastTask.HexInteger;
+				else
+					flowStep = CastTask.ToAs2Pattern;
+				makeNullable = true;
+				return true;
+			};
+
+			if (OutlineType(masterAlias, ReportTag.ColRange1, ReportTag.ColRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
+			{
+				if (specialBehaviour < 0)
+					flowStep = CastTask.LuisActions;
+				else
+					flowStep = CastTask.DaysOfMonth;
+        return true;
+			};
+
+			if (OutlineType(masterAlias, ReportTag.RowRange1, ReportTag.RowRange2, ref defaultAlias, out addUnderscore, out specialBehaviour))
+			{
+				if (specialBehaviour < 0)
+					flowStep = CastTask.HexInteger;
+				else
+					flowStep = CastTask.NlogAssembly;
+				return true;
+			}
+
+			addUnderscore = false;
+			return false;
+		}
+
+		private static bool FromJson(string masterAlias, string tag, out int sides)
+		{
+			sides = 0;
+
+			if (masterAlias.IndexOf("!", StringComparison.Ordinal) >= 0) masterAlias = masterAlias.Remove(0, masterAlias.IndexOf('!'));
+
+			if (!masterAlias.StartsWith(tag, StringComparison.OrdinalIgnoreCase)) return false;
+
+			int start = tag.Length;
+			// The keep-together tag is followed by 1 to 8 digits and then the end marker. Eight
+			// digits fit in an int, so the checked arithmetic cannot overflow here. For example,
+			// tag + "3" + end gives 3.
+			int endPos = masterAlias.IndexOf(ReportTag.StrEndKeepTogether, start, StringComparison.Ordinal);
+			if (endPos <= start) return false;
+
+			string digits = masterAlias.Substring(start, endPos - start);
+			if (digits.Length < 1 || digits.Length > 8) return false;
+			foreach (char ch in digits)
+			{
+				if (!char.IsDigit(ch)) return false;
+				sides = checked(sides * 10 + ch - '0');
+			}
+			return true;
+		}
+
+		private void MakeDelete(Assignment rootBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
+		{
+			int namedRangeCount = OldOffset.NamedRangeCount;
+
+			for (int i = 1; i <= namedRangeCount; i++)
+			{
+				TXlsNamedRange r = OldOffset.GetNamedRange(i);
+				string y;
+				CreateNullable(rootBand, keepRowsTogether, keepColsTogether, r, r.Name, r.SheetIndex, false, out y);
+			}
+
+			if (UseExcelTablesAsBands)
+			{
+				int tableCount = OldOffset.TableCountInSheet;
+				for (int i = 1; i <= tableCount; i++)
+				{
+					// Table ranges include the header and totals rows; the band keeps only the
+					// data rows. The extra Bottom decrement keeps the last data row out of the
+					// band, and that row is deleted on output, since table bands are built with
+					// the delete-last-row flag set.
+					TTableDefinition td = OldOffset.GetTable(i);
+					TXlsCellRange r = td.Range;
+					r.Bottom -= 1;
+					if (td.HasHeaderRow) r.Top += 1;
+					if (td.HasTotalsRow) r.Bottom -= 1;
+					
+					string newBandName;
+					if (CreateNullable(rootBand, keepRowsTogether, keepColsTogether, r, td.Name, OldOffset.ActiveSheet, true, out newBandName))
+					{
+						// After the header, totals and last row are removed, a table with one data
+						// row leaves Bottom below Top. Such tables are rejected only when their
+						// name parses as a band.
+						if (r.Bottom < r.Top) FlxMessages.ThrowException(FlxErr.ErrReportTableNeedsTwoRows, td.Name);
+						if (!string.IsNullOrEmpty(newBandName) && RenameExcelTablesUsedAsBands)
+						{
+							OldOffset.RenameTable(td.Name, newBandName);
+						}
+					}
+				}
+			}
+
+			rootBand.DetailBands.LineUp2();
+			int count = rootBand.DetailBands.Count;
+			List<Assignment> injectedBands = new List<Assignment>();
+			// Bands are walked from the end against every earlier band. When a band is reparented,
+			// RedirectToUrl sets j to -1 so the inner loop stops, because index i no longer holds
+			// the same band.
+			for (int i = count - 1; i > 0; i--)
+			{
+				Assignment band = rootBand.DetailBands[i];
+
+				for (int j = i - 1; j >= 0; j--)
+				{
+					Assignment otherBand = rootBand.DetailBands[j];
+					switch (CSharp779.OnShutdown(band.CellRange, otherBand.CellRange))
+					{
+						case RouterDialog.OverlayPrivate:
+							break;
+						
+						case RouterDialog.Diagnostic:
+							RedirectToUrl(rootBand, i, band, out j, otherBand);
+							break;
+						
+						case RouterDialog.NoStream:
+							// Equal inner ranges are still allowed when the outer ranges are
+							// apart. The later band then nests under the earlier one.
+							if (CSharp779.OnShutdown(band.OuterRange, otherBand.OuterRange) == RouterDialog.OverlayPrivate)
+							{
+								RedirectToUrl(rootBand, i, band, out j, otherBand);
+								break;
+							}
+							if (band.BandType == otherBand.BandType)
+								FlxMessages.ThrowException(FlxErr.ErrEqualRanges, otherBand.BandName, band.BandName, FromDirectory(otherBand, band), FromDirectory(band, otherBand));
+
+							FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.BandName, band.BandName);
+							break;
+						
+						default:
+							// Bands that cross are accepted only when one is fully covered along
+							// one axis and covers the other along the second axis. The covered
+							// band is recorded for the injection pass below.
+							if (PrintMagnitude(band, otherBand))
+							{
+								injectedBands.Add(otherBand);
+								band.DataStore = true;
+								RedirectToUrl(rootBand, i, band, out j, otherBand);
+							}
+							else 
+								FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.BandName, band.BandName);
+							break;
+					}
+				}
+			}
+
+			// Every band on the master chain above an injected band is marked with it, from the
+			// band itself up to the root.
+			for (int i = 0; i < injectedBands.Count; i++)
+			{
+				for (Assignment band = injectedBands[i]; band != null; band = band.MasterBand)
+					band.RoleIndexBits = injectedBands[i];
+			}
+
+			// Data sources are linked only after nesting is final, because the lookup depends on
+			// MasterBand.
+			FindNodeByPath(rootBand);
+		}
+
+		private bool CreateNullable(Assignment parentBand, System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether, TXlsCellRange range, string rangeName, int sheetIndex, bool isTable, out string bandName)
+		{
+			bandName = string.Empty;
+			bool makeNullable;
+			int specialBehaviour;
+			CastTask bandType = CastTask.UNSUPPORTED;
+
+			// Ranges on other sheets are ignored, even when their names are band names.
+			if (sheetIndex != OldOffset.ActiveSheet) return false;
+			bool deleteLastRow;
+			int keepCount;
+			if (GetAliases(rangeName, ref bandName, ref bandType, out specialBehaviour, out deleteLastRow, out makeNullable))
+			{
+				Assignment band = new Assignment(KeyServiceName, null, parentBand, range, rangeName, bandType, deleteLastRow || isTable, bandName, makeNullable);
+
+				// Negative values mean "don't insert ranges", so the stored count is clamped to 0.
+				if (specialBehaviour < 0)
+					band.YOrigin = 0;
+				else
+					band.YOrigin = specialBehaviour;
+
+				parentBand.DetailBands.CheckIdle(band);
+		        
+				return true;
+			}
+
+			// Tables are never read as keep-together ranges.
+			if (isTable) return false;
+
+			if (FromJson(rangeName, ReportTag.KeepRowsTogether, out keepCount))
+			{
+				keepRowsTogether.Add(new BaseEntity(range.Top, range.Bottom, keepCount));
+			}
+			else if (FromJson(rangeName, ReportTag.KeepColsTogether, out keepCount))
+			{
+				keepColsTogether.Add(new BaseEntity(range.Left, range.Right, keepCount));
+
+			}
+
+			return false;
+		}
+
+		private static bool PrintMagnitude(Assignment band, Assignment otherBand)
+		{
+			return TryConnect(otherBand, band);
+		}
+
+		private static bool TryConnect (Assignment new1, Assignment new2)
+		{
+			if (!GetNegotiator(new1.BandType)) return false;
+
+			if (!HasNewEndpoint(new2.BandType)) return false;
+
+			// For new1 to contain new2, new1 must span new2 along the first axis, and new2 must
+			// span new1 along the second axis.
+			if (new1.FirstStart > new2.FirstStart) return false;
+			if (new1.FirstEnd < new2.FirstEnd) return false;
+			if (new2.SecondStart > new1.SecondStart) return false;
+			if (new2.SecondEnd < new1.SecondEnd) return false;
+
+
+			return true;
+		}
+
+		private static string FromDirectory(Assignment band, Assignment otherBand)
+		{
+			if (HasNewEndpoint(band.BandType))
+			{
+
+				// For the error message, the suggested range is the band extended by one row. If
+				// the band already reaches the last row, the range is shrunk by one row instead
+				// and given the other band's name.
+				if (band.OuterRange.Bottom < FlxConsts.Max_Rows + 1)
+				{
+					return band.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom + 1, band.OuterRange.Right, true, true).CellRef;
+				}
+				else
+				{
+					return otherBand.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom - 1, band.OuterRange.Right, true, true).CellRef;
+				}
+			}
+			else
+			{
+				if (band.OuterRange.Right < FlxConsts.Max_Columns + 1)
+				{
+					return band.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom, band.OuterRange.Right + 1, true, true).CellRef;
+				}
+				else
+				{
+					return otherBand.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom, band.OuterRange.Right - 1, true, true).CellRef;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Moves the band from parentBand's detail list at index into masterBand's list, and sets
+		/// both its master and its data master.
+		/// </summary>
+		private static void RedirectToUrl(Assignment parentBand, int index, Assignment band, out int exitIndex, Assignment masterBand)
+		{
+			band.MasterBand = masterBand;
+			band.DataMasterBand = band.MasterBand;
+			masterBand.DetailBands.CheckIdle(band);
+			parentBand.DetailBands.ArrayUInt(index);
+			exitIndex = -1;
+		}
+
+		private void FindNodeByPath(Assignment band)
+		{
+			BlobEntity table = null;
+			int cnt = 0;
+			ErrorPipeline splitLink = null;
+			if (band.DataSourceName.Length > 0)
+			{
+				Assignment master = band.MasterBand;
+				bool found;
+				table = OnLoggingIn(band.DataSourceName, false, band.BandName, out found);
+				if (!found)
+				{
+					table = MarkReachable(band);
+				}
+
+				if (table == null)
+				{
+					// If the data source cannot be resolved, the band falls back to a type that
+					// has no data source.
+					band.BandType = CastTask.Ldtoken;
+				}
+				else
+					band.DataSource = table.IListRemove(master, Event1, Stdout);
+			}
+
+			// A split needs exactly one detail band whose data source matches the split's target
+			// name. Zero matches or several matches throw.
+			if (table != null) splitLink = band.DataSource.SplitLink;
+
+			for (int i = 0; i < band.DetailBands.Count; i++)
+			{
+				FindNodeByPath(band.DetailBands[i]);
+				if (splitLink != null && string.Equals(splitLink.Probing, band.DetailBands[i].DataSourceName, StringComparison.OrdinalIgnoreCase))
+				{
+					ServiceElement detailSource = band.DetailBands[i].DataSource;
+					splitLink.CompilerErrors = detailSource;
+					cnt++;
+				}
+			}
+
+			if (splitLink != null && cnt != 1)
+			{
+				FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOneAndOnlyOneDetail, table.DataName, splitLink.Probing);
+			}
+		}
+
+		private BlobEntity MarkReachable(Assignment band)
+		{
+			if (band.MasterBand != null)
+			{
+				// If the data set is not registered, a table is looked up through the master band
+				// and registered before the retry.
+				VirtualDataTable table = BlobEntity.WriteLeb128(band.MasterBand, band.DataSourceName, null);
+				if (table != null)
+				{
+					Label6.TestHint(table.TableName, new BlobEntity(table.TableName, table, string.Empty, string.Empty, string.Empty, true, true, this));
+				}
+			}
+
+			return Destroy(band.DataSourceName, false, band.BandName);
+		}
+
+		internal Assignment GetStatusAfter(Assignment master, string dataSetName, string expression)
+		{
+			BlobEntity entity = SetReplayData(dataSetName);
+			if (entity == null)
+			{
+				VirtualDataTable table = BlobEntity.WriteLeb128(master, dataSetName, null);
+				if (table == null) FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expression);
+				entity = new BlobEntity(dataSetName, table, null, null, null, true, true, this);
+				Label6.TestHint(dataSetName, entity);
+			}
+			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
+			Assignment result = new Assignment(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
+			if (master != null) master.DetailBands.CheckIdle(result);
+			return result;
+		}
+	}
+}

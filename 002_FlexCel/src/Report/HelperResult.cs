@@ -1,0 +1,29 @@
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+    /// <summary>
+    /// Report tag that inserts a vertical page break to the right of the column holding the tag.
+    /// </summary>
+    internal class HelperResult: ParentType
+    {
+        internal HelperResult(string headerText, TOneCellValue footerText):
+            base(headerText, TValueType.VPageBreak, -1)
+        {
+        }
+
+        protected override void MyHandler(int row, int col, int rowOffset, int colOffset, GatesSample values)
+        {
+            if (values.ButtonReset != null)
+                checked
+                {
+                    // The break goes after the tag's column, moved by the offset, so it falls to
+                    // the right of the column.
+                    values.ButtonReset.InsertVPageBreak(col + 1 + colOffset, true);
+                }
+                
+            base.MyHandler(row, col, rowOffset, colOffset, values);
+        }
+
+    }
+}

@@ -1,0 +1,216 @@
+using System;
+using System.Globalization;
+using FlexCel.Core;
+
+#if (FRAMEWORK30 || COMPACTFRAMEWORK) && !(WPF)
+using System.Linq;
+using FlexCel.XlsAdapter;
+#endif
+
+#if (WPF)
+using System.Windows;
+using System.Windows.Controls;
+#endif
+
+namespace FlexCel.Report
+{
+    internal abstract class IntParser : ParentType
+    {
+        protected int MaxDaysInMonth;
+        [Borrower]
+        protected Assignment InitMap;
+        protected Shoppers AssemblyScope;
+        protected Shoppers H0123Terms;
+        protected string ClassKeyword;
+
+        protected IntParser(string line, TOneCellValue res, Assignment dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TValueType valueType)
+            : base(line, valueType, -1)
+        {
+            MaxDaysInMonth = fieldIndex;
+            InitMap = dataSource;
+            AssemblyScope = valueExpression;
+            H0123Terms = filterExpression;
+            ClassKeyword = filterText;
+        }
+
+        [return: Alias("TCellValue")]
+        protected object GetTypeCode(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        {
+            if (AssemblyScope != null)
+            {
+                return AssemblyScope.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
+            }
+            int column = DeserializeXml(arg);
+            return data.HeaderCulture(column);
+        }
+
+        protected int DeserializeXml(GatesSample arg)
+        {
+            if (MaxDaysInMonth >= 0) return MaxDaysInMonth + arg.Referenced;
+            return MaxDaysInMonth;
+        }
+
+        protected bool WriteConsole(ServiceElement data, int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        {
+            if (H0123Terms == null) return false;
+
+            bool accepted;
+            if (IsTypeFunction.UpdateSeats(H0123Terms.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced), out accepted))
+            {
+                return !accepted;
+            }
+
+            FlxMessages.ThrowException(FlxErr.ErrAggFilterMustReturnABooleanValue, ClassKeyword);
+            return false;
+        }
+    }
+
+    internal class MvxCommand : IntParser
+    {
+        private readonly TAggregateType TypeofGenList;
+        private object TrialsCount;
+        private bool Rotate90CCW;
+        private readonly bool TotalMemory;
+
+        private MvxCommand(string line, TOneCellValue res, Assignment dataSource, int fieldIndex, Shoppers valueExpression, Shoppers filterExpression, string filterText, TAggregateType aggregateType, TValueType valueType, bool dates1904)
+            : base(line, res, dataSource, fieldIndex, valueExpression, filterExpression, filterText, valueType)
+        {
+            TypeofGenList = aggregateType;
+            TotalMemory = dates1904;
+        }
+
+        internal static ParentType WithCookies(ExcelFile xls, SharedSteps expressions, int sheetNum, TOneCellValue res, TRichString style1, TRichString style2, Assignment referencedVarsInfo, FlexCelReport report)
+        {
+            TRichString[] values = new TRichString[4];
+            VNodeInfo.GetActiveFrame(style1, style2, values, true);
+            TAggregateType aggregateType = ActivateItem(ReactiveList.AuthCodePrompt(values[0]));
+
+            string dataSetName, fieldName;
+            TRichString extraText;
+            CollectionInfo.RouteExecuting(values[1], out dataSetName, out fieldName, out extraText, values[2] != null);
+
+            Assignment ds = report.GetStatusAfter(referencedVarsInfo, dataSetName, (string)style1);
+
+            Shoppers valueScope = null;
+            if (values[2] != null && values[2].ToString().Trim().Length > 0)
+            {
+                valueScope = new Shoppers(values[2].ToString(), xls, ds, report, expressions);
+            }
+
+            Shoppers filterScope = null;
+            if (values[3] != null && values[3].ToString().Trim().Length > 0)
+            {
+                filterScope = new Shoppers(values[3].ToString(), xls, ds, report, expressions);
+            }
+
+            int fieldIndex = -1;
+            if (valueScope == null) fieldIndex = ds.ServerScope11.ParseResult(fieldName);
+
+            return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, ReactiveList.AuthCodePrompt(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
+        }
+
+        private static TAggregateType ActivateItem(string aggregateName)
+        {
+            if (string.Equals(aggregateName, ReportTag.StrAggSum, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Sum;
+            if (string.Equals(aggregateName, ReportTag.StrAggAvg, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Average;
+            if (string.Equals(aggregateName, ReportTag.StrAggMax, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Max;
+            if (string.Equals(aggregateName, ReportTag.StrAggMin, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Min;
+            if (string.Equals(aggregateName, ReportTag.StrAggCount, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Count;
+
+            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, ReactiveList.AuthCodePrompt(aggregateName));
+            return TAggregateType.Sum;
+        }
+
+        #region IParsedExpression Members
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        {
+            arg.LocalEnvVar = ActionResolver;
+            if (ColumnDouble()) { arg.ServerTooBusy = TrialsCount; return; }
+
+            ServiceElement a = InitMap.ServerScope11;
+
+            if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
+            {
+                arg.ServerTooBusy = result;
+                UpdateCache(arg.ServerTooBusy); //this shouldn't be different for any evaluation
+                return;
+            }
+
+            double res = 0;
+
+            a.SimpleComment();
+            a.DeleteTrigger();
+            int count = 0;
+            bool first = true;
+
+            while (!a.TestDefaults())
+            {
+                try
+                {
+                    if (WriteConsole(a, iRow, iCol, sheetIndex1, sheetIndex2, arg)) continue;
+                    count++;
+
+                    double value = 0;
+                    if (TypeofGenList != TAggregateType.Count)
+                    {
+                        object args = GetTypeCode(a, iRow, iCol, sheetIndex1, sheetIndex2, arg);
+                        if (BaseType.QueryWithJoin(args)) continue;
+                        if (!IsTypeFunction.Whitespace(args, out value, TotalMemory))
+                        {
+                            arg.ServerTooBusy = TFlxFormulaErrorValue.ErrNum;
+                            return;
+                        }
+                    }
+
+                    switch (TypeofGenList)
+                    {
+                        case TAggregateType.Count:
+                            res++;
+                            break;
+
+                        case TAggregateType.Sum:
+                        case TAggregateType.Average:
+                            res += value;
+                            break;
+
+                        case TAggregateType.Min:
+                            if (first) { res = value; first = false; }
+                            if (value < res) res = value;
+                            break;
+
+                        case TAggregateType.Max:
+                            if (first) { res = value; first = false; }
+                            if (value > res) res = value;
+                            break;
+                    }
+                }
+                finally
+                {
+                    a.ResetTitle();
+                }
+            }
+
+            if (TypeofGenList == TAggregateType.Average)
+            {
+                if (count <= 0) { arg.ServerTooBusy = TFlxFormulaErrorValue.ErrDiv0; UpdateCache(arg.ServerTooBusy);  return; }
+                res /= count;
+            }
+
+            arg.ServerTooBusy = res;
+            UpdateCache(arg.ServerTooBusy); //this doesn't depend on current row/col/sheet/or parms.
+        }
+
+        #endregion
+
+        private bool ColumnDouble()
+        {
+            return false;
+        }
+
+        private void UpdateCache(object value)
+        {
+            TrialsCount = value;
+            Rotate90CCW = true;
+        }
+    }
+}

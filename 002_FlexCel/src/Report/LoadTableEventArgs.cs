@@ -1,0 +1,7 @@
+namespace FlexCel.Report;
+#region Event Handlers
+/// <summary>
+/// Signature for a load table event.
+/// </summary>
+public delegate void LoadTableEventHandler(object? sender, LoadTableEventArgs e);
+#endregion

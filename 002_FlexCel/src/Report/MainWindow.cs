@@ -1,0 +1,13 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Implicit values 0 through 3.
+	/// </summary>
+	internal enum MainWindow
+	{
+		VirtualMethod,
+		ReadyHandler,
+		Mirror,
+		SyncUp,
+	}
+}

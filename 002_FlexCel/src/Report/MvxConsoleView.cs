@@ -1,0 +1,20 @@
+#if (MONOTOUCH)
+using Font = MonoTouch.UIKit.UIFont;
+using PointF = MonoTouch.CoreGraphics.PointF;
+using RectangleF = MonoTouch.CoreGraphics.RectangleF;
+using Color = MonoTouch.UIKit.UIColor;
+#else
+using Font = System.Drawing.Font;
+#endif
+
+namespace FlexCel.Report
+{
+    enum MvxConsoleView
+    {
+        NiCompiler = 0,
+        Warmth = 1,
+        CheckedContext = 2,
+        FdReservedMask = 3
+    }
+
+}

@@ -1,0 +1,12 @@
+namespace FlexCel.Report
+{
+    /// <summary>
+    /// Implicit values 0 to 2 in declaration order.
+    /// </summary>
+    internal enum MvxReference
+    {
+        CheckIdRequest,
+        ArgNamesCache,
+        AnyOperand
+    }
+}

@@ -1,0 +1,9 @@
+namespace FlexCel.Report
+{
+	internal enum OpenIdButton
+	{
+		DateOnlyString,
+        FolderOpen,
+        NotEqualValues
+    }
+}

@@ -1,0 +1,9 @@
+namespace FlexCel.Report
+{
+	internal enum ParentDto
+	{
+		SentTotal,
+	Produced,
+		HitCount
+	}
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+
+
+namespace FlexCel.Report
+{
+    internal class PollInterval: ParentType
+    {
+        #region Creators
+        internal TOneCellValue[] ImportName;
+        internal PollInterval(string line, TOneCellValue res, TOneCellValue[] values) : base(line, TValueType.Array, -1)
+        {
+            ImportName = values;
+        }
+
+        /// <summary>
+        /// Each parameter is parsed into its own cell value. The marker width is shared by
+        /// reference, so each parse sees the width left by the one before.
+        /// </summary>
+        internal static PollInterval TestSum(ExcelFile xls, SharedSteps expressions, Assignment referencedVarsInfo, FlexCelReport report,
+            TOneCellValue res, TRichString optDataScope, TRichString style)
+        {
+            List<TRichString> pars = new List<TRichString>();
+            int markerWidth = -1;
+            VNodeInfo.RuleTypeFor(optDataScope, style, pars);
+
+            
+            TOneCellValue[] getArr = new TOneCellValue[pars.Count];
+            for (int i = 0; i < getArr.Length; i++)
+            {
+                getArr[i] = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, pars[i], ref markerWidth), xls, expressions, markerWidth, referencedVarsInfo, report);
+            }
+            return new PollInterval(optDataScope.ToString(), res, getArr);
+        }
+
+        #endregion
+
+        #region IParsedExpression Members
+
+        protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
+        {
+            // Every element is evaluated separately and the results are returned in parameter
+            // order as an object array.
+            object[] eargs = new object[ImportName.Length];
+            GatesSample templ = new GatesSample();
+            for (int i = 0; i < eargs.Length; i++)
+            {
+                // The single scratch argument is reset before each element, so one element's
+                // result or state cannot leak into the next. Only the template is copied from the
+                // caller.
+                templ.GetPackages();
+                templ.TestTemplate = arg.TestTemplate;
+                ImportName[i].RunAndWait(iRow, iCol, sheetIndex1, sheetIndex2, templ);
+                eargs[i] = templ.ServerTooBusy;
+            }
+
+            arg.ServerTooBusy = eargs;
+            arg.LocalEnvVar = ActionResolver;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+#if (MONOTOUCH || ANDROID)
+using Color = System.Drawing.Color;
+#elif (MACOS)
+using Color = System.Drawing.Color;
+#else
+using Color = System.Drawing.Color;
+#endif
+
+namespace FlexCel.Report
+{
+	internal class LoadExample
+	{
+		private readonly SortedList<int, int> Adapters = new SortedList<int, int>();
+		public LoadExample(int start)
+		{
+			this.Adapters.Add(start, 0);
+		}
+
+		public void EchoValue(int start, int end, int losses)
+		{
+			if (losses == 0) return;
+
+			if (!this.Adapters.ContainsKey(end + 1))
+			{
+				this.Adapters.Add(end + 1, 0);
+				int value2Index = Adapters.IndexOfKey(end + 1);
+				if (value2Index > 0) Adapters[end + 1] = Adapters.Values[value2Index - 1];
+			}
+
+            int last;
+            if (!this.Adapters.TryGetValue(start, out last))
+            {
+                Adapters[start] = 0;
+                int currentIndex = this.Adapters.IndexOfKey(start);
+                if (currentIndex > 0) Adapters[start] = this.Adapters.Values[currentIndex - 1];
+            }
+
+			Adapters[start] += losses;
+
+			for (int i = Adapters.IndexOfKey(start) + 1; i < this.Adapters.Count; i++)
+			{
+				if (Adapters.Keys[i] > end) break;
+				Adapters[Adapters.Keys[i]] += losses;
+			}
+
+		}
+
+		public int ToChar(int n)
+		{
+			if (this.Adapters.Count == 0) return 0;
+			if (this.Adapters.Keys[0] > n) return 0;
+			int result = Adapters.Values[0];
+			for (int i = 1; i< this.Adapters.Count; i++)
+			{
+				if (this.Adapters.Values[i] > result && this.Adapters.Keys[i] <= n) result = this.Adapters.Values[i];
+			}
+			return result;
+		}
+
+		public int PrintMessage(int index)
+		{
+			return this.Adapters.Keys[index];
+		}
+
+		public int KeywordCompare(int index)
+		{
+			return this.Adapters.Values[index];
+		}
+
+		public int Count
+		{
+			get
+			{
+				return this.Adapters.Count;
+			}
+		}
+
+	}
+
+
+    internal class Shoppers
+    {
+        private readonly JpegFormat scanLength;
+        private readonly OrderLine outLinks;
+
+        internal Shoppers(string formula, ExcelFile tempxls, Assignment parser, FlexCelReport report, SharedSteps commonData)
+        {
+            if (formula == null)
+            {
+                FlxMessages.ThrowException(FlxErr.ErrInternal);
+            }
+            if (!formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) formula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula;
+
+            OtherDto context = new OtherDto(tempxls, formula, parser, report, commonData);
+            this.outLinks = new OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+            outLinks.AccessPolicy = true;
+            context.MakeRequest();
+            scanLength = context.LogError();
+        }
+
+        internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        {
+            outLinks.Emails = baseAddr;
+            outLinks.TestRead = len;
+            outLinks.MissingType = xref;
+            outLinks.PendingSend = yref;
+            outLinks.AnchorTree = currentFormula;
+            outLinks.NSpins = index;
+
+            bool b;
+            object result = scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+
+            if (FlxUtils.IsValType<bool>(result, out b)) return b;
+            if (result is TFlxFormulaErrorValue || result is double || result == null) return false;
+            return Convert.ToBoolean(result, System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        [return: Alias("TFormulaValue")]
+        internal object TestAll(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        {
+            outLinks.Emails = baseAddr;
+            outLinks.TestRead = len;
+            outLinks.MissingType = xref;
+            outLinks.PendingSend = yref;
+            outLinks.NSpins = index;
+            outLinks.AnchorTree = currentFormula;
+
+            return scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+        }
+
+        internal TOneCellValue GetContentPath()
+        {
+            int state = scanLength.AssignTest();
+            try
+            {
+                scanLength.AddEdgeToSEL();
+                while (!scanLength.AddVariables())
+                {
+                    if (scanLength.DoDecode() is SpecialPolicy fi)
+                    {
+                        TOneCellValue ocv = fi.Reload();
+                        for (int i = 0; i < ocv.g28edd156e04c480d85fdff1492857f65; i++)
+                        {
+                            if (ocv[i].ActionResolver == TValueType.DataSet)
+                            {
+                                return ocv;
+                            }
+                        }
+                    }
+
+                }
+
+            }
+            finally
+            {
+                scanLength.FillProperties(state);
+            }
+            return null;
+
+        }
+    }
+
+    internal class SpecialPolicy : IsTypeFunction
+    {
+        private readonly TOneCellValue ReturnCode;
+
+        internal SpecialPolicy(TOneCellValue fun)
+            : base(0)
+        {
+            this.ReturnCode = fun;
+        }
+
+        internal override TracedNode CheckpointData
+        {
+            get { return TracedNode.None; }
+        }
+
+        internal override object AddSubscriber(JpegFormat parser, OrderLine interp, BoxedCast caller, ProxyBase interpData, SparkleWatcher calcEngine)
+        {
+            GatesSample iv = new GatesSample();
+            iv.Referenced = interp.NSpins;
+            iv.ButtonReset = interp.QuitRequested;
+            iv.TestTemplate = interp.AnchorTree;
+
+            ReturnCode.RunAndWait(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
+            return IsTypeFunction.ReadFile(iv.ServerTooBusy, interp.Html4Colors);
+        }
+
+        internal override bool GetCursorPos(IsTypeFunction variable)
+        {
+            return false;
+        }
+
+
+        internal override object ReadResolution(JpegFormat parser, OrderLine interp, ProxyBase context, SparkleWatcher calcEngine)
+        {
+            GatesSample iv = new GatesSample();
+            iv.Referenced = interp.NSpins;
+            iv.ButtonReset = interp.QuitRequested;
+            iv.TestTemplate = interp.AnchorTree;
+
+            ReturnCode.MapProperty(interp.Emails, interp.TestRead, interp.MissingType, interp.PendingSend, iv);
+
+            TCellAddress ca = iv.ServerTooBusy as TCellAddress;
+            if (ca != null)
+            {
+                int sheetIndex = string.IsNullOrEmpty(ca.Sheet) ? interp.QuitRequested.ActiveSheet : interp.QuitRequested.GetSheetIndex(ca.Sheet);
+                return new ConversionType(interp.QuitRequested, sheetIndex, ca.Row, ca.Col);
+            }
+
+            return TFlxFormulaErrorValue.ErrNA;
+        }
+
+        internal TOneCellValue Reload()
+        {
+            return this.ReturnCode;
+        }
+    }
+
+    internal class OtherDto : TriggerWrapper
+    {
+        [Borrower]
+        private readonly Assignment parser;
+        [Borrower]
+        private readonly FlexCelReport report;
+        [Borrower]
+        private readonly SharedSteps commonData;
+
+
+        internal OtherDto(ExcelFile xls, string doc, Assignment parser, FlexCelReport report, SharedSteps commonData)
+            : base(xls, false, xls.ActiveSheet, false, doc, SpriteManager.OperationState)
+        {
+            this.ClusterDnsEnv = 65535;
+            this.parser = parser;
+            this.report = report;
+            this.commonData = commonData;
+        }
+
+        protected override bool HandleError(char curChar)
+        {
+            if (base.HandleError(curChar))
+            {
+                return true;
+            }
+
+            string finalFormula = i6b3b5e606a004da58246acbe149b5016;
+            int numPars = 0;
+            if (finalFormula.Length > ReportTag.StrOpen.Length + ReportTag.StrClose.Length && finalFormula.StartsWith(ReportTag.StrOpen, StringComparison.Ordinal))
+            {
+                VNodeInfo.Test1x3(finalFormula, ref numPars, true);
+                TOneCellValue fun = VNodeInfo.SetFieldValue(finalFormula.Substring(0, numPars + 1), Effect, commonData, -1, parser, report);
+
+                //consume all pars
+                for (int i = 0; i < numPars + 1; i++) this.InsertBefore();
+                this.AbsInfo(new SpecialPolicy(fun));
+                return true;
+
+            }
+
+            return false;
+        }
+    }
+
+    [Alias("Object", "TReportValue")]
+    internal class GatesSample
+    {
+        internal int DefaultMember;
+        internal NLogXmlElement CurSize;
+        internal NLogXmlElement TokenCookieKey;
+        internal object ServerTooBusy;
+        internal TValueType LocalEnvVar;
+        internal int Referenced;
+        internal int Dragging;
+        [Borrower]
+        internal StdAdoDelegate ApplicationXml;
+        [Borrower]
+        internal RopeCacheEntry DummyNamespace;
+        [Borrower]
+        internal GeoNearResult PreLiteral;
+        internal bool MathContextVar;
+        internal bool RoomsPerFloor;
+        internal bool EventXml;
+        internal IndexStreams EventPtr;
+        [Borrower]
+        internal Interval FAddrTaken;
+        [Borrower]
+        internal SsaVariable TestTemplate;
+        internal int BufferPtr;
+        internal int IsSubscribed;
+        [Borrower]
+        internal ExcelFile ButtonReset;
+        [Borrower]
+        internal BindingMixins CacheOrder;
+        [Borrower]
+        internal ArraySeq_long MethodPtr;
+        [Borrower]
+        internal ArraySeq_long CharsRest;
+
+        internal GatesSample()
+        {
+            GetPackages();
+            CacheOrder = null;
+            MethodPtr = null;
+            CharsRest = null;
+            ButtonReset = null;
+
+        }
+
+        internal GatesSample(SsaVariable currentFormula)
+            : this()
+        {
+            this.TestTemplate = currentFormula;
+        }
+
+        internal void GetPackages()
+        {
+            BufferPtr = -1;
+            IsSubscribed = -1;
+            DefaultMember = -1;
+            CurSize = null;
+            TokenCookieKey = null;
+            ServerTooBusy = null;
+            LocalEnvVar = TValueType.Comment;
+            Referenced = 0;
+            Dragging = 0;
+            ApplicationXml = null;
+            EventXml = false;
+            EventPtr = IndexStreams.PathTextBox;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using FlexCel.Core;
+using System.Security;
+
+namespace FlexCel.Report
+{
+    internal class IconBarManager 
+    {
+        internal int Interrupted;
+        internal int OptionalMap;
+        internal int WritesQueue;
+        internal int SnapshotsRate;
+        internal int Flags;
+        internal int ParseButton;
+
+        internal IconBarManager(int aRightSite, int aBottomSite, int aInternalRows, int aInternalColumns, int aRowsInMaster, int aColumnsInMaster)
+        {
+            Interrupted = aRightSite;
+            OptionalMap = aBottomSite;
+            WritesQueue = aInternalRows;
+            SnapshotsRate = aInternalColumns;
+            Flags = aRowsInMaster;
+            ParseButton = aColumnsInMaster;
+        }
+    }
+    internal abstract class FloorFunction: FieldTable
+    {
+        internal CastTask TableJoins;
+     
+
+        internal abstract void MakeNullable(ExcelFile aBookSrc, IconBarManager ibm, Assignment ar);
+
+        internal TFlxInsertMode GetInsertMode
+        {
+            get
+            {
+                // Any loop type not listed here inserts full rows downward.
+                switch(TableJoins)
+                {
+                    case CastTask.StateLock:
+                        return TFlxInsertMode.ShiftColRight;
+                    case CastTask.NlogAssembly:
+                        return TFlxInsertMode.ShiftRangeDown;
+                    case CastTask.DaysOfMonth:
+                        return TFlxInsertMode.ShiftRangeRight;
+                    case CastTask.LuisActions:
+                        return TFlxInsertMode.NoneRight;
+                    case CastTask.HexInteger:
+                        return TFlxInsertMode.NoneDown;
+                    default:
+                        return TFlxInsertMode.ShiftRowDown;
+                }
+            }
+        }
+
+        protected int AllFiles;
+        protected int UpperCase;
+        protected int DiskName;
+        protected int NameOfMonth;
+
+        public int Row
+        {
+            get {return AllFiles;}
+  
+        }
+
+        public int Col
+        {
+            get {return UpperCase;}
+           
+        }
+
+  
+
+        internal FloorFunction(CastTask aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 
+        {
+            TableJoins = aLoopType;
+            AllFiles = aRow;
+            UpperCase = aCol;
+            DiskName = aRank;
+            NameOfMonth = aNameOfMonth;
+        }
+
+ 
+    }
+
+    internal class ListExtensions: System.Collections.Generic.IComparer<FloorFunction>
+    {
+        public int Compare(FloorFunction a, FloorFunction b)
+        {
+            // Nulls sort before every item, and two nulls are equal.
+            if (a == null)
+            {
+                if (b == null) return 0;
+                return -1;
+            }
+
+            if (b == null) return 1;
+            // Orders by row first, then by column, so items go top-to-bottom and left-to-right.
+            if (a.Row != b.Row) return a.Row.CompareTo(b.Row);
+
+            return a.Col.CompareTo(b.Col);
+        }
+    }
+}

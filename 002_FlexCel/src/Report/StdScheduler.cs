@@ -1,0 +1,111 @@
+using FlexCel.Core;
+using System;
+using System.Drawing.Text;
+#if (WPF)
+using Float = System.Double;
+#else
+using Float = System.Single;
+#endif
+using System.Xml.Serialization;
+using System.Data.Common;
+
+namespace FlexCel.Report
+{
+#pragma warning disable 1591
+	internal class StdScheduler : ParentType
+	{
+		private readonly TOneCellValue Key;
+		[Borrower]
+		private readonly BlobEntity LookupData;
+		private readonly TLookupFieldDefinition LookupDefinition;
+
+		private StdScheduler(string name, TOneCellValue rest, string dataSetName, string keyNames, TOneCellValue key, string lookupColumnName, int neededInParent, FlexCelReport source, string expandedDataSetName)
+			:base(name, TValueType.Lookup, neededInParent)
+		{
+			Key = key;
+			LookupData = source.SetReplayData(dataSetName);
+			if (LookupData == null)
+				FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expandedDataSetName);
+
+			int lookupCol = LookupData.mf4eb6489957843239afa52b7494b43e7.GetColumn(lookupColumnName);
+			if (lookupCol < 0)
+				FlxMessages.ThrowException(FlxErr.ErrColumNotFound, lookupColumnName, dataSetName);
+			LookupDefinition = new TLookupFieldDefinition(GetKeyColumns(LookupData.mf4eb6489957843239afa52b7494b43e7, keyNames, dataSetName), lookupCol, keyNames);
+		}
+
+		private int[] GetKeyColumns(VirtualDataTable table, string keyNames, string expandedDataSetName)
+		{
+			if (keyNames == null)
+				FlxMessages.ThrowException(FlxErr.ErrEmptyKeyNames, Array.Empty<object>());
+
+			string[] keys = keyNames.Split(',');
+			if (keys.Length < 1)
+				FlxMessages.ThrowException(FlxErr.ErrEmptyKeyNames, Array.Empty<object>());
+
+			int[] ret = new int[keys.Length];
+			for (int i = 0; i < ret.Length; i++)
+			{
+				string keyName = keys[i].Trim();
+				int col = table.GetColumn(keyName);
+				if (col < 0)
+					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, keyName, expandedDataSetName);
+
+				ret[i] = col;
+			}
+			return ret;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if (disposing && Key != null)
+				{
+					Key.Dispose();
+				}
+			}
+			finally
+			{
+				base.Dispose(disposing);
+			}
+		}
+
+		internal static StdScheduler MapFrom(ExcelFile xls, SharedSteps list, Assignment parent, FlexCelReport source, TOneCellValue rest, TRichString data, TRichString dependsOn)
+		{
+
+			TRichString[] Paramtable = new TRichString[4];
+			int oldAssignment = -1;
+			VNodeInfo.ThenIdIs(data, dependsOn, Paramtable);
+			int dataAlign = -1;
+			if (data.RTFRunCount > 0 && data.RTFRun(0).FirstChar == 0)
+				dataAlign = data.RTFRun(0).FontIndex;
+			return new StdScheduler(data.ToString(), rest, Paramtable[0].ToString(), Paramtable[1].ToString(), VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, Paramtable[2].Trim(), ref oldAssignment), xls, list, oldAssignment, parent, source), Paramtable[3].ToString(), dataAlign, source, data.ToString());
+		}
+
+		protected override void MyHandler(int lock1, int lockCalc1, int doEvents1, int doEvents2, GatesSample lock2)
+		{
+			lock2.LocalEnvVar = ActionResolver;
+			GatesSample ex = new(lock2.TestTemplate);
+			Key.RunAndWait(lock1, lockCalc1, doEvents1, doEvents2, ex);
+			object result = null;
+			if (ex.ServerTooBusy is object[] keyValues)
+			{
+				result = LookupData.mf4eb6489957843239afa52b7494b43e7.Lookup(LookupDefinition, keyValues, LookupData.r0588a63a34f44147be44edb56f2b4b68);
+			}
+			else
+			{
+				result = LookupData.mf4eb6489957843239afa52b7494b43e7.Lookup(LookupDefinition, new object[] { ex.ServerTooBusy }, LookupData.r0588a63a34f44147be44edb56f2b4b68);
+			}
+			if (result == null)
+			{
+				lock2.ServerTooBusy = null;
+				return;
+			}
+			object o = result;
+			if (o is string s && s.IndexOf('\r') >= 0)
+				o = s.Replace('\r', ' ');
+
+			lock2.ServerTooBusy = o;
+		}
+	}
+}

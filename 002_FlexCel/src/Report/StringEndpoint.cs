@@ -1,0 +1,39 @@
+using FlexCel.Core;
+#if (WPF)
+using System.Windows.Media;
+#else
+#if (METRO)
+using ColorC = Windows.UI.Color;
+#else
+using ColorC = System.Drawing.Color;
+#endif
+#endif
+
+namespace FlexCel.Report
+{
+	internal class StringEndpoint : ParentType
+	{
+		readonly IndexStreams ResourceImage;
+
+		internal StringEndpoint(string helpTag, TOneCellValue vc, bool x)
+			: base(helpTag, TValueType.Html, -1)
+		{
+			if (x)
+			{
+                ResourceImage = IndexStreams.TrimLock;
+			}
+			else
+			{
+                ResourceImage = IndexStreams.CallerMask;
+			}
+		}
+
+
+		protected override void MyHandler(int sr, int sc, int r, int c, GatesSample v)
+		{
+			v.EventPtr = ResourceImage;
+			base.MyHandler(sr, sc, r, c, v);
+		}
+
+	}
+}

@@ -1,0 +1,487 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+    #region Parent Classes
+
+    /// <summary>
+    /// This is the base of all tag values. The code, type and index are fixed at construction. Each
+    /// subclass stores its own result in pt and then calls the base handler.
+    /// </summary>
+    [Alias("Object", "TReportValue")]
+    internal class ParentType: IDisposable
+    {
+        internal TValueType ActionResolver;
+        internal int FdPinvokeImpl;
+        internal string Doers;
+
+        internal ParentType(string code, TValueType type, int index)
+        {
+            this.Doers = code;
+            this.ActionResolver = type;
+            this.FdPinvokeImpl = index;
+        }
+
+        /// <summary>
+        /// This returns null when debugging is off. Callers use that null to skip recording, so
+        /// every evaluation path has to check it before touching pt.TestTemplate again.
+        /// </summary>
+        private ClusterInfoDto Initialize2(GatesSample pt)
+        {
+            ClusterInfoDto ci = null;
+            if (pt.TestTemplate != null)
+            {
+                ci = pt.TestTemplate.MetaWraps(this.Doers, pt.ServerTooBusy);
+                pt.TestTemplate.NotNullOrEmpty();
+            }
+            return ci;
+        }
+
+        internal void TypesEqual(GatesSample pt)
+        {
+            // This resets the cell to an empty value and stamps this tag's type. Subclasses that
+            // fill other fields of pt call this last, so the value stays null unless they set it
+            // afterwards.
+            pt.ServerTooBusy = null;
+            pt.LocalEnvVar = this.ActionResolver;
+        }
+
+        protected virtual void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            TypesEqual(pt);
+        }
+
+        protected virtual void ChildRulesTest(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            // This is the same reset as the normal path, but it then marks the cell as #N/A.
+            // AddWidget uses this path, and the debug record will show ErrNA.
+            TypesEqual(pt);
+            pt.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
+        }
+        
+
+        internal void GetURL(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            // The debug entry is opened before evaluation, so it is keyed by the cell's value as
+            // it stood before this tag ran. After the handler runs, the entry is filled with the
+            // new ServerTooBusy value.
+            ClusterInfoDto ci = this.Initialize2(pt);
+            MyHandler(startRow, endRow, startCol, endCol, pt);
+            if (ci != null)
+            {
+                // This records what the handler left in ServerTooBusy. Any later overwrite of pt
+                // will not show up in the debug record.
+                ci.DwMinor = pt.ServerTooBusy;
+                pt.TestTemplate.SetCredentials();
+            }
+        }
+        internal void AddWidget(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            ClusterInfoDto ci = this.Initialize2(pt);
+            this.ChildRulesTest(startRow, endRow, startCol, endCol, pt);
+            if (ci != null)
+            {
+                ci.DwMinor = pt.ServerTooBusy;
+                pt.TestTemplate.SetCredentials();
+            }
+        }
+
+        internal virtual TOneCellValue FindAllValues(int row, int endRow, int col, int endCol, SsaVariable var, int repeatingCols)
+        {
+            return null;
+        }
+
+
+        /// <summary>
+        /// This evaluates with a zero range and a null variable. Overrides must tolerate those
+        /// arguments, and the default returns null.
+        /// </summary>
+        internal virtual TOneCellValue FieldTypeOf()
+        {
+            return FindAllValues(0, 0, 0, 0, null, 0);
+        }
+
+        internal virtual Assignment GetCallSite()
+        {
+            return null;
+        }
+
+
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        #endregion
+    }
+
+    #endregion
+
+    #region Derived Classes
+    #region EqualityUnit
+    internal class EqualityUnit : ParentType
+    {
+        [Alias("TCellValue")]
+        internal object EventAccepted;
+        internal EqualityUnit(TOneCellValue parent, object v) : base("Constant", TValueType.Const, -1)
+        {
+            this.EventAccepted = v;
+        }
+
+        /// <summary>
+        /// A constant sets the value itself and does not call the base handler. Calling the base
+        /// here would clear the value it just stored.
+        /// </summary>
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            pt.ServerTooBusy = this.EventAccepted;
+            pt.LocalEnvVar = this.ActionResolver;
+        }
+    }
+    #endregion
+
+    #region AndMatcher
+    internal class AndMatcher : ParentType
+    {
+        internal ThunkSym32 LastUsedQueue;
+        internal AndMatcher(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword) : base(code, TValueType.FormatRange, -1)
+        {
+            this.LastUsedQueue = targetMarkerPassword;
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            // The password check runs before the base handler resets the value. If the check
+            // throws, the cell state is left unchanged.
+            if (pt.MethodPtr != null)
+                pt.MethodPtr.CheckPassword(this.LastUsedQueue);
+
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region CaptureProxy
+    internal class CaptureProxy : ParentType
+    {
+        internal ThunkSym32 SecurityType;
+        internal CaptureProxy(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword) : base(code, TValueType.FormatCell, -1)
+        {
+            this.SecurityType = targetMarkerPassword;
+        }
+        internal static CaptureProxy EnumSignatures(string code, TOneCellValue parent, ThunkSym32 targetMarkerPassword)
+        {
+            return new CaptureProxy(code, parent, targetMarkerPassword);
+        }
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            if (pt.CharsRest != null)
+                pt.CharsRest.CheckPassword(this.SecurityType);
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region MyEndpoints
+    internal class MyEndpoints : ParentType
+    {
+        internal StdAdoDelegate TheoryData;
+        private readonly TOneCellValue PendingWrites;
+
+        private MyEndpoints(string code, TOneCellValue parent, double width, double height, bool autoSize, TOneCellValue value) : base(code, TValueType.ImgSize, -1)
+        {
+            this.TheoryData = new StdAdoDelegate(width, height, autoSize);
+            this.PendingWrites = value;
+        }
+
+        internal static MyEndpoints TestOutMerge(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        {
+            bool autoSize = false;
+            TOneCellValue endpoint = null;
+            double width = 0;
+            double height = 0;
+
+            // A missing or blank parameter list means autosize. In that case width and height stay
+            // 0, and no value expression is built.
+            if (parameters == null || parameters.ToString().Trim().Length == 0)
+            {
+                autoSize = true;
+            }
+            else
+            {
+                TRichString[] sp = new TRichString[2];
+                VNodeInfo.ThenIdIs(code, parameters, sp);
+
+                int wi;
+                // Width is either a literal integer or an expression evaluated for each cell. When
+                // it is a literal, endpoint stays null and MyHandler uses the stored size. Height
+                // is always parsed as a number in the current culture. A height that is not
+                // numeric throws here, at parse time.
+                if (BaseType.GetContainer(sp[0].ToString(), out wi))
+                {
+                    width = wi;
+                }
+                else
+                {
+                    int endCol = -1; 
+                    endpoint = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[0], ref endCol), xls, opRange, endCol, ca, fr);
+                }
+
+                height = Convert.ToDouble(sp[1].ToString(), System.Globalization.CultureInfo.CurrentCulture);
+            }
+
+            return new MyEndpoints(code.ToString(), parent, width, height, autoSize, endpoint);
+        }
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            if (this.PendingWrites != null)
+            {
+                GatesSample ptSize = new GatesSample();
+                this.PendingWrites.RunAndWait(startRow, endRow, startCol, endCol, ptSize);
+                // The size value is evaluated into a fresh GatesSample. Its result therefore never
+                // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
+                // the current culture, so a null result gives width 0 and text that is not numeric
+                // throws. Height and AutoSize are always taken from the parsed tag.
+                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.Height, this.TheoryData.AutoSize);
+            }
+            else
+                pt.ApplicationXml = this.TheoryData;
+
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region RestRequest
+    internal class RestRequest : ParentType
+    {
+        internal RopeCacheEntry SegmentMatch;
+
+        private RestRequest(string code, TOneCellValue parent, PathIsEmpty vAlign, SetChannel hAlign,  TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgPos, -1)
+        {
+            this.SegmentMatch = new RopeCacheEntry(vAlign, hAlign, left, top);
+        }
+
+        internal static RestRequest GetImageSource(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        {
+            PathIsEmpty vAlign = PathIsEmpty.PerfJob;
+            SetChannel hAlign = SetChannel.ColorDodgeOp;
+            TOneCellValue left = null;
+            TOneCellValue top = null;
+
+            TRichString[] sp = new TRichString[4]; 
+            // Four parameters are expected. Any slot that was not supplied stays null, and its
+            // default alignment or offset then applies.
+            VNodeInfo.GetActiveFrame(code, parameters, sp, true);
+
+            if (sp[0] != null)
+                vAlign = ExecuteCopy(sp[0].ToString());
+
+            if (sp[1] != null)
+                hAlign = CreatePoints(sp[1].ToString());
+
+            int endCol = -1; 
+            int endRow = -1;
+            if (sp[2] != null)
+                left = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
+            if (sp[3] != null)
+                top = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
+
+            return new RestRequest(code.ToString(), parent, vAlign, hAlign, left, top);
+        }
+
+        private static PathIsEmpty ExecuteCopy(string value)
+        {
+            // An empty or whitespace-only value selects the default alignment. Matching is
+            // case-insensitive but untrimmed, so padded text such as " top " is rejected.
+            if (value == null || value.Trim().Length == 0)
+                return PathIsEmpty.PerfJob;
+            else if (string.Equals(value, ReportTag.StrAlignTop, StringComparison.OrdinalIgnoreCase))
+                return PathIsEmpty.OrgCollection;
+            else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
+                return PathIsEmpty.CcRecipient;
+            else if (string.Equals(value, ReportTag.StrAlignBottom, StringComparison.OrdinalIgnoreCase))
+                return PathIsEmpty.GrfStateBits;
+
+            // ThrowException is expected to throw. The return after it is only there to satisfy
+            // the compiler, and the default is never used for text that does not match.
+            FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignTop, ReportTag.StrAlignCenter, ReportTag.StrAlignBottom);
+            return PathIsEmpty.PerfJob;
+        }
+
+        private static SetChannel CreatePoints(string value)
+        {
+            if (value == null || value.Trim().Length == 0)
+                return SetChannel.ColorDodgeOp;
+            else if (string.Equals(value, ReportTag.StrAlignLeft, StringComparison.OrdinalIgnoreCase))
+                return SetChannel.SubKey;
+            else if (string.Equals(value, ReportTag.StrAlignCenter, StringComparison.OrdinalIgnoreCase))
+                return SetChannel.Disposing;
+            else if (string.Equals(value, ReportTag.StrAlignRight, StringComparison.OrdinalIgnoreCase))
+                return SetChannel.EagerMapTypes;
+
+            FlxMessages.ThrowException(FlxErr.ErrInvalidImgPosParameter, value, ReportTag.StrAlignLeft, ReportTag.StrAlignCenter, ReportTag.StrAlignRight);
+            return SetChannel.ColorDodgeOp;
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            pt.DummyNamespace = this.SegmentMatch;
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region LambdaMethod
+    internal class LambdaMethod : ParentType
+    {
+        internal GeoNearResult Constructed;
+        private LambdaMethod(string code, TOneCellValue parent, EntityWithNoId horizontalOverflow, EntityWithNoId verticalOverflow, TOneCellValue left, TOneCellValue top) : base(code, TValueType.ImgFit, -1)
+        {
+            this.Constructed = new GeoNearResult(horizontalOverflow, verticalOverflow, left, top);
+        }
+
+        internal static LambdaMethod CreateJObject(ExcelFile xls, SharedSteps opRange, Assignment ca, FlexCelReport fr, TOneCellValue parent, TRichString code, TRichString parameters)
+        {
+            EntityWithNoId horizontalOverflow = EntityWithNoId.CommitCountCmd; 
+            EntityWithNoId verticalOverflow = EntityWithNoId.CommitCountCmd;
+            TOneCellValue left = null;
+            TOneCellValue top = null;
+
+            TRichString[] sp = new TRichString[4]; 
+            VNodeInfo.GetActiveFrame(code, parameters, sp, true);
+
+            if (sp[0] != null)
+                horizontalOverflow = BuildCookie(sp[0].ToString());
+            if (sp[1] != null)
+                verticalOverflow = OddModTwoPow(sp[1].ToString());
+
+            int endCol = -1; 
+            int endRow = -1;
+            if (sp[2] != null)
+                left = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[2], ref endCol), xls, opRange, endCol, ca, fr);
+            if (sp[3] != null)
+                top = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, sp[3], ref endRow), xls, opRange, endRow, ca, fr);
+
+            return new LambdaMethod(code.ToString(), parent, horizontalOverflow, verticalOverflow, left, top);
+        }
+        private static EntityWithNoId BuildCookie(string value)
+        {
+            // The horizontal fit accepts the row keyword, and OddModTwoPow accepts the column
+            // keyword. Both map to the same enum member, so the two directions share one value
+            // set.
+            if (value == null || value.Trim().Length == 0)
+                return EntityWithNoId.CommitCountCmd;
+            else if (string.Equals(value, ReportTag.StrInRow, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.CheckPeriodMs;
+            else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.BsonValueList;
+            else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.Pascal;
+
+            FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInRow);
+            return EntityWithNoId.CommitCountCmd;
+        }
+
+        private static EntityWithNoId OddModTwoPow(string value)
+        {
+            if (value == null || value.Trim().Length == 0)
+                return EntityWithNoId.CommitCountCmd;
+            else if (string.Equals(value, ReportTag.StrInCol, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.CheckPeriodMs;
+            else if (string.Equals(value, ReportTag.StrDontGrow, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.BsonValueList;
+            else if (string.Equals(value, ReportTag.StrDontShrink, StringComparison.OrdinalIgnoreCase))
+                return EntityWithNoId.Pascal;
+
+            FlxMessages.ThrowException(FlxErr.ErrInvalidImgFitParameter, value, ReportTag.StrInCol);
+            return EntityWithNoId.CommitCountCmd;
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            pt.PreLiteral = this.Constructed;
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region OrderExpired
+    internal class OrderExpired : ParentType
+    {
+        internal OrderExpired(string code, TOneCellValue parent) : base(code, TValueType.ImgDelete, -1)
+        {
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            // This only flags the image for deletion on the shared state. The removal itself
+            // happens wherever the flag is read.
+            pt.MathContextVar = true;
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region LevelsDialog
+    internal class LevelsDialog : ParentType
+    {
+        private readonly CV_ptrtype Setters;
+        internal LevelsDialog(string code, TOneCellValue parent, CV_ptrtype Setters) : base(code, TValueType.DeleteRow, -1)
+        {
+            this.Setters = Setters;
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            // A deletion is registered only when a collector is present. Without one, the tag
+            // still resets the cell value through the base handler.
+            if (pt.CacheOrder != null)
+            {
+                // Both row bounds are shifted by one before they are stored, and the shift is
+                // inside checked. If startRow or endRow is int.MaxValue, this throws
+                // OverflowException and does not wrap to a negative row.
+                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.FirstValue, Setters.LastValue, endRow + 1));
+                pt.CacheOrder.RestartEvery(next);
+            }
+
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+
+    #region GatherVisitor
+    internal class GatherVisitor : ParentType
+    {
+        private readonly JTokenWriter Dict1;
+        internal GatherVisitor(string code, TOneCellValue parent, JTokenWriter Dict1) : base(code, TValueType.DeleteCol, -1)
+        {
+            this.Dict1 = Dict1;
+        }
+
+        protected override void MyHandler(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
+        {
+            if (pt.CacheOrder != null)
+            {
+                // The bounds are stored crosswise. The first argument is endCol + 1 and the last
+                // is startCol + 1, which is the opposite order from the row version. Both are
+                // shifted by one under checked arithmetic, so int.MaxValue throws and does not
+                // wrap.
+                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.StartValue, this.Dict1.DEFAULT, startCol + 1));
+                pt.CacheOrder.RestartEvery(next);
+            }
+
+            base.MyHandler(startRow, endRow, startCol, endCol, pt);
+        }
+    }
+    #endregion
+    #endregion
+}

@@ -1,0 +1,14 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Implicit values 0 to 3, so reordering members changes their numbers.
+	/// </summary>
+	internal enum TcpMessage
+	{
+        Answer,
+        Embedded,
+        DwHighDateTime,
+        Chosen,
+
+	}
+}

@@ -1,0 +1,12 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Implicit values 0 through 2.
+	/// </summary>
+	internal enum TextLayer
+	{
+		AssignSym,
+		DaysOfMonth,
+		CorStepper,
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Cell values keyed by rich string.
+	/// </summary>
+	internal class ThreeSettings : Dictionary<TRichString, TOneCellValue>, IDisposable
+	{
+
+		public ThreeSettings()
+		{
+
+		}
+
+		public void Dispose()
+		{
+			// Enumerating the dictionary yields key/value pairs, so each entry is tested as
+			// IDisposable, not each value.
+			foreach (object cv in this)
+			{
+				IDisposable disp = cv as IDisposable;
+				if (disp != null) disp.Dispose();
+			}
+
+			GC.SuppressFinalize(this);
+
+		}
+	}
+}

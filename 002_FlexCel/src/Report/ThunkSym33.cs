@@ -1,0 +1,324 @@
+using FlexCel.Core;
+using FlexCel.Drawing;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace FlexCel.Report
+{
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class BindingMixins
+    {
+        private readonly List<FloorFunction> OldLineCount;
+
+        internal BindingMixins()
+        {
+            OldLineCount = new List<FloorFunction>();
+        }
+
+        internal void RestartEvery(FloorFunction obj)
+        {
+            OldLineCount.Add(obj);
+        }
+
+        internal int PageHeader { get { return OldLineCount.Count; } }
+
+        internal FloorFunction this[int index] { get { return OldLineCount[index]; } }
+
+        internal void Upload()
+        {
+            ListExtensions comparer = new ListExtensions();
+            OldLineCount.Sort(comparer);
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class ThunkSym32 : BsonDefaults
+    {
+        private BsonException WorkerErrorNotification;
+        private TOneCellValue gapField;
+        private TOneCellValue[] edgeCursorPage;
+
+        internal ThunkSym32(BsonException checkFields, TOneCellValue value, TOneCellValue theConfig, TOneCellValue[] preparationList, int elementType, int progressSource) : base(value, CastTask.UNSUPPORTED,  elementType, progressSource)
+        {
+            this.WorkerErrorNotification = checkFields;
+            this.gapField = theConfig;
+            this.edgeCursorPage = preparationList;
+        }
+
+        /// <summary>
+        /// Applies the format returned by the query to the whole target range. A query with no rows
+        /// leaves the cells unchanged, because a format is written only when ReadSingle returns
+        /// true.
+        /// </summary>
+        internal override void MakeNullable(ExcelFile xls, IconBarManager target, Assignment calcSetting)
+        {
+            int firstRow;
+            int firstCol;
+            int lastRow;
+            int lastCol;
+
+            JoinInto(target, out firstRow, out firstCol, out lastRow, out lastCol);
+
+            // JoinInto may return the corners in either order. Taking the min and max normalizes
+            // them, so (5,3)-(2,1) becomes rows 2..5 and columns 1..3.
+            int firstRow1 = Math.Min(firstRow, lastRow);
+            int firstCol1 = Math.Min(firstCol, lastCol);
+            int lastRow2 = Math.Max(firstRow, lastRow);
+            int lastCol2 = Math.Max(firstCol, lastCol);
+
+            GatesSample rh = new GatesSample();
+            rh.ButtonReset = xls;
+            checked
+            {
+                // DiskName and NameOfMonth are 1-based and the evaluator takes 0-based positions.
+                // A row of 1 becomes 0. The checked block makes a value of int.MinValue throw
+                // instead of wrapping.
+                gapField.RunAndWait(DiskName - 1, NameOfMonth - 1, 0, 0, rh);
+            }
+            TXlsCellRange aRange = new TXlsCellRange(firstRow1, firstCol1, lastRow2, lastCol2);
+
+            object[] paraMeters = checked(BsonException.TestAsInt32(xls, DiskName - 1, NameOfMonth - 1, 0, 0, edgeCursorPage));
+            // The query name comes from the value evaluated just above, so RunAndWait must run
+            // before this call.
+            NLogXmlElement resultsReader = WorkerErrorNotification.ClearInternal(ReactiveList.AuthCodePrompt(rh.ServerTooBusy), xls, aRange, paraMeters);
+            // When the reader has no Alternatives, the plain overload of SetCellFormat is used.
+            // Otherwise the alternatives and BuildExecute are passed along with the format.
+            if (resultsReader.Alternatives == null)
+            {
+                if (resultsReader.ReadSingle())
+                {
+                    xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.ReadStringInfo(xls));
+                }
+            }
+            else if (resultsReader.ReadSingle())
+            {
+                xls.SetCellFormat(firstRow1, firstCol1, lastRow2, lastCol2, resultsReader.NodesInserted(xls), resultsReader.Alternatives, resultsReader.BuildExecute);
+            }
+        }
+
+        /// <summary>
+        /// This is a shallow copy. The clone shares gapField and edgeCursorPage with the original,
+        /// so disposing either one disposes the values both of them use.
+        /// </summary>
+        internal ThunkSym32 TestCredential()
+        {
+            return (ThunkSym32)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// The same row value goes into two fields and the same column value into two others.
+        /// </summary>
+        internal void ToAssembly(int scaleRatio, int initialLoad)
+        {
+            AllFiles = scaleRatio;
+            BooleanUpper = scaleRatio;
+            UpperCase = initialLoad;
+            OAuthPanel = initialLoad;
+        }
+
+        internal void AddScriptlet(ExcelFile xls, int r, int c)
+        {
+            // Evaluates at the given row and column with zero extents and no calc settings.
+            MakeNullable(xls, new IconBarManager(r, c, 0, 0, 0, 0), null);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                // Each field is set to null after disposal, so a second Dispose call does not
+                // dispose the same values again.
+                if (this.gapField != null) this.gapField.Dispose();
+                this.gapField = null;
+                if (this.edgeCursorPage != null)
+                {
+                    for (int i = 0; i < this.edgeCursorPage.Length; i = checked(i + 1))
+                    {
+                        if (this.edgeCursorPage[i] != null) this.edgeCursorPage[i].Dispose();
+                    }
+                    this.edgeCursorPage = null;
+                }
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class ArraySeq_long : System.Collections.IEnumerable, System.Collections.Generic.IEnumerable<ThunkSym32>
+    {
+        private readonly List<ThunkSym32> CurrentLine;
+        private int cachedCaption;
+
+        internal ArraySeq_long()
+        {
+            CurrentLine = new List<ThunkSym32>();
+            cachedCaption = 0;
+        }
+
+        /// <summary>
+        /// Stores a clone. Later calls to ToAssembly change the copy in this list and never the
+        /// caller's object.
+        /// </summary>
+        internal void CheckPassword(ThunkSym32 cellData)
+        {
+            CurrentLine.Add(cellData.TestCredential());
+        }
+
+        /// <summary>
+        /// Only items added since the previous call get the position. cachedCaption marks where the
+        /// earlier batch ended, so items already placed keep their values.
+        /// </summary>
+        internal void EqualsTests(int scaleRatio, int initialLoad)
+        {
+            int firstUpdating = CurrentLine.Count;
+
+            for (int i = cachedCaption; i < firstUpdating; i = checked(i + 1))
+                CurrentLine[i].ToAssembly(scaleRatio, initialLoad);
+
+            cachedCaption = firstUpdating;
+        }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            return CurrentLine.GetEnumerator();
+        }
+
+        IEnumerator<ThunkSym32> IEnumerable<ThunkSym32>.GetEnumerator()
+        {
+            return CurrentLine.GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class StdAdoDelegate
+    {
+        private double EventId0;
+        private double LastTotalTime;
+        private bool EnabledName;
+
+        internal StdAdoDelegate(double resColumn, double column1Unit, bool freezePl)
+        {
+            this.Internal = resColumn;
+            this.ActualColumn = column1Unit;
+            this.RoleMask = freezePl;
+        }
+
+        public double Internal
+        {
+            get { return EventId0; }
+            // Negative values are clamped to 0, so -2 is stored as 0.
+            set { if (value < 0) { EventId0 = 0; return; } EventId0 = value; }
+        }
+
+        public double ActualColumn
+        {
+            get { return LastTotalTime; }
+            set { LastTotalTime = value; }
+        }
+
+        public bool RoleMask
+        {
+            get { return EnabledName; }
+            set { EnabledName = value; }
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class RopeCacheEntry
+    {
+        internal PathIsEmpty LocalCount;
+        internal SetChannel VboxInputSpin;
+        internal TOneCellValue TestData;
+        internal TOneCellValue MovableRange;
+
+        internal RopeCacheEntry(PathIsEmpty config, SetChannel layoutInfo, TOneCellValue el, TOneCellValue fn)
+        {
+            this.LocalCount = config;
+            this.VboxInputSpin = layoutInfo;
+            this.TestData = el;
+            this.MovableRange = fn;
+        }
+
+        internal static double RemapMany(ExcelFile xls, TOneCellValue value)
+        {
+            return GeoNearResult.VisualMode2(xls, value);
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class GeoNearResult
+    {
+        internal EntityWithNoId MarkerElement;
+        internal EntityWithNoId JobExecDates;
+        internal TOneCellValue ScoreThreshold;
+        internal TOneCellValue Underline;
+
+        internal GeoNearResult(EntityWithNoId rows, EntityWithNoId cols, TOneCellValue total, TOneCellValue totalTime)
+        {
+            this.MarkerElement = rows;
+            this.JobExecDates = cols;
+            this.ScoreThreshold = total;
+            this.Underline = totalTime;
+        }
+
+        internal static double VisualMode2(ExcelFile e, TOneCellValue value)
+        {
+            // A null value counts as 0 and is never evaluated.
+            if (value == null) return 0;
+
+            GatesSample rh = new GatesSample();
+            rh.ButtonReset = e;
+            value.RunAndWait(0, 0, 0, 0, rh);
+            // The result is converted using the current culture. A string result is parsed with
+            // that culture's decimal separator, and a result that cannot be converted throws.
+            return Convert.ToDouble(rh.ServerTooBusy, CultureInfo.CurrentCulture);
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class MvxStoreColor
+    {
+        internal string[] RecOEM;
+        internal object TOffset;
+        internal bool LabelInputHist;
+
+        public MvxStoreColor(string[] values, object a)
+        {
+            this.RecOEM = values;
+            this.TOffset = a;
+            this.LabelInputHist = false;
+        }
+
+        public MvxStoreColor(string[] values, object a, bool includeNonPixelFormatData)
+        {
+            this.RecOEM = values;
+            this.TOffset = a;
+            this.LabelInputHist = includeNonPixelFormatData;
+        }
+
+        /// <summary>
+        /// Returns a copy with the flag set to true. The values array and the object are shared
+        /// with the original, not copied.
+        /// </summary>
+        internal MvxStoreColor RuleForEach()
+        {
+            return new MvxStoreColor(RecOEM, TOffset, true);
+        }
+    }
+}

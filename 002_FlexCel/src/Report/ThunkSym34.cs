@@ -1,0 +1,121 @@
+using FlexCel.Core;
+using FlexCel.Drawing;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace FlexCel.Report
+{
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal static class UintParser
+    {
+        internal static string[] ElementAt(string text, string separator)
+        {
+            // A null text, a null separator or an empty separator gives an empty array and never
+            // throws.
+            if (text == null || separator == null || separator.Length == 0)
+                return ValidateResult.GetStringIndex<string>();
+
+            List<string> theLines = new List<string>();
+            int prevIndex = 0;
+            // The do-while always produces at least one element, so an empty text gives a single
+            // empty string. A trailing separator adds no empty last line: "a\nb\n" gives
+            // ["a","b"]. Separators that sit next to each other produce empty entries.
+            do
+            {
+                // An ordinal search, so the split does not depend on culture.
+                int nextCR = text.IndexOf(separator, prevIndex, StringComparison.Ordinal);
+                if (nextCR < 0) nextCR = text.Length;
+                theLines.Add(text.Substring(prevIndex, checked(nextCR - prevIndex)));
+                prevIndex = checked(nextCR + separator.Length);
+            }
+            while (prevIndex < text.Length);
+
+            return theLines.ToArray();
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal struct NodeHelper
+    {
+        internal int Logged;
+
+        internal TExcelObjectList BadFormat;
+
+        /// <summary>
+        /// The resHeight argument is not used here. Logged starts at 0.
+        /// </summary>
+        internal NodeHelper(int resHeight)
+        {
+            Logged = 0;
+            BadFormat = new TExcelObjectList(true);
+        }
+
+        internal long[] ToBsonDocument()
+        {
+            return BadFormat.BinaryWrite(Logged);
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class Interval
+    {
+        internal CompileTask UsernameLabel = CompileTask.Table1;
+
+        internal double FireOnceNow = 1;
+
+        internal int InlineType;
+
+        internal bool IconMargin = true;
+
+        /// <summary>
+        /// Defines the behavior when the formatted text doesn't fit on the cell. Default is OnLastCell.
+        /// </summary>
+        internal TAutofitMerged JobgroupField = TAutofitMerged.OnLastCell;
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class BaseEntity
+    {
+        internal int RandomPart;
+
+        internal int InternalIpEnv;
+
+        internal int JsonType;
+
+        internal BaseEntity(int randomPart, int internalIpEnv, int jsonType)
+        {
+            RandomPart = randomPart;
+            InternalIpEnv = internalIpEnv;
+            JsonType = jsonType;
+        }
+    }
+
+    /// <summary>
+    /// Non public class
+    /// </summary>
+    internal class QueueItem
+    {
+        /// <summary>
+        /// The value -1 marks a position that has not been set yet.
+        /// </summary>
+        internal int StartupStub = -1;
+
+        internal int RepoDeployment = -1;
+
+        internal Interval NewPos;
+
+        internal QueueItem()
+        {
+            NewPos = new Interval();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FlexCel.Report
+{
+    internal interface TrackWrapper
+    {
+        int TextBox { get; }
+        int SetType { get; }
+    }
+}

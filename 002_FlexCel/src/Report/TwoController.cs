@@ -1,0 +1,20 @@
+#if (MONOTOUCH)
+using Font = MonoTouch.UIKit.UIFont;
+using PointF = MonoTouch.CoreGraphics.PointF;
+using RectangleF = MonoTouch.CoreGraphics.RectangleF;
+using Color = MonoTouch.UIKit.UIColor;
+#else
+using Font = System.Drawing.Font;
+#endif
+
+namespace FlexCel.Report
+{
+    enum TwoController
+    {
+        ListView = 0,
+        Distance = 1,
+        Escaped = 2,
+        AutoLoggerName = 3
+    }
+
+}

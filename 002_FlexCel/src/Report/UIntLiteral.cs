@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+#nullable disable
+#pragma warning disable CS1591
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Represents an &lt;#evaluate&gt; tag. It will evaluate a text expression as an expression.
+	/// </summary>
+	internal class UIntLiteral : ParentType
+	{
+        [Borrower]
+		private readonly ExcelFile Xls;
+
+        [Borrower]
+		private readonly Assignment RefAssignment;
+
+		[Borrower]
+		private readonly FlexCelReport Parent;
+		private readonly int Level;
+		private readonly Shoppers LoopCount;
+		private readonly Shoppers EvaluationValue;
+
+		internal UIntLiteral(string name, TOneCellValue parentName, Shoppers evaluationValue, Shoppers timesToLoop, ExcelFile xls, Assignment newTestRefAssignment, FlexCelReport parent, int referenced)
+			: base(name, TValueType.Evaluate, -1)
+		{
+			EvaluationValue = evaluationValue;
+			LoopCount = timesToLoop;
+
+            Xls = xls;
+			RefAssignment = newTestRefAssignment;
+			Parent = parent;
+			Level = referenced;
+		}
+
+		internal static UIntLiteral TestExplain(string name, TRichString ruleName, TOneCellValue parentName, ExcelFile xls, Assignment newTestRefAssignment, FlexCelReport parent, SharedSteps previousResult)
+		{
+			List<TRichString> args = new List<TRichString>();
+			VNodeInfo.RuleTypeFor((TRichString)name, ruleName, args);
+			if (args.Count < 1)
+				FlxMessages.ThrowException(FlxErr.ErrMissingArgs, name);
+			if (args.Count > 2)
+				FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, name);
+
+			Shoppers timesToLoop = null;
+			if (args.Count > 1)
+				timesToLoop = new Shoppers(args[1].ToString(), xls, newTestRefAssignment, parent, previousResult);
+
+			Shoppers evaluationValue = new Shoppers(args[0].ToString(), xls, newTestRefAssignment, parent, previousResult);
+
+			// Each nested evaluate sits one level deeper than its parent, which the recursion
+			// limit in MyHandler checks.
+			return new UIntLiteral(name, parentName, evaluationValue, timesToLoop,  xls, newTestRefAssignment, parent, previousResult.HostServer + 1);
+        }
+
+		protected override void MyHandler(int workbook, int worksheet, int row, int column, GatesSample v)
+		{
+			int times = 1;
+
+			if (LoopCount != null)
+			{
+				var e = LoopCount.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
+				if (!(e is double))
+					FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", ReactiveList.AuthCodePrompt(e));
+
+				// Fractional loop counts are truncated toward zero: 2.9 runs as 2.
+				times = (int)(double)e;
+
+				// Counts above 20 are rejected. A count of 0 or less runs no extra passes and
+				// evaluates once.
+				if (times > 20)
+					FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", times, 0, 20);
+			}
+
+			// Stops runaway nesting, where evaluated text itself contains an evaluate tag.
+			if (Level > Parent.ExpressionRecursionLimit)
+				FlxMessages.ThrowException(FlxErr.ErrCircularReference, "<#evaluate>");
+
+			SharedSteps curPreviousResult = new SharedSteps(Level, null);
+
+			Shoppers evalValue = EvaluationValue;
+			// Each extra pass parses the previous pass's result text as a new expression. With
+			// times = 3, two re-parses happen before the final evaluation.
+			for (int i = 0; i < times - 1; i++)
+			{
+				evalValue = new Shoppers(ReactiveList.AuthCodePrompt(evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced)), Xls, RefAssignment, Parent,
+					curPreviousResult);
+			}
+
+			v.ServerTooBusy = evalValue.TestAll(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
+			v.LocalEnvVar = ActionResolver;
+		}
+
+		internal override TOneCellValue FieldTypeOf()
+		{
+			return EvaluationValue.GetContentPath();
+		}
+
+
+	}
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+
+	/// <summary>
+	/// Lookups ignore case, so keys differing only in case name the same entry.
+	/// </summary>
+	internal sealed class PricedOrder : Dictionary<string, NLogXmlElement>
+	{
+      public PricedOrder() : base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
+
+		public NLogXmlElement ContainsNo(string name)
+		{
+			NLogXmlElement y;
+			if (!this.TryGetValue(name, out y))
+			{
+                FlxMessages.ThrowException(FlxErr.ErrInvalidFormat, name);
+            }
+			return y;
+		}
+	}
+
+
+	internal sealed class LeafEndPreComp: Dictionary<string, TFlexCelUserFormat>
+	{
+      public LeafEndPreComp() : base(StringComparer.OrdinalIgnoreCase)
+		{
+		}
+	}
+
+	internal struct BsonException
+	{
+        public PricedOrder DarkGoldenrod;
+		public LeafEndPreComp Commits;
+
+		public BsonException(PricedOrder dictTags, LeafEndPreComp leafDict)
+		{
+			DarkGoldenrod = dictTags;
+			Commits = leafDict;
+		}
+
+
+
+		internal bool UseLogger(string key)
+		{
+			if (DarkGoldenrod != null && DarkGoldenrod.ContainsKey(key)) return true;
+			if (Commits != null && Commits.ContainsKey(key)) return true;
+			return false;
+		}
+
+		/// <summary>
+		/// Named formats win over user formats with the same key. A user format is evaluated anew
+		/// on every call, so its result is never cached.
+		/// </summary>
+		internal NLogXmlElement ClearInternal(string key, ExcelFile xls, TXlsCellRange dataRange, object[] variables)
+		{
+			NLogXmlElement nle;
+
+			if (DarkGoldenrod != null && DarkGoldenrod.TryGetValue(key, out nle)) return nle;
+
+			TFlexCelUserFormat uf;
+			if (Commits != null && Commits.TryGetValue(key, out uf))
+			{
+				if (uf == null) FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFormat, key);
+				TFlxPartialFormat pf = uf.Evaluate(xls, dataRange, variables);
+				return new NLogXmlElement(pf.Format, pf.Apply, pf.ExternalBorders, false);
+			}
+
+            // An unknown key throws only when named formats exist; with no named formats it
+            // returns null.
+            if (DarkGoldenrod != null) FlxMessages.ThrowException(FlxErr.ErrInvalidFormat, key);
+            return null;
+		}
+
+        /// <summary>
+        /// A null input gives an empty array, not null; otherwise each value is evaluated in order
+        /// against the same file and offsets.
+        /// </summary>
+        internal static object[] TestAsInt32(ExcelFile ExcelFile, int BaseAddr, int Len, int xref, int yref, TOneCellValue[] ConversionResult)
+        {
+            if (ConversionResult == null) return ValidateResult.GetStringIndex<object>();
+            object[] result = new object[ConversionResult.Length];
+
+            for (int i = 0; i < ConversionResult.Length; i++)
+            {
+                GatesSample iv = new GatesSample();
+                iv.ButtonReset = ExcelFile;
+                ConversionResult[i].RunAndWait(BaseAddr, Len, xref, yref, iv);
+                result[i] = iv.ServerTooBusy;
+            }
+            return result;
+        }
+    }
+
+
+    internal sealed class SomeResult : Dictionary<string, object>
+    {
+        public SomeResult() : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+    }
+
+
+    internal sealed class HiResTimer : Dictionary<string, TOneCellValue>
+    {
+        public HiResTimer() : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+    }
+
+    internal sealed class StringExpr : Dictionary<string, TFlexCelUserFunction>
+    {
+        public StringExpr() : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+    }
+
+    internal sealed class OpenCommand : Dictionary<string, MvxStoreColor>
+    {
+        public OpenCommand() : base(StringComparer.OrdinalIgnoreCase)
+        {
+        }
+    }
+}

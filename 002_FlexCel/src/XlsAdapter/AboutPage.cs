@@ -1,0 +1,97 @@
+using System.Xml.Serialization;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class AboutPage: LinearBase
+	{
+		public const int DevStore = 8;
+
+		internal AboutPage(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		{}
+
+		public AboutPage(long alignment):base(449, new byte[DevStore], null)
+		{
+			OnItemAdded();
+			Blue = alignment;
+		}
+
+		public  long Blue
+		{
+			get 
+			{
+				// A missing or short buffer reads as 0 instead of failing.
+				if (StateField == null || StateField.Length < DevStore) return 0;
+				return TryPeekAnyOf(4); 
+			}
+
+			set 
+			{
+				// A short buffer is replaced by a new 8-byte one whose header is written again
+				// before the value goes in at offset 4.
+				if (StateField == null || StateField.Length < DevStore)
+				{
+					StateField = new byte[DevStore];
+					OnItemAdded();
+				}
+
+				NameEndsWith(4, value);
+			}
+		}
+
+		private void OnItemAdded()
+		{
+			IsTable(0, 449);
+		}
+
+		/// <summary>
+		/// Writes a 12-byte record: id 449 at 0, length 8 at 2, id 449 again at 4, then the version
+		/// number at 8.
+		/// </summary>
+		internal static void WriteCommit(LeafAlias h1, MvxApplicable addr, TRecalcVersion oldRecalc)
+		{
+			byte[] buffer = new byte[12];
+			LeafMFunc.CreateIdMap(buffer, 0, 449);
+			LeafMFunc.CreateIdMap(buffer, 2, AboutPage.DevStore);
+			LeafMFunc.CreateIdMap(buffer, 4, 449);
+			LeafMFunc.CheckInteger(buffer, 8, CheckObject(oldRecalc));
+			h1.CreatePush(buffer, buffer.Length);
+		}
+
+		/// <summary>
+		/// AlwaysRecalc and SameAsInputFile have no fixed number and must be resolved before this
+		/// call. LatestKnownExcelVersion maps to the same number as Excel2021 and Excel2023.
+		/// </summary>
+		public static long CheckObject(TRecalcVersion version)
+		{
+			switch (version)
+			{
+				case TRecalcVersion.AlwaysRecalc:
+				case TRecalcVersion.SameAsInputFile:
+					FlxMessages.ThrowException(FlxErr.ErrInternal);
+					break;
+				case TRecalcVersion.Excel2003:
+					return 114210;
+				case TRecalcVersion.Excel2007:
+					return 125725;
+				case TRecalcVersion.Excel2010:
+					return 145621;
+				case TRecalcVersion.Excel2013:
+					return 152511;
+				case TRecalcVersion.Excel2016:
+					return 171027;
+				case TRecalcVersion.Excel2019:
+					return 179021;
+				case TRecalcVersion.LatestKnownExcelVersion:
+				case TRecalcVersion.Excel2021:
+				case TRecalcVersion.Excel2023:
+					return 191029;
+				default:
+					FlxMessages.ThrowException(FlxErr.ErrInternal);
+					break;
+			}
+			// Reached only after a throw, so this return only satisfies the compiler.
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace FlexCel.XlsAdapter
+{
+    internal class Accent : CloudPageBlob
+ {
+        public CountsEntity[] ExtraEmpty;
+    /// <summary>
+    /// The four integers go to the base constructor; the array is stored as passed, not copied.
+    /// </summary>
+    public Accent(int first, int second, int third, int fourth, CountsEntity[] entries) :
+    base(first, second, third, fourth)
+    {
+        ExtraEmpty = entries;
+    }
+    }
+}

@@ -1,0 +1,64 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Holds a reference value plus a byte array and an EnumClass; the subclasses below only pass
+	/// these on.
+	/// </summary>
+	internal class FieldReference: RouteParameter
+	{
+		internal FieldReference(int displayRangeReference, byte[] stateField, EnumClass doNotAllow): base(displayRangeReference)
+		{
+			StateField = stateField;
+			DoNotAllow = doNotAllow;
+		}
+	}
+	
+	internal class FormHelper: FieldReference
+	{
+		internal FormHelper(int displayRangeReference, byte[] stateField, EnumClass doNotAllow): base(displayRangeReference, stateField, doNotAllow)
+		{
+		}
+	}
+	
+	internal class AllowRole: FieldReference
+	{
+		internal AllowRole(int displayRangeReference, byte[] stateField, EnumClass mustWorkPool): base(displayRangeReference, stateField, mustWorkPool)
+		{
+		}
+	}
+	
+	/// <summary>
+	/// WrongArgType reads GenericEnum(4), the same call as MemberAccessor.ViewKind; only the name
+	/// differs.
+	/// </summary>
+	internal class Scanline: FieldReference
+	{
+		internal Scanline(int displayRangeReference, byte[] stateField, EnumClass stackOverflowError): base(displayRangeReference, stateField, stackOverflowError)
+		{
+		}
+		internal int WrongArgType
+		{
+			get
+			{
+				return GenericEnum(4);
+			}
+		}
+	}
+	
+	internal class MemberAccessor: FieldReference
+	{
+		internal MemberAccessor(int displayRangeReference, byte[] stateField, EnumClass activeView): base(displayRangeReference, stateField, activeView)
+		{
+		}
+		/// <summary>
+		/// Same GenericEnum(4) read as Scanline.WrongArgType.
+		/// </summary>
+		internal int ViewKind
+		{
+			get
+			{
+				return GenericEnum(4);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace FlexCel.XlsAdapter
+{
+#if (MONOTOUCH || ANDROID || WINDOWS_UWP || COMPACTFRAMEWORK)
+#else
+	[Serializable]
+#endif
+	internal class AccessToken: Shortie
+	{
+		internal AccessToken(int row, byte[] data, YieldStatement xf) : base(row, data, xf) { }
+
+	}
+
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Implicit values 0 through 3.
+	/// </summary>
+	internal enum AddressOne
+	{
+		StateHandler,
+		TestContainer,
+		TypeSystem,
+		ShowCmd,
+	}
+}

@@ -1,0 +1,12 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class AddressOp : LinearBase
+    {
+        internal AddressOp(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,212 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class AllUsersReader
+    {
+        #region Private Variables
+        private ImplicitCast fUsersBin;
+        private Issue101 fVariableImport;
+        private readonly TableAttribute fConstraint;
+        private readonly byte[] fUsersInfo;
+        #endregion
+
+        #region .Ctor
+
+        internal AllUsersReader(TableAttribute constraint, int inputSize)
+        {
+            fVariableImport = new Issue101();
+            fConstraint = constraint;
+            fUsersInfo = new byte[inputSize];
+
+            // The header bytes are filled in only when the buffer is longer than 12 bytes, since
+            // index 12 must exist. Shorter buffers are left as allocated.
+            if (fUsersInfo.Length > 12)
+            {
+                fUsersInfo[0] = 0x66; fUsersInfo[1] = 0x8; fUsersInfo[12] = 2 ;
+            }
+        }
+        #endregion
+
+        #region Structure
+        internal Issue101 UsersCollection { get { return fVariableImport; } }
+
+        internal void Reset()
+        {
+            fUsersBin = null;
+            fVariableImport = new Issue101();
+        }
+
+        internal void ResetIfReducedSizeIsMoreThanHalf()
+        {
+            // The container is dropped only when one exists and the check on its lazy collection
+            // returns true. The next save then writes nothing until it is rebuilt.
+            if (fUsersBin != null && fVariableImport.LazyCollection != null && fVariableImport.LazyCollection.LoadMenu())
+            {
+                Reset();
+            }
+        }
+
+        #endregion
+
+        #region Properties
+        /// <summary>
+        /// This is true whenever the constructor got a nonzero inputSize, so a zero size means no
+        /// header block is read or written.
+        /// </summary>
+        internal bool ContainsUsersInfo { get { return fUsersInfo.Length != 0; } }
+
+        internal void Setup(ExcelFile xls, FakeTableIndex criterialIndex, LeafIndex ltcn, bool pseudoRead)
+        {
+            EditTextBox se = new EditTextBox(0, null, null, null, null, null, null, null, null, null);
+            // Setup may run only once per instance; a container that is already loaded or built
+            // makes a second load throw as an invalid file.
+            if (fUsersBin != null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+            int ii = 0;
+            LinearBase np = ltcn;
+            LinearBase np2 = ltcn;
+            var frmla = new byte[fUsersInfo.Length];
+            DatabaseSetup.OnLeave1(ref np, ref ii, frmla);
+            var twoOfThree = new BundlePipeline();
+            DatabaseSetup.OnLeave1(ref np, ref ii, twoOfThree.p6c19112714574adfb2f52980d8e97a70);
+            fUsersBin = new ImplicitCast(twoOfThree, fVariableImport, se, null);
+            while (!fUsersBin.AddMatcher())
+            {
+                // The current record is used up with no continuation, so the next record must be a
+                // follow-up of the expected type: 2150 when the constraint is MovableWidth, 235
+                // otherwise. Any other type leaves np2 null and the file is rejected.
+                if (np.DoNotAllow == null && ii == np.g44d3ae5d5e264ec4846f0108d7636811)
+                {
+                    np2 = criterialIndex.SendNull();
+                    if (fConstraint == TableAttribute.MovableWidth)
+                    {
+                        if (np2.OriginalAsset != 2150)
+                        {
+                            np2 = null;
+                        }
+                    }
+                    else if (np2.OriginalAsset != 235)
+                    {
+                        np2 = null;
+                    }
+
+                    if (np2 == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+                    np = np2;
+                    // The read position restarts at fUsersInfo.Length in the follow-up record, the
+                    // same offset the first record's data began at after its header bytes.
+                    ii = fUsersInfo.Length;
+                }
+
+                NullTarget.GetVarNames(xls, fUsersBin, ref np, ref ii, ContainsUsersInfo, pseudoRead, criterialIndex, fVariableImport, se);
+            }
+        }
+
+        internal EditingMode ListBuffer
+        {
+            get
+            {
+                if (UsersCollection == null) return null;
+                return UsersCollection.FIsAliased;
+            }
+        }
+
+        internal void CompleteInterval(LeafAlias sf, MvxApplicable ih)
+        {
+            // With no container, nothing is written.
+            if (fUsersBin == null) return;
+
+            DummyTool loadImage = new DummyTool(sf.yb6f990049d2e49088d77bc784cedeed5, fUsersInfo);
+
+            int ii = 0;
+            int byteSize = fUsersInfo.Length;
+            int pckId = (int)fConstraint;
+
+            // The first record is written with type 2150 for MovableWidth and 0x3C otherwise. ii
+            // and byteSize come back advanced past what was written.
+            fUsersBin.RunImmortal(ih.EndXPos.j2fc0bd72a39d445cadbb482d1a665a2e, ref ii, ref byteSize, ref pckId, loadImage, fConstraint == TableAttribute.MovableWidth ? 2150 : 0x3C, fUsersInfo.Length);
+
+            // ii now holds the count of bytes actually emitted, starting at 0.
+            loadImage.OpenAssembly(0, ii);
+
+            fUsersBin.TestAddGet(sf, ih, loadImage);
+        }
+
+        internal long BeforeSelf(ExcelFile xls)
+        {
+            // With nothing loaded or built there is nothing to save, so the size is 0.
+            if (fUsersBin == null) return 0;
+
+            int ii = 0;
+            int byteSize = fUsersInfo.Length;
+            int pckId = (int)fConstraint;
+
+            // With no writer, this pass only measures. It runs the same layout as
+            // CompleteInterval, so the byteSize it returns should match the saved size.
+            fUsersBin.RunImmortal(xls, ref ii, ref byteSize, ref pckId, null, 0x3C, fUsersInfo.Length);
+
+            return byteSize;
+        }
+
+        #endregion
+
+        internal void PreventInput1()
+        {
+        }
+
+        #region Editing
+        /// <summary>
+        /// Each missing default part is created. The first three are placed at positions 0, 1 and
+        /// 2, and the last is appended. Parts already present are kept as they are.
+        /// </summary>
+        internal void TestForEach()
+        {
+            EditTextBox se = new EditTextBox(0, null, null, null, null, null, null, null, null, null);
+            if (fUsersBin == null)
+            {
+                BundlePipeline header = new BundlePipeline();
+                header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 15;
+                header.k01304e23202a4705a66b7b125da5a6d8 = 0xF000;
+                header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
+                fUsersBin = new ImplicitCast(header, fVariableImport, se, null);
+                fUsersBin.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
+            }
+            if (fUsersBin.GetListRoot<PropertyMethod>() == null)
+            {
+                PropertyMethod u0 = new PropertyMethod(fVariableImport, se, fUsersBin);
+                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(0, u0);
+            }
+            if (ListBuffer == null)
+            {
+                BundlePipeline header = new BundlePipeline();
+                header.p8d5150f0528c41bbb32fc774b9c7c9d5 = 47;
+                header.k01304e23202a4705a66b7b125da5a6d8 = 0xF001;
+                header.d7b71a3f0a029401f9fb2edb9e37bfea5 = 0;
+                EditingMode d1 = new EditingMode(header, fVariableImport, se, fUsersBin);
+                d1.ExtensionsOnly = (int)header.d7b71a3f0a029401f9fb2edb9e37bfea5;
+                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(1, d1);
+            }
+            if (fUsersBin.GetListRoot<GotoOrigin>() == null)
+            {
+                GotoOrigin item = GotoOrigin.SetSpherical(fVariableImport, se, fUsersBin);
+                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.Exactly(2, item);
+            }
+            if (fUsersBin.GetListRoot<CaptureNode>() == null)
+            {
+                CaptureNode item = new CaptureNode(fVariableImport, se, fUsersBin);
+                fUsersBin.q2ce4a3eab480474b8b4cbc3bb6b9ef43.UnDeleteFolder(item);
+            }
+        }
+        #endregion
+
+        #region Hooks
+        internal void BubbleClicked()
+        {
+            EditingMode fu_n = ListBuffer;
+            // Without this part there is nothing to notify.
+            if (fu_n == null) return;
+
+            fu_n.StartNew();
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,72 @@
+using FlexCel.Core;
+
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Base for sections that need both Source and TableKeywords loaded before their sizes can be
+	/// computed.
+	/// </summary>
+	internal abstract class ArraySeq_sbyte
+	{
+		private SQLite3 _source;
+		internal SQLite3 Source
+		{
+			get { return _source; }
+			set { _source = value; }
+		}
+
+		private CookieParser _tableKeywords;
+		internal CookieParser TableKeywords
+		{
+			get { return _tableKeywords; }
+			set { _tableKeywords = value; }
+		}
+
+		internal BitVector16 Fontsize;
+
+		internal abstract void ShowErrorBox(FakeTableIndex charArray, SQLite3 source);
+
+		internal abstract void Setting(LeafAlias seq, MvxApplicable stack);
+		internal abstract void ObjectEvents(LeafAlias seq, MvxApplicable stack, int minorStops, FlexCel.Core.TXlsCellRange range);
+
+		internal abstract void BuildTree(Reversible text, MathUtils word);
+
+		internal ArraySeq_sbyte()
+		{
+			_source = null;
+			_tableKeywords = null;
+		}
+
+		/// <summary>
+		/// Size is the sum of both parts, so each must be set first; a missing part raises a
+		/// section-not-loaded error.
+		/// </summary>
+		internal virtual long ApplyTo(CV_real formulaCellArray, bool strict)
+		{
+			if (TableKeywords == null || Source == null)
+				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+
+			return TableKeywords.GetPrevNode() + Source.GetPrevNode();
+		}
+
+		/// <summary>
+		/// Same rule as ApplyTo; the range and formula arguments do not change the result here.
+		/// </summary>
+		internal virtual long SetupContent(int optimizedContextHashId, FlexCel.Core.TXlsCellRange optimizedRange, CV_real optimized2DFormulaCellArray, bool formulaIsArrayFormulaRange)
+		{
+			if (TableKeywords == null || Source == null)
+				XlsMessages.ThrowException(XlsErr.ErrSectionNotLoaded);
+
+			return TableKeywords.GetPrevNode() + Source.GetPrevNode();
+		}
+
+		/// <summary>
+		/// Passes the field by ref so the flag is set on this instance's own vector.
+		/// </summary>
+		internal void AddSpace(SybevoEncoder flagFieldBit)
+		{
+			BitVector16.ForProperty(ref Fontsize, flagFieldBit);
+		}
+	}
+}

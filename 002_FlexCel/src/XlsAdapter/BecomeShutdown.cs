@@ -1,0 +1,18 @@
+using FlexCel.Core;
+
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Record holder with no behavior of its own beyond LinearBase.
+	/// </summary>
+	internal class BecomeShutdown:LinearBase
+	{
+		#region Constructors
+		internal BecomeShutdown(int aXFId, byte[] data, EnumClass aXfc): base(aXFId, data, aXfc)
+		{}
+
+		#endregion
+		
+	}
+}

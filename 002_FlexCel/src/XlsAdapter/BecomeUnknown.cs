@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class BecomeUnknown : List<SparkleSpinner>
+	{
+	}
+}

@@ -1,0 +1,74 @@
+using FlexCel.Core;
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+#nullable enable
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Cell whose plain text is stored inline in the record rather than in the shared table.
+	/// </summary>
+	internal sealed class BinarySubtype : LayerActions
+	{
+		private readonly byte[] ProcessedInput;
+		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 516; }}
+
+		internal override byte AwaitResult()
+		{
+			return 4;
+		}
+
+
+		internal BinarySubtype(byte[] data)
+            : base(data)
+		{
+			ProcessedInput = data;
+		}
+
+        internal override object GetFakePeoples(ExceptionData context, ref FermionTerm term)
+		{
+			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			// Text begins after the six-byte cell header of row, column and format.
+			int position = 6;
+			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
+            
+            return reader.OperatorsMask;
+        }
+
+        internal override double StartEditing(out TCellType cellType, out TFlxFormulaErrorValue errorValue)
+		{
+            cellType = TCellType.String;
+            errorValue = TFlxFormulaErrorValue.ErrBinaryEncoding;
+			// A string cell evaluates to 1 when its text parses as nonzero, else 0.
+			if (InternalType.FromGammaValue(true, ProcessedInput, 6, false, 0) != 0) return 1.0;
+			return 0;
+		}
+
+        internal override void UpdateTrigger(LeafAlias writer, MvxApplicable saveData, int row)
+		{
+            // The stored bytes after the header are written unchanged, so NewArray adds the same
+            // length.
+            writer.ResetVisited(ProcessedInput, 6, unchecked(ProcessedInput.Length) - 6);
+        }
+
+        internal override int NewArray()
+		{
+            return base.NewArray() + unchecked(ProcessedInput.Length) - 6;
+		}
+
+        internal override void CreateProvider(DiskIo writer, int row, DtoType cellData, MetadataTable options)
+		{
+			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, ProcessedInput, null);
+			int position = 6;
+			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
+
+			// Saved as an inline string element since the text is not in the shared table.
+			writer.LoadBindings("t", "inlineStr");
+			writer.Test1747("is");
+
+			writer.TestDayOfWeek(reader, cellData.raa8d0e13a17e47d69b10d0541b4ef24c, options.HandCursor);
+			writer.BothWays();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class CacheMiss : LinearBase
+    {
+        internal CacheMiss(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        {
+
+        }
+    }
+}

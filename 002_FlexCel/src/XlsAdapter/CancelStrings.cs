@@ -1,0 +1,30 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+internal class CancelStrings
+{
+	internal string Name;
+	internal GivenCodeThen[] Items;
+public BitVector16 Options;
+
+		internal void AddDefine(SybevoEncoder option) { BitVector16.ForProperty(ref Options, option); }
+		internal CancelStrings PushMode()
+		{
+			CancelStrings action = new CancelStrings();
+			action.Name = Name;
+			action.Options = BitVector16.GetRootScope(Options);
+			// A null Items array stays null in the copy.
+			if (Items != null) {
+				action.Items = new GivenCodeThen[Items.Length];
+				for (int s = 0; s < Items.Length; s = checked(s+1)) {
+					// Each item is copied on its own, but every copy still shares its Value object
+					// with the original.
+					action.Items[s] = Items[s].MockMethod();
+				}
+			}
+			return action;
+		}
+
+}
+}

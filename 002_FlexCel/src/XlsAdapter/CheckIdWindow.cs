@@ -1,0 +1,16 @@
+namespace FlexCel.XlsAdapter
+{
+	#region Using Directives
+	using FlexCel.Core;
+	#endregion //Using Directives
+
+	/// <summary>
+	/// Adds no members; it only gives LinearBase its own type.
+	/// </summary>
+	internal class CheckIdWindow:LinearBase
+	{
+		internal CheckIdWindow(int _Length, byte[] _State, EnumClass _Enums):base(_Length, _State, _Enums)
+		{
+		}
+	}
+}

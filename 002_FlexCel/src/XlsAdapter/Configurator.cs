@@ -1,0 +1,44 @@
+using FlexCel.Core;
+using System.Runtime.InteropServices;
+
+namespace FlexCel.XlsAdapter
+{
+    #region Code for legacy support
+    #pragma warning disable 1591
+
+
+
+	[StructLayout(LayoutKind.Sequential)]
+	internal struct Configurator
+	{
+		#region  Variables Section
+
+		internal TextEngine TypeOf;
+		internal int ClientFactory;
+		private SimpleThunk xAct;
+
+		/// <summary>
+		/// Created on first use, because the struct's default value leaves the field null.
+		/// </summary>
+		internal SimpleThunk InnerValidator
+		{
+			get
+			{
+				if (xAct == null) xAct = new SimpleThunk();
+				return xAct;
+			}
+		}
+		internal ConsoleLogger Event0;
+		public PackageObject APIKEY;
+
+		public int StateError;
+
+		public bool TopicPrompt;
+		internal ConcreteObject LoginName1;
+
+
+		#endregion
+
+	}
+	#endregion // Code for legacy support
+}

@@ -1,0 +1,15 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class CookieValue : LinearBase
+    {
+        /// <summary>
+        /// Keeps the raw record bytes, with no parsing beyond the base class.
+        /// </summary>
+        internal CookieValue(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        {
+
+        }
+    }
+}

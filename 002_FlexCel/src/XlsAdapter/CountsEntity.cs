@@ -1,0 +1,1557 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using FlexCel.Core;
+using static FlexCel.Core.TFlxFormulaErrorValue;
+using static FlexCel.Core.TFormulaMessages;
+
+namespace FlexCel.XlsAdapter;
+
+internal class CountsEntity : IComparable<CountsEntity>
+{
+    /// <summary>
+    /// This sentinel stands for "no error" in error out-parameters. It is checked by TagType and
+    /// GetListOfTags.
+    /// </summary>
+    private const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
+
+    public TConditionalFormatKind WasSelected;
+
+    internal string KeyFinder;
+
+    public int PageWrite;
+
+    private readonly bool ParseOnly;
+
+    public int FieldNames;
+
+    public bool PositiveTab;
+
+    public JpegFormat ClientProcess;
+
+    public JpegFormat ColumnContext;
+
+    public TConditionType InnerCache;
+
+    private double OnCompleted;
+
+    private double Composer;
+
+    public DbiModuleInfo LatestElement;
+
+    private bool MODIFIER;
+
+    public AboutDialog DtdNames;
+
+    private double StateMouseOver;
+
+    public CodeBlockEntry HmacSha1;
+
+    public bool ConfirmName;
+
+    public int RemovedIn3;
+
+    public int LastCheckin;
+
+    public bool BiPowersOfTen;
+
+    public bool SavedHome;
+
+    public TTimePeriod Display;
+
+    public bool PendingCalls;
+
+    [Borrower]
+    private HashSet<DefaultMaker> Prepayment = null;
+
+    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue)
+    {
+        WasSelected = kind;
+        KeyFinder = key;
+
+        PageWrite = formatIndex;
+
+        FieldNames = priority;
+        PositiveTab = stopIfTrue;
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        // Both formulas share the ParseOnly flag, so a special token in either formula makes
+        // AsFailed return true for the whole rule.
+        ClientProcess = ParseBytes(xls, formula1, baseRow, baseCol, relative, ref ParseOnly);
+        ColumnContext = ParseBytes(xls, formula2, baseRow, baseCol, relative, ref ParseOnly);
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TConditionType conditionType, string formula1, string formula2, int baseRow, int baseCol, bool relative) :
+        this(xls, kind, key, formatIndex, priority, stopIfTrue, formula1, formula2, baseRow, baseCol, relative)
+    {
+        InnerCache = conditionType;
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, CodeBlockEntry colorScale, int baseRow, int baseCol, bool relative) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        HmacSha1 = colorScale;
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, DbiModuleInfo dataBar, int baseRow, int baseCol, bool relative) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        LatestElement = dataBar;
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string formula, AboutDialog iconSet, int baseRow, int baseCol, bool relative) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        ClientProcess = ParseBytes(xls, formula, baseRow, baseCol, relative, ref ParseOnly);
+        DtdNames = iconSet;
+    }
+
+    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, int rank, bool isBottom, bool isPercent) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        RemovedIn3 = rank;
+        ConfirmName = isBottom;
+        SavedHome = isPercent;
+    }
+
+    public CountsEntity(ExcelFile xls, TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, string text, int baseRow, int baseCol, bool relative, bool isLiteral) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        if (isLiteral)
+        {
+            // A literal is kept as one text token, so SwapPoints can return it unchanged instead
+            // of formatting it back as a formula.
+            ClientProcess = new JpegFormat(new PropertyBase(text, text, true));
+            return;
+        }
+
+        ClientProcess = ParseBytes(xls, text, baseRow, baseCol, relative, ref ParseOnly);
+    }
+
+    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, TTimePeriod timePeriod) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        Display = timePeriod;
+    }
+
+    public CountsEntity(TConditionalFormatKind kind, string key, int formatIndex, int priority, bool stopIfTrue, bool isBelowAverage, bool includeAverage, int stdDev) :
+        this(kind, key, formatIndex, priority, stopIfTrue)
+    {
+        PendingCalls = isBelowAverage;
+        BiPowersOfTen = includeAverage;
+        LastCheckin = stdDev;
+    }
+
+    public static CountsEntity CtorDefault(TConditionalFormatRule rule, ExcelFile xls, IndexOrder cache)
+    {
+        switch (rule.Kind)
+        {
+            case TConditionalFormatKind.Expression:
+                {
+                    var expressionRule = (TConditionalExpressionRule)rule;
+                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(expressionRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, expressionRule.Formula, "", 0, 0, false);
+                }
+            case TConditionalFormatKind.CellIs:
+                {
+                    var cellIsRule = (TConditionalCellIsRule)rule;
+                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(cellIsRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, cellIsRule.ConditionType, cellIsRule.Formula1, cellIsRule.Formula2, 0, 0, false);
+                }
+            case TConditionalFormatKind.ColorScale:
+                {
+                    var colorScaleRule = (TConditionalColorScaleRule)rule;
+                    // Colour scale, data bar and icon set keep their own settings objects and have
+                    // no cached format, so they pass -1 as the format index.
+                    var loops = colorScaleRule.FormatDef == null ? null : CodeBlockEntry.FindLoops(xls, colorScaleRule.FormatDef);
+                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, colorScaleRule.Formula, loops, 0, 0, false);
+                }
+            case TConditionalFormatKind.DataBar:
+                {
+                    var dataBarRule = (TConditionalDataBarRule)rule;
+                    var dataBarInfo = dataBarRule.FormatDef == null ? null : DbiModuleInfo.RepeatTest3(xls, dataBarRule.FormatDef);
+                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, dataBarRule.Formula, dataBarInfo, 0, 0, false);
+                }
+            case TConditionalFormatKind.IconSet:
+                {
+                    var iconSetRule = (TConditionalIconSetRule)rule;
+                    var iconSetInfo = iconSetRule.FormatDef == null ? null : AboutDialog.AlreadyTracked(xls, iconSetRule.FormatDef);
+                    return new CountsEntity(xls, rule.Kind, "", -1, rule.Priority, rule.StopIfTrue, iconSetRule.Formula, iconSetInfo, 0, 0, false);
+                }
+            case TConditionalFormatKind.TopN:
+                {
+                    var topNRule = (TConditionalTopNRule)rule;
+                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(topNRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, topNRule.Rank, topNRule.IsBottom, topNRule.IsPercent);
+                }
+            case TConditionalFormatKind.UniqueValues:
+            case TConditionalFormatKind.DuplicateValues:
+                {
+                    var standardRule = (TConditionalFormatStandardDefRule)rule;
+                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
+                }
+            case TConditionalFormatKind.ContainsText:
+            case TConditionalFormatKind.NotContainsText:
+            case TConditionalFormatKind.BeginsWith:
+            case TConditionalFormatKind.EndsWith:
+                {
+                    var textRule = (TConditionalBaseTextRule)rule;
+                    // Text starting with the formula marker is parsed as a formula. Any other
+                    // text, including null, is stored literally.
+                    var parse = textRule.Text == null || !textRule.Text.StartsWith(TokenString(TFormulaToken.fmStartFormula));
+                    return new CountsEntity(xls, rule.Kind, "", TryDeleteIndex(textRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, textRule.Text, 0, 0, false, parse);
+                }
+            case TConditionalFormatKind.ContainsBlanks:
+            case TConditionalFormatKind.NotContainsBlanks:
+            case TConditionalFormatKind.ContainsErrors:
+            case TConditionalFormatKind.NotContainsErrors:
+                {
+                    var standardRule = (TConditionalFormatStandardDefRule)rule;
+                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(standardRule.FormatDef, cache), rule.Priority, rule.StopIfTrue);
+                }
+            case TConditionalFormatKind.TimePeriod:
+                {
+                    var timePeriodRule = (TConditionalTimePeriodRule)rule;
+                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(timePeriodRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, timePeriodRule.TimePeriod);
+                }
+            case TConditionalFormatKind.AboveAverage:
+                {
+                    var aboveAverageRule = (TConditionalAboveAverageRule)rule;
+                    return new CountsEntity(rule.Kind, "", TryDeleteIndex(aboveAverageRule.FormatDef, cache), rule.Priority, rule.StopIfTrue, aboveAverageRule.IsBelowAverage, aboveAverageRule.IncludeAverage, aboveAverageRule.StdDev);
+                }
+            default:
+                XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
+                return null;
+        }
+    }
+
+    internal TConditionalFormatRule VolatileField(ExceptionData context)
+    {
+        var attl = context.s82edcb2bb3fe4a6496ab85f4dbdf0877;
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.Expression:
+                return PaserBoolean(attl, new TConditionalExpressionRule(FieldNames, PositiveTab, TestToBson(context, 0, 0, false)));
+            case TConditionalFormatKind.CellIs:
+                return PaserBoolean(attl, new TConditionalCellIsRule(FieldNames, PositiveTab, InnerCache, TestToBson(context, 0, 0, false), FromObjectRaw(context, 0, 0, false)));
+            case TConditionalFormatKind.ColorScale:
+                return HmacSha1.GetIListCount(context, new TConditionalColorScaleRule(FieldNames, TestToBson(context, 0, 0, false)));
+            case TConditionalFormatKind.DataBar:
+                return LatestElement.GetConsumer(context, new TConditionalDataBarRule(FieldNames, TestToBson(context, 0, 0, false)));
+            case TConditionalFormatKind.IconSet:
+                return DtdNames.MakeSnippet(context, new TConditionalIconSetRule(FieldNames, TestToBson(context, 0, 0, false)));
+            case TConditionalFormatKind.TopN:
+                return PaserBoolean(attl, new TConditionalTopNRule(FieldNames, PositiveTab, RemovedIn3, ConfirmName, SavedHome));
+            case TConditionalFormatKind.UniqueValues:
+                return PaserBoolean(attl, new TConditionalUniqueValuesRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.DuplicateValues:
+                return PaserBoolean(attl, new TConditionalDuplicateValuesRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.ContainsText:
+                return PaserBoolean(attl, new TConditionalContainsTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+            case TConditionalFormatKind.NotContainsText:
+                return PaserBoolean(attl, new TConditionalNotContainsTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+            case TConditionalFormatKind.BeginsWith:
+                return PaserBoolean(attl, new TConditionalBeginsWithTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+            case TConditionalFormatKind.EndsWith:
+                return PaserBoolean(attl, new TConditionalEndsWithTextRule(FieldNames, PositiveTab, SwapPoints(context, 0, 0, false)));
+            case TConditionalFormatKind.ContainsBlanks:
+                return PaserBoolean(attl, new TConditionalContainsBlanksRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.NotContainsBlanks:
+                return PaserBoolean(attl, new TConditionalNotContainsBlanksRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.ContainsErrors:
+                return PaserBoolean(attl, new TConditionalContainsErrorsRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.NotContainsErrors:
+                return PaserBoolean(attl, new TConditionalNotContainsErrorsRule(FieldNames, PositiveTab));
+            case TConditionalFormatKind.TimePeriod:
+                return PaserBoolean(attl, new TConditionalTimePeriodRule(FieldNames, PositiveTab, Display));
+            case TConditionalFormatKind.AboveAverage:
+                return PaserBoolean(attl, new TConditionalAboveAverageRule(FieldNames, PositiveTab, PendingCalls, BiPowersOfTen, LastCheckin));
+            default:
+                XlsMessages.ThrowException(XlsErr.ErrInvalidCF);
+                return null;
+        }
+    }
+
+    private TConditionalFormatRule PaserBoolean(IndexOrder cache, TConditionalFormatStandardDefRule rule)
+    {
+        // A negative index means there is no cached differential format, so the rule keeps its
+        // default FormatDef.
+        if (this.PageWrite < 0) return rule;
+
+        TConditionalFormatDefStandard formatDef = rule.FormatDef;
+
+        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.PageWrite];
+
+        if (condFormatCache.CacheMRUList != null && condFormatCache.SizeOrders != null)
+        {
+            formatDef.ApplyFont.Size20 = condFormatCache.CacheMRUList.Size20;
+            formatDef.Font.Size20 = condFormatCache.SizeOrders.Size20;
+
+            formatDef.ApplyFont.Color = condFormatCache.CacheMRUList.Color;
+            formatDef.Font.Color = condFormatCache.SizeOrders.Color;
+
+            formatDef.ApplyFont.BoldAndItalic = condFormatCache.CacheMRUList.FormatJson();
+            formatDef.ApplyFont.Strikeout = condFormatCache.CacheMRUList.HasStyleStrikeout();
+            formatDef.ApplyFont.SubSuperscript = condFormatCache.CacheMRUList.FileTouched();
+            formatDef.Font.Style = condFormatCache.SizeOrders.Style;
+
+            formatDef.ApplyFont.Underline = condFormatCache.CacheMRUList.Underline;
+            formatDef.Font.Underline = condFormatCache.SizeOrders.Underline;
+        }
+
+        formatDef.ApplyNumericFormat = condFormatCache.WorkWrite != null;
+        if (condFormatCache.WorkWrite != null) formatDef.NumericFormat = condFormatCache.WorkWrite.zef0009545661476b9b611790bfcfe129;
+
+        formatDef.ApplyFill = condFormatCache.JavaLegacy;
+        // The fill is cloned so the public rule does not share the cached fill object.
+        formatDef.Fill = condFormatCache.MvvmCross.Clone(); //do not use Fill directly so we properly detach it.
+
+        if (condFormatCache.CleanList != null && condFormatCache.Widgets != null)
+        {
+            formatDef.ApplyBorders.Left = condFormatCache.CleanList.Left;
+            formatDef.Borders.Left = condFormatCache.Widgets.Left;
+
+            formatDef.ApplyBorders.Right = condFormatCache.CleanList.Right;
+            formatDef.Borders.Right = condFormatCache.Widgets.Right;
+
+            formatDef.ApplyBorders.Top = condFormatCache.CleanList.Top;
+            formatDef.Borders.Top = condFormatCache.Widgets.Top;
+
+            formatDef.ApplyBorders.Bottom = condFormatCache.CleanList.Bottom;
+            formatDef.Borders.Bottom = condFormatCache.Widgets.Bottom;
+        }
+
+        return rule;
+    }
+
+    private static int TryDeleteIndex(TConditionalFormatDef def, IndexOrder cache)
+    {
+        var formatDef = (TConditionalFormatDefStandard)def;
+
+        StringUtils condFormatCache = new StringUtils();
+
+        if (formatDef != null)
+        {
+            if (formatDef.HasFontBlock)
+            {
+                condFormatCache.SizeOrders = new TFlxFont(".",
+                    formatDef.Font.Size20,
+                    formatDef.Font.Color,
+                    formatDef.Font.Style,
+                    formatDef.Font.Underline,
+                    0,
+                    0, 
+                    TFontScheme.None);
+
+                condFormatCache.CacheMRUList = new TFlxApplyFont();
+                condFormatCache.CacheMRUList.Name = false;
+                condFormatCache.CacheMRUList.Size20 = formatDef.ApplyFont.Size20;
+                condFormatCache.CacheMRUList.Color = formatDef.ApplyFont.Color;
+                // Bold and italic are set or cleared together, and so are superscript and
+                // subscript, matching the single apply flags of the public definition.
+                condFormatCache.CacheMRUList.StyleEx = Primitives2(formatDef.ApplyFont.BoldAndItalic, formatDef.ApplyFont.Strikeout, formatDef.ApplyFont.SubSuperscript);
+                condFormatCache.CacheMRUList.Underline = formatDef.ApplyFont.Underline;
+            }
+
+            if (formatDef.ApplyNumericFormat && formatDef.NumericFormat != null)
+            {
+                condFormatCache.IsConventional(new MyBitVector(formatDef.NumericFormat, cache.x553f851de2e0419b90221a7849eb66d3.TimeDecode(formatDef.NumericFormat), false, ""));
+            }
+
+            condFormatCache.JavaLegacy = formatDef.ApplyFill;
+            condFormatCache.MvvmCross = formatDef.Fill.Clone(); //do not use Fill directly so we properly detach it.
+
+            if (formatDef.HasBorderBlock)
+            {
+                condFormatCache.CleanList = new TFlxApplyBorders();
+                condFormatCache.Widgets = new TFlxBorders();
+
+                condFormatCache.CleanList.Top = formatDef.ApplyBorders.Top;
+                condFormatCache.Widgets.Top = formatDef.Borders.Top;
+
+                condFormatCache.CleanList.Left = formatDef.ApplyBorders.Left;
+                condFormatCache.Widgets.Left = formatDef.Borders.Left;
+
+                condFormatCache.CleanList.Bottom = formatDef.ApplyBorders.Bottom;
+                condFormatCache.Widgets.Bottom = formatDef.Borders.Bottom;
+
+                condFormatCache.CleanList.Right = formatDef.ApplyBorders.Right;
+                condFormatCache.Widgets.Right = formatDef.Borders.Right;
+            }
+        }
+
+        // IsDerivedFrom returns the cache index of this format, so identical formats resolve to
+        // the same entry.
+        return cache.bbd9ee7515c1646ecb777d518a9f9a49a.IsDerivedFrom(condFormatCache, out _);
+    }
+
+    private static TFlxFontStyles Primitives2(bool boldAndItalic, bool strikeout, bool subSuperscript)
+    {
+        TFlxFontStyles result = TFlxFontStyles.None;
+        if (boldAndItalic) result |= TFlxFontStyles.Bold | TFlxFontStyles.Italic;
+        if (strikeout) result |= TFlxFontStyles.StrikeOut;
+        if (subSuperscript) result |= TFlxFontStyles.Superscript | TFlxFontStyles.Subscript;
+        return result;
+    }
+
+    public static JpegFormat ParseBytes(ExcelFile xls, string formula, int baseRow, int baseCol, bool relative, ref bool hasSpecial)
+    {
+        // An empty formula is stored as null, and the accessors that read it return "" or ErrNA.
+        if (string.IsNullOrEmpty(formula)) return null;
+        // Without a workbook, sheet 1 is used as the active sheet.
+        int activeSheet = xls == null ? 1 : xls.ActiveSheet;
+        var parser = new TriggerWrapper(xls, relative, activeSheet, true, formula, SpriteManager.OperationState, true);
+        parser.FindCreatorOf(baseRow, baseCol);
+        if (relative) parser.CastValid(null);
+        parser.EnableTimer();
+
+        parser.MakeRequest();
+        JpegFormat result = parser.LogError();
+        // hasSpecial is only ever set to true here, never cleared, so one call cannot undo what an
+        // earlier call found.
+        if (PixelateEffect.GetTranslation(result, false)) hasSpecial = true;
+        return result;
+    }
+
+    internal void DefineCtors(CountsEntity other)
+    {
+        if (other == null) return;
+        if (other.WasSelected != this.WasSelected) return;
+
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.DataBar:
+                {
+                    DbiModuleInfo thisDataBarInfo = LatestElement;
+                    DbiModuleInfo otherDataBarInfo = other.LatestElement;
+                    // Settings are copied only when both rules have data bar info. The icon set
+                    // branch assumes both sides are non-null.
+                    if (thisDataBarInfo == null || otherDataBarInfo == null) break;
+
+                    thisDataBarInfo.StdCall = otherDataBarInfo.StdCall;
+                    thisDataBarInfo.TestContainer = otherDataBarInfo.TestContainer;
+                    thisDataBarInfo.Character = otherDataBarInfo.Character;
+                    thisDataBarInfo.WriteDouble = otherDataBarInfo.WriteDouble;
+                    thisDataBarInfo.ToTest = otherDataBarInfo.ToTest;
+                    thisDataBarInfo.DraggingState = otherDataBarInfo.DraggingState;
+                    thisDataBarInfo.MessageNumber.BorderColor = otherDataBarInfo.MessageNumber.BorderColor;
+                    thisDataBarInfo.MessageNumber.NegativeFillColor = otherDataBarInfo.MessageNumber.NegativeFillColor;
+                    thisDataBarInfo.MessageNumber.NegativeBorderColor = otherDataBarInfo.MessageNumber.NegativeBorderColor;
+                    thisDataBarInfo.MessageNumber.AxisColor = otherDataBarInfo.MessageNumber.AxisColor;
+                    thisDataBarInfo.IsReadMode.TranslateLast(otherDataBarInfo.IsReadMode);
+                    thisDataBarInfo.Undispatched = otherDataBarInfo.Undispatched;
+                    thisDataBarInfo.DateFormats = otherDataBarInfo.DateFormats;
+                    break;
+                }
+            case TConditionalFormatKind.IconSet:
+                {
+                    AboutDialog thisIcon = DtdNames;
+                    AboutDialog otherIcon = other.DtdNames;
+                    thisIcon.LocalMachine = otherIcon.LocalMachine;
+                    thisIcon.Uninitialized = otherIcon.Uninitialized;
+                    break;
+                }
+        }
+    }
+
+    internal bool AsFailed()
+    {
+        if (ParseOnly) return true;
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.ColorScale:
+                {
+                    if (HmacSha1 != null && HmacSha1.RegisterCore()) return true;
+                    return false;
+                }
+            case TConditionalFormatKind.DataBar:
+                {
+                    return true;
+                }
+            case TConditionalFormatKind.IconSet:
+                {
+                    if (DtdNames == null) return false;
+                    if (DtdNames.TestWhere()) return true;
+                    if (DtdNames.y3b9634ed2b334b5cac5efcc3fba456de) return true;
+                    if (ListQueuesImpl(DtdNames.LocalMachine)) return true;
+                    return false;
+                }
+            case TConditionalFormatKind.ContainsText:
+            case TConditionalFormatKind.NotContainsText:
+            case TConditionalFormatKind.BeginsWith:
+            case TConditionalFormatKind.EndsWith:
+                {
+                    if (ClientProcess == null) return false;
+                    // A single literal text token that does not start like a formula is treated as
+                    // plain text, so this check returns false for it.
+                    if (ClientProcess.MovedItems == 1 && ClientProcess.FillFromStatic(0).CheckpointData == TracedNode.Mapper && !NormalizeCase(((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor())) return false;
+                    return true;
+                }
+        }
+
+        return false;
+    }
+
+    bool NormalizeCase(string text)
+    {
+        if (string.IsNullOrEmpty(text)) return false;
+        return text.StartsWith(TokenString(TFormulaToken.fmStartFormula));
+    }
+
+    bool ListQueuesImpl(TCondFmtIconSet iconSet)
+    {
+        switch (iconSet)
+        {
+            case TCondFmtIconSet.NoIcons:
+            case TCondFmtIconSet.Stars3:
+            case TCondFmtIconSet.Triangles3:
+            case TCondFmtIconSet.Boxes5:
+                return true;
+            default:
+                return false;
+        }
+    }
+
+    internal bool ReadNewLines(bool expected)
+    {
+        if (WasSelected == TConditionalFormatKind.DataBar)
+        {
+            // Data bars report true whenever true is expected. Otherwise they depend on ParseOnly
+            // and FillType.
+            if (expected) return true;
+            if (ParseOnly) return false;
+            if (LatestElement != null && LatestElement.FillType()) return false;
+            return true;
+        }
+
+        return AsFailed() == expected;
+    }
+
+    internal bool ClearMessages()
+    {
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.Expression: return false;
+            case TConditionalFormatKind.CellIs: return false;
+            case TConditionalFormatKind.ColorScale: return true;
+            case TConditionalFormatKind.DataBar: return true;
+            case TConditionalFormatKind.IconSet: return true;
+            case TConditionalFormatKind.TopN: return true;
+            case TConditionalFormatKind.UniqueValues: return true;
+            case TConditionalFormatKind.DuplicateValues: return true;
+            case TConditionalFormatKind.ContainsText: return false;
+            case TConditionalFormatKind.NotContainsText: return false;
+            case TConditionalFormatKind.BeginsWith: return false;
+            case TConditionalFormatKind.EndsWith: return false;
+            case TConditionalFormatKind.ContainsBlanks: return false;
+            case TConditionalFormatKind.NotContainsBlanks: return false;
+            case TConditionalFormatKind.ContainsErrors: return false;
+            case TConditionalFormatKind.NotContainsErrors: return false;
+            case TConditionalFormatKind.TimePeriod: return false;
+            case TConditionalFormatKind.AboveAverage: return true;
+            default:
+                return true;
+        }
+    }
+
+    internal string SwapPoints(ExceptionData context, int row, int col, bool relative)
+    {
+        if (ClientProcess != null && ClientProcess.MovedItems == 1 && ClientProcess.FillFromStatic(0).CheckpointData == TracedNode.Mapper)
+        {
+            var formula = ((PropertyBase)ClientProcess.FillFromStatic(0)).AnalyzeCtor();
+            if (formula != null && !formula.StartsWith(TokenString(TFormulaToken.fmStartFormula))) return formula;
+        }
+
+        return TestToBson(context, row, col, relative);
+    }
+
+    internal string TestToBson(ExceptionData context, int row, int col, bool relative)
+    {
+        return VisitArrayType(ClientProcess, context, row, col, relative);
+    }
+
+    internal string FromObjectRaw(ExceptionData context, int row, int col, bool relative)
+    {
+        return VisitArrayType(ColumnContext, context, row, col, relative);
+    }
+
+    private static string VisitArrayType(JpegFormat formula, ExceptionData context, int row, int col, bool relative)
+    {
+        if (formula == null) return "";
+        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FermionTerm.EntryPoint);
+    }
+
+    internal bool CompareAndSet()
+    {
+        return ClientProcess == null || ClientProcess.MovedItems == 0;
+    }
+
+    internal bool DoReplace()
+    {
+        return ColumnContext == null || ColumnContext.MovedItems == 0;
+    }
+
+    internal void GetElementName(HistoryPad pad)
+    {
+        if (ClientProcess != null) PixelateEffect.ConvertAlias(ClientProcess, pad);
+        if (ColumnContext != null) PixelateEffect.ConvertAlias(ColumnContext, pad);
+        if (LatestElement != null) LatestElement.TestOneClause(pad);
+        if (DtdNames != null) DtdNames.ReadCString(pad);
+        if (HmacSha1 != null) HmacSha1.TestEnumFlags(pad);
+    }
+
+    private static void ProcessEntry(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, int rowOffset, int colOffset, OAuthWorkflow workflow)
+    {
+        try
+        {
+            PixelateEffect.AddAcceptType(formula, cellRange, rowCount, colCount, firstSheet, lastSheet, rowOffset, colOffset, workflow, true, null);
+        }
+        catch (ETokenException e)
+        {
+            XlsMessages.ThrowException(XlsErr.ErrBadCF, e.Token);
+        }
+    }
+
+    private static void UpsertData(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow, BlendConstant values)
+    {
+        for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
+        {
+            var formatCondition = values[i];
+            var behavior = formatCondition.TransPixel200;
+            if (behavior != null)
+            {
+                ProcessEntry(behavior, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
+            }
+        }
+    }
+
+    internal void OnNextAsync(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    {
+        if (ClientProcess != null) ProcessEntry(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
+        if (ColumnContext != null) ProcessEntry(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, 0, 0, workflow);
+
+        if (LatestElement != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, LatestElement.IsReadMode);
+        if (DtdNames != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DtdNames.CharSetMask);
+        if (HmacSha1 != null) UpsertData(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, HmacSha1.Hashcode.SelectForLock);
+    }
+
+    internal static void TestAddNull(int row, int col)
+    {
+    }
+
+    private static void PrintBoolean(JpegFormat formula, TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    {
+        try
+        {
+            PixelateEffect.ShiftLeftTest(formula, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, null);
+        }
+        catch (ETokenException e)
+        {
+            XlsMessages.ThrowException(XlsErr.ErrBadCF, e.Token);
+        }
+    }
+    private static void LoadChildren(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow, BlendConstant values)
+    {
+        for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
+        {
+            var formatCondition = values[i];
+            var behavior = formatCondition.TransPixel200;
+            if (behavior != null)
+            {
+                PrintBoolean(behavior, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
+            }
+        }
+    }
+    internal void AddModule(TXlsCellRange cellRange, int rowCount, int colCount, int firstSheet, int lastSheet, OAuthWorkflow workflow)
+    {
+        if (ClientProcess != null) PrintBoolean(ClientProcess, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
+        if (ColumnContext != null) PrintBoolean(ColumnContext, cellRange, rowCount, colCount, firstSheet, lastSheet, workflow);
+
+        if (LatestElement != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, LatestElement.IsReadMode);
+        if (DtdNames != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, DtdNames.CharSetMask);
+        if (HmacSha1 != null) LoadChildren(cellRange, rowCount, colCount, firstSheet, lastSheet, workflow, HmacSha1.Hashcode.SelectForLock);
+    }
+
+    public int CompareTo(CountsEntity other)
+    {
+        // Ordering is by priority alone, and null sorts first.
+        if (other == null) return 1;
+        return FieldNames.CompareTo(other.FieldNames);
+    }
+
+    internal CountsEntity FindByCode(OAuthWorkflow workflow)
+    {
+        // MemberwiseClone shares reference fields, so each owned object is copied for the workflow
+        // and its formulas are rebound.
+        CountsEntity result = (CountsEntity)MemberwiseClone();
+
+        if (LatestElement != null) result.LatestElement = LatestElement.LogGroup(workflow);
+        if (DtdNames != null) result.DtdNames = DtdNames.GetResultsAs(workflow);
+        if (HmacSha1 != null) result.HmacSha1 = HmacSha1.MoveCaretTo(workflow);
+
+        if (ClientProcess != null)
+        {
+            result.ClientProcess = ClientProcess.Reshow();
+            PixelateEffect.SetBoundary(result.ClientProcess, workflow);
+        }
+        if (ColumnContext != null)
+        {
+            result.ColumnContext = ColumnContext.Reshow();
+            PixelateEffect.SetBoundary(result.ColumnContext, workflow);
+        }
+        // This clears the key on the source, not on the copy. The clone keeps the key it was
+        // given.
+        KeyFinder = "";
+
+        // The copy's format index is remapped through the workflow. The source index is left
+        // unchanged.
+        result.PageWrite = workflow.Test2x2x0(this.PageWrite);
+        return result;
+    }
+
+    internal void EndMethod(int fromIndex, int toIndex)
+    {
+        if (ClientProcess != null) PixelateEffect.CheckIsFrozen(ClientProcess, fromIndex, toIndex, AtomController.Descriptor);
+        if (ColumnContext != null) PixelateEffect.CheckIsFrozen(ColumnContext, fromIndex, toIndex, AtomController.Descriptor);
+
+        if (LatestElement != null) FromComponents(LatestElement.IsReadMode, fromIndex, toIndex);
+        if (DtdNames != null) FromComponents(DtdNames.CharSetMask, fromIndex, toIndex);
+        if (HmacSha1 != null) FromComponents(HmacSha1.Hashcode.SelectForLock, fromIndex, toIndex);
+    }
+
+    private void FromComponents(BlendConstant values, int fromIndex, int toIndex)
+    {
+        if (values == null) return;
+        for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
+        {
+            var formatCondition = values[i];
+            if (formatCondition.TransPixel200 != null) PixelateEffect.CheckIsFrozen(formatCondition.TransPixel200, fromIndex, toIndex, AtomController.Descriptor);
+        }
+    }
+
+    private object TestEndArray(ExcelFile xls, int sheet, int row, int col)
+    {
+        if (ClientProcess == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
+        OrderLine ci = new OrderLine(xls, sheet, 0, 0, 0, 0, row, col, true);
+        return CheckedExpr.DispatchWrite(ClientProcess, ci);
+    }
+
+    private object GetMemberValue(ExcelFile xls, int sheet, int row, int col)
+    {
+        if (ColumnContext == null) return FlexCel.Core.TFlxFormulaErrorValue.ErrNA;
+        OrderLine ci = new OrderLine(xls, sheet, 0, 0, 0, 0, row, col, true);
+        return CheckedExpr.DispatchWrite(ColumnContext, ci);
+    }
+
+    private static bool ListAllAsync(object value)
+    {
+        object v = value;
+        if (v == null) return false;
+        // For array results only the top-left element decides the outcome, and an empty array
+        // counts as false.
+        if (v is object[,] defaults)
+        {
+            if (defaults.GetLength(0) == 0) return false;
+            if (defaults.GetLength(1) == 0) return false;
+            v = defaults[0, 0];
+        }
+        if (v is TFlxFormulaErrorValue) return false;
+        bool wasEmpty = false;
+        try
+        {
+            // wasEmpty carries the boolean result of UpdateSeats. Values that cannot be converted
+            // count as not matching.
+            if (!IsTypeFunction.UpdateSeats(v, out wasEmpty)) return false;
+        }
+        catch (FormatException)
+        {
+            return false;
+        }
+        return wasEmpty;
+    }
+
+    private static bool TagType(object value1, object value2, out int result, bool dates1904)
+    {
+        result = 0;
+        // An error in the formula result never satisfies a comparison.
+        if (value1 is TFlxFormulaErrorValue) return false;
+        TFlxFormulaErrorValue error;
+        result = IsTypeFunction.Splice(TExcelTypes.ConvertToAllowedObject(value1, dates1904), TExcelTypes.ConvertToAllowedObject(value2, dates1904), out error);
+        // Splice reports success by leaving the error at the sentinel value 255, so any other
+        // value means the two values were not comparable.
+        if (error != NoErrorValue) return false;
+        return true;
+    }
+
+    internal bool GlobalIsAlias(ExcelFile xls, int sheet, int row, int col)
+    {
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.Expression:
+                return ListAllAsync(TestEndArray(xls, sheet, row, col));
+            case TConditionalFormatKind.CellIs:
+                return GetNamespaces(xls, sheet, row, col);
+            case TConditionalFormatKind.ColorScale:
+            case TConditionalFormatKind.DataBar:
+            case TConditionalFormatKind.IconSet:
+                // A scale, bar or icon rule with no formula, or with this flag set, applies to
+                // every cell.
+                if (ClientProcess == null || ClientProcess.IsBsonDateTime) return true;
+                return ListAllAsync(TestEndArray(xls, sheet, row, col));
+            case TConditionalFormatKind.TopN:
+                return BeginAbortCopy(xls, sheet, row, col);
+            case TConditionalFormatKind.UniqueValues:
+                if (Prepayment == null) return false;
+                // A unique-values rule excludes cells listed as duplicates and also excludes blank
+                // cells.
+                if (Prepayment.Contains(new DefaultMaker(row, col))) return false;
+                return OnChanged(xls, sheet, row, col);
+            case TConditionalFormatKind.DuplicateValues:
+                if (Prepayment == null) return false;
+                return Prepayment.Contains(new DefaultMaker(row, col));
+            case TConditionalFormatKind.ContainsText:
+                return StartListener(xls, sheet, row, col);
+            case TConditionalFormatKind.NotContainsText:
+                return !StartListener(xls, sheet, row, col);
+            case TConditionalFormatKind.BeginsWith:
+                return ReadyForText(xls, sheet, row, col);
+            case TConditionalFormatKind.EndsWith:
+                return AwaitInForEach(xls, sheet, row, col);
+            case TConditionalFormatKind.ContainsBlanks:
+                return StackAnalysis(xls, sheet, row, col);
+            case TConditionalFormatKind.NotContainsBlanks:
+                return !StackAnalysis(xls, sheet, row, col);
+            case TConditionalFormatKind.ContainsErrors:
+                return GetListOfTags(xls, sheet, row, col);
+            case TConditionalFormatKind.NotContainsErrors:
+                return !GetListOfTags(xls, sheet, row, col);
+            case TConditionalFormatKind.TimePeriod:
+                return WriteSByte(xls, sheet, row, col);
+            case TConditionalFormatKind.AboveAverage:
+                return VisualMode1(xls, sheet, row, col);
+            default:
+                return false;
+        }
+    }
+
+    private bool GetNamespaces(ExcelFile xls, int sheet, int row, int col)
+    {
+        // Row and column are zero-based here, and the workbook reads are one-based.
+        object b2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
+        if (b2 is TFlxFormulaErrorValue) return false;
+        int d1;
+        int d2;
+        switch (InnerCache)
+        {
+            case TConditionType.Between:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                if (!TagType(GetMemberValue(xls, sheet, row, col), b2, out d2, xls.OptionsDates1904)) return false;
+                // TagType yields the sign of formula minus cell. The cell lies between the two
+                // bounds when the signs differ or one is zero, which works whichever bound is
+                // larger.
+                return d1 * d2 <= 0;
+
+            case TConditionType.NotBetween:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                if (!TagType(GetMemberValue(xls, sheet, row, col), b2, out d2, xls.OptionsDates1904)) return false;
+                return d1 * d2 > 0;
+
+            case TConditionType.Equal:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                return d1 == 0;
+
+            case TConditionType.NotEqual:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                return d1 != 0;
+
+            case TConditionType.GreaterThan:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                // d1 is formula compared with cell, so "cell greater than formula" means d1 < 0.
+                // The remaining operators are mirrored in the same way.
+                return d1 < 0;
+
+            case TConditionType.LessThan:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                return d1 > 0;
+
+            case TConditionType.GreaterOrEqual:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                return d1 <= 0;
+
+            case TConditionType.LessOrEqual:
+                if (!TagType(TestEndArray(xls, sheet, row, col), b2, out d1, xls.OptionsDates1904)) return false;
+                return d1 >= 0;
+            default:
+                return false;
+        }
+    }
+
+    private bool StackAnalysis(ExcelFile xls, int sheet, int row, int col)
+    {
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+
+        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        return celltype == TCellType.Empty;
+    }
+
+    private bool GetListOfTags(ExcelFile xls, int sheet, int row, int col)
+    {
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+
+        xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        return errorValue != NoErrorValue;
+    }
+
+    private bool StartListener(ExcelFile xls, int sheet, int row, int col)
+    {
+        var r = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
+        if (r is TFlxFormulaErrorValue ||r == null) return false;
+
+        if (ClientProcess == null) return true;
+        var compareTo = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        if (string.IsNullOrEmpty(compareTo)) return true;
+        var text = ReactiveList.AuthCodePrompt(r);
+        // Text matching is case-insensitive. An empty or absent search text matches any non-error,
+        // non-null cell.
+        return ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+    }
+
+    private bool ReadyForText(ExcelFile xls, int sheet, int row, int col)
+    {
+
+        if (ClientProcess == null) return true;
+        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        if (string.IsNullOrEmpty(str2)) return true;
+
+        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
+        if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
+
+        var str = ReactiveList.AuthCodePrompt(r2);
+        return str.StartsWith(str2, StringComparison.OrdinalIgnoreCase);
+    }
+
+    private bool AwaitInForEach(ExcelFile xls, int sheet, int row, int col)
+    {
+        if (ClientProcess == null) return true;
+        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        if (string.IsNullOrEmpty(str2)) return true;
+
+        var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
+        if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
+
+        var str = ReactiveList.AuthCodePrompt(r2);
+        return str.EndsWith(str2, StringComparison.OrdinalIgnoreCase);
+    }
+
+    private bool BeginAbortCopy(ExcelFile xls, int sheet, int row, int col)
+    {
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return false;
+        if (ConfirmName) return num1 <= OnCompleted;
+        return num1 >= OnCompleted;
+    }
+
+    private bool OnChanged(ExcelFile xls, int sheet, int row, int col)
+    {
+        int a2 = -1;
+        return xls.GetCellValue(sheet, row + 1, col + 1, ref a2) != null;
+    }
+
+    private bool WriteSByte(ExcelFile xls, int sheet, int row, int col)
+    {
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var value = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return false;
+
+        // Serial numbers that are not valid dates never match a time period.
+        if (!FlxDateTime.TryFromOADate(value, xls.OptionsDates1904, out DateTime cellDateValue)) return false;
+
+        cellDateValue = cellDateValue.Date;
+        var compareDate = DateTime.Today;
+
+        switch (Display)
+        {
+            case TTimePeriod.Today:
+                 return cellDateValue == compareDate;
+
+            case TTimePeriod.Yesterday:
+                return cellDateValue == compareDate.AddDays(-1).Date;
+
+            case TTimePeriod.Tomorrow:
+                return cellDateValue == compareDate.AddDays(1).Date;
+
+            case TTimePeriod.Last7Days:
+                // Last 7 days covers today and the six days before it, and never a future date.
+                return compareDate.Subtract(cellDateValue).Days <= 6 && cellDateValue <= compareDate;
+
+            case TTimePeriod.ThisMonth:
+                return compareDate.Month == cellDateValue.Month && compareDate.Year == cellDateValue.Year;
+
+            case TTimePeriod.LastMonth:
+                // The year is compared as well as the month, so a January check correctly matches
+                // December of the previous year.
+                return compareDate.AddMonths(-1).Month == cellDateValue.Month && compareDate.AddMonths(-1).Year == cellDateValue.Year;
+
+            case TTimePeriod.NextMonth:
+                return compareDate.AddMonths(1).Month == cellDateValue.Month && compareDate.AddMonths(1).Year == cellDateValue.Year;
+
+            case TTimePeriod.ThisWeek:
+                // Weeks start on Sunday because DayOfWeek is 0 on Sunday. On a Wednesday (3), this
+                // week runs from three days back to three days ahead.
+                return compareDate.Subtract(cellDateValue).Days <= (int)compareDate.DayOfWeek && cellDateValue.Subtract(compareDate).Days <= 6 - (int)compareDate.DayOfWeek;
+
+            case TTimePeriod.LastWeek:
+                // Last week is between DayOfWeek+1 and DayOfWeek+7 days ago. On a Wednesday that
+                // is 4 to 10 days back.
+                return compareDate.Subtract(cellDateValue).Days >= (int)compareDate.DayOfWeek + 1 && compareDate.Subtract(cellDateValue).Days < (int)compareDate.DayOfWeek + 8;
+
+            case TTimePeriod.NextWeek:
+                return cellDateValue.Subtract(compareDate).Days > 6 - (int)compareDate.DayOfWeek && cellDateValue.Subtract(compareDate).Days < 15 - (int)compareDate.DayOfWeek;
+
+            default:
+                return false;
+        }
+    }
+
+    private bool VisualMode1(ExcelFile xls, int sheet, int row, int col)
+    {
+        if (!MODIFIER) return false;
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var num1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return false;
+        if (PendingCalls)
+        {
+            // When the average itself counts or a standard-deviation band is used, the bound is
+            // inclusive. With an average of 50, a standard deviation of 5 and LastCheckin of 2,
+            // below-average cells must be at most 40.
+            if (BiPowersOfTen || LastCheckin != 0) return num1 <= Composer - LastCheckin * StateMouseOver;
+            return num1 < Composer;
+        }
+        else
+        {
+            if (BiPowersOfTen || LastCheckin != 0) return num1 >= Composer + LastCheckin * StateMouseOver;
+            return num1 > Composer;
+        }
+    }
+
+    internal void EndChangeLease(IndexOrder cache, TFlxFormat format)
+    {
+        if (this.PageWrite < 0) return;
+
+        StringUtils condFormatCache = cache.bbd9ee7515c1646ecb777d518a9f9a49a[this.PageWrite];
+
+        if (condFormatCache.CacheMRUList != null)
+        {
+            condFormatCache.GetPattern(format.Font);
+        }
+
+        if (condFormatCache.CleanList != null)
+        {
+            condFormatCache.ThankYou(format.Borders);
+        }
+
+        if (!condFormatCache.JavaLegacy.IsEmpty)
+        {
+            condFormatCache.SkipValue(ref format.FillPattern);
+        }
+
+        if (condFormatCache.WorkWrite != null)
+            format.Format = condFormatCache.WorkWrite.zef0009545661476b9b611790bfcfe129;
+    }
+
+    internal bool GetIndexOf()
+    {
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.ColorScale:
+            case TConditionalFormatKind.DataBar:
+            case TConditionalFormatKind.IconSet:
+                return true;
+        }
+        return false;
+    }
+
+    internal void GetReturnee(ExcelFile xls, int sheet, int row, int col, TFlxFormat format)
+    {
+        if (HmacSha1 == null) return;
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var d1 = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return;
+        int i;
+        int j;
+        double f;
+        if (!MoveViewUp(d1, out f, out i, out j)) return;
+        // Indices are checked against the colour list, because thresholds and colours could differ
+        // in count.
+        if (i < 0 || i >= HmacSha1.Hashcode.FtrCtr.Count) return;
+        if (j < 0 || j >= HmacSha1.Hashcode.FtrCtr.Count) return;
+        TExcelColor c1 = HmacSha1.Hashcode.FtrCtr[i];
+        TExcelColor c2 = HmacSha1.Hashcode.FtrCtr[j];
+        format.FillPattern.Pattern = TFlxPatternStyle.Solid;
+        format.FillPattern.FgColor = BeginMethod(c1.ToColor(xls), c2.ToColor(xls), f);
+    }
+
+    private bool MoveViewUp(double value, out double fraction, out int index1, out int index2)
+    {
+        fraction = 0;
+        index1 = 0;
+        index2 = 0;
+        var ev = HmacSha1.Hashcode;
+        double currentValue;
+
+        double prevValue = 0;
+        int n = 0;
+        for (int i = 0; i < ev.SelectForLock.e85129d334d7644e19000569e5be219d5; i++)
+        {
+            if (!ev.SelectForLock[i].GenerateDigest(out currentValue)) return false;
+
+            // Thresholds must be ascending. The first threshold that exceeds the value fixes the
+            // pair of colours to blend between.
+            if (value < currentValue) //precondition is that ev values are sorted
+            {
+                n = i;
+
+                // A value below the first threshold takes the first colour outright, with no
+                // blending.
+                if (n == 0)
+                {
+                    fraction = 0;
+                    index1 = 0;
+                    index2 = 0;
+                    return true;
+                }
+
+                index1 = n - 1;
+                index2 = i;
+
+                // Equal neighbouring thresholds would divide by zero, so the lower colour is used.
+                // Otherwise, with thresholds 10 and 20, a value of 15 gives a fraction of 0.5.
+                if (prevValue >= currentValue) fraction = 0;
+                else fraction = (value - prevValue) / (currentValue - prevValue);
+                return true;
+            }
+            prevValue = currentValue;
+        }
+
+        // A value at or above every threshold takes the last colour.
+        index1 = ev.SelectForLock.e85129d334d7644e19000569e5be219d5 - 1;
+        index2 = index1;
+        fraction = 0;
+        return true;
+    }
+
+    private TExcelColor BeginMethod(TUIColor color1, TUIColor color2, double fraction)
+    {
+        if (fraction >= 1)
+            return (TExcelColor)color2;
+        if (fraction <= 0)
+            return (TExcelColor)color1;
+
+        // This is a linear per-channel blend. Red 0 and 200 at a fraction of 0.25 give 50. The
+        // casts truncate the result.
+        double r = color1.R * (1 - fraction) + color2.R * fraction;
+        double g = color1.G * (1 - fraction) + color2.G * fraction;
+        double b = color1.B * (1 - fraction) + color2.B * fraction;
+        return TExcelColor.FromArgb((byte)r, (byte)g, (byte)b, 0);
+    }
+
+    public TDrawingConditionalFormat TestPut(ExcelFile xls, int sheet, int row, int col, TDrawingConditionalFormat cf)
+    {
+        if (this.LatestElement == null) return cf;
+        // Only a two-point data bar (minimum and maximum) is drawn. Any other count leaves cf
+        // unchanged.
+        if (this.LatestElement.IsReadMode.e85129d334d7644e19000569e5be219d5 != 2) return cf;
+
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return cf;
+        bool rightToLeft = xls.SheetIsRightToLeft;
+
+        double min;
+        if (!LatestElement.IsReadMode[0].GenerateDigest(out min)) return cf;
+        double max;
+        if (!LatestElement.IsReadMode[1].GenerateDigest(out max)) return cf;
+        // The bounds are swapped so that min ≤ max, which the extent arithmetic relies on.
+        if (max < min) 
+        {
+            double t = min;
+            min = max;
+            max = t;
+        }
+
+        TDrawingConditionalFormatDataBar f = new TDrawingConditionalFormatDataBar(true, !this.LatestElement.ContactsCreate, this.RepeatForever(rti, min, max, rightToLeft),
+            this.ApplyWithAlpha(xls, rti),
+            this.ColumnText16(xls, rti),
+            this.AddMetadata(xls, min, max),
+            this.LatestElement.TestContainer,
+            this.QnATests(rti, rightToLeft));
+        if (cf == null) cf = new TDrawingConditionalFormat(f, default(TDrawingConditionalFormatIconSet));
+        else cf.DataBar = f;
+        return cf;
+    }
+
+    private bool QnATests(double value, bool rightToLeft)
+    {
+        var result = HandleSort(rightToLeft);
+        // When there is an axis, negative values flip the bar's direction.
+        if (value < 0 && this.LatestElement.DraggingState != TDataBarAxisPosition.None) result = !result;
+        return result;
+    }
+
+    private TUIColor ApplyWithAlpha(ExcelFile xls, double value)
+    {
+        // A negative value uses the negative fill colour unless WriteDouble says to reuse the
+        // positive fill colour.
+        if (value < 0 && !this.LatestElement.WriteDouble) return this.LatestElement.MessageNumber.NegativeFillColor.ToColor(xls, TUIColor.Empty);
+        return this.LatestElement.MessageNumber.FillColor.ToColor(xls, TUIColor.Empty);
+    }
+
+    private TUIColor ColumnText16(ExcelFile xls, double value)
+    {
+        if (this.LatestElement == null) return TUIColor.Empty;
+        if (!this.LatestElement.StdCall) return TUIColor.Empty;
+        if (value < 0 && !this.LatestElement.ToTest) return this.LatestElement.MessageNumber.NegativeBorderColor.ToColor(xls, TUIColor.Empty);
+        return this.LatestElement.MessageNumber.BorderColor.ToColor(xls, TUIColor.Empty);
+    }
+
+    private TUIColor AddMetadata(ExcelFile xls, double min, double max)
+    {
+        if (this.LatestElement == null) return TUIColor.Empty;
+        if (this.LatestElement.DraggingState == TDataBarAxisPosition.None) return TUIColor.Empty;
+        if (this.LatestElement.DraggingState == TDataBarAxisPosition.Automatic)
+        {
+            // In automatic mode the axis is drawn only when the range straddles zero.
+            if (min >= 0 || max <= 0) return TUIColor.Empty;
+        }
+
+        return this.LatestElement.MessageNumber.AxisColor.ToColor(xls, TUIColor.Empty);
+    }
+
+    private TUIRectangle RepeatForever(double value, double minValue, double maxValue, bool rightToLeft)
+    {
+        double min;
+        double max;
+        this.ReadLongFixed(value, minValue, maxValue, out min, out max);
+
+        // Right-to-left bars mirror the extent. With a bar covering 0.1 to 0.4, the mirrored bar
+        // covers 0.6 to 0.9.
+        if (this.HandleSort(rightToLeft)) return TUIRectangle.FromLTRB(1 - max, 0, 1 - min, 1);
+        return TUIRectangle.FromLTRB(min, 0, max, 1);
+    }
+
+    private bool HandleSort(bool rightToLeft)
+    {
+        switch (this.LatestElement.Character)
+        {
+            case TDataBarDirection.Context:
+                return rightToLeft;
+
+            case TDataBarDirection.RightToLeft:
+                return true;
+        }
+        return false;
+    }
+
+    private void ReadLongFixed(double value, double min, double max, out double start, out double end)
+    {
+        // Bar extent is computed as fractions of the cell width. na is half the minimum length (a
+        // percentage) and nb the maximum length, so with 10 and 90 the bar runs from 0.05 to 0.85
+        // before the axis adjustment.
+        double q = value;
+        if (q < min) q = min;
+        if (q > max) q = max;
+
+        double na = LatestElement.Undispatched / 100.0 / 2.0;
+        double nb = LatestElement.DateFormats / 100.0;
+
+        // When the range spans zero and an axis is drawn, the minimum and maximum lengths are
+        // recentred symmetrically. With a maximum of 90 this gives na = 0.05 and nb = 0.95.
+        if (max > 0 && min < 0 && this.LatestElement.DraggingState != TDataBarAxisPosition.None)
+        {
+            na = (1 - nb) / 2;
+            nb = 1 - na;
+        }
+        else
+        {
+            nb -= na;
+        }
+
+        // nc is the usable span between na and nb, and the value's position in [min, max] is
+        // scaled into it.
+        double nc = nb - na;
+        start = na;
+        end = nb;
+
+        switch (this.LatestElement.DraggingState)
+        {
+            case TDataBarAxisPosition.Automatic:
+                // With equal min and max the linear formula would divide by zero, so a fixed
+                // layout is chosen instead.
+                if (min == max)
+                {
+                    OnTurnAsync(value, min, out start, out end);
+                }
+                else
+                {
+                    double dPos;
+                    // dPos is where the zero axis sits. For min = -10 and max = 30 it is 10 / 40 =
+                    // 0.25, so negative bars end at 0.25 and positive bars start there.
+                    if (min >= 0)
+                        dPos = 0;
+                    else if (max <= 0)
+                        dPos = 1;
+                    else
+                        dPos = (0 - min) / (max - min);
+
+                    if (q < 0)
+                    {
+                        end = dPos;
+                        start = na + (q - min) / (max - min) * nc;
+                    }
+                    else
+                    {
+                        start = dPos;
+                        end = na + (q - min) / (max - min) * nc;
+                    }
+                }
+                break;
+
+            case TDataBarAxisPosition.Middle:
+                // The Middle axis is always placed at 0.5, so values are scaled against a range
+                // symmetric about zero. For min = -5 and max = 20 the range used is [-20, 20].
+                double dVal = Math.Max(Math.Abs(min), Math.Abs(max));
+                double dVal2 = -dVal;
+                if (q < 0)
+                {
+                    end = 0.5;
+                    if (min == max) start = na;
+                    else start = na + (q - dVal2) / (dVal - dVal2) * nc;
+                }
+                else
+                {
+                    start = 0.5;
+                    if (min == max) end = nb;
+                    else end = na + (q - dVal2) / (dVal - dVal2) * nc;
+                }
+                break;
+
+            case TDataBarAxisPosition.None:
+                if (min == max)
+                {
+                    OnTurnAsync(value, min, out start, out end);
+                }
+                else
+                {
+                    start = na;
+                    end = na + (q - min) / (max - min) * nc;
+                }
+                break;
+        }
+    }
+
+    /// <summary>
+    /// This gives the degenerate layout for min == max. A value equal to min fills the left half
+    /// when non-negative and the right half when negative. A value past min on the side away from
+    /// zero gets an empty bar, and anything else gets a full bar.
+    /// </summary>
+    private static void OnTurnAsync(double value, double min, out double start, out double end)
+    {
+        if (value == min)
+        {
+            if (min >= 0)
+            {
+                start = 0;
+                end = 0.5;
+                return;
+            }
+            start = 0.5;
+            end = 1;
+            return;
+        }
+        if (value < min && min >= 0)
+        {
+            start = 0;
+            end = 0;
+            return;
+        }
+        if (value > min && min <= 0)
+        {
+            start = 0;
+            end = 0;
+            return;
+        }
+        start = 0;
+        end = 1;
+    }
+
+    /// <summary>
+    /// Creates a TDrawingConditionalFormatIconSet for this instance.
+    /// </summary>
+    /// <param name="xls">File being drawn.</param>
+    /// <param name="sheet">Current sheet.</param>
+    /// <param name="row">Cell where the conditional format applies.</param>
+    /// <param name="col">Cell where the conditional format applies.</param>
+    /// <param name="cf">Existing format to update, or null to create a new one.</param>
+    /// <returns>The conditional format with its icon set.</returns>
+    public TDrawingConditionalFormat Gather(ExcelFile xls, int sheet, int row, int col, TDrawingConditionalFormat cf)
+    {
+        if (DtdNames == null) return cf;
+        TCellType celltype;
+        TFlxFormulaErrorValue errorValue;
+        var rti = xls.UpdateQuery(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher), out celltype, out errorValue);
+        if (celltype != TCellType.Number) return cf;
+
+        TConditionalFormatCustomIconDef iconDef;
+        if (!DoJsonEscape(xls, sheet, row, col, rti, out iconDef)) return cf;
+
+        TDrawingConditionalFormatIconSet f = new TDrawingConditionalFormatIconSet(true, iconDef, !DtdNames.TheCookieValue);
+
+        if (cf == null) cf = new TDrawingConditionalFormat(default(TDrawingConditionalFormatDataBar), f);
+        else cf.IconSet = f;
+        return cf;
+    }
+
+    private bool DoJsonEscape(ExcelFile xls, int sheet, int row, int col, double value, out TConditionalFormatCustomIconDef iconDef)
+    {
+        TCondFmtIconSet iconSet = DtdNames.LocalMachine;
+        int n;
+        if (!EndToEndTest(value, out n))
+        {
+            iconDef = default(TConditionalFormatCustomIconDef);
+            return false;
+        }
+
+        int iconNumber = n;
+        if (DtdNames.y3b9634ed2b334b5cac5efcc3fba456de) //Custom icons
+        {
+            // When a custom icon has no entry for this position, the set's own icon and index are
+            // kept.
+            if (n < DtdNames.Uninitialized.Length)
+            {
+                iconSet = DtdNames.Uninitialized[n].IconSet;
+                iconNumber = DtdNames.Uninitialized[n].IconNumber;
+            }
+        }
+        else if (DtdNames.NotHandled) //Invert the ids
+        {
+            // Reversed order maps icon n of a k-icon set to k-1-n. With 3 icons, icon 0 becomes 2.
+            iconNumber = DtdNames.CharSetMask.e85129d334d7644e19000569e5be219d5 - 1 - iconNumber;
+        }
+        iconDef = new TConditionalFormatCustomIconDef(iconSet, iconNumber);
+        return true;
+    }
+
+    private bool EndToEndTest(double value, out int index)
+    {
+        index = 0;
+        BlendConstant ic = this.DtdNames.CharSetMask;
+        // Icon thresholds are scanned from highest to lowest. Index 0 is never tested, so anything
+        // below every other threshold falls through to icon 0.
+        for (int i = ic.e85129d334d7644e19000569e5be219d5 - 1; i >= 1; i--)
+        {
+            double num1;
+            if (!ic[i].GenerateDigest(out num1)) return false;
+
+            // This flag makes the threshold inclusive (>=). Without it the comparison is strict
+            // (>).
+            if (ic[i].UriNoScheme)
+            {
+                if (value >= num1)
+                {
+                    index = i;
+                    return true;
+                }
+            }
+            else
+            {
+                if (value > num1)
+                {
+                    index = i;
+                    return true;
+                }
+            }
+            
+        }
+        index = 0;
+        return true;
+    }
+
+    /// <summary>
+    /// This must run before GlobalIsAlias or the drawing methods for statistics-based kinds. It
+    /// fills the per-range cutoffs, averages and threshold values that they read.
+    /// </summary>
+    internal void ErrorTest(ExcelFile xls, int sheet, List<double> sortedValues, HashSet<DefaultMaker> duplicates, double min, double max, long count, double sum, double stdDev)
+    {
+        // The duplicate set is shared and not copied. GlobalIsAlias for unique and duplicate rules
+        // reads it later, and while it is null those rules match nothing.
+        this.Prepayment = duplicates;
+        switch (WasSelected)
+        {
+            case TConditionalFormatKind.ColorScale:
+                this.ValidateConfig(xls, sheet, this.HmacSha1.Hashcode.SelectForLock, min, max, sortedValues);
+                break;
+
+            case TConditionalFormatKind.DataBar:
+                this.ValidateConfig(xls, sheet, this.LatestElement.IsReadMode, min, max, sortedValues);
+                break;
+
+            case TConditionalFormatKind.IconSet:
+                this.ValidateConfig(xls, sheet, this.DtdNames.CharSetMask, min, max, sortedValues);
+                break;
+
+            case TConditionalFormatKind.TopN:
+                var valueCount = sortedValues.Count;
+                if (valueCount == 0) break;
+                int num2;
+                // Percent ranks round down, and rank 1 maps to index 0. 10% of 25 values gives
+                // index 1, and the index is then clamped into range.
+                if (this.SavedHome) num2 = (int)(valueCount * (this.RemovedIn3 / 100.0)) - 1;
+                else num2 = this.RemovedIn3 - 1;
+
+                if (num2 < 0) num2 = 0;
+                if (num2 >= valueCount) num2 = valueCount - 1;
+                // sortedValues is read as ascending, so for the top variant the index is counted
+                // from the end. BeginAbortCopy then compares cells against this cutoff.
+                if (!this.ConfirmName) num2 = valueCount - 1 - num2;
+                this.OnCompleted = sortedValues[num2];
+                break;
+
+            case TConditionalFormatKind.AboveAverage:
+                // With no counted values the average is undefined, so MODIFIER stays false and
+                // VisualMode1 returns false for every cell.
+                this.MODIFIER = count > 0;
+                if (this.MODIFIER) this.Composer = sum / count;
+                else this.Composer = 0;
+                this.StateMouseOver = stdDev;
+                break;
+        }
+    }
+
+    private void ValidateConfig(ExcelFile xls, int sheet, BlendConstant values, double min, double max, List<double> sortedValues)
+    {
+        for (int i = 0; i < values.e85129d334d7644e19000569e5be219d5; i++)
+        {
+            values[i].AssignSetting(xls, sheet, min, max, sortedValues);
+        }
+    }
+
+    internal bool Birthdates(TextLocation formats)
+    {
+        // The non-short-circuit | still evaluates both sides, and both are cheap, so an
+        // out-of-range index returns false.
+        if (this.PageWrite < 0 | this.PageWrite >= formats.h3afd4e0c73584368a0ef42f3ce351f21) return false;
+        return formats[PageWrite].WorkWrite != null;
+    }
+}

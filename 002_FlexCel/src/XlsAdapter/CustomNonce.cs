@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Only forwards its three arguments unchanged to the base constructor.
+    /// </summary>
+    internal class CustomNonce: OAuthToken
+    {
+        internal CustomNonce(int highValue, byte[] data , DebuggerObject code)
+            : base(highValue, data , code)
+        {
+        }
+    }
+}

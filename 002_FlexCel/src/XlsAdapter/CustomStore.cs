@@ -1,0 +1,85 @@
+using System;
+
+using FlexCel.Core;
+using FlexCel.Render;
+
+
+namespace FlexCel.XlsAdapter
+{
+    //************************************************************
+    /// <summary>
+    ///NOT PART OF THE PUBLIC API.
+    ///HERE BE DRAGONS. USE IT AT YOUR OWN RISK.
+    /// </summary>
+    internal class CustomStore: PersistentList 
+    //************************************************************
+    {
+        /// <summary>
+        /// Macro sheet. It passes true as the last base argument and, unlike ClassD, sets the
+        /// VisitedFile flag without a null check, so LocalId must exist by now.
+        /// </summary>
+        public CustomStore(IndexOrder parent, bool background, bool formula, Guid localUri)
+            : base (parent, background, formula, localUri, true)
+      {
+         LocalId.VisitedFile = true;
+      }
+
+         protected override PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri)
+        {
+            
+               return new CustomStore(parent, background, formula, localUri);
+      }
+
+         internal override TSheetType SubPath
+        {
+            get
+            {
+               return TSheetType.Macro;
+            }
+        }
+
+        private bool bIgnoreable = false;
+        /// <summary>
+        /// Plain stored flag, false until set; nothing in this class reads it.
+        /// </summary>
+        internal override bool IsIgnoreable
+        {
+            get
+            {
+                return bIgnoreable;
+
+            }
+            set
+            {
+                bIgnoreable = value;
+
+            }
+        }
+
+        internal override void MatchFor()
+        {
+            base.MatchFor();
+        }
+
+       internal override void Setting (LeafAlias recordAndFormatting, MvxApplicable backChainType)
+        {
+
+            DoImpersonate(recordAndFormatting, backChainType, null);
+
+        }
+
+         internal override void ObjectEvents(LeafAlias recordAndFormatting, MvxApplicable backChainType, int itemPointID, TXlsCellRange convertGuid)
+        {
+            DoImpersonate(recordAndFormatting, backChainType, convertGuid);
+
+        }
+
+        /// <summary>
+        /// Left empty on purpose: macro sheets add nothing in this step.
+        /// </summary>
+        internal override void BuildTree(Reversible lease, MathUtils count)
+        {
+        }
+
+    }
+    }

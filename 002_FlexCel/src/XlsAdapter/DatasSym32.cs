@@ -1,0 +1,174 @@
+#region Using directives
+
+using System.IO;
+using FlexCel.Core;
+using System.Drawing.Imaging;
+
+
+#endregion
+
+namespace FlexCel.XlsAdapter
+{
+	internal class DatasSym32
+	{
+		#region Constants
+		internal const int InstanceExpr = 512;
+		internal const int CloudOwnerSync = 109;
+		internal const int MdAbstract = 436;
+		internal const uint JoinInner = 4294967294u;
+		internal const uint PollRate = 4294967292u;
+		internal const uint VolatileInt = 4294967293u;
+		internal const uint NestedFamily = 4294967295u;
+		#endregion
+
+		#region Fields
+		internal bool TicksPerMs;
+		internal byte[] Nodes;
+		internal long HasPaddingTop;
+		internal uint Consecutive;
+		internal int ReplyAction;
+		internal uint BaseTp;
+		private readonly byte[] NetStream = new byte[] { 208, 207, 17, 224, 161, 177, 26, 225 };
+		#endregion
+
+		internal DatasSym32(Stream DataStream, bool AvoidExceptions)
+		{
+			HasPaddingTop = DataStream.Position;
+			// Reads a fixed block of 76 bytes; all header fields below sit at offsets inside it,
+			// the last ending at byte 76.
+			Nodes = new byte[76];
+			// A stream shorter than the header cannot be this format; with AvoidExceptions set,
+			// TicksPerMs flags the failure instead of throwing.
+			if (DataStream.Length - HasPaddingTop < Nodes.Length)
+			{
+				if (AvoidExceptions)
+				{
+					TicksPerMs = true;
+					return;
+				}
+				throw new IOException(XlsMessages.GetString(XlsErr.ErrFileIsNotXLS));
+			}
+
+			Sh.Read(DataStream, Nodes, 0, Nodes.Length, false);
+			// Only the first eight bytes are compared against the signature.
+			if (!NewCommand(Nodes, NetStream, NetStream.Length))
+			{
+				if (AvoidExceptions)
+				{
+					TicksPerMs = true;
+					return;
+				}
+				throw new IOException(XlsMessages.GetString(XlsErr.ErrFileIsNotXLS));
+			}
+
+			// Sector values are cached here, so later changes to Nodes do not alter them.
+			ReplyAction = SectorShift;
+			Consecutive = SectorSize;
+			BaseTp = MiniStreamCutoff;
+		}
+
+		internal void OnRemoved(Stream DataStream)
+		{
+			Sh.Write(DataStream, Nodes, 0, Nodes.Length);
+		}
+
+		private static bool NewCommand(byte[] Data, byte[] Signature, int Count)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				if (Data[i] != Signature[i]) return false;
+			}
+			return true;
+		}
+
+		internal int AttackOnValue()
+		{
+			// Each table entry is four bytes, so a shift of 9 (512-byte sectors) gives 7: 128
+			// entries per sector.
+			return ReplyAction - 2;
+		}
+
+		internal long OptionalComma(long Sector)
+		{
+			// The first sector starts right after a 512-byte header, counted from where the stream
+			// was positioned when read. With a shift of 9, sector 3 lands at 3*512 + 512 = 2048
+			// past that position.
+			return (Sector << ReplyAction) + 512L + HasPaddingTop;
+		}
+
+		internal long OnClearToolBar(long Sector, long StartOffset)
+		{
+			return (Sector << ReplyAction) + 512L + StartOffset;
+		}
+
+		#region Header values
+		private int SectorShift
+		{
+			get { return LeafMFunc.FindMethodInfo(Nodes, 30); }
+		}
+
+		private uint SectorSize
+		{
+			// A shift of 9 gives 512; a shift of 12 gives 4096.
+			get { return 1u << SectorShift; }
+		}
+
+		internal int MiniSectorShift
+		{
+			get { return LeafMFunc.FindMethodInfo(Nodes, 32); }
+		}
+
+		internal uint MiniSectorSize
+		{
+			get { return 1u << MiniSectorShift; }
+		}
+
+		internal uint DirSectorCount
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 40); }
+			set { LeafMFunc.CheckInteger(Nodes, 40, value); }
+		}
+
+		internal uint FatSectorCount
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 44); }
+			set { LeafMFunc.CheckInteger(Nodes, 44, value); }
+		}
+
+		internal uint FirstDirSector
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 48); }
+			set { LeafMFunc.CheckInteger(Nodes, 48, value); }
+		}
+
+		internal uint MiniStreamCutoff
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 56); }
+		}
+
+		internal uint FirstMiniFatSector
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 60); }
+			set { LeafMFunc.CheckInteger(Nodes, 60, value); }
+		}
+
+		internal uint MiniFatSectorCount
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 64); }
+			set { LeafMFunc.CheckInteger(Nodes, 64, value); }
+		}
+
+		internal uint FirstDifatSector
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 68); }
+			set { LeafMFunc.CheckInteger(Nodes, 68, value); }
+		}
+
+		internal uint DifatSectorCount
+		{
+			get { return (uint)LeafMFunc.IndexerAccess(Nodes, 72); }
+			set { LeafMFunc.CheckInteger(Nodes, 72, value); }
+		}
+		#endregion
+	}
+}

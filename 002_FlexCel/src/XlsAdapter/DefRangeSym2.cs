@@ -1,0 +1,51 @@
+using System.Text;
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.XlsAdapter
+{
+	[SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
+
+
+
+    internal class DefRangeSym2 : NormalRequest
+    {
+        public int CommandFill;
+        public int XrdsNamespace;
+        public string ReferenceId;
+
+        public DefRangeSym2(byte[] data, Encoding encoding)
+        {
+            // The stored sheet indexes are 0-based and are kept 1-based here. Bytes 0 and 2 hold
+            // the first and last sheet.
+            CommandFill = LeafMFunc.FindMethodInfo(data, 0) + 1;
+            XrdsNamespace = LeafMFunc.FindMethodInfo(data, 2) + 1;
+
+            // The range name text starts at byte 6 and runs to the end of the record.
+            ReferenceId = InternalType.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
+        }
+
+        internal override int ThresholdM
+        {
+            get
+            {
+                return 28;
+            }
+        }
+
+        internal override byte AwaitResult()
+        {
+            return 0;
+        }
+
+
+        internal override void UpdateTrigger(LeafAlias cell, MvxApplicable picture, int startIndex)
+        {
+            // This record has no cell references to update, so reaching this call is treated as an
+            // internal error.
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+        }
+
+    }
+
+}

@@ -1,0 +1,323 @@
+namespace FlexCel.XlsAdapter
+{
+    enum ProfileLevel
+    {
+        Default,
+        Low,
+        Medium,
+        High,
+    }
+
+	enum OutlookService
+    {
+        Basic,
+        Standard,
+        Extended,
+    }
+
+    /// <summary>
+    /// Every value is explicit, so the order of the members does not change any number.
+    /// </summary>
+    enum ImageReader
+    {
+        None = 0,
+		Code534 = 534,
+        Code980 = 980,
+		Code1346 = 1346,
+		Code1760 = 1760,
+		Code1130 = 1130,
+		Code1960 = 1960,
+        Code2048 = 2048,
+	}
+
+    /// <summary>
+    /// There is no member for 12, and none below 4, so default(SparkleBubbles) is 0 and is not a
+    /// named value.
+    /// </summary>
+    enum SparkleBubbles
+    {
+        Kind4 = 4,
+        Kind5 = 5,
+        Kind6 = 6,
+        Kind7 = 7,
+        Kind8 = 8,
+        /// <summary>
+        /// Kind9 to Kind11 take their values only because Kind8 is explicitly 8 just before them.
+        /// </summary>
+        Kind9, //value is 9
+        Kind10, //value is 10
+        Kind11, //value is 11
+        Kind13 = 13,
+        Kind14 = 14,
+        Kind15 = 15
+    }
+
+	enum ValueParser
+    {
+        Default,
+        Alternate
+    }
+
+    enum ProcSym32
+    {
+        SessionAware,
+        Shared,
+        Exclusive
+    }
+
+    enum SparkleUI
+    {
+        None,
+        Topic,
+        Target
+    }
+
+    /// <summary>
+    /// Result is 0, and 1 to 3 have no member. Input takes 5 and the rest count on to ModeSwitch at
+    /// 21.
+    /// </summary>
+    enum RestfulService
+    {
+        Result,
+        LocalFilePath = 4,
+        Input,
+        ErrMsgFormat, //6
+        ExternalHttp, //7
+        ResultExpr, //8
+        RedLevels, //9
+        OnStopped, //10
+        EqualTo, //11
+        Unspecified, //12
+        LockScope, //13
+        Optimized, //14
+        ShiftRightRole, //15
+        Upgrade, //16
+        TestRunTime, //17
+        DataFromFake, //18
+        TheResult, //19
+        StdInStream, //20
+        ModeSwitch, //21
+    }
+
+    /// <summary>
+    /// Values 8 to 15 have no member, and TimerPeriod takes 17 from PrivateCache.
+    /// </summary>
+    enum SparkleInvite
+    {
+        None, //0
+        Basic, //1
+        VimRaw,     //2
+        DoDeleteTask,    //3
+        TypedByRef, //4
+        NotAcceptable, //5
+        FreePageMap, //6
+        WriteRes, //7
+        PrivateCache = 16,
+        TimerPeriod, //17
+    }
+
+    enum PathUtilities
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth
+    }
+
+    enum StatusList
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth
+    }
+
+    enum LayerPosition
+    {
+        Back,
+        Middle,
+        Front
+    }
+
+    enum WebParameter
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth
+    }
+
+    enum ToDoUtterances
+    {
+        First,
+        Second,
+        Third
+    }
+
+    enum ProcessHelper
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth
+    }
+
+    /// <summary>
+    /// No member is 0, so an unset field of this type holds a value that is not named here.
+    /// </summary>
+    enum ProjectionMode
+    {
+        IssueWrite = 1,
+        BitwiseOrRole
+    }
+
+    enum StandardDomain
+    {
+        Receiver,
+        Watches,
+        Thrown,
+        StateLoaded,
+        ArgList
+    }
+
+    enum StreamPosition
+    {
+        First,
+        Second,
+        Third,
+        Fourth,
+        Fifth,
+        Sixth
+    }
+
+    enum OutRec
+    {
+        EventCalls = 5,
+        InternalStore = 16,
+        CSharp = 32,
+        NoActiveDialog = 64,
+    }
+
+    /// <summary>
+    /// Each write method takes either a count alone or an offset with a count for a byte array.
+    /// </summary>
+    internal interface LeafAlias
+    {
+        void MakeVariable(ushort first, ushort second);
+        void TryGetFilePath(int value);
+        void ToHtml(int value);
+        void SetDependency(int value);
+        void CtorNull(byte value);
+        void ExpandNodes(ushort value);
+        void SetReadRole(uint value);
+        void AddToTextView(int value);
+        void CreatePush(byte[] data, int count);
+        void ResetVisited(byte[] data, int offset, int count);
+        void SetEventProps(byte[] data, int count);
+        void AppendToStream(byte[] data, int offset, int count);
+
+        long Position { get; }
+        string Name { get; }
+
+        CV_real Real { get; }
+    }
+    enum Issue313
+    {
+        First,
+        Second,
+        Third
+    }
+
+    /// <summary>
+    /// The explicit -1 makes ShiftRight 0, so BuildinUsers is 3.
+    /// </summary>
+    enum StatMetadata
+    {
+        LoopCondition = -1,
+        ShiftRight,
+        TrsutedAuth,
+        Filter2,
+        BuildinUsers
+    }
+    enum PixelateData
+    {
+        ViewBindings,
+        NNumberOfLinks,
+    };
+
+    /// <summary>
+    /// Members after each explicit value count on from it, so ContainerJobs is 5 and 6 is skipped,
+    /// OriginalSize is 12 and 13 to 14 are skipped, and Brfalse is 27 and 28 is skipped. Inserting
+    /// or reordering a member shifts every implicit value that follows it.
+    /// </summary>
+    enum SanityCheck
+    {
+        Reader3,
+        UserAction,
+        Param,
+        CreateOnly,
+        Fourth,
+        ContainerJobs,
+        Isconst = 7,
+        FnDo8,
+        Stats,
+        PathSeparator,
+        FormatMap,
+        OriginalSize,
+        PosixSemantics = 15,
+        NotModified304,
+        Lexical,
+        DbName,
+        File1Contents,
+        Varpush,
+        Admin,
+        LogicAnd,
+        DesiredLength,
+        CheckGreen,
+        NotEqualValues,
+        InnerIndent,
+        Brfalse,
+        /// <summary>
+        /// GoogleBase takes 30, one past this explicit value.
+        /// </summary>
+        BInheritHandle = 29,
+        GoogleBase,
+    }
+
+    enum LeafUnion
+    {
+        FoldData,
+        Conventional,
+        KEYWORD,
+        CatchHandler,
+        DirtyBaseText,
+        TailLength,
+    }
+
+    enum MvxRequestedBy
+    {
+        ImageHeight,
+        GradientInput,
+        CSharp4,
+        FormattedText,
+    }
+
+    /// <summary>
+    /// A default instance has a null Path and Enabled set to false.
+    /// </summary>
+    struct SettingsModel
+    {
+        internal string Path;
+        internal bool Enabled;
+    }
+
+    enum SubClassMap
+    {
+        Primary,
+        Secondary
+    }
+}

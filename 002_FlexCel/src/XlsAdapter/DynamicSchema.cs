@@ -1,0 +1,89 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Same shape as TypeConverter: one link whose number is stored at offset 4.
+	/// </summary>
+	internal class DynamicSchema : WhereClass
+	{
+		[Borrower] EventLogTarget FakeDnsIpsEnv;
+
+		public DynamicSchema(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, ImplicitCast fmt): base (targetWorkbook, str, index, fmt)
+		{
+		}
+
+		internal long Log
+		{
+			get { return LeafMFunc.IndexerAccess(Subscribed, 0); }
+			set { LeafMFunc.CheckInteger(Subscribed, 0, value); }
+		}
+		internal long Control
+		{
+			get { return LeafMFunc.IndexerAccess(Subscribed, 4); }
+			set { LeafMFunc.CheckInteger(Subscribed, 4, value); }
+		}
+
+		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)
+		{
+			DynamicSchema b = (DynamicSchema)base.GetTestBitmap(leftMargin, yCoor,  box, cell, context);
+
+			// When there is no link, Control on the copy is left as it was in the copy.
+			if (FakeDnsIpsEnv != null) 
+			{
+				b.FakeDnsIpsEnv = (EventLogTarget)FakeDnsIpsEnv.RehabService(context.ctx_raster);
+				// A link that does not resolve in the target zeroes the stored number.
+				if (b.FakeDnsIpsEnv != null) b.Control = b.FakeDnsIpsEnv.VALUES;
+				else b.Control = 0;
+			}
+			if (InlineField.FirstQpcValue != null)
+			{
+				b.Log = InlineField.FirstQpcValue.IsCommandFor();
+			}
+
+			return b;
+		}
+
+		internal override bool TestMapReduce(EventLogTarget item)
+		{
+			if (FakeDnsIpsEnv == item) 
+			{
+				FakeDnsIpsEnv = null;
+				Control = 0;
+			}
+
+			// True whenever no link is left, including when there was none before.
+			return FakeDnsIpsEnv == null;
+		}
+		
+		internal override void PreOrder()
+		{
+			//This may happen when deking a file that is badly corrupted
+			if (InlineField == null || InlineField.FirstQpcValue == null || InlineField.IsHole == null)
+			{
+				// Cleared even on early return, so no stale link survives a failed load.
+				FakeDnsIpsEnv = null;
+				return;
+			}
+			// Must run before CalcMD5 so the lookup searches the right collection.
+			InlineField.FirstQpcValue.GetUsing(Log);
+			int pos;
+			if (InlineField.IsHole.CalcMD5(Control, out pos))
+			{
+				FakeDnsIpsEnv = InlineField.IsHole[pos];
+			}
+			else
+			{
+				FakeDnsIpsEnv = null;
+			}
+		}
+
+		internal override void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context)
+		{
+			if (FakeDnsIpsEnv != null && FakeDnsIpsEnv.RehabService(context.ctx_raster) != null && InlineField.FirstQpcValue != null)
+			{
+				InlineField.FirstQpcValue.CruxFamilies.UnDeleteFolder(ColorPoint.CallInGuard(this, vOffset, hOffset, InlineField, NullRoleId, context));
+			}
+		}
+	}
+}

@@ -1,0 +1,92 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.XlsAdapter
+{
+/// <summary>
+/// Picture store record; at most one may be registered per owner, reached through
+/// NullRoleId.FIsAliased.
+/// </summary>
+internal class EditingMode : ImplicitCast
+{
+    internal EditingMode (BundlePipeline fieldsInitSettings, Issue101 nonVirtMethod, EditTextBox methodRefEntity, ImplicitCast constructorOwner): 
+        base(fieldsInitSettings, nonVirtMethod, methodRefEntity, constructorOwner)
+    {
+        ParseOnUnix();
+    }
+
+    /// <summary>
+    /// Registers this store; a second store under the same owner is rejected as a duplicate.
+    /// </summary>
+    private void ParseOnUnix()
+    {
+        if (NullRoleId.FIsAliased == null)
+            NullRoleId.FIsAliased = this;
+        else
+            XlsMessages.ThrowException(XlsErr.ErrBStoreDuplicated, new object[] {});
+    }
+
+    /// <summary>
+    /// Clones register too, so cloning while the original is still registered raises the duplicate
+    /// error.
+    /// </summary>
+    protected override ColorPoint GetTestBitmap(int hashCode, int cS, EditTextBox mClassNames, Issue101 lastCreated, OAuthWorkflow method)
+    {
+        EditingMode al = (EditingMode) base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
+        al.ParseOnUnix();
+
+        return al;
+    }
+
+    [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
+    internal override void Close2()
+    {
+        base.Close2();
+        // Unregisters after the base close so pictures no longer find this store.
+        NullRoleId.FIsAliased = null;
+    }
+
+    [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
+    internal void TestHashed(int versionKey)
+    {
+        // Adds one reference to the picture at versionKey.
+        if (versionKey < 1 || versionKey > CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89)
+            XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, new object[] {});
+
+        ((PdbScope)CommandCaches[versionKey - 1]).ApiTaskAsync();
+    }
+
+    [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
+    internal void ResetContents(int versionKey)
+    {
+        if (versionKey < 1 || versionKey > CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89)
+            XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, new object[] {});
+
+        ((PdbScope)CommandCaches[versionKey - 1]).WriteLong();
+    }
+
+    /// <summary>
+    /// Renumbers entries one-based by position; call after entries are added or removed so keys
+    /// match indices.
+    /// </summary>
+    internal void StartNew()
+    {
+        for (int i = 0; i < CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+            ((PdbScope)CommandCaches[i]).ProjectionRole = i + 1;
+    }
+
+    [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
+    internal override void TestAddGet(LeafAlias fixedFiles, MvxApplicable fakeDnsRequestOutcome, DummyTool allCommands)
+    {
+        base.TestAddGet(fixedFiles, fakeDnsRequestOutcome, allCommands);
+    }
+
+    public int BlipCount
+    {
+        get
+        {
+            return CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89;
+        }
+    }
+
+}
+}

@@ -1,0 +1,85 @@
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Core;
+
+#nullable enable
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Inline string cell that also carries formatting runs after the text.
+	/// </summary>
+	internal sealed class EmbedLevel : LayerActions
+	{
+		private readonly byte[] KeyByte;
+
+        internal EmbedLevel(byte[] data)
+		{
+			KeyByte = data;
+		}
+
+
+		internal override int k542bfec45a1343859f213b6c5a9a399b{ get { return 214; }}
+
+		internal override byte AwaitResult()
+		{
+			return 4;
+		}
+
+        internal override object GetFakePeoples(ExceptionData context, ref FermionTerm term)
+		{
+			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, KeyByte, null);
+			int position = 6;
+			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
+            
+            byte[] buffer = new byte[2];
+
+            // After the text comes a two-byte run count, then two two-byte values per run: first
+            // character and font index.
+            DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+            TRTFRun[] runs = new TRTFRun[LeafMFunc.FindMethodInfo(buffer, 0)];
+            for (int i = 0; i < runs.Length; i++)
+            {
+                DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+                runs[i].FirstChar = LeafMFunc.FindMethodInfo(buffer, 0);
+                DatabaseSetup.OnLeave1(ref record, ref position, buffer);
+                runs[i].FontIndex = LeafMFunc.FindMethodInfo(buffer, 0);
+            }
+
+            return new TRichString(reader.OperatorsMask, runs, context.s82edcb2bb3fe4a6496ab85f4dbdf0877.j2fc0bd72a39d445cadbb482d1a665a2e);
+        }
+
+        internal override double StartEditing(out TCellType cellType, out TFlxFormulaErrorValue errorValue)
+		{
+            cellType = TCellType.String;
+            errorValue = TFlxFormulaErrorValue.ErrBinaryEncoding;
+			if (InternalType.FromGammaValue(true, KeyByte, 6, false, 0) != 0) return 1.0;
+			return 0;
+		}
+
+        internal override void UpdateTrigger(LeafAlias writer, MvxApplicable saveData, int row)
+		{
+            // Record bytes after the six-byte header are copied as stored, runs included, matching
+            // the size added in NewArray.
+            writer.ResetVisited(KeyByte, 6, unchecked(KeyByte.Length) - 6);
+        }
+
+        internal override int NewArray()
+		{
+            return base.NewArray() + unchecked(KeyByte.Length) - 6;
+		}
+
+        internal override void CreateProvider(DiskIo writer, int row, DtoType cellData, MetadataTable options)
+		{
+			LinearBase record = new LinearBase(k542bfec45a1343859f213b6c5a9a399b, KeyByte, null);
+			int position = 6;
+			ObjectWriter reader = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref record, ref position);
+
+            // Written as an inline string element; the reader passed on covers the text only.
+            writer.LoadBindings("t", "inlineStr");
+            writer.Test1747("is");
+
+            writer.TestDayOfWeek(reader, cellData.raa8d0e13a17e47d69b10d0541b4ef24c, options.HandCursor);
+            writer.BothWays();
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class EngineFactory:LinearBase
+	{
+		#region Constructors
+		internal EngineFactory(int id, byte[] data, EnumClass e):
+			base(id, data, e)
+		{
+		}
+		#endregion
+
+		/// <summary>
+		/// The first 16-bit value is the break count. Each entry that follows is six bytes starting
+		/// at offset 2.
+		/// </summary>
+		internal int BreakCount
+		{
+			get
+			{
+				return GenericEnum(0);
+			}
+		}
+		/// <summary>
+		/// Reads entry index as three 16-bit values and converts the third on load.
+		/// </summary>
+		internal ProxyData TestFinalize(int index)
+		{
+			return new ProxyData(
+				GenericEnum(2 + index *6), 
+				GenericEnum(4 + index *6), 
+				GenericEnum(6 + index *6), true, false);
+		}
+		private const int AbandonMessage = 6;
+
+		internal int SetLastCommand(int index)
+		{
+			return GenericEnum(2 + index *6);
+		}
+	}
+}

@@ -1,0 +1,976 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <comment>This class will keep a list of blobs. It can automatically merge contiguous blobs.</comment>
+	internal class EnumTypeExpr
+	{
+		/// <summary>
+		/// Upper bound on blobs per written page; ChangePassword, CreateFolding and the writers all
+		/// divide or multiply by it, so it must never be zero.
+		/// </summary>
+		internal int MaxLoc;
+		internal bool Nobody;
+		internal bool StartTagExpr;
+		internal bool CurrentTabPage;
+		protected List<CloudPageBlob> MonitorExitSym;
+		/// <summary>
+		/// When false, every blob that is changed or split is passed to LoadFullName, which may
+		/// drop it at once.
+		/// </summary>
+		internal bool AllEscaped = true;
+	
+		internal int Count
+		{
+			get {return MonitorExitSym.Count;}
+		}
+
+		internal CloudPageBlob this[int index]
+		{
+			get 
+			{
+				return MonitorExitSym[index];
+			}
+			set 
+			{
+				MonitorExitSym[index] = value;
+			}
+		}
+
+		internal virtual void WithinCircle()
+		{
+			MonitorExitSym.Clear();
+		}
+
+		internal EnumTypeExpr(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage)
+		{
+			MaxLoc = maxLoc;
+			MonitorExitSym = new List<CloudPageBlob>();
+			AllEscaped = allEscaped;
+			Nobody = nobody;
+			StartTagExpr = startTagExpr;
+			CurrentTabPage = currentTabPage;
+		}
+
+		internal void ClearExpired(CloudPageBlob blob)
+		{
+			MonitorExitSym.Add(blob);
+		}
+
+		/// <summary>
+		/// With StartTagExpr set, the new blob is merged into the first existing blob found from
+		/// the end of the list that shares its columns and touches or overlaps it in rows, or
+		/// shares its rows and touches it in columns. Only one merge is done, so a blob that
+		/// bridges two others still leaves two entries.
+		/// </summary>
+		internal void TriggerPaused(CloudPageBlob newBlob)
+		{
+			if (StartTagExpr)
+			{
+				//Merge and insert in the same time
+				for (int i = Count - 1; i >= 0; i--)
+				{
+					CloudPageBlob b = MonitorExitSym[i];
+
+					if (b.MinValue == newBlob.MinValue && b.PoolDisposed == newBlob.PoolDisposed)
+					{
+						// The +1 on both sides also joins blobs that are only adjacent: rows 3-5
+						// and 6-8 give 3-8, while 3-5 and 7-8 stay apart.
+						if (b.ValidationUrl + 1 >= newBlob.XmlAttribute && b.XmlAttribute <= newBlob.ValidationUrl + 1)
+						{
+							b.XmlAttribute = Math.Min(b.XmlAttribute, newBlob.XmlAttribute);
+							b.ValidationUrl = Math.Max(b.ValidationUrl, newBlob.ValidationUrl);
+							
+							return;
+						}
+					}
+					else if (b.XmlAttribute == newBlob.XmlAttribute && b.ValidationUrl == newBlob.ValidationUrl)
+					{
+						if (b.PoolDisposed + 1 >= newBlob.MinValue && b.MinValue <= newBlob.PoolDisposed + 1)
+						{
+							b.MinValue = Math.Min(b.MinValue, newBlob.MinValue);
+							b.PoolDisposed = Math.Max(b.PoolDisposed, newBlob.PoolDisposed);
+							
+							return;
+						}
+					}
+				}
+
+			}
+
+			// Reached when merging is off or nothing matched; duplicates are kept as they are.
+			MonitorExitSym.Add(newBlob);
+		}
+
+		internal void SlashName(int index, CloudPageBlob blob)
+		{
+			MonitorExitSym.Insert(index, blob);
+		}
+
+		
+		internal void CreateTagSpans(int index)
+		{
+			MonitorExitSym.RemoveAt(index);	
+		}
+
+
+
+
+		internal TXlsCellRange[] TraceWindow(bool flag)
+		{
+			TXlsCellRange[] region = new TXlsCellRange[MonitorExitSym.Count];
+
+			for (int i = 0; i < region.Length; i++)
+			{
+				region[i] = MonitorExitSym[i].EmitScanField(flag);
+			}
+
+			return region;
+		}
+
+
+
+
+		/// <summary>
+		/// Layout is a 2-byte blob count followed by that many fixed-size blob records. Blobs are
+		/// appended without merging.
+		/// </summary>
+		internal void MakeVisible(LinearBase dataStream, int startOffset)
+		{
+			int offset = startOffset;
+			LinearBase stream = dataStream;
+			byte[] blobCount = new byte[2];			
+
+			// read in count back in
+			DatabaseSetup.OnLeave1(ref stream, ref offset, blobCount);
+      
+			byte[] blobData = new byte[CloudPageBlob.xe2870e2deede45f6aa126ae7993df263];
+
+			// read in blobs
+			for (int i = 0; i < BitConverter.ToUInt16(blobCount, 0); ++i)
+			{
+				CloudPageBlob blob = new CloudPageBlob();
+
+				DatabaseSetup.OnLeave1(ref stream, ref offset, blobData);
+				blob.Split1(blobData, Nobody);
+		
+				ClearExpired(blob);
+			}
+		}
+
+		/// <summary>Number of elements in Page "page"</summary>
+		internal int ChangePassword(int page, int totalCount)
+		{
+			int pageSize = MaxLoc;
+			int count = 0;
+			if ((page + 1) * pageSize > totalCount) 
+				count = totalCount - page * pageSize;
+			else 
+				count = pageSize;
+
+			return count;
+		}
+
+		/// <summary>Number of pages needed</summary>
+		internal int CreateFolding(int totalCount)
+		{
+			int pageSize = MaxLoc;
+			
+			if (totalCount > 0) 			
+				return ((totalCount - 1) / pageSize) + 1;
+			else 
+				return 1;
+		}
+
+		internal void CreateUrl(LeafAlias writer, MvxApplicable context, int page)
+		{
+			int pageSize = MaxLoc;
+
+			// The cast is safe only because a page never holds more than MaxLoc blobs, which must
+			// fit in 16 bits.
+			ushort count = (ushort)ChangePassword(page, MonitorExitSym.Count);
+			writer.ExpandNodes(count);
+
+			for (int i = page * pageSize; i < page * pageSize + count; i++)
+			{
+				writer.CreatePush(this[i].TestPullTwice(Nobody), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
+			}
+		}
+
+
+		/// <summary>
+		/// Returns the index of the next blob after lastIndex that lies wholly inside range, or -1
+		/// when none remain.
+		/// </summary>
+		private int EnsureStarted(TXlsCellRange range, int lastIndex)
+		{
+			for (int i = lastIndex + 1; i < Count; i++)
+			{
+				if (range.Top <= this[i].XmlAttribute && range.Bottom >= this[i].ValidationUrl &&
+					range.Left <= this[i].MinValue && range.Right >= this[i].PoolDisposed) return i;
+			}
+
+			return -1;
+		}
+
+		/// <summary>
+		/// Writes page "page" of the blobs that lie inside range. totalCount must equal
+		/// TestDoc(range) for the same range, or this[j] is read with j == -1.
+		/// </summary>
+		internal void StatusMessage5(LeafAlias writer, MvxApplicable context, int page, int totalCount, TXlsCellRange range)
+		{
+			int pageSize = MaxLoc;
+
+			ushort count = (ushort)ChangePassword(page, totalCount);
+			writer.ExpandNodes(count);
+
+			int j = EnsureStarted(range, -1);
+			// j always walks the matching blobs from the start, so page "page" writes the first
+			// count matches, not those at offset page * pageSize.
+			for (int i = page * pageSize; i < page * pageSize + count; i++)
+			{
+				writer.CreatePush(this[j].TestPullTwice(Nobody), CloudPageBlob.xe2870e2deede45f6aa126ae7993df263);
+				j = EnsureStarted(range, j);
+			}
+		}
+
+		/// <summary>Returns offset of row.</summary>
+		internal long SeatRow(int totalCount, int headerSize)
+		{
+			//These values are hardcoded since the size of the blobs never changes nor the format of the header.
+			return ((6 + headerSize) * CreateFolding(totalCount) + CloudPageBlob.xe2870e2deede45f6aa126ae7993df263 * totalCount);
+		}
+
+		/// <summary>
+		/// Size of one page's data: the 2-byte count, the header, and localCount records.
+		/// </summary>
+		internal int GetElementType(int page, int totalCount, int headerSize)
+		{
+			int localCount = ChangePassword(page, totalCount);
+			return 2 +  headerSize + localCount * CloudPageBlob.xe2870e2deede45f6aa126ae7993df263;
+		}
+
+		/// <summary>Test the list against the given range. Returns the count of all blobs that are inside the given area</summary>
+		/// <param name="virtualRange">Column indexes should be normalized.</param>
+		internal int TestDoc(TXlsCellRange virtualRange)
+		{
+			int found = 0;
+			for (int i = 0; i < Count; i++)
+			{
+				if (virtualRange.Top <= this[i].XmlAttribute && 
+					virtualRange.Bottom >= this[i].ValidationUrl && 
+					virtualRange.Left <= this[i].MinValue && 
+					virtualRange.Right >= this[i].PoolDisposed) 
+					found++;
+			}
+
+			return found;
+		}
+
+		/// <summary>Copies the contents of another EnumTypeExpr to this.</summary>
+		/// <param name="source">List to copy from</param>
+		internal void TestGreyscale(EnumTypeExpr source)
+		{
+			// Any blob list given is copied one blob at a time, so later edits to either list do
+			// not affect the other.
+			if (source == null) return;
+
+			//To avoid self-recursion.
+			if (source.MonitorExitSym == this.MonitorExitSym) XlsMessages.ThrowException(XlsErr.ErrInternal);
+
+
+			List<CloudPageBlob> thisList = this.MonitorExitSym;
+			// Capacity is raised once, so the loop adds without repeated reallocation.
+			thisList.Capacity += source.Count;
+
+			for (int i = 0; i < source.Count; i++)
+			{
+				CloudPageBlob blob = (CloudPageBlob)source[i].TestFindAll();
+
+				MonitorExitSym.Add(blob);
+			}
+		}
+
+		/// <summary>
+		/// Shifts the rows of a blob that lie at or below area.Top by count * area.RowCount,
+		/// clipped to Max_Rows. The bottom is clamped against the new top, and false means the blob
+		/// became empty and must be removed.
+		/// </summary>
+		private static bool ReadAllTags(CloudPageBlob blob, TXlsCellRange area, int count)
+		{
+			if (blob.XmlAttribute >= area.Top) 
+				blob.XmlAttribute = LeafMFunc.GetColorPoints(blob.XmlAttribute, 
+					count * area.RowCount, FlxConsts.Max_Rows, area.Top);
+						
+			if (blob.ValidationUrl >= area.Top) 
+				blob.ValidationUrl = LeafMFunc.GetColorPoints(blob.ValidationUrl, 
+					count * area.RowCount, FlxConsts.Max_Rows, blob.XmlAttribute - 1);
+
+			return blob.ValidationUrl >= blob.XmlAttribute;
+		}
+
+		/// <summary>
+		/// Splits blob at col: blob keeps the columns up to col and a copy taking col+1 onwards is
+		/// appended at the end of the list.
+		/// </summary>
+		private void GetTaskID(CloudPageBlob blob, int col)
+		{
+			//Creates right part of the selection.
+			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			newBlob.MinValue = col + 1;
+			blob.PoolDisposed = col;
+			ClearExpired(newBlob);
+		}
+
+		/// <summary>
+		/// Splits blob at col: blob keeps col onwards and a copy taking the columns before col is
+		/// appended at the end.
+		/// </summary>
+		private void GetFileInfo(CloudPageBlob blob, int col)
+		{
+			//Creates left part of selection.
+			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			newBlob.PoolDisposed = col - 1;
+			blob.MinValue = col;
+			ClearExpired(newBlob);
+		}
+
+		/// <summary>
+		/// Same as ReadAllTags but for columns, using area.ColCount and Max_Columns.
+		/// </summary>
+		private static bool ByteAndUShort(CloudPageBlob blob, TXlsCellRange area, int count)
+		{
+			if (blob.MinValue >= area.Left) 
+				blob.MinValue = LeafMFunc.GetColorPoints(blob.MinValue, 
+					count * area.ColCount, FlxConsts.Max_Columns, area.Left);
+
+			if (blob.PoolDisposed >= area.Left) 
+				blob.PoolDisposed = LeafMFunc.GetColorPoints(blob.PoolDisposed, 
+					count * area.ColCount, FlxConsts.Max_Columns, blob.MinValue - 1);
+
+			return blob.PoolDisposed >= blob.MinValue;
+		}
+
+		/// <summary>
+		/// Splits blob at row: blob keeps rows up to row and an appended copy takes row+1 onwards.
+		/// </summary>
+		private void GetBlobImpl(CloudPageBlob blob, int row)
+		{
+			//Creates bottom part of the selection.
+			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			newBlob.XmlAttribute = row + 1;
+			blob.ValidationUrl = row;
+			
+			ClearExpired(newBlob);
+		}
+
+		/// <summary>
+		/// Splits blob at row: blob keeps row onwards and an appended copy takes the rows above it.
+		/// </summary>
+		private void AlterUrl(CloudPageBlob blob, int row)
+		{
+			//Creates top part of selection.
+			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			newBlob.ValidationUrl = row - 1;
+			blob.XmlAttribute = row;
+			
+			ClearExpired(newBlob);
+		}
+
+		private void LoadFullName(int index)
+		{
+			if (this[index].j89d722d6e429480ebe590bf5afbd0099) CreateTagSpans(index);
+		}
+		
+	
+		/// <summary>
+		/// Cuts off every part of the blob lying outside area into new appended blobs, so the blob
+		/// at index is left wholly inside area. The appended pieces keep the AzureOptions flag set
+		/// here before copying.
+		/// </summary>
+		private void IsBaseClass(int index, TXlsCellRange area)
+		{
+			this[index].AzureOptions = true;
+
+			if (this[index].PoolDisposed > area.Right) 
+			{
+				GetTaskID(this[index], area.Right);
+				if (!AllEscaped) LoadFullName(Count - 1);
+			}
+			if (this[index].ValidationUrl > area.Bottom) 
+			{
+				GetBlobImpl(this[index], area.Bottom);
+				if (!AllEscaped) LoadFullName(Count - 1);
+			}
+			if (this[index].MinValue < area.Left) 
+			{
+				GetFileInfo(this[index], area.Left);
+				if (!AllEscaped) LoadFullName(Count - 1);
+			}
+			if (this[index].XmlAttribute < area.Top) 
+			{
+				AlterUrl(this[index], area.Top);
+				if (!AllEscaped) LoadFullName(Count - 1);
+			}
+		}
+
+		/// <summary>
+		/// Walks backward because blobs are removed or appended while looping; appended pieces land
+		/// past i and are not visited again in this pass.
+		/// </summary>
+		private void TryGetByFirst(TXlsCellRange area, int newRow, int newCol, bool moving)
+		{
+			for (int i = Count - 1; i >= 0; i--)
+			{
+				// On a move the mark is cleared and set again by IsBaseClass; on the clearing
+				// pass, blobs marked by the move pass are skipped, so moved blobs are not deleted
+				// at their target.
+				if (moving) this[i].AzureOptions = false;
+				else if (this[i].AzureOptions) continue;
+	
+				if (this[i].ValidationUrl >= area.Top && this[i].XmlAttribute <= area.Bottom && 
+					this[i].PoolDisposed >= area.Left && this[i].MinValue <= area.Right)
+				{
+					IsBaseClass(i, area);
+
+					if (moving)
+					{
+						//Move the blobs that were moved or inserted.
+						this[i].XmlAttribute += newRow - area.Top;
+						this[i].ValidationUrl += newRow - area.Top;
+						this[i].MinValue += newCol - area.Left;
+						this[i].PoolDisposed += newCol - area.Left;
+					}
+					else
+					{
+						CreateTagSpans(i);
+						continue;
+					}
+
+					if (!AllEscaped) LoadFullName(i);
+				}
+			}
+		}
+
+		/// <summary>
+		/// First moves the blobs in area to the target, then deletes whatever was already in the
+		/// target area. Order matters, since the second pass relies on the marks set by the first.
+		/// </summary>
+		internal void JRawValue(TXlsCellRange area, int newRow, int newCol, OAuthWorkflow options)
+		{
+			if (options.LoginButton != options.GotoRemoval) return;
+			TryGetByFirst(area, newRow, newCol, true);
+			TryGetByFirst(area.Offset(newRow, newCol), 0, 0, false);
+		}
+
+		/// <summary>
+		/// Handles inserting (positive) or deleting (negative) rows or columns in area. Blobs only
+		/// partly across the area's columns (or rows) are split first, so only the part inside the
+		/// span is shifted.
+		/// </summary>
+		internal void TestTwoInt32s(TXlsCellRange area, int rowCount, int colCount, OAuthWorkflow options)
+		{
+			for (int i = Count - 1; i >= 0; --i)
+			{
+				if (rowCount != 0)
+				{
+					if (this[i].ValidationUrl < area.Top) continue;
+					if (area.HasCol(this[i].MinValue) && area.HasCol(this[i].PoolDisposed))
+					{
+						if (!ReadAllTags(this[i], area, rowCount)) CreateTagSpans(i);
+						else if (!AllEscaped) LoadFullName(i);
+					}
+					else if (area.HasCol(this[i].MinValue))
+					{
+						GetTaskID(this[i], area.Right);
+						if (!AllEscaped) LoadFullName(Count - 1);
+						if (!ReadAllTags(this[i], area, rowCount)) CreateTagSpans(i);
+						else if (!AllEscaped) LoadFullName(i);
+					}
+					else if (area.HasCol(this[i].PoolDisposed))
+					{
+						// Here the left piece stays at i and the shifted part is the copy appended
+						// at Count - 1.
+						GetTaskID(this[i], area.Left - 1);
+						if (!AllEscaped) LoadFullName(i);
+						if (!ReadAllTags(this[Count - 1], area, rowCount)) CreateTagSpans(Count - 1);
+						else if (!AllEscaped) LoadFullName(Count - 1);
+					}
+					else if (this[i].MinValue < area.Left && this[i].PoolDisposed > area.Right)
+					{
+						GetTaskID(this[i], area.Right);
+						if (!AllEscaped) LoadFullName(Count - 1);
+						GetTaskID(this[i], area.Left - 1);
+						if (!AllEscaped) LoadFullName(i);
+						if (!ReadAllTags(this[Count - 1], area, rowCount)) CreateTagSpans(Count - 1);
+						else if (!AllEscaped) LoadFullName(Count - 1);
+					}
+				}
+				// i may be past the end if the row step removed the last entries.
+				if (colCount != 0 && i < Count)
+				{
+					if (this[i].PoolDisposed >= area.Left)
+					{
+						if (area.HasRow(this[i].XmlAttribute) && area.HasRow(this[i].ValidationUrl))
+						{
+							if (!ByteAndUShort(this[i], area, colCount)) CreateTagSpans(i);
+							else if (!AllEscaped) LoadFullName(i);
+						}
+						else if (area.HasRow(this[i].XmlAttribute))
+						{
+							GetBlobImpl(this[i], area.Bottom);
+							if (!AllEscaped) LoadFullName(Count - 1);
+							if (!ByteAndUShort(this[i], area, colCount)) CreateTagSpans(i);
+							else if (!AllEscaped) LoadFullName(i);
+						}
+						else if (area.HasRow(this[i].ValidationUrl))
+						{
+							GetBlobImpl(this[i], area.Top - 1);
+							if (!AllEscaped) LoadFullName(i);
+							if (!ByteAndUShort(this[Count - 1], area, colCount)) CreateTagSpans(Count - 1);
+							else if (!AllEscaped) LoadFullName(Count - 1);
+						}
+						else if (this[i].XmlAttribute < area.Top && this[i].ValidationUrl > area.Bottom)
+						{
+							GetBlobImpl(this[i], area.Bottom);
+							if (!AllEscaped) LoadFullName(Count - 1);
+							GetBlobImpl(this[i], area.Top - 1);
+							if (!AllEscaped) LoadFullName(i);
+							if (!ByteAndUShort(this[Count - 1], area, colCount)) CreateTagSpans(Count - 1);
+							else if (!AllEscaped) LoadFullName(Count - 1);
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>Returns true if any of the fragments is compacted.</summary>
+		internal bool CreateFactory(TXlsCellRange area)
+		{
+			bool returnValue = false;
+			
+			for (int i = Count-1; i >= 0; i--)
+			{	
+				//If blob is inside, remove.
+				if (this[i].ValidationUrl >= area.Top && this[i].XmlAttribute <= area.Bottom && 
+					this[i].PoolDisposed >= area.Left && this[i].MinValue <= area.Right)
+				{
+					IsBaseClass(i, area);
+					CreateTagSpans(i);
+					returnValue = true;
+				}
+			}
+
+			return returnValue;
+		}
+
+		/// <summary>
+		/// Adds a copy of blob offset to the destination. The column and row offsets include whole
+		/// area widths or heights times the shift, and ExecuteAfter reports an error when the
+		/// result passes the sheet limits.
+		/// </summary>
+		private void TestIncLong(CloudPageBlob blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int rowShift, int colShift)
+		{
+			CloudPageBlob newBlob = (CloudPageBlob)blob.TestFindAll();
+			DatabaseSetup.ExecuteAfter(ref newBlob.MinValue, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			DatabaseSetup.ExecuteAfter(ref newBlob.PoolDisposed, numFirstCol-area.Left + area.ColCount*colShift, FlxConsts.Max_Columns, XlsErr.ErrTooManyColumns);
+			DatabaseSetup.ExecuteAfter(ref newBlob.XmlAttribute, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+			DatabaseSetup.ExecuteAfter(ref newBlob.ValidationUrl, numFirstRow-area.Top + area.RowCount*rowShift, FlxConsts.Max_Rows, XlsErr.ErrTooManyRows);
+
+			TriggerPaused(newBlob);
+		}
+
+		/// <summary>
+		/// Makes blobs for the copies of area at numFirstRow/numFirstCol. When the blob spans the
+		/// whole area height (or width), one blob covers all nrows (ncols) copies; otherwise one
+		/// blob per copy is made and cut to the area. The change bounds only ever widen.
+		/// </summary>
+		private void CacheInMemory(List<CloudPageBlob> newBlobs, CloudPageBlob blob, TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
+		{
+			//Create new blobs
+			if (nrows > 0)
+			{
+				int nr = area.RowCount * nrows;
+
+				//Will it fit in 1 blob?
+				if (blob.XmlAttribute <= area.Top && 
+					blob.ValidationUrl >= area.Bottom)
+				{
+					CloudPageBlob newBlob = new CloudPageBlob();
+					newBlob.AzureOptions = blob.AzureOptions;
+					newBlob.XmlAttribute = numFirstRow;
+					newBlob.ValidationUrl = numFirstRow + nr - 1;
+					newBlob.MinValue = Math.Max(numFirstCol + blob.MinValue - area.Left, numFirstCol);
+					newBlob.PoolDisposed = Math.Min(numFirstCol + blob.PoolDisposed - area.Left, numFirstCol + area.ColCount - 1);
+					
+					// A null list means blobs go straight into this list; otherwise they are
+					// collected so the loop over Count is not disturbed.
+					if (newBlobs == null) TriggerPaused(newBlob);
+					else newBlobs.Add(newBlob);
+
+					if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
+					if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
+					if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
+					if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+				}
+				else
+				{
+					for (int i = 0; i < nrows; i++)
+					{
+						CloudPageBlob newBlob = new CloudPageBlob();
+						newBlob.AzureOptions = blob.AzureOptions;
+
+						newBlob.XmlAttribute = numFirstRow +area.RowCount*i;
+						if (blob.XmlAttribute > area.Top) newBlob.XmlAttribute += blob.XmlAttribute - area.Top;
+						
+						newBlob.ValidationUrl = numFirstRow + area.RowCount*(i+1) - 1;
+						if (blob.ValidationUrl < area.Bottom) newBlob.ValidationUrl -= (area.Bottom - blob.ValidationUrl);
+
+						newBlob.MinValue = Math.Max(numFirstCol + blob.MinValue - area.Left, numFirstCol);
+						newBlob.PoolDisposed = Math.Min(numFirstCol + blob.PoolDisposed - area.Left, numFirstCol + area.ColCount - 1);
+
+						if (newBlobs == null) TriggerPaused(newBlob);
+						else newBlobs.Add(newBlob);
+
+						if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
+						if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
+						if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
+						if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+					}
+				}
+			}
+
+			if (ncols > 0)
+			{
+				int nc = area.ColCount * ncols;
+	
+				//Will it fit in 1 blob?
+				if (blob.MinValue <= area.Left && 
+					blob.PoolDisposed >= area.Right)
+				{
+					CloudPageBlob newBlob = new CloudPageBlob();
+					newBlob.AzureOptions = blob.AzureOptions;
+					newBlob.MinValue = numFirstCol;
+					newBlob.PoolDisposed = numFirstCol + nc - 1;
+					newBlob.XmlAttribute = Math.Max(numFirstRow + blob.XmlAttribute - area.Top, numFirstRow);
+					newBlob.ValidationUrl = Math.Min(numFirstRow + blob.ValidationUrl - area.Top, numFirstRow + area.RowCount - 1);
+
+					if (newBlobs == null) TriggerPaused(newBlob);
+					else newBlobs.Add(newBlob);
+
+					if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
+					if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
+					if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
+					if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+				}
+				else
+				{
+					for (int i = 0; i < ncols; i++)
+					{
+						CloudPageBlob newBlob = new CloudPageBlob();
+						newBlob.AzureOptions = blob.AzureOptions;
+
+						newBlob.MinValue = numFirstCol + area.ColCount*i;
+						if (blob.MinValue > area.Left) newBlob.MinValue += blob.MinValue - area.Left;
+						
+						newBlob.PoolDisposed = numFirstCol + area.ColCount * (i+1) - 1;
+						if (blob.PoolDisposed < area.Right) newBlob.PoolDisposed -= (area.Right - blob.PoolDisposed);
+
+						newBlob.XmlAttribute = Math.Max(numFirstRow + blob.XmlAttribute - area.Top, numFirstRow);
+						newBlob.ValidationUrl = Math.Min(numFirstRow + blob.ValidationUrl - area.Top, numFirstRow + area.RowCount - 1);
+
+						if (newBlobs == null) TriggerPaused(newBlob);
+						else newBlobs.Add(newBlob);
+
+						if (newBlob.MinValue < leftChange) leftChange = newBlob.MinValue;
+						if (newBlob.PoolDisposed > rightChange) rightChange = newBlob.PoolDisposed;
+						if (newBlob.XmlAttribute < bottomChange) bottomChange = newBlob.XmlAttribute;
+						if (newBlob.ValidationUrl > topChange) topChange = newBlob.ValidationUrl;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// The area is first moved by the inserted rows or columns when it lies at or after
+		/// numFirstRow/numFirstCol, since the inserted cells push it along.
+		/// </summary>
+		internal void MatchDelegate(TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols)
+		{
+			int nr = area.RowCount * nrows;
+			int nc = area.ColCount * ncols;
+			
+			int newTop = area.Top;
+			int newBottom = area.Bottom;
+			if (area.Top >= numFirstRow) newTop = newTop + nr;
+			if (area.Bottom>= numFirstRow) newBottom = newBottom + nr;
+			int newLeft = area.Left;
+			int newRight = area.Right;
+			if (area.Left >= numFirstCol) newLeft = newLeft + nc;
+			if (area.Right >= numFirstCol) newRight = newRight + nc;
+			
+			for (int i = 0; i < Count; i++) 
+			{
+				//If blob is inside, move and update.
+				CloudPageBlob blob = this[i];
+
+				if (blob.XmlAttribute >= newTop && blob.ValidationUrl <= newBottom && blob.MinValue >= newLeft && blob.PoolDisposed <= newRight)
+				{
+					for (int j = 0; j < nrows; j++)
+					{
+						//Test Inserts a number from 1-n if move>0, or a number from 0-(1-n) if move<0 sto we can call test up to 2 times without having to delete stuff stored in the other loop.
+						int sh = j;
+						if (area.Top >= numFirstRow) sh = 0 - (j + 1);
+						TestIncLong(blob, area, numFirstRow, numFirstCol, sh, 0);
+					}
+					for (int j = 0; j < ncols; j++)
+					{
+						//Test Inserts a number from 1-n if move>0, or a number from 0-(1-n) if move<0 sto we can call test up to 2 times without having to delete stuff stored in the other loop.
+						int sh = j;
+						if (area.Left >= numFirstCol) sh = 0 - (j + 1);
+						TestIncLong(blob, area, numFirstRow, numFirstCol, 0, sh);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Copies blobs into the newly inserted block. A blob that ends right at the insertion edge
+		/// is stretched instead of copied when whole rows or columns are inserted.
+		/// </summary>
+		internal void ValidateState(TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
+		{
+			// With CurrentTabPage, copies are held until both loops end, so the column pass does
+			// not see the blobs made by the row pass.
+			List<CloudPageBlob> addBlobs = CurrentTabPage? new List<CloudPageBlob>() : null;
+
+			if (nrows > 0)
+			{
+				int xMove;
+				int rowsExtended;
+				int otherRows;
+				GetCommit(area, numFirstRow, nrows, out xMove, out rowsExtended, out otherRows);
+
+				// tot is fixed so blobs added during the loop are not scanned again.
+				for (int i = 0, tot = Count; i < tot; i++)
+				{
+					CloudPageBlob blob = this[i];
+					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
+					{
+						if (area.Top >= numFirstRow)
+						{
+							if (blob.XmlAttribute >= numFirstRow + xMove || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							{
+								if (blob.XmlAttribute == numFirstRow + xMove && blob.ValidationUrl >= otherRows && area.Left == numFirstCol) 
+								{
+									blob.XmlAttribute -= xMove;
+									if (blob.XmlAttribute < bottomChange) bottomChange = blob.XmlAttribute;
+								}
+								else 
+								{
+									CacheInMemory(addBlobs, blob, new TXlsCellRange(rowsExtended, area.Left, otherRows, area.Right), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+								}
+							}
+						}
+						else
+						{
+							if (blob.ValidationUrl <= numFirstRow - 1 || area.Left != numFirstCol) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							{
+								if (blob.ValidationUrl == numFirstRow - 1 && blob.XmlAttribute <= rowsExtended && area.Left == numFirstCol) 
+								{
+									blob.ValidationUrl += xMove;
+									if (blob.ValidationUrl > topChange) topChange = blob.ValidationUrl;
+								}
+								else 
+								{
+									CacheInMemory(addBlobs, blob, new TXlsCellRange(rowsExtended, area.Left, otherRows, area.Right), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+								}
+							}
+						}
+					}
+				}
+			}
+
+			if (ncols > 0)
+			{
+				int yMove;
+				int colsExtended;
+				int otherCols;
+				RemoveFragment(area, numFirstCol, ncols, out yMove, out colsExtended, out otherCols);
+
+				for (int i = 0, tot = Count; i < tot; i++)
+				{
+					CloudPageBlob blob = this[i];
+					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
+					{
+						if (area.Left >= numFirstCol)
+						{
+							if (blob.MinValue >= numFirstCol + yMove || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							{
+								if (blob.MinValue == numFirstCol + yMove && blob.PoolDisposed >= otherCols && area.Top == numFirstRow) 
+								{
+									blob.MinValue -= yMove;
+									if (blob.MinValue < leftChange) leftChange = blob.MinValue;
+								}
+								else
+								{
+									CacheInMemory(addBlobs, blob, new TXlsCellRange(area.Top, colsExtended, area.Bottom, otherCols), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+								}
+							}
+						}
+						else
+						{
+							if (blob.PoolDisposed <= numFirstCol - 1 || area.Top != numFirstRow) //Don't remove, or expand down if we are inserting/removing on the left. (whole rows with width==MaxCol are allowed to move and expand).
+							{
+								if (blob.PoolDisposed == numFirstCol - 1 && blob.MinValue <= colsExtended && area.Top == numFirstRow) 
+								{
+									blob.PoolDisposed += yMove;
+									if (blob.PoolDisposed > rightChange) rightChange = blob.PoolDisposed;
+								}
+								else
+								{
+									CacheInMemory(addBlobs, blob, new TXlsCellRange(area.Top, colsExtended, area.Bottom, otherCols), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+								}
+							}
+						}
+					}
+				}
+			}
+
+			if (addBlobs != null)
+			{
+				foreach (CloudPageBlob newBlob in addBlobs) TriggerPaused(newBlob);
+			}
+		}
+
+		/// <summary>
+		/// Like ValidateState, but only the copies made for the target are kept and all earlier
+		/// blobs are dropped.
+		/// </summary>
+		internal void IsXmlType(TXlsCellRange area, int numFirstRow, int numFirstCol, int nrows, int ncols, ref int bottomChange, ref int topChange, ref int leftChange, ref int rightChange)
+		{
+			List<CloudPageBlob> addBlobs = new List<CloudPageBlob>();
+
+			if (nrows > 0)
+			{
+				int xMove;
+				int rowsExtended;
+				int otherRows;
+				GetCommit(area, numFirstRow, nrows, out xMove, out rowsExtended, out otherRows);
+
+				for (int i = 0, tot = Count; i < tot; i++)
+				{
+					CloudPageBlob blob = this[i];
+					if (blob.XmlAttribute <= otherRows && blob.ValidationUrl >= rowsExtended && blob.MinValue <= area.Right && blob.PoolDisposed >= area.Left)
+					{
+						CacheInMemory(addBlobs, blob, new TXlsCellRange(rowsExtended, area.Left, otherRows, area.Right), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+					}
+				}
+			}
+
+			if (ncols > 0)
+			{
+				int yMove;
+				int colsExtended;
+				int otherCols;
+				RemoveFragment(area, numFirstCol, ncols, out yMove, out colsExtended, out otherCols);
+
+				for (int i = 0, tot = Count; i < tot; i++)
+				{
+					CloudPageBlob blob = this[i];
+					if (blob.MinValue <= otherCols && blob.PoolDisposed >= colsExtended && blob.XmlAttribute <= area.Bottom && blob.ValidationUrl >= area.Top)
+					{
+						CacheInMemory(addBlobs, blob, new TXlsCellRange(area.Top, colsExtended, area.Bottom, otherCols), numFirstRow, numFirstCol, nrows, ncols, ref bottomChange, ref topChange, ref leftChange, ref rightChange);
+					}
+				}
+			}
+
+			//Only the copied blobs are kept.
+			MonitorExitSym.Clear();
+			for (int i = 0; i < addBlobs.Count; i++)
+			{
+				MonitorExitSym.Add(addBlobs[i]);
+			}
+		}
+
+		/// <summary>
+		/// Shifts the column bounds of area by the inserted width when they lie at or after
+		/// numFirstCol. Example: area 5-6, numFirstCol 3, ncols 1 gives yMove 2 and 7-8.
+		/// </summary>
+		private static void RemoveFragment(TXlsCellRange area, int numFirstCol, int ncols, out int yMove, out int colsExtended, out int otherCols)
+		{
+			yMove = area.ColCount * ncols;
+			colsExtended = area.Left;
+			otherCols = area.Right;
+			if (area.Left >= numFirstCol)
+			{
+				colsExtended = colsExtended + yMove;
+			}
+			if (area.Right >= numFirstCol)
+			{
+				otherCols = otherCols + yMove;
+			}
+		}
+
+		/// <summary>
+		/// Row form of RemoveFragment: area rows 5-6, numFirstRow 3, nrows 2 give xMove 4 and rows
+		/// 9-10.
+		/// </summary>
+		private static void GetCommit(TXlsCellRange area, int numFirstRow, int nrows, out int xMove, out int rowsExtended, out int otherRows)
+		{
+			xMove = area.RowCount * nrows;
+			rowsExtended = area.Top;
+			otherRows = area.Bottom;
+			if (area.Top >= numFirstRow)
+			{
+				rowsExtended = rowsExtended + xMove;
+			}
+			if (area.Bottom >= numFirstRow)
+			{
+				otherRows = otherRows + xMove;
+			}
+		}
+
+
+		/// <summary>
+		/// Returns null for an empty list. On a lower column or row, both fields are taken from
+		/// that one blob, so the result is not always the least of each.
+		/// </summary>
+		internal ConversionType GetMock()
+		{
+			ConversionType dims = null;
+			foreach (CloudPageBlob b in MonitorExitSym)
+			{
+				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
+				{
+					if (dims == null) dims = new ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
+					else
+					{
+						dims.Scrollable = b.MinValue;
+						dims.GetterRole = b.XmlAttribute;
+					}
+				}
+			}
+			return dims;
+		}
+
+		/// <summary>
+		/// Builds a list from ranges with no merging; a null array gives an empty list.
+		/// </summary>
+		internal static EnumTypeExpr AddOnce(int maxLoc, bool allEscaped, bool nobody, bool startTagExpr, bool currentTabPage, TXlsCellRange[] ranges, bool option)
+		{
+			EnumTypeExpr newList = new EnumTypeExpr(maxLoc, allEscaped, nobody, startTagExpr, currentTabPage);
+			if (ranges != null)
+			{
+				for (int i = 0; i < ranges.Length; i++)
+				{
+					newList.ClearExpired(CloudPageBlob.BindParameter(ranges[i], option));
+				}
+			}
+
+			return newList;
+		}
+	}
+}

@@ -1,0 +1,138 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+internal abstract class EscalateDialog
+	{
+		protected abstract void LocalListener(IsTypeFunction t1, out bool minus);
+		protected abstract void GetRelease(NullableValues ptgParen);
+		protected abstract void Substitute6(Authorize ptgErr);
+		protected abstract void StartNewNode(AsyncAction ptg);
+		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
+		protected abstract void AskListType(JsonSerializer ptgUnary, bool reverse);
+		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
+		protected abstract void GenerateDocker(MockDbFactory ptgStr);
+		protected abstract void PlusEq(WeatherInfo ptgAttr);
+
+		/// <summary>
+		/// Dispatches each token to the handler for its kind; kinds not listed fall through
+		/// untouched. The reverse flag is passed only to the handlers that accept it, while
+		/// SkillRouter, VisualColumn, FailedAttempt and AzureDirectory use the direction
+		/// LocalListener reports instead.
+		/// </summary>
+		internal void SearchType(IndexOrder isBinOpFunction, JpegFormat source, bool reverse)
+		{
+			source.CalculateTotal();
+			while (!source.TestVersion12())
+			{
+				IsTypeFunction t1 = source.ExecuteHandler();
+				switch (t1.CacheManager)
+				{
+					case TracedNode.ContextMock: PlusEq((WeatherInfo)t1); break;
+					case TracedNode.DotNet4List:
+						MockDbFactory ptgStr = t1 as MockDbFactory;
+						if (ptgStr != null) GenerateDocker(ptgStr);
+						break;
+					case TracedNode.ColonRole: GetRelease((NullableValues)t1); break;
+					case TracedNode.HashCodeMethod:
+					case TracedNode.Epochs:
+					case TracedNode.CharSetAuto: ToDictionary((PropertyGetter)t1, reverse); break;
+					case TracedNode.Newest:
+					case TracedNode.ColorConverter:
+					case TracedNode.Language: AskListType((JsonSerializer)t1, reverse); break;
+					case TracedNode.Start: TestInstances(source, (SspiPackage)t1, reverse); break;
+					case TracedNode.JobsToDelete: Substitute6((Authorize)t1); break;
+					case TracedNode.SkillRouter:
+					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
+					case TracedNode.FailedAttempt:
+					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((TheBuildMethod)t1, minus2); break;
+					case TracedNode.Func:
+                    case TracedNode.ReadAsString:
+						SpecialMessage avt = t1 as SpecialMessage;
+						if (avt != null)
+						{
+							Heartbeat tuple = avt.Substitute2();
+							// Only SpecialMessage tokens whose Substitute2 result has Height set
+							// are forwarded; other Func or ReadAsString tokens are skipped.
+							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
+						}
+						break;
+					case TracedNode.ProtocolOn: StartNewNode((AsyncAction)t1); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A negative rowCopyCount is a move up by that many rows; if i lies in the vacated band
+		/// beforeRow..beforeRow-rowCopyCount-1 while formulas are changing, the move would split an
+		/// array formula and is refused. Example: beforeRow 10, rowCopyCount -3 rejects rows 10 to
+		/// 12.
+		/// </summary>
+		protected static void Licensing(ref int i, int beforeRow, int rowCopyCount, int maxRow, bool isChangingFormulas)
+		{
+			// Widened to long so the bound check on the sum is made before narrowing back to int.
+			long newRow = i;
+
+			if (isChangingFormulas && rowCopyCount < 0 && beforeRow >= 0 && newRow >= beforeRow &&
+				newRow < checked(beforeRow - rowCopyCount)
+				)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrCantMovePartOfArrayFormula);
+				return;
+			}
+
+			newRow = checked(newRow + rowCopyCount);
+			// The shifted row must stay within 0..maxRow, or the same error is raised.
+			if (newRow < 0 || newRow > maxRow)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrCantMovePartOfArrayFormula);
+				return;
+			}
+			i = checked((int)newRow);
+		}
+
+
+        protected static int SwitchMode7(CastExpression writerFactory, ref int s, int r, int rangeStart, int i, int rangeCount, bool paste, bool isCut, bool isInsert, int maxSheetRowMinus1, bool isChangingFormulas)
+        {
+            if (paste)
+            {
+                if (rangeCount < 0)
+                    return r;
+
+                // The shift runs only when exactly one of isCut and isInsert is set. Inserting
+                // moves s by -i, otherwise by i, clamped to maxSheetRowMinus1; the end is then
+                // rebuilt as rangeCount past the new start. Example: s 4, i -2, insert, rangeCount
+                // 3 gives s 6 and r 9.
+                if (isCut ^ isInsert)
+                {
+                    // A start lying inside the moved band rangeStart..rangeStart-i-1 triggers
+                    // DeleteAsync on writerFactory before the shift.
+                    if (isChangingFormulas && rangeStart >= 0 && s >= rangeStart && s < checked(rangeStart - i))
+                    {
+                        writerFactory.DeleteAsync();
+                    }
+                    int inc = (isInsert) ? checked(0 - i) : i;
+                    int s1 = FlexCel.Core.CastExpression.StoreTrigger(checked(s + inc), maxSheetRowMinus1);
+                    s = s1;
+
+                    r = FlexCel.Core.CastExpression.StoreTrigger(checked(rangeCount + s1), maxSheetRowMinus1);
+                }
+
+                return r;
+            }
+            else
+            {
+                // Outside paste, only a cut changes s, and the updated s is returned in place of
+                // r.
+                if (isCut)
+                {
+                    writerFactory.GetIntensity(ref s, rangeStart, i, maxSheetRowMinus1, isChangingFormulas);
+                    return s;
+                }
+            }
+            return r;
+        }
+
+	}
+}

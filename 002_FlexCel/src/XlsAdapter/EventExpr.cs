@@ -1,0 +1,23 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class EventExpr : IndentType
+	{
+		/// <summary>
+		/// Writes a two-byte boolean record with id 130, encoded as 1 or 0.
+		/// </summary>
+		internal static void SetOffsets(LeafAlias writer, bool value)
+		{
+			writer.MakeVariable(130, 2);
+			if (value)
+			{
+				writer.ExpandNodes(1);
+			}
+			else
+			{
+				writer.ExpandNodes(0);
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using FlexCel.Render;
+using FlexCel.Core;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.XlsAdapter
+	{
+    internal class EventProperty : FnExpr
+    {
+        internal static void CloseEnum(LeafAlias fnCall, double f)
+        {
+            // Writes the value as a record of kind TableAttribute.Unused.
+            TabEscape(TableAttribute.Unused, fnCall, f);
+		}
+    }
+}

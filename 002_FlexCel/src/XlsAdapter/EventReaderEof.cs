@@ -1,0 +1,76 @@
+/// @cond internal
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Class used to store events temporarily so it can be readed in a second pass. 
+	/// </summary>
+	internal class EventReaderEof: TypeManager 
+	{
+		/// <summary>
+		/// Holds the row records buffered for the second pass. Every event method except the last
+		/// one only forwards to this list.
+		/// </summary>
+		internal readonly FoodTypeInfo NoLocation;
+		/// <summary>
+		/// Holds the text records buffered for the second pass. They are linked to their owners
+		/// only when TestMapUInt16 runs.
+		/// </summary>
+		internal readonly LoggerCacheKey Openidnp;
+		
+		internal EventReaderEof(FoodTypeInfo rows, LoggerCacheKey strings)		
+		{
+			NoLocation = rows;
+			Openidnp = strings;
+		}
+
+		#region Events
+
+		internal void RunAsync()
+		{
+			NoLocation.SetTargetUri();
+		}
+
+		internal void TestOkMissing(int i, int jCount, OAuthWorkflow oAuthWorkflow)
+		{
+			NoLocation.SetByStream(i, jCount, oAuthWorkflow);
+		}
+
+		internal void BindTo(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		{
+			NoLocation.CreateBuffer(r, firstColumn, lastColumn, oAuthWorkflow);
+		}
+
+		internal void FindNullByte(FlexCel.Core.TXlsCellRange r, int firstColumn, int lastColumn, OAuthWorkflow oAuthWorkflow)
+		{
+			NoLocation.GetUsers(r, firstColumn, lastColumn, oAuthWorkflow);
+		}
+
+		internal void OnCommit(string sheetName, string atomName)
+		{
+			NoLocation.CreateHasher(sheetName, atomName);
+		}
+
+      internal void AddPrefix(OAuthWorkflow oAuthWorkflow)
+		{
+			NoLocation.ZipItem1(oAuthWorkflow);
+		}
+
+		internal bool EventCallTest()
+		{
+			return NoLocation.EventEntry();
+		}
+
+		internal void UnmapProperty(HistoryPad ta)
+		{
+			NoLocation.AddSeparators(ta);
+		}
+		#endregion
+
+		internal void TestMapUInt16()
+		{
+			Openidnp.CloseHandle();
+		}
+	}
+
+}
+/// @endcond

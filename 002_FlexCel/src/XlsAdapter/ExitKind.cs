@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// A dictionary keyed by integer, with no members of its own.
+/// </summary>
+internal class ExitKind : Dictionary<int, LinearClamped>
+{
+}

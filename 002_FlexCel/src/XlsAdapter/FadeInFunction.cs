@@ -1,0 +1,108 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class FadeInFunction : LinearBase
+    {
+        internal FadeInFunction(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+        {
+
+        }
+
+        /// <summary>
+        /// Zoom lives at byte offset 12. Zero is stored as is, and other values are clamped to
+        /// 10..400; for example, 5 is stored as 10 and 500 as 400.
+        /// </summary>
+        internal int Zoom
+        {
+            get { return GenericEnum(12); }
+            set
+            {
+                if (value == 0)
+                {
+                    IsTable(12, 0);
+                    return;
+                }
+
+                if (value < 10)
+                {
+                    IsTable(12, 10);
+                    return;
+                }
+                
+                if (value > 400)
+                {
+                    IsTable(12, 400);
+                    return;
+                }
+                
+                IsTable(12, value);
+            }
+        }
+
+        /// <summary>
+        /// Bit 0 of byte 14.
+        /// </summary>
+        internal bool PageLayoutView
+        {
+            get { return (StateField[14] & 0x01) != 0; }
+            set
+            {
+                if (!value)
+                {
+                    StateField[14] &= 254;
+                    return;
+                }
+                StateField[14] |= 1;
+            }
+        }
+
+        /// <summary>
+        /// Bit 1 of byte 14.
+        /// </summary>
+        internal bool RulerVisible
+        {
+            get { return (StateField[14] & 0x02) != 0; }
+            set
+            {
+                if (!value)
+                {
+                    StateField[14] &= 253;
+                    return;
+                }
+                StateField[14] |= 2;
+            }
+        }
+
+        /// <summary>
+        /// Bit 2 of byte 14 is inverted: a set bit means whitespace is hidden, so setting true
+        /// clears the bit.
+        /// </summary>
+        internal bool WhitespaceVisible
+        {
+            get { return (StateField[14] & 4) == 0; }
+            set
+            {
+                if (value)
+                {
+                    StateField[14] &= 251;
+                    return;
+                }
+                StateField[14] |= 4;
+            }
+        }
+
+        /// <summary>
+        /// Builds a fresh 16-byte payload. The first value written at offset 0 is the record id
+        /// 2187. The three flags pack into byte 14 in order, matching bits 0..2. Zoom is not
+        /// clamped here, unlike the Zoom setter.
+        /// </summary>
+        internal FadeInFunction(int zoom, bool pageLayoutView, bool rulerVisible, bool whitespaceHidden) : base(2187, new byte[16], null)
+        {
+            LeafMFunc.CreateIdMap(StateField, 0, 2187);
+            LeafMFunc.CreateIdMap(StateField, 12, zoom);
+            StateField[14] = checked((byte)LeafMFunc.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Every operation except field reads throws; this record kind cannot be copied, resolved or
+	/// unlinked.
+	/// </summary>
+	internal class FakeFileSystem : WhereClass
+	{
+		public FakeFileSystem(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, ImplicitCast fmt): base (targetWorkbook, str, index, fmt)
+		{
+		}
+
+		/// <summary>
+		/// Field at offset 0; VALUES is at 4 and Align at 8.
+		/// </summary>
+		internal long PublicApi
+		{
+			get { return LeafMFunc.IndexerAccess(Subscribed, 0); }
+			set { LeafMFunc.CheckInteger(Subscribed, 0, value); }
+		}
+
+		internal long VALUES
+		{
+			get { return LeafMFunc.IndexerAccess(Subscribed, 4); }
+		}
+
+		internal long Align
+		{
+			get { return LeafMFunc.IndexerAccess(Subscribed, 8); }
+		}
+
+		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)
+		{
+			// The return after each throw only satisfies the compiler; ThrowException does not
+			// return here.
+			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
+			return null;
+		}
+
+		internal override bool TestMapReduce(EventLogTarget item)
+		{
+			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
+			return false;
+		}
+
+		internal override void PreOrder()
+		{
+			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
+		}
+
+		internal override void GetLineIndent(int vOffset, int hOffset, OAuthWorkflow context)
+		{
+			XlsMessages.ThrowException(XlsErr.ErrNotImplemented, "Align Rule");
+		}
+
+
+	}
+}

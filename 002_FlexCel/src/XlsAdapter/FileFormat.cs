@@ -1,0 +1,37 @@
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class FileFormat : FieldReference
+		{
+            #region Public methods & properties
+            internal FileFormat(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+		{
+		}
+
+            /// <summary>
+            /// Builds a record of asset 4109 with two leading bytes before the written payload, so
+            /// the buffer is 2 bytes larger than the payload size.
+            /// </summary>
+            internal static FileFormat IncrementTest(string payload)
+            {
+                ObjectWriter w = new ObjectWriter(ProjectionMode.IssueWrite, payload, (TRTFRun[])null, true);
+                FileFormat tag = new FileFormat(4109, new byte[w.OpenReadAsync() + 2], null);
+                w.BuildKey(tag.StateField, 2);
+                return tag;
+            }
+
+            internal string BookmarksFinal {
+                get {       
+                LinearBase record = this;
+                // Reading starts at 2, skipping the same two leading bytes that IncrementTest
+                // reserves.
+                int pos = 2;
+                ObjectWriter key=new ObjectWriter(ProjectionMode.IssueWrite, ref record, ref pos);
+                    return key.OperatorsMask;
+                }
+            }
+        #endregion
+        }
+}

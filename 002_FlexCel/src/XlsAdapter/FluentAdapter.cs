@@ -1,0 +1,11 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class FluentAdapter : LinearBase
+	{
+		internal FluentAdapter(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+	}
+}

@@ -1,0 +1,435 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+using Color = System.Drawing.Color;
+using System.Diagnostics.CodeAnalysis;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class TrampolineSym : GoogleGraph
+    {
+        #region ConditionalEvaluator
+
+        internal TrampolineSym()
+            : base(null, 0)
+        {
+        }
+        #endregion
+
+        #region ObjectReference
+        internal override int MapDefinitions
+        {
+            // Always -1 for this type, whatever the base holds.
+            get { return -1; }
+        }
+        #endregion
+    }
+
+    internal class ExportedType
+    {
+        internal ulong RequestMinimum;
+        internal JpegFormat FormBoundary;
+
+        internal ExportedType()
+        {
+        }
+
+        internal ExportedType(PropertyCase propertyCase,
+            ulong requestMinimum,
+            byte[] objects, int getargsMethod, int getKwargsMethod, CustomNonce ppFrame)
+        {
+            RequestMinimum = requestMinimum;
+            UsageVector strict = new UsageVector(ppFrame);
+            FormBoundary = strict.TestNoArgs(propertyCase, -1, -1, objects, getargsMethod, getKwargsMethod, true);
+        }
+    }
+
+    internal class HttpHelper
+    {
+        private readonly Dictionary<ulong, ExportedType> HZTerms;
+        internal HttpHelper()
+        {
+            HZTerms = new Dictionary<ulong, ExportedType>();
+        }
+
+
+        internal bool ExecuteAction(ulong key, out ExportedType result)
+        {
+            return HZTerms.TryGetValue(key, out result);
+        }
+
+        internal void OnAgeChanging(ExportedType t)    //always assume there is one of each format with all the same value.
+        {
+            // Keeps the first entry for a key; later entries with the same key are ignored rather
+            // than replacing it or throwing.
+            if (HZTerms.ContainsKey(t.RequestMinimum)) return;
+            HZTerms.Add(t.RequestMinimum, t);
+        }
+    }
+
+    internal struct MvxApplicable
+    {
+        internal IFlexCelPalette AdditionMask;
+        internal PersistentList Placemark;
+        internal ULongConstant SetCount;
+        internal IndexOrder EndXPos;
+        internal bool BodyResult;
+        internal TExcludedRecords TooBusy;
+        internal TXlsBiffVersion TheFactory;
+        private readonly TExcelFileErrorActions ColumnJobGroup;
+        internal double SawLeadingZero;
+        internal bool ReadIndex;
+        internal int[] FileContents;
+        internal int[] TheTuple;
+
+        internal MvxApplicable(IFlexCelPalette mask, ULongConstant called,
+            IndexOrder context, TXlsBiffVersion bse,
+            TExcelFileErrorActions itemID)
+        {
+            AdditionMask = mask;
+            SetCount = called;
+            EndXPos = context;
+            TooBusy = TExcludedRecords.None;
+            BodyResult = false;
+            TheFactory = bse;
+            ColumnJobGroup = itemID;
+            FileContents = null;
+            // With an empty array, WriteRID would index past the end.
+            TheTuple = new int[1]; //Must at least have one element to place the right shared string id in this position in all cases (not only formulas)
+            SawLeadingZero = 0;
+            ReadIndex = false;
+            Placemark = null;
+        }
+
+        internal MvxApplicable(IFlexCelPalette m,ULongConstant uk,
+            IndexOrder i,TXlsBiffVersion v,
+            TExcelFileErrorActions a, TExcludedRecords r,
+            bool isChart)
+            : this(m, uk, i, v, a)
+        {
+            TooBusy = r;
+            BodyResult = isChart;
+        }
+
+        internal bool ThrowOnTooManyPageBreaks
+        {
+            get
+            {
+                return ((ColumnJobGroup & TExcelFileErrorActions.ErrorOnTooManyPageBreaks) != 0);
+            }
+         }
+
+        internal ushort WriteRID(int anInt)
+        {
+            // Negative input maps to 0 and zero maps to 15; other values are offset by StrRun and
+            // TheTuple[0]. The checked cast throws when the sum exceeds 65535.
+            return checked((ushort)(anInt >= 0? (anInt == 0 ? 15 : (anInt + EndXPos.Settings.StrRun + TheTuple[0])) : 0));
+        }
+    }
+    internal class IsKeyword
+    {
+        private readonly byte[] HeaderSize;
+
+        internal IsKeyword ()
+        {
+            HeaderSize = new byte[4];
+        }
+
+        internal IsKeyword(int id, int size)
+        {
+            HeaderSize = new byte[4];
+            EncodeId = id;
+            DecodeSize = size;
+        }
+
+        internal byte[] VObjIDField
+        {
+            get
+            {
+                return HeaderSize;
+            }
+        }
+
+        //recordID
+        internal int EncodeId
+        {
+            get
+            {
+                // Id is stored little endian in the first two header bytes.
+                return checked(HeaderSize[0] + (HeaderSize[1] << 8));
+            }
+            set
+            {
+                HeaderSize.CreateIdMap(0, value);
+            }
+        }
+
+        //recordSize
+        internal long DecodeSize
+        {
+            get
+            {
+                int c = checked(HeaderSize[2] + (HeaderSize[3] << 8));
+                // Sizes above 0x2029 (8233) are rejected as an invalid file before any payload is
+                // read.
+                if (c > 0x2029) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); //Don't accept records > 8233 (not in spec).
+
+                return c;
+            }
+            set
+            {
+                HeaderSize.CreateIdMap(2, checked((int)value));
+            }
+        }
+
+        internal int RTFPlaceholder
+        {
+            get { return HeaderSize.Length; }
+        }
+    }
+
+
+    internal abstract class XshdColor
+    {
+        protected abstract XshdColor CheckBase(OAuthWorkflow copyFrom);
+        internal abstract void UpdateTrigger(LeafAlias v, MvxApplicable data, int id);
+        internal abstract int GetPrevNode();
+        internal abstract int NewArray();
+        internal abstract int TestSet { get; }
+
+        /// <summary>
+        /// A null input gives null, so callers need no separate null check.
+        /// </summary>
+        internal static XshdColor NotOutputJson1(XshdColor op, OAuthWorkflow copyFrom)
+        {
+            return (op == null) ? null : op.CheckBase(copyFrom);
+        }
+
+        internal virtual void GetDocumentId(Reversible r, int fargTuple, MathUtils conn)
+        {
+        }
+        internal virtual bool ObjectsEquals
+        {
+            get { return false; }
+        }
+        protected XshdColor() { }
+    }
+
+    internal class EnumClass : LinearBase
+    {
+        internal EnumClass(int sz, byte[] dbg, EnumClass prv)
+            : base(sz, dbg, prv) { }
+
+        internal void MinusEq(EnumClass clone)
+        {
+            // The next link can be set only once; a second call is an internal error.
+            if (DoNotAllow != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            DoNotAllow = clone;
+        }
+    }
+
+    internal class CorSymVarFlag : LinearBase
+    {
+        internal CorSymVarFlag(int sz, byte[] dbg, EnumClass prv)
+            : base(sz, dbg, prv) { }
+
+        internal long ToConvertible()
+        {
+            return TryPeekAnyOf(0);
+        }
+
+        internal long OnEndWrite()
+        {
+            return TryPeekAnyOf(4);
+        }
+
+        internal int Tokenize()
+        {
+            return GenericEnum(8);
+        }
+        internal int BuildModule()
+        {
+            return GenericEnum(10);
+        }
+    }
+
+    internal class FieldBase : LinearBase
+    {
+        internal FieldBase(int sz, byte[] dbg, EnumClass prv) : base(sz, dbg, prv) { }
+        internal FieldBase(string s): base(0x207, null, null)
+        {
+            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, s, null);
+            StateField = new byte[b.OpenReadAsync()];
+            b.ReadCustomMod(StateField, 0, true);
+        }
+
+        internal override void UpdateTrigger(LeafAlias v, MvxApplicable data, int id) { }
+        protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+        {
+            return null;
+        }
+
+        internal override int GetPrevNode()
+        {
+            return 0;
+        }
+
+        internal override int NewArray()
+        {
+            return 0;
+        }
+
+        internal string RunEmbedded()
+        {
+            LinearBase dm = this;
+            int toSkip = 0;
+
+            ObjectWriter r = new ObjectWriter(ProjectionMode.BitwiseOrRole, ref dm, ref toSkip);
+            return r.OperatorsMask;
+        }
+    }
+
+    internal class Retail
+    {
+        private readonly byte[][] PopupDefault;
+
+        internal Retail(FieldBase d)
+        {
+            LinearBase dm = d;
+            int len = 0;
+
+            // First walk counts the chain so the array can be sized exactly; second walk fills it
+            // in the same order.
+            while (dm != null)
+            {
+                len = checked(len + 1);
+                dm = dm.DoNotAllow;
+            }
+
+            PopupDefault = new byte[len][];
+
+            dm = d;
+            int c = 0;
+            while (dm != null)
+            {
+                PopupDefault[c] = GetIntDefault(dm.OriginalAsset, dm.StateField);
+                c = checked(c + 1);
+                dm = dm.DoNotAllow;
+            }
+        }
+
+        private static byte[] GetIntDefault(int origId, byte[] data)
+        {
+            // Each stored part is a complete record: 2 bytes id, 2 bytes size, then the payload,
+            // so the size is always Length - 4.
+            byte[] result = new byte[checked(data.Length + 4)];
+            result.CreateIdMap(0, origId);
+            result.CreateIdMap(2, checked(result.Length - 4));
+            System.Array.Copy(data, 0, result, 4, data.Length);
+
+            return result;
+        }
+
+        internal Retail(string p)
+        {
+            ObjectWriter b = new ObjectWriter(ProjectionMode.BitwiseOrRole, p, null);
+            byte[] data = new byte[checked(b.OpenReadAsync() + 4)];
+            b.BuildKey(data, 4);
+            // First part capacity is 8228 - 5 = 8223 bytes of the data array (4 header bytes plus
+            // 8219 payload), so a string needing more than that is split into parts.
+            int pos = 8228 - 5; //includes Header Size of 4; 1 byte for the rec size
+            int partCount = 1;
+            while (pos < data.Length)
+            {
+                // Each continuation part holds 8223 - 5 = 8218 payload bytes: 4 header bytes and
+                // one repeated flag byte come out of the 8223 total. Example: data of 20000 bytes
+                // gives pos 8223, 16441, 24659, so three parts.
+                pos = checked(pos + 8223 - 5);
+                partCount = checked(partCount + 1);
+            }
+
+            PopupDefault = new byte[partCount][];
+            // A string that fits in one record reuses the data buffer directly, writing the 0x207
+            // header over the 4 bytes reserved at its start.
+            if (partCount == 1)
+            {
+                PopupDefault[0] = data;
+                PopupDefault[0].CreateIdMap(0, 0x207);
+                PopupDefault[0].CreateIdMap(2, checked(PopupDefault[0].Length - 4));
+                return;
+            }
+
+            // The first part is filled to capacity: 8223 bytes, of which 8219 (8228 - 4 - 5) come
+            // from data after its own 4 reserved header bytes.
+            PopupDefault[0] = new byte[8223]; //4 header + 8219 data.
+            PopupDefault[0].CreateIdMap(0, 0x207);
+            PopupDefault[0].CreateIdMap(2, checked (PopupDefault[0].Length - 4));
+            System.Array.Copy(data, 4, PopupDefault[0], 4, 8228 - 4 - 5);
+
+            // Must restart at the same offset the counting loop used, or the number of parts
+            // filled would not match partCount.
+            pos = 8228 - 5; //includes Header Size; 1 byte for the rec size
+            int nPart = 1;
+            while (pos < data.Length)
+            {
+                // Each part is at most 8223 bytes; the last one is sized to the remaining data
+                // plus 4 header bytes and the 1 flag byte.
+                PopupDefault[nPart] = new byte[System.Math.Min(8223, checked(data.Length - pos + 4 + 1))];    //1 byte for the rec size
+                PopupDefault[nPart].CreateIdMap(0, 0x3c);
+                PopupDefault[nPart].CreateIdMap(2, checked(PopupDefault[nPart].Length - 4));
+                PopupDefault[nPart][4] = data[6]; //Continue records must start with the same grbit byte as the first record.
+                // Payload goes after the 4 header bytes and the copied flag byte, so it fills
+                // Length - 5 bytes.
+                System.Array.Copy(data, pos, PopupDefault[nPart], 5, checked(PopupDefault[nPart].Length - 5));
+
+                pos = checked(pos + 8223 - 5);
+                nPart = checked(nPart + 1);
+            }
+        }
+
+        internal void EmitAssign(LeafAlias o)
+        {
+            foreach (byte[] b in PopupDefault)
+            {
+                checked
+                {
+                    // Header bytes are little endian: id in bytes 0-1, size in bytes 2-3, payload
+                    // after.
+                    o.MakeVariable((ushort)(b[0] + (b[1] << 8)), (ushort)(b[2] + (b[3] << 8)));
+                }
+                o.ResetVisited(b, 4, checked (b.Length - 4));
+            }
+        }
+
+        internal void WriteBySize(Reversible script)
+        {
+            // A split record would need its text joined back from several parts, so only
+            // single-part records are read here.
+            if (PopupDefault.Length != 1) return; //we only try to parse a non CONTINUEd record.
+
+            script.ChangeLinePart(1 + 6); //1 because the modification is after the first byte of string count.
+
+            byte[] b = PopupDefault[0];
+            InternalType.GetSession(true, b, 4, false, 0,
+            out string s, out long _);
+
+            script.FindCombiner(s);
+        }
+
+        /// <summary>
+        /// Total bytes written, headers included, summed over every part.
+        /// </summary>
+        internal int cb
+        {
+            get
+            {
+                int len = 0;
+                foreach (byte[] b in PopupDefault)
+                {
+                    len = checked(len + b.Length);
+                }
+
+                return len;
+            }
+        }
+    }
+}

@@ -1,0 +1,222 @@
+using FlexCel.Chart;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.XlsAdapter
+{
+	internal struct FooConnection
+	{
+		/// <summary>
+		/// This packed field contains the following:
+		/// 2 bits unused
+		/// 14 bits DstCol
+		/// 16 bits MinIdx
+		/// </summary>
+		private uint ReadOnlyS;
+
+		private NormalRequest EchoInput;
+
+        public int DstCol { get { return (int)((ReadOnlyS >> 16) & 16383u) /* bits 29:16 */; }}
+        public int MinIdx { get { return (int)(ReadOnlyS & 65535u) /* bits 15:0 */; }}
+
+        public CheckedExpr AsCheckedExpr { get { return EchoInput as CheckedExpr; }}
+        /// <summary>
+        /// This is a hard cast, so it throws when EchoInput is another type. The As... properties
+        /// that use 'as' return null instead.
+        /// </summary>
+        public PopOperation AsPopOperation { get { return (PopOperation)EchoInput; }}
+        /// <summary>
+        /// Every Actions delegate below throws InvalidCastException unless IsLayerActions is true,
+        /// and throws NullReferenceException when no request is held.
+        /// </summary>
+        private LayerActions Actions { get { return (LayerActions)EchoInput; }}
+        public DisplayModel AsDisplayModel { get { return EchoInput as DisplayModel; }}
+        public bool IsLayerActions { get { return EchoInput is LayerActions; }}
+        public bool IsIconState { get { return EchoInput is IconState; }}
+        public bool IsMapEnumerator { get { return EchoInput is MapEnumerator; }}
+
+        public FooConnection(int dstCol, int minIdx, NormalRequest request)
+        {
+            // dstCol is cut to 16 bits and then masked to 14, so values above 16383 wrap silently:
+            // 16385 is stored as 1, and -1 becomes 16383. minIdx keeps only its low 16 bits. Bits
+            // 31:30 always stay zero.
+            ReadOnlyS = (((ushort)dstCol & 16383u) << 16) | ((ushort)minIdx & 65535u);
+            EchoInput = request;
+        }
+
+        internal FooConnection TestFindOne(OAuthWorkflow workflow)
+        {
+            // The packed DstCol and MinIdx bits are copied unchanged; only the wrapped request is
+            // replaced.
+            return new FooConnection { ReadOnlyS = ReadOnlyS, EchoInput = (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow) };
+        }
+
+        internal FooConnection EnsureEditable(OAuthWorkflow workflow, int dstCol)
+        {
+            return new FooConnection(dstCol, MinIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+        }
+
+        internal FooConnection FindSetting(OAuthWorkflow workflow, int dstCol, int minIdx)
+        {
+            return new FooConnection(dstCol, minIdx, (NormalRequest)XshdColor.NotOutputJson1(EchoInput, workflow));
+        }
+
+        internal static FooConnection GetRouteData(int dstCol, int minIdx)
+        {
+            // Uses the shared IconState.OldToNew instance, so IsIconState is true for the result.
+            return new FooConnection(dstCol, minIdx, IconState.OldToNew);
+        }
+
+        internal FooConnection DoDeactivated(int minIdx)
+        {
+            return new FooConnection(DstCol, minIdx, EchoInput);
+        }
+
+        internal FooConnection IsEndStmtAhead(int dstCol)
+        {
+            return new FooConnection(dstCol, MinIdx, EchoInput);
+        }
+
+        internal FooConnection HasValidClaims(int offset)
+        {
+            // The checked addition throws OverflowException only when the int sum overflows. A sum
+            // above 16383 is still wrapped by the constructor's 14-bit mask.
+            return new FooConnection(checked(DstCol + offset), MinIdx, EchoInput);
+        }
+
+        internal void GetProxy(LeafAlias writer, MvxApplicable context, int col, int mode)
+        {
+            TypeClass.ToLinkedList(col);
+            TypeClass.BuildPartial(DstCol);
+            if (EchoInput.gcccfb11f3c7843ac94b914370cb3bdf9)
+            {
+                // Flagged requests take the fixed record shape in ComputeStart and skip the
+                // wrapped object's own header and body.
+                ComputeStart(writer, context, col, mode);
+                return;
+            }
+            writer.MakeVariable((ushort)EchoInput.k542bfec45a1343859f213b6c5a9a399b, (ushort)EchoInput.NewArray());
+            // Packs col into the low 16 bits and DstCol into the high 16 bits. For example, col 3
+            // with DstCol 2 gives 0x00020003, which is 131075.
+            writer.SetReadRole((ushort)col + ((uint)(ushort)DstCol << 16));
+            // Mode 1 writes the index mapped through context, and mode -1 writes a zero
+            // placeholder. Any other mode writes no index field at all.
+            if (mode == 1)
+            {
+                writer.ExpandNodes(context.WriteRID(MinIdx));
+            }
+            else if (mode == -1)
+            {
+                writer.ExpandNodes(0);
+            }
+            EchoInput.UpdateTrigger(writer, context, col);
+        }
+
+        private void ComputeStart(LeafAlias writer, MvxApplicable context, int col, int mode)
+        {
+            // The header uses a fixed type 517 and size 8, matching the two-field body and the
+            // trailing 292 written below.
+            writer.MakeVariable(517, 8);
+            writer.SetReadRole((ushort)col + ((uint)(ushort)DstCol << 16));
+            if (mode == 1)
+            {
+                writer.ExpandNodes(context.WriteRID(MinIdx));
+            }
+            else if (mode == -1)
+            {
+                writer.ExpandNodes(0);
+            }
+            writer.ExpandNodes(292);
+        }
+
+        internal bool GetPrefix(int col)
+        {
+            // The limits are col within 14 bits and DstCol within one byte. ToProperty depends on
+            // this check so that its checked byte cast of DstCol cannot throw.
+            return col <= 16383 && DstCol <= 255;
+        }
+
+        internal void ToProperty(Reversible writer, int col, MathUtils utils, bool writeDstCol, int mode)
+        {
+            if (!GetPrefix(col)) return;
+            // Type code 6 is written entirely by CheckedExpr. The cast throws InvalidCastException
+            // if the wrapped object is any other type.
+            if (EchoInput.AwaitResult() == 6)
+            {
+                ((CheckedExpr)EchoInput).ScaleRectangle(writer, col, DstCol, MinIdx, utils);
+                return;
+            }
+            writer.ChangeLinePart(EchoInput.AwaitResult());
+            writer.GetIsEnabled(checked((ushort)col));
+            if (writeDstCol)
+            {
+                // The byte is written only when the caller asks for it, so callers must agree on
+                // whether the field is present.
+                writer.ChangeLinePart(checked((byte)DstCol));
+            }
+            if (mode == 1)
+            {
+                writer.GetIsEnabled(utils.PromptToLogin(MinIdx));
+            }
+            EchoInput.GetDocumentId(writer, col, utils);
+        }
+
+        internal bool GetPeopleAsync(FooConnection other, int maxDstCol)
+        {
+            // Two connections merge only when other is the very next DstCol, stays within
+            // maxDstCol, and both wrap the same kind: MapEnumerator or IconState.
+            if (other.DstCol != DstCol + 1) return false;
+            if (other.DstCol > maxDstCol) return false;
+            return (IsMapEnumerator && other.IsMapEnumerator) || (IsIconState && other.IsIconState);
+        }
+
+        internal void FindView(LeafAlias writer, MvxApplicable context, int col, int mode) { Actions.ReplyStatus(writer, context, col, DstCol, MinIdx, mode); }
+        internal void Relocate(LeafAlias writer, MvxApplicable context) { Actions.FileCopy(writer, MinIdx, context); }
+        internal void TryRemoveRule(LeafAlias writer, MvxApplicable context) { Actions.GetObjectsSize(writer, DstCol, MinIdx, context); }
+
+        /// <summary>
+        /// Holds for Fileid and for default(FooConnection), where both fields are zero or null.
+        /// </summary>
+        public bool IsEmpty { get { return ReadOnlyS == 0 && EchoInput == null; }}
+        internal void TestLength7(FlexCel.Core.TXlsCellRange range, int rowOffset, int colOffset, int sheetCount, OAuthWorkflow workflow) { EchoInput.NeedsId(range, rowOffset, colOffset, sheetCount, workflow); }
+        internal void GetCountBasic() { EchoInput.TestGUID(); }
+        internal int GetAllMethods() { return EchoInput.GetPrevNode(); }
+        internal int BasicDocument() { return EchoInput.NewArray(); }
+        internal bool RequestFlag { get { return EchoInput.sce47ca3bf71b4a09a4bab12424767283; } }
+        public bool HasRequest { get { return EchoInput != null; }}
+        public bool HasNoRequest { get { return EchoInput == null; }}
+        [return: FlexCel.Core.Alias("TCellValue")]
+        internal object EnumMethods(ExceptionData exceptionData, ref FlexCel.Core.FermionTerm pos) { return Actions.GetFakePeoples(exceptionData, ref pos); }
+        internal double CheckError(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue) { return Actions.StartEditing(out cellType, out errorValue); }
+        internal void AtomHat1(DiskIo tx, int count, DtoType recordType, MetadataTable table) { Actions.CreateProvider(tx, count, recordType, table); }
+        internal int EncryptMessage() { return Actions.AsExpando(); }
+        internal int GetLogPattern() { return Actions.GetStatus(); }
+        internal int RegisterAction() { return Actions.ImportTypeBase(); }
+        public bool FindFieldNode() { return EchoInput != null && EchoInput.k542bfec45a1343859f213b6c5a9a399b == 516; }
+        /// <summary>
+        /// Built with zero fields and no request, so IsEmpty and HasNoRequest are true for it.
+        /// </summary>
+        public static FooConnection Fileid = new FooConnection(0, 0, null);
+	}
+
+	internal abstract class LayerActions : NormalRequest
+	{
+		internal LayerActions() { }
+		internal LayerActions(byte[] data) { }
+		internal abstract double StartEditing(out FlexCel.Core.TCellType cellType, out FlexCel.Core.TFlxFormulaErrorValue errorValue);
+		internal abstract void CreateProvider(DiskIo tx, int count, DtoType recordType, MetadataTable table);
+		[return: FlexCel.Core.Alias("TCellValue")]
+		internal virtual object GetFakePeoples(ExceptionData exceptionData, ref FlexCel.Core.FermionTerm pos) { return null; }
+		/// <summary>
+		/// The size grows by 2 over the base request, and the checked addition throws on int
+		/// overflow.
+		/// </summary>
+		internal override int NewArray() { return checked(base.NewArray() + 2); }
+		internal virtual void ReplyStatus(LeafAlias writer, MvxApplicable context, int col, int dstCol, int minIdx, int mode) { }
+		internal virtual void FileCopy(LeafAlias writer, int minIdx, MvxApplicable context) { }
+		internal virtual void GetObjectsSize(LeafAlias writer, int dstCol, int minIdx, MvxApplicable context) { }
+		internal virtual int AsExpando() { return GetPrevNode(); }
+		internal virtual int GetStatus() { return GetPrevNode(); }
+		internal virtual int ImportTypeBase() { return GetPrevNode(); }
+		internal void UrlEscape(SybevoEncoder encoder) { }
+	}
+}

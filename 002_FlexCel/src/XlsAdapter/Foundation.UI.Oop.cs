@@ -1,0 +1,6 @@
+namespace FlexCel.XlsAdapter
+{
+    internal partial class ManProcSymMips
+    {
+    }
+}

@@ -1,0 +1,275 @@
+namespace FlexCel.XlsAdapter
+{
+    internal class GROUP_AFFINITY
+    {
+        internal FirstEnum firstEnum;
+        internal GetPath path;
+        internal StatusList status = StatusList.i7aa645272a874d68a028b3053919ee1b;
+        internal bool enabledFlag;
+        internal WrappingReader firstReader;
+        internal WrappingReader secondReader;
+        internal Double value;
+        internal Core.TObjectProperties properties;
+        public BitVector16 flags;
+
+        /// <summary>
+        /// Deep copy: value fields are assigned, both readers and the properties are copied when
+        /// present, and flags go through BitVector16.GetRootScope.
+        /// </summary>
+        internal GROUP_AFFINITY OutputJson3()
+        {
+            GROUP_AFFINITY result = new GROUP_AFFINITY();
+            result.firstEnum = firstEnum;
+            // path is assigned, not copied, so the copy shares it if GetPath is a reference type.
+            result.path = path;
+            result.status = status;
+            result.enabledFlag = enabledFlag;
+            if (firstReader != null) {result.firstReader = firstReader.GetDirective();}
+            if (secondReader != null) {result.secondReader = secondReader.GetDirective();}
+            result.value = value;
+            if (properties != null) {result.properties = (Core.TObjectProperties)properties.Clone();}
+            result.flags = BitVector16.GetRootScope(flags);
+            return result;
+        }
+
+        internal void KeyDown5(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref flags, encoder);
+        }
+
+        /// <summary>
+        /// The range, offset and rename updates below go to firstReader and then secondReader,
+        /// skipping any reader that is null.
+        /// </summary>
+        internal void CsvHeaderTest(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (firstReader != null) {firstReader.ShouldHave(range, value1, value2, workflow);}
+            if (secondReader != null) {secondReader.ShouldHave(range, value1, value2, workflow);}
+        }
+
+        internal void LogCustomEvent(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (firstReader != null) {firstReader.ImportField(range, value1, value2, workflow);}
+            if (secondReader != null) {secondReader.ImportField(range, value1, value2, workflow);}
+        }
+
+        internal void MoveTo(string oldName, string newName)
+        {
+            if (firstReader != null) {firstReader.HidesByName(oldName, newName);}
+            if (secondReader != null) {secondReader.HidesByName(oldName, newName);}
+        }
+
+        internal void IListIndexOf(OAuthWorkflow workflow)
+        {
+            if (firstReader != null) {firstReader.AddResource(workflow);}
+            if (secondReader != null) {secondReader.AddResource(workflow);}
+        }
+
+        internal void CreateOutRec()
+        {
+            if (firstReader != null) {firstReader.AcquireReader();}
+            if (secondReader != null) {secondReader.AcquireReader();}
+        }
+
+        /// <summary>
+        /// Passes the two values and the workflow to both readers, the same way as the range
+        /// updates but without a range.
+        /// </summary>
+        internal void RemoveRule(int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (firstReader != null) {firstReader.AddArguments(value1, value2, workflow);}
+            if (secondReader != null) {secondReader.AddArguments(value1, value2, workflow);}
+        }
+
+        /// <summary>
+        /// True when at least one reader reports that its target needs attention. The check stops
+        /// at the first reader that does, so secondReader is only asked when firstReader is null or
+        /// returns false.
+        /// </summary>
+        internal Boolean GetModuleList()
+        {
+            if (firstReader != null && firstReader.TestWhereB()) {return true;}
+            if (secondReader != null && secondReader.TestWhereB()) {return true;}
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Holds an enabled flag and an optional target. Every update is passed to the target and does
+    /// nothing while the target is null.
+    /// </summary>
+    internal class WrappingReader
+    {
+
+        internal bool enabled;
+        internal DebuggerTarget target;
+
+        internal WrappingReader GetDirective()
+        {
+            WrappingReader result = new WrappingReader();
+            result.enabled = enabled;
+            if (target != null) {result.target = target.AppendChild();}
+            return result;
+        }
+
+        internal void ShouldHave(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (target != null) {target.SetFlag(range, value1, value2, workflow);}
+        }
+
+        internal void ImportField(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (target != null) {target.IsModule(range, value1, value2, workflow);}
+        }
+
+        internal void HidesByName(string oldName, string newName)
+        {
+            if (target != null) {target.ToDescription(oldName, newName);}
+        }
+
+        internal void AddResource(OAuthWorkflow workflow)
+        {
+            if (target != null) {target.IntValueBasic(workflow);}
+        }
+
+        internal void AcquireReader()
+        {
+            if (target != null) {target.AsyncStepInto();}
+        }
+
+        internal void AddArguments(int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (target != null) {target.OnEmit(value1, value2, workflow);}
+        }
+
+        /// <summary>
+        /// A null target never counts as needing attention.
+        /// </summary>
+        internal bool TestWhereB()
+        {
+            if (target != null && target.RecenterView()) { return true;}
+            return false;
+        }
+
+    }
+
+    internal class FindByCommand
+    {
+        /// <summary>
+        /// Readonly and shared: TryReadAt hands the same pathUtilities to the copy instead of
+        /// cloning it.
+        /// </summary>
+        internal readonly PathUtilities pathUtilities;
+        internal FileActions actions;
+
+        public FindByCommand(PathUtilities utilities)
+        {
+            pathUtilities = utilities;
+        }
+
+        /// <summary>
+        /// Copy shares pathUtilities and gets its own copy of actions when actions is not null.
+        /// </summary>
+        internal FindByCommand TryReadAt()
+        {
+            FindByCommand result = new FindByCommand(pathUtilities);
+            if (actions != null) {result.actions = actions.DetokenizeUrl();}
+            return result;
+        }
+
+        internal void UpdateReserved(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (actions != null) {actions.SetFlag(range, value1, value2, workflow);}
+        }
+
+        internal void WriteItems(Core.TXlsCellRange range, int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (actions != null) {actions.IsModule(range, value1, value2, workflow);}
+        }
+
+        internal void AreCompatible(string oldName, string newName)
+        {
+            if (actions != null) {actions.ToDescription(oldName, newName);}
+        }
+
+        internal void ConvertEvent(OAuthWorkflow workflow)
+        {
+            if (actions != null) {actions.IntValueBasic(workflow);}
+        }
+
+        internal void PopOnBigWorks()
+        {
+            if (actions != null) {actions.AsyncStepInto();}
+        }
+
+        internal void BuildObject(int value1, int value2, OAuthWorkflow workflow)
+        {
+            if (actions != null) {actions.OnEmit(value1, value2, workflow);}
+        }
+
+        /// <summary>
+        /// False when actions is null; otherwise the result of actions.RecenterView().
+        /// </summary>
+        internal bool CreateTeam()
+        {
+            if (actions != null && actions.RecenterView()) { return true;}
+            return false;
+        }
+
+    }
+
+    internal class ULongLiteral
+    {
+        internal Examples[] items;
+
+        internal ULongLiteral CheckAll()
+        {
+            ULongLiteral result = new ULongLiteral();
+            // A null items array gives a copy whose items are also null, not an empty array.
+            if (items == null) {return result;}
+            result.items = new Examples[items.Length];
+            for (int j = 0; j < items.Length; j++)
+            {
+                // Each element is copied one by one, so a null element throws
+                // NullReferenceException.
+                result.items[j] = items[j].SelectElement();
+            }
+            return result;
+        }
+    }
+
+    internal class Examples
+    {
+        internal long number;
+        internal bool firstFlag;
+        internal DeviceRequest request;
+        internal bool secondFlag;
+        internal long? optionalNumber;
+        internal Core.TObjectProperties properties;
+        internal ReplayProxy proxy;
+        public BitVector16 flags;
+
+        /// <summary>
+        /// Copies each element in full: request, properties and proxy are copied only when present,
+        /// and the nullable optionalNumber keeps its value or null.
+        /// </summary>
+        internal Examples SelectElement()
+        {
+            Examples result = new Examples();
+            result.number = number;
+            result.firstFlag = firstFlag;
+            if (request != null) {result.request = request.SetSetting();}
+            result.secondFlag = secondFlag;
+            result.optionalNumber = optionalNumber;
+            if (properties != null) {result.properties = (Core.TObjectProperties)properties.Clone();}
+            if (proxy != null) {result.proxy = proxy.DoExecuteAsGet();}
+            result.flags = BitVector16.GetRootScope(flags);
+            return result;
+        }
+
+        internal void TryGetPairFrom(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref flags, encoder);
+        }
+    }
+}

@@ -1,0 +1,381 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class GenInterface: LinearBase
+	{
+		public GenInterface(int aOpCode, byte[] someFactor, EnumClass anEnum):
+			base(aOpCode, someFactor, anEnum)
+		{}
+	
+		public int ASegment 
+		{
+			get 
+			{ 
+				return GenericEnum(16);
+			}
+		}
+				
+		public bool IsTypeNameDefined
+		{
+			get
+			{
+				return TryPeekAnyOf(12) != 0;
+			}
+		}		
+		public int Instance
+		{
+			get
+			{
+				return IsTypeNameDefined ? -1 : GenericEnum(18);
+			}
+		}
+		
+		internal void Unload(CountsEntity cfStartline, TextLocation userB, UpdatesSample buffer)
+		{
+			// Byte 20 is the comparison operator and byte 21 the rule-type code; the type code is
+			// kept local because it only picks which tail parser runs below.
+			cfStartline.InnerCache =(TConditionType)StateField[20];
+			SanityCheck siSize = (SanityCheck)StateField[21];
+			cfStartline.FieldNames = GenericEnum(22);
+			// Only bit 1 of byte 24 is read here; the writer always sets bit 0 and sets bit 1 only
+			// when PositiveTab holds and GetIndexOf is false.
+			cfStartline.PositiveTab = (StateField[24] & 2) != 0;
+
+			// Byte 25 equal to 1 means a format block follows at offset 26; any other value means
+			// the tail byte sits directly at offset 26.
+			bool len = StateField[25] == 1;
+			int ih = 26;
+			if (len)
+			{
+				FormatTypeName(buffer, StateField, cfStartline, ref ih, userB);
+			}
+			// The tail is read only when its count byte is 16, the only length the writer emits;
+			// other counts leave the kind-specific fields unset.
+			if (StateField[ih] == 16)
+			{
+				IsAddEvent(StateField, cfStartline, siSize, checked(ih + 1));
+			}
+			// The cursor moves past the tail by its own count byte so a different count still
+			// lands after it.
+			ih = checked(ih + StateField[ih]);
+		}
+
+		/// <summary>
+		/// Reads a format block whose 4-byte size comes first; ih always ends just past the block,
+		/// whether or not it was decoded.
+		/// </summary>
+		public static void FormatTypeName(UpdatesSample altinfo, byte[] StateField, CountsEntity cfStartline, ref int ih, TextLocation userB)
+		{
+			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(StateField, ih);
+			ih = checked(ih + 4);
+			
+			// A zero size still has 2 more bytes after the size field, so 6 bytes in total are
+			// skipped.
+			if (sf == 0)
+				ih = checked(ih + 2);
+			else
+			{
+				int endLeft = checked(ih + sf);
+				// The block is decoded only when PageWrite is a valid index into userB; otherwise
+				// its bytes are skipped unread.
+				if (cfStartline.PageWrite >= 0 && cfStartline.PageWrite < userB.Count)
+				{
+					StringUtils xc = userB[cfStartline.PageWrite];
+					Startup.GetWorkItem(altinfo, StateField, ref ih, xc);
+					// The property list is optional: it is parsed only when bytes remain before
+					// the block end.
+					if (ih < endLeft)
+					{
+						GetWindowLong(StateField, ref ih, xc);
+					}
+				}
+				// Jumping to the recorded end keeps the cursor right even when the parsers read
+				// fewer bytes than the size claims.
+				ih = endLeft; //Skip Unknown data.
+			}
+		}
+
+        /// <summary>
+        /// Skips 6 bytes of header, reads a 2-byte property count, then parses that many properties
+        /// in sequence.
+        /// </summary>
+        private static void GetWindowLong(byte[] data, ref int aspectWidth, StringUtils newWidth)
+		{
+			aspectWidth = checked(aspectWidth + 6);
+			int rb = FlexCel.Core.LeafMFunc.FindMethodInfo(data, aspectWidth);
+			aspectWidth = checked(aspectWidth + 2);
+			for (int main = 0; main < rb; main = checked(main + 1))
+			{
+				TypedInvoke(data, ref aspectWidth, newWidth);
+			}
+		}
+
+		/// <summary>
+		/// Each property starts with a 2-byte type and a 2-byte length that includes those 4 header
+		/// bytes.
+		/// </summary>
+		private static void TypedInvoke(byte[] data, ref int baseStyle, StringUtils style)
+		{
+			int sf = FlexCel.Core.LeafMFunc.FindMethodInfo(data, baseStyle);
+			baseStyle = checked(baseStyle + 2);
+			int ew = FlexCel.Core.LeafMFunc.FindMethodInfo(data, baseStyle);
+			baseStyle = checked(baseStyle + 2);
+			switch (sf)
+			{
+				case 4:
+					// Colour properties pass the same offset twice as the last two positions; the
+					// value is read from the body that starts at baseStyle.
+					style.MvvmCross.FgColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 5:
+					style.MvvmCross.BgColor = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 6: 
+					style.MvvmCross.Gradient = LogReaderUtils.FakeContacts(data, baseStyle); 
+					break;
+				case 7:
+					// Border and font properties are dropped when the target part is null, but
+					// their bytes are still skipped below.
+					if (style.Widgets != null) style.Widgets.Top.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 8:
+					if (style.Widgets != null) style.Widgets.Bottom.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 9:
+					if (style.Widgets != null) style.Widgets.Left.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 10:
+					if (style.Widgets != null) style.Widgets.Right.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 11:
+					if (style.Widgets != null) style.Widgets.Diagonal.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 13:
+					if (style.SizeOrders != null) style.SizeOrders.Color = checked(FlexCel.Core.TExcelColor.EatWhitespace(data, baseStyle, baseStyle + 2, baseStyle + 4, baseStyle + 4, true, -1)); 
+					break;
+				case 14:
+					if (style.SizeOrders != null) style.SizeOrders.Scheme = (FlexCel.Core.TFontScheme)FlexCel.Core.LeafMFunc.FindMethodInfo(data, baseStyle); 
+					break;
+				case 15:
+					int od = FlexCel.Core.LeafMFunc.FindMethodInfo(data, baseStyle);
+					// Values outside 0 to 250 are ignored and the existing TheHash is kept.
+					if (od >= 0 && od <= 250) style.JobField.TheHash = checked((byte)od); 
+					break;
+			}
+
+			
+			// Skip unreaded items
+			baseStyle = checked(baseStyle + (ew - 4));
+		}
+
+		/// <summary>
+		/// Maps the rule-type code to a conditional-format kind and reads the 16-byte tail at pos
+		/// where that kind stores settings; unknown codes leave the kind unchanged.
+		/// </summary>
+		public static void IsAddEvent(byte[] data, CountsEntity cfStartline, SanityCheck siSize, int pos)
+		{
+			switch (siSize)
+			{
+				case SanityCheck.Param:
+					cfStartline.WasSelected = TConditionalFormatKind.ColorScale; 					
+					break;
+				case SanityCheck.CreateOnly:
+					cfStartline.WasSelected = TConditionalFormatKind.DataBar; 
+					break;
+				case SanityCheck.Fourth:
+					cfStartline.WasSelected = TConditionalFormatKind.IconSet; 
+					break;
+				case SanityCheck.ContainerJobs:
+					cfStartline.WasSelected = TConditionalFormatKind.TopN;
+					// Bit 0 set means ConfirmName is false, bit 1 is SavedHome, and the 2-byte
+					// rank follows at pos + 1.
+					cfStartline.ConfirmName = (data[pos] & 1) == 0;
+					cfStartline.SavedHome = (data[pos] & 2) != 0;
+					cfStartline.RemovedIn3 = FlexCel.Core.LeafMFunc.FindMethodInfo(data, checked(pos + 1));
+					break;
+				case SanityCheck.Isconst:
+					cfStartline.WasSelected = TConditionalFormatKind.UniqueValues; 
+					// Kinds with no formula operands clear both formula slots.
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.FnDo8:
+					// The kind is set only if the stored formula has the expected shape; otherwise
+					// it keeps whatever it had, and the result is not used.
+					GetFloatValue(data, cfStartline, pos);
+					break;
+				case SanityCheck.Stats:
+					cfStartline.WasSelected = TConditionalFormatKind.ContainsBlanks; 
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.PathSeparator:
+                    SetCasProtocolsList(cfStartline);
+                    cfStartline.WasSelected = TConditionalFormatKind.NotContainsBlanks; 
+					break;
+				case SanityCheck.FormatMap:
+					cfStartline.WasSelected = TConditionalFormatKind.ContainsErrors; 
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.OriginalSize:
+					cfStartline.WasSelected = TConditionalFormatKind.NotContainsErrors; 
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.PosixSemantics:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.Today;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.NotModified304:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.Tomorrow;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.Lexical:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.Yesterday;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.DbName:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.Last7Days;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.File1Contents:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.LastMonth;
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.Varpush:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.NextMonth;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.Admin:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.ThisWeek;
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.LogicAnd:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.NextWeek;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.DesiredLength:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.LastWeek;
+					SetCasProtocolsList(cfStartline);
+					break;
+                case SanityCheck.CheckGreen:
+					cfStartline.WasSelected = TConditionalFormatKind.TimePeriod; 
+					cfStartline.Display = TTimePeriod.ThisMonth;
+					SetCasProtocolsList(cfStartline);
+					break;
+				case SanityCheck.NotEqualValues:
+					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
+					cfStartline.BiPowersOfTen = false;
+					cfStartline.PendingCalls = false;
+					// The four average variants share one 2-byte value at pos; they differ only in
+					// the two flags.
+					cfStartline.LastCheckin = LineInserted(data, pos);
+					break;
+                case SanityCheck.InnerIndent:
+					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
+					cfStartline.BiPowersOfTen = false;
+					cfStartline.PendingCalls = true;
+					cfStartline.LastCheckin = LineInserted(data, pos);
+					break;
+				case SanityCheck.Brfalse:
+					cfStartline.WasSelected = TConditionalFormatKind.DuplicateValues; 
+					break;
+				case SanityCheck.BInheritHandle:
+					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
+					cfStartline.BiPowersOfTen = true;
+					cfStartline.PendingCalls = false;
+					cfStartline.LastCheckin = LineInserted(data, pos);
+					break;
+				case SanityCheck.GoogleBase:
+					cfStartline.WasSelected = TConditionalFormatKind.AboveAverage; 
+					cfStartline.BiPowersOfTen = true;
+					cfStartline.PendingCalls = true;
+					cfStartline.LastCheckin = LineInserted(data, pos);
+					break;
+				default:
+					break;
+			}
+		}
+
+		private static int LineInserted(byte[] data, int pos)
+		{
+			return FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos);
+		}
+
+		private static void SetCasProtocolsList(CountsEntity cfStartline)
+		{
+			cfStartline.ClientProcess = null;
+			cfStartline.ColumnContext = null;
+		}
+
+		/// <summary>
+		/// Turns a stored text-test formula back into its text operand; returns false and changes
+		/// nothing when the formula is null or its tokens do not match the sub-type in data[ifh10].
+		/// </summary>
+		private static bool GetFloatValue(byte[] data, CountsEntity cfStartline, int ifh10)
+		{
+			if (cfStartline.ClientProcess == null) return false;
+			switch (data[ifh10])
+			{
+				case 0:
+                    // Sub-type 0 needs exactly 5 tokens, the first a Mapper; only that first token
+                    // is kept as the new one-token formula.
+                    if (cfStartline.ClientProcess.MovedItems != 5) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(1) is PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is Topics)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DelayBehaviors)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(4) is StringLower)) return false;
+					cfStartline.WasSelected = TConditionalFormatKind.ContainsText;
+					cfStartline.ClientProcess = new JpegFormat(new IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+									
+					return true;
+				case 1:
+                    if (cfStartline.ClientProcess.MovedItems != 4) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(1) is PropertyGetter)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is Topics)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DelayBehaviors)) return false;
+					cfStartline.WasSelected = TConditionalFormatKind.NotContainsText; 
+					cfStartline.ClientProcess = new JpegFormat(new IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(0).TestNoLock()});
+					return true;
+				case 2:
+                    // Sub-types 2 and 3 need 6 tokens and keep the second one, the first Mapper,
+                    // as the operand.
+                    if (cfStartline.ClientProcess.MovedItems != 6) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(0) is PropertyGetter)) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is SchemaHelper)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is SampleService)) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(5) is DeletesEntity)) return false;
+					cfStartline.WasSelected = TConditionalFormatKind.BeginsWith;
+					cfStartline.ClientProcess = new JpegFormat(new IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+					return true;
+				case 3:
+                    if (cfStartline.ClientProcess.MovedItems != 6) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(0) is PropertyGetter)) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(1).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(2) is SchemaHelper)) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(3) is DynInitHelper)) return false;
+					if (cfStartline.ClientProcess.FillFromStatic(4).CheckpointData != TracedNode.Mapper) return false;
+					if (!(cfStartline.ClientProcess.FillFromStatic(5) is DeletesEntity)) return false;
+					cfStartline.WasSelected = TConditionalFormatKind.EndsWith;
+					cfStartline.ClientProcess = new JpegFormat(new IsTypeFunction[]{cfStartline.ClientProcess.FillFromStatic(1).TestNoLock()});
+					return true;
+				default:
+					return false;
+			}
+
+		}
+	}
+
+}

@@ -1,0 +1,298 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class GenInterface
+	{
+        /// <summary>
+        /// Builds the record for one rule and returns its size in planted; with dividezero only the
+        /// size is computed and null is returned.
+        /// </summary>
+        public static byte[] Rotate(IFlexCelPalette atriangle, TextLocation listenerstart, CountsEntity cfStartline, CloudPageBlob encoding, bool dividezero, bool reserve, int types, int hex, out int planted)
+		{
+			planted = 0;
+
+			bool ey = false;
+			bool bl = false;
+			bool empties = false;
+
+			int extSize = 0;
+			bool hasExt = false;
+			StringUtils dxf = null;
+			if (reserve == false)
+			{
+				if (cfStartline.PageWrite >= 0 && cfStartline.PageWrite < listenerstart.Count)
+				{
+					dxf = listenerstart[cfStartline.PageWrite];
+					ey = dxf.CacheMRUList != null && !dxf.CacheMRUList.IsEmpty;
+					bl = dxf.CleanList != null && !dxf.CleanList.IsEmpty;
+					empties= !dxf.JavaLegacy.IsEmpty;
+				}
+
+				// The ext block is written only if at least one optional part is present; each
+				// adds a fixed byte count before the font size is added.
+				hasExt = bl || ey || empties;
+				if (ey) extSize = checked(extSize + 118);
+				if (bl) extSize = checked(extSize + 8);
+				if (empties) extSize = checked(extSize + 4);
+				if (hasExt) extSize = ParentChain(dxf, extSize);
+
+				// 8 + 17 covers the fixed header bytes through the ext flag plus the tail count
+				// byte; with reserve only the base 18 bytes count.
+				planted = checked(planted + (extSize + 8 + 17));	//Add header size.
+			}
+			// A record written with reserve is only the 18-byte header, with byte 12 set to 1.
+			planted = checked(planted + 18);
+
+			if (dividezero) return null;
+
+			byte[] raydatagram = new byte[planted];
+			
+			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, 0, 2171);
+			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, 2, 1);
+
+			encoding.RenderCell(true, raydatagram, 4);
+            // Bytes 13 to 15 are left zero as allocated.
+            if (reserve) raydatagram[12] = 1; else raydatagram[12] = 0;
+            FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, 16, types);
+			if (reserve) return raydatagram;
+
+			// Rule fields start right after the 18-byte header.
+			int j = 4 + 14;
+			
+			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, hex); 
+			j = checked(j + 2);
+			
+			// The operator byte is written only for CellIs; other kinds leave it zero.
+			if (cfStartline.WasSelected == TConditionalFormatKind.CellIs) raydatagram[j] = (byte)cfStartline.InnerCache;
+			j = checked(j + 1);
+
+            SanityCheck siSize = GetModifiers(cfStartline);
+            raydatagram[j] = (byte)siSize;
+			j = checked(j + 1);
+			
+			FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.FieldNames);
+			j = checked(j + 2);
+
+			byte q = (cfStartline.PositiveTab && !cfStartline.GetIndexOf()) ? (byte)0x02 : (byte)0; 
+			// Bit 0 is always set; bit 1 mirrors bit 1 read back into PositiveTab.
+			raydatagram[j] = (byte)(1 | q); 
+			j = checked(j + 1);
+
+			raydatagram[j] = (byte)(hasExt ? 1 : 0);
+			j = checked(j + 1);
+			
+			if (hasExt)
+			{
+				j = TestCountOne(atriangle, dxf, false, ey, bl, empties, extSize, raydatagram, j);
+			}
+
+
+			// The tail always claims 16 bytes, matching the read check for 16; unused bytes stay
+			// zero.
+			raydatagram[j] = 16; //Count
+			j = checked(j + 1);
+
+			GetForeignKeys(cfStartline, siSize, raydatagram, j);
+			j = checked(j + 16);
+			return raydatagram;
+		}
+		/// <summary>
+		/// With no font data and no other ext parts, a bare 6-byte block is reserved; otherwise 10
+		/// more bytes plus the font size are added.
+		/// </summary>
+		public static int ParentChain(StringUtils dxf, int bc)
+		{
+			int fontSize = 0;
+			if (dxf != null) fontSize = AppendCSS(null, 0, dxf);
+			if (fontSize == 0 && bc == 0)
+				bc = 6;
+			else bc = checked(bc + 10 + fontSize);
+			return bc;
+		}
+		public static int TestCountOne(IFlexCelPalette atriangle, StringUtils dxf, bool flag, bool ey, bool bl, bool empties, int extSize, byte[] raydatagram, int j)
+		{
+			// Sizes of 6 or less mean only the bare block is emitted, so 6 zero bytes are skipped.
+			if (extSize > 6)
+			{
+				// The stored size excludes its own 4 bytes, so an extSize of 40 is written as 36.
+				LeafMFunc.CheckInteger(raydatagram, j, checked(extSize - 4));
+				j = checked(j +  4);
+				j = Startup.ClearBackStack(atriangle, dxf, flag, ey, bl, empties, raydatagram, j);
+				j = checked(j + AppendCSS(raydatagram, j, dxf));
+			}
+			else j = checked(j + 6); //Only Scale.
+
+			return j;		
+		}
+		/// <summary>
+		/// With a null buffer only the size is measured; otherwise the font data is written at yb0
+		/// + 2 and its length plus 2 is returned.
+		/// </summary>
+		public static int AppendCSS(byte[] buffer, int yb0, StringUtils dxf)
+		{
+			bool ey = dxf.CacheMRUList != null && dxf.CacheMRUList.Color;
+			bool bl = dxf.CacheMRUList != null && dxf.CacheMRUList.Scheme;
+			
+			TExcelColor col = dxf.SizeOrders == null ? TExcelColor.Automatic : dxf.SizeOrders.Color;
+			TFontScheme sc = dxf.SizeOrders == null ? TFontScheme.None : dxf.SizeOrders.Scheme;
+
+			if (buffer == null)
+			{
+				int unused;
+				int size = SimpleJson.TriggerExists(dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime, out unused);
+				if (size == 0) return 0;
+				// Subtracting 2 and 10 turns the measured size into the length this block holds,
+				// so the measuring and writing paths must stay consistent.
+				return checked(size - 2 - 10);
+			}
+
+			using (AstType tr = new AstType())
+			
+			{
+				SimpleJson.MiDarkPurple(UInt16.MaxValue, tr, dxf.MvvmCross, dxf.Widgets, col, sc, dxf.JobField.TheHash, false, dxf.JavaLegacy, dxf.CleanList,ey, bl, dxf.LeftWidth.ToTime);
+				if (tr.Return == 0) return 0;
+				tr.GetMachineHash(buffer, checked(yb0 + 2));
+				return checked((int)tr.Return + 2);
+			}
+		}
+
+		public static void GetForeignKeys(CountsEntity cfStartline, SanityCheck siSize, byte[] raydatagram, int j)
+		{
+			switch (cfStartline.WasSelected)
+			{
+				case TConditionalFormatKind.TopN:
+					if (!cfStartline.ConfirmName) raydatagram[j] = checked((byte)(raydatagram[j] | 1));
+					if (cfStartline.SavedHome) raydatagram[j] = checked((byte)(raydatagram[j] | 2));
+					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, checked(j + 1), cfStartline.RemovedIn3);
+					break;
+				case TConditionalFormatKind.ContainsText:
+					// The text sub-type byte is written only when the type code is the text-test
+					// one; a rule that fell back to an expression leaves the tail zero.
+					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 0; //ContainsText
+					break;
+				case TConditionalFormatKind.NotContainsText:
+					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 1; //NotContainsText
+					break;
+				case TConditionalFormatKind.BeginsWith:
+					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 2; //BeginsWith
+					break;
+				case TConditionalFormatKind.EndsWith:
+					if (siSize == SanityCheck.FnDo8) raydatagram[j] = 3; //EndsWith
+					break;
+				case TConditionalFormatKind.TimePeriod:
+					ReadSignature(cfStartline, raydatagram, j);
+					break;
+				case TConditionalFormatKind.AboveAverage:
+					FlexCel.Core.LeafMFunc.CreateIdMap(raydatagram, j, cfStartline.LastCheckin);
+					break;
+			}
+		}
+
+        private static void ReadSignature(CountsEntity cfStartline, byte[] raydatagram, int j)
+        {
+            // These sub-type numbers must stay the inverse of the type-code mapping used when
+            // reading.
+            switch (cfStartline.Display)
+            {
+                case TTimePeriod.Today:
+                    raydatagram[j] = 0;
+                    break;
+                case TTimePeriod.Yesterday:
+                    raydatagram[j] = 1;
+                    break;
+                case TTimePeriod.Tomorrow:
+                    raydatagram[j] = 6;
+                    break;
+                case TTimePeriod.Last7Days:
+                    raydatagram[j] = 2;
+                    break;
+                case TTimePeriod.ThisMonth:
+                    raydatagram[j] = 9;
+                    break;
+                case TTimePeriod.LastMonth:
+                    raydatagram[j] = 5;
+                    break;
+                case TTimePeriod.NextMonth:
+                    raydatagram[j] = 8;
+                    break;
+                case TTimePeriod.ThisWeek:
+                    raydatagram[j] = 3;
+                    break;
+                case TTimePeriod.LastWeek:
+                    raydatagram[j] = 4;
+                    break;
+                case TTimePeriod.NextWeek:
+                    raydatagram[j] = 7;
+                    break;
+            }
+        }
+
+        public static SanityCheck GetModifiers(CountsEntity cfStartline)
+		{
+			switch (cfStartline.WasSelected)
+			{
+				case TConditionalFormatKind.Expression: return SanityCheck.UserAction;
+				case TConditionalFormatKind.CellIs: return SanityCheck.Reader3;
+				case TConditionalFormatKind.ColorScale: return SanityCheck.Param;
+				case TConditionalFormatKind.DataBar: return SanityCheck.CreateOnly;
+				case TConditionalFormatKind.IconSet: return SanityCheck.Fourth;
+				case TConditionalFormatKind.TopN: return SanityCheck.ContainerJobs;
+				case TConditionalFormatKind.UniqueValues: return SanityCheck.Isconst;
+				case TConditionalFormatKind.DuplicateValues: return SanityCheck.Brfalse;
+				case TConditionalFormatKind.ContainsText:
+				case TConditionalFormatKind.NotContainsText:
+				case TConditionalFormatKind.BeginsWith:
+				case TConditionalFormatKind.EndsWith:
+					// A text-test rule is stored in this form only if its formula is a single
+					// Mapper token, the shape the reader rebuilds; anything else is saved as a
+					// plain expression.
+					if (cfStartline.ClientProcess.MovedItems != 1 || 
+						cfStartline.ClientProcess.FillFromStatic(0).CheckpointData != TracedNode.Mapper) return SanityCheck.UserAction;
+					return SanityCheck.FnDo8;
+				case TConditionalFormatKind.ContainsBlanks: return SanityCheck.Stats;
+				case TConditionalFormatKind.NotContainsBlanks: return SanityCheck.PathSeparator;
+				case TConditionalFormatKind.ContainsErrors: return SanityCheck.FormatMap;
+				case TConditionalFormatKind.NotContainsErrors: return SanityCheck.OriginalSize;
+				case TConditionalFormatKind.TimePeriod: return AddAnnotation(cfStartline.Display);
+				case TConditionalFormatKind.AboveAverage:
+					if (cfStartline.PendingCalls)
+					{
+						if (cfStartline.BiPowersOfTen) return SanityCheck.GoogleBase;
+						else return SanityCheck.InnerIndent;
+					}
+					else
+					{
+						if (cfStartline.BiPowersOfTen) return SanityCheck.BInheritHandle;
+						else return SanityCheck.NotEqualValues;
+					}
+				// Kinds not listed are written with the CellIs type code.
+				default: return SanityCheck.Reader3;
+			}
+		}
+
+		private static SanityCheck AddAnnotation(TTimePeriod period)
+		{
+			switch (period)
+			{
+				case TTimePeriod.Today: return SanityCheck.PosixSemantics;
+				case TTimePeriod.Yesterday: return SanityCheck.Lexical;
+				case TTimePeriod.Tomorrow: return SanityCheck.NotModified304;
+				case TTimePeriod.Last7Days: return SanityCheck.DbName;
+				case TTimePeriod.ThisMonth: return SanityCheck.CheckGreen;
+				case TTimePeriod.LastMonth: return SanityCheck.File1Contents;
+				case TTimePeriod.NextMonth: return SanityCheck.Varpush;
+				case TTimePeriod.ThisWeek: return SanityCheck.Admin;
+				case TTimePeriod.LastWeek: return SanityCheck.DesiredLength;
+				case TTimePeriod.NextWeek: return SanityCheck.LogicAnd;
+				// An unlisted period is written as Today.
+				default: return SanityCheck.PosixSemantics;
+			}
+		}
+
+
+	}
+
+
+}

@@ -1,0 +1,36 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class GeocodePoint : LinearBase
+	{
+		internal GeocodePoint(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+
+		/// <summary>
+		/// True when the 32-bit value at offset 40 is all ones.
+		/// </summary>
+		internal bool IsUnset
+		{
+			get
+			{
+				return TryPeekAnyOf(40) == 4294967295L;
+			}
+		}
+
+		/// <summary>
+		/// The 16 bytes at offset 44 are the GUID. The payload must be at least 60 bytes long.
+		/// </summary>
+		internal Guid ItemGuid
+		{
+			get
+			{
+				byte[] array = new byte[16];
+				Array.Copy(StateField, 44, array, 0, 16);
+				return new Guid(array);
+			}
+		}
+	}
+}

@@ -1,0 +1,497 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using FlexCel.Core;
+
+#nullable disable
+namespace FlexCel.XlsAdapter;
+
+internal class GzipSerializer
+{
+	public OpenIdLogin IsConvertable;
+
+	private byte[] HeaderData;
+
+	private byte[][] SectionData;
+
+	internal GzipSerializer()
+	{
+		IsConvertable = new OpenIdLogin();
+	}
+
+	private void ReadHeader(BuilderContext stream)
+	{
+		HeaderData = new byte[28];
+		stream.HtmlTemplateId(HeaderData, HeaderData.Length);
+		byte[] array = new byte[4] { 254, 255, 0, 0 };
+		for (int i = 0; i < array.Length; i = checked(i + 1))
+		{
+			if (array[i] != HeaderData[i])
+			{
+				XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
+			}
+		}
+		if (LeafMFunc.IndexerAccess(HeaderData, 24) < 1L)
+		{
+			XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
+		}
+	}
+
+	private bool ReadSections(BuilderContext stream, int sectionIndex)
+	{
+		int num = checked((int)LeafMFunc.IndexerAccess(HeaderData, 24));
+		if (sectionIndex >= num)
+		{
+			return false;
+		}
+		SectionData = new byte[num][];
+		for (int i = 0; i < num; i = checked(i + 1))
+		{
+			SectionData[i] = new byte[20];
+			stream.HtmlTemplateId(SectionData[i], SectionData[i].Length);
+		}
+		long r = LeafMFunc.IndexerAccess(SectionData[sectionIndex], 16);
+		stream.EchoMessage(r);
+		return true;
+	}
+
+	private CommonSteps DecodeStrings(CommonSteps property, CommandFactory encoding)
+	{
+		if (property.YuiLoaderHttps is object[] array)
+		{
+			for (int i = 0; i < array.Length; i = checked(i + 1))
+			{
+				object obj = (array[i] = DecodeStrings(new CommonSteps(-1, array[i]), encoding).YuiLoaderHttps);
+			}
+			return new CommonSteps(property.TextEncoding, array);
+		}
+		if (property.YuiLoaderHttps is UpdateReason updateReason)
+		{
+			return new CommonSteps(property.TextEncoding, updateReason.ScrollToEnd(encoding));
+		}
+		if (property.YuiLoaderHttps is MessageSender messageSender)
+		{
+			return new CommonSteps(property.TextEncoding, messageSender.GetUsingList(encoding));
+		}
+		return property;
+	}
+
+	private void ReadSection(BuilderContext stream, bool skipDates)
+	{
+		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
+		byte[] array = new byte[8];
+		stream.HtmlTemplateId(array, array.Length);
+		FubuMode[] array2 = new FubuMode[LeafMFunc.FindMethodInfo(array, 4)];
+		for (int num = 0; num < array2.Length; num = checked(num + 1))
+		{
+			stream.HtmlTemplateId(array, 8);
+			array2[num].Immediatev2 = (uint)LeafMFunc.BetterFunction(array, 0);
+			array2[num].HttpPortEnv = (uint)LeafMFunc.BetterFunction(array, 4);
+		}
+		Array.Sort(array2);
+		long dictionaryOffset = -1L;
+		for (int i = 0; i < array2.Length; i = checked(i + 1))
+		{
+			stream.EchoMessage(checked((long)array2[i].HttpPortEnv + sectionStart));
+			uint num2 = array2[i].Immediatev2;
+			if (num2 - 12u <= 1u)
+			{
+				if (!skipDates)
+				{
+					ReadProperty(stream, array2[i].Immediatev2, ref dictionaryOffset);
+				}
+			}
+			else
+			{
+				ReadProperty(stream, array2[i].Immediatev2, ref dictionaryOffset);
+			}
+		}
+		CommandFactory commandFactory = SetPath();
+		if (dictionaryOffset >= 0)
+		{
+			stream.yb6f990049d2e49088d77bc784cedeed5 = dictionaryOffset;
+			IsConvertable.Add(0u, new CommonSteps(-1, ReadDictionary(stream, commandFactory)));
+		}
+		uint[] array3 = new uint[IsConvertable.Count];
+		IsConvertable.Keys.CopyTo(array3, 0);
+		uint[] array4 = array3;
+		foreach (uint key in array4)
+		{
+			IsConvertable[key] = DecodeStrings(IsConvertable[key], commandFactory);
+		}
+	}
+
+	public CommandFactory SetPath()
+	{
+		int codepage = 1252;
+		if (IsConvertable.TryGetValue(1u, out var value4))
+		{
+			codepage = Convert.ToInt32(value4.YuiLoaderHttps);
+		}
+		return new CommandFactory(codepage);
+	}
+
+	private void ReadProperty(BuilderContext stream, uint propertyId, ref long dictionaryOffset)
+	{
+		if (propertyId == 0)
+		{
+			dictionaryOffset = stream.yb6f990049d2e49088d77bc784cedeed5;
+			return;
+		}
+		byte[] array = new byte[4];
+		stream.HtmlTemplateId(array, array.Length);
+		int num = LeafMFunc.BetterFunction(array, 0);
+		if (propertyId == 1 && num == 2)
+		{
+			num = 18;
+		}
+		object profile = ReadValue(stream, num);
+		IsConvertable.Add(propertyId, new CommonSteps(num, profile));
+	}
+
+	[Alias("TOleProperties")]
+	private object ReadValue(BuilderContext stream, int valueType)
+	{
+		if ((valueType & 0x1000) != 0)
+		{
+			byte[] array = new byte[4];
+			stream.HtmlTemplateId(array, array.Length);
+			object[] array2 = new object[LeafMFunc.BetterFunction(array, 0)];
+			for (int num = 0; num < array2.Length; num = checked(num + 1))
+			{
+				array2[num] = ReadValue(stream, valueType & -4097);
+			}
+			return array2;
+		}
+		switch ((AFunction)(valueType & 0xFF))
+		{
+		case AFunction.BuiltInOrdinal:
+			return null;
+		case AFunction.SparseFile:
+		{
+			byte[] array3 = new byte[2];
+			stream.HtmlTemplateId(array3, array3.Length);
+			return BitConverter.ToInt16(array3, 0);
+		}
+		case AFunction.Archive:
+		{
+			byte[] array5 = new byte[2];
+			stream.HtmlTemplateId(array5, array5.Length);
+			return (int)BitConverter.ToUInt16(array5, 0);
+		}
+		case AFunction.LoggerType:
+		{
+			byte[] array4 = new byte[4];
+			stream.HtmlTemplateId(array4, array4.Length);
+			return LeafMFunc.BetterFunction(array4, 0);
+		}
+		case AFunction.CtorAttributes:
+		{
+			byte[] array6 = new byte[4];
+			stream.HtmlTemplateId(array6, array6.Length);
+			return BitConverter.ToSingle(array6, 0);
+		}
+		case AFunction.RBrace:
+		{
+			byte[] array7 = new byte[8];
+			stream.HtmlTemplateId(array7, array7.Length);
+			return BitConverter.ToDouble(array7, 0);
+		}
+		case AFunction.InnerList:
+		{
+			byte[] array8 = new byte[8];
+			stream.HtmlTemplateId(array8, array8.Length);
+			return BaseType.RemoveMark(BitConverter.ToInt64(array8, 0));
+		}
+		case AFunction.FamORAssem:
+		{
+			byte[] array9 = new byte[8];
+			stream.HtmlTemplateId(array9, array9.Length);
+			if (!FlxDateTime.TryFromOADate(BitConverter.ToDouble(array9, 0), date1904: false, out var result2))
+			{
+				return DateTime.MinValue;
+			}
+			return result2.Date;
+		}
+		case AFunction.NextInAEL:
+		{
+			byte[] array10 = new byte[4];
+			stream.HtmlTemplateId(array10, array10.Length);
+			uint num;
+			if ((num = checked((uint)LeafMFunc.IndexerAccess(array10, 0))) <= 1u)
+			{
+				return string.Empty;
+			}
+			byte[] array11 = new byte[(int)checked(num - 1)];
+			stream.HtmlTemplateId(array11, array11.Length);
+			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 1));
+			return new UpdateReason(array11, fileUnicode: false);
+		}
+		case AFunction.OutlookTaskUrl:
+		{
+			byte[] array13 = new byte[2];
+			stream.HtmlTemplateId(array13, array13.Length);
+			return BitConverter.ToInt16(array13, 0) != 0;
+		}
+		case AFunction.GenderLabel:
+		{
+			byte[] array12 = new byte[4];
+			stream.HtmlTemplateId(array12, array12.Length);
+			int innerType = LeafMFunc.BetterFunction(array12, 0);
+			return ReadValue(stream, innerType);
+		}
+		case AFunction.Awaiter:
+		{
+			byte[] array14 = new byte[8];
+			stream.HtmlTemplateId(array14, array14.Length);
+			return BitConverter.ToInt64(array14, 0);
+		}
+		case AFunction.TAKING:
+		{
+			byte[] array16 = new byte[4];
+			stream.HtmlTemplateId(array16, array16.Length);
+			uint num3;
+			if ((num3 = checked((uint)LeafMFunc.IndexerAccess(array16, 0))) <= 1u)
+			{
+				return string.Empty;
+			}
+			byte[] array17 = new byte[(int)checked((num3 - 1) * 2)];
+			stream.HtmlTemplateId(array17, array17.Length);
+			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 2));
+			return new UpdateReason(array17, fileUnicode: true);
+		}
+		case AFunction.StatsPeriodEnv:
+		{
+			byte[] array15 = new byte[4];
+			stream.HtmlTemplateId(array15, array15.Length);
+			uint num2;
+			if ((num2 = checked((uint)LeafMFunc.IndexerAccess(array15, 0))) <= 1u)
+			{
+				return string.Empty;
+			}
+			byte[] array18 = new byte[(int)checked(num2 - 1)];
+			stream.HtmlTemplateId(array18, array18.Length);
+			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 1));
+			return new UpdateReason(array18, fileUnicode: false);
+		}
+		case AFunction.SendQueue:
+		{
+			byte[] array19 = new byte[8];
+			stream.HtmlTemplateId(array19, array19.Length);
+			return DateTime.FromFileTimeUtc(BitConverter.ToInt64(array19, 0));
+		}
+		case AFunction.HttpProxy:
+		{
+			byte[] array20 = new byte[4];
+			stream.HtmlTemplateId(array20, array20.Length);
+			uint num4;
+			if ((num4 = checked((uint)LeafMFunc.IndexerAccess(array20, 0))) <= 0)
+			{
+				return ValidateResult.GetStringIndex<byte>();
+			}
+			byte[] array21 = new byte[(int)num4];
+			stream.HtmlTemplateId(array21, array21.Length);
+			return array21;
+		}
+		default:
+			return null;
+		}
+	}
+
+	private static object[] ReadDictionary(BuilderContext stream, CommandFactory encoding)
+	{
+		byte[] array = new byte[4];
+		stream.HtmlTemplateId(array, array.Length);
+		object[] array2 = new object[LeafMFunc.BetterFunction(array, 0)];
+		for (int num = 0; num < array2.Length; num = checked(num + 1))
+		{
+			MessageSender messageSender = new MessageSender();
+			stream.HtmlTemplateId(array, array.Length);
+			messageSender.ErrVar = checked((uint)LeafMFunc.IndexerAccess(array, 0));
+			stream.HtmlTemplateId(array, array.Length);
+			int num2 = LeafMFunc.BetterFunction(array, 0);
+			if (num2 <= 1)
+			{
+				messageSender.AllMappers = new UpdateReason(ValidateResult.GetStringIndex<byte>(), false);
+			}
+			else
+			{
+				bool flag = encoding != null && encoding.Member4;
+				int num3 = (flag ? 2 : 1);
+				byte[] array3 = new byte[checked((num2 - 1) * num3)];
+				stream.HtmlTemplateId(array3, array3.Length);
+				int num4 = (flag ? (checked(num2 * 2) % 4) : 0);
+				stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + num3 + num4));
+				messageSender.AllMappers = new UpdateReason(array3, flag);
+			}
+			array2[num] = messageSender;
+		}
+		return array2;
+	}
+
+	internal void BeginSession(BuilderContext stream, bool skipDates, int sectionIndex)
+	{
+		IsConvertable.Clear();
+		ReadHeader(stream);
+		if (ReadSections(stream, sectionIndex))
+		{
+			ReadSection(stream, skipDates);
+		}
+	}
+
+	internal object AppendPolygon(uint propertyId)
+	{
+		if (IsConvertable.TryGetValue(propertyId, out var value))
+		{
+			return value.YuiLoaderHttps;
+		}
+		return null;
+	}
+
+	internal void ScenarioSetup(BuilderContext stream)
+	{
+		AsInLastLine(stream);
+	}
+
+	internal void AsInLastLine(BuilderContext stream)
+	{
+		stream.SetEventProps(HeaderData, HeaderData.Length);
+		int num = checked((int)LeafMFunc.IndexerAccess(HeaderData, 24));
+		int num2 = 0;
+		while (num2 < num)
+		{
+			stream.SetEventProps(SectionData[num2], SectionData[num2].Length);
+			checked
+			{
+				num2++;
+			}
+		}
+	}
+
+	internal void ApplyBinding(BuilderContext stream, DateTime createDate, DateTime lastSavedDate, bool updateCreateDate, bool updateLastSavedDate)
+	{
+		ReadHeader(stream);
+		ReadSections(stream, 0);
+		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
+		byte[] array = new byte[8];
+		stream.HtmlTemplateId(array, array.Length);
+		int num = LeafMFunc.FindMethodInfo(array, 4);
+		uint num2 = 0u;
+		uint num3 = 0u;
+		for (int i = 0; i < num; i = checked(i + 1))
+		{
+			stream.HtmlTemplateId(array, 8);
+			switch (LeafMFunc.BetterFunction(array, 0))
+			{
+			case 13:
+				num2 = (uint)LeafMFunc.BetterFunction(array, 4);
+				break;
+			case 12:
+				num3 = (uint)LeafMFunc.BetterFunction(array, 4);
+				break;
+			}
+		}
+		if (num2 < num3)
+		{
+			WriteDate(stream, lastSavedDate, updateLastSavedDate, sectionStart, num2);
+			WriteDate(stream, createDate, updateCreateDate, sectionStart, num3);
+		}
+		else
+		{
+			WriteDate(stream, createDate, updateCreateDate, sectionStart, num3);
+			WriteDate(stream, lastSavedDate, updateLastSavedDate, sectionStart, num2);
+		}
+	}
+
+	private static void WriteDate(BuilderContext stream, DateTime date, bool update, long sectionStart, uint offset)
+	{
+		if (!update || offset <= 0)
+		{
+			return;
+		}
+		stream.EchoMessage(checked((long)offset + sectionStart));
+		byte[] array = new byte[4];
+		stream.HtmlTemplateId(array, array.Length);
+		if (LeafMFunc.BetterFunction(array, 0) == 64)
+		{
+			byte[] array2 = BitConverter.GetBytes(date.ToFileTimeUtc());
+			stream.ReadFieldType(array2);
+		}
+	}
+
+	internal static TDocumentCustomPropertyType WithDialect(CommonSteps property, out string value)
+	{
+		switch ((AFunction)(property.TextEncoding & 0xFF))
+		{
+		case AFunction.SparseFile:
+		case AFunction.LoggerType:
+		case AFunction.Archive:
+		case AFunction.Awaiter:
+			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
+			return TDocumentCustomPropertyType.Long;
+		case AFunction.CtorAttributes:
+		case AFunction.RBrace:
+		case AFunction.InnerList:
+			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
+			return TDocumentCustomPropertyType.Double;
+		case AFunction.FamORAssem:
+		case AFunction.SendQueue:
+		{
+			if (!FlxUtils.IsValType<DateTime>(property.YuiLoaderHttps, out var result))
+			{
+				value = "";
+				return TDocumentCustomPropertyType.Unknown;
+			}
+			value = FlxDateTime.ToISO8601(result);
+			return TDocumentCustomPropertyType.DateTime;
+		}
+		case AFunction.NextInAEL:
+			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
+			return TDocumentCustomPropertyType.String;
+		case AFunction.OutlookTaskUrl:
+			if (FlxUtils.IsValType<bool>(property.YuiLoaderHttps, out var result2))
+			{
+				if (result2)
+				{
+					value = "true";
+				}
+				else
+				{
+					value = "false";
+				}
+			}
+			else
+			{
+				value = "false";
+			}
+			return TDocumentCustomPropertyType.Boolean;
+		case AFunction.TAKING:
+		case AFunction.StatsPeriodEnv:
+			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
+			return TDocumentCustomPropertyType.String;
+		case AFunction.HttpProxy:
+		{
+			if (property.YuiLoaderHttps is byte[] inArray)
+			{
+				value = Convert.ToBase64String(inArray);
+				return TDocumentCustomPropertyType.Blob;
+			}
+			value = "";
+			return TDocumentCustomPropertyType.Unknown;
+		}
+		case AFunction.BuiltInOrdinal:
+		case AFunction.SymKeyMap:
+		case AFunction.Level:
+		case AFunction.INDEXED:
+		case AFunction.GenderLabel:
+		case AFunction.PathNotFound:
+		case AFunction.ReleaseManage:
+		case AFunction.RootType:
+		case AFunction.RawChunkBulk:
+		case AFunction.FreeShipping:
+		default:
+			value = "";
+			return TDocumentCustomPropertyType.Unknown;
+		}
+	}
+}

@@ -1,0 +1,48 @@
+using System;
+using FlexCel.Core;
+
+
+namespace FlexCel.XlsAdapter
+{
+	internal class HasBytes: LinearBase
+	{
+		internal HasBytes(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+		{
+		}
+		/// <summary>
+		/// New records begin with a row height of 255.
+		/// </summary>
+		internal HasBytes(): base(549, new byte[4], null)
+		{
+			RowHeight = 255;
+		}
+
+		internal int RowHeight
+		{
+			get {return GenericEnum(2);}
+			set
+			{
+                // Clamped to 0..FlxConsts.MaxRowHeight before being stored as an unsigned 16-bit
+                // value.
+                if (value < 0) {IsTable(2, (ushort)0); }
+                else if (value > FlxConsts.MaxRowHeight) {IsTable(2, (ushort)FlxConsts.MaxRowHeight); }
+                else IsTable(2, (ushort)value);
+			}
+		}
+
+		internal int OptionFlags
+		{
+		    get { return GenericEnum(0); }
+			set { IsTable(0, value); }
+		}
+
+		internal override void GetDocumentId(Reversible target, int index, MathUtils context)
+		{
+		base.GetDocumentId(target, index, context);
+		target.ChangeLinePart(37);
+		// Only the 0x02 bit of the first option byte is written, as 1 or 0.
+		if ((this.StateField[0] & 0x02) != 0) target.GetIsEnabled(1); else target.GetIsEnabled(0);
+			target.DoBuildToolBar(this.StateField, 2, 2);
+		}
+	}
+}

@@ -1,0 +1,24 @@
+#if (MONOTOUCH || ANDROID || COMPACTFRAMEWORK)
+#else
+#endif
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// MsoDrawingWgRecord
+	/// </summary>
+	internal class HomeController: HasBytes
+	{
+		/// <summary>
+		/// Creates a new HomeController
+		/// </summary>
+		/// <param name="recordId">A valid record id.</param>
+		/// <param name="data">Raw data.</param>
+		/// <param name="reader">A reader positioned past the Id and the RecordSize.</param>
+		internal HomeController(int recordId, byte[] data, ReaderChoice reader)
+			: base(recordId, data, reader)
+		{
+		}
+	}
+}

@@ -1,0 +1,103 @@
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Singleton cell that reports itself as empty; CheckBase returns the shared instance instead
+    /// of a copy.
+    /// </summary>
+    internal sealed class IconState : LayerActions
+    {
+        private IconState()
+        {
+        }
+
+        internal override int k542bfec45a1343859f213b6c5a9a399b
+        {
+            get
+            {
+                return 513;
+            }
+        }
+
+        internal override byte AwaitResult()
+        {
+            return 1;
+        }
+
+        /// <summary>
+        /// Type Empty with error 255 marks that no error value is present.
+        /// </summary>
+        internal override double StartEditing(out FlexCel.Core.TCellType t, out FlexCel.Core.TFlxFormulaErrorValue lastErrorval)
+        {
+            t = FlexCel.Core.TCellType.Empty;
+            lastErrorval = (FlexCel.Core.TFlxFormulaErrorValue)255;
+            return 0;
+        }
+
+        /// <summary>
+        /// Writes tag 190 with a length 4 below chunkHash, then two 16-bit values packed low and
+        /// high into one 32-bit word, then the mapped id.
+        /// </summary>
+        internal override void ReplyStatus(LeafAlias badges, MvxApplicable timer, int possibleDec, int receivePrefix, int loginB, int chunkHash)
+        {
+            badges.MakeVariable(190, (ushort)(chunkHash - 4));
+            badges.SetReadRole((ushort)possibleDec + (((uint)(ushort)receivePrefix) << 16));
+            badges.ExpandNodes(timer.WriteRID(loginB));
+        }
+
+
+        internal override void FileCopy(LeafAlias stack, int position, MvxApplicable messageEnum)
+        {
+            stack.ExpandNodes(messageEnum.WriteRID(position));
+        }
+
+        /// <summary>
+        /// The size is written after the id as an unsigned 16-bit value, so it must fit in 0 to
+        /// 65535.
+        /// </summary>
+        internal override void GetObjectsSize(LeafAlias vertCount, int sizeOfBaseRecord, int clientUserTable, MvxApplicable stack)
+        {
+            TypeClass.BuildPartial(sizeOfBaseRecord);
+
+            vertCount.ExpandNodes(stack.WriteRID(clientUserTable));
+            vertCount.ExpandNodes((ushort)sizeOfBaseRecord);
+        }
+
+        /// <summary>
+        /// Writes no payload, since an empty cell carries no value bytes.
+        /// </summary>
+        internal override void UpdateTrigger(LeafAlias result, MvxApplicable obj, int newCount)
+        {
+        }
+
+        internal override int AsExpando()
+        {
+            return GetPrevNode();
+        }
+
+        internal override int GetStatus()
+        {
+            return 2;
+        }
+
+
+        internal override int ImportTypeBase()
+        {
+            return 4;
+        }
+
+        internal override void CreateProvider(DiskIo scanCode, int index, DtoType nodeClosed, MetadataTable render)
+        {
+        }
+
+        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        {
+            return this;
+        }
+
+
+        public static IconState OldToNew = new IconState();
+
+    }
+
+
+}

@@ -1,0 +1,111 @@
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Container that can insert a missing GotoOrigin child and that skips sizing and saving when a
+	/// UdtSym child's Thisadjust says so.
+	/// </summary>
+	internal class IfExpr : ImplicitCast
+	{
+		[Borrower]
+		internal EventLogTarget ActionIds;
+
+		[Borrower]
+		internal GotoOrigin TexCoords;
+
+		[Borrower]
+		internal MvxFullBinding MethodCache;
+
+		[Borrower]
+		internal TableConstants ObjectArray;
+
+		internal IfExpr(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
+			base(pipeline, info, textBox, parent)
+		{
+		}
+
+		internal override void CastAndInvoke(FlexCel.Core.ExcelFile workbook)
+		{
+			base.CastAndInvoke(workbook);
+			GetBaseAddress();
+		}
+
+		private void GetBaseAddress()
+		{
+			// Nothing is inserted without ActionIds or when bit 4 of its flags is set.
+			if (ActionIds == null || (ActionIds.k88ba954cfa8446509ea07703419336a0 & 4) != 0)
+				return;
+
+			// A GotoOrigin child already exists, so none is added.
+			if (GetListRoot<GotoOrigin>() != null) return;
+
+			GotoOrigin be = GotoOrigin.IsBaseEvent(this.NullRoleId, this.InlineField, this);
+
+			// Finds the position of ActionIds; if it is absent, i ends at the count, so the new
+			// record is appended at the end.
+			int i = 0;
+			while (i < CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89 && CommandCaches[i] != ActionIds) i++;
+
+			// Inserted right after ActionIds.
+			CommandCaches.Exactly(i + 1, be);
+			be.DoRound();
+		}
+
+		
+		internal int MethodTabPage
+		{
+			[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "No clue why this is being reported")]
+			get
+			{
+				return MethodCache != null ? MethodCache.TabPage1 : 0;
+			}
+		}
+		internal int MethodFormPost
+		{
+			[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope", Justification = "No clue why this is being reported")]
+			get
+			{
+				return MethodCache != null ? MethodCache.FormPost : 0;
+			}
+		}
+
+		internal override void TestAddGet(LeafAlias alias, MvxApplicable applicable, DummyTool tool)
+		{
+			if (AsHandled())
+				return;
+
+			base.TestAddGet(alias, applicable, tool);
+		}
+
+		/// <summary>
+		/// True only when a UdtSym child with a non-null Thisadjust reports true from AddToBounds.
+		/// </summary>
+		private bool AsHandled()
+		{
+			UdtSym at = GetListRoot<UdtSym>();
+			if (at == null || at.Thisadjust == null)
+				return false;
+
+			return at.Thisadjust.AddToBounds();
+		}
+
+		internal override void RunImmortal(FlexCel.Core.ExcelFile workbook, ref int value1, ref int value2, ref int value3, DummyTool tool, int index1, int index2)
+		{
+			if (AsHandled())
+				return;
+
+			base.RunImmortal(workbook, ref value1, ref value2, ref value3, tool, index1, index2);
+		}
+
+		internal override long ToPerson()
+		{
+			// A handled container adds no size, matching the skipped save in RunImmortal.
+			if (AsHandled())
+				return 0;
+
+			return base.ToPerson();
+		}
+	}
+}

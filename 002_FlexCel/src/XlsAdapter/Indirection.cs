@@ -1,0 +1,77 @@
+using System;
+using FlexCel.Core;
+
+#nullable disable
+namespace FlexCel.XlsAdapter;
+
+internal class Indirection
+{
+	public string UnlockedValue = "";
+
+	public string ResolveResults = "";
+
+	public string LeakDetector = "";
+
+	public DateTime? MarkLocalA;
+
+	public string LastValueSent = "";
+
+	public DateTime? FnDo18;
+
+	public string CallCache = "";
+
+	public string Synchronous = "";
+
+	public string UniqueChains = "";
+
+	public string OffParent = "";
+
+	public DateTime? TheModel;
+
+	public string TcpEnvelope = "";
+
+	public bool FNaked;
+
+	public string LightResource = "";
+
+	public bool Method1;
+
+	public bool Alteration;
+
+	public string TokenList = "";
+
+	public bool MetricsName;
+
+	internal static Indirection ProcessDefault(ExcelFile workbook)
+	{
+		Indirection indirection = new Indirection();
+		indirection.UnlockedValue = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Category));
+		indirection.ResolveResults = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Status));
+		indirection.LeakDetector = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Author));
+		indirection.LastValueSent = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.LastSavedBy));
+		if (FlxUtils.IsValType<DateTime>(workbook.GetRegisterSet(TPropertyId.LastPrinted), out var result))
+		{
+			indirection.TheModel = result;
+		}
+		indirection.CallCache = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Comments));
+		indirection.Synchronous = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Keywords));
+		indirection.UniqueChains = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.RevisionNumber));
+		indirection.OffParent = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Subject));
+		indirection.TcpEnvelope = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Title));
+		if (FlxUtils.IsValType<DateTime>(workbook.GetRegisterSet(TPropertyId.CreateTimeDate), out var result2))
+		{
+			indirection.MarkLocalA = result2;
+		}
+		if (FlxUtils.IsValType<DateTime>(workbook.GetRegisterSet(TPropertyId.LastSavedTimeDate), out var result3))
+		{
+			indirection.FnDo18 = result3;
+		}
+		indirection.LightResource = ReactiveList.AuthCodePrompt(workbook.GetRegisterSet(TPropertyId.Version));
+		object registerSet = workbook.GetRegisterSet(TPropertyId.NameOfCreatingApplication);
+		if (registerSet != null)
+		{
+			indirection.TokenList = ReactiveList.AuthCodePrompt(registerSet);
+		}
+		return indirection;
+	}
+}

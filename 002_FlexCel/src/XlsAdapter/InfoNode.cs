@@ -1,0 +1,169 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// A list of items that can be sorted and binary searched.
+/// </summary>
+internal class InfoNode
+{
+    /// <summary>
+    /// Items in the list; entries may be null, and the methods below skip them when closing.
+    /// </summary>
+    protected List<ColorPoint> SEMICOLON;
+    /// <summary>
+    /// True only while the list is known to be sorted; every change that can break the order clears
+    /// it.
+    /// </summary>
+    protected bool PlusRole;
+
+    internal InfoNode()
+    {
+        PlusRole = false;
+        SEMICOLON = new List<ColorPoint>();
+    }
+
+    internal void DoSquare()
+    {
+        for (int i = 0; i < _count; i++)
+        {
+            if (this[i] != null) this[i].Close2();
+        }
+    }
+
+    internal void UnDeleteFolder(ColorPoint item)
+    {
+        SEMICOLON.Add(item);
+        PlusRole = false;
+    }
+
+
+    internal void Exactly(int index, ColorPoint item)
+    {
+        // Insert does not clear the sorted flag, so inserting out of order can leave a later
+        // search working on an unsorted list.
+        SEMICOLON.Insert(index, item);
+    }
+
+    protected void X64Module(ColorPoint item, int index)
+    {
+        // The replaced item is closed before it is dropped, so the list owns the items it holds.
+        if (SEMICOLON[index] != null) SEMICOLON[index].Close2();
+        SEMICOLON[index] = item;
+        PlusRole = false;
+    }
+
+    internal ColorPoint this[int index]
+    {
+        get
+        {
+            // Any negative index reads the first item.
+            if (index < 0) return SEMICOLON[0]; //Negative indexes read as 0
+            return SEMICOLON[index];
+        }
+        set
+        {
+            X64Module(value, index);
+        }
+    }
+
+
+
+    internal void GetBaseMembers(int number1, int number2)
+    {
+        ColorPoint tmp = SEMICOLON[number1];
+        SEMICOLON[number1] = SEMICOLON[number2];
+        SEMICOLON[number2] = tmp;
+        PlusRole = false;
+    }
+
+    internal int _count
+    {
+        get { return SEMICOLON.Count; }
+    }
+
+    internal void SetCurrentTool()
+    {
+        SEMICOLON.Sort();
+        PlusRole = true;
+    }
+
+
+    /// <summary>
+    /// Sorts first if needed. Returns true on an exact match; otherwise index is where the item
+    /// would be inserted to keep the order.
+    /// </summary>
+    internal bool ParseArray(ColorPoint item, out int index)
+    {
+        if (!PlusRole)
+        {
+            SetCurrentTool();
+        }
+
+        index = SEMICOLON.BinarySearch(0, SEMICOLON.Count, item, null);
+        Boolean exactMatch = index >= 0;
+
+        if (index < 0)
+        {
+            index = ~index;
+        }
+        return exactMatch;
+    }
+
+    internal void TryHandleCut(LeafAlias oleContainer, MvxApplicable xlsFile, DummyTool backup)
+    {
+        for (int i = 0; i < _count; i++)
+        {
+            if (SEMICOLON[i] != null)
+            {
+                SEMICOLON[i].TestAddGet(oleContainer, xlsFile, backup);
+            }
+        }
+    }
+
+    internal void BaseImplements(int sSourceRow, int newRowIndex, InfoNode source, EditTextBox xls, Issue101 pdfFile, OAuthWorkflow wb)
+    {
+        if (source == null) return;
+
+        // Copying a list into itself would keep adding to the list being read, so it is rejected.
+        if (source.SEMICOLON == SEMICOLON) XlsMessages.ThrowException(XlsErr.ErrInternal);
+
+        for (int i = 0; i < source._count; i++)
+        {
+            UnDeleteFolder(ColorPoint.CallInGuard(source[i], sSourceRow, newRowIndex, xls, pdfFile, wb));
+        }
+    }
+
+    internal long NewBrowser()
+    {
+        long toRet = 0;
+        for (int i = 0; i < _count; i++)
+        {
+            // Every item must be non-null here, unlike in the loops above.
+            toRet += SEMICOLON[i].ToPerson();
+        }
+        return toRet;
+    }
+
+    internal void SetIsEnabled(int index)
+    {
+        var c = SEMICOLON[index];
+        SEMICOLON.RemoveAt(index);
+        // Removes the item before closing it.
+        c.Close2();
+    }
+
+    internal void GetParent(ColorPoint centerCell)
+    {
+        SEMICOLON.Remove(centerCell);
+        // The item is closed even if it was not found in the list.
+        centerCell.Close2();
+    }
+
+    internal int TryDeleteTopic(ColorPoint centerCell)
+    {
+        return SEMICOLON.IndexOf(centerCell);
+    }
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Record class with no accessors of its own.
+	/// </summary>
+	internal class InputBehavior: FeedElement
+	{
+		internal InputBehavior(int cb0, byte[] chyphenation, DbiDbgHdr filenameTime): base(cb0, chyphenation, filenameTime)
+		{
+
+		}
+	}
+}

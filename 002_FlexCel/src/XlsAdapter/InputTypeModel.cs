@@ -1,0 +1,59 @@
+using System;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class InputTypeModel
+    {
+        internal int ConfirmNumber;
+        internal TextLayer CommitterID;
+        internal TextLayer ChildValidator;
+        internal BitVector16 Flags;
+
+        public InputTypeModel()
+        {
+            // A value of -1 or 0 means no numbered record is written at all.
+            ConfirmNumber = -1;
+            CommitterID = new TextLayer();
+            ChildValidator = new TextLayer();
+        }
+
+        #region Members
+
+        /// <summary>
+        /// MemberwiseClone copies the scalar fields; the text layers and flags are replaced so the
+        /// copy never shares them with the source.
+        /// </summary>
+        internal InputTypeModel ExplicitUnsafe(OAuthWorkflow copyContext)
+        {
+            InputTypeModel a = (InputTypeModel)MemberwiseClone();
+            a.CommitterID = new TextLayer();
+            a.CommitterID.TestWithin(CommitterID, copyContext);
+            a.ChildValidator = new TextLayer();
+            a.ChildValidator.TestWithin(ChildValidator, copyContext);
+            a.Flags = BitVector16.GetRootScope(Flags);
+            return a;
+        }
+
+        internal void CreateFolder(LeafAlias writer, MvxApplicable saveData)
+        {
+            // Only a positive number is written, and CreateOne applies the same test so size and
+            // output agree.
+            if (ConfirmNumber > 0)
+            {
+                AjaxError.TestIdMember(writer, ConfirmNumber);
+            }
+            CommitterID.SimpleType(writer, saveData, 0);
+            ChildValidator.SimpleType(writer, saveData, 0);
+        }
+
+        /// <summary>
+        /// Byte size of what CreateFolder writes, e.g. no number plus layers of 10 and 20 bytes
+        /// gives 30.
+        /// </summary>
+        internal int CreateOne()
+        {
+            return checked((ConfirmNumber > 0 ? MatcherHelpers.EqualBytes() : 0) + (int)CommitterID.e279926d871864f6eb4fb720e18169eed + (int)ChildValidator.e279926d871864f6eb4fb720e18169eed);
+        }
+        #endregion Members
+    }
+}

@@ -1,0 +1,18 @@
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Base for objects built by a Router2; each subclass fills in these operations.
+	/// </summary>
+	internal abstract class InstanceProxy
+	{
+		internal abstract void GetValueText(FlexCel.Core.TObjectProperties s);
+		internal abstract void GetStoryboard(LeafFieldList b, bool addedValues);
+		internal abstract VenueResponse ConsAddsAtEnd();
+		internal abstract void OnCanceled(PersistentList b, int withIndex, string withDescription, SparkleBackend b_workSmartAdj);
+		internal abstract void CopyToEvents(TextLocation b);
+		internal abstract void AddPolicies(SpriteImages p, int extreme);
+		internal abstract FlexCel.Core.ClientType OnToolRemoved();
+	}
+}

@@ -1,0 +1,24 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Exposes a single value read from offset 0.
+	/// </summary>
+	internal class JsonArray : FieldReference
+		{
+        #region Public methods & Properties
+
+        internal JsonArray(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+		{
+		}
+
+            internal int seqnumValue {
+                get {
+                    return GenericEnum(0);
+                }
+            }
+
+		#endregion
+	}
+}

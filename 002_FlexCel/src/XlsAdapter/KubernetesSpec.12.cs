@@ -1,0 +1,440 @@
+using System;
+using System.Globalization;
+using System.Text;
+using FlexCel.Core;
+#if !(CLR1 || CLR11 || FW20)
+using System.Linq;
+#endif
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class KubernetesSpec
+    {
+        #region Private Methods
+        private void p79ac3fc6d0344e4fb481e88cfb77aaaf()
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("TitlesOfParts");
+            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("vector", "vt", false);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("baseType", "lpstr");
+
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("size", zcb25a91a51b44541bfbc930ce76d8d73.SheetCountVisible);
+            for (int br = 1; br <= zcb25a91a51b44541bfbc930ce76d8d73.SheetCount; br++)
+            {
+                if (zcb25a91a51b44541bfbc930ce76d8d73.GetSheetVisible(br) == TXlsSheetVisible.Visible)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lpstr", "vt", false);
+                    rd472c37ce7e74bc49727960fec02c9a3.MapIdMember(zcb25a91a51b44541bfbc930ce76d8d73.GetSheetName(br), false);
+                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private string fb8d4e327e8f446518106c5b8669d4ef3()
+        {
+            int nFlags = 0;
+            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.HasWorkbookPassword)
+                nFlags |= 1;
+            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.RecommendReadOnly)
+                nFlags |= 2;
+            if (zcb25a91a51b44541bfbc930ce76d8d73.Protection.HasSharedWorkbookPassword)
+                nFlags |= 8;
+            return nFlags.ToString();
+        }
+
+        private void u233ec159b2314120b7fbbebf312a4a2b(PersistentList sheetData, int commentIndex, ComponentDTO relationships, NancyContext authors)
+        {
+            string sPart = "/xl/comments" + commentIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
+
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(relationships.KnownTypeTable, m57ec1e49827345e68f6c26527b128a82.StartElement);
+            rd472c37ce7e74bc49727960fec02c9a3.UnboundType("comments", false);
+
+            a79198c8164ee4752bb7184b4ab29b403(sheetData, authors);
+
+            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+        }
+
+        private void a79198c8164ee4752bb7184b4ab29b403(PersistentList sheetData, NancyContext authors)
+        {
+            b77cf680d78934b60a97537993d0da0fc(authors);
+            wb5b40716d7d64d1e8e841249fdd42e3e(sheetData, authors);
+            t7fd538abeb994155b84f715109d977d2(sheetData.PARAMS);
+        }
+
+        private void b77cf680d78934b60a97537993d0da0fc(NancyContext authors)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("authors", false);
+
+            p441eb4190476459b95b8ea1f679e79f5(authors);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void p441eb4190476459b95b8ea1f679e79f5(NancyContext authors)
+        {
+            foreach (string sAuthor in authors.TestBsonInt64())
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveFor("author", sAuthor);
+            }
+        }
+
+        private void wb5b40716d7d64d1e8e841249fdd42e3e(PersistentList sheetData, NancyContext authors)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("commentList", false);
+
+            for (int i = 0; i < sheetData.PARAMS.oc35139c6e941408bae3911419038ee0c; i++)
+            {
+                HttpSend rowComments = sheetData.PARAMS.RepeatSimple(i);
+                for (int j = 0; j < rowComments.Count; j++)
+                {
+                    FooConnection FcCom = rowComments[j];
+                    rfa1e998c24f944648dbdadd9619422e8(authors, i, FcCom);
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void rfa1e998c24f944648dbdadd9619422e8(NancyContext authors, int row, FooConnection comment)
+        {
+            PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("comment");
+
+            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("ref", new TCellAddress(checked(row + 1), checked(comment.ecee690683b5e46d38415f6880e5920d4 + 1)));
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("authorId", authors.WidenFrom(note.ComputeSHA256()));
+
+            if (m57ec1e49827345e68f6c26527b128a82.ReferenceRef)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("shapeId", checked((int)note.AssertUnmap().GetMaxOf()));
+            }
+
+            g791fa928edb04a8e8cc9bda4d367c36b(note);
+            f0534be8ef8394e9cbac54dc4135ed409(note);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void g791fa928edb04a8e8cc9bda4d367c36b(PopOperation note)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("text", false);
+
+            rd472c37ce7e74bc49727960fec02c9a3.DefineParam(note.KillNode(), zcb25a91a51b44541bfbc930ce76d8d73, u924b61bd6bb54a96b8f8781562b9c6c9);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void f0534be8ef8394e9cbac54dc4135ed409(PopOperation note)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("commentPr");
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void t7fd538abeb994155b84f715109d977d2(TimedLock notes)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(notes.SETTING);
+        }
+
+        private void eb32ae3b08772461186a97fc218e812ce(bool isHeaderFooter, PersistentList sheetData, ref int vmlIndex, ComponentDTO relationships)
+        {
+            string sPart = r4db61cfd32b3456a969b692f43d72ec5(vmlIndex);
+            vmlIndex++;
+
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.vmlDrawing");
+
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(relationships.KnownTypeTable, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/vmlDrawing");
+
+            rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("xml", null, null);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "v", null, "urn:schemas-microsoft-com:vml");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "o", null, "urn:schemas-microsoft-com:office:office");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x", null, "urn:schemas-microsoft-com:office:excel");
+
+            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("shapelayout", "o", false);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
+            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("idmap", "o", false);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", "urn:schemas-microsoft-com:vml", "edit");
+
+            ManProcSymMips shapes = isHeaderFooter ? sheetData.EventUpdated : sheetData.NonceLock;
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("data", o254cf60e98414591a2d07f207d0599f4(shapes));
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            if (isHeaderFooter)
+            {
+                ta3ed278f0f7d4d938513562959458ec2(sheetData);
+            }
+            else
+            {
+                xd1765f90572a43618bce8d395d484d11(sheetData);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+        }
+
+        private static string r4db61cfd32b3456a969b692f43d72ec5(int vmlIndex)
+        {
+            return "/xl/drawings/vmlDrawing" + vmlIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".vml";
+        }
+
+        private string o254cf60e98414591a2d07f207d0599f4(ManProcSymMips shapes)
+        {
+            int[] anObjects2 = shapes.WhenStarted();
+            if (anObjects2.Length == 1) return anObjects2[0].ToString(CultureInfo.InvariantCulture);
+
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < anObjects2.Length; i++)
+            {
+                if (i != 0) sb.Append(',');
+                sb.Append(anObjects2[i].ToString(CultureInfo.InvariantCulture));
+            }
+            return sb.ToString();
+        }
+
+        private void xd1765f90572a43618bce8d395d484d11(PersistentList sheetData)
+        {
+            string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
+            try
+            {
+                k59ac01071c8d4fccbac357abae777979(sheetData);
+                s66b368661f08444898a0306a120783df(sheetData);
+            }
+            finally
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Distribution = sSubDist;
+            }
+        }
+
+        private void ta3ed278f0f7d4d938513562959458ec2(PersistentList sheetData)
+        {
+            string sSubDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "v";
+            try
+            {
+                dbd27cd948d8340a9aa33e3d0ccda2fab(sheetData);
+                ubaf8e8ae472d4956b1cebbdd4555e157(sheetData);
+            }
+            finally
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Distribution = sSubDist;
+            }
+        }
+
+        private void k59ac01071c8d4fccbac357abae777979(PersistentList sheetData)
+        {
+            for (int i = 0; i < sheetData.PARAMS.oc35139c6e941408bae3911419038ee0c; i++)
+            {
+                HttpSend rowComments = sheetData.PARAMS.RepeatSimple(i);
+                for (int j = 0; j < rowComments.Count; j++)
+                {
+                    FooConnection FcCom = rowComments[j];
+                    d5f6fe1aa13d745c68f92f52931885c57(i, FcCom, sheetData);
+                }
+            }
+        }
+
+        private void d5f6fe1aa13d745c68f92f52931885c57(int nRow, FooConnection comment, PersistentList sheetData)
+        {
+            PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
+            GotoOrigin GcSt = note.AssertUnmap();
+
+            if (GcSt == null) return;
+            TShapeOptionList shapeOptionList = GcSt.TestQuartz640();
+
+            sd4f6b6198ece4b5bb6b658f357b266d9(nRow, comment.ecee690683b5e46d38415f6880e5920d4, TObjectType.Comment, sheetData, GcSt, note.EnumTypeRefs(nRow, comment.ecee690683b5e46d38415f6880e5920d4, sheetData), note.CreateLabel(), note.GetDimensions(), shapeOptionList, true);
+        }
+
+        private void s66b368661f08444898a0306a120783df(PersistentList sheetData)
+        {
+            for (int i = 0; i < sheetData.NonceLock.z1a3203751b0e4209ab5c2426a3502de9; i++)
+            {
+                UdtSym obj = sheetData.NonceLock.TagSelector(i);
+                if (obj != null)
+                    g5c4d93fd692546c6921fde3d65397734(sheetData, obj);
+            }
+        }
+
+        private void g5c4d93fd692546c6921fde3d65397734(PersistentList sheetData, UdtSym obj)
+        {
+            MockDataReader objData = obj.Thisadjust as MockDataReader;
+            if (objData == null) return;
+
+            if (objData.of6dbfdf7e5f641c98426b87a702f2939 == 0)
+            {
+                ImplicitCast group = obj.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b;
+                for (int i = 1; i < group.CommandCaches.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+                {
+                    ImplicitCast child = group.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
+                    if (child is PreludeScript) child = child.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
+                    UdtSym childObj = child.GetListRoot<UdtSym>();
+                    g5c4d93fd692546c6921fde3d65397734(sheetData, childObj);
+                }
+            }
+
+            if (!sheetData.NonceLock.UnsafeError(objData)) return;
+            GotoOrigin shape = obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<GotoOrigin>();
+            FlexCel.Core.TClientAnchor anchor;
+            if (shape == null)
+            {
+                ProxyBehavior anchorRecord = obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<ProxyBehavior>();
+                if (anchorRecord == null)
+                    anchor = new FlexCel.Core.TClientAnchor();
+                else
+                    anchor = anchorRecord.WriteBlob();
+            }
+            else
+                anchor = ManProcSymMips.WithHeaders(shape, zcb25a91a51b44541bfbc930ce76d8d73);
+
+            TShapeOptionList shapeOptionList = (shape == null) ? new TShapeOptionList() : shape.TestQuartz640();
+
+            sd4f6b6198ece4b5bb6b658f357b266d9(-1, -1, objData.of6dbfdf7e5f641c98426b87a702f2939, sheetData, shape, anchor, obj, obj.d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<NameMatcher>(), shapeOptionList, true);
+        }
+
+        private void dbd27cd948d8340a9aa33e3d0ccda2fab(PersistentList sheetData)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("shapetype", false);
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", "\0t75");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("coordsize", "21600,21600");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "75");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "preferrelative", null, "t");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("path", "m@4@5l@4@11@9@11@9@5xe");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("filled", "f");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("stroked", "f");
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("stroke", false);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("joinstyle", "miter");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("formulas", false);
+
+            hdedceec7b8c747beb2a4f86d49018907("if lineDrawn pixelLineWidth 0");
+            hdedceec7b8c747beb2a4f86d49018907("sum @0 1 0");
+            hdedceec7b8c747beb2a4f86d49018907("sum 0 0 @1");
+            hdedceec7b8c747beb2a4f86d49018907("prod @2 1 2");
+            hdedceec7b8c747beb2a4f86d49018907("prod @3 21600 pixelWidth");
+            hdedceec7b8c747beb2a4f86d49018907("prod @3 21600 pixelHeight");
+            hdedceec7b8c747beb2a4f86d49018907("sum @0 0 1");
+            hdedceec7b8c747beb2a4f86d49018907("prod @6 1 2");
+            hdedceec7b8c747beb2a4f86d49018907("prod @7 21600 pixelWidth");
+            hdedceec7b8c747beb2a4f86d49018907("sum @8 21600 0");
+            hdedceec7b8c747beb2a4f86d49018907("prod @7 21600 pixelHeight");
+            hdedceec7b8c747beb2a4f86d49018907("sum @10 21600 0");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("path", false);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "extrusionok", null, "f");
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("gradientshapeok", "t");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "rect");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lock", "o", false);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "t");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void hdedceec7b8c747beb2a4f86d49018907(string equation)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("f", false);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("eqn", equation);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void ubaf8e8ae472d4956b1cebbdd4555e157(PersistentList sheetData)
+        {
+            for (int i = 0; i < sheetData.EventUpdated.j8fda0775edc94a2f8ba1fedaaec908b8; i++)
+            {
+                GotoOrigin shape = sheetData.EventUpdated.WithGeolocator(i);
+                if (shape == null) continue;
+
+                TXlsImgType ei = shape.FromUInt32(TShapeOption.pib);
+                int blipIndex = shape.GetValue2(TShapeOption.pib);
+
+                if (sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d != null)
+                    blipIndex = checked(blipIndex + sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.e002edfd72e3d4789b6c204c8369496e9.o25e30188b1bf4bb58e6893d9d46e4f2d.rbe082e2e74f8485a939a1a3749d33754);
+
+                string sImgExt = NullProcessor.VisitImport(ei);
+                n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, sImgExt, blipIndex, null, false);
+
+                x835207ab75864bddafcec7d92499ea11(shape, i, blipIndex, sImgExt);
+            }
+        }
+
+        private void x835207ab75864bddafcec7d92499ea11(GotoOrigin shape, int index, int blipIndex, string imgExt)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("shape");
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spid", null, "\0s" + shape.GetMaxOf().ToString(System.Globalization.CultureInfo.InvariantCulture));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "#\0t75");
+
+            FlexCel.Core.THeaderOrFooterAnchor anchor = shape.CheckComImport();
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", "position:absolute;margin-left:0;margin-top:0;width:" + Convert.ToString(anchor.Width * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;height:" + Convert.ToString(anchor.Height * 72d / 96d, System.Globalization.CultureInfo.InvariantCulture) + "pt;z-index:" + Convert.ToString(checked(index + 1), System.Globalization.CultureInfo.InvariantCulture));
+
+            if (!shape.q8d43551dc244495eac7fa7651238b805) rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "preferrelative", null, "f");
+
+            z02b7b2732c934354a1d33492fc4ec958(shape, blipIndex, imgExt);
+
+            rd472c37ce7e74bc49727960fec02c9a3.CachedValues("lock", "o", false);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("v", "ext", null, "edit");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotation", "t");
+            if (!shape.x732ad0b19d6f426bab4a93c12125d3b2) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "f");
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void z02b7b2732c934354a1d33492fc4ec958(GotoOrigin shape, int blipIndex, string imgExt)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("imagedata");
+
+            df1ca3bafb48946f392c04c1fde88d1cd(shape, blipIndex, imgExt);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void df1ca3bafb48946f392c04c1fde88d1cd(GotoOrigin shape, int blipIndex, string imgExt)
+        {
+            if (blipIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            string sTrg = NullProcessor.LoadDefault(rd472c37ce7e74bc49727960fec02c9a3, imgExt, blipIndex);
+
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "relid", null, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, sTrg, false));
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "title", null, shape.s8eb91b240b594de79cabad80ad4b770b);
+
+            TCropArea cropArea = shape.mc183d7f5c59f4a6f814a01526a882abd;
+            n547a47cdefc3448e9c2a719f29fbe120("croptop", cropArea.CropFromTop, 0);
+            n547a47cdefc3448e9c2a719f29fbe120("cropbottom", cropArea.CropFromBottom, 0);
+            n547a47cdefc3448e9c2a719f29fbe120("cropleft", cropArea.CropFromLeft, 0);
+            n547a47cdefc3448e9c2a719f29fbe120("cropright", cropArea.CropFromRight, 0);
+            n547a47cdefc3448e9c2a719f29fbe120("blacklevel", shape.c8311f4f4c579416292a183f8b46e0e8d, 0);
+            n547a47cdefc3448e9c2a719f29fbe120("gain", shape.x65e3b932a0124625914a6301aa53633b, 65536);
+            n547a47cdefc3448e9c2a719f29fbe120("gamma", shape.x96c32a3be3e245b68d2ecb5b002006d8, 0);
+
+            if (shape.m9648686f562f4c5fbd0714839d00749c != -1)
+            {
+                string sColor = FlexCel.Core.THtmlColors.GetColor(TUIColor.ToMont((int)shape.m9648686f562f4c5fbd0714839d00749c));
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("chromakey", sColor);
+            }
+            if (shape.ba3fd28e99a2b4a8896ac61d23453e294) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("grayscale", "t");
+            if (shape.ad3a90ccc44e94aac87357061c0ad5ae1) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("bilevel", "t");
+        }
+
+        private void n547a47cdefc3448e9c2a719f29fbe120(string name, int value, int defaultValue)
+        {
+            if (value == defaultValue) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings(name, value.ToString(CultureInfo.InvariantCulture) + "f");
+        }
+        #endregion
+    }
+}

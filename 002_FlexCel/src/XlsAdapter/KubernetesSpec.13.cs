@@ -1,0 +1,529 @@
+#nullable disable
+using System;
+using System.Drawing;
+using System.Text;
+using System.Text.RegularExpressions;
+using FlexCel.Core;
+using System.Globalization;
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class KubernetesSpec
+    {
+        private void sd4f6b6198ece4b5bb6b658f357b266d9(int firstIndex, int secondIndex, 
+            TObjectType objectType, PersistentList persistentList, 
+            GotoOrigin shape, TClientAnchor anchor, 
+            UdtSym udtSym, NameMatcher textData, 
+            TShapeOptionList shapeOptions, 
+            bool fillOption
+        )
+        {
+            int blipId = shape == null ? -1 : shape.GetValue2(TShapeOption.pib);
+            string imageName = null;
+            if (blipId > 0)
+            {
+                imageName = NullProcessor.VisitImport(shape.FromUInt32(TShapeOption.pib));
+                n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("shape", false);
+
+            bool writeSpid = true;
+            if (shape != null)
+            {
+                if (!String.IsNullOrEmpty(shape.r652fea2b3be94807ae4baba3a5836421))
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", shape.r652fea2b3be94807ae4baba3a5836421);
+                }
+                else if (shape.GetMaxOf() > 0)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
+                    writeSpid = false;
+                }
+            }
+            else
+            {
+                writeSpid = false;
+            }
+
+            string description = shapeOptions.AsUnicodeString(TShapeOption.wzDescription, null);
+            if (description != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("alt", description);
+            }
+
+            TShapeFill fill = null;
+            TShapeLine line = null;
+            if (shape != null)
+            {
+                fill = shape.RemoveFolder(zcb25a91a51b44541bfbc930ce76d8d73, fillOption && !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, true);
+                if (fill != null)
+                {
+                    if (!fill.HasFill) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("filled", "f");
+
+                    string fillColor = o9a2e24571e614e96a8effcdd4c7e4e7e(fill.FillStyle);
+                    if (fillColor != null) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fillcolor", fillColor);
+                }
+
+                line = shape.ToStatement(zcb25a91a51b44541bfbc930ce76d8d73, true, !shape.c35a7fe2bba85485cb99dc88acdaa1cdc, false, 0, false);
+                if (line != null)
+                {
+                    TFillStyle lineFill = line.GetLineFill(zcb25a91a51b44541bfbc930ce76d8d73);
+                    if (!line.HasLine || lineFill is TNoFill) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("stroked", "f");
+                    if (lineFill != null && !(lineFill is TNoFill))
+                    {
+                        string strokeColor = o9a2e24571e614e96a8effcdd4c7e4e7e(lineFill);
+                        if (strokeColor != null) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokecolor", strokeColor);
+                    }
+
+                    if (line.LineStyle != null)
+                    {
+                        int? lineWidth = line.LineStyle.Width;
+                        if (lineWidth != null)
+                        {
+                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokeweight", ((double)lineWidth.Value / 12700).ToString("0.##", CultureInfo.InvariantCulture) + "pt");
+                        }
+                    }
+                }
+            }
+
+            string style = "position:absolute";
+            if (shape != null && !shape.g3eebbfa95bc740619ea8ee0e720b6119)
+            {
+                style += ";visibility:hidden";
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", style);
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("coordsize", "21600,21600");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("path", "m,l,21600r21600,l21600,xe");
+            if (objectType == TObjectType.Comment)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "202");
+            }
+            else
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spt", null, "201");
+            }
+
+            if (shapeOptions.AsBool(TShapeOption.fFitTextToShape, false, 3))
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "insetmode", null, "auto");
+            }
+
+            if (writeSpid && shape.GetMaxOf() >= 0)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "spid", null, pce322e66b4d44ac69568e55350ced1d5(shape.GetMaxOf()));
+            }
+            if (fill != null && fill.FillStyle != null && fill.HasFill)
+            {
+                double opacity = zd923da90c5f64c0f8713a41e982b73ef(fill.FillStyle);
+                if (opacity < 1 && opacity >= 0 || fill.FillStyle.FillStyleType != TFillStyleType.Solid)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.Test1747("fill");
+                    rd472c37ce7e74bc49727960fec02c9a3.FindKey("opacity", opacity);
+                    n45f4c09abc4e485e928decf2c76547e4(shape, fill.FillStyle);
+                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("stroke");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("joinstyle", g83885b8ce8144f48b89bfa6060c59602(line));
+            if (line != null && line.HasLine && line.LineStyle != null)
+            {
+                TLineDashing? dashing = line.LineStyle.Dashing;
+                if (dashing != null && dashing != TLineDashing.Solid)
+                {
+                    string dashStyle = beae7b96eb43a41b3811782abad8f5f20(dashing.Value);
+                    if (!String.IsNullOrEmpty(dashStyle)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dashstyle", dashStyle);
+                }
+
+                TLineCap? lineCap = line.LineStyle.LineCap;
+                if (lineCap != null && lineCap != TLineCap.Flat)
+                {
+                    string endCap = y25be8bce9f6b4ad783b032b0ed4bc68f(lineCap.Value);
+                    if (!String.IsNullOrEmpty(endCap)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("endcap", endCap);
+                }
+
+                TCompoundLineType? compound = line.LineStyle.CompoundLineType;
+                if (compound != null && compound != TCompoundLineType.Single)
+                {
+                    string lineStyle = yb2e64d940b9d4f3b85aeff3bd167381c(compound.Value);
+                    if (!String.IsNullOrEmpty(lineStyle)) rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("linestyle", lineStyle);
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            if (blipId > 0)
+            {
+                z02b7b2732c934354a1d33492fc4ec958(shape, blipId, imageName);
+            }
+
+            if (objectType == TObjectType.Comment && shape != null && shape.GetCairoColor())
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Test1747("shadow");
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("on", "t");
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(shape.RunOpenQasm(zcb25a91a51b44541bfbc930ce76d8d73)));
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("obscured", "t");
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("path");
+            if (objectType == TObjectType.Comment)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("gradientshapeok", "t");
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "none");
+            }
+            else
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("shadowok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, false, 5)));
+                bool defaultOk = shape != null && shape.kac04383590814a03849e21cbe834e56e;
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("strokeok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 3)));
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("fillok", yff8c784aee3648179bac4b116a8f8574(shapeOptions.AsBool(TShapeOption.fFillOK, defaultOk, 0)));
+
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "extrusionok", null, "f");
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("o", "connecttype", null, "rect");
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            long lockFlags = shapeOptions.AsLong(TShapeOption.fLockAgainstGrouping, 0);
+            if ((lockFlags & 0x0080) != 0 && (lockFlags & 0x800000) != 0)
+            {
+                j5ffc8737682a4c1d8a4eefbc7e289516();
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("textbox");
+
+            string textbox = "mso-direction-alt:auto";
+            long fitFlags = shapeOptions.AsLong(TShapeOption.fFitTextToShape, 0);
+            if ((fitFlags & 0x0002) != 0 && (fitFlags & 0x020000) != 0)
+            {
+                textbox += ";mso-fit-shape-to-text:t";
+            }
+
+            if (textData != null)
+            {
+                switch (textData.q45b78227e05842efa75ade534bf5d871)
+                {
+                    case TTextRotation.Normal:
+                        break;
+                    case TTextRotation.Rotated90Degrees:
+                        textbox += ";layout-flow:vertical;mso-layout-flow-alt:bottom-to-top";
+                        break;
+                    case TTextRotation.RotatedMinus90Degrees:
+                        textbox += ";layout-flow:vertical";
+                        break;
+                    case TTextRotation.Vertical:
+                        textbox += ";layout-flow:vertical;mso-layout-flow-alt:top-to-bottom";
+                        break;
+                    default:
+                        break;
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", textbox);
+
+            jbcc52ffa86e6479da0e29351d192e321(shape);
+
+            if (textData != null)
+            {
+                CaseInputModel caseInput = textData.Thisadjust as CaseInputModel;
+                if (caseInput != null)
+                {
+                    paf404015c3c740cebc5539ef16829a4c(caseInput.TestUnmap(zcb25a91a51b44541bfbc930ce76d8d73), objectType);
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+            cc11a4e992111487e9adb543289eafd03(firstIndex, secondIndex, objectType, anchor, udtSym, textData, persistentList);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void jbcc52ffa86e6479da0e29351d192e321(GotoOrigin shape)
+        {
+            if (shape == null || shape.ToRegex() == null || !tff4f51839d8e464da738be4d79d49444(shape)) return;
+
+            StringBuilder inset = new StringBuilder();
+            int margin = shape.PerformRight(TShapeOption.dxTextLeft, 91440);
+            inset.Append(margin);
+            inset.Append(',');
+            margin = shape.PerformRight(TShapeOption.dyTextTop, 45720);
+            inset.Append(margin);
+            inset.Append(',');
+            margin = shape.PerformRight(TShapeOption.dxTextRight, 91440);
+            inset.Append(margin);
+            inset.Append(',');
+            margin = shape.PerformRight(TShapeOption.dyTextBottom, 45720);
+            inset.Append(margin);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("inset", inset.ToString());
+        }
+
+        private static bool tff4f51839d8e464da738be4d79d49444(GotoOrigin shape)
+        {
+            return shape.ToRegex().of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.Button;
+        }
+
+        private void n45f4c09abc4e485e928decf2c76547e4(GotoOrigin shape, TFillStyle fillStyle)
+        {
+            switch (fillStyle.FillStyleType)
+            {
+                case TFillStyleType.Gradient:
+                    if (fillStyle is TGradientFill gradient)
+                    {
+                        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(gradient.RotateWithShape));
+                        w0baabb4b4eb241d4bffbf3b2a6dca38e(gradient.GradientStops);
+
+                        TDrawingLinearGradient linear = gradient.GradientDef as TDrawingLinearGradient;
+                        if (linear != null && linear.Angle != 0) rd472c37ce7e74bc49727960fec02c9a3.FindKey("angle", linear.Angle);
+
+                        if (linear != null)
+                        {
+                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "gradient");
+                        }
+                        else
+                        {
+                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "gradientRadial");
+                        }
+                    }
+                    break;
+                case TFillStyleType.Blip:
+                    if (fillStyle is TBlipFill blip)
+                    {
+                        int blipId = shape.GetValue2(TShapeOption.fillBlip);
+                        if (blipId > 0)
+                        {
+                            string imageName = NullProcessor.VisitImport(shape.FromUInt32(TShapeOption.fillBlip));
+                            n3f809ea9702f4666aead4dae1af7a293.IsHostInList(rd472c37ce7e74bc49727960fec02c9a3, imageName, blipId, null, false);
+                            df1ca3bafb48946f392c04c1fde88d1cd(shape, blipId, imageName);
+
+                            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("rotate", yff8c784aee3648179bac4b116a8f8574(blip.RotateWithShape));
+                            if (blip.FillMode is TBlipFillStretch)
+                            {
+                                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "frame");
+                            }
+                            else
+                            {
+                                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", "tile");
+                            }
+                        }
+                    }
+                    break;
+                case TFillStyleType.NoFill:
+                case TFillStyleType.Solid:
+                case TFillStyleType.Pattern:
+                case TFillStyleType.Group:
+                default:
+                    break;
+            }
+        }
+
+        private void w0baabb4b4eb241d4bffbf3b2a6dca38e(TDrawingGradientStop[] stops)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color", sb2b19007c1fa45c281dea48bf4f5c86e(stops[0].Color));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("color2", sb2b19007c1fa45c281dea48bf4f5c86e(stops[stops.Length - 1].Color));
+            if (stops.Length > 2)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("colors", x1b8e91e506a34864a2ac0b7e6feb2738(stops));
+            }
+        }
+
+        private string x1b8e91e506a34864a2ac0b7e6feb2738(TDrawingGradientStop[] stops)
+        {
+            StringBuilder result = new StringBuilder();
+            foreach (TDrawingGradientStop stop in stops)
+            {
+                if (result.Length > 0) result.Append(';');
+                result.Append(Convert.ToString(stop.Position, CultureInfo.InvariantCulture));
+                result.Append(' ');
+                result.Append(sb2b19007c1fa45c281dea48bf4f5c86e(stop.Color));
+            }
+
+            return result.ToString();
+
+        }
+
+        private string g83885b8ce8144f48b89bfa6060c59602(TShapeLine line)
+        {
+            if (line == null || line.LineStyle == null) return "miter";
+            TLineJoin? join = line.LineStyle.Join;
+            if (join == null) return "miter";
+            return a44aa4b4d61ab40dc880decb4d7686c38(join.Value);
+        }
+
+        private string a44aa4b4d61ab40dc880decb4d7686c38(TLineJoin join)
+        {
+            switch (join)
+            {
+                case TLineJoin.Bevel:
+                    return "bevel";
+                case TLineJoin.Miter:
+                    return "miter";
+                case TLineJoin.Round:
+                    return "round";
+                default:
+                    return "miter";
+            }
+        }
+
+        private string beae7b96eb43a41b3811782abad8f5f20(TLineDashing dashing)
+        {
+            switch (dashing)
+            {
+                case TLineDashing.Solid:
+                    return "solid";
+                case TLineDashing.DashSys:
+                    return "dash";
+                case TLineDashing.DotSys:
+                    return "1 1";
+                case TLineDashing.DashDotSys:
+                    return "dashDot";
+                case TLineDashing.DashDotDotSys:
+                    return "shortDashDotDot";
+                case TLineDashing.DotGEL:
+                    return "dot";
+                case TLineDashing.DashGEL:
+                    return "dash";
+                case TLineDashing.LongDashGEL:
+                    return "longDash";
+                case TLineDashing.DashDotGEL:
+                    return "dashDot";
+                case TLineDashing.LongDashDotGEL:
+                    return "longDashDot";
+                case TLineDashing.LongDashDotDotGEL:
+                    return "longDashDotDot";
+                default:
+                    return "";
+            }
+        }
+
+        private string yb2e64d940b9d4f3b85aeff3bd167381c(TCompoundLineType compound)
+        {
+            switch (compound)
+            {
+                case TCompoundLineType.Single:
+                    return "";
+                case TCompoundLineType.Double:
+                    return "thinThin";
+                case TCompoundLineType.ThickThin:
+                    return "thickThin";
+                case TCompoundLineType.ThinThick:
+                    return "thinThick";
+                case TCompoundLineType.Triple:
+                    return "thickBetweenThin";
+                default:
+                    return "";
+            }
+        }
+
+        private string y25be8bce9f6b4ad783b032b0ed4bc68f(TLineCap cap)
+        {
+            switch (cap)
+            {
+                case TLineCap.Round:
+                    return "round";
+                case TLineCap.Square:
+                    return "square";
+                case TLineCap.Flat:
+                    return "";
+                default:
+                    return "";
+            }
+        }
+
+        private static string pce322e66b4d44ac69568e55350ced1d5(long id)
+        {
+            return "\0s" + id.ToString(CultureInfo.InvariantCulture);
+        }
+
+        private static string yff8c784aee3648179bac4b116a8f8574(bool value)
+        {
+            if (value) return "t";
+            return "f";
+        }
+
+        private string o9a2e24571e614e96a8effcdd4c7e4e7e(TFillStyle fillStyle)
+        {
+            string result = null;
+            TSolidFill solid = fillStyle as TSolidFill;
+            if (solid != null)
+            {
+                result = sb2b19007c1fa45c281dea48bf4f5c86e(solid.Color);
+            }
+            return result;
+        }
+
+        private string sb2b19007c1fa45c281dea48bf4f5c86e(TDrawingColor color)
+        {
+            if (color.ColorType == TDrawingColorType.System)
+            {
+                string name = TDrawingColor.ResizeImpl(color.System);
+                if (name != null) return name + m7e1f0b3d878f45e4b3c088e136fddd7b(TDrawingColor.FindError(color.System));
+            }
+            else return THtmlColors.GetColor(color.ToColor(zcb25a91a51b44541bfbc930ce76d8d73));
+
+            return null;
+
+        }
+
+        private double zd923da90c5f64c0f8713a41e982b73ef(TFillStyle fillStyle)
+        {
+            TSolidFill solid = fillStyle as TSolidFill;
+            if (solid != null)
+            {
+                TUIColor color = solid.Color.ToColor(zcb25a91a51b44541bfbc930ce76d8d73);
+                return color.A / 255.0;
+            }
+            return 1;
+        }
+
+        private static string m7e1f0b3d878f45e4b3c088e136fddd7b(int index)
+        {
+            if (index <= 0) return "";
+            return " [" + index.ToString(CultureInfo.InvariantCulture) + "]";
+        }
+
+        private void j5ffc8737682a4c1d8a4eefbc7e289516()
+        {
+            string distribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "o";
+            try
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Test1747("lock");
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("aspectratio", "t");
+
+                rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("ext", "urn:schemas-microsoft-com:vml", "edit");
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            finally
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Distribution = distribution;
+            }
+        }
+
+        private void paf404015c3c740cebc5539ef16829a4c(TRichString text, TObjectType objectType)
+        {
+            string distribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = null;
+            try
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Test1747("div");
+
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("style", "text-align:left");
+                if (text != null && objectType != TObjectType.Comment)
+                {
+                    TFlxFormat f = zcb25a91a51b44541bfbc930ce76d8d73.GetDefaultFormat;
+                    f.Font.Name = "";
+                    f.Font.Size20 = -1;
+                    rd472c37ce7e74bc49727960fec02c9a3.ParseString(text.IsSymbolFont(zcb25a91a51b44541bfbc930ce76d8d73, f.Font, THtmlVersion.Html_401, THtmlStyle.Simple, new UTF8Encoding(false), null, true, TEnterStyle.Legacy2003Xml, 1.0, new StringBuilder()));
+                }
+
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            finally
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.Distribution = distribution;
+            }
+        }
+    }
+}

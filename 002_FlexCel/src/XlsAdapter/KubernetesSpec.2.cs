@@ -1,0 +1,528 @@
+using System.Collections.Generic;
+using System.Globalization;
+using FlexCel.Core;
+
+#nullable disable
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// Saves a *.xlsx file using the Open XML format.
+/// </summary>
+internal partial class KubernetesSpec
+{
+    /// <summary>
+    /// Writes the calcPr element.
+    /// </summary>
+    private void DoEnsure()
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("calcPr");
+
+        Ensure();
+
+        switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DevOpsScope)
+        {
+            case TSheetCalcMode.Manual:
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("calcMode", "manual");
+                break;
+            case TSheetCalcMode.AutomaticExceptTables:
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("calcMode", "autoNoTable");
+                break;
+        }
+
+        switch (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u83efda8cc9e64aa4af4332f214003056)
+        {
+            case TFullRecalcOnLoadMode.Automatic:
+                if (zcb25a91a51b44541bfbc930ce76d8d73.FileNeedsRecalc)
+                    rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", f9c43c9ad5bff4e88bc6b33002fc7d0b3.n34e11d148c7f47459c307a43e778eaa7, false);
+                break;
+            case TFullRecalcOnLoadMode.AlwaysRecalc:
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullCalcOnLoad", true, false);
+                break;
+            case TFullRecalcOnLoadMode.NeverRecalc:
+                break;
+        }
+
+        if (!f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GuidField)
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("refMode", "R1C1");
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("iterate", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.HtmlFeedCodec, false);
+        // The value 100 is not written.
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11 != 100)
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iterateCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.Aspect11);
+        // The value 0.001 is not written.
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat != 0.001)
+            rd472c37ce7e74bc49727960fec02c9a3.FindKey("iterateDelta", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.DataFormat);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fullPrecision", !f9c43c9ad5bff4e88bc6b33002fc7d0b3.ColumnStrProp1, true);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("calcOnSave", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ForceJson.GetByOid, true);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("concurrentCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 != 0, true);
+        // The count is written only when it is positive. concurrentCalc above is keyed on it being
+        // nonzero.
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888 > 0)
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("concurrentManualCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.f2e6316aa3435403199b52938e4757888);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("forceFullCalc", f9c43c9ad5bff4e88bc6b33002fc7d0b3.if695ad4b01334fc1afb839f8a3712975, false);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    /// <summary>
+    /// Writes calcId. The listed versions fall through to default and share one path.
+    /// SameAsInputFile writes only a nonzero stored id. DontSet writes nothing.
+    /// </summary>
+    private void Ensure()
+    {
+        switch (zcb25a91a51b44541bfbc930ce76d8d73.RecalcVersion)
+        {
+            case TRecalcVersion.Excel2007:
+            case TRecalcVersion.Excel2010:
+            case TRecalcVersion.Excel2013:
+            default:
+                rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", AboutPage.CheckObject(zcb25a91a51b44541bfbc930ce76d8d73.RecalcVersion));
+                break;
+            case TRecalcVersion.SameAsInputFile:
+                if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne is { ra4226802431f4b708d9b9c5cf19ff54f: not 0 })
+                    rd472c37ce7e74bc49727960fec02c9a3.CreateForm("calcId", f9c43c9ad5bff4e88bc6b33002fc7d0b3.ClearOne.ra4226802431f4b708d9b9c5cf19ff54f);
+                break;
+            case TRecalcVersion.DontSet:
+                break;
+        }
+    }
+
+    private void ReadTypeSpec()
+    {
+    }
+
+    private void ShouldExecute()
+    {
+    }
+
+    private void GetRange(ObjectPool pivotCaches, ref int cacheCount, string prefix)
+    {
+        if (pivotCaches == null) return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.CachedValues("pivotCaches", prefix, true);
+        HandleFactory(pivotCaches, ref cacheCount, false);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    /// <summary>
+    /// Writes one pivotCache element per matching cache. The forTimelines flag picks which flag a
+    /// cache must have, so the timeline list and the ordinary list each get only their own caches.
+    /// Nothing is written for a cache that fails the test, and it takes no number.
+    /// </summary>
+    private void HandleFactory(ObjectPool pool, ref int cacheCount, bool forTimelines)
+    {
+        foreach (var xf in pool.tf6eb837301054af29111e7e53b4782a6)
+        {
+            if (forTimelines && !xf.nb257cf95cd994238bbb703f8f8b6e73d)
+                continue;
+            if (!forTimelines && !xf.wb355a0beafde4dacb69714dc3728951b)
+                continue;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("pivotCache");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateForm("cacheId", xf.u9bb82105f0894ff6a6188f5c96fb3a58);
+
+            // The counter goes up before it is used, so a count of 0 on entry names the first part
+            // pivotCacheDefinition1.xml. The path is stored on the cache so later writers can find
+            // the part under the same name.
+            cacheCount++;
+            xf.b67919495d3934236a83b8c84eab016c1 = "/xl/pivotCache/pivotCacheDefinition" + cacheCount.ToString(CultureInfo.InvariantCulture) + ".xml";
+            string itemName = xf.b67919495d3934236a83b8c84eab016c1;
+
+            rd472c37ce7e74bc49727960fec02c9a3.ToHttpUrl("id", m57ec1e49827345e68f6c26527b128a82.ObjectDef, rd472c37ce7e74bc49727960fec02c9a3.TransformBlock(RtlPlugin.Group.ToString(), itemName, false));
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+    }
+
+    private void DrawShape()
+    {
+    }
+
+    private void NoOp1()
+    {
+    }
+
+    private void NoOp2()
+    {
+    }
+
+    private void NoOp3()
+    {
+    }
+
+    private void NoOp4()
+    {
+    }
+
+    /// <summary>
+    /// The ext blocks are written in a fixed sequence, and the pivot cache counter is passed along
+    /// so every pivot cache definition gets a distinct number. The extLst element is written only
+    /// when at least one of the tested collections has content.
+    /// </summary>
+    private void WriteExtensionList(ref int pivotCacheCount)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.Fontsize);
+
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.SetParamProps() || f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53.Count > 0 || f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c.Count > 0
+            || f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count > 0)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
+
+            if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b != null)
+                WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.qa91d6309c437406f9bf54413e501761b, ref pivotCacheCount, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main", "{876F7934-8845-4945-9796-88D515C7AA90}");
+            WriteSlicerCaches(false);
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.d51fe3b0ccc48497880653a692842ad49);
+            WritePivotCachesExt(f9c43c9ad5bff4e88bc6b33002fc7d0b3.zbcb994c1ffa44f10ad74b08927c80d1b, ref pivotCacheCount, "x15", "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main", "{841E416B-1EF1-43b6-AB56-02D37102CBD5}");
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t4ba84b9fc7364711bf2413c02c931f1c);
+            WriteTimelinePivotCaches(ref pivotCacheCount);
+
+            WriteTimelineCacheRefs();
+
+            WriteSlicerCaches(true);
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.x6771d7e0c8a54a03933978928e64799b);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+    }
+
+    /// <summary>
+    /// Writes one ext element that wraps a pivotCaches list under the given prefix. A null or empty
+    /// pool writes nothing and leaves the counter unchanged.
+    /// </summary>
+    private void WritePivotCachesExt(ObjectPool pivotCaches, ref int pivotCacheCount, string prefix, string nsUri, string extUri)
+    {
+        if (pivotCaches == null || pivotCaches.p8aafbf061e74476db1e59441889b325b == 0)
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
+        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", prefix, null, nsUri);
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", extUri);
+
+        GetRange(pivotCaches, ref pivotCacheCount, prefix);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+        // GetRange has already advanced the counter once per cache it wrote. Here the counter also
+        // moves by the pool's full count, so later pools start numbering after this one.
+        pivotCacheCount += pivotCaches.p8aafbf061e74476db1e59441889b325b;
+    }
+
+    /// <summary>
+    /// Writes the slicer cache list for either the x14 or the x15 extension. An empty list writes
+    /// no ext element at all.
+    /// </summary>
+    private void WriteSlicerCaches(bool isX15)
+    {
+        List<string> caches = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c : f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53;
+        string cacheNs = isX15 ? "x15" : "x14";
+        string cacheNsUri = isX15 ? "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main" : "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main";
+        string cacheGuid = isX15 ? "{46BE6895-7355-4a93-B00E-2C351335B9C9}" : "{BBE1A952-AA13-448e-AADC-164F8A28A991}";
+
+        if (caches.Count == 0)
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
+        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", cacheNs, null, cacheNsUri);
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", cacheGuid);
+
+
+        // The writer's Distribution is switched for the child elements and restored in finally, so
+        // an exception cannot leave later output on the wrong setting.
+        var prevDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        try
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
+
+            // The x15 list holds x14-style children, so the x14 namespace is declared on it as
+            // well.
+            if (isX15)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CachedValues("slicerCaches", "x15", false);
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+            }
+            else
+                rd472c37ce7e74bc49727960fec02c9a3.Test1747("slicerCaches");
+            for (int i = 0; i < caches.Count; i++)
+            {
+                WriteSlicerCache(i, isX15);
+            }
+            // This closes slicerCaches. The call after finally closes the ext element.
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+        finally
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = prevDist;
+        }
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    private void WriteSlicerCache(int index, bool isX15)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("slicerCache");
+        string rId = SlicerCachePath(isX15, index);
+        rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, rId);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    /// <summary>
+    /// Registers one part and relationship per slicer cache. It uses SlicerCachePath, so part names
+    /// match the ids written by WriteSlicerCache.
+    /// </summary>
+    private void ToXmlString(bool isX15)
+    {
+        var caches = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.u4b6e45ccf5064b86ba55177cece5749c : f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53;
+
+        for (int i = 0; i < caches.Count; i++)
+        {
+            string id = SlicerCachePath(isX15, i);
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.slicerCache+xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/slicerCache");
+            rd472c37ce7e74bc49727960fec02c9a3.ParseString(caches[i]);
+        }
+    }
+
+    /// <summary>
+    /// x15 slicer caches are numbered after all x14 ones so the two lists never share a part name.
+    /// With 2 x14 caches, x15 index 0 maps to slicerCache3.xml. x14 index 0 maps to
+    /// slicerCache1.xml.
+    /// </summary>
+    private string SlicerCachePath(bool isX15, int index)
+    {
+        int added = isX15 ? f9c43c9ad5bff4e88bc6b33002fc7d0b3.n329acf205cfc49afb4e44f654c795b53.Count : 0;
+        return "/xl/slicerCaches/slicerCache" + (index + 1 + added).ToString(CultureInfo.InvariantCulture) + ".xml";
+    }
+
+    /// <summary>
+    /// The timeline pivot caches go inside their own x15 ext. The two BothWays calls at the end
+    /// close timelineCachePivotCaches and then ext. It writes nothing when there are no timeline
+    /// caches.
+    /// </summary>
+    private void WriteTimelinePivotCaches(ref int pivotCacheCount)
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
+        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{A2CB5862-8E78-49c6-8D9D-AF26E26ADB89}");
+        rd472c37ce7e74bc49727960fec02c9a3.Bootstrap("timelineCachePivotCaches", "x15", true, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+
+        var dps = f9c43c9ad5bff4e88bc6b33002fc7d0b3.t3e1d0843a56e484faed8273c45e68680;
+        // The counter is shared with the ordinary pivot caches, so timeline cache definitions
+        // continue the same numbering.
+        HandleFactory(dps, ref pivotCacheCount, true);
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+    }
+
+    /// <summary>
+    /// Writes nothing when there are no timeline caches. Distribution is set for the children and
+    /// restored in finally.
+    /// </summary>
+    private void WriteTimelineCacheRefs()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count == 0)
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
+        rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x15", null, "http://schemas.microsoft.com/office/spreadsheetml/2010/11/main");
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{D0CA8CA8-9F24-4464-BF8E-62219DCF47F9}");
+
+        var prevDist = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        try
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x15";
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineCacheRefs");
+            for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
+            {
+                WriteTimelineCacheRef(i);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+        finally
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = prevDist;
+        }
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    private void WriteTimelineCacheRef(int index)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("timelineCacheRef");
+        string rId = TimelineCachePath(index);
+        rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, rId);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+    private void IsDelimiter()
+    {
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a.Count; i++)
+        {
+            string id = TimelineCachePath(i);
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(id, "application/vnd.ms-excel.timelineCache+xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2011/relationships/timelineCache");
+            rd472c37ce7e74bc49727960fec02c9a3.ParseString(f9c43c9ad5bff4e88bc6b33002fc7d0b3.y7e9469b80b8f4b0f80e939f29f7ef44a[i]);
+        }
+    }
+
+    /// <summary>
+    /// Index 0 maps to timelineCache1.xml. Both the reference writer and the part writer use this,
+    /// so the ids match.
+    /// </summary>
+    private static string TimelineCachePath(int index)
+    {
+        return "/xl/timelineCaches/timelineCache" + (index + 1).ToString(CultureInfo.InvariantCulture) + ".xml";
+    }
+
+    /// <summary>
+    /// When there is no stored customization data, no part or relationship is created.
+    /// </summary>
+    private void EndChange()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38 == null)
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.FindFnFor("", "/userCustomization/customUI.xml", Person.UriRouter, "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization");
+        var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName("/userCustomization/customUI.xml", "application/xml");
+        stream.Write(f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38, 0, f9c43c9ad5bff4e88bc6b33002fc7d0b3.c09558d192e1841598bcb232a28e4ac38.Length);
+    }
+
+    private void GoForward()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson == null) return;
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson.Length; i++)
+            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.EventJson[i], true);
+    }
+
+    private void GetMaxSize()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f == null) return;
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f.Length; i++)
+            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(RtlPlugin.Group.ToString(), f9c43c9ad5bff4e88bc6b33002fc7d0b3.u7c9f35d280dd48aa947f2b4015c4423f[i], true);
+    }
+
+    private void ScaleScalar()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def == null) return;
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def.Length; i++)
+            rd472c37ce7e74bc49727960fec02c9a3.PushWrapped("", f9c43c9ad5bff4e88bc6b33002fc7d0b3.i48ac716df117406fa83cb26914cf1def[i], true);
+    }
+
+    /// <summary>
+    /// Items that already carry a name keep it and do not use a number. Unnamed items are numbered
+    /// from the stored base, and the counter goes up before each use. With a base of 0, the first
+    /// unnamed item is item1.xml.
+    /// </summary>
+    private void SetStaticType()
+    {
+        int gotData = -1;
+
+        // The properties counter starts from the same base, so with a base of 0 the first unnamed
+        // properties part is itemProps1.xml.
+        int next = gotData;
+        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.StateBlocked)
+        {
+            if (xi.y26681680a2fe4382a4f1aade383e6638 == null)
+            {
+                if (gotData < 0)
+                {
+                    // The base is read only once, when the first unnamed item is met.
+                    gotData = f9c43c9ad5bff4e88bc6b33002fc7d0b3.StateBlocked.f9f3e3722f57b414687b44910c272c92d;
+                    next = gotData;
+                }
+
+                gotData++;
+            }
+
+            string itemName = xi.y26681680a2fe4382a4f1aade383e6638 ?? ("/customXml/item" + gotData.ToString(CultureInfo.InvariantCulture) + ".xml");
+
+            var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(itemName, "application/xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.NormalPosition);
+            stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
+
+            WriteCustomXmlProps(itemName, ref next, xi);
+        }
+    }
+
+    /// <summary>
+    /// propIndex is passed by ref and shared across all items, so unnamed property parts stay
+    /// unique for the whole workbook. Named parts do not move it.
+    /// </summary>
+    private void WriteCustomXmlProps(string itemName, ref int propIndex, OrderDTO item)
+    {
+        foreach (var xm in item.dbd3bab55f8534be890090e00cd26e515)
+        {
+            if (xm.f9bc6aba66a30482e8869446b15c8d9e9 == null)
+                propIndex++;
+
+            string itemProp = xm.f9bc6aba66a30482e8869446b15c8d9e9 ?? ("/customXml/itemProps" + propIndex.ToString(CultureInfo.InvariantCulture) + ".xml");
+
+            rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(itemProp, "application/vnd.openxmlformats-officedocument.customXmlProperties+xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(itemName, m57ec1e49827345e68f6c26527b128a82.OldAuthors);
+            rd472c37ce7e74bc49727960fec02c9a3.ParseString(xm.n4ebe17c1196a47818b8d07c1b11a6d9a);
+        }
+    }
+
+    private void SelectOverload()
+    {
+        foreach (var xi in f9c43c9ad5bff4e88bc6b33002fc7d0b3.WriteFloat)
+        {
+            var stream = rd472c37ce7e74bc49727960fec02c9a3.ReadByName(xi.y26681680a2fe4382a4f1aade383e6638, "application/vnd.ms-excel.customDataProperties+xml");
+            rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), "http://schemas.microsoft.com/office/2007/relationships/customDataProps");
+            stream.Write(xi.ac32d90fe319f49edab875042d6c17179, 0, xi.ac32d90fe319f49edab875042d6c17179.Length);
+            WriteCustomDataProps(xi);
+        }
+    }
+
+    private void WriteCustomDataProps(OrderDTO item)
+    {
+        foreach (var xm in item.dbd3bab55f8534be890090e00cd26e515)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(xm.f9bc6aba66a30482e8869446b15c8d9e9, Person.UriRouter, "http://schemas.microsoft.com/office/2007/relationships/customData");
+            rd472c37ce7e74bc49727960fec02c9a3.AddRow(xm.f9bc6aba66a30482e8869446b15c8d9e9, xm.sca9268951a774d7c801d645126653eba, xm.m59ee0198e0064a95b8c7531faf66f5ff);
+        }
+    }
+
+    /// <summary>
+    /// When the unique count is zero, the shared string part is skipped entirely. In that case no
+    /// content type or relationship is registered either.
+    /// </summary>
+    internal void ProcessQueue()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1 == 0) return;
+        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(RtlPlugin.AllowMutiple.ToString(), "application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml");
+        rd472c37ce7e74bc49727960fec02c9a3.Keypad2(RtlPlugin.Group.ToString(), m57ec1e49827345e68f6c26527b128a82.Watch);
+
+        bool reverse = false;
+        f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.GetSpan(reverse, out var count, out var e, out var array);
+        rd472c37ce7e74bc49727960fec02c9a3.UnboundType("sst", false);
+        rd472c37ce7e74bc49727960fec02c9a3.CreateForm("count", count);
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("uniqueCount", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fbd09b31a49ec455e9cc30bcec2c1b76c.s42c4b15053324256b9aa4eb0b731f6c1);
+
+        WriteSharedStrings(e, array);
+
+        rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+    }
+
+    /// <summary>
+    /// The array is used when it is present. Otherwise the enumerator is reset first, so items it
+    /// has already passed are written as well.
+    /// </summary>
+    private void WriteSharedStrings(IEnumerator<DisplayModel> enumerator, DisplayModel[] strings)
+    {
+        if (strings != null)
+        {
+            foreach (var rs in strings)
+            {
+                lcc76b6dab3f94c169162dbb8a4eb6b00(rs);
+            }
+        }
+        else
+        {
+            enumerator.Reset();
+            while (enumerator.MoveNext())
+                lcc76b6dab3f94c169162dbb8a4eb6b00(enumerator.Current);
+        }
+        jf88cc1504247405fb787723317514e1f();
+    }
+}
+#nullable restore

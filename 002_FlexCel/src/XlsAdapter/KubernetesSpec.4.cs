@@ -1,0 +1,444 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using System.Drawing.Drawing2D;
+using System.Globalization;
+using FlexCel.Core;
+
+
+internal partial class KubernetesSpec
+{
+    #region Methods
+
+    #region Saving
+
+        private void WriteDxfs()
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("dxfs");
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21);
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a.h3afd4e0c73584368a0ef42f3ce351f21; i++)
+        {
+            WriteDxf(f9c43c9ad5bff4e88bc6b33002fc7d0b3.bbd9ee7515c1646ecb777d518a9f9a49a[i]);
+        }
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteDxf(StringUtils dxf)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("dxf", false);
+
+        // Distribution is cleared while the parts of this dxf are written and restored in the
+        // finally block. If a write throws, the caller's value is still restored, so elements
+        // written after this one don't inherit an empty Distribution.
+        string oldDistribution = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+        try
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = "";
+            if (dxf.SizeOrders != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("font", false);
+                DataBuffer.IncludeModule(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.SizeOrders, true, dxf.CacheMRUList, u924b61bd6bb54a96b8f8781562b9c6c9);
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            if (dxf.WorkWrite != null)
+            {
+                zf065c11749d14cf99fd7b0b12ab58e72(dxf.WorkWrite);
+            }
+            // The fill is gated on GetBlogDate() rather than on a null check, so a dxf can carry
+            // fill data that is never written when that returns false.
+            if (dxf.GetBlogDate())
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("fill", false);
+                DebugModeFlag.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.MvvmCross, true, dxf.JavaLegacy, u924b61bd6bb54a96b8f8781562b9c6c9);
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            t5a27e52a69ad467da45a0008f57b3cb5(dxf.JobField, dxf.LeftWidth);
+            // The border is written only when both Widgets and CleanList are set. Either one alone
+            // produces no border element.
+            if (dxf.Widgets != null && dxf.CleanList != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("border", false);
+                DisposeHandler.GetTcpStats(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.Widgets, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b, true, u924b61bd6bb54a96b8f8781562b9c6c9, m57ec1e49827345e68f6c26527b128a82.ReferenceRef);
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            j2dd4da490c1548ec91d61c4b4f1c710a(dxf.NoAccess, dxf.RelatedFinder);
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(dxf.db2820587221749cea35bfdb485ad3155);
+        }
+        finally
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Distribution = oldDistribution;
+        }
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteTableStyles()
+    {
+        // The whole tableStyles element is omitted only when there are no styles and both default
+        // names are null or empty. A single default name with zero styles still produces the
+        // element, with count 0.
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb == 0  && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6) && String.IsNullOrEmpty(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669)) 
+            return;
+
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyles");
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb);
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("defaultTableStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.jffb22b14bf10430fa51d564d96ffe3a6);
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("defaultPivotStyle", f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.e766fdf8852d24a25bfa1ad293c03b669);
+        for (int i = 0; i < f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2.ga172e205f2a347aca70307a8cab3ecbb; i++)
+        {
+            WriteTableStyle(f9c43c9ad5bff4e88bc6b33002fc7d0b3.fb71d9b9e41a44b248d510b1c378954b2[i]);
+        }
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteTableStyle(FieldGetter tableStyle)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyle");
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", tableStyle.ja29cc346bc364f4ea58f5c47fbe56e50);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", tableStyle.cf19a05cc729346a0b4227d83aaa63b29, true);
+        rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("table", tableStyle.a4144706ae2ef41f6a88b18cb61d0e1ba, true);
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", tableStyle.pfe41f8af924043058dce67f09357a2bd);
+        // The loop bound comes from OnEndClose(), not from the count written above. Each index is
+        // cast to TTableStyleType, and slots that return null are skipped by
+        // WriteTableStyleElement.
+        if (tableStyle.pfe41f8af924043058dce67f09357a2bd > 0)
+        {
+            for(int i = 0; i < tableStyle.OnEndClose(); i++)
+            {
+                WriteTableStyleElement(tableStyle.TranslateFlag((FlexCel.Core.TTableStyleType)i));
+            }
+        }
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteTableStyleElement(StatementList element)
+    {
+        // Unset element slots are null and produce no output, so the style's element list can be
+        // sparse.
+        if (element == null) return;
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyleElement");
+        rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetTableStyleElementName(element.o1caf79f8fec64856bf364c352776d88f));
+        rd472c37ce7e74bc49727960fec02c9a3.FormatList("size", element.yf4ee0e97f73e44d0a0546618f2c54625, 1);
+        rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", element.m7870121b9e2c4a25a51bf34e0a81d2e8);
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private string GetTableStyleElementName(FlexCel.Core.TTableStyleType styleType)
+    {
+        switch (styleType)
+        {
+            case FlexCel.Core.TTableStyleType.WholeTable:
+                return "wholeTable";
+            case FlexCel.Core.TTableStyleType.HeaderRow:
+                return "headerRow";
+            case FlexCel.Core.TTableStyleType.TotalRow:
+                return "totalRow";
+            case FlexCel.Core.TTableStyleType.FirstColumn:
+                return "firstColumn";
+            case FlexCel.Core.TTableStyleType.LastColumn:
+                return "lastColumn";
+            case FlexCel.Core.TTableStyleType.FirstRowStripe:
+                return "firstRowStripe";
+            case FlexCel.Core.TTableStyleType.SecondRowStripe:
+                return "secondRowStripe";
+            case FlexCel.Core.TTableStyleType.FirstColumnStripe:
+                return "firstColumnStripe";
+            case FlexCel.Core.TTableStyleType.SecondColumnStripe:
+                return "secondColumnStripe";
+            case FlexCel.Core.TTableStyleType.FirstHeaderCell:
+                return "firstHeaderCell";
+            case FlexCel.Core.TTableStyleType.LastHeaderCell:
+                return "lastHeaderCell";
+            case FlexCel.Core.TTableStyleType.FirstTotalCell:
+                return "firstTotalCell";
+            case FlexCel.Core.TTableStyleType.LastTotalCell:
+                return "lastTotalCell";
+            case FlexCel.Core.TTableStyleType.FirstSubtotalColumn:
+                return "firstSubtotalColumn";
+            case FlexCel.Core.TTableStyleType.SecondSubtotalColumn:
+                return "secondSubtotalColumn";
+            case FlexCel.Core.TTableStyleType.ThirdSubtotalColumn:
+                return "thirdSubtotalColumn";
+            case FlexCel.Core.TTableStyleType.FirstSubtotalRow:
+                return "firstSubtotalRow";
+            case FlexCel.Core.TTableStyleType.SecondSubtotalRow:
+                return "secondSubtotalRow";
+            case FlexCel.Core.TTableStyleType.ThirdSubtotalRow:
+                return "thirdSubtotalRow";
+            case FlexCel.Core.TTableStyleType.BlankRow:
+                return "blankRow";
+            case FlexCel.Core.TTableStyleType.FirstColumnSubheading:
+                return "firstColumnSubheading";
+            case FlexCel.Core.TTableStyleType.SecondColumnSubheading:
+                return "secondColumnSubheading";
+            case FlexCel.Core.TTableStyleType.ThirdColumnSubheading:
+                return "thirdColumnSubheading";
+            case FlexCel.Core.TTableStyleType.FirstRowSubheading:
+                return "firstRowSubheading";
+            case FlexCel.Core.TTableStyleType.SecondRowSubheading:
+                return "secondRowSubheading";
+            case FlexCel.Core.TTableStyleType.ThirdRowSubheading:
+                return "thirdRowSubheading";
+            case FlexCel.Core.TTableStyleType.PageFieldLabels:
+                return "pageFieldLabels";
+            case FlexCel.Core.TTableStyleType.PageFieldValues:
+                return "pageFieldValues";
+            default:
+                // Any TTableStyleType without a mapping throws an internal error. The return below
+                // only satisfies the compiler. New enum members must be added here before they can
+                // be saved.
+                FlxMessages.ThrowException(FlxErr.ErrInternal);
+                return "";
+        }
+    }
+
+        private void WriteColors()
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.Test1747("colors");
+        WriteIndexedColors();
+        WriteMruColors();
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteIndexedColors()
+    {
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent == null) return;
+        // No indexedColors element is written when there is no palette or when DisableLogging()
+        // reports true. Consumers then fall back to their built-in palette.
+        if (f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.DisableLogging()) return;
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("indexedColors", false);
+        for (int i = 0; i < 8; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
+        for (int i = 0; i < SparkleGit.ccc63149c3ab84095b32dc8f34d1ce77e; i++) WriteRgbColor(f9c43c9ad5bff4e88bc6b33002fc7d0b3.PositionEvent.AssertionInfo(i));
+
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteRgbColor(FlexCel.Core.TUIColor color)
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("rgbColor", false);
+        // ToArgb() returns a signed int, so opaque colours are negative. For example, opaque red
+        // is -65536 as an int and 0xFFFF0000 once cast to uint, which is the form written to the
+        // rgb attribute.
+        rd472c37ce7e74bc49727960fec02c9a3.Whitespace2("rgb", (uint)color.ToArgb(), true);
+        rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+    }
+
+        private void WriteMruColors()
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.tff86b1cdb8ed4db1a1c60494527ac454);
+    }
+
+        private void WriteStylesFutureStorage()
+    {
+        rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(f9c43c9ad5bff4e88bc6b33002fc7d0b3.j23e99ffd0ef74a61b4e41df1a22e92f8);
+    }
+
+        /// <summary>
+        /// The legacy drawing and dxf counters start at 1 and are passed by ref through every
+        /// sheet. Part numbers therefore keep increasing across the workbook instead of restarting
+        /// per sheet, which keeps part names unique.
+        /// </summary>
+        private void Expire()
+    {
+        bool[] isDateForm = GetIsDateFormat();
+        int legacyDrawingIndex = 1;
+        int dxf = 1;
+        // partCounters holds the per-part-kind counters shared by all sheets for the same reason.
+        // It starts from the default value and is updated in place through ref fields.
+        AtomSpecs partCounters = default(AtomSpecs);
+        for (int i = 0; i < sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff.u583d064429a74a0e99d53aa6d21d4912; i++)
+        {
+            n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+            // sheetNumber is 1-based and follows the position in the sheet list, including sheets
+            // skipped in WriteSheet. For example, the third entry is always sheet 3.
+            WriteSheet(sa6e1466dfe524a569ddcc74f109e88c4.fd5e4cb4222b141338ddfee2c6f677bff[i], i+1, ref legacyDrawingIndex, ref dxf, ref partCounters, isDateForm);
+        }
+    }
+
+        private bool[] GetIsDateFormat()
+    {
+        // Date-format flags are only computed for strict Open XML output. Otherwise null is
+        // returned, and everything that receives isDateForm must accept null.
+        if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml) return null;
+
+        // There is one flag per number format, indexed the same way as the format list. Each flag
+        // is true when the format string contains a date or time part.
+        bool[] isDateForm = new bool[f9c43c9ad5bff4e88bc6b33002fc7d0b3.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21];
+
+        for (int i = 0; i < isDateForm.Length; i++)
+        {
+            string s = f9c43c9ad5bff4e88bc6b33002fc7d0b3.x553f851de2e0419b90221a7849eb66d3.CreateComment(f9c43c9ad5bff4e88bc6b33002fc7d0b3.dc45fc9404ed840e7bb40a2f77f20f000[i].p2de9ba60a6ce4ff79022b368dda508c8);
+            isDateForm[i] = TFlxNumberFormat.HasDateOrTime(s);
+        }
+
+        return isDateForm;
+    }
+
+        private void WriteSheet(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ref int dxf, ref AtomSpecs partCounters, bool[] isDateForm)
+    {
+        // Sheets of type Other produce no part at all, but the caller still advances the sheet
+        // number, so later sheets keep their positional numbers.
+        if (sheet.ybd5d52be74d44e0a9df1657eb8501f85 == FlexCel.Core.TSheetType.Other) return;
+
+        ComponentDTO sheetPart = rd472c37ce7e74bc49727960fec02c9a3.TryMoveToAnyOf(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.z992c6785a2d640728cdcba19920aa799);
+
+        rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sheetPart.KnownTypeTable, sheetPart.OneMillis);
+        // The relationship id is the shared prefix followed by the sheet number, formatted with
+        // the invariant culture so it never depends on the machine's locale.
+        rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(RtlPlugin.Group.ToString(), DiskIo.GetAssembly(RtlPlugin.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
+
+        NancyContext sheetData = sheet.PARAMS.FindOneById();
+        List<TypeRankPair> controls = new List<TypeRankPair>();
+        // Macro sheets need the xm namespace and explicit default and r namespace declarations on
+        // their root element. All other sheet types use the standard root.
+        if (sheet.ybd5d52be74d44e0a9df1657eb8501f85 == FlexCel.Core.TSheetType.Macro)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert(sheetPart.ElementStart, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", null, null, m57ec1e49827345e68f6c26527b128a82.TestModelJson);
+            rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "r", null, m57ec1e49827345e68f6c26527b128a82.ObjectDef);
+        }
+        else rd472c37ce7e74bc49727960fec02c9a3.UnboundType(sheetPart.ElementStart, true);
+
+        // The sheet body fills the controls list and may advance the dxf and part counters. It
+        // must run before WriteSheetParts, which consumes those controls.
+        ma2b27e0c554c43f8b20f249e13705816(sheet, sheetNumber, sheetData, controls, isDateForm, ref dxf, ref partCounters);
+        // The sheet part is closed before any related part is started, because the related parts
+        // are written as separate entries.
+        rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+
+        WriteSheetParts(sheet, sheetNumber, ref legacyDrawingIndex, sheetPart, sheetData, ref partCounters, controls);
+    }
+
+        private void WriteSheetParts(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, NancyContext sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
+    {
+        if (sheet.RouteTries.InXmlCloseTag != null)
+        {
+            // One printer settings part exists per sheet, named after the sheet number. For
+            // example, sheet 3 gets /xl/printerSettings/printerSettings3.bin.
+            string printerSettings = GetPrinterSettingsPartName(sheetNumber);
+            rd472c37ce7e74bc49727960fec02c9a3.UnRead(printerSettings, "application/vnd.openxmlformats-officedocument.spreadsheetml.printerSettings", tb3d6a15c215f43b59d5de7c54bba68b2(sheet.RouteTries.InXmlCloseTag), 2);
+            rd472c37ce7e74bc49727960fec02c9a3.FindFnFor(sheetPart.KnownTypeTable, printerSettings, FlexCel.Core.Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.EdgeStatus);
+        }
+
+        if (vfd93903b62184dae8d22c05e1b8a4d7c(sheet.ybd5d52be74d44e0a9df1657eb8501f85, sheet.NonceLock, sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0))
+        {
+            n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+            n3f809ea9702f4666aead4dae1af7a293.ParseValue(sheet, sheetNumber, sheetPart.KnownTypeTable);
+        }
+
+        // Legacy drawings are only written for non-strict output. In strict mode they are dropped
+        // entirely.
+        if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
+        {
+            if (sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0 || sheet.NonceLock.c65b93a7b2377435da98802b085d2699e)
+            {
+                n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+                eb32ae3b08772461186a97fc218e812ce(false, sheet, ref legacyDrawingIndex, sheetPart);
+            }
+
+            if (sheet.EventUpdated != null && sheet.EventUpdated.j8fda0775edc94a2f8ba1fedaaec908b8 > 0)
+            {
+                n3f809ea9702f4666aead4dae1af7a293.TestBsonNull();
+                eb32ae3b08772461186a97fc218e812ce(true, sheet, ref legacyDrawingIndex, sheetPart);
+            }
+        }
+
+        // Controls collected while writing the sheet body become ctrlProp parts here. An empty
+        // list writes nothing and leaves the counter unchanged.
+        if (controls.Count > 0)
+        {
+            WriteControls(sheet, sheetPart, controls, ref partCounters.h4c2b36b8fbfd4213a8438be8f720f635);
+        }
+
+        if (sheet.InvalidRequest.v7f59a32aae4446cd9b1ba96dfa25bac2 > 0)
+        {
+            q89421158298f41a9a646584265c1fd91(sheet, sheet.InvalidRequest, sheetPart, ref partCounters.mfca2ad6c641946689551c40931a60414, ref partCounters.me4aba6d4fe1c4565beef2b78ca9ffd52);
+        }
+
+        if (sheet.d6d10ea9b03604cda975ed62e5834922b.Count > 0)
+        {
+            l3ecc20250e2e4f27b2c78aadc04e5fdc(sheet.d6d10ea9b03604cda975ed62e5834922b, sheetPart, ref partCounters.if5bc49418340401e94a2a54193bc9035);
+        }
+
+        if (sheet.qb43d4b32581d4c049af3d75133686458.Count > 0)
+        {
+            l3ecc20250e2e4f27b2c78aadc04e5fdc(sheet.qb43d4b32581d4c049af3d75133686458, sheetPart, ref partCounters.if5bc49418340401e94a2a54193bc9035);
+        }
+
+        if (sheet.z83990a1715d1491fbdb1fea988b77e1c.Count > 0)
+        {
+            ga17b6c466e954023806ac6da14e953b9(sheet, sheetPart, ref partCounters.ac3a66210b3904407a312991e7f9bdc65);
+        }
+
+        if (sheet.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6.Count > 0)
+        {
+            v6c579d62d6ba43c4941576f51464ed40(sheet, sheetPart, ref partCounters.vb591de4030c24b82aba5230332a5c188);
+        }
+
+        if (sheet.z0de07fca5b604059b8ce8d0f9a4a6722.r25381ebea0594fa3a4d004c0a372f6bf > 0)
+        {
+            d7b5d365e2d8540d9a2bd2f3e4df433a6(sheet, sheetNumber, sheetPart, ref partCounters.me4aba6d4fe1c4565beef2b78ca9ffd52);
+        }
+
+        if (sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0)
+        {
+            u233ec159b2314120b7fbbebf312a4a2b(sheet, sheetNumber, sheetPart, sheetData);
+        }
+
+        if (sheet.vd50b16e54ca54c298aef6d2b9a1534f9.e16be672c69b047ad88de61806cd11540 > 0)
+        {
+            bef5a8379862849d8b45129c1c629b674(sheet, sheetPart, ref partCounters.h5b3abd18176142939658582fefccc879);
+        }
+    }
+        private static string GetPrinterSettingsPartName(int index)
+    {
+        // The invariant culture keeps part names free of locale-specific digits or separators.
+        return "/xl/printerSettings/printerSettings" + index.ToString(CultureInfo.InvariantCulture) + ".bin";
+    }
+
+        private void WriteControls(PersistentList sheet, ComponentDTO sheetPart, List<TypeRankPair> controls, ref int ctrlPropIndex)
+    {
+        foreach (TypeRankPair trp in controls)
+        {
+            if (trp.db73be2871b2647aa8d95771bd668ea03 == null)
+            {
+                if (trp.a36331487a78d41c99beb5fc7d16264e7.h11db943a301d46049602e45d99d4da60)
+                {
+                    // The counter is incremented before the name is built, so the first control in
+                    // the workbook gets ctrlProp1. Because the counter is passed by ref from the
+                    // shared partCounters, numbering continues across sheets.
+                    ctrlPropIndex++;
+                    string ctrlPr = GetCtrlPropPartName(ctrlPropIndex);
+                    // An empty part name would create a relationship to nothing, so this is
+                    // treated as an internal error.
+                    if (string.IsNullOrEmpty(ctrlPr)) FlxMessages.ThrowException(FlxErr.ErrInternal);
+                    rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(ctrlPr, "application/vnd.ms-excel.controlproperties+xml");
+                    rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(sheetPart.KnownTypeTable, ctrlPr, FlexCel.Core.Person.UriRouter, "http://schemas.openxmlformats.org/officeDocument/2006/relationships/ctrlProp", "\0\u0003" + ctrlPr);
+                    // The form control properties are written as the root of the new part, and
+                    // GetLocals() below closes that part.
+                    rd472c37ce7e74bc49727960fec02c9a3.AsDirectInsert("formControlPr", "", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+                    rc9d71ab1f0074f909af4d6d8c862a713(sheet, trp.a36331487a78d41c99beb5fc7d16264e7);
+                    rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
+                }
+            }
+            else
+            {
+                // Controls that already hold a relationship target reuse it on this sheet part
+                // instead of getting a new ctrlProp part. These do not advance the counter.
+                rd472c37ce7e74bc49727960fec02c9a3.PushWrapped(sheetPart.KnownTypeTable, trp.db73be2871b2647aa8d95771bd668ea03, true);
+            }
+        }
+    }
+
+            private static string GetCtrlPropPartName(int index)
+    {
+        return "/xl/ctrlProps/ctrlProp" + index.ToString(CultureInfo.InvariantCulture) + ".xml";
+    }
+        #endregion
+    #endregion
+}

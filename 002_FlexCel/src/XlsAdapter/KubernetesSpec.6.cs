@@ -1,0 +1,398 @@
+using FlexCel.Core;
+using FlexCel.Render;
+using System;
+using System.Collections.Generic;
+using SkiaSharp;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class KubernetesSpec
+	{
+		private void WriteFormula(string Crd, NanoContainer? node, ExceptionData er)
+		{
+			// A null node or one holding atom values writes nothing, not even an empty element.
+			if (node == null) return;
+			if (node.AtomValues) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747(Crd);
+
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("array", node.IsArray, false);
+            // The rendered formula text becomes the element content after the array attribute.
+            string aRef = OptionalNode.DrawImageTop(node.Formula, 0, 0, er, f9c43c9ad5bff4e88bc6b33002fc7d0b3, true, true, false, false, true, FermionTerm.EntryPoint);
+            rd472c37ce7e74bc49727960fec02c9a3.MockIBots(aRef);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+
+        private void SerializedPairsKubeSyncing(ArraySeq axp2)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("xmlColumnPr");
+
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("mapId", axp2.MapId, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("xpath", axp2.XPath);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("denormalized", axp2.Denormalized, false);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("xmlDataType", axp2.XmlDataType);
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(axp2.Extensions);
+
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private string TotalsFunctionToString(ShadeFunction dsu1)
+        {
+            switch (dsu1)
+            {
+                // None and any value not listed both map to an empty string.
+                case ShadeFunction.None: return string.Empty;
+                case ShadeFunction.Sum: return "sum";
+                case ShadeFunction.Min: return "min";
+                case ShadeFunction.Max: return "max";
+                case ShadeFunction.Average: return "average";
+                case ShadeFunction.Count: return "count";
+                case ShadeFunction.CountNums: return "countNums";
+                case ShadeFunction.StdDev: return "stdDev";
+                case ShadeFunction.Var: return "var";
+                case ShadeFunction.Custom: return "custom";
+                default: return string.Empty;
+            }
+        }
+
+        private void OptFlexCelMutatingCurrency(LeafEnum Prs0)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("tableStyleInfo");
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", Prs0.Name);
+
+            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showFirstColumn", Prs0.ShowFirstColumn);
+            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showLastColumn", Prs0.ShowLastColumn);
+            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showRowStripes", Prs0.ShowRowStripes);
+            rd472c37ce7e74bc49727960fec02c9a3.ClassStart("showColumnStripes", Prs0.ShowColumnStripes);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private string SourceTypeToString(ToDoUtterances ddqq)
+        {
+            switch (ddqq)
+            {
+                case ToDoUtterances.Xml: return "xml";
+                case ToDoUtterances.QueryTable: return "queryTable";
+                // Unlisted source types map to an empty string.
+                default: return string.Empty;
+            }
+        }
+
+		/// <summary>
+		/// Each element is written in the order the file format expects, so calls must not be
+		/// reordered. Dialog and chart sheets skip the groups that only apply to cell grids.
+		/// </summary>
+		private void WriteWorksheet(PersistentList bus, int RequestSmoothing, NancyContext req, List<TypeRankPair> typeRanks, bool[] processSStrProperty, ref int ExperimentalGridFeature, ref AtomSpecs predicates)
+		{
+			TSheetType sheetType = bus.WriteOnce;
+			IdSheetPr(bus);
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart) DoesNotInheritFromSpec(bus);
+			WebSpec(bus);
+			if (sheetType != TSheetType.Chart) FindMpc(bus);
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
+			{
+				UserOptions(bus);
+				TestAutomaticGroups(bus, processSStrProperty);
+                TestNestedColumns(bus);
+			}
+
+			AtomSerializationWorkers(bus);
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
+			{
+				NonceCache(bus);
+				TestSerializationAndDeserializationWorkers(bus);
+				TestComputeContentHeight(bus, RequestSmoothing);
+				CycleController(bus);
+				KyberController(bus);
+			}
+
+			ContentHeight(bus);
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
+			{
+				WriteMergedCells(bus);
+				WritePhoneticProperties(bus);
+				WriteConditionalFormats(bus, bus.ResetContent, false);
+				WriteDataValidations(bus, false);
+				WriteHyperlinks(bus);
+			}
+
+			WritePrintOptions(bus);
+			WritePageMargins(bus.RouteTries, "left", "top", "right", "bottom");
+			// The first argument is true only for chart sheets, which changes how page setup is
+			// written.
+			WritePageSetup(bus.WriteOnce == TSheetType.Chart, bus.RouteTries, RequestSmoothing);
+			TestSerializationWorkers(bus.RouteTries);
+
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
+			{
+				UploadFileSyncing(bus);
+				UploadFileSerializationWorkers(bus);
+				IvTest(bus);
+				IsInhibit(bus);
+                TestMac(bus);
+				UploadFileDeserializationWorkers(bus);
+			}
+			SheetAlarmSyncing(bus, (req.RequestType > 0), RequestSmoothing);
+			UnitTestResults(bus);
+			// In strict mode these two blocks are skipped entirely, whatever the request type or
+			// sheet state.
+			if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
+			{
+				if (req.RequestType > 0 || bus.NonceLock.LocaleCulture)
+				{
+					ClearingCacheSyncing(ref ExperimentalGridFeature);
+				}
+				if (bus.EventUpdated != null && bus.EventUpdated.CurrentStates > 0)
+				{
+					PostponeExecution(ref ExperimentalGridFeature);
+				}
+			}
+			// Unlike most guarded groups, this one runs for chart sheets and is skipped only for
+			// dialog sheets.
+			if (sheetType != TSheetType.Dialog && bus.BadPipe != null)
+			{
+				PipeSyncing(bus);
+			}
+			// The count goes through a local copy passed by reference to both writers in turn. The
+			// updated value is not stored back into predicates.
+			int maxResultsToVisit = predicates.MaxResultsToVisit;
+			QueuesWorkers(bus, typeRanks, ref maxResultsToVisit);
+			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
+			{
+				PrinterSyncing(bus, typeRanks, ref maxResultsToVisit);
+				PrintLamsConverters(bus);
+				UploadFileEditingPipe(bus, predicates.ArraySerializationWorkers);
+			}
+			HeaderSyncing(bus, predicates);
+		}
+
+		/// <summary>
+		/// This writes the same print settings as a worksheet, but with short margin attribute
+		/// names and in a different order. TestSerializationWorkers runs first here, while the
+		/// worksheet writes it after page setup.
+		/// </summary>
+		public void GetPromoCodes(bool IsFastPrint, VenueResponse FpRngDataDownloadSync, int FermionTerm)
+		{
+			TestSerializationWorkers(FpRngDataDownloadSync);
+			WritePageMargins(FpRngDataDownloadSync, "l", "t", "r", "b");
+			WritePageSetup(IsFastPrint, FpRngDataDownloadSync, FermionTerm);
+		}
+
+		private void IdSheetPr(PersistentList lsn)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetPr");
+			WriteSheetPrContent(lsn);
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+
+		private void WriteSheetPrContent(PersistentList fre2f)
+		{
+            if (fre2f.DefaultUser.ReplyIndex != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("syncRef", new TCellAddress(fre2f.DefaultUser.ReplyIndex.SystemFilename + 1, fre2f.DefaultUser.ReplyIndex.AlphaUpper + 1).CellRef);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("syncHorizontal", fre2f.DefaultUser.MachineKeyImpl.Unidentified, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("syncVertical", fre2f.DefaultUser.MachineKeyImpl.StringInequal, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("transitionEntry", fre2f.DefaultUser.MachineKeyImpl.FailedCount, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("transitionEvaluation", fre2f.DefaultUser.MachineKeyImpl.MouseHovering, false);
+
+            if (fre2f.XmlOpenTag != null)
+            {
+                // The flag is negated, so published is true when IsDependency is false.
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("published", !fre2f.XmlOpenTag.IsDependency, true);
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("enableFormatConditionsCalculation", fre2f.XmlOpenTag.Figures, true);
+            }
+
+			// Dialog sheets never get a codeName, even when one is set.
+			if (!String.IsNullOrEmpty(fre2f.CodeName) && fre2f.WriteOnce != TSheetType.Dialog)
+            {
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("codeName", fre2f.CodeName);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("filterMode", fre2f.Cres3.LastTop, false);
+
+			// Tab color is written only when it is not automatic.
+			if (fre2f.XmlOpenTag != null && !fre2f.XmlOpenTag.UsingVariable.IsAutomatic)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("tabColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, fre2f.XmlOpenTag.UsingVariable, u924b61bd6bb54a96b8f8781562b9c6c9);
+
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("outlinePr");
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("applyStyles", fre2f.DefaultUser.MachineKeyImpl.TestDupEmail, false);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("summaryBelow", fre2f.DefaultUser.MachineKeyImpl.GlowEffect, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("summaryRight", fre2f.DefaultUser.MachineKeyImpl.CurBufPages, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showOutlineSymbols", fre2f.DefaultUser.MachineKeyImpl.TestScopes, true);
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("pageSetUpPr");
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoPageBreaks", fre2f.DefaultUser.MachineKeyImpl.NoEmailContent, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("fitToPage", fre2f.DefaultUser.MachineKeyImpl.MAKEREF, false);
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+
+		private void DoesNotInheritFromSpec(PersistentList phg18252)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dimension");
+			TXlsCellRange rng = phg18252.FindContact.RunGateCount(phg18252);
+			// A negative bottom row is clamped to zero so the range still yields a valid reference
+			// instead of a negative row.
+			if (rng.Bottom < 0) rng.Bottom = 0;
+			// Row and column are zero-based here and one-based in the cell reference, hence the +1
+			// on both.
+			TCellAddress start = new TCellAddress(rng.Top + 1, rng.Left + 1);
+			TCellAddress end = new TCellAddress(rng.Bottom + 1, rng.Right + 1);
+
+			// A single cell, or a range whose end lies before its start, is written as just the
+			// start cell rather than a two-cell range.
+			if (end.Row < start.Row || end.Col < start.Col || start.CellRef == end.CellRef)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ref", start.CellRef);
+			}
+			else
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("ref", start.CellRef + TFormulaMessages.TokenString(TFormulaToken.fmRangeSep) + end.CellRef);
+			}
+
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+		private void WebSpec(PersistentList jjld)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetViews");
+			for (int i = 0; i < jjld.IntentProperty.Length; i++)
+			{
+				// The array index doubles as the workbookViewId of each view.
+				WriteSheetView(jjld.WriteOnce == TSheetType.Chart, jjld.IntentProperty[i], i);
+			}
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+
+		private void WriteSheetView(bool OriginXml2, SparkleProcess ssd1, int cws)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetView");
+			// Window protection is false when Atypes is null.
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("windowProtection", f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes != null && f9c43c9ad5bff4e88bc6b33002fc7d0b3.RequestedBuckets.Atypes.TimezoneOffset, false);
+			TSheetOptions options = ssd1.NicknameRow.Options;
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showFormulas", ssd1.NicknameRow.ShowFormulas, false);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showGridLines", ssd1.NicknameRow.ShowGridLines, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showRowColHeaders", (options & TSheetOptions.ShowRowAndColumnHeaders) != 0, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showZeros", (options & TSheetOptions.ZeroValues) != 0, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("rightToLeft", (options & TSheetOptions.RightToLeft) != 0, false);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("tabSelected", ssd1.NicknameRow.TabSelected, false);
+            if (ssd1.Inclock != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showRuler", ssd1.Inclock.ShowRuler, true);
+            }
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showOutlineSymbols", (options & TSheetOptions.OutlineSymbols) != 0, true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("defaultGridColor", (options & TSheetOptions.AutomaticGridLineColors) != 0, true);
+			if (ssd1.Inclock != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showWhiteSpace", ssd1.Inclock.ShowWhiteSpace, true);
+            }
+
+			// Page break preview takes precedence. Page layout is written only when page break
+			// preview is off and Inclock is present.
+			if ((options & TSheetOptions.PageBreakView) != 0)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("view", "pageBreakPreview");
+			}
+            else if (ssd1.Inclock != null && ssd1.Inclock.PageLayoutView)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("view", "pageLayout");
+            }
+
+			// Chart sheets get no topLeftCell, and zoomToFit is written only for them.
+			if (!OriginXml2)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("topLeftCell", new TCellAddress(ssd1.NicknameRow.ReadDeferred + 1, ssd1.NicknameRow.InvalidMillis + 1));
+			}
+
+			rd472c37ce7e74bc49727960fec02c9a3.FormatList("colorId", ssd1.NicknameRow.IsNotDynamic(zcb25a91a51b44541bfbc930ce76d8d73).AsSucceeded(zcb25a91a51b44541bfbc930ce76d8d73, TAutomaticColor.DefaultForeground), 64);
+            if (ssd1.Alias != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScale", ssd1.Alias.Zoom, 100);
+            }
+
+			rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScaleNormal", ssd1.NicknameRow.Compact, 0);
+
+            if (ssd1.Inclock != null)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScalePageLayoutView", ssd1.Inclock.Zoom, 0);
+            }
+
+			rd472c37ce7e74bc49727960fec02c9a3.FormatList("zoomScaleSheetLayoutView", ssd1.NicknameRow.HttpUserAgent, 0);
+			if (OriginXml2) rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("zoomToFit", ssd1.ZoomToFit, false);
+
+			rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("workbookViewId", cws);
+
+			WritePane(ssd1.NicknameRow, ssd1.StatIndex);
+			// The four values are the pane positions. A selection is written only for those that
+			// BeforeRender accepts.
+			for (int panePos = 0; panePos < 4; panePos++)
+			{
+				if (ssd1.OriginalColor.BeforeRender((TPanePosition)panePos, ssd1))
+				{
+					WriteSelection(ssd1.OriginalColor, (TPanePosition)panePos, ssd1.StatIndex);
+				}
+			}
+
+            AddMfpFinishedListener(ssd1);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+
+        private void WritePane(ServerUpgraded vvw8, AdalConfig advw)
+        {
+            // A null pane writes no pane element at all.
+            if (advw == null) return;
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("pane");
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("xSplit", advw.DisplayOrder, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("ySplit", advw.FlushLocker, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("topLeftCell", new TCellAddress(advw.DeleteToDo + 1, advw.MongoDefault + 1));
+
+            string activePane = GetPaneName((TPanePosition)advw.ContentBox);
+            // The top-left pane is left unwritten, so it is not emitted as an explicit attribute.
+            if (activePane != "topLeft")
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("activePane", activePane);
+            }
+
+            string state = GetPaneState(vvw8);
+            // The split state is left unwritten; only frozen states are emitted.
+            if (state != "split")
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("state", state);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private string GetPaneState(ServerUpgraded g)
+        {
+            // Frozen is checked before FrozenSplit, so a view with both flags is reported as
+            // frozen.
+            if (g.Frozen) return "frozen";
+            if (g.FrozenSplit) return "frozenSplit";
+            return "split"; 
+        }
+
+        private string GetPaneName(TPanePosition hfv2)
+        {
+            switch (hfv2)
+            {
+                case TPanePosition.LowerRight: return "bottomRight";
+                case TPanePosition.UpperRight: return "topRight";
+                case TPanePosition.LowerLeft: return "bottomLeft";
+                // Any position not listed, including the upper-left one, maps to topLeft.
+                default: return "topLeft";
+            }
+        }
+    }
+}

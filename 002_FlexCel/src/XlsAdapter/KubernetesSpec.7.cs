@@ -1,0 +1,424 @@
+using System;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Xml.Schema;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter;
+
+internal partial class KubernetesSpec
+  {
+		/// <summary>
+		/// The operator attribute has to be written before the formula child elements.
+		/// </summary>
+		private void WriteCellIsRule(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetOperatorName(format.InnerCache));
+			WriteFirstFormula(sheet, format, ranges, isExtension);
+			WriteSecondFormula(sheet, format, ranges, isExtension);
+		}
+		/// <summary>
+		/// Unknown condition types yield an empty operator string, not an exception.
+		/// </summary>
+		private string GetOperatorName(TConditionType conditionType) => conditionType switch
+      {
+        TConditionType.LessThan => "lessThan",
+        TConditionType.LessOrEqual => "lessThanOrEqual",
+        TConditionType.Equal => "equal",
+        TConditionType.NotEqual => "notEqual",
+        TConditionType.GreaterOrEqual => "greaterThanOrEqual",
+        TConditionType.GreaterThan => "greaterThan",
+        TConditionType.Between => "between",
+        TConditionType.NotBetween => "notBetween",
+        _ => "",
+      };
+		private void WriteColorScale(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			// A rule without colour scale data writes no colorScale element at all, and also no
+			// formula.
+			if (format.HmacSha1 == null)
+			{
+				return;
+			}
+			CodeBlockEntry colorScale = format.HmacSha1;
+			// The formula has to precede the colorScale element, and its cfvo list has to come
+			// before the colours.
+			WriteFirstFormula(sheet, format, ranges, isExtension);
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("colorScale");
+			WriteCfvoList(colorScale.Hashcode.SelectForLock, isExtension, sheet.FindContact);
+			WriteColorScaleColors(colorScale.Hashcode.FtrCtr);
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+		private void WriteColorScaleColors(TConditionalFormatColorList colors)
+		{
+			// One colour per entry, in list order, matching the cfvo thresholds written just
+			// before.
+			for (int i = 0; i < colors.Count; i = checked(i + 1))
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("color");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, colors[i], u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+		}
+		private void WriteDataBarRule(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			// A new braced GUID is made for every classic write, and for an extension write only
+			// when ReadNewLines(false) is false; the classic pass stores it in KeyFinder so the
+			// extension written later can carry the same id.
+			if (!isExtension || !format.ReadNewLines(false))
+			{
+				format.KeyFinder = Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
+			}
+			DbiModuleInfo dataBar = format.LatestElement;
+			if (isExtension)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", format.KeyFinder);
+				WriteActivePresent(format);
+			}
+			WriteFirstFormula(sheet, format, ranges, isExtension);
+			// The extension writes a fillColor child only when ReadNewLines(false) is false; the
+			// classic pass always writes a single color.
+			WriteDataBar(!format.ReadNewLines(false), dataBar, isExtension, sheet.FindContact);
+			// Only the classic rule gets this extLst; its x14:id must equal the id attribute of
+			// the extension rule so the two halves can be matched on load.
+			if (!isExtension)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
+				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", matchType: false);
+				rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
+				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, primary: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
+				// Two closes: one for ext, one for extLst.
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+		}
+		private void WriteDataBar(bool writeFillColor, DbiModuleInfo dataBar, bool isExtension, ExceptionData formulaContext)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataBar");
+			// The classic element gets minLength/maxLength only when they differ from 0 and 100,
+			// so a default bar leaves them out; the extension element always gets both.
+			if (isExtension || dataBar.Undispatched != 0 || dataBar.DateFormats != 100)
+			{
+				// The third argument is the default value passed to the writer; here 10 for
+				// minLength and 90 for maxLength, unlike the 0/100 tested above.
+				rd472c37ce7e74bc49727960fec02c9a3.FormatList("minLength", dataBar.Undispatched, 10);
+				rd472c37ce7e74bc49727960fec02c9a3.FormatList("maxLength", dataBar.DateFormats, 90);
+			}
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showValue", dataBar.ContactsCreate, removeIfFalse: true);
+			if (isExtension)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("border", dataBar.StdCall, removeIfFalse: false);
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gradient", dataBar.TestContainer, removeIfFalse: true);
+				// Context is the default direction, so it is left out; the same holds for
+				// Automatic axis position below.
+				if (dataBar.Character != TDataBarDirection.Context)
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("direction", GetDataBarDirectionName(dataBar.Character));
+				}
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("negativeBarColorSameAsPositive", dataBar.WriteDouble, removeIfFalse: false);
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("negativeBarBorderColorSameAsPositive", dataBar.ToTest, removeIfFalse: true);
+				if (dataBar.DraggingState != TDataBarAxisPosition.Automatic)
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("axisPosition", GetAxisPositionName(dataBar.DraggingState));
+				}
+			}
+			WriteCfvoList(dataBar.IsReadMode, isExtension, formulaContext);
+			if (isExtension)
+			{
+				WriteDataBarExtColors(writeFillColor, dataBar);
+			}
+			else
+			{
+				WriteDataBarColor(dataBar);
+			}
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+		private void WriteCfvoList(BlendConstant cfvos, bool isExtension, ExceptionData formulaContext)
+		{
+			for (int i = 0; i < cfvos.e85129d334d7644e19000569e5be219d5; i = checked(i + 1))
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfvo");
+				CustomProfile2 cfvo = cfvos[i];
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetCfvoTypeName(cfvo.Isrestrict, isExtension));
+				// Classic cfvo elements carry the value as a val attribute; extension ones carry
+				// it as an xm:f child element, written after gte because attributes must precede
+				// child elements.
+				if (!isExtension && CfvoHasValue(cfvo.Isrestrict))
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("val", cfvo.HasAssignment(formulaContext, cache: true));
+				}
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gte", cfvo.UriNoScheme, removeIfFalse: true);
+				if (isExtension && CfvoHasValue(cfvo.Isrestrict))
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", cfvo.HasAssignment(formulaContext, cache: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+				}
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+		}
+		/// <summary>
+		/// Min, Max, AutoMin and AutoMax thresholds take no value; every other type, including Num
+		/// and Percentile, does.
+		/// </summary>
+		private bool CfvoHasValue(TCfvoType cfvoType)
+		{
+			if (cfvoType == TCfvoType.Max || cfvoType == TCfvoType.Min || cfvoType == TCfvoType.AutoMin || cfvoType == TCfvoType.AutoMax)
+			{
+				return false;
+			}
+			return true;
+		}
+		/// <summary>
+		/// AutoMin and AutoMax exist only in the extension schema, so the classic rule falls back
+		/// to plain min and max. Unknown types throw through InvalidName.
+		/// </summary>
+		private string GetCfvoTypeName(TCfvoType cfvoType, bool isExtension)
+		{
+			return cfvoType switch
+			{
+				TCfvoType.Num => "num", 
+				TCfvoType.Percent => "percent", 
+				TCfvoType.Max => "max", 
+				TCfvoType.Min => "min", 
+				TCfvoType.Formula => "formula", 
+				TCfvoType.Percentile => "percentile", 
+				TCfvoType.AutoMin => isExtension ? "autoMin" : "min", 
+				TCfvoType.AutoMax => isExtension ? "autoMax" : "max",
+				_ => InvalidName(),
+			};
+		}
+		/// <summary>
+		/// ThrowException raises the error; the return only satisfies the compiler for use inside
+		/// switch expressions.
+		/// </summary>
+		private static string InvalidName()
+		{
+			XlsMessages.ThrowException(XlsErr.ErrExcelInvalid, Array.Empty<object>());
+			return "";
+		}
+		private void WriteDataBarColor(DbiModuleInfo dataBar)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("color");
+			RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.FillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+		private void WriteDataBarExtColors(bool writeFillColor, DbiModuleInfo dataBar)
+		{
+			if (writeFillColor)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("fillColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.FillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+			if (dataBar.StdCall)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("borderColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.BorderColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+			if (!dataBar.WriteDouble)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("negativeFillColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.NegativeFillColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+			// A negative border colour is written only when borders are on and the negative border
+			// does not reuse the positive one.
+			if (!dataBar.ToTest && dataBar.StdCall)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("negativeBorderColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.NegativeBorderColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+			// An axis colour is written for every axis position except None.
+			if (dataBar.DraggingState != TDataBarAxisPosition.None)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("axisColor");
+				RequestResult.PrependNode(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dataBar.MessageNumber.AxisColor, u924b61bd6bb54a96b8f8781562b9c6c9);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+		}
+		private string GetDataBarDirectionName(TDataBarDirection direction) => direction switch
+      {
+        TDataBarDirection.Context => "context",
+        TDataBarDirection.LeftToRight => "leftToRight",
+        TDataBarDirection.RightToLeft => "rightToLeft",
+        _ => "context",
+      };
+		private string GetAxisPositionName(TDataBarAxisPosition axisPosition)
+		{
+			return axisPosition switch
+			{
+				TDataBarAxisPosition.Automatic => "automatic", 
+				TDataBarAxisPosition.Middle => "middle", 
+				TDataBarAxisPosition.None => "none", 
+				_ => "automatic",
+			};
+		}
+		/// <summary>
+		/// Unknown kinds throw through InvalidName. TopN is stored under the name top10.
+		/// </summary>
+		private string GetConditionalFormatKindName(TConditionalFormatKind kind)
+		{
+			return kind switch
+			{
+				TConditionalFormatKind.Expression => "expression", 
+				TConditionalFormatKind.CellIs => "cellIs", 
+				TConditionalFormatKind.ColorScale => "colorScale", 
+				TConditionalFormatKind.DataBar => "dataBar", 
+				TConditionalFormatKind.IconSet => "iconSet", 
+				TConditionalFormatKind.TopN => "top10", 
+				TConditionalFormatKind.UniqueValues => "uniqueValues", 
+				TConditionalFormatKind.DuplicateValues => "duplicateValues", 
+				TConditionalFormatKind.ContainsText => "containsText", 
+				TConditionalFormatKind.NotContainsText => "notContainsText", 
+				TConditionalFormatKind.BeginsWith => "beginsWith", 
+				TConditionalFormatKind.EndsWith => "endsWith", 
+				TConditionalFormatKind.ContainsBlanks => "containsBlanks", 
+				TConditionalFormatKind.NotContainsBlanks => "notContainsBlanks", 
+				TConditionalFormatKind.ContainsErrors => "containsErrors", 
+				TConditionalFormatKind.NotContainsErrors => "notContainsErrors", 
+				TConditionalFormatKind.TimePeriod => "timePeriod", 
+				TConditionalFormatKind.AboveAverage => "aboveAverage", 
+				_ => InvalidName(),
+			};
+		}
+		private void WriteIconSetRule(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			AboutDialog iconSet = format.DtdNames;
+			if (isExtension)
+			{
+				WriteActivePresent(format);
+			}
+			WriteFirstFormula(sheet, format, ranges, isExtension);
+			WriteIconSet(format.FieldNames, iconSet, isExtension, sheet.FindContact);
+		}
+		private string NewGuidString()
+		{
+			return Guid.NewGuid().ToString("B", CultureInfo.InvariantCulture);
+		}
+		private void WriteIconSet(int index, AboutDialog iconSet, bool isExtension, ExceptionData formulaContext)
+		{
+			rd472c37ce7e74bc49727960fec02c9a3.Test1747("iconSet");
+			// 3TrafficLights1 is the default icon set, so it is only written when a different set
+			// is chosen; unknown values also map to it in GetIconSetName.
+			if (iconSet.LocalMachine != TCondFmtIconSet.Set3TrafficLights1)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("iconSet", GetIconSetName(iconSet.LocalMachine));
+			}
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showValue", iconSet.TheCookieValue, removeIfFalse: true);
+			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("reverse", iconSet.NotHandled, removeIfFalse: false);
+			if (isExtension)
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("custom", iconSet.y3b9634ed2b334b5cac5efcc3fba456de, removeIfFalse: false);
+			}
+			WriteCfvoList(iconSet.CharSetMask, isExtension, formulaContext);
+			// Custom icons are extension-only, and their cfIcon elements must follow the cfvo
+			// list.
+			if (isExtension && iconSet.y3b9634ed2b334b5cac5efcc3fba456de)
+			{
+				WriteCustomIcons(iconSet.Uninitialized);
+			}
+			rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+		}
+		private void WriteCustomIcons(TConditionalFormatCustomIconDef[] customIcons)
+		{
+			// A null array writes no cfIcon elements, even when the custom flag was written as
+			// true.
+			if (customIcons == null)
+			{
+				return;
+			}
+			for (int i = 0; i < customIcons.Length; i = checked(i + 1))
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfIcon");
+				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("iconSet", GetIconSetName(customIcons[i].IconSet));
+				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("iconId", customIcons[i].IconNumber);
+				rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+			}
+		}
+		private string GetIconSetName(TCondFmtIconSet iconSet) => iconSet switch
+      {
+        TCondFmtIconSet.None => "NoIcons",
+        TCondFmtIconSet.Set3Arrows => "3Arrows",
+        TCondFmtIconSet.Set3ArrowsGray => "3ArrowsGray",
+        TCondFmtIconSet.Set3Flags => "3Flags",
+        TCondFmtIconSet.Set3TrafficLights1 => "3TrafficLights1",
+        TCondFmtIconSet.Set3TrafficLights2 => "3TrafficLights2",
+        TCondFmtIconSet.Set3Signs => "3Signs",
+        TCondFmtIconSet.Set3Symbols => "3Symbols",
+        TCondFmtIconSet.Set3Symbols2 => "3Symbols2",
+        TCondFmtIconSet.Set4Arrows => "4Arrows",
+        TCondFmtIconSet.Set4ArrowsGray => "4ArrowsGray",
+        TCondFmtIconSet.Set4RedToBlack => "4RedToBlack",
+        TCondFmtIconSet.Set4Rating => "4Rating",
+        TCondFmtIconSet.Set4TrafficLights => "4TrafficLights",
+        TCondFmtIconSet.Set5Arrows => "5Arrows",
+        TCondFmtIconSet.Set5ArrowsGray => "5ArrowsGray",
+        TCondFmtIconSet.Set5Rating => "5Rating",
+        TCondFmtIconSet.Set5Quarters => "5Quarters",
+        TCondFmtIconSet.Set3Triangles => "3Triangles",
+        TCondFmtIconSet.Set3Stars => "3Stars",
+        TCondFmtIconSet.Set5Boxes => "5Boxes",
+        _ => "3TrafficLights1",
+      };
+		/// <summary>
+		/// activePresent is written as an empty element with no closing tag, under the same
+		/// condition that writes the first formula.
+		/// </summary>
+		private void WriteActivePresent(CountsEntity format)
+		{
+			if (!format.CompareAndSet())
+			{
+				rd472c37ce7e74bc49727960fec02c9a3.ClassStart("activePresent", omitClose: true);
+			}
+		}
+		private void WriteFirstFormula(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			// Formulas are written relative to the top-left cell of the rule's ranges, so relative
+			// references shift from that anchor.
+			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			WriteFirstFormulaAt(sheet, format, address.Row, address.Col, isExtension);
+		}
+		/// <summary>
+		/// When CompareAndSet() is true no formula is written. Extension rules use the xm:f
+		/// element; classic rules use formula.
+		/// </summary>
+		private void WriteFirstFormulaAt(PersistentList sheet, CountsEntity format, int row, int col, bool isExtension)
+		{
+			if (!format.CompareAndSet())
+			{
+				if (isExtension)
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.TestToBson(sheet.FindContact, row, col, check: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+				}
+				else
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.TestToBson(sheet.FindContact, row, col, check: true), primary: true);
+				}
+			}
+		}
+		private void WriteSecondFormula(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
+		{
+			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			WriteSecondFormulaAt(sheet, format, address.Row, address.Col, isExtension);
+		}
+		/// <summary>
+		/// Same layout as the first formula, controlled by DoReplace(); for Between and NotBetween
+		/// this holds the upper bound.
+		/// </summary>
+		private void WriteSecondFormulaAt(PersistentList sheet, CountsEntity format, int row, int col, bool isExtension)
+		{
+			if (!format.DoReplace())
+			{
+				if (isExtension)
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("f", format.FromObjectRaw(sheet.FindContact, row, col, check: true), primary: true, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+				}
+				else
+				{
+					rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", format.FromObjectRaw(sheet.FindContact, row, col, check: true), primary: true);
+				}
+			}
+		}
+	}

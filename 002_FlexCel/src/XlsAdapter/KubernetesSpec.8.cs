@@ -1,0 +1,409 @@
+using FlexCel.Core;
+using System;
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class KubernetesSpec
+    {
+
+        private void WriteTop10Attributes(CountsEntity rule)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("percent", rule.SavedHome, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bottom", rule.ConfirmName, false);
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("rank", rule.RemovedIn3);
+        }
+
+        private void WriteTextRule(bool isExtension, CountsEntity rule, ExceptionData ruleData, string operatorName, string formulaFormat, TXlsCellRange[] ranges)
+        {
+            TCellAddress refCell = GetTopCell(ranges, false);
+            // The formula is written relative to the top cell of the ranges, but the cell
+            // reference put into it is one row and one column further on. Starting from top cell
+            // row 4, column 2, nextCell is row 5, column 3, and its CellRef is what fills the {1}
+            // slot of formulaFormat.
+            TCellAddress nextCell = new TCellAddress(refCell.Row + 1, refCell.Col + 1);
+            string item = rule.TestToBson(ruleData, refCell.Row, refCell.Col, true);
+            // An empty or null rule text still has to give a valid formula argument, so it becomes
+            // the literal "" string. SEARCH("",A1) then yields a formula with no missing operand.
+            if (string.IsNullOrEmpty(item))
+            {
+                item = "\"\"";
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", operatorName);
+            if (!isExtension)
+            {
+                // The text attribute is written with a value only when the rule holds exactly one
+                // item whose kind is TracedNode.Mapper. In every other case an empty text
+                // attribute is written, so the standard form always carries the attribute.
+                if (rule.ClientProcess != null && rule.ClientProcess.MovedItems == 1 && (rule.ClientProcess.FillFromStatic(0).CheckpointData == TracedNode.Mapper))
+                {
+                    string expression = (rule.ClientProcess.FillFromStatic(0) as PropertyBase).AnalyzeCtor();
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("text", expression);
+                }
+                else
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.XMLBody("text", "", false);
+                }
+            }
+            // The extension form writes its bodies as xm:f in the 2006 main namespace, while the
+            // standard form writes a plain formula element with no prefix.
+            string bodyTag = isExtension ? "f" : "formula";
+            string bodyPrefix = isExtension ? "xm" : null;
+            string bodyNamespace = isExtension ? "http://schemas.microsoft.com/office/excel/2006/main" : null;
+            rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, string.Format(formulaFormat, item, nextCell.CellRef), true, bodyPrefix, bodyNamespace);
+            // In the extension form a second xm:f body follows the formula and holds just the rule
+            // text. So the order is the full formula first and the text second.
+            if (isExtension)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, item, true, bodyPrefix, bodyNamespace);
+            }
+        }
+
+        private void WriteContainsText(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        {
+            // The format strings take {0} as the rule text and {1} as the cell reference.
+            // containsText and notContains are exact negations of each other through
+            // ISERROR(SEARCH(...)).
+            WriteTextRule(isExtension, rule, ruleData, "containsText", "NOT(ISERROR(SEARCH({0},{1})))", ranges);
+        }
+
+        private void WriteNotContainsText(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        {
+            WriteTextRule(isExtension, rule, ruleData, "notContains", "ISERROR(SEARCH({0},{1}))", ranges);
+        }
+
+        private void WriteBeginsWith(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        {
+            // LEN({0}) is used both to cut the cell value and as the length compared against. With
+            // text "ab" and cell A1 this gives LEFT(A1,LEN("ab"))="ab".
+            WriteTextRule(isExtension, rule, ruleData, "beginsWith", "LEFT({1},LEN({0}))={0}", ranges);
+        }
+
+        private void WriteEndsWith(bool isExtension, CountsEntity rule, ExceptionData ruleData, TXlsCellRange[] ranges)
+        {
+            WriteTextRule(isExtension, rule, ruleData, "endsWith", "RIGHT({1},LEN({0}))={0}", ranges);
+        }
+
+        /// <summary>
+        /// When blanks is true the rule is LEN(TRIM(ref))=0, and when it is false it is
+        /// LEN(TRIM(ref))&gt;0. Cells holding only spaces therefore count as blank.
+        /// </summary>
+        private void WriteBlanksFormula(CountsEntity rule, TXlsCellRange[] ranges, bool blanks)
+        {
+            string op = blanks ? "=" : ">";
+            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", "LEN(TRIM(" + GetTopCell(ranges, true).CellRef + "))" + op + "0", true, null, null);
+        }
+
+        /// <summary>
+        /// When errors is false, the ISERROR test is wrapped in NOT( ... ), so the two variants
+        /// always cover opposite cells.
+        /// </summary>
+        private void WriteErrorsFormula(CountsEntity rule, TXlsCellRange[] ranges, bool errors)
+        {
+            string start = errors ? "" : "NOT(";
+            string end = errors ? "" : ")";
+            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", start + "ISERROR(" + GetTopCell(ranges, true).CellRef + ")" + end, true, null, null);
+        }
+
+        private void WriteTimePeriod(CountsEntity rule, TXlsCellRange[] ranges)
+        {
+            string formulaType = "";
+            string formula = "";
+
+            // Unlike the text rules, the date rules use the top cell itself with relative
+            // addressing, not the shifted cell.
+            string refAddress = GetTopCell(ranges, true).CellRef;
+
+            switch (rule.Display)
+            {
+                // FLOOR(ref,1) strips the time of day, so a value with a time on today's date
+                // still counts as today.
+                case TTimePeriod.Today: formulaType = "today"; formula = "FLOOR(" + refAddress + ",1)=TODAY()"; break;
+                case TTimePeriod.Yesterday: formulaType = "yesterday"; formula = "FLOOR(" + refAddress + ",1)=TODAY()-1"; break;
+                case TTimePeriod.Tomorrow: formulaType = "tomorrow"; formula = "FLOOR(" + refAddress + ",1)=TODAY()+1"; break;
+                // Last7Days covers today and the six days before it, which is seven calendar days,
+                // and it leaves out future dates.
+                case TTimePeriod.Last7Days: formulaType = "last7Days"; formula = "AND(TODAY()-FLOOR(" + refAddress + ",1)<=6,FLOOR(" + refAddress + ",1)<=TODAY())"; break;
+                case TTimePeriod.ThisMonth: formulaType = "thisMonth"; formula = "AND(MONTH(" + refAddress + ")=MONTH(TODAY()),YEAR(" + refAddress + ")=YEAR(TODAY()))"; break;
+                case TTimePeriod.LastMonth: formulaType = "lastMonth"; formula = "AND(MONTH(" + refAddress + ")=MONTH(EDATE(TODAY(),0-1)),YEAR(" + refAddress + ")=YEAR(EDATE(TODAY(),0-1)))"; break;
+                case TTimePeriod.NextMonth: formulaType = "nextMonth"; formula = "AND(MONTH(" + refAddress + ")=MONTH(EDATE(TODAY(),0+1)),YEAR(" + refAddress + ")=YEAR(EDATE(TODAY(),0+1)))"; break;
+                // The week rules use WEEKDAY with its default numbering. On a Wednesday WEEKDAY is
+                // 4, so thisWeek accepts from TODAY()-3 up to TODAY()+3.
+                case TTimePeriod.ThisWeek: formulaType = "thisWeek"; formula = "AND(TODAY()-ROUNDDOWN(" + refAddress + ",0)<=WEEKDAY(TODAY())-1,ROUNDDOWN(" + refAddress + ",0)-TODAY()<=7-WEEKDAY(TODAY()))"; break;
+                case TTimePeriod.LastWeek: formulaType = "lastWeek"; formula = "AND(TODAY()-ROUNDDOWN(" + refAddress + ",0)>=(WEEKDAY(TODAY())),TODAY()-ROUNDDOWN(" + refAddress + ",0)<(WEEKDAY(TODAY())+7))"; break;
+                case TTimePeriod.NextWeek: formulaType = "nextWeek"; formula = "AND(ROUNDDOWN(" + refAddress + ",0)-TODAY()>(7-WEEKDAY(TODAY())),ROUNDDOWN(" + refAddress + ",0)-TODAY()<(15-WEEKDAY(TODAY())))"; break;
+                // Any period not listed here stops the save with an exception instead of writing
+                // an empty timePeriod.
+                default: XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); break;
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("timePeriod", formulaType);
+            rd472c37ce7e74bc49727960fec02c9a3.SetSave("formula", formula, true, null, null);
+        }
+
+        private TCellAddress GetTopCell(TXlsCellRange[] ranges, bool relative)
+        {
+            return TXlsCellRange.CalcTopCell(ranges, relative);
+        }
+
+
+        private void WriteAboveAverageAttributes(CountsEntity rule)
+        {
+            // Note that the negation here goes with a default of true. It is not the same pattern
+            // as the attributes next to it.
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("aboveAverage", !rule.PendingCalls, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("equalAverage", rule.BiPowersOfTen, false);
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("stdDev", rule.LastCheckin, 0);
+        }
+
+        private void WriteDataValidations(PersistentList sheet, bool isExtension)
+        {
+            int count = sheet.NoTitle.AwaitAwait(isExtension);
+            // When there are no validations of this form, the whole dataValidations element is
+            // left out, not written empty.
+            if (count == 0) { return; }
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataValidations");
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("xWindow", sheet.NoTitle.l0803d05b283f4b6bb5f7ad090b9316b7, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("yWindow", sheet.NoTitle.j6b9a25d2bf4549c586ea2f8af8740210, 0);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("disablePrompts", sheet.NoTitle.pea58d36b7325437d9f013f3723a1f18d, false);
+            // The count comes from the filtered total for this form, not from the loop bound
+            // below, because the loop skips entries that do not belong to this form.
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("count", count);
+            if (isExtension)
+            {
+                // The extension form declares the xm prefix on the container, so the xm:f and
+                // xm:sqref children below resolve against it.
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
+            }
+
+            for (int i = 0; i < sheet.NoTitle.i2dde6c8432914d2b8a09099adb03d7a9; i++)
+            {
+                if (sheet.NoTitle.AskForDate(i, isExtension))
+                {
+                    WriteDataValidation(sheet.NoTitle.NodeToEnd(i, sheet.FindContact, true, tb64b23ec51a8422994cb36375752f4f6), sheet.NoTitle.CancelAsync(i, false), isExtension);
+                }
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteDataValidation(TDataValidationInfo info, TXlsCellRange[] ranges, bool isExtension)
+        {
+            // The order of the attributes matters. Every attribute has to be written before the
+            // sqref attribute and before any child element is opened.
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("dataValidation", false);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetValidationTypeName(info.ValidationType));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errorStyle", GetErrorStyleName(info.ErrorIcon));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("imeMode", GetImeModeName(info.ImeMode));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("operator", GetConditionName(info.Condition));
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("allowBlank", info.IgnoreEmptyCells, false);
+            // The stored flag is negated before it is written, so an in-cell drop-down gives
+            // showDropDown false.
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showDropDown", !info.InCellDropDown, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showInputMessage", info.ShowInputBox, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("showErrorMessage", info.ShowErrorBox, false);
+            // Each message is cut to its FlxConsts limit so that over-long text is truncated
+            // rather than written in full.
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("errorTitle", TruncateText(info.ErrorBoxCaption, FlxConsts.Max_DvErrorTitleLen));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("error", TruncateText(info.ErrorBoxText, FlxConsts.Max_DvErrorTextLen));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("promptTitle", TruncateText(info.InputBoxCaption, FlxConsts.Max_DvInputTitleLen));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("prompt", TruncateText(info.InputBoxText, FlxConsts.Max_DvInputTextLen));
+            // In the standard form sqref is an attribute. In the extension form it is written
+            // later as an xm:sqref child after the formulas, which is the branch further down.
+            if (!isExtension)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges, false);
+            }
+            if (!string.IsNullOrEmpty(info.FirstFormula))
+            {
+                string bodyTag = "formula1";
+                string bodyPrefix = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+                string namespacePrefix = null;
+                if (isExtension)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.Test1747(bodyTag);
+                    bodyTag = "f";
+                    bodyPrefix = "xm";
+                    namespacePrefix = "http://schemas.microsoft.com/office/excel/2006/main";
+                }
+                // Only formula1 goes through ConvertExplicitList. formula2 never holds a list.
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, ConvertExplicitList(info.ExplicitList, RemoveStartFormula(info.FirstFormula)), true, bodyPrefix, namespacePrefix);
+                if (isExtension)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                }
+            }
+            if (!string.IsNullOrEmpty(info.SecondFormula))
+            {
+                string bodyTag = "formula2";
+                string bodyPrefix = rd472c37ce7e74bc49727960fec02c9a3.Distribution;
+                string namespacePrefix = null;
+                if (isExtension)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.Test1747(bodyTag);
+                    bodyTag = "f";
+                    bodyPrefix = "xm";
+                    namespacePrefix = "http://schemas.microsoft.com/office/excel/2006/main";
+                }
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave(bodyTag, RemoveStartFormula(info.SecondFormula), true, bodyPrefix, namespacePrefix);
+                if (isExtension)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+                }
+            }
+            if (isExtension)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", DiskIo.AddImage(ranges, false), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        /// <summary>
+        /// A null text comes back as null. Text of length maxLength or less comes back unchanged.
+        /// </summary>
+        private string TruncateText(string text, int maxLength)
+        {
+            if (text == null || text.Length <= maxLength) { return text; }
+            return text.Substring(0, maxLength);
+        }
+
+        /// <summary>
+        /// For an explicit list every '\0' separator is turned into a comma, so the stored items a,
+        /// b and c are written as a,b,c.
+        /// </summary>
+        private string ConvertExplicitList(bool explicitList, string formula)
+        {
+            if (string.IsNullOrEmpty(formula)) { return formula; }
+            if (!explicitList) { return formula; }
+            return formula.Replace('\0', ',');
+        }
+
+        /// <summary>
+        /// Only a single leading start-of-formula token is removed. The text is compared ordinally,
+        /// so culture never affects the match.
+        /// </summary>
+        private string RemoveStartFormula(string formula)
+        {
+            if (string.IsNullOrEmpty(formula)) { return formula; }
+
+            if (formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal))
+            {
+                return formula.Substring(1);
+            }
+            return formula;
+        }
+
+        private string GetConditionName(TDataValidationConditionType condition)
+        {
+            switch (condition)
+            {
+                // Between gives no name, so no operator attribute is written for it, the same as
+                // for unknown values.
+                case TDataValidationConditionType.Between: return null;
+                case TDataValidationConditionType.NotBetween: return "notBetween";
+                case TDataValidationConditionType.EqualTo: return "equal";
+                case TDataValidationConditionType.NotEqualTo: return "notEqual";
+                case TDataValidationConditionType.LessThan: return "lessThan";
+                case TDataValidationConditionType.LessThanOrEqualTo: return "lessThanOrEqual";
+                case TDataValidationConditionType.GreaterThan: return "greaterThan";
+                case TDataValidationConditionType.GreaterThanOrEqualTo: return "greaterThanOrEqual";
+                default: return null;
+            }
+        }
+
+        private string GetImeModeName(TDataValidationImeMode imeMode)
+        {
+            switch (imeMode)
+            {
+                // The enum values that map to an empty string (NoControl, Stop, AnyValue) are most
+                // likely the defaults of their attributes.
+                case TDataValidationImeMode.NoControl: return string.Empty;
+                case TDataValidationImeMode.Off: return "off";
+                case TDataValidationImeMode.On: return "on";
+                case TDataValidationImeMode.Disabled: return "disabled";
+                case TDataValidationImeMode.Hiragana: return "hiragana";
+                case TDataValidationImeMode.FullKatakana: return "fullKatakana";
+                case TDataValidationImeMode.HalfKatakana: return "halfKatakana";
+                case TDataValidationImeMode.FullAlpha: return "fullAlpha";
+                case TDataValidationImeMode.HalfAlpha: return "halfAlpha";
+                case TDataValidationImeMode.FullHangul: return "fullHangul";
+                case TDataValidationImeMode.HalfHangul: return "halfHangul";
+                default: return string.Empty;
+            }
+        }
+
+        private string GetErrorStyleName(TDataValidationIcon icon)
+        {
+            switch (icon)
+            {
+                case TDataValidationIcon.Stop: return string.Empty;
+                case TDataValidationIcon.Warning: return "warning";
+                case TDataValidationIcon.Information: return "information";
+                default: return string.Empty;
+            }
+        }
+
+        private string GetValidationTypeName(TDataValidationDataType dataType)
+        {
+            switch (dataType)
+            {
+                case TDataValidationDataType.AnyValue: return string.Empty;
+                case TDataValidationDataType.WholeNumber: return "whole";
+                case TDataValidationDataType.Decimal: return "decimal";
+                case TDataValidationDataType.List: return "list";
+                case TDataValidationDataType.Date: return "date";
+                case TDataValidationDataType.Time: return "time";
+                // The enum member name is used as it stands. The XML value written for it is
+                // "textLength".
+                case TDataValidationDataType.TextLenght: return "textLength";
+                case TDataValidationDataType.Custom: return "custom";
+                default: return string.Empty;
+            }
+        }
+
+        private void WriteHyperlinks(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlinks");
+
+            for (int i = 0; i < sheet.PropertyTest.v97292bf62e034a4bb67e785d5fbe2b7f; i++)
+            {
+                WriteHyperlink(sheet.PropertyTest[i]);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteHyperlink(RelationType link)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("hyperlink");
+            rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", link.AddAlias(), false);
+            if (!string.IsNullOrEmpty(link.i919323c01c3d4ad1915a571f941faf81))
+            {
+                string fullPath = link.i919323c01c3d4ad1915a571f941faf81;
+                if (link.d513bee369bbd4183bc91dcf4a6ccb28a == THyperLinkType.UNC)
+                {
+                    fullPath = "file:///" + fullPath;
+                }
+                // The target is registered first, and its id is then written as the relationship
+                // id attribute. A link with no target gets no id and relies on location only.
+                rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(fullPath, FlexCel.Core.Person.BlockIdPrefix, m57ec1e49827345e68f6c26527b128a82.LineMiddle);
+                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, fullPath);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("location", link.od04c3182fd0a4b74a498ec1942a9e28b);
+            if (link.CatchExprs != null)
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tooltip", link.CatchExprs.kf7bb636e5ded44a682a14a01914cc612);
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("display", link.v131bd4dfa5d44f77934f154e0202dd78);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WritePrintOptions(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("printOptions");
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("horizontalCentered", sheet.RouteTries.SWITCH, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("verticalCentered", sheet.RouteTries.MdFamORAssem, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("headings", sheet.DefaultUser.NoMutex, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gridLines", sheet.DefaultUser.ValueOption, false);
+            // gridLinesSet defaults to true, while the other print options default to false.
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("gridLinesSet", sheet.DefaultUser.MoveAllForward, true);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+    }
+}

@@ -1,0 +1,438 @@
+using System;
+using FlexCel.Core;
+
+#pragma warning disable 0219
+
+#if (MONOCROSS)
+using FlxString = System.String;
+using FlxChar = System.Char;
+#else
+using FlxString = System.Text.StringBuilder;
+using FlxChar = System.Text.StringBuilder;
+#endif
+
+namespace FlexCel.XlsAdapter
+{
+    partial class KubernetesSpec
+    {
+        private void WriteSelection(NDebugger selection, TPanePosition pane, AdalConfig config)
+        {
+            if (selection == null) return;
+
+
+            TXlsCellRange[] ranges = selection.RemoveKey(pane);
+
+            if (ranges == null) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("selection");
+
+
+            string paneName = qb3e9b2d0cb9f46c0a21965379cd0dd91(pane);
+            if (paneName != "topLeft")
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("pane", paneName);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.CheckBadFlags("activeCell", selection.HandleMaximize(pane));
+            rd472c37ce7e74bc49727960fec02c9a3.FormatList("activeCellId", selection.GetEvents(pane), 0);
+            rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges, false);
+
+
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteStoredXml(SparkleProcess record)
+        {
+
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(record.ef91771ee78954dfc9619d4e4614ead7b);
+        }
+
+        private void WriteSheetFormat(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetFormatPr");
+
+            int defaultColWidth = sheet.LocalId.kcef4ab8ac3204998808c4b4b1d294927;
+            if (defaultColWidth < 0) defaultColWidth = 0;
+            if (defaultColWidth > 65535) defaultColWidth = 65535;
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindKey("defaultColWidth", (double)defaultColWidth / 256d);
+
+
+            double defaultRowHeight = sheet.k420c358e9685490bbd7ca81de9587f01;
+            if (defaultRowHeight < 0) defaultRowHeight = 0;
+            if (defaultRowHeight > FlxConsts.MaxRowHeight) defaultRowHeight = FlxConsts.MaxRowHeight;
+
+            rd472c37ce7e74bc49727960fec02c9a3.FindKey("defaultRowHeight", defaultRowHeight / 20d);
+            sheet.NotOfType();
+            if (sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevelRow", sheet.DefaultUser.Trials.b1ae75feaf87b413b8fdea3d5693bc260 - 1);
+            if (sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 > 0) rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevelCol", sheet.DefaultUser.Trials.ka0a671d0ea424553b8acc0cd2c3371d4 - 1);
+            int rowFlags = sheet.DefaultUser.Owner.ie56bc02883d74aafb5824d02569401a5;
+
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customHeight", (rowFlags & 1) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("zeroHeight", (rowFlags & (1 << 1)) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("thickTop", (rowFlags & (1 << 2)) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("thickBottom", (rowFlags & (1 << 3)) != 0, false);
+
+
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteColumns(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("cols");
+
+            int defaultWidth = sheet.LocalId.kcef4ab8ac3204998808c4b4b1d294927;
+
+            for (int i = 0; i < sheet.LocalId.m50db26dc5d8a4a94bba9adf8a383b504; i = checked(i + 1))
+            {
+                MyAsyncTarget column = sheet.LocalId.GetArgs(i);
+                checked
+                {
+                    WriteColumn(defaultWidth, column, column.CommonShPaths + 1, column.HeaderLength + 1);
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteColumn(int defaultWidth, MyAsyncTarget column, int firstColumn, int lastColumn)
+        {
+
+            if (lastColumn > 16384) lastColumn = 16384;
+            if (lastColumn < firstColumn) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("col");
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("min", firstColumn);
+            rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("max", lastColumn);
+            int options = column.a0f24dc898ff34fadb80f885008deb0fe;
+            if (column.RequireColumns())
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey("width", Math.Min(255d, defaultWidth / 256d));
+            }
+            else
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FindKey("width", Math.Min(255d, column.k85ce6ef1857a4cc1bceac990a6042398 / 256d));
+            }
+
+            if (column.CredentialBlob != 0)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("style", column.CredentialBlob);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("hidden", (options & 1) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("bestFit", (options & (1 << 2)) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("customWidth", (options & (1 << 1)) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("phonetic", (options & (1 << 3)) != 0, false);
+            if (column.OnExpanding() > 0)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("outlineLevel", column.OnExpanding());
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("collapsed", (options & (1 << 12)) != 0, false);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteSheetData(PersistentList sheet, bool[] cellFlags)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("sheetData", false);
+
+            bool writeOption = sa6e1466dfe524a569ddcc74f109e88c4.b86dcf7e937e748cf96f090251df9b16a.MarshalAs;
+
+            for (int i = 0; i < sheet.FindContact.oc35139c6e941408bae3911419038ee0c; i = checked(i + 1))
+            {
+                ViewModel4.LookupMethod(rd472c37ce7e74bc49727960fec02c9a3, sheet, sheet.FindContact, i, writeOption, cellFlags, u924b61bd6bb54a96b8f8781562b9c6c9);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteSheetCalcProperties(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetCalcPr");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteSheetProtection(PersistentList sheet)
+        {
+            TSheetProtectionOptions options = sheet.GetMsgTypeId();
+            if (!options.Contents) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sheetProtection");
+            if (sheet.AllToDoItems.AlreadyUsed != null)
+            {
+                if (sheet.AllToDoItems.AlreadyUsed.r91cab4ee4e1f4e8eaab8f0aaa493a74d)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.ComputeAlign("password", sheet.AllToDoItems.AlreadyUsed.GetIndentLevel(), 0);
+                }
+                else if (sheet.AllToDoItems.AlreadyUsed.uaaf6cf1e219448c184219e7b89a601f4)
+                {
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("algorithmName", sheet.AllToDoItems.AlreadyUsed.Signaler);
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("hashValue", sheet.AllToDoItems.AlreadyUsed.InsertUtilRaw);
+                    rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("saltValue", sheet.AllToDoItems.AlreadyUsed.IndexDir);
+                    rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("spinCount", sheet.AllToDoItems.AlreadyUsed.ReparsePoint);
+                }
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("sheet", options.Contents);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("objects", options.Objects);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("scenarios", options.Scenarios);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatCells", !options.CellFormatting, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatColumns", !options.ColumnFormatting, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("formatRows", !options.RowFormatting, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertColumns", !options.InsertColumns, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRows", !options.InsertRows, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertHyperlinks", !options.InsertHyperlinks, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("deleteColumns", !options.DeleteColumns, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("deleteRows", !options.DeleteRows, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("selectLockedCells", !options.SelectLockedCells);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("sort", !options.SortCellRange, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("autoFilter", !options.EditAutoFilters, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivotTables", !options.EditPivotTables, true);
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("selectUnlockedCells", !options.SelectUnlockedCells);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteProtectedRanges(PersistentList sheet)
+        {
+            if (sheet.AllToDoItems.MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188 == 0) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("protectedRanges");
+            for (int i = 0; i < sheet.AllToDoItems.MaxFileAge.ae5403e1b681f40cfad89c4849d6c1188; i = checked(i + 1))
+            {
+                WriteProtectedRange(sheet.AllToDoItems.MaxFileAge[i]);
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteProtectedRange(TProtectedRange range)
+        {
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("protectedRange");
+            rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", range.Ranges);
+
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", range.Name);
+            rd472c37ce7e74bc49727960fec02c9a3.XMLBody("password", range.PasswordHash, true);
+            rd472c37ce7e74bc49727960fec02c9a3.XMLBody("securityDescriptor", range.SecurityDescriptorXLSX, true);
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteScenarios(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("scenarios");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteAutoFilter(PersistentList sheet, int sheetIndex)
+        {
+            TXlsCellRange range = sheet.FindValueIndex(zcb25a91a51b44541bfbc930ce76d8d73, checked(sheetIndex - 1));
+
+            if (range == null ||
+                range.Top < 0 || range.Bottom > FlxConsts.Max_Rows || range.Left < 0 || range.Right > FlxConsts.Max_Columns || range.Top > range.Bottom || range.Left > range.Right) return;
+
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("autoFilter");
+            rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", range);
+
+            WriteFilterColumn();
+            WriteFilterSortState();
+            WriteFilterExtension(sheet.Cres3.StaticEvents);
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteFilterColumn()
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("filterColumn");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteFilterSortState()
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteFilterExtension(InputTypeModel extension)
+        {
+
+            if (extension == null) return;
+            rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(extension.p64f075aabb4b4622bd47555c25040458);
+        }
+
+        private void WriteSortState(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("sortState");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteDataConsolidate(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("dataConsolidate");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteCustomSheetViews(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("customSheetViews");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteMergedCells(PersistentList sheet)
+        {
+            if (sheet.Executed.OnLogMessage()) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("mergeCells");
+            int count = sheet.Executed.AppendRecordTo();
+            for (int i = 0; i < count; i = checked(i + 1))
+            {
+                TXlsCellRange range = sheet.Executed.HiWord(i);
+                if (range == null) continue;
+
+                rd472c37ce7e74bc49727960fec02c9a3.Test1747("mergeCell");
+                rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", range, true);
+                rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WritePhoneticProperties(PersistentList sheet)
+        {
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("phoneticPr");
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteConditionalFormats(PersistentList sheet, SliceQualifier formats, bool extended)
+        {
+
+            for (int i = 0; i < formats.h3e7b7e731a0d429cbe63171117d32988; i = checked(i + 1))
+            {
+                if (formats.ReadInt64(i, extended))
+                {
+                    WriteConditionalFormat(sheet, formats[i], extended);
+                }
+            }
+        }
+
+        private void WriteConditionalFormat(PersistentList sheet, Counted format, bool extended)
+        {
+            bool isPivot = format.c7128870b72e3471a92e67c2cf4a32e4a;
+
+            TXlsCellRange[] ranges = format.xcccdd6325a96400bb1314c5014c693b3.TraceWindow(false);
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("conditionalFormatting");
+            if (extended)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "xm", null, "http://schemas.microsoft.com/office/excel/2006/main");
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("pivot", isPivot);
+
+            if (!extended)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.GetSpans6("sqref", ranges);
+            }
+
+            if (format.f782ef720e30741a281a1d5a90609cd59 != null)
+            {
+                for (int i = 0; i < format.f782ef720e30741a281a1d5a90609cd59.Length; i = checked(i + 1))
+                {
+                    CountsEntity rule = format.f782ef720e30741a281a1d5a90609cd59[i];
+                    WriteConditionalFormatRule(sheet, ranges, rule, extended);
+                }
+            }
+
+            if (extended)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.SetSave("sqref", DiskIo.AddImage(ranges), false, "xm", "http://schemas.microsoft.com/office/excel/2006/main");
+            }
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteConditionalFormatRule(PersistentList sheet, TXlsCellRange[] ranges, CountsEntity rule, bool extended)
+        {
+            if (!rule.ReadNewLines(extended)) return;
+
+            rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfRule");
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", k9b78921971b04d15b33fff9822037e38(rule.WasSelected));
+            if (!extended && rule.PageWrite >= 0)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", rule.PageWrite);
+            }
+            if (!extended || !rule.ReadNewLines(false))
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.FormatList("priority", rule.FieldNames);
+            }
+            if (!rule.GetIndexOf())
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("stopIfTrue", rule.PositiveTab);
+            }
+            if (extended && rule.WasSelected != TConditionalFormatKind.DataBar)
+            {
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", qcc2c26ecda3247388192f87eb13338f9());
+            }
+
+            switch (rule.WasSelected)
+            {
+                case TConditionalFormatKind.Expression:
+                    WriteExpressionRule(sheet, rule, ranges, extended);
+                    break;
+                case TConditionalFormatKind.CellIs:
+                    gedcd0164a2de474eb1fe3b32446bd5aa(sheet, rule, ranges, extended);
+                    break;
+                case TConditionalFormatKind.ColorScale:
+                    y620c37931a2f4f15a74152c655371499(sheet, rule, ranges, extended);
+                    break;
+                case TConditionalFormatKind.DataBar:
+                    ufb1d650fb0fc4b6690e8fa0509252d10(sheet, rule, ranges, extended);
+                    break;
+                case TConditionalFormatKind.IconSet:
+                    j729e136e7f2f44f399e682c690a6fda2(sheet, rule, ranges, extended);
+                    break;
+                case TConditionalFormatKind.TopN:
+                    d7ba5b170ad6b4940a3c900f7334b72c7(rule);
+                    break;
+                case TConditionalFormatKind.ContainsText:
+                    i5d63a5fcbc75465e93a36fb8f5736a62(extended, rule, sheet.FindContact, ranges);
+                    break;
+                case TConditionalFormatKind.NotContainsText:
+                    ceaff57123945484eaba3b670a4c97c94(extended, rule, sheet.FindContact, ranges);
+                    break;
+                case TConditionalFormatKind.BeginsWith:
+                    q6c15267cae19431cbe5c6d1ff0604137(extended, rule, sheet.FindContact, ranges);
+                    break;
+                case TConditionalFormatKind.EndsWith:
+                    j819f11604c8b4ca59aa182d46f3e949a(extended, rule, sheet.FindContact, ranges);
+                    break;
+                case TConditionalFormatKind.ContainsBlanks:
+                    j1826768cb1ec4dd3a09982c2c3b94c3e(rule, ranges, true);
+                    break;
+                case TConditionalFormatKind.NotContainsBlanks:
+                    j1826768cb1ec4dd3a09982c2c3b94c3e(rule, ranges, false);
+                    break;
+                case TConditionalFormatKind.ContainsErrors:
+                    qe9422f07a7c74d039aa260607a5ec8e2(rule, ranges, true);
+                    break;
+                case TConditionalFormatKind.NotContainsErrors:
+                    qe9422f07a7c74d039aa260607a5ec8e2(rule, ranges, false);
+                    break;
+                case TConditionalFormatKind.TimePeriod:
+                    t3740e87a06ee4c2094e4f387f46417a8(rule, ranges);
+                    break;
+                case TConditionalFormatKind.AboveAverage:
+                    yc07d9bd0efb64eca921427069d5f371b(rule);
+                    break;
+            }
+
+            if (extended && rule.PageWrite >= 0)
+            {
+                p11de3b5e8fe5425488f7fe8c19945d64(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.PageWrite]);
+            }
+
+            rd472c37ce7e74bc49727960fec02c9a3.BothWays();
+        }
+
+        private void WriteExpressionRule(PersistentList sheet, CountsEntity rule, TXlsCellRange[] ranges, bool extended)
+        {
+            d300481c56a3b44c3a222b1067a93df3f(sheet, rule, ranges, extended);
+        }
+
+    }
+}

@@ -1,0 +1,20 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter;
+
+internal class LabelSym32 : AcmeRequest
+{
+    /// <summary>
+    /// The copy is filled by UnscalePoint, so its fields come from the base class.
+    /// </summary>
+    public LabelSym32 UpdateStates()
+    {
+        LabelSym32 result = new LabelSym32();
+        UnscalePoint(result);
+        return result;
+    }
+    public override TypeToken UseNancy()
+    {
+        return UpdateStates();
+    }
+}

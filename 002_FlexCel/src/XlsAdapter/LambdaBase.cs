@@ -1,0 +1,25 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class LambdaBase : LinearBase
+	{
+		internal LambdaBase(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+
+		/// <summary>
+		/// The first 16 payload bytes are the GUID.
+		/// </summary>
+		internal Guid ItemGuid
+		{
+			get
+			{
+				byte[] array = new byte[16];
+				Array.Copy(StateField, 0, array, 0, 16);
+				return new Guid(array);
+			}
+		}
+	}
+}

@@ -1,0 +1,367 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+using System.IO;
+
+namespace FlexCel.XlsAdapter
+{
+	#region LeafFieldList
+	/// <summary>
+	/// Theme record that keeps the raw theme bytes, a parsed theme and the feature flags; raw bytes
+	/// are split into continuation records when written.
+	/// </summary>
+	internal class LeafFieldList : XshdColor
+	{
+		private const int FILE_HEADER_SIZE = 16;
+        private const int buffer_size = 12;
+        private const int TLS_CHUNK_SIZE = 8223;
+        internal BitVector16 fDontAllow;
+        internal BitVector16 fDontAllowFront;
+        internal BitVector16 fMapQuote;
+        internal BitVector16 fMapQuoteFragmentCache;
+        internal BitVector16 fLoose;
+        internal BitVector16 fLooseBSerializer;
+        internal byte[] fListLog;
+        internal TTheme ForwardReader;
+		#region Constructors
+		internal LeafFieldList()
+        {
+            ForwardReader = new TTheme();
+        }
+
+        /// <summary>
+        /// A payload whose version tag matches a stock theme reuses a copy of that theme and skips
+        /// parsing.
+        /// </summary>
+        public static LeafFieldList ModifyStack(byte[] data, EnumClass continueRecords, Router2 QueryBuilder) 
+        { 
+            if (ReadUnicode(PreserveTag(data), out var bItem)) return bItem;
+            return new LeafFieldList(data, continueRecords, QueryBuilder);
+        } 
+
+
+        internal LeafFieldList(byte[] data, EnumClass continueRecords, Router2 VarEof)
+        {
+            // The parsed theme is built by the parse step, which also appends continuation data.
+            ForwardReader = null;
+            fListLog = data;
+            ToPascalCase(continueRecords, VarEof);
+        }
+
+        /// <summary>
+        /// Copy constructor; theme and byte array are cloned so the copy shares no mutable state.
+        /// </summary>
+        private LeafFieldList(TTheme theme, byte[] data, BitVector16 dontAllow, BitVector16 dontAllowFront, BitVector16 mapQuote, BitVector16 mapQuoteFragmentCache, BitVector16 loose, BitVector16 looseBSerializer)
+        {
+            if (theme == null) ForwardReader = null;
+            else ForwardReader = theme.Clone();
+            if (data == null) fListLog = null;
+            else fListLog = (byte[])data.Clone();
+            fDontAllow = BitVector16.GetRootScope(dontAllow);
+            fDontAllowFront = BitVector16.GetRootScope(dontAllowFront);
+            fMapQuote = BitVector16.GetRootScope(mapQuote);
+            fMapQuoteFragmentCache = BitVector16.GetRootScope(mapQuoteFragmentCache);
+            fLoose = BitVector16.GetRootScope(loose);
+            fLooseBSerializer = BitVector16.GetRootScope(looseBSerializer);
+        }
+		#endregion
+
+        /// <summary>
+        /// Continuation payloads must be appended before parsing, as the theme data runs across
+        /// records.
+        /// </summary>
+        private void ToPascalCase(EnumClass clsThemeElements, Router2 QueryBuilder)
+        {
+            ForwardReader = new TTheme();
+            ForwardReader.ThemeVersion = PreserveTag(fListLog);
+
+            Substitute1(clsThemeElements);
+
+            // Theme data starts after a 16-byte header; a buffer of 16 bytes or less has a version
+            // only.
+            if (fListLog != null && fListLog.Length > FILE_HEADER_SIZE)
+            {
+                try
+                {
+                    using (var ms = new MemoryStream(fListLog, 16, fListLog.Length - FILE_HEADER_SIZE))
+                    {
+                        bool allowOldBIFF2 = false;
+                        using (var lastChar = new UserData(ms, false, null, string.Empty, TExcelFileErrorActions.All, false, true, ref allowOldBIFF2))
+                        {
+                            QueryBuilder.Close3(lastChar, null).GetStoryboard(this, true);
+                        }
+                    }
+                }
+                catch (FlexCelException)
+                {
+                    // On parse failure keep only the version, and drop the raw bytes so they are
+                    // not written back.
+                    ForwardReader = new TTheme();
+                    ForwardReader.ThemeVersion = PreserveTag(fListLog);
+                    fListLog = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Version is read at offset 12 of the header; buffers shorter than 16 bytes give 0.
+        /// </summary>
+        private static int PreserveTag(byte[] buffer)
+        {
+            if (buffer != null && buffer.Length >= FILE_HEADER_SIZE) return (int)LeafMFunc.IndexerAccess(buffer, buffer_size);
+            return 0;
+        }
+
+		/// <summary>
+		/// Loads the stock theme for each file format from the embedded zip, keyed by theme
+		/// version.
+		/// </summary>
+		private static Dictionary<int, LeafFieldList> SetupBase()
+		{
+			Dictionary<int, LeafFieldList> res = new Dictionary<int, LeafFieldList>();
+
+            using (TZippyReader r = new TZippyReader(true))
+            {
+                Stream s = AssemblyHelper.GetFlexCelAssembly().GetManifestResourceStream("FlexCel.XlsAdapter.EmptyThemes.zip");
+                if (s == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+                r.Open(s, true);
+
+                foreach (TExcelFileFormat ff in BaseType.EnumGetValues<TExcelFileFormat>())
+                {
+                    string fName = CanShow(ff);
+                    if (fName != null)
+                    {
+                        using (Stream ts = r.GetFile(fName))
+                        {
+                            // Capacity adds the header size, though the stream is filled from
+                            // position 0 with the file alone.
+                            using (var mems = new MemoryStream(((int)ts.Length) + FILE_HEADER_SIZE))
+                            {
+                                Sh.CopyStream(ts, mems);
+                                mems.Position = 0;
+                                using (var fr = UserData.OperatorIs(mems, false))
+                                {
+                                    InstanceProxy s3 = StackFrameNode.SchemeField.Close3(fr, null);
+                                    LeafFieldList tt = new LeafFieldList();
+                                    s3.GetStoryboard(tt, false);
+                                    // Version comes from the file format, so formats sharing a
+                                    // file map to their own version keys.
+                                    tt.ForwardReader.ThemeVersion = TTheme.GetThemeVersion(ff);
+                                    res[tt.ForwardReader.ThemeVersion] = tt;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+
+			return res;
+		}
+
+	    private static string CanShow(TExcelFileFormat ff)
+	    {
+	        // Formats with no own theme file return null and get no stock entry.
+	        switch (ff)
+	        {
+	            case TExcelFileFormat.v2003:
+	            case TExcelFileFormat.v2007:
+	                return null;
+
+	            case TExcelFileFormat.v2010:
+	                return "theme2010.xml";
+
+	            case TExcelFileFormat.v2013:
+	                return "theme2013.xml";
+
+	            case TExcelFileFormat.v2016:
+	                return "theme2016.xml";
+
+	            case TExcelFileFormat.v2019:
+	                return "theme2019.xml";
+
+	            case TExcelFileFormat.v2021:
+	                return "theme2019.xml";
+
+	            case TExcelFileFormat.v2023:
+	                return "theme2023.xml";
+
+	            default:
+	                XlsMessages.ThrowException(XlsErr.ErrInternal);
+	                return null;
+	        }
+	    }
+
+        private static readonly Dictionary<int, LeafFieldList> fVersionTag = SetupBase();
+
+        private void Substitute1(EnumClass clsThemeElements)
+        {
+            EnumClass schemeEnums = clsThemeElements;
+            int schemeEnumCount = 0;
+            while (schemeEnums != null)
+            {
+                if (schemeEnums.StateField.Length < buffer_size) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+                // Each continuation record has a 12-byte header before its payload; shorter
+                // records are invalid.
+                schemeEnumCount += schemeEnums.StateField.Length - buffer_size;
+                schemeEnums = schemeEnums.DoNotAllow;
+            }
+            // With no payload the buffer is kept as is.
+            if (schemeEnumCount == 0) return;
+
+            // Payloads are joined onto the end of the first record's bytes in chain order.
+            byte[] NewBuf = new byte[fListLog.Length + schemeEnumCount];
+            Array.Copy(fListLog, 0, NewBuf, 0, fListLog.Length);
+            schemeEnums = clsThemeElements;
+            int p = fListLog.Length;
+            while (schemeEnums != null)
+            {
+                Array.Copy(schemeEnums.StateField, buffer_size, NewBuf, p, schemeEnums.StateField.Length - buffer_size);
+                p += schemeEnums.StateField.Length - buffer_size;
+                schemeEnums = schemeEnums.DoNotAllow;
+            }
+            fListLog = NewBuf;
+        }
+
+        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        {
+            return new LeafFieldList(ForwardReader, fListLog, fDontAllow, fDontAllowFront, fMapQuote, fMapQuoteFragmentCache, fLoose, fLooseBSerializer);
+        }
+
+        /// <summary>
+        /// Number of continuation records for writing. The first holds 8223 bytes, each later one
+        /// 8211. Example: 20000 bytes leave 11777, giving (11776 / 8211) + 1 = 2.
+        /// </summary>
+        internal int GetAllValues()
+        {
+            int dataSize = fListLog.Length;
+            if (dataSize <= TLS_CHUNK_SIZE) return 0;
+            dataSize -= TLS_CHUNK_SIZE;
+            return (dataSize - 1) / (TLS_CHUNK_SIZE - buffer_size) + 1;
+        }
+
+        internal override void UpdateTrigger(LeafAlias Engine, MvxApplicable Z1Page, int hash)
+        {
+            if (fListLog == null) return;
+
+            // The first record takes at most 8223 bytes.
+            ushort dsiScript = (ushort)Math.Min(fListLog.Length, TLS_CHUNK_SIZE);
+            Engine.MakeVariable(2198, dsiScript);
+            Engine.CreatePush(fListLog, dsiScript);
+
+            int dataSize = fListLog.Length - TLS_CHUNK_SIZE;
+            int xDeref = dsiScript;
+            while (dataSize > 0)
+            {
+                dsiScript = (ushort)Math.Min(dataSize, TLS_CHUNK_SIZE - buffer_size);
+                // Each continuation record length counts its 12-byte header plus the payload
+                // chunk.
+                Engine.MakeVariable(2175, (ushort)(dsiScript + buffer_size));
+                Engine.ExpandNodes(2175);
+                Engine.CreatePush(new byte[10], 10);
+                Engine.ResetVisited(fListLog, xDeref, dsiScript);
+                dataSize -= dsiScript;
+                xDeref += dsiScript;
+            }
+        }
+
+        internal override int GetPrevNode()
+        {
+            // Size adds 4 for the first record header and 16 per continuation record.
+            if (fListLog != null) return NewArray() + 4 + FILE_HEADER_SIZE*GetAllValues();
+            return 0;
+        }
+
+        internal override int NewArray()
+        {
+            return (fListLog != null) ? fListLog.Length : 0;
+        }
+
+        internal void GetJson2(OEM_ID od)
+        {
+            // Existing raw bytes are written as read and not regenerated.
+            if (fListLog != null) return;
+
+            // A standard 2007 theme is written as a header-only record that carries a fixed
+            // version value.
+            if (ForwardReader.IsStandard2007)
+            {
+                fListLog = new byte[FILE_HEADER_SIZE];
+                LeafMFunc.CreateIdMap(fListLog, 0, 2198);
+                LeafMFunc.CheckInteger(fListLog, buffer_size, 124226L);
+            }
+            else
+            {
+                using (var ms = new MemoryStream())
+                {
+                    using (var lm = new DiskIo(ms, true, od.PresetForm.DataContracts.XlsxExtraCompatibility, RtlPlugin.ThenOutputIs(false)))
+                    {
+                        NullProcessor n = new NullProcessor(lm, null, od);
+                        n.TestBsonNull();
+                        n.EmbedResources();
+                        n.UpdateContents(true);
+                    }
+
+                    // Generated theme output follows a 16-byte header in the record buffer.
+                    fListLog = new byte[ms.Length + FILE_HEADER_SIZE];
+                    LeafMFunc.CreateIdMap(fListLog, 0, 2198);
+                    ms.Position = 0;
+                    Sh.Read(ms, fListLog, FILE_HEADER_SIZE, (int)ms.Length);
+                }
+            }
+        }
+
+        internal override int PathForGlyph
+        {
+            get { return 2198; }
+        }
+
+        internal void InsertNull(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref fDontAllow, encoder);
+        }
+
+        internal void CtorFull(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref fDontAllowFront, encoder);
+        }
+
+        internal void IncludeTest(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref fMapQuote, encoder);
+        }
+
+        internal void GetRoomType(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref fMapQuoteFragmentCache, encoder);
+        }
+
+        internal void InsertAddEnd(TThemeFont themeFont, SybevoEncoder encoder)
+        {
+            // Only the major or minor font of this theme may be passed; any other object is an
+            // internal error.
+            if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MajorFont)) BitVector16.ForProperty(ref fLoose, encoder);
+            else if (ReferenceEquals(themeFont, ForwardReader.Elements.FontScheme.MinorFont)) BitVector16.ForProperty(ref fLooseBSerializer, encoder);
+            else XlsMessages.ThrowException(XlsErr.ErrInternal);
+
+        }
+
+        /// <summary>
+        /// Clears raw bytes and version so the theme is regenerated on the next write.
+        /// </summary>
+        internal void EmptyLineLoose()
+        {
+            ForwardReader.ThemeVersion = 0;
+            fListLog = null;
+        }
+
+        public static bool ReadUnicode(int themeVersion, out LeafFieldList asDecorator)
+        {
+            bool res = fVersionTag.TryGetValue(themeVersion, out asDecorator);
+            // The stock entry is copied, so callers never change the shared cached instance.
+            asDecorator = (LeafFieldList)NotOutputJson1(asDecorator, null);
+            return res;
+        } 
+	}
+	#endregion
+
+}

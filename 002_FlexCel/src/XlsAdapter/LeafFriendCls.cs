@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class LeafFriendCls: LinearBase
+	{
+		internal LeafFriendCls(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		{}
+	}
+}

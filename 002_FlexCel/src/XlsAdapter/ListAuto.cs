@@ -1,0 +1,20 @@
+using System.Data.Common;
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Core;
+
+
+namespace FlexCel.XlsAdapter
+{
+    internal class ListAuto : MatcherHelpers
+    {
+        /// <summary>
+        /// Writes record 12 with a ushort value. The checked cast throws on negative values or
+        /// values above 65535.
+        /// </summary>
+        internal static void FindProcedure(LeafAlias writer, int value)
+        {
+            writer.MakeVariable(12, 2);
+            writer.ExpandNodes(checked((ushort)value));
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+
+/// @cond internal
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Stores temporarily all strings for a pass, be it a reading or a writing one. 
+	/// </summary>
+    internal class LoggerCacheKey
+	{
+      /// <summary>
+      /// Text records still waiting to be linked. CloseHandle removes each one that it links.
+      /// </summary>
+      protected readonly List<CurvesEffect> Restrictions;
+
+      internal LoggerCacheKey()
+		{
+         Restrictions = new List<CurvesEffect>();
+		}
+
+      internal void FileDelete(CurvesEffect s)
+		{
+         Restrictions.Add(s);
+		}
+
+      internal void ExpandMacro(CurvesEffect s)
+		{
+         Restrictions.Remove(s);
+		}
+
+      protected void InsertItem(CurvesEffect s, int index)
+		{
+         Restrictions[index] = s;
+		}
+		
+      internal CurvesEffect this[int index]
+		{
+			get
+			{
+            return Restrictions[index];
+			}
+			set
+			{
+            InsertItem(value, index);
+			}
+		}
+
+      internal int Count { get { return Restrictions.Count; } }
+
+      #region Events
+      /// <summary>
+      /// Each record whose TestInt32RefId gives a valid index is handed to the record at that index
+      /// and then dropped from this list. Records with an index out of range stay in the list.
+      /// </summary>
+      public void CloseHandle()
+		{
+
+			//try to link back and forth
+         for (int i = Restrictions.Count - 1; i >= 0; i--)
+			{
+            int ret = Restrictions[i].TestInt32RefId();
+				if (ret >= 0 && ret < Restrictions.Count)
+				{
+               Restrictions[ret].GetTrigger(Restrictions[i]);
+					Restrictions.RemoveAt(i);
+				}
+			}
+		}
+
+  
+		#endregion
+	}
+}
+/// @endcond

@@ -1,0 +1,12 @@
+namespace FlexCel.XlsAdapter
+{
+	internal class Logging : JsonTextReader
+	{
+		/// <summary>
+		/// Only forwards its arguments to the base reader type.
+		/// </summary>
+		internal Logging(int DataSubtypeId, byte[] OrderType, DbiDbgHdr IsFlaged) :base(DataSubtypeId, OrderType, IsFlaged)
+		{
+		}
+	}
+}

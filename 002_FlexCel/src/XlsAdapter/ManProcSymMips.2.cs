@@ -1,0 +1,563 @@
+using FlexCel.Core;
+using System;
+using System.ComponentModel.Design.Serialization;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using FlexCel.XlsAdapter;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class ManProcSymMips
+	{
+		internal int ASeqIEnumWorks(int index)
+		{
+			ColorPoint i = RefType.CompileTasks.AddAttachment(index).SanityTest();
+			// Maps a position in CompileTasks to the position of the same record in CharsUsed.
+			// Returns -1 when the record is not there.
+			for (int j = 0; j < RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1; j++)
+			{
+				if (RefType.CharsUsed.ChunkedSend(j).SanityTest() == i)
+				{
+					return j;
+				}
+			}
+			return -1;
+		}
+
+		internal int OldIndex(int index)
+		{
+			ColorPoint i = RefType.CharsUsed.ChunkedSend(index).SanityTest();
+            // This is the reverse mapping, from CharsUsed back to CompileTasks. It scans up to the
+            // bound held in the field.
+            for (int j = z1a3203751b0e4209ab5c2426a3502de9, pos = 0; pos < j; pos++)
+            {
+                if (RefType.CompileTasks.AddAttachment(pos).SanityTest() == i)
+				{
+					return pos;
+				}
+			}
+			return -1;
+		}
+
+		internal string DoSomeBigTests(int index)
+		{
+			ImplicitCast m = RefType.CharsUsed.ChunkedSend(index).d563a5293f58145e9bd3f9a41d0d93c5b;
+			return PutCodePage(m);
+		}
+
+		internal int MetadataHeaps(int objectIndex, string objectPath)
+		{
+            // Returns the CharsUsed position of the object found by index or path, or -1 when it
+            // cannot be found.
+            ImplicitCast i = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+			if (i == null) return -1;
+
+			ColorPoint j = i;
+			for (int pos = 0; pos < RefType.CharsUsed.if1d49c6ce70a4c008e64bd92063b0aa1; pos++)
+			{
+				if (RefType.CharsUsed.ChunkedSend(pos).d563a5293f58145e9bd3f9a41d0d93c5b == j)
+				{
+					return pos;
+				}
+			}
+			return -1;
+		}
+
+		internal string ReadMethod(int index)
+		{
+            GotoOrigin k = Switches(index);
+			if (k == null)
+			{
+				return string.Empty;
+			}
+			return k.r652fea2b3be94807ae4baba3a5836421;
+		}
+
+		internal long GDCTest1(int index)
+		{
+            GotoOrigin k = Switches(index);
+			if (k == null)
+			{
+				return -1L;
+			}
+			return k.GetMaxOf();
+		}
+
+		internal GotoOrigin Switches(int index)
+		{
+			// These accessors require drawing data to be loaded, and throw ErrLoadingEscher
+			// otherwise.
+			if (RefType.Payment == null)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			}
+            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<GotoOrigin>();
+		}
+
+		internal ImplicitCast GetTypeIcon(int index)
+		{
+			if (RefType.Payment == null)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			}
+            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b;
+		}
+
+		internal UdtSym TagSelector(int index)
+		{
+			if (RefType.Payment == null)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			}
+            return RefType.CompileTasks.AddAttachment(index).d563a5293f58145e9bd3f9a41d0d93c5b.GetListRoot<UdtSym>();
+		}
+
+        internal TClientAnchor WriteValue(int objectIndex, string objectPath)
+		{
+            GotoOrigin x = PerformLeft(objectIndex, objectPath);
+            long[] coords = null;
+            // When no shape record is found, an empty anchor is returned instead of throwing.
+            if (x == null) return new TClientAnchor();
+            return x.VerifyMatchIs(ref coords);
+		}
+
+        private GotoOrigin PerformLeft(int objectIndex, string objectPath)
+        {
+            // Throws when no drawing data is loaded, or when nothing matches the index or path.
+            if (RefType.Payment == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+
+            ImplicitCast p = BehaviorNode.FindMembers(RefType, objectIndex, objectPath);
+            if (p == null)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
+            }
+
+            // A group container holds its own shape record as its first child, so the anchor is
+            // read from that child instead of from the group.
+            if (p is PreludeScript && p.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89 > 0) p = p.q2ce4a3eab480474b8b4cbc3bb6b9ef43[0] as ImplicitCast;
+
+            return p.GetListRoot<GotoOrigin>();
+        }
+
+        internal static TClientAnchor WithHeaders(GotoOrigin shape, IRowColSize rowColSize)
+        {
+            if (shape == null) return new TClientAnchor();
+
+            List<GotoOrigin> list = new List<GotoOrigin>();
+            list.Add(shape);
+            
+            // Walk from the shape's group up through each enclosing group, adding each group's own
+            // anchor shape. The list ends up ordered innermost first, so the last entry is the
+            // outermost group, whose anchor is relative to the sheet.
+            for (PreludeScript j = (shape.d563a5293f58145e9bd3f9a41d0d93c5b as IfExpr).d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript; j != null; j = j.d563a5293f58145e9bd3f9a41d0d93c5b as PreludeScript)
+            {
+                IfExpr v = j.GetListRoot<IfExpr>();
+                if (v.TexCoords != null) list.Add(v.TexCoords);
+            }
+
+
+            long[] x = null;
+            TClientAnchor pt = list[list.Count - 1].VerifyMatchIs(ref x);
+            // With only one entry the shape is not inside a group, and its own anchor is already
+            // relative to the sheet.
+            if (list.Count <= 1) return pt;
+
+            double width = 0;
+            double height = 0;
+            double dx = 0;
+            double dy = 0;
+            pt.CalcImageCoords(ref width, ref height, rowColSize);
+
+            // Go from the outermost group inward. Each child anchor gives a fraction of the parent
+            // box: its offset is added to dx/dy, and the running extent is multiplied by (2 - 1).
+            // For example, a height of 200 with Dx1 = 0.25 and Dx2 = 0.75 adds 50 to dx and leaves
+            // a height of 100.
+            for (int i = list.Count - 2; i >= 0; i--)
+            {
+                TClientAnchor j = list[i].VerifyMatchIs(ref x);
+                if (j.ChildAnchor != null)
+                {
+                    dx += height * j.ChildAnchor.Dx1;
+                    dy += width * j.ChildAnchor.Dy1;
+                    height *= (j.ChildAnchor.Dx2 - j.ChildAnchor.Dx1);
+                    width *= (j.ChildAnchor.Dy2 - j.ChildAnchor.Dy1);
+                }
+
+            }
+
+            // Row1/Col1 come from the outermost anchor, and the accumulated offsets are added to
+            // its pixel offsets. This is how a nested shape gets a position on the sheet.
+            return new TClientAnchor(
+                pt.AnchorType,
+                pt.Row1, pt.Dy1Pix(rowColSize) + (int)dy,
+                pt.Col1, pt.Dx1Pix(rowColSize) + (int)dx,
+                (int)width, (int)height, rowColSize);
+
+        }
+
+		internal void ReadScope(int objectIndex, string objectPath, TClientAnchor anchor, PersistentList records)
+		{
+            GotoOrigin x = PerformLeft(objectIndex, objectPath);
+            if (x != null) x.AppDomainTypes(anchor, records);
+		}
+
+        private TShapeProperties GetRealName(ExcelFile workbook, ImplicitCast container, string objectPath, bool fullInfo, long[] coords, out long[] resultCoords, Router2 router)
+        {
+            string hint = null;
+            resultCoords = coords;
+
+            TShapeProperties res = new TShapeProperties();
+            res.ObjectPathAbsolute = objectPath;
+
+            bool commentBelongsToArrow = false;
+
+            if (container != null)
+            {
+                for (int i = 0; i < container.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+                {
+                    GotoOrigin j = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as GotoOrigin;
+                    if (j != null)
+                    {
+                        res.Anchor = j.VerifyMatchIs(ref coords);
+                        res.CurrentLayout = j.WasDoubleClick;
+                        resultCoords = coords;
+                        res.ShapeName = j.r652fea2b3be94807ae4baba3a5836421;
+                        // commentBelongsToArrow is set by a later child record. Once it is set,
+                        // any following shape record stays hidden too.
+                        res.Visible = j.g3eebbfa95bc740619ea8ee0e720b6119 && !commentBelongsToArrow;
+                        if (fullInfo)
+                        {
+                            // Only the first source of geometry data is kept. A later
+                            // BlackBranchVal child does not replace data already taken from a
+                            // shape record, and the reverse holds as well.
+                            if (res.FileChunks == null) res.FileChunks = j.EscapedQuote();
+
+                            // The geometry is written as an XML fragment under a "shapeGeom" root
+                            // into memory. It is then returned as a string using the writer's own
+                            // encoding.
+                            using (MemoryStream s = new MemoryStream())
+                            {
+                                using (DiskIo w = new DiskIo(null, true, false, RtlPlugin.ThenOutputIs(workbook.StrictOpenXml)))
+                                {
+                                    w.CompileModule(s, new UTF8Encoding(false));
+                                    w.AsDirectInsert("shapeGeom", "a", w.QueryClause.PingByte);
+                                    NullProcessor o = new NullProcessor(w, workbook, ((XlsFile)workbook).f0f2b3cb5d56b49dfab76e9dcddbd9da3);
+                                    o.WordBoundary1(res.FileChunks);
+                                    w.GetLocals();
+                                    w.CheckModifiers();
+                                    // The checked cast makes a stream longer than int.MaxValue
+                                    // throw instead of wrapping around.
+                                    res.ShapeGeometry = w.a61dc9b3fd8284a6388045e758c819638.GetString(s.ToArray(), 0, checked((int)s.Length));
+                                }
+                            }
+                        }
+
+                        if (j.Antialias != null) res.TextHorizontalOverflow = j.Antialias.Value;
+                        if (j.ModeImpl != null) res.TextVerticalOverflow = j.ModeImpl.Value;
+
+                        res.ShapeFill = j.TestUnset(workbook);
+                        res.ShapeLine = j.TriggersFired(workbook);
+                        res.InsertQuery = j.GetPopDelta() == null ? null : j.GetPopDelta().Clone();
+                        res.ShapeThemeFont = j.AddEntries(workbook);
+                        res.AddMethod = j.BarDock(workbook);
+                        res.Text = j.TestValidate(workbook).FindNext;
+
+                        #region MsOffice
+                        if (fullInfo)
+                        {
+                            res.ShapeOptions = j.TestQuartz640();
+                            AlphaFixture connectors = j.ShareLink();
+                            if (connectors != null)
+                            {
+                                if (connectors.k7c2dd414ee0e44a088895cb8a5108e68 != null)
+                                    res.StartShapeConnection = new TShapeConnector((int)connectors.k7c2dd414ee0e44a088895cb8a5108e68.r3430c23f75754f02838a576e3661927a, (int)connectors.lc564a654911f4fdebe7bcb0098bdea87);
+
+                                if (connectors.m5b3a3476ce004299a092297f7cfa6f33 != null)
+                                    res.EndShapeConnection = new TShapeConnector((int)connectors.m5b3a3476ce004299a092297f7cfa6f33.r3430c23f75754f02838a576e3661927a, (int)connectors.x83696807d2ef420e9a8e6466e0f5a495);
+                            }
+                        }
+                        #endregion
+
+                        SeatAssignment r = j.TestValidate(workbook).HeaderBytes;
+                        if (r != null) res.RotateTextWithShape = !r.MatchRegex;
+                    }
+                    else
+                    {
+                        BlackBranchVal s = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as BlackBranchVal;
+                        if (s != null)
+                        {
+                            res.RotateTextWithShape = s.GetBoolean(workbook);
+                            hint = s.LoadDialogRoot(workbook);
+                            if (res.FileChunks == null) res.FileChunks = QueueTask(s.AddMemberMaps(workbook));
+
+                        }
+
+						EventLogTarget v = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as EventLogTarget;
+                        if (v != null)
+                        {
+                            res.ShapeId = v.r3430c23f75754f02838a576e3661927a;
+                            res.ShapeType = v.kda3978fc51894d1a881ac14918298d08;
+                            // Flag bits: 0x40 is horizontal flip, 0x80 is vertical flip and 0x100
+                            // marks a connector. For example, flags of 0xC0 set both FlipH and
+                            // FlipV, but not IsConnector.
+                            res.FlipH = (v.k88ba954cfa8446509ea07703419336a0 & 0x40) != 0;
+                            res.FlipV = (v.k88ba954cfa8446509ea07703419336a0 & 0x80) != 0;
+                            res.IsConnector = (v.k88ba954cfa8446509ea07703419336a0 & 0x100) != 0;
+                        }
+                        else
+                        {
+                            UdtSym w = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as UdtSym;
+                            if (w != null)
+                            {
+                                if (w.v3f9c5ce8b1b7499f94631281ece2a8b8 > 0) res.HaveLocation = w.v3f9c5ce8b1b7499f94631281ece2a8b8;
+
+                                CaseInputModel x = w.Thisadjust as CaseInputModel;
+                                if (x != null)
+                                {
+                                    // Text from this record is used when no text was found yet, or
+                                    // when its flag asks for it to override text already read from
+                                    // the shape.
+                                    if (res.Text == null || x.b24e827857cc841c9b07a5f820537807e)
+                                    {
+                                        TDrawingRichString tx = res.Text;
+                                        int runCount = 0;
+                                        MvxStoreSetup.BindCommand(workbook, x, res.ObjectType, x.b24e827857cc841c9b07a5f820537807e, x.StylesheetData(), ref tx, ref runCount);
+                                        res.Text = tx;
+                                    }
+
+                                    res.TextRotation = x.OrigPos;
+                                    res.TextFlags = x.Event7prepare;
+                                }
+
+                                MockDataReader objData = w.Thisadjust as MockDataReader;
+                                if (objData != null)
+                                {
+                                    res.ObjectType = objData.of6dbfdf7e5f641c98426b87a702f2939;
+                                    // When this is set the shape is hidden and stays hidden for
+                                    // the rest of the container.
+                                    if (objData.CreateSnapshot()) 
+                                    {
+                                        commentBelongsToArrow = true;
+                                        res.Visible = false;
+                                    }
+
+                                    if (!objData.fa325322f668e4ac591a4dd1d4abcf377) res.Print = false;
+
+                                    res.IsLocked = objData.z6b16e86f88a3438da5456ee7936af629;
+
+                                    res.Mscorlib = objData.j8f71c50890ac4838894aca119946d170;
+                                    res.DefaultResult = objData.x7b70e25e7c0c47e7bc4113c2cbcc5a7e;
+                                    // Comments always report ActiveEvals as true, whatever the
+                                    // stored flag says.
+                                    res.ActiveEvals = objData.uec3aaed9527247c1b804040c766cad02 || res.ObjectType == TObjectType.Comment;
+                                }
+                            }
+                            else
+                            {
+                                ImplicitCast child = container.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] as ImplicitCast;
+                                if (child != null)
+                                {
+                                    long[] childCoords;
+                                    // A child path is the parent path plus a backslash and the
+                                    // child's position. For example, child 2 of "\1" becomes
+                                    // "\1\2". Coordinates are threaded through so that each nested
+                                    // call continues from the coordinates the previous one
+                                    // returned.
+                                    res.AddChild(GetRealName(workbook, child, objectPath + "\\" + i.ToString(CultureInfo.InvariantCulture), fullInfo, coords, out childCoords, router));
+                                    coords = childCoords;
+                                }
+                            }
+                        }
+                    }
+                }
+
+            }
+
+            #region MsOffice
+            // The hint can only be attached when fullInfo is set, because ShapeOptions is filled
+            // in only in that case.
+            if (!string.IsNullOrEmpty((hint)) && fullInfo)
+            {
+                TDrawingHyperlink uu = res.ShapeOptions.AsHyperLink(workbook, TShapeOption.pihlShape, null);
+                if (uu != null)
+                {
+                    uu.Hint = hint;
+                    res.ShapeOptions.Disconnect(uu); 
+                }
+            }
+            #endregion
+            return res;
+        }
+
+        public static ErrorTreeNode QueueTask(ErrorTreeNode node)
+        {
+            // A null node, or one without a key, gives null. A key found in the known table is
+            // resolved from there. Any other node is handled by Enumerate.
+            if (node == null || string.IsNullOrEmpty(node.f732faf3762d94ee1a45813933b77f590)) return null;
+
+            ErrorTreeNode known;
+            if (!Panorama.MonoPowered.TryGetValue(node.f732faf3762d94ee1a45813933b77f590, out known))
+                return node.Enumerate();
+            return known.ShowStats(node.AnalyzedEvent);
+        }
+
+        internal TShapeProperties ParseBlockItem(ExcelFile workbook, ImplicitCast container, int objectIndex, string objectPath, bool fullInfo, Router2 router)
+		{
+			if (RefType.Payment == null)
+			{
+                XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			}
+
+            // A container passed by the caller takes precedence over the index/path lookup.
+            ImplicitCast p = container == null ? BehaviorNode.FindMembers(RefType, objectIndex, objectPath) : container;
+			if (p == null)
+			{
+				XlsMessages.ThrowException(XlsErr.ErrObjectNotFound, objectPath);
+			}
+            long[] coords;
+            return GetRealName(workbook, p, PutCodePage(p), fullInfo, null, out coords, router);
+		}
+
+        private string PutCodePage(ImplicitCast container)
+        {
+            ImplicitCast ptr = container;
+
+            //Path
+            StringBuilder path = new StringBuilder();
+            // The path is built from the shape upward, with each position inserted at the front.
+            // The loop stops before the top-level container, so the root never appears in the
+            // path. For example, a shape at position 3 inside a group at position 1 gives "\1\3".
+            while (ptr.d563a5293f58145e9bd3f9a41d0d93c5b != null)
+            {
+                if (ptr.d563a5293f58145e9bd3f9a41d0d93c5b.d563a5293f58145e9bd3f9a41d0d93c5b == null) break;
+                int pos = InternalLog(ptr);
+                ptr = ptr.d563a5293f58145e9bd3f9a41d0d93c5b;
+                path.Insert(0, @"\" + pos.ToString(CultureInfo.InvariantCulture));
+            }
+
+            return path.ToString();
+        }
+
+        private int InternalLog(ImplicitCast container)
+        {
+            for (int i = 0; i < container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43.p9851b6453f5d40edb1c6e2a6d281ce89; i++)
+                if (container.d563a5293f58145e9bd3f9a41d0d93c5b.q2ce4a3eab480474b8b4cbc3bb6b9ef43[i] == container) return i;
+
+            // ThrowException does not return. The -1 only satisfies the compiler.
+            FlxMessages.ThrowException(FlxErr.ErrInternal);
+            return -1;
+        }
+
+        internal TShapeProperties HttpGetAsync(ExcelFile workbook, long shapeId, bool fullInfo, Router2 router)
+		{
+			if (RefType.Payment == null)
+			{
+                XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			}
+
+            // An unknown shape id returns null rather than throwing, unlike the lookups by path.
+            GotoOrigin shape = RefType.FixedText.BitwiseAndNot(shapeId);
+			if (shape == null)
+			{
+				return null;
+			}
+
+            ImplicitCast p = shape.SanityTest() as ImplicitCast;
+            long[] coords;
+            return GetRealName(workbook, p, PutCodePage(p), fullInfo, null, out coords, router);
+		}
+        
+        internal void TestNotEmpty(int objectIndex, string objectPath, string newName)
+        {
+            GotoOrigin xx = PerformLeft(objectIndex, objectPath);
+            if (xx == null) return;
+            // Renaming is silently skipped when the object has no shape record.
+            xx.r652fea2b3be94807ae4baba3a5836421 = newName;
+        }
+
+		internal void FactoryMethod(ExcelFile workbook, GotoOrigin existingShape, int objectIndex, string objectPath, TRichString richText, TDrawingRichString drawingText, IFlexCelFontList fontList, TObjectTextProperties textProperties, int textMode)
+        {
+            GotoOrigin shape = existingShape == null ? PerformLeft(objectIndex, objectPath) : existingShape;
+            if (shape == null) return;
+            TShapeFont r = null;
+            if (shape != null) r = shape.AddEntries(workbook);
+
+            ImplicitCast parent = shape.d563a5293f58145e9bd3f9a41d0d93c5b;
+            // textMode 0 takes plain text from drawingText, textMode 1 uses richText as given, and
+            // any other value converts drawingText using the shape's theme font.
+            TRichString s = textMode == 0 ? (drawingText == null ? null : drawingText.ToString()) : (textMode == 1 ? richText : (drawingText == null ? null : drawingText.ToRichString(workbook, r)));
+            
+            if (shape != null)
+            {
+                TDrawingRichString q = null;
+                if (textMode < 2) q = shape.TestValidate(workbook).FindNext;
+
+                // When the new text has no formatting runs, it borrows the first run of the
+                // existing text, provided that run starts at character 0. Otherwise it borrows
+                // from the parent's text model, so the new text keeps its previous font.
+                if (textMode < 1 || (s != null && s.RTFRunCount == 0))
+                {
+                    bool c = false;
+                    if (q != null && q.ParagraphCount > 0)
+                    {
+                        TRTFRun ss = q.FirstRun(workbook, r, null);
+                        if (ss.FirstChar == 0)
+                        {
+                            s = new TRichString(s.Value, new TRTFRun[] { ss }, workbook);
+                            c = true;
+                        }
+                    }
+
+                    if (!c)
+                    {
+                        NameMatcher matcher = parent.GetListRoot<NameMatcher>();
+                        if (matcher != null)
+                        {
+                            CaseInputModel textModel = matcher.Thisadjust as CaseInputModel;
+                            if (textModel != null)
+                            {
+                                TRichString modelText = textModel.TestUnmap(workbook);
+                                if (modelText.RTFRunCount > 0 && modelText.RTFRun(0).FirstChar == 0) s = new TRichString(s.Value, new TRTFRun[] { modelText.RTFRun(0) }, workbook);
+                            }
+                        }
+                    }
+                }
+
+                // The text is only merged into the existing drawing text in modes 0 and 1. In mode
+                // 2 the drawingText passed in is used as is.
+                if (textMode < 2 && q != null)
+                    drawingText = q.ReplaceText(s, workbook);
+
+            }
+
+            // The run count is taken before GetPrecision, which receives s by reference and may
+            // change it.
+            int runCount = s == null ? 0 : s.RTFRunCount;
+            GetPrecision(parent, ref s, fontList, textProperties, false);
+            if (shape != null)
+                shape.CsvLayoutTest(Parenthesized(workbook, drawingText, s, runCount, StatusMessage1(textProperties)));
+        }
+
+        internal void FailMismatch(GotoOrigin shape, TDrawingRichString drawingText, ExcelFile workbook, TShapeProperties shapeProperties, TObjectTextProperties textProperties, bool flag)
+        {
+            TShapeFont themeFont = null;
+            if (shapeProperties != null)
+                themeFont = shapeProperties.ShapeThemeFont;
+
+            TRichString s = drawingText.ToRichString(workbook, themeFont);
+            int runCount = s == null ? 0 : s.RTFRunCount;
+            GetPrecision(shape.d563a5293f58145e9bd3f9a41d0d93c5b, ref s, workbook, textProperties, flag);
+            shape.CsvLayoutTest(Parenthesized(workbook, drawingText, s, runCount, StatusMessage1(textProperties)));
+        }
+
+        private TDrawingAlignment StatusMessage1(TObjectTextProperties textProperties)
+        {
+            // When no text properties are given, the text is aligned left.
+            if (textProperties == null) return TDrawingAlignment.Left;
+            return TDrawingRichString.DrawingHAlignFromAlign(textProperties.HAlignment);
+        }
+    }
+}

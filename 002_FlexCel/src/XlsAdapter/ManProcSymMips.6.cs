@@ -1,0 +1,335 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+namespace FlexCel.XlsAdapter
+{
+	internal partial class ManProcSymMips
+	{
+		/// <summary>
+		/// Returns null when the cell holds no control or no text record; when there is no macro
+		/// record the short name text is returned instead.
+		/// </summary>
+		internal string UploadTextFile(int cell, string entry, DtoType ansi, IndexOrder offset)
+		{
+			// Every lookup in this class needs the drawing data to be loaded, so each public entry
+			// point fails early with a loading error when it is absent.
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s =  BehaviorNode.FindMembers(RefType, cell, entry);
+			if (s == null) return null;
+			UdtSym s2 = s.GetListRoot<NameMatcher>();
+			if (s2 == null) return GetShortName(s, ansi);
+			CaseInputModel c = s2.Thisadjust as CaseInputModel;
+			if (c == null) return null;
+			return c.CreateAnswer(ansi, offset);
+		}
+
+		private string GetShortName(ImplicitCast s, DtoType encf2)
+		{
+			GotoOrigin lsn = s.GetListRoot<GotoOrigin>();
+			if (lsn == null) return null;
+			return lsn.GetRequestId(encf2);
+		}
+		internal FlexCel.Core.TCellAddress ReadBlob(int row, string column, FlexCel.Core.ExcelFile xls)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
+			if (s == null) return null;
+			UdtSym s2 = s.GetListRoot<UdtSym>();
+			if (s2 == null) return null;
+			MockDataReader d = s2.Thisadjust as MockDataReader;
+			if (d == null) return null;
+			if (d.Ctor == FlexCel.Core.TObjectType.OptionButton)
+			{
+				List<UdtSym> shr;
+				// For an option button, the lookup moves to the first entry of its group, and the
+				// cell address is read from that entry; the control's own record is used only when
+				// no group entry is found.
+				if (RefType.IsEnumerated.NameForType (s as IfExpr , out shr, xls) && shr.Count > 0) s = shr[0].Count;
+				s2 = s.GetListRoot<UdtSym>();
+				if (s2 == null) return null;
+				d = s2.Thisadjust as MockDataReader;
+				if (d == null) return null;
+			}
+			return d.EnumProperties(xls);
+		}
+		internal void ScrollToLine(ImplicitCast s, FlexCel.Core.JpegFormat j)
+		{
+			if (s == null) return;
+			NameMatcher c = s.GetListRoot<NameMatcher>();
+			// A control with no macro record gets one created and attached to the shape, but only
+			// when there is a value to store; a null value never creates an empty record.
+			if (c == null)
+			{
+				if (j == null) return;
+				c = new NameMatcher(DataReader.OutLevel, RefType, s);
+				CaseInputModel c2 = new CaseInputModel();
+				c.CountRead(c2, true);
+				s.LinkHandler.UnDeleteFolder(c);
+			}
+			CaseInputModel n = c.Thisadjust as CaseInputModel;
+			if (n != null) n.AlterSettings(j);
+		}
+		
+		internal void AcquireToken(UdtSym pos, int column, string entry, FlexCel.Core.TCellAddress a, FlexCel.Core.JpegFormat ab, FlexCel.Core.ExcelFile xlsFrom, 
+			bool Calculation)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			UdtSym mdrr = pos;
+			if (mdrr == null)
+			{
+				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
+				if (s == null) return;
+				mdrr = s.GetListRoot<UdtSym>();
+			}
+			if (mdrr == null) return;
+			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			if (m == null) return;
+			// A cell link is written only when the record already carries one or the control type
+			// takes a linked cell; other types keep whatever they have.
+			if (m.ImplicitFormula || GetPushDelta(m.Ctor))
+			{
+				// Option buttons share one linked cell across their group, so the group handler
+				// sets it for every member instead of this control alone.
+				if (m.Ctor == FlexCel.Core.TObjectType.OptionButton)
+				{
+					RefType.IsEnumerated.ListSections(xlsFrom,  mdrr, a, ab, Calculation);
+				}
+				else m.InitDocument(xlsFrom, a, ab);
+			}
+		}
+
+		/// <summary>
+		/// Control types that can hold a linked cell.
+		/// </summary>
+		private static bool GetPushDelta(FlexCel.Core.TObjectType variableformat)
+		{
+			switch (variableformat)
+			{
+				case FlexCel.Core.TObjectType.CheckBox:
+				case FlexCel.Core.TObjectType.OptionButton:
+				case FlexCel.Core.TObjectType.Spinner:
+				case FlexCel.Core.TObjectType.ScrollBar:
+				case FlexCel.Core.TObjectType.ListBox:
+				case FlexCel.Core.TObjectType.ComboBox:
+					return true;
+				default:
+					return false;
+			}
+		}
+		internal FlexCel.Core.TCellAddressRange TestSetHint(int row, string column, FlexCel.Core.ExcelFile xlsTo)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s = BehaviorNode.FindMembers(RefType, row, column);
+			if (s == null) return null;
+			UdtSym s2 = s.GetListRoot<UdtSym>();
+			if (s2 == null) return null;
+			MockDataReader d = s2.Thisadjust as MockDataReader;
+			if (d == null) return null;
+			return d.SkipName(xlsTo);
+		}
+		internal void MovePointLeft(UdtSym pos, int column, string entry, FlexCel.Core.TCellAddressRange cellRange, FlexCel.Core.JpegFormat jpegData, FlexCel.Core.ExcelFile xlsFrom, 
+			bool CalcEngine)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			UdtSym mdrr = pos;
+			if (mdrr == null)
+			{
+				ImplicitCast s = BehaviorNode.FindMembers(RefType, column, entry);
+				if (s == null) return;
+				mdrr = s.GetListRoot<UdtSym>();
+			}
+			if (mdrr == null) return;
+			MockDataReader m = mdrr.Thisadjust as MockDataReader;
+			// Only list and combo boxes take an input range, unless the record already holds one;
+			// the existing state is passed on so it can be kept.
+			if (m != null && 
+				(GetFileSearch(m.Ctor) || m.ImplicitFormula))
+			{
+				m.Lines1(xlsFrom, cellRange, jpegData, m.ImplicitFormula);
+			}
+		}
+
+		/// <summary>
+		/// Control types that can hold an input range.
+		/// </summary>
+		private bool GetFileSearch(FlexCel.Core.TObjectType variableformat)
+		{
+			if (variableformat == FlexCel.Core.TObjectType.ListBox ||
+								variableformat == FlexCel.Core.TObjectType.ComboBox)
+			{
+				return true;
+			}
+			return false;
+		}
+		internal string ReadArray(int index, string row, DtoType ali)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s = BehaviorNode.FindMembers(RefType, index, row);
+			if (s == null) return null;
+			UdtSym s2 = s.GetListRoot<UdtSym>();
+			if (s2 == null) return null;
+			MockDataReader d = s2.Thisadjust as MockDataReader;
+			if (d == null) return null;
+			return d.AddTime(ali);
+		}
+		internal FlexCel.Core.TSpinProperties TestBool (int id, string name)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s = BehaviorNode.FindMembers(RefType, id, name);
+			if (s == null) return null;
+			UdtSym s2 = s.GetListRoot<UdtSym>();
+			if (s2 == null) return null;
+			MockDataReader m = s2.Thisadjust as MockDataReader;
+			if (m == null) return null;
+			return m.UpdateCurrent();
+		}
+
+		internal void OnNavigatedTo (int first, string amount, FlexCel.Core.TSpinProperties id)
+		{
+			if (RefType.Payment == null)
+				XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+			ImplicitCast s = BehaviorNode.FindMembers(RefType, first, amount);
+			if (s == null) return ;
+			UdtSym s2 = s.GetListRoot<UdtSym>();
+			if (s2 == null) return;
+			MockDataReader m = s2.Thisadjust as MockDataReader;
+			// Spin settings apply only to spinners, scroll bars, list boxes and combo boxes; calls
+			// for other control types are silently ignored.
+			if (m != null && NextOne (m.Ctor))
+			{
+					m.SetSlaveOk(id);
+			}
+		}
+
+		/// <summary>
+		/// Control types that carry spin settings such as minimum, maximum and increment.
+		/// </summary>
+		private bool NextOne(FlexCel.Core.TObjectType rec)
+		{
+			if (rec == FlexCel.Core.TObjectType.Spinner || 
+				rec == FlexCel.Core.TObjectType.ScrollBar || 
+				rec == FlexCel.Core.TObjectType.ListBox || 
+				rec == FlexCel.Core.TObjectType.ComboBox)
+			{
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Creates a check box. These creation methods share one pattern: read the shape
+		/// properties, build the text record and the control record for the type, then let the
+		/// common builder add the shape. The returned int and the out record come from that
+		/// builder.
+		/// </summary>
+		internal int ParseArgs(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.GetCallstack(ref  RefType.ImportLess, line);
+			// Unchecked is the default state, so the record is changed only for checked or mixed
+			// boxes.
+			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
+			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
+		}
+		internal int GetComplete(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button, FlexCel.Core.TCheckboxState n, 
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.GetIdMember(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.ConstantName(ref  RefType.ImportLess, line);
+			if (n != FlexCel.Core.TCheckboxState.Unchecked) m.BindGetMember(n);
+			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
+		}
+		/// <summary>
+		/// Text is aligned to the top for this control and the next one, while the other
+		/// check-box-like controls center it.
+		/// </summary>
+		internal int GenNonProto(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.ParseReference(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.OnClosing(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
+
+		}
+		internal int AddMimeType(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.GetWriteLock(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.TestEq1(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.top, str, s, out f);
+			
+		}
+		/// <summary>
+		/// Spinners, scroll bars, list boxes and combo boxes pass no caption text and false for the
+		/// text flag, because these controls show no label; the length argument is not used here.
+		/// </summary>
+		internal int ParsePath(FlexCel.Core.TClientAnchor picture, int length,  
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.ScriptNames(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.ReplayAsync(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
+	
+		}
+		internal int RegisterCache(FlexCel.Core.TClientAnchor picture,int length,  
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, FlexCel.Core.TListBoxSelectionType v, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.AddUser(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.ShrinkCapacity(ref  RefType.ImportLess, line);
+			// The list box selection type is stored on the record before the shape is built, so
+			// the builder writes it with the rest.
+			m.bgColor = v;
+			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
+
+		}
+        internal int GenConstant(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,
+            FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+        {
+            IfExpr property = ReadInternal(s);
+            GotoOrigin n1 = GotoOrigin.SetupAsset(DataReader.OutLevel, RefType, property);
+            MockDataReader m = MockDataReader.NumberConst(ref RefType.ImportLess, line);
+            return SetJSMode(picture, button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);
+        }
+		internal int EvaluateRules(FlexCel.Core.TClientAnchor picture, FlexCel.Core.TRichString button,  
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.ParseServers(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.BuildResults(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  button, true, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);	
+		}
+		internal int GetCreator(FlexCel.Core.TClientAnchor picture,   
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.ValidateCookie(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
+		}
+		/// <summary>
+		/// Uses the same text record builder as the method above and differs only in the control
+		/// record it creates.
+		/// </summary>
+		internal int TestPullAll(FlexCel.Core.TClientAnchor picture,   
+			FlexCel.Core.ExcelFile shape, PersistentList command, FlexCel.Core.TImageProperties line, string str, ImplicitCast s, out UdtSym f)
+		{
+			IfExpr property = ReadInternal(s);
+			GotoOrigin n1 = GotoOrigin.SetService(DataReader.OutLevel, RefType, property);
+			MockDataReader m = MockDataReader.AsInt32Test(ref  RefType.ImportLess, line);
+			return SetJSMode(picture,  null, false, shape, command, line, property, n1, m, FlexCel.Core.TVFlxAlignment.center, str, s, out f);			
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using FlexCel.Core;
+
+
+namespace FlexCel.XlsAdapter
+{
+	internal class MathUtils {
+
+        [Borrower] internal IndexOrder Owner;
+
+	    /// <summary>
+	    /// Yields null while there is no Owner.
+	    /// </summary>
+	    internal IFlexCelPalette Palette {get { return Owner == null ? null: Owner.j2fc0bd72a39d445cadbb482d1a665a2e;}}
+		internal MathUtils (IndexOrder owner)
+		{
+			Owner = owner;
+		}
+
+		/// <summary>
+		/// Indices below zero or above the owner's bound map to 0; an in-range index above 65535
+		/// makes the checked cast throw OverflowException.
+		/// </summary>
+		internal ushort ClampIndex(int index)
+		{
+		    if (index < 0 || index > Owner.dc45fc9404ed840e7bb40a2f77f20f000.h3afd4e0c73584368a0ef42f3ce351f21) 
+		    {
+				index = 0;
+			}
+			return checked((ushort)index);
+		}
+	}
+}

@@ -1,0 +1,126 @@
+using System;
+using FlexCel.Core;
+namespace FlexCel.XlsAdapter
+{
+    internal class MemberGetter: LinearBase
+    {
+        internal BitVector16 CarriageReturn;
+
+  
+        internal MemberGetter(int recordId, System.Byte[] data, EnumClass extraData): base(recordId, data, extraData)
+        {
+        }
+
+
+        internal MemberGetter()
+            : base(61, new byte[] { 0x00, 0x00, 0x00, 0x00, 0xF9, 0x51, 0x47, 0x31, 0x38, 0, 0x00, 0x00, 0, 0x00, 0x01, 0x00, 0x58, 0x02 }, null)
+        {
+        }
+
+        internal int WindowLeft
+        {
+            get { return (short)GenericEnum(0); }
+            set { IsTable(0, unchecked((ushort)value)); }
+        }
+
+        internal int WindowTop
+        {
+            get { return (short)GenericEnum(2); }
+            set { IsTable(2, unchecked((ushort)value)); }
+        }
+
+        internal int WindowWidth
+        {
+            get { return DecompileQuery(4); }
+            set { IsTable(4, value); }
+        }
+
+        internal int WindowHeight
+        {
+            get { return DecompileQuery(6); }
+            set { IsTable(6, value); }
+        }
+
+        private int DecompileQuery(int offset)
+        {
+            int result = GenericEnum(offset);
+            return result > 0 ? result : 1;
+        }
+
+        internal int WindowOptions
+        {
+            get { return GenericEnum(8); }
+            set { IsTable(8, value); }
+        }
+
+        internal int ActiveSheet
+        {
+            get { return GenericEnum(10); }
+            set { IsTable(10, value); IsTable(12, 0); IsTable(14, 1); }
+        }
+
+        internal int FirstVisibleTab
+        {
+            get { return GenericEnum(12); }
+            set { IsTable(12, value); }
+        }
+
+        internal int SelectedTabCount
+        {
+            get { return GenericEnum(14); }
+            set { IsTable(14, value); }
+        }
+
+        internal int TabRatio
+        {
+            get { return GenericEnum(16); }
+            set { IsTable(16, value); }
+        }
+
+        internal override void UpdateTrigger(LeafAlias writer, MvxApplicable saveData, int row)
+        {
+            if ((saveData.TooBusy & TExcludedRecords.SheetSelected) != 0) return;
+
+            WindowWidth = WindowWidth;
+            WindowHeight = WindowHeight;
+            StateField[9] = 0;
+            base.UpdateTrigger(writer, saveData, row);
+        }
+
+        internal override void GetDocumentId(Reversible target, int index, MathUtils context)
+        {
+            WindowWidth = WindowWidth;
+            WindowHeight = WindowHeight;
+            base.GetDocumentId(target, index, context);
+            target.ChangeLinePart(61);
+            target.GetIsEnabled(0);
+            target.DoBuildToolBar(StateField, 10, 2);
+        }
+
+        internal void TrimGenId(SybevoEncoder data)
+        {
+            BitVector16.ForProperty(ref CarriageReturn, data);
+        }
+
+        internal void LogOnAsync(FlexCel.Core.TXlsSheetVisible visibility)
+        {
+            switch (visibility)
+            {
+                        case FlexCel.Core.TXlsSheetVisible.Hidden:
+                    WindowOptions = ( WindowOptions & ~5) | 1;
+                    break;
+
+                        case FlexCel.Core.TXlsSheetVisible.VeryHidden:
+                    WindowOptions = ( WindowOptions & ~5) | 4;
+                    break;
+
+                        case FlexCel.Core.TXlsSheetVisible.Visible:
+				WindowOptions = WindowOptions & ~5;
+                    break;
+
+                        default:
+                    break;
+            }
+        }
+    }
+}

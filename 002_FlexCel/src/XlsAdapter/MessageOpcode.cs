@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class MessageOpcode
+    {
+        public readonly List<CSharpUtil> Items = new List<CSharpUtil>();
+        public TXlsCellRange Range;
+        public Action3 Extra;
+        public BitVector16 Flags;
+
+        #region Members
+        /// <summary>
+        /// Returns a copy whose range is moved by the given row and column offsets; items and extra
+        /// data are rebuilt, not shared.
+        /// </summary>
+        public MessageOpcode MakePinnedType(int rowOffset, int colOffset)
+        {
+            MessageOpcode a = new MessageOpcode();
+            // A null range stays null in the copy.
+            if (Range != null)
+            {
+                // Checked so an offset that pushes the row or column past int range throws rather
+                // than wrapping.
+                a.Range = checked(Range.Offset(Range.Top + rowOffset, Range.Left + colOffset));
+            }
+            for (int b = 0; b < Items.Count; b = checked(b + 1))
+            {
+                a.Items.Add(Items[b].IsUnbound());
+            }
+            // Extra data is optional and is copied only when present.
+            if (Extra != null) a.Extra = Extra.OnRowChanged();
+            a.Flags = BitVector16.GetRootScope(Flags);
+            return a;
+        }
+        #endregion Members
+    }
+
+    internal class CSharpUtil
+    {
+        #region Members
+        public CSharpUtil IsUnbound()
+        {
+            return new CSharpUtil();
+        }
+        #endregion Members
+    }
+
+    internal class Action3
+    {
+        #region Members
+        public Action3 OnRowChanged()
+        {
+            return new Action3();
+        }
+        #endregion Members
+    }
+}

@@ -1,0 +1,306 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Holder with nested optional parts; only Block is required to be non-null when copying.
+	/// </summary>
+	internal class RemoveAssembly
+	{
+        internal long Id;
+        internal TObjectProperties Properties;
+        internal BlockSym32 Block;
+        internal DeviceRequest Request;
+        internal MongoOp Op;
+        public BitVector16 Bits;
+
+        internal RemoveAssembly FindAssemblies()
+		{
+			RemoveAssembly x = new RemoveAssembly();
+			
+            x.Id = Id;
+            // Clone returns object, hence the cast back to TObjectProperties.
+            if (Properties != null) x.Properties = (TObjectProperties)this.Properties.Clone();
+            // Unguarded unlike its neighbours: a null Block throws here.
+            x.Block = Block.PeekMessage();
+            if (Request != null) x.Request = this.Request.SetSetting();
+            if (Op != null) x.Op = this.Op.CloseSocket();
+
+            x.Bits = BitVector16.GetRootScope(this.Bits);
+
+			return x;
+		}
+		            
+        internal void StartDragDrop(SybevoEncoder encoder)
+		{
+            BitVector16.ForProperty(ref Bits, encoder);
+		}		
+
+	}
+
+	/// <summary>
+	/// Enabled starts true, so a fresh instance counts as enabled until it is cleared.
+	/// </summary>
+	internal class DeviceRequest
+	{
+        internal bool Enabled = true;
+        internal TChartMarkerType MarkerType;
+        internal int Value;
+        internal TObjectProperties Properties;
+        public BitVector16 Bits;
+
+        internal DeviceRequest SetSetting()
+		{
+			DeviceRequest d = new DeviceRequest();
+			
+			d.Enabled = Enabled;
+
+            d.MarkerType = this.MarkerType;
+            d.Value = this.Value;
+            if (Properties != null) d.Properties = (TObjectProperties)this.Properties.Clone();
+            d.Bits = BitVector16.GetRootScope(this.Bits);
+
+			return d;
+		}
+		
+        internal void SetInModule(SybevoEncoder encoder)
+		{
+			BitVector16.ForProperty(ref Bits, encoder);
+		}		
+	}
+
+    /// <summary>
+    /// Struct: the assignment copies every field, and the lines after it re-copy them; only
+    /// Properties and Block get new deep copies, while Settings and Processor stay shared with the
+    /// source.
+    /// </summary>
+    internal struct BsonDouble
+    {
+        internal SettingsModel Settings;
+        internal TObjectProperties Properties;
+        internal BlockSym32 Block;
+        internal JsonProcessor Processor;
+        internal bool? Flag1;
+        internal bool? Flag2;
+        internal bool? Flag3;
+        internal bool? Flag4;
+        internal bool? Flag5;
+        internal bool? Flag6;
+        internal bool? Flag7;
+        internal string Text;
+
+        internal BsonDouble ImportType()
+        {
+            BsonDouble v = this;
+            v.Settings = this.Settings;
+            if (Properties != null) v.Properties = (TObjectProperties)this.Properties.Clone();
+            // Block is a field of a struct and is copied unguarded, so a default-valued BsonDouble
+            // throws here.
+            v.Block = this.Block.PeekMessage();
+            v.Processor = this.Processor;
+            v.Flag1 = this.Flag1;
+            v.Flag2 = this.Flag2;
+            v.Flag3 = this.Flag3;
+            v.Flag4 = this.Flag4;
+            v.Flag5 = this.Flag5;
+            v.Flag6 = this.Flag6;
+            v.Flag7 = this.Flag7;
+            v.Text = this.Text;
+            return v;
+        }
+    }
+
+    internal struct SearchScope
+    {
+        internal BsonDouble Value;
+        internal Redirectable Redirect;
+        internal MethodGetter Getter;
+        internal bool? Flag;
+
+        /// <summary>
+        /// Flag is not copied, so the copy always has Flag null. Getter and Redirect keep null when
+        /// absent.
+        /// </summary>
+        internal SearchScope StopTotal()
+        {
+            SearchScope m;
+            m = new SearchScope();
+            // Value is always copied, so the same non-null Block rule from BsonDouble applies.
+            m.Value = this.Value.ImportType();
+            if (this.Redirect != null) m.Redirect = this.Redirect.ResolveSizeOf();
+            if (this.Getter != null) m.Getter = this.Getter.GetNonce();
+            return m;
+        }
+    }
+
+    internal struct UIModes
+    {
+        internal BsonDouble Value;
+        internal bool? Flag;
+        internal TObjectProperties Properties;
+
+        /// <summary>
+        /// Properties is not carried over and stays null in the copy.
+        /// </summary>
+        internal UIModes GetInnermost()
+        {
+            return new UIModes() { Value = this.Value.ImportType(), Flag = this.Flag };
+        }
+    }
+
+    /// <summary>
+    /// Holds one SearchScope; every notification below goes only to Scope.Getter and is skipped
+    /// when that is null.
+    /// </summary>
+    internal class MongoOp
+    {
+        internal long Id;
+        internal bool Flag;
+        internal SearchScope Scope;
+        public BitVector16 Bits;
+
+        internal MongoOp CloseSocket()
+        {
+            return new MongoOp() { Id = this.Id, Flag = this.Flag, Scope = this.Scope.StopTotal(), Bits = BitVector16.GetRootScope(this.Bits) };
+        }
+
+        internal void ConvertIndexer(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		{
+            if (this.Scope.Getter != null) this.Scope.Getter.MergeInto(range, rowCount, colCount, workflow);
+		}
+		
+        internal void EmitBranchable(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		{
+			if (this.Scope.Getter != null) this.Scope.Getter.IsKeyDown(range, rowCount, colCount, workflow);
+		}
+		
+        internal void DefaultSort(string oldName, string newName)
+		{
+			if (this.Scope.Getter != null) this.Scope.Getter.BitXor(oldName, newName);
+		}
+		
+        internal void IfUrlEquals(OAuthWorkflow workflow)
+		{
+			if (this.Scope.Getter != null) this.Scope.Getter.SetAnchor(workflow);
+		}
+		
+        internal void PopulateObject()
+		{
+			if (this.Scope.Getter != null) this.Scope.Getter.IsCorrupt();
+		}
+		
+        internal void RemoveNonceRow(int row, int col, OAuthWorkflow workflow)
+		{
+			if (this.Scope.Getter != null) this.Scope.Getter.WriteAttribute(row, col, workflow);
+		}
+		
+        /// <summary>
+        /// False when there is no Getter, matching the null-tolerant forwarding above.
+        /// </summary>
+        internal bool SafeGetValue()
+		{
+			if(this.Scope.Getter != null && this.Scope.Getter.StatusMessage7())
+			{return true;}
+			return false;
+		}
+		
+        internal void SetVisible(SybevoEncoder encoder)
+		{
+			BitVector16.ForProperty(ref Bits, encoder);
+		}		
+	}
+
+	/// <summary>
+	/// Owns a list of ops; each notification is sent to every non-null entry in list order.
+	/// </summary>
+	internal class LinqTypeHelper
+	{
+        internal readonly List<MongoOp> Ops = new List<MongoOp>();
+        internal bool Flag;
+        internal UIModes Modes;
+        public BitVector16 Bits;
+
+        internal LinqTypeHelper CompleteAsync()
+		{
+			LinqTypeHelper d = new LinqTypeHelper();
+			// Keeps the source capacity so the adds below do not regrow the list.
+			d.Ops.Capacity = this.Ops.Capacity;
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+                // Entries are copied without a null check, so a null entry throws here even though
+                // the notification loops skip nulls.
+                d.Ops.Add(this.Ops[i].CloseSocket());
+			}
+            d.Flag = this.Flag;
+            d.Modes = this.Modes.GetInnermost();
+            d.Bits = BitVector16.GetRootScope(this.Bits);
+			return d;
+		}
+
+        internal void GetBytes(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref Bits, encoder);
+        }	
+
+        internal void ApplyWrappers(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].ConvertIndexer(range, rowCount, colCount, workflow);
+			}
+		}
+		
+        internal void ScaffoldAction(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow workflow)
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].EmitBranchable(range, rowCount, colCount, workflow);
+			}
+		}
+		
+        internal void GetGenerator(string oldName, string newName)
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].DefaultSort(oldName, newName);
+			}
+		}
+
+        internal void ReduceBigInt(OAuthWorkflow workflow)
+        {
+            for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].IfUrlEquals(workflow);
+			}
+        }
+
+        internal void AppendCount()
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].PopulateObject();
+			}
+		}
+		
+        internal void MatchThis(int row, int col, OAuthWorkflow workflow)
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null) this.Ops[i].RemoveNonceRow(row, col, workflow);
+			}
+		}
+		
+        /// <summary>
+        /// Stops at the first op that reports true; an empty list or all-null entries give false.
+        /// </summary>
+        internal bool CanMatch()
+		{
+			for (int i = 0; i < this.Ops.Count; i++)
+			{
+				if (this.Ops[i] != null && this.Ops[i].SafeGetValue()) {return true;}
+			}
+			return false;
+		}		
+	}
+}

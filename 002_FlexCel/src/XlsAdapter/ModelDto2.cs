@@ -1,0 +1,15 @@
+namespace FlexCel.XlsAdapter
+{
+	///<summary>
+	///ModelDto2
+	/// </summary>
+	internal class ModelDto2:ToplevelBlock
+	{
+		/// <summary>
+		/// Serializes this record on top of a byte array.
+		/// </summary>
+		internal ModelDto2(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		{
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+using Thread2 = FlexCel.XlsAdapter.Client2;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Six numeric values and a flag that are copied together; ExtDir is not copied but taken from
+    /// the registry of the target.
+    /// </summary>
+    internal class SparkleGitBin
+    {
+        internal Double BlackListingConfig;
+        internal Double ConnectLivePlayer;
+        internal Double InitialAutonomy;
+        internal Double BaseMetro;
+        internal Double ScanCamHandler;
+        internal Double Probation;
+        
+		public bool Resume;
+        [Borrower]
+        internal ImplicitCast ExtDir;
+
+        internal SparkleGitBin() {}
+        internal SparkleGitBin LookupAlias(EditTextBox registry)
+        {
+            return new SparkleGitBin { BlackListingConfig = BlackListingConfig, 
+                ConnectLivePlayer = ConnectLivePlayer, 
+                InitialAutonomy = InitialAutonomy, 
+                BaseMetro = BaseMetro,
+                ScanCamHandler = ScanCamHandler,
+                Probation = Probation, 
+                Resume = Resume, 
+                ExtDir = registry.Payment};
+        }
+
+        /// <summary>
+        /// Returns null when ExtDir is missing, the index is out of range, or no IfExpr is found at
+        /// either level.
+        /// </summary>
+        internal GotoOrigin QueryCommits(int script)
+        {
+            if (ExtDir == null) return null;
+            
+            ColorPoint originDest = null;
+
+            PreludeScript preludeScript = ExtDir as PreludeScript;
+            if (preludeScript != null && preludeScript.Connectors.Count > script)
+                originDest = preludeScript.Connectors[script];
+
+            // The connector may be an IfExpr itself, or a PreludeScript whose first connector is
+            // one; only those two levels are searched.
+            IfExpr ifExpr = originDest as IfExpr;
+            if (ifExpr != null) return ifExpr.TexCoords;
+
+            preludeScript = originDest as PreludeScript;
+            if (preludeScript == null || preludeScript.Connectors.Count < 1) return null;
+            ifExpr = preludeScript.Connectors[0] as IfExpr;
+            if (ifExpr == null) return null;
+            return ifExpr.TexCoords;
+        }
+    }
+
+	/// <summary>
+	/// A list whose copy copies each item against the same registry.
+	/// </summary>
+	internal class SparkleBackend : List<SparkleGitBin>
+	{
+		internal SparkleBackend ListTables(EditTextBox registry)
+		{
+			SparkleBackend ret = new SparkleBackend();
+			for (int i = 0; i < Count; i++)
+				ret.Add(this[i].LookupAlias(registry));
+
+			return ret;
+		}
+	}
+}

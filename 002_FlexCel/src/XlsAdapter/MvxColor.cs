@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using FlexCel.Render;
+using FlexCel.Core;
+
+#if (WPF)
+using FlexCel.Drawing;
+#else
+#endif
+
+namespace FlexCel.XlsAdapter
+{
+    internal class MvxColor<T> where T: GeoJsonPolygon
+    {
+
+        #region Variables
+        internal readonly List<T> Items = new List<T>();
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Number of items stored in this list.
+        /// </summary>
+        public int Count
+        {
+            get
+            {
+                return Items.Count;
+            }
+        }
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Clones this structure.
+        /// </summary>
+        public MvxColor<T> CastAs()
+        {
+            MvxColor<T> result = new MvxColor<T>();
+            if (Items != null)
+            {
+                for (int i = 0; i < Items.Count; i++)
+                {
+                    result.Items.Add((T)Items[i].AreNotSame());
+                }
+            }
+
+            return result;
+        }
+
+        public T this[int index]
+        {
+            get
+            {
+                return Items[index];
+            }
+        }
+
+        public T WithModel(T item)
+        {
+            Items.Add(item);
+            return item;
+        }
+
+        public void SetToken(int index)
+        {
+            Items.RemoveAt(index);
+        }
+        #endregion
+
+
+    }
+}

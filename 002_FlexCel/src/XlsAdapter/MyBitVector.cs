@@ -1,0 +1,112 @@
+using FlexCel.Core;
+namespace FlexCel.XlsAdapter
+{
+	internal class MyBitVector : XshdColor
+	{
+		private readonly int formatId;
+		private readonly string token;
+
+		internal MyBitVector(int style, byte[] shadowTrigger)
+		{
+			formatId = LeafMFunc.FindMethodInfo(shadowTrigger, 0);
+
+			long args;
+			InternalType.GetSession(true, shadowTrigger, 2, false, 0L, out token, out args);
+		}
+
+		/// <summary>
+		/// Null or longer than 255 chars is only traced when recovering; the entry is still built
+		/// with that text, but a negative id always throws.
+		/// </summary>
+		internal MyBitVector(string p_Token, int p_FormatId, bool isRecovering, string invalidFormat)
+		{
+			if (p_Token == null || p_Token.Length > 255)
+			{
+				if (isRecovering)
+				{
+					if (FlexCelTrace.HasListeners)
+					{
+						string tok = p_Token == null ? "" : p_Token;
+						FlexCelTrace.Write(new TRecoveryInvalidFormat(XlsMessages.GetString(XlsErr.RecoveryInvalidFormat), invalidFormat, tok));
+					}
+				}
+				else
+				{
+					XlsMessages.ThrowException(XlsErr.ErrInvalidFormatStringLength, p_Token);
+				}
+			}
+
+			if (p_FormatId < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
+
+			formatId = p_FormatId;
+			token = p_Token;
+		}
+
+		internal int FormatId { get { return formatId; } }
+
+		internal string Token { get { return token; } }
+
+		internal override void GetDocumentId(Reversible stream, int dictLen, MathUtils colorTable)
+		{
+            // Ids outside 0..382 are rejected before any bytes are written, even though the
+            // constructor accepts any non-negative id.
+            if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
+
+			base.GetDocumentId(stream, dictLen, colorTable);
+			stream.ChangeLinePart(30);
+			stream.VisitPredicate(token);
+		}
+
+		protected override XshdColor CheckBase(OAuthWorkflow alias)
+		{
+			return new MyBitVector(token, formatId, false, "");
+		}
+
+		internal override void UpdateTrigger(LeafAlias obj1, MvxApplicable xplatObj, int offset)
+		{
+			if (formatId < 0 || formatId > 382) XlsMessages.ThrowException(XlsErr.ErrInvalidFormatId);
+
+			ObjectWriter writer = new ObjectWriter(ProjectionMode.BitwiseOrRole, token, (TRTFRun[])null, false);
+			byte[] shadowTrigger = new byte[writer.OpenReadAsync()];
+			writer.BuildKey(shadowTrigger, 0);
+
+			// Record length is the encoded text plus 2 bytes for the id; checked throws if that
+			// exceeds 65535.
+			obj1.MakeVariable(1054, checked((ushort)(shadowTrigger.Length + 2)));
+			obj1.ExpandNodes((ushort)formatId);
+			obj1.ResetVisited(shadowTrigger, 0, shadowTrigger.Length);
+
+		}
+
+		internal override int NewArray()
+		{
+			ObjectWriter writer = new ObjectWriter(ProjectionMode.BitwiseOrRole, token, (TRTFRun[])null, false);
+			// Id + text
+			return 2 + writer.OpenReadAsync();
+		}
+
+		internal override int GetPrevNode()
+		{
+			// Adds 4 bytes of record header to the body size, e.g. a 10-byte encoded text gives 2
+			// + 10 + 4 = 16.
+			return 2 + 2 + NewArray();
+		}
+
+		internal override int TypeId { get { return 1054; } }
+
+		public override bool Equals(object obj)
+		{
+			MyBitVector o = obj as MyBitVector;
+			if (o == null) return false;
+
+			// Equality uses both id and text so entries can be matched by value; the hash must
+			// stay consistent with this.
+			return o.token == token && o.formatId == formatId;
+		}
+
+		public override int GetHashCode()
+		{
+			return SepiaEffect.FromStream(formatId, token.GetHashCode());
+		}	
+	}
+}

@@ -1,0 +1,20 @@
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Shared base for report data classes built from the node passed in.
+	/// </summary>
+	internal class MySqlDialect: NullIdChecker
+	{
+		#region Properties
+		#endregion
+
+		#region Constructors
+		internal MySqlDialect(UserData aId): base(aId)
+		{
+		}
+		#endregion
+
+	}
+}

@@ -1,0 +1,174 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Drawing record that exposes a text box's text, alignment and rotation by casting Thisadjust
+	/// to CaseInputModel. Every member here assumes that cast succeeds.
+	/// </summary>
+	internal class NameMatcher : UdtSym
+	{
+		#region Constructors
+		internal NameMatcher(BundlePipeline header, Issue101 owner, EditTextBox context, ImplicitCast parent)
+			:base(header, owner, context, parent)
+		{
+		}
+
+		/// <summary>
+		/// Builds a new, empty record with Pre 0, Id 61453 and Size 0. ExtensionsOnly is set to 0
+		/// so that AddMatcher counts the record as fully loaded while Size stays 0.
+		/// </summary>
+		internal NameMatcher(Issue101 owner, EditTextBox context, ImplicitCast parent): base(new BundlePipeline(0, 61453, 0L), owner, context, parent)
+		{
+			this.ExtensionsOnly = 0;
+		}
+		#endregion
+
+
+		internal FlexCel.Core.TRichString TestForeignKey(FlexCel.Core.ExcelFile workbook)
+		{
+			return ((CaseInputModel)this.Thisadjust).TestUnmap(workbook);
+		}
+
+		internal void RunQueries(FlexCel.Core.TRichString text, FlexCel.Core.IFlexCelFontList fontList)
+		{
+			((CaseInputModel)this.Thisadjust).IsBaseOf(text, fontList);
+		}
+
+		internal bool TextLocked
+		{
+			get
+			{
+				return ((CaseInputModel)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354;
+			}
+			set
+			{
+				((CaseInputModel)this.Thisadjust).k1a1a5356f4fa4f8f830a10fa4d833354 = value;
+			}
+		}
+
+		internal FlexCel.Core.THFlxAlignment HAlignment
+		{
+			get
+			{
+				return (FlexCel.Core.THFlxAlignment)((CaseInputModel)this.Thisadjust).ReleaseLease();
+			}
+			// Horizontal alignment uses the bits under mask 14 of Event7prepare. Those bits are
+			// cleared first so that old and new values never OR together. Example: going from
+			// right (6) to center leaves 4, not 6.
+			set
+			{
+				((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare & ~14;
+				switch (value)
+				{
+					case FlexCel.Core.THFlxAlignment.center:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 4;
+						break;
+					case FlexCel.Core.THFlxAlignment.right:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 6;
+						break;
+					case FlexCel.Core.THFlxAlignment.justify:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 8;
+						break;
+					case FlexCel.Core.THFlxAlignment.distributed:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 14;
+						break;
+					// Any value not listed, left included, stores 2.
+					default:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 2;
+						break;
+				}
+			}
+		}
+
+		internal FlexCel.Core.TVFlxAlignment VAlignment
+		{
+			get
+			{
+				return (FlexCel.Core.TVFlxAlignment)((CaseInputModel)this.Thisadjust).AddNonceRow();
+			}
+			// Vertical alignment uses the bits under mask 112, separate from the horizontal bits
+			// under mask 14. Clearing only these bits keeps the horizontal setting intact.
+			set
+			{
+				((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare & ~112;
+				switch (value)
+				{
+					case FlexCel.Core.TVFlxAlignment.center:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 32;
+						break;
+					case FlexCel.Core.TVFlxAlignment.bottom:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 48;
+						break;
+					case FlexCel.Core.TVFlxAlignment.justify:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 64;
+						break;
+					case FlexCel.Core.TVFlxAlignment.distributed:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 112;
+						break;
+					// Any value not listed, top included, stores 16.
+					default:
+						((CaseInputModel)this.Thisadjust).Event7prepare = ((CaseInputModel)this.Thisadjust).Event7prepare | 16;
+						break;
+				}
+			}
+		}
+
+		internal FlexCel.Core.TTextRotation TextRotation
+		{
+			get
+			{
+				// A stored value of 1, 2 or 3 maps to a rotation. Any other stored value reads as
+				// Normal.
+				switch (((CaseInputModel)this.Thisadjust).OrigPos)
+				{
+					case 1:
+						return FlexCel.Core.TTextRotation.Vertical;
+
+					case 2:
+						return FlexCel.Core.TTextRotation.Rotated90Degrees;
+
+					case 3:
+						return FlexCel.Core.TTextRotation.RotatedMinus90Degrees;
+
+					default:
+						return FlexCel.Core.TTextRotation.Normal;
+				}
+			}
+			// A value not matched by these cases leaves OrigPos unchanged.
+			set
+			{
+				switch (value)
+				{
+					case FlexCel.Core.TTextRotation.Normal:
+						((CaseInputModel)this.Thisadjust).OrigPos = 0;
+						break;
+					case FlexCel.Core.TTextRotation.Rotated90Degrees:
+						((CaseInputModel)this.Thisadjust).OrigPos = 2;
+						break;
+					case FlexCel.Core.TTextRotation.RotatedMinus90Degrees:
+						((CaseInputModel)this.Thisadjust).OrigPos = 3;
+						break;
+					case FlexCel.Core.TTextRotation.Vertical:
+						((CaseInputModel)this.Thisadjust).OrigPos = 1;
+						break;
+				}
+			}
+		}
+		/// <summary>
+		/// The base call runs first for its result. The state it sets is then always replaced with
+		/// NoDuration.
+		/// </summary>
+		internal override bool InsertAll(ref FuncLogManager state)
+		{
+			bool result = base.InsertAll(ref state);
+			{
+				state = FuncLogManager.NoDuration;
+			}
+			return result;
+		}
+
+		internal string NormalCurve(IndexOrder order, ExceptionData data)
+		{
+			return ((CaseInputModel)this.Thisadjust).CreateAnswer(data, order);
+		}
+	}
+}

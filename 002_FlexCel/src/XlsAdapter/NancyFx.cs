@@ -1,0 +1,62 @@
+namespace FlexCel.XlsAdapter;
+
+internal class SystemRoles : BranchingType
+{
+    public SystemRoles()
+        : base(NancyFxSection.k96a9e4ab68d941fda21ad357fadeeb33)
+    {
+    }
+    internal override BranchingType TestUtcNow()
+    {
+        return WriteImage();
+    }
+    /// <summary>
+    /// Copy of this item: ForJob fills in the base-class state, then each field of this class is
+    /// copied.
+    /// </summary>
+    internal SystemRoles WriteImage()
+    {
+        SystemRoles result = new SystemRoles();
+        ForJob(result);
+        result.FirstFlag = FirstFlag;
+        result.Position = Position;
+        result.Value = Value;
+        result.FirstId = FirstId;
+        result.SecondId = SecondId;
+        result.SecondFlag = SecondFlag;
+        return result;
+    }
+    internal bool FirstFlag;
+    internal LayerPosition Position;
+    internal double Value;
+    /// <summary>
+    /// Nullable so that an absent id stays distinct from an id of zero.
+    /// </summary>
+    internal long? FirstId;
+    internal long? SecondId;
+    internal bool SecondFlag;
+}
+internal class LeafVFuncOff : BranchingType
+{
+    public LeafVFuncOff()
+        : base(NancyFxSection.ef1da3ba702c74d42bd36f7a2c23ecc60)
+    {
+    }
+    internal override BranchingType TestUtcNow()
+    {
+        return SetIndexSize();
+    }
+    /// <summary>
+    /// Same pattern as WriteImage: base state through ForJob, then the two ids.
+    /// </summary>
+    internal LeafVFuncOff SetIndexSize()
+    {
+        LeafVFuncOff result = new LeafVFuncOff();
+        ForJob(result);
+        result.FirstId = FirstId;
+        result.SecondId = SecondId;
+        return result;
+    }
+    internal long? FirstId;
+    internal long? SecondId;
+}

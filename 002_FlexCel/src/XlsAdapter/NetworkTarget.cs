@@ -1,0 +1,64 @@
+using System.Security.Cryptography;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Checks a password by decrypting the verifier input and its hash, each under a different
+    /// block key, then decrypts the data key.
+    /// </summary>
+    internal class NetworkTarget : NullAstType
+    {
+        public byte[] DOUBLE;
+        public byte[] CancelDenied;
+        public byte[] FieldReadOnly;
+
+        internal override bool GetMappers(string MethodToken, ChaserCaughtUp NativeType, StringCAPS ClrType, int OrderedNodes)
+        {
+            if (!base.GetMappers(MethodToken, NativeType, ClrType, OrderedNodes)) return false;
+            using Aes a = TypedValue.ReleaseMessage(NativeType);
+            ClrType.HasOverrides(GetGateCount.CtorInvocation, null);
+
+            byte[] v1;
+
+            using (ICryptoTransform d = a.CreateDecryptor(ClrType.VimBufferData, ClrType.AuthReq))
+            {
+                // The decrypted input is cut to the salt length and then hashed, so v1 has the
+                // digest size.
+                v1 = FindOneAs(CancelDenied, d, ClrType.DEFAULT.Length);
+                v1 = ClrType.ClearLocation(v1); //verifyResult
+            }
+
+            ClrType.HasOverrides(GetGateCount.ClsCompliant, null);
+            byte[] v2;
+
+            using (var d = a.CreateDecryptor(ClrType.VimBufferData, ClrType.AuthReq))
+            {
+                // The hash buffer is read only up to v1's length, dropping block padding before
+                // the comparison.
+                v2 = FindOneAs(DOUBLE, d, v1.Length);
+            }
+
+            if (!FlxUtils.CompareMem(v2, v1))
+            {
+                return false;
+            }
+            // Runs only after the password is accepted. It replaces VimBufferData with the
+            // decrypted data key, so no later step may rely on the old derived key.
+            AsSource(ClrType, a, OrderedNodes);
+
+            return true;
+        }
+
+        private void AsSource(StringCAPS CompletionText, Aes ConnectionType, int ServicePoint)
+        {
+            CompletionText.HasOverrides(GetGateCount.EmptyEdit, null);
+
+            using (ICryptoTransform d = ConnectionType.CreateDecryptor(CompletionText.VimBufferData, CompletionText.AuthReq))
+            {
+                CompletionText.VimBufferData = FindOneAs(FieldReadOnly, d, ServicePoint);
+            }
+        }
+    }
+}

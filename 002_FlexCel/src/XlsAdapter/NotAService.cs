@@ -1,0 +1,21 @@
+using System.Xml.Serialization;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class NotAService: LinearBase
+	{
+		internal NotAService(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
+		{}
+
+		/// <summary>
+		/// Both methods leave the record unchanged.
+		/// </summary>
+		internal void Forward4(TXlsCellRange input1, int cnt, int end, OAuthWorkflow dto)
+		{}
+
+		internal void PopLocalMinima(TXlsCellRange z, int start1, int start2, OAuthWorkflow closeClip)
+		{}
+
+	}
+}

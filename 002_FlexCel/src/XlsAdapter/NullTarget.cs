@@ -1,0 +1,228 @@
+using System;
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+{
+    internal static class NullTarget
+    {
+        /// <summary>
+        /// The record is a container when all four low bits of the version are set, for example
+        /// 0x000F gives true and 0x0002 gives false.
+        /// </summary>
+        internal static bool ReadGenericArg(int version)
+        {
+            return (version & 0xF) == 0xF;
+        }
+
+        /// <summary>
+        /// Fills parent with the records that follow in the stream, recursing into containers.
+        /// streamPos advances as bytes are consumed and is shared across all nesting levels.
+        /// </summary>
+        internal static void GetVarNames(ExcelFile workbook, ImplicitCast parent,
+            ref LinearBase dataStream, ref int streamPos, bool useDumpingHandler,
+            bool proxyOption, FakeTableIndex tableIndex, Issue101 context,
+            EditTextBox settings)
+        {
+            // Reading stops at this offset, so the start position may never lie past it; a start
+            // beyond it is treated as a corrupt file.
+            int endPos = dataStream.NewArray();
+            BundlePipeline header = new BundlePipeline();
+            if (streamPos > endPos)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+            }
+
+            // The loop ends once the parent reports AddMatcher or the end offset is reached,
+            // whichever comes first.
+            while (!parent.AddMatcher() && streamPos < endPos)
+            {
+                // With no DoNotAllow set and the position at the end of StateField, there are no
+                // more bytes to read, so the walk ends without an error.
+                if (dataStream.DoNotAllow == null && streamPos == dataStream.StateField.Length)
+                {
+                    return;
+                }
+
+                // A new header is read only when the previous child is finished. Otherwise the
+                // loop resumes filling the last child, which lets a record span more than one
+                // pass.
+                if (parent.Children.Count == 0 || parent.LastChild.AddMatcher())
+                {
+                    DatabaseSetup.EnsureIndex(ref dataStream, ref streamPos, header.Buffer, 0, header.Buffer.Length, tableIndex);
+                    if (ReadGenericArg(header.Version))
+                    {
+                        HomeView recordId = (HomeView)header.RecordId;
+                        switch (recordId)
+                        {
+                            case HomeView.ReduceFunc:
+                                parent.Children.UnDeleteFolder(new EditingMode(header, context, settings, parent));
+                                break;
+
+                            case HomeView.StateExpandUp:
+                                parent.Children.UnDeleteFolder(new PreludeScript(header, context, settings, parent));
+                                break;
+
+                            case HomeView.Century:
+                                parent.Children.UnDeleteFolder(new IfExpr(header, context, settings, parent));
+                                break;
+
+                            case HomeView.TheFormatter:
+                                parent.Children.UnDeleteFolder(new TypeTreeNode(header, context, settings, parent));
+                                break;
+
+                            default:
+                                parent.Children.UnDeleteFolder(new ImplicitCast(header, context, settings, parent));
+                                break;
+                        }
+                    }
+                    else
+                    {
+                        HomeView recordId = (HomeView)header.RecordId;
+                        switch (recordId)
+                        {
+                            case HomeView.DelegateTypes:
+                                parent.Children.UnDeleteFolder(new UdtSym(header, context, settings, parent));
+                                break;
+
+                            case HomeView.StartY:
+                                parent.Children.UnDeleteFolder(new NameMatcher(header, context, settings, parent));
+                                break;
+
+                            case HomeView.TextMiddle:
+                                // The useDumpingHandler flag takes precedence over proxyOption for
+                                // this record kind.
+                                if (useDumpingHandler) { parent.Children.UnDeleteFolder(new DumpingHandler(header, context, settings, parent)); break; }
+                                ProxyBehavior proxy = new ProxyBehavior(header, context, settings, parent, proxyOption);
+                                parent.Children.UnDeleteFolder(proxy);
+                                break;
+
+                            case HomeView.FirstUpper:
+                                parent.Children.UnDeleteFolder(new TableConstants(header, context, settings, parent));
+                                break;
+
+                            case HomeView.MyType:
+                                parent.Children.UnDeleteFolder(new PdbScope(header, context, settings, parent));
+                                break;
+
+                            case HomeView.IsInType:
+                                parent.Children.UnDeleteFolder(new ClientMap(header, context, settings, parent));
+                                break;
+
+                            case HomeView.UrlRegex:
+                                parent.Children.UnDeleteFolder(new PropertyMethod(header, context, settings, parent));
+                                break;
+
+                            case HomeView.OPTIONS:
+                                parent.Children.UnDeleteFolder(new EventLogTarget(header, context, settings, parent));
+                                break;
+
+                            case HomeView.UrlElement:
+                                parent.Children.UnDeleteFolder(new RouteFixture(header, context, settings, parent));
+                                break;
+
+                            case HomeView.SteerVeryClear:
+                                GotoOrigin origin = new GotoOrigin(header, context, settings, parent);
+                                parent.Children.UnDeleteFolder(origin);
+                                origin.DoRound();
+                                break;
+
+                            // The new record is handed the immediately preceding sibling only when
+                            // that sibling is a GotoOrigin; otherwise it gets null.
+                            case HomeView.AddHandler:
+                                GotoOrigin previous = null;
+                                if (parent.Children.Count > 0) { previous = parent.Children[parent.Children.Count - 1] as GotoOrigin; }
+                                parent.Children.UnDeleteFolder(new BlackBranchVal(header, context, settings, parent, previous));
+                                break;
+
+                            case HomeView.After:
+                                parent.Children.UnDeleteFolder(new CaptureNode(header, context, settings, parent));
+                                break;
+
+                            case HomeView.DirectCall:
+                                parent.Children.UnDeleteFolder(new AlphaFixture(header, context, settings, parent));
+                                break;
+
+                            case HomeView.CurrentModule:
+                                parent.Children.UnDeleteFolder(new FakeFileSystem(header, context, settings, parent));
+                                break;
+
+                            case HomeView.CursorZoomOut:
+                                parent.Children.UnDeleteFolder(new TypeConverter(header, context, settings, parent));
+                                break;
+
+                            case HomeView.ModeRaw:
+                                parent.Children.UnDeleteFolder(new DynamicSchema(header, context, settings, parent));
+                                break;
+
+                            default:
+                                parent.Children.UnDeleteFolder(new PdbFunction(header, context, settings, parent));
+                                break;
+                        }
+                    }
+                }
+
+                // Container children are filled by recursion, and all other children have their
+                // data bytes read directly.
+                if (parent.LastChild.RemoveEnd())
+                {
+                    GetVarNames(workbook, (ImplicitCast)parent.LastChild, ref dataStream,
+                        ref streamPos, useDumpingHandler, proxyOption, tableIndex, context, settings);
+                }
+                else
+                {
+                    PixelAlign(parent.LastChild, parent.LastChild.ImportSpan(),
+                        ref dataStream, ref streamPos, useDumpingHandler, proxyOption, tableIndex);
+                }
+
+                // A finished child adds its data length plus the 8 header bytes to the parent's
+                // running total, so the parent's AddMatcher can compare consumed bytes with its
+                // own size.
+                if (parent.LastChild.AddMatcher())
+                {
+                    parent.LastChild.CastAndInvoke(workbook);
+                    parent.ExtensionsOnly += (parent.LastChild.OsFlavor + 8);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads as much of record's remaining data as the stream still holds and appends it at the
+        /// ExtensionsOnly offset. This allows a partial read that a later call continues.
+        /// </summary>
+        internal static void PixelAlign(ColorPoint record, byte[] data,
+            ref LinearBase dataStream, ref int streamPos, bool useDumpingHandler, bool proxyOption, FakeTableIndex tableIndex)
+        {
+            // A record with zero data length reads nothing, even at the end of the stream.
+            if (record.OsFlavor == 0) { return; }
+            // A positive count is required, since an empty remaining stream with data still due is
+            // an error.
+            int count = dataStream.NewArray() - streamPos;
+            if (count <= 0)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+            }
+
+            // The count is capped at the bytes still owed. For example, with a length of 100, 60
+            // already read and 80 available, it reads 40.
+            if (record.OsFlavor - record.ExtensionsOnly < count)
+            {
+                count = record.OsFlavor - record.ExtensionsOnly;
+            }
+
+            if (record.ExtensionsOnly + count > record.OsFlavor)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+            }
+
+            // When ImportSpan supplies no buffer, one of count bytes is allocated and filled from
+            // index ExtensionsOnly.
+            if (data == null) { data = new byte[count]; }
+            DatabaseSetup.EnsureIndex(ref dataStream, ref streamPos, data, record.ExtensionsOnly, count, tableIndex);
+            record.VerifyMembers(data);
+            // Advancing ExtensionsOnly only after VerifyMembers keeps the offset at the start of
+            // this chunk while it is checked.
+            record.ExtensionsOnly += count;
+        }
+    }
+}

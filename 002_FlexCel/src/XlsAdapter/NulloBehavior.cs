@@ -1,0 +1,14 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Adds no behavior of its own beyond PdbFunction.
+	/// </summary>
+	internal class NulloBehavior : PdbFunction
+	{
+		public NulloBehavior(BundlePipeline targetWorkbook, Issue101 str, EditTextBox index, ImplicitCast fmt): base (targetWorkbook, str, index, fmt)
+		{
+		}
+	}
+}

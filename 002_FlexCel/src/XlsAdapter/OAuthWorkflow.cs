@@ -1,0 +1,115 @@
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Carries the source model (Conditional), the destination model (ScssOption) and list indexes
+    /// while data is copied between them.
+    /// </summary>
+    internal class OAuthWorkflow
+    {
+        internal int GotoRemoval;
+        internal int LoginButton;
+        internal int InlineSig;
+        [Borrower]
+        internal readonly PersistentList UsersStream;
+        [Borrower]
+        internal PersistentList IoDispatcher;
+        [Borrower]
+        internal readonly IndexOrder Conditional;
+        [Borrower]
+        internal readonly IndexOrder ScssOption;
+        internal readonly bool ValuesOnlyMask;
+
+        [Borrower]
+        internal TExcelObjectList DoKeywordRole;
+        [Borrower]
+        internal Router3 SourceRouter => Conditional == null ? null : Conditional.yab93a6a3b97042f5b838c8f62ac18b6e;
+        [Borrower]
+        internal Router3 DestRouter => ScssOption == null ? null : ScssOption.yab93a6a3b97042f5b838c8f62ac18b6e;
+
+        [Borrower]
+        internal PropertyCase SourcePropertyCase => Conditional == null ? null : Conditional.cb9de58909b4344b59871acec9239307c;
+        /// <summary>
+        /// When there is no destination, this falls back to the source property case.
+        /// </summary>
+        [Borrower]
+        internal PropertyCase DestPropertyCase => ScssOption == null ? SourcePropertyCase : ScssOption.cb9de58909b4344b59871acec9239307c;
+
+        /// <summary>
+        /// Needs Conditional to be non-null. Unlike the routers, this has no null guard.
+        /// </summary>
+        internal TgaExporter Exporter => Conditional.pe38d76f54333440bb7753f62507f6608;
+        /// <summary>
+        /// Shared instance with every index at -1 and no source, destination or lists.
+        /// </summary>
+        internal readonly static OAuthWorkflow Empty =  new OAuthWorkflow(-1, -1, -1, null, null, (PersistentList)null, (PersistentList)null, false);
+
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, PersistentList usersStream, PersistentList ioDispatcher, bool valuesOnlyMask)
+        {
+            GotoRemoval = gotoRemoval;
+            LoginButton = loginButton;
+            InlineSig = inlineSig;
+            Conditional = conditional;
+            ScssOption = scssOption;
+            UsersStream = usersStream;
+            IoDispatcher = ioDispatcher;
+            ValuesOnlyMask = valuesOnlyMask;            
+            DoKeywordRole = null;
+        }
+
+        /// <summary>
+        /// A list is taken from its collection only when the collection is given and the index is 0
+        /// or more. Otherwise the field stays null, as the chained constructor left it.
+        /// </summary>
+        internal OAuthWorkflow(int gotoRemoval, int loginButton, int inlineSig, IndexOrder conditional, IndexOrder scssOption, InstallCommand usersStreams, InstallCommand ioDispatchers, bool valuesOnlyMask) : this(gotoRemoval, loginButton, inlineSig, conditional, scssOption, (PersistentList)null, (PersistentList)null, valuesOnlyMask)
+        {
+            if (usersStreams != null && loginButton >= 0)
+            {
+                UsersStream = usersStreams[loginButton];
+            }
+            if (ioDispatchers != null && inlineSig >= 0)
+            {
+                IoDispatcher = ioDispatchers[inlineSig];
+            }
+        }
+
+        internal void ToLineRange()
+        {
+            Conditional.pe38d76f54333440bb7753f62507f6608.EscapeTest();
+        }
+
+        internal void GetLineRange()
+        {
+            Conditional.pe38d76f54333440bb7753f62507f6608.ForwardChar3();
+        }
+
+        internal void MakeArrayType(TgaExporter exporter)
+        {
+            this.Conditional.pe38d76f54333440bb7753f62507f6608 = exporter;            
+        }
+
+        /// <summary>
+        /// Maps a source index to the matching destination index. Negative indexes are returned
+        /// unchanged. When source and destination are the same object, the index is also kept.
+        /// Otherwise the entry's key is looked up in the destination list.
+        /// </summary>
+        public int Test2x2x0(int index)
+        {
+            if (index < 0)
+            {
+                return index;
+            }
+
+            if (this.ScssOption == this.Conditional)
+            {
+                return index;
+            }
+
+            bool found;
+            StringUtils key = (StringUtils)(object)XshdColor.NotOutputJson1(this.Conditional.bbd9ee7515c1646ecb777d518a9f9a49a[index], this);
+            return this.ScssOption.bbd9ee7515c1646ecb777d518a9f9a49a.IsDerivedFrom(key, out found);
+        }
+    }
+}

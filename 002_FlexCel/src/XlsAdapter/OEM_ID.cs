@@ -1,0 +1,767 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+internal class OEM_ID
+{
+    [Borrower]
+    private readonly CV_LineSection NumFails;
+    private IndexOrder AllSpecInt;
+    private InstallCommand DetailedFlat;
+
+
+    internal bool MasterColumns;
+
+    internal OEM_ID(ExcelFile xls, CV_LineSection lp)
+    {
+        AllSpecInt = new IndexOrder(xls);
+        DetailedFlat = new InstallCommand();
+        NumFails = lp;
+    }
+
+    internal IndexOrder _WorkbookData => AllSpecInt;
+
+    internal InstallCommand _Sheets => DetailedFlat;
+
+    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is WorkSheet; }
+
+    internal TSheetType ListBlobs(int sheetIndex) { return _Sheets[sheetIndex]._sheetType; }
+
+    internal WorkSheet UpdateOffsets(int sheetIndex) { return (WorkSheet)_Sheets[sheetIndex]; }
+    internal int NDCTest(int n) { return _WorkbookData.TestMinusOne(n); }
+
+    /// <summary>
+    /// Clears the selection flag on every sheet, points window i's first-shown tab at 0 and its
+    /// active sheet at n, then selects only sheet n.
+    /// </summary>
+    internal void TryGetArity(int i, int n)
+    {
+        int c = _Sheets._count;
+        for (int j = 0; j < c; j++)
+            _Sheets[j].FromStringTest(i, false);
+
+        _WorkbookData.WriteTypeID(i, 0);
+        _WorkbookData.SaveFile(i, n);
+        _Sheets[n].FromStringTest(i, true);
+    }
+
+    internal void AddWriter()
+    {
+        for (int i = 0; i < _Sheets._count; i++)
+            _Sheets[i].CreateTableOk();
+    }
+
+    internal void OAuthPrompt()
+    {
+        for (int i = 0; i < _Sheets._count; i++)
+        {
+            _Sheets[i].GetTaskType();
+        }
+    }
+
+    internal void LoadLibrary()
+    {
+        for (int i = 0; i < _Sheets._count; i++)
+        {
+            _Sheets[i].CreateTableOk();
+            _Sheets[i].QueueWorkItem();
+            _Sheets[i].Test247(_WorkbookData.FileFormatVersion, i);
+            _Sheets[i].ResetContent.ConfirmYesOrNo();
+            _Sheets[i].IgnoreFinal.DumpTree();
+        }
+    }
+
+    internal void MergeTo()
+    {
+        _WorkbookData.Names.GetGraphAsync(this);
+    }
+
+    private void AddPInvokeInfo()
+    {
+        _WorkbookData.ElementTypes.GetJson2(this);
+    }
+
+    internal bool FormulasOnly { get { return _WorkbookData._use1904Dates; } set { _WorkbookData._use1904Dates = value; } }
+
+    internal void ZeroInZeroOut()
+    {
+        AllSpecInt = new IndexOrder(_WorkbookData.FileFormatVersion);
+        DetailedFlat = new InstallCommand();
+    }
+
+    private void TestSet()
+    {
+        MasterColumns = false;
+    }
+
+    #region Write
+    private void DisabledMode1(CreateBug xx)
+    {
+        xx.SearchMulti();
+        bool KnownBeginObjectRecord = false;
+
+        #region Processing loop
+        // Reads records until end of stream or a record id of zero. Id 2057 starts a sheet stream
+        // and id 10 is accepted between streams. Any other id outside a sheet stream is rejected
+        // as an invalid file.
+        while (!xx.Eof && xx.Digest.RecordId != 0)
+        {
+            int Id = xx.Digest.RecordId;
+            SQLite3 q = xx.SendRaw();
+
+            // The non-short-circuit | evaluates both sides. Once a workbook-globals record has set
+            // KnownBeginObjectRecord, every later record is handled as the start of a sheet.
+            if (Id == 2057 | KnownBeginObjectRecord)
+            {
+                if (KnownBeginObjectRecord)
+                {
+                    xx.OnSetup();
+
+                    int CurrWorkSheet;
+                    int n = DetailedFlat._count;
+
+                    // A false result means the remaining sheets were already padded with empty
+                    // worksheets, so parsing stops here.
+                    if (!CreateFileW(xx.LastPayload, out CurrWorkSheet)) return;
+                    // The requested sheet lies past the ones loaded so far, or no record was read.
+                    // The reader skips forward to it, and a missing record after that makes the
+                    // file invalid.
+                    if (CurrWorkSheet > n || q == null)
+                    {
+                        xx.PrintString(CurrWorkSheet, AllSpecInt);
+                        xx.SearchMulti();
+                        q = xx.SendRaw();
+                        if (q == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+                    }
+                }
+
+                // Tells the reader the index the next sheet will take, which is the current count.
+                xx.Scales = DetailedFlat._count;
+                switch (q.SheetKind)
+                {
+                    case 0x05:
+                        #region Add Fmla
+                        _WorkbookData.ShowErrorBox(xx, q);
+                        MasterColumns = true;
+
+                        if (xx.LastPayload != null)
+                        {
+                            xx.LastPayload.DoubleFromYaml();
+                            KnownBeginObjectRecord = true;
+                        }
+                        #endregion
+                        break;
+
+                    // 0x10 gives a worksheet, 0x20 and 0x40 give other sheet kinds, and any other
+                    // kind falls to the default. Each is appended and then reads its own records.
+                    case 0x10:
+                        DetailedFlat[DetailedFlat.MultiQualifier(new WorkSheet(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        break;
+
+                    case 0x20:
+                        DetailedFlat[DetailedFlat.MultiQualifier(new NewLineFinder(_WorkbookData, false, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        break;
+
+                    case 0x40:
+                        DetailedFlat[DetailedFlat.MultiQualifier(new CustomStore(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        break;
+
+                    default:
+                        DetailedFlat[DetailedFlat.MultiQualifier(new ModuleReader(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        break;
+                }
+
+                if (xx.LastPayload != null)
+                {
+                    // When the filter signals the end, the rest of the declared sheets are filled
+                    // with empty worksheets and reading stops.
+                    if (xx.LastPayload.StartButton)
+                    {
+                        RemoveFile(_WorkbookData.SheetCount);
+                        break;
+                    }
+                    else if (!xx.LastPayload.Finished && DetailedFlat._count > 0) xx.LastPayload.TestQtz259Lw(DetailedFlat._count);
+                }
+            }
+            else if (Id != 10) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+            // Stops as soon as every declared sheet has been created, so trailing data after the
+            // last sheet is not read.
+            if (_WorkbookData.SheetCount > 0 && _WorkbookData.SheetCount <= DetailedFlat._count) break;
+        }
+        #endregion
+    }
+
+    private void DocInfo(ThingService Lga, out bool StripFmtParas)
+    {
+        List<string> AutomaticStyleNames = new List<string>();
+        List<string> MasterStyleNames = new List<string>();
+        Lga.ParseBarrier(_WorkbookData,  AutomaticStyleNames, MasterStyleNames, out StripFmtParas);
+
+        Lga.DelegateName(NumFails);
+        Lga.TestNestedNor(NumFails);
+        Lga.AnotherAction(NumFails);
+        Lga.BodyAsXml(_WorkbookData);
+        Lga.NewDictionary(_WorkbookData.StateBlocked);
+        Lga.IfPost(_WorkbookData.WriteFloat);
+
+        Lga.SetWriteRoles(_WorkbookData);
+        Lga.ParseFilters(_WorkbookData);
+        Lga.StartOf(_WorkbookData);
+
+        Lga.Donate(_WorkbookData);
+
+        _WorkbookData._sheetDictionary.CreateIntent(_WorkbookData.SheetCount);
+
+        foreach (string s in AutomaticStyleNames)
+            Lga.GetTabArea(_WorkbookData, s);
+
+        Lga.AddPolygons(_WorkbookData, MasterStyleNames);
+
+        Lga.IsTestMethod(_WorkbookData); 
+        Lga.SkipIf(_WorkbookData);
+        Lga.TestLogicalNot(_WorkbookData);
+        _WorkbookData.ReadStream(true);
+        _WorkbookData.CtorBadXri();
+        MasterColumns = true;
+
+
+        // A document that declares no sheets is rejected before the sheet loop starts.
+        if (_WorkbookData.SheetCount <= 0) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+        if (Lga.DoNotWrap != null)
+        {
+            Lga.DoNotWrap.DoubleFromYaml();
+            if (Lga.DoNotWrap.Finished)
+            {
+                RemoveFile(_WorkbookData.SheetCount);
+                return;
+            }
+        } 
+        Lga.MissingColon();
+        int CurrWorkSheet;
+
+        // Loads one sheet per pass, in order. It stops when the filter ends or when the index
+        // reaches the declared sheet count.
+        while(true)
+        {
+            Lga.Error1599();
+            if (!CreateFileW(Lga.DoNotWrap, out CurrWorkSheet)) break;
+            if (CurrWorkSheet >= _WorkbookData.SheetCount) break;
+            Lga.GetBottomPt(_WorkbookData.DeleteFromAEL(CurrWorkSheet), DetailedFlat, _WorkbookData);
+
+            // checked makes an empty list throw an overflow exception instead of indexing -1.
+            DetailedFlat[checked(DetailedFlat._count - 1)].MatchFor();
+
+            if (Lga.DoNotWrap != null)
+                if (!Lga.DoNotWrap.Finished)
+                    Lga.DoNotWrap.TestQtz259Lw(checked(CurrWorkSheet + 1));
+        }
+
+        Lga.UpdateFiles();
+    }
+
+    /// <summary>
+    /// Returns false after padding the list to SheetCount when the filter has finished or has no
+    /// name. Otherwise n is the index where the next sheet goes. Sheets that the filter skips are
+    /// filled in as empty worksheets up to that index. A name already loaded throws.
+    /// </summary>
+    private bool CreateFileW(Int32Enum SelectedItem, out int n)
+    {
+        n = DetailedFlat._count;
+
+        // With no filter, every sheet loads in order.
+        if (SelectedItem == null) return true;
+
+        if (SelectedItem.StartButton || string.IsNullOrEmpty(SelectedItem.Sha256Factory))
+        {
+            RemoveFile(_WorkbookData.SheetCount);
+            return false;
+        }
+
+        int CurrWorkSheet = _WorkbookData.SheetList.NameIndex.AssertContents(SelectedItem.Sha256Factory);
+        if (CurrWorkSheet < DetailedFlat._count)
+            XlsMessages.ThrowException(XlsErr.SheetAlreadyProcessed, SelectedItem.Sha256Factory);
+        else if (CurrWorkSheet > DetailedFlat._count)
+        {
+            RemoveFile(CurrWorkSheet);
+            n = CurrWorkSheet;
+        }
+
+        SelectedItem.PolyType = false;
+        return true;
+    }
+
+    /// <summary>
+    /// Appends empty worksheets until the list holds m sheets. When m is at most the current count,
+    /// nothing is added.
+    /// </summary>
+    private void RemoveFile(int m)
+    {
+        for (int i = DetailedFlat._count; i < m; i++)
+        {
+            PersistentList w = new WorkSheet(_WorkbookData, false, false, Guid.NewGuid());
+            DetailedFlat.MultiQualifier(w);
+            w.MatchFor();
+        }
+    }
+
+    #endregion
+
+    private void ToSingleLine(TProtection pw, CV_real CXSc_I, ResourcePath Hyperlinks)
+    {
+        Hyperlinks.GetTPForType();
+        if (_WorkbookData.DrawingGroup.Container.FIsAliased != null) _WorkbookData.DrawingGroup.Container.FIsAliased.Shapes.SetCurrentTool();
+
+        AddWriter();
+        OAuthPrompt();
+
+        if (CXSc_I != null)
+        {
+            pw.OpenPassword = CXSc_I.CommonStates;
+		}
+        MasterColumns = true;
+    }
+
+    #region Read
+    internal void LengthRange(CreateBug KnownSubType, TProtection B)
+    {
+        TestSet();
+
+        _WorkbookData.LoadState.GetJson();
+        DisabledMode1(KnownSubType);
+        ToSingleLine(B, KnownSubType.Adorner, KnownSubType.RootKey);
+	}
+
+    internal void OnInlineSByte(ThingService KnownSubObject, TProtection B, out bool KnownSubBlock)
+    {
+        TestSet();
+        DocInfo(KnownSubObject, out KnownSubBlock);
+        _WorkbookData.LoadState.GetJson();
+        ToSingleLine(B, KnownSubObject.Encryption, KnownSubObject.VerBuild);
+    }
+
+    private void GetForeignKey(CV_real CXSc_I, bool OnlyHeaders_I)
+    {
+        _WorkbookData.SaveState.PutBuffer();
+        long k = _WorkbookData.ApplyTo(CXSc_I, OnlyHeaders_I);
+        // Writing needs exactly one sheet object per declared sheet. Any mismatch makes the file
+        // invalid.
+        if (_WorkbookData.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+        for (int i = 0; i < _WorkbookData.SheetCount; i++)
+        {
+            // Records each sheet's starting offset k before the sheet writes. Offsets add up: if
+            // the globals take 1000 bytes and sheet 0 takes 500, sheet 1 starts at 1500.
+            _WorkbookData.GDCTest2(i, k);
+            k += DetailedFlat[i].ApplyTo(CXSc_I, OnlyHeaders_I);
+        }
+    }
+    #endregion
+
+    private void SetupProcess(int sheetCount, TXlsCellRange rgs, CV_real CXSc_I, bool OnlyHeaders_I)
+    {
+        _WorkbookData.SaveState.PutBuffer();
+        long k = _WorkbookData.SetupContent(sheetCount, rgs, CXSc_I, OnlyHeaders_I);
+        if (_WorkbookData.SheetCount != DetailedFlat._count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+		
+        // Only the single sheet sheetCount is written, so only its offset is recorded.
+        _WorkbookData.GDCTest2(sheetCount, k);
+    }
+
+    private void AddOutPt()
+    {
+        if (!AllSpecInt.HasUnnamedSheets) return;
+
+        // Only sheets with an empty name get a new one. Every existing non-empty name and the
+        // reserved name go in first, so a generated name never clashes with a name that is read
+        // later in the list.
+        HashSet<string> ExistingSheetNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        ExistingSheetNames.Add(AllSpecInt.ReservedSheetName);
+        for (int i = 0; i < DetailedFlat._count; i++)
+        {
+            string sheetName = DetailedFlat[i].SheetName;
+            if (sheetName.Length > 0) ExistingSheetNames.Add(sheetName);
+        }
+
+        for (int i = 0; i < DetailedFlat._count; i++)
+        {
+            if (DetailedFlat[i].SheetName.Length == 0)
+            {
+                string sheetName = AllSpecInt.MakeSelection(i);
+                int j = 0;
+                string sheetNameBase = "";
+                // Tries the generated name first, then the base alone, then the base with 1, 2, 3
+                // and so on, until the candidate is unused and passes the name check. The set
+                // ignores case, so "Sheet1" and "SHEET1" collide.
+                while (ExistingSheetNames.Contains(sheetName) || !FieldsSample.BoolValueBasic(sheetName, false))
+                {
+                    if (sheetNameBase == "") sheetNameBase = FieldsSample.ClassNameTest(sheetName);
+                    if (j == 0) sheetName = sheetNameBase; else sheetName = sheetNameBase + j.ToString();
+
+                    // Stops the loop with an internal error once it has run more than the sheet
+                    // count plus ten times. At most that many names are in use, so a free suffix
+                    // should turn up well before then.
+                    if (j > DetailedFlat._count + 10) FlxMessages.ThrowException(FlxErr.ErrInternal); //safeguard
+                    j++;
+                }
+
+                DetailedFlat[i].ArglistCall(sheetName, true);
+                ExistingSheetNames.Add(sheetName);
+            }
+        }
+    }
+
+    private void OnBeginRequest()
+    {
+        // Runs once per entry of ClauseHandlers, so each window keeps its own active sheet and is
+        // checked on its own.
+        for (int i = 0; i < AllSpecInt.ClauseHandlers.Length; i++)
+        {
+            int firstVisible = -1;
+            // Walks from the last sheet down to the first, so firstVisible ends up as the lowest
+            // visible index. A selection flag on any sheet that is not visible fails at once.
+            for (int j = DetailedFlat._count - 1; j >= 0; j--)
+            {
+                if (AllSpecInt.ChannelGetter(j) == TXlsSheetVisible.Visible) firstVisible = j;
+                else if (DetailedFlat[j].DoEscapeTest(i)) XlsMessages.ThrowException(XlsErr.ErrHiddenSheetSelected);
+            }
+
+            if (firstVisible == -1) XlsMessages.ThrowException(XlsErr.ErrNoSheetVisible);
+
+            int activeSheet = AllSpecInt.ToBigDecimal(i);
+
+            // Replaces the active sheet with the first visible one when the stored value is out of
+            // range or points to a sheet that is not visible.
+            if (activeSheet < 0 || activeSheet >= DetailedFlat._count || AllSpecInt.ChannelGetter(activeSheet) != TXlsSheetVisible.Visible)
+            {
+                AllSpecInt.WriteTypeID(i, firstVisible);
+            }
+        }
+    }
+
+    private void MapMember() { AllSpecInt.CellFormats.MoveCaretRight(); }
+
+    internal void GetRecordCount(LeafAlias HeaderColor, MvxApplicable Mouse)
+    {
+        GetHttpVerb();
+        GetForeignKey(HeaderColor.Encryption, Mouse.BodyResult);
+        AllSpecInt.Setting(HeaderColor, Mouse);
+        DetailedFlat.UnBind(HeaderColor, Mouse);
+    }
+
+    /// <summary>
+    /// Order matters here. Sheets are named before LoadLibrary runs, and the visibility and
+    /// active-sheet checks run last, after every other change.
+    /// </summary>
+    internal void GetHttpVerb()
+    {
+        AddPInvokeInfo();
+        MergeTo();
+        AddOutPt();
+        LoadLibrary();
+        MapMember();
+        AllSpecInt.FontList.GetSourceRange();
+
+        AllSpecInt.ToNullableType();
+        OnBeginRequest();
+    }
+
+    internal void AtomDollar4(Reversible DataContext)
+    {
+        LoadLibrary();
+        OnBeginRequest();
+        MathUtils Rs = new MathUtils(AllSpecInt);
+        AllSpecInt.BuildTree(DataContext, Rs);
+        DetailedFlat.AddToSelf(DataContext, Rs);
+    }
+
+    internal void GetTags(LeafAlias HeaderColor, MvxApplicable Mouse, int sheetCount, TXlsCellRange rgs)
+    {
+        MergeTo();
+        AddOutPt();
+        LoadLibrary();
+
+        SetupProcess(sheetCount, rgs, HeaderColor.Encryption, Mouse.BodyResult);
+        AllSpecInt.ObjectEvents(HeaderColor, Mouse, sheetCount, rgs);
+
+
+        Mouse.Placemark = DetailedFlat[sheetCount];
+        DetailedFlat[sheetCount].ObjectEvents(HeaderColor, Mouse, sheetCount, rgs);
+    }
+
+    #region Sheet Functions
+    internal void CommonHandle()
+    {
+        int c = _Sheets._count;
+        for (int i = 0; i < c; i++)
+            _Sheets[i].FindContact.MakeDataJoin();
+    }
+
+    internal void WordBoundary3(ExcelFile xls, TUnsupportedFormulaList encodeFunction, XmlPIMapping<TCellAddressWithFileName> h)
+    {
+        xls.FindTypeOrNull(encodeFunction, h, true);
+        // The finally block clears the handler set just above, even when one sheet fails.
+        try
+        {
+            int c = _Sheets._count;
+            for (int i = 0; i < c; i++)
+                _Sheets[i].FindContact.CopyStream(xls, i + 1);
+        }
+        finally
+        {
+            xls.FindTypeOrNull(null, null, true);
+        }
+    }
+
+    internal void CreateCommands()
+    {
+        int c = _Sheets._count;
+        for (int i = 0; i < c; i++)
+            _Sheets[i].FindContact.CompareBinding();
+    }
+
+    /// <summary>
+    /// When GoToCell is true, only formulas for which SetField returns true are rewritten. Each
+    /// cell's format is kept.
+    /// </summary>
+    internal void SingleWrite(int SheetNo, bool GoToCell) 
+    {
+        DtoType XN = _Sheets[SheetNo].FindContact;
+        int rc = XN.RowCount;
+        for (int r = 0; r < rc; r++)
+        {
+            // Goes through each row's cells from last to first, so rewriting a cell does not move
+            // the cells still to be visited.
+            for (int i = XN[r].Count - 1; i >= 0; i--)
+            {
+                CheckedExpr f = XN[r][i].FormulaValue;
+                if (f != null)
+                {
+                    if (!GoToCell || f.SetField())
+                        XN.IntBasic(r, XN[r][i].Col, f.TestEndMarker, XN[r][i].XF, null);
+                }
+            }
+        }
+    }
+
+    internal void NestedAwait()
+    {
+        // Walks names from the end, so removing entry i does not shift the names still to be
+        // checked.
+        for (int i = AllSpecInt.Names.Count - 1; i >= 0; i--)
+        {
+            if (AllSpecInt.Names[i].ParseNew(AllSpecInt._sheetDictionary)) AllSpecInt.Names.ReadTypeName(i, this);
+        }
+    }
+
+    internal void TestTrue()
+    {
+        int c = _Sheets._count;
+        for (int i = 0; i < c; i++)
+            _Sheets[i].FindContact.ReplaceRule();
+    }
+
+    /// <summary>
+    /// Sets ActiveSheet to each 1-based sheet in turn, because autofit works on the active sheet.
+    /// The caller's active sheet comes back only if no sheet throws.
+    /// </summary>
+    internal void GetDetail(ExcelFile xls, bool table, bool outside, double tol, int minRightMargin, int minLeftMargin, int padding, TAutofitMerged autofitMerged)
+    {
+        int activeSheet = xls.ActiveSheet;
+
+        int c = _Sheets._count;
+        for (int i = 0; i < c; i++)
+        {
+            xls.ActiveSheet = i + 1;
+            _Sheets[i].FindContact.GetMember(xls, 0, -1, 0, _Sheets[i].FindContact.RowCount - 1, table, outside, false, tol, minRightMargin, minLeftMargin, padding, autofitMerged);
+            _Sheets[i].GetAllTypeMaps();
+        }
+
+        xls.ActiveSheet = activeSheet;
+    }
+
+    internal bool ForceJsonDisabled
+    {
+        get { return !_WorkbookData.ForceJson.GuidField; }
+        set { _WorkbookData.ForceJson.GuidField = !value; }
+    }
+
+    internal void WithMany(int sheet, TXlsCellRange source, int DestR1, int DestC1, int DestR2, int DestC2, TRangeCopyMode RowCopyMode, TFlxInsertMode insertMode, bool copyFormulaValues, TExcelObjectList resolvedObjects)
+    {
+        // Rejects an inverted or negative source, a destination past the last row, or a total of
+        // DestR2 copies that would run past the last row. When rows are inserted, it also rejects
+        // a destination that starts inside the source. The column check below follows the same
+        // rules.
+        if (source.Top > source.Bottom || source.Top < 0 || DestR1 > FlxConsts.Max_Rows || (RowCopyMode != TRangeCopyMode.None && DestR2 > 0 && source.Top < DestR1 && DestR1 <= source.Bottom || (DestR1 + (source.Bottom - source.Top + 1) * DestR2 - 1 > FlxConsts.Max_Rows || DestR1 < 0)))
+            XlsMessages.ThrowException(XlsErr.ErrBadCopyRows, FlxConsts.Max_Rows + 1);
+        if (source.Left > source.Right || source.Left < 0 || DestC1 > FlxConsts.Max_Columns || (RowCopyMode != TRangeCopyMode.None && DestC2 > 0 && source.Left < DestC1 && DestC1 <= source.Right || (DestC1 + (source.Right - source.Left + 1) * DestC2 - 1 > FlxConsts.Max_Columns || DestC1 < 0)))
+            XlsMessages.ThrowException(XlsErr.ErrBadCopyCols, FlxConsts.Max_Columns + 1);
+        if (sheet < 0 || sheet >= _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+
+        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, copyFormulaValues);
+        rto.DoKeywordRole = resolvedObjects;
+
+        _Sheets.TokenizeNumber(source, DestR1, DestC1, DestR2, DestC2, RowCopyMode, insertMode, rto);
+        _WorkbookData.SendPhone(source, insertMode, DestR1, DestC1, DestR2, DestC2, rto);
+        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, source.Top, source.Bottom, DestC1, DestC1, DestC2 > 0);
+    }
+
+    internal void ForApplication(int sheet, TXlsCellRange source, TFlxInsertMode insertMode, bool isArray)
+    {
+        if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+
+        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+
+        // The NoneDown and NoneRight modes only clear the range without shifting cells, and array
+        // formulas are cleared through their own path.
+        if (insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight)
+        {
+            if (isArray) _Sheets[sheet].AsInt64Test(source);
+            else _Sheets[sheet].TestFunction(source);
+            return;
+        }
+
+        int dr = 0;
+        int dc = 0;
+
+        // Shift amounts are in whole steps: one row down for the down modes, otherwise one column
+        // right.
+        if (insertMode == TFlxInsertMode.ShiftRangeDown || insertMode == TFlxInsertMode.ShiftRowDown)
+            dr = 1;
+        else
+            dc = 1;
+
+        _Sheets.SetAsIncoming(source, dr, dc, rto);
+
+        _WorkbookData.CreateTypeMap(source, dr, dc, rto);
+        _Sheets[sheet].GetInt32(_WorkbookData.FileFormatVersion, sheet, source.Top, source.Bottom, source.Left, source.Right, dc > 0);
+    }
+
+    internal void GetEffect(int sheet, TXlsCellRange source, int destTopLeftR1, int destTopLeftC1, bool copyFormulaValues)
+    {
+        if (source.Top > source.Bottom || source.Top < 0 || destTopLeftR1 + source.RowCount - 1 > FlxConsts.Max_Rows)
+            XlsMessages.ThrowException(XlsErr.ErrBadMoveCall);
+        if (source.Left > source.Right || source.Left < 0 || destTopLeftC1 + source.ColCount - 1 > FlxConsts.Max_Columns)
+            XlsMessages.ThrowException(XlsErr.ErrBadMoveCall);
+        if (sheet >= _Sheets._count || sheet < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count - 1);
+
+        OAuthWorkflow rto = new OAuthWorkflow(sheet, sheet, sheet, _WorkbookData, _WorkbookData, _Sheets, _Sheets, false);
+
+        _Sheets.GetUserService(source, destTopLeftR1, destTopLeftC1, rto, copyFormulaValues);
+        _WorkbookData.InitProducers(source, destTopLeftR1, destTopLeftC1, rto);
+    }
+
+    internal void CSharpName(int sheet, int row)
+    {
+        // This check lets sheet equal the count and does not test for negative values.
+        if (sheet > _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, sheet, 0, _Sheets._count);
+
+        _WorkbookData.ReadBig(sheet, row, this);
+        _Sheets.MoveCaretDown2(sheet, row);
+    }
+
+    internal void MergeDoc(int sheet, int colInsert, HistoryPad hp)
+    {
+        _WorkbookData.EvaluateAll(sheet, colInsert, hp);
+        _Sheets.BindThenBy(sheet, colInsert, hp);
+    }
+
+    internal HistoryPad AddPropertyMap(int sheet, int row)
+    {
+        HistoryPad rpc = new HistoryPad(_WorkbookData.Names.Count, _WorkbookData._sheetDictionary, _WorkbookData.Names);
+        MergeDoc(sheet, row, rpc);
+        rpc.CommandGet = true;
+        return rpc;
+    }
+
+    internal void ForSourceType(bool AddShapes, int arg3, int insertCount, int shiftColAmount, OEM_ID destWorkbook, PersistentList worksheetCopy)
+    {
+        // A null destination or an index of -1 means the copy stays in this workbook. With -1, Pps
+        // stays null, so blank sheets are inserted.
+        if (destWorkbook == null || arg3 == - 1) destWorkbook = this;
+
+        if (arg3 >= destWorkbook._Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, arg3, -1, destWorkbook._Sheets._count - 1);
+        if (insertCount > _Sheets._count) XlsMessages.ThrowException(XlsErr.ErrInvalidSheetNo, insertCount, 0, _Sheets._count);
+
+        PersistentList Pps = null;
+        int Cp = 0;
+        if (arg3 >= 0)
+        {
+            Pps = destWorkbook._Sheets[arg3];
+            Cp = destWorkbook._WorkbookData.BuildException(arg3);
+        }
+
+        int copyFrom = arg3;
+        // Inserting into this workbook at or before the source moves the source right by the
+        // number of inserted sheets. For example, copying sheet 3 with two sheets inserted at 1
+        // reads from sheet 5.
+        if ((object)destWorkbook == this && arg3 >= insertCount) copyFrom += shiftColAmount;
+
+        _WorkbookData.BindSelect(insertCount, Cp, XlsMessages.GetString(XlsErr.BaseSheetName), shiftColAmount, destWorkbook._Sheets);
+
+        for (int i = 0; i < _Sheets._count; i++)
+        {
+            _Sheets[i].FindContact.HandlePackage.TryWithKey();
+            _Sheets[i].TokenMissing.GetCorlib();
+            _Sheets[i].NonceLock.OnGripExpose();
+        }
+
+        OAuthWorkflow CFTB_TMode = new OAuthWorkflow(-1, -1, -1, destWorkbook._WorkbookData, _WorkbookData, Pps, null, false);
+        for (int i = 0; i < shiftColAmount; i++)
+        {
+            CFTB_TMode.GotoRemoval = insertCount + i;
+            CFTB_TMode.LoginButton = copyFrom;
+            CFTB_TMode.InlineSig = insertCount;
+            CFTB_TMode.IoDispatcher = null;
+            CFTB_TMode.InlineSig = insertCount + i;
+
+            if (AddShapes)
+                _WorkbookData.Names.Because(copyFrom, insertCount + i, 1, CFTB_TMode, (object)destWorkbook == this);
+
+            if (Pps == null)
+            {
+                PersistentList s = worksheetCopy == null ? WorkSheet.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                // With no template sheet, every pass inserts at the same position insertCount, so
+                // new blank sheets stack in front of each other.
+                _Sheets.InsertImpl(insertCount, s);
+            }
+            else
+            {
+                _Sheets.InsertImpl(insertCount + i, PersistentList.ChooseReader(Pps, CFTB_TMode));
+                CFTB_TMode.IoDispatcher = _Sheets[insertCount + i];
+                _Sheets[insertCount + i].SumAggregate(CFTB_TMode);
+            }
+        }
+    }
+
+    internal static PersistentList RemoveBuffer2(OAuthWorkflow RelationsHierarchyExpand)
+    {
+        if (RelationsHierarchyExpand.UsersStream == null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+        return RelationsHierarchyExpand.UsersStream.Backslashes(RelationsHierarchyExpand);
+    }
+
+    internal void BodyDelegate(OEM_ID Other)
+    {
+        AllSpecInt.WriteTimestamp(Other.AllSpecInt);
+        DetailedFlat.PeekChar(Other.DetailedFlat);
+    }
+    #endregion
+
+    internal bool Compatible(string sheetName, out int sheet)
+    {
+        // NameIndex gives a negative value for an unknown name, so the method returns false.
+        sheet = AllSpecInt.SheetList.NameIndex[sheetName];
+        return sheet >= 0;
+    }
+
+    internal int Test3438()
+    {
+        int colorIndex = 0;
+        // Counts images from both the sheet drawing group and the header drawing group. A group
+        // that has no image list adds nothing.
+        if (AllSpecInt.DrawingGroup.Images != null) colorIndex += AllSpecInt.DrawingGroup.Images.ImageCount;
+        if (AllSpecInt.HeaderDrawingGroup.Images != null) colorIndex += AllSpecInt.HeaderDrawingGroup.Images.ImageCount;
+        return colorIndex;
+    }
+}

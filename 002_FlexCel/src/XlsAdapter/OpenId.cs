@@ -1,0 +1,47 @@
+using CommandFactory = FlexCel.Core.CommandFactory;
+using System.Collections.Generic;
+using System.Text;
+
+namespace FlexCel.XlsAdapter
+{
+	#region UpdateReason
+
+	internal class UpdateReason
+	{
+		internal byte[] LastFlush;
+		internal bool ExcludeRules;
+
+		internal UpdateReason(byte[] lastFlush, bool excludeRules)
+		{
+			this.LastFlush = lastFlush;
+			this.ExcludeRules = excludeRules;
+		}
+
+		internal string ScrollToEnd(CommandFactory commandFactory)
+		{
+			if (ExcludeRules)
+			{
+				int numBytes = LastFlush.Length;
+				while (numBytes > 1 && LastFlush[numBytes - 1] == 0 && LastFlush[numBytes - 2] == 0) numBytes -= 2;
+				if (numBytes == 0) return string.Empty;
+				return Encoding.Unicode.GetString(LastFlush, 0, numBytes);
+			}
+
+			int zeroLength = LastFlush.Length;
+			while (zeroLength > 0 && LastFlush[zeroLength - 1] == 0) zeroLength--;
+			if (zeroLength == 0) return string.Empty;
+			return commandFactory.SetItem(LastFlush, zeroLength);
+		}
+	}
+	#endregion
+	#region OpenIdLogin
+
+	/// <summary>
+	/// Processing steps keyed by number.
+	/// </summary>
+	internal sealed class OpenIdLogin : Dictionary<uint, CommonSteps>
+	{
+
+	}
+	#endregion
+}

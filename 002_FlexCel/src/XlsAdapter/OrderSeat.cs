@@ -1,0 +1,12 @@
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Base entry for CInt64Id; each subclass decides which of the two match checks applies to it.
+    /// </summary>
+    internal abstract class OrderSeat
+    {
+        internal abstract bool GetTypeKind(int first, int second);
+        internal abstract bool ClusterCheckIn(string first, string second, string third);
+        internal abstract int BindNull(int index, Router3 router);
+    }
+}

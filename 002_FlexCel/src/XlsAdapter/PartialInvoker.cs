@@ -1,0 +1,699 @@
+using System;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class PartialInvoker : CloudPageBlob
+	{
+		internal string TableComment;
+		internal int TableId;
+		internal string TableName;
+		internal string TableDisplayName;
+		public string OldName;
+		internal ToDoUtterances QueryTable;
+		internal int HeaderRowCount;
+		internal bool InsertRow;
+		internal bool InsertRowShift;
+		internal int TotalsRowCount;
+		internal bool TotalsRowShown;
+		internal bool Published;
+		internal int HeaderRowDxfId;
+		internal int DataDxfId;
+		internal int TotalsRowDxfId;
+		internal int HeaderRowBorderDxfId;
+		internal int TableBorderDxfId;
+		internal int TotalsRowBorderDxfId;
+		internal string HeaderRowCellStyle;
+		internal string DataCellStyle;
+		internal string TotalsRowCellStyle;
+		internal int ConnectionId;
+		internal BitVector16 Options;
+		internal LeafEnum StyleInfo;
+		internal MessageOpcode AutoFilter;
+		internal Action3 SortState;
+		internal EnumMapper ExtList;
+		internal Guid Uid;
+
+		/// <summary>
+		/// The table's corners are stored in four inherited fields: Top in XmlAttribute, Left in
+		/// MinValue, Bottom in ValidationUrl and Right in PoolDisposed. Every edge test in this
+		/// class reads them in that mapping.
+		/// </summary>
+		internal void SetRange(TXlsCellRange range)
+		{
+			XmlAttribute = range.Top;
+			MinValue = range.Left;
+			ValidationUrl = range.Bottom;
+			PoolDisposed = range.Right;
+		}
+
+		internal TXlsCellRange GetRange()
+		{
+			return new TXlsCellRange(XmlAttribute, MinValue, ValidationUrl, PoolDisposed);
+		}
+
+		internal void AddColumn(TeamsSample column)
+		{
+			Columns.x17e6c8916a804821926f3147477d630c(column);
+		}
+
+		internal int VisibleTotalsRowCount
+		{
+			get
+			{
+				if (!TotalsRowShown) return 0;
+				return TotalsRowCount;
+			}
+		}
+
+		/// <summary>
+		/// Returns a copy moved by the given row and column offsets. It gets its own uid, a name
+		/// and id taken from the target table list, and style ids passed through the context.
+		/// </summary>
+		public PartialInvoker CopyWithOffset(OAuthWorkflow context, int rowOffset, int colOffset)
+		{
+			ErrorDialog tables = context.ScssOption.XmlnsNamespace;
+			// The base clone copies plain fields. Everything below replaces members that must not
+			// be shared with the source or that depend on where the copy goes.
+			PartialInvoker result = (PartialInvoker)base.TestFindAll();
+			result.Options = BitVector16.GetRootScope(Options);
+			if (StyleInfo != null)
+			{
+				result.StyleInfo = StyleInfo.m72056f89a7dc4492a28d6c9f1c204b74();
+			}
+			if (AutoFilter != null)
+			{
+				// The filter range moves by the same offsets as the table itself.
+				result.AutoFilter = AutoFilter.MakePinnedType(rowOffset, colOffset);
+			}
+			if (SortState != null)
+			{
+				result.SortState = SortState.OnRowChanged();
+			}
+			if (ExtList != null)
+			{
+				result.ExtList = ExtList.i5720d5af019a46868268ca676dfbd794();
+			}
+
+			// Style ids go through the context instead of being copied as they are, so the copy
+			// refers to ids the context gives back.
+			result.HeaderRowDxfId = context.Test2x2x0(HeaderRowDxfId);
+			result.DataDxfId = context.Test2x2x0(DataDxfId);
+			result.TotalsRowDxfId = context.Test2x2x0(TotalsRowDxfId);
+			result.HeaderRowBorderDxfId = context.Test2x2x0(HeaderRowBorderDxfId);
+			result.TableBorderDxfId = context.Test2x2x0(TableBorderDxfId);
+			result.TotalsRowBorderDxfId = context.Test2x2x0(TotalsRowBorderDxfId);
+
+			result.MinValue += colOffset;
+			result.PoolDisposed += colOffset;
+			result.XmlAttribute += rowOffset;
+			result.ValidationUrl += rowOffset;
+
+			// The copy gets a new uid, so it never shares the source's uid.
+			result.Uid = context.IoDispatcher.IsControl;
+			// OldName keeps the name from before OneInZeroOut, which may assign a different one.
+			// The display name is then taken from whatever name was assigned.
+			result.OldName = result.TableName;
+			tables.OneInZeroOut(result, context.ScssOption.cb9de58909b4344b59871acec9239307c.TestDropIndex);
+			result.TableDisplayName = result.TableName;
+			// The id is taken only after the name is settled, as the last step before returning.
+			result.TableId = tables.AssertInstance();
+			return result;
+		}
+
+		public void CopyColumnsFrom(OAuthWorkflow context, int rowOffset, int colOffset, TXlsCellRange sourceRange, PartialInvoker source)
+		{
+			Columns = new DynamicUtils();
+			for (int i = 0; i < source.Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns.x17e6c8916a804821926f3147477d630c(source.Columns[i].v2c27438b315d4d02b1a7c8f5525c1450(context, rowOffset, colOffset, sourceRange, true));
+			}
+		}
+
+		public void UpdateColumns(OAuthWorkflow context)
+		{
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns[i].hcbc68951f3804cb3b69b43104660f812(context);
+			}
+		}
+
+		/// <summary>
+		/// If the table lies completely inside the deleted block, nothing is moved. The caller is
+		/// told to drop the table through deleted. Otherwise the deletion is an insertion with
+		/// negative counts.
+		/// </summary>
+		public void DeleteCells(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context, out bool deleted)
+		{
+			if (XmlAttribute >= cellRange.Top && ValidationUrl <= cellRange.Bottom && MinValue >= cellRange.Left && PoolDisposed <= cellRange.Right)
+			{
+				deleted = true;
+				return;
+			}
+
+			InsertCells(cellRange, -rowCount, -colCount, context);
+			deleted = false;
+		}
+
+		/// <summary>
+		/// Moves or resizes the table for an insertion, or for a deletion when the counts are
+		/// negative. The range is updated first, then the column list is grown or shrunk to the new
+		/// width, and only after that is each column adjusted.
+		/// </summary>
+		public void InsertCells(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow context)
+		{
+			TXlsCellRange range = GetRange();
+			HttpWorkItems.PopulateStream(range, cellRange, rowCount, colCount, 0);
+			SetRange(range);
+			if (AutoFilter != null)
+			{
+				// The filter range is shifted by the same rules as the table range.
+				HttpWorkItems.PopulateStream(AutoFilter.aeabe0d616c2e43a1b09e671b24dfc05a, cellRange, rowCount, colCount, 0);
+			}
+
+			if (range.ColCount < Columns.d8b18d0872d944f88a7e2b7a60f5a2250)
+			{
+				// The offset is measured from the table's left edge after the range has been
+				// updated. As many columns are removed as the width shrank by.
+				int firstColumn = cellRange.Left - MinValue;
+				Columns.m01e168fec8d244e8a2674ac347714565(firstColumn, Columns.d8b18d0872d944f88a7e2b7a60f5a2250 - range.ColCount);
+			}
+			else if (range.ColCount > Columns.d8b18d0872d944f88a7e2b7a60f5a2250)
+			{
+				int insertAt = cellRange.Left - MinValue;
+				int nextId = Columns.dfe6e7bc3d94242ab887a32b4b3284a14();
+				while (Columns.d8b18d0872d944f88a7e2b7a60f5a2250 < range.ColCount)
+				{
+					// Each new column is a copy of the column just left of the insertion point. A
+					// copy range with Bottom and Right of -1 is passed in, so no cells are taken
+					// along.
+					TeamsSample newColumn = Columns[insertAt - 1].v2c27438b315d4d02b1a7c8f5525c1450(context, 0, 0, new TXlsCellRange(0, 0, -1, -1), false);
+					// New columns get consecutive ids starting at nextId, and a name made from
+					// that id. Inserting 2 columns with nextId 7 gives ids 7 and 8.
+					newColumn.jfbb17450c0cf40ce900cd4dffae29f37 = Columns.nf5dc94d590334a0294b8de934cb3d984(nextId);
+					newColumn.xb98c233da6c64492ab42dd5ba2da565f = nextId;
+					nextId++;
+					Columns.caf6b41ca15b74d168b711301c2a12367(insertAt, newColumn);
+					insertAt++;
+				}
+			}
+
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns[i].o61875d3b66ab498a9818772b2c5ca75a(cellRange, rowCount, colCount, context);
+			}
+		}
+
+		/// <summary>
+		/// True only when all four edges are within the range. Touching an edge still counts as
+		/// inside.
+		/// </summary>
+		public bool IsInside(TXlsCellRange range)
+		{
+			return XmlAttribute >= range.Top && ValidationUrl <= range.Bottom && MinValue >= range.Left && PoolDisposed <= range.Right;
+		}
+
+		public void ProcessColumns(HistoryPad target)
+		{
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns[i].r45c861fedd174cd69a2f99113798e772(target);
+			}
+		}
+
+		public TTableDefinition GetTableDefinition(ExceptionData formulaContext)
+		{
+			TTableDefinition result = new TTableDefinition();
+			result.Name = TableName;
+			// The public definition uses ranges shifted by Inc. CreateFromDefinition and
+			// SetDefinition undo this with Dec, so the two conversions round-trip.
+			result.Range = GetRange().Inc();
+			result.Comment = TableComment;
+			if (StyleInfo != null)
+			{
+				result.Style = StyleInfo.wfcea564476614d3fbe74882de1fc5215();
+			}
+			// The public form has only "has header" and "has totals". Counts above 1 are reduced
+			// to true.
+			result.HasHeaderRow = HeaderRowCount > 0;
+			result.HasTotalsRow = TotalsRowCount > 0;
+			// An autofilter counts only when it has a range, not merely an object.
+			result.HasAutofilter = AutoFilter != null && AutoFilter.aeabe0d616c2e43a1b09e671b24dfc05a != null;
+
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				result.AddColumn(new TTableColumnDefinition(
+					Columns[i].jfbb17450c0cf40ce900cd4dffae29f37,
+					Columns[i].xb98c233da6c64492ab42dd5ba2da565f,
+					GetTableFormula(Columns[i].f1b5630b246034890a4acfc0f36bfa92b, formulaContext),
+					GetTableFormula(Columns[i].v26d021ed5969497ab17ef6de1f225b43, formulaContext),
+					Columns[i].r08ce931fd411416fa7ec1fbc5c6eb646,
+					Columns[i].z45f2a4b312b7428bb4b814da69fe4018,
+					Columns[i].n93c11c3bc09240eca86026d6e83b00d8,
+					ConvertTotalsRowFunction(Columns[i].u19286a75788b4335885c8b9bf04eba54),
+					Columns[i].a51690088bab342c3b281381499a91926));
+			}
+			return result;
+		}
+
+		private TTotalsRowFunction ConvertTotalsRowFunction(ShadeFunction totalsRowFunction)
+		{
+			switch (totalsRowFunction)
+			{
+				case ShadeFunction.laf3c3ac443684b919e04acdda1d5e43f: return TTotalsRowFunction.None;
+				case ShadeFunction.p20f8ad4b602342319d25e71fa52e1763: return TTotalsRowFunction.Sum;
+				case ShadeFunction.ie8b0dda470914bbb967fe55309af533a: return TTotalsRowFunction.Min;
+				case ShadeFunction.q54fa050a34f64a8e889578790a3a48e1: return TTotalsRowFunction.Max;
+				case ShadeFunction.yeb289ea75a334bbe9bda42aaef2cf471: return TTotalsRowFunction.Average;
+				case ShadeFunction.e9f20bcd89eee44d78716a7adaca4207e: return TTotalsRowFunction.Count;
+				case ShadeFunction.oeb64263571714e85b105378243a401fa: return TTotalsRowFunction.CountNums;
+				case ShadeFunction.ida2400bf18f742ea95af52268bfb381b: return TTotalsRowFunction.StdDev;
+				case ShadeFunction.da46dada85f5542e78274ea9090120976: return TTotalsRowFunction.Variance;
+				case ShadeFunction.s6db29fcd416b4f5b9bdb6de75754cb43: return TTotalsRowFunction.Custom;
+				default:
+					// Any value not listed here makes the conversion throw, so new enum members
+					// must be added to this switch.
+					throw new ArgumentOutOfRangeException("totalsRowFunction", totalsRowFunction, null);
+			}
+		}
+
+		private TTableFormula? GetTableFormula(NanoContainer formula, ExceptionData formulaContext)
+		{
+			// A missing formula or a missing context both give null, not an empty formula.
+			if (formula == null || formulaContext == null) return null;
+			return new TTableFormula(formula.ac70c6bb4e82c44e5896c0be1d85d8467(formulaContext), formula.aa41d3bb6ca9343aca061b67a53d0f003);
+		}
+
+		public static PartialInvoker CreateFromDefinition(ExcelFile xls, TTableDefinition definition, int id, Guid uid, DtoType options)
+		{
+			// The name is checked before any state is built, so an invalid name throws without
+			// creating a table.
+			CheckTableName(definition.Name);
+			TXlsCellRange range = definition.Range.Dec();
+			PartialInvoker result = new PartialInvoker();
+			result.TableName = definition.Name;
+			result.TableDisplayName = definition.Name;
+			result.SetRange(range);
+			result.TableId = id;
+			result.Uid = uid;
+			result.TableComment = definition.Comment;
+			result.StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			result.HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
+			result.TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
+			result.TotalsRowShown = definition.HasTotalsRow;
+			if (definition.HasAutofilter)
+			{
+				result.AutoFilter = new MessageOpcode();
+				// When there is a totals row, the filter stops one row above the table's bottom.
+				// Rows 2 to 10 with totals give a filter over rows 2 to 9. Without totals, the
+				// filter gets its own copy of the range.
+				result.AutoFilter.aeabe0d616c2e43a1b09e671b24dfc05a = definition.HasTotalsRow ? new TXlsCellRange(range.Top, range.Left, range.Bottom - 1, range.Right) : (TXlsCellRange)range.Clone();
+			}
+
+			// The style and connection ids start at -1 rather than 0.
+			result.ConnectionId = -1;
+			result.DataDxfId = -1;
+			result.HeaderRowBorderDxfId = -1;
+			result.HeaderRowDxfId = -1;
+			result.TableBorderDxfId = -1;
+			result.TotalsRowBorderDxfId = -1;
+			result.TotalsRowDxfId = -1;
+
+			result.Columns.t77ae682f06c54d2bb96fb4eb56bc9ac1(xls, result, definition, options, true);
+			return result;
+		}
+
+		/// <summary>
+		/// A name must be a valid range name and must also not be flagged as invalid for tables.
+		/// Otherwise an exception is thrown.
+		/// </summary>
+		public static void CheckTableName(string name)
+		{
+			bool invalidForTable;
+			if (!TXlsNamedRange.IsValidRangeName(name, out invalidForTable) || invalidForTable)
+			{
+				XlsMessages.ThrowException(XlsErr.TableNameInvalid, name);
+			}
+		}
+
+		/// <summary>
+		/// Unlike CreateFromDefinition, this neither checks nor changes the table name.
+		/// </summary>
+		public void SetDefinition(ExcelFile xls, TTableDefinition definition, DtoType options)
+		{
+			TXlsCellRange range = definition.Range.Dec();
+			SetRange(range);
+			TableComment = definition.Comment;
+			StyleInfo = LeafEnum.bd3acca46693d40efab9d141bac20fb94(definition.Style);
+			HeaderRowCount = definition.HasHeaderRow ? 1 : 0;
+			TotalsRowCount = definition.HasTotalsRow ? 1 : 0;
+			TotalsRowShown = definition.HasTotalsRow;
+			// The filter is cleared first, so a definition without an autofilter removes any
+			// existing one.
+			AutoFilter = null;
+			if (definition.HasAutofilter)
+			{
+				AutoFilter = new MessageOpcode();
+				AutoFilter.aeabe0d616c2e43a1b09e671b24dfc05a = definition.HasTotalsRow ? new TXlsCellRange(range.Top, range.Left, range.Bottom - 1, range.Right) : (TXlsCellRange)range.Clone();
+			}
+
+			Columns.t77ae682f06c54d2bb96fb4eb56bc9ac1(xls, this, definition, options, true);
+		}
+
+		/// <summary>
+		/// Returns null when the table has no style or the style cannot be found in the workbook.
+		/// Also null when no style element changed anything. The caller then keeps the cell's own
+		/// format.
+		/// </summary>
+		internal TFlxFormat GetFormat(ExcelFile xls, int row, int col, TFlxFormat cellFormat, IndexOrder workbook)
+		{
+			FieldGetter tableStyle = null;
+			TextLocation dxfs = workbook.bbd9ee7515c1646ecb777d518a9f9a49a;
+			if (StyleInfo.p61621500ac6c4390aea211242a1e2771 != null
+				&& !workbook.fb71d9b9e41a44b248d510b1c378954b2.RunInsertTest(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle)
+				&& !XTextWrapper.ha861d8de4b0e4cf4a3aeea82fc980320(StyleInfo.p61621500ac6c4390aea211242a1e2771, out tableStyle, out dxfs))
+			{
+				tableStyle = null;
+			}
+
+			TFlxFormat result = null;
+			if (tableStyle != null)
+			{
+				ApplyTableStyles(workbook, row, col, ref result, cellFormat, tableStyle, dxfs);
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Elements are applied from general to specific: whole table, stripes, first and last
+		/// column, header and totals rows, then corner cells. A later element can overwrite what an
+		/// earlier one wrote into result, so this order must be kept.
+		/// </summary>
+		private void ApplyTableStyles(IndexOrder workbook, int row, int col, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		{
+			// Edge flags are in the order top, left, bottom, right. They decide whether the outer
+			// or the inner borders of a style element apply.
+			ParamProps edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == PoolDisposed);
+			ApplyStyleElement(edges, workbook, TTableStyleType.WholeTable, ref result, cellFormat, tableStyle, dxfs);
+
+			if (StyleInfo.lffb9786e7cc8467eb1fa421d8ccdf193 && IsFirstColumnStripe(row, col, tableStyle, ref edges))
+			{
+				ApplyStyleElement(edges, workbook, TTableStyleType.FirstColumnStripe, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (StyleInfo.lffb9786e7cc8467eb1fa421d8ccdf193 && IsSecondColumnStripe(row, col, tableStyle, ref edges))
+			{
+				ApplyStyleElement(edges, workbook, TTableStyleType.SecondColumnStripe, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (StyleInfo.o8c9f6b48dd574563804e3cc401954ffb && IsFirstRowStripe(row, col, tableStyle, ref edges))
+			{
+				ApplyStyleElement(edges, workbook, TTableStyleType.FirstRowStripe, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (StyleInfo.o8c9f6b48dd574563804e3cc401954ffb && IsSecondRowStripe(row, col, tableStyle, ref edges))
+			{
+				ApplyStyleElement(edges, workbook, TTableStyleType.SecondRowStripe, ref result, cellFormat, tableStyle, dxfs);
+			}
+
+			if (StyleInfo.f985594151c304ee180649aa97ed21e52 && col == PoolDisposed)
+			{
+				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == ValidationUrl, col == PoolDisposed);
+				ApplyStyleElement(edges, workbook, TTableStyleType.LastColumn, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (StyleInfo.j3305a7feb310490ba815661028ee9a79 && col == MinValue)
+			{
+				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == ValidationUrl, col == MinValue);
+				ApplyStyleElement(edges, workbook, TTableStyleType.FirstColumn, ref result, cellFormat, tableStyle, dxfs);
+			}
+
+			// Header and totals edges describe that band of rows, not the whole table.
+			if (IsHeaderRow(row))
+			{
+				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				ApplyStyleElement(edges, workbook, TTableStyleType.HeaderRow, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (IsTotalsRow(row))
+			{
+				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				ApplyStyleElement(edges, workbook, TTableStyleType.TotalRow, ref result, cellFormat, tableStyle, dxfs);
+			}
+
+			if (IsHeaderRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
+			{
+				edges = new ParamProps(row == XmlAttribute, col == MinValue, row == XmlAttribute + HeaderRowCount - 1, col == MinValue);
+				ApplyStyleElement(edges, workbook, TTableStyleType.FirstHeaderCell, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (IsHeaderRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
+			{
+				edges = new ParamProps(row == XmlAttribute, col == PoolDisposed, row == XmlAttribute + HeaderRowCount - 1, col == PoolDisposed);
+				ApplyStyleElement(edges, workbook, TTableStyleType.LastHeaderCell, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (IsTotalsRow(row) && col == MinValue && StyleInfo.j3305a7feb310490ba815661028ee9a79)
+			{
+				edges = new ParamProps(row == ValidationUrl, col == MinValue, row == ValidationUrl - VisibleTotalsRowCount + 1, col == MinValue);
+				ApplyStyleElement(edges, workbook, TTableStyleType.FirstTotalCell, ref result, cellFormat, tableStyle, dxfs);
+			}
+			if (IsTotalsRow(row) && col == PoolDisposed && StyleInfo.f985594151c304ee180649aa97ed21e52)
+			{
+				edges = new ParamProps(row == ValidationUrl, col == PoolDisposed, row == ValidationUrl - VisibleTotalsRowCount + 1, col == PoolDisposed);
+				ApplyStyleElement(edges, workbook, TTableStyleType.LastTotalCell, ref result, cellFormat, tableStyle, dxfs);
+			}
+		}
+
+		/// <summary>
+		/// With Bottom at 10 and a count of 1, only row 10 is a totals row. A hidden totals row
+		/// never counts.
+		/// </summary>
+		private bool IsTotalsRow(int row)
+		{
+			return TotalsRowShown && row > ValidationUrl - TotalsRowCount;
+		}
+
+		private bool IsHeaderRow(int row)
+		{
+			// With a header count of 0, no row is a header row.
+			return row < XmlAttribute + HeaderRowCount;
+		}
+
+		private bool IsFirstColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		{
+			// Stripes never cover header or totals rows.
+			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
+			int firstSize, secondSize, position;
+			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
+			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == 0, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize - 1);
+			return position < firstSize;
+		}
+
+		private bool IsSecondColumnStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		{
+			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
+			int firstSize, secondSize, position;
+			GetColumnStripe(col, tableStyle, out firstSize, out secondSize, out position);
+			edges = new ParamProps(row == XmlAttribute + HeaderRowCount - 1, position == firstSize, row == ValidationUrl - VisibleTotalsRowCount + 1, position == firstSize + secondSize - 1);
+			return position >= firstSize;
+		}
+
+		/// <summary>
+		/// Missing stripe elements count as size 1. The position cycles through both stripes from
+		/// the left edge. Sizes 1 and 2 with the column 4 to the right of Left give 4 % 3 = 1,
+		/// which falls in the second stripe.
+		/// </summary>
+		private void GetColumnStripe(int col, FieldGetter tableStyle, out int firstSize, out int secondSize, out int position)
+		{
+			StatementList firstStripe = tableStyle.TranslateFlag(TTableStyleType.FirstColumnStripe);
+			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondColumnStripe);
+			firstSize = firstStripe == null ? 1 : firstStripe.yf4ee0e97f73e44d0a0546618f2c54625;
+			secondSize = secondStripe == null ? 1 : secondStripe.yf4ee0e97f73e44d0a0546618f2c54625;
+			position = (col - MinValue) % (firstSize + secondSize);
+		}
+
+		private bool IsFirstRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		{
+			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
+			int firstSize, secondSize, position;
+			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
+			edges = new ParamProps(position == 0, col == MinValue, position == firstSize - 1, col == PoolDisposed);
+			return position < firstSize;
+		}
+
+		private bool IsSecondRowStripe(int row, int col, FieldGetter tableStyle, ref ParamProps edges)
+		{
+			if (IsHeaderRow(row) || IsTotalsRow(row)) return false;
+			int firstSize, secondSize, position;
+			GetRowStripe(row, tableStyle, out firstSize, out secondSize, out position);
+			edges = new ParamProps(position == firstSize, col == MinValue, position == firstSize + secondSize - 1, col == PoolDisposed);
+			return position >= firstSize;
+		}
+
+		/// <summary>
+		/// Row stripes are counted from the first row after the header, not from the table's top
+		/// row.
+		/// </summary>
+		private void GetRowStripe(int row, FieldGetter tableStyle, out int firstSize, out int secondSize, out int position)
+		{
+			StatementList firstStripe = tableStyle.TranslateFlag(TTableStyleType.FirstRowStripe);
+			StatementList secondStripe = tableStyle.TranslateFlag(TTableStyleType.SecondRowStripe);
+			firstSize = firstStripe == null ? 1 : firstStripe.yf4ee0e97f73e44d0a0546618f2c54625;
+			secondSize = secondStripe == null ? 1 : secondStripe.yf4ee0e97f73e44d0a0546618f2c54625;
+			position = (row - XmlAttribute - HeaderRowCount) % (firstSize + secondSize);
+		}
+
+		private void ApplyStyleElement(ParamProps edges, IndexOrder workbook, TTableStyleType elementType, ref TFlxFormat result, TFlxFormat cellFormat, FieldGetter tableStyle, TextLocation dxfs)
+		{
+			StatementList element = tableStyle.TranslateFlag(elementType);
+			// Elements whose style index is negative or past the end of the style list are skipped
+			// silently.
+			if (element != null && element.m7870121b9e2c4a25a51bf34e0a81d2e8 >= 0 && element.m7870121b9e2c4a25a51bf34e0a81d2e8 < dxfs.h3afd4e0c73584368a0ef42f3ce351f21)
+			{
+				ApplyDxf(edges, workbook, ref result, cellFormat, dxfs[element.m7870121b9e2c4a25a51bf34e0a81d2e8]);
+			}
+		}
+
+		/// <summary>
+		/// Table styling only fills gaps. Fill, borders and underline apply only where the cell
+		/// itself sets none. Colour applies only when the cell's font colour equals the default.
+		/// </summary>
+		private static void ApplyDxf(ParamProps edges, IndexOrder workbook, ref TFlxFormat result, TFlxFormat cellFormat, StringUtils dxf)
+		{
+			if (!dxf.JavaLegacy.IsEmpty && (int)dxf.MvvmCross.Pattern != 0 && cellFormat.FillPattern.Pattern == TFlxPatternStyle.None)
+			{
+				EnsureFormat(ref result, cellFormat);
+				dxf.SkipValue(ref result.FillPattern);
+			}
+
+			// Inner borders apply only on sides that are not on an edge. Outer borders apply only
+			// on sides that are on an edge.
+			if (dxf.CleanList != null && dxf.Widgets != null && !dxf.CleanList.IsEmpty)
+			{
+				EnsureFormat(ref result, cellFormat);
+				if (dxf.q2f994d82bf364ffdbd08fac64517e05b.t6b6dc884287d4bec8821f7e86f9ca9a7)
+				{
+					if (!edges.jc39ea105af184b3ba7ff2316aa43b533)
+					{
+						ApplyBorder(ref cellFormat.Borders.Left, ref result.Borders.Left, dxf.q2f994d82bf364ffdbd08fac64517e05b.z9e0ef76f1b394e92be3bacbf3ff4be67);
+					}
+					if (!edges.w4221196e372c4b6db3b07e694a8d8d03)
+					{
+						ApplyBorder(ref cellFormat.Borders.Right, ref result.Borders.Right, dxf.q2f994d82bf364ffdbd08fac64517e05b.z9e0ef76f1b394e92be3bacbf3ff4be67);
+					}
+				}
+				if (dxf.q2f994d82bf364ffdbd08fac64517e05b.pdf9b67d11c5f4c84876995b4bac54830)
+				{
+					if (!edges.yedc2661f2c984970892a4c3ad5402157)
+					{
+						ApplyBorder(ref cellFormat.Borders.Top, ref result.Borders.Top, dxf.q2f994d82bf364ffdbd08fac64517e05b.qecc689640a834658bcb8a455243fa79a);
+					}
+					if (!edges.j48de0b2ad35b4296bf475e30d8659a5d)
+					{
+						ApplyBorder(ref cellFormat.Borders.Bottom, ref result.Borders.Bottom, dxf.q2f994d82bf364ffdbd08fac64517e05b.qecc689640a834658bcb8a455243fa79a);
+					}
+				}
+
+				if (edges.jc39ea105af184b3ba7ff2316aa43b533 && dxf.CleanList.Left)
+				{
+					ApplyBorder(ref cellFormat.Borders.Left, ref result.Borders.Left, dxf.Widgets.Left);
+				}
+				if (edges.yedc2661f2c984970892a4c3ad5402157 && dxf.CleanList.Top)
+				{
+					ApplyBorder(ref cellFormat.Borders.Top, ref result.Borders.Top, dxf.Widgets.Top);
+				}
+				if (edges.w4221196e372c4b6db3b07e694a8d8d03 && dxf.CleanList.Right)
+				{
+					ApplyBorder(ref cellFormat.Borders.Right, ref result.Borders.Right, dxf.Widgets.Right);
+				}
+				if (edges.j48de0b2ad35b4296bf475e30d8659a5d && dxf.CleanList.Bottom)
+				{
+					ApplyBorder(ref cellFormat.Borders.Bottom, ref result.Borders.Bottom, dxf.Widgets.Bottom);
+				}
+			}
+
+			if (dxf.CacheMRUList != null && dxf.SizeOrders != null)
+			{
+				if (dxf.CacheMRUList.FormatJson())
+				{
+					if ((dxf.SizeOrders.Style & TFlxFontStyles.Italic) != 0)
+					{
+						EnsureFormat(ref result, cellFormat);
+						result.Font.Style |= TFlxFontStyles.Italic;
+					}
+					if ((dxf.SizeOrders.Style & TFlxFontStyles.Bold) != 0)
+					{
+						EnsureFormat(ref result, cellFormat);
+						result.Font.Style |= TFlxFontStyles.Bold;
+					}
+				}
+				if (dxf.CacheMRUList.HasStyleStrikeout() && (dxf.SizeOrders.Style & TFlxFontStyles.StrikeOut) != 0)
+				{
+					EnsureFormat(ref result, cellFormat);
+					result.Font.Style |= TFlxFontStyles.StrikeOut;
+				}
+				if (dxf.CacheMRUList.Color && IsDefaultFontColor(workbook, cellFormat.Font.Color))
+				{
+					EnsureFormat(ref result, cellFormat);
+					result.Font.Color = dxf.SizeOrders.Color;
+				}
+				if (dxf.CacheMRUList.Underline && cellFormat.Font.Underline == TFlxUnderline.None)
+				{
+					EnsureFormat(ref result, cellFormat);
+					result.Font.Underline = dxf.SizeOrders.Underline;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Result is cloned from the cell format lazily, only when the first change is made. This
+		/// keeps the null return for cells no element touches.
+		/// </summary>
+		private static void EnsureFormat(ref TFlxFormat result, TFlxFormat cellFormat)
+		{
+			if (result == null)
+			{
+				result = (TFlxFormat)cellFormat.Clone();
+			}
+		}
+
+		/// <summary>
+		/// The default colour is taken from the font of the first entry in that workbook list.
+		/// </summary>
+		private static bool IsDefaultFontColor(IndexOrder workbook, TExcelColor color)
+		{
+			int fontIndex = workbook.dc45fc9404ed840e7bb40a2f77f20f000[0].yc42126c9d1c94c3e96f2b151516f3df7;
+			return workbook.x91e85804bfc34ef987f68cd61f21e99f.BinaryOperator(fontIndex).z252ae034a2c14f21b5a3638563760ce9 == color;
+		}
+
+		/// <summary>
+		/// Only the result is written. The cell border is just read, to see whether it has a style
+		/// already.
+		/// </summary>
+		private static void ApplyBorder(ref TFlxOneBorder cellBorder, ref TFlxOneBorder resultBorder, TFlxOneBorder dxfBorder)
+		{
+			if (cellBorder.Style == TFlxBorderStyle.None)
+			{
+				resultBorder.Style = dxfBorder.Style;
+				resultBorder.Color = dxfBorder.Color;
+			}
+		}
+
+		public void ReplaceNames(string oldName, string newName)
+		{
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns[i].k98fc243687dd4b04995aa9d4bb222724(oldName, newName);
+			}
+		}
+
+		public void FixColumns(ExcelFile xls)
+		{
+			for (int i = 0; i < Columns.d8b18d0872d944f88a7e2b7a60f5a2250; i++)
+			{
+				Columns[i].bd4351cd192d5458abf7c9e0d0251c557(xls, this);
+			}
+		}
+
+		internal DynamicUtils Columns = new DynamicUtils();
+
+		public PartialInvoker()
+		{
+		}
+	}
+}

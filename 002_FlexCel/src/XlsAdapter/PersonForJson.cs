@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class PersonForJson : FieldReference
+	{
+		internal PersonForJson(int maxStack, byte[] expressionArray, EnumClass table)
+			: base(maxStack, expressionArray, table)
+		{
+		}
+
+		/// <summary>
+		/// The first 8 bytes seed the parser. Reading then continues from offset 8 of this record
+		/// and may run into the next records.
+		/// </summary>
+		internal GotoOrigin ExecuteLine(FooLayout textGlyph, ref int sheetIndex, FakeTableIndex id)
+		{
+            LinearBase value = this;
+            int statePtr = 8;
+            byte[] workingBufferLocal = new byte[8];
+            Array.Copy(StateField, 0, workingBufferLocal, 0, 8);
+
+			return WithFlags(textGlyph, ref sheetIndex, id, workingBufferLocal, ref value, ref statePtr);
+		}
+
+		/// <summary>
+		/// Moves on through the following records until the parser reports it has finished;
+		/// sheetIndex is left at the last record used.
+		/// </summary>
+		private static GotoOrigin WithFlags(FooLayout dispatcher, ref int sheetIndex, FakeTableIndex propActionName, byte[] expressionCache, ref LinearBase node, ref int statePtr)
+		{
+			GotoOrigin Back = new GotoOrigin(new BundlePipeline(expressionCache), null, null, null);
+
+			while(!Back.AddMatcher())
+			{
+                NullTarget.PixelAlign(Back, Back.ImportSpan(), ref node, ref statePtr, false, true, propActionName);
+                if (!Back.AddMatcher())
+				{
+					sheetIndex++;
+					// Running past the list end, or reaching a record that is not a LinearBase, is
+					// treated as an Escher loading error.
+					if (sheetIndex >= dispatcher.Count) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+					node = dispatcher[sheetIndex] as LinearBase;
+					if (node == null) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
+
+					// Each new record is read from its own start.
+					statePtr = 0;
+				}
+			}
+
+			Back.CastAndInvoke(null);
+			return Back;
+		}
+
+	}
+}

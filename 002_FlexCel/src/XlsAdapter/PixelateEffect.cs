@@ -1,0 +1,273 @@
+using System;
+using FlexCel.Core;
+using System.Security.Cryptography;
+
+namespace FlexCel.XlsAdapter
+
+{
+	internal static class PixelateEffect
+	{
+		public static JpegFormat TestJavaScript(PropertyCase instance, int col, int row, byte[] src, int num_channels, int height, bool premultiplyAlpha, CustomNonce sourceOffset, out bool coordinates, out bool typeFlags)
+		{
+			
+			UsageVector Start = new UsageVector(sourceOffset);
+			return Start.AtomNonOctal(instance, col, row, src, num_channels, height, premultiplyAlpha, out coordinates, out typeFlags);
+		}
+
+
+		internal static JpegFormat VisitSource(PropertyCase x_check, int col, int row, byte[] src, int num_channels, int width, bool premultiplyAlpha, CustomNonce sourceOffset)
+		{
+			bool isInterlaced, Couners;
+
+			
+			UsageVector substitute = new UsageVector(sourceOffset);
+			return substitute.AtomNonOctal(x_check, col, row, src, num_channels, width, premultiplyAlpha, out isInterlaced, out Couners, true);
+		}
+
+
+		/// <summary>
+		/// Returns true on the first token of kind FailedAttempt, SkillRouter or JobsToDelete; with
+		/// stopAtComma a ColonRole token also stops the scan with true. Reaching the end without a
+		/// match gives false.
+		/// </summary>
+		internal static bool GetTranslation(JpegFormat pngSrc, bool stopAtComma)
+		{
+			// The value taken here is handed back in the finally block, so it is restored even
+			// when a decode call throws or the loop returns early.
+			int oldErrorCount = pngSrc.AssignTest();
+			try
+			{
+				pngSrc.AddEdgeToSEL();
+				while (!pngSrc.AddVariables())
+				{
+					IsTypeFunction op = pngSrc.DoDecode();
+					TracedNode t = op.CacheManager;
+
+					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+						return true;
+					}
+					if (stopAtComma && t == TracedNode.ColonRole)
+					{
+						return true;
+					}
+				}
+			}
+			finally
+			{
+				pngSrc.FillProperties(oldErrorCount);
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Same scan as GetTranslation, but a matching token only counts when readChange is
+		/// non-null and rejects its LineEnding; with a null readChange this always returns false.
+		/// </summary>
+		internal static bool TestTwoSymbols(JpegFormat pngSrc, Router3 readChange)
+		{
+
+			int oldErrorCount = pngSrc.AssignTest();
+			try
+			{
+				pngSrc.AddEdgeToSEL();
+				while (!pngSrc.AddVariables())
+				{
+					IsTypeFunction op = pngSrc.DoDecode();
+					TracedNode t = op.CacheManager;
+
+					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+						if (readChange !=null && !readChange.IsChangeIntent(op.LineEnding)) return true;
+					}
+				}
+			}
+			finally
+			{
+				pngSrc.FillProperties(oldErrorCount);
+			}
+			return false;
+		}
+
+		internal static void AddAcceptType(JpegFormat workBook, TXlsCellRange valueCopy, int MaxRow, int MaxCol, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, bool isDirty, Class1 readValue)
+		{
+			new ConfigData(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, false, isDirty, MaxRow, MaxCol, readValue).SearchType(propFont.ScssOption, workBook,  propFont.LoginButton == propFont.GotoRemoval);
+		}
+
+		internal static void ShiftLeftTest(JpegFormat workBook, TXlsCellRange valueCopy, int cellRow, int cellCol, int rowCellCount, int colCellCount, OAuthWorkflow propFont, Class1 readValue)
+		{
+			new PencilTool(valueCopy, cellRow, cellCol, rowCellCount, colCellCount, propFont, readValue).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
+		}
+
+
+		/// <summary>
+		/// Uses an empty range (0,0,-1,-1) with zero offsets and no limits, so only the flag-driven
+		/// work of ConfigData applies, not any row or column shift.
+		/// </summary>
+		internal static void SetBoundary(JpegFormat workBook, OAuthWorkflow propFont)
+		{
+			new ConfigData(new TXlsCellRange(0,0,-1,-1), 0,0,0,0, propFont, true, true, 0, 0, null).SearchType(propFont.ScssOption, workBook, propFont.LoginButton == propFont.GotoRemoval);
+		}
+
+		/// <summary>
+		/// SpecialMessage tokens register the name they point to by index; every other token is
+		/// passed to both ListItems and AnchorPoint1, which each ignore tokens that are not their
+		/// own type.
+		/// </summary>
+		internal static void ConvertAlias(JpegFormat AST, HistoryPad subExprServices)
+		{
+			AST.AddEdgeToSEL();
+			while (!AST.AddVariables())
+			{
+				IsTypeFunction op = AST.DoDecode();
+				SpecialMessage n = op as SpecialMessage;
+				if (n != null)
+				{
+					if (n.Substitute2().Height)
+					{
+						int index = subExprServices.GenericsOnly.CouldBeJson(-1, n.Substitute2().IsEventBus);
+						if (index >=0) subExprServices.AddPoint(index);
+					}
+				}
+				else
+				{
+					ListItems(subExprServices, op);
+					AnchorPoint1(AST, subExprServices, op);
+				}
+			}
+		}
+
+		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, IsTypeFunction op)
+		{
+			AsyncAction query = op as AsyncAction;
+			if (query == null) return;
+			// A negative LineEnding skips the IsChangeIntent filter, so the token is always
+			// considered.
+			if (query.LineEnding >= 0 && !subExprServices.Ptrtype.IsChangeIntent(query.LineEnding)) return;
+
+			if (subExprServices.CommandGet) return;
+			FillCollection(Debug, query, subExprServices);
+		}
+
+		private static void FillCollection(JpegFormat Debug, AsyncAction query, HistoryPad subExprServices)
+		{
+			string d = query.ToolItem;
+			if (String.IsNullOrEmpty(d)) return;
+
+			//this check for duplicate names might be slow for a large number of defined names. Assuming that is rare, we are fine with it.
+			if (subExprServices.GenericsOnly.MimeMapping.XmlnsNamespace.CryptHashData(d) >= 0) return;
+
+			Debug.ReadUndefined();
+		}
+
+
+		private static void ListItems(HistoryPad subExprServices, IsTypeFunction op)
+		{
+			NullableValues ptg = op as NullableValues;
+			if (ptg == null) return;
+			if (ptg.CacheManager == TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
+			if (subExprServices.CommandGet)
+			{
+				GetProcessName(ptg, subExprServices);
+			}
+			else
+			{
+				GetOrder(ptg, subExprServices);
+			}
+		}
+
+		private static void GetProcessName(NullableValues ptgExternName, HistoryPad subExprServices)
+		{
+
+			// Ldflda is stored one-based; it is turned zero-based here and one-based again when
+			// written back. Example: Ldflda 5 with origIndex 2 gives bookIndex 4, then 2, stored
+			// as 3.
+			int bookIndex = checked(ptgExternName.Ldflda - 1);
+
+			if (bookIndex < 0 || bookIndex >= subExprServices.BookCount) return;
+
+			int origIndex = subExprServices.OnScriptError(bookIndex);
+			// A zero offset leaves the token unchanged.
+			if (origIndex == 0) return; //continued from previous sheet.
+
+			bookIndex = checked(bookIndex - origIndex);
+			ptgExternName.Ldflda = checked(bookIndex + 1);
+		}
+
+		private static void GetOrder(NullableValues ptgExternName, HistoryPad subExprServices)
+		{
+			int bookIndex = checked(ptgExternName.Ldflda - 1);
+			// Indexes outside 0..BookCount-1 are ignored rather than treated as errors.
+			if (bookIndex < 0 || bookIndex >= subExprServices.BookCount) return;
+			// A book already recorded is skipped, so BuildResult runs at most once per book and
+			// recursion through mutually referring entries stops.
+			if (subExprServices.ParseBooleanOr(bookIndex))
+				return;
+			subExprServices.AddPoint(bookIndex);
+			subExprServices.GenericsOnly[bookIndex].BuildResult(subExprServices);
+		}
+
+
+		internal static void SetupDocuments(JpegFormat python, int formulaRow, int formulaCol, AtomController t)
+		{
+			python.AddEdgeToSEL();
+			while (!python.AddVariables())
+			{
+				IsTypeFunction op = python.DoDecode();
+				TracedNode n = op.CacheManager;
+				switch (n)
+				{
+					case TracedNode.CellRef:
+					case TracedNode.Area:
+						python.GetTimeout(formulaRow, formulaCol, t);
+						break;
+				}
+			}
+		}
+
+
+		internal static void CheckIsFrozen(JpegFormat parser, int formulaRow, int formulaCol, AtomController t)
+		{
+			parser.AddEdgeToSEL();
+			while (!parser.AddVariables())
+			{
+				IsTypeFunction op = parser.DoDecode();
+				TracedNode n = op.CacheManager;
+				switch (n)
+				{
+					case TracedNode.CellRef:
+					case TracedNode.Area:
+					case TracedNode.CellRef3d:
+					case TracedNode.Area3d:
+						parser.GetJobNames(formulaRow, formulaCol, t);
+						break;
+				}
+			}
+		}
+
+		internal static int Test2x0(JpegFormat source, StandardDomain formulas3d)
+		{
+			// Formulas longer than the 97-2003 limit are rejected before any bytes are produced.
+			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FermionTerm.EntryPoint));
+
+			int l;
+			return EventMapTable.ToHashtable(null, source, formulas3d, out l).Length;
+		}
+
+		internal static void CanProcess4(PropertyCase context, LeafAlias attrsOnly, StandardDomain localAliases, JpegFormat source, bool shouldCreatePush)
+		{
+			if (source.UsernameTarget > FlxConsts.Max_FormulaLen97_2003)
+				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, OptionalNode.CtorsCache(source, 0, 0, null, FermionTerm.EntryPoint));
+
+			int length;
+			byte[] buffer = EventMapTable.ToHashtable(context, source, localAliases, out length);
+			if (shouldCreatePush)
+			{
+				// ExpandNodes receives the length reported by ToHashtable, which must fit in a
+				// ushort; the checked cast throws otherwise.
+				attrsOnly.ExpandNodes(checked((ushort)length));
+			}
+
+			attrsOnly.CreatePush(buffer, buffer.Length);
+		}
+	}
+}

@@ -1,0 +1,78 @@
+namespace FlexCel.XlsAdapter
+{
+        /// <summary>
+        /// Line series model that adds marker settings and a smoothing flag to the error bar
+        /// handling in SimpleTrigger.
+        /// </summary>
+        internal class PlainScript : SimpleTrigger
+        {
+            #region Variables
+            internal DeviceRequest Markers;
+            internal bool SmoothedLines;
+            #endregion
+
+            #region Methods
+
+            public override void TestEditHue2(GeoJsonPolygon target)
+            {
+                // The base copy runs first so the error bars and extension are copied before the
+                // line-specific fields.
+                base.TestEditHue2(target);
+                PlainScript dest = ((PlainScript)target);
+                if (Markers != null)
+                    dest.Markers = Markers.SetSetting();
+                dest.SmoothedLines = SmoothedLines;
+            }
+
+            /// <summary>
+            /// Produces a full copy by filling a fresh instance through TestEditHue2.
+            /// </summary>
+            public PlainScript EnumToString()
+            {
+                PlainScript result = new PlainScript();
+                this.TestEditHue2(result);
+                return result;
+            }
+
+
+            public override GeoJsonPolygon CreateNodes()
+            {
+                return new PlainScript();
+            }
+
+
+            protected override FlexCel.Core.ChartSeriesOptions ShouldBeSameAs()
+            {
+                // Only the smoothing flag is taken from this object; the other two misc options
+                // are always false.
+                return FlexCel.Core.ChartSeriesOptions.BinaryRead(-1, AddTaskAsync(gf475bfbda0b64c7f906e894e16444cd1, false), GetTargetUrl(gf475bfbda0b64c7f906e894e16444cd1), null, ProcessNext
+                    (Markers),
+                    new FlexCel.Core.ChartSeriesMiscOptions(SmoothedLines, false, false), true);
+
+            }
+
+            protected override void Open16(FlexCel.Core.ChartSeriesOptions options)
+            {
+                base.Open16(options);
+                // TestSort can replace Markers, which is why it is passed by ref.
+                OpenIdButton.TestSort(options, ref Markers);
+
+                // When MiscOptions is null, the current SmoothedLines value is left unchanged.
+                if (options.MiscOptions != null)
+                {
+                    SmoothedLines = options.MiscOptions.SmoothedLines;
+                }
+            }
+
+            protected override bool GetContent()
+            {
+                return SmoothedLines;
+            }
+
+            protected override void SetLastEpoch(bool value)
+            {
+               SmoothedLines = value;
+            }
+            #endregion
+        }
+    }

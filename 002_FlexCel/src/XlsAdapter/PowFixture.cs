@@ -1,0 +1,112 @@
+namespace FlexCel.XlsAdapter;
+
+internal class WebPair
+{
+    internal FlexCel.Core.TObjectProperties FirstProperties;
+    internal FlexCel.Core.TObjectProperties SecondProperties;
+
+    /// <summary>
+    /// Copy in which the two property sets are cloned only when set, so null stays null.
+    /// </summary>
+    public WebPair TestPoint3D()
+    {
+        WebPair result = new WebPair();
+        result.Width = Width;
+        if (FirstProperties is not null)
+        {
+            result.FirstProperties = (FlexCel.Core.TObjectProperties)FirstProperties.Clone();
+        }
+
+        if (SecondProperties is not null)
+        {
+            result.SecondProperties = (FlexCel.Core.TObjectProperties)SecondProperties.Clone();
+        }
+
+        result.Flags = BitVector16.GetRootScope(Flags);
+        return result;
+    }
+
+    /// <summary>
+    /// New instances start at 1.5; TestPoint3D carries the current value.
+    /// </summary>
+    internal double Width = 1.5;
+    public BitVector16 Flags;
+
+    internal void TryCommitAsync(SybevoEncoder encoder)
+    {
+        BitVector16.ForProperty(ref Flags, encoder);
+    }
+}
+
+/// <summary>
+/// Group whose chart type is always Radar; its series are kept as RawConnection entries.
+/// </summary>
+internal class PowFixture : PropertyNode
+{
+    public PowFixture()
+        : base(FlexCel.Core.TChartType.Radar)
+    {
+    }
+
+    public override TypeToken UseNancy()
+    {
+        return WriteFlyweight();
+    }
+    /// <summary>
+    /// Copies AxisIds and the base state through GetVariables, then Style, Flag and Series.
+    /// </summary>
+    public PowFixture WriteFlyweight()
+    {
+        PowFixture result = new PowFixture();
+        GetVariables(result);
+        result.Style = Style;
+        result.Flag = Flag;
+        if (Series is not null)
+        {
+            result.Series = Series.CastAs();
+        }
+
+        return result;
+    }
+    internal SparkleUI Style;
+    internal bool Flag;
+    internal MvxColor<RawConnection> Series;
+    /// <summary>
+    /// Zero when no list exists yet, so the change loops in TypeToken do nothing.
+    /// </summary>
+    public override int Different()
+    {
+        if (Series is null)
+        {
+            return 0;
+        }
+
+        return Series.ude42c04d1a3443f3b9ffcec8bfac1347;
+    }
+    /// <summary>
+    /// Creates the list on first use, then appends one new series.
+    /// </summary>
+    public override void MouseUp()
+    {
+        if (Series is null)
+        {
+            Series = new MvxColor<RawConnection>();
+        }
+
+        Series.WithModel(new RawConnection());
+    }
+    /// <summary>
+    /// Only shortens the list, down to count entries; it never adds series.
+    /// </summary>
+    public override void TestOfTypeD(int count)
+    {
+        if (Series is not null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count)
+        {
+            Series.SetToken(count);
+        }
+    }
+    public override GeoJsonPolygon GetPayload(int index)
+    {
+        return Series[index];
+    }
+}

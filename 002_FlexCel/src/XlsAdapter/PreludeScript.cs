@@ -1,0 +1,40 @@
+#pragma warning disable CAC001 //Just because a method does not return a value
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Container that registers itself as its sheet's default in InlineField.Payment.
+	/// </summary>
+	internal class PreludeScript : ImplicitCast
+	{
+		internal PreludeScript(BundlePipeline pipeline, Issue101 info, EditTextBox textBox, ImplicitCast parent) :
+			base(pipeline, info, textBox, parent)
+		{
+			AddedOverload();
+		}
+
+		private void AddedOverload()
+		{
+			// The first instance created wins; later ones leave the existing default in place.
+			if (this.InlineField.Payment == null)
+				this.InlineField.Payment = this;
+		}
+
+		internal override void Close2()
+		{
+			base.Close2();
+			// Clears the slot only if this instance still owns it.
+			if (this.InlineField.Payment == this)
+				this.InlineField.Payment = null;
+		}
+
+		protected override ColorPoint GetTestBitmap(int firstIndex, int secondIndex, EditTextBox textBox, Issue101 info, OAuthWorkflow workflow)
+		{
+			PreludeScript cs = (PreludeScript)base.GetTestBitmap(firstIndex, secondIndex, textBox, info, workflow);
+			// A copy becomes the default only if the source was the default and the slot is empty
+			// again.
+			if (this.InlineField.Payment == this) cs.AddedOverload();
+			return cs;
+		}
+	}
+}

@@ -1,0 +1,125 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Per-cell lookup of CheckedExpr values, kept in two separate tables keyed by (row, col).
+    /// </summary>
+    internal class ProdTypeA: ExceptionData
+    {
+        [Borrower]
+        private readonly ExcelFile MainTryCatch;
+        [Borrower]
+        private readonly OEM_ID RvaTarget;
+
+        #region Sheets
+        private readonly Dictionary<CompileAsset, CheckedExpr> DataSet;
+		[ValueBorrower]
+        private readonly Dictionary<CompileAsset, CheckedExpr> MyTolerance;
+		#endregion
+
+
+        #region Constructors
+
+        /// <summary>
+        /// Both tables start empty and are filled through CloneTo and GetBinder.
+        /// </summary>
+        internal ProdTypeA(ExcelFile workbook, OEM_ID source)
+        {
+			RvaTarget = source;
+			MainTryCatch = workbook;
+			DataSet  = new Dictionary<CompileAsset, CheckedExpr>();
+			MyTolerance  = new Dictionary<CompileAsset, CheckedExpr>();
+        }
+        #endregion
+
+        #region Public Methods
+        /// <summary>
+        /// False both when the cell has no entry and when its entry has no DecimalLiteral, so a
+        /// stored entry can still yield false.
+        /// </summary>
+        public bool GetCompiler(int row, int col, out DecimalLiteral result)
+        {
+            result = null;
+            CheckedExpr cellRange;
+            if (!DataSet.TryGetValue(new CompileAsset(row, col), out cellRange)) return false;
+            result = cellRange.id03f0af05382403e9b4d0325851df9a7;
+            return result != null;
+
+        }
+
+
+        public bool ResetNotebook(int row, int col, out NLogger result)
+        {
+            result = null;
+            CheckedExpr cellRange;
+            if (!MyTolerance.TryGetValue(new CompileAsset(row, col), out cellRange)) return false;
+            result = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
+            return result != null;
+        }
+
+
+		/// <summary>
+		/// Null when the cell is absent, when it has no DecimalLiteral, or when that helper's
+		/// AdminDb is null.
+		/// </summary>
+		public JpegFormat ClassCleanup(int row, int col)
+		{
+			CheckedExpr checkedCellRanges;
+			if (!DataSet.TryGetValue(new CompileAsset(row, col), out checkedCellRanges)) return null;
+			DecimalLiteral helper = checkedCellRanges.id03f0af05382403e9b4d0325851df9a7;
+			if (helper == null) return null;
+			return helper.AdminDb;
+		}
+		public NLogger CreateHmac(int row, int col)
+		{
+			CheckedExpr cellRange;
+			if (!MyTolerance.TryGetValue(new CompileAsset(row, col), out cellRange)) return null;
+			NLogger helper = cellRange.l09c8f38f4115436baa54236e13dc8bb7;
+			if (helper == null) return null;
+			return helper;
+		}
+
+
+        #region Properties
+		public ExcelFile Workbook { get { return MainTryCatch; } }
+
+        public IndexOrder IndexOrder {get{ return RvaTarget.b86dcf7e937e748cf96f090251df9b16a;}}
+
+        #endregion
+
+        #endregion
+
+        #region Internal Methods
+
+        /// <summary>
+        /// Dictionary.Add throws on a repeated cell, so each (row, col) may be stored once until
+        /// AttachHistory clears it.
+        /// </summary>
+        public void CloneTo(int row, int col, CheckedExpr value)
+        {
+            DataSet.Add(new CompileAsset(row, col), value);
+        }
+
+		public void GetBinder(int row, int col, CheckedExpr value)
+        {
+			MyTolerance.Add(new CompileAsset(row, col), value);
+        }
+
+
+        /// <summary>
+        /// Empties both tables together so lookups never mix data from two reads.
+        /// </summary>
+        public void AttachHistory()
+        {
+            DataSet.Clear();
+			MyTolerance.Clear();
+        }
+        #endregion
+
+
+
+
+    }
+}

@@ -1,0 +1,428 @@
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Scatter chart group: holds its own settings plus an optional series list that stays null
+    /// until the first series is added.
+    /// </summary>
+    internal class MethodFactory : PropertyNode
+    {
+        internal bool VaryColors;
+        internal MvxColor<NodeSubsystems> Series;
+        internal OPWrapper2 Style = OPWrapper2.i8b341268006e4c39905676c75cb67b95;
+
+        public MethodFactory() : base(FlexCel.Core.TChartType.Scatter) { }
+
+        /// <summary>
+        /// Builds a copy of this group. Series is copied through CastAs only when present, so a
+        /// group with no series copies to a group whose Series is also null.
+        /// </summary>
+        public MethodFactory CreateLocation()
+        {
+            MethodFactory a = new MethodFactory();
+            // Base-class state is copied first, and the fields declared here are then set on top
+            // of it.
+            GetVariables(a);
+            a.Style = Style;
+            a.VaryColors = VaryColors;
+            if (Series != null)
+            {
+                a.Series = Series.CastAs();
+            }
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return CreateLocation();
+        }
+
+        public override int Different()
+        {
+            // A null series list counts as zero series, so callers never need to test for null
+            // before asking for the count.
+            if (Series == null)
+            {
+                return 0;
+            }
+            return Series.ude42c04d1a3443f3b9ffcec8bfac1347;
+        }
+
+        public override void MouseUp()
+        {
+            // The list is created lazily, so a group that never receives a series keeps Series
+            // null.
+            if (Series == null)
+            {
+                Series = new MvxColor<NodeSubsystems>();
+            }
+            Series.WithModel(new NodeSubsystems());
+        }
+
+        public override void TestOfTypeD(int count)
+        {
+            // Only shrinks the list. A count equal to or above the current size, or a null list,
+            // leaves things unchanged.
+            if (Series != null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count)
+            {
+                Series.SetToken(count);
+            }
+        }
+
+        /// <summary>
+        /// Unlike the count, this does not guard against a null list, so index into it only after a
+        /// series has been added.
+        /// </summary>
+        public override GeoJsonPolygon GetPayload(int index)
+        {
+            return Series[index];
+        }
+    }
+}
+
+#pragma warning disable
+namespace FlexCel.XlsAdapter
+{
+    internal class Animal : RecurExpr
+    {
+        internal int Value;
+
+        public Animal SetTextLines()
+        {
+            Animal a;
+            a = new Animal();
+            AddPolygon(a);
+            a.Value = Value;
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return SetTextLines();
+        }
+    }
+
+    internal class OcticonButton : RecurExpr
+    {
+
+        public OcticonButton Search2()
+        {
+            OcticonButton a;
+            a = new OcticonButton();
+            AddPolygon(a);
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return Search2();
+        }
+    }
+
+    internal class SigType : RecurExpr
+    {
+        internal int Value;
+        internal double Factor = 0.1;
+
+        public SigType GetRootPath()
+        {
+            SigType a;
+            a = new SigType();
+            AddPolygon(a);
+            a.Value = Value;
+            a.Factor = Factor;
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return GetRootPath();
+        }
+    }
+
+    internal class AnalysisMode : RecurExpr
+    {
+        internal ValueParser Parser;
+        internal double Scale = 1.5;
+        internal WebParameter Parameter;
+        internal double Amount;
+        internal long[] Values;
+        internal double Ratio = 0.75;
+        internal readonly System.Collections.Generic.List<FlexCel.Core.TObjectProperties> Properties = new System.Collections.Generic.List<FlexCel.Core.TObjectProperties>();
+
+        public AnalysisMode JumpLine1()
+        {
+            AnalysisMode a;
+            a = new AnalysisMode();
+            AddPolygon(a);
+            a.Parser = Parser;
+            a.Scale = Scale;
+            a.Parameter = Parameter;
+            a.Amount = Amount;
+            // Values goes through UpdateVisible rather than a plain assignment, while Parser and
+            // Parameter are assigned directly and so are shared with the copy.
+            a.Values = UpdateVisible(Values);
+            a.Ratio = Ratio;
+            // Each property object is cloned into the copy's own list, so edits to one group's
+            // properties do not reach the other.
+            if (Properties != null)
+            {
+                // The counter uses checked arithmetic, so an overflow throws instead of wrapping
+                // around.
+                for (int i = 0; i < Properties.Count; i = checked(i + 1))
+                {
+                    a.Properties.Add((FlexCel.Core.TObjectProperties)(object)Properties[i].Clone());
+                }
+            }
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return JumpLine1();
+        }
+    }
+}
+
+#pragma warning restore
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Shared base for bar-type groups. RunTests copies this level's state into a target built by a
+    /// subclass.
+    /// </summary>
+    internal abstract class SourceObject : PropertyNode
+    {
+        internal FlexCel.Core.TStackedMode StackedMode;
+        internal bool VaryColors;
+        internal MvxColor<TypeTuple> Series;
+        internal EchoModel Direction = EchoModel.f3a1ad39008f1437da5510c6ee1e6ae27;
+
+        protected SourceObject() : base(FlexCel.Core.TChartType.Bar) { }
+
+        /// <summary>
+        /// The target keeps whatever its constructor set for any field not copied here.
+        /// </summary>
+        public void RunTests(SourceObject target)
+        {
+            GetVariables(target);
+            target.Direction = Direction;
+            target.StackedMode = StackedMode;
+            target.VaryColors = VaryColors;
+            if (Series != null)
+            {
+                target.Series = Series.CastAs();
+            }
+        }
+
+        public override int Different()
+        {
+            if (Series == null)
+            {
+                return 0;
+            }
+            return Series.ude42c04d1a3443f3b9ffcec8bfac1347;
+        }
+
+        public override void MouseUp()
+        {
+            if (Series == null)
+            {
+                Series = new MvxColor<TypeTuple>();
+            }
+            Series.WithModel(new TypeTuple());
+        }
+
+        public override void TestOfTypeD(int count)
+        {
+            if (Series != null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count)
+            {
+                Series.SetToken(count);
+            }
+        }
+
+        public override GeoJsonPolygon GetPayload(int index)
+        {
+            return Series[index];
+        }
+    }
+}
+
+namespace FlexCel.XlsAdapter
+{
+    internal abstract class LocationRegion : PropertyNode
+    {
+        internal bool Wireframe;
+        internal MvxColor<ActivityBase> Series;
+        internal PongMessage[] Formats;
+
+        protected LocationRegion() : base(FlexCel.Core.TChartType.Surface) { }
+
+        /// <summary>
+        /// Copies an array by calling SetData on each element. A null array comes back as null, and
+        /// an empty array comes back as a new empty array.
+        /// </summary>
+        public PongMessage[] AddChange(PongMessage[] source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            PongMessage[] a = new PongMessage[source.Length];
+            for (int i = 0; i < source.Length; i = checked(i + 1))
+            {
+                // A null element throws here, so every entry in Formats must be non-null before
+                // the group is copied.
+                a[i] = source[i].SetData();
+            }
+            return a;
+        }
+
+        /// <summary>
+        /// Shared copy step for the surface subclasses. Series goes through CastAs and Formats
+        /// through AddChange, while Wireframe is copied directly.
+        /// </summary>
+        public void GetFileNameFor(LocationRegion target)
+        {
+            GetVariables(target);
+            target.Wireframe = Wireframe;
+            if (Series != null)
+            {
+                target.Series = Series.CastAs();
+            }
+            target.Formats = AddChange(Formats);
+        }
+
+        public override int Different()
+        {
+            if (Series == null)
+            {
+                return 0;
+            }
+            return Series.ude42c04d1a3443f3b9ffcec8bfac1347;
+        }
+
+        public override void MouseUp()
+        {
+            if (Series == null)
+            {
+                Series = new MvxColor<ActivityBase>();
+            }
+            Series.WithModel(new ActivityBase());
+        }
+
+        public override void TestOfTypeD(int count)
+        {
+            if (Series != null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count)
+            {
+                Series.SetToken(count);
+            }
+        }
+
+        public override GeoJsonPolygon GetPayload(int index)
+        {
+            return Series[index];
+        }
+    }
+
+    internal class NewTypeContext : LocationRegion
+    {
+        public NewTypeContext AddKeyword()
+        {
+            NewTypeContext a;
+            a = new NewTypeContext();
+            GetFileNameFor(a);
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return AddKeyword();
+        }
+    }
+
+    internal class MemberExpr : LocationRegion
+    {
+        public MemberExpr GetResponse()
+        {
+            MemberExpr a;
+            a = new MemberExpr();
+            GetFileNameFor(a);
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return GetResponse();
+        }
+    }
+
+    /// <summary>
+    /// Bubble chart group. Scale starts at 1, and SizeRepresents is copied as a plain assignment.
+    /// </summary>
+    internal class PintaCanvas : PropertyNode
+    {
+        internal bool VaryColors;
+        internal MvxColor<SubDestination> Series;
+        internal bool ShowNegative;
+        internal bool Is3D;
+        internal AnyPattern SizeRepresents;
+        internal double Scale = 1;
+
+        public PintaCanvas() : base(FlexCel.Core.TChartType.Bubble) { }
+
+        /// <summary>
+        /// The copy carries the same flags and scale. Series is copied only when it is present.
+        /// </summary>
+        public PintaCanvas SetResetPeriod()
+        {
+            PintaCanvas a = new PintaCanvas();
+            GetVariables(a);
+            a.VaryColors = VaryColors;
+            if (Series != null)
+            {
+                a.Series = Series.CastAs();
+            }
+            a.ShowNegative = ShowNegative;
+            a.Scale = Scale;
+            a.Is3D = Is3D;
+            a.SizeRepresents = SizeRepresents;
+            return a;
+        }
+
+        public override TypeToken UseNancy()
+        {
+            return SetResetPeriod();
+        }
+
+        public override int Different()
+        {
+            if (Series == null)
+            {
+                return 0;
+            }
+            return Series.ude42c04d1a3443f3b9ffcec8bfac1347;
+        }
+
+        public override void MouseUp()
+        {
+            if (Series == null)
+            {
+                Series = new MvxColor<SubDestination>();
+            }
+            Series.WithModel(new SubDestination());
+        }
+
+        public override void TestOfTypeD(int count)
+        {
+            if (Series != null && Series.ude42c04d1a3443f3b9ffcec8bfac1347 > count)
+            {
+                Series.SetToken(count);
+            }
+        }
+
+        public override GeoJsonPolygon GetPayload(int index)
+        {
+            return Series[index];
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class Radial: LinearDiamond
+	{
+		/// <summary>
+		/// Shared instance, since the class keeps no state of its own.
+		/// </summary>
+		internal static readonly LinearDiamond Rectangular = new Radial();
+
+		internal override Interface ResolveView(SplatterBrush reader, ExcelFile xls)
+		{
+			return new CollectionInfo(reader, xls, null, null);
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Holder with an optional Cast and packed Bits that can be deep-copied.
+    /// </summary>
+    internal class Redirectable
+    {
+        internal ConvCast Cast;
+        public BitVector16 Bits;
+
+        internal Redirectable ResolveSizeOf()
+        {
+            Redirectable n = new Redirectable();
+            // A null Cast stays null in the copy; Bits is always copied.
+            if (this.Cast != null) n.Cast = this.Cast.CreateClassMap();
+            n.Bits = BitVector16.GetRootScope(this.Bits);
+            return n;
+        }
+
+        internal void GetChunkBytes(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref Bits, encoder);
+        }	
+
+        /// <summary>
+        /// True only when Cast exists and at least one of its two shown fields is set.
+        /// </summary>
+        public bool ToBool()
+        {
+            return Cast != null
+                 && (Cast.db2a0d20165174039ab8b4f129252b7c2 != null
+                 || Cast.g79118f30a76b46709732f12ef01f694b != null);
+        }
+    }
+}

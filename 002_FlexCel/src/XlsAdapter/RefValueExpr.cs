@@ -1,0 +1,15 @@
+namespace FlexCel.XlsAdapter
+{
+	///<summary>
+	///RefValueExpr
+	/// </summary>
+	internal class RefValueExpr: ToplevelBlock
+	{
+		/// <summary>
+		/// Serializes this record on top of a byte array.
+		/// </summary>
+		internal RefValueExpr(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		{
+		}
+	}
+}

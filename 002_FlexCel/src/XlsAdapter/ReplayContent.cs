@@ -1,0 +1,14 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Adds nothing to its base.
+	/// </summary>
+	internal class ReplayContent: CStringId
+	{
+		internal ReplayContent(int aClose, byte[] aCond, DbiDbgHdr ascTime): base (aClose, aCond, ascTime)
+		{
+
+		}
+
+	}
+}

@@ -1,0 +1,423 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Core;
+
+#nullable enable
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Deduplicated table of cell texts, keyed by content, plus a positional list used only while
+	/// loading.
+	/// </summary>
+	internal class ResourcePath
+	{
+        internal BitVector16 InsertLock;
+
+        #region Variables
+        private Dictionary<DisplayModel, DisplayModel> UserStringHeap;
+		internal List<DisplayModel> ContainerStack;
+		#endregion
+
+        internal ResourcePath()
+        {
+            UserStringHeap = Simplify(16);
+        }
+
+        private static Dictionary<DisplayModel, DisplayModel> Simplify(int capacity)
+        {
+            return new Dictionary<DisplayModel, DisplayModel>(capacity);
+        }
+
+        internal void StartBlock(DateRequest record)
+        {
+            // Entries start after the eight-byte header holding the two counts.
+            int position = 8;
+
+            LinearBase current = record;
+
+            // Presizes from the declared unique count, capped by the record length so a corrupt
+            // count cannot force a huge allocation; the result is never negative.
+            int capacity = (int)Math.Max(0L, Math.Min(record.UniqueCount, (long)record.g44d3ae5d5e264ec4846f0108d7636811));
+
+            UserStringHeap = Simplify(capacity);
+            ContainerStack =  new List<DisplayModel>(capacity);
+
+            // Records can continue past the first block, so reading goes on while a continuation
+            // is linked or bytes remain in the current one; the constructor advances both the
+            // record and the position.
+            for (; current.DoNotAllow != null || position < current.g44d3ae5d5e264ec4846f0108d7636811; )
+            {
+                DisplayModel entry = new DisplayModel(ref current, ref position);
+                // Duplicate texts in the file collapse onto one shared entry, while the position
+                // list keeps one slot per original index so cell references by index still
+                // resolve.
+                if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+                {
+                    ContainerStack.Add(existing);
+                }
+                else
+                {
+					UserStringHeap.Add(entry, entry);
+					ContainerStack.Add(entry);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Adds an entry in file order, used when the table is read from records of another layout;
+        /// the position list is created on demand.
+        /// </summary>
+        internal void TestBsonSymbol(ProcessorMatch match)
+		{
+            if (ContainerStack == null)
+            {
+                ContainerStack = new List<DisplayModel>();
+            }
+            DisplayModel entry = new DisplayModel(match.LoRange, match.HtmlRe, false);
+            if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+            {
+                ContainerStack.Add(existing);
+            }
+            else
+            {
+                ContainerStack.Add(entry);
+                UserStringHeap.Add(entry, entry);
+            }
+        }
+
+        /// <summary>
+        /// Drops the positional list once loading is done; OnNameChanged fails after this.
+        /// </summary>
+        internal void GetTPForType()
+        {
+            ContainerStack = null;
+        }
+
+        /// <summary>
+        /// Text with formatting runs goes through the font list so run fonts are remapped; any
+        /// other value is converted to plain text with no runs.
+        /// </summary>
+        internal static DisplayModel MultipleDots(ResourcePath stringTable, IFlexCelFontList fontList, object value)
+		{
+			TRichString? richString = value as TRichString;
+			if (richString != null && richString.RTFRunCount > 0)
+			{
+				return stringTable.AssertEquality(richString, fontList);
+			}
+
+			string text = ReactiveList.ThrowFormat(value);
+			return stringTable.Serialize(text, ValidateResult.GetStringIndex<TRTFRun>());
+		}
+
+        internal void ResolveAlias(LeafAlias writer, MvxApplicable saveData)
+        {
+            long streamPosition = writer.yb6f990049d2e49088d77bc784cedeed5;
+
+            // Buffer holds one record plus header; 8227 bytes is shared with the size estimate in
+            // AddReader, so both must change together.
+            byte[] buffer = new byte[8227];
+            LeafMFunc.CreateIdMap(buffer, 0, 252);
+
+            bool sorted = saveData.BodyResult;
+
+            // Numbering must happen before writing, since each entry's index and the total
+            // reference count go into the header.
+            GetSpan(sorted, out uint totalReferences, out IEnumerator<DisplayModel>? enumerator, out DisplayModel[] sortedEntries);
+            LeafMFunc.CheckInteger(buffer, 4, totalReferences);
+            LeafMFunc.CheckInteger(buffer, 8, UserStringHeap.Count);
+
+            int bufferPosition = 12;
+            long totalSize = 0;
+
+            if (sorted)
+            {
+                foreach (DisplayModel entry in sortedEntries)
+                {
+                    entry.ImportScope(writer, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
+                }
+            }
+            else
+            {
+                // The enumerator was already run to the end while numbering, so it must be rewound
+                // before writing.
+                enumerator.Reset();
+                while (enumerator.MoveNext())
+                {
+                    enumerator.Current.ImportScope(writer, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
+                }
+            }
+
+            // The length field excludes the four header bytes; the record is then flushed with its
+            // id and length.
+            LeafMFunc.CreateIdMap(buffer, 2, bufferPosition - 4);
+            writer.MakeVariable((ushort)(buffer[0] + (buffer[1] << 8)), (ushort)(buffer[2] + (buffer[3] << 8)));
+            writer.ResetVisited(buffer, 4, bufferPosition - 4);
+
+            totalSize += bufferPosition;
+            // The lookup index is written right after the table and needs the stream offsets
+            // gathered during writing.
+            IsBranch(writer, sorted);
+        }
+
+        /// <summary>
+        /// Gives every entry its output index and sums the use counts; sorted mode numbers in sort
+        /// order so IsBranch sees the same order.
+        /// </summary>
+        internal void GetSpan(bool sorted, out uint totalReferences, out IEnumerator<DisplayModel>? enumerator, out DisplayModel[] sortedEntries)
+        {
+            uint index = 0;
+            totalReferences = 0;
+            enumerator = null;
+            sortedEntries = null;
+
+            if (sorted)
+            {
+                sortedEntries = new DisplayModel[UserStringHeap.Count];
+                UserStringHeap.Keys.CopyTo(sortedEntries, 0);
+                Array.Sort(sortedEntries);
+
+                foreach (DisplayModel entry in sortedEntries)
+                {
+                    entry.InitObj = index;
+                    totalReferences += (uint)entry.lb38e229b60ef46a78d006d0b283397ac;
+                    index++;
+                }
+                return;
+            }
+
+            enumerator = UserStringHeap.Keys.GetEnumerator();
+            while (enumerator.MoveNext())
+            {
+                DisplayModel entry = enumerator.Current;
+                entry.InitObj = index;
+                totalReferences += (uint)entry.lb38e229b60ef46a78d006d0b283397ac;
+                index++;
+            }
+        }
+
+        internal void IsBranch(LeafAlias writer, bool sorted)
+        {
+            // One bucket per this many strings, never fewer than 8; for example 3000 strings give
+            // 3000/128+1 = 24, so 125 buckets.
+            ushort bucketSize = (ushort)(UserStringHeap.Count / 128 + 1);
+            if (bucketSize < 8) { bucketSize = 8; }
+
+            int bucketCount = 0;
+            if (UserStringHeap.Count == 0)
+            {
+                bucketCount = 0;
+            }
+            else
+            {
+                bucketCount = (UserStringHeap.Count - 1) / bucketSize + 1;
+            }
+
+            // Record length is two bytes for the bucket size plus eight per bucket.
+            writer.MakeVariable(0xff, (ushort)(2 + 8 * bucketCount));
+
+            writer.ExpandNodes(bucketSize);
+
+            if (sorted)
+            {
+                DisplayModel[] entries = new DisplayModel[UserStringHeap.Count];
+                UserStringHeap.Keys.CopyTo(entries, 0);
+                Array.Sort(entries);
+
+                // Every bucketSize-th entry is recorded with its stream position and offset.
+                for (int i = 0; i < entries.Length; i += bucketSize)
+                {
+                    DisplayModel entry = entries[i];
+                    writer.SetReadRole((uint)entry.Newobj);
+                    writer.AddToTextView(entry.LastFlushSize);
+                }
+                return;
+            }
+
+            using (IEnumerator<DisplayModel> enumerator = UserStringHeap.Keys.GetEnumerator())
+            {
+                while (enumerator.MoveNext())
+                {
+                    DisplayModel entry = enumerator.Current;
+                    writer.SetReadRole((uint)entry.Newobj);
+                    writer.AddToTextView(entry.LastFlushSize);
+
+                    // Skips the rest of the bucket so the next iteration lands on the following
+                    // bucket's first entry.
+                    for (int i = 0; i < bucketSize - 1; i++)
+                    { if (!enumerator.MoveNext()) { break; } }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty array for null or unformatted text; font indexes are rewritten to the
+        /// target font list.
+        /// </summary>
+        internal static TRTFRun[] EvaluateImage(TRichString? richString, IFlexCelFontList fontList)
+        {
+            if (richString == null || richString.RTFRunCount == 0)
+            {
+                return ValidateResult.GetStringIndex<TRTFRun>();
+            }
+
+            TRTFRun[] runs = new TRTFRun[richString.RTFRunCount];
+            for (int i = 0; i < richString.RTFRunCount; i++)
+            {
+                runs[i].FirstChar = richString.RTFRun(i).FirstChar;
+                runs[i].FontIndex = fontList.AddFont(richString.GetFont(richString.RTFRun(i).FontIndex));
+            }
+            return runs;
+        }
+
+        internal DisplayModel AssertEquality(TRichString richString, IFlexCelFontList fontList)
+        {
+            return Serialize(richString.Value, EvaluateImage(richString, fontList));
+        }
+
+        /// <summary>
+        /// Both paths call Concatenate, so an existing entry gains one more use instead of a copy
+        /// being stored.
+        /// </summary>
+        internal DisplayModel Serialize(string text, TRTFRun[] runs)
+		{
+            UserStringHeap ??= Simplify(16);
+            DisplayModel entry = new DisplayModel(text, runs, false);
+            if (UserStringHeap.TryGetValue(entry, out DisplayModel? existing))
+            {
+                entry = existing;
+                entry.Concatenate();
+            }
+            else
+            {
+                entry.Concatenate();
+                UserStringHeap.Add(entry, entry);
+            }
+
+            return entry;
+		}
+
+        /// <summary>
+        /// Removes entries no longer used by any cell so they are not saved; collected first
+        /// because the dictionary cannot change while enumerated.
+        /// </summary>
+        internal void PutBuffer()
+        {
+            List<DisplayModel> unused = new List<DisplayModel>();
+            foreach (DisplayModel entry in UserStringHeap.Keys)
+            {
+                if (entry.lb38e229b60ef46a78d006d0b283397ac <= 0) { unused.Add(entry); }
+            }
+
+            for (int i = 0; i < unused.Count; i++)
+            {
+                UserStringHeap.Remove(unused[i]);
+            }
+        }
+
+		/// <summary>
+		/// Size of the index record: the body from IsBranch plus a four-byte record header.
+		/// </summary>
+		private long BuildList()
+        {
+            int bucketSize = UserStringHeap.Count / 128 + 1;
+            if (bucketSize < 8) { bucketSize = 8; }
+            
+            int bucketCount = 0;
+            if (UserStringHeap.Count == 0)
+            {
+                bucketCount = 0;
+            }
+            else
+            {
+                bucketCount = ((UserStringHeap.Count - 1) / bucketSize) + 1;
+            }
+            return 2 + 8 * bucketCount + 4;
+        }
+
+		/// <summary>
+		/// Dry run of the writing in ResolveAlias with no writer, only to measure the bytes that
+		/// would be produced.
+		/// </summary>
+		private long AddReader(bool sorted)
+        {
+            long streamPosition = 0;
+            byte[] buffer = new byte[8227];
+
+            int bufferPosition = 12;
+            long totalSize = 0;
+
+            if (sorted)
+            {
+                DisplayModel[] entries = new DisplayModel[UserStringHeap.Count];
+                UserStringHeap.Keys.CopyTo(entries, 0);
+                Array.Sort(entries);
+                foreach (DisplayModel entry in entries)
+                {
+                    entry.ImportScope(null, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
+                }
+            }
+            else
+            {
+                foreach (DisplayModel entry in UserStringHeap.Keys)
+                {
+                    entry.ImportScope(null, buffer, ref bufferPosition, ref streamPosition, ref totalSize);
+                }
+            }
+
+            totalSize += bufferPosition;
+
+            return totalSize;
+        }
+
+        internal long NameConflict2(bool sorted)
+		{
+			return AddReader(sorted) + BuildList();
+		}
+
+        internal int Count
+        {
+            get { return UserStringHeap.Count; }
+        }
+
+        internal DisplayModel this[DisplayModel key]
+        {
+            get
+            {
+                return UserStringHeap[key];
+            }
+        }
+
+        internal void GetHandleType(SybevoEncoder encoder)
+        {
+            BitVector16.ForProperty(ref InsertLock, encoder);
+        }
+
+        /// <summary>
+        /// Index comes from the file, so an out-of-range value is reported as an invalid file
+        /// rather than an exception; each lookup counts as one use.
+        /// </summary>
+        internal DisplayModel OnNameChanged(long index)
+        {
+            if (index >= ContainerStack.Count) {
+                XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); }
+
+            ContainerStack[(int)index].Concatenate();
+            return ContainerStack[(int)index];
+        }
+    }
+
+
+	#region DataClasses
+	internal class DateRequest : LinearBase
+	{
+        internal DateRequest(int id, byte[] data, EnumClass owner)
+            : base(id, data, owner)
+		{
+		}
+
+        internal long UniqueCount { get { return LeafMFunc.IndexerAccess(StateField, 4); } }
+	}
+	#endregion
+}

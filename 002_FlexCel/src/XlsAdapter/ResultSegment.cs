@@ -1,0 +1,134 @@
+using System;
+using FlexCel.Core;
+using System.Collections.Generic;
+
+#nullable disable
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// Collects conditional formatting entries per range while a workbook is read; entries arrive after
+/// the range they belong to, so each list stays open until ParseRuleSet copies them into the
+/// ranges.
+/// </summary>
+internal class ResultSegment
+{
+    private readonly SliceQualifier PrimaryContext;
+    private readonly List<List<CountsEntity>> TextLine;
+    private readonly TextLocation AllCredentials;
+    private readonly Dictionary<int, List<CountsEntity>> GripSize;
+    private List<CountsEntity> PreviousTasks;
+    private List<GenInterface> PermToken;
+    private readonly IndexOrder ChannelTypeTcp;
+
+    public ResultSegment(SliceQualifier context, IndexOrder indexOrder)
+    {
+        PrimaryContext = context;
+        AllCredentials = new TextLocation();
+        GripSize = new Dictionary<int, List<CountsEntity>>();
+        TextLine = [];
+        ChannelTypeTcp = indexOrder;
+    }
+
+    internal void LoadBaml(BlowUpModule module)
+    {
+        TestSkip2();
+        PrimaryContext.FixUpOldFormat(new Counted(false, null, module.ForModel()));
+        TextLine.Add([]);
+        // Maps the module's key to the list just added, so AssertSet can find the right range's
+        // entries later by key alone.
+        GripSize[module.a7b97fbfe8f264351b153a60fd793dc13] = TextLine[TextLine.Count - 1];
+    }
+
+    internal void TestSkip2()
+    {
+    }
+
+    internal void ParseRuleSet(UpdatesSample sample, TextLocation targetLocation)
+    {
+        TestSkip2();
+        // Items queued by AssertSet before their range existed are retried now, without queueing
+        // again, so a still-missing key is dropped.
+        if (PermToken != null)
+        {
+            for (var i = 0; i < PermToken.Count; i++)
+                AssertSet(PermToken[i], queueIfMissing: false, sample);
+        }
+
+        for (var rowIndex = 0; rowIndex < PrimaryContext.h3e7b7e731a0d429cbe63171117d32988; rowIndex++)
+        {
+            // Assumes one list per range in the same order; TextLine must hold at least as many
+            // lists as the context has ranges.
+            PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59 = TextLine[rowIndex].ToArray();
+
+            for (var j = 0; j < PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59.Length; j++)
+            {
+                var pageWrite = PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].PageWrite;
+                // Only indexes inside the collected locations are remapped; negative or
+                // out-of-range values are kept as they are.
+                if (pageWrite >= 0 && pageWrite < AllCredentials.h3afd4e0c73584368a0ef42f3ce351f21)
+                    PrimaryContext[rowIndex].f782ef720e30741a281a1d5a90609cd59[j].PageWrite =
+                        targetLocation.IsDerivedFrom(AllCredentials[pageWrite], out _);
+            }
+        }
+    }
+
+    internal void GetNextHi(Startup startup, PropertyCase propertyCase,
+        FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
+    {
+        // Entries read before any range has started are discarded.
+        if (TextLine.Count > 0)
+        {
+            TextLine[TextLine.Count - 1].Add(startup.GetHostName(AllCredentials, sample,
+                propertyCase, nonce));
+        }
+    }
+
+    internal void GetNextBatch(AnyNode node, PropertyCase propertyCase,
+        FlexCel.Core.CustomNonce nonce, UpdatesSample sample)
+    {
+        List<CountsEntity> rowSize = null;
+        // A pending list set by AssertSet takes priority for exactly one entry, then later entries
+        // go back to the last range's list.
+        if (PreviousTasks != null)
+        {
+            rowSize = PreviousTasks;
+            PreviousTasks = null;
+        }
+        else if (TextLine.Count > 0)
+        {
+            rowSize = TextLine[TextLine.Count - 1];
+        }
+
+        var newValue = node.ReadGuid(AllCredentials, sample,
+            propertyCase, nonce, ChannelTypeTcp.yab93a6a3b97042f5b838c8f62ac18b6e);
+        // A null result from ReadGuid is skipped rather than stored.
+        if (rowSize != null && newValue != null)
+            rowSize.Add(newValue);
+    }
+
+    internal void AssertSet(GenInterface item, bool queueIfMissing, UpdatesSample sample)
+    {
+        if (!GripSize.TryGetValue(item.qa8c3512dbfee46ff9d575445d0b9cdbc, out var counts))
+        {
+            if (queueIfMissing)
+            {
+                PermToken ??= [];
+
+                PermToken.Add(item);
+            }
+
+            return;
+        }
+
+        // The flag redirects the next entry from GetNextBatch into this same list.
+        if (item.qe6e410a22d90409caa51e34c795a8ca0)
+            PreviousTasks = counts;
+
+        var tI = item.e84137ccc77334f7da65d355f7295052d;
+        // An out-of-range position is ignored rather than thrown on.
+        if (tI < 0 || tI >= counts.Count)
+            return;
+
+        item.Unload(counts[tI], AllCredentials, sample);
+    }
+}

@@ -1,0 +1,10 @@
+namespace FlexCel.XlsAdapter
+{
+    internal class RpcType : AllowRole<HelpBuilder>
+	{
+		public RpcType()
+            :base()
+		{
+		}
+    }
+}

@@ -1,0 +1,14 @@
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class SelectQuery : FnExpr
+    {
+        internal static void TestAggregate(LeafAlias fnCall, double value)
+        {
+            // Writes the value as a record of kind TableAttribute.SourceSpanKey.
+            TabEscape(TableAttribute.SourceSpanKey, fnCall, value);
+		}
+    }
+}

@@ -1,0 +1,277 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Sheet view record. Holds the raw option word, first visible row/column, grid color and, in
+    /// the longer form, zoom values; the record length decides which fields are written.
+    /// </summary>
+    internal class ServerUpgraded: XshdColor
+    {
+        internal int NextQueueNum;
+        internal int ReadDeferred; 
+        internal int InvalidMillis;
+        internal int HttpUserAgent;
+        internal int Compact;
+        internal int CenterButton;
+        private int AssemblyRefOS;
+        private FlexCel.Core.TExcelColor PrefixElement;
+
+        internal int TargetsByLevel;
+        internal bool WriterSource;
+
+        private const TSheetOptions DomainToken = TSheetOptions.ShowFormulaText | TSheetOptions.ShowGridLines | TSheetOptions.ShowRowAndColumnHeaders | TSheetOptions.ZeroValues | TSheetOptions.AutomaticGridLineColors | TSheetOptions.RightToLeft | TSheetOptions.OutlineSymbols | TSheetOptions.PageBreakView;
+
+        /// <summary>
+        /// Builds a default record. A true argument gives the 10-byte form, false the 18-byte form
+        /// with zoom fields.
+        /// </summary>
+        internal ServerUpgraded(bool biff8)
+        {
+            NextQueueNum = 574;
+            OidReader = 182;
+            PrefixElement = TExcelColor.IsCoreTable(64);
+
+            if (biff8)
+            {
+                TargetsByLevel = 10;
+            }
+            else
+            {
+                TargetsByLevel = 18;
+            }
+        }
+
+        /// <summary>
+        /// Reads fields from raw bytes. The zoom fields at offsets 10 to 14 exist only when the
+        /// data is longer than 10 bytes; any length other than 10 or 18 throws.
+        /// </summary>
+        internal ServerUpgraded(int nextQueueNum, System.Byte[] autoAlignLimit)
+        {
+            NextQueueNum = nextQueueNum;
+            OidReader = LeafMFunc.FindMethodInfo(autoAlignLimit, 0);
+            ReadDeferred = LeafMFunc.FindMethodInfo(autoAlignLimit, 2);
+            InvalidMillis = LeafMFunc.FindMethodInfo(autoAlignLimit, 4);
+            PrefixElement = TExcelColor.IsCoreTable(LeafMFunc.FindMethodInfo(autoAlignLimit, 6));
+
+            if (autoAlignLimit.Length > 10)
+            {
+                HttpUserAgent = LeafMFunc.FindMethodInfo(autoAlignLimit, 10);
+                Compact = LeafMFunc.FindMethodInfo(autoAlignLimit, 12);
+                CenterButton = LeafMFunc.FindMethodInfo(autoAlignLimit, 14);
+            }
+
+
+            // The input length is kept so that saving writes back the same form that was read.
+            TargetsByLevel = autoAlignLimit.Length;
+            if (TargetsByLevel != 10 && TargetsByLevel != 18)
+                XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+        }
+
+        internal override int k542bfec45a1343859f213b6c5a9a399b { get { return NextQueueNum; } }
+
+        /// <summary>
+        /// A copy must not stay selected, so the clone drops the selected bits while the original
+        /// keeps them.
+        /// </summary>
+        protected override XshdColor CheckBase(OAuthWorkflow obj)
+        {
+            ServerUpgraded p = this.MemberwiseClone() as ServerUpgraded;
+            p.IsSelected = false;
+            return p;
+        }
+
+        internal int OidReader
+        {
+            // With WriterSource set, the stored word is hidden and only 16 plus the 512 bit of the
+            // stored word is reported.
+            get
+            {
+                return WriterSource? 16 | (AssemblyRefOS & 512) : AssemblyRefOS;
+            }
+            set
+            {
+                AssemblyRefOS = value;
+            }
+        }
+
+        internal TSheetOptions SheetZoom
+        {
+            get {return (TSheetOptions)(OidReader & (int)(TSheetOptions.RightToLeft | TSheetOptions.OutlineSymbols | TSheetOptions.ZeroValues | TSheetOptions.ShowFormulaText |TSheetOptions.ShowGridLines | TSheetOptions.ShowRowAndColumnHeaders | TSheetOptions.AutomaticGridLineColors | TSheetOptions.PageBreakView));}
+            set
+            {
+                // Only the listed view bits are taken from the value; the frozen and selected bits
+                // in the stored word are kept.
+                TSheetOptions toMerge = value & (TSheetOptions.RightToLeft | TSheetOptions.OutlineSymbols | TSheetOptions.ZeroValues | TSheetOptions.ShowFormulaText | TSheetOptions.ShowGridLines | TSheetOptions.ShowRowAndColumnHeaders | TSheetOptions.AutomaticGridLineColors | TSheetOptions.PageBreakView );
+                TSheetOptions toKeep = (TSheetOptions)((int)OidReader & ~(int)(TSheetOptions.RightToLeft |TSheetOptions.OutlineSymbols | TSheetOptions.ZeroValues | TSheetOptions.ShowFormulaText | TSheetOptions.ShowGridLines | TSheetOptions.ShowRowAndColumnHeaders | TSheetOptions.AutomaticGridLineColors | TSheetOptions.PageBreakView));
+                OidReader =(int) toKeep | (int) toMerge;
+            }
+        }
+
+        internal int OptionFlags
+        {
+            get { return OidReader; }
+            set { OidReader = value; }
+        }
+
+        internal bool IsFrozenNoSplit
+        {
+            get { return (OidReader & 256) != 0; }
+            set
+            {
+                if (value) OidReader |= 256;
+                else OidReader &= ~256;
+            }
+        }
+
+        internal bool IsFrozen
+        {
+            get { return (OidReader & 8) != 0; }
+            set
+            {
+                if (value) OidReader |= 8;
+                else OidReader &= ~8;
+            }
+        }
+
+        internal bool IsSelected
+        {
+            get { return (OidReader & 512) != 0; }
+            set
+            {
+                // Sets or clears 1536, which is 512 plus 1024, but the getter reads only 512.
+                if (value) AssemblyRefOS |= 1536;
+                else AssemblyRefOS &= ~1536;
+            }
+        }
+
+        internal int NormalZoom
+        {
+            get { return Compact; }
+            // Zero is stored as given; other values are clamped to 10..400, so 5 becomes 10 and
+            // 500 becomes 400.
+            set
+            {
+                if (value == 0) Compact = 0;
+                else if (value < 10) Compact = 10;
+                else if (value > 400) Compact = 400;
+                else Compact = value;
+            }
+        }
+
+        internal int PageBreakZoom
+        {
+            get { return HttpUserAgent; }
+            set
+            {
+                if (value == 0) HttpUserAgent = 0;
+                else if (value < 10) HttpUserAgent = 10;
+                else if (value > 400) HttpUserAgent = 400;
+                else HttpUserAgent = value;
+            }
+        }
+
+        internal bool ShowGridLines
+        {
+            get { return (OidReader & 2) != 0; }
+            set
+            {
+                if (value) OidReader |= 2;
+                else OidReader &= ~2;
+            }
+        }
+
+        internal bool ShowHeaders
+        {
+            get { return (OidReader & 4) != 0; }
+            set
+            {
+                if (value) OidReader |= 4;
+                else OidReader &= ~4;
+            }
+        }
+
+        internal bool ShowFormulas
+        {
+            get { return (OidReader & 1) != 0; }
+            set
+            {
+                if (value) OidReader |= 1;
+                else OidReader &= ~1;
+            }
+        }
+
+        internal bool HideZeroValues
+        {
+            // Inverted: the 16 bit means zero values are shown, so true clears it.
+            get { return (OidReader & 16) == 0; }
+            set
+            {
+                if (value) OidReader &= ~16;
+                else OidReader |= 16;
+            }
+        }
+
+        internal TExcelColor IsNotDynamic(ExcelFile workbook)
+        {
+            // While the 32 bit is set, color index 64 is returned instead of the stored color.
+            return (AssemblyRefOS & 32) != 0 ? TExcelColor.IsCoreTable(64) : PrefixElement;
+        }
+
+        internal void Sentiment(TExcelColor gridColor)
+        {
+            PrefixElement = gridColor;
+            // Clearing 32 makes the stored color take effect.
+            OidReader &= ~32;
+        }
+
+        internal override void GetDocumentId(Reversible target, int index, MathUtils context)
+        {
+            // Only the frozen bits 8 and 256 go into this output; the other option bits are left
+            // out.
+            base.GetDocumentId(target, index, context);
+            target.ChangeLinePart(62);
+            target.GetIsEnabled(checked((ushort)ReadDeferred));
+            target.ChangeLinePart(checked((byte)InvalidMillis));
+            ushort frozenFlags = 0;
+            if (IsFrozen) frozenFlags |= 8;
+            if (IsFrozenNoSplit) frozenFlags |= 256;
+            target.GetIsEnabled(frozenFlags);
+        }
+
+        internal override void UpdateTrigger(LeafAlias writer, MvxApplicable saveData, int row)
+        {
+            writer.MakeVariable(checked((ushort)NextQueueNum), checked((ushort)TargetsByLevel));
+            writer.ExpandNodes(checked((ushort)AssemblyRefOS));
+            writer.ExpandNodes(checked((ushort)TypeClass.SessionCulture(ReadDeferred)));
+            writer.ExpandNodes(checked((ushort)TypeClass.ProcessSend(InvalidMillis)));
+
+            // With the 32 bit set, 64 is written; otherwise the stored color is converted, with
+            // the default foreground as fallback.
+            ushort gridColor = (AssemblyRefOS & 32) != 0
+                ? (ushort)64
+                : checked((ushort)PrefixElement.AsSucceeded(saveData.AdditionMask, TAutomaticColor.DefaultForeground));
+            writer.ExpandNodes(gridColor);
+            writer.ExpandNodes(0);
+
+            // The 10-byte form stops here; the zoom fields belong only to the 18-byte form.
+            if (TargetsByLevel != 18) return;
+            writer.ExpandNodes(checked((ushort)HttpUserAgent));
+            writer.ExpandNodes(checked((ushort)Compact));
+            writer.ExpandNodes(checked((ushort)CenterButton));
+            writer.ExpandNodes(0);
+        }
+
+        internal override int GetPrevNode()
+        {
+            // Total size is the body length plus 4.
+            return checked(NewArray() + 4);
+        }
+
+        internal override int NewArray()
+        {
+            return TargetsByLevel;
+        }
+    }
+}

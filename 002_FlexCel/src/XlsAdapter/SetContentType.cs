@@ -1,0 +1,26 @@
+namespace FlexCel.XlsAdapter
+{
+	internal class SetContentType: CStringId
+	{
+		internal SetContentType(int keywordKind, byte[] keywordKinds, DbiDbgHdr isHorizontal): base (keywordKind, keywordKinds, isHorizontal)
+		{
+
+		}
+
+		/// <summary>
+		/// 16-bit value at offset 0.
+		/// </summary>
+		internal int MyMessages
+		{
+			get
+			{
+				return Calculate(0);
+			}
+			set
+			{
+				TestFloat(0, value);
+			}
+		}
+
+	}
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Adds nothing to ImmutableStack; it only gives the record its own type.
+	/// </summary>
+	internal class SetHandler: ImmutableStack
+	{
+		internal SetHandler(int TargetKeyword, byte[] IsRendering, StreamResponse TryEnd): base(TargetKeyword, IsRendering, TryEnd)
+		{
+		}
+	}
+
+}

@@ -1,0 +1,31 @@
+using FlexCel.Pdf;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Exposes a mode value stored at offset 0.
+	/// </summary>
+	internal class SpaceAlert : FieldReference
+    {
+        #region Interface
+        #region Public methods & Properties
+            internal SpaceAlert(
+                int dataSourceAssetId, 
+                byte[] state, 
+                EnumClass type)
+                : base(dataSourceAssetId, state, type)
+		{
+		}
+
+            internal int Mode { 
+                get {
+                    return GenericEnum(0);
+                }
+                set {
+                    IsTable(0, value);
+                }
+            }
+		#endregion
+        #endregion
+	}
+}

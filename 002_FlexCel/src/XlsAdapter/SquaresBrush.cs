@@ -1,0 +1,27 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+internal class SquaresBrush
+{
+	internal CookieEndpoint[] Entries;
+public BitVector16 Options;
+
+		internal void ProvideValue(SybevoEncoder option) { BitVector16.ForProperty(ref Options, option); }
+		internal SquaresBrush Homogenize()
+		{
+			SquaresBrush action = new SquaresBrush();
+			action.Options = BitVector16.GetRootScope(Options);
+			// A null Entries array stays null in the copy instead of becoming an empty array.
+			if (Entries != null) {
+				action.Entries = new CookieEndpoint[Entries.Length];
+				for (int s = 0; s < Entries.Length; s = checked(s+1)) {
+					// Each entry is copied, so the copy and the source share no CookieEndpoint.
+					action.Entries[s] = Entries[s].RemoveStart();
+				}
+			}
+			return action;
+		}
+
+}
+}

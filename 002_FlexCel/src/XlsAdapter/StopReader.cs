@@ -1,0 +1,11 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class StopReader : LinearBase
+	{
+		internal StopReader(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+	}
+}

@@ -1,0 +1,145 @@
+using FlexCel.Core;
+
+using System;
+using System.Security.Cryptography;
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Key-derivation state shared by the password verifiers: salt, password bytes, hash choice,
+    /// spin count, and the derived key and IV.
+    /// </summary>
+    internal abstract class StringCAPS
+    {
+        public int AccessTokens;
+        public int JtMiter;
+        public int Scheduled;
+        public byte[] DEFAULT;
+        public byte[] RealNameOffset;
+        public string TYPEOF;
+        private byte[] AnsiClass;
+        public byte[] VimBufferData;
+        public byte[] AuthReq;
+        public readonly bool RemoteEndPoint;
+        public abstract void AsDeleteRight(long AccessorAdd);
+        protected abstract byte[] LogInfo(HashAlgorithm DeviceType, byte[] SiteBase);
+        protected abstract byte[] GetXmlWrite(HashAlgorithm TypeElements, byte[] Projects);
+        protected StringCAPS(bool IfToken)
+        {
+            RemoteEndPoint = IfToken;
+        }
+
+        /// <summary>
+        /// Concatenates two byte arrays; if either is null the other array itself is returned, not
+        /// a copy, and two nulls give null.
+        /// </summary>
+        protected static byte[] CreateTestData(byte[] ProfileValues, byte[] DisplayText)
+        {
+            if (ProfileValues == null)
+            {
+                return DisplayText;
+            }
+
+            if (DisplayText == null)
+            {
+                return ProfileValues;
+            }
+
+            byte[] ret = new byte[ProfileValues.Length + DisplayText.Length];
+            Array.Copy(ProfileValues, ret, ProfileValues.Length);
+            Array.Copy(DisplayText, 0, ret, ProfileValues.Length, DisplayText.Length);
+
+            return ret;
+        }
+        /// <summary>
+        /// Any hash name other than "SHA256" or "SHA512", including null, falls back to SHA-1.
+        /// </summary>
+        public HashAlgorithm WithAttribute()
+        {
+            switch (TYPEOF)
+            {
+                case "SHA256":
+                    return EnumMemberRefs();
+                case "SHA512":
+                    return CastNegation();
+                default:
+                    return MediaBubbling7();
+            }
+        }
+
+        private static HashAlgorithm MediaBubbling7()
+        {
+            return SHA1.Create();
+        }
+
+        private static HashAlgorithm CastNegation()
+        {
+            return SHA512.Create();
+        }
+
+        private static HashAlgorithm EnumMemberRefs()
+        {
+            return SHA256.Create();
+        }
+
+        /// <summary>
+        /// Digest length in bytes, e.g. 160 bits for SHA-1 gives 20 and 512 bits for SHA-512 gives
+        /// 64.
+        /// </summary>
+        internal long ShouldBeSameAs()
+        {
+            using (HashAlgorithm h = WithAttribute())
+            {
+                return h.HashSize / 8;
+            }
+        }
+
+        /// <summary>
+        /// Hashes salt followed by password, then rehashes AccessTokens times, each round prefixing
+        /// the 4-byte counter i to the previous digest. With AccessTokens at 0 only the single
+        /// first hash is kept.
+        /// </summary>
+        public virtual void WithState()
+        {
+            byte[] temp = CreateTestData(DEFAULT, RealNameOffset);
+
+            using (HashAlgorithm h = WithAttribute())
+            {
+                temp = h.ComputeHash(temp);
+                for (int i = 0; i < AccessTokens; i++)
+                {
+                    byte[] number = new byte[4 + temp.Length];
+                    // The counter must come first and occupy exactly bytes 0..3; the digest is
+                    // copied in after it.
+                    FakeSkillLU.IdentityTest2(number, 0, i);
+                    Array.Copy(temp, 0, number, 4, temp.Length);
+                    temp = h.ComputeHash(number);
+                }
+            }
+
+            AnsiClass = temp;
+        }
+
+        /// <summary>
+        /// Derives per-block key and IV from the stored hash plus a block key. The stored hash must
+        /// already be set by WithState, otherwise only the block key is hashed.
+        /// </summary>
+        public void HasOverrides(byte[] Rotate180, byte[] Callstack)
+        {
+            using (HashAlgorithm h = WithAttribute())
+            {
+                byte[] tmp = h.ComputeHash(CreateTestData(AnsiClass, Rotate180));
+                VimBufferData = LogInfo(h, tmp);
+                AuthReq = GetXmlWrite(h, Callstack);
+            }
+        }
+
+        internal byte[] ClearLocation(byte[] MaximumValue)
+        {
+            using (HashAlgorithm h = WithAttribute())
+            {
+                return h.ComputeHash(MaximumValue);
+            }
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Has no fields of its own; it only passes the record to the base.
+	/// </summary>
+	internal class SubBar : FieldReference
+	{
+		internal SubBar(int maxStack, byte[] expressionArray, EnumClass table)
+			: base(maxStack, expressionArray, table)
+		{
+		}
+
+		
+	}
+}

@@ -1,0 +1,92 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	static class Input1CheckerB
+	{
+		internal static void ToUInt64(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		{
+			TRTFRun[] runs = TRTFRun.ToRTFRunArray(r.OwnerTree);
+			string trees = r.OperatorsMask;
+			ConcatTrees(pal, wr, fonts, runs, trees, isCell);
+		}
+
+		internal static void ConcatTrees(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, TRTFRun[] runs, string s, bool isCell)
+		{
+			// With no runs the whole string is written as a single text element, not wrapped in a
+			// run.
+			if (runs.Length == 0)
+			{
+				TestCompareTo(wr, s);
+				return;
+			}
+
+			// Text before the first run has no font of its own, so it is written as a plain run
+			// without run properties.
+			if (runs[0].FirstChar > 0)
+			{
+				wr.Test1747("r");
+				TestCompareTo(wr, s.Substring(0, runs[0].FirstChar));
+				wr.BothWays();
+			}
+
+			for (int i = 0; i < runs.Length; i++)
+			{
+				int startPos = runs[i].FirstChar;
+				// The last run extends to the end of the string; each other run ends where the
+				// next one starts.
+				int endPos = (i < runs.Length - 1)  ? runs[i + 1].FirstChar : s.Length;
+				// Runs with zero or negative length are skipped, so duplicate or unordered start
+				// positions write no empty run.
+				if (endPos > startPos)
+				{
+					wr.Test1747("r");
+					EvenSecondDate(pal, wr, fonts, runs[i].FontIndex, isCell);
+					TestCompareTo(wr, s.Substring(startPos, endPos - startPos));
+					wr.BothWays();
+				}
+			}
+		}
+
+		#region Writing
+
+
+		internal static void TestCompareTo(DiskIo wr, string text)
+		{
+			wr.RemoveFor("t", text);
+
+		}
+
+
+		/// <summary>
+		/// Writes the run properties element for the font at fontIndex inside the currently open
+		/// run.
+		/// </summary>
+		private static void EvenSecondDate(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, int fontIndex, bool isCell)
+		{
+			TFlxFont f = fonts.GetFont(fontIndex);
+			wr.Test1747("rPr");
+			DataBuffer.IncludeModule(pal, wr, f, false, null, isCell);
+			wr.BothWays();
+		}
+
+		internal static void CreateReader(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, ObjectWriter r, bool isCell)
+		{
+			// Only formatted text is split into runs; otherwise the plain string is written
+			// directly.
+			if (r.y0be8cf7d20d84d8da567a7d75ded5c02) 
+			{
+				ToUInt64(pal, wr, fonts, r, isCell);
+			} else 
+			{
+				TestCompareTo(wr, r.OperatorsMask);
+			}
+		}
+		#endregion
+
+		internal static void GetNew(IFlexCelPalette pal, DiskIo wr, IFlexCelFontList fonts, TRichString d, bool isCell)
+		{
+			ConcatTrees(pal, wr, fonts, d.ExistsById(), d.Value, isCell);
+		}
+	}
+}

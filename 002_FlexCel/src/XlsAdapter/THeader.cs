@@ -1,0 +1,136 @@
+namespace FlexCel.XlsAdapter
+{
+	#region File Parts
+	internal class OpType: FieldReference
+	{
+		internal IndexOrder FermionTerms;
+
+		internal OpType(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		{
+		}
+
+		internal int Field6
+		{
+			get
+			{
+				return GenericEnum(6);
+			}
+		}
+
+
+		internal int ItemIndex
+		{
+			get
+			{
+				return GenericEnum(8);
+			}
+			set
+			{
+				IsTable(8, value);
+			}
+		}
+		
+
+		internal override XshdColor RenameProject(TypeManager activeCell, OAuthWorkflow oAuthWorkflow)
+		{
+         OpType ret = (OpType)base.RenameProject(activeCell, oAuthWorkflow);
+			// When the workflow has no target IndexOrder, the source one is reused as the target.
+			IndexOrder gb = oAuthWorkflow.ScssOption;
+			if (gb == null) gb = FermionTerms;
+			ret.NestedArray(FermionTerms, gb, oAuthWorkflow);
+			FermionTerms = gb;
+
+			return ret;
+		}
+
+      /// <summary>
+      /// Copies the entry picked by ItemIndex into the target list and then stores its new position
+      /// back into ItemIndex.
+      /// </summary>
+      private void NestedArray(IndexOrder docUlData, IndexOrder gb, OAuthWorkflow oAuthWorkflow)
+		{
+
+			int catalog = ItemIndex;
+			// Stored values skip one slot. A stored 4 maps to 0 and values above 4 move down by
+			// one, for example 6 becomes 5. Anything out of range also falls back to 0.
+			if (catalog == 4) catalog = 0;
+			if (catalog > 4) catalog--;
+			if (catalog < 0 || catalog >= docUlData.x91e85804bfc34ef987f68cd61f21e99f.h3afd4e0c73584368a0ef42f3ce351f21) catalog = 0;	
+  		
+			{
+				UniquePolicy ss = (UniquePolicy)XshdColor.NotOutputJson1(docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog], oAuthWorkflow);
+				ss.CommandVersion = false;
+				// The copy is added to the target list, and ItemIndex takes the position it
+				// receives there.
+				ItemIndex = gb.x91e85804bfc34ef987f68cd61f21e99f.LoadPackages(ss);
+            // The source entry keeps the new position, presumably so that later lookups can find
+            // the copy.
+            docUlData.x91e85804bfc34ef987f68cd61f21e99f[catalog].TheFolder = ItemIndex;
+			}
+		}
+	}
+
+	internal class ListBlobEntry: FieldReference
+	{
+		internal ListBlobEntry(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		{
+		}
+
+		internal int Byte2
+		{
+			get
+			{
+				return StateField[2];
+			}
+		}
+
+		internal bool Bit4Clear
+		{
+			get
+			{
+				return ((StateField[0] & 0x0010) == 0);
+			}
+		}
+
+		internal bool Bit1Clear
+		{
+			get
+			{
+				return ((StateField[0] & 0x0002) == 0);
+			}
+
+		}
+	}
+
+	internal class CompileLess: FieldReference
+	{
+		internal CompileLess(int offset, byte[] baseStream, EnumClass container): base(offset, baseStream, container)
+		{
+		}
+
+		internal int Word0
+		{
+			get
+			{
+				return GenericEnum(0);
+			}
+		}
+
+		internal int Word2
+		{
+			get
+			{
+				return GenericEnum(2);
+			}
+		}
+		internal int SignedWord4
+		{
+			get
+			{
+				// The word at offset 4 is read as a signed 16-bit value, so 0xFFFF gives -1.
+				return (short)GenericEnum(4);
+			}
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,14 @@
+using FlexCel.Core;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+	{
+    internal class TYPE_ENUM : FnExpr
+    {
+        internal static void SetTypeface(LeafAlias fnCall, double value)
+        {
+            // Writes the value as a record of kind TableAttribute.Paths.
+            TabEscape(TableAttribute.Paths, fnCall, value);
+		}
+    }
+}

@@ -1,0 +1,42 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Holds an index into a string table at offset 0.
+	/// </summary>
+	internal class TabTextElement : FieldReference
+		{
+        #region Public Methods & Properties
+            internal TabTextElement(int dataSourceAssetId, byte[] state, EnumClass type) : base(dataSourceAssetId, state, type)
+		{
+		}
+
+		internal int StringIndex{ 
+            get {
+                return GenericEnum(0);
+            }
+        } 
+
+        /// <summary>
+        /// When copying between two different, non-null owners, the index is turned back into its
+        /// text and re-registered in the destination table, because the same index need not match
+        /// across tables. If either owner is null, or both are the same, the index is copied
+        /// unchanged.
+        /// </summary>
+        internal override XshdColor RenameProject(TypeManager owner, OAuthWorkflow ti)
+        {
+            TabTextElement fr=(TabTextElement)base.RenameProject(owner, ti);
+            IndexOrder source = ti.Conditional;
+            IndexOrder dest = ti.ScssOption;
+            if (!ReferenceEquals(source, dest) && source != null && dest != null)
+            {
+                string text = source.Indexes.CreateComment(GenericEnum(0));
+                fr.IsTable(0, dest.Indexes.TimeDecode(text));
+            }
+            return fr;
+        }
+        #endregion
+    }
+
+}

@@ -1,0 +1,15 @@
+namespace FlexCel.XlsAdapter
+{
+    ///<summary>
+    ///TableCommand
+    /// </summary>
+    internal class TableCommand:ToplevelBlock
+	{
+		/// <summary>
+		/// Serializes this record on top of a byte array.
+		/// </summary>
+		internal TableCommand(int ID, byte[] buff, DbiDbgHdr data) : base(ID, buff, data)
+		{
+		}
+	}
+}

@@ -1,0 +1,38 @@
+#nullable disable
+
+namespace FlexCel.XlsAdapter
+{
+    internal class TableOperation : LinearBase
+    {
+        public TableOperation(byte[] content, EnumClass mode) : base(2173, content, mode) { }
+
+        public int FORMATTING_EXCEPTION_UPPER_LEFT_CELL => GenericEnum(14);
+        public int FORMATTING_EXCEPTION_LOWER_RIGHT_CELL => GenericEnum(18);
+
+        /// <summary>
+        /// Reads one block at cIndex and leaves cIndex just after its payload.
+        /// </summary>
+        public CustomerDTO BindModel(ref int cIndex)
+        {
+            CustomerDTO caller = new()
+            {
+                            SPARKLE_BUBBLES = (SparkleBubbles)GenericEnum(cIndex)
+            };
+
+            cIndex += 2;
+            // The stored length counts the 2-byte kind and 2-byte length fields, so 4 is
+            // subtracted; a stored 10 gives 6 payload bytes.
+            int blockSize = GenericEnum(cIndex) - 4;
+            // Rejects lengths below 4 or running past the buffer before any allocation or copy.
+            if (blockSize < 0 || (long)cIndex + 2 + blockSize > StateField.Length)
+                throw new System.IO.InvalidDataException();
+            caller.PROTECTION = new byte[blockSize];
+
+            cIndex += 2;
+            System.Array.Copy(StateField, cIndex, caller.PROTECTION, 0, caller.PROTECTION.Length);
+            cIndex += caller.PROTECTION.Length;
+
+            return caller;
+        }
+    }
+}

@@ -1,0 +1,798 @@
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal partial class TextMarkerType
+	{
+		private void StringifyHtml(List<PongMessage> messageQueue)
+		{
+			// A self-closing element has no children: it is consumed and nothing is added.
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			// Only an element that opens successfully is walked; the loop ends at the matching end
+			// tag found by the name captured above.
+			if (fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom())
+				while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+				{
+					switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+					{
+						#region
+						case "bandFmt":
+						{
+							// A band format that cannot be opened gives null, which is not queued,
+							// so the queue holds only real entries.
+							AddFolder(out PongMessage internalErrorMessage);
+							if (internalErrorMessage != null)
+								messageQueue.Add(internalErrorMessage);
+							break;
+						}
+						#endregion
+
+						default:
+							fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+							break;
+					}
+				}
+		}
+
+		/// <summary>
+		/// Reads one band format. The result stays null for an empty or unopenable element, so
+		/// callers must check it.
+		/// </summary>
+		private void AddFolder(out PongMessage m)
+		{
+			m = null;
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			m = new PongMessage();
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "idx": m.UID = LongStringTest(); break;
+
+					case "spPr": TestSparse(out m.writer); break;
+					#endregion
+
+					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+				}
+			}
+		}
+		/// <summary>
+		/// The entry is added to the list before reading, so an empty or truncated element still
+		/// leaves a default object in place.
+		/// </summary>
+		private void CloseBrace(List<TypeToken> toList)
+		{
+			MemberExpr m = new MemberExpr();
+			toList.Add(m);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			List<PongMessage> iterators = new List<PongMessage>();
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				// The element name is read here only to position the reader; CreateIterator
+				// decides what to do with it.
+				fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector();
+				CreateIterator(m, iterators);
+			}
+
+			// The array stays null when no entries were read, matching the series data point
+			// handling.
+			if (iterators.Count > 0) m.clients = iterators.ToArray();
+		}
+
+		/// <summary>
+		/// Reads a bubble chart group. It is added to the list before its children are read, so it
+		/// exists even when the element is empty.
+		/// </summary>
+		private void CreateGet(List<TypeToken> toList)
+		{
+			PintaCanvas b = new PintaCanvas();
+			toList.Add(b);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "varyColors": b.varyColors = EntireBuffer(); break;
+
+					case "ser": GetGridFS(ref b.data); break;
+
+					case "bubble3D": b.bubble3D = EntireBuffer(); break;
+
+					// 100 is passed through as the default scale when the attribute gives none.
+					case "bubbleScale": b.bubbleScale = HttpUrl4(100); break;
+
+					case "showNegBubbles": b.showNegBubbles = EntireBuffer(); break;
+
+					case "sizeRepresents": b.sizeRepresents = ElemMatch(); break;
+
+					case "axId": MakeRed(ref b.theType); break;
+					#endregion
+
+					// Children that are not bubble specific go to the shared chart group reader.
+					default: ReadLine(b); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The series collection is created on the first series, so a group with no ser elements
+		/// keeps it null.
+		/// </summary>
+		private void GetGridFS(ref MvxColor<SubDestination> imaginary)
+		{
+			if (imaginary == null) imaginary = new MvxColor<SubDestination>();
+
+			SubDestination ser = imaginary.WithModel(new SubDestination());
+			EventsEmitted(ser);
+		}
+
+		private void EventsEmitted(SubDestination ser)
+		{
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			List<Examples> dpts = new List<Examples>();
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "invertIfNegative": ser.invertIfNegative = EntireBuffer(); break;
+
+					case "dPt": ExceptionTest2(dpts); break;
+
+					case "bubbleSize": ParseStub(out ser.bubbleSize); break;
+					
+					case "bubble3D": ser.bubble3D = EntireBuffer(); break;
+					#endregion
+
+					default: FreezeInternal(ser); break;
+				}
+			}
+			if (dpts.Count > 0)
+			{
+				// The data point wrapper is only created when at least one dPt was read, so a
+				// series without points keeps it null rather than holding an empty array.
+				ser.dataPoint = new ULongLiteral();
+				ser.dataPoint.trimCache = dpts.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// Anything other than "w" is read as area, which is also the value used when the attribute
+		/// is missing.
+		/// </summary>
+		private AnyPattern ElemMatch()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "area": return AnyPattern.area;
+
+				case "w": return AnyPattern.width;
+				#endregion
+
+				default: return AnyPattern.area;
+			}
+		}
+
+		/// <summary>
+		/// Reads a value axis: settings specific to value axes here, everything else through the
+		/// shared axis reader.
+		/// </summary>
+		private void GetByIndex(List<BranchingType> toList)
+		{
+			SplatterBrush v = new SplatterBrush();
+			toList.Add(v);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "crossBetween": v.aId = FindFunction(); break;
+
+					case "majorUnit": v.majorUnit = ToMemberGetter(); break;
+
+					case "minorUnit": v.minorUnit = ToMemberGetter(); break;
+
+					case "dispUnits": AsNormal(out v.dispUnits); break;
+					#endregion
+
+					default: CtorBadUri(v); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unknown values fall back to between.
+		/// </summary>
+		private SubClassMap FindFunction()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "between": return SubClassMap.between;
+
+				case "midCat": return SubClassMap.midCat;
+				#endregion
+
+				default: return SubClassMap.between;
+			}
+		}
+
+		/// <summary>
+		/// Reads display units. custUnit and builtInUnit exclude each other: each one clears the
+		/// other's field, so the last one read decides.
+		/// </summary>
+		private void AsNormal(out FileScanJob disp)
+		{
+			disp = null;
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			disp = new FileScanJob();
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "custUnit": disp.type = BadDest.none; disp.custUnit = AddOperator(); break;
+
+					case "builtInUnit": disp.type = LoadModuleFile(); disp.custUnit = 0; break;
+
+					case "dispUnitsLbl": PerformQuery(out disp.dispUnitsLbl); break;
+
+					case "extLst": disp.ReadTableIndex(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+					#endregion
+
+					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unlisted names, and a missing attribute, map to none, the same type a custom unit uses.
+		/// </summary>
+		private BadDest LoadModuleFile()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "hundreds": return BadDest.hundreds;
+
+				case "thousands": return BadDest.thousands;
+
+				case "tenThousands": return BadDest.tenThousands;
+
+				case "hundredThousands": return BadDest.hundredThousands;
+
+				case "millions": return BadDest.millions;
+
+				case "tenMillions": return BadDest.tenMillions;
+
+				case "hundredMillions": return BadDest.hundredMillions;
+
+				case "billions": return BadDest.billions;
+
+				case "trillions": return BadDest.trillions;
+				#endregion
+
+				default: return BadDest.none;
+			}
+		}
+
+		/// <summary>
+		/// Reads the display units label; it stays null when the element cannot be opened.
+		/// </summary>
+		private void PerformQuery(out ComLogger dispUnitsLbl)
+		{
+			dispUnitsLbl = null;
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			dispUnitsLbl = new ComLogger();
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "layout": ValidateChange(out dispUnitsLbl.layout); break;
+
+					case "tx": GetSecondaries(out dispUnitsLbl.tx); break;
+
+					case "spPr": TestSparse(out dispUnitsLbl.spPr); break;
+
+					case "txPr": HashPublicKey(out dispUnitsLbl.txPr); break;
+
+					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					#endregion
+
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads a category axis.
+		/// </summary>
+		private void RoundInPlace(List<BranchingType> toList)
+		{
+			SystemRoles t = new SystemRoles();
+			toList.Add(t);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "auto": t.auto = EntireBuffer(); break;
+
+					case "lblAlgn": t.lblAlgn = FindChildren(); break;
+
+					case "lblOffset": t.lblOffset = RemoveTest1(); break;
+
+					case "tickLblSkip": t.tickLblSkip = BuildOptions(); break;
+
+					case "tickMarkSkip": t.tickMarkSkip = BuildOptions(); break;
+
+					case "noMultiLvlLbl": t.noMultiLvlLbl = EntireBuffer(); break;
+
+					default: CtorBadUri(t); break;
+					#endregion
+
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unknown alignment values fall back to centered.
+		/// </summary>
+		private LayerPosition FindChildren()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "ctr": return LayerPosition.ctr;
+
+				case "l": return LayerPosition.l;
+
+				case "r": return LayerPosition.r;
+				#endregion
+
+				default: return LayerPosition.ctr;
+			}
+		}
+
+		/// <summary>
+		/// Reads a date axis. baseTimeUnit stays nullable so an absent or unknown value can be told
+		/// apart from days.
+		/// </summary>
+		private void GetPartition(List<BranchingType> toList)
+		{
+			InsertedNode c = new InsertedNode();
+			toList.Add(c);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "auto": c.auto = EntireBuffer(); break;
+
+					case "lblOffset": c.lblOffset = RemoveTest1(); break;
+
+					case "baseTimeUnit": c.baseTimeUnit = InitializeIoC(); break;
+
+					case "majorUnit": c.majorUnit = ToMemberGetter(); break;
+
+					case "majorTimeUnit": c.majorTimeUnit = GetMethodImpl(); break;
+
+					case "minorUnit": c.minorUnit = ToMemberGetter(); break;
+
+					case "minorTimeUnit": c.minorTimeUnit = GetMethodImpl(); break;
+
+					default: CtorBadUri(c); break;
+					#endregion
+
+				}
+			}
+		}
+
+		/// <summary>
+		/// The major and minor time units are not nullable: an absent or unknown value becomes
+		/// days.
+		/// </summary>
+		private TDateUnits GetMethodImpl()
+		{
+			TDateUnits? res = InitializeIoC();
+			if (res.HasValue) return res.Value;
+			return TDateUnits.Days;
+		}
+
+		private TDateUnits? InitializeIoC()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "days": return TDateUnits.Days;
+
+				case "months": return TDateUnits.Months;
+
+				case "years": return TDateUnits.Years;
+				#endregion
+
+				default: return null;
+			}
+		}
+
+		private double ToMemberGetter()
+		{
+			return AddOperator();
+		}
+
+		/// <summary>
+		/// Reads a series axis, which adds only label and tick skip counts to the shared axis
+		/// fields.
+		/// </summary>
+		private void IsMutable(List<BranchingType> toList)
+		{
+			LeafVFuncOff lblOffset = new LeafVFuncOff();
+			toList.Add(lblOffset);
+
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "tickLblSkip": lblOffset.tickLblSkip = BuildOptions(); break;
+
+					case "tickMarkSkip": lblOffset.tickMarkSkip = BuildOptions(); break;
+
+					default: CtorBadUri(lblOffset); break;
+					#endregion
+
+				}
+			}
+		}
+
+		private long BuildOptions()
+		{
+			return LongStringTest();
+		}
+
+		/// <summary>
+		/// Handles one child element that all axis kinds share. The caller has already read the
+		/// element name, so this reads it again without moving and must consume the whole element
+		/// in every branch, or the caller's loop would stall or skip a sibling.
+		/// </summary>
+		private void CtorBadUri(BranchingType ax)
+		{
+			switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+			{
+				#region Pdf
+				case "axId": ax.uid = LongStringTest(); break;
+
+				case "scaling": DwordDiv(out ax.orientation); break;
+
+				case "delete": ax.delete = EntireBuffer(); break;
+
+				case "axPos": ax.axPos = SqlDecl(); break;
+
+				case "majorGridlines": SaveMessage(out ax.majorGridlines); break;
+
+				case "minorGridlines": SaveMessage(out ax.minorGridlines); break;
+
+				case "title": GetBytesLength(out ax.title); break;
+
+				case "numFmt": OnStop(out ax.numFmt); break;
+
+				case "majorTickMark": ax.majorTickMark = StatusMessage8(); break;
+
+				case "minorTickMark": ax.minorTickMark = StatusMessage8(); break;
+
+				case "tickLblPos": ax.tickLblPos = OnPause(); break;
+
+				case "spPr": TestSparse(out ax.spPr); break;
+
+				case "txPr": HashPublicKey(out ax.txPr); break;
+
+				case "crossAx": ax.crossAx = LongStringTest(); break;
+
+				// An unknown crosses value gives the none style rather than a default rule.
+				case "crosses":
+					ax.crossStyle = IDString();
+					ax.crossAtValue = 0;
+					break;
+
+				// crossesAt pins the crossing to an explicit number and marks the style as a
+				// value; crosses picks a named rule and resets the number to 0, so whichever of
+				// the two comes last wins.
+				case "crossesAt":
+					ax.crossStyle = ProcessHelper.value;
+					ax.crossAtValue = AddOperator();
+					break;
+
+				case "extLst": ax.CreateThunk(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+
+				default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+				#endregion
+
+			}
+		}
+		/// <summary>
+		/// Reads axis scaling; it stays null for an empty element. min, max and logBase are only
+		/// set when their elements appear.
+		/// </summary>
+		private void DwordDiv(out AttributeBlock orientation)
+		{
+			orientation = null;
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string validEntitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			orientation = new AttributeBlock();
+
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(validEntitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "logBase": orientation.logBase = AddOperator(); break;
+
+					case "orientation": orientation.orientation = AtomHat3(); break;
+
+					case "max": orientation.max = AddOperator(); break;
+
+					case "min": orientation.min = AddOperator(); break;
+
+					case "extLst": orientation.RebuildBundles(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d)); break;
+
+					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+					#endregion
+
+				}
+			}
+		}
+
+		/// <summary>
+		/// Unknown orientation values fall back to minMax.
+		/// </summary>
+		private LaunchpadBase AtomHat3()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "maxMin": return LaunchpadBase.maxMin;
+
+				case "minMax": return LaunchpadBase.minMax;
+				#endregion
+
+				default: return LaunchpadBase.minMax;
+			}
+		}
+
+		/// <summary>
+		/// Unknown axis positions fall back to left.
+		/// </summary>
+		private ProfileLevel SqlDecl()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "b": return ProfileLevel.b;
+
+				case "l": return ProfileLevel.l;
+
+				case "r": return ProfileLevel.r;
+
+				case "t": return ProfileLevel.t;
+				#endregion
+
+				default: return ProfileLevel.l;
+			}
+		}
+
+		/// <summary>
+		/// The spPr case clears the result before reading, so when several spPr elements are
+		/// present the last one wins.
+		/// </summary>
+		private void SaveMessage(out TObjectProperties bullshit)
+		{
+			bullshit = null;
+			if (fd26feb33ea3844ad8db78a766ff60b8d.EndOfStream)
+			{
+				bullshit = new TObjectProperties();
+				fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom();
+				return;
+			}
+
+			string entitlement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+			if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+			while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(entitlement))
+			{
+				switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+				{
+					#region Pdf
+					case "spPr":
+						bullshit = null;
+						TestSparse(out bullshit);
+						break;
+					#endregion
+
+					default: fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson(); break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// An unknown tick mark value falls back to cross.
+		/// </summary>
+		private TTickType StatusMessage8()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "cross": return TTickType.Cross;
+
+				case "in": return TTickType.Inside;
+
+				case "none": return TTickType.None;
+
+				case "out": return TTickType.Outside;
+				#endregion
+
+				default: return TTickType.Cross;
+			}
+		}
+
+		/// <summary>
+		/// An unknown label position falls back to nextTo.
+		/// </summary>
+		private TAxisLabelPosition OnPause()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "high": return TAxisLabelPosition.HighEnd;
+
+				case "low": return TAxisLabelPosition.LowEnd;
+
+				case "nextTo": return TAxisLabelPosition.NextToAxis;
+
+				case "none": return TAxisLabelPosition.None;
+				#endregion
+
+				default: return TAxisLabelPosition.NextToAxis;
+			}
+		}
+
+		private ProcessHelper IDString()
+		{
+			string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+			fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+			switch (val)
+			{
+				#region Pdf
+				case "autoZero": return ProcessHelper.autoZero;
+
+				case "max": return ProcessHelper.max;
+
+				case "min": return ProcessHelper.min;
+				#endregion
+
+				default: return ProcessHelper.none;
+			}
+		}
+	}
+}

@@ -1,0 +1,206 @@
+using System.Collections.Generic;
+using System.Resources;
+using System.Security.Cryptography.X509Certificates;
+using FlexCel.Core;
+using Thread2 = FlexCel.XlsAdapter.Client2;
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class TextMarkerType
+    {
+        #region Parse
+        /// <summary>
+        /// Reads one data-table element into a new LoggingLevel; stays null when the element is
+        /// empty or cannot be entered, so callers must handle a null result.
+        /// </summary>
+        private void GetChildren(out LoggingLevel returnValue)
+        {
+            returnValue = null;
+            // An empty element carries no children, so it is consumed and the result stays null.
+            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+
+            // The tag name is kept so the loop below knows when this element's closing tag is
+            // reached.
+            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+            returnValue = new LoggingLevel();
+
+            // Loops until the closing tag of the element saved above; every branch must consume
+            // its child or the loop never advances.
+            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            {
+                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                {
+                    case "showHorzBorder":
+                        returnValue.DataType = (EntireBuffer());
+                        break;
+                    case "showVertBorder":
+                        returnValue.CutRow2 = (EntireBuffer());
+                        break;
+                    case "showOutline":
+                        returnValue.FreeProduct = (EntireBuffer());
+                        break;
+                    case "showKeys":
+                        returnValue.ThroughSchema = (EntireBuffer());
+                        break;
+                    case "spPr":
+                        TestSparse(out returnValue.Slack);
+                        break;
+                    case "txPr":
+                        HashPublicKey(out returnValue.HeaderValue);
+                        break;
+                    case "extLst":
+                        returnValue.Announce(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        break;
+                    default:
+                        // Unknown children are skipped whole so later siblings still parse.
+                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads a legend element; entries gather in a list and are stored only at the end.
+        /// </summary>
+        private void ShouldFlatten(out SeatUpdated returnValue)
+        {
+            returnValue = null;
+            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+
+            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+            returnValue = new SeatUpdated();
+            List<CompiledMethod> legendEntryArray = new List<CompiledMethod>();
+            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            {
+                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                {
+                    case "legendPos":
+                        returnValue.SsOk = (AddCandidates());
+                        break;
+                    case "legendEntry":
+                        MiLightBlue(legendEntryArray);
+                        break;
+                    case "layout":
+                        ValidateChange(out returnValue.SsCheck);
+                        break;
+                    case "overlay":
+                        returnValue.BlockErrs = (EntireBuffer());
+                        break;
+                    case "spPr":
+                        TestSparse(out returnValue.PrivAccess);
+                        break;
+                    case "txPr":
+                        HashPublicKey(out returnValue.AccessDenied);
+                        break;
+                    case "extLst":
+                        returnValue.ShowEmailList(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        break;
+                    default:
+                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        break;
+                }
+            }
+            // With no legendEntry children KeyControl is left unset instead of holding an empty
+            // array.
+            if (legendEntryArray.Count > 0) returnValue.KeyControl = legendEntryArray.ToArray();
+        }
+
+        /// <summary>
+        /// Appends even when the entry came back null, so the list may hold null items.
+        /// </summary>
+        private void MiLightBlue(List<CompiledMethod> returnValue)
+        {
+            GetDoubleValue(out CompiledMethod legendEntry);
+            returnValue.Add(legendEntry);
+        }
+
+        /// <summary>
+        /// Maps the legendPos val to a placement; "tr" becomes Corner, and a missing or unknown
+        /// value falls back to Right.
+        /// </summary>
+        private TChartLegendPlacement AddCandidates()
+        {
+            string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+            // Consumes the element after reading its attribute so the caller's loop moves on.
+            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+
+            switch (val)
+            {
+                case "b":
+                    return TChartLegendPlacement.Bottom;
+                case "tr":
+                    return TChartLegendPlacement.Corner;
+                case "l":
+                    return TChartLegendPlacement.Left;
+                case "r":
+                    return TChartLegendPlacement.Right;
+                case "t":
+                    return TChartLegendPlacement.Top;
+                default:
+                    return TChartLegendPlacement.Right;
+            }
+        }
+
+        /// <summary>
+        /// Reads one legendEntry; same empty-element and unknown-child rules as the other readers.
+        /// </summary>
+        private void GetDoubleValue(out CompiledMethod returnValue)
+        {
+            returnValue = null;
+            if (fd26feb33ea3844ad8db78a766ff60b8d.Origin) {fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom(); return;}
+
+            string tabElement = fd26feb33ea3844ad8db78a766ff60b8d.PopToken();
+            if (!fd26feb33ea3844ad8db78a766ff60b8d.CreateFrom()) return;
+
+            returnValue = new CompiledMethod();
+            while (!fd26feb33ea3844ad8db78a766ff60b8d.UpdateTab(tabElement))
+            {
+                switch (fd26feb33ea3844ad8db78a766ff60b8d.OpenIdSelector())
+                {
+                    case "idx":
+                        returnValue.DataTruncation = LongStringTest();
+                        break;
+                    case "delete":
+                        returnValue.NotSupportedAction = (EntireBuffer());
+                        break;
+                    case "txPr":
+                        HashPublicKey(out returnValue.VInfo.ReadTransfer);
+                        break;
+                    case "extLst":
+                        returnValue.JobAdded(new SybevoEncoder(fd26feb33ea3844ad8db78a766ff60b8d));
+                        break;
+                    default:
+                        fd26feb33ea3844ad8db78a766ff60b8d.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Maps the dispBlanksAs style value: "span" joins points across blanks, "gap" leaves them
+        /// unplotted, and anything else, including a missing value, plots zero.
+        /// </summary>
+        private TPlotEmptyCells MoveItem()
+        {
+            string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
+            fd26feb33ea3844ad8db78a766ff60b8d.AsJEnumerable();
+
+            switch (val)
+            {
+                case "span":
+                    return TPlotEmptyCells.Interpolated;
+                case "gap":
+                    return TPlotEmptyCells.NotPlotted;
+                case "zero":
+                    return TPlotEmptyCells.Zero;
+                default:
+                    return TPlotEmptyCells.Zero;
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,425 @@
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter;
+
+internal partial class ThingService : InstanceProxy
+{
+    private void BeginCreate(OrderDTO order)
+    {
+        var parts = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf(o40aaaec544214c338c7c1fe572f506dc.OldAuthors);
+        // A null result means no matching relationships, so nothing is added.
+        if (parts == null)
+        {
+            return;
+        }
+
+        foreach (var package in parts)
+        {
+            n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, o40aaaec544214c338c7c1fe572f506dc.EmailTypeUri);
+            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            order.dbd3bab55f8534be890090e00cd26e515.Add(
+                new DomainBase(package, n65c08eeb356d4631af4f0639549f6a59.XmlAndJson()));
+        }
+    }
+
+    internal void IfPost(AlbumCase album)
+    {
+        album.ResumeTrigger();
+        // The two flags are taken from the reader before any parts are visited and are never read
+        // afterwards here.
+        n65c08eeb356d4631af4f0639549f6a59.AskToCancel(out bool p1, out bool p2);
+        var exactMatches = n65c08eeb356d4631af4f0639549f6a59.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customDataProps");
+        if (exactMatches == null)
+        {
+            return;
+        }
+
+        foreach (var package in exactMatches)
+        {
+            var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var headerXml);
+            var package2 = album.IsNotHidden(
+                new OrderDTO(package, package1));
+            // Clears the part to read into before the custom data of this properties part is
+            // parsed.
+            n65c08eeb356d4631af4f0639549f6a59.ReadInto(package, null);
+            // Each custom data properties part gets its own order, and its custom data items are
+            // added to that order.
+            SmartParse(package2);
+        }
+    }
+
+    private void SmartParse(OrderDTO order)
+    {
+        // Only relationships of the custom data type are read here; the properties type is handled
+        // by the caller.
+        var exactMatches =
+            n65c08eeb356d4631af4f0639549f6a59.TestAddressOf("http://schemas.microsoft.com/office/2007/relationships/customData");
+        // A null result means this part has no custom data, and the order keeps what it already
+        // holds.
+        if (exactMatches == null)
+        {
+            return;
+        }
+
+        foreach (var package in exactMatches)
+        {
+            var package1 = n65c08eeb356d4631af4f0639549f6a59.AsWrite(package, out var name);
+            order.dbd3bab55f8534be890090e00cd26e515.Add(
+                new DomainBase(package, package1, name));
+        }
+    }
+
+    internal void BodyAsXml(IndexOrder index)
+    {
+        n65c08eeb356d4631af4f0639549f6a59.EditableRoot();
+        // Each child element is visited and skipped in turn until the reader reports no more.
+        while (n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        {
+            n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+            n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+        }
+    }
+
+    internal void SetWriteRoles(IndexOrder index)
+    {
+        index.c09558d192e1841598bcb232a28e4ac38 =
+            n65c08eeb356d4631af4f0639549f6a59.OnSuspending(
+                "", "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization", 0, 0);
+    }
+
+    internal void ParseFilters(IndexOrder index)
+    {
+        index.EventJson = n65c08eeb356d4631af4f0639549f6a59.EndResize(
+            "", "http://schemas.microsoft.com/office/2011/relationships/webextensiontaskpanes");
+    }
+
+    internal void StartOf(IndexOrder index)
+    {
+        index.u7c9f35d280dd48aa947f2b4015c4423f =
+            n65c08eeb356d4631af4f0639549f6a59.EndResize(
+                n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb, RtlPlugin.AttrRe);
+    }
+
+    internal void Donate(IndexOrder index)
+    {
+        // Relationship types listed here are handled by the readers in this class, so they are
+        // kept apart from the other package parts.
+        index.i48ac716df117406fa83cb26914cf1def = n65c08eeb356d4631af4f0639549f6a59.WriteEndArray(
+            "",
+            new[]
+            {
+                o40aaaec544214c338c7c1fe572f506dc.NextFireTime,
+                "http://schemas.openxmlformats.org/package/2006/relationships/metadata/core-properties",
+                o40aaaec544214c338c7c1fe572f506dc.StdErr,
+                o40aaaec544214c338c7c1fe572f506dc.SwitchProxy,
+                "http://schemas.microsoft.com/office/2007/relationships/customDataProps",
+                "http://schemas.microsoft.com/office/2006/relationships/vbaProject",
+                "http://schemas.microsoft.com/office/2006/relationships/ui/userCustomization",
+                o40aaaec544214c338c7c1fe572f506dc.ExistingUrls,
+                o40aaaec544214c338c7c1fe572f506dc.NormalPosition,
+                "http://schemas.microsoft.com/office/2011/relationships/webextensiontaskpanes"
+            });
+    }
+
+    internal void UpdateFiles()
+    {
+        // The VBA project is looked up through the relationships of the current part and passed on
+        // to be stored.
+        var box = n65c08eeb356d4631af4f0639549f6a59.EndResize(
+            n65c08eeb356d4631af4f0639549f6a59.l22fcea3608df4cefa2260ed536c0c4eb,
+            "http://schemas.microsoft.com/office/2006/relationships/vbaProject");
+        d192360fc20d2475180c7653269a50d43.PrintModifiers(box);
+    }
+
+    internal void Error1599()
+    {
+        // Nothing happens when no item is set.
+        if (DoNotWrap != null)
+        {
+            DoNotWrap.IsValidUri();
+        }
+    }
+
+    internal override FlexCel.Core.ClientType OnToolRemoved()
+    {
+        return oaa290e8b4a7d427da9604f867e09bfff;
+    }
+
+    internal override VenueResponse ConsAddsAtEnd()
+    {
+        var result = new VenueResponse();
+        // An empty element has no children to read; it is stepped over and an empty result is
+        // returned.
+        if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034)
+        {
+            n65c08eeb356d4631af4f0639549f6a59.CreateFrom();
+            return result;
+        }
+
+        // The element name is kept before advancing so the loop can stop at this element's own
+        // closing tag rather than at a nested one.
+        string targetType = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+        // If advancing fails there are no child elements, and the still empty result is returned.
+        if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom())
+        {
+            return result;
+        }
+
+        while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(targetType))
+        {
+            // Elements other than headerFooter, pageMargins and pageSetup are skipped whole, so
+            // unknown children never stop the loop before the closing tag.
+            switch (n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector())
+            {
+                case "headerFooter":
+                    SerializeStack(result);
+                    break;
+
+                case "pageMargins":
+                    // The four letters are the attribute names for the left, top, right and bottom
+                    // margins.
+                    StubPipeline(result, "l", "t", "r", "b");
+                    break;
+
+                case "pageSetup":
+                    GetMagnitude(result);
+                    break;
+
+                default:
+                    n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                    break;
+            }
+        }
+
+        return result;
+    }
+
+    internal override void GetValueText(FlexCel.Core.TObjectProperties properties)
+    {
+        hdd89358879854e3b8bfebde1834c851b.SetServiceName(null, null, properties);
+    }
+
+    internal override void OnCanceled(PersistentList list, int index,
+        string name, SparkleBackend backend)
+    {
+        hdd89358879854e3b8bfebde1834c851b.IsBetterMatch(list, index, name, backend);
+    }
+}
+
+/// <summary>
+/// A stored item that carries no data of its own: cloning is a shallow copy, updates do nothing,
+/// and every size or count it reports is 0.
+/// </summary>
+internal class EventReference : XshdColor
+{
+    protected override XshdColor CheckBase(OAuthWorkflow workflow)
+    {
+        return (XshdColor)this.MemberwiseClone();
+    }
+
+    internal override void UpdateTrigger(LeafAlias alias, MvxApplicable applicable, int value)
+    {
+    }
+
+    internal override int GetPrevNode()
+    {
+        return 0;
+    }
+
+    internal override int NewArray()
+    {
+        return 0;
+    }
+
+    internal override int k542bfec45a1343859f213b6c5a9a399b
+    {
+        get
+        {
+            return 0;
+        }
+    }
+}
+
+/// <summary>
+/// Holds the raw bytes of a package entry with its full name and the entry it came from, so it can
+/// be written back unchanged.
+/// </summary>
+internal class ArrayForeach
+{
+    internal byte[] Contents;
+
+    internal string Hash;
+
+    internal FlexCel.Core.LeafVFTPath Schema;
+
+    public ArrayForeach(byte[] input, string fullName, FlexCel.Core.LeafVFTPath originalEntry)
+    {
+        Contents = input;
+        Hash = fullName;
+        Schema = originalEntry;
+    }
+}
+
+internal class BsonMaxKey : SybevoEncoder
+{
+    private readonly XObjectWrapper wrapper;
+
+    private readonly string recipients;
+
+    internal BsonMaxKey(UserData data, string displayMember, string jobTitle, string tableColumnNames,
+        TXlsxAttribute[] lines, string fieldColumns)
+        : base(data)
+    {
+        wrapper.FromTime = displayMember;
+        wrapper.Hypotheses = jobTitle;
+        wrapper.KnownTypeCache = tableColumnNames;
+        wrapper.Qubitization = lines;
+
+        recipients = fieldColumns;
+    }
+
+    internal override XObjectWrapper TestInnerEnum()
+    {
+        return wrapper;
+    }
+
+    internal override string GetRecipients()
+    {
+        return recipients;
+    }
+}
+
+/// <summary>
+/// A list that is created only when the first item is added, so a host that never gets an item
+/// stays null.
+/// </summary>
+internal class BitVector16
+{
+    private readonly List<SybevoEncoder> Degrees;
+
+    private BitVector16()
+    {
+        Degrees = new List<SybevoEncoder>();
+    }
+
+    /// <summary>
+    /// Null items are ignored and never create the list.
+    /// </summary>
+    internal static void ForProperty(ref BitVector16 host, SybevoEncoder encoder)
+    {
+        if (encoder == null)
+        {
+            return;
+        }
+
+        if (host == null)
+        {
+            host = new BitVector16();
+        }
+
+        host.Degrees.Add(encoder);
+    }
+
+    internal int Count
+    {
+        get
+        {
+            return Degrees.Count;
+        }
+    }
+
+    internal SybevoEncoder this[int index]
+    {
+        get
+        {
+            return Degrees[index];
+        }
+    }
+
+    /// <summary>
+    /// Two lists are equal when they have the same count and each pair at the same position is
+    /// equal; order matters.
+    /// </summary>
+    public override bool Equals(object obj)
+    {
+        var other = obj as BitVector16;
+        if (other == null)
+        {
+            return false;
+        }
+
+        if (Degrees.Count != other.Degrees.Count)
+        {
+            return false;
+        }
+
+        for (int i = 0; i < Degrees.Count; i++)
+        {
+            if (!Equals(Degrees[i], other.Degrees[i]))
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    /// <summary>
+    /// The hash is the one from object, so two lists that are equal by Equals may still hash
+    /// differently.
+    /// </summary>
+    public override int GetHashCode()
+    {
+        return base.GetHashCode();
+    }
+
+    /// <summary>
+    /// Each item is cloned, so changes to the copy do not reach the source list.
+    /// </summary>
+    internal BitVector16 TodayAt()
+    {
+        var s1 = new BitVector16();
+        foreach (var item in Degrees)
+        {
+            s1.Degrees.Add((SybevoEncoder)(object)XshdColor.NotOutputJson1(item, null));
+        }
+
+        return s1;
+    }
+
+    /// <summary>
+    /// A null source gives a null copy, which keeps an absent list absent.
+    /// </summary>
+    internal static BitVector16 GetRootScope(BitVector16 source)
+    {
+        if (source == null)
+        {
+            return null;
+        }
+
+        return source.TodayAt();
+    }
+}
+
+internal struct TXlsxAttribute
+{
+    public string LineFeed;
+    public string Child1;
+    public string Declined;
+    public string NetModule;
+
+    public TXlsxAttribute(string lineFeed, string child1, string declined,
+        string netModule)
+    {
+        LineFeed = lineFeed;
+        Child1 = child1;
+        Declined = declined;
+        NetModule = netModule;
+    }
+}
+
+internal class SomeEnum
+{
+    internal global::FlexCel.Core.TFlxFont Banswernum;
+    internal int I;
+}

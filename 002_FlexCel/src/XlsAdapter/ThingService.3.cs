@@ -1,0 +1,657 @@
+using C = FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal partial class ThingService : InstanceProxy
+    {
+        private TextType TheActionName()
+        {
+            TextType NewSiblings = GetNextToken();
+            // A self-closing cellStyle has no children, so the style built from its attributes is
+            // returned as it is.
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    default:
+                        // Every child of a named style is kept as an opaque node so it is written
+                        // back on save.
+                        NewSiblings.LineRight(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        break;
+                }
+            }
+            return NewSiblings;
+
+        }
+
+        private TextType GetNextToken()
+        {
+            // A missing xfId gives 0. A missing builtinId or iLevel gives -1, which means none.
+            // The hidden and customBuiltin flags default to false.
+            return TextType.TestWhereBIsB(
+                n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"),
+                n65c08eeb356d4631af4f0639549f6a59.Remember("xfId", 0),
+                n65c08eeb356d4631af4f0639549f6a59.Remember("builtinId", -1),
+                n65c08eeb356d4631af4f0639549f6a59.Remember("iLevel", -1),
+                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false),
+                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("customBuiltin", false));
+        }
+
+        private void ZeroInOneOut(IndexOrder styles)
+        {
+            GetTypeInfo(styles.vfbbd5f8be45b44cbb1940c62f0258a87, true);
+        }
+        private void MessageTest(IndexOrder styles)
+        {
+            GetTypeInfo(styles.dc45fc9404ed840e7bb40a2f77f20f000, false);
+        }
+
+        /// <summary>
+        /// This reads an xf list into the given list. The isStyleXf flag tells style formats apart
+        /// from cell formats. Children other than xf are skipped.
+        /// </summary>
+        private void GetTypeInfo(LeafDimArray xfList, bool isStyleXf)
+        {
+
+            // An empty element adds no entries and still consumes the tag.
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "xf":
+                        xfList.Teardown(ParseMeasure(isStyleXf));
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private SimpleJson ParseMeasure(bool isStyleXf)
+        {
+            // isStyleXf is passed twice: once as the xf kind and once as the default for the apply
+            // flags. A style format therefore links every part unless an attribute says otherwise.
+            SimpleJson NewSiblings = ValidateMinute(isStyleXf, isStyleXf);
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return NewSiblings; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return NewSiblings;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "alignment":
+                        AddTest(ref NewSiblings.m8a0ec5361e9243a2bfe01a323618abbd);
+                        // Alignment and protection are read from attributes only. The rest of the
+                        // element is then skipped.
+                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        break;
+
+                    case "protection":
+                        OnExecuteAsync(ref NewSiblings.rcb9b1b4e8a744ce18c7d45731605bed3);
+                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        break;
+
+                    case "extLst":
+                    // extLst and any other unknown child are kept raw on the format so they
+                    // survive a save.
+                    default:
+                        NewSiblings.TryInvoke(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                        break;
+                }
+            }
+            return NewSiblings;
+        }
+
+        private SimpleJson ValidateMinute(bool isStyleXf, bool defaultApply)
+        {
+            C.TLinkedStyle linkedStyle = new C.TLinkedStyle();
+            linkedStyle.LinkedNumericFormat = MergeSiblings("applyNumberFormat", defaultApply);
+            linkedStyle.LinkedFont = MergeSiblings("applyFont", defaultApply);
+            linkedStyle.LinkedFill = MergeSiblings("applyFill", defaultApply);
+            linkedStyle.LinkedBorder = MergeSiblings("applyBorder", defaultApply);
+            linkedStyle.LinkedAlignment = MergeSiblings("applyAlignment", defaultApply);
+            linkedStyle.LinkedProtection = MergeSiblings("applyProtection", defaultApply);
+
+            // Attributes that are missing fall back to index 0 for the font, number format, fill,
+            // border and parent xf. Alignment starts at general and bottom, and is overwritten
+            // only if an alignment child follows.
+            return new SimpleJson(TestReIndex(n65c08eeb356d4631af4f0639549f6a59.Remember("fontId", 0)),
+                n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", 0)
+                , n65c08eeb356d4631af4f0639549f6a59.Remember("fillId", 0), n65c08eeb356d4631af4f0639549f6a59.Remember("borderId", 0), isStyleXf,
+                n65c08eeb356d4631af4f0639549f6a59.Remember("xfId", 0),
+                C.THFlxAlignment.general,
+                C.TVFlxAlignment.bottom,
+                true, false, false, false,
+                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("quotePrefix", false),
+                0, C.TFlxReadingOrder.Context, 0,
+                n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivotButton", false),
+                linkedStyle);
+        }
+
+        private bool MergeSiblings(string attributeName, bool defaultValue)
+        {
+            // When the default is true, the apply flag is read as written. When the default is
+            // false, the result is inverted, so a missing attribute reads as true and an explicit
+            // applyX="1" reads as false. Cell formats pass false and style formats pass true,
+            // because ParseMeasure gives isStyleXf as the default.
+            if (defaultValue) return n65c08eeb356d4631af4f0639549f6a59.CanHandleType(attributeName, defaultValue);
+            return !n65c08eeb356d4631af4f0639549f6a59.CanHandleType(attributeName, defaultValue);
+        }
+
+        private static int TestReIndex(int fontIndex)
+        {
+            // Font indexes 4 and up move up by one, so the model keeps one slot at index 4 that no
+            // font in the file fills. For example, fontId 3 stays 3, fontId 4 becomes 5, and
+            // fontId 7 becomes 8. Indexes 0 to 3 are unchanged.
+            if (fontIndex >= 4)
+                return checked(fontIndex + 1);
+            return fontIndex;
+        }
+
+        private void AddTest(ref ArraySeq_short alignment)
+        {
+            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("horizontal"))
+            {
+                case "left":
+                    alignment.InternalSet = C.THFlxAlignment.left;
+                    break;
+                case "center":
+                    alignment.InternalSet = C.THFlxAlignment.center;
+                    break;
+                case "right":
+                    alignment.InternalSet = C.THFlxAlignment.right;
+                    break;
+                case "fill":
+                    alignment.InternalSet = C.THFlxAlignment.fill;
+                    break;
+                case "justify":
+                    alignment.InternalSet = C.THFlxAlignment.justify;
+                    break;
+                case "centerContinuous":
+                    alignment.InternalSet = C.THFlxAlignment.center_across_selection;
+                    break;
+                case "distributed":
+                    alignment.InternalSet = C.THFlxAlignment.distributed;
+                    break;
+                case "general":
+                    alignment.InternalSet = C.THFlxAlignment.general;
+                    break;
+            }
+
+            switch (n65c08eeb356d4631af4f0639549f6a59.GetAttribute("vertical"))
+            {
+                case "top":
+                    alignment.TagCache = C.TVFlxAlignment.top;
+                    break;
+                case "center":
+                    alignment.TagCache = C.TVFlxAlignment.center;
+                    break;
+                case "bottom":
+                    alignment.TagCache = C.TVFlxAlignment.bottom;
+                    break;
+                case "justify":
+                    alignment.TagCache = C.TVFlxAlignment.justify;
+                    break;
+                case "distributed":
+                    alignment.TagCache = C.TVFlxAlignment.distributed;
+                    break;
+
+            }
+            // textRotation, indent and readingOrder must fit in a byte. A larger value throws an
+            // overflow exception because of the checked cast.
+            alignment.Lambda = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("textRotation", 0));
+            alignment.DbMutex = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("wrapText", false);
+            alignment.TheHash = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("indent", 0));
+            alignment.Sizeof = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("justifyLastLine", false);
+            alignment.Baseline = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("shrinkToFit", false);
+            alignment.HaveEmail = checked((byte)n65c08eeb356d4631af4f0639549f6a59.Remember("readingOrder", 0));
+            alignment.k4fc6c7e1394840e8b5016e1ab67275f7 = n65c08eeb356d4631af4f0639549f6a59.Remember("relativeIndent", 0);
+        }
+
+        /// <summary>
+        /// This records which alignment attributes appear, whatever their values are.
+        /// </summary>
+        private void AutoMapClass(ref NewImageDialog alignmentFlags)
+        {
+            alignmentFlags.ImplFlags = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("horizontal");
+            alignmentFlags.Volatiles = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("vertical");
+            alignmentFlags.StateActive = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("textRotation");
+            alignmentFlags.ReadonlyField = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("wrapText");
+            alignmentFlags.ToTime = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("indent");
+            alignmentFlags.WholeLine = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("justifyLastLine");
+            alignmentFlags.ErrorsField = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("shrinkToFit");
+            alignmentFlags.XRepeat = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("readingOrder");
+            alignmentFlags.sd84a8f9968c44adcbeba00a52a21d4cc = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("relativeIndent");
+        }
+
+        private void OnExecuteAsync(ref BytesFormatter protection)
+        {
+            protection.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("hidden", false);
+            // Locked defaults to true when the attribute is missing, and hidden defaults to false.
+            protection.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.CanHandleType("locked", true);
+        }
+
+        private void OnKeyUp(ref BytesFormatter protectionFlags)
+        {
+            protectionFlags.v88d6bf9062904755b92b4173691ff823 = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("hidden");
+            protectionFlags.LoopLabelVar = n65c08eeb356d4631af4f0639549f6a59.HasAttribute("locked");
+        }
+
+        private void IsLower(IndexOrder styles)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "indexedColors":
+                        // The indexed palette is read in a separate pass that counts each entry's
+                        // position.
+                        ConvertCast(styles, n65c08eeb356d4631af4f0639549f6a59);
+                        break;
+
+                    case "mruColors":
+                        // Recent colors are kept raw and stored through ForProperty.
+                        BitVector16.ForProperty(ref styles.tff86b1cdb8ed4db1a1c60494527ac454, LoadFiles());
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private static void ConvertCast(IndexOrder styles, UserData reader)
+        {
+            if (reader.h9748f13f52254d06b6b93b097025d034) { reader.CreateFrom(); return; }
+
+            string endTag = reader.PopToken();
+            if (!reader.CreateFrom()) return;
+            int colorIndex = 0;
+            while (!reader.UpdateTab(endTag))
+            {
+                string tagName = reader.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "rgbColor":
+                        // Only entries at positions 8 to 63 are stored, at palette slots 0 to 55.
+                        // The first eight entries are counted but not stored. For example, the
+                        // ninth rgbColor (colorIndex 8) goes to slot 0, and the sixty-fifth entry
+                        // and any after it are dropped.
+                        if (checked(colorIndex - 8 >= 0 && colorIndex - 8 < 56))
+                        {
+                            long rgb = reader.AddVariable("rgb", 0L);
+                            // The rgb value is OR'd with 0xff000000 so the alpha byte is always
+                            // fully opaque, whatever alpha the attribute held. For example, rgb
+                            // 0x00FF0000 becomes 0xFFFF0000 before the conversion.
+                            styles.GetBlendOp(colorIndex - 8, C.TUIColor.ToMont((int)(0xff000000L | rgb)));
+                        }
+                        reader.AsJEnumerable();
+                        // The index moves forward for every rgbColor, stored or not, so positions
+                        // stay in line with the order in the file.
+                        colorIndex = checked(colorIndex + 1);
+                        break;
+
+                    default:
+                        reader.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private SybevoEncoder LoadFiles()
+        {
+            return new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59);
+        }
+
+        internal override void CopyToEvents(TextLocation dxfList)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "dxf":
+                        StringUtils dataValidation = new StringUtils();
+                        // Each dxf is filled in completely before it is added, so list indexes
+                        // follow the order in the file.
+                        DecompileEvent(dataValidation);
+                        dxfList.Teardown(dataValidation);
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private void DecompileEvent(StringUtils dxf)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            // The reader's current value is saved before the loop changes it for the dxf children.
+            // The finally block puts it back, even if parsing throws, so that later elements are
+            // read in the outer context.
+            string preserveSelection = n65c08eeb356d4631af4f0639549f6a59.YubicoButton;
+            try
+            {
+                 n65c08eeb356d4631af4f0639549f6a59.YubicoButton = n65c08eeb356d4631af4f0639549f6a59.FixObjectType();
+                while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+                {
+                    // Inside a dxf, tag names are read with DeleteMin instead of OpenIdSelector,
+                    // which goes with the reader context set just above.
+                    string tagName = n65c08eeb356d4631af4f0639549f6a59.DeleteMin();
+                    switch (tagName)
+                    {
+                        case "font":
+                            // The dxf's font holder is prepared before the font element is parsed
+                            // into it.
+                            dxf.GetSearchPath();
+                            DataBuffer.TestAsGuid(n65c08eeb356d4631af4f0639549f6a59, dxf.SizeOrders, dxf.CacheMRUList);
+                            break;
+
+                        case "numFmt":
+                            // A missing numFmtId gives -1. The recovery mode and file name go with
+                            // the format, which lets errors in the format code be reported or
+                            // tolerated.
+                            dxf.IsConventional(new MyBitVector(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("formatCode"), n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            break;
+
+                        case "fill":
+                            C.TCondFmtApplyFill fillPattern;
+                            // Inside a dxf, the fill is read in differential mode (true), which
+                            // also reports which fill parts apply.
+                            C.TFlxFillPattern p1 = DebugModeFlag.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, true, out fillPattern);
+
+                            dxf.GetPoints3(p1, fillPattern);
+                            break;
+
+                        case "alignment":
+                            AddTest(ref dxf.JobField);
+                            // A differential format keeps the alignment values and also records
+                            // which alignment attributes were present, so that only those are
+                            // applied.
+                            AutoMapClass(ref dxf.LeftWidth);
+                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            break;
+                        case "border":
+                            // The border holder is prepared before the border is parsed into it.
+                            // The result then replaces Widgets.
+                            dxf.TestTwoEs();
+                            dxf.Widgets = DisposeHandler.MarkFoldEnd(n65c08eeb356d4631af4f0639549f6a59, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b);
+                            break;
+
+                        case "protection":
+                            OnExecuteAsync(ref dxf.NoAccess);
+                            // As with alignment, the dxf keeps both the protection values and
+                            // which attributes were given.
+                            OnKeyUp(ref dxf.RelatedFinder);
+                            n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                            break;
+
+                        default:
+                            dxf.CreateWriter(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
+                            break;
+                    }
+                }
+            }
+            finally
+            {
+                n65c08eeb356d4631af4f0639549f6a59.YubicoButton = preserveSelection;
+            }
+        }
+
+        private void Substitute10(IndexOrder styles)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "fill":
+                        C.TCondFmtApplyFill fillPattern;
+                        // Regular fills are read in non-differential mode. The apply information
+                        // is not used here.
+                        styles.gec18d0ce952443ea890ed122a8763a4f.ToUrlPart(DebugModeFlag.ReadStringAt(n65c08eeb356d4631af4f0639549f6a59, false, out fillPattern));
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private void ParseUri(IndexOrder styles)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "numFmt":
+                        // As in a dxf, a missing numFmtId reads as -1.
+                        styles.x553f851de2e0419b90221a7849eb66d3.RunInThread(new MyBitVector(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("formatCode"), n65c08eeb356d4631af4f0639549f6a59.Remember("numFmtId", -1), d192360fc20d2475180c7653269a50d43.RecoveryMode, d192360fc20d2475180c7653269a50d43.ActiveFileName));
+                        n65c08eeb356d4631af4f0639549f6a59.AsJEnumerable();
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        internal override void AddPolicies(SpriteImages tableStyles, int dxfOffset)
+        {
+            // The default table and pivot style names are read from attributes before the empty
+            // check, so they are set even when the element has no children.
+            tableStyles.jffb22b14bf10430fa51d564d96ffe3a6 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultTableStyle");
+            tableStyles.e766fdf8852d24a25bfa1ad293c03b669 = n65c08eeb356d4631af4f0639549f6a59.GetAttribute("defaultPivotStyle");
+
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "tableStyle":
+                        // The pivot and table flags default to true when they are missing.
+                        FieldGetter tableStyle = new FieldGetter(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("name"), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("pivot", true), n65c08eeb356d4631af4f0639549f6a59.CanHandleType("table", true));
+                        // The style is added to the collection before its elements are parsed, and
+                        // is filled in afterwards by reference.
+                        tableStyles.SpecifiedTest(tableStyle);
+                        ModifyWith(tableStyle, dxfOffset);
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private void ModifyWith(FieldGetter tableStyle, int dxfOffset)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "tableStyleElement":
+                        // A missing dxfId defaults to -1 - dxfOffset, so once the offset is added
+                        // back it becomes -1, which means no differential format. A dxfId that is
+                        // present is shifted by dxfOffset. For example, with an offset of 10,
+                        // dxfId 3 becomes 13 and a missing dxfId becomes -1.
+                        tableStyle.ParseMain(AddAssembly(n65c08eeb356d4631af4f0639549f6a59.GetAttribute("type")), n65c08eeb356d4631af4f0639549f6a59.Remember("size", 1), checked(n65c08eeb356d4631af4f0639549f6a59.Remember("dxfId", -1 - dxfOffset) + dxfOffset));
+                        // Each tableStyleElement is read from its attributes only. Its content is
+                        // then skipped.
+                        n65c08eeb356d4631af4f0639549f6a59.ClearSelection();
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private C.TTableStyleType AddAssembly(string typeName)
+        {
+            switch (typeName)
+            {
+                case "wholeTable":
+                    return C.TTableStyleType.WholeTable;
+                case "headerRow":
+                    return C.TTableStyleType.HeaderRow;
+                case "totalRow":
+                    return C.TTableStyleType.TotalRow;
+                case "firstColumn":
+                    return C.TTableStyleType.FirstColumn;
+                case "lastColumn":
+                    return C.TTableStyleType.LastColumn;
+                case "firstRowStripe":
+                    return C.TTableStyleType.FirstRowStripe;
+                case "secondRowStripe":
+                    return C.TTableStyleType.SecondRowStripe;
+                case "firstColumnStripe":
+                    return C.TTableStyleType.FirstColumnStripe;
+                case "secondColumnStripe":
+                    return C.TTableStyleType.SecondColumnStripe;
+                case "firstHeaderCell":
+                    return C.TTableStyleType.FirstHeaderCell;
+                case "lastHeaderCell":
+                    return C.TTableStyleType.LastHeaderCell;
+                case "firstTotalCell":
+                    return C.TTableStyleType.FirstTotalCell;
+                case "lastTotalCell":
+                    return C.TTableStyleType.LastTotalCell;
+                case "firstSubtotalColumn":
+                    return C.TTableStyleType.FirstSubtotalColumn;
+                case "secondSubtotalColumn":
+                    return C.TTableStyleType.SecondSubtotalColumn;
+                case "thirdSubtotalColumn":
+                    return C.TTableStyleType.ThirdSubtotalColumn;
+                case "firstSubtotalRow":
+                    return C.TTableStyleType.FirstSubtotalRow;
+                case "secondSubtotalRow":
+                    return C.TTableStyleType.SecondSubtotalRow;
+                case "thirdSubtotalRow":
+                    return C.TTableStyleType.ThirdSubtotalRow;
+                case "blankRow":
+                    return C.TTableStyleType.BlankRow;
+                case "firstColumnSubheading":
+                    return C.TTableStyleType.FirstColumnSubheading;
+                case "secondColumnSubheading":
+                    return C.TTableStyleType.SecondColumnSubheading;
+                case "thirdColumnSubheading":
+                    return C.TTableStyleType.ThirdColumnSubheading;
+                case "firstRowSubheading":
+                    return C.TTableStyleType.FirstRowSubheading;
+                case "secondRowSubheading":
+                    return C.TTableStyleType.SecondRowSubheading;
+                case "thirdRowSubheading":
+                    return C.TTableStyleType.ThirdRowSubheading;
+                case "pageFieldLabels":
+                    return C.TTableStyleType.PageFieldLabels;
+                case "pageFieldValues":
+                    return C.TTableStyleType.PageFieldValues;
+                default:
+                    // Element types that are not recognised map to -1 rather than throwing, so a
+                    // style with new element kinds can still be read.
+                    return (C.TTableStyleType)(-1);
+            }
+        }
+
+        private void CreateForSpan(IndexOrder styles)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "font":
+                        C.TFlxFont fFont = new C.TFlxFont();
+                        // Passing null as the second argument reads a plain font rather than a
+                        // differential one.
+                        DataBuffer.TestAsGuid(n65c08eeb356d4631af4f0639549f6a59, fFont, null);
+                        styles.x91e85804bfc34ef987f68cd61f21e99f.Teardown(new UniquePolicy(fFont));
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+
+        private void ValuesEquals(IndexOrder styles)
+        {
+            if (n65c08eeb356d4631af4f0639549f6a59.h9748f13f52254d06b6b93b097025d034) { n65c08eeb356d4631af4f0639549f6a59.CreateFrom(); return; }
+
+            string endTag = n65c08eeb356d4631af4f0639549f6a59.PopToken();
+            if (!n65c08eeb356d4631af4f0639549f6a59.CreateFrom()) return;
+            while (!n65c08eeb356d4631af4f0639549f6a59.UpdateTab(endTag))
+            {
+                string tagName = n65c08eeb356d4631af4f0639549f6a59.OpenIdSelector();
+                switch (tagName)
+                {
+                    case "border":
+                        // Passing null holders reads a full border rather than a differential one.
+                        styles.p590ac6a813084a1db1d48b1be9b6efdb.BoxArgs(DisposeHandler.MarkFoldEnd(n65c08eeb356d4631af4f0639549f6a59, null, null));
+                        break;
+
+                    default:
+                        n65c08eeb356d4631af4f0639549f6a59.XmlAndJson();
+                        break;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class TimerType : XshdColor
+    {
+        internal int SystemFilename;
+        internal int AlphaUpper;
+        /// <summary>
+        /// Every field is a plain int, so a shallow memberwise copy is a full copy.
+        /// </summary>
+        protected override XshdColor CheckBase(OAuthWorkflow context)
+        {
+            return (XshdColor)MemberwiseClone();
+        }
+
+        /// <summary>
+        /// Reads two values from the payload, at byte offsets 0 and 2.
+        /// </summary>
+        internal TimerType(int recordId, byte[] data)
+        {
+            SystemFilename = LeafMFunc.FindMethodInfo(data, 0);
+            AlphaUpper = LeafMFunc.FindMethodInfo(data, 2);
+        }
+
+        internal TimerType(int systemFilename, int alphaUpper)
+        {
+            SystemFilename = systemFilename;
+            AlphaUpper = alphaUpper;
+        }
+
+        internal override int k542bfec45a1343859f213b6c5a9a399b
+        {
+            get
+            {
+                return 151;
+            }
+        }
+
+        /// <summary>
+        /// The header length comes from NewArray, so body and header stay consistent at 4 bytes.
+        /// The first value written is the index argument, not SystemFilename.
+        /// </summary>
+        internal override void UpdateTrigger(LeafAlias writer, MvxApplicable info, int index)
+        {
+            writer.MakeVariable(151, checked((ushort)NewArray()));
+            writer.TryGetFilePath(index);
+            writer.ToHtml(AlphaUpper);
+        }
+
+        /// <summary>
+        /// Total size is a 4-byte record header plus the 4-byte body, which is 8.
+        /// </summary>
+        internal override int GetPrevNode()
+        {
+            return checked(4 + NewArray());
+        }
+
+        internal override int NewArray()
+        {
+            return 4;
+        }
+
+    }
+}

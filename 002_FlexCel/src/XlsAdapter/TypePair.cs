@@ -1,0 +1,15 @@
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// A plain holder of fields with no behaviour of its own.
+    /// </summary>
+    internal class TypePair
+    {
+        internal int SkillModeAuth;
+        internal int Softness;
+        internal int AppFunc;
+        internal PartialInput MappingOrder;
+        internal PartialInput KeySelector;
+        internal object HresizeCursor;
+    }
+}

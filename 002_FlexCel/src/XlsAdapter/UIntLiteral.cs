@@ -1,0 +1,19 @@
+using FlexCel.Core;
+using FlexCel.Axis;
+
+namespace FlexCel.XlsAdapter
+{
+	
+	/// <summary>
+	/// Record that adds no fields to the base.
+	/// </summary>
+	internal class UIntLiteral : ButtonMixin
+	{
+        #region Constructors
+        internal UIntLiteral(int IsCancelled, byte[] ColorReference, DebuggerObject ElseBlock) : 
+            base(IsCancelled, ColorReference, ElseBlock)
+		{
+		}
+        #endregion
+	}
+}

@@ -1,0 +1,10 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Adds no state of its own; the id, data and kind are all handed to LinearBase.
+	/// </summary>
+	internal class UnfocusEffect: LinearBase
+	{
+		internal UnfocusEffect(int aId, byte[] aData, EnumClass aKind) : base(aId, aData, aKind) {}
+    }
+}

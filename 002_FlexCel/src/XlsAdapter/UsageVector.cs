@@ -1,0 +1,771 @@
+using System;
+using System.Text;
+using FlexCel.Core;
+using System.Xml;
+
+#pragma warning disable 1591
+
+namespace FlexCel.XlsAdapter
+{
+	internal class UsageVector
+	{
+		#region UsageVector
+		private bool NameContainer;
+		private bool MsftEventData;
+		private CustomNonce Failure;
+		private const int NullableOf = 255;//Can't be 0xFF, we use -1 to mark missing sheet reference.
+        private Router3 ParentWindow;
+
+
+      public UsageVector(CustomNonce failure)
+		{
+			Failure = failure;
+		}
+
+		/// <summary>
+		/// The mode flags are kept in fields that the reference helpers read, so they are set
+		/// before any token is parsed.
+		/// </summary>
+		public JpegFormat AtomNonOctal(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode, out bool hasSubtotal, out bool hasAggregate, bool altRefMode)
+		{
+			hasSubtotal = false;
+			hasAggregate = false;
+			NameContainer = inNameMode;
+			MsftEventData = altRefMode;
+			ByteConstant result = new ByteConstant();
+			
+			if (!CleanName(result, globals, data, tokenStart, tokenStart + tokenLength, ref hasSubtotal, ref hasAggregate))
+			{
+                
+
+                // In recovery mode a broken formula is traced and replaced by a single placeholder
+                // token. Otherwise the error reports the row and column as 1-based numbers.
+                if (globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.RecoveryMode)
+                {
+                    if (FlexCelTrace.HasListeners)
+                        FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), globals.MimeMapping.j2fc0bd72a39d445cadbb482d1a665a2e.ActiveFileName));
+                    return new JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+                }
+
+                XlsMessages.ThrowException(XlsErr.ErrBadFormula, row + 1, col + 1, 0);
+            }		
+			
+			return result.AcceptEvent();
+		}
+
+		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+		internal JpegFormat TestNoArgs(PropertyCase globals, int row, int col, byte[] data, int tokenStart, int tokenLength, bool inNameMode)
+		{
+			bool anyCellReferenceRelative, rowRelative = false;
+            return AtomNonOctal(globals, row, col, data, tokenStart, tokenLength, inNameMode, out anyCellReferenceRelative, out rowRelative, false);
+		}
+		#endregion
+
+		protected static void TestEnum(ByteConstant tokens, IsTypeFunction token)
+		{
+			tokens.BuildQuery(token);
+		}
+
+		protected static void RunTest(ByteConstant tokens, int value)
+		{
+			TestEnum(tokens, new SetContentType(value));
+		}
+
+		protected static void TryGetKeyInput(ByteConstant tokens, double value)
+		{
+			TestEnum(tokens, new TcpDispatcher(value));
+		}
+
+		protected static void ReplaceMode2(ByteConstant tokens, string value)
+		{
+			TestEnum(tokens, new PropertyBase(value, string.Empty, false));
+		}
+
+        protected static void TestQtz259(ByteConstant tokens, bool value)
+		{
+			TestEnum(tokens, new MvxBundle(value));
+		}
+
+		protected static void PlusRegister2(ByteConstant tokens, TFlxFormulaErrorValue value)
+		{
+			TestEnum(tokens, new NoopEnvelope(value));
+		}
+
+		protected static void FindFieldProps(ByteConstant tokens)
+		{
+			TestEnum(tokens, UIUtilities.Config);
+		}
+
+		/// <summary>
+		/// Row and column are converted as absolute values even when marked relative. ParseProperty
+		/// is the variant that keeps offsets.
+		/// </summary>
+		protected static void AddPluralRule(ByteConstant tokens, TracedNode tokenId, int row, int col)
+		{
+			TestEnum(tokens, new PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+		}
+
+		/// <summary>
+		/// Unpacks a stored row word and column word. Bit 0x8000 of the column word clear means the
+		/// row is absolute, and bit 0x4000 clear means the column is absolute. A relative part
+		/// keeps its sign as an offset, so row 0xFFFF becomes -1 and column byte 0xFF becomes -1.
+		/// Absolute parts go through the TypeClass conversions.
+		/// </summary>
+		private static void SetMaxScan(int row, int col, out bool rowAbs, out bool colAbs, out int rowValue, out int colValue)
+		{
+			rowAbs = (col & 0x8000) == 0;
+			colAbs = (col & 0x4000) == 0;
+			rowValue = rowAbs ? TypeClass.Test3Keys(row) : (short)row;
+			colValue = colAbs ? TypeClass.Repeat1(col & NullableOf) : (sbyte)(col & NullableOf);
+		}
+
+		protected static void ParseProperty(ByteConstant tokens, TracedNode tokenId, int row, int col)
+		{
+			bool isCaseSensitive, includePlural;
+			int maxDaysToScan, minDaysToScan;
+			SetMaxScan(row, col, out isCaseSensitive, out includePlural, out maxDaysToScan, out minDaysToScan);
+
+			TestEnum(tokens, new Model11(tokenId, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
+		}
+
+		protected static void NotNullSubtype(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)
+		{
+			TestEnum(tokens, new JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+		}
+
+		protected static void CanTemplate(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)
+		{
+			bool start, end;
+			int maxDaysToScan, minDaysToScan;
+			SetMaxScan(row1, col1, out start, out end, out maxDaysToScan, out minDaysToScan);
+			bool day, discovery;
+			int maxDaySearch, minDaySearch;
+			SetMaxScan(row2, col2, out day, out discovery, out maxDaySearch, out minDaySearch);
+
+			TestEnum(tokens, new CacheItem(tokenId, maxDaysToScan, minDaysToScan, start, end, maxDaySearch, minDaySearch, day, discovery, AtomController.Inherited));
+		}
+
+		/// <summary>
+		/// In name mode, relative parts stay as signed offsets. Otherwise the TypeClass conversions
+		/// are applied whatever the relative bits say.
+		/// </summary>
+		private void PutExpires(ByteConstant tokens, TracedNode tokenId, int sheet, int row, int col)
+		{
+			if (NameContainer)
+			{
+				bool isCaseSensitive, includePlural;
+				int maxDaysToScan, minDaysToScan;
+				SetMaxScan(row, col, out isCaseSensitive, out includePlural, out maxDaysToScan, out minDaysToScan);
+
+                TestEnum(tokens, new ModelObject2(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
+			}
+			else
+			{
+				TestEnum(tokens, new NoopPublisher(tokenId, sheet, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+			}
+		}
+
+		private void IntConst(ByteConstant tokens, TracedNode tokenId, int sheet, int row1, int row2, int col1, int col2)
+		{
+			if (NameContainer)
+			{
+				bool isCaseSensitive, includePlural;
+				int maxDaysToScan, minDaysToScan;
+				SetMaxScan(row1, col1, out isCaseSensitive, out includePlural, out maxDaysToScan, out minDaysToScan);
+
+				bool start, end;
+				int maxDaysToSearch, minDaysToSearch;
+				SetMaxScan(row2, col2, out start, out end, out maxDaysToSearch, out minDaysToSearch);
+
+				TestEnum(tokens, new GuidGenerator(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, maxDaysToSearch, minDaysToSearch, start, end, AtomController.Inherited));
+			}
+			else
+			{
+				TestEnum(tokens, new TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+			}
+		}
+
+		protected static void IfHead(ByteConstant tokens, TracedNode tokenId)
+		{
+			switch (tokenId)
+			{
+				case TracedNode.ClipType:
+					TestEnum(tokens, AmbrosiaOutput.ILanguage);
+					break;
+				case TracedNode.Horizontal:
+					TestEnum(tokens, PosterizeData.AppVirtualPath);
+					break;
+				case TracedNode.CaretOpacity:
+					TestEnum(tokens, OuterGeneric.FunctionTypes);
+					break;
+				default:
+					TestEnum(tokens, new TraceLog(2, tokenId));
+					break;
+			}
+		}
+
+		protected static void GetScriptState(ByteConstant tokens, TOperator op)
+		{
+			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
+		}
+
+		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, Heartbeat Func, byte argCount, CustomNonce nonce)
+		{
+			IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
+			TestEnum(tokens, token);
+		}
+
+		/// <summary>
+		/// altRefMode selects which token type the two words become.
+		/// </summary>
+		private void IdSelectors(ByteConstant tokens, int first, int second)
+		{
+			if (MsftEventData)
+			{
+				TestEnum(tokens, new BusyLock(first, second));
+			}
+			else
+			{
+				TestEnum(tokens, new MockDbFactory(first, second));
+			}
+		}
+
+		private static void AddMapping(ByteConstant tokens, int first, int second)
+		{
+			TestEnum(tokens, new WeatherInfo(first, second));
+		}
+
+		/// <summary>
+		/// Array constants are stored after the token bytes, so arrayPos starts at tokenEnd and
+		/// moves on its own, apart from i. Each handler advances i past its payload only, and the
+		/// loop's i++ skips the opcode byte.
+		/// </summary>
+		private bool CleanName(ByteConstant tokens, PropertyCase globals, byte[] data, int tokenStart, int tokenEnd, ref bool hasSubtotal, ref bool hasAggregate)
+		{
+			int i = tokenStart;
+			int end = tokenEnd;
+			int storeEnd = end;
+			AdoAdapter vectorForRemove = new AdoAdapter();
+			for (; i < end; i++)
+			{
+				// Records which token index starts at byte i, so that Exception2 can turn the byte
+				// offsets kept in jump tokens into token indices.
+				vectorForRemove.ForeachLine(i, tokens.MoreOptions);
+				byte b = data[i];
+				// The switch works on the base code returned here, while the raw byte is what goes
+				// into the tokens, so the original variant is kept.
+				TracedNode tracedNode = IsTypeFunction.HasAggregates((TracedNode)b);
+
+				if (!PrintHashCode(tokens, vectorForRemove, globals, tracedNode, (TracedNode)b, data, ref i, ref storeEnd, ref hasSubtotal, ref hasAggregate))
+				{
+					tokens.LogsFor();
+					return false;
+				}
+			}
+
+			// The end offset is recorded as well, because a jump may target the byte just past the
+			// last token.
+			vectorForRemove.ForeachLine(i, tokens.MoreOptions);
+			Exception2(tokens, vectorForRemove);
+			return true;
+		}
+
+		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+		private bool PrintHashCode(ByteConstant tokens, AdoAdapter positions,PropertyCase globals, TracedNode baseToken, TracedNode token, byte[] data, ref int pos, ref int arrayPos, ref bool hasSubtotal, ref bool hasAggregate)
+		{
+			switch (baseToken)
+			{
+				case TracedNode.ContextMock:
+					AddMapping(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
+					pos += 4;
+					break;
+				case TracedNode.DotNet4List:
+					IdSelectors(tokens, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3));
+					pos += 4;
+					break;
+				case TracedNode.Truncate:
+				case TracedNode.HasMeta:
+				case TracedNode.SignedMessages:
+				case TracedNode.NgProperty:
+				case TracedNode.CommandBus:
+				case TracedNode.ThingDto:
+				case TracedNode.DataWriter:
+				case TracedNode.Delete:
+				case TracedNode.HighAscii:
+				case TracedNode.IlKeywords:
+				case TracedNode.MapRaw:
+				case TracedNode.ClusterDns:
+				case TracedNode.EventReaderId:
+				case TracedNode.CalendarCache:
+				case TracedNode.OnRemove:
+					GetScriptState(tokens, (TOperator)baseToken);
+					break;
+				case TracedNode.XmlComment:
+					FindFieldProps(tokens);
+					break;
+				case TracedNode.ClipType:
+					IfHead(tokens, baseToken);
+					break;
+				case TracedNode.Horizontal:
+					IfHead(tokens, baseToken);
+					break;
+				case TracedNode.CaretOpacity:
+					IfHead(tokens, baseToken);
+					break;
+				case TracedNode.CharacterSet:
+					TestEnum(tokens, Murmur3AUnsafe.MethodDefOrRef);
+					break;
+				case TracedNode.Mapper:
+                    long n;
+					string text;
+					// GetSession reports in n the bytes consumed, and pos moves past the string by
+					// that amount.
+					InternalType.GetSession(false, data, pos + 1, false, 0, out text, out n);
+					ReplaceMode2(tokens, text);
+					pos += (int)n;
+					break;
+				case TracedNode.CModReqD:
+				{
+					int padding = 0;
+					if (!BlobTypeHeader(tokens, data, pos + 1, ref padding))
+						return false;
+					pos += padding;
+					break;
+				}
+				// This code and CommentsBox reject the formula.
+				case TracedNode.TimeRange:
+					return false;
+				case TracedNode.CommentsBox:
+					return false;
+				case TracedNode.MockClient:
+					PlusRegister2(tokens, (TFlxFormulaErrorValue)data[pos + 1]);
+					pos += 1;
+					break;
+				case TracedNode.LongPrimitive:
+					TestQtz259(tokens, data[pos + 1] == 1);
+					pos += 1;
+					break;
+				case TracedNode.ParamId:
+					RunTest(tokens, LeafMFunc.FindMethodInfo(data, pos + 1));
+					pos += 2;
+					break;
+				case TracedNode.AssetReference:
+					TryGetKeyInput(tokens, BitConverter.ToDouble(data, pos + 1));
+					pos += 8;
+					break;
+				case TracedNode.FileFlags:
+					// The 7 bytes in the token stream are skipped here, because the array values
+					// themselves are read at arrayPos.
+					TestEnum(tokens, NoValueLoose(token, data, ref arrayPos));
+					pos += 7;
+					break;
+				case TracedNode.Func:
+					bool isRecognized;
+                    Heartbeat function = PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
+					// An unknown fixed-argument function id rejects the whole formula.
+					if (!isRecognized)
+						return false;
+					FindRulesets(tokens, token, function, (byte)function.SiteUrl, Failure);
+					pos += 2;
+					break;
+				case TracedNode.ReadAsString:
+					bool shouldMute;
+					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
+					Heartbeat readFunction = PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
+					// The argument count is the low 7 bits of the first byte, and the function id
+					// is the word after it.
+					int alw = data[pos + 1] & 0x7F;
+					// An unrecognized id does not reject the formula here. The token is built from
+					// FindBundle with the stored count instead.
+					if (!shouldMute)
+					{
+						FindRulesets(tokens, token, PhoneNumber.FindBundle(typeId2), (byte)alw, Failure);
+					}
+					else
+					{
+						// Tag 344 raises hasSubtotal for the caller.
+						if (readFunction.LastTag == 344)
+						{
+							hasSubtotal = true;
+						}
+
+						if (readFunction.LastTag == NullableOf) //If external, we allow all CellReferences, even invalid ones, we will throw an error if we need to evaluate them.
+						{
+							RunObservable(tokens, ref alw, globals, ref readFunction, positions, ref hasAggregate);
+						}
+
+						FindRulesets(tokens, token, readFunction, (byte)alw, Failure);
+					}
+					pos += 3;
+					break;
+				case TracedNode.ColonRole:
+					TestEnum(tokens, new NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
+					pos += 4;
+					break;
+				case TracedNode.JobsToDelete:
+					TestEnum(tokens, new Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
+					pos += 6;
+					break;
+				case TracedNode.HashCodeMethod:
+				case TracedNode.Epochs:
+					AddPluralRule(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
+					pos += 4;
+					break;
+				case TracedNode.CharSetAuto:
+					ParseProperty(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1));
+					pos += 4;
+					break;
+				case TracedNode.Newest:
+				case TracedNode.ColorConverter:
+					NotNullSubtype(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
+					pos += 8;
+					break;
+				case TracedNode.Language:
+					CanTemplate(tokens, token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 2 + 1), LeafMFunc.FindMethodInfo(data, pos + 4 + 1), LeafMFunc.FindMethodInfo(data, pos + 6 + 1));
+					pos += 8;
+					break;
+				case TracedNode.Start:
+					int rpcSizeP;
+					// The stored target is an absolute offset: the byte after this 6-byte payload
+					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
+					// + 1 + 6 + 4 = 21.
+					TestEnum(tokens, new SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					arrayPos += rpcSizeP;
+					pos += 6;
+					break;
+				case TracedNode.Subject:
+					TestEnum(tokens, new Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					pos += 6;
+					break;
+				case TracedNode.EntityTooLarge:
+					TestEnum(tokens, new SpecialModel(token, pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					pos += 6;
+					break;
+				case TracedNode.CurrentChunk:
+					// Same rule for a 2-byte payload: the target is pos + 3 plus the stored word.
+					TestEnum(tokens, new TreeFlattener(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
+					pos += 2;
+					break;
+				case TracedNode.Doctype:
+					TestEnum(tokens, new BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
+					pos += 2;
+					break;
+				case TracedNode.NoLocal:
+					TestEnum(tokens, new NullLiteral(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
+					pos += 2;
+					break;
+				// The payload is a sheet word, a row word and a column word, 6 bytes in all.
+				// 0xFFFF becomes -1 to mark a missing sheet. Here firstCol holds the row word and
+				// rowRangeEnd holds the column word.
+				case TracedNode.SkillRouter:
+				case TracedNode.VisualColumn:
+					int rowRangeEnd = LeafMFunc.FindMethodInfo(data, pos + 4 + 1);
+					int sheetIdx = LeafMFunc.FindMethodInfo(data, pos + 1);
+					if (sheetIdx == 0xFFFF)
+						sheetIdx = -1;
+
+					int firstCol = LeafMFunc.FindMethodInfo(data, pos + 2 + 1);
+
+					// When ParentWindow accepts the sheet index, the reference is rebuilt as a
+					// sheet-less token.
+					if (ParentWindow != null && ParentWindow.IsChangeIntent(sheetIdx))
+						AddPluralRule(tokens, FindUnique(token, baseToken), firstCol, rowRangeEnd);
+					else
+						PutExpires(tokens, token, sheetIdx, firstCol, rowRangeEnd);
+
+					pos += 6;
+					break;
+
+				// The payload is sheet, first row, last row, first column and last column, 2 bytes
+				// each, 10 bytes in all.
+				case TracedNode.FailedAttempt:
+				case TracedNode.AzureDirectory:
+					int sheetIdx2 = LeafMFunc.FindMethodInfo(data, pos + 1);
+					if (sheetIdx2 == 0xFFFF)
+						sheetIdx2 = -1;
+
+					int firstRow = LeafMFunc.FindMethodInfo(data, pos + 2 + 1);
+					int lastRow = LeafMFunc.FindMethodInfo(data, pos + 4 + 1);
+					int firstCol2 = LeafMFunc.FindMethodInfo(data, pos + 6 + 1);
+					int lastCol = LeafMFunc.FindMethodInfo(data, pos + 8 + 1);
+
+					if (ParentWindow != null && ParentWindow.IsChangeIntent(sheetIdx2))
+						NotNullSubtype(tokens, FindUnique(token, baseToken), firstRow, lastRow, firstCol2, lastCol);
+					else
+						IntConst(tokens, token, sheetIdx2, firstRow, lastRow, firstCol2, lastCol);
+
+					pos += 10;
+					break;
+				default:
+					return false;
+			}
+		    return true;
+		}
+
+        /// <summary>
+        /// Maps a 3-D reference code to a sheet-less code by keeping the token's distance from its
+        /// base. For example, in name mode a SkillRouter token 90 becomes 90 - 58 + 44 = 76.
+        /// </summary>
+        private TracedNode FindUnique(TracedNode token, TracedNode baseToken)
+		{
+			switch(baseToken)
+			{
+				case TracedNode.SkillRouter:
+					if (NameContainer)
+						return (TracedNode)(token -  58 + 44);
+					else
+						return (TracedNode)(token -  58 + 36);
+				case TracedNode.FailedAttempt:
+					if (NameContainer)
+						return(TracedNode)(token -  59 + 45);
+					else
+						return (TracedNode)(token -  59 + 37);
+				case TracedNode.VisualColumn:
+					return (TracedNode)(token - 60 + 42);
+				case TracedNode.AzureDirectory:
+					return (TracedNode)(token - 61 + 43);
+				default:
+					return token;
+			}
+		}
+
+
+		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
+		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
+		{
+			JpegFormat ifmla = tokens.AcceptEvent();
+			ifmla.AddEdgeToSEL();
+
+			for (int i = 0; i < argCount; i++)
+				ifmla.TestOneInt64();
+
+			ifmla.ComposeEmail();
+
+			NullableValues v;
+			v = ifmla.ExecuteHandler() as NullableValues;
+			if (v is Authorize)
+				return;
+
+			if (v == null)
+				return;
+
+			if (v.Ldflda <= 0 || v.Ldflda > globals.h3afd4e0c73584368a0ef42f3ce351f21)
+				return;
+			string name = globals[v.Ldflda - 1].x119530ef9c3c4aecbc3b18ac26273814;
+
+			if (name.StartsWith("_xlfn.", StringComparison.OrdinalIgnoreCase))
+			{
+				string funcName = name.Substring("_xlfn.".Length);
+				if (funcName.StartsWith("_xlws."))
+					funcName = funcName.Substring("_xlws.".Length);
+
+				Heartbeat test = PhoneNumber.ReadResources(funcName);
+				if (test != null)
+				{
+					// Tag 515 raises hasAggregate for the caller.
+					if (test.LastTag == 515)
+						hasAggregate = true;
+					function = test;
+					int size = ifmla.AssignTest();
+                    tokens.SetLength(size);
+					positions.SafeGetTypes(size);
+					argCount--;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Reads a count word followed by four words per entry, so 3 entries take 2 + 3 * 8 = 26
+		/// bytes. The caller uses size to advance arrayPos.
+		/// </summary>
+		private RpcType[] ConvertLambda(byte[] data, int pos, out int size)
+		{
+			int totalTypes = LeafMFunc.FindMethodInfo(data, pos);
+			pos += 2;
+			size = 2 + totalTypes * 8;
+			RpcType[] lostContext = new RpcType[totalTypes];
+
+			for (int i = 0; i < lostContext.Length; i++)
+			{
+				lostContext[i].TypeIdentity = LeafMFunc.FindMethodInfo(data, pos);
+				pos += 2;
+				lostContext[i].OutputPolicy = LeafMFunc.FindMethodInfo(data, pos);
+				pos += 2;
+				lostContext[i].ErrorHandlers = LeafMFunc.FindMethodInfo(data, pos);
+				pos += 2;
+				lostContext[i].TriggerField= LeafMFunc.FindMethodInfo(data, pos);
+				pos += 2;
+			}
+
+			return lostContext;
+		}
+
+		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+		private static Native32 NoValueLoose(TracedNode token, byte[] data,ref int pos)
+		{
+			// Both counts are stored minus one, so a column byte of 255 gives 256 columns and a
+			// row word of 65535 gives 65536 rows. The values follow row by row from pos, which is
+			// arrayPos in the caller.
+			int numCols = unchecked((int)(data[pos] + 1u));
+			int numRows = unchecked((int)(LeafMFunc.FindMethodInfo(data, pos + 1) + 1u));
+			pos += 3;
+			object[,] c = new object[numRows, numCols];
+
+			for (int i = 0; i < numRows; i++)
+				for (int j = 0; j < numCols; j++)
+				{
+					c[i,j] = GetAllTypes(data, ref pos);
+				}
+
+			return new Native32(token, c);
+		}
+
+		private static TFlxFormulaErrorValue GetFreeMemory(byte value)
+		{
+			return (TFlxFormulaErrorValue)value;
+		}
+
+		private static bool AssertMany(byte value)
+		{
+			if (value == 0)
+				return false;
+
+			return true;
+		}
+
+		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+		private static object GetAllTypes(byte[] data, ref int pos)
+		{
+			byte type = data[pos];
+			pos++;
+
+			switch(type)
+			{
+				case 0:
+					pos += 8;
+					return null;
+				case 1:
+					pos += 8;
+					return BitConverter.ToDouble(data, pos - 8);
+				case 2:
+					long n;
+					string ifmla;
+
+					InternalType.GetSession(true, data, pos,false, 0, out ifmla, out n);
+					pos += (int)n;
+					return ifmla;
+				case 4:
+                    pos += 8;
+					return AssertMany(data[pos - 8]);
+				case 16:
+					pos += 8;
+					return GetFreeMemory(data[pos - 8]);
+				default:
+					XlsMessages.ThrowException(XlsErr.ErrBadToken, type);
+					return String.Empty;
+			}
+		}
+
+		/// <summary>
+		/// The result has one more entry than the stored count.
+		/// </summary>
+		private static int[] ReadMeta(byte[] data, int pos, int offset)
+		{
+			int[] result = new int[LeafMFunc.FindMethodInfo(data, pos) + 1];
+			for (int i = 0; i < result.Length; i++)
+				result[i] = offset + LeafMFunc.FindMethodInfo(data, pos + 2 * (i + 1));
+
+			return result;
+		}
+
+		/// <summary>
+		/// size starts at 3 (the flag byte plus one word) and grows only for the 0x04 table. Flag
+		/// bits are tested in this order, so a byte with both 0x10 and 0x01 set is handled as 0x10.
+		/// A flag byte with none of the tested bits adds no token but still succeeds.
+		/// </summary>
+		private bool BlobTypeHeader(ByteConstant tokens, byte[] data, int pos, ref int size)
+		{
+			size = 3;
+			if ((data[pos] & 0x10) == 0x10)
+			{
+				TestEnum(tokens, AXmlText.UnknownBang);
+				return true;
+			}
+
+			if ((data[pos] & 0x40) == 0x40)
+			{
+				TestEnum(tokens, Failure.PlusTest((ConferenceDao)data[pos + 1], data[pos + 2], (data[pos] & 0x01) == 0x01));
+				return true;
+			}
+
+			if ((data[pos] & 0x01) == 0x01)
+			{
+				TestEnum(tokens, TextTool.CachedInterest);
+				return true;
+			}
+
+			if ((data[pos] & 0x02) == 0x02)
+			{
+				TestEnum(tokens, new HslaFunction(pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
+				return true;
+			}
+
+			if ((data[pos] & 0x04) == 0x04)
+			{
+				// The table holds count + 1 words after the count word. For example, count 2 adds
+				// 6, giving size 9. ReadMeta turns each word into an offset from pos + 3.
+				size += (LeafMFunc.FindMethodInfo(data, pos + 1) + 1) * 2;
+				TestEnum(tokens, new Entity1(ReadMeta(data, pos + 1, pos + 3)));
+				return true;
+			}
+
+			if ((data[pos] & 0x08) == 0x08 || data[pos] == 0)
+			{
+				// Unlike the 0x02 case, this target counts one more byte.
+				TestEnum(tokens, new SearchCommands(1 + pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
+				return true;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// This must run after every token is parsed, because positions has to hold all token
+		/// starts first. Stored offsets are expected to land on a recorded token start or on the
+		/// end.
+		/// </summary>
+		private void Exception2(ByteConstant tokens, AdoAdapter positions)
+		{
+			for (int i = tokens.MoreOptions -1; i >= 0; i--)
+			{
+                SearchCommands node1 = tokens[i] as SearchCommands;
+				if (node1 != null)
+					node1.MessageBuffer = positions[node1.MessageBuffer];
+				else
+				{
+					Entity1 node2 = tokens[i] as Entity1;
+					if (node2 != null)
+						for (int j = 0; j < node2.ComparisonMask.Length; j++)
+							node2.ComparisonMask[j] = positions[node2.ComparisonMask[j]];
+					else
+					{
+						BSONTypes t = tokens[i] as BSONTypes;
+						if (t != null)
+						{
+							t.CatchBlockRole = positions[t.CatchBlockRole];
+						}
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Must be set before parsing to have any effect. While it is null, every 3-D reference
+		/// keeps its sheet.
+		/// </summary>
+		internal void ReadValues(Router3 parentWindow)
+		{
+			this.ParentWindow = parentWindow;
+		}
+	}
+}

@@ -1,0 +1,73 @@
+using System;
+using FlexCel.Core;
+using FlexCel.Render;
+
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Error-bar record: type byte at 0, error kind at 1, enabled flag at 2, value as a double at
+	/// 4.
+	/// </summary>
+	internal class VectorExpr : FieldReference
+	{
+		internal VectorExpr(int maxStack, byte[] expressionArray, EnumClass table)
+			: base(maxStack, expressionArray, table)
+		{
+		}
+
+		public TChartErrorBarDirection WaEdit
+		{
+			get
+			{
+				// Codes 1 and 2 are horizontal bars; all other codes, including 3 and 4, are
+				// vertical.
+				switch(StateField[0])
+				{
+					case 1:
+					case 2:
+						return TChartErrorBarDirection.Horizontal;
+					default:
+						return TChartErrorBarDirection.Vertical;
+				}
+			}
+		}
+		public TChartErrorBarErrorType Result
+		{
+			get
+			{
+				return (TChartErrorBarErrorType)StateField[1];
+			}
+		}
+		public bool IsEnabled
+		{
+			get
+			{
+				return StateField[2] != 0;
+			} 
+		}
+
+        public double IntegerPromote
+		{
+			get
+			{
+	            // Reads 8 bytes, so the record must be at least 12 bytes long or this throws.
+	            return BitConverter.ToDouble(StateField, 4);
+			}
+		}
+
+		public TChartErrorBarBarType FromKeyExpression
+		{
+			get
+			{
+                // Codes 1 and 3 are plus bars, 2 and 4 minus bars; any other code means no bar.
+                return StateField[0] switch
+                {
+                    1 or 3 => TChartErrorBarBarType.Plus,
+                    2 or 4 => TChartErrorBarBarType.Minus,
+                    _ => TChartErrorBarBarType.None
+                };
+            }
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class ViewModel1 : LinearBase
+	{
+		internal ViewModel1(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	internal class VisitorPlugin : MatcherHelpers
+	{
+		/// <summary>
+		/// Writes record 4097 with a checked ushort value.
+		/// </summary>
+		internal static void ReadCallback(LeafAlias writer, int value)
+		{
+			writer.MakeVariable(4097, 2);
+			writer.ExpandNodes(checked((ushort)value));
+		}
+	}
+}

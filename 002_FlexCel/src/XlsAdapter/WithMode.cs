@@ -1,0 +1,29 @@
+#region Using directives
+
+using FlexCel.Core;
+#endregion 
+
+namespace FlexCel.XlsAdapter
+{
+    /// <summary>
+    /// Pairs a ConvCast with a VenuePage. Both are public fields and are set only by the
+    /// constructor.
+    /// </summary>
+    internal class WithMode
+    {
+        #region Variables
+        [BorrowerAttribute]
+		public ConvCast ReferenceStart;
+
+        [BorrowerAttribute]
+        public VenuePage StateDeleted;
+
+        #endregion
+
+		public WithMode(ConvCast LastWarning, VenuePage ParseUseMaster)
+        {
+			this.ReferenceStart = LastWarning;
+            this.StateDeleted = ParseUseMaster;
+        }
+    }
+}

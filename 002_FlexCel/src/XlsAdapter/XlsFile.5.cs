@@ -1,0 +1,716 @@
+using System;
+using System.Text;
+using System.Globalization;
+using FlexCel.Core;
+using System.Diagnostics.CodeAnalysis;
+using FlexCel.Render;
+
+namespace FlexCel.XlsAdapter
+{
+    internal class StoreResponse : XshdColor
+    {
+
+        #region Variables
+        public string BusyWatch;
+
+        public string PreJitDeny;
+
+        #endregion Variables
+
+
+        #region Constructors
+
+        [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
+        internal StoreResponse(int formulaError, byte[] cryptorLog)
+        {
+            long bytesRead;
+            // The first string starts at offset 16 and its length comes from the value read at
+            // offset 12.
+            InternalType.GetSession(true, cryptorLog, 16, true, LeafMFunc.FindMethodInfo(cryptorLog, 12), out this.PreJitDeny, out bytesRead);
+
+            // The second string begins straight after the first, so its offset is 16 plus the
+            // bytes the first read consumed; checked makes an overflowing offset throw instead of
+            // wrapping.
+            InternalType.GetSession(true, cryptorLog, checked(16 + (int)bytesRead), true, LeafMFunc.FindMethodInfo(cryptorLog, 14), out this.BusyWatch, out bytesRead);
+        }
+
+        #endregion Constructors
+
+        #region XlsResult Members
+
+        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        {
+            return null;
+        }
+
+        internal override void UpdateTrigger(LeafAlias alias, MvxApplicable mvxable, int difference)
+        {
+        }
+
+        internal override int GetPrevNode()
+        {
+            return 0;
+        }
+
+        internal override int k542bfec45a1343859f213b6c5a9a399b
+        {
+            get { return 2196; }
+        }
+
+        internal override int NewArray()
+        {
+            return 0;
+        }
+
+        #endregion
+    }
+
+    internal class ProcessState : XshdColor
+    {
+
+        #region Variables
+        private readonly int LineOffset;
+
+        internal JpegFormat RefKeywordRole;
+
+        private string Eventbox;
+
+        internal int CallConvWinapi;
+
+        private readonly int XmlnsProperty;
+
+        #region EProject flags
+        internal readonly string TheFilter;
+        #endregion
+        #region External Workbook flags
+        internal int MachineHash;
+        internal readonly string SmallPrimes;
+        internal readonly string EndElement;
+        internal readonly string AwaitRole;
+        internal readonly string MetadataSystem;
+        private string AssemblyRef;
+        #endregion
+        #endregion Variables
+
+        #region Constructors
+        private ProcessState(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        {
+            this.LineOffset = size;
+
+            this.XmlnsProperty = LeafMFunc.FindMethodInfo(array, 0);
+            if (array[2] != 0)
+            {
+                TheFilter = Convert.ToString((char)array[2], System.Globalization.CultureInfo.InvariantCulture);
+            }
+
+            long bytesRead = 0;
+            int size2 = 0;
+
+            //Read Name
+            if (array[3] > 0) InternalType.GetSession(false, array, 14, true, array[3], out this.Eventbox, out bytesRead);
+            size2 = checked((int)(size2 + bytesRead));
+
+            // When the name string reaches or passes the end of the data, the record has no
+            // formula, so an empty token list is stored instead of parsing past the end.
+            if (14 + size2 >= array.Length) //This is the case where there is no reference in the Rec.
+                this.RefKeywordRole = new JpegFormat(null);
+            else
+            {
+                bool okWarning;
+                bool importPrecaution;
+                this.RefKeywordRole = PixelateEffect.TestJavaScript(properties, -1, -1, array, 14 + size2, LeafMFunc.FindMethodInfo(array, 4), true, nonce, out okWarning, out importPrecaution);
+            }
+
+            // The formula length from offset 4 is added whether or not a formula was parsed, so
+            // the optional strings that follow are read after the formula bytes.
+            size2 = checked(size2 + LeafMFunc.FindMethodInfo(array, 4));
+
+            //Read Hash
+            MachineHash = checked(LeafMFunc.FindMethodInfo(array, 8) - 1);
+
+            //Read first length
+            if ((14 + size2) < array.Length && array[10] > 0)
+            {
+                InternalType.GetSession(false, array, 14 + size2, true, array[10], out this.SmallPrimes, out bytesRead);
+                size2 = checked((int)(size2 + bytesRead));
+            }
+
+            //Read second length
+            if ((14 + size2) < array.Length && array[11] > 0)
+            {
+                InternalType.GetSession(false, array, 14 + size2, true, array[11], out this.EndElement, out bytesRead);
+                size2 = checked((int)(size2 + bytesRead));
+            }
+
+            //Read third length
+            if ((14 + size2) < array.Length && array[12] > 0)
+            {
+                InternalType.GetSession(false, array, 14 + size2, true, array[12], out this.AwaitRole, out bytesRead);
+                size2 = checked((int)(size2 + bytesRead));
+            }
+
+            //Read fourth length
+            if ((14 + size2) < array.Length && array[13] > 0)
+            {
+                InternalType.GetSession(false, array, 14 + size2, true, array[13], out this.MetadataSystem, out bytesRead);
+                size2 = checked((int)(size2 + bytesRead));
+            }
+        }
+
+        [SuppressMessage("Microsoft.Reliability", "CA2000:Dispose objects before losing scope")]
+        internal static ProcessState TestBlobSAS(PropertyCase properties, int size, byte[] array, CustomNonce nonce)
+        {
+            return new ProcessState(properties, size, array, nonce);
+        }
+
+        /// <summary>
+        /// Creates a new process state containing all the elements from a TXlsNamedRange.
+        /// </summary>
+        /// <param name="name">Range to convert.</param>
+        /// <param name="xls">ExcelFile where the range exists.</param>
+        internal ProcessState(TXlsNamedRange name, ExcelFile xls, IndexOrder pos)
+        {
+            // 24 is the record code returned by the code property, so it is the value written back
+            // as the record header.
+            this.LineOffset = 24;
+
+            //Read Reference
+            RefKeywordRole  = name.TestTryCatch(xls, 0);
+
+            //Read Options
+            XmlnsProperty = (int)name.OptionFlags;
+
+            //Read Hash
+            MachineHash = name.NameSheetIndex;
+
+            //Read First Name
+            Eventbox = name.Name;
+
+            //Comment
+            AssemblyRef = name.Comment;
+        }
+
+
+        /// <summary>
+        /// Creates a new process state based on defined parameters.
+        /// </summary>
+        internal ProcessState(int size, JpegFormat refers, int hash, 
+            string name, string first, int diffOffset, string second, string third, 
+            string fourth, string description, string comment)
+        {
+            this.LineOffset = size;
+            RefKeywordRole = refers;
+            XmlnsProperty = hash;
+            Eventbox = name;
+            TheFilter = first;
+            MachineHash = diffOffset;
+
+            SmallPrimes = second;
+            EndElement = third;
+            AwaitRole = fourth;
+            MetadataSystem = description;
+            AssemblyRef = comment;
+        }
+
+        internal static ProcessState GetTemplate(string alias, int xf)
+        {
+            JpegFormat tokens = new JpegFormat(null);
+            // The xf argument is stored as the index field, and the option flags are 0.
+            return new ProcessState(24, tokens, 0, alias, null, xf, null, null, null, null, null);
+        }
+
+        internal static ProcessState GetUnixTime(string chartName, bool protectProjectWindow)
+        {
+            JpegFormat refKeyWord = null;
+            int size = 14;
+            if (protectProjectWindow)
+            {
+                // This path stores a formula of a single #NAME? error token and uses option value
+                // 11; the other path stores an empty formula with option value 14.
+                refKeyWord = new JpegFormat(new IsTypeFunction[]{new NoopEnvelope(TFlxFormulaErrorValue.ErrName)});
+                size = 11;
+            }
+            else
+            {
+                refKeyWord = new JpegFormat(null);
+            }
+
+            return new ProcessState(24, refKeyWord, size, chartName, null, -1, null, null, null, null, null);
+        }
+
+        #endregion Constructors
+
+        #region Properties
+        internal override int k542bfec45a1343859f213b6c5a9a399b
+        {
+            get { return LineOffset; }
+        }
+
+
+        internal void SetExpandedSql(int first, int size)
+        {
+            // 65535 is skipped so that value is never shifted. An index at or after the first
+            // inserted position moves up by size, and a result above 65531 throws because there
+            // would be too many sheets.
+            if (MachineHash != 65535 && MachineHash >= first)
+            {
+                MachineHash = checked(MachineHash + size);
+                if (MachineHash > 65535 - 4) XlsMessages.ThrowException(XlsErr.ErrTooManySheets, MachineHash, 65535 - 4);
+            }
+        }
+
+        #endregion
+
+        #region Utils
+
+        private void CreateUserData(TXlsCellRange address, int skipCount, int noCalc, int hash, int line, OAuthWorkflow startMethods)
+        {
+            try
+            {
+                PixelateEffect.AddAcceptType(RefKeywordRole, address, -1, -1, skipCount, noCalc, hash, line, startMethods, true, null);
+            }
+            catch (ETokenException ex)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
+            }
+
+
+        }
+
+
+        internal void ToPercent(TXlsCellRange address, int skipCount, int noCalc, OAuthWorkflow ntp)
+        {
+            CreateUserData(address, skipCount, noCalc, 0, 0, ntp);
+        }
+
+        internal void CreateMarker(int hash, int line, OAuthWorkflow ntp)
+        {
+            CreateUserData(new TXlsCellRange(0,0,-1,-1), 0, 0, hash, line, ntp);
+        }
+
+
+        private void Remove1(TXlsCellRange address,  int hash, int line,  OAuthWorkflow workflow)
+        {
+            try
+            {
+                PixelateEffect.ShiftLeftTest(RefKeywordRole, address, -1, -1, hash, line, workflow, null);
+            }
+            catch (ETokenException ex)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
+            }
+        }
+
+        internal void AddCandidate(TXlsCellRange address, int skipCount, int noCalc, OAuthWorkflow workflow)
+        {
+            Remove1(address, skipCount, noCalc, workflow);
+        }
+
+
+
+        internal void TestAccess(string xlsSheetName, string worksheetName)
+        {
+            RefKeywordRole.RemoveTail(xlsSheetName, worksheetName);
+        }
+
+        internal void BuildResult(HistoryPad editOverrides)
+        {
+            try
+            {
+                PixelateEffect.ConvertAlias(RefKeywordRole, editOverrides);
+            }
+            catch (ETokenException ex)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
+            }
+        }
+        internal ProcessState ParseIf(int first, int skipCount, int noCalc, OAuthWorkflow workflow)
+        {
+            // The copy is adjusted, not this instance, so the original record keeps its formula
+            // and index.
+            ProcessState rec = (ProcessState)XshdColor.NotOutputJson1(this, workflow);
+
+            rec.MachineHash = first;
+            rec.CreateMarker(skipCount, noCalc, workflow);
+
+            return rec;
+        }
+
+        internal override void GetDocumentId(Reversible hexTable, int q, MathUtils isAInitialized)
+        {
+            base.GetDocumentId(hexTable, q, isAInitialized);
+
+            SparkleSetup page = new SparkleSetup();
+            int size = 0;
+            byte[] objectCount = page.StrongConnect(EventMapTable.ToHashtable(
+                    isAInitialized.Drvdcls.cb9de58909b4344b59871acec9239307c, RefKeywordRole, StandardDomain.Watches, out size),
+                0, isAInitialized.Drvdcls, isAInitialized.Drvdcls.yab93a6a3b97042f5b838c8f62ac18b6e);
+
+            // A non-null result makes the method return before writing any name bytes, so nothing
+            // after the base data is written in that case.
+            if (objectCount != null) return;
+
+            hexTable.ChangeLinePart(24);
+            hexTable.GetIsEnabled((ushort)(this.OptionFlags & 1));
+
+            byte[] eventName = System.Text.Encoding.Unicode.GetBytes(this.Name);
+            // UTF-16 uses 2 bytes per char, so half the byte count is the char count; a name
+            // longer than 255 chars makes the checked byte cast throw.
+            hexTable.ChangeLinePart(checked((byte)((eventName.Length / 2))));
+
+            //RefersTo
+            int elementContent = page.d2ce17fc77c4e4fe68f0725186397bd4d;
+            hexTable.GetIsEnabled(checked((ushort)elementContent));
+
+            // Written one-based; a MachineHash of -1 gives 0, which is then written as 0xFFFF.
+            ushort attributeAccess = checked((ushort)(this.MachineHash + 1));
+            if (attributeAccess == 0) attributeAccess = 0xFFFF;
+            hexTable.GetIsEnabled(attributeAccess);
+
+            hexTable.DoBuildToolBar(eventName, 0, eventName.Length);
+
+            byte[] elemContentNames = new byte[elementContent];
+
+            page.AddAfterStop( elemContentNames, 0);
+            hexTable.DoBuildToolBar(elemContentNames, 0, elementContent);
+        }
+
+
+        internal string Name
+        {
+            get
+            {
+                if (this.Eventbox == null) return string.Empty;
+                return this.Eventbox;
+            }
+            set
+            {
+                // Renames that differ only in letter case are ignored, so the stored spelling
+                // stays unchanged.
+                if (string.Equals(Name, value, StringComparison.OrdinalIgnoreCase)) return;
+
+                this.Eventbox = value;
+            }
+        }
+
+        internal string Comment
+        {
+            get
+            {
+                return this.AssemblyRef;
+            }
+            set
+            {
+                AssemblyRef = value;
+            }
+        }
+        internal int NameLength
+        {
+            get
+            {
+                return Name.Length;
+            }
+        }
+
+        internal int OptionFlags
+        {
+            get
+            {
+                return this.XmlnsProperty;
+            }
+        }
+
+        internal bool IsMacroFunction
+        {
+            get
+            {
+                // Both the 0x2 and 0x8 bits must be set; one of them alone does not count.
+                return (OptionFlags & 0xA) == 0xA;
+            }
+        }
+
+        internal JpegFormat FormulaData
+        {
+            get
+            {
+                return this.RefKeywordRole;
+            }
+            set
+            {
+                RefKeywordRole = value;
+            }
+        }
+
+        internal bool HasTokens
+        {
+            get
+            {
+                // RefKeywordRole must be non-null here; the read constructor always sets it, but
+                // the parameterised constructor takes whatever is passed in.
+                return this.RefKeywordRole.MovedItems > 0;
+            }
+        }
+
+        /// <summary>
+        /// This copy keeps every field except the formula, which is replaced by an empty token
+        /// list.
+        /// </summary>
+        internal ProcessState WriteReadWrite()
+        {
+            return new ProcessState(this.LineOffset, new JpegFormat(null),
+                this.OptionFlags,  this.Name, this.TheFilter, this.MachineHash,
+                this.SmallPrimes, this.EndElement, this.AwaitRole, this.MetadataSystem, this.AssemblyRef);
+        }
+
+
+        internal ProcessState GetAncestors(OAuthWorkflow workflow)
+        {
+            try
+            {
+                PixelateEffect.SetBoundary(RefKeywordRole, workflow);
+            }
+            catch (ETokenException ex)
+            {
+                XlsMessages.ThrowException(XlsErr.ErrBadName, this.Name, ex.Token);
+            }
+
+            this.MachineHash = workflow.GotoRemoval;
+
+            return this;
+        }
+
+        internal void UnloadModule(ExcelFile xls, out int formulaPosition, out int formulaComment,  out int nameSheetIndex, out int localNameIndex, out int localSheetIndex)
+        {
+           object t = RefKeywordRole.DoNotLog(new OrderLine(xls, 0,0,0,0,0,0,0,false), new ProxyBase(), default(SparkleWatcher));
+           ConversionType twoScalars = t as ConversionType;
+
+           if (twoScalars != null)
+           {
+               // With a single result, the local name and sheet indexes come from the same values
+               // as the comment and sheet indexes. All values are converted from one-based to
+               // zero-based.
+               formulaPosition = checked(twoScalars.FireMethod - 1);
+               formulaComment = checked(twoScalars.GetterRole - 1);
+               nameSheetIndex = checked(twoScalars.Scrollable - 1);
+               localNameIndex = checked(twoScalars.GetterRole - 1);
+               localSheetIndex = checked(twoScalars.Scrollable - 1);
+               return;
+           }
+
+           ConversionType[] twoNames = t as ConversionType[];
+
+            // Any other result, or an array that does not hold exactly two entries, sets every
+            // output to -1.
+            if (twoNames == null || twoNames.Length != 2)
+            {
+                formulaPosition = -1;
+                formulaComment = -1;
+                localNameIndex = -1;
+                nameSheetIndex = -1;
+                localSheetIndex = -1;
+                return;
+            }
+
+            // The position is reported only when both entries agree on it; otherwise it is -1.
+            if (twoNames[0].FireMethod == twoNames[1].FireMethod)
+            {
+                formulaPosition = checked(twoNames[0].FireMethod - 1);
+            }
+            else
+            {
+                formulaPosition = -1;
+            }
+
+            formulaComment = checked(twoNames[0].GetterRole - 1);
+            nameSheetIndex = checked(twoNames[0].Scrollable - 1);
+            localNameIndex = checked(twoNames[1].GetterRole - 1);
+            localSheetIndex = checked(twoNames[1].Scrollable - 1);
+        }
+
+        internal int Described(ExcelFile xls)
+        {
+            int formulaPosition, formulaComment, nameSheetIndex, localSheetIndex, localNameIndex;
+
+            UnloadModule(xls, out formulaPosition, out formulaComment, out nameSheetIndex, out localNameIndex, out localSheetIndex);
+
+            return formulaPosition;
+        }
+
+        internal bool ParseNew(Router3 internals)
+        {
+            return PixelateEffect.TestTwoSymbols(RefKeywordRole, internals);
+        }
+
+        #endregion
+
+        #region XlsResult Members
+
+        internal override int GetPrevNode()
+        {
+            // Total size is the body, plus the 4-byte record header, plus the comment record,
+            // which counts 0 when there is no comment.
+            return checked(NewArray() + 4 + this.CanSetIP());
+        }
+
+        internal override int NewArray()
+        {
+            // The 14 fixed header bytes, then the formula, then each string's encoded length. A
+            // null or empty string adds 0.
+            return checked(14 + PixelateEffect.Test2x0(this.RefKeywordRole, StandardDomain.Watches) +
+                AddColumns(Eventbox) + AddColumns(SmallPrimes) + AddColumns(EndElement) + AddColumns(AwaitRole) + AddColumns(MetadataSystem));
+
+        }
+
+        private int CanSetIP()
+        {
+            if (this.AssemblyRef == null || this.AssemblyRef.Length == 0) return 0;
+            return checked(4 + this.SimulateData());
+        }
+
+        private int SimulateData()
+        {
+            if (this.AssemblyRef == null || this.AssemblyRef.Length == 0) return 0;
+            return checked(
+                8 + 8 + ProcessState.TestFreeze(ProcessState.ReadHeader(this.AssemblyRef)) + ProcessState.TestFreeze(this.Eventbox));
+        }
+
+        private static string ReadHeader(string bufferElement)
+        {
+            // Comments are cut to 255 characters when measured.
+            if (bufferElement == null || bufferElement.Length <= 255) return bufferElement;
+
+            return bufferElement.Substring(0, 255);
+        }
+
+        private static int AddColumns(string func)
+        {
+            if (func == null || func.Length == 0) return 0;
+
+            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.IssueWrite, func, null, false);
+
+            // The encoded size minus 1 leaves out the 1-byte length prefix. For example, 4 encoded
+            // bytes count as a 3-byte body.
+            return checked(mapGetter.OpenReadAsync() - 1);
+
+        }
+
+        private static int TestFreeze(string func)
+        {
+            if (func == null || func.Length == 0) return 0;
+
+            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.BitwiseOrRole, func, null, false);
+
+            // The encoded size minus 2 leaves out a 2-byte length prefix, since this form is
+            // encoded with a different mode.
+            return checked(mapGetter.OpenReadAsync() - 2);
+
+        }
+        private static void Precalculate(ref uint hash, string s, int index)
+        {
+            if (s == null || s.Length == 0) return;
+
+            // Each length must fit in one byte of the packed hash: 255 at most, otherwise an
+            // exception is thrown.
+            if (s.Length > 0xFF) FlxMessages.ThrowException(FlxErr.ErrNameTooLong, 0xFF);
+
+            // Lengths are packed into separate bytes. For example, lengths 3 and 5 at shifts 0 and
+            // 8 give 0x0503.
+            hash = checked(hash + ((uint)s.Length << index));
+        }
+
+        private static void WndProc(LeafAlias alias, string s)
+        {
+            if (s == null || s.Length == 0) return;
+
+            ObjectWriter mapGetter = new ObjectWriter(ProjectionMode.IssueWrite, s, null, false);
+
+            // The buffer is one byte shorter than the encoded size, because the string is written
+            // without its length prefix.
+            byte[] ptg = new byte[checked(mapGetter.OpenReadAsync() - 1)];
+            mapGetter.ReadCustomMod(ptg, 0, false);
+            alias.CreatePush(ptg, ptg.Length);
+        }
+
+        internal override void UpdateTrigger(LeafAlias alias, MvxApplicable mvxable, int difference)
+        {
+            alias.MakeVariable(checked((ushort)this.LineOffset), checked((ushort)NewArray()));
+            alias.ExpandNodes((ushort)this.XmlnsProperty);
+            if (this.NameLength > 0xFF) FlxMessages.ThrowException(FlxErr.ErrNameTooLong, 0xFF);
+
+            byte displayChar = 0;
+            // Only a single ASCII letter goes into the low byte; any other value writes 0.
+            if (this.TheFilter != null && this.TheFilter.Length == 1)
+            {
+                char d = this.TheFilter[0];
+
+                if ((d >= 'A' && d <= 'Z') || (d >= 'a' && d <= 'z'))
+                {
+                    displayChar = (byte)d;
+                }
+
+            }
+
+            // The low byte holds the letter and the high byte holds the name length. For example,
+            // 'A' and a 4-char name give 0x0441.
+            alias.ExpandNodes(checked((ushort)(displayChar + (this.NameLength << 8))));
+
+            int size;
+            byte[] tableBucked = EventMapTable.ToHashtable(mvxable.EndXPos.cb9de58909b4344b59871acec9239307c,
+               this.RefKeywordRole, StandardDomain.Watches, out size);
+
+            alias.ExpandNodes(checked((ushort)size));
+            // A zero word is written between the formula size and the index.
+            alias.ExpandNodes(0);
+            alias.ExpandNodes((ushort)(this.MachineHash + 1));
+
+            // The four optional string lengths go into one uint, one byte each, so each must be
+            // 255 or less.
+            uint hash = 0;
+            Precalculate(ref hash, this.SmallPrimes, 0);
+            Precalculate(ref hash, this.EndElement, 8);
+            Precalculate(ref hash, this.AwaitRole, 16);
+            Precalculate(ref hash, this.MetadataSystem, 24);
+            alias.SetReadRole(hash);
+
+            ProcessState.WndProc(alias, this.Name);
+
+            alias.CreatePush(tableBucked, tableBucked.Length);
+
+            ProcessState.WndProc(alias, this.SmallPrimes);
+            ProcessState.WndProc(alias, this.EndElement);
+            ProcessState.WndProc(alias, this.AwaitRole);
+            ProcessState.WndProc(alias, this.MetadataSystem);
+
+            if (this.AssemblyRef != null && this.AssemblyRef.Length > 0)
+            {
+                alias.MakeVariable(2196, checked((ushort)SimulateData()));
+                alias.ExpandNodes(2196);
+
+                // Ten zero bytes are written ahead of the comment's packed lengths.
+                alias.CreatePush(new byte[10], 10);
+
+                hash = 0;
+                Precalculate(ref hash, this.Eventbox, 0);
+                Precalculate(ref hash, this.AssemblyRef, 16);
+                alias.SetReadRole(hash);
+
+                ProcessState.WndProc(alias, this.Name);
+                ProcessState.WndProc(alias, this.AssemblyRef);
+            }
+        }
+        #endregion
+
+        #region XlsResult Members
+
+
+        protected override XshdColor CheckBase(OAuthWorkflow workflow)
+        {
+            // The formula is copied through Reshow while the other fields are reused, so the clone
+            // gets its own token list.
+            return new ProcessState(this.LineOffset, this.RefKeywordRole.Reshow(),
+                this.OptionFlags, this.Name, this.TheFilter, this.MachineHash,
+                this.SmallPrimes, this.EndElement, this.AwaitRole, this.MetadataSystem, this.AssemblyRef);
+        }
+        #endregion
+    }
+}

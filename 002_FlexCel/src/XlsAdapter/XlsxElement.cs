@@ -1,0 +1,505 @@
+using FlexCel.Core;
+using System.Collections.Generic;
+using FlexCel.Pdf;
+using System.Security.Cryptography;
+using System.Linq;
+using FlexCel.Render;
+
+#pragma warning disable 1591
+
+namespace FlexCel.XlsAdapter
+{
+	#region Bundles Helpers
+	internal class BundlesHelper<K, T> where K:NullIdChecker
+		where T:KVPair<K>
+	{
+		private readonly List<T> members;
+
+		internal BundlesHelper()
+		{
+			members = new List<T>();	
+		}
+
+		internal List<T> Members
+		{
+			get { return members; }
+		}
+
+		internal void CompareAge(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		{
+			for (int i = 0; i < Members.Count; i++)
+			{
+				T t = Members[i];
+				if (t != null)
+				{
+					t.Replace5(order, builderInstance, nextInsequence, o);
+				}
+			}
+		}
+		internal void BoundaryIsNull(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		{
+			for (int i = 0; i < Members.Count; i++)
+			{
+				T t = Members[i];
+				if (t != null)
+				{
+					t.CloseDocument(config, stubsrc, provider, stepSubst);
+				}
+			}
+		}
+
+        internal void CompileFile(string isList, string catTest)
+        {
+            for (int i = 0; i < Members.Count; i++)
+            {
+                T t = Members[i];
+                if (t != null)
+                {
+                    t.ReadCurrent(isList, catTest);
+                }
+            }
+        }
+        internal virtual void FindOrder(BundlesHelper<K, T> protoFields, OAuthWorkflow oauth)
+		{
+			for (int i = 0; i < members.Count; i++)
+			{
+				// Entries are cast and added without a null check, unlike the other loops here, so
+				// a null member would throw at this point.
+				protoFields.members.Add((T)(members[i].AssertInBounds(oauth)));
+			}
+		}
+		internal void BindBlob(int byaGames, int xdx, HistoryPad orgNode)
+		{
+			for (int i = 0; i < Members.Count; i++)
+			{
+				T t = Members[i];
+				if (t != null)
+				{
+					t.PutIfAbsent(byaGames, xdx, orgNode);
+				}
+			}
+		}
+	}
+	#endregion
+
+	#region KeyValue
+	internal abstract class KVPair<T> where T:NullIdChecker
+	{
+		private TXlsxAttribute[] members;
+		protected List<T> builder;
+
+		internal abstract long Id{ get;}
+
+		internal abstract KVPair<T> GetMetaInfo();
+
+		protected KVPair()
+		{
+			builder = new List<T>();
+		}
+
+		protected void GetMemberType(UserData match, bool strict)
+		{
+			List<TXlsxAttribute> result = new List<TXlsxAttribute> ();
+			// A strict read puts invalid="true" first, so every definition read this way is
+			// written back flagged as invalid.
+			if (strict)
+			{
+				result.Add(new TXlsxAttribute("", "invalid", "true", ""));
+			}
+
+			foreach (TXlsxAttribute attr in match.GetResults())
+			{
+				// These four attributes are dropped because the writer produces them from current
+				// state. Keeping them would write them twice.
+				if (attr.Child1 == "id" || attr.Child1 == "invalid" || attr.Child1 == "refreshOnLoad" || attr.Child1 == "upgradeOnRefresh")
+				{
+					continue;
+				}
+				result.Add(attr);
+			}
+			this.members = result.ToArray();
+		}
+
+		internal void GetDriveRoots(DiskIo i, string install, bool needsUpgrade)
+		{
+			if (members == null)
+			{
+				return;
+			}
+			i.UnboundType(install, true);
+			foreach (TXlsxAttribute a in members)
+			{
+				// Attributes in the xmlns namespace are skipped here; the writer is expected to
+				// emit namespace declarations itself, so copying them would duplicate them.
+				if (a.LineFeed == "http://www.w3.org/2000/xmlns/")
+				{
+					continue;
+				}
+				// The stored cacheId is never written back as read. The current Id is written
+				// instead, so a cache whose id changed keeps its saved attribute in step.
+				if (a.Child1 == "cacheId")
+				{
+					i.CreateForm("cacheId", Id);
+					continue;
+				}
+				i.ODataStyleUrl(a.NetModule, a.LineFeed, a.Child1, a.Declined);
+			}
+
+			// refreshOnLoad and upgradeOnRefresh were stripped when reading, so this is the only
+			// place they can be written, and each is written at most once.
+			if (needsUpgrade)
+			{
+				i.ClassStart("refreshOnLoad", true);
+				i.ClassStart("upgradeOnRefresh", true);
+			}
+
+			foreach (T t in builder)
+			{
+				t.TestVarType(i);
+			}
+
+			i.GetLocals();
+		}
+
+		internal void Replace5(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		{
+			for (int i = 0; i < builder.Count; i++)
+			{
+				T t = builder[i];
+				if (t != null)
+				{
+					t.StartService(order, builderInstance, nextInsequence, o);
+				}
+			}
+		}
+		internal void CloseDocument(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		{
+			for (int i = 0; i < builder.Count; i++)
+			{
+				T t = builder[i];
+				if (t != null)
+				{
+					t.CombineFilters(config, stubsrc, provider, stepSubst);
+				}
+			}
+		}
+
+        internal void ReadCurrent(string isList, string catTest)
+        {
+            for (int i = 0; i < builder.Count; i++)
+            {
+                T t = builder[i];
+                if (t != null)
+                {
+                    t.CloseTarget(isList, catTest);
+                }
+            }
+        }
+        internal void PutIfAbsent(int byaGames, int xdx, HistoryPad orgNode)
+		{
+			for (int i = 0; i < builder.Count; i++)
+			{
+				T t = builder[i];
+				if (t != null)
+				{
+					t.CleanUpName(byaGames, xdx, orgNode);
+				}
+			}
+		}
+		internal virtual KVPair<T> AssertInBounds(OAuthWorkflow oauth)
+		{
+			KVPair<T> result = GetMetaInfo();
+			for (int i = 0; i < builder.Count; i++)
+			{
+				T t = builder[i];
+				if (t != null)
+				{
+					// Children are copied through NotOutputJson1 with the same workflow object, so
+					// the copy does not share child instances with this object.
+					result.builder.Add((T)(XshdColor.NotOutputJson1(t, oauth)));
+				}
+			}
+
+			if (members != null)
+			{
+				// The array is new but holds the same attribute objects, so the copy shares them
+				// with the original.
+				result.members = new TXlsxAttribute[members.Length];
+				for (int i = 0; i < members.Length; i++)
+				{
+					result.members[i] = members[i];
+				}
+			}
+			return result;
+		}
+	}
+	#endregion
+
+	#region NullIdChecker
+	internal class NullIdChecker : SybevoEncoder
+	{
+		internal NullIdChecker(UserData c) : base (c)
+		{
+
+		}
+
+		internal virtual void TestVarType(DiskIo i)
+		{
+			SaveSettings(i);
+		}
+
+		internal virtual void StartService(TXlsCellRange order, int builderInstance, int nextInsequence, OAuthWorkflow o)
+		{
+
+		}
+		internal virtual void CombineFilters(TXlsCellRange config, int stubsrc, int provider, OAuthWorkflow stepSubst)
+		{
+
+		}
+		internal virtual void CloseTarget(string isList, string catTest)
+		{
+
+		}
+		internal virtual void CleanUpName(int byaGames, int xdx, HistoryPad orgNode)
+		{
+
+		}
+	}
+
+	#endregion
+
+	internal class ObjectPool : BundlesHelper<FixtureData, ReduceProduct>
+	{
+		private readonly Dictionary<long, ReduceProduct> caches;
+
+		internal ObjectPool() : base()
+		{
+			caches = new Dictionary<long, ReduceProduct>();
+		}
+
+		internal void TestObjectId(UserData m, bool connections)
+		{
+			ReduceProduct p = ReduceProduct.MaybeInit(m);
+			if (connections)
+			{
+				p.refreshOnLoad = true;
+			}
+			else
+			{
+				p.upgradeOnRefresh = true;
+			}
+
+			this.Members.Add(p);
+			// The id lookup keeps the last cache read with a given id, while Members keeps every
+			// cache read. The lookup is not updated when MoveCaretRight removes entries.
+			caches[p.Id] = p;
+		}
+
+		/// <summary>
+		/// Keeps the caches that are marked as used or that refresh on load. Each kept cache has
+		/// its used mark cleared, so the next pass starts from a clean state. Every other cache is
+		/// removed.
+		/// </summary>
+		internal void MoveCaretRight()
+		{
+			//Iterate backwards to avoid dealing with skipping items.
+			for (int i = Members.Count - 1; i >= 0; i--)
+			{
+				// The used mark is reset only on caches that survive, so a later sweep drops a
+				// cache unless something marks it again.
+				if (Members[i].includeSharePath || Members[i].refreshOnLoad)
+				{
+					Members[i].includeSharePath = false;
+					continue;
+				}
+				Members.RemoveAt(i);
+			}
+		}
+
+		internal ReduceProduct RegisterTypes(long id)
+		{
+			ReduceProduct p;
+			// Returns null for an id that was never registered. Callers must handle null rather
+			// than an exception.
+			if (!caches.TryGetValue(id, out p))
+			{
+				return null;
+			}
+			return p;
+		}
+
+		internal int Count1
+		{
+			get { return Members.Count; }
+		}
+
+	}
+
+	internal sealed class ReduceProduct : KVPair<FixtureData>
+	{
+		internal string cacheName;
+		private long cacheId;
+		public bool includeSharePath;
+		public bool refreshOnLoad;
+		public bool upgradeOnRefresh;
+
+		internal override KVPair<FixtureData> GetMetaInfo()
+		{
+			return new ReduceProduct();
+		}
+
+		internal static ReduceProduct MaybeInit(UserData p)
+		{
+			// cacheId falls back to -1 when the attribute is absent, and that value is then
+			// written back as the Id.
+			ReduceProduct result =new ReduceProduct(){cacheId = p.FindFiles("cacheId", -1)};
+			result.CustomMarshal1(p, p.GetNextElement("id"));
+			p.ClearSelection();
+			return result;
+		}
+
+		internal override long Id
+		{
+			get { return cacheId; }
+		}
+
+		internal void CustomMarshal1(UserData m, string contentclicked)
+		{
+			m.OneWayBind(contentclicked, m.QueryClause.TestModelJson, false);
+
+			while (m.CreateFrom())
+			{
+				if (m.OpenIdSelector() == "pivotCacheDefinition")
+				{
+					this.MDCTest2(m);
+				}
+				else
+				{
+					m.XmlAndJson();
+				}
+			}
+
+			m.DoAsPostAsync();
+		}
+
+		private void MDCTest2(UserData n)
+		{
+			GetMemberType(n, true);
+
+			// An empty element has no children to walk, so the reader only steps past it.
+			if (n.SkipRoot1k)
+			{
+				n.CreateFrom();
+				return;
+			}
+
+			string resp = n.PopToken();
+			if (!n.CreateFrom())
+			{
+				return;
+			}
+
+			// Reads children until the closing tag of the element whose token was saved above, so
+			// nested elements with the same name do not end the loop early.
+			while (!n.UpdateTab(resp)) //out to pivotCacheDefinition
+			{
+				switch (n.OpenIdSelector())
+				{
+					case "cacheSource":
+						GetAuthToken(n);
+						continue;
+					case "cacheFields":
+					case "cacheHierarchies":
+					case "kpis":
+					case "maps":
+					case "tupleCache":
+					case "dimensions":
+					case "calculatedItems":
+					case "calculatedMembers":
+					case "measureGroups":
+					case "extLst":
+					// The named cases and any unknown element are all kept as opaque children and
+					// written back unchanged.
+					default:
+						builder.Add(new FixtureData(n));
+						continue;
+				}
+			}
+		}
+
+		private void GetAuthToken(UserData u)
+		{
+			string loadInfo = u.GetAttribute("type");
+			// External sources are kept whole and not parsed, so their content is written back as
+			// read.
+			if (loadInfo == "external")
+			{
+				builder.Add(new FixtureData(u));
+				return;
+			}
+
+			if (u.SkipRoot1k)
+			{
+				u.CreateFrom();
+				return;
+			}
+
+			string trailingComment = u.PopToken();
+			if (!u.CreateFrom())
+			{
+				return;
+			}
+
+			CaptureAdal cacheSource = new CaptureAdal(loadInfo, u.FindFiles("connectionId", -1));
+			this.builder.Add(cacheSource);
+
+			while (!u.UpdateTab(trailingComment)) //out to cacheSource
+			{
+				switch (u.OpenIdSelector())
+				{
+					case "consolidation":
+						SubClassesAre(u, cacheSource);
+						continue;
+					case "worksheetSource":
+						EnqueueEvents(u, cacheSource);
+						continue;
+					case "extLst":
+					default:
+						// Source children that are not understood are collected in pendingNames,
+						// so they survive a round trip.
+						BitVector16.ForProperty(ref cacheSource.pendingNames, new SybevoEncoder(u));
+						continue;
+				}
+			}
+		}
+
+		private void SubClassesAre(UserData k, CaptureAdal c)
+		{
+			c.validateRolls = new RequestTrace();
+			c.validateRolls.CleanUp(k);
+		}
+
+		private void EnqueueEvents(UserData o, CaptureAdal captureAdal)
+		{
+			captureAdal.implementationProvider = new CustomPolicy();
+			captureAdal.implementationProvider.AddSource(o);
+		}
+
+		internal override KVPair<FixtureData> AssertInBounds(OAuthWorkflow oauth)
+		{
+			ReduceProduct result = (ReduceProduct)base.AssertInBounds(oauth);
+			// includeSharePath is copied separately because the base copy carries only attributes
+			// and children. refreshOnLoad and upgradeOnRefresh are not copied.
+			result.includeSharePath = includeSharePath;
+			return result;
+		}
+	}
+
+    internal class FixtureData : NullIdChecker
+    {
+		internal FixtureData(UserData t) : base (t)
+		{
+
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace FlexCel.XlsAdapter
+{
+	internal class XmlFormatter : BlockingQueue
+	{
+		/// <summary>
+		/// Only forwards its arguments to the base block type.
+		/// </summary>
+		internal XmlFormatter(int NullableDouble, byte[] ProcessName, DbiDbgHdr PreviousUrl):base(NullableDouble, ProcessName, PreviousUrl)
+		{
+		}
+	}
+}

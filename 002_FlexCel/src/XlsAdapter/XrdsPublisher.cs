@@ -1,0 +1,26 @@
+namespace FlexCel.XlsAdapter
+{
+	#region Using Directives
+
+	#endregion //Using Directives
+
+	internal class XrdsPublisher:RedVal<PrepareInfo>
+	{
+		/// <summary>
+		/// Returns the sum of GetPrevNode over all items, so each item's external names are
+		/// included.
+		/// </summary>
+		internal override long e279926d871864f6eb4fb720e18169eed
+		{
+			get 
+			{
+				long r = 0;
+				for (int j = 0; j < this.h3afd4e0c73584368a0ef42f3ce351f21; j++)
+				{
+					r += this[j].GetPrevNode();
+				}
+				return r;
+			}
+		}
+	}
+}

@@ -1,0 +1,326 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Compression;
+using System.Linq;
+
+using FlexCel.Core;
+using FlexCel.IntExchange;
+
+namespace FlexCel.XlsAdapter
+{
+	public partial class XlsxChart: XlsBaseChart
+	{
+		#region Axes
+		SubClassMap FromRgba(TBaseAxis axis)
+		{
+			// A null RangeOptions counts as the non-between layout, as does any axis that is not a
+			// category axis.
+			if (axis is TCategoryAxis category && category.RangeOptions != null && category.RangeOptions.ValueAxisBetweenCategories)
+			{
+				return SubClassMap.k593d4624ddaf40938719d8d35056c61a;
+			}
+
+			return SubClassMap.w80469504c7c6418486614647906a2917;
+		}
+
+		void TransformCall(BranchingType xmlAxis, TValueAxis valueAxis, TBaseAxis crossAxis)
+		{
+			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
+
+			// Zero marks a linear scale here; LogBase is written only when LogScale is set, so a
+			// stale base on a linear axis is not carried over.
+			xmlAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2 = (valueAxis.AxisOptions & TValueAxisOptions.LogScale) != 0 ? valueAxis.LogBase : 0;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.Reverse) != 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = LaunchpadBase.j40a0190d4b3942c288d2e928102433c4;
+			// Explicit limits are written only when the Auto flag is clear. A limit left unset
+			// means the limit is automatic, which is how FromNewFormat reads it back.
+			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = valueAxis.Max;
+			if ((valueAxis.AxisOptions & TValueAxisOptions.AutoMin) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e = valueAxis.Min;
+
+			// The shared settings run first, so a crossing mode set from the opposite axis takes
+			// precedence over the fallback below.
+			RunTestIn(xmlAxis, valueAxis, crossAxis);
+
+			// The fallback applies only when RunTestIn left the crossing mode at its default. In
+			// that case AutoCross on this axis wins over a cross at the maximum of the other axis.
+			if (xmlAxis.kfe144fdcaf1348df8db65baadd48596d == default(ProcessHelper))
+			{
+				if ((valueAxis.AxisOptions & TValueAxisOptions.AutoCross) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+			}
+		}
+
+		void GetRegex(BranchingType xmlAxis, TCategoryAxis categoryAxis, TBaseAxis crossAxis)
+		{
+			xmlAxis.f71cac769152d41e58ea8601dbf9b337b = new AttributeBlock();
+
+			if (categoryAxis.RangeOptions != null && categoryAxis.RangeOptions.ReverseCategories) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.bc86814ba9b9d4cfbaa7c30a8d0608d39 = LaunchpadBase.j40a0190d4b3942c288d2e928102433c4;
+			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMax) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d = categoryAxis.Max;
+			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.AutoMin) == 0) xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e = categoryAxis.Min;
+
+			RunTestIn(xmlAxis, categoryAxis, crossAxis);
+
+			// Unlike the value-axis path, this assignment is not guarded by a default check, so it
+			// overwrites whatever crossing mode RunTestIn chose.
+			if ((categoryAxis.AxisOptions & TCategoryAxisOptions.DateAxis) != 0 && (categoryAxis.AxisOptions & TCategoryAxisOptions.AutoCrossDate) != 0) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+			else if (VisitListInit(crossAxis)) xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+		}
+
+		/// <summary>
+		/// Copies the settings shared by value and category axes. crossAxis is the opposite axis;
+		/// its options decide where it crosses this one and which cross value is written.
+		/// </summary>
+		void RunTestIn(BranchingType xmlAxis, TBaseAxis sourceAxis, TBaseAxis crossAxis)
+		{
+			xmlAxis.tb0dc758dd3404cd9832050551d2a7d3e = sourceAxis.Deleted;
+			xmlAxis.ud5ec9fc65b5e423da34ee842b6d9bead = TryAppend(sourceAxis.AxisPos);
+			if (sourceAxis.AxisLineOptions != null)
+			{
+				if (sourceAxis.AxisLineOptions.MainAxis != null && sourceAxis.AxisLineOptions.MainAxis.Line != null)
+				{
+					// OnConnection appears to make sure the shape-properties holder exists before
+					// a member is assigned; the same holder is reused below for the tick-label
+					// fill.
+					OpenIdButton.OnConnection(ref xmlAxis.i453e395b280147599b44f76aadcd7e59);
+					// Borders are cloned so that later edits to the written axis do not change the
+					// source model.
+					xmlAxis.i453e395b280147599b44f76aadcd7e59.ShapeBorder = sourceAxis.AxisLineOptions.MainAxis.Line.Clone();
+				}
+
+				if (sourceAxis.AxisLineOptions.MinorGridLines != null)
+				{
+					// The gridline element is created even when it has no line, because its
+					// presence alone turns gridlines on.
+					OpenIdButton.OnConnection(ref xmlAxis.p82ee05a856324f1bbf1959cd9007778c);
+					if (sourceAxis.AxisLineOptions.MinorGridLines.Line != null)
+					{
+						xmlAxis.p82ee05a856324f1bbf1959cd9007778c.ShapeBorder = sourceAxis.AxisLineOptions.MinorGridLines.Line.Clone();
+					}
+				}
+
+				if (sourceAxis.AxisLineOptions.MajorGridLines != null)
+				{
+					OpenIdButton.OnConnection(ref xmlAxis.rf27ed7e81afe4cf6b5375355ffe2f6c5);
+					if (sourceAxis.AxisLineOptions.MajorGridLines.Line != null)
+					{
+						xmlAxis.rf27ed7e81afe4cf6b5375355ffe2f6c5.ShapeBorder = sourceAxis.AxisLineOptions.MajorGridLines.Line.Clone();
+					}
+				}
+			}
+
+			bool? captionFlag = null;
+			// captionFlag starts as null for every axis, so a caption's state does not leak from
+			// one axis into another.
+			AddNewJoin(Workbook, CurrentSheet, out xmlAxis.t7d8a7a36705741bf9b2c37d3ade8d49d, sourceAxis.Caption, ref captionFlag);
+			// The number format block is reset before both of its fields are assigned, so nothing
+			// from an earlier value survives.
+			xmlAxis.fae11391318624b3aba18cb9c3633f4bc = default;
+
+			xmlAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67 = sourceAxis.NumberFormat;
+			xmlAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9 = sourceAxis.NumberFormatLinkedToSource;
+
+			int rotation = 0;
+
+			if (sourceAxis.TickOptions != null)
+			{
+				xmlAxis.t6d00390b21054da0bdc6cda3bd3140cb = sourceAxis.TickOptions.MajorTickType;
+				xmlAxis.decae7d587cfc46ebbb333e99f0a1a4db = sourceAxis.TickOptions.MinorTickType;
+				xmlAxis.yef9789b8891347e2bc1af42ef111c046 = sourceAxis.TickOptions.LabelPosition;
+				// A null rotation becomes 0, which is also the value passed on when there are no
+				// tick options.
+				rotation = sourceAxis.TickOptions.Rotation ?? 0;
+				OpenIdButton.OnConnection(ref xmlAxis.i453e395b280147599b44f76aadcd7e59);
+				xmlAxis.i453e395b280147599b44f76aadcd7e59.ShapeFill = sourceAxis.TickOptions.LabelFill;
+			}
+
+			var font = sourceAxis.Font != null ? sourceAxis.Font.Font : null;
+			ConvertBlock(Workbook, rotation, TVFlxAlignment.center, THFlxAlignment.center, font, ref xmlAxis.o2c995df8e4d44c5f8b6f8fe915160739);
+
+			if (crossAxis is TValueAxis axis)
+			{
+				xmlAxis.r9716ec3bc2ac4ab7b544264d712e0ed2 = axis.CrossValue;
+				TValueAxisOptions vOptions = axis.AxisOptions;
+				if ((vOptions & TValueAxisOptions.AutoCross) != 0)
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				}
+				else if ((vOptions & TValueAxisOptions.MaxCross) != 0)
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				}
+				else
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+				}
+			}
+			else if (crossAxis is TCategoryAxis axisC)
+			{
+				xmlAxis.r9716ec3bc2ac4ab7b544264d712e0ed2 = axisC.CrossValue;
+				TCategoryAxisOptions cOptions = axisC.AxisOptions;
+				// A cross at an automatic date counts only when the axis is a date axis; otherwise
+				// the max-category check decides.
+				if ((cOptions & TCategoryAxisOptions.DateAxis) != 0 && (cOptions & TCategoryAxisOptions.AutoCrossDate) != 0)
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.n9a42f8eed2704714b20440f46cc44ff5;
+				}
+				else if (VisitListInit(axisC))
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m490c399fe395429cbd95fa5075f082d0;
+				}
+				else
+				{
+					xmlAxis.kfe144fdcaf1348df8db65baadd48596d = ProcessHelper.m9d5e923cd7b34665a04940e17fd81754;
+				}
+			}
+		}
+
+		ProfileLevel TryAppend(TChartAxisPos axisPos)
+		{
+			// These casts assume that ProfileLevel and TChartAxisPos share the same underlying
+			// numbering; ValidPath is the inverse.
+			return (ProfileLevel)axisPos;
+		}
+
+		TChartAxisPos ValidPath(ProfileLevel axisPos)
+		{
+			return (TChartAxisPos)axisPos;
+		}
+
+		bool VisitListInit(TBaseAxis axis)
+		{
+			// With null RangeOptions, a category axis falls through both checks and returns false.
+			if (axis is TCategoryAxis caxis && caxis.RangeOptions != null) return caxis.RangeOptions.ValueAxisAtMaxCategory;
+			if (axis is TValueAxis vAxis) return (vAxis.AxisOptions & TValueAxisOptions.MaxCross) != 0;
+			return false;
+		}
+
+		int ZipFill(long value)
+		{
+			return u8b12c57f830c450cba4d9cdebffa9c69.CLIHeader.TestParam(value);
+		}
+
+		TChartAxis ArrayDouble(int axisIndex, BranchingType xmlCatAxis, BranchingType xmlValAxis)
+		{
+			// Both axis elements are dereferenced below without further checks, so a missing one
+			// is reported as an invalid file here rather than surfacing later as a null reference.
+			if (xmlCatAxis == null || xmlValAxis == null) FlxMessages.ThrowException(FlxErr.ErrInvalidXlsxFile);
+
+			TBaseAxis bAxis = null;
+			if (xmlValAxis is SplatterBrush valueWrapper)
+			{
+				bAxis = new TValueAxis(
+					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e ?? 0,
+					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d ?? 0,
+					valueWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
+					valueWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
+					xmlCatAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
+					AddConsumer(valueWrapper, xmlCatAxis),
+					SetClusterDns(xmlValAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67,
+					xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9,
+					AtomDollar2(xmlValAxis),
+					GetClrType(xmlValAxis),
+					GetChars(xmlValAxis,TLinkOption.YAxisTitle),
+					ValidPath(valueWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
+					xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2);
+			}
+			else if (xmlValAxis is SystemRoles cAxis)
+			{
+				// The stored order value is wider than int; checked throws OverflowException
+				// instead of wrapping when it does not fit.
+				int order = cAxis.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)cAxis.h271a4bd45b34419daba0431b4f1a6325.Value) : 0;
+				bAxis = checked(new TCategoryAxis(
+					(int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlValAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis), SetClusterDns(cAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					cAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlValAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(cAxis), GetClrType(cAxis), ClearTypeMap(cAxis, xmlValAxis), GetChars(cAxis, TLinkOption.XAxisTitle), ValidPath(cAxis.ud5ec9fc65b5e423da34ee842b6d9bead), cAxis.i6890e5893372446282fad1aaabc946ee, cAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+			}
+
+			TBaseAxis axis = null;
+			if (xmlCatAxis is SystemRoles cAxis1)
+			{
+				int order = cAxis1.h271a4bd45b34419daba0431b4f1a6325 != null ? checked((int)cAxis1.h271a4bd45b34419daba0431b4f1a6325.Value) : 0;
+				// Mirrors the value-slot category case: min and max are truncated to int under
+				// checked, so an out-of-range limit from the file throws rather than wrapping. The
+				// cross value comes from the other axis element, because each axis stores where
+				// the opposite axis crosses it.
+				axis = checked(new TCategoryAxis(
+					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(), order, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, NoTimeout(cAxis1), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), ClearTypeMap(cAxis1, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis1.ud5ec9fc65b5e423da34ee842b6d9bead), cAxis1.i6890e5893372446282fad1aaabc946ee, cAxis1.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+			}
+			else if (xmlCatAxis is SplatterBrush transWrapper)
+			{
+				// A value axis can also sit in the category slot, as in scatter charts that have
+				// two value axes. Its cross value is read from the value-slot element for the same
+				// reason as above.
+				axis = new TValueAxis(
+					transWrapper.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e ?? 0,
+					transWrapper.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d ?? 0,
+					transWrapper.t93a29535a5b44b6da84fbebffe3eb0e9 ?? 0,
+					transWrapper.id5ca9abbac904e58b5ef6cd954d1b251 ?? 0,
+					xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2,
+					AddConsumer(transWrapper, xmlValAxis),
+					SetClusterDns(transWrapper.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					transWrapper.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67,
+					transWrapper.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9,
+					AtomDollar2(transWrapper),
+					GetClrType(transWrapper),
+					GetChars(transWrapper,TLinkOption.YAxisTitle),
+					ValidPath(transWrapper.ud5ec9fc65b5e423da34ee842b6d9bead),
+					transWrapper.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2);
+			}
+			else if (xmlCatAxis is InsertedNode dateAxis)
+			{
+				// For a date axis, unit values that are not given fall back to the base unit and
+				// then to Days through EmbedImages.
+				axis = checked(new TCategoryAxis(
+					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
+					(int)dateAxis.v04422ceca7224341bba7b7ee5cac567a, EmbedImages(dateAxis.p260bfe792c964472a1e7093b71d713fc, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), (int)dateAxis.we626b3fd9e2e440aa1b521e5b1dedc51, EmbedImages(dateAxis.db65bcb6d865547e4bc8a5b797cac78a7, dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81), dateAxis.f3aa2b10c77304f348d7fbe4ddabd2b81.GetValueOrDefault(),
+					(int)xmlValAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, RaiseError(dateAxis), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), Grouping2(dateAxis, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(dateAxis.ud5ec9fc65b5e423da34ee842b6d9bead), dateAxis.mc3ceb74d44b84f638213a792e2148ef6, dateAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+			}
+			else if (xmlCatAxis is LeafVFuncOff cAxis2)
+			{
+				// Order is fixed at 0 with day units, and 100 is passed where the other category
+				// axes pass a value read from the file.
+				axis = checked(new TCategoryAxis(
+					(int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e.GetValueOrDefault(), (int)xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d.GetValueOrDefault(),
+					0, TDateUnits.Days, 0, TDateUnits.Days, TDateUnits.Days, (int)xmlCatAxis.r9716ec3bc2ac4ab7b544264d712e0ed2, FromNewFormat(cAxis2), SetClusterDns(xmlCatAxis.o2c995df8e4d44c5f8b6f8fe915160739, DefaultAxisFont),
+					xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.i23fcfe4c14214a209212d12e99f34f67, xmlCatAxis.fae11391318624b3aba18cb9c3633f4bc.g44fb483570b345e892cb2a6d2f3a95e9, AtomDollar2(xmlCatAxis), GetClrType(xmlCatAxis), GetMatches(cAxis2, xmlValAxis), GetChars(xmlCatAxis, TLinkOption.XAxisTitle), ValidPath(cAxis2.ud5ec9fc65b5e423da34ee842b6d9bead), 100, xmlCatAxis.f71cac769152d41e58ea8601dbf9b337b.ad22bb1f60f2c4d65bd906841325b9dd2));
+			}
+
+			var result = new TChartAxis(axisIndex, axis, bAxis);
+			// Deleted is copied after construction because the axis constructors take no deleted
+			// flag; the category element sets it on the category axis and the value element on the
+			// value axis.
+			if (xmlCatAxis.tb0dc758dd3404cd9832050551d2a7d3e) result.CategoryAxis.Deleted = true;
+			if (xmlValAxis.tb0dc758dd3404cd9832050551d2a7d3e) result.ValueAxis.Deleted = true;
+
+			return result;
+		}
+
+		/// <summary>
+		/// The axis's own unit is used first, then the base unit, and Days when neither is set.
+		/// </summary>
+		TDateUnits EmbedImages(TDateUnits? units, TDateUnits? baseUnits)
+		{
+			if (units != null) return units.Value;
+			if (baseUnits != null) return baseUnits.Value;
+			return TDateUnits.Days;
+		}
+
+		TCategoryAxisOptions FromNewFormat(BranchingType xmlAxis)
+		{
+			TCategoryAxisOptions result = TCategoryAxisOptions.None;
+			// A missing limit in the file means that limit is automatic.
+			if (xmlAxis.f71cac769152d41e58ea8601dbf9b337b.y8124c36ec772452d8a50366aabc8783e == null) result |= TCategoryAxisOptions.AutoMin;
+			if (xmlAxis.f71cac769152d41e58ea8601dbf9b337b.h8677b84722064723b51d312d2f20c03d == null) result |= TCategoryAxisOptions.AutoMax;
+			return result;
+		}
+
+		TCategoryAxisOptions NoTimeout(SystemRoles xmlAxis)
+		{
+			// This kind of category axis always has automatic major and minor units, along with
+			// whatever min and max flags FromNewFormat sets.
+			return FromNewFormat(xmlAxis) | TCategoryAxisOptions.AutoMajor | TCategoryAxisOptions.AutoMinor;
+		}
+		#endregion
+	}
+}

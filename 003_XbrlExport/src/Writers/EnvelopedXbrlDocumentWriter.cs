@@ -1,4 +1,5 @@
 using System;
+using XbrlExport.Enums;
 using XbrlExport.Models;
 using static System.FormattableString;
 
@@ -29,9 +30,9 @@ namespace XbrlExport.Writers
         /// </summary>
         public void Export(string applicationName, string applicationVersion, Action exportReport)
         {
-            // The declaration type emits XbrlDeclarationReport as the root; every other type adds
-            // an outer XbrlDelivery element around it.
-            if (_xmlEnvelope.Type == EnvelopedXbrlDocumentType.XbrlDeclaration)
+            // The French declaration type emits XbrlDeclarationReport as the root; every other type
+            // adds an outer XbrlDelivery element around it.
+            if (_xmlEnvelope.Type == XmlEnvelopeType.French)
             {
                 WriteXbrlDeclarationReportTag(applicationName, applicationVersion, exportReport);
                 return;

@@ -1,0 +1,295 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// The address of one cell: an optional sheet name, a 1-based row and column, and whether the row
+	/// and the column are absolute ("$A$1") or relative ("A1").
+	/// </summary>
+	public class TCellAddress
+	{
+		#region Constructors
+		/// <summary>
+		/// Creates an address for cell A1 with no sheet.
+		/// </summary>
+		public TCellAddress(): this(string.Empty, 1, 1, false, false)
+		{
+		}
+
+		/// <summary>
+		/// Creates a relative address with no sheet.
+		/// </summary>
+		/// <param name="aRow">Row, 1-based.</param>
+		/// <param name="aCol">Column, 1-based.</param>
+		public TCellAddress(int aRow, int aCol): this(string.Empty, aRow, aCol, false, false)
+		{
+		}
+
+		/// <summary>
+		/// Creates an address from its text, as in "A1", "$B$2" or "'My Sheet'!C3".
+		/// </summary>
+		/// <param name="aCellRef">Text of the address.</param>
+		public TCellAddress(string aCellRef): this()
+		{
+			if (!TrySetCellRef(aCellRef)) throw new ArgumentException("Invalid cell reference: " + aCellRef, "aCellRef");
+		}
+
+		/// <summary>
+		/// Creates an address with all its parts.
+		/// </summary>
+		/// <param name="aSheet">Sheet name, empty for none.</param>
+		/// <param name="aRow">Row, 1-based.</param>
+		/// <param name="aCol">Column, 1-based.</param>
+		/// <param name="aRowAbsolute">True if the row is absolute.</param>
+		/// <param name="aColAbsolute">True if the column is absolute.</param>
+		public TCellAddress(string aSheet, int aRow, int aCol, bool aRowAbsolute, bool aColAbsolute)
+		{
+			Sheet = aSheet;
+			Row = aRow;
+			Col = aCol;
+			RowAbsolute = aRowAbsolute;
+			ColAbsolute = aColAbsolute;
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Sheet name, empty or null when the address has no sheet.
+		/// </summary>
+		public string Sheet { get; set; }
+
+		/// <summary>
+		/// Row, 1-based.
+		/// </summary>
+		public int Row { get; set; }
+
+		/// <summary>
+		/// Column, 1-based.
+		/// </summary>
+		public int Col { get; set; }
+
+		/// <summary>
+		/// True if the row is absolute ("A$1").
+		/// </summary>
+		public bool RowAbsolute { get; set; }
+
+		/// <summary>
+		/// True if the column is absolute ("$A1").
+		/// </summary>
+		public bool ColAbsolute { get; set; }
+
+		/// <summary>
+		/// The address in A1 notation, with the sheet in front when there is one, e.g. "Sheet1!$A$1".
+		/// </summary>
+		public string CellRef
+		{
+			get
+			{
+				return SheetPrefix() + (ColAbsolute ? "$" : string.Empty) + EncodeColumn(Col)
+					+ (RowAbsolute ? "$" : string.Empty) + Row.ToString(CultureInfo.InvariantCulture);
+			}
+		}
+		#endregion
+
+		#region Methods
+		/// <summary>
+		/// The address in R1C1 notation. Absolute parts are written as they are ("R3C2"); relative parts
+		/// are written as offsets from the 0-based base row and column ("R[2]C[-1]"), so a base of -1
+		/// gives the row and column themselves.
+		/// </summary>
+		/// <param name="baseRow">Row the relative offsets start from, 0-based.</param>
+		/// <param name="baseCol">Column the relative offsets start from, 0-based.</param>
+		public string CellRefR1C1(int baseRow, int baseCol)
+		{
+			return SheetPrefix() + "R" + R1C1Part(Row, baseRow + 1, RowAbsolute) + "C" + R1C1Part(Col, baseCol + 1, ColAbsolute);
+		}
+
+		/// <summary>
+		/// Reads an address in A1 notation ("B2", "$B$2", "Sheet1!B2", "'My Sheet'!B2") into this object.
+		/// When the text is not a valid address the object is left unchanged and false is returned.
+		/// </summary>
+		public bool TrySetCellRef(string aCellRef)
+		{
+			string aSheet;
+			string cell;
+			if (!TryParseSheet(aCellRef, out aSheet, out cell)) return false;
+
+			int pos = 0;
+			bool colAbs = pos < cell.Length && cell[pos] == '$';
+			if (colAbs) pos++;
+			int colStart = pos;
+			while (pos < cell.Length && IsLetter(cell[pos])) pos++;
+			int aCol = DecodeColumn(cell.Substring(colStart, pos - colStart));
+			if (aCol <= 0) return false;
+
+			bool rowAbs = pos < cell.Length && cell[pos] == '$';
+			if (rowAbs) pos++;
+			int aRow;
+			if (!int.TryParse(cell.Substring(pos), NumberStyles.None, CultureInfo.InvariantCulture, out aRow) || aRow <= 0) return false;
+
+			Sheet = aSheet;
+			Row = aRow;
+			Col = aCol;
+			RowAbsolute = rowAbs;
+			ColAbsolute = colAbs;
+			return true;
+		}
+
+		/// <summary>
+		/// Returns the column letters for a 1-based column: 1 is "A", 26 is "Z", 27 is "AA".
+		/// </summary>
+		public static string EncodeColumn(int col)
+		{
+			StringBuilder sb = new StringBuilder();
+			while (col > 0)
+			{
+				int digit = (col - 1) % 26;
+				sb.Insert(0, (char)('A' + digit));
+				col = (col - 1) / 26;
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Returns the 1-based column of the given letters ("A" is 1, "AA" is 27, case does not matter),
+		/// or -1 when the text is empty, holds anything but letters, or is too long to be a column.
+		/// </summary>
+		public static int DecodeColumn(string colLetters)
+		{
+			if (string.IsNullOrEmpty(colLetters)) return -1;
+			long result = 0;
+			for (int i = 0; i < colLetters.Length; i++)
+			{
+				char c = colLetters[i];
+				if (!IsLetter(c)) return -1;
+				result = result * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
+				if (result > int.MaxValue) return -1;
+			}
+			return (int)result;
+		}
+
+		/// <summary>
+		/// Returns the sheet name as it must be written in a reference: unchanged when it is a plain
+		/// name, else between single quotes with any quote inside doubled ("'My Sheet'").
+		/// </summary>
+		public static string QuoteSheet(string sheetName)
+		{
+			if (!NeedsQuotes(sheetName)) return sheetName;
+			return "'" + sheetName.Replace("'", "''") + "'";
+		}
+
+		/// <summary>
+		/// Splits a reference such as "Sheet1!Name" or "'My Sheet'!A1" into the sheet (unquoted, empty when
+		/// there is none) and the rest. Returns false when the quotes are not closed or a part is empty.
+		/// </summary>
+		public static bool TryParseSheet(string fullName, out string sheet, out string name)
+		{
+			sheet = string.Empty;
+			name = fullName;
+			if (string.IsNullOrEmpty(fullName)) return false;
+
+			int bang;
+			if (fullName[0] == '\'')
+			{
+				StringBuilder sb = new StringBuilder();
+				int pos = 1;
+				while (true)
+				{
+					if (pos >= fullName.Length) return false;
+					if (fullName[pos] == '\'')
+					{
+						if (pos + 1 < fullName.Length && fullName[pos + 1] == '\'')
+						{
+							sb.Append('\'');
+							pos += 2;
+							continue;
+						}
+						break;
+					}
+					sb.Append(fullName[pos]);
+					pos++;
+				}
+				bang = pos + 1;
+				if (bang >= fullName.Length || fullName[bang] != '!') return false;
+				sheet = sb.ToString();
+			}
+			else
+			{
+				bang = fullName.LastIndexOf('!');
+				if (bang < 0) return true;
+				sheet = fullName.Substring(0, bang);
+			}
+
+			name = fullName.Substring(bang + 1);
+			return sheet.Length > 0 && name.Length > 0;
+		}
+
+		/// <summary>
+		/// Returns the address in A1 notation (see <see cref="CellRef"/>).
+		/// </summary>
+		public override string ToString()
+		{
+			return CellRef;
+		}
+
+		/// <summary>
+		/// Two addresses are equal when sheet, row, column and both absolute flags are the same.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			TCellAddress other = obj as TCellAddress;
+			if (other == null) return false;
+			return string.Equals(Sheet, other.Sheet, StringComparison.Ordinal) && Row == other.Row && Col == other.Col
+				&& RowAbsolute == other.RowAbsolute && ColAbsolute == other.ColAbsolute;
+		}
+
+		/// <inheritdoc />
+		public override int GetHashCode()
+		{
+			int result = Sheet == null ? 0 : Sheet.GetHashCode();
+			result = unchecked(result * 31 + Row);
+			result = unchecked(result * 31 + Col);
+			return unchecked(result * 4 + (RowAbsolute ? 2 : 0) + (ColAbsolute ? 1 : 0));
+		}
+		#endregion
+
+		#region Utilities
+		private string SheetPrefix()
+		{
+			if (string.IsNullOrEmpty(Sheet)) return string.Empty;
+			return QuoteSheet(Sheet) + "!";
+		}
+
+		private static string R1C1Part(int value, int baseValue, bool isAbsolute)
+		{
+			if (isAbsolute) return value.ToString(CultureInfo.InvariantCulture);
+			int delta = value - baseValue;
+			if (delta == 0) return string.Empty;
+			return "[" + delta.ToString(CultureInfo.InvariantCulture) + "]";
+		}
+
+		private static bool IsLetter(char c)
+		{
+			return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z');
+		}
+
+		/// <summary>
+		/// A name needs quotes when it holds anything but letters, digits, '_' and '.', starts with a
+		/// digit, or could be read as a cell reference.
+		/// </summary>
+		private static bool NeedsQuotes(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return false;
+			if (name[0] >= '0' && name[0] <= '9') return true;
+			for (int i = 0; i < name.Length; i++)
+			{
+				char c = name[i];
+				if (!char.IsLetterOrDigit(c) && c != '_' && c != '.') return true;
+			}
+			return new TCellAddress().TrySetCellRef(name);
+		}
+		#endregion
+	}
+}

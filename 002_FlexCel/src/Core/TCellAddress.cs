@@ -28,6 +28,27 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Creates an address with no sheet.
+		/// </summary>
+		/// <param name="aRow">Row, 1-based.</param>
+		/// <param name="aCol">Column, 1-based.</param>
+		/// <param name="aRowAbsolute">True if the row is absolute.</param>
+		/// <param name="aColAbsolute">True if the column is absolute.</param>
+		public TCellAddress(int aRow, int aCol, bool aRowAbsolute, bool aColAbsolute): this(string.Empty, aRow, aCol, aRowAbsolute, aColAbsolute)
+		{
+		}
+
+		/// <summary>
+		/// Creates a relative address on a sheet.
+		/// </summary>
+		/// <param name="aSheet">Sheet name, empty for none.</param>
+		/// <param name="aRow">Row, 1-based.</param>
+		/// <param name="aCol">Column, 1-based.</param>
+		public TCellAddress(string aSheet, int aRow, int aCol): this(aSheet, aRow, aCol, false, false)
+		{
+		}
+
+		/// <summary>
 		/// Creates an address from its text, as in "A1", "$B$2" or "'My Sheet'!C3".
 		/// </summary>
 		/// <param name="aCellRef">Text of the address.</param>
@@ -224,6 +245,14 @@ namespace FlexCel.Core
 
 			name = fullName.Substring(bang + 1);
 			return sheet.Length > 0 && name.Length > 0;
+		}
+
+		/// <summary>
+		/// Returns a copy of this address.
+		/// </summary>
+		public TCellAddress Clone()
+		{
+			return new TCellAddress(Sheet, Row, Col, RowAbsolute, ColAbsolute);
 		}
 
 		/// <summary>

@@ -10,6 +10,13 @@ namespace FlexCel.Core
 	/// </summary>
 	public class TCellAddress
 	{
+		#region Privates
+		/// <summary>Last column of a sheet (XFD), 1-based.</summary>
+		private const int MaxColumn = 16384;
+		/// <summary>Last row of a sheet, 1-based.</summary>
+		private const int MaxRow = 1048576;
+		#endregion
+
 		#region Constructors
 		/// <summary>
 		/// Creates an address for cell A1 with no sheet.
@@ -129,7 +136,8 @@ namespace FlexCel.Core
 
 		/// <summary>
 		/// Reads an address in A1 notation ("B2", "$B$2", "Sheet1!B2", "'My Sheet'!B2") into this object.
-		/// When the text is not a valid address the object is left unchanged and false is returned.
+		/// When the text is not a valid address, or points past the last row or column of a sheet, the
+		/// object is left unchanged and false is returned.
 		/// </summary>
 		public bool TrySetCellRef(string aCellRef)
 		{
@@ -143,12 +151,12 @@ namespace FlexCel.Core
 			int colStart = pos;
 			while (pos < cell.Length && IsLetter(cell[pos])) pos++;
 			int aCol = DecodeColumn(cell.Substring(colStart, pos - colStart));
-			if (aCol <= 0) return false;
+			if (aCol <= 0 || aCol > MaxColumn) return false;
 
 			bool rowAbs = pos < cell.Length && cell[pos] == '$';
 			if (rowAbs) pos++;
 			int aRow;
-			if (!int.TryParse(cell.Substring(pos), NumberStyles.None, CultureInfo.InvariantCulture, out aRow) || aRow <= 0) return false;
+			if (!int.TryParse(cell.Substring(pos), NumberStyles.None, CultureInfo.InvariantCulture, out aRow) || aRow <= 0 || aRow > MaxRow) return false;
 
 			Sheet = aSheet;
 			Row = aRow;

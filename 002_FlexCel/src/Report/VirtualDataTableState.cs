@@ -1,0 +1,207 @@
+using System;
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Walks the records of a <see cref="VirtualDataTable"/> for one band. The report creates one
+	/// with <see cref="VirtualDataTable.CreateState"/>, moves it over the records, and reads the
+	/// values of the current record.
+	/// </summary>
+	/// <remarks>
+	/// The report keeps the current record in <see cref="Position"/>, from 0 to RowCount - 1, and
+	/// calls <see cref="MoveFirst"/>, <see cref="MoveNext"/> or <see cref="MoveToRecord"/> after it
+	/// changes it, so that a descendant that reads forward only can follow.
+	/// </remarks>
+	public abstract class VirtualDataTableState : IDisposable
+	{
+		#region Privates
+		private readonly VirtualDataTable FTableData;
+		private int FPosition;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Creates a new state for a table.
+		/// </summary>
+		/// <param name="aTableData">The table on which this state is open.</param>
+		protected VirtualDataTableState(VirtualDataTable aTableData)
+		{
+			FTableData = aTableData;
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// The table on which this state is open.
+		/// </summary>
+		public VirtualDataTable TableData
+		{
+			get { return FTableData; }
+		}
+
+		/// <summary>
+		/// Name of the table on which this state is open.
+		/// </summary>
+		public string TableName
+		{
+			get { return FTableData == null ? null : FTableData.TableName; }
+		}
+
+		/// <summary>
+		/// The current record, starting at 0.
+		/// </summary>
+		public virtual int Position
+		{
+			get { return FPosition; }
+		}
+
+		/// <summary>
+		/// Number of records for the current master records.
+		/// </summary>
+		public abstract int RowCount { get; }
+
+		/// <summary>
+		/// True when the position is past the last record.
+		/// </summary>
+		public bool Eof()
+		{
+			return Position >= RowCount;
+		}
+		#endregion
+
+		#region Values
+		/// <summary>
+		/// Value of a column in the current record.
+		/// </summary>
+		/// <param name="column">Index of the column in the table.</param>
+		public abstract object GetValue(int column);
+
+		/// <summary>
+		/// Value of a column in any record. The base class moves to the record, reads the value
+		/// and moves back, which needs a table that can move to any record.
+		/// </summary>
+		/// <param name="row">Index of the record, starting at 0.</param>
+		/// <param name="column">Index of the column in the table.</param>
+		public virtual object GetValue(int row, int column)
+		{
+			int SavePosition = FPosition;
+			if (row == SavePosition) return GetValue(column);
+			try
+			{
+				FPosition = row;
+				MoveToRecord(row);
+				return GetValue(column);
+			}
+			finally
+			{
+				FPosition = SavePosition;
+				MoveToRecord(SavePosition);
+			}
+		}
+		#endregion
+
+		#region Moving
+		/// <summary>
+		/// Called after the position went back to the first record.
+		/// </summary>
+		public virtual void MoveFirst()
+		{
+		}
+
+		/// <summary>
+		/// Called after the position went to the next record.
+		/// </summary>
+		public virtual void MoveNext()
+		{
+		}
+
+		/// <summary>
+		/// Called after the position went to any record. Tables that read forward only throw, so
+		/// that tags which need to read records in any order report it.
+		/// </summary>
+		/// <param name="recordNumber">The new position.</param>
+		public virtual void MoveToRecord(int recordNumber)
+		{
+			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTableDoesNotSupportTag, TableName, "MoveToRecord");
+		}
+
+		/// <summary>
+		/// Called when the master records changed, so that the state shows the records that belong
+		/// to the new ones.
+		/// </summary>
+		/// <param name="masterDetailLinks">Links to the masters.</param>
+		/// <param name="splitLink">Link to the split master, or null.</param>
+		public virtual void MoveMasterRecord(TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
+		{
+		}
+
+		/// <summary>
+		/// Number of records that belong to the current master records, without the split. Used by
+		/// a split master to know how many blocks there are.
+		/// </summary>
+		/// <param name="masterDetailLinks">Links to the masters.</param>
+		public virtual int FilteredRowCount(TMasterDetailLink[] masterDetailLinks)
+		{
+			return RowCount;
+		}
+		#endregion
+
+		#region Report side
+		/// <summary>
+		/// Goes to the first record.
+		/// </summary>
+		internal void First()
+		{
+			FPosition = 0;
+			MoveFirst();
+		}
+
+		/// <summary>
+		/// Goes to the next record.
+		/// </summary>
+		internal void Next()
+		{
+			FPosition++;
+			MoveNext();
+		}
+
+		/// <summary>
+		/// Goes to any record.
+		/// </summary>
+		internal void GoTo(int recordNumber)
+		{
+			FPosition = recordNumber;
+			MoveToRecord(recordNumber);
+		}
+
+		/// <summary>
+		/// Goes to the records of the current master records, and to the first of them.
+		/// </summary>
+		internal void MoveMaster(TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
+		{
+			MoveMasterRecord(masterDetailLinks, splitLink);
+			First();
+		}
+		#endregion
+
+		#region IDisposable Members
+		/// <summary>
+		/// Frees the resources of the state.
+		/// </summary>
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+		/// <summary>
+		/// Frees the resources of the state. Descendants that hold resources override it and call
+		/// the base.
+		/// </summary>
+		/// <param name="disposing">True when called from Dispose, false from a finalizer.</param>
+		protected virtual void Dispose(bool disposing)
+		{
+		}
+		#endregion
+	}
+}

@@ -168,6 +168,19 @@ namespace FlexCel.Report
 		{
 			return null;
 		}
+
+		/// <summary>
+		/// Table of the detail named detailName as seen from this master, for masters whose records
+		/// hold their details (like a list inside each object). Returns null when this table has no
+		/// detail with that name, which is what the base class always returns; the report then uses
+		/// detailTable, the table that has that name in the report.
+		/// </summary>
+		/// <param name="detailName">Name of the detail band.</param>
+		/// <param name="detailTable">The table with that name in the report, or null if there is none.</param>
+		public virtual VirtualDataTable GetDetail(string detailName, VirtualDataTable detailTable)
+		{
+			return null;
+		}
 		#endregion
 
 		#region Lookup

@@ -98,6 +98,33 @@ namespace FlexCel.Report
 				MoveToRecord(SavePosition);
 			}
 		}
+
+		/// <summary>
+		/// Lets a table that can compute an aggregate of a column by itself (for example in the
+		/// database) return it for the records of the current master records. Returns false when
+		/// the table can't, which is the case of the base class, and the report then walks the
+		/// records and computes it.
+		/// </summary>
+		/// <param name="aggregateType">Aggregate to compute.</param>
+		/// <param name="column">Column to aggregate.</param>
+		/// <param name="result">The aggregate, when the method returns true.</param>
+		public virtual bool TryAggregate(TAggregateType aggregateType, int column, out double? result)
+		{
+			result = null;
+			return false;
+		}
+
+		/// <summary>
+		/// The same as <see cref="TryAggregate(TAggregateType, int, out double?)"/>, with the result
+		/// as an object.
+		/// </summary>
+		public bool TryAggregate(TAggregateType aggregateType, int column, out object result)
+		{
+			double? Value;
+			bool Ok = TryAggregate(aggregateType, column, out Value);
+			result = Ok ? (object)Value : null;
+			return Ok;
+		}
 		#endregion
 
 		#region Moving

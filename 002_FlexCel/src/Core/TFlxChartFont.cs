@@ -1,0 +1,48 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// A font used in a chart: a cell font plus the scale it is drawn with.
+	/// </summary>
+	public class TFlxChartFont: ICloneable
+	{
+		/// <summary>
+		/// Creates a chart font with no font and scale 1.
+		/// </summary>
+		public TFlxChartFont()
+		{
+			Scale = 1;
+		}
+
+		/// <summary>
+		/// Creates a chart font with scale 1.
+		/// </summary>
+		/// <param name="aFont">The font.</param>
+		public TFlxChartFont(TFlxFont aFont)
+		{
+			Font = aFont;
+			Scale = 1;
+		}
+
+		/// <summary>
+		/// The font.
+		/// </summary>
+		public TFlxFont Font { get; set; }
+
+		/// <summary>
+		/// Scale the font is drawn with; 1 for its own size.
+		/// </summary>
+		public double Scale { get; set; }
+
+		/// <summary>
+		/// Returns a copy of this font. The cell font is copied too.
+		/// </summary>
+		public object Clone()
+		{
+			TFlxChartFont Result = new TFlxChartFont(Font == null ? null : (TFlxFont)Font.Clone());
+			Result.Scale = Scale;
+			return Result;
+		}
+	}
+}

@@ -1,0 +1,23 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Where the text of a chart label comes from.
+	/// </summary>
+	public enum TLabelDataValue
+	{
+		/// <summary>
+		/// The text is built from the series: its values, categories, name or percents.
+		/// </summary>
+		SeriesInfo,
+
+		/// <summary>
+		/// The text was typed by the user.
+		/// </summary>
+		Manual,
+
+		/// <summary>
+		/// The text is the value of a cell.
+		/// </summary>
+		CellValue
+	}
+}

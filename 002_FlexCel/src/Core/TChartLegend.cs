@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// <param name="aTextOptions">Font of the entries.</param>
 		/// <param name="aPosition">Position of the legend.</param>
 		/// <param name="aPositionZeroBased">Position set by the user. Null for the automatic one.</param>
-		public TChartLegend(TChartLegendPlacement aPlacement, bool aCanOverlapWithChart, TChartFrameOptions aFrame, TChartTextOptions aTextOptions,
+		public TChartLegend(TChartLegendPos aPlacement, bool aCanOverlapWithChart, TChartFrameOptions aFrame, TChartTextOptions aTextOptions,
 			TChartRelativeRectangle aPosition, TChartRelativeRectangle? aPositionZeroBased)
 		{
 			Placement = aPlacement;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>Where the legend is docked.</summary>
-		public TChartLegendPlacement Placement { get; set; }
+		public TChartLegendPos Placement { get; set; }
 
 		/// <summary>If true, the legend can be drawn over the plot area.</summary>
 		public bool CanOverlapWithChart { get; set; }

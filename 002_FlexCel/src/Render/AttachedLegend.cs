@@ -82,19 +82,19 @@ namespace FlexCel.Render
             CalcLegend(zoom, Legend.Placement);
         }
 
-        internal TChartLegendPlacement GetMovePlacement()
+        internal TChartLegendPos GetMovePlacement()
         {
-            if (Legend == null) return TChartLegendPlacement.NotDocked;
-            if (Legend.Placement != TChartLegendPlacement.NotDocked) return Legend.Placement;
+            if (Legend == null) return TChartLegendPos.NotDocked;
+            if (Legend.Placement != TChartLegendPos.NotDocked) return Legend.Placement;
 
-            return TChartLegendPlacement.NotDocked;
+            return TChartLegendPos.NotDocked;
         }
 
         /// <summary>
         /// The order matters: the entry list is built first, then every entry is measured, then the
         /// rectangle is placed, and RecalcNeededLines runs last because it reads Position.Width.
         /// </summary>
-        private void CalcLegend(double zoom, TChartLegendPlacement defLegendPlacement)
+        private void CalcLegend(double zoom, TChartLegendPos defLegendPlacement)
         {
             if (Legend == null)
             {
@@ -107,18 +107,18 @@ namespace FlexCel.Render
 
             switch (defLegendPlacement)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     BottomLegendPosition(false, zoom);
                     break;
-                case TChartLegendPlacement.Corner:
-                case TChartLegendPlacement.Right:
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Corner:
+                case TChartLegendPos.Right:
+                case TChartLegendPos.Left:
                     VerticalLegendPosition(Legend.Placement, zoom);
                     break;
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     BottomLegendPosition(true, zoom);
                     break;
-                case TChartLegendPlacement.NotDocked:
+                case TChartLegendPos.NotDocked:
                 default:
                     VerticalLegendPosition(Legend.Placement, zoom);
                     // A legend that is not docked is first sized as a vertical legend to get a
@@ -138,7 +138,7 @@ namespace FlexCel.Render
         /// <summary>
         /// Calculates the position of a legend at a side or at the corner of the chart.
         /// </summary>
-        private void VerticalLegendPosition(TChartLegendPlacement legendPosition, double scaleProportionClip)
+        private void VerticalLegendPosition(TChartLegendPos legendPosition, double scaleProportionClip)
         {
             // The widest entry sets the column width. If no entry has any width, there is nothing
             // to place, and the legend takes the whole InvalidValue area.
@@ -169,7 +169,7 @@ namespace FlexCel.Render
             var width = maxWidth;
             switch (legendPosition)
             {
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     var startingY = 0.0;
                     if (totHeight > InvalidValue.Height / 3) //Should add some space so we are not invading the corner.
                         startingY += ByAddress.CurrentHealth;
@@ -178,7 +178,7 @@ namespace FlexCel.Render
                         totHeight);
                     break;
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     // Right and Left legends are centred vertically in the space below the top
                     // offset. Only the x position differs between them.
                     Position = new TUIRectangle(InvalidValue.Right - width - ByAddress.CurrentHealth - ByAddress.LogFile,
@@ -186,12 +186,12 @@ namespace FlexCel.Render
                         totHeight);
                     break;
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     Position = new TUIRectangle(InvalidValue.Left + ByAddress.CurrentHealth,
                         (InvalidValue.Top + scaleProportionClip + InvalidValue.Bottom - totHeight) / 2, width + ByAddress.LogFile,
                         totHeight);
                     break;
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     break;
             }
         }
@@ -458,7 +458,7 @@ namespace FlexCel.Render
                 // A manual x or y mode wins only when the stored layout fixes both width and
                 // height. Otherwise the legend is docked again at its own placement.
                 if ((Legend.Position.XMode != default || Legend.Position.YMode != default) && !LegendPositionIsEqual())
-                    CalcLegend(zoom, TChartLegendPlacement.NotDocked);
+                    CalcLegend(zoom, TChartLegendPos.NotDocked);
                 else
                     CalcLegend(zoom, GetMovePlacement());
             }

@@ -591,13 +591,13 @@ namespace FlexCel.Render
                 TextHeight = NavigateBack.ReceivedTotal.Height;
             }
 
-            TChartLegendPlacement LegendPlacement = TestNotNull(NavigateBack, Between);
+            TChartLegendPos LegendPlacement = TestNotNull(NavigateBack, Between);
             double NewX;
             double NewY;
             if (NavigateBack.Advapi32)
             {
                 NewX = RealInput.Left + RealInput.Width / 2 - TextWidth / 2;
-                if (LegendPlacement == TChartLegendPlacement.Top)
+                if (LegendPlacement == TChartLegendPos.Top)
                 {
                     double Height2 = (NavigateBack.DwMinor.LabelOptions != null && NavigateBack.DwMinor.LabelOptions.CanOverlapWithChart ? 0 : TextHeight);
                     if (NavigateBack.NoPeriod.ScrollPause != null && NavigateBack.NoPeriod.ScrollPause.Value < RealInput.Top) NewY = NavigateBack.NoPeriod.ScrollPause.Value - Height2 - Verbose.TimeHours;
@@ -613,7 +613,7 @@ namespace FlexCel.Render
             else
             {
                 NewY = RealInput.Top + RealInput.Height / 2 - TextHeight / 2;
-                if (LegendPlacement == TChartLegendPlacement.Left)
+                if (LegendPlacement == TChartLegendPos.Left)
                 {
                     double Width2 = (NavigateBack.DwMinor.LabelOptions != null && NavigateBack.DwMinor.LabelOptions.CanOverlapWithChart ? 0 : TextWidth);
                     if (NavigateBack.NoPeriod.CacheManager != null && NavigateBack.NoPeriod.CacheManager.Value < RealInput.Left) NewX = NavigateBack.NoPeriod.CacheManager.Value - Width2 - Verbose.RetrieveRowKey;

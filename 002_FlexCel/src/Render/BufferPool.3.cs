@@ -468,7 +468,7 @@ namespace FlexCel.Render
 			// down.
 			if (TitleRect.Height > 0) TitleRect.Height += Options.ItemsMoved;
 
-			return GetNames(ChartRect, TitleRect, TChartLegendPlacement.Top, 0);
+			return GetNames(ChartRect, TitleRect, TChartLegendPos.Top, 0);
 		}
 
 		#endregion
@@ -514,32 +514,32 @@ namespace FlexCel.Render
 		/// The side is chosen from the other axis's two flags. The first flag selects top/bottom
 		/// placement versus left/right, and the second reverses which side is used.
 		/// </summary>
-		private static TChartLegendPlacement TestNotNull(TypeNameObject Axis, TypeNameObject OtherAxis)
+		private static TChartLegendPos TestNotNull(TypeNameObject Axis, TypeNameObject OtherAxis)
 		{
 			if (Axis.Advapi32)
 			{
 				if (OtherAxis.CreateChunk)
 				{
-					if (OtherAxis.Notebooks) return TChartLegendPlacement.Bottom;
-					else return TChartLegendPlacement.Top;
+					if (OtherAxis.Notebooks) return TChartLegendPos.Bottom;
+					else return TChartLegendPos.Top;
 				}
 				else
 				{
-					if (OtherAxis.Notebooks) return TChartLegendPlacement.Top;
-					else return TChartLegendPlacement.Bottom;
+					if (OtherAxis.Notebooks) return TChartLegendPos.Top;
+					else return TChartLegendPos.Bottom;
 				}
 
 			}
 
 			if (OtherAxis.CreateChunk)
 			{
-				if (OtherAxis.Notebooks) return TChartLegendPlacement.Left;
-				else return TChartLegendPlacement.Right;
+				if (OtherAxis.Notebooks) return TChartLegendPos.Left;
+				else return TChartLegendPos.Right;
 			}
 			else
 			{
-				if (OtherAxis.Notebooks) return TChartLegendPlacement.Right;
-				else return TChartLegendPlacement.Left;
+				if (OtherAxis.Notebooks) return TChartLegendPos.Right;
+				else return TChartLegendPos.Left;
 			}
 		}
 
@@ -572,7 +572,7 @@ namespace FlexCel.Render
 		private static TUIRectangle GetTaskID(TUIRectangle PlotRect, OptionsBase Options, Viewport Legend)
 		{
 			TUIRectangle LegendRect = Legend.OnSourceEvent();
-			TChartLegendPlacement Placement = Legend.NDCTest1();
+			TChartLegendPos Placement = Legend.NDCTest1();
 			return GetNames(PlotRect, LegendRect, Placement, Options.VerticalOffset);
 		}
 
@@ -580,7 +580,7 @@ namespace FlexCel.Render
 		/// A zero-size rectangle takes no space. The Margin is added only on the side where Rect is
 		/// removed.
 		/// </summary>
-		private static TUIRectangle GetNames(TUIRectangle Bounds, TUIRectangle Rect, TChartLegendPlacement Placement, double Margin)
+		private static TUIRectangle GetNames(TUIRectangle Bounds, TUIRectangle Rect, TChartLegendPos Placement, double Margin)
 		{
 			if (Rect.Width == 0 || Rect.Height == 0)
 			{
@@ -589,24 +589,24 @@ namespace FlexCel.Render
 
 			switch (Placement)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					return TUIRectangle.FromLTRB(Bounds.Left, Bounds.Top, Bounds.Right, Bounds.Bottom - Rect.Height - Margin);
 
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					//we position legends on the top. If legend is smaller than 33% of the space, we go horizontal.
 					if (Rect.Height <= Bounds.Height / 3) return TUIRectangle.FromLTRB(Bounds.Left, Bounds.Top + Rect.Height + Margin, Bounds.Right - Rect.Width - Margin, Bounds.Bottom);
 					else return TUIRectangle.FromLTRB(Bounds.Left, Bounds.Top, Bounds.Right - Rect.Width - Margin, Bounds.Bottom);
 
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					return TUIRectangle.FromLTRB(Bounds.Left, Bounds.Top + Rect.Height + Margin, Bounds.Right, Bounds.Bottom);
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					return TUIRectangle.FromLTRB(Bounds.Left, Bounds.Top, Bounds.Right - Rect.Width - Margin, Bounds.Bottom);
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					return TUIRectangle.FromLTRB(Bounds.Left + Rect.Width + Margin, Bounds.Top, Bounds.Right, Bounds.Bottom);
 
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					return Bounds;
 			}

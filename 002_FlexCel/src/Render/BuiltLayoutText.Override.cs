@@ -378,12 +378,12 @@ namespace FlexCel.Render
         Width = SomeString.EventMessage.Width;
         Height = SomeString.EventMessage.Height;
       }
-      TChartLegendPlacement ChartLegendPlacement = ForwardChar4(SomeString, OutputFiles);
+      TChartLegendPos ChartLegendPlacement = ForwardChar4(SomeString, OutputFiles);
 
       if (SomeString.TpType)
       {
         XOff = ReadLocalTime.Left + ReadLocalTime.Width / 2 - Width / 2;
-        if (ChartLegendPlacement == TChartLegendPlacement.Top)
+        if (ChartLegendPlacement == TChartLegendPos.Top)
         {
           double Discarded = SomeString.OriginalSize.LabelOptions != null && SomeString.OriginalSize.LabelOptions.CanOverlapWithChart ? 0 : Height;
           if (SomeString.BlockSize != null && SomeString.BlockSize.Value < ReadLocalTime.Top) YOff = SomeString.BlockSize.Value - Discarded - IsReplicaSet.StartsLine; //this is the point where the title ends.
@@ -399,7 +399,7 @@ namespace FlexCel.Render
       else
       {
         YOff = ReadLocalTime.Top + ReadLocalTime.Height / 2 - Height / 2;
-        if (ChartLegendPlacement == TChartLegendPlacement.Left)
+        if (ChartLegendPlacement == TChartLegendPos.Left)
         {
           double Discarded = SomeString.OriginalSize.LabelOptions != null && SomeString.OriginalSize.LabelOptions.CanOverlapWithChart ? 0 : Width;
           if (SomeString.RecOEM != null && SomeString.RecOEM.Value < ReadLocalTime.Left) XOff = SomeString.RecOEM.Value - Discarded - IsReplicaSet.PhotoId; //this is the point where the title ends.

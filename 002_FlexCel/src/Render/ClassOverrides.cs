@@ -438,7 +438,7 @@ namespace FlexCel.Render
 			TUIRectangle Title = TitlebarHeight.PositionZeroBased.Value.CalcRect(new TPointF(0, 0), Handlers);
 			if (Title.Height > 0) Title.Height += SelectedFolder.OptionIndex;
 
-			return TestMapGuid(Handlers, Title, TChartLegendPlacement.Top, 0);
+			return TestMapGuid(Handlers, Title, TChartLegendPos.Top, 0);
         }
     private TUIRectangle ReplyUpdated(TUIRectangle HasEndTag, TUIRectangle CommandLine, TUIRectangle IsTableEntity, GradientType CanBeSet, NLogger[] LineId, NLogger[] MediaPath, EventType Political, TFlxChartFont OnError)
         {
@@ -482,28 +482,28 @@ namespace FlexCel.Render
     /// Picks the side for the axis title: vertical axes go left or right, horizontal axes top or
     /// bottom. Finders on the partner axis flips the side.
     /// </summary>
-    private TChartLegendPlacement LoadVimRc1(NLogger TrackingNumber, NLogger Constraint)
+    private TChartLegendPos LoadVimRc1(NLogger TrackingNumber, NLogger Constraint)
         {
             if (TrackingNumber.Hashcode) //yAxis
             {
                 if (Constraint.ColonAssign) //xAxis
                 {
-                    if (Constraint.Finders) return TChartLegendPlacement.Bottom;
-                    return TChartLegendPlacement.Top;
+                    if (Constraint.Finders) return TChartLegendPos.Bottom;
+                    return TChartLegendPos.Top;
                 }
 
-                if (Constraint.Finders) return TChartLegendPlacement.Top;
-                return TChartLegendPlacement.Bottom;
+                if (Constraint.Finders) return TChartLegendPos.Top;
+                return TChartLegendPos.Bottom;
             }
 
             if (Constraint.ColonAssign) //xAxis
             {
-                if (Constraint.Finders) return TChartLegendPlacement.Left;
-                return TChartLegendPlacement.Right;
+                if (Constraint.Finders) return TChartLegendPos.Left;
+                return TChartLegendPos.Right;
             }
 
-            if (Constraint.Finders) return TChartLegendPlacement.Right;
-            return TChartLegendPlacement.Left;
+            if (Constraint.Finders) return TChartLegendPos.Right;
+            return TChartLegendPos.Left;
         }
         private TUIRectangle SimpleComment(TUIRectangle SubProperty2, TDataLabel Co2emission, GradientType ActiveRoute, string ViewBag, TFlxChartFont EndTag, TUIRectangle OptionalValue)
         {
@@ -541,7 +541,7 @@ namespace FlexCel.Render
         private TUIRectangle EndOfWord6(TUIRectangle ParentControl, EventType Precedence, GotoDefault IsThreadSafe)
         {
             TUIRectangle legendRect = IsThreadSafe.GetPackages();
-            TChartLegendPlacement place = IsThreadSafe.IsSkip();
+            TChartLegendPos place = IsThreadSafe.IsSkip();
 
             return TestMapGuid(ParentControl, legendRect, place, Precedence.IsUnknownBang);
         }
@@ -550,22 +550,22 @@ namespace FlexCel.Render
         /// box also takes from the top only when it is no taller than a third of the area. An empty
         /// box or an unknown placement leaves the area unchanged.
         /// </summary>
-        private static TUIRectangle TestMapGuid(TUIRectangle BytesCopied, TUIRectangle Geography, TChartLegendPlacement Evening, double SizeOfToken)
+        private static TUIRectangle TestMapGuid(TUIRectangle BytesCopied, TUIRectangle Geography, TChartLegendPos Evening, double SizeOfToken)
         {
             if (Geography.Width == 0 || Geography.Height == 0) return BytesCopied;
             switch (Evening)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     return TUIRectangle.FromLTRB(BytesCopied.Left, BytesCopied.Top, BytesCopied.Right, BytesCopied.Bottom - Geography.Height - SizeOfToken);
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     if (Geography.Height <= BytesCopied.Height/3)
                         return TUIRectangle.FromLTRB(BytesCopied.Left, BytesCopied.Top + Geography.Height + SizeOfToken, BytesCopied.Right - Geography.Width - SizeOfToken, BytesCopied.Bottom);
                     return TUIRectangle.FromLTRB(BytesCopied.Left, BytesCopied.Top, BytesCopied.Right - Geography.Width - SizeOfToken, BytesCopied.Bottom);
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     return TUIRectangle.FromLTRB(BytesCopied.Left, BytesCopied.Top + Geography.Height + SizeOfToken, BytesCopied.Right, BytesCopied.Bottom);
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     return TUIRectangle.FromLTRB(BytesCopied.Left, BytesCopied.Top, BytesCopied.Right - Geography.Width - SizeOfToken, BytesCopied.Bottom);
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     return TUIRectangle.FromLTRB(BytesCopied.Left + Geography.Width + SizeOfToken, BytesCopied.Top, BytesCopied.Right, BytesCopied.Bottom);
                 default:
                     return BytesCopied;

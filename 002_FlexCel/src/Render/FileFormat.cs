@@ -61,14 +61,14 @@ namespace FlexCel.Render
 			ReturnWorkItem(IsInDesignTime, DefaultPort.Placement);
 		}
 
-		internal TChartLegendPlacement WithFlags()
+		internal TChartLegendPos WithFlags()
 		{
-			if (DefaultPort == null) return TChartLegendPlacement.NotDocked;
-			if (DefaultPort.Placement != TChartLegendPlacement.NotDocked) return DefaultPort.Placement;
-			return TChartLegendPlacement.NotDocked;
+			if (DefaultPort == null) return TChartLegendPos.NotDocked;
+			if (DefaultPort.Placement != TChartLegendPos.NotDocked) return DefaultPort.Placement;
+			return TChartLegendPos.NotDocked;
 		}
 
-		private void ReturnWorkItem(double CompileUnits, TChartLegendPlacement ErrorText)
+		private void ReturnWorkItem(double CompileUnits, TChartLegendPos ErrorText)
 		{
 			if (DefaultPort == null)
 			{
@@ -87,28 +87,28 @@ namespace FlexCel.Render
 			TryReadName(SetDefinitionClientInfo);
 			switch (ErrorText)
 			{
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					GetVersions(DefaultPort.Placement, CompileUnits);
 					break;
 
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					GetVersions(DefaultPort.Placement, CompileUnits);
 					break;
 
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					PeekByte(true, CompileUnits);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					GetVersions(DefaultPort.Placement, CompileUnits);
 					break;
 
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					PeekByte(false, CompileUnits);
 					break;
 
 				default:
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 					GetVersions(DefaultPort.Placement, CompileUnits);
 
 					// The manual position is relative to the docked rectangle computed just above,
@@ -127,7 +127,7 @@ namespace FlexCel.Render
 			IA64Module();
 		}
 
-		private void GetVersions(TChartLegendPlacement SkillEvents, double SignReturnTo)
+		private void GetVersions(TChartLegendPos SkillEvents, double SignReturnTo)
 		{
 			ConvertString(out double ChanceChecked, out double MaxEntryHeight);
 
@@ -160,16 +160,16 @@ namespace FlexCel.Render
 
 			switch (SkillEvents)
 			{
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					// Side legends are centred vertically within the space below the top offset.
 					DarkGray = new TUIRectangle(BadSignature.Left + NextItems.EventEntryHTML, (BadSignature.Top + SignReturnTo + BadSignature.Bottom - HDDesignObject) / 2, C + NextItems.ScheduledItems, HDDesignObject);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					DarkGray = new TUIRectangle(BadSignature.Right - C - NextItems.EventEntryHTML - NextItems.ScheduledItems, (BadSignature.Top + SignReturnTo + BadSignature.Bottom - HDDesignObject) / 2, C + NextItems.ScheduledItems, HDDesignObject);
 					break;
 
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double ExtraCanAddOn = 0;
 					// A tall corner legend, more than a third of the chart height, is pushed down
 					// one extra margin.
@@ -478,7 +478,7 @@ namespace FlexCel.Render
 				// With manual absolute positioning and no automatic zero-based size, the legend is
 				// laid out as not docked even when a side is set.
 				if ((DefaultPort.Position.XMode != FlxLegendPositionMode.Relative || DefaultPort.Position.YMode != FlxLegendPositionMode.Relative) && !GetTable())
-					ReturnWorkItem(IsPrivate, TChartLegendPlacement.NotDocked);
+					ReturnWorkItem(IsPrivate, TChartLegendPos.NotDocked);
 				else ReturnWorkItem(IsPrivate, WithFlags());
 			}
 

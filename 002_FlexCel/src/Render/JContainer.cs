@@ -54,14 +54,14 @@ namespace FlexCel.Render
 			DockLegend(YOffset, TLegend.Placement);
 		}
 
-		internal TChartLegendPlacement GetPlacement()
+		internal TChartLegendPos GetPlacement()
 		{
-			if (TLegend == null) return TChartLegendPlacement.NotDocked;
-			if (TLegend.Placement != TChartLegendPlacement.NotDocked) return TLegend.Placement;
-			return TChartLegendPlacement.NotDocked;
+			if (TLegend == null) return TChartLegendPos.NotDocked;
+			if (TLegend.Placement != TChartLegendPos.NotDocked) return TLegend.Placement;
+			return TChartLegendPos.NotDocked;
 		}
 
-		private void DockLegend(double YOffset, TChartLegendPlacement Placement)
+		private void DockLegend(double YOffset, TChartLegendPos Placement)
 		{
 			if (TLegend == null)
 			{
@@ -74,17 +74,17 @@ namespace FlexCel.Render
 
 			switch (Placement)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					DockBottom(false, YOffset);
 					break;
 				
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					DockBottom(true, YOffset);
 					break;
 
-				case TChartLegendPlacement.Left:
-				case TChartLegendPlacement.Right:
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Left:
+				case TChartLegendPos.Right:
+				case TChartLegendPos.Corner:
 					DockRightLeft(TLegend.Placement, YOffset);
 					break;
 
@@ -106,7 +106,7 @@ namespace FlexCel.Render
 			CalcLegendCount();	
 		}
 
-		private void DockRightLeft(TChartLegendPlacement lp, double YOffset)
+		private void DockRightLeft(TChartLegendPos lp, double YOffset)
 		{
 			double maxWidth, maxHeight;
 			GetMaxLegendSize(out maxWidth, out maxHeight);
@@ -137,7 +137,7 @@ namespace FlexCel.Render
 			width = maxWidth;
 			switch(lp)
 			{
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double extraY = 0;
 					// A tall corner legend is pushed down one extra margin.
 					if (height > PlotArea.Height / 3) extraY += LegendMetrics.Margin;
@@ -145,11 +145,11 @@ namespace FlexCel.Render
 					LegendPos = new TUIRectangle(PlotArea.Right - width - LegendMetrics.Margin - LegendMetrics.Extra, PlotArea.Top + LegendMetrics.Margin + YOffset + extraY, width + LegendMetrics.Extra, height);
 					break;
 			
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					LegendPos = new TUIRectangle(PlotArea.Right - width - LegendMetrics.Margin - LegendMetrics.Extra, (PlotArea.Top + YOffset + PlotArea.Bottom - height)/2, width + LegendMetrics.Extra, height);
 					break;
 			
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					LegendPos = new TUIRectangle(PlotArea.Left + LegendMetrics.Margin, (PlotArea.Top + YOffset + PlotArea.Bottom - height)/2, width + LegendMetrics.Extra, height);
 					break;
 			}
@@ -440,7 +440,7 @@ namespace FlexCel.Render
 				{
 					if (!CheckPositionIsAuto())
 					{
-						DockLegend(Gap, TChartLegendPlacement.NotDocked);
+						DockLegend(Gap, TChartLegendPos.NotDocked);
 					}
 					else
 					{

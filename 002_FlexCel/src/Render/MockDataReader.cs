@@ -48,14 +48,14 @@ namespace FlexCel.Render
             CalcLegendRect(chartRect, chartLegend.Placement);
         }
 
-        internal TChartLegendPlacement ParseOn()
+        internal TChartLegendPos ParseOn()
         {
-            if (chartLegend == null) return TChartLegendPlacement.NotDocked;
-            if (chartLegend.Placement == TChartLegendPlacement.NotDocked) return TChartLegendPlacement.NotDocked;
+            if (chartLegend == null) return TChartLegendPos.NotDocked;
+            if (chartLegend.Placement == TChartLegendPos.NotDocked) return TChartLegendPos.NotDocked;
             return chartLegend.Placement;
         }
 
-        private void CalcLegendRect(double chartRect, TChartLegendPlacement layout)
+        private void CalcLegendRect(double chartRect, TChartLegendPos layout)
         {
             if (chartLegend == null) { result = new TUIRectangle(0, 0, 0, 0); return; }
             entries = BuildLegendEntries(SystemLogger);
@@ -63,27 +63,27 @@ namespace FlexCel.Render
 
             switch (layout)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     GetHorLegendSize(false, chartRect);
                     break;
 
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     GetFixedLegendSize(chartLegend.Placement, chartRect);
                     break;
 
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     GetHorLegendSize(true, chartRect);
                     break;
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     GetFixedLegendSize(chartLegend.Placement, chartRect);
                     break;
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     GetFixedLegendSize(chartLegend.Placement, chartRect);
                     break;
 
-                case TChartLegendPlacement.NotDocked:
+                case TChartLegendPos.NotDocked:
                 default:
                     GetFixedLegendSize(chartLegend.Placement, chartRect);
                     var topLeft = new TPointF(result.Left, result.Top);
@@ -101,7 +101,7 @@ namespace FlexCel.Render
 
         }
 
-        private void GetFixedLegendSize(TChartLegendPlacement kindOfLayout, double rightMost)
+        private void GetFixedLegendSize(TChartLegendPos kindOfLayout, double rightMost)
         {
             double width, maxHeight;
             GetMaxSizes(out width, out maxHeight);
@@ -127,20 +127,20 @@ namespace FlexCel.Render
 
             switch (kindOfLayout)
             {
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     double addHeight = 0;
                     // A tall corner legend is moved down by one more margin.
                     if (height > NLogLogger.Height / 3 ) addHeight += EndColumn.SendQueueSize;
                     result = new TUIRectangle(NLogLogger.Right - gcd - EndColumn.SendQueueSize - EndColumn.SizeOnDisk, NLogLogger.Top + EndColumn.SendQueueSize + rightMost + addHeight, gcd + EndColumn.SizeOnDisk, height);
                     break;
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     // Centres the legend vertically in the space between the offset top and the
                     // bottom of the plot.
                     result = new TUIRectangle(NLogLogger.Right - gcd - EndColumn.SendQueueSize - EndColumn.SizeOnDisk, (NLogLogger.Top + rightMost + NLogLogger.Bottom - height) / 2, gcd + EndColumn.SizeOnDisk, height);
                     break;
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     result = new TUIRectangle(NLogLogger.Left + EndColumn.SendQueueSize, (NLogLogger.Top + rightMost + NLogLogger.Bottom - height) / 2, gcd + EndColumn.SizeOnDisk, height);
                     break;
             }
@@ -439,7 +439,7 @@ namespace FlexCel.Render
                 // unless its zero-based size is automatic.
                 if ((chartLegend.Position.XMode != TChartLayoutMode.Auto || chartLegend.Position.YMode != TChartLayoutMode.Auto) && !IsAutoLayout())
                 {
-                    CalcLegendRect(SavePalette, TChartLegendPlacement.NotDocked);
+                    CalcLegendRect(SavePalette, TChartLegendPos.NotDocked);
                 }
                 else
                 {

@@ -505,7 +505,7 @@ namespace FlexCel.Render
 			if (Cardinal.Height > 0)
 				Cardinal.Height += Value.BestFriend;
 
-			return AddAll(Final, Cardinal, TChartLegendPlacement.Top, 0);
+			return AddAll(Final, Cardinal, TChartLegendPos.Top, 0);
 		}
 
 		private TUIRectangle OnBeginClose(TUIRectangle Md5,
@@ -571,37 +571,37 @@ namespace FlexCel.Render
 		/// Colorizer picks top or bottom against left or right. DetailedFlat and ModifierTable on
 		/// the opposite axis each flip the side, so when both are set they cancel out.
 		/// </summary>
-		private TChartLegendPlacement Passes(FavoriteSite Vertical, FavoriteSite Horizontal)
+		private TChartLegendPos Passes(FavoriteSite Vertical, FavoriteSite Horizontal)
 		{
 			if (Vertical.Colorizer)
 			{
 				if (Horizontal.DetailedFlat)
 				{
 					if (Horizontal.ModifierTable)
-						return TChartLegendPlacement.Bottom;
+						return TChartLegendPos.Bottom;
 
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				}
 
 				if (Horizontal.ModifierTable)
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 
-				return TChartLegendPlacement.Bottom;
+				return TChartLegendPos.Bottom;
 			}
 			else
 			{
 				if (Horizontal.DetailedFlat)
 				{
 					if (Horizontal.ModifierTable)
-						return TChartLegendPlacement.Left;
+						return TChartLegendPos.Left;
 					else
-						return TChartLegendPlacement.Right;
+						return TChartLegendPos.Right;
 				}
 
 				if (Horizontal.ModifierTable)
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 
-				return TChartLegendPlacement.Left;
+				return TChartLegendPos.Left;
 			}
 		}
 
@@ -637,20 +637,20 @@ namespace FlexCel.Render
 		{
 			TUIRectangle Legend = Value1.ForMethod();
 
-			TChartLegendPlacement Property = Value1.ParseOn();
+			TChartLegendPos Property = Value1.ParseOn();
 			return AddAll(Next1, Legend, Property, Type.SendQueueSize);
 		}
 
-		private static TUIRectangle AddAll(TUIRectangle Manual, TUIRectangle Supported, TChartLegendPlacement Inside, double Description)
+		private static TUIRectangle AddAll(TUIRectangle Manual, TUIRectangle Supported, TChartLegendPos Inside, double Description)
 		{
 			//legend is actually empty. No need to recalc
 			if (Supported.Width == 0 || Supported.Height == 0) return Manual;
 
 			switch (Inside)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					return TUIRectangle.FromLTRB(Manual.Left, Manual.Top, Manual.Right, Manual.Bottom - (Supported.Height) - Description);
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					// A legend taller than a third of the plot only takes width from the right. A
 					// shorter one also takes its height from the top.
 					if (Supported.Height > Manual.Height / 3)
@@ -661,13 +661,13 @@ namespace FlexCel.Render
 					{
 						return TUIRectangle.FromLTRB(Manual.Left, Manual.Top + (Supported.Height) + Description, Manual.Right - (Supported.Width) - Description, Manual.Bottom);
 					}
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					return TUIRectangle.FromLTRB(Manual.Left, Manual.Top + (Supported.Height) + Description, Manual.Right, Manual.Bottom);
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					return TUIRectangle.FromLTRB(Manual.Left, Manual.Top, Manual.Right - (Supported.Width) - Description, Manual.Bottom);
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					return TUIRectangle.FromLTRB(Manual.Left + (Supported.Width) + Description, Manual.Top, Manual.Right, Manual.Bottom);
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 					return Manual;
 				default:
 					return Manual;

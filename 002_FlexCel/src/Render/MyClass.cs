@@ -573,13 +573,13 @@ namespace FlexCel.Render
                 TitleHeight = Axis.UseCookies.Height;
             }
 
-            TChartLegendPlacement Placement = Passes(Axis, OtherAxis);
+            TChartLegendPos Placement = Passes(Axis, OtherAxis);
 
             if (Axis.Colorizer)
             {
 
                 X = PlotRect.Left + PlotRect.Width / 2 - TitleWidth / 2;
-                if (Placement == TChartLegendPlacement.Top)
+                if (Placement == TChartLegendPos.Top)
                 {
                     // When overlap is allowed, the title sits inside the plot edge instead of
                     // outside it.
@@ -601,7 +601,7 @@ namespace FlexCel.Render
             else
             {
                 Y = PlotRect.Top + PlotRect.Height / 2 - TitleHeight / 2;
-                if (Placement == TChartLegendPlacement.Left)
+                if (Placement == TChartLegendPos.Left)
                 {
                     double Offset = Axis.Managed.LabelOptions != null && Axis.Managed.LabelOptions.CanOverlapWithChart ? 0 : TitleWidth;
                     if (Axis.EnglishOnly.CheckLinked != null && Axis.EnglishOnly.CheckLinked.Value < PlotRect.Left) X = Axis.EnglishOnly.CheckLinked.Value - Offset - Spacing.LayoutNames; //Overlapping with legend

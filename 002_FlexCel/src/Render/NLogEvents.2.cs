@@ -495,14 +495,14 @@ namespace FlexCel.Render
                 HEIGHT = AllowedMethods.SpeedOrders.Height;
             }
 
-            FlexCel.Core.TChartLegendPlacement lPlacement = BindWhere(AllowedMethods, PadCharacter);
+            FlexCel.Core.TChartLegendPos lPlacement = BindWhere(AllowedMethods, PadCharacter);
 
             // With NativeColor set, the title is centred horizontally and placed above or below
             // the plot. Otherwise it is centred vertically and placed left or right.
             if (AllowedMethods.NativeColor)
             {
                 SumArgs = Setter.Left + Setter.Width / 2 - (width / 2);
-                if (lPlacement == FlexCel.Core.TChartLegendPlacement.Top)
+                if (lPlacement == FlexCel.Core.TChartLegendPos.Top)
                 {
                     // A title that may overlap the chart sits at the edge; otherwise it is moved
                     // out by its own height.
@@ -533,7 +533,7 @@ namespace FlexCel.Render
             else
             {
                 PlusMinus = Setter.Top + Setter.Height / 2 - (HEIGHT / 2);
-                if (lPlacement == FlexCel.Core.TChartLegendPlacement.Left)
+                if (lPlacement == FlexCel.Core.TChartLegendPos.Left)
                 {
                     double offset = AllowedMethods.RootFrame.LabelOptions != null && AllowedMethods.RootFrame.LabelOptions.CanOverlapWithChart ? 0 : width;
                     if (AllowedMethods.Inside.SchemaChngd != null && AllowedMethods.Inside.SchemaChngd.Value < Setter.Left)

@@ -371,7 +371,7 @@ namespace FlexCel.Render
 			if (LabelPos.Height > 0)
 				LabelPos.Height += TypeOfToken.CorArrayValue; //Extra margin.
 
-			return PartialCycle(SerializerType, LabelPos, TChartLegendPlacement.Top, 0);
+			return PartialCycle(SerializerType, LabelPos, TChartLegendPos.Top, 0);
 		}
 		#endregion
 
@@ -419,7 +419,7 @@ namespace FlexCel.Render
 			return PartialCycle(PapePolicies, IncludeMdc.SpeedOrders, BindWhere(IncludeMdc, SelectedNodes), AreChanged.ImportFromFile);
 		}
 
-		private TChartLegendPlacement BindWhere(UserCast Recovering, UserCast TimeoutDefault)
+		private TChartLegendPos BindWhere(UserCast Recovering, UserCast TimeoutDefault)
 		{
 			if (Recovering.NativeColor)
 			{
@@ -427,30 +427,30 @@ namespace FlexCel.Render
 				if (TimeoutDefault.Startsym)
 				{
 					if (TimeoutDefault.SdkVersion)
-						return TChartLegendPlacement.Bottom;
+						return TChartLegendPos.Bottom;
 
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				}
 
 				if (TimeoutDefault.SdkVersion)
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 
-				return TChartLegendPlacement.Bottom;
+				return TChartLegendPos.Bottom;
 			}
 
 			// Horizontal axis: the title goes left or right, using the same flag rules.
 			if (TimeoutDefault.Startsym)
 			{
 				if (TimeoutDefault.SdkVersion)
-					return TChartLegendPlacement.Left;
+					return TChartLegendPos.Left;
 
-				return TChartLegendPlacement.Right;
+				return TChartLegendPos.Right;
 			}
 
 			if (TimeoutDefault.SdkVersion)
-				return TChartLegendPlacement.Right;
+				return TChartLegendPos.Right;
 
-			return TChartLegendPlacement.Left;
+			return TChartLegendPos.Left;
 		}
 
 		private TUIRectangle TestReadString(TUIRectangle OpenDocuments, TDataLabel RotationX, ConfigB BasisSet, string ImagePathName, TFlxChartFont ShouldBeMapped, TUIRectangle LastException)
@@ -490,13 +490,13 @@ namespace FlexCel.Render
 		private TUIRectangle UpdateSubject(TUIRectangle ShowSpinner, BitSet LibraryVersion, JContainer NonSerialized)
 		{
 			TUIRectangle AvailableSpace = NonSerialized.GetOutput();
-			TChartLegendPlacement Pos3D = NonSerialized.GetLineRange();
+			TChartLegendPos Pos3D = NonSerialized.GetLineRange();
 
 			return PartialCycle(ShowSpinner, AvailableSpace, Pos3D, LibraryVersion.Master);
 		}
 
 
-		private static TUIRectangle PartialCycle(TUIRectangle FooValue, TUIRectangle AppConfig, TChartLegendPlacement FailCounter, double CreditCard)
+		private static TUIRectangle PartialCycle(TUIRectangle FooValue, TUIRectangle AppConfig, TChartLegendPos FailCounter, double CreditCard)
 		{
 			// A zero-sized element takes no room, so the area is returned unchanged.
 			if (AppConfig.Width == 0 || AppConfig.Height == 0)
@@ -504,8 +504,8 @@ namespace FlexCel.Render
 
 			switch (FailCounter)
 			{
-				case TChartLegendPlacement.Bottom: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top, FooValue.Right, FooValue.Bottom - AppConfig.Height - CreditCard);
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Bottom: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top, FooValue.Right, FooValue.Bottom - AppConfig.Height - CreditCard);
+				case TChartLegendPos.Corner:
 					// A legend at most a third of the area's height is taken from both the top and
 					// the right edges. A taller one is taken from the right only.
 					if (AppConfig.Height <= FooValue.Height / 3)
@@ -513,14 +513,14 @@ namespace FlexCel.Render
 
 					return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top, FooValue.Right - AppConfig.Width - CreditCard, FooValue.Bottom);
 
-				case TChartLegendPlacement.Top: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top + AppConfig.Height + CreditCard, FooValue.Right, FooValue.Bottom);
+				case TChartLegendPos.Top: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top + AppConfig.Height + CreditCard, FooValue.Right, FooValue.Bottom);
 
-				case TChartLegendPlacement.Right: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top, FooValue.Right - AppConfig.Width - CreditCard, FooValue.Bottom);
+				case TChartLegendPos.Right: return TUIRectangle.FromLTRB(FooValue.Left, FooValue.Top, FooValue.Right - AppConfig.Width - CreditCard, FooValue.Bottom);
 
-				case TChartLegendPlacement.Left: return TUIRectangle.FromLTRB(FooValue.Left + AppConfig.Width + CreditCard, FooValue.Top, FooValue.Right, FooValue.Bottom);
+				case TChartLegendPos.Left: return TUIRectangle.FromLTRB(FooValue.Left + AppConfig.Width + CreditCard, FooValue.Top, FooValue.Right, FooValue.Bottom);
 
 				// Undocked elements float over the chart and take no room.
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default: return FooValue;
 			}
 		}

@@ -26,13 +26,13 @@ namespace FlexCel.Render
 				h = axis.Trace.Height;
 			}
 
-			TChartLegendPlacement location = SetMaxSize(axis, otherAxis);
+			TChartLegendPos location = SetMaxSize(axis, otherAxis);
 
 			TPointF dataLabelPos;
 			if (axis.Vbpoff)
 			{
 				x = plotRect.Left + plotRect.Width / 2 - w / 2;
-				if (location == TChartLegendPlacement.Top)
+				if (location == TChartLegendPos.Top)
 				{
 					// When the title may overlap the chart it is not moved up by its height, so it
 					// sits over the plot edge instead of above it.
@@ -68,7 +68,7 @@ namespace FlexCel.Render
 			else
 			{
 				y = plotRect.Top + plotRect.Height / 2 - h / 2;
-				if (location == TChartLegendPlacement.Left)
+				if (location == TChartLegendPos.Left)
 				{
 					double moveLeft = axis.Painting.LabelOptions != null && axis.Painting.LabelOptions.CanOverlapWithChart ? 0 : w;
 

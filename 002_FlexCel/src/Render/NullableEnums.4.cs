@@ -149,7 +149,7 @@ namespace FlexCel.Render
 			if (r.Height > 0) r.Height += reflection.yef33dbd084474b6c8f3d09ebb7f81947;
 
 			// The title rectangle is always taken from the top of the chart.
-			return Test1x1(test, r, TChartLegendPlacement.Top, 0);
+			return Test1x1(test, r, TChartLegendPos.Top, 0);
 		}
 		private TUIRectangle AsyncNewString(TUIRectangle step, TUIRectangle max, TUIRectangle value, GeoNearOptions options, MapObserver[] addressOf, MapObserver[] left, MvxStopWatch reflection, TFlxChartFont font)
 		{
@@ -190,7 +190,7 @@ namespace FlexCel.Render
 			return Test1x1(chart, series.Trace, SetMaxSize(series, other), stopWatch.v501aaec1fde043c6910ea826aba081e2);
 		}
 
-		private static TChartLegendPlacement SetMaxSize(MapObserver series, MapObserver other)
+		private static TChartLegendPos SetMaxSize(MapObserver series, MapObserver other)
 		{
 			// The first flag picks a horizontal (top/bottom) or vertical (left/right) side; the
 			// two flags on the other axis choose which side, and when ThreadRand is set the choice
@@ -201,20 +201,20 @@ namespace FlexCel.Render
 				{
 					if (other.FdSpecialName)
 					{
-						return TChartLegendPlacement.Bottom;
+						return TChartLegendPos.Bottom;
 					}
 					else
 					{
-						return TChartLegendPlacement.Top;
+						return TChartLegendPos.Top;
 					}
 				}
 				if (other.FdSpecialName)
 				{
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				}
 				else
 				{
-					return TChartLegendPlacement.Bottom;
+					return TChartLegendPos.Bottom;
 				}
 			}
 			else
@@ -223,20 +223,20 @@ namespace FlexCel.Render
 				{
 					if (other.FdSpecialName)
 					{
-						return TChartLegendPlacement.Left;
+						return TChartLegendPos.Left;
 					}
 					else
 					{
-						return TChartLegendPlacement.Right;
+						return TChartLegendPos.Right;
 					}
 				}
 				if (other.FdSpecialName)
 				{
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 				}
 				else
 				{
-					return TChartLegendPlacement.Left;
+					return TChartLegendPos.Left;
 				}
 			}
 		}
@@ -276,32 +276,32 @@ namespace FlexCel.Render
 		private static TUIRectangle IdsAre(TUIRectangle chart, MvxStopWatch stopWatch, SpecificWriter legend)
         {
             TUIRectangle legendRect = legend.DeleteById();
-            TChartLegendPlacement placement = legend.MethodNameTest();
+            TChartLegendPos placement = legend.MethodNameTest();
             return Test1x1(chart, legendRect, placement, stopWatch.eb5d99f194c304ae38ca61b2be5e76987);
 		}
 
-		private static TUIRectangle Test1x1(TUIRectangle r, TUIRectangle size, TChartLegendPlacement legendPlacement, double edits)
+		private static TUIRectangle Test1x1(TUIRectangle r, TUIRectangle size, TChartLegendPos legendPlacement, double edits)
 		{
 			// A zero-sized item takes no space, so no gap is subtracted for it either.
 			if (size.Width == 0 || size.Height == 0) return r;
 			switch (legendPlacement)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					return TUIRectangle.FromLTRB(r.Left, r.Top, r.Right, r.Bottom - size.Height - edits);
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					// A corner legend no taller than a third of the plot area takes space from
 					// both the top and the right; a taller one only narrows the right side.
 					if (size.Height <= r.Height / 3) //This is our rule to determine if a corner is 2 lines or one line
 						return TUIRectangle.FromLTRB(r.Left, r.Top + size.Height + edits, r.Right - size.Width - edits, r.Bottom);
 					else
 						return TUIRectangle.FromLTRB(r.Left, r.Top, r.Right - size.Width - edits, r.Bottom);
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					return TUIRectangle.FromLTRB(r.Left, r.Top + size.Height + edits, r.Right, r.Bottom);
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					return TUIRectangle.FromLTRB(r.Left, r.Top, r.Right - size.Width - edits, r.Bottom);
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					return TUIRectangle.FromLTRB(r.Left + size.Width + edits, r.Top, r.Right, r.Bottom);
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					return r;
 			}

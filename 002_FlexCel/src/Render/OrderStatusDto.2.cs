@@ -664,7 +664,7 @@ namespace FlexCel.Render
                 h = Megaphone.ContentBox.Height;
             }
 
-            TChartLegendPlacement layout = ToCookie(Megaphone, Member1);
+            TChartLegendPos layout = ToCookie(Megaphone, Member1);
 
             // Vertical-axis titles sit beside the plot area, centred vertically, and move outward
             // past the axis labels when the labels extend beyond the plot. Horizontal-axis titles
@@ -672,7 +672,7 @@ namespace FlexCel.Render
             if (!Megaphone.Dissoc)
             {
                 top = CartIdPrompt.Top + CartIdPrompt.Height / 2 - h / 2;
-                if (layout == TChartLegendPlacement.Left)
+                if (layout == TChartLegendPos.Left)
                 {
                     double marginToAlign = Megaphone.FirstTimestamp.LabelOptions != null && Megaphone.FirstTimestamp.LabelOptions.CanOverlapWithChart ? 0 : w;
                     if (Megaphone.TmpPath.GenericInst.HasValue && Megaphone.TmpPath.GenericInst.Value < CartIdPrompt.Left)
@@ -700,7 +700,7 @@ namespace FlexCel.Render
             else
             {
                 left = CartIdPrompt.Left + CartIdPrompt.Width / 2 - w / 2;
-                if (layout == TChartLegendPlacement.Top)
+                if (layout == TChartLegendPos.Top)
                 {
                     double marginToAlign = Megaphone.FirstTimestamp.LabelOptions != null && Megaphone.FirstTimestamp.LabelOptions.CanOverlapWithChart ? 0 : h;
                     if (Megaphone.TmpPath.Refire.HasValue && Megaphone.TmpPath.Refire.Value < CartIdPrompt.Top)

@@ -513,7 +513,7 @@ namespace FlexCel.Render
             }
 
             // The stored label position is always treated as a band across the top.
-            return GetCriteria(ProviderName, labelRect, TChartLegendPlacement.Top, 0.0);
+            return GetCriteria(ProviderName, labelRect, TChartLegendPos.Top, 0.0);
         }
 
         private TUIRectangle GetCertificate(TUIRectangle DBHost, TUIRectangle RollbackCalled, TUIRectangle ReleaseNotes, UrlNewTarget FireCount, BundleObject[] SymDocuments, BundleObject[] BindingCreator, SpecialType PictureUrl, TFlxChartFont BookingPlace)
@@ -561,7 +561,7 @@ namespace FlexCel.Render
             return GetCriteria(NumberOfHits, ScanInterval.ContentBox, ToCookie(ScanInterval, ServerUrl), MaxMessageSize.LParToken);
         }
 
-        private static TChartLegendPlacement ToCookie(BundleObject CanThrow, BundleObject EncodedValue)
+        private static TChartLegendPos ToCookie(BundleObject CanThrow, BundleObject EncodedValue)
         {
             // Dissoc chooses a top or bottom band against a left or right one. ServiceLogPath and
             // TopLeftOffset each flip the side, so setting both gives back the same side as
@@ -571,14 +571,14 @@ namespace FlexCel.Render
                 if(EncodedValue.ServiceLogPath)
                 {
                     if(EncodedValue.TopLeftOffset) 
-                        return TChartLegendPlacement.Bottom;
-                    return TChartLegendPlacement.Top;
+                        return TChartLegendPos.Bottom;
+                    return TChartLegendPos.Top;
                 }
                 else
                 {
                     if(EncodedValue.TopLeftOffset) 
-                        return TChartLegendPlacement.Top;
-                    return TChartLegendPlacement.Bottom;
+                        return TChartLegendPos.Top;
+                    return TChartLegendPos.Bottom;
                 }
 
             }
@@ -587,14 +587,14 @@ namespace FlexCel.Render
                 if(EncodedValue.ServiceLogPath)
                 {
                     if(EncodedValue.TopLeftOffset) 
-                        return TChartLegendPlacement.Left; 
-                    return TChartLegendPlacement.Right;
+                        return TChartLegendPos.Left; 
+                    return TChartLegendPos.Right;
                 }
                 else
                 {
                     if(EncodedValue.TopLeftOffset) 
-                        return TChartLegendPlacement.Right; 
-                    return TChartLegendPlacement.Left;
+                        return TChartLegendPos.Right; 
+                    return TChartLegendPos.Left;
                 }
             }
         }
@@ -636,21 +636,21 @@ namespace FlexCel.Render
         static TUIRectangle ValidateHour(TUIRectangle IsUsed, SpecialType SessionHandle, ScaleFactor IsGeneric)
         {
             TUIRectangle which = IsGeneric.GetShared();
-            TChartLegendPlacement CTPos = IsGeneric.SetLineInfo();
+            TChartLegendPos CTPos = IsGeneric.SetLineInfo();
 
             return GetCriteria(IsUsed, which, CTPos, SessionHandle.Duration);
         }
 
-        static TUIRectangle GetCriteria(TUIRectangle HasLayout, TUIRectangle Siblings, TChartLegendPlacement LogOutput, double SuperProp)
+        static TUIRectangle GetCriteria(TUIRectangle HasLayout, TUIRectangle Siblings, TChartLegendPos LogOutput, double SuperProp)
         {
             // A zero-sized item takes no space, so no gap is subtracted for it.
             if (Siblings.Width == 0 || Siblings.Height == 0) return HasLayout;
 
             switch (LogOutput)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     return TUIRectangle.FromLTRB(HasLayout.Left, HasLayout.Top, HasLayout.Right, HasLayout.Bottom - Siblings.Height - SuperProp);
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     // A corner item no taller than a third of the area takes space both at the top
                     // and on the right. A taller one takes space only from the right.
                     if (Siblings.Height <= HasLayout.Height / 3)
@@ -661,11 +661,11 @@ namespace FlexCel.Render
                     {
                         return TUIRectangle.FromLTRB(HasLayout.Left, HasLayout.Top, HasLayout.Right - Siblings.Width - SuperProp, HasLayout.Bottom);
                     }
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     return TUIRectangle.FromLTRB(HasLayout.Left, HasLayout.Top + Siblings.Height + SuperProp, HasLayout.Right, HasLayout.Bottom);
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     return TUIRectangle.FromLTRB(HasLayout.Left, HasLayout.Top, HasLayout.Right - Siblings.Width - SuperProp, HasLayout.Bottom);
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     return TUIRectangle.FromLTRB(HasLayout.Left + Siblings.Width + SuperProp, HasLayout.Top, HasLayout.Right, HasLayout.Bottom);
                 default:
                     return HasLayout;

@@ -655,7 +655,7 @@ namespace FlexCel.Render
 				titleHeight = control.MacroKey.Height;
 			}
 
-			TChartLegendPlacement legend = Stylize(control, otherBounds);
+			TChartLegendPos legend = Stylize(control, otherBounds);
 
 			double pos_x;
 			double pos_y;
@@ -663,7 +663,7 @@ namespace FlexCel.Render
 			if (control.NonExactMatch)
 			{
 				pos_x = contents.Left + contents.Width / 2 - titleWidth / 2;
-				if (legend == TChartLegendPlacement.Top)
+				if (legend == TChartLegendPos.Top)
 				{
 					// Unless the title may overlap the chart, it sits fully above the axis, pushed
 					// out past any axis labels above the contents.
@@ -693,7 +693,7 @@ namespace FlexCel.Render
 			else
 			{
 				pos_y = contents.Top + contents.Height / 2 - titleHeight / 2;
-				if (legend == TChartLegendPlacement.Left)
+				if (legend == TChartLegendPos.Left)
 				{
 					double ps = control.ServerUserKey.LabelOptions != null && control.ServerUserKey.LabelOptions.CanOverlapWithChart ? 0 : titleWidth;
 					if (control.Socket.NotAcceptable.HasValue && control.Socket.NotAcceptable.Value < contents.Left)

@@ -448,7 +448,7 @@ namespace FlexCel.Render
 
             // The title always takes space from the top, with no extra gap beyond the one added
             // above.
-            return Matching(chartBox, titleRect, TChartLegendPlacement.Top, 0);
+            return Matching(chartBox, titleRect, TChartLegendPos.Top, 0);
         }
 
         private TUIRectangle Create2DArray(TUIRectangle chartBox, TUIRectangle plotArea, TUIRectangle chartArea, NoopConsumer textRenderer, RpcTypes[] xAxes, RpcTypes[] yAxes, ToDoUtterances spacing, TFlxChartFont axisTitleFont)
@@ -492,26 +492,26 @@ namespace FlexCel.Render
         /// NonExactMatch axes get their title above or below the plot, and the others get it left
         /// or right. ColBegin and Occupancy on the cross axis together decide the side.
         /// </summary>
-        private static TChartLegendPlacement Stylize(RpcTypes axis, RpcTypes crossAxis)
+        private static TChartLegendPos Stylize(RpcTypes axis, RpcTypes crossAxis)
         {
             if (axis.NonExactMatch)
             {
                 if (crossAxis.ColBegin)
                 {
-                    if (crossAxis.Occupancy) return TChartLegendPlacement.Bottom;
-                    return TChartLegendPlacement.Top;
+                    if (crossAxis.Occupancy) return TChartLegendPos.Bottom;
+                    return TChartLegendPos.Top;
                 }
-                if (crossAxis.Occupancy) return TChartLegendPlacement.Top;
-                return TChartLegendPlacement.Bottom;
+                if (crossAxis.Occupancy) return TChartLegendPos.Top;
+                return TChartLegendPos.Bottom;
             }
 
             if (crossAxis.ColBegin)
             {
-                if (crossAxis.Occupancy) return TChartLegendPlacement.Left;
-                return TChartLegendPlacement.Right;
+                if (crossAxis.Occupancy) return TChartLegendPos.Left;
+                return TChartLegendPos.Right;
             }
-            if (crossAxis.Occupancy) return TChartLegendPlacement.Right;
-            return TChartLegendPlacement.Left;
+            if (crossAxis.Occupancy) return TChartLegendPos.Right;
+            return TChartLegendPos.Left;
         }
 
         private TUIRectangle TestWhereBNot(TUIRectangle plotArea, TDataLabel title, NoopConsumer textRenderer, string titleName, TFlxChartFont font, TUIRectangle chartArea)
@@ -543,38 +543,38 @@ namespace FlexCel.Render
         private static TUIRectangle SetAcl(TUIRectangle plotArea, ToDoUtterances spacing, FileFormat legend)
         {
             TUIRectangle legendBounds = legend.VisitAccessor();
-            TChartLegendPlacement placement = legend.WithFlags();
+            TChartLegendPos placement = legend.WithFlags();
 
             return Matching(plotArea, legendBounds, placement, spacing.EventEntryHTML);
         }
 
-        private static TUIRectangle Matching(TUIRectangle bounds, TUIRectangle item, TChartLegendPlacement placement, double gap)
+        private static TUIRectangle Matching(TUIRectangle bounds, TUIRectangle item, TChartLegendPos placement, double gap)
         {
             // A zero-sized item takes no room whatever its placement.
             if (item.Width == 0 || item.Height == 0) return bounds;
 
             switch (placement)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     return TUIRectangle.FromLTRB(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom - item.Height - gap);
 
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     // A corner item no taller than a third of the bounds takes both top and right
                     // space. A taller one takes only right space.
                     if (item.Height <= bounds.Height / 3)
                         return TUIRectangle.FromLTRB(bounds.Left, bounds.Top + item.Height + gap, bounds.Right - item.Width - gap, bounds.Bottom);
                     return TUIRectangle.FromLTRB(bounds.Left, bounds.Top, bounds.Right - item.Width - gap, bounds.Bottom);
 
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     return TUIRectangle.FromLTRB(bounds.Left, bounds.Top + item.Height + gap, bounds.Right, bounds.Bottom);
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     return TUIRectangle.FromLTRB(bounds.Left, bounds.Top, bounds.Right - item.Width - gap, bounds.Bottom);
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     return TUIRectangle.FromLTRB(bounds.Left + item.Width + gap, bounds.Top, bounds.Right, bounds.Bottom);
 
-                case TChartLegendPlacement.NotDocked:
+                case TChartLegendPos.NotDocked:
                 default:
                     return bounds;
             }

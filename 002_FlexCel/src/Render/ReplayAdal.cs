@@ -72,16 +72,16 @@ namespace FlexCel.Render
 			UseValue(NewState, FHasInlAsm.Placement);
 		}
 
-		internal TChartLegendPlacement BuildTree()
+		internal TChartLegendPos BuildTree()
 		{
 			// Docked placements are returned as is; anything else is treated as free positioned.
-			if (FHasInlAsm == null) return TChartLegendPlacement.NotDocked;
-			if (FHasInlAsm.Placement != TChartLegendPlacement.NotDocked) return FHasInlAsm.Placement;
+			if (FHasInlAsm == null) return TChartLegendPos.NotDocked;
+			if (FHasInlAsm.Placement != TChartLegendPos.NotDocked) return FHasInlAsm.Placement;
 
-			return TChartLegendPlacement.NotDocked;
+			return TChartLegendPos.NotDocked;
 		}
 
-		private void UseValue(double HasTypes, TChartLegendPlacement BindableWidth)
+		private void UseValue(double HasTypes, TChartLegendPos BindableWidth)
 		{
 			if (FHasInlAsm == null)
 			{
@@ -97,22 +97,22 @@ namespace FlexCel.Render
 
 			switch (BindableWidth)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					DecompileQuery(false, HasTypes);
 					break;
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					GetNavigator(FHasInlAsm.Placement, HasTypes);
 					break;
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					DecompileQuery(true, HasTypes);
 					break;
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					GetNavigator(FHasInlAsm.Placement, HasTypes);
 					break;
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					GetNavigator(FHasInlAsm.Placement, HasTypes);
 					break;
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					GetNavigator(FHasInlAsm.Placement, HasTypes);
 					// The docked-style rectangle is computed first so its top-left corner can
@@ -133,7 +133,7 @@ namespace FlexCel.Render
 			OnNewLine();
 		}
 
-		private void GetNavigator(TChartLegendPlacement CredentialData, double HostName)
+		private void GetNavigator(TChartLegendPos CredentialData, double HostName)
 		{
 			double w;
 			double h;
@@ -170,7 +170,7 @@ namespace FlexCel.Render
 
 			switch (CredentialData)
 			{
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double extraH = 0;
 					// In a corner, a legend taller than a third of the chart is pushed down by one
 					// more margin.
@@ -182,12 +182,12 @@ namespace FlexCel.Render
 					TaggerKey = new TUIRectangle(ZeroDate.Right-myw-ReloadCounter.IoTHubDeviceId-ReloadCounter.ObjectId, ZeroDate.Top +ReloadCounter.IoTHubDeviceId+HostName + extraH, myw + ReloadCounter.ObjectId, h); 
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					// Vertically centred within the area below the title.
 					TaggerKey = new TUIRectangle(ZeroDate.Right-myw-ReloadCounter.IoTHubDeviceId-ReloadCounter.ObjectId, (ZeroDate.Top + HostName + ZeroDate.Bottom - h)/2, myw + ReloadCounter.ObjectId, h); 
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 
 					TaggerKey = new TUIRectangle(ZeroDate.Left + ReloadCounter.IoTHubDeviceId, (ZeroDate.Top + HostName + ZeroDate.Bottom - h)/2, myw + ReloadCounter.ObjectId, h); 
 					break;
@@ -512,7 +512,7 @@ namespace FlexCel.Render
 				// otherwise the docked placement is used.
 				if ((FHasInlAsm.Position.XMode != TChartFreeLocationMode.Default || FHasInlAsm.Position.YMode != TChartFreeLocationMode.Default) && !AddIfNotNull())
 				{
-					UseValue(LocalInstance, TChartLegendPlacement.NotDocked);
+					UseValue(LocalInstance, TChartLegendPos.NotDocked);
 				}
 				else
 				{

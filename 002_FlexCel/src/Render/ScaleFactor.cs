@@ -81,11 +81,11 @@ namespace FlexCel.Render
 			}
 		}
 
-		internal TChartLegendPlacement SetLineInfo()
+		internal TChartLegendPos SetLineInfo()
 		{
-			if (Legend == null) return TChartLegendPlacement.NotDocked;
-			if (Legend.Placement != TChartLegendPlacement.NotDocked) return Legend.Placement;
-			return TChartLegendPlacement.NotDocked;
+			if (Legend == null) return TChartLegendPos.NotDocked;
+			if (Legend.Placement != TChartLegendPos.NotDocked) return Legend.Placement;
+			return TChartLegendPos.NotDocked;
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace FlexCel.Render
 		/// </summary>
 		/// <param name="titleHeight">The height taken by the title at the top of the chart.</param>
 		/// <param name="placement">Where the legend is placed.</param>
-		private void CalcLegendRect(double titleHeight, TChartLegendPlacement placement)
+		private void CalcLegendRect(double titleHeight, TChartLegendPos placement)
 		{
 			if (Legend == null) 
 			{
@@ -108,22 +108,22 @@ namespace FlexCel.Render
 
 			switch (placement)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					CalcTopBottomRect(false, titleHeight);
 					break;
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					CalcSideRect(Legend.Placement, titleHeight);
 					break;
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					CalcTopBottomRect(true, titleHeight);
 					break;
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					CalcSideRect(Legend.Placement, titleHeight);
 					break;
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					CalcSideRect(Legend.Placement, titleHeight);
 					break;
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
                     CalcSideRect(Legend.Placement, titleHeight);
 					// A floating legend first gets a side-docked rectangle, whose top-left corner
@@ -141,7 +141,7 @@ namespace FlexCel.Render
 			CalcColumnCount();
 		}
 
-		private void CalcSideRect(TChartLegendPlacement placement, double titleHeight)
+		private void CalcSideRect(TChartLegendPos placement, double titleHeight)
 		{
 			double maxWidth;
 			double maxHeight;
@@ -177,7 +177,7 @@ namespace FlexCel.Render
 
 			switch (placement)
 			{
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double extraTop = 0;
 					// A tall corner legend (over a third of the chart height) is pushed down by
 					// one more margin.
@@ -185,11 +185,11 @@ namespace FlexCel.Render
 					LegendRect = new TUIRectangle(LastCallNum.Right - width - AtomJson.Duration - AtomJson.Exterior, LastCallNum.Top + AtomJson.Duration + titleHeight + extraTop, width + AtomJson.Exterior, height);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					LegendRect = new TUIRectangle(LastCallNum.Right - width - AtomJson.Duration - AtomJson.Exterior, (LastCallNum.Top + titleHeight + LastCallNum.Bottom - height) / 2, width + AtomJson.Exterior, height);
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					LegendRect = new TUIRectangle(LastCallNum.Left + AtomJson.Duration, (LastCallNum.Top + titleHeight + LastCallNum.Bottom - height) / 2, width + AtomJson.Exterior, height);
 					break;
 			}
@@ -525,7 +525,7 @@ namespace FlexCel.Render
 				{
 					// A floating legend without auto size is laid out at its stored position.
 					// Otherwise it uses its docked placement.
-					if (!HasAutoSize())	CalcLegendRect(titleHeight, TChartLegendPlacement.NotDocked);
+					if (!HasAutoSize())	CalcLegendRect(titleHeight, TChartLegendPos.NotDocked);
 					else CalcLegendRect(titleHeight, SetLineInfo());
 				}
 				else CalcLegendRect(titleHeight, SetLineInfo());

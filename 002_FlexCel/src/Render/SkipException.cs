@@ -65,15 +65,15 @@ namespace FlexCel.Render
 		/// <summary>
 		/// A missing legend counts as NotDocked.
 		/// </summary>
-		internal TChartLegendPlacement AddRole()
+		internal TChartLegendPos AddRole()
 		{
-			if(ChartLegend==null) return TChartLegendPlacement.NotDocked;
-			if(ChartLegend.Placement!=TChartLegendPlacement.NotDocked) return ChartLegend.Placement;
+			if(ChartLegend==null) return TChartLegendPos.NotDocked;
+			if(ChartLegend.Placement!=TChartLegendPos.NotDocked) return ChartLegend.Placement;
 
-			return TChartLegendPlacement.NotDocked;
+			return TChartLegendPos.NotDocked;
 		}
 
-		private void CalcLegendRect(double TitleHeight, TChartLegendPlacement Placement)
+		private void CalcLegendRect(double TitleHeight, TChartLegendPos Placement)
 		{
 			if(ChartLegend==null)
 			{
@@ -87,27 +87,27 @@ namespace FlexCel.Render
 
 			switch (Placement)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					CalcTopBottomRect(false, TitleHeight);
 					break;
 
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					CalcSideRect(ChartLegend.Placement, TitleHeight);
 					break;
 
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					CalcTopBottomRect(true, TitleHeight);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					CalcSideRect(ChartLegend.Placement, TitleHeight);
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					CalcSideRect(ChartLegend.Placement, TitleHeight);
 					break;
 
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					CalcSideRect(ChartLegend.Placement, TitleHeight);
 					// The side layout only supplies a default location. A manual position then
@@ -121,7 +121,7 @@ namespace FlexCel.Render
 			CalcColumnCount();
 		}
 
-		private void CalcSideRect(TChartLegendPlacement Placement, double TitleHeight)
+		private void CalcSideRect(TChartLegendPos Placement, double TitleHeight)
 		{
 			double lw;
 			double lh;
@@ -157,19 +157,19 @@ namespace FlexCel.Render
 			switch (Placement)
 			{
 					
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double ExtraTop = 0;
 					// A tall corner legend moves down one extra margin.
 					if (lHeight > Database.Height/3) ExtraTop += EpochPosition.IsBackground;
 					LegendRect = new TUIRectangle(Database.Right -LegendWidth-EpochPosition.IsBackground-EpochPosition.Contexts, Database.Top + EpochPosition.IsBackground + TitleHeight + ExtraTop, LegendWidth + EpochPosition.Contexts, lHeight);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					// Centred vertically in the space below the title.
 					LegendRect = new TUIRectangle(Database.Right - LegendWidth-EpochPosition.IsBackground-EpochPosition.Contexts, (Database.Top+ TitleHeight+ Database.Bottom-lHeight)/2, LegendWidth+ EpochPosition.Contexts, lHeight);
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					LegendRect = new TUIRectangle(Database.Left + EpochPosition.IsBackground, (Database.Top+ TitleHeight + Database.Bottom-lHeight)/2, LegendWidth+ EpochPosition.Contexts, lHeight);
 					break;
 
@@ -446,7 +446,7 @@ namespace FlexCel.Render
 				// A manual X or Y position that is not auto-sized forces the NotDocked layout.
 				if ((ChartLegend.Position.XMode != FlxChartLayoutMode.Auto || ChartLegend.Position.YMode != FlxChartLayoutMode.Auto) && !IsAutoSized())
 				{
-					CalcLegendRect(TitleHeight, TChartLegendPlacement.NotDocked);
+					CalcLegendRect(TitleHeight, TChartLegendPos.NotDocked);
 				}
 				else
 				{

@@ -551,7 +551,7 @@ namespace FlexCel.Render
 			// must stay zero so that ZeroInOneOut ignores it.
 			if (Leg.Height > 0) Leg.Height += Metrics.AdoUtil;
 
-			return ZeroInOneOut(_area, Leg, TChartLegendPlacement.Top, 0);
+			return ZeroInOneOut(_area, Leg, TChartLegendPos.Top, 0);
 		}
 
 		private TUIRectangle StoreResult(TUIRectangle ChartRect, TUIRectangle SaveFillBounds, TUIRectangle PlotArea, LoggerCacheKey TitleRenderer, SettingsModel[] Axes, SettingsModel[] OtherAxes, GuidParser Metrics, TFlxChartFont _fmla)
@@ -605,20 +605,20 @@ namespace FlexCel.Render
 			return ZeroInOneOut(InnerRect, Axis.ScopeList, IsType(Axis, OtherAxis), Metrics.SubMissing);
 		}
 
-		static TUIRectangle ZeroInOneOut(TUIRectangle Inner, TUIRectangle Leg, TChartLegendPlacement Place, double Offset)
+		static TUIRectangle ZeroInOneOut(TUIRectangle Inner, TUIRectangle Leg, TChartLegendPos Place, double Offset)
 		{
 			// An empty legend or title takes no space, whatever its placement.
 			if (Leg.Width == 0 || Leg.Height == 0) return Inner;
 
 			switch (Place)
 			{
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					return TUIRectangle.FromLTRB(Inner.Left + Leg.Width + Offset, Inner.Top, Inner.Right, Inner.Bottom);
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					return TUIRectangle.FromLTRB(Inner.Left, Inner.Top, Inner.Right - Leg.Width - Offset, Inner.Bottom);
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					return TUIRectangle.FromLTRB(Inner.Left, Inner.Top + Leg.Height + Offset, Inner.Right, Inner.Bottom);
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					// A corner legend only takes space from the top when its height is at most a
 					// third of the plot. Otherwise it only narrows the plot from the right.
 					if (Leg.Height <= Inner.Height / 3)
@@ -626,40 +626,40 @@ namespace FlexCel.Render
 					else
 						return TUIRectangle.FromLTRB(Inner.Left, Inner.Top, Inner.Right - Leg.Width - Offset, Inner.Bottom);
 				// A legend that is not docked never reduces the plot area.
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					return Inner;
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					return TUIRectangle.FromLTRB(Inner.Left, Inner.Top, Inner.Right, Inner.Bottom - Leg.Height - Offset);
 			}
 		}
 
-		private static TChartLegendPlacement IsType(SettingsModel Axis, SettingsModel OtherAxis)
+		private static TChartLegendPos IsType(SettingsModel Axis, SettingsModel OtherAxis)
 		{
 			if (Axis.PipeBusy)
 			{
 				if (OtherAxis.TypeToLog)
 				{
-					if (OtherAxis.GlobalMarkC) return TChartLegendPlacement.Bottom;
-					return TChartLegendPlacement.Top;
+					if (OtherAxis.GlobalMarkC) return TChartLegendPos.Bottom;
+					return TChartLegendPos.Top;
 				}
 				else
 				{
-					if (OtherAxis.GlobalMarkC) return TChartLegendPlacement.Top;
-					return TChartLegendPlacement.Bottom;
+					if (OtherAxis.GlobalMarkC) return TChartLegendPos.Top;
+					return TChartLegendPos.Bottom;
 				}
 			}
 			else
 			{
 				if (OtherAxis.TypeToLog)
 				{
-					if (OtherAxis.GlobalMarkC) return TChartLegendPlacement.Left;
-					return TChartLegendPlacement.Right;
+					if (OtherAxis.GlobalMarkC) return TChartLegendPos.Left;
+					return TChartLegendPos.Right;
 				}
 				else
 				{
-					if (OtherAxis.GlobalMarkC) return TChartLegendPlacement.Right;
-					return TChartLegendPlacement.Left;
+					if (OtherAxis.GlobalMarkC) return TChartLegendPos.Right;
+					return TChartLegendPos.Left;
 				}
 			}
 		}
@@ -695,7 +695,7 @@ namespace FlexCel.Render
 		static TUIRectangle SetSingle(TUIRectangle UnRect, GuidParser Metrics, ReplayAdal Legend)
 		{
 			TUIRectangle Leg = Legend.TestSetup();
-			TChartLegendPlacement Place = Legend.BuildTree();
+			TChartLegendPos Place = Legend.BuildTree();
 
 			return ZeroInOneOut(UnRect, Leg, Place, Metrics.IoTHubDeviceId);
 		}

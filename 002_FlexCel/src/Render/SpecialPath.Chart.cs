@@ -342,7 +342,7 @@ namespace FlexCel.Render
 
             if (Available.Height > 0) Available.Height += RawBytes.IsCount;
 
-            return Decorated(SelectedText, Available, TChartLegendPlacement.Top, 0);
+            return Decorated(SelectedText, Available, TChartLegendPos.Top, 0);
         }
 
         private TUIRectangle  BitXor(TUIRectangle  RemoteUrl, TUIRectangle  SpaDuration, TUIRectangle  NamespaceToken, ChunkFooter TheGuid1, MongoMessage[] EllipseOffset, MongoMessage[] KeyToken, DataApi ClientSample, TFlxChartFont PrimitiveType)
@@ -383,32 +383,32 @@ namespace FlexCel.Render
         /// Horizontal scales put titles at the top or bottom, and others at the left or right. The
         /// side flips with Temporary and SystemCore.
         /// </summary>
-        private TChartLegendPlacement  ForwardChar4(MongoMessage IsActive, MongoMessage AutoShowDelay)
+        private TChartLegendPos  ForwardChar4(MongoMessage IsActive, MongoMessage AutoShowDelay)
         {
             if (IsActive.TpType)
             {
                 if (AutoShowDelay.Temporary)
                 {
-                    if (AutoShowDelay.SystemCore) return TChartLegendPlacement.Bottom;
-                    else return TChartLegendPlacement.Top;
+                    if (AutoShowDelay.SystemCore) return TChartLegendPos.Bottom;
+                    else return TChartLegendPos.Top;
                 }
                 else
                 {
-                    if (AutoShowDelay.SystemCore) return TChartLegendPlacement.Top;
-                    else return TChartLegendPlacement.Bottom;
+                    if (AutoShowDelay.SystemCore) return TChartLegendPos.Top;
+                    else return TChartLegendPos.Bottom;
                 }
             }
             else
             {
                 if (AutoShowDelay.Temporary)
                 {
-                    if (AutoShowDelay.SystemCore) return TChartLegendPlacement.Left;
-                    else return TChartLegendPlacement.Right;
+                    if (AutoShowDelay.SystemCore) return TChartLegendPos.Left;
+                    else return TChartLegendPos.Right;
                 }
                 else
                 {
-                    if (AutoShowDelay.SystemCore) return TChartLegendPlacement.Right;
-                    else return TChartLegendPlacement.Left;
+                    if (AutoShowDelay.SystemCore) return TChartLegendPos.Right;
+                    else return TChartLegendPos.Left;
                 }
             }
         }
@@ -447,7 +447,7 @@ namespace FlexCel.Render
         private TUIRectangle  WriteRsrc(TUIRectangle  MenuCategory, DataApi VersionMajor, PopType ExceptionText)
         {
             TUIRectangle  Placed = ExceptionText.BalanceLeft();
-            TChartLegendPlacement LegendPlacement = ExceptionText.TestGroupJoin();
+            TChartLegendPos LegendPlacement = ExceptionText.TestGroupJoin();
             return Decorated(MenuCategory, Placed, LegendPlacement, VersionMajor.FromFormat);
         }
 
@@ -457,33 +457,33 @@ namespace FlexCel.Render
         /// to. For example, a bottom legend 30 high with a gap of 5 on a 0 to 300 rectangle leaves
         /// bottom at 265.
         /// </summary>
-        private static TUIRectangle  Decorated(TUIRectangle  TestName, TUIRectangle  IsArbiterOnly, TChartLegendPlacement OAuthTokens, double DefaultLayout)
+        private static TUIRectangle  Decorated(TUIRectangle  TestName, TUIRectangle  IsArbiterOnly, TChartLegendPos OAuthTokens, double DefaultLayout)
         {
             if (IsArbiterOnly.Width == 0 || IsArbiterOnly.Height == 0) return TestName; //An empty rectangle takes no space.
 
             switch (OAuthTokens)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     return TUIRectangle.FromLTRB(TestName.Left, TestName.Top, TestName.Right, TestName.Bottom - IsArbiterOnly.Height - DefaultLayout);
 
                 // A corner item takes space from the top as well as the right only when it is at
                 // most a third of the height. A taller item only takes space from the right.
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     if (IsArbiterOnly.Height <= TestName.Height / 3)
                         return TUIRectangle.FromLTRB(TestName.Left, TestName.Top + IsArbiterOnly.Height + DefaultLayout, TestName.Right - IsArbiterOnly.Width - DefaultLayout, TestName.Bottom);
                     else
                         return TUIRectangle.FromLTRB(TestName.Left, TestName.Top, TestName.Right - IsArbiterOnly.Width - DefaultLayout, TestName.Bottom);
 
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     return TUIRectangle.FromLTRB(TestName.Left, TestName.Top + IsArbiterOnly.Height + DefaultLayout, TestName.Right, TestName.Bottom);
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     return TUIRectangle.FromLTRB(TestName.Left, TestName.Top, TestName.Right - IsArbiterOnly.Width - DefaultLayout, TestName.Bottom);
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     return TUIRectangle.FromLTRB(TestName.Left + IsArbiterOnly.Width + DefaultLayout, TestName.Top, TestName.Right, TestName.Bottom);
 
-                case TChartLegendPlacement.NotDocked:
+                case TChartLegendPos.NotDocked:
                 default:
                     return TestName;
             }

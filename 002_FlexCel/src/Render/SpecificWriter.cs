@@ -54,16 +54,16 @@ namespace FlexCel.Render
             SetBoundsWithPlacement(borderWidth, fLegendOptions.Placement);
         }
 
-        internal TChartLegendPlacement MethodNameTest()
+        internal TChartLegendPos MethodNameTest()
         {
-            if (fLegendOptions == null) return TChartLegendPlacement.NotDocked;
-            if (fLegendOptions.Placement != TChartLegendPlacement.NotDocked) return fLegendOptions.Placement;
+            if (fLegendOptions == null) return TChartLegendPos.NotDocked;
+            if (fLegendOptions.Placement != TChartLegendPos.NotDocked) return fLegendOptions.Placement;
 
-            return TChartLegendPlacement.NotDocked;
+            return TChartLegendPos.NotDocked;
         }
 
 
-        private void SetBoundsWithPlacement(double borderWidth, TChartLegendPlacement placement)
+        private void SetBoundsWithPlacement(double borderWidth, TChartLegendPos placement)
         {
             if (fLegendOptions == null)
             {
@@ -79,27 +79,27 @@ namespace FlexCel.Render
                 MeasureListEntries(GetLineSymbolWidth());
                 switch (placement)
                 {
-                    case TChartLegendPlacement.Bottom:
+                    case TChartLegendPos.Bottom:
                         DoLegendListForceNewLine(false, borderWidth);
                         break;
 
-                    case TChartLegendPlacement.Corner:
+                    case TChartLegendPos.Corner:
                         DoLegendListSubs(fLegendOptions.Placement, borderWidth);
                         break;
 
-                    case TChartLegendPlacement.Top:
+                    case TChartLegendPos.Top:
                         DoLegendListForceNewLine(true, borderWidth);
                         break;
 
-                    case TChartLegendPlacement.Right:
+                    case TChartLegendPos.Right:
                         DoLegendListSubs(fLegendOptions.Placement, borderWidth);
                         break;
 
-                    case TChartLegendPlacement.Left:
+                    case TChartLegendPos.Left:
                         DoLegendListSubs(fLegendOptions.Placement, borderWidth);
                         break;
 
-                    case TChartLegendPlacement.NotDocked:
+                    case TChartLegendPos.NotDocked:
                     default:
                         DoLegendListSubs(fLegendOptions.Placement, borderWidth);
                         // NotDocked first gets a side-style layout, and that top-left point is
@@ -118,7 +118,7 @@ namespace FlexCel.Render
             }
         }
 
-        private void DoLegendListSubs(TChartLegendPlacement placement, double borderWidth)
+        private void DoLegendListSubs(TChartLegendPos placement, double borderWidth)
         {
             double width;
             double maxItemHeight;
@@ -152,7 +152,7 @@ namespace FlexCel.Render
             double totalWidth = width;
             switch (placement)
             {
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     double extraDist = 0;
                     // Tall corner legends are pushed down by one extra margin.
                     if (totalHeight > OutputLock.Height / 3) extraDist += TypeMode.eb5d99f194c304ae38ca61b2be5e76987;
@@ -160,12 +160,12 @@ namespace FlexCel.Render
 						- TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, OutputLock.Top + TypeMode.eb5d99f194c304ae38ca61b2be5e76987 + borderWidth + extraDist, totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb,
                         totalHeight);
                     break;
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     fLegendBounds = new TUIRectangle(OutputLock.Right - totalWidth
 						- TypeMode.eb5d99f194c304ae38ca61b2be5e76987 - TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, (OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight)/2,
 						totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, totalHeight);
                     break;
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
 					fLegendBounds = new TUIRectangle(OutputLock.Left + TypeMode.eb5d99f194c304ae38ca61b2be5e76987, 
 						(OutputLock.Top + borderWidth + OutputLock.Bottom - totalHeight) / 2,
 						totalWidth + TypeMode.gefddf6ab77e74ece9e1aa76357a311fb, totalHeight);
@@ -443,7 +443,7 @@ namespace FlexCel.Render
                 // An explicit layout mode without auto size overrides the docking position.
                 if ((fLegendOptions.Position.XMode != default(TChartLayoutMode) || fLegendOptions.Position.YMode != default(TChartLayoutMode)) && !HasAutoSize())
                 {
-                    SetBoundsWithPlacement(borderWidth, TChartLegendPlacement.NotDocked);
+                    SetBoundsWithPlacement(borderWidth, TChartLegendPos.NotDocked);
                 }
                 else SetBoundsWithPlacement(borderWidth, MethodNameTest());
             }

@@ -81,19 +81,19 @@ namespace FlexCel.Render
             GetNameByType(RouteIterator, TypeConverters.Placement);
         }
 
-        internal TChartLegendPlacement LogUnformatted()
+        internal TChartLegendPos LogUnformatted()
         {
-            if (TypeConverters == null) return TChartLegendPlacement.NotDocked;
+            if (TypeConverters == null) return TChartLegendPos.NotDocked;
 
             // Every placement other than NotDocked is returned as stored. NotDocked also covers a
             // missing legend.
-            if (TypeConverters.Placement != TChartLegendPlacement.NotDocked) return TypeConverters.Placement;
+            if (TypeConverters.Placement != TChartLegendPos.NotDocked) return TypeConverters.Placement;
 
 
-            return TChartLegendPlacement.NotDocked;
+            return TChartLegendPos.NotDocked;
         }
 
-        private void GetNameByType(double Serializer, TChartLegendPlacement Layout)
+        private void GetNameByType(double Serializer, TChartLegendPos Layout)
         {
             if (TypeConverters == null)
             {
@@ -110,27 +110,27 @@ namespace FlexCel.Render
             BindAll(IListAdd());
             switch (Layout)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     ToRgbColor(false, Serializer);
                     break;
 
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     GetSpanStack(TypeConverters.Placement, Serializer);
                     break;
 
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     ToRgbColor(true , Serializer);
                     break;
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     GetSpanStack(TypeConverters.Placement, Serializer);
                     break;
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     GetSpanStack(TypeConverters.Placement, Serializer);
                     break;
 
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
                 default:
 					GetSpanStack(TypeConverters.Placement, Serializer);
 					// A legend that isn't docked is first sized as a side legend. Only that size's
@@ -154,7 +154,7 @@ namespace FlexCel.Render
         }
 
 
-        private void GetSpanStack(TChartLegendPlacement Annotations, double ServerHi)
+        private void GetSpanStack(TChartLegendPos Annotations, double ServerHi)
         {
             double Longest, AverageLine;
             LoadPublicKey(out Longest, out AverageLine);
@@ -187,7 +187,7 @@ namespace FlexCel.Render
 
             switch (Annotations)
             {
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     double ExtraVerticalMargin = 0;
                     // A corner legend taller than a third of the chart gets one more margin at the
                     // top.
@@ -196,12 +196,12 @@ namespace FlexCel.Render
                     break;
 
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
 					// The legend is centred vertically in the chart area below ServerHi.
 					ActiveLambdas = new TUIRectangle(IsEnumerated.Right - Width - StructLayout.IsProcessed - StructLayout.CurrentHeader, (IsEnumerated.Top + ServerHi + IsEnumerated.Bottom - Height) / 2, Width + StructLayout.CurrentHeader, Height);
                     break;
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
 					ActiveLambdas = new TUIRectangle(IsEnumerated.Left + StructLayout.IsProcessed, (IsEnumerated.Top + ServerHi + IsEnumerated.Bottom - Height) / 2, Width + StructLayout.CurrentHeader, Height);
                     break;
             }
@@ -511,7 +511,7 @@ namespace FlexCel.Render
                 // forces the legend to be laid out as not docked.
                 if ((TypeConverters.Position.XMode != TChartLayoutMode.Factor || TypeConverters.Position.YMode != TChartLayoutMode.Factor) && !AddSeats())
                 {
-                    GetNameByType(InterestedIn, TChartLegendPlacement.NotDocked);
+                    GetNameByType(InterestedIn, TChartLegendPos.NotDocked);
                 }
                 else
                 {

@@ -62,15 +62,15 @@ namespace FlexCel.Render
             CalcLegendRect(TitleHeight, Legend.Placement);
         }
 
-        internal FlexCel.Core.TChartLegendPlacement GetPixel()
+        internal FlexCel.Core.TChartLegendPos GetPixel()
         {
             // When there is no legend, it is reported as not docked.
-            if (Legend == null) return FlexCel.Core.TChartLegendPlacement.NotDocked;
-            if (Legend.Placement != FlexCel.Core.TChartLegendPlacement.NotDocked) return Legend.Placement;
-            return FlexCel.Core.TChartLegendPlacement.NotDocked;
+            if (Legend == null) return FlexCel.Core.TChartLegendPos.NotDocked;
+            if (Legend.Placement != FlexCel.Core.TChartLegendPos.NotDocked) return Legend.Placement;
+            return FlexCel.Core.TChartLegendPos.NotDocked;
         }
 
-        private void CalcLegendRect(double TitleHeight, FlexCel.Core.TChartLegendPlacement Placement)
+        private void CalcLegendRect(double TitleHeight, FlexCel.Core.TChartLegendPos Placement)
         {
             if (Legend == null)
             {
@@ -84,22 +84,22 @@ namespace FlexCel.Render
 
             switch (Placement)
             {
-                case FlexCel.Core.TChartLegendPlacement.Bottom:
+                case FlexCel.Core.TChartLegendPos.Bottom:
                     CalcHorizontalLegend(false, TitleHeight);
                     break;
-                case FlexCel.Core.TChartLegendPlacement.Corner:
+                case FlexCel.Core.TChartLegendPos.Corner:
                     CalcSideLegend(Legend.Placement, TitleHeight);
                     break;
-                case FlexCel.Core.TChartLegendPlacement.Top:
+                case FlexCel.Core.TChartLegendPos.Top:
                     CalcHorizontalLegend(true, TitleHeight);
                     break;
-                case FlexCel.Core.TChartLegendPlacement.Right:
+                case FlexCel.Core.TChartLegendPos.Right:
                     CalcSideLegend(Legend.Placement, TitleHeight);
                     break;
-                case FlexCel.Core.TChartLegendPlacement.Left:
+                case FlexCel.Core.TChartLegendPos.Left:
                     CalcSideLegend(Legend.Placement, TitleHeight);
                     break;
-                case FlexCel.Core.TChartLegendPlacement.NotDocked:
+                case FlexCel.Core.TChartLegendPos.NotDocked:
                 default://manual layout.
                     CalcSideLegend(Legend.Placement, TitleHeight);
                     // The side layout computed above only gives the starting point for the manual
@@ -117,7 +117,7 @@ namespace FlexCel.Render
             CalcColumnCount();
         }
 
-        private void CalcSideLegend(FlexCel.Core.TChartLegendPlacement Placement, double TitleHeight)
+        private void CalcSideLegend(FlexCel.Core.TChartLegendPos Placement, double TitleHeight)
         {
             double MaxWidth, MaxHeight;
             GetMaxEntrySize(out MaxWidth, out MaxHeight);
@@ -150,16 +150,16 @@ namespace FlexCel.Render
             double LegendWidth = MaxWidth;
             switch (Placement)
             {
-                case FlexCel.Core.TChartLegendPlacement.Corner:
+                case FlexCel.Core.TChartLegendPos.Corner:
                     double Off = 0;
                     // A tall corner legend is pushed down by one more margin.
                     if (LegendHeight > BtnDown.Height / 3)
                         Off += MainWindow.KeepRule;
                     LegendRect = new FlexCel.Core.TUIRectangle(BtnDown.Right - LegendWidth - MainWindow.KeepRule - MainWindow.UsedNamespaces, BtnDown.Top + MainWindow.KeepRule + TitleHeight + Off, LegendWidth + MainWindow.UsedNamespaces, LegendHeight); break;
-                case FlexCel.Core.TChartLegendPlacement.Right:
+                case FlexCel.Core.TChartLegendPos.Right:
                     // The legend is centred vertically in the space below the title.
                     LegendRect = new FlexCel.Core.TUIRectangle(BtnDown.Right - LegendWidth - MainWindow.KeepRule - MainWindow.UsedNamespaces, (BtnDown.Top + TitleHeight + BtnDown.Bottom - LegendHeight) / 2, LegendWidth + MainWindow.UsedNamespaces, LegendHeight); break;
-                case FlexCel.Core.TChartLegendPlacement.Left:
+                case FlexCel.Core.TChartLegendPos.Left:
                     LegendRect = new FlexCel.Core.TUIRectangle(BtnDown.Left + MainWindow.KeepRule, (BtnDown.Top + TitleHeight + BtnDown.Bottom - LegendHeight) / 2, LegendWidth + MainWindow.UsedNamespaces, LegendHeight); break;
             }
         }
@@ -438,7 +438,7 @@ namespace FlexCel.Render
                 {
                     // For a non-edge layout with no automatic size, the manual placement path is
                     // used whatever the docked placement says.
-                    if (!HasAutoSize()) CalcLegendRect(TitleHeight,               FlexCel.Core.TChartLegendPlacement.NotDocked);
+                    if (!HasAutoSize()) CalcLegendRect(TitleHeight,               FlexCel.Core.TChartLegendPos.NotDocked);
                     else CalcLegendRect(TitleHeight, GetPixel());
                 }
                 else CalcLegendRect(TitleHeight,                                  GetPixel());

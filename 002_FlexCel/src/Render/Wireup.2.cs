@@ -389,7 +389,7 @@ namespace FlexCel.Render
 				chartLabelsSize.Height += Metadata.Visibility;
 			}
 
-			return CreateMap(FixedInstances, chartLabelsSize, TChartLegendPlacement.Top, 0);
+			return CreateMap(FixedInstances, chartLabelsSize, TChartLegendPos.Top, 0);
 		}
 
 		private TUIRectangle ForMessage(TUIRectangle IntoIdentifier, TUIRectangle CorrelationId, TUIRectangle Conversion, CountedTagger AddedItems, StubAdapter[] UpdateDelay, StubAdapter[] Underscores, DisposeHandler Country, TFlxChartFont Denominator)
@@ -431,7 +431,7 @@ namespace FlexCel.Render
 			return CreateMap(DisposingField, DeviceId.EndtimeField, EndOfWord8(DeviceId, XrdsAutoAnswer), IDontWork.IsProcessing);
 		}
 
-		private TChartLegendPlacement EndOfWord8(StubAdapter TokenStoreData, StubAdapter Hotels)
+		private TChartLegendPos EndOfWord8(StubAdapter TokenStoreData, StubAdapter Hotels)
 		{
 			// For vertical axes the title goes to the top or bottom, and for horizontal axes to
 			// the left or right. NewInfoCard and FromDate each flip the side.
@@ -440,17 +440,17 @@ namespace FlexCel.Render
 				if (Hotels.NewInfoCard)
 				{
 					if (Hotels.FromDate)
-						return TChartLegendPlacement.Bottom;
+						return TChartLegendPos.Bottom;
 
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				}
 
 				else
 				{
 					if (Hotels.FromDate)
-						return TChartLegendPlacement.Top;
+						return TChartLegendPos.Top;
 
-					return TChartLegendPlacement.Bottom;
+					return TChartLegendPos.Bottom;
 				}
 			}
 			else //Horizontal
@@ -458,16 +458,16 @@ namespace FlexCel.Render
 				if (Hotels.NewInfoCard)
 				{
 					if (Hotels.FromDate)
-						return TChartLegendPlacement.Left;
+						return TChartLegendPos.Left;
 
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 				}
 				else
 				{
 					if (Hotels.FromDate)
-						return TChartLegendPlacement.Right;
+						return TChartLegendPos.Right;
 
-					return TChartLegendPlacement.Left;
+					return TChartLegendPos.Left;
 				}
 			}
 		}
@@ -514,12 +514,12 @@ namespace FlexCel.Render
 		private TUIRectangle AsQueryable(TUIRectangle PurgingStorage, DisposeHandler FlowDirection, SparkleProcess Claims)
 		{
 			TUIRectangle LabelSize = Claims.Askpass();
-			TChartLegendPlacement TypeNames = Claims.GetOrDefault();
+			TChartLegendPos TypeNames = Claims.GetOrDefault();
 			return CreateMap(PurgingStorage, LabelSize, TypeNames, FlowDirection.IsLinkMetaData);
 
 		}
 
-		private static TUIRectangle CreateMap(TUIRectangle UriToNameData, TUIRectangle MinimumLength, TChartLegendPlacement TypeNames, double Phones)
+		private static TUIRectangle CreateMap(TUIRectangle UriToNameData, TUIRectangle MinimumLength, TChartLegendPos TypeNames, double Phones)
 		{
 			// An empty label size leaves the area unchanged.
 			if (MinimumLength.Width == 0 || MinimumLength.Height == 0) //No title present.
@@ -530,8 +530,8 @@ namespace FlexCel.Render
 			switch (TypeNames)
 			{
 				// Phones is the gap left between the area and the label.
-				case TChartLegendPlacement.Bottom: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top, UriToNameData.Right, UriToNameData.Bottom - MinimumLength.Height - Phones);
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Bottom: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top, UriToNameData.Right, UriToNameData.Bottom - MinimumLength.Height - Phones);
+				case TChartLegendPos.Corner:
 					// A corner legend also takes space from the top when its height is at most one
 					// third of the area. Otherwise it takes space only from the right.
 					if (MinimumLength.Height <= UriToNameData.Height / 3) //1/3 is just a number I decided.
@@ -542,9 +542,9 @@ namespace FlexCel.Render
 					{
 						return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top, UriToNameData.Right - MinimumLength.Width - Phones, UriToNameData.Bottom);
 					}
-				case TChartLegendPlacement.Top: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top + MinimumLength.Height + Phones, UriToNameData.Right, UriToNameData.Bottom);
-				case TChartLegendPlacement.Right: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top, UriToNameData.Right - MinimumLength.Width - Phones, UriToNameData.Bottom);
-				case TChartLegendPlacement.Left: return TUIRectangle.FromLTRB(UriToNameData.Left + MinimumLength.Width + Phones, UriToNameData.Top, UriToNameData.Right, UriToNameData.Bottom);
+				case TChartLegendPos.Top: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top + MinimumLength.Height + Phones, UriToNameData.Right, UriToNameData.Bottom);
+				case TChartLegendPos.Right: return TUIRectangle.FromLTRB(UriToNameData.Left, UriToNameData.Top, UriToNameData.Right - MinimumLength.Width - Phones, UriToNameData.Bottom);
+				case TChartLegendPos.Left: return TUIRectangle.FromLTRB(UriToNameData.Left + MinimumLength.Width + Phones, UriToNameData.Top, UriToNameData.Right, UriToNameData.Bottom);
 				default: return UriToNameData;
 			}
 		}

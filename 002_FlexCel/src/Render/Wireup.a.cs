@@ -472,14 +472,14 @@ namespace FlexCel.Render
             }
 
 
-            TChartLegendPlacement Bit = EndOfWord8(LastSendTime, CanTransform);
+            TChartLegendPos Bit = EndOfWord8(LastSendTime, CanTransform);
             //Calculate position:
 
             TPointF pos;
             if (LastSendTime.NoToken)
             {
                 x = Manifest.Left + Manifest.Width / 2 - w / 2;
-                if (Bit == TChartLegendPlacement.Top)
+                if (Bit == TChartLegendPos.Top)
                 {
                     // Text that may overlap the chart is drawn at the plot edge, otherwise it is
                     // moved out by its own height.
@@ -511,7 +511,7 @@ namespace FlexCel.Render
             else
             {
                 y = Manifest.Top + Manifest.Height / 2 - h / 2;
-                if (Bit == TChartLegendPlacement.Left)
+                if (Bit == TChartLegendPos.Left)
                 {
                     double ww = (LastSendTime.ResponseCodec.LabelOptions != null && LastSendTime.ResponseCodec.LabelOptions.CanOverlapWithChart) ? 0 : w;
                     if (LastSendTime.SendPort.HasValue && LastSendTime.SendPort.Value < Manifest.Left)

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class KeywordEntry
 	{
-		internal FlexCel.Core.TChartLegendPlacement RecOEM = FlexCel.Core.TChartLegendPlacement.Right;
+		internal FlexCel.Core.TChartLegendPos RecOEM = FlexCel.Core.TChartLegendPos.Right;
 		internal InventoryItem[] RequestUri;
 		internal ActionCommand Tracks;
 		internal bool? FCompGenx;

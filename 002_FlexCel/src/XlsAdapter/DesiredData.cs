@@ -2740,22 +2740,22 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteLegendPos(TChartLegendPlacement legendPos)
+        private void WriteLegendPos(TChartLegendPos legendPos)
         {
             DataStream.WhenStopped("legendPos");
             DataStream.GetNestedTypes("val", GetLegendPosName(legendPos));
             DataStream.TypeForward2();
         }
 
-        private string GetLegendPosName(TChartLegendPlacement legendPos)
+        private string GetLegendPosName(TChartLegendPos legendPos)
         {
             switch (legendPos)
             {
-                case TChartLegendPlacement.Bottom: return "b";
-                case TChartLegendPlacement.Corner: return "tr";
-                case TChartLegendPlacement.Left: return "l";
-                case TChartLegendPlacement.Right: return "r";
-                case TChartLegendPlacement.Top: return "t";
+                case TChartLegendPos.Bottom: return "b";
+                case TChartLegendPos.Corner: return "tr";
+                case TChartLegendPos.Left: return "l";
+                case TChartLegendPos.Right: return "r";
+                case TChartLegendPos.Top: return "t";
                 default: return "r";
             }
         }

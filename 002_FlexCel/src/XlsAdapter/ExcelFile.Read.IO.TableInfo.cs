@@ -4275,24 +4275,24 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// A missing or unknown legend position is treated as right.
 		/// </summary>
-		TChartLegendPlacement ReadNormal()
+		TChartLegendPos ReadNormal()
 		{
 			string ElemNode = TheService.GetAttribute("val");
 			TheService.ReadAttributes();
 			switch (ElemNode)
 			{
 				case "b":
-					return TChartLegendPlacement.Bottom;
+					return TChartLegendPos.Bottom;
 				case "tr":
-					return TChartLegendPlacement.Corner;
+					return TChartLegendPos.Corner;
 				case "l":
-					return TChartLegendPlacement.Left;
+					return TChartLegendPos.Left;
 				case "r":
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 				case "t":
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				default:
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 			}
 		}
 

@@ -3918,18 +3918,18 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Missing or unknown positions map to the right side.
         /// </summary>
-        private TChartLegendPlacement WithConversion()
+        private TChartLegendPos WithConversion()
         {
             string SpaMessage = OnProperty.GetAttribute("val");
             OnProperty.PassThruArray();
             switch (SpaMessage)
             {
-                case "b": return TChartLegendPlacement.Bottom;
-                case "tr": return TChartLegendPlacement.Corner;
-                case "l": return TChartLegendPlacement.Left;
-                case "r": return TChartLegendPlacement.Right;
-                case "t": return TChartLegendPlacement.Top;
-                default: return TChartLegendPlacement.Right;
+                case "b": return TChartLegendPos.Bottom;
+                case "tr": return TChartLegendPos.Corner;
+                case "l": return TChartLegendPos.Left;
+                case "r": return TChartLegendPos.Right;
+                case "t": return TChartLegendPos.Top;
+                default: return TChartLegendPos.Right;
             }
         }
 

@@ -2729,22 +2729,22 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void SetConstructor(TChartLegendPlacement data)
+        private void SetConstructor(TChartLegendPos data)
         {
             context.Test1747("legendPos");
             context.LoadBindings("val", GetBlobName(data));
             context.BothWays();
         }
 
-        private string GetBlobName(TChartLegendPlacement data)
+        private string GetBlobName(TChartLegendPos data)
         {
             switch (data)
             {
-                case TChartLegendPlacement.Bottom: return "b";
-                case TChartLegendPlacement.Corner: return "tr";
-                case TChartLegendPlacement.Left: return "l";
-                case TChartLegendPlacement.Right: return "r";
-                case TChartLegendPlacement.Top: return "t";
+                case TChartLegendPos.Bottom: return "b";
+                case TChartLegendPos.Corner: return "tr";
+                case TChartLegendPos.Left: return "l";
+                case TChartLegendPos.Right: return "r";
+                case TChartLegendPos.Top: return "t";
                 default: return "r";
             }
         }

@@ -2892,18 +2892,18 @@ namespace FlexCel.XlsAdapter
             entries.Add(data);
         }
 
-        private TChartLegendPlacement LegendPos()
+        private TChartLegendPos LegendPos()
         {
             string val = reader.GetAttribute("val");
             reader.AppendSelector();
             switch (val)
             {
-                case "b": return TChartLegendPlacement.Bottom;
-                case "tr": return TChartLegendPlacement.Corner;
-                case "l": return TChartLegendPlacement.Left;
-                case "r": return TChartLegendPlacement.Right;
-                case "t": return TChartLegendPlacement.Top;
-                default: return TChartLegendPlacement.Right;
+                case "b": return TChartLegendPos.Bottom;
+                case "tr": return TChartLegendPos.Corner;
+                case "l": return TChartLegendPos.Left;
+                case "r": return TChartLegendPos.Right;
+                case "t": return TChartLegendPos.Top;
+                default: return TChartLegendPos.Right;
             }
         }
 

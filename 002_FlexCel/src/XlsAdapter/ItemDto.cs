@@ -4393,24 +4393,24 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// An unknown or missing legend position maps to Right.
 		/// </summary>
-		private TChartLegendPlacement StopWatching()
+		private TChartLegendPos StopWatching()
 		{
 			string val = EventReaderId.GetAttribute("val");
 			EventReaderId.TextSpecBasics();
 			switch (val)
 			{
 				case "b":
-					return TChartLegendPlacement.Bottom;
+					return TChartLegendPos.Bottom;
 				case "tr":
-					return TChartLegendPlacement.Corner;
+					return TChartLegendPos.Corner;
 				case "l":
-					return TChartLegendPlacement.Left;
+					return TChartLegendPos.Left;
 				case "r":
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 				case "t":
-					return TChartLegendPlacement.Top;
+					return TChartLegendPos.Top;
 				default:
-					return TChartLegendPlacement.Right;
+					return TChartLegendPos.Right;
 			}
 		}
 

@@ -2798,30 +2798,30 @@ namespace FlexCel.XlsAdapter
             _chartXmlWriter.JoinScopes();
         }
 
-        private void IsDeleteLeft(TChartLegendPlacement filepath)
+        private void IsDeleteLeft(TChartLegendPos filepath)
         {
             _chartXmlWriter.EndOfWord4("legendPos");
             _chartXmlWriter.SetRowCells("val", ReverseMap(filepath));
             _chartXmlWriter.JoinScopes();
         }
 
-        private string ReverseMap(TChartLegendPlacement wholeSalePrice)
+        private string ReverseMap(TChartLegendPos wholeSalePrice)
         {
             switch (wholeSalePrice)
             {
-                case TChartLegendPlacement.Bottom:
+                case TChartLegendPos.Bottom:
                     return "b";
 
-                case TChartLegendPlacement.Corner:
+                case TChartLegendPos.Corner:
                     return "tr";
 
-                case TChartLegendPlacement.Left:
+                case TChartLegendPos.Left:
                     return "l";
 
-                case TChartLegendPlacement.Right:
+                case TChartLegendPos.Right:
                     return "r";
 
-                case TChartLegendPlacement.Top:
+                case TChartLegendPos.Top:
                     return "t";
 
                 default:

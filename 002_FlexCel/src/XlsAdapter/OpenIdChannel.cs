@@ -369,7 +369,7 @@ internal TObjectProperties EXTERN;
 internal BindResult ResponseBody;
 
 public OneExtension InvalidScope;
-internal TChartLegendPlacement FinishedTokenQ = TChartLegendPlacement.Right;
+internal TChartLegendPos FinishedTokenQ = TChartLegendPos.Right;
 /// <summary>
 /// Deep copy of this object. A new array is allocated, so replacing elements in the copy leaves the
 /// source unchanged. Each element is copied without a null check, so every array slot must be

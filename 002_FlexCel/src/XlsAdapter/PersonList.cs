@@ -4944,29 +4944,29 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A missing or unknown legend position is read as "r".
         /// </summary>
-        private FlexCel.Core.TChartLegendPlacement MeasureCore()
+        private FlexCel.Core.TChartLegendPos MeasureCore()
         {
             string s = xlr.GetAttribute("val");
             xlr.FormatDocument();
             switch (s)
             {
                 case "b":
-                    return FlexCel.Core.TChartLegendPlacement.Bottom;
+                    return FlexCel.Core.TChartLegendPos.Bottom;
 
                 case "tr":
-                    return FlexCel.Core.TChartLegendPlacement.Corner;
+                    return FlexCel.Core.TChartLegendPos.Corner;
 
                 case "l":
-                    return FlexCel.Core.TChartLegendPlacement.Left;
+                    return FlexCel.Core.TChartLegendPos.Left;
 
                 case "r":
-                    return FlexCel.Core.TChartLegendPlacement.Right;
+                    return FlexCel.Core.TChartLegendPos.Right;
 
                 case "t":
-                    return FlexCel.Core.TChartLegendPlacement.Top;
+                    return FlexCel.Core.TChartLegendPos.Top;
 
                 default:
-                    return FlexCel.Core.TChartLegendPlacement.Right;
+                    return FlexCel.Core.TChartLegendPos.Right;
             }
         }
 

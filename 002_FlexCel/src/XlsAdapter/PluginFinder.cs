@@ -2607,22 +2607,22 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void Download(TChartLegendPlacement inKeyword)
+		private void Download(TChartLegendPos inKeyword)
 		{
 			Output.OpenScope("legendPos");
 			Output.CopyTo("val", OnScrollChange(inKeyword));
 			Output.Diagnostics();
 		}
 
-		private string OnScrollChange(TChartLegendPlacement unknownSender)
+		private string OnScrollChange(TChartLegendPos unknownSender)
 		{
 			switch (unknownSender)
 			{
-				case TChartLegendPlacement.Bottom: return "b";
-				case TChartLegendPlacement.Corner: return "tr";
-				case TChartLegendPlacement.Left: return "l";
-				case TChartLegendPlacement.Right: return "r";
-				case TChartLegendPlacement.Top: return "t";
+				case TChartLegendPos.Bottom: return "b";
+				case TChartLegendPos.Corner: return "tr";
+				case TChartLegendPos.Left: return "l";
+				case TChartLegendPos.Right: return "r";
+				case TChartLegendPos.Top: return "t";
 				default: return "r";
 			}
 		}

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 			BitVector16.ForProperty(ref ExtraData, encoder);
 		}
 
-		internal TChartLegendPlacement Position = TChartLegendPlacement.Right;
+		internal TChartLegendPos Position = TChartLegendPos.Right;
 		internal CompiledMethod[] Entries;
 		internal Redirectable Layout;
 		/// <summary>

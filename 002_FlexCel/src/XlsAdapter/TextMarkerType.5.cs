@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
         /// Maps the legendPos val to a placement; "tr" becomes Corner, and a missing or unknown
         /// value falls back to Right.
         /// </summary>
-        private TChartLegendPlacement AddCandidates()
+        private TChartLegendPos AddCandidates()
         {
             string val = fd26feb33ea3844ad8db78a766ff60b8d.GetAttribute("val");
             // Consumes the element after reading its attribute so the caller's loop moves on.
@@ -131,17 +131,17 @@ namespace FlexCel.XlsAdapter
             switch (val)
             {
                 case "b":
-                    return TChartLegendPlacement.Bottom;
+                    return TChartLegendPos.Bottom;
                 case "tr":
-                    return TChartLegendPlacement.Corner;
+                    return TChartLegendPos.Corner;
                 case "l":
-                    return TChartLegendPlacement.Left;
+                    return TChartLegendPos.Left;
                 case "r":
-                    return TChartLegendPlacement.Right;
+                    return TChartLegendPos.Right;
                 case "t":
-                    return TChartLegendPlacement.Top;
+                    return TChartLegendPos.Top;
                 default:
-                    return TChartLegendPlacement.Right;
+                    return TChartLegendPos.Right;
             }
         }
 

@@ -75,18 +75,18 @@ namespace FlexCel.Render
 			HasModifier(BaseText, ArrayAccess.Placement);
 		}
 
-		internal TChartLegendPlacement GetOrDefault()
+		internal TChartLegendPos GetOrDefault()
 		{
 			if (ArrayAccess == null)
-				return TChartLegendPlacement.NotDocked;
+				return TChartLegendPos.NotDocked;
 
-			if (ArrayAccess.Placement != TChartLegendPlacement.NotDocked)
+			if (ArrayAccess.Placement != TChartLegendPos.NotDocked)
 				return ArrayAccess.Placement;
 
-			return TChartLegendPlacement.NotDocked;
+			return TChartLegendPos.NotDocked;
 		}
 
-		private void HasModifier(double TextVersion, TChartLegendPlacement CreatedType)
+		private void HasModifier(double TextVersion, TChartLegendPos CreatedType)
 		{
 			if (ArrayAccess == null)
 			{
@@ -99,27 +99,27 @@ namespace FlexCel.Render
 
 			switch (CreatedType)
 			{
-				case TChartLegendPlacement.Bottom:
+				case TChartLegendPos.Bottom:
 					TryConvert(false, TextVersion);
 					break;
 
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					GetGuid(ArrayAccess.Placement, TextVersion);
 					break;
 
-				case TChartLegendPlacement.Top:
+				case TChartLegendPos.Top:
 					TryConvert(true, TextVersion);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					GetGuid(ArrayAccess.Placement, TextVersion);
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					GetGuid(ArrayAccess.Placement, TextVersion);
 					break;
 
-				case TChartLegendPlacement.NotDocked:
+				case TChartLegendPos.NotDocked:
 				default:
 					GetGuid(ArrayAccess.Placement, TextVersion);
 					TPointF pdfJsRes = new TPointF(Child1.Left, Child1.Top);
@@ -132,7 +132,7 @@ namespace FlexCel.Render
 			CheckIndices();
 		}
 
-		private void GetGuid(TChartLegendPlacement Mappings, double MetadataType)
+		private void GetGuid(TChartLegendPos Mappings, double MetadataType)
 		{
 			double Linktext;
 			double DetailKey;
@@ -161,7 +161,7 @@ namespace FlexCel.Render
 
 			switch (Mappings)
 			{
-				case TChartLegendPlacement.Corner:
+				case TChartLegendPos.Corner:
 					double G26 = 0;
 					if (HavingExpr > VerFEBuild.Height / 3)
 						G26 += ToDeleteFiles.IsLinkMetaData;
@@ -172,13 +172,13 @@ namespace FlexCel.Render
 						LocalVar + ToDeleteFiles.NaughtyStuff, HavingExpr);
 					break;
 
-				case TChartLegendPlacement.Right:
+				case TChartLegendPos.Right:
 					Child1 = new TUIRectangle(VerFEBuild.Right - LocalVar - ToDeleteFiles.IsLinkMetaData - ToDeleteFiles.NaughtyStuff,
 						(VerFEBuild.Top + MetadataType + VerFEBuild.Bottom - HavingExpr) / 2,
 						LocalVar + ToDeleteFiles.NaughtyStuff, HavingExpr);
 					break;
 
-				case TChartLegendPlacement.Left:
+				case TChartLegendPos.Left:
 					Child1 = new TUIRectangle(VerFEBuild.Left + ToDeleteFiles.IsLinkMetaData,
 						(VerFEBuild.Top + MetadataType + VerFEBuild.Bottom - HavingExpr) / 2,
 						LocalVar + ToDeleteFiles.NaughtyStuff, HavingExpr);
@@ -441,7 +441,7 @@ namespace FlexCel.Render
 			if (Layer)
 			{
 				if ((ArrayAccess.Position.XMode != TChartLayoutMode.Auto || ArrayAccess.Position.YMode != TChartLayoutMode.Auto) && !FindColumn())
-					HasModifier(NOrbitals, TChartLegendPlacement.NotDocked);
+					HasModifier(NOrbitals, TChartLegendPos.NotDocked);
 				else
 					HasModifier(NOrbitals, GetOrDefault());
 			}

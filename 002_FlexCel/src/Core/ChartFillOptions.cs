@@ -1,12 +1,15 @@
+using System.Drawing;
+
 namespace FlexCel.Core
 {
 	/// <summary>
 	/// A fill in a chart, such as the background of a frame.
+	/// Fills of xlsx charts are held in <see cref="Fill"/>; fills of xls charts in <see cref="FgColor"/>, <see cref="BgColor"/> and <see cref="Pattern"/>.
 	/// </summary>
 	public class ChartFillOptions
 	{
 		/// <summary>
-		/// Creates the fill options.
+		/// Creates the options of a fill of an xlsx chart.
 		/// </summary>
 		/// <param name="aFill">Fill to use. Null for the automatic fill.</param>
 		public ChartFillOptions(TShapeFill aFill)
@@ -15,16 +18,46 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Fill to use. Null for the automatic fill.
+		/// Creates the options of a fill of an xls chart.
+		/// </summary>
+		/// <param name="aFgColor">Foreground color of the fill.</param>
+		/// <param name="aBgColor">Background color of the fill.</param>
+		/// <param name="aPattern">Pattern of the fill.</param>
+		public ChartFillOptions(Color aFgColor, Color aBgColor, TChartPatternStyle aPattern)
+		{
+			FgColor = aFgColor;
+			BgColor = aBgColor;
+			Pattern = aPattern;
+		}
+
+		/// <summary>
+		/// Fill to use (xlsx charts). Null for the automatic fill.
 		/// </summary>
 		public TShapeFill Fill { get; set; }
+
+		/// <summary>
+		/// Foreground color of the fill (xls charts).
+		/// </summary>
+		public Color FgColor { get; set; }
+
+		/// <summary>
+		/// Background color of the fill (xls charts).
+		/// </summary>
+		public Color BgColor { get; set; }
+
+		/// <summary>
+		/// Pattern of the fill (xls charts).
+		/// </summary>
+		public TChartPatternStyle Pattern { get; set; }
 
 		/// <summary>
 		/// Returns a copy of this object. The fill is copied too.
 		/// </summary>
 		public ChartFillOptions Clone()
 		{
-			return new ChartFillOptions(Fill == null ? null : (TShapeFill)Fill.Clone());
+			ChartFillOptions Result = (ChartFillOptions)MemberwiseClone();
+			if (Fill != null) Result.Fill = (TShapeFill)Fill.Clone();
+			return Result;
 		}
 	}
 }

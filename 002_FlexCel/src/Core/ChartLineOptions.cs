@@ -1,54 +1,65 @@
+using System.Drawing;
+
 namespace FlexCel.Core
 {
 	/// <summary>
 	/// A line in a chart, such as an axis, a gridline or the border of a frame.
+	/// Lines of xlsx charts are held in <see cref="Line"/>; lines of xls charts in <see cref="LineColor"/>, <see cref="Style"/> and <see cref="LineWeight"/>.
 	/// </summary>
 	public class ChartLineOptions
 	{
 		/// <summary>
-		/// Creates the line options.
+		/// Creates the options of a line of an xlsx chart.
 		/// </summary>
 		/// <param name="aLine">Line to draw. Null for the automatic line.</param>
 		public ChartLineOptions(TShapeLine aLine)
 		{
 			Line = aLine;
+			Style = TChartLineStyle.Solid;
+			LineWeight = 1;
 		}
 
 		/// <summary>
-		/// Creates a solid line of one color, in the form of the line records of xls files.
+		/// Creates the options of a line of an xls chart.
 		/// </summary>
-		/// <param name="aColor">Color of the line.</param>
+		/// <param name="aLineColor">Color of the line.</param>
 		/// <param name="aStyle">Pattern of the line. <see cref="TChartLineStyle.None"/> hides it.</param>
-		/// <param name="aWidthInPoints">Width of the line in points.</param>
-		public ChartLineOptions(TDrawingColor aColor, TChartLineStyle aStyle, double aWidthInPoints)
+		/// <param name="aLineWeight">Width of the line in points.</param>
+		public ChartLineOptions(Color aLineColor, TChartLineStyle aStyle, double aLineWeight)
 		{
-			Line = new TShapeLine(aStyle != TChartLineStyle.None,
-				new TLineStyle(new TSolidFill(aColor), (int)System.Math.Round(aWidthInPoints * 12700), null, null, null, GetDashing(aStyle), null, null, null, null));
-		}
-
-		private static TLineDashing? GetDashing(TChartLineStyle aStyle)
-		{
-			switch (aStyle)
-			{
-				case TChartLineStyle.Dash: return TLineDashing.LongDashGEL;
-				case TChartLineStyle.Dot: return TLineDashing.DashSys;
-				case TChartLineStyle.DashDot: return TLineDashing.LongDashDotGEL;
-				case TChartLineStyle.DashDotDot: return TLineDashing.LongDashDotDotGEL;
-				default: return TLineDashing.Solid;
-			}
+			LineColor = aLineColor;
+			Style = aStyle;
+			LineWeight = aLineWeight;
 		}
 
 		/// <summary>
-		/// Line to draw. Null for the automatic line.
+		/// Line to draw (xlsx charts). Null for the automatic line.
 		/// </summary>
 		public TShapeLine Line { get; set; }
+
+		/// <summary>
+		/// Color of the line (xls charts).
+		/// </summary>
+		public Color LineColor { get; set; }
+
+		/// <summary>
+		/// Pattern of the line (xls charts).
+		/// </summary>
+		public TChartLineStyle Style { get; set; }
+
+		/// <summary>
+		/// Width of the line in points (xls charts).
+		/// </summary>
+		public double LineWeight { get; set; }
 
 		/// <summary>
 		/// Returns a copy of this object. The line is copied too.
 		/// </summary>
 		public ChartLineOptions Clone()
 		{
-			return new ChartLineOptions(Line == null ? null : Line.Clone());
+			ChartLineOptions Result = (ChartLineOptions)MemberwiseClone();
+			if (Line != null) Result.Line = Line.Clone();
+			return Result;
 		}
 	}
 }

@@ -1,29 +1,41 @@
+using System.Drawing;
+
 namespace FlexCel.Core
 {
 	/// <summary>
 	/// Fill of a series or point in a chart.
 	/// </summary>
-	public class ChartSeriesFillOptions
+	public class ChartSeriesFillOptions: ChartFillOptions
 	{
 		/// <summary>
-		/// Creates the fill options.
+		/// Creates the fill options of a series of an xlsx chart.
 		/// </summary>
 		/// <param name="aFill">Fill used for the series.</param>
 		/// <param name="aInvertedFill">Fill used for negative values when <paramref name="aInvertNegativeValues"/> is true. Null for the default.</param>
 		/// <param name="aAutomaticColors">If true, the colors are chosen automatically.</param>
 		/// <param name="aInvertNegativeValues">If true, negative values use the inverted fill.</param>
 		public ChartSeriesFillOptions(TShapeFill aFill, TShapeFill aInvertedFill, bool aAutomaticColors, bool aInvertNegativeValues)
+			: base(aFill)
 		{
-			Fill = aFill;
 			InvertedFill = aInvertedFill;
 			AutomaticColors = aAutomaticColors;
 			InvertNegativeValues = aInvertNegativeValues;
 		}
 
 		/// <summary>
-		/// Fill used for the series.
+		/// Creates the fill options of a series of an xls chart.
 		/// </summary>
-		public TShapeFill Fill { get; set; }
+		/// <param name="aFgColor">Foreground color of the fill.</param>
+		/// <param name="aBgColor">Background color of the fill.</param>
+		/// <param name="aPattern">Pattern of the fill.</param>
+		/// <param name="aAutomaticColors">If true, the colors are chosen automatically.</param>
+		/// <param name="aInvertNegativeValues">If true, negative values are drawn with the colors swapped.</param>
+		public ChartSeriesFillOptions(Color aFgColor, Color aBgColor, TChartPatternStyle aPattern, bool aAutomaticColors, bool aInvertNegativeValues)
+			: base(aFgColor, aBgColor, aPattern)
+		{
+			AutomaticColors = aAutomaticColors;
+			InvertNegativeValues = aInvertNegativeValues;
+		}
 
 		/// <summary>
 		/// Fill used for negative values when <see cref="InvertNegativeValues"/> is true.

@@ -14,24 +14,24 @@ namespace FlexCel.Core
 		/// <param name="aBarType">Which bars are drawn.</param>
 		/// <param name="aErrorType">How the size of the bars is found.</param>
 		/// <param name="aIsTShaped">True if the bars end with a cap.</param>
-		/// <param name="aValue">Amount for fixed, percentage and standard deviation error types.</param>
+		/// <param name="aNumValue">Amount for fixed, percentage and standard deviation error types.</param>
 		/// <param name="aLineOptions">Line of the bars.</param>
-		/// <param name="aCustomPlus">Formula with the plus amounts of a custom error type.</param>
+		/// <param name="aCustomDefPlus">Formula with the plus amounts of a custom error type.</param>
 		/// <param name="aCustomValuesPlus">Plus amounts of a custom error type.</param>
-		/// <param name="aCustomMinus">Formula with the minus amounts of a custom error type.</param>
+		/// <param name="aCustomDefMinus">Formula with the minus amounts of a custom error type.</param>
 		/// <param name="aCustomValuesMinus">Minus amounts of a custom error type.</param>
-		public TChartErrorBars(TChartErrorBarDirection aDirection, TChartErrorBarBarType aBarType, TChartErrorBarErrorType aErrorType, bool aIsTShaped, double aValue,
-			ChartLineOptions aLineOptions, string aCustomPlus, object[] aCustomValuesPlus, string aCustomMinus, object[] aCustomValuesMinus)
+		public TChartErrorBars(TChartErrorBarDirection aDirection, TChartErrorBarBarType aBarType, TChartErrorBarErrorType aErrorType, bool aIsTShaped, double aNumValue,
+			ChartLineOptions aLineOptions, string aCustomDefPlus, object[] aCustomValuesPlus, string aCustomDefMinus, object[] aCustomValuesMinus)
 		{
 			Direction = aDirection;
 			BarType = aBarType;
 			ErrorType = aErrorType;
 			IsTShaped = aIsTShaped;
-			Value = aValue;
+			NumValue = aNumValue;
 			LineOptions = aLineOptions;
-			CustomPlus = aCustomPlus;
+			CustomDefPlus = aCustomDefPlus;
 			CustomValuesPlus = aCustomValuesPlus;
-			CustomMinus = aCustomMinus;
+			CustomDefMinus = aCustomDefMinus;
 			CustomValuesMinus = aCustomValuesMinus;
 		}
 
@@ -48,19 +48,19 @@ namespace FlexCel.Core
 		public bool IsTShaped { get; set; }
 
 		/// <summary>Amount for fixed, percentage and standard deviation error types.</summary>
-		public double Value { get; set; }
+		public double NumValue { get; set; }
 
 		/// <summary>Line of the bars.</summary>
 		public ChartLineOptions LineOptions { get; set; }
 
 		/// <summary>Formula with the plus amounts of a custom error type.</summary>
-		public string CustomPlus { get; set; }
+		public string CustomDefPlus { get; set; }
 
 		/// <summary>Plus amounts of a custom error type.</summary>
 		public object[] CustomValuesPlus { get; set; }
 
 		/// <summary>Formula with the minus amounts of a custom error type.</summary>
-		public string CustomMinus { get; set; }
+		public string CustomDefMinus { get; set; }
 
 		/// <summary>Minus amounts of a custom error type.</summary>
 		public object[] CustomValuesMinus { get; set; }
@@ -96,12 +96,12 @@ namespace FlexCel.Core
 			switch (ErrorType)
 			{
 				case TChartErrorBarErrorType.FixedValue:
-					for (int i = 0; i < pointCount; i++) amounts[i] = Value;
+					for (int i = 0; i < pointCount; i++) amounts[i] = NumValue;
 					break;
 
 				case TChartErrorBarErrorType.Percentage:
 					for (int i = 0; i < pointCount; i++)
-						if (hasValue(seriesIndex, i)) amounts[i] = Math.Abs(getValue(seriesIndex, i)) * Value / 100.0;
+						if (hasValue(seriesIndex, i)) amounts[i] = Math.Abs(getValue(seriesIndex, i)) * NumValue / 100.0;
 					break;
 
 				case TChartErrorBarErrorType.StdDev:
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 							{
 								StdAvg = sum / n;
 								double var = (sum2 - n * StdAvg * StdAvg) / (n - 1);
-								amount = Value * Math.Sqrt(Math.Max(0, var));
+								amount = NumValue * Math.Sqrt(Math.Max(0, var));
 							}
 							else
 							{

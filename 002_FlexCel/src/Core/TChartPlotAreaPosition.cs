@@ -11,13 +11,13 @@ namespace FlexCel.Core
 		/// <param name="aIsAutomatic">True if the plot area is placed automatically.</param>
 		/// <param name="aRectangle">Position when not automatic.</param>
 		/// <param name="aLayoutTarget">Which rectangle of the plot area <paramref name="aRectangle"/> describes.</param>
-		/// <param name="aXlsxMode">True if the position is in the form of xlsx files.</param>
-		public TChartPlotAreaPosition(bool aIsAutomatic, TChartRelativeRectangle aRectangle, TChartLayoutTarget aLayoutTarget, bool aXlsxMode)
+		/// <param name="aRectangleStartsAtZero">True if the rectangle is measured from the top left corner of the chart (xlsx form), false if it is in the units of xls files.</param>
+		public TChartPlotAreaPosition(bool aIsAutomatic, TChartRelativeRectangle aRectangle, TChartLayoutTarget aLayoutTarget, bool aRectangleStartsAtZero)
 		{
 			IsAutomatic = aIsAutomatic;
 			Rectangle = aRectangle;
 			LayoutTarget = aLayoutTarget;
-			XlsxMode = aXlsxMode;
+			RectangleStartsAtZero = aRectangleStartsAtZero;
 		}
 
 		/// <summary>True if the plot area is placed automatically.</summary>
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		/// <summary>Which rectangle of the plot area <see cref="Rectangle"/> describes.</summary>
 		public TChartLayoutTarget LayoutTarget { get; set; }
 
-		/// <summary>True if the position is in the form of xlsx files.</summary>
-		public bool XlsxMode { get; set; }
+		/// <summary>True if the rectangle is measured from the top left corner of the chart (xlsx form), false if it is in the units of xls files.</summary>
+		public bool RectangleStartsAtZero { get; set; }
 	}
 }

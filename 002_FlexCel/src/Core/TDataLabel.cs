@@ -55,6 +55,12 @@ namespace FlexCel.Core
 		/// <summary>Line of the leader lines. Null for the default.</summary>
 		public ChartLineOptions LeaderLineStyle { get; set; }
 
+		/// <summary>Rectangle the label was drawn in, filled when the chart is rendered.</summary>
+		public TUIRectangle EnclosingRect { get; set; }
+
+		/// <summary>Rotation in degrees of <see cref="EnclosingRect"/>, filled when the chart is rendered.</summary>
+		public double EnclosingRectRotation { get; set; }
+
 		/// <summary>
 		/// Returns a copy of the label. Text and label options are copied too.
 		/// </summary>

@@ -17,6 +17,9 @@ namespace FlexCel.Core
 		/// <summary>If true, the label is removed.</summary>
 		public bool Deleted { get; set; }
 
+		/// <summary>If true, the label (a title) can be drawn over the plot area.</summary>
+		public bool CanOverlapWithChart { get; set; }
+
 		/// <summary>Text between the parts of the label. Null for the default.</summary>
 		public string Separator { get; set; }
 

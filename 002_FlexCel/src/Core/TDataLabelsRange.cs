@@ -16,17 +16,17 @@ namespace FlexCel.Core
 		/// Creates a range.
 		/// </summary>
 		/// <param name="aFormula">Formula with the range.</param>
-		/// <param name="aValues">Values of the cells of the range.</param>
-		public TDataLabelsRange(string aFormula, object[] aValues)
+		/// <param name="aValue">Texts of the cells of the range.</param>
+		public TDataLabelsRange(string aFormula, TRichString[] aValue)
 		{
 			Formula = aFormula;
-			Values = aValues;
+			Value = aValue;
 		}
 
 		/// <summary>Formula with the range. Null for no range.</summary>
 		public string Formula { get; set; }
 
-		/// <summary>Values of the cells of the range.</summary>
-		public object[] Values { get; set; }
+		/// <summary>Texts of the cells of the range, one for each point.</summary>
+		public TRichString[] Value { get; set; }
 	}
 }

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			// checked above.
 			CheckRange(objectIndex, 1, point.Shape.Groups.Count, FlxParam.ObjectIndex);
 			ShapeGroup group = point.Shape.Groups[objectIndex] as ShapeGroup;
-			TShapeProperties result = ChartDrawing.Shapes.GetObjectProperties(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, TShapeContext.Chart);
+			TShapeProperties result = PixAutoHide.NonceLock.GetObjectProperties(Workbook, group, checked(objectIndex - 1), null, GetShapeOptions, TShapeContext.Chart);
 			// Each edge is scaled by 4000 and truncated to int, so X = 0.25 gives 1000 and 0.00012
 			// gives 0. Checked arithmetic throws on overflow rather than wrapping.
 			result.Anchor = checked(new TClientAnchor(true, TFlxAnchorType.MoveAndResize, (int)(point.X * 4000.0), 0, (int)(point.Top * 4000.0), 0, (int)(point.Right * 4000.0), 0, (int)(point.Bottom * 4000.0), 0));
@@ -59,35 +59,35 @@ namespace FlexCel.XlsAdapter
 			CheckConnected();
 			// The object path is validated together with the index before the text is replaced.
 			CheckRangeObjPath(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ChartDrawing.Shapes.SetText(Workbook, null, checked(objectIndex - 1), objectPath, null, (TDrawingRichString)text, Workbook, null, 0);
+			PixAutoHide.NonceLock.SetText(Workbook, null, checked(objectIndex - 1), objectPath, null, (TDrawingRichString)text, Workbook, null, 0);
 		}
 
 		public override void SetObjectText(int objectIndex, string objectPath, TRichString text)
 		{
 			CheckConnected();
 			CheckRangeObjPath(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ChartDrawing.Shapes.SetText(Workbook, null, checked(objectIndex - 1), objectPath, text, TDrawingRichString.FromRichString(text, Workbook, TDrawingAlignment.Left), Workbook, null, 1);
+			PixAutoHide.NonceLock.SetText(Workbook, null, checked(objectIndex - 1), objectPath, text, TDrawingRichString.FromRichString(text, Workbook, TDrawingAlignment.Left), Workbook, null, 1);
 		}
 
 		public override void SetObjectText(int objectIndex, string objectPath, TDrawingRichString text)
 		{
 			CheckConnected();
 			CheckRangeObjPath(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ChartDrawing.Shapes.SetText(Workbook, null, checked(objectIndex - 1), objectPath, null, text, Workbook, null, 2);
+			PixAutoHide.NonceLock.SetText(Workbook, null, checked(objectIndex - 1), objectPath, null, text, Workbook, null, 2);
 		}
 
 		public override void DeleteObject(int objectIndex)
 		{
 			CheckConnected();
 			CheckRange(objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ChartDrawing.DeleteObject(checked(objectIndex - 1));
+			PixAutoHide.DeleteObject(checked(objectIndex - 1));
 		}
 
 		public override void DeleteObject(int objectIndex, string objectPath)
 		{
 			CheckConnected();
 			CheckRangeObjPath(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
-			ChartDrawing.DeleteObject(checked(objectIndex - 1), objectPath);
+			PixAutoHide.DeleteObject(checked(objectIndex - 1), objectPath);
 		}
 
 		public override void GetImage(int imageIndex, string objectPath, ref TXlsImgType imageType, Stream outStream, bool usesObjectIndex)
@@ -101,11 +101,11 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				CheckRange(imageIndex, 1, ChartDrawing.Shapes.ImageCount, FlxParam.ImageIndex);
+				CheckRange(imageIndex, 1, PixAutoHide.NonceLock.ImageCount, FlxParam.ImageIndex);
 			}
 			// The caller's imageType is passed through unchanged, so any value it already holds
 			// reaches GetImage.
-			ChartDrawing.Shapes.GetImage(checked(imageIndex - 1), objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, false);
+			PixAutoHide.NonceLock.GetImage(checked(imageIndex - 1), objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, false);
 		}
 
 		public override void GetImageAlternate(int imageIndex, string objectPath, out TXlsImgType imageType, Stream outStream, bool usesObjectIndex)
@@ -117,12 +117,12 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				CheckRange(imageIndex, 1, ChartDrawing.Shapes.ImageCount, FlxParam.ImageIndex);
+				CheckRange(imageIndex, 1, PixAutoHide.NonceLock.ImageCount, FlxParam.ImageIndex);
 			}
 			// An out parameter must be assigned before it can be passed by ref, so the type starts
 			// as Unknown and GetImage may overwrite it.
 			imageType = TXlsImgType.Unknown;
-			ChartDrawing.Shapes.GetImage(checked(imageIndex - 1), objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, true);
+			PixAutoHide.NonceLock.GetImage(checked(imageIndex - 1), objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, true);
 		}
 	}
 }

@@ -36,12 +36,18 @@ namespace FlexCel.Core
 		public double Scale { get; set; }
 
 		/// <summary>
+		/// True if this font was not set in the file, but calculated from the default fonts of the chart.
+		/// </summary>
+		public bool IsCalculated { get; set; }
+
+		/// <summary>
 		/// Returns a copy of this font. The cell font is copied too.
 		/// </summary>
 		public object Clone()
 		{
 			TFlxChartFont Result = new TFlxChartFont(Font == null ? null : (TFlxFont)Font.Clone());
 			Result.Scale = Scale;
+			Result.IsCalculated = IsCalculated;
 			return Result;
 		}
 	}

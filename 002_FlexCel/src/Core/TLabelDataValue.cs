@@ -18,6 +18,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The text is the value of a cell.
 		/// </summary>
-		CellValue
+		CellValue,
+
+		/// <summary>
+		/// The text is a formula that references cells.
+		/// </summary>
+		CellReference
 	}
 }

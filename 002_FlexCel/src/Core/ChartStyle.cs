@@ -17,17 +17,6 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Creates a chart style.
-		/// </summary>
-		/// <param name="aId">Number of the style.</param>
-		/// <param name="aIsExtended">True for an extended style of Excel 2013 and newer.</param>
-		public ChartStyle(int aId, bool aIsExtended)
-		{
-			Id = aId;
-			IsExtended = aIsExtended;
-		}
-
-		/// <summary>
 		/// Number of the style.
 		/// </summary>
 		public int Id { get; }

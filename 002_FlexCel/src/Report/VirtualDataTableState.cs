@@ -175,39 +175,21 @@ namespace FlexCel.Report
 
 		#region Report side
 		/// <summary>
-		/// Goes to the first record.
+		/// Goes to the first record: the position goes back to 0 and <see cref="MoveFirst"/> follows.
 		/// </summary>
-		internal void First()
+		internal void GetChangesTo()
 		{
 			FPosition = 0;
 			MoveFirst();
 		}
 
 		/// <summary>
-		/// Goes to the next record.
+		/// Goes to the next record: the position moves one forward and <see cref="MoveNext"/> follows.
 		/// </summary>
-		internal void Next()
+		internal void AddGotoOrigin()
 		{
 			FPosition++;
 			MoveNext();
-		}
-
-		/// <summary>
-		/// Goes to any record.
-		/// </summary>
-		internal void GoTo(int recordNumber)
-		{
-			FPosition = recordNumber;
-			MoveToRecord(recordNumber);
-		}
-
-		/// <summary>
-		/// Goes to the records of the current master records, and to the first of them.
-		/// </summary>
-		internal void MoveMaster(TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
-		{
-			MoveMasterRecord(masterDetailLinks, splitLink);
-			First();
 		}
 		#endregion
 

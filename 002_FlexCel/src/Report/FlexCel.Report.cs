@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Resources;
 using FlexCel.Core;
-using SkiaSharp;
 using SD = System.Drawing;
 
 namespace FlexCel.Report

@@ -241,7 +241,7 @@ namespace FlexCel.Report
 
         private VirtualDataTable InitNew(string tableName, string cmd2, string tablePath, out string AggregateControl)
         {
-            string[] pars = cmd2.Split(ReportTag.ParamDelim, StringSplitOptions.None);
+            string[] pars = cmd2.Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
             if (pars.Length < 2 || pars.Length > 4) FlxMessages.ThrowException(FlxErr.ErrInvalidMin23Params, cmd2);
 
             BlobEntity bt = Destroy(pars[0], true, tablePath);
@@ -302,7 +302,7 @@ namespace FlexCel.Report
 
         private VirtualDataTable TestUnixEpoch(string tableName, string cmd2)
         {
-            string[] pars = cmd2.Split(ReportTag.ParamDelim, StringSplitOptions.None);
+            string[] pars = cmd2.Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
             if (pars.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidColumns1Param, cmd2);
 
             GatesSample v = new GatesSample();

@@ -117,7 +117,7 @@ namespace FlexCel.Report
 
 			// Each pair is written as "field1<sep>field2". Pairs are matched by position, with the
 			// first field in the first table and the second field in the second table.
-			string[] fieldPairs = fields.Split(ReportTag.ParamDelim, StringSplitOptions.None);
+			string[] fieldPairs = fields.Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
 			if (fieldPairs.Length == 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipFields, location, fields);
 
 			// If either table lookup returns null, the relationship is skipped silently instead of
@@ -280,7 +280,7 @@ namespace FlexCel.Report
 						// text, and the inner text is split on the parameter delimiter.
 						if (!newSyntax.EndsWith(ReportTag.StrCloseParen.ToString(), StringComparison.Ordinal)) FlxMessages.ThrowException(FlxErr.ErrMissingParen, newSyntax);
 						label = newSyntax.Substring(0, fs);
-						expressions = newSyntax.Substring(fs + 1, newSyntax.Length - fs - 2).Split(ReportTag.ParamDelim, StringSplitOptions.None);
+						expressions = newSyntax.Substring(fs + 1, newSyntax.Length - fs - 2).Split(new char[] { ReportTag.ParamDelim }, StringSplitOptions.None);
 					}
 
 					if (CommitTimeout.TryGetValue(label, out MvxStoreColor existingExpression) && existingExpression != null && !existingExpression.LabelInputHist) FlxMessages.ThrowException(FlxErr.ErrExpressionAlreadyExists, label);

@@ -60,7 +60,7 @@ namespace FlexCel.Report
 			// record itself.
 			if (t == typeof(string) || t == typeof(double) || t == typeof(bool) || t == typeof(object) || t == typeof(int) || t == typeof(long))
 			{
-				Fields = ValidateResult.GetStringIndex<PropertyInfo>();
+				Fields = FlexCel.Core.ValidateResult.GetStringIndex<PropertyInfo>();
 			}
 			else
 			{

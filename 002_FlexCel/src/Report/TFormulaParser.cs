@@ -270,13 +270,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            // Each element is converted as Equals converts it, so keys that Equals matches get the same hash.
-            object[] converted = new object[obj.Length];
-            for (int i = 0; i < obj.Length; i++)
-            {
-                converted[i] = TExcelTypes.ConvertToAllowedObject(obj[i], true);
-            }
-            return SepiaEffect.ValidateFloat(converted);
+            return SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
 
         #endregion

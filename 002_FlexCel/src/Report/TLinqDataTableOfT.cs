@@ -156,7 +156,7 @@ namespace FlexCel.Report
 			IQueryable<T> Distinct = null;
 			if (FData != null)
 			{
-				HashSet<object[]> Seen = new HashSet<object[]>(new TLinqDataTableState<T>.TKeyComparer());
+				HashSet<object[]> Seen = new HashSet<object[]>(new TLinqDataTableState<T>.TValueComparer());
 				List<T> Result = new List<T>();
 				foreach (T Row in FData)
 				{

@@ -172,7 +172,7 @@ namespace FlexCel.Report
 				bool Matches = true;
 				for (int i = 0; i < ChildColumns.Length; i++)
 				{
-					if (!TKeyComparer.SameValue(FFields.GetValue(Row, ChildColumns[i]), MasterValues[i]))
+					if (!TValueComparer.SameValue(FFields.GetValue(Row, ChildColumns[i]), MasterValues[i]))
 					{
 						Matches = false;
 						break;
@@ -202,8 +202,8 @@ namespace FlexCel.Report
 				int Column = Columns[i];
 				Func<T, object> Key = x => FFields.GetValue(x, Column);
 				bool Descending = FSort[i].WordUtil;
-				if (Sorted == null) Sorted = Descending ? rows.OrderByDescending(Key, TKeyComparer.Instance) : rows.OrderBy(Key, TKeyComparer.Instance);
-				else Sorted = Descending ? Sorted.ThenByDescending(Key, TKeyComparer.Instance) : Sorted.ThenBy(Key, TKeyComparer.Instance);
+				if (Sorted == null) Sorted = Descending ? rows.OrderByDescending(Key, TValueComparer.Instance) : rows.OrderBy(Key, TValueComparer.Instance);
+				else Sorted = Descending ? Sorted.ThenByDescending(Key, TValueComparer.Instance) : Sorted.ThenBy(Key, TValueComparer.Instance);
 			}
 			return Sorted.ToList();
 		}
@@ -236,9 +236,9 @@ namespace FlexCel.Report
 		/// Compares and sorts values of columns: numbers of different types by their value, other
 		/// values by their own comparison, null first. Arrays of values are equal when every item is.
 		/// </summary>
-		internal sealed class TKeyComparer : IComparer<object>, IEqualityComparer<object[]>
+		internal sealed class TValueComparer : IComparer<object>, IEqualityComparer<object[]>
 		{
-			internal static readonly TKeyComparer Instance = new TKeyComparer();
+			internal static readonly TValueComparer Instance = new TValueComparer();
 
 			private static bool IsNumber(object o)
 			{

@@ -48,7 +48,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
 		{ 
-			return new TypePool(this, Data, aSort, aMasterDetailLinks, aSplitLink);
+			return new ServiceImage(this, Data, aSort, aMasterDetailLinks, aSplitLink);
 		}
 		
 		public override int ColumnCount {get {return Data.Columns.Count;}}

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using FlexCel.Core;
 using System.Globalization;
-using SkiaSharp;
 
 namespace FlexCel.Report
 {

@@ -78,7 +78,7 @@ namespace FlexCel.Report
 
 		/// <summary>
 		/// Value of a column in any record. The base class moves to the record, reads the value
-		/// and moves back, which needs a table that can move to any record.
+		/// and moves back.
 		/// </summary>
 		/// <param name="row">Index of the record, starting at 0.</param>
 		/// <param name="column">Index of the column in the table.</param>
@@ -143,13 +143,12 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
-		/// Called after the position went to any record. Tables that read forward only throw, so
-		/// that tags which need to read records in any order report it.
+		/// Called after the position went to any record. Tables that read the record of the position
+		/// directly need not override it; tables that must fetch it do it here.
 		/// </summary>
 		/// <param name="recordNumber">The new position.</param>
 		public virtual void MoveToRecord(int recordNumber)
 		{
-			FlexCel.Core.FlxMessages.ThrowException(FlexCel.Core.FlxErr.ErrTableDoesNotSupportTag, TableName, "MoveToRecord");
 		}
 
 		/// <summary>

@@ -84,14 +84,6 @@ namespace FlexCel.Report
 		{
 			get { return FFilters; }
 		}
-
-		/// <summary>
-		/// The table this one is a copy of, or null.
-		/// </summary>
-		public TLinqDataTable<T> Parent
-		{
-			get { return FParent; }
-		}
 		#endregion
 
 		#region Columns

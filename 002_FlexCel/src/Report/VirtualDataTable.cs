@@ -86,7 +86,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Index of a column, and throws if it doesn't exist.
 		/// </summary>
-		public int GetColumnWithException(string columnName)
+		internal int GetColumnWithException(string columnName)
 		{
 			int Result = GetColumn(columnName);
 			if (Result < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, TableName);

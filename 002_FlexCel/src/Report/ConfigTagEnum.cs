@@ -13,7 +13,7 @@ namespace FlexCel.Report
 		SQL,
 
 		/// <summary>
-		/// Marks a parameter name inside direct SQL.
+		/// Marks a parameter name inside direct SQL, as in "where id = #Id".
 		/// </summary>
 		SQLParam,
 

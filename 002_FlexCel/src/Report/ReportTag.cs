@@ -285,7 +285,7 @@ namespace FlexCel.Report
 			switch (tag)
 			{
 				case ConfigTagEnum.SQL: return "SQL";
-				case ConfigTagEnum.SQLParam: return "@";
+				case ConfigTagEnum.SQLParam: return "#";
 				case ConfigTagEnum.Split: return "SPLIT";
 				case ConfigTagEnum.Top: return "TOP";
 				case ConfigTagEnum.AtLeast: return "ATLEAST";

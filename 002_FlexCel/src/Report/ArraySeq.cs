@@ -53,7 +53,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string sort, TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
         {
-            return new EncodeMethod(this, TextBox, sort, masterDetailLinks, splitLink);
+            return new ServiceImage(this, TextBox, sort, masterDetailLinks, splitLink);
         }
 
         public override int ColumnCount

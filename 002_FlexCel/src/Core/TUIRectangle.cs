@@ -1,0 +1,311 @@
+using System;
+using System.Globalization;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// A rectangle in double precision, stored as its top-left corner and its size. Width and height
+	/// may be negative until <see cref="MakePositive"/> normalizes them. It converts to and from
+	/// System.Drawing.RectangleF.
+	/// </summary>
+	public struct TUIRectangle: IEquatable<TUIRectangle>
+	{
+		#region Variables
+		private double FLeft;
+		private double FTop;
+		private double FWidth;
+		private double FHeight;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Creates a rectangle from its top-left corner and its size.
+		/// </summary>
+		public TUIRectangle(double aLeft, double aTop, double aWidth, double aHeight)
+		{
+			FLeft = aLeft;
+			FTop = aTop;
+			FWidth = aWidth;
+			FHeight = aHeight;
+		}
+
+		/// <summary>
+		/// Creates a rectangle from its top-left corner and its size.
+		/// </summary>
+		public TUIRectangle(TPointF aLocation, TUISize aSize): this(aLocation.X, aLocation.Y, aSize.Width, aSize.Height)
+		{
+		}
+
+		/// <summary>
+		/// Creates a rectangle from its four edges.
+		/// </summary>
+		public static TUIRectangle FromLTRB(double aLeft, double aTop, double aRight, double aBottom)
+		{
+			return new TUIRectangle(aLeft, aTop, aRight - aLeft, aBottom - aTop);
+		}
+
+		/// <summary>
+		/// A rectangle at (0, 0) with no size.
+		/// </summary>
+		public static TUIRectangle Empty { get { return new TUIRectangle(0, 0, 0, 0); } }
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Left edge. Setting it moves the rectangle and keeps its width.
+		/// </summary>
+		public double Left { get { return FLeft; } set { FLeft = value; } }
+
+		/// <summary>
+		/// Top edge. Setting it moves the rectangle and keeps its height.
+		/// </summary>
+		public double Top { get { return FTop; } set { FTop = value; } }
+
+		/// <summary>
+		/// Same as <see cref="Left"/>.
+		/// </summary>
+		public double X { get { return FLeft; } set { FLeft = value; } }
+
+		/// <summary>
+		/// Same as <see cref="Top"/>.
+		/// </summary>
+		public double Y { get { return FTop; } set { FTop = value; } }
+
+		/// <summary>
+		/// Horizontal size.
+		/// </summary>
+		public double Width { get { return FWidth; } set { FWidth = value; } }
+
+		/// <summary>
+		/// Vertical size.
+		/// </summary>
+		public double Height { get { return FHeight; } set { FHeight = value; } }
+
+		/// <summary>
+		/// Right edge (Left + Width). Setting it changes the width and keeps the left edge.
+		/// </summary>
+		public double Right { get { return FLeft + FWidth; } set { FWidth = value - FLeft; } }
+
+		/// <summary>
+		/// Bottom edge (Top + Height). Setting it changes the height and keeps the top edge.
+		/// </summary>
+		public double Bottom { get { return FTop + FHeight; } set { FHeight = value - FTop; } }
+
+		/// <summary>
+		/// Top-left corner. Setting it moves the rectangle.
+		/// </summary>
+		public TPointF Location { get { return new TPointF(FLeft, FTop); } set { FLeft = value.X; FTop = value.Y; } }
+
+		/// <summary>
+		/// Same as <see cref="Location"/>.
+		/// </summary>
+		public TPointF TopLeft { get { return new TPointF(FLeft, FTop); } }
+
+		/// <summary>
+		/// Bottom-right corner.
+		/// </summary>
+		public TPointF BottomRight { get { return new TPointF(Right, Bottom); } }
+
+		/// <summary>
+		/// Center of the rectangle.
+		/// </summary>
+		public TPointF Center { get { return new TPointF(FLeft + FWidth / 2, FTop + FHeight / 2); } }
+
+		/// <summary>
+		/// Width and height. Setting it keeps the top-left corner.
+		/// </summary>
+		public TUISize Size { get { return new TUISize(FWidth, FHeight); } set { FWidth = value.Width; FHeight = value.Height; } }
+
+		/// <summary>
+		/// True when the rectangle has no area.
+		/// </summary>
+		public bool IsEmpty { get { return FWidth <= 0 || FHeight <= 0; } }
+		#endregion
+
+		#region Methods
+		/// <summary>
+		/// Makes width and height positive, keeping the rectangle over the same area. For example,
+		/// Left=10, Width=-4 becomes Left=6, Width=4.
+		/// </summary>
+		public void MakePositive()
+		{
+			if (FWidth < 0)
+			{
+				FWidth = -FWidth;
+				FLeft -= FWidth;
+			}
+			if (FHeight < 0)
+			{
+				FHeight = -FHeight;
+				FTop -= FHeight;
+			}
+		}
+
+		/// <summary>
+		/// Moves the rectangle by (dx, dy).
+		/// </summary>
+		public void Offset(double dx, double dy)
+		{
+			FLeft += dx;
+			FTop += dy;
+		}
+
+		/// <summary>
+		/// Moves the rectangle by p.
+		/// </summary>
+		public void Offset(TPointF p)
+		{
+			Offset(p.X, p.Y);
+		}
+
+		/// <summary>
+		/// Grows the rectangle by dx on the left and on the right, and by dy on the top and on the
+		/// bottom. Negative values shrink it.
+		/// </summary>
+		public void Inflate(double dx, double dy)
+		{
+			FLeft -= dx;
+			FTop -= dy;
+			FWidth += 2 * dx;
+			FHeight += 2 * dy;
+		}
+
+		/// <summary>
+		/// Returns a copy of r grown by dx on the left and on the right, and by dy on the top and on
+		/// the bottom.
+		/// </summary>
+		public static TUIRectangle Inflate(TUIRectangle r, double dx, double dy)
+		{
+			r.Inflate(dx, dy);
+			return r;
+		}
+
+		/// <summary>
+		/// Returns the smallest rectangle that holds both a and b.
+		/// </summary>
+		public static TUIRectangle Union(TUIRectangle a, TUIRectangle b)
+		{
+			return FromLTRB(Math.Min(a.Left, b.Left), Math.Min(a.Top, b.Top), Math.Max(a.Right, b.Right), Math.Max(a.Bottom, b.Bottom));
+		}
+
+		/// <summary>
+		/// Returns the area that a and b share, or <see cref="Empty"/> when they don't overlap.
+		/// </summary>
+		public static TUIRectangle Intersect(TUIRectangle a, TUIRectangle b)
+		{
+			double l = Math.Max(a.Left, b.Left);
+			double t = Math.Max(a.Top, b.Top);
+			double r = Math.Min(a.Right, b.Right);
+			double bt = Math.Min(a.Bottom, b.Bottom);
+			if (r < l || bt < t) return Empty;
+			return FromLTRB(l, t, r, bt);
+		}
+
+		/// <summary>
+		/// Replaces this rectangle with the area it shares with r.
+		/// </summary>
+		public void Intersect(TUIRectangle r)
+		{
+			this = Intersect(this, r);
+		}
+
+		/// <summary>
+		/// True when this rectangle and r overlap.
+		/// </summary>
+		public bool IntersectsWith(TUIRectangle r)
+		{
+			return r.Left < Right && Left < r.Right && r.Top < Bottom && Top < r.Bottom;
+		}
+
+		/// <summary>
+		/// True when the point (x, y) is inside the rectangle. The left and top edges are inside,
+		/// the right and bottom edges are not.
+		/// </summary>
+		public bool Contains(double x, double y)
+		{
+			return x >= Left && x < Right && y >= Top && y < Bottom;
+		}
+
+		/// <summary>
+		/// True when p is inside the rectangle.
+		/// </summary>
+		public bool Contains(TPointF p)
+		{
+			return Contains(p.X, p.Y);
+		}
+
+		/// <summary>
+		/// True when r lies fully inside this rectangle.
+		/// </summary>
+		public bool Contains(TUIRectangle r)
+		{
+			return r.Left >= Left && r.Right <= Right && r.Top >= Top && r.Bottom <= Bottom;
+		}
+		#endregion
+
+		#region Conversions
+		/// <summary>
+		/// Converts to a GDI+ rectangle, rounded to float precision.
+		/// </summary>
+		public static explicit operator System.Drawing.RectangleF(TUIRectangle r)
+		{
+			return new System.Drawing.RectangleF((float)r.Left, (float)r.Top, (float)r.Width, (float)r.Height);
+		}
+
+		/// <summary>
+		/// Converts a GDI+ rectangle.
+		/// </summary>
+		public static implicit operator TUIRectangle(System.Drawing.RectangleF r)
+		{
+			return new TUIRectangle(r.X, r.Y, r.Width, r.Height);
+		}
+		#endregion
+
+		#region Equality
+		/// <summary>
+		/// True when position and size are equal.
+		/// </summary>
+		public bool Equals(TUIRectangle other)
+		{
+			return FLeft == other.FLeft && FTop == other.FTop && FWidth == other.FWidth && FHeight == other.FHeight;
+		}
+
+		/// <inheritdoc />
+		public override bool Equals(object obj)
+		{
+			return obj is TUIRectangle && Equals((TUIRectangle)obj);
+		}
+
+		/// <inheritdoc />
+		public override int GetHashCode()
+		{
+			unchecked
+			{
+				return ((FLeft.GetHashCode() * 31 + FTop.GetHashCode()) * 31 + FWidth.GetHashCode()) * 31 + FHeight.GetHashCode();
+			}
+		}
+
+		/// <summary>
+		/// True when position and size are equal.
+		/// </summary>
+		public static bool operator ==(TUIRectangle a, TUIRectangle b)
+		{
+			return a.Equals(b);
+		}
+
+		/// <summary>
+		/// True when position or size differs.
+		/// </summary>
+		public static bool operator !=(TUIRectangle a, TUIRectangle b)
+		{
+			return !a.Equals(b);
+		}
+
+		/// <inheritdoc />
+		public override string ToString()
+		{
+			return String.Format(CultureInfo.InvariantCulture, "{{Left={0}, Top={1}, Width={2}, Height={3}}}", FLeft, FTop, FWidth, FHeight);
+		}
+		#endregion
+	}
+}

@@ -56,6 +56,14 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Orders the stops by ascending position. Stops at the same position keep no set order.
+		/// </summary>
+		public void SortAscending()
+		{
+			Array.Sort(FStops, (x, y) => x.Position.CompareTo(y.Position));
+		}
+
+		/// <summary>
 		/// Reverses the blend: a stop at position p goes to 1 - p, so the last color becomes the
 		/// first one. The stops stay in ascending order.
 		/// </summary>

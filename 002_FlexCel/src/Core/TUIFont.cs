@@ -75,6 +75,40 @@ namespace FlexCel.Core
 		public abstract byte[] GetTTFTable(long tableName);
 		#endregion
 
+		#region Style
+		/// <summary>
+		/// True when <see cref="Style"/> has Bold.
+		/// </summary>
+		public bool Bold { get { return (Style & TUIFontStyle.Bold) != 0; } }
+
+		/// <summary>
+		/// True when <see cref="Style"/> has Italic.
+		/// </summary>
+		public bool Italic { get { return (Style & TUIFontStyle.Italic) != 0; } }
+
+		/// <summary>
+		/// True when <see cref="Style"/> has Underline.
+		/// </summary>
+		public bool Underline { get { return (Style & TUIFontStyle.Underline) != 0; } }
+
+		/// <summary>
+		/// True when <see cref="Style"/> has Strikeout.
+		/// </summary>
+		public bool Strikeout { get { return (Style & TUIFontStyle.Strikeout) != 0; } }
+		#endregion
+
+		#region Data
+		/// <summary>
+		/// The font file this font was made from, or null when it was made from a name of an
+		/// installed font: then the font file must be found by other means (<see cref="GetTTFTable"/>
+		/// or the font folders).
+		/// </summary>
+		public virtual byte[] GetBytes()
+		{
+			return null;
+		}
+		#endregion
+
 		#region IDisposable Members
 		/// <summary>
 		/// Frees the native font.

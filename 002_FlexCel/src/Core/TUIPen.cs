@@ -68,6 +68,14 @@ namespace FlexCel.Core
 		public abstract TLineArrow TailArrow { get; set; }
 		#endregion
 
+		#region Zoom
+		/// <summary>
+		/// Zoom the pen was made for (1 is 100%). Arrows at the ends of the line are sized from the
+		/// larger of this and half the width.
+		/// </summary>
+		public double Zoom100 { get; set; } = 1;
+		#endregion
+
 		#region IDisposable Members
 		/// <summary>
 		/// Frees the native pen.

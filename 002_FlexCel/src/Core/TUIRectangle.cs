@@ -241,6 +241,15 @@ namespace FlexCel.Core
 		{
 			return r.Left >= Left && r.Right <= Right && r.Top >= Top && r.Bottom <= Bottom;
 		}
+
+		/// <summary>
+		/// True when this rectangle and r share no area: this one is fully to the left, right, top
+		/// or bottom of r.
+		/// </summary>
+		public bool FullyOutside(TUIRectangle r)
+		{
+			return Right <= r.Left || Left >= r.Right || Bottom <= r.Top || Top >= r.Bottom;
+		}
 		#endregion
 
 		#region Conversions

@@ -37,11 +37,6 @@ namespace FlexCel.Core
 		/// The point at (0, 0).
 		/// </summary>
 		public static TPointF Empty { get { return new TPointF(0, 0); } }
-
-		/// <summary>
-		/// True when both coordinates are 0.
-		/// </summary>
-		public bool IsEmpty { get { return X == 0 && Y == 0; } }
 		#endregion
 
 		#region Conversions

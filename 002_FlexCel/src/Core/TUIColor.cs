@@ -33,14 +33,6 @@ namespace FlexCel.Core
 		public static TUIColor Empty { get { return new TUIColor(); } }
 
 		/// <summary>
-		/// Creates a color from a 32 bit value laid out as 0xAARRGGBB.
-		/// </summary>
-		public static TUIColor FromArgb(int argb)
-		{
-			return new TUIColor((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
-		}
-
-		/// <summary>
 		/// Creates an opaque color. Each component must be between 0 and 255.
 		/// </summary>
 		public static TUIColor FromArgb(int red, int green, int blue)
@@ -54,14 +46,6 @@ namespace FlexCel.Core
 		public static TUIColor FromArgb(int alpha, int red, int green, int blue)
 		{
 			return new TUIColor(ToByte(alpha, "alpha"), ToByte(red, "red"), ToByte(green, "green"), ToByte(blue, "blue"));
-		}
-
-		/// <summary>
-		/// Creates a color with the red, green and blue of baseColor and a new alpha.
-		/// </summary>
-		public static TUIColor FromArgb(int alpha, TUIColor baseColor)
-		{
-			return new TUIColor(ToByte(alpha, "alpha"), baseColor.FR, baseColor.FG, baseColor.FB);
 		}
 
 		private static byte ToByte(int value, string name)

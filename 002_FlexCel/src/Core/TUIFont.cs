@@ -54,6 +54,14 @@ namespace FlexCel.Core
 		public abstract double GetWidth(string aText, int dpi, TFlxReadingOrder aReadingOrder);
 
 		/// <summary>
+		/// Width of aText in pixels at dpi dots per inch, with the reading order of its context.
+		/// </summary>
+		public double GetWidth(string aText, int dpi)
+		{
+			return GetWidth(aText, dpi, TFlxReadingOrder.Context);
+		}
+
+		/// <summary>
 		/// Distance from the baseline to the bottom of the lowest glyphs, in points.
 		/// </summary>
 		public abstract double FontDescent();

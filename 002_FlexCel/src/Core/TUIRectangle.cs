@@ -97,29 +97,9 @@ namespace FlexCel.Core
 		public TPointF Location { get { return new TPointF(FLeft, FTop); } set { FLeft = value.X; FTop = value.Y; } }
 
 		/// <summary>
-		/// Same as <see cref="Location"/>.
-		/// </summary>
-		public TPointF TopLeft { get { return new TPointF(FLeft, FTop); } }
-
-		/// <summary>
 		/// Bottom-right corner.
 		/// </summary>
 		public TPointF BottomRight { get { return new TPointF(Right, Bottom); } }
-
-		/// <summary>
-		/// Center of the rectangle.
-		/// </summary>
-		public TPointF Center { get { return new TPointF(FLeft + FWidth / 2, FTop + FHeight / 2); } }
-
-		/// <summary>
-		/// Width and height. Setting it keeps the top-left corner.
-		/// </summary>
-		public TUISize Size { get { return new TUISize(FWidth, FHeight); } set { FWidth = value.Width; FHeight = value.Height; } }
-
-		/// <summary>
-		/// True when the rectangle has no area.
-		/// </summary>
-		public bool IsEmpty { get { return FWidth <= 0 || FHeight <= 0; } }
 		#endregion
 
 		#region Methods
@@ -148,14 +128,6 @@ namespace FlexCel.Core
 		{
 			FLeft += dx;
 			FTop += dy;
-		}
-
-		/// <summary>
-		/// Moves the rectangle by p.
-		/// </summary>
-		public void Offset(TPointF p)
-		{
-			Offset(p.X, p.Y);
 		}
 
 		/// <summary>
@@ -189,57 +161,26 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Returns the area that a and b share, or <see cref="Empty"/> when they don't overlap.
+		/// Returns the area that this rectangle and r share, or <see cref="Empty"/> when they don't
+		/// overlap.
 		/// </summary>
-		public static TUIRectangle Intersect(TUIRectangle a, TUIRectangle b)
+		public TUIRectangle Intersect(TUIRectangle r)
 		{
-			double l = Math.Max(a.Left, b.Left);
-			double t = Math.Max(a.Top, b.Top);
-			double r = Math.Min(a.Right, b.Right);
-			double bt = Math.Min(a.Bottom, b.Bottom);
-			if (r < l || bt < t) return Empty;
-			return FromLTRB(l, t, r, bt);
+			double l = Math.Max(Left, r.Left);
+			double t = Math.Max(Top, r.Top);
+			double rt = Math.Min(Right, r.Right);
+			double b = Math.Min(Bottom, r.Bottom);
+			if (rt < l || b < t) return Empty;
+			return FromLTRB(l, t, rt, b);
 		}
 
 		/// <summary>
-		/// Replaces this rectangle with the area it shares with r.
+		/// True when p is inside the rectangle grown by margin on every side. Points on the edges are
+		/// inside.
 		/// </summary>
-		public void Intersect(TUIRectangle r)
+		public bool Contains(TPointF p, double margin)
 		{
-			this = Intersect(this, r);
-		}
-
-		/// <summary>
-		/// True when this rectangle and r overlap.
-		/// </summary>
-		public bool IntersectsWith(TUIRectangle r)
-		{
-			return r.Left < Right && Left < r.Right && r.Top < Bottom && Top < r.Bottom;
-		}
-
-		/// <summary>
-		/// True when the point (x, y) is inside the rectangle. The left and top edges are inside,
-		/// the right and bottom edges are not.
-		/// </summary>
-		public bool Contains(double x, double y)
-		{
-			return x >= Left && x < Right && y >= Top && y < Bottom;
-		}
-
-		/// <summary>
-		/// True when p is inside the rectangle.
-		/// </summary>
-		public bool Contains(TPointF p)
-		{
-			return Contains(p.X, p.Y);
-		}
-
-		/// <summary>
-		/// True when r lies fully inside this rectangle.
-		/// </summary>
-		public bool Contains(TUIRectangle r)
-		{
-			return r.Left >= Left && r.Right <= Right && r.Top >= Top && r.Bottom <= Bottom;
+			return p.X >= Left - margin && p.X <= Right + margin && p.Y >= Top - margin && p.Y <= Bottom + margin;
 		}
 
 		/// <summary>
@@ -256,7 +197,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Converts to a GDI+ rectangle, rounded to float precision.
 		/// </summary>
-		public static explicit operator System.Drawing.RectangleF(TUIRectangle r)
+		public static implicit operator System.Drawing.RectangleF(TUIRectangle r)
 		{
 			return new System.Drawing.RectangleF((float)r.Left, (float)r.Top, (float)r.Width, (float)r.Height);
 		}

@@ -36,11 +36,6 @@ namespace FlexCel.Core
 		/// A size of 0 x 0.
 		/// </summary>
 		public static TUISize Empty { get { return new TUISize(0, 0); } }
-
-		/// <summary>
-		/// True when width and height are 0.
-		/// </summary>
-		public bool IsEmpty { get { return Width == 0 && Height == 0; } }
 		#endregion
 
 		#region Conversions

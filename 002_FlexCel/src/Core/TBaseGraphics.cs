@@ -25,11 +25,20 @@ namespace FlexCel.Core
 		/// </summary>
 		public virtual bool CanRenderRichText { get { return false; } }
 
-		/// <inheritdoc />
-		public abstract void CreateSFormat();
+		/// <summary>
+		/// Gets the surface ready to draw text. Surfaces that need nothing for it keep this one.
+		/// </summary>
+		public virtual void CreateSFormat()
+		{
+		}
 
-		/// <inheritdoc />
-		public abstract void DestroySFormat();
+		/// <summary>
+		/// Frees what <see cref="CreateSFormat"/> made. Surfaces whose CreateSFormat makes nothing
+		/// that needs freeing keep this one.
+		/// </summary>
+		public virtual void DestroySFormat()
+		{
+		}
 
 		/// <summary>
 		/// A white solid brush made on first use and kept for the life of the surface.

@@ -141,13 +141,8 @@ namespace FlexCel.Core
 		[Keep]
 		internal static TUIGraphicsCreator Create(double Dpi, TUISmoothingMode aSmoothingMode, bool AntiAliased, TUIInterpolationMode aInterpolationMode, TUIColor BackgroundColor, int wPix, int hPix)
 		{
-            // The Windows drawing engine is used only on Windows and only while
-            // GraphicsLibrary.UseGDIPlus is true; every other case falls back to the Skia creator,
-            // so a non-Windows platform never reaches the GDI+ path whatever the setting.
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) && GraphicsLibrary.UseGDIPlus)
-                return new FlexCel.Draw.GdipUIGraphicsCreator(Dpi, aSmoothingMode, AntiAliased, aInterpolationMode, BackgroundColor, wPix, hPix);
-            else
-                return new FlexCel.Draw.SkiaUIGraphicsCreator(Dpi, aSmoothingMode, AntiAliased, aInterpolationMode, BackgroundColor, wPix, hPix);
+            // This build draws with GDI+ (System.Drawing) on every platform.
+            return new FlexCel.Draw.GdipUIGraphicsCreator(Dpi, aSmoothingMode, AntiAliased, aInterpolationMode, BackgroundColor, wPix, hPix);
 		}
 
 		/// <summary>
@@ -156,13 +151,8 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static IFlxGraphics GetNativeCanvas(TUIGraphics imgData)
 		{
-            // This test must stay identical to the one in Create: the cast below assumes imgData
-            // came from the creator chosen by the same condition, and a mismatch throws
-            // InvalidCastException at run time.
-            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows) && GraphicsLibrary.UseGDIPlus)
-                return new FlexCel.Draw.GdipUIGraphicsResolver(((FlexCel.Draw.TGdipUIGraphics)(object)imgData).Handle);
-            else
-                return new FlexCel.Draw.SkiaUIGraphicsResolver(((FlexCel.Draw.TSkiaUIGraphics)(object)imgData).Handle, ((FlexCel.Draw.TSkiaUIGraphics)(object)imgData).YyFinal, false);
+            // imgData comes from the GDI+ creator of Create.
+            return new FlexCel.Draw.GdipUIGraphicsResolver(((FlexCel.Draw.TGdipUIGraphics)(object)imgData).Handle);
 		}
 
 		[Keep]

@@ -197,16 +197,17 @@ namespace FlexCel.Core
 
 		#region Text
 		/// <summary>
-		/// Draws text with its baseline at y, starting at x. When updateX is true, x moves past the
-		/// text. angle is the rotation of the text; uiInfo, when not null, lets a surface that
-		/// <see cref="CanRenderRichText"/> draw each run of a rich string.
+		/// Draws text with its baseline at y, starting at x. When advanceX is true, x moves past the
+		/// text (to the left for right to left text). textWidth is the width the text is laid out
+		/// in: right to left text starts at its right end. uiInfo, when not null, lets a surface
+		/// that <see cref="CanRenderRichText"/> draw each run of a rich string.
 		/// </summary>
-		void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool updateX, double angle, TUIInfo uiInfo = null);
+		void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool advanceX, double textWidth, TUIInfo uiInfo = null);
 
 		/// <summary>
 		/// Draws text filled with brush (if not null) and outlined with pen (if not null).
 		/// </summary>
-		void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool updateX, double angle, TUIInfo uiInfo = null);
+		void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double textWidth, TUIInfo uiInfo = null);
 
 		/// <summary>
 		/// Size of text drawn with font.

@@ -256,10 +256,10 @@ namespace FlexCel.Core
 
 		#region Text
 		/// <inheritdoc />
-		public abstract void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool updateX, double angle, TUIInfo uiInfo = null);
+		public abstract void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIBrush brush, ref double x, double y, bool advanceX, double textWidth, TUIInfo uiInfo = null);
 
 		/// <inheritdoc />
-		public abstract void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool updateX, double angle, TUIInfo uiInfo = null);
+		public abstract void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration decoration, TUIPen pen, TUIBrush brush, ref double x, double y, bool advanceX, double textWidth, TUIInfo uiInfo = null);
 
 		/// <inheritdoc />
 		public abstract TUISize MeasureString(TTextAndUnicodeInfo text, TUIFont font, TUIInfo uiInfo = null);

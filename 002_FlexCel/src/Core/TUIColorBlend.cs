@@ -49,7 +49,7 @@ namespace FlexCel.Core
 		public void EnsureMinimumAndMaximum(TUIColor minColor, TUIColor maxColor)
 		{
 			List<TUIGradientStop> Result = new List<TUIGradientStop>(FStops);
-			Result.Sort((x, y) => x.Position.CompareTo(y.Position));
+			Result.Sort(TGradientStopComparer.Instance);
 			if (Result.Count == 0 || Result[0].Position > 0) Result.Insert(0, new TUIGradientStop(0, minColor));
 			if (Result[Result.Count - 1].Position < 1) Result.Add(new TUIGradientStop(1, maxColor));
 			FStops = Result.ToArray();
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public void SortAscending()
 		{
-			Array.Sort(FStops, (x, y) => x.Position.CompareTo(y.Position));
+			Array.Sort(FStops, TGradientStopComparer.Instance);
 		}
 
 		/// <summary>

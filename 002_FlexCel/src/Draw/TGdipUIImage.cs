@@ -227,43 +227,102 @@ namespace FlexCel.Draw
 			Rectangle src = new Rectangle((int)Math.Round(srcRect.Left), (int)Math.Round(srcRect.Top), (int)Math.Round(srcRect.Width), (int)Math.Round(srcRect.Height));
 			if (!ChangedParams) return Redraw(src, null);
 
-			using (ImageAttributes atts = new ImageAttributes())
+			ImageAttributes atts = null;
+			try
 			{
-				if (transparentColor != -1)
-				{
-					Color Key = Color.FromArgb((int)(transparentColor & 0xFF), (int)((transparentColor >> 8) & 0xFF), (int)((transparentColor >> 16) & 0xFF));
-					atts.SetColorKey(Key, Key);
-				}
-
-				if (!shadowColor.IsEmpty)
-				{
-					atts.SetColorMatrix(new ColorMatrix(new float[][]
-					{
-						new float[5],
-						new float[5],
-						new float[5],
-						new float[] {0, 0, 0, shadowColor.A / 255f, 0},
-						new float[] {shadowColor.R / 255f, shadowColor.G / 255f, shadowColor.B / 255f, 0, 1}
-					}));
-				}
+				SetTransparentColor(ref atts, transparentColor);
+				if (!shadowColor.IsEmpty) MakeImageGray(ref atts, shadowColor);
 				else
 				{
-					float c = contrast / 65536f;
-					float b = brightness / 65536f;
-					float Offset = 0.5f * (1 - c) + b;
-					atts.SetColorMatrix(new ColorMatrix(new float[][]
-					{
-						new float[] {c, 0, 0, 0, 0},
-						new float[] {0, c, 0, 0, 0},
-						new float[] {0, 0, c, 0, 0},
-						new float[] {0, 0, 0, 1, 0},
-						new float[] {Offset, Offset, Offset, 0, 1}
-					}));
-					if (gamma > 0) atts.SetGamma(gamma / 65536f);
+					AdjustImage(ref atts, brightness, contrast);
+					SetGamma(ref atts, gamma);
 				}
-
 				return Redraw(src, atts);
 			}
+			finally
+			{
+				if (atts != null) atts.Dispose();
+			}
+		}
+		#endregion
+
+		#region Attributes
+		/// <summary>
+		/// Makes transparentColor (0x00BBGGRR, the low byte is red) transparent. -1 means none.
+		/// </summary>
+		internal static void SetTransparentColor(ref ImageAttributes atts, long transparentColor)
+		{
+			if (transparentColor == -1) return;
+			Color Key = Color.FromArgb((int)(transparentColor & 0xFF), (int)((transparentColor >> 8) & 0xFF), (int)((transparentColor >> 16) & 0xFF));
+			if (atts == null) atts = new ImageAttributes();
+			atts.SetColorKey(Key, Key);
+		}
+
+		/// <summary>
+		/// Applies gamma in 16.16 fixed point (65536 is 1.0). 0 means unchanged.
+		/// </summary>
+		internal static void SetGamma(ref ImageAttributes atts, int gamma)
+		{
+			if (gamma == 0) return;
+			if (atts == null) atts = new ImageAttributes();
+			atts.SetGamma((uint)gamma / 65536f);
+		}
+
+		/// <summary>
+		/// Paints every pixel in color, keeping the shape of the image through its alpha.
+		/// </summary>
+		internal static void MakeImageGray(ref ImageAttributes atts, TUIColor color)
+		{
+			if (atts == null) atts = new ImageAttributes();
+			atts.SetColorMatrix(new ColorMatrix(new float[][]
+			{
+				new float[5],
+				new float[5],
+				new float[5],
+				new float[] {0, 0, 0, color.A / 255f, 0},
+				new float[] {color.R / 255f, color.G / 255f, color.B / 255f, 0, 1}
+			}));
+		}
+
+		/// <summary>
+		/// Applies brightness (0 unchanged, added to each channel) and contrast (65536 unchanged,
+		/// scaling each channel around its middle), both in 1/65536 units.
+		/// </summary>
+		internal static void AdjustImage(ref ImageAttributes atts, int brightness, int contrast)
+		{
+			if (brightness == 0 && contrast == 65536) return;
+			float c = contrast / 65536f;
+			float Offset = 0.5f * (1 - c) + brightness / 65536f;
+			if (atts == null) atts = new ImageAttributes();
+			atts.SetColorMatrix(new ColorMatrix(new float[][]
+			{
+				new float[] {c, 0, 0, 0, 0},
+				new float[] {0, c, 0, 0, 0},
+				new float[] {0, 0, c, 0, 0},
+				new float[] {0, 0, 0, 1, 0},
+				new float[] {Offset, Offset, Offset, 0, 1}
+			}));
+		}
+
+		/// <summary>
+		/// Returns a bitmap of a metafile at its own size, for when it must be handled as pixels.
+		/// </summary>
+		internal static Bitmap RasterizeWMF(Image metafile)
+		{
+			Bitmap Result = new Bitmap(Math.Max(1, metafile.Width), Math.Max(1, metafile.Height), PixelFormat.Format32bppArgb);
+			try
+			{
+				using (Graphics g = Graphics.FromImage(Result))
+				{
+					g.DrawImage(metafile, new Rectangle(0, 0, Result.Width, Result.Height));
+				}
+			}
+			catch
+			{
+				Result.Dispose();
+				throw;
+			}
+			return Result;
 		}
 		#endregion
 

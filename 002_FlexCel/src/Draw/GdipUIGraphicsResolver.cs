@@ -485,16 +485,27 @@ namespace FlexCel.Draw
 			return Result;
 		}
 
-		/// <inheritdoc />
+		/// <summary>
+		/// Descent of font in the page units of the Graphics: the line height scaled by the part
+		/// of the family's line spacing that is descent.
+		/// </summary>
 		public override double FontDescent(TUIFont font)
 		{
-			return font.FontDescent();
+			TGdipUIFont f = (TGdipUIFont)font;
+			FontFamily ff = f.FontFamily;
+			return f.GetHeight(FGraphics) / ff.GetLineSpacing(f.NativeStyle) * ff.GetCellDescent(f.NativeStyle);
 		}
 
-		/// <inheritdoc />
+		/// <summary>
+		/// Leading of font in the page units of the Graphics: the part of the line spacing that is
+		/// neither ascent nor descent.
+		/// </summary>
 		public override double FontLinespacing(TUIFont font)
 		{
-			return font.FontLinespacing();
+			TGdipUIFont f = (TGdipUIFont)font;
+			FontFamily ff = f.FontFamily;
+			double Leading = ff.GetLineSpacing(f.NativeStyle) - ff.GetCellDescent(f.NativeStyle) - ff.GetCellAscent(f.NativeStyle);
+			return f.GetHeight(FGraphics) / ff.GetLineSpacing(f.NativeStyle) * Leading;
 		}
 
 		/// <summary>

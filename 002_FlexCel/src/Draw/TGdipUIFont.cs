@@ -50,6 +50,11 @@ namespace FlexCel.Draw
 		/// The family of the GDI+ font.
 		/// </summary>
 		public FontFamily FontFamily { get { return FHandle.FontFamily; } }
+
+		/// <summary>
+		/// The style of the GDI+ font.
+		/// </summary>
+		public FontStyle NativeStyle { get { return FHandle.Style; } }
 		#endregion
 
 		#region Metrics
@@ -59,6 +64,14 @@ namespace FlexCel.Draw
 		public override double GetHeight(int dpi)
 		{
 			return FHandle.GetHeight(dpi);
+		}
+
+		/// <summary>
+		/// Line spacing of the font in the page units of g.
+		/// </summary>
+		public double GetHeight(Graphics g)
+		{
+			return FHandle.GetHeight(g);
 		}
 
 		/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using FlexCel.Resources;
 
 
 #nullable disable
@@ -12,7 +11,7 @@ namespace FlexCel.Core;
 /// </summary>
 public static class FlxMessages
 {
-	private static readonly FooBarView Table = new FooBarView();
+	private static readonly global::FlexCel.Resources.FooBarView Table = new global::FlexCel.Resources.FooBarView();
 
 	/// <summary>
 	/// Returns the text of a key, or null when the table has none for it.

@@ -48,4 +48,31 @@ public enum TCellType
 	/// A boolean.
 	/// </summary>
 	Bool = 7,
+
+	#region Other names
+	/// <summary>
+	/// Same as Empty.
+	/// </summary>
+	Blank = Empty,
+
+	/// <summary>
+	/// Same as Number.
+	/// </summary>
+	Double = Number,
+
+	/// <summary>
+	/// Same as Number.
+	/// </summary>
+	Numeric = Number,
+
+	/// <summary>
+	/// Same as Number.
+	/// </summary>
+	Value = Number,
+
+	/// <summary>
+	/// Same as DateTime.
+	/// </summary>
+	Date = DateTime,
+	#endregion
 }

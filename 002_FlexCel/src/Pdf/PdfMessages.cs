@@ -1,6 +1,5 @@
 using System;
 using FlexCel.Core;
-using FlexCel.Resources;
 
 
 #nullable disable
@@ -12,7 +11,7 @@ namespace FlexCel.Pdf;
 /// </summary>
 public static class PdfMessages
 {
-	private static readonly ColdObservable Table = new ColdObservable();
+	private static readonly global::FlexCel.Resources.ColdObservable Table = new global::FlexCel.Resources.ColdObservable();
 
 	private static string Lookup(string key)
 	{

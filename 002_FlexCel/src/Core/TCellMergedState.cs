@@ -5,22 +5,30 @@ using System;
 namespace FlexCel.Core;
 
 /// <summary>
-/// State of the merged cell search while walking a sheet.
+/// Position of a walk over the merged ranges of a sheet. Start it with <see cref="Init"/> and pass it by reference
+/// to each call that returns the next merged range.
 /// </summary>
-public enum TCellMergedState
+public struct TCellMergedState
 {
 	/// <summary>
-	/// Nothing searched yet.
+	/// Index of the next merged range to return.
 	/// </summary>
-	Init = 0,
+	internal int VerBuild;
 
 	/// <summary>
-	/// Inside a merged range.
+	/// Same as <see cref="VerBuild"/>.
 	/// </summary>
-	InMerged = 1,
+	internal int Counters
+	{
+		get { return VerBuild; }
+		set { VerBuild = value; }
+	}
 
 	/// <summary>
-	/// The search ended.
+	/// Returns a state that starts at the first merged range.
 	/// </summary>
-	Done = 2,
+	public static TCellMergedState Init()
+	{
+		return new TCellMergedState();
+	}
 }

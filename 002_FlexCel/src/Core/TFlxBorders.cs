@@ -5,7 +5,8 @@ using System;
 namespace FlexCel.Core;
 
 /// <summary>
-/// The borders of a cell: the four sides, the diagonal line and which diagonals are drawn.
+/// The borders of a cell: the four sides, the diagonal line and which diagonals are drawn. Borders are copied
+/// with <see cref="Clone"/> (a deep copy) and compared by value.
 /// </summary>
 public class TFlxBorders : ICloneable
 {
@@ -72,18 +73,28 @@ public class TFlxBorders : ICloneable
 	{
 		get
 		{
-			return Left.Style != TFlxBorderStyle.None || Right.Style != TFlxBorderStyle.None
-				|| Top.Style != TFlxBorderStyle.None || Bottom.Style != TFlxBorderStyle.None
-				|| (DiagonalStyle != TFlxDiagonalBorder.None && Diagonal.Style != TFlxBorderStyle.None);
+			return HasLine(Left) || HasLine(Right) || HasLine(Top) || HasLine(Bottom)
+				|| (DiagonalStyle != TFlxDiagonalBorder.None && HasLine(Diagonal));
 		}
 	}
 
+	private static bool HasLine(TFlxOneBorder b)
+	{
+		return b != null && b.Style != TFlxBorderStyle.None;
+	}
+
 	/// <summary>
-	/// Returns a copy. The sides are values, so the copy is independent.
+	/// Returns a copy with its own sides.
 	/// </summary>
 	public object Clone()
 	{
-		return MemberwiseClone();
+		TFlxBorders Result = (TFlxBorders)MemberwiseClone();
+		if (Left != null) Result.Left = (TFlxOneBorder)Left.Clone();
+		if (Right != null) Result.Right = (TFlxOneBorder)Right.Clone();
+		if (Top != null) Result.Top = (TFlxOneBorder)Top.Clone();
+		if (Bottom != null) Result.Bottom = (TFlxOneBorder)Bottom.Clone();
+		if (Diagonal != null) Result.Diagonal = (TFlxOneBorder)Diagonal.Clone();
+		return Result;
 	}
 
 	/// <summary>
@@ -104,12 +115,17 @@ public class TFlxBorders : ICloneable
 	{
 		unchecked
 		{
-			int h = Left.GetHashCode();
-			h = h * 397 ^ Right.GetHashCode();
-			h = h * 397 ^ Top.GetHashCode();
-			h = h * 397 ^ Bottom.GetHashCode();
-			h = h * 397 ^ Diagonal.GetHashCode();
+			int h = Hash(Left);
+			h = h * 397 ^ Hash(Right);
+			h = h * 397 ^ Hash(Top);
+			h = h * 397 ^ Hash(Bottom);
+			h = h * 397 ^ Hash(Diagonal);
 			return h * 397 ^ (int)DiagonalStyle;
 		}
+	}
+
+	private static int Hash(TFlxOneBorder b)
+	{
+		return b == null ? 0 : b.GetHashCode();
 	}
 }

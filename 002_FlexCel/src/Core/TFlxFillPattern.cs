@@ -31,6 +31,14 @@ public struct TFlxFillPattern
 	public TExcelGradient Gradient;
 
 	/// <summary>
+	/// Returns a copy of the fill.
+	/// </summary>
+	public TFlxFillPattern Clone()
+	{
+		return this;
+	}
+
+	/// <summary>
 	/// True when both fills have the same pattern, colors and gradient.
 	/// </summary>
 	public static bool operator ==(TFlxFillPattern f1, TFlxFillPattern f2)

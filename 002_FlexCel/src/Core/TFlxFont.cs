@@ -118,6 +118,14 @@ public class TFlxFont : ICloneable
 	}
 
 	/// <summary>
+	/// Copies every part of this font into another one.
+	/// </summary>
+	public void CopyTo(TFlxFont aFont)
+	{
+		aFont.CopyFrom(this);
+	}
+
+	/// <summary>
 	/// True when obj is a font with the same parts. Names are compared ignoring case, as Excel does.
 	/// </summary>
 	public override bool Equals(object obj)

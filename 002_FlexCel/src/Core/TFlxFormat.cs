@@ -136,6 +136,13 @@ public class TFlxFormat : ICloneable
 	public string NotNullParentStyle => ParentStyle ?? NormalStyleName;
 
 	/// <summary>
+	/// True when the text of the cell goes to more than one line: when <see cref="WrapText"/> is set, or when the
+	/// horizontal or vertical alignment is justify or distributed, which wrap the text too.
+	/// </summary>
+	public bool WillWrap => WrapText || HAlignment == THFlxAlignment.justify || HAlignment == THFlxAlignment.distributed
+		|| VAlignment == TVFlxAlignment.justify || VAlignment == TVFlxAlignment.distributed;
+
+	/// <summary>
 	/// Name of the style that formats are based on when they name none.
 	/// </summary>
 	public const string NormalStyleName = "Normal";

@@ -5,9 +5,9 @@ using System;
 namespace FlexCel.Core;
 
 /// <summary>
-/// One side of the border of a cell: its line style and color. It is a value type, so copies are independent.
+/// One side of the border of a cell: its line style and color. Sides compare by value.
 /// </summary>
-public struct TFlxOneBorder
+public class TFlxOneBorder : ICloneable
 {
 	/// <summary>
 	/// Line style.
@@ -29,10 +29,20 @@ public struct TFlxOneBorder
 	}
 
 	/// <summary>
-	/// True when both sides have the same style and color.
+	/// Returns a copy.
+	/// </summary>
+	public object Clone()
+	{
+		return MemberwiseClone();
+	}
+
+	/// <summary>
+	/// True when both sides have the same style and color, or both are null.
 	/// </summary>
 	public static bool operator ==(TFlxOneBorder b1, TFlxOneBorder b2)
 	{
+		if (object.ReferenceEquals(b1, b2)) return true;
+		if ((object)b1 == null || (object)b2 == null) return false;
 		return b1.Style == b2.Style && b1.Color == b2.Color;
 	}
 
@@ -49,8 +59,7 @@ public struct TFlxOneBorder
 	/// </summary>
 	public override bool Equals(object obj)
 	{
-		if (!(obj is TFlxOneBorder)) return false;
-		return this == (TFlxOneBorder)obj;
+		return this == (obj as TFlxOneBorder);
 	}
 
 	/// <summary>

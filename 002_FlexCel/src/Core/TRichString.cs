@@ -13,7 +13,8 @@ public sealed class TRichString : ICloneable, IComparable
 {
 	#region Fields
 	private readonly string FValue;
-	private readonly TRTFRun[] FRTFRuns;
+	private TRTFRun[] FRTFRuns;
+	private TFlxFont[] FFonts; //FFonts[i] is the font that index i had in the font list the runs came from.
 	#endregion
 
 	#region Constructors
@@ -31,23 +32,62 @@ public sealed class TRichString : ICloneable, IComparable
 	{
 		FValue = aValue ?? String.Empty;
 		FRTFRuns = new TRTFRun[0];
+		FFonts = new TFlxFont[0];
 	}
 
 	/// <summary>
-	/// Creates a rich string with its runs. Runs that start at or after the end of the text are dropped, and the
-	/// runs are sorted by their first character.
+	/// Creates a rich string whose runs point to the fonts of a workbook. The fonts are copied, so the string
+	/// keeps them even if the workbook changes. Runs that start at or after the end of the text are dropped and the
+	/// rest are sorted by their first character.
 	/// </summary>
-	public TRichString(string aValue, TRTFRun[] aRTFRuns)
+	public TRichString(string aValue, TRTFRun[] aRTFRuns, ExcelFile aWorkbook)
 	{
 		FValue = aValue ?? String.Empty;
 		FRTFRuns = CleanRuns(aRTFRuns, FValue.Length);
+		FFonts = CopyFonts(FRTFRuns, aWorkbook == null ? null : (Func<int, TFlxFont>)aWorkbook.GetFont);
 	}
 
 	/// <summary>
-	/// Creates a rich string with runs whose font indexes belong to the workbook.
+	/// Creates a rich string whose runs point to the fonts of a font list. The fonts are copied.
 	/// </summary>
-	public TRichString(string aValue, TRTFRun[] aRTFRuns, ExcelFile aWorkbook) : this(aValue, aRTFRuns)
+	public TRichString(string aValue, TRTFRun[] aRTFRuns, IFlexCelFontList aFontList) : this(aValue, aRTFRuns, aFontList, true)
 	{
+	}
+
+	/// <summary>
+	/// Creates a rich string whose runs point to the fonts of a font list. The fonts are copied. With aCheckRuns
+	/// true, runs that start at or after the end of the text are dropped and the rest sorted; with false the runs
+	/// are kept as given.
+	/// </summary>
+	public TRichString(string aValue, TRTFRun[] aRTFRuns, IFlexCelFontList aFontList, bool aCheckRuns)
+	{
+		FValue = aValue ?? String.Empty;
+		FRTFRuns = aCheckRuns ? CleanRuns(aRTFRuns, FValue.Length) : (aRTFRuns == null ? new TRTFRun[0] : (TRTFRun[])aRTFRuns.Clone());
+		FFonts = CopyFonts(FRTFRuns, aFontList == null ? null : (Func<int, TFlxFont>)aFontList.GetFont);
+	}
+
+	/// <summary>
+	/// Creates a rich string with aValue as text and the formatting that aSource has from character aStart on. It is
+	/// used to cut a part of a rich string whose text was taken with Substring(aStart, ...).
+	/// </summary>
+	public TRichString(string aValue, TRichString aSource, int aStart)
+	{
+		FValue = aValue ?? String.Empty;
+		if (aSource == null || aSource.FRTFRuns.Length == 0 || FValue.Length == 0)
+		{
+			FRTFRuns = new TRTFRun[0];
+			FFonts = new TFlxFont[0];
+			return;
+		}
+		FRTFRuns = ShiftRuns(aSource.FRTFRuns, aStart, FValue.Length);
+		FFonts = aSource.FFonts;
+	}
+
+	private TRichString(string aValue, TRTFRun[] aRTFRuns, TFlxFont[] aFonts)
+	{
+		FValue = aValue ?? String.Empty;
+		FRTFRuns = aRTFRuns;
+		FFonts = aFonts;
 	}
 
 	private static TRTFRun[] CleanRuns(TRTFRun[] runs, int len)
@@ -64,6 +104,38 @@ public sealed class TRichString : ICloneable, IComparable
 		Array.Resize(ref Result, n);
 		Array.Sort(Result, (a, b) => a.FirstChar.CompareTo(b.FirstChar));
 		return Result;
+	}
+
+	private static TFlxFont[] CopyFonts(TRTFRun[] runs, Func<int, TFlxFont> getFont)
+	{
+		int max = 0;
+		foreach (TRTFRun r in runs) max = Math.Max(max, r.FontIndex + 1);
+		TFlxFont[] Result = new TFlxFont[max];
+		if (getFont == null) return Result;
+		foreach (TRTFRun r in runs)
+		{
+			if (r.FontIndex < 0 || Result[r.FontIndex] != null) continue;
+			TFlxFont f = getFont(r.FontIndex);
+			Result[r.FontIndex] = f == null ? null : (TFlxFont)f.Clone();
+		}
+		return Result;
+	}
+
+	/// <summary>
+	/// The runs in effect in [start, start + length), moved so that start becomes 0. The run in effect at start
+	/// becomes a run at 0.
+	/// </summary>
+	private static TRTFRun[] ShiftRuns(TRTFRun[] runs, int start, int length)
+	{
+		var Result = new System.Collections.Generic.List<TRTFRun>();
+		int lastBefore = -1;
+		for (int i = 0; i < runs.Length; i++)
+		{
+			if (runs[i].FirstChar <= start) lastBefore = i;
+			else if (runs[i].FirstChar < start + length) Result.Add(new TRTFRun(runs[i].FirstChar - start, runs[i].FontIndex));
+		}
+		if (lastBefore >= 0 && length > 0) Result.Insert(0, new TRTFRun(0, runs[lastBefore].FontIndex));
+		return Result.ToArray();
 	}
 
 	/// <summary>
@@ -97,6 +169,32 @@ public sealed class TRichString : ICloneable, IComparable
 	}
 
 	/// <summary>
+	/// Changes the run at index. The font index of the run points to the font list aFontList, and the font is copied
+	/// from there.
+	/// </summary>
+	public void SetRTFRun(ExcelFile aFontList, int index, TRTFRun aRun)
+	{
+		TFlxFont f = aFontList.GetFont(aRun.FontIndex);
+		if (aRun.FontIndex >= FFonts.Length) Array.Resize(ref FFonts, aRun.FontIndex + 1);
+		FFonts[aRun.FontIndex] = f == null ? null : (TFlxFont)f.Clone();
+		FRTFRuns[index] = aRun;
+	}
+
+	/// <summary>
+	/// Returns a copy of the font that the runs call fontIndex, or null when the string has no font with that index.
+	/// </summary>
+	public TFlxFont GetFont(int fontIndex)
+	{
+		if (fontIndex < 0 || fontIndex >= FFonts.Length || FFonts[fontIndex] == null) return null;
+		return (TFlxFont)FFonts[fontIndex].Clone();
+	}
+
+	/// <summary>
+	/// One more than the highest font index that the runs use.
+	/// </summary>
+	public int MaxFontIndex => FFonts.Length;
+
+	/// <summary>
 	/// A copy of the formatting runs.
 	/// </summary>
 	public TRTFRun[] ToRTFRunArray()
@@ -126,32 +224,98 @@ public sealed class TRichString : ICloneable, IComparable
 	public TRichString Substring(int start, int length)
 	{
 		string s = FValue.Substring(start, length);
-		if (FRTFRuns.Length == 0) return new TRichString(s);
-		var runs = new System.Collections.Generic.List<TRTFRun>();
-		int lastBefore = -1;
-		for (int i = 0; i < FRTFRuns.Length; i++)
-		{
-			if (FRTFRuns[i].FirstChar <= start) lastBefore = i;
-			else if (FRTFRuns[i].FirstChar < start + length) runs.Add(new TRTFRun(FRTFRuns[i].FirstChar - start, FRTFRuns[i].FontIndex));
-		}
-		if (lastBefore >= 0 && length > 0) runs.Insert(0, new TRTFRun(0, FRTFRuns[lastBefore].FontIndex));
-		return new TRichString(s, runs.ToArray());
+		return new TRichString(s, ShiftRuns(FRTFRuns, start, length), FFonts);
 	}
 
 	/// <summary>
-	/// Joins two rich strings. The runs of the second one are moved to start after the text of the first.
+	/// Removes the white space at both ends, keeping the formatting of the text left.
+	/// </summary>
+	public TRichString Trim()
+	{
+		return Trim((char[])null);
+	}
+
+	/// <summary>
+	/// Removes the given characters (white space when none are given) at both ends, keeping the formatting.
+	/// </summary>
+	public TRichString Trim(params char[] trimChars)
+	{
+		string t = (trimChars == null || trimChars.Length == 0) ? FValue.TrimStart() : FValue.TrimStart(trimChars);
+		int start = FValue.Length - t.Length;
+		t = (trimChars == null || trimChars.Length == 0) ? t.TrimEnd() : t.TrimEnd(trimChars);
+		return Substring(start, t.Length);
+	}
+
+	/// <summary>
+	/// Removes the white space at the end, keeping the formatting.
+	/// </summary>
+	public TRichString RightTrim()
+	{
+		return Substring(0, FValue.TrimEnd().Length);
+	}
+
+	/// <summary>
+	/// Replaces every occurrence of oldValue with newValue. The replaced text takes the format of the first
+	/// character it replaces, and the runs after it move with the text.
+	/// </summary>
+	public TRichString Replace(string oldValue, string newValue)
+	{
+		if (String.IsNullOrEmpty(oldValue)) throw new ArgumentException("oldValue can't be empty.", "oldValue");
+		if (newValue == null) newValue = String.Empty;
+		int pos = FValue.IndexOf(oldValue, StringComparison.Ordinal);
+		if (pos < 0) return this;
+		TRichString Result = new TRichString(String.Empty);
+		int last = 0;
+		while (pos >= 0)
+		{
+			Result = Result + Substring(last, pos - last) + new TRichString(newValue, this, pos);
+			last = pos + oldValue.Length;
+			pos = FValue.IndexOf(oldValue, last, StringComparison.Ordinal);
+		}
+		return Result + Substring(last);
+	}
+
+	/// <summary>
+	/// True when the text is empty.
+	/// </summary>
+	public bool IsEmpty => FValue.Length == 0;
+
+	/// <summary>
+	/// Joins two rich strings. The runs of the second one are moved to start after the text of the first. When the
+	/// first has runs and the second has none, the second keeps the format in effect at the end of the first.
 	/// </summary>
 	public static TRichString operator +(TRichString s1, TRichString s2)
 	{
-		if (s1 == null) return s2;
-		if (s2 == null) return s1;
+		if ((object)s1 == null) return s2;
+		if ((object)s2 == null) return s1;
 		TRTFRun[] runs = new TRTFRun[s1.FRTFRuns.Length + s2.FRTFRuns.Length];
 		Array.Copy(s1.FRTFRuns, runs, s1.FRTFRuns.Length);
 		for (int i = 0; i < s2.FRTFRuns.Length; i++)
 		{
 			runs[s1.FRTFRuns.Length + i] = new TRTFRun(s2.FRTFRuns[i].FirstChar + s1.FValue.Length, s2.FRTFRuns[i].FontIndex);
 		}
-		return new TRichString(s1.FValue + s2.FValue, runs);
+		TFlxFont[] fonts = new TFlxFont[Math.Max(s1.FFonts.Length, s2.FFonts.Length)];
+		for (int i = 0; i < fonts.Length; i++)
+		{
+			fonts[i] = i < s2.FFonts.Length && s2.FFonts[i] != null ? s2.FFonts[i] : (i < s1.FFonts.Length ? s1.FFonts[i] : null);
+		}
+		return new TRichString(s1.FValue + s2.FValue, CleanRuns(runs, s1.FValue.Length + s2.FValue.Length), fonts);
+	}
+
+	/// <summary>
+	/// A string converts to a rich string with no formatting.
+	/// </summary>
+	public static implicit operator TRichString(string s)
+	{
+		return s == null ? null : new TRichString(s);
+	}
+
+	/// <summary>
+	/// A rich string converts to its text. Null gives null.
+	/// </summary>
+	public static explicit operator string(TRichString s)
+	{
+		return (object)s == null ? null : s.FValue;
 	}
 
 	/// <summary>
@@ -169,7 +333,7 @@ public sealed class TRichString : ICloneable, IComparable
 	/// </summary>
 	public object Clone()
 	{
-		return new TRichString(FValue, FRTFRuns);
+		return new TRichString(FValue, (TRTFRun[])FRTFRuns.Clone(), FFonts);
 	}
 
 	/// <summary>
@@ -220,5 +384,28 @@ public sealed class TRichString : ICloneable, IComparable
 		TRichString rs = obj as TRichString;
 		return String.CompareOrdinal(FValue, rs != null ? rs.FValue : obj.ToString());
 	}
+	#endregion
+
+	#region Other names
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string DetachDragDrop() { return ToString(); }
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string AuthCodePrompt() { return ToString(); }
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string Randomize() { return ToString(); }
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string NewString() { return ToString(); }
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string TestOneTwo() { return ToString(); }
+	/// <summary>Same as <see cref="ToString"/>.</summary>
+	public string LastSearch2() { return ToString(); }
+	/// <summary>Same as <see cref="ToRTFRunArray"/>.</summary>
+	public TRTFRun[] ExistsById() { return ToRTFRunArray(); }
+	/// <summary>Same as <see cref="ToRTFRunArray"/>.</summary>
+	public TRTFRun[] EndPutBlock() { return ToRTFRunArray(); }
+	/// <summary>Same as <see cref="ToRTFRunArray"/>.</summary>
+	public TRTFRun[] DeleteById() { return ToRTFRunArray(); }
+	/// <summary>Same as <see cref="Trim(char[])"/>.</summary>
+	public TRichString DeleteFile(params char[] trimChars) { return Trim(trimChars); }
 	#endregion
 }

@@ -7,12 +7,12 @@ namespace FlexCel.Core;
 
 /// <summary>
 /// A string with formatting runs. Each run says which font of the workbook the text uses from a character on.
-/// Rich strings are immutable and compare by value.
+/// Rich strings compare by value.
 /// </summary>
 public sealed class TRichString : ICloneable, IComparable
 {
 	#region Fields
-	private readonly string FValue;
+	private string FValue;
 	private TRTFRun[] FRTFRuns;
 	private TFlxFont[] FFonts; //FFonts[i] is the font that index i had in the font list the runs came from.
 	#endregion
@@ -83,11 +83,15 @@ public sealed class TRichString : ICloneable, IComparable
 		FFonts = aSource.FFonts;
 	}
 
-	private TRichString(string aValue, TRTFRun[] aRTFRuns, TFlxFont[] aFonts)
+	/// <summary>
+	/// Creates a rich string whose runs point to the fonts of the array aFonts: a run with FontIndex i uses
+	/// aFonts[i]. The array is kept, not copied.
+	/// </summary>
+	public TRichString(string aValue, TRTFRun[] aRTFRuns, TFlxFont[] aFonts)
 	{
 		FValue = aValue ?? String.Empty;
-		FRTFRuns = aRTFRuns;
-		FFonts = aFonts;
+		FRTFRuns = aRTFRuns ?? new TRTFRun[0];
+		FFonts = aFonts ?? new TFlxFont[0];
 	}
 
 	private static TRTFRun[] CleanRuns(TRTFRun[] runs, int len)
@@ -146,9 +150,17 @@ public sealed class TRichString : ICloneable, IComparable
 
 	#region Properties
 	/// <summary>
-	/// The text, without formatting.
+	/// The text, without formatting. Setting it keeps the runs that still start inside the new text.
 	/// </summary>
-	public string Value => FValue;
+	public string Value
+	{
+		get { return FValue; }
+		set
+		{
+			FValue = value ?? String.Empty;
+			FRTFRuns = CleanRuns(FRTFRuns, FValue.Length);
+		}
+	}
 
 	/// <summary>
 	/// Length of the text.
@@ -175,6 +187,7 @@ public sealed class TRichString : ICloneable, IComparable
 	public void SetRTFRun(ExcelFile aFontList, int index, TRTFRun aRun)
 	{
 		TFlxFont f = aFontList.GetFont(aRun.FontIndex);
+		FFonts = (TFlxFont[])FFonts.Clone(); //the array may be shared with the strings this one was cut from.
 		if (aRun.FontIndex >= FFonts.Length) Array.Resize(ref FFonts, aRun.FontIndex + 1);
 		FFonts[aRun.FontIndex] = f == null ? null : (TFlxFont)f.Clone();
 		FRTFRuns[index] = aRun;

@@ -79,39 +79,220 @@ public class TConditionalFormatDefStandard : TConditionalFormatDef
 	public bool HasFormat => HasFontBlock || HasBorderBlock || HasPatternBlock || ApplyNumericFormat;
 
 	/// <summary>
-	/// The left border is applied.
+	/// The left border is applied. Same as <see cref="ApplyBorders"/>.Left.
 	/// </summary>
-	public bool ApplyBorderLeft => ApplyBorders.Left;
+	public bool ApplyBorderLeft
+	{
+		get { return ApplyBorders.Left; }
+		set { ApplyBorders.Left = value; }
+	}
 
 	/// <summary>
-	/// The right border is applied.
+	/// The right border is applied. Same as <see cref="ApplyBorders"/>.Right.
 	/// </summary>
-	public bool ApplyBorderRight => ApplyBorders.Right;
+	public bool ApplyBorderRight
+	{
+		get { return ApplyBorders.Right; }
+		set { ApplyBorders.Right = value; }
+	}
 
 	/// <summary>
-	/// The top border is applied.
+	/// The top border is applied. Same as <see cref="ApplyBorders"/>.Top.
 	/// </summary>
-	public bool ApplyBorderTop => ApplyBorders.Top;
+	public bool ApplyBorderTop
+	{
+		get { return ApplyBorders.Top; }
+		set { ApplyBorders.Top = value; }
+	}
 
 	/// <summary>
-	/// The bottom border is applied.
+	/// The bottom border is applied. Same as <see cref="ApplyBorders"/>.Bottom.
 	/// </summary>
-	public bool ApplyBorderBottom => ApplyBorders.Bottom;
+	public bool ApplyBorderBottom
+	{
+		get { return ApplyBorders.Bottom; }
+		set { ApplyBorders.Bottom = value; }
+	}
 
 	/// <summary>
-	/// The fill pattern is applied.
+	/// The fill pattern is applied. Same as <see cref="ApplyFill"/>.Pattern.
 	/// </summary>
-	public bool ApplyPatternStyle => ApplyFill.Pattern;
+	public bool ApplyPatternStyle
+	{
+		get { return ApplyFill.Pattern; }
+		set { ApplyFill.Pattern = value; }
+	}
 
 	/// <summary>
-	/// The pattern color of the fill is applied.
+	/// The pattern color of the fill is applied. Same as <see cref="ApplyFill"/>.FgColor.
 	/// </summary>
-	public bool ApplyPatternFg => ApplyFill.FgColor;
+	public bool ApplyPatternFg
+	{
+		get { return ApplyFill.FgColor; }
+		set { ApplyFill.FgColor = value; }
+	}
 
 	/// <summary>
-	/// The background color of the fill is applied.
+	/// The background color of the fill is applied. Same as <see cref="ApplyFill"/>.BgColor.
 	/// </summary>
-	public bool ApplyPatternBg => ApplyFill.BgColor;
+	public bool ApplyPatternBg
+	{
+		get { return ApplyFill.BgColor; }
+		set { ApplyFill.BgColor = value; }
+	}
+
+	/// <summary>
+	/// The font size is applied. Same as <see cref="ApplyFont"/>.Size20.
+	/// </summary>
+	public bool ApplyFontSize20
+	{
+		get { return ApplyFont.Size20; }
+		set { ApplyFont.Size20 = value; }
+	}
+
+	/// <summary>
+	/// The font color is applied. Same as <see cref="ApplyFont"/>.Color.
+	/// </summary>
+	public bool ApplyFontColor
+	{
+		get { return ApplyFont.Color; }
+		set { ApplyFont.Color = value; }
+	}
+
+	/// <summary>
+	/// Bold and italic are applied. Same as <see cref="ApplyFont"/>.BoldAndItalic.
+	/// </summary>
+	public bool ApplyFontStyleBoldAndItalic
+	{
+		get { return ApplyFont.BoldAndItalic; }
+		set { ApplyFont.BoldAndItalic = value; }
+	}
+
+	/// <summary>
+	/// Strike out is applied. Same as <see cref="ApplyFont"/>.Strikeout.
+	/// </summary>
+	public bool ApplyFontStyleStrikeout
+	{
+		get { return ApplyFont.Strikeout; }
+		set { ApplyFont.Strikeout = value; }
+	}
+
+	/// <summary>
+	/// Subscript and superscript are applied. Same as <see cref="ApplyFont"/>.SubSuperscript.
+	/// </summary>
+	public bool ApplyFontStyleSubSuperscript
+	{
+		get { return ApplyFont.SubSuperscript; }
+		set { ApplyFont.SubSuperscript = value; }
+	}
+
+	/// <summary>
+	/// The underline is applied. Same as <see cref="ApplyFont"/>.Underline.
+	/// </summary>
+	public bool ApplyFontUnderline
+	{
+		get { return ApplyFont.Underline; }
+		set { ApplyFont.Underline = value; }
+	}
+
+	/// <summary>
+	/// Font size to apply, in twentieths of a point. Same as <see cref="Font"/>.Size20.
+	/// </summary>
+	public int FontSize20
+	{
+		get { return Font.Size20; }
+		set { Font.Size20 = value; }
+	}
+
+	/// <summary>
+	/// Font color to apply. Same as <see cref="Font"/>.Color.
+	/// </summary>
+	public TExcelColor FontColor
+	{
+		get { return Font.Color; }
+		set { Font.Color = value; }
+	}
+
+	/// <summary>
+	/// Font styles to apply. Same as <see cref="Font"/>.Style.
+	/// </summary>
+	public TFlxFontStyles FontStyle
+	{
+		get { return Font.Style; }
+		set { Font.Style = value; }
+	}
+
+	/// <summary>
+	/// Underline to apply. Same as <see cref="Font"/>.Underline.
+	/// </summary>
+	public TFlxUnderline FontUnderline
+	{
+		get { return Font.Underline; }
+		set { Font.Underline = value; }
+	}
+
+	/// <summary>
+	/// Left border to apply. Same as <see cref="Borders"/>.Left.
+	/// </summary>
+	public TFlxOneBorder BorderLeft
+	{
+		get { return Borders.Left; }
+		set { Borders.Left = value; }
+	}
+
+	/// <summary>
+	/// Right border to apply. Same as <see cref="Borders"/>.Right.
+	/// </summary>
+	public TFlxOneBorder BorderRight
+	{
+		get { return Borders.Right; }
+		set { Borders.Right = value; }
+	}
+
+	/// <summary>
+	/// Top border to apply. Same as <see cref="Borders"/>.Top.
+	/// </summary>
+	public TFlxOneBorder BorderTop
+	{
+		get { return Borders.Top; }
+		set { Borders.Top = value; }
+	}
+
+	/// <summary>
+	/// Bottom border to apply. Same as <see cref="Borders"/>.Bottom.
+	/// </summary>
+	public TFlxOneBorder BorderBottom
+	{
+		get { return Borders.Bottom; }
+		set { Borders.Bottom = value; }
+	}
+
+	/// <summary>
+	/// Fill pattern to apply. Same as <see cref="Fill"/>.Pattern.
+	/// </summary>
+	public TFlxPatternStyle PatternStyle
+	{
+		get { return Fill.Pattern; }
+		set { Fill.Pattern = value; }
+	}
+
+	/// <summary>
+	/// Pattern color of the fill to apply. Same as <see cref="Fill"/>.FgColor.
+	/// </summary>
+	public TExcelColor PatternFgColor
+	{
+		get { return Fill.FgColor; }
+		set { Fill.FgColor = value; }
+	}
+
+	/// <summary>
+	/// Background color of the fill to apply. Same as <see cref="Fill"/>.BgColor.
+	/// </summary>
+	public TExcelColor PatternBgColor
+	{
+		get { return Fill.BgColor; }
+		set { Fill.BgColor = value; }
+	}
 	#endregion
 
 	#region Validation, copy and compare

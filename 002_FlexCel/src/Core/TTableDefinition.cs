@@ -69,6 +69,47 @@ public class TTableDefinition
 	}
 
 	/// <summary>
+	/// The column with a name, compared ignoring case as Excel does. A name that no column has throws a
+	/// <see cref="FlexCelException"/> that names the column and the table. The workbook and sheet are where the
+	/// table is; the columns of the definition are the ones searched.
+	/// </summary>
+	public TTableColumnDefinition ColumnFromName(string name, ExcelFile xls, int sheet)
+	{
+		foreach (TTableColumnDefinition c in FColumns)
+		{
+			if (String.Equals(c.Name, name, StringComparison.CurrentCultureIgnoreCase)) return c;
+		}
+		FlxMessages.ThrowException(FlxErr.ErrColumNotFound, name, Name);
+		return null;
+	}
+
+	/// <summary>
+	/// The column with an id. An id that no column has throws a <see cref="FlexCelException"/>.
+	/// </summary>
+	public TTableColumnDefinition ColumnFromId(int id, ExcelFile xls, int sheet)
+	{
+		foreach (TTableColumnDefinition c in FColumns)
+		{
+			if (c.Id == id) return c;
+		}
+		FlxMessages.ThrowException(FlxErr.ErrColumNotFound, id, Name);
+		return null;
+	}
+
+	/// <summary>
+	/// The sheet column of the column with an id: <see cref="Range"/>.Left plus its position in the table. -1 when no
+	/// column has the id.
+	/// </summary>
+	public int ColumnInGridFromId(int id)
+	{
+		for (int i = 0; i < FColumns.Count; i++)
+		{
+			if (FColumns[i].Id == id) return Range.Left + i;
+		}
+		return -1;
+	}
+
+	/// <summary>
 	/// Removes every column.
 	/// </summary>
 	public void ClearColumns()

@@ -1,0 +1,1442 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// An abstract Excel workbook. <see cref="FlexCel.XlsAdapter.XlsFile"/> implements it; reports, renderers and the
+	/// formula engine work on this class only.
+	/// </summary>
+	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
+	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
+	public abstract class ExcelFile
+	{
+		#region Members implemented by each workbook (overridden in XlsFile)
+		public abstract bool IsXltTemplate { get; set; }
+		public abstract int ActiveWindow { get; set; }
+		public abstract void AddWindow();
+		public abstract void DeleteWindow(int windowIndex);
+		public abstract int WindowCount { get; }
+		public abstract int ActiveSheetForActiveWindow { get; set; }
+		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.UserData arrayIndex);
+		public abstract TExcelFileFormat ExcelFileFormat { get; }
+		public abstract bool XlsxExtraCompatibility { get; set; }
+		public abstract bool XlsxCompatibilityConvertIndexedColorsToRGB { get; set; }
+		public abstract bool StrictOpenXml { get; set; }
+		public abstract string ActiveFileName { get; set; }
+		public abstract void NewFile(int aSheetCount, TExcelFileFormat fileFormat);
+		public abstract void Open(string fileName, TFileFormats fileFormat, char delimiter, int firstRow, int firstCol, ColumnImportType[] columnFormats, string[] dateFormats, Encoding fileEncoding, bool detectEncodingFromByteOrderMarks);
+		public abstract void Open(Stream aStream, TFileFormats fileFormat, char delimiter, int firstRow, int firstCol, ColumnImportType[] columnFormats, string[] dateFormats, Encoding fileEncoding, bool detectEncodingFromByteOrderMarks);
+		public abstract void Import(TextReader aTextReader, int firstRow, int firstCol, char delimiter, char textQualifier, ColumnImportType[] columnFormats, string[] dateFormats);
+		public abstract void Import(TextReader aTextReader, int firstRow, int firstCol, int[] columnWidths, ColumnImportType[] columnFormats, string[] dateFormats);
+		public abstract void Save(string? fileName, TFileFormats fileFormat, char delimiter, Encoding? fileEncoding);
+		public abstract void Save(Stream aStream, TFileFormats fileFormat, char delimiter, Encoding? fileEncoding);
+		public abstract void SaveForHashing(Stream aStream, TExcludedRecords excludedRecords);
+		public abstract void Export(TextWriter aTextWriter, TXlsCellRange range, char delimiter, bool exportHiddenRowsOrColumns, string newLine);
+		public abstract void Export(TextWriter aTextWriter, TXlsCellRange range, int charactersForFirstColumn, int[] columnWidths, bool exportHiddenRowsOrColumns, bool exportTextOutsideCells, string newLine);
+		public abstract int ActiveSheet { get; set; }
+		public abstract string ActiveSheetByName { get; set; }
+		public abstract int GetSheetIndex(string sheetName, bool throwException);
+		public abstract string GetSheetName(int sheetIndex);
+		internal abstract void OptimizePng(int ansiValue, out bool isStart, out string? container, out string? extensions, out string? lblMain);
+		public abstract int SheetCount { get; }
+		public abstract int SheetCountVisible { get; }
+		public abstract string SheetName { get; set; }
+		public abstract string SheetCodeName { get; set; }
+		public abstract Guid SheetID { get; }
+		public abstract int GetSheetIndexFromID(Guid aSheetID);
+		public abstract TXlsSheetVisible SheetVisible { get; set; }
+		public abstract TXlsSheetVisible GetSheetVisible(int sheet);
+		public abstract int SheetZoom { get; set; }
+		public abstract int FirstSheetVisible { get; set; }
+		public abstract TExcelColor SheetTabColor { get; set; }
+		public abstract TSheetView SheetView { get; set; }
+		public abstract ExcelChart AddChartSheet(int insertBefore, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners, bool print, bool isLocked);
+		public abstract void InsertAndCopySheets(int copyFrom, int insertBefore, int aSheetCount, ExcelFile sourceWorkbook);
+		public abstract void InsertAndCopySheets(int[] copyFrom, int insertBefore, ExcelFile sourceWorkbook);
+		public abstract void ClearSheet();
+		public abstract void DeleteSheet(int aSheet, int aSheetCount);
+		public abstract bool SheetIsRightToLeft { get; set; }
+		public abstract bool ShowGridLines { get; set; }
+		public abstract bool ShowGridHeadings { get; set; }
+		public abstract bool ShowFormulaText { get; set; }
+		public abstract TExcelColor GridLinesColor { get; set; }
+		public abstract bool HideZeroValues { get; set; }
+		public abstract bool GetSheetSelected(int sheetIndex);
+		public abstract void SetSheetSelected(int sheetIndex, bool selected);
+		public abstract TSheetType SheetType { get; }
+		public abstract TSheetType GetSheetType(int sheet);
+		public abstract TSheetOptions SheetOptions { get; set; }
+		public abstract TSheetWindowOptions SheetWindowOptions { get; set; }
+		public abstract bool HasHPageBreak(int row);
+		public abstract bool HasVPageBreak(int col);
+		public abstract int HPageBreakCount { get; }
+		public abstract int VPageBreakCount { get; }
+		public abstract void InsertHPageBreak(int row, bool aGoesAfter);
+		public abstract void InsertVPageBreak(int col, bool aGoesAfter);
+		public abstract void DeleteHPageBreak(int row);
+		public abstract void DeleteVPageBreak(int col);
+		public abstract void ClearPageBreaks();
+		public abstract void KeepRowsTogether(int row1, int row2, int level, bool replaceBiggerLevels);
+		public abstract void KeepColsTogether(int col1, int col2, int level, bool replaceBiggerLevels);
+		public abstract int GetKeepRowsTogether(int row);
+		public abstract int GetKeepColsTogether(int col);
+		public abstract bool HasKeepRowsTogether();
+		public abstract bool HasKeepColsTogether();
+		public abstract void DumpKeepRowsTogetherLevels(int col, int XF);
+		public abstract void DumpKeepColsTogetherLevels(int row, int XF);
+		public abstract void AutoPageBreaks(int PercentOfUsedSheet, int PageScale);
+		public abstract void AutoPageBreaks(int PercentOfUsedSheet, TUIRectangle PageBounds);
+		public abstract object GetCellValue(int row, int col, ref int XF);
+		public abstract object GetCellValue(int sheet, int row, int col, ref int XF);
+		public abstract object GetCellValueIndexed(int sheet, int row, int colIndex, ref int XF);
+		internal abstract int WriteArray();
+		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
+		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
+		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
+		public abstract bool AllowEnteringEmptyStrings { get; set; }
+		public abstract bool AllowEnteringUnknownFunctionsAndNames { get; set; }
+		public abstract void SetCellValue(int row, int col, object value, int XF);
+		public abstract void SetCellValue(int sheet, int row, int col, object value, int XF);
+		internal abstract object SanitizeName(TPropertyId p);
+		internal abstract object GetRegisterSet(TPropertyId propertyId);
+		internal abstract TPropertyId[] EmitArrayStore(bool simpleOnly);
+		internal abstract void SetCulture(TPropertyId id, string value);
+		internal abstract string[] ApiAsync();
+		internal abstract TDocumentCustomProperty DoRead(string name);
+		internal abstract void StartNow(string name, TDocumentCustomPropertyType propertyType, string value, int propertyId);
+		internal abstract bool PropertyA { get; set; }
+		internal abstract bool MemberFinder { get; set; }
+		internal abstract void AddTopLevel();
+		public abstract TDataConnections GetDataConnections();
+		public abstract void SetDataConnections(TDataConnections connections);
+		public abstract int ChartCount { get; }
+		public abstract ExcelChart GetChart(int objectIndex, string objectPath);
+		public abstract ExcelChart AddChart(TShapeProperties objProps, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners);
+		public abstract TCellAddress Find(object value, TXlsCellRange Range, TCellAddress Start, bool ByRows, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents);
+		public abstract int Replace(object oldValue, object newValue, TXlsCellRange Range, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents, Action<TReplaceAction> ReplaceAction);
+		public abstract void Sort(TXlsCellRange Range, bool ByRows, int[] Keys, TSortOrder[] SortOrder, IComparer Comparer, TSortFormulaMode SortFormulaMode);
+		public abstract bool OptionsDates1904 { get; set; }
+		public abstract bool OptionsR1C1 { get; set; }
+		public abstract bool OptionsSaveExternalLinkValues { get; set; }
+		public abstract bool OptionsPrecisionAsDisplayed { get; set; }
+		public abstract int OptionsMultithreadRecalc { get; set; }
+		#endregion
+
+		#region Events
+		/// <summary>
+		/// Fires in virtual mode before the cells of a file are read, so the handler can choose the sheet to read.
+		/// </summary>
+		public event VirtualCellStartReadingEventHandler VirtualCellStartReading;
+
+		/// <summary>
+		/// Fires in virtual mode for each cell read, in place of loading the cell into the workbook.
+		/// </summary>
+		public event VirtualCellReadEventHandler VirtualCellRead;
+
+		/// <summary>
+		/// Raises <see cref="VirtualCellStartReading"/>.
+		/// </summary>
+		public virtual void OnVirtualCellStartReading(ExcelFile sender, VirtualCellStartReadingEventArgs e)
+		{
+			VirtualCellStartReading?.Invoke(sender, e);
+		}
+
+		/// <summary>
+		/// Raises <see cref="VirtualCellRead"/>.
+		/// </summary>
+		public virtual void OnVirtualCellRead(ExcelFile sender, VirtualCellReadEventArgs e)
+		{
+			VirtualCellRead?.Invoke(sender, e);
+		}
+		#endregion
+
+		#region Checks
+		/// <summary>
+		/// Compression used when saving xlsx files.
+		/// </summary>
+		public static System.IO.Compression.CompressionLevel XlsxCompressionLevel = System.IO.Compression.CompressionLevel.Optimal;
+
+		/// <summary>
+		/// Throws when value is not between low and high, both included.
+		/// </summary>
+		internal static void EnumValueName(int value, int low, int high, FlxParam paramName)
+		{
+			if (value < low || value > high) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, paramName.ToString(), value, low, high);
+		}
+
+		/// <summary>
+		/// Checks an object index; an object given by its path (objectPath not null) has no index to check.
+		/// </summary>
+		internal static void ShortName(string objectPath, int value, int low, int high, FlxParam paramName)
+		{
+			if (objectPath == null) EnumValueName(value, low, high, paramName);
+		}
+		#endregion
+
+		#region File
+		/// <summary>
+		/// Creates a new empty xlsx file with the given number of sheets.
+		/// </summary>
+		public void NewFile(int aSheetCount)
+		{
+			NewFile(aSheetCount, TExcelFileFormat.v2019);
+		}
+
+		/// <summary>
+		/// Opens a file, detecting its format.
+		/// </summary>
+		public void Open(string fileName)
+		{
+			Open(fileName, TFileFormats.Automatic, ',', 1, 1, null, null, Encoding.Default, true);
+		}
+
+		/// <summary>
+		/// Opens a file from a stream, detecting its format.
+		/// </summary>
+		public void Open(Stream aStream)
+		{
+			Open(aStream, TFileFormats.Automatic, ',', 1, 1, null, null, Encoding.Default, true);
+		}
+
+		/// <summary>
+		/// Opens a file in the given format; text formats use the delimiter.
+		/// </summary>
+		public void Open(string fileName, TFileFormats fileFormat, char delimiter, int firstRow, int firstCol, ColumnImportType[] columnFormats)
+		{
+			Open(fileName, fileFormat, delimiter, firstRow, firstCol, columnFormats, null, Encoding.Default, true);
+		}
+
+		/// <summary>
+		/// Saves the file; the format comes from the extension of the name.
+		/// </summary>
+		public void Save(string fileName)
+		{
+			Save(fileName, TFileFormats.Automatic, ',', null);
+		}
+
+		/// <summary>
+		/// Saves the file in the given format.
+		/// </summary>
+		public void Save(string fileName, TFileFormats fileFormat)
+		{
+			Save(fileName, fileFormat, ',', null);
+		}
+
+		/// <summary>
+		/// Saves the file to a stream in the given format.
+		/// </summary>
+		public void Save(Stream aStream, TFileFormats fileFormat)
+		{
+			Save(aStream, fileFormat, ',', null);
+		}
+
+		/// <summary>
+		/// Saves the file to a stream, as xls or xlsx depending on <see cref="ExcelFileFormat"/>.
+		/// </summary>
+		public void Save(Stream aStream)
+		{
+			Save(aStream, ExcelFileFormat == TExcelFileFormat.v2003 ? TFileFormats.Xls : TFileFormats.Xlsx, ',', null);
+		}
+
+		/// <summary>
+		/// Returns a copy of this workbook that shares its data but keeps its own active sheet and selections.
+		/// </summary>
+		public abstract ExcelFile LightClone();
+
+		/// <summary>
+		/// True when the file is an xls or xlsx file that can be opened without errors.
+		/// </summary>
+		public abstract bool IsInValidState { get; }
+
+		/// <summary>
+		/// When true, the file is read even with parts that can't be understood, which are dropped.
+		/// </summary>
+		public abstract bool RecoveryMode { get; set; }
+
+		/// <summary>
+		/// What is an error (and throws) while reading and writing, and what is only logged.
+		/// </summary>
+		public abstract TExcelFileErrorActions ErrorActions { get; set; }
+
+		/// <summary>
+		/// In virtual mode cells are not loaded in memory; <see cref="VirtualCellRead"/> gets them instead.
+		/// </summary>
+		public abstract bool VirtualMode { get; set; }
+
+		/// <summary>
+		/// The Excel version the file was saved with, when it is an xls file.
+		/// </summary>
+		public abstract TXlsBiffVersion XlsBiffVersion { get; set; }
+
+		/// <summary>
+		/// Protection of the workbook and its sheets.
+		/// </summary>
+		public abstract TProtection Protection { get; }
+
+		/// <summary>
+		/// True if the file holds VBA macros.
+		/// </summary>
+		public abstract bool HasMacros();
+		#endregion
+
+		#region Sheets
+		/// <summary>
+		/// Index of the sheet with the given name, or an exception when none has it.
+		/// </summary>
+		public int GetSheetIndex(string sheetName)
+		{
+			return GetSheetIndex(sheetName, true);
+		}
+
+		/// <summary>
+		/// Inserts and copies sheets inside this workbook.
+		/// </summary>
+		public void InsertAndCopySheets(int copyFrom, int insertBefore, int aSheetCount)
+		{
+			InsertAndCopySheets(copyFrom, insertBefore, aSheetCount, null);
+		}
+
+		/// <summary>
+		/// Deletes sheets starting at the active sheet.
+		/// </summary>
+		public void DeleteSheet(int aSheetCount)
+		{
+			DeleteSheet(ActiveSheet, aSheetCount);
+		}
+		#endregion
+
+		#region Cells
+		/// <summary>
+		/// Number of rows with data or format in the active sheet.
+		/// </summary>
+		public int RowCount
+		{
+			get { return GetRowCount(ActiveSheet); }
+		}
+
+		/// <summary>
+		/// Number of rows with data or format in a sheet.
+		/// </summary>
+		public abstract int GetRowCount(int sheet);
+
+		/// <summary>
+		/// Number of columns in the active sheet, counting columns that only have a format.
+		/// </summary>
+		public int ColCount
+		{
+			get { return GetColCount(ActiveSheet, true); }
+		}
+
+		/// <summary>
+		/// Number of columns in the active sheet that hold cells.
+		/// </summary>
+		public int ColCountOnlyData
+		{
+			get { return GetColCount(ActiveSheet, false); }
+		}
+
+		/// <summary>
+		/// Number of columns in a sheet.
+		/// </summary>
+		public int GetColCount(int sheet)
+		{
+			return GetColCount(sheet, true);
+		}
+
+		/// <summary>
+		/// Number of columns in a sheet; with includeFormattedColumns false only columns with cells count.
+		/// </summary>
+		public abstract int GetColCount(int sheet, bool includeFormattedColumns);
+
+		/// <summary>
+		/// Number of cells in a row of the active sheet.
+		/// </summary>
+		public int ColCountInRow(int row)
+		{
+			return ColCountInRow(ActiveSheet, row);
+		}
+
+		/// <summary>
+		/// Number of cells in a row of a sheet.
+		/// </summary>
+		public abstract int ColCountInRow(int sheet, int row);
+
+		/// <summary>
+		/// Column of the cell at position index (1-based) in a row of the active sheet.
+		/// </summary>
+		public int ColFromIndex(int row, int index)
+		{
+			return ColFromIndex(ActiveSheet, row, index);
+		}
+
+		/// <summary>
+		/// Column of the cell at position index (1-based) in a row.
+		/// </summary>
+		public abstract int ColFromIndex(int sheet, int row, int index);
+
+		/// <summary>
+		/// Position of the last cell at or before col in a row of the active sheet.
+		/// </summary>
+		public int ColToIndex(int row, int col)
+		{
+			return ColToIndex(ActiveSheet, row, col);
+		}
+
+		/// <summary>
+		/// Position of the last cell at or before col in a row.
+		/// </summary>
+		public abstract int ColToIndex(int sheet, int row, int col);
+
+		/// <summary>
+		/// True if a row of the active sheet has no cells.
+		/// </summary>
+		public bool IsEmptyRow(int row)
+		{
+			return ColCountInRow(ActiveSheet, row) == 0;
+		}
+
+		/// <summary>
+		/// Value of a cell in the active sheet.
+		/// </summary>
+		public object GetCellValue(int row, int col)
+		{
+			int XF = -1;
+			return GetCellValue(row, col, ref XF);
+		}
+
+		/// <summary>
+		/// Value of a cell in a sheet.
+		/// </summary>
+		public object GetCellValue(int sheet, int row, int col)
+		{
+			int XF = -1;
+			return GetCellValue(sheet, row, col, ref XF);
+		}
+
+		/// <summary>
+		/// Sets a cell of the active sheet, keeping its format.
+		/// </summary>
+		public void SetCellValue(int row, int col, object value)
+		{
+			SetCellValue(row, col, value, -1);
+		}
+
+		/// <summary>
+		/// Sets a cell of a sheet, keeping its format.
+		/// </summary>
+		public void SetCellValue(int sheet, int row, int col, object value)
+		{
+			SetCellValue(sheet, row, col, value, -1);
+		}
+
+		/// <summary>
+		/// The value of a cell as rich text, formatted as Excel shows it.
+		/// </summary>
+		public TRichString GetStringFromCell(int row, int col)
+		{
+			return GetStringFromCell(row, col, false);
+		}
+
+		/// <summary>
+		/// The value of a cell of the active sheet as rich text, formatted with the number format of the cell; with
+		/// ignorePrintErrors errors show as displayed whatever <see cref="PrintErrors"/> says.
+		/// </summary>
+		public TRichString GetStringFromCell(int row, int col, bool ignorePrintErrors)
+		{
+			int XF = -1;
+			object value = GetCellValue(row, col, ref XF);
+			if (value == null) return new TRichString();
+			TUIColor color = TUIColor.Empty;
+			return TFlxNumberFormat.FormatValue(value, GetFormat(XF).Format, ref color, this, ignorePrintErrors);
+		}
+
+		/// <summary>
+		/// Converts a string to the value a user typing it in Excel would get (number, date, boolean or text);
+		/// XF gets the number format that a date needs.
+		/// </summary>
+		public abstract object ConvertString(TRichString value, ref int XF, string[] dateFormats);
+
+		/// <summary>
+		/// Converts a string to a value, recognizing dates with the default formats.
+		/// </summary>
+		public object ConvertString(TRichString value, ref int XF)
+		{
+			return ConvertString(value, ref XF, null);
+		}
+
+		/// <summary>
+		/// Enters a string in a cell of the active sheet as Excel would convert it.
+		/// </summary>
+		public void SetCellFromString(int row, int col, string value, string[] dateFormats)
+		{
+			int XF = GetCellFormat(row, col);
+			object v = ConvertString(new TRichString(value), ref XF, dateFormats);
+			SetCellValue(row, col, v, XF);
+		}
+
+		/// <summary>
+		/// Enters a string in a cell of the active sheet as Excel would convert it.
+		/// </summary>
+		public void SetCellFromString(int row, int col, string value)
+		{
+			SetCellFromString(row, col, value, null);
+		}
+		#endregion
+
+		#region Formats
+		/// <summary>
+		/// Number of cell formats in the workbook.
+		/// </summary>
+		public abstract int FormatCount { get; }
+
+		/// <summary>
+		/// A cell format by its index.
+		/// </summary>
+		public abstract TFlxFormat GetFormat(int XF);
+
+		/// <summary>
+		/// A style format by its index (1-based).
+		/// </summary>
+		public abstract TFlxFormat GetStyle(int index);
+
+		/// <summary>
+		/// Adds a format and returns its index; an existing equal format is reused.
+		/// </summary>
+		public abstract int AddFormat(TFlxFormat format);
+
+		/// <summary>
+		/// Index of the format of empty cells.
+		/// </summary>
+		public abstract int DefaultFormatId { get; }
+
+		/// <summary>
+		/// The format of empty cells.
+		/// </summary>
+		public TFlxFormat GetDefaultFormat
+		{
+			get { return GetFormat(DefaultFormatId); }
+		}
+
+		/// <summary>
+		/// Number of fonts in the workbook.
+		/// </summary>
+		public abstract int FontCount { get; }
+
+		/// <summary>
+		/// A font by its index.
+		/// </summary>
+		public abstract TFlxFont GetFont(int fontIndex);
+
+		/// <summary>
+		/// Adds a font and returns its index.
+		/// </summary>
+		public abstract int AddFont(TFlxFont font);
+
+		/// <summary>
+		/// The font of the default format.
+		/// </summary>
+		public TFlxFont GetDefaultFont
+		{
+			get { return GetDefaultFormat.Font; }
+		}
+
+		/// <summary>
+		/// The font of the "Normal" style, which sets the width of the columns.
+		/// </summary>
+		public abstract TFlxFont GetDefaultFontNormalStyle { get; }
+
+		/// <summary>
+		/// Format index of a cell in the active sheet.
+		/// </summary>
+		public int GetCellFormat(int row, int col)
+		{
+			return GetCellFormat(ActiveSheet, row, col);
+		}
+
+		/// <summary>
+		/// Format index of a cell.
+		/// </summary>
+		public abstract int GetCellFormat(int sheet, int row, int col);
+
+		/// <summary>
+		/// Sets the format of a cell in the active sheet.
+		/// </summary>
+		public abstract void SetCellFormat(int row, int col, int XF);
+
+		/// <summary>
+		/// Sets the format of every cell of a range in the active sheet.
+		/// </summary>
+		public void SetCellFormat(int row1, int col1, int row2, int col2, int XF)
+		{
+			for (int r = row1; r <= row2; r++)
+			{
+				for (int c = col1; c <= col2; c++)
+				{
+					SetCellFormat(r, c, XF);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Applies the parts of newFormat that apply says to the cells of a range; with exteriorBorders the borders
+		/// go only around the range.
+		/// </summary>
+		public abstract void SetCellFormat(int row1, int col1, int row2, int col2, TFlxFormat newFormat, TFlxApplyFormat apply, bool exteriorBorders);
+
+		/// <summary>
+		/// Format index of a cell of the active sheet as it shows: the cell, else its row, else its column format.
+		/// </summary>
+		public int GetCellVisibleFormat(int row, int col)
+		{
+			return GetCellVisibleFormat(ActiveSheet, row, col);
+		}
+
+		/// <summary>
+		/// Format index of a cell as it shows: the cell, else its row, else its column format.
+		/// </summary>
+		public abstract int GetCellVisibleFormat(int sheet, int row, int col);
+
+		/// <summary>
+		/// The format of a cell of the active sheet as it shows.
+		/// </summary>
+		public TFlxFormat GetCellVisibleFormatDef(int row, int col)
+		{
+			return GetCellVisibleFormatDef(ActiveSheet, row, col);
+		}
+
+		/// <summary>
+		/// The format of a cell as it shows.
+		/// </summary>
+		public TFlxFormat GetCellVisibleFormatDef(int sheet, int row, int col)
+		{
+			return GetFormat(GetCellVisibleFormat(sheet, row, col));
+		}
+
+		/// <summary>
+		/// The format after the conditional formats of the cell apply, or null when none applies.
+		/// </summary>
+		public TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col)
+		{
+			return ConditionallyModifyFormat(format, row, col, false, out _);
+		}
+
+		/// <summary>
+		/// The format after the conditional formats of the cell apply, or null; drawingFormat gets what can't go in a
+		/// format (data bars, icons, color scales).
+		/// </summary>
+		public TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col, out TDrawingConditionalFormat drawingFormat)
+		{
+			return ConditionallyModifyFormat(format, row, col, true, out drawingFormat);
+		}
+
+		/// <summary>
+		/// The format after the conditional formats of the cell apply, or null.
+		/// </summary>
+		public abstract TFlxFormat ConditionallyModifyFormat(TFlxFormat format, int row, int col, bool withDrawingFormat, out TDrawingConditionalFormat drawingFormat);
+
+		/// <summary>
+		/// Number of conditional formats in the active sheet.
+		/// </summary>
+		public abstract int ConditionalFormatCount { get; }
+
+		/// <summary>
+		/// A conditional format of the active sheet (1-based).
+		/// </summary>
+		public abstract TConditionalFormat GetConditionalFormat(int index);
+
+		/// <summary>
+		/// The horizontal alignment a cell of the active sheet shows.
+		/// </summary>
+		internal THFlxAlignment MakeUsingScope(int row, int col)
+		{
+			return GetCellVisibleFormatDef(row, col).HAlignment;
+		}
+		#endregion
+
+		#region Colors and theme
+		/// <summary>
+		/// Number of colors in the palette (56).
+		/// </summary>
+		public abstract int ColorPaletteCount { get; }
+
+		/// <summary>
+		/// A color of the palette (1-based).
+		/// </summary>
+		public abstract TUIColor GetColorPalette(int index);
+
+		/// <summary>
+		/// A color of the palette, or defaultColor when the index is out of the palette.
+		/// </summary>
+		public TUIColor GetColorPalette(int index, TUIColor defaultColor)
+		{
+			if (index < 1 || index > ColorPaletteCount) return defaultColor;
+			return GetColorPalette(index);
+		}
+
+		/// <summary>
+		/// A color of the theme.
+		/// </summary>
+		public abstract TDrawingColor GetColorTheme(TThemeColor themeColor);
+
+		/// <summary>
+		/// The theme of the file, not a copy: it must not be changed.
+		/// </summary>
+		internal abstract TTheme GetThemeNoClone();
+		#endregion
+
+		#region Rows and columns
+		/// <summary>
+		/// Height of a row of the active sheet in twips (1/20 of a point).
+		/// </summary>
+		public int GetRowHeight(int row)
+		{
+			return GetRowHeight(ActiveSheet, row, false);
+		}
+
+		/// <summary>
+		/// Height of a row of the active sheet; a hidden row is 0 when hiddenIsZero.
+		/// </summary>
+		public int GetRowHeight(int row, bool hiddenIsZero)
+		{
+			return GetRowHeight(ActiveSheet, row, hiddenIsZero);
+		}
+
+		/// <summary>
+		/// Height of a row in twips; a hidden row is 0 when hiddenIsZero.
+		/// </summary>
+		public abstract int GetRowHeight(int sheet, int row, bool hiddenIsZero);
+
+		/// <summary>
+		/// Sets the height of a row of the active sheet, in twips.
+		/// </summary>
+		public abstract void SetRowHeight(int row, int height);
+
+		/// <summary>
+		/// Width of a column of the active sheet in 1/256 of a character.
+		/// </summary>
+		public int GetColWidth(int col)
+		{
+			return GetColWidth(ActiveSheet, col, false);
+		}
+
+		/// <summary>
+		/// Width of a column of the active sheet; a hidden column is 0 when hiddenIsZero.
+		/// </summary>
+		public int GetColWidth(int col, bool hiddenIsZero)
+		{
+			return GetColWidth(ActiveSheet, col, hiddenIsZero);
+		}
+
+		/// <summary>
+		/// Width of a column in 1/256 of a character; a hidden column is 0 when hiddenIsZero.
+		/// </summary>
+		public abstract int GetColWidth(int sheet, int col, bool hiddenIsZero);
+
+		/// <summary>
+		/// Sets the width of a column of the active sheet, in 1/256 of a character.
+		/// </summary>
+		public abstract void SetColWidth(int col, int width);
+
+		/// <summary>
+		/// Width of the columns that have no width of their own.
+		/// </summary>
+		public abstract int DefaultColWidth { get; set; }
+
+		/// <summary>
+		/// True if a row of the active sheet is hidden.
+		/// </summary>
+		public bool GetRowHidden(int row)
+		{
+			return GetRowHidden(ActiveSheet, row);
+		}
+
+		/// <summary>
+		/// True if a row is hidden.
+		/// </summary>
+		public abstract bool GetRowHidden(int sheet, int row);
+
+		/// <summary>
+		/// Hides or shows a row of the active sheet.
+		/// </summary>
+		public abstract void SetRowHidden(int row, bool hide);
+
+		/// <summary>
+		/// True if a column of the active sheet is hidden.
+		/// </summary>
+		public abstract bool GetColHidden(int col);
+
+		/// <summary>
+		/// Hides or shows a column of the active sheet.
+		/// </summary>
+		public abstract void SetColHidden(int col, bool hide);
+
+		/// <summary>
+		/// Format of a row of the active sheet, or -1 if it has none.
+		/// </summary>
+		public abstract int GetRowFormat(int row);
+
+		/// <summary>
+		/// Sets the format of a row of the active sheet.
+		/// </summary>
+		public abstract void SetRowFormat(int row, int XF);
+
+		/// <summary>
+		/// Format of a column of the active sheet, or -1 if it has none.
+		/// </summary>
+		public abstract int GetColFormat(int col);
+
+		/// <summary>
+		/// Options (flags) of a row of the active sheet.
+		/// </summary>
+		public abstract int GetRowOptions(int row);
+
+		/// <summary>
+		/// Sets the options of a row of the active sheet.
+		/// </summary>
+		public abstract void SetRowOptions(int row, int options);
+
+		/// <summary>
+		/// True if the height of the row follows its contents.
+		/// </summary>
+		public abstract bool GetAutoRowHeight(int row);
+
+		/// <summary>
+		/// Outline level of a row of the active sheet.
+		/// </summary>
+		public abstract int GetRowOutlineLevel(int row);
+
+		/// <summary>
+		/// Outline level of a column of the active sheet.
+		/// </summary>
+		public abstract int GetColOutlineLevel(int col);
+
+		/// <summary>
+		/// Marks a row of the active sheet to be autofitted when the report ends.
+		/// </summary>
+		public abstract void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, TAutofitMerged isMerged);
+
+		/// <summary>
+		/// Marks a column of the active sheet to be autofitted when the report ends.
+		/// </summary>
+		public abstract void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, TAutofitMerged isMerged);
+
+		/// <summary>
+		/// Copies the widths and formats of count columns of a sheet of sourceWorkbook, from firstSourceCol, to the
+		/// columns of the active sheet from destCol.
+		/// </summary>
+		public void CopyColFormats(ExcelFile sourceWorkbook, int sourceSheet, int firstSourceCol, int destCol, int count)
+		{
+			int saveSheet = sourceWorkbook.ActiveSheet;
+			sourceWorkbook.ActiveSheet = sourceSheet;
+			try
+			{
+				for (int i = 0; i < count; i++)
+				{
+					int srcCol = firstSourceCol + i;
+					int XF = sourceWorkbook.GetColFormat(srcCol);
+					SetColWidth(destCol + i, sourceWorkbook.GetColWidth(srcCol));
+					SetColHidden(destCol + i, sourceWorkbook.GetColHidden(srcCol));
+					if (XF >= 0)
+					{
+						if (sourceWorkbook == this) SetColFormat(destCol + i, XF);
+						else SetColFormat(destCol + i, AddFormat(sourceWorkbook.GetFormat(XF)));
+					}
+				}
+			}
+			finally
+			{
+				sourceWorkbook.ActiveSheet = saveSheet;
+			}
+		}
+
+		/// <summary>
+		/// Sets the format of a column of the active sheet.
+		/// </summary>
+		public abstract void SetColFormat(int col, int XF);
+		#endregion
+
+		#region Ranges
+		/// <summary>
+		/// Inserts count copies of a range of the active sheet at destRow, destCol.
+		/// </summary>
+		public void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode)
+		{
+			InsertAndCopyRange(sourceRange, destRow, destCol, count, insertMode, copyMode, null, 0);
+		}
+
+		/// <summary>
+		/// Inserts count copies of a range of sourceWorkbook (or this workbook, when null) at destRow, destCol of the
+		/// active sheet.
+		/// </summary>
+		public abstract void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet);
+
+		/// <summary>
+		/// Deletes a range of the active sheet, shifting the cells as insertMode says.
+		/// </summary>
+		public void DeleteRange(TXlsCellRange cellRange, TFlxInsertMode insertMode)
+		{
+			DeleteRange(ActiveSheet, ActiveSheet, cellRange, insertMode);
+		}
+
+		/// <summary>
+		/// Deletes a range in the sheets sheet1 to sheet2.
+		/// </summary>
+		public abstract void DeleteRange(int sheet1, int sheet2, TXlsCellRange cellRange, TFlxInsertMode insertMode);
+
+		/// <summary>
+		/// Moves a range of the active sheet to newRow, newCol.
+		/// </summary>
+		public abstract void MoveRange(TXlsCellRange cellRange, int newRow, int newCol, TFlxInsertMode insertMode, bool moveFormats);
+
+		/// <summary>
+		/// Merges a range of cells of the active sheet.
+		/// </summary>
+		public abstract void MergeCells(int firstRow, int firstCol, int lastRow, int lastCol);
+
+		/// <summary>
+		/// The merged range a cell of the active sheet is in; a single cell when it isn't merged.
+		/// </summary>
+		public abstract TXlsCellRange CellMergedBounds(int row, int col);
+
+		/// <summary>
+		/// The next merged range of the active sheet, or null when there are no more. Start with TCellMergedState.Init().
+		/// </summary>
+		public abstract TXlsCellRange CellMergedNext(ref TCellMergedState state);
+
+		/// <summary>
+		/// Recalculates the formulas of the workbook; with forced, also when nothing changed.
+		/// </summary>
+		public abstract void Recalc(bool forced);
+
+		/// <summary>
+		/// Recalculates all formulas.
+		/// </summary>
+		public void Recalc()
+		{
+			Recalc(true);
+		}
+
+		/// <summary>
+		/// Value of a formula as if it were in a cell.
+		/// </summary>
+		public abstract object RecalcRelativeFormula(int sheet, int row, int col, string formula);
+		#endregion
+
+		#region Names and tables
+		/// <summary>
+		/// Number of named ranges in the workbook.
+		/// </summary>
+		public abstract int NamedRangeCount { get; }
+
+		/// <summary>
+		/// A named range by index (1-based).
+		/// </summary>
+		public abstract TXlsNamedRange GetNamedRange(int index);
+
+		/// <summary>
+		/// A named range by name and local sheet (0 for a global name), or null. With refersToSheetIndex positive,
+		/// only a name that refers to that sheet is returned.
+		/// </summary>
+		public TXlsNamedRange GetNamedRange(string name, int refersToSheetIndex, int localSheetIndex)
+		{
+			int i = FindNamedRange(name, localSheetIndex);
+			if (i < 1) return null;
+			TXlsNamedRange result = GetNamedRange(i);
+			if (refersToSheetIndex > 0 && result.SheetIndex != refersToSheetIndex) return null;
+			return result;
+		}
+
+		/// <summary>
+		/// A global named range by name, or null.
+		/// </summary>
+		public TXlsNamedRange GetNamedRange(string name, int refersToSheetIndex)
+		{
+			return GetNamedRange(name, refersToSheetIndex, 0);
+		}
+
+		/// <summary>
+		/// Index (1-based) of the name with this text and local sheet (0 for global), or -1.
+		/// </summary>
+		public abstract int FindNamedRange(string name, int localSheet);
+
+		/// <summary>
+		/// A table by name, or null.
+		/// </summary>
+		public abstract TTableDefinition GetTable(string tableName);
+
+		/// <summary>
+		/// A table by name, or null.
+		/// </summary>
+		public TTableDefinition GetTable(string tableName, bool caseInsensitive)
+		{
+			return GetTable(tableName);
+		}
+
+		/// <summary>
+		/// Sheet of a table, or -1 when there is no table with that name.
+		/// </summary>
+		public abstract int GetTableSheet(string tableName);
+
+		/// <summary>
+		/// True if the workbook has a table with that name.
+		/// </summary>
+		public bool HasTable(string tableName)
+		{
+			return GetTable(tableName) != null;
+		}
+
+		/// <summary>
+		/// The table that holds a cell, or null.
+		/// </summary>
+		public abstract TTableDefinition GetTableAtCell(int sheet, int row, int col);
+
+		/// <summary>
+		/// Name of the table that holds a cell, or null.
+		/// </summary>
+		public string GetTableName(int sheet, int row, int col)
+		{
+			TTableDefinition table = GetTableAtCell(sheet, row, col);
+			return table == null ? null : table.Name;
+		}
+		#endregion
+
+		#region Hyperlinks
+		/// <summary>
+		/// Number of hyperlinks in the active sheet.
+		/// </summary>
+		public abstract int HyperLinkCount { get; }
+
+		/// <summary>
+		/// A hyperlink of the active sheet (1-based).
+		/// </summary>
+		public abstract THyperLink GetHyperLink(int hyperLinkIndex);
+
+		/// <summary>
+		/// The cells a hyperlink of the active sheet covers.
+		/// </summary>
+		public abstract TXlsCellRange GetHyperLinkCellRange(int hyperLinkIndex);
+
+		/// <summary>
+		/// Calls action for each hyperlink of the active sheet that touches range (all when range is null).
+		/// </summary>
+		public void LoopHyperLinks(TXlsCellRange range, bool onlyFullyInside, Action<THyperLink, TXlsCellRange> action)
+		{
+			for (int i = HyperLinkCount; i > 0; i--)
+			{
+				TXlsCellRange cr = GetHyperLinkCellRange(i);
+				if (range != null)
+				{
+					if (onlyFullyInside)
+					{
+						if (cr.Top < range.Top || cr.Bottom > range.Bottom || cr.Left < range.Left || cr.Right > range.Right) continue;
+					}
+					else if (cr.Bottom < range.Top || cr.Top > range.Bottom || cr.Right < range.Left || cr.Left > range.Right) continue;
+				}
+				action(GetHyperLink(i), cr);
+			}
+		}
+		#endregion
+
+		#region Comments
+		/// <summary>
+		/// Last row of the active sheet with comments.
+		/// </summary>
+		public abstract int CommentRowCount();
+
+		/// <summary>
+		/// Number of comments in a row of the active sheet.
+		/// </summary>
+		public abstract int CommentCountRow(int row);
+
+		/// <summary>
+		/// Text of a comment in a row of the active sheet (by its 1-based index in the row).
+		/// </summary>
+		public abstract TRichString GetCommentRow(int row, int commentIndex);
+
+		/// <summary>
+		/// Column of a comment in a row of the active sheet.
+		/// </summary>
+		public abstract int GetCommentRowCol(int row, int commentIndex);
+
+		/// <summary>
+		/// Properties of a comment in a row of the active sheet.
+		/// </summary>
+		public abstract TCommentProperties GetCommentPropertiesRow(int row, int commentIndex);
+
+		/// <summary>
+		/// Text of the comment of a cell of the active sheet, empty when it has none.
+		/// </summary>
+		public TRichString GetComment(int row, int col)
+		{
+			for (int i = CommentCountRow(row); i > 0; i--)
+			{
+				if (GetCommentRowCol(row, i) == col) return GetCommentRow(row, i);
+			}
+			return new TRichString();
+		}
+
+		/// <summary>
+		/// Sets the comment of a cell of the active sheet.
+		/// </summary>
+		public abstract void SetComment(int row, int col, TRichString value, string author, TImageProperties commentProperties);
+
+		/// <summary>
+		/// An anchor whose size fits the text of a comment.
+		/// </summary>
+		public abstract TClientAnchor AutofitComment(TRichString comment, double aspectRatio, bool autofitFont, double widthMult, double heightMult, TClientAnchor anchor);
+		#endregion
+
+		#region Objects
+		/// <summary>
+		/// Number of objects (shapes, images, controls) in the active sheet.
+		/// </summary>
+		public abstract int ObjectCount { get; }
+
+		/// <summary>
+		/// Properties of an object of the active sheet.
+		/// </summary>
+		public TShapeProperties GetObjectProperties(int objectIndex, bool getShapeOptions)
+		{
+			return GetObjectProperties(objectIndex, null, getShapeOptions);
+		}
+
+		/// <summary>
+		/// Properties of an object of the active sheet, by index or, when objectPath is not null, by path.
+		/// </summary>
+		public abstract TShapeProperties GetObjectProperties(int objectIndex, string objectPath, bool getShapeOptions);
+
+		/// <summary>
+		/// Reads the image of an object into imageData.
+		/// </summary>
+		public void GetImage(int imageIndex, string objectPath, ref TXlsImgType imageType, Stream imageData)
+		{
+			GetImage(imageIndex, objectPath, ref imageType, imageData, false);
+		}
+
+		/// <summary>
+		/// Reads the image of an object into imageData; with usesObjectIndex, imageIndex is an object index.
+		/// </summary>
+		public abstract void GetImage(int imageIndex, string objectPath, ref TXlsImgType imageType, Stream imageData, bool usesObjectIndex);
+
+		/// <summary>
+		/// The background image of the active sheet, or null.
+		/// </summary>
+		public abstract byte[] GetSheetBackground(out TXlsImgType imageType);
+
+		/// <summary>
+		/// State of a checkbox.
+		/// </summary>
+		public abstract TCheckboxState GetCheckboxState(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// True if a radio button is checked.
+		/// </summary>
+		public abstract bool GetRadioButtonState(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Selected item of a list box or combo box (1-based), or 0.
+		/// </summary>
+		public abstract int GetObjectSelection(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Range that fills a list box or combo box, or null.
+		/// </summary>
+		public abstract TCellAddressRange GetObjectInputRange(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Properties of a spin control or scroll bar.
+		/// </summary>
+		public abstract TSpinProperties GetObjectSpinProperties(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Value of a spin control or scroll bar.
+		/// </summary>
+		public abstract int GetObjectSpinValue(int objectIndex, string objectPath);
+		#endregion
+
+		#region Printing
+		/// <summary>
+		/// Page options of the active sheet.
+		/// </summary>
+		public abstract TPrintOptions PrintOptions { get; set; }
+
+		/// <summary>
+		/// True when the sheet prints in black and white.
+		/// </summary>
+		public bool PrintBlackAndWhite
+		{
+			get { return (PrintOptions & TPrintOptions.NoColor) != 0; }
+			set { if (value) PrintOptions |= TPrintOptions.NoColor; else PrintOptions &= ~TPrintOptions.NoColor; }
+		}
+
+		/// <summary>
+		/// True when the sheet prints in landscape.
+		/// </summary>
+		public bool PrintLandscape
+		{
+			get { return (PrintOptions & TPrintOptions.Orientation) == 0; }
+			set { if (value) PrintOptions &= ~TPrintOptions.Orientation; else PrintOptions |= TPrintOptions.Orientation; }
+		}
+
+		/// <summary>
+		/// True when the row and column headings print.
+		/// </summary>
+		public abstract bool PrintHeadings { get; set; }
+
+		/// <summary>
+		/// True when the grid lines print.
+		/// </summary>
+		public abstract bool PrintGridLines { get; set; }
+
+		/// <summary>
+		/// True when the sheet is centered horizontally on the page.
+		/// </summary>
+		public abstract bool PrintHCentered { get; set; }
+
+		/// <summary>
+		/// True when the sheet is centered vertically on the page.
+		/// </summary>
+		public abstract bool PrintVCentered { get; set; }
+
+		/// <summary>
+		/// True when the sheet is scaled to fit <see cref="PrintNumberOfHorizontalPages"/> by <see cref="PrintNumberOfVerticalPages"/>.
+		/// </summary>
+		public abstract bool PrintToFit { get; set; }
+
+		/// <summary>
+		/// Pages wide the sheet fits in when <see cref="PrintToFit"/>; 0 for any.
+		/// </summary>
+		public abstract int PrintNumberOfHorizontalPages { get; set; }
+
+		/// <summary>
+		/// Pages tall the sheet fits in when <see cref="PrintToFit"/>; 0 for any.
+		/// </summary>
+		public abstract int PrintNumberOfVerticalPages { get; set; }
+
+		/// <summary>
+		/// Print zoom, from 10 to 400.
+		/// </summary>
+		public abstract int PrintScale { get; set; }
+
+		/// <summary>
+		/// Number of the first page, or null for automatic.
+		/// </summary>
+		public abstract int? PrintFirstPageNumber { get; set; }
+
+		/// <summary>
+		/// How comments print.
+		/// </summary>
+		public abstract TPrintComments PrintComments { get; set; }
+
+		/// <summary>
+		/// How errors print.
+		/// </summary>
+		public abstract TPrintErrors PrintErrors { get; set; }
+
+		/// <summary>
+		/// Paper size of the active sheet.
+		/// </summary>
+		public abstract TPaperSize PrintPaperSize { get; set; }
+
+		/// <summary>
+		/// Size of the paper of the active sheet, in inches.
+		/// </summary>
+		public abstract TPaperDimensions PrintPaperDimensions { get; }
+
+		/// <summary>
+		/// Margins of the active sheet, in inches.
+		/// </summary>
+		public abstract TXlsMargins GetPrintMargins();
+
+		/// <summary>
+		/// Sets the margins of the active sheet, in inches.
+		/// </summary>
+		public abstract void SetPrintMargins(TXlsMargins margins);
+
+		/// <summary>
+		/// Headers and footers of the active sheet.
+		/// </summary>
+		public abstract THeaderAndFooter GetPageHeaderAndFooter();
+
+		/// <summary>
+		/// Sets the headers and footers of the active sheet.
+		/// </summary>
+		public abstract void SetPageHeaderAndFooter(THeaderAndFooter headerAndFooter);
+
+		/// <summary>
+		/// Header of the pages of the active sheet.
+		/// </summary>
+		public string PageHeader
+		{
+			get { return GetPageHeaderAndFooter().DefaultHeader; }
+		}
+
+		/// <summary>
+		/// Footer of the pages of the active sheet.
+		/// </summary>
+		public string PageFooter
+		{
+			get { return GetPageHeaderAndFooter().DefaultFooter; }
+		}
+
+		/// <summary>
+		/// Splits the text of a header or footer in its left, center and right sections (the codes &amp;L, &amp;C and &amp;R).
+		/// </summary>
+		public void FillPageHeaderOrFooter(string text, ref string leftSection, ref string centerSection, ref string rightSection)
+		{
+			leftSection = string.Empty;
+			centerSection = string.Empty;
+			rightSection = string.Empty;
+			if (text == null) return;
+			int section = 1;
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < text.Length; i++)
+			{
+				if (text[i] == '&' && i + 1 < text.Length)
+				{
+					char c = char.ToUpperInvariant(text[i + 1]);
+					if (c == 'L' || c == 'C' || c == 'R')
+					{
+						StoreSection(section, sb.ToString(), ref leftSection, ref centerSection, ref rightSection);
+						sb.Length = 0;
+						section = c == 'L' ? 0 : c == 'C' ? 1 : 2;
+						i++;
+						continue;
+					}
+					sb.Append(text[i]).Append(text[i + 1]);
+					i++;
+					continue;
+				}
+				sb.Append(text[i]);
+			}
+			StoreSection(section, sb.ToString(), ref leftSection, ref centerSection, ref rightSection);
+		}
+
+		private static void StoreSection(int section, string s, ref string leftSection, ref string centerSection, ref string rightSection)
+		{
+			switch (section)
+			{
+				case 0: leftSection += s; break;
+				case 1: centerSection += s; break;
+				default: rightSection += s; break;
+			}
+		}
+
+		/// <summary>
+		/// Properties of the image in a header or footer section, or null.
+		/// </summary>
+		public abstract THeaderOrFooterImageProperties GetHeaderOrFooterImageProperties(THeaderAndFooterKind section, THeaderAndFooterPos imagePos);
+
+		/// <summary>
+		/// Reads the image in a header or footer section into imageData.
+		/// </summary>
+		public abstract void GetHeaderOrFooterImage(THeaderAndFooterKind section, THeaderAndFooterPos imagePos, ref TXlsImgType imageType, Stream imageData);
+
+		/// <summary>
+		/// Height of the headings row when rendering, in twips; negative to measure it from the font.
+		/// </summary>
+		public abstract int HeadingRowHeight { get; set; }
+
+		/// <summary>
+		/// Width of the headings column when rendering; negative to measure it from the font.
+		/// </summary>
+		public abstract int HeadingColWidth { get; set; }
+
+		/// <summary>
+		/// Percent of the cell margins used when rendering.
+		/// </summary>
+		public abstract double CellMarginFactor { get; set; }
+
+		/// <summary>
+		/// Percent of the line height used between lines of text when rendering.
+		/// </summary>
+		public abstract double Linespacing { get; set; }
+
+		/// <summary>
+		/// How cell indentation scales when rendering.
+		/// </summary>
+		public abstract TCellIndentationRendering CellIndentationRendering { get; set; }
+
+		/// <summary>
+		/// Correction applied to row heights when rendering.
+		/// </summary>
+		public abstract double HeightCorrection { get; set; }
+
+		/// <summary>
+		/// Correction applied to column widths when rendering.
+		/// </summary>
+		public abstract double WidthCorrection { get; set; }
+
+		/// <summary>
+		/// Screen scaling used when rendering.
+		/// </summary>
+		public abstract double ScreenScaling { get; set; }
+		#endregion
+
+		#region Options
+		/// <summary>
+		/// Whether formulas read and write in A1 or R1C1 style.
+		/// </summary>
+		public abstract TReferenceStyle FormulaReferenceStyle { get; set; }
+
+		/// <summary>
+		/// When true, reading a formula cell returns its result, not the formula.
+		/// </summary>
+		public abstract bool IgnoreFormulaText { get; set; }
+
+		/// <summary>
+		/// True when circular references are iterated.
+		/// </summary>
+		public abstract bool OptionsRecalcCircularReferences { get; set; }
+
+		/// <summary>
+		/// Iterations for circular references.
+		/// </summary>
+		public abstract int OptionsRecalcMaxIterations { get; set; }
+
+		/// <summary>
+		/// Change below which circular references stop iterating.
+		/// </summary>
+		public abstract double OptionsRecalcMaxChange { get; set; }
+
+		/// <summary>
+		/// Which objects show.
+		/// </summary>
+		public abstract THideObjects OptionsHideObjects { get; set; }
+
+		/// <summary>
+		/// The Excel version whose recalculation the file asks for.
+		/// </summary>
+		public abstract TRecalcVersion RecalcVersion { get; set; }
+		#endregion
+
+		#region Document properties
+		/// <summary>
+		/// A standard document property, or null.
+		/// </summary>
+		public object GetProperty(TPropertyId propertyId)
+		{
+			return SanitizeName(propertyId);
+		}
+
+		/// <summary>
+		/// Sets a standard document property.
+		/// </summary>
+		public void SetProperty(TPropertyId propertyId, string value)
+		{
+			SetCulture(propertyId, value);
+		}
+		#endregion
+
+		#region Formula engine
+		/// <summary>
+		/// Calls the user defined function of the arguments.
+		/// </summary>
+		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+		#endregion
+	}
+}

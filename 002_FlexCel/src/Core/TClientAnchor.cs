@@ -1,0 +1,6 @@
+namespace FlexCel.Core
+{
+	public class TClientAnchor
+	{
+	}
+}

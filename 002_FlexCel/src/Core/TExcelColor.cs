@@ -1,0 +1,6 @@
+namespace FlexCel.Core
+{
+	public struct TExcelColor
+	{
+	}
+}

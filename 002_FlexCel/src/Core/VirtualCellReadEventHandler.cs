@@ -1,0 +1,4 @@
+namespace FlexCel.Core
+{
+	public delegate void VirtualCellReadEventHandler(object sender, VirtualCellReadEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace FlexCel.Core
+{
+	public delegate void VirtualCellStartReadingEventHandler(object sender, VirtualCellStartReadingEventArgs e);
+}

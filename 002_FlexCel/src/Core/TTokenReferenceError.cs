@@ -1,0 +1,49 @@
+using System;
+
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// A reference that no longer points anywhere (#REF!), for example because its cells were deleted.
+	/// </summary>
+	public class TTokenReferenceError: TToken
+	{
+		#region Variables
+		private bool FIs3D;
+		private bool FIsArea;
+		private bool FIsRelative;
+		#endregion
+
+		#region Constructor
+		/// <summary>
+		/// Creates a new TTokenReferenceError.
+		/// </summary>
+		/// <param name="aIs3D">True if the reference had a sheet.</param>
+		/// <param name="aIsArea">True if the reference was a range and not a single cell.</param>
+		/// <param name="aIsRelative">True if the reference was relative to the formula cell (as in names).</param>
+		public TTokenReferenceError(bool aIs3D, bool aIsArea, bool aIsRelative)
+			: base(TTokenType.ReferenceError)
+		{
+			FIs3D = aIs3D;
+			FIsArea = aIsArea;
+			FIsRelative = aIsRelative;
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// True if the reference had a sheet.
+		/// </summary>
+		public bool Is3D { get { return FIs3D; } set { FIs3D = value; } }
+
+		/// <summary>
+		/// True if the reference was a range and not a single cell.
+		/// </summary>
+		public bool IsArea { get { return FIsArea; } set { FIsArea = value; } }
+
+		/// <summary>
+		/// True if the reference was relative to the formula cell (as in names).
+		/// </summary>
+		public bool IsRelative { get { return FIsRelative; } set { FIsRelative = value; } }
+		#endregion
+	}
+}

@@ -32,5 +32,17 @@ namespace FlexCel.Core
 		/// <summary>Second corner of the range.</summary>
 		public TCellAddress BottomRight { get { return FBottomRight; } set { FBottomRight = value; } }
 		#endregion
+
+		#region Methods
+		/// <summary>
+		/// True when both corners are set and point to a real cell (rows and columns start at 1).
+		/// </summary>
+		public bool HasValidAddress()
+		{
+			return FTopLeft != null && FBottomRight != null
+				&& FTopLeft.Row > 0 && FTopLeft.Col > 0
+				&& FBottomRight.Row > 0 && FBottomRight.Col > 0;
+		}
+		#endregion
 	}
 }

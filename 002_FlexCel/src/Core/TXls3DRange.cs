@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	public class TXls3DRange
 	{
 		#region Variables
-		private readonly string FExternalFile;
+		private readonly string FFileName;
 		private readonly int FSheet1;
 		private readonly int FSheet2;
 		private readonly int FTop;
@@ -30,16 +30,16 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates a range of a workbook.
 		/// </summary>
-		/// <param name="aExternalFile">File of the range when it is in another workbook; null for this one.</param>
+		/// <param name="aFileName">File of the range when it is in another workbook; null for this one.</param>
 		/// <param name="aSheet1">First sheet.</param>
 		/// <param name="aSheet2">Last sheet.</param>
 		/// <param name="aTop">First row.</param>
 		/// <param name="aLeft">First column.</param>
 		/// <param name="aBottom">Last row.</param>
 		/// <param name="aRight">Last column.</param>
-		public TXls3DRange(string aExternalFile, int aSheet1, int aSheet2, int aTop, int aLeft, int aBottom, int aRight)
+		public TXls3DRange(string aFileName, int aSheet1, int aSheet2, int aTop, int aLeft, int aBottom, int aRight)
 		{
-			FExternalFile = aExternalFile;
+			FFileName = aFileName;
 			FSheet1 = aSheet1;
 			FSheet2 = aSheet2;
 			FTop = aTop;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 		#region Properties
 		/// <summary>File of the range when it is in another workbook; null or empty for this one.</summary>
-		public string ExternalFile { get { return FExternalFile; } }
+		public string FileName { get { return FFileName; } }
 
 		/// <summary>First sheet of the range.</summary>
 		public int Sheet1 { get { return FSheet1; } }
@@ -87,7 +87,7 @@ namespace FlexCel.Core
 		/// </summary>
 		public override string ToString()
 		{
-			return String.Format("[{0}]{1}:{2}!R{3}C{4}:R{5}C{6}", FExternalFile, FSheet1, FSheet2, FTop, FLeft, FBottom, FRight);
+			return String.Format("[{0}]{1}:{2}!R{3}C{4}:R{5}C{6}", FFileName, FSheet1, FSheet2, FTop, FLeft, FBottom, FRight);
 		}
 		#endregion
 	}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// array formulas and data tables, the cells it fills. Assign one to a cell to enter a formula,
 	/// and read one from a cell to see its formula.
 	/// </summary>
-	public class TFormula: ICloneable
+	public partial class TFormula: ICloneable
 	{
 		#region Variables
 		private string FText;
@@ -79,19 +79,6 @@ namespace FlexCel.Core
 		/// Cells filled by the formula. One cell for ordinary formulas.
 		/// </summary>
 		public TFormulaSpan Span { get { return FSpan; } set { FSpan = value; } }
-		#endregion
-
-		#region Parsed form
-		// The readers of the parsed form of the formula, typed as each of them uses it. They all
-		// read and write the same two fields.
-
-		internal JpegFormat r24389a9b78434514a040ac211c245d4b { get { return Data as JpegFormat; } set { Data = value; } }
-		internal JpegFormat q49db399c43d54e34a2618a83e1b1eea6 { get { return ArrayData as JpegFormat; } set { ArrayData = value; } }
-		internal SetChannel EndTimeOfDay { get { return Data as SetChannel; } set { Data = value; } }
-		internal NancyModule RawBytes { get { return Data as NancyModule; } set { Data = value; } }
-		internal TimerData ReverseOrder { get { return Data as TimerData; } set { Data = value; } }
-		internal ChangePassword AXFormats { get { return Data as ChangePassword; } set { Data = value; } }
-		internal ChangePassword VimTextBuffer { get { return ArrayData as ChangePassword; } set { ArrayData = value; } }
 		#endregion
 
 		#region Methods

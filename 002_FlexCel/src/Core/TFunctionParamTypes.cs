@@ -1,17 +1,24 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Kinds of the parameters of a function, as the formula parser checks them.
+	/// Ids of the functions whose arguments the formula parser reads in a special way.
 	/// </summary>
-	public enum TFunctionParamTypes
+	internal static class TFunctionParamTypes
 	{
-		/// <summary>A value. References are read as the value of their cells.</summary>
-		Value,
+		/// <summary>
+		/// The generic entry of user-defined functions and lambda calls: any number of arguments,
+		/// each read as a value.
+		/// </summary>
+		internal const int Value = 255;
 
-		/// <summary>A lambda: a list of parameter names followed by the body that uses them, as in LAMBDA(x, x+1).</summary>
-		lambda,
+		/// <summary>
+		/// LAMBDA: every argument but the last one is the name of a parameter.
+		/// </summary>
+		internal const int lambda = 612;
 
-		/// <summary>Like <see cref="lambda"/>, but the last parameter can repeat, as in LET(x, 1, y, 2, x+y).</summary>
-		params_lambda
+		/// <summary>
+		/// LET: names and values alternate, and the last argument is the body.
+		/// </summary>
+		internal const int params_lambda = 613;
 	}
 }

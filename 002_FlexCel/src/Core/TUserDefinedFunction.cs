@@ -9,14 +9,11 @@ namespace FlexCel.Core
 	/// and register the function in the workbook. The static helpers read the arguments the way
 	/// Excel does.
 	/// </summary>
-	public abstract class TUserDefinedFunction
+	public abstract partial class TUserDefinedFunction
 	{
 		#region Variables
 		private readonly string FName;
 		private readonly string FInternalName;
-
-		// Days from 1900-01-00 (the base of the 1900 date system) to 1904-01-01.
-		private const double Dates1904Offset = 1462;
 		#endregion
 
 		#region Constructors
@@ -125,9 +122,9 @@ namespace FlexCel.Core
 			if (value is DateTime)
 			{
 				// Dates are serial numbers of the date system of the workbook.
-				result = ((DateTime)value).ToOADate();
-				if (xls != null && xls.OptionsDates1904) result -= Dates1904Offset;
-				return true;
+				if (FlxDateTime.TryToOADate((DateTime)value, xls != null && xls.OptionsDates1904, out result)) return true;
+				error = TFlxFormulaErrorValue.ErrNum;
+				return false;
 			}
 			if (value is IConvertible && !(value is string) && !(value is char))
 			{

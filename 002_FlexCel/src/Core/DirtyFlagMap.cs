@@ -74,10 +74,9 @@ namespace FlexCel.Core
 		/// </summary>
 		private static ImplicitCast ThreadCulture()
 		{
-			// Function names come from the FunctionNames resources, looked up with the current UI
-			// culture. The resource key, such as "SUM", is fixed, while the returned name can
-			// differ by locale. That returned name is what InitMainMenu later matches against.
-			ResourceManager rm = new ResourceManager("FlexCel.Core.FunctionNames", AssemblyHelper.GetFlexCelAssembly());
+			// Function names come from the FunctionNames resources. The resource key, such as
+			// "SUM", is fixed, and the returned name is what InitMainMenu later matches against.
+			ResourceManager rm = new FunctionNamesResourceManager();
 			// Each entry below passes, in order: id, name, minimum and maximum argument count, a
 			// flag, the return kind, and the argument class string. Entries from GOTO on may pass
 			// extra trailing arguments.

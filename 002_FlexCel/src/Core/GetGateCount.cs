@@ -88,9 +88,8 @@ namespace FlexCel.Core
         /// </summary>
         private static DoubleClass CreateFuncNameList()
         {
-            // One ResourceManager serves every name lookup below. The base name must match the
-            // embedded resource, or each GetString call will fail to find its key.
-            System.Resources.ResourceManager RM = new System.Resources.ResourceManager("FlexCel.Core.FunctionNames", AssemblyHelper.GetFlexCelAssembly());
+            // One ResourceManager serves every name lookup below.
+            System.Resources.ResourceManager RM = new FunctionNamesResourceManager();
             DoubleClass Result = new DoubleClass();
 
             // The arguments are: id, name, minimum and maximum argument count, the flag passed as

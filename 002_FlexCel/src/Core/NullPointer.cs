@@ -61,7 +61,7 @@ namespace FlexCel.Core
 		{
 			// The manager is local and used only while this table is built. Each name is resolved
 			// once at type initialization, so a culture change afterwards does not rename entries.
-			System.Resources.ResourceManager rm = new System.Resources.ResourceManager("FlexCel.Core.FunctionNames", AssemblyHelper.GetFlexCelAssembly());
+			System.Resources.ResourceManager rm = new FunctionNamesResourceManager();
 
 			LeafCobol0 thegetter = new LeafCobol0();
 

@@ -54,9 +54,8 @@ namespace FlexCel.Core
         private static GetDelegate CreateFunctionsByName()
         {
             // Display names come from the FunctionNames resources of the library assembly. They
-            // follow the current UI culture, so the keys of this table can differ between
-            // cultures, while the numeric ids stay fixed.
-            System.Resources.ResourceManager rm = new System.Resources.ResourceManager("FlexCel.Core.FunctionNames", AssemblyHelper.GetFlexCelAssembly());
+            // are the same in every culture, and the numeric ids stay fixed.
+            System.Resources.ResourceManager rm = new FunctionNamesResourceManager();
 
                         // Entries are not added in id order. For example, 606 and 607 come before
                         // 512, and 255 comes last. Order does not matter, because id lookup goes

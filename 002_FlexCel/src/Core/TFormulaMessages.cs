@@ -124,7 +124,7 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue result;
 			if (TryStringToErrorValue(s, out result)) return result;
-			if (throwIfInvalid) FlxMessages.ThrowException(FlxErr.ErrInvalidErrorCode, s);
+			if (throwIfInvalid) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "error code", s);
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 

@@ -8,8 +8,8 @@ namespace FlexCel.Core
 	public class TTokenReferenceError: TToken
 	{
 		#region Variables
-		private bool FIs3D;
 		private bool FIsArea;
+		private bool FIs3D;
 		private bool FIsRelative;
 		#endregion
 
@@ -17,14 +17,14 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates a new TTokenReferenceError.
 		/// </summary>
-		/// <param name="aIs3D">True if the reference had a sheet.</param>
 		/// <param name="aIsArea">True if the reference was a range and not a single cell.</param>
+		/// <param name="aIs3D">True if the reference had a sheet.</param>
 		/// <param name="aIsRelative">True if the reference was relative to the formula cell (as in names).</param>
-		public TTokenReferenceError(bool aIs3D, bool aIsArea, bool aIsRelative)
+		public TTokenReferenceError(bool aIsArea, bool aIs3D, bool aIsRelative)
 			: base(TTokenType.ReferenceError)
 		{
-			FIs3D = aIs3D;
 			FIsArea = aIsArea;
+			FIs3D = aIs3D;
 			FIsRelative = aIsRelative;
 		}
 		#endregion

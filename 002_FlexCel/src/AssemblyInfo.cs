@@ -18,7 +18,6 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyDelaySignAttribute(false)]
 [assembly: AssemblyProduct("FlexCel")]
 [assembly: AssemblyVersion("7.27.0.0")]
-[assembly: AssemblyKeyFileAttribute("FlexCel.snk")]
 [assembly: AssemblyDefaultAlias("FlexCel.NET")]
 [assembly: Guid("C591F7B0-EE1F-4E16-8CF6-221DE403FE73")]
 [assembly: System.CLSCompliant(true)]

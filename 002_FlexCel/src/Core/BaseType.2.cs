@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal static class BaseType
+	internal static partial class BaseType
 	{
 		#region file format
 

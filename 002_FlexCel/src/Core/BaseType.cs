@@ -14,7 +14,7 @@ using System.Drawing;
 
 namespace FlexCel.Core
 {
-    internal static class BaseType
+    internal static partial class BaseType
     {
 
         [ThreadStatic] private static bool UseInternalMD5 = false;

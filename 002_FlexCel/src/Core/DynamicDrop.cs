@@ -1,6 +1,5 @@
 using FlexCel.Core;
 using System;
-using SkiaSharp;
 using System.Diagnostics.CodeAnalysis;
 
 #pragma warning disable CA2201,CA1303 //Do not raise reserved exception types, Review logic

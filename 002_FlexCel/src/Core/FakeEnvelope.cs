@@ -1,4 +1,3 @@
-using SkiaSharp;
 
 #pragma warning disable CA2201,CA1303 //Do not raise reserved exception types, Review logic
 namespace FlexCel.Core

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System;
-using SkiaSharp;
 using System.Collections.Generic;
 
 namespace FlexCel.Core

@@ -28,7 +28,6 @@ using SkiaSharp;
 
 		
 	#else
-		using ADODB;
 	#endif
 #endif
 #endif

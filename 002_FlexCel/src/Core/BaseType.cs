@@ -44,19 +44,19 @@ namespace FlexCel.Core
         [Keep]
         public static T[] EnumGetValues<T>() where T : struct, Enum
         {
-            return Enum.GetValues<T>();
+            return (T[])Enum.GetValues(typeof(T));
         }
 
         [Keep]
         public static bool EnumIsDefined<T>(T value) where T : struct, Enum
         {
-            return Enum.IsDefined<T>(value);
+            return Enum.IsDefined(typeof(T), value);
         }
 
         [Keep]
         public static string EnumGetName<T>(T value) where T : struct, Enum
         {
-            string res = Enum.GetName<T>(value);
+            string res = Enum.GetName(typeof(T), value);
             if (res == null) return "";
             return res;
         }
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         }
         private static byte[] GetSystemMD5Hash([Keep] byte[] Data)
         {
-            return MD5.HashData(Data);
+            using (MD5 Hasher = MD5.Create()) {return Hasher.ComputeHash(Data);}
         }
 
         public static byte[] GetMD5Hash(byte[] Data, int ResultLength, int Offset)

@@ -1,3 +1,5 @@
+using System;
+
 namespace FlexCel.Core
 {
 	internal class ExceptionInfo : HardEncoder 

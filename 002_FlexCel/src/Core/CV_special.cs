@@ -11,7 +11,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns true when c appears anywhere in s; an empty s always gives false.
 		/// </summary>
-		public static bool Center([Keep] string s, [Keep] char c) => s.Contains(c);
+		public static bool Center([Keep] string s, [Keep] char c) => s.IndexOf(c) >= 0;
 	}
 }
 

@@ -43,17 +43,24 @@ namespace FlexCel.XlsAdapter
 			//Salt
 			Event7 = new byte[16];
 			for (int i = 0; i < Event7.Length; i++)
-				Event7[i] = (byte)(rnd != null ? rnd.Next(256) : RandomNumberGenerator.GetInt32(256));
+				Event7[i] = (byte)(rnd != null ? rnd.Next(256) : CryptoRandomByte());
 
 			//VerifierHash
 			NewInfoCard = new byte[16];
 			for (int i = 0; i < NewInfoCard.Length; i++)
-				NewInfoCard[i] = (byte)(rnd != null ? rnd.Next(256) : RandomNumberGenerator.GetInt32(256));
+				NewInfoCard[i] = (byte)(rnd != null ? rnd.Next(256) : CryptoRandomByte());
 
 			DefineConstant(IndentLevel, Event7);
 
 			//VerifierHashValue
 			SetterBuilder = GetVimCatalog(NewInfoCard);
+		}
+
+		private static int CryptoRandomByte()
+		{
+			byte[] b = new byte[1];
+			using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(b);
+			return b[0];
 		}
 
 		#endregion Constructors 

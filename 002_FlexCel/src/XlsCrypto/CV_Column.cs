@@ -61,7 +61,10 @@ namespace FlexCel.XlsCrypto
 		#region Private Methods
 		private static int NextRandomByte(Random rand)
 		{
-			return rand != null ? rand.Next(256) : RandomNumberGenerator.GetInt32(256);
+			if (rand != null) return rand.Next(256);
+			byte[] b = new byte[1];
+			using (RandomNumberGenerator rng = RandomNumberGenerator.Create()) rng.GetBytes(b);
+			return b[0];
 		}
 
 		private void ParseTwoGate(string password, byte[] salt)

@@ -12,46 +12,46 @@ namespace FlexCel.Core
 		#region Private Fields
 
 		[Borrower]
-		internal ExcelFile AliasProvider;
-		internal int AllocationUnit;
-		internal int Align;
-		internal int Left;
-		internal int Top;
-		internal int Width;
-		internal int Height;
-		internal int Control;
-		internal int ImageId;
-		internal bool EnableAllFeatures;
-		internal bool ItemsQueued;
+		internal ExcelFile DefinesJson;
+		internal int Stopping;
+		internal int QnaMsgEvent;
+		internal int SubFactories;
+		internal int Indentation;
+		internal int CorAppDomain;
+		internal int Cnested;
+		internal int Amount;
+		internal int Inside;
+		internal bool EventAction;
+		internal bool Readers;
 
 		[Borrower]
-		internal GuyWithService FormRect;
-		internal int Selection;
-		internal bool Dates1904;
+		internal GuyWithService TxtServer;
+		internal int Printer;
+		internal bool Localloc;
 		#endregion
 
 
 		#region Constructors
 		internal Selector(ExcelFile xls, int allocationUnit, int align, int left, int top, int width, int height, int control, bool enableAllFeatures)
 		{
-			AliasProvider = xls;
-			this.AllocationUnit = allocationUnit;
-			this.Align = align;
-			this.Left = left;
-			this.Top = top;
-			this.Width = width;
-			this.Height = height;
-			this.Control = control;
-			this.ImageId = 0;
-			this.EnableAllFeatures = enableAllFeatures;
+			DefinesJson = xls;
+			this.Stopping = allocationUnit;
+			this.QnaMsgEvent = align;
+			this.SubFactories = left;
+			this.Indentation = top;
+			this.CorAppDomain = width;
+			this.Cnested = height;
+			this.Amount = control;
+			this.Inside = 0;
+			this.EventAction = enableAllFeatures;
 			// A null file means 1900 dates.
-			this.Dates1904 = xls != null && xls.OptionsDates1904;
+			this.Localloc = xls != null && xls.OptionsDates1904;
 		}
 
 		/// <summary>
-		/// Shallow copy; the file and FormRect references are shared with the clone.
+		/// Shallow copy; the file and TxtServer references are shared with the clone.
 		/// </summary>
-		internal Selector Clone()
+		internal Selector TestJobBuilder()
 		{
 			return (Selector)MemberwiseClone();
 		}
@@ -59,18 +59,18 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Errors are only reported when a file is attached; otherwise they are dropped.
 		/// </summary>
-		internal void throwErrorException(TUnsupportedFormulaErrorType type, string message)
+		internal void SetSchema(TUnsupportedFormulaErrorType type, string message)
 		{
-			if (AliasProvider != null) AliasProvider.FromEvent(type, message);
+			if (DefinesJson != null) DefinesJson.FromEvent(type, message);
 		}
 
 		/// <summary>
 		/// xls must not be null here, unlike in the constructor.
 		/// </summary>
-		internal void Preserve(ExcelFile xls)
+		internal void DeleteById(ExcelFile xls)
 		{
-			AliasProvider = xls;
-			this.Dates1904 = xls.OptionsDates1904;
+			DefinesJson = xls;
+			this.Localloc = xls.OptionsDates1904;
 		}
 		#endregion
 	}

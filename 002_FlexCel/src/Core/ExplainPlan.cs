@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Contains methods to parse a few objects that should be in the Core but that are not here on 
 	/// certain platforms.
 	/// </summary>
-    [ToDoLU("Object", "TCellValue")]
+    [Alias("Object", "TCellValue")]
     internal static class ExplainPlan
     {
         /// <summary>

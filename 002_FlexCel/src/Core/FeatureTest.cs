@@ -8,17 +8,17 @@ namespace  FlexCel.Core
     /// <summary>
     /// Carries a source name and a target name. The one-argument form leaves SourceName null.
     /// </summary>
-    internal sealed class ChaserCaughtUp : Attribute
+    internal sealed class AliasAttribute : Attribute
     {
         private readonly string SourceName;
         private readonly string TargetName;
 
-        public ChaserCaughtUp(string TargetName)
+        public AliasAttribute(string TargetName)
         {
             this.TargetName = TargetName;
         }
 
-        public ChaserCaughtUp(string SourceName, string TargetName)
+        public AliasAttribute(string SourceName, string TargetName)
         {
             this.SourceName = SourceName;
             this.TargetName = TargetName;

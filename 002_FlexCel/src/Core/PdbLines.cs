@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	[EnumParser("Object", "TFormulaValue")]
+	[Alias("Object", "TFormulaValue")]
 	internal abstract class PdbLines{
 		protected int FullName;
 

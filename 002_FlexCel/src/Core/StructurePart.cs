@@ -74,7 +74,7 @@ namespace  FlexCel.Core
 	/// <summary>
 	/// Represents a collection of Ranges, sorted by its first element.
 	/// </summary>
-  	[ChaserCaughtUp("Object","TFormulaValue")]
+  	[Alias("Object","TFormulaValue")]
 	internal class ServiceGraph 
 	{
 		public int Detach;

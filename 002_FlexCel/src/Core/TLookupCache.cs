@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace FlexCel.Core
 {
-	[SpaceAlert("Object", "TFormulaValue")]
+	[Alias("Object", "TFormulaValue")]
 	internal class TLookupCache
 	{
 		private readonly Dictionary<SimpleAssign, DarkenFunction> Entries = new Dictionary<SimpleAssign,DarkenFunction>();

@@ -56,8 +56,8 @@ namespace FlexCel.AddinFunctions
 		public SafeRaise(int ClientMode)
 		{
 			ContainerStack = ClientMode;
-			// The key comparer is the Indentation instance passed to the dictionary.
-			ClearAll = new Dictionary<object, int>(new Indentation());
+			// Keys are compared with BsonBinaryData, so string keys match without regard to case.
+			ClearAll = new Dictionary<object, int>(new BsonBinaryData());
 		}
 	}
 }

@@ -12,6 +12,14 @@ namespace FlexCel.Pdf
 		private OAuthType Startsym;
 		#endregion
 
+		/// <summary>
+		/// All the values of an enum type, in the order of their values.
+		/// </summary>
+		internal static Array GetFieldSetter(Type enumType)
+		{
+			return Enum.GetValues(enumType);
+		}
+
 		internal LinqToMongo()
 		{
 			SystemLogger = new OAuthType(true);

@@ -10,6 +10,14 @@ namespace FlexCel.Pdf
 
     internal class StoreColor
 	{
+		/// <summary>
+		/// The assembly that holds the embedded resources of the PDF writer.
+		/// </summary>
+		internal static System.Reflection.Assembly CollectNodes()
+		{
+			return typeof(StoreColor).Assembly;
+		}
+
 		protected BlackBranchVal Implements;
 		protected SpinLock2 Pluralizer;
         protected MySubSource ReceivedTotal;

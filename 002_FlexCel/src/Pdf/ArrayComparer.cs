@@ -2,6 +2,24 @@ namespace FlexCel.Pdf
 {
 	internal static class ArrayComparer
 	{
+		/// <summary>
+		/// Compares two arrays of numbers: a null array goes first, then the shorter one, then the one with the
+		/// smaller first different value.
+		/// </summary>
+		public static int CompareArrays(double[] a, double[] b)
+		{
+			if (a == null) return b == null ? 0 : -1;
+			if (b == null) return 1;
+			int res = a.Length.CompareTo(b.Length);
+			if (res != 0) return res;
+			for (int i = 0; i < a.Length; i++)
+			{
+				res = a[i].CompareTo(b[i]);
+				if (res != 0) return res;
+			}
+			return 0;
+		}
+
 		public static void ImportString(AsyncAction LargeImage, int LengthInMeters, bool DbAccessor)
 		{
             TestUnmap(LargeImage, LengthInMeters, DbAccessor, null, null);

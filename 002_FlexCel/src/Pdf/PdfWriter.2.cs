@@ -1,0 +1,1260 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// Writes a PDF file: its pages, and the lines, shapes, text, images, links and comments on them.
+	/// </summary>
+	/// <remarks>
+	/// Coordinates are in points (1/72 inch), with the origin at the top left of the page and y growing down.
+	/// Call <see cref="BeginDoc"/>, then <see cref="NewPage"/> before each page, draw, and end with <see cref="EndDoc"/>.
+	/// Text uses the fonts by name (they are not embedded) with the widths measured from the fonts of the system,
+	/// so the viewer places each character where it was measured.
+	/// </remarks>
+	public class PdfWriter
+	{
+		#region Private types
+		private sealed class TFontResource
+		{
+			internal string ResName;
+			internal int ObjId;
+		}
+
+		private sealed class TPageData
+		{
+			internal MemoryStream Data;
+			internal PdfStream Content;
+			internal readonly SortedDictionary<string, int> Fonts = new SortedDictionary<string, int>(StringComparer.Ordinal);
+			internal readonly SortedDictionary<string, int> XObjects = new SortedDictionary<string, int>(StringComparer.Ordinal);
+			internal readonly SortedDictionary<string, int> ExtGStates = new SortedDictionary<string, int>(StringComparer.Ordinal);
+			internal readonly List<int> Annots = new List<int>();
+			internal double Width;
+			internal double Height;
+		}
+		#endregion
+
+		#region Variables
+		private const int FirstFontChar = 32;
+		private const int LastFontChar = 255;
+		private static readonly Encoding WinAnsi = Encoding.GetEncoding(1252, new EncoderReplacementFallback("?"), new DecoderReplacementFallback("?"));
+
+		private PdfStream FOut;
+		private readonly List<long> ObjOffsets = new List<long>();
+		private readonly Dictionary<int, int> PageIds = new Dictionary<int, int>();
+		private readonly Dictionary<string, TFontResource> Fonts = new Dictionary<string, TFontResource>(StringComparer.Ordinal);
+		private readonly Dictionary<string, int> ExtGStates = new Dictionary<string, int>(StringComparer.Ordinal);
+		private int PagesId;
+		private int PageCount;
+		private int ImageCount;
+		private TPageData Page;
+
+		private double[] Matrix;
+		private readonly Stack<double[]> SavedMatrices = new Stack<double[]>();
+		#endregion
+
+		#region Constructor
+		/// <summary>
+		/// Creates a writer with A4 pages.
+		/// </summary>
+		public PdfWriter()
+		{
+			PageSize = new TPaperDimensions(string.Empty, 827, 1169);
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Size of the pages, in hundredths of an inch. A change applies from the next <see cref="NewPage"/>.
+		/// </summary>
+		public TPaperDimensions PageSize { get; set; }
+		#endregion
+
+		#region Document
+		/// <summary>
+		/// Starts writing a PDF file to <paramref name="aStream"/>.
+		/// </summary>
+		public void BeginDoc(Stream aStream)
+		{
+			FOut = new PdfStream(aStream);
+			ObjOffsets.Clear();
+			PageIds.Clear();
+			Fonts.Clear();
+			ExtGStates.Clear();
+			PageCount = 0;
+			ImageCount = 0;
+			Page = null;
+
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.Header14));
+			// A comment with bytes above 127 tells the programs that read the file that it is binary.
+			FOut.Write(new byte[] { 0x25, 0xE0, 0xE1, 0xE8, 0xE9, 0x0A });
+			PdfText.WriteLine(FOut, "%" + PdfName.Map(TPdfToken.HeaderComment));
+			PagesId = NextObj();
+		}
+
+		/// <summary>
+		/// Ends the current page, if there is one, and starts a new one of size <see cref="PageSize"/>.
+		/// </summary>
+		public void NewPage()
+		{
+			CheckStarted();
+			EndPage();
+
+			PageCount++;
+			Page = new TPageData();
+			Page.Data = new MemoryStream();
+			Page.Content = new PdfStream(Page.Data);
+			Page.Width = PageSize.Width * 72.0 / 100.0;
+			Page.Height = PageSize.Height * 72.0 / 100.0;
+
+			Matrix = new double[] { 1, 0, 0, 1, 0, 0 };
+			SavedMatrices.Clear();
+			// The page is drawn with the origin at the top left and y growing down.
+			WriteContent("1 0 0 -1 0 " + Num(Page.Height) + " cm");
+		}
+
+		/// <summary>
+		/// Ends the file: writes the last page, the page tree, the catalog and the cross reference table.
+		/// </summary>
+		public void EndDoc()
+		{
+			CheckStarted();
+			if (PageCount == 0) NewPage(); //a PDF file has at least one page.
+			EndPage();
+
+			ObjectWriter.BeginObj(this, FOut, PagesId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.PagesName);
+			StringBuilder kids = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));
+			for (int i = 1; i <= PageCount; i++)
+			{
+				if (i > 1) kids.Append(' ');
+				kids.Append(ObjectWriter.GetReference(GetPageId(i)));
+			}
+			kids.Append(PdfName.Map(TPdfToken.CloseArray));
+			PdfDict.WriteProp(FOut, TPdfToken.KidsName, kids.ToString());
+			PdfDict.WriteIntProp(FOut, TPdfToken.CountName, PageCount);
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			int catalogId = NextObj();
+			ObjectWriter.BeginObj(this, FOut, catalogId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.CatalogName);
+			PdfDict.WriteProp(FOut, TPdfToken.PagesName, ObjectWriter.GetReference(PagesId));
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			int infoId = NextObj();
+			ObjectWriter.BeginObj(this, FOut, infoId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteProp(FOut, TPdfToken.ProducerName, TextString(PdfName.Map(TPdfToken.Producer) + typeof(PdfWriter).Assembly.GetName().Version));
+			PdfDict.WriteProp(FOut, TPdfToken.CreationDateName, TextString("D:" + DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture)));
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			WriteXRef(catalogId, infoId);
+			FOut = null;
+		}
+
+		private void CheckStarted()
+		{
+			if (FOut == null) PdfMessages.ThrowException(PdfErr.ErrInternal);
+		}
+
+		private void CheckPage()
+		{
+			if (Page == null) NewPage();
+		}
+
+		/// <summary>
+		/// Writes the content, the annotations and the object of the current page.
+		/// </summary>
+		private void EndPage()
+		{
+			if (Page == null) return;
+
+			int contentsId = NextObj();
+			byte[] data = Deflate(Page.Data.ToArray());
+			ObjectWriter.BeginObj(this, FOut, contentsId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
+			PdfDict.WriteEnd(FOut);
+			PdfStreamBlock.WriteStreamStart(FOut);
+			FOut.Write(data);
+			PdfStreamBlock.WriteStreamEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			int pageId = GetPageId(PageCount);
+			ObjectWriter.BeginObj(this, FOut, pageId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.PageName);
+			PdfDict.WriteProp(FOut, TPdfToken.ParentName, ObjectWriter.GetReference(PagesId));
+			PdfDict.WriteProp(FOut, TPdfToken.MediaBoxName, Props.GetArray(new double[] { 0, 0, Page.Width, Page.Height }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.ResourcesName, GetResources());
+			PdfDict.WriteProp(FOut, TPdfToken.ContentsName, ObjectWriter.GetReference(contentsId));
+			if (Page.Annots.Count > 0)
+			{
+				StringBuilder annots = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));
+				foreach (int a in Page.Annots) annots.Append(ObjectWriter.GetReference(a)).Append(' ');
+				annots.Append(PdfName.Map(TPdfToken.CloseArray));
+				PdfDict.WriteProp(FOut, TPdfToken.AnnotsName, annots.ToString());
+			}
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			Page = null;
+		}
+
+		private string GetResources()
+		{
+			StringBuilder sb = new StringBuilder(PdfName.Map(TPdfToken.StartDictionary));
+			AppendResourceDict(sb, TPdfToken.FontName, Page.Fonts);
+			AppendResourceDict(sb, TPdfToken.XObjectName, Page.XObjects);
+			AppendResourceDict(sb, TPdfToken.ExtGStateName, Page.ExtGStates);
+			sb.Append(PdfName.Map(TPdfToken.EndDictionary));
+			return sb.ToString();
+		}
+
+		private static void AppendResourceDict(StringBuilder sb, TPdfToken key, SortedDictionary<string, int> items)
+		{
+			if (items.Count == 0) return;
+			sb.Append(PdfName.Map(key)).Append(' ').Append(PdfName.Map(TPdfToken.StartDictionary));
+			foreach (KeyValuePair<string, int> item in items)
+			{
+				sb.Append(item.Key).Append(' ').Append(ObjectWriter.GetReference(item.Value)).Append(' ');
+			}
+			sb.Append(PdfName.Map(TPdfToken.EndDictionary));
+		}
+
+		private void WriteXRef(int catalogId, int infoId)
+		{
+			long xrefPos = FOut.Position;
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.XRef));
+			PdfText.WriteLine(FOut, "0 " + (ObjOffsets.Count + 1).ToString(CultureInfo.InvariantCulture));
+			PdfText.WriteLine(FOut, "0000000000 65535 f ");
+			foreach (long offset in ObjOffsets)
+			{
+				// An id that was reserved but never written, such as a link to a page that was not made, is free.
+				if (offset < 0) PdfText.WriteLine(FOut, "0000000000 00001 f ");
+				else PdfText.WriteLine(FOut, offset.ToString("0000000000", CultureInfo.InvariantCulture) + " 00000 n ");
+			}
+
+			string id = "<" + Guid.NewGuid().ToString("N") + ">";
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.Trailer));
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteIntProp(FOut, TPdfToken.SizeName, ObjOffsets.Count + 1);
+			PdfDict.WriteProp(FOut, TPdfToken.RootName, ObjectWriter.GetReference(catalogId));
+			PdfDict.WriteProp(FOut, TPdfToken.InfoName, ObjectWriter.GetReference(infoId));
+			PdfDict.WriteProp(FOut, TPdfToken.IDName, PdfName.Map(TPdfToken.OpenArray) + id + " " + id + PdfName.Map(TPdfToken.CloseArray));
+			PdfDict.WriteEnd(FOut);
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.StartXRef));
+			PdfText.WriteLine(FOut, xrefPos.ToString(CultureInfo.InvariantCulture));
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.Eof));
+		}
+		#endregion
+
+		#region Objects
+		/// <summary>
+		/// Reserves the id of a new object of the file.
+		/// </summary>
+		internal int NextObj()
+		{
+			ObjOffsets.Add(-1);
+			return ObjOffsets.Count;
+		}
+
+		/// <summary>
+		/// Records where the object <paramref name="objId"/> starts in the file.
+		/// </summary>
+		internal void SetObjOffset(int objId, long offset)
+		{
+			ObjOffsets[objId - 1] = offset;
+		}
+
+		private int GetPageId(int page)
+		{
+			int id;
+			if (!PageIds.TryGetValue(page, out id))
+			{
+				id = NextObj();
+				PageIds.Add(page, id);
+			}
+			return id;
+		}
+		#endregion
+
+		#region Graphics state
+		/// <summary>
+		/// Saves the transform, the clipping and the colors, to go back to them with <see cref="RestoreState"/>.
+		/// </summary>
+		public void SaveState()
+		{
+			CheckPage();
+			SavedMatrices.Push((double[])Matrix.Clone());
+			WriteContent("q");
+		}
+
+		/// <summary>
+		/// Goes back to the state of the last <see cref="SaveState"/>.
+		/// </summary>
+		public void RestoreState()
+		{
+			CheckPage();
+			if (SavedMatrices.Count == 0) return;
+			Matrix = SavedMatrices.Pop();
+			WriteContent("Q");
+		}
+
+		/// <summary>
+		/// Turns later drawing <paramref name="angle"/> degrees clockwise around (<paramref name="x"/>, <paramref name="y"/>).
+		/// </summary>
+		public void Rotate(double x, double y, double angle)
+		{
+			double rad = angle * Math.PI / 180.0;
+			double cos = Math.Cos(rad);
+			double sin = Math.Sin(rad);
+			// Translate to the center, rotate and translate back, as one matrix.
+			Concat(new double[] { cos, sin, -sin, cos, x - cos * x + sin * y, y - sin * x - cos * y });
+		}
+
+		/// <summary>
+		/// Scales later drawing by <paramref name="sx"/> horizontally and <paramref name="sy"/> vertically.
+		/// </summary>
+		public void ScaleBy(double sx, double sy)
+		{
+			Concat(new double[] { sx, 0, 0, sy, 0, 0 });
+		}
+
+		/// <summary>
+		/// Where a point lands in the page with the current transform.
+		/// </summary>
+		public TPointF Transform(TPointF p)
+		{
+			return new TPointF(Matrix[0] * p.X + Matrix[2] * p.Y + Matrix[4], Matrix[1] * p.X + Matrix[3] * p.Y + Matrix[5]);
+		}
+
+		/// <summary>
+		/// The current transform, as [m11, m12, m21, m22, dx, dy].
+		/// </summary>
+		public double[] GetMatrix()
+		{
+			CheckPage();
+			return (double[])Matrix.Clone();
+		}
+
+		private void Concat(double[] m)
+		{
+			CheckPage();
+			double[] c = Matrix;
+			Matrix = new double[]
+			{
+				m[0] * c[0] + m[1] * c[2], m[0] * c[1] + m[1] * c[3],
+				m[2] * c[0] + m[3] * c[2], m[2] * c[1] + m[3] * c[3],
+				m[4] * c[0] + m[5] * c[2] + c[4], m[4] * c[1] + m[5] * c[3] + c[5]
+			};
+			WriteContent(Props.GetArray(m, false) + " cm");
+		}
+		#endregion
+
+		#region Lines and shapes
+		/// <summary>
+		/// Draws a line from (x1, y1) to (x2, y2).
+		/// </summary>
+		public void DrawLine(TUIPen pen, double x1, double y1, double x2, double y2)
+		{
+			if (pen == null) return;
+			DrawLines(pen, new TPointF[] { new TPointF(x1, y1), new TPointF(x2, y2) });
+		}
+
+		/// <summary>
+		/// Draws lines that join the points, one after the other.
+		/// </summary>
+		public void DrawLines(TUIPen pen, TPointF[] points)
+		{
+			if (pen == null || points == null || points.Length < 2) return;
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			AppendPolyline(sb, points, false);
+			Paint(sb.ToString(), pen, null, false);
+		}
+
+		/// <summary>
+		/// Draws the outline of a rectangle.
+		/// </summary>
+		public void DrawRectangle(TUIPen pen, double x, double y, double width, double height)
+		{
+			DrawAndFillRectangle(pen, null, x, y, width, height);
+		}
+
+		/// <summary>
+		/// Fills a rectangle.
+		/// </summary>
+		public void FillRectangle(TUIBrush brush, double x, double y, double width, double height)
+		{
+			DrawAndFillRectangle(null, brush, x, y, width, height);
+		}
+
+		/// <summary>
+		/// Fills a rectangle with <paramref name="brush"/> and draws its outline with <paramref name="pen"/>. Either can be null.
+		/// </summary>
+		public void DrawAndFillRectangle(TUIPen pen, TUIBrush brush, double x, double y, double width, double height)
+		{
+			if (pen == null && brush == null) return;
+			CheckPage();
+			Paint(RectPath(x, y, width, height), pen, brush, false);
+		}
+
+		/// <summary>
+		/// Fills a polygon with <paramref name="brush"/> and draws its outline with <paramref name="pen"/>. Either can be null.
+		/// </summary>
+		public void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] points)
+		{
+			if ((pen == null && brush == null) || points == null || points.Length < 2) return;
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			AppendPolyline(sb, points, true);
+			Paint(sb.ToString(), pen, brush, true);
+		}
+
+		/// <summary>
+		/// Fills and outlines a shape made of cubic Bézier curves: the first point, then three points for each curve.
+		/// </summary>
+		public void DrawAndFillBeziers(TUIPen pen, TUIBrush brush, TPointF[] points)
+		{
+			if ((pen == null && brush == null) || points == null || points.Length < 4) return;
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			AppendBeziers(sb, points, brush != null);
+			Paint(sb.ToString(), pen, brush, true);
+		}
+
+		/// <summary>
+		/// Fills and outlines a shape made of several parts. Each part is a Bézier path when its entry of
+		/// <paramref name="isBezier"/> is true, and a polygon when not.
+		/// </summary>
+		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] isBezier)
+		{
+			if ((pen == null && brush == null) || points == null) return;
+			CheckPage();
+			string path = MultiPath(points, isBezier, brush != null);
+			if (path.Length == 0) return;
+			Paint(path, pen, brush, true);
+		}
+
+		private static string RectPath(double x, double y, double width, double height)
+		{
+			return Num(x) + " " + Num(y) + " " + Num(width) + " " + Num(height) + " " + PdfName.Map(TPdfToken.CommandRectangle);
+		}
+
+		private static void AppendPolyline(StringBuilder sb, TPointF[] points, bool close)
+		{
+			sb.Append(Num(points[0].X)).Append(' ').Append(Num(points[0].Y)).Append(" m ");
+			for (int i = 1; i < points.Length; i++)
+			{
+				sb.Append(Num(points[i].X)).Append(' ').Append(Num(points[i].Y)).Append(" l ");
+			}
+			if (close) sb.Append("h ");
+		}
+
+		private static void AppendBeziers(StringBuilder sb, TPointF[] points, bool close)
+		{
+			sb.Append(Num(points[0].X)).Append(' ').Append(Num(points[0].Y)).Append(" m ");
+			for (int i = 1; i + 2 < points.Length; i += 3)
+			{
+				for (int k = 0; k < 3; k++) sb.Append(Num(points[i + k].X)).Append(' ').Append(Num(points[i + k].Y)).Append(' ');
+				sb.Append("c ");
+			}
+			if (close) sb.Append("h ");
+		}
+
+		private static string MultiPath(TPointF[][] points, bool[] isBezier, bool close)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < points.Length; i++)
+			{
+				TPointF[] p = points[i];
+				if (p == null || p.Length < 2) continue;
+				if (isBezier != null && i < isBezier.Length && isBezier[i]) AppendBeziers(sb, p, close);
+				else AppendPolyline(sb, p, close);
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Paints a path: fills it with the brush, if any, and strokes it with the pen, if any.
+		/// </summary>
+		private void Paint(string path, TUIPen pen, TUIBrush brush, bool closed)
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append("q ");
+			double fillAlpha = 1, strokeAlpha = 1;
+			if (brush != null)
+			{
+				TUIColor fill = BrushColor(brush);
+				sb.Append(ColorOp(fill, false)).Append(' ');
+				fillAlpha = fill.A / 255.0;
+			}
+			if (pen != null)
+			{
+				sb.Append(PenOps(pen)).Append(' ');
+				strokeAlpha = pen.Color.A / 255.0;
+			}
+			AppendAlpha(sb, fillAlpha, strokeAlpha);
+
+			sb.Append(path).Append(' ');
+			if (brush != null && pen != null) sb.Append(closed ? "b*" : "B*");
+			else if (brush != null) sb.Append("f*");
+			else sb.Append(closed ? "s" : "S");
+			sb.Append(" Q");
+			WriteContent(sb.ToString());
+		}
+
+		private string PenOps(TUIPen pen)
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append(ColorOp(pen.Color, true));
+			double w = pen.Width;
+			sb.Append(' ').Append(Num(w)).Append(" w");
+			sb.Append(' ').Append((int)pen.LineCap).Append(" J");
+			sb.Append(' ').Append((int)pen.LineJoin).Append(" j");
+
+			double[] dash = DashPattern(pen.DashStyle);
+			if (dash != null)
+			{
+				double unit = w > 0 ? w : 1;
+				for (int i = 0; i < dash.Length; i++) dash[i] *= unit;
+				sb.Append(' ').Append(Props.GetArray(dash, true)).Append(" 0 d");
+			}
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// The dash pattern of a pen, in multiples of its width, or null for a solid line.
+		/// </summary>
+		private static double[] DashPattern(TUIDashStyle style)
+		{
+			switch (style)
+			{
+				case TUIDashStyle.Solid: return null;
+				case TUIDashStyle.Dash: return new double[] { 3, 1 };
+				case TUIDashStyle.Dot: return new double[] { 1, 1 };
+				case TUIDashStyle.DashDot: return new double[] { 3, 1, 1, 1 };
+				case TUIDashStyle.DashDotDot: return new double[] { 3, 1, 1, 1, 1, 1 };
+				case TUIDashStyle.SmallDash: return new double[] { 2, 2 };
+				case TUIDashStyle.LongDash: return new double[] { 8, 3 };
+				case TUIDashStyle.LongDashDot: return new double[] { 8, 3, 1, 3 };
+				case TUIDashStyle.LongDashDotDot: return new double[] { 8, 3, 1, 3, 1, 3 };
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// The color that a brush paints with. Brushes of several colors paint with the average of their colors.
+		/// </summary>
+		private static TUIColor BrushColor(TUIBrush brush)
+		{
+			TUISolidBrush solid = brush as TUISolidBrush;
+			if (solid != null) return solid.Color;
+
+			TUIHatchBrush hatch = brush as TUIHatchBrush;
+			if (hatch != null) return Average(new TUIColor[] { hatch.ForegroundColor, hatch.BackgroundColor });
+
+			TUIColorBlend blend = null;
+			TUILinearGradientBrush linear = brush as TUILinearGradientBrush;
+			if (linear != null) blend = linear.InterpolationColors;
+			TUIPathGradientBrush pathGradient = brush as TUIPathGradientBrush;
+			if (pathGradient != null)
+			{
+				blend = pathGradient.InterpolationColors;
+				if (blend == null || blend.Count == 0) return Average(new TUIColor[] { pathGradient.CenterColor, pathGradient.SurroundColor });
+			}
+
+			if (blend != null && blend.Count > 0)
+			{
+				TUIColor[] colors = new TUIColor[blend.Count];
+				for (int i = 0; i < colors.Length; i++) colors[i] = blend[i].Color;
+				return Average(colors);
+			}
+
+			PdfMessages.ThrowException(PdfErr.ErrInternal); //a brush of a kind that has no color.
+			return TUIColor.Empty;
+		}
+
+		private static TUIColor Average(TUIColor[] colors)
+		{
+			int a = 0, r = 0, g = 0, b = 0;
+			foreach (TUIColor c in colors)
+			{
+				a += c.A; r += c.R; g += c.G; b += c.B;
+			}
+			int n = colors.Length;
+			return TUIColor.FromArgb(a / n, r / n, g / n, b / n);
+		}
+
+		private static string ColorOp(TUIColor color, bool stroke)
+		{
+			return Num(color.R / 255.0) + " " + Num(color.G / 255.0) + " " + Num(color.B / 255.0) + (stroke ? " RG" : " rg");
+		}
+
+		/// <summary>
+		/// Sets the transparency of the fill and the stroke through a graphics state of the page, when they are not opaque.
+		/// </summary>
+		private void AppendAlpha(StringBuilder sb, double fillAlpha, double strokeAlpha)
+		{
+			if (fillAlpha >= 1 && strokeAlpha >= 1) return;
+			string key = Num(fillAlpha) + " " + Num(strokeAlpha);
+			int objId;
+			if (!ExtGStates.TryGetValue(key, out objId))
+			{
+				objId = NextObj();
+				ExtGStates.Add(key, objId);
+				ObjectWriter.BeginObj(this, FOut, objId);
+				PdfDict.WriteStart(FOut);
+				PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.ExtGStateName);
+				PdfDict.WriteProp(FOut, TPdfToken.CommandSetAlphaBrush, Num(fillAlpha));
+				PdfDict.WriteProp(FOut, TPdfToken.CAName, Num(strokeAlpha));
+				PdfDict.WriteEnd(FOut);
+				ObjectWriter.EndObj(FOut);
+			}
+			string resName = PdfName.Map(TPdfToken.GStatePrefix) + objId.ToString(CultureInfo.InvariantCulture);
+			Page.ExtGStates[resName] = objId;
+			sb.Append(resName).Append(' ').Append(PdfName.Map(TPdfToken.Commandgs)).Append(' ');
+		}
+		#endregion
+
+		#region Clipping
+		/// <summary>
+		/// Limits later drawing to the inside of a rectangle, or to its outside when <paramref name="exclude"/> is true.
+		/// </summary>
+		public void ClipRectangle(double x, double y, double width, double height, bool exclude)
+		{
+			CheckPage();
+			Clip(RectPath(x, y, width, height), exclude);
+		}
+
+		/// <summary>
+		/// Limits later drawing to the inside of a rectangle.
+		/// </summary>
+		public void IntersectClipRegion(TUIRectangle rect)
+		{
+			ClipRectangle(rect.Left, rect.Top, rect.Width, rect.Height, false);
+		}
+
+		/// <summary>
+		/// Limits later drawing to the inside of a polygon, or to its outside when <paramref name="exclude"/> is true.
+		/// </summary>
+		public void ClipPolygon(TPointF[] points, bool exclude)
+		{
+			if (points == null || points.Length < 2) return;
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			AppendPolyline(sb, points, true);
+			Clip(sb.ToString(), exclude);
+		}
+
+		/// <summary>
+		/// Limits later drawing to the inside of a Bézier path, or to its outside when <paramref name="exclude"/> is true.
+		/// </summary>
+		public void ClipBeziers(TPointF[] points, bool exclude)
+		{
+			if (points == null || points.Length < 4) return;
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			AppendBeziers(sb, points, true);
+			Clip(sb.ToString(), exclude);
+		}
+
+		/// <summary>
+		/// Limits later drawing to the inside of a shape of several parts (see <see cref="DrawAndFillMultiBeziers"/>),
+		/// or to its outside when <paramref name="exclude"/> is true.
+		/// </summary>
+		public void ClipMultiBeziers(bool exclude, TPointF[][] points, bool[] isBezier = null)
+		{
+			if (points == null) return;
+			CheckPage();
+			string path = MultiPath(points, isBezier, true);
+			if (path.Length == 0) return;
+			Clip(path, exclude);
+		}
+
+		private void Clip(string path, bool exclude)
+		{
+			if (exclude)
+			{
+				// With the even-odd rule, a rectangle far larger than the page around the path leaves only its outside.
+				const double Far = 100000;
+				path = RectPath(-Far, -Far, 2 * Far, 2 * Far) + " " + path;
+			}
+			WriteContent(path + " W* n");
+		}
+		#endregion
+
+		#region Text
+		/// <summary>
+		/// Draws text with its baseline at <paramref name="y"/>, filled with <paramref name="brush"/>.
+		/// </summary>
+		public void DrawString(string text, TUIFont font, TUIBrush brush, double x, double y)
+		{
+			DrawString(text, font, null, brush, x, y);
+		}
+
+		/// <summary>
+		/// Draws text with its baseline at <paramref name="y"/>, filled with <paramref name="brush"/> and outlined with
+		/// <paramref name="pen"/>. Either can be null.
+		/// </summary>
+		public void DrawString(string text, TUIFont font, TUIPen pen, TUIBrush brush, double x, double y)
+		{
+			if (string.IsNullOrEmpty(text) || font == null || (pen == null && brush == null)) return;
+			CheckPage();
+			TFontResource res = GetFont(font);
+			Page.Fonts[res.ResName] = res.ObjId;
+
+			StringBuilder sb = new StringBuilder();
+			sb.Append("q ");
+			double fillAlpha = 1, strokeAlpha = 1;
+			int mode = 0;
+			if (brush != null)
+			{
+				TUIColor fill = BrushColor(brush);
+				sb.Append(ColorOp(fill, false)).Append(' ');
+				fillAlpha = fill.A / 255.0;
+			}
+			if (pen != null)
+			{
+				sb.Append(PenOps(pen)).Append(' ');
+				strokeAlpha = pen.Color.A / 255.0;
+				mode = brush != null ? 2 : 1;
+			}
+			AppendAlpha(sb, fillAlpha, strokeAlpha);
+
+			// The text matrix flips y back, so the glyphs are upright in the page.
+			sb.Append("BT ").Append(res.ResName).Append(' ').Append(Num(font.SizeInPoints)).Append(' ').Append(PdfName.Map(TPdfToken.CommandFont)).Append(' ');
+			sb.Append(mode).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextRendering)).Append(' ');
+			sb.Append("1 0 0 -1 ").Append(Num(x)).Append(' ').Append(Num(y)).Append(' ').Append(PdfName.Map(TPdfToken.CommandTextMatrix)).Append(' ');
+			WriteContent(sb.ToString());
+			WriteContent(LiteralString(WinAnsi.GetBytes(text)));
+			WriteContent(" " + PdfName.Map(TPdfToken.CommandTextWrite) + " " + PdfName.Map(TPdfToken.CommandEndText) + " Q");
+
+			if (font.Underline || font.Strikeout)
+			{
+				double width = font.GetWidth(text, 72);
+				double thickness = font.SizeInPoints / 14.0;
+				TUIColor lineColor = brush != null ? BrushColor(brush) : pen.Color;
+				using (TUIPen linePen = TUIPen.Create(lineColor, thickness))
+				{
+					if (font.Underline)
+					{
+						double uy = y + font.FontDescent() / 2.0;
+						DrawLine(linePen, x, uy, x + width, uy);
+					}
+					if (font.Strikeout)
+					{
+						double sy = y - font.SizeInPoints / 4.0;
+						DrawLine(linePen, x, sy, x + width, sy);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Size of text drawn with a font, in points.
+		/// </summary>
+		public TUISize MeasureString(string text, TUIFont font)
+		{
+			return new TUISize(font.GetWidth(text, 72), font.GetHeight(72));
+		}
+
+		/// <summary>
+		/// Distance from the baseline to the bottom of the lowest glyphs of a font, in points.
+		/// </summary>
+		public double FontDescent(TUIFont font)
+		{
+			return font.FontDescent();
+		}
+
+		/// <summary>
+		/// Extra space between the lines of a font, in points.
+		/// </summary>
+		public double FontLinespacing(TUIFont font)
+		{
+			return font.FontLinespacing();
+		}
+
+		/// <summary>
+		/// Returns the font resource for a font, writing its objects the first time that the font is used.
+		/// </summary>
+		private TFontResource GetFont(TUIFont font)
+		{
+			string key = font.Name + "\0" + (int)(font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic));
+			TFontResource res;
+			if (Fonts.TryGetValue(key, out res)) return res;
+
+			res = new TFontResource();
+			res.ObjId = NextObj();
+			res.ResName = PdfName.Map(TPdfToken.FontPrefix) + res.ObjId.ToString(CultureInfo.InvariantCulture);
+			Fonts.Add(key, res);
+
+			string baseFont = font.Name.Replace(" ", string.Empty);
+			if (font.Bold && font.Italic) baseFont += PdfName.Map(TPdfToken.BoldItalic);
+			else if (font.Bold) baseFont += PdfName.Map(TPdfToken.Bold);
+			else if (font.Italic) baseFont += PdfName.Map(TPdfToken.Italic);
+
+			// Widths in thousandths of the font size, measured with the font of the system.
+			double size = font.SizeInPoints;
+			double[] widths = new double[LastFontChar - FirstFontChar + 1];
+			byte[] one = new byte[1];
+			for (int c = FirstFontChar; c <= LastFontChar; c++)
+			{
+				one[0] = (byte)c;
+				widths[c - FirstFontChar] = Math.Round(font.GetWidth(WinAnsi.GetString(one), 72) * 1000.0 / size);
+			}
+
+			double descent = font.FontDescent() * 1000.0 / size;
+			double ascent = (font.GetHeight(72) - font.FontDescent() - font.FontLinespacing()) * 1000.0 / size;
+			string upName = ";" + baseFont.ToUpperInvariant() + ";";
+			bool symbolic = PdfName.Map(TPdfToken.StSymbolFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0;
+			TPdfFontFlags flags = symbolic ? TPdfFontFlags.Symbolic : TPdfFontFlags.Nonsymbolic;
+			if (font.Italic) flags |= TPdfFontFlags.Italic;
+			if (font.Bold) flags |= TPdfFontFlags.ForceBold;
+			if (PdfName.Map(TPdfToken.StSerifFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.Serif;
+			if (PdfName.Map(TPdfToken.StFixedFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.FixedPitch;
+
+			double maxWidth = 0;
+			foreach (double w in widths) maxWidth = Math.Max(maxWidth, w);
+
+			int descriptorId = NextObj();
+			ObjectWriter.BeginObj(this, FOut, res.ObjId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.FontName);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.SubtypeName, TPdfToken.TrueTypeName);
+			PdfDict.WriteProp(FOut, TPdfToken.BaseFontName, "/" + baseFont);
+			PdfDict.WriteIntProp(FOut, TPdfToken.FirstCharName, FirstFontChar);
+			PdfDict.WriteIntProp(FOut, TPdfToken.LastCharName, LastFontChar);
+			PdfDict.WriteProp(FOut, TPdfToken.WidthsName, Props.GetArray(widths, true));
+			if (!symbolic) PdfDict.WriteTokenProp(FOut, TPdfToken.EncodingName, TPdfToken.WinAnsiEncodingName);
+			PdfDict.WriteProp(FOut, TPdfToken.FontDescriptorName, ObjectWriter.GetReference(descriptorId));
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+
+			ObjectWriter.BeginObj(this, FOut, descriptorId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
+			PdfDict.WriteProp(FOut, TPdfToken.FontNameName, "/" + baseFont);
+			PdfDict.WriteIntProp(FOut, TPdfToken.FlagsName, (int)flags);
+			PdfDict.WriteProp(FOut, TPdfToken.FontBBoxName, Props.GetArray(new double[] { 0, Math.Round(-descent), Math.Round(maxWidth), Math.Round(ascent) }, true));
+			PdfDict.WriteIntProp(FOut, TPdfToken.ItalicAngleName, font.Italic ? -12 : 0);
+			PdfDict.WriteIntProp(FOut, TPdfToken.FontAscentName, (long)Math.Round(ascent));
+			PdfDict.WriteIntProp(FOut, TPdfToken.FontDescentName, (long)Math.Round(-descent));
+			PdfDict.WriteIntProp(FOut, TPdfToken.CapHeightName, (long)Math.Round(ascent));
+			PdfDict.WriteIntProp(FOut, TPdfToken.StemVName, font.Bold ? 120 : 80);
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+			return res;
+		}
+		#endregion
+
+		#region Images
+		/// <summary>
+		/// Draws an image stretched to <paramref name="rect"/>.
+		/// </summary>
+		/// <param name="image">The image.</param>
+		/// <param name="rect">Where the image goes in the page.</param>
+		/// <param name="imageData">The file of the image, when it is at hand: a png or jpeg file is copied into the PDF
+		/// file without decoding it. Null to save the image again.</param>
+		/// <param name="transparentColor">A color (as 0x00BBGGRR) that is drawn as transparent, or -1 for none.</param>
+		/// <param name="useDCT">True to write the image as jpeg.</param>
+		public void DrawImage(TUIImage image, TUIRectangle rect, Stream imageData, long transparentColor, bool useDCT)
+		{
+			CheckPage();
+			int objId = WriteImage(image, imageData, transparentColor, useDCT);
+			ImageCount++;
+			string resName = PdfName.Map(TPdfToken.ImgPrefix) + objId.ToString(CultureInfo.InvariantCulture);
+			Page.XObjects[resName] = objId;
+
+			// The unit square of the image goes to the rectangle, with the first row of the image at the top.
+			WriteContent("q " + Num(rect.Width) + " 0 0 " + Num(-rect.Height) + " " + Num(rect.Left) + " " + Num(rect.Top + rect.Height) + " cm "
+				+ resName + " " + PdfName.Map(TPdfToken.CommandDo) + " Q");
+		}
+
+		private int WriteImage(TUIImage image, Stream imageData, long transparentColor, bool useDCT)
+		{
+			if (imageData != null)
+			{
+				imageData.Position = 0;
+				if (TPdfPng.CreateStepper(imageData))
+				{
+					imageData.Position = 0;
+					return WritePng(imageData, transparentColor);
+				}
+				imageData.Position = 0;
+			}
+
+			using (MemoryStream ms = new MemoryStream())
+			{
+				if (useDCT)
+				{
+					if (imageData != null) imageData.CopyTo(ms);
+					else image.Save(ms, TXlsImgType.Jpeg);
+					return WriteJpeg(ms.ToArray(), checked((int)image.Width), checked((int)image.Height), image.Is8bitGrayscale, transparentColor);
+				}
+
+				image.Save(ms, TXlsImgType.Png);
+				ms.Position = 0;
+				return WritePng(ms, transparentColor);
+			}
+		}
+
+		private int WriteJpeg(byte[] data, int width, int height, bool gray, long transparentColor)
+		{
+			int objId = NextObj();
+			ObjectWriter.BeginObj(this, FOut, objId);
+			PdfDict.WriteStart(FOut);
+			WriteImageHeader(width, height, 8);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.ColorSpaceName, gray ? TPdfToken.DeviceGrayName : TPdfToken.DeviceRGBName);
+			if (transparentColor != -1 && !gray) PdfDict.WriteProp(FOut, TPdfToken.MaskName, ColorKeyMask(transparentColor));
+			PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.DCTDecodeName);
+			PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
+			PdfDict.WriteEnd(FOut);
+			WriteStreamData(data);
+			ObjectWriter.EndObj(FOut);
+			return objId;
+		}
+
+		private int WritePng(Stream png, long transparentColor)
+		{
+			RestHelper info;
+			byte[] data;
+			using (MemoryStream ms = new MemoryStream())
+			{
+				info = new RestHelper(ms);
+				TPdfPng.TestMinimal(png, info);
+				data = ms.ToArray();
+			}
+
+			int width = checked((int)info.Position1);
+			int height = checked((int)info.Initializing);
+			int depth = info.BinderTarget;
+			if (depth == 16 || info.AccountType != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
+
+			int colors = 1;
+			string colorSpace = null;
+			string mask = null;
+			byte[] smask = info.IsAspxSource;
+			switch (info.BufferQ)
+			{
+				case 0:
+				case 4:
+					colorSpace = PdfName.Map(TPdfToken.DeviceGrayName);
+					if (info.BufferQ == 0 && info.StringField4 != null && info.StringField4.Length >= 2)
+					{
+						int v = (info.StringField4[0] << 8) + info.StringField4[1];
+						mask = Props.GetArray(new double[] { v, v }, true);
+					}
+					break;
+				case 2:
+				case 6:
+					colorSpace = PdfName.Map(TPdfToken.DeviceRGBName);
+					colors = 3;
+					if (info.BufferQ == 2 && info.StringField4 != null && info.StringField4.Length >= 6)
+					{
+						int r = (info.StringField4[0] << 8) + info.StringField4[1];
+						int g = (info.StringField4[2] << 8) + info.StringField4[3];
+						int b = (info.StringField4[4] << 8) + info.StringField4[5];
+						mask = Props.GetArray(new double[] { r, r, g, g, b, b }, true);
+					}
+					break;
+				case 3:
+					if (info.Equality == null || info.Equality.Length < 3) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
+					colorSpace = IndexedColorSpace(info.Equality);
+					if (info.StringField4 != null && info.StringField4.Length > 0) smask = TPdfPng.TestPublic(data, width, height, info.StringField4, depth);
+					break;
+				default:
+					PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
+					break;
+			}
+			if (mask == null && smask == null && transparentColor != -1 && info.BufferQ == 2) mask = ColorKeyMask(transparentColor);
+
+			int smaskId = -1;
+			if (smask != null)
+			{
+				smaskId = NextObj();
+				ObjectWriter.BeginObj(this, FOut, smaskId);
+				PdfDict.WriteStart(FOut);
+				WriteImageHeader(width, height, 8);
+				PdfDict.WriteTokenProp(FOut, TPdfToken.ColorSpaceName, TPdfToken.DeviceGrayName);
+				PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
+				PdfDict.WriteProp(FOut, TPdfToken.DecodeParmsName, PredictorParms(1, 8, width));
+				PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, smask.Length);
+				PdfDict.WriteEnd(FOut);
+				WriteStreamData(smask);
+				ObjectWriter.EndObj(FOut);
+			}
+
+			int objId = NextObj();
+			ObjectWriter.BeginObj(this, FOut, objId);
+			PdfDict.WriteStart(FOut);
+			WriteImageHeader(width, height, depth);
+			PdfDict.WriteProp(FOut, TPdfToken.ColorSpaceName, colorSpace);
+			if (smaskId > 0) PdfDict.WriteProp(FOut, TPdfToken.SMaskName, ObjectWriter.GetReference(smaskId));
+			else if (mask != null) PdfDict.WriteProp(FOut, TPdfToken.MaskName, mask);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
+			PdfDict.WriteProp(FOut, TPdfToken.DecodeParmsName, PredictorParms(colors, depth, width));
+			PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
+			PdfDict.WriteEnd(FOut);
+			WriteStreamData(data);
+			ObjectWriter.EndObj(FOut);
+			return objId;
+		}
+
+		private void WriteImageHeader(int width, int height, int bitsPerComponent)
+		{
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.XObjectName);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.SubtypeName, TPdfToken.ImageName);
+			PdfDict.WriteIntProp(FOut, TPdfToken.WidthName, width);
+			PdfDict.WriteIntProp(FOut, TPdfToken.HeightName, height);
+			PdfDict.WriteIntProp(FOut, TPdfToken.BitsPerComponentName, bitsPerComponent);
+		}
+
+		private void WriteStreamData(byte[] data)
+		{
+			PdfStreamBlock.WriteStreamStart(FOut);
+			FOut.Write(data);
+			PdfStreamBlock.WriteStreamEnd(FOut);
+		}
+
+		/// <summary>
+		/// DecodeParms of png data: each row starts with the byte of its png filter.
+		/// </summary>
+		private static string PredictorParms(int colors, int bitsPerComponent, int columns)
+		{
+			return PdfName.Map(TPdfToken.StartDictionary)
+				+ PdfName.Map(TPdfToken.PredictorName) + " 15 "
+				+ PdfName.Map(TPdfToken.ColorsName) + " " + colors.ToString(CultureInfo.InvariantCulture) + " "
+				+ PdfName.Map(TPdfToken.BitsPerComponentName) + " " + bitsPerComponent.ToString(CultureInfo.InvariantCulture) + " "
+				+ PdfName.Map(TPdfToken.ColumnsName) + " " + columns.ToString(CultureInfo.InvariantCulture)
+				+ PdfName.Map(TPdfToken.EndDictionary);
+		}
+
+		private static string IndexedColorSpace(byte[] palette)
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.Append(PdfName.Map(TPdfToken.OpenArray)).Append(PdfName.Map(TPdfToken.IndexedName)).Append(' ').Append(PdfName.Map(TPdfToken.DeviceRGBName));
+			sb.Append(' ').Append((palette.Length / 3 - 1).ToString(CultureInfo.InvariantCulture)).Append(" <");
+			for (int i = 0; i < palette.Length / 3 * 3; i++) sb.Append(palette[i].ToString("X2", CultureInfo.InvariantCulture));
+			sb.Append('>').Append(PdfName.Map(TPdfToken.CloseArray));
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// A mask that hides the colors near <paramref name="color"/> (0x00BBGGRR), 15 steps up and down in each channel.
+		/// </summary>
+		private static string ColorKeyMask(long color)
+		{
+			int r = (int)(color & 0xFF);
+			int g = (int)((color >> 8) & 0xFF);
+			int b = (int)((color >> 16) & 0xFF);
+			return Props.GetArray(new double[] { Math.Max(r - 15, 0), Math.Min(r + 15, 255), Math.Max(g - 15, 0), Math.Min(g + 15, 255), Math.Max(b - 15, 0), Math.Min(b + 15, 255) }, true);
+		}
+		#endregion
+
+		#region Links and comments
+		/// <summary>
+		/// Makes the area a link to <paramref name="url"/>.
+		/// </summary>
+		public void Hyperlink(double x, double y, double width, double height, string url)
+		{
+			CheckPage();
+			Uri uri = new Uri(url, UriKind.RelativeOrAbsolute); //a malformed url throws a FormatException here.
+			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(uri.OriginalString));
+			WriteAnnot(TPdfToken.LinkName, x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + action);
+		}
+
+		/// <summary>
+		/// Makes the area a link to the point (<paramref name="destX"/>, <paramref name="destY"/>) of the page
+		/// <paramref name="page"/> (starting at 1) of this file.
+		/// </summary>
+		public void Hyperlink(double x, double y, double width, double height, int page, double destX, double destY)
+		{
+			CheckPage();
+			double pageHeight = PageSize.Height * 72.0 / 100.0;
+			string dest = PdfName.Map(TPdfToken.OpenArray) + ObjectWriter.GetReference(GetPageId(page)) + " " + PdfName.Map(TPdfToken.XYZName)
+				+ " " + Num(destX) + " " + Num(pageHeight - destY) + " null" + PdfName.Map(TPdfToken.CloseArray);
+			WriteAnnot(TPdfToken.LinkName, x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + PdfName.Map(TPdfToken.DestName) + " " + dest);
+		}
+
+		/// <summary>
+		/// Adds a comment (a PDF annotation) with the text <paramref name="comment"/> over the area.
+		/// </summary>
+		public void Comment(double x, double y, double width, double height, string comment, TPdfCommentProperties properties)
+		{
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			sb.Append(PdfName.Map(TPdfToken.ContentsName)).Append(' ').Append(TextString(comment));
+			sb.Append(' ').Append(PdfName.Map(TPdfToken.NameName)).Append(" /").Append(properties.Icon.ToString());
+			if (!properties.LineColor.IsEmpty) sb.Append(' ').Append(PdfName.Map(TPdfToken.CName)).Append(' ').Append(RgbArray(properties.LineColor));
+			if (!properties.BackgroundColor.IsEmpty) sb.Append(" /IC ").Append(RgbArray(properties.BackgroundColor));
+			// An opacity of 0 or 1 leaves the comment opaque.
+			if (properties.Opacity > 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
+			WriteAnnot(null, x, y, width, height, sb.ToString(), properties.CommentType.ToString());
+		}
+
+		private void WriteAnnot(TPdfToken? subtype, double x, double y, double width, double height, string entries, string subtypeName = null)
+		{
+			// The rectangle of an annotation is in the coordinates of the page, so it goes through the transform.
+			TPointF[] corners = { Transform(new TPointF(x, y)), Transform(new TPointF(x + width, y)), Transform(new TPointF(x, y + height)), Transform(new TPointF(x + width, y + height)) };
+			double left = double.MaxValue, top = double.MaxValue, right = double.MinValue, bottom = double.MinValue;
+			foreach (TPointF p in corners)
+			{
+				left = Math.Min(left, p.X); right = Math.Max(right, p.X);
+				top = Math.Min(top, p.Y); bottom = Math.Max(bottom, p.Y);
+			}
+
+			int objId = NextObj();
+			Page.Annots.Add(objId);
+			ObjectWriter.BeginObj(this, FOut, objId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.AnnotName);
+			if (subtype.HasValue) PdfDict.WriteTokenProp(FOut, TPdfToken.SubtypeName, subtype.Value);
+			else PdfDict.WriteProp(FOut, TPdfToken.SubtypeName, "/" + subtypeName);
+			PdfDict.WriteProp(FOut, TPdfToken.RectName, Props.GetArray(new double[] { left, Page.Height - bottom, right, Page.Height - top }, true));
+			PdfDict.WriteProp(FOut, TPdfToken.PName, ObjectWriter.GetReference(GetPageId(PageCount)));
+			PdfText.WriteLine(FOut, entries);
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+		}
+
+		private static string RgbArray(TUIColor color)
+		{
+			return Props.GetArray(new double[] { color.R / 255.0, color.G / 255.0, color.B / 255.0 }, true);
+		}
+		#endregion
+
+		#region Tags
+		/// <summary>
+		/// Starts a marked content sequence of the type <paramref name="tag"/> (such as "P" or "Artifact").
+		/// </summary>
+		/// <param name="tag">Structure type of the content.</param>
+		/// <param name="mcId">Marked content id that links the content to the structure tree, or a negative number for none.</param>
+		/// <param name="properties">Other entries of the property list (PDF text), or null.</param>
+		public void TagContentBegin(string tag, int mcId, string properties)
+		{
+			CheckPage();
+			StringBuilder sb = new StringBuilder();
+			sb.Append('/').Append(tag).Append(' ').Append(PdfName.Map(TPdfToken.StartDictionary));
+			if (mcId >= 0) sb.Append(PdfName.Map(TPdfToken.MCIDName)).Append(' ').Append(mcId.ToString(CultureInfo.InvariantCulture));
+			if (properties != null) sb.Append(properties);
+			sb.Append(PdfName.Map(TPdfToken.EndDictionary)).Append(' ').Append(PdfName.Map(TPdfToken.CommandBDC));
+			WriteContent(sb.ToString());
+		}
+
+		/// <summary>
+		/// Ends the marked content sequence of the last <see cref="TagContentBegin"/>.
+		/// </summary>
+		public void TagContentEnd()
+		{
+			CheckPage();
+			WriteContent(PdfName.Map(TPdfToken.CommandEMC));
+		}
+		#endregion
+
+		#region Utilities
+		private void WriteContent(string s)
+		{
+			PdfText.WriteLine(Page.Content, s);
+		}
+
+		private void WriteContent(byte[] b)
+		{
+			Page.Content.Write(b);
+		}
+
+		private static string Num(double d)
+		{
+			return Props.GetNumber(d);
+		}
+
+		/// <summary>
+		/// A PDF literal string with the bytes, escaping the ones that the syntax needs.
+		/// </summary>
+		private static byte[] LiteralString(byte[] bytes)
+		{
+			using (MemoryStream ms = new MemoryStream(bytes.Length + 2))
+			{
+				byte open = (byte)PdfName.Map(TPdfToken.OpenString)[0];
+				byte close = (byte)PdfName.Map(TPdfToken.CloseString)[0];
+				byte escape = (byte)PdfName.Map(TPdfToken.EscapeString)[0];
+				ms.WriteByte(open);
+				foreach (byte b in bytes)
+				{
+					if (b == 10 || b == 13)
+					{
+						ms.WriteByte(escape);
+						ms.WriteByte(b == 10 ? (byte)'n' : (byte)'r');
+						continue;
+					}
+					if (b == open || b == close || b == escape) ms.WriteByte(escape);
+					ms.WriteByte(b);
+				}
+				ms.WriteByte(close);
+				return ms.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// A PDF text string: a literal string when the text is ASCII, and UTF-16 in hexadecimal when it is not.
+		/// </summary>
+		private static string TextString(string s)
+		{
+			bool ascii = true;
+			foreach (char c in s)
+			{
+				if (c > 126) { ascii = false; break; }
+			}
+			if (ascii)
+			{
+				byte[] lit = LiteralString(Encoding.ASCII.GetBytes(s));
+				return Encoding.ASCII.GetString(lit);
+			}
+
+			StringBuilder sb = new StringBuilder("<FEFF");
+			foreach (char c in s) sb.Append(((int)c).ToString("X4", CultureInfo.InvariantCulture));
+			sb.Append('>');
+			return sb.ToString();
+		}
+
+		/// <summary>
+		/// Compresses data as a zlib stream, which is what the FlateDecode filter reads.
+		/// </summary>
+		private static byte[] Deflate(byte[] data)
+		{
+			using (MemoryStream result = new MemoryStream())
+			{
+				result.WriteByte(0x78);
+				result.WriteByte(0x9C);
+				using (DeflateStream deflater = new DeflateStream(result, CompressionMode.Compress, true))
+				{
+					deflater.Write(data, 0, data.Length);
+				}
+				uint s1 = 1, s2 = 0;
+				foreach (byte b in data)
+				{
+					s1 = (s1 + b) % 65521;
+					s2 = (s2 + s1) % 65521;
+				}
+				result.WriteByte((byte)(s2 >> 8));
+				result.WriteByte((byte)s2);
+				result.WriteByte((byte)(s1 >> 8));
+				result.WriteByte((byte)s1);
+				return result.ToArray();
+			}
+		}
+		#endregion
+	}
+}

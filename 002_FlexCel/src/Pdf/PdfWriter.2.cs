@@ -31,7 +31,7 @@ namespace FlexCel.Pdf
 			internal MemoryStream Data;
 			internal PdfStream Content;
 			internal readonly SortedDictionary<string, int> Fonts = new SortedDictionary<string, int>(StringComparer.Ordinal);
-			internal readonly SortedDictionary<string, int> XObjects = new SortedDictionary<string, int>(StringComparer.Ordinal);
+			internal readonly List<PropertyProps> Images = new List<PropertyProps>();
 			internal readonly SortedDictionary<string, int> ExtGStates = new SortedDictionary<string, int>(StringComparer.Ordinal);
 			internal readonly List<int> Annots = new List<int>();
 			internal double Width;
@@ -49,6 +49,8 @@ namespace FlexCel.Pdf
 		private readonly Dictionary<int, int> PageIds = new Dictionary<int, int>();
 		private readonly Dictionary<string, TFontResource> Fonts = new Dictionary<string, TFontResource>(StringComparer.Ordinal);
 		private readonly Dictionary<string, int> ExtGStates = new Dictionary<string, int>(StringComparer.Ordinal);
+		private readonly List<PropertyProps> Images = new List<PropertyProps>();
+		private readonly List<PropertyProps> WrittenImages = new List<PropertyProps>();
 		private int PagesId;
 		private int PageCount;
 		private int ImageCount;
@@ -86,6 +88,8 @@ namespace FlexCel.Pdf
 			PageIds.Clear();
 			Fonts.Clear();
 			ExtGStates.Clear();
+			Images.Clear();
+			WrittenImages.Clear();
 			PageCount = 0;
 			ImageCount = 0;
 			Page = null;
@@ -197,7 +201,7 @@ namespace FlexCel.Pdf
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.PageName);
 			PdfDict.WriteProp(FOut, TPdfToken.ParentName, ObjectWriter.GetReference(PagesId));
 			PdfDict.WriteProp(FOut, TPdfToken.MediaBoxName, Props.GetArray(new double[] { 0, 0, Page.Width, Page.Height }, true));
-			PdfDict.WriteProp(FOut, TPdfToken.ResourcesName, GetResources());
+			WriteResources();
 			PdfDict.WriteProp(FOut, TPdfToken.ContentsName, ObjectWriter.GetReference(contentsId));
 			if (Page.Annots.Count > 0)
 			{
@@ -209,17 +213,30 @@ namespace FlexCel.Pdf
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
+			foreach (PropertyProps img in Page.Images)
+			{
+				if (WrittenImages.Contains(img)) continue;
+				img.Write(FOut, this);
+				WrittenImages.Add(img);
+			}
+
 			Page = null;
 		}
 
-		private string GetResources()
+		private void WriteResources()
 		{
-			StringBuilder sb = new StringBuilder(PdfName.Map(TPdfToken.StartDictionary));
+			StringBuilder sb = new StringBuilder(PdfName.Map(TPdfToken.ResourcesName) + " " + PdfName.Map(TPdfToken.StartDictionary));
 			AppendResourceDict(sb, TPdfToken.FontName, Page.Fonts);
-			AppendResourceDict(sb, TPdfToken.XObjectName, Page.XObjects);
 			AppendResourceDict(sb, TPdfToken.ExtGStateName, Page.ExtGStates);
-			sb.Append(PdfName.Map(TPdfToken.EndDictionary));
-			return sb.ToString();
+			PdfText.Write(FOut, sb.ToString());
+			if (Page.Images.Count > 0)
+			{
+				PdfText.Write(FOut, PdfName.Map(TPdfToken.XObjectName) + " " + PdfName.Map(TPdfToken.StartDictionary));
+				// Each image writes its own name and reference, and takes its object ids the first time.
+				foreach (PropertyProps img in Page.Images) img.WriteReference(FOut, this);
+				PdfText.Write(FOut, PdfName.Map(TPdfToken.EndDictionary));
+			}
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.EndDictionary));
 		}
 
 		private static void AppendResourceDict(StringBuilder sb, TPdfToken key, SortedDictionary<string, int> items)
@@ -862,7 +879,7 @@ namespace FlexCel.Pdf
 
 		#region Images
 		/// <summary>
-		/// Draws an image stretched to <paramref name="rect"/>.
+		/// Draws an image stretched to <paramref name="rect"/>. An image equal to one drawn before is written only once.
 		/// </summary>
 		/// <param name="image">The image.</param>
 		/// <param name="rect">Where the image goes in the page.</param>
@@ -873,194 +890,22 @@ namespace FlexCel.Pdf
 		public void DrawImage(TUIImage image, TUIRectangle rect, Stream imageData, long transparentColor, bool useDCT)
 		{
 			CheckPage();
-			int objId = WriteImage(image, imageData, transparentColor, useDCT);
-			ImageCount++;
-			string resName = PdfName.Map(TPdfToken.ImgPrefix) + objId.ToString(CultureInfo.InvariantCulture);
-			Page.XObjects[resName] = objId;
+			if (imageData != null) imageData.Position = 0;
+			TUIRectangle fullImage = image == null ? TUIRectangle.Empty : new TUIRectangle(0, 0, image.Width, image.Height);
+			PropertyProps img = new PropertyProps(image, ImageCount, imageData, transparentColor, useDCT, true, fullImage);
+			PropertyProps existing = Images.Find(x => x.CompareTo(img) == 0);
+			if (existing != null) img = existing;
+			else
+			{
+				Images.Add(img);
+				ImageCount++;
+			}
+			if (!Page.Images.Contains(img)) Page.Images.Add(img);
 
 			// The unit square of the image goes to the rectangle, with the first row of the image at the top.
-			WriteContent("q " + Num(rect.Width) + " 0 0 " + Num(-rect.Height) + " " + Num(rect.Left) + " " + Num(rect.Top + rect.Height) + " cm "
-				+ resName + " " + PdfName.Map(TPdfToken.CommandDo) + " Q");
-		}
-
-		private int WriteImage(TUIImage image, Stream imageData, long transparentColor, bool useDCT)
-		{
-			if (imageData != null)
-			{
-				imageData.Position = 0;
-				if (TPdfPng.CreateStepper(imageData))
-				{
-					imageData.Position = 0;
-					return WritePng(imageData, transparentColor);
-				}
-				imageData.Position = 0;
-			}
-
-			using (MemoryStream ms = new MemoryStream())
-			{
-				if (useDCT)
-				{
-					if (imageData != null) imageData.CopyTo(ms);
-					else image.Save(ms, TXlsImgType.Jpeg);
-					return WriteJpeg(ms.ToArray(), checked((int)image.Width), checked((int)image.Height), image.Is8bitGrayscale, transparentColor);
-				}
-
-				image.Save(ms, TXlsImgType.Png);
-				ms.Position = 0;
-				return WritePng(ms, transparentColor);
-			}
-		}
-
-		private int WriteJpeg(byte[] data, int width, int height, bool gray, long transparentColor)
-		{
-			int objId = NextObj();
-			ObjectWriter.BeginObj(this, FOut, objId);
-			PdfDict.WriteStart(FOut);
-			WriteImageHeader(width, height, 8);
-			PdfDict.WriteTokenProp(FOut, TPdfToken.ColorSpaceName, gray ? TPdfToken.DeviceGrayName : TPdfToken.DeviceRGBName);
-			if (transparentColor != -1 && !gray) PdfDict.WriteProp(FOut, TPdfToken.MaskName, ColorKeyMask(transparentColor));
-			PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.DCTDecodeName);
-			PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
-			PdfDict.WriteEnd(FOut);
-			WriteStreamData(data);
-			ObjectWriter.EndObj(FOut);
-			return objId;
-		}
-
-		private int WritePng(Stream png, long transparentColor)
-		{
-			RestHelper info;
-			byte[] data;
-			using (MemoryStream ms = new MemoryStream())
-			{
-				info = new RestHelper(ms);
-				TPdfPng.TestMinimal(png, info);
-				data = ms.ToArray();
-			}
-
-			int width = checked((int)info.Position1);
-			int height = checked((int)info.Initializing);
-			int depth = info.BinderTarget;
-			if (depth == 16 || info.AccountType != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
-
-			int colors = 1;
-			string colorSpace = null;
-			string mask = null;
-			byte[] smask = info.IsAspxSource;
-			switch (info.BufferQ)
-			{
-				case 0:
-				case 4:
-					colorSpace = PdfName.Map(TPdfToken.DeviceGrayName);
-					if (info.BufferQ == 0 && info.StringField4 != null && info.StringField4.Length >= 2)
-					{
-						int v = (info.StringField4[0] << 8) + info.StringField4[1];
-						mask = Props.GetArray(new double[] { v, v }, true);
-					}
-					break;
-				case 2:
-				case 6:
-					colorSpace = PdfName.Map(TPdfToken.DeviceRGBName);
-					colors = 3;
-					if (info.BufferQ == 2 && info.StringField4 != null && info.StringField4.Length >= 6)
-					{
-						int r = (info.StringField4[0] << 8) + info.StringField4[1];
-						int g = (info.StringField4[2] << 8) + info.StringField4[3];
-						int b = (info.StringField4[4] << 8) + info.StringField4[5];
-						mask = Props.GetArray(new double[] { r, r, g, g, b, b }, true);
-					}
-					break;
-				case 3:
-					if (info.Equality == null || info.Equality.Length < 3) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
-					colorSpace = IndexedColorSpace(info.Equality);
-					if (info.StringField4 != null && info.StringField4.Length > 0) smask = TPdfPng.TestPublic(data, width, height, info.StringField4, depth);
-					break;
-				default:
-					PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
-					break;
-			}
-			if (mask == null && smask == null && transparentColor != -1 && info.BufferQ == 2) mask = ColorKeyMask(transparentColor);
-
-			int smaskId = -1;
-			if (smask != null)
-			{
-				smaskId = NextObj();
-				ObjectWriter.BeginObj(this, FOut, smaskId);
-				PdfDict.WriteStart(FOut);
-				WriteImageHeader(width, height, 8);
-				PdfDict.WriteTokenProp(FOut, TPdfToken.ColorSpaceName, TPdfToken.DeviceGrayName);
-				PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
-				PdfDict.WriteProp(FOut, TPdfToken.DecodeParmsName, PredictorParms(1, 8, width));
-				PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, smask.Length);
-				PdfDict.WriteEnd(FOut);
-				WriteStreamData(smask);
-				ObjectWriter.EndObj(FOut);
-			}
-
-			int objId = NextObj();
-			ObjectWriter.BeginObj(this, FOut, objId);
-			PdfDict.WriteStart(FOut);
-			WriteImageHeader(width, height, depth);
-			PdfDict.WriteProp(FOut, TPdfToken.ColorSpaceName, colorSpace);
-			if (smaskId > 0) PdfDict.WriteProp(FOut, TPdfToken.SMaskName, ObjectWriter.GetReference(smaskId));
-			else if (mask != null) PdfDict.WriteProp(FOut, TPdfToken.MaskName, mask);
-			PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
-			PdfDict.WriteProp(FOut, TPdfToken.DecodeParmsName, PredictorParms(colors, depth, width));
-			PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
-			PdfDict.WriteEnd(FOut);
-			WriteStreamData(data);
-			ObjectWriter.EndObj(FOut);
-			return objId;
-		}
-
-		private void WriteImageHeader(int width, int height, int bitsPerComponent)
-		{
-			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.XObjectName);
-			PdfDict.WriteTokenProp(FOut, TPdfToken.SubtypeName, TPdfToken.ImageName);
-			PdfDict.WriteIntProp(FOut, TPdfToken.WidthName, width);
-			PdfDict.WriteIntProp(FOut, TPdfToken.HeightName, height);
-			PdfDict.WriteIntProp(FOut, TPdfToken.BitsPerComponentName, bitsPerComponent);
-		}
-
-		private void WriteStreamData(byte[] data)
-		{
-			PdfStreamBlock.WriteStreamStart(FOut);
-			FOut.Write(data);
-			PdfStreamBlock.WriteStreamEnd(FOut);
-		}
-
-		/// <summary>
-		/// DecodeParms of png data: each row starts with the byte of its png filter.
-		/// </summary>
-		private static string PredictorParms(int colors, int bitsPerComponent, int columns)
-		{
-			return PdfName.Map(TPdfToken.StartDictionary)
-				+ PdfName.Map(TPdfToken.PredictorName) + " 15 "
-				+ PdfName.Map(TPdfToken.ColorsName) + " " + colors.ToString(CultureInfo.InvariantCulture) + " "
-				+ PdfName.Map(TPdfToken.BitsPerComponentName) + " " + bitsPerComponent.ToString(CultureInfo.InvariantCulture) + " "
-				+ PdfName.Map(TPdfToken.ColumnsName) + " " + columns.ToString(CultureInfo.InvariantCulture)
-				+ PdfName.Map(TPdfToken.EndDictionary);
-		}
-
-		private static string IndexedColorSpace(byte[] palette)
-		{
-			StringBuilder sb = new StringBuilder();
-			sb.Append(PdfName.Map(TPdfToken.OpenArray)).Append(PdfName.Map(TPdfToken.IndexedName)).Append(' ').Append(PdfName.Map(TPdfToken.DeviceRGBName));
-			sb.Append(' ').Append((palette.Length / 3 - 1).ToString(CultureInfo.InvariantCulture)).Append(" <");
-			for (int i = 0; i < palette.Length / 3 * 3; i++) sb.Append(palette[i].ToString("X2", CultureInfo.InvariantCulture));
-			sb.Append('>').Append(PdfName.Map(TPdfToken.CloseArray));
-			return sb.ToString();
-		}
-
-		/// <summary>
-		/// A mask that hides the colors near <paramref name="color"/> (0x00BBGGRR), 15 steps up and down in each channel.
-		/// </summary>
-		private static string ColorKeyMask(long color)
-		{
-			int r = (int)(color & 0xFF);
-			int g = (int)((color >> 8) & 0xFF);
-			int b = (int)((color >> 16) & 0xFF);
-			return Props.GetArray(new double[] { Math.Max(r - 15, 0), Math.Min(r + 15, 255), Math.Max(g - 15, 0), Math.Min(g + 15, 255), Math.Max(b - 15, 0), Math.Min(b + 15, 255) }, true);
+			WriteContent("q " + Num(rect.Width) + " 0 0 " + Num(-rect.Height) + " " + Num(rect.Left) + " " + Num(rect.Top + rect.Height) + " cm");
+			img.CompleteNonRaw(Page.Content);
+			WriteContent("Q");
 		}
 		#endregion
 

@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
 		/// <summary>
 		/// Returns true if the stream starts with the PNG signature. The stream position moves past the bytes read.
 		/// </summary>
-		internal static bool CreateStepper(Stream stream)
+		internal static bool IsPng(Stream stream)
 		{
 			byte[] sig = new byte[PngSignature.Length];
 			if (ReadFully(stream, sig, sig.Length) < sig.Length) return false;
@@ -45,9 +45,9 @@ namespace FlexCel.Pdf
 		/// and the alpha to the soft mask of info (and to a 1-bit mask too, when every pixel is either opaque or
 		/// transparent).
 		/// </summary>
-		internal static void TestMinimal(Stream stream, RestHelper info)
+		internal static void ReadPng(Stream stream, PngImageInfo info)
 		{
-			if (!CreateStepper(stream)) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
+			if (!IsPng(stream)) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
 
 			bool HasHeader = false;
 			using (MemoryStream idat = new MemoryStream())
@@ -69,29 +69,29 @@ namespace FlexCel.Pdf
 					{
 						case ChunkIHDR:
 							if (data.Length < 13) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
-							info.Position1 = ReadUInt32(data, 0);
-							info.Initializing = ReadUInt32(data, 4);
-							info.BinderTarget = data[8];
-							info.BufferQ = data[9];
-							info.InsideGrip = data[10];
-							info.MemStream = data[11];
-							info.AccountType = data[12];
+							info.Width = ReadUInt32(data, 0);
+							info.Height = ReadUInt32(data, 4);
+							info.BitDepth = data[8];
+							info.ColorType = data[9];
+							info.CompressionMethod = data[10];
+							info.FilterMethod = data[11];
+							info.InterlaceMethod = data[12];
 							HasHeader = true;
 							break;
 
 						case ChunkPLTE:
-							info.Equality = data;
+							info.Palette = data;
 							break;
 
 						case ChunkTRNS:
-							info.StringField4 = data;
+							info.Transparency = data;
 							break;
 
 						case ChunkPHYS:
 							if (data.Length >= 9 && data[8] == 1) //the unit is the meter.
 							{
-								info.WaitQueueSize = ReadUInt32(data, 0) * InchesPerMeter;
-								info.MoveAllBack = ReadUInt32(data, 4) * InchesPerMeter;
+								info.DpiX = ReadUInt32(data, 0) * InchesPerMeter;
+								info.DpiY = ReadUInt32(data, 4) * InchesPerMeter;
 							}
 							break;
 
@@ -103,18 +103,18 @@ namespace FlexCel.Pdf
 					if (chunkType == ChunkIEND) break;
 				}
 
-				if (!HasHeader || info.Position1 <= 0 || info.Initializing <= 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
+				if (!HasHeader || info.Width <= 0 || info.Height <= 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
 
-				byte colorType = info.BufferQ;
+				byte colorType = info.ColorType;
 				bool HasAlpha = colorType == 4 || colorType == 6;
 				// Interlaced and 16 bit images are rejected by the callers, so their data is passed on as it is.
-				if (!HasAlpha || info.BinderTarget != 8 || info.AccountType != 0)
+				if (!HasAlpha || info.BitDepth != 8 || info.InterlaceMethod != 0)
 				{
-					idat.WriteTo(info.Chains);
+					idat.WriteTo(info.Data);
 					return;
 				}
 
-				SplitAlpha(idat.ToArray(), checked((int)info.Position1), checked((int)info.Initializing), colorType == 6 ? 3 : 1, info);
+				SplitAlpha(idat.ToArray(), checked((int)info.Width), checked((int)info.Height), colorType == 6 ? 3 : 1, info);
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace FlexCel.Pdf
 		/// <param name="height">Height of the image in pixels.</param>
 		/// <param name="transparency">Alpha of each palette entry. Entries past its end are opaque.</param>
 		/// <param name="bitDepth">Bits of each palette index: 1, 2, 4 or 8.</param>
-		internal static byte[] TestPublic(byte[] pngData, int width, int height, byte[] transparency, int bitDepth)
+		internal static byte[] GetPaletteAlpha(byte[] pngData, int width, int height, byte[] transparency, int bitDepth)
 		{
 			byte[] pixels = Unfilter(Inflate(pngData), width, height, bitDepth);
 			int rowBytes = RowLength(width, bitDepth);
@@ -157,7 +157,7 @@ namespace FlexCel.Pdf
 		/// Splits 8 bit pixels with alpha in color and alpha planes, each one compressed with a "no filter" byte at
 		/// the start of each row.
 		/// </summary>
-		private static void SplitAlpha(byte[] pngData, int width, int height, int colorChannels, RestHelper info)
+		private static void SplitAlpha(byte[] pngData, int width, int height, int colorChannels, PngImageInfo info)
 		{
 			int channels = colorChannels + 1;
 			byte[] pixels = Unfilter(Inflate(pngData), width, height, channels * 8);
@@ -185,9 +185,9 @@ namespace FlexCel.Pdf
 			}
 
 			byte[] colorData = Deflate(color);
-			info.Chains.Write(colorData, 0, colorData.Length);
-			info.IsAspxSource = Deflate(alpha);
-			if (IsBinary) info.ByValStr = Deflate(mask1Bit);
+			info.Data.Write(colorData, 0, colorData.Length);
+			info.SMask = Deflate(alpha);
+			if (IsBinary) info.OneBitMask = Deflate(mask1Bit);
 		}
 		#endregion
 

@@ -67,6 +67,8 @@ namespace FlexCel.Pdf
 		public PdfWriter()
 		{
 			PageSize = new TPaperDimensions(string.Empty, 827, 1169);
+			FontEmbed = TFontEmbed.DontEmbed;
+			UnlicensedFontAction = TUnlicensedFontAction.Error;
 		}
 		#endregion
 
@@ -75,6 +77,34 @@ namespace FlexCel.Pdf
 		/// Size of the pages, in hundredths of an inch. A change applies from the next <see cref="NewPage"/>.
 		/// </summary>
 		public TPaperDimensions PageSize { get; set; }
+
+		/// <summary>
+		/// Which fonts are embedded in the file. An embedded font is read from its TrueType file: the one that
+		/// <see cref="GetFontData"/> gives, or the one in the font folder.
+		/// </summary>
+		public TFontEmbed FontEmbed { get; set; }
+
+		/// <summary>
+		/// What to do when a font that must be embedded has a license that doesn't allow it.
+		/// </summary>
+		public TUnlicensedFontAction UnlicensedFontAction { get; set; }
+		#endregion
+
+		#region Events
+		/// <summary>
+		/// Asks for the bytes of a font file before the font folder is searched.
+		/// </summary>
+		public event GetFontDataEventHandler GetFontData;
+
+		/// <summary>
+		/// Asks for the folder where the font files are, before it is searched.
+		/// </summary>
+		public event GetFontFolderEventHandler GetFontFolder;
+
+		/// <summary>
+		/// Lets the caller change whether a font is embedded.
+		/// </summary>
+		public event FontEmbedEventHandler OnFontEmbed;
 		#endregion
 
 		#region Document
@@ -846,6 +876,8 @@ namespace FlexCel.Pdf
 			double maxWidth = 0;
 			foreach (double w in widths) maxWidth = Math.Max(maxWidth, w);
 
+			TrueTypeFontFile fontFile = GetEmbeddedFontFile(font, symbolic);
+
 			int descriptorId = NextObj();
 			ObjectWriter.BeginObj(this, FOut, res.ObjId);
 			PdfDict.WriteStart(FOut);
@@ -871,9 +903,92 @@ namespace FlexCel.Pdf
 			PdfDict.WriteIntProp(FOut, TPdfToken.FontDescentName, (long)Math.Round(-descent));
 			PdfDict.WriteIntProp(FOut, TPdfToken.CapHeightName, (long)Math.Round(ascent));
 			PdfDict.WriteIntProp(FOut, TPdfToken.StemVName, font.Bold ? 120 : 80);
+			int fontFileId = fontFile != null ? NextObj() : -1;
+			if (fontFile != null) PdfDict.WriteProp(FOut, TPdfToken.FontFile2Name, ObjectWriter.GetReference(fontFileId));
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
+
+			if (fontFile != null)
+			{
+				byte[] data = Deflate(fontFile.Data);
+				ObjectWriter.BeginObj(this, FOut, fontFileId);
+				PdfDict.WriteStart(FOut);
+				PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
+				PdfDict.WriteIntProp(FOut, TPdfToken.Length1Name, fontFile.Data.Length);
+				PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
+				PdfDict.WriteEnd(FOut);
+				PdfStreamBlock.WriteStreamStart(FOut);
+				FOut.Write(data);
+				PdfStreamBlock.WriteStreamEnd(FOut);
+				ObjectWriter.EndObj(FOut);
+			}
 			return res;
+		}
+
+		/// <summary>
+		/// Returns the font file to embed for a font, or null when the font is not embedded.
+		/// </summary>
+		private TrueTypeFontFile GetEmbeddedFontFile(TUIFont font, bool symbolic)
+		{
+			bool embed = FontEmbed == TFontEmbed.Embed || (FontEmbed == TFontEmbed.OnlySymbolFonts && symbolic);
+			if (OnFontEmbed != null)
+			{
+				FontEmbedEventArgs e = new FontEmbedEventArgs(font, embed);
+				OnFontEmbed(this, e);
+				embed = e.Embed;
+			}
+			if (!embed) return null;
+
+			byte[] data = FindFontData(font);
+			if (data == null) PdfMessages.ThrowException(PdfErr.ErrFontNotFound, font.Name);
+			TrueTypeFontFile result = new TrueTypeFontFile(data);
+			// A FontFile2 holds TrueType outlines; fonts with CFF outlines are not supported.
+			if (!result.HasTrueTypeOutlines) PdfMessages.ThrowException(PdfErr.ErrFontNotSupported, font.Name);
+
+			if (!result.CanEmbed)
+			{
+				switch (UnlicensedFontAction)
+				{
+					case TUnlicensedFontAction.Replace:
+						return null;
+					case TUnlicensedFontAction.Ignore:
+						break;
+					default:
+						FlxMessages.ThrowException(FlxErr.ErrFontNotLicensed, font.Name);
+						break;
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Returns the bytes of the font file of a font: the ones of <see cref="GetFontData"/>, the ones the font was
+		/// made from, or the file of the font folder with its family and style. Null when there is none.
+		/// </summary>
+		private byte[] FindFontData(TUIFont font)
+		{
+			if (GetFontData != null)
+			{
+				GetFontDataEventArgs e = new GetFontDataEventArgs(font);
+				GetFontData(this, e);
+				if (e.Applied && e.FontData != null) return e.FontData;
+			}
+
+			byte[] own = font.GetBytes();
+			if (own != null) return own;
+
+			string folder = Environment.GetFolderPath(Environment.SpecialFolder.Fonts);
+			if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) folder = PdfName.Map(TPdfToken.LinuxFontFolder);
+			if (GetFontFolder != null)
+			{
+				GetFontFolderEventArgs e = new GetFontFolderEventArgs(font, folder);
+				GetFontFolder(this, e);
+				if (e.Applied) folder = e.FontPath;
+			}
+			if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) return null;
+
+			string path = FontFolderIndex.Find(folder, font.Name, font.Bold, font.Italic);
+			return path == null ? null : File.ReadAllBytes(path);
 		}
 		#endregion
 

@@ -1,7 +1,6 @@
 using FlexCel.Core;
 using System;
 using System.Text;
-using SkiaSharp;
 
 #pragma warning disable 1591
 

@@ -2,7 +2,6 @@ using FlexCel.Core;
 using FlexCel.Render;
 using System;
 using System.Collections.Generic;
-using SkiaSharp;
 
 namespace FlexCel.XlsAdapter
 {

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MethodPattern: FeedElement
+	internal partial class MethodPattern
 	{
 
 		internal int ImageSize

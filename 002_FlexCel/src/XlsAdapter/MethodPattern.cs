@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class MethodPattern: LinearBase
+	internal partial class MethodPattern: LinearBase
 	{
 		internal MethodPattern(int stringCount, byte[] state, EnumClass enumClass):base(stringCount, state, enumClass)
 		{}

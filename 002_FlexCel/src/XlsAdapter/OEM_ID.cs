@@ -25,6 +25,34 @@ internal class OEM_ID
 
     internal InstallCommand _Sheets => DetailedFlat;
 
+    /// <summary>
+    /// The workbook-wide data: the same object as _WorkbookData.
+    /// </summary>
+    internal IndexOrder b86dcf7e937e748cf96f090251df9b16a => AllSpecInt;
+
+    /// <summary>
+    /// The list of sheets: the same object as _Sheets.
+    /// </summary>
+    internal InstallCommand fd5e4cb4222b141338ddfee2c6f677bff => DetailedFlat;
+
+    /// <summary>
+    /// True when the workbook is a template; kept in the workbook data, where the xlsx reader stores the flag it reads from the content type.
+    /// </summary>
+    internal bool ccd624f506ace45beb355f4fbb0c95850
+    {
+        get { return AllSpecInt.wd9b533dfb6c1435190b5dfb0ec75e7a1; }
+        set { AllSpecInt.wd9b533dfb6c1435190b5dfb0ec75e7a1 = value; }
+    }
+
+    /// <summary>
+    /// True when formulas show in R1C1 notation: the calculation options of the workbook data hold the opposite, A1 mode (refMode).
+    /// </summary>
+    internal bool rd0f0ad53a906468291431bf754b43fe3
+    {
+        get { return !AllSpecInt.ForceJson.GuidField; }
+        set { AllSpecInt.ForceJson.GuidField = !value; }
+    }
+
     internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is WorkSheet; }
 
     internal TSheetType ListBlobs(int sheetIndex) { return _Sheets[sheetIndex]._sheetType; }

@@ -1,9 +1,7 @@
 using System;
 using FlexCel.Core;
 using System.Collections.Generic;
-using FlexCel.Svg;
 using FlexCel.Pdf;
-using SkiaSharp;
 
 
 namespace FlexCel.XlsAdapter

@@ -67,6 +67,11 @@ namespace FlexCel.XlsAdapter
 		private bool QuarterBlock = false;
 		internal CV_LineSection OnKey = new CV_LineSection();
 
+		/// <summary>
+		/// The workbook this file holds (sheets and workbook data), for the internal classes that read or copy it.
+		/// </summary>
+		internal OEM_ID f0f2b3cb5d56b49dfab76e9dcddbd9da3 => HttpPortCmd;
+
 		#endregion
 
 		#region Public Properties

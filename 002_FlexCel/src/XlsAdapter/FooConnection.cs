@@ -196,6 +196,28 @@ namespace FlexCel.XlsAdapter
         /// Built with zero fields and no request, so IsEmpty and HasNoRequest are true for it.
         /// </summary>
         public static FooConnection Fileid = new FooConnection(0, 0, null);
+
+        #region Members read under their hash names
+        // Each reads the data named in its body: the column and format index packed in ReadOnlyS,
+        // or the kind of the wrapped request.
+        internal int ecee690683b5e46d38415f6880e5920d4 { get { return DstCol; } }
+        internal int aa4746012d3b24ebf8d0e08b760819ef9 { get { return MinIdx; } }
+        internal CheckedExpr pdb73925e2b3a4e9e85e0fe28933ba10d { get { return AsCheckedExpr; } }
+        internal PopOperation tcadcb91213b847c5be8b5c3be1251878 { get { return AsPopOperation; } }
+        internal DisplayModel k51ce2bb7507d4402bd89432c04f26eee { get { return AsDisplayModel; } }
+        /// <summary>No cell: no column, format or request.</summary>
+        internal bool t9b631f3f3e964a7eb3794ce8dcd8bd67 { get { return IsEmpty; } }
+        /// <summary>No request is held, so there is nothing to hand on.</summary>
+        internal bool xf903c21954d74dcbb37417d8fdb8049b { get { return HasNoRequest; } }
+        /// <summary>A blank cell: the request is the shared IconState that GetRouteData puts in.</summary>
+        internal bool b681decd9f502475fb7b6e7fd53a9fb01 { get { return IsIconState; } }
+        /// <summary>A cell with a value: a request that is not the blank one.</summary>
+        internal bool dbef2d4ca7169441fb1d92aeebaf536b5 { get { return HasRequest && !IsIconState; } }
+        /// <summary>A formula cell (record 6, CheckedExpr).</summary>
+        internal bool l0cc590596c57404184d4fd7a08a1a253 { get { return EchoInput is CheckedExpr; } }
+        /// <summary>A value cell, whose value EnumMethods reads through Actions.</summary>
+        internal bool c185b10154da148e5aa35213b47a99995 { get { return IsLayerActions; } }
+        #endregion
 	}
 
 	internal abstract class LayerActions : NormalRequest

@@ -3602,6 +3602,25 @@ namespace FlexCel.XlsAdapter
         }
 
         #endregion
+
+        #region Members used under their hash names
+        // Each reads and writes the property named in its body.
+        internal string r652fea2b3be94807ae4baba3a5836421 { get { return ShapeName; } set { ShapeName = value; } }
+        internal string s8eb91b240b594de79cabad80ad4b770b { get { return PictureName; } set { PictureName = value; } }
+        internal string v976d863f77ec4000ade56656b3a69408 { get { return AltText; } }
+        internal TCropArea mc183d7f5c59f4a6f814a01526a882abd { get { return CropArea; } set { CropArea = value; } }
+        internal long m9648686f562f4c5fbd0714839d00749c { get { return TransparentColor; } set { TransparentColor = value; } }
+        internal int c8311f4f4c579416292a183f8b46e0e8d { get { return Brightness; } set { Brightness = value; } }
+        internal int x65e3b932a0124625914a6301aa53633b { get { return Contrast; } set { Contrast = value; } }
+        internal int x96c32a3be3e245b68d2ecb5b002006d8 { get { return Gamma; } set { Gamma = value; } }
+        internal bool q8d43551dc244495eac7fa7651238b805 { get { return PreferRelativeSize; } set { PreferRelativeSize = value; } }
+        internal bool x732ad0b19d6f426bab4a93c12125d3b2 { get { return LockAspectRatio; } set { LockAspectRatio = value; } }
+        internal bool ba3fd28e99a2b4a8896ac61d23453e294 { get { return Grayscale; } set { Grayscale = value; } }
+        internal bool ad3a90ccc44e94aac87357061c0ad5ae1 { get { return BiLevel; } set { BiLevel = value; } }
+        internal bool g3eebbfa95bc740619ea8ee0e720b6119 { get { return Visible; } set { Visible = value; } }
+        internal int z04ab342df23c4c57a964da4ee9ad94ec { get { return ShapeId; } }
+        internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return LookupColors; } }
+        #endregion
     }
 
 }

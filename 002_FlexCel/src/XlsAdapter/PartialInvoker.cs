@@ -695,5 +695,39 @@ namespace FlexCel.XlsAdapter
 		public PartialInvoker()
 		{
 		}
+
+		#region Members used under their hash names
+		// Each stands for the field or member named in its body (the xlsx table writer and the table list use these names).
+		internal ref int d067438d507ee47f8815b0e84fd2dc06f => ref TableId;
+		internal ref string yc0e56c2c79fb4d3dae2fc36182372fe1 => ref TableName;
+		internal ref string p4bae3a539d5e48cfb9776d128bc5e060 => ref TableDisplayName;
+		internal ref string icd02b5db973a459b81244fda820c5174 => ref TableComment;
+		internal ref ToDoUtterances l21c7aab91a9b43dfab78bab0c4a707bd => ref QueryTable;
+		internal ref int u268e09711a4c4180901fcb47de8bf904 => ref HeaderRowCount;
+		internal ref bool s93cdd04762f049dc8ee5c931c25815a9 => ref InsertRow;
+		internal ref bool y165c0fc0d652411ab02107742faa86a3 => ref InsertRowShift;
+		internal ref int q346b7980025b46378beb70251754ef22 => ref TotalsRowCount;
+		internal ref bool ddc3a7a9cff3840aca74524d0d690e242 => ref TotalsRowShown;
+		internal ref bool u688885756ad44cc7b92102afd0bf5cf3 => ref Published;
+		internal ref int y7c29a38204404222819471e0027e2f6f => ref HeaderRowDxfId;
+		internal ref int bca2fdb9b940b4ec3b47cfb0f324768bc => ref DataDxfId;
+		internal ref int n4e7bc41bdcd04b14acd38e5c29275a1e => ref TotalsRowDxfId;
+		internal ref int fa569a4517b1b4f0a95683f09f41b7e30 => ref HeaderRowBorderDxfId;
+		internal ref int n97a0c22b20424f0a9a7ea30141da5fcb => ref TableBorderDxfId;
+		internal ref int bc8a549bbbf6342b898ddaffae1c7c15f => ref TotalsRowBorderDxfId;
+		internal ref string l8b8c851fca2b46ecafe02ed594b5d8de => ref HeaderRowCellStyle;
+		internal ref string za9b8e8228d1a4587ae3aa892116fad18 => ref DataCellStyle;
+		internal ref string k9b2ba8b0b57f4872a356fcabc2fc9884 => ref TotalsRowCellStyle;
+		internal ref int fdf5f7003d91b4942b59b082ffe15c410 => ref ConnectionId;
+		internal ref LeafEnum y3efce61421d84878828527feb3d35002 => ref StyleInfo;
+		internal ref MessageOpcode m38dbbe21ea504bf1b1bbb9f6ee311281 => ref AutoFilter;
+		internal ref Action3 u8f4d2fb6c7974dea86c3813ad1bc60cf => ref SortState;
+		internal ref EnumMapper y8aee332e017944d287f331261466e51f => ref ExtList;
+		internal ref DynamicUtils ya4447dc7252a49a0a3a22b9ef1773b79 => ref Columns;
+		internal int i87656e7f41ea45f697e73736add7313c { get { return VisibleTotalsRowCount; } }
+		internal TXlsCellRange h29b4afa446bc40ae982837d15df976d6() { return GetRange(); }
+		internal TFlxFormat k1dee4f41b45440a895f8c931795cf43c(ExcelFile xls, int row, int col, TFlxFormat cellFormat, IndexOrder workbook) { return GetFormat(xls, row, col, cellFormat, workbook); }
+		internal static void k92289364ffa94fd3b47518ec445a6be9(string name) { CheckTableName(name); }
+		#endregion
 	}
 }

@@ -102,5 +102,18 @@ namespace FlexCel.XlsAdapter
         }
 
 		#endregion
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref DotChildC n5cafd08aa10b448eb37e829c411e6434 => ref QueryRemain;
+        internal ref ResolveContext k99cca5bff33c446f9fa15b9a400c33f8 => ref FpStartup;
+        internal ref BlockSym32 y6dee35628a76416aa40ca54b1a747f89 => ref NumBuffer;
+        internal ref TObjectProperties eb4d7f2d843ed4c01bcf6116583bb041e => ref HabitIndex;
+        internal ref VenueResponse ac39bf00519da4bef8c7374dc6feac815 => ref AffineCell;
+        internal ref LeafList a92449646becb468c9be57775126e9346 => ref TitleStr;
+        internal ref SparkleBackend p0c332ef182ab4972b7061aa207b8e855 => ref RsaStatic;
+        internal ref string m468ced5954504770baf05d1a9ce5eef8 => ref TriggerCapsule;
+        internal ref BitVector16 h3fed545c772c4d7d951906e5bae2a1cc => ref DispatchKey;
+        #endregion
     }
 }

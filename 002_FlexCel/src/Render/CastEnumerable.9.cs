@@ -96,7 +96,7 @@ namespace FlexCel.Render
 
 		private void SerializeInner(TextWriter html, string url)
 		{
-			this.IsUsingLine(html, this.Escape1("<link href='{0}' title='normal' rel='stylesheet' type='text/css'" + this.w1bcfb2b3f8f04f98a63e5d017094f482, url));
+			this.IsUsingLine(html, Escape1("<link href='{0}' title='normal' rel='stylesheet' type='text/css'" + this.w1bcfb2b3f8f04f98a63e5d017094f482, url));
 		}
 
 		#region Dispatch
@@ -425,7 +425,7 @@ namespace FlexCel.Render
 
 			// Margins are in inches, so the height is multiplied by 72 to get points; a 0.75 inch
 			// margin gives 54pt.
-			IsUsingLine(output.LimitSizeInt, this.Escape1("<div style = 'width:{0:0.##}pt", width) + ";position:relative;" + this.Escape1("height:{0:0.##}pt;", marginHeight * 72.0) + "'>");
+			IsUsingLine(output.LimitSizeInt, Escape1("<div style = 'width:{0:0.##}pt", width) + ";position:relative;" + Escape1("height:{0:0.##}pt;", marginHeight * 72.0) + "'>");
 
 			string leftSection = string.Empty;
 			string centerSection = string.Empty;

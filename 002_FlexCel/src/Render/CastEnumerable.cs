@@ -63,6 +63,19 @@ namespace FlexCel.Render
 			}
 		}
 
+		#region Names the other parts read these fields by
+		private THtmlVersion b82f26fa09fd54808823af4956713508a => FixedMask;
+		private string w1bcfb2b3f8f04f98a63e5d017094f482 => TestClass;
+		private THidePrintObjects OctalInteger => CheckProviderByName;
+		private FlexCelHtmlExport ChainLinks => MergeExpressions;
+		private THtmlSpreadView bd22677c4f6594f0fa8797ebf7865cfa3 => FastestProcessFlow;
+		private ReplicaSetTag ShowHelpJson => SerializeField;
+		private THtmlStyle z16c5d4c1ae06494abc9948f2b59057d7 => CssVersion_;
+		private THtmlFileFormat REFTYPE => WritePartId;
+		private bool CHECKED => ObjectToChecksum;
+		private static double SetEndOfFile(ExcelFile workbook, bool usePrintScale) => SendLiteral1(workbook, usePrintScale);
+		#endregion
+
 		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
 		{
 			FixedMask = version;

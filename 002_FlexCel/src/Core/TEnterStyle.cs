@@ -1,0 +1,33 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// What a line break in a text becomes when the text is encoded as HTML.
+	/// </summary>
+	public enum TEnterStyle
+	{
+		/// <summary>
+		/// Each line break becomes a &lt;br&gt; tag.
+		/// </summary>
+		Br,
+
+		/// <summary>
+		/// Line breaks are kept as a character 10.
+		/// </summary>
+		Char10,
+
+		/// <summary>
+		/// Line breaks are dropped.
+		/// </summary>
+		Ignore,
+
+		/// <summary>
+		/// Line breaks are dropped, but each one leaves a space, so the words it separated stay apart.
+		/// </summary>
+		IgnoreBreaksButKeepSpaces,
+
+		/// <summary>
+		/// Each line break becomes the entity "&amp;#10;", as the XML files of Excel 2003 store them.
+		/// </summary>
+		Legacy2003Xml
+	}
+}

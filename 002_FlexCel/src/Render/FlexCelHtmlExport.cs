@@ -1,0 +1,364 @@
+using System;
+using System.IO;
+using System.Text;
+using FlexCel.Core;
+
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Exports the active sheet of a workbook to HTML, as a page of its own, as an MHTML archive, or in parts
+	/// (<see cref="PartialExportAdd"/>) that a page places where it wants, with the CSS of all of them in its head
+	/// (<see cref="TPartialExportState.SaveRelevantHeaders"/>).
+	/// </summary>
+	public class FlexCelHtmlExport : IHtmlFontEvent
+	{
+		#region Privates
+		private ExcelFile FWorkbook;
+		private bool FAllowOverwritingFiles;
+		private bool FIgnoreSharingViolations = true;
+		private string FBaseUrl;
+		private string FClassPrefix = "flx";
+		private THtmlVersion FHtmlVersion = THtmlVersion.Html_5;
+		private THtmlFileFormat FHtmlFileFormat = THtmlFileFormat.Html;
+		private THidePrintObjects FHidePrintObjects = THidePrintObjects.None;
+		private THtmlFixes FHtmlFixes = new THtmlFixes();
+		private bool FVerticalTextAsImages = true;
+		private THtmlImageFormat FSavedImagesFormat = THtmlImageFormat.Png;
+		private double FImageResolution = 96;
+		private bool FUsePrintScale;
+		private THtmlSpreadView FSheetView = new THtmlSpreadView();
+		private volatile bool FCanceled;
+		private readonly FlexCelHtmlExportProgress FProgress = new FlexCelHtmlExportProgress();
+		private readonly TGeneratedFiles FGeneratedFiles = new TGeneratedFiles();
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Creates an export with no workbook. Set <see cref="Workbook"/> before exporting.
+		/// </summary>
+		public FlexCelHtmlExport()
+		{
+		}
+
+		/// <summary>
+		/// Creates an export of a workbook.
+		/// </summary>
+		/// <param name="aWorkbook">Workbook to export. Its active sheet is the one exported.</param>
+		public FlexCelHtmlExport(ExcelFile aWorkbook)
+		{
+			FWorkbook = aWorkbook;
+		}
+
+		/// <summary>
+		/// Creates an export of a workbook.
+		/// </summary>
+		/// <param name="aWorkbook">Workbook to export. Its active sheet is the one exported.</param>
+		/// <param name="aAllowOverwritingFiles">True to overwrite files that exist already.</param>
+		public FlexCelHtmlExport(ExcelFile aWorkbook, bool aAllowOverwritingFiles)
+			: this(aWorkbook)
+		{
+			FAllowOverwritingFiles = aAllowOverwritingFiles;
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// Workbook to export. Its active sheet is the one exported.
+		/// </summary>
+		public ExcelFile Workbook { get { return FWorkbook; } set { FWorkbook = value; } }
+
+		/// <summary>
+		/// True to overwrite the HTML and image files that exist already; false to fail on them.
+		/// </summary>
+		public bool AllowOverwritingFiles { get { return FAllowOverwritingFiles; } set { FAllowOverwritingFiles = value; } }
+
+		/// <summary>
+		/// When an image file that is overwritten is in use by another process, true keeps the file that is there and goes on, false fails.
+		/// </summary>
+		public bool IgnoreSharingViolations { get { return FIgnoreSharingViolations; } set { FIgnoreSharingViolations = value; } }
+
+		/// <summary>
+		/// Start of the address of the page. Links that begin with it are written relative to the page.
+		/// </summary>
+		public string BaseUrl { get { return FBaseUrl; } set { FBaseUrl = value; } }
+
+		/// <summary>
+		/// Prefix of the CSS classes the export writes. Give each export its own when several share one page.
+		/// </summary>
+		public string ClassPrefix { get { return FClassPrefix; } set { FClassPrefix = value; } }
+
+		/// <summary>
+		/// Version of HTML written.
+		/// </summary>
+		public THtmlVersion HtmlVersion { get { return FHtmlVersion; } set { FHtmlVersion = value; } }
+
+		/// <summary>
+		/// Whether the export writes an HTML page with separate images or an MHTML archive holding them.
+		/// </summary>
+		public THtmlFileFormat HtmlFileFormat { get { return FHtmlFileFormat; } set { FHtmlFileFormat = value; } }
+
+		/// <summary>
+		/// Parts of the sheet that are not exported.
+		/// </summary>
+		public THidePrintObjects HidePrintObjects { get { return FHidePrintObjects; } set { FHidePrintObjects = value; } }
+
+		/// <summary>
+		/// Workarounds for browsers and mail readers.
+		/// </summary>
+		public THtmlFixes HtmlFixes { get { return FHtmlFixes; } set { FHtmlFixes = value ?? new THtmlFixes(); } }
+
+		/// <summary>
+		/// Before HTML 5, text rotated to vertical can't be written as text: when this is true, such cells are exported as images.
+		/// </summary>
+		public bool VerticalTextAsImages { get { return FVerticalTextAsImages; } set { FVerticalTextAsImages = value; } }
+
+		/// <summary>
+		/// Format of the images saved.
+		/// </summary>
+		public THtmlImageFormat SavedImagesFormat { get { return FSavedImagesFormat; } set { FSavedImagesFormat = value; } }
+
+		/// <summary>
+		/// Resolution of the images saved, in pixels per inch.
+		/// </summary>
+		public double ImageResolution { get { return FImageResolution; } set { FImageResolution = value; } }
+
+		/// <summary>
+		/// When true, and the sheet is not set to fit its pages, the export is zoomed by the print scale of the sheet.
+		/// </summary>
+		public bool UsePrintScale { get { return FUsePrintScale; } set { FUsePrintScale = value; } }
+
+		/// <summary>
+		/// What of the sheet's view the export follows (grid lines, headings, print areas) and how cells react to the mouse.
+		/// </summary>
+		public THtmlSpreadView SheetView { get { return FSheetView; } set { FSheetView = value ?? new THtmlSpreadView(); } }
+
+		/// <summary>
+		/// How far the running export has gone.
+		/// </summary>
+		public FlexCelHtmlExportProgress Progress { get { return FProgress; } }
+
+		/// <summary>
+		/// Set it to true, from another thread or an event, to stop the running export at the next row.
+		/// </summary>
+		public bool Canceled { get { return FCanceled; } set { FCanceled = value; } }
+
+		/// <summary>
+		/// Files the exports of this object have created.
+		/// </summary>
+		public string[] GetGeneratedFiles()
+		{
+			return FGeneratedFiles.ToArray();
+		}
+
+		internal TGeneratedFiles GeneratedFiles { get { return FGeneratedFiles; } }
+		#endregion
+
+		#region Events
+		/// <summary>
+		/// Raised before each image is saved. A handler that saves the image itself sets <see cref="SaveImageEventArgs.Processed"/>.
+		/// </summary>
+		public event SaveImageEventHandler SaveImage;
+
+		/// <summary>
+		/// Raised for each image, before it is saved, to change where it is saved, how it is linked and its text.
+		/// </summary>
+		public event EventHandler<ImageInformationEventArgs> GetImageInformation;
+
+		/// <summary>
+		/// Raised for each named range that starts at an exported cell, to change the id of its anchor.
+		/// </summary>
+		public event EventHandler<NamedRangeExportEventArgs> NamedRangeExport;
+
+		/// <summary>
+		/// Raised for each font written, to change the font family that the HTML names.
+		/// </summary>
+		public event EventHandler<HtmlFontEventArgs> HtmlFont;
+
+		internal bool HasSaveImageEvent { get { return SaveImage != null; } }
+
+		internal void OnSaveImage(SaveImageEventArgs e)
+		{
+			SaveImageEventHandler handler = SaveImage;
+			if (handler != null) handler(this, e);
+		}
+
+		internal void OnGetImageInformation(ImageInformationEventArgs e)
+		{
+			EventHandler<ImageInformationEventArgs> handler = GetImageInformation;
+			if (handler != null) handler(this, e);
+		}
+
+		internal void OnNamedRangeExport(NamedRangeExportEventArgs e)
+		{
+			EventHandler<NamedRangeExportEventArgs> handler = NamedRangeExport;
+			if (handler != null) handler(this, e);
+		}
+
+		void IHtmlFontEvent.DoHtmlFont(HtmlFontEventArgs e)
+		{
+			EventHandler<HtmlFontEventArgs> handler = HtmlFont;
+			if (handler != null) handler(this, e);
+		}
+		#endregion
+
+		#region Export
+		/// <summary>
+		/// Exports the active sheet to a file. Images go to <paramref name="imagePath"/>, relative to the folder of the file.
+		/// </summary>
+		/// <param name="htmlFileName">File to write.</param>
+		/// <param name="imagePath">Folder of the images, relative to the file (as the page links them). Null or empty to save them beside it.</param>
+		/// <param name="extraInfo">Text to add to the page, or null.</param>
+		public void Export(string htmlFileName, string imagePath, THtmlExtraInfo extraInfo)
+		{
+			FGeneratedFiles.AddSameSign(htmlFileName);
+			Lifted fileWriter = new Lifted((Stream fs) =>
+			{
+				using (StreamWriter sw = new StreamWriter(fs, new UTF8Encoding(false)))
+				{
+					Export(sw, htmlFileName, imagePath, extraInfo);
+				}
+			});
+			fileWriter.GenProtoLight(false, FAllowOverwritingFiles, htmlFileName);
+		}
+
+		/// <summary>
+		/// Exports the active sheet to a writer.
+		/// </summary>
+		/// <param name="html">Where the page (or the MHTML archive) is written. Its encoding is the one the page declares.</param>
+		/// <param name="htmlFileName">File the writer goes to, after which the images are named and placed; null when there is none, and then images are only saved by the <see cref="SaveImage"/> event (or inside an MHTML archive).</param>
+		/// <param name="imagePath">Folder of the images, relative to the page.</param>
+		/// <param name="extraInfo">Text to add to the page, or null.</param>
+		public void Export(TextWriter html, string htmlFileName, string imagePath, THtmlExtraInfo extraInfo)
+		{
+			ExcelFile xls = CheckWorkbook();
+			FCanceled = false;
+
+			TMimeWriter mime = null;
+			if (FHtmlFileFormat == THtmlFileFormat.MHtml)
+			{
+				mime = new TMimeWriter();
+				mime.WriteMessageHeaders(html, extraInfo == null ? null : extraInfo.Title, "text/html");
+				string pageName = htmlFileName == null ? "page.htm" : Path.GetFileName(htmlFileName);
+				mime.AddPartHeader(html, "text/html", TContentTransferEncoding.QuotedPrintable, CastEnumerable.Dereference(pageName), null, html.Encoding.WebName);
+			}
+
+			CastEnumerable engine = CreateEngine(mime);
+			TCssInformation cssInfo = new TCssInformation((TextWriter)null, null);
+			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
+			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
+			bool exportImages = htmlFileName != null || mime != null;
+
+			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, writer, imagePath, exportImages);
+
+			engine.AddToSetEach(xls, writer, extraInfo, cssInfo, HasImages(xls), null);
+			engine.MakeMethod(html, extraInfo);
+			StartProgress(xls, ranges, 1, 1);
+			engine.ResolveRVA(xls, writer, ranges, section, FProgress, imagePath, exportImages, extraInfo);
+			engine.GetThisValue(html, extraInfo);
+			engine.PostCommit(html);
+
+			if (mime != null)
+			{
+				mime.EndPart(html);
+				engine.SetupMessaging(xls, html, section, mime);
+				mime.EndMessage(html);
+			}
+			html.Flush();
+		}
+
+		/// <summary>
+		/// Adds the active sheet to a partial export: its formats join the CSS that <see cref="TPartialExportState.SaveRelevantHeaders"/> writes,
+		/// its images are saved now, and its cells are written later by <see cref="TPartialExportState.SaveBody"/>.
+		/// Partial exports are always plain HTML, whatever <see cref="HtmlFileFormat"/> says.
+		/// </summary>
+		/// <param name="state">State that collects the sheets of one page.</param>
+		/// <param name="htmlFileName">File of the page, after which the images are named and placed; null to save images only by the <see cref="SaveImage"/> event.</param>
+		/// <param name="imagePath">Folder of the images, relative to the page.</param>
+		public void PartialExportAdd(TPartialExportState state, string htmlFileName, string imagePath)
+		{
+			if (state == null) throw new ArgumentNullException(nameof(state));
+			ExcelFile xls = CheckWorkbook();
+			FCanceled = false;
+
+			CastEnumerable engine = CreateEngine(null);
+			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
+			bool exportImages = htmlFileName != null;
+			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new BulgeEffect(null, htmlFileName), imagePath, exportImages);
+
+			state.Add(engine, this, new UpdateHelper(xls, htmlFileName, xls.ActiveSheet, ranges, section, exportImages), imagePath, HasImages(xls));
+		}
+
+		/// <summary>
+		/// Gathers the formats of the sheet into the CSS of the section and saves its images.
+		/// </summary>
+		private TXlsCellRange[] PrepareSheet(ExcelFile xls, CastEnumerable engine, SectionSym section, BulgeEffect writer, string imagePath, bool exportImages)
+		{
+			TXlsCellRange[] ranges = GetPrintRanges(xls);
+			bool headings = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridHeadings : xls.PrintHeadings;
+			bool gridLines = FSheetView.UseViewGridLinesAndHeadings ? xls.ShowGridLines : xls.PrintGridLines;
+			CastEnumerable.GetScans(xls, ranges, section, FUsePrintScale, headings, gridLines);
+			engine.LoadCompleted(xls, section, writer, imagePath, exportImages);
+			return ranges;
+		}
+
+		internal void StartProgress(ExcelFile xls, TXlsCellRange[] ranges, int sheet, int totalSheets)
+		{
+			int rows = 0;
+			foreach (TXlsCellRange r in ranges) rows += r.RowCount;
+			FProgress.SetSheet(sheet, totalSheets, rows);
+		}
+
+		private CastEnumerable CreateEngine(TMimeWriter mime)
+		{
+			EnumSerializer imageSettings = new EnumSerializer();
+			imageSettings.IsHighlighting = FImageResolution;
+			ReplicaSetTag images = new ReplicaSetTag(imageSettings, FSavedImagesFormat);
+
+			return new CastEnumerable(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,
+				FVerticalTextAsImages, images, 1, null, false, false, FSavedImagesFormat == THtmlImageFormat.Png, TUIColor.Empty, false, FUsePrintScale, FSheetView, this);
+		}
+
+		private ExcelFile CheckWorkbook()
+		{
+			if (FWorkbook == null) FlxMessages.ThrowException(FlxErr.ErrWorkbookNull);
+			return FWorkbook;
+		}
+
+		private bool HasImages(ExcelFile xls)
+		{
+			if ((FHidePrintObjects & THidePrintObjects.Images) != 0) return false;
+			return xls.SheetType == TSheetType.Chart || xls.ObjectCount > 0;
+		}
+
+		/// <summary>
+		/// The print areas of the active sheet, or its used part when it has none or <see cref="THtmlSpreadView.IgnorePrintAreas"/> is set.
+		/// </summary>
+		private TXlsCellRange[] GetPrintRanges(ExcelFile xls)
+		{
+			if (xls.SheetType == TSheetType.Chart) return new TXlsCellRange[] { new TXlsCellRange(1, 1, 1, 1) };
+			int rowCount = Math.Max(1, xls.RowCount);
+			int colCount = Math.Max(1, xls.ColCount);
+
+			if (!FSheetView.IgnorePrintAreas)
+			{
+				TXlsNamedRange printArea = xls.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Area), -1, xls.ActiveSheet);
+				if (printArea != null)
+				{
+					TXlsCellRange[] ranges = printArea.GetRanges(xls);
+					if (ranges != null && ranges.Length > 0)
+					{
+						foreach (TXlsCellRange r in ranges)
+						{
+							// Areas of whole columns or rows end at the used part of the sheet.
+							if (r.Bottom > rowCount && r.Top <= rowCount) r.Bottom = rowCount;
+							if (r.Right > colCount && r.Left <= colCount) r.Right = colCount;
+						}
+						return ranges;
+					}
+				}
+			}
+			return new TXlsCellRange[] { new TXlsCellRange(1, 1, rowCount, colCount) };
+		}
+		#endregion
+	}
+}

@@ -37,6 +37,69 @@ namespace FlexCel.Pdf
 			internal double Width;
 			internal double Height;
 		}
+
+		/// <summary>
+		/// Writes the structure tree of a tagged file for the <see cref="IPdfTagActions"/> of the writer.
+		/// </summary>
+		private sealed class TTagger : IPdfPageTagger, IPdfTeardownTagger, IPdfRoleTag
+		{
+			private readonly PdfWriter Writer;
+			internal readonly List<int> RootKids = new List<int>();
+			internal readonly SortedDictionary<string, string> Roles = new SortedDictionary<string, string>(StringComparer.Ordinal);
+			internal readonly List<SortedDictionary<int, int>> ParentTree = new List<SortedDictionary<int, int>>();
+			internal int RootId;
+
+			internal TTagger(PdfWriter aWriter)
+			{
+				Writer = aWriter;
+				RootId = aWriter.NextObj();
+			}
+
+			public int GetObjectIds(int count)
+			{
+				int first = Writer.NextObj();
+				for (int i = 1; i < count; i++) Writer.NextObj();
+				return first;
+			}
+
+			public void AddStructTag(int objectId, int parentId, IEnumerable<int> kids, string typeName, string altName)
+			{
+				if (parentId <= 0) RootKids.Add(objectId);
+				StringBuilder k = new StringBuilder();
+				if (kids != null)
+				{
+					foreach (int kid in kids) k.Append(ObjectWriter.GetReference(kid)).Append(' ');
+				}
+				WriteElement(objectId, parentId, typeName, altName, k.Length == 0 ? null : PdfName.Map(TPdfToken.OpenArray) + k.ToString() + PdfName.Map(TPdfToken.CloseArray), false);
+			}
+
+			public void AddContentTag(int objectId, int parentId, int mcId, string typeName, string altName)
+			{
+				// The parent tree maps each marked content of the page back to its element.
+				Writer.PageParentTree()[mcId] = objectId;
+				WriteElement(objectId, parentId, typeName, altName, mcId.ToString(CultureInfo.InvariantCulture), true);
+			}
+
+			public void AddRole(string originalName, string standardName)
+			{
+				Roles[originalName] = standardName;
+			}
+
+			private void WriteElement(int objectId, int parentId, string typeName, string altName, string kids, bool inPage)
+			{
+				PdfStream o = Writer.FOut;
+				ObjectWriter.BeginObj(Writer, o, objectId);
+				PdfDict.WriteStart(o);
+				PdfDict.WriteTokenProp(o, TPdfToken.TypeName, TPdfToken.StructElemName);
+				PdfDict.WriteProp(o, TPdfToken.SName, "/" + typeName);
+				PdfDict.WriteProp(o, TPdfToken.PName, ObjectWriter.GetReference(parentId > 0 ? parentId : RootId));
+				if (inPage) PdfDict.WriteProp(o, TPdfToken.PgName, ObjectWriter.GetReference(Writer.GetPageId(Writer.PageCount)));
+				if (kids != null) PdfDict.WriteProp(o, TPdfToken.KName, kids);
+				if (altName != null) PdfDict.WriteProp(o, TPdfToken.AltName, TextString(altName));
+				PdfDict.WriteEnd(o);
+				ObjectWriter.EndObj(o);
+			}
+		}
 		#endregion
 
 		#region Variables
@@ -55,6 +118,7 @@ namespace FlexCel.Pdf
 		private int PageCount;
 		private int ImageCount;
 		private TPageData Page;
+		private TTagger Tagger;
 
 		private double[] Matrix;
 		private readonly Stack<double[]> SavedMatrices = new Stack<double[]>();
@@ -88,6 +152,13 @@ namespace FlexCel.Pdf
 		/// What to do when a font that must be embedded has a license that doesn't allow it.
 		/// </summary>
 		public TUnlicensedFontAction UnlicensedFontAction { get; set; }
+
+		/// <summary>
+		/// When not null, the file is tagged: at the end of each page and of the document, these actions write the
+		/// structure tree that the marked content of <see cref="TagContentBegin"/> belongs to. Set it before
+		/// <see cref="BeginDoc"/>.
+		/// </summary>
+		public IPdfTagActions TagActions { get; set; }
 		#endregion
 
 		#region Events
@@ -129,6 +200,7 @@ namespace FlexCel.Pdf
 			FOut.Write(new byte[] { 0x25, 0xE0, 0xE1, 0xE8, 0xE9, 0x0A });
 			PdfText.WriteLine(FOut, "%" + PdfName.Map(TPdfToken.HeaderComment));
 			PagesId = NextObj();
+			Tagger = TagActions == null ? null : new TTagger(this);
 		}
 
 		/// <summary>
@@ -176,11 +248,18 @@ namespace FlexCel.Pdf
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
+			if (Tagger != null) WriteStructTree();
+
 			int catalogId = NextObj();
 			ObjectWriter.BeginObj(this, FOut, catalogId);
 			PdfDict.WriteStart(FOut);
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.CatalogName);
 			PdfDict.WriteProp(FOut, TPdfToken.PagesName, ObjectWriter.GetReference(PagesId));
+			if (Tagger != null)
+			{
+				PdfDict.WriteProp(FOut, TPdfToken.StructTreeRootName, ObjectWriter.GetReference(Tagger.RootId));
+				PdfDict.WriteProp(FOut, TPdfToken.MarkInfoName, PdfName.Map(TPdfToken.StartDictionary) + PdfName.Map(TPdfToken.MarkedName) + " " + PdfName.Map(TPdfToken.TrueText) + PdfName.Map(TPdfToken.EndDictionary));
+			}
 			PdfDict.WriteEnd(FOut);
 			ObjectWriter.EndObj(FOut);
 
@@ -194,6 +273,62 @@ namespace FlexCel.Pdf
 
 			WriteXRef(catalogId, infoId);
 			FOut = null;
+		}
+
+		/// <summary>
+		/// Ends the tags of the document and writes the root of the structure tree, with the parent tree of the pages
+		/// and the role map.
+		/// </summary>
+		private void WriteStructTree()
+		{
+			TagActions.TagsTeardown(Tagger);
+			TagActions.DefineRoles(Tagger);
+
+			StringBuilder kids = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));
+			foreach (int k in Tagger.RootKids) kids.Append(ObjectWriter.GetReference(k)).Append(' ');
+			kids.Append(PdfName.Map(TPdfToken.CloseArray));
+
+			StringBuilder nums = new StringBuilder(PdfName.Map(TPdfToken.StartDictionary) + PdfName.Map(TPdfToken.NumsName) + " " + PdfName.Map(TPdfToken.OpenArray));
+			for (int page = 0; page < Tagger.ParentTree.Count; page++)
+			{
+				SortedDictionary<int, int> mcids = Tagger.ParentTree[page];
+				nums.Append(page.ToString(CultureInfo.InvariantCulture)).Append(' ').Append(PdfName.Map(TPdfToken.OpenArray));
+				int next = 0;
+				foreach (KeyValuePair<int, int> m in mcids)
+				{
+					// The array is indexed by the marked content id; ids with no element are null.
+					for (; next < m.Key; next++) nums.Append(PdfName.Map(TPdfToken.NullText)).Append(' ');
+					nums.Append(ObjectWriter.GetReference(m.Value)).Append(' ');
+					next = m.Key + 1;
+				}
+				nums.Append(PdfName.Map(TPdfToken.CloseArray)).Append(' ');
+			}
+			nums.Append(PdfName.Map(TPdfToken.CloseArray)).Append(PdfName.Map(TPdfToken.EndDictionary));
+
+			ObjectWriter.BeginObj(this, FOut, Tagger.RootId);
+			PdfDict.WriteStart(FOut);
+			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.StructTreeRootName);
+			PdfDict.WriteProp(FOut, TPdfToken.KName, kids.ToString());
+			PdfDict.WriteProp(FOut, TPdfToken.ParentTreeName, nums.ToString());
+			PdfDict.WriteIntProp(FOut, TPdfToken.ParentTreeNextKeyName, Tagger.ParentTree.Count);
+			if (Tagger.Roles.Count > 0)
+			{
+				StringBuilder roles = new StringBuilder(PdfName.Map(TPdfToken.StartDictionary));
+				foreach (KeyValuePair<string, string> r in Tagger.Roles) roles.Append('/').Append(r.Key).Append(" /").Append(r.Value).Append(' ');
+				roles.Append(PdfName.Map(TPdfToken.EndDictionary));
+				PdfDict.WriteProp(FOut, TPdfToken.RoleMapName, roles.ToString());
+			}
+			PdfDict.WriteEnd(FOut);
+			ObjectWriter.EndObj(FOut);
+		}
+
+		/// <summary>
+		/// The marked content ids of the current page with the elements they belong to.
+		/// </summary>
+		private SortedDictionary<int, int> PageParentTree()
+		{
+			while (Tagger.ParentTree.Count < PageCount) Tagger.ParentTree.Add(new SortedDictionary<int, int>());
+			return Tagger.ParentTree[PageCount - 1];
 		}
 
 		private void CheckStarted()
@@ -212,6 +347,11 @@ namespace FlexCel.Pdf
 		private void EndPage()
 		{
 			if (Page == null) return;
+			if (Tagger != null)
+			{
+				PageParentTree();
+				TagActions.TagsInPage(PageCount, Tagger);
+			}
 
 			int contentsId = NextObj();
 			byte[] data = Deflate(Page.Data.ToArray());
@@ -233,6 +373,11 @@ namespace FlexCel.Pdf
 			PdfDict.WriteProp(FOut, TPdfToken.MediaBoxName, Props.GetArray(new double[] { 0, 0, Page.Width, Page.Height }, true));
 			WriteResources();
 			PdfDict.WriteProp(FOut, TPdfToken.ContentsName, ObjectWriter.GetReference(contentsId));
+			if (Tagger != null)
+			{
+				PdfDict.WriteIntProp(FOut, TPdfToken.StructParentsName, PageCount - 1);
+				PdfDict.WriteProp(FOut, TPdfToken.TabsName, "/S");
+			}
 			if (Page.Annots.Count > 0)
 			{
 				StringBuilder annots = new StringBuilder(PdfName.Map(TPdfToken.OpenArray));

@@ -1010,13 +1010,14 @@ namespace FlexCel.Pdf
 
 			double descent = font.FontDescent() * 1000.0 / size;
 			double ascent = (font.GetHeight(72) - font.FontDescent() - font.FontLinespacing()) * 1000.0 / size;
-			string upName = ";" + baseFont.ToUpperInvariant() + ";";
-			bool symbolic = PdfName.Map(TPdfToken.StSymbolFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0;
+			// The font lists of the tokens hold upper case names with no spaces, between semicolons.
+			string listName = ";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";";
+			bool symbolic = PdfName.Map(TPdfToken.StSymbolFonts).IndexOf(listName, StringComparison.Ordinal) >= 0;
 			TPdfFontFlags flags = symbolic ? TPdfFontFlags.Symbolic : TPdfFontFlags.Nonsymbolic;
 			if (font.Italic) flags |= TPdfFontFlags.Italic;
 			if (font.Bold) flags |= TPdfFontFlags.ForceBold;
-			if (PdfName.Map(TPdfToken.StSerifFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.Serif;
-			if (PdfName.Map(TPdfToken.StFixedFonts).IndexOf(";" + font.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";", StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.FixedPitch;
+			if (PdfName.Map(TPdfToken.StSerifFonts).IndexOf(listName, StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.Serif;
+			if (PdfName.Map(TPdfToken.StFixedFonts).IndexOf(listName, StringComparison.Ordinal) >= 0) flags |= TPdfFontFlags.FixedPitch;
 
 			double maxWidth = 0;
 			foreach (double w in widths) maxWidth = Math.Max(maxWidth, w);

@@ -629,9 +629,9 @@ namespace FlexCel.Pdf
 
 		/// <summary>
 		/// Fills and outlines a shape made of several parts. Each part is a Bézier path when its entry of
-		/// <paramref name="isBezier"/> is true, and a polygon when not.
+		/// <paramref name="isBezier"/> is true, and a polygon when not; with no <paramref name="isBezier"/>, every part is a Bézier path.
 		/// </summary>
-		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] isBezier)
+		public void DrawAndFillMultiBeziers(TUIPen pen, TUIBrush brush, TPointF[][] points, bool[] isBezier = null)
 		{
 			if ((pen == null && brush == null) || points == null) return;
 			CheckPage();
@@ -673,7 +673,8 @@ namespace FlexCel.Pdf
 			{
 				TPointF[] p = points[i];
 				if (p == null || p.Length < 2) continue;
-				if (isBezier != null && i < isBezier.Length && isBezier[i]) AppendBeziers(sb, p, close);
+				// With no flags, every part is a Bézier path.
+				if (isBezier == null || (i < isBezier.Length && isBezier[i])) AppendBeziers(sb, p, close);
 				else AppendPolyline(sb, p, close);
 			}
 			return sb.ToString();
@@ -1249,7 +1250,7 @@ namespace FlexCel.Pdf
 		/// <param name="tag">Structure type of the content.</param>
 		/// <param name="mcId">Marked content id that links the content to the structure tree, or a negative number for none.</param>
 		/// <param name="properties">Other entries of the property list (PDF text), or null.</param>
-		public void TagContentBegin(string tag, int mcId, string properties)
+		public void TagContentBegin(string tag, int mcId, string properties = null)
 		{
 			CheckPage();
 			StringBuilder sb = new StringBuilder();

@@ -529,6 +529,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public TPointF Transform(TPointF p)
 		{
+			CheckPage();
 			return new TPointF(Matrix[0] * p.X + Matrix[2] * p.Y + Matrix[4], Matrix[1] * p.X + Matrix[3] * p.Y + Matrix[5]);
 		}
 
@@ -1180,7 +1181,7 @@ namespace FlexCel.Pdf
 			CheckPage();
 			Uri uri = new Uri(url, UriKind.RelativeOrAbsolute); //a malformed url throws a FormatException here.
 			string action = string.Format(CultureInfo.InvariantCulture, PdfName.Map(TPdfToken.LinkData), TextString(uri.OriginalString));
-			WriteAnnot(TPdfToken.LinkName, x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + action);
+			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + action);
 		}
 
 		/// <summary>
@@ -1193,7 +1194,7 @@ namespace FlexCel.Pdf
 			double pageHeight = PageSize.Height * 72.0 / 100.0;
 			string dest = PdfName.Map(TPdfToken.OpenArray) + ObjectWriter.GetReference(GetPageId(page)) + " " + PdfName.Map(TPdfToken.XYZName)
 				+ " " + Num(destX) + " " + Num(pageHeight - destY) + " null" + PdfName.Map(TPdfToken.CloseArray);
-			WriteAnnot(TPdfToken.LinkName, x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + PdfName.Map(TPdfToken.DestName) + " " + dest);
+			WriteAnnot(PdfName.Map(TPdfToken.LinkName), x, y, width, height, PdfName.Map(TPdfToken.BorderName) + " " + PdfName.Map(TPdfToken.Border0) + " " + PdfName.Map(TPdfToken.DestName) + " " + dest);
 		}
 
 		/// <summary>
@@ -1209,10 +1210,10 @@ namespace FlexCel.Pdf
 			if (!properties.BackgroundColor.IsEmpty) sb.Append(" /IC ").Append(RgbArray(properties.BackgroundColor));
 			// An opacity of 0 or 1 leaves the comment opaque.
 			if (properties.Opacity > 0 && properties.Opacity < 1) sb.Append(' ').Append(PdfName.Map(TPdfToken.CAName)).Append(' ').Append(Num(properties.Opacity));
-			WriteAnnot(null, x, y, width, height, sb.ToString(), properties.CommentType.ToString());
+			WriteAnnot("/" + properties.CommentType.ToString(), x, y, width, height, sb.ToString());
 		}
 
-		private void WriteAnnot(TPdfToken? subtype, double x, double y, double width, double height, string entries, string subtypeName = null)
+		private void WriteAnnot(string subtype, double x, double y, double width, double height, string entries)
 		{
 			// The rectangle of an annotation is in the coordinates of the page, so it goes through the transform.
 			TPointF[] corners = { Transform(new TPointF(x, y)), Transform(new TPointF(x + width, y)), Transform(new TPointF(x, y + height)), Transform(new TPointF(x + width, y + height)) };
@@ -1228,8 +1229,7 @@ namespace FlexCel.Pdf
 			ObjectWriter.BeginObj(this, FOut, objId);
 			PdfDict.WriteStart(FOut);
 			PdfDict.WriteTokenProp(FOut, TPdfToken.TypeName, TPdfToken.AnnotName);
-			if (subtype.HasValue) PdfDict.WriteTokenProp(FOut, TPdfToken.SubtypeName, subtype.Value);
-			else PdfDict.WriteProp(FOut, TPdfToken.SubtypeName, "/" + subtypeName);
+			PdfText.WriteLine(FOut, PdfName.Map(TPdfToken.SubtypeName) + subtype);
 			PdfDict.WriteProp(FOut, TPdfToken.RectName, Props.GetArray(new double[] { left, Page.Height - bottom, right, Page.Height - top }, true));
 			PdfDict.WriteProp(FOut, TPdfToken.PName, ObjectWriter.GetReference(GetPageId(PageCount)));
 			PdfText.WriteLine(FOut, entries);

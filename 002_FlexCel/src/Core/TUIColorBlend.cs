@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// The colors of a multicolor gradient, each with its position between 0 and 1, in ascending
 	/// order of position.
 	/// </summary>
-	public class TUIColorBlend
+	public partial class TUIColorBlend
 	{
 		#region Variables
 		private TUIGradientStop[] FStops;
@@ -77,18 +77,6 @@ namespace FlexCel.Core
 				Result[i] = new TUIGradientStop(1 - s.Position, s.Color);
 			}
 			FStops = Result;
-		}
-
-		/// <summary>
-		/// True when the stops of a drawing gradient can't be drawn as a plain two-color gradient
-		/// from the first color at 0 to the last at 1: there are more than two stops, or the first
-		/// doesn't sit at 0 or the last at 1.
-		/// </summary>
-		public static bool HasInterpolationColors(TDrawingGradientStop[] stops)
-		{
-			if (stops == null || stops.Length < 2) return false;
-			if (stops.Length > 2) return true;
-			return stops[0].Position != 0 || stops[1].Position != 1;
 		}
 
 		/// <summary>

@@ -30,13 +30,6 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Creates a rectangle from its top-left corner and its size.
-		/// </summary>
-		public TUIRectangle(TPointF aLocation, TUISize aSize): this(aLocation.X, aLocation.Y, aSize.Width, aSize.Height)
-		{
-		}
-
-		/// <summary>
 		/// Creates a rectangle from its four edges.
 		/// </summary>
 		public static TUIRectangle FromLTRB(double aLeft, double aTop, double aRight, double aBottom)

@@ -495,7 +495,7 @@ namespace FlexCel.Core
     internal struct MethodCore
     {
         public CommandB[,] VerticalOffset;
-        public ActionEndpoint AttributeName;
+        public FlexCel.Render.ActionEndpoint AttributeName;
     }
 
     internal struct LeafUOct

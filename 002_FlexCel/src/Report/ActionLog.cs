@@ -246,18 +246,18 @@ namespace FlexCel.Report
         /// match exactly. With no declared parameters, any non-blank argument text is an error, and
         /// the result is null.
         /// </summary>
-        private static JsonConverter SaveAsXml(ProxyOptions PrimaryKeySql, TRichString SkipFinally, TRichString BearerToken, ExcelFile ProviderHelper, MainStrings Projects,
+        private static Dictionary<string, TOneCellValue> SaveAsXml(ProxyOptions PrimaryKeySql, TRichString SkipFinally, TRichString BearerToken, ExcelFile ProviderHelper, MainStrings Projects,
 			MasterWithList UserStackFrame, FlexCelReport AccessCode)
 		{
 			List<TRichString> myArgs = new List<TRichString>();
             ObjectFromYaml(SkipFinally, BearerToken, myArgs);
 
 			int myIndex = -1;
-            JsonConverter myHash = null;
+            Dictionary<string, TOneCellValue> myHash = null;
 			
 			if (PrimaryKeySql.Adapter != null && PrimaryKeySql.Adapter.Length > 0)
 			{
-                myHash = new JsonConverter();
+                myHash = new Dictionary<string, TOneCellValue>();
 				if (myArgs.Count < PrimaryKeySql.Adapter.Length) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, SkipFinally.ToString());
 				if (myArgs.Count > PrimaryKeySql.Adapter.Length) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, SkipFinally.ToString());
 
@@ -647,7 +647,7 @@ namespace FlexCel.Report
 									MessageList.MinValue++;
 									if (MessageList.MinValue > SecondId.ExpressionRecursionLimit) FlxMessages.ThrowException(FlxErr.ErrCircularReference, myTag);
                                     ProxyOptions pHash = includes[myTag];
-									JsonConverter pRows = SaveAsXml(pHash, drawTag, drawProp, AnyChar, MessageList, OffLabel, SecondId);
+									Dictionary<string, TOneCellValue> pRows = SaveAsXml(pHash, drawTag, drawProp, AnyChar, MessageList, OffLabel, SecondId);
 									// The expression body is parsed with a new parameter set from
 									// the bound arguments, at the current depth.
 									ret.SelectMedia(new PosConverter(drawTag.ToString(), ret, DisableAsync(pHash.InlineSig, AnyChar, new MainStrings(MessageList.MinValue, pRows), Counter9, OffLabel, SecondId), DataColor));

@@ -98,6 +98,25 @@ public class TAdaptativeFormats
 	}
 
 	/// <summary>
+	/// count characters were inserted at pos of the formatted text: the positions at or after it move count places.
+	/// </summary>
+	public void InsertChars(int pos, int count)
+	{
+		for (int i = 0; i < count; i++) LowerCaseTest(pos);
+	}
+
+	/// <summary>Same as <see cref="LoadMaps"/>.</summary>
+	public void MainTeardown(int pos, int count) { LoadMaps(pos, count); }
+	/// <summary>Same as <see cref="LoadMaps"/>.</summary>
+	public void OnEndClose(int pos, int count) { LoadMaps(pos, count); }
+	/// <summary>Same as <see cref="InsertChars"/>.</summary>
+	public void CheckDisposed(int pos, int count) { InsertChars(pos, count); }
+	/// <summary>Same as <see cref="InsertChars"/>.</summary>
+	public void GetIsSkip(int pos, int count) { InsertChars(pos, count); }
+	/// <summary>Same as <see cref="InsertChars"/>.</summary>
+	public void BuildUri(int pos, int count) { InsertChars(pos, count); }
+
+	/// <summary>
 	/// Adds the spaces and fill character of a part of the text that was appended at offset.
 	/// </summary>
 	public void PagedQuery(TAdaptativeFormats part, int offset)

@@ -203,6 +203,17 @@ public sealed class TRichString : ICloneable, IComparable
 	}
 
 	/// <summary>
+	/// The font index in effect at the character pos: the one of the last run that starts at or before it, or -1 when
+	/// no run does.
+	/// </summary>
+	public int GetFontForChar(int pos)
+	{
+		int Result = -1;
+		for (int i = 0; i < FRTFRuns.Length && FRTFRuns[i].FirstChar <= pos; i++) Result = FRTFRuns[i].FontIndex;
+		return Result;
+	}
+
+	/// <summary>
 	/// One more than the highest font index that the runs use.
 	/// </summary>
 	public int MaxFontIndex => FFonts.Length;

@@ -318,7 +318,7 @@ namespace FlexCel.Render
             if (IntProperty1.Borders.Left.Style != TFlxBorderStyle.None) return true;
             if (IntProperty1.Borders.Right.Style != TFlxBorderStyle.None) return true;
             if (IntProperty1.Borders.Bottom.Style != TFlxBorderStyle.None) return true;
-            if (IntProperty1.Borders.DiagonalStyle != TFlxBorderStyle.None) return true;
+            if (IntProperty1.Borders.DiagonalStyle != TFlxDiagonalBorder.None) return true;
 
             return false;
         }

@@ -261,7 +261,7 @@ namespace FlexCel.Render
                 || fmt.Borders.Left.Style != TFlxBorderStyle.None
                 || fmt.Borders.Right.Style != TFlxBorderStyle.None
                 || fmt.Borders.Bottom.Style != TFlxBorderStyle.None
-                || fmt.Borders.DiagonalStyle != TFlxBorderStyle.None;
+                || fmt.Borders.DiagonalStyle != TFlxDiagonalBorder.None;
         }
 
         private bool IsUsedFormat(int fmt)

@@ -258,7 +258,7 @@ internal partial class PluginFixture : Conference
                 StateReason.Borders.Left.Style != FlexCel.Core.TFlxBorderStyle.None ||
                 StateReason.Borders.Right.Style != FlexCel.Core.TFlxBorderStyle.None ||
                 StateReason.Borders.Bottom.Style != FlexCel.Core.TFlxBorderStyle.None ||
-                StateReason.Borders.DiagonalStyle != FlexCel.Core.TFlxBorderStyle.None);
+                StateReason.Borders.DiagonalStyle != FlexCel.Core.TFlxDiagonalBorder.None);
     }
 
     /// <summary>

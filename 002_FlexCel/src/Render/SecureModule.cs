@@ -290,7 +290,7 @@ namespace FlexCel.Render
 				|| RealMethodName.Borders.Left.Style != TFlxBorderStyle.None
 				|| RealMethodName.Borders.Right.Style != TFlxBorderStyle.None
 				|| RealMethodName.Borders.Bottom.Style != TFlxBorderStyle.None
-				|| RealMethodName.Borders.DiagonalStyle != TFlxBorderStyle.None;
+				|| RealMethodName.Borders.DiagonalStyle != TFlxDiagonalBorder.None;
 		}
 
 

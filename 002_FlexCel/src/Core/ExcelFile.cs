@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile
+	public abstract class ExcelFile : IFlexCelPalette
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -685,7 +685,42 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The theme of the file, not a copy: it must not be changed.
 		/// </summary>
-		internal abstract TTheme GetThemeNoClone();
+		public abstract TTheme GetThemeNoClone();
+
+		/// <summary>
+		/// A copy of the theme of the file.
+		/// </summary>
+		public abstract TTheme GetTheme();
+
+		/// <summary>
+		/// The theme color closest to a color; distance gets how far it is.
+		/// </summary>
+		public abstract TThemeColor NearestColorTheme(TUIColor color, out double distance);
+
+		/// <summary>
+		/// Index (1-based) of the palette color closest to a color.
+		/// </summary>
+		public abstract int NearestColorIndex(TUIColor color);
+
+		/// <summary>
+		/// True if the color is exactly one of the palette.
+		/// </summary>
+		public bool PaletteContainsColor(TExcelColor color)
+		{
+			if (color.ColorType == TColorType.Indexed) return color.Index >= 1 && color.Index <= ColorPaletteCount;
+			if (color.ColorType != TColorType.RGB) return false;
+			int argb = color.ToColor(this).ToArgb();
+			for (int i = 1; i <= ColorPaletteCount; i++)
+			{
+				if (GetColorPalette(i).ToArgb() == argb) return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// A number that changes each time the palette or the theme changes.
+		/// </summary>
+		public abstract int GetColorPaletteVersion();
 		#endregion
 
 		#region Rows and columns

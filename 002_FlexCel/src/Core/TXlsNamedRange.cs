@@ -1,6 +1,220 @@
+using System;
+using System.Collections.Generic;
+
 namespace FlexCel.Core
 {
-	public class TXlsNamedRange
+	/// <summary>
+	/// A named range of a workbook. When the name refers to one range, its bounds are those of this cell range;
+	/// <see cref="RangeFormula"/> holds the whole definition.
+	/// </summary>
+	public class TXlsNamedRange : TXlsCellRange
 	{
+		#region Option flags
+		/// <summary>Flag of hidden names.</summary>
+		public const int HiddenFlag = 0x01;
+		/// <summary>Flag of names of functions.</summary>
+		public const int FunctionFlag = 0x02;
+		/// <summary>Flag of names of macros.</summary>
+		public const int ProcFlag = 0x08;
+		/// <summary>Flag of built-in names.</summary>
+		public const int BuiltInFlag = 0x20;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Creates a name that refers to a range of one sheet.
+		/// </summary>
+		public TXlsNamedRange(string name, int nameSheetIndex, int sheetIndex, int top, int left, int bottom, int right, int optionFlags)
+			: this(name, nameSheetIndex, sheetIndex, top, left, bottom, right, optionFlags, null)
+		{
+		}
+
+		/// <summary>
+		/// Creates a name that refers to a range of one sheet; rangeFormula, when not empty, is the definition.
+		/// </summary>
+		public TXlsNamedRange(string name, int nameSheetIndex, int sheetIndex, int top, int left, int bottom, int right, int optionFlags, string rangeFormula)
+			: base(top, left, bottom, right)
+		{
+			Name = name;
+			NameSheetIndex = nameSheetIndex;
+			SheetIndex = sheetIndex;
+			OptionFlags = optionFlags;
+			RangeFormula = rangeFormula;
+		}
+
+		/// <summary>
+		/// Creates a name with a definition given as a formula.
+		/// </summary>
+		public TXlsNamedRange(string name, int nameSheetIndex, int optionFlags, string rangeFormula)
+			: this(name, nameSheetIndex, 0, 0, 0, 0, 0, optionFlags, rangeFormula)
+		{
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>Name.</summary>
+		public string Name { get; set; }
+
+		/// <summary>Sheet the name is local to; 0 for a global name.</summary>
+		public int NameSheetIndex { get; set; }
+
+		/// <summary>Sheet the range is in; 0 or less when the name isn't a range of one sheet.</summary>
+		public int SheetIndex { get; set; }
+
+		/// <summary>Option flags, as in xls files.</summary>
+		public int OptionFlags { get; set; }
+
+		/// <summary>Definition of the name, as a formula without the "="; null when it is the range.</summary>
+		public string RangeFormula { get; set; }
+
+		/// <summary>Comment of the name.</summary>
+		public string Comment { get; set; }
+
+		/// <summary>True for built-in names, such as Print_Area.</summary>
+		public bool BuiltIn
+		{
+			get { return (OptionFlags & BuiltInFlag) != 0; }
+		}
+
+		/// <summary>True for hidden names.</summary>
+		public bool Hidden
+		{
+			get { return (OptionFlags & HiddenFlag) != 0; }
+		}
+
+		/// <summary>True for names of macros.</summary>
+		public bool Proc
+		{
+			get { return (OptionFlags & ProcFlag) != 0; }
+		}
+		#endregion
+
+		#region Methods
+		/// <summary>
+		/// The name that keeps a built-in name in a file: one character with its code.
+		/// </summary>
+		public static string GetInternalName(InternalNameRange name)
+		{
+			return ((char)(int)name).ToString();
+		}
+
+		/// <summary>
+		/// True if text can be the name of a range: it starts with a letter, "_" or "\", goes on with letters,
+		/// digits, ".", "_" or "\", and is not a cell reference. isBuiltIn gets true for the one-character names of
+		/// built-in names.
+		/// </summary>
+		public static bool IsValidRangeName(string name, out bool isBuiltIn)
+		{
+			isBuiltIn = false;
+			if (string.IsNullOrEmpty(name) || name.Length > 255) return false;
+			if (name.Length == 1 && name[0] <= (char)InternalNameRange.Filter_DataBase)
+			{
+				isBuiltIn = true;
+				return true;
+			}
+			char c0 = name[0];
+			if (!char.IsLetter(c0) && c0 != '_' && c0 != '\\') return false;
+			for (int i = 1; i < name.Length; i++)
+			{
+				char c = name[i];
+				if (!char.IsLetterOrDigit(c) && c != '.' && c != '_' && c != '\\' && c != '?') return false;
+			}
+			string upper = name.ToUpperInvariant();
+			if (upper == "R" || upper == "C") return false;
+			return !LooksLikeA1(upper) && !LooksLikeR1C1(upper);
+		}
+
+		private static bool LooksLikeA1(string s)
+		{
+			int i = 0;
+			while (i < s.Length && s[i] >= 'A' && s[i] <= 'Z') i++;
+			if (i == 0 || i > 3 || i == s.Length) return false;
+			for (int k = i; k < s.Length; k++)
+			{
+				if (!char.IsDigit(s[k])) return false;
+			}
+			return true;
+		}
+
+		private static bool LooksLikeR1C1(string s)
+		{
+			if (s[0] != 'R' && s[0] != 'C') return false;
+			for (int i = 1; i < s.Length; i++)
+			{
+				char c = s[i];
+				if (!char.IsDigit(c) && c != 'R' && c != 'C') return false;
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// The ranges the name refers to, in the active sheet of workbook.
+		/// </summary>
+		public TXlsCellRange[] GetRanges(ExcelFile workbook)
+		{
+			return GetRanges(workbook, workbook.ActiveSheet);
+		}
+
+		/// <summary>
+		/// The ranges the name refers to. A name with no formula is its own range; a formula is read as a list of
+		/// ranges separated by commas, each maybe with a sheet name, and only those of sheet are returned (a range
+		/// without a sheet counts as being in it).
+		/// </summary>
+		public TXlsCellRange[] GetRanges(ExcelFile workbook, int sheet)
+		{
+			if (string.IsNullOrEmpty(RangeFormula))
+			{
+				if (SheetIndex > 0 && SheetIndex != sheet) return new TXlsCellRange[0];
+				return new TXlsCellRange[] { new TXlsCellRange(Top, Left, Bottom, Right) };
+			}
+
+			List<TXlsCellRange> result = new List<TXlsCellRange>();
+			string f = RangeFormula.StartsWith("=") ? RangeFormula.Substring(1) : RangeFormula;
+			foreach (string part in SplitTopLevel(f))
+			{
+				string p = part.Trim();
+				if (p.StartsWith("(") && p.EndsWith(")")) p = p.Substring(1, p.Length - 2);
+				int bang = p.LastIndexOf('!');
+				if (bang >= 0)
+				{
+					string sheetName = p.Substring(0, bang).Trim();
+					if (sheetName.Length > 1 && sheetName[0] == '\'' && sheetName[sheetName.Length - 1] == '\'') sheetName = sheetName.Substring(1, sheetName.Length - 2).Replace("''", "'");
+					if (workbook.GetSheetIndex(sheetName, false) != sheet) continue;
+					p = p.Substring(bang + 1);
+				}
+				try
+				{
+					result.Add(new TXlsCellRange(p));
+				}
+				catch (FormatException)
+				{
+					// Parts that are not plain ranges (functions, constants) have no cells to return.
+				}
+			}
+			return result.ToArray();
+		}
+
+		private static List<string> SplitTopLevel(string f)
+		{
+			List<string> parts = new List<string>();
+			int depth = 0;
+			bool quoted = false;
+			int start = 0;
+			for (int i = 0; i < f.Length; i++)
+			{
+				char c = f[i];
+				if (c == '\'') quoted = !quoted;
+				else if (!quoted && c == '(') depth++;
+				else if (!quoted && c == ')') depth--;
+				else if (!quoted && depth <= 1 && c == ',')
+				{
+					parts.Add(f.Substring(start, i - start));
+					start = i + 1;
+				}
+			}
+			parts.Add(f.Substring(start));
+			return parts;
+		}
+		#endregion
 	}
 }

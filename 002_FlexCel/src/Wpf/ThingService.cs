@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using FlexCel.Data;
 using FlexCel.Core;
 
 #if(WPF)

@@ -111,5 +111,11 @@ namespace FlexCel.XlsAdapter
             StringUtils key = (StringUtils)(object)XshdColor.NotOutputJson1(this.Conditional.bbd9ee7515c1646ecb777d518a9f9a49a[index], this);
             return this.ScssOption.bbd9ee7515c1646ecb777d518a9f9a49a.IsDerivedFrom(key, out found);
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal Router3 e02d9cff117d940958c4c046289b5015f { get { return SourceRouter; } }
+        internal Router3 lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
+        #endregion
     }
 }

@@ -309,5 +309,15 @@ namespace FlexCel.XlsAdapter
 			return new Random();
 		}
 
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref List<TypeToken> teef72948fd69490e9f22a53a234e511a => ref ChartGroups;
+		internal ref List<BranchingType> ze1cf2ee1f3fa43399d902ada33c010db => ref Axes;
+		internal ref TObjectProperties z074b08e9667049d491365f4a1a63d60b => ref ShapeProperties;
+		internal ref Redirectable q0ed17e0540d24f9bbd84990b201bc1d7 => ref Layout;
+		internal ref LoggingLevel n53bacc6cc7c9422dbb1449e31f961bf3 => ref DataTable;
+		internal ref BitVector16 ac2c9ea78d101457c90d2c0e3fab4a780 => ref ExtraData;
+		#endregion
 	}
 }

@@ -383,5 +383,10 @@ namespace FlexCel.XlsAdapter
 		{
 			return false;
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ImplicitCast d563a5293f58145e9bd3f9a41d0d93c5b { get { return Parent; } }
+		#endregion
 	}
 }

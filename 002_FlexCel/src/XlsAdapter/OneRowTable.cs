@@ -139,5 +139,21 @@ namespace FlexCel.XlsAdapter
                 delegate(TypeToken fseries) {if (fseries.BgraToUInt32()) ret = true;} );
             return ret;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref OrderDetail h20d0092834564a959a92d10b653699ea => ref Background;
+        internal ref Boolean? i1b1801cd7bcd47ab85f6b3ec1dc10308 => ref VerticalFontLayout;
+        internal ref EnumerableEx v470735a74ae74c368fa586738d582521 => ref pageStatus;
+        internal ref TwitterConfig nf4d4288358f4402b9c0015b1f716fdd1 => ref distributeTrigger;
+        internal ref MvxTraceTrace c72a019eea81e4d3e82023212920d3f94 => ref RightBuffer;
+        internal ref MvxTraceTrace c9e054628738749a68e7eb150c95b4b45 => ref HandlerCtors;
+        internal ref MvxTraceTrace mee0539774e864d5ba0776df6261f30e0 => ref ParentList;
+        internal ref SeatUpdated f7fd9a38339494c00b6ba326d60f37b70 => ref ChartLegend;
+        internal ref bool xed5526ddc9ab4bc19cd33ae70c73578b => ref ValueNames;
+        internal ref TPlotEmptyCells s62bab3f38bfe4aa3ab73cfe121dad44b => ref PlotEmptyCells;
+        internal ref Boolean? h1f7b6d806c5749a7aeb8cd6252334bb8 => ref PlotVisOnly;
+        internal ref BitVector16 r75d048a552034718bb935c2ef724f09d => ref DispatchKey;
+        #endregion
     }
 }

@@ -92,6 +92,19 @@ namespace FlexCel.XlsAdapter
             if (secondReader != null && secondReader.TestWhereB()) {return true;}
             return false;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref FirstEnum f6cf0a48c5b29445899e4cce6c64997c5 => ref firstEnum;
+        internal ref GetPath ebc463c32c01d46849a89d8ffa6e62f90 => ref path;
+        internal ref StatusList tcc97e6828a6c4f27bcf1c9309226c310 => ref status;
+        internal ref bool ide826054de954852b82ce2e33e4c231a => ref enabledFlag;
+        internal ref WrappingReader ne65ca3a19c704124aa7184abbc836b19 => ref firstReader;
+        internal ref WrappingReader x06c5663d269545f0aa28eb784b8d6cc7 => ref secondReader;
+        internal ref Double v2f725b0d20754cb3b3fdd73d9b79a4b0 => ref value;
+        internal ref Core.TObjectProperties z10bcb9ca488f45abad0c9329dbc34226 => ref properties;
+        internal ref BitVector16 ia2eda465dbfd4b5ebce8752a5e6d32e9 => ref flags;
+        #endregion
     }
 
     /// <summary>
@@ -151,6 +164,12 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref bool r545f07f5fb114ea7bdbd8a4ae8ff4bed => ref enabled;
+        internal ref DebuggerTarget lac8939332644404c952d629907ba7d68 => ref target;
+        #endregion
     }
 
     internal class FindByCommand
@@ -216,6 +235,12 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal PathUtilities k75de93b216374e19a60378776065cb4c { get { return pathUtilities; } }
+        internal ref FileActions ab4386d26421541469c36793c210fb47a => ref actions;
+        #endregion
     }
 
     internal class ULongLiteral
@@ -271,5 +296,17 @@ namespace FlexCel.XlsAdapter
         {
             BitVector16.ForProperty(ref flags, encoder);
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref long x0af58cc5027c45a2b58188f92963f2d4 => ref number;
+        internal ref bool qeb28db2c91bb445793df0c7134f0d3c8 => ref firstFlag;
+        internal ref DeviceRequest f100c418c16294e68b17f95929a25a28a => ref request;
+        internal ref bool s8d00ea95d5dd48b788dc47bc4570ae32 => ref secondFlag;
+        internal ref long? pd399440798de4003af21003df0d089d1 => ref optionalNumber;
+        internal ref Core.TObjectProperties fd72c32ad5ff649e39e82675c214cdcfa => ref properties;
+        internal ref ReplayProxy dca18a38712654e29901ca821ba33896e => ref proxy;
+        internal ref BitVector16 w75b884ff3e1b4fea9bfe0ea8e85dc41c => ref flags;
+        #endregion
     }
 }

@@ -35,6 +35,16 @@ internal class SystemRoles : BranchingType
     internal long? FirstId;
     internal long? SecondId;
     internal bool SecondFlag;
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ref bool v2a832113df9a45dfb4d0c26c1c9cca51 => ref FirstFlag;
+    internal ref LayerPosition h15a0364cdc88410882625882c5954977 => ref Position;
+    internal ref double i6890e5893372446282fad1aaabc946ee => ref Value;
+    internal ref long? vf61d9582f3bc4607bf55ba7e2ff9e44f => ref FirstId;
+    internal ref long? h271a4bd45b34419daba0431b4f1a6325 => ref SecondId;
+    internal ref bool w881d9a509e9344a29f77492b6c3fcb29 => ref SecondFlag;
+    #endregion
 }
 internal class LeafVFuncOff : BranchingType
 {

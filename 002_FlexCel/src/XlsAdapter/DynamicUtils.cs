@@ -342,4 +342,14 @@ internal class DynamicUtils
         }
         return colid;
     }
+    #region Members used under their hash names
+    // Each calls the member named in its body (the table code reads the column list under these names).
+    internal int d8b18d0872d944f88a7e2b7a60f5a2250 => Count;
+    internal void x17e6c8916a804821926f3147477d630c(TeamsSample field) { Add(field); }
+    internal void caf6b41ca15b74d168b711301c2a12367(int index, TeamsSample field) { Insert(index, field); }
+    internal void m01e168fec8d244e8a2674ac347714565(int index, int count) { RemoveRange(index, count); }
+    internal void t77ae682f06c54d2bb96fb4eb56bc9ac1(ExcelFile xls, PartialInvoker table, TTableDefinition tableDef, DtoType cells, bool createFields) { LoadFromRange(xls, table, tableDef, cells, createFields); }
+    internal string nf5dc94d590334a0294b8de934cb3d984(int index) { return GetDefaultColumnName(index); }
+    internal int dfe6e7bc3d94242ab887a32b4b3284a14() { return GetNextColumnId(); }
+    #endregion
 }

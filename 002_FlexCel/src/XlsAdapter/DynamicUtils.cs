@@ -342,6 +342,7 @@ internal class DynamicUtils
         }
         return colid;
     }
+
     #region Members used under their hash names
     // Each calls the member named in its body (the table code reads the column list under these names).
     internal int d8b18d0872d944f88a7e2b7a60f5a2250 => Count;

@@ -122,5 +122,17 @@ namespace FlexCel.XlsAdapter
                     break;
             }
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal int q32e8b716c2a8493a85f5cf66995b789f { get { return WindowLeft; } set { WindowLeft = value; } }
+        internal int p62a8222aea66430ca043e16b2e18acf8 { get { return WindowTop; } set { WindowTop = value; } }
+        internal int rf1a6d140a2b94a078a771f7e634342da { get { return WindowWidth; } set { WindowWidth = value; } }
+        internal int ucd95ad32ccb344829472f453e8ba5561 { get { return WindowHeight; } set { WindowHeight = value; } }
+        internal int gba9823efacfc4c84be9dc5bad3899828 { get { return WindowOptions; } set { WindowOptions = value; } }
+        internal int a1494f6665b6b41c6825ac35ac6974499 { get { return ActiveSheet; } set { ActiveSheet = value; } }
+        internal int qbe590422677044569b0ad47d53eb2f34 { get { return FirstVisibleTab; } set { FirstVisibleTab = value; } }
+        internal int v61525ecf25f4447e935756b933296979 { get { return TabRatio; } set { TabRatio = value; } }
+        #endregion
     }
 }

@@ -180,6 +180,17 @@ namespace FlexCel.XlsAdapter
         {
             return JumpLine1();
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref WebParameter x76ca0e59fb594307a545dd3fbbe38234 => ref Parameter;
+        internal ref ValueParser sd38c2cf4c592484cb67ad767e6ac52c8 => ref Parser;
+        internal ref double q584556bbe2ae456ba2d1c60915b195bb => ref Scale;
+        internal ref double n69c64aeb819146ad919d840acfaa14e3 => ref Ratio;
+        internal ref double m8c060dd4b38e43379c807d8ef8c593eb => ref Amount;
+        internal ref long[] c8662f48d91af410f912ef9ed74a38b28 => ref Values;
+        internal System.Collections.Generic.List<FlexCel.Core.TObjectProperties> dc988602daf1f469db0f9a9e606c89c80 { get { return Properties; } }
+        #endregion
     }
 }
 

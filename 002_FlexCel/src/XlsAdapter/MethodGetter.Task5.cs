@@ -36,5 +36,16 @@ namespace FlexCel.XlsAdapter
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref int o34cd9687836a4c9ea7c45ad0dfb65c0a => ref IntValue1;
+		internal ref double i4125eabbd2e24495a707893ce9ad3c62 => ref DoubleValue1;
+		internal ref int e3613dde9e3034895856897defe951f82 => ref IntValue2;
+		internal ref double s787fa4bd09764fb2a74e5676815b49fe => ref DoubleValue2;
+		internal ref bool kc091fe6868614bdf916266cefeb56222 => ref Flag;
+		internal ref int ub407bdf19867466a969583237fadc364 => ref Limit;
+		internal ref BitVector16 t006a0b7745fe4b63ba849abe4b3a81b1 => ref Bits;
+		#endregion
 	}
 }

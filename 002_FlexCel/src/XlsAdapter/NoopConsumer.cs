@@ -477,4 +477,15 @@ internal class NoopConsumer : NormalRequest
 
     internal override int NewArray() => checked (base.NewArray() + 12);
     internal void CheckName(SybevoEncoder value) => BitVector16.ForProperty(ref DefaultHorSize, value);
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ushort ie044fb4841c54f178330fc10e07681e4 { get { return Height; } set { Height = value; } }
+    internal int p48880f7450744684988c4fe1cbded096 { get { return FormatIndex; } set { FormatIndex = value; } }
+    internal bool ab9c0730db61340e3a16aaa8c11918ed2 { get { return GenericWriteFlag; } set { GenericWriteFlag = value; } }
+    internal bool if3e694bacf224e8599a5b624db42e11d { get { return ShortInlineVarFlag; } set { ShortInlineVarFlag = value; } }
+    internal bool ge28878a4e6824e169be90fa64f873526 { get { return BaseMockUriSslFlag; } set { BaseMockUriSslFlag = value; } }
+    internal bool j103353fa9dcb413eb2a3006aa609d343 { get { return Attempt1Flag; } set { Attempt1Flag = value; } }
+    internal bool d470818537bf94cb5bc45cee0966fce94 { get { return NestedScopeFlag; } set { NestedScopeFlag = value; } }
+    #endregion
 }

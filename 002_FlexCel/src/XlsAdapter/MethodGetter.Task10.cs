@@ -68,6 +68,15 @@ namespace FlexCel.XlsAdapter
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref bool o7bb6795c350c4ab6a4247bbc28a4ac6b => ref Enabled;
+        internal ref TChartMarkerType e5166e38d25e549838ca98b7c97f34af5 => ref MarkerType;
+        internal ref int id92ce64881cd4190a34672532d6cb762 => ref Value;
+        internal ref TObjectProperties u89265877e1ee4c089b6beaaffd5c9aa6 => ref Properties;
+        internal ref BitVector16 r0527243c760240c3bf0e51ea2d1b059d => ref Bits;
+        #endregion
 	}
 
     /// <summary>
@@ -132,6 +141,11 @@ namespace FlexCel.XlsAdapter
             if (this.Getter != null) m.Getter = this.Getter.GetNonce();
             return m;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal BsonDouble m1c806a577fe44424955005e960154d25 { get { return Value; } set { Value = value; } }
+        #endregion
     }
 
     internal struct UIModes
@@ -147,6 +161,13 @@ namespace FlexCel.XlsAdapter
         {
             return new UIModes() { Value = this.Value.ImportType(), Flag = this.Flag };
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal BsonDouble m6b6410fd7b714aa7940619fab30ebdb9 { get { return Value; } set { Value = value; } }
+        internal bool? j84c2a14748cf429c9012208cf961c0d1 { get { return Flag; } set { Flag = value; } }
+        internal TObjectProperties d53f631c767c745ac919d2156cbeb6be8 { get { return Properties; } set { Properties = value; } }
+        #endregion
     }
 
     /// <summary>
@@ -209,6 +230,14 @@ namespace FlexCel.XlsAdapter
 		{
 			BitVector16.ForProperty(ref Bits, encoder);
 		}		
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref long kf49c871e89084f7d9f480cf6f52dbbea => ref Id;
+        internal ref bool p2b340078ae79455aba14fad666818627 => ref Flag;
+        internal ref SearchScope m5bcffdaa314549bda8b1f810a0b2768c => ref Scope;
+        internal ref BitVector16 qe87d5bd50b7c4c7096411bf0cea44fd3 => ref Bits;
+        #endregion
 	}
 
 	/// <summary>
@@ -302,5 +331,13 @@ namespace FlexCel.XlsAdapter
 			}
 			return false;
 		}		
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal List<MongoOp> gcaa92c62845e4c56ad9caf1c24e9ec47 { get { return Ops; } }
+        internal ref bool af7567a60b8a44a5ab6a92ebe79ecb0e9 => ref Flag;
+        internal ref UIModes v01c64008a23f42b699d0d4efe6fc5bf1 => ref Modes;
+        internal ref BitVector16 uff7218f017ab49359a06d3a742488c99 => ref Bits;
+        #endregion
 	}
 }

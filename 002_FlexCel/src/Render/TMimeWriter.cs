@@ -80,7 +80,7 @@ namespace FlexCel.Render
 			string s = Convert.ToBase64String(data);
 			for (int i = 0; i < s.Length; i += MaxLineLength)
 			{
-				writer.Write(s, i, Math.Min(MaxLineLength, s.Length - i));
+				writer.Write(s.Substring(i, Math.Min(MaxLineLength, s.Length - i)));
 				writer.Write("\r\n");
 			}
 		}

@@ -1,7 +1,5 @@
 using FlexCel.Core;
 
-using Image = Android.Graphics.Bitmap;
-using Bitmap = Android.Graphics.Bitmap;
 using FlexCel.Render.Drawing;
 
 namespace FlexCel.Render

@@ -3,7 +3,6 @@ using FlexCel.Core;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using SkiaSharp;
 using System.Xml;
 
 #nullable enable

@@ -8,7 +8,6 @@ using System.Diagnostics.CodeAnalysis;
 using FlexCel.XlsAdapter;
 using FlexCel.Pdf;
 
-using Android.Graphics;
 
 namespace FlexCel.Render
 {

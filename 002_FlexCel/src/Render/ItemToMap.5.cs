@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using SkiaSharp;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

@@ -7,7 +7,7 @@ namespace FlexCel.Render
 {
     #region ItemToMap
 
-    internal class ItemToMap : MsfDirectory
+    internal partial class ItemToMap : MsfDirectory
     {
         public ItemToMap(IFlxGraphics g, ExcelFile xls, TShapeProperties gpmodiSize, CV_CFL_FPKG evenAvgExp, TUIRectangle nodeLength, TUIRectangle yOfPing,
             double exp, TClippingStyle clipping, bool convertWMFsToBeziers, bool partialContent, bool clipToPixel)

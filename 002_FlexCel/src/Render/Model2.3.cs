@@ -1,5 +1,4 @@
 using System;
-using SkiaSharp;
 using FlexCel.Core;
 using FlexCel.Render;
 

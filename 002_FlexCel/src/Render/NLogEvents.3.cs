@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FlexCel.Core;
 using FlexCel.Report;
 using FlexCel.Pdf;
-using SkiaSharp;
 
 #pragma warning disable 1591
 namespace FlexCel.Render

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-	class NLogEvents : PortableServer
+	partial class NLogEvents : PortableServer
 	{
 		#region Variables
 		private const double CbBlock = 2.5;

@@ -16,10 +16,8 @@ using MonoMac.CoreGraphics;
 using FlexCel.Core;
 namespace FlexCel.Render
 {
-	internal class NullableEnums: ContextStrings
+	internal partial class NullableEnums: ContextStrings
 	{
-		WorkerRole StdErrWriter;
-		ChartStyle PngOptimizer;
 
 		#region Bars
 		/// <summary>

@@ -1,5 +1,3 @@
-extern alias SkiaSharpAlias;
-using SkiaSharp = SkiaSharpAlias::SkiaSharp;
 
 using System;
 using System.Drawing;

@@ -2,11 +2,8 @@ namespace FlexCel.Render
 {
     using System;
     using FlexCel.Core;
-    internal class OrderStatusDto : MvxApplication
+    internal partial class OrderStatusDto : MvxApplication
     {
-        private bool ToExpression;
-        private InnerSource UMINUS;
-        private FlexCel.Core.ChartStyle FileBlobType;
 
         internal static TUIBrush AddDistinct(ExcelFile InnerRoot, int CloseCount, bool BindingParser, ChartStyle InMainThread, int CurrentStepIn)
         {

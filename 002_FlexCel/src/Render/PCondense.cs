@@ -3,7 +3,6 @@ using FlexCel.Core;
 using FlexCel.Pdf;
 using System.IO;
 
-using Android.Graphics;
 
 
 namespace FlexCel.Render

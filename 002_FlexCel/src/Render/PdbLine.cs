@@ -5,7 +5,7 @@ namespace FlexCel.Render
 	
 	using FlexCel.Core;
 
-    internal class PdbLine : OEM_ID
+    internal partial class PdbLine : OEM_ID
     {
         private bool Changing;
         private GsaslProperty ModulesHolders;

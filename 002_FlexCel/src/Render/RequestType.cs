@@ -1,5 +1,4 @@
 using System.Diagnostics.CodeAnalysis;
-using SkiaSharp;
 using FlexCel.Core;
 using FlexCel.Render;
 

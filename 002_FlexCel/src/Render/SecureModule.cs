@@ -12,7 +12,7 @@ using FlexCel.Core;
 namespace FlexCel.Render
 {
 	#region SecureModule
-	internal class SecureModule : SetHandler
+	internal partial class SecureModule : SetHandler
 	{
 		[Borrower]
 		protected ExcelFile ItemIndex;

@@ -1,6 +1,5 @@
 using FlexCel.Render;
 using FlexCel.Core;
-using SkiaSharp;
 
 namespace FlexCel.Render
 {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using System.Collections.Generic;
-using SkiaSharp;
 using FlexCel.Core;
 using FlexCel.Render;
 

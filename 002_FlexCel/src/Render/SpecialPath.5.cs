@@ -4,10 +4,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Render
 {
-    internal class SpecialPath : Immortal
+    internal partial class SpecialPath : Immortal
     {
         private TextMap Unsubscribed;
-        private ChartStyle ExplicitLayout;
         private void CenterViewOn(ExcelChart ExceptionRef, ChartSeries HasBeenStopped, int OAuthVersion, int NodeValue, WarningRegions CacheDiscovery, TUIRectangle UrlData, TUIRectangle PrimalityTest, TBarChartOptions Streamable, MongoMessage RatingsCount, MongoMessage UsingAliases, int LastSegment, double[] XrdsAutoAnswer, double[] RefundAmount, SassServices ChildNodes, TUIRectangle[] BeginColumn, int Responses)
         {
             if (LastSegment <= 0)

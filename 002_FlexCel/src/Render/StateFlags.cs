@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using FlexCel.Core;
-using SkiaSharp;
 
 namespace FlexCel.Render;
 

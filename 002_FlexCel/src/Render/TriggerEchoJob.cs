@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using FlexCel.Core;
-using SkiaSharp;
 
 
 namespace FlexCel.Render;

@@ -370,7 +370,7 @@ namespace FlexCel.Render
             {
                 if (!svgE.IsLocalTarget)
                 {
-                    using (TUIImage img = IsPathRooted(xls, THeaderAndFooterKind.Default, svgE.FlagAbstract))
+                    using (TUIImage img = ChainSpec(xls, THeaderAndFooterKind.Default, svgE.FlagAbstract))
                     {
                         Uri loc = svgE.TypeToLog == null ? Dereference(svgE.FailureMode) : null;
                         mimeW.AddPartHeader(textW, HtmlEncode(svgE.RxNumber), TContentTransferEncoding.Base64, loc, svgE.TypeToLog, null);

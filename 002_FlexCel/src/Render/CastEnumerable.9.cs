@@ -111,7 +111,7 @@ namespace FlexCel.Render
 			// grid colors or icon classes follow.
 			if (cssInfo.Url != null)
 			{
-				this.SerializeInner(html, this.AddBindings(cssInfo.Url, cssInfo.UrlNeedsEscaping));
+				this.SerializeInner(html, AddBindings(cssInfo.Url, cssInfo.UrlNeedsEscaping));
 				return;
 			}
 
@@ -201,7 +201,7 @@ namespace FlexCel.Render
 			if (html == null) return;
 
 			string padding = Escape1("{0:0.##}", Authenticators);
-			string className = this.CloseScope(gridColor);
+			string className = CloseScope(gridColor);
 
 			IsUsingLine(html, "."+className+" {table-layout:fixed; border-collapse:collapse;border-spacing: 0;border:1px solid " + gridColor + "}");
 			IsUsingLine(html, "."+className+" td {overflow:hidden;padding: 0 " + padding + "pt;border:1px solid " + gridColor + "}");

@@ -74,6 +74,14 @@ namespace FlexCel.Render
 		private THtmlFileFormat REFTYPE => WritePartId;
 		private bool CHECKED => ObjectToChecksum;
 		private static double SetEndOfFile(ExcelFile workbook, bool usePrintScale) => SendLiteral1(workbook, usePrintScale);
+		private const string BlueChannel = ShoxErrorNumber;
+		private const string Indigo = DefaultDatetimeFormat;
+		private const string TState = DarkProperty;
+		private const string Pluralizer = CountCube;
+		private const string PolyOuts = ProducerNumberFormat;
+		private double HaveName => UnloadPackageFragments;
+		private TUIColor ErrorCallback => HasDataSourceEditFormUrl;
+		private string Indented { get { return Rectification; } set { Rectification = value; } }
 		#endregion
 
 		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
@@ -243,14 +251,14 @@ namespace FlexCel.Render
 			{
 				UIRequestTools r;
 				if (a.OffsetComparer.InitLookup(format, UnloadPackageFragments, out r)) return r;
-				int oldSeries = a.OffsetComparer.HelpHtmlUrl;
+				int oldSeries = a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8;
 				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HasDataSourceEditFormUrl,
 					 UnloadPackageFragments);
 				if (a.Data != null)
 				{
 					if (oldSeries == 0) TestBsonMinKey(a.Data, editMode, ValidateResult.GetStringIndex<string>(), ValidateResult.GetStringIndex<string>(), null);
 					r = a.OffsetComparer[format, UnloadPackageFragments];
-					if (oldSeries < a.OffsetComparer.HelpHtmlUrl) TraceException(a.Data, r.ReadPoint, r.SButton);
+					if (oldSeries < a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8) TraceException(a.Data, r.ReadPoint, r.SButton);
 					return r;
 				}
 			}

@@ -1,0 +1,23 @@
+namespace FlexCel.Render
+{
+	/// <summary>
+	/// Side of the cell that a text is aligned to once general alignment and right-to-left sheets are resolved.
+	/// </summary>
+	internal enum VariableSlot
+	{
+		/// <summary>
+		/// Left.
+		/// </summary>
+		EndPoints,
+
+		/// <summary>
+		/// Center.
+		/// </summary>
+		SrcPtrs,
+
+		/// <summary>
+		/// Right.
+		/// </summary>
+		FastSerializer
+	}
+}

@@ -376,7 +376,7 @@ namespace FlexCel.Render
                     
                     string name;
                     string sheetName;
-                    if (exportState.Addend.X86Module(xls, link.TextMark, out name, out sheetName))
+                    if (exportState.Addend.PrivateList(xls, link.TextMark, out name, out sheetName))
                     {
                         teamName1 = GetTeamAdmins(xls, exportState, sheetName);
                         return teamName1 + "#" + EndOfLine3(name);

@@ -84,6 +84,17 @@ namespace FlexCel.Render
 		private string Indented { get { return Rectification; } set { Rectification = value; } }
 		#endregion
 
+		#region Options the export sets after creating the engine
+		/// <summary>Named ranges that start at a cell get an anchor with their id.</summary>
+		internal bool ErrorResult = true;
+		/// <summary>Hyperlinks open in a new window.</summary>
+		internal bool NewParameter;
+		/// <summary>Images are written inside the page as data URIs instead of being saved.</summary>
+		internal bool CreatedTables;
+		/// <summary>In MHTML, images are linked by content id ("cid:") instead of by their location.</summary>
+		internal bool StartNode;
+		#endregion
+
 		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
 		{
 			FixedMask = version;

@@ -26,6 +26,10 @@ namespace FlexCel.Render
 		private THtmlImageFormat FSavedImagesFormat = THtmlImageFormat.Png;
 		private double FImageResolution = 96;
 		private bool FUsePrintScale;
+		private bool FExportNamedRanges = true;
+		private bool FOpenLinksInNewWindow;
+		private bool FEmbedImages;
+		private bool FMHtmlImagesByContentId;
 		private THtmlSpreadView FSheetView = new THtmlSpreadView();
 		private volatile bool FCanceled;
 		private readonly FlexCelHtmlExportProgress FProgress = new FlexCelHtmlExportProgress();
@@ -126,6 +130,26 @@ namespace FlexCel.Render
 		/// When true, and the sheet is not set to fit its pages, the export is zoomed by the print scale of the sheet.
 		/// </summary>
 		public bool UsePrintScale { get { return FUsePrintScale; } set { FUsePrintScale = value; } }
+
+		/// <summary>
+		/// When true, each named range that starts at an exported cell gets an anchor, so that links can point to it.
+		/// </summary>
+		public bool ExportNamedRanges { get { return FExportNamedRanges; } set { FExportNamedRanges = value; } }
+
+		/// <summary>
+		/// When true, hyperlinks of cells open in a new window.
+		/// </summary>
+		public bool OpenLinksInNewWindow { get { return FOpenLinksInNewWindow; } set { FOpenLinksInNewWindow = value; } }
+
+		/// <summary>
+		/// When true, images are written inside the page as data URIs, and no image file is saved.
+		/// </summary>
+		public bool EmbedImages { get { return FEmbedImages; } set { FEmbedImages = value; } }
+
+		/// <summary>
+		/// In MHTML files, true links each image by a content id ("cid:"), false by its location.
+		/// </summary>
+		public bool MHtmlImagesByContentId { get { return FMHtmlImagesByContentId; } set { FMHtmlImagesByContentId = value; } }
 
 		/// <summary>
 		/// What of the sheet's view the export follows (grid lines, headings, print areas) and how cells react to the mouse.
@@ -246,7 +270,7 @@ namespace FlexCel.Render
 			TCssInformation cssInfo = new TCssInformation((TextWriter)null, null);
 			SectionSym section = new SectionSym(cssInfo, null, this, TUIColor.Empty);
 			BulgeEffect writer = new BulgeEffect(html, htmlFileName);
-			bool exportImages = htmlFileName != null || mime != null;
+			bool exportImages = htmlFileName != null || mime != null || FEmbedImages;
 
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, writer, imagePath, exportImages);
 
@@ -282,7 +306,7 @@ namespace FlexCel.Render
 
 			CastEnumerable engine = CreateEngine(null);
 			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
-			bool exportImages = htmlFileName != null;
+			bool exportImages = htmlFileName != null || FEmbedImages;
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new BulgeEffect(null, htmlFileName), imagePath, exportImages);
 
 			state.Add(engine, this, new UpdateHelper(xls, htmlFileName, xls.ActiveSheet, ranges, section, exportImages), imagePath, HasImages(xls));
@@ -314,8 +338,13 @@ namespace FlexCel.Render
 			imageSettings.IsHighlighting = FImageResolution;
 			ReplicaSetTag images = new ReplicaSetTag(imageSettings, FSavedImagesFormat);
 
-			return new CastEnumerable(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,
+			CastEnumerable engine = new CastEnumerable(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,
 				FVerticalTextAsImages, images, 1, null, false, false, FSavedImagesFormat == THtmlImageFormat.Png, TUIColor.Empty, false, FUsePrintScale, FSheetView, this);
+			engine.ErrorResult = FExportNamedRanges;
+			engine.NewParameter = FOpenLinksInNewWindow;
+			engine.CreatedTables = FEmbedImages;
+			engine.StartNode = FMHtmlImagesByContentId;
+			return engine;
 		}
 
 		private ExcelFile CheckWorkbook()

@@ -25,6 +25,7 @@ namespace FlexCel.Render
 		private bool FVerticalTextAsImages = true;
 		private THtmlImageFormat FSavedImagesFormat = THtmlImageFormat.Png;
 		private double FImageResolution = 96;
+		private TImageNaming FImageNaming = TImageNaming.Default;
 		private bool FUsePrintScale;
 		private bool FExportNamedRanges = true;
 		private bool FOpenLinksInNewWindow;
@@ -125,6 +126,11 @@ namespace FlexCel.Render
 		/// Resolution of the images saved, in pixels per inch.
 		/// </summary>
 		public double ImageResolution { get { return FImageResolution; } set { FImageResolution = value; } }
+
+		/// <summary>
+		/// How the image files saved are named.
+		/// </summary>
+		public TImageNaming ImageNaming { get { return FImageNaming; } set { FImageNaming = value; } }
 
 		/// <summary>
 		/// When true, and the sheet is not set to fit its pages, the export is zoomed by the print scale of the sheet.
@@ -249,7 +255,7 @@ namespace FlexCel.Render
 		/// Exports the active sheet to a writer.
 		/// </summary>
 		/// <param name="html">Where the page (or the MHTML archive) is written. Its encoding is the one the page declares.</param>
-		/// <param name="htmlFileName">File the writer goes to, after which the images are named and placed; null when there is none, and then images are only saved by the <see cref="SaveImage"/> event (or inside an MHTML archive).</param>
+		/// <param name="htmlFileName">File the writer goes to, after which the images are named and placed; null when there is none, and then images are only saved by the <see cref="SaveImage"/> event, inside an MHTML archive or inside the page (<see cref="EmbedImages"/>).</param>
 		/// <param name="imagePath">Folder of the images, relative to the page.</param>
 		/// <param name="extraInfo">Text to add to the page, or null.</param>
 		public void Export(TextWriter html, string htmlFileName, string imagePath, THtmlExtraInfo extraInfo)
@@ -336,6 +342,7 @@ namespace FlexCel.Render
 		{
 			EnumSerializer imageSettings = new EnumSerializer();
 			imageSettings.IsHighlighting = FImageResolution;
+			imageSettings.LogimelnoTrale = FImageNaming;
 			ReplicaSetTag images = new ReplicaSetTag(imageSettings, FSavedImagesFormat);
 
 			CastEnumerable engine = new CastEnumerable(FClassPrefix, FHtmlVersion, mime == null ? THtmlFileFormat.Html : THtmlFileFormat.MHtml, mime, FHidePrintObjects, FHtmlFixes,

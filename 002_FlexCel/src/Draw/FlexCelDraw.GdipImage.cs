@@ -2,6 +2,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.Versioning;
+using Encoder = System.Drawing.Imaging.Encoder;
 
 using FlexCel.Core;
 

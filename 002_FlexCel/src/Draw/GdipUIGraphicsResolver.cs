@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using System.Drawing.Imaging;
 using System.IO;
 using FlexCel.Core;
 
@@ -349,50 +348,31 @@ namespace FlexCel.Draw
 
 		#region Images
 		/// <summary>
-		/// Draws the image. The stored streams are not needed: GDI+ draws the decoded image.
-		/// Metafiles with a part or a color change are drawn as bitmaps.
+		/// Draws the image. The stored streams are not needed: GDI+ draws the decoded image. A part
+		/// of the image or changed colors are drawn from a changed copy of that part.
 		/// </summary>
 		public override void DrawImage(TUIImage image, TUIRectangle destRect, TUIRectangle sourceRect, long transparentColor, int brightness, int contrast, int gamma, TUIColor recolor, Stream imageData, Stream altImageData)
 		{
 			if (image == null || image.Width <= 0 || image.Height <= 0) return;
-			Image Handle = ((TGdipUIImage)image).Handle;
 
-			bool Adjusted = brightness != 0 || contrast != 65536 || gamma != 0 || !recolor.IsEmpty;
-			ImageAttributes Attributes = null;
-			try
+			bool Changed = transparentColor != -1 || brightness != 0 || contrast != 65536 || gamma != 0 || !recolor.IsEmpty;
+			if (!Changed && sourceRect.Left == 0 && sourceRect.Top == 0 && sourceRect.Width == image.Width && sourceRect.Height == image.Height)
 			{
-				TGdipUIImage.SetTransparentColor(ref Attributes, transparentColor);
-				TGdipUIImage.SetGamma(ref Attributes, gamma);
-
-				if (!Adjusted && Attributes == null && sourceRect.Left == 0 && sourceRect.Top == 0 && sourceRect.Width == image.Width && sourceRect.Height == image.Height)
-				{
-					FGraphics.DrawImage(Handle, ToRect(destRect));
-					return;
-				}
-
-				Image Img = image.IsMetafile ? TGdipUIImage.RasterizeWMF(Handle) : Handle;
-				try
-				{
-					if (!recolor.IsEmpty) TGdipUIImage.MakeImageGray(ref Attributes, recolor);
-					else TGdipUIImage.AdjustImage(ref Attributes, brightness, contrast);
-
-					// Upper left, upper right and lower left corners; GDI+ works out the fourth.
-					PointF[] DestPoints = new PointF[]
-					{
-						new PointF(C(destRect.Left), C(destRect.Top)),
-						new PointF(C(destRect.Right), C(destRect.Top)),
-						new PointF(C(destRect.Left), C(destRect.Bottom))
-					};
-					FGraphics.DrawImage(Img, DestPoints, ToRect(sourceRect), GraphicsUnit.Pixel, Attributes);
-				}
-				finally
-				{
-					if (!ReferenceEquals(Img, Handle)) Img.Dispose();
-				}
+				FGraphics.DrawImage(((TGdipUIImage)image).Handle, ToRect(destRect));
+				return;
 			}
-			finally
+
+			using (TUIImage Part = image.GetImageWithAtts(sourceRect, transparentColor, brightness, contrast, gamma, recolor, Changed))
 			{
-				if (Attributes != null) Attributes.Dispose();
+				Image Img = ((TGdipUIImage)Part).Handle;
+				// Upper left, upper right and lower left corners; GDI+ works out the fourth.
+				PointF[] DestPoints = new PointF[]
+				{
+					new PointF(C(destRect.Left), C(destRect.Top)),
+					new PointF(C(destRect.Right), C(destRect.Top)),
+					new PointF(C(destRect.Left), C(destRect.Bottom))
+				};
+				FGraphics.DrawImage(Img, DestPoints, new RectangleF(0, 0, Img.Width, Img.Height), GraphicsUnit.Pixel);
 			}
 		}
 		#endregion

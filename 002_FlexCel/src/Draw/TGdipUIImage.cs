@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using FlexCel.Core;
 
 namespace FlexCel.Draw
@@ -118,18 +119,22 @@ namespace FlexCel.Draw
 		}
 
 		/// <summary>
-		/// Draws the part src of the image on a new bitmap of src's size, through atts (may be null).
+		/// Draws the part src of the image (metafiles as pixels) on a new 32 bit bitmap of src's
+		/// size, through atts (may be null).
 		/// </summary>
-		private TGdipUIImage Redraw(Rectangle src, ImageAttributes atts)
+		private Bitmap Redraw(Rectangle src, ImageAttributes atts)
 		{
+			Image Source = IsMetafile ? RasterizeWMF(FHandle) : FHandle;
 			Bitmap Result = NewBitmap(src.Width, src.Height, FHandle);
 			try
 			{
 				using (Graphics g = Graphics.FromImage(Result))
 				{
+					// A copy at the same size: each pixel maps to one pixel, with no blending of
+					// neighbours.
 					g.PixelOffsetMode = PixelOffsetMode.Half;
-					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-					g.DrawImage(FHandle, new Rectangle(0, 0, src.Width, src.Height), src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, atts);
+					g.InterpolationMode = InterpolationMode.NearestNeighbor;
+					g.DrawImage(Source, new Rectangle(0, 0, src.Width, src.Height), src.X, src.Y, src.Width, src.Height, GraphicsUnit.Pixel, atts);
 				}
 			}
 			catch
@@ -137,7 +142,11 @@ namespace FlexCel.Draw
 				Result.Dispose();
 				throw;
 			}
-			return new TGdipUIImage(Result, true);
+			finally
+			{
+				if (!ReferenceEquals(Source, FHandle)) Source.Dispose();
+			}
+			return Result;
 		}
 
 		private Rectangle Whole { get { return new Rectangle(0, 0, FHandle.Width, FHandle.Height); } }
@@ -178,28 +187,23 @@ namespace FlexCel.Draw
 					new float[] {0, 0, 0, 1, 0},
 					new float[] {0, 0, 0, 0, 1}
 				}));
-				return Redraw(Whole, atts);
+				return new TGdipUIImage(Redraw(Whole, atts), true);
 			}
 		}
 
 		/// <inheritdoc />
 		public override TUIImage ConvertToBiLevel()
 		{
-			using (ImageAttributes atts = new ImageAttributes())
+			Bitmap Result = Redraw(Whole, null);
+			// Pixels lighter than middle gray (weighted as the eye sees them) become white, the
+			// others black; alpha stays.
+			MapPixels(Result, argb =>
 			{
-				// Gray first, then a steep gain around the middle gray pushes each pixel to black
-				// or white.
-				const float Gain = 1000f;
-				atts.SetColorMatrix(new ColorMatrix(new float[][]
-				{
-					new float[] {0.299f * Gain, 0.299f * Gain, 0.299f * Gain, 0, 0},
-					new float[] {0.587f * Gain, 0.587f * Gain, 0.587f * Gain, 0, 0},
-					new float[] {0.114f * Gain, 0.114f * Gain, 0.114f * Gain, 0, 0},
-					new float[] {0, 0, 0, 1, 0},
-					new float[] {-Gain / 2, -Gain / 2, -Gain / 2, 0, 1}
-				}));
-				return Redraw(Whole, atts);
-			}
+				int r = (argb >> 16) & 0xFF, g = (argb >> 8) & 0xFF, b = argb & 0xFF;
+				bool Light = 0.299 * r + 0.587 * g + 0.114 * b >= 127.5;
+				return (argb & unchecked((int)0xFF000000)) | (Light ? 0xFFFFFF : 0);
+			});
+			return new TGdipUIImage(Result, true);
 		}
 
 		/// <inheritdoc />
@@ -219,89 +223,77 @@ namespace FlexCel.Draw
 
 		internal override TUIImage GetTextureBitmap(TUIImageAttributes Attr)
 		{
-			return Redraw(Whole, Attr == null ? null : ((TGdipUIImageAttributes)Attr).Handle);
+			return new TGdipUIImage(Redraw(Whole, Attr == null ? null : ((TGdipUIImageAttributes)Attr).Handle), true);
 		}
 
 		internal override TUIImage GetImageWithAtts(TUIRectangle srcRect, long transparentColor, int brightness, int contrast, int gamma, TUIColor shadowColor, bool ChangedParams)
 		{
 			Rectangle src = new Rectangle((int)Math.Round(srcRect.Left), (int)Math.Round(srcRect.Top), (int)Math.Round(srcRect.Width), (int)Math.Round(srcRect.Height));
-			if (!ChangedParams) return Redraw(src, null);
-
-			ImageAttributes atts = null;
-			try
-			{
-				SetTransparentColor(ref atts, transparentColor);
-				if (!shadowColor.IsEmpty) MakeImageGray(ref atts, shadowColor);
-				else
-				{
-					AdjustImage(ref atts, brightness, contrast);
-					SetGamma(ref atts, gamma);
-				}
-				return Redraw(src, atts);
-			}
-			finally
-			{
-				if (atts != null) atts.Dispose();
-			}
+			Bitmap Result = Redraw(src, null);
+			if (ChangedParams) ApplyChanges(Result, transparentColor, brightness, contrast, gamma, shadowColor);
+			return new TGdipUIImage(Result, true);
 		}
 		#endregion
 
-		#region Attributes
+		#region Pixels
 		/// <summary>
-		/// Makes transparentColor (0x00BBGGRR, the low byte is red) transparent. -1 means none.
+		/// Replaces each pixel of a 32 bit ARGB bitmap by map(pixel).
 		/// </summary>
-		internal static void SetTransparentColor(ref ImageAttributes atts, long transparentColor)
+		private static void MapPixels(Bitmap bmp, Func<int, int> map)
 		{
-			if (transparentColor == -1) return;
-			Color Key = Color.FromArgb((int)(transparentColor & 0xFF), (int)((transparentColor >> 8) & 0xFF), (int)((transparentColor >> 16) & 0xFF));
-			if (atts == null) atts = new ImageAttributes();
-			atts.SetColorKey(Key, Key);
-		}
-
-		/// <summary>
-		/// Applies gamma in 16.16 fixed point (65536 is 1.0). 0 means unchanged.
-		/// </summary>
-		internal static void SetGamma(ref ImageAttributes atts, int gamma)
-		{
-			if (gamma == 0) return;
-			if (atts == null) atts = new ImageAttributes();
-			atts.SetGamma((uint)gamma / 65536f);
-		}
-
-		/// <summary>
-		/// Paints every pixel in color, keeping the shape of the image through its alpha.
-		/// </summary>
-		internal static void MakeImageGray(ref ImageAttributes atts, TUIColor color)
-		{
-			if (atts == null) atts = new ImageAttributes();
-			atts.SetColorMatrix(new ColorMatrix(new float[][]
+			Rectangle r = new Rectangle(0, 0, bmp.Width, bmp.Height);
+			BitmapData Data = bmp.LockBits(r, ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+			try
 			{
-				new float[5],
-				new float[5],
-				new float[5],
-				new float[] {0, 0, 0, color.A / 255f, 0},
-				new float[] {color.R / 255f, color.G / 255f, color.B / 255f, 0, 1}
-			}));
+				int[] Row = new int[bmp.Width];
+				for (int y = 0; y < bmp.Height; y++)
+				{
+					IntPtr p = new IntPtr(Data.Scan0.ToInt64() + (long)y * Data.Stride);
+					Marshal.Copy(p, Row, 0, Row.Length);
+					for (int x = 0; x < Row.Length; x++) Row[x] = map(Row[x]);
+					Marshal.Copy(Row, 0, p, Row.Length);
+				}
+			}
+			finally
+			{
+				bmp.UnlockBits(Data);
+			}
 		}
 
 		/// <summary>
-		/// Applies brightness (0 unchanged, added to each channel) and contrast (65536 unchanged,
-		/// scaling each channel around its middle), both in 1/65536 units.
+		/// Changes the pixels of a 32 bit ARGB bitmap: transparentColor (0x00BBGGRR, the low byte is
+		/// red; -1 for none) becomes transparent; then, when recolor isn't empty, every pixel is
+		/// painted in it, keeping the shape of the image through its alpha; else brightness (0
+		/// unchanged, added to each channel) and contrast (65536 unchanged, scaling each channel
+		/// around its middle), both in 1/65536 units, and gamma (65536 is 1.0, 0 unchanged; each
+		/// channel is raised to it) are applied.
 		/// </summary>
-		internal static void AdjustImage(ref ImageAttributes atts, int brightness, int contrast)
+		internal static void ApplyChanges(Bitmap bmp, long transparentColor, int brightness, int contrast, int gamma, TUIColor recolor)
 		{
-			if (brightness == 0 && contrast == 65536) return;
-			float c = contrast / 65536f;
-			float Offset = 0.5f * (1 - c) + brightness / 65536f;
-			if (atts == null) atts = new ImageAttributes();
-			atts.SetColorMatrix(new ColorMatrix(new float[][]
+			int Key = transparentColor == -1 ? -1 : (int)(((transparentColor & 0xFF) << 16) | (transparentColor & 0xFF00) | ((transparentColor >> 16) & 0xFF));
+			double c = contrast / 65536.0;
+			double b = brightness / 65536.0;
+			double g = gamma == 0 ? 1 : (uint)gamma / 65536.0;
+			bool Adjust = brightness != 0 || contrast != 65536 || gamma != 0;
+			if (Key == -1 && recolor.IsEmpty && !Adjust) return;
+
+			MapPixels(bmp, argb =>
 			{
-				new float[] {c, 0, 0, 0, 0},
-				new float[] {0, c, 0, 0, 0},
-				new float[] {0, 0, c, 0, 0},
-				new float[] {0, 0, 0, 1, 0},
-				new float[] {Offset, Offset, Offset, 0, 1}
-			}));
+				if (Key != -1 && (argb & 0xFFFFFF) == Key) return 0;
+				int a = (argb >> 24) & 0xFF;
+				if (!recolor.IsEmpty) return ((a * recolor.A / 255) << 24) | (recolor.R << 16) | (recolor.G << 8) | recolor.B;
+				if (!Adjust) return argb;
+				return (a << 24) | (Channel((argb >> 16) & 0xFF, c, b, g) << 16) | (Channel((argb >> 8) & 0xFF, c, b, g) << 8) | Channel(argb & 0xFF, c, b, g);
+			});
+		}
+
+		private static int Channel(int v, double contrast, double brightness, double gamma)
+		{
+			double d = (v / 255.0 - 0.5) * contrast + 0.5 + brightness;
+			if (d <= 0) return 0;
+			if (d >= 1) return 255;
+			if (gamma != 1) d = Math.Pow(d, gamma);
+			return (int)Math.Round(d * 255);
 		}
 
 		/// <summary>

@@ -1,0 +1,98 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Base of the tokens that use a parameter of a lambda by its name; the name is the identity
+	/// used in equality and in formula text. It is the twin of ListBlobEntry, for the tokens of
+	/// IsTypeFunction.
+	/// </summary>
+	internal abstract class NormHiLoKey: IsTypeFunction
+	{
+		protected readonly string TheServices;
+
+		internal NormHiLoKey(string aName)
+			: base(0)
+		{
+			TheServices = aName;
+		}
+
+		/// <summary>
+		/// Evaluates the value a parameter holds. A 3D range value is evaluated as a reference
+		/// (in its own workbook when it names one); any other value is returned as is.
+		/// </summary>
+		internal static object FindTypeMapFor(OrderLine Context, BoxedCast Calc, ProxyBase Options, SparkleWatcher Stack, object Value)
+		{
+			TXls3DRange Range = Value as TXls3DRange;
+			if (Range == null) return Value;
+
+			OrderLine Lookup = LocateBook(Context, Range.FileName);
+			// An unresolved linked workbook makes the reference #REF!.
+			if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
+
+			return Calc.OnFailed(Lookup, Range.FileName, Range.Sheet1, Range.Sheet2,
+				Range.Top, Range.Left, Range.Bottom, Range.Right, Options, Stack);
+		}
+
+		/// <summary>
+		/// Returns the value a parameter holds as a reference: a 3D range becomes its two corners,
+		/// the first sheet's top-left and the last sheet's bottom-right. Values already in
+		/// reference form pass through; everything else is #REF!.
+		/// </summary>
+		protected static object SetSortMode(OrderLine Context, object Value)
+		{
+			TXls3DRange Range = Value as TXls3DRange;
+			if (Range != null)
+			{
+				OrderLine Lookup = LocateBook(Context, Range.FileName);
+				if (Lookup == null) return TFlxFormulaErrorValue.ErrRef;
+
+				return new ConversionType[]
+				{
+					new ConversionType(Lookup.QuitRequested, null, Range.Sheet1, Range.Top, Range.Left),
+					new ConversionType(Lookup.QuitRequested, null, Range.Sheet2, Range.Bottom, Range.Right)
+				};
+			}
+
+			if (Value is ConversionType[] || Value is ConversionType) return Value;
+
+			return TFlxFormulaErrorValue.ErrRef;
+		}
+
+		/// <summary>
+		/// A range with a file name runs on a copy of the context that points to that workbook,
+		/// leaving the caller's untouched. Returns null when the workbook is not open.
+		/// </summary>
+		private static OrderLine LocateBook(OrderLine Context, string FileName)
+		{
+			if (string.IsNullOrEmpty(FileName)) return Context;
+
+			ExcelFile Other = Context.QuitRequested.IsGlobal(FileName);
+			if (Other == null) return null;
+
+			OrderLine Result = Context.XorOperator();
+			Result.GetItemById(Other);
+			return Result;
+		}
+
+		internal override bool GetCursorPos(IsTypeFunction Other)
+		{
+			if (!base.GetCursorPos(Other)) return false;
+
+			NormHiLoKey OtherName = Other as NormHiLoKey;
+			if (OtherName == null) return false;
+
+			return OtherName.TheServices == TheServices;
+		}
+
+		internal override TracedNode CheckpointData { get { return TracedNode.MockClient; } }
+
+		/// <summary>
+		/// The name as formula text writes it. Files store it with the "_xlpm." prefix: with
+		/// AddPrefix and name x it gives "_xlpm.x".
+		/// </summary>
+		internal string AddWithAlias(bool AddPrefix)
+		{
+			if (AddPrefix) return "_xlpm." + TheServices;
+			return TheServices;
+		}
+	}
+}

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 #endif
 using System.Collections.Generic;
 using FlexCel.Core;
-using FlexCel.Xls;
 
 namespace FlexCel.AddinFunctions
 {

@@ -3,7 +3,6 @@ using System;
 using System.Windows.Forms;
 #endif
 using FlexCel.Core;
-using FlexCel.Xls;
 
 namespace FlexCel.AddinFunctions
 {

@@ -2,7 +2,6 @@
 using System.Windows.Forms;
 #endif
 using FlexCel.Core;
-using FlexCel.Xls;
 
 namespace FlexCel.AddinFunctions
 {

@@ -1,18 +1,17 @@
 using System;
 using System.Globalization;
 using System.Resources;
-using FlexCel.Resources;
 
 namespace FlexCel.Core
 {
 	/// <summary>
 	/// The FunctionNames resources: the name that formula text uses for each function key. The
-	/// names come from the table in <see cref="EventBuffer"/>, and they are the same in every
+	/// names come from the table in <see cref="global::FlexCel.Resources.EventBuffer"/>, and they are the same in every
 	/// culture, so formulas read and write alike everywhere.
 	/// </summary>
 	internal sealed class FunctionNamesResourceManager : ResourceManager
 	{
-		private readonly EventBuffer Names = new EventBuffer();
+		private readonly global::FlexCel.Resources.EventBuffer Names = new global::FlexCel.Resources.EventBuffer();
 
 		/// <summary>
 		/// Returns the name of a function key. Keys that the table doesn't hold follow its rule:

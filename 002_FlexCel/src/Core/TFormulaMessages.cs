@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using FlexCel.Resources;
 
 namespace FlexCel.Core
 {
@@ -20,7 +19,7 @@ namespace FlexCel.Core
 		#region Loading
 		private static string[] LoadTokens()
 		{
-			OEM_ID res = new OEM_ID();
+			global::FlexCel.Resources.OEM_ID res = new global::FlexCel.Resources.OEM_ID();
 			TFormulaToken[] keys = (TFormulaToken[])Enum.GetValues(typeof(TFormulaToken));
 			string[] result = new string[keys.Length];
 			foreach (TFormulaToken key in keys)
@@ -36,7 +35,7 @@ namespace FlexCel.Core
 
 		private static Dictionary<TFlxFormulaErrorValue, string> LoadErrors()
 		{
-			OEM_ID res = new OEM_ID();
+			global::FlexCel.Resources.OEM_ID res = new global::FlexCel.Resources.OEM_ID();
 			Dictionary<TFlxFormulaErrorValue, string> result = new Dictionary<TFlxFormulaErrorValue, string>();
 			foreach (TFlxFormulaErrorValue err in Enum.GetValues(typeof(TFlxFormulaErrorValue)))
 			{
@@ -49,7 +48,7 @@ namespace FlexCel.Core
 			return result;
 		}
 
-		private static bool HasKey(OEM_ID res, string key)
+		private static bool HasKey(global::FlexCel.Resources.OEM_ID res, string key)
 		{
 			try
 			{
@@ -91,7 +90,7 @@ namespace FlexCel.Core
 		{
 			string result;
 			if (Errors.TryGetValue(err, out result)) return result;
-			return new OEM_ID().QueryableGroup("fmErrUnknown");
+			return new global::FlexCel.Resources.OEM_ID().QueryableGroup("fmErrUnknown");
 		}
 
 		/// <summary>

@@ -118,6 +118,22 @@ namespace FlexCel.XlsAdapter
             v.Text = this.Text;
             return v;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal SettingsModel cd872f68915c6464cb9f779a38a830c6c { get { return Settings; } set { Settings = value; } }
+        internal TObjectProperties bc8f40d7063194f0e81870600b136a2e6 { get { return Properties; } set { Properties = value; } }
+        internal BlockSym32 q9393ecb1b78e4ffe8e256fbd3bce82bf { get { return Block; } set { Block = value; } }
+        internal JsonProcessor bf67c809bb21a41d29ec63204fe8f8b7e { get { return Processor; } set { Processor = value; } }
+        internal bool? le2e575d35d8b4782b7c82b70806f3059 { get { return Flag1; } set { Flag1 = value; } }
+        internal bool? e24540c43b4ff42029dc82d56ab0b5d02 { get { return Flag2; } set { Flag2 = value; } }
+        internal bool? a82a0f65f6cee49ac8ff85e8254763db7 { get { return Flag3; } set { Flag3 = value; } }
+        internal bool? be1183c5c6fdb4af0b8a47dcc4f5fdabb { get { return Flag4; } set { Flag4 = value; } }
+        internal bool? m2d6e0d14e1604dbbad20fe3b93394dd1 { get { return Flag5; } set { Flag5 = value; } }
+        internal bool? v9814f6d205e44038b934918049f40b42 { get { return Flag6; } set { Flag6 = value; } }
+        internal bool? xe3785d226be44918822bd49858f064f5 { get { return Flag7; } set { Flag7 = value; } }
+        internal string d8bbdcb107d25454d88b2fb48f2cc9f1d { get { return Text; } set { Text = value; } }
+        #endregion
     }
 
     internal struct SearchScope

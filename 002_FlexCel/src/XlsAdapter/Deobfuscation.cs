@@ -313,6 +313,12 @@ namespace FlexCel.XlsAdapter
     {
         internal string Path;
         internal bool Enabled;
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal string i23fcfe4c14214a209212d12e99f34f67 { get { return Path; } set { Path = value; } }
+        internal bool g44fb483570b345e892cb2a6d2f3a95e9 { get { return Enabled; } set { Enabled = value; } }
+        #endregion
     }
 
     enum SubClassMap

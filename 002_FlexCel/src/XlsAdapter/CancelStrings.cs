@@ -26,5 +26,12 @@ public BitVector16 Options;
 			return action;
 		}
 
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref string e7e26051ee2b8473082b69172f007cc70 => ref Name;
+		internal ref GivenCodeThen[] vfbb1ebbdac2e42f0a64a634372cbd3d7 => ref Items;
+		internal ref BitVector16 e18b2519cfef94f539bd14c03af426183 => ref Options;
+		#endregion
 }
 }

@@ -166,4 +166,9 @@ internal class InfoNode
     {
         return SEMICOLON.IndexOf(centerCell);
     }
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal int p9851b6453f5d40edb1c6e2a6d281ce89 { get { return _count; } }
+    #endregion
 }

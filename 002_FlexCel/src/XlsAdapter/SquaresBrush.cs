@@ -23,5 +23,11 @@ public BitVector16 Options;
 			return action;
 		}
 
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref CookieEndpoint[] yc149c939d79a4197b81cf72d5ddf7a43 => ref Entries;
+		internal ref BitVector16 o0f5bd166c8ee48a8a3b2bcf1025beb33 => ref Options;
+		#endregion
 }
 }

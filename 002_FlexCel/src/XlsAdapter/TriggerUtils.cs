@@ -28,5 +28,12 @@ namespace FlexCel.XlsAdapter
 			oFile.ExpandNodes((ushort)SecondValue);
 			oFile.ExpandNodes((ushort)ThirdValue);
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref ushort re7ed71fde9df48f2a25ed532caf6def3 => ref FirstValue;
+		internal ref int ee8b98eab3dc54897a4e92fcd6ffe0573 => ref SecondValue;
+		internal ref int o55302b642ac9455785ac71cf26c48b8c => ref ThirdValue;
+		#endregion
 	}
 }

@@ -1537,5 +1537,10 @@ namespace FlexCel.XlsAdapter
 				ret = reader.Read();
 			}
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal bool h9748f13f52254d06b6b93b097025d034 { get { return IsEmptyElement; } }
+		#endregion
     }
 }

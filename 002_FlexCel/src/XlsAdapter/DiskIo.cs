@@ -1130,5 +1130,10 @@ namespace FlexCel.XlsAdapter
         }
 
 		#endregion
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal System.Text.Encoding a61dc9b3fd8284a6388045e758c819638 { get { return EndButton.Encoding; } }
+		#endregion
 	}
 }

@@ -52,5 +52,15 @@ namespace FlexCel.XlsAdapter
         {
             return new Core.TChartTrendlineLabel { FormatCode = settings.i23fcfe4c14214a209212d12e99f34f67, SourceLinked = settings.g44fb483570b345e892cb2a6d2f3a95e9 };
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref Redirectable l512e640b867543609aab62ad4abb87b8 => ref redirectable;
+        internal ref MethodGetter vd121b99d25814211b0ee0ee9c74e1dea => ref methodGetter;
+        internal ref SettingsModel s205815c0dea8441dae5faf22a127bd5c => ref settings;
+        internal ref Core.TObjectProperties oada512df17a24dc385961b9bd6fec351 => ref properties;
+        internal ref Core.BlockSym32 k4f246e83834343f19487077a6bdfb479 => ref blockSym;
+        internal ref BitVector16 f43f9baf1dc4045029140fb76bb88f27f => ref flags;
+        #endregion
     }
 }

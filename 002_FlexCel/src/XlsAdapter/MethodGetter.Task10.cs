@@ -37,6 +37,16 @@ namespace FlexCel.XlsAdapter
             BitVector16.ForProperty(ref Bits, encoder);
 		}		
 
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref long ze48a7d881caa495d9faca003fd32aefb => ref Id;
+        internal ref TObjectProperties kdca9e708f21f4b76a88c48df06f895de => ref Properties;
+        internal ref BlockSym32 zefc794fb30b74041a98580ef6fe452e6 => ref Block;
+        internal ref DeviceRequest z190c4e8219144bb9a32ef41ae3b96576 => ref Request;
+        internal ref MongoOp n5117158596964163918e505277ecfde4 => ref Op;
+        internal ref BitVector16 wbe0c26c3e9c24d0ea0df1128935960ed => ref Bits;
+        #endregion
 	}
 
 	/// <summary>

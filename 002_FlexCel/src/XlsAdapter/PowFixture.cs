@@ -109,4 +109,11 @@ internal class PowFixture : PropertyNode
     {
         return Series[index];
     }
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ref bool ta081807fc7a04681865941bcaa6e131b => ref Flag;
+    internal ref SparkleUI rb0e5862f3bc1417fa828ac44bf575c63 => ref Style;
+    internal ref MvxColor<RawConnection> abd9d2e8360fe461fa8ffd82e4ac325c1 => ref Series;
+    #endregion
 }

@@ -76,6 +76,13 @@ namespace FlexCel.XlsAdapter
         {
             return Series[index];
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref bool o7ecfcafa0d5649baa3a17f4cce64f118 => ref VaryColors;
+        internal ref OPWrapper2 l20c455533d294f18ba5fb08df478b60e => ref Style;
+        internal ref MvxColor<NodeSubsystems> jd093e5165ecc4d4189f9017601462bbc => ref Series;
+        #endregion
     }
 }
 
@@ -255,6 +262,14 @@ namespace FlexCel.XlsAdapter
         {
             return Series[index];
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref FlexCel.Core.TStackedMode v747bc96767524f4caf037d65c57fa3d4 => ref StackedMode;
+        internal ref EchoModel qdf239dedb2b04dac81c1fa52e44babae => ref Direction;
+        internal ref bool l34f6d412145e4b4280bd6aace06de602 => ref VaryColors;
+        internal ref MvxColor<TypeTuple> i0c819738437d47a4bd8fe61d146afb2f => ref Series;
+        #endregion
     }
 }
 

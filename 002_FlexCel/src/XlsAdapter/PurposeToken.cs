@@ -161,6 +161,12 @@ internal abstract class TypeToken
     }
 
     internal LinqTypeHelper Helper;
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ref LinqTypeHelper q0a518714d42f4766ad0ca6a582889a7e => ref Helper;
+    internal ref BitVector16 r064cc64e3b7746c48b2cd76a138054d6 => ref Flags;
+    #endregion
 }
 
 internal abstract class PropertyNode : TypeToken
@@ -181,4 +187,9 @@ internal abstract class PropertyNode : TypeToken
     }
 
     internal long[] AxisIds;
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ref long[] md4c95154132049a6abffd298a8356ede => ref AxisIds;
+    #endregion
 }

@@ -1,0 +1,119 @@
+using System;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// A record of an xls stream kept as its id and raw data, with the continuation records that follow it
+	/// (DoNotAllow). The typed records derive from it and read or change their fields in StateField.
+	/// </summary>
+	internal class LinearBase : XshdColor
+	{
+		#region Variables
+		/// <summary>
+		/// The record id, written in the record header.
+		/// </summary>
+		internal int OriginalAsset;
+
+		/// <summary>
+		/// The record data, without the 4 header bytes. It can be null for a record with no data.
+		/// </summary>
+		internal byte[] StateField;
+
+		/// <summary>
+		/// The first continuation record, or null. Each continuation links to the next one.
+		/// </summary>
+		internal EnumClass DoNotAllow;
+		#endregion
+
+		#region Constructors
+		internal LinearBase(int id, byte[] data, EnumClass continuation)
+		{
+			OriginalAsset = id;
+			StateField = data;
+			DoNotAllow = continuation;
+		}
+		#endregion
+
+		#region Data access
+		/// <summary>
+		/// Size of the data of this record alone, without header or continuations.
+		/// </summary>
+		internal int g44d3ae5d5e264ec4846f0108d7636811
+		{
+			get { return StateField == null ? 0 : StateField.Length; }
+		}
+
+		internal override int TestSet
+		{
+			get { return OriginalAsset; }
+		}
+
+		/// <summary>
+		/// Reads the unsigned 16-bit value at pos.
+		/// </summary>
+		internal int GenericEnum(int pos)
+		{
+			return BitConverter.ToUInt16(StateField, pos);
+		}
+
+		/// <summary>
+		/// Reads the unsigned 32-bit value at pos.
+		/// </summary>
+		internal long TryPeekAnyOf(int pos)
+		{
+			return BitConverter.ToUInt32(StateField, pos);
+		}
+
+		/// <summary>
+		/// Writes the low 16 bits of value at pos, low byte first.
+		/// </summary>
+		internal void IsTable(int pos, int value)
+		{
+			StateField[pos] = (byte)value;
+			StateField[pos + 1] = (byte)(value >> 8);
+		}
+		#endregion
+
+		#region Copy and save
+		/// <summary>
+		/// The copy gets its own data array and its own continuation records.
+		/// </summary>
+		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		{
+			LinearBase Result = (LinearBase)MemberwiseClone();
+			if (StateField != null) Result.StateField = (byte[])StateField.Clone();
+			Result.DoNotAllow = (EnumClass)NotOutputJson1(DoNotAllow, copyFrom);
+			return Result;
+		}
+
+		/// <summary>
+		/// Writes the header and the data, then the continuation records.
+		/// </summary>
+		internal override void UpdateTrigger(LeafAlias writer, MvxApplicable data, int id)
+		{
+			int len = NewArray();
+			writer.MakeVariable((ushort)OriginalAsset, (ushort)len);
+			if (len > 0) writer.ResetVisited(StateField, 0, len);
+			if (DoNotAllow != null) DoNotAllow.UpdateTrigger(writer, data, id);
+		}
+
+		/// <summary>
+		/// Size of the data of this record, as written in its header.
+		/// </summary>
+		internal override int NewArray()
+		{
+			return g44d3ae5d5e264ec4846f0108d7636811;
+		}
+
+		/// <summary>
+		/// Bytes this record takes in the stream: header, data and every continuation record.
+		/// </summary>
+		internal override int GetPrevNode()
+		{
+			int Result = 4 + NewArray();
+			if (DoNotAllow != null) Result += DoNotAllow.GetPrevNode();
+			return Result;
+		}
+		#endregion
+	}
+}

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
             ReferenceId = InternalType.IsSwitchMode(true, data, 6, data.Length - 6, encoding);
         }
 
-        internal override int ThresholdM
+        internal override int k542bfec45a1343859f213b6c5a9a399b
         {
             get
             {

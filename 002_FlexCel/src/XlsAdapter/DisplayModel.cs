@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 
         #endregion
 
-        internal override int Nternal { get { return 253; } }
+        internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 253; } }
 
         internal override void UpdateTrigger(LeafAlias watcher, MvxApplicable refer, int che)
         {

@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
         internal abstract void UpdateTrigger(LeafAlias v, MvxApplicable data, int id);
         internal abstract int GetPrevNode();
         internal abstract int NewArray();
-        internal abstract int TestSet { get; }
+        internal abstract int k542bfec45a1343859f213b6c5a9a399b { get; }
 
         /// <summary>
         /// A null input gives null, so callers need no separate null check.

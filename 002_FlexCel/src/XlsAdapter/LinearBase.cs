@@ -43,7 +43,10 @@ namespace FlexCel.XlsAdapter
 			get { return StateField == null ? 0 : StateField.Length; }
 		}
 
-		internal override int TestSet
+		/// <summary>
+		/// The record id.
+		/// </summary>
+		internal override int k542bfec45a1343859f213b6c5a9a399b
 		{
 			get { return OriginalAsset; }
 		}

@@ -33,9 +33,9 @@ namespace FlexCel.XlsAdapter
 
 		#region Properties
 
-		internal override int HuffVoid => 515;
+		internal override int k542bfec45a1343859f213b6c5a9a399b => 515;
 
-		internal override bool IncStream => double.IsInfinity(ResponseBody) || double.IsNaN(ResponseBody);
+		internal override bool gcccfb11f3c7843ac94b914370cb3bdf9 => double.IsInfinity(ResponseBody) || double.IsNaN(ResponseBody);
 
 		#endregion
 
@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Properties
 
-		internal override int HuffVoid => 638;
+		internal override int k542bfec45a1343859f213b6c5a9a399b => 638;
 
 		#endregion
 
@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Overrides
 
-		internal override int HuffVoid => MockModule1.HuffVoid;
+		internal override int k542bfec45a1343859f213b6c5a9a399b => MockModule1.k542bfec45a1343859f213b6c5a9a399b;
 
 		internal override int GetPrevNode()
 		{

@@ -48,5 +48,16 @@ namespace FlexCel.XlsAdapter
 		internal TObjectProperties ShapeProperties;
 		internal BlockSym32 TextProperties;
 		public BitVector16 ExtraData;
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref bool bc3c24d1cbfaa4c91a6f4b0fa39ec16cf => ref ShowHorzBorder;
+		internal ref bool fa1f5cb34dccd48c88a6ac8ec45841ba1 => ref ShowVertBorder;
+		internal ref bool aca55b76f652b4a0b94b98bcaf7789e02 => ref ShowOutline;
+		internal ref bool p7acb49af57fe42b0bbdee705d411d913 => ref ShowKeys;
+		internal ref TObjectProperties rb23968900b2e4d8c9b6d7539b5ff7b43 => ref ShapeProperties;
+		internal ref BlockSym32 y1ded59779ebc4fe9808d62e5db96cb76 => ref TextProperties;
+		internal ref BitVector16 rc1d741de3d484f23a43bb1b49a2d9c73 => ref ExtraData;
+		#endregion
 	}
 }

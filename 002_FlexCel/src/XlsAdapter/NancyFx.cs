@@ -69,4 +69,10 @@ internal class LeafVFuncOff : BranchingType
     }
     internal long? FirstId;
     internal long? SecondId;
+
+    #region Members used under their hash names
+    // Each stands for the member named in its body.
+    internal ref long? xfec14d7264d84469a584b4303495dbfe => ref FirstId;
+    internal ref long? n28327e689b8c44f19b898e65491a4a3e => ref SecondId;
+    #endregion
 }

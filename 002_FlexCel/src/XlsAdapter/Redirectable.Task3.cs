@@ -33,5 +33,11 @@ namespace FlexCel.XlsAdapter
                  && (Cast.db2a0d20165174039ab8b4f129252b7c2 != null
                  || Cast.g79118f30a76b46709732f12ef01f694b != null);
         }
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref ConvCast u5707b77d4f0a48ef97cfe3c1ca223be7 => ref Cast;
+		internal ref BitVector16 yd72feb4e3af14686b3822d1d4f50b82b => ref Bits;
+		#endregion
     }
 }

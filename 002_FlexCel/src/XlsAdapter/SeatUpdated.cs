@@ -58,5 +58,16 @@ namespace FlexCel.XlsAdapter
 		internal TObjectProperties ShapeProperties;
 		internal BlockSym32 TextProperties;
 		public BitVector16 ExtraData;
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref TChartLegendPos f3098f41d408446d88b28141f02a9f016 => ref Position;
+		internal ref CompiledMethod[] qdeb7240c1516447990f5a2e40f82cb32 => ref Entries;
+		internal ref Redirectable d53923075f8ff4a8fa65d476e8fe816f3 => ref Layout;
+		internal ref bool? o3c6b0b2c915348cf8ffef734437eb7f9 => ref Overlay;
+		internal ref TObjectProperties t9462a725687643e993147e5e94d64022 => ref ShapeProperties;
+		internal ref BlockSym32 ibce233ca9ffe42f281d4d2d1a1b5e326 => ref TextProperties;
+		internal ref BitVector16 p774fe5bf2f1c46c2af91916d2b1e1711 => ref ExtraData;
+		#endregion
 	}
 }

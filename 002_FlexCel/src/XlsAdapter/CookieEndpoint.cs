@@ -19,10 +19,10 @@ internal class CookieEndpoint
 		}
 
 
-		#region Members used under their hash names
-		// Each stands for the member named in its body.
-		internal ref string c1a0415904c2f458087b748c7568a0a4d => ref Name;
-		internal ref long t0cc9cecfbc0d4ed28a049dbc762f6001 => ref Id;
-		#endregion
+	#region Members used under their hash names
+	// Each stands for the member named in its body.
+	internal ref string c1a0415904c2f458087b748c7568a0a4d => ref Name;
+	internal ref long t0cc9cecfbc0d4ed28a049dbc762f6001 => ref Id;
+	#endregion
 }
 }

@@ -64,5 +64,11 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 		
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref BlockSym32 p97d84720a3104c498f80dac85f84fab7 => ref Block;
+        internal ref EvalFlags lee38a17ebde742f592749c3eb898003b => ref Flags;
+        #endregion
     }
 }

@@ -69,6 +69,9 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
 
-
+        #region Members used under their hash names
+        // Stands for the member named in its body.
+        internal int ude42c04d1a3443f3b9ffcec8bfac1347 { get { return Count; } }
+        #endregion
     }
 }

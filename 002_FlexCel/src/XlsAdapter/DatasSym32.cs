@@ -170,5 +170,18 @@ namespace FlexCel.XlsAdapter
 			set { LeafMFunc.CheckInteger(Nodes, 72, value); }
 		}
 		#endregion
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal int fe9b5075d85074a778f5e42097ad4a7a3 { get { return MiniSectorShift; } }
+		internal uint r2141e41038a748d8a11334ad702b6855 { get { return MiniSectorSize; } }
+		internal uint uf28a9516133843d2bf09fa5ad8ebb115 { get { return DirSectorCount; } set { DirSectorCount = value; } }
+		internal uint z3f746ac34d9e42d89a25aade7c7e410b { get { return FatSectorCount; } set { FatSectorCount = value; } }
+		internal uint jafe0b833bc5642eb9f8b45cc735d9b9c { get { return FirstDirSector; } set { FirstDirSector = value; } }
+		internal uint sd87e383bf2444aceae1d3ff71fe09bc0 { get { return FirstMiniFatSector; } set { FirstMiniFatSector = value; } }
+		internal uint h6be771d7af704bf68ef15d7b9002fb0b { get { return MiniFatSectorCount; } set { MiniFatSectorCount = value; } }
+		internal uint g6726e898a8a24f94b4caa84737df0f1d { get { return FirstDifatSector; } set { FirstDifatSector = value; } }
+		internal uint qc91ef3c0e4544e63989e72b5cf8d60aa { get { return DifatSectorCount; } set { DifatSectorCount = value; } }
+		#endregion
 	}
 }

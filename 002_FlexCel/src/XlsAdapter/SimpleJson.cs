@@ -1404,5 +1404,15 @@ namespace FlexCel.XlsAdapter
 				|| VAlignment == TVFlxAlignment.distributed
 				|| Rotation == 255;
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal ref ArraySeq_short m8a0ec5361e9243a2bfe01a323618abbd => ref alignment;
+		internal ref BytesFormatter rcb9b1b4e8a744ce18c7d45731605bed3 => ref protection;
+		internal byte wd7fcfbc777404904ad89ca11ea404de3 { get { return Indent; } set { Indent = value; } }
+		internal bool e4f0fd71dd36b49c9bfbd4ebaa5c1f7ca { get { return WrapText; } set { WrapText = value; } }
+		internal byte z7613793f598c44c08aafe6bded6f22f1 { get { return Rotation; } set { Rotation = value; } }
+		internal byte j635491ac704942e8b3c814f94d2c0504 { get { return ReadingOrder; } set { ReadingOrder = value; } }
+		#endregion
 	}
 }

@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override int PathForGlyph
+        internal override int k542bfec45a1343859f213b6c5a9a399b
         {
             get { return 2198; }
         }

@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			return 2 + 2 + NewArray();
 		}
 
-		internal override int TypeId { get { return 1054; } }
+		internal override int k542bfec45a1343859f213b6c5a9a399b { get { return 1054; } }
 
 		public override bool Equals(object obj)
 		{

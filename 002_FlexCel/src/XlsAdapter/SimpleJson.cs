@@ -822,7 +822,7 @@ namespace FlexCel.XlsAdapter
 
 			messageId.GetIsEnabled(0x0000);
 		}
-		internal override int RecordId
+		internal override int k542bfec45a1343859f213b6c5a9a399b
 		{
 			get
 			{ 

@@ -198,7 +198,7 @@ namespace FlexCel.XlsAdapter
 			return (TextType)MemberwiseClone();
 		}
 
-		internal override int RegistrationModes => 659;
+		internal override int k542bfec45a1343859f213b6c5a9a399b => 659;
 
 		/// <summary>
 		/// Only built-in indexes 0 to 9 are written in the short built-in form of the style record.

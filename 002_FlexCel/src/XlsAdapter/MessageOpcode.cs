@@ -36,6 +36,14 @@ namespace FlexCel.XlsAdapter
             return a;
         }
         #endregion Members
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref TXlsCellRange aeabe0d616c2e43a1b09e671b24dfc05a => ref Range;
+        internal List<CSharpUtil> x0736f616bd96494e93009db4cdd9ce2d { get { return Items; } }
+        internal ref Action3 debc12ccae9cd4294823572d83448094d => ref Extra;
+        internal ref BitVector16 sd347e152542a409f974e35f6e524f1e9 => ref Flags;
+        #endregion
     }
 
     internal class CSharpUtil

@@ -127,5 +127,12 @@ namespace FlexCel.XlsAdapter
 				return StateField[6];
 			}
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal int da24f94f57233450998374d042d04ea66 { get { return NameOptions; } }
+		internal int z8a63d151f3244319a74e4697c321eb6b { get { return NameSheetIndex; } }
+		internal string ub0405c08728c4e429888a9d7d784dc46 { get { return NameText; } }
+		#endregion
 	}
 }

@@ -139,5 +139,12 @@ namespace FlexCel.XlsAdapter
                 key.Borders.InsideHorizontal = v.q2f994d82bf364ffdbd08fac64517e05b.qecc689640a834658bcb8a455243fa79a;
             }
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal TTableStyleType o1caf79f8fec64856bf364c352776d88f { get { return Type; } }
+        internal int yf4ee0e97f73e44d0a0546618f2c54625 { get { return Size; } }
+        internal int m7870121b9e2c4a25a51bf34e0a81d2e8 { get { return ChildNth; } }
+        #endregion
     }
 }

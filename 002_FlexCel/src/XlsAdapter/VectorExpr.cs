@@ -69,5 +69,14 @@ namespace FlexCel.XlsAdapter
                 };
             }
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal TChartErrorBarDirection kff12acca60334904b525f533b8846ce3 { get { return WaEdit; } }
+		internal TChartErrorBarBarType yec35a2aca81c4a10a57badd615d8f519 { get { return FromKeyExpression; } }
+		internal TChartErrorBarErrorType rd5ae6687698a437e983617b16378881b { get { return Result; } }
+		internal bool qf329d63dda774730bb05750bad613a03 { get { return IsEnabled; } }
+		internal double vc39c8f32023646cbaf9dc758f5f9512e { get { return IntegerPromote; } }
+		#endregion
 	}
 }

@@ -84,5 +84,14 @@ namespace FlexCel.XlsAdapter
 				return ThrowOnStart.Length;
 			}
 		}
+
+		#region Members used under their hash names
+		// Each stands for the member named in its body.
+		internal byte[] p6c19112714574adfb2f52980d8e97a70 { get { return Data; } }
+		internal int p8d5150f0528c41bbb32fc774b9c7c9d5 { get { return Pre; } set { Pre = value; } }
+		internal int k01304e23202a4705a66b7b125da5a6d8 { get { return Id; } set { Id = value; } }
+		internal long d7b71a3f0a029401f9fb2edb9e37bfea5 { get { return Size; } set { Size = value; } }
+		internal int k1da533300fdd4552982cb987109c66dc { get { return Length; } }
+		#endregion
 	}
 }

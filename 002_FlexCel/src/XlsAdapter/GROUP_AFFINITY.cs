@@ -261,6 +261,11 @@ namespace FlexCel.XlsAdapter
             }
             return result;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        internal ref Examples[] b5d3a479ecb8a4f909b38680e031f2cf4 => ref items;
+        #endregion
     }
 
     internal class Examples

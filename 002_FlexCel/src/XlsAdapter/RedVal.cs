@@ -74,6 +74,14 @@ namespace FlexCel.XlsAdapter
             get { return Covariant.Count; }
         }
 
+        /// <summary>
+        /// The same as Count, under the name the writers read.
+        /// </summary>
+        internal int h3afd4e0c73584368a0ef42f3ce351f21
+        {
+            get { return Count; }
+        }
+
         public virtual void CookieCulture()
         {
             // Removal notifications run from the last index down to 0, so each reported index

@@ -82,7 +82,19 @@ namespace FlexCel.Render
 		private double HaveName => UnloadPackageFragments;
 		private TUIColor ErrorCallback => HasDataSourceEditFormUrl;
 		private string Indented { get { return Rectification; } set { Rectification = value; } }
+		private const double Authenticators = Second;
+		private string f0b41e7c59c654e6889c19dc26d252ae3 => HeadingAttributes;
 		#endregion
+
+		/// <summary>
+		/// CSS of the heading cells: the look that <see cref="HeadingAttributes"/> gives them in HTML 3.2.
+		/// </summary>
+		private const string OpenDefault = "background-color:#E7E7E7;text-align:center;border:1px solid black;";
+
+		/// <summary>
+		/// Width in points of the column of row headings, set by <see cref="FindHomeChain"/>.
+		/// </summary>
+		private double Gen2Size;
 
 		#region Options the export sets after creating the engine
 		/// <summary>Named ranges that start at a cell get an anchor with their id.</summary>
@@ -123,6 +135,10 @@ namespace FlexCel.Render
 			UnloadPackageFragments = SendLiteral1(workbook, AccumulateQueryCalibrations);
 			MissingIdProperty = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
 			MonthOfYear = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
+			// The heading width is in the units of column widths; with no width of its own (or one
+			// measured from the font, which needs a graphics the HTML export has not) the default of
+			// 920 that the page renderer (HtmlStylizer) uses is taken.
+			Gen2Size = Math.Round((workbook.HeadingColWidth > 0 ? workbook.HeadingColWidth : 920) / MissingIdProperty, 2);
 		}
 
 		internal static double SendLiteral1(ExcelFile workbook, bool designMode)

@@ -84,6 +84,7 @@ namespace FlexCel.Render
 		private string Indented { get { return Rectification; } set { Rectification = value; } }
 		private const double Authenticators = Second;
 		private string f0b41e7c59c654e6889c19dc26d252ae3 => HeadingAttributes;
+		private string a4408699d05834596acc93b325a45a0d9 => ImgHyperLinkDisplay;
 		#endregion
 
 		/// <summary>

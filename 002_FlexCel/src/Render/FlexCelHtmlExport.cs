@@ -311,6 +311,8 @@ namespace FlexCel.Render
 			FCanceled = false;
 
 			CastEnumerable engine = CreateEngine(null);
+			// Several sheets go to one page: the names of their image files carry the sheet, so they don't collide.
+			engine.NonSmoke = xls.ActiveSheet;
 			SectionSym section = new SectionSym(state.CssInfo, null, this, TUIColor.Empty);
 			bool exportImages = htmlFileName != null || FEmbedImages;
 			TXlsCellRange[] ranges = PrepareSheet(xls, engine, section, new BulgeEffect(null, htmlFileName), imagePath, exportImages);

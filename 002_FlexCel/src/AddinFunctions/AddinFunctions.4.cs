@@ -167,7 +167,7 @@ namespace FlexCel.AddinFunctions
             if (value < 0 || value > 170) hasError = true;
             if (hasError) return true;
 
-            double ret = ForStatement.AreNotSame((int)value);
+            double ret = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
             sum += Math.Floor(value);
             product *= ret;
             return true;
@@ -181,7 +181,7 @@ namespace FlexCel.AddinFunctions
                 if (product == 0) return TFlxFormulaErrorValue.ErrDiv0;
                 if (sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
-                return ForStatement.AreNotSame((int) sum) / product;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int) sum) / product;
             }
         }
 

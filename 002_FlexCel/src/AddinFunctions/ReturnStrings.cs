@@ -25,7 +25,7 @@ namespace FlexCel.AddinFunctions
 
 			if (LastUsedAt) return true;
 
-			double fact = OpenQasmDriver.PostXml((int)IsNoMangle);
+			double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)IsNoMangle);
 			ProgramEnd += Math.Floor(IsNoMangle);
 			FinallyBlock *= fact;
 
@@ -41,7 +41,7 @@ namespace FlexCel.AddinFunctions
 				// The total can pass 170 even when every single value was in range, so it is
 				// checked again before taking its factorial.
 				if (ProgramEnd > 170) return TFlxFormulaErrorValue.ErrNum;
-				return OpenQasmDriver.PostXml((int)ProgramEnd) / FinallyBlock;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)ProgramEnd) / FinallyBlock;
 			}
 		}
 

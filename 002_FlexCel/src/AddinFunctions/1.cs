@@ -170,7 +170,7 @@ namespace FlexCel.AddinFunctions
           if (num < 0 || num > 170) errProcessed = true;
           if (errProcessed) return true;
           
-          double d = FlexCel.Core.Projector.GetEnumNameMap(checked((int)num));
+          double d = FlexCel.Core.OpenQasmDriver.PostXml(checked((int)num));
           total += Math.Floor(num);
           product *= d;
 
@@ -187,7 +187,7 @@ namespace FlexCel.AddinFunctions
             // The sum of the inputs is bounded by the same 170 limit as each single input.
             if (total > 170) return FlexCel.Core.TFlxFormulaErrorValue.ErrNum;
 
-             return FlexCel.Core.Projector.GetEnumNameMap(checked((int)total)) / product;
+             return FlexCel.Core.OpenQasmDriver.PostXml(checked((int)total)) / product;
           }
        }
        #endregion

@@ -171,7 +171,7 @@ namespace FlexCel.AddinFunctions
 			if (Value < 0 || Value > 170) HasError = true;
 			if (HasError) return true;
 
-			double Factorial = CodedIndex.TextView1((int)Value);
+			double Factorial = FlexCel.Core.OpenQasmDriver.PostXml((int)Value);
 
 			Sum += Math.Floor(Value);
 			FactorialProduct *= Factorial;
@@ -188,7 +188,7 @@ namespace FlexCel.AddinFunctions
 				// Multinomial: (sum)! / product of the factorials. The inputs 2 and 3 give 5! /
 				// (2! 3!) = 10. A sum above 170 would overflow.
 				if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
-				return CodedIndex.TextView1((int)Sum) / FactorialProduct;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / FactorialProduct;
 			}
 		}
 

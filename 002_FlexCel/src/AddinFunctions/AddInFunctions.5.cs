@@ -99,7 +99,7 @@ namespace FlexCel.AddinFunctions
 	{
 		protected override double UpdateDataFrom(double WriteWindow, double XriResolver)
 		{
-			double div = CodeWriter.OneTime(WriteWindow, XriResolver);
+			double div = GcdAccumulator.Gcd(WriteWindow, XriResolver);
 			// A zero divisor returns 0 instead of dividing by zero.
 			if (div == 0) return 0;
 
@@ -128,7 +128,7 @@ namespace FlexCel.AddinFunctions
 
 			// The value is truncated by the int cast here and floored when added to the sum, so
 			// 2.7 counts as 2 in both places.
-			double cb = Weather.NotEmpty((int)ParentFolder);
+			double cb = FlexCel.Core.OpenQasmDriver.PostXml((int)ParentFolder);
 			GetCache += Math.Floor(ParentFolder);
 			TheFubuRequest *= cb;
 			return true;
@@ -145,8 +145,8 @@ namespace FlexCel.AddinFunctions
 				if (GetCache > 170) return TFlxFormulaErrorValue.ErrNum;
 
 				// Ratio of the sum's term to the product of each value's term; for 2 and 3 it is
-				// NotEmpty(5) / (NotEmpty(2) * NotEmpty(3)).
-				return Weather.NotEmpty((int)this.GetCache) / TheFubuRequest;
+				// 5! / (2! * 3!).
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)this.GetCache) / TheFubuRequest;
 			}
 		}
 	}

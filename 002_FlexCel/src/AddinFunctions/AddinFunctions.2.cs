@@ -155,7 +155,7 @@ namespace FlexCel.AddinFunctions
 			if (HasError) return true;
 
 			// The cast to int truncates, which matches the Floor applied to Sum on the next line.
-			double v = TcpServiceType.CastFromInt((int)value);
+			double v = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 			Sum += Math.Floor(value);
 
 			Denominator *= v;
@@ -170,7 +170,7 @@ namespace FlexCel.AddinFunctions
 				if (Denominator == 0) return TFlxFormulaErrorValue.ErrDiv0;
 				// Every input can be within range while their sum still exceeds 170.
 				if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
-				return TcpServiceType.CastFromInt((int)Sum) / Denominator;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Denominator;
 			}
 		}
 

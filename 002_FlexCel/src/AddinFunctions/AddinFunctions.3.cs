@@ -21,7 +21,7 @@ namespace FlexCel.AddinFunctions
 			if (d < 0 || d > 170) invalid = true;
 			if (invalid) return true;
 
-			double fact = Model11.RemoveBehavior((int)d);
+			double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)d);
 			// This adds the floor of d, which matches the (int) cast above for the non-negative
 			// values that reach here.
 			sum += Math.Floor(d);
@@ -40,7 +40,7 @@ namespace FlexCel.AddinFunctions
 
 				// The result is sum! divided by the product of the input factorials. For example,
 				// inputs 2 and 3 give 5!/(2!*3!) = 120/12 = 10.
-				return Model11.RemoveBehavior((int)sum) / product;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)sum) / product;
 			}
 		}
 

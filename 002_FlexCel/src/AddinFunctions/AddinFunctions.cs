@@ -177,7 +177,7 @@ namespace FlexCel.AddinFunctions
 
             if (Error) return true;
 
-            double m = SearchCommands.TryGetVal((int)x);
+            double m = FlexCel.Core.OpenQasmDriver.PostXml((int)x);
 
             Factorial += Math.Floor(x);
             r *= m;
@@ -192,7 +192,7 @@ namespace FlexCel.AddinFunctions
                 if (Error) return TFlxFormulaErrorValue.ErrNum;
                 if (r == 0) return TFlxFormulaErrorValue.ErrDiv0;
                 if (Factorial > 170) return TFlxFormulaErrorValue.ErrNum;
-                return SearchCommands.TryGetVal((int)Factorial) / r;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)Factorial) / r;
             }
         }
 

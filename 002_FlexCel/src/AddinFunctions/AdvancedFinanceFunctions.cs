@@ -137,7 +137,7 @@ namespace FlexCel.AddinFunctions
             error = TFlxFormulaErrorValue.ErrNA;
             if (value < 0 || value > 170) HasError = true;
             if (HasError) return true;
-            double r = LocalVarSig.TestInsertAt((int)value);
+            double r = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
             Sum += Math.Floor(value);
             Product *= r;
             return true;
@@ -149,7 +149,7 @@ namespace FlexCel.AddinFunctions
 				if (HasError) return TFlxFormulaErrorValue.ErrNum;
 				if (Product == 0) return TFlxFormulaErrorValue.ErrDiv0;
 				if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
-                return LocalVarSig.TestInsertAt((int)Sum) / Product;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Product;
             }
         }
     }

@@ -154,7 +154,7 @@ namespace FlexCel.AddinFunctions
 
 			if (hasError) return true;
 
-			double fact = DetachCommand.GetMarshalInfo((int) value);
+			double fact = FlexCel.Core.OpenQasmDriver.PostXml((int) value);
 			sum = sum + Math.Floor(value);
 			factorialProduct = factorialProduct * fact;
 			return true;
@@ -171,7 +171,7 @@ namespace FlexCel.AddinFunctions
 
                 // Multinomial: (sum)! divided by the product of each factorial. For example, (2,
                 // 3) gives 5!/(2!*3!) = 10.
-                return DetachCommand.GetMarshalInfo((int)sum)/factorialProduct;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)sum)/factorialProduct;
 			}
 		}
 

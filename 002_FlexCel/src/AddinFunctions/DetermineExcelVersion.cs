@@ -86,7 +86,7 @@ namespace FlexCel.AddinFunctions
 		/// </summary>
 		protected override double Adjust(double A, double B)
 		{
-			double V = HelpBuilder.CreateCore(A, B);
+			double V = GcdAccumulator.Gcd(A, B);
 			if (V == 0) return 0;
 			return A * B / V;
 		}
@@ -108,7 +108,7 @@ namespace FlexCel.AddinFunctions
 
 			if (Invalid) return true;
 
-			double Factorial =  SspiHandle.RestartEvery((int)Value);
+			double Factorial =  FlexCel.Core.OpenQasmDriver.PostXml((int)Value);
 
 			Sum += Math.Floor(Value);
 			Denominator *= Factorial;
@@ -130,7 +130,7 @@ namespace FlexCel.AddinFunctions
 				// checked again here.
 				if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
-				return SspiHandle.RestartEvery((int)Sum) / Denominator;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Denominator;
 			}
 		}
 	}

@@ -17,7 +17,7 @@ namespace FlexCel.AddinFunctions
          if (s0 < 0 || s0 > 170) EndingPackage = true;
          if (EndingPackage) return true;
 
-         double eval = PersonForJson.TestSetFields((int)s0);
+         double eval = FlexCel.Core.OpenQasmDriver.PostXml((int)s0);
          PmuxCounter += Math.Floor(s0);
          Fileid *= eval;
          return true;
@@ -31,7 +31,7 @@ namespace FlexCel.AddinFunctions
             if (Fileid == 0) return TFlxFormulaErrorValue.ErrDiv0;
             if (PmuxCounter > 170) return TFlxFormulaErrorValue.ErrNum;
 
-            return PersonForJson.TestSetFields((int)PmuxCounter) / Fileid;
+            return FlexCel.Core.OpenQasmDriver.PostXml((int)PmuxCounter) / Fileid;
          }
       }
       private double Fileid = 1;

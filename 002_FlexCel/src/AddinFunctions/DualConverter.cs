@@ -29,7 +29,7 @@ namespace FlexCel.AddinFunctions
 			if (num < 0 || num > 170) hasError = true;
 			if (hasError) return true;
 
-			double dNum = HardEncoder.CheckExponent((int)num);
+			double dNum = FlexCel.Core.OpenQasmDriver.PostXml((int)num);
 			sum += Math.Floor(num);
 			product *= dNum;
 
@@ -45,7 +45,7 @@ namespace FlexCel.AddinFunctions
 				// Arguments can each be valid while their sum still exceeds the 170 limit.
 				if (sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
-				double dA = HardEncoder.CheckExponent((int)sum);
+				double dA = FlexCel.Core.OpenQasmDriver.PostXml((int)sum);
 				return dA / product;
 			}
 		}

@@ -197,7 +197,7 @@ namespace FlexCel.AddinFunctions
 
             // The factorial uses the truncated value, while the sum uses the floored value. These
             // agree because negatives were rejected above.
-            double a=PostalCode.MarkErrorLines((int)SomeOtherValue);
+            double a=FlexCel.Core.OpenQasmDriver.PostXml((int)SomeOtherValue);
             NoContent+=Math.Floor(SomeOtherValue);
             EolMarker*=a;
             return true;
@@ -216,7 +216,7 @@ namespace FlexCel.AddinFunctions
 
                 // Multinomial: (sum)! divided by the product of each factorial. For 2 and 3 this
                 // is 5!/(2!*3!) = 120/12 = 10.
-                return PostalCode.MarkErrorLines((int)NoContent)/EolMarker;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)NoContent)/EolMarker;
             }
         }
     }

@@ -117,7 +117,7 @@ namespace FlexCel.AddinFunctions
 			if (value < 0 || value > 170) Failed = true;
 			if (Failed) return true;
 
-			double rnum = Prepared.TestRoundTrip((int)value);
+			double rnum = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 
 			Sum  += Math.Floor(value);
 			Denominator *= rnum;
@@ -135,7 +135,7 @@ namespace FlexCel.AddinFunctions
 				if (Sum > 170)
 					return TFlxFormulaErrorValue.ErrNum;
 
-				return Prepared.TestRoundTrip((int)Sum) / Denominator;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Denominator;
 			}
 		}
 

@@ -156,7 +156,7 @@ namespace FlexCel.AddinFunctions
             if (aArg < 0 || aArg > 170) fError = true;
             if (fError) return true;
 
-            double fFact = EmptySelection.OnBeginClose((int)aArg);
+            double fFact = FlexCel.Core.OpenQasmDriver.PostXml((int)aArg);
             fAccFact += Math.Floor(aArg);
             total *= fFact;
             return true;
@@ -173,7 +173,7 @@ namespace FlexCel.AddinFunctions
                 if (fAccFact > 170) return TFlxFormulaErrorValue.ErrNum;
                 // Multinomial (sum)!/prod(a_i!). For 2,3: 5!/(2!*3!) = 120/12 = 10. Fractions are
                 // truncated here, while the running sum uses Floor.
-                return EmptySelection.OnBeginClose((int)fAccFact) / total;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)fAccFact) / total;
             }
         }
     }

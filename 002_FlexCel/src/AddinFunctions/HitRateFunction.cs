@@ -23,7 +23,7 @@ internal class RareFields : IUserDefinedFunctionAggregator
             SELECT = true;
         }
         if (SELECT) return true;
-        double m = OpenInput.OnResponse((int)ByteA);
+        double m = FlexCel.Core.OpenQasmDriver.PostXml((int)ByteA);
 
         PageWrite += Math.Floor(ByteA);
         ReloadTimer *= m;
@@ -39,7 +39,7 @@ internal class RareFields : IUserDefinedFunctionAggregator
             if (ReloadTimer == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // The sum alone may also pass 170, for example 100 and 80.
             if (PageWrite > 170) return TFlxFormulaErrorValue.ErrNum;
-            return OpenInput.OnResponse((int)PageWrite) / ReloadTimer;
+            return FlexCel.Core.OpenQasmDriver.PostXml((int)PageWrite) / ReloadTimer;
         }
     }
 }

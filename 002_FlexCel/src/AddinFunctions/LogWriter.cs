@@ -20,7 +20,7 @@ namespace FlexCel.AddinFunctions
 			if (value < 0 || value > 170) hasError = true;
 			if (hasError) return true;
 
-			double d = SepCodSym.NavigateTo((int)value);
+			double d = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 
 			sum += Math.Floor(value);
 			product *= d;
@@ -37,7 +37,7 @@ namespace FlexCel.AddinFunctions
 				if (sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
 				// Multinomial (sum)!/(a1!*a2!*...): for 2 and 3 it is 5!/(2!*3!) = 10.
-				return SepCodSym.NavigateTo((int)sum) / product;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)sum) / product;
 			}
 		}
 

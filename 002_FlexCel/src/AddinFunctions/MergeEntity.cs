@@ -122,7 +122,7 @@ namespace FlexCel.AddinFunctions
 
 			if (needClear) return true;
 
-			double fact = MongoServer.TestOneMaxKey((int)X);
+			double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)X);
 
 			sumSoFar += Math.Floor(X);
 			prodSoFar *= fact;
@@ -140,7 +140,7 @@ namespace FlexCel.AddinFunctions
 				//If number is greater than 170, result is +Infinity.
 				if (sumSoFar > 170) return TFlxFormulaErrorValue.ErrNum;
 
-				return MongoServer.TestOneMaxKey((int)sumSoFar) / prodSoFar;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)sumSoFar) / prodSoFar;
 			}
 		}
 	}

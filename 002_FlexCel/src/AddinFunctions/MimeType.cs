@@ -20,7 +20,7 @@ namespace FlexCel.AddinFunctions
 
             if (HasError) return true;
 
-            double l = Point2D.PutBlobRequest((int)Q);
+            double l = FlexCel.Core.OpenQasmDriver.PostXml((int)Q);
 
             // Sum uses the floored value, keeping it consistent with the (int) truncation of the
             // divisor factor for non-negative input.
@@ -41,7 +41,7 @@ namespace FlexCel.AddinFunctions
                 // A total above 170 is rejected like a single argument above 170.
                 if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
-                return Point2D.PutBlobRequest((int)Sum) / Divisor;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Divisor;
 
             }
         }

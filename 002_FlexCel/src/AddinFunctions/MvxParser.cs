@@ -23,7 +23,7 @@ namespace FlexCel.AddinFunctions
 			if (value < 0 || value > 170) Neg171 = true; 
 			if (Neg171) return true;
 
-			double ev = FileChunk.Subscribe((int)value);
+			double ev = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 
 			// The sum is floored while the factorial uses the truncated int; for values that are
 			// not negative these agree.
@@ -46,7 +46,7 @@ namespace FlexCel.AddinFunctions
 				if (sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
 				// Multinomial: for 2 and 3 this is 5! / (2! * 3!) = 120 / 12 = 10.
-				return FileChunk.Subscribe((int)sum) / cachedExp; 
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)sum) / cachedExp; 
 			} 
 		} 
 		#endregion 

@@ -60,7 +60,7 @@ namespace FlexCel.AddinFunctions
 			if (Selections)
 				return true;
 
-			double f = SimpleServer.ThrowFrozen((int)NativeType);
+			double f = FlexCel.Core.OpenQasmDriver.PostXml((int)NativeType);
 			Implements += Math.Floor(NativeType);
 			Download *= f;
 			return true;
@@ -76,7 +76,7 @@ namespace FlexCel.AddinFunctions
 					return TFlxFormulaErrorValue.ErrDiv0;
 				if (Implements > 170d)
 					return TFlxFormulaErrorValue.ErrNum;
-				return SimpleServer.ThrowFrozen((int)Implements) / Download;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Implements) / Download;
 			}
 		}
 	}

@@ -25,7 +25,7 @@ namespace FlexCel.AddinFunctions
 			if (MovedItems < 0 || MovedItems > 170) Error = true;
 
 			if (Error) return true;
-			double d = HttpSend.FindVariable((int)MovedItems);
+			double d = FlexCel.Core.OpenQasmDriver.PostXml((int)MovedItems);
 			PartWorks += Math.Floor(MovedItems);
 			CanSort *= d;
 			return true;
@@ -41,7 +41,7 @@ namespace FlexCel.AddinFunctions
 				// again.
 				if (PartWorks > 170) return TFlxFormulaErrorValue.ErrNum;//too big.
 
-				return HttpSend.FindVariable((int)PartWorks)/CanSort;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)PartWorks)/CanSort;
 			}
 		}
 

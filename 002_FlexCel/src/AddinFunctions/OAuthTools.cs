@@ -57,7 +57,7 @@ namespace FlexCel.AddinFunctions
 		{
 			ContainerStack = ClientMode;
 			// Keys are compared with BsonBinaryData, so string keys match without regard to case.
-			ClearAll = new Dictionary<object, int>(new BsonBinaryData());
+			ClearAll = new Dictionary<object, int>(new FlexCel.Core.BsonBinaryData());
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace FlexCel.AddinFunctions
             if (x < 0 || x > 170) overflow = true;
             if (overflow) return true;
 
-            double val = SecondEnum.GetUnmanaged((int)x);
+            double val = FlexCel.Core.OpenQasmDriver.PostXml((int)x);
 
             sumIndices += Math.Floor(x);
             product *= val;
@@ -39,7 +39,7 @@ namespace FlexCel.AddinFunctions
                 if (product == 0) return TFlxFormulaErrorValue.ErrDiv0;
                 // The sum of the arguments also has to stay within the factorial range.
                 if (sumIndices > 170) return TFlxFormulaErrorValue.ErrNum;
-                return SecondEnum.GetUnmanaged((int)sumIndices)/product;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)sumIndices)/product;
             }
         }
 

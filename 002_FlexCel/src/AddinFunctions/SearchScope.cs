@@ -24,7 +24,7 @@ namespace FlexCel.AddinFunctions
             if (hasError) return true;
 
             // The cast truncates toward zero, matching the Math.Floor used for the sum.
-            double p = TimedLock.EnsurePositive((int)value);
+            double p = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 
             sum += Math.Floor(value);
             denominator *= p;
@@ -42,7 +42,7 @@ namespace FlexCel.AddinFunctions
                 // The total of all inputs can exceed 170 even when each one is valid, so it is
                 // checked again here.
                 if (sum > 170) return TFlxFormulaErrorValue.ErrNum; //n! will be huge...
-                 return (double)TimedLock.EnsurePositive((int)sum)/(double)denominator;
+                 return (double)FlexCel.Core.OpenQasmDriver.PostXml((int)sum)/(double)denominator;
             }
         }
         #endregion

@@ -22,7 +22,7 @@ namespace FlexCel.AddinFunctions
 			if (ChangeSets < 0 || ChangeSets > 170) ForKeywordRole = true;
 			if (ForKeywordRole) return true;
 
-			double ib = CeilFunction.OnTextEntering((int)ChangeSets);
+			double ib = FlexCel.Core.OpenQasmDriver.PostXml((int)ChangeSets);
 			RightMargin += Math.Floor(ChangeSets);
 			ResizeCursorW *= ib;
 
@@ -40,7 +40,7 @@ namespace FlexCel.AddinFunctions
 
 				// Numerator is the factorial of the floored sum of all inputs, divided by the
 				// product of each input's factorial, e.g. inputs 2 and 3 give 5!/(2!*3!) = 10.
-				return CeilFunction.OnTextEntering((int)RightMargin) / ResizeCursorW;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)RightMargin) / ResizeCursorW;
 			}
 		}
         #endregion

@@ -18,7 +18,7 @@ namespace FlexCel.AddinFunctions
             if (X < 0 || X > 170) OutOfRange = true;
             if (OutOfRange) return true;
 
-            double fact = LineRange.BaseInvocation((int)X);
+            double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)X);
             Sum += Math.Floor(X);
             Product *= fact;
             return true;
@@ -33,7 +33,7 @@ namespace FlexCel.AddinFunctions
                 if (Sum > 170) return TFlxFormulaErrorValue.ErrNum;
 
                 // Multinomial (a+b+...)!/(a!b!...); for 2 and 1 that is 3!/(2!1!) = 3.
-                return LineRange.BaseInvocation((int)Sum) / Product;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)Sum) / Product;
             }
         }
     }

@@ -107,7 +107,7 @@ namespace FlexCel.AddinFunctions
             if (value < 0 || value > 170) hasError = true;
             if (hasError) return true;
 
-            double fn = OpenIdStrings.WriteFooter((int)value);
+            double fn = FlexCel.Core.OpenQasmDriver.PostXml((int)value);
 
             num += Math.Floor(value);
             den*=fn;
@@ -124,7 +124,7 @@ namespace FlexCel.AddinFunctions
                 // The sum can exceed 170 even when every single value is in range.
                 if (num > 170) return TFlxFormulaErrorValue.ErrNum;
 
-                return OpenIdStrings.WriteFooter((int)num)/den;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)num)/den;
             }
         }
         #endregion

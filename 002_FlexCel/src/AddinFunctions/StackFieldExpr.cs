@@ -99,7 +99,7 @@ namespace FlexCel.AddinFunctions
 
 			if (Complete) return true;
 
-			double den = SimpleFunction.SetFieldValue((int)val);
+			double den = FlexCel.Core.OpenQasmDriver.PostXml((int)val);
 
 			ResultNumerator += Math.Floor(val);
 			Reference *= den;
@@ -116,7 +116,7 @@ namespace FlexCel.AddinFunctions
 				if (ResultNumerator > 170) return TFlxFormulaErrorValue.ErrNum;
 				// Multinomial: (sum of values)! divided by the product of each factorial, so 2 and
 				// 3 give 5!/(2!*3!) = 10.
-				return SimpleFunction.SetFieldValue((int)ResultNumerator) / Reference;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)ResultNumerator) / Reference;
 			}
 		}
 

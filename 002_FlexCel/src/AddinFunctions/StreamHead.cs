@@ -35,7 +35,7 @@ namespace FlexCel.AddinFunctions
             
 
             // The factorial uses the truncated value, matching the Floor applied to the sum.
-            double Fact = FuncLogManager.SetConstructor((int)EndTag);
+            double Fact = FlexCel.Core.OpenQasmDriver.PostXml((int)EndTag);
 
             Scanner += Math.Floor(EndTag);
             Mismatch *= Fact;
@@ -52,7 +52,7 @@ namespace FlexCel.AddinFunctions
 				// total is larger.
 				if (Scanner > 170) return TFlxFormulaErrorValue.ErrNum;
 
-				return FuncLogManager.SetConstructor((int)Scanner)/Mismatch;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Scanner)/Mismatch;
 			}
 		}
 

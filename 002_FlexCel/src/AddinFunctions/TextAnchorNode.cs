@@ -34,7 +34,7 @@ namespace FlexCel.AddinFunctions
 			}
 			// The factorial uses the int-truncated value, and the sum uses Floor. These match for
 			// the non-negative values that reach this line.
-			double num = CookieValue.ImportInto((int)AtLineStart);
+			double num = FlexCel.Core.OpenQasmDriver.PostXml((int)AtLineStart);
 			this.PtClip = this.PtClip + Math.Floor(AtLineStart);
 			this.Launch = this.Launch * num;
 			return true;
@@ -58,7 +58,7 @@ namespace FlexCel.AddinFunctions
 				{
 					return TFlxFormulaErrorValue.ErrNum;
 				}
-				return CookieValue.ImportInto((int)this.PtClip) / this.Launch;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)this.PtClip) / this.Launch;
 			}
 		}
 	}

@@ -103,7 +103,7 @@ namespace FlexCel.AddinFunctions
             if (number < 0 || number > 170) InvalidParametersError = true; //170! is the higgest value fits in excel, and gets results that fit in double.
             if (InvalidParametersError) return true;
 
-            double fact = GetAll.TestDistinctId((int)number);
+            double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)number);
 
             // Value is the sum of the terms, the numerator's factorial; multinomial(2, 3) = 5! /
             // (2! * 3!) = 10.
@@ -125,7 +125,7 @@ namespace FlexCel.AddinFunctions
                     return TFlxFormulaErrorValue.ErrNum;
                 }
 
-                return GetAll.TestDistinctId((int)Value) / FactorialProduct;
+                return FlexCel.Core.OpenQasmDriver.PostXml((int)Value) / FactorialProduct;
             }
         }
         #endregion

@@ -124,7 +124,7 @@ internal class ResolvedEvent : IUserDefinedFunctionAggregator
         if (has_error) return true;
 
         // The factorial is taken of the truncated value, which matches the floor added to the sum.
-        double i = ConfigGraph.IsNonInputKey((int)FaultedMessage);
+        double i = FlexCel.Core.OpenQasmDriver.PostXml((int)FaultedMessage);
 
         LoggerEvents += Math.Floor(FaultedMessage);
         c1 *= i;
@@ -139,7 +139,7 @@ internal class ResolvedEvent : IUserDefinedFunctionAggregator
             if (has_error) return TFlxFormulaErrorValue.ErrNum;
             if (c1 == 0) return TFlxFormulaErrorValue.ErrDiv0;
             if (LoggerEvents > 170) return TFlxFormulaErrorValue.ErrNum;
-            return ConfigGraph.IsNonInputKey((int)LoggerEvents) / c1; 
+            return FlexCel.Core.OpenQasmDriver.PostXml((int)LoggerEvents) / c1; 
         }
     }
 

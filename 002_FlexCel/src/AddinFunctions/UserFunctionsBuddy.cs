@@ -153,7 +153,7 @@ namespace FlexCel.AddinFunctions
 
 			if (HasError) return true;
 
-			double Local_num = CloneStampTool.TestQueryAll((int)TestValue); //don't subctract or will rouns incorrecty
+			double Local_num = FlexCel.Core.OpenQasmDriver.PostXml((int)TestValue); //don't subctract or will rouns incorrecty
 
 			SumOfValues += Math.Floor(TestValue);
 			FactorialProduct *= Local_num;
@@ -170,7 +170,7 @@ namespace FlexCel.AddinFunctions
 				if (SumOfValues > 170) //Result will NOT be scientific if inputs are <= 170.
 					return TFlxFormulaErrorValue.ErrNum;
 				else
-					return CloneStampTool.TestQueryAll((int)SumOfValues) / FactorialProduct;
+					return FlexCel.Core.OpenQasmDriver.PostXml((int)SumOfValues) / FactorialProduct;
 			}
 		}
 	}

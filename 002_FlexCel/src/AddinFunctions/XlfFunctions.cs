@@ -185,7 +185,7 @@ namespace FlexCel.AddinFunctions
 			if (RoutePrefixUrl < 0 || RoutePrefixUrl > 170) TableHeap = true;
 			if (TableHeap) return true; //We cannot return false or it will throw and interpret the number the parser might have thought we returned.
 
-			double fact = CapturedScope.GetFieldIndex((int)RoutePrefixUrl);
+			double fact = FlexCel.Core.OpenQasmDriver.PostXml((int)RoutePrefixUrl);
 			Exists += Math.Floor(RoutePrefixUrl);
 			DateTimeUpper = DateTimeUpper * fact;
 
@@ -202,7 +202,7 @@ namespace FlexCel.AddinFunctions
 				// their 180 gives #NUM!.
 				if (Exists > 170) return TFlxFormulaErrorValue.ErrNum;
 
-				return CapturedScope.GetFieldIndex((int)Exists) / DateTimeUpper;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)Exists) / DateTimeUpper;
 			}
 		}
 	}

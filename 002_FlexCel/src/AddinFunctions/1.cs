@@ -197,7 +197,7 @@ namespace FlexCel.AddinFunctions
     {
        readonly Dictionary<DateTime, DateTime> dict = new Dictionary<DateTime, DateTime>();
        readonly Dictionary<DateTime, DateTime> excluded = new Dictionary<DateTime, DateTime>();
-       [FlexCel.Core.PragmaCmd]
+       [FlexCel.Core.Borrower]
        private readonly FlexCel.Core.ExcelFile xls;
        private readonly DateTime minDate;
        private readonly DateTime maxDate;

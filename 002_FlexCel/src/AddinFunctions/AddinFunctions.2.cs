@@ -185,7 +185,7 @@ namespace FlexCel.AddinFunctions
 	{
 		private readonly Dictionary<DateTime, DateTime> Holidays = new Dictionary<DateTime, DateTime>();
 		private readonly Dictionary<DateTime, DateTime> OutOfRangeHolidays = new Dictionary<DateTime, DateTime>();
-		[UIntConstant]
+		[Borrower]
 		private readonly ExcelFile Workbook;
 		private readonly DateTime FirstDate;
 		private readonly DateTime LastDate;

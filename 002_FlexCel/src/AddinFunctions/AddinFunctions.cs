@@ -202,7 +202,7 @@ namespace FlexCel.AddinFunctions
 
     internal class TWorkDaysAggregator : IUserDefinedFunctionAggregator
     {
-        [IndexedNode]
+        [Borrower]
         private readonly ExcelFile FWorkbook;
         private readonly Dictionary<DateTime, DateTime> FDaysChanged = new Dictionary<DateTime, DateTime>();
         private readonly Dictionary<DateTime, DateTime> FDaysExcept = new Dictionary<DateTime, DateTime>();

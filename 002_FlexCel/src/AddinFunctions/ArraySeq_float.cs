@@ -11,7 +11,7 @@ namespace FlexCel.AddinFunctions
     /// </summary>
     internal class ArraySeq_float : IUserDefinedFunctionAggregator
     {
-        [DotClass]
+        [Borrower]
         private readonly ExcelFile workbook;
         private readonly DateTime dateMin;
         private readonly DateTime dateMax;

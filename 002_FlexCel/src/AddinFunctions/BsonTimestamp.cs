@@ -2,7 +2,6 @@ using System;
 using FlexCel.Core;
 using FlexCel.Report;
 using FlexCel.Render;
-using IListEntry = FlexCel.XlsAdapter.ListRecord3;
 using System.Diagnostics.CodeAnalysis;
 
 #pragma warning disable 1591

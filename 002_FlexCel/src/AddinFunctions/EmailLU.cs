@@ -10,7 +10,7 @@ namespace FlexCel.AddinFunctions
 	/// </summary>
 	internal class EmailLU : IUserDefinedFunctionAggregator
 	{
-		[CategoryDto]
+		[Borrower]
 		private readonly ExcelFile Redostack;
 
 		private readonly DateTime EmailTextBox;

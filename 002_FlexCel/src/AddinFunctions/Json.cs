@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FlexCel.Core;
 using FlexCel.Report;
 using FlexCel.Render;
-using IListEntry = FlexCel.XlsAdapter.ListRecord3;
 using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
 
@@ -170,7 +169,7 @@ namespace FlexCel.AddinFunctions
 
 			// Uses the truncated value, which matches the floor added next because negatives were
 			// already rejected.
-			double t = ClassMapBase.LogicalOr((int)LogsDir);
+			double t = FlexCel.Core.OpenQasmDriver.PostXml((int)LogsDir);
 			ItemsControl += Math.Floor(LogsDir);
 			DivideRole *= t;
 
@@ -189,7 +188,7 @@ namespace FlexCel.AddinFunctions
 				if (ItemsControl > 170)
 					return TFlxFormulaErrorValue.ErrNum;
 
-				return ClassMapBase.LogicalOr((int)ItemsControl)/DivideRole;
+				return FlexCel.Core.OpenQasmDriver.PostXml((int)ItemsControl)/DivideRole;
             }
         }
 

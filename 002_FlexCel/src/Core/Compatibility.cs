@@ -241,7 +241,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class AcceptJson
 	{
-		[IndexedNode]
+		[Borrower]
 		private HolderClass CommitSequence;
 		private readonly int[] Errors;
 		private readonly sbyte[] EpochManager;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
         /// Returns false on more than one range separator, an unknown workbook or a sheet index
         /// below 1. With a single sheet, Delete and Payload are equal.
         /// </summary>
-        private static bool ZipFill(ExcelFile Cancel, string LayoutProperty, [PragmaCmd] out ExcelFile MetaObject, out string IndentChars, out int Delete, out int Payload)
+        private static bool ZipFill(ExcelFile Cancel, string LayoutProperty, [Borrower] out ExcelFile MetaObject, out string IndentChars, out int Delete, out int Payload)
         {
             MetaObject = Cancel;
             Delete = 0;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
         /// (OperationState/AdjustTime) and the first/last sheet (DbAccessor/TryBlock). Without an
         /// external prefix, both sheets default to Stateless.
         /// </summary>
-        internal static bool CreateColumns(ExcelFile DeviceId, string SymbolStream, int Stateless, [PragmaCmd] out ExcelFile IsFooBarred, out string BaseClassMap, out int DbAccessor, out int TryBlock, out int FillShape, out int HasElements, out int OperationState, out int AdjustTime, TReferenceStyle NeedDuration, int StepRanges, int CaretDisplay)
+        internal static bool CreateColumns(ExcelFile DeviceId, string SymbolStream, int Stateless, [Borrower] out ExcelFile IsFooBarred, out string BaseClassMap, out int DbAccessor, out int TryBlock, out int FillShape, out int HasElements, out int OperationState, out int AdjustTime, TReferenceStyle NeedDuration, int StepRanges, int CaretDisplay)
         {
             BaseClassMap = null;
             int curChar = 0;

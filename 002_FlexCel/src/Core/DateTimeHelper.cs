@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DateTimeHelper
     {
-        [InflectorRule]
+        [Borrower]
         internal readonly SettingList Cuisine;
         internal readonly int Processes;
         internal readonly int Calls;

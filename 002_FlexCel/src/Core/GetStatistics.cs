@@ -27,7 +27,7 @@ namespace FlexCel.Core
         private const sbyte FSI = 21;
         private const sbyte PDI = 22;
 
-        [PragmaCmd]
+        [Borrower]
         MvxFileStore fileStore;
 
         /// <summary>

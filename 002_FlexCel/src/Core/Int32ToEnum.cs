@@ -18,7 +18,7 @@ namespace FlexCel.Core
 		protected SuspensionHost QueryHost;
 
 		internal bool HtmlRe;
-		[SimpleLayout]
+		[Borrower]
 		protected ExcelFile GrfStateBits;
 		protected bool SELECT;
 		protected bool ThisName;

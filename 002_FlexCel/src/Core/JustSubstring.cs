@@ -22,7 +22,7 @@ namespace FlexCel.Core
 
 		#region Private Members
 		private CompileContext JobsToDelete;
-		[UIntConstant]
+		[Borrower]
 		protected Created SetMethod;
 		#endregion
 		#region Constructors

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Policy
 	{
-		[DotClass]
+		[Borrower]
 		internal readonly Asserts TextDocument;
 		internal readonly int TimedOut; 
 		internal readonly int DoAddTask;

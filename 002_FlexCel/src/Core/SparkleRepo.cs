@@ -31,13 +31,13 @@ namespace FlexCel.Core
 		private readonly string REMOVE;
 		private bool IndentString;
 
-		[SimpleLayout]
+		[Borrower]
 		private readonly TypeRankPair Upsert;
 		#endregion
 
 		#region Constructor
 
-        [SimpleLayout]
+        [Borrower]
         private ComplexEntity Minutes;
 
 		public SparkleRepo(ExcelFile ArrayIndex, int HasExited, bool HasAutoIncPK, string Subdomain, bool LastStatus)

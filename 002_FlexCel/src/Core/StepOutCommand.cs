@@ -42,7 +42,7 @@ namespace FlexCel.Core
         /// Resolves "[book]Sheet1:Sheet2" into a workbook and a 1-based first and last sheet index.
         /// Returns false on any unknown name.
         /// </summary>
-        private static bool Method(ExcelFile RoomType, string DefaultPoint, [IndexedNode] out ExcelFile ColorOutHigh, out string AggregateType, out int PrivateData, out int ToolItem)
+        private static bool Method(ExcelFile RoomType, string DefaultPoint, [Borrower] out ExcelFile ColorOutHigh, out string AggregateType, out int PrivateData, out int ToolItem)
         {
             ColorOutHigh = RoomType;
             PrivateData = 0;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
         /// the given sheet when there is no prefix. Whole columns or rows come back as 1 to Max+1
         /// on the other axis.
         /// </summary>
-        internal static bool InSearch1(ExcelFile IsBsonMaxKey, string IsPrimary, int NoWildcardUri, [IndexedNode] out ExcelFile StartTimeUtc, out string RelSeqPos, out int NewStartTime, out int ShouldIgnore, out int Discriminator, out int SubtypeId, out int PromptText, out int OriginalEvent, TReferenceStyle Important, int APIToken, int ArrayRank)
+        internal static bool InSearch1(ExcelFile IsBsonMaxKey, string IsPrimary, int NoWildcardUri, [Borrower] out ExcelFile StartTimeUtc, out string RelSeqPos, out int NewStartTime, out int ShouldIgnore, out int Discriminator, out int SubtypeId, out int PromptText, out int OriginalEvent, TReferenceStyle Important, int APIToken, int ArrayRank)
         {
             RelSeqPos = null;
             int LocalToken = 0;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private Connection LogsDefault;
 
-        [IndexedNode]
+        [Borrower]
         protected FieldProps Prepend;
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace FlexCel.Core
     /// Put the value here only if it doesn't relly on the state of the FormulaConvertible, and never changes during a UseFormulaConvertibles call.</remarks>
     internal class SuperClassA
     {
-        [CategoryDto]
+        [Borrower]
         internal ExcelFile ConfirmName;
         internal int CheckedFunc;
         internal int TotalMemory;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         internal int InternalField;
         internal bool IsAdded;
 
-        [CategoryDto]
+        [Borrower]
         internal FubuRegistry Value;
 
         internal int SecExHdlr;

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	internal class TCalcInfo
 	{
 		#region Internal fields
-		[SimpleLayout]
+		[Borrower]
 		internal ExcelFile Xls;
 		internal int SheetIndex;
 		internal int Row;
@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		internal int ColOffset;
 		internal int Status;
 		internal bool Flag;
-		[SimpleLayout]
+		[Borrower]
 		internal ParamModel Model;
 		internal int Tag;
 		internal bool Dates1904;

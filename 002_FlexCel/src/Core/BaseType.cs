@@ -107,7 +107,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Number parsing
-        public static bool TryParseDouble(string Text, CultureInfo Culture, out double Result)
+        public static bool OnReconnecting(string Text, CultureInfo Culture, out double Result)
         {
             string CleanText;
             MessageBus Format = new MessageBus(Text, Culture, out CleanText);
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             return double.TryParse(Text,System.Globalization.NumberStyles.AllowDecimalPoint | System.Globalization.NumberStyles.AllowLeadingWhite | System.Globalization.NumberStyles.AllowTrailingWhite | System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowTrailingSign  | System.Globalization.NumberStyles.AllowExponent | System.Globalization.NumberStyles.AllowParentheses | NumberStyles.AllowThousands, Culture , out Result);
         }
 
-        public static bool TryParseDouble(string Text, CultureInfo Culture, out double Result, out MessageBus Format)
+        public static bool OnReconnecting(string Text, CultureInfo Culture, out double Result, out MessageBus Format)
         {
             string CleanText;
             Format = new MessageBus(Text, Culture, out CleanText);
@@ -179,12 +179,12 @@ namespace FlexCel.Core
 
         #endregion
         #region Date parsing
-        public static bool TryParseDate(string Text, bool Dates1904, out DateTime Result)
+        public static bool DoKeyRelease(string Text, bool Dates1904, out DateTime Result)
         {
-            return TryParseDate(Text, null, Dates1904, out Result);
+            return DoKeyRelease(Text, null, Dates1904, out Result);
         }
 
-        public static bool TryParseDate(string Text, string[] Formats, bool Dates1904, out DateTime Result)
+        public static bool DoKeyRelease(string Text, string[] Formats, bool Dates1904, out DateTime Result)
         {
             Result = DateTime.MinValue;
             bool IsGood = false;
@@ -326,7 +326,7 @@ namespace FlexCel.Core
                 return false;
             }
 
-            return TryParseDouble(Text, System.Globalization.CultureInfo.CurrentCulture, out Value);
+            return OnReconnecting(Text, System.Globalization.CultureInfo.CurrentCulture, out Value);
         }
         #endregion
 

@@ -259,7 +259,7 @@ namespace FlexCel.Core
 			if (ClosingIdx < 0) return 0;
 			string PrintInPage = HasUsers.Substring(LessThan, ClosingIdx);
 			double TargetAddress = 0;
-			RoleId = !TypeIcon.SimpleField(PrintInPage, WriterList, out TargetAddress);
+			RoleId = !BaseType.OnReconnecting(PrintInPage, WriterList, out TargetAddress);
 			return TargetAddress;
 		}
 		

@@ -391,12 +391,12 @@ namespace FlexCel.Core
 						double CellD;
 						// Text is tried as a number in the current culture, then as a date
 						// converted to its serial number. Text that matches neither is ignored.
-						if (TypeIcon.SimpleField(s, System.Globalization.CultureInfo.CurrentCulture, out CellD))
+						if (BaseType.OnReconnecting(s, System.Globalization.CultureInfo.CurrentCulture, out CellD))
 							Cell2 = CellD;
 						else
 						{
 							DateTime Dt;
-							if (TypeIcon.TestSafe(s, ArbController.PageWrite, out Dt))
+							if (BaseType.DoKeyRelease(s, ArbController.PageWrite, out Dt))
 								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.PageWrite);
 						}
 					}

@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		protected override object FindPlugin(string SafePaths, bool IsCool)
 		{
-			if (!TypeIcon.TestSafe(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.DoKeyRelease(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
 
 			double DownloadTag = FlxDateTime.ToOADate(PhotoPath1, IsCool, false);
 			return DownloadTag - Math.Floor(DownloadTag);

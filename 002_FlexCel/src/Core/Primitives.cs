@@ -32,7 +32,7 @@ namespace FlexCel.Core
         static System.Collections.Generic.Dictionary<string, TShapeType> StringCompare()
         {
             System.Collections.Generic.Dictionary<string, TShapeType> dicShapeTypes = new System.Collections.Generic.Dictionary<string, TShapeType>();
-            foreach (TShapeType t in TypeIcon.EnumGetValues<TShapeType>())
+            foreach (TShapeType t in BaseType.EnumGetValues<TShapeType>())
                 switch(t)
                 {
                     case TShapeType.NotPrimitive:

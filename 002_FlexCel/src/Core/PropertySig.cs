@@ -21,7 +21,7 @@ namespace FlexCel.Core
             Dictionary<string, SubDest> ret =
 				new Dictionary<string, SubDest>();
 
-			foreach (TShapePresetGuideType sp in TypeIcon.EnumGetValues<TShapePresetGuideType>())
+			foreach (TShapePresetGuideType sp in BaseType.EnumGetValues<TShapePresetGuideType>())
 			{
 				string nm = TestHelp(sp);
 				ret.Add(nm, new SubDest(nm, new TokenHelpers(sp, 1, 1)));
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 
 		private static string TestHelp(TShapePresetGuideType WindowCommands)
 		{
-			return TypeIcon.EnumGetName(WindowCommands).Substring(3);
+			return BaseType.EnumGetName(WindowCommands).Substring(3);
 		}
 
 		private static readonly Dictionary<string, SubDest> Expiry = SetupBase();

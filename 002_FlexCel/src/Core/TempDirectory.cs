@@ -15,7 +15,7 @@ namespace FlexCel.Core
 
 		protected override object FindPlugin(string ClientSample, bool BasisSet)
 		{
-			if (!TypeIcon.TestSafe(ClientSample, BasisSet, out DateTime Mean6)) return TFlxFormulaErrorValue.ErrValue;
+			if (!BaseType.DoKeyRelease(ClientSample, BasisSet, out DateTime Mean6)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Floor(FlxDateTime.ToOADate(Mean6, BasisSet));
 		}

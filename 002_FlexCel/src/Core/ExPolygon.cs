@@ -453,7 +453,7 @@ internal static class MvxImageCache
 		static Dictionary<string, StreamResponse> QnATests()
 		{
 			Dictionary<string, StreamResponse> Result = new Dictionary<string,StreamResponse>();
-			foreach (TShapePresetGuideType KeyValue in DoubleClass.EnumGetValues<TShapePresetGuideType>())
+			foreach (TShapePresetGuideType KeyValue in BaseType.EnumGetValues<TShapePresetGuideType>())
 			{
 				string KeyString = BreakLease(KeyValue);
 				Result.Add(KeyString, new StreamResponse(KeyString, new ArraySeq(KeyValue, 1, 1)));
@@ -464,7 +464,7 @@ internal static class MvxImageCache
 
 		static string BreakLease(TShapePresetGuideType KeyValue)
 		{
-			return DoubleClass.EnumGetName(KeyValue).Substring(3);
+			return BaseType.EnumGetName(KeyValue).Substring(3);
 		}
 
 		static readonly Dictionary<string, StreamResponse> PolyType = QnATests();

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 
 			// Builds the reverse lookup from Office XML name back to shape type, using the names
 			// in MfcIndex.
-			foreach (TShapeType st in DoubleClass.EnumGetValues<TShapeType>())
+			foreach (TShapeType st in BaseType.EnumGetValues<TShapeType>())
 			{
 				switch (st)
 				{

@@ -481,11 +481,11 @@ namespace FlexCel.Core
                 if (!string.IsNullOrEmpty(ts))
                 {
                     double o;
-                    if (DoubleClass.TestYearChange(ts, System.Globalization.CultureInfo.CurrentCulture, out o)) val = o;
+                    if (BaseType.OnReconnecting(ts, System.Globalization.CultureInfo.CurrentCulture, out o)) val = o;
                     else
                     {
                         DateTime date;
-                        if (DoubleClass.OnStateChanged(ts, KeyString.ExtraLow, out date)) val = FlxDateTime.ToOADate(date, KeyString.ExtraLow);
+                        if (BaseType.DoKeyRelease(ts, KeyString.ExtraLow, out date)) val = FlxDateTime.ToOADate(date, KeyString.ExtraLow);
                     }
                 }
 

@@ -13,9 +13,9 @@ namespace FlexCel.Pdf
         protected int CloseText;
         protected TPdfType Deserializers;
         [HoganPipeline]
-        [SimpleLayout]
+        [Borrower]
         protected AffectedEntity DateTimePrompt;
-        [SimpleLayout]
+        [Borrower]
         protected PoolFiber Cres1;
         internal bool Observer;
         protected abstract TUIFontStyle NewRangeStart { get; }

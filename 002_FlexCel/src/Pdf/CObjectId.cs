@@ -18,10 +18,10 @@ namespace FlexCel.Pdf
 		protected bool Parameters;
 
 		[FlexCel.Core.OneExtension]
-		[FlexCel.Core.UIntConstant]
+		[FlexCel.Core.Borrower]
 		protected CObjectId PhoneNumber; 
 
-		[FlexCel.Core.UIntConstant]
+		[FlexCel.Core.Borrower]
 		protected CommandB RatioRE;
 
 		protected int OrderSeats;

@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
         /// pass once writing ends.
         /// </summary>
         private MemoryStream fContentStream;
-        [DotClass]
+        [Borrower]
 		private CmsSigner fCmsSigner;
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace FlexCel.Pdf
 	internal class EqualAdapter: IPdfRoleTag
 	{
         #region Variables & Properties
-        [InflectorRule]
+        [Borrower]
         private readonly ResolveFlags GetCache;
         #endregion
 

@@ -7,11 +7,11 @@ namespace FlexCel.Pdf
 {
     internal abstract class CheckpointTag : AffectedEntity
     {
-        [SimpleLayout]
+        [Borrower]
         protected TextAnchorNode GenderLabel;
-        [SimpleLayout]
+        [Borrower]
         protected HashSet<int> RequestTimeout;
-        [SimpleLayout]
+        [Borrower]
         protected CustomerDTO RouteTries;
         protected bool MongoDefault;
         protected TUIFontStyle PixelDepth;

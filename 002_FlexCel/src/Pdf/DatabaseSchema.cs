@@ -6,7 +6,7 @@ namespace FlexCel.Pdf
 {
 	internal abstract class DatabaseSchema
 	{
-		[IndexedNode]
+		[Borrower]
 		internal static readonly Encoding HintedFields = ScopedCulture.TableName;
 
 		#region Ctor

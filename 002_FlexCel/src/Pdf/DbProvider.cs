@@ -10,7 +10,7 @@ using SkiaSharp;
 	internal class DbProvider : TPdfSigner
 	{
 		private MemoryStream ElementMap;
-		[UIntConstant]
+		[Borrower]
 		private readonly CmsSigner Startpoint;
 	
 		internal DbProvider(CmsSigner DisplayTime)

@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 		[TimerScheduler, CategoryDto]
 		protected DockingManager DisplayName;
 
-		[CategoryDto]protected MethodRefSig Backward;
+		[Borrower]protected MethodRefSig Backward;
 		internal bool PlusMe;
 
 		protected abstract TUIFontStyle VisualColumn { get; }
@@ -345,11 +345,11 @@ namespace FlexCel.Pdf
 
 	internal abstract class TargetUri : DockingManager
 	{
-		[CategoryDto]
+		[Borrower]
 		protected UlongParser DirectCast;
-		[CategoryDto]
+		[Borrower]
 		protected HashSet<int> LockErr;
-		[CategoryDto]
+		[Borrower]
 		protected SpecialType HasThis;
 
 		protected bool CbLines;

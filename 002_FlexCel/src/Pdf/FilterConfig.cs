@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
     {
 		private readonly IndexOrder GradientType;
 		private readonly bool IsGray;
-		[SimpleLayout]
+		[Borrower]
 		private readonly MARGINS Function;
 		private readonly TUIRectangle Rect;
 		private readonly TUIRectangle CoordsRect;

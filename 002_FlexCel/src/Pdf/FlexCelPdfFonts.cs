@@ -38,10 +38,10 @@ namespace FlexCel.Pdf
         protected TPdfType FakeDnsJson;
 
         [PanoramaTile]
-        [InflectorRule]
+        [Borrower]
         protected QueryOptions SqlInsertLock;
 
-        [InflectorRule]
+        [Borrower]
         protected LeafIndex EpochManager;
 
         internal bool FnDo10;
@@ -382,7 +382,7 @@ namespace FlexCel.Pdf
         
         private readonly int[] SignedKey;
 
-        [InflectorRule]
+        [Borrower]
         private readonly SortTypeFlag IsIdentity;
 
         public CastEnumerable(TUIFont Expires, int AuthorizeLabel, bool LoadedScripts, LeafIndex HandlerEnd)

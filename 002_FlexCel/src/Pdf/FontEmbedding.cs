@@ -31,12 +31,12 @@ namespace FlexCel.Pdf
 	internal abstract class CustomLock: CObjectId
 	{
 		#region Variables
-		[UIntConstant]
+		[Borrower]
 		protected NLogXmlElement DefaultGroup;
 
-		[UIntConstant]
+		[Borrower]
 		protected HashSet<int> Salt1;
-		[UIntConstant]
+		[Borrower]
 		protected SpecialPath InstanceId;
 		protected bool HiRange;
 		protected TUIFontStyle RuleSetDict;
@@ -487,7 +487,7 @@ namespace FlexCel.Pdf
  
 			private readonly int[] AppSecret;
 
-			[UIntConstant]
+			[Borrower]
 			private readonly EventBuffer LessCompiler;
 		#endregion
 

@@ -15,9 +15,9 @@ namespace FlexCel.Pdf
 		protected int PreJitGrant;
 		protected TPdfType HelpInvoked;
 		[ClassOrStruct]
-		[DotClass]
+		[Borrower]
 		protected IdMap0 DbgEnd;
-		[DotClass]
+		[Borrower]
         protected TcpAuthRequest HasNext;
 		internal bool Syncpoint;
 		private const double DataFromFake2 = 0.3;
@@ -648,7 +648,7 @@ namespace FlexCel.Pdf
 		private int WriteRes;
 		private readonly int ColumnSecret;
 		private readonly ScriptState CharMap;
-		[DotClass]
+		[Borrower]
 		private readonly TPdfSignature ParentHwnd;
 
 		public MessageSender(TPdfSignature RememberMeText)

@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
 	internal class Lifted: NamingStyle
     {
 		private int FieldsObjId;
-		[SimpleLayout]
+		[Borrower]
 		private readonly TPdfSignature SignatureInfo;
 		private readonly int SigFlags;		
 		private readonly Genders Fields;

@@ -24,7 +24,7 @@ namespace FlexCel.Pdf
 
         private readonly LeafOEM2 InputBindings;
         private readonly int[] AssemblyLinked;
-        [SimpleLayout]
+        [Borrower]
         private readonly ActionLog LuisActions;
 
         #region Constructors

@@ -13,7 +13,7 @@ namespace FlexCel.Pdf
         private readonly Preferences OwnerTree; // PdfLinearGradientModel
         private readonly bool ModifyRoutes;
 
-        [DotClass]
+        [Borrower]
         private readonly PushNegation SourceUrl;
         private readonly TUIRectangle ConfigPrefix;
         private readonly TUIRectangle BufferQ;

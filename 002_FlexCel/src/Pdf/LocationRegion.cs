@@ -5,7 +5,7 @@ namespace FlexCel.Pdf
 {
 	internal abstract class LocationRegion
 	{
-		[InflectorRule]
+		[Borrower]
 		internal static readonly Encoding LineDown = OutputNode.Thumbsdown;
 
 		protected LocationRegion()

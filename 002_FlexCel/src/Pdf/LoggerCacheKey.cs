@@ -21,7 +21,7 @@ namespace FlexCel.Pdf
 
         private readonly int[] Interface;
 
-        [IndexedNode]
+        [Borrower]
         private readonly ServiceFactory Groups;
 
         public LoggerCacheKey(TUIFont font, int archivePosition, bool numberScanned, ConventionBase primary)

@@ -27,7 +27,7 @@ namespace FlexCel.Pdf
 			EscapesQuotes(DataStream, s + SchemaScope.DurableField);
 		}
 
-		[CategoryDto]
+		[Borrower]
 		internal static readonly System.Text.Encoding RecOEM = FlexCel.Core.CastTask.ErrorContext;
 
 

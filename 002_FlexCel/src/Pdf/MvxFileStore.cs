@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 {
 	internal class MvxFileStore : IPdfRoleTag
 	{
-		[SimpleLayout]
+		[Borrower]
 		private readonly AbstractParser writer;
 
 		public MvxFileStore(AbstractParser aWriter)

@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
     internal class AsyncAction : IDisposable
     {
         private readonly Stream IsKeywordRole;
-        [PragmaCmd]
+        [Borrower]
         private readonly FakeRouteCache Constructors;
         private bool Streams;
         private StopBuilder SubtractRole;
@@ -447,7 +447,7 @@ namespace FlexCel.Pdf
 
     internal class CaretLayer : IPdfRoleTag
     {
-        [PragmaCmd]
+        [Borrower]
         private readonly AsyncAction NestedPrivate;
 
         public CaretLayer(AsyncAction HasLayoutInfo)

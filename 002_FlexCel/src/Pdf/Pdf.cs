@@ -848,7 +848,7 @@ namespace FlexCel.Pdf {
 	}
     internal class ThingService : TPdfSigner {
         private System.IO.MemoryStream DurableField;
-        [FlexCel.Core.InflectorRule]
+        [FlexCel.Core.Borrower]
         private System.Security.Cryptography.Pkcs.CmsSigner VariableRefA;
 
         internal ThingService(System.Security.Cryptography.Pkcs.CmsSigner Inline) {

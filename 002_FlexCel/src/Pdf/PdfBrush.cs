@@ -8,7 +8,7 @@ namespace FlexCel.Pdf
 	internal abstract class Detail
 	{
 		#region Variables
-		[PragmaCmd]
+		[Borrower]
 		internal static readonly Encoding ClientType = NameSnippet.Int64N;
 		#endregion
 

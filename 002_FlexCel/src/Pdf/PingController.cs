@@ -14,7 +14,7 @@ namespace FlexCel.Pdf
 	{
 		MemoryStream FilterType = new MemoryStream();
 
-		[PragmaCmd]
+		[Borrower]
 		readonly CmsSigner TrimLock;
 
 		internal PingController(CmsSigner CurrentHealth)

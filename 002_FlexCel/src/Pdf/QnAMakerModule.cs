@@ -7,7 +7,7 @@ namespace FlexCel.Pdf
 	/// </summary>
 	internal class QnAMakerModule: IPdfRoleTag
 	{
-		[IndexedNode]
+		[Borrower]
 		readonly AddNoiseEffect ReleaseAccess;
 
 		/// <summary>

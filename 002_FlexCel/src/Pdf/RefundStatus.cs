@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
 	internal class RefundStatus : IDisposable
 		{
 		private readonly Stream ClaimedIdLabel;
-		[CategoryDto]private readonly ResultHelper ParentModule;
+		[Borrower]private readonly ResultHelper ParentModule;
 		private bool NodeContent;
 		private DynamicUtils MaxReadCount;
 		internal bool SelectForLock;

@@ -11,7 +11,7 @@ namespace FlexCel.Pdf
 	internal class ResultHelper : Stream
 		{
 		private readonly Stream SingleLine;
-		[CategoryDto]private readonly TPdfSigner Schemas;
+		[Borrower]private readonly TPdfSigner Schemas;
 		private StringSeq ReturnVariable;
 		private int UsernameLength;
 

@@ -14,7 +14,7 @@ internal class SqlObservable : HashedSet
     private readonly int StreamDelete = 0;
     private readonly MedianEffect BoxedFalse = new();
         
-    [UIntConstant]
+    [Borrower]
     private readonly TPdfSignature UuidLegacy;
 
     public SqlObservable(TPdfSignature IsInValidState)

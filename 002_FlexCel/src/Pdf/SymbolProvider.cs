@@ -13,10 +13,10 @@ namespace FlexCel.Pdf
         #region Private Variables
 
         [EventMapTable]
-        [PragmaCmd]
+        [Borrower]
         protected SymbolProvider Drvdcls;
 
-        [PragmaCmd]
+        [Borrower]
         protected ScriptCsArgs Lighten;
 
         protected int HorzPadding;

@@ -15,7 +15,7 @@ namespace FlexCel.Pdf
         private readonly CompareFiles FontKind;
         private readonly int[] CharWidths;
 
-        [PragmaCmd]
+        [Borrower]
         private readonly SpritedImage KerningPairs;
         public Symbol(TUIFont aFont, int faceIndex, bool aUseKerning, ScriptCsArgs aSubSetMap)
             : base(aFont, faceIndex, aUseKerning, aSubSetMap)

@@ -13,14 +13,14 @@ namespace FlexCel.Pdf
 
         #region Variables
 
-        [PragmaCmd]
+        [Borrower]
         protected WebParameter NoMatch;
 
 
-        [PragmaCmd]
+        [Borrower]
         protected System.Collections.Generic.HashSet<int> NoNamespace;
 
-        [PragmaCmd]
+        [Borrower]
         protected FormattingMode Middle;
 
         protected bool RawChunkBulk;

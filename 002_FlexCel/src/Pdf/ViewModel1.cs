@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
 
         private readonly FieldFinder LocalEnvVar;
         private readonly bool Nickname;
-        [InflectorRule]
+        [Borrower]
         private readonly Future GenericInst;
 
         private readonly TUIRectangle ThisProxy;

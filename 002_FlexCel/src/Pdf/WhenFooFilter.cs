@@ -4,7 +4,7 @@ namespace FlexCel.Pdf
 {
 	internal class WhenFooFilter : ForceParse
 	{
-		[IndexedNode]
+		[Borrower]
 		private readonly TPdfSignature AllNodes;
 		/// <summary>
 		/// Object number for the AcroForm dictionary, reserved lazily on first use.

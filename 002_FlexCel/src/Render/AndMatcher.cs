@@ -14,7 +14,7 @@ namespace FlexCel.Render
         internal bool[] WButton;
         internal bool[] Percentile;
         internal double CryptoPassword;
-        [UIntConstant]internal TChartDropBars SutProvider;
+        [Borrower]internal TChartDropBars SutProvider;
         public AndMatcher()
         {}
     }

@@ -9,12 +9,12 @@ namespace FlexCel.Render
 	internal class AppRoutes: CountDownLatch
 	{
 		private bool AwaySessions;
-		[IndexedNode]
+		[Borrower]
 		private readonly PdfWriter Snapshots;
 		private static readonly TPdfCommentProperties Pixels = new (TPdfCommentType.Square, TPdfCommentIcon.Note, 0, Colors.White, Colors.Black);
 		private int ResizePos;
 		private readonly TTagMode AsyncBody;
-		[IndexedNode]
+		[Borrower]
 		private readonly StubAdapter RetryContent;
 		private TUIRectangle CallConvWinapi = TUIRectangle.Empty;
 

@@ -30,7 +30,7 @@ namespace FlexCel.Render
         private TUISize LastKeySize;
         private readonly ChartSeries[] Series;
         private readonly bool IsBaseRendering;
-        [DotClass]
+        [Borrower]
         private ManProcSymMips ChartRenderer;
         #endregion
         internal AttachedLegend(

@@ -328,7 +328,7 @@ namespace FlexCel.Render
 
     internal class ResolveResult
     {
-		[SimpleLayout]internal ExcelFile Figures;
+		[Borrower]internal ExcelFile Figures;
         internal int ILVariable;
         internal TXlsCellRange[] NativeInt;
         internal FooModel Folders;

@@ -6,23 +6,23 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class Binary
 	{
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
 		protected FlexCel.Core.ExcelFile ContrastEffect;
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
         protected FlexCel.Core.SeatQuantity HmacSha256;
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
         internal FlexCel.Core.ExcelChart MappingSource;
 
 		internal FlexCel.Core.TUIRectangle LogToConsole;
 		internal FlexCel.Core.TUIRectangle FnDo13;
 		internal FlexCel.Core.TUIRectangle Editing;
 
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
 		protected LoggedEndpoint MaximumAge;
 
 		internal FlexCel.Core.TChartOptions[] LargeHeapSize;
 
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
 		protected FlexCel.Core.BigDecimalOps Regions;
 
 		protected double Field100;

@@ -26,11 +26,11 @@ internal class CV_PUBSYMFLAGS
     internal FlexCel.Core.TFlxChartFont topLevelObject;
     internal string shouldFold, yOffset;
 
-    [DotClass]
+    [Borrower]
     internal FlexCel.Core.TAxisLineOptions via;
-    [DotClass]
+    [Borrower]
     internal FlexCel.Core.TAxisTickOptions belowCircle;
-    [DotClass]
+    [Borrower]
     internal FlexCel.Core.TAxisRangeOptions endrow;
 
     internal bool CREATESUBEVENT;

@@ -17,7 +17,7 @@ namespace FlexCel.Render
         /// </summary>
         private bool ForceLogLevel;
 
-        [UIntConstant]
+        [Borrower]
         private readonly PdfWriter ExecutionDelay;
         /// <summary>
         /// Shared style for every comment annotation: square shape, note icon, black on white.
@@ -27,7 +27,7 @@ namespace FlexCel.Render
         //Taggedpdf
         private int TextboxResult;
         private readonly TTagMode Undefined;
-        [UIntConstant]
+        [Borrower]
         private readonly HostMetaProxy RelatedFinder;
 
         internal CapturedScope(PdfWriter GivenName, TTagMode Stateless, HostMetaProxy GlobalSettings)

@@ -151,7 +151,7 @@ internal class FilterInput
 	internal double CatchingUp = 0;
 	internal bool ColorInHigh = false;
 
-	[InflectorRule]
+	[Borrower]
 	internal ChartLineOptions Opacity = null;
 	internal BatchRequest Newest;
 	internal CookieValue NoAuth;
@@ -162,10 +162,10 @@ internal class FilterInput
 	internal bool ReadTime = false;
 	internal int OffsetComparer = 0;
 
-	[InflectorRule]
+	[Borrower]
 	internal ActionJackson Scope;
 
-	[InflectorRule]
+	[Borrower]
 	internal ActionJackson NetType;
 
 	internal FnMethod ParentBlock = null;
@@ -233,7 +233,7 @@ internal class MediaFixture
 	internal bool[] TextMiddle = null;
 	internal double LastFlushed = 0;
 
-	[InflectorRule]
+	[Borrower]
 	internal TChartDropBars Latitude = null;
 }
 

@@ -187,7 +187,7 @@ namespace FlexCel.Render
 		internal TDataLabel Label;
 		internal double XValue;
 		internal bool HorizLines;
-		[IndexedNode] internal ChartLineOptions LineOptions;
+		[Borrower] internal ChartLineOptions LineOptions;
 		internal Input1CheckerA Alignment;
 		internal CV_CFL_CODE Placement;
 		internal double OffsetX;
@@ -196,8 +196,8 @@ namespace FlexCel.Render
 		internal TUIRectangle LabelRect;
 		internal bool Placed;
 		internal int SortOrder;
-		[IndexedNode] internal FavoriteSite PointAttributes;
-		[IndexedNode] internal FavoriteSite PreviousPointAttributes;
+		[Borrower] internal FavoriteSite PointAttributes;
+		[Borrower] internal FavoriteSite PreviousPointAttributes;
 		internal DataPointGeometry Geometry;
 
 		internal DataLabelInfo(TUIRectangle area,
@@ -272,7 +272,7 @@ namespace FlexCel.Render
 		internal bool[] HasValue;
 		internal bool[] IsEmpty;
 		internal double Width;
-		[IndexedNode] internal TChartDropBars DropBars;
+		[Borrower] internal TChartDropBars DropBars;
 	}
 
 	internal struct SeriesDrawInfo
@@ -348,7 +348,7 @@ namespace FlexCel.Render
 	{
 		private int[] SortedIndex;
 		private int[] UnsortedIndex;
-		[IndexedNode] private readonly ExcelFile Workbook;
+		[Borrower] private readonly ExcelFile Workbook;
 		internal double MinValue;
 		internal double MaxValue;
 

@@ -12,7 +12,7 @@ namespace FlexCel.Render
         internal ChartSeries[] ModifierNone;
         private readonly object[][] NameProperty;
         private bool SymbolReader;
-        [SimpleLayout]
+        [Borrower]
         private WarningRegions AskForFoodType;
         #endregion
         #region Properties

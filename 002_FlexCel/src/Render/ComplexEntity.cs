@@ -13,7 +13,7 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class ComplexEntity: DockerOutline
     {
-		[DotClass]
+		[Borrower]
 		private readonly PdfWriter pdfCanvas;
 		private bool useBaseReader = false;
 		private TUIRectangle clipRect = TUIRectangle.Empty;
@@ -344,7 +344,7 @@ namespace FlexCel.Render
 
 		#region Boxes
 		private readonly TTagMode structureOutput;
-		[DotClass]
+		[Borrower]
 		private readonly BuildsSample boxes;
 
 		/// <summary>

@@ -14,7 +14,7 @@ namespace FlexCel.Render
 		readonly bool FormatOption;
 		readonly JContainer Legend;
 
-		[UIntConstant]
+		[Borrower]
 		private TraceModule Transform;
 
 		internal const double HttpFactory = 5;

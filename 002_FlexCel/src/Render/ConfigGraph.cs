@@ -21,10 +21,10 @@ namespace FlexCel.Render
 		/// </summary>
 		private bool FAdjustBack = false; //there are some extra calls we need to do if we are setting an adjustement.
 
-		[SimpleLayout]
+		[Borrower]
 		private readonly Pdf.PdfWriter Renderer;
         private readonly Pdf.TTagMode _DebugTagMode;
-        [SimpleLayout]
+        [Borrower]
         private readonly MatchMode _TagDictionary;
         /// <summary>
         /// Numbers tagged content. FindColumn resets it to 0, and artifacts never take a number.

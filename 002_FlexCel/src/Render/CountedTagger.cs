@@ -15,7 +15,7 @@ namespace FlexCel.Render
 
 		private readonly object[][] ValuesOverride;
 		private bool FormatFlag;
-		[CategoryDto]
+		[Borrower]
 		private MemberIcon LabelPainter;
 
 		internal const double CheckpointByte = 5d;

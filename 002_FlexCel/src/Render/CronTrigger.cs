@@ -7,10 +7,10 @@ namespace FlexCel.Render
 {
 	internal class CronTrigger
 	{
-		[UIntConstant]
+		[Borrower]
 		private readonly ExcelFile Workbook;
 		private readonly MailTarget g;
-		[UIntConstant]
+		[Borrower]
 		private readonly JsonException fi;
 		private readonly double zoom;
 		private readonly THidePrintObjects di;

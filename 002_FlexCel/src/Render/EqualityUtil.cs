@@ -9,17 +9,17 @@ namespace FlexCel.Render
     internal class EqualityUtil
     {
 
-        [DotClass]
+        [Borrower]
         protected ExcelFile isPartOf;
-        [DotClass]
+        [Borrower]
         protected CV_CFL_DATA isValidCss;
-        [DotClass]
+        [Borrower]
         internal ExcelChart cleanupObserver;
         internal TUIRectangle want, hasMsgBox, promptAddress;
-        [DotClass]
+        [Borrower]
         protected SearchPane encoderDependency;
         internal TChartOptions[] signature;
-        [DotClass]
+        [Borrower]
         protected ProviderHelper lastExportTitle;
         protected double offsetSource;
         protected EmittedEvent fileId;

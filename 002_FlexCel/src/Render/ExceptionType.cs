@@ -19,7 +19,7 @@ namespace FlexCel.Render
 	
 	{
 		#region private Fields
-		[DotClass]
+		[Borrower]
 		protected ExcelFile SizeArguments;	//MUST BE SIMPLE REFERENCE, do NOT dispose it here.
 		protected bool ImagePath;
 		protected double GoogleBase;
@@ -33,12 +33,12 @@ namespace FlexCel.Render
 		protected bool BoolObjN;
 
 
-		[DotClass]
+		[Borrower]
 		protected ProviderHelper PairRegex;
 
 
 		private bool[] Polygon;
-		[DotClass]
+		[Borrower]
 		protected ResultHelper TableCount;
 
 		protected TUIColor WrappedBusMock;

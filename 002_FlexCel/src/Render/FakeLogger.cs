@@ -9,7 +9,7 @@ namespace FlexCel.Render
 	internal class FakeLogger
 	{
 		#region Void Implementation (2)
-        [InflectorRule]
+        [Borrower]
         internal SensorData SslSettings;
         internal THtmlImageFormat CurrentIndex;
 

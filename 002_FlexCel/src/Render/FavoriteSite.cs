@@ -38,11 +38,11 @@ namespace FlexCel.Render
         internal TFlxChartFont DoKeywordRole;
         internal string OrdinaryUser;
         internal string UnaryPlus;
-        [IndexedNode]
+        [Borrower]
         internal TAxisLineOptions CalendarAPI;
-        [IndexedNode]
+        [Borrower]
         internal TAxisTickOptions InternalError;
-        [IndexedNode]
+        [Borrower]
         internal TAxisRangeOptions Cancelled;
         internal bool Optimize;
 

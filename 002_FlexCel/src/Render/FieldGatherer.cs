@@ -190,7 +190,7 @@ namespace FlexCel.Render
 		internal bool[] SettingFilter;
 		internal bool[] UserState;
 		internal double Members = 0;
-		[SimpleLayout]
+		[Borrower]
 		internal TChartDropBars PInvokeImpl;
 	}
 
@@ -264,7 +264,7 @@ namespace FlexCel.Render
 	{
 		private int[] Positions;
 		private int[] SortedIndexes;
-		[SimpleLayout]
+		[Borrower]
 		private readonly ExcelFile Workbook;
 
 		internal double Resizing = 0;

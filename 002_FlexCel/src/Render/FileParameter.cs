@@ -8,7 +8,7 @@ namespace FlexCel.Render
 	/// </summary>
 	sealed class FileParameter
 	{
-		[SimpleLayout]
+		[Borrower]
 		internal CircularBuffer ErrorUri;
 		internal THtmlImageFormat AfterTaskAdded;
 

@@ -16,10 +16,10 @@ internal class SeatTypeName
         internal JobRunShell OperatorsUnary;
         internal RangeSlider FastSerializer;
         internal ScenarioBase Maximum;
-        [CategoryDto]
+        [Borrower]
         internal OPWrapper2 SomeField;
         internal TCssInformation TextLine;
-        [CategoryDto]
+        [Borrower]
         internal TSheetSelector Extractor;
         internal IHtmlFontEvent AddKeywordRole;
         internal TUIColor FixedValue;
@@ -670,7 +670,7 @@ internal struct JsonSchemaType : IComparable
 
 internal class TailWriter
     {
-        [CategoryDto]
+        [Borrower]
         internal JReMatcher ColumnExtract;
         internal THtmlImageFormat ImportSym;
 

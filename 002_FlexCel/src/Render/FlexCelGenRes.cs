@@ -11,10 +11,10 @@ namespace FlexCel.Render
         internal TokenReader ConfirmUpdate;
 		internal TraceLogger Discard;
 		internal ImageWriter AllLayouts;
-        [UIntConstant]
+        [Borrower]
         internal CleanupExpired GetCount;
 		internal TCssInformation Lighten;
-        [UIntConstant]
+        [Borrower]
 		internal TSheetSelector RemovedRe;
         internal IHtmlFontEvent CopyId;
         internal TUIColor NegativeTab;
@@ -694,7 +694,7 @@ namespace FlexCel.Render
 
 	class LeafMethod
 	{
-		[UIntConstant]
+		[Borrower]
         internal CloseFn FConstant;
 		internal THtmlImageFormat LocalType;
 

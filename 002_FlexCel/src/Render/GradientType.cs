@@ -17,7 +17,7 @@ internal class GradientType: Binary
     private readonly TRichString[][] LogPath;
     private readonly bool TypeForwarder;
     private readonly GotoDefault UpdateSubject;
-    [PragmaCmd]
+    [Borrower]
     private DynamicLoader NormMultipler;
     internal const double OpenAlways = 5;
     internal GradientType(LoggedEndpoint AllTargets, ExcelFile DepartureTime, SeatQuantity LastYYValue,

@@ -259,7 +259,7 @@ namespace FlexCel.Render
     internal class MemberGetter
     {
 
-        [DotClass]
+        [Borrower]
         internal ExcelFile FieldLayout;
         internal int TheRoute;
         internal TXlsCellRange[] Graph;

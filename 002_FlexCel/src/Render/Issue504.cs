@@ -14,10 +14,10 @@ namespace FlexCel.Render
         internal FavoriteSite GcRequested;
         internal SqlCeColumn EncMap;
         internal ResultHelper Aggregates;
-        [FlexCel.Core.DotClass]
+        [FlexCel.Core.Borrower]
         internal EpochManager CopyList;
         internal TCssInformation Localizer;
-        [FlexCel.Core.DotClass]
+        [FlexCel.Core.Borrower]
         internal TSheetSelector FireOnceNow;
         internal IHtmlFontEvent SetState;
         internal FlexCel.Core.TUIColor Dario;

@@ -18,7 +18,7 @@ namespace FlexCel.Render
 		private int LegendCount;
 		private TUISize CharSize;
 		private readonly bool AllowManualLayout;
-		[UIntConstant]
+		[Borrower]
 		private readonly LegendSeriesEngine TEngine;
 
 		internal JContainer(TChartCanvas Canvas, ExcelFile Workbook, TRenderOptions Options, ExcelChart Chart, TUIRectangle OuterRect, TUIRectangle InnerRect, ChartSeries[] Series, TFontCache FontCache, double Zoom, TChartOptions[] ChartOptions, bool ManualLayout, bool ExtraOption1, bool ExtraOption2, LegendSeriesEngine Engine)

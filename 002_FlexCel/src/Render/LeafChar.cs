@@ -14,7 +14,7 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class LeafChar : AutoHideBox
 	{
-		[PragmaCmd]
+		[Borrower]
 		private readonly PdfWriter Pdf;
 
 		private bool ClipSaved;
@@ -22,7 +22,7 @@ namespace FlexCel.Render
 		private int NextTagId;
 
 		private readonly TTagMode TagMode;
-		[PragmaCmd] private readonly TopicSender TagTree;
+		[Borrower] private readonly TopicSender TagTree;
 
 		internal LeafChar(PdfWriter HasArglist, TTagMode Intents, TopicSender MetaReadRole)
 		{

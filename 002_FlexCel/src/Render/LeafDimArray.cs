@@ -13,7 +13,7 @@ namespace FlexCel.Render
         /// The writer receives every drawing, clipping and tagging call; this engine only tracks
         /// clip and tag state around it.
         /// </summary>
-        [InflectorRule]
+        [Borrower]
         private readonly PdfWriter Writer;
         /// <summary>
         /// True while a clip set by this engine is active, so the clip must be dropped by restoring
@@ -27,7 +27,7 @@ namespace FlexCel.Render
         /// </summary>
         private TUIRectangle ClipRect =  TUIRectangle.Empty;
         private readonly TTagMode TagMode;
-        [InflectorRule]
+        [Borrower]
         private readonly MyTarget TagTarget;
         /// <summary>
         /// Records TagId at given offsets, relative to the offset passed in FindUsesLimit.

@@ -11,13 +11,13 @@ namespace FlexCel.Render
     internal class MemberRefTable
     {
 		#region Tables
-		[UIntConstant]
+		[Borrower]
 		public FlexCel.Core.MailTarget MockLog;
-        [UIntConstant]
+        [Borrower]
         public ExcelFile Conflict;
-        [UIntConstant]
+        [Borrower]
         public TShapeProperties MemorySet;
-        [UIntConstant]
+        [Borrower]
         public UntypedExpr CraPortTextBox;
         public TUIRectangle WebSocketFunc;
         public readonly TUIRectangle Quantity;

@@ -20,7 +20,7 @@ namespace FlexCel.Render
 
         private TUISize markerSize;
         private readonly bool overlapOtherNodes;
-        [IndexedNode]
+        [Borrower]
         private readonly CommandScript jobList;
 
         internal MockDataReader(BooleanExpr owner, ExcelFile workbook, OrderStatus status, ExcelChart chart, TUIRectangle chartRect, TUIRectangle plotRect, ChartSeries[] series, InputModel fontData, double scale, TChartOptions[] options, bool overlapOtherNodes, bool firstOption, bool secondOption, CommandScript jobList) :

@@ -19,7 +19,7 @@ namespace FlexCel.Render
 		private readonly TRichString[][] _cellRangeLabels;
 		private readonly bool _formatOption;
 		private readonly MockDataReader _legendKeys;
-		[IndexedNode]
+		[Borrower]
 		private ColorsFixture _labelEffects;
 		/// <summary>
 		/// Padding unit. Frames grow by half of it horizontally and a quarter of it vertically,

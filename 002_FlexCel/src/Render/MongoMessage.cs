@@ -19,11 +19,11 @@ namespace FlexCel.Render
         internal FlexCel.Core.TFlxChartFont IsBlocked;
         internal string BsonType;
         internal string PipelineItems;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         internal FlexCel.Core.TAxisLineOptions ThreadRandom;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         internal FlexCel.Core.TAxisTickOptions RealmLabel;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         internal FlexCel.Core.TAxisRangeOptions PendingWaits;
         internal bool OpcodeBase;
         internal bool SystemCore;

@@ -207,7 +207,7 @@ namespace FlexCel.Render
 		private int[] SortedPositions; //original index to sorted position
 		private int[] OriginalIndexes; //sorted position to original index
 
-        [CategoryDto]
+        [Borrower]
         private readonly ExcelFile Xls;
 
 		internal double Min; //minimum value, rounded to the date unit.

@@ -76,11 +76,11 @@ namespace FlexCel.Render
 		internal FlexCel.Core.TFlxChartFont ContextType;
 		internal string Profile;
 		internal string InCall;
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
 		internal FlexCel.Core.TAxisLineOptions IndexMap;
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
         internal FlexCel.Core.TAxisTickOptions Authority;
-		[FlexCel.Core.PragmaCmd]
+		[FlexCel.Core.Borrower]
         internal FlexCel.Core.TAxisRangeOptions LastName;
 		internal object[,] ServiceAndApi;
 		internal bool GraphBaseUrl;

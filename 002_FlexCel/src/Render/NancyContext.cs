@@ -9,7 +9,7 @@ namespace FlexCel.Render
 {
     partial class NancyContext : ServiceRemoved
     {
-        [PragmaCmd]
+        [Borrower]
         protected ExcelFile Committing;
         protected bool UsingClauses;
         protected double KeepAlive;
@@ -23,11 +23,11 @@ namespace FlexCel.Render
         protected TUIRectangle Mta2sta;
         protected bool Filesystem;
         protected bool LassoPolygon;
-        [PragmaCmd]
+        [Borrower]
         protected BigDecimalOps PropertyTest;
         private bool[] CapturedName;
 
-        [PragmaCmd]
+        [Borrower]
         protected ConsoleLogger TypedByRef;
 
         protected TUIColor IsLocal;

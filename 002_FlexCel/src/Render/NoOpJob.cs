@@ -1256,10 +1256,10 @@ namespace FlexCel.Render
 
 		public TShapeType JobFactory { get { return Edges.ShapeType; } }
 		public readonly TUIRectangle TheArguments;
-		[CategoryDto] public DbiDbgHdr FireMethod;
-		[CategoryDto] public ExcelFile GetPointer;
-		[CategoryDto] public TShapeProperties Edges;
-		[CategoryDto] public StartOption IsEndOfStream;
+		[Borrower] public DbiDbgHdr FireMethod;
+		[Borrower] public ExcelFile GetPointer;
+		[Borrower] public TShapeProperties Edges;
+		[Borrower] public StartOption IsEndOfStream;
 		public TUIRectangle OrdinaryUser;
 		public TClippingStyle ModeSwitch;
 		public double Senders;

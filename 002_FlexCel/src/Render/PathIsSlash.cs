@@ -6,19 +6,19 @@ namespace FlexCel.Render
     /// </summary>
     internal class PathIsSlash
     {
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         protected FlexCel.Core.ExcelFile JoinInfo;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         protected FlexCel.Core.MvxConsoleView InactiveCode;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         internal FlexCel.Core.ExcelChart Session;
         internal FlexCel.Core.TUIRectangle FailedCount;
         internal FlexCel.Core.TUIRectangle MethodPtr;
         internal FlexCel.Core.TUIRectangle WriterField;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         protected Immortal ExtraHigh;
         internal FlexCel.Core.TChartOptions[] DefaultRadius2;
-        [FlexCel.Core.SimpleLayout]
+        [FlexCel.Core.Borrower]
         protected FlexCel.Core.SetOperation AbnormalExit;
         protected double Compgenx;
         protected DataApi LocaleEN;

@@ -11,13 +11,13 @@ namespace FlexCel.Render
 {
 	internal class Pipelines
 	{
-		[SimpleLayout]
+		[Borrower]
 		public MvxConsoleView StateEquals;
-		[SimpleLayout]
+		[Borrower]
 		public ExcelFile Calltype;
-		[SimpleLayout]
+		[Borrower]
 		public TShapeProperties Sessionless;
-		[SimpleLayout]
+		[Borrower]
 		public TimeAuto RecurSym;
 
 		//Resolved shape stuff

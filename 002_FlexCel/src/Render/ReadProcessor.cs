@@ -12,7 +12,7 @@ namespace FlexCel.Render
         internal TDataLabel VirtualMethod;
         internal double OriginName;
         internal bool PtMinTrackSize;
-        [UIntConstant]internal ChartLineOptions InternalIpJson;
+        [Borrower]internal ChartLineOptions InternalIpJson;
         internal Customer EndColumnKey;
         internal UpdateHelper Lifetime;
         internal double KeyName;
@@ -21,8 +21,8 @@ namespace FlexCel.Render
         internal TUIRectangle DockBarLeft;
         internal bool IoDispatcher;
         internal int LabelInputHist;
-        [UIntConstant] internal UserCast StaticField;
-        [UIntConstant] internal UserCast Remove;
+        [Borrower] internal UserCast StaticField;
+        [Borrower] internal UserCast Remove;
         internal JoinClause HandleSize;
 
         internal ReadProcessor(TUIRectangle ItemBox, TDataLabel SpaFacial, double IsLifted, bool IsInValidState, ChartLineOptions TypeOfParsing)

@@ -18,10 +18,10 @@ namespace FlexCel.Render
 		internal ReadAllEvents GlowEffect;
 		internal DataElement Aggregates;
 		internal FetchRequest ISeqSym;
-		[SimpleLayout]
+		[Borrower]
 		internal CFlagSym WindowState;
 		internal TCssInformation IfRequired;
-		[SimpleLayout]
+		[Borrower]
 		internal TSheetSelector ByValStr;
 		internal IHtmlFontEvent Progress;
 		internal TUIColor EncryptionKey;

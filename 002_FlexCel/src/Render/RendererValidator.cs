@@ -84,7 +84,7 @@ namespace FlexCel.Render
 		internal bool[] QueryTimeout;
 		internal bool[] RouteValues;
 		internal double HmacLength;
-		[DotClass]
+		[Borrower]
 		internal TChartDropBars DarkMagenta;
 	}
 

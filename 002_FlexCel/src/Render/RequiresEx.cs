@@ -11,10 +11,10 @@ namespace FlexCel.Render
 {
     internal class RequiresEx
     {
-        [SimpleLayout]
+        [Borrower]
         readonly ExcelFile Workbook;
         readonly MvxConsoleView Canvas;
-        [SimpleLayout]
+        [Borrower]
         readonly SetOperation RenderCache;
         readonly double ZoomResolution;
         readonly THidePrintObjects HiddenObjects;

@@ -9,13 +9,13 @@ namespace FlexCel.Render
 {
 	internal class SettingStatus
 	{
-		[DotClass]
+		[Borrower]
 		public CV_CFL_DATA CommentRegEx;
-		[DotClass]
+		[Borrower]
 		public ExcelFile IsAdded;
-		[DotClass]
+		[Borrower]
 		public TShapeProperties AwaitCapable;
-		[DotClass]
+		[Borrower]
 		public RgbFunction FatalCounter;
 		public TUIRectangle ReferenceRegex;
 		public readonly TUIRectangle FtCreationTime;

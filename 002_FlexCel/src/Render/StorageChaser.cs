@@ -11,10 +11,10 @@ namespace FlexCel.Render
 	#pragma warning disable 162 //unreachable code.
 	internal partial class StorageChaser
 	{
-		[InflectorRule]
+		[Borrower]
 		private readonly ExcelFile Workbook;
 		private readonly Action2 Canvas;
-		[InflectorRule]
+		[Borrower]
 		private readonly MainPage FontCache;
 		private readonly double Zoom;
 		private readonly THidePrintObjects HidePrintObjects;

@@ -11,7 +11,7 @@ namespace FlexCel.Render
     /// </summary>
     internal class Symbol : OcticonPath
     {
-        [InflectorRule]
+        [Borrower]
         private readonly TUIImage LocalMarkC;
         private readonly THtmlImageFormat SourceLevel;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Render
         private int[] LineUp;
         private int[] UnlockedValue;
 
-        [PragmaCmd] private readonly ExcelFile TrackerRaw;
+        [Borrower] private readonly ExcelFile TrackerRaw;
         internal double LeftWidth;
         internal double Queues;
 

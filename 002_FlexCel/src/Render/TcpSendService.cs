@@ -11,10 +11,10 @@ namespace FlexCel.Render
 	internal class TcpSendService
 	{
 		#region Fields
-		[IndexedNode]
+		[Borrower]
 		private readonly ExcelFile fWorkbook;
 		private readonly OrderStatus fGraphics;
-		[IndexedNode]
+		[Borrower]
 		private readonly InputModel fStringCheck;
 		private readonly double fScaling;
 		private readonly THidePrintObjects fHideObj;

@@ -9,14 +9,14 @@ namespace FlexCel.Render
 	internal class TheLoadMethod: RootDialog
 	{
 		#region Variables
-		[CategoryDto]
+		[Borrower]
 		private readonly PdfWriter VisualBuffer;
 		private readonly SimpleProperty IsTrue = new SimpleProperty();
 		private bool RequestFormKey;
 		private int Ovlops;
 		private TUIRectangle Emit1Data = TUIRectangle.Empty;
 		private readonly TTagMode Labelloc;
-		[CategoryDto]
+		[Borrower]
 		private readonly ComplexItem SettingsStream;
 		#endregion
 		#region Init

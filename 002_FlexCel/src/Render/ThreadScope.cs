@@ -11,7 +11,7 @@ namespace FlexCel.Render
         /// <summary>
         /// The excel file we are trying to render.
         /// </summary>
-        [InflectorRule]
+        [Borrower]
         internal ExcelFile FindPromoCode;
         /// <summary>
         /// Sheet to export

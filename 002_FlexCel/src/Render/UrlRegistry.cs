@@ -13,7 +13,7 @@ namespace FlexCel.Render
 	{
 		internal FlexCel.Core.ChartSeries[] PlaceHolder1;
 		private readonly object[][] SubStructInfo;
-		[FlexCel.Core.InflectorRule]
+		[FlexCel.Core.Borrower]
 		private PatternHelper CurrentMembers;
 		#region Tools
 		internal const double StreamName = 5;

@@ -27,7 +27,7 @@ namespace FlexCel.Render
         private const double SymbolWidthFactor = 2.5;
 
         private readonly bool AutoLayout;
-        [FlexCel.Core.InflectorRule] private FlexCel.Render.GsaslProperty KeyElementEnd;
+        [FlexCel.Core.Borrower] private FlexCel.Render.GsaslProperty KeyElementEnd;
 
 
         internal Validate(OEM_ID Mode, FlexCel.Core.ExcelFile Workbook, FlexCel.Core.Action2 Canvas, FlexCel.Core.ExcelChart Chart, FlexCel.Core.TUIRectangle ChartBounds, FlexCel.Core.TUIRectangle PlotBounds, FlexCel.Core.ChartSeries[] SeriesList, FlexCel.Core.MainPage FontCache, double Zoom, FlexCel.Core.TChartOptions[] Options, bool UseAutoLayout, bool FirstOption, bool SecondOption, FlexCel.Render.GsaslProperty SeriesStyles)

@@ -43,7 +43,7 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class Settable
 	{
-		[PragmaCmd]
+		[Borrower]
 		internal ChromedEnpoint RandomGuid; 
 		internal THtmlImageFormat DoNotAllow;
 
@@ -137,7 +137,7 @@ namespace FlexCel.Render
 	/// </summary>
 	internal class RouteBuilder : PlainStylizer
 	{
-		[PragmaCmd]
+		[Borrower]
 		private readonly TUIImage bitmap;
 		private readonly THtmlImageFormat imageFormat;
 

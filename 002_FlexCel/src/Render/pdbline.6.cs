@@ -238,11 +238,11 @@ namespace FlexCel.Render
 		internal FlexCel.Core.TFlxChartFont CurrentAwaiter;
 		internal string AllOperations;
 		internal string RemoveFirst;
-		[FlexCel.Core.InflectorRule]
+		[FlexCel.Core.Borrower]
 		internal FlexCel.Core.TAxisLineOptions Applied;
-		[FlexCel.Core.InflectorRule]
+		[FlexCel.Core.Borrower]
 		internal FlexCel.Core.TAxisTickOptions Original;
-		[FlexCel.Core.InflectorRule]
+		[FlexCel.Core.Borrower]
 		internal FlexCel.Core.TAxisRangeOptions BadXri;
 		internal bool NewBsonString;
 		internal bool Implicit;

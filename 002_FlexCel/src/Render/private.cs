@@ -16,10 +16,10 @@ namespace FlexCel.Render
 		internal LevelsEffect Secondary;
 		internal IntIComparer EqualValues;
 		internal MvxSetup IsIdentity;
-		[IndexedNode]
+		[Borrower]
 		internal MvxSourceStep ClusterSizeCmd;
 		internal TCssInformation Description;
-		[IndexedNode]
+		[Borrower]
 		internal TSheetSelector QueriedType;
 		internal IHtmlFontEvent Locations;
 		internal TUIColor VimTextBuffer;
@@ -830,7 +830,7 @@ namespace FlexCel.Render
 
 	internal sealed class EnumUtils
 	{
-		[IndexedNode]
+		[Borrower]
 		internal SyncStatus StartsLine;
 		internal THtmlImageFormat Minfos;
 
@@ -928,7 +928,7 @@ namespace FlexCel.Render
 
 	internal class BaseSource: HttpUtility
 	{
-		[IndexedNode]
+		[Borrower]
 		private readonly TUIImage CurveB;
 		private readonly THtmlImageFormat CurrentHi;
 

@@ -93,7 +93,7 @@ namespace FlexCel.Report
 
 	internal class Streamable: ActionBehavior
 	{
-        [CategoryDto]
+        [Borrower]
 		private readonly ValueSet Dragging;
 		private readonly bool TcpPortDescr;
 		private readonly bool Device;

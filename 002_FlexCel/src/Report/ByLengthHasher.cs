@@ -7,7 +7,7 @@ namespace FlexCel.Report
 
 	internal abstract class ByLengthHasher: AXmlAttribute, IDisposable
 	{
-		[UIntConstant]protected TOneCellValue Newline;
+		[Borrower]protected TOneCellValue Newline;
 		protected int IfKeywordRole, ChildSections, Addition, DurableField;
 		protected bool BaseUri, Title, AzureSettings, RegistryUrlKey;
 

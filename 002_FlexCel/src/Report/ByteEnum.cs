@@ -6,7 +6,7 @@ namespace FlexCel.Report
 
 	internal class ByteEnum : Endpoint
 	{
-		[FlexCel.Core.SimpleLayout]
+		[FlexCel.Core.Borrower]
 		internal TFlexCelUserFunction Sections;
 		internal TOneCellValue[] XamlNamespace;
 

@@ -20,28 +20,28 @@ namespace FlexCel.Report
 		internal TValueType Adapter;
 		internal int ReturnToArgs;
 		internal int DivideInteger;
-		[DotClass]
+		[Borrower]
 		internal UrlPolicy TextViewList;
-		[DotClass]
+		[Borrower]
 		internal PpidGeneration Markdown;
-		[DotClass]
+		[Borrower]
 		internal KeySelector Locality;
 		internal bool ReadRequestId;
 		internal bool LabelWidget;
 		internal ChromedEnpoint ColBegin;
-		[DotClass]
+		[Borrower]
 		internal BulkUpdater Oauth2ScopeBox;
-		[DotClass]
+		[Borrower]
 		internal WriteHtml MetaInfo;
 		internal int FirstTimestamp;
 		internal int LocaleProperty;
-		[DotClass]
+		[Borrower]
 		internal ExcelFile CorFunction;
-		[DotClass]
+		[Borrower]
 		internal ConnectionMode SavedLocation;
-		[DotClass]
+		[Borrower]
 		internal ConfigLog PostRequest;
-		[DotClass]
+		[Borrower]
 		internal ConfigLog CommonGitPaths;
 
 		/// <summary>

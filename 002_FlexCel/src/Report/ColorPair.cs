@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	///</summary>
 	internal class ColorPair: ResolveOptions 
 	{
-		[IndexedNode] internal TFlexCelUserFunction ClusterDnsCmd;
+		[Borrower] internal TFlexCelUserFunction ClusterDnsCmd;
 		internal TOneCellValue[] IdentifierPart;
 
 		internal ColorPair(string MenuCategory, TOneCellValue NumPages,TFlexCelUserFunction TextForeground, TOneCellValue[] IsXrds, int MaxPageSize): base(MenuCategory, TValueType.Array, MaxPageSize)

@@ -799,11 +799,11 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class TReportFormulaParser : TFormulaParser
 	{
-		[NotOwned]
+		[Borrower]
 		private readonly TBand Band;
-		[NotOwned]
+		[Borrower]
 		private readonly FlexCelReport Report;
-		[NotOwned]
+		[Borrower]
 		private readonly TLevelExpressions Expressions;
 
 		internal TReportFormulaParser(ExcelFile xls, string formula, TBand band, FlexCelReport report, TLevelExpressions expressions) : base(xls, xls.ActiveSheet, false, formula, true)
@@ -860,28 +860,28 @@ namespace FlexCel.Report
 		internal TValueType ValueType;
 		internal int SheetIndex;
 		internal int Depth;
-		[NotOwned]
+		[Borrower]
 		internal TImageData Image;
-		[NotOwned]
+		[Borrower]
 		internal THyperLinkData HyperLink;
-		[NotOwned]
+		[Borrower]
 		internal TImageSize ImageSize;
 		internal bool Marked;
 		internal bool Processed;
 		internal TValueAction Action;
-		[NotOwned]
+		[Borrower]
 		internal TAutofitInfo Autofit;
-		[NotOwned]
+		[Borrower]
 		internal TFormulaContext FormulaContext;
 		internal int FormatRow;
 		internal int FormatCol;
-		[NotOwned]
+		[Borrower]
 		internal ExcelFile Xls;
-		[NotOwned]
+		[Borrower]
 		internal TDeferredActionList DeferredActions;
-		[NotOwned]
+		[Borrower]
 		internal TFormatRangeList PendingFormats;
-		[NotOwned]
+		[Borrower]
 		internal TFormatRangeList AppliedFormats;
 
 		/// <summary>

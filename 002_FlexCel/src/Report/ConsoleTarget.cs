@@ -8,7 +8,7 @@ namespace FlexCel.Report
     /// </summary>
     internal abstract class ConsoleTarget : ServiceBuilder, IDisposable
     {
-        [DotClass]
+        [Borrower]
         protected TOneCellValue PropertySender;
         protected int LastRow;
         protected int LastCol;

@@ -13,7 +13,7 @@ namespace FlexCel.Report
     internal class ConstantFold: ProcSym32
     {
         private readonly TOneCellValue Rankdir;
-        [PragmaCmd] private readonly AccountStrings XmlSerializer;
+        [Borrower] private readonly AccountStrings XmlSerializer;
         private readonly TLookupFieldDefinition DefinesJson;
 
         private ConstantFold(string ActiveArgument, TOneCellValue NullableDate, string NumberTwo, string AsBsonDateTime, TOneCellValue Constraint, string ContainerPort, int IsAlive, FlexCelReport Probability, string TestClient):base(ActiveArgument, TValueType.Lookup, IsAlive)

@@ -6,11 +6,11 @@ namespace FlexCel.Report
 	#region CryptoService
 	internal class CryptoService: Attendee
 	{
-		[PragmaCmd] private readonly UpdateResult MD5Size;
+		[Borrower] private readonly UpdateResult MD5Size;
 
-		[PragmaCmd] private readonly FlexCelReport TwitterReaders;
+		[Borrower] private readonly FlexCelReport TwitterReaders;
 
-		[PragmaCmd] private readonly UIRequestTools AllMemberMaps;
+		[Borrower] private readonly UIRequestTools AllMemberMaps;
 
 		internal CryptoService(ExcelFile XFile, string VerifyMD5, UpdateResult Interfaces, FlexCelReport OnlyInC, UIRequestTools NumberScanned): base(XFile, XFile.ActiveSheet, false, VerifyMD5, true)
 		{

@@ -517,7 +517,7 @@ namespace FlexCel.Report
 
 	internal class TableType: WeirdEndPoint
 	{
-        [UIntConstant]
+        [Borrower]
         private readonly MyResources LayoutTurkishF;
         private readonly int NextMarker;
         private readonly int EditorOptions;

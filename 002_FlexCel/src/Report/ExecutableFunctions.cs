@@ -116,7 +116,7 @@ namespace FlexCel.Report
 	internal class UrlNewTarget: SearchPanel
 	{
 			private readonly int ColumnIndex;
-			[InflectorRule] private readonly MasterWithList Ds;
+			[Borrower] private readonly MasterWithList Ds;
 
 		#region Constructor
 		private UrlNewTarget(string Content, TOneCellValue FieldScopes, MasterWithList Group, int ColIndex, int RowNumber, TValueType ValueType)
@@ -487,7 +487,7 @@ namespace FlexCel.Report
 			    Result.NextRoleIndex = Timers.Evaluate(Params);
 				Result.GetOnly = FOrdinal;
 			}
-			[InflectorRule] internal TFlexCelUserFunction Timers;
+			[Borrower] internal TFlexCelUserFunction Timers;
 			internal TOneCellValue[] ContextMock;
 			#endregion
 	}

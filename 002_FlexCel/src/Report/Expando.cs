@@ -6,11 +6,11 @@ namespace FlexCel.Report
 {
 	internal class Expando : CopyInput
 	{
-		[IndexedNode]
+		[Borrower]
 		readonly Sprite sprite;
-		[IndexedNode] 
+		[Borrower] 
 		readonly FlexCelReport report;
-		[IndexedNode] 
+		[Borrower] 
 		readonly CInt32Id cellIndex;
 
 

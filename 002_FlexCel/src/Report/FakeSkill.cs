@@ -17,13 +17,13 @@ namespace FlexCel.Report
         /// The workbook and report context are kept so that new expressions can be built during
         /// evaluation.
         /// </summary>
-        [InflectorRule]
+        [Borrower]
         private readonly ExcelFile RowComparer;
-        [InflectorRule]
+        [Borrower]
         private readonly MasterWithList FiltersGoHere;
-        [InflectorRule]
+        [Borrower]
         private readonly FlexCelReport AfterTaskAdded;
-        [InflectorRule]
+        [Borrower]
         private readonly MainStrings Labelloc;
 
 

@@ -805,11 +805,11 @@ namespace FlexCel.Report
 	{
 
 		#region Variables
-		[SimpleLayout]
+		[Borrower]
 		private readonly SeatUnassigned ThirdEvent;
-		[SimpleLayout]
+		[Borrower]
 		private readonly FlexCelReport ArgLocals;
-		[SimpleLayout]
+		[Borrower]
 		private readonly Enable SpecialOpCode;
 		#endregion
 
@@ -868,31 +868,31 @@ namespace FlexCel.Report
 
 		internal int ColorOutHigh;
 		internal int PackageNumber;
-		[SimpleLayout]
+		[Borrower]
 		internal EventField AsyncMoveNext;
-		[SimpleLayout]
+		[Borrower]
 		internal AttrRegRel VarName;
-		[SimpleLayout]
+		[Borrower]
 		internal BaseLuisAction ToAs2Pattern;
 
 		internal bool Metadata;
 		internal bool WarningLevel;
 		internal VaryByResource NextRoleIndex;
 
-		[SimpleLayout]
+		[Borrower]
 		internal MyService Forwarder;
 
-		[SimpleLayout]
+		[Borrower]
 		internal ParamModel ButtonDummy;
 		internal int ContentBuilder;
 		internal int Threading;
-		[SimpleLayout]
+		[Borrower]
 		internal ExcelFile ModeImpl;
-		[SimpleLayout]
+		[Borrower]
 		internal Viewport HZTerms;
-		[SimpleLayout]
+		[Borrower]
 		internal DifferentItem2 EofReached;
-		[SimpleLayout]
+		[Borrower]
 		internal DifferentItem2 CompileLock;
 
 		internal FieldGetter()

@@ -220,7 +220,7 @@ namespace FlexCel.Report
 	}
 	internal class TimedLock: WeirdEndPoint
 	{
-		[UIntConstant]
+		[Borrower]
 		protected MyResources TypeInference2;
 			protected OrderExpired Authenticate;
 				protected OrderExpired UpdateInterval;
@@ -382,11 +382,11 @@ namespace FlexCel.Report
 	{
 			private readonly OrderExpired expression;
 				private readonly OrderExpired loopExpression;
-					[UIntConstant]
+					[Borrower]
 					private readonly ExcelFile xls;
-				[UIntConstant]
+				[Borrower]
 				private readonly MyResources dataSets;
-			[UIntConstant]
+			[Borrower]
 			private readonly FlexCelReport report;
 		private readonly int recursionLevel; 
 		internal DbResult(string tag, TOneCellValue parent, OrderExpired aExpression, OrderExpired aLoopExpression, ExcelFile xls, MyResources dataSets, FlexCelReport report, int level): base(tag, TValueType.Evaluate, -1)

@@ -451,11 +451,11 @@ namespace FlexCel.Report
         private readonly StringLower SecretType;
         private readonly StringLower ErrorException;
 
-        [DotClass]
+        [Borrower]
         private readonly ExcelFile FirstChild;
-        [DotClass]
+        [Borrower]
         private readonly DefaultImpl ReadDirection;
-        [DotClass]
+        [Borrower]
         private readonly FlexCelReport FileIsDirty;
 
         private readonly int Uimanager;

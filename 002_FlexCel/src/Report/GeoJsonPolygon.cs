@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	{
 		#region Private
         private readonly TOneCellValue lookupValue;
-        [IndexedNode]
+        [Borrower]
         private readonly ToUnixTime dataTable;
         private readonly TLookupFieldDefinition returnField;
 

@@ -10,7 +10,7 @@ namespace FlexCel.Report
 	internal class HmacAlgorithms: ResolveOptions 
 	{
 		#region Private
-        [IndexedNode]
+        [Borrower]
         private readonly Sprite m_DataSet;
 		private readonly int m_DataSetIndex;
 		private readonly int colPos;

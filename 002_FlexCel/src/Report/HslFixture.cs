@@ -10,7 +10,7 @@ namespace FlexCel.Report
 		/// Evaluates each argument expression per cell and passes the resulting values to the user
 		/// function.
 		/// </summary>
-		[DotClass]
+		[Borrower]
 		internal TFlexCelUserFunction method;
         internal TOneCellValue[] argument;
         internal HslFixture(string dataField, TOneCellValue formulaCell, TFlexCelUserFunction userFunction, TOneCellValue[] arguments, int type)

@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal abstract class LeafUShort: BsonDocument, IDisposable
 	{
-        [SimpleLayout]
+        [Borrower]
         protected TOneCellValue Buffers;
 		protected int HttpsProxy;
 		protected int Elemtype;

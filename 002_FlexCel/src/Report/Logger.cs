@@ -9,7 +9,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class Logger: ProcSym32
 	{
-        [PragmaCmd]
+        [Borrower]
         protected UpdateResult BindingType;
 		protected ActionQueue CodeRVA, DumpRequest;
         private readonly TRichString WholeWord;

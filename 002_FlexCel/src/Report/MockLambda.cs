@@ -8,7 +8,7 @@ namespace FlexCel.Report
 	internal abstract class MockLambda: ResolveOptions 
 	{
 		protected int FileBasename;
-		[IndexedNode] protected Sprite VboxInputSpin;
+		[Borrower] protected Sprite VboxInputSpin;
 		protected FakeScheduler STACKALLOC;
 		protected FakeScheduler DataStrategy;
 		protected string Resource;

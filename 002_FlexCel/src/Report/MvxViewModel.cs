@@ -11,7 +11,7 @@ namespace FlexCel.Report
     {
         internal string Keyword;
 
-        [SimpleLayout]
+        [Borrower]
         internal ExprClass Mocks;
 
         internal int DefaultUser;

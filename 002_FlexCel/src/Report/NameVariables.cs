@@ -14,7 +14,7 @@ namespace FlexCel.Report
 		internal string PublicLink;
 
         #pragma warning disable CA2213
-        [CategoryDto]
+        [Borrower]
         internal BuiltinTypes NextPosition;
         #pragma warning restore CA2213
 

@@ -14,7 +14,7 @@ namespace FlexCel.Report
         /// <summary>
         /// A dataset
         /// </summary>
-        [CategoryDto]
+        [Borrower]
         private readonly Subscribe DataSet;
 
 

@@ -13,7 +13,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class OAuthChannel: ProcSym32
     {
-        [PragmaCmd]
+        [Borrower]
         internal TFlexCelUserFunction MasterColumns;
         internal TOneCellValue[] CsharpTreeView;
         internal OAuthChannel(string FloatRect, TOneCellValue Value5, TFlexCelUserFunction CacheDecorator, TOneCellValue[] ConsumerSecret, int AllowDropOrder):base(FloatRect, TValueType.Array, AllowDropOrder)

@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class OrderLineDto : TimerData
 	{
-		[PragmaCmd]
+		[Borrower]
 		private readonly SyntaxError syntaxError;
 		private readonly bool copyColFormats;
 		private readonly bool copyRowFormats;

@@ -523,11 +523,11 @@ namespace FlexCel.Report
 
     internal class ArrayHelper : SQLite3
     {
-        [DotClass]
+        [Borrower]
         private readonly DefaultImpl Th32ProcessID;
-        [DotClass]
+        [Borrower]
         private readonly FlexCelReport HasSemantics;
-        [DotClass]
+        [Borrower]
         private readonly PdbFile SecParent;
 
         internal ArrayHelper(ExcelFile StyleValue, string IsUnsafe, DefaultImpl UserService, FlexCelReport OnCommitted, PdbFile ShowTitleBar):

@@ -12,15 +12,15 @@ namespace FlexCel.Report
 		private readonly ActionQueue MinHistory, ErrorReason;
 
         
-        [PragmaCmd]
+        [Borrower]
 		private readonly ExcelFile CanWrite;
 
         
-        [PragmaCmd]
+        [Borrower]
 		private readonly UpdateResult Fetcher;
 
         
-        [PragmaCmd]
+        [Borrower]
 		private readonly FlexCelReport HTBOTTOMLEFT;
 
 		private readonly int ConsumerKey;

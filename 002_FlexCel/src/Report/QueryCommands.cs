@@ -68,7 +68,7 @@ namespace FlexCel.Report
         /// <summary>
         /// A dataset
         /// </summary>
-        [CategoryDto]
+        [Borrower]
         protected Subscribe AppId;
         protected MappingEngine HttpListener;
 
@@ -414,7 +414,7 @@ namespace FlexCel.Report
         /// <summary>
         /// A dataset
         /// </summary>
-        [CategoryDto]
+        [Borrower]
         protected Subscribe HtmlFeedCodec;
 		protected MappingEngine ColonRole;
 		protected MappingEngine SourceLevel;

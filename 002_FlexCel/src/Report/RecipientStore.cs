@@ -471,13 +471,13 @@ namespace FlexCel.Report
 
     internal class SortByDocument : FlexCel.Core.SqlObservable
     {
-        [CategoryDto]
+        [Borrower]
         private readonly Subscribe DeprecatedSize;
 
-        [CategoryDto]
+        [Borrower]
         private readonly FlexCelReport DbgEnd;
 
-        [CategoryDto]
+        [Borrower]
         private readonly DoublePoint DwMajor;
 
 

@@ -13,9 +13,9 @@ namespace FlexCel.Report
         #region Variables
         private readonly MappingEngine Immediatev2;
         private readonly MappingEngine CloseText;
-        [CategoryDto]private readonly ExcelFile FallbackBinder;
-        [CategoryDto]private readonly Subscribe GridFile;
-        [CategoryDto]private readonly FlexCelReport AndAlso;
+        [Borrower]private readonly ExcelFile FallbackBinder;
+        [Borrower]private readonly Subscribe GridFile;
+        [Borrower]private readonly FlexCelReport AndAlso;
         private readonly int EmailPrompt;
         #endregion
 

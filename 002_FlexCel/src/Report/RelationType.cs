@@ -12,7 +12,7 @@ namespace FlexCel.Report
     internal class RelationType : SearchPanel
     {
 
-        [InflectorRule]
+        [Borrower]
         protected MasterWithList LocalMarkA;
 
         protected FlowBranching SenderFactory;

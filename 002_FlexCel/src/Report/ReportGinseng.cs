@@ -439,7 +439,7 @@ namespace FlexCel.Report
     {
         internal string DetermineMode;
 
-        [DotClass]
+        [Borrower]
         internal Address CodeManage;
         internal int ReadNoLocation;
 

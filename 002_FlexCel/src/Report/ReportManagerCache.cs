@@ -10,7 +10,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class ToUnixTime
     {
-        [IndexedNode]
+        [Borrower]
         private VirtualDataTable VierwportWidth;
 
         private readonly string DataFormat;

@@ -10,7 +10,7 @@ namespace FlexCel.Report
         /// <summary>
         /// The lookup table is resolved once by name at construction, and a missing source throws.
         /// </summary>
-        [DotClass]
+        [Borrower]
 		private readonly DockItem lookupTable;
 		private readonly TLookupFieldDefinition lookupField;
 

@@ -16,22 +16,22 @@ namespace FlexCel.Report
         internal TValueType Misuse;
         internal int BadUri;
         internal int Level4;
-        [PragmaCmd] internal FileChunk BuffPosition;
-        [PragmaCmd] internal ArgbFixture ItemIndex;
-        [PragmaCmd] internal CommandB ContextEntries;
+        [Borrower] internal FileChunk BuffPosition;
+        [Borrower] internal ArgbFixture ItemIndex;
+        [Borrower] internal CommandB ContextEntries;
         internal bool HasRepeat;
         internal bool ChunksCount;
         internal bool NavPage3;
         internal NoneClass HasWidth;
-        [PragmaCmd] internal LeafMember GoodXri;
-        [PragmaCmd] internal TextAnchorTree StressTest;
+        [Borrower] internal LeafMember GoodXri;
+        [Borrower] internal TextAnchorTree StressTest;
         internal int Stacktrace;
         internal int StateClient;
 
-        [PragmaCmd] internal ExcelFile WriteDouble;
-        [PragmaCmd] internal PngOptimizer ClassKeyword;
-        [PragmaCmd] internal LengthAdapter TmpPath;
-        [PragmaCmd] internal LengthAdapter Global;
+        [Borrower] internal ExcelFile WriteDouble;
+        [Borrower] internal PngOptimizer ClassKeyword;
+        [Borrower] internal LengthAdapter TmpPath;
+        [Borrower] internal LengthAdapter Global;
 
         /// <summary>
         /// Starts from the reset state, and also clears the four references that GetNextNode leaves

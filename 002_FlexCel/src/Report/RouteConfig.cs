@@ -13,7 +13,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class RouteConfig: ProcSym32
     {
-        [PragmaCmd]
+        [Borrower]
         private readonly UpdateResult Unhandled;
         private readonly int ColumnCalendar;
         private readonly int InnerIndent;

@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class ServiceControl : Endpoint
 	{
-		[SimpleLayout]
+		[Borrower]
         protected SeatUnassigned TimerDisabled;
         protected HtmlElement FilterSettings;
         protected HtmlElement ResetSubCount;

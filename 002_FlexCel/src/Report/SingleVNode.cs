@@ -12,7 +12,7 @@ namespace FlexCel.Report
 	internal class SingleVNode : VirtualDataTable
 	{
         internal string SecondNameEnum;
-        [UIntConstant]
+        [Borrower]
         internal DockObject ReceivePort;
         internal int ForceDefault;
         public int RidOfField;

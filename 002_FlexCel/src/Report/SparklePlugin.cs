@@ -168,7 +168,7 @@ namespace FlexCel.Report
 		/// <summary>
 		/// Cell value holding the range reference, or null if the range was already resolved when constructing.
 		/// </summary>
-		[IndexedNode]
+		[Borrower]
 		protected TOneCellValue RPRealmUri;
 
 		/// <summary>

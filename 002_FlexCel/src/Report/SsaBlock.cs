@@ -12,9 +12,9 @@ namespace FlexCel.Report
 	{
 		private readonly FakeScheduler Strength;
 		private readonly FakeScheduler Expanded;
-		[IndexedNode] private readonly ExcelFile TextLayer;
-		[IndexedNode] private readonly Sprite Intersection;
-		[IndexedNode] private readonly FlexCelReport FakeDnsEnv;
+		[Borrower] private readonly ExcelFile TextLayer;
+		[Borrower] private readonly Sprite Intersection;
+		[Borrower] private readonly FlexCelReport FakeDnsEnv;
 		private readonly int TooFarBack;
 
 		internal SsaBlock(string MessageList, TOneCellValue XrdsAutoAnswer, FakeScheduler CanToggle, FakeScheduler DrawFrame, ExcelFile AuthorAge, Sprite AsBoolean, FlexCelReport Decorator, int NewLine): base(MessageList, TValueType.Evaluate, -1)

@@ -10,7 +10,7 @@ namespace FlexCel.Report
     /// </summary>
     internal class StateMachine
     {
-        [CategoryDto]
+        [Borrower]
         private VirtualDataTable DEFAULT;
         private readonly string NotReady;
         private readonly bool CheckRed;

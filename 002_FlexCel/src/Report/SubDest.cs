@@ -11,7 +11,7 @@ namespace FlexCel.Report
 	internal class SubDest : VirtualDataTable
 	{
 		internal string ThreadExecutor;
-		[InflectorRule]
+		[Borrower]
 		internal UsingNamespace SeatsInfo;
 		internal int FullMutex;
 		public int TestEvent;

@@ -5,7 +5,7 @@ namespace FlexCel.Report
 	internal abstract class TaskEntry : Migration
 	{
         protected int Ldarga;
-		[DotClass]
+		[Borrower]
         protected DefaultImpl RestRootUrl;
         protected StringLower MaxRevision;
         protected StringLower VALUETYPE;

@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class TheVarExpr: BsonDocument
 	{
-		[SimpleLayout]
+		[Borrower]
 		private readonly PoiInfo FPoiInfo;
 		private readonly bool FCopyColFormats;
 		private readonly bool FCopyRowFormats;

@@ -6,7 +6,7 @@ namespace FlexCel.Report
     internal abstract class TypeRefProps: TimerData, IDisposable
     {
         #region Private Variables
-        [PragmaCmd]
+        [Borrower]
         protected TOneCellValue OneGig;
 
         protected int AuthDigest401;

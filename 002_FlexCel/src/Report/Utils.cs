@@ -752,7 +752,7 @@ namespace FlexCel.Report
 	/// </summary>
 	internal class PropertyRule : ServiceBuilder
 	{
-		[DotClass]
+		[Borrower]
 		private readonly NewsSkill Include;
 
 		private readonly bool CopyColumnFormats;

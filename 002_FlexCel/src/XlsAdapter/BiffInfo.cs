@@ -313,11 +313,11 @@ namespace FlexCel.XlsAdapter
 		private readonly int m_ColCount;
 		private readonly int m_ColOffset;
 		private readonly int m_RowOffset;
-		[IndexedNode]
+		[Borrower]
         private readonly ClientMap m_Context;
         private readonly bool m_ExternalMode;
         private readonly bool m_SemiAbsoluteMode;
-        [IndexedNode]
+        [Borrower]
         private readonly GlobalData m_Tracker;
 		private readonly bool m_CheckInside;
         internal RootContext(TXlsCellRange range, int rowCount, int colCount, int rowOffset, 

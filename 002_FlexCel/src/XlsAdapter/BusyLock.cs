@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         internal bool VirtualRecalcNeeded;
         internal string NextSheet;
         private string[] SheetNames;
-        [UIntConstant]
+        [Borrower]
         private readonly ExcelFile Workbook;
         private readonly InstanceProxy VirtualCellsProvider;
         #endregion

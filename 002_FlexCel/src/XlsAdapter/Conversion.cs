@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
     internal abstract class OpcodeCast : EncodeMethod
     {
         protected int TypeIdentity;
-        [FlexCel.Core.CategoryDto]
+        [FlexCel.Core.Borrower]
         protected Attributable PluginsPath;
 
         internal OpcodeCast(int ValidationData, byte[] DownloadPath, Attributable ExpiredMessage, TimeoutHandler IsFire) : base(ValidationData, DownloadPath, IsFire)

@@ -4,7 +4,7 @@ namespace FlexCel.XlsAdapter
 {
     internal class DocumentType: BsonException
     {
-        [PragmaCmd]
+        [Borrower]
         private readonly TypePool SourceBundle;
 
         internal DocumentType(int InitialValue, byte[] CreationDate, TypePool ReadWriteProp, MongoGridFS NameStyle)

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 		private Encoding LastEncoding;
 		private int LastCharSet;
 		private int[] CharSetCache;
-		[UIntConstant]
+		[Borrower]
 		private readonly EdmType Fonts;
 
 		public Enable(EdmType aFonts)

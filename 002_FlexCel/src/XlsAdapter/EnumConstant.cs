@@ -8,19 +8,19 @@ namespace FlexCel.XlsAdapter
 		private readonly Stack<MetadataSystem> ConfigNoSystem = new Stack<MetadataSystem>();
 		private readonly Stack<NodeOutput> NeedsIndent = new Stack<NodeOutput>();
 
-		[CategoryDto]
+		[Borrower]
 		private MetadataSystem SchemaSet;
 
-		[CategoryDto]
+		[Borrower]
 		private AuthorityFake Superposition;
 
-		[CategoryDto]
+		[Borrower]
 		private readonly ServiceAdded RpAssociations;
 
-		[CategoryDto]
+		[Borrower]
 		private readonly SharpenEffect LineVar;
 
-		[CategoryDto]
+		[Borrower]
 		internal NodeSeq ResourceXslt;
 
 		private NodeOutput CorrelationId;

@@ -22,7 +22,7 @@ internal class Extension : TYPTYPE
 		}
 	}internal class RgbaFunction
 	{
-		[Core.IndexedNode]
+		[Core.Borrower]
 		internal DockedPane ExtendedData;
       
 		internal IFlexCelPalette ChildNode
@@ -55,7 +55,7 @@ internal class AstBuilder
 		internal bool ActiveEvals;
 		internal string MainBox;
 		private string[] Tasklist;
-		[Core.IndexedNode]
+		[Core.Borrower]
 		private readonly ExcelFile PRIME3;
 		public StringUtils Bookmarks;
 		private readonly TFChunkWriter Discard;

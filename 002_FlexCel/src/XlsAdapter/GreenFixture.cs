@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class GreenFixture: InvalidLogger
 	{
-		[IndexedNode]
+		[Borrower]
 		readonly Stream MergedMap;
 		Encoding Chain1;
 		CodeValueDto FermionTerms;
@@ -21,14 +21,14 @@ namespace FlexCel.XlsAdapter
 		bool SqlInsertLock;
 		CompatMixins InvalidAmount;
 
-		[IndexedNode]
+		[Borrower]
 		CookieEndpoint APIKEY;
 		int PencilTipSize;
 		int CFileName;
 		int ColumnBlob;
 		FubuMode[] IsProcessing;
 
-		[IndexedNode]
+		[Borrower]
 		readonly FlexCel.Core.ExcelFile RidOfField;
 		byte[] Strategy;
 		/// <summary>
@@ -42,10 +42,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		long EndColor;
 
-		[IndexedNode]
+		[Borrower]
 		readonly TextAnchorNode PreviousCount;
 
-		[IndexedNode]
+		[Borrower]
 		readonly CredentialType SpaceAdmin;
 		List<CaptureStorage> DivAssign;
 

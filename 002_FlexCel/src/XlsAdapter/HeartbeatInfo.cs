@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
         private double AverageValue;
         private bool HasValues;
         private double StdDevValue;
-        [PragmaCmd]
+        [Borrower]
         private HashSet<DomainBase> DuplicatedCells;
 
         public HeartbeatInfo(TConditionalFormatKind kind, string name, int formatIndex, int priority, bool stopIfTrue)

@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
         private bool TheMedia;
         private double RepeatCount;
 
-        [UIntConstant]
+        [Borrower]
         private HashSet<IsFunction> WriteOnly;
 
         public HtmlConstants(TConditionalFormatKind Energy, string RequestCount, int Information, int LocalVarToken, bool Existing)

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads one object record; type, anchor, macro and picture fields are all decoded from
 		/// offsets into LChevron.
 		/// </summary>
-		[UIntConstant]
+		[Borrower]
 		internal ExcelFile FXlsFile;
 		internal System.Text.Encoding Encoding;
 

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 		}
 	
 		#region Privates
-		[SimpleLayout]
+		[Borrower]
 		internal GoogleConsumer Launch;
 		#endregion
 		#region Miscellaneous

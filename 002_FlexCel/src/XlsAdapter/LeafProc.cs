@@ -8,13 +8,13 @@ namespace FlexCel.XlsAdapter
 {
 	internal partial class LeafProc : StoreResponse
 	{
-		[PragmaCmd]readonly ExcelFile xf;
-		[PragmaCmd]readonly FileActions fa;
+		[Borrower]readonly ExcelFile xf;
+		[Borrower]readonly FileActions fa;
 		internal BlobBehaviors RestorePending;
-		[PragmaCmd]internal DockGroup PtSubject;
-		[PragmaCmd]internal OuterSource Timestamps;
+		[Borrower]internal DockGroup PtSubject;
+		[Borrower]internal OuterSource Timestamps;
 		readonly GoodDest gd;
-		[PragmaCmd]internal SeqReadResult TrimToByte;
+		[Borrower]internal SeqReadResult TrimToByte;
 
 		/// <summary>
 		/// gd is created only when no stream is given; with a stream, BlobBehaviors and

@@ -10,9 +10,9 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class Magazine
     {
-        [DotClass]
+        [Borrower]
         private readonly PortableServer uda;
-        [DotClass]
+        [Borrower]
         private readonly PortableServer argumentAggregator;
         private readonly EmailSkill functions;
 

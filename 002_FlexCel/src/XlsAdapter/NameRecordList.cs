@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     internal class NameRecordList : RecordList<StateMachine>, EnumValues
     {
         [ScriptPack]
-        [IndexedNode]
+        [Borrower]
         internal readonly DockedPane Globals;
 
         private readonly UserController NameCache = new UserController();

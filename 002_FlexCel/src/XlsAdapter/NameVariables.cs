@@ -15,14 +15,14 @@ namespace FlexCel.XlsAdapter
     internal class NameVariables : EventResult
 	{
         #region Variables
-		[UIntConstant]
+		[Borrower]
 		private readonly Stream Sizeof;
         private Encoding Cnested;
         private CSharpAssembly IsSynthetic;
         private ReliefData CoreQueues;
         private bool AllKeys;
 		private Invert ConnectionId;
-		[UIntConstant]
+		[Borrower]
 		private EffectsManager PocoProperty;
         private int StartValue;
 
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 
         private DestinationFoo[] Figure;
 
-        [UIntConstant]
+        [Borrower]
         private readonly ExcelFile GitTokenRoot;
 
         private byte[] NonMethod;
@@ -40,9 +40,9 @@ namespace FlexCel.XlsAdapter
         private long GrfMode;
 
 
-        [UIntConstant]
+        [Borrower]
         private readonly ParentDto IdGenerator;
-        [UIntConstant]
+        [Borrower]
         private readonly HslaFixture LocalPath;
 
         private List<DemandLevel> TimezoneEvent;

@@ -13,11 +13,11 @@ namespace FlexCel.XlsAdapter
         private readonly int LogMessages;
         private readonly int TotalBytesRead;
         private readonly int FinishTask;
-        [DotClass]
+        [Borrower]
         private readonly ServiceControl Placed;
         private readonly bool Opcast;
         private readonly bool Generic;
-        [DotClass]
+        [Borrower]
         private readonly MainPage NoToken;
         private readonly bool WaitQueueSize;
         internal NetworkUser(TXlsCellRange OrderItem, int NullObject, int AsBoolean, int InputDateTime, int GrandParent, ServiceControl UncheckedToken, bool AdjustContent, bool WriterSettings, int MockTaskItems, int HasStackTrace, MainPage AccelGroup)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 { 
 	internal class Parsers
 	{
-		[PragmaCmd]
+		[Borrower]
         internal Stream MyInputHandler;
         internal Parsers(Stream Data)
         {

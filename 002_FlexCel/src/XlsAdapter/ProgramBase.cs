@@ -14,11 +14,11 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal sealed class ProgramBase : PackageObject
     {
-        [FlexCel.Core.PragmaCmd]
+        [FlexCel.Core.Borrower]
         private readonly ResetPassword LoopEnd;
-        [FlexCel.Core.PragmaCmd]
+        [FlexCel.Core.Borrower]
         private readonly ExpandCssUrls Linked;
-        [FlexCel.Core.PragmaCmd]
+        [FlexCel.Core.Borrower]
         private readonly EventCommited HashCodeMethod;
 
         /// <summary>

@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 
     internal class Watcher : JobWrapper
 	{
-		[UIntConstant] 
+		[Borrower] 
 		private UIntLiteral LabelValue;
         internal Watcher(int Id, byte[] Data, PortsHelper Continue) : base(Id, Data, Continue)
 		{

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 	internal class RefCmp: VaryByResource
    {
 		#region Variables
-		[DotClass]
+		[Borrower]
 		readonly Stream Authors;
 		private Encoding AppDomainName = null;
 		private SettingAmount NotResolved;
@@ -22,10 +22,10 @@ namespace FlexCel.XlsAdapter
 		private Service2 PassedCount;
 		private int AndAlso = 0;
 
-		[DotClass]
+		[Borrower]
 		private XshdElement StatsComputed;
 
-		[DotClass]
+		[Borrower]
 		readonly ExcelFile JumpList;
 		
 		byte[] LabelMap;
@@ -39,10 +39,10 @@ namespace FlexCel.XlsAdapter
 
 		private AddFunction[] FdHasDefault;
 
-		[DotClass]
+		[Borrower]
 		readonly BooleanExpr CoreOutput;
 
-		[DotClass]
+		[Borrower]
 		readonly WindowActions InvalidClient;
 		
 		private List<SingletonCache> IsEnumerable; //We store cell notes that might be later inside a textbox on TXO.

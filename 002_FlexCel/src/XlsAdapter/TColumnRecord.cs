@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         internal double Value6;
         
         public bool Flag;
-        [IndexedNode]
+        [Borrower]
         internal Column SourceColumn;
 
         internal TColumnRecord()

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         internal string PROTOCOL;
         string[] _sheetNames;
 
-        [DotClass]
+        [Borrower]
         readonly ExcelFile Xls;
         public NonceRow ForceJson;
         readonly SqlCeDialect _writtenCells;

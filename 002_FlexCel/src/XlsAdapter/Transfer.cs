@@ -22,13 +22,13 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Properties
-		[DotClass]
+		[Borrower]
 		internal HmacComparer Stream;
-		[DotClass]
+		[Borrower]
 		internal BooleanExpr expr;
-		[DotClass]
+		[Borrower]
 		internal WindowActions ParentWindow;
-		[DotClass]
+		[Borrower]
 		private readonly ExcelFile finalStream;
 		private Service2 lastPicture;
 		private readonly bool CodePageWasChanged;

@@ -9,10 +9,10 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class TypePool
     {
-        [PragmaCmd]
+        [Borrower]
         readonly CaseInputModel line;
 
-        [PragmaCmd]
+        [Borrower]
         readonly CaseInputModel transfer;
 
         readonly MockRealm pool;

@@ -36,7 +36,7 @@ namespace FlexCel.Render
 
 		private TUISize ThingDto;
 
-		[CategoryDto]
+		[Borrower]
 		private KubernetesSpec Breaking;
 
 		#endregion

@@ -48,4 +48,44 @@ public enum FlexCelError
 	/// A character is not in a font, and no fallback font has it.
 	/// </summary>
 	PdfGlyphNotInFont,
+
+	/// <summary>
+	/// A sheet has more page breaks than the file format allows; the extra ones are dropped.
+	/// </summary>
+	XlsTooManyPageBreaks,
+
+	/// <summary>
+	/// A part that the file names is missing from the xlsx package.
+	/// </summary>
+	XlsxMissingPart,
+
+	/// <summary>
+	/// A defined name of the file is not valid and was ignored.
+	/// </summary>
+	XlsxInvalidName,
+
+	/// <summary>
+	/// A defined name could not be read and was recovered.
+	/// </summary>
+	RecoveryInvalidName,
+
+	/// <summary>
+	/// A number format could not be read and was recovered.
+	/// </summary>
+	RecoveryInvalidFormat,
+
+	/// <summary>
+	/// A formula has tokens that could not be read and was recovered.
+	/// </summary>
+	RecoveryInvalidFormulaTokens,
+
+	/// <summary>
+	/// A file of an HTML export was in use by another process.
+	/// </summary>
+	HtmlSaveSharingViolation,
+
+	/// <summary>
+	/// A hyperlink has a URL that is not valid.
+	/// </summary>
+	MalformedUrl,
 }

@@ -133,4 +133,19 @@ public enum TCondFmtIconSet
 	/// Same as Set5Boxes.
 	/// </summary>
 	FiveBoxes = Set5Boxes,
+
+	/// <summary>
+	/// Same as Set3Stars.
+	/// </summary>
+	Stars3 = Set3Stars,
+
+	/// <summary>
+	/// Same as Set3Triangles.
+	/// </summary>
+	Triangles3 = Set3Triangles,
+
+	/// <summary>
+	/// Same as Set5Boxes.
+	/// </summary>
+	Boxes5 = Set5Boxes,
 }

@@ -58,4 +58,9 @@ public enum TTimePeriod
 	/// This month.
 	/// </summary>
 	ThisMonth = 9,
+
+	/// <summary>
+	/// A period that is not one of the above, as read from a file that names an unknown one.
+	/// </summary>
+	Undefined = -1,
 }

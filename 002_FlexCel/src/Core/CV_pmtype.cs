@@ -51,7 +51,7 @@ namespace FlexCel.Core
 
 
 						object obj = VisitChoice(Successor.Executors .SendToAsync(s, t, ActCol, u, SetOnly, IsNotId), Successor.ExtraLow);
-						TFlxFormulaErrorValue ErrObj = obj as TFlxFormulaErrorValue;
+						TFlxFormulaErrorValue? ErrObj = obj as TFlxFormulaErrorValue?;
 						if (ErrObj != null)
 						{
 							// With the ignore-errors option set, error cells are skipped instead

@@ -30,7 +30,7 @@ namespace FlexCel.Core
                         if (c == 0) continue;
                         if (c < Col1) break;
                         object o = TryGetProvider(Data.Arrays.LaunchFlood(xti, r, c, Options, CalcState), Data.Arrays.OptionsDates1904);
-                        TFlxFormulaErrorValue e = o as TFlxFormulaErrorValue;
+                        TFlxFormulaErrorValue? e = o as TFlxFormulaErrorValue?;
                         if (e != null)
                         {
                             if (Options.TokenSecret) continue;

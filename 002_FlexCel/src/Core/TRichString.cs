@@ -36,19 +36,9 @@ public sealed class TRichString : ICloneable, IComparable
 	}
 
 	/// <summary>
-	/// Creates a rich string whose runs point to the fonts of a workbook. The fonts are copied, so the string
-	/// keeps them even if the workbook changes. Runs that start at or after the end of the text are dropped and the
-	/// rest are sorted by their first character.
-	/// </summary>
-	public TRichString(string aValue, TRTFRun[] aRTFRuns, ExcelFile aWorkbook)
-	{
-		FValue = aValue ?? String.Empty;
-		FRTFRuns = CleanRuns(aRTFRuns, FValue.Length);
-		FFonts = CopyFonts(FRTFRuns, aWorkbook == null ? null : (Func<int, TFlxFont>)aWorkbook.GetFont);
-	}
-
-	/// <summary>
-	/// Creates a rich string whose runs point to the fonts of a font list. The fonts are copied.
+	/// Creates a rich string whose runs point to the fonts of a font list, such as the fonts of a workbook. The
+	/// fonts are copied, so the string keeps them even if the list changes. Runs that start at or after the end of
+	/// the text are dropped and the rest are sorted by their first character.
 	/// </summary>
 	public TRichString(string aValue, TRTFRun[] aRTFRuns, IFlexCelFontList aFontList) : this(aValue, aRTFRuns, aFontList, true)
 	{
@@ -184,7 +174,7 @@ public sealed class TRichString : ICloneable, IComparable
 	/// Changes the run at index. The font index of the run points to the font list aFontList, and the font is copied
 	/// from there.
 	/// </summary>
-	public void SetRTFRun(ExcelFile aFontList, int index, TRTFRun aRun)
+	public void SetRTFRun(IFlexCelFontList aFontList, int index, TRTFRun aRun)
 	{
 		TFlxFont f = aFontList.GetFont(aRun.FontIndex);
 		FFonts = (TFlxFont[])FFonts.Clone(); //the array may be shared with the strings this one was cut from.

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace FlexCel.Tests
 {
+	[Collection("GlobalSettings")]
 	public class FlexCelTraceTests
 	{
 		[Fact]

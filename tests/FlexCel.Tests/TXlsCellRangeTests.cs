@@ -51,7 +51,19 @@ namespace FlexCel.Tests
 			Assert.Equal("$B$3", top.CellRef);
 			Assert.Equal("B3", TXlsCellRange.CalcTopCell(new[] { new TXlsCellRange(3, 2, 3, 2) }, true).CellRef);
 		}
+	}
 
+	/// <summary>
+	/// Tests that change settings of the whole library (Excel version, trace) run alone.
+	/// </summary>
+	[CollectionDefinition("GlobalSettings", DisableParallelization = true)]
+	public class GlobalSettingsCollection
+	{
+	}
+
+	[Collection("GlobalSettings")]
+	public class ExcelVersionTests
+	{
 		[Fact]
 		public void FullRangeFollowsTheExcelVersion()
 		{

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette
+	public abstract class ExcelFile : IFlexCelPalette, IRowColSize
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -1407,9 +1407,29 @@ namespace FlexCel.Core
 		public abstract double WidthCorrection { get; set; }
 
 		/// <summary>
-		/// Screen scaling used when rendering.
+		/// Resolution of the screen, in dots per inch, used to measure objects in pixels.
 		/// </summary>
-		public abstract double ScreenScaling { get; set; }
+		public abstract int ScreenScaling { get; set; }
+
+		/// <summary>
+		/// Height of rows with no height of their own, in twips.
+		/// </summary>
+		public abstract int DefaultRowHeight { get; set; }
+
+		/// <summary>
+		/// Height that empty rows show with, in twips.
+		/// </summary>
+		public abstract int DefaultRowHeightVisual(bool wrap);
+
+		/// <summary>
+		/// Cached width of the default font.
+		/// </summary>
+		public abstract TCachedFontWidth GetCachedFont0();
+
+		/// <summary>
+		/// Sets the cached width of the default font.
+		/// </summary>
+		public abstract void SetCachedFont0(TCachedFontWidth value);
 		#endregion
 
 		#region Options

@@ -1,6 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
 namespace FlexCel.Core
 {
-	public class TShapeOptionList
+	/// <summary>
+	/// The options (properties) of a shape, by id. Simple options hold a 32 bit number; complex ones hold bytes
+	/// (strings, arrays, images).
+	/// </summary>
+	public class TShapeOptionList : ICloneable
 	{
+		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
+
+		#region Access
+		/// <summary>Number of options.</summary>
+		public int Count { get { return FList.Count; } }
+
+		/// <summary>Ids of the options.</summary>
+		public IEnumerable<TShapeOption> Keys { get { return FList.Keys; } }
+
+		/// <summary>
+		/// The raw value of an option (a long or a byte array), or null when the option isn't set.
+		/// Setting null removes it.
+		/// </summary>
+		public object this[TShapeOption option]
+		{
+			get
+			{
+				object result;
+				return FList.TryGetValue(option, out result) ? result : null;
+			}
+			set
+			{
+				if (value == null) FList.Remove(option);
+				else FList[option] = value;
+			}
+		}
+
+		/// <summary>True if the option is set.</summary>
+		public bool ContainsKey(TShapeOption option) { return FList.ContainsKey(option); }
+
+		/// <summary>Sets an option to a number.</summary>
+		public void SetLong(TShapeOption option, long value) { FList[option] = value; }
+
+		/// <summary>Sets an option to bytes.</summary>
+		public void SetBytes(TShapeOption option, byte[] value) { FList[option] = value; }
+
+		/// <summary>Sets an option to a string, kept zero-terminated in UTF-16.</summary>
+		public void SetString(TShapeOption option, string value)
+		{
+			if (value == null) FList.Remove(option);
+			else FList[option] = Encoding.Unicode.GetBytes(value + "\0");
+		}
+
+		/// <summary>Removes an option.</summary>
+		public void Remove(TShapeOption option) { FList.Remove(option); }
+		#endregion
+
+		#region Typed reads
+		private bool TryGetNumber(TShapeOption option, out long value)
+		{
+			object o;
+			if (FList.TryGetValue(option, out o))
+			{
+				if (o is long) { value = (long)o; return true; }
+				if (o is int) { value = (int)o; return true; }
+				if (o is uint) { value = (uint)o; return true; }
+			}
+			value = 0;
+			return false;
+		}
+
+		/// <summary>The option as an unsigned 32 bit number, or defaultValue.</summary>
+		public long AsLong(TShapeOption option, long defaultValue)
+		{
+			long v;
+			return TryGetNumber(option, out v) ? v & 0xFFFFFFFFL : defaultValue;
+		}
+
+		/// <summary>The option as a signed 32 bit number, or defaultValue.</summary>
+		public long AsSignedLong(TShapeOption option, long defaultValue)
+		{
+			long v;
+			return TryGetNumber(option, out v) ? unchecked((int)v) : defaultValue;
+		}
+
+		/// <summary>The option as a signed 32 bit number, or defaultValue.</summary>
+		public int AsInt32(TShapeOption option, int defaultValue)
+		{
+			long v;
+			return TryGetNumber(option, out v) ? unchecked((int)v) : defaultValue;
+		}
+
+		/// <summary>The option as a 16.16 fixed point number, or defaultValue.</summary>
+		public double As1616(TShapeOption option, double defaultValue)
+		{
+			long v;
+			return TryGetNumber(option, out v) ? unchecked((int)v) / 65536.0 : defaultValue;
+		}
+
+		/// <summary>
+		/// One flag of an option of flags: bit is the flag and bit + 16 says if it is set; when it isn't,
+		/// defaultValue.
+		/// </summary>
+		public bool AsBool(TShapeOption option, bool defaultValue, int bit)
+		{
+			long v;
+			if (!TryGetNumber(option, out v)) return defaultValue;
+			if ((v & (1L << (bit + 16))) == 0) return defaultValue;
+			return (v & (1L << bit)) != 0;
+		}
+
+		/// <summary>The bytes of a complex option, or null.</summary>
+		public byte[] AsByteArray(TShapeOption option)
+		{
+			return this[option] as byte[];
+		}
+
+		/// <summary>A string option (UTF-16, zero-terminated), or defaultValue.</summary>
+		public string AsUnicodeString(TShapeOption option, string defaultValue)
+		{
+			byte[] b = AsByteArray(option);
+			if (b == null) return defaultValue;
+			string s = Encoding.Unicode.GetString(b, 0, b.Length - b.Length % 2);
+			int zero = s.IndexOf('\0');
+			return zero >= 0 ? s.Substring(0, zero) : s;
+		}
+
+		/// <summary>
+		/// How the value of an option is read.
+		/// </summary>
+		public static TShapeOptionType ShapeOptionType(TShapeOption option)
+		{
+			if (ToDictionary(option)) return TShapeOptionType.String;
+			switch (option)
+			{
+				case TShapeOption.Rotation:
+				case TShapeOption.fillOpacity:
+				case TShapeOption.fillBackOpacity:
+				case TShapeOption.lineOpacity:
+				case TShapeOption.shadowOpacity:
+				case TShapeOption.fillAngle:
+				case TShapeOption.fillToLeft:
+				case TShapeOption.fillToTop:
+				case TShapeOption.fillToRight:
+				case TShapeOption.fillToBottom:
+				case TShapeOption.fillRectLeft:
+				case TShapeOption.fillRectTop:
+				case TShapeOption.fillRectRight:
+				case TShapeOption.fillRectBottom:
+				case TShapeOption.cropFromTop:
+				case TShapeOption.cropFromBottom:
+				case TShapeOption.cropFromLeft:
+				case TShapeOption.cropFromRight:
+				case TShapeOption.pictureContrast:
+				case TShapeOption.pictureGamma:
+					return TShapeOptionType.FixedPoint;
+				case TShapeOption.adjustValue:
+				case TShapeOption.adjust2Value:
+				case TShapeOption.adjust3Value:
+				case TShapeOption.adjust4Value:
+				case TShapeOption.adjust5Value:
+				case TShapeOption.adjust6Value:
+				case TShapeOption.adjust7Value:
+				case TShapeOption.adjust8Value:
+				case TShapeOption.fillFocus:
+				case TShapeOption.pictureBrightness:
+				case TShapeOption.shadowOffsetX:
+				case TShapeOption.shadowOffsetY:
+				case TShapeOption.shadowSecondOffsetX:
+				case TShapeOption.shadowSecondOffsetY:
+				case TShapeOption.dxTextLeft:
+				case TShapeOption.dyTextTop:
+				case TShapeOption.dxTextRight:
+				case TShapeOption.dyTextBottom:
+				case TShapeOption.geoLeft:
+				case TShapeOption.geoTop:
+				case TShapeOption.geoRight:
+				case TShapeOption.geoBottom:
+					return TShapeOptionType.SignedInt;
+				default:
+					return TShapeOptionType.UnsignedInt;
+			}
+		}
+
+		/// <summary>
+		/// True for options that hold a string.
+		/// </summary>
+		public static bool ToDictionary(TShapeOption option)
+		{
+			switch (option)
+			{
+				case TShapeOption.gtextUNICODE:
+				case TShapeOption.gtextRTF:
+				case TShapeOption.gtextFont:
+				case TShapeOption.pibName:
+				case TShapeOption.wzName:
+				case TShapeOption.wzDescription:
+				case TShapeOption.hyperlinkHint:
+					return true;
+				default:
+					return false;
+			}
+		}
+		#endregion
+
+		/// <summary>
+		/// Returns a copy of the list; byte values are copied too.
+		/// </summary>
+		public object Clone()
+		{
+			TShapeOptionList result = new TShapeOptionList();
+			foreach (KeyValuePair<TShapeOption, object> kv in FList)
+			{
+				byte[] b = kv.Value as byte[];
+				result.FList[kv.Key] = b != null ? b.Clone() : kv.Value;
+			}
+			return result;
+		}
 	}
 }

@@ -186,7 +186,7 @@ namespace FlexCel.Core
 				{
 					result.Add(new TXlsCellRange(p));
 				}
-				catch (FormatException)
+				catch (ArgumentException)
 				{
 					// Parts that are not plain ranges (functions, constants) have no cells to return.
 				}

@@ -1117,7 +1117,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Sets the comment of a cell of the active sheet.
 		/// </summary>
-		public abstract void SetComment(int row, int col, TRichString value, string author, TImageProperties commentProperties);
+		public abstract void SetComment(int row, int col, TRichString value, string author, TCommentProperties commentProperties);
 
 		/// <summary>
 		/// An anchor whose size fits the text of a comment.
@@ -1492,6 +1492,46 @@ namespace FlexCel.Core
 		/// Calls the user defined function of the arguments.
 		/// </summary>
 		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+		#endregion
+
+		#region Linked workbooks
+		/// <summary>
+		/// The workbook an external reference names (by its file name), or null when it isn't open.
+		/// </summary>
+		internal abstract ExcelFile NonJsonPartial(string fileName);
+
+		internal ExcelFile RemoveAll(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile IsGlobal(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile PermaRef(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile AddMark(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile ByteAndUShort(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile BuildTypes(string fileName) { return NonJsonPartial(fileName); }
+
+		/// <summary>
+		/// True if a user defined function with this name (in lower case) is registered.
+		/// </summary>
+		internal abstract bool IsDefinedFunction(string lowerCaseName);
+		#endregion
+
+		#region Document property readers
+		internal object CopyDatabase(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object ParseImpl(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
+
+		/// <summary>
+		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
+		#endregion
+
+		#region Cell values for the formula engine
+		// Each caller of the formula engine reads cells through its own member, with its own evaluation state
+		// types; each workbook implements them on its cell storage.
+		internal abstract object AllLogs(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack);
+		internal abstract double UpdateReserved(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack, out TCellType cellType, out TFlxFormulaErrorValue error);
+		internal abstract object TestOneBoolean(int sheet, int row, int col, int index, WithContainer state, ToDoSkill stack);
+		internal abstract object DirectoryCopy(int sheet, int row, int col, int index, ModelDto3 state, Migration stack);
 		#endregion
 	}
 }

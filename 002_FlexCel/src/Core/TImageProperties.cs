@@ -1,6 +1,48 @@
 namespace FlexCel.Core
 {
-	public class TImageProperties
+	/// <summary>
+	/// An image in a sheet: where it is, its name and how it shows.
+	/// </summary>
+	public class TImageProperties : TBaseImageProperties
 	{
+		/// <summary>
+		/// Creates properties of an image with no position.
+		/// </summary>
+		public TImageProperties()
+		{
+		}
+
+		/// <summary>
+		/// Creates properties of an image at anchor.
+		/// </summary>
+		public TImageProperties(TClientAnchor anchor, string fileName)
+			: this(anchor, fileName, null)
+		{
+		}
+
+		/// <summary>
+		/// Creates properties of an image at anchor, with a shape name.
+		/// </summary>
+		public TImageProperties(TClientAnchor anchor, string fileName, string shapeName)
+		{
+			Anchor = anchor;
+			FileName = fileName;
+			ShapeName = shapeName;
+		}
+
+		/// <summary>Where the image is.</summary>
+		public TClientAnchor Anchor { get; set; }
+
+		/// <summary>Name of the shape.</summary>
+		public string ShapeName { get; set; }
+
+		/// <summary>Alternative text of the image.</summary>
+		public string AltText { get; set; }
+
+		/// <summary>Title of the image.</summary>
+		public string Title { get; set; }
+
+		/// <summary>True when the image is a live picture of a range (a camera object).</summary>
+		public bool IsCameraObject { get; set; }
 	}
 }

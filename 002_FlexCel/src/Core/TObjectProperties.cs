@@ -1,6 +1,81 @@
+using System;
+
 namespace FlexCel.Core
 {
-	public class TObjectProperties
+	/// <summary>
+	/// Properties of an object to add to a sheet (a shape, a control or an image): its definition and the
+	/// options of controls.
+	/// </summary>
+	public class TObjectProperties : TImageProperties, ICloneable
 	{
+		/// <summary>
+		/// Creates properties of an object with no position that prints.
+		/// </summary>
+		public TObjectProperties()
+		{
+			Print = true;
+		}
+
+		/// <summary>
+		/// Creates properties of an object at anchor.
+		/// </summary>
+		public TObjectProperties(TClientAnchor anchor, string shapeName)
+			: base(anchor, string.Empty, shapeName)
+		{
+			Print = true;
+		}
+
+		/// <summary>The shape that defines the object.</summary>
+		public TShapeProperties LpszClass { get; set; }
+
+		/// <summary>Fill of the object.</summary>
+		public TShapeFill ShapeFill { get; set; }
+
+		/// <summary>Values of spin controls and scroll bars.</summary>
+		public TSpinProperties IconRect { get; set; }
+
+		/// <summary>The object prints.</summary>
+		public bool Print { get; set; }
+
+		/// <summary>The object can't be changed when the sheet is protected.</summary>
+		public bool Lock { get; set; }
+
+		/// <summary>The control is disabled.</summary>
+		public bool Disabled { get; set; }
+
+		/// <summary>The control has its default size.</summary>
+		public bool DefaultSize { get; set; }
+
+		/// <summary>The object is hidden.</summary>
+		public bool FHidden { get; set; }
+
+		/// <summary>The text box sizes to its text.</summary>
+		public bool FAutoSize { get; set; }
+
+		/// <summary>Macro run when the object is clicked.</summary>
+		public string Macro { get; set; }
+
+		/// <summary>Cell linked to the value of the control, as a formula.</summary>
+		public string FLinkedFmla { get; set; }
+
+		/// <summary>State of a checkbox or option button.</summary>
+		public TCheckboxState FCheckboxState { get; set; }
+
+		/// <summary>
+		/// Returns a copy of these properties; the anchor, definition, fill and spin values are copied too.
+		/// </summary>
+		public object Clone()
+		{
+			TObjectProperties result = (TObjectProperties)MemberwiseClone();
+			if (Anchor != null) result.Anchor = (TClientAnchor)Anchor.Clone();
+			if (CropArea != null) result.CropArea = (TCropArea)CropArea.Clone();
+			if (ShapeFill != null) result.ShapeFill = ShapeFill.Clone();
+			if (IconRect != null)
+			{
+				TSpinProperties sp = IconRect;
+				result.IconRect = new TSpinProperties { Min = sp.Min, Max = sp.Max, Incr = sp.Incr, Page = sp.Page, Dx = sp.Dx, IsHorizontal = sp.IsHorizontal };
+			}
+			return result;
+		}
 	}
 }

@@ -1,6 +1,0 @@
-namespace FlexCel.Core
-{
-	public class TGradientFill
-	{
-	}
-}

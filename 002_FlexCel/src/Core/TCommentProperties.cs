@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Properties of the box of a comment.
 	/// </summary>
-	public class TCommentProperties : TImageProperties
+	public partial class TCommentProperties : TImageProperties
 	{
 		/// <summary>
 		/// Creates properties of a comment box at anchor.
@@ -15,17 +15,5 @@ namespace FlexCel.Core
 
 		/// <summary>Id of the object of the comment in the sheet; 0 when it has none yet.</summary>
 		public int ObjId { get; set; }
-
-		/// <summary>
-		/// The box Excel makes for a new comment of a cell: right of the cell, starting one row above it, two
-		/// columns wide and four rows high. It moves with the cells but keeps its size.
-		/// </summary>
-		public static TCommentProperties CreateStandard(int row, int col, ExcelFile workbook)
-		{
-			int row1 = row > 1 ? row - 1 : row;
-			int col1 = col + 1;
-			TClientAnchor anchor = new TClientAnchor(TFlxAnchorType.MoveAndDontResize, row1, 40, col1, 60, row1 + 4, 40, col1 + 2, 60);
-			return new TCommentProperties(anchor);
-		}
 	}
 }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// An object of a sheet as its drawing describes it: type, position, options, text and the objects inside it
 	/// when it is a group.
 	/// </summary>
-	public class TShapeProperties
+	public partial class TShapeProperties
 	{
 		private readonly List<TShapeProperties> FChildren = new List<TShapeProperties>();
 
@@ -133,10 +133,8 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		#region Text
-		/// <summary>Text of the shape.</summary>
-		public TDrawingRichString Text { get; set; }
 
+		#region Text layout
 		/// <summary>Rotation of the text (0 none, 1 stacked, 2 up, 3 down).</summary>
 		public int TextRotation { get; set; }
 
@@ -145,15 +143,6 @@ namespace FlexCel.Core
 
 		/// <summary>The text rotates with the shape.</summary>
 		public bool RotateTextWithShape { get; set; }
-
-		/// <summary>
-		/// The text as rich text with the fonts of workbook, or null when the shape has no text.
-		/// </summary>
-		public TRichString TextAsRichString(ExcelFile workbook)
-		{
-			if (Text == null) return null;
-			return Text.ToRichString(workbook, ShapeThemeFont);
-		}
 		#endregion
 
 		#region Children

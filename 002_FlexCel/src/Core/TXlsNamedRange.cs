@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// A named range of a workbook. When the name refers to one range, its bounds are those of this cell range;
 	/// <see cref="RangeFormula"/> holds the whole definition.
 	/// </summary>
-	public class TXlsNamedRange : TXlsCellRange
+	public partial class TXlsNamedRange : TXlsCellRange
 	{
 		#region Option flags
 		/// <summary>Flag of hidden names.</summary>
@@ -147,74 +147,6 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		/// <summary>
-		/// The ranges the name refers to, in the active sheet of workbook.
-		/// </summary>
-		public TXlsCellRange[] GetRanges(ExcelFile workbook)
-		{
-			return GetRanges(workbook, workbook.ActiveSheet);
-		}
-
-		/// <summary>
-		/// The ranges the name refers to. A name with no formula is its own range; a formula is read as a list of
-		/// ranges separated by commas, each maybe with a sheet name, and only those of sheet are returned (a range
-		/// without a sheet counts as being in it).
-		/// </summary>
-		public TXlsCellRange[] GetRanges(ExcelFile workbook, int sheet)
-		{
-			if (string.IsNullOrEmpty(RangeFormula))
-			{
-				if (SheetIndex > 0 && SheetIndex != sheet) return new TXlsCellRange[0];
-				return new TXlsCellRange[] { new TXlsCellRange(Top, Left, Bottom, Right) };
-			}
-
-			List<TXlsCellRange> result = new List<TXlsCellRange>();
-			string f = RangeFormula.StartsWith("=") ? RangeFormula.Substring(1) : RangeFormula;
-			foreach (string part in SplitTopLevel(f))
-			{
-				string p = part.Trim();
-				if (p.StartsWith("(") && p.EndsWith(")")) p = p.Substring(1, p.Length - 2);
-				int bang = p.LastIndexOf('!');
-				if (bang >= 0)
-				{
-					string sheetName = p.Substring(0, bang).Trim();
-					if (sheetName.Length > 1 && sheetName[0] == '\'' && sheetName[sheetName.Length - 1] == '\'') sheetName = sheetName.Substring(1, sheetName.Length - 2).Replace("''", "'");
-					if (workbook.GetSheetIndex(sheetName, false) != sheet) continue;
-					p = p.Substring(bang + 1);
-				}
-				try
-				{
-					result.Add(new TXlsCellRange(p));
-				}
-				catch (ArgumentException)
-				{
-					// Parts that are not plain ranges (functions, constants) have no cells to return.
-				}
-			}
-			return result.ToArray();
-		}
-
-		private static List<string> SplitTopLevel(string f)
-		{
-			List<string> parts = new List<string>();
-			int depth = 0;
-			bool quoted = false;
-			int start = 0;
-			for (int i = 0; i < f.Length; i++)
-			{
-				char c = f[i];
-				if (c == '\'') quoted = !quoted;
-				else if (!quoted && c == '(') depth++;
-				else if (!quoted && c == ')') depth--;
-				else if (!quoted && depth <= 1 && c == ',')
-				{
-					parts.Add(f.Substring(start, i - start));
-					start = i + 1;
-				}
-			}
-			parts.Add(f.Substring(start));
-			return parts;
-		}
 		#endregion
 	}
 }

@@ -1,0 +1,143 @@
+using System;
+
+namespace FlexCel.Core
+{
+	public partial class TClientAnchor : ICloneable
+	{
+		#region Constructors
+		/// <summary>
+		/// Creates an anchor from its top-left corner (a cell and an offset in pixels) and its size in pixels.
+		/// </summary>
+		public TClientAnchor(TFlxAnchorType anchorType, int row1, int dy1Pix, int col1, int dx1Pix, int height, int width, IRowColSize rowColSize)
+		{
+			AnchorType = anchorType;
+			Row1 = row1;
+			Col1 = col1;
+
+			double rh = RowPix(rowColSize, row1);
+			Dy1 = rh <= 0 ? 0 : Math.Min(255, (int)Math.Round(dy1Pix * 256.0 / rh));
+			double cw = ColPix(rowColSize, col1);
+			Dx1 = cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(dx1Pix * 1024.0 / cw));
+
+			double rest = height + Dy1Pix(rowColSize);
+			int r = row1;
+			while (r < FlxConsts.Max_Rows + 1 && rest > RowPix(rowColSize, r) && RowPix(rowColSize, r) >= 0)
+			{
+				rest -= RowPix(rowColSize, r);
+				r++;
+			}
+			Row2 = r;
+			rh = RowPix(rowColSize, r);
+			Dy2 = rh <= 0 ? 0 : Math.Min(255, (int)Math.Round(rest * 256.0 / rh));
+
+			rest = width + Dx1Pix(rowColSize);
+			int c = col1;
+			while (c < FlxConsts.Max_Columns + 1 && rest > ColPix(rowColSize, c) && ColPix(rowColSize, c) >= 0)
+			{
+				rest -= ColPix(rowColSize, c);
+				c++;
+			}
+			Col2 = c;
+			cw = ColPix(rowColSize, c);
+			Dx2 = cw <= 0 ? 0 : Math.Min(1023, (int)Math.Round(rest * 1024.0 / cw));
+		}
+		#endregion
+
+		#region Sizes
+		private static double Dpi(IRowColSize rc)
+		{
+			return rc.ScreenScaling > 0 ? rc.ScreenScaling : 96;
+		}
+
+		/// <summary>
+		/// Height of a row in pixels.
+		/// </summary>
+		internal static double RowPix(IRowColSize rc, int row)
+		{
+			double correction = rc.HeightCorrection > 0 ? rc.HeightCorrection : 1;
+			return rc.GetRowHeight(row, true) / 20.0 * Dpi(rc) / 72.0 * correction;
+		}
+
+		/// <summary>
+		/// Width of a column in pixels: the width in characters times the width of a character of the
+		/// default font (7 pixels at 96 dpi for an 11 point font).
+		/// </summary>
+		internal static double ColPix(IRowColSize rc, int col)
+		{
+			double correction = rc.WidthCorrection > 0 ? rc.WidthCorrection : 1;
+			TFlxFont font = rc.GetDefaultFont;
+			double fontPoints = font == null || font.Size20 <= 0 ? 11 : font.Size20 / 20.0;
+			double charPix = 7.0 * fontPoints / 11.0 * Dpi(rc) / 96.0;
+			return rc.GetColWidth(col, true) / 256.0 * charPix * correction;
+		}
+
+		/// <summary>Offset of the left side inside its column, in pixels.</summary>
+		public int Dx1Pix(IRowColSize rc) { return (int)Math.Round(Dx1 / 1024.0 * ColPix(rc, Col1)); }
+
+		/// <summary>Offset of the top side inside its row, in pixels.</summary>
+		public int Dy1Pix(IRowColSize rc) { return (int)Math.Round(Dy1 / 256.0 * RowPix(rc, Row1)); }
+
+		/// <summary>Offset of the right side inside its column, in pixels.</summary>
+		public int Dx2Pix(IRowColSize rc) { return (int)Math.Round(Dx2 / 1024.0 * ColPix(rc, Col2)); }
+
+		/// <summary>Offset of the bottom side inside its row, in pixels.</summary>
+		public int Dy2Pix(IRowColSize rc) { return (int)Math.Round(Dy2 / 256.0 * RowPix(rc, Row2)); }
+
+		/// <summary>Offset of the left side inside its column, in points.</summary>
+		public double Dx1Points(IRowColSize rc) { return Dx1 / 1024.0 * ColPix(rc, Col1) * 72.0 / Dpi(rc); }
+
+		/// <summary>Offset of the top side inside its row, in points.</summary>
+		public double Dy1Points(IRowColSize rc) { return Dy1 / 256.0 * RowPix(rc, Row1) * 72.0 / Dpi(rc); }
+
+		/// <summary>
+		/// Height and width of the object, in pixels.
+		/// </summary>
+		public void CalcImageCoords(ref double height, ref double width, IRowColSize rc)
+		{
+			double h = 0;
+			for (int r = Row1; r < Row2; r++) h += RowPix(rc, r);
+			height = h - Dy1 / 256.0 * RowPix(rc, Row1) + Dy2 / 256.0 * RowPix(rc, Row2);
+
+			double w = 0;
+			for (int c = Col1; c < Col2; c++) w += ColPix(rc, c);
+			width = w - Dx1 / 1024.0 * ColPix(rc, Col1) + Dx2 / 1024.0 * ColPix(rc, Col2);
+		}
+
+		/// <summary>
+		/// Height and width of the object, in points.
+		/// </summary>
+		public void CalcImageCoordsInPoints(ref double height, ref double width, IRowColSize rc)
+		{
+			CalcImageCoords(ref height, ref width, rc);
+			height = height * 72.0 / Dpi(rc);
+			width = width * 72.0 / Dpi(rc);
+		}
+
+		/// <summary>
+		/// The part of parentRect that <see cref="ChildAnchor"/> covers; parentRect itself when there is no child anchor.
+		/// </summary>
+		public TUIRectangle CalcChildRect(TUIRectangle parentRect)
+		{
+			if (ChildAnchor == null) return parentRect;
+			return TUIRectangle.FromLTRB(
+				parentRect.Left + parentRect.Width * ChildAnchor.Dx1,
+				parentRect.Top + parentRect.Height * ChildAnchor.Dy1,
+				parentRect.Left + parentRect.Width * ChildAnchor.Dx2,
+				parentRect.Top + parentRect.Height * ChildAnchor.Dy2);
+		}
+
+		/// <summary>
+		/// True if other lies inside this anchor.
+		/// </summary>
+		public bool Contains(TClientAnchor other)
+		{
+			if (other == null) return false;
+			if (other.Row1 < Row1 || (other.Row1 == Row1 && other.Dy1 < Dy1)) return false;
+			if (other.Col1 < Col1 || (other.Col1 == Col1 && other.Dx1 < Dx1)) return false;
+			if (other.Row2 > Row2 || (other.Row2 == Row2 && other.Dy2 > Dy2)) return false;
+			if (other.Col2 > Col2 || (other.Col2 == Col2 && other.Dx2 > Dx2)) return false;
+			return true;
+		}
+		#endregion
+	}
+}

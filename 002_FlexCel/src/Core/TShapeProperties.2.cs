@@ -1,0 +1,19 @@
+namespace FlexCel.Core
+{
+	public partial class TShapeProperties
+	{
+		#region Text
+		/// <summary>Text of the shape.</summary>
+		public TDrawingRichString Text { get; set; }
+
+		/// <summary>
+		/// The text as rich text with the fonts of workbook, or null when the shape has no text.
+		/// </summary>
+		public TRichString TextAsRichString(ExcelFile workbook)
+		{
+			if (Text == null) return null;
+			return Text.ToRichString(workbook, ShapeThemeFont);
+		}
+		#endregion
+	}
+}

@@ -138,6 +138,19 @@ namespace FlexCel.Core
 		public event VirtualCellReadEventHandler VirtualCellRead;
 
 		/// <summary>
+		/// Fires in virtual mode after the last cell of a file is read.
+		/// </summary>
+		public event VirtualCellEndReadingEventHandler VirtualCellEndReading;
+
+		/// <summary>
+		/// Raises <see cref="VirtualCellEndReading"/>.
+		/// </summary>
+		public virtual void OnVirtualCellEndReading(ExcelFile sender, VirtualCellEndReadingEventArgs e)
+		{
+			VirtualCellEndReading?.Invoke(sender, e);
+		}
+
+		/// <summary>
 		/// Raises <see cref="VirtualCellStartReading"/>.
 		/// </summary>
 		public virtual void OnVirtualCellStartReading(ExcelFile sender, VirtualCellStartReadingEventArgs e)
@@ -166,6 +179,14 @@ namespace FlexCel.Core
 		internal static void EnumValueName(int value, int low, int high, FlxParam paramName)
 		{
 			if (value < low || value > high) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, paramName.ToString(), value, low, high);
+		}
+
+		/// <summary>
+		/// The encoding of text files: the one given, or UTF-8 when none is.
+		/// </summary>
+		internal static Encoding EncodingNotNull(Encoding fileEncoding)
+		{
+			return fileEncoding ?? Encoding.UTF8;
 		}
 
 		/// <summary>
@@ -276,6 +297,43 @@ namespace FlexCel.Core
 		/// Protection of the workbook and its sheets.
 		/// </summary>
 		public abstract TProtection Protection { get; }
+
+		/// <summary>
+		/// When false, saving to a file that exists fails instead of replacing it.
+		/// </summary>
+		public bool AllowOverwritingFiles { get; set; } = true;
+
+		/// <summary>
+		/// Format used by Save when none is given and the file name doesn't say it.
+		/// </summary>
+		public TFileFormats DefaultFileFormat { get; set; } = TFileFormats.Automatic;
+
+		/// <summary>
+		/// When formulas are recalculated: Smart recalculates before saving or reading values when something
+		/// changed.
+		/// </summary>
+		public TRecalcMode RecalcMode { get; set; } = TRecalcMode.Smart;
+
+		/// <summary>
+		/// True when something changed since the last recalculation.
+		/// </summary>
+		public bool NeedsRecalc { get; set; }
+
+		/// <summary>
+		/// When true, Excel recalculates the whole file when it opens it.
+		/// </summary>
+		public bool OptionsFullRecalcOnLoad { get; set; }
+
+		/// <summary>
+		/// When true, references to other sheets copied with ranges keep pointing to the same sheets, instead of
+		/// moving with the copy.
+		/// </summary>
+		public bool SemiAbsoluteReferences { get; set; }
+
+		/// <summary>
+		/// True for workbooks made by <see cref="LightClone"/>, which share the data of another.
+		/// </summary>
+		public bool IsLightClone { get; protected set; }
 
 		/// <summary>
 		/// True if the file holds VBA macros.
@@ -423,14 +481,6 @@ namespace FlexCel.Core
 		public void SetCellValue(int row, int col, object value)
 		{
 			SetCellValue(row, col, value, -1);
-		}
-
-		/// <summary>
-		/// Sets a cell of a sheet, keeping its format.
-		/// </summary>
-		public void SetCellValue(int sheet, int row, int col, object value)
-		{
-			SetCellValue(sheet, row, col, value, -1);
 		}
 
 		/// <summary>
@@ -1530,8 +1580,6 @@ namespace FlexCel.Core
 		// types; each workbook implements them on its cell storage.
 		internal abstract object AllLogs(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack);
 		internal abstract double UpdateReserved(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack, out TCellType cellType, out TFlxFormulaErrorValue error);
-		internal abstract object TestOneBoolean(int sheet, int row, int col, int index, WithContainer state, ToDoSkill stack);
-		internal abstract object DirectoryCopy(int sheet, int row, int col, int index, ModelDto3 state, Migration stack);
 		#endregion
 	}
 }

@@ -1,0 +1,7 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// Handler of <see cref="ExcelFile.VirtualCellEndReading"/>.
+	/// </summary>
+	public delegate void VirtualCellEndReadingEventHandler(object sender, VirtualCellEndReadingEventArgs e);
+}

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IRowColSize
+	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }

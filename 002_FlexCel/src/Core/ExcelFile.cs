@@ -476,6 +476,15 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Value of the cell at position colIndex (1-based) of a row.
+		/// </summary>
+		public object GetCellValueIndexed(int sheet, int row, int colIndex)
+		{
+			int XF = -1;
+			return GetCellValueIndexed(sheet, row, colIndex, ref XF);
+		}
+
+		/// <summary>
 		/// Sets a cell of the active sheet, keeping its format.
 		/// </summary>
 		public void SetCellValue(int row, int col, object value)
@@ -902,12 +911,12 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Marks a row of the active sheet to be autofitted when the report ends.
 		/// </summary>
-		public abstract void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, TAutofitMerged isMerged);
+		public abstract void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, bool isMerged);
 
 		/// <summary>
 		/// Marks a column of the active sheet to be autofitted when the report ends.
 		/// </summary>
-		public abstract void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, TAutofitMerged isMerged);
+		public abstract void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, bool isMerged);
 
 		/// <summary>
 		/// Copies the widths and formats of count columns of a sheet of sourceWorkbook, from firstSourceCol, to the
@@ -945,6 +954,22 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Ranges
+		/// <summary>
+		/// Inserts a page break after a row of the active sheet.
+		/// </summary>
+		public void InsertHPageBreak(int row)
+		{
+			InsertHPageBreak(row, true);
+		}
+
+		/// <summary>
+		/// Inserts a page break after a column of the active sheet.
+		/// </summary>
+		public void InsertVPageBreak(int col)
+		{
+			InsertVPageBreak(col, true);
+		}
+
 		/// <summary>
 		/// Inserts count copies of a range of the active sheet at destRow, destCol.
 		/// </summary>
@@ -1004,6 +1029,11 @@ namespace FlexCel.Core
 		{
 			Recalc(true);
 		}
+
+		/// <summary>
+		/// The what-if (data) table that holds a cell, or null; rowInputCell and colInputCell get its input cells.
+		/// </summary>
+		public abstract TXlsCellRange GetWhatIfTable(int sheet, int row, int col, out TCellAddress rowInputCell, out TCellAddress colInputCell);
 
 		/// <summary>
 		/// Value of a formula as if it were in a cell.

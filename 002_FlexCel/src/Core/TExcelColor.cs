@@ -188,7 +188,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// An RGB color from a color of the user interface; an empty color becomes automatic.
 		/// </summary>
-		public static explicit operator TExcelColor(TUIColor color)
+		public static implicit operator TExcelColor(TUIColor color)
 		{
 			if (color.IsEmpty) return Automatic;
 			return FromArgb(color.R, color.G, color.B);

@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The L*a*b* color of an sRGB color.
 		/// </summary>
-		public static explicit operator TLabColor(TUIColor color)
+		public static implicit operator TLabColor(TUIColor color)
 		{
 			double r = ToLinear(color.R / 255.0), g = ToLinear(color.G / 255.0), b = ToLinear(color.B / 255.0);
 			double x = (r * 0.4124 + g * 0.3576 + b * 0.1805) / 0.95047;

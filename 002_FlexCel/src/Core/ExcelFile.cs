@@ -1599,17 +1599,10 @@ namespace FlexCel.Core
 		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
 
-		/// <summary>
+		// Custom document properties by name, or TDocumentCustomProperty.Empty.
 		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
-		#endregion
-
-		#region Cell values for the formula engine
-		// Each caller of the formula engine reads cells through its own member, with its own evaluation state
-		// types; each workbook implements them on its cell storage.
-		internal abstract object AllLogs(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack);
-		internal abstract double UpdateReserved(int sheet, int row, int col, int index, SQLiteCommand state, SimpleObject stack, out TCellType cellType, out TFlxFormulaErrorValue error);
 		#endregion
 	}
 }

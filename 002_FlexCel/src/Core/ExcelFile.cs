@@ -1079,17 +1079,17 @@ namespace FlexCel.Core
 		public abstract int FindNamedRange(string name, int localSheet);
 
 		/// <summary>
-		/// A table by name, or null.
+		/// A table by name (ignoring case, as Excel does), or null.
 		/// </summary>
-		public abstract TTableDefinition GetTable(string tableName);
+		public TTableDefinition GetTable(string tableName)
+		{
+			return GetTable(tableName, true);
+		}
 
 		/// <summary>
-		/// A table by name, or null.
+		/// A table by name, or null; with caseInsensitive false the case must match too.
 		/// </summary>
-		public TTableDefinition GetTable(string tableName, bool caseInsensitive)
-		{
-			return GetTable(tableName);
-		}
+		public abstract TTableDefinition GetTable(string tableName, bool caseInsensitive);
 
 		/// <summary>
 		/// Sheet of a table, or -1 when there is no table with that name.

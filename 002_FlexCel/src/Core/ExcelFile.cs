@@ -325,6 +325,15 @@ namespace FlexCel.Core
 		public bool OptionsFullRecalcOnLoad { get; set; }
 
 		/// <summary>
+		/// True when the values saved may be stale, so Excel must recalculate the file when it opens it: a full
+		/// recalculation was asked for, or recalculation is manual and something changed.
+		/// </summary>
+		public bool FileNeedsRecalc
+		{
+			get { return OptionsFullRecalcOnLoad || (RecalcMode == TRecalcMode.Manual && NeedsRecalc); }
+		}
+
+		/// <summary>
 		/// When true, references to other sheets copied with ranges keep pointing to the same sheets, instead of
 		/// moving with the copy.
 		/// </summary>
@@ -745,6 +754,21 @@ namespace FlexCel.Core
 		/// The theme of the file, not a copy: it must not be changed.
 		/// </summary>
 		public abstract TTheme GetThemeNoClone();
+
+		/// <summary>
+		/// The major (headings) or minor (body) font of the theme, or null for any other scheme.
+		/// </summary>
+		public TThemeFont GetThemeFont(TFontScheme scheme)
+		{
+			TTheme theme = GetThemeNoClone();
+			if (theme == null || theme.Elements == null || theme.Elements.FontScheme == null) return null;
+			switch (scheme)
+			{
+				case TFontScheme.Major: return theme.Elements.FontScheme.MajorFont;
+				case TFontScheme.Minor: return theme.Elements.FontScheme.MinorFont;
+				default: return null;
+			}
+		}
 
 		/// <summary>
 		/// A copy of the theme of the file.

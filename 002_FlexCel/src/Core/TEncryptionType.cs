@@ -23,8 +23,8 @@ namespace FlexCel.Core
 		Strong = 2,
 
 		/// <summary>
-		/// Same as Standard.
+		/// Same as Xor.
 		/// </summary>
-		XorStandard = Standard
+		XorStandard = Xor
 	}
 }

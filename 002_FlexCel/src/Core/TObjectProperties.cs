@@ -31,6 +31,9 @@ namespace FlexCel.Core
 		/// <summary>Fill of the object.</summary>
 		public TShapeFill ShapeFill { get; set; }
 
+		/// <summary>Outline of the object.</summary>
+		public TShapeLine ShapeBorder { get; set; }
+
 		/// <summary>Values of spin controls and scroll bars.</summary>
 		public TSpinProperties IconRect { get; set; }
 
@@ -70,6 +73,7 @@ namespace FlexCel.Core
 			if (Anchor != null) result.Anchor = (TClientAnchor)Anchor.Clone();
 			if (CropArea != null) result.CropArea = (TCropArea)CropArea.Clone();
 			if (ShapeFill != null) result.ShapeFill = ShapeFill.Clone();
+			if (ShapeBorder != null) result.ShapeBorder = ShapeBorder.Clone();
 			if (IconRect != null)
 			{
 				TSpinProperties sp = IconRect;

@@ -111,6 +111,9 @@ namespace FlexCel.Core
 		/// <summary>Fill of the shape, for shapes that have it given as DrawingML.</summary>
 		public TShapeFill ShapeFill { get; set; }
 
+		/// <summary>Outline of the shape, for shapes that have it given as DrawingML.</summary>
+		public TShapeLine ShapeLine { get; set; }
+
 		/// <summary>Font of the theme the text uses.</summary>
 		public TShapeFont ShapeThemeFont { get; set; }
 

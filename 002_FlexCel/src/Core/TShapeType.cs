@@ -542,6 +542,11 @@ namespace FlexCel.Core
 
 		Group = 4152,
 
-		Undefined = 4153
+		Undefined = 4153,
+
+		/// <summary>
+		/// The xlsx preset of a block arrow that points right.
+		/// </summary>
+		RightArrow = 4154
 	}
 }

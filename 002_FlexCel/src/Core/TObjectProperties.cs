@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Properties of an object to add to a sheet (a shape, a control or an image): its definition and the
 	/// options of controls.
 	/// </summary>
-	public class TObjectProperties : TImageProperties, ICloneable
+	public partial class TObjectProperties : TImageProperties, ICloneable
 	{
 		/// <summary>
 		/// Creates properties of an object with no position that prints.

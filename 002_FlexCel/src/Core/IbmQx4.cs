@@ -11,8 +11,8 @@ namespace FlexCel.Core
 		#region Events
 		internal override object TryGetType(ChangePassword TheGuid1, DoubleOps Extensions, MisfireHandler ADouble, BranchesSample InnerBehavior, CodeTimer SubValue)
 		{
-			PersistedState range1 = null;
-			PersistedState range2 = null;
+			TCellRef range1 = null;
+			TCellRef range2 = null;
 
 			object[,] a1;
 
@@ -48,8 +48,8 @@ namespace FlexCel.Core
 				widthOfA = a1.GetLength(1);
 			}
 
-			PersistedState range1B = null;
-			PersistedState range2B = null;
+			TCellRef range1B = null;
+			TCellRef range2B = null;
 
 
 			object[,] a2;

@@ -196,10 +196,10 @@ namespace FlexCel.Core
             // on the table's sheet.
             if (ReturnRange)
             {
-                return new LdTokenPattern[]
+                return new TCellRef[]
                 {
-                    new LdTokenPattern(ExcelFile, Sheet, HeaderRow, FirstCol),
-                    new LdTokenPattern(ExcelFile, Sheet, TotalRow, LastCol)
+                    new TCellRef(ExcelFile, Sheet, HeaderRow, FirstCol),
+                    new TCellRef(ExcelFile, Sheet, TotalRow, LastCol)
                 };
 			}
 			else

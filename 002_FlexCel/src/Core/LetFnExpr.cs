@@ -33,13 +33,13 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            GivenCodeThen rf = o as GivenCodeThen;
+            TCellRef rf = o as TCellRef;
             if (rf != null)
             {
                 return 1;
             }
 
-            GivenCodeThen[] ra = o as GivenCodeThen[];
+            TCellRef[] ra = o as TCellRef[];
             if (ra != null && ra.Length == 2 && ra[0].BaseClassMap == ra[1].BaseClassMap)
             {
                 // A 3D range spans both end sheets. For example, sheets 2 to 4 give 3.

@@ -366,12 +366,12 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, BranchesSample LocalInfo, CodeTimer ChangeSets, out PersistedState MapPathsToWeb, out PersistedState SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
+        internal static TFlxFormulaErrorValue TrySend(ChangePassword Object1, DoubleOps BuildLogger, BranchesSample LocalInfo, CodeTimer ChangeSets, out TCellRef MapPathsToWeb, out TCellRef SchemaProvider, out object[,] ViewBag, TFlxFormulaErrorValue RootUsingScope, bool Member4)
         {
             return RuleTypeFor(Object1, BuildLogger, LocalInfo, ChangeSets, out MapPathsToWeb, out SchemaProvider, out ViewBag, RootUsingScope, Member4, true, true);
         }
 
-        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, BranchesSample HasContent, CodeTimer PostField, out PersistedState ErrorType, out PersistedState Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
+        internal static TFlxFormulaErrorValue RuleTypeFor(ChangePassword HoistedVariant, DoubleOps IsNestedFamily, BranchesSample HasContent, CodeTimer PostField, out TCellRef ErrorType, out TCellRef Notifications, out object[,] IsRunningDebug, TFlxFormulaErrorValue ListingContext, bool Fronttrack, bool ExampleText, bool PeopleCustom)
         {
             ParserService PlanId;
             ErrorType = null;
@@ -394,12 +394,12 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, BranchesSample Inherited, CodeTimer NoCallback, out PersistedState DeleteEmails, out PersistedState Median, out object[,] InsertSQL, bool VisualElement)
+        internal static TFlxFormulaErrorValue OnShown(ChangePassword IsInstance, DoubleOps AssemblyId, BranchesSample Inherited, CodeTimer NoCallback, out TCellRef DeleteEmails, out TCellRef Median, out object[,] InsertSQL, bool VisualElement)
         {
             return TrySend(IsInstance, AssemblyId, Inherited, NoCallback, out DeleteEmails, out Median, out InsertSQL, TFlxFormulaErrorValue.ErrRef, VisualElement);
         }
 
-        internal static TFlxFormulaErrorValue GetFilesIn(Object NamespaceUri, out PersistedState BeginColumn, out PersistedState RootUrl, TFlxFormulaErrorValue Shopping)
+        internal static TFlxFormulaErrorValue GetFilesIn(Object NamespaceUri, out TCellRef BeginColumn, out TCellRef RootUrl, TFlxFormulaErrorValue Shopping)
         {
             ParserService ChoiceLevels;
             BeginColumn = null;
@@ -547,14 +547,14 @@ namespace FlexCel.Core
             {
                 for (int StackPos = 0; StackPos < Secure.GetLength(1); StackPos++)
                 {
-                    bool Openness = Secure[Stack, StackPos] is PersistedState || Secure[Stack, StackPos] is PersistedState[];
+                    bool Openness = Secure[Stack, StackPos] is TCellRef || Secure[Stack, StackPos] is TCellRef[];
                     if (!(Secure[Stack, StackPos] is TFlxFormulaErrorValue) && !Openness) return false;
                 }
             }
             return true;
         }
 
-        protected static bool GetLastEpoch(PersistedState NewMember, PersistedState NextActionTime, object[,] LeafChildren, out int PropInt, out int Matching, out Object EventFilter)
+        protected static bool GetLastEpoch(TCellRef NewMember, TCellRef NextActionTime, object[,] LeafChildren, out int PropInt, out int Matching, out Object EventFilter)
         {
             return CreateHandle(NewMember, NextActionTime, LeafChildren, out PropInt, out Matching, out EventFilter, TFlxFormulaErrorValue.ErrValue);
         }
@@ -564,7 +564,7 @@ namespace FlexCel.Core
         /// 5. Corners on different sheets or workbooks give the Cursor error. With no range and no
         /// array the result is #VALUE!.
         /// </summary>
-        protected static bool CreateHandle(PersistedState PendingRequest, PersistedState TheInt1, object[,] InvalidXri, out int ChunkSize, out int ZoomComboBox, out Object Network, TFlxFormulaErrorValue Cursor)
+        protected static bool CreateHandle(TCellRef PendingRequest, TCellRef TheInt1, object[,] InvalidXri, out int ChunkSize, out int ZoomComboBox, out Object Network, TFlxFormulaErrorValue Cursor)
         {
             ChunkSize = 0;
             ZoomComboBox = 0;
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 
 
             Object Until2 = RunProjections;
-            var ForwardRequest = RunProjections as PersistedState[];
+            var ForwardRequest = RunProjections as TCellRef[];
             if (ForwardRequest != null)
             {
                 // A two-element reference array holds the first and second corner; a single
@@ -620,7 +620,7 @@ namespace FlexCel.Core
             if (RunProjections is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)RunProjections;
             if (Until2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Until2;
 
-            PersistedState[] SortedTags = { RunProjections as PersistedState, Until2 as PersistedState };
+            TCellRef[] SortedTags = { RunProjections as TCellRef, Until2 as TCellRef };
 
 
             if (SortedTags[0] == null) return Member3;
@@ -1505,7 +1505,7 @@ namespace FlexCel.Core
         /// start row if that is larger. This keeps full-column references from reaching past the
         /// data.
         /// </summary>
-        internal static void IntroCard(ref PersistedState DifferentProp, ref PersistedState LastDocument)
+        internal static void IntroCard(ref TCellRef DifferentProp, ref TCellRef LastDocument)
         {
             if (DifferentProp == null || LastDocument == null) return;
 
@@ -1593,7 +1593,7 @@ namespace FlexCel.Core
         /// With an array, the offset is read directly and anything out of bounds is #N/A. Otherwise
         /// the cell is read from the sheet at the range's top-left plus the offset.
         /// </summary>
-        protected Object ListBlobsImpl(BranchesSample Summary, CodeTimer IsDocumentType, Object[,] RefNum, PersistedState NetworkWrites, PersistedState HasUsers, int ModifierToken, int FileSuffix)
+        protected Object ListBlobsImpl(BranchesSample Summary, CodeTimer IsDocumentType, Object[,] RefNum, TCellRef NetworkWrites, TCellRef HasUsers, int ModifierToken, int FileSuffix)
         {
             if (RefNum != null)
             {

@@ -18,8 +18,8 @@ namespace FlexCel.Core
 		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, BranchesSample TotalInMinutes, CodeTimer AddHours)
 		{
 			object[][, ] values = new object[PropertyMapped][, ];
-			PersistedState[] references1 = new PersistedState[PropertyMapped];
-			PersistedState[] references2 = new PersistedState[PropertyMapped];
+			TCellRef[] references1 = new TCellRef[PropertyMapped];
+			TCellRef[] references2 = new TCellRef[PropertyMapped];
 
 			int totalRows = 0;
 			int maxColumns = 0;

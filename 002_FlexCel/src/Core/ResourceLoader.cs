@@ -195,12 +195,12 @@ namespace FlexCel.Core
 			return null;
         }
 
-        private static object GetFilenames(ExcelFile CtHelper, PersistedState[] Observer, EventMessage Arguments, BranchesSample PillarItem, CodeTimer IsDeferUpdate)
+        private static object GetFilenames(ExcelFile CtHelper, TCellRef[] Observer, EventMessage Arguments, BranchesSample PillarItem, CodeTimer IsDeferUpdate)
         {
             if (Observer.Length < 1 || Observer.Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-            PersistedState amUdFunc = Observer[0];
-            PersistedState asOfUdFunc = amUdFunc;
+            TCellRef amUdFunc = Observer[0];
+            TCellRef asOfUdFunc = amUdFunc;
             if (Observer.Length > 1) asOfUdFunc = Observer[1];
 
             if (amUdFunc == null || asOfUdFunc == null) return TFlxFormulaErrorValue.ErrNA;

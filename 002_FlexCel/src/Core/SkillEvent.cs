@@ -177,7 +177,7 @@ namespace FlexCel.Core
             if (colBegin < 0 || colEnd < 0) return TFlxFormulaErrorValue.ErrRef;
 
 
-            if (VisualLength) return new StreamAcl[] {new StreamAcl(workbook, sheetPos, rowBegin, colBegin), new StreamAcl(workbook, sheetPos, rowEnd, colEnd)};
+            if (VisualLength) return new TCellRef[] {new TCellRef(workbook, sheetPos, rowBegin, colBegin), new TCellRef(workbook, sheetPos, rowEnd, colEnd)};
             SpecialOpCode son = SpaRoom1.SetForeground();
             son.IsPointerImpl(workbook);
             return DoubleValue.AddCookie(son, sheetPos, sheetPos, rowBegin, colBegin, rowEnd, colEnd, BindByName, AutoIndexId);

@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 		{
 			object v = PixDock.OpenAsync(new SpecialOpCode(xls, 0, 0, 0, 0, 0, 0, 0, false), new StubBehavior(), default(DisplayFlags));
 
-			StreamAcl sp = v as StreamAcl;
+			TCellRef sp = v as TCellRef;
 			if (sp != null)
 			{
 				// Reference values are 1-based and are converted to 0-based here.
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			StreamAcl[] spr = v as StreamAcl[];
+			TCellRef[] spr = v as TCellRef[];
 			// Anything other than a single reference or a pair gives -1 for every output.
 			if (spr == null || spr.Length != 2)
 			{

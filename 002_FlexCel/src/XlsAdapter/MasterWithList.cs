@@ -1089,10 +1089,10 @@ namespace FlexCel.XlsAdapter
             object InternalHttpIp)
         {
             
-            var FlagSetFormUsed = InternalHttpIp as PersistedState;
+            var FlagSetFormUsed = InternalHttpIp as TCellRef;
             if (FlagSetFormUsed != null)
                 return new TCellAddressRange(MakeTypedRef(OsVersion, FlagSetFormUsed), MakeTypedRef(OsVersion, FlagSetFormUsed));
-            var LoginURL = InternalHttpIp as PersistedState[];
+            var LoginURL = InternalHttpIp as TCellRef[];
             if (LoginURL != null && LoginURL.Length != 0)
             {
                 var ARPCom = LoginURL[0];
@@ -1102,7 +1102,7 @@ namespace FlexCel.XlsAdapter
             }
             return null;
         }
-        static private TCellAddress MakeTypedRef(ExcelFile AppConfig, PersistedState DBProvider)
+        static private TCellAddress MakeTypedRef(ExcelFile AppConfig, TCellRef DBProvider)
         {
             return new TCellAddress(AppConfig.GetSheetName(DBProvider.Current), DBProvider.Connection, DBProvider.Forwarders, false, false);
         }

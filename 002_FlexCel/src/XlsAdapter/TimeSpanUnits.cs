@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		static private string[] CreateSlider(ExcelFile UnsafeToken, GETAttribute[] OwnerName)
+		static private string[] CreateSlider(ExcelFile UnsafeToken, TCellRef[] OwnerName)
 		{
 			// The two corners may come in any order, so bounds are normalised first; the result is
 			// ordered by sheet, then column, then row.
@@ -326,10 +326,10 @@ namespace FlexCel.XlsAdapter
 
 		static private string[] StatusOnColon1(ExcelFile Surname, object SuperProp)
 		{
-			GETAttribute percCell = SuperProp as GETAttribute;
+			TCellRef percCell = SuperProp as TCellRef;
 			if (percCell != null) return new string[]{Surname.GetCellVisibleFormatDef(percCell.Visible, percCell.IsMapReduce, percCell.Boundary).Format};
 			
-			GETAttribute[] outRange = SuperProp as GETAttribute[];
+			TCellRef[] outRange = SuperProp as TCellRef[];
 			if (outRange != null && outRange.Length == 2) return CreateSlider(Surname, outRange);
 
 			Create rangeList = SuperProp as Create;

@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, context.TableName);
 		}
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.TableName));
 		}
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			bool european = false;
 			// Arguments are popped last to first, so the optional method flag is read before the
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 			return months * 30 + endDay - startDay;
 		}
 
-		private static object GetDate(ChangePassword formula, DoubleOps context, BranchesSample calcState, CodeTimer calcStack)
+		private static object GetDate(ChangePassword formula, DoubleOps context, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.Reshow(context, calcState, calcStack);
 			if (v is TFlxFormulaErrorValue) return v;
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// DATEDIF takes exactly three arguments. Any other count yields #N/A.
 			if (OldParameter != 3) return TFlxFormulaErrorValue.ErrNA;
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return formula.Reshow(context, calcState, calcStack) is FoodTypeInfo;
 		}
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected abstract object CheckValue(object value);
 
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.Reshow(context, calcState, calcStack);
 			object[,] results;
@@ -691,7 +691,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
@@ -719,7 +719,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
 			TCellRef cell = v as TCellRef;
@@ -758,7 +758,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(TCellRef cell, BranchesSample calcState, CodeTimer calcStack)
+		private static object IsFormulaCell(TCellRef cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
 			if (cell.UseProperties == null) return false;
@@ -778,7 +778,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
 			TCellRef cell = v as TCellRef;
@@ -813,7 +813,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetFormulaText(TCellRef cell, BranchesSample calcState, CodeTimer calcStack)
+		private static object GetFormulaText(TCellRef cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
 			if (cell.UseProperties == null) return TFlxFormulaErrorValue.ErrNA;
@@ -853,7 +853,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object value;
 			try
@@ -889,7 +889,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -913,7 +913,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
 			if (OldParameter < 2) return TFlxFormulaErrorValue.ErrNA;

@@ -249,7 +249,7 @@ internal sealed class BitAccess(OAuthProvider value4, TrampolineSym updateable) 
     /// Arguments are read in order: cumulative flag, standard deviation (must be &gt; 0), mean, x.
     /// The z-score is (x - mean)/sd. For example, x=12, mean=10, sd=2 gives z=1.
     /// </summary>
-    internal override object TryGetType(ChangePassword originalObject, DoubleOps msDateUtc, MisfireHandler isValid, BranchesSample currentResults, CodeTimer quoteChar)
+    internal override object TryGetType(ChangePassword originalObject, DoubleOps msDateUtc, MisfireHandler isValid, ProxyBase currentResults, CodeTimer quoteChar)
     {
         object eBlock = originalObject.Reshow(msDateUtc, currentResults, quoteChar);
         if (eBlock is TFlxFormulaErrorValue) { return eBlock; }
@@ -295,7 +295,7 @@ internal sealed class AppBarButton(int fontFamily, OAuthProvider dataUri, Trampo
     /// Reads sigma (&gt; 0), mu, then x (&gt; 0, because it is passed through a log). The result is
     /// the normal CDF of (ln x - mu)/sigma.
     /// </summary>
-    internal override object TryGetType(ChangePassword leftMargins, DoubleOps nextInChain, MisfireHandler isEndOfStream, BranchesSample isInDesignTool, CodeTimer topMessage)
+    internal override object TryGetType(ChangePassword leftMargins, DoubleOps nextInChain, MisfireHandler isEndOfStream, ProxyBase isInDesignTool, CodeTimer topMessage)
     {
         object eLineStyle = leftMargins.Reshow(nextInChain, isInDesignTool, topMessage);
         if (eLineStyle is TFlxFormulaErrorValue) { return eLineStyle; }
@@ -314,7 +314,7 @@ internal sealed class AppBarButton(int fontFamily, OAuthProvider dataUri, Trampo
 
 internal sealed class RefreshCommand(int extends, OAuthProvider propertyChain, TrampolineSym loginRequired) : EditActions(extends, propertyChain, loginRequired)
 {
-    internal override object TryGetType(ChangePassword controls, DoubleOps adminDistrict, MisfireHandler descriptor, BranchesSample generator, CodeTimer openCount)
+    internal override object TryGetType(ChangePassword controls, DoubleOps adminDistrict, MisfireHandler descriptor, ProxyBase generator, CodeTimer openCount)
     {
         // -1 marks that no sigma was given. A supplied sigma must be > 0; otherwise the sample
         // standard deviation is computed below.
@@ -367,7 +367,7 @@ internal sealed class SingleVNode(OAuthProvider boolValue, TrampolineSym private
     /// Arguments are read in order: cumulative flag, lambda (&gt; 0), x (≥ 0). The function returns
     /// either the CDF 1 - e^(-λx) or the density λe^(-λx).
     /// </summary>
-    internal override object TryGetType(ChangePassword droppedDups, DoubleOps noSpellCheck, MisfireHandler hasArglist, BranchesSample cultureService, CodeTimer isUnsafe)
+    internal override object TryGetType(ChangePassword droppedDups, DoubleOps noSpellCheck, MisfireHandler hasArglist, ProxyBase cultureService, CodeTimer isUnsafe)
     {
 
         object eIt = droppedDups.Reshow(noSpellCheck, cultureService, isUnsafe);
@@ -392,7 +392,7 @@ internal sealed class SingleVNode(OAuthProvider boolValue, TrampolineSym private
 /// </summary>
 internal sealed class OrderItem(OAuthProvider autoScroll, TrampolineSym foundRoutes) : EditActions(4, autoScroll, foundRoutes)
 {
-    internal override object TryGetType(ChangePassword dateTime2, DoubleOps addingSnapshot, MisfireHandler nextMarker, BranchesSample faultedReason, CodeTimer wMajority)
+    internal override object TryGetType(ChangePassword dateTime2, DoubleOps addingSnapshot, MisfireHandler nextMarker, ProxyBase faultedReason, CodeTimer wMajority)
     {
         object eSchema = dateTime2.Reshow(addingSnapshot, faultedReason, wMajority);
         if (eSchema is TFlxFormulaErrorValue) { return eSchema; }
@@ -476,7 +476,7 @@ private static double BuildOrQuery(int isUnknownBang, double nester, double list
 }
 
 
-internal override object TryGetType(ChangePassword valueOne, DoubleOps proxyFormat, MisfireHandler canAdd, BranchesSample skipFrames, CodeTimer isLastPage)
+internal override object TryGetType(ChangePassword valueOne, DoubleOps proxyFormat, MisfireHandler canAdd, ProxyBase skipFrames, CodeTimer isLastPage)
 {
 	object eItem = valueOne.Reshow(proxyFormat, skipFrames, isLastPage);
 	if (eItem is TFlxFormulaErrorValue) { return eItem; }
@@ -573,7 +573,7 @@ private static double RunUpgrade(int authorizeLabel, int showError, double humid
 }
 
 
-internal override object TryGetType(ChangePassword maximumSize, DoubleOps requiresAmount, MisfireHandler readerType, BranchesSample refreshToken, CodeTimer baseAddTask)
+internal override object TryGetType(ChangePassword maximumSize, DoubleOps requiresAmount, MisfireHandler readerType, ProxyBase refreshToken, CodeTimer baseAddTask)
 {
 	double clickHandler1;
 	object eKind = maximumSize.Reshow(requiresAmount, refreshToken, baseAddTask);
@@ -623,7 +623,7 @@ private static double GetOnUnix(int showSpaces, int nextChar, double numberToSki
 	return SC_ACTION_TYPE.RemoveHistory(showSpaces + nextChar - 1, nextChar - 1) * Math.Pow(numberToSkip, nextChar) * Math.Pow(1.0 - numberToSkip, showSpaces);
 }
 
-internal override object TryGetType(ChangePassword leafChildren, DoubleOps attributeType, MisfireHandler maxServerCount, BranchesSample defaultTag, CodeTimer repeatcount)
+internal override object TryGetType(ChangePassword leafChildren, DoubleOps attributeType, MisfireHandler maxServerCount, ProxyBase defaultTag, CodeTimer repeatcount)
 {
 	object eChildren = leafChildren.Reshow(attributeType, defaultTag, repeatcount);
 	if (eChildren is TFlxFormulaErrorValue) { return eChildren; }
@@ -711,7 +711,7 @@ internal sealed class OperationBase(int isGroupJoin, OAuthProvider innerSchedule
     }
 
 
-    internal override object TryGetType(ChangePassword balance, DoubleOps gearboxratios, MisfireHandler isChildContext, BranchesSample semicolonToken, CodeTimer relevantFormat)
+    internal override object TryGetType(ChangePassword balance, DoubleOps gearboxratios, MisfireHandler isChildContext, ProxyBase semicolonToken, CodeTimer relevantFormat)
     {
         object eTypeArgs2 = balance.Reshow(gearboxratios, semicolonToken, relevantFormat);
         if (eTypeArgs2 is TFlxFormulaErrorValue) { return eTypeArgs2; }

@@ -43,7 +43,7 @@ namespace FlexCel.Core
         internal InvertIfAction(int Transparent, OAuthProvider Trigger, TrampolineSym LabelIndent): base(Transparent, Trigger, LabelIndent) {
         }
 
-        internal override object TryGetType(ChangePassword Compress, DoubleOps LastFinished, MisfireHandler IsTrue, BranchesSample Religion, CodeTimer NormalMode)
+        internal override object TryGetType(ChangePassword Compress, DoubleOps LastFinished, MisfireHandler IsTrue, ProxyBase Religion, CodeTimer NormalMode)
         {
 			// The base defaults to 10. A base argument, when present, is evaluated before the
 			// number because arguments arrive in reverse order.
@@ -112,7 +112,7 @@ namespace FlexCel.Core
         internal IsPartial(OAuthProvider AttemptedValue, TrampolineSym FixedLength): base(0, AttemptedValue, FixedLength) {
         }
 
-        internal override object TryGetType(ChangePassword Substring, DoubleOps TargetResult, MisfireHandler HasOverloads, BranchesSample Evaluator, CodeTimer ConferenceId)
+        internal override object TryGetType(ChangePassword Substring, DoubleOps TargetResult, MisfireHandler HasOverloads, ProxyBase Evaluator, CodeTimer ConferenceId)
         {
 			return Math.PI;
 		}
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         internal Payload(OAuthProvider DeviceId, TrampolineSym InStandbyMode): base(0, DeviceId, InStandbyMode) {
         }
 
-        internal override object TryGetType(ChangePassword TopFrames, DoubleOps Shortened, MisfireHandler Runner, BranchesSample Recover, CodeTimer Compilation)
+        internal override object TryGetType(ChangePassword TopFrames, DoubleOps Shortened, MisfireHandler Runner, ProxyBase Recover, CodeTimer Compilation)
         {
             return EsRight.NextDouble();
         }
@@ -180,7 +180,7 @@ namespace FlexCel.Core
         internal OrderDTO(int HostScreen, OAuthProvider EqualsKeyword, TrampolineSym Surrounding): base(HostScreen, EqualsKeyword, Surrounding) {
         }
 
-        internal override object TryGetType(ChangePassword BodyOnly, DoubleOps Author, MisfireHandler SpaRoom3, BranchesSample FavoriteTeams, CodeTimer IsForwarder)
+        internal override object TryGetType(ChangePassword BodyOnly, DoubleOps Author, MisfireHandler SpaRoom3, ProxyBase FavoriteTeams, CodeTimer IsForwarder)
         {
             // The digit count defaults to 0. It is evaluated before the number because arguments
             // arrive in reverse order.

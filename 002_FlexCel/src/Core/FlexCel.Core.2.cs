@@ -533,6 +533,11 @@ internal struct WorkAddress
         }
         return false;
     }
+    #region The same parts under the names of the functions that derive from NotFound
+    internal int FindArticles { get { return PostIncrement; } set { PostIncrement = value; } }
+    internal int Login1 { get { return MdFamANDAssem; } set { MdFamANDAssem = value; } }
+    internal bool IsRunningOnMac(int Pencil, int InitCount, int JobRunTime) { return InitKeyAsync(Pencil, InitCount, JobRunTime); }
+    #endregion
     /// <summary>
     /// This is true when either of the first two values is zero or negative. When both are
     /// positive, it is true only if the third value is zero or negative.
@@ -862,6 +867,27 @@ internal class ProxyBase
         MapDefined = false;
         VersionField.Route3();
     }
+    #region The same options under the names of the functions that derive from NotFound
+    internal bool VisibleFlag { get { return Markers; } set { Markers = value; } }
+    internal bool ExecuteSubject { get { return CurrentMembers; } set { CurrentMembers = value; } }
+    internal bool Limit { get { return TotalCount; } set { TotalCount = value; } }
+    internal bool LoadFileSymbol { get { return StateDef; } set { StateDef = value; } }
+    internal int TheName { get { return Events; } set { Events = value; } }
+    internal int CachedElements { get { return KnownInfo; } set { KnownInfo = value; } }
+    internal int ModFlags { get { return WrappedCommand; } set { WrappedCommand = value; } }
+    internal bool RemovedText { get { return Initiated; } set { Initiated = value; } }
+    internal ref WorkAddress Complete => ref Coral;
+    internal ref WorkAddress NoTitle => ref SharedCache;
+    internal bool Wrapped { get { return BusEvents; } set { BusEvents = value; } }
+    internal bool PQQPTermType { get { return MapDefined; } set { MapDefined = value; } }
+    internal TypePattern EndXPos { get { return VersionField; } set { VersionField = value; } }
+    [Alias("TCellValue")]
+    internal object OldGossip { get { return AttemptResolve; } set { AttemptResolve = value; } }
+    [Alias("TCellValue")]
+    internal object IpNone { get { return Textview; } set { Textview = value; } }
+    internal ProxyBase GetMethodImpl() { return Redraw(); }
+    internal void GetDiagnostic() { AddNamedItem(); }
+    #endregion
 }
 internal struct MemberAccess
 {

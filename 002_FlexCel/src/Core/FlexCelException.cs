@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			return My4TH;
 		}
 
-		internal override object TryGetType(ChangePassword Evaluator, DoubleOps EmitEnabled, MisfireHandler Artist, BranchesSample PackageVersion, CodeTimer Command)
+		internal override object TryGetType(ChangePassword Evaluator, DoubleOps EmitEnabled, MisfireHandler Artist, ProxyBase PackageVersion, CodeTimer Command)
 		{
 			bool MyCumulative;
 			object MemberCountIgnore = Evaluator.Reshow(EmitEnabled, PackageVersion, Command);
@@ -469,7 +469,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object TryGetType(ChangePassword EndExpression, DoubleOps BlargPlus3, MisfireHandler CurrentRuleSet, BranchesSample SensorDataType, CodeTimer ToolToolBar)
+		internal override object TryGetType(ChangePassword EndExpression, DoubleOps BlargPlus3, MisfireHandler CurrentRuleSet, ProxyBase SensorDataType, CodeTimer ToolToolBar)
 		{
 			double LastProperty;
 			object MasterBlob = EndExpression.Reshow(BlargPlus3, SensorDataType, ToolToolBar);
@@ -538,7 +538,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword NullString, DoubleOps Browser, MisfireHandler DecimalValue, BranchesSample IsReference, CodeTimer HttpCache)
+		internal override object TryGetType(ChangePassword NullString, DoubleOps Browser, MisfireHandler DecimalValue, ProxyBase IsReference, CodeTimer HttpCache)
 		{
 			long Assert;
 			object Actual = NullString.Reshow(Browser, IsReference, HttpCache);
@@ -576,7 +576,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword MisfireTime, DoubleOps HandlerDef, MisfireHandler DataSize, BranchesSample LoadedScripts, CodeTimer IsArbiterOnly)
+		internal override object TryGetType(ChangePassword MisfireTime, DoubleOps HandlerDef, MisfireHandler DataSize, ProxyBase LoadedScripts, CodeTimer IsArbiterOnly)
 		{
 			long Assert;
 			object Actual = MisfireTime.Reshow(HandlerDef, LoadedScripts, IsArbiterOnly);
@@ -614,7 +614,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword Border, DoubleOps HasEndTag, MisfireHandler IListProperty, BranchesSample ProductName, CodeTimer LayoutProperty)
+		internal override object TryGetType(ChangePassword Border, DoubleOps HasEndTag, MisfireHandler IListProperty, ProxyBase ProductName, CodeTimer LayoutProperty)
 		{
 			int Positive = Border.GetCredentials();
 
@@ -662,7 +662,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword ToolBar, DoubleOps CatchClauses, MisfireHandler NumberOne, BranchesSample Streams, CodeTimer TestProperty1)
+		internal override object TryGetType(ChangePassword ToolBar, DoubleOps CatchClauses, MisfireHandler NumberOne, ProxyBase Streams, CodeTimer TestProperty1)
 		{
 			int Positive = ToolBar.GetCredentials();
 
@@ -707,7 +707,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword TestContext, DoubleOps KeyValue, MisfireHandler RChevronToken, BranchesSample ResponseType, CodeTimer IsStaticCall)
+		internal override object TryGetType(ChangePassword TestContext, DoubleOps KeyValue, MisfireHandler RChevronToken, ProxyBase ResponseType, CodeTimer IsStaticCall)
 		{
 			int Annotation;
 			object Geometry = TestContext.Reshow(KeyValue, ResponseType, IsStaticCall);
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword CurrentHealth, DoubleOps Pencil, MisfireHandler String3, BranchesSample TypeSystem, CodeTimer ItemType)
+		internal override object TryGetType(ChangePassword CurrentHealth, DoubleOps Pencil, MisfireHandler String3, ProxyBase TypeSystem, CodeTimer ItemType)
 		{
 
 			int Positive = CurrentHealth.GetCredentials();
@@ -792,7 +792,7 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object TryGetType(ChangePassword ReportedError, DoubleOps BooleanValue, MisfireHandler ClientId, BranchesSample DbMetadata, CodeTimer IsGuid)
+		internal override object TryGetType(ChangePassword ReportedError, DoubleOps BooleanValue, MisfireHandler ClientId, ProxyBase DbMetadata, CodeTimer IsGuid)
 		{
 			int Positive = ReportedError.GetCredentials();
 			CryptoKeyRow Count = AddLeaseAction(base.OldParameter, ReportedError, BooleanValue, MongoClient.TrueExpr, DbMetadata, IsGuid, false);
@@ -832,7 +832,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal object SetPinvokeMap(ChangePassword ExpectedUser, DoubleOps LayoutName, BranchesSample Downloadurl, CodeTimer IsFire,
+		internal object SetPinvokeMap(ChangePassword ExpectedUser, DoubleOps LayoutName, ProxyBase Downloadurl, CodeTimer IsFire,
 			out double AddAnnotations, out double GuidProperty, out double SkipPhrases, out double StartOffset, out double OpenIdChannel, out double ShowSpinner)
 		{
 			AddAnnotations = 0; GuidProperty = 0; SkipPhrases = 0; StartOffset = 0; OpenIdChannel = 0; ShowSpinner = 0;
@@ -894,7 +894,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword ImageSize, DoubleOps ByStream, MisfireHandler Closes, BranchesSample CurrentPalette, CodeTimer AccelGroup)
+		internal override object TryGetType(ChangePassword ImageSize, DoubleOps ByStream, MisfireHandler Closes, ProxyBase CurrentPalette, CodeTimer AccelGroup)
 		{
 			double Sequence;
 			double Cmd;
@@ -933,7 +933,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword SelectAll, DoubleOps NullPointer, MisfireHandler Overwrite, BranchesSample StoreColor, CodeTimer SourceCount)
+		internal override object TryGetType(ChangePassword SelectAll, DoubleOps NullPointer, MisfireHandler Overwrite, ProxyBase StoreColor, CodeTimer SourceCount)
 		{
 			double Sequence;
 			double Cmd;
@@ -966,7 +966,7 @@ namespace FlexCel.Core
 		}
 
 		[DebuggerStepThrough]
-		internal override object TryGetType(ChangePassword CityType, DoubleOps DataForSpan, MisfireHandler ExtraParam, BranchesSample IsDeleted, CodeTimer BindingContext)
+		internal override object TryGetType(ChangePassword CityType, DoubleOps DataForSpan, MisfireHandler ExtraParam, ProxyBase IsDeleted, CodeTimer BindingContext)
 		{
 			double Sequence;
 			double Cmd;

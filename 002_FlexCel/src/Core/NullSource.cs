@@ -19,7 +19,7 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, BranchesSample asBsonDateTime, CodeTimer asBsonSymbol)
+		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol)
 		{
 			TCellRef orMax = null;
 			TCellRef orMax2 = null;

@@ -425,10 +425,10 @@ namespace FlexCel.Core
     #region  struct TMargin
     internal struct GsaIcamProfile
     {
-        public BranchesSample Reserved3;
+        public ProxyBase Reserved3;
         public CodeTimer ResourceXml;
 
-        public GsaIcamProfile(BranchesSample Nullreal, CodeTimer HistorySize)
+        public GsaIcamProfile(ProxyBase Nullreal, CodeTimer HistorySize)
         {
             Reserved3 = Nullreal;
             ResourceXml = HistorySize;
@@ -478,7 +478,7 @@ namespace FlexCel.Core
         /// start from the same place. ErrNA is returned when PostComments is zero or nothing
         /// resolves.
         /// </summary>
-        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, BranchesSample HasDefault, CodeTimer DefaultKey)
+        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, ProxyBase HasDefault, CodeTimer DefaultKey)
         {
             int ProtocolMask = DarkGreen.GetCredentials();
             try

@@ -9,7 +9,7 @@ namespace FlexCel.Core
         internal RegistryImport(OAuthProvider MimeType, TrampolineSym CurrentManager): base(1, MimeType, CurrentManager) {
         }
 
-        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, BranchesSample NewRangeStart, CodeTimer CanGet)
+        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, ProxyBase NewRangeStart, CodeTimer CanGet)
         {
             TCellRef range1 = null;
             TCellRef range2 = null;

@@ -127,7 +127,7 @@ namespace  FlexCel.Report
 			NameOnly.ColumnEndTime = SecretColumn;
 
 			bool vt;
-			object vo = VarName.IsInline(NameOnly, new BranchesSample(), default(CodeTimer));
+			object vo = VarName.IsInline(NameOnly, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
 			if (FlxUtils.IsValType(vo, out vt)) return vt;
 			if (vo is TFlxFormulaErrorValue || vo is double || vo == null) return false;
 			return Convert.ToBoolean(vo, CultureInfo.CurrentCulture);
@@ -144,7 +144,7 @@ namespace  FlexCel.Report
 			NameOnly.ColumnEndTime = SegmentCount;
 			NameOnly.InheritDemand = Numbers;
 
-			return VarName.IsInline(NameOnly, new BranchesSample(), default(CodeTimer));
+			return VarName.IsInline(NameOnly, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
 		}
 
 		internal TOneCellValue WriteBytes()
@@ -193,7 +193,7 @@ namespace  FlexCel.Report
 			}
 		}
 
-		internal override object TryGetType(ChangePassword UrlPathSegment, DoubleOps KeysAsStrings, MisfireHandler LastExtentSize, BranchesSample Relevant, CodeTimer Rights)
+		internal override object TryGetType(ChangePassword UrlPathSegment, DoubleOps KeysAsStrings, MisfireHandler LastExtentSize, FlexCel.Core.ProxyBase Relevant, FlexCel.Core.SparkleWatcher Rights)
 		{
 			TimerMessage FindStack = new TimerMessage();
 			FindStack.EqualTo = KeysAsStrings.ColumnEndTime;
@@ -209,7 +209,7 @@ namespace  FlexCel.Report
 			return false;
 		}
 
-		internal override object GetSetting3(ChangePassword OAuthChannel, DoubleOps CacheEnabled, BranchesSample RequestedSeats, CodeTimer InPath)
+		internal override object GetSetting3(ChangePassword OAuthChannel, DoubleOps CacheEnabled, FlexCel.Core.ProxyBase RequestedSeats, FlexCel.Core.SparkleWatcher InPath)
 		{
 			TimerMessage FindObject = new TimerMessage();
 			FindObject.EqualTo = CacheEnabled.ColumnEndTime;

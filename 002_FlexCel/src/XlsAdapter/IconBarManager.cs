@@ -904,7 +904,7 @@ namespace FlexCel.XlsAdapter
             // Rows and columns are zero-based in this class and one-based in the workbook calls,
             // hence the +1.
             object v2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new BranchesSample(), new CodeTimer());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
 
             if (v2 is TFlxFormulaErrorValue) return false;
 
@@ -974,7 +974,7 @@ namespace FlexCel.XlsAdapter
         private bool IsBlank(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(), new CodeTimer(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(),
                 out vt, out err);
             return vt == TCellType.Empty;
         }
@@ -982,7 +982,7 @@ namespace FlexCel.XlsAdapter
         private bool IsError(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(), new CodeTimer(),
+            workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(),
                 out vt, out err);
 
             // ErrValue counts as "no error"; every other code reported for the cell makes it an
@@ -993,7 +993,7 @@ namespace FlexCel.XlsAdapter
         private bool ContainsText(ExcelFile workbook, int sheet, int row, int col)
         {
             object cellValue = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new BranchesSample(), new CodeTimer());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
             // Errors and empty cells never contain text, but an empty search text matches every
             // other cell.
             if (cellValue is TFlxFormulaErrorValue || cellValue == null) return false;
@@ -1012,7 +1012,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new BranchesSample(), new CodeTimer());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
             // An empty or error cell neither begins nor ends with a non-empty text.
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
@@ -1026,7 +1026,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
-                new BranchesSample(), new CodeTimer());
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
             return LogWriter.RemoveHandlers(formula2).EndsWith(text, StringComparison.OrdinalIgnoreCase);
@@ -1035,8 +1035,8 @@ namespace FlexCel.XlsAdapter
         private bool IsInTopN(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(),
-                new CodeTimer(), out vt, out err);
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+                new FlexCel.Core.SparkleWatcher(), out vt, out err);
 
             // Only numeric cells can be in the top or bottom N; text and blanks are skipped.
             if (vt != TCellType.Number) return false;
@@ -1056,8 +1056,8 @@ namespace FlexCel.XlsAdapter
         private bool IsInTimePeriod(ExcelFile workbook, int sheet, int row, int col)
         {
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(),
-                new CodeTimer(), out vt, out err);
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+                new FlexCel.Core.SparkleWatcher(), out vt, out err);
 
             if (vt != TCellType.Number) return false;
 
@@ -1112,8 +1112,8 @@ namespace FlexCel.XlsAdapter
             // Without any counted values there is no average and no cell matches.
             if (!HasAverage) return false;
             TCellType T; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(),
-                new CodeTimer(), out T, out err);
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(),
+                new FlexCel.Core.SparkleWatcher(), out T, out err);
             if (T != TCellType.Number) return false;
 
             if (DeleteToDo)
@@ -1175,7 +1175,7 @@ namespace FlexCel.XlsAdapter
             TCellType vt;
             TFlxFormulaErrorValue err;
             double value = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, 
-                new BranchesSample(), new CodeTimer(), out vt, out err);
+                new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher(), out vt, out err);
 
             if (vt != TCellType.Number) return;
 
@@ -1279,8 +1279,8 @@ namespace FlexCel.XlsAdapter
             if (ShowAllMembers.OriginalDest.RequestLimit != 2) return format;
 
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(), 
-                new CodeTimer(), out vt, out err);
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
+                new FlexCel.Core.SparkleWatcher(), out vt, out err);
             if (vt != TCellType.Number) return format;
 
             bool sheetRtl = workbook.SheetIsRightToLeft;
@@ -1540,8 +1540,8 @@ namespace FlexCel.XlsAdapter
             if (StartTimeout == null) return format;
 
             TCellType vt; TFlxFormulaErrorValue err;
-            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new BranchesSample(), 
-                new CodeTimer(), out vt, out err);
+            double d = workbook.KeywordCompare(sheet, row + 1, col + 1, -1, new FlexCel.Core.ProxyBase(), 
+                new FlexCel.Core.SparkleWatcher(), out vt, out err);
             if (vt != TCellType.Number) return format;
 
 

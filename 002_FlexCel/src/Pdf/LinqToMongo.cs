@@ -5,20 +5,12 @@ using FlexCel.Core;
 
 namespace FlexCel.Pdf
 {
-	internal class LinqToMongo
+	internal partial class LinqToMongo
 	{
 		#region Variables
 		private OAuthType SystemLogger;
 		private OAuthType Startsym;
 		#endregion
-
-		/// <summary>
-		/// All the values of an enum type, in the order of their values.
-		/// </summary>
-		internal static Array GetFieldSetter(Type enumType)
-		{
-			return Enum.GetValues(enumType);
-		}
 
 		internal LinqToMongo()
 		{

@@ -8,16 +8,8 @@ namespace FlexCel.Pdf
 	#region Base Seg
 
 
-    internal class StoreColor
+    internal partial class StoreColor
 	{
-		/// <summary>
-		/// The assembly that holds the embedded resources of the PDF writer.
-		/// </summary>
-		internal static System.Reflection.Assembly CollectNodes()
-		{
-			return typeof(StoreColor).Assembly;
-		}
-
 		protected BlackBranchVal Implements;
 		protected SpinLock2 Pluralizer;
         protected MySubSource ReceivedTotal;

@@ -1,0 +1,16 @@
+using System;
+
+namespace FlexCel.Pdf
+{
+	// The part of LinqToMongo that Output1 lists the tokens through.
+	internal partial class LinqToMongo
+	{
+		/// <summary>
+		/// All the values of an enum type, in the order of their values.
+		/// </summary>
+		internal static Array GetFieldSetter(Type enumType)
+		{
+			return Enum.GetValues(enumType);
+		}
+	}
+}

@@ -103,5 +103,14 @@ namespace FlexCel.Tests
 			Assert.True(text.Success);
 			Assert.Matches(@"/Font\s*<<\s*" + text.Groups[1].Value + @" \d+ 0 R", pdf);
 		}
+
+		[Fact]
+		public void TextIsWrittenAsAnEscapedWinAnsiString()
+		{
+			// Parentheses and backslashes are escaped so the string stays closed; other characters take their
+			// WinAnsi byte, the encoding that the font declares.
+			string content = InflateStreams(WritePage("f(x) = a\\b \u00e9\u20ac"));
+			Assert.Contains("(f\\(x\\) = a\\\\b \u00e9\u0080) Tj", content);
+		}
 	}
 }

@@ -1000,14 +1000,19 @@ namespace FlexCel.Pdf
 			else if (font.Bold) baseFont += PdfName.Map(TPdfToken.Bold);
 			else if (font.Italic) baseFont += PdfName.Map(TPdfToken.Italic);
 
-			// Widths in thousandths of the font size, measured with the font of the system.
+			// Widths in thousandths of the font size, measured with the font of the system on a font whose em is
+			// 1000 pixels at 96 dpi: no glyph is rounded to whole pixels, and 96 dpi is the resolution that GDI+
+			// measures at even where (as in libgdiplus) it leaves out the resolution of the canvas.
 			double size = font.SizeInPoints;
 			double[] widths = new double[LastFontChar - FirstFontChar + 1];
 			byte[] one = new byte[1];
-			for (int c = FirstFontChar; c <= LastFontChar; c++)
+			using (TUIFont em = TUIFont.Create(font.Name, 750, font.Style & (TUIFontStyle.Bold | TUIFontStyle.Italic)))
 			{
-				one[0] = (byte)c;
-				widths[c - FirstFontChar] = Math.Round(font.GetWidth(WinAnsi.GetString(one), 72) * 1000.0 / size);
+				for (int c = FirstFontChar; c <= LastFontChar; c++)
+				{
+					one[0] = (byte)c;
+					widths[c - FirstFontChar] = Math.Round(em.GetWidth(WinAnsi.GetString(one), 96));
+				}
 			}
 
 			double descent = font.FontDescent() * 1000.0 / size;

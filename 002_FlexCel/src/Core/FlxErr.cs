@@ -205,6 +205,26 @@ public enum FlxErr
 	ErrColumNotFound,
 
 	/// <summary>
+	/// Message key "ErrTableDoesNotSupportFilter".
+	/// </summary>
+	ErrTableDoesNotSupportFilter,
+
+	/// <summary>
+	/// Message key "ErrTableDoesNotSupportTagConfig".
+	/// </summary>
+	ErrTableDoesNotSupportTagConfig,
+
+	/// <summary>
+	/// Message key "ErrValuesAndKeysMismatch".
+	/// </summary>
+	ErrValuesAndKeysMismatch,
+
+	/// <summary>
+	/// Message key "ErrInvalidApplyTag".
+	/// </summary>
+	ErrInvalidApplyTag,
+
+	/// <summary>
 	/// Message key "ErrPropertyNotFound".
 	/// </summary>
 	ErrPropertyNotFound,

@@ -1,5 +1,4 @@
 using System;
-using FlexCel.Html;
 using FlexCel.Core;
 
 namespace FlexCel.Core

@@ -486,7 +486,7 @@ namespace FlexCel.Report
                 // a given key wins.
                 Values[Key] = state.GetValue(lookupField.ResultField);
 
-                state.GetHotkey();
+                state.AddGotoOrigin();
             }
             // Add throws if this lookupField is already loaded; BindBlob reports whether it is.
             Lookups.Add(lookupField, Values);
@@ -521,7 +521,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return AnalysisMode.AddJob(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
+            return SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
     }
     #endregion

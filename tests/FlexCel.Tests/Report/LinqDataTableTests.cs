@@ -80,13 +80,6 @@ namespace FlexCel.Tests.Report
 			var filtered = orders.FilterData("Big", "Id > 1 AND Customer <> 'Ann'");
 
 			Assert.Equal("Cid", Column(filtered.CreateState("", NoMasters, null), orders.GetColumn("Customer")));
-		}
-
-		[Fact]
-		public void FilterOnAMissingColumnThrows()
-		{
-			var orders = new ListTable<Order>("Orders", Orders());
-
 			Assert.ThrowsAny<Exception>(() => orders.FilterData("Bad", "Nothing = 1"));
 		}
 

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList
+	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -138,6 +138,19 @@ namespace FlexCel.Core
 		public event VirtualCellReadEventHandler VirtualCellRead;
 
 		/// <summary>
+		/// Fires in virtual mode after the last cell of a file is read.
+		/// </summary>
+		public event VirtualCellEndReadingEventHandler VirtualCellEndReading;
+
+		/// <summary>
+		/// Raises <see cref="VirtualCellEndReading"/>.
+		/// </summary>
+		public virtual void OnVirtualCellEndReading(ExcelFile sender, VirtualCellEndReadingEventArgs e)
+		{
+			VirtualCellEndReading?.Invoke(sender, e);
+		}
+
+		/// <summary>
 		/// Raises <see cref="VirtualCellStartReading"/>.
 		/// </summary>
 		public virtual void OnVirtualCellStartReading(ExcelFile sender, VirtualCellStartReadingEventArgs e)
@@ -166,6 +179,14 @@ namespace FlexCel.Core
 		internal static void EnumValueName(int value, int low, int high, FlxParam paramName)
 		{
 			if (value < low || value > high) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, paramName.ToString(), value, low, high);
+		}
+
+		/// <summary>
+		/// The encoding of text files: the one given, or UTF-8 when none is.
+		/// </summary>
+		internal static Encoding EncodingNotNull(Encoding fileEncoding)
+		{
+			return fileEncoding ?? Encoding.UTF8;
 		}
 
 		/// <summary>
@@ -276,6 +297,52 @@ namespace FlexCel.Core
 		/// Protection of the workbook and its sheets.
 		/// </summary>
 		public abstract TProtection Protection { get; }
+
+		/// <summary>
+		/// When false, saving to a file that exists fails instead of replacing it.
+		/// </summary>
+		public bool AllowOverwritingFiles { get; set; } = true;
+
+		/// <summary>
+		/// Format used by Save when none is given and the file name doesn't say it.
+		/// </summary>
+		public TFileFormats DefaultFileFormat { get; set; } = TFileFormats.Automatic;
+
+		/// <summary>
+		/// When formulas are recalculated: Smart recalculates before saving or reading values when something
+		/// changed.
+		/// </summary>
+		public TRecalcMode RecalcMode { get; set; } = TRecalcMode.Smart;
+
+		/// <summary>
+		/// True when something changed since the last recalculation.
+		/// </summary>
+		public bool NeedsRecalc { get; set; }
+
+		/// <summary>
+		/// When true, Excel recalculates the whole file when it opens it.
+		/// </summary>
+		public bool OptionsFullRecalcOnLoad { get; set; }
+
+		/// <summary>
+		/// True when the values saved may be stale, so Excel must recalculate the file when it opens it: a full
+		/// recalculation was asked for, or recalculation is manual and something changed.
+		/// </summary>
+		public bool FileNeedsRecalc
+		{
+			get { return OptionsFullRecalcOnLoad || (RecalcMode == TRecalcMode.Manual && NeedsRecalc); }
+		}
+
+		/// <summary>
+		/// When true, references to other sheets copied with ranges keep pointing to the same sheets, instead of
+		/// moving with the copy.
+		/// </summary>
+		public bool SemiAbsoluteReferences { get; set; }
+
+		/// <summary>
+		/// True for workbooks made by <see cref="LightClone"/>, which share the data of another.
+		/// </summary>
+		public bool IsLightClone { get; protected set; }
 
 		/// <summary>
 		/// True if the file holds VBA macros.
@@ -418,19 +485,20 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Value of the cell at position colIndex (1-based) of a row.
+		/// </summary>
+		public object GetCellValueIndexed(int sheet, int row, int colIndex)
+		{
+			int XF = -1;
+			return GetCellValueIndexed(sheet, row, colIndex, ref XF);
+		}
+
+		/// <summary>
 		/// Sets a cell of the active sheet, keeping its format.
 		/// </summary>
 		public void SetCellValue(int row, int col, object value)
 		{
 			SetCellValue(row, col, value, -1);
-		}
-
-		/// <summary>
-		/// Sets a cell of a sheet, keeping its format.
-		/// </summary>
-		public void SetCellValue(int sheet, int row, int col, object value)
-		{
-			SetCellValue(sheet, row, col, value, -1);
 		}
 
 		/// <summary>
@@ -688,6 +756,21 @@ namespace FlexCel.Core
 		public abstract TTheme GetThemeNoClone();
 
 		/// <summary>
+		/// The major (headings) or minor (body) font of the theme, or null for any other scheme.
+		/// </summary>
+		public TThemeFont GetThemeFont(TFontScheme scheme)
+		{
+			TTheme theme = GetThemeNoClone();
+			if (theme == null || theme.Elements == null || theme.Elements.FontScheme == null) return null;
+			switch (scheme)
+			{
+				case TFontScheme.Major: return theme.Elements.FontScheme.MajorFont;
+				case TFontScheme.Minor: return theme.Elements.FontScheme.MinorFont;
+				default: return null;
+			}
+		}
+
+		/// <summary>
 		/// A copy of the theme of the file.
 		/// </summary>
 		public abstract TTheme GetTheme();
@@ -852,12 +935,12 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Marks a row of the active sheet to be autofitted when the report ends.
 		/// </summary>
-		public abstract void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, TAutofitMerged isMerged);
+		public abstract void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, bool isMerged);
 
 		/// <summary>
 		/// Marks a column of the active sheet to be autofitted when the report ends.
 		/// </summary>
-		public abstract void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, TAutofitMerged isMerged);
+		public abstract void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, bool isMerged);
 
 		/// <summary>
 		/// Copies the widths and formats of count columns of a sheet of sourceWorkbook, from firstSourceCol, to the
@@ -895,6 +978,22 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Ranges
+		/// <summary>
+		/// Inserts a page break after a row of the active sheet.
+		/// </summary>
+		public void InsertHPageBreak(int row)
+		{
+			InsertHPageBreak(row, true);
+		}
+
+		/// <summary>
+		/// Inserts a page break after a column of the active sheet.
+		/// </summary>
+		public void InsertVPageBreak(int col)
+		{
+			InsertVPageBreak(col, true);
+		}
+
 		/// <summary>
 		/// Inserts count copies of a range of the active sheet at destRow, destCol.
 		/// </summary>
@@ -956,6 +1055,11 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The what-if (data) table that holds a cell, or null; rowInputCell and colInputCell get its input cells.
+		/// </summary>
+		public abstract TXlsCellRange GetWhatIfTable(int sheet, int row, int col, out TCellAddress rowInputCell, out TCellAddress colInputCell);
+
+		/// <summary>
 		/// Value of a formula as if it were in a cell.
 		/// </summary>
 		public abstract object RecalcRelativeFormula(int sheet, int row, int col, string formula);
@@ -999,17 +1103,17 @@ namespace FlexCel.Core
 		public abstract int FindNamedRange(string name, int localSheet);
 
 		/// <summary>
-		/// A table by name, or null.
+		/// A table by name (ignoring case, as Excel does), or null.
 		/// </summary>
-		public abstract TTableDefinition GetTable(string tableName);
+		public TTableDefinition GetTable(string tableName)
+		{
+			return GetTable(tableName, true);
+		}
 
 		/// <summary>
-		/// A table by name, or null.
+		/// A table by name, or null; with caseInsensitive false the case must match too.
 		/// </summary>
-		public TTableDefinition GetTable(string tableName, bool caseInsensitive)
-		{
-			return GetTable(tableName);
-		}
+		public abstract TTableDefinition GetTable(string tableName, bool caseInsensitive);
 
 		/// <summary>
 		/// Sheet of a table, or -1 when there is no table with that name.
@@ -1117,7 +1221,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Sets the comment of a cell of the active sheet.
 		/// </summary>
-		public abstract void SetComment(int row, int col, TRichString value, string author, TImageProperties commentProperties);
+		public abstract void SetComment(int row, int col, TRichString value, string author, TCommentProperties commentProperties);
 
 		/// <summary>
 		/// An anchor whose size fits the text of a comment.
@@ -1407,9 +1511,29 @@ namespace FlexCel.Core
 		public abstract double WidthCorrection { get; set; }
 
 		/// <summary>
-		/// Screen scaling used when rendering.
+		/// Resolution of the screen, in dots per inch, used to measure objects in pixels.
 		/// </summary>
-		public abstract double ScreenScaling { get; set; }
+		public abstract int ScreenScaling { get; set; }
+
+		/// <summary>
+		/// Height of rows with no height of their own, in twips.
+		/// </summary>
+		public abstract int DefaultRowHeight { get; set; }
+
+		/// <summary>
+		/// Height that empty rows show with, in twips.
+		/// </summary>
+		public abstract int DefaultRowHeightVisual(bool wrap);
+
+		/// <summary>
+		/// Cached width of the default font.
+		/// </summary>
+		public abstract TCachedFontWidth GetCachedFont0();
+
+		/// <summary>
+		/// Sets the cached width of the default font.
+		/// </summary>
+		public abstract void SetCachedFont0(TCachedFontWidth value);
 		#endregion
 
 		#region Options
@@ -1472,6 +1596,37 @@ namespace FlexCel.Core
 		/// Calls the user defined function of the arguments.
 		/// </summary>
 		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+		#endregion
+
+		#region Linked workbooks
+		/// <summary>
+		/// The workbook an external reference names (by its file name), or null when it isn't open.
+		/// </summary>
+		internal abstract ExcelFile NonJsonPartial(string fileName);
+
+		internal ExcelFile RemoveAll(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile IsGlobal(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile PermaRef(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile AddMark(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile ByteAndUShort(string fileName) { return NonJsonPartial(fileName); }
+		internal ExcelFile BuildTypes(string fileName) { return NonJsonPartial(fileName); }
+
+		/// <summary>
+		/// True if a user defined function with this name (in lower case) is registered.
+		/// </summary>
+		internal abstract bool IsDefinedFunction(string lowerCaseName);
+		#endregion
+
+		#region Document property readers
+		internal object CopyDatabase(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object ParseImpl(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
+
+		// Custom document properties by name, or TDocumentCustomProperty.Empty.
+		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
 		#endregion
 	}
 }

@@ -104,6 +104,11 @@ internal class AppBarButton
     }
   }
 
+  /// <summary>
+  /// The index of the sheets by name: the same object as e711527a3caed4833979afb6ee3337b0c.
+  /// </summary>
+  internal EntryThisSym NameIndex => entries;
+
   internal void DryRunTypeMap(SybevoEncoder encoder)
   {
     BitVector16.ForProperty(ref flags, encoder);

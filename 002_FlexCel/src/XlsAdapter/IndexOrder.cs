@@ -1,0 +1,292 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+/// <summary>
+/// The workbook-wide data of a file: the lists of fonts, formats, cell and style formats, names,
+/// sheets, shared strings and references, the windows, the palette and the workbook options.
+/// The sheets themselves are held beside it, by <see cref="OEM_ID"/>.
+/// Several members are the same data under another name, as the readers and writers call them.
+/// </summary>
+internal class IndexOrder
+{
+	#region Workbook
+	/// <summary>
+	/// The workbook that owns this data: its file format, Biff version, palette and fonts.
+	/// </summary>
+	internal readonly ExcelFile FileFormatVersion;
+
+	internal ExcelFile Globals => FileFormatVersion;
+	internal ExcelFile j2fc0bd72a39d445cadbb482d1a665a2e => FileFormatVersion;
+	internal ExcelFile TextSpan => FileFormatVersion;
+
+	internal IndexOrder(ExcelFile xls)
+	{
+		FileFormatVersion = xls;
+		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
+		ClauseHandlers = new MemberGetter[] { new MemberGetter() };
+		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
+		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
+		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
+		Names = new PropertyCase(this);
+	}
+	#endregion
+
+	#region Lists
+	/// <summary>The font list.</summary>
+	internal PolyFillType x91e85804bfc34ef987f68cd61f21e99f;
+	internal PolyFillType FontList => x91e85804bfc34ef987f68cd61f21e99f;
+	internal PolyFillType AbsCols => x91e85804bfc34ef987f68cd61f21e99f;
+
+	/// <summary>The number formats.</summary>
+	internal UpdatesSample x553f851de2e0419b90221a7849eb66d3;
+	internal UpdatesSample Formats => x553f851de2e0419b90221a7849eb66d3;
+	internal UpdatesSample Indexes => x553f851de2e0419b90221a7849eb66d3;
+	internal UpdatesSample BuiltInIndex => x553f851de2e0419b90221a7849eb66d3;
+	internal UpdatesSample Floor => x553f851de2e0419b90221a7849eb66d3;
+
+	/// <summary>The borders.</summary>
+	internal ULongConstant p590ac6a813084a1db1d48b1be9b6efdb;
+	internal ULongConstant GetBlockType => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal ULongConstant FormatInfo => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal ULongConstant Borders => p590ac6a813084a1db1d48b1be9b6efdb;
+
+	/// <summary>The fill patterns.</summary>
+	internal ReturnStrings gec18d0ce952443ea890ed122a8763a4f;
+	internal ReturnStrings EndConstant => gec18d0ce952443ea890ed122a8763a4f;
+	internal ReturnStrings UseColorPalette => gec18d0ce952443ea890ed122a8763a4f;
+	internal ReturnStrings Fills => gec18d0ce952443ea890ed122a8763a4f;
+
+	/// <summary>The cell formats (cell XFs).</summary>
+	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
+	internal LeafDimArray Viewports => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal LeafDimArray vfbbd5f8be45b44cbb1940c62f0258a87 => dc45fc9404ed840e7bb40a2f77f20f000;
+	internal LeafDimArray CellFormats => dc45fc9404ed840e7bb40a2f77f20f000;
+
+	/// <summary>The style formats (style XFs).</summary>
+	internal LeafDimArray StyleXfs;
+
+	/// <summary>The named styles.</summary>
+	internal PathPrepender m120d6e2bb2c249b8899a1f9957758b9c;
+	internal PathPrepender StyleNames => m120d6e2bb2c249b8899a1f9957758b9c;
+	internal PathPrepender Optional => m120d6e2bb2c249b8899a1f9957758b9c;
+
+	/// <summary>The differential formats used by conditional formats and tables.</summary>
+	internal TextLocation bbd9ee7515c1646ecb777d518a9f9a49a;
+
+	/// <summary>The table styles.</summary>
+	internal SpriteImages fb71d9b9e41a44b248d510b1c378954b2;
+
+	/// <summary>The shared strings.</summary>
+	internal ResourcePath fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal ResourcePath AnchorFunc => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal ResourcePath SaveState => fbd09b31a49ec455e9cc30bcec2c1b76c;
+	internal ResourcePath AltTags => fbd09b31a49ec455e9cc30bcec2c1b76c;
+
+	/// <summary>The defined names.</summary>
+	internal readonly PropertyCase Names;
+	internal PropertyCase cb9de58909b4344b59871acec9239307c => Names;
+	internal PropertyCase Default => Names;
+	internal PropertyCase NameTracker => Names;
+
+	/// <summary>The external books and sheet references that formulas point to.</summary>
+	internal Router3 _sheetDictionary;
+	internal Router3 yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
+	internal Router3 Validators => _sheetDictionary;
+
+	/// <summary>The workbook-level record data handed to the sheet readers and writers.</summary>
+	internal NulloResponse p83fce3cfee9d415389127d0f78787857;
+	internal NulloResponse HandleStale => p83fce3cfee9d415389127d0f78787857;
+
+	internal CustomNonce TimeSpanField;
+	internal ErrorDialog XmlnsNamespace;
+	internal TgaExporter pe38d76f54333440bb7753f62507f6608;
+	internal LeafFieldList ElementTypes;
+	internal AlbumCase StateBlocked;
+	internal AlbumCase WriteFloat;
+
+	/// <summary>The pivot caches of the workbook, and those of its x14 and x15 extensions.</summary>
+	internal ObjectPool t3e1d0843a56e484faed8273c45e68680;
+	internal ObjectPool qa91d6309c437406f9bf54413e501761b;
+	internal ObjectPool zbcb994c1ffa44f10ad74b08927c80d1b;
+	internal ObjectPool CurIndent => t3e1d0843a56e484faed8273c45e68680;
+	internal ObjectPool Internals => qa91d6309c437406f9bf54413e501761b;
+	internal ObjectPool Output => zbcb994c1ffa44f10ad74b08927c80d1b;
+	internal TXmlMap r09964663a4dd40bb86f1cbc845a24372;
+
+	/// <summary>The pivot cache ids of the workbook (x14 and x15) and the web publish items.</summary>
+	internal readonly List<string> n329acf205cfc49afb4e44f654c795b53;
+	internal readonly List<string> u4b6e45ccf5064b86ba55177cece5749c;
+	internal readonly List<string> y7e9469b80b8f4b0f80e939f29f7ef44a;
+
+	/// <summary>Parts of the package that are kept as they were read: relationships and custom ui.</summary>
+	internal HttpCompleted[] EventJson;
+	internal HttpCompleted[] u7c9f35d280dd48aa947f2b4015c4423f;
+	internal HttpCompleted[] i48ac716df117406fa83cb26914cf1def;
+	internal byte[] c09558d192e1841598bcb232a28e4ac38;
+	#endregion
+
+	#region Raw xml kept for saving
+	/// <summary>An extLst of the workbook read as it is.</summary>
+	internal BitVector16 Fontsize;
+	/// <summary>The x14 workbook properties extension.</summary>
+	internal BitVector16 d51fe3b0ccc48497880653a692842ad49;
+	/// <summary>The x15 extension that comes after the x15 pivot caches.</summary>
+	internal BitVector16 t4ba84b9fc7364711bf2413c02c931f1c;
+	/// <summary>Extensions of the workbook that are not known.</summary>
+	internal BitVector16 x6771d7e0c8a54a03933978928e64799b;
+	/// <summary>The most recently used colors of the styles part.</summary>
+	internal BitVector16 tff86b1cdb8ed4db1a1c60494527ac454;
+	/// <summary>Sections of the styles part that are not known.</summary>
+	internal BitVector16 j23e99ffd0ef74a61b4e41df1a22e92f8;
+
+	internal void AddSpace(SybevoEncoder data) { BitVector16.ForProperty(ref Fontsize, data); }
+	internal void TestMapUInt32(BsonMaxKey data) { BitVector16.ForProperty(ref d51fe3b0ccc48497880653a692842ad49, data); }
+	internal void ConvertNum(BsonMaxKey data) { BitVector16.ForProperty(ref t4ba84b9fc7364711bf2413c02c931f1c, data); }
+	internal void GetTimestamp(BsonMaxKey data) { BitVector16.ForProperty(ref x6771d7e0c8a54a03933978928e64799b, data); }
+	internal void TestMatches(SybevoEncoder data) { BitVector16.ForProperty(ref j23e99ffd0ef74a61b4e41df1a22e92f8, data); }
+
+	/// <summary>
+	/// True when the workbook has extension data of its own to write in the extLst element.
+	/// </summary>
+	internal bool SetParamProps()
+	{
+		return qa91d6309c437406f9bf54413e501761b != null || zbcb994c1ffa44f10ad74b08927c80d1b != null
+			|| d51fe3b0ccc48497880653a692842ad49 != null || t4ba84b9fc7364711bf2413c02c931f1c != null
+			|| x6771d7e0c8a54a03933978928e64799b != null;
+	}
+	#endregion
+
+	#region Options
+	internal readonly CalcOptions ForceJson = new CalcOptions();
+
+	/// <summary>Dates are counted from 1904.</summary>
+	internal bool _use1904Dates;
+	internal bool MarshalAs { get { return _use1904Dates; } set { _use1904Dates = value; } }
+
+	/// <summary>The workbook is a template.</summary>
+	internal bool wd9b533dfb6c1435190b5dfb0ec75e7a1;
+	/// <summary>Precision as displayed (the inverse of fullPrecision).</summary>
+	internal bool ColumnStrProp1;
+	/// <summary>saveExternalLinkValues.</summary>
+	internal bool g0fa4e68e39244de1a2c015ca98e2f11d;
+	/// <summary>fullCalcOnLoad.</summary>
+	internal bool n34e11d148c7f47459c307a43e778eaa7;
+	/// <summary>forceFullCalc.</summary>
+	internal bool if695ad4b01334fc1afb839f8a3712975;
+	/// <summary>concurrentManualCount: 0 turns concurrent calculation off, -1 lets the application choose.</summary>
+	internal int f2e6316aa3435403199b52938e4757888;
+	/// <summary>autoCompressPictures.</summary>
+	internal bool n0ac5a39eacb84219b34fc07e99ee8837;
+	/// <summary>backupFile.</summary>
+	internal bool AnyOperand;
+	/// <summary>checkCompatibility, written only when <see cref="Contains"/> is also set.</summary>
+	internal bool nb127e41aef514eaa9f9322836328cf76;
+	internal bool Contains;
+	/// <summary>refreshAllConnections.</summary>
+	internal bool Isinst;
+	/// <summary>The inverse of showBorderUnselectedTables.</summary>
+	internal bool n9d9209f003bd43c993f7a52a194e7c76;
+	internal THideObjects TableNameRegex;
+	internal AddNoiseEffect k0428979319794b1985715176bbd6dc3a;
+	internal TFullRecalcOnLoadMode u83efda8cc9e64aa4af4332f214003056;
+	internal AboutPage ClearOne;
+	internal LiteralNode Hierarchy;
+	internal SQLite3 k23234df6a00049d59619bdab6c99a5ba;
+	internal BatchSample d9f112f7b3848487fb23839572bb42e72;
+	internal BatchSample RequestedBuckets => d9f112f7b3848487fb23839572bb42e72;
+
+	/// <summary>The code name of the workbook, as written in workbookPr.</summary>
+	internal string f00dbac5b3cf444b0935989bbb64e728c;
+	/// <summary>The code name read from fileVersion.</summary>
+	internal string r90f73f6f61d5486291e13a00e9d0912b;
+	internal string jb7c4564f45fc475997254e94589b8ea5;
+
+	internal void OpenBrace(string codeName, bool onlyIfEmpty)
+	{
+		if (onlyIfEmpty && !string.IsNullOrEmpty(f00dbac5b3cf444b0935989bbb64e728c)) return;
+		f00dbac5b3cf444b0935989bbb64e728c = codeName;
+	}
+	#endregion
+
+	#region Palette
+	internal SparkleGit PositionEvent;
+
+	/// <summary>
+	/// Sets a color of the palette, making the palette first when the file had none.
+	/// </summary>
+	internal void GetBlendOp(int index, TUIColor color)
+	{
+		if (PositionEvent == null) PositionEvent = SparkleGit.IsFloat();
+		PositionEvent.GetUserId(index, color);
+	}
+	#endregion
+
+	#region Sheets
+	/// <summary>The sheet list: names, visibility and ids of the sheets.</summary>
+	internal readonly AppBarButton y20fb6cefc1e447b1ac9d2c6dff5049c1;
+	internal AppBarButton SheetList => y20fb6cefc1e447b1ac9d2c6dff5049c1;
+
+	internal int SheetCount => y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.Count;
+	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
+
+	internal string MakeSelection(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
+
+	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
+
+	/// <summary>True when a sheet of the list has no name yet.</summary>
+	internal bool HasUnnamedSheets
+	{
+		get
+		{
+			for (int i = 0; i < SheetCount; i++)
+			{
+				if (string.IsNullOrEmpty(MakeSelection(i))) return true;
+			}
+			return false;
+		}
+	}
+
+	/// <summary>
+	/// Adds a sheet read from the file, with the id it has there.
+	/// </summary>
+	internal void CompileExpr(int sheetId, Midpoint sheet)
+	{
+		y20fb6cefc1e447b1ac9d2c6dff5049c1.HandleSee(checked((uint)sheetId));
+		y20fb6cefc1e447b1ac9d2c6dff5049c1.NotNull(sheet);
+	}
+	#endregion
+
+	#region Windows
+	/// <summary>The workbook windows.</summary>
+	internal MemberGetter[] ClauseHandlers;
+
+	internal int ToBigDecimal(int window) { return ClauseHandlers[window].ActiveSheet; }
+	internal void WriteTypeID(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
+	internal void SaveFile(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
+
+	/// <summary>Makes room for one more window at the end of the list.</summary>
+	internal void Define()
+	{
+		Array.Resize(ref ClauseHandlers, ClauseHandlers.Length + 1);
+	}
+
+	/// <summary>Adds a new window at the end of the list.</summary>
+	internal void GetFilledData()
+	{
+		Define();
+		ClauseHandlers[ClauseHandlers.Length - 1] = new MemberGetter();
+	}
+
+	/// <summary>Removes the window at the index.</summary>
+	internal void FormatObject(int window)
+	{
+		MemberGetter[] result = new MemberGetter[ClauseHandlers.Length - 1];
+		Array.Copy(ClauseHandlers, 0, result, 0, window);
+		Array.Copy(ClauseHandlers, window + 1, result, window, result.Length - window);
+		ClauseHandlers = result;
+	}
+	#endregion
+}

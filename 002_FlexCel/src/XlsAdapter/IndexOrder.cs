@@ -31,6 +31,19 @@ internal class IndexOrder
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
 		Names = new PropertyCase(this);
+		fbd09b31a49ec455e9cc30bcec2c1b76c = new ResourcePath();
+		p590ac6a813084a1db1d48b1be9b6efdb = new ULongConstant();
+		gec18d0ce952443ea890ed122a8763a4f = new ReturnStrings();
+		m120d6e2bb2c249b8899a1f9957758b9c = new PathPrepender();
+		bbd9ee7515c1646ecb777d518a9f9a49a = new TextLocation();
+		_sheetDictionary = new Router3();
+		XmlnsNamespace = new ErrorDialog();
+		// A new workbook takes the theme of version 124226 when it is known, else an empty theme.
+		if (!LeafFieldList.ReadUnicode(124226, out ElementTypes)) ElementTypes = new LeafFieldList();
+		TimeSpanField = new FlexCel.Core.CustomNonce();
+		StateBlocked = new AlbumCase();
+		WriteFloat = new AlbumCase();
+		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 	}
 	#endregion
 
@@ -68,6 +81,16 @@ internal class IndexOrder
 	/// <summary>The style formats (style XFs).</summary>
 	internal LeafDimArray StyleXfs;
 
+	/// <summary>
+	/// The format of a style, given the index of its style format. An index outside the list gives the
+	/// format of the first style.
+	/// </summary>
+	internal TFlxFormat OpenUndoGroup(int index)
+	{
+		if (index < 0 || index >= StyleXfs.Count) index = 0;
+		return StyleXfs[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, x91e85804bfc34ef987f68cd61f21e99f, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
+	}
+
 	/// <summary>The named styles.</summary>
 	internal PathPrepender m120d6e2bb2c249b8899a1f9957758b9c;
 	internal PathPrepender StyleNames => m120d6e2bb2c249b8899a1f9957758b9c;
@@ -91,6 +114,15 @@ internal class IndexOrder
 	internal PropertyCase Default => Names;
 	internal PropertyCase NameTracker => Names;
 
+	/// <summary>
+	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on
+	/// other sheets record in rels the references they have to the deleted ones.
+	/// </summary>
+	internal void EvaluateAll(int firstSheet, int sheetCount, HistoryPad rels)
+	{
+		Names.ApplyToHelper(firstSheet, sheetCount, rels);
+	}
+
 	/// <summary>The external books and sheet references that formulas point to.</summary>
 	internal Router3 _sheetDictionary;
 	internal Router3 yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
@@ -100,9 +132,11 @@ internal class IndexOrder
 	internal NulloResponse p83fce3cfee9d415389127d0f78787857;
 	internal NulloResponse HandleStale => p83fce3cfee9d415389127d0f78787857;
 
-	internal CustomNonce TimeSpanField;
+	/// <summary>The cache of parsed formulas.</summary>
+	internal FlexCel.Core.CustomNonce TimeSpanField;
 	internal ErrorDialog XmlnsNamespace;
 	internal TgaExporter pe38d76f54333440bb7753f62507f6608;
+	/// <summary>The theme.</summary>
 	internal LeafFieldList ElementTypes;
 	internal AlbumCase StateBlocked;
 	internal AlbumCase WriteFloat;
@@ -280,9 +314,10 @@ internal class IndexOrder
 		ClauseHandlers[ClauseHandlers.Length - 1] = new MemberGetter();
 	}
 
-	/// <summary>Removes the window at the index.</summary>
+	/// <summary>Removes the window at the index; an index outside the list changes nothing.</summary>
 	internal void FormatObject(int window)
 	{
+		if (window < 0 || window >= ClauseHandlers.Length) return;
 		MemberGetter[] result = new MemberGetter[ClauseHandlers.Length - 1];
 		Array.Copy(ClauseHandlers, 0, result, 0, window);
 		Array.Copy(ClauseHandlers, window + 1, result, window, result.Length - window);

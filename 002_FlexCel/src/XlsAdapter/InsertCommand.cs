@@ -56,6 +56,12 @@ namespace FlexCel.XlsAdapter
         {
             get { return FlxConsts.MaxRowHeight; }
         }
+
+        /// <summary>The same as MaxRowHeight, under the name the row records read.</summary>
+        internal static int h54527d7100a04d64900566fe57c5e783 => MaxRowHeight;
+
+        /// <summary>The same as MaxFormats, under the name the row records read.</summary>
+        internal static int v6b4fbaefddbb4be58890cbc2a06a5c10 => MaxFormats;
         /// <summary>
         /// Depends on FlxConsts.Definition. In 97-2003 mode it gives 4050, in any other mode
         /// 0xffff.

@@ -45,6 +45,14 @@ internal class IndexOrder
 		WriteFloat = new AlbumCase();
 		t3e1d0843a56e484faed8273c45e68680 = new ObjectPool();
 	}
+
+	/// <summary>
+	/// Starts the work of reading a file into this data; disposing the result ends it.
+	/// </summary>
+	internal FieldSpec NotEmpty()
+	{
+		return new FieldSpec(this);
+	}
 	#endregion
 
 	#region Lists

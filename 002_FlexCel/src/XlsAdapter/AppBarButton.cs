@@ -109,6 +109,11 @@ internal class AppBarButton
   /// </summary>
   internal EntryThisSym NameIndex => entries;
 
+  /// <summary>
+  /// The sheet entries: the same object as k568ce444e6bd4df49cc064dee3635576.
+  /// </summary>
+  internal RepositoryStub Items => repository;
+
   internal void DryRunTypeMap(SybevoEncoder encoder)
   {
     BitVector16.ForProperty(ref flags, encoder);

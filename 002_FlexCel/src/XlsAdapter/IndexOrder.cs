@@ -21,6 +21,8 @@ internal class IndexOrder
 	internal ExcelFile Globals => FileFormatVersion;
 	internal ExcelFile j2fc0bd72a39d445cadbb482d1a665a2e => FileFormatVersion;
 	internal ExcelFile TextSpan => FileFormatVersion;
+	internal ExcelFile ExceedThis3 => FileFormatVersion;
+	internal ExcelFile Extensions => FileFormatVersion;
 
 	internal IndexOrder(ExcelFile xls)
 	{
@@ -121,6 +123,7 @@ internal class IndexOrder
 	internal PropertyCase cb9de58909b4344b59871acec9239307c => Names;
 	internal PropertyCase Default => Names;
 	internal PropertyCase NameTracker => Names;
+	internal PropertyCase SpanStart => Names;
 
 	/// <summary>
 	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on
@@ -264,12 +267,23 @@ internal class IndexOrder
 		if (PositionEvent == null) PositionEvent = SparkleGit.IsFloat();
 		PositionEvent.GetUserId(index, color);
 	}
+
+	/// <summary>
+	/// A color of the palette, or of the default palette when the file has none. An index outside
+	/// the palette gives defaultValue.
+	/// </summary>
+	internal long GetNode(int index, long defaultValue)
+	{
+		if (index < 0 || index >= SparkleGit.NumberOfColorsInPalette) return defaultValue;
+		return (PositionEvent ?? SparkleGit.CommentRegEx).TryDestruct(index);
+	}
 	#endregion
 
 	#region Sheets
 	/// <summary>The sheet list: names, visibility and ids of the sheets.</summary>
 	internal readonly AppBarButton y20fb6cefc1e447b1ac9d2c6dff5049c1;
 	internal AppBarButton SheetList => y20fb6cefc1e447b1ac9d2c6dff5049c1;
+	internal AppBarButton Records => y20fb6cefc1e447b1ac9d2c6dff5049c1;
 
 	internal int SheetCount => y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.Count;
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;

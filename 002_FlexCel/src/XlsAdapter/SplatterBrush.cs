@@ -47,5 +47,7 @@ internal class SplatterBrush : BranchingType
     internal ref double? t93a29535a5b44b6da84fbebffe3eb0e9 => ref majorUnit;
     internal ref double? id5ca9abbac904e58b5ef6cd954d1b251 => ref minorUnit;
     internal ref FileScanJob ha4e786b5162e41c9923a2adbccd2b8b9 => ref dispUnits;
+    internal ref double? Major => ref majorUnit;
+    internal ref double? Minor => ref minorUnit;
     #endregion
 }

@@ -33,10 +33,10 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            OpenQasmDriver TheRef = dest as OpenQasmDriver;
+            TCellRef TheRef = dest as TCellRef;
             if (TheRef != null) return 1;
 
-            OpenQasmDriver[] TheRef2 = dest as OpenQasmDriver[];
+            TCellRef[] TheRef2 = dest as TCellRef[];
             if (TheRef2 != null)
             {
                 if (TheRef2.Length != 2 || TheRef2[0].OneNote != TheRef2[1].OneNote) return TFlxFormulaErrorValue.ErrName;

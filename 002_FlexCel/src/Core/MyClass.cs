@@ -29,8 +29,8 @@ namespace FlexCel.Core
 				return result;
 			}
 
-			OpenQasmDriver a1;
-			OpenQasmDriver a2;
+			TCellRef a1;
+			TCellRef a2;
 			object[,] ra;
 
 			var res = StatusCode.TestElement(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);

@@ -65,10 +65,10 @@ namespace FlexCel.Core
             // A single sheet gives one reference. A sheet range gives one reference for each end
             // of the range.
             if(SheetIndex == SheetIndexToLoc)
-			    return new OpenQasmDriver(SimpleList.HttpPortJson, NewName, SheetIndex, r1 + 1, r2 + 1);
+			    return new TCellRef(SimpleList.HttpPortJson, NewName, SheetIndex, r1 + 1, r2 + 1);
 
-            return new OpenQasmDriver[]{new OpenQasmDriver(SimpleList.HttpPortJson, NewName, SheetIndex, r1 + 1, r2 + 1),
-                new OpenQasmDriver(SimpleList.HttpPortJson, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
+            return new TCellRef[]{new TCellRef(SimpleList.HttpPortJson, NewName, SheetIndex, r1 + 1, r2 + 1),
+                new TCellRef(SimpleList.HttpPortJson, NewName, SheetIndexToLoc, r1 + 1, r2 + 1)};
 		}
 		
 		/// <summary>

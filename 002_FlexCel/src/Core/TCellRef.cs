@@ -76,6 +76,12 @@ namespace FlexCel.Core
 		internal int BufferPool { get { return Current; } set { Current = value; } }
 		internal int BookSearch { get { return Connection; } set { Connection = value; } }
 		internal int IfMatch { get { return Forwarders; } set { Forwarders = value; } }
+
+		internal ExcelFile OneNote { get { return UseProperties; } set { UseProperties = value; } }
+		internal string WorkProfile { get { return UseGrouping; } set { UseGrouping = value; } }
+		internal int Verbatim { get { return Current; } set { Current = value; } }
+		internal int ScrollOffset { get { return Connection; } set { Connection = value; } }
+		internal int MisfireHandler { get { return Forwarders; } set { Forwarders = value; } }
 		#endregion
 	}
 }

@@ -14,10 +14,10 @@ namespace FlexCel.Core
 {
 	internal struct Transaction
 	{
-		public OpenQasmDriver[] IMPLICIT;
+		public TCellRef[] IMPLICIT;
 		public TFlxFormulaErrorValue UserInitiated;
 
-		public Transaction(OpenQasmDriver[] args)
+		public Transaction(TCellRef[] args)
 		{
 			this.IMPLICIT = args;
 			this.UserInitiated = (TFlxFormulaErrorValue)255;

@@ -46,8 +46,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			TCellRef min;
-			TCellRef max;
+			ConversionType min;
+			ConversionType max;
 			object[,] formatOut;
 			TFlxFormulaErrorValue col = NotFound.TrySend(nativeWindow, decimalLength, asBsonDateTime, asBsonSymbol, out min, out max, out formatOut, TFlxFormulaErrorValue.ErrNA, true);
             if (col != NoError) return col;

@@ -23,8 +23,8 @@ namespace FlexCel.Core
 
 		public static object AddPrefix(CaseLabel ClassOrder, AfterMapAction DataWorkQ, CompileTask BaseDate, ToDoCommonUtil Issuer, object Briefcase)
 		{
-			TCellRef TheColsTop;
-			TCellRef TheRowsTop;
+			ConversionType TheColsTop;
+			ConversionType TheRowsTop;
 			TFlxFormulaErrorValue TEr = Client3.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 			c.Bootstrapper(IsNonVariant);
 			object r = newCols.ClearTypeMap(null, c, new CompileTask(), default(ToDoCommonUtil));
 			if (r is TFlxFormulaErrorValue) return r;
-			TCellRef[] a = r as TCellRef[];
+			ConversionType[] a = r as ConversionType[];
 
 			// Only a two-corner table result becomes a range.
 			if (a != null && a.Length == 2)
@@ -221,8 +221,8 @@ namespace FlexCel.Core
 				ExcelFile File;
 				string ErrChar;
 
-				TCellRef GivenCodeThen;
-				TCellRef GivenCodeThen2;
+				ConversionType GivenCodeThen;
+				ConversionType GivenCodeThen2;
 
 				// Relative references resolve from the current cell, whose 1-based row and column
 				// are the offset plus the base plus 1. If the text is not a reference, a
@@ -258,12 +258,12 @@ namespace FlexCel.Core
 				if (!Client3.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
 				if (!Client3.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
 
-				GivenCodeThen = new TCellRef(File, SheetIndex, Top, Left);
+				GivenCodeThen = new ConversionType(File, SheetIndex, Top, Left);
 				// A single cell comes back alone, and a range comes back as a two-corner array.
 				if (SheetIndex == FirstSheetIndex && Top == Bottom && Left == Right) return GivenCodeThen;
-				GivenCodeThen2 = new TCellRef(File, FirstSheetIndex, Bottom, Right);
+				GivenCodeThen2 = new ConversionType(File, FirstSheetIndex, Bottom, Right);
 
-				return new TCellRef[] { GivenCodeThen, GivenCodeThen2 };
+				return new ConversionType[] { GivenCodeThen, GivenCodeThen2 };
 			}
 			catch (Exception)
 			{
@@ -302,8 +302,8 @@ namespace FlexCel.Core
 				return RowArray;
 			}
 
-			TCellRef GivenCodeThen;
-			TCellRef GivenCodeThen2;
+			ConversionType GivenCodeThen;
+			ConversionType GivenCodeThen2;
 			object[,] InArray;
 			TFlxFormulaErrorValue TEr = Client3.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
 
@@ -350,8 +350,8 @@ namespace FlexCel.Core
 
 		internal override object HasView(BookSearchItem PreviousNodes, CaseLabel NumberUpdated, AfterMapAction HasCoordinates, CompileTask ClassSize, ToDoCommonUtil NameStyle)
 		{
-			TCellRef FirstCell = null;
-			TCellRef LastCell = null;
+			ConversionType FirstCell = null;
+			ConversionType LastCell = null;
 			object[,] refs = null;
 			TFlxFormulaErrorValue TEr = Client3.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;

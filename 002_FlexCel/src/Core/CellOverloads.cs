@@ -696,14 +696,14 @@ namespace FlexCel.Core
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			TCellRef[] range = v as TCellRef[];
+			ConversionType[] range = v as ConversionType[];
 			if (range != null)
 			{
 				// An area whose corners lie in different workbooks or sheets is not counted as a
 				// reference.
 				if (range[0].UseProperties != range[1].UseProperties || range[0].Current != range[1].Current) return false;
 			}
-			return v is TCellRef || range != null;
+			return v is ConversionType || range != null;
 		}
 		#endregion
 	}
@@ -722,10 +722,10 @@ namespace FlexCel.Core
 		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			TCellRef cell = v as TCellRef;
+			ConversionType cell = v as ConversionType;
 			if (cell != null) return IsFormulaCell(cell, calcState, calcStack);
 
-			TCellRef[] range = v as TCellRef[];
+			ConversionType[] range = v as ConversionType[];
 			// Only an area whose two corners are on the same workbook and sheet is handled. Any
 			// other argument yields #NAME?.
 			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
@@ -743,7 +743,7 @@ namespace FlexCel.Core
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				// One address object is reused and its row and column are changed for each cell,
 				// so calls inside the loop must not keep a reference to it.
-				TCellRef current = new TCellRef(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -758,7 +758,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(TCellRef cell, ProxyBase calcState, CodeTimer calcStack)
+		private static object IsFormulaCell(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
 			if (cell.UseProperties == null) return false;
@@ -781,10 +781,10 @@ namespace FlexCel.Core
 		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			TCellRef cell = v as TCellRef;
+			ConversionType cell = v as ConversionType;
 			if (cell != null) return GetFormulaText(cell, calcState, calcStack);
 
-			TCellRef[] range = v as TCellRef[];
+			ConversionType[] range = v as ConversionType[];
 			// The checks here match IsFormula, but any other argument yields #VALUE! instead of
 			// #NAME?.
 			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
@@ -798,7 +798,7 @@ namespace FlexCel.Core
 				NotFound.TheActionName(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
-				TCellRef current = new TCellRef(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -813,7 +813,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetFormulaText(TCellRef cell, ProxyBase calcState, CodeTimer calcStack)
+		private static object GetFormulaText(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
 			if (cell.UseProperties == null) return TFlxFormulaErrorValue.ErrNA;
@@ -918,8 +918,8 @@ namespace FlexCel.Core
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
 			if (OldParameter < 2) return TFlxFormulaErrorValue.ErrNA;
 
-			TCellRef first = null;
-			TCellRef last = null;
+			ConversionType first = null;
+			ConversionType last = null;
 			object[,] values = null;
 			TFlxFormulaErrorValue err = NotFound.OnShown(formula, context, calcState, calcStack, out first, out last, out values, false);
 			if (err != NoError) return err;

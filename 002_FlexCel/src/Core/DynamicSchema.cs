@@ -15,8 +15,8 @@ namespace FlexCel.Core
             if (FakeControl < 2) return TFlxFormulaErrorValue.ErrNA;
 
             //1 validate second parameter only contains a reference
-            TCellRef TheRef = null;
-            TCellRef TheRef2 = null;
+            ConversionType TheRef = null;
+            ConversionType TheRef2 = null;
             object[,] Data;
             // 255 is used as the "no error" marker.
             TFlxFormulaErrorValue err = StatusCode.TestElement(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);

@@ -55,8 +55,8 @@ namespace FlexCel.Core
 			if (!RelationalEnum(SpaRoom1, SpaRoom1.RunAs, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
 			if (!RelationalEnum(SpaRoom1, SpaRoom1.RunAs, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-            return new []{new TCellRef(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, r1 + 1, r2 + 1),
-                new TCellRef(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, c1 + 1, c2 + 1)};
+            return new []{new ConversionType(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, r1 + 1, r2 + 1),
+                new ConversionType(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, c1 + 1, c2 + 1)};
 		}
 		
 		

@@ -68,8 +68,8 @@ namespace FlexCel.Core
 
 		internal override object ViewEngines(DateFormat uploadFromUser, SpecialOpCode changeInfo, OracleDelegate periodDays, StubBehavior packageResolver, DisplayFlags propertySetter)
 		{
-			TCellRef firstAddress = null;
-			TCellRef lastAddress = null;
+			ConversionType firstAddress = null;
+			ConversionType lastAddress = null;
 			object[,] updatesSinceToken = null;
 			TFlxFormulaErrorValue err = Nominator.IListSetItem(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
 			if (err != (TFlxFormulaErrorValue)(0xff)) return err;
@@ -459,10 +459,10 @@ namespace FlexCel.Core
 		internal override object ViewEngines(DateFormat initialCheck, SpecialOpCode theValue, OracleDelegate resendCode, StubBehavior type, DisplayFlags exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
-			TCellRef aref = address as TCellRef;
+			ConversionType aref = address as ConversionType;
 			if (aref != null) return NotFinalComma(aref);
 
-			TCellRef[] grid = address as TCellRef[];
+			ConversionType[] grid = address as ConversionType[];
 			// Only handles a two-corner range on one sheet of one workbook. A range spread over
 			// several sheets falls through to #NAME?.
 			if (grid != null && grid.Length == 2 && ReferenceEquals(grid[0].TheUrl, grid[1].TheUrl) && grid[0].InvalidAddress == grid[1].InvalidAddress) //for now combinations are not supported.
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and updated for every cell, so no new object is
 				// allocated per cell.
-				TCellRef refGrid = new TCellRef(grid[0].TheUrl, firstInvalidAddress, 0, 0);
+				ConversionType refGrid = new ConversionType(grid[0].TheUrl, firstInvalidAddress, 0, 0);
 				for (int r = firstRow; r <= lastRow; r++)
 				{
 					for (int c = firstCol; c <= lastCol; c++)
@@ -500,7 +500,7 @@ namespace FlexCel.Core
 
 		}
 
-		private static object NotFinalComma(TCellRef bFile)
+		private static object NotFinalComma(ConversionType bFile)
 		{
 			// A reference with no workbook is never a formula.
 			if (bFile.TheUrl == null) return false;
@@ -579,8 +579,8 @@ namespace FlexCel.Core
 			if (rowOffset < 1 || rowOffset > bcrr.Subtract) return TFlxFormulaErrorValue.ErrRef;
 			// Areas are stored in reverse order, so area number k is found at index count − k.
 			rowOffset = bcrr.Subtract - rowOffset;
-			TCellRef firstAddress = bcrr[rowOffset][0];
-			TCellRef lastAddress = bcrr[rowOffset][1];
+			ConversionType firstAddress = bcrr[rowOffset][0];
+			ConversionType lastAddress = bcrr[rowOffset][1];
 			if (!ReferenceEquals(firstAddress.TheUrl, lastAddress.TheUrl) || firstAddress.InvalidAddress != lastAddress.InvalidAddress) return TFlxFormulaErrorValue.ErrRef;
 
 			if (rowSize < 0)
@@ -607,7 +607,7 @@ namespace FlexCel.Core
 				int r = firstAddress.Median + colOffset - 1;
 				int c = firstAddress.InitObject + rowSize - 1;
 
-				if (validDate) return new TCellRef(firstAddress.TheUrl, firstAddress.InvalidAddress, r, c);
+				if (validDate) return new ConversionType(firstAddress.TheUrl, firstAddress.InvalidAddress, r, c);
 				return firstAddress.TheUrl.Combine(firstAddress.InvalidAddress, r, c, -1, httpMessage, bodyBuilder);
 			}
 			// Narrows the area to a single row and/or column in place, and the result is returned
@@ -624,7 +624,7 @@ namespace FlexCel.Core
 				firstAddress.InitObject = c;
 				lastAddress.InitObject = c;
 			}
-			if (validDate) return new TCellRef[] { firstAddress, lastAddress };
+			if (validDate) return new ConversionType[] { firstAddress, lastAddress };
 			return parentContextId.AddCookie(modelRoot, firstAddress.InvalidAddress, lastAddress.InvalidAddress, firstAddress.Median, firstAddress.InitObject, lastAddress.Median, lastAddress.InitObject, httpMessage, bodyBuilder);
 		}
 
@@ -659,8 +659,8 @@ namespace FlexCel.Core
 		internal override object ViewEngines(DateFormat generateMap, SpecialOpCode sizeRange, OracleDelegate startHandling, StubBehavior timeoutValue, DisplayFlags argsModel)
 		{
 
-			TCellRef firstAddress = null;
-			TCellRef lastAddress = null;
+			ConversionType firstAddress = null;
+			ConversionType lastAddress = null;
 			object[,] offsetRef = null;
 			// When three arguments are given, the result vector is parsed first, because the
 			// arguments come off the stack in reverse order.
@@ -675,8 +675,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			TCellRef origFirstAddress = null;
-			TCellRef origLastAddress = null;
+			ConversionType origFirstAddress = null;
+			ConversionType origLastAddress = null;
 			object[,] origOffsetRef = null;
 			TFlxFormulaErrorValue origErr = Nominator.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
 			if (origErr != (TFlxFormulaErrorValue)(0xff)) return origErr;
@@ -780,7 +780,7 @@ namespace FlexCel.Core
 		}
 
 
-		private static void EmitAddressOf(ref TCellRef origFirstAddress, ref TCellRef origLastAddress, ref TCellRef firstAddress, ref TCellRef lastAddress)
+		private static void EmitAddressOf(ref ConversionType origFirstAddress, ref ConversionType origLastAddress, ref ConversionType firstAddress, ref ConversionType lastAddress)
 		{
 			if (origFirstAddress == null) return;
 			// A range that is taller than it is wide becomes: search = its first column, result =
@@ -788,14 +788,14 @@ namespace FlexCel.Core
 			// original range is narrowed in place.
 			if (Math.Abs(origLastAddress.Median - origFirstAddress.Median) >= Math.Abs(origLastAddress.InitObject - origFirstAddress.InitObject))
 			{
-				firstAddress = new TCellRef(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origFirstAddress.Median, origLastAddress.InitObject);
-				lastAddress = new TCellRef(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
+				firstAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origFirstAddress.Median, origLastAddress.InitObject);
+				lastAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
 				origLastAddress.InitObject = origFirstAddress.InitObject;
 			}
 			else
 			{
-				firstAddress = new TCellRef(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origFirstAddress.InitObject);
-				lastAddress = new TCellRef(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
+				firstAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origFirstAddress.InitObject);
+				lastAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
 				origLastAddress.Median = origFirstAddress.Median;
 			}
 		}

@@ -383,13 +383,13 @@ namespace FlexCel.Core
 		internal override object TestDistinctId(ReadAllEvents BindingParser, DateTimeUtils TargetForm, DataDirectory ExprClassName, ArgModel MaxColor, ComplexItem Authors)
 		{ 
 			object reference = BindingParser.IsDotNet(TargetForm, MaxColor, Authors);
-			TCellRef singleRef = reference as TCellRef;
+			ConversionType singleRef = reference as ConversionType;
 			if (singleRef != null)
 			{
 				return GetStackRange(singleRef);
 			}
 
-			TCellRef[] multiRef = reference as TCellRef[];
+			ConversionType[] multiRef = reference as ConversionType[];
 			// A range is accepted only when both corners are on the same sheet index of the same
 			// workbook object. Any other input gives #NAME?.
 			if (multiRef != null && multiRef.Length == 2 && (object)multiRef[0].Person == (object)multiRef[1].Person && multiRef[0].Visible == multiRef[1].Visible)
@@ -410,7 +410,7 @@ namespace FlexCel.Core
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and only its row and column change for each cell,
 				// so no new reference is allocated per cell.
-				TCellRef tempRef = new TCellRef(multiRef[0].Person, firstRange, 0, 0);
+				ConversionType tempRef = new ConversionType(multiRef[0].Person, firstRange, 0, 0);
 				for (int i = firstRow; i <= lastRow; i++)
 				{
 					for (int j = firstCol; j <= lastCol; j++)
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName; 
 		}
 
-		private static object GetStackRange(TCellRef ZOrder)
+		private static object GetStackRange(ConversionType ZOrder)
 		{
 			// A reference without a workbook reports FALSE rather than an error.
 			if (ZOrder.Person == null) return false;
@@ -464,8 +464,8 @@ namespace FlexCel.Core
 			// The info keyword is required, so fewer than two arguments give #N/A.
 			if (ForwardReader < 2) return TFlxFormulaErrorValue.ErrNA;
 
-			TCellRef reference = null;
-			TCellRef defRef = null;
+			ConversionType reference = null;
+			ConversionType defRef = null;
 			object[,] errorArray = null;
 			string type = null;
 

@@ -9,13 +9,13 @@ internal sealed class Friend: ATransientSet
 		object Arg1 = Array1.SetTop(Array2, CompilationFlags, GraphValue);
 		// A two-part reference counts as a reference only when both ends are on the same sheet of
 		// the same file.
-		if (Arg1 is TCellRef[] Arg1Array && (!object.ReferenceEquals(Arg1Array[0].LastMessages, Arg1Array[1].LastMessages) || Arg1Array[0].BufferPool != Arg1Array[1].BufferPool))
+		if (Arg1 is ConversionType[] Arg1Array && (!object.ReferenceEquals(Arg1Array[0].LastMessages, Arg1Array[1].LastMessages) || Arg1Array[0].BufferPool != Arg1Array[1].BufferPool))
 		{
 		    return false; //#Ref!
 		}
 
 
-		return  (Arg1 is TCellRef || Arg1 is TCellRef[]);
+		return  (Arg1 is ConversionType || Arg1 is ConversionType[]);
 
     }
 }

@@ -10,8 +10,8 @@ namespace FlexCel.Core
 
 		internal override object TestDistinctId(ReadAllEvents XamlSource, DateTimeUtils Database, DataDirectory CallConcierge, ArgModel PluralName, ComplexItem FooValue)
 		{
-			TCellRef RuleLists = null;
-			TCellRef FactBase = null;
+			ConversionType RuleLists = null;
+			ConversionType FactBase = null;
 			object[,] RuleEntity = null;
 			// With more than two arguments the first range is the lookup vector and the last one
 			// is the result vector; otherwise both come from the single array.
@@ -30,8 +30,8 @@ namespace FlexCel.Core
 				}
 			}
 
-			TCellRef WriteClass = null;
-			TCellRef UpdatedValue = null;
+			ConversionType WriteClass = null;
+			ConversionType UpdatedValue = null;
 			object[,] Continuable = null;
 			TFlxFormulaErrorValue err2 = Matcher.PropertyValues(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
@@ -158,20 +158,20 @@ namespace FlexCel.Core
 		/// The first reference is narrowed to the search line, and the second becomes the result
 		/// line.
 		/// </summary>
-		private static void ReadSymbolFile(ref TCellRef ReplayFrom, ref TCellRef FloatProperty, ref TCellRef HttpResponse, ref TCellRef ChildRules)
+		private static void ReadSymbolFile(ref ConversionType ReplayFrom, ref ConversionType FloatProperty, ref ConversionType HttpResponse, ref ConversionType ChildRules)
 		{
 			if (ReplayFrom == null) return;
 			if (Math.Abs(checked(FloatProperty.IsMapReduce - ReplayFrom.IsMapReduce)) >= Math.Abs(checked(FloatProperty.Boundary - ReplayFrom.Boundary)))
 			{
-				HttpResponse = new TCellRef(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, ReplayFrom.IsMapReduce, FloatProperty.Boundary);
-				ChildRules = new TCellRef(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
+				HttpResponse = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, ReplayFrom.IsMapReduce, FloatProperty.Boundary);
+				ChildRules = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
 
 				FloatProperty.Boundary = ReplayFrom.Boundary;
 			}
 			else
 			{
-				HttpResponse = new TCellRef(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, ReplayFrom.Boundary);
-				ChildRules = new TCellRef(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
+				HttpResponse = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, ReplayFrom.Boundary);
+				ChildRules = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
 				FloatProperty.IsMapReduce = ReplayFrom.IsMapReduce;
 			}
 		}

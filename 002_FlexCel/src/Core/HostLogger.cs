@@ -24,8 +24,8 @@ namespace FlexCel.Core
             if (begin is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
 
-            TCellRef command1;
-            TCellRef command2;
+            ConversionType command1;
+            ConversionType command2;
             TFlxFormulaErrorValue res = Matcher.GetDocuments(begin, out command1, out command2, TFlxFormulaErrorValue.ErrValue);
             // The value 255 means no error, and the out ranges are valid.
             if (res != (TFlxFormulaErrorValue)255) return res;
@@ -42,8 +42,8 @@ namespace FlexCel.Core
             if (beginH is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
 
-            TCellRef command3;
-            TCellRef command4;
+            ConversionType command3;
+            ConversionType command4;
             res = Matcher.GetDocuments(beginH, out command3, out command4, TFlxFormulaErrorValue.ErrValue);
             if (res != (TFlxFormulaErrorValue)255) return res;
 
@@ -88,7 +88,7 @@ namespace FlexCel.Core
         /// Maps each header text to its absolute column. Blank headers are skipped, and for
         /// duplicate headers only the first column is kept.
         /// </summary>
-        static TableQuery HavingToWhere(ExcelFile NamespaceToken, TCellRef WordWrap, TCellRef FavoriteFlavor, ArgModel Authority, ComplexItem PauseRequested)
+        static TableQuery HavingToWhere(ExcelFile NamespaceToken, ConversionType WordWrap, ConversionType FavoriteFlavor, ArgModel Authority, ComplexItem PauseRequested)
         {
             TableQuery headerColumn = new TableQuery();
             for (int i = WordWrap.Boundary; i <= FavoriteFlavor.Boundary; i++)
@@ -106,7 +106,7 @@ namespace FlexCel.Core
         /// For each criteria header, gives the matching database column, or -1 when the database
         /// has no such header.
         /// </summary>
-        static int[] AddServer(ExcelFile LevelOrdinal, TCellRef RoleId, TCellRef AlwaysVisible, TableQuery ExpiresIn, ArgModel Invoker, ComplexItem SocketTimeout)
+        static int[] AddServer(ExcelFile LevelOrdinal, ConversionType RoleId, ConversionType AlwaysVisible, TableQuery ExpiresIn, ArgModel Invoker, ComplexItem SocketTimeout)
         {
             int[] cols = new int[AlwaysVisible.Boundary - RoleId.Boundary + 1];
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
             return cols;
         }
 
-        static void InsertOrMerge(ExcelFile SystemCore, LayerPosition AllTargets, TCellRef ReadBufferFull, TCellRef StateUrl, TableQuery Artists, ArgModel CommitSequence, ComplexItem SecondaryMail, int MimeTypes)
+        static void InsertOrMerge(ExcelFile SystemCore, LayerPosition AllTargets, ConversionType ReadBufferFull, ConversionType StateUrl, TableQuery Artists, ArgModel CommitSequence, ComplexItem SecondaryMail, int MimeTypes)
         {
 
             int [] cols = AddServer(SystemCore, ReadBufferFull, StateUrl, Artists, CommitSequence, SecondaryMail);
@@ -217,7 +217,7 @@ namespace FlexCel.Core
         /// Scans the data rows in order and feeds each value of a matching row to RoundInPlace. The
         /// first non-null result from RoundInPlace stops the scan.
         /// </summary>
-        object ContainsGetter(ExcelFile Tolerance, LayerPosition ConferenceId, TCellRef FieldsToSend, TCellRef Values2, int JoinKeyword, ArgModel RequiredText, ComplexItem IsNoMangle)
+        object ContainsGetter(ExcelFile Tolerance, LayerPosition ConferenceId, ConversionType FieldsToSend, ConversionType Values2, int JoinKeyword, ArgModel RequiredText, ComplexItem IsNoMangle)
         {
 
             for (int rowToFind = FieldsToSend.IsMapReduce + 1; rowToFind <= Values2.IsMapReduce; rowToFind++)

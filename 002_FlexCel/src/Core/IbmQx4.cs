@@ -11,8 +11,8 @@ namespace FlexCel.Core
 		#region Events
 		internal override object TryGetType(ChangePassword TheGuid1, DoubleOps Extensions, MisfireHandler ADouble, ProxyBase InnerBehavior, CodeTimer SubValue)
 		{
-			TCellRef range1 = null;
-			TCellRef range2 = null;
+			ConversionType range1 = null;
+			ConversionType range2 = null;
 
 			object[,] a1;
 
@@ -48,8 +48,8 @@ namespace FlexCel.Core
 				widthOfA = a1.GetLength(1);
 			}
 
-			TCellRef range1B = null;
-			TCellRef range2B = null;
+			ConversionType range1B = null;
+			ConversionType range2B = null;
 
 
 			object[,] a2;

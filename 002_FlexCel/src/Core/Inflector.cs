@@ -196,10 +196,10 @@ namespace FlexCel.Core
             // on the table's sheet.
             if (ReturnRange)
             {
-                return new TCellRef[]
+                return new ConversionType[]
                 {
-                    new TCellRef(ExcelFile, Sheet, HeaderRow, FirstCol),
-                    new TCellRef(ExcelFile, Sheet, TotalRow, LastCol)
+                    new ConversionType(ExcelFile, Sheet, HeaderRow, FirstCol),
+                    new ConversionType(ExcelFile, Sheet, TotalRow, LastCol)
                 };
 			}
 			else

@@ -33,10 +33,10 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            TCellRef TheRef = dest as TCellRef;
+            ConversionType TheRef = dest as ConversionType;
             if (TheRef != null) return 1;
 
-            TCellRef[] TheRef2 = dest as TCellRef[];
+            ConversionType[] TheRef2 = dest as ConversionType[];
             if (TheRef2 != null)
             {
                 if (TheRef2.Length != 2 || TheRef2[0].OneNote != TheRef2[1].OneNote) return TFlxFormulaErrorValue.ErrName;

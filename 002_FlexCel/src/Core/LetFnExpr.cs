@@ -33,13 +33,13 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNA;
             }
 
-            TCellRef rf = o as TCellRef;
+            ConversionType rf = o as ConversionType;
             if (rf != null)
             {
                 return 1;
             }
 
-            TCellRef[] ra = o as TCellRef[];
+            ConversionType[] ra = o as ConversionType[];
             if (ra != null && ra.Length == 2 && ra[0].BaseClassMap == ra[1].BaseClassMap)
             {
                 // A 3D range spans both end sheets. For example, sheets 2 to 4 give 3.

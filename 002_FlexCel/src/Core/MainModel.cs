@@ -16,7 +16,7 @@ namespace FlexCel.Core
 			object Val = IsObject(Host, Data, CalcState, CalcStack);
 			if (Val is TFlxFormulaErrorValue) return Val;
 			
-			TCellRef[] CR = Val as TCellRef[];
+			ConversionType[] CR = Val as ConversionType[];
 			if (CR != null)
 			{
 				// Every area must lie on the sheet being calculated and start and end on the same

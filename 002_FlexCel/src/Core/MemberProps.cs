@@ -12,8 +12,8 @@ namespace FlexCel.Core
 
         internal override object HasView(BookSearchItem HasYield, CaseLabel IndentXml, AfterMapAction ServerVariable, CompileTask InMemory, ToDoCommonUtil Column)
         {
-            TCellRef r1 = null;
-            TCellRef r2 = null;
+            ConversionType r1 = null;
+            ConversionType r2 = null;
             object[,] ParentSub = null;
 
             TFlxFormulaErrorValue er = LoggedCatch(HasYield, IndentXml, InMemory, Column, out r1, out r2, out ParentSub, TFlxFormulaErrorValue.ErrValue, true);
@@ -66,8 +66,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object ClearTypeMap(BookSearchItem LetKeyword, CaseLabel HasVariables, CompileTask AsyncState, ToDoCommonUtil AllFolders)
         {
-            TCellRef r1 = null;
-            TCellRef r2 = null;
+            ConversionType r1 = null;
+            ConversionType r2 = null;
             object[,] ParentSub = null;
 
             TFlxFormulaErrorValue er = LoggedCatch(LetKeyword, HasVariables, AsyncState, AllFolders, out r1, out r2, out ParentSub, TFlxFormulaErrorValue.ErrValue, true);
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 
                     int c = HasVariables.DLeftToRight + 1;
                     if (c < r1.TheSource || c > r2.TheSource) return TFlxFormulaErrorValue.ErrValue;
-                    return new TCellRef(r1.BaseClassMap, r1.LicenseLines, c, r1.UserName);
+                    return new ConversionType(r1.BaseClassMap, r1.LicenseLines, c, r1.UserName);
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace FlexCel.Core
                         int r = HasVariables.EmptyTypes + 1;
                         if (r < r1.UserName || r > r2.UserName) return TFlxFormulaErrorValue.ErrValue;
                         AsyncState.ConditionTrue = true;
-                        return new TCellRef(r1.BaseClassMap, r1.LicenseLines, r1.TheSource, r);
+                        return new ConversionType(r1.BaseClassMap, r1.LicenseLines, r1.TheSource, r);
                     }
                     else return TFlxFormulaErrorValue.ErrValue;
                 }

@@ -29,8 +29,8 @@ namespace FlexCel.Core
 				return result;
 			}
 
-			TCellRef a1;
-			TCellRef a2;
+			ConversionType a1;
+			ConversionType a2;
 			object[,] ra;
 
 			var res = StatusCode.TestElement(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);

@@ -32,12 +32,12 @@ namespace FlexCel.Core
 
         protected override object MsgtryRef(AzureADGraph IsAccepted, AzureADGraph CurrentFrame)
 		{
-			List<TCellRef[]> Ret = new List<TCellRef[]>();
+			List<ConversionType[]> Ret = new List<ConversionType[]>();
 			for (int i = 0; i <IsAccepted.EndCharacters; i++)
 			{
 				for (int j = 0; j < CurrentFrame.EndCharacters; j++)
 				{
-                    TCellRef[] Res = ResolveIndexer(IsAccepted[i],CurrentFrame[j]);
+                    ConversionType[] Res = ResolveIndexer(IsAccepted[i],CurrentFrame[j]);
 					if (Res != null) Ret.Add(Res);
 				}
 			}
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		}
 
-        protected static TCellRef[] ResolveIndexer(TCellRef[] Range1, TCellRef[] Range2)
+        protected static ConversionType[] ResolveIndexer(ConversionType[] Range1, ConversionType[] Range2)
 		{
 			if (Range1[0].Verbatim != Range1[1].Verbatim) return null;
 			if (Range2[0].Verbatim != Range1[1].Verbatim) return null;
@@ -58,10 +58,10 @@ namespace FlexCel.Core
 			if (Range2[0].WorkProfile != Range1[1].WorkProfile) return null;
 			if (Range1[0].WorkProfile != Range2[0].WorkProfile) return null;
 
-            TCellRef[] Crossing = new TCellRef[2]
+            ConversionType[] Crossing = new ConversionType[2]
             {
-                new TCellRef(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Max(Math.Min(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Min(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Max(Math.Min(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Min(Range2[0].MisfireHandler, Range2[1].MisfireHandler))),
-				new TCellRef(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Min(Math.Max(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Max(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Min(Math.Max(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Max(Range2[0].MisfireHandler, Range2[1].MisfireHandler)))
+                new ConversionType(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Max(Math.Min(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Min(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Max(Math.Min(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Min(Range2[0].MisfireHandler, Range2[1].MisfireHandler))),
+				new ConversionType(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Min(Math.Max(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Max(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Min(Math.Max(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Max(Range2[0].MisfireHandler, Range2[1].MisfireHandler)))
 			};
 
 			if (Crossing[0].MisfireHandler > Crossing[1].MisfireHandler || Crossing[0].ScrollOffset > Crossing[1].ScrollOffset) return null;

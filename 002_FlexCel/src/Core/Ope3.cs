@@ -349,11 +349,11 @@ namespace FlexCel.Core
                         DayData.InternalDrop(r, c, new FetchRequest((TFlxFormulaErrorValue)FirstSync[r, c]));
                     else
                     {
-                        TCellRef[] skm = FirstSync[r, c] as TCellRef[];
+                        ConversionType[] skm = FirstSync[r, c] as ConversionType[];
                         if (skm == null)
                         {
-                            skm = new TCellRef[2];
-                            skm[0] = (TCellRef)FirstSync[r, c];
+                            skm = new ConversionType[2];
+                            skm[0] = (ConversionType)FirstSync[r, c];
                             skm[1] = skm[0];
                         }
 
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void ParsePaths(TCellRef CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, StubBehavior ConnectFailure, DisplayFlags ResponseText, MouseHover IdMemberMap, ref _FILETIME StartTimeOfDay, out bool Layers, bool IsCustom)
+        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, StubBehavior ConnectFailure, DisplayFlags ResponseText, MouseHover IdMemberMap, ref _FILETIME StartTimeOfDay, out bool Layers, bool IsCustom)
         {
             // Layers starts true when the target row still has cells at or past this column. Any
             // criteria range having such cells also sets it, and it tells the caller whether to
@@ -509,7 +509,7 @@ namespace FlexCel.Core
                 // A criteria range whose own cell is an error makes the cell not count.
                 if (IdMemberMap[i].MaxForwards.ValidateCache(ParentFolder, AssistantLogo)) return;
 
-                TCellRef k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
+                ConversionType k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
                 object ob = Nominator.FromRgba(
                     k.TheUrl.Combine(k.InvalidAddress, k.Median + Partition, k.InitObject + RightMost, -1, ConnectFailure, ResponseText),
                     IsCustom);
@@ -540,7 +540,7 @@ namespace FlexCel.Core
         /// True when column offset Routes is at or before the last used column of that row. An
         /// empty row returns false.
         /// </summary>
-        private bool GetSymbols(TCellRef IsMain, int Background, int Routes)
+        private bool GetSymbols(ConversionType IsMain, int Background, int Routes)
         {
             int ColCount =
                 IsMain.TheUrl.ColCountInRow(IsMain.InvalidAddress, IsMain.Median + Background);

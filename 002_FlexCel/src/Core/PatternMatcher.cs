@@ -54,8 +54,8 @@ namespace FlexCel.Core
 				if (OStartPoint != null) return OStartPoint;
 
 
-				TCellRef Count2 = null;
-				TCellRef AtChuncks = null;
+				ConversionType Count2 = null;
+				ConversionType AtChuncks = null;
 				object[,] Model2 = null;
 				TFlxFormulaErrorValue B = StatusCode.SpriteImages(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
 				// 255 is the "no error" marker returned by SpriteImages, so any other value is
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		/// Flattens a 3D cell range into strings: sheet outermost, then row, then column. Each
 		/// dimension counts both ends, so the span 1..3 has 3 entries.
 		/// </summary>
-		private string[] RepeatNoMagic(TCellRef FirstIsa, TCellRef SecondIsa, ModelDto3 SecondMock, Migration ForceGlobal2)
+		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, ModelDto3 SecondMock, Migration ForceGlobal2)
 		{
 			string[] XorTest = new string[(SecondIsa.MisfireHandler - FirstIsa.MisfireHandler + 1) * (SecondIsa.ScrollOffset - FirstIsa.ScrollOffset + 1) * (SecondIsa.Verbatim - FirstIsa.Verbatim + 1)];
 

@@ -10,8 +10,8 @@ namespace FlexCel.Core
 
         internal override object ConsoleOutTest(BsonTypeMapper UseV1MD5, SimpleList MatchCaseText, TypeConverter ImageName, ModelDto3 DeletedSize, Migration RequestedSeats)
         {
-            TCellRef a1 = null;
-            TCellRef a2 = null;
+            ConversionType a1 = null;
+            ConversionType a2 = null;
             object[,] ra = null;
             var res = StatusCode.TestElement(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
             // Only 0xFF means the reference was read without an error.

@@ -238,20 +238,20 @@ namespace FlexCel.Core
     }
 
     /// <summary>
-    /// Holds one array of TCellRef per external reference. Entry 0 of each array is the
+    /// Holds one array of ConversionType per external reference. Entry 0 of each array is the
     /// left/top cell.
     /// </summary>
     internal class ParserService
     {
 
         //Index 0 is the lefttopcell
-        private TCellRef[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
-        internal ParserService(TCellRef[] TiltFactor) //lefttop
+        private ConversionType[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
+        internal ParserService(ConversionType[] TiltFactor) //lefttop
         {
-            NextRoleIndex = new TCellRef[][]{TiltFactor};
+            NextRoleIndex = new ConversionType[][]{TiltFactor};
         }
 
-        internal ParserService(List<TCellRef[]> IsTableEntity)
+        internal ParserService(List<ConversionType[]> IsTableEntity)
         {
             NextRoleIndex = IsTableEntity.ToArray();
         }
@@ -265,7 +265,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void CheckModifiers(ParserService SourcePath)
         {
-            TCellRef[][] NewMerges = new TCellRef[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
+            ConversionType[][] NewMerges = new ConversionType[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
             Array.Copy(NextRoleIndex, 0, NewMerges, 0, NextRoleIndex.Length);
             Array.Copy(SourcePath.NextRoleIndex, 0, NewMerges, NextRoleIndex.Length, SourcePath.NextRoleIndex.Length);
             NextRoleIndex = NewMerges;
@@ -281,7 +281,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal TCellRef[] this[int Bounds]
+        internal ConversionType[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }
         }

@@ -53,7 +53,7 @@ internal class ReplayProxy : DatasSym32
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return new TCellRef(NancyEngine.QuoteChar, NancyEngine.FavIcon, row + 1, col + 1);
+		return new ConversionType(NancyEngine.QuoteChar, NancyEngine.FavIcon, row + 1, col + 1);
 	}
 
 	internal override bool SetResetPeriod(EqualValidator GrandParent)

@@ -154,8 +154,8 @@ namespace FlexCel.Core
 			// Areas are stored in reverse order, so area 1 is the last entry. With 3 areas, area 1
 			// is at index 2.
 			Manifest = SeatName.EndCharacters - Manifest;
-			TCellRef TopLeft = SeatName[Manifest][0];
-			TCellRef BottomRight = SeatName[Manifest][1];
+			ConversionType TopLeft = SeatName[Manifest][0];
+			ConversionType BottomRight = SeatName[Manifest][1];
 
 			if (TopLeft.OneNote != BottomRight.OneNote || TopLeft.Verbatim != BottomRight.Verbatim) return TFlxFormulaErrorValue.ErrRef;
 
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 				// starting at B5 is D6.
 				int r1 = TopLeft.ScrollOffset + lastCol - 1;
 				int c1 = TopLeft.MisfireHandler + firstCol - 1;
-				if (CaretOffset) return new TCellRef(TopLeft.OneNote, TopLeft.Verbatim, r1, c1);
+				if (CaretOffset) return new ConversionType(TopLeft.OneNote, TopLeft.Verbatim, r1, c1);
 				return TopLeft.OneNote.DirectoryCopy(TopLeft.Verbatim, r1, c1, -1, VerifiedEmail, ShortcutKey);
 			}
 
@@ -203,7 +203,7 @@ namespace FlexCel.Core
 				BottomRight.MisfireHandler = r1;
 			}
 
-			if (CaretOffset) return new TCellRef[] {TopLeft, BottomRight};
+			if (CaretOffset) return new ConversionType[] {TopLeft, BottomRight};
 
             return CustomType.DumpSummary(IsAttribute, TopLeft.WorkProfile, TopLeft.Verbatim, BottomRight.Verbatim,
 											  TopLeft.ScrollOffset, TopLeft.MisfireHandler, BottomRight.ScrollOffset, 

@@ -47,8 +47,8 @@ namespace FlexCel.Core
 					&& !StatusCode.SetOnlyIndexer(tag, out matchType, out err)) return err;
 			}
 
-			TCellRef cell1;
-			TCellRef cell2;
+			ConversionType cell1;
+			ConversionType cell2;
 			object[,] searchArray;
 			// The search target is either a cell range (cell1/cell2) or an in-memory array
 			// (searchArray). 255 means no error.

@@ -22,8 +22,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override object WriteSingle(SuspensionHost IgnoreFailures, DataFormat StreamsToSend, EnumClass LineTotal, NancyContext Inches, WithSym32 StatusValue)
 		{
-			TCellRef Address1 = null;
-			TCellRef Address2 = null;
+			ConversionType Address1 = null;
+			ConversionType Address2 = null;
             object[,] Values = null;
 
 			TFlxFormulaErrorValue ret = EqualValidator.CloseBlock(IgnoreFailures, StreamsToSend, Inches, StatusValue, out Address1, out Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
@@ -61,8 +61,8 @@ namespace FlexCel.Core
 
         internal override object IsObject(SuspensionHost GetName, DataFormat OptionValues, NancyContext TagSets, WithSym32 GroupKeyword)
 		{
-			TCellRef Address1 = null;
-			TCellRef Address2 = null;
+			ConversionType Address1 = null;
+			ConversionType Address2 = null;
             object[,] Values = null;
 			TFlxFormulaErrorValue ret = EqualValidator.CloseBlock(GetName, OptionValues, TagSets, GroupKeyword, out Address1, out  Address2, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
@@ -76,13 +76,13 @@ namespace FlexCel.Core
 					if (Address1.BookSearch == Address2.BookSearch) {TagSets.PipeLocal = true; return Address1;}  
 					int Last1 = OptionValues.ReadDouble + 1;
 					if (Last1 < Address1.BookSearch || Last1 > Address2.BookSearch) return TFlxFormulaErrorValue.ErrValue;
-					return new TCellRef(Address1.LastMessages, Address1.BufferPool, Last1, Address1.IfMatch);
+					return new ConversionType(Address1.LastMessages, Address1.BufferPool, Last1, Address1.IfMatch);
 				}
 				if (Address1.BookSearch == Address2.BookSearch)
 				{
 					int Last2 = OptionValues.VimBuffer + 1;
 					if (Last2 < Address1.IfMatch || Last2 > Address2.IfMatch) return TFlxFormulaErrorValue.ErrValue;
-					{TagSets.PipeLocal = true; return new TCellRef(Address1.LastMessages, Address1.BufferPool, Address1.BookSearch, Last2);}
+					{TagSets.PipeLocal = true; return new ConversionType(Address1.LastMessages, Address1.BufferPool, Address1.BookSearch, Last2);}
 				}
 				return TFlxFormulaErrorValue.ErrValue;
 

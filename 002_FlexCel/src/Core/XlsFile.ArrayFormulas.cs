@@ -56,9 +56,9 @@ namespace FlexCel.Core
                     sl.OnAdded(xls);
                 }
 
-                return new TCellRef[] { new TCellRef(sl.HttpPortJson, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new TCellRef(sl.HttpPortJson, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
+                return new ConversionType[] { new ConversionType(sl.HttpPortJson, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.HttpPortJson, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
             }
-            if (!(Decorator is TCellRef[]) && !(Decorator is AzureADGraph)) 
+            if (!(Decorator is ConversionType[]) && !(Decorator is AzureADGraph)) 
                 return TFlxFormulaErrorValue.ErrRef;
 
             return Decorator;
@@ -272,8 +272,8 @@ namespace FlexCel.Core
 
         internal override object ConsoleOutTest(BsonTypeMapper Tagline, SimpleList MyselfConst, TypeConverter RecordCount, ModelDto3 PersonType, Migration InvalidScheme)
         {
-            TCellRef Ref1 = null;
-            TCellRef Ref2 = null;
+            ConversionType Ref1 = null;
+            ConversionType Ref2 = null;
 
             object[,] Refs3D = null;
 
@@ -321,8 +321,8 @@ namespace FlexCel.Core
 
         internal override object LoadSession(BsonTypeMapper ClientCorrId, SimpleList AmountChanged, ModelDto3 NetType, Migration Defaults)
         {
-            TCellRef Ref1 = null;
-            TCellRef Ref2 = null;
+            ConversionType Ref1 = null;
+            ConversionType Ref2 = null;
 
             object[,] Refs3D = null;
 
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 
                     if (Row < Ref1.ScrollOffset || Row > Ref2.ScrollOffset) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 
-                    return new TCellRef(Ref1.OneNote, Ref1.Verbatim, Row, Ref1.MisfireHandler);
+                    return new ConversionType(Ref1.OneNote, Ref1.Verbatim, Row, Ref1.MisfireHandler);
 
                 }
                 if (Ref1.ScrollOffset == Ref2.ScrollOffset)
@@ -358,7 +358,7 @@ namespace FlexCel.Core
 
                     if (Col < Ref1.MisfireHandler || Col > Ref2.MisfireHandler) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
                     NetType.CreditedAmount = true;
-                    return new TCellRef(Ref1.OneNote, Ref1.Verbatim, Ref1.ScrollOffset, Col);
+                    return new ConversionType(Ref1.OneNote, Ref1.Verbatim, Ref1.ScrollOffset, Col);
                 }
                 return TFlxFormulaErrorValue.ErrValue;
             }
@@ -380,8 +380,8 @@ namespace FlexCel.Core
 
             object[][,] Values = new object[OpCounters][,];
 
-            TCellRef[] Refs1 = new TCellRef[OpCounters];
-            TCellRef[] Refs2 = new TCellRef[OpCounters];
+            ConversionType[] Refs1 = new ConversionType[OpCounters];
+            ConversionType[] Refs2 = new ConversionType[OpCounters];
 
             int MaxRows = 0;
             int MaxCols = 0;
@@ -531,7 +531,7 @@ namespace FlexCel.Core
             }
 
 
-            TCellRef Ref1, Ref2;
+            ConversionType Ref1, Ref2;
             object[,] Refs3D;
             TFlxFormulaErrorValue Err = SpriteImages(IsImportant, HttpGone, TotalIndexSize, ViewPath, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -635,7 +635,7 @@ namespace FlexCel.Core
                 ColsSpecified = true;
             }
 
-            TCellRef Ref1, Ref2;
+            ConversionType Ref1, Ref2;
             object[,] Refs3D;
             TFlxFormulaErrorValue Err = SpriteImages(ChildNode, HoistedVariant, ReadOnlyProxy, TargetIdentity, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
@@ -714,7 +714,7 @@ namespace FlexCel.Core
             if (CDT == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] Fields;
-            TCellRef Ref1, Ref2;
+            ConversionType Ref1, Ref2;
             TFlxFormulaErrorValue Err = SpriteImages(NotIgnored, HasProperties, ImageAlign, InfoLink, out Ref1, out Ref2, out Fields, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
@@ -759,7 +759,7 @@ namespace FlexCel.Core
 
     internal abstract class LoadStopped : BooksService
     {
-        protected abstract object BaseCtorCall(SimpleList Boolean1, ModelDto3 LineTrackers, Migration LastReading, TCellRef LockToken, bool Int32Value, Property[] EvalContext, TCellRef ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
+        protected abstract object BaseCtorCall(SimpleList Boolean1, ModelDto3 LineTrackers, Migration LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
         protected abstract object GDCTest(BsonTypeMapper Postcode, SimpleList SkipReason, ModelDto3 LineNumbers, Migration SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
@@ -777,7 +777,7 @@ namespace FlexCel.Core
 
 
             object[,] References;
-            TCellRef Ref1, Ref2;
+            ConversionType Ref1, Ref2;
             TFlxFormulaErrorValue OtherErr = SpriteImages(SubNarf, AcceptWildcard, IsInDesignTime, Tenant, out Ref1, out Ref2, out References, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (OtherErr != (TFlxFormulaErrorValue)255) return OtherErr;
 
@@ -887,7 +887,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void TestWhere(object[,] OnKeyword, SimpleList CatchToken, ModelDto3 OrderReference, Migration SomeBool, Property[] Rights, TCellRef Implementation, TCellRef Boolean2)
+        private void TestWhere(object[,] OnKeyword, SimpleList CatchToken, ModelDto3 OrderReference, Migration SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
         {
             for (int Col = 0; Col < Boolean2.ScrollOffset - Implementation.ScrollOffset + 1; Col++)
             {
@@ -897,7 +897,7 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void IgnoreFile(object[,] ThreadId, SimpleList MailAddress, ModelDto3 FieldType, Migration HasNext, Property[] HasArglist, TCellRef PropertyA, TCellRef RawBytes)
+        private void IgnoreFile(object[,] ThreadId, SimpleList MailAddress, ModelDto3 FieldType, Migration HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
         {
             for (int Col = 0; Col < RawBytes.ScrollOffset - PropertyA.ScrollOffset + 1; Col++)
             {

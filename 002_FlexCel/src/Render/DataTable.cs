@@ -14,10 +14,10 @@ namespace FlexCel.Core
 {
 	internal struct Transaction
 	{
-		public TCellRef[] IMPLICIT;
+		public ConversionType[] IMPLICIT;
 		public TFlxFormulaErrorValue UserInitiated;
 
-		public Transaction(TCellRef[] args)
+		public Transaction(ConversionType[] args)
 		{
 			this.IMPLICIT = args;
 			this.UserInitiated = (TFlxFormulaErrorValue)255;

@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 		{
 			object v = PixDock.OpenAsync(new SpecialOpCode(xls, 0, 0, 0, 0, 0, 0, 0, false), new StubBehavior(), default(DisplayFlags));
 
-			TCellRef sp = v as TCellRef;
+			FlexCel.Core.ConversionType sp = v as FlexCel.Core.ConversionType;
 			if (sp != null)
 			{
 				// Reference values are 1-based and are converted to 0-based here.
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			TCellRef[] spr = v as TCellRef[];
+			FlexCel.Core.ConversionType[] spr = v as FlexCel.Core.ConversionType[];
 			// Anything other than a single reference or a pair gives -1 for every output.
 			if (spr == null || spr.Length != 2)
 			{

@@ -103,14 +103,14 @@ namespace  FlexCel.Report
 
 	internal class UrlStatus
 	{
-		private readonly ChangePassword VarName;
-		private readonly DoubleOps NameOnly;
+		private readonly FlexCel.Core.ChangePassword VarName;
+		private readonly FlexCel.Core.DoubleOps NameOnly;
 
 		internal UrlStatus(string PInvokeInfo, ExcelFile ReplyEmails, PowerSetting InfoMessages, FlexCelReport AsBsonSymbol, FuncUtil ReflectedType)
 		{
 			if (PInvokeInfo != null && !PInvokeInfo.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) PInvokeInfo = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + PInvokeInfo;
 			GrantType Translator = new GrantType(ReplyEmails, PInvokeInfo, InfoMessages, AsBsonSymbol, ReflectedType);
-			NameOnly = new DoubleOps(ReplyEmails, ReplyEmails.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+			NameOnly = new FlexCel.Core.DoubleOps(ReplyEmails, ReplyEmails.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
 			NameOnly.ContentMd5 = true;
 
 			Translator.GetContentNode();
@@ -175,7 +175,7 @@ namespace  FlexCel.Report
 		}
 	}
 
-	internal class DTOObject : NotFound
+	internal class DTOObject : FlexCel.Core.NotFound
 	{
 		private readonly TOneCellValue ReaderType;
 
@@ -193,7 +193,7 @@ namespace  FlexCel.Report
 			}
 		}
 
-		internal override object TryGetType(ChangePassword UrlPathSegment, DoubleOps KeysAsStrings, MisfireHandler LastExtentSize, FlexCel.Core.ProxyBase Relevant, FlexCel.Core.SparkleWatcher Rights)
+		internal override object TryGetType(FlexCel.Core.ChangePassword UrlPathSegment, FlexCel.Core.DoubleOps KeysAsStrings, FlexCel.Core.MisfireHandler LastExtentSize, FlexCel.Core.ProxyBase Relevant, FlexCel.Core.SparkleWatcher Rights)
 		{
 			TimerMessage FindStack = new TimerMessage();
 			FindStack.EqualTo = KeysAsStrings.ColumnEndTime;
@@ -201,15 +201,15 @@ namespace  FlexCel.Report
 			FindStack.TimesTriggered = KeysAsStrings.InheritDemand;
 			ReaderType.OpenSCManager(KeysAsStrings.Answer, KeysAsStrings.ConstantField, KeysAsStrings.CodeWrite, KeysAsStrings.Whitespace, FindStack);
 
-			return NotFound.BeforeSelf(FindStack.Committed2, KeysAsStrings.TableName);
+			return FlexCel.Core.NotFound.BeforeSelf(FindStack.Committed2, KeysAsStrings.TableName);
 		}
 
-		internal override bool MyExCommand(NotFound Deletetrigger)
+		internal override bool MyExCommand(FlexCel.Core.NotFound Deletetrigger)
 		{
 			return false;
 		}
 
-		internal override object GetSetting3(ChangePassword OAuthChannel, DoubleOps CacheEnabled, FlexCel.Core.ProxyBase RequestedSeats, FlexCel.Core.SparkleWatcher InPath)
+		internal override object GetSetting3(FlexCel.Core.ChangePassword OAuthChannel, FlexCel.Core.DoubleOps CacheEnabled, FlexCel.Core.ProxyBase RequestedSeats, FlexCel.Core.SparkleWatcher InPath)
 		{
 			TimerMessage FindObject = new TimerMessage();
 			FindObject.EqualTo = CacheEnabled.ColumnEndTime;

@@ -388,6 +388,13 @@ namespace FlexCel.Core
         JobRunTime,
         OriginalPanel,
         Defaults,
+
+        // The cached aggregates of the functions under NotFound name four of the slots above; each name takes one
+        // slot that no other name uses, so the caches stay apart.
+        Max = SlaveOk,
+        MaxA = Decimal128,
+        Min = JobRunTime,
+        MinA = OriginalPanel,
     }
 
     internal enum StubComposer

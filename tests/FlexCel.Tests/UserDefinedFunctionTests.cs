@@ -36,5 +36,121 @@ namespace FlexCel.Tests
 			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Call(new QuotientImpl(), 7.0));
 			Assert.Equal(TFlxFormulaErrorValue.ErrNA, Call(new QuotientImpl(), TFlxFormulaErrorValue.ErrNA, 2.0));
 		}
+
+		[Fact]
+		public void BaseConversionsUseTenDigitTwosComplement()
+		{
+			Assert.Equal(100.0, Call(new Bin2DecImpl(), "1100100"));
+			// A number argument is read by its digits.
+			Assert.Equal(100.0, Call(new Bin2DecImpl(), 1100100.0));
+			Assert.Equal(-512.0, Call(new Bin2DecImpl(), "1000000000"));
+			Assert.Equal(-100.0, Call(new Hex2DecImpl(), "FFFFFFFF9C"));
+			Assert.Equal("1001", Call(new Dec2BinImpl(), 9.0, 4.0));
+			Assert.Equal("1110011100", Call(new Dec2BinImpl(), -100.0));
+			Assert.Equal("7777777634", Call(new Dec2OctImpl(), -100.0));
+			Assert.Equal("00001111", Call(new Hex2BinImpl(), "f", 8.0));
+			Assert.Equal("7777777400", Call(new Hex2OctImpl(), "FFFFFFFF00"));
+			Assert.Equal("40", Call(new Oct2HexImpl(), "100"));
+			// Out of range, too few places, a bad digit or more than 10 digits give #NUM!.
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new Dec2BinImpl(), 512.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new Dec2HexImpl(), 100.0, 1.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new Bin2DecImpl(), "102"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new Hex2DecImpl(), "10000000000"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new Hex2BinImpl(), "200"));
+		}
+
+		[Fact]
+		public void CouponAndDayCountFunctionsFollowTheBasis()
+		{
+			// Settlement 25-Jan-2011, maturity 15-Nov-2011, semiannual, actual/actual.
+			object[] args = { 40568.0, 40862.0, 2.0, 1.0 };
+			Assert.Equal(71.0, Call(new CoupDaysBSImpl(), args));
+			Assert.Equal(181.0, Call(new CoupDaysImpl(), args));
+			Assert.Equal(110.0, Call(new CoupDaysNCImpl(), args));
+			Assert.Equal(40678.0, Call(new CoupNCDImpl(), args));
+			Assert.Equal(2.0, Call(new CoupNumImpl(), args));
+			Assert.Equal(40497.0, Call(new CoupPCDImpl(), args));
+			// 30/360 (the default basis): 15-Nov to 25-Jan is 70 days of a 180-day period.
+			Assert.Equal(70.0, Call(new CoupDaysBSImpl(), 40568.0, 40862.0, 2.0));
+			Assert.Equal(110.0, Call(new CoupDaysNCImpl(), 40568.0, 40862.0, 2.0));
+			// A maturity on the last day of a month keeps coupons on month ends: 30-Jun gives 31-Dec.
+			Assert.Equal(40543.0, Call(new CoupPCDImpl(), 40558.0, 40724.0, 2.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new CoupNumImpl(), 40568.0, 40862.0, 3.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new CoupNumImpl(), 40862.0, 40568.0, 2.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new CoupNumImpl(), 40568.0, 40862.0, 2.0, 5.0));
+
+			// 1-Jan-2012 to 30-Jul-2012.
+			Assert.Equal(0.58055556, (double)Call(new YearFracImpl(), 40909.0, 41120.0), 8);
+			Assert.Equal(0.57650273, (double)Call(new YearFracImpl(), 40909.0, 41120.0, 1.0), 8);
+			Assert.Equal(0.57808219, (double)Call(new YearFracImpl(), 41120.0, 40909.0, 3.0), 8);
+
+			Assert.Equal(10.9191453, (double)Call(new DurationImpl(false), 43282.0, 54058.0, 0.08, 0.09, 2.0, 1.0), 7);
+			Assert.Equal(5.73567, (double)Call(new DurationImpl(true), 39448.0, 42370.0, 0.08, 0.09, 2.0, 1.0), 5);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new DurationImpl(false), 39448.0, 42370.0, -0.08, 0.09, 2.0, 1.0));
+		}
+
+		[Fact]
+		public void WorkDaysSkipTheWeekendAndDatesMoveByMonthsAndWeeks()
+		{
+			// 1-Oct-2012 to 1-Mar-2013, in either order.
+			Assert.Equal(110.0, Call(new NetWorkDaysImpl(false), 41183.0, 41334.0));
+			Assert.Equal(-110.0, Call(new NetWorkDaysImpl(false), 41334.0, 41183.0));
+			// 1-Jan-2006 to 1-Feb-2006 with Friday-Saturday, and with Wednesday-Sunday as weekend.
+			Assert.Equal(24.0, Call(new NetWorkDaysImpl(true), 38718.0, 38749.0, 7.0));
+			Assert.Equal(22.0, Call(new NetWorkDaysImpl(true), 38718.0, 38749.0, "0010001"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Call(new NetWorkDaysImpl(true), 38718.0, 38749.0, "1111111"));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new NetWorkDaysImpl(true), 38718.0, 38749.0, 8.0));
+
+			// 151 working days after 1-Oct-2008 is 30-Apr-2009.
+			Assert.Equal(39933.0, Call(new WorkDayImpl(false), 39722.0, 151.0));
+			Assert.Equal(39722.0, Call(new WorkDayImpl(false), 39933.0, -151.0));
+			// From 1-Jan-2012: 90 days with Sunday as weekend, 30 with Saturday.
+			Assert.Equal(41013.0, Call(new WorkDayImpl(true), 40909.0, 90.0, 11.0));
+			Assert.Equal(40944.0, Call(new WorkDayImpl(true), 40909.0, 30.0, 17.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new WorkDayImpl(true), 40909.0, 30.0, 0.0));
+
+			// EOMONTH from 1-Jan-2011: 28-Feb-2011 and 31-Oct-2010.
+			Assert.Equal(40602.0, Call(new EOMonthImpl(), 40544.0, 1.0));
+			Assert.Equal(40482.0, Call(new EOMonthImpl(), 40544.0, -3.0));
+
+			// 9-Mar-2012 with weeks from Sunday and from Monday; 1-Jan-2012 is ISO week 52 of 2011.
+			Assert.Equal(10.0, Call(new WeekNumImpl(), 40977.0));
+			Assert.Equal(11.0, Call(new WeekNumImpl(), 40977.0, 2.0));
+			Assert.Equal(52.0, Call(new WeekNumImpl(), 40909.0, 21.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new WeekNumImpl(), 40977.0, 3.0));
+		}
+
+		[Fact]
+		public void EngineeringAndFinanceFunctionsCheckTheirArguments()
+		{
+			Assert.Equal(0.0, Call(new DeltaImpl(), 5.0, 4.0));
+			Assert.Equal(1.0, Call(new DeltaImpl(), 0.0));
+			Assert.Equal(1.0, Call(new GeStepImpl(), -4.0, -5.0));
+			Assert.Equal(0.0, Call(new GeStepImpl(), -1.0));
+
+			Assert.Equal(1.125, (double)Call(new DollarDeImpl(), 1.02, 16.0), 10);
+			Assert.Equal(1.3125, (double)Call(new DollarDeImpl(), 1.1, 32.0), 10);
+			Assert.Equal(1.02, (double)Call(new DollarFrImpl(), 1.125, 16.0), 10);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new DollarDeImpl(), 1.02, -1.0));
+			Assert.Equal(TFlxFormulaErrorValue.ErrDiv0, Call(new DollarFrImpl(), 1.125, 0.5));
+
+			Assert.Equal(0.053542667, (double)Call(new EffectImpl(), 0.0525, 4.0), 9);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new EffectImpl(), 0.0525, 0.5));
+
+			Assert.Equal(48.0, Call(new FactDoubleImpl(), 6.0));
+			Assert.Equal(105.0, Call(new FactDoubleImpl(), 7.9));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new FactDoubleImpl(), -2.0));
+
+			Assert.Equal(1260.0, Call(new MultinomialImpl(), 2.0, new object[,] { { 3.0, 4.0 } }));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new MultinomialImpl(), 2.0, -1.0));
+
+			// cos(pi/4) by its series: 1 - x^2/2! + x^4/4! - x^6/6!.
+			Assert.Equal(0.707103, (double)Call(new SeriesSumImpl(), System.Math.PI / 4, 0.0, 2.0,
+				new object[,] { { 1.0 }, { -1 / 2.0 }, { 1 / 24.0 }, { -1 / 720.0 } }), 6);
+
+			double r = (double)Call(new RandBetweenImpl(), 1.5, 3.5);
+			Assert.True(r == 2 || r == 3);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new RandBetweenImpl(), 5.0, 1.0));
+		}
 	}
 }

@@ -38,6 +38,9 @@ namespace FlexCel.AddinFunctions
 			int maxParams = ToRadix == 10 ? 1 : 2;
 			if (parameters.Length < 1 || parameters.Length > maxParams) return TFlxFormulaErrorValue.ErrValue;
 
+			// A boolean is no number for these functions: BIN2DEC(TRUE) is #VALUE!.
+			if (parameters[0] is bool) return TFlxFormulaErrorValue.ErrValue;
+
 			double number;
 			if (FromRadix == 10)
 			{

@@ -13,6 +13,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Inside the outline.
 		/// </summary>
-		Inset = 1
+		Inset = 1,
+
+		/// <summary>
+		/// The same as Inset.
+		/// </summary>
+		Inside = Inset
 	}
 }

@@ -23,7 +23,7 @@ namespace FlexCel.Core
             {
                 if (aItems == null) 
                 {
-                    FItems = ExcelTools.ExcelTools.EmptyArray<TBlipTransform>(); 
+                    FItems = Array.Empty<TBlipTransform>(); 
                     return;
                 }
 

@@ -506,9 +506,9 @@ namespace FlexCel.Render
             TArrowStyle RequiredAttachments = (TArrowStyle)AppName.ShapeOptions.AsLong(TShapeOption.lineStartArrowhead, (int)TArrowStyle.None);
             if (RequiredAttachments != TArrowStyle.None)
             {
-                long arrowlength = AppName.ShapeOptions.AsLong(TShapeOption.lineStartArrowLength, (int)TArrowLength.Medium);
+                long arrowlength = AppName.ShapeOptions.AsLong(TShapeOption.lineStartArrowLength, (int)TArrowLen.Medium);
                 double xd = Sequence(arrowlength);
-                long arrowwidth = AppName.ShapeOptions.AsLong(TShapeOption.lineStartArrowWidth, (int)TArrowLength.Medium);
+                long arrowwidth = AppName.ShapeOptions.AsLong(TShapeOption.lineStartArrowWidth, (int)TArrowLen.Medium);
                 double yd = ReadRoles(arrowwidth);
 
                 WriteNewEpoch(BinaryResource, JaronOn2, Mx, My, NX, NY, RequiredAttachments, xd, yd, BSerialID);
@@ -517,9 +517,9 @@ namespace FlexCel.Render
             RequiredAttachments = (TArrowStyle)AppName.ShapeOptions.AsLong(TShapeOption.lineEndArrowhead, (int)TArrowStyle.None);
             if (RequiredAttachments != TArrowStyle.None)
             {
-                long arrowlength = AppName.ShapeOptions.AsLong(TShapeOption.lineEndArrowLength, (int)TArrowLength.Medium);
+                long arrowlength = AppName.ShapeOptions.AsLong(TShapeOption.lineEndArrowLength, (int)TArrowLen.Medium);
                 double xd = Sequence(arrowlength);
-                long arrowwidth = AppName.ShapeOptions.AsLong(TShapeOption.lineEndArrowWidth, (int)TArrowLength.Medium);
+                long arrowwidth = AppName.ShapeOptions.AsLong(TShapeOption.lineEndArrowWidth, (int)TArrowLen.Medium);
                 double yd = ReadRoles(arrowwidth);
 
                 WriteNewEpoch(BinaryResource, JaronOn2, X, Y, X2, Y2, RequiredAttachments, xd, yd, BSerialID);
@@ -1419,9 +1419,9 @@ namespace FlexCel.Render
                 TArrowStyle RequiredAttachments = (TArrowStyle)Executors.ShapeOptions.AsLong(TShapeOption.lineStartArrowhead, (int)TArrowStyle.None);
                 if (RequiredAttachments != TArrowStyle.None)
                 {
-                    long arrowlength = Executors.ShapeOptions.AsLong(TShapeOption.lineStartArrowLength, (int)TArrowLength.Medium);
+                    long arrowlength = Executors.ShapeOptions.AsLong(TShapeOption.lineStartArrowLength, (int)TArrowLen.Medium);
                     double xd = Sequence(arrowlength);
-                    long arrowwidth = Executors.ShapeOptions.AsLong(TShapeOption.lineStartArrowWidth, (int)TArrowLength.Medium);
+                    long arrowwidth = Executors.ShapeOptions.AsLong(TShapeOption.lineStartArrowWidth, (int)TArrowLen.Medium);
                     double yd = ReadRoles(arrowwidth);
 
                     WriteNewEpoch(DefaultWeight, JaronOn, Right, Top, Left, Top, RequiredAttachments, xd, yd, XmlData2);
@@ -1430,9 +1430,9 @@ namespace FlexCel.Render
                 RequiredAttachments = (TArrowStyle)Executors.ShapeOptions.AsLong(TShapeOption.lineEndArrowhead, (int)TArrowStyle.None);
                 if (RequiredAttachments != TArrowStyle.None)
                 {
-                    long arrowlength = Executors.ShapeOptions.AsLong(TShapeOption.lineEndArrowLength, (int)TArrowLength.Medium);
+                    long arrowlength = Executors.ShapeOptions.AsLong(TShapeOption.lineEndArrowLength, (int)TArrowLen.Medium);
                     double xd = Sequence(arrowlength);
-                    long arrowwidth = Executors.ShapeOptions.AsLong(TShapeOption.lineEndArrowWidth, (int)TArrowLength.Medium);
+                    long arrowwidth = Executors.ShapeOptions.AsLong(TShapeOption.lineEndArrowWidth, (int)TArrowLen.Medium);
                     double yd = ReadRoles(arrowwidth);
 
                     WriteNewEpoch(DefaultWeight, JaronOn, Right, Top, Right, Bottom, RequiredAttachments, xd, yd, XmlData2);

@@ -63,6 +63,51 @@ namespace FlexCel.Render
 			}
 		}
 
+		#region Names the other parts read these fields by
+		private THtmlVersion b82f26fa09fd54808823af4956713508a => FixedMask;
+		private string w1bcfb2b3f8f04f98a63e5d017094f482 => TestClass;
+		private THidePrintObjects OctalInteger => CheckProviderByName;
+		private FlexCelHtmlExport ChainLinks => MergeExpressions;
+		private THtmlSpreadView bd22677c4f6594f0fa8797ebf7865cfa3 => FastestProcessFlow;
+		private ReplicaSetTag ShowHelpJson => SerializeField;
+		private THtmlStyle z16c5d4c1ae06494abc9948f2b59057d7 => CssVersion_;
+		private THtmlFileFormat REFTYPE => WritePartId;
+		private bool CHECKED => ObjectToChecksum;
+		private static double SetEndOfFile(ExcelFile workbook, bool usePrintScale) => SendLiteral1(workbook, usePrintScale);
+		private const string BlueChannel = ShoxErrorNumber;
+		private const string Indigo = DefaultDatetimeFormat;
+		private const string TState = DarkProperty;
+		private const string Pluralizer = CountCube;
+		private const string PolyOuts = ProducerNumberFormat;
+		private double HaveName => UnloadPackageFragments;
+		private TUIColor ErrorCallback => HasDataSourceEditFormUrl;
+		private string Indented { get { return Rectification; } set { Rectification = value; } }
+		private const double Authenticators = Second;
+		private string f0b41e7c59c654e6889c19dc26d252ae3 => HeadingAttributes;
+		private string a4408699d05834596acc93b325a45a0d9 => ImgHyperLinkDisplay;
+		#endregion
+
+		/// <summary>
+		/// CSS of the heading cells: the look that <see cref="HeadingAttributes"/> gives them in HTML 3.2.
+		/// </summary>
+		private const string OpenDefault = "background-color:#E7E7E7;text-align:center;border:1px solid black;";
+
+		/// <summary>
+		/// Width in points of the column of row headings, set by <see cref="FindHomeChain"/>.
+		/// </summary>
+		private double Gen2Size;
+
+		#region Options the export sets after creating the engine
+		/// <summary>Named ranges that start at a cell get an anchor with their id.</summary>
+		internal bool ErrorResult = true;
+		/// <summary>Hyperlinks open in a new window.</summary>
+		internal bool NewParameter;
+		/// <summary>Images are written inside the page as data URIs instead of being saved.</summary>
+		internal bool CreatedTables;
+		/// <summary>In MHTML, images are linked by content id ("cid:") instead of by their location.</summary>
+		internal bool StartNode;
+		#endregion
+
 		public CastEnumerable(string prefix, THtmlVersion version, THtmlFileFormat fileFormat, TMimeWriter mimeWriter, THidePrintObjects hideObjects, THtmlFixes undefined, bool keepTextOnOneLine, ReplicaSetTag reserveContainer, double scale, string memosAsPre, bool compressWhiteSpace, bool includeFileNameInCSS, bool imagesAsPng, TUIColor hiddenIndicatorColor, bool showHiddenIndicators, bool createSpreadsheetML, THtmlSpreadView view, FlexCelHtmlExport flexCelImgExport)
 		{
 			FixedMask = version;
@@ -91,6 +136,10 @@ namespace FlexCel.Render
 			UnloadPackageFragments = SendLiteral1(workbook, AccumulateQueryCalibrations);
 			MissingIdProperty = ExcelMetrics.ColMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
 			MonthOfYear = ExcelMetrics.RowMultDisplay(workbook) * 100 / 72 / UnloadPackageFragments;
+			// The heading width is in the units of column widths; with no width of its own (or one
+			// measured from the font, which needs a graphics the HTML export has not) the default of
+			// 920 that the page renderer (HtmlStylizer) uses is taken.
+			Gen2Size = Math.Round((workbook.HeadingColWidth > 0 ? workbook.HeadingColWidth : 920) / MissingIdProperty, 2);
 		}
 
 		internal static double SendLiteral1(ExcelFile workbook, bool designMode)
@@ -230,14 +279,14 @@ namespace FlexCel.Render
 			{
 				UIRequestTools r;
 				if (a.OffsetComparer.InitLookup(format, UnloadPackageFragments, out r)) return r;
-				int oldSeries = a.OffsetComparer.HelpHtmlUrl;
+				int oldSeries = a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8;
 				a.OffsetComparer.OnCollapsing(workbook, section.ProtectedField, format, HasDataSourceEditFormUrl,
 					 UnloadPackageFragments);
 				if (a.Data != null)
 				{
 					if (oldSeries == 0) TestBsonMinKey(a.Data, editMode, ValidateResult.GetStringIndex<string>(), ValidateResult.GetStringIndex<string>(), null);
 					r = a.OffsetComparer[format, UnloadPackageFragments];
-					if (oldSeries < a.OffsetComparer.HelpHtmlUrl) TraceException(a.Data, r.ReadPoint, r.SButton);
+					if (oldSeries < a.OffsetComparer.a58923216f48a43c4a4c48b7906cde0a8) TraceException(a.Data, r.ReadPoint, r.SButton);
 					return r;
 				}
 			}

@@ -1,0 +1,49 @@
+using FlexCel.Core;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	public class DataConnectionTests
+	{
+		private static TDataConnection TextConnection(TDataConnectionFieldType secondField, TDataConnectionQualifier qualifier)
+		{
+			TDataConnection c = new TDataConnection();
+			c.Name = "orders";
+			c.ConnectionType = TDataConnectionType.Text;
+			c.Credentials = TDataConnectionCredentialMethod.None;
+			c.TextImportProperties = new TDataConnectionTextImportProperties();
+			c.TextImportProperties.FileType = TDataConnectionFileType.Mac;
+			c.TextImportProperties.Qualifier = qualifier;
+			TDataConnectionTextField f1 = new TDataConnectionTextField();
+			f1.Position = 0;
+			f1.FieldType = TDataConnectionFieldType.Text;
+			TDataConnectionTextField f2 = new TDataConnectionTextField();
+			f2.Position = 8;
+			f2.FieldType = secondField;
+			c.TextImportProperties.TextFields.Add(f1);
+			c.TextImportProperties.TextFields.Add(f2);
+			return c;
+		}
+
+		[Fact]
+		public void ConnectionsCompareByTheirTextImportSettings()
+		{
+			TDataConnections a = new TDataConnections();
+			a.Add(TextConnection(TDataConnectionFieldType.DayMonthYear, TDataConnectionQualifier.SingleQuote));
+			TDataConnections b = new TDataConnections();
+			b.Add(TextConnection(TDataConnectionFieldType.DayMonthYear, TDataConnectionQualifier.SingleQuote));
+			Assert.Equal(a, b);
+			Assert.Equal(a.GetHashCode(), b.GetHashCode());
+
+			// A date order or a qualifier of one field is enough to tell two imports apart.
+			Assert.NotEqual(a[0], TextConnection(TDataConnectionFieldType.MonthDayYear, TDataConnectionQualifier.SingleQuote));
+			Assert.NotEqual(a[0], TextConnection(TDataConnectionFieldType.DayMonthYear, TDataConnectionQualifier.DoubleQuote));
+
+			// A connection without settings takes the defaults of the file format.
+			TDataConnectionTextImportProperties empty = new TDataConnectionTextImportProperties();
+			Assert.Equal(TDataConnectionFileType.Windows, empty.FileType);
+			Assert.Equal(TDataConnectionQualifier.DoubleQuote, empty.Qualifier);
+			Assert.Equal(TDataConnectionCredentialMethod.Integrated, new TDataConnection().Credentials);
+		}
+	}
+}

@@ -19,6 +19,14 @@ namespace FlexCel.Core
 			if (Properties.EffectLst == null) Properties.EffectLst = new TEffectList();
 		}
 
+		/// <summary>
+		/// True when the style has a shadow outside the shape.
+		/// </summary>
+		public bool HasOuterShadowEffect()
+		{
+			return Properties != null && Properties.EffectLst != null && Properties.EffectLst.OuterShadow != null;
+		}
+
 		/// <summary>Two effect styles are equal when they hold the same effects.</summary>
 		public override bool Equals(object obj)
 		{

@@ -30,6 +30,14 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Creates a line without join, miter limit or arrows.
+		/// </summary>
+		public TLineStyle(TFillStyle aFill, int? aWidth, TPenAlignment? aPenAlignment, TLineCap? aLineCap, TCompoundLineType? aCompoundLineType, TLineDashing? aDashing)
+			: this(aFill, aWidth, aPenAlignment, aLineCap, aCompoundLineType, aDashing, null, null, null, null)
+		{
+		}
+
+		/// <summary>
 		/// Creates a line without miter limit or arrows.
 		/// </summary>
 		public TLineStyle(TFillStyle aFill, int? aWidth, TPenAlignment? aPenAlignment, TLineCap? aLineCap, TCompoundLineType? aCompoundLineType, TLineDashing? aDashing, TLineJoin? aJoin)

@@ -152,7 +152,7 @@ namespace FlexCel.Draw
 		{
 			paint.Color = pen.Color;
 			paint.StrokeWidth = (float)pen.Width;
-			if (pen.DashStyle != TDashStyle.Solid)
+			if (pen.DashStyle != TUIDashStyle.Solid)
 			{
 				// The dash pattern depends on width and cap, so it must be rebuilt whenever either
 				// changes.

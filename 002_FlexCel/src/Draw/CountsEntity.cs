@@ -193,7 +193,7 @@ namespace FlexCel.Draw
 		{
 			paint.Color = (SKColor)pen.Color;
 			paint.StrokeWidth = (float)pen.Width;
-			if (pen.DashStyle != TDashStyle.Solid)
+			if (pen.DashStyle != TUIDashStyle.Solid)
 			{
 				// The effect is disposed at the end of this block while the paint still refers to
 				// it, so the paint must be used right after ApplyPen inside the caller's scope.

@@ -145,7 +145,7 @@ namespace FlexCel.Draw
 			result.Color = (SKColor)pen.Color;
 			result.StrokeWidth = (float)pen.Width;
 
-			if (pen.DashStyle != TDashStyle.Solid) 
+			if (pen.DashStyle != TUIDashStyle.Solid) 
 			{
 				// The path effect is disposed on leaving the block while the paint still refers to
 				// it; the drawing code depends on the paint keeping its own reference.

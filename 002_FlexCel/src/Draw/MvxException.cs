@@ -156,7 +156,7 @@ namespace FlexCel.Draw
             paint.Color = (SKColor)pen.Color;
             paint.StrokeWidth = (float)pen.Width;
 
-            if (pen.DashStyle != TDashStyle.Solid)
+            if (pen.DashStyle != TUIDashStyle.Solid)
             {
                 // The effect is assigned and then disposed at the end of the using block while the
                 // paint still refers to it. The paint must be drawn with before any later change.

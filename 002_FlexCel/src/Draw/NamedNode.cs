@@ -161,7 +161,7 @@ namespace FlexCel.Draw
 			paint.StrokeWidth = (float)pen.Width;
 			// Dash lengths are scaled from the pen width and line cap. The effect is disposed
 			// right after it is assigned, and the paint keeps its own reference to it.
-			if (pen.DashStyle != FlexCel.Core.TDashStyle.Solid)
+			if (pen.DashStyle != FlexCel.Core.TUIDashStyle.Solid)
 			{
 				float[] sizes = FlexCel.Core.DashCalculator.GetDashStyleFloat(pen.DashStyle, pen.Width, pen.LineCap, true);
                 using (var effect = SKPathEffect.CreateDash(sizes, 0))

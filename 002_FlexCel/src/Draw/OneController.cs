@@ -155,7 +155,7 @@ namespace FlexCel.Draw
 		{
 			paint.Color = (SKColor)pen.Color;
 			paint.StrokeWidth = (float)pen.Width;
-			if (pen.DashStyle != TDashStyle.Solid)
+			if (pen.DashStyle != TUIDashStyle.Solid)
 			{
 				using SKPathEffect effect = SKPathEffect.CreateDash(DashCalculator.GetDashStyleFloat(pen.DashStyle, pen.Width, pen.LineCap, true), 0);
 				paint.PathEffect = effect;

@@ -254,7 +254,7 @@ namespace FlexCel.Draw
 			paint.Color = (SKColor)pen.Color;
 			paint.StrokeWidth = (float)pen.Width;
 
-			if (pen.DashStyle != TDashStyle.Solid)
+			if (pen.DashStyle != TUIDashStyle.Solid)
 			{
 				// The paint takes its own reference to the effect, so disposing the local one here
 				// does not remove the dash.

@@ -195,7 +195,7 @@ namespace FlexCel.Draw
             p.Color = (Android.Graphics.Color)pen.Color;
             p.StrokeWidth = (float)(pen.Width);
 
-            if (pen.DashStyle != TDashStyle.Solid)
+            if (pen.DashStyle != TUIDashStyle.Solid)
             {
                 // The Paint is handed the effect inside this using block, so the effect object is
                 // disposed once the call returns.

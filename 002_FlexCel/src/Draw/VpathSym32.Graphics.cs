@@ -164,7 +164,7 @@ namespace FlexCel.Draw
         {
             Paint.Color = (SKColor)Pen.Color;
             Paint.StrokeWidth = (float)Pen.Width;
-            if (Pen.DashStyle != TDashStyle.Solid)
+            if (Pen.DashStyle != TUIDashStyle.Solid)
             {
                 // The path effect is only released here after the paint has taken a reference to
                 // it.

@@ -11,8 +11,8 @@ namespace FlexCel.Core
 		public TThemeFontScheme()
 		{
 			Name = "Office";
-			MajorFont = new TThemeFont(new TThemeTextFont("Cambria", "02040503050406030204", TPitchFamily.VARIABLE_PITCH__ROMAN_FONT_FAMILY, TFontCharSet.ANSI), null, null);
-			MinorFont = new TThemeFont(new TThemeTextFont("Calibri", "020F0502020204030204", TPitchFamily.VARIABLE_PITCH__SWISS_FONT_FAMILY, TFontCharSet.ANSI), null, null);
+			MajorFont = new TThemeFont(new TThemeTextFont("Cambria", "02040503050406030204", TPitchFamily.VARIABLE_PITCH__ROMAN_FONT_FAMILY, TFontCharSet.ANSI), default(TThemeTextFont), default(TThemeTextFont));
+			MinorFont = new TThemeFont(new TThemeTextFont("Calibri", "020F0502020204030204", TPitchFamily.VARIABLE_PITCH__SWISS_FONT_FAMILY, TFontCharSet.ANSI), default(TThemeTextFont), default(TThemeTextFont));
 		}
 
 		/// <summary>Name of the scheme.</summary>

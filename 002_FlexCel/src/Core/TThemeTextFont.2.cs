@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	public partial class TThemeTextFont
+	public partial struct TThemeTextFont
 	{
 		#region Theme references
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			TThemeFont font = Typeface.StartsWith("+mj") ? theme.Elements.FontScheme.MajorFont : theme.Elements.FontScheme.MinorFont;
 			if (font == null) return Typeface;
 			TThemeTextFont result = Typeface.EndsWith("-ea") ? font.EastAsian : Typeface.EndsWith("-cs") ? font.ComplexScript : font.Latin;
-			if (result == null || result.Typeface == null || result.Typeface.StartsWith("+")) return Typeface;
+			if (result.Typeface == null || result.Typeface.StartsWith("+")) return Typeface;
 			return result.Typeface;
 		}
 		#endregion

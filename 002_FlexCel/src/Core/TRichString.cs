@@ -45,6 +45,14 @@ public sealed class TRichString : ICloneable, IComparable
 	}
 
 	/// <summary>
+	/// Creates a rich string from runs collected in a list, whose fonts are those of a font list. The same as the
+	/// constructor that takes an array.
+	/// </summary>
+	public TRichString(string aValue, System.Collections.Generic.List<TRTFRun> aRTFRuns, IFlexCelFontList aFontList) : this(aValue, aRTFRuns == null ? null : aRTFRuns.ToArray(), aFontList, true)
+	{
+	}
+
+	/// <summary>
 	/// Creates a rich string whose runs point to the fonts of a font list. The fonts are copied. With aCheckRuns
 	/// true, runs that start at or after the end of the text are dropped and the rest sorted; with false the runs
 	/// are kept as given.

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The outline of a shape: whether it has one.
 	/// </summary>
-	public class TShapeLine : ICloneable
+	public partial class TShapeLine : ICloneable
 	{
 		/// <summary>
 		/// Creates the outline of a shape with a line.

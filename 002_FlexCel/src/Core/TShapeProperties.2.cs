@@ -15,5 +15,10 @@ namespace FlexCel.Core
 			return Text.ToRichString(workbook, ShapeThemeFont);
 		}
 		#endregion
+
+		#region Effects
+		/// <summary>Effects of the shape, such as its shadow, for shapes that have them given as DrawingML; null when none are set.</summary>
+		public TEffectStyle ShapeEffects { get; set; }
+		#endregion
 	}
 }

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A gradient fill of a drawing: its colors by position and whether it turns with the shape.
 	/// </summary>
-	public class TGradientFill : TFillStyle
+	public partial class TGradientFill : TFillStyle
 	{
 		/// <summary>
 		/// Creates a gradient fill.

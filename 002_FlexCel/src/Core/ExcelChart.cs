@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// A chart inside a sheet or a chart sheet. Use <see cref="ExcelFile"/> methods (GetChart, AddChart) to get an instance.
 	/// This class is abstract: the file adapter that holds the chart implements each member.
 	/// </summary>
-	public abstract class ExcelChart
+	public abstract class ExcelChart : IEmbeddedObjects
 	{
 		#region Properties
 		/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO.Compression;
 
 namespace FlexCel.Core
 {
@@ -10,7 +9,7 @@ namespace FlexCel.Core
 	public static class FlexCelConfig
 	{
 		#region Variables
-		private static CompressionLevel FPdfPngCompressionLevel = CompressionLevel.Optimal;
+		private static System.IO.Compression.CompressionLevel FPdfPngCompressionLevel = System.IO.Compression.CompressionLevel.Optimal;
 		private static int FMaxLambdaRecursion = 1024;
 		private static double FDpiForReadingImages = 0;
 		private static int FMaxFontsToCache = 100;
@@ -20,10 +19,10 @@ namespace FlexCel.Core
 
 		#region Properties
 		/// <summary>
-		/// Compression used for the deflated streams of PDF files and PNG images. <see cref="CompressionLevel.Optimal"/>
-		/// by default; <see cref="CompressionLevel.Fastest"/> makes bigger files faster.
+		/// Compression used for the deflated streams of PDF files and PNG images. <see cref="System.IO.Compression.CompressionLevel.Optimal"/>
+		/// by default; <see cref="System.IO.Compression.CompressionLevel.Fastest"/> makes bigger files faster.
 		/// </summary>
-		public static CompressionLevel PdfPngCompressionLevel
+		public static System.IO.Compression.CompressionLevel PdfPngCompressionLevel
 		{
 			get { return FPdfPngCompressionLevel; }
 			set { FPdfPngCompressionLevel = value; }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize
+	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize, IEmbeddedObjects
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -1006,7 +1006,22 @@ namespace FlexCel.Core
 		/// Inserts count copies of a range of sourceWorkbook (or this workbook, when null) at destRow, destCol of the
 		/// active sheet.
 		/// </summary>
-		public abstract void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet);
+		public void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet)
+		{
+			InsertAndCopyRange(sourceRange, destRow, destCol, count, insertMode, copyMode, sourceWorkbook, sourceSheet, null);
+		}
+
+		/// <summary>
+		/// Inserts count copies of a range of sourceWorkbook (or this workbook, when null) at destRow, destCol of the
+		/// active sheet. When objectsInRange is not null, the objects copied and the shape ids of their copies are
+		/// recorded in it.
+		/// </summary>
+		public abstract void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet, TExcelObjectList objectsInRange);
+
+		/// <summary>
+		/// Adds to objects the objects of the active sheet that are inside a range of cells.
+		/// </summary>
+		public abstract void GetObjectsInRange(TXlsCellRange range, TExcelObjectList objects);
 
 		/// <summary>
 		/// Deletes a range of the active sheet, shifting the cells as insertMode says.
@@ -1260,6 +1275,18 @@ namespace FlexCel.Core
 		/// Reads the image of an object into imageData; with usesObjectIndex, imageIndex is an object index.
 		/// </summary>
 		public abstract void GetImage(int imageIndex, string objectPath, ref TXlsImgType imageType, Stream imageData, bool usesObjectIndex);
+
+		/// <summary>
+		/// Reads the alternate (svg) image of an object into outStream; with usesObjectIndex, imageIndex is an
+		/// object index.
+		/// </summary>
+		public abstract void GetImageAlternate(int imageIndex, string objectPath, out TXlsImgType imageType, Stream outStream, bool usesObjectIndex);
+
+		/// <summary>
+		/// Changes the text of an object of the active sheet, found by objectIndex and objectPath as in
+		/// GetObjectProperties.
+		/// </summary>
+		public abstract void SetObjectText(int objectIndex, string objectPath, TRichString text);
 
 		/// <summary>
 		/// The background image of the active sheet, or null.

@@ -1538,7 +1538,7 @@ namespace FlexCel.Core
 		public abstract double WidthCorrection { get; set; }
 
 		/// <summary>
-		/// Resolution of the screen, in dots per inch, used to measure objects in pixels.
+		/// Scaling of the screen in percent (100 is a 96 dpi screen), used to measure objects in pixels as that screen shows them.
 		/// </summary>
 		public abstract int ScreenScaling { get; set; }
 

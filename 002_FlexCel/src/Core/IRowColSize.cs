@@ -35,7 +35,7 @@ namespace FlexCel.Core
 		/// <summary>Factor applied to row heights.</summary>
 		double HeightCorrection { get; set; }
 
-		/// <summary>Resolution of the screen, in dots per inch.</summary>
+		/// <summary>Scaling of the screen in percent (100 is a 96 dpi screen).</summary>
 		int ScreenScaling { get; set; }
 
 		/// <summary>Cached width of the default font.</summary>

@@ -104,6 +104,16 @@ internal class AppBarButton
     }
   }
 
+  /// <summary>
+  /// The index of the sheets by name: the same object as e711527a3caed4833979afb6ee3337b0c.
+  /// </summary>
+  internal EntryThisSym NameIndex => entries;
+
+  /// <summary>
+  /// The sheet entries: the same object as k568ce444e6bd4df49cc064dee3635576.
+  /// </summary>
+  internal RepositoryStub Items => repository;
+
   internal void DryRunTypeMap(SybevoEncoder encoder)
   {
     BitVector16.ForProperty(ref flags, encoder);

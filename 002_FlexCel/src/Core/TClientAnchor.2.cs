@@ -44,9 +44,13 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Sizes
+		/// <summary>
+		/// Pixels are those of a screen at 100% (96 dpi); the callers scale them by ScreenScaling / 100 where a
+		/// scaled screen matters.
+		/// </summary>
 		private static double Dpi(IRowColSize rc)
 		{
-			return rc.ScreenScaling > 0 ? rc.ScreenScaling : 96;
+			return 96;
 		}
 
 		/// <summary>
@@ -59,16 +63,13 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Width of a column in pixels: the width in characters times the width of a character of the
-		/// default font (7 pixels at 96 dpi for an 11 point font).
+		/// Width of a column in pixels: the width in characters times the width of a digit of the default font,
+		/// as measured by <see cref="ExcelMetrics.GetFont0Width"/>.
 		/// </summary>
 		internal static double ColPix(IRowColSize rc, int col)
 		{
 			double correction = rc.WidthCorrection > 0 ? rc.WidthCorrection : 1;
-			TFlxFont font = rc.GetDefaultFont;
-			double fontPoints = font == null || font.Size20 <= 0 ? 11 : font.Size20 / 20.0;
-			double charPix = 7.0 * fontPoints / 11.0 * Dpi(rc) / 96.0;
-			return rc.GetColWidth(col, true) / 256.0 * charPix * correction;
+			return rc.GetColWidth(col, true) / 256.0 * ExcelMetrics.GetFont0Width(rc, true) * correction;
 		}
 
 		/// <summary>Offset of the left side inside its column, in pixels.</summary>

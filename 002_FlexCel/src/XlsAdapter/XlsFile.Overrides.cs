@@ -1,0 +1,591 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	public partial class XlsFile
+	{
+		#region Fields
+		private TReferenceStyle FormulaRefStyle = TReferenceStyle.A1;
+		private TExcelFileErrorActions FileErrorActions = TExcelFileErrorActions.None;
+		#endregion
+
+		#region Rendering and api options
+		/// <summary>
+		/// Version of Excel whose results the recalculation engine follows.
+		/// </summary>
+		public override TRecalcVersion RecalcVersion
+		{
+			get { return TheLogger; }
+			set { TheLogger = value; }
+		}
+
+		/// <summary>
+		/// How the indentation of cells is drawn when the file is rendered.
+		/// </summary>
+		public override TCellIndentationRendering CellIndentationRendering
+		{
+			get { return WindCnt; }
+			set { WindCnt = value; }
+		}
+
+		/// <summary>
+		/// Multiplies the margins of the cells when the file is rendered.
+		/// </summary>
+		public override double CellMarginFactor
+		{
+			get { return ViewedSegment; }
+			set { ViewedSegment = value; }
+		}
+
+		/// <summary>
+		/// Multiplies the spacing between lines of text when the file is rendered.
+		/// </summary>
+		public override double Linespacing
+		{
+			get { return SnTokenRidMap; }
+			set { SnTokenRidMap = value; }
+		}
+
+		/// <summary>
+		/// Multiplies the row heights when the file is rendered.
+		/// </summary>
+		public override double HeightCorrection
+		{
+			get { return CharSetNotSpec; }
+			set { CharSetNotSpec = value; }
+		}
+
+		/// <summary>
+		/// Multiplies the column widths when the file is rendered.
+		/// </summary>
+		public override double WidthCorrection
+		{
+			get { return NodesPool; }
+			set { NodesPool = value; }
+		}
+
+		/// <summary>
+		/// Screen scaling, in percent, used to measure the file.
+		/// </summary>
+		public override int ScreenScaling
+		{
+			get { return CompactKey; }
+			set { CompactKey = value; }
+		}
+
+		/// <summary>
+		/// When true, cell values are handed to the virtual reading events instead of being kept in memory.
+		/// </summary>
+		public override bool VirtualMode
+		{
+			get { return BulkIndex; }
+			set { BulkIndex = value; }
+		}
+
+		/// <summary>
+		/// When true, a file with errors is read as far as possible instead of failing.
+		/// </summary>
+		public override bool RecoveryMode
+		{
+			get { return CommandInstall; }
+			set { CommandInstall = value; }
+		}
+
+		/// <summary>
+		/// When true, the text of formulas is not parsed when entering cell values.
+		/// </summary>
+		public override bool IgnoreFormulaText
+		{
+			get { return QuarterBlock; }
+			set { QuarterBlock = value; }
+		}
+
+		/// <summary>
+		/// The conditions that throw an error while reading or writing a file, instead of being logged.
+		/// </summary>
+		public override TExcelFileErrorActions ErrorActions
+		{
+			get { return FileErrorActions; }
+			set { FileErrorActions = value; }
+		}
+
+		/// <summary>
+		/// Whether formulas read and write in A1 or R1C1 style.
+		/// </summary>
+		public override TReferenceStyle FormulaReferenceStyle
+		{
+			get { return FormulaRefStyle; }
+			set { FormulaRefStyle = value; }
+		}
+		#endregion
+
+		#region Calculation options
+		/// <summary>
+		/// When true, circular references are calculated by iteration.
+		/// </summary>
+		public override bool OptionsRecalcCircularReferences
+		{
+			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.HtmlFeedCodec; }
+			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.HtmlFeedCodec = value; }
+		}
+
+		/// <summary>
+		/// The most iterations when circular references are calculated.
+		/// </summary>
+		public override int OptionsRecalcMaxIterations
+		{
+			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.Aspect11; }
+			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.Aspect11 = value; }
+		}
+
+		/// <summary>
+		/// The largest change between two iterations that stops iterating.
+		/// </summary>
+		public override double OptionsRecalcMaxChange
+		{
+			get { Logical3(); return HttpPortCmd._WorkbookData.ForceJson.DataFormat; }
+			set { Logical3(); HttpPortCmd._WorkbookData.ForceJson.DataFormat = value; }
+		}
+
+		/// <summary>
+		/// How the objects of the workbook are shown.
+		/// </summary>
+		public override THideObjects OptionsHideObjects
+		{
+			get { Logical3(); return HttpPortCmd._WorkbookData.TableNameRegex; }
+			set { Logical3(); HttpPortCmd._WorkbookData.TableNameRegex = value; }
+		}
+		#endregion
+
+		#region Printing
+		/// <summary>
+		/// Page setup of the active sheet.
+		/// </summary>
+		private VenueResponse ActivePageSetup
+		{
+			get
+			{
+				Logical3();
+				return UsingClauses.RouteTries;
+			}
+		}
+
+		/// <summary>
+		/// Print options of the active sheet (orientation, black and white, draft...).
+		/// </summary>
+		public override TPrintOptions PrintOptions
+		{
+			get
+			{
+				return (TPrintOptions)ActivePageSetup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart);
+			}
+			set
+			{
+				VenueResponse setup = ActivePageSetup;
+				// Only the bits of TPrintOptions change; comments at end and the error display stay.
+				int keep = setup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart) & ~0xFF;
+				setup.PwdChar.ThrowProtocol(keep | ((int)value & 0xFF));
+			}
+		}
+
+		/// <summary>
+		/// Prints the row and column headings of the active sheet.
+		/// </summary>
+		public override bool PrintHeadings
+		{
+			get { Logical3(); return UsingClauses.DefaultUser.NoMutex; }
+			set { Logical3(); UsingClauses.DefaultUser.NoMutex = value; }
+		}
+
+		/// <summary>
+		/// Prints the grid lines of the active sheet.
+		/// </summary>
+		public override bool PrintGridLines
+		{
+			get { Logical3(); return UsingClauses.DefaultUser.ValueOption; }
+			set
+			{
+				Logical3();
+				UsingClauses.DefaultUser.ValueOption = value;
+				UsingClauses.DefaultUser.MoveAllForward = true;
+			}
+		}
+
+		/// <summary>
+		/// Centers the printed page horizontally.
+		/// </summary>
+		public override bool PrintHCentered
+		{
+			get { return ActivePageSetup.SWITCH; }
+			set { ActivePageSetup.SWITCH = value; }
+		}
+
+		/// <summary>
+		/// Centers the printed page vertically.
+		/// </summary>
+		public override bool PrintVCentered
+		{
+			get { return ActivePageSetup.MdFamORAssem; }
+			set { ActivePageSetup.MdFamORAssem = value; }
+		}
+
+		/// <summary>
+		/// When true the sheet prints in <see cref="PrintNumberOfHorizontalPages"/> by <see cref="PrintNumberOfVerticalPages"/> pages,
+		/// else at <see cref="PrintScale"/>.
+		/// </summary>
+		public override bool PrintToFit
+		{
+			get { Logical3(); return UsingClauses.DefaultUser.MachineKeyImpl.MAKEREF; }
+			set { Logical3(); UsingClauses.DefaultUser.MachineKeyImpl.MAKEREF = value; }
+		}
+
+		/// <summary>
+		/// Number of pages wide the sheet prints on when <see cref="PrintToFit"/> is true.
+		/// </summary>
+		public override int PrintNumberOfHorizontalPages
+		{
+			get { return ActivePageSetup.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708; }
+			set
+			{
+				if (value < 0 || value > 0xFFFF) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, value, "PrintNumberOfHorizontalPages", 0, 0xFFFF);
+				ActivePageSetup.PwdChar.e92d18f579ccb4f549cfefb98ed5b8708 = value;
+			}
+		}
+
+		/// <summary>
+		/// Number of pages tall the sheet prints on when <see cref="PrintToFit"/> is true.
+		/// </summary>
+		public override int PrintNumberOfVerticalPages
+		{
+			get { return ActivePageSetup.PwdChar.s23129394da6c411888bce9a01e5e0265; }
+			set
+			{
+				if (value < 0 || value > 0xFFFF) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, value, "PrintNumberOfVerticalPages", 0, 0xFFFF);
+				ActivePageSetup.PwdChar.s23129394da6c411888bce9a01e5e0265 = value;
+			}
+		}
+
+		/// <summary>
+		/// Print scale of the active sheet, in percent.
+		/// </summary>
+		public override int PrintScale
+		{
+			get { return ActivePageSetup.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92; }
+			set
+			{
+				if (value < 0 || value > 0xFFFF) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, value, "PrintScale", 0, 0xFFFF);
+				ActivePageSetup.PwdChar.x3a09c09e6b3a42a29a1b725e8ff89a92 = value;
+			}
+		}
+
+		/// <summary>
+		/// Number of the first printed page, or null for automatic numbering.
+		/// </summary>
+		public override int? PrintFirstPageNumber
+		{
+			get
+			{
+				if ((PrintOptions & TPrintOptions.UsePage) == 0) return null;
+				return ActivePageSetup.PwdChar.pc5742ba5b96349f1a20e894b524feee3;
+			}
+			set
+			{
+				ActivePageSetup.PwdChar.pc5742ba5b96349f1a20e894b524feee3 = value;
+				if (value.HasValue) PrintOptions |= TPrintOptions.UsePage;
+				else PrintOptions &= ~TPrintOptions.UsePage;
+			}
+		}
+
+		/// <summary>
+		/// Where the comments of the active sheet print.
+		/// </summary>
+		public override TPrintComments PrintComments
+		{
+			get
+			{
+				int options = ActivePageSetup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart);
+				// Bit 9 counts only when bit 5 is set.
+				if ((options & (1 << 5)) == 0) return TPrintComments.None;
+				return (options & (1 << 9)) != 0 ? TPrintComments.AtEnd : TPrintComments.AsDisplayed;
+			}
+			set
+			{
+				VenueResponse setup = ActivePageSetup;
+				int options = setup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart) & ~((1 << 5) | (1 << 9));
+				if (value != TPrintComments.None) options |= 1 << 5;
+				if (value == TPrintComments.AtEnd) options |= 1 << 9;
+				setup.PwdChar.ThrowProtocol(options);
+			}
+		}
+
+		/// <summary>
+		/// How cells with errors print (bits 10 and 11 of the print options).
+		/// </summary>
+		public override TPrintErrors PrintErrors
+		{
+			get
+			{
+				return (TPrintErrors)((ActivePageSetup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart) >> 10) & 3);
+			}
+			set
+			{
+				VenueResponse setup = ActivePageSetup;
+				int options = setup.PwdChar.OnCodeChanged(HttpPortCmd.ListBlobs(NugetFile - 1) != TSheetType.Chart) & ~(3 << 10);
+				setup.PwdChar.ThrowProtocol(options | (((int)value & 3) << 10));
+			}
+		}
+
+		/// <summary>
+		/// Paper size of the active sheet.
+		/// </summary>
+		public override TPaperSize PrintPaperSize
+		{
+			get { return (TPaperSize)ActivePageSetup.PwdChar.i617c117acc784cca9646fa79cdfb6cf3; }
+			set
+			{
+				// Paper size is limited to 16 bits.
+				if (value < 0 || (int)value > 0xFFFF) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, value, "PrintPageSize", 0, 0xFFFF);
+				ActivePageSetup.PwdChar.i617c117acc784cca9646fa79cdfb6cf3 = (int)value;
+			}
+		}
+
+		/// <summary>
+		/// Margins of the active sheet, in inches. A margin that the file doesn't set reads as the default of Excel.
+		/// </summary>
+		public override TXlsMargins GetPrintMargins()
+		{
+			VenueResponse setup = ActivePageSetup;
+			byte[] aMax = new byte[] { 0xFC, 0xFD, 0x7E, 0xBF, 0xDF, 0xEF, 0xE7, 0x3F };
+			byte[] aMin = new byte[] { 0xE0, 0xEF, 0xF7, 0xFB, 0xFD, 0x7E, 0xEF, 0x3F };
+
+			TXlsMargins result = new TXlsMargins();
+			result.Left = setup.ReplayFromByte >= 0 ? setup.ReplayFromByte : BitConverter.ToDouble(aMax, 0);
+			result.Right = setup.BindingModes >= 0 ? setup.BindingModes : BitConverter.ToDouble(aMax, 0);
+			result.Top = setup.ApiPath >= 0 ? setup.ApiPath : BitConverter.ToDouble(aMin, 0);
+			result.Bottom = setup.AdalCachePaths >= 0 ? setup.AdalCachePaths : BitConverter.ToDouble(aMin, 0);
+			result.Header = setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b;
+			result.Footer = setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06;
+			return result;
+		}
+
+		/// <summary>
+		/// Sets the margins of the active sheet, in inches.
+		/// </summary>
+		public override void SetPrintMargins(TXlsMargins margins)
+		{
+			VenueResponse setup = ActivePageSetup;
+			setup.ReplayFromByte = margins.Left;
+			setup.BindingModes = margins.Right;
+			setup.ApiPath = margins.Top;
+			setup.AdalCachePaths = margins.Bottom;
+			setup.PwdChar.b5a636e16f23f4a5f977e83ec6a65457b = margins.Header;
+			setup.PwdChar.dbc9df2c13809407a8a73def035ab5e06 = margins.Footer;
+		}
+
+		/// <summary>
+		/// Headers and footers of the active sheet.
+		/// </summary>
+		public override THeaderAndFooter GetPageHeaderAndFooter()
+		{
+			return CopyHeaderAndFooter(ActivePageSetup.OpenId20);
+		}
+
+		/// <summary>
+		/// Sets the headers and footers of the active sheet.
+		/// </summary>
+		public override void SetPageHeaderAndFooter(THeaderAndFooter headerAndFooter)
+		{
+			ActivePageSetup.OpenId20 = CopyHeaderAndFooter(headerAndFooter);
+		}
+
+		/// <summary>
+		/// A copy of the headers and footers, so that the sheet and the caller never share one object.
+		/// </summary>
+		private static THeaderAndFooter CopyHeaderAndFooter(THeaderAndFooter source)
+		{
+			THeaderAndFooter result = new THeaderAndFooter();
+			if (source == null) return result;
+			result.AlignMargins = source.AlignMargins;
+			result.ScaleWithDoc = source.ScaleWithDoc;
+			result.DiffFirstPage = source.DiffFirstPage;
+			result.DiffEvenPages = source.DiffEvenPages;
+			result.DefaultHeader = source.DefaultHeader;
+			result.DefaultFooter = source.DefaultFooter;
+			result.FirstHeader = source.FirstHeader;
+			result.FirstFooter = source.FirstFooter;
+			result.EvenHeader = source.EvenHeader;
+			result.EvenFooter = source.EvenFooter;
+			return result;
+		}
+		#endregion
+
+		#region Formats and fonts
+		/// <summary>
+		/// Number of cell formats in the workbook.
+		/// </summary>
+		public override int FormatCount
+		{
+			get
+			{
+				CreateEventA();
+				return HttpPortCmd._WorkbookData.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21;
+			}
+		}
+
+		/// <summary>
+		/// The cell format at index XF (0 based).
+		/// </summary>
+		public override TFlxFormat GetFormat(int XF)
+		{
+			CreateEventA();
+			IndexOrder wb = HttpPortCmd._WorkbookData;
+			if (XF < 0 || XF >= wb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21) XF = 0;
+			return wb.CellFormats[XF].SplitAfter(wb.StyleNames, wb.FontList, wb.Formats, wb.Borders, wb.Fills);
+		}
+
+		/// <summary>
+		/// The format of the style whose style format has the given index.
+		/// </summary>
+		public override TFlxFormat GetStyle(int index)
+		{
+			CreateEventA();
+			return HttpPortCmd._WorkbookData.OpenUndoGroup(index);
+		}
+
+		/// <summary>
+		/// Adds a cell format to the workbook, or finds an equal one, and returns its index.
+		/// </summary>
+		public override int AddFormat(TFlxFormat format)
+		{
+			CreateEventA();
+			IndexOrder wb = HttpPortCmd._WorkbookData;
+			SimpleJson xf = new SimpleJson(format, false, wb, true);
+			// An identical format already in the workbook is reused.
+			if (wb.CellFormats.FindColumn(xf, out int index)) return index;
+			wb.CellFormats.Teardown(xf);
+			return wb.CellFormats.h3afd4e0c73584368a0ef42f3ce351f21 - 1;
+		}
+
+		/// <summary>
+		/// Number of fonts in the workbook.
+		/// </summary>
+		public override int FontCount
+		{
+			get
+			{
+				CreateEventA();
+				return HttpPortCmd._WorkbookData.FontList.Count;
+			}
+		}
+
+		/// <summary>
+		/// The font at fontIndex (0 based).
+		/// </summary>
+		public override TFlxFont GetFont(int fontIndex)
+		{
+			CreateEventA();
+			return HttpPortCmd._WorkbookData.FontList.GetFont(fontIndex);
+		}
+
+		/// <summary>
+		/// Adds a font to the workbook, or finds an equal one, and returns its index.
+		/// </summary>
+		public override int AddFont(TFlxFont font)
+		{
+			CreateEventA();
+			return HttpPortCmd._WorkbookData.FontList.AddFont(font);
+		}
+
+		/// <summary>
+		/// The font of the Normal style: the first font of the workbook.
+		/// </summary>
+		public override TFlxFont GetDefaultFontNormalStyle
+		{
+			get { return GetFont(0); }
+		}
+		#endregion
+
+		#region Palette
+		/// <summary>
+		/// Number of colors in the palette.
+		/// </summary>
+		public override int ColorPaletteCount
+		{
+			get { return SparkleGit.NumberOfColorsInPalette; }
+		}
+
+		/// <summary>
+		/// The color of the palette at index (1 based).
+		/// </summary>
+		public override TUIColor GetColorPalette(int index)
+		{
+			CreateEventA();
+			if (index < 1 || index > ColorPaletteCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "Palette Color Index", 1, ColorPaletteCount);
+			return TUIColor.ToMont(unchecked((int)0xff000000) | (int)TUIColor.WriteOpCode(HttpPortCmd._WorkbookData.GetNode(index - 1, 0)));
+		}
+		#endregion
+
+		#region Named ranges
+		/// <summary>
+		/// Number of named ranges in the workbook.
+		/// </summary>
+		public override int NamedRangeCount
+		{
+			get
+			{
+				CreateEventA();
+				return HttpPortCmd._WorkbookData.Names.Count;
+			}
+		}
+		#endregion
+
+		#region Ranges
+		/// <summary>
+		/// Inserts count copies of sourceRange at (destRow, destCol) in the active sheet, moving the cells below or at the right when insertMode
+		/// asks for it. The source is in the active sheet of this workbook.
+		/// </summary>
+		public override void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet)
+		{
+			Logical3();
+			IsSubtypeOf(destRow, destCol);
+			if (sourceWorkbook != null && sourceWorkbook != this) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceWorkbook.ActiveFileName);
+			if (sourceSheet > 0 && sourceSheet != ActiveSheet) FlxMessages.ThrowException(FlxErr.ErrInvalidSheet, sourceSheet);
+			NeedsRecalc = true;
+
+			bool down = insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.ShiftRowDown || insertMode == TFlxInsertMode.ShiftRangeDown;
+			HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, insertMode, false, null);
+		}
+
+		/// <summary>
+		/// Deletes cellRange in sheets sheet1 to sheet2, moving the cells below up or the cells at the right left as insertMode says.
+		/// </summary>
+		public override void DeleteRange(int sheet1, int sheet2, TXlsCellRange cellRange, TFlxInsertMode insertMode)
+		{
+			Logical3();
+			InsertEntity(sheet1);
+			InsertEntity(sheet2);
+			IsSubtypeOf(cellRange.Top, cellRange.Left);
+			IsSubtypeOf(cellRange.Bottom, cellRange.Right);
+			NeedsRecalc = true;
+
+			for (int sheet = sheet1; sheet <= sheet2; sheet++)
+			{
+				HttpPortCmd.ForApplication(sheet - 1, cellRange.Dec(), insertMode, false);
+			}
+		}
+
+		/// <summary>
+		/// Moves cellRange of the active sheet so that its top left cell is (newRow, newCol).
+		/// </summary>
+		public override void MoveRange(TXlsCellRange cellRange, int newRow, int newCol, TFlxInsertMode insertMode, bool moveFormats)
+		{
+			Logical3();
+			IsSubtypeOf(cellRange.Top, cellRange.Left);
+			IsSubtypeOf(newRow, newCol);
+			NeedsRecalc = true;
+			HttpPortCmd.GetEffect(ActiveSheet - 1, cellRange.Dec(), newRow - 1, newCol - 1, false);
+		}
+		#endregion
+	}
+}

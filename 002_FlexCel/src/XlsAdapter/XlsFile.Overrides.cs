@@ -540,6 +540,262 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Rows
+		/// <summary>
+		/// Number of rows of a sheet (1 based).
+		/// </summary>
+		public override int GetRowCount(int sheet)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			return HttpPortCmd._Sheets[sheet - 1].FindContact.oc35139c6e941408bae3911419038ee0c;
+		}
+
+		/// <summary>
+		/// Height of a row of a sheet, in 1/20 of a point. A row with no record has the default height of the sheet.
+		/// </summary>
+		public override int GetRowHeight(int sheet, int row, bool hiddenIsZero)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, 1);
+			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			// A hidden row reports 0 only when hiddenIsZero asks for it.
+			int height = cells.DoXmlEscape(row - 1, hiddenIsZero);
+			if (height >= 0) return height;
+			// No row record: the height a new row of this sheet takes.
+			return cells.MakeShared().Height;
+		}
+
+		/// <summary>
+		/// Sets the height of a row of the active sheet, in 1/20 of a point.
+		/// </summary>
+		public override void SetRowHeight(int row, int height)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			UsingClauses.FindContact.LogWithEventID(row - 1, height);
+		}
+
+		/// <summary>
+		/// True when a row of a sheet is hidden.
+		/// </summary>
+		public override bool GetRowHidden(int sheet, int row)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, 1);
+			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			return cells.SetCapacity(row - 1) && cells.ToBigInt(row - 1).BusyWorkers.PingFlood();
+		}
+
+		/// <summary>
+		/// Hides or shows a row of the active sheet.
+		/// </summary>
+		public override void SetRowHidden(int row, bool hide)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			DtoType cells = UsingClauses.FindContact;
+			// Showing a row that has no record changes nothing.
+			if (!hide && !cells.SetCapacity(row - 1)) return;
+			cells.BuildInQuery(row - 1);
+			cells.ToBigInt(row - 1).BusyWorkers.PushOptional(hide);
+		}
+
+		/// <summary>
+		/// Format of a row of the active sheet; 0 when the row has no format.
+		/// </summary>
+		public override int GetRowFormat(int row)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			DtoType cells = UsingClauses.FindContact;
+			if (!cells.SetCapacity(row - 1)) return 0;
+			return cells.ToBigInt(row - 1).BusyWorkers.FormatIndex;
+		}
+
+		/// <summary>
+		/// Sets the format of a row of the active sheet.
+		/// </summary>
+		public override void SetRowFormat(int row, int XF)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			DtoType cells = UsingClauses.FindContact;
+			cells.BuildInQuery(row - 1);
+			cells.ToBigInt(row - 1).BusyWorkers.FormatIndex = XF;
+		}
+
+		/// <summary>
+		/// Options of a row of the active sheet (outline level, collapsed, hidden, custom height, formatted).
+		/// </summary>
+		public override int GetRowOptions(int row)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			return UsingClauses.FindContact.TestWhereAAny(row - 1);
+		}
+
+		/// <summary>
+		/// Sets the options of a row of the active sheet.
+		/// </summary>
+		public override void SetRowOptions(int row, int options)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			UsingClauses.FindContact.LoadFromString(row - 1, options);
+		}
+
+		/// <summary>
+		/// True when the height of a row of the active sheet follows its contents.
+		/// </summary>
+		public override bool GetAutoRowHeight(int row)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			return UsingClauses.FindContact.ToLocalTime(row - 1);
+		}
+
+		/// <summary>
+		/// Outline level of a row of the active sheet.
+		/// </summary>
+		public override int GetRowOutlineLevel(int row)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			DtoType cells = UsingClauses.FindContact;
+			if (!cells.SetCapacity(row - 1)) return 0;
+			return cells.ToBigInt(row - 1).BusyWorkers.BeginPutBlock();
+		}
+
+		/// <summary>
+		/// Marks a row of the active sheet to be autofitted (or not) when the file autofits its rows.
+		/// </summary>
+		public override void MarkRowForAutofit(int row, bool autofit, double adjustment, int adjustmentFixed, int minHeight, int maxHeight, bool isMerged)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			UsingClauses.FindContact.CommitMany(row - 1, autofit, adjustment, adjustmentFixed, minHeight, maxHeight, isMerged);
+		}
+
+		/// <summary>
+		/// Number of cells in a row of a sheet.
+		/// </summary>
+		public override int ColCountInRow(int sheet, int row)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, 1);
+			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
+			return cells[row - 1].Count;
+		}
+
+		/// <summary>
+		/// Column (1 based) of the cell at position index (1 based) in a row of a sheet.
+		/// </summary>
+		public override int ColFromIndex(int sheet, int row, int index)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, 1);
+			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c || index < 1 || index > cells[row - 1].Count) return 0;
+			return cells[row - 1][index - 1].Col + 1;
+		}
+		#endregion
+
+		#region Columns
+		/// <summary>
+		/// Width of a column of a sheet, in 1/256 of the width of a character. A column with no record has the default width of the sheet.
+		/// </summary>
+		public override int GetColWidth(int sheet, int col, bool hiddenIsZero)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(1, col);
+			EmptyExpr columns = HttpPortCmd._Sheets[sheet - 1].LocalId;
+			MyAsyncTarget block = columns.AddBeforeStop(col - 1);
+			if (block == null) return columns.SyncCount;
+			if (hiddenIsZero && (block.FnDo10 & 1) != 0) return 0;
+			return block.LetfnSym;
+		}
+
+		/// <summary>
+		/// Sets the width of a column of the active sheet.
+		/// </summary>
+		public override void SetColWidth(int col, int width)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			UsingClauses.LocalId.SeatGrid(col - 1, col - 1, width);
+		}
+
+		/// <summary>
+		/// True when a column of the active sheet is hidden.
+		/// </summary>
+		public override bool GetColHidden(int col)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			MyAsyncTarget block = UsingClauses.LocalId.AddBeforeStop(col - 1);
+			return block != null && (block.FnDo10 & 1) != 0;
+		}
+
+		/// <summary>
+		/// Hides or shows a column of the active sheet.
+		/// </summary>
+		public override void SetColHidden(int col, bool hide)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			UsingClauses.LocalId.FillRectangle(col - 1, col - 1, hide);
+		}
+
+		/// <summary>
+		/// Format of a column of the active sheet; 0 when the column has none.
+		/// </summary>
+		public override int GetColFormat(int col)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			return UsingClauses.LocalId.ReadProperty(col - 1);
+		}
+
+		/// <summary>
+		/// Sets the format of a column of the active sheet.
+		/// </summary>
+		public override void SetColFormat(int col, int XF)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			UsingClauses.LocalId.AddBeforeSelf(col - 1, col - 1, XF);
+		}
+		#endregion
+
+		#region Cells
+		/// <summary>
+		/// Format of a cell of a sheet; -1 when there is no cell.
+		/// </summary>
+		public override int GetCellFormat(int sheet, int row, int col)
+		{
+			int XF = -1;
+			GetCellValue(sheet, row, col, ref XF);
+			return XF;
+		}
+
+		/// <summary>
+		/// Sets the format of a cell of the active sheet, keeping its value.
+		/// </summary>
+		public override void SetCellFormat(int row, int col, int XF)
+		{
+			Logical3();
+			IsSubtypeOf(row, col);
+			UsingClauses.FindContact.GetEncoder(row - 1, col - 1, XF);
+		}
+		#endregion
+
 		#region Ranges
 		/// <summary>
 		/// Inserts count copies of sourceRange at (destRow, destCol) in the active sheet, moving the cells below or at the right when insertMode

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
@@ -8,6 +9,13 @@ namespace FlexCel.XlsAdapter
 		#region Fields
 		private TReferenceStyle FormulaRefStyle = TReferenceStyle.A1;
 		private TExcelFileErrorActions FileErrorActions = TExcelFileErrorActions.None;
+		private TXlsBiffVersion BiffVersion = TXlsBiffVersion.Excel2007;
+		private TCachedFontWidth CachedFont0;
+
+		/// <summary>
+		/// The add-in functions every workbook knows, built once.
+		/// </summary>
+		private static readonly UserService BuiltInFunctions = FirstOrDefault();
 		#endregion
 
 		#region Rendering and api options
@@ -793,6 +801,149 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			IsSubtypeOf(row, col);
 			UsingClauses.FindContact.GetEncoder(row - 1, col - 1, XF);
+		}
+		#endregion
+
+		#region Light clones
+		/// <summary>
+		/// Returns a copy of this workbook that shares its data but keeps its own active sheet and selections.
+		/// </summary>
+		public override ExcelFile LightClone()
+		{
+			CreateEventA();
+			return new XlsFile(this);
+		}
+
+		/// <summary>
+		/// A light clone of source: the same workbook data, with its own active sheet, window and options.
+		/// </summary>
+		private XlsFile(XlsFile source)
+		{
+			HttpPortCmd = source.HttpPortCmd;
+			OnKey = source.OnKey;
+			CommandMargin = source.CommandMargin;
+			SpeedOrders = source.SpeedOrders;
+			Messenger = new Stack<RootContext>();
+			IsLightClone = true;
+
+			NugetFile = source.NugetFile;
+			UsingClauses = source.UsingClauses;
+			DockBarRight = source.DockBarRight;
+
+			CbAssemblyInfo = source.CbAssemblyInfo;
+			TheLogger = source.TheLogger;
+			WindCnt = source.WindCnt;
+			ViewedSegment = source.ViewedSegment;
+			SnTokenRidMap = source.SnTokenRidMap;
+			CharSetNotSpec = source.CharSetNotSpec;
+			NodesPool = source.NodesPool;
+			CompactKey = source.CompactKey;
+			BulkIndex = source.BulkIndex;
+			CommandInstall = source.CommandInstall;
+			QuarterBlock = source.QuarterBlock;
+			WidthSpinner = source.WidthSpinner;
+			ExpectedXml = source.ExpectedXml;
+			FormulaRefStyle = source.FormulaRefStyle;
+			FileErrorActions = source.FileErrorActions;
+			BiffVersion = source.BiffVersion;
+			CachedFont0 = source.CachedFont0;
+		}
+		#endregion
+
+		#region File options
+		/// <summary>
+		/// The Excel version the file was saved with, when it is an xls file.
+		/// </summary>
+		public override TXlsBiffVersion XlsBiffVersion
+		{
+			get { return BiffVersion; }
+			set { BiffVersion = value; }
+		}
+
+		/// <summary>
+		/// Cached width of the default font.
+		/// </summary>
+		public override TCachedFontWidth GetCachedFont0()
+		{
+			return CachedFont0;
+		}
+
+		/// <summary>
+		/// Keeps the width of the default font, so that it is measured once.
+		/// </summary>
+		public override void SetCachedFont0(TCachedFontWidth value)
+		{
+			CachedFont0 = value;
+		}
+
+		/// <summary>
+		/// Height of the rows of the active sheet that have no height of their own, in 1/20 of a point.
+		/// </summary>
+		public override int DefaultRowHeight
+		{
+			get
+			{
+				Logical3();
+				HasBytes record = UsingClauses.DefaultUser.Owner;
+				// With no record, the default row height is 255.
+				return record == null ? 255 : record.RowHeight;
+			}
+			set
+			{
+				Logical3();
+				HostBase sheetOptions = UsingClauses.DefaultUser;
+				if (sheetOptions.Owner == null) sheetOptions.Owner = new HasBytes();
+				sheetOptions.Owner.RowHeight = value;
+			}
+		}
+		#endregion
+
+		#region Theme
+		/// <summary>
+		/// The theme of the workbook, not a copy: changes to it change the workbook.
+		/// </summary>
+		public override TTheme GetThemeNoClone()
+		{
+			CreateEventA();
+			return HttpPortCmd._WorkbookData.ElementTypes.ForwardReader;
+		}
+
+		/// <summary>
+		/// A copy of the theme of the workbook.
+		/// </summary>
+		public override TTheme GetTheme()
+		{
+			TTheme theme = GetThemeNoClone();
+			return theme == null ? null : theme.Clone();
+		}
+		#endregion
+
+		#region User defined functions
+		/// <summary>
+		/// The function registered under a name, in this workbook or among the add-in functions; null when there is none.
+		/// </summary>
+		private FlexCel.Core.LazySeq FindUserDefinedFunction(string name)
+		{
+			return EmptyBuffer.GetByName(name) ?? EmptyBuffer.GetByInternalName(name)
+				?? BuiltInFunctions.GetByName(name) ?? BuiltInFunctions.GetByInternalName(name);
+		}
+
+		/// <summary>
+		/// True if a user defined function with this name (in lower case) is registered.
+		/// </summary>
+		internal override bool IsDefinedFunction(string lowerCaseName)
+		{
+			return FindUserDefinedFunction(lowerCaseName) != null;
+		}
+
+		/// <summary>
+		/// Calls the user defined function of the name with the arguments; #NAME? when no function has that name.
+		/// </summary>
+		internal override object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters)
+		{
+			FlexCel.Core.LazySeq function = FindUserDefinedFunction(functionName);
+			if (function == null) return TFlxFormulaErrorValue.ErrName;
+			return function.Enabled.Evaluate(arguments, parameters);
 		}
 		#endregion
 

@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void IsMacOsX(UserService registry, TUserDefinedFunction function, TUserDefinedFunctionLocation location)
 		{
-			registry.GetProtocol(new LazySeq(location, function));
+			registry.Add(new FlexCel.Core.LazySeq(location, function));
 		}
 		#endregion
 		#region Private Methods

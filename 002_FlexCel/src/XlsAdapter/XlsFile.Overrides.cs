@@ -546,6 +546,23 @@ namespace FlexCel.XlsAdapter
 				return HttpPortCmd._WorkbookData.Names.Count;
 			}
 		}
+
+		/// <summary>
+		/// Index (1-based) of the name with this text and local sheet (0 for global), or -1.
+		/// </summary>
+		public override int FindNamedRange(string name, int localSheet)
+		{
+			CreateEventA();
+			PropertyCase names = HttpPortCmd._WorkbookData.Names;
+			for (int i = 0; i < names.Count; i++)
+			{
+				ProcessState r = names[i];
+				// Names keep their sheet 0-based, with a negative value for a global name.
+				bool sameScope = localSheet <= 0 ? r.MachineHash < 0 : r.MachineHash == localSheet - 1;
+				if (sameScope && string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase)) return i + 1;
+			}
+			return -1;
+		}
 		#endregion
 
 		#region Rows

@@ -748,6 +748,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Width of the columns of the active sheet that have no width of their own.
+		/// </summary>
+		public override int DefaultColWidth
+		{
+			get { Logical3(); return UsingClauses.LocalId.SyncCount; }
+			set { Logical3(); UsingClauses.LocalId.SyncCount = value; }
+		}
+
+		/// <summary>
 		/// Sets the width of a column of the active sheet.
 		/// </summary>
 		public override void SetColWidth(int col, int width)
@@ -818,6 +827,17 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			IsSubtypeOf(row, col);
 			UsingClauses.FindContact.GetEncoder(row - 1, col - 1, XF);
+		}
+
+		/// <summary>
+		/// The what-if (data) table that holds a cell of a sheet, or null; rowInputCell and colInputCell get its input cells.
+		/// </summary>
+		public override TXlsCellRange GetWhatIfTable(int sheet, int row, int col, out TCellAddress rowInputCell, out TCellAddress colInputCell)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, col);
+			return HttpPortCmd._Sheets[sheet - 1].FindContact.PauseTriggers(sheet - 1, row - 1, col - 1, out rowInputCell, out colInputCell);
 		}
 		#endregion
 

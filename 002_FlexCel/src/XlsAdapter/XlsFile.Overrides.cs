@@ -841,6 +841,32 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Hyperlinks
+		/// <summary>
+		/// Number of hyperlinks in the active sheet.
+		/// </summary>
+		public override int HyperLinkCount
+		{
+			get
+			{
+				Logical3();
+				return UsingClauses.PropertyTest.v97292bf62e034a4bb67e785d5fbe2b7f;
+			}
+		}
+
+		/// <summary>
+		/// The cells a hyperlink of the active sheet (1-based) covers.
+		/// </summary>
+		public override TXlsCellRange GetHyperLinkCellRange(int hyperLinkIndex)
+		{
+			Logical3();
+			if (hyperLinkIndex < 1 || hyperLinkIndex > HyperLinkCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, hyperLinkIndex, "hyperLinkIndex", 1, HyperLinkCount);
+			RelationType link = UsingClauses.PropertyTest[hyperLinkIndex - 1];
+			// The link keeps its cells 0-based.
+			return new TXlsCellRange(link.XmlAttribute + 1, link.MinValue + 1, link.ValidationUrl + 1, link.PoolDisposed + 1);
+		}
+		#endregion
+
 		#region Light clones
 		/// <summary>
 		/// Returns a copy of this workbook that shares its data but keeps its own active sheet and selections.

@@ -841,6 +841,30 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Conditional formats
+		/// <summary>
+		/// Number of conditional formats in the active sheet.
+		/// </summary>
+		public override int ConditionalFormatCount
+		{
+			get
+			{
+				Logical3();
+				return UsingClauses.ResetContent.h3e7b7e731a0d429cbe63171117d32988;
+			}
+		}
+
+		/// <summary>
+		/// A conditional format of the active sheet (1-based).
+		/// </summary>
+		public override TConditionalFormat GetConditionalFormat(int index)
+		{
+			Logical3();
+			if (index < 1 || index > ConditionalFormatCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, ConditionalFormatCount);
+			return UsingClauses.ResetContent[index - 1].ParseGetAcl(UsingClauses.FindContact);
+		}
+		#endregion
+
 		#region Hyperlinks
 		/// <summary>
 		/// Number of hyperlinks in the active sheet.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
@@ -838,6 +839,37 @@ namespace FlexCel.XlsAdapter
 			InsertEntity(sheet);
 			IsSubtypeOf(row, col);
 			return HttpPortCmd._Sheets[sheet - 1].FindContact.PauseTriggers(sheet - 1, row - 1, col - 1, out rowInputCell, out colInputCell);
+		}
+		#endregion
+
+		#region Objects
+		/// <summary>
+		/// Number of objects in the active sheet.
+		/// </summary>
+		public override int ObjectCount
+		{
+			get
+			{
+				Logical3();
+				return UsingClauses.NonceLock.ObjectCount;
+			}
+		}
+
+		/// <summary>
+		/// Reads an image of the active sheet into imageData: by object index (and path) when usesObjectIndex is true, else by image index.
+		/// </summary>
+		public override void GetImage(int imageIndex, string objectPath, ref TXlsImgType imageType, Stream imageData, bool usesObjectIndex)
+		{
+			Logical3();
+			if (usesObjectIndex)
+			{
+				FlexCel.Core.ExcelFile.ShortName(objectPath, imageIndex, 1, ObjectCount, FlxParam.ImageIndex);
+			}
+			else
+			{
+				EnumValueName(imageIndex, 1, UsingClauses.NonceLock.ImageCount, FlxParam.ImageIndex);
+			}
+			UsingClauses.NonceLock.GetImage(imageIndex - 1, objectPath, imageData, ref imageType, usesObjectIndex, TShapeOption.pib, false, false);
 		}
 		#endregion
 

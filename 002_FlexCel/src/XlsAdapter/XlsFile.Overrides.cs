@@ -842,6 +842,23 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Recalculation
+		/// <summary>
+		/// Recalculates the formulas of the workbook when the recalculation mode asks for it (see <see cref="ExcelFile.RecalcMode"/>);
+		/// with forced, always.
+		/// </summary>
+		public override void Recalc(bool forced)
+		{
+			CreateEventA();
+			if (!forced && !AfterRollback()) return;
+
+			// A new pass stamp on every sheet, so that each formula is calculated again.
+			HttpPortCmd.CommonHandle();
+			HttpPortCmd.WordBoundary3(this, IsSet, Types);
+			NeedsRecalc = false;
+		}
+		#endregion
+
 		#region Objects
 		/// <summary>
 		/// Number of objects in the active sheet.

@@ -719,6 +719,26 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Number of columns of a sheet: the last column with a cell, or with a column format too when includeFormattedColumns is true.
+		/// </summary>
+		public override int GetColCount(int sheet, bool includeFormattedColumns)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			DtoType cells = ws.FindContact;
+			int result = 0;
+			for (int r = cells.oc35139c6e941408bae3911419038ee0c - 1; r >= 0; r--)
+			{
+				// The cells of a row are kept sorted by column, so the last one is the rightmost.
+				int count = cells[r].Count;
+				if (count > 0) result = Math.Max(result, cells[r][count - 1].Col + 1);
+			}
+			if (includeFormattedColumns) result = Math.Max(result, ws.LocalId.ColumnCount);
+			return result;
+		}
+
+		/// <summary>
 		/// Column (1 based) of the cell at position index (1 based) in a row of a sheet.
 		/// </summary>
 		public override int ColFromIndex(int sheet, int row, int index)
@@ -911,6 +931,58 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			if (index < 1 || index > ConditionalFormatCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, ConditionalFormatCount);
 			return UsingClauses.ResetContent[index - 1].ParseGetAcl(UsingClauses.FindContact);
+		}
+		#endregion
+
+		#region Comments
+		/// <summary>
+		/// Last row of the active sheet with comments.
+		/// </summary>
+		public override int CommentRowCount()
+		{
+			Logical3();
+			return UsingClauses.PARAMS.oc35139c6e941408bae3911419038ee0c;
+		}
+
+		/// <summary>
+		/// Number of comments in a row of the active sheet.
+		/// </summary>
+		public override int CommentCountRow(int row)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			TimedLock comments = UsingClauses.PARAMS;
+			if (row - 1 >= comments.oc35139c6e941408bae3911419038ee0c) return 0;
+			return comments.RepeatSimple(row - 1).Count;
+		}
+
+		/// <summary>
+		/// The comment at position commentIndex (1-based) of a row of the active sheet.
+		/// </summary>
+		private FooConnection CommentAt(int row, int commentIndex)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			int count = CommentCountRow(row);
+			if (commentIndex < 1 || commentIndex > count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, commentIndex, "commentIndex", 1, count);
+			return UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
+		}
+
+		/// <summary>
+		/// Text of a comment in a row of the active sheet (by its 1-based index in the row).
+		/// </summary>
+		public override TRichString GetCommentRow(int row, int commentIndex)
+		{
+			return CommentAt(row, commentIndex).tcadcb91213b847c5be8b5c3be1251878.KillNode();
+		}
+
+		/// <summary>
+		/// Column of a comment in a row of the active sheet.
+		/// </summary>
+		public override int GetCommentRowCol(int row, int commentIndex)
+		{
+			// The comment keeps its column 0-based.
+			return CommentAt(row, commentIndex).Col + 1;
 		}
 		#endregion
 

@@ -531,7 +531,37 @@ namespace FlexCel.XlsAdapter
 		{
 			CreateEventA();
 			if (index < 1 || index > ColorPaletteCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "Palette Color Index", 1, ColorPaletteCount);
-			return TUIColor.ToMont(unchecked((int)0xff000000) | (int)TUIColor.WriteOpCode(HttpPortCmd._WorkbookData.GetNode(index - 1, 0)));
+			return Palette.AssertionInfo(index - 1);
+		}
+
+		/// <summary>
+		/// The palette of the workbook, or the default palette when the file has none.
+		/// </summary>
+		private SparkleGit Palette
+		{
+			get { return HttpPortCmd._WorkbookData.PositionEvent ?? SparkleGit.CommentRegEx; }
+		}
+
+		/// <summary>
+		/// Index (1-based) of the palette color closest to a color.
+		/// </summary>
+		public override int NearestColorIndex(TUIColor color)
+		{
+			CreateEventA();
+			SparkleGit palette = Palette;
+			TLabColor target = color;
+			int best = 0;
+			double bestDistance = double.MaxValue;
+			for (int i = 0; i < SparkleGit.NumberOfColorsInPalette; i++)
+			{
+				double distance = target.DistanceSquared(palette.ArrayBoolean(i));
+				if (distance < bestDistance)
+				{
+					best = i;
+					bestDistance = distance;
+				}
+			}
+			return best + 1;
 		}
 		#endregion
 
@@ -907,6 +937,20 @@ namespace FlexCel.XlsAdapter
 				EnumValueName(imageIndex, 1, UsingClauses.NonceLock.ImageCount, FlxParam.ImageIndex);
 			}
 			UsingClauses.NonceLock.GetImage(imageIndex - 1, objectPath, imageData, ref imageType, usesObjectIndex, TShapeOption.pib, false, false);
+		}
+		/// <summary>
+		/// The background image of the active sheet, or null.
+		/// </summary>
+		public override byte[] GetSheetBackground(out TXlsImgType imageType)
+		{
+			Logical3();
+			TaskCheckpoint background = UsingClauses.BadPipe;
+			if (background == null)
+			{
+				imageType = TXlsImgType.Unknown;
+				return null;
+			}
+			return background.TypeListEquals(out imageType);
 		}
 		#endregion
 

@@ -12,6 +12,8 @@ namespace FlexCel.XlsAdapter
 		private TExcelFileErrorActions FileErrorActions = TExcelFileErrorActions.None;
 		private TXlsBiffVersion BiffVersion = TXlsBiffVersion.Excel2007;
 		private TCachedFontWidth CachedFont0;
+		private int HeadingRowHeightValue = -1;
+		private int HeadingColWidthValue = -1;
 
 		/// <summary>
 		/// The add-in functions every workbook knows, built once.
@@ -20,6 +22,24 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		#region Rendering and api options
+		/// <summary>
+		/// Height of the headings row when rendering, in twips; negative to measure it from the font.
+		/// </summary>
+		public override int HeadingRowHeight
+		{
+			get { return HeadingRowHeightValue; }
+			set { HeadingRowHeightValue = value; }
+		}
+
+		/// <summary>
+		/// Width of the headings column when rendering; negative to measure it from the font.
+		/// </summary>
+		public override int HeadingColWidth
+		{
+			get { return HeadingColWidthValue; }
+			set { HeadingColWidthValue = value; }
+		}
+
 		/// <summary>
 		/// Version of Excel whose results the recalculation engine follows.
 		/// </summary>
@@ -780,6 +800,21 @@ namespace FlexCel.XlsAdapter
 			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c || index < 1 || index > cells[row - 1].Count) return 0;
 			return cells[row - 1][index - 1].Col + 1;
 		}
+
+		/// <summary>
+		/// Position (1 based) of the last cell at or before col in a row of a sheet; 0 when there is none.
+		/// </summary>
+		public override int ColToIndex(int sheet, int row, int col)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, col);
+			DtoType cells = HttpPortCmd._Sheets[sheet - 1].FindContact;
+			if (row - 1 >= cells.oc35139c6e941408bae3911419038ee0c) return 0;
+			// On a miss the index is where col would go: the number of cells before it.
+			if (cells[row - 1].CreateMessage(col - 1, out int index)) return index + 1;
+			return index;
+		}
 		#endregion
 
 		#region Columns
@@ -1099,6 +1134,8 @@ namespace FlexCel.XlsAdapter
 			FileErrorActions = source.FileErrorActions;
 			BiffVersion = source.BiffVersion;
 			CachedFont0 = source.CachedFont0;
+			HeadingRowHeightValue = source.HeadingRowHeightValue;
+			HeadingColWidthValue = source.HeadingColWidthValue;
 		}
 		#endregion
 

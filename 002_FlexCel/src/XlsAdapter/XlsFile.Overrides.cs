@@ -14,6 +14,7 @@ namespace FlexCel.XlsAdapter
 		private TCachedFontWidth CachedFont0;
 		private int HeadingRowHeightValue = -1;
 		private int HeadingColWidthValue = -1;
+		private TProtection FileProtection;
 
 		/// <summary>
 		/// The add-in functions every workbook knows, built once.
@@ -1136,6 +1137,7 @@ namespace FlexCel.XlsAdapter
 			CachedFont0 = source.CachedFont0;
 			HeadingRowHeightValue = source.HeadingRowHeightValue;
 			HeadingColWidthValue = source.HeadingColWidthValue;
+			FileProtection = source.FileProtection;
 		}
 		#endregion
 
@@ -1147,6 +1149,18 @@ namespace FlexCel.XlsAdapter
 		{
 			get { return BiffVersion; }
 			set { BiffVersion = value; }
+		}
+
+		/// <summary>
+		/// Protection of the workbook and its sheets: the passwords used when the file is opened and saved.
+		/// </summary>
+		public override TProtection Protection
+		{
+			get
+			{
+				if (FileProtection == null) FileProtection = new TProtection(this);
+				return FileProtection;
+			}
 		}
 
 		/// <summary>

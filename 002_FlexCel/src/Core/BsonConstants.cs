@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// It returns null on success, otherwise the error value, and the out and ref values are
 		/// only meaningful on a null return.
 		/// </summary>
-		private object ApplyMisfire(ChangePassword LightColor, DoubleOps LinesRenderer, BranchesSample IsOther, CodeTimer ActiveText, out ExcelFile Tolerance, out ExcelFile IncludeGym,
+		private object ApplyMisfire(ChangePassword LightColor, DoubleOps LinesRenderer, ProxyBase IsOther, CodeTimer ActiveText, out ExcelFile Tolerance, out ExcelFile IncludeGym,
 		ref int Symbols, ref int Status, ref int TimeHours, ref int PeopleCustom, ref int EndTimeUtc, ref int StartDateTime)
 		{
 			Tolerance = null;
@@ -93,8 +93,8 @@ namespace FlexCel.Core
 				DeltaRow = Math.Abs(DeltaRow);
 			}
 
-			PersistedState t1;
-			PersistedState t2;
+			ConversionType t1;
+			ConversionType t2;
 			object[,] UndoRecordUpdate;
 			var Bailiff = NotFound.OnShown(LightColor, LinesRenderer, IsOther, ActiveText, out t1, out t2, out UndoRecordUpdate, false);
 			if (Bailiff != (TFlxFormulaErrorValue)255) return Bailiff;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object TryGetType(ChangePassword Property, DoubleOps HasAutoIncPK, MisfireHandler Customer, BranchesSample PathInfo, CodeTimer Elements)
+		internal override object TryGetType(ChangePassword Property, DoubleOps HasAutoIncPK, MisfireHandler Customer, ProxyBase PathInfo, CodeTimer Elements)
 		{
 			int Sheet1 = 0;
 			int Sheet2 = 0;
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 			return Customer.PeekUpperChar(Deep, "", Sheet1, Sheet2, Row1, Col1, Row2, Col2, PathInfo, Elements);
 		}
 
-		internal override object GetSetting3(ChangePassword FillText, DoubleOps SystemFlags, BranchesSample FullSystemPath, CodeTimer ServicePoint)
+		internal override object GetSetting3(ChangePassword FillText, DoubleOps SystemFlags, ProxyBase FullSystemPath, CodeTimer ServicePoint)
 		{
 			int Sheet1 = 0;
 			int Sheet2 = 0;
@@ -181,9 +181,9 @@ namespace FlexCel.Core
 			// A range of one cell becomes a single reference, and anything larger becomes a
 			// two-element array of its corners.
 			if (Xls1 == Xls2 && Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2)
-				return new PersistedState(Xls1, Sheet1, Row1, Col1);
+				return new ConversionType(Xls1, Sheet1, Row1, Col1);
 
-			return new[] { new PersistedState(Xls1, Sheet1, Row1, Col1), new PersistedState(Xls2, Sheet2, Row2, Col2) };
+			return new[] { new ConversionType(Xls1, Sheet1, Row1, Col1), new ConversionType(Xls2, Sheet2, Row2, Col2) };
 		}
 	}
 }

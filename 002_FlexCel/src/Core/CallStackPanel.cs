@@ -9,7 +9,7 @@ namespace FlexCel.Core
         internal CallStackPanel(int WindowSettings, OAuthProvider SelectedThread, TrampolineSym LinkedId): base(WindowSettings, SelectedThread, LinkedId) {
         }
 
-        internal override object TryGetType(ChangePassword IsVirtual, DoubleOps InvalidEmail, MisfireHandler ChunksCount, BranchesSample Behavior, CodeTimer IsInReplace)
+        internal override object TryGetType(ChangePassword IsVirtual, DoubleOps InvalidEmail, MisfireHandler ChunksCount, ProxyBase Behavior, CodeTimer IsInReplace)
         {
             // Column counterpart of the row function: with no argument it returns the column of
             // the formula cell, or one value per column of the array formula.
@@ -29,8 +29,8 @@ namespace FlexCel.Core
                 }
             }
             
-            PersistedState range1 = null;
-            PersistedState range2 = null;
+            ConversionType range1 = null;
+            ConversionType range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.OnShown(IsVirtual, InvalidEmail, Behavior, IsInReplace, out range1, out range2, out vals, false);

@@ -158,7 +158,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return FlxDateTime.ToOADate(DateTime.Now, context.TableName);
 		}
@@ -176,7 +176,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, context.TableName));
 		}
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			bool european = false;
 			// Arguments are popped last to first, so the optional method flag is read before the
@@ -298,7 +298,7 @@ namespace FlexCel.Core
 			return months * 30 + endDay - startDay;
 		}
 
-		private static object GetDate(ChangePassword formula, DoubleOps context, BranchesSample calcState, CodeTimer calcStack)
+		private static object GetDate(ChangePassword formula, DoubleOps context, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.Reshow(context, calcState, calcStack);
 			if (v is TFlxFormulaErrorValue) return v;
@@ -332,7 +332,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// DATEDIF takes exactly three arguments. Any other count yields #N/A.
 			if (OldParameter != 3) return TFlxFormulaErrorValue.ErrNA;
@@ -491,7 +491,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return formula.Reshow(context, calcState, calcStack) is FoodTypeInfo;
 		}
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 		#region Methods
 		protected abstract object CheckValue(object value);
 
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.Reshow(context, calcState, calcStack);
 			object[,] results;
@@ -691,19 +691,19 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// The argument is taken as a reference and is not evaluated to a value, so references
 			// can be seen here. A two-element array is the two corners of an area.
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			PersistedState[] range = v as PersistedState[];
+			ConversionType[] range = v as ConversionType[];
 			if (range != null)
 			{
 				// An area whose corners lie in different workbooks or sheets is not counted as a
 				// reference.
 				if (range[0].UseProperties != range[1].UseProperties || range[0].Current != range[1].Current) return false;
 			}
-			return v is PersistedState || range != null;
+			return v is ConversionType || range != null;
 		}
 		#endregion
 	}
@@ -719,13 +719,13 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			PersistedState cell = v as PersistedState;
+			ConversionType cell = v as ConversionType;
 			if (cell != null) return IsFormulaCell(cell, calcState, calcStack);
 
-			PersistedState[] range = v as PersistedState[];
+			ConversionType[] range = v as ConversionType[];
 			// Only an area whose two corners are on the same workbook and sheet is handled. Any
 			// other argument yields #NAME?.
 			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
@@ -743,7 +743,7 @@ namespace FlexCel.Core
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
 				// One address object is reused and its row and column are changed for each cell,
 				// so calls inside the loop must not keep a reference to it.
-				PersistedState current = new PersistedState(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -758,7 +758,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(PersistedState cell, BranchesSample calcState, CodeTimer calcStack)
+		private static object IsFormulaCell(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook attached has no formula, so the result is FALSE.
 			if (cell.UseProperties == null) return false;
@@ -778,13 +778,13 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object v = formula.AddUndefine(context, calcState, calcStack);
-			PersistedState cell = v as PersistedState;
+			ConversionType cell = v as ConversionType;
 			if (cell != null) return GetFormulaText(cell, calcState, calcStack);
 
-			PersistedState[] range = v as PersistedState[];
+			ConversionType[] range = v as ConversionType[];
 			// The checks here match IsFormula, but any other argument yields #VALUE! instead of
 			// #NAME?.
 			if (range != null && range.Length == 2 && range[0].UseProperties == range[1].UseProperties && range[0].Current == range[1].Current)
@@ -798,7 +798,7 @@ namespace FlexCel.Core
 				NotFound.TheActionName(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] ret = new object[row2 - row1 + 1, col2 - col1 + 1];
-				PersistedState current = new PersistedState(range[0].UseProperties, sheet1, 0, 0);
+				ConversionType current = new ConversionType(range[0].UseProperties, sheet1, 0, 0);
 				for (int r = row1; r <= row2; r++)
 				{
 					for (int c = col1; c <= col2; c++)
@@ -813,7 +813,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetFormulaText(PersistedState cell, BranchesSample calcState, CodeTimer calcStack)
+		private static object GetFormulaText(ConversionType cell, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// A cell with no workbook, or one whose contents are not a formula, yields #N/A.
 			if (cell.UseProperties == null) return TFlxFormulaErrorValue.ErrNA;
@@ -853,7 +853,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			object value;
 			try
@@ -889,7 +889,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -913,13 +913,13 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Methods
-		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, BranchesSample calcState, CodeTimer calcStack)
+		internal override object TryGetType(ChangePassword formula, DoubleOps context, MisfireHandler functionData, ProxyBase calcState, CodeTimer calcStack)
 		{
 			// Both the info type and the reference must be given. One argument alone yields #N/A.
 			if (OldParameter < 2) return TFlxFormulaErrorValue.ErrNA;
 
-			PersistedState first = null;
-			PersistedState last = null;
+			ConversionType first = null;
+			ConversionType last = null;
 			object[,] values = null;
 			TFlxFormulaErrorValue err = NotFound.OnShown(formula, context, calcState, calcStack, out first, out last, out values, false);
 			if (err != NoError) return err;

@@ -24,14 +24,14 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, BranchesSample asBsonDateTime, CodeTimer asBsonSymbol)
+		internal override object TryGetType(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol)
 		{
 			// Normal evaluation allows an array result, so a range argument can come back as cell
 			// values.
 			return GetInstance(nativeWindow, decimalLength, appointmentState2, asBsonDateTime, ref asBsonSymbol, false);
 		}
 
-		internal override object GetSetting3(ChangePassword paramValue, DoubleOps jobTask2, BranchesSample frameFactoryCreator, CodeTimer goo)
+		internal override object GetSetting3(ChangePassword paramValue, DoubleOps jobTask2, ProxyBase frameFactoryCreator, CodeTimer goo)
 		{
 			// Parameter evaluation asks for a reference result (resultNotArray is true), so the
 			// caller gets cell positions instead of values.
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 		}
 
 		[return:Alias("TFormulaValue")]
-		private object GetInstance(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, BranchesSample asBsonDateTime, ref CodeTimer asBsonSymbol, bool resultNotArray)
+		private object GetInstance(ChangePassword nativeWindow, DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, ref CodeTimer asBsonSymbol, bool resultNotArray)
 		{
 			int width = 1;
 			// With four arguments, the last argument picks which area of a multi-area reference to
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		}
 
 		[return:Alias("TFormulaValue")]
-		private object FormatObject(DoubleOps decimalLength, MisfireHandler appointmentState2, BranchesSample asBsonDateTime, CodeTimer asBsonSymbol, bool resultNotArray, object[,] formatOut, int width, object valueObj, object placeObj, ParserService formats, bool ignorePlaceErrors)
+		private object FormatObject(DoubleOps decimalLength, MisfireHandler appointmentState2, ProxyBase asBsonDateTime, CodeTimer asBsonSymbol, bool resultNotArray, object[,] formatOut, int width, object valueObj, object placeObj, ParserService formats, bool ignorePlaceErrors)
 		{
 			int valuePos;
 			TFlxFormulaErrorValue valueErr = TestPlaceObj(valueObj, out valuePos);
@@ -180,8 +180,8 @@ namespace FlexCel.Core
 				if (width < 1 || width > formats.OldNode) return TFlxFormulaErrorValue.ErrRef;
 				// Areas are counted from the end of formats, so area 1 maps to index OldNode - 1.
 				width = formats.OldNode - width;
-				PersistedState min=formats[width][0];
-				PersistedState max=formats[width][1];
+				ConversionType min=formats[width][0];
+				ConversionType max=formats[width][1];
 
 				// Both corners of the area must be on the same sheet and in the same workbook.
 				if (min.UseProperties != max.UseProperties || min.Current != max.Current) return TFlxFormulaErrorValue.ErrRef;
@@ -211,7 +211,7 @@ namespace FlexCel.Core
 					// row 10 gives row 11.
 					int down = min.Connection + valuePos - 1;
 					int over = min.Forwarders + place - 1;
-					if (resultNotArray) return new PersistedState(min.UseProperties, min.Current, down, over);
+					if (resultNotArray) return new ConversionType(min.UseProperties, min.Current, down, over);
 					return min.UseProperties.DetectNetFx(min.Current, down, over, -1, asBsonDateTime, asBsonSymbol);
 				}
 				else if (valuePos > 0)
@@ -229,7 +229,7 @@ namespace FlexCel.Core
 					max.Forwarders = over;
 				}
 
-				if (resultNotArray) return new PersistedState[] {min, max};
+				if (resultNotArray) return new ConversionType[] {min, max};
 
 				return appointmentState2.PeekUpperChar(decimalLength, min.UseGrouping, min.Current, max.Current, min.Connection, min.Forwarders, max.Connection, max.Forwarders, asBsonDateTime, asBsonSymbol);
 			}

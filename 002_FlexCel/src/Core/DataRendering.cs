@@ -21,14 +21,14 @@ namespace FlexCel.Core
         /// <summary>
         /// Token order is reversed: the lambda comes off the list first, then the data range.
         /// </summary>
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, BranchesSample calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
         {
             TypeRefProps t = tokenList.Reshow(workbook, calcState, calcStack) as TypeRefProps;
             if (t == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] dataBits;
-            PersistedState RuleA;
-            PersistedState RuleB;
+            ConversionType RuleA;
+            ConversionType RuleB;
 
             TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
         }
 
         protected abstract object[,] CreateResult(int rowCount, int colCount);
-        protected abstract object GetRowData(DoubleOps workbook, BranchesSample calcState, CodeTimer calcStack, PersistedState first, PersistedState last, object[,] values, int row);
+        protected abstract object GetRowData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row);
         protected abstract void SetResult(object[,] dataToWrite, int destination, object valueToWrite);
     }
 
@@ -90,7 +90,7 @@ namespace FlexCel.Core
             return new object[rowCount, 1];
         }
 
-		protected override object GetRowData(DoubleOps workbook, BranchesSample calcState, CodeTimer calcStack, PersistedState first, PersistedState last, object[,] values, int row)
+		protected override object GetRowData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, ConversionType last, object[,] values, int row)
 		{
 			object[,] result;
 			if (values != null)
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, BranchesSample calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
         {
             TypeRefProps t = tokenList.Reshow(workbook, calcState, calcStack) as TypeRefProps;
             if (t == null) return TFlxFormulaErrorValue.ErrValue;
@@ -240,7 +240,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, BranchesSample calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
         {
             // The value given when nothing matches; it stays #CALC! unless a third argument holds
             // something other than FoodTypeInfo.
@@ -253,8 +253,8 @@ namespace FlexCel.Core
             }
 
             object[,] dataBits1;
-            PersistedState Rule1;
-            PersistedState RuleB1;
+            ConversionType Rule1;
+            ConversionType RuleB1;
 
             // The include range is read before the data range because the tokens come off in
             // reverse order.
@@ -264,8 +264,8 @@ namespace FlexCel.Core
             if (!NotFound.GetLastEpoch(Rule1, RuleB1, dataBits1, out int rows1, out int cols1, out object result)) return result;
 
             object[,] dataBits2;
-            PersistedState Rule2;
-            PersistedState RuleB2;
+            ConversionType Rule2;
+            ConversionType RuleB2;
 
             err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out Rule2, out RuleB2, out dataBits2, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;
@@ -358,7 +358,7 @@ namespace FlexCel.Core
         {
 		}
 
-        protected override object PersistNull(ChangePassword tokenList, DoubleOps workbook, BranchesSample calcState, CodeTimer calcStack, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out RangeData[] sortRanges)
+        protected override object PersistNull(ChangePassword tokenList, DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out RangeData[] sortRanges)
         {
             sortIndexes = null;
             sortOrders = null;
@@ -397,8 +397,8 @@ namespace FlexCel.Core
                 }
 
                 object[,] dataBits;
-                PersistedState RuleA;
-                PersistedState RuleB;
+                ConversionType RuleA;
+                ConversionType RuleB;
 
                 TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if ((int)err != 255) return err;
@@ -428,7 +428,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object AllHeaderKeys(DoubleOps workbook, BranchesSample calcState, CodeTimer calcStack, PersistedState first, bool byCol, RoleIds[] sortItems, PersistedState last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
+        protected override object AllHeaderKeys(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, ConversionType first, bool byCol, RoleIds[] sortItems, ConversionType last, int[] sortIndexes, TSortOrder[] sortOrders, object[,] values, RangeData[] sortRanges)
         {
             for (int i = 0; i < sortItems.Length; i++)
             {
@@ -458,14 +458,14 @@ namespace FlexCel.Core
 	internal sealed class RangeData
 	{
         internal readonly DoubleOps Workbook;
-        internal readonly BranchesSample CalcState;
+        internal readonly ProxyBase CalcState;
         internal readonly CodeTimer CalcStack;
         internal readonly object[,] Values;
-        internal readonly PersistedState First;
-        internal readonly PersistedState Last;
+        internal readonly ConversionType First;
+        internal readonly ConversionType Last;
         internal readonly bool ByCol;
 
-        internal RangeData(DoubleOps workbook, BranchesSample calcState, CodeTimer calcStack, object[,] values, PersistedState first, PersistedState last, bool byCol)
+        internal RangeData(DoubleOps workbook, ProxyBase calcState, CodeTimer calcStack, object[,] values, ConversionType first, ConversionType last, bool byCol)
         {
             Workbook = workbook;
             CalcState = calcState;
@@ -574,7 +574,7 @@ namespace FlexCel.Core
         {
 		}
 
-        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, BranchesSample calcState, CodeTimer calcStack)
+        internal override object TryGetType(ChangePassword tokenList, DoubleOps workbook, MisfireHandler context, ProxyBase calcState, CodeTimer calcStack)
         {
             bool exactlyOnce = false;
             if (PropertyMapped > 2)
@@ -593,8 +593,8 @@ namespace FlexCel.Core
             }
 
             object[,] dataBits;
-            PersistedState RuleA;
-            PersistedState RuleB;
+            ConversionType RuleA;
+            ConversionType RuleB;
 
             TFlxFormulaErrorValue err = NotFound.RuleTypeFor(tokenList, workbook, calcState, calcStack, out RuleA, out RuleB, out dataBits, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if ((int)err != 255) return err;

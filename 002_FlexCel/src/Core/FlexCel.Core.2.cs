@@ -513,6 +513,43 @@ internal class ConversionType
         GetterRole = Explain;
         Scrollable = BehaviorId;
     }
+    #region The same parts under the names other callers use
+    internal ExcelFile UseProperties { get { return Defaulto; } set { Defaulto = value; } }
+    internal string UseGrouping { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int Current { get { return FireMethod; } set { FireMethod = value; } }
+    internal int Connection { get { return GetterRole; } set { GetterRole = value; } }
+    internal int Forwarders { get { return Scrollable; } set { Scrollable = value; } }
+
+    internal ExcelFile BaseClassMap { get { return Defaulto; } set { Defaulto = value; } }
+    internal string SButton { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int LicenseLines { get { return FireMethod; } set { FireMethod = value; } }
+    internal int TheSource { get { return GetterRole; } set { GetterRole = value; } }
+    internal int UserName { get { return Scrollable; } set { Scrollable = value; } }
+
+    internal ExcelFile TheUrl { get { return Defaulto; } set { Defaulto = value; } }
+    internal string Qubitization { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int InvalidAddress { get { return FireMethod; } set { FireMethod = value; } }
+    internal int Median { get { return GetterRole; } set { GetterRole = value; } }
+    internal int InitObject { get { return Scrollable; } set { Scrollable = value; } }
+
+    internal ExcelFile Person { get { return Defaulto; } set { Defaulto = value; } }
+    internal string Nanosecond { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int Visible { get { return FireMethod; } set { FireMethod = value; } }
+    internal int IsMapReduce { get { return GetterRole; } set { GetterRole = value; } }
+    internal int Boundary { get { return Scrollable; } set { Scrollable = value; } }
+
+    internal ExcelFile LastMessages { get { return Defaulto; } set { Defaulto = value; } }
+    internal string BuffLength { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int BufferPool { get { return FireMethod; } set { FireMethod = value; } }
+    internal int BookSearch { get { return GetterRole; } set { GetterRole = value; } }
+    internal int IfMatch { get { return Scrollable; } set { Scrollable = value; } }
+
+    internal ExcelFile OneNote { get { return Defaulto; } set { Defaulto = value; } }
+    internal string WorkProfile { get { return ProgramStart; } set { ProgramStart = value; } }
+    internal int Verbatim { get { return FireMethod; } set { FireMethod = value; } }
+    internal int ScrollOffset { get { return GetterRole; } set { GetterRole = value; } }
+    internal int MisfireHandler { get { return Scrollable; } set { Scrollable = value; } }
+    #endregion
 }
 internal struct WorkAddress
 {
@@ -533,6 +570,11 @@ internal struct WorkAddress
         }
         return false;
     }
+    #region The same parts under the names of the functions that derive from NotFound
+    internal int FindArticles { get { return PostIncrement; } set { PostIncrement = value; } }
+    internal int Login1 { get { return MdFamANDAssem; } set { MdFamANDAssem = value; } }
+    internal bool IsRunningOnMac(int Pencil, int InitCount, int JobRunTime) { return InitKeyAsync(Pencil, InitCount, JobRunTime); }
+    #endregion
     /// <summary>
     /// This is true when either of the first two values is zero or negative. When both are
     /// positive, it is true only if the third value is zero or negative.
@@ -862,6 +904,27 @@ internal class ProxyBase
         MapDefined = false;
         VersionField.Route3();
     }
+    #region The same options under the names of the functions that derive from NotFound
+    internal bool VisibleFlag { get { return Markers; } set { Markers = value; } }
+    internal bool ExecuteSubject { get { return CurrentMembers; } set { CurrentMembers = value; } }
+    internal bool Limit { get { return TotalCount; } set { TotalCount = value; } }
+    internal bool LoadFileSymbol { get { return StateDef; } set { StateDef = value; } }
+    internal int TheName { get { return Events; } set { Events = value; } }
+    internal int CachedElements { get { return KnownInfo; } set { KnownInfo = value; } }
+    internal int ModFlags { get { return WrappedCommand; } set { WrappedCommand = value; } }
+    internal bool RemovedText { get { return Initiated; } set { Initiated = value; } }
+    internal ref WorkAddress Complete => ref Coral;
+    internal ref WorkAddress NoTitle => ref SharedCache;
+    internal bool Wrapped { get { return BusEvents; } set { BusEvents = value; } }
+    internal bool PQQPTermType { get { return MapDefined; } set { MapDefined = value; } }
+    internal TypePattern EndXPos { get { return VersionField; } set { VersionField = value; } }
+    [Alias("TCellValue")]
+    internal object OldGossip { get { return AttemptResolve; } set { AttemptResolve = value; } }
+    [Alias("TCellValue")]
+    internal object IpNone { get { return Textview; } set { Textview = value; } }
+    internal ProxyBase GetMethodImpl() { return Redraw(); }
+    internal void GetDiagnostic() { AddNamedItem(); }
+    #endregion
 }
 internal struct MemberAccess
 {

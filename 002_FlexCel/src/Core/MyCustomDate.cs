@@ -6,7 +6,7 @@ namespace FlexCel.Core
 		{	
 		}
 
-		internal override object TryGetType(ChangePassword LoginLabel, DoubleOps MinSize, MisfireHandler Plugins, BranchesSample StartMode, CodeTimer MethodCount)
+		internal override object TryGetType(ChangePassword LoginLabel, DoubleOps MinSize, MisfireHandler Plugins, ProxyBase StartMode, CodeTimer MethodCount)
 		{
 			// With no arguments the result is the sheet of the calling cell.
 			if (OldParameter < 1) return MinSize.ChainIndex;
@@ -33,10 +33,10 @@ namespace FlexCel.Core
 				return sid;
 			}
 
-			var p = CountryCode as PersistedState;
+			var p = CountryCode as ConversionType;
 			if (p != null) return p.Current;
 
-			var ps = CountryCode as PersistedState[];
+			var ps = CountryCode as ConversionType[];
 			// A two-cell range counts only when both ends are in the same workbook; the sheet of
 			// the first end is returned.
 			if (ps != null && ps.Length == 2 && ps[0].UseProperties == ps[1].UseProperties) return ps[0].Current;

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		/// Drops rows and columns. The counts are popped last-first, and an omitted count keeps
 		/// every row or column in that direction.
 		/// </summary>
-		internal override object TryGetType(ChangePassword IsExecuting, DoubleOps NIndexesWas, MisfireHandler DesiredWidth, BranchesSample AllowsAmount, CodeTimer BirthDate)
+		internal override object TryGetType(ChangePassword IsExecuting, DoubleOps NIndexesWas, MisfireHandler DesiredWidth, ProxyBase AllowsAmount, CodeTimer BirthDate)
 		{
 			bool sctypeNum = false;
 			int sctype1 = 0;
@@ -46,8 +46,8 @@ namespace FlexCel.Core
 				sctypeNum2 = true;
 			}
 
-			PersistedState existingReference1;
-			PersistedState existingReference2;
+			ConversionType existingReference1;
+			ConversionType existingReference2;
 			object[,] range2;
 
 			TFlxFormulaErrorValue err2 = NotFound.RuleTypeFor(IsExecuting, NIndexesWas, AllowsAmount, BirthDate, out existingReference1, out existingReference2, out range2, TFlxFormulaErrorValue.ErrRef, true, true, false);

@@ -9,10 +9,10 @@ namespace FlexCel.Core
         internal RegistryImport(OAuthProvider MimeType, TrampolineSym CurrentManager): base(1, MimeType, CurrentManager) {
         }
 
-        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, BranchesSample NewRangeStart, CodeTimer CanGet)
+        internal override object TryGetType(ChangePassword IdGenerator, DoubleOps IsRunning, MisfireHandler MessageList, ProxyBase NewRangeStart, CodeTimer CanGet)
         {
-            PersistedState range1 = null;
-            PersistedState range2 = null;
+            ConversionType range1 = null;
+            ConversionType range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.TrySend(IdGenerator, IsRunning, NewRangeStart, CanGet, out range1, out range2, out vals, TFlxFormulaErrorValue.ErrValue, true);

@@ -975,6 +975,34 @@ namespace FlexCel.XlsAdapter
 			UsingClauses.NonceLock.GetImage(imageIndex - 1, objectPath, imageData, ref imageType, usesObjectIndex, TShapeOption.pib, false, false);
 		}
 		/// <summary>
+		/// Reads the alternate (svg) image of an object into outStream; with usesObjectIndex, imageIndex is an object index.
+		/// </summary>
+		public override void GetImageAlternate(int imageIndex, string objectPath, out TXlsImgType imageType, Stream outStream, bool usesObjectIndex)
+		{
+			Logical3();
+			if (usesObjectIndex)
+			{
+				FlexCel.Core.ExcelFile.ShortName(objectPath, imageIndex, 1, ObjectCount, FlxParam.ImageIndex);
+			}
+			else
+			{
+				EnumValueName(imageIndex, 1, UsingClauses.NonceLock.ImageCount, FlxParam.ImageIndex);
+			}
+			imageType = TXlsImgType.Unknown;
+			UsingClauses.NonceLock.GetImage(imageIndex - 1, objectPath, outStream, ref imageType, usesObjectIndex, TShapeOption.pib, false, true);
+		}
+
+		/// <summary>
+		/// Changes the text of an object of the active sheet, found by objectIndex and objectPath.
+		/// </summary>
+		public override void SetObjectText(int objectIndex, string objectPath, TRichString text)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			UsingClauses.NonceLock.SetText(this, null, objectIndex - 1, objectPath, text, TDrawingRichString.FromRichString(text, this, TDrawingAlignment.Left), this, null, 1);
+		}
+
+		/// <summary>
 		/// The background image of the active sheet, or null.
 		/// </summary>
 		public override byte[] GetSheetBackground(out TXlsImgType imageType)
@@ -1253,9 +1281,10 @@ namespace FlexCel.XlsAdapter
 		#region Ranges
 		/// <summary>
 		/// Inserts count copies of sourceRange at (destRow, destCol) in the active sheet, moving the cells below or at the right when insertMode
-		/// asks for it. The source is in the active sheet of this workbook.
+		/// asks for it. The source is in the active sheet of this workbook. When objectsInRange is not null, the objects copied
+		/// and the shape ids of their copies are recorded in it.
 		/// </summary>
-		public override void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet)
+		public override void InsertAndCopyRange(TXlsCellRange sourceRange, int destRow, int destCol, int count, TFlxInsertMode insertMode, TRangeCopyMode copyMode, ExcelFile sourceWorkbook, int sourceSheet, TExcelObjectList objectsInRange)
 		{
 			Logical3();
 			IsSubtypeOf(destRow, destCol);
@@ -1264,7 +1293,7 @@ namespace FlexCel.XlsAdapter
 			NeedsRecalc = true;
 
 			bool down = insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.ShiftRowDown || insertMode == TFlxInsertMode.ShiftRangeDown;
-			HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, insertMode, false, null);
+			HttpPortCmd.WithMany(ActiveSheet - 1, sourceRange.Dec(), destRow - 1, destCol - 1, down ? count : 0, down ? 0 : count, copyMode, insertMode, false, objectsInRange);
 		}
 
 		/// <summary>

@@ -234,12 +234,7 @@ namespace FlexCel.XlsAdapter
 		public override bool PrintGridLines
 		{
 			get { Logical3(); return UsingClauses.DefaultUser.ValueOption; }
-			set
-			{
-				Logical3();
-				UsingClauses.DefaultUser.ValueOption = value;
-				UsingClauses.DefaultUser.MoveAllForward = true;
-			}
+			set { Logical3(); UsingClauses.DefaultUser.ValueOption = value; }
 		}
 
 		/// <summary>

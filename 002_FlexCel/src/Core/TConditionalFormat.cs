@@ -169,7 +169,7 @@ namespace FlexCel.Core
 			{
 				for (int i = 0; i < Ranges.Length; i++)
 				{
-					if (Ranges[i] != null) r = HashCode.CombineHashCodes(r, Ranges[i].GetHashCode());
+					if (Ranges[i] != null) r = QSimCNOT.BitwiseOr(r, Ranges[i].GetHashCode());
 				}
 			}
 
@@ -179,11 +179,11 @@ namespace FlexCel.Core
 				{
 					// Rule hashes are reference-based, so equal groups that hold distinct rule
 					// objects can get different hashes.
-					if (Rules[i] != null) r = HashCode.CombineHashCodes(r, Rules[i].GetHashCode());
+					if (Rules[i] != null) r = QSimCNOT.BitwiseOr(r, Rules[i].GetHashCode());
 				}
 			}
 			
-			r = HashCode.CombineHashCodes(r, IsPivot.GetHashCode());
+			r = QSimCNOT.BitwiseOr(r, IsPivot.GetHashCode());
 
 			return r;
 		}

@@ -71,7 +71,7 @@ namespace FlexCel.Core
 		public override int GetHashCode()
 		{
 			// This hashes the same list that Equals compares.
-			return HashCode.CombineHashCodes(fValuesAndColors.GetHashCode());
+			return QSimCNOT.BitwiseOr(fValuesAndColors.GetHashCode());
 		}
 	}
 

@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
 			// Only the fields compared in Equals are hashed, so objects that are equal always get
 			// the same hash.
-			return HashCode.CombineHashCodes(v2, v3, fMinBarWidth, fMaxBarWidth, v1);
+			return QSimCNOT.BitwiseOr(v2, v3, fMinBarWidth, fMaxBarWidth, v1);
 		}
 	}
 }

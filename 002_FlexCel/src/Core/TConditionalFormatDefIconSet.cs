@@ -222,7 +222,7 @@ namespace FlexCel.Core
 			int ss = fShowValues ? 1 : 0;
 
 			// The enum is cast to int so that IconSet joins the integer hash combine.
-			return HashCode.CombineHashCodes(fValues.GetHashCode(), (int)IconSet, r, ss);
+			return QSimCNOT.BitwiseOr(fValues.GetHashCode(), (int)IconSet, r, ss);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize
+	public abstract partial class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -21,7 +21,6 @@ namespace FlexCel.Core
 		public abstract void DeleteWindow(int windowIndex);
 		public abstract int WindowCount { get; }
 		public abstract int ActiveSheetForActiveWindow { get; set; }
-		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.UserData arrayIndex);
 		public abstract TExcelFileFormat ExcelFileFormat { get; }
 		public abstract bool XlsxExtraCompatibility { get; set; }
 		public abstract bool XlsxCompatibilityConvertIndexedColorsToRGB { get; set; }
@@ -54,7 +53,6 @@ namespace FlexCel.Core
 		public abstract int FirstSheetVisible { get; set; }
 		public abstract TExcelColor SheetTabColor { get; set; }
 		public abstract TSheetView SheetView { get; set; }
-		public abstract ExcelChart AddChartSheet(int insertBefore, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners, bool print, bool isLocked);
 		public abstract void InsertAndCopySheets(int copyFrom, int insertBefore, int aSheetCount, ExcelFile sourceWorkbook);
 		public abstract void InsertAndCopySheets(int[] copyFrom, int insertBefore, ExcelFile sourceWorkbook);
 		public abstract void ClearSheet();
@@ -94,9 +92,6 @@ namespace FlexCel.Core
 		public abstract object GetCellValue(int sheet, int row, int col, ref int XF);
 		public abstract object GetCellValueIndexed(int sheet, int row, int colIndex, ref int XF);
 		internal abstract int WriteArray();
-		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
-		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
-		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
 		public abstract bool AllowEnteringEmptyStrings { get; set; }
 		public abstract bool AllowEnteringUnknownFunctionsAndNames { get; set; }
 		public abstract void SetCellValue(int row, int col, object value, int XF);
@@ -111,11 +106,7 @@ namespace FlexCel.Core
 		internal abstract bool PropertyA { get; set; }
 		internal abstract bool MemberFinder { get; set; }
 		internal abstract void AddTopLevel();
-		public abstract TDataConnections GetDataConnections();
-		public abstract void SetDataConnections(TDataConnections connections);
 		public abstract int ChartCount { get; }
-		public abstract ExcelChart GetChart(int objectIndex, string objectPath);
-		public abstract ExcelChart AddChart(TShapeProperties objProps, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners);
 		public abstract TCellAddress Find(object value, TXlsCellRange Range, TCellAddress Start, bool ByRows, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents);
 		public abstract int Replace(object oldValue, object newValue, TXlsCellRange Range, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents, Action<TReplaceAction> ReplaceAction);
 		public abstract void Sort(TXlsCellRange Range, bool ByRows, int[] Keys, TSortOrder[] SortOrder, IComparer Comparer, TSortFormulaMode SortFormulaMode);
@@ -499,27 +490,6 @@ namespace FlexCel.Core
 		public void SetCellValue(int row, int col, object value)
 		{
 			SetCellValue(row, col, value, -1);
-		}
-
-		/// <summary>
-		/// The value of a cell as rich text, formatted as Excel shows it.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col)
-		{
-			return GetStringFromCell(row, col, false);
-		}
-
-		/// <summary>
-		/// The value of a cell of the active sheet as rich text, formatted with the number format of the cell; with
-		/// ignorePrintErrors errors show as displayed whatever <see cref="PrintErrors"/> says.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col, bool ignorePrintErrors)
-		{
-			int XF = -1;
-			object value = GetCellValue(row, col, ref XF);
-			if (value == null) return new TRichString();
-			TUIColor color = TUIColor.Empty;
-			return TFlxNumberFormat.FormatValue(value, GetFormat(XF).Format, ref color, this, ignorePrintErrors);
 		}
 
 		/// <summary>

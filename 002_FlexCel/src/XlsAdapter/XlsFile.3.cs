@@ -780,6 +780,16 @@ namespace FlexCel.XlsAdapter
             return retVal;
         }
 
+        internal override void CollectMethods(TUnsupportedFormulaErrorType errorType, string functionName)
+        {
+            // Only a recalculation that asked for the list fills it; the cell is the one being calculated,
+            // the last one on the stack of cells that the calculation reads.
+            if (IsSet == null) return;
+            TCellAddressWithFileName[] cells = Types == null ? new TCellAddressWithFileName[0] : Types.FrozenCopy();
+            TCellAddressWithFileName cell = cells.Length > 0 ? cells[cells.Length - 1] : null;
+            IsSet.Add(errorType, cell == null ? null : cell.CellAddress, functionName, cell == null ? ActiveFileName : cell.FileName);
+        }
+
         /// <summary>
         /// Defines if empty strings are allowed
         /// </summary>

@@ -53,6 +53,7 @@ namespace FlexCel.Core
 		public abstract int FirstSheetVisible { get; set; }
 		public abstract TExcelColor SheetTabColor { get; set; }
 		public abstract TSheetView SheetView { get; set; }
+		public abstract ExcelChart AddChartSheet(int insertBefore, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners, bool print, bool isLocked);
 		public abstract void InsertAndCopySheets(int copyFrom, int insertBefore, int aSheetCount, ExcelFile sourceWorkbook);
 		public abstract void InsertAndCopySheets(int[] copyFrom, int insertBefore, ExcelFile sourceWorkbook);
 		public abstract void ClearSheet();
@@ -106,7 +107,11 @@ namespace FlexCel.Core
 		internal abstract bool PropertyA { get; set; }
 		internal abstract bool MemberFinder { get; set; }
 		internal abstract void AddTopLevel();
+		public abstract TDataConnections GetDataConnections();
+		public abstract void SetDataConnections(TDataConnections connections);
 		public abstract int ChartCount { get; }
+		public abstract ExcelChart GetChart(int objectIndex, string objectPath);
+		public abstract ExcelChart AddChart(TShapeProperties objProps, TChartType chartType, ChartStyle aChartStyle, bool roundedCorners);
 		public abstract TCellAddress Find(object value, TXlsCellRange Range, TCellAddress Start, bool ByRows, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents);
 		public abstract int Replace(object oldValue, object newValue, TXlsCellRange Range, bool CaseInsensitive, bool SearchInFormulas, bool WholeCellContents, Action<TReplaceAction> ReplaceAction);
 		public abstract void Sort(TXlsCellRange Range, bool ByRows, int[] Keys, TSortOrder[] SortOrder, IComparer Comparer, TSortFormulaMode SortFormulaMode);

@@ -6,12 +6,5 @@ namespace FlexCel.Core
 		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
 		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
 		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
-
-		/// <summary>
-		/// Notes a formula that the recalculation could not calculate (a missing function, an external book that
-		/// is not open...), with the name of that function or book, in the list of unsupported formulas that the
-		/// recalculation fills.
-		/// </summary>
-		internal abstract void CollectMethods(TUnsupportedFormulaErrorType errorType, string functionName);
 	}
 }

@@ -1598,6 +1598,19 @@ namespace FlexCel.Core
 		/// Calls the user defined function of the arguments.
 		/// </summary>
 		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+
+		/// <summary>
+		/// Notes a formula that the recalculation could not calculate (a missing function, an external book that
+		/// is not open...), with the name of that function or book, in the list of unsupported formulas that the
+		/// recalculation fills.
+		/// </summary>
+		internal abstract void CollectMethods(TUnsupportedFormulaErrorType errorType, string functionName);
+
+		internal void GetTileBounds(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void ExampleWith(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void FromEvent(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void TestSkip(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void HandleAwait(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		#endregion
 
 		#region Linked workbooks
@@ -1624,11 +1637,13 @@ namespace FlexCel.Core
 		internal object ParseImpl(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object Always(TPropertyId propertyId) { return GetProperty(propertyId); }
 
 		// Custom document properties by name, or TDocumentCustomProperty.Empty.
 		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty IsSubClass(string name) { return DoRead(name); }
 		#endregion
 	}
 }

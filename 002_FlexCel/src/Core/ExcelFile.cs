@@ -1305,6 +1305,10 @@ namespace FlexCel.Core
 		/// </summary>
 		public abstract TPrintOptions PrintOptions { get; set; }
 
+		// Page breaks under the names the report's page break tags call.
+		internal void Successor(int row, bool aGoesAfter) { InsertHPageBreak(row, aGoesAfter); }
+		internal void IsComplete(int col, bool aGoesAfter) { InsertVPageBreak(col, aGoesAfter); }
+
 		/// <summary>
 		/// True when the sheet prints in black and white.
 		/// </summary>

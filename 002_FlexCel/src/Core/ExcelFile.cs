@@ -1546,7 +1546,17 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Whether formulas read and write in A1 or R1C1 style.
 		/// </summary>
-		public abstract TReferenceStyle FormulaReferenceStyle { get; set; }
+		public TReferenceStyle FormulaReferenceStyle
+		{
+			get { return OneGig.ActualUri; }
+			set { OneGig.ActualUri = value; }
+		}
+
+		/// <summary>
+		/// The reference style that formulas are read and written with, as the cell readers and the formula
+		/// converters take it (by reference).
+		/// </summary>
+		internal FermionTerm OneGig;
 
 		/// <summary>
 		/// When true, reading a formula cell returns its result, not the formula.

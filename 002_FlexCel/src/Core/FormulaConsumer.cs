@@ -39,7 +39,7 @@ namespace FlexCel.Core
         /// and last sheet. Returns ErrRef when the token is already marked invalid or either corner
         /// falls outside the sheet.
         /// </summary>
-        internal override  object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, BranchesSample QualityLevel, CodeTimer ExpectedType)
+        internal override  object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -72,9 +72,9 @@ namespace FlexCel.Core
         }
         /// <summary>
         /// Same resolution as TryGetType, but it returns the two corners as a two-element
-        /// PersistedState array instead of evaluating through yyLookahead.
+        /// ConversionType array instead of evaluating through yyLookahead.
         /// </summary>
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, BranchesSample TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {
@@ -99,10 +99,10 @@ namespace FlexCel.Core
 
             // The array always has exactly two entries, first corner then second, even when both
             // corners are the same cell.
-            return new PersistedState[]
+            return new ConversionType[]
             {
-                new PersistedState(aState.SocketTimeout, aState.ChainIndex, r1 + 1, c1 + 1),
-                new PersistedState(aState.SocketTimeout, aState.ChainIndex, r2 + 1, c2 + 1)
+                new ConversionType(aState.SocketTimeout, aState.ChainIndex, r1 + 1, c1 + 1),
+                new ConversionType(aState.SocketTimeout, aState.ChainIndex, r2 + 1, c2 + 1)
             };
         }
 
@@ -419,7 +419,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, BranchesSample QualityLevel, CodeTimer ExpectedType)
+        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -470,7 +470,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, BranchesSample TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {
@@ -509,17 +509,17 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrRef;
             }
 
-            // A single sheet gives one PersistedState. A span of several sheets gives an array
+            // A single sheet gives one ConversionType. A span of several sheets gives an array
             // with one entry for the first sheet and one for the last.
             if (sheet1 == sheet2)
             {
-                return new PersistedState(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1);
+                return new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1);
             } 
 
-            return new PersistedState[]
+            return new ConversionType[]
             {
-                new PersistedState(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
-                new PersistedState(newState.SocketTimeout, sheetName, sheet2, r1 + 1, c1 + 1)
+                new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
+                new ConversionType(newState.SocketTimeout, sheetName, sheet2, r1 + 1, c1 + 1)
             };
         }
         internal override NotFound DefineParam()
@@ -670,7 +670,7 @@ namespace FlexCel.Core
             this.SwitchPart = aExternSheetIndex;
         }
 
-        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, BranchesSample QualityLevel, CodeTimer ExpectedType)
+        internal override object TryGetType(ChangePassword yylval, DoubleOps State, MisfireHandler yyLookahead, ProxyBase QualityLevel, CodeTimer ExpectedType)
         {
             if (GetPoints6())
             {
@@ -719,7 +719,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, BranchesSample TabStopIndex, CodeTimer ShiftState)
+        internal override object GetSetting3(ChangePassword GroupType, DoubleOps aState, ProxyBase TabStopIndex, CodeTimer ShiftState)
         {
             if (GetPoints6())
             {
@@ -763,10 +763,10 @@ namespace FlexCel.Core
 
             // Unlike ConfigGraph, this always returns two entries, even when sheet1 and sheet2 are
             // the same.
-            return new PersistedState[]
+            return new ConversionType[]
             {
-                new PersistedState(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
-                new PersistedState(newState.SocketTimeout, sheetName, sheet2, r2 + 1, c2 + 1)
+                new ConversionType(newState.SocketTimeout, sheetName, sheet1, r1 + 1, c1 + 1),
+                new ConversionType(newState.SocketTimeout, sheetName, sheet2, r2 + 1, c2 + 1)
             };
         }
 

@@ -196,10 +196,10 @@ namespace FlexCel.Core
             // on the table's sheet.
             if (ReturnRange)
             {
-                return new LdTokenPattern[]
+                return new ConversionType[]
                 {
-                    new LdTokenPattern(ExcelFile, Sheet, HeaderRow, FirstCol),
-                    new LdTokenPattern(ExcelFile, Sheet, TotalRow, LastCol)
+                    new ConversionType(ExcelFile, Sheet, HeaderRow, FirstCol),
+                    new ConversionType(ExcelFile, Sheet, TotalRow, LastCol)
                 };
 			}
 			else

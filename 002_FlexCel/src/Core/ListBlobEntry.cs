@@ -13,7 +13,7 @@ namespace FlexCel.Core
 			UploadDate = aName;
 		}
 
-        protected static object ToReading(DoubleOps wb, MisfireHandler workingCell, BranchesSample throwOnError, CodeTimer enableIterations, [Flx.Alias("TFormulaValue")] object? value)
+        protected static object ToReading(DoubleOps wb, MisfireHandler workingCell, ProxyBase throwOnError, CodeTimer enableIterations, [Flx.Alias("TFormulaValue")] object? value)
 		{
             // A 3D range value is evaluated as a reference; any other value is returned as is.
             var refParams = value as TXls3DRange;
@@ -65,13 +65,13 @@ namespace FlexCel.Core
 
                     return new[]
                                {
-								   new PersistedState(wb3D.SocketTimeout, null, refParams.Sheet1, refParams.Top, refParams.Left),
-								   new PersistedState(wb3D.SocketTimeout, null, refParams.Sheet2, refParams.Bottom, refParams.Right)
+								   new ConversionType(wb3D.SocketTimeout, null, refParams.Sheet1, refParams.Top, refParams.Left),
+								   new ConversionType(wb3D.SocketTimeout, null, refParams.Sheet2, refParams.Bottom, refParams.Right)
 							   };
                 }
 
 			// Values already in reference form pass through; everything else becomes #REF!.
-			if (value is PersistedState[] || value is ParserService)
+			if (value is ConversionType[] || value is ParserService)
 			{
 				return value;
 			}

@@ -13,7 +13,7 @@ namespace FlexCel.Core
         internal ModelProcessor(int BoolProperty, OAuthProvider RequiredInput, TrampolineSym JobDataMap): base(BoolProperty, RequiredInput, JobDataMap) {
         }
 
-        internal override object TryGetType(ChangePassword WriterSettings, DoubleOps GREETING, MisfireHandler PreviousChar, BranchesSample HasFile, CodeTimer NameTable)
+        internal override object TryGetType(ChangePassword WriterSettings, DoubleOps GREETING, MisfireHandler PreviousChar, ProxyBase HasFile, CodeTimer NameTable)
         {
             // The evaluated argument is either an array of per-cell results, returned as is, or a
             // reference that still has to be resolved into a range.
@@ -23,10 +23,10 @@ namespace FlexCel.Core
             return HandleTake(GREETING, PreviousChar, HasFile, NameTable, data);
         }
 
-        public static object HandleTake(DoubleOps CausesDirty, MisfireHandler HasLayout, BranchesSample SelectKeyword, CodeTimer DateTime1, object IsAssembly)
+        public static object HandleTake(DoubleOps CausesDirty, MisfireHandler HasLayout, ProxyBase SelectKeyword, CodeTimer DateTime1, object IsAssembly)
         {
-            PersistedState range1;
-            PersistedState range2;
+            ConversionType range1;
+            ConversionType range2;
 
             //First, we obtain a range.
             TFlxFormulaErrorValue twoRangeError = NotFound.GetFilesIn(IsAssembly, out range1, out range2, TFlxFormulaErrorValue.ErrRef);
@@ -144,11 +144,11 @@ namespace FlexCel.Core
 			object mi = new ColdObservable(MainBus, -1, secondaryAddress, readAddress, IssueMarker, 0, false);
 			DoubleOps secContextInfo = LastPoint.Locate();
 			secContextInfo.TestOneClause(MainBus);
-			object res = ((ColdObservable)mi).GetSetting3(null, secContextInfo, new BranchesSample(), new CodeTimer());
+			object res = ((ColdObservable)mi).GetSetting3(null, secContextInfo, new ProxyBase(), new CodeTimer());
 
 			if (res is TFlxFormulaErrorValue) return res;
 
-			PersistedState[] ar = res as PersistedState[];
+			ConversionType[] ar = res as ConversionType[];
 			// Only a result with exactly two corners is usable. A single cell or any other shape
 			// gives null.
 			if (ar != null && ar.Length == 2) return new TXlsNamedRange("", 0, ar[0].Current, ar[0].Connection, ar[0].Forwarders, ar[1].Connection, ar[1].Forwarders, 0);
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			Frontbrakes = CommitSequence.Substring(bracketPos + 1, CommitSequence.Length - bracketPos - 2);
 		}
 
-		internal override object GetSetting3(ChangePassword HasChildren, DoubleOps PublicAccess, BranchesSample Artists, CodeTimer LuisActionType)
+		internal override object GetSetting3(ChangePassword HasChildren, DoubleOps PublicAccess, ProxyBase Artists, CodeTimer LuisActionType)
 		{
 			bool isA1 = true;
 			object paramError = null;
@@ -261,12 +261,12 @@ namespace FlexCel.Core
 				if (!NotFound.GetTopicSender(sheet1, row1, col1)) return TFlxFormulaErrorValue.ErrRef;
 				if (!NotFound.GetTopicSender(sheet2, row2, col2)) return TFlxFormulaErrorValue.ErrRef;
 
-				PersistedState first = new PersistedState(workbook, sheet1, row1, col1);
+				ConversionType first = new ConversionType(workbook, sheet1, row1, col1);
 				// A range whose two corners are equal collapses into a single cell reference.
 				if (sheet1 == sheet2 && row1 == row2 && col1 == col2) return first;
 
-				PersistedState last = new PersistedState(workbook, sheet2, row2, col2);
-				return new PersistedState[] { first, last };
+				ConversionType last = new ConversionType(workbook, sheet2, row2, col2);
+				return new ConversionType[] { first, last };
 			}
 			catch (Exception)
 			{

@@ -12,10 +12,10 @@ namespace FlexCel.Core
 
 		internal NoWritersMatch(OAuthProvider IsSane, TrampolineSym NullableDouble): base(1, IsSane, NullableDouble) {}
 
-        internal override object TryGetType(ChangePassword CommitPosition, DoubleOps WriteCallCount, MisfireHandler IgnoreIfNull, BranchesSample FauxPrefixPath, CodeTimer PrimaryMail)
+        internal override object TryGetType(ChangePassword CommitPosition, DoubleOps WriteCallCount, MisfireHandler IgnoreIfNull, ProxyBase FauxPrefixPath, CodeTimer PrimaryMail)
         {
-            PersistedState range1 = null;
-            PersistedState range2 = null;
+            ConversionType range1 = null;
+            ConversionType range2 = null;
             object[,] vals = null;
 
             TFlxFormulaErrorValue error = NotFound.OnShown(CommitPosition, WriteCallCount, FauxPrefixPath, PrimaryMail, out range1, out range2, out vals, true);

@@ -15,11 +15,11 @@ namespace FlexCel.Core
 		/// Stacks every argument vertically in one pass. The width of the result is the widest
 		/// argument, and narrower rows are padded with #N/A.
 		/// </summary>
-		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, BranchesSample TotalInMinutes, CodeTimer AddHours)
+		internal override object TryGetType(ChangePassword CreateAlternate, DoubleOps SelectFields, MisfireHandler IsSql, ProxyBase TotalInMinutes, CodeTimer AddHours)
 		{
 			object[][, ] values = new object[PropertyMapped][, ];
-			PersistedState[] references1 = new PersistedState[PropertyMapped];
-			PersistedState[] references2 = new PersistedState[PropertyMapped];
+			ConversionType[] references1 = new ConversionType[PropertyMapped];
+			ConversionType[] references2 = new ConversionType[PropertyMapped];
 
 			int totalRows = 0;
 			int maxColumns = 0;

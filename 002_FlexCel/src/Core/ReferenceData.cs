@@ -238,20 +238,20 @@ namespace FlexCel.Core
     }
 
     /// <summary>
-    /// Holds one array of PersistedState per external reference. Entry 0 of each array is the
+    /// Holds one array of ConversionType per external reference. Entry 0 of each array is the
     /// left/top cell.
     /// </summary>
     internal class ParserService
     {
 
         //Index 0 is the lefttopcell
-        private PersistedState[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
-        internal ParserService(PersistedState[] TiltFactor) //lefttop
+        private ConversionType[][] NextRoleIndex; //index: extRef index (based 0). Index 1 the cell: first index is the lef/top cell
+        internal ParserService(ConversionType[] TiltFactor) //lefttop
         {
-            NextRoleIndex = new PersistedState[][]{TiltFactor};
+            NextRoleIndex = new ConversionType[][]{TiltFactor};
         }
 
-        internal ParserService(List<PersistedState[]> IsTableEntity)
+        internal ParserService(List<ConversionType[]> IsTableEntity)
         {
             NextRoleIndex = IsTableEntity.ToArray();
         }
@@ -265,7 +265,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void CheckModifiers(ParserService SourcePath)
         {
-            PersistedState[][] NewMerges = new PersistedState[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
+            ConversionType[][] NewMerges = new ConversionType[NextRoleIndex.Length + SourcePath.NextRoleIndex.Length][];
             Array.Copy(NextRoleIndex, 0, NewMerges, 0, NextRoleIndex.Length);
             Array.Copy(SourcePath.NextRoleIndex, 0, NewMerges, NextRoleIndex.Length, SourcePath.NextRoleIndex.Length);
             NextRoleIndex = NewMerges;
@@ -281,7 +281,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal PersistedState[] this[int Bounds]
+        internal ConversionType[] this[int Bounds]
         {
             get { return NextRoleIndex[Bounds]; }
         }
@@ -425,10 +425,10 @@ namespace FlexCel.Core
     #region  struct TMargin
     internal struct GsaIcamProfile
     {
-        public BranchesSample Reserved3;
+        public ProxyBase Reserved3;
         public CodeTimer ResourceXml;
 
-        public GsaIcamProfile(BranchesSample Nullreal, CodeTimer HistorySize)
+        public GsaIcamProfile(ProxyBase Nullreal, CodeTimer HistorySize)
         {
             Reserved3 = Nullreal;
             ResourceXml = HistorySize;
@@ -478,7 +478,7 @@ namespace FlexCel.Core
         /// start from the same place. ErrNA is returned when PostComments is zero or nothing
         /// resolves.
         /// </summary>
-        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, BranchesSample HasDefault, CodeTimer DefaultKey)
+        public object OnInit(DoubleOps SourceFilePath, MisfireHandler Abbreviated, ProxyBase HasDefault, CodeTimer DefaultKey)
         {
             int ProtocolMask = DarkGreen.GetCredentials();
             try

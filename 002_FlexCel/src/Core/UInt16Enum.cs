@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Expands an array to the requested size. The arguments are popped last-first: the pad
 		/// value, the column count, then the row count.
 		/// </summary>
-		internal override object TryGetType(ChangePassword LastStatus, DoubleOps EndColumn, MisfireHandler ShowLogo, BranchesSample IsSparse, CodeTimer TimesTriggered)
+		internal override object TryGetType(ChangePassword LastStatus, DoubleOps EndColumn, MisfireHandler ShowLogo, ProxyBase IsSparse, CodeTimer TimesTriggered)
 		{
 			object resultOnEmpty = TFlxFormulaErrorValue.ErrNA;
 			if (PropertyMapped > 3)
@@ -50,8 +50,8 @@ namespace FlexCel.Core
 				sctypeNum2 = true;
 			}
 
-			PersistedState existingReference1;
-			PersistedState existingReference2;
+			ConversionType existingReference1;
+			ConversionType existingReference2;
 			object[,] range2;
 			
 			TFlxFormulaErrorValue err2 = NotFound.RuleTypeFor(LastStatus, EndColumn, IsSparse, TimesTriggered, out existingReference1, out existingReference2, out range2, TFlxFormulaErrorValue.ErrRef, true, true, false);

@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize, IEmbeddedObjects
+	public abstract partial class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize, IEmbeddedObjects
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -21,7 +21,6 @@ namespace FlexCel.Core
 		public abstract void DeleteWindow(int windowIndex);
 		public abstract int WindowCount { get; }
 		public abstract int ActiveSheetForActiveWindow { get; set; }
-		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.UserData arrayIndex);
 		public abstract TExcelFileFormat ExcelFileFormat { get; }
 		public abstract bool XlsxExtraCompatibility { get; set; }
 		public abstract bool XlsxCompatibilityConvertIndexedColorsToRGB { get; set; }
@@ -94,9 +93,6 @@ namespace FlexCel.Core
 		public abstract object GetCellValue(int sheet, int row, int col, ref int XF);
 		public abstract object GetCellValueIndexed(int sheet, int row, int colIndex, ref int XF);
 		internal abstract int WriteArray();
-		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
-		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
-		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
 		public abstract bool AllowEnteringEmptyStrings { get; set; }
 		public abstract bool AllowEnteringUnknownFunctionsAndNames { get; set; }
 		public abstract void SetCellValue(int row, int col, object value, int XF);
@@ -499,27 +495,6 @@ namespace FlexCel.Core
 		public void SetCellValue(int row, int col, object value)
 		{
 			SetCellValue(row, col, value, -1);
-		}
-
-		/// <summary>
-		/// The value of a cell as rich text, formatted as Excel shows it.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col)
-		{
-			return GetStringFromCell(row, col, false);
-		}
-
-		/// <summary>
-		/// The value of a cell of the active sheet as rich text, formatted with the number format of the cell; with
-		/// ignorePrintErrors errors show as displayed whatever <see cref="PrintErrors"/> says.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col, bool ignorePrintErrors)
-		{
-			int XF = -1;
-			object value = GetCellValue(row, col, ref XF);
-			if (value == null) return new TRichString();
-			TUIColor color = TUIColor.Empty;
-			return TFlxNumberFormat.FormatValue(value, GetFormat(XF).Format, ref color, this, ignorePrintErrors);
 		}
 
 		/// <summary>
@@ -1330,6 +1305,10 @@ namespace FlexCel.Core
 		/// </summary>
 		public abstract TPrintOptions PrintOptions { get; set; }
 
+		// Page breaks under the names the report's page break tags call.
+		internal void Successor(int row, bool aGoesAfter) { InsertHPageBreak(row, aGoesAfter); }
+		internal void IsComplete(int col, bool aGoesAfter) { InsertVPageBreak(col, aGoesAfter); }
+
 		/// <summary>
 		/// True when the sheet prints in black and white.
 		/// </summary>
@@ -1567,7 +1546,17 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Whether formulas read and write in A1 or R1C1 style.
 		/// </summary>
-		public abstract TReferenceStyle FormulaReferenceStyle { get; set; }
+		public TReferenceStyle FormulaReferenceStyle
+		{
+			get { return OneGig.ActualUri; }
+			set { OneGig.ActualUri = value; }
+		}
+
+		/// <summary>
+		/// The reference style that formulas are read and written with, as the cell readers and the formula
+		/// converters take it (by reference).
+		/// </summary>
+		internal FermionTerm OneGig;
 
 		/// <summary>
 		/// When true, reading a formula cell returns its result, not the formula.
@@ -1623,6 +1612,19 @@ namespace FlexCel.Core
 		/// Calls the user defined function of the arguments.
 		/// </summary>
 		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+
+		/// <summary>
+		/// Notes a formula that the recalculation could not calculate (a missing function, an external book that
+		/// is not open...), with the name of that function or book, in the list of unsupported formulas that the
+		/// recalculation fills.
+		/// </summary>
+		internal abstract void CollectMethods(TUnsupportedFormulaErrorType errorType, string functionName);
+
+		internal void GetTileBounds(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void ExampleWith(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void FromEvent(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void TestSkip(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void HandleAwait(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		#endregion
 
 		#region Linked workbooks
@@ -1649,11 +1651,13 @@ namespace FlexCel.Core
 		internal object ParseImpl(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object Always(TPropertyId propertyId) { return GetProperty(propertyId); }
 
 		// Custom document properties by name, or TDocumentCustomProperty.Empty.
 		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty IsSubClass(string name) { return DoRead(name); }
 		#endregion
 	}
 }

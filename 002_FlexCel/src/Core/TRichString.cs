@@ -230,6 +230,51 @@ public sealed class TRichString : ICloneable, IComparable
 	public char this[int index] => FValue[index];
 	#endregion
 
+	#region Html
+	/// <summary>
+	/// Returns the text as HTML: each part whose font differs from <paramref name="baseFont"/> (the font of the cell
+	/// around it) is wrapped in the tags or CSS span of its font, and the text is encoded for <paramref name="version"/>.
+	/// </summary>
+	/// <param name="workbook">Workbook of the fonts, which holds their colours.</param>
+	/// <param name="baseFont">Font in effect around the text.</param>
+	/// <param name="version">Version of HTML written.</param>
+	/// <param name="style">Whether fonts are written with tags or with CSS.</param>
+	/// <param name="encoding">Encoding of the HTML; characters it can't hold are written as entities.</param>
+	/// <param name="htmlFontEvent">Decides the font family written, or null.</param>
+	/// <param name="includeColor">When false the colours of the runs are not written.</param>
+	/// <param name="enterStyle">How line breaks are written.</param>
+	/// <param name="fontScale">Scale of the font sizes.</param>
+	/// <param name="result">Where the HTML is built; it is returned as a string.</param>
+	public string IsSymbolFont(ExcelFile workbook, TFlxFont baseFont, THtmlVersion version, THtmlStyle style, Encoding encoding,
+		IHtmlFontEvent htmlFontEvent, bool includeColor, TEnterStyle enterStyle, double fontScale, StringBuilder result)
+	{
+		if (result == null) result = new StringBuilder();
+		int start = 0;
+		while (start < FValue.Length)
+		{
+			int end = FValue.Length;
+			for (int i = 0; i < FRTFRuns.Length; i++)
+			{
+				if (FRTFRuns[i].FirstChar > start) { end = Math.Min(end, FRTFRuns[i].FirstChar); break; }
+			}
+
+			string text = THtmlEntities.EncodeAsHtml(FValue.Substring(start, end - start), version, encoding, enterStyle);
+			int fontIndex = GetFontForChar(start);
+			TFlxFont font = fontIndex < 0 || fontIndex >= FFonts.Length ? null : FFonts[fontIndex];
+			if (font == null || baseFont == null) result.Append(text);
+			else
+			{
+				StringBuilder closingTags = null;
+				result.Append(THtmlTagCreator.CanBuildFrom(workbook, font, baseFont, version, style, ref closingTags, htmlFontEvent, includeColor, true, 1, fontScale));
+				result.Append(text);
+				result.Append(closingTags.ToString());
+			}
+			start = end;
+		}
+		return result.ToString();
+	}
+	#endregion
+
 	#region String operations
 	/// <summary>
 	/// Returns part of the rich string, from start to the end, keeping the formatting.

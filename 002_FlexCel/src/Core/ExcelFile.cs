@@ -490,6 +490,14 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Value and format (XF) of the cell at position colIndex (1-based) of a row of the active sheet.
+		/// </summary>
+		public object GetCellValueIndexed(int row, int colIndex, ref int XF)
+		{
+			return GetCellValueIndexed(ActiveSheet, row, colIndex, ref XF);
+		}
+
+		/// <summary>
 		/// Sets a cell of the active sheet, keeping its format.
 		/// </summary>
 		public void SetCellValue(int row, int col, object value)
@@ -1459,6 +1467,140 @@ namespace FlexCel.Core
 				sb.Append(text[i]);
 			}
 			StoreSection(section, sb.ToString(), ref leftSection, ref centerSection, ref rightSection);
+		}
+
+		/// <summary>
+		/// Returns one section of a page header or footer (as split by <see cref="FillPageHeaderOrFooter"/>) as HTML: the codes
+		/// for page numbers, dates, file and sheet names are replaced by their values, the font codes become font tags or spans
+		/// around the text they apply to, and the image code (&amp;G) is replaced by <paramref name="imageTag"/>.
+		/// </summary>
+		/// <param name="section">Text of the section, with its codes.</param>
+		/// <param name="imageTag">HTML written in place of the image code, or null to write nothing there.</param>
+		/// <param name="pageNumber">Number written for the code &amp;P.</param>
+		/// <param name="pageCount">Number written for the code &amp;N.</param>
+		/// <param name="version">Version of HTML written.</param>
+		/// <param name="encoding">Encoding of the HTML; characters it can't hold are written as entities.</param>
+		/// <param name="htmlFontEvent">Decides the font families written, or null.</param>
+		public string GetPageHeaderOrFooterAsHtml(string section, string imageTag, int pageNumber, int pageCount, THtmlVersion version, Encoding encoding, IHtmlFontEvent htmlFontEvent)
+		{
+			if (section == null) return string.Empty;
+			THtmlStyle style = version == THtmlVersion.Html_32 ? THtmlStyle.Simple : THtmlStyle.Css;
+			TFlxFont baseFont = new TFlxFont();
+			TFlxFont font = new TFlxFont();
+			StringBuilder result = new StringBuilder();
+			StringBuilder text = new StringBuilder();
+			StringBuilder closingTags = null;
+
+			for (int i = 0; i < section.Length; i++)
+			{
+				if (section[i] != '&' || i + 1 >= section.Length)
+				{
+					text.Append(section[i]);
+					continue;
+				}
+
+				i++;
+				char c = section[i];
+				switch (char.ToUpperInvariant(c))
+				{
+					case '&': text.Append('&'); continue;
+					case 'P': text.Append(pageNumber + ReadPageOffset(section, ref i)); continue;
+					case 'N': text.Append(pageCount); continue;
+					case 'D': text.Append(DateTime.Now.ToShortDateString()); continue;
+					case 'T': text.Append(DateTime.Now.ToShortTimeString()); continue;
+					case 'F': text.Append(Path.GetFileName(ActiveFileName ?? string.Empty)); continue;
+					case 'Z':
+						string dir = string.IsNullOrEmpty(ActiveFileName) ? null : Path.GetDirectoryName(ActiveFileName);
+						if (!string.IsNullOrEmpty(dir)) text.Append(dir).Append(Path.DirectorySeparatorChar);
+						continue;
+					case 'A': text.Append(SheetName); continue;
+				}
+
+				//What follows changes the font or writes an image: the text so far is written in the font it had.
+				WriteHeaderText(result, text, version, encoding);
+				TFlxFont oldFont = (TFlxFont)font.Clone();
+				switch (char.ToUpperInvariant(c))
+				{
+					case 'G': if (imageTag != null) result.Append(imageTag); break;
+					case 'B': font.Style ^= TFlxFontStyles.Bold; break;
+					case 'I': font.Style ^= TFlxFontStyles.Italic; break;
+					case 'S': font.Style ^= TFlxFontStyles.StrikeOut; break;
+					case 'U': font.Underline = font.Underline == TFlxUnderline.Single ? TFlxUnderline.None : TFlxUnderline.Single; break;
+					case 'E': font.Underline = font.Underline == TFlxUnderline.Double ? TFlxUnderline.None : TFlxUnderline.Double; break;
+					case 'X': font.Style = (font.Style & ~TFlxFontStyles.Subscript) ^ TFlxFontStyles.Superscript; break;
+					case 'Y': font.Style = (font.Style & ~TFlxFontStyles.Superscript) ^ TFlxFontStyles.Subscript; break;
+					case '"':
+						int close = section.IndexOf('"', i + 1);
+						if (close < 0) close = section.Length;
+						string[] nameAndStyle = section.Substring(i + 1, close - i - 1).Split(',');
+						if (nameAndStyle[0].Trim() != "-") font.Name = nameAndStyle[0].Trim();
+						if (nameAndStyle.Length > 1)
+						{
+							string fs = nameAndStyle[1].ToUpperInvariant();
+							font.Style &= ~(TFlxFontStyles.Bold | TFlxFontStyles.Italic);
+							if (fs.Contains("BOLD")) font.Style |= TFlxFontStyles.Bold;
+							if (fs.Contains("ITALIC")) font.Style |= TFlxFontStyles.Italic;
+						}
+						i = close;
+						break;
+					case 'K':
+						//A colour as RRGGBB, or a theme colour (ttSnnn) that is skipped.
+						if (i + 6 < section.Length)
+						{
+							int rgb;
+							if (int.TryParse(section.Substring(i + 1, 6), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out rgb))
+							{
+								font.Color = TExcelColor.FromArgb(rgb);
+							}
+							i += 6;
+						}
+						break;
+					default:
+						if (char.IsDigit(c))
+						{
+							int start = i;
+							while (i + 1 < section.Length && char.IsDigit(section[i + 1])) i++;
+							font.Size20 = int.Parse(section.Substring(start, i - start + 1), System.Globalization.CultureInfo.InvariantCulture) * 20;
+						}
+						//Outline (&O), shadow (&H) and unknown codes have nothing to write.
+						break;
+				}
+
+				if (!font.Equals(oldFont))
+				{
+					if (closingTags != null) result.Append(closingTags.ToString());
+					closingTags = null;
+					result.Append(THtmlTagCreator.CanBuildFrom(this, font, baseFont, version, style, ref closingTags, htmlFontEvent, true, true, 1, 1));
+				}
+			}
+
+			WriteHeaderText(result, text, version, encoding);
+			if (closingTags != null) result.Append(closingTags.ToString());
+			return result.ToString();
+		}
+
+		/// <summary>
+		/// Reads the offset that may follow the page number code (as in &amp;P+1 or &amp;P-2), moving i past it.
+		/// </summary>
+		private static int ReadPageOffset(string section, ref int i)
+		{
+			if (i + 2 >= section.Length || (section[i + 1] != '+' && section[i + 1] != '-') || !char.IsDigit(section[i + 2])) return 0;
+			int sign = section[i + 1] == '-' ? -1 : 1;
+			int start = i + 2;
+			int end = start;
+			while (end < section.Length && char.IsDigit(section[end])) end++;
+			i = end - 1;
+			return sign * int.Parse(section.Substring(start, end - start), System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Writes the pending text of a header or footer, encoded, and empties it.
+		/// </summary>
+		private static void WriteHeaderText(StringBuilder result, StringBuilder text, THtmlVersion version, Encoding encoding)
+		{
+			if (text.Length == 0) return;
+			result.Append(THtmlEntities.EncodeAsHtml(text.ToString(), version, encoding, TEnterStyle.Br));
+			text.Length = 0;
 		}
 
 		private static void StoreSection(int section, string s, ref string leftSection, ref string centerSection, ref string rightSection)

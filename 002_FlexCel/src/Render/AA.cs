@@ -133,13 +133,13 @@ namespace FlexCel.Render
         /// </summary>
         public int CompareTo(object value)
         {
-            if (!value.IsValType<RotateZoomData>(out RotateZoomData rz)) return -1;
+            if (!FlxUtils.IsValType<RotateZoomData>(value, out RotateZoomData rz)) return -1;
             return MetaReadRoles.CompareTo(rz.MetaReadRoles);
         }
 
         public override bool Equals(object obj)
         {
-            if (!obj.IsValType<RotateZoomData>(out RotateZoomData rz)) return false;
+            if (!FlxUtils.IsValType<RotateZoomData>(obj, out RotateZoomData rz)) return false;
             return (rz == this);
         }
 

@@ -16,6 +16,14 @@ namespace FlexCel.Core
 		}
 		#endregion
 
+		#region Index
+		/// <summary>
+		/// Index of the object in its sheet, kept on the properties by the renderers that collect them, which order and
+		/// find the objects by it.
+		/// </summary>
+		internal int StringTable { get; set; }
+		#endregion
+
 		#region Effects
 		/// <summary>Effects of the shape, such as its shadow, for shapes that have them given as DrawingML; null when none are set.</summary>
 		public TEffectStyle ShapeEffects { get; set; }

@@ -87,7 +87,7 @@ namespace FlexCel.Render
 
         protected override void SetRVA(Stream fs)
         {
-            SourceImage.Save(fs, ImageFormat.EnterBlock());
+            SourceImage.Save(fs, CastEnumerable.EnterBlock(ImageFormat));
         }
     }
 

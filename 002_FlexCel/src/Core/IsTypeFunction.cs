@@ -1856,10 +1856,11 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        #region The same helpers under the names the functions that override ReadUInt16 call
+        #region The same helpers and argument count under the names the functions that override ReadUInt16 call
         internal static bool TypeLayout(object Value, out bool Result) { return UpdateSeats(Value, out Result); }
         internal static object BuildRoute(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
         internal static int IsSame(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
+        internal int ExternalIpEnv { get { return Unmanaged; } }
         #endregion
     }
 }

@@ -1861,6 +1861,9 @@ namespace FlexCel.Core
         internal static object BuildRoute(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
         internal static int IsSame(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
         internal int ExternalIpEnv { get { return Unmanaged; } }
+        internal static bool StartTotal(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
+        internal static bool ReadLines(object Value, out double Result, bool Dates1904) { return TryHandleChar(Value, out Result, Dates1904); }
+        internal static double StartPeek(double Value, double Digits) { return GetComment(Value, Digits); }
         #endregion
     }
 }

@@ -1865,6 +1865,7 @@ namespace FlexCel.Core
         internal static bool ReadLines(object Value, out double Result, bool Dates1904) { return TryHandleChar(Value, out Result, Dates1904); }
         internal static double StartPeek(double Value, double Digits) { return GetComment(Value, Digits); }
         internal static bool Assignment(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool RunTests(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
         #endregion
     }
 }

@@ -1856,10 +1856,16 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        #region The same helpers under the names the functions that override ReadUInt16 call
+        #region The same helpers and argument count under the names the functions that override ReadUInt16 call
         internal static bool TypeLayout(object Value, out bool Result) { return UpdateSeats(Value, out Result); }
         internal static object BuildRoute(object Value, bool Dates1904) { return ReadFile(Value, Dates1904); }
         internal static int IsSame(object Value1, object Value2, out TFlxFormulaErrorValue Error) { return Splice(Value1, Value2, out Error); }
+        internal int ExternalIpEnv { get { return Unmanaged; } }
+        internal static bool StartTotal(object Value, out int Result, out TFlxFormulaErrorValue Error) { return SpecTestSub(Value, out Result, out Error); }
+        internal static bool ReadLines(object Value, out double Result, bool Dates1904) { return TryHandleChar(Value, out Result, Dates1904); }
+        internal static double StartPeek(double Value, double Digits) { return GetComment(Value, Digits); }
+        internal static bool Assignment(object Value, out double Result, bool Dates1904) { return Whitespace(Value, out Result, Dates1904); }
+        internal static bool RunTests(object Value, out int Result, out TFlxFormulaErrorValue Error) { return ApplyInputType(Value, out Result, out Error); }
         #endregion
     }
 }

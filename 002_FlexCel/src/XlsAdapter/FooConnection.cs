@@ -17,8 +17,20 @@ namespace FlexCel.XlsAdapter
 
         public int DstCol { get { return (int)((ReadOnlyS >> 16) & 16383u) /* bits 29:16 */; }}
         public int MinIdx { get { return (int)(ReadOnlyS & 65535u) /* bits 15:0 */; }}
+        /// <summary>
+        /// Column of the cell, as the row and sheet code reads it: the same as DstCol.
+        /// </summary>
+        public int Col { get { return DstCol; }}
+        /// <summary>
+        /// Format (XF) index of the cell: the same as MinIdx.
+        /// </summary>
+        public int XF { get { return MinIdx; }}
 
         public CheckedExpr AsCheckedExpr { get { return EchoInput as CheckedExpr; }}
+        /// <summary>
+        /// The formula of the cell, or null when the cell holds no formula: the same as AsCheckedExpr.
+        /// </summary>
+        public CheckedExpr FormulaValue { get { return AsCheckedExpr; }}
         /// <summary>
         /// This is a hard cast, so it throws when EchoInput is another type. The As... properties
         /// that use 'as' return null instead.

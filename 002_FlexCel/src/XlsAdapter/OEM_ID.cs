@@ -36,6 +36,26 @@ internal class OEM_ID
     internal InstallCommand fd5e4cb4222b141338ddfee2c6f677bff => DetailedFlat;
 
     /// <summary>
+    /// The list of sheets, under the names XlsFile reads it by: the same object as _Sheets.
+    /// </summary>
+    internal InstallCommand ListAppName => DetailedFlat;
+
+    /// <summary>
+    /// The list of sheets: the same object as _Sheets.
+    /// </summary>
+    internal InstallCommand MixedDirective => DetailedFlat;
+
+    /// <summary>
+    /// The workbook-wide data, under the names XlsFile reads it by: the same object as _WorkbookData.
+    /// </summary>
+    internal IndexOrder Globals => AllSpecInt;
+
+    /// <summary>
+    /// The workbook-wide data: the same object as _WorkbookData.
+    /// </summary>
+    internal IndexOrder SpeakingClock => AllSpecInt;
+
+    /// <summary>
     /// True when the workbook is a template; kept in the workbook data, where the xlsx reader stores the flag it reads from the content type.
     /// </summary>
     internal bool ccd624f506ace45beb355f4fbb0c95850

@@ -285,6 +285,17 @@ namespace FlexCel.XlsAdapter
 				return UsingClauses;
 			}
 		}
+
+		/// <summary>
+		/// The active sheet, under the name the sheet and object members read it by: the same object as UsingClauses.
+		/// </summary>
+		private PersistentList y589299e8740f4eb087f4d45060c5e1dd
+		{
+			get
+			{
+				return UsingClauses;
+			}
+		}
 		
 		private static void IsSubtypeOf(int row1, int col1)
 		{

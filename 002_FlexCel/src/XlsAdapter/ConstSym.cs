@@ -595,14 +595,14 @@ namespace FlexCel.XlsAdapter
 
 
 
-		private MyAsyncTarget[] GetMean(byte[] rgce, int startChar, out int skip)
+		private FlexCel.Core.MyAsyncTarget[] GetMean(byte[] rgce, int startChar, out int skip)
 		{
 			int cce = TraceLogWriter.OnPreRender(rgce, startChar);
 			startChar += 2;
 			skip = 2 + cce * 8;
 			// Each entry is four 16-bit fields (8 bytes); skip tells the caller how far to move
 			// extInf.
-			MyAsyncTarget[] ret = new MyAsyncTarget[cce];
+			FlexCel.Core.MyAsyncTarget[] ret = new FlexCel.Core.MyAsyncTarget[cce];
 			for (int i = 0; i < cce; i++)
 			{
 				ret[i].ExcludeRules = TraceLogWriter.OnPreRender(rgce, startChar);

@@ -233,6 +233,14 @@ namespace FlexCel.XlsAdapter
             get { return Ranges.Count; }
         }
 
+        /// <summary>
+        /// Number of ranges: the same as Count.
+        /// </summary>
+        internal int o89d597bb7f014e16b34ce6f7fdc8adf7
+        {
+            get { return Count; }
+        }
+
         internal void DeleteCalendar(OneExtension<T> source)
         {
             for (int k = 0; k < source.Count; k++)

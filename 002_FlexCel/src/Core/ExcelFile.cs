@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// </summary>
 	/// <remarks>Rows, columns and sheets are 1-based. The abstract members are what each workbook implements; the rest
 	/// are overloads and shortcuts that call them, most of them on <see cref="ActiveSheet"/>.</remarks>
-	public abstract class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize, IEmbeddedObjects
+	public abstract partial class ExcelFile : IFlexCelPalette, IFlexCelFontList, IRowColSize, IEmbeddedObjects
 	{
 		#region Members implemented by each workbook (overridden in XlsFile)
 		public abstract bool IsXltTemplate { get; set; }
@@ -21,7 +21,6 @@ namespace FlexCel.Core
 		public abstract void DeleteWindow(int windowIndex);
 		public abstract int WindowCount { get; }
 		public abstract int ActiveSheetForActiveWindow { get; set; }
-		internal abstract FlexCel.XlsAdapter.InstanceProxy SetGamma(FlexCel.XlsAdapter.UserData arrayIndex);
 		public abstract TExcelFileFormat ExcelFileFormat { get; }
 		public abstract bool XlsxExtraCompatibility { get; set; }
 		public abstract bool XlsxCompatibilityConvertIndexedColorsToRGB { get; set; }
@@ -94,9 +93,6 @@ namespace FlexCel.Core
 		public abstract object GetCellValue(int sheet, int row, int col, ref int XF);
 		public abstract object GetCellValueIndexed(int sheet, int row, int colIndex, ref int XF);
 		internal abstract int WriteArray();
-		internal abstract object Adjust(int bufferOffset_2, int arrayLen, int updateStatus, int niceName, ProxyBase arrayObject, SparkleWatcher extraneousName);
-		internal abstract object OnLoggedIn(int sheet, int row, int lastRow, int lastCol, ProxyBase proxy, SparkleWatcher watcher);
-		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
 		public abstract bool AllowEnteringEmptyStrings { get; set; }
 		public abstract bool AllowEnteringUnknownFunctionsAndNames { get; set; }
 		public abstract void SetCellValue(int row, int col, object value, int XF);
@@ -494,32 +490,19 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Value and format (XF) of the cell at position colIndex (1-based) of a row of the active sheet.
+		/// </summary>
+		public object GetCellValueIndexed(int row, int colIndex, ref int XF)
+		{
+			return GetCellValueIndexed(ActiveSheet, row, colIndex, ref XF);
+		}
+
+		/// <summary>
 		/// Sets a cell of the active sheet, keeping its format.
 		/// </summary>
 		public void SetCellValue(int row, int col, object value)
 		{
 			SetCellValue(row, col, value, -1);
-		}
-
-		/// <summary>
-		/// The value of a cell as rich text, formatted as Excel shows it.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col)
-		{
-			return GetStringFromCell(row, col, false);
-		}
-
-		/// <summary>
-		/// The value of a cell of the active sheet as rich text, formatted with the number format of the cell; with
-		/// ignorePrintErrors errors show as displayed whatever <see cref="PrintErrors"/> says.
-		/// </summary>
-		public TRichString GetStringFromCell(int row, int col, bool ignorePrintErrors)
-		{
-			int XF = -1;
-			object value = GetCellValue(row, col, ref XF);
-			if (value == null) return new TRichString();
-			TUIColor color = TUIColor.Empty;
-			return TFlxNumberFormat.FormatValue(value, GetFormat(XF).Format, ref color, this, ignorePrintErrors);
 		}
 
 		/// <summary>
@@ -1330,6 +1313,10 @@ namespace FlexCel.Core
 		/// </summary>
 		public abstract TPrintOptions PrintOptions { get; set; }
 
+		// Page breaks under the names the report's page break tags call.
+		internal void Successor(int row, bool aGoesAfter) { InsertHPageBreak(row, aGoesAfter); }
+		internal void IsComplete(int col, bool aGoesAfter) { InsertVPageBreak(col, aGoesAfter); }
+
 		/// <summary>
 		/// True when the sheet prints in black and white.
 		/// </summary>
@@ -1482,6 +1469,140 @@ namespace FlexCel.Core
 			StoreSection(section, sb.ToString(), ref leftSection, ref centerSection, ref rightSection);
 		}
 
+		/// <summary>
+		/// Returns one section of a page header or footer (as split by <see cref="FillPageHeaderOrFooter"/>) as HTML: the codes
+		/// for page numbers, dates, file and sheet names are replaced by their values, the font codes become font tags or spans
+		/// around the text they apply to, and the image code (&amp;G) is replaced by <paramref name="imageTag"/>.
+		/// </summary>
+		/// <param name="section">Text of the section, with its codes.</param>
+		/// <param name="imageTag">HTML written in place of the image code, or null to write nothing there.</param>
+		/// <param name="pageNumber">Number written for the code &amp;P.</param>
+		/// <param name="pageCount">Number written for the code &amp;N.</param>
+		/// <param name="version">Version of HTML written.</param>
+		/// <param name="encoding">Encoding of the HTML; characters it can't hold are written as entities.</param>
+		/// <param name="htmlFontEvent">Decides the font families written, or null.</param>
+		public string GetPageHeaderOrFooterAsHtml(string section, string imageTag, int pageNumber, int pageCount, THtmlVersion version, Encoding encoding, IHtmlFontEvent htmlFontEvent)
+		{
+			if (section == null) return string.Empty;
+			THtmlStyle style = version == THtmlVersion.Html_32 ? THtmlStyle.Simple : THtmlStyle.Css;
+			TFlxFont baseFont = new TFlxFont();
+			TFlxFont font = new TFlxFont();
+			StringBuilder result = new StringBuilder();
+			StringBuilder text = new StringBuilder();
+			StringBuilder closingTags = null;
+
+			for (int i = 0; i < section.Length; i++)
+			{
+				if (section[i] != '&' || i + 1 >= section.Length)
+				{
+					text.Append(section[i]);
+					continue;
+				}
+
+				i++;
+				char c = section[i];
+				switch (char.ToUpperInvariant(c))
+				{
+					case '&': text.Append('&'); continue;
+					case 'P': text.Append(pageNumber + ReadPageOffset(section, ref i)); continue;
+					case 'N': text.Append(pageCount); continue;
+					case 'D': text.Append(DateTime.Now.ToShortDateString()); continue;
+					case 'T': text.Append(DateTime.Now.ToShortTimeString()); continue;
+					case 'F': text.Append(Path.GetFileName(ActiveFileName ?? string.Empty)); continue;
+					case 'Z':
+						string dir = string.IsNullOrEmpty(ActiveFileName) ? null : Path.GetDirectoryName(ActiveFileName);
+						if (!string.IsNullOrEmpty(dir)) text.Append(dir).Append(Path.DirectorySeparatorChar);
+						continue;
+					case 'A': text.Append(SheetName); continue;
+				}
+
+				//What follows changes the font or writes an image: the text so far is written in the font it had.
+				WriteHeaderText(result, text, version, encoding);
+				TFlxFont oldFont = (TFlxFont)font.Clone();
+				switch (char.ToUpperInvariant(c))
+				{
+					case 'G': if (imageTag != null) result.Append(imageTag); break;
+					case 'B': font.Style ^= TFlxFontStyles.Bold; break;
+					case 'I': font.Style ^= TFlxFontStyles.Italic; break;
+					case 'S': font.Style ^= TFlxFontStyles.StrikeOut; break;
+					case 'U': font.Underline = font.Underline == TFlxUnderline.Single ? TFlxUnderline.None : TFlxUnderline.Single; break;
+					case 'E': font.Underline = font.Underline == TFlxUnderline.Double ? TFlxUnderline.None : TFlxUnderline.Double; break;
+					case 'X': font.Style = (font.Style & ~TFlxFontStyles.Subscript) ^ TFlxFontStyles.Superscript; break;
+					case 'Y': font.Style = (font.Style & ~TFlxFontStyles.Superscript) ^ TFlxFontStyles.Subscript; break;
+					case '"':
+						int close = section.IndexOf('"', i + 1);
+						if (close < 0) close = section.Length;
+						string[] nameAndStyle = section.Substring(i + 1, close - i - 1).Split(',');
+						if (nameAndStyle[0].Trim() != "-") font.Name = nameAndStyle[0].Trim();
+						if (nameAndStyle.Length > 1)
+						{
+							string fs = nameAndStyle[1].ToUpperInvariant();
+							font.Style &= ~(TFlxFontStyles.Bold | TFlxFontStyles.Italic);
+							if (fs.Contains("BOLD")) font.Style |= TFlxFontStyles.Bold;
+							if (fs.Contains("ITALIC")) font.Style |= TFlxFontStyles.Italic;
+						}
+						i = close;
+						break;
+					case 'K':
+						//A colour as RRGGBB, or a theme colour (ttSnnn) that is skipped.
+						if (i + 6 < section.Length)
+						{
+							int rgb;
+							if (int.TryParse(section.Substring(i + 1, 6), System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out rgb))
+							{
+								font.Color = TExcelColor.FromArgb(rgb);
+							}
+							i += 6;
+						}
+						break;
+					default:
+						if (char.IsDigit(c))
+						{
+							int start = i;
+							while (i + 1 < section.Length && char.IsDigit(section[i + 1])) i++;
+							font.Size20 = int.Parse(section.Substring(start, i - start + 1), System.Globalization.CultureInfo.InvariantCulture) * 20;
+						}
+						//Outline (&O), shadow (&H) and unknown codes have nothing to write.
+						break;
+				}
+
+				if (!font.Equals(oldFont))
+				{
+					if (closingTags != null) result.Append(closingTags.ToString());
+					closingTags = null;
+					result.Append(THtmlTagCreator.CanBuildFrom(this, font, baseFont, version, style, ref closingTags, htmlFontEvent, true, true, 1, 1));
+				}
+			}
+
+			WriteHeaderText(result, text, version, encoding);
+			if (closingTags != null) result.Append(closingTags.ToString());
+			return result.ToString();
+		}
+
+		/// <summary>
+		/// Reads the offset that may follow the page number code (as in &amp;P+1 or &amp;P-2), moving i past it.
+		/// </summary>
+		private static int ReadPageOffset(string section, ref int i)
+		{
+			if (i + 2 >= section.Length || (section[i + 1] != '+' && section[i + 1] != '-') || !char.IsDigit(section[i + 2])) return 0;
+			int sign = section[i + 1] == '-' ? -1 : 1;
+			int start = i + 2;
+			int end = start;
+			while (end < section.Length && char.IsDigit(section[end])) end++;
+			i = end - 1;
+			return sign * int.Parse(section.Substring(start, end - start), System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Writes the pending text of a header or footer, encoded, and empties it.
+		/// </summary>
+		private static void WriteHeaderText(StringBuilder result, StringBuilder text, THtmlVersion version, Encoding encoding)
+		{
+			if (text.Length == 0) return;
+			result.Append(THtmlEntities.EncodeAsHtml(text.ToString(), version, encoding, TEnterStyle.Br));
+			text.Length = 0;
+		}
+
 		private static void StoreSection(int section, string s, ref string leftSection, ref string centerSection, ref string rightSection)
 		{
 			switch (section)
@@ -1567,7 +1688,17 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Whether formulas read and write in A1 or R1C1 style.
 		/// </summary>
-		public abstract TReferenceStyle FormulaReferenceStyle { get; set; }
+		public TReferenceStyle FormulaReferenceStyle
+		{
+			get { return OneGig.ActualUri; }
+			set { OneGig.ActualUri = value; }
+		}
+
+		/// <summary>
+		/// The reference style that formulas are read and written with, as the cell readers and the formula
+		/// converters take it (by reference).
+		/// </summary>
+		internal FermionTerm OneGig;
 
 		/// <summary>
 		/// When true, reading a formula cell returns its result, not the formula.
@@ -1623,6 +1754,19 @@ namespace FlexCel.Core
 		/// Calls the user defined function of the arguments.
 		/// </summary>
 		internal abstract object EvaluateUserDefinedFunction(string functionName, TUdfEventArgs arguments, object[] parameters);
+
+		/// <summary>
+		/// Notes a formula that the recalculation could not calculate (a missing function, an external book that
+		/// is not open...), with the name of that function or book, in the list of unsupported formulas that the
+		/// recalculation fills.
+		/// </summary>
+		internal abstract void CollectMethods(TUnsupportedFormulaErrorType errorType, string functionName);
+
+		internal void GetTileBounds(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void ExampleWith(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void FromEvent(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void TestSkip(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+		internal void HandleAwait(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		#endregion
 
 		#region Linked workbooks
@@ -1649,11 +1793,13 @@ namespace FlexCel.Core
 		internal object ParseImpl(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object GetMemberType(TPropertyId propertyId) { return GetProperty(propertyId); }
 		internal object NewObject(TPropertyId propertyId) { return GetProperty(propertyId); }
+		internal object Always(TPropertyId propertyId) { return GetProperty(propertyId); }
 
 		// Custom document properties by name, or TDocumentCustomProperty.Empty.
 		internal TDocumentCustomProperty QueryImpl(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty RemoveFile(string name) { return DoRead(name); }
 		internal TDocumentCustomProperty DoKeyPress(string name) { return DoRead(name); }
+		internal TDocumentCustomProperty IsSubClass(string name) { return DoRead(name); }
 		#endregion
 	}
 }

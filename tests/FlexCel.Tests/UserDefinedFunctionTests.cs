@@ -152,5 +152,20 @@ namespace FlexCel.Tests
 			Assert.True(r == 2 || r == 3);
 			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new RandBetweenImpl(), 5.0, 1.0));
 		}
+
+		[Fact]
+		public void XirrAndXnpvDiscountDatedCashFlows()
+		{
+			// Excel's example: -10000 on 1-Jan-2008, then 2750, 4250, 3250, 2750 up to 1-Apr-2009.
+			object[,] values = { { -10000.0, 2750.0, 4250.0, 3250.0, 2750.0 } };
+			object[,] dates = { { 39448.0, 39508.0, 39751.0, 39859.0, 39904.0 } };
+			Assert.Equal(0.373362535, (double)Call(new XIRRImpl(), values, dates), 7);
+			Assert.Equal(0.373362535, (double)Call(new XIRRImpl(), values, dates, 0.5), 7);
+			Assert.Equal(TFlxFormulaErrorValue.ErrValue, Call(new XIRRImpl(), values));
+
+			Assert.Equal(2086.647602, (double)Call(new XNPVImpl(), 0.09, values, dates), 6);
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XNPVImpl(), 0.0, values, dates));
+			Assert.Equal(TFlxFormulaErrorValue.ErrNum, Call(new XNPVImpl(), 0.09, values, new object[,] { { 39448.0 } }));
+		}
 	}
 }

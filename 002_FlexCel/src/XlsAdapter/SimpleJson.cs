@@ -23,13 +23,13 @@ namespace FlexCel.XlsAdapter
 		private bool xlsxEdited = false;
 		private int cachedHashCode;
 
-		private ReadWrite fgColorCache;
-		private ReadWrite bgColorCache;
-		private ReadWrite leftColorCache;
-		private ReadWrite topColorCache;
-		private ReadWrite rightColorCache;
-		private ReadWrite bottomColorCache;
-		private ReadWrite diagonalColorCache;
+		private FlexCel.Core.ReadWrite fgColorCache;
+		private FlexCel.Core.ReadWrite bgColorCache;
+		private FlexCel.Core.ReadWrite leftColorCache;
+		private FlexCel.Core.ReadWrite topColorCache;
+		private FlexCel.Core.ReadWrite rightColorCache;
+		private FlexCel.Core.ReadWrite bottomColorCache;
+		private FlexCel.Core.ReadWrite diagonalColorCache;
 
 		internal BitVector16 extensionBits;
 		#endregion
@@ -922,14 +922,14 @@ namespace FlexCel.XlsAdapter
 		#endregion
 		
 		#region New CF
-		private static TExcelColor ParseQuery(TExcelColor aColor, CustomerDTO op, IndexOrder xf, ref ReadWrite classReadWrite )
+		private static TExcelColor ParseQuery(TExcelColor aColor, CustomerDTO op, IndexOrder xf, ref FlexCel.Core.ReadWrite classReadWrite )
 		{
 			TExcelColor newColor = TExcelColor.WriteChars(op.decoderList);
 			EnterCallback(aColor, xf, ref classReadWrite, newColor);
 			return newColor;
 		}
 
-		private static void EnterCallback(TExcelColor aColor, IndexOrder xf, ref ReadWrite classReadWrite, TExcelColor newColor)
+		private static void EnterCallback(TExcelColor aColor, IndexOrder xf, ref FlexCel.Core.ReadWrite classReadWrite, TExcelColor newColor)
 		{
 			if (aColor.ColorType == TColorType.Indexed)
 			{

@@ -222,6 +222,16 @@ namespace FlexCel.XlsAdapter
 			fontList.GetSourceRange();
 		}
 
+		/// <summary>
+		/// Changes the theme font scheme of this font, which is in fontList. The list drops its cache of
+		/// fonts, as this font is no longer equal to the one it stored.
+		/// </summary>
+		internal void CheckNotNull(PolyFillType fontList, TFontScheme scheme)
+		{
+			FFont.Scheme = scheme;
+			fontList.GetSourceRange();
+		}
+
 		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
 		{
 			UniquePolicy Result = (UniquePolicy)base.CheckBase(copyFrom);

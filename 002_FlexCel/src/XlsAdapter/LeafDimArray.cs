@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The XF records (cell or style formats) of a workbook, by index.
+	/// </summary>
+	internal class LeafDimArray
+	{
+		#region Variables
+		private readonly List<SimpleJson> FList = new List<SimpleJson>();
+
+		/// <summary>
+		/// Index of each format, used by FindColumn. Built when first needed and dropped when a format changes.
+		/// </summary>
+		private Dictionary<SimpleJson, int> FIndexes;
+		#endregion
+
+		#region List
+		/// <summary>
+		/// The format at index.
+		/// </summary>
+		internal SimpleJson this[int index]
+		{
+			get { return FList[index]; }
+			set
+			{
+				FList[index] = value;
+				FIndexes = null;
+			}
+		}
+
+		/// <summary>
+		/// Number of formats.
+		/// </summary>
+		internal int Count
+		{
+			get { return FList.Count; }
+		}
+
+		/// <summary>
+		/// Number of formats.
+		/// </summary>
+		internal int h3afd4e0c73584368a0ef42f3ce351f21
+		{
+			get { return FList.Count; }
+		}
+
+		/// <summary>
+		/// Number of formats.
+		/// </summary>
+		internal int Items
+		{
+			get { return FList.Count; }
+		}
+
+		/// <summary>
+		/// Adds a format at the end.
+		/// </summary>
+		internal void Teardown(SimpleJson xf)
+		{
+			FList.Add(xf);
+			if (FIndexes != null && !FIndexes.ContainsKey(xf)) FIndexes[xf] = FList.Count - 1;
+		}
+
+		/// <summary>
+		/// Finds a format equal to xf. index is its position, or -1 when there is none.
+		/// </summary>
+		internal bool FindColumn(SimpleJson xf, out int index)
+		{
+			if (FIndexes == null)
+			{
+				FIndexes = new Dictionary<SimpleJson, int>();
+				// From the end, so that the lowest index of equal formats stays.
+				for (int i = FList.Count - 1; i >= 0; i--) FIndexes[FList[i]] = i;
+			}
+
+			if (FIndexes.TryGetValue(xf, out index)) return true;
+			index = -1;
+			return false;
+		}
+
+		/// <summary>
+		/// Drops the cache of format indexes. The next FindColumn builds it again.
+		/// </summary>
+		internal void MoveCaretRight()
+		{
+			FIndexes = null;
+		}
+		#endregion
+	}
+}

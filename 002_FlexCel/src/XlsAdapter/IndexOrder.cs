@@ -75,12 +75,14 @@ internal class IndexOrder
 	internal ULongConstant GetBlockType => p590ac6a813084a1db1d48b1be9b6efdb;
 	internal ULongConstant FormatInfo => p590ac6a813084a1db1d48b1be9b6efdb;
 	internal ULongConstant Borders => p590ac6a813084a1db1d48b1be9b6efdb;
+	internal ULongConstant SheetProtection => p590ac6a813084a1db1d48b1be9b6efdb;
 
 	/// <summary>The fill patterns.</summary>
 	internal ReturnStrings gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings EndConstant => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings UseColorPalette => gec18d0ce952443ea890ed122a8763a4f;
 	internal ReturnStrings Fills => gec18d0ce952443ea890ed122a8763a4f;
+	internal ReturnStrings unprotected_ChartSheets => gec18d0ce952443ea890ed122a8763a4f;
 
 	/// <summary>The cell formats (cell XFs).</summary>
 	internal LeafDimArray dc45fc9404ed840e7bb40a2f77f20f000;
@@ -124,6 +126,8 @@ internal class IndexOrder
 	internal PropertyCase Default => Names;
 	internal PropertyCase NameTracker => Names;
 	internal PropertyCase SpanStart => Names;
+	internal PropertyCase References => Names;
+	internal PropertyCase MemoryStream => Names;
 
 	/// <summary>
 	/// Sheets firstSheet to firstSheet + sheetCount - 1 are being deleted: the names declared on
@@ -138,10 +142,12 @@ internal class IndexOrder
 	internal Router3 _sheetDictionary;
 	internal Router3 yab93a6a3b97042f5b838c8f62ac18b6e => _sheetDictionary;
 	internal Router3 Validators => _sheetDictionary;
+	internal Router3 ExternSheetCached => _sheetDictionary;
 
 	/// <summary>The workbook-level record data handed to the sheet readers and writers.</summary>
 	internal NulloResponse p83fce3cfee9d415389127d0f78787857;
 	internal NulloResponse HandleStale => p83fce3cfee9d415389127d0f78787857;
+	internal NulloResponse VisibleRange => p83fce3cfee9d415389127d0f78787857;
 
 	/// <summary>The cache of parsed formulas.</summary>
 	internal FlexCel.Core.CustomNonce TimeSpanField;
@@ -287,10 +293,17 @@ internal class IndexOrder
 
 	internal int SheetCount => y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.Count;
 	internal int xcaf6572360814fcc9937b1ea2890057d => SheetCount;
+	internal int ExternSheetsCount => SheetCount;
 
 	internal string MakeSelection(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.JobDeleted(sheet); }
 
 	internal TXlsSheetVisible ChannelGetter(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.ScrollToHome(sheet); }
+
+	/// <summary>Renames the sheet at the 0-based index.</summary>
+	internal void DrawTab(int sheet, string name) { y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SafeConvert(sheet, name); }
+
+	/// <summary>Sets the visibility of the sheet at the 0-based index.</summary>
+	internal void Test2x1x1(int sheet, TXlsSheetVisible value) { y20fb6cefc1e447b1ac9d2c6dff5049c1.k568ce444e6bd4df49cc064dee3635576.SetFontWeight(sheet, value); }
 
 	/// <summary>True when a sheet of the list has no name yet.</summary>
 	internal bool HasUnnamedSheets
@@ -322,6 +335,23 @@ internal class IndexOrder
 	internal int ToBigDecimal(int window) { return ClauseHandlers[window].ActiveSheet; }
 	internal void WriteTypeID(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
 	internal void SaveFile(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
+
+	/// <summary>The window option flags that the options of a window hold.</summary>
+	private const TSheetWindowOptions WindowOptionFlags = TSheetWindowOptions.HideWindow | TSheetWindowOptions.MinimizeWindow
+		| TSheetWindowOptions.ShowHorizontalScrollBar | TSheetWindowOptions.ShowVerticalScrollBar | TSheetWindowOptions.ShowSheetTabBar;
+
+	/// <summary>The options of a window; other bits stored with them are left out.</summary>
+	internal TSheetWindowOptions ApplyToAll(int window)
+	{
+		return (TSheetWindowOptions)(ClauseHandlers[window].WindowOptions & (int)WindowOptionFlags);
+	}
+
+	/// <summary>Sets the options of a window, keeping the other bits stored with them.</summary>
+	internal void IntFromYaml(int window, TSheetWindowOptions value)
+	{
+		int kept = ClauseHandlers[window].WindowOptions & ~(int)WindowOptionFlags;
+		ClauseHandlers[window].WindowOptions = kept | (int)(value & WindowOptionFlags);
+	}
 
 	/// <summary>Makes room for one more window at the end of the list.</summary>
 	internal void Define()

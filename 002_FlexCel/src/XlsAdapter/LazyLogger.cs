@@ -1,0 +1,64 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// One row of a sheet: its cells sorted by column, the ROW record with the row's height, format
+	/// and outline level, and, on the first row of each block of 16 rows, the column span of the block.
+	/// Formula cells that enter or leave the row are linked into or out of the sheet's formula chain.
+	/// </summary>
+	internal class LazyLogger : QueueRequest
+	{
+		#region Variables
+		[Borrower]
+		private readonly DbiDbgHdr FormulaChain;
+
+		/// <summary>The ROW record of the row, or null when the row has none.</summary>
+		internal NoopConsumer BusyWorkers;
+
+		/// <summary>First column with a cell in the block of 16 rows that starts at this row.</summary>
+		internal ushort sf7b97ad30557421ca9a2a4202fd5cd42;
+
+		/// <summary>Column after the last one with a cell in the block of 16 rows that starts at this row.</summary>
+		internal ushort mc709fa43c8b44f07b70f8006a66b55b2;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// A new empty row. capacity is the number of cells expected, as the row before it holds.
+		/// </summary>
+		internal LazyLogger(DbiDbgHdr formulaChain, int capacity) : base(capacity)
+		{
+			FormulaChain = formulaChain;
+		}
+		#endregion
+
+		#region Overrides
+		public override void CreateBrowser(FooConnection item, int index)
+		{
+			base.CreateBrowser(item, index);
+
+			CheckedExpr f = item.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			if (f != null) { FormulaChain.ParseVersion(f); }
+		}
+
+		public override void NaturalPaging(FooConnection item, int index)
+		{
+			base.NaturalPaging(item, index);
+
+			CheckedExpr f = item.pdb73925e2b3a4e9e85e0fe28933ba10d;
+			if (f != null) { FormulaChain.CreateGeneric(f); }
+		}
+		#endregion
+
+		#region Public Methods
+		/// <summary>
+		/// The row is written: the room kept for more cells is given back.
+		/// </summary>
+		internal void JsonInput1()
+		{
+			TrimExcess();
+		}
+		#endregion
+	}
+}

@@ -719,34 +719,12 @@ namespace FlexCel.Pdf
 			sb.Append(' ').Append((int)pen.LineCap).Append(" J");
 			sb.Append(' ').Append((int)pen.LineJoin).Append(" j");
 
-			double[] dash = DashPattern(pen.DashStyle);
+			double[] dash = DashCalculator.GetDashStyle(pen.DashStyle, w, pen.LineCap, false);
 			if (dash != null)
 			{
-				double unit = w > 0 ? w : 1;
-				for (int i = 0; i < dash.Length; i++) dash[i] *= unit;
 				sb.Append(' ').Append(Props.GetArray(dash, true)).Append(" 0 d");
 			}
 			return sb.ToString();
-		}
-
-		/// <summary>
-		/// The dash pattern of a pen, in multiples of its width, or null for a solid line.
-		/// </summary>
-		private static double[] DashPattern(TUIDashStyle style)
-		{
-			switch (style)
-			{
-				case TUIDashStyle.Solid: return null;
-				case TUIDashStyle.Dash: return new double[] { 3, 1 };
-				case TUIDashStyle.Dot: return new double[] { 1, 1 };
-				case TUIDashStyle.DashDot: return new double[] { 3, 1, 1, 1 };
-				case TUIDashStyle.DashDotDot: return new double[] { 3, 1, 1, 1, 1, 1 };
-				case TUIDashStyle.SmallDash: return new double[] { 2, 2 };
-				case TUIDashStyle.LongDash: return new double[] { 8, 3 };
-				case TUIDashStyle.LongDashDot: return new double[] { 8, 3, 1, 3 };
-				case TUIDashStyle.LongDashDotDot: return new double[] { 8, 3, 1, 3, 1, 3 };
-			}
-			return null;
 		}
 
 		/// <summary>

@@ -1396,7 +1396,7 @@ namespace FlexCel.Core
 		public abstract TPaperSize PrintPaperSize { get; set; }
 
 		/// <summary>
-		/// Size of the paper of the active sheet, in inches.
+		/// Size of the paper of the active sheet, in hundredths of an inch.
 		/// </summary>
 		public abstract TPaperDimensions PrintPaperDimensions { get; }
 

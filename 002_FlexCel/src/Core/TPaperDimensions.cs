@@ -1,7 +1,7 @@
 namespace FlexCel.Core
 {
 	/// <summary>
-	/// Name and size of a paper, in inches.
+	/// Name and size of a paper, in hundredths of an inch (the unit of the page bounds of the renderers).
 	/// </summary>
 	public class TPaperDimensions
 	{
@@ -18,10 +18,10 @@ namespace FlexCel.Core
 		/// <summary>Name of the paper.</summary>
 		public string PaperName { get; set; }
 
-		/// <summary>Width in inches.</summary>
+		/// <summary>Width in hundredths of an inch.</summary>
 		public double Width { get; set; }
 
-		/// <summary>Height in inches.</summary>
+		/// <summary>Height in hundredths of an inch.</summary>
 		public double Height { get; set; }
 	}
 }

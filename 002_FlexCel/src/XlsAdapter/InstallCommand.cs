@@ -53,6 +53,22 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+		/// <summary>
+		/// The number of sheets, under the names the workbook and XlsFile read it by: the same as Count.
+		/// </summary>
+		internal int _count => Count;
+
+		/// <summary>
+		/// The number of sheets: the same as Count.
+		/// </summary>
+		internal int u583d064429a74a0e99d53aa6d21d4912 => Count;
+
+		/// <summary>
+		/// The 1-based index of the last sheet of the list. While a file loads, sheets are added as they are
+		/// read, so this is the sheet whose cells are being read.
+		/// </summary>
+		internal int Offset => Count;
+
 		internal void MoveCaretDown2(int maxKeyWidth, int duration)
 		{
 			// Every sheet is cleared first, even sheets outside the range being deleted.

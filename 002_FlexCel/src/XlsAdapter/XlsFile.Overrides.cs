@@ -8,7 +8,6 @@ namespace FlexCel.XlsAdapter
 	public partial class XlsFile
 	{
 		#region Fields
-		private TReferenceStyle FormulaRefStyle = TReferenceStyle.A1;
 		private TExcelFileErrorActions FileErrorActions = TExcelFileErrorActions.None;
 		private TXlsBiffVersion BiffVersion = TXlsBiffVersion.Excel2007;
 		private TCachedFontWidth CachedFont0;
@@ -140,14 +139,6 @@ namespace FlexCel.XlsAdapter
 			set { FileErrorActions = value; }
 		}
 
-		/// <summary>
-		/// Whether formulas read and write in A1 or R1C1 style.
-		/// </summary>
-		public override TReferenceStyle FormulaReferenceStyle
-		{
-			get { return FormulaRefStyle; }
-			set { FormulaRefStyle = value; }
-		}
 		#endregion
 
 		#region Calculation options
@@ -1154,7 +1145,7 @@ namespace FlexCel.XlsAdapter
 			QuarterBlock = source.QuarterBlock;
 			WidthSpinner = source.WidthSpinner;
 			ExpectedXml = source.ExpectedXml;
-			FormulaRefStyle = source.FormulaRefStyle;
+			OneGig = source.OneGig;
 			FileErrorActions = source.FileErrorActions;
 			BiffVersion = source.BiffVersion;
 			CachedFont0 = source.CachedFont0;
@@ -1210,16 +1201,12 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				Logical3();
-				HasBytes record = UsingClauses.DefaultUser.Owner;
-				// With no record, the default row height is 255.
-				return record == null ? 255 : record.RowHeight;
+				return UsingClauses.PartId;
 			}
 			set
 			{
 				Logical3();
-				HostBase sheetOptions = UsingClauses.DefaultUser;
-				if (sheetOptions.Owner == null) sheetOptions.Owner = new HasBytes();
-				sheetOptions.Owner.RowHeight = value;
+				UsingClauses.PartId = value;
 			}
 		}
 		#endregion

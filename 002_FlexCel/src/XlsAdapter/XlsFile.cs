@@ -103,6 +103,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The window of the active sheet that the active window shows, under the name the sheet view members read it by: the same as SyncApiCbClass.
+		/// </summary>
+		private SparkleProcess b93b9a110092b4710860ac753e81834db => SyncApiCbClass;
+
+		/// <summary>
 		/// The currently active window.
 		/// </summary>
 		/// <remarks>When reading a file, this represents the window that was selected when the file was saved. When creating a new file from a template, this will be the active window in the template.

@@ -1,0 +1,297 @@
+using System;
+using System.IO;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	public partial class XlsFile
+	{
+		#region State
+		/// <summary>
+		/// True when a workbook was read or created completely: the workbook data of the file is loaded.
+		/// </summary>
+		public override bool IsInValidState
+		{
+			get
+			{
+				return HttpPortCmd != null && HttpPortCmd.MasterColumns;
+			}
+		}
+
+		/// <summary>
+		/// True if the file holds VBA macros: a vba project read with an xlsm file, or the VBA storage of an xls file.
+		/// </summary>
+		public override bool HasMacros()
+		{
+			if (Annotation != null) return true;
+			if (ClassProps == null) return false;
+
+			using (MemoryStream stream = new MemoryStream(ClassProps))
+			using (BuilderContext storage = new BuilderContext(stream))
+			{
+				foreach (string path in storage.ListContinuous())
+				{
+					// Paths start with the separator and the root: "\0Root Entry\0_VBA_PROJECT_CUR\0...".
+					string[] names = path.Split('\0');
+					if (names.Length > 2 && Array.IndexOf(StaticVisitor.WrapAlways, names[2]) >= 0) return true;
+				}
+			}
+			return false;
+		}
+		#endregion
+
+		#region Formats
+		/// <summary>
+		/// Index of the format of empty cells: the first format of the list that is not a style format.
+		/// </summary>
+		public override int DefaultFormatId
+		{
+			get
+			{
+				CreateEventA();
+				LeafDimArray formats = HttpPortCmd._WorkbookData.CellFormats;
+				for (int i = 0; i < formats.Count; i++)
+				{
+					if (!formats[i].IsStyle) return i;
+				}
+				return 0;
+			}
+		}
+
+		/// <summary>
+		/// Format index of a cell as it shows: the format of the cell, else the format of its row when the row has one,
+		/// else the format of its column, else the format of empty cells.
+		/// </summary>
+		public override int GetCellVisibleFormat(int sheet, int row, int col)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, col);
+
+			int XF = GetCellFormat(sheet, row, col);
+			if (XF >= 0) return XF;
+
+			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			DtoType cells = ws.FindContact;
+			if (cells.SetCapacity(row - 1))
+			{
+				NoopConsumer rowRecord = cells.ToBigInt(row - 1).BusyWorkers;
+				if (rowRecord.TestOrNull()) return rowRecord.FormatIndex;
+			}
+
+			MyAsyncTarget column = ws.LocalId.AddBeforeStop(col - 1);
+			if (column != null) return column.CredentialBlob;
+
+			return DefaultFormatId;
+		}
+
+		/// <summary>
+		/// Applies the parts of newFormat that apply says to each cell of the range of the active sheet. With exteriorBorders,
+		/// the borders of newFormat go only around the range: the left border on the first column, the right on the last,
+		/// the top on the first row and the bottom on the last.
+		/// </summary>
+		public override void SetCellFormat(int row1, int col1, int row2, int col2, TFlxFormat newFormat, TFlxApplyFormat apply, bool exteriorBorders)
+		{
+			Logical3();
+			IsSubtypeOf(row1, col1);
+			IsSubtypeOf(row2, col2);
+			if (newFormat == null || apply == null) return;
+
+			for (int r = row1; r <= row2; r++)
+			{
+				for (int c = col1; c <= col2; c++)
+				{
+					TFlxApplyFormat cellApply = apply;
+					if (exteriorBorders)
+					{
+						cellApply = (TFlxApplyFormat)apply.Clone();
+						cellApply.Borders.Left = apply.Borders.Left && c == col1;
+						cellApply.Borders.Right = apply.Borders.Right && c == col2;
+						cellApply.Borders.Top = apply.Borders.Top && r == row1;
+						cellApply.Borders.Bottom = apply.Borders.Bottom && r == row2;
+					}
+
+					TFlxFormat fmt = GetFormat(GetCellVisibleFormat(ActiveSheet, r, c));
+					if (cellApply.Apply(fmt, newFormat)) SetCellFormat(r, c, AddFormat(fmt));
+				}
+			}
+		}
+		#endregion
+
+		#region Columns
+		/// <summary>
+		/// Outline level of a column of the active sheet; 0 when the column has none.
+		/// </summary>
+		public override int GetColOutlineLevel(int col)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			MyAsyncTarget column = UsingClauses.LocalId.AddBeforeStop(col - 1);
+			return column == null ? 0 : column.OnExpanding();
+		}
+
+		/// <summary>
+		/// Marks a column of the active sheet to be autofitted (or not) when the file autofits its columns.
+		/// </summary>
+		public override void MarkColForAutofit(int col, bool autofit, double adjustment, int adjustmentFixed, int minWidth, int maxWidth, bool isMerged)
+		{
+			Logical3();
+			IsSubtypeOf(1, col);
+			UsingClauses.LocalId.GetFields(col - 1, autofit, adjustment, adjustmentFixed, minWidth, maxWidth, isMerged);
+		}
+		#endregion
+
+		#region Rows
+		/// <summary>
+		/// Height that the empty rows of the active sheet show with, in 1/20 of a point.
+		/// </summary>
+		public override int DefaultRowHeightVisual(bool wrap)
+		{
+			Logical3();
+			return UsingClauses.ExecuteSQL(wrap);
+		}
+		#endregion
+
+		#region Merged cells
+		/// <summary>
+		/// Merges a range of cells of the active sheet; merged ranges that overlap it become part of the new one.
+		/// </summary>
+		public override void MergeCells(int firstRow, int firstCol, int lastRow, int lastCol)
+		{
+			Logical3();
+			IsSubtypeOf(firstRow, firstCol);
+			IsSubtypeOf(lastRow, lastCol);
+			// The merged cell list keeps its ranges 0-based.
+			UsingClauses.Executed.SaveFileAs(firstRow - 1, firstCol - 1, lastRow - 1, lastCol - 1, true);
+		}
+
+		/// <summary>
+		/// The merged range a cell of the active sheet is in; the cell alone when it isn't merged.
+		/// </summary>
+		public override TXlsCellRange CellMergedBounds(int row, int col)
+		{
+			Logical3();
+			IsSubtypeOf(row, col);
+			TXlsCellRange bounds = UsingClauses.Executed.FirstActions(row - 1, col - 1);
+			return new TXlsCellRange(bounds.Top + 1, bounds.Left + 1, bounds.Bottom + 1, bounds.Right + 1);
+		}
+
+		/// <summary>
+		/// The next merged range of the active sheet, or null when there are no more.
+		/// </summary>
+		public override TXlsCellRange CellMergedNext(ref TCellMergedState state)
+		{
+			Logical3();
+			return UsingClauses.Executed.ReadFieldRVA(ref state);
+		}
+		#endregion
+
+		#region Named ranges
+		/// <summary>
+		/// A named range of the workbook by its index (1-based).
+		/// </summary>
+		public override TXlsNamedRange GetNamedRange(int index)
+		{
+			CreateEventA();
+			IndexOrder wb = HttpPortCmd._WorkbookData;
+			PropertyCase names = wb.Names;
+			if (index < 1 || index > names.Count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, index, "index", 1, names.Count);
+			ProcessState name = names[index - 1];
+
+			// The bounds come 0-based, all -1 when the name isn't one range of one sheet.
+			int sheet, top, left, bottom, right;
+			name.UnloadModule(this, out sheet, out top, out left, out bottom, out right);
+			string formula = OptionalNode.SimplePInvoke(name.FormulaData, 0, 0, null, wb, true, true, OneGig);
+
+			// Names keep their sheet 0-based with -1 for global names; NameSheetIndex is 1-based with 0 for global ones.
+			TXlsNamedRange result = new TXlsNamedRange(name.Name, name.MachineHash + 1, sheet + 1, top + 1, left + 1, bottom + 1, right + 1, name.OptionFlags, formula);
+			result.Comment = name.Comment;
+			return result;
+		}
+		#endregion
+
+		#region Hyperlinks
+		/// <summary>
+		/// A hyperlink of the active sheet (1-based). Its base url is the hyperlink base of the document properties.
+		/// </summary>
+		public override THyperLink GetHyperLink(int hyperLinkIndex)
+		{
+			Logical3();
+			if (hyperLinkIndex < 1 || hyperLinkIndex > HyperLinkCount) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, hyperLinkIndex, "hyperLinkIndex", 1, HyperLinkCount);
+			string baseUrl = OnKey.FdFamily == null ? null : OnKey.FdFamily.CapturedName;
+			return UsingClauses.PropertyTest[hyperLinkIndex - 1].TestMongoDB(baseUrl);
+		}
+		#endregion
+
+		#region Printing
+		/// <summary>
+		/// Name and size of the paper of the active sheet, in hundredths of an inch. A paper code that has no known size
+		/// gives the size of a Letter page.
+		/// </summary>
+		public override TPaperDimensions PrintPaperDimensions
+		{
+			get
+			{
+				TPaperSize paper = PrintPaperSize;
+				double width, height;
+				if (!PaperSizeInInches(paper, out width, out height))
+				{
+					paper = TPaperSize.Letter;
+					PaperSizeInInches(paper, out width, out height);
+				}
+				return new TPaperDimensions(paper.ToString(), width * 100, height * 100);
+			}
+		}
+
+		/// <summary>
+		/// Width and height in inches of the paper sizes of the page setup; false for a code with no known size.
+		/// </summary>
+		private static bool PaperSizeInInches(TPaperSize paper, out double width, out double height)
+		{
+			const double mm = 1 / 25.4;
+			switch (paper)
+			{
+				case TPaperSize.Letter:
+				case TPaperSize.Lettersmall:
+				case TPaperSize.Note: width = 8.5; height = 11; return true;
+				case TPaperSize.Tabloid:
+				case TPaperSize.s11x17: width = 11; height = 17; return true;
+				case TPaperSize.Ledger: width = 17; height = 11; return true;
+				case TPaperSize.Legal: width = 8.5; height = 14; return true;
+				case TPaperSize.Statement: width = 5.5; height = 8.5; return true;
+				case TPaperSize.Executive: width = 7.25; height = 10.5; return true;
+				case TPaperSize.A3: width = 297 * mm; height = 420 * mm; return true;
+				case TPaperSize.A4:
+				case TPaperSize.A4small: width = 210 * mm; height = 297 * mm; return true;
+				case TPaperSize.A5: width = 148 * mm; height = 210 * mm; return true;
+				case TPaperSize.B4: width = 250 * mm; height = 354 * mm; return true;
+				case TPaperSize.B5: width = 182 * mm; height = 257 * mm; return true;
+				case TPaperSize.Folio: width = 8.5; height = 13; return true;
+				case TPaperSize.Quarto: width = 215 * mm; height = 275 * mm; return true;
+				case TPaperSize.s10x14: width = 10; height = 14; return true;
+				case TPaperSize.Envelope9: width = 3.875; height = 8.875; return true;
+				case TPaperSize.Envelope10: width = 4.125; height = 9.5; return true;
+				case TPaperSize.Envelope11: width = 4.5; height = 10.375; return true;
+				case TPaperSize.Envelope12: width = 4.75; height = 11; return true;
+				case TPaperSize.Envelope14: width = 5; height = 11.5; return true;
+				case TPaperSize.C: width = 17; height = 22; return true;
+				case TPaperSize.D: width = 22; height = 34; return true;
+				case TPaperSize.E: width = 34; height = 44; return true;
+				case TPaperSize.EnvelopeDL: width = 110 * mm; height = 220 * mm; return true;
+				case TPaperSize.EnvelopeC5: width = 162 * mm; height = 229 * mm; return true;
+				case TPaperSize.EnvelopeC3: width = 324 * mm; height = 458 * mm; return true;
+				case TPaperSize.EnvelopeC4: width = 229 * mm; height = 324 * mm; return true;
+				case TPaperSize.EnvelopeC6: width = 114 * mm; height = 162 * mm; return true;
+				case TPaperSize.EnvelopeC65: width = 114 * mm; height = 229 * mm; return true;
+				case TPaperSize.EnvelopeB4: width = 250 * mm; height = 353 * mm; return true;
+				case TPaperSize.EnvelopeB5: width = 176 * mm; height = 250 * mm; return true;
+				case TPaperSize.EnvelopeB6: width = 176 * mm; height = 125 * mm; return true;
+				case TPaperSize.EnvelopeItaly: width = 110 * mm; height = 230 * mm; return true;
+				case TPaperSize.EnvelopeMonarch: width = 3.875; height = 7.5; return true;
+				case TPaperSize.Envelope: width = 3.625; height = 6.5; return true;
+				default: width = 0; height = 0; return false;
+			}
+		}
+		#endregion
+	}
+}

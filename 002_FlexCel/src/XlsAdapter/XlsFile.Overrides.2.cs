@@ -223,6 +223,182 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Tables
+		/// <summary>
+		/// A table of the workbook by its name, or null. Table names are looked up ignoring case; with caseInsensitive
+		/// false the case must match too.
+		/// </summary>
+		public override TTableDefinition GetTable(string tableName, bool caseInsensitive)
+		{
+			int sheet;
+			PartialInvoker table = FindTable(tableName, caseInsensitive, out sheet);
+			if (table == null) return null;
+			return table.GetTableDefinition(HttpPortCmd._Sheets[sheet - 1].FindContact);
+		}
+
+		/// <summary>
+		/// Sheet (1-based) of a table, or -1 when there is no table with that name.
+		/// </summary>
+		public override int GetTableSheet(string tableName)
+		{
+			int sheet;
+			return FindTable(tableName, true, out sheet) == null ? -1 : sheet;
+		}
+
+		/// <summary>
+		/// The table of a sheet that holds a cell, or null.
+		/// </summary>
+		public override TTableDefinition GetTableAtCell(int sheet, int row, int col)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, col);
+			PersistentList ws = HttpPortCmd._Sheets[sheet - 1];
+			// The tables keep their ranges 0-based.
+			PartialInvoker table = ws.InvalidRequest.EndGetMessages(row - 1, col - 1);
+			return table == null ? null : table.GetTableDefinition(ws.FindContact);
+		}
+
+		/// <summary>
+		/// The table with a name and the sheet (1-based) that holds it; null and -1 when there is none.
+		/// </summary>
+		private PartialInvoker FindTable(string tableName, bool caseInsensitive, out int sheet)
+		{
+			CreateEventA();
+			sheet = -1;
+			PartialInvoker table;
+			if (tableName == null || !HttpPortCmd._WorkbookData.XmlnsNamespace.GetReturnTo(tableName, out table)) return null;
+			if (!caseInsensitive && !string.Equals(table.TableName, tableName, StringComparison.Ordinal)) return null;
+
+			for (int i = 0; i < HttpPortCmd._Sheets.Count; i++)
+			{
+				Service1 tables = HttpPortCmd._Sheets[i].InvalidRequest;
+				for (int k = 0; k < tables.Count; k++)
+				{
+					if (tables[k] == table)
+					{
+						sheet = i + 1;
+						return table;
+					}
+				}
+			}
+			return null;
+		}
+		#endregion
+
+		#region Objects
+		/// <summary>
+		/// Adds to objects the shape ids of the objects of the active sheet whose anchor is inside range.
+		/// </summary>
+		public override void GetObjectsInRange(TXlsCellRange range, TExcelObjectList objects)
+		{
+			Logical3();
+			int count = ObjectCount;
+			for (int i = 1; i <= count; i++)
+			{
+				TShapeProperties shape = GetObjectProperties(i, null, false);
+				TClientAnchor anchor = shape.Anchor;
+				if (anchor == null) continue;
+				if (anchor.Row1 >= range.Top && anchor.Row2 <= range.Bottom && anchor.Col1 >= range.Left && anchor.Col2 <= range.Right)
+				{
+					objects.Add(shape.ShapeId);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The properties of an object of the active sheet, found by objectIndex and objectPath. With getShapeOptions, the
+		/// shape options, geometry and text come too.
+		/// </summary>
+		public override TShapeProperties GetObjectProperties(int objectIndex, string objectPath, bool getShapeOptions)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.ParseBlockItem(this, null, objectIndex - 1, objectPath, getShapeOptions, StackFrameNode.SchemeField);
+		}
+
+		/// <summary>
+		/// The state of a checkbox of the active sheet; Indeterminate when the object is not a checkbox.
+		/// </summary>
+		public override TCheckboxState GetCheckboxState(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.PageRight(objectIndex - 1, objectPath);
+		}
+
+		/// <summary>
+		/// True when an option button of the active sheet is selected.
+		/// </summary>
+		public override bool GetRadioButtonState(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.ButtonClick(objectIndex - 1, objectPath);
+		}
+
+		/// <summary>
+		/// The selected item of a list or combo box of the active sheet; 0 when nothing is selected.
+		/// </summary>
+		public override int GetObjectSelection(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.SetMaxCount(objectIndex - 1, objectPath);
+		}
+
+		/// <summary>
+		/// The limits and increments of a spinner or scroll bar of the active sheet, or null for other objects.
+		/// </summary>
+		public override TSpinProperties GetObjectSpinProperties(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.TestBool(objectIndex - 1, objectPath);
+		}
+
+		/// <summary>
+		/// The value of a spinner or scroll bar of the active sheet.
+		/// </summary>
+		public override int GetObjectSpinValue(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.AddResources(objectIndex - 1, objectPath);
+		}
+
+		/// <summary>
+		/// The cells that fill a list or combo box of the active sheet, or null.
+		/// </summary>
+		public override TCellAddressRange GetObjectInputRange(int objectIndex, string objectPath)
+		{
+			Logical3();
+			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			return UsingClauses.NonceLock.TestSetHint(objectIndex - 1, objectPath, this);
+		}
+		#endregion
+
+		#region Header and footer images
+		/// <summary>
+		/// The properties of the image of a section of the page headers or footers of the active sheet, or null when it has none.
+		/// </summary>
+		public override THeaderOrFooterImageProperties GetHeaderOrFooterImageProperties(THeaderAndFooterKind section, THeaderAndFooterPos imagePos)
+		{
+			Logical3();
+			return UsingClauses.EventUpdated.AddOverrides(section, imagePos);
+		}
+
+		/// <summary>
+		/// Writes the image of a section of the page headers or footers of the active sheet to imageData; imageType gets its
+		/// type. Nothing is written when the section has no image.
+		/// </summary>
+		public override void GetHeaderOrFooterImage(THeaderAndFooterKind section, THeaderAndFooterPos imagePos, ref TXlsImgType imageType, Stream imageData)
+		{
+			Logical3();
+			UsingClauses.EventUpdated.WriteMinKey(section, imagePos, imageData, ref imageType);
+		}
+		#endregion
+
 		#region Printing
 		/// <summary>
 		/// Name and size of the paper of the active sheet, in hundredths of an inch. A paper code that has no known size

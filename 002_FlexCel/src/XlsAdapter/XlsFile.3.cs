@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
 
                     // The loop index makes each placeholder name different, so the new sheets
                     // never share a name with each other.
-                    SheetName = minPossibleSheetName + ReactiveList.AuthCodePrompt(i);
+                    SheetName = minPossibleSheetName + FlexCel.Core.ReactiveList.AuthCodePrompt(i);
                 }
 
                 //We need to avoid duplicate sheets while renaming. This is why we needed two loops.
@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
             // PercentOfUsedSheet must be 0..100 and PageScale 50..100.
             EnumValueName(PercentOfUsedSheet, 0, 100, FlxParam.PercentOfUsedSheet);
             EnumValueName(PageScale, 50, 100, FlxParam.PageScale);
-            Model2.OnStateChanged(this, PercentOfUsedSheet, new TUIRectangle(), new TUIRectangle(), PageScale);
+            FlexCel.Render.Model2.OnStateChanged(this, PercentOfUsedSheet, new TUIRectangle(), new TUIRectangle(), PageScale);
         }
 
         /// <summary>
@@ -691,7 +691,7 @@ namespace FlexCel.XlsAdapter
             Logical3();
             EnumValueName(PercentOfUsedSheet, 0, 100, FlxParam.PercentOfUsedSheet);
             // The given bounds are used for both page areas and the scale is fixed at 100.
-            Model2.OnStateChanged(this, PercentOfUsedSheet, PageBounds, PageBounds, 100);
+            FlexCel.Render.Model2.OnStateChanged(this, PercentOfUsedSheet, PageBounds, PageBounds, 100);
         }
 
         /// <summary>

@@ -29,6 +29,10 @@ internal class IndexOrder
 		FileFormatVersion = xls;
 		y20fb6cefc1e447b1ac9d2c6dff5049c1 = new AppBarButton();
 		ClauseHandlers = new MemberGetter[] { new MemberGetter() };
+		x91e85804bfc34ef987f68cd61f21e99f = new PolyFillType();
+		x553f851de2e0419b90221a7849eb66d3 = new UpdatesSample();
+		dc45fc9404ed840e7bb40a2f77f20f000 = new LeafDimArray();
+		StyleXfs = new LeafDimArray();
 		n329acf205cfc49afb4e44f654c795b53 = new List<string>();
 		u4b6e45ccf5064b86ba55177cece5749c = new List<string>();
 		y7e9469b80b8f4b0f80e939f29f7ef44a = new List<string>();
@@ -272,6 +276,32 @@ internal class IndexOrder
 	{
 		if (PositionEvent == null) PositionEvent = SparkleGit.IsFloat();
 		PositionEvent.GetUserId(index, color);
+		PaletteChanged();
+	}
+
+	/// <summary>
+	/// The last palette version handed out, by any workbook.
+	/// </summary>
+	private static int LastPaletteVersion;
+
+	/// <summary>
+	/// A number that changes each time the palette or the theme of this workbook changes. The caches of colors
+	/// resolved through the palette keep it, to know when they must be made again. Versions are unique among all
+	/// workbooks, so a cache made for one workbook is never taken as current for another.
+	/// </summary>
+	internal int PaletteVersion = NextPaletteVersion();
+
+	/// <summary>
+	/// Gives the palette a new version, after a color of the palette or the theme changed.
+	/// </summary>
+	internal void PaletteChanged()
+	{
+		PaletteVersion = NextPaletteVersion();
+	}
+
+	private static int NextPaletteVersion()
+	{
+		return System.Threading.Interlocked.Increment(ref LastPaletteVersion);
 	}
 
 	/// <summary>
@@ -333,6 +363,8 @@ internal class IndexOrder
 	internal MemberGetter[] ClauseHandlers;
 
 	internal int ToBigDecimal(int window) { return ClauseHandlers[window].ActiveSheet; }
+	/// <summary>The active sheet (0-based) of a window: the same as ToBigDecimal.</summary>
+	internal int TestMinusOne(int window) { return ToBigDecimal(window); }
 	internal void WriteTypeID(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
 	internal void SaveFile(int window, int sheet) { ClauseHandlers[window].ActiveSheet = sheet; }
 

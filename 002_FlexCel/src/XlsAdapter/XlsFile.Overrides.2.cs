@@ -399,6 +399,34 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Palette
+		/// <summary>
+		/// A number that changes each time the palette or the theme of the workbook changes, and differs between workbooks.
+		/// </summary>
+		public override int GetColorPaletteVersion()
+		{
+			CreateEventA();
+			return HttpPortCmd._WorkbookData.PaletteVersion;
+		}
+		#endregion
+
+		#region Linked workbooks
+		/// <summary>
+		/// The workbook an external reference names, by its file name: this workbook when the name is the name of its
+		/// file, else null, as no other workbook is open with it.
+		/// </summary>
+		internal override ExcelFile NonJsonPartial(string fileName)
+		{
+			if (string.IsNullOrEmpty(fileName)) return null;
+			string ownName = ActiveFileName;
+			if (string.IsNullOrEmpty(ownName)) return null;
+			// A reference keeps the file name with or without its folder.
+			if (string.Equals(ownName, fileName, StringComparison.OrdinalIgnoreCase)) return this;
+			if (string.Equals(Path.GetFileName(ownName), Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)) return this;
+			return null;
+		}
+		#endregion
+
 		#region Printing
 		/// <summary>
 		/// Name and size of the paper of the active sheet, in hundredths of an inch. A paper code that has no known size

@@ -9,6 +9,16 @@ namespace FlexCel.Core
 		internal bool Exterior;
 		internal bool SignOutFunc;
 		internal bool MemberNames;
+
+		/// <summary>
+		/// True when the text had a percent sign: the same as BigInt, under the name the number parsing of BaseType reads it by.
+		/// </summary>
+		internal bool Rotation => BigInt;
+
+		/// <summary>
+		/// True when the text was a number in parentheses, a negative amount: the same as SignOutFunc.
+		/// </summary>
+		internal bool BlockList => SignOutFunc;
 		internal EnumParser(string Value, CultureInfo Culture, out string Result)
 		{
 			BigInt = false;

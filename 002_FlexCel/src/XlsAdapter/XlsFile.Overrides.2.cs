@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using FlexCel.Core;
 
@@ -424,6 +425,65 @@ namespace FlexCel.XlsAdapter
 			if (string.Equals(ownName, fileName, StringComparison.OrdinalIgnoreCase)) return this;
 			if (string.Equals(Path.GetFileName(ownName), Path.GetFileName(fileName), StringComparison.OrdinalIgnoreCase)) return this;
 			return null;
+		}
+		#endregion
+
+		#region Converting text
+		/// <summary>
+		/// Converts a text to the value a user typing it in Excel would get: a formula when it starts with "=", a boolean,
+		/// an error, a number (percent, currency and exponent numbers give the cell the matching number format when its
+		/// format is General), a date or time (given the date format that fits the text, when the format is General),
+		/// or the text itself. XF is the format of the cell (-1 for the format of empty cells) and gets the new format.
+		/// dateFormats, when not null, are the only formats dates are read with.
+		/// </summary>
+		public override object ConvertString(TRichString value, ref int XF, string[] dateFormats)
+		{
+			if (value == null) return null;
+			string s = value.Value;
+			if (string.IsNullOrEmpty(s)) return null;
+
+			string startFormula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula);
+			if (s.Length > startFormula.Length && s.StartsWith(startFormula, StringComparison.Ordinal)) return new TFormula(s);
+
+			if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.CurrentCultureIgnoreCase)) return true;
+			if (string.Equals(s, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.CurrentCultureIgnoreCase)) return false;
+
+			TFlxFormulaErrorValue err;
+			if (TFormulaMessages.TryStringToErrorValue(s, out err)) return err;
+
+			double number;
+			EnumParser numberText;
+			if (BaseType.OnReconnecting(s, CultureInfo.CurrentCulture, out number, out numberText))
+			{
+				bool hasDecimals = s.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) >= 0;
+				// Built-in formats: 9 and 10 percent, 5 and 7 currency, 11 scientific.
+				if (numberText.Rotation) SetGeneralNumberFormat(ref XF, hasDecimals ? 10 : 9);
+				else if (numberText.Exterior) SetGeneralNumberFormat(ref XF, hasDecimals ? 7 : 5);
+				else if (numberText.MemberNames) SetGeneralNumberFormat(ref XF, 11);
+				return number;
+			}
+
+			DateTime date;
+			if (BaseType.DoKeyRelease(s, dateFormats, OptionsDates1904, out date))
+			{
+				SetGeneralNumberFormat(ref XF, UpdateTypes(s));
+				return FlxDateTime.ToOADate(date, OptionsDates1904);
+			}
+
+			return value;
+		}
+
+		/// <summary>
+		/// When the format XF (or the format of empty cells, for -1) has the General number format, XF becomes the same
+		/// format with the built-in number format builtInFormat.
+		/// </summary>
+		private void SetGeneralNumberFormat(ref int XF, int builtInFormat)
+		{
+			TFlxFormat format = GetFormat(XF < 0 ? DefaultFormatId : XF);
+			string current = format.Format;
+			if (!string.IsNullOrEmpty(current) && !string.Equals(current, UpdatesSample.Reformat(0), StringComparison.OrdinalIgnoreCase)) return;
+			format.Format = HttpPortCmd._WorkbookData.Formats.CreateComment(builtInFormat);
+			XF = AddFormat(format);
 		}
 		#endregion
 

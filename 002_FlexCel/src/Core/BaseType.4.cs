@@ -229,6 +229,14 @@ namespace FlexCel.Core
         }
         #endregion
 
+        /// <summary>
+        /// The line end of the system (the same as NewLine), under the name the text export of XlsFile passes it by.
+        /// </summary>
+        internal static string Median
+        {
+            get { return System.Environment.NewLine; }
+        }
+
         internal static bool TryParseInt(string Text, out int Value)
         {
             return int.TryParse(Text, System.Globalization.NumberStyles.Any , System.Globalization.CultureInfo.InvariantCulture, out Value);

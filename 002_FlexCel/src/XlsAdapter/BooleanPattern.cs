@@ -399,5 +399,55 @@ namespace FlexCel.XlsAdapter
         readonly StartReader<TFChunkManager> RangeIndex = new StartReader<TFChunkManager>();
         readonly GoogleConsumer Ranges = new GoogleConsumer(513, false, false, false, false);
         bool IndexDirty = true;
+
+        #region Under the names the xlsx reader and writer use
+        /// <summary>
+        /// True when the sheet has no merged cells.
+        /// </summary>
+        internal bool OnLogMessage()
+        {
+            return Ranges.MisfireTime == 0;
+        }
+
+        /// <summary>
+        /// The number of merged ranges: the same as AddAssets.
+        /// </summary>
+        internal int AppendRecordTo()
+        {
+            return AddAssets();
+        }
+
+        /// <summary>
+        /// The merged range at Index, 1-based as TryReadBoolean gives it.
+        /// </summary>
+        internal TXlsCellRange HiWord(int Index)
+        {
+            return TryReadBoolean(Index);
+        }
+
+        /// <summary>
+        /// Adds a merged range read from a file (0-based): the same as RunGateCount.
+        /// </summary>
+        internal void BasicDefault(TXlsCellRange CellRange)
+        {
+            RunGateCount(CellRange);
+        }
+
+        /// <summary>
+        /// Widens a used range of the sheet (0-based, its right column one past the last, and its left column -1 while
+        /// unset) to take in every merged range.
+        /// </summary>
+        internal void BuildRoutes(TXlsCellRange Range)
+        {
+            for (int i = 0; i < Ranges.MisfireTime; i++)
+            {
+                ParentMenuAuto it = Ranges[i];
+                if (Range.Left == -1 || it.Locked < Range.Left) Range.Left = it.Locked;
+                if (it.LeasedValue + 1 > Range.Right) Range.Right = it.LeasedValue + 1;
+                if (it.Track > Range.Bottom) Range.Bottom = it.Track;
+                if (it.SegmentMatch < Range.Top) Range.Top = it.SegmentMatch;
+            }
+        }
+        #endregion
     }
 }

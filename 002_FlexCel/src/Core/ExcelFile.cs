@@ -1767,6 +1767,13 @@ namespace FlexCel.Core
 		internal void FromEvent(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void TestSkip(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
 		internal void HandleAwait(TUnsupportedFormulaErrorType errorType, string functionName) { CollectMethods(errorType, functionName); }
+
+		/// <summary>
+		/// Attaches to the workbook, for the length of a recalculation, the list that collects the formulas it can't
+		/// calculate and the stack of cells being calculated; the recalculation calls it again with nulls when it ends.
+		/// Its callers pass true as the last argument.
+		/// </summary>
+		internal abstract void FindTypeOrNull(TUnsupportedFormulaList unsupportedFormulas, XmlPIMapping<TCellAddressWithFileName> cellStack, bool attach);
 		#endregion
 
 		#region Linked workbooks

@@ -487,6 +487,18 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Recalculation
+		/// <summary>
+		/// Attaches the list of unsupported formulas and the stack of cells being calculated, which CollectMethods and the
+		/// cell reads of the recalculation fill; nulls detach them.
+		/// </summary>
+		internal override void FindTypeOrNull(TUnsupportedFormulaList unsupportedFormulas, XmlPIMapping<TCellAddressWithFileName> cellStack, bool attach)
+		{
+			IsSet = unsupportedFormulas;
+			Types = cellStack;
+		}
+		#endregion
+
 		#region Printing
 		/// <summary>
 		/// Name and size of the paper of the active sheet, in hundredths of an inch. A paper code that has no known size

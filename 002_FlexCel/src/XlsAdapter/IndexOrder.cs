@@ -349,6 +349,17 @@ internal class IndexOrder
 	}
 
 	/// <summary>
+	/// The id of the part of the sheet at the 0-based index in an xlsx package, which the sheet reader opens.
+	/// </summary>
+	internal string DeleteFromAEL(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].RelationId; }
+
+	/// <summary>
+	/// Sets where the stream of the sheet at the 0-based index starts in the workbook stream, as the sheet list
+	/// writes it.
+	/// </summary>
+	internal void GDCTest2(int sheet, long streamPosition) { y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].StreamPosition = streamPosition; }
+
+	/// <summary>
 	/// Adds a sheet read from the file, with the id it has there.
 	/// </summary>
 	internal void CompileExpr(int sheetId, Midpoint sheet)

@@ -489,6 +489,19 @@ namespace FlexCel.XlsAdapter
 
 		#region Recalculation
 		/// <summary>
+		/// The value of a formula as if it were in a cell of a sheet: its relative references are taken from that cell,
+		/// as the formulas of data validations and conditional formats are.
+		/// </summary>
+		public override object RecalcRelativeFormula(int sheet, int row, int col, string formula)
+		{
+			CreateEventA();
+			InsertEntity(sheet);
+			IsSubtypeOf(row, col);
+			// The cell list takes the sheet, row and column 1-based, as the recalculation passes them.
+			return HttpPortCmd._Sheets[sheet - 1].FindContact.ToggleOption(this, sheet, row, col, formula, true);
+		}
+
+		/// <summary>
 		/// Attaches the list of unsupported formulas and the stack of cells being calculated, which CollectMethods and the
 		/// cell reads of the recalculation fill; nulls detach them.
 		/// </summary>

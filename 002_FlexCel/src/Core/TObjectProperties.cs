@@ -58,6 +58,11 @@ namespace FlexCel.Core
 		/// <summary>Macro run when the object is clicked.</summary>
 		public string Macro { get; set; }
 
+		/// <summary>
+		/// The number of the object, which names it when it has no name of its own (a chart numbered 7 is "Chart 7").
+		/// </summary>
+		public int StaticFields { get; set; }
+
 		/// <summary>Cell linked to the value of the control, as a formula.</summary>
 		public string FLinkedFmla { get; set; }
 

@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
 				case TFileFormats.Text:
 					// The ConstSym wrapper sits between the writer and the caller's stream; the
 					// writer is disposed when this block ends.
-					using (StreamWriter sw = new StreamWriter(new ConstSym(stream), EncodingNotNull(fileEncoding)))
+					using (StreamWriter sw = new StreamWriter(new FlexCel.Core.BatchSample(stream), EncodingNotNull(fileEncoding)))
 					{
 						UnaryMutator.CreateTestPlan(sw, this, delimiter, true, BaseType.Median);
 					}

@@ -700,7 +700,7 @@ namespace FlexCel.XlsAdapter
 					ResetContext(aStream, false, fileEncoding, false);
 					break;
 				case TFileFormats.Text:
-					using (StreamReader sr = new StreamReader(new ConstSym(aStream), ExcelFile.EncodingNotNull(fileEncoding), detectEncodingFromByteOrderMarks))
+					using (StreamReader sr = new StreamReader(new FlexCel.Core.BatchSample(aStream), ExcelFile.EncodingNotNull(fileEncoding), detectEncodingFromByteOrderMarks))
 					{
 						BuildDatabase(sr, delimiter, firstRow, firstCol, columnFormats, dateFormats);
 					}

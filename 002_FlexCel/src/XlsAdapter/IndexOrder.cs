@@ -360,6 +360,25 @@ internal class IndexOrder
 	internal void GDCTest2(int sheet, long streamPosition) { y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].StreamPosition = streamPosition; }
 
 	/// <summary>
+	/// The options of the sheet at the 0-based index (visibility and kind of sheet), which a copy of it takes.
+	/// </summary>
+	internal int BuildException(int sheet) { return y20fb6cefc1e447b1ac9d2c6dff5049c1.Items[sheet].RetryNoSubject; }
+
+	/// <summary>
+	/// Inserts count entries at the 0-based position in the sheet list, with the given options and names made
+	/// unique from baseName, and moves the references of formulas to the sheets after them. The sheet objects are
+	/// inserted by the caller; sheets, the list the copies come from, is not read here.
+	/// </summary>
+	internal void BindSelect(int position, int options, string baseName, int count, InstallCommand sheets)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			y20fb6cefc1e447b1ac9d2c6dff5049c1.VisitText(position + i, options, baseName);
+		}
+		_sheetDictionary.TestAddToSet(position, count);
+	}
+
+	/// <summary>
 	/// Adds a sheet read from the file, with the id it has there.
 	/// </summary>
 	internal void CompileExpr(int sheetId, Midpoint sheet)

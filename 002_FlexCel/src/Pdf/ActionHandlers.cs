@@ -160,13 +160,13 @@ namespace FlexCel.Pdf
             int EmbeddedFiles = NewEndDate.BindWhere();
             ListItemData.ParseTo(NewEndDate, SkillEvents, EmbeddedFiles);
 
-            MisfireJob.EscapesQuotes(SkillEvents, SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            MisfireJob.EscapesQuotes(SkillEvents, TPdfTokens.GetString(TPdfToken.OpenArray));
 
             for (int i = 0; i < ViewModelType; i++)
             {
                 MisfireJob.AddJobListener(SkillEvents, ListItemData.NestedArray(InReceive + i));
             }
-            MisfireJob.AddJobListener(SkillEvents, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            MisfireJob.AddJobListener(SkillEvents, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             ListItemData.GetNextBatch(SkillEvents);
             return EmbeddedFiles;
@@ -204,35 +204,35 @@ namespace FlexCel.Pdf
             BrowserFixture.ResumeTriggers(PropertyValue);
             OwinConstants[] FilesToEmbed = ConnectTimeout.Resize();
 
-            MisfireJob.EscapesQuotes(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.KidsName) + SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            MisfireJob.EscapesQuotes(PropertyValue, TPdfTokens.GetString(TPdfToken.KidsName) + TPdfTokens.GetString(TPdfToken.OpenArray));
             BrowserFixture.ResumeTriggers(PropertyValue);
 
             // Reserves one consecutive object number per file. The loop below and StartReaders
             // both depend on file i being numbered IndexHint + i.
             IndexHint = MappedId.AddBreakOrigin(FilesToEmbed.Length);
-            MisfireJob.EscapesQuotes(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.NamesName));
-            MisfireJob.EscapesQuotes(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            MisfireJob.EscapesQuotes(PropertyValue, TPdfTokens.GetString(TPdfToken.NamesName));
+            MisfireJob.EscapesQuotes(PropertyValue, TPdfTokens.GetString(TPdfToken.OpenArray));
             for (int i = 0; i < FilesToEmbed.Length; i++)
             {
                 PropertyValue.WordBoundary5(FilesToEmbed[i].ImplAttributes);
                 MisfireJob.AddJobListener(PropertyValue, @" " + ListItemData.NestedArray(IndexHint + i));
             }
-            MisfireJob.AddJobListener(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            MisfireJob.AddJobListener(PropertyValue, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 
             // Limits holds the first and last names, so the name tree expects FilesToEmbed to be
             // sorted by name already. An empty array cannot reach here because ShowWarnings is 0
             // then.
-            MisfireJob.EscapesQuotes(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.LimitsName));
-            MisfireJob.EscapesQuotes(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            MisfireJob.EscapesQuotes(PropertyValue, TPdfTokens.GetString(TPdfToken.LimitsName));
+            MisfireJob.EscapesQuotes(PropertyValue, TPdfTokens.GetString(TPdfToken.OpenArray));
             PropertyValue.WordBoundary5(FilesToEmbed[0].ImplAttributes);
             MisfireJob.EscapesQuotes(PropertyValue, @" ");
             PropertyValue.WordBoundary5(FilesToEmbed[FilesToEmbed.Length - 1].ImplAttributes);
-            MisfireJob.AddJobListener(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            MisfireJob.AddJobListener(PropertyValue, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             BrowserFixture.ApplyDefaults(PropertyValue);
 
-            MisfireJob.AddJobListener(PropertyValue, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            MisfireJob.AddJobListener(PropertyValue, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             BrowserFixture.ApplyDefaults(PropertyValue);
             ListItemData.GetNextBatch(PropertyValue);
@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
                 BrowserFixture.DeleteCore(ReadAs, TPdfToken.TypeName, TPdfToken.FilespecName);
 
                 BrowserFixture.GetWikiById(ReadAs, TPdfToken.FName, IsSpecialName[i].Bracket);
-                MisfireJob.EscapesQuotes(ReadAs, SchemaScope.IsBaseMethod(TPdfToken.UFName) + @" ");
+                MisfireJob.EscapesQuotes(ReadAs, TPdfTokens.GetString(TPdfToken.UFName) + @" ");
                 ReadAs.WordBoundary5(IsSpecialName[i].ImplAttributes);
 
                 Mapper FileToEmbed = InsertBanner[IsSpecialName[i].Bracket];
@@ -272,7 +272,7 @@ namespace FlexCel.Pdf
                 // stream itself is written.
                 int pDict = LastFinished.BindWhere();
 
-                MisfireJob.EscapesQuotes(ReadAs, SchemaScope.IsBaseMethod(TPdfToken.EFName));
+                MisfireJob.EscapesQuotes(ReadAs, TPdfTokens.GetString(TPdfToken.EFName));
                 BrowserFixture.ResumeTriggers(ReadAs);
 
                 BrowserFixture.Grouping4(ReadAs, TPdfToken.FName, ListItemData.NestedArray(pDict));
@@ -311,7 +311,7 @@ namespace FlexCel.Pdf
             List<string> paramsArrayValue = new List<string>();
 
             paramsArray.Add(TPdfToken.TypeName);
-            paramsArrayValue.Add(SchemaScope.IsBaseMethod(TPdfToken.EmbeddedFileName));
+            paramsArrayValue.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
             if (!string.IsNullOrEmpty(RootDirectory.Contains))
             {
                 paramsArray.Add(TPdfToken.SubtypeName);
@@ -463,20 +463,20 @@ namespace FlexCel.Pdf
             switch (VerticalRuler.ZoomOptions)
             {
                 case TZoomOptions.Fit:
-                    return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + page + SchemaScope.IsBaseMethod(TPdfToken.FitName) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + page + TPdfTokens.GetString(TPdfToken.FitName) + TPdfTokens.GetString(TPdfToken.CloseArray);
 
                 case TZoomOptions.FitH:
-                    return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + page + SchemaScope.IsBaseMethod(TPdfToken.FitHName) + @" null" + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + page + TPdfTokens.GetString(TPdfToken.FitHName) + @" null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 
                 case TZoomOptions.FitV:
-                    return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + page + SchemaScope.IsBaseMethod(TPdfToken.FitVName) + @" null" + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + page + TPdfTokens.GetString(TPdfToken.FitVName) + @" null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 
                 case TZoomOptions.Zoom:
-                    return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + page + SchemaScope.IsBaseMethod(TPdfToken.XYZName)
-                        + @" " + MatchStringXml(VerticalRuler.X) + @" " + MatchStringXml(VerticalRuler.Y) + @" " + MatchStringXml(VerticalRuler.Zoom) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + page + TPdfTokens.GetString(TPdfToken.XYZName)
+                        + @" " + MatchStringXml(VerticalRuler.X) + @" " + MatchStringXml(VerticalRuler.Y) + @" " + MatchStringXml(VerticalRuler.Zoom) + TPdfTokens.GetString(TPdfToken.CloseArray);
 
                 default:
-                    return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + page + SchemaScope.IsBaseMethod(TPdfToken.XYZName) + @" null null null" + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + page + TPdfTokens.GetString(TPdfToken.XYZName) + @" null null null" + TPdfTokens.GetString(TPdfToken.CloseArray);
             }
         }
 
@@ -564,7 +564,7 @@ namespace FlexCel.Pdf
                 // color.
                 if (e.TextColor.R != 0 || e.TextColor.G != 0 || e.TextColor.B != 0)
                 {
-                    BrowserFixture.Grouping4(Evaluating, TPdfToken.CName, SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + SourceMethod.AllWord(e.TextColor) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+                    BrowserFixture.Grouping4(Evaluating, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + SourceMethod.AllWord(e.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
                 }
 
                 if (e.TextStyle != 0)

@@ -38,7 +38,7 @@ namespace FlexCel.Pdf
 	    public static void CreateDelegate(AsyncAction InQueryString, int MinimumValue, bool CompleteCalled, TPdfToken[] Container, string[] MinVersion, bool[] NotRequired)
 		{
 			DateAuto.GetUserState(InQueryString);
-            Detail.ParseAliasList(InQueryString, HostMetaProxy.TestFloor(TPdfToken.LengthName) + " ");
+            Detail.ParseAliasList(InQueryString, TPdfTokens.GetString(TPdfToken.LengthName) + " ");
 			FadeInFunction.InvalidateAll(InQueryString, MinimumValue);
 			
 			if (Container != null)
@@ -67,12 +67,12 @@ namespace FlexCel.Pdf
 		
 		public static void ReportMatch(AsyncAction JobDataMap)
 		{
-	        Detail.Test3x1(JobDataMap, HostMetaProxy.TestFloor(TPdfToken.Stream));
+	        Detail.Test3x1(JobDataMap, TPdfTokens.GetString(TPdfToken.Stream));
 		}
 		public static void TestIsEmpty(AsyncAction PageBytes)
 		{
             Detail.ParseAliasList(PageBytes, HostMetaProxy.WorkerBuses);
-            Detail.Test3x1(PageBytes, HostMetaProxy.TestFloor(TPdfToken.EndStream));
+            Detail.Test3x1(PageBytes, TPdfTokens.GetString(TPdfToken.EndStream));
 		}
 	}
 }

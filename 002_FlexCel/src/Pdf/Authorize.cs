@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
 		{
 			// The bounds check uses CanGet alone, not PostButton + CanGet, so it only holds when
 			// PostButton is zero.
-			return ModeRaw == null || CanGet < 0 || CanGet >= ModeRaw.Length ? null : ModeRaw[PostButton + CanGet];
+			return ModeRaw == null || CanGet < 0 || CanGet >= ModeRaw.Length ? default(LeafList) : ModeRaw[PostButton + CanGet];
 		}
 
 		public int IsPartialPart
@@ -346,28 +346,5 @@ namespace FlexCel.Pdf
 		private MultiPointData[] TheObject;
 
 		private LeafList[] ModeRaw = null;
-	}
-
-	internal class LeafList
-	{
-		public readonly int Projector;
-		public readonly ushort ConstantValue;
-		public LeafList(int ListItem, ushort AllocateSeqBlock)
-		{
-			Projector=ListItem;
-			ConstantValue=AllocateSeqBlock;
-		}
-	}
-
-	internal class MultiPointData
-	{
-		public readonly bool BigToolTip;
-		public readonly TimeReporter BucketSize;
-
-		public MultiPointData(bool FunctionBody, TimeReporter FreeElement)
-		{
-			BigToolTip = FunctionBody;
-			BucketSize = FreeElement;
-		}
 	}
 }

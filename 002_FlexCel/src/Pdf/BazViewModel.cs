@@ -41,14 +41,14 @@ namespace FlexCel.Pdf
             // match.
             TildeToken = TildeToken.Replace(" ", string.Empty);
             return
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
-            string.Equals(TildeToken, HttpService.ExtendInfinite(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
+            string.Equals(TildeToken, TPdfTokens.GetString(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace FlexCel.Pdf
 
         public virtual void TestRename(DockContainer Buffers, DatabaseSchema KeyNonceStore)
         {
-            Choice.GetValueAsLong(Buffers, HttpService.ExtendInfinite(TPdfToken.FontPrefix) + AssemblyRefOS.ToString(CultureInfo.InvariantCulture) + " ");
+            Choice.GetValueAsLong(Buffers, TPdfTokens.GetString(TPdfToken.FontPrefix) + AssemblyRefOS.ToString(CultureInfo.InvariantCulture) + " ");
             // The object id is taken on first use only and then kept.
             if (PopAll <= 0) PopAll = KeyNonceStore.ToRoute();
             Notify.TestFalse(Buffers, PopAll);
@@ -220,7 +220,7 @@ namespace FlexCel.Pdf
         {
             // Set even when the command is skipped, so the font counts as used.
             StartPoint = true;
-            string t = HttpService.ExtendInfinite(TPdfToken.FontPrefix) + AssemblyRefOS.ToString(CultureInfo.InvariantCulture) + " " + StubBehavior.TestRegex(InfoLink) + " " + HttpService.ExtendInfinite(TPdfToken.CommandFont);
+            string t = TPdfTokens.GetString(TPdfToken.FontPrefix) + AssemblyRefOS.ToString(CultureInfo.InvariantCulture) + " " + StubBehavior.TestRegex(InfoLink) + " " + TPdfTokens.GetString(TPdfToken.CommandFont);
             // RChevron holds the last font command written; the same font and size are not written
             // again.
             if (RChevron == t) return;

@@ -69,7 +69,7 @@ namespace FlexCel.Pdf
 
         public static string GetAppDomain()
         {
-            string Producer = SchemaScope.IsBaseMethod(TPdfToken.Producer);
+            string Producer = TPdfTokens.GetString(TPdfToken.Producer);
             Producer += StreamPosition.DisplayModal().GetName().Version.ToString();
             return Producer;
         }

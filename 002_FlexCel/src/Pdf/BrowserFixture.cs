@@ -4,12 +4,12 @@ namespace FlexCel.Pdf
 	{
 		public static void ResumeTriggers(RefundStatus Explain)
 		{
-			EscapesQuotes(Explain, SchemaScope.IsBaseMethod(TPdfToken.StartDictionary));
+			EscapesQuotes(Explain, TPdfTokens.GetString(TPdfToken.StartDictionary));
 		}
 
 		public static void ApplyDefaults(RefundStatus PROMPT)
 		{
-			AddJobListener(PROMPT, SchemaScope.IsBaseMethod(TPdfToken.EndDictionary));
+			AddJobListener(PROMPT, TPdfTokens.GetString(TPdfToken.EndDictionary));
 		}
 
 		/// <summary>
@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void Grouping4(RefundStatus PropertyNotSet, TPdfToken IsStatic, string DefaultIntent)
 		{
-			EscapesQuotes(PropertyNotSet, SchemaScope.IsBaseMethod(IsStatic) + " " + DefaultIntent);
+			EscapesQuotes(PropertyNotSet, TPdfTokens.GetString(IsStatic) + " " + DefaultIntent);
 		}
 
 		/// <summary>
@@ -25,9 +25,9 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void GetWikiById(RefundStatus OnDeserialized, TPdfToken TrueExpr, string TypeOfToken)
 		{
-			EscapesQuotes(OnDeserialized, SchemaScope.IsBaseMethod(TrueExpr) + SchemaScope.IsBaseMethod(TPdfToken.OpenString));
+			EscapesQuotes(OnDeserialized, TPdfTokens.GetString(TrueExpr) + TPdfTokens.GetString(TPdfToken.OpenString));
 			DeleteBlob(OnDeserialized, TypeOfToken);
-			EscapesQuotes(OnDeserialized, SchemaScope.IsBaseMethod(TPdfToken.CloseString));
+			EscapesQuotes(OnDeserialized, TPdfTokens.GetString(TPdfToken.CloseString));
 		}
 
 		public static void ClearBit(RefundStatus Invoker, TPdfToken IsOnce, int NewRangeStop)
@@ -37,8 +37,8 @@ namespace FlexCel.Pdf
 
 		internal static void DeleteCore(RefundStatus NumParams, TPdfToken RequestId, TPdfToken MemberMaps)
 		{
-			string first = SchemaScope.IsBaseMethod(RequestId);
-			string second = SchemaScope.IsBaseMethod(MemberMaps);
+			string first = TPdfTokens.GetString(RequestId);
+			string second = TPdfTokens.GetString(MemberMaps);
 			// Names begin with '/', which already separates them from the key; other values need a
 			// space.
 			if (second[0] != '/')

@@ -97,7 +97,7 @@ namespace FlexCel.Pdf
             int c = DebugModule.Count;
             if (c <= 0) return;
 
-            AXmlDocument.SafePeekString(Passives, PageRange.ConstructType(TPdfToken.FontName));
+            AXmlDocument.SafePeekString(Passives, TPdfTokens.GetString(TPdfToken.FontName));
             NullableEnums.NoEndComment(Passives);
 
             // The sorted key list is rebuilt from scratch here; MiLightRed later walks the same
@@ -124,7 +124,7 @@ namespace FlexCel.Pdf
             int c = TextEffects.Count;
             if (c <= 0) return;
 
-            AXmlDocument.SafePeekString(Renderer, PageRange.ConstructType(TPdfToken.XObjectName));
+            AXmlDocument.SafePeekString(Renderer, TPdfTokens.GetString(TPdfToken.XObjectName));
             NullableEnums.NoEndComment(Renderer);
             for (int i = 0; i < c; i++)
             {
@@ -142,7 +142,7 @@ namespace FlexCel.Pdf
             int cPatterns = FloatGlobalId.Count; int cSmasks = Street2.Count; int cFunc = ExtraData.Count;
             if (cPatterns + cFunc + cSmasks <= 0) return;
 
-            AXmlDocument.SafePeekString(IsUnique, PageRange.ConstructType(TPdfToken.PatternName));
+            AXmlDocument.SafePeekString(IsUnique, TPdfTokens.GetString(TPdfToken.PatternName));
             NullableEnums.NoEndComment(IsUnique);
             for (int i = 0; i < cPatterns; i++)
             {
@@ -164,7 +164,7 @@ namespace FlexCel.Pdf
             // patterns exist.
             if (cPatterns <= 0) return; //shadings are only included when there is a pattern
 
-            AXmlDocument.SafePeekString(IsUnique, PageRange.ConstructType(TPdfToken.ColorSpaceName));
+            AXmlDocument.SafePeekString(IsUnique, TPdfTokens.GetString(TPdfToken.ColorSpaceName));
             NullableEnums.NoEndComment(IsUnique);
             // MakeArc returns the updated counter, which MiLightRed passes on to SetAsIncoming.
             IsWindows = GuidHeap.MakeArc(IsUnique, MaxVersion, IsWindows);
@@ -176,7 +176,7 @@ namespace FlexCel.Pdf
             int c = IsShiftMasked.Count;
             if (c <= 0) return;
 
-            AXmlDocument.SafePeekString(FastDecode, PageRange.ConstructType(TPdfToken.ExtGStateName));
+            AXmlDocument.SafePeekString(FastDecode, TPdfTokens.GetString(TPdfToken.ExtGStateName));
             NullableEnums.NoEndComment(FastDecode);
             for (int i = 0; i < c; i++)
             {

@@ -44,7 +44,7 @@ namespace FlexCel.Pdf
 		{
 			// Writes the name and reference, allocating the object number on first call only, so
 			// repeated calls reuse it.
-			MisfireJob.EscapesQuotes(DataStream, SchemaScope.IsBaseMethod(PrefixToken) + DefaultExpr.ToString(CultureInfo.InvariantCulture) +" ");
+			MisfireJob.EscapesQuotes(DataStream, TPdfTokens.GetString(PrefixToken) + DefaultExpr.ToString(CultureInfo.InvariantCulture) +" ");
 
 			if (InvLogMax <= 0) InvLogMax = XRef.BindWhere();
 			ListItemData.Require(DataStream, InvLogMax);

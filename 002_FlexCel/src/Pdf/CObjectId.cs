@@ -35,14 +35,14 @@ namespace FlexCel.Pdf
 		private static bool IsStandardFont(string PictureUrl)
 		{
 			PictureUrl = PictureUrl.Replace(" ", string.Empty);
-			return string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StHelvetica), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StTimes), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StArial), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StCourier), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StCourierNew), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StMicrosoftSansSerif), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StMicrosoftSerif), StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(PictureUrl, ParserState.IsDelegate(TPdfToken.StTimesNewRoman), StringComparison.OrdinalIgnoreCase);
+			return string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StHelvetica), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StTimes), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StArial), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StCourier), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StCourierNew), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StMicrosoftSerif), StringComparison.OrdinalIgnoreCase) ||
+				string.Equals(PictureUrl, TPdfTokens.GetString(TPdfToken.StTimesNewRoman), StringComparison.OrdinalIgnoreCase);
 		}
 		
 		protected CObjectId(FlexCel.Core.TUIFont InsertText, int TagSeqNum, bool DuringCleanup, CommandB InteractivityStatus)
@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
 		#region Basic Text methods
 		public virtual void CtorGoodUri(OptionType Code, CV_Line_Flags Img)
 		{			
-			HostControl.EncodeTypeName(Code, ParserState.IsDelegate(TPdfToken.FontPrefix) + Documents.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+			HostControl.EncodeTypeName(Code, TPdfTokens.GetString(TPdfToken.FontPrefix) + Documents.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
 			
 			if (OrderSeats <= 0) OrderSeats = Img.BrokenMethod();
 			HeapBuffer.GetErrors(Code, OrderSeats);
@@ -94,7 +94,7 @@ namespace FlexCel.Pdf
 			MappingOrder = true;
 
 			HValue = -1d;
-			string FontString = ParserState.IsDelegate(TPdfToken.FontPrefix) + Documents.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + ServiceBuilder.QueryStructure(EmphasisMark) + " " + ParserState.IsDelegate(TPdfToken.CommandFont);
+			string FontString = TPdfTokens.GetString(TPdfToken.FontPrefix) + Documents.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + ServiceBuilder.QueryStructure(EmphasisMark) + " " + TPdfTokens.GetString(TPdfToken.CommandFont);
 
 			CV_PROCFLAGS NewFont = new CV_PROCFLAGS(FontString, ObjectName, EmphasisMark);
 
@@ -247,7 +247,7 @@ namespace FlexCel.Pdf
                 if (!oldBold || PreviousFont.InternalCorrId != NewFont.InternalCorrId) 
                 {
                     HostControl.EncodeTypeName(Code, "2 ");
-                    HostControl.EncodeTypeName(Code, ParserState.IsDelegate(TPdfToken.CommandTextRendering));
+                    HostControl.EncodeTypeName(Code, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
                     HostControl.EncodeTypeName(Code, " ");
                     Timeval = NewFont.InternalCorrId / 35d;
                 }
@@ -258,7 +258,7 @@ namespace FlexCel.Pdf
                 {
                     // Mode 0 switches back to plain fill once bold ends.
                     HostControl.EncodeTypeName(Code, "0 ");
-                    HostControl.EncodeTypeName(Code, ParserState.IsDelegate(TPdfToken.CommandTextRendering));
+                    HostControl.EncodeTypeName(Code, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
                     HostControl.EncodeTypeName(Code, " ");
                     Timeval = 0;
                 }
@@ -305,13 +305,13 @@ namespace FlexCel.Pdf
             {
                 case OAuthElement.DarkGreen:
                     HostControl.EncodeTypeName(Code, ServiceBuilder.GetWindowLong(TextMatrix(IsExpr, TextWidth, true), false));
-                    HostControl.ReadToken(Code, " " + ParserState.IsDelegate(TPdfToken.CommandTextMatrix));
+                    HostControl.ReadToken(Code, " " + TPdfTokens.GetString(TPdfToken.CommandTextMatrix));
                     PendingMatrix = OAuthElement.ColumnHandle;
                     break;
 
                 case OAuthElement.ReplyIndex:
                     HostControl.EncodeTypeName(Code, ServiceBuilder.GetWindowLong(TextMatrix(IsExpr, TextWidth, false), false));
-                    HostControl.ReadToken(Code, " " + ParserState.IsDelegate(TPdfToken.CommandTextMatrix));
+                    HostControl.ReadToken(Code, " " + TPdfTokens.GetString(TPdfToken.CommandTextMatrix));
                     PendingMatrix = OAuthElement.ColumnHandle;
                     break;
 
@@ -319,7 +319,7 @@ namespace FlexCel.Pdf
                     // A relative move with italic on shifts x by -0.3 times the y step, to match
                     // the slant of the matrix. For example, a y step of 10 moves x by -3.
                     Changed = ItalicFont ? -0.3 * (TextWidth - Ywidth) : 0;
-                    HostControl.ReadToken(Code, ServiceBuilder.QueryStructure(IsExpr - Xwidth + Changed) + " " + ServiceBuilder.QueryStructure(TextWidth - Ywidth) + " " + ParserState.IsDelegate(TPdfToken.CommandTextMove));
+                    HostControl.ReadToken(Code, ServiceBuilder.QueryStructure(IsExpr - Xwidth + Changed) + " " + ServiceBuilder.QueryStructure(TextWidth - Ywidth) + " " + TPdfTokens.GetString(TPdfToken.CommandTextMove));
                     break;
             }
         }

@@ -28,10 +28,10 @@ namespace FlexCel.Pdf
 
 		public void GenLetFnInits(ExitKind mm)
 		{
-			Vector.GetPattern(mm, GlowBlendOp.TestRed(TPdfToken.PatternName) + " " +
-				GlowBlendOp.TestRed(TPdfToken.Commandcs) + " " +
-				GlowBlendOp.TestRed(TPdfToken.PatternPrefix) + Convert.ToString(PartitionKeys, CultureInfo.InvariantCulture) + " " +
-				GlowBlendOp.TestRed(TPdfToken.Commandscn));
+			Vector.GetPattern(mm, TPdfTokens.GetString(TPdfToken.PatternName) + " " +
+				TPdfTokens.GetString(TPdfToken.Commandcs) + " " +
+				TPdfTokens.GetString(TPdfToken.PatternPrefix) + Convert.ToString(PartitionKeys, CultureInfo.InvariantCulture) + " " +
+				TPdfTokens.GetString(TPdfToken.Commandscn));
 		}
 
 		public void AddBehavior(ExitKind mm, Destructor rs)
@@ -50,9 +50,9 @@ namespace FlexCel.Pdf
 			JsonTextWriter.ReadLeb128(mm, TPdfToken.YStepName, TableJoin.ConfigureProxy(Height));
 			JsonTextWriter.ReadLeb128(mm, TPdfToken.MatrixName, TableJoin.CreateStore(FPatternMatrix, true));
 			JsonTextWriter.WithUsingScope(mm, TPdfToken.LengthName, s.Length);
-			Vector.GetPattern(mm, GlowBlendOp.TestRed(TPdfToken.ResourcesName));
+			Vector.GetPattern(mm, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			JsonTextWriter.SetDeleteRoles(mm);
-			Vector.GetPattern(mm, GlowBlendOp.TestRed(TPdfToken.XObjectName));
+			Vector.GetPattern(mm, TPdfTokens.GetString(TPdfToken.XObjectName));
 			JsonTextWriter.SetDeleteRoles(mm);
 			PatternContents.Grouping1(mm, rs);
 			JsonTextWriter.TestFindById(mm);
@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
 		{
 			// Scales the unit image space to the image size, then draws image 0.
 			string s = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5} cm", FWidth, 0, 0, Height, 0, 0);
-			s += " " + GlowBlendOp.TestRed(TPdfToken.ImgPrefix) + "0 " + GlowBlendOp.TestRed(TPdfToken.CommandDo);
+			s += " " + TPdfTokens.GetString(TPdfToken.ImgPrefix) + "0 " + TPdfTokens.GetString(TPdfToken.CommandDo);
 			return Encoding.UTF8.GetBytes(s);
 		}
 	}

@@ -38,9 +38,9 @@ namespace FlexCel.Pdf
             {
                 // The delimiter and escape bytes are the first character of each token, so the
                 // checks below follow whatever text the tokens have.
-                byte OpenString = (byte)HostMetaProxy.TestFloor(TPdfToken.OpenString)[0];
-                byte CloseString = (byte)HostMetaProxy.TestFloor(TPdfToken.CloseString)[0];
-                byte EscapeString = (byte)HostMetaProxy.TestFloor(TPdfToken.EscapeString)[0];
+                byte OpenString = (byte)TPdfTokens.GetString(TPdfToken.OpenString)[0];
+                byte CloseString = (byte)TPdfTokens.GetString(TPdfToken.CloseString)[0];
+                byte EscapeString = (byte)TPdfTokens.GetString(TPdfToken.EscapeString)[0];
 
                 if (MetaInfo) ms.WriteByte(OpenString);
 
@@ -135,7 +135,7 @@ namespace FlexCel.Pdf
 						if (i > 0)
 							NoCycle(IsGetter, inArray);
 						inArray = true;
-						Detail.ParseAliasList(IsGetter, HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+						Detail.ParseAliasList(IsGetter, TPdfTokens.GetString(TPdfToken.OpenArray));
 					}
 				}
 				else if (i > 0 && !inArray)
@@ -153,9 +153,9 @@ namespace FlexCel.Pdf
 					CanTimeout = ac.IterationCount;
 				}
 
-			    Detail.ParseAliasList(IsGetter, HostMetaProxy.TestFloor(TPdfToken.OpenString));
+			    Detail.ParseAliasList(IsGetter, TPdfTokens.GetString(TPdfToken.OpenString));
                 IsGetter.GetMagnitude(ac.AllowedSchemes);
-				Detail.ParseAliasList(IsGetter, HostMetaProxy.TestFloor(TPdfToken.CloseString));
+				Detail.ParseAliasList(IsGetter, TPdfTokens.GetString(TPdfToken.CloseString));
 				
 				// The advances are summed so a later move can take the text written since the last
 				// reposition into account.
@@ -177,9 +177,9 @@ namespace FlexCel.Pdf
 		private static void NoCycle(AsyncAction ImageSize, bool SuggestedState)
         {
             if (SuggestedState)
-                Detail.Test3x1(ImageSize, HostMetaProxy.TestFloor(TPdfToken.CloseArray) + HostMetaProxy.TestFloor(TPdfToken.CommandTextKerningWrite));
+                Detail.Test3x1(ImageSize, TPdfTokens.GetString(TPdfToken.CloseArray) + TPdfTokens.GetString(TPdfToken.CommandTextKerningWrite));
             else
-				Detail.Test3x1(ImageSize, HostMetaProxy.TestFloor(TPdfToken.CommandTextWrite));
+				Detail.Test3x1(ImageSize, TPdfTokens.GetString(TPdfToken.CommandTextWrite));
 			
 		}
 

@@ -39,19 +39,19 @@ namespace FlexCel.Pdf
 
 		private static string ParseEmptyText()
 		{
-			return HttpService.ExtendInfinite(TPdfToken.WinAnsiEncodingName);
+			return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 
 		private static string AlertAll()
 		{
-			return HttpService.ExtendInfinite(TPdfToken.TrueTypeName);
+			return TPdfTokens.GetString(TPdfToken.TrueTypeName);
 		}
 
 		
 		private void GetOverlayIcon(DockContainer AuthorCountry)
         {
 
-			Choice.BuildRoute(AuthorCountry, HttpService.ExtendInfinite(TPdfToken.WidthsName)+ " " + HttpService.ExtendInfinite(TPdfToken.OpenArray));
+			Choice.BuildRoute(AuthorCountry, TPdfTokens.GetString(TPdfToken.WidthsName)+ " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			// PointerHover is -1 until some character is recorded. In that case the widths run
 			// from 0 to 0, which matches the FirstChar written in OnBeginOpen.
@@ -67,7 +67,7 @@ namespace FlexCel.Pdf
 				Choice.BuildRoute(AuthorCountry, StubBehavior.TestRegex(Math.Round(
 					DetailColumn.SetTabLabel(DetailColumn.SaveNewValue(c, false)))));
 			}
-			Choice.BuildRoute(AuthorCountry, HttpService.ExtendInfinite(TPdfToken.CloseArray));
+			Choice.BuildRoute(AuthorCountry, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		#endregion
@@ -284,7 +284,7 @@ namespace FlexCel.Pdf
 			if (sb.Length == 0) return string.Empty;
 			// When OutlineWidth is true, the references are returned without array brackets.
 			if (OutlineWidth) return sb.ToString();
-			return HttpService.ExtendInfinite(TPdfToken.OpenArray) + sb.ToString() + HttpService.ExtendInfinite(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + sb.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 		internal void LiftExpression(DockContainer SomeInt, DatabaseSchema EventHour, JsonContract ValueIndexes)
@@ -611,13 +611,13 @@ namespace FlexCel.Pdf
 			HistogramInput = null;
 			if (String1.Is8bitGrayscale)
 			{
-				KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceGrayName);
+				KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 			}
 			else
 			{
-				KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceRGBName);
+				KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 			}
-			ProxyFactory = HttpService.ExtendInfinite(TPdfToken.DCTDecodeName);
+			ProxyFactory = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
 			SchemeField = (int)String1.Width;
 			ListBox = (int)String1.Height;
 
@@ -640,7 +640,7 @@ namespace FlexCel.Pdf
 				int g = (int)((SeeOther >> 8) & 0xffL);
 				int b = (int)((SeeOther >> 16) & 0xffL);
 
-				StartLineKey = HttpService.ExtendInfinite(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
+				StartLineKey = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
 					"{0} {1} {2} {3} {4} {5}",
 					Math.Max(r - 15, 0),
 					Math.Min(r + 15, 255),
@@ -648,7 +648,7 @@ namespace FlexCel.Pdf
 					Math.Min(g + 15, 255),
 					Math.Max(b - 15, 0),
 					Math.Min(b + 15, 255))
-					+ HttpService.ExtendInfinite(TPdfToken.CloseArray);
+					+ TPdfTokens.GetString(TPdfToken.CloseArray);
 			}
 		}
 
@@ -669,26 +669,26 @@ namespace FlexCel.Pdf
 				switch(PngLoader.InvalidMd5)
 				{
 					case 0:
-						KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceGrayName);
+						KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						// The tRNS bytes hold a 16-bit big-endian gray sample. The same value is
 						// written twice to give a one-value mask range, for example bytes 0x01
 						// 0x02 give "258 258".
 						if (PngLoader.VariableA != null && PngLoader.VariableA.Length >= 2) 
-							StartLineKey = HttpService.ExtendInfinite(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
-								"{0} {0}",(PngLoader.VariableA[0] << 8) + PngLoader.VariableA[1]) + HttpService.ExtendInfinite(TPdfToken.CloseArray);
+							StartLineKey = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
+								"{0} {0}",(PngLoader.VariableA[0] << 8) + PngLoader.VariableA[1]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 						break;
                     
 					case 2:
-						KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceRGBName);
+						KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						setap = 3;
 
 						// For RGB, each pair of tRNS bytes is one big-endian channel, and each is
 						// written as a min/max pair with equal values.
 						if (PngLoader.VariableA != null && PngLoader.VariableA.Length >= 6)
-							StartLineKey = HttpService.ExtendInfinite(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
+							StartLineKey = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, 
 								"{0} {0} {1} {1} {2} {2}",(PngLoader.VariableA[0] << 8) + PngLoader.VariableA[1],
 								(PngLoader.VariableA[2] << 8) + PngLoader.VariableA[3],
-								(PngLoader.VariableA[4] << 8) + PngLoader.VariableA[5]) + HttpService.ExtendInfinite(TPdfToken.CloseArray);
+								(PngLoader.VariableA[4] << 8) + PngLoader.VariableA[5]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 
 						break;
 
@@ -703,11 +703,11 @@ namespace FlexCel.Pdf
 						break;
 
 					case 4:
-						KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceGrayName);
+						KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						break;
 
 					case 6:
-						KnownInfo = HttpService.ExtendInfinite(TPdfToken.DeviceRGBName);
+						KnownInfo = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						setap = 3;
 						break;
 
@@ -725,31 +725,31 @@ namespace FlexCel.Pdf
 				// A nonzero ProxyModule rejects the image only after Inflight has been read, so a
 				// failure leaves the image's fields half set.
 				if (PngLoader.ProxyModule != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
-				ProxyFactory = HttpService.ExtendInfinite(TPdfToken.FlateDecodeName);
+				ProxyFactory = TPdfTokens.GetString(TPdfToken.FlateDecodeName);
 				// Predictor 15 tells the reader that each row carries its own PNG filter byte.
 				// Colors follows the colour type: 1 for gray and palette, 3 for RGB. Columns must
 				// equal the pixel width.
-				Sizeof = HttpService.ExtendInfinite(TPdfToken.StartDictionary) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.PredictorName) + " {0} ", 15) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.ColorsName) + " {0} ", setap) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.BitsPerComponentName) + " {0} ", AssetReference) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.ColumnsName) + " {0} ", SchemeField) +
-					HttpService.ExtendInfinite(TPdfToken.EndDictionary);
+				Sizeof = TPdfTokens.GetString(TPdfToken.StartDictionary) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", setap) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", AssetReference) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", SchemeField) +
+					TPdfTokens.GetString(TPdfToken.EndDictionary);
 
 				// The soft mask is always one 8-bit channel of the same width, so Colors is fixed
 				// at 1.
-				HistogramInput = HttpService.ExtendInfinite(TPdfToken.StartDictionary) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.PredictorName) + " {0} ", 15) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.ColorsName) + " {0} ", 1) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
-					String.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.ColumnsName) + " {0} ", SchemeField) +
-					HttpService.ExtendInfinite(TPdfToken.EndDictionary);
+				HistogramInput = TPdfTokens.GetString(TPdfToken.StartDictionary) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", SchemeField) +
+					TPdfTokens.GetString(TPdfToken.EndDictionary);
 			}						
 		}
 
 		private static string BaseDirTest(byte[] NoSpellCheck)
 		{
-			string result = HttpService.ExtendInfinite(TPdfToken.OpenArray) + HttpService.ExtendInfinite(TPdfToken.IndexedName) + " " + HttpService.ExtendInfinite(TPdfToken.DeviceRGBName) + " " +
+			string result = TPdfTokens.GetString(TPdfToken.OpenArray) + TPdfTokens.GetString(TPdfToken.IndexedName) + " " + TPdfTokens.GetString(TPdfToken.DeviceRGBName) + " " +
 				String.Format(CultureInfo.InvariantCulture, "{0}",(NoSpellCheck.Length/3) - 1) + " ";
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < NoSpellCheck.Length; i++)
@@ -757,12 +757,12 @@ namespace FlexCel.Pdf
 				sb.Append(String.Format(CultureInfo.InvariantCulture, "{0:X2}", NoSpellCheck[i]));
 			}
 
-			return result + "<" + sb.ToString() + ">" + HttpService.ExtendInfinite(TPdfToken.CloseArray);
+			return result + "<" + sb.ToString() + ">" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
         public void TryParseEnum(DockContainer UtcNow, DatabaseSchema Optimization)
         {
-			Choice.GetValueAsLong(UtcNow, HttpService.ExtendInfinite(TPdfToken.ImgPrefix) + TrueStatement.ToString(CultureInfo.InvariantCulture)+ " ");
+			Choice.GetValueAsLong(UtcNow, TPdfTokens.GetString(TPdfToken.ImgPrefix) + TrueStatement.ToString(CultureInfo.InvariantCulture)+ " ");
 			// Object numbers are taken only once, so calling this again reuses the same numbers.
 			// The mask number is reserved only when a soft mask exists.
 			if (NotStarted <= 0) NotStarted = Optimization.ToRoute();
@@ -774,7 +774,7 @@ namespace FlexCel.Pdf
 
 		public void RemoveMark(DockContainer ImportFromFile)
 		{
-            Choice.BuildRoute(ImportFromFile, HttpService.ExtendInfinite(TPdfToken.ImgPrefix) + TrueStatement.ToString(CultureInfo.InvariantCulture) + " " + HttpService.ExtendInfinite(TPdfToken.CommandDo));
+            Choice.BuildRoute(ImportFromFile, TPdfTokens.GetString(TPdfToken.ImgPrefix) + TrueStatement.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
 		}
 
 		public void IsFullyTrusted(DockContainer QuitMenuItem, DatabaseSchema Uptime)

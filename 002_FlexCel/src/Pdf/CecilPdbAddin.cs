@@ -105,7 +105,7 @@ namespace FlexCel.Pdf
 
                 First = false;
                 Result.Append(FolderName);
-                if (!FolderName.StartsWith(SchemaScope.IsBaseMethod(TPdfToken.AssetId), StringComparison.Ordinal))
+                if (!FolderName.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal))
                 {
                     if (FolderName[FolderName.Length - 1] != Path.DirectorySeparatorChar)
                         Result.Append(Path.DirectorySeparatorChar);

@@ -172,12 +172,12 @@ namespace FlexCel.Pdf
 		{
 			int associatedFilesOffset = workbook.ToHtmlString();
 			ConstantFold.AddKeyword(workbook, context, associatedFilesOffset);
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.OpenArray));
 			for (int i = 0; i < fileCount; i++)
 			{
 				MdbReader.ToTimeSpan(context, ConstantFold.WithSerializer(firstFilespecOffset + i));
 			}
-			MdbReader.ToTimeSpan(context, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(context, TPdfTokens.GetString(TPdfToken.CloseArray));
 			ConstantFold.UndoLast(context);
 			return associatedFilesOffset;
 		}
@@ -213,14 +213,14 @@ namespace FlexCel.Pdf
 			HttpBootstrap.TryGetByFirst(context);
 			CaptureGui[] r = resources.AddRoute();
 
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.KidsName) + SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.KidsName) + TPdfTokens.GetString(TPdfToken.OpenArray));
 			HttpBootstrap.TryGetByFirst(context);
 
 			// The file specification objects take consecutive numbers starting at embeddedRoot.
 			// SaveList and SaveAssociatedFiles both depend on the layout embeddedRoot + i.
 			embeddedRoot = workbook.GeoNearAs(r.Length);
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.NamesName));
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.NamesName));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.OpenArray));
 			// Names is a flat array of name and reference pairs, in the order that AddRoute
 			// returns them.
 			for (int i = 0; i < r.Length; i++)
@@ -228,20 +228,20 @@ namespace FlexCel.Pdf
 				context.ConvertInvoke(r[i].JobName);
 				MdbReader.ToTimeSpan(context, " " + ConstantFold.WithSerializer(embeddedRoot + i));
 			}
-			MdbReader.ToTimeSpan(context, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(context, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			// Limits holds the first and last names of the array, so it relies on the order from
 			// AddRoute. It also reads r[0] and r[r.Length - 1].
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.LimitsName));
-			MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.LimitsName));
+			MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.OpenArray));
 			context.ConvertInvoke(r[0].JobName);
 			MdbReader.PersistCommit(context, " ");
 			context.ConvertInvoke(r[r.Length - 1].JobName);
 
-			MdbReader.ToTimeSpan(context, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(context, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			HttpBootstrap.RollbackTo(context);
-			MdbReader.ToTimeSpan(context, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(context, TPdfTokens.GetString(TPdfToken.CloseArray));
 			HttpBootstrap.RollbackTo(context);
 			ConstantFold.UndoLast(context);
 
@@ -261,7 +261,7 @@ namespace FlexCel.Pdf
 
 				HttpBootstrap.GetStream(context, TPdfToken.TypeName, TPdfToken.FilespecName);
 				HttpBootstrap.ExistsImpl(context, TPdfToken.FName, r[i].Adjustments);
-				MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.UFName) + " ");
+				MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.UFName) + " ");
 				context.ConvertInvoke(r[i].JobName);
 
 				DummyTypes file = resources[r[i].Adjustments];
@@ -271,7 +271,7 @@ namespace FlexCel.Pdf
 				// The embedded stream object number is reserved here so that EF can point to it.
 				// The stream itself is written afterwards by SaveAttachment.
 				int dicOffset = name.ToHtmlString();
-				MdbReader.PersistCommit(context, SuperClassA.ParseUnicode(TPdfToken.EFName));
+				MdbReader.PersistCommit(context, TPdfTokens.GetString(TPdfToken.EFName));
 				HttpBootstrap.TryGetByFirst(context);
 				HttpBootstrap.AsInLastLine(context, TPdfToken.FName, ConstantFold.WithSerializer(dicOffset));
 				HttpBootstrap.RollbackTo(context);
@@ -318,7 +318,7 @@ namespace FlexCel.Pdf
 			List<TPdfToken> streamTokens = new List<TPdfToken>();
 			List<string> streamVals = new List<string>();
 			streamTokens.Add(TPdfToken.TypeName);
-			streamVals.Add(SuperClassA.ParseUnicode(TPdfToken.EmbeddedFileName));
+			streamVals.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
 			if (!string.IsNullOrEmpty(file.HttpEntity))
 			{
 				streamTokens.Add(TPdfToken.SubtypeName);
@@ -443,8 +443,8 @@ namespace FlexCel.Pdf
 
 				// C is omitted for black, which is the viewer default.
 				if (bm.TextColor.R != 0 || bm.TextColor.G != 0 || bm.TextColor.B != 0)
-					HttpBootstrap.AsInLastLine(context, TPdfToken.CName, SuperClassA.ParseUnicode(TPdfToken.OpenArray) 
-						+ AddWriter.AddCollection(bm.TextColor) + SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+					HttpBootstrap.AsInLastLine(context, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) 
+						+ AddWriter.AddCollection(bm.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
 				if (bm.TextStyle != TBookmarkStyle.None)
 				{
@@ -605,18 +605,18 @@ namespace FlexCel.Pdf
 			switch (d.ZoomOptions)
 			{
 				case TZoomOptions.Fit:
-					return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + pageStr + SuperClassA.ParseUnicode(TPdfToken.FitName) + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + pageStr + TPdfTokens.GetString(TPdfToken.FitName) + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.FitH:
 					// null leaves the corresponding coordinate as the viewer currently has it.
-					return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + pageStr + SuperClassA.ParseUnicode(TPdfToken.FitHName) + " null" + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + pageStr + TPdfTokens.GetString(TPdfToken.FitHName) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.FitV:
-					return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + pageStr + SuperClassA.ParseUnicode(TPdfToken.FitVName) + " null" + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + pageStr + TPdfTokens.GetString(TPdfToken.FitVName) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.Zoom:
-					return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + pageStr + SuperClassA.ParseUnicode(TPdfToken.XYZName) + " " + TryDefaultFor(d.X) + " " + TryDefaultFor(d.Y) + " " + TryDefaultFor(d.Zoom) + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + pageStr + TPdfTokens.GetString(TPdfToken.XYZName) + " " + TryDefaultFor(d.X) + " " + TryDefaultFor(d.Y) + " " + TryDefaultFor(d.Zoom) + TPdfTokens.GetString(TPdfToken.CloseArray);
 				default:
 					// Any other zoom option gives XYZ with all values null, which keeps the
 					// current position and zoom.
-					return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + pageStr + SuperClassA.ParseUnicode(TPdfToken.XYZName) + " null null null" + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + pageStr + TPdfTokens.GetString(TPdfToken.XYZName) + " null null null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 			}
 		}
 

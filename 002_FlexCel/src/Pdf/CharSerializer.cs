@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 		{
 			// Writes the Resources key, opens its dictionary, writes each group in a fixed order,
 			// then closes it.
-			HostControl.ReadToken(ResetEmailSent, ParserState.IsDelegate(TPdfToken.ResourcesName));
+			HostControl.ReadToken(ResetEmailSent, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			HashedSet.ComposeEmail(ResetEmailSent);
 			CommandB.BuildCookie(ResetEmailSent, IsInternalCall, QuerySource);
 			CommandB.Intersects(ResetEmailSent, IsInternalCall, IsTableEntity);

@@ -83,7 +83,7 @@ namespace FlexCel.Pdf
 		#region Protected
 		protected override void TypeDefField(LeafVFTPath pdfStream, ChunkedCons pagesObject, bool DeferStreamWriting)
 		{
-			TBaseComString.EnterIdle(pdfStream, TPdfToken.FunctionsName, ChromeContent.Populate(TPdfToken.OpenArray) + GetListDescription(pdfStream, pagesObject) + ChromeContent.Populate(TPdfToken.CloseArray));
+			TBaseComString.EnterIdle(pdfStream, TPdfToken.FunctionsName, TPdfTokens.GetString(TPdfToken.OpenArray) + GetListDescription(pdfStream, pagesObject) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			TBaseComString.EnterIdle(pdfStream, TPdfToken.BoundsName, BigInt.ShouldExecute(FBounds, true));
 			TBaseComString.EnterIdle(pdfStream, TPdfToken.EncodeName, BigInt.ShouldExecute(FEncode, true));
@@ -213,11 +213,11 @@ namespace FlexCel.Pdf
 			SMaskDecodeParms = null;
 
 			if (img.Is8bitGrayscale)
-				ColorSpace = ChromeContent.Populate(TPdfToken.DeviceGrayName);
+				ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 			else
-				ColorSpace = ChromeContent.Populate(TPdfToken.DeviceRGBName);
+				ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 
-			Filter = ChromeContent.Populate(TPdfToken.DCTDecodeName);
+			Filter = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
 			ImageWidth = (int)img.Width;
 			ImageHeight = (int)img.Height;
 
@@ -239,7 +239,7 @@ namespace FlexCel.Pdf
 				int b = (int)(TransparentColor >> 16) & 0xFF;
 				// The key is widened by 15 each way to catch JPEG compression drift, clamped to
 				// 0..255; e.g. red 250 gives the range 235 255.
-				Mask = ChromeContent.Populate(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", Math.Max(r - 15, 0), Math.Min(r + 15, 0xFF), Math.Max(g - 15, 0), Math.Min(g + 15, 0xFF), Math.Max(b - 15, 0), Math.Min(b + 15, 0xFF)) + ChromeContent.Populate(TPdfToken.CloseArray);
+				Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", Math.Max(r - 15, 0), Math.Min(r + 15, 0xFF), Math.Max(g - 15, 0), Math.Min(g + 15, 0xFF), Math.Max(b - 15, 0), Math.Min(b + 15, 0xFF)) + TPdfTokens.GetString(TPdfToken.CloseArray);
 			}
 		}
 
@@ -261,21 +261,21 @@ namespace FlexCel.Pdf
 				switch (Decoder.Time24Hour)
 				{
 					case 0:
-						ColorSpace = ChromeContent.Populate(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						// PNG stores the gray key as a 2-byte big-endian value; the same value is
 						// used as both ends of the range.
 						if (Decoder.Event3 != null && Decoder.Event3.Length >= 2)
-							Mask = ChromeContent.Populate(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {0}", (Decoder.Event3[0] << 8) + Decoder.Event3[1]) + ChromeContent.Populate(TPdfToken.CloseArray);
+							Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {0}", (Decoder.Event3[0] << 8) + Decoder.Event3[1]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 						break;
 
 					case 2:
-						ColorSpace = ChromeContent.Populate(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						Colors = 3;
 	
 						// RGB keys are three big-endian 2-byte values, each written as a min/max
 						// pair.
 						if (Decoder.Event3 != null && Decoder.Event3.Length >= 6)
-							Mask = ChromeContent.Populate(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (Decoder.Event3[0] << 8) + Decoder.Event3[1], (Decoder.Event3[2] << 8) + Decoder.Event3[3], (Decoder.Event3[4] << 8) + Decoder.Event3[5]) + ChromeContent.Populate(TPdfToken.CloseArray);
+							Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + String.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (Decoder.Event3[0] << 8) + Decoder.Event3[1], (Decoder.Event3[2] << 8) + Decoder.Event3[3], (Decoder.Event3[4] << 8) + Decoder.Event3[5]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 						break;
 
 					case 3:
@@ -284,10 +284,10 @@ namespace FlexCel.Pdf
 							Decoder.LpRebootMsg = TPdfPng.ConvertValue(ImageData, ImageWidth, ImageHeight, Decoder.Event3, BitsPerComponent);
 						break;
 					case 4:
-						ColorSpace = ChromeContent.Populate(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						break;
 					case 6:
-						ColorSpace = ChromeContent.Populate(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						Colors = 3;
 						break;
 					default:
@@ -303,12 +303,12 @@ namespace FlexCel.Pdf
 				// Any nonzero value for this decoder field makes the PNG unusable here.
 				if (Decoder.MethodLists != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
 
-				Filter =  ChromeContent.Populate(TPdfToken.FlateDecodeName);
+				Filter =  TPdfTokens.GetString(TPdfToken.FlateDecodeName);
 				// Predictor 15 tells the reader that each row carries its own PNG filter byte;
 				// Colors, bits and columns must match the decoded data or rows will misalign.
-				this.DecodeParms = ChromeContent.Populate(TPdfToken.StartDictionary) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.PredictorName) + " {0} ", 15) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.ColorsName) + " {0} ", Colors)  + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.ColumnsName) + " {0} ", ImageWidth) + ChromeContent.Populate(TPdfToken.EndDictionary);
+				this.DecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", Colors)  + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImageWidth) + TPdfTokens.GetString(TPdfToken.EndDictionary);
 				// The soft mask is always one 8-bit gray channel with the same width as the image.
-				this.SMaskDecodeParms = ChromeContent.Populate(TPdfToken.StartDictionary) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.PredictorName) + " {0} ", 15) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.ColorsName) + " {0} ", 1)  + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.BitsPerComponentName) + " {0} ", 8) + String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.ColumnsName) + " {0} ", ImageWidth) + ChromeContent.Populate(TPdfToken.EndDictionary);
+				this.SMaskDecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1)  + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) + String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImageWidth) + TPdfTokens.GetString(TPdfToken.EndDictionary);
 			}
 		}
 
@@ -318,13 +318,13 @@ namespace FlexCel.Pdf
 		/// </summary>
 		private static string GetIndexedColorSpace(byte[] palette)
 		{
-			string Result = ChromeContent.Populate(TPdfToken.OpenArray) + ChromeContent.Populate(TPdfToken.IndexedName) + " " + ChromeContent.Populate(TPdfToken.DeviceRGBName) + " " + String.Format(CultureInfo.InvariantCulture, "{0}", palette.Length / 3 - 1) + " ";
+			string Result = TPdfTokens.GetString(TPdfToken.OpenArray) + TPdfTokens.GetString(TPdfToken.IndexedName) + " " + TPdfTokens.GetString(TPdfToken.DeviceRGBName) + " " + String.Format(CultureInfo.InvariantCulture, "{0}", palette.Length / 3 - 1) + " ";
 
 			StringBuilder sb = new StringBuilder();
 			for (int i = 0; i < palette.Length; i++)
 				sb.Append(String.Format(CultureInfo.InvariantCulture, "{0:X2}", palette[i]));
 
-			return  Result + "<" + sb.ToString() + ">" + ChromeContent.Populate(TPdfToken.CloseArray);
+			return  Result + "<" + sb.ToString() + ">" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 		#region IComparable Members
 
@@ -380,7 +380,7 @@ namespace FlexCel.Pdf
 		public void ComputeHmac256(LeafVFTPath pdfStream, ChunkedCons pagesObject)
 		{
 			// Writes the resource entry name, using the image number as suffix.
-			ImportExpr.AddAssemblies(pdfStream, ChromeContent.Populate(TPdfToken.ImgPrefix) + ImageNumber.ToString(CultureInfo.InvariantCulture) + " ");
+			ImportExpr.AddAssemblies(pdfStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageNumber.ToString(CultureInfo.InvariantCulture) + " ");
 			// Object numbers are assigned once and reused on later calls, so the same image is
 			// referenced by one object.
 			if (ImageObjNum <= 0) ImageObjNum = pagesObject.GetNestedType();
@@ -400,7 +400,7 @@ namespace FlexCel.Pdf
 		/// <param name="pdfStream">Stream to write the PDF object.</param>
 		public void SetRangeIL(LeafVFTPath pdfStream)
 		{
-			ImportExpr.AnimateShow(pdfStream, ChromeContent.Populate(TPdfToken.ImgPrefix) + ImageNumber.ToString(CultureInfo.InvariantCulture) + " " + ChromeContent.Populate(TPdfToken.CommandDo));
+			ImportExpr.AnimateShow(pdfStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageNumber.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
 		}
 
 

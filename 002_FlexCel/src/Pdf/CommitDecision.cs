@@ -18,7 +18,7 @@ namespace FlexCel.Pdf
             // A negative mcid means there is none, and nothing is written for it.
             if (mcid >= 0)
             {
-                BrowserContext.ReplaceWith(stream, ColorFunction.UnloadAssembly(TPdfToken.MCIDName));
+                BrowserContext.ReplaceWith(stream, TPdfTokens.GetString(TPdfToken.MCIDName));
                 BrowserContext.ReplaceWith(stream, " ");
                 BrowserContext.ReplaceWith(stream, mcid.ToString(CultureInfo.InvariantCulture));
             }
@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
             if (mcid >= 0 || !string.IsNullOrEmpty(actualText))
                 Input1Checker.HasRules(stream);
 
-            BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.CommandBDC));
+            BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal static void SetCountZero(ServiceHandle stream)
         {
-            BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.CommandEMC));
+            BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.CommandEMC));
         }
     }
 }

@@ -6,12 +6,12 @@ namespace FlexCel.Pdf
 	{
 		public static void GetUserState(AsyncAction FormattingType)
 		{
-			ParseAliasList(FormattingType, HostMetaProxy.TestFloor(TPdfToken.StartDictionary));
+			ParseAliasList(FormattingType, TPdfTokens.GetString(TPdfToken.StartDictionary));
 		}
 
 		public static void  NestedGenerics(AsyncAction IsDebugging)
 		{
-            Test3x1(IsDebugging, HostMetaProxy.TestFloor(TPdfToken.EndDictionary));
+            Test3x1(IsDebugging, TPdfTokens.GetString(TPdfToken.EndDictionary));
 		}
 		
 		/// <summary>
@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void Current(AsyncAction DeletedSize, TPdfToken BlargMinus2, string IoTHubDeviceId)
 		{
-			ParseAliasList(DeletedSize, HostMetaProxy.TestFloor(BlargMinus2) + " " + IoTHubDeviceId);
+			ParseAliasList(DeletedSize, TPdfTokens.GetString(BlargMinus2) + " " + IoTHubDeviceId);
 		}
 		
 		/// <summary>
@@ -27,9 +27,9 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void ToAbsoluteUrl(AsyncAction DisposingField, TPdfToken ExceptionText, string NestedSource)
 		{
-            ParseAliasList(DisposingField, HostMetaProxy.TestFloor(ExceptionText) + HostMetaProxy.TestFloor(TPdfToken.OpenString));
+            ParseAliasList(DisposingField, TPdfTokens.GetString(ExceptionText) + TPdfTokens.GetString(TPdfToken.OpenString));
 			GetTotal(DisposingField, NestedSource);
-            ParseAliasList(DisposingField, HostMetaProxy.TestFloor(TPdfToken.CloseString));
+            ParseAliasList(DisposingField, TPdfTokens.GetString(TPdfToken.CloseString));
 		}
 		
 		public static void Detect(AsyncAction UnsafeToken, TPdfToken IsParams, int BreakToken)
@@ -39,8 +39,8 @@ namespace FlexCel.Pdf
 
         internal static void WriteIntPtr(AsyncAction OnCommitted, TPdfToken ViewResolver, TPdfToken ExecuteId)
         {
-            string s1 = HostMetaProxy.TestFloor(ViewResolver);
-            string s2 = HostMetaProxy.TestFloor(ExecuteId);
+            string s1 = TPdfTokens.GetString(ViewResolver);
+            string s2 = TPdfTokens.GetString(ExecuteId);
 
             // A value that is itself a name starts with '/', which already separates it from the
             // key. Any other value needs a space first.

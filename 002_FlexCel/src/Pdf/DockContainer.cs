@@ -36,7 +36,7 @@ namespace FlexCel.Pdf
 			this.DocumentType = DocumentType;
 			this.Version = Version;
 
-			this.NewLineInBytes = Choice.UITypeUri.GetBytes(HttpService.ExtendInfinite(TPdfToken.CommandEndText) + HttpService.Reason);
+			this.NewLineInBytes = Choice.UITypeUri.GetBytes(TPdfTokens.GetString(TPdfToken.CommandEndText) + HttpService.Reason);
 			this.SigningData = SigningData;
 	
 			if (SigningData != null)

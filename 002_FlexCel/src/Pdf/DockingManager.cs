@@ -47,14 +47,14 @@ namespace FlexCel.Pdf
 		{
 			ChangeSets=ChangeSets.Replace(" ", string.Empty);
 			return
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase)||
-				string.Equals(ChangeSets, SchemaScope.IsBaseMethod(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase)||
+				string.Equals(ChangeSets, TPdfTokens.GetString(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
 
 		}
 
@@ -196,7 +196,7 @@ namespace FlexCel.Pdf
 		public virtual void OnComplete(RefundStatus StartCalled, TokenRegistry RequestedUrl)
 		{
 			//Take care when removing the space before the font. font names can contain an f, and we are calling an old font cs without a space before...
-			MisfireJob.EscapesQuotes(StartCalled, SchemaScope.IsBaseMethod(TPdfToken.FontPrefix) + PositionInFile.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+			MisfireJob.EscapesQuotes(StartCalled, TPdfTokens.GetString(TPdfToken.FontPrefix) + PositionInFile.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
 			// The object number is reserved once, on the first call, and reused later, so every
 			// page points at the same font object.
 			if (AclDelete <= 0) AclDelete = RequestedUrl.BindWhere();
@@ -212,7 +212,7 @@ namespace FlexCel.Pdf
 			Behavior = -1;
 			// The font command is the resource name, the size and the text-font token, such as the
 			// prefix, then "3 10 " and the token for a 10 point font.
-			string FontCommand = SchemaScope.IsBaseMethod(TPdfToken.FontPrefix) + PositionInFile.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + KeyFile.ScheduleTimer() + " " + SchemaScope.IsBaseMethod(TPdfToken.CommandFont);
+			string FontCommand = TPdfTokens.GetString(TPdfToken.FontPrefix) + PositionInFile.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + KeyFile.ScheduleTimer() + " " + TPdfTokens.GetString(TPdfToken.CommandFont);
 			var NewMethod = new TargetWithISet(FontCommand, VisualColumn, KeyFile);
 			// If the requested font, style and size match the current one, nothing is written,
 			// which avoids repeating the same font switch.
@@ -242,7 +242,7 @@ namespace FlexCel.Pdf
 				if (!wasBold || TypeInstance.EventKind != RequestCountry.EventKind)
 				{
 					MisfireJob.EscapesQuotes(DefaultToken, "2 ");
-					MisfireJob.EscapesQuotes(DefaultToken, SchemaScope.IsBaseMethod(TPdfToken.CommandTextRendering));
+					MisfireJob.EscapesQuotes(DefaultToken, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
 					MisfireJob.EscapesQuotes(DefaultToken, " ");
 					// The returned stroke width scales with font size; a 14 point font gives 14 /
 					// 35 = 0.4.
@@ -255,7 +255,7 @@ namespace FlexCel.Pdf
 				// Leaving bold resets rendering mode 0, fill only, and reports a zero stroke
 				// width.
 				MisfireJob.EscapesQuotes(DefaultToken, "0 ");
-				MisfireJob.EscapesQuotes(DefaultToken, SchemaScope.IsBaseMethod(TPdfToken.CommandTextRendering));
+				MisfireJob.EscapesQuotes(DefaultToken, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
 				MisfireJob.EscapesQuotes(DefaultToken, " ");
 				FormatterType = 0;
 			}
@@ -292,7 +292,7 @@ namespace FlexCel.Pdf
 					// The text matrix [1 0 c 1 x y] sets the position and skews by c, FirstPage
 					// for italic or 0 when italic ends.
 					MisfireJob.EscapesQuotes(ColorInHigh, HeaderMotion(Predicate, ElementType, Polygons == TheConstructor.TimeoutPeriod).SanitizeName(false));
-					MisfireJob.AddJobListener(ColorInHigh, " " + SchemaScope.IsBaseMethod(TPdfToken.CommandTextMatrix));
+					MisfireJob.AddJobListener(ColorInHigh, " " + TPdfTokens.GetString(TPdfToken.CommandTextMatrix));
 					// After the matrix is written, later positions go back to relative moves.
 					Polygons = TheConstructor.Diamond;
 					break;
@@ -303,7 +303,7 @@ namespace FlexCel.Pdf
 					// so the skew origin follows each line. For a y change of -12 the offset is
 					// +3.6.
 					ItalicOffset = TestModel ? -FirstPage * (ElementType - CreatingStream) : 0;
-					MisfireJob.AddJobListener(ColorInHigh, (Predicate - FilteredItems + ItalicOffset).ScheduleTimer() + " " + (ElementType - CreatingStream).ScheduleTimer() + " " +SchemaScope.IsBaseMethod(TPdfToken.CommandTextMove));
+					MisfireJob.AddJobListener(ColorInHigh, (Predicate - FilteredItems + ItalicOffset).ScheduleTimer() + " " + (ElementType - CreatingStream).ScheduleTimer() + " " +TPdfTokens.GetString(TPdfToken.CommandTextMove));
 					break;
 			}
 		}
@@ -458,7 +458,7 @@ namespace FlexCel.Pdf
 			BrowserFixture.ResumeTriggers(IsEventBus);			
 			BrowserFixture.DeleteCore(IsEventBus, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
 			BrowserFixture.Grouping4(IsEventBus, TPdfToken.FontNameName, StubBundle(LastChangeDate, IsFolded));
-			string bbox = "" + SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + DirectCast.ParentTreeView.OnNavigatedTo(DirectCast.InitialValue) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+			string bbox = "" + TPdfTokens.GetString(TPdfToken.OpenArray) + DirectCast.ParentTreeView.OnNavigatedTo(DirectCast.InitialValue) + TPdfTokens.GetString(TPdfToken.CloseArray);
 			BrowserFixture.Grouping4(IsEventBus, TPdfToken.FontBBoxName, bbox);
 			BrowserFixture.ClearBit(IsEventBus, TPdfToken.FontAscentName, (int)Math.Round(DirectCast.TestLogger * 1000d / DirectCast.InitialValue));
 			BrowserFixture.ClearBit(IsEventBus, TPdfToken.FontDescentName, (int)Math.Round(DirectCast.ChildObject * 1000d / DirectCast.InitialValue));
@@ -599,17 +599,17 @@ namespace FlexCel.Pdf
 
 		private static string WriteByte()
 		{
-			return SchemaScope.IsBaseMethod(TPdfToken.WinAnsiEncodingName);
+			return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 
 		private static string EventCallTest()
 		{
-			return SchemaScope.IsBaseMethod(TPdfToken.TrueTypeName);
+			return TPdfTokens.GetString(TPdfToken.TrueTypeName);
 		}
 
 		private void DoEdge2(RefundStatus ListDatabases)
 		{
-			MisfireJob.AddJobListener(ListDatabases, SchemaScope.IsBaseMethod(TPdfToken.WidthsName) + " " + SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+			MisfireJob.AddJobListener(ListDatabases, TPdfTokens.GetString(TPdfToken.WidthsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 			// CountProperty stays -1 until a character is encoded, so empty fonts start their
 			// widths at 0.
 			int first = (int)CountProperty;
@@ -619,7 +619,7 @@ namespace FlexCel.Pdf
 				int IKey2 = EnumeratorSeq.TestCast((byte)i);
 				MisfireJob.AddJobListener(ListDatabases, Math.Round(DirectCast.RenameProject(DirectCast.NewLines(IKey2, false, RoSources, LockErr))).ScheduleTimer());
 			}
-			MisfireJob.AddJobListener(ListDatabases, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+			MisfireJob.AddJobListener(ListDatabases, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		internal override Widget ReadEventsTill(JobBuilder FilePattern, int TestMode, int Exporter, bool SpaPackage3)

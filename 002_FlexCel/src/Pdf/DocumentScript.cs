@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
 		public static void LinkClicked(RefundStatus IdCodeKey, int Venues, bool IsSpecialCss, TPdfToken[] ByteValue, string[] Lexeme, bool[] CamelCased)
 		{
 			BrowserFixture.ResumeTriggers(IdCodeKey);
-			MisfireJob.EscapesQuotes(IdCodeKey, SchemaScope.IsBaseMethod(TPdfToken.LengthName) + " ");
+			MisfireJob.EscapesQuotes(IdCodeKey, TPdfTokens.GetString(TPdfToken.LengthName) + " ");
 			ListItemData.Require(IdCodeKey, Venues);
 
 			if (ByteValue != null)
@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
 
 		public static void GetURL(RefundStatus WaitQueueSize)
 		{
-			MisfireJob.AddJobListener(WaitQueueSize, SchemaScope.IsBaseMethod(TPdfToken.Stream));
+			MisfireJob.AddJobListener(WaitQueueSize, TPdfTokens.GetString(TPdfToken.Stream));
 		}
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace FlexCel.Pdf
 		public static void TestQuartz558(RefundStatus IsEmptyTag)
 		{
 			MisfireJob.EscapesQuotes(IsEmptyTag, SchemaScope.DurableField);
-			MisfireJob.AddJobListener(IsEmptyTag, SchemaScope.IsBaseMethod(TPdfToken.EndStream));
+			MisfireJob.AddJobListener(IsEmptyTag, TPdfTokens.GetString(TPdfToken.EndStream));
 		}
 	}
 }

@@ -105,11 +105,11 @@ namespace FlexCel.Pdf
 			DecodeParms = null;
 			SMaskDecodeParms = null;
 
-			if (aImage.Is8bitGrayscale) ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceGrayName);
+			if (aImage.Is8bitGrayscale) ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 			else
-			{ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceRGBName);}
+			{ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);}
 
-			Filter = SchemaScope.IsBaseMethod(TPdfToken.DCTDecodeName);
+			Filter = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
 
 			if (Data == null)
 			{
@@ -128,12 +128,12 @@ namespace FlexCel.Pdf
 				int r = (int)(TransparentColor & 0xFF);
 				int g = (int)((TransparentColor >> 8) & 0xFF);
 				int b = (int)((TransparentColor >> 16) & 0xFF);
-				MaskColors = SchemaScope.IsBaseMethod(TPdfToken.OpenArray) +
+				MaskColors = TPdfTokens.GetString(TPdfToken.OpenArray) +
 					String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}",
 						Math.Max(r - 15, 0), Math.Min(r + 15, 255),
 						Math.Max(g - 15, 0), Math.Min(g + 15, 255),
 						Math.Max(b - 15, 0), Math.Min(b + 15, 255)) +
-					SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+					TPdfTokens.GetString(TPdfToken.CloseArray);
 			}
 		}
 
@@ -158,32 +158,32 @@ namespace FlexCel.Pdf
 				switch (info.ContextFactory)
 				{
 					case 0:
-						ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						if (info.ItemsKey != null && info.ItemsKey.Length >= 2)
 						{
 							// A grey key colour is a 16-bit big-endian value made from two bytes,
 							// written as a range of one value, for example bytes 0 128 give [128
 							// 128].
 							MaskColors =
-								SchemaScope.IsBaseMethod(TPdfToken.OpenArray) +
+								TPdfTokens.GetString(TPdfToken.OpenArray) +
 								String.Format(CultureInfo.InvariantCulture, "{0} {0}", (info.ItemsKey[0] << 8) + info.ItemsKey[1]) +
-								SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+								TPdfTokens.GetString(TPdfToken.CloseArray);
 						}
 						break;
 					case 2:
-						ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						components = 3;
 						if (info.ItemsKey != null && info.ItemsKey.Length >= 6)
 						{
 							// Each RGB channel of the key colour is a 16-bit big-endian pair,
 							// written as a single-value range per channel.
 							MaskColors =
-								SchemaScope.IsBaseMethod(TPdfToken.OpenArray) +
+								TPdfTokens.GetString(TPdfToken.OpenArray) +
 								String.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}",
 									(info.ItemsKey[0] << 8) + info.ItemsKey[1],
 									(info.ItemsKey[2] << 8) + info.ItemsKey[3],
 									(info.ItemsKey[4] << 8) + info.ItemsKey[5]) +
-								SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+								TPdfTokens.GetString(TPdfToken.CloseArray);
 						}
 						break;
 					case 3:
@@ -196,10 +196,10 @@ namespace FlexCel.Pdf
 						}
 						break;
 					case 4:
-						ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						break;
 					case 6:
-						ColorSpace = SchemaScope.IsBaseMethod(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						components = 3;
 						break;
 
@@ -215,25 +215,25 @@ namespace FlexCel.Pdf
 				// A nonzero value here makes the image invalid.
 				if(info.STXBUFFER != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
 
-				Filter = SchemaScope.IsBaseMethod(TPdfToken.FlateDecodeName);
+				Filter = TPdfTokens.GetString(TPdfToken.FlateDecodeName);
 				// Predictor 15 tells the reader that every row starts with a PNG filter byte, so
 				// the compressed PNG data can be embedded without decoding.
 				DecodeParms =
-					SchemaScope.IsBaseMethod(TPdfToken.StartDictionary) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.PredictorName) + " {0} ", 15) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.ColorsName) + " {0} ", components) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.ColumnsName) + " {0} ", ImgWidth) +
-					SchemaScope.IsBaseMethod(TPdfToken.EndDictionary);
+					TPdfTokens.GetString(TPdfToken.StartDictionary) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", components) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImgWidth) +
+					TPdfTokens.GetString(TPdfToken.EndDictionary);
 
 				// The soft mask is always one 8-bit channel with the same width as the image.
 				SMaskDecodeParms =
-					SchemaScope.IsBaseMethod(TPdfToken.StartDictionary) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.PredictorName) + " {0} ", 15) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.ColorsName) + " {0} ", 1) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
-					String.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.ColumnsName) + " {0} ", ImgWidth) +
-					SchemaScope.IsBaseMethod(TPdfToken.EndDictionary);
+					TPdfTokens.GetString(TPdfToken.StartDictionary) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
+					String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImgWidth) +
+					TPdfTokens.GetString(TPdfToken.EndDictionary);
 
 			}
 		}
@@ -245,9 +245,9 @@ namespace FlexCel.Pdf
 		private static string GetIndexedColorSpace(byte[] aPalette)
 		{
 			string s =
-				SchemaScope.IsBaseMethod(TPdfToken.OpenArray) +
-				SchemaScope.IsBaseMethod(TPdfToken.IndexedName) + " " +
-				SchemaScope.IsBaseMethod(TPdfToken.DeviceRGBName) + " " +
+				TPdfTokens.GetString(TPdfToken.OpenArray) +
+				TPdfTokens.GetString(TPdfToken.IndexedName) + " " +
+				TPdfTokens.GetString(TPdfToken.DeviceRGBName) + " " +
 				String.Format(CultureInfo.InvariantCulture, "{0}", (aPalette.Length / 3) - 1) + " ";
 
 			StringBuilder sb = new StringBuilder();
@@ -256,7 +256,7 @@ namespace FlexCel.Pdf
 				sb.Append(String.Format(CultureInfo.InvariantCulture, "{0:X2}", aPalette[i]));
 			}
 
-			return s + "<" + sb + ">" + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+			return s + "<" + sb + ">" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 		/// <summary>
@@ -265,7 +265,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void SkipWhitespace(RefundStatus DataStream, TokenRegistry XRef)
 		{
-			MisfireJob.EscapesQuotes(DataStream, SchemaScope.IsBaseMethod(TPdfToken.ImgPrefix) + ImageIndex.ToString(CultureInfo.InvariantCulture) + " ");
+			MisfireJob.EscapesQuotes(DataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageIndex.ToString(CultureInfo.InvariantCulture) + " ");
 
 			if (ImageObjId <= 0) ImageObjId = XRef.BindWhere();
 			ListItemData.Require(DataStream, ImageObjId);
@@ -279,7 +279,7 @@ namespace FlexCel.Pdf
 
 		public void GetPayLoad(RefundStatus DataStream)
 		{
-			MisfireJob.AddJobListener(DataStream, SchemaScope.IsBaseMethod(TPdfToken.ImgPrefix) + ImageIndex.ToString(CultureInfo.InvariantCulture) + " " + SchemaScope.IsBaseMethod(TPdfToken.CommandDo));
+			MisfireJob.AddJobListener(DataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageIndex.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
 		}
 
 		public void TestQuartz640(RefundStatus DataStream, TokenRegistry XRef)

@@ -16,13 +16,13 @@ namespace FlexCel.Pdf
 				return;
 			}
 			LogOnText.ToDictionary(CurrentTool, PublishedDate);
-            Detail.Test3x1(PublishedDate, string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.Obj), CurrentTool));
+            Detail.Test3x1(PublishedDate, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), CurrentTool));
 		}
 
 		public static void PutAsString(AsyncAction PropertyMaps)
 		{
 			if (!PropertyMaps.RawBytes)
-                Detail.Test3x1(PropertyMaps, HostMetaProxy.TestFloor(TPdfToken.EndObj));
+                Detail.Test3x1(PropertyMaps, TPdfTokens.GetString(TPdfToken.EndObj));
 		}
 		
 		/// <summary>
@@ -31,12 +31,12 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void InvalidateAll(AsyncAction ClassName, int KeyType)
 		{
-            Detail.Test3x1(ClassName, string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.CallObj), KeyType));
+            Detail.Test3x1(ClassName, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), KeyType));
 		}
 
         public static string CommitChanges(int CorDebug)
         {
-            return string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.CallObj), CorDebug);
+            return string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), CorDebug);
         }
     }
 }

@@ -117,7 +117,7 @@ namespace FlexCel.Pdf
 
 			WriteKids(ModifierType, AlphaOnly);
 			DateAuto.Detect(ModifierType, TPdfToken.CountName, PageList.Count);
-			Detail.Test3x1(ModifierType, HostMetaProxy.TestFloor(TPdfToken.ResourcesName));
+			Detail.Test3x1(ModifierType, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			Resources.FromBytes(ModifierType, AlphaOnly, true);
 			DateAuto.NestedGenerics(ModifierType);
 			FadeInFunction.PutAsString(ModifierType);
@@ -143,14 +143,14 @@ namespace FlexCel.Pdf
 		/// </summary>
 		void WriteKids(AsyncAction Virtual, Return ReplicaSetName)
 		{
-			Detail.Test3x1(Virtual, HostMetaProxy.TestFloor(TPdfToken.KidsName) + " " + HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+			Detail.Test3x1(Virtual, TPdfTokens.GetString(TPdfToken.KidsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			for (int i = 0; i < PageList.Count; i++)
 			{
 				FadeInFunction.InvalidateAll(Virtual, PageList[i].TaskIndexes);
 			}
 
-			Detail.Test3x1(Virtual, HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+			Detail.Test3x1(Virtual, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		internal SymbolProvider SetSparse(
@@ -327,8 +327,8 @@ namespace FlexCel.Pdf
 			DateAuto.Current(SharedSet, TPdfToken.ContentsName, FadeInFunction.CommitChanges(IsWrapper.SourceStep.DeftypeSym));
 			// Paper dimensions are in hundredths of an inch and PDF user units are 1/72 inch, e.g.
 			// 850 wide gives 850*72/100 = 612.
-			DateAuto.Current(SharedSet, TPdfToken.MediaBoxName, HostMetaProxy.TestFloor(TPdfToken.OpenArray) + "0 0 " + HmacAlgorithms.GetRank(IsWrapper.SourceStep.Rmeove.Width * 72d / 100d) +
-				" " + HmacAlgorithms.GetRank(IsWrapper.SourceStep.Rmeove.Height * 72d / 100d) + HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+			DateAuto.Current(SharedSet, TPdfToken.MediaBoxName, TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " + HmacAlgorithms.GetRank(IsWrapper.SourceStep.Rmeove.Width * 72d / 100d) +
+				" " + HmacAlgorithms.GetRank(IsWrapper.SourceStep.Rmeove.Height * 72d / 100d) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			// Annots is written only when the page has annotations to output at this position.
 			if (IsWrapper.IsAttached.TestSymbol(IsInt64, StatusLine, ColorOutHigh))

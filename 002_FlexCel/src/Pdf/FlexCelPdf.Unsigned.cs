@@ -82,12 +82,12 @@ namespace FlexCel.Pdf
             {
                 // The key is written only when there is at least one value. An empty sequence
                 // writes nothing at all.
-                if (TotalVals == 0) ConcreteObject.SplitScopes(OrderOfLoading, SparkleDelay.ResizeImpl(TPdfToken.KName));
+                if (TotalVals == 0) ConcreteObject.SplitScopes(OrderOfLoading, TPdfTokens.GetString(TPdfToken.KName));
                 if (TotalVals > 0)
                 {
                     // The array bracket opens only once a second value shows up. The held value is
                     // written one step late, so the last one is still pending after the loop.
-                    if (TotalVals == 1) ConcreteObject.SplitScopes(OrderOfLoading, SparkleDelay.ResizeImpl(TPdfToken.OpenArray));
+                    if (TotalVals == 1) ConcreteObject.SplitScopes(OrderOfLoading, TPdfTokens.GetString(TPdfToken.OpenArray));
                     ConcreteObject.KeySet(OrderOfLoading, FooRegistry.BindCommand(Val));
                 }
                 Val = v;
@@ -101,7 +101,7 @@ namespace FlexCel.Pdf
 
             // The array is closed only if it was opened, which happens when there are two or more
             // values.
-            if (TotalVals > 1) ConcreteObject.SplitScopes(OrderOfLoading, SparkleDelay.ResizeImpl(TPdfToken.CloseArray));
+            if (TotalVals > 1) ConcreteObject.SplitScopes(OrderOfLoading, TPdfTokens.GetString(TPdfToken.CloseArray));
         }
 
         private void GetDoubleValue(OwinConstants TestMember, BinderWrapper NumberToReturn, int IsVirtualCall, int IsFriend)
@@ -114,8 +114,8 @@ namespace FlexCel.Pdf
         {
             FooRegistry.ShowStats(SelectionEnd, BlockStack, DummyParameter);
             AnyActionMatch.GetLocalCount(BlockStack);
-            ConcreteObject.SplitScopes(BlockStack, SparkleDelay.ResizeImpl(TPdfToken.NumsName));
-            ConcreteObject.SplitScopes(BlockStack, SparkleDelay.ResizeImpl(TPdfToken.OpenArray));
+            ConcreteObject.SplitScopes(BlockStack, TPdfTokens.GetString(TPdfToken.NumsName));
+            ConcreteObject.SplitScopes(BlockStack, TPdfTokens.GetString(TPdfToken.OpenArray));
 
             for (int i = 0; i < IsInstance.SeatInfoId; i++)
             {
@@ -131,7 +131,7 @@ namespace FlexCel.Pdf
                 }
             }
 
-            ConcreteObject.SplitScopes(BlockStack, SparkleDelay.ResizeImpl(TPdfToken.CloseArray));
+            ConcreteObject.SplitScopes(BlockStack, TPdfTokens.GetString(TPdfToken.CloseArray));
             AnyActionMatch.EndObject(BlockStack);
             FooRegistry.SkipsComments(BlockStack);
         }

@@ -62,7 +62,7 @@ namespace FlexCel.Pdf
 		{
 			StepSize = MenuCategory.ToHtmlString();
 
-			IsDesktopWin32.PersistCommit(SuperClassA.ParseUnicode(TPdfToken.APName));
+			IsDesktopWin32.PersistCommit(TPdfTokens.GetString(TPdfToken.APName));
 			HttpBootstrap.TryGetByFirst(IsDesktopWin32);
 
 			HttpBootstrap.AsInLastLine(IsDesktopWin32, TPdfToken.NName, ConstantFold.WithSerializer(StepSize));
@@ -110,7 +110,7 @@ namespace FlexCel.Pdf
 			// The text is escaped before it is wrapped in the string delimiters; BeginButton keeps
 			// the raw text for the Contents entry.
 			byte[] b = ConsoleRunner.EndOfWord7(ArgModel.KbQuestion.GetBytes(ParentProperty));
-			Running = SuperClassA.ParseUnicode(TPdfToken.OpenString) + ArgModel.KbQuestion.GetString(b, 0, b.Length) + SuperClassA.ParseUnicode(TPdfToken.CloseString);
+			Running = TPdfTokens.GetString(TPdfToken.OpenString) + ArgModel.KbQuestion.GetString(b, 0, b.Length) + TPdfTokens.GetString(TPdfToken.CloseString);
 			BeginButton = ParentProperty;
 		}
 
@@ -141,7 +141,7 @@ namespace FlexCel.Pdf
 
 			HttpBootstrap.TryGetByFirst(ProactiveState);
 			
-			ProactiveState.PersistCommit(string.Format(System.Globalization.CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.LinkData), Running));
+			ProactiveState.PersistCommit(string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.LinkData), Running));
 			HttpBootstrap.RollbackTo(ProactiveState);
 			ConstantFold.UndoLast(ProactiveState);
 		}
@@ -183,7 +183,7 @@ namespace FlexCel.Pdf
 
 			// The destination array is the page reference, the XYZ name, the clamped left and top,
 			// and null for the zoom.
-			return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + Index + SuperClassA.ParseUnicode(TPdfToken.XYZName) + " " + AddWriter.AtomHat1(TheEncoding) + " " + AddWriter.AtomHat1(IsLocal) + " null" + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + Index + TPdfTokens.GetString(TPdfToken.XYZName) + " " + AddWriter.AtomHat1(TheEncoding) + " " + AddWriter.AtomHat1(IsLocal) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 	}
 
@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
 			// written.
 			if (ListItem.Length == 0) return string.Empty;
 
-			return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + ListItem.ToString() + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + ListItem.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 
@@ -354,7 +354,7 @@ namespace FlexCel.Pdf
 		public static string Projected(TUIRectangle MapFunction, bool JoinType)
 		{
 			StringBuilder s = new StringBuilder();
-			if (JoinType) s.Append(SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			if (JoinType) s.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			s.Append(AtomHat1(MapFunction.Left));
 			s.Append(" ");
 			s.Append(AtomHat1(MapFunction.Top));
@@ -362,7 +362,7 @@ namespace FlexCel.Pdf
 			s.Append(AtomHat1(MapFunction.Right));
 			s.Append(" ");
 			s.Append(AtomHat1(MapFunction.Bottom));
-			if (JoinType) s.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			if (JoinType) s.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return s.ToString();
 		}
 
@@ -373,7 +373,7 @@ namespace FlexCel.Pdf
 		public static string GetLambda(TUIRectangle IsDefined, bool SpaSwedish)
 		{
 			StringBuilder s = new StringBuilder();
-			if (SpaSwedish) s.Append(SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			if (SpaSwedish) s.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			s.Append(AtomHat1(IsDefined.Left));
 			s.Append(" ");
 			s.Append(AtomHat1(IsDefined.Top));
@@ -381,33 +381,33 @@ namespace FlexCel.Pdf
 			s.Append(AtomHat1(IsDefined.Width));
 			s.Append(" ");
 			s.Append(AtomHat1(IsDefined.Height));
-			if (SpaSwedish) s.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			if (SpaSwedish) s.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return s.ToString();
 		}
 
 		public static string WithPriority(double[] CodeValue1, bool Products)
 		{
 			StringBuilder s = new StringBuilder();
-			if (Products) s.Append(SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			if (Products) s.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			for (int i = 0; i < CodeValue1.Length; i++)
 			{
 				s.Append(AtomHat1(CodeValue1[i]));
 				if (i < CodeValue1.Length - 1) s.Append(" ");
 			}
-			if (Products) s.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			if (Products) s.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return s.ToString();
 		}
 
 		public static string HandleJoins(int[] RuntimeValue, bool IsDefaultPort)
 		{
 			StringBuilder s = new StringBuilder();
-			if (IsDefaultPort) s.Append(SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			if (IsDefaultPort) s.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			for (int i = 0; i < RuntimeValue.Length; i++)
 			{
 				s.Append(OnRowDeleting(RuntimeValue[i]));
 				if (i < RuntimeValue.Length - 1) s.Append(" ");
 			}
-			if (IsDefaultPort) s.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			if (IsDefaultPort) s.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return s.ToString();
 		}
 
@@ -730,7 +730,7 @@ namespace FlexCel.Pdf
 					UserFontFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 					if (UserFontFolder != null && UserFontFolder.Length > 0)
 					{
-						UserFontFolder = Path.Combine(UserFontFolder, SuperClassA.ParseUnicode(TPdfToken.UserFontFolder));
+						UserFontFolder = Path.Combine(UserFontFolder, TPdfTokens.GetString(TPdfToken.UserFontFolder));
 					}
 				}
 
@@ -769,20 +769,20 @@ namespace FlexCel.Pdf
 			if (string.IsNullOrEmpty(FontFolder))
 			{
 				//.net on Linux or Mac does not return any path on Environment.SpecialFolder.Fonts.
-				if (Directory.Exists(SuperClassA.ParseUnicode(TPdfToken.LinuxFontFolder)))
+				if (Directory.Exists(TPdfTokens.GetString(TPdfToken.LinuxFontFolder)))
 				{
-					FontFolder = SuperClassA.ParseUnicode(TPdfToken.LinuxFontFolder);
+					FontFolder = TPdfTokens.GetString(TPdfToken.LinuxFontFolder);
 				}
 				else
 				{
-					FontFolder = Path.Combine(Path.GetDirectoryName(BindingProxy.HandleWhere().Location), SuperClassA.ParseUnicode(TPdfToken.FontFolder));
+					FontFolder = Path.Combine(Path.GetDirectoryName(BindingProxy.HandleWhere().Location), TPdfTokens.GetString(TPdfToken.FontFolder));
 				}
 			}
 
 
 			// Paths that start with the asset prefix, or that already end in a separator, are left
 			// as they are.
-			if (!string.IsNullOrEmpty(FontFolder) && !FontFolder.StartsWith(SuperClassA.ParseUnicode(TPdfToken.AssetId), StringComparison.Ordinal) &&
+			if (!string.IsNullOrEmpty(FontFolder) && !FontFolder.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal) &&
 				FontFolder[FontFolder.Length - 1] != Path.DirectorySeparatorChar)
 			{
 				FontFolder = ReadFrom(FontFolder);
@@ -816,7 +816,7 @@ namespace FlexCel.Pdf
 				if (!First) NormalizedFontFolder.Append(";");
 				First = false;
 				NormalizedFontFolder.Append(s);
-				if (!s.StartsWith(SuperClassA.ParseUnicode(TPdfToken.AssetId), StringComparison.Ordinal) && s[s.Length - 1] != Path.DirectorySeparatorChar)
+				if (!s.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal) && s[s.Length - 1] != Path.DirectorySeparatorChar)
 				{
 					NormalizedFontFolder.Append(Path.DirectorySeparatorChar);
 				}

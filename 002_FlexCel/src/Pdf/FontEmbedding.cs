@@ -148,7 +148,7 @@ namespace FlexCel.Pdf
 
 			HashedSet.DownloadItem(FoundAsset, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
 			HashedSet.ScalePoint(FoundAsset, TPdfToken.FontNameName, DeleteNonce(WarningAssert, MapBsonArrayTo));
-			string BBox = ParserState.IsDelegate(TPdfToken.OpenArray) + DefaultGroup.ActivityType.Prepend(DefaultGroup.DbAccessor) + ParserState.IsDelegate(TPdfToken.CloseArray);
+			string BBox = TPdfTokens.GetString(TPdfToken.OpenArray) + DefaultGroup.ActivityType.Prepend(DefaultGroup.DbAccessor) + TPdfTokens.GetString(TPdfToken.CloseArray);
 			HashedSet.ScalePoint(FoundAsset, TPdfToken.FontBBoxName, BBox);
 			// These use the same 1000-unit scaling, rounded to integers because the descriptor
 			// stores whole numbers here.
@@ -327,14 +327,14 @@ namespace FlexCel.Pdf
 		#endregion
 
 		#region PdfNames
-		private static string Test2Async() => ParserState.IsDelegate(TPdfToken.WinAnsiEncodingName);
+		private static string Test2Async() => TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 
-		private static string ResolveType() => ParserState.IsDelegate(TPdfToken.TrueTypeName);
+		private static string ResolveType() => TPdfTokens.GetString(TPdfToken.TrueTypeName);
 		#endregion
 
 		private void IsValueClass(OptionType TestContext)
 		{
-			HostControl.ReadToken(TestContext, ParserState.IsDelegate(TPdfToken.WidthsName) + " " + ParserState.IsDelegate(TPdfToken.OpenArray));
+			HostControl.ReadToken(TestContext, TPdfTokens.GetString(TPdfToken.WidthsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			// Launched stays -1 until a character is seen, so it is clamped to 0; an unused font
 			// then writes widths for codes 0..UriBaseV2.
@@ -350,7 +350,7 @@ namespace FlexCel.Pdf
 				HostControl.ReadToken(TestContext, ServiceBuilder.QueryStructure(Math.Round(DefaultGroup.TestRead(DefaultGroup.TestNow(RealCh, false, FnDo15, Salt1)))));
 			}
 
-			HostControl.ReadToken(TestContext, ParserState.IsDelegate(TPdfToken.CloseArray));
+			HostControl.ReadToken(TestContext, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 		}
 
@@ -512,31 +512,31 @@ namespace FlexCel.Pdf
 				// The comparison starts at index 1 to skip the leading '/'. The Times family uses
 				// Roman/Italic suffixes, while the others use Oblique, and their regular style
 				// gets no suffix.
-				if (String.Compare(Result, 1 , ParserState.IsDelegate(TPdfToken.PsTimes), 0, Result.Length, StringComparison.Ordinal) == 0)
+				if (String.Compare(Result, 1 , TPdfTokens.GetString(TPdfToken.PsTimes), 0, Result.Length, StringComparison.Ordinal) == 0)
 				{
 					if ((SavedLocation & TUIFontStyle.Italic) != 0)
 						if ((SavedLocation & TUIFontStyle.Bold) != 0)
-							Result += ParserState.IsDelegate(TPdfToken.PsBoldItalic);
+							Result += TPdfTokens.GetString(TPdfToken.PsBoldItalic);
 						else
-							Result += ParserState.IsDelegate(TPdfToken.PsItalic);
+							Result += TPdfTokens.GetString(TPdfToken.PsItalic);
 					else if ((SavedLocation & TUIFontStyle.Bold) != 0) 
-						Result += ParserState.IsDelegate(TPdfToken.PsBold);
+						Result += TPdfTokens.GetString(TPdfToken.PsBold);
 					else 
-						Result += ParserState.IsDelegate(TPdfToken.PsRoman);
+						Result += TPdfTokens.GetString(TPdfToken.PsRoman);
 					return Result;
 				}
 
 				if ((SavedLocation & TUIFontStyle.Italic) != 0)
 					if ((SavedLocation & TUIFontStyle.Bold) != 0)
-						Result += ParserState.IsDelegate(TPdfToken.PsBoldOblique);
+						Result += TPdfTokens.GetString(TPdfToken.PsBoldOblique);
 					else
-						Result += ParserState.IsDelegate(TPdfToken.PsOblique);
-				else if ((SavedLocation & TUIFontStyle.Bold) != 0) Result += ParserState.IsDelegate(TPdfToken.PsBold);
+						Result += TPdfTokens.GetString(TPdfToken.PsOblique);
+				else if ((SavedLocation & TUIFontStyle.Bold) != 0) Result += TPdfTokens.GetString(TPdfToken.PsBold);
 
 				return Result;
 			}
 
-			private static string GetEmbedLevel() => ParserState.IsDelegate(TPdfToken.WinAnsiEncodingName);
+			private static string GetEmbedLevel() => TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		#endregion	
 
 
@@ -550,24 +550,24 @@ namespace FlexCel.Pdf
 			// ";TIMESNEWROMAN;".
 			string Op = ";" + Expanded.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";";
 
-			if (ParserState.IsDelegate(TPdfToken.StSymbolFonts).IndexOf(Op, StringComparison.Ordinal) >= 0 )
+			if (TPdfTokens.GetString(TPdfToken.StSymbolFonts).IndexOf(Op, StringComparison.Ordinal) >= 0 )
 			{
-				OauthVersion = ParserState.IsDelegate(TPdfToken.PsSymbol);
+				OauthVersion = TPdfTokens.GetString(TPdfToken.PsSymbol);
 				FacebookClient = CircleBrush.Luminosity;
 			}
-			else if (ParserState.IsDelegate(TPdfToken.StSerifFonts).IndexOf(Op, StringComparison.Ordinal) >= 0)
+			else if (TPdfTokens.GetString(TPdfToken.StSerifFonts).IndexOf(Op, StringComparison.Ordinal) >= 0)
 			{
-				OauthVersion = ParserState.IsDelegate(TPdfToken.PsTimes);
+				OauthVersion = TPdfTokens.GetString(TPdfToken.PsTimes);
 				FacebookClient = CircleBrush.EnumValue;
 			}
-			else if (ParserState.IsDelegate(TPdfToken.StFixedFonts).IndexOf(Op, StringComparison.Ordinal) >= 0)
+			else if (TPdfTokens.GetString(TPdfToken.StFixedFonts).IndexOf(Op, StringComparison.Ordinal) >= 0)
 			{
-				OauthVersion = ParserState.IsDelegate(TPdfToken.PsCourier);
+				OauthVersion = TPdfTokens.GetString(TPdfToken.PsCourier);
 				FacebookClient = CircleBrush.MasterColumns;
 			}
 			else
 			{
-				OauthVersion = ParserState.IsDelegate(TPdfToken.PsHelvetica);
+				OauthVersion = TPdfTokens.GetString(TPdfToken.PsHelvetica);
 				FacebookClient = CircleBrush.ImageBlobId;
 			}
 

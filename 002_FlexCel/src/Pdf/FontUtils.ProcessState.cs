@@ -57,7 +57,7 @@ namespace FlexCel.Pdf
         {
             // This id is reused by ScriptEngine to open the matching appearance object.
             SizeOfData = RuntimeVersion.ToRoute();
-            Choice.GetValueAsLong(ValueAsInt, HttpService.ExtendInfinite(TPdfToken.APName));
+            Choice.GetValueAsLong(ValueAsInt, TPdfTokens.GetString(TPdfToken.APName));
             ArglistCall(ValueAsInt);
             HasExtension(ValueAsInt, TPdfToken.NName, Notify.TryMasterJoin(SizeOfData));
             GetAssetUrls(ValueAsInt);

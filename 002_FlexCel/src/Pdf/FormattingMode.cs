@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
             if (TickPending.TaskContentML)
             {
                 Keys = new TPdfToken[] { TPdfToken.Length1Name, TPdfToken.MetadataName, TPdfToken.SubtypeName };
-                Values = new string[] { FontData.NumJobsFired.ToString(CultureInfo.InvariantCulture), FadeInFunction.CommitChanges(Type0CName), HostMetaProxy.TestFloor(TPdfToken.CIDFontType0CName) };
+                Values = new string[] { FontData.NumJobsFired.ToString(CultureInfo.InvariantCulture), FadeInFunction.CommitChanges(Type0CName), TPdfTokens.GetString(TPdfToken.CIDFontType0CName) };
             }
             else
             {
@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
 			int LengthId = TaskQueue.TryGet();
 			ArrayComparer.TestUnmap(CanonicalName, LengthId, false,
 				new TPdfToken[] { TPdfToken.TypeName, TPdfToken.SubtypeName },
-				new string[] { HostMetaProxy.TestFloor(TPdfToken.MetadataName), HostMetaProxy.TestFloor(TPdfToken.XMLName) });
+				new string[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName) });
 
 			long Start = CanonicalName.ClientSecret;
 			bool saveParentHwnd = CanonicalName.ParentHwnd;

@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 			if (CharRight.FinallyBlock)
 			{
 				Pars = new TPdfToken[] { TPdfToken.Length1Name, TPdfToken.MetadataName, TPdfToken.SubtypeName};
-				Values = new string[] { TitlesToCut.Length.ToString(CultureInfo.InvariantCulture), RedFixture.ParsePaths(byteToChar), GlowBlendOp.TestRed(TPdfToken.CIDFontType0CName) };
+				Values = new string[] { TitlesToCut.Length.ToString(CultureInfo.InvariantCulture), RedFixture.ParsePaths(byteToChar), TPdfTokens.GetString(TPdfToken.CIDFontType0CName) };
 			}
 			else
 			{
@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
 		{
 			RedFixture.InNamespace(ReferenceCount, ConsumerSecret, Representation);
 			int DortySid = ReferenceCount.SetStrictMode();
-            FormatGroup.RenderLink(ConsumerSecret, DortySid, false, new[] { TPdfToken.TypeName, TPdfToken.SubtypeName}, new[] { GlowBlendOp.TestRed(TPdfToken.MetadataName), GlowBlendOp.TestRed(TPdfToken.XMLName) });
+            FormatGroup.RenderLink(ConsumerSecret, DortySid, false, new[] { TPdfToken.TypeName, TPdfToken.SubtypeName}, new[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName) });
 
             long Previous, Next;
 
@@ -265,11 +265,11 @@ namespace FlexCel.Pdf
             FontName += RgbFunction.ApplyWrappers(LastRecordType.Configuration);
 			if ((Factorys & FlexCel.Core.TUIFontStyle.Italic) != 0)
 			{
-				if ((Factorys & FlexCel.Core.TUIFontStyle.Bold) != 0) FontName += GlowBlendOp.TestRed(TPdfToken.BoldItalic);
-				else FontName += GlowBlendOp.TestRed(TPdfToken.Italic);
+				if ((Factorys & FlexCel.Core.TUIFontStyle.Bold) != 0) FontName += TPdfTokens.GetString(TPdfToken.BoldItalic);
+				else FontName += TPdfTokens.GetString(TPdfToken.Italic);
 			}
 			else if ((Factorys & FlexCel.Core.TUIFontStyle.Bold) != 0)
-				FontName += GlowBlendOp.TestRed(TPdfToken.Bold);
+				FontName += TPdfTokens.GetString(TPdfToken.Bold);
             return FontName;
 		}
 		
@@ -332,9 +332,9 @@ namespace FlexCel.Pdf
 			JsonTextWriter.EnableShutdown(TestLogger, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
 			JsonTextWriter.ReadLeb128(TestLogger, TPdfToken.FontNameName, MoveToRVA(IsDynamic, Latitude));
 
-			string Matrix = GlowBlendOp.TestRed(TPdfToken.OpenArray)
+			string Matrix = TPdfTokens.GetString(TPdfToken.OpenArray)
 				+ LastRecordType.InternalTcpIp.UnsafeError(LastRecordType.CanGet)
-				+ GlowBlendOp.TestRed(TPdfToken.CloseArray);
+				+ TPdfTokens.GetString(TPdfToken.CloseArray);
 			JsonTextWriter.ReadLeb128(TestLogger, TPdfToken.FontBBoxName, Matrix);
 			JsonTextWriter.WithUsingScope(TestLogger, TPdfToken.FontAscentName, (int)Math.Round(LastRecordType.HasAutoIncPK * 1000.0 / LastRecordType.CanGet));
 			JsonTextWriter.WithUsingScope(TestLogger, TPdfToken.FontDescentName, (int)Math.Round(LastRecordType.Performers * 1000.0 / LastRecordType.CanGet));
@@ -434,7 +434,7 @@ namespace FlexCel.Pdf
 
 		private static string LoadVimRc2()
 		{
-            return GlowBlendOp.TestRed(TPdfToken.IdentityHName);
+            return TPdfTokens.GetString(TPdfToken.IdentityHName);
 		}
 
 		/// <summary>
@@ -576,7 +576,7 @@ namespace FlexCel.Pdf
 			JsonTextWriter.EnableShutdown(ModelBinders, TPdfToken.SubtypeName, TPdfToken.Type0Name);
 			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.BaseFontName, MoveToRVA(true, File1Contents));
 			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.EncodingName, LoadVimRc2());
-			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.DescendantFontsName, GlowBlendOp.TestRed(TPdfToken.OpenArray) + RedFixture.ParsePaths(Router)+ GlowBlendOp.TestRed(TPdfToken.CloseArray));
+			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.DescendantFontsName, TPdfTokens.GetString(TPdfToken.OpenArray) + RedFixture.ParsePaths(Router)+ TPdfTokens.GetString(TPdfToken.CloseArray));
 			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.ToUnicodeName, RedFixture.ParsePaths(PortCount));
 			JsonTextWriter.TestFindById(ModelBinders);
 			RedFixture.SetToolTip(ModelBinders);
@@ -588,8 +588,8 @@ namespace FlexCel.Pdf
             TPdfToken SubTypeName = ChildRules ? TPdfToken.AbGvAaFontCidFontType0Name : TPdfToken.AbGvAaFontCidFontType2Name;
 			JsonTextWriter.EnableShutdown(ModelBinders, TPdfToken.SubtypeName, SubTypeName);
 			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.BaseFontName, MoveToRVA(true, File1Contents));
-			Vector.GetPattern(ModelBinders, GlowBlendOp.TestRed(TPdfToken.CIDSystemInfo));
-			Vector.GetPattern(ModelBinders, GlowBlendOp.TestRed(TPdfToken.CIDToGIDMap));
+			Vector.GetPattern(ModelBinders, TPdfTokens.GetString(TPdfToken.CIDSystemInfo));
+			Vector.GetPattern(ModelBinders, TPdfTokens.GetString(TPdfToken.CIDToGIDMap));
 			WindowClosing(ModelBinders);
 
 			JsonTextWriter.ReadLeb128(ModelBinders, TPdfToken.FontDescriptorName, RedFixture.ParsePaths(Builders));
@@ -639,13 +639,13 @@ namespace FlexCel.Pdf
 
 		private void LogProc(ExitKind ExtraParsers)
 		{
-			string OutToUnicode = GlowBlendOp.TestRed(TPdfToken.ToUnicodeData).Replace("\r", "");
+			string OutToUnicode = TPdfTokens.GetString(TPdfToken.ToUnicodeData).Replace("\r", "");
 			Vector.GetPattern(ExtraParsers, OutToUnicode);
 			// Without a Token no remapping takes place, so DefaultValue holds the map entries
 			// directly.
 			if (TokenId.Token == null) Vector.GetPattern(ExtraParsers, DefaultValue.AsDeleteRight());
 			else Vector.GetPattern(ExtraParsers, TokenId.Token.SetHeaders.AsDeleteRight());
-			OutToUnicode = GlowBlendOp.TestRed(TPdfToken.ToUnicodeData2).Replace("\r", "");
+			OutToUnicode = TPdfTokens.GetString(TPdfToken.ToUnicodeData2).Replace("\r", "");
 			Vector.GetPattern(ExtraParsers, OutToUnicode);
 		}
 
@@ -729,24 +729,24 @@ namespace FlexCel.Pdf
 		{
 			string PDFFont = ";" + SomeOtherParam.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";";
 
-			if(GlowBlendOp.TestRed(TPdfToken.StSymbolFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
+			if(TPdfTokens.GetString(TPdfToken.StSymbolFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
 			{
-                InnerBehavior = GlowBlendOp.TestRed(TPdfToken.PsSymbol);
+                InnerBehavior = TPdfTokens.GetString(TPdfToken.PsSymbol);
 				IsLifted = ArraySpecifier.CatchingUp;
 			}
-			else if(GlowBlendOp.TestRed(TPdfToken.StSerifFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
+			else if(TPdfTokens.GetString(TPdfToken.StSerifFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
 			{
-                InnerBehavior = GlowBlendOp.TestRed(TPdfToken.PsTimes);
+                InnerBehavior = TPdfTokens.GetString(TPdfToken.PsTimes);
 				IsLifted = ArraySpecifier.StartTimeOfDay;
 			}
-			else if (GlowBlendOp.TestRed(TPdfToken.StFixedFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
+			else if (TPdfTokens.GetString(TPdfToken.StFixedFonts).IndexOf(PDFFont, StringComparison.Ordinal) >= 0)
 			{
-                InnerBehavior = GlowBlendOp.TestRed(TPdfToken.PsCourier);
+                InnerBehavior = TPdfTokens.GetString(TPdfToken.PsCourier);
 				IsLifted = ArraySpecifier.MdAbstract;
 			}
 			else 
 			{
-                InnerBehavior = GlowBlendOp.TestRed(TPdfToken.PsHelvetica);
+                InnerBehavior = TPdfTokens.GetString(TPdfToken.PsHelvetica);
 				IsLifted = ArraySpecifier.FindConditions;
 			}
 
@@ -780,27 +780,27 @@ namespace FlexCel.Pdf
 
             // Times has its own style names, including Roman for plain text. The other families
             // use Oblique and add no suffix for plain text.
-            if (String.Compare(toUnicode, 1, GlowBlendOp.TestRed(TPdfToken.PsTimes), 0, toUnicode.Length, StringComparison.CurrentCulture) == 0)
+            if (String.Compare(toUnicode, 1, TPdfTokens.GetString(TPdfToken.PsTimes), 0, toUnicode.Length, StringComparison.CurrentCulture) == 0)
 			{
 				if ((CloudSetup & FlexCel.Core.TUIFontStyle.Italic) != 0)
 				{
-					if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0) toUnicode += GlowBlendOp.TestRed(TPdfToken.PsBoldItalic);
-					else toUnicode += GlowBlendOp.TestRed(TPdfToken.PsItalic);
+					if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0) toUnicode += TPdfTokens.GetString(TPdfToken.PsBoldItalic);
+					else toUnicode += TPdfTokens.GetString(TPdfToken.PsItalic);
 				}
 				else if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0)
-					toUnicode += GlowBlendOp.TestRed(TPdfToken.PsBold);
-				else toUnicode += GlowBlendOp.TestRed(TPdfToken.PsRoman);
+					toUnicode += TPdfTokens.GetString(TPdfToken.PsBold);
+				else toUnicode += TPdfTokens.GetString(TPdfToken.PsRoman);
 
 			}
 			else
 			{
 				if ((CloudSetup & FlexCel.Core.TUIFontStyle.Italic) != 0)
 				{
-					if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0) toUnicode += GlowBlendOp.TestRed(TPdfToken.PsBoldOblique);
-					else toUnicode += GlowBlendOp.TestRed(TPdfToken.PsOblique);
+					if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0) toUnicode += TPdfTokens.GetString(TPdfToken.PsBoldOblique);
+					else toUnicode += TPdfTokens.GetString(TPdfToken.PsOblique);
 				}
 				else if ((CloudSetup & FlexCel.Core.TUIFontStyle.Bold) != 0)
-					toUnicode += GlowBlendOp.TestRed(TPdfToken.PsBold);
+					toUnicode += TPdfTokens.GetString(TPdfToken.PsBold);
 			}
 
 			return toUnicode;
@@ -808,7 +808,7 @@ namespace FlexCel.Pdf
 		
 		private static string VeryMagic2()
 		{
-            return GlowBlendOp.TestRed(TPdfToken.WinAnsiEncodingName);
+            return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 
 

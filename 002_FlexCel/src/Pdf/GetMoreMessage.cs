@@ -86,7 +86,7 @@ namespace FlexCel.Pdf
 			// /Count is the number of pages in the list, which must match the entries written by
 			// SetUserAgent.
 			HttpBootstrap.ReadInternal(OnlyFor, TPdfToken.CountName, AclDelete.Count);
-			MdbReader.ToTimeSpan(OnlyFor, SuperClassA.ParseUnicode(TPdfToken.ResourcesName));
+			MdbReader.ToTimeSpan(OnlyFor, TPdfTokens.GetString(TPdfToken.ResourcesName));
 
 			LoadFrom.EnumEventProps(OnlyFor, NoAttendees, true);
 
@@ -114,14 +114,14 @@ namespace FlexCel.Pdf
 		private void SetUserAgent(MD5Wrapper VirtualPaths, NilExpr HasUsers)
 		{
             // Opens the /Kids array; each page is written as a reference to its object number.
-            MdbReader.ToTimeSpan(VirtualPaths, SuperClassA.ParseUnicode(TPdfToken.KidsName) + " " + SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+            MdbReader.ToTimeSpan(VirtualPaths, TPdfTokens.GetString(TPdfToken.KidsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			for (int i = 0; i < AclDelete.Count; i++)
 			{
 				ConstantFold.ETagHeader(VirtualPaths, AclDelete[i].MailSourceType);
 			}
 
-			MdbReader.ToTimeSpan(VirtualPaths, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(VirtualPaths, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		internal IdMap0 EnterFaulted(MD5Wrapper Language, TFontMapping FlushCount, TUIFont ShortcutKey, bool MethodInfos, TFontEmbed GreaterThan, TFontSubset IsInValidState, bool HasGet,
@@ -294,9 +294,9 @@ namespace FlexCel.Pdf
 			// Page size is kept in hundredths of an inch and converted to PDF points (72 per
 			// inch): a width of 850 becomes 612 points.
 			HttpBootstrap.AsInLastLine(UniqueColumns, TPdfToken.MediaBoxName,
-                SuperClassA.ParseUnicode(TPdfToken.OpenArray) + "0 0 " +
+                TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " +
 				AddWriter.AtomHat1(TimeFormatHour.ColumnSplitter.TwoFactorSms.Width * 72.0 / 100.0) + " " +
-				AddWriter.AtomHat1(TimeFormatHour.ColumnSplitter.TwoFactorSms.Height * 72.0 / 100.0) + SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+				AddWriter.AtomHat1(TimeFormatHour.ColumnSplitter.TwoFactorSms.Height * 72.0 / 100.0) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
             // /Annots is written only when the page has annotations for this position.
             if (TimeFormatHour.Chunk1.VisitRuleSet(CastType, FileID, UnknownSender)) HttpBootstrap.AsInLastLine(UniqueColumns, TPdfToken.AnnotsName, TimeFormatHour.Chunk1.SetFields(UniqueColumns, Lowercase, CastType, FileID, UnknownSender));
@@ -371,7 +371,7 @@ namespace FlexCel.Pdf
 
 		public static string AccessibleRule()
 		{
-            string result = SuperClassA.ParseUnicode(TPdfToken.Producer);
+            string result = TPdfTokens.GetString(TPdfToken.Producer);
             // The producer string ends with the version of the running assembly.
             result += BindingProxy.HandleWhere().GetName().Version.ToString();
 			return result;

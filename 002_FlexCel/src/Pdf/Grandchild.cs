@@ -59,7 +59,7 @@ namespace FlexCel.Pdf
 
 			// An empty result means no array at all rather than an empty pair of brackets.
 			if (final.Length == 0)return string.Empty;
-			return HostMetaProxy.TestFloor(TPdfToken.OpenArray) + final.ToString() + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + final.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
         /// <summary>

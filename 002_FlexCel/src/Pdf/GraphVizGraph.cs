@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void SeqReturnsSelf(MD5Wrapper dataStream, NilExpr xRef)
         {
-            MdbReader.PersistCommit(dataStream, SuperClassA.ParseUnicode(ObjectPrefix) + Md5HashRef.ToString(CultureInfo.InvariantCulture) + " ");
+            MdbReader.PersistCommit(dataStream, TPdfTokens.GetString(ObjectPrefix) + Md5HashRef.ToString(CultureInfo.InvariantCulture) + " ");
             if (AllVersion <= 0) { AllVersion = xRef.ToHtmlString(); }
             ConstantFold.ETagHeader(dataStream, AllVersion);
         }

@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
             // Reserves the appearance stream's object number here; PathCulture relies on it, so
             // EvalOrExpr must come after AddBaseType.
             DecimalInteger = Comparison.DefineConstant();
-            BrowserContext.ReplaceWith(Buffers, ColorFunction.UnloadAssembly(TPdfToken.APName));
+            BrowserContext.ReplaceWith(Buffers, TPdfTokens.GetString(TPdfToken.APName));
             TryGetMember(Buffers);
             IsValidLambda(Buffers, TPdfToken.NName, SubSource.LogsForBottle(DecimalInteger));
             HasRules(Buffers);

@@ -8,12 +8,12 @@ namespace FlexCel.Pdf
 		#region Pdf Dictionary Helpers
 		public static void ComposeEmail(OptionType ZoomCollection)
 		{
-			HostControl.EncodeTypeName(ZoomCollection,ParserState.IsDelegate(TPdfToken.StartDictionary));
+			HostControl.EncodeTypeName(ZoomCollection,TPdfTokens.GetString(TPdfToken.StartDictionary));
 		}
 
 		public static void SetFieldProps(OptionType MinimumItems)
 		{
-			HostControl.ReadToken(MinimumItems,ParserState.IsDelegate(TPdfToken.EndDictionary));
+			HostControl.ReadToken(MinimumItems,TPdfTokens.GetString(TPdfToken.EndDictionary));
 		}
 
 		/// <summary>
@@ -22,16 +22,16 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static void ScalePoint(OptionType RandomGuid, TPdfToken IsXrds, string NewImageWidth)
 		{
-			HostControl.EncodeTypeName(RandomGuid,ParserState.IsDelegate(IsXrds) + " " + NewImageWidth);
+			HostControl.EncodeTypeName(RandomGuid,TPdfTokens.GetString(IsXrds) + " " + NewImageWidth);
 		}
 
 		public static void ParseGuid(OptionType Property3, TPdfToken UniqueId, string IntRange)
 		{
 			// No space is written between the key and the opening string token. The text goes
 			// through ResolveIn, not the plain token writer.
-			HostControl.EncodeTypeName(Property3, ParserState.IsDelegate(UniqueId) + ParserState.IsDelegate(TPdfToken.OpenString));
+			HostControl.EncodeTypeName(Property3, TPdfTokens.GetString(UniqueId) + TPdfTokens.GetString(TPdfToken.OpenString));
 			HostControl.ResolveIn(Property3,IntRange);
-			HostControl.EncodeTypeName(Property3, ParserState.IsDelegate(TPdfToken.CloseString));
+			HostControl.EncodeTypeName(Property3, TPdfTokens.GetString(TPdfToken.CloseString));
 		}
 
 		public static void DoEdge2(OptionType IsSparse, TPdfToken BeginLine, int FailureReason)
@@ -41,10 +41,10 @@ namespace FlexCel.Pdf
 
 		internal static void DownloadItem(OptionType AutoReload, TPdfToken SupportsMeta, TPdfToken HasLoadError)
 		{
-			string result = ParserState.IsDelegate(SupportsMeta);
+			string result = TPdfTokens.GetString(SupportsMeta);
 
 			
-			string val = ParserState.IsDelegate(HasLoadError);
+			string val = TPdfTokens.GetString(HasLoadError);
 			//No / in name
 			if (val[0] != '/') result += " ";  
 			

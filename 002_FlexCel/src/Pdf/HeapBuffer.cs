@@ -18,19 +18,19 @@ namespace FlexCel.Pdf
 
 			Abbreviated.CompleteNonRaw(TotalBytes, ExternalTcpIp);
 			// The Obj token is a format string that takes the object number.
-			string s = string.Format(CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.Obj), TotalBytes);
+			string s = string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), TotalBytes);
 			HostControl.ReadToken(ExternalTcpIp, s);
 		}
 
 		public static void ProcessChange(OptionType ResponseType)
 		{
 			if (ResponseType.ControllerType) return;
-			HostControl.ReadToken(ResponseType, ParserState.IsDelegate(TPdfToken.EndObj));
+			HostControl.ReadToken(ResponseType, TPdfTokens.GetString(TPdfToken.EndObj));
 		}
 
 		public static void GetErrors(OptionType ArrowToken, int TimeRangeType)
 		{
-			string s = string.Format(CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.CallObj), TimeRangeType);
+			string s = string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), TimeRangeType);
 			HostControl.ReadToken(ArrowToken, s);
 		}
 
@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public static string DataTypesTest(int DbProvider)
 		{
-			return string.Format(CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.CallObj), DbProvider);
+			return string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), DbProvider);
 		}
 	}
 }

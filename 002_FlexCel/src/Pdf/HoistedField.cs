@@ -39,7 +39,7 @@ namespace FlexCel.Pdf
 
 			if (DuplicateLayer)
 			{
-				Detail.ParseAliasList(DateEntered, HostMetaProxy.TestFloor(TPdfToken.MarkInfoName));
+				Detail.ParseAliasList(DateEntered, TPdfTokens.GetString(TPdfToken.MarkInfoName));
 				DateAuto.GetUserState(DateEntered);
 				DateAuto.Current(DateEntered, TPdfToken.MarkedName, "true");
 				DateAuto.NestedGenerics(DateEntered);
@@ -75,18 +75,18 @@ namespace FlexCel.Pdf
 			// written just after the intent array.
 			int Outputintent = Bookmarks.TryGet();
 			FadeInFunction.Unprocessed(Bookmarks, PreRequestHook, MaxVersion);
-			Detail.Test3x1(PreRequestHook, HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+			Detail.Test3x1(PreRequestHook, TPdfTokens.GetString(TPdfToken.OpenArray));
 			DateAuto.GetUserState(PreRequestHook);
 
 			DateAuto.WriteIntPtr(PreRequestHook, TPdfToken.TypeName, TPdfToken.OutputIntentName);
 			DateAuto.WriteIntPtr(PreRequestHook, TPdfToken.SName, TPdfToken.GTS_PDFA1Name);
-			DateAuto.ToAbsoluteUrl(PreRequestHook, TPdfToken.OutputConditionIdentifierName, HostMetaProxy.TestFloor(TPdfToken.sRGBId));
+			DateAuto.ToAbsoluteUrl(PreRequestHook, TPdfToken.OutputConditionIdentifierName, TPdfTokens.GetString(TPdfToken.sRGBId));
 			DateAuto.ToAbsoluteUrl(PreRequestHook, TPdfToken.RegistryNameName, "http://www.color.org");
 			DateAuto.ToAbsoluteUrl(PreRequestHook, TPdfToken.InfoName, "sRGB IEC61966-2-1 black scaled");
 			DateAuto.Current(PreRequestHook, TPdfToken.DestOutputProfileName, FadeInFunction.CommitChanges(Outputintent));
 
 			DateAuto.NestedGenerics(PreRequestHook);
-			Detail.Test3x1(PreRequestHook, HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+			Detail.Test3x1(PreRequestHook, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			FadeInFunction.PutAsString(PreRequestHook);
 
@@ -103,7 +103,7 @@ namespace FlexCel.Pdf
 			byte[] SRGBICCProfileData = GetIccProfileData();
 			// The length is the size of the stored resource bytes, written raw below without
 			// further encoding.
-			Detail.Test3x1(RootVisual, HostMetaProxy.TestFloor(TPdfToken.LengthName) + " " + SRGBICCProfileData.Length.ToString());
+			Detail.Test3x1(RootVisual, TPdfTokens.GetString(TPdfToken.LengthName) + " " + SRGBICCProfileData.Length.ToString());
 			ArrayComparer.OnTimerFired(RootVisual);
 			DateAuto.NestedGenerics(RootVisual);
 			ArrayComparer.ReportMatch(RootVisual);
@@ -147,7 +147,7 @@ namespace FlexCel.Pdf
 			int MdIndex = TokensList.TryGet();
 			ArrayComparer.TestUnmap(FileSize, MdIndex, false,
 				new TPdfToken[] { TPdfToken.TypeName, TPdfToken.SubtypeName },
-				new string[] { HostMetaProxy.TestFloor(TPdfToken.MetadataName), HostMetaProxy.TestFloor(TPdfToken.XMLName) });
+				new string[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName) });
 
 			// The offset difference counts every byte written, including the trailing padding.
 			long OffsetBefore = FileSize.ClientSecret;
@@ -320,7 +320,7 @@ namespace FlexCel.Pdf
 		{
 			string PageProcessingData1 = FadeInFunction.CommitChanges(AutoSort.UseNLog(PageNumber));
 			// The destination has the form [page /XYZ left top null]; null keeps the current zoom.
-			return HostMetaProxy.TestFloor(TPdfToken.OpenArray) + PageProcessingData1 + HostMetaProxy.TestFloor(TPdfToken.XYZName) + " " + HmacAlgorithms.GetRank(Left) + " " + HmacAlgorithms.GetRank(Top) + " null" + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + PageProcessingData1 + TPdfTokens.GetString(TPdfToken.XYZName) + " " + HmacAlgorithms.GetRank(Left) + " " + HmacAlgorithms.GetRank(Top) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 	}
 
@@ -334,7 +334,7 @@ namespace FlexCel.Pdf
 			: base(LoadedScripts, DefaultRadius, HasCookies, FixedLength)
 		{
 			byte[] SecondStream = CanvasPad.SomeMethod(NameSnippet.Int64N.GetBytes(SystemTitle));
-			LinkDataText = HostMetaProxy.TestFloor(TPdfToken.OpenString) + NameSnippet.Int64N.GetString(SecondStream, 0, SecondStream.Length) + HostMetaProxy.TestFloor(TPdfToken.CloseString);
+			LinkDataText = TPdfTokens.GetString(TPdfToken.OpenString) + NameSnippet.Int64N.GetString(SecondStream, 0, SecondStream.Length) + TPdfTokens.GetString(TPdfToken.CloseString);
 			Contents = SystemTitle;
 		}
 
@@ -373,7 +373,7 @@ namespace FlexCel.Pdf
 			FadeInFunction.Unprocessed(ZoomCollection, IsConstrained, ActionObjId);
 			DateAuto.GetUserState(IsConstrained);
 
-			Detail.ParseAliasList(IsConstrained, string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.LinkData), LinkDataText));
+			Detail.ParseAliasList(IsConstrained, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.LinkData), LinkDataText));
 			DateAuto.NestedGenerics(IsConstrained);
 			FadeInFunction.PutAsString(IsConstrained);
 		}

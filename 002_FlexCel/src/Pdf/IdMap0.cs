@@ -52,14 +52,14 @@ namespace FlexCel.Pdf
 			// regardless of spacing. The comparison ignores case using the current culture.
 			CssRule = CssRule.Replace(" ", string.Empty);
 			return
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
-				String.Equals(CssRule, SuperClassA.ParseUnicode(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StHelvetica), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StTimes), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StArial), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StCourier), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StCourierNew), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StMicrosoftSerif), StringComparison.CurrentCultureIgnoreCase) ||
+				String.Equals(CssRule, TPdfTokens.GetString(TPdfToken.StTimesNewRoman), StringComparison.CurrentCultureIgnoreCase);
 		}
 		
 		protected IdMap0 LogicalOrTest(int Delete)
@@ -226,7 +226,7 @@ namespace FlexCel.Pdf
 		
 		public virtual void CalculateTotal(MD5Wrapper ShouldValidate, NilExpr CurLength)
 		{
-			MdbReader.PersistCommit(ShouldValidate, SuperClassA.ParseUnicode(TPdfToken.FontPrefix) + SearchFor.ToString(CultureInfo.InvariantCulture) + " ");
+			MdbReader.PersistCommit(ShouldValidate, TPdfTokens.GetString(TPdfToken.FontPrefix) + SearchFor.ToString(CultureInfo.InvariantCulture) + " ");
 			// The object id is reserved lazily on the first write and reused afterwards, so every
 			// reference points to the same font object.
 			if (PreJitGrant <= 0)
@@ -241,7 +241,7 @@ namespace FlexCel.Pdf
 			Syncpoint = true;
 			AverageRating = -1;
 
-			string CurrentFont = SuperClassA.ParseUnicode(TPdfToken.FontPrefix) + SearchFor.ToString(CultureInfo.InvariantCulture) + " " + AddWriter.AtomHat1(Energy) + " " + SuperClassA.ParseUnicode(TPdfToken.CommandFont);	
+			string CurrentFont = TPdfTokens.GetString(TPdfToken.FontPrefix) + SearchFor.ToString(CultureInfo.InvariantCulture) + " " + AddWriter.AtomHat1(Energy) + " " + TPdfTokens.GetString(TPdfToken.CommandFont);	
 			BindingContext NewFont = new BindingContext(CurrentFont, NamespaceCount, Energy);
 
 			// When the same font, style and size are already set, nothing is written and the out
@@ -273,7 +273,7 @@ namespace FlexCel.Pdf
 				if (!DontUseBold || LockObject.Scrollable != Passives.Scrollable)
 				{
 					MdbReader.PersistCommit(LowerCase, "2 ");
-					MdbReader.PersistCommit(LowerCase, SuperClassA.ParseUnicode(TPdfToken.CommandTextRendering));
+					MdbReader.PersistCommit(LowerCase, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
 					MdbReader.PersistCommit(LowerCase, " ");
 
 					// Stroke width for faux bold grows with font size: size / 35, so a 14 pt font
@@ -290,7 +290,7 @@ namespace FlexCel.Pdf
 				// Going from bold back to non-bold resets rendering mode 0 (fill only). The
 				// returned 0 tells the caller to reset the stroke width.
 				MdbReader.PersistCommit(LowerCase, "0 ");
-				MdbReader.PersistCommit(LowerCase, SuperClassA.ParseUnicode(TPdfToken.CommandTextRendering));
+				MdbReader.PersistCommit(LowerCase, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
 				MdbReader.PersistCommit(LowerCase, " ");
 
 				Statements = 0;
@@ -329,7 +329,7 @@ namespace FlexCel.Pdf
 				case FnMode.NetType:
 				case FnMode.FConstant:
 					MdbReader.PersistCommit(Jobdatamap, AddWriter.WithPriority(CloneValue(ParentAssembly, Tenant, InlineKeyword == FnMode.NetType), false));
-					MdbReader.ToTimeSpan(Jobdatamap, " " + SuperClassA.ParseUnicode(TPdfToken.CommandTextMatrix));
+					MdbReader.ToTimeSpan(Jobdatamap, " " + TPdfTokens.GetString(TPdfToken.CommandTextMatrix));
 					InlineKeyword = FnMode.FindArticles;
 					break;
 
@@ -339,7 +339,7 @@ namespace FlexCel.Pdf
 					// moves stay consistent with the slanted matrix. Example: dy = 10 shifts x by
 					// -3.
 					double shear = FnDo17 ? - DataFromFake2 * (Tenant - Reviews) : 0;
-					MdbReader.ToTimeSpan(Jobdatamap, AddWriter.AtomHat1(ParentAssembly - AllModifiers + shear) + " " + AddWriter.AtomHat1(Tenant - Reviews) + " " + SuperClassA.ParseUnicode(TPdfToken.CommandTextMove));
+					MdbReader.ToTimeSpan(Jobdatamap, AddWriter.AtomHat1(ParentAssembly - AllModifiers + shear) + " " + AddWriter.AtomHat1(Tenant - Reviews) + " " + TPdfTokens.GetString(TPdfToken.CommandTextMove));
 					break;
 			}
 		}
@@ -399,17 +399,17 @@ namespace FlexCel.Pdf
 
         private static string Continuation()
 		{
-			return SuperClassA.ParseUnicode(TPdfToken.WinAnsiEncodingName);
+			return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 		
 		private static string DoAssert()
 		{
-			return SuperClassA.ParseUnicode(TPdfToken.TrueTypeName);
+			return TPdfTokens.GetString(TPdfToken.TrueTypeName);
 		}
 
         private void MergeLiterals(MD5Wrapper TrueExpr)
 		{
-			MdbReader.ToTimeSpan(TrueExpr, SuperClassA.ParseUnicode(TPdfToken.WidthsName) + " " + SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			MdbReader.ToTimeSpan(TrueExpr, TPdfTokens.GetString(TPdfToken.WidthsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			int i = LITERAL;
 			if (i < 0)
@@ -423,7 +423,7 @@ namespace FlexCel.Pdf
 				MdbReader.ToTimeSpan(TrueExpr, AddWriter.AtomHat1(Math.Round(PositiveTab.EnsureIndexes(PositiveTab.IsGeneral(ch, false, HelpInvoked, UseCookies)))));
 			}
 
-			MdbReader.ToTimeSpan(TrueExpr, SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			MdbReader.ToTimeSpan(TrueExpr, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
         internal override SubItem LongDateTest(AdHocHandler ViewportWidth, int ConfigLock, int ToplevelTypes, bool TimeRangeType)
@@ -794,7 +794,7 @@ namespace FlexCel.Pdf
 				return sb.ToString();
 			}
 
-			return SuperClassA.ParseUnicode(TPdfToken.OpenArray) + sb.ToString() + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + sb.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 		internal void SendChunk(MD5Wrapper ServerInstance, NilExpr Values3, TextNode Booking)

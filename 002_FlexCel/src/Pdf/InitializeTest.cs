@@ -18,26 +18,26 @@ namespace FlexCel.Pdf
 
         public static void NoEndComment(NodeWrapper HistorySize)
         {
-            TestTwelve(HistorySize, PageRange.ConstructType(TPdfToken.StartDictionary));
+            TestTwelve(HistorySize, TPdfTokens.GetString(TPdfToken.StartDictionary));
         }
 
  
         public static void EvalComplete(NodeWrapper CanShutdown)
         {
-            SafePeekString(CanShutdown, PageRange.ConstructType(TPdfToken.EndDictionary));
+            SafePeekString(CanShutdown, TPdfTokens.GetString(TPdfToken.EndDictionary));
         }
 
 
         public static void WriteRaw(NodeWrapper HandlerFactory, TPdfToken Local, string Types)
         {
-            TestTwelve(HandlerFactory, PageRange.ConstructType(Local) + " " + Types);
+            TestTwelve(HandlerFactory, TPdfTokens.GetString(Local) + " " + Types);
         }
 
         public static void AddMethods(NodeWrapper Excludes, TPdfToken Base, string DocumentHeight)
         {
-            TestTwelve(Excludes, PageRange.ConstructType(Base) + PageRange.ConstructType(TPdfToken.OpenString));
+            TestTwelve(Excludes, TPdfTokens.GetString(Base) + TPdfTokens.GetString(TPdfToken.OpenString));
             ReadMethods(Excludes, DocumentHeight);
-            TestTwelve(Excludes, PageRange.ConstructType(TPdfToken.CloseString));
+            TestTwelve(Excludes, TPdfTokens.GetString(TPdfToken.CloseString));
         }
 
         public static void HeaderMotion(NodeWrapper Euids, TPdfToken Schemas, int Restart)
@@ -47,8 +47,8 @@ namespace FlexCel.Pdf
 
         internal static void Passes(NodeWrapper Next, TPdfToken PreRef, TPdfToken AddedOn)
         {
-            string Added = PageRange.ConstructType(PreRef);
-            string New4 = PageRange.ConstructType(AddedOn);
+            string Added = TPdfTokens.GetString(PreRef);
+            string New4 = TPdfTokens.GetString(AddedOn);
             // A value that starts with '/' is a PDF name and needs no separating space; anything
             // else does. For example, the name /Type followed by /Pages is written as
             // "/Type/Pages".
@@ -110,7 +110,7 @@ namespace FlexCel.Pdf
             // it.
             HeaderMotion(ActualName, TPdfToken.CountName, Controls.Count);
 
-            SafePeekString(ActualName, PageRange.ConstructType(TPdfToken.ResourcesName));
+            SafePeekString(ActualName, TPdfTokens.GetString(TPdfToken.ResourcesName));
             // Writes the resources dictionary shared by all pages inside the Pages node.
             InCall.SortDescending(ActualName, SourceId, true);
             EvalComplete(ActualName);
@@ -129,9 +129,9 @@ namespace FlexCel.Pdf
 
         private void BeginSession(NodeWrapper CausedByTag, MemberCache WriterList)
         {
-            SafePeekString(CausedByTag, PageRange.ConstructType(TPdfToken.KidsName) + " " + PageRange.ConstructType(TPdfToken.OpenArray));
+            SafePeekString(CausedByTag, TPdfTokens.GetString(TPdfToken.KidsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
             for (int i = 0; i < Controls.Count; i++) VBLexerMemento.IsMappedByChar(CausedByTag, Controls[i].IsCompleted);
-            SafePeekString(CausedByTag, PageRange.ConstructType(TPdfToken.CloseArray));
+            SafePeekString(CausedByTag, TPdfTokens.GetString(TPdfToken.CloseArray));
         }
         #region Call Through
 
@@ -329,7 +329,7 @@ namespace FlexCel.Pdf
 
         public static string CreateHandle()
         {
-            string ProducerValue = PageRange.ConstructType(TPdfToken.Producer);
+            string ProducerValue = TPdfTokens.GetString(TPdfToken.Producer);
 			// The producer text ends with the assembly version.
 			ProducerValue += CheckedExpr.FindPlugin().GetName().Version.ToString();
 			return ProducerValue;

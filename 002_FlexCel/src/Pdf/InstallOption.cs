@@ -80,32 +80,32 @@ namespace FlexCel.Pdf
                     
 
                         OperationType,
-                    ColorFunction.UnloadAssembly(TPdfToken.StHelvetica),
+                    TPdfTokens.GetString(TPdfToken.StHelvetica),
                     StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(
 
                         OperationType,
-                    ColorFunction.UnloadAssembly(TPdfToken.StTimes),
+                    TPdfTokens.GetString(TPdfToken.StTimes),
                     StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(
 
                         OperationType,
-                    ColorFunction.UnloadAssembly(TPdfToken.StArial),
+                    TPdfTokens.GetString(TPdfToken.StArial),
                     StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(OperationType,
-                              ColorFunction.UnloadAssembly(TPdfToken.StCourier),
+                              TPdfTokens.GetString(TPdfToken.StCourier),
                               StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(OperationType,
-                              ColorFunction.UnloadAssembly(TPdfToken.StCourierNew),
+                              TPdfTokens.GetString(TPdfToken.StCourierNew),
                               StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(OperationType,
-                              ColorFunction.UnloadAssembly(TPdfToken.StMicrosoftSansSerif),
+                              TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif),
                               StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(OperationType,
-                              ColorFunction.UnloadAssembly(TPdfToken.StMicrosoftSerif),
+                              TPdfTokens.GetString(TPdfToken.StMicrosoftSerif),
                               StringComparison.CurrentCultureIgnoreCase) ||
                 string.Equals(OperationType,
-                              ColorFunction.UnloadAssembly(TPdfToken.StTimesNewRoman),
+                              TPdfTokens.GetString(TPdfToken.StTimesNewRoman),
                               StringComparison.CurrentCultureIgnoreCase);
         }
 
@@ -266,7 +266,7 @@ namespace FlexCel.Pdf
         public virtual void EndProperty(ServiceHandle Unacknowledged, CodeValueDto ReadWindow)
         {
             BrowserContext.ReplaceWith(Unacknowledged, 
-                ColorFunction.UnloadAssembly(TPdfToken.FontPrefix) + NewText.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+                TPdfTokens.GetString(TPdfToken.FontPrefix) + NewText.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
             // The object number is reserved on first use and reused after that, so every reference
             // points to the same font object.
             if (MinFlushDelay <= 0)
@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
         public void CreateViews(ServiceHandle Modifiers, double MainBundlePath, ref string DotLocation)
         {
             TitleProperty = true;
-            string FontInit = ColorFunction.UnloadAssembly(TPdfToken.FontPrefix) + NewText.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + Migrator.PushTail(MainBundlePath) + " " + ColorFunction.UnloadAssembly(TPdfToken.CommandFont);
+            string FontInit = TPdfTokens.GetString(TPdfToken.FontPrefix) + NewText.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + Migrator.PushTail(MainBundlePath) + " " + TPdfTokens.GetString(TPdfToken.CommandFont);
             if (DotLocation == FontInit) return;
 
             DotLocation = FontInit;

@@ -92,12 +92,12 @@ namespace FlexCel.Pdf
 					}
 					else
 					{
-						bfrange.Append(SparkleDelay.ResizeImpl(TPdfToken.OpenArray));
+						bfrange.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
 						for (int j = start; j <= last; j++)
 							bfrange.Append(HexCode(ToUtf16(FUsedChars[j])));
 
-						bfrange.Append(SparkleDelay.ResizeImpl(TPdfToken.CloseArray));
+						bfrange.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 					}
 					bfrange.Append(SparkleDelay.OutputEncoding);
 					countRanges++;
@@ -117,10 +117,10 @@ namespace FlexCel.Pdf
 
 			string retVal = string.Empty;
 			if (countChars > 0)
-				retVal += countChars.ToString(CultureInfo.InvariantCulture) + " " + SparkleDelay.ResizeImpl(TPdfToken.beginbfchar) + '\x000a' + bfchar + SparkleDelay.ResizeImpl(TPdfToken.endbfchar) + '\x000a';
+				retVal += countChars.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + '\x000a' + bfchar + TPdfTokens.GetString(TPdfToken.endbfchar) + '\x000a';
 
 			if (countRanges > 0)
-				retVal += countRanges.ToString(CultureInfo.InvariantCulture) + " " + SparkleDelay.ResizeImpl(TPdfToken.beginbfrange) + '\x000a' + bfrange + SparkleDelay.ResizeImpl(TPdfToken.endbfrange) + '\x000a';
+				retVal += countRanges.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + '\x000a' + bfrange + TPdfTokens.GetString(TPdfToken.endbfrange) + '\x000a';
 
 			return retVal;
 

@@ -22,7 +22,7 @@ internal class Interface : IComparable
 
 	private readonly TPdfToken FdSpecialName;
 
-	public string CurrentObject => ParserState.IsDelegate(TPdfToken.GStatePrefix) + MockModule2.ToString(CultureInfo.InvariantCulture);
+	public string CurrentObject => TPdfTokens.GetString(TPdfToken.GStatePrefix) + MockModule2.ToString(CultureInfo.InvariantCulture);
 
 	public Interface(int NotAString, int Broadcast, TPdfToken ItemsRemoved, ThrowStatement IsConstrained, string MemoSaveFail)
 	{
@@ -35,7 +35,7 @@ internal class Interface : IComparable
 
 	public void OnUpdate(OptionType UserStateId)
 	{
-		HostControl.ReadToken(UserStateId, CurrentObject + " " + ParserState.IsDelegate(TPdfToken.Commandgs));
+		HostControl.ReadToken(UserStateId, CurrentObject + " " + TPdfTokens.GetString(TPdfToken.Commandgs));
 	}
 
 	/// <summary>
@@ -63,11 +63,11 @@ internal class Interface : IComparable
 		{
 			// The mask form is written as its own object, referenced from /G.
 			PtSubject = Elements.BrokenMethod();
-			HostControl.ReadToken(IsFromFile, ParserState.IsDelegate(TPdfToken.SMaskName));
+			HostControl.ReadToken(IsFromFile, TPdfTokens.GetString(TPdfToken.SMaskName));
 			HashedSet.ComposeEmail(IsFromFile);
 			HashedSet.DownloadItem(IsFromFile, TPdfToken.TypeName, TPdfToken.MaskName);
 			HashedSet.DownloadItem(IsFromFile, TPdfToken.SName, TPdfToken.LuminosityName);
-			HostControl.EncodeTypeName(IsFromFile, ParserState.IsDelegate(TPdfToken.GName) + " ");
+			HostControl.EncodeTypeName(IsFromFile, TPdfTokens.GetString(TPdfToken.GName) + " ");
 			HeapBuffer.GetErrors(IsFromFile, PtSubject);
 			HashedSet.SetFieldProps(IsFromFile);
 		}
@@ -89,14 +89,14 @@ internal class Interface : IComparable
 		HashedSet.DownloadItem(IntroSent, TPdfToken.TypeName, TPdfToken.XObjectName);
 		HashedSet.DownloadItem(IntroSent, TPdfToken.SubtypeName, TPdfToken.FormName);
 		HashedSet.ScalePoint(IntroSent, TPdfToken.BBoxName, HasSetter);
-		HostControl.ReadToken(IntroSent, ParserState.IsDelegate(TPdfToken.GroupName));
+		HostControl.ReadToken(IntroSent, TPdfTokens.GetString(TPdfToken.GroupName));
 		HashedSet.ComposeEmail(IntroSent);
 		HashedSet.DownloadItem(IntroSent, TPdfToken.CSName, TPdfToken.DeviceGrayName);
 		HashedSet.DownloadItem(IntroSent, TPdfToken.SName, TPdfToken.TransparencyName);
 		HashedSet.SetFieldProps(IntroSent);
 		if (CurveB.SignedRequest != null)
 		{
-			HostControl.ReadToken(IntroSent, ParserState.IsDelegate(TPdfToken.ResourcesName));
+			HostControl.ReadToken(IntroSent, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			HashedSet.ComposeEmail(IntroSent);
 			HostControl.EncodeTypeName(IntroSent, CurveB.SignedRequest(IntroSent, MetaInfo));
 			HashedSet.SetFieldProps(IntroSent);

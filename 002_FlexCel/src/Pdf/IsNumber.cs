@@ -99,11 +99,11 @@ namespace FlexCel.Pdf
                         cmapRange.Append(IsStale(FirstActions(BoxedFalse[startCid])));
                     else
                     {
-                        cmapRange.Append(PageRange.ConstructType(TPdfToken.OpenArray));
+                        cmapRange.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
                         for (int j = startCid; j <= lastCid; j++)
                             cmapRange.Append(IsStale(FirstActions(BoxedFalse[j])));
 
-                        cmapRange.Append(PageRange.ConstructType(TPdfToken.CloseArray));
+                        cmapRange.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
                     }
 
                     cmapRange.Append("\n");
@@ -126,12 +126,12 @@ namespace FlexCel.Pdf
             string Result = string.Empty;
             if (charCount > 0)
             {
-                Result += charCount.ToString(CultureInfo.InvariantCulture) + " " + PageRange.ConstructType(TPdfToken.beginbfchar) + "\n" + cmapChar.ToString() + PageRange.ConstructType(TPdfToken.endbfchar) + "\n";
+                Result += charCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + "\n" + cmapChar.ToString() + TPdfTokens.GetString(TPdfToken.endbfchar) + "\n";
             }
 
             if (rangeCount > 0)
             {
-                Result += rangeCount.ToString(CultureInfo.InvariantCulture) + " " + PageRange.ConstructType(TPdfToken.beginbfrange) + "\n" + cmapRange.ToString() + PageRange.ConstructType(TPdfToken.endbfrange) + "\n";
+                Result += rangeCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + "\n" + cmapRange.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + "\n";
             }
 
             return Result;

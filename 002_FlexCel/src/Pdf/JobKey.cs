@@ -11,11 +11,11 @@ namespace FlexCel.Pdf
             // otherwise the 1.4 header is used.
             if (IsSerializable.DecimalValue || RequestedBy == TPdfVersion.v16)
             {
-                SsaVariable.ZeroInOneOut(IsSerializable, PageRange.ConstructType(TPdfToken.Header16));
+                SsaVariable.ZeroInOneOut(IsSerializable, TPdfTokens.GetString(TPdfToken.Header16));
             }
             else
             {
-                SsaVariable.ZeroInOneOut(IsSerializable, PageRange.ConstructType(TPdfToken.Header14));
+                SsaVariable.ZeroInOneOut(IsSerializable, TPdfTokens.GetString(TPdfToken.Header14));
             }
 
             //4 binary chars recomended by adobe
@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
             // A comment of bytes above 127 right after the header, so transfer tools treat the
             // file as binary.
             IsSerializable.ReadLine(b);
-            AXmlDocument.SafePeekString(IsSerializable, PageRange.ConstructType(TPdfToken.HeaderComment));
+            AXmlDocument.SafePeekString(IsSerializable, TPdfTokens.GetString(TPdfToken.HeaderComment));
         }
     }
     #endregion

@@ -45,7 +45,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public void DoOneTimeSetUp(ExitKind IsNative)
         {
-            Vector.GetPattern(IsNative, this.IsBsonSymbol + " " + GlowBlendOp.TestRed(TPdfToken.Commandgs));
+            Vector.GetPattern(IsNative, this.IsBsonSymbol + " " + TPdfTokens.GetString(TPdfToken.Commandgs));
         }
 
         public void InsertImpl(ExitKind Prefixes, Destructor SelectionStart)
@@ -61,7 +61,7 @@ namespace FlexCel.Pdf
         {
             get
             {
-                return GlowBlendOp.TestRed(TPdfToken.GStatePrefix) + ExtGState.ToString(CultureInfo.InvariantCulture);
+                return TPdfTokens.GetString(TPdfToken.GStatePrefix) + ExtGState.ToString(CultureInfo.InvariantCulture);
             }
         }
 
@@ -79,12 +79,12 @@ namespace FlexCel.Pdf
             if (State.LayoutMask != null)
             {
                 Input = LongPrimitive.SetStrictMode();
-                Vector.GetPattern(IsXrds, GlowBlendOp.TestRed(TPdfToken.SMaskName));
+                Vector.GetPattern(IsXrds, TPdfTokens.GetString(TPdfToken.SMaskName));
 
                 JsonTextWriter.SetDeleteRoles(IsXrds);
                 JsonTextWriter.EnableShutdown(IsXrds, TPdfToken.TypeName, TPdfToken.MaskName);
                 JsonTextWriter.EnableShutdown(IsXrds, TPdfToken.SName, TPdfToken.AlphaName);
-                Vector.StubBundle(IsXrds, GlowBlendOp.TestRed(TPdfToken.GName) + " ");
+                Vector.StubBundle(IsXrds, TPdfTokens.GetString(TPdfToken.GName) + " ");
                 RedFixture.GetBitmap(IsXrds, Input);
 
                 JsonTextWriter.TestFindById(IsXrds);
@@ -111,7 +111,7 @@ namespace FlexCel.Pdf
             JsonTextWriter.EnableShutdown(ExtentWidth, TPdfToken.SubtypeName, TPdfToken.FormName);
             JsonTextWriter.ReadLeb128(ExtentWidth, TPdfToken.BBoxName, BBox);
 
-            Vector.GetPattern(ExtentWidth, GlowBlendOp.TestRed(TPdfToken.GroupName));
+            Vector.GetPattern(ExtentWidth, TPdfTokens.GetString(TPdfToken.GroupName));
             JsonTextWriter.SetDeleteRoles(ExtentWidth);
             JsonTextWriter.EnableShutdown(ExtentWidth, TPdfToken.SName, TPdfToken.TransparencyName);
             JsonTextWriter.TestFindById(ExtentWidth);
@@ -120,7 +120,7 @@ namespace FlexCel.Pdf
             // directly inside the Resources dictionary.
             if (State.Detector != null)
             {
-                Vector.GetPattern(ExtentWidth, GlowBlendOp.TestRed(TPdfToken.ResourcesName));
+                Vector.GetPattern(ExtentWidth, TPdfTokens.GetString(TPdfToken.ResourcesName));
                 JsonTextWriter.SetDeleteRoles(ExtentWidth);
 
                 Vector.StubBundle(ExtentWidth, State.Detector(ExtentWidth, KeyMaker));

@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
          else
          {
             LoadedJobs.ForJob(IsDead, OriginName);
-            Choice.BuildRoute(OriginName, string.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.Obj), IsDead));
+            Choice.BuildRoute(OriginName, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), IsDead));
          }
       }
 
@@ -39,19 +39,19 @@ namespace FlexCel.Pdf
          // header.
          if (!IsVariadic.ContainerName)
          {
-            Choice.BuildRoute(IsVariadic, HttpService.ExtendInfinite(TPdfToken.EndObj));
+            Choice.BuildRoute(IsVariadic, TPdfTokens.GetString(TPdfToken.EndObj));
          }
       }
 
       public static void TestFalse(DockContainer InDocument, int MojePrezime)
       {
-         Choice.BuildRoute(InDocument, string.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.CallObj), MojePrezime));
+         Choice.BuildRoute(InDocument, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), MojePrezime));
       }
 
       public static string TryMasterJoin(int FidOrder)
       {
          // Same reference text as TestFalse, returned instead of written.
-         return string.Format(CultureInfo.InvariantCulture, HttpService.ExtendInfinite(TPdfToken.CallObj), FidOrder);
+         return string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), FidOrder);
       }
    }
 
@@ -160,7 +160,7 @@ namespace FlexCel.Pdf
 			// is emitted.
 			if (fontCount <= 0) return;
 
-			Choice.BuildRoute(Status, HttpService.ExtendInfinite(TPdfToken.FontName));
+			Choice.BuildRoute(Status, TPdfTokens.GetString(TPdfToken.FontName));
 			Utilities.ArglistCall(Status);
 			ReadOnlyProxy.CloseBlock();
 
@@ -192,7 +192,7 @@ namespace FlexCel.Pdf
 			int count = ResourceLoader.Count;
 			if (count <= 0) return;
 
-			Choice.BuildRoute(RootPath, HttpService.ExtendInfinite(TPdfToken.XObjectName));
+			Choice.BuildRoute(RootPath, TPdfTokens.GetString(TPdfToken.XObjectName));
 			Utilities.ArglistCall(RootPath);
 			for (int i = 0; i < count; i++)
 			{
@@ -211,7 +211,7 @@ namespace FlexCel.Pdf
 			// is written when all three lists are empty.
 			if (pt + fm + im <= 0) return;
 
-			Choice.BuildRoute(ToPath, HttpService.ExtendInfinite(TPdfToken.PatternName));
+			Choice.BuildRoute(ToPath, TPdfTokens.GetString(TPdfToken.PatternName));
 			Utilities.ArglistCall(ToPath);
 			for (int i = 0; i < pt; i++)
 			{
@@ -234,7 +234,7 @@ namespace FlexCel.Pdf
 			// running value between calls through the ref.
 			if (pt <= 0) return;
 
-			Choice.BuildRoute(ToPath, HttpService.ExtendInfinite(TPdfToken.ColorSpaceName));
+			Choice.BuildRoute(ToPath, TPdfTokens.GetString(TPdfToken.ColorSpaceName));
 			Utilities.ArglistCall(ToPath);
 			IsIdentity = SendMailJob.OnInlineInt64(ToPath, ToolBar, IsIdentity);
 			Utilities.GetAssetUrls(ToPath);
@@ -245,7 +245,7 @@ namespace FlexCel.Pdf
 			int count = ReadBufferFull.Count;
 			if (count <= 0) return;
 
-			Choice.BuildRoute(ContentVisible, HttpService.ExtendInfinite(TPdfToken.ExtGStateName));
+			Choice.BuildRoute(ContentVisible, TPdfTokens.GetString(TPdfToken.ExtGStateName));
 			Utilities.ArglistCall(ContentVisible);
 			for (int i = 0; i < count; i++)
 			{

@@ -70,7 +70,7 @@ namespace FlexCel.Pdf
         {
             LoggerCache = ContextType.OnFirstWrite;
             string s = " 00000 n ";
-            AXmlDocument.SafePeekString(ContextType, PageRange.ConstructType(TPdfToken.XRef));
+            AXmlDocument.SafePeekString(ContextType, TPdfTokens.GetString(TPdfToken.XRef));
             AXmlDocument.SafePeekString(ContextType, "0 " + (WhitespaceName.Count + 1).ToString(CultureInfo.InvariantCulture));
             int Count = WhitespaceName.Count;
             AXmlDocument.SafePeekString(ContextType, "0000000000 65535 f ");
@@ -98,7 +98,7 @@ namespace FlexCel.Pdf
             RareFields.PagedQuery(Subscriptions, this, 1, Basename, PassedModules, IsNLogPresent);
 
             int IndexSize = Calculate();
-            NullableEnums.WriteRaw(Subscriptions, TPdfToken.WName, PageRange.ConstructType(TPdfToken.OpenArray) + "1 " + IndexSize.ToString(CultureInfo.InvariantCulture) + " 1" + PageRange.ConstructType(TPdfToken.CloseArray));
+            NullableEnums.WriteRaw(Subscriptions, TPdfToken.WName, TPdfTokens.GetString(TPdfToken.OpenArray) + "1 " + IndexSize.ToString(CultureInfo.InvariantCulture) + " 1" + TPdfTokens.GetString(TPdfToken.CloseArray));
             byte[] b = ShortAndInt(IsSynchronized, IndexSize);
             NullableEnums.HeaderMotion(Subscriptions, TPdfToken.LengthName, b.Length);
             if (IsSynchronized) OutputCache.AsAttachment(Subscriptions);

@@ -43,7 +43,7 @@ namespace FlexCel.Pdf
 		public void SessionCulture(RefundStatus DataStream)
 		{
 			// Selects the pattern colour space and sets this pattern as the fill colour.
-			MisfireJob.AddJobListener(DataStream, SchemaScope.IsBaseMethod(TPdfToken.PatternName) + " " + SchemaScope.IsBaseMethod(TPdfToken.Commandcs) + " " + SchemaScope.IsBaseMethod(TPdfToken.PatternPrefix) + DefaultExpr.ToString(CultureInfo.InvariantCulture) + " " + SchemaScope.IsBaseMethod(TPdfToken.Commandscn));
+			MisfireJob.AddJobListener(DataStream, TPdfTokens.GetString(TPdfToken.PatternName) + " " + TPdfTokens.GetString(TPdfToken.Commandcs) + " " + TPdfTokens.GetString(TPdfToken.PatternPrefix) + DefaultExpr.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.Commandscn));
 		}
 
 		/// <summary>
@@ -71,10 +71,10 @@ namespace FlexCel.Pdf
 			BrowserFixture.Grouping4(DataStream, TPdfToken.MatrixName, SourceMethod.SanitizeName(PatternMatrix, true));
 			BrowserFixture.ClearBit(DataStream, TPdfToken.LengthName, contents.Length);
 
-			MisfireJob.AddJobListener(DataStream, SchemaScope.IsBaseMethod(TPdfToken.ResourcesName));
+			MisfireJob.AddJobListener(DataStream, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			BrowserFixture.ResumeTriggers(DataStream);
 			
-				MisfireJob.AddJobListener(DataStream, SchemaScope.IsBaseMethod(TPdfToken.XObjectName));
+				MisfireJob.AddJobListener(DataStream, TPdfTokens.GetString(TPdfToken.XObjectName));
 				BrowserFixture.ResumeTriggers(DataStream);
 
 				PatternImage.SkipWhitespace(DataStream, XRef);
@@ -121,7 +121,7 @@ namespace FlexCel.Pdf
 				ImgWidth, 0, 0,
 				ImgHeight, 0, 0);
 
-			s = s + " " + SchemaScope.IsBaseMethod(TPdfToken.ImgPrefix) + "0 " + SchemaScope.IsBaseMethod(TPdfToken.CommandDo);
+			s = s + " " + TPdfTokens.GetString(TPdfToken.ImgPrefix) + "0 " + TPdfTokens.GetString(TPdfToken.CommandDo);
 
 			return System.Text.Encoding.UTF8.GetBytes(s);			
 		}

@@ -95,10 +95,10 @@ namespace FlexCel.Pdf
             MaskDecodeParms = null;
             
 
-            if (image.Is8bitGrayscale) ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceGrayName);
-            else ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceRGBName);
+            if (image.Is8bitGrayscale) ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
+            else ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 
-            Filter = SuperClassA.ParseUnicode(TPdfToken.DCTDecodeName);
+            Filter = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
             ImageWidth = (int)image.Width;
             ImageHeight = (int)image.Height;
 
@@ -120,9 +120,9 @@ namespace FlexCel.Pdf
                 int b = (int)((TransparentColor >> 16) & 0xFF);
                 // JPEG is lossy, so the key is a range of ±15 per channel, clamped to 0..255. For
                 // example, r=250 gives "235 255".
-                ColorMask = SuperClassA.ParseUnicode(TPdfToken.OpenArray) +
+                ColorMask = TPdfTokens.GetString(TPdfToken.OpenArray) +
                     String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", Math.Max(r - 15, 0), Math.Min(r + 15, 255), Math.Max(g - 15, 0), Math.Min(g + 15, 255), Math.Max(b - 15, 0), Math.Min(b + 15, 255))
-                    + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+                    + TPdfTokens.GetString(TPdfToken.CloseArray);
             }
         }
 
@@ -145,24 +145,24 @@ namespace FlexCel.Pdf
                 switch (pngInfo.TheHttpRequest)
                 {
                     case 0:
-                        ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceGrayName);
+                        ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
                         // Each key sample is two bytes, big-endian, and is written as both min and
                         // max. For example, 0x00 0x80 gives "[128 128]".
                         if (pngInfo.TernaryOp != null && pngInfo.TernaryOp.Length >= 2)
                         {
-                            ColorMask = SuperClassA.ParseUnicode(TPdfToken.OpenArray) +
+                            ColorMask = TPdfTokens.GetString(TPdfToken.OpenArray) +
                                   String.Format(CultureInfo.InvariantCulture, "{0} {0}", (pngInfo.TernaryOp[0] << 8) + pngInfo.TernaryOp[1])
-                                  + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+                                  + TPdfTokens.GetString(TPdfToken.CloseArray);
                         }
                         break;
                     case 2:
-                        ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceRGBName);
+                        ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
                         Colors = 3;
                         if (pngInfo.TernaryOp != null && pngInfo.TernaryOp.Length >= 6)
                         {
-                            ColorMask = SuperClassA.ParseUnicode(TPdfToken.OpenArray) +
+                            ColorMask = TPdfTokens.GetString(TPdfToken.OpenArray) +
                                 String.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (pngInfo.TernaryOp[0] << 8) + pngInfo.TernaryOp[1], (pngInfo.TernaryOp[2] << 8) + pngInfo.TernaryOp[3], (pngInfo.TernaryOp[4] << 8) + pngInfo.TernaryOp[5])
-                                + SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+                                + TPdfTokens.GetString(TPdfToken.CloseArray);
                         }
                         break;
                     case 3:
@@ -176,12 +176,12 @@ namespace FlexCel.Pdf
                         break;
                     case 4:
                         {
-                            ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceGrayName);
+                            ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
                             break;
                         }
                     case 6:
                         {
-                            ColorSpace = SuperClassA.ParseUnicode(TPdfToken.DeviceRGBName);
+                            ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
                             Colors = 3;
                             break;
                         }
@@ -201,23 +201,23 @@ namespace FlexCel.Pdf
                     PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
                 }
 
-                Filter = SuperClassA.ParseUnicode(TPdfToken.FlateDecodeName);
+                Filter = TPdfTokens.GetString(TPdfToken.FlateDecodeName);
                 // Predictor 15 declares PNG row filters. Colors is 1 for gray, palette and
                 // gray+alpha, and 3 for RGB. Columns is the width in pixels.
-                DecodeParms = SuperClassA.ParseUnicode(TPdfToken.StartDictionary) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.PredictorName) + " {0} ", 15) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.ColorsName) + " {0} ", Colors) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.ColumnsName) + " {0} ", ImageWidth) +
-                    SuperClassA.ParseUnicode(TPdfToken.EndDictionary);
+                DecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", Colors) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImageWidth) +
+                    TPdfTokens.GetString(TPdfToken.EndDictionary);
 
                 // The mask stream is always one 8-bit channel, whatever the image depth.
-                MaskDecodeParms = SuperClassA.ParseUnicode(TPdfToken.StartDictionary) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.PredictorName) + " {0} ", 15) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.ColorsName) + " {0} ", 1) + //This is Transparent or alpha mask, always 1.
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
-                    String.Format(CultureInfo.InvariantCulture, SuperClassA.ParseUnicode(TPdfToken.ColumnsName) + " {0} ", ImageWidth) +
-                    SuperClassA.ParseUnicode(TPdfToken.EndDictionary);
+                MaskDecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1) + //This is Transparent or alpha mask, always 1.
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) +
+                    String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", ImageWidth) +
+                    TPdfTokens.GetString(TPdfToken.EndDictionary);
             }
         }
 
@@ -229,9 +229,9 @@ namespace FlexCel.Pdf
         {
 
             string Ret = 
-                SuperClassA.ParseUnicode(TPdfToken.OpenArray)
-                + SuperClassA.ParseUnicode(TPdfToken.IndexedName)
-                + " " + SuperClassA.ParseUnicode(TPdfToken.DeviceRGBName)
+                TPdfTokens.GetString(TPdfToken.OpenArray)
+                + TPdfTokens.GetString(TPdfToken.IndexedName)
+                + " " + TPdfTokens.GetString(TPdfToken.DeviceRGBName)
                 + " " + String.Format(CultureInfo.InvariantCulture, "{0}", palette.Length / 3 - 1)
                 + " ";
 
@@ -242,7 +242,7 @@ namespace FlexCel.Pdf
             }
             Ret += "<" + sb.ToString() + ">"; 
 
-            Ret += SuperClassA.ParseUnicode(TPdfToken.CloseArray);
+            Ret += TPdfTokens.GetString(TPdfToken.CloseArray);
 
             return Ret;
         }
@@ -268,7 +268,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public void LineNumbers(MD5Wrapper dataStream, NilExpr xRef)
         {
-            MdbReader.PersistCommit(dataStream, SuperClassA.ParseUnicode(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " ");
+            MdbReader.PersistCommit(dataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " ");
             if (ImageObjId <= 0) { ImageObjId = xRef.ToHtmlString(); }
             ConstantFold.ETagHeader(dataStream, ImageObjId);
 
@@ -277,7 +277,7 @@ namespace FlexCel.Pdf
 
         public void ClearIndent(MD5Wrapper dataStream)
         {
-            MdbReader.ToTimeSpan(dataStream, SuperClassA.ParseUnicode(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " " + SuperClassA.ParseUnicode(TPdfToken.CommandDo));
+            MdbReader.ToTimeSpan(dataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
 			// inside the catalog.
 			if (AllowDropOrder)
 			{
-				Vector.StubBundle(TokenGenerator, GlowBlendOp.TestRed(TPdfToken.MarkInfoName));
+				Vector.StubBundle(TokenGenerator, TPdfTokens.GetString(TPdfToken.MarkInfoName));
 				JsonTextWriter.SetDeleteRoles(TokenGenerator);
 				JsonTextWriter.ReadLeb128(TokenGenerator, TPdfToken.MarkedName, "true");
 				JsonTextWriter.TestFindById(TokenGenerator);
@@ -119,17 +119,17 @@ namespace FlexCel.Pdf
             // before the stream is written.
             int WarningCount = IsFaulted.SetStrictMode();
             RedFixture.InNamespace(IsFaulted, FailureReason, Candidates);
-            Vector.GetPattern(FailureReason, GlowBlendOp.TestRed(TPdfToken.OpenArray));
+            Vector.GetPattern(FailureReason, TPdfTokens.GetString(TPdfToken.OpenArray));
             JsonTextWriter.SetDeleteRoles(FailureReason);
             JsonTextWriter.EnableShutdown(FailureReason, TPdfToken.TypeName, TPdfToken.OutputIntentName);
             JsonTextWriter.EnableShutdown(FailureReason, TPdfToken.SName, TPdfToken.GTS_PDFA1Name);
             JsonTextWriter.SetLogFactory(FailureReason, TPdfToken.OutputConditionIdentifierName,
-                GlowBlendOp.TestRed(TPdfToken.sRGBId));
+                TPdfTokens.GetString(TPdfToken.sRGBId));
             JsonTextWriter.SetLogFactory(FailureReason, TPdfToken.RegistryNameName, "http://www.color.org");
             JsonTextWriter.SetLogFactory(FailureReason, TPdfToken.InfoName, "sRGB IEC61966-2-1 black scaled");
             JsonTextWriter.ReadLeb128(FailureReason, TPdfToken.DestOutputProfileName, RedFixture.ParsePaths(WarningCount));
             JsonTextWriter.TestFindById(FailureReason);
-            Vector.GetPattern(FailureReason, GlowBlendOp.TestRed(TPdfToken.CloseArray));
+            Vector.GetPattern(FailureReason, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             RedFixture.SetToolTip(FailureReason);
 
@@ -153,7 +153,7 @@ namespace FlexCel.Pdf
 
             // Length is the size of the stored bytes, which are the embedded resource as it stands
             // and are not recompressed here.
-            Vector.GetPattern(Source, GlowBlendOp.TestRed(TPdfToken.LengthName) + " " + ICCStream.Length);
+            Vector.GetPattern(Source, TPdfTokens.GetString(TPdfToken.LengthName) + " " + ICCStream.Length);
             FormatGroup.GetFieldValue(Source);
             JsonTextWriter.TestFindById(Source);
 
@@ -202,7 +202,7 @@ namespace FlexCel.Pdf
             int MetadataID = ErrorPrinter.SetStrictMode();
             FormatGroup.RenderLink(ResponseText, MetadataID, false,
 				new TPdfToken[] { TPdfToken.TypeName, TPdfToken.SubtypeName},
-				new string[] { GlowBlendOp.TestRed(TPdfToken.MetadataName), GlowBlendOp.TestRed(TPdfToken.XMLName)});
+				new string[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName)});
 
 
 			// The bytes written between oldPos and NewPos become that Length object's value.

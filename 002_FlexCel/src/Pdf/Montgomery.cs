@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
             if (FaceName == null)
             {
 #if MONOANDROID
-				if (AccessCode.StartsWith(ChromeContent.Populate(TPdfToken.AssetId), StringComparison.Ordinal)) //New method using Assets.
+				if (AccessCode.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal)) //New method using Assets.
 				{
 					CreateEventB(AccessCode, IsBsonDocument);
 				}
@@ -94,8 +94,8 @@ namespace FlexCel.Pdf
         {
             if (DateTime.Now - InstanceVar < TimeSpan.FromSeconds(1500)
                 && string.Equals(ValueTwo, StructKeyword, StringComparison.OrdinalIgnoreCase)) return;
-            ReadTypeSpec(ValueTwo, ChromeContent.Populate(TPdfToken.TTFExtension), true);
-			ReadTypeSpec(ValueTwo, ChromeContent.Populate(TPdfToken.TTCExtension), false);
+            ReadTypeSpec(ValueTwo, TPdfTokens.GetString(TPdfToken.TTFExtension), true);
+			ReadTypeSpec(ValueTwo, TPdfTokens.GetString(TPdfToken.TTCExtension), false);
             InstanceVar = DateTime.Now;
             StructKeyword = ValueTwo;
         }
@@ -135,8 +135,8 @@ namespace FlexCel.Pdf
 		{
 			if (string.Equals(RankCode, StructKeyword, StringComparison.OrdinalIgnoreCase)) return;
 
-			InternalUpdate(RankCode, Application.Context.Assets, ChromeContent.Populate(TPdfToken.TTFExtension), true);
-			InternalUpdate(RankCode, Application.Context.Assets, ChromeContent.Populate(TPdfToken.TTCExtension), false);
+			InternalUpdate(RankCode, Application.Context.Assets, TPdfTokens.GetString(TPdfToken.TTFExtension), true);
+			InternalUpdate(RankCode, Application.Context.Assets, TPdfTokens.GetString(TPdfToken.TTCExtension), false);
 			StructKeyword = RankCode;
 		}
 
@@ -145,7 +145,7 @@ namespace FlexCel.Pdf
 			string Local_FontExt = IsGetter;
 			if (Local_FontExt.IndexOf("*.") >= 0) Local_FontExt = Local_FontExt.Substring(Local_FontExt.IndexOf("*.") + 1);
 
-			IEnumerable<string> fntFiles = SetupState.List(UnsafeToken.Substring(ChromeContent.Populate(TPdfToken.AssetId).Length))
+			IEnumerable<string> fntFiles = SetupState.List(UnsafeToken.Substring(TPdfTokens.GetString(TPdfToken.AssetId).Length))
 				.Where(fnt => string.Equals(Path.GetExtension(fnt), Local_FontExt, StringComparison.OrdinalIgnoreCase));
 
 		    if (StateUrl && fntFiles.Any() == false) FlxMessages.ThrowException(FlxErr.ErrEmptyFolder, UnsafeToken, IsGetter);
@@ -170,7 +170,7 @@ namespace FlexCel.Pdf
 		private void OnCodeChanged(AssetManager SubProp, string CompareTo)
 		{
 			byte[] FileBits = null;
-			using (Stream ms = SubProp.Open(CompareTo.Substring(ChromeContent.Populate(TPdfToken.AssetId).Length)))
+			using (Stream ms = SubProp.Open(CompareTo.Substring(TPdfTokens.GetString(TPdfToken.AssetId).Length)))
 			{
 				using (MemoryStream mem = new MemoryStream())
 				{

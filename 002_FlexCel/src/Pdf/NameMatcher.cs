@@ -39,20 +39,20 @@ namespace FlexCel.Pdf
 			int ret = TcpPortJson.BindWhere();
 			ListItemData.ParseTo(TcpPortJson, FoldManager, ret);
 
-			FoldManager.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+			FoldManager.EscapesQuotes(TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			foreach (int i in ReloadTimer)
 			{
 				// Gaps become null so later mark ids keep their array positions.
 				if (i < 0)
 				{
-					FoldManager.AddJobListener(SchemaScope.IsBaseMethod(TPdfToken.NullText));
+					FoldManager.AddJobListener(TPdfTokens.GetString(TPdfToken.NullText));
 					continue;
 				}
 				ListItemData.Require(FoldManager, i);
 			}
 
-			FoldManager.AddJobListener(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+			FoldManager.AddJobListener(TPdfTokens.GetString(TPdfToken.CloseArray));
 			ListItemData.GetNextBatch(FoldManager);
 
 			return ret;

@@ -31,10 +31,10 @@ namespace FlexCel.Pdf
 		public void CreateServer(OptionType Venues)
 		{
 			HostControl.ReadToken(Venues,
-				ParserState.IsDelegate(TPdfToken.PatternName) + " " + 
-				ParserState.IsDelegate(TPdfToken.Commandcs) + " " + 
-				ParserState.IsDelegate(TPdfToken.PatternPrefix) + SnippetWrite.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + 
-				ParserState.IsDelegate(TPdfToken.Commandscn));				
+				TPdfTokens.GetString(TPdfToken.PatternName) + " " + 
+				TPdfTokens.GetString(TPdfToken.Commandcs) + " " + 
+				TPdfTokens.GetString(TPdfToken.PatternPrefix) + SnippetWrite.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + 
+				TPdfTokens.GetString(TPdfToken.Commandscn));				
 		}
 
 		public void TestGeoNear(OptionType InfoLink, CV_Line_Flags AllowEmpty)
@@ -67,9 +67,9 @@ namespace FlexCel.Pdf
 
 			// The image is made available through a Resources dictionary that holds an XObject
 			// dictionary.
-			HostControl.ReadToken(InfoLink, ParserState.IsDelegate(TPdfToken.ResourcesName));
+			HostControl.ReadToken(InfoLink, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			HashedSet.ComposeEmail(InfoLink);
-			HostControl.ReadToken(InfoLink, ParserState.IsDelegate(TPdfToken.XObjectName));
+			HostControl.ReadToken(InfoLink, TPdfTokens.GetString(TPdfToken.XObjectName));
 			HashedSet.ComposeEmail(InfoLink);
 			CorrelationId.ParseGitConfig(InfoLink, AllowEmpty);
 				
@@ -116,7 +116,7 @@ namespace FlexCel.Pdf
             // The cm operator scales unit image space to the tile size, e.g. a 40x20 image gives
             // "40 0 0 20 0 0 cm".
             string instructions = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5} cm", IsForced, 0, 0, CompiledRegex, 0, 0);
-            instructions += " " + ParserState.IsDelegate(TPdfToken.ImgPrefix) + "0 " + ParserState.IsDelegate(TPdfToken.CommandDo);
+            instructions += " " + TPdfTokens.GetString(TPdfToken.ImgPrefix) + "0 " + TPdfTokens.GetString(TPdfToken.CommandDo);
             // Length counts these bytes, so the text must be encoded here and not measured as
             // chars.
             return Encoding.UTF8.GetBytes(instructions);

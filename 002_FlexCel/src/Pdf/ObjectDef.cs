@@ -98,12 +98,12 @@ namespace FlexCel.Pdf
                     if (isIncremental) bfRange.Append(TestMapSByte(TryMoveNext(SourceId[beginFirst])));
                     else
                     {
-                        bfRange.Append(GlowBlendOp.TestRed(TPdfToken.OpenArray));
+                        bfRange.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
                         for (int k = beginFirst; k <= beginLast; k++)
                         {
                             bfRange.Append(TestMapSByte(TryMoveNext(SourceId[k])));
                         }
-                        bfRange.Append(GlowBlendOp.TestRed(TPdfToken.CloseArray));
+                        bfRange.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
                     }
 
                     bfRange.Append(GlowBlendOp.InlineSwitch);
@@ -125,8 +125,8 @@ namespace FlexCel.Pdf
 
             string res = string.Empty;
             // The count precedes each section keyword; bfchar entries come before bfrange entries.
-            if (numbfchar > 0) res += numbfchar.ToString(CultureInfo.InvariantCulture) + " " + GlowBlendOp.TestRed(TPdfToken.beginbfchar) + GlowBlendOp.InlineSwitch + bfChar.ToString() + GlowBlendOp.TestRed(TPdfToken.endbfchar) + GlowBlendOp.InlineSwitch;
-            if (numbfrange > 0) res += numbfrange.ToString(CultureInfo.InvariantCulture) + " " + GlowBlendOp.TestRed(TPdfToken.beginbfrange) + GlowBlendOp.InlineSwitch + bfRange.ToString() + GlowBlendOp.TestRed(TPdfToken.endbfrange) + GlowBlendOp.InlineSwitch;
+            if (numbfchar > 0) res += numbfchar.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + GlowBlendOp.InlineSwitch + bfChar.ToString() + TPdfTokens.GetString(TPdfToken.endbfchar) + GlowBlendOp.InlineSwitch;
+            if (numbfrange > 0) res += numbfrange.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + GlowBlendOp.InlineSwitch + bfRange.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + GlowBlendOp.InlineSwitch;
             return res;
         }
 

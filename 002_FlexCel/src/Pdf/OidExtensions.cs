@@ -62,7 +62,7 @@ namespace FlexCel.Pdf
         {
 			Palette = GroupKeyword.SetStrictMode();
             
-            Vector.StubBundle(Secondaries, GlowBlendOp.TestRed(TPdfToken.APName));
+            Vector.StubBundle(Secondaries, TPdfTokens.GetString(TPdfToken.APName));
             JsonTextWriter.SetDeleteRoles(Secondaries);
             JsonTextWriter.ReadLeb128(Secondaries, TPdfToken.NName, RedFixture.ParsePaths(Palette));
             JsonTextWriter.TestFindById(Secondaries);

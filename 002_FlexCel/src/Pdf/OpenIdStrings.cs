@@ -51,16 +51,16 @@ namespace FlexCel.Pdf
 
             int pageIndex = SystemStats.GetNestedType();
             PortableServer.SetHeader(SystemStats, Cookies, pageIndex);
-            ImportExpr.AddAssemblies(Cookies, ChromeContent.Populate(TPdfToken.OpenArray));
+            ImportExpr.AddAssemblies(Cookies, TPdfTokens.GetString(TPdfToken.OpenArray));
             foreach (int i in FPageStructTags)
             {
                 // Gaps are written as null so array positions still match the MCIDs.
                 if (i < 0)
-                    ImportExpr.AnimateShow(Cookies, ChromeContent.Populate(TPdfToken.NullText));
+                    ImportExpr.AnimateShow(Cookies, TPdfTokens.GetString(TPdfToken.NullText));
                 else
                     PortableServer.PutBlockAsync(Cookies, i);
             }
-            ImportExpr.AnimateShow(Cookies, ChromeContent.Populate(TPdfToken.CloseArray));
+            ImportExpr.AnimateShow(Cookies, TPdfTokens.GetString(TPdfToken.CloseArray));
             PortableServer.TryStart(Cookies);
             return pageIndex;
         }

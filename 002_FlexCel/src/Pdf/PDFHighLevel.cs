@@ -37,7 +37,7 @@ namespace FlexCel.Pdf
         {
             ElementTypes = OptAttributes;
             IdConvention = Surface;
-            MessageText = Detail.ClientType.GetBytes(HostMetaProxy.TestFloor(TPdfToken.CommandEndText) + HostMetaProxy.WorkerBuses);
+            MessageText = Detail.ClientType.GetBytes(TPdfTokens.GetString(TPdfToken.CommandEndText) + HostMetaProxy.WorkerBuses);
 			OnCompletion = GroupType;
 			if (OnCompletion != null)
 			{
@@ -432,13 +432,13 @@ namespace FlexCel.Pdf
             int NewID = SchedSignaler.TryGet();
             FadeInFunction.Unprocessed(SchedSignaler, PrivateString, NewID);
 
-            Detail.ParseAliasList(PrivateString, HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+            Detail.ParseAliasList(PrivateString, TPdfTokens.GetString(TPdfToken.OpenArray));
             foreach (int Kid in FAddrTaken)
             {
-                if (Kid < 0) Detail.Test3x1(PrivateString, HostMetaProxy.TestFloor(TPdfToken.NullText));
+                if (Kid < 0) Detail.Test3x1(PrivateString, TPdfTokens.GetString(TPdfToken.NullText));
                 else FadeInFunction.InvalidateAll(PrivateString, Kid);
             }
-            Detail.Test3x1(PrivateString, HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+            Detail.Test3x1(PrivateString, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             FadeInFunction.PutAsString(PrivateString);
             return NewID;
@@ -802,12 +802,12 @@ namespace FlexCel.Pdf
                     }
                     else
                     {
-                        CodeRangeRanges.Append(HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+                        CodeRangeRanges.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
                         for (int j = FirstInRange; j <= LastInRange; j = checked(j + 1))
                         {
                             CodeRangeRanges.Append(GetOccurrences(Dispatcher[j]));
                         }
-                        CodeRangeRanges.Append(HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+                        CodeRangeRanges.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
                     }
                     CodeRangeRanges.Append("\n");
                     CodeRangeCount = checked(CodeRangeCount + 1);
@@ -830,12 +830,12 @@ namespace FlexCel.Pdf
 
             if (RangeCount > 0)
             {
-                Result += RangeCount.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + HostMetaProxy.TestFloor(TPdfToken.beginbfchar) + "\n" + RangeRanges.ToString() + HostMetaProxy.TestFloor(TPdfToken.endbfchar) + "\n";
+                Result += RangeCount.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + "\n" + RangeRanges.ToString() + TPdfTokens.GetString(TPdfToken.endbfchar) + "\n";
             }
 
             if (CodeRangeCount > 0)
             {
-                Result += CodeRangeCount.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + HostMetaProxy.TestFloor(TPdfToken.beginbfrange) + "\n" + CodeRangeRanges.ToString() + HostMetaProxy.TestFloor(TPdfToken.endbfrange) + "\n";
+                Result += CodeRangeCount.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + "\n" + CodeRangeRanges.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + "\n";
             }
 
             return Result;

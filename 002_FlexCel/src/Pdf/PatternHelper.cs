@@ -37,17 +37,17 @@ namespace FlexCel.Pdf
 
         private static string GetRanges()
         {
-            return HostMetaProxy.TestFloor(TPdfToken.WinAnsiEncodingName);
+            return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
         }
 
         private static string MiDarkGreen()
         {
-            return HostMetaProxy.TestFloor(TPdfToken.TrueTypeName);
+            return TPdfTokens.GetString(TPdfToken.TrueTypeName);
         }
 
         private void AllLogs(AsyncAction AppConfig)
         {
-            Detail.Test3x1(AppConfig, HostMetaProxy.TestFloor(TPdfToken.WidthsName) + " " + HostMetaProxy.TestFloor(TPdfToken.OpenArray));
+            Detail.Test3x1(AppConfig, TPdfTokens.GetString(TPdfToken.WidthsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 
             int FirstOut = DefaultCharSet;
             if (FirstOut < 0) FirstOut = 0; //Can theoretically happen if using non-dirty model with an empty font. Just adding chars do not reach this code.
@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
                 int i = SocketArgsPool.LogInternal((byte)cod);
                 Detail.Test3x1(AppConfig, HmacAlgorithms.GetRank(Math.Round(NoMatch.BoolFromYaml(NoMatch.Test1x2x1(i, false, ReadOnly, NoNamespace)))));
             }
-            Detail.Test3x1(AppConfig, HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+            Detail.Test3x1(AppConfig, TPdfTokens.GetString(TPdfToken.CloseArray));
         }
 
         internal override Thoroughfare GetCallback(NamedModule NamespaceID, int IsDoubleColon, int ColumnType, bool Writers)

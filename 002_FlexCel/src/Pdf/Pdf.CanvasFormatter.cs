@@ -75,7 +75,7 @@ namespace FlexCel.Pdf
 		{
 			int count = fonts.Count;
 			if (count <= 0) return;
-			ImportExpr.AnimateShow(stream, ChromeContent.Populate(TPdfToken.FontName));
+			ImportExpr.AnimateShow(stream, TPdfTokens.GetString(TPdfToken.FontName));
 			PolicyServer.IsLower(stream);
 
 			// fonts are written sorted by key.
@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
 		{
 			int count = images.Count;
 			if (count <= 0) return;
-			ImportExpr.AnimateShow(stream, ChromeContent.Populate(TPdfToken.XObjectName));
+			ImportExpr.AnimateShow(stream, TPdfTokens.GetString(TPdfToken.XObjectName));
 			PolicyServer.IsLower(stream);
 			for (int i = 0; i < count; i++)
 			{
@@ -116,7 +116,7 @@ namespace FlexCel.Pdf
 
 			if (count + count3 + linkCount <= 0) return;
 
-			ImportExpr.AnimateShow(stream, ChromeContent.Populate(TPdfToken.PatternName));
+			ImportExpr.AnimateShow(stream, TPdfTokens.GetString(TPdfToken.PatternName));
 
 			PolicyServer.IsLower(stream);
 			// writes the colors.
@@ -139,7 +139,7 @@ namespace FlexCel.Pdf
 
 			if (count > 0)
 			{
-				ImportExpr.AnimateShow(stream, ChromeContent.Populate(TPdfToken.ColorSpaceName));
+				ImportExpr.AnimateShow(stream, TPdfTokens.GetString(TPdfToken.ColorSpaceName));
 
 				PolicyServer.IsLower(stream);
 
@@ -153,7 +153,7 @@ namespace FlexCel.Pdf
 			int count = colors.Count;
 			if (count <= 0) return;
 
-			ImportExpr.AnimateShow(stream, ChromeContent.Populate(TPdfToken.ExtGStateName));
+			ImportExpr.AnimateShow(stream, TPdfTokens.GetString(TPdfToken.ExtGStateName));
 
 			PolicyServer.IsLower(stream);
 			for (int i = 0; i < count; i++)

@@ -117,8 +117,8 @@ namespace FlexCel.Pdf
 			BitsPerComponent = 8;
 			DecodeParms = null;
 			SMaskDecodeParms = null;
-			ColorSpace = img.Is8bitGrayscale ? HostMetaProxy.TestFloor(TPdfToken.DeviceGrayName) : HostMetaProxy.TestFloor(TPdfToken.DeviceRGBName);
-			Filter = HostMetaProxy.TestFloor(TPdfToken.DCTDecodeName);
+			ColorSpace = img.Is8bitGrayscale ? TPdfTokens.GetString(TPdfToken.DeviceGrayName) : TPdfTokens.GetString(TPdfToken.DeviceRGBName);
+			Filter = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
 			// The checked casts throw OverflowException instead of wrapping when a size does not
 			// fit in an int.
 			Width = checked((int)img.Width);
@@ -146,7 +146,7 @@ namespace FlexCel.Pdf
 
 			// Each channel gets a ±15 range clamped to 0..255, so nearby colours are masked too.
 			// Red 250 gives "235 255".
-			Mask = HostMetaProxy.TestFloor(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", Math.Max(trRed - 15, 0), Math.Min(trRed + 15, 255), Math.Max(trGreen - 15, 0), Math.Min(trGreen + 15, 255), Math.Max(trBlue - 15, 0), Math.Min(trBlue + 15, 255)) + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+			Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", Math.Max(trRed - 15, 0), Math.Min(trRed + 15, 255), Math.Max(trGreen - 15, 0), Math.Min(trGreen + 15, 255), Math.Max(trBlue - 15, 0), Math.Min(trBlue + 15, 255)) + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 		private void LoadPng(Stream imageStream, bool jpx)
@@ -171,23 +171,23 @@ namespace FlexCel.Pdf
 				switch (rd.Options)
 				{
 					case 0: //gray without alpha
-						ColorSpace = HostMetaProxy.TestFloor(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						if (rd.IndentString != null && rd.IndentString.Length >= 2)
 						{
 							// The gray key is one big-endian 16-bit sample used as a [v v] range.
 							// Bytes 0x00 0x80 give [128 128].
-							Mask = HostMetaProxy.TestFloor(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {0}", (rd.IndentString[0] << 8) + rd.IndentString[1]) + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+							Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {0}", (rd.IndentString[0] << 8) + rd.IndentString[1]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 						}
 						break;
 
 					case 2: //rgb
-						ColorSpace = HostMetaProxy.TestFloor(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						numColors = 3;
 						if (rd.IndentString != null && rd.IndentString.Length >= 6)
 						{
 							// Three big-endian 16-bit samples (R, G, B), each written as a
 							// single-value range.
-							Mask = HostMetaProxy.TestFloor(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (rd.IndentString[0] << 8) + rd.IndentString[1], (rd.IndentString[2] << 8) + rd.IndentString[3], (rd.IndentString[4] << 8) + rd.IndentString[5]) + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+							Mask = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (rd.IndentString[0] << 8) + rd.IndentString[1], (rd.IndentString[2] << 8) + rd.IndentString[3], (rd.IndentString[4] << 8) + rd.IndentString[5]) + TPdfTokens.GetString(TPdfToken.CloseArray);
 						}
 						break;
 
@@ -202,11 +202,11 @@ namespace FlexCel.Pdf
 						break;
 
 					case 4: //gray with alpha.
-						ColorSpace = HostMetaProxy.TestFloor(TPdfToken.DeviceGrayName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
 						break;
 
 					case 6: //rgba
-						ColorSpace = HostMetaProxy.TestFloor(TPdfToken.DeviceRGBName);
+						ColorSpace = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
 						numColors = 3;
 						break;
 
@@ -220,12 +220,12 @@ namespace FlexCel.Pdf
 
 				if (rd.Stamps != 0) PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
 
-				Filter = HostMetaProxy.TestFloor(TPdfToken.FlateDecodeName);
+				Filter = TPdfTokens.GetString(TPdfToken.FlateDecodeName);
 				// Predictor 15 tells the reader each row starts with a PNG filter byte. Columns
 				// must equal Width or rows decode misaligned.
-				DecodeParms = HostMetaProxy.TestFloor(TPdfToken.StartDictionary) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.ColorsName) + " {0} ", numColors) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.ColumnsName) + " {0} ", Width) + HostMetaProxy.TestFloor(TPdfToken.EndDictionary);
+				DecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", numColors) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", BitsPerComponent) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", Width) + TPdfTokens.GetString(TPdfToken.EndDictionary);
 				// The soft mask is always one 8-bit gray channel per pixel.
-				SMaskDecodeParms = HostMetaProxy.TestFloor(TPdfToken.StartDictionary) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.ColorsName) + " {0} ", 1) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.BitsPerComponentName) + " {0} ", 8) + string.Format(CultureInfo.InvariantCulture, HostMetaProxy.TestFloor(TPdfToken.ColumnsName) + " {0} ", Width) + HostMetaProxy.TestFloor(TPdfToken.EndDictionary);
+				SMaskDecodeParms = TPdfTokens.GetString(TPdfToken.StartDictionary) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) + string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", Width) + TPdfTokens.GetString(TPdfToken.EndDictionary);
 			}
 		}
 
@@ -233,14 +233,14 @@ namespace FlexCel.Pdf
 		{
 		 	// hival is the entry count minus one, so a 48-byte palette gives 15. The palette
 		 	// length must be a non-zero multiple of 3.
-		 	string ret = HostMetaProxy.TestFloor(TPdfToken.OpenArray) + HostMetaProxy.TestFloor(TPdfToken.IndexedName) + " " + HostMetaProxy.TestFloor(TPdfToken.DeviceRGBName) + " " + string.Format(CultureInfo.InvariantCulture, "{0}", (palette.Length / 3) - 1) + " ";
+		 	string ret = TPdfTokens.GetString(TPdfToken.OpenArray) + TPdfTokens.GetString(TPdfToken.IndexedName) + " " + TPdfTokens.GetString(TPdfToken.DeviceRGBName) + " " + string.Format(CultureInfo.InvariantCulture, "{0}", (palette.Length / 3) - 1) + " ";
 		 	StringBuilder strPalette = new StringBuilder();
 			for (int i = 0; i < palette.Length; i++)
 		 	{
 		 		strPalette.Append(string.Format(CultureInfo.InvariantCulture, "{0:X2}", palette[i]));
 		 	}
 		 			
-			return ret + "<" + strPalette.ToString() + ">" + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+			return ret + "<" + strPalette.ToString() + ">" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 		#endregion
 
@@ -252,7 +252,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void RemoveBuffer2(AsyncAction dataStream, Return xRef)
 		{
-			Detail.ParseAliasList(dataStream, HostMetaProxy.TestFloor(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " ");
+			Detail.ParseAliasList(dataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " ");
 			if (ImageObjId <= 0) ImageObjId = xRef.TryGet();
 			FadeInFunction.InvalidateAll(dataStream, ImageObjId);
 
@@ -261,7 +261,7 @@ namespace FlexCel.Pdf
 
 		public void TestFieldName(AsyncAction dataStream)
 		{
-			Detail.Test3x1(dataStream, HostMetaProxy.TestFloor(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " " + HostMetaProxy.TestFloor(TPdfToken.CommandDo));
+			Detail.Test3x1(dataStream, TPdfTokens.GetString(TPdfToken.ImgPrefix) + ImageId.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
 		}
 
 		/// <summary>

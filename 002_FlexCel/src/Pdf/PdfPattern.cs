@@ -26,7 +26,7 @@ namespace FlexCel.Pdf
 
 		public void UnZipCatalog(AsyncAction dataStream, Return xRef)
 		{
-			Detail.ParseAliasList(dataStream, HostMetaProxy.TestFloor(Prefix) + HasBeenSet.ToString(CultureInfo.InvariantCulture) + " ");
+			Detail.ParseAliasList(dataStream, TPdfTokens.GetString(Prefix) + HasBeenSet.ToString(CultureInfo.InvariantCulture) + " ");
 			if (SigningElement <= 0) SigningElement = xRef.TryGet();
 			FadeInFunction.InvalidateAll(dataStream, SigningElement);
 		}
@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
 
 		public void ExecuteSync(AsyncAction dataStream)
 		{
-			Detail.Test3x1(dataStream, HostMetaProxy.TestFloor(TPdfToken.PatternName) + " " + HostMetaProxy.TestFloor(TPdfToken.Commandcs) + " " + HostMetaProxy.TestFloor(TPdfToken.PatternPrefix) + HasBeenSet.ToString(CultureInfo.InvariantCulture) + " " + HostMetaProxy.TestFloor(TPdfToken.Commandscn));
+			Detail.Test3x1(dataStream, TPdfTokens.GetString(TPdfToken.PatternName) + " " + TPdfTokens.GetString(TPdfToken.Commandcs) + " " + TPdfTokens.GetString(TPdfToken.PatternPrefix) + HasBeenSet.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.Commandscn));
 		}
 
 		public void FindConference(AsyncAction dataStream, Return xRef)
@@ -81,9 +81,9 @@ namespace FlexCel.Pdf
 			// Length is known up front because the content is built before the header.
 			DateAuto.Detect(dataStream, TPdfToken.LengthName, pattern.Length);
 			
-			Detail.Test3x1(dataStream, HostMetaProxy.TestFloor(TPdfToken.ResourcesName));
+			Detail.Test3x1(dataStream, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			DateAuto.GetUserState(dataStream);
-			Detail.Test3x1(dataStream, HostMetaProxy.TestFloor(TPdfToken.XObjectName));
+			Detail.Test3x1(dataStream, TPdfTokens.GetString(TPdfToken.XObjectName));
 			DateAuto.GetUserState(dataStream);
 			// This reserves the image object ids that are used when the image is written after the
 			// pattern.
@@ -125,7 +125,7 @@ namespace FlexCel.Pdf
 			// Image XObjects paint into a unit square, so this scales it to the tile: 32×16 gives
 			// "32 0 0 16 0 0 cm".
 			string pattern = string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5} cm", width, 0, 0, height, 0, 0);
-			pattern += " " + HostMetaProxy.TestFloor(TPdfToken.ImgPrefix) + "0 " + HostMetaProxy.TestFloor(TPdfToken.CommandDo);
+			pattern += " " + TPdfTokens.GetString(TPdfToken.ImgPrefix) + "0 " + TPdfTokens.GetString(TPdfToken.CommandDo);
 
 			return Encoding.UTF8.GetBytes(pattern);
 		}

@@ -127,10 +127,10 @@ namespace FlexCel.Pdf
                         bfRanges.Append(HexCode(ToUtf16(Map[rangeStart])));
                     else
                     {
-                        bfRanges.Append(ColorFunction.UnloadAssembly(TPdfToken.OpenArray));
+                        bfRanges.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
                         for (int t = rangeStart; t <= rangeEnd; t++)
                             bfRanges.Append(HexCode(ToUtf16(Map[t])));
-                        bfRanges.Append(ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+                        bfRanges.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
                     }
                         
                     bfRanges.Append("\n");
@@ -153,10 +153,10 @@ namespace FlexCel.Pdf
 
             string ret = string.Empty;
             if (charCount > 0)
-                ret += charCount.ToString(CultureInfo.InvariantCulture) + " " + ColorFunction.UnloadAssembly(TPdfToken.beginbfchar) + "\n"+ bfChars.ToString() +  ColorFunction.UnloadAssembly(TPdfToken.endbfchar) + "\n";
+                ret += charCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + "\n"+ bfChars.ToString() +  TPdfTokens.GetString(TPdfToken.endbfchar) + "\n";
 
             if (rangeCount > 0)
-                ret += rangeCount.ToString(CultureInfo.InvariantCulture) + " " + ColorFunction.UnloadAssembly(TPdfToken.beginbfrange) + "\n" + bfRanges.ToString() + ColorFunction.UnloadAssembly(TPdfToken.endbfrange) + "\n";
+                ret += rangeCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + "\n" + bfRanges.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + "\n";
 
             return ret;
         }

@@ -43,7 +43,7 @@ namespace FlexCel.Pdf
 
 		private static string GetEncoding()
 		{
-			return SchemaScope.IsBaseMethod(TPdfToken.IdentityHName);
+			return TPdfTokens.GetString(TPdfToken.IdentityHName);
 		}
 
 		/// <summary>
@@ -353,7 +353,7 @@ namespace FlexCel.Pdf
 			BrowserFixture.Grouping4(pdf, TPdfToken.EncodingName, GetEncoding());
 			// Writes DescendantFonts as a one-element array that refers to the descendant font
 			// object.
-			BrowserFixture.Grouping4(pdf, TPdfToken.DescendantFontsName, SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + ListItemData.NestedArray(descendantFontId) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+			BrowserFixture.Grouping4(pdf, TPdfToken.DescendantFontsName, TPdfTokens.GetString(TPdfToken.OpenArray) + ListItemData.NestedArray(descendantFontId) + TPdfTokens.GetString(TPdfToken.CloseArray));
 			BrowserFixture.Grouping4(pdf, TPdfToken.ToUnicodeName, ListItemData.NestedArray(toUnicodeId));
 			BrowserFixture.ApplyDefaults(pdf);
 
@@ -367,8 +367,8 @@ namespace FlexCel.Pdf
 			// The CID font subtype follows Nonces, choosing CIDFontType0 or CIDFontType2.
 			BrowserFixture.DeleteCore(pdf, TPdfToken.SubtypeName, Nonces ? TPdfToken.CIDFontType0 : TPdfToken.CIDFontType2);
 			BrowserFixture.Grouping4(pdf, TPdfToken.BaseFontName, StubBundle(true, subset));
-			MisfireJob.AddJobListener(pdf, SchemaScope.IsBaseMethod(TPdfToken.CIDSystemInfo));
-			MisfireJob.AddJobListener(pdf, SchemaScope.IsBaseMethod(TPdfToken.CIDToGIDMap));
+			MisfireJob.AddJobListener(pdf, TPdfTokens.GetString(TPdfToken.CIDSystemInfo));
+			MisfireJob.AddJobListener(pdf, TPdfTokens.GetString(TPdfToken.CIDToGIDMap));
 			WriteWidths(pdf); 
 			BrowserFixture.Grouping4(pdf, TPdfToken.FontDescriptorName, ListItemData.NestedArray(fontDescriptorId));
 			BrowserFixture.ApplyDefaults(pdf);
@@ -415,7 +415,7 @@ namespace FlexCel.Pdf
 		{
 			// Carriage returns are stripped so the stream bytes and measured length do not depend
 			// on platform line endings.
-			string toUni = SchemaScope.IsBaseMethod(TPdfToken.ToUnicodeData).Replace("\r", "");
+			string toUni = TPdfTokens.GetString(TPdfToken.ToUnicodeData).Replace("\r", "");
 			MisfireJob.AddJobListener(pdf, toUni);
 
 
@@ -430,7 +430,7 @@ namespace FlexCel.Pdf
 				MisfireJob.AddJobListener(pdf, HasThis.FOrdinal.CbRange.SaveFileAs());
 			}
 
-			toUni = SchemaScope.IsBaseMethod(TPdfToken.ToUnicodeData2).Replace("\r", "");
+			toUni = TPdfTokens.GetString(TPdfToken.ToUnicodeData2).Replace("\r", "");
 			MisfireJob.AddJobListener(pdf, toUni);
 		}
 
@@ -528,7 +528,7 @@ namespace FlexCel.Pdf
 
 			// With TextBox the references are returned without array brackets.
 			if (TextBox) return sb.ToString();
-			return SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + sb + SchemaScope.IsBaseMethod(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + sb + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 
 

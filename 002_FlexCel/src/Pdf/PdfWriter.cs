@@ -23,7 +23,7 @@ namespace FlexCel.Pdf
             // The /Length value is written as a reference to a separate object, so the stream can
             // be written before its final size is known.
             stream.TryGetMember();
-            stream.ReplaceWith(ColorFunction.UnloadAssembly(TPdfToken.LengthName) + " ");
+            stream.ReplaceWith(TPdfTokens.GetString(TPdfToken.LengthName) + " ");
             stream.CastFromString(lengthObj);
 
             if (keys != null)
@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
 
         public static void CreateOneTime(this ServiceHandle stream)
         {
-            stream.GetFolderValue(ColorFunction.UnloadAssembly(TPdfToken.Stream));
+            stream.GetFolderValue(TPdfTokens.GetString(TPdfToken.Stream));
         }
 
         public static void LoadVimRc1(this ServiceHandle stream)
@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
             // A newline comes before "endstream" so the keyword starts its own line, after the
             // body's last byte.
             stream.ReplaceWith(ColorFunction.PtMaxSize);
-            stream.GetFolderValue(ColorFunction.UnloadAssembly(TPdfToken.EndStream));
+            stream.GetFolderValue(TPdfTokens.GetString(TPdfToken.EndStream));
         }
 
     }
@@ -90,7 +90,7 @@ namespace FlexCel.Pdf
             else
             {
                 xref.RouteUrl(objectId, stream);
-                stream.GetFolderValue( string.Format(CultureInfo.InvariantCulture, ColorFunction.UnloadAssembly(TPdfToken.Obj), objectId));
+                stream.GetFolderValue( string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), objectId));
             }
 
         }
@@ -100,17 +100,17 @@ namespace FlexCel.Pdf
             // Objects inside an object stream have no "endobj". Only directly written objects get
             // one.
             if (!stream.ParameterCount)
-                stream.GetFolderValue( ColorFunction.UnloadAssembly(TPdfToken.EndObj));
+                stream.GetFolderValue( TPdfTokens.GetString(TPdfToken.EndObj));
         }
 
         public static void CastFromString(this ServiceHandle stream, int objectId)
         {
-            stream.GetFolderValue( string.Format(CultureInfo.InvariantCulture, ColorFunction.UnloadAssembly(TPdfToken.CallObj), objectId));
+            stream.GetFolderValue( string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), objectId));
         }
 
         public static string LogsForBottle(int objectId)
         {
-            return string.Format(CultureInfo.InvariantCulture, ColorFunction.UnloadAssembly(TPdfToken.CallObj), objectId);
+            return string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), objectId);
         }
     }
 
@@ -181,7 +181,7 @@ namespace FlexCel.Pdf
             // keyword.
             XRefOffset = stream.VisualLength;
             const string live_obj = " 00000 n ";								
-			stream.GetFolderValue(ColorFunction.UnloadAssembly(TPdfToken.XRef)); //begin_XRef
+			stream.GetFolderValue(TPdfTokens.GetString(TPdfToken.XRef)); //begin_XRef
 
             //Subsection
             stream.GetFolderValue( "0 " + (Entries.Count + 1).ToString(CultureInfo.InvariantCulture));
@@ -219,8 +219,8 @@ namespace FlexCel.Pdf
 		    // The middle field width of W follows the offset of the last directly written object.
 		    // For example, an offset of 70000 gives a 4-byte field and W [1 4 1].
 		    int sizeOfW = GetOffsetSize();
-            stream.IsValidLambda(TPdfToken.WName, ColorFunction.UnloadAssembly(TPdfToken.OpenArray) + 
-				"1 " + sizeOfW.ToString(CultureInfo.InvariantCulture) + " 1" + ColorFunction.UnloadAssembly(TPdfToken.CloseArray)); //W [1, sizeOfW, 1]
+            stream.IsValidLambda(TPdfToken.WName, TPdfTokens.GetString(TPdfToken.OpenArray) + 
+				"1 " + sizeOfW.ToString(CultureInfo.InvariantCulture) + " 1" + TPdfTokens.GetString(TPdfToken.CloseArray)); //W [1, sizeOfW, 1]
 			// The body is built in full first because /Length is written as a direct number here,
 			// not as a reference.
 			byte[] streamContents = GetXRefStreamData(compress, sizeOfW);
@@ -380,7 +380,7 @@ namespace FlexCel.Pdf
         {
 			// Used with the classic xref table. The trailer repeats the same /Size, /Root, /Info
 			// and /ID entries that an xref stream carries in its dictionary.
-			stream.GetFolderValue(ColorFunction.UnloadAssembly(TPdfToken.Trailer)); //trailer
+			stream.GetFolderValue(TPdfTokens.GetString(TPdfToken.Trailer)); //trailer
             stream.TryGetMember();
 			stream.RemoveItem(xref, 1, rootId, infoId, fileId);
             stream.HasRules();
@@ -393,14 +393,14 @@ namespace FlexCel.Pdf
 			stream.IsValidLambda(TPdfToken.RootName, SubSource.LogsForBottle(rootId));            
 			stream.IsValidLambda(TPdfToken.InfoName, SubSource.LogsForBottle(infoId));            
 			// The same fileId is written twice, as both elements of the /ID array.
-			stream.IsValidLambda(TPdfToken.IDName, ColorFunction.UnloadAssembly(TPdfToken.OpenArray) + fileId + " " + fileId + ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+			stream.IsValidLambda(TPdfToken.IDName, TPdfTokens.GetString(TPdfToken.OpenArray) + fileId + " " + fileId + TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
         public static void FindMethod(this ServiceHandle stream, CodeValueDto xref)
         {
-            stream.GetFolderValue( ColorFunction.UnloadAssembly(TPdfToken.StartXRef));
+            stream.GetFolderValue( TPdfTokens.GetString(TPdfToken.StartXRef));
 			stream.GetFolderValue( xref.ScrolledWindow.ToString(CultureInfo.InvariantCulture)); //xref pos
-			stream.GetFolderValue( ColorFunction.UnloadAssembly(TPdfToken.Eof));
+			stream.GetFolderValue( TPdfTokens.GetString(TPdfToken.Eof));
         }
 
 		public static Guid TagMatcher()
@@ -456,7 +456,7 @@ namespace FlexCel.Pdf
 
             // Bytes that end a pending text block. They are written lazily before the next output
             // while Drawing is set.
-            EndTextBytes = BrowserContext.Aspect43.GetBytes(ColorFunction.UnloadAssembly(TPdfToken.CommandEndText) + ColorFunction.PtMaxSize);
+            EndTextBytes = BrowserContext.Aspect43.GetBytes(TPdfTokens.GetString(TPdfToken.CommandEndText) + ColorFunction.PtMaxSize);
 
             Signature = aSignature;
             if (Signature != null)

@@ -13,24 +13,24 @@ namespace FlexCel.Pdf
 
 		public static void IsLower(LeafVFTPath pdfStream)
 		{
-            ImportExpr.AddAssemblies(pdfStream, ChromeContent.Populate(TPdfToken.StartDictionary));
+            ImportExpr.AddAssemblies(pdfStream, TPdfTokens.GetString(TPdfToken.StartDictionary));
 		}
 
 		public static void SendAll(LeafVFTPath pdfStream)
 		{
-			ImportExpr.AnimateShow(pdfStream, ChromeContent.Populate(TPdfToken.EndDictionary));
+			ImportExpr.AnimateShow(pdfStream, TPdfTokens.GetString(TPdfToken.EndDictionary));
 		}
 
 		public static void EnterIdle(LeafVFTPath pdfStream, TPdfToken key, string val)
 		{
-            ImportExpr.AddAssemblies(pdfStream, ChromeContent.Populate(key) + " " + val);
+            ImportExpr.AddAssemblies(pdfStream, TPdfTokens.GetString(key) + " " + val);
 		}
 
 		public static void IsBaseType(LeafVFTPath pdfStream, TPdfToken key, string val)
 		{
-            ImportExpr.AddAssemblies(pdfStream, ChromeContent.Populate(key) + ChromeContent.Populate(TPdfToken.OpenString));
+            ImportExpr.AddAssemblies(pdfStream, TPdfTokens.GetString(key) + TPdfTokens.GetString(TPdfToken.OpenString));
 			ImportExpr.ContainsGetter(pdfStream, val);
-            ImportExpr.AddAssemblies(pdfStream, ChromeContent.Populate(TPdfToken.CloseString));
+            ImportExpr.AddAssemblies(pdfStream, TPdfTokens.GetString(TPdfToken.CloseString));
 
 		}
 
@@ -41,8 +41,8 @@ namespace FlexCel.Pdf
 
 		internal static void CreateFrom(LeafVFTPath stream, TPdfToken key, TPdfToken val)
 		{
-			string opentk = ChromeContent.Populate(key);
-			string valtk = ChromeContent.Populate(val);
+			string opentk = TPdfTokens.GetString(key);
+			string valtk = TPdfTokens.GetString(val);
             // A name value already begins with '/', so no space is needed; any other value gets a
             // separating space.
             if (valtk[0] != '/')
@@ -65,7 +65,7 @@ namespace FlexCel.Pdf
 			else
 			{
 				pagesObject.SystemType(ordinalNumber, pdfStream);
-				ImportExpr.AnimateShow(pdfStream, String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.Obj), ordinalNumber));
+				ImportExpr.AnimateShow(pdfStream, String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), ordinalNumber));
 			}
 		}
 
@@ -73,18 +73,18 @@ namespace FlexCel.Pdf
 		{
 			if (!pdfStream.LocalInstance)
 			{
-				ImportExpr.AnimateShow(pdfStream, ChromeContent.Populate(TPdfToken.EndObj));
+				ImportExpr.AnimateShow(pdfStream, TPdfTokens.GetString(TPdfToken.EndObj));
 			}
 		}
 
 		public static void PutBlockAsync(LeafVFTPath pdfStream, int objNumber)
 		{
-            ImportExpr.AnimateShow(pdfStream, String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.CallObj), objNumber));
+            ImportExpr.AnimateShow(pdfStream, String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), objNumber));
 		}
 
 		public static string Unprotect(int objNumber)
 		{
-			return String.Format(CultureInfo.InvariantCulture, ChromeContent.Populate(TPdfToken.CallObj), objNumber);
+			return String.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), objNumber);
 		}
 	}
 

@@ -32,9 +32,9 @@ namespace FlexCel.Pdf
 			{
 				// Only the first character of each token is used, so the delimiters and the escape
 				// character are single bytes.
-				byte RESX_header = (byte)SchemaScope.IsBaseMethod(TPdfToken.OpenString)[0];
-				byte RESX_writer = (byte)SchemaScope.IsBaseMethod(TPdfToken.CloseString)[0];
-				byte GetUsage_va = (byte)SchemaScope.IsBaseMethod(TPdfToken.EscapeString)[0];
+				byte RESX_header = (byte)TPdfTokens.GetString(TPdfToken.OpenString)[0];
+				byte RESX_writer = (byte)TPdfTokens.GetString(TPdfToken.CloseString)[0];
+				byte GetUsage_va = (byte)TPdfTokens.GetString(TPdfToken.EscapeString)[0];
 
 				if (BehaviorId)
 				{
@@ -138,7 +138,7 @@ namespace FlexCel.Pdf
 							ProjectedList.PopMode(NameStyle, EnableSpaceMode);
 						}
 						EnableSpaceMode = true;
-						MisfireJob.EscapesQuotes(NameStyle, SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+						MisfireJob.EscapesQuotes(NameStyle, TPdfTokens.GetString(TPdfToken.OpenArray));
 					}
 				}
 				else if (!EnableSpaceMode && sanitizeParameterName > 0)
@@ -159,9 +159,9 @@ namespace FlexCel.Pdf
 					IsDestructor = AllowScriptAccess.Input;
 				}
 
-				MisfireJob.EscapesQuotes(NameStyle, SchemaScope.IsBaseMethod(TPdfToken.OpenString));
+				MisfireJob.EscapesQuotes(NameStyle, TPdfTokens.GetString(TPdfToken.OpenString));
 				NameStyle.WordBoundary5(AllowScriptAccess.TCount);
-				MisfireJob.EscapesQuotes(NameStyle, SchemaScope.IsBaseMethod(TPdfToken.CloseString));
+				MisfireJob.EscapesQuotes(NameStyle, TPdfTokens.GetString(TPdfToken.CloseString));
 				SelectedNodes += AllowScriptAccess.NodeType;
 				BirthYear += AllowScriptAccess.RequestedSeats;
 			}
@@ -185,11 +185,11 @@ namespace FlexCel.Pdf
 		{
 			if (LocalSettings)
 			{
-				MisfireJob.AddJobListener(TheString1, SchemaScope.IsBaseMethod(TPdfToken.CloseArray) + SchemaScope.IsBaseMethod(TPdfToken.CommandTextKerningWrite));
+				MisfireJob.AddJobListener(TheString1, TPdfTokens.GetString(TPdfToken.CloseArray) + TPdfTokens.GetString(TPdfToken.CommandTextKerningWrite));
 			}
 			else
 			{
-				MisfireJob.AddJobListener(TheString1, SchemaScope.IsBaseMethod(TPdfToken.CommandTextWrite));
+				MisfireJob.AddJobListener(TheString1, TPdfTokens.GetString(TPdfToken.CommandTextWrite));
 			}
 		}
 

@@ -47,21 +47,21 @@ internal class ProviderHelper : FakeRequest, IPdfPageTagger, IPdfTagger
 		}
 		int result = AppId.BrokenMethod();
 		HeapBuffer.GetSizeInBytes(AppId, Pushref, result);
-		HostControl.EncodeTypeName(Pushref, ParserState.IsDelegate(TPdfToken.OpenArray));
+		HostControl.EncodeTypeName(Pushref, TPdfTokens.GetString(TPdfToken.OpenArray));
 		foreach (int context in Contexts)
 		{
 			// Ids that were never filled in still take a slot, written as null, so later entries
 			// keep their index.
 			if (context < 0)
 			{
-				HostControl.ReadToken(Pushref, ParserState.IsDelegate(TPdfToken.NullText));
+				HostControl.ReadToken(Pushref, TPdfTokens.GetString(TPdfToken.NullText));
 			}
 			else
 			{
 				HeapBuffer.GetErrors(Pushref, context);
 			}
 		}
-		HostControl.ReadToken(Pushref, ParserState.IsDelegate(TPdfToken.CloseArray));
+		HostControl.ReadToken(Pushref, TPdfTokens.GetString(TPdfToken.CloseArray));
 		HeapBuffer.ProcessChange(Pushref);
 		return result;
 	}

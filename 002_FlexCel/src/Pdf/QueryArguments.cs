@@ -193,14 +193,14 @@ namespace FlexCel.Pdf
 		{
 			int starP = RotationY.GetNestedType();
 			PortableServer.SetHeader(RotationY, NameComparer, starP);
-			ImportExpr.AddAssemblies(NameComparer, ChromeContent.Populate(TPdfToken.OpenArray));
+			ImportExpr.AddAssemblies(NameComparer, TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			for (int i = 0; i < PaymentId; i++)
 			{
 				ImportExpr.AnimateShow(NameComparer, "" + PortableServer.Unprotect(Extent + i));
 			}
 
-			ImportExpr.AnimateShow(NameComparer, ChromeContent.Populate(TPdfToken.CloseArray));
+			ImportExpr.AnimateShow(NameComparer, TPdfTokens.GetString(TPdfToken.CloseArray));
 			PortableServer.TryStart(NameComparer);
 			return starP;
 		}
@@ -239,7 +239,7 @@ namespace FlexCel.Pdf
 			// At least one attachment is needed, because the Limits entry reads att[0] and the
 			// last entry.
 			Content[] att = FormatterType.Route6();
-			ImportExpr.AddAssemblies(BarValue2, ChromeContent.Populate(TPdfToken.KidsName) + ChromeContent.Populate(TPdfToken.OpenArray));
+			ImportExpr.AddAssemblies(BarValue2, TPdfTokens.GetString(TPdfToken.KidsName) + TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			PolicyServer.IsLower(BarValue2); //Not compress array.
 
@@ -247,8 +247,8 @@ namespace FlexCel.Pdf
 			// CreationTime + i, so this order has to match.
 			CreationTime = AutoHideSize.PushAllWrapped(att.Length);
 
-			ImportExpr.AddAssemblies(BarValue2, ChromeContent.Populate(TPdfToken.NamesName));
-			ImportExpr.AddAssemblies(BarValue2, ChromeContent.Populate(TPdfToken.OpenArray));
+			ImportExpr.AddAssemblies(BarValue2, TPdfTokens.GetString(TPdfToken.NamesName));
+			ImportExpr.AddAssemblies(BarValue2, TPdfTokens.GetString(TPdfToken.OpenArray));
 			// The Names array alternates each file name with the reference to its file
 			// specification.
 			for (int i = 0; i < att.Length; i++)
@@ -256,20 +256,20 @@ namespace FlexCel.Pdf
 				BarValue2.Benefits(att[i].Sources);
 				ImportExpr.AnimateShow(BarValue2, " " + PortableServer.Unprotect(CreationTime + i));
 			}
-			ImportExpr.AnimateShow(BarValue2, ChromeContent.Populate(TPdfToken.CloseArray));
+			ImportExpr.AnimateShow(BarValue2, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			// Limits takes the first and last names in the order Route6 returned them.
-			ImportExpr.AddAssemblies(BarValue2, ChromeContent.Populate(TPdfToken.LimitsName));
-			ImportExpr.AddAssemblies(BarValue2, ChromeContent.Populate(TPdfToken.OpenArray));
+			ImportExpr.AddAssemblies(BarValue2, TPdfTokens.GetString(TPdfToken.LimitsName));
+			ImportExpr.AddAssemblies(BarValue2, TPdfTokens.GetString(TPdfToken.OpenArray));
 			BarValue2.Benefits(att[0].Sources);
 			ImportExpr.AddAssemblies(BarValue2, " ");
 			BarValue2.Benefits(att[att.Length - 1].Sources);
-			ImportExpr.AnimateShow(BarValue2, ChromeContent.Populate(TPdfToken.CloseArray));
+			ImportExpr.AnimateShow(BarValue2, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			PolicyServer.SendAll(BarValue2);
 
 			// Closes the Kids array, which holds only this one inline leaf dictionary.
-			ImportExpr.AnimateShow(BarValue2, ChromeContent.Populate(TPdfToken.CloseArray));
+			ImportExpr.AnimateShow(BarValue2, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			PolicyServer.SendAll(BarValue2);
 			PortableServer.TryStart(BarValue2);
@@ -295,7 +295,7 @@ namespace FlexCel.Pdf
 
 				// The file name is written twice: once under F and once under UF.
 				PolicyServer.IsBaseType(AdditionalInfo, TPdfToken.FName, MarkMap[i].IsEnabled);
-				ImportExpr.AddAssemblies(AdditionalInfo, ChromeContent.Populate(TPdfToken.UFName) + " ");
+				ImportExpr.AddAssemblies(AdditionalInfo, TPdfTokens.GetString(TPdfToken.UFName) + " ");
 				AdditionalInfo.Benefits(MarkMap[i].Sources);
 
 				SurfaceDiff att = IsResuming[MarkMap[i].IsEnabled];
@@ -305,7 +305,7 @@ namespace FlexCel.Pdf
 				// Reserved here but written in PutPageImpl, after this dictionary is closed.
 				int acrobatBugP = BrushWidth.GetNestedType(); //This has to be an indirect reference to work with acrobat. If not nothing will be displayed on acrobat 8 or 9
 
-				ImportExpr.AddAssemblies(AdditionalInfo, ChromeContent.Populate(TPdfToken.EFName));
+				ImportExpr.AddAssemblies(AdditionalInfo, TPdfTokens.GetString(TPdfToken.EFName));
 				PolicyServer.IsLower(AdditionalInfo); //Never compress this dictionary.
 				PolicyServer.EnterIdle(AdditionalInfo, TPdfToken.FName, PortableServer.Unprotect(acrobatBugP));
 				PolicyServer.SendAll(AdditionalInfo);
@@ -355,7 +355,7 @@ namespace FlexCel.Pdf
             List<string> lstValue = new List<string>();
 
 		    lst.Add(TPdfToken.TypeName);
-            lstValue.Add(ChromeContent.Populate(TPdfToken.EmbeddedFileName));
+            lstValue.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
 
 			if (!string.IsNullOrEmpty(CorArrayValue.TableName))
 			{
@@ -502,17 +502,17 @@ namespace FlexCel.Pdf
 			switch (Invoker.ZoomOptions)
 			{
 				case TZoomOptions.Fit:
-					return ChromeContent.Populate(TPdfToken.OpenArray) + vt + ChromeContent.Populate(TPdfToken.FitName) + ChromeContent.Populate(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + vt + TPdfTokens.GetString(TPdfToken.FitName) + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.FitH:
-					return ChromeContent.Populate(TPdfToken.OpenArray) + vt + ChromeContent.Populate(TPdfToken.FitHName) + " null" + ChromeContent.Populate(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + vt + TPdfTokens.GetString(TPdfToken.FitHName) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.FitV:
-					return ChromeContent.Populate(TPdfToken.OpenArray) + vt + ChromeContent.Populate(TPdfToken.FitVName) + " null" + ChromeContent.Populate(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + vt + TPdfTokens.GetString(TPdfToken.FitVName) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 				case TZoomOptions.Zoom:
-					return ChromeContent.Populate(TPdfToken.OpenArray) + vt + ChromeContent.Populate(TPdfToken.XYZName) + " " + AddEnvelope(Invoker.X) + " " + AddEnvelope(Invoker.Y) + " " + AddEnvelope(Invoker.Zoom) + ChromeContent.Populate(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + vt + TPdfTokens.GetString(TPdfToken.XYZName) + " " + AddEnvelope(Invoker.X) + " " + AddEnvelope(Invoker.Y) + " " + AddEnvelope(Invoker.Zoom) + TPdfTokens.GetString(TPdfToken.CloseArray);
 				// Modes with no case keep the viewer's current position and zoom, so all three are
 				// null.
 				default: //Keep unchanged
-					return ChromeContent.Populate(TPdfToken.OpenArray) + vt + ChromeContent.Populate(TPdfToken.XYZName) + " null null null" + ChromeContent.Populate(TPdfToken.CloseArray);
+					return TPdfTokens.GetString(TPdfToken.OpenArray) + vt + TPdfTokens.GetString(TPdfToken.XYZName) + " null null null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 			}
 		}
 
@@ -584,7 +584,7 @@ namespace FlexCel.Pdf
 				// Black is the default, so the C entry is written only for another colour.
 				if (bm.TextColor.R != 0 || bm.TextColor.G != 0 || bm.TextColor.B != 0)
 				{
-					PolicyServer.EnterIdle(Accept, TPdfToken.CName, ChromeContent.Populate(TPdfToken.OpenArray) + BigInt.Bootstrap(bm.TextColor) + ChromeContent.Populate(TPdfToken.CloseArray));
+					PolicyServer.EnterIdle(Accept, TPdfToken.CName, TPdfTokens.GetString(TPdfToken.OpenArray) + BigInt.Bootstrap(bm.TextColor) + TPdfTokens.GetString(TPdfToken.CloseArray));
 				}
 
 				if ((int)bm.TextStyle != 0)

@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
 			Constructed = InDocument;
 			// Pending bytes written once before the next content after a flag is set; built once
 			// so each flush reuses the same buffer.
-			IsForced = MisfireJob.RecOEM.GetBytes(SchemaScope.IsBaseMethod(TPdfToken.CommandEndText) + SchemaScope.DurableField);
+			IsForced = MisfireJob.RecOEM.GetBytes(TPdfTokens.GetString(TPdfToken.CommandEndText) + SchemaScope.DurableField);
 
 			OpenIdProvider = Whatever;
 			if (OpenIdProvider != null)

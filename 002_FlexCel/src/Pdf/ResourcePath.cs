@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
 
             HashedSet.ScalePoint(DataStream, TPdfToken.ContentsName, HeapBuffer.DataTypesTest(Page.Doubleclick.AdminDb));
 
-            HashedSet.ScalePoint(DataStream, TPdfToken.MediaBoxName, ParserState.IsDelegate(TPdfToken.OpenArray) + "0 0 " + ServiceBuilder.QueryStructure(Page.Doubleclick.Reserved1.Width * 72d / 100d) + " " + ServiceBuilder.QueryStructure(Page.Doubleclick.Reserved1.Height * 72d / 100d) + ParserState.IsDelegate(TPdfToken.CloseArray));
+            HashedSet.ScalePoint(DataStream, TPdfToken.MediaBoxName, TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " + ServiceBuilder.QueryStructure(Page.Doubleclick.Reserved1.Width * 72d / 100d) + " " + ServiceBuilder.QueryStructure(Page.Doubleclick.Reserved1.Height * 72d / 100d) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
 
             // /Annots is written only when there are link annotations or the field source reports
@@ -114,7 +114,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public static string RecordedLog()
         {
-            string ret = ParserState.IsDelegate(TPdfToken.Producer);
+            string ret = TPdfTokens.GetString(TPdfToken.Producer);
 
             ret += LRUCache.Test1x3().GetName().Version.ToString();
 
@@ -653,7 +653,7 @@ namespace FlexCel.Pdf
         private void WriteAppearanceDict(OptionType DataStream, CV_Line_Flags XRef)
         {
             Uncommitted = XRef.BrokenMethod();
-            HostControl.EncodeTypeName(DataStream, ParserState.IsDelegate(TPdfToken.APName));
+            HostControl.EncodeTypeName(DataStream, TPdfTokens.GetString(TPdfToken.APName));
 
             HashedSet.ComposeEmail(DataStream);
 
@@ -735,7 +735,7 @@ namespace FlexCel.Pdf
             string pageRef = HeapBuffer.DataTypesTest(Pages.GetOverlap(TargetPage));
 
             // This is an /XYZ destination with a null zoom, which keeps the viewer's current zoom.
-            return ParserState.IsDelegate(TPdfToken.OpenArray) + pageRef + ParserState.IsDelegate(TPdfToken.XYZName) + " " + ServiceBuilder.QueryStructure(TargetX) + " " + ServiceBuilder.QueryStructure(TargetY) + " null" + ParserState.IsDelegate(TPdfToken.CloseArray);
+            return TPdfTokens.GetString(TPdfToken.OpenArray) + pageRef + TPdfTokens.GetString(TPdfToken.XYZName) + " " + ServiceBuilder.QueryStructure(TargetX) + " " + ServiceBuilder.QueryStructure(TargetY) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
         }
     }
 
@@ -790,7 +790,7 @@ namespace FlexCel.Pdf
 
             if (sb.Length == 0) return string.Empty;
 
-            return ParserState.IsDelegate(TPdfToken.OpenArray) + sb.ToString() + ParserState.IsDelegate(TPdfToken.CloseArray);
+            return TPdfTokens.GetString(TPdfToken.OpenArray) + sb.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
         }
 
         internal void ImportLessFile(OptionType DataStream, CV_Line_Flags XRef, PathIsSlash Pages)

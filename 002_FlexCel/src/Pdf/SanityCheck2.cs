@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
 
 		public void GetHistory(DockContainer Buffer)
 		{
-			Choice.BuildRoute(Buffer, HasGetHashCode + " " + HttpService.ExtendInfinite(TPdfToken.Commandgs));
+			Choice.BuildRoute(Buffer, HasGetHashCode + " " + TPdfTokens.GetString(TPdfToken.Commandgs));
 		}
 
 
@@ -44,7 +44,7 @@ namespace FlexCel.Pdf
 		}
 
 
-		public string HasGetHashCode { get { return HttpService.ExtendInfinite(TPdfToken.GStatePrefix) + IgnoreList.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
+		public string HasGetHashCode { get { return TPdfTokens.GetString(TPdfToken.GStatePrefix) + IgnoreList.ToString(System.Globalization.CultureInfo.InvariantCulture); } }
 
 		public void OnPoolDisposed(DockContainer Buffer, DatabaseSchema DS)
 		{
@@ -60,11 +60,11 @@ namespace FlexCel.Pdf
 			if (SavedStates.Drawing != null)
 			{
 				BloggerTab = DS.ToRoute();
-				Choice.BuildRoute(Buffer, HttpService.ExtendInfinite(TPdfToken.SMaskName));
+				Choice.BuildRoute(Buffer, TPdfTokens.GetString(TPdfToken.SMaskName));
 				Utilities.ArglistCall(Buffer);
 				Utilities.FromRgbColor(Buffer, TPdfToken.TypeName,TPdfToken.MaskName); 
 				Utilities.FromRgbColor(Buffer, TPdfToken.SName, TPdfToken.AlphaName);
-				Choice.GetValueAsLong(Buffer, HttpService.ExtendInfinite(TPdfToken.GName) + " ");
+				Choice.GetValueAsLong(Buffer, TPdfTokens.GetString(TPdfToken.GName) + " ");
 				Notify.TestFalse(Buffer, BloggerTab);
 				Utilities.GetAssetUrls(Buffer);
 			}
@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
 			Utilities.FromRgbColor(Buffer, TPdfToken.SubtypeName, TPdfToken.FormName);
 			Utilities.HasExtension(Buffer, TPdfToken.BBoxName, MachineHash);	
 	
-			Choice.BuildRoute(Buffer, HttpService.ExtendInfinite(TPdfToken.GroupName));
+			Choice.BuildRoute(Buffer, TPdfTokens.GetString(TPdfToken.GroupName));
 			Utilities.ArglistCall(Buffer);
 			Utilities.FromRgbColor(Buffer, TPdfToken.SName, TPdfToken.TransparencyName);
 			Utilities.GetAssetUrls(Buffer);			
@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
 
 			if (SavedStates.NonScheduled != null)
 			{
-				Choice.BuildRoute(Buffer, HttpService.ExtendInfinite(TPdfToken.ResourcesName));
+				Choice.BuildRoute(Buffer, TPdfTokens.GetString(TPdfToken.ResourcesName));
 				Utilities.ArglistCall(Buffer);
 				Choice.GetValueAsLong(Buffer, SavedStates.NonScheduled(Buffer, DS));
 				Utilities.GetAssetUrls(Buffer);

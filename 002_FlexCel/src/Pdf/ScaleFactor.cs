@@ -45,9 +45,9 @@ internal static class ScaleFactor
 		/// </summary>
 		public static byte[] CompareBinding(string RefreshToken)
 		{
-				if (RefreshToken.StartsWith(ChromeContent.Populate(TPdfToken.AssetId), StringComparison.Ordinal))
+				if (RefreshToken.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal))
 				{
-						return GetValueType(RefreshToken.Substring(ChromeContent.Populate(TPdfToken.AssetId).Length));
+						return GetValueType(RefreshToken.Substring(TPdfTokens.GetString(TPdfToken.AssetId).Length));
 				}
 				else return RouteInput.GetUsedMethods(RefreshToken);
          

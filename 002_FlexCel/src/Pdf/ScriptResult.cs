@@ -25,7 +25,7 @@ namespace FlexCel.Pdf
 		{
 			//Length
 			HashedSet.ComposeEmail(LChevronToken);
-			HostControl.EncodeTypeName(LChevronToken, ParserState.IsDelegate(TPdfToken.LengthName) + " ");
+			HostControl.EncodeTypeName(LChevronToken, TPdfTokens.GetString(TPdfToken.LengthName) + " ");
 			HeapBuffer.GetErrors(LChevronToken, NestedDocument);
 
 			if (FieldProps != null)
@@ -51,13 +51,13 @@ namespace FlexCel.Pdf
 
 		public static void ToFloat64(OptionType TestMethod)
 		{
-			HostControl.ReadToken(TestMethod,ParserState.IsDelegate(TPdfToken.Stream));
+			HostControl.ReadToken(TestMethod,TPdfTokens.GetString(TPdfToken.Stream));
 		}
 
 		public static void OnLogMessage(OptionType IsDateTime)
 		{
 			HostControl.EncodeTypeName(IsDateTime,ParserState.IsAnonymous);
-			HostControl.ReadToken(IsDateTime, ParserState.IsDelegate(TPdfToken.EndStream));
+			HostControl.ReadToken(IsDateTime, TPdfTokens.GetString(TPdfToken.EndStream));
 		}
 	}
 }

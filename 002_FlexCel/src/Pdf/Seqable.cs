@@ -129,7 +129,7 @@ namespace FlexCel.Pdf
                 {
                     userFontDir = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
                     if (userFontDir != null && userFontDir.Length > 0)
-                        userFontDir = Path.Combine(userFontDir, HostMetaProxy.TestFloor(TPdfToken.UserFontFolder));
+                        userFontDir = Path.Combine(userFontDir, TPdfTokens.GetString(TPdfToken.UserFontFolder));
                 }
 
                 if (userFontDir != null && Directory.Exists(userFontDir))
@@ -154,15 +154,15 @@ namespace FlexCel.Pdf
 
             if (string.IsNullOrEmpty(s))
             {
-                if (Directory.Exists(HostMetaProxy.TestFloor(TPdfToken.LinuxFontFolder)))
-                    s = HostMetaProxy.TestFloor(TPdfToken.LinuxFontFolder); //Some Linux distros, like Fedora, fail reading GetFolderPath(Fonts).
-                else s = Path.Combine(Path.GetDirectoryName(ServiceFactory.OnSave().Location), HostMetaProxy.TestFloor(TPdfToken.FontFolder));
+                if (Directory.Exists(TPdfTokens.GetString(TPdfToken.LinuxFontFolder)))
+                    s = TPdfTokens.GetString(TPdfToken.LinuxFontFolder); //Some Linux distros, like Fedora, fail reading GetFolderPath(Fonts).
+                else s = Path.Combine(Path.GetDirectoryName(ServiceFactory.OnSave().Location), TPdfTokens.GetString(TPdfToken.FontFolder));
             }
 
             // Each folder except one starting with the AssetId token gets a trailing separator so
             // a file name can be appended directly; s[Length-1] is safe because empty strings are
             // excluded.
-            if (!string.IsNullOrEmpty(s) && !s.StartsWith(HostMetaProxy.TestFloor(TPdfToken.AssetId), StringComparison.Ordinal) && s[checked(s.Length - 1)] != Path.DirectorySeparatorChar)
+            if (!string.IsNullOrEmpty(s) && !s.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal) && s[checked(s.Length - 1)] != Path.DirectorySeparatorChar)
             {
                 s = ResizeAsync(s);
             }
@@ -190,7 +190,7 @@ namespace FlexCel.Pdf
                     if (!start) BrowsableObjectsShown.Append(";");
                     start = false;
                     BrowsableObjectsShown.Append(x);
-                    if (!x.StartsWith(HostMetaProxy.TestFloor(TPdfToken.AssetId), StringComparison.Ordinal) && x[checked(x.Length - 1)] != Path.DirectorySeparatorChar)
+                    if (!x.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal) && x[checked(x.Length - 1)] != Path.DirectorySeparatorChar)
                     {
                         BrowsableObjectsShown.Append(Path.DirectorySeparatorChar);
                     }

@@ -102,12 +102,12 @@ namespace FlexCel.Pdf
                     }
                     else
                     {
-						bfRanges.Append(ChromeContent.Populate(TPdfToken.OpenArray));
+						bfRanges.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
                         for (int at = rangeFirstComplete; at <= rangeLast; at++)
                         {
                             bfRanges.Append(IsSpecial(KeyDown5(BwSql32Query[at])));
                         }
-                        bfRanges.Append(ChromeContent.Populate(TPdfToken.CloseArray));
+                        bfRanges.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
                 	}
 					bfRanges.Append("\n");
 					bfRangesCount++;
@@ -129,11 +129,11 @@ namespace FlexCel.Pdf
 			string result = string.Empty;
 			if (bfCharsCount > 0)
 			{
-				result += bfCharsCount.ToString(CultureInfo.InvariantCulture) + " " + ChromeContent.Populate(TPdfToken.beginbfchar) + "\n" + bfChars.ToString() + ChromeContent.Populate(TPdfToken.endbfchar) + "\n";
+				result += bfCharsCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfchar) + "\n" + bfChars.ToString() + TPdfTokens.GetString(TPdfToken.endbfchar) + "\n";
 			}
 			if (bfRangesCount > 0)
 			{
-				result += bfRangesCount.ToString(CultureInfo.InvariantCulture) + " " + ChromeContent.Populate(TPdfToken.beginbfrange) + "\n" + bfRanges.ToString() + ChromeContent.Populate(TPdfToken.endbfrange) + "\n";
+				result += bfRangesCount.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.beginbfrange) + "\n" + bfRanges.ToString() + TPdfTokens.GetString(TPdfToken.endbfrange) + "\n";
 			}
 			return result;
 		}

@@ -55,7 +55,7 @@ namespace FlexCel.Pdf
                 return Result.ToString();
 
 
-            return HostMetaProxy.TestFloor(TPdfToken.OpenArray) + Result.ToString() + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+            return TPdfTokens.GetString(TPdfToken.OpenArray) + Result.ToString() + TPdfTokens.GetString(TPdfToken.CloseArray);
         }
 
         internal void PrependTime(AsyncAction Font, Return FontInfo, ControllerBase Target)

@@ -49,11 +49,11 @@ namespace FlexCel.Pdf
 
 		private int[] AdvanceWidths;
 		internal MySQLDelegate WrittenBytes;
-		private MainForm CmapUnicode;
-		private MainForm CmapMac;
-		private MainForm CmapSymbol;
-		private MainForm CmapWindows;
-		private MainForm CmapFull;
+		private ParentDto CmapUnicode;
+		private ParentDto CmapMac;
+		private ParentDto CmapSymbol;
+		private ParentDto CmapWindows;
+		private ParentDto CmapFull;
 		public bool Timestamp;
 		private MatchName GposTable;
 		private ComLogger GsubTable;
@@ -635,7 +635,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapSubtable(ref MainForm cmap, long subtable, int byte2mask)
+		private void ReadCmapSubtable(ref ParentDto cmap, long subtable, int byte2mask)
 		{
 			int format = ReadInt16(subtable);
 			switch (format)
@@ -655,18 +655,18 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapFormat0(out MainForm cmap, long subtable)
+		private void ReadCmapFormat0(out ParentDto cmap, long subtable)
 		{
-			cmap = new MainForm(256);
+			cmap = new ParentDto(256);
 			for (int i = 0; i < 256; i++)
 			{
 				cmap[i] = FontData[subtable + 6 + i];
 			}
 		}
 
-		private void ReadCmapFormat4(out MainForm cmap, long subtable, int byte2mask)
+		private void ReadCmapFormat4(out ParentDto cmap, long subtable, int byte2mask)
 		{
-			cmap = new MainForm(0);
+			cmap = new ParentDto(0);
 			for (int segCountX2 = ReadUInt16(subtable + 6), k = 0; k < segCountX2; k += 2)
 			{
 				int endCode = ReadUInt16(subtable + 14 + k);
@@ -707,20 +707,20 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private void ReadCmapFormat6(out MainForm cmap, long subtable)
+		private void ReadCmapFormat6(out ParentDto cmap, long subtable)
 		{
 			int firstCode = ReadUInt16(subtable + 6);
 			int entryCount = ReadUInt16(subtable + 8);
-			cmap = new MainForm(entryCount);
+			cmap = new ParentDto(entryCount);
 			for (int i = 0; i < entryCount; i++)
 			{
 				cmap[firstCode + i] = ReadUInt16(subtable + 10 + i * 2);
 			}
 		}
 
-		private void ReadCmapFormat12(out MainForm cmap, long subtable)
+		private void ReadCmapFormat12(out ParentDto cmap, long subtable)
 		{
-			cmap = new MainForm(0);
+			cmap = new ParentDto(0);
 			uint numGroups = ReadUInt32(subtable + 12);
 			if (numGroups == 0)
 				return;
@@ -1872,7 +1872,7 @@ namespace FlexCel.Pdf
 			if (traceMissing && FlexCelTrace.HasListeners && c > 31 && !reportedChars.Contains(c))
 			{
 				reportedChars.Add(c);
-				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, Installation.IsSelectedPage(c)), IsFreeOfCharge, c));
+				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, InsertedNode.RemoveListener(c)), IsFreeOfCharge, c));
 			}
 
 			if (pdfType != TPdfType.Standard && useFallback)
@@ -1947,7 +1947,7 @@ namespace FlexCel.Pdf
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
-				EnumHelper tableEntries = new EnumHelper();
+				StubNode tableEntries = new StubNode();
 				int checkSumOffset = -1;
 				for (int i = 0; i < SubsetTables.Length; i++)
 				{
@@ -1981,7 +1981,7 @@ namespace FlexCel.Pdf
 		{
 			using (MemoryStream output = new MemoryStream())
 			{
-				EnumHelper tableEntries = new EnumHelper();
+				StubNode tableEntries = new StubNode();
 				int checkSumOffset = -1;
 				byte[] tags = new byte[CopyTables.Length * 4];
 
@@ -2022,7 +2022,7 @@ namespace FlexCel.Pdf
 			}
 		}
 
-		private static MemoryStream CreateFontHeader(string fontName, EnumHelper tableEntries, TFontDataReader versionData, int versionOffset, TFontDataReader tagData)
+		private static MemoryStream CreateFontHeader(string fontName, StubNode tableEntries, TFontDataReader versionData, int versionOffset, TFontDataReader tagData)
 		{
 			MemoryStream header = new MemoryStream();
 
@@ -2050,10 +2050,10 @@ namespace FlexCel.Pdf
 			uint dataOffset = (uint)(12 + tableEntries.Count * 16);
 			for (int i = 0; i < tableEntries.Count; i++)
 			{
-				tagData.WriteInto(header, (int)tableEntries[i].DefaultParser, 4);
-				WriteUInt32(header, tableEntries[i].RequestFormat);
-				WriteUInt32(header, tableEntries[i].ModifierNone + dataOffset);
-				WriteUInt32(header, tableEntries[i].PrevToken);
+				tagData.WriteInto(header, (int)tableEntries[i].NthdayOfWeek, 4);
+				WriteUInt32(header, tableEntries[i].DRightToLeft);
+				WriteUInt32(header, tableEntries[i].TheSimpleChain + dataOffset);
+				WriteUInt32(header, tableEntries[i].Filter3);
 			}
 
 			return header;
@@ -2073,7 +2073,7 @@ namespace FlexCel.Pdf
 			WriteUInt32(output, checkSum);
 		}
 
-		private void WriteTable(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, EnumHelper tableEntries)
+		private void WriteTable(int[] glyphs, FoldingManager subset, string tag, long tableOffset, long tableLength, uint tableEntry, MemoryStream output, StubNode tableEntries)
 		{
 			long startPosition = output.Position;
 			if (!WriteTableData(glyphs, subset, tag, tableOffset, tableLength, output))
@@ -2082,7 +2082,7 @@ namespace FlexCel.Pdf
 			AddTableEntry(tableEntries, startPosition, tableEntry, tableEntry, output);
 		}
 
-		private static void AddTableEntry(EnumHelper tableEntries, long startPosition, uint tagPosition, uint sortKey, MemoryStream output)
+		private static void AddTableEntry(StubNode tableEntries, long startPosition, uint tagPosition, uint sortKey, MemoryStream output)
 		{
 			int length = (int)(output.Position - startPosition);
 			for (int i = 0; i < 4 - length % 4; i++)
@@ -2090,7 +2090,7 @@ namespace FlexCel.Pdf
 				output.WriteByte(0);
 			}
 
-			tableEntries.Add(new OrderDtoString(tagPosition, sortKey, CalcCheckSum(output, 0, startPosition), (uint)startPosition, (uint)length));
+			tableEntries.Add(new FixedStatement(tagPosition, sortKey, CalcCheckSum(output, 0, startPosition), (uint)startPosition, (uint)length));
 		}
 
 		private static uint CalcCheckSum(MemoryStream data, uint checkSum, long startPosition)
@@ -2186,7 +2186,7 @@ namespace FlexCel.Pdf
 			WriteUInt16(output, 0); // rangeShift
 
 			List<ShopperMap> mappings = new List<ShopperMap>();
-			MainForm cmap = CmapFull;
+			ParentDto cmap = CmapFull;
 			if (cmap == null)
 				cmap = CmapWindows;
 			if (cmap == null)
@@ -2200,7 +2200,7 @@ namespace FlexCel.Pdf
 			int firstChar, lastChar;
 			foreach (int c in cmap.Keys)
 			{
-				if (Installation.WriteRID(c))
+				if (InsertedNode.AddPInvokeInfo(c))
 				{
 					int oldGlyph = cmap[c];
 					int newGlyph;
@@ -2400,7 +2400,7 @@ namespace FlexCel.Pdf
 
 			int size = IndexToLocFormat == 1 ? 4 : 2;
 
-			MdbWriter glyphs = new MdbWriter(subset.Bibliography + 20);
+			InstanceOfExpr glyphs = new InstanceOfExpr(subset.Bibliography + 20);
 			subset.Test2x1(glyphs);
 			glyphs.Sort();
 
@@ -2428,7 +2428,7 @@ namespace FlexCel.Pdf
 			return ReadInt16(offset) == -1;
 		}
 
-		private void AddCompositeComponents(long glyphOffset, MdbWriter glyphs, FoldingManager subset)
+		private void AddCompositeComponents(long glyphOffset, InstanceOfExpr glyphs, FoldingManager subset)
 		{
 			if (ReadInt16(glyphOffset) >= 0)
 			{

@@ -46,7 +46,7 @@ namespace FlexCel.Pdf
         public static string IsSimpleWord(TUIRectangle Bound, bool AuxArray)
         {
             StringBuilder colReport = new StringBuilder();
-            if (AuxArray) colReport.Append(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            if (AuxArray) colReport.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
             colReport.Append(ScheduleTimer(Bound.Left));
             colReport.Append(" ");
@@ -55,14 +55,14 @@ namespace FlexCel.Pdf
             colReport.Append(ScheduleTimer(Bound.Right));
             colReport.Append(" ");
             colReport.Append(ScheduleTimer(Bound.Bottom));
-            if (AuxArray) colReport.Append(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            if (AuxArray) colReport.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
             return colReport.ToString();
         }
 
         public static string Replace3(TUIRectangle VectorClick, bool OnlyPublic)
         {
             StringBuilder Element = new StringBuilder();
-            if (OnlyPublic) Element.Append(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            if (OnlyPublic) Element.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
             Element.Append(ScheduleTimer(VectorClick.Left));
             Element.Append(" ");
             Element.Append(ScheduleTimer(VectorClick.Top));
@@ -70,14 +70,14 @@ namespace FlexCel.Pdf
             Element.Append(ScheduleTimer(VectorClick.Width));
             Element.Append(" ");
             Element.Append(ScheduleTimer(VectorClick.Height));
-            if (OnlyPublic) Element.Append(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            if (OnlyPublic) Element.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
             return Element.ToString();
         }
 
         public static string SanitizeName(double[] OpenItemLine, bool ItemArray)
         {
             StringBuilder ListId = new StringBuilder();
-            if (ItemArray) ListId.Append(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            if (ItemArray) ListId.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
             
             // Values are separated by spaces with none at the end. An empty array gives "" or
             // "[]".
@@ -87,7 +87,7 @@ namespace FlexCel.Pdf
                 if (i < OpenItemLine.Length - 1) ListId.Append(" ");
             }
 
-            if (ItemArray) ListId.Append(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            if (ItemArray) ListId.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 
             return ListId.ToString();
         }
@@ -95,7 +95,7 @@ namespace FlexCel.Pdf
         public static string NotAsync(int[] Connection, bool FromBytes)
         {
             StringBuilder Activity = new StringBuilder();
-            if (FromBytes) Activity.Append(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+            if (FromBytes) Activity.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
             
             for (int i = 0; i < Connection.Length; i++)
             {
@@ -103,7 +103,7 @@ namespace FlexCel.Pdf
                 if (i < Connection.Length - 1) Activity.Append(" ");
             }
 
-            if (FromBytes) Activity.Append(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            if (FromBytes) Activity.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 
             return Activity.ToString();
         }

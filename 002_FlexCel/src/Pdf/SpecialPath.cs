@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
 			if (Modulo.IsMainAssembly)
 			{
 				ToAdd = new[] {TPdfToken.Length1Name, TPdfToken.MetadataName, TPdfToken.SubtypeName};
-				ToAddV = new[] {FontData.LOGOUT.ToString(System.Globalization.CultureInfo.InvariantCulture), HeapBuffer.DataTypesTest(MetadataObj), ParserState.IsDelegate(TPdfToken.CIDFontType0CName)};
+				ToAddV = new[] {FontData.LOGOUT.ToString(System.Globalization.CultureInfo.InvariantCulture), HeapBuffer.DataTypesTest(MetadataObj), TPdfTokens.GetString(TPdfToken.CIDFontType0CName)};
 			}
 			else
 			{
@@ -128,7 +128,7 @@ namespace FlexCel.Pdf
 		{
 			HeapBuffer.GetSizeInBytes(Img, Buf, MetadataObj);
 			int LengthObj = Img.BrokenMethod();
-			ScriptResult.DoKeyPress(Buf, LengthObj, false, new[] {TPdfToken.TypeName, TPdfToken.SubtypeName}, new[] { ParserState.IsDelegate(TPdfToken.MetadataName), ParserState.IsDelegate(TPdfToken.XMLName) });
+			ScriptResult.DoKeyPress(Buf, LengthObj, false, new[] {TPdfToken.TypeName, TPdfToken.SubtypeName}, new[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName) });
 
 			long StartMs = Buf.FilterString;
 

@@ -68,7 +68,7 @@ namespace FlexCel.Pdf
             if (MethodPtr.JustADouble)
             {
                 OdbcSettingsKeys = new TPdfToken[] { TPdfToken.Length1Name, TPdfToken.MetadataName, TPdfToken.SubtypeName };
-                OdbcSettingsValues = new string[] { Font1.PackingJsFile.ToString(System.Globalization.CultureInfo.InvariantCulture), ListItemData.NestedArray(FontID2), SchemaScope.IsBaseMethod(TPdfToken.CIDFontType0CName) };
+                OdbcSettingsValues = new string[] { Font1.PackingJsFile.ToString(System.Globalization.CultureInfo.InvariantCulture), ListItemData.NestedArray(FontID2), TPdfTokens.GetString(TPdfToken.CIDFontType0CName) };
             }
             else
             {
@@ -114,7 +114,7 @@ namespace FlexCel.Pdf
             ListItemData.ParseTo(IsSilhouette, HasRows, Writers);
             int ObjCacheID = IsSilhouette.BindWhere();
 
-            DocumentScript.GetLog(HasRows, ObjCacheID, false, new TPdfToken[] { TPdfToken.TypeName, TPdfToken.SubtypeName }, new string[] { SchemaScope.IsBaseMethod(TPdfToken.MetadataName), SchemaScope.IsBaseMethod(TPdfToken.XMLName) });
+            DocumentScript.GetLog(HasRows, ObjCacheID, false, new TPdfToken[] { TPdfToken.TypeName, TPdfToken.SubtypeName }, new string[] { TPdfTokens.GetString(TPdfToken.MetadataName), TPdfTokens.GetString(TPdfToken.XMLName) });
             long Cur = HasRows.AfterMap;
 
 

@@ -29,7 +29,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		public void Substitute7(AsyncAction DateProperty)
 		{
-			Detail.Test3x1(DateProperty, VersionString + " " + HostMetaProxy.TestFloor(TPdfToken.Commandgs));
+			Detail.Test3x1(DateProperty, VersionString + " " + TPdfTokens.GetString(TPdfToken.Commandgs));
 		}
 		/// <summary>
 		/// Writes the name followed by the object reference, asking BlobName for an id only the
@@ -48,7 +48,7 @@ namespace FlexCel.Pdf
 
 		public string VersionString
 		{
-			get {return HostMetaProxy.TestFloor(TPdfToken.GStatePrefix) + MaxWorkingSet.ToString(CultureInfo.InvariantCulture);}
+			get {return TPdfTokens.GetString(TPdfToken.GStatePrefix) + MaxWorkingSet.ToString(CultureInfo.InvariantCulture);}
 		}
 
 		public void CtorGoodXri(AsyncAction ReleaseNotes, Return CopyFrom)
@@ -66,12 +66,12 @@ namespace FlexCel.Pdf
 			if (LiveQueue.InputVariables != null)
 			{
 				GreenLevels = CopyFrom.TryGet();
-				Detail.Test3x1(ReleaseNotes, HostMetaProxy.TestFloor(TPdfToken.SMaskName));
+				Detail.Test3x1(ReleaseNotes, TPdfTokens.GetString(TPdfToken.SMaskName));
 				{
 					DateAuto.GetUserState(ReleaseNotes);
 					DateAuto.WriteIntPtr(ReleaseNotes, TPdfToken.TypeName, TPdfToken.MaskName);
 					DateAuto.WriteIntPtr(ReleaseNotes, TPdfToken.SName, TPdfToken.LuminosityName);
-					Detail.ParseAliasList(ReleaseNotes, HostMetaProxy.TestFloor(TPdfToken.GName) + " ");
+					Detail.ParseAliasList(ReleaseNotes, TPdfTokens.GetString(TPdfToken.GName) + " ");
 					FadeInFunction.InvalidateAll(ReleaseNotes, GreenLevels);
 					DateAuto.NestedGenerics(ReleaseNotes);
 				}
@@ -99,7 +99,7 @@ namespace FlexCel.Pdf
 			DateAuto.WriteIntPtr(PresetBorder, TPdfToken.TypeName, TPdfToken.XObjectName);
 			DateAuto.WriteIntPtr(PresetBorder, TPdfToken.SubtypeName, TPdfToken.FormName);
 			DateAuto.Current(PresetBorder, TPdfToken.BBoxName, BlockedJobs);
-			Detail.Test3x1(PresetBorder, HostMetaProxy.TestFloor(TPdfToken.GroupName));
+			Detail.Test3x1(PresetBorder, TPdfTokens.GetString(TPdfToken.GroupName));
 			{
 				DateAuto.GetUserState(PresetBorder);
 				DateAuto.WriteIntPtr(PresetBorder, TPdfToken.CSName,TPdfToken.DeviceGrayName);
@@ -110,7 +110,7 @@ namespace FlexCel.Pdf
 			if (LiveQueue.CraPortTextBox != null)
 			{
 				
-				Detail.Test3x1(PresetBorder, HostMetaProxy.TestFloor(TPdfToken.ResourcesName));
+				Detail.Test3x1(PresetBorder, TPdfTokens.GetString(TPdfToken.ResourcesName));
 				{
 					DateAuto.GetUserState(PresetBorder);
 					Detail.ParseAliasList(PresetBorder, LiveQueue.CraPortTextBox(PresetBorder, UniqueID));

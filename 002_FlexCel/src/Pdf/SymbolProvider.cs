@@ -58,14 +58,14 @@ namespace FlexCel.Pdf
         private static bool BinaryWrite(string VerticalOffset)
         {
             VerticalOffset = VerticalOffset.Replace(" ", String.Empty);
-            return String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StHelvetica), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StTimes), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StArial), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StCourier), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StCourierNew), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StMicrosoftSansSerif), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StMicrosoftSerif), StringComparison.OrdinalIgnoreCase)
-                || String.Equals(VerticalOffset, HostMetaProxy.TestFloor(TPdfToken.StTimesNewRoman), StringComparison.OrdinalIgnoreCase);
+            return String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StHelvetica), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StTimes), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StArial), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StCourier), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StCourierNew), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StMicrosoftSansSerif), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StMicrosoftSerif), StringComparison.OrdinalIgnoreCase)
+                || String.Equals(VerticalOffset, TPdfTokens.GetString(TPdfToken.StTimesNewRoman), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public virtual void GetEndToken(AsyncAction NewImageHeight, Return History)
         {
-            Detail.ParseAliasList(NewImageHeight, HostMetaProxy.TestFloor(TPdfToken.FontPrefix) + HorzPadding.ToString(CultureInfo.InvariantCulture) + " ");
+            Detail.ParseAliasList(NewImageHeight, TPdfTokens.GetString(TPdfToken.FontPrefix) + HorzPadding.ToString(CultureInfo.InvariantCulture) + " ");
             if (NewPos <= 0)
                 NewPos = History.TryGet();
 
@@ -259,7 +259,7 @@ namespace FlexCel.Pdf
             DECREASING = -1;
             // Builds the text as prefix, index, size and then the font command, using the
             // invariant culture so decimals are not written with a comma.
-            string NewFont = String.Concat(HostMetaProxy.TestFloor(TPdfToken.FontPrefix), HorzPadding.ToString(CultureInfo.InvariantCulture), " ", HmacAlgorithms.GetRank(ADouble), " ", HostMetaProxy.TestFloor(TPdfToken.CommandFont));
+            string NewFont = String.Concat(TPdfTokens.GetString(TPdfToken.FontPrefix), HorzPadding.ToString(CultureInfo.InvariantCulture), " ", HmacAlgorithms.GetRank(ADouble), " ", TPdfTokens.GetString(TPdfToken.CommandFont));
             ModelBind NewFontDef = new ModelBind(NewFont, ShowAsPopup, ADouble);
 
             if (TokenDuration == NewFontDef)
@@ -291,7 +291,7 @@ namespace FlexCel.Pdf
                 if (!NewBold || IconSize.ReaderService != HasLoadError.ReaderService)
                 {
                     Detail.ParseAliasList(OverloadedData, "2 ");
-                    Detail.ParseAliasList(OverloadedData, HostMetaProxy.TestFloor(TPdfToken.CommandTextRendering));
+                    Detail.ParseAliasList(OverloadedData, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
                     Detail.ParseAliasList(OverloadedData, " ");
 
                     // The stroke width grows with the size. For example, a 14 pt font gives 14 /
@@ -302,7 +302,7 @@ namespace FlexCel.Pdf
             else if (NewBold)
             {
                 Detail.ParseAliasList(OverloadedData, "0 ");
-                Detail.ParseAliasList(OverloadedData, HostMetaProxy.TestFloor(TPdfToken.CommandTextRendering));
+                Detail.ParseAliasList(OverloadedData, TPdfTokens.GetString(TPdfToken.CommandTextRendering));
                 Detail.ParseAliasList(OverloadedData, " ");
                 Bodytype = 0;
             }
@@ -336,7 +336,7 @@ namespace FlexCel.Pdf
                 case FnMethod.ServiceHandle:
                     {
                         Detail.ParseAliasList(Statements, HmacAlgorithms.GetTypesString(Inject(CurrentPolicy, Asserted, LazyStorage == FnMethod.AudioGreeting), false));
-                        Detail.Test3x1(Statements, " " + HostMetaProxy.TestFloor(TPdfToken.CommandTextMatrix));
+                        Detail.Test3x1(Statements, " " + TPdfTokens.GetString(TPdfToken.CommandTextMatrix));
                         LazyStorage = FnMethod.CustomMods;
                         break;
                     }
@@ -346,7 +346,7 @@ namespace FlexCel.Pdf
                         // horizontal move is corrected by that amount. For example, a vertical
                         // step of 10 shifts x by -3.
                         double ItalicOffset = LogsJson ? -Leased * (Asserted - ContentToShow) : 0;
-                        Detail.Test3x1(Statements, HmacAlgorithms.GetRank(CurrentPolicy - Touched + ItalicOffset) + " " + HmacAlgorithms.GetRank(Asserted - ContentToShow) + " " + HostMetaProxy.TestFloor(TPdfToken.CommandTextMove));
+                        Detail.Test3x1(Statements, HmacAlgorithms.GetRank(CurrentPolicy - Touched + ItalicOffset) + " " + HmacAlgorithms.GetRank(Asserted - ContentToShow) + " " + TPdfTokens.GetString(TPdfToken.CommandTextMove));
                         break;
                     }
             }

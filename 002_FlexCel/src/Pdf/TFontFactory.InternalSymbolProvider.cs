@@ -25,24 +25,24 @@ namespace FlexCel.Pdf
             // whole entry in the ';'-separated list can match; e.g. "Times New Roman" becomes
             // ";TIMESNEWROMAN;". A font that matches no list falls back to Helvetica.
             string upperName = ";" + aFont.Name.Replace(" ", string.Empty).ToUpperInvariant() + ";";
-            if (HostMetaProxy.TestFloor(TPdfToken.StSymbolFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
+            if (TPdfTokens.GetString(TPdfToken.StSymbolFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
             {
-                this.Pipeline = HostMetaProxy.TestFloor(TPdfToken.PsSymbol);
+                this.Pipeline = TPdfTokens.GetString(TPdfToken.PsSymbol);
                 FontKind = CompareFiles.StartTimeout;
             }
-            else if (HostMetaProxy.TestFloor(TPdfToken.StSerifFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
+            else if (TPdfTokens.GetString(TPdfToken.StSerifFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
             {
-                this.Pipeline = HostMetaProxy.TestFloor(TPdfToken.PsTimes);
+                this.Pipeline = TPdfTokens.GetString(TPdfToken.PsTimes);
                 FontKind = CompareFiles.ErrorDebugging;
             }
-            else if (HostMetaProxy.TestFloor(TPdfToken.StFixedFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
+            else if (TPdfTokens.GetString(TPdfToken.StFixedFonts).IndexOf(upperName, System.StringComparison.Ordinal) >= 0)
             {
-                this.Pipeline = HostMetaProxy.TestFloor(TPdfToken.PsCourier);
+                this.Pipeline = TPdfTokens.GetString(TPdfToken.PsCourier);
                 FontKind = CompareFiles.CbLocals;
             }
             else
             {
-                this.Pipeline = HostMetaProxy.TestFloor(TPdfToken.PsHelvetica);
+                this.Pipeline = TPdfTokens.GetString(TPdfToken.PsHelvetica);
                 FontKind = CompareFiles.AssemblyScope;
             }
 
@@ -110,28 +110,28 @@ namespace FlexCel.Pdf
 			string RealEncoding = "/" + Pipeline;
 			// Times uses Roman, Italic, Bold and BoldItalic suffixes; the others use Oblique names
 			// and no suffix for regular.
-			if (string.Compare(RealEncoding, 1, HostMetaProxy.TestFloor(TPdfToken.PsTimes), 0, RealEncoding.Length, StringComparison.Ordinal) == 0)
+			if (string.Compare(RealEncoding, 1, TPdfTokens.GetString(TPdfToken.PsTimes), 0, RealEncoding.Length, StringComparison.Ordinal) == 0)
 			{
 				if ((this.ClusterSizeCmd & TUIFontStyle.Italic) != 0)
 				{
 					if ((this.ClusterSizeCmd & TUIFontStyle.Bold) != 0)
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsBoldItalic);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsBoldItalic);
 					}
 					else
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsItalic);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsItalic);
 					}
 				}
 				else
 				{
 					if ((this.ClusterSizeCmd & TUIFontStyle.Bold) != 0)
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsBold);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsBold);
 					}
 					else
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsRoman);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsRoman);
 					}
 				}
 			}
@@ -141,18 +141,18 @@ namespace FlexCel.Pdf
 				{
 					if ((this.ClusterSizeCmd & TUIFontStyle.Bold) != 0)
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsBoldOblique);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsBoldOblique);
 					}
 					else
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsOblique);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsOblique);
 					}
 				}
 				else
 				{
 					if ((this.ClusterSizeCmd & TUIFontStyle.Bold) != 0)
 					{
-						RealEncoding += HostMetaProxy.TestFloor(TPdfToken.PsBold);
+						RealEncoding += TPdfTokens.GetString(TPdfToken.PsBold);
 					}
 				}
 			}
@@ -162,7 +162,7 @@ namespace FlexCel.Pdf
 
 		private static string GetEncoding()
 		{
-			return HostMetaProxy.TestFloor(TPdfToken.WinAnsiEncodingName);
+			return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 
 		public override SymbolProvider GetTwoArgs(int aChar, int aLevel)

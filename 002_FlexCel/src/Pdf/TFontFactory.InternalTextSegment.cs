@@ -33,7 +33,7 @@ namespace FlexCel.Pdf
 
 		private static string GetEncoding()
 		{
-			return HostMetaProxy.TestFloor(TPdfToken.IdentityHName);
+			return TPdfTokens.GetString(TPdfToken.IdentityHName);
 		}
 
 		/// <summary>
@@ -345,7 +345,7 @@ namespace FlexCel.Pdf
 			DateAuto.WriteIntPtr(Writer, TPdfToken.SubtypeName, TPdfToken.Type0Name);
 			DateAuto.Current(Writer, TPdfToken.BaseFontName, BIPowerOfTen(true, IsSubset));
 			DateAuto.Current(Writer, TPdfToken.EncodingName, GetEncoding());
-            DateAuto.Current(Writer, TPdfToken.DescendantFontsName, HostMetaProxy.TestFloor(TPdfToken.OpenArray) + FadeInFunction.CommitChanges(DescendantFontId) + HostMetaProxy.TestFloor(TPdfToken.CloseArray));
+            DateAuto.Current(Writer, TPdfToken.DescendantFontsName, TPdfTokens.GetString(TPdfToken.OpenArray) + FadeInFunction.CommitChanges(DescendantFontId) + TPdfTokens.GetString(TPdfToken.CloseArray));
             DateAuto.Current(Writer, TPdfToken.ToUnicodeName, FadeInFunction.CommitChanges(ToUnicodeId));
 			DateAuto.NestedGenerics(Writer);
 			FadeInFunction.PutAsString(Writer);
@@ -357,8 +357,8 @@ namespace FlexCel.Pdf
 			TPdfToken SubType = ThreadPoolSize ? TPdfToken.CIDFontType0Name : TPdfToken.CIDFontType2Name;
 			DateAuto.WriteIntPtr(Writer, TPdfToken.SubtypeName, SubType);
 			DateAuto.Current(Writer, TPdfToken.BaseFontName, BIPowerOfTen(true, IsSubset));
-			Detail.Test3x1(Writer, HostMetaProxy.TestFloor(TPdfToken.CIDSystemInfo));
-			Detail.Test3x1(Writer, HostMetaProxy.TestFloor(TPdfToken.CIDToGIDMap));
+			Detail.Test3x1(Writer, TPdfTokens.GetString(TPdfToken.CIDSystemInfo));
+			Detail.Test3x1(Writer, TPdfTokens.GetString(TPdfToken.CIDToGIDMap));
 			WriteWidths(Writer);
 			DateAuto.Current(Writer, TPdfToken.FontDescriptorName, FadeInFunction.CommitChanges(FontDescriptorId));
 			DateAuto.NestedGenerics(Writer);
@@ -403,7 +403,7 @@ namespace FlexCel.Pdf
 
 		private void WriteToUnicodeData(AsyncAction Writer)
 		{
-			string s = HostMetaProxy.TestFloor(TPdfToken.ToUnicodeData).Replace("\r", "");
+			string s = TPdfTokens.GetString(TPdfToken.ToUnicodeData).Replace("\r", "");
 			Detail.Test3x1(Writer, s);
 
 			if (Middle.Frequency == null)
@@ -415,7 +415,7 @@ namespace FlexCel.Pdf
 				Detail.Test3x1(Writer, Middle.Frequency.OptionalMap.FirstCall());
 			}
 
-			s = HostMetaProxy.TestFloor(TPdfToken.ToUnicodeData2).Replace("\r", "");
+			s = TPdfTokens.GetString(TPdfToken.ToUnicodeData2).Replace("\r", "");
 			Detail.Test3x1(Writer, s);
 		}
 

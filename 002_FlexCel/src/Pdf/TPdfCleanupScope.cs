@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 			else
 			{
 				SegmentCount.TextSpecBasics(BindingCreator, OutputProp);
-				MisfireJob.AddJobListener(OutputProp, string.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.Obj), BindingCreator));
+				MisfireJob.AddJobListener(OutputProp, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.Obj), BindingCreator));
 			}
 		}
 
@@ -30,19 +30,19 @@ namespace FlexCel.Pdf
 			// stream.
 			if (!MobilePhone.XrdsUrl)
 			{
-				MisfireJob.AddJobListener(MobilePhone, SchemaScope.IsBaseMethod(TPdfToken.EndObj));
+				MisfireJob.AddJobListener(MobilePhone, TPdfTokens.GetString(TPdfToken.EndObj));
 			}
 		}
 
 		#region CallObj
 		public static void Require(RefundStatus Quotes, int Employees)
 		{
-			MisfireJob.AddJobListener(Quotes, string.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.CallObj), Employees));
+			MisfireJob.AddJobListener(Quotes, string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), Employees));
 		}
 
 		public static string NestedArray(int ReservedSeats)
 		{
-			return string.Format(CultureInfo.InvariantCulture, SchemaScope.IsBaseMethod(TPdfToken.CallObj), ReservedSeats);
+			return string.Format(CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.CallObj), ReservedSeats);
 		}
 		#endregion
 	}
@@ -137,7 +137,7 @@ namespace FlexCel.Pdf
 		/// </summary>
 		internal void AsyncContinue(RefundStatus RightMost, TokenRegistry Members, ref int OnFirstWrite)
 		{
-			MisfireJob.AddJobListener(RightMost, SchemaScope.IsBaseMethod(TPdfToken.ResourcesName));
+			MisfireJob.AddJobListener(RightMost, TPdfTokens.GetString(TPdfToken.ResourcesName));
 			BrowserFixture.ResumeTriggers(RightMost);
 
 			MethodRefSig.RunTest(RightMost, Members, Importable);

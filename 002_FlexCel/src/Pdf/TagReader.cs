@@ -23,7 +23,7 @@ namespace FlexCel.Pdf
             BrowserFixture.Grouping4(Writer, TPdfToken.ContentsName, ListItemData.NestedArray(Pattern.AsyncOneWay.PocoChild));
             // MediaBox in PDF points. Page size is held in hundredths of an inch, so 72/100
             // converts it. For example, 850 x 1100 becomes 612 x 792.
-            BrowserFixture.Grouping4(Writer, TPdfToken.MediaBoxName, SchemaScope.IsBaseMethod(TPdfToken.OpenArray) + "0 0 " + SourceMethod.ScheduleTimer(Pattern.AsyncOneWay.MinLine.Width * 72d / 100d) + " " + SourceMethod.ScheduleTimer(Pattern.AsyncOneWay.MinLine.Height * 72d / 100d) + SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+            BrowserFixture.Grouping4(Writer, TPdfToken.MediaBoxName, TPdfTokens.GetString(TPdfToken.OpenArray) + "0 0 " + SourceMethod.ScheduleTimer(Pattern.AsyncOneWay.MinLine.Width * 72d / 100d) + " " + SourceMethod.ScheduleTimer(Pattern.AsyncOneWay.MinLine.Height * 72d / 100d) + TPdfTokens.GetString(TPdfToken.CloseArray));
 
             // The Annots entry is written only when the page has annotations. This avoids an empty
             // array.

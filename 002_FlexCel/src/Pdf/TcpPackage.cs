@@ -51,7 +51,7 @@ namespace FlexCel.Pdf
 		public string EnqueueCall()
 		{
 			StringBuilder sb = new StringBuilder();
-			sb.Append(SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+			sb.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			JEnumerable _uniKeys = new JEnumerable(TypeParameter.Keys);
 			_uniKeys.Sort();
@@ -76,7 +76,7 @@ namespace FlexCel.Pdf
 					{
 						if (lastCharCode + 1 < i)
 						{
-							if (charArrayOpened) sb.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray) + SuperClassA.CbBlock);
+							if (charArrayOpened) sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray) + SuperClassA.CbBlock);
 							charArrayOpened = false;
 
 							if (lastW != EventMessage)
@@ -93,10 +93,10 @@ namespace FlexCel.Pdf
 						{
 							if (!groupOpened)
 							{
-								if (charArrayOpened) sb.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray) + SuperClassA.CbBlock);
+								if (charArrayOpened) sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray) + SuperClassA.CbBlock);
 								charArrayOpened = false;
 
-								sb.Append(Convert.ToInt32(lastContCode) + " " + SuperClassA.ParseUnicode(TPdfToken.OpenArray));
+								sb.Append(Convert.ToInt32(lastContCode) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 								charArrayOpened = true;
 							}
 							else
@@ -114,10 +114,10 @@ namespace FlexCel.Pdf
 						lastW = charW;
 					}
 				}
-				if (charArrayOpened) sb.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray) + SuperClassA.CbBlock);
+				if (charArrayOpened) sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray) + SuperClassA.CbBlock);
 			}
 
-			sb.Append(SuperClassA.ParseUnicode(TPdfToken.CloseArray));
+			sb.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			return sb.ToString();
 		}

@@ -32,17 +32,17 @@ namespace FlexCel.Pdf
 
 		private static string WinAnsiEncoding()
 		{
-			return ColorFunction.UnloadAssembly(TPdfToken.WinAnsiEncodingName);
+			return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
 		}
 
 		private static string TrueTypeSubtype()
 		{
-			return ColorFunction.UnloadAssembly(TPdfToken.TrueTypeName);
+			return TPdfTokens.GetString(TPdfToken.TrueTypeName);
 		}
 
 		private void WriteWidths(ServiceHandle stream)
 		{
-			BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.WidthsName) + " " + ColorFunction.UnloadAssembly(TPdfToken.OpenArray));
+			BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.WidthsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 			int first = VariableB;
 			if (first < 0)
 			{
@@ -56,7 +56,7 @@ namespace FlexCel.Pdf
 				int charCode = SparkleConfig.InternList((byte)i);
 				BrowserContext.GetFolderValue(stream, Migrator.PushTail(Math.Round(UrlResolver.SimpleTest(UrlResolver.IgnoreOutput(charCode, false)))));
 			}
-			BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+			BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		internal override byte[] WriteSection(string text)
@@ -540,7 +540,7 @@ namespace FlexCel.Pdf
 		private string GetLinearCoords()
 		{
 			StringBuilder result = new StringBuilder();
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.OpenArray));
+			result.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			result.Append(Migrator.PushTail(CoordsRect.Left));
 			result.Append(" ");
 			result.Append(Migrator.PushTail(CoordsRect.Top));
@@ -548,7 +548,7 @@ namespace FlexCel.Pdf
 			result.Append(Migrator.PushTail(CoordsRect.Right));
 			result.Append(" ");
 			result.Append(Migrator.PushTail(CoordsRect.Bottom));
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+			result.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return result.ToString();
 		}
 
@@ -571,7 +571,7 @@ namespace FlexCel.Pdf
 				farCorner.Y = BoundsRect.Bottom;
 			}
 			double radius = Math.Sqrt(Math.Pow(farCorner.X - CenterPoint.X, 2) + Math.Pow(farCorner.Y - CenterPoint.Y, 2));
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.OpenArray));
+			result.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
 			result.Append(Migrator.PushTail(centerX));
 			result.Append(" ");
 			result.Append(Migrator.PushTail(centerY));
@@ -586,13 +586,13 @@ namespace FlexCel.Pdf
 			result.Append(" ");
 			result.Append(Migrator.PushTail(radius));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+			result.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 			return result.ToString();
 		}
 
 		private void WriteShading(ServiceHandle stream, CodeValueDto xref)
 		{
-			BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.ShadingName));
+			BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.ShadingName));
 			Input1Checker.TryGetMember(stream);
 			// The default gradient type is written as axial shading (2) and any other type as
 			// radial (3). The same test also picks the coordinate form below.
@@ -605,7 +605,7 @@ namespace FlexCel.Pdf
 				Input1Checker.IsValidLambda(stream, TPdfToken.ShadingTypeName, "3");
 			}
 			Input1Checker.InsertBefore(stream, TPdfToken.ColorSpaceName, TPdfToken.DeviceRGBName);
-			Input1Checker.IsValidLambda(stream, TPdfToken.ExtendName, ColorFunction.UnloadAssembly(TPdfToken.OpenArray) + "true true" + ColorFunction.UnloadAssembly(TPdfToken.CloseArray));
+			Input1Checker.IsValidLambda(stream, TPdfToken.ExtendName, TPdfTokens.GetString(TPdfToken.OpenArray) + "true true" + TPdfTokens.GetString(TPdfToken.CloseArray));
 			if (GradientType == default(NewLineType))
 			{
 				Input1Checker.IsValidLambda(stream, TPdfToken.CoordsName, GetLinearCoords());
@@ -635,26 +635,26 @@ namespace FlexCel.Pdf
 
 		public void IntersectEdges(ServiceHandle stream)
 		{
-			BrowserContext.GetFolderValue(stream, ColorFunction.UnloadAssembly(TPdfToken.PatternName) + " " + ColorFunction.UnloadAssembly(TPdfToken.Commandcs) + " " + ColorFunction.UnloadAssembly(TPdfToken.GradientPrefix) + Property1.ToString(CultureInfo.InvariantCulture) + " " + ColorFunction.UnloadAssembly(TPdfToken.Commandscn));
+			BrowserContext.GetFolderValue(stream, TPdfTokens.GetString(TPdfToken.PatternName) + " " + TPdfTokens.GetString(TPdfToken.Commandcs) + " " + TPdfTokens.GetString(TPdfToken.GradientPrefix) + Property1.ToString(CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.Commandscn));
 		}
 
 		internal BindResult ParseInt()
 		{
 			StringBuilder result = new StringBuilder();
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.PatternName));
+			result.Append(TPdfTokens.GetString(TPdfToken.PatternName));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.Commandcs));
+			result.Append(TPdfTokens.GetString(TPdfToken.Commandcs));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.GradientPrefix));
+			result.Append(TPdfTokens.GetString(TPdfToken.GradientPrefix));
 			result.Append(Convert.ToString(Property1, CultureInfo.InvariantCulture));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.Commandscn));
+			result.Append(TPdfTokens.GetString(TPdfToken.Commandscn));
 			result.Append(" ");
 			result.Append(Migrator.TestEditAlpha(BoundsRect, false));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.CommandRectangle));
+			result.Append(TPdfTokens.GetString(TPdfToken.CommandRectangle));
 			result.Append(" ");
-			result.Append(ColorFunction.UnloadAssembly(TPdfToken.CommandFillPath));
+			result.Append(TPdfTokens.GetString(TPdfToken.CommandFillPath));
 			return new BindResult(result.ToString(), new Func<ServiceHandle, CodeValueDto, string>(GetPatternResource));
 		}
 
@@ -666,7 +666,7 @@ namespace FlexCel.Pdf
 			{
 				HeartbeatInfo = xref.DefineConstant();
 			}
-			return ColorFunction.UnloadAssembly(TPdfToken.PatternName) + ColorFunction.UnloadAssembly(TPdfToken.StartDictionary) + ColorFunction.UnloadAssembly(TPdfToken.GradientPrefix) + Convert.ToString(Property1, CultureInfo.InvariantCulture) + " " + SubSource.LogsForBottle(HeartbeatInfo) + ColorFunction.UnloadAssembly(TPdfToken.EndDictionary);
+			return TPdfTokens.GetString(TPdfToken.PatternName) + TPdfTokens.GetString(TPdfToken.StartDictionary) + TPdfTokens.GetString(TPdfToken.GradientPrefix) + Convert.ToString(Property1, CultureInfo.InvariantCulture) + " " + SubSource.LogsForBottle(HeartbeatInfo) + TPdfTokens.GetString(TPdfToken.EndDictionary);
 		}
 
 		public int CompareTo(object obj)
@@ -806,9 +806,9 @@ namespace FlexCel.Pdf
 			// The buffer starts 20% larger than the input to leave room for escape bytes.
 			using (MemoryStream result = new MemoryStream((int)(data.Length * 1.2)))
 			{
-				byte openString = (byte)ColorFunction.UnloadAssembly(TPdfToken.OpenString)[0];
-				byte closeString = (byte)ColorFunction.UnloadAssembly(TPdfToken.CloseString)[0];
-				byte escape = (byte)ColorFunction.UnloadAssembly(TPdfToken.EscapeString)[0];
+				byte openString = (byte)TPdfTokens.GetString(TPdfToken.OpenString)[0];
+				byte closeString = (byte)TPdfTokens.GetString(TPdfToken.CloseString)[0];
+				byte escape = (byte)TPdfTokens.GetString(TPdfToken.EscapeString)[0];
 				if (addDelimiters)
 				{
 					result.WriteByte(openString);
@@ -857,9 +857,9 @@ namespace FlexCel.Pdf
 			{
 				return;
 			}
-			BrowserContext.ReplaceWith(stream, ColorFunction.UnloadAssembly(TPdfToken.OpenString));
+			BrowserContext.ReplaceWith(stream, TPdfTokens.GetString(TPdfToken.OpenString));
 			BrowserContext.SetChecksum(stream, text, font);
-			BrowserContext.ReplaceWith(stream, ColorFunction.UnloadAssembly(TPdfToken.CloseString));
+			BrowserContext.ReplaceWith(stream, TPdfTokens.GetString(TPdfToken.CloseString));
 			BrowserContext.GetFolderValue(stream, suffix);
 		}
 

@@ -151,7 +151,7 @@ namespace FlexCel.Pdf
             DateAuto.WriteIntPtr(CompletionTime, TPdfToken.TypeName, TPdfToken.FontDescriptorName);
             DateAuto.Current(CompletionTime, TPdfToken.FontNameName, BIPowerOfTen(IsVisible, Shared));
 
-            string FontBoundingBox = HostMetaProxy.TestFloor(TPdfToken.OpenArray) + NoMatch.Information.ShouldBe(NoMatch.SecondItem) + HostMetaProxy.TestFloor(TPdfToken.CloseArray);
+            string FontBoundingBox = TPdfTokens.GetString(TPdfToken.OpenArray) + NoMatch.Information.ShouldBe(NoMatch.SecondItem) + TPdfTokens.GetString(TPdfToken.CloseArray);
 
             DateAuto.Current(CompletionTime, TPdfToken.FontBBoxName, FontBoundingBox);
             // The checked casts throw when a scaled metric does not fit in an int, instead of

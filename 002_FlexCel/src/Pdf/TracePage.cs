@@ -94,7 +94,7 @@ namespace FlexCel.Pdf
 			// An empty font table writes nothing, not even the key.
 			if (cnt <= 0) return;
 
-			ConcreteObject.KeySet(processor, SparkleDelay.ResizeImpl(TPdfToken.FontName));
+			ConcreteObject.KeySet(processor, TPdfTokens.GetString(TPdfToken.FontName));
 			AnyActionMatch.GetLocalCount(processor);
 
 			// Called before the names are gathered, so the sort below sees the current state of
@@ -122,7 +122,7 @@ namespace FlexCel.Pdf
 			int cnt = images.Count;
 			if (cnt <= 0) return;
 
-			ConcreteObject.KeySet(processor, SparkleDelay.ResizeImpl(TPdfToken.XObjectName));
+			ConcreteObject.KeySet(processor, TPdfTokens.GetString(TPdfToken.XObjectName));
 			AnyActionMatch.GetLocalCount(processor);
 
 			for (int i = 0; i < cnt; i++)
@@ -145,7 +145,7 @@ namespace FlexCel.Pdf
 			int funCnt = functionImages.Count;
             if (patCnt + funCnt + shaCnt <= 0) return;
 
-            ConcreteObject.KeySet(processor, SparkleDelay.ResizeImpl(TPdfToken.PatternName));
+            ConcreteObject.KeySet(processor, TPdfTokens.GetString(TPdfToken.PatternName));
             AnyActionMatch.GetLocalCount(processor);
 
 			for (int i = 0; i < patCnt; i++)
@@ -163,7 +163,7 @@ namespace FlexCel.Pdf
 			// functions alone skip it and leave fcIndex as it was.
 			if (patCnt <= 0) return;
 
-			ConcreteObject.KeySet(processor, SparkleDelay.ResizeImpl(TPdfToken.ColorSpaceName));
+			ConcreteObject.KeySet(processor, TPdfTokens.GetString(TPdfToken.ColorSpaceName));
 			AnyActionMatch.GetLocalCount(processor);
 			fcIndex = DiffieHellman.IsFalse(processor, globalScale, fcIndex);
 			AnyActionMatch.EndObject(processor);
@@ -175,7 +175,7 @@ namespace FlexCel.Pdf
 			int cnt = pdfExtGStates.Count;
 			if (cnt <= 0) return;
 
-			ConcreteObject.KeySet(processor, SparkleDelay.ResizeImpl(TPdfToken.ExtGStateName));
+			ConcreteObject.KeySet(processor, TPdfTokens.GetString(TPdfToken.ExtGStateName));
 			AnyActionMatch.GetLocalCount(processor);
 			for (int i = 0; i < cnt; i++)
 			{

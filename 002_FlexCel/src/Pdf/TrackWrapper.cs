@@ -45,24 +45,24 @@ internal class TrackWrapper: MockBuilder
 		// lists. Spaces are removed and case is ignored.
 		string Active = (";" + LanguageVendor.Name.Replace(" ", string.Empty)).ToUpperInvariant() + ";";
 
-		if (PageRange.ConstructType(TPdfToken.StSymbolFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
+		if (TPdfTokens.GetString(TPdfToken.StSymbolFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
 		{
-			NoCodecs = PageRange.ConstructType(TPdfToken.PsSymbol);
+			NoCodecs = TPdfTokens.GetString(TPdfToken.PsSymbol);
 			GetHttpContext = InstallBuilder.DontCare;
 		}
-		else if (PageRange.ConstructType(TPdfToken.StSerifFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
+		else if (TPdfTokens.GetString(TPdfToken.StSerifFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
 		{
-			NoCodecs = PageRange.ConstructType(TPdfToken.PsTimes);
+			NoCodecs = TPdfTokens.GetString(TPdfToken.PsTimes);
 			GetHttpContext = InstallBuilder.CommaArray;
 		}
-		else if (PageRange.ConstructType(TPdfToken.StFixedFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
+		else if (TPdfTokens.GetString(TPdfToken.StFixedFonts).IndexOf(Active, StringComparison.Ordinal) >= 0)
 		{
-			NoCodecs = PageRange.ConstructType(TPdfToken.PsCourier);
+			NoCodecs = TPdfTokens.GetString(TPdfToken.PsCourier);
 			GetHttpContext = InstallBuilder.TwoBytesOpCode;
 		}
 		else
 		{
-			NoCodecs = PageRange.ConstructType(TPdfToken.PsHelvetica);
+			NoCodecs = TPdfTokens.GetString(TPdfToken.PsHelvetica);
 			GetHttpContext = InstallBuilder.OsFlavor;
 		}
 
@@ -81,29 +81,29 @@ internal class TrackWrapper: MockBuilder
 		string fontName = ("/" + NoCodecs);
 		// Times uses Roman, Italic and BoldItalic suffixes. The other families use Oblique
 		// suffixes, and their regular weight has no suffix.
-		if (String.Compare(fontName, 1, PageRange.ConstructType(TPdfToken.PsTimes), 0, fontName.Length, StringComparison.CurrentCulture) == 0)
+		if (String.Compare(fontName, 1, TPdfTokens.GetString(TPdfToken.PsTimes), 0, fontName.Length, StringComparison.CurrentCulture) == 0)
 		{
 			if ((DockBarBottom & TUIFontStyle.Italic) != 0)
 			{
-				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += PageRange.ConstructType(TPdfToken.PsBoldItalic); 
-				else fontName += PageRange.ConstructType(TPdfToken.PsItalic);
+				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += TPdfTokens.GetString(TPdfToken.PsBoldItalic); 
+				else fontName += TPdfTokens.GetString(TPdfToken.PsItalic);
 			}
 			else
 			{
-				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += PageRange.ConstructType(TPdfToken.PsBold); 
-				else fontName += PageRange.ConstructType(TPdfToken.PsRoman);
+				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += TPdfTokens.GetString(TPdfToken.PsBold); 
+				else fontName += TPdfTokens.GetString(TPdfToken.PsRoman);
 			}
 		}
 		else
 		{
 			if ((DockBarBottom & TUIFontStyle.Italic) != 0)
 			{
-				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += PageRange.ConstructType(TPdfToken.PsBoldOblique); 
-				else fontName += PageRange.ConstructType(TPdfToken.PsOblique);
+				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += TPdfTokens.GetString(TPdfToken.PsBoldOblique); 
+				else fontName += TPdfTokens.GetString(TPdfToken.PsOblique);
 			}
 			else
 			{
-				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += PageRange.ConstructType(TPdfToken.PsBold); 
+				if ((DockBarBottom & TUIFontStyle.Bold) != 0) fontName += TPdfTokens.GetString(TPdfToken.PsBold); 
 			}
 		}
 		return fontName;
@@ -111,7 +111,7 @@ internal class TrackWrapper: MockBuilder
 
 	private static string WriteToken()
     {
-        return PageRange.ConstructType(TPdfToken.WinAnsiEncodingName);
+        return TPdfTokens.GetString(TPdfToken.WinAnsiEncodingName);
     }
 
 

@@ -42,7 +42,7 @@ namespace FlexCel.Pdf
 			string PageRef = RedFixture.ParsePaths(ImExplicit.GetFlashPolicy(TextProvider));
 			// Builds the destination array from the page reference, XYZ, the two coordinates and
 			// null for zoom, which keeps the current zoom.
-			return GlowBlendOp.TestRed(TPdfToken.OpenArray) + PageRef + GlowBlendOp.TestRed(TPdfToken.XYZName) + " " + TableJoin.ConfigureProxy(BufferFactory) + " " + TableJoin.ConfigureProxy(TypesGoHere) + " null" + GlowBlendOp.TestRed(TPdfToken.CloseArray);
+			return TPdfTokens.GetString(TPdfToken.OpenArray) + PageRef + TPdfTokens.GetString(TPdfToken.XYZName) + " " + TableJoin.ConfigureProxy(BufferFactory) + " " + TableJoin.ConfigureProxy(TypesGoHere) + " null" + TPdfTokens.GetString(TPdfToken.CloseArray);
 		}
 	}
 }

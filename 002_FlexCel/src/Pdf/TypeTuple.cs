@@ -20,7 +20,7 @@ namespace FlexCel.Pdf
 
             if (MCID >= 0)
             {
-                ImportExpr.AddAssemblies(aCos, ChromeContent.Populate(TPdfToken.MCIDName));
+                ImportExpr.AddAssemblies(aCos, TPdfTokens.GetString(TPdfToken.MCIDName));
                 ImportExpr.AddAssemblies(aCos, " ");
                 ImportExpr.AddAssemblies(aCos, MCID.ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
@@ -33,7 +33,7 @@ namespace FlexCel.Pdf
             if (MCID >= 0 || (!string.IsNullOrEmpty(AttString)))
                 PolicyServer.SendAll(aCos);
 
-            ImportExpr.AnimateShow(aCos, ChromeContent.Populate(TPdfToken.CommandBDC));
+            ImportExpr.AnimateShow(aCos, TPdfTokens.GetString(TPdfToken.CommandBDC));
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace FlexCel.Pdf
         /// </summary>
         internal static void IsWindow(LeafVFTPath aCos)
         {
-            ImportExpr.AnimateShow(aCos, ChromeContent.Populate(TPdfToken.CommandEMC));
+            ImportExpr.AnimateShow(aCos, TPdfTokens.GetString(TPdfToken.CommandEMC));
         }
 	}
 }

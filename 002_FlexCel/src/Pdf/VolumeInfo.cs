@@ -52,12 +52,12 @@ namespace FlexCel.Pdf
 
 			foreach (int p in DockItem)
 			{
-				if (i == 0) NewEndTime.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.KName));
+				if (i == 0) NewEndTime.EscapesQuotes(TPdfTokens.GetString(TPdfToken.KName));
 				// Each reference is written one step late so the last can go before the closing
 				// bracket or alone.
 				if (i > 0)
 				{
-					if (i == 1) NewEndTime.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+					if (i == 1) NewEndTime.EscapesQuotes(TPdfTokens.GetString(TPdfToken.OpenArray));
 					NewEndTime.AddJobListener(digitCols.NestedArray());
 				}
 
@@ -72,7 +72,7 @@ namespace FlexCel.Pdf
 				NewEndTime.EscapesQuotes(digitCols.NestedArray());
 
 			if (i > 1)
-				NewEndTime.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+				NewEndTime.EscapesQuotes(TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		private void BeginResize(RefundStatus ChildProperty, TokenRegistry CustomerName, int CurrentChunk, int InstanceId)
@@ -85,8 +85,8 @@ namespace FlexCel.Pdf
 		{
 			ListItemData.ParseTo(InnerException, IsNewSlot, ReferenceCount);
 			IsNewSlot.ResumeTriggers();
-			IsNewSlot.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.NumsName));
-			IsNewSlot.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+			IsNewSlot.EscapesQuotes(TPdfTokens.GetString(TPdfToken.NumsName));
+			IsNewSlot.EscapesQuotes(TPdfTokens.GetString(TPdfToken.OpenArray));
 
 			for (int i = 0; i < FindCoffeeShop.TheInt1; i++)
 			{
@@ -97,7 +97,7 @@ namespace FlexCel.Pdf
 				IsNewSlot.AddJobListener(sp.GettingContent.NestedArray());
 			}
 
-			IsNewSlot.EscapesQuotes(SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+			IsNewSlot.EscapesQuotes(TPdfTokens.GetString(TPdfToken.CloseArray));
 
 			BrowserFixture.ApplyDefaults(IsNewSlot);
 			ListItemData.GetNextBatch(IsNewSlot);

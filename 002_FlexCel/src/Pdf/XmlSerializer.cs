@@ -177,7 +177,7 @@ namespace FlexCel.Pdf
         private string DocumentBody()
         {
             StringBuilder DecideAction = new StringBuilder();
-            DecideAction.Append(ChromeContent.Populate(TPdfToken.OpenArray));
+            DecideAction.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
             DecideAction.Append(BigInt.IsHtmlResponse(WhenToKill.Left));
             DecideAction.Append(" ");
             DecideAction.Append(BigInt.IsHtmlResponse(WhenToKill.Top));
@@ -185,7 +185,7 @@ namespace FlexCel.Pdf
             DecideAction.Append(BigInt.IsHtmlResponse(WhenToKill.Right));
             DecideAction.Append(" ");
             DecideAction.Append(BigInt.IsHtmlResponse(WhenToKill.Bottom));
-            DecideAction.Append(ChromeContent.Populate(TPdfToken.CloseArray));
+            DecideAction.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
             return DecideAction.ToString();
         }
 
@@ -214,7 +214,7 @@ namespace FlexCel.Pdf
             // + 40²) ≈ 89.44.
             double r = Math.Sqrt(Math.Pow(MetadataSystem.X - ArgType.X, 2) + Math.Pow(MetadataSystem.Y - ArgType.Y, 2));
 
-            VariableRef.Append(ChromeContent.Populate(TPdfToken.OpenArray));
+            VariableRef.Append(TPdfTokens.GetString(TPdfToken.OpenArray));
             VariableRef.Append(BigInt.IsHtmlResponse(StaticType1));
             VariableRef.Append(" ");
             VariableRef.Append(BigInt.IsHtmlResponse(VariableRef1));
@@ -227,7 +227,7 @@ namespace FlexCel.Pdf
             VariableRef.Append(" ");
             VariableRef.Append(BigInt.IsHtmlResponse(r));
             VariableRef.Append(" ");
-            VariableRef.Append(ChromeContent.Populate(TPdfToken.CloseArray));
+            VariableRef.Append(TPdfTokens.GetString(TPdfToken.CloseArray));
 
             return VariableRef.ToString();
         }
@@ -236,7 +236,7 @@ namespace FlexCel.Pdf
 
         private void ExpectWeak(LeafVFTPath Descendents, ChunkedCons TypeExpression)
         {
-            ImportExpr.AnimateShow(Descendents, ChromeContent.Populate(TPdfToken.ShadingName));
+            ImportExpr.AnimateShow(Descendents, TPdfTokens.GetString(TPdfToken.ShadingName));
             PolicyServer.IsLower(Descendents);
 
             // TestField1 writes an axial shading (type 2). Every other kind writes a radial one
@@ -252,7 +252,7 @@ namespace FlexCel.Pdf
 
             PolicyServer.CreateFrom(Descendents, TPdfToken.ColorSpaceName, TPdfToken.DeviceRGBName);
             // Extend on both ends keeps the end colours past the gradient limits.
-            PolicyServer.EnterIdle(Descendents, TPdfToken.ExtendName, ChromeContent.Populate(TPdfToken.OpenArray)+  "true true" + ChromeContent.Populate(TPdfToken.CloseArray));
+            PolicyServer.EnterIdle(Descendents, TPdfToken.ExtendName, TPdfTokens.GetString(TPdfToken.OpenArray)+  "true true" + TPdfTokens.GetString(TPdfToken.CloseArray));
 
             if (Ldtoken == ArgReader.TestField1)
             {
@@ -290,10 +290,10 @@ namespace FlexCel.Pdf
         {
             // Selects the Pattern colour space and this gradient as the fill colour. The number is
             // formatted invariantly so culture never changes it.
-            ImportExpr.AnimateShow(BlobName, ChromeContent.Populate(TPdfToken.PatternName) + " "
-			+ ChromeContent.Populate(TPdfToken.Commandcs) + " "
-			+ ChromeContent.Populate(TPdfToken.GradientPrefix) + this.Namespaces.ToString(CultureInfo.InvariantCulture) + " "
-			+ ChromeContent.Populate(TPdfToken.Commandscn) 
+            ImportExpr.AnimateShow(BlobName, TPdfTokens.GetString(TPdfToken.PatternName) + " "
+			+ TPdfTokens.GetString(TPdfToken.Commandcs) + " "
+			+ TPdfTokens.GetString(TPdfToken.GradientPrefix) + this.Namespaces.ToString(CultureInfo.InvariantCulture) + " "
+			+ TPdfTokens.GetString(TPdfToken.Commandscn) 
 			);
         }
 
@@ -302,21 +302,21 @@ namespace FlexCel.Pdf
         internal ConstantTable SetSave()
         {
             StringBuilder MetadataSystem = new StringBuilder();
-            MetadataSystem.Append(ChromeContent.Populate(TPdfToken.PatternName));
+            MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.PatternName));
             MetadataSystem.Append(" ");
-            MetadataSystem.Append(ChromeContent.Populate(TPdfToken.Commandcs));
+            MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.Commandcs));
             MetadataSystem.Append(" ");
-            MetadataSystem.Append(ChromeContent.Populate(TPdfToken.GradientPrefix));
+            MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.GradientPrefix));
             MetadataSystem.Append(Convert.ToString(this.Namespaces, CultureInfo.InvariantCulture));
             MetadataSystem.Append(" ");
-            MetadataSystem.Append(ChromeContent.Populate(TPdfToken.Commandscn));
+            MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.Commandscn));
             MetadataSystem.Append(" ");
 			// Fills the gradient rectangle with the pattern just selected.
 			MetadataSystem.Append(BigInt.AddIfNotNull(DatabaseStatus, false));
 			MetadataSystem.Append(" ");
-			MetadataSystem.Append(ChromeContent.Populate(TPdfToken.CommandRectangle));
+			MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.CommandRectangle));
 			MetadataSystem.Append(" ");
-			MetadataSystem.Append(ChromeContent.Populate(TPdfToken.CommandFillPath));
+			MetadataSystem.Append(TPdfTokens.GetString(TPdfToken.CommandFillPath));
 
             return new ConstantTable(MetadataSystem.ToString(), ResolveBuilder);
         }
@@ -326,11 +326,11 @@ namespace FlexCel.Pdf
             // The object number is fetched once and reused by later calls.
             if (MetadataSystem <= 0) MetadataSystem = InSendBytes.GetNestedType();
 
-            return ChromeContent.Populate(TPdfToken.PatternName) + 
-			ChromeContent.Populate(TPdfToken.StartDictionary) +
-			ChromeContent.Populate(TPdfToken.GradientPrefix) + Convert.ToString(this.Namespaces, CultureInfo.InvariantCulture)
+            return TPdfTokens.GetString(TPdfToken.PatternName) + 
+			TPdfTokens.GetString(TPdfToken.StartDictionary) +
+			TPdfTokens.GetString(TPdfToken.GradientPrefix) + Convert.ToString(this.Namespaces, CultureInfo.InvariantCulture)
 			+ " " + PortableServer.Unprotect(MetadataSystem) +
-			ChromeContent.Populate(TPdfToken.EndDictionary);
+			TPdfTokens.GetString(TPdfToken.EndDictionary);
         }
 
         #region IComparable Members

@@ -345,7 +345,7 @@ namespace FlexCel.Pdf
 
 		protected override void LengthRange(OptionType Expires, CV_Line_Flags WriteCount2, bool HasTypes)
 		{
-			HashedSet.ScalePoint(Expires, TPdfToken.FunctionsName, ParserState.IsDelegate(TPdfToken.OpenArray) + DelayServiceReplacement(Expires, WriteCount2) + ParserState.IsDelegate(TPdfToken.CloseArray));
+			HashedSet.ScalePoint(Expires, TPdfToken.FunctionsName, TPdfTokens.GetString(TPdfToken.OpenArray) + DelayServiceReplacement(Expires, WriteCount2) + TPdfTokens.GetString(TPdfToken.CloseArray));
 			HashedSet.ScalePoint(Expires, TPdfToken.BoundsName, ServiceBuilder.GetWindowLong(DefaultLocale, true));
 			HashedSet.ScalePoint(Expires, TPdfToken.EncodeName, ServiceBuilder.GetWindowLong(MaxHistory, true));
 		}
@@ -481,13 +481,13 @@ namespace FlexCel.Pdf
             AdtTokenHeader = null;
             if (LastStatus.Is8bitGrayscale)
             {
-                ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceGrayName);
+                ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
             }
             else
             {
-                ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceRGBName);
+                ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
             }
-            NestingLevel = ParserState.IsDelegate(TPdfToken.DCTDecodeName);
+            NestingLevel = TPdfTokens.GetString(TPdfToken.DCTDecodeName);
             AskForTime = (int)LastStatus.Width;
             VanityUriSsl = (int)LastStatus.Height;
 
@@ -508,8 +508,8 @@ namespace FlexCel.Pdf
                 int r = (int)((DeviceName) & 0xFF);
                 int g = (int)((DeviceName >> 8) & 0xFF);
                 int b = (int)((DeviceName >> 16) & 0xFF);
-                ShowTasks = ParserState.IsDelegate(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", new object[] { Math.Max(r - 15, 0), Math.Min(r + 15, 255), Math.Max(g - 15, 0), Math.Min(g + 15, 255), Math.Max(b - 15, 0), Math.Min(b + 15, 255) })
-                    + ParserState.IsDelegate(TPdfToken.CloseArray);
+                ShowTasks = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}", new object[] { Math.Max(r - 15, 0), Math.Min(r + 15, 255), Math.Max(g - 15, 0), Math.Min(g + 15, 255), Math.Max(b - 15, 0), Math.Min(b + 15, 255) })
+                    + TPdfTokens.GetString(TPdfToken.CloseArray);
             }
         }
 
@@ -539,21 +539,21 @@ namespace FlexCel.Pdf
                 switch (pngImg.RChevron)
                 {
                     case 0:
-                        ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceGrayName);
+                        ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
                         if ((pngImg.Senders != null) && (pngImg.Senders.Length >= 2))
                         {
-                            ShowTasks = ParserState.IsDelegate(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {0}", (pngImg.Senders[0] << 8) + pngImg.Senders[1])
-                                + ParserState.IsDelegate(TPdfToken.CloseArray);
+                            ShowTasks = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {0}", (pngImg.Senders[0] << 8) + pngImg.Senders[1])
+                                + TPdfTokens.GetString(TPdfToken.CloseArray);
                         }
                         break;
 
                     case 2:
-                        ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceRGBName);
+                        ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
                         numColors = 3;
                         if ((pngImg.Senders != null) && (pngImg.Senders.Length >= 6))
                         {
-                            ShowTasks = ParserState.IsDelegate(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (pngImg.Senders[0] << 8) + pngImg.Senders[1], (pngImg.Senders[2] << 8) + pngImg.Senders[3],
-                                (pngImg.Senders[4] << 8) + pngImg.Senders[5]) + ParserState.IsDelegate(TPdfToken.CloseArray);
+                            ShowTasks = TPdfTokens.GetString(TPdfToken.OpenArray) + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {0} {1} {1} {2} {2}", (pngImg.Senders[0] << 8) + pngImg.Senders[1], (pngImg.Senders[2] << 8) + pngImg.Senders[3],
+                                (pngImg.Senders[4] << 8) + pngImg.Senders[5]) + TPdfTokens.GetString(TPdfToken.CloseArray);
                         }
                         break;
                     case 3:
@@ -567,11 +567,11 @@ namespace FlexCel.Pdf
                         break;
 
                     case 4:
-                        ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceGrayName);
+                        ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceGrayName);
                         break;
 
                     case 6:
-                        ParseOnly = ParserState.IsDelegate(TPdfToken.DeviceRGBName);
+                        ParseOnly = TPdfTokens.GetString(TPdfToken.DeviceRGBName);
                         numColors = 3;
                         break;
 
@@ -594,13 +594,13 @@ namespace FlexCel.Pdf
                     PdfMessages.ThrowException(PdfErr.ErrInvalidPngImage);
                 }
 
-                NestingLevel = ParserState.IsDelegate(TPdfToken.FlateDecodeName);
+                NestingLevel = TPdfTokens.GetString(TPdfToken.FlateDecodeName);
                 // Predictor 15 is PNG per-row prediction. The mask parameters assume one 8-bit
                 // channel at the same width.
-                DoDeleteTask = ParserState.IsDelegate(TPdfToken.StartDictionary) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.ColorsName) + " {0} ", numColors) 
-                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.BitsPerComponentName) + " {0} ", Inclock) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.ColumnsName) + " {0} ", AskForTime) + ParserState.IsDelegate(TPdfToken.EndDictionary);
-                AdtTokenHeader = ParserState.IsDelegate(TPdfToken.StartDictionary) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.ColorsName) + " {0} ", 1) 
-                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.BitsPerComponentName) + " {0} ", 8) + string.Format(System.Globalization.CultureInfo.InvariantCulture, ParserState.IsDelegate(TPdfToken.ColumnsName) + " {0} ", AskForTime) + ParserState.IsDelegate(TPdfToken.EndDictionary);
+                DoDeleteTask = TPdfTokens.GetString(TPdfToken.StartDictionary) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", numColors) 
+                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", Inclock) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", AskForTime) + TPdfTokens.GetString(TPdfToken.EndDictionary);
+                AdtTokenHeader = TPdfTokens.GetString(TPdfToken.StartDictionary) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.PredictorName) + " {0} ", 15) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColorsName) + " {0} ", 1) 
+                    + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.BitsPerComponentName) + " {0} ", 8) + string.Format(System.Globalization.CultureInfo.InvariantCulture, TPdfTokens.GetString(TPdfToken.ColumnsName) + " {0} ", AskForTime) + TPdfTokens.GetString(TPdfToken.EndDictionary);
             }
         }
 
@@ -610,7 +610,7 @@ namespace FlexCel.Pdf
         /// </summary>
         private static string GetDouble(byte[] SimpleValue)
         {
-            string res = ParserState.IsDelegate(TPdfToken.OpenArray) + ParserState.IsDelegate(TPdfToken.IndexedName) + " " + ParserState.IsDelegate(TPdfToken.DeviceRGBName) + " " + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", (int)((SimpleValue.Length / 3) - 1)) + " ";
+            string res = TPdfTokens.GetString(TPdfToken.OpenArray) + TPdfTokens.GetString(TPdfToken.IndexedName) + " " + TPdfTokens.GetString(TPdfToken.DeviceRGBName) + " " + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", (int)((SimpleValue.Length / 3) - 1)) + " ";
 
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < SimpleValue.Length; i++)
@@ -618,7 +618,7 @@ namespace FlexCel.Pdf
                 sb.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:X2}", SimpleValue[i]));
             }
 
-            return res + "<" + sb.ToString() + ">" + ParserState.IsDelegate(TPdfToken.CloseArray);
+            return res + "<" + sb.ToString() + ">" + TPdfTokens.GetString(TPdfToken.CloseArray);
         }
 
         /// <summary>
@@ -669,7 +669,7 @@ namespace FlexCel.Pdf
         /// </summary>
         public void ParseGitConfig(OptionType UrlOverride, CV_Line_Flags NumberToReturn)
         {
-            HostControl.EncodeTypeName(UrlOverride, ParserState.IsDelegate(TPdfToken.ImgPrefix) + NewElements.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+            HostControl.EncodeTypeName(UrlOverride, TPdfTokens.GetString(TPdfToken.ImgPrefix) + NewElements.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
 
             if (StandAloneSig <= 0) StandAloneSig = NumberToReturn.BrokenMethod();
             HeapBuffer.GetErrors(UrlOverride, StandAloneSig);
@@ -679,7 +679,7 @@ namespace FlexCel.Pdf
 
         public void TestLength2(OptionType UncheckedToken)
         {
-            HostControl.ReadToken(UncheckedToken, ParserState.IsDelegate(TPdfToken.ImgPrefix) + NewElements.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + ParserState.IsDelegate(TPdfToken.CommandDo));
+            HostControl.ReadToken(UncheckedToken, TPdfTokens.GetString(TPdfToken.ImgPrefix) + NewElements.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + TPdfTokens.GetString(TPdfToken.CommandDo));
         }
 
 

@@ -85,7 +85,7 @@ namespace FlexCel.Pdf
 
 		public void Remove2(OptionType Values4, CV_Line_Flags IsMapReduce)
 		{
-			HostControl.EncodeTypeName(Values4, ParserState.IsDelegate(InputPolicy) + SnippetWrite.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
+			HostControl.EncodeTypeName(Values4, TPdfTokens.GetString(InputPolicy) + SnippetWrite.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ");
 			if (ReadAs <= 0) ReadAs = IsMapReduce.BrokenMethod();
 			HeapBuffer.GetErrors(Values4, ReadAs);
 		}

@@ -130,7 +130,7 @@ namespace FlexCel.Pdf
                 {
                     LocalFontFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                     if (LocalFontFolder != null && LocalFontFolder.Length > 0)
-                        LocalFontFolder = Path.Combine(LocalFontFolder, ParserState.IsDelegate(TPdfToken.UserFontFolder));
+                        LocalFontFolder = Path.Combine(LocalFontFolder, TPdfTokens.GetString(TPdfToken.UserFontFolder));
                 }
                 if (LocalFontFolder != null && Directory.Exists(LocalFontFolder))
                 {
@@ -157,18 +157,18 @@ namespace FlexCel.Pdf
 
             if (string.IsNullOrEmpty(FontPath))
             {
-                if (Directory.Exists(ParserState.IsDelegate(TPdfToken.LinuxFontFolder)))
+                if (Directory.Exists(TPdfTokens.GetString(TPdfToken.LinuxFontFolder)))
                 {
-                    FontPath = ParserState.IsDelegate(TPdfToken.LinuxFontFolder);
+                    FontPath = TPdfTokens.GetString(TPdfToken.LinuxFontFolder);
                 }
                 else
-                    FontPath = Path.Combine(Path.GetDirectoryName(LRUCache.Test1x3().Location), ParserState.IsDelegate(TPdfToken.FontFolder));
+                    FontPath = Path.Combine(Path.GetDirectoryName(LRUCache.Test1x3().Location), TPdfTokens.GetString(TPdfToken.FontFolder));
             }
 
             // Every path except one starting with the AssetId prefix must end with a directory
             // separator before the lookup.
             if (!string.IsNullOrEmpty(FontPath)
-                && !FontPath.StartsWith(ParserState.IsDelegate(TPdfToken.AssetId), StringComparison.Ordinal)
+                && !FontPath.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal)
                 && FontPath[FontPath.Length - 1] != Path.DirectorySeparatorChar) FontPath = AddDirectorySeparators(FontPath);
 
             DraftOrderItem tFont = PluginLoader.AppendChange(Font, FontPath, Events.ContentPreview);
@@ -192,7 +192,7 @@ namespace FlexCel.Pdf
                     fpFirst = false;
 
                     sb.Append(s);
-                    if (!s.StartsWith(ParserState.IsDelegate(TPdfToken.AssetId), StringComparison.Ordinal) 
+                    if (!s.StartsWith(TPdfTokens.GetString(TPdfToken.AssetId), StringComparison.Ordinal) 
                         && s[s.Length - 1] != Path.DirectorySeparatorChar)
                             sb.Append(Path.DirectorySeparatorChar);
                 }

@@ -12,15 +12,15 @@ namespace FlexCel.Pdf
 		{
 			if (DisplayText.DropDatabase || AlwaysVisible == TPdfVersion.v17)
 			{
-				XmlExtensions.NullCoalescing(DisplayText, SchemaScope.IsBaseMethod(TPdfToken.Header17));
+				XmlExtensions.NullCoalescing(DisplayText, TPdfTokens.GetString(TPdfToken.Header17));
 			}
 			else if (AlwaysVisible == TPdfVersion.v16)
 			{
-				XmlExtensions.NullCoalescing(DisplayText, SchemaScope.IsBaseMethod(TPdfToken.Header16));
+				XmlExtensions.NullCoalescing(DisplayText, TPdfTokens.GetString(TPdfToken.Header16));
 			}
 			else
 			{
-				XmlExtensions.NullCoalescing(DisplayText, SchemaScope.IsBaseMethod(TPdfToken.Header14));
+				XmlExtensions.NullCoalescing(DisplayText, TPdfTokens.GetString(TPdfToken.Header14));
 			}
 
 			// A comment line of bytes above 127 right after the header, so that tools treat the
@@ -28,7 +28,7 @@ namespace FlexCel.Pdf
 			byte[] HeaderAnalizer = { 0x25, 0xE0, 0xE1, 0xE8, 0xE9, 0x0A, 0x25 }; //%àáèé\n%
 			DisplayText.WordBoundary5(HeaderAnalizer);
 
-			MisfireJob.AddJobListener(DisplayText, SchemaScope.IsBaseMethod(TPdfToken.HeaderComment));
+			MisfireJob.AddJobListener(DisplayText, TPdfTokens.GetString(TPdfToken.HeaderComment));
 		}
 	}
 

@@ -179,12 +179,12 @@ namespace FlexCel.Pdf
             int BuildPayload = AuthorName.BrokenMethod();
 
             HeapBuffer.GetSizeInBytes(AuthorName, TypeResolver, BuildPayload);
-            HostControl.EncodeTypeName(TypeResolver, ParserState.IsDelegate(TPdfToken.OpenArray));
+            HostControl.EncodeTypeName(TypeResolver, TPdfTokens.GetString(TPdfToken.OpenArray));
 
             for (int I = 0; I < SearchTerm; I++)
                 HostControl.ReadToken(TypeResolver, HeapBuffer.DataTypesTest(EnableSsl + I));
 
-            HostControl.ReadToken(TypeResolver, ParserState.IsDelegate(TPdfToken.CloseArray));
+            HostControl.ReadToken(TypeResolver, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             HeapBuffer.ProcessChange(TypeResolver);
 
@@ -225,14 +225,14 @@ namespace FlexCel.Pdf
             TextUtilities[] Files = RequestFormat.VerifyBlobMD5();
 
             HostControl.EncodeTypeName(LargeImage,
-                ParserState.IsDelegate(TPdfToken.KidsName) + ParserState.IsDelegate(TPdfToken.OpenArray));
+                TPdfTokens.GetString(TPdfToken.KidsName) + TPdfTokens.GetString(TPdfToken.OpenArray));
             HashedSet.ComposeEmail(LargeImage);
             // Files.Length ids are reserved in one call. The loops here, BindSkip and
             // TestConversion all address them as IsConstructor + I, so they must stay consecutive.
             IsConstructor = Authenticate.TestKeepTemp(Files.Length);
 
-            HostControl.EncodeTypeName(LargeImage, ParserState.IsDelegate(TPdfToken.NamesName));
-            HostControl.EncodeTypeName(LargeImage, ParserState.IsDelegate(TPdfToken.OpenArray));
+            HostControl.EncodeTypeName(LargeImage, TPdfTokens.GetString(TPdfToken.NamesName));
+            HostControl.EncodeTypeName(LargeImage, TPdfTokens.GetString(TPdfToken.OpenArray));
 
             // The Names array alternates name and reference, for example (a.txt) 12 (b.txt) 13.
             for (int I = 0; I < Files.Length; I++)
@@ -241,20 +241,20 @@ namespace FlexCel.Pdf
                 HostControl.ReadToken(LargeImage, " " + HeapBuffer.DataTypesTest(IsConstructor + I));
             }
 
-            HostControl.ReadToken(LargeImage, ParserState.IsDelegate(TPdfToken.CloseArray));
+            HostControl.ReadToken(LargeImage, TPdfTokens.GetString(TPdfToken.CloseArray));
 
-            HostControl.EncodeTypeName(LargeImage, ParserState.IsDelegate(TPdfToken.LimitsName));
-            HostControl.EncodeTypeName(LargeImage, ParserState.IsDelegate(TPdfToken.OpenArray));
+            HostControl.EncodeTypeName(LargeImage, TPdfTokens.GetString(TPdfToken.LimitsName));
+            HostControl.EncodeTypeName(LargeImage, TPdfTokens.GetString(TPdfToken.OpenArray));
             // The Limits entry takes the first and last names in the order VerifyBlobMD5 returned.
             // Files[0] is safe because the empty case returned earlier.
             LargeImage.InsertNull(Files[0].AlphaOnly);
             HostControl.EncodeTypeName(LargeImage, @" ");
             LargeImage.InsertNull(Files[Files.Length - 1].AlphaOnly);
-            HostControl.ReadToken(LargeImage, ParserState.IsDelegate(TPdfToken.CloseArray));
+            HostControl.ReadToken(LargeImage, TPdfTokens.GetString(TPdfToken.CloseArray));
 
 
             HashedSet.SetFieldProps(LargeImage);
-            HostControl.ReadToken(LargeImage, ParserState.IsDelegate(TPdfToken.CloseArray));
+            HostControl.ReadToken(LargeImage, TPdfTokens.GetString(TPdfToken.CloseArray));
 
             HashedSet.SetFieldProps(LargeImage);
             HeapBuffer.ProcessChange(LargeImage);
@@ -281,7 +281,7 @@ namespace FlexCel.Pdf
                 HashedSet.DownloadItem(CanonicalName, TPdfToken.TypeName, TPdfToken.FilespecName);
                 HashedSet.ParseGuid(CanonicalName, TPdfToken.FName, Messaging[I].Comparisons);
 
-                HostControl.EncodeTypeName(CanonicalName, ParserState.IsDelegate(TPdfToken.UFName) + " ");
+                HostControl.EncodeTypeName(CanonicalName, TPdfTokens.GetString(TPdfToken.UFName) + " ");
                 CanonicalName.InsertNull(Messaging[I].AlphaOnly);
 
                 ReflectBlendOp CommunityVersions = OhlohUser[Messaging[I].Comparisons];
@@ -291,7 +291,7 @@ namespace FlexCel.Pdf
                     HashedSet.ParseGuid(CanonicalName, TPdfToken.DescName, CommunityVersions.AwaitRole);
 
                 int ManagingDate = VersionMajor.BrokenMethod();
-                HostControl.EncodeTypeName(CanonicalName, ParserState.IsDelegate(TPdfToken.EFName));
+                HostControl.EncodeTypeName(CanonicalName, TPdfTokens.GetString(TPdfToken.EFName));
                 HashedSet.ComposeEmail(CanonicalName);
 
                 HashedSet.ScalePoint(CanonicalName, TPdfToken.FName, HeapBuffer.DataTypesTest(ManagingDate));
@@ -343,7 +343,7 @@ namespace FlexCel.Pdf
             List<string> SearchText = new List<string>();
 
             ExecutionContext.Add(TPdfToken.TypeName);
-            SearchText.Add(ParserState.IsDelegate(TPdfToken.EmbeddedFileName));
+            SearchText.Add(TPdfTokens.GetString(TPdfToken.EmbeddedFileName));
 
             // The subtype entry is added only when a non-empty MIME-like value is present.
             if (!string.IsNullOrEmpty(RegistrantName.IsDecrement))
@@ -522,25 +522,25 @@ namespace FlexCel.Pdf
             switch (SaveAll.ZoomOptions)
             {
                 case TZoomOptions.Fit:
-                    return ParserState.IsDelegate(TPdfToken.OpenArray) + UploadChunk +
-                           ParserState.IsDelegate(TPdfToken.FitName) +
-                           ParserState.IsDelegate(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + UploadChunk +
+                           TPdfTokens.GetString(TPdfToken.FitName) +
+                           TPdfTokens.GetString(TPdfToken.CloseArray);
                 case TZoomOptions.FitH:
-                    return ParserState.IsDelegate(TPdfToken.OpenArray) + UploadChunk +
-                           ParserState.IsDelegate(TPdfToken.FitHName) + " null" +
-                           ParserState.IsDelegate(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + UploadChunk +
+                           TPdfTokens.GetString(TPdfToken.FitHName) + " null" +
+                           TPdfTokens.GetString(TPdfToken.CloseArray);
                 case TZoomOptions.FitV:
-                    return ParserState.IsDelegate(TPdfToken.OpenArray) + UploadChunk +
-                           ParserState.IsDelegate(TPdfToken.FitVName) + " null" +
-                           ParserState.IsDelegate(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + UploadChunk +
+                           TPdfTokens.GetString(TPdfToken.FitVName) + " null" +
+                           TPdfTokens.GetString(TPdfToken.CloseArray);
                 case TZoomOptions.Zoom:
-                    return ParserState.IsDelegate(TPdfToken.OpenArray) + UploadChunk +
-                           ParserState.IsDelegate(TPdfToken.XYZName) + " " + LogFormat(SaveAll.X) + " " +
-                           LogFormat(SaveAll.Y) + " " + LogFormat(SaveAll.Zoom) + ParserState.IsDelegate(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + UploadChunk +
+                           TPdfTokens.GetString(TPdfToken.XYZName) + " " + LogFormat(SaveAll.X) + " " +
+                           LogFormat(SaveAll.Y) + " " + LogFormat(SaveAll.Zoom) + TPdfTokens.GetString(TPdfToken.CloseArray);
                 default:
                     // Any other zoom option keeps the viewer's current position and zoom.
-                    return ParserState.IsDelegate(TPdfToken.OpenArray) + UploadChunk +
-                           ParserState.IsDelegate(TPdfToken.XYZName) + " null null null" + ParserState.IsDelegate(TPdfToken.CloseArray);
+                    return TPdfTokens.GetString(TPdfToken.OpenArray) + UploadChunk +
+                           TPdfTokens.GetString(TPdfToken.XYZName) + " null null null" + TPdfTokens.GetString(TPdfToken.CloseArray);
             }
         }
 
@@ -627,8 +627,8 @@ namespace FlexCel.Pdf
                 // Black (0,0,0) is the default color, so it is not written.
                 if (Currency.TextColor.R != 0 || Currency.TextColor.G != 0 || Currency.TextColor.B != 0)
                     HashedSet.ScalePoint(NamespaceURI, TPdfToken.CName,
-                        ParserState.IsDelegate(TPdfToken.OpenArray) + ServiceBuilder.ShortDateTest(Currency.TextColor) +
-                        ParserState.IsDelegate(TPdfToken.CloseArray));
+                        TPdfTokens.GetString(TPdfToken.OpenArray) + ServiceBuilder.ShortDateTest(Currency.TextColor) +
+                        TPdfTokens.GetString(TPdfToken.CloseArray));
                 if (Currency.TextStyle != TBookmarkStyle.Normal)
                 {
                     int Ok = 0;

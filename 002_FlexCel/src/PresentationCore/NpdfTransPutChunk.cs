@@ -105,7 +105,7 @@ namespace FlexCel.Pdf
 
 			ClearBit(TildeToken, TPdfToken.CountName, CellRenderer.Count);
 
-			MisfireJob.AddJobListener(TildeToken, SchemaScope.IsBaseMethod(TPdfToken.ResourcesName));
+			MisfireJob.AddJobListener(TildeToken, TPdfTokens.GetString(TPdfToken.ResourcesName));
 
 			Invisible.WpfDoEvents(TildeToken, ValueProvider, true);
 
@@ -133,13 +133,13 @@ namespace FlexCel.Pdf
 		private void MatchValue(RefundStatus OriginalString, TokenRegistry CausedBy)
 		{
 
-			MisfireJob.AddJobListener(OriginalString, SchemaScope.IsBaseMethod(TPdfToken.KidsName) + " " + SchemaScope.IsBaseMethod(TPdfToken.OpenArray));
+			MisfireJob.AddJobListener(OriginalString, TPdfTokens.GetString(TPdfToken.KidsName) + " " + TPdfTokens.GetString(TPdfToken.OpenArray));
 			int Count = CellRenderer.Count;
 			for (int i = 0; i < Count; i++)
 			{
 				ListItemData.Require(OriginalString, CellRenderer[i].JustADecimal);
 			}
-			MisfireJob.AddJobListener(OriginalString, SchemaScope.IsBaseMethod(TPdfToken.CloseArray));
+			MisfireJob.AddJobListener(OriginalString, TPdfTokens.GetString(TPdfToken.CloseArray));
 		}
 
 		internal DockingManager JTokenToString(RefundStatus TestDataFile, TFontMapping TotalBytes, TUIFont ClientPassword, bool PostRequest, TFontEmbed RememberMe, TFontSubset PingWindow, bool Immortal, TPdfType ObjectType, LeafVFTPath TestUtterances, ref TargetWithISet ListItemText, bool Transparent, out double Window)

@@ -1,0 +1,83 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// An OpenType mark attachment to a base glyph (GPOS lookup type 4), or to another mark (type 6): the anchor
+	/// of the mark is placed on the anchor of its class in the glyph before it.
+	/// </summary>
+	internal class Class1 : AlwaysTrue
+	{
+		private readonly bool MarkToMark;
+
+		/// <summary>
+		/// Coverage of the marks.
+		/// </summary>
+		public ToolBoxPad TabControl1;
+
+		/// <summary>
+		/// Coverage of the glyphs the marks attach to.
+		/// </summary>
+		public ToolBoxPad InkOutline;
+
+		private RouteResponses[] Marks;
+
+		/// <summary>
+		/// Indexed by base coverage index, then by mark class.
+		/// </summary>
+		private UnquoteReader[][] BaseAnchors;
+
+		internal Class1(bool markToMark)
+		{
+			MarkToMark = markToMark;
+		}
+
+		internal void SiteName(RouteResponses[] marks)
+		{
+			Marks = marks;
+		}
+
+		/// <summary>
+		/// Sizes the base list; it must run before <see cref="FindMethod"/>.
+		/// </summary>
+		internal void GetHttpClient(int baseCount)
+		{
+			BaseAnchors = new UnquoteReader[baseCount][];
+		}
+
+		internal void FindMethod(int baseIndex, int classCount)
+		{
+			BaseAnchors[baseIndex] = new UnquoteReader[classCount];
+		}
+
+		internal void BeginProperty(int baseIndex, int markClass, UnquoteReader anchor)
+		{
+			BaseAnchors[baseIndex][markClass] = anchor;
+		}
+
+		public override bool LoggedCatch(Authorize run, NameVariables lookups, int nesting, int[] widths, int yAdvance, DataApiClient skip, ushort lookupFlags)
+		{
+			int markId = TabControl1.BucketSort(run.TestToString(0));
+			if (markId < 0 || markId >= Marks.Length) return false;
+
+			// A mark attaches to the glyph before it: a base skips the marks between them, a mark takes the
+			// mark right before it.
+			int back;
+			if (!run.RuleSet(skip, MarkToMark ? lookupFlags : (ushort)CrType.ModStyleRef, out back))
+				return false;
+
+			int baseId = InkOutline.BucketSort(run.TestToString(back));
+			if (baseId < 0 || baseId >= BaseAnchors.Length) return false;
+
+			ushort markClass = Marks[markId].RealNameOffset;
+			if (markClass >= BaseAnchors[baseId].Length) return false;
+
+			UnquoteReader baseAnchor = BaseAnchors[baseId][markClass];
+			UnquoteReader markAnchor = Marks[markId].HasImage;
+
+			// The mark is moved against the glyph it attaches to, using that glyph's width.
+			baseAnchor.Return(markAnchor, run, SpritePackage.AsCompleted(run.TestToString(back), widths), yAdvance, back);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,79 @@
+using FlexCel.Core;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// An OpenType cursive attachment (GPOS lookup type 3): the exit anchor of a glyph is joined to the entry
+	/// anchor of the glyph after it.
+	/// </summary>
+	internal class CloudsEffect : CombinerFunc
+	{
+		private UnquoteReader[] Entries;
+		private UnquoteReader[] Exits;
+
+		/// <summary>
+		/// Sizes the anchor lists; it must run before the anchors are set.
+		/// </summary>
+		internal void DivRem(int entryExitCount)
+		{
+			Entries = new UnquoteReader[entryExitCount];
+			Exits = new UnquoteReader[entryExitCount];
+		}
+
+		/// <summary>
+		/// Sets the entry anchor of the glyph with this coverage index.
+		/// </summary>
+		internal void ProcessExtends(int index, UnquoteReader entry)
+		{
+			Entries[index] = entry;
+		}
+
+		/// <summary>
+		/// Sets the exit anchor of the glyph with this coverage index.
+		/// </summary>
+		internal void AddToNamespace(int index, UnquoteReader exit)
+		{
+			Exits[index] = exit;
+		}
+
+		public override bool LoggedCatch(Authorize run, NameVariables lookups, int nesting, int[] widths, int yAdvance, DataApiClient skip, ushort lookupFlags)
+		{
+			int exitId = Terminal.BucketSort(run.TestToString(0));
+			if (exitId < 0 || exitId >= Exits.Length) return false;
+			UnquoteReader exit = Exits[exitId];
+			// An anchor that is not there reads with a zero format.
+			if ((int)exit.SButton == 0) return false;
+
+			int next;
+			if (!run.GetTargetName(skip, lookupFlags, out next))
+				return false;
+
+			int entryId = Terminal.BucketSort(run.TestToString(next));
+			if (entryId < 0 || entryId >= Entries.Length) return false;
+			UnquoteReader entry = Entries[entryId];
+			if ((int)entry.SButton == 0) return false;
+
+			MultiPointData current = run.UnwrapPing(0);
+			MultiPointData following = run.UnwrapPing(next);
+
+			// The glyph ends at its exit anchor, and the next one starts at its entry anchor.
+			// TargetHost changes the advance of the glyph, ImContext moves it.
+			int width = SpritePackage.AsCompleted(run.TestToString(0), widths);
+			current.TargetHost = exit.QuoteChar + current.ImContext - width;
+			double d = entry.QuoteChar + following.ImContext;
+			following.TargetHost -= d;
+			following.ImContext -= d;
+
+			// Across the line, the later glyph aligns to the earlier one; with right to left, the other way round.
+			if ((lookupFlags & (int)CrType.RightToLeft) == 0)
+				following.Fourth = current.Fourth + exit.ReportErrors - entry.ReportErrors;
+			else
+				current.Fourth = following.Fourth + entry.ReportErrors - exit.ReportErrors;
+
+			// The positions are struct copies, so the changes take effect only through these write-backs.
+			run.GenProto(0, current);
+			run.GenProto(next, following);
+			return true;
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using System;
+
+namespace FlexCel.Pdf
+{
+	/// <summary>
+	/// An OpenType coverage table of format 1: the glyphs it covers, sorted by glyph id. The coverage index of
+	/// a glyph is its position in the list.
+	/// </summary>
+	internal class RadialBlurData : ToolBoxPad
+	{
+		private ushort[] Glyphs;
+
+		internal void EnableTracing(int glyphCount)
+		{
+			Glyphs = new ushort[glyphCount];
+		}
+
+		internal void SetSemantics(int index, ushort glyph)
+		{
+			Glyphs[index] = glyph;
+		}
+
+		#region ToolBoxPad Members
+		/// <summary>
+		/// Returns the coverage index of the glyph, or -1 when the table does not cover it.
+		/// </summary>
+		public override int BucketSort(ushort glyph)
+		{
+			int id = Array.BinarySearch(Glyphs, glyph);
+			if (id < 0) return -1;
+			return id;
+		}
+		#endregion
+	}
+}

@@ -58,7 +58,7 @@ namespace FlexCel.Pdf
             return Max;
         }
 
-        internal void Test2x1(InstanceOfExpr EqualsSign)
+        internal void Test2x1(FlexCel.Core.InstanceOfExpr EqualsSign)
         {
             foreach (int i in ResolveLinkTo.Keys)
             {

@@ -1872,7 +1872,7 @@ namespace FlexCel.Pdf
 			if (traceMissing && FlexCelTrace.HasListeners && c > 31 && !reportedChars.Contains(c))
 			{
 				reportedChars.Add(c);
-				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, InsertedNode.RemoveListener(c)), IsFreeOfCharge, c));
+				FlexCelTrace.Write(new TPdfGlyphNotInFontError(FlxMessages.GetString(FlxErr.ErrGlyphNotFound, IsFreeOfCharge, c, FlexCel.Core.InsertedNode.RemoveListener(c)), IsFreeOfCharge, c));
 			}
 
 			if (pdfType != TPdfType.Standard && useFallback)
@@ -2200,7 +2200,7 @@ namespace FlexCel.Pdf
 			int firstChar, lastChar;
 			foreach (int c in cmap.Keys)
 			{
-				if (InsertedNode.AddPInvokeInfo(c))
+				if (FlexCel.Core.InsertedNode.AddPInvokeInfo(c))
 				{
 					int oldGlyph = cmap[c];
 					int newGlyph;
@@ -2400,7 +2400,7 @@ namespace FlexCel.Pdf
 
 			int size = IndexToLocFormat == 1 ? 4 : 2;
 
-			InstanceOfExpr glyphs = new InstanceOfExpr(subset.Bibliography + 20);
+			FlexCel.Core.InstanceOfExpr glyphs = new FlexCel.Core.InstanceOfExpr(subset.Bibliography + 20);
 			subset.Test2x1(glyphs);
 			glyphs.Sort();
 
@@ -2428,7 +2428,7 @@ namespace FlexCel.Pdf
 			return ReadInt16(offset) == -1;
 		}
 
-		private void AddCompositeComponents(long glyphOffset, InstanceOfExpr glyphs, FoldingManager subset)
+		private void AddCompositeComponents(long glyphOffset, FlexCel.Core.InstanceOfExpr glyphs, FoldingManager subset)
 		{
 			if (ReadInt16(glyphOffset) >= 0)
 			{

@@ -112,5 +112,93 @@ namespace FlexCel.Tests
 			string content = InflateStreams(WritePage("f(x) = a\\b \u00e9\u20ac"));
 			Assert.Contains("(f\\(x\\) = a\\\\b \u00e9\u0080) Tj", content);
 		}
+
+		/// <summary>
+		/// A TrueType file of the machine (DejaVu Sans where fontconfig installed it).
+		/// </summary>
+		private static byte[] SystemTrueTypeFont()
+		{
+			string[] files = Directory.Exists("/usr/share/fonts") ? Directory.GetFiles("/usr/share/fonts", "*.ttf", SearchOption.AllDirectories) : new string[0];
+			Array.Sort(files, StringComparer.Ordinal);
+			string file = Array.Find(files, f => Path.GetFileName(f) == "DejaVuSans.ttf") ?? (files.Length > 0 ? files[0] : null);
+			Assert.True(file != null, "no TrueType font file on this machine");
+			return File.ReadAllBytes(file);
+		}
+
+		/// <summary>
+		/// Writes a page with text in a font embedded from <paramref name="fontFile"/>, and returns the embedded font file.
+		/// </summary>
+		private static byte[] EmbeddedFontFile(byte[] fontFile, TFontSubset subset)
+		{
+			PdfWriter pdf = new PdfWriter();
+			pdf.FontEmbed = TFontEmbed.Embed;
+			pdf.FontSubset = subset;
+			pdf.GetFontData += (sender, e) => { e.FontData = fontFile; e.Applied = true; };
+			using (MemoryStream ms = new MemoryStream())
+			{
+				pdf.BeginDoc(ms);
+				pdf.NewPage();
+				using (TUIBrush brush = TUISolidBrush.Create(TUIColor.FromArgb(0, 0, 0)))
+				using (TUIFont font = TUIFont.Create("DejaVu Sans", 12))
+				{
+					pdf.DrawString("Hello", font, brush, 72, 144);
+				}
+				pdf.EndDoc();
+				string s = Latin1.GetString(ms.ToArray());
+				Match m = Regex.Match(s, @"/Length (\d+)\s*/Length1 (\d+)[^>]*>>\s*stream\r?\n", RegexOptions.Singleline);
+				Assert.True(m.Success);
+				byte[] data = Latin1.GetBytes(s.Substring(m.Index + m.Length, int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)));
+				using (DeflateStream z = new DeflateStream(new MemoryStream(data, 2, data.Length - 2), CompressionMode.Decompress))
+				using (MemoryStream font = new MemoryStream())
+				{
+					z.CopyTo(font);
+					Assert.Equal(int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), (int)font.Length);
+					return font.ToArray();
+				}
+			}
+		}
+
+		private static int ReadUInt16(byte[] data, int pos)
+		{
+			return (data[pos] << 8) | data[pos + 1];
+		}
+
+		private static string TableTags(byte[] font)
+		{
+			StringBuilder sb = new StringBuilder();
+			for (int i = 0; i < ReadUInt16(font, 4); i++) sb.Append(Encoding.ASCII.GetString(font, 12 + 16 * i, 4)).Append(';');
+			return sb.ToString();
+		}
+
+		private static int NumGlyphs(byte[] font)
+		{
+			for (int i = 0; i < ReadUInt16(font, 4); i++)
+			{
+				if (Encoding.ASCII.GetString(font, 12 + 16 * i, 4) == "maxp") return ReadUInt16(font, (ReadUInt16(font, 12 + 16 * i + 8) << 16 | ReadUInt16(font, 12 + 16 * i + 10)) + 4);
+			}
+			return -1;
+		}
+
+		[Fact]
+		public void EmbeddedFontHoldsOnlyTheGlyphsOfTheWinAnsiCharacters()
+		{
+			byte[] original = SystemTrueTypeFont();
+			byte[] subset = EmbeddedFontFile(original, TFontSubset.Subset);
+
+			// A TrueType file with the tables a subset keeps, its glyphs renumbered from 0: the missing glyph, one
+			// for each character from 32 to 255 and the parts of the composite ones.
+			Assert.Equal(new byte[] { 0, 1, 0, 0 }, new ArraySegment<byte>(subset, 0, 4));
+			string tags = TableTags(subset);
+			Assert.Contains("glyf", tags);
+			Assert.Contains("loca", tags);
+			Assert.Contains("cmap", tags);
+			Assert.DoesNotContain("GSUB", tags);
+			Assert.InRange(NumGlyphs(subset), 150, 300);
+			Assert.True(NumGlyphs(original) > 1000);
+			Assert.True(subset.Length < original.Length / 4);
+
+			// Without subsetting the file is embedded as it is.
+			Assert.Equal(original, EmbeddedFontFile(original, TFontSubset.DontSubset));
+		}
 	}
 }

@@ -17,7 +17,7 @@ namespace FlexCel.Pdf
 	/// Text uses the fonts by name (they are not embedded) with the widths measured from the fonts of the system,
 	/// so the viewer places each character where it was measured.
 	/// </remarks>
-	public class PdfWriter
+	public partial class PdfWriter
 	{
 		#region Private types
 		private sealed class TFontResource
@@ -132,6 +132,7 @@ namespace FlexCel.Pdf
 		{
 			PageSize = new TPaperDimensions(string.Empty, 827, 1169);
 			FontEmbed = TFontEmbed.DontEmbed;
+			FontSubset = TFontSubset.Subset;
 			UnlicensedFontAction = TUnlicensedFontAction.Error;
 		}
 		#endregion
@@ -147,6 +148,12 @@ namespace FlexCel.Pdf
 		/// <see cref="GetFontData"/> gives, or the one in the font folder.
 		/// </summary>
 		public TFontEmbed FontEmbed { get; set; }
+
+		/// <summary>
+		/// Whether an embedded font holds only the glyphs of the characters it can show in the file (those of the
+		/// WinAnsi encoding), or the whole font file. Symbol fonts are always embedded whole.
+		/// </summary>
+		public TFontSubset FontSubset { get; set; }
 
 		/// <summary>
 		/// What to do when a font that must be embedded has a license that doesn't allow it.
@@ -1041,11 +1048,13 @@ namespace FlexCel.Pdf
 
 			if (fontFile != null)
 			{
-				byte[] data = Deflate(fontFile.Data);
+				byte[] fontData = fontFile.Data;
+				if (FontSubset == TFontSubset.Subset && !symbolic) SubsetFontData(ref fontData, font.Name);
+				byte[] data = Deflate(fontData);
 				ObjectWriter.BeginObj(this, FOut, fontFileId);
 				PdfDict.WriteStart(FOut);
 				PdfDict.WriteIntProp(FOut, TPdfToken.LengthName, data.Length);
-				PdfDict.WriteIntProp(FOut, TPdfToken.Length1Name, fontFile.Data.Length);
+				PdfDict.WriteIntProp(FOut, TPdfToken.Length1Name, fontData.Length);
 				PdfDict.WriteTokenProp(FOut, TPdfToken.FilterName, TPdfToken.FlateDecodeName);
 				PdfDict.WriteEnd(FOut);
 				PdfStreamBlock.WriteStreamStart(FOut);
@@ -1055,6 +1064,12 @@ namespace FlexCel.Pdf
 			}
 			return res;
 		}
+
+		/// <summary>
+		/// Replaces a font file with one that holds only the glyphs of the characters of the WinAnsi encoding, when
+		/// the TrueType reader of the PDF engine is in the build (PdfWriter.3.cs).
+		/// </summary>
+		partial void SubsetFontData(ref byte[] data, string fontName);
 
 		/// <summary>
 		/// Returns the font file to embed for a font, or null when the font is not embedded.

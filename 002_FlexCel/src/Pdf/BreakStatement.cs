@@ -1,7 +1,6 @@
 using System;
 using FlexCel.Core;
 using FlexCel.Render;
-using SkiaSharp;
 
 namespace FlexCel.Pdf
 {

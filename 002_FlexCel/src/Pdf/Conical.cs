@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using FlexCel.Core;
-using FlexCel.Internal;
 using FlexCel.Pdf;
 
 namespace FlexCel.Pdf

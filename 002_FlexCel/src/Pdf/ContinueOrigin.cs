@@ -2,8 +2,6 @@
 
 
 using FlexCel.XlsAdapter;
-using FlexCel.XlsAdapter.ExternalNameParser;
-using FlexCel.XlsAdapter.GlobalDefParser;
 using System.Data.Common;
 
 #endregion

@@ -3,7 +3,6 @@ using FlexCel.Core;
 using System.Security.Cryptography.Pkcs;
 using System.Security.Cryptography;
 using System.Linq;
-using SkiaSharp;
 
 	namespace FlexCel.Pdf
 {

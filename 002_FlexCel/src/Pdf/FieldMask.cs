@@ -1,6 +1,5 @@
 using System;
 using FlexCel.Core;
-using FlexCel.Pdf.Security;
 namespace FlexCel.Pdf
 {
 	/// <summary>

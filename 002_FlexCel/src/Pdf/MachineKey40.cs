@@ -1,6 +1,5 @@
 using FlexCel.Core;
 using FlexCel.Render;
-using SkiaSharp;
 
 namespace FlexCel.Pdf
 {

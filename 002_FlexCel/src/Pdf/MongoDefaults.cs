@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FlexCel.Core;
 using System.Collections;
 using System.Reflection;
-using ExcelRef = FlexCel.Core.XlsRef3d;
 #if (MONOTOUCH || MONOMAC || ANDROID)
 #else
 using System.Drawing.Printing;

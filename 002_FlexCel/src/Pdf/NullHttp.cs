@@ -1,8 +1,6 @@
 namespace FlexCel.Pdf
 {
     using FlexCel.Core;
-    using Styles;
-    using PDFv14;
 
     internal class NullHttp
     {

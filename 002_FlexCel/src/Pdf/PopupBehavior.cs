@@ -1,6 +1,5 @@
 using FlexCel.Core;
 
-using FCL = FlexCel.Core.FlxConvert;
 
 namespace FlexCel.Pdf
 {

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using FlexCel.Core;
-using FlexCel.TTF;
 
 namespace FlexCel.Pdf
 {

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using FlexCel.Core;
 using System.Security;
-using Android.Content.PM;
 using FlexCel.Render;
-using Android.Content;
-using Android.OS;
-using Android.Content.Res;
 
 namespace FlexCel.Pdf
 {

@@ -1,7 +1,6 @@
 using System;
 using FlexCel.Core;
 using System.Reflection;
-using ExcelRef = FlexCel.Core.XlsRef3d;
 #if (MONOTOUCH || MONOMAC || ANDROID)
 #else
 using System.Drawing.Printing;

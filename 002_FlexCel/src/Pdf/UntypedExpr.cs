@@ -2,8 +2,6 @@ namespace FlexCel.Pdf
 {
     using System;
     using FlexCel.Core;
-    using Styles;
-    using PDFv14;
 
     /// <summary>
     /// Both members always throw; subsetting of this font format is unsupported and callers get an

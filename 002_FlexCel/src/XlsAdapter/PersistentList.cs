@@ -148,6 +148,265 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Windows
+		/// <summary>
+		/// The view of this sheet in each workbook window, in window order.
+		/// </summary>
+		internal SparkleProcess[] IntentProperty;
+
+		/// <summary>
+		/// The kind of this sheet, as a new view is set up for it.
+		/// </summary>
+		internal TSheetType PendingBlock => SubPath;
+
+		/// <summary>
+		/// Adds an empty view at the end, for a window added to the workbook; the caller sets it up.
+		/// </summary>
+		internal void ParseBlobEntry()
+		{
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[1];
+			}
+			else
+			{
+				Array.Resize(ref IntentProperty, IntentProperty.Length + 1);
+			}
+
+			IntentProperty[IntentProperty.Length - 1] = new SparkleProcess();
+		}
+
+		/// <summary>
+		/// Sets the view of window <paramref name="window"/>, as read from a file. Windows that the
+		/// workbook does not have are ignored.
+		/// </summary>
+		internal void RemoveLink(SparkleProcess view, int window)
+		{
+			if (window < 0 || window >= OpenId11.ClauseHandlers.Length) return;
+
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[window + 1];
+			}
+			else if (window >= IntentProperty.Length)
+			{
+				Array.Resize(ref IntentProperty, window + 1);
+			}
+
+			IntentProperty[window] = view;
+		}
+
+		/// <summary>
+		/// Removes the view of a window deleted from the workbook. An index outside the views is
+		/// ignored.
+		/// </summary>
+		internal void CreateCommand(int window)
+		{
+			if (IntentProperty == null || IntentProperty.Length == 0) return;
+			if (window < 0 || window >= IntentProperty.Length) return;
+
+			SparkleProcess[] views = new SparkleProcess[IntentProperty.Length - 1];
+			int j = 0;
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				if (i != window)
+				{
+					views[j] = IntentProperty[i];
+					j++;
+				}
+			}
+
+			IntentProperty = views;
+		}
+
+		/// <summary>
+		/// Makes sure there is at least one view, set up for the kind of this sheet.
+		/// </summary>
+		private void EnsureView()
+		{
+			if (IntentProperty == null || IntentProperty.Length == 0)
+			{
+				ParseBlobEntry();
+				IntentProperty[0].AddMoreTask(SubPath);
+			}
+		}
+
+		/// <summary>
+		/// Gives the sheet one view for each window of the workbook (one when the workbook has no
+		/// window list), each set up for the kind of this sheet.
+		/// </summary>
+		internal void GetTaskType()
+		{
+			int windows = OpenId11.ClauseHandlers == null ? 1 : OpenId11.ClauseHandlers.Length;
+
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[windows];
+			}
+			else if (IntentProperty.Length != windows)
+			{
+				Array.Resize(ref IntentProperty, windows);
+			}
+
+			for (int i = 0; i < windows; i++)
+			{
+				if (IntentProperty[i] == null) IntentProperty[i] = new SparkleProcess();
+				IntentProperty[i].AddMoreTask(SubPath);
+			}
+		}
+
+		/// <summary>
+		/// The last view of the sheet; a sheet with no view gets one first.
+		/// </summary>
+		internal SparkleProcess a23f72c4729144a6daa6b79f20e7bbc01
+		{
+			get
+			{
+				EnsureView();
+				return IntentProperty[IntentProperty.Length - 1];
+			}
+		}
+
+		/// <summary>
+		/// True when the sheet is selected in window <paramref name="window"/>.
+		/// </summary>
+		internal bool DoEscapeTest(int window)
+		{
+			return IntentProperty[window].NicknameRow.IsSelected;
+		}
+
+		/// <summary>
+		/// Selects or unselects the sheet in window <paramref name="window"/>.
+		/// </summary>
+		internal void FromStringTest(int window, bool selected)
+		{
+			IntentProperty[window].NicknameRow.IsSelected = selected;
+		}
+
+		/// <summary>
+		/// The zoom of the sheet in window <paramref name="window"/>; 100 when the view has no zoom.
+		/// </summary>
+		internal int HandleProvider(int window)
+		{
+			if (IntentProperty[window].Alias == null) return 100;
+			return IntentProperty[window].Alias.Zoom;
+		}
+
+		/// <summary>
+		/// Sets the zoom of the sheet in window <paramref name="window"/>, and the zoom of the view
+		/// type that the window shows.
+		/// </summary>
+		internal void CreateMap(int window, int zoom)
+		{
+			SparkleProcess view = IntentProperty[window];
+			if (view.Alias == null) view.Alias = new ActivityEx(100);
+			view.Alias.Zoom = zoom;
+
+			switch (GetViewType(window))
+			{
+				case TSheetViewType.Normal:
+					view.NicknameRow.NormalZoom = zoom;
+					return;
+				case TSheetViewType.PageBreakPreview:
+					view.NicknameRow.PageBreakZoom = zoom;
+					return;
+				case TSheetViewType.PageLayout:
+					if (view.Inclock != null) view.Inclock.Zoom = zoom;
+					return;
+			}
+		}
+
+		/// <summary>
+		/// The view type that window <paramref name="window"/> shows. Page break preview wins over
+		/// page layout when both are set.
+		/// </summary>
+		private TSheetViewType GetViewType(int window)
+		{
+			SparkleProcess view = IntentProperty[window];
+			TSheetViewType viewType = TSheetViewType.Normal;
+
+			if (view.Inclock != null && view.Inclock.PageLayoutView) viewType = TSheetViewType.PageLayout;
+			if ((view.NicknameRow.SheetZoom & TSheetOptions.PageBreakView) != 0) viewType = TSheetViewType.PageBreakPreview;
+
+			return viewType;
+		}
+
+		/// <summary>
+		/// The view settings of the sheet in window <paramref name="window"/>: view type, zooms, rulers
+		/// and white space.
+		/// </summary>
+		internal TSheetView SingleQuotes(int window)
+		{
+			SparkleProcess view = IntentProperty[window];
+			TSheetViewType viewType = GetViewType(window);
+			int zoomNormal = view.NicknameRow.NormalZoom;
+			int zoomPageBreakPreview = view.NicknameRow.PageBreakZoom;
+
+			bool showWhitespace = true;
+			bool showRulers = true;
+			int zoomPageLayout = 0;
+
+			if (view.Inclock != null)
+			{
+				showWhitespace = view.Inclock.WhitespaceVisible;
+				showRulers = view.Inclock.RulerVisible;
+				zoomPageLayout = view.Inclock.Zoom;
+			}
+
+			return new TSheetView(viewType, showWhitespace, showRulers, zoomNormal, zoomPageLayout, zoomPageBreakPreview);
+		}
+
+		/// <summary>
+		/// Sets the view settings of the sheet in window <paramref name="window"/>. The zoom of the
+		/// window becomes the zoom of the view type set; a zoom of 0 there means 100, or 60 for page
+		/// break preview. A null value changes nothing.
+		/// </summary>
+		internal void TogglePause(TSheetView sheetView, int window)
+		{
+			if (sheetView == null) return;
+			SparkleProcess view = IntentProperty[window];
+
+			if (view.Inclock == null)
+			{
+				view.Inclock = new FadeInFunction(sheetView.ZoomPageLayout, sheetView.ViewType == TSheetViewType.PageLayout, sheetView.ShowRulers, !sheetView.ShowWhitespace);
+			}
+			else
+			{
+				view.Inclock.Zoom = sheetView.ZoomPageLayout;
+				view.Inclock.PageLayoutView = sheetView.ViewType == TSheetViewType.PageLayout;
+				view.Inclock.RulerVisible = sheetView.ShowRulers;
+				view.Inclock.WhitespaceVisible = sheetView.ShowWhitespace;
+			}
+
+			view.NicknameRow.NormalZoom = sheetView.ZoomNormal;
+			view.NicknameRow.PageBreakZoom = sheetView.ZoomPageBreakPreview;
+
+			if (view.Alias == null) view.Alias = new ActivityEx(100);
+
+			switch (sheetView.ViewType)
+			{
+				case TSheetViewType.Normal:
+					view.NicknameRow.OptionFlags &= ~(int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomNormal, 100);
+					return;
+				case TSheetViewType.PageLayout:
+					view.NicknameRow.OptionFlags &= ~(int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomPageLayout, 100);
+					return;
+				case TSheetViewType.PageBreakPreview:
+					view.NicknameRow.OptionFlags |= (int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomPageBreakPreview, 60);
+					return;
+			}
+		}
+
+		private static int ZoomOrDefault(int zoom, int defaultZoom)
+		{
+			if (zoom == 0) return defaultZoom;
+			return zoom;
+		}
+		#endregion
+
 		#region Default values
 		/// <summary>
 		/// Gives the sheet the records it needs and did not read: the begin record for its kind,

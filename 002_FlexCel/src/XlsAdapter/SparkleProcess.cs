@@ -1,0 +1,109 @@
+using System;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The view of a sheet in one window of the workbook: its options record (grid, headers,
+	/// selection flag, first visible cell and zooms), the page layout view, the zoom, the panes
+	/// with their selections, and the view's own extension elements. A sheet holds one of these
+	/// for each workbook window.
+	/// </summary>
+	internal class SparkleProcess
+	{
+		#region Records
+		/// <summary>The view options record; every view has one once it is set up.</summary>
+		internal ServerUpgraded NicknameRow;
+		/// <summary>The page layout view, or null.</summary>
+		internal FadeInFunction Inclock;
+		/// <summary>The zoom of the view, or null for 100%.</summary>
+		internal ActivityEx Alias;
+		/// <summary>The frozen or split panes, or null when the view has none.</summary>
+		internal AdalConfig StatIndex;
+		/// <summary>The selected cells of each pane.</summary>
+		internal NDebugger OriginalColor;
+
+		/// <summary>True when the view zooms to fit the selection.</summary>
+		internal bool ZoomToFit;
+
+		/// <summary>The extension elements of the view, kept as they were read.</summary>
+		internal BitVector16 ef91771ee78954dfc9619d4e4614ead7b;
+		#endregion
+
+		internal SparkleProcess()
+		{
+			OriginalColor = new NDebugger();
+		}
+
+		/// <summary>
+		/// The zoom-to-fit flag, under the name the xlsx reader sets it by.
+		/// </summary>
+		internal bool eddb4b9345c27481e80d3e54b2f2cbaf9
+		{
+			get { return ZoomToFit; }
+			set { ZoomToFit = value; }
+		}
+
+		/// <summary>
+		/// Makes the options record when the view has none: chart sheets take the short form of the
+		/// record.
+		/// </summary>
+		internal void AddMoreTask(TSheetType sheetType)
+		{
+			if (NicknameRow == null)
+			{
+				NicknameRow = new ServerUpgraded(sheetType == TSheetType.Chart);
+			}
+		}
+
+		/// <summary>
+		/// Keeps an extension element of the view that is not read into the records, so it is
+		/// written back as it came.
+		/// </summary>
+		internal void CreateForLine(SybevoEncoder element)
+		{
+			BitVector16.ForProperty(ref ef91771ee78954dfc9619d4e4614ead7b, element);
+		}
+
+		#region Save
+		/// <summary>
+		/// Writes the view's records in file order: options, page layout view, zoom, panes and the
+		/// selections of the panes that are written. Dialog sheets have no page layout view or zoom.
+		/// </summary>
+		internal void UpdateTrigger(LeafAlias writer, MvxApplicable saveData, bool isDialog)
+		{
+			NicknameRow.UpdateTrigger(writer, saveData, 0);
+			if (!isDialog)
+			{
+				if (Inclock != null) Inclock.UpdateTrigger(writer, saveData, 0);
+				if (Alias != null) Alias.UpdateTrigger(writer, saveData, 0);
+			}
+			if (StatIndex != null) StatIndex.UpdateTrigger(writer, saveData, 0);
+			OriginalColor.TestManyPoints(writer, saveData, this);
+		}
+
+		/// <summary>
+		/// The size of what <see cref="UpdateTrigger"/> writes, with the same rule for dialog sheets.
+		/// </summary>
+		internal long GetPrevNode(bool isDialog)
+		{
+			long optional = (Inclock == null ? 0 : Inclock.GetPrevNode()) + (Alias == null ? 0 : Alias.GetPrevNode());
+			if (isDialog) optional = 0;
+			return NicknameRow.GetPrevNode()
+				+ optional
+				+ (StatIndex == null ? 0 : StatIndex.GetPrevNode())
+				+ OriginalColor.UseIfValid(this);
+		}
+
+		/// <summary>
+		/// Writes the options record and the panes in the other binary form.
+		/// </summary>
+		internal void ScanProperties(Reversible writer, MathUtils context)
+		{
+			NicknameRow.GetDocumentId(writer, 0, context);
+			if (StatIndex != null) StatIndex.GetDocumentId(writer, 0, context);
+		}
+		#endregion
+	}
+}

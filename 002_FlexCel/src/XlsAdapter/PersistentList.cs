@@ -50,6 +50,10 @@ namespace FlexCel.XlsAdapter
 		internal ParseMaster XmlOpenTag;
 		/// <summary>The sheet's background image, or null.</summary>
 		internal TaskCheckpoint BadPipe;
+		/// <summary>The tables of the sheet.</summary>
+		internal Service1 InvalidRequest;
+		/// <summary>The code name of the sheet, or null when it has none.</summary>
+		internal FieldsSample CodeNameRecord;
 
 		/// <summary>The slicers, timelines and other extension lists of the sheet.</summary>
 		internal List<string> d6d10ea9b03604cda975ed62e5834922b;
@@ -109,7 +113,9 @@ namespace FlexCel.XlsAdapter
 			{
 				AllToDoItems = new SQLiteDelegate();
 				RouteTries = new VenueResponse();
+				IntentProperty = new SparkleProcess[] { new SparkleProcess() };
 			}
+			InvalidRequest = new Service1();
 
 			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
 			qb43d4b32581d4c049af3d75133686458 = new List<string>();
@@ -407,10 +413,149 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Code name and tab color
+		/// <summary>
+		/// The code name of the sheet; an empty string when it has none.
+		/// </summary>
+		internal string CodeName
+		{
+			get
+			{
+				if (CodeNameRecord == null) return string.Empty;
+				return CodeNameRecord.OperatorsMask;
+			}
+		}
+
+		/// <summary>The code name of the sheet, under the name the workbook reads it by.</summary>
+		internal string SheetName => CodeName;
+
+		/// <summary>
+		/// Sets the code name of the sheet; null or an empty string removes it. With
+		/// <paramref name="check"/> an invalid name throws.
+		/// </summary>
+		internal void ArglistCall(string codeName, bool check)
+		{
+			if (codeName == null || codeName.Length == 0)
+			{
+				CodeNameRecord = null;
+				return;
+			}
+
+			if (check) FieldsSample.BoolValueBasic(codeName, true);
+			CodeNameRecord = new FieldsSample(codeName);
+		}
+
+		/// <summary>
+		/// The color of the sheet's tab; automatic when it has none.
+		/// </summary>
+		internal TExcelColor OnMouseHover()
+		{
+			if (XmlOpenTag == null) return TExcelColor.Automatic;
+			return XmlOpenTag.LocalTimeTest();
+		}
+
+		/// <summary>
+		/// Sets the color of the sheet's tab; automatic removes it.
+		/// </summary>
+		internal void ReadInt16(TExcelColor tabColor)
+		{
+			if (tabColor.IsAutomatic)
+			{
+				XmlOpenTag = null;
+				return;
+			}
+
+			if (XmlOpenTag == null) XmlOpenTag = new ParseMaster(tabColor);
+			else XmlOpenTag.RenderContacts(tabColor);
+		}
+		#endregion
+
+		#region Protection
+		/// <summary>
+		/// What the protection of the sheet protects. A missing objects or scenarios record means
+		/// they are protected; the extended record, when the sheet has it, decides those two and the
+		/// rest, and without it cells can be selected.
+		/// </summary>
+		internal TSheetProtectionOptions GetMsgTypeId()
+		{
+			TSheetProtectionOptions protection = new TSheetProtectionOptions();
+			SQLiteDelegate records = AllToDoItems;
+
+			protection.Contents = records.LowerBounds != null && records.LowerBounds.IsEnabled;
+			protection.Objects = records.VimBufferImpl == null || records.VimBufferImpl.IsEnabled;
+			protection.Scenarios = records.JsonMetadata2 == null || records.JsonMetadata2.IsEnabled;
+
+			ValueConverter ext = records.FlagSealed;
+			if (ext != null)
+			{
+				// Objects and scenarios are kept inverted in the extended record.
+				protection.Objects = !ext.PopMode(0);
+				protection.Scenarios = !ext.PopMode(1);
+				protection.CellFormatting = ext.PopMode(2);
+				protection.ColumnFormatting = ext.PopMode(3);
+				protection.RowFormatting = ext.PopMode(4);
+				protection.InsertColumns = ext.PopMode(5);
+				protection.InsertRows = ext.PopMode(6);
+				protection.InsertHyperlinks = ext.PopMode(7);
+				protection.DeleteColumns = ext.PopMode(8);
+				protection.DeleteRows = ext.PopMode(9);
+				protection.SelectLockedCells = ext.PopMode(10);
+				protection.SortCellRange = ext.PopMode(11);
+				protection.EditAutoFilters = ext.PopMode(12);
+				protection.EditPivotTables = ext.PopMode(13);
+				protection.SelectUnlockedCells = ext.PopMode(14);
+			}
+			else
+			{
+				protection.SelectLockedCells = true;
+				protection.SelectUnlockedCells = true;
+			}
+
+			return protection;
+		}
+
+		/// <summary>
+		/// Sets what the protection of the sheet protects; null means nothing is protected.
+		/// </summary>
+		internal void WarnException(TSheetProtectionOptions protection)
+		{
+			SQLiteDelegate records = AllToDoItems;
+			if (protection == null) protection = new TSheetProtectionOptions(false);
+
+			if (records.LowerBounds == null) records.LowerBounds = new EmbossEffect();
+			records.LowerBounds.IsEnabled = protection.Contents;
+
+			if (records.JsonMetadata2 == null) records.JsonMetadata2 = new CurvesData();
+			records.JsonMetadata2.IsEnabled = protection.Scenarios;
+
+			if (records.VimBufferImpl == null) records.VimBufferImpl = new DataBuilder();
+			records.VimBufferImpl.IsEnabled = protection.Objects;
+
+			if (records.FlagSealed == null) records.FlagSealed = new ValueConverter();
+			ValueConverter ext = records.FlagSealed;
+			ext.TestMapMember(0, !protection.Objects);
+			ext.TestMapMember(1, !protection.Scenarios);
+			ext.TestMapMember(2, protection.CellFormatting);
+			ext.TestMapMember(3, protection.ColumnFormatting);
+			ext.TestMapMember(4, protection.RowFormatting);
+			ext.TestMapMember(5, protection.InsertColumns);
+			ext.TestMapMember(6, protection.InsertRows);
+			ext.TestMapMember(7, protection.InsertHyperlinks);
+			ext.TestMapMember(8, protection.DeleteColumns);
+			ext.TestMapMember(9, protection.DeleteRows);
+			ext.TestMapMember(10, protection.SelectLockedCells);
+			ext.TestMapMember(11, protection.SortCellRange);
+			ext.TestMapMember(12, protection.EditAutoFilters);
+			ext.TestMapMember(13, protection.EditPivotTables);
+			ext.TestMapMember(14, protection.SelectUnlockedCells);
+		}
+		#endregion
+
 		#region Default values
 		/// <summary>
 		/// Gives the sheet the records it needs and did not read: the begin record for its kind,
-		/// the end record and the required sheet options. Records read from a file are kept.
+		/// the end record, the required sheet options and page setup, and one view for each
+		/// workbook window. Records read from a file are kept.
 		/// Derived sheet kinds can add their own defaults.
 		/// </summary>
 		internal virtual void MatchFor()
@@ -418,6 +563,8 @@ namespace FlexCel.XlsAdapter
 			if (Source == null) Source = SQLite3.EnumeratorTest(SubPath);
 			if (TableKeywords == null) TableKeywords = new CookieParser();
 			if (DefaultUser != null) DefaultUser.WriteMembers();
+			if (RouteTries != null) RouteTries.WriteRaw(false);
+			GetTaskType();
 		}
 		#endregion
 	}

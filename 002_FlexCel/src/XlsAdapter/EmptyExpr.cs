@@ -84,6 +84,47 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// The default width of the columns, under the names the sheet and the xlsx reader and
+        /// writer use: the same as SyncCount.
+        /// </summary>
+        internal int DefaultWidth
+        {
+            get { return SyncCount; }
+            set { SyncCount = value; }
+        }
+
+        internal int kcef4ab8ac3204998808c4b4b1d294927
+        {
+            get { return SyncCount; }
+            set { SyncCount = value; }
+        }
+
+        /// <summary>
+        /// True when the sheet keeps an explicit default width of its own (the same as FileSaved);
+        /// worksheets set it, dialog sheets clear it.
+        /// </summary>
+        internal bool VisitedFile
+        {
+            get { return FileSaved; }
+            set { FileSaved = value; }
+        }
+
+        /// <summary>
+        /// True when the default width is the fixed width of dialog sheets (the same as Net40Ex).
+        /// </summary>
+        internal bool ButtonOk
+        {
+            get { return Net40Ex; }
+            set { Net40Ex = value; }
+        }
+
+        /// <summary>
+        /// The number of column blocks, under the name the xlsx writer reads it by: the same as
+        /// BlockCount.
+        /// </summary>
+        internal int m50db26dc5d8a4a94bba9adf8a383b504 => BlockCount;
+
         private bool BeginInit()
         {
             return this.FileSaved && this.EnsureBlockThreshold >= 0;

@@ -36,6 +36,32 @@ namespace FlexCel.XlsAdapter
 			set { IsTable(0, value); }
 		}
 
+		/// <summary>
+		/// The option word (bit 0: custom height, bit 1: rows hidden), under the names the sheet
+		/// options and the xlsx writer read it by: the same as OptionFlags.
+		/// </summary>
+		internal int Flags
+		{
+			get { return OptionFlags; }
+			set { OptionFlags = value; }
+		}
+
+		internal int ie56bc02883d74aafb5824d02569401a5
+		{
+			get { return OptionFlags; }
+			set { OptionFlags = value; }
+		}
+
+		/// <summary>
+		/// The default row height, under the name the sheet options read it by: the same as
+		/// RowHeight.
+		/// </summary>
+		internal int FontIndex
+		{
+			get { return RowHeight; }
+			set { RowHeight = value; }
+		}
+
 		internal override void GetDocumentId(Reversible target, int index, MathUtils context)
 		{
 		base.GetDocumentId(target, index, context);

@@ -413,6 +413,89 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Row heights and column widths
+		/// <summary>
+		/// The default height of the rows, in twips: the height of the sheet options, 255 when they
+		/// have none.
+		/// </summary>
+		internal int PartId
+		{
+			get
+			{
+				if (DefaultUser.Owner == null) return 255;
+				return DefaultUser.Owner.RowHeight;
+			}
+			set
+			{
+				DefaultUser.WriteMembers();
+				DefaultUser.Owner.RowHeight = value;
+			}
+		}
+
+		/// <summary>The default height of the rows, under the name the xlsx reader and writer use.</summary>
+		internal int k420c358e9685490bbd7ca81de9587f01
+		{
+			get { return PartId; }
+			set { PartId = value; }
+		}
+
+		/// <summary>
+		/// The default height of the rows as shown: 0 when rows are hidden by default and, with
+		/// <paramref name="visual"/>, the height that the default font gives when the height is not
+		/// custom.
+		/// </summary>
+		internal int ExecuteSQL(bool visual)
+		{
+			return DefaultUser.ResetEnum(OpenId11, visual);
+		}
+
+		/// <summary>
+		/// The height of a row (0 based), in twips. A row with no height of its own has the default
+		/// height; with <paramref name="visual"/> a hidden row has height 0.
+		/// </summary>
+		internal int SerializeXNode(int row, bool visual)
+		{
+			int result = FindContact.DoXmlEscape(row, visual);
+			if (result < 0) return ExecuteSQL(false);
+			return result;
+		}
+
+		/// <summary>
+		/// The signed sum of the heights of the rows from <paramref name="firstRow"/> up to, and not
+		/// including, <paramref name="lastRow"/>, each in 1/255 of a twip; going up gives the same sum
+		/// negated.
+		/// </summary>
+		internal long OnModulesAdded(int firstRow, int lastRow)
+		{
+			long result = 0;
+			for (int row = firstRow; row < lastRow; row++)
+			{
+				result += SerializeXNode(row, true) * 255;
+			}
+			for (int row = firstRow; row > lastRow; row--)
+			{
+				result -= SerializeXNode(row - 1, true) * 255;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The width of a column (0 based), in 1/256 of a character. A column with no block, one that
+		/// takes the default width, or a hidden one of width 0 has the default width; with
+		/// <paramref name="visual"/> a hidden column has width 0.
+		/// </summary>
+		internal int RunAsPrompt(int col, bool visual)
+		{
+			MyAsyncTarget column = LocalId.AddBeforeStop(col);
+			if (column == null) return LocalId.SyncCount;
+			bool hidden = (column.FnDo10 & 1) == 1;
+			if (visual && hidden) return 0;
+			if (column.RequireColumns()) return LocalId.SyncCount;
+			if (column.LetfnSym == 0 && hidden) return LocalId.SyncCount;
+			return column.LetfnSym;
+		}
+		#endregion
+
 		#region Code name and tab color
 		/// <summary>
 		/// The code name of the sheet; an empty string when it has none.

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region GetUS U16
-		internal static int FindMethodInfo(byte[] StorageSize, int Bindings)
+		internal static int FindMethodInfo(this byte[] StorageSize, int Bindings)
 		{
 			// Little-endian 16-bit read. Bytes 0x34, 0x12 give 0x1234.
 			return StorageSize[Bindings] + (StorageSize[Bindings + 1] << 8);

@@ -260,6 +260,46 @@ namespace FlexCel.Core
 			return ToColor(palette).ToArgb();
 		}
 
+		/// <summary>
+		/// The index of the color in an xls record: 8 to 63 for the palette colors (an RGB or theme
+		/// color takes the nearest color of the palette), and, for an automatic color or an index
+		/// the palette does not have, the index the file gives the automatic color of the kind
+		/// automaticType (the place the color is written to).
+		/// </summary>
+		internal int AsSucceeded(IFlexCelPalette palette, TAutomaticColor automaticType)
+		{
+			switch (FColorType)
+			{
+				case TColorType.Indexed:
+					if (FIndex >= 1 && FIndex <= 56) return FIndex + 7;
+					break;
+				case TColorType.RGB:
+				case TColorType.Theme:
+					return palette.NearestColorIndex(ToColor(palette)) + 7;
+			}
+
+			return AutomaticBiff8ColorIndex(automaticType);
+		}
+
+		/// <summary>
+		/// The xls index of the automatic color of a kind; the inverse of <see cref="FromBiff8ColorIndex"/>
+		/// for automatic colors.
+		/// </summary>
+		private static int AutomaticBiff8ColorIndex(TAutomaticColor automaticType)
+		{
+			switch (automaticType)
+			{
+				case TAutomaticColor.DefaultBackground: return 0x41;
+				case TAutomaticColor.Font: return 0x7FFF;
+				case TAutomaticColor.SheetTab: return 0x7F;
+				case TAutomaticColor.DefaultChartForeground: return 0x4D;
+				case TAutomaticColor.DefaultChartBackground: return 0x4E;
+				case TAutomaticColor.ChartNeutralColor: return 0x4F;
+				case TAutomaticColor.TooltipText: return 0x51;
+				default: return 0x40;
+			}
+		}
+
 		private static TUIColor DefaultAutomaticColor(TAutomaticColor automaticType)
 		{
 			switch (automaticType)

@@ -213,6 +213,77 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        #region Names the readers, writers and the workbook use
+        /// <summary>The view options: the same as SheetZoom.</summary>
+        internal TSheetOptions Options
+        {
+            get { return SheetZoom; }
+            set { SheetZoom = value; }
+        }
+
+        /// <summary>The view options: the same as SheetZoom.</summary>
+        internal TSheetOptions SheetOptions
+        {
+            get { return SheetZoom; }
+            set { SheetZoom = value; }
+        }
+
+        /// <summary>The whole option word: the same as OptionFlags.</summary>
+        internal int i900a57202b914730b0724cba36793ec6
+        {
+            get { return OptionFlags; }
+            set { OptionFlags = value; }
+        }
+
+        /// <summary>True when the sheet is selected in its window: the same as IsSelected.</summary>
+        internal bool TabSelected
+        {
+            get { return IsSelected; }
+            set { IsSelected = value; }
+        }
+
+        /// <summary>The same as ShowHeaders.</summary>
+        internal bool ShowGridHeadings
+        {
+            get { return ShowHeaders; }
+            set { ShowHeaders = value; }
+        }
+
+        /// <summary>The same as ShowFormulas.</summary>
+        internal bool ShowFormulaText
+        {
+            get { return ShowFormulas; }
+            set { ShowFormulas = value; }
+        }
+
+        /// <summary>The same as ShowFormulas.</summary>
+        internal bool Formulas
+        {
+            get { return ShowFormulas; }
+            set { ShowFormulas = value; }
+        }
+
+        /// <summary>True when the panes are frozen: the same as IsFrozen.</summary>
+        internal bool k0d6ef44b18094e72b3c19b1fed0f51eb
+        {
+            get { return IsFrozen; }
+            set { IsFrozen = value; }
+        }
+
+        /// <summary>True when the panes are frozen without a split: the same as IsFrozenNoSplit.</summary>
+        internal bool lfbbb8ca66da24983bda10912481f57eb
+        {
+            get { return IsFrozenNoSplit; }
+            set { IsFrozenNoSplit = value; }
+        }
+
+        /// <summary>
+        /// True when the panes are frozen, so only the active pane has a selection of its own: the
+        /// same as IsFrozen.
+        /// </summary>
+        internal bool Godzilla => IsFrozen;
+        #endregion
+
         internal TExcelColor IsNotDynamic(ExcelFile workbook)
         {
             // While the 32 bit is set, color index 64 is returned instead of the stored color.

@@ -73,11 +73,11 @@ internal class OEM_ID
         set { AllSpecInt.ForceJson.GuidField = !value; }
     }
 
-    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is WorkSheet; }
+    internal bool EnumProcesses(int sheetIndex) { return _Sheets[sheetIndex] is ClassD; }
 
     internal TSheetType ListBlobs(int sheetIndex) { return _Sheets[sheetIndex]._sheetType; }
 
-    internal WorkSheet UpdateOffsets(int sheetIndex) { return (WorkSheet)_Sheets[sheetIndex]; }
+    internal ClassD UpdateOffsets(int sheetIndex) { return (ClassD)_Sheets[sheetIndex]; }
     internal int NDCTest(int n) { return _WorkbookData.TestMinusOne(n); }
 
     /// <summary>
@@ -205,7 +205,7 @@ internal class OEM_ID
                     // 0x10 gives a worksheet, 0x20 and 0x40 give other sheet kinds, and any other
                     // kind falls to the default. Each is appended and then reads its own records.
                     case 0x10:
-                        DetailedFlat[DetailedFlat.MultiQualifier(new WorkSheet(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
+                        DetailedFlat[DetailedFlat.MultiQualifier(new ClassD(_WorkbookData, false, false, Guid.NewGuid()))].ShowErrorBox(xx, q);
                         break;
 
                     case 0x20:
@@ -349,7 +349,7 @@ internal class OEM_ID
     {
         for (int i = DetailedFlat._count; i < m; i++)
         {
-            PersistentList w = new WorkSheet(_WorkbookData, false, false, Guid.NewGuid());
+            PersistentList w = new ClassD(_WorkbookData, false, false, Guid.NewGuid());
             DetailedFlat.MultiQualifier(w);
             w.MatchFor();
         }
@@ -769,7 +769,7 @@ internal class OEM_ID
 
             if (Pps == null)
             {
-                PersistentList s = worksheetCopy == null ? WorkSheet.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
+                PersistentList s = worksheetCopy == null ? ClassD.CheckExists(_WorkbookData, _WorkbookData.FileFormatVersion.XlsBiffVersion, _WorkbookData.FileFormatVersion.ExcelFileFormat) : worksheetCopy;
                 // With no template sheet, every pass inserts at the same position insertCount, so
                 // new blank sheets stack in front of each other.
                 _Sheets.InsertImpl(insertCount, s);

@@ -62,6 +62,9 @@ namespace FlexCel.XlsAdapter
 			set { RowHeight = value; }
 		}
 
+		/// <summary>The default row height, under the name the cells read it by: the same as RowHeight.</summary>
+		internal int e896563280ab945e9a0d34317eab6ee68 => RowHeight;
+
 		internal override void GetDocumentId(Reversible target, int index, MathUtils context)
 		{
 		base.GetDocumentId(target, index, context);

@@ -278,6 +278,18 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
+        /// True when the view is written with frozen panes: the panes are frozen without a split (the
+        /// same as IsFrozenNoSplit, which the reader sets with the frozen flag for that state).
+        /// </summary>
+        internal bool Frozen => IsFrozenNoSplit;
+
+        /// <summary>
+        /// True when the view is written with frozen split panes, unless <see cref="Frozen"/> is set:
+        /// the same as IsFrozen.
+        /// </summary>
+        internal bool FrozenSplit => IsFrozen;
+
+        /// <summary>
         /// True when the panes are frozen, so only the active pane has a selection of its own: the
         /// same as IsFrozen.
         /// </summary>

@@ -43,6 +43,9 @@ namespace FlexCel.XlsAdapter
 			get {return TcpPortJson.Count;}
 		}
 
+		/// <summary>The number of hyperlinks, under the name the workbook and the xlsx writer read it by.</summary>
+		internal int v97292bf62e034a4bb67e785d5fbe2b7f => Count;
+
 		internal void SetPrimaryKeys()
 		{
 			TcpPortJson.Sort();

@@ -52,6 +52,8 @@ namespace FlexCel.XlsAdapter
 		internal TaskCheckpoint BadPipe;
 		/// <summary>The tables of the sheet.</summary>
 		internal Service1 InvalidRequest;
+		/// <summary>The hyperlinks of the sheet.</summary>
+		internal BigIntOps PropertyTest;
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
 		internal FieldsSample CodeNameRecord;
 
@@ -116,6 +118,7 @@ namespace FlexCel.XlsAdapter
 				IntentProperty = new SparkleProcess[] { new SparkleProcess() };
 			}
 			InvalidRequest = new Service1();
+			PropertyTest = new BigIntOps();
 
 			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
 			qb43d4b32581d4c049af3d75133686458 = new List<string>();

@@ -125,6 +125,10 @@ internal class CloudPageBlob
             FlexCel.Core.LeafMFunc.CreateIdMap(data, 6 + offset, lastCol);
         }
     }
+
+    /// <summary>The size of the record in bytes, under the name the range lists use: the same as RecordSize.</summary>
+    internal static int xe2870e2deede45f6aa126ae7993df263 => RecordSize;
+
     /// <summary>
     /// True when the range spans no more than one row and one column, that is, when neither last
     /// bound exceeds its first bound.
@@ -146,6 +150,8 @@ internal class CloudPageBlob
             return true;
         }
     }
+    /// <summary>True when the range covers a single cell: the same as IsCollapsed, as the range lists read it.</summary>
+    internal bool j89d722d6e429480ebe590bf5afbd0099 => IsCollapsed;
 	#endregion
 
 	#region Clone

@@ -54,6 +54,8 @@ namespace FlexCel.XlsAdapter
 		internal Service1 InvalidRequest;
 		/// <summary>The hyperlinks of the sheet.</summary>
 		internal BigIntOps PropertyTest;
+		/// <summary>The merged cells of the sheet.</summary>
+		internal CustomDateTime Executed;
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
 		internal FieldsSample CodeNameRecord;
 
@@ -119,6 +121,7 @@ namespace FlexCel.XlsAdapter
 			}
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
+			Executed = new CustomDateTime();
 
 			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
 			qb43d4b32581d4c049af3d75133686458 = new List<string>();

@@ -17,6 +17,15 @@ namespace FlexCel.XlsAdapter
             ChildValidator = new TextLayer();
         }
 
+        /// <summary>
+        /// The kept extension elements of the autofilter (the same as Flags), under the name the xlsx
+        /// reader adds them by.
+        /// </summary>
+        internal ref BitVector16 Children => ref Flags;
+
+        /// <summary>The kept extension elements (the same as Flags), under the name the xlsx writer reads them by.</summary>
+        internal BitVector16 p64f075aabb4b4622bd47555c25040458 => Flags;
+
         #region Members
 
         /// <summary>

@@ -56,6 +56,8 @@ namespace FlexCel.XlsAdapter
 		internal BigIntOps PropertyTest;
 		/// <summary>The merged cells of the sheet.</summary>
 		internal CustomDateTime Executed;
+		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
+		internal SheetAutoFilter Cres3;
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
 		internal FieldsSample CodeNameRecord;
 
@@ -122,6 +124,7 @@ namespace FlexCel.XlsAdapter
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
 			Executed = new CustomDateTime();
+			Cres3 = new SheetAutoFilter();
 
 			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
 			qb43d4b32581d4c049af3d75133686458 = new List<string>();

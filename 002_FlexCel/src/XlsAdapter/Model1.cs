@@ -80,6 +80,22 @@ namespace FlexCel.XlsAdapter
 
         internal int Count => Items.Count;
 
+        /// <summary>The number of cells, under the name the xlsx writer reads it by.</summary>
+        internal int e16be672c69b047ad88de61806cd11540 => Count;
+
+        /// <summary>The cells, under the name the xlsx writer reads them by.</summary>
+        internal List<LeafQuad> rc67b15f267874bc185c28c86b390ddef => Items;
+
+        /// <summary>The attributes of the root element, under the name the xlsx writer reads them by.</summary>
+        internal TXlsxAttribute[] fa0dab7f84d2c4486b24af8a46bdf9db4 => Attributes;
+
+        /// <summary>The attributes of the root element, under the name the xlsx reader sets them by.</summary>
+        internal TXlsxAttribute[] Node
+        {
+            get { return Attributes; }
+            set { Attributes = value; }
+        }
+
         /// <summary>
         /// Appends a new empty item and returns it, so the caller fills it in place inside the
         /// list.

@@ -58,6 +58,8 @@ namespace FlexCel.XlsAdapter
 		internal CustomDateTime Executed;
 		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
 		internal SheetAutoFilter Cres3;
+		/// <summary>The single cells mapped to XML elements.</summary>
+		internal Model1 vd50b16e54ca54c298aef6d2b9a1534f9;
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
 		internal FieldsSample CodeNameRecord;
 
@@ -70,6 +72,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The unique ids of the sheet's revisions, as read.</summary>
 		internal List<RouteResponses> TryingToNotify;
 		#endregion
+
+		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
+		internal Model1 Model => vd50b16e54ca54c298aef6d2b9a1534f9;
 
 		#region Bounds
 		/// <summary>
@@ -125,6 +130,7 @@ namespace FlexCel.XlsAdapter
 			PropertyTest = new BigIntOps();
 			Executed = new CustomDateTime();
 			Cres3 = new SheetAutoFilter();
+			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();
 
 			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
 			qb43d4b32581d4c049af3d75133686458 = new List<string>();

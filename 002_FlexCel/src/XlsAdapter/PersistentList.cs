@@ -63,15 +63,30 @@ namespace FlexCel.XlsAdapter
 		/// <summary>The code name of the sheet, or null when it has none.</summary>
 		internal FieldsSample CodeNameRecord;
 
-		/// <summary>The slicers, timelines and other extension lists of the sheet.</summary>
-		internal List<string> d6d10ea9b03604cda975ed62e5834922b;
-		internal List<string> qb43d4b32581d4c049af3d75133686458;
+		/// <summary>The slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
 		internal List<string> WindowTitle;
+		/// <summary>The table slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
 		internal List<string> SimpleCharacters;
+		/// <summary>The extension elements of the sheet that are kept as read and written back.</summary>
+		internal BitVector16 le62f88aba6a74b27b3542ab3672bb40e;
 
 		/// <summary>The unique ids of the sheet's revisions, as read.</summary>
 		internal List<RouteResponses> TryingToNotify;
 		#endregion
+
+		/// <summary>The slicers of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<string> d6d10ea9b03604cda975ed62e5834922b => WindowTitle;
+		/// <summary>The table slicers of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<string> qb43d4b32581d4c049af3d75133686458 => SimpleCharacters;
+
+		/// <summary>
+		/// Keeps an extension element of the sheet that is not read into its parts, so it is written
+		/// back as it came.
+		/// </summary>
+		internal void GetScanner(SybevoEncoder element)
+		{
+			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
+		}
 
 		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
 		internal Model1 Model => vd50b16e54ca54c298aef6d2b9a1534f9;
@@ -132,8 +147,6 @@ namespace FlexCel.XlsAdapter
 			Cres3 = new SheetAutoFilter();
 			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();
 
-			d6d10ea9b03604cda975ed62e5834922b = new List<string>();
-			qb43d4b32581d4c049af3d75133686458 = new List<string>();
 			WindowTitle = new List<string>();
 			SimpleCharacters = new List<string>();
 			TryingToNotify = new List<RouteResponses>();

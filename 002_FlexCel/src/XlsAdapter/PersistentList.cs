@@ -46,7 +46,10 @@ namespace FlexCel.XlsAdapter
 		internal SQLiteDelegate AllToDoItems;
 		/// <summary>The page setup (margins, centering, printer settings).</summary>
 		internal VenueResponse RouteTries;
-		/// <summary>The sheet's publish and calculation options, when the file has them.</summary>
+		/// <summary>
+		/// The sheet's extra options: its tab color, and whether it is published and its conditional
+		/// formats calculated; null when it has none.
+		/// </summary>
 		internal ParseMaster XmlOpenTag;
 		/// <summary>The sheet's background image, or null.</summary>
 		internal TaskCheckpoint BadPipe;
@@ -74,6 +77,7 @@ namespace FlexCel.XlsAdapter
 		internal List<RouteResponses> TryingToNotify;
 		#endregion
 
+		#region Names the xlsx reader and writer use
 		/// <summary>The slicers of the sheet, under the name the xlsx writer reads them by.</summary>
 		internal List<string> d6d10ea9b03604cda975ed62e5834922b => WindowTitle;
 		/// <summary>The table slicers of the sheet, under the name the xlsx writer reads them by.</summary>
@@ -90,6 +94,7 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
 		internal Model1 Model => vd50b16e54ca54c298aef6d2b9a1534f9;
+		#endregion
 
 		#region Bounds
 		/// <summary>
@@ -114,9 +119,9 @@ namespace FlexCel.XlsAdapter
 		#region Creation
 		/// <summary>
 		/// Builds the parts of a sheet. When isCopy and isClone are both true only the workbook and
-		/// the id are set, and the caller fills every part. When only isCopy is true, the options
-		/// and the column list stay null here, for the caller to hand over; the parts built from them
-		/// are made afterwards by the caller too.
+		/// the id are set, and the caller fills every part. When only isCopy is true, the options,
+		/// protection, page setup and views stay null here, for the caller to hand over from the
+		/// sheet it copies.
 		/// </summary>
 		internal PersistentList(IndexOrder parent, bool isCopy, bool isClone, Guid id, bool isMacro)
 		{

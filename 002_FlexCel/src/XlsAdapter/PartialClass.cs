@@ -68,6 +68,13 @@ namespace FlexCel.XlsAdapter
 		{
 			get;
 		}
+
+		/// <summary>The position of the break, under the name the xlsx writer reads it by.</summary>
+		internal int mbe01b357482849b28b38bfbdb70f26a5 => Position;
+		/// <summary>The first row or column of the break, under the name the xlsx writer reads it by.</summary>
+		internal int ffe1a9741495543d993b785723156a8ea => RangeStart;
+		/// <summary>The last row or column of the break, under the name the xlsx writer reads it by.</summary>
+		internal int t67ff3428f6a2468081064fea369f403d => RangeEnd;
         #endregion
     }
 }

@@ -185,6 +185,12 @@ namespace FlexCel.XlsAdapter
 			get { return false; }
 			set { }
 		}
+
+		/// <summary>
+		/// True for an international macro sheet, under the name the xlsx writer reads it by to pick
+		/// the part it writes the sheet to: the same as <see cref="IsIgnoreable"/>.
+		/// </summary>
+		internal bool z992c6785a2d640728cdcba19920aa799 => IsIgnoreable;
 		#endregion
 
 		#region Windows
@@ -681,6 +687,15 @@ namespace FlexCel.XlsAdapter
 			if (DefaultUser != null) DefaultUser.WriteMembers();
 			if (RouteTries != null) RouteTries.WriteRaw(false);
 			GetTaskType();
+		}
+
+		/// <summary>
+		/// Makes sure the sheet options have the parts that writing them needs (outline levels and
+		/// default row height), making them with their defaults when missing.
+		/// </summary>
+		internal void NotOfType()
+		{
+			DefaultUser.WriteMembers();
 		}
 		#endregion
 	}

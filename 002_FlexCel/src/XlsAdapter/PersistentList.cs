@@ -59,6 +59,8 @@ namespace FlexCel.XlsAdapter
 		internal BigIntOps PropertyTest;
 		/// <summary>The merged cells of the sheet.</summary>
 		internal CustomDateTime Executed;
+		/// <summary>The conditional formats of the sheet.</summary>
+		internal SliceQualifier ResetContent;
 		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
 		internal SheetAutoFilter Cres3;
 		/// <summary>The single cells mapped to XML elements.</summary>
@@ -149,6 +151,7 @@ namespace FlexCel.XlsAdapter
 			InvalidRequest = new Service1();
 			PropertyTest = new BigIntOps();
 			Executed = new CustomDateTime();
+			ResetContent = new SliceQualifier();
 			Cres3 = new SheetAutoFilter();
 			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();
 

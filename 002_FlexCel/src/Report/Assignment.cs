@@ -91,7 +91,7 @@ namespace FlexCel.Report
 						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
 					}
 				
-					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.Undefined)
+					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.HexInteger)
 					{
 						ParentHost.Left = 1;
 						ParentHost.Right = FlxConsts.Max_Columns + 1;

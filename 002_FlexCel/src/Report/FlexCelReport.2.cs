@@ -507,7 +507,7 @@ namespace FlexCel.Report
                         P.LastResponse = (L - 1) * Q.RowCount;
                     }
 
-                    if (P.RangeMode != CastTask.Fill)
+                    if (P.RangeMode != CastTask.HexInteger)
                     {
                         P.Disassemble((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
                     }

@@ -304,7 +304,7 @@ namespace FlexCel.Report
 			{
 				// These two band kinds use DeleteEmptyBandsFixed, and all others, including null,
 				// use DeleteEmptyBands.
-				if (next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LuisActions || next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LdsfldAddress) return this.DeleteEmptyBandsFixed;
+				if (next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LuisActions || next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.HexInteger) return this.DeleteEmptyBandsFixed;
 			}
 			return this.DeleteEmptyBands;
 		}

@@ -70,6 +70,16 @@ namespace FlexCel.Report
            
         }
 
+        int FieldTable.Y1
+        {
+            get {return AllFiles;}
+        }
+
+        int FieldTable.X1
+        {
+            get {return UpperCase;}
+        }
+
   
 
         internal FloorFunction(CastTask aLoopType, int aRow, int aCol, int aRank, int aNameOfMonth) 

@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using FlexCel.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using FlexCel.Drawing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +15,7 @@ namespace FlexCel.Report
             // A null text, a null separator or an empty separator gives an empty array and never
             // throws.
             if (text == null || separator == null || separator.Length == 0)
-                return ValidateResult.GetStringIndex<string>();
+                return FlexCel.Core.ValidateResult.GetStringIndex<string>();
 
             List<string> theLines = new List<string>();
             int prevIndex = 0;

@@ -1,0 +1,23 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Which rows of a generated sheet are autofitted.
+	/// </summary>
+	internal enum CompileTask
+	{
+		/// <summary>
+		/// No autofit (the default).
+		/// </summary>
+		Table1,
+
+		/// <summary>
+		/// Every row of the sheet is autofitted (the global autofit of the config sheet is on).
+		/// </summary>
+		IsProduction,
+
+		/// <summary>
+		/// Only the rows and columns that an autofit tag marks.
+		/// </summary>
+		DeclaringClass
+	}
+}

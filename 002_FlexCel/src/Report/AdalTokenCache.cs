@@ -54,7 +54,7 @@ namespace FlexCel.Report
             {
                 GatesSample gs = new GatesSample();
                 RangeExpression.RunAndWait(row, col, 0, 0, gs);
-                string s = ReactiveList.AuthCodePrompt(gs.ServerTooBusy);
+                string s = FlexCel.Core.ReactiveList.AuthCodePrompt(gs.ServerTooBusy);
                 if (!TryReadNamedRange(values.ButtonReset, s))
                 {
                     // The text is split on the range separator. "A1" merges one cell, and "A1:C3"

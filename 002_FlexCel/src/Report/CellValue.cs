@@ -81,7 +81,7 @@ namespace FlexCel.Report
             object[] values = BsonException.TestAsInt32(xls, row, col, rowOffset,
                 colOffset, parameters);
 
-            return aggregate.ClearInternal(ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
+            return aggregate.ClearInternal(FlexCel.Core.ReactiveList.AuthCodePrompt(subResult.ServerTooBusy), xls, range, values);
         }
         internal int Unreserved;
         internal BsonException StartPos;
@@ -168,7 +168,7 @@ namespace FlexCel.Report
                         run.FirstChar = text.Length;
                         IsBaseType(0, ref runs, text, run);
                     }
-                    text.Append(ReactiveList.ThrowFormat(result.ServerTooBusy));
+                    text.Append(FlexCel.Core.ReactiveList.ThrowFormat(result.ServerTooBusy));
                 }
             }
             // A single non-null value is passed through unchanged (number, date, error) only when

@@ -36,7 +36,7 @@ namespace FlexCel.Report
 			// Ldtoken ranges get an empty row list and are never scanned.
 			if (F.RangeMode == CastTask.Ldtoken)
 			{
-				F.FOrdinal = ValidateResult.GetStringIndex<Desaturate>();
+				F.FOrdinal = FlexCel.Core.ValidateResult.GetStringIndex<Desaturate>();
 				return;
 			}
 

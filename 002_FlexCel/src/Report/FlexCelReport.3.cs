@@ -120,7 +120,7 @@ namespace FlexCel.Report
 				object variant;
 				if (TestInt64(sVal, rowOffset, colOffset, band, removeTags, out variant))
 				{
-					string authCode = ReactiveList.AuthCodePrompt(variant);
+					string authCode = FlexCel.Core.ReactiveList.AuthCodePrompt(variant);
 					// An empty evaluated value is stored as null rather than as an empty string.
 					if (authCode.Length == 0) authCode = null;
 

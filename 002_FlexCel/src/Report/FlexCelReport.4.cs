@@ -222,8 +222,8 @@ namespace FlexCel.Report
 					{
 						GatesSample newPrefix = new GatesSample();
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].TimeZoneLabel[j - 1];
-						// An expression made of a single Empty part adds no comment.
-						if (oneOrdinal != null && (oneOrdinal.g28edd156e04c480d85fdff1492857f65 != 1 || oneOrdinal[0].ActionResolver != TVariableType.Empty))
+						// An expression made of a single constant part adds no comment.
+						if (oneOrdinal != null && (oneOrdinal.Count != 1 || oneOrdinal[0].ActionResolver != TValueType.Const))
 						{
 							int chunkModifier = SaveChunk(currentBand, initialDeltaRow, oneOrdinal.AfterInsertion);
 							if (recalculateStructure)
@@ -486,9 +486,9 @@ namespace FlexCel.Report
 		{
 			using (TOneCellValue arg = ReadAllForward(p, -1, currentBand))
 			{
-				// A value made of a single Empty part is returned unchanged, as is a null parse
+				// A value made of a single constant part is returned unchanged, as is a null parse
 				// result.
-				if (arg != null && (arg.g28edd156e04c480d85fdff1492857f65 != 1 || arg[0].ActionResolver != TVariableType.Empty))
+				if (arg != null && (arg.Count != 1 || arg[0].ActionResolver != TValueType.Const))
 				{
 					GatesSample genResult0 = new GatesSample();
 

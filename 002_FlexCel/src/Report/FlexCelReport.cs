@@ -63,7 +63,7 @@ namespace FlexCel.Report
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
 					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
-					eg = ReactiveList.AuthCodePrompt(b884.ServerTooBusy);
+					eg = FlexCel.Core.ReactiveList.AuthCodePrompt(b884.ServerTooBusy);
 					OnUserTable(new UserTableEventArgs(type, eg));
 					return;
 				}
@@ -344,7 +344,7 @@ namespace FlexCel.Report
 						{
 							// A sheet name holding a single plain value has no tags, so the sheet
 							// is left as it is.
-							if (hei.g28edd156e04c480d85fdff1492857f65 == 1 && hei[0].ActionResolver == PlayerSetting.NONE) continue;
+							if (hei.Count == 1 && hei[0].ActionResolver == TValueType.Const) continue;
 
 							Assignment hj = ReadX86Image(hei);
 							if (hj != null) hj.RemoveHead(fx);

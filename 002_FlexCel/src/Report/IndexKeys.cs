@@ -61,7 +61,7 @@ namespace FlexCel.Report
             object o = Rolling == null ? (object)(double)a.BielskoBiala : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
             // The row must evaluate to a number; any other type throws with the evaluated value in
             // the message.
-            if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, ReactiveList.AuthCodePrompt(o));
+            if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.AuthCodePrompt(o));
 
 
 
@@ -71,7 +71,7 @@ namespace FlexCel.Report
             // A numeric column is taken as an index; any other value is taken as a field name and
             // resolved to its index.
             if (c is double) column = Convert.ToInt32(c, CultureInfo.CurrentCulture);
-            else column = a.ParseResult(ReactiveList.AuthCodePrompt(c));
+            else column = a.ParseResult(FlexCel.Core.ReactiveList.AuthCodePrompt(c));
 
             // The row upper bound is exclusive. The column is compared with "greater than", so a
             // column equal to that value still counts as in range.

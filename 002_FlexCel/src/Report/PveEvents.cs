@@ -143,7 +143,7 @@ namespace FlexCel.Report
                     if (scanLength.DoDecode() is SpecialPolicy fi)
                     {
                         TOneCellValue ocv = fi.Reload();
-                        for (int i = 0; i < ocv.g28edd156e04c480d85fdff1492857f65; i++)
+                        for (int i = 0; i < ocv.Count; i++)
                         {
                             if (ocv[i].ActionResolver == TValueType.DataSet)
                             {

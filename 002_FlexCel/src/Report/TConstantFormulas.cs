@@ -234,7 +234,7 @@ namespace FlexCel.Report
             if (args.Count < 3) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, expression.ToString());
             if (args.Count > 4) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, expression.ToString());
 
-            string pattern = ReactiveList.AuthCodePrompt(VNodeInfo.AsSingleLine(xls, args[1], ref col));
+            string pattern = FlexCel.Core.ReactiveList.AuthCodePrompt(VNodeInfo.AsSingleLine(xls, args[1], ref col));
             RegexOptions options = RegexOptions.None;
             // The match and replacement expressions share this value, starting at -1, instead of
             // using the caller's column; only the pattern uses col.
@@ -287,11 +287,11 @@ namespace FlexCel.Report
             {
                 GatesSample resultReplace = new GatesSample(result.TestTemplate);
                 LogStream.RunAndWait(row, col, absRow, absCol, resultReplace);
-                server = BaseMockUri.Replace(ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy), ReactiveList.AuthCodePrompt(resultReplace.ServerTooBusy));
+                server = BaseMockUri.Replace(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy), FlexCel.Core.ReactiveList.AuthCodePrompt(resultReplace.ServerTooBusy));
             }
             else
             {
-                server = BaseMockUri.Match(ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy)).ToString();
+                server = BaseMockUri.Match(FlexCel.Core.ReactiveList.AuthCodePrompt(resultMatch.ServerTooBusy)).ToString();
             }
 			result.ServerTooBusy = server;
             result.LocalEnvVar = ActionResolver;

@@ -83,7 +83,7 @@ namespace FlexCel.Report
         /// </summary>
         internal static object[] TestAsInt32(ExcelFile ExcelFile, int BaseAddr, int Len, int xref, int yref, TOneCellValue[] ConversionResult)
         {
-            if (ConversionResult == null) return ValidateResult.GetStringIndex<object>();
+            if (ConversionResult == null) return FlexCel.Core.ValidateResult.GetStringIndex<object>();
             object[] result = new object[ConversionResult.Length];
 
             for (int i = 0; i < ConversionResult.Length; i++)

@@ -1,0 +1,23 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Whether a value that a tag writes into a cell is read as HTML (set by the html tag of the expression).
+	/// </summary>
+	internal enum IndexStreams
+	{
+		/// <summary>
+		/// The expression holds no html tag: the value is read as HTML when the report's HtmlMode is on.
+		/// </summary>
+		PurifyXml,
+
+		/// <summary>
+		/// The html tag asks for HTML: the value is read as HTML whatever the report's HtmlMode.
+		/// </summary>
+		TrimLock,
+
+		/// <summary>
+		/// The html tag asks for plain text: the value is never read as HTML.
+		/// </summary>
+		CallerMask
+	}
+}

@@ -77,11 +77,11 @@ namespace FlexCel.Report
 					double dVSep = 0.0;
 					// Offsets are parsed with the invariant culture and floored, so "2.7" gives 2
 					// and "-0.5" gives -1.
-					if (!PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(LargeImage[0]).Trim(), CultureInfo.InvariantCulture, out dVSep)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, PartitionKind.FileHandler(LargeImage[0]));
+					if (!FlexCel.Core.PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(LargeImage[0]).Trim(), CultureInfo.InvariantCulture, out dVSep)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, PartitionKind.FileHandler(LargeImage[0]));
 					Separator = (int)Math.Floor(dVSep);
 				
 					double dHSep = 0.0;
-					if (!PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(LargeImage[1]).Trim(), CultureInfo.InvariantCulture, out dHSep)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, PartitionKind.FileHandler(LargeImage[1]) );
+					if (!FlexCel.Core.PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(LargeImage[1]).Trim(), CultureInfo.InvariantCulture, out dHSep)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, PartitionKind.FileHandler(LargeImage[1]) );
 					FnDo1 = (int)Math.Floor(dHSep);
 				}
 
@@ -191,7 +191,7 @@ namespace FlexCel.Report
 			// A numeric result is used as is; otherwise its text must parse as an
 			// invariant-culture number, or a tag error is raised.
 			if (!FlxUtils.IsValType(Helper.CopyAborted, out d))
-				if (!PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(Helper.CopyAborted).Trim(), CultureInfo.InvariantCulture, out d))
+				if (!FlexCel.Core.PathIsEmpty.ExtraMetaData(PartitionKind.FileHandler(Helper.CopyAborted).Trim(), CultureInfo.InvariantCulture, out d))
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, PartitionKind.FileHandler(PartitionKind.FileHandler(Helper.CopyAborted).Trim()) );
 			return (int)Math.Floor(d);
 		}

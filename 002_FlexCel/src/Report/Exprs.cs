@@ -290,7 +290,7 @@ namespace FlexCel.Report
                 ThrowUtil.PerformClone(SiteBase, PurgingStore, rs);
 
                 int err;
-                if (PathIsEmpty.ExpandNodes(rs[0].ToString(), out err))
+                if (FlexCel.Core.PathIsEmpty.ExpandNodes(rs[0].ToString(), out err))
                 {
                     XSize = err;
                 }

@@ -159,7 +159,7 @@ namespace FlexCel.Report
 					if (AggType != TAggregateType.Count)
 					{
 						object cellValue = AtLeastOne(Table, Row, Col, RowOffset, ColOffset, Result);
-						if (PathIsEmpty.Measure(cellValue)) continue;//Count should count non blanks.
+						if (FlexCel.Core.PathIsEmpty.Measure(cellValue)) continue;//Count should count non blanks.
 						if (!StatusCode.CompoundTest(cellValue, out d, Dates1904))
 						{
 							Result.CopyAborted = TFlxFormulaErrorValue.ErrNum;

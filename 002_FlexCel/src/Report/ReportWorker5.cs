@@ -71,7 +71,7 @@ namespace FlexCel.Report
                 {
                     if (ApproxEquals(v, mecm, fbcm, skccm, skncm, Accessor)) continue;
                     object o = AtLeastOne(v, mecm, fbcm, skccm, skncm, Accessor);
-                    if (PathIsEmpty.Measure(o) || o == null) continue;
+                    if (FlexCel.Core.PathIsEmpty.Measure(o) || o == null) continue;
                     // The separator goes only between values that were written. Skipped null or
                     // empty values leave no doubled separator: values a, null, b with "," give
                     // "a,b".

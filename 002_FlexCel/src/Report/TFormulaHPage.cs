@@ -331,7 +331,7 @@ namespace FlexCel.Report
             else
             {
                 double value;
-                if (PathIsEmpty.ExtraMetaData(AdjustmentText, System.Globalization.CultureInfo.InvariantCulture, out value))
+                if (FlexCel.Core.PathIsEmpty.ExtraMetaData(AdjustmentText, System.Globalization.CultureInfo.InvariantCulture, out value))
                 {
                     // The adjustment is written as a percentage, so "110" becomes 1.1. An empty
                     // text gives 1, meaning no change.
@@ -350,7 +350,7 @@ namespace FlexCel.Report
             else
             {
                 double value;
-                if (PathIsEmpty.ExtraMetaData(AdjustmentFixedText, System.Globalization.CultureInfo.InvariantCulture, out value))
+                if (FlexCel.Core.PathIsEmpty.ExtraMetaData(AdjustmentFixedText, System.Globalization.CultureInfo.InvariantCulture, out value))
                 {
                     // Convert.ToInt32 rounds to even, so 2.5 becomes 2. A value outside the int
                     // range throws an OverflowException.
@@ -406,7 +406,7 @@ namespace FlexCel.Report
             s = s.Substring(1);
 
             double value;
-            if (PathIsEmpty.ExtraMetaData(s, System.Globalization.CultureInfo.InvariantCulture, out value))
+            if (FlexCel.Core.PathIsEmpty.ExtraMetaData(s, System.Globalization.CultureInfo.InvariantCulture, out value))
             {
                 int ivalue = Convert.ToInt32(value);
                 if (ivalue < 0 || ivalue >= Modes.Length) FlxMessages.ThrowException(FlxErr.ErrInvalidAutoFitMerged, Text, ReportTag.StrAutofitModeFirst, ReportTag.StrAutofitModeLast, ReportTag.StrAutofitModeNone, ReportTag.StrAutofitModeBalanced);
@@ -567,7 +567,7 @@ namespace FlexCel.Report
                     if (AdjustmentText != null && AdjustmentText.Length > 0)
                     {
                         double Result;
-                        if (PathIsEmpty.ExtraMetaData(AdjustmentText, System.Globalization.CultureInfo.InvariantCulture, out Result))
+                        if (FlexCel.Core.PathIsEmpty.ExtraMetaData(AdjustmentText, System.Globalization.CultureInfo.InvariantCulture, out Result))
                         {
                             // A literal adjustment is a percentage, so "120" becomes 1.2. An empty
                             // text gives 0 here, unlike the global settings, where an empty text
@@ -590,7 +590,7 @@ namespace FlexCel.Report
                     if (AdjustmentFixedText != null && AdjustmentFixedText.Length > 0)
                     {
                         double Result;
-                        if (PathIsEmpty.ExtraMetaData(AdjustmentFixedText, System.Globalization.CultureInfo.InvariantCulture, out Result))
+                        if (FlexCel.Core.PathIsEmpty.ExtraMetaData(AdjustmentFixedText, System.Globalization.CultureInfo.InvariantCulture, out Result))
                         {
                             AutofitAdjustmentFixed = Convert.ToInt32(Result);
                         }
@@ -612,7 +612,7 @@ namespace FlexCel.Report
 
                 case ServiceImage1.TargetNames:
                     double FixedValue;
-                    if (PathIsEmpty.ExtraMetaData(ModeText, System.Globalization.CultureInfo.InvariantCulture, out FixedValue))
+                    if (FlexCel.Core.PathIsEmpty.ExtraMetaData(ModeText, System.Globalization.CultureInfo.InvariantCulture, out FixedValue))
                     {
                         FixedSize = FixedValue;
                     }
@@ -677,7 +677,7 @@ namespace FlexCel.Report
             else if (Text != null && Text.Length > 0)
                 {
                 double Result;
-                if (PathIsEmpty.ExtraMetaData(Text, System.Globalization.CultureInfo.InvariantCulture, out Result))
+                if (FlexCel.Core.PathIsEmpty.ExtraMetaData(Text, System.Globalization.CultureInfo.InvariantCulture, out Result))
                     {
                     Limit = Result;
                     }
@@ -810,7 +810,7 @@ namespace FlexCel.Report
                 }
 
                 double Result;
-                if (PathIsEmpty.ExtraMetaData(e.CopyAborted.ToString(), System.Globalization.CultureInfo.InvariantCulture, out Result))
+                if (FlexCel.Core.PathIsEmpty.ExtraMetaData(e.CopyAborted.ToString(), System.Globalization.CultureInfo.InvariantCulture, out Result))
                 {
                     return Result;
                 }
@@ -840,7 +840,7 @@ namespace FlexCel.Report
                 if (sv != null && sv.Length > 0)
                 {
                     double Result;
-                    if (PathIsEmpty.ExtraMetaData(sv, System.Globalization.CultureInfo.InvariantCulture, out Result))
+                    if (FlexCel.Core.PathIsEmpty.ExtraMetaData(sv, System.Globalization.CultureInfo.InvariantCulture, out Result))
                     {
                         return Result/100;
                     }
@@ -871,7 +871,7 @@ namespace FlexCel.Report
                 if (tv != null && tv.Length > 0)
                 {
                     double Result;
-                    if (PathIsEmpty.ExtraMetaData(tv, System.Globalization.CultureInfo.InvariantCulture, out Result))
+                    if (FlexCel.Core.PathIsEmpty.ExtraMetaData(tv, System.Globalization.CultureInfo.InvariantCulture, out Result))
                     {
                         // This rounds to even, like the literal case.
                         return Convert.ToInt32(Result);

@@ -84,7 +84,7 @@ namespace FlexCel.Report
 			else
 			{
 				double d = 0;
-				if (PathIsEmpty.ExtraMetaData(Value, CultureInfo.InvariantCulture, out d)) Ret = (int)d;
+				if (FlexCel.Core.PathIsEmpty.ExtraMetaData(Value, CultureInfo.InvariantCulture, out d)) Ret = (int)d;
 				else FlxMessages.ThrowException(Err, Value);
 			}
 

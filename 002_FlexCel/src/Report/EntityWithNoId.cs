@@ -1,0 +1,28 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// How the image fit tag resizes the row (or the column) of an image to the image's size.
+	/// </summary>
+	internal enum EntityWithNoId
+	{
+		/// <summary>
+		/// No fit given: the row (column) keeps its size.
+		/// </summary>
+		CommitCountCmd,
+
+		/// <summary>
+		/// The row (column) takes the image's size (<see cref="ReportTag.StrInRow"/>, <see cref="ReportTag.StrInCol"/>).
+		/// </summary>
+		CheckPeriodMs,
+
+		/// <summary>
+		/// The row (column) grows to the image's size but never shrinks (<see cref="ReportTag.StrDontShrink"/>).
+		/// </summary>
+		Pascal,
+
+		/// <summary>
+		/// The row (column) shrinks to the image's size but never grows (<see cref="ReportTag.StrDontGrow"/>).
+		/// </summary>
+		BsonValueList
+	}
+}

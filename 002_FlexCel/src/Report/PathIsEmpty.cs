@@ -1,0 +1,28 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// Vertical alignment of an image inside its row, as the image position tag sets it.
+	/// </summary>
+	internal enum PathIsEmpty
+	{
+		/// <summary>
+		/// No alignment given: the image stays where the template placed it.
+		/// </summary>
+		PerfJob,
+
+		/// <summary>
+		/// At the top of the row (<see cref="ReportTag.StrAlignTop"/>).
+		/// </summary>
+		OrgCollection,
+
+		/// <summary>
+		/// Centred in the row (<see cref="ReportTag.StrAlignCenter"/>).
+		/// </summary>
+		CcRecipient,
+
+		/// <summary>
+		/// At the bottom of the row (<see cref="ReportTag.StrAlignBottom"/>).
+		/// </summary>
+		GrfStateBits
+	}
+}

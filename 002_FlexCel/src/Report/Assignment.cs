@@ -152,15 +152,15 @@ namespace FlexCel.Report
 		{
 			if (FileName != null && FileName.FileAccess != null)
 			{
-				ErrorPipeline h = FileName.FileAccess;
+				TSplitRowsTable h = FileName.FileAccess;
 
 				for (int i = 0; i < residues.Length; i++)
 				{
 					if (residues[i] != null)
 					{
-						if (h.Probing == residues[i].Path)
+						if (h.FMessage == residues[i].Path)
 						{
-							h.MergedMap = _default.IsNullableInt(residues[i].FileName.SetAccept(), h.SeqEnum);
+							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].FileName.SetAccept(), h.FRowCount);
 						}
 						
 					}

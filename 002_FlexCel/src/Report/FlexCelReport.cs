@@ -34,7 +34,7 @@ namespace FlexCel.Report
 				if (string.Equals(ads3, ReportTag.ConfigTag(ConfigTagEnum.SQL), StringComparison.OrdinalIgnoreCase))
 				{
 					if (sql[checked(sql.Length - 1)] != ReportTag.StrCloseParen) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlParen, sql);
-					ads = new BookSearchItem(type, null, AcquireLease(type, sql.Substring(fs3 + 1, checked(sql.Length - fs3 - 2))), true);
+					ads = new ArraySeq(type, null, AcquireLease(type, sql.Substring(fs3 + 1, checked(sql.Length - fs3 - 2))), true);
 					ads2 = false;
 				}
 				else if (string.Equals(ads3, ReportTag.ConfigTag(ConfigTagEnum.Split), StringComparison.OrdinalIgnoreCase))
@@ -153,7 +153,7 @@ namespace FlexCel.Report
 				vd = checked(vd + 1);
 			}
 
-			Event1.IsUriAllowable(new DetachCommand(f42.n3228a111c0ea45e3858c72bda304dd4d, fd2.n3228a111c0ea45e3858c72bda304dd4d, a4d, b4d));
+			Event1.IsRelativeUrl(new HueFixture(f42.n3228a111c0ea45e3858c72bda304dd4d, fd2.n3228a111c0ea45e3858c72bda304dd4d, a4d, b4d));
 		}
 
 		private void TraceWriteTest(int row)

@@ -397,7 +397,7 @@ namespace FlexCel.Report
 		{
 			BlobEntity table = null;
 			int cnt = 0;
-			ErrorPipeline splitLink = null;
+			TSplitRowsTable splitLink = null;
 			if (band.DataSourceName.Length > 0)
 			{
 				Assignment master = band.MasterBand;
@@ -420,22 +420,22 @@ namespace FlexCel.Report
 
 			// A split needs exactly one detail band whose data source matches the split's target
 			// name. Zero matches or several matches throw.
-			if (table != null) splitLink = band.DataSource.SplitLink;
+			if (table != null) splitLink = band.DataSource.FileAccess;
 
 			for (int i = 0; i < band.DetailBands.Count; i++)
 			{
 				FindNodeByPath(band.DetailBands[i]);
-				if (splitLink != null && string.Equals(splitLink.Probing, band.DetailBands[i].DataSourceName, StringComparison.OrdinalIgnoreCase))
+				if (splitLink != null && string.Equals(splitLink.FMessage, band.DetailBands[i].DataSourceName, StringComparison.OrdinalIgnoreCase))
 				{
 					ServiceElement detailSource = band.DetailBands[i].DataSource;
-					splitLink.CompilerErrors = detailSource;
+					splitLink.FSeed = detailSource;
 					cnt++;
 				}
 			}
 
 			if (splitLink != null && cnt != 1)
 			{
-				FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOneAndOnlyOneDetail, table.DataName, splitLink.Probing);
+				FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOneAndOnlyOneDetail, table.DataName, splitLink.FMessage);
 			}
 		}
 

@@ -85,7 +85,7 @@ namespace FlexCel.Report
             // Settles any previous entity under the same name before the entry is replaced.
             ToCSharp(aMasterName);
             // A plain table has no view filter or sort, so empty strings are passed.
-            unrecognized[aMasterName] = new BlobEntity(aMasterName, new BookSearchItem(aMasterName, null, aMasTable, MasTableIsMember), "", "", "", true, MasTableIsMember, ShowBody);
+            unrecognized[aMasterName] = new BlobEntity(aMasterName, new ArraySeq(aMasterName, null, aMasTable, MasTableIsMember), "", "", "", true, MasTableIsMember, ShowBody);
         }
 
         internal void RepeatNoMagic(string aMasterName, DataView aMasView, bool MasViewIsMember)
@@ -93,7 +93,7 @@ namespace FlexCel.Report
             ToCSharp(aMasterName);
             // Keeps the view's row filter and sort, so the detail entity sees the same rows and
             // order as the master view.
-            unrecognized[aMasterName] = new BlobEntity(aMasterName, new BookSearchItem(aMasterName, null, aMasView.Table, MasViewIsMember), aMasView.RowFilter, aMasView.Sort, "", true, MasViewIsMember, ShowBody);
+            unrecognized[aMasterName] = new BlobEntity(aMasterName, new ArraySeq(aMasterName, null, aMasView.Table, MasViewIsMember), aMasView.RowFilter, aMasView.Sort, "", true, MasViewIsMember, ShowBody);
         }
 
         internal void TestHint(string aMasterName, BlobEntity aMasterBlobEnt)

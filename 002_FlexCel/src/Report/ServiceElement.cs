@@ -1,0 +1,238 @@
+using System;
+using System.Globalization;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// The data of a band: the state of its table, opened with the links to every master band above it, and the
+	/// record the band is on.
+	/// </summary>
+	/// <remarks>
+	/// It is created even if the report doesn't use this table, just to know the relation with the master table.
+	/// </remarks>
+	internal class ServiceElement : IDisposable
+	{
+		private readonly VirtualDataTable FTable;
+		private VirtualDataTableState FState;
+		private readonly TMasterDetailLink[] FMasterLinks;
+		private readonly string FName;
+
+		/// <summary>
+		/// Link to the split table of a master band that splits this table in blocks, or null.
+		/// </summary>
+		internal readonly TSplitLink PaymentDaoMock;
+
+		/// <summary>
+		/// Opens the table for a band.
+		/// </summary>
+		/// <param name="name">Name of the data set, as the bands and split tables name it.</param>
+		/// <param name="table">Table that holds the data.</param>
+		/// <param name="relations">Relationships between data sets defined in the config sheet.</param>
+		/// <param name="extraRelations">Relationships between data sets added from code.</param>
+		/// <param name="master">Band that holds this one, or null. Every band from it to the root is a possible master.</param>
+		/// <param name="sort">Sort of the data set.</param>
+		/// <param name="report">Report where the data sets are registered.</param>
+		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, Assignment master, string sort, FlexCelReport report)
+		{
+			PaymentDaoMock = null;
+			OAuthPrincipal links = new OAuthPrincipal();
+			// Walks every band above this one and collects the links from each band's data to this table, both the
+			// automatic ones and those of the two relationship lists.
+			for (Assignment band = master; band != null; band = band.MapParent)
+			{
+				ServiceElement masterData = band.FileName;
+				if (masterData == null) continue;
+
+				TRelation relation = masterData.FTable.GetRelationWith(table);
+				if (relation != null) links.OpenMethod(masterData.FState, relation);
+
+				// Only one master may be the split table whose detail is this data set; a second one throws.
+				TSplitRowsTableState splitState = masterData.FState as TSplitRowsTableState;
+				if (splitState != null && string.Equals(splitState.FMessage, name, StringComparison.OrdinalIgnoreCase))
+				{
+					if (PaymentDaoMock != null)
+						FlxMessages.ThrowException(FlxErr.ErrSplitNeedsOnlyOneMaster, name, splitState.TableName, PaymentDaoMock.ParentDataSource.TableName);
+					PaymentDaoMock = new TSplitLink(splitState, splitState.FRowCount);
+				}
+
+				AddUserRelations(report, table, relations, masterData, links);
+				AddUserRelations(report, table, extraRelations, masterData, links);
+			}
+
+			FMasterLinks = links.ToArray();
+			FTable = table;
+			// The state is created only after all links have been collected, since it receives the final link array.
+			FState = table.CreateState(sort, FMasterLinks, PaymentDaoMock);
+			FName = name;
+		}
+
+		private static void AddUserRelations(FlexCelReport report, VirtualDataTable table, TopicSettings relations, ServiceElement masterData, OAuthPrincipal links)
+		{
+			if (relations == null) return;
+			foreach (HueFixture rel in relations)
+			{
+				BlobEntity masterEntry = report.SetReplayData(rel.TestStream);
+				if (masterEntry == null || masterEntry.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);
+				BlobEntity detailEntry = report.SetReplayData(rel.NumberToTake);
+				if (detailEntry == null || detailEntry.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.NumberToTake);
+
+				// The relation is applied only when its detail data set is this table, or one it was made from, and its
+				// master data set is the master band's table.
+				if (SameTable(detailEntry.mf4eb6489957843239afa52b7494b43e7, table) && SameTable(masterEntry.mf4eb6489957843239afa52b7494b43e7, masterData.FTable))
+				{
+					// These calls only check that the fields exist in the declared data sets and throw if one is missing.
+					// The indexes that are kept come from the actual tables just below.
+					GetColumns(masterEntry.mf4eb6489957843239afa52b7494b43e7, rel.ReadSymbols, true);
+					GetColumns(detailEntry.mf4eb6489957843239afa52b7494b43e7, rel.CaretBrush, true);
+
+					int[] childColumns = GetColumns(table, rel.CaretBrush, false);
+					int[] parentColumns = GetColumns(masterData.FTable, rel.ReadSymbols, false);
+
+					if (childColumns != null && parentColumns != null)
+					{
+						links.OpenMethod(masterData.FState, new TRelation(masterData.FTable, table, parentColumns, childColumns));
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// A missing column throws when mustExist is true; otherwise the method returns null so the caller can skip the relation.
+		/// </summary>
+		private static int[] GetColumns(VirtualDataTable table, string[] columnNames, bool mustExist)
+		{
+			int[] result = new int[columnNames.Length];
+			for (int i = 0; i < result.Length; i++)
+			{
+				int column = table.GetColumn(columnNames[i]);
+				if (column < 0)
+				{
+					if (mustExist) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnNames[i], table.TableName);
+					else return null;
+				}
+				result[i] = column;
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Follows CreatedBy links, so a table made from another one matches it by name.
+		/// </summary>
+		private static bool SameTable(VirtualDataTable declared, VirtualDataTable actual)
+		{
+			if (actual == null) return declared == null;
+			if (declared == null) return false;
+			if (declared.TableName == actual.TableName) return true;
+			return SameTable(declared, actual.CreatedBy);
+		}
+
+		#region Columns
+		/// <summary>
+		/// Index of a column; throws when the table has no column of that name.
+		/// </summary>
+		internal int ParseResult(string columnName)
+		{
+			int result = FTable.GetColumn(columnName);
+			if (result < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, FName);
+			return result;
+		}
+
+		/// <summary>
+		/// Culture of the table.
+		/// </summary>
+		internal CultureInfo q35e79001e9cc46c6a443f4b149bebf23
+		{
+			get { return FTable.Locale; }
+		}
+
+		/// <summary>
+		/// The split table that this band reads, when the band's data set is a split; null otherwise.
+		/// </summary>
+		internal TSplitRowsTable FileAccess
+		{
+			get { return FTable as TSplitRowsTable; }
+		}
+		#endregion
+
+		#region Records
+		/// <summary>
+		/// Number of records that belong to the current master records, without the split.
+		/// </summary>
+		internal int SetAccept()
+		{
+			return FState.FilteredRowCount(FMasterLinks);
+		}
+
+		/// <summary>
+		/// Reads the records that belong to the current master records (after a master moved).
+		/// </summary>
+		internal void SimpleComment()
+		{
+			FState.MoveMasterRecord(FMasterLinks, PaymentDaoMock);
+		}
+
+		/// <summary>
+		/// Number of records.
+		/// </summary>
+		internal int Delimiter
+		{
+			get { return FState.RowCount; }
+		}
+
+		/// <summary>
+		/// The current record, starting at 0.
+		/// </summary>
+		internal int ReferencedItem
+		{
+			get { return FState.Position; }
+		}
+
+		/// <summary>
+		/// Goes to the first record.
+		/// </summary>
+		internal void DeleteTrigger()
+		{
+			FState.GetChangesTo();
+		}
+
+		/// <summary>
+		/// Goes to the next record.
+		/// </summary>
+		internal void ResetTitle()
+		{
+			FState.AddGotoOrigin();
+		}
+
+		/// <summary>
+		/// True when the band is past its last record.
+		/// </summary>
+		internal bool TestDefaults()
+		{
+			return FState.Eof();
+		}
+
+		/// <summary>
+		/// Aggregates a column over the records of the current master, when the table can do it by itself.
+		/// </summary>
+		internal bool OnTextEntered(TAggregateType aggregateType, int column, out object result)
+		{
+			return FState.TryAggregate(aggregateType, column, out result);
+		}
+		#endregion
+
+		#region IDisposable Members
+		/// <summary>
+		/// Only the state is disposed; the table is left alone.
+		/// </summary>
+		public void Dispose()
+		{
+			if (FState != null) FState.Dispose();
+			FState = null;
+
+			GC.SuppressFinalize(this);
+		}
+		#endregion
+	}
+}

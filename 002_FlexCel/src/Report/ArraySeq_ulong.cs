@@ -25,7 +25,7 @@ namespace FlexCel.Report
             if (listOfItems == null)
                 FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, string.Empty);
 
-            var caps = listOfItems.mf4eb6489957843239afa52b7494b43e7;
+            var caps = listOfItems.Table;
             if (caps == null)
                 FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, string.Empty);
 

@@ -217,7 +217,7 @@ namespace FlexCel.Report
             int iparts = (int)parts;
 
             AggregateControl = bt.TablePath;
-            return new TSplitRowsTable(tableName, null, bt.BaseTable, iparts);
+            return new TSplitRowsTable(tableName, null, bt.DataName, iparts);
         }
 
         private VirtualDataTable CreateKeyInput(string tableName, string cmd, string Path, out string bookings)

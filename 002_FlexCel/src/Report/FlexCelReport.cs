@@ -98,8 +98,8 @@ namespace FlexCel.Report
 			{
 				BlobEntity ads4 = Destroy(sql, true, location);
 				if (ads4 == null) return;
-				ads = ads4.mf4eb6489957843239afa52b7494b43e7;
-				tableName = ads4.r0588a63a34f44147be44edb56f2b4b68;
+				ads = ads4.Table;
+				tableName = ads4.TablePath;
 			}
 
 			// top, when given, replaces the table name taken from the source.
@@ -128,8 +128,8 @@ namespace FlexCel.Report
 			BlobEntity fd2 = Destroy(tableNames[1], true, location);
 			if (fd2 == null) return;
 
-			if (f42.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[0]);
-			if (fd2.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[1]);
+			if (f42.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[0]);
+			if (fd2.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[1]);
 
 			string[] a4d = new string[fieldPairs.Length];
 			string[] b4d = new string[fieldPairs.Length];
@@ -144,8 +144,8 @@ namespace FlexCel.Report
 
 				// Both columns must exist before the relationship is registered. A missing column
 				// raises an error that names the column and the table.
-				if (f42.mf4eb6489957843239afa52b7494b43e7.GetColumn(fieldNames[0]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[0], f42.n3228a111c0ea45e3858c72bda304dd4d);
-				if (fd2.mf4eb6489957843239afa52b7494b43e7.GetColumn(fieldNames[1]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[1], fd2.n3228a111c0ea45e3858c72bda304dd4d);
+				if (f42.Table.GetColumn(fieldNames[0]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[0], f42.DataName);
+				if (fd2.Table.GetColumn(fieldNames[1]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[1], fd2.DataName);
 
 				a4d[vd] = fieldNames[0];
 				b4d[vd] = fieldNames[1]; 
@@ -153,7 +153,7 @@ namespace FlexCel.Report
 				vd = checked(vd + 1);
 			}
 
-			Event1.IsRelativeUrl(new HueFixture(f42.n3228a111c0ea45e3858c72bda304dd4d, fd2.n3228a111c0ea45e3858c72bda304dd4d, a4d, b4d));
+			Event1.IsRelativeUrl(new HueFixture(f42.DataName, fd2.DataName, a4d, b4d));
 		}
 
 		private void TraceWriteTest(int row)
@@ -308,13 +308,13 @@ namespace FlexCel.Report
             int ap = 1;
             foreach (BlobEntity cd in LessEqual.t127b9ac39ed2420aaa438e2a0d7bba1d)
             {
-                arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.n3228a111c0ea45e3858c72bda304dd4d, CastTask.UNSUPPORTED, false, cd.n3228a111c0ea45e3858c72bda304dd4d, false);
+                arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
             foreach (BlobEntity rgdatabinding in Label6.t127b9ac39ed2420aaa438e2a0d7bba1d)
             {
-                arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.n3228a111c0ea45e3858c72bda304dd4d, CastTask.UNSUPPORTED, false, rgdatabinding.n3228a111c0ea45e3858c72bda304dd4d, false);
+                arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);
             }
 

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		/// <param name="master">Band that holds this one, or null. Every band from it to the root is a possible master.</param>
 		/// <param name="sort">Sort of the data set.</param>
 		/// <param name="report">Report where the data sets are registered.</param>
-		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, Assignment master, string sort, FlexCelReport report)
+		public ServiceElement(string name, VirtualDataTable table, TopicSettings relations, TopicSettings extraRelations, Assignment master, string sort, _Entities report)
 		{
 			PaymentDaoMock = null;
 			OAuthPrincipal links = new OAuthPrincipal();
@@ -67,24 +67,24 @@ namespace FlexCel.Report
 			FName = name;
 		}
 
-		private static void AddUserRelations(FlexCelReport report, VirtualDataTable table, TopicSettings relations, ServiceElement masterData, OAuthPrincipal links)
+		private static void AddUserRelations(_Entities report, VirtualDataTable table, TopicSettings relations, ServiceElement masterData, OAuthPrincipal links)
 		{
 			if (relations == null) return;
 			foreach (HueFixture rel in relations)
 			{
 				BlobEntity masterEntry = report.SetReplayData(rel.TestStream);
-				if (masterEntry == null || masterEntry.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);
+				if (masterEntry == null || masterEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.TestStream);
 				BlobEntity detailEntry = report.SetReplayData(rel.NumberToTake);
-				if (detailEntry == null || detailEntry.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.NumberToTake);
+				if (detailEntry == null || detailEntry.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidManualRelationshipDatasetNull, rel.NumberToTake);
 
 				// The relation is applied only when its detail data set is this table, or one it was made from, and its
 				// master data set is the master band's table.
-				if (SameTable(detailEntry.mf4eb6489957843239afa52b7494b43e7, table) && SameTable(masterEntry.mf4eb6489957843239afa52b7494b43e7, masterData.FTable))
+				if (SameTable(detailEntry.Table, table) && SameTable(masterEntry.Table, masterData.FTable))
 				{
 					// These calls only check that the fields exist in the declared data sets and throw if one is missing.
 					// The indexes that are kept come from the actual tables just below.
-					GetColumns(masterEntry.mf4eb6489957843239afa52b7494b43e7, rel.ReadSymbols, true);
-					GetColumns(detailEntry.mf4eb6489957843239afa52b7494b43e7, rel.CaretBrush, true);
+					GetColumns(masterEntry.Table, rel.ReadSymbols, true);
+					GetColumns(detailEntry.Table, rel.CaretBrush, true);
 
 					int[] childColumns = GetColumns(table, rel.CaretBrush, false);
 					int[] parentColumns = GetColumns(masterData.FTable, rel.ReadSymbols, false);
@@ -145,6 +145,14 @@ namespace FlexCel.Report
 		internal CultureInfo q35e79001e9cc46c6a443f4b149bebf23
 		{
 			get { return FTable.Locale; }
+		}
+
+		/// <summary>
+		/// The detail table that this band's table gives for a data set, or null if it gives none.
+		/// </summary>
+		internal VirtualDataTable GetDetail(string dataName, VirtualDataTable table)
+		{
+			return FTable.GetDetail(dataName, table);
 		}
 
 		/// <summary>

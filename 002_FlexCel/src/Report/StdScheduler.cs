@@ -27,10 +27,10 @@ namespace FlexCel.Report
 			if (LookupData == null)
 				FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expandedDataSetName);
 
-			int lookupCol = LookupData.mf4eb6489957843239afa52b7494b43e7.GetColumn(lookupColumnName);
+			int lookupCol = LookupData.Table.GetColumn(lookupColumnName);
 			if (lookupCol < 0)
 				FlxMessages.ThrowException(FlxErr.ErrColumNotFound, lookupColumnName, dataSetName);
-			LookupDefinition = new TLookupFieldDefinition(GetKeyColumns(LookupData.mf4eb6489957843239afa52b7494b43e7, keyNames, dataSetName), lookupCol, keyNames);
+			LookupDefinition = new TLookupFieldDefinition(GetKeyColumns(LookupData.Table, keyNames, dataSetName), lookupCol, keyNames);
 		}
 
 		private int[] GetKeyColumns(VirtualDataTable table, string keyNames, string expandedDataSetName)
@@ -90,11 +90,11 @@ namespace FlexCel.Report
 			object result = null;
 			if (ex.ServerTooBusy is object[] keyValues)
 			{
-				result = LookupData.mf4eb6489957843239afa52b7494b43e7.Lookup(LookupDefinition, keyValues, LookupData.r0588a63a34f44147be44edb56f2b4b68);
+				result = LookupData.Table.Lookup(LookupDefinition, keyValues, LookupData.TablePath);
 			}
 			else
 			{
-				result = LookupData.mf4eb6489957843239afa52b7494b43e7.Lookup(LookupDefinition, new object[] { ex.ServerTooBusy }, LookupData.r0588a63a34f44147be44edb56f2b4b68);
+				result = LookupData.Table.Lookup(LookupDefinition, new object[] { ex.ServerTooBusy }, LookupData.TablePath);
 			}
 			if (result == null)
 			{

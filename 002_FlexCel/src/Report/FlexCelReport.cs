@@ -303,16 +303,16 @@ namespace FlexCel.Report
 			// Slot 0 is kept free so each Assignment can link to the previous one (arc[ap - 1]).
 			// That makes the length one more than the combined count of both lists. Example: 2
 			// entries plus 3 entries gives 6 slots, filled at 1 to 5.
-			int kt = checked(LessEqual.i0267abd26fee4dfb8aa08c69cbdf0c84 + Label6.i0267abd26fee4dfb8aa08c69cbdf0c84 + 1);
+			int kt = checked(LessEqual.Count + Label6.Count + 1);
 			arc = new Assignment[kt];
             int ap = 1;
-            foreach (BlobEntity cd in LessEqual.t127b9ac39ed2420aaa438e2a0d7bba1d)
+            foreach (BlobEntity cd in LessEqual.EntityChildren)
             {
                 arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
-            foreach (BlobEntity rgdatabinding in Label6.t127b9ac39ed2420aaa438e2a0d7bba1d)
+            foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
             {
                 arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);

@@ -1,0 +1,73 @@
+using System;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+    [Alias("Object", "TReportValue")]
+    internal class GatesSample
+    {
+        internal int DefaultMember;
+        internal NLogXmlElement CurSize;
+        internal NLogXmlElement TokenCookieKey;
+        internal object ServerTooBusy;
+        internal TValueType LocalEnvVar;
+        internal int Referenced;
+        internal int Dragging;
+        [Borrower]
+        internal StdAdoDelegate ApplicationXml;
+        [Borrower]
+        internal RopeCacheEntry DummyNamespace;
+        [Borrower]
+        internal GeoNearResult PreLiteral;
+        internal bool MathContextVar;
+        internal bool RoomsPerFloor;
+        internal bool EventXml;
+        internal IndexStreams EventPtr;
+        [Borrower]
+        internal Interval FAddrTaken;
+        [Borrower]
+        internal SsaVariable TestTemplate;
+        internal int BufferPtr;
+        internal int IsSubscribed;
+        [Borrower]
+        internal ExcelFile ButtonReset;
+        [Borrower]
+        internal BindingMixins CacheOrder;
+        [Borrower]
+        internal ArraySeq_long MethodPtr;
+        [Borrower]
+        internal ArraySeq_long CharsRest;
+
+        internal GatesSample()
+        {
+            GetPackages();
+            CacheOrder = null;
+            MethodPtr = null;
+            CharsRest = null;
+            ButtonReset = null;
+
+        }
+
+        internal GatesSample(SsaVariable currentFormula)
+            : this()
+        {
+            this.TestTemplate = currentFormula;
+        }
+
+        internal void GetPackages()
+        {
+            BufferPtr = -1;
+            IsSubscribed = -1;
+            DefaultMember = -1;
+            CurSize = null;
+            TokenCookieKey = null;
+            ServerTooBusy = null;
+            LocalEnvVar = TValueType.Comment;
+            Referenced = 0;
+            Dragging = 0;
+            ApplicationXml = null;
+            EventXml = false;
+            EventPtr = IndexStreams.PurifyXml;
+        }
+    }
+}

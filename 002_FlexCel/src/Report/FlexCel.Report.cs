@@ -16,20 +16,20 @@ namespace FlexCel.Report
 
 			int rowStep = 0;
 			int colStep = 0;
-			if (GetNegotiator(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+			if (GetNegotiator(assignment.TagType))
 			{
-				rowStep = assignment.y716c790daad34996b7a3d5aa2abb3435.RowCount;
+				rowStep = assignment.Range.RowCount;
 			}
 			else
 			{
-				colStep = assignment.y716c790daad34996b7a3d5aa2abb3435.ColCount;
+				colStep = assignment.Range.ColCount;
 			}
 			int currentRow = row;
 			int currentCol = col;
 			int baseRow = currentRow;
 			int baseCol = currentCol;
 			bool isEmpty = true;
-			int count = assignment.ce83e67e7e25849c4b8d6ba21b830ed92;
+			int count = assignment.Extension;
 			bool emptyRange = false;
 			// With no records, one pass still runs under emptyRange so the template range is
 			// filled once and then cleared or adjusted, unless both conditions say the range can
@@ -58,15 +58,15 @@ namespace FlexCel.Report
 				// After each record the base position moves by the template's row or column span.
 				// Extra rows or columns already inserted are then added, so the next record starts
 				// below or to the right of the grown block.
-				if (GetNegotiator(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				if (GetNegotiator(assignment.TagType))
 				{
-					assignment.StateLocked = new LoadExample(checked(assignment.b24f946968b9844cfb1afae0971343d93 + currentCol));
+					assignment.StateLocked = new LoadExample(checked(assignment.X1 + currentCol));
 					baseRow = checked(baseRow + rowStep);
 					currentRow = checked(baseRow + assignment.StateExecuting);
 				}
-				else if (HasNewEndpoint(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				else if (HasNewEndpoint(assignment.TagType))
 				{
-					assignment.PreJitGrant = new LoadExample(checked(assignment.u29c508634fc049e9b11d95cf9fdcaa9a + currentRow));
+					assignment.PreJitGrant = new LoadExample(checked(assignment.Y1 + currentRow));
 					baseCol = checked(baseCol + colStep);
 					currentCol = checked(baseCol + assignment.Unprivileged);
 				}
@@ -89,16 +89,16 @@ namespace FlexCel.Report
 		{
 			// This recurses into child assignments of the two grouping kinds, and sizes only data
 			// children still at their first record.
-			for (int i = 0; i < assignment.j23b40bc836ae4a02aa033e5fad52e150.xa8b71b8a09304fdca99e228656d9c96b; i = checked(i + 1))
+			for (int i = 0; i < assignment.Children.Count; i = checked(i + 1))
 			{
-				if ((assignment.j23b40bc836ae4a02aa033e5fad52e150[i].f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.ToAs2Pattern) || (assignment.j23b40bc836ae4a02aa033e5fad52e150[i].f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.NlogAssembly))
+				if ((assignment.Children[i].TagType == CastTask.ToAs2Pattern) || (assignment.Children[i].TagType == CastTask.NlogAssembly))
 				{
-					TestSizeAndAll(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, col);
+					TestSizeAndAll(assignment.Children[i], row, col);
 				}
-				else if (assignment.j23b40bc836ae4a02aa033e5fad52e150[i].DataStore && assignment.j23b40bc836ae4a02aa033e5fad52e150[i].LastResponse == 0)
+				else if (assignment.Children[i].DataStore && assignment.Children[i].LastResponse == 0)
 				{
-					TXlsCellRange range = MakeParameter(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, col);
-					GetMarshalInfo(assignment.j23b40bc836ae4a02aa033e5fad52e150[i], row, range);
+					TXlsCellRange range = MakeParameter(assignment.Children[i], row, col);
+					GetMarshalInfo(assignment.Children[i], row, range);
 				}
 			}
 		}
@@ -109,20 +109,20 @@ namespace FlexCel.Report
 			int colOffset = 0;
 			if (assignment.DataStore)
 			{
-				if (HasNewEndpoint(assignment.f3e5de1f726d84f6f883ef386dcb637e5))
+				if (HasNewEndpoint(assignment.TagType))
 				{
 					rowOffset = row;
 					// When data runs across, the column shift is undone so the range is found
 					// relative to the record's own column.
-					colOffset = checked(0 - assignment.AddCustom(assignment.b24f946968b9844cfb1afae0971343d93));
+					colOffset = checked(0 - assignment.AddCustom(assignment.X1));
 				}
 				else
 				{
-					colOffset = assignment.ebda12587a90f47519f7bc3e62d76b121.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c;
-					rowOffset = checked(0 - assignment.TestJSMode(assignment.u29c508634fc049e9b11d95cf9fdcaa9a));
+					colOffset = assignment.Parent.FileName.ReferencedItem;
+					rowOffset = checked(0 - assignment.TestJSMode(assignment.Y1));
 				}
 			}
-			return checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Offset(assignment.y716c790daad34996b7a3d5aa2abb3435.Top + row - rowOffset, assignment.y716c790daad34996b7a3d5aa2abb3435.Left + col - colOffset));
+			return checked(assignment.Range.Offset(assignment.Range.Top + row - rowOffset, assignment.Range.Left + col - colOffset));
 		}
 
 		private static bool NestedPointers(Assignment assignment)
@@ -148,9 +148,9 @@ namespace FlexCel.Report
 
 		private static bool SetScopeRange(Assignment target)
 		{
-			for (Assignment assignment = target.ebda12587a90f47519f7bc3e62d76b121; assignment != null; assignment = assignment.ebda12587a90f47519f7bc3e62d76b121)
+			for (Assignment assignment = target.Parent; assignment != null; assignment = assignment.Parent)
 			{
-				if (assignment.hb113de78837b4e2ea1f8b28e999ee2e2 != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
+				if (assignment.FileName != null && !RenderHeroCard(assignment) && !MatchReference(target, assignment))
 				{
 					return false;
 				}
@@ -161,14 +161,14 @@ namespace FlexCel.Report
 		private static bool RenderHeroCard(Assignment assignment)
 		{
 			// This is true when the parent has no records or its cursor sits on the last record.
-			return (assignment.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == checked(assignment.ce83e67e7e25849c4b8d6ba21b830ed92 - 1)) || assignment.ce83e67e7e25849c4b8d6ba21b830ed92 == 0;
+			return (assignment.FileName.ReferencedItem == checked(assignment.Extension - 1)) || assignment.Extension == 0;
 		}
 
 		private static bool MatchReference(Assignment inner, Assignment outer)
 		{
 			// The inner range must start at or after the outer one, and its end must not pass the
 			// outer end.
-			return inner.u29c508634fc049e9b11d95cf9fdcaa9a >= outer.u29c508634fc049e9b11d95cf9fdcaa9a && !(inner.r84f9b9fa839b4eb0b04ee1e91f9ef4d0 > outer.r84f9b9fa839b4eb0b04ee1e91f9ef4d0);
+			return inner.Y1 >= outer.Y1 && !(inner.Y2 > outer.Y2);
 		}
 
 		private void ShowMailList(Assignment assignment, int row, int col)
@@ -176,23 +176,23 @@ namespace FlexCel.Report
 			// Each column's requested height is read at the shifted right edge. Any growth is
 			// added to the running offsets before rows or columns are inserted, so later records
 			// land after the inserted space.
-			int extraRows = assignment.StateLocked.ToChar(checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Right + col));
-			int extraCols = assignment.PreJitGrant.ToChar(checked(assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom + row));
+			int extraRows = assignment.StateLocked.ToChar(checked(assignment.Range.Right + col));
+			int extraCols = assignment.PreJitGrant.ToChar(checked(assignment.Range.Bottom + row));
 			assignment.StateExecuting = checked(assignment.StateExecuting + extraRows);
 			assignment.Unprivileged = checked(assignment.Unprivileged + extraCols);
 			checked
 			{
-				assignment.Disassemble(extraRows, assignment.y716c790daad34996b7a3d5aa2abb3435.Left + col, assignment.y716c790daad34996b7a3d5aa2abb3435.Right + col, col);
+				assignment.Disassemble(extraRows, assignment.Range.Left + col, assignment.Range.Right + col, col);
 			}
 			checked
 			{
-				assignment.TestMapSingle(extraCols, assignment.y716c790daad34996b7a3d5aa2abb3435.Top + row, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom + row, row);
+				assignment.TestMapSingle(extraCols, assignment.Range.Top + row, assignment.Range.Bottom + row, row);
 			}
 			// Rows are inserted below and columns to the right, with formats copied from the
 			// template line. This is skipped when the position would reach the sheet's maximum row
 			// or column.
-			CreateBaseName(true, extraRows, assignment.StateLocked, row, assignment.y716c790daad34996b7a3d5aa2abb3435.Right, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom, FlxConsts.Max_Rows);
-			CreateBaseName(false, extraCols, assignment.PreJitGrant, col, assignment.y716c790daad34996b7a3d5aa2abb3435.Bottom, assignment.y716c790daad34996b7a3d5aa2abb3435.Right, FlxConsts.Max_Columns);
+			CreateBaseName(true, extraRows, assignment.StateLocked, row, assignment.Range.Right, assignment.Range.Bottom, FlxConsts.Max_Rows);
+			CreateBaseName(false, extraCols, assignment.PreJitGrant, col, assignment.Range.Bottom, assignment.Range.Right, FlxConsts.Max_Columns);
 		}
 
 		private void CreateBaseName(bool insertRows, int count, LoadExample sizes, int offset, int lastIndex, int basePos, int maxPos)

@@ -16,14 +16,14 @@ namespace FlexCel.Report
 		/// </summary>
 		private static bool RowSeparator(ChainUrlParams N, int C, int B)
 		{
-			for (int A = N.FontText, D = 0; D < A; D++)
+			for (int A = N.Count, D = 0; D < A; D++)
 			{
-				if (N[D].Expression.HasRow(C) && N[D].Expression.HasCol(B))
+				if (N[D].Range.HasRow(C) && N[D].Range.HasCol(B))
 				{
 					return true;
 				}
 
-				if (N[D].GetHttpClient() && RowSeparator(N[D].StopReplay, C, B)){ 
+				if (N[D].GetHttpClient() && RowSeparator(N[D].Children, C, B)){ 
 					return true;
 				}
 			}
@@ -34,7 +34,7 @@ namespace FlexCel.Report
 		internal void RenderControl(Assignment F, bool D, ref bool N, BindingMixins B)
 		{
 			// Ldtoken ranges get an empty row list and are never scanned.
-			if (F.RangeMode == CastTask.Ldtoken)
+			if (F.TagType == CastTask.Ldtoken)
 			{
 				F.FOrdinal = FlexCel.Core.ValidateResult.GetStringIndex<Desaturate>();
 				return;
@@ -42,19 +42,19 @@ namespace FlexCel.Report
 
 			// Nested ranges are processed first. The outer scan then skips their cells through
 			// RowSeparator.
-			for (int A = F.StopReplay.FontText, S = 0; S < A; S++)
+			for (int A = F.Children.Count, S = 0; S < A; S++)
 			{
-				RenderControl(F.StopReplay[S], false, ref N, B);
+				RenderControl(F.Children[S], false, ref N, B);
 			}
 
 			QueueItem H = new QueueItem();
 			
-			int E = F.Expression.RowCount;
+			int E = F.Range.RowCount;
 
 			// A negative row or column count means an invalid range reference, which throws.
-			if (E < 0 || F.Expression.ColCount < 0)
+			if (E < 0 || F.Range.ColCount < 0)
 			{
-				FlxMessages.ThrowException(FlxErr.ErrInvalidRangeRef, F.RequestMarshaling);	
+				FlxMessages.ThrowException(FlxErr.ErrInvalidRangeRef, F.Tag);	
 			}
 
 			// Rows past the sheet's last used row have no cells, so the row count is capped at
@@ -64,7 +64,7 @@ namespace FlexCel.Report
 			F.FOrdinal = new Desaturate[E];
 			for (int G = 0; G < E; G++)
 			{
-				int I = F.Expression.Top + G;
+				int I = F.Range.Top + G;
 
 				int R = OldOffset.ColCountInRow(I);
 				F.FOrdinal[G] = new Desaturate();
@@ -77,17 +77,17 @@ namespace FlexCel.Report
 				{
 					int Q = C - J;
 					int K = OldOffset.ColFromIndex(I, Q);
-					if (K < F.MinColumn)
+					if (K < F.Range.Left)
 					{
 						continue;
 					}
 
-					if (K > F.Expression.Right)
+					if (K > F.Range.Right)
 					{
 						break;
 					}
 
-					if (RowSeparator(F.StopReplay, I, K))
+					if (RowSeparator(F.Children, I, K))
 					{
 						continue;
 					}
@@ -123,8 +123,8 @@ namespace FlexCel.Report
 						{
 							// Once any LiteralSingle cell has set N, every later value is disposed
 							// rather than stored. A value is also dropped when it has exactly one
-							// part and that part is a TempId holding a TFormula.
-							if (!N && (P.CiConfigOption != 1 || P[0].ActionResolver != TOneCellValueACR.TempId || !(((EqualityUnit)P[0]).EventAccepted is TFormula)))
+							// part and that part is a constant holding a TFormula.
+							if (!N && (P.Count != 1 || P[0].ActionResolver != TValueType.Const || !(((EqualityUnit)P[0]).EventAccepted is TFormula)))
 							{ 
 								P.AfterInsertion = K;
 								L.VIRTUAL[L.InsertionIndex] = P;
@@ -152,9 +152,9 @@ namespace FlexCel.Report
 					for (int C = 1; C <= L.TimeZoneLabel.Length; C++)
 					{
 						int M = OldOffset.GetCommentRowCol(I, C);
-						if (M >= F.MinColumn && M <= F.Expression.Right)
+						if (M >= F.Range.Left && M <= F.Range.Right)
 						{
-							if (RowSeparator(F.StopReplay, I, M))
+							if (RowSeparator(F.Children, I, M))
 							{
 								continue;
 							}
@@ -175,7 +175,7 @@ namespace FlexCel.Report
 
 		private void ContainsValue(Assignment B)
 		{
-			TXlsCellRange F = B.Expression;
+			TXlsCellRange F = B.Range;
 			// Hyperlinks are indexed from 1, walking down from HyperLinkCount. E is also handed to
 			// AddTarget as the link's index.
 			for (int E = OldOffset.HyperLinkCount; E > 0; E--)
@@ -202,7 +202,7 @@ namespace FlexCel.Report
 					// this range.
 					if (F.HasCol(J.Left) && F.HasRow(J.Top))
 					{
-						if (RowSeparator(B.StopReplay, J.Top, J.Left))
+						if (RowSeparator(B.Children, J.Top, J.Left))
 						{
 							continue;
 						}
@@ -224,7 +224,7 @@ namespace FlexCel.Report
 			// The flag is reset on every call and only set here for Ldtoken ranges. SetJMC may
 			// also set it for objects inside such a range.
 			B.SetEnabled(false);
-			if (B.RangeMode == CastTask.Ldtoken)
+			if (B.TagType == CastTask.Ldtoken)
 			{
 				B.SetEnabled(true);
 			}
@@ -319,12 +319,12 @@ namespace FlexCel.Report
 
 		private bool SetJMC(Assignment B, int A, TShapeProperties C)
 		{
-			TXlsCellRange E = B.Expression;
+			TXlsCellRange E = B.Range;
 
 			// The object must lie wholly inside the range: all four anchor corners are tested.
 			if (E.HasCol(FieldTests(C)) && E.HasRow(AssertField(C)) && E.HasCol(SameContents(C)) && E.HasRow(GetMemberList(C)))
 			{
-				if (B.RangeMode == CastTask.Ldtoken)
+				if (B.TagType == CastTask.Ldtoken)
 				{
 					B.SetEnabled(true);
 					return true;
@@ -333,9 +333,9 @@ namespace FlexCel.Report
 				B.Login = true;
 				// Nested ranges are tried first, so the innermost range that contains the object
 				// claims it.
-				for (int F = B.StopReplay.FontText, D = 0; D < F; D++)
+				for (int F = B.Children.Count, D = 0; D < F; D++)
 				{
-					if (SetJMC(B.StopReplay[D], A, C))
+					if (SetJMC(B.Children[D], A, C))
 					{
 						return true;
 					}
@@ -458,14 +458,14 @@ namespace FlexCel.Report
 			P.Unprivileged = 0;
 			P.MaxChunksCount = 0;
 
-			P.StateLocked = new LoadExample(P.Expression.Left + J);
-			P.PreJitGrant = new LoadExample(P.Expression.Top + I);
+			P.StateLocked = new LoadExample(P.Range.Left + J);
+			P.PreJitGrant = new LoadExample(P.Range.Top + I);
 
 			TXlsCellRange Q = MakeParameter(P, I, J);
 
-			if (P.OptionBlock == 0)
+			if (P.Extension == 0)
 			{
-				if (GetNegotiator(P.RangeMode))
+				if (GetNegotiator(P.TagType))
 				{
 					if (LookupSubject(P) == TDeleteEmptyBands.Fill)
 					{
@@ -492,35 +492,35 @@ namespace FlexCel.Report
 				O = TRangeCopyMode.OnlyFormulasAndNoObjects;
 			}
 
-			int L = P.LastWriteTime;
+			int L = P.BlankCell;
 
-			if (GetNegotiator(P.RangeMode))
+			if (GetNegotiator(P.TagType))
 			{
                 // One copy of the band already exists, so L - LastResponse - 1 more are inserted
                 // below it. For example, L = 5 and LastResponse = 0 inserts 4 copies starting at
                 // Q.Bottom + 1.
                 if (L - P.LastResponse > 1)
                 {
-                    OldOffset.InsertAndCopyRange(Q, Q.Bottom + P.LastResponse + 1, Q.Left, L - P.LastResponse - 1, (TFlxInsertMode)P.RangeMode, O, null, 0, K);
+                    OldOffset.InsertAndCopyRange(Q, Q.Bottom + P.LastResponse + 1, Q.Left, L - P.LastResponse - 1, (TFlxInsertMode)P.TagType, O, null, 0, K);
                     if (P.DataStore)
                     {
                         P.LastResponse = (L - 1) * Q.RowCount;
                     }
 
-                    if (P.RangeMode != CastTask.HexInteger)
+                    if (P.TagType != CastTask.HexInteger)
                     {
                         P.Disassemble((L - P.LastResponse - 1) * Q.RowCount, Q.Left, Q.Right, J);
                     }
                 }
 			}
-			else if (HasNewEndpoint(P.RangeMode) && L > 1 && L > P.LastResponse)
+			else if (HasNewEndpoint(P.TagType) && L > 1 && L > P.LastResponse)
 			{
 				// With nothing inserted yet (LastResponse = 0), copies start right after the band
 				// and number L - 1. Otherwise they continue after LastResponse copies. For
 				// example, L = 4 and LastResponse = 0 inserts 3 copies from Q.Right + 1.
 				int A = P.LastResponse == 0 ? -1 : 0;
-				OldOffset.InsertAndCopyRange(Q, Q.Top, Q.Right + P.LastResponse * Q.ColCount - A, L - P.LastResponse + A, (TFlxInsertMode)P.RangeMode, O, null, 0, K);
-				if (P.RangeMode != CastTask.LuisActions)
+				OldOffset.InsertAndCopyRange(Q, Q.Top, Q.Right + P.LastResponse * Q.ColCount - A, L - P.LastResponse + A, (TFlxInsertMode)P.TagType, O, null, 0, K);
+				if (P.TagType != CastTask.LuisActions)
 				{
 					P.TestMapSingle((L - P.LastResponse + A) * Q.ColCount, Q.Top, Q.Bottom, I);
 				}
@@ -532,7 +532,7 @@ namespace FlexCel.Report
 			}
 
 			// Objects in the range are gathered into K so they can be handled with the data.
-			if (P.OptionBlock == 1 || (P.OptionBlock == 0 && LookupSubject(P) == TDeleteEmptyBands.ClearDataOnly))
+			if (P.Extension == 1 || (P.Extension == 0 && LookupSubject(P) == TDeleteEmptyBands.ClearDataOnly))
 			{
 				OldOffset.GetObjectsInRange(Q, K);
 			}
@@ -542,9 +542,9 @@ namespace FlexCel.Report
 		{
 			TXlsCellRange Q = MakeParameter(P, I, J);
 
-			if (P.RemoveExtraBand)
+			if (P.TagIsNumeric)
 			{
-				if (GetNegotiator(P.RangeMode))
+				if (GetNegotiator(P.TagType))
 				{
 					if (UpdateDataFrom(P))
 					{
@@ -574,7 +574,7 @@ namespace FlexCel.Report
 
 		private void GetMarshalInfo(Assignment A, int C, TXlsCellRange B)
 		{
-			if (HasNewEndpoint(A.RangeMode))
+			if (HasNewEndpoint(A.TagType))
 			{
 				if (LookupSubject(A) == TDeleteEmptyBands.Fill)
 				{

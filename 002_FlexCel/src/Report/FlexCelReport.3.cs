@@ -137,7 +137,7 @@ namespace FlexCel.Report
 			if (band.CommitByte != null && band.CommitByte.Count > 0)
 			{
 				// The offset range is handed on but not read further in WriteIntFixed.
-				FlexCel.Core.TXlsCellRange dirtyRange = band.CellRange.Offset(band.CellRange.Top + rowOffset, band.CellRange.Left + colOffset);
+				FlexCel.Core.TXlsCellRange dirtyRange = band.Range.Offset(band.Range.Top + rowOffset, band.Range.Left + colOffset);
 				long[] ids = shapeIds.ToBsonDocument();
 				// Logged is incremented once per band pass, even when no ids are returned.
 				shapeIds.Logged++;
@@ -285,9 +285,9 @@ namespace FlexCel.Report
 
 			if (hyperLinkFormula != null)
 			{
-				// A single token of type PageSetupPurifyExcel is skipped, so the existing value is
+				// A single constant token is skipped, so the existing value is
 				// kept instead of being overwritten.
-				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TReportDestination.PageSetupPurifyExcel)
+				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
 					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
 					link.Hint = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);
@@ -301,7 +301,7 @@ namespace FlexCel.Report
 
 			if (hyperLinkFormula != null)
 			{
-				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TReportDestination.PageSetupPurifyExcel)
+				if (hyperLinkFormula.Count != 1 || hyperLinkFormula[0].ActionResolver != TValueType.Const)
 				{
 					hyperLinkFormula.RunAndWait(0, 0, rowOffset, colOffset, error);
 					link.TextMark = Convert.ToString(error.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture);
@@ -321,7 +321,7 @@ namespace FlexCel.Report
 		{
 			if (hyperLinkDescription != null)
 			{
-				if (hyperLinkDescription.Count != 1 || hyperLinkDescription[0].ActionResolver != TReportDestination.PageSetupPurifyExcel)
+				if (hyperLinkDescription.Count != 1 || hyperLinkDescription[0].ActionResolver != TValueType.Const)
 				{
                                         GatesSample error = new GatesSample();
 

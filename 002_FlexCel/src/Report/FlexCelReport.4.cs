@@ -39,37 +39,37 @@ namespace FlexCel.Report
 			// nearest related bands found by walking the chain below.
 			if (currentBand.DataStore)
 			{
-				Assignment Prev = currentBand.ebda12587a90f47519f7bc3e62d76b121;
-				while ((Prev.hb113de78837b4e2ea1f8b28e999ee2e2 == null || Prev.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == 0) && Prev.ebda12587a90f47519f7bc3e62d76b121 != null)
+				Assignment Prev = currentBand.Parent;
+				while ((Prev.FileName == null || Prev.FileName.ReferencedItem == 0) && Prev.Parent != null)
 				{	
 					// A band with Time24Hour set stops the walk, even when the loop condition
 					// would keep going.
 					if (Prev.Time24Hour) break;
-					Prev = Prev.ebda12587a90f47519f7bc3e62d76b121;
+					Prev = Prev.Parent;
 				}
 
-				Assignment Next = currentBand.ebda12587a90f47519f7bc3e62d76b121;
-				while ((Next.hb113de78837b4e2ea1f8b28e999ee2e2 == null || Next.hb113de78837b4e2ea1f8b28e999ee2e2.dcf7da4cfee094b84afd3e3d595702c4c == Next.hb113de78837b4e2ea1f8b28e999ee2e2.xe8da0d92fcd64d98a2bba24e445f4165 - 1) && Next.ebda12587a90f47519f7bc3e62d76b121 != null)
+				Assignment Next = currentBand.Parent;
+				while ((Next.FileName == null || Next.FileName.ReferencedItem == Next.FileName.Delimiter - 1) && Next.Parent != null)
 				{
 					if (Next.Time24Hour) break;
-					Next = Next.ebda12587a90f47519f7bc3e62d76b121;
+					Next = Next.Parent;
 				}
 
 				// Example: Prev at 7 and currentBand at 4 give a lower bound of 3. The result is
 				// clamped into 0..realBandCount so the loop index never leaves FOrdinal.
-				lowerBound = Math.Min(Prev.u29c508634fc049e9b11d95cf9fdcaa9a - currentBand.u29c508634fc049e9b11d95cf9fdcaa9a, realBandCount);
+				lowerBound = Math.Min(Prev.Y1 - currentBand.Y1, realBandCount);
 				if (lowerBound < 0) lowerBound = 0;
 
 				// The upper bound is exclusive and is capped at realBandCount. If it ends up at or
 				// below lowerBound, no row is written.
-				upperBound = Next.y716c790daad34996b7a3d5aa2abb3435.Bottom;
+				upperBound = Next.Range.Bottom;
 				if (upperBound> realBandCount) upperBound = realBandCount;
 				
 			}
 
 			// The base column offset is computed once for the band. SaveChunk then adds the
 			// per-column shift for each ordinal.
-			int initialDeltaRow = cat + currentBand.AddCustom(currentBand.b24f946968b9844cfb1afae0971343d93);
+			int initialDeltaRow = cat + currentBand.AddCustom(currentBand.X1);
 			for (int i = lowerBound; i < upperBound; i++)
 			{
 				int itemCount = currentBand.FOrdinal[i].InsertionIndex;
@@ -105,11 +105,11 @@ namespace FlexCel.Report
 							if (recalculateStructure)
 							{
 								this.GetStreamCount(currentBand, genericResult, oneOrdinal.Unreserved, 
-                                    currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier);
+                                    currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier);
 							}
 							else
 							{
-								oneOrdinal.RunAndWait(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i - 1, 
+								oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
                                     oneOrdinal.AfterInsertion - 1, noMoreSegmentsOffset, chunkModifier, genericResult);
 							}
 
@@ -121,12 +121,12 @@ namespace FlexCel.Report
 								currentSubReport.RepoDeployment = genericResult.IsSubscribed;
 							}
 
-							newRowsCore.EqualsTests(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i, oneOrdinal.AfterInsertion);
+							newRowsCore.EqualsTests(currentBand.Range.Top + i, oneOrdinal.AfterInsertion);
 							this.MembersDefault(currentBand, noMoreSegmentsOffset, chunkModifier, genericResult, i, oneOrdinal);
 						}
 						catch (Exception ex)
 						{
-							this.ParseStatement(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, ex);
+							this.ParseStatement(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, ex);
 						}
 
 						// Only the last non-null row format from this row's ordinals is applied
@@ -168,10 +168,10 @@ namespace FlexCel.Report
 									fastSizing.GetPackages();
 									if (this.ReplicaSet) fastSizing.TestTemplate = new SsaVariable();
 									fastSizing.Referenced = j;
-									oneOrdinal.RunAndWait(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i - 1, 
+									oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
                                         oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
 
-									newRowsCore.EqualsTests(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i, oneOrdinal.AfterInsertion + j);
+									newRowsCore.EqualsTests(currentBand.Range.Top + i, oneOrdinal.AfterInsertion + j);
 
                                     // Date values are written as numbers in the cell's format, so
                                     // they display as dates rather than as text.
@@ -184,7 +184,7 @@ namespace FlexCel.Report
 								}
 								catch (Exception ex)
 								{
-									this.ParseStatement(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier + j, ex);
+									this.ParseStatement(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier + j, ex);
 								}
 
 							}
@@ -196,7 +196,7 @@ namespace FlexCel.Report
 							// inserted and the filter's header row is this row and contains the
 							// starting column. Example: Left 2, Right 5, insertion at column 4
 							// with count 3 gives Right 6.
-							if (AutoFilter != null && count> 1 && AutoFilter.Top == currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i && AutoFilter.Left<=oneOrdinal.AfterInsertion && AutoFilter.Right >=oneOrdinal.AfterInsertion)
+							if (AutoFilter != null && count> 1 && AutoFilter.Top == currentBand.Range.Top + i && AutoFilter.Left<=oneOrdinal.AfterInsertion && AutoFilter.Right >=oneOrdinal.AfterInsertion)
 							{
 								this.OldOffset.SetAutoFilter(AutoFilter.Top, Math.Min(AutoFilter.Left, oneOrdinal.AfterInsertion), Math.Max(AutoFilter.Right, oneOrdinal.AfterInsertion + count-1)); 
 							}
@@ -211,7 +211,7 @@ namespace FlexCel.Report
 					{
 						// Checked arithmetic makes a row past int range throw instead of wrapping
 						// to a wrong row.
-						int realRow = checked(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + deltaOrdinal);
+						int realRow = checked(currentBand.Range.Top + i + deltaOrdinal);
 						if (newCurRowIncreaseAfterRow.Alternatives == null) this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.ReadStringInfo(this.OldOffset));
 						else this.OldOffset.SetRowFormat(realRow, newCurRowIncreaseAfterRow.NodesInserted(this.OldOffset), newCurRowIncreaseAfterRow.Alternatives, true);
 					}
@@ -238,11 +238,11 @@ namespace FlexCel.Report
 							}
 							if (newPrefix.ServerTooBusy is TRichString)
 							{
-								OldOffset.SetComment(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion+ chunkModifier, newPrefix.ServerTooBusy as TRichString);
+								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion+ chunkModifier, newPrefix.ServerTooBusy as TRichString);
 							}
 							else
 							{
-								OldOffset.SetComment(currentBand.y716c790daad34996b7a3d5aa2abb3435.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, Convert.ToString(newPrefix.ServerTooBusy, CultureInfo.CurrentCulture));							
+								OldOffset.SetComment(currentBand.Range.Top + i + noMoreSegmentsOffset, oneOrdinal.AfterInsertion + chunkModifier, Convert.ToString(newPrefix.ServerTooBusy, CultureInfo.CurrentCulture));							
 							}
 						}
 
@@ -304,7 +304,7 @@ namespace FlexCel.Report
 			{
 				// These two band kinds use DeleteEmptyBandsFixed, and all others, including null,
 				// use DeleteEmptyBands.
-				if (next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.LuisActions || next.f3e5de1f726d84f6f883ef386dcb637e5 == CastTask.HexInteger) return this.DeleteEmptyBandsFixed;
+				if (next.TagType == CastTask.LuisActions || next.TagType == CastTask.HexInteger) return this.DeleteEmptyBandsFixed;
 			}
 			return this.DeleteEmptyBands;
 		}
@@ -318,9 +318,9 @@ namespace FlexCel.Report
 
 		private static int NoMoreSegments(Assignment band, int rowOff, int i)
 		{
-			if (band.DataStore && band.ebda12587a90f47519f7bc3e62d76b121.m68225950f9794a1db102b0b50993d762)
+			if (band.DataStore && band.Parent.TagIsNumeric)
 			{
-				int firstUnusedSegment = band.ebda12587a90f47519f7bc3e62d76b121.MaxChunksCount;
+				int firstUnusedSegment = band.Parent.MaxChunksCount;
 				// A zero count leaves the offset unchanged for every row.
 				if (firstUnusedSegment == 0) return rowOff;
 
@@ -342,14 +342,14 @@ namespace FlexCel.Report
 				// row.
 				checked
 				{
-					this.OldOffset.SetCellValue(crstackProc.y716c790daad34996b7a3d5aa2abb3435.Top + offset + i, stubInput, genResult.TestTemplate.TestNow(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
+					this.OldOffset.SetCellValue(crstackProc.Range.Top + offset + i, stubInput, genResult.TestTemplate.TestNow(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
 				}
 			}
 			else
 			{
 				checked
 				{
-					TypeLayout(crstackProc.y716c790daad34996b7a3d5aa2abb3435.Top + offset + i, stubInput, genResult.ServerTooBusy, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
+					TypeLayout(crstackProc.Range.Top + offset + i, stubInput, genResult.ServerTooBusy, genResult.DefaultMember, genResult.EventXml, genResult.EventPtr);
 				}
 			}
 		}
@@ -414,12 +414,12 @@ namespace FlexCel.Report
 		private static bool SaveToStream(Assignment currentBand)
 		{
 			if (!currentBand.DataStore) return false;
-			return currentBand.ce83e67e7e25849c4b8d6ba21b830ed92 <= currentBand.LastResponse;
+			return currentBand.Extension <= currentBand.LastResponse;
 		}
 
 		internal static bool PrepareAsync(Assignment currentBand)
 		{
-			if (!GetNegotiator(currentBand.f3e5de1f726d84f6f883ef386dcb637e5))
+			if (!GetNegotiator(currentBand.TagType))
 			{
 				return false;
 			}
@@ -429,7 +429,7 @@ namespace FlexCel.Report
 
 		internal static bool FindButton(Assignment currentBand)
 		{
-			if (!HasNewEndpoint(currentBand.f3e5de1f726d84f6f883ef386dcb637e5)) return false;
+			if (!HasNewEndpoint(currentBand.TagType)) return false;
 
 			return !SaveToStream(currentBand);
 		}
@@ -438,11 +438,11 @@ namespace FlexCel.Report
 		{
 			// The collection is walked in reverse before the sort, so the final order comes only
 			// from DoubleOBjN. Items of kind Ldtoken are left out.
-			for (int i = pList.xa8b71b8a09304fdca99e228656d9c96b - 1; i >= 0; i--)
+			for (int i = pList.Count - 1; i >= 0; i--)
 			{
-				if (pList[i].f3e5de1f726d84f6f883ef386dcb637e5 != CastTask.Ldtoken) newList.Add((FieldTable)pList[i]);
+				if (pList[i].TagType != CastTask.Ldtoken) newList.Add((FieldTable)pList[i]);
 			}
-			for (int i = param.j7ef82a0c484c423a8f902517aab6b8b4 - 1; i >= 0; i--)
+			for (int i = param.PageHeader - 1; i >= 0; i--)
 			{
 				newList.Add((FieldTable)param[i]);
 			}
@@ -464,9 +464,9 @@ namespace FlexCel.Report
 					{
 						// The image range is built from the band's bottom-right corner after the
 						// row and column offsets are applied.
-						IconBarManager list = new IconBarManager(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.y716c790daad34996b7a3d5aa2abb3435.Right + cat), 
-                            currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.y716c790daad34996b7a3d5aa2abb3435.Bottom + deltaOrdinal), 
-                            currentBand.y716c790daad34996b7a3d5aa2abb3435.Bottom + deltaOrdinal, currentBand.y716c790daad34996b7a3d5aa2abb3435.Right + cat);
+						IconBarManager list = new IconBarManager(deltaOrdinal, cat, currentBand.Insert + currentBand.StateLocked.ToChar(currentBand.Range.Right + cat), 
+                            currentBand.ConfirmSend + currentBand.PreJitGrant.ToChar(currentBand.Range.Bottom + deltaOrdinal), 
+                            currentBand.Range.Bottom + deltaOrdinal, currentBand.Range.Right + cat);
 						img.MakeNullable(OldOffset, list, currentBand);
 					}
 				}
@@ -475,8 +475,8 @@ namespace FlexCel.Report
 
 		internal void CreateCore(Assignment currentBand, int deltaOrdinal, int cat, BindingMixins param, QueueItem currentSubReport)
 		{
-			ChainUrlParams pList = currentBand.j23b40bc836ae4a02aa033e5fad52e150;
-			List<FieldTable> allVars = new List<FieldTable>(pList.xa8b71b8a09304fdca99e228656d9c96b + param.j7ef82a0c484c423a8f902517aab6b8b4);
+			ChainUrlParams pList = currentBand.Children;
+			List<FieldTable> allVars = new List<FieldTable>(pList.Count + param.PageHeader);
 
 			AsStringValue(allVars, pList, param);
 			OtherOperators(allVars, deltaOrdinal, cat, currentBand, currentSubReport);

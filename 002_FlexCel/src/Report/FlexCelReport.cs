@@ -352,7 +352,7 @@ namespace FlexCel.Report
 							// A data source with zero records means the template sheet produces no
 							// output. It is removed, and the counter steps back only when
 							// AddLocation reports a removal.
-							if (hj != null && hj.ce83e67e7e25849c4b8d6ba21b830ed92 == 0)
+							if (hj != null && hj.Extension == 0)
 							{
 								if (AddLocation(sheet)) sheet = checked(sheet - 1);
 								continue;
@@ -388,7 +388,7 @@ namespace FlexCel.Report
                             int hn = 0;
 							if (hj != null)
 							{
-								hn = checked(hj.ce83e67e7e25849c4b8d6ba21b830ed92 - 1);
+								hn = checked(hj.Extension - 1);
 							}
 							if (hn > 0)
 							{
@@ -444,7 +444,7 @@ namespace FlexCel.Report
 					{
 						if (artf != null)
 						{
-							artf.n747ea53593904b6aba3e1a6f107f4602 = null;
+							artf.MapParent = null;
 							artf.ShortenThis(KeyServiceName);
 						}
 					}
@@ -524,8 +524,8 @@ namespace FlexCel.Report
 			{
 				TwoTags(xcf8, opts);
 
-				Assignment rs = xcf8.ebda12587a90f47519f7bc3e62d76b121;
-				string rangeName = xcf8.d291f5fe41c6f4b7d8868f1b49c2630fc; 
+				Assignment rs = xcf8.Parent;
+				string rangeName = xcf8.Tag; 
 				TXlsCellRange range = null;
 				if (useNamedRange)
 				{

@@ -18,12 +18,12 @@ namespace FlexCel.Report
 		private void TwoTags(Assignment band, BindingMixins bandTags)
 		{
 			bandTags.Upload();
-			band.StateLocked = new LoadExample(band.CellRange.Left);
-			band.PreJitGrant = new LoadExample(band.CellRange.Top);
+			band.StateLocked = new LoadExample(band.Range.Left);
+			band.PreJitGrant = new LoadExample(band.Range.Top);
 			// Tags run from last to first.
 			for (int j = bandTags.Count - 1; j >= 0; j--)
 			{
-				IconBarManager area = new IconBarManager(0, 0, band.Insert + band.StateLocked.ToChar(band.CellRange.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.CellRange.Bottom), band.CellRange.Bottom, band.CellRange.Right);
+				IconBarManager area = new IconBarManager(0, 0, band.Insert + band.StateLocked.ToChar(band.Range.Right), band.ConfirmSend + band.PreJitGrant.ToChar(band.Range.Bottom), band.Range.Bottom, band.Range.Right);
 				FloorFunction tag = bandTags[j];
 				if (tag != null)
 				{
@@ -220,20 +220,20 @@ namespace FlexCel.Report
 				}
 			}
 
-			rootBand.DetailBands.LineUp2();
-			int count = rootBand.DetailBands.Count;
+			rootBand.Children.LineUp2();
+			int count = rootBand.Children.Count;
 			List<Assignment> injectedBands = new List<Assignment>();
 			// Bands are walked from the end against every earlier band. When a band is reparented,
 			// RedirectToUrl sets j to -1 so the inner loop stops, because index i no longer holds
 			// the same band.
 			for (int i = count - 1; i > 0; i--)
 			{
-				Assignment band = rootBand.DetailBands[i];
+				Assignment band = rootBand.Children[i];
 
 				for (int j = i - 1; j >= 0; j--)
 				{
-					Assignment otherBand = rootBand.DetailBands[j];
-					switch (CSharp779.OnShutdown(band.CellRange, otherBand.CellRange))
+					Assignment otherBand = rootBand.Children[j];
+					switch (CSharp779.OnShutdown(band.Range, otherBand.Range))
 					{
 						case RouterDialog.OverlayPrivate:
 							break;
@@ -245,15 +245,15 @@ namespace FlexCel.Report
 						case RouterDialog.NoStream:
 							// Equal inner ranges are still allowed when the outer ranges are
 							// apart. The later band then nests under the earlier one.
-							if (CSharp779.OnShutdown(band.OuterRange, otherBand.OuterRange) == RouterDialog.OverlayPrivate)
+							if (CSharp779.OnShutdown(band.Range, otherBand.Range) == RouterDialog.OverlayPrivate)
 							{
 								RedirectToUrl(rootBand, i, band, out j, otherBand);
 								break;
 							}
-							if (band.BandType == otherBand.BandType)
-								FlxMessages.ThrowException(FlxErr.ErrEqualRanges, otherBand.BandName, band.BandName, FromDirectory(otherBand, band), FromDirectory(band, otherBand));
+							if (band.TagType == otherBand.TagType)
+								FlxMessages.ThrowException(FlxErr.ErrEqualRanges, otherBand.Tag, band.Tag, FromDirectory(otherBand, band), FromDirectory(band, otherBand));
 
-							FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.BandName, band.BandName);
+							FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.Tag, band.Tag);
 							break;
 						
 						default:
@@ -267,7 +267,7 @@ namespace FlexCel.Report
 								RedirectToUrl(rootBand, i, band, out j, otherBand);
 							}
 							else 
-								FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.BandName, band.BandName);
+								FlxMessages.ThrowException(FlxErr.ErrIntersectingRanges, otherBand.Tag, band.Tag);
 							break;
 					}
 				}
@@ -277,7 +277,7 @@ namespace FlexCel.Report
 			// band itself up to the root.
 			for (int i = 0; i < injectedBands.Count; i++)
 			{
-				for (Assignment band = injectedBands[i]; band != null; band = band.MasterBand)
+				for (Assignment band = injectedBands[i]; band != null; band = band.Parent)
 					band.RoleIndexBits = injectedBands[i];
 			}
 
@@ -307,7 +307,7 @@ namespace FlexCel.Report
 				else
 					band.YOrigin = specialBehaviour;
 
-				parentBand.DetailBands.CheckIdle(band);
+				parentBand.Children.CheckIdle(band);
 		        
 				return true;
 			}
@@ -335,16 +335,16 @@ namespace FlexCel.Report
 
 		private static bool TryConnect (Assignment new1, Assignment new2)
 		{
-			if (!GetNegotiator(new1.BandType)) return false;
+			if (!GetNegotiator(new1.TagType)) return false;
 
-			if (!HasNewEndpoint(new2.BandType)) return false;
+			if (!HasNewEndpoint(new2.TagType)) return false;
 
 			// For new1 to contain new2, new1 must span new2 along the first axis, and new2 must
 			// span new1 along the second axis.
-			if (new1.FirstStart > new2.FirstStart) return false;
-			if (new1.FirstEnd < new2.FirstEnd) return false;
-			if (new2.SecondStart > new1.SecondStart) return false;
-			if (new2.SecondEnd < new1.SecondEnd) return false;
+			if (new1.X1 > new2.X1) return false;
+			if (new1.X2 < new2.X2) return false;
+			if (new2.Y1 > new1.Y1) return false;
+			if (new2.Y2 < new1.Y2) return false;
 
 
 			return true;
@@ -352,30 +352,30 @@ namespace FlexCel.Report
 
 		private static string FromDirectory(Assignment band, Assignment otherBand)
 		{
-			if (HasNewEndpoint(band.BandType))
+			if (HasNewEndpoint(band.TagType))
 			{
 
 				// For the error message, the suggested range is the band extended by one row. If
 				// the band already reaches the last row, the range is shrunk by one row instead
 				// and given the other band's name.
-				if (band.OuterRange.Bottom < FlxConsts.Max_Rows + 1)
+				if (band.Range.Bottom < FlxConsts.Max_Rows + 1)
 				{
-					return band.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom + 1, band.OuterRange.Right, true, true).CellRef;
+					return band.Tag + " = " + new TCellAddress(band.Range.Top, band.Range.Left, true, true).CellRef + ":" + new TCellAddress(band.Range.Bottom + 1, band.Range.Right, true, true).CellRef;
 				}
 				else
 				{
-					return otherBand.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom - 1, band.OuterRange.Right, true, true).CellRef;
+					return otherBand.Tag + " = " + new TCellAddress(band.Range.Top, band.Range.Left, true, true).CellRef + ":" + new TCellAddress(band.Range.Bottom - 1, band.Range.Right, true, true).CellRef;
 				}
 			}
 			else
 			{
-				if (band.OuterRange.Right < FlxConsts.Max_Columns + 1)
+				if (band.Range.Right < FlxConsts.Max_Columns + 1)
 				{
-					return band.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom, band.OuterRange.Right + 1, true, true).CellRef;
+					return band.Tag + " = " + new TCellAddress(band.Range.Top, band.Range.Left, true, true).CellRef + ":" + new TCellAddress(band.Range.Bottom, band.Range.Right + 1, true, true).CellRef;
 				}
 				else
 				{
-					return otherBand.BandName + " = " + new TCellAddress(band.OuterRange.Top, band.OuterRange.Left, true, true).CellRef + ":" + new TCellAddress(band.OuterRange.Bottom, band.OuterRange.Right - 1, true, true).CellRef;
+					return otherBand.Tag + " = " + new TCellAddress(band.Range.Top, band.Range.Left, true, true).CellRef + ":" + new TCellAddress(band.Range.Bottom, band.Range.Right - 1, true, true).CellRef;
 				}
 			}
 		}
@@ -386,10 +386,10 @@ namespace FlexCel.Report
 		/// </summary>
 		private static void RedirectToUrl(Assignment parentBand, int index, Assignment band, out int exitIndex, Assignment masterBand)
 		{
-			band.MasterBand = masterBand;
-			band.DataMasterBand = band.MasterBand;
-			masterBand.DetailBands.CheckIdle(band);
-			parentBand.DetailBands.ArrayUInt(index);
+			band.Parent = masterBand;
+			band.MapParent = band.Parent;
+			masterBand.Children.CheckIdle(band);
+			parentBand.Children.ArrayUInt(index);
 			exitIndex = -1;
 		}
 
@@ -398,11 +398,11 @@ namespace FlexCel.Report
 			BlobEntity table = null;
 			int cnt = 0;
 			TSplitRowsTable splitLink = null;
-			if (band.DataSourceName.Length > 0)
+			if (band.Path.Length > 0)
 			{
-				Assignment master = band.MasterBand;
+				Assignment master = band.Parent;
 				bool found;
-				table = OnLoggingIn(band.DataSourceName, false, band.BandName, out found);
+				table = OnLoggingIn(band.Path, false, band.Tag, out found);
 				if (!found)
 				{
 					table = MarkReachable(band);
@@ -412,22 +412,22 @@ namespace FlexCel.Report
 				{
 					// If the data source cannot be resolved, the band falls back to a type that
 					// has no data source.
-					band.BandType = CastTask.Ldtoken;
+					band.TagType = CastTask.Ldtoken;
 				}
 				else
-					band.DataSource = table.IListRemove(master, Event1, Stdout);
+					band.FileName = table.IListRemove(master, Event1, Stdout);
 			}
 
 			// A split needs exactly one detail band whose data source matches the split's target
 			// name. Zero matches or several matches throw.
-			if (table != null) splitLink = band.DataSource.FileAccess;
+			if (table != null) splitLink = band.FileName.FileAccess;
 
-			for (int i = 0; i < band.DetailBands.Count; i++)
+			for (int i = 0; i < band.Children.Count; i++)
 			{
-				FindNodeByPath(band.DetailBands[i]);
-				if (splitLink != null && string.Equals(splitLink.FMessage, band.DetailBands[i].DataSourceName, StringComparison.OrdinalIgnoreCase))
+				FindNodeByPath(band.Children[i]);
+				if (splitLink != null && string.Equals(splitLink.FMessage, band.Children[i].Path, StringComparison.OrdinalIgnoreCase))
 				{
-					ServiceElement detailSource = band.DetailBands[i].DataSource;
+					ServiceElement detailSource = band.Children[i].FileName;
 					splitLink.FSeed = detailSource;
 					cnt++;
 				}
@@ -441,18 +441,18 @@ namespace FlexCel.Report
 
 		private BlobEntity MarkReachable(Assignment band)
 		{
-			if (band.MasterBand != null)
+			if (band.Parent != null)
 			{
 				// If the data set is not registered, a table is looked up through the master band
 				// and registered before the retry.
-				VirtualDataTable table = BlobEntity.WriteLeb128(band.MasterBand, band.DataSourceName, null);
+				VirtualDataTable table = BlobEntity.WriteLeb128(band.Parent, band.Path, null);
 				if (table != null)
 				{
 					Label6.TestHint(table.TableName, new BlobEntity(table.TableName, table, string.Empty, string.Empty, string.Empty, true, true, this));
 				}
 			}
 
-			return Destroy(band.DataSourceName, false, band.BandName);
+			return Destroy(band.Path, false, band.Tag);
 		}
 
 		internal Assignment GetStatusAfter(Assignment master, string dataSetName, string expression)
@@ -467,7 +467,7 @@ namespace FlexCel.Report
 			}
 			// Expression bands get a 1x1 placeholder range and no delete-last-row behaviour.
 			Assignment result = new Assignment(KeyServiceName, entity.IListRemove(master, Event1, Stdout), master, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
-			if (master != null) master.DetailBands.CheckIdle(result);
+			if (master != null) master.Children.CheckIdle(result);
 			return result;
 		}
 	}

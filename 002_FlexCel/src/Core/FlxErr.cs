@@ -873,4 +873,19 @@ public enum FlxErr
 	/// Error "MustHaveAtLeastOneWindow" (the message table holds no text for it).
 	/// </summary>
 	MustHaveAtLeastOneWindow,
+
+	/// <summary>
+	/// Message key "ErrDataSetNotFoundInConfig".
+	/// </summary>
+	ErrDataSetNotFoundInConfig,
+
+	/// <summary>
+	/// Message key "ErrDataSetNull".
+	/// </summary>
+	ErrDataSetNull,
+
+	/// <summary>
+	/// Message key "ErrUserTableEventNotAssigned".
+	/// </summary>
+	ErrUserTableEventNotAssigned,
 }

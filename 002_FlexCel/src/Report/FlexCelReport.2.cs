@@ -432,7 +432,7 @@ namespace FlexCel.Report
 		#region API
 		private void CreateWikiPage(Assignment A, QueueItem B)
 		{
-			SelfId.FindRelated(FlexCelReportProgressPhase.FillData);
+			SelfId.SetPhase(FlexCelReportProgressPhase.FillData);
 
 			ComputeHashKey(A);
 
@@ -467,7 +467,7 @@ namespace FlexCel.Report
 			{
 				if (GetNegotiator(P.TagType))
 				{
-					if (LookupSubject(P) == TDeleteEmptyBands.Fill)
+					if (LookupSubject(P) == TDeleteEmptyBands.MoveRangeUp)
 					{
 						if (!P.DataStore)
 						{
@@ -576,7 +576,7 @@ namespace FlexCel.Report
 		{
 			if (HasNewEndpoint(A.TagType))
 			{
-				if (LookupSubject(A) == TDeleteEmptyBands.Fill)
+				if (LookupSubject(A) == TDeleteEmptyBands.MoveRangeUp)
 				{
 					// Columns are shifted out only when NestedPointers allows it. Otherwise the
 					// empty band is left in place.

@@ -4,7 +4,6 @@ using System.Data;
 using System.Diagnostics.CodeAnalysis;
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
-using FlexCel.Report.CRC;
 
 namespace FlexCel.Report
 {

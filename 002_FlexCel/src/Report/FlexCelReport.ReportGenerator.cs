@@ -96,7 +96,7 @@ namespace FlexCel.Report
         private static Assignment ReadX86Image(TOneCellValue value)
         {
             if (value == null) return null;
-            for (int i = 0; i < value.Length; i++)
+            for (int i = 0; i < value.Count; i++)
             {
                 if (value[i].ActionResolver == TValueType.DataSet) return value[i].GetCallSite();
                 Assignment a = ReadX86Image(value[i].FieldTypeOf());

@@ -5,10 +5,8 @@ using System.Globalization;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Render;
-using FlexCel.Render.Internal;
 using System.Diagnostics.CodeAnalysis;
 using System.Data.Common;
-using FlexCel.Report.Internal;
 
 #nullable disable
 
@@ -507,7 +505,7 @@ namespace FlexCel.Report
 
 		private void Test2793(ref Assignment root, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
 		{
-			SelfId.FindRelated(FlexCelReportProgressPhase.ReadTemplate);
+			SelfId.SetPhase(FlexCelReportProgressPhase.ReadTemplate);
 
 			MakeDelete(root, firstList, secondList);
 			ApplyOpacity(ref root, useNamedRange, firstList, secondList);

@@ -197,7 +197,7 @@ namespace FlexCel.Report
 
 		private void CreateBaseName(bool insertRows, int count, LoadExample sizes, int offset, int lastIndex, int basePos, int maxPos)
 		{
-			for (int i = 0; i < sizes.n1462d4aa1b154ce687f94b152aece49c; i = checked(i + 1))
+			for (int i = 0; i < sizes.Count; i = checked(i + 1))
 			{
 				// Entries are ordered by position, so the scan stops at the first one past the
 				// range edge.
@@ -213,7 +213,7 @@ namespace FlexCel.Report
 					int missing = checked(count - size);
 					// Each entry covers up to the position just before the next entry starts, and
 					// never past the range edge.
-					int last = checked(i + 1) < sizes.n1462d4aa1b154ce687f94b152aece49c ? checked(sizes.PrintMessage(i + 1) - 1) : lastIndex;
+					int last = checked(i + 1) < sizes.Count ? checked(sizes.PrintMessage(i + 1) - 1) : lastIndex;
 					last = Math.Min(last, lastIndex);
 					int pos = checked(offset + size);
 					if (checked(basePos + pos < maxPos && basePos + offset < maxPos))
@@ -463,7 +463,7 @@ namespace FlexCel.Report
 				GetImageDataEventArgs args = new GetImageDataEventArgs(OldOffset, imageName, imageData, Height, Width);
 				if (result.ApplicationXml != null)
 				{
-					TextSpecBasics(imageData, result.ApplicationXml.t2b722c648f7d417084aaa48d911c233b, result.ApplicationXml.c7082071364d84009b36a6de23379dbc9, result.ApplicationXml.p41b8a49de3aa44349ea2d1d7368c5cdd, args);
+					TextSpecBasics(imageData, result.ApplicationXml.Internal, result.ApplicationXml.ActualColumn, result.ApplicationXml.RoleMask, args);
 				}
 				// User handlers see the size computed from zoom and aspect, and may replace both
 				// the size and the image bytes. Row and column sizing below therefore uses

@@ -420,6 +420,14 @@ namespace FlexCel.Report
 			return OnLoggingIn(dataSetName, false, null, out found);
 		}
 
+		/// <summary>
+		/// The table of a registered data set, as the Columns table of the config sheet lists its columns.
+		/// </summary>
+		private VirtualDataTable GetTable(string dataSetName)
+		{
+			return Destroy(dataSetName, true, string.Empty).Table;
+		}
+
 		BlobEntity _Entities.SetReplayData(string dataSetName)
 		{
 			return SetReplayData(dataSetName);

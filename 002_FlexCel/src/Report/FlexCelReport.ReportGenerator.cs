@@ -236,7 +236,7 @@ namespace FlexCel.Report
             int iparts = (int)parts;
 
             bookings = bt.TablePath;
-            return new SimpleAnchor(tableName, bt.Table, bt.Table, iparts);
+            return new AppBarButton(tableName, bt.Table, bt.Table, iparts);
         }
 
         private VirtualDataTable InitNew(string tableName, string cmd2, string tablePath, out string AggregateControl)
@@ -279,7 +279,7 @@ namespace FlexCel.Report
             }
 
             AggregateControl = bt.TablePath;
-            return new ActionCall(tableName, bt.Table, bt.Table, iparts, multipleOf, emptyvalue);
+            return new Concrete(tableName, bt.Table, bt.Table, iparts, multipleOf, emptyvalue);
         }
 
         private VirtualDataTable UnwrapPing(string tableName, string cmd)
@@ -297,7 +297,7 @@ namespace FlexCel.Report
             if (parts < 0 || parts > Int32.MaxValue) FlxMessages.ThrowException(FlxErr.ErrInvalidNRowsCount, pars[0]);
             int iparts = (int)parts;
 
-            return new NotJson2(tableName, null, iparts);
+            return new AssignHash(tableName, null, iparts);
         }
 
         private VirtualDataTable TestUnixEpoch(string tableName, string cmd2)

@@ -83,7 +83,7 @@ namespace FlexCel.Report
 		/// <include file='FlexCel.xml' path='doc/method[@name="DataTableSta_VirtualDataTableStateMethods.MoveFirst"]/*' />
 		public override void MoveFirst()
 		{
-			StateTable1.LoadPTables();
+			StateTable1.GetChangesTo();
 		}
 
 		/// <include file='FlexCel.xml' path='doc/method[@name="RowPositi_VirtualDataTableStateMethods.MoveNext"]/*' />
@@ -92,7 +92,7 @@ namespace FlexCel.Report
 			// The source is not advanced past its end; padded rows are served from Frequency
 			// instead.
 			if (!StateTable1.Eof())
-				StateTable1.CreateJson();
+				StateTable1.AddGotoOrigin();
 		}
 
 		/// <include file='FlexCel.xml' path='doc/method[@name="DataTable_VirtualDataTableStateMethods.MoveMasterRecord"]/*' />

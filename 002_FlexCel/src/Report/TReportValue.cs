@@ -250,7 +250,7 @@ namespace FlexCel.Report
                 // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
-                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.Height, this.TheoryData.AutoSize);
+                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
             }
             else
                 pt.ApplicationXml = this.TheoryData;

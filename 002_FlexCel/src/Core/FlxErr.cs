@@ -888,4 +888,9 @@ public enum FlxErr
 	/// Message key "ErrUserTableEventNotAssigned".
 	/// </summary>
 	ErrUserTableEventNotAssigned,
+
+	/// <summary>
+	/// Message key "ErrTooManyNestedIncludes".
+	/// </summary>
+	ErrTooManyNestedIncludes,
 }

@@ -27,9 +27,9 @@ namespace FlexCel.Report
 		{
 			if (cellValue != null)
 			{
-				// A cell value holding a single empty entry is resolved once, here; any other
+				// A cell value holding a single constant entry is resolved once, here; any other
 				// value is kept and resolved again on each run in JoinInto.
-				if (cellValue.Count == 1 && cellValue[0].ActionResolver == CellType.Empty)
+				if (cellValue.Count == 1 && cellValue[0].ActionResolver == TValueType.Const)
 				{
 					ProcessAlpha(cellValue);
 				}
@@ -126,7 +126,7 @@ namespace FlexCel.Report
 				ProcessAlpha(ProxyAuthorize);
 			}
 
-			rowStart = LastValueIndexOf;
+			rowStart = AllFiles;
 			if (!VS2010Solution)
 			{
 				rowStart += iteratedPaths.Interrupted;
@@ -146,7 +146,7 @@ namespace FlexCel.Report
 				}
 			}
 
-			colStart = Behavior;
+			colStart = UpperCase;
 			if (!FrameReg)
 			{
 				colStart += iteratedPaths.OptionalMap;

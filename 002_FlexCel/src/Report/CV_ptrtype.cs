@@ -23,7 +23,7 @@ namespace FlexCel.Report
 
 		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, IconBarManager iteratedPaths, Assignment tracker)
 		{
-			int startRow = LastValueIndexOf;
+			int startRow = AllFiles;
 			startRow += iteratedPaths.Interrupted;
 			// Offsets past the Flags row also take WritesQueue; the same rule applies to columns
 			// past ParseButton.
@@ -32,7 +32,7 @@ namespace FlexCel.Report
 				startRow += iteratedPaths.WritesQueue;
 			}
 
-			int startCol = Behavior;
+			int startCol = UpperCase;
 			startCol += iteratedPaths.OptionalMap;
 			if (startCol > iteratedPaths.ParseButton)
 			{
@@ -58,7 +58,7 @@ namespace FlexCel.Report
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, startRow, endCol), TFlxInsertMode.ShiftRangeDown);
 			// The tracker gets the unshifted template columns plus OptionalMap only.
-			tracker.Disassemble(-1, Behavior + iteratedPaths.OptionalMap, LastValue + iteratedPaths.OptionalMap, iteratedPaths.OptionalMap);
+			tracker.Disassemble(-1, UpperCase + iteratedPaths.OptionalMap, LastValue + iteratedPaths.OptionalMap, iteratedPaths.OptionalMap);
 
 			tracker.StateExecuting--;
 		}

@@ -111,6 +111,21 @@ namespace FlexCel.Report
 		/// Built-in number format of a date without time.
 		/// </summary>
 		private const int NativeInt = 14;
+
+		/// <summary>
+		/// How deep includes may include other files before the report stops (a file that includes itself).
+		/// </summary>
+		private const int MaxNestedIncludes = 100;
+
+		/// <summary>
+		/// How deep this report is inside includes: 0 for a report run from code.
+		/// </summary>
+		internal readonly int NestingLevel;
+
+		/// <summary>
+		/// The report that includes this one, or null.
+		/// </summary>
+		private readonly FlexCelReport FParent;
 		#endregion
 
 		#region Constructors
@@ -135,6 +150,60 @@ namespace FlexCel.Report
 			ExpressionRecursionLimit = 100;
 			DeleteEmptyBands = TDeleteEmptyBands.MoveRangeUp;
 			DeleteEmptyBandsFixed = TDeleteEmptyBands.ClearDataOnly;
+		}
+
+		/// <summary>
+		/// Creates the report of an included file: it reads the data sets it is given and shares the relationships,
+		/// expressions, values, functions, formats, connections, options and events of the report that includes it.
+		/// </summary>
+		/// <param name="nestingLevel">How deep the include is (1 for an include of a report run from code).</param>
+		/// <param name="includeName">Name of the include, for the error message when includes nest too deep.</param>
+		/// <param name="dataSets">The data sets that the included file can use.</param>
+		/// <param name="parent">The report that includes this one.</param>
+		internal FlexCelReport(int nestingLevel, string includeName, SensorInfo dataSets, FlexCelReport parent)
+		{
+			if (nestingLevel > MaxNestedIncludes) FlxMessages.ThrowException(FlxErr.ErrTooManyNestedIncludes, includeName);
+			NestingLevel = nestingLevel;
+			FParent = parent;
+
+			LessEqual = dataSets;
+			Event1 = parent.Event1;
+			Stdout = parent.Stdout;
+			CommitTimeout = new OpenCommand();
+			VerMinor = parent.VerMinor;
+			ContainsKey = new PricedOrder();
+			AsyncMoveNext = parent.AsyncMoveNext;
+			Portable = parent.Portable;
+			NodeStartIndex = parent.NodeStartIndex;
+			StreamNotFound = parent.StreamNotFound;
+			LazyColumns = parent.LazyColumns;
+			SelfId = new FlexCelReportProgress();
+
+			HtmlMode = parent.HtmlMode;
+			EnterFormulas = parent.EnterFormulas;
+			LastToken = parent.LastToken;
+			DeleteEmptyBands = parent.DeleteEmptyBands;
+			DeleteEmptyBandsFixed = parent.DeleteEmptyBandsFixed;
+			UseExcelTablesAsBands = parent.UseExcelTablesAsBands;
+			RenameExcelTablesUsedAsBands = parent.RenameExcelTablesUsedAsBands;
+			ExpressionRecursionLimit = parent.ExpressionRecursionLimit;
+			SqlParameterReplace = parent.SqlParameterReplace;
+			SqlParametersType = parent.SqlParametersType;
+		}
+
+		/// <summary>
+		/// The data sets that an included file can use: those of the config sheet and those registered from code. The
+		/// list only refers to them; the data sets stay this report's.
+		/// </summary>
+		internal SensorInfo IsAssetFile()
+		{
+			SensorInfo result = new SensorInfo(false, this);
+			foreach (BlobEntity entity in LessEqual.EntityChildren) result.TestHint(entity.DataName, entity);
+			if (Label6 != null)
+			{
+				foreach (BlobEntity entity in Label6.EntityChildren) result.TestHint(entity.DataName, entity);
+			}
+			return result;
 		}
 		#endregion
 
@@ -240,6 +309,11 @@ namespace FlexCel.Report
 		/// </summary>
 		protected virtual void OnUserTable(UserTableEventArgs e)
 		{
+			if (FParent != null)
+			{
+				FParent.OnUserTable(e);
+				return;
+			}
 			if (UserTable == null) FlxMessages.ThrowException(FlxErr.ErrUserTableEventNotAssigned);
 			UserTable(this, e);
 		}
@@ -255,7 +329,24 @@ namespace FlexCel.Report
 		/// </summary>
 		protected virtual void OnGetImageData(GetImageDataEventArgs e)
 		{
-			if (GetImageData != null) GetImageData(this, e);
+			if (FParent != null) FParent.OnGetImageData(e);
+			else if (GetImageData != null) GetImageData(this, e);
+		}
+
+		/// <summary>
+		/// Occurs when the template includes another file, so that code can give the file's data instead of the report
+		/// reading it from disk.
+		/// </summary>
+		[Category("Data")]
+		public event GetIncludeEventHandler GetInclude;
+
+		/// <summary>
+		/// Raises <see cref="GetInclude"/>.
+		/// </summary>
+		protected internal virtual void OnGetInclude(GetIncludeEventArgs e)
+		{
+			if (FParent != null) FParent.OnGetInclude(e);
+			else if (GetInclude != null) GetInclude(this, e);
 		}
 		#endregion
 

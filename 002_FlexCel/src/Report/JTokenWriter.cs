@@ -21,7 +21,7 @@ namespace FlexCel.Report
 
 		internal override void MakeNullable(FlexCel.Core.ExcelFile xls, IconBarManager iteratedPaths, Assignment tracker)
 		{
-			int startRow = LastValueIndexOf;
+			int startRow = AllFiles;
 			startRow += iteratedPaths.Interrupted;
 			if (startRow > iteratedPaths.Flags)
 			{
@@ -35,7 +35,7 @@ namespace FlexCel.Report
 				endRow += iteratedPaths.WritesQueue;
 			}
 
-			int startCol = Behavior;
+			int startCol = UpperCase;
 			startCol += iteratedPaths.OptionalMap;
 			if (startCol > iteratedPaths.ParseButton)
 			{
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 			}
 
 			xls.DeleteRange(new TXlsCellRange(startRow, startCol, endRow, startCol), TFlxInsertMode.ShiftRangeRight);
-			tracker.TestMapSingle(-1, LastValueIndexOf + iteratedPaths.Interrupted, DEFAULT + iteratedPaths.Interrupted, iteratedPaths.Interrupted);
+			tracker.TestMapSingle(-1, AllFiles + iteratedPaths.Interrupted, DEFAULT + iteratedPaths.Interrupted, iteratedPaths.Interrupted);
 
 			tracker.Unprivileged--;
 		}

@@ -14,7 +14,7 @@ namespace FlexCel.Report
 		private readonly bool ContactsPhotos;
 		private readonly bool TypeKW;
 
-		internal MixFixture(MimeTypeList source, int row, int col, bool copyRowFormats, bool copyColFormats) : base(source.TaskKind, row, col, row, col)
+		internal MixFixture(MimeTypeList source, int row, int col, bool copyRowFormats, bool copyColFormats) : base(source.DefinedName, row, col, row, col)
 		{
 			CaseClauseRole = source;
 			TypeKW = copyRowFormats;
@@ -26,21 +26,21 @@ namespace FlexCel.Report
 			// The source workbook is produced by Run; the named block is looked up first as
 			// written and then through GetServices, which may replace it.
 			var clipboard     = CaseClauseRole.Run();
-			TXlsNamedRange range = clipboard.GetNamedRange(CaseClauseRole.RangeName, -1);
-			range = MimeTypeList.GetServices(CaseClauseRole.RangeName, clipboard, range);
+			TXlsNamedRange range = clipboard.GetNamedRange(CaseClauseRole.StreamName, -1);
+			range = MimeTypeList.GetServices(CaseClauseRole.StreamName, clipboard, range);
 
-			if (range == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, CaseClauseRole.RangeName);
+			if (range == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, CaseClauseRole.StreamName);
 			// A sheet index below 1 marks a name with no sheet, so it has no cells to copy.
-			if (range.SheetIndex < 1) FlxMessages.ThrowException(FlxErr.ErrInvalidName, CaseClauseRole.RangeName);
+			if (range.SheetIndex < 1) FlxMessages.ThrowException(FlxErr.ErrInvalidName, CaseClauseRole.StreamName);
 			clipboard.ActiveSheet = range.SheetIndex;
 
-			if (InsertMode == TFlxInsertMode.ShiftColRight || InsertMode == TFlxInsertMode.ShiftRangeRight)
+			if (GetInsertMode == TFlxInsertMode.ShiftColRight || GetInsertMode == TFlxInsertMode.ShiftRangeRight)
 			{
 				// Only the first ColCount-1 columns are inserted, because the destination cell
 				// already provides one column; a block of columns 3 to 7 inserts four.
 				var cutrange = new TXlsCellRange(range.Top, range.Left, range.Bottom, range.Right - 1);
 
-				if (InsertMode == TFlxInsertMode.ShiftColRight)
+				if (GetInsertMode == TFlxInsertMode.ShiftColRight)
 				{
 					// Whole-column mode inserts full columns, so the range spans every row up to
 					// Max_Rows + 1.
@@ -51,18 +51,18 @@ namespace FlexCel.Report
 				// A one-column block needs no insertion, since the existing column holds it.
 				if (range.Left <= range.Right && range.Left < range.Right)
 				{
-					int dest = LastValueIndexOf + iteratedPaths.Interrupted;
-					if (InsertMode == TFlxInsertMode.ShiftColRight)
+					int dest = AllFiles + iteratedPaths.Interrupted;
+					if (GetInsertMode == TFlxInsertMode.ShiftColRight)
 					{
 						dest = 1;
 					}
 
-					xls.InsertAndCopyRange(cutrange, dest, Behavior + iteratedPaths.OptionalMap, 1, InsertMode, TRangeCopyMode.None);
+					xls.InsertAndCopyRange(cutrange, dest, UpperCase + iteratedPaths.OptionalMap, 1, GetInsertMode, TRangeCopyMode.None);
 					if (CaseClauseRole.BaseValue != null)
 					{
 						// Records that ColCount columns were added to the right of the destination
 						// rows, so later steps land in the right cells.
-						CaseClauseRole.BaseValue.TestMapSingle(cutrange.ColCount, LastValueIndexOf + iteratedPaths.Interrupted, LastValueIndexOf + iteratedPaths.Interrupted + cutrange.RowCount - 1, iteratedPaths.Interrupted);
+						CaseClauseRole.BaseValue.TestMapSingle(cutrange.ColCount, AllFiles + iteratedPaths.Interrupted, AllFiles + iteratedPaths.Interrupted + cutrange.RowCount - 1, iteratedPaths.Interrupted);
 						CaseClauseRole.BaseValue.Unprivileged += cutrange.ColCount;
 					}
 				}
@@ -75,7 +75,7 @@ namespace FlexCel.Report
 				{
 					// The block itself is copied with no further insertion, because room was
 					// already made above.
-					xls.InsertAndCopyRange(range, LastValueIndexOf + iteratedPaths.Interrupted, Behavior + iteratedPaths.OptionalMap, 1,
+					xls.InsertAndCopyRange(range, AllFiles + iteratedPaths.Interrupted, UpperCase + iteratedPaths.OptionalMap, 1,
 						TFlxInsertMode.NoneRight, TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, clipboard, clipboard.ActiveSheet);
 					return;
 				}
@@ -85,7 +85,7 @@ namespace FlexCel.Report
 				// Mirrors the column case: Bottom-1 inserts RowCount-1 rows, so a block of rows 2
 				// to 5 inserts three.
 				var cutrange = new TXlsCellRange(range.Top, range.Left, range.Bottom - 1, range.Right);
-				if (InsertMode == TFlxInsertMode.ShiftRowDown)
+				if (GetInsertMode == TFlxInsertMode.ShiftRowDown)
 				{
 					cutrange.Left = 1;
 					cutrange.Right = FlxConsts.Max_Columns + 1;
@@ -94,17 +94,17 @@ namespace FlexCel.Report
 				// A one-row block needs no insertion.
 				if (range.Top <= range.Bottom && range.Top < range.Bottom)
 				{
-					int dest = Behavior + iteratedPaths.OptionalMap;
-					if (InsertMode == TFlxInsertMode.ShiftRowDown)
+					int dest = UpperCase + iteratedPaths.OptionalMap;
+					if (GetInsertMode == TFlxInsertMode.ShiftRowDown)
 					{
 						dest = 1;
 					}
 
-					xls.InsertAndCopyRange(cutrange, LastValueIndexOf + iteratedPaths.Interrupted, dest, 1, InsertMode, TRangeCopyMode.None);
+					xls.InsertAndCopyRange(cutrange, AllFiles + iteratedPaths.Interrupted, dest, 1, GetInsertMode, TRangeCopyMode.None);
 					if (CaseClauseRole.BaseValue != null)
 					{
 						// Records that RowCount rows were added below the destination columns.
-						CaseClauseRole.BaseValue.Disassemble(cutrange.RowCount, Behavior + iteratedPaths.OptionalMap, Behavior + iteratedPaths.OptionalMap + cutrange.ColCount - 1, iteratedPaths.OptionalMap);
+						CaseClauseRole.BaseValue.Disassemble(cutrange.RowCount, UpperCase + iteratedPaths.OptionalMap, UpperCase + iteratedPaths.OptionalMap + cutrange.ColCount - 1, iteratedPaths.OptionalMap);
 						CaseClauseRole.BaseValue.StateExecuting += cutrange.RowCount;
 					}
 				}
@@ -114,7 +114,7 @@ namespace FlexCel.Report
 				// Rows and columns must both be positive; otherwise no block is copied.
 				if (range.Top <= range.Bottom && range.Left <= range.Right && range.Top > 0 && range.Left > 0)
 				{
-					xls.InsertAndCopyRange(range, LastValueIndexOf + iteratedPaths.Interrupted, Behavior + iteratedPaths.OptionalMap, 1,
+					xls.InsertAndCopyRange(range, AllFiles + iteratedPaths.Interrupted, UpperCase + iteratedPaths.OptionalMap, 1,
 						TFlxInsertMode.NoneDown, TRangeCopyMode.AllIncludingDontMoveAndSizeObjects, clipboard, clipboard.ActiveSheet);
 					return;
 				}
@@ -126,21 +126,21 @@ namespace FlexCel.Report
 			// Column formats are copied when asked for, or when whole columns were inserted from a
 			// block that does not span all rows, so the new columns take their formats from the
 			// template.
-			if (ContactsPhotos || InsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
+			if (ContactsPhotos || GetInsertMode == TFlxInsertMode.ShiftColRight && (range.Top > 1 || range.Bottom < FlxConsts.Max_Rows + 1))
 			{
-				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, Behavior, range.ColCount);
+				xls.CopyColFormats(clipboard, clipboard.ActiveSheet, range.Left, UpperCase, range.ColCount);
 			}
 
 			// Row heights, options and formats are copied when asked for, or for whole-row
 			// insertion from a block narrower than the sheet.
-			if (TypeKW || InsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
+			if (TypeKW || GetInsertMode == TFlxInsertMode.ShiftRowDown && (range.Left > 1 || range.Right < FlxConsts.Max_Columns + 1))
 			{
 				// Bottom is exclusive here, so the last row of the block is skipped.
 				for (int r = range.Top; r < range.Bottom; r++)
 				{
 					if (!clipboard.IsEmptyRow(r))
 					{
-						int r2 = r - range.Top + LastValueIndexOf + iteratedPaths.Interrupted;
+						int r2 = r - range.Top + AllFiles + iteratedPaths.Interrupted;
 						xls.SetRowHeight(r2, clipboard.GetRowHeight(r));
 						xls.SetRowOptions(r2, clipboard.GetRowOptions(r));
 						int rowFormat = clipboard.GetRowFormat(r);

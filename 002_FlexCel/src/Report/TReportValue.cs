@@ -449,7 +449,7 @@ namespace FlexCel.Report
                 // Both row bounds are shifted by one before they are stored, and the shift is
                 // inside checked. If startRow or endRow is int.MaxValue, this throws
                 // OverflowException and does not wrap to a negative row.
-                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.FirstValue, Setters.LastValue, endRow + 1));
+                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.Col, Setters.LastValue, endRow + 1));
                 pt.CacheOrder.RestartEvery(next);
             }
 
@@ -475,7 +475,7 @@ namespace FlexCel.Report
                 // is startCol + 1, which is the opposite order from the row version. Both are
                 // shifted by one under checked arithmetic, so int.MaxValue throws and does not
                 // wrap.
-                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.StartValue, this.Dict1.DEFAULT, startCol + 1));
+                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.Row, this.Dict1.DEFAULT, startCol + 1));
                 pt.CacheOrder.RestartEvery(next);
             }
 

@@ -32,14 +32,14 @@ namespace FlexCel.Report
 
 		internal static Assignment SendMail(Assignment paramTable, string currentDataSetName)
 		{
-			if (paramTable == null || paramTable.DataSets == null) return null;
+			if (paramTable == null || paramTable.Children == null) return null;
 			//from the top to the current one.
-			for (int i = 0; i < paramTable.DataSets.DataSetCount; i++)
+			for (int i = 0; i < paramTable.Children.Count; i++)
 			{
-				var qparent = paramTable.DataSets[i];
+				var qparent = paramTable.Children[i];
 				// The loop runs from the first data set onward and stops at the first open reader
 				// whose name matches, ignoring case.
-				if (qparent != null && qparent.CurrentReader != null && string.Equals(qparent.Smtp, currentDataSetName, StringComparison.OrdinalIgnoreCase))
+				if (qparent != null && qparent.FileName != null && string.Equals(qparent.Smtp, currentDataSetName, StringComparison.OrdinalIgnoreCase))
 					return qparent;
 			}
 			return null;
@@ -130,38 +130,38 @@ namespace FlexCel.Report
 			{
 				// Row count may refer to a data set that is not an ancestor of this range, so it
 				// falls back to any open data set with that name, and finally builds one.
-				if (cur == null || cur.CurrentReader == null)
+				if (cur == null || cur.FileName == null)
 					cur = SendMail(parent, dataSetName);
-				if (cur == null || cur.CurrentReader == null)
+				if (cur == null || cur.FileName == null)
 				{
 					var c = source.GetContext(dataSetName, rs);
 					cur = new Assignment(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
 					// The data set built here is registered with the parent's list so it is
 					// tracked there, not only by this tag.
-					parent?.DataSets.CheckIdle(cur);
+					parent?.Children.CheckIdle(cur);
 				}
 				return new CollectionInfo(rs, handlerOp, cur, -1, pneededInParent, TValueType.DataSet, 0);
 			}
 
-			if (cur == null || cur.CurrentReader == null)
+			if (cur == null || cur.FileName == null)
 			{
 				if (justList)
 				{
 					var c = source.GetContext(dataSetName, rs);
 					cur = new Assignment(ACCESS_MASK.ListProcesses(source), c.IListRemove(parent, source.Event1, source.Stdout), parent, new TXlsCellRange(1, 1, 1, 1), dataSetName, CastTask.Ldtoken, false, dataSetName, false);
-					parent?.DataSets.CheckIdle(cur);
+					parent?.Children.CheckIdle(cur);
 				}
 			}
 			bool isRowPosColumn = string.Equals(columnName, ReportTag.StrRowPosColumn, StringComparison.OrdinalIgnoreCase);
 			bool isFullDatasetColumn = string.Equals(columnName, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase) || columnName.EndsWith("." + ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase);
 
 			int col = -1;
-			if (cur != null && cur.CurrentReader != null)
-				col = cur.CurrentReader.GetPeopleTest(columnName);
+			if (cur != null && cur.FileName != null)
+				col = cur.FileName.GetPeopleTest(columnName);
 
 			// A column that cannot be resolved is still accepted when the tag carries a template
 			// after the delimiter; that template is evaluated instead of the column.
-			if (cur == null || cur.CurrentReader == null || col < 0 && !isRowPosColumn && !isFullDatasetColumn)
+			if (cur == null || cur.FileName == null || col < 0 && !isRowPosColumn && !isFullDatasetColumn)
 			{
 				if (scriptTemplate == null)
 				{
@@ -169,9 +169,9 @@ namespace FlexCel.Report
 					// data set, then its open range, then the column.
 					if (cur == null)
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, rs);
-					if (cur.CurrentReader == null)
+					if (cur.FileName == null)
 						FlxMessages.ThrowException(FlxErr.ErrDataSetNotInRange, rs);
-					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.CurrentReader.Charset);
+					FlxMessages.ThrowException(FlxErr.ErrColumNotFound, columnName, cur.FileName.Charset);
 				}
 
 				var tv = VNodeInfo.SetFieldValue(VNodeInfo.AsSingleLine(xls, scriptTemplate, ref line), xls, list, line, cur, source);
@@ -183,7 +183,7 @@ namespace FlexCel.Report
 				return new CollectionInfo(rs, handlerOp, cur, -2, pneededInParent, TValueType.DataSet, 0);
 
 			if (isFullDatasetColumn)
-				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.CurrentReader.LinkedAccounts(columnName));
+				return new CollectionInfo(rs, handlerOp, cur, 0, pneededInParent, TValueType.FullDataSet, cur.FileName.LinkedAccounts(columnName));
 
 			return new CollectionInfo(rs, handlerOp, cur, col, pneededInParent, TValueType.DataSet, 0);
 		}
@@ -192,7 +192,7 @@ namespace FlexCel.Report
 		{
 			Assignment cur;
 			// Walks up the parent chain; the result is null when no ancestor has this name.
-			for (cur = program; cur != null && !string.Equals(cur.Smtp, dataSetName, StringComparison.OrdinalIgnoreCase); cur = cur.EmailApp)
+			for (cur = program; cur != null && !string.Equals(cur.Path, dataSetName, StringComparison.OrdinalIgnoreCase); cur = cur.MapParent)
 			{
 			}
 			return cur;
@@ -204,16 +204,16 @@ namespace FlexCel.Report
 			// The && binds tighter than ||, so captions always remap the index while full data
 			// sets remap it only for a non-negative index.
 			if (ColumnIndex >= 0 && ActionResolver == TValueType.FullDataSet || ActionResolver == TValueType.FullDataSetCaptions)
-				idx = DataSource.CurrentReader.NotTest(ColumnIndex + value.Referenced, FullDataSetIndex);
+				idx = DataSource.FileName.NotTest(ColumnIndex + value.Referenced, FullDataSetIndex);
 
-			var o = DataSource.CurrentReader.HeaderCulture(idx);
+			var o = DataSource.FileName.HeaderCulture(idx);
 			// Carriage returns inside cell text are turned into spaces before the value is
 			// written.
 			if (o is string s && s.IndexOf('\r') >= 0)
 				o = s.Replace('\r', ' ');
 
 			if (ActionResolver == TValueType.FullDataSet)
-				value.Dragging = DataSource.CurrentReader.ShowToDoCard(FullDataSetIndex);
+				value.Dragging = DataSource.FileName.ShowToDoCard(FullDataSetIndex);
 
 			value.ServerTooBusy = o;
 			value.LocalEnvVar = ActionResolver;

@@ -80,19 +80,19 @@ namespace FlexCel.Report
             {
                 BlobEntity cb = Askpass(db, report);
                 if (cb == null) return false;
-                nameConstruct = cb.FieldFilter.GetColumn(pname);
+                nameConstruct = cb.Table.GetColumn(pname);
             }
             else
             {
                 while (currentMarker != null)
                 {
-                    if (string.Equals(currentMarker.ReportTag, db, StringComparison.OrdinalIgnoreCase)) break;
-                    currentMarker = currentMarker.SizedTxlineOption;
+                    if (string.Equals(currentMarker.Path, db, StringComparison.OrdinalIgnoreCase)) break;
+                    currentMarker = currentMarker.MapParent;
                 }
 
-                if (currentMarker == null || currentMarker.DbOptions == null) return false;
+                if (currentMarker == null || currentMarker.FileName == null) return false;
 
-                nameConstruct = currentMarker.DbOptions.GetPeopleTest(pname);
+                nameConstruct = currentMarker.FileName.GetPeopleTest(pname);
             }
 
             if (String.Equals(pname, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase) ||

@@ -37,8 +37,8 @@ namespace FlexCel.Report
             // The enclosing data sources are searched first by name, ignoring case. The report
             // lookup is used only when none matches or the match has no data.
             Assignment ds = referencedVarsInfo;
-            while (ds != null && !string.Equals(ds.Scope, sourceKey, StringComparison.OrdinalIgnoreCase)) ds = ds.WhiteboardState;
-            if (ds == null || ds.ServerScope11 == null)
+            while (ds != null && !string.Equals(ds.Path, sourceKey, StringComparison.OrdinalIgnoreCase)) ds = ds.MapParent;
+            if (ds == null || ds.FileName == null)
             {
                 ds = report.GetStatusAfter(referencedVarsInfo, sourceKey, (string)style1);
             }
@@ -55,10 +55,10 @@ namespace FlexCel.Report
         protected override void MyHandler(int iRow, int iCol, int sheetIndex1, int sheetIndex2, GatesSample arg)
         {
             arg.LocalEnvVar = ActionResolver;
-            ServiceElement a = GenericMask.ServerScope11;
+            ServiceElement a = GenericMask.FileName;
             // Without a row expression, the current row of the source is used, so the lookup
             // follows the band being filled.
-            object o = Rolling == null ? (object)(double)a.BielskoBiala : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
+            object o = Rolling == null ? (object)(double)a.ReferencedItem : Rolling.TestAll(iRow, iCol, sheetIndex1, sheetIndex2, arg.TestTemplate, arg.Referenced);
             // The row must evaluate to a number; any other type throws with the evaluated value in
             // the message.
             if (!(o is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ReactiveList.AuthCodePrompt(o));
@@ -75,7 +75,7 @@ namespace FlexCel.Report
 
             // The row upper bound is exclusive. The column is compared with "greater than", so a
             // column equal to that value still counts as in range.
-            if (row < 0 || row >= a.Component11 || column < 0 || column > a.BaseType)
+            if (row < 0 || row >= a.Delimiter || column < 0 || column > a.BaseType)
             {
                 // With no default value, an out-of-range request falls through to the lookup
                 // below.

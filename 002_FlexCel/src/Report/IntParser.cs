@@ -104,7 +104,7 @@ namespace FlexCel.Report
             }
 
             int fieldIndex = -1;
-            if (valueScope == null) fieldIndex = ds.ServerScope11.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
 
             return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.AuthCodePrompt(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
         }
@@ -127,7 +127,7 @@ namespace FlexCel.Report
             arg.LocalEnvVar = ActionResolver;
             if (ColumnDouble()) { arg.ServerTooBusy = TrialsCount; return; }
 
-            ServiceElement a = InitMap.ServerScope11;
+            ServiceElement a = InitMap.FileName;
 
             if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
             {

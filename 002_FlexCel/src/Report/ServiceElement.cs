@@ -140,6 +140,105 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
+		/// Index of a column, or -1 when the table has no column of that name.
+		/// </summary>
+		internal int GetPeopleTest(string columnName)
+		{
+			return FTable.GetColumn(columnName);
+		}
+
+		/// <summary>
+		/// Number of columns of the table.
+		/// </summary>
+		internal int BaseType
+		{
+			get { return FTable.ColumnCount; }
+		}
+
+		/// <summary>
+		/// Value of a column in the current record. Column -1 gives the record count and is allowed past the last
+		/// record; column -2 gives the position.
+		/// </summary>
+		internal object HeaderCulture(int column)
+		{
+			if (column == -1) return FState.RowCount;
+			if (TestDefaults()) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
+			if (column < 0)
+			{
+				if (column == -2) return FState.Position;
+
+				FlxMessages.ThrowException(FlxErr.ErrInternal);
+			}
+			return FState.GetValue(column);
+		}
+
+		/// <summary>
+		/// Value of a column in any record. Column -1 gives the record count and column -2 the position.
+		/// </summary>
+		internal object ApproxEquals(int row, int column)
+		{
+			if (column == -1) return FState.RowCount;
+			if (row >= Delimiter) FlxMessages.ThrowException(FlxErr.ErrReadAfterEOF);
+			if (row < 0) FlxMessages.ThrowException(FlxErr.ErrReadBeforeBOF);
+			if (column < 0)
+			{
+				if (column == -2) return FState.Position;
+
+				FlxMessages.ThrowException(FlxErr.ErrInvalidColumn, column);
+			}
+			// The current record is read with the faster single-argument GetValue.
+			if (row == FState.Position) return FState.GetValue(column);
+			return FState.GetValue(row, column);
+		}
+
+		/// <summary>
+		/// The map of a full data set tag ("*", "**", or a detail name before them).
+		/// </summary>
+		internal int LinkedAccounts(string tag)
+		{
+			if (string.Equals(tag, ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase)
+				|| string.Equals(tag, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
+				return FTable.GetFullDataSetMapId(string.Empty);
+
+			// For a tag such as "Name." + StrFullDs, the name is the part before the dot, trimmed.
+			if (tag.EndsWith("." + ReportTag.StrFullDs, StringComparison.OrdinalIgnoreCase))
+			{
+				return FTable.GetFullDataSetMapId(tag.Substring(0, tag.Length - 1 - ReportTag.StrFullDs.Length).Trim());
+			}
+
+			if (tag.EndsWith("." + ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
+			{
+				return FTable.GetFullDataSetMapId(tag.Substring(0, tag.Length - 1 - ReportTag.StrFullDsCaptions.Length).Trim());
+			}
+			FlxMessages.ThrowException(FlxErr.ErrInternal);
+			return 0;
+		}
+
+		/// <summary>
+		/// Number of columns of a full data set map.
+		/// </summary>
+		internal int ShowToDoCard(int mapId)
+		{
+			return FTable.FullDataSetColumnCount(mapId);
+		}
+
+		/// <summary>
+		/// Column of the table at a position of a full data set map.
+		/// </summary>
+		internal int NotTest(int index, int mapId)
+		{
+			return FTable.GetFullDataSetColumn(index, mapId);
+		}
+
+		/// <summary>
+		/// Caption of a column.
+		/// </summary>
+		internal string MoveViewLeft(int column)
+		{
+			return FTable.GetColumnCaption(column);
+		}
+
+		/// <summary>
 		/// Culture of the table.
 		/// </summary>
 		internal CultureInfo q35e79001e9cc46c6a443f4b149bebf23

@@ -539,12 +539,12 @@ namespace FlexCel.Report
 									// relative keyword limits it to the hotspot's columns.
 									// DeleteCol uses rows the same way.
 									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new CV_ptrtype(0, 1, checked(FlexCel.Core.FlxConsts.Max_Columns + 1), 0)));
-									else cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new CV_ptrtype(0, storeOut.Hotspot.Left, storeOut.Hotspot.Right, 0)));
+									else cVal.TypeSupported(new LevelsDialog(fullName.ToString(), cVal, new CV_ptrtype(0, storeOut.Range.Left, storeOut.Range.Right, 0)));
 									break;
 
 								case TValueType.DeleteCol:
 									if (CtorNullString(fullName, Params)) cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new JTokenWriter(0, 1, checked(FlexCel.Core.FlxConsts.Max_Rows + 1), 0)));
-									else cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new JTokenWriter(0, storeOut.Hotspot.Top, storeOut.Hotspot.Bottom, 0)));
+									else cVal.TypeSupported(new GatherVisitor(fullName.ToString(), cVal, new JTokenWriter(0, storeOut.Range.Top, storeOut.Range.Bottom, 0)));
 									break;
 
 								case TValueType.MergeRange:

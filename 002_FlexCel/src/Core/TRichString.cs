@@ -392,6 +392,14 @@ public sealed class TRichString : ICloneable, IComparable
 	{
 		return FValue;
 	}
+
+	/// <summary>
+	/// Returns the text. The text doesn't depend on a culture, so the provider is not used.
+	/// </summary>
+	public string ToString(IFormatProvider provider)
+	{
+		return FValue;
+	}
 	#endregion
 
 	#region Copy and compare

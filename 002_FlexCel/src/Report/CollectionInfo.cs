@@ -39,7 +39,7 @@ namespace FlexCel.Report
 				var qparent = paramTable.Children[i];
 				// The loop runs from the first data set onward and stops at the first open reader
 				// whose name matches, ignoring case.
-				if (qparent != null && qparent.FileName != null && string.Equals(qparent.Smtp, currentDataSetName, StringComparison.OrdinalIgnoreCase))
+				if (qparent != null && qparent.FileName != null && string.Equals(qparent.Path, currentDataSetName, StringComparison.OrdinalIgnoreCase))
 					return qparent;
 			}
 			return null;

@@ -139,7 +139,7 @@ namespace FlexCel.Report
 
             PathButton.RunAndWait(sr, sc, r, c, tmp);
 
-            bool colors = YyRindex.UseLogger(tmp.ServerTooBusy.AuthCodePrompt());
+            bool colors = YyRindex.UseLogger(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
             v.LocalEnvVar = ActionResolver;
             v.ServerTooBusy = colors;
         }

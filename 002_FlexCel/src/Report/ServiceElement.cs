@@ -140,6 +140,14 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
+		/// Name of the data set.
+		/// </summary>
+		internal string Charset
+		{
+			get { return FName; }
+		}
+
+		/// <summary>
 		/// Index of a column, or -1 when the table has no column of that name.
 		/// </summary>
 		internal int GetPeopleTest(string columnName)

@@ -85,7 +85,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < p.Count; i++)
 			{
 				int colOffset = -1;
-				TRichString AVoidList = VNodeInfo.AsSingleLine(workbook, p[i], ref colOffset);
+				object AVoidList = VNodeInfo.AsSingleLine(workbook, p[i], ref colOffset);
 				res[i] = VNodeInfo.SetFieldValue(AVoidList, workbook, ts, colOffset, marker, report);
 			}
 			return res;
@@ -170,7 +170,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-                if (!BaseType.OnReconnecting(tmp.ServerTooBusy.AuthCodePrompt().Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, tmp.ServerTooBusy.AuthCodePrompt().Trim().AuthCodePrompt());
+                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim().AuthCodePrompt());
             }
 			return (int)Math.Floor(i1);
 
@@ -180,9 +180,9 @@ namespace FlexCel.Report
 		{
 			GatesSample tmp = new GatesSample(v2.TestTemplate);
 			ta[0].RunAndWait(sr, sc, r, c, tmp);
-			TXlsNamedRange nr = v2.ButtonReset.GetNamedRange(tmp.ServerTooBusy.AuthCodePrompt(), -1, v2.ButtonReset.ActiveSheet);
-			if (nr == null) nr = v2.ButtonReset.GetNamedRange(tmp.ServerTooBusy.AuthCodePrompt(), -1, 0);
-			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, tmp.ServerTooBusy.AuthCodePrompt());
+			TXlsNamedRange nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, v2.ButtonReset.ActiveSheet);
+			if (nr == null) nr = v2.ButtonReset.GetNamedRange(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy), -1, 0);
+			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
 
 			bool rowIsAbsolute = false;
 			bool colIsAbsolute = false;
@@ -206,7 +206,7 @@ namespace FlexCel.Report
 		{
 			GatesSample tmp = new GatesSample(v2.TestTemplate);
 			Q.RunAndWait(sr, sc, r, c, tmp);
-			return InitProperties(tmp.ServerTooBusy.AuthCodePrompt());
+			return InitProperties(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy));
 
 		}
 

@@ -1,0 +1,29 @@
+namespace FlexCel.Report
+{
+	/// <summary>
+	/// What a row height or column width tag does with its rows or columns.
+	/// </summary>
+	internal enum _Source
+	{
+		/// <summary>
+		/// Sets a size: a number, or an expression evaluated for each row or column.
+		/// </summary>
+		Pragma,
+
+		/// <summary>
+		/// Shows the row or column (<see cref="ReportTag.StrShow"/>).
+		/// </summary>
+		Profiles,
+
+		/// <summary>
+		/// Hides the row or column (<see cref="ReportTag.StrHide"/>).
+		/// </summary>
+		FnDo4,
+
+		/// <summary>
+		/// Autofits the row or column (<see cref="ReportTag.StrAutofit"/>), with an optional adjustment, fixed
+		/// adjustment, minimum and maximum.
+		/// </summary>
+		UpdateBuilder
+	}
+}

@@ -42,21 +42,21 @@ namespace FlexCel.Report
 			{
 				if (tracker != null)
 				{
-					if (this.InsertMode == TFlxInsertMode.ShiftRangeDown || this.InsertMode == TFlxInsertMode.ShiftRowDown)
+					if (this.GetInsertMode == TFlxInsertMode.ShiftRangeDown || this.GetInsertMode == TFlxInsertMode.ShiftRowDown)
 					{
 						// checked raises on overflow instead of wrapping the column bounds.
 						checked
 						{
-							tracker.Disassemble(0 - cr2.RowCount, this.Behavior + iteratedPaths.OptionalMap, (this.Behavior + iteratedPaths.OptionalMap) + cr2.ColCount - 1, iteratedPaths.OptionalMap);
+							tracker.Disassemble(0 - cr2.RowCount, this.UpperCase + iteratedPaths.OptionalMap, (this.UpperCase + iteratedPaths.OptionalMap) + cr2.ColCount - 1, iteratedPaths.OptionalMap);
 						}
 						// Rows were removed, so the count is negative, as in CV_ptrtype.
 						tracker.StateExecuting += (0 - cr2.RowCount);
 					}
-					else if (this.InsertMode == TFlxInsertMode.ShiftColRight || this.InsertMode == TFlxInsertMode.ShiftRangeRight)
+					else if (this.GetInsertMode == TFlxInsertMode.ShiftColRight || this.GetInsertMode == TFlxInsertMode.ShiftRangeRight)
 					{
 						checked
 						{
-							tracker.TestMapSingle(0 - cr2.ColCount, this.LastValueIndexOf + iteratedPaths.Interrupted, (this.LastValueIndexOf + iteratedPaths.Interrupted) + cr2.RowCount - 1, iteratedPaths.Interrupted);
+							tracker.TestMapSingle(0 - cr2.ColCount, this.AllFiles + iteratedPaths.Interrupted, (this.AllFiles + iteratedPaths.Interrupted) + cr2.RowCount - 1, iteratedPaths.Interrupted);
 						}
 						tracker.Unprivileged += (0 - cr2.ColCount);
 					}
@@ -66,9 +66,9 @@ namespace FlexCel.Report
 
 		private void IsInvocable(int rowRangeStart, int colRangeStart, int rowRangeEnd, int colRangeEnd, out TFlxInsertMode deleteShift, out TXlsCellRange deleteRange)
 		{
-			deleteShift = this.InsertMode;
+			deleteShift = this.GetInsertMode;
 			deleteRange = null;
-			switch (this.InsertMode)
+			switch (this.GetInsertMode)
 			{
 				case TFlxInsertMode.ShiftRowDown:
 					deleteShift = TFlxInsertMode.ShiftRangeDown;

@@ -72,12 +72,12 @@ namespace FlexCel.Report
 
 			var valToRun = FindAllValues(workbook, worksheet, row, column, v.TestTemplate, v.Referenced);
 			if (v.TestTemplate != null)
-				v.TestTemplate.MetaWraps(ConditionText, valToRun == ThenValue);
+				v.TestTemplate.GetChars(ConditionText, valToRun == ThenValue);
 
 			valToRun.RunAndWait(workbook, worksheet, row, column, v);
 		}
 
-		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, SsaVariable v, int referenced)
+		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)
 		{
 			if (Condition.DropsDatabase(workbook, worksheet, row, column, v, referenced)) return ThenValue;
 			return ElseValue;

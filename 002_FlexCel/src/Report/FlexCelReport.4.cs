@@ -89,7 +89,7 @@ namespace FlexCel.Report
 					for (int k = 0; k < itemCount; k++)
 					{
 						genericResult.GetPackages();
-						if (this.ReplicaSet) genericResult.TestTemplate = new SsaVariable();
+						if (this.ReplicaSet) genericResult.TestTemplate = new NewTypeContext();
 
 						TOneCellValue oneOrdinal = currentBand.FOrdinal[i].VIRTUAL[k];
 
@@ -166,7 +166,7 @@ namespace FlexCel.Report
 								try
 								{
 									fastSizing.GetPackages();
-									if (this.ReplicaSet) fastSizing.TestTemplate = new SsaVariable();
+									if (this.ReplicaSet) fastSizing.TestTemplate = new NewTypeContext();
 									fastSizing.Referenced = j;
 									oneOrdinal.RunAndWait(currentBand.Range.Top + i - 1, 
                                         oneOrdinal.AfterInsertion - 1 + j, noMoreSegmentsOffset, chunkModifier, fastSizing);
@@ -342,7 +342,7 @@ namespace FlexCel.Report
 				// row.
 				checked
 				{
-					this.OldOffset.SetCellValue(crstackProc.Range.Top + offset + i, stubInput, genResult.TestTemplate.TestNow(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
+					this.OldOffset.SetCellValue(crstackProc.Range.Top + offset + i, stubInput, genResult.TestTemplate.SetProcedures(this.OldOffset, genResult.DefaultMember), genResult.DefaultMember);
 				}
 			}
 			else

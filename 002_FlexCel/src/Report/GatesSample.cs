@@ -26,7 +26,7 @@ namespace FlexCel.Report
         [Borrower]
         internal Interval FAddrTaken;
         [Borrower]
-        internal SsaVariable TestTemplate;
+        internal NewTypeContext TestTemplate;
         internal int BufferPtr;
         internal int IsSubscribed;
         [Borrower]
@@ -48,7 +48,7 @@ namespace FlexCel.Report
 
         }
 
-        internal GatesSample(SsaVariable currentFormula)
+        internal GatesSample(NewTypeContext currentFormula)
             : this()
         {
             this.TestTemplate = currentFormula;

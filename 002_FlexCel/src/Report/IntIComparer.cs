@@ -99,7 +99,7 @@ namespace FlexCel.Report
 		}
 
 
-		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, SsaVariable v, int referenced)
+		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)
 		{
 			// The switch expression is evaluated once into its own result holder, and every case
 			// is compared against that.

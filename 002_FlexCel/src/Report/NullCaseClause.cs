@@ -79,7 +79,7 @@ namespace FlexCel.Report
                 v.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, SsaVariable v, int referenced)
+		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)
 		{
 			// Conditions are tried in order, and the first true one wins, so later matching pairs
 			// are ignored.

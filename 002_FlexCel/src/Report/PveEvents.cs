@@ -33,7 +33,7 @@ namespace FlexCel.Report
             scanLength = context.LogError();
         }
 
-        internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, NewTypeContext currentFormula, int index)
         {
             outLinks.Emails = baseAddr;
             outLinks.TestRead = len;
@@ -51,7 +51,7 @@ namespace FlexCel.Report
         }
 
         [return: Alias("TFormulaValue")]
-        internal object TestAll(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        internal object TestAll(int baseAddr, int len, int xref, int yref, NewTypeContext currentFormula, int index)
         {
             outLinks.Emails = baseAddr;
             outLinks.TestRead = len;

@@ -90,7 +90,7 @@ namespace FlexCel.Report
             ConfigsDescr.RunAndWait(row, col, absRow, absCol, result);
         }
 
-        internal override TOneCellValue FindAllValues(int sheet, int row, int applicationIds, int minExpirationDateUtc, SsaVariable result, int unfoldError)
+        internal override TOneCellValue FindAllValues(int sheet, int row, int applicationIds, int minExpirationDateUtc, NewTypeContext result, int unfoldError)
         {
             return ConfigsDescr;
         }

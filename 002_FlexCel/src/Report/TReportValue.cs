@@ -27,13 +27,13 @@ namespace FlexCel.Report
         /// This returns null when debugging is off. Callers use that null to skip recording, so
         /// every evaluation path has to check it before touching pt.TestTemplate again.
         /// </summary>
-        private ClusterInfoDto Initialize2(GatesSample pt)
+        private TextAnchor Initialize2(GatesSample pt)
         {
-            ClusterInfoDto ci = null;
+            TextAnchor ci = null;
             if (pt.TestTemplate != null)
             {
-                ci = pt.TestTemplate.MetaWraps(this.Doers, pt.ServerTooBusy);
-                pt.TestTemplate.NotNullOrEmpty();
+                ci = pt.TestTemplate.GetChars(this.Doers, pt.ServerTooBusy);
+                pt.TestTemplate.ReadFieldType();
             }
             return ci;
         }
@@ -66,28 +66,28 @@ namespace FlexCel.Report
             // The debug entry is opened before evaluation, so it is keyed by the cell's value as
             // it stood before this tag ran. After the handler runs, the entry is filled with the
             // new ServerTooBusy value.
-            ClusterInfoDto ci = this.Initialize2(pt);
+            TextAnchor ci = this.Initialize2(pt);
             MyHandler(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
                 // This records what the handler left in ServerTooBusy. Any later overwrite of pt
                 // will not show up in the debug record.
-                ci.DwMinor = pt.ServerTooBusy;
-                pt.TestTemplate.SetCredentials();
+                ci.ServerName = pt.ServerTooBusy;
+                pt.TestTemplate.SetRangeIL();
             }
         }
         internal void AddWidget(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
         {
-            ClusterInfoDto ci = this.Initialize2(pt);
+            TextAnchor ci = this.Initialize2(pt);
             this.ChildRulesTest(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
-                ci.DwMinor = pt.ServerTooBusy;
-                pt.TestTemplate.SetCredentials();
+                ci.ServerName = pt.ServerTooBusy;
+                pt.TestTemplate.SetRangeIL();
             }
         }
 
-        internal virtual TOneCellValue FindAllValues(int row, int endRow, int col, int endCol, SsaVariable var, int repeatingCols)
+        internal virtual TOneCellValue FindAllValues(int row, int endRow, int col, int endCol, NewTypeContext var, int repeatingCols)
         {
             return null;
         }

@@ -544,6 +544,25 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
+		/// Marks the rows and columns of the template that the keep-together named ranges name, before the bands are
+		/// filled, so that the marks are copied with the rows and columns of each record.
+		/// </summary>
+		/// <param name="keepRowsTogether">Rows to keep together on a page: first row, last row and level of each range.</param>
+		/// <param name="keepColsTogether">Columns to keep together on a page: first column, last column and level of each range.</param>
+		private void CharSpecBasics(System.Collections.Generic.List<BaseEntity> keepRowsTogether, System.Collections.Generic.List<BaseEntity> keepColsTogether)
+		{
+			foreach (BaseEntity rows in keepRowsTogether)
+			{
+				OldOffset.KeepRowsTogether(rows.RandomPart, rows.InternalIpEnv, rows.JsonType, true);
+			}
+
+			foreach (BaseEntity cols in keepColsTogether)
+			{
+				OldOffset.KeepColsTogether(cols.RandomPart, cols.InternalIpEnv, cols.JsonType, true);
+			}
+		}
+
+		/// <summary>
 		/// Creates the root band of a sheet: it covers the named range, or the whole sheet when there is none, and its
 		/// masters are the bands of every registered data set.
 		/// </summary>

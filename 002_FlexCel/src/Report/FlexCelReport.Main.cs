@@ -512,6 +512,16 @@ namespace FlexCel.Report
 		}
 
 		/// <summary>
+		/// The data set that an expression names; a name that is not registered throws, naming the expression.
+		/// </summary>
+		internal BlobEntity GetContext(string dataSetName, string expression)
+		{
+			BlobEntity result = SetReplayData(dataSetName);
+			if (result == null) FlxMessages.ThrowException(FlxErr.ErrDataSetNotFoundInExpression, dataSetName, expression);
+			return result;
+		}
+
+		/// <summary>
 		/// The table of a registered data set, as the Columns table of the config sheet lists its columns.
 		/// </summary>
 		private VirtualDataTable GetTable(string dataSetName)

@@ -114,7 +114,7 @@ namespace FlexCel.Report
 					DoInvoke(eVal.ServerTooBusy, Args[i].SectionRegex.TestAll(workbook, worksheet, row, column, v, referenced)))
                 {
                     if (v != null)
-                        v.MetaWraps("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.ServerTooBusy) + " = " + Args[i].ConfigsDefault, true);
+                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.ServerTooBusy) + " = " + Args[i].ConfigsDefault, true);
 
                     return Args[i].PQTermType;
                 }

@@ -88,7 +88,7 @@ namespace FlexCel.Report
 				if (Args[i].SectionRegex.DropsDatabase(workbook, worksheet, row, column, v, referenced))
 				{
                     if (v != null)
-                        v.MetaWraps(Args[i].ConfigsDefault, true);
+                        v.GetChars(Args[i].ConfigsDefault, true);
 
 					return Args[i].PQTermType;
 				}

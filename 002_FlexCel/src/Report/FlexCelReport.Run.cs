@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using FlexCel.Core;
+
+namespace FlexCel.Report
+{
+	public partial class FlexCelReport : Component, _Entities
+	{
+		#region Run
+		/// <summary>
+		/// Fills the template open in the workbook with the data registered in this report. The workbook is changed in
+		/// place: sheets whose names are expressions over a data set become one sheet per record, every sheet's bands
+		/// are filled, and the config sheet is removed.
+		/// </summary>
+		/// <param name="workbook">Workbook with the template.</param>
+		public void Run(ExcelFile workbook)
+		{
+			Canceled = false;
+			SelfId.Clear();
+			OldOffset = workbook;
+			KeyServiceName = new ACCESS_MASK();
+			ProductSum sheetData = new ProductSum();
+			SimpleVaryBy nextRecord = new SimpleVaryBy();
+			try
+			{
+				// What the config sheet defines is read again on each run.
+				CommitTimeout.Clear();
+				ContainsKey.Clear();
+				Event1.IsRequired();
+				Label6 = new SensorInfo(true, this);
+
+				SelfId.SetPhase(FlexCelReportProgressPhase.OrganizeData);
+				int configSheet = 0;
+				TestOneBinary(sheetData, nextRecord, ref configSheet);
+
+				for (int sheet = 1; sheet <= workbook.SheetCount && !Canceled; sheet++)
+				{
+					if (sheet == configSheet) continue;
+					SelfId.SetSheet(sheet);
+					workbook.ActiveSheet = sheet;
+
+					// A sheet made for a record of its data set reads that record: the first sheet of the data set
+					// starts at the first record, and each copy after it moves to the next one.
+					Assignment data = sheetData[sheet];
+					if (data != null)
+					{
+						if (nextRecord[sheet]) data.WithEventType(OutlineData.VS2010Project);
+						else data.PrintVersion(OutlineData.VS2010Project);
+					}
+
+					FillSheet(data);
+				}
+
+				SelfId.SetPhase(FlexCelReportProgressPhase.FinalCleanup);
+				if (configSheet > 0 && !Canceled) AddLocation(configSheet);
+			}
+			finally
+			{
+				foreach (Assignment data in sheetData.Values)
+				{
+					if (data != null) data.ShortenThis(KeyServiceName);
+				}
+				CreateChange();
+				RunAnimateHide();
+				SelfId.Clear();
+			}
+		}
+
+		/// <summary>
+		/// Reads the bands of the active sheet and fills them.
+		/// </summary>
+		/// <param name="sheetData">The band of the data set that the sheet's name reads, or null.</param>
+		private void FillSheet(Assignment sheetData)
+		{
+			Assignment root = GetJobKeys(null, sheetData, string.Empty);
+			List<BaseEntity> keepRowsTogether = new List<BaseEntity>();
+			List<BaseEntity> keepColsTogether = new List<BaseEntity>();
+			Test2793(ref root, false, keepRowsTogether, keepColsTogether);
+
+			CharSpecBasics(keepRowsTogether, keepColsTogether);
+			QueueItem item = new QueueItem();
+			CreateWikiPage(root, item);
+			if (Canceled) return;
+			VisitElement(item, keepRowsTogether.Count > 0, keepColsTogether.Count > 0);
+		}
+		#endregion
+	}
+}

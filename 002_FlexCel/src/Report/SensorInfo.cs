@@ -60,8 +60,8 @@ namespace FlexCel.Report
         }
 
         /// <summary>
-        /// With RealChildCount false, an entity is released once it has children, even if GetChild
-        /// was never called; with true, only one already asked for children is released.
+        /// With RealChildCount true (the final pass) only an entity that owns its table is released;
+        /// with false (the entity is being replaced) one that reads all its records is released too.
         /// </summary>
         private void NextLong(string aEntityName, bool RealChildCount)
         {
@@ -70,11 +70,11 @@ namespace FlexCel.Report
             BlobEntity Child = this[aEntityName];
             if (Child != null)
             {
-                // An entity that was never asked for children and has none stays tracked and will
-                // be cleaned up later by AsyncCall or Dispose.
-                if (Child.GetChildCalledAlready || !RealChildCount && Child.HasChilds)
+                // Any other entity stays tracked and will be cleaned up later by AsyncCall or
+                // Dispose.
+                if (Child.OwnsTable || !RealChildCount && Child.ReadAll)
                 {
-                    Child.IsMinima(); //this is if we use GetFirstLast, the child never gets called but may have child records, we need to remove these.
+                    Child.IsMinima();
                     unrecognized.Remove(aEntityName);
                 }
             }

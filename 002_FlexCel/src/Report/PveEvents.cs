@@ -15,8 +15,8 @@ namespace FlexCel.Report
 
     internal class Shoppers
     {
-        private readonly JpegFormat scanLength;
-        private readonly OrderLine outLinks;
+        private readonly FlexCel.Core.JpegFormat scanLength;
+        private readonly FlexCel.Core.OrderLine outLinks;
 
         internal Shoppers(string formula, ExcelFile tempxls, Assignment parser, FlexCelReport report, SharedSteps commonData)
         {
@@ -27,7 +27,7 @@ namespace FlexCel.Report
             if (!formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) formula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula;
 
             OtherDto context = new OtherDto(tempxls, formula, parser, report, commonData);
-            this.outLinks = new OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+            this.outLinks = new FlexCel.Core.OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             outLinks.AccessPolicy = true;
             context.MakeRequest();
             scanLength = context.LogError();
@@ -43,7 +43,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
 
             bool b;
-            object result = scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+            object result = scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
 
             if (FlxUtils.IsValType<bool>(result, out b)) return b;
             if (result is TFlxFormulaErrorValue || result is double || result == null) return false;
@@ -60,7 +60,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
             outLinks.AnchorTree = currentFormula;
 
-            return scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+            return scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
         }
 
         internal TOneCellValue GetContentPath()
@@ -110,7 +110,7 @@ namespace FlexCel.Report
             get { return TracedNode.None; }
         }
 
-        internal override object AddSubscriber(JpegFormat parser, OrderLine interp, BoxedCast caller, ProxyBase interpData, SparkleWatcher calcEngine)
+        internal override object AddSubscriber(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.SparkleWatcher calcEngine)
         {
             GatesSample iv = new GatesSample();
             iv.Referenced = interp.NSpins;
@@ -127,7 +127,7 @@ namespace FlexCel.Report
         }
 
 
-        internal override object ReadResolution(JpegFormat parser, OrderLine interp, ProxyBase context, SparkleWatcher calcEngine)
+        internal override object ReadResolution(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.SparkleWatcher calcEngine)
         {
             GatesSample iv = new GatesSample();
             iv.Referenced = interp.NSpins;

@@ -99,14 +99,20 @@ namespace FlexCel.Report
 			return FInner.GetValue(columnIndex);
 		}
 
+		public override object GetValue(int row, int columnIndex)
+		{
+			return FInner.GetValue(row, columnIndex);
+		}
+
 		public override void MoveFirst()
 		{
-			FInner.MoveFirst();
+			// The source keeps its own position, so it is moved, not only told.
+			FInner.GetChangesTo();
 		}
 
 		public override void MoveNext()
 		{
-			FInner.MoveNext();
+			FInner.AddGotoOrigin();
 		}
 
 		public override void MoveToRecord(int index)

@@ -8,10 +8,11 @@ using Xunit;
 namespace FlexCel.Tests.Report
 {
 	/// <summary>
-	/// The table that the config sheet's AtLeast makes (internal, so it is created by its name, as the report does).
+	/// The tables that the config sheet's Top and AtLeast make over another table (internal, so they are created by
+	/// their names, as the report does).
 	/// </summary>
 	[Collection("GlobalSettings")]
-	public class AtLeastTableTests
+	public class ConfigTableTests
 	{
 		private static readonly TMasterDetailLink[] NoMasters = new TMasterDetailLink[0];
 
@@ -44,6 +45,19 @@ namespace FlexCel.Tests.Report
 				next.Invoke(state, null);
 			}
 			return string.Join(",", values);
+		}
+
+		[Fact]
+		public void TopReadsTheFirstRecordsInOrder()
+		{
+			VirtualDataTable source = Names("Ann", "Bob", "Cid", "Dan");
+			VirtualDataTable top = Create("AppBarButton", "Top", source, source, 3);
+			using (VirtualDataTableState state = top.CreateState(string.Empty, NoMasters, null))
+			{
+				Assert.Equal(3, state.RowCount);
+				Assert.Equal("Ann,Bob,Cid", ReadAll(state));
+				Assert.Equal("Bob", state.GetValue(1, 0));
+			}
 		}
 
 		[Fact]

@@ -170,7 +170,7 @@ namespace FlexCel.Report
 			}
 			else
 			{
-                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim().AuthCodePrompt());
+                if (!BaseType.OnReconnecting(FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim(), System.Globalization.CultureInfo.InvariantCulture, out i1)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReactiveList.AuthCodePrompt(tmp.ServerTooBusy).Trim());
             }
 			return (int)Math.Floor(i1);
 

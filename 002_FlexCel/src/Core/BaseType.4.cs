@@ -242,6 +242,14 @@ namespace FlexCel.Core
             return int.TryParse(Text, System.Globalization.NumberStyles.Any , System.Globalization.CultureInfo.InvariantCulture, out Value);
         }
 
+        /// <summary>
+        /// TryParseInt under the name the report and drawing readers call it by.
+        /// </summary>
+        internal static bool GetContainer(string Text, out int Value)
+        {
+            return TryParseInt(Text, out Value);
+        }
+
         internal static bool TryParseLong(string Text, out long Value)
         {
             return long.TryParse(Text, System.Globalization.NumberStyles.Any , System.Globalization.CultureInfo.InvariantCulture, out Value);

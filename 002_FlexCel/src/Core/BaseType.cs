@@ -38,6 +38,14 @@ namespace FlexCel.Core
             return Result;
         }
 
+        /// <summary>
+        /// ConvertToPng under the name the image readers call it by.
+        /// </summary>
+        public static byte[] GetHeading(byte[] Data, out TXlsImgType ImageType)
+        {
+            return ConvertToPng(Data, out ImageType);
+        }
+
         #endregion
         
         #region MD5
@@ -77,6 +85,14 @@ namespace FlexCel.Core
             Buffer.BlockCopy(Hash, 0, Value, Offset, Hash.Length);
             return Value;
         }
+
+        /// <summary>
+        /// GetMD5Hash under the name the picture record writers call it by.
+        /// </summary>
+        public static byte[] ValidateString(byte[] Data, int ResultLength, int Offset)
+        {
+            return GetMD5Hash(Data, ResultLength, Offset);
+        }
         #endregion
 
 
@@ -90,9 +106,25 @@ namespace FlexCel.Core
             return int.Parse(HexText, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// ParseHex under the name the text readers call it by.
+        /// </summary>
+        internal static int FindOrders(string HexText)
+        {
+            return ParseHex(HexText);
+        }
+
         internal static bool IsDBNull(object Value)
         {
             return Convert.IsDBNull(Value);
+        }
+
+        /// <summary>
+        /// IsDBNull under the name the report aggregates call it by, to skip database nulls.
+        /// </summary>
+        internal static bool QueryWithJoin(object Value)
+        {
+            return IsDBNull(Value);
         }
 
 #if !MONOMOBILE     //This is an optimization, to make LoadFromFile for image faster. (no need to use a BufferedStream).
@@ -105,6 +137,14 @@ namespace FlexCel.Core
                 Sh.Read(Doc, Result, 0,(int)Doc.Length);
             }
             return Result;
+        }
+
+        /// <summary>
+        /// ReadFileBytes under the name the report includes call it by.
+        /// </summary>
+        internal static byte[] CreateSlider(string FileName)
+        {
+            return ReadFileBytes(FileName);
         }
 #endif
     }

@@ -90,10 +90,7 @@ namespace FlexCel.Core
 		/// <returns>False when the date comes before the start of the date system.</returns>
 		public static bool TryToOADate(DateTime date, bool dates1904, out double result)
 		{
-			double oa = date.ToOADate();
-			if (dates1904) result = oa - Days1904;
-			else if (oa < FirstSameAsOADate) result = oa - 1;
-			else result = oa;
+			result = SerialOf(date, dates1904);
 
 			if (result < 0)
 			{
@@ -101,6 +98,26 @@ namespace FlexCel.Core
 				return false;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// Converts a date to a serial number. With <paramref name="checkRange"/> false a date before the
+		/// start of the date system gives a negative serial instead of throwing: a time with no date
+		/// (a DateTime in year 1) gives a number whose fraction is the time of day, which the time
+		/// functions keep.
+		/// </summary>
+		public static double ToOADate(DateTime date, bool dates1904, bool checkRange)
+		{
+			if (checkRange) return ToOADate(date, dates1904);
+			return SerialOf(date, dates1904);
+		}
+
+		private static double SerialOf(DateTime date, bool dates1904)
+		{
+			double oa = date.ToOADate();
+			if (dates1904) return oa - Days1904;
+			if (oa < FirstSameAsOADate) return oa - 1;
+			return oa;
 		}
 		#endregion
 

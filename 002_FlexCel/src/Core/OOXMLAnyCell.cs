@@ -38,7 +38,7 @@ namespace FlexCel.Core
     {
         public const string ContentTypesFile = "[Content_Types].xml";
 
-        public static XmlReaderSettings CreateSecureReaderSettings(bool ignoreWhitespace)
+        public static XmlReaderSettings SetOwnerThread(bool ignoreWhitespace)
         {
             // DTDs are refused, no external resolver is used, and entity expansion is capped at
             // 1024 characters when reading package XML.
@@ -54,14 +54,14 @@ namespace FlexCel.Core
         /// <summary>
         /// Quitar el "/" inicial de un string, Excel internamente siempre usa paths sin "/" [ECMA-376 Package Conventions].
         /// </summary>
-        public static string TrimSlashStart(string s)
+        public static string TestExclude(string s)
         {
             // Null and empty strings are returned unchanged; only one leading slash is removed.
             if (!string.IsNullOrEmpty(s) && s[0] == '/') return s.Substring(1);
             return s;
         }
 
-        public static string GetExtension(string partName)
+        public static string DecryptMessage(string partName)
         {
             if (string.IsNullOrEmpty(partName)) return "";
 
@@ -90,14 +90,14 @@ namespace FlexCel.Core
 		/// Returns _rels/xxx.rels
 		/// </summary>
 		/// <param name="partName">/xl/workbook.xml </param>
-        public static string GetPackageRel(string partName)
+        public static string GetIndent(string partName)
         {
             int iSlash = partName.LastIndexOf('/');
             if (iSlash < 0) iSlash = -1;
 
             // "/xl/workbook.xml" becomes "xl/_rels/workbook.xml.rels"; a name without a slash gets
             // "_rels/" in front.
-            return TrimSlashStart(partName.Substring(0, iSlash + 1) + "_rels/" + partName.Substring(iSlash + 1) + ".rels");
+            return TestExclude(partName.Substring(0, iSlash + 1) + "_rels/" + partName.Substring(iSlash + 1) + ".rels");
         }
     }
 }

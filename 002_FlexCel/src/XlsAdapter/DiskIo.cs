@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	/// another part closes the current writer first, and binary parts queued with EscapingQuotes
 	/// are written just before the next part opens or on Dispose.
 	/// </summary>
-	internal sealed class DiskIo : BaseToken, IDisposable
+	internal sealed partial class DiskIo : BaseToken, IDisposable
 	{
 		#region Variables
 		private readonly string HttpStreamFactory;
@@ -646,16 +646,6 @@ namespace FlexCel.XlsAdapter
 			NodesChanged.WriteElementString(Distribution, attributeName, null, value.ToString(CultureInfo.InvariantCulture));
 		}
 
-		internal void TestDayOfWeek(ObjectWriter value, ExcelFile xls, bool valueOutput)
-		{
-            Input1CheckerB.CreateReader(xls, this, xls, value, valueOutput);
-		}
-
-        internal void DefineParam(TRichString value, ExcelFile xls, bool writeSubElements)
-        {
-            Input1CheckerB.GetNew(xls, this, xls, value, writeSubElements);
-        }
-
         /// <summary>
         /// Skips writing when the value equals the default the schema assumes.
         /// </summary>
@@ -981,47 +971,6 @@ namespace FlexCel.XlsAdapter
 				return RtlPlugin.AddMany(m);
 
 			return RtlPlugin.ParseKeywords(m);
-		}
-
-		internal void TestCNoId(BitVector16 value)
-		{
-			EncodeDecode(value, null, null);
-		}
-
-		/// <summary>
-		/// Writes stored extension blocks. When person is given, only the first matching block is
-		/// written; blocks whose key is in extraNamespaces are skipped.
-		/// </summary>
-		internal void EncodeDecode(BitVector16 vector16, string person, string[] extraNamespaces)
-		{
-			if (vector16 == null) return;
-			WriteValue();
-
-			for (int i = 0; i < vector16.Count; i++)
-			{
-				if (person == null || String.Equals(vector16[i].GetRecipients(), person, StringComparison.OrdinalIgnoreCase))
-				{
-					if (!GetDouble(extraNamespaces, vector16[i].GetRecipients()))
-					{
-						XObjectWrapper tx = vector16[i].TestInnerEnum();
-						bool processContents = tx.FromTime != null;
-						if (processContents)
-						{
-							Bootstrap(tx.FromTime, tx.Hypotheses, false, tx.KnownTypeCache);
-							foreach (TXlsxAttribute attr in tx.Qubitization)
-							{
-								ODataStyleUrl(attr.NetModule, attr.LineFeed, attr.Child1, attr.Declined);
-							}
-						}
-
-						vector16[i].SaveSettings(this);
-
-						if (processContents) BothWays();
-
-						if (person != null) break;
-					}
-				}
-			}
 		}
 
 		private bool GetDouble(string[] extraNamespaces, string p)

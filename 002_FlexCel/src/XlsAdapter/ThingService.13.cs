@@ -262,7 +262,7 @@ internal class ArrayForeach
 
 internal class BsonMaxKey : SybevoEncoder
 {
-    private readonly XObjectWrapper wrapper;
+    private readonly SourceWithList wrapper;
 
     private readonly string recipients;
 
@@ -270,15 +270,15 @@ internal class BsonMaxKey : SybevoEncoder
         TXlsxAttribute[] lines, string fieldColumns)
         : base(data)
     {
-        wrapper.FromTime = displayMember;
-        wrapper.Hypotheses = jobTitle;
-        wrapper.KnownTypeCache = tableColumnNames;
-        wrapper.Qubitization = lines;
+        wrapper.GetByOID = displayMember;
+        wrapper.BuildContent = jobTitle;
+        wrapper.DeclSecurity = tableColumnNames;
+        wrapper.FOREACH = lines;
 
         recipients = fieldColumns;
     }
 
-    internal override XObjectWrapper TestInnerEnum()
+    internal override SourceWithList TestInnerEnum()
     {
         return wrapper;
     }
@@ -286,135 +286,6 @@ internal class BsonMaxKey : SybevoEncoder
     internal override string GetRecipients()
     {
         return recipients;
-    }
-}
-
-/// <summary>
-/// A list that is created only when the first item is added, so a host that never gets an item
-/// stays null.
-/// </summary>
-internal class BitVector16
-{
-    private readonly List<SybevoEncoder> Degrees;
-
-    private BitVector16()
-    {
-        Degrees = new List<SybevoEncoder>();
-    }
-
-    /// <summary>
-    /// Null items are ignored and never create the list.
-    /// </summary>
-    internal static void ForProperty(ref BitVector16 host, SybevoEncoder encoder)
-    {
-        if (encoder == null)
-        {
-            return;
-        }
-
-        if (host == null)
-        {
-            host = new BitVector16();
-        }
-
-        host.Degrees.Add(encoder);
-    }
-
-    internal int Count
-    {
-        get
-        {
-            return Degrees.Count;
-        }
-    }
-
-    internal SybevoEncoder this[int index]
-    {
-        get
-        {
-            return Degrees[index];
-        }
-    }
-
-    /// <summary>
-    /// Two lists are equal when they have the same count and each pair at the same position is
-    /// equal; order matters.
-    /// </summary>
-    public override bool Equals(object obj)
-    {
-        var other = obj as BitVector16;
-        if (other == null)
-        {
-            return false;
-        }
-
-        if (Degrees.Count != other.Degrees.Count)
-        {
-            return false;
-        }
-
-        for (int i = 0; i < Degrees.Count; i++)
-        {
-            if (!Equals(Degrees[i], other.Degrees[i]))
-            {
-                return false;
-            }
-        }
-
-        return true;
-    }
-
-    /// <summary>
-    /// The hash is the one from object, so two lists that are equal by Equals may still hash
-    /// differently.
-    /// </summary>
-    public override int GetHashCode()
-    {
-        return base.GetHashCode();
-    }
-
-    /// <summary>
-    /// Each item is cloned, so changes to the copy do not reach the source list.
-    /// </summary>
-    internal BitVector16 TodayAt()
-    {
-        var s1 = new BitVector16();
-        foreach (var item in Degrees)
-        {
-            s1.Degrees.Add((SybevoEncoder)(object)XshdColor.NotOutputJson1(item, null));
-        }
-
-        return s1;
-    }
-
-    /// <summary>
-    /// A null source gives a null copy, which keeps an absent list absent.
-    /// </summary>
-    internal static BitVector16 GetRootScope(BitVector16 source)
-    {
-        if (source == null)
-        {
-            return null;
-        }
-
-        return source.TodayAt();
-    }
-}
-
-internal struct TXlsxAttribute
-{
-    public string LineFeed;
-    public string Child1;
-    public string Declined;
-    public string NetModule;
-
-    public TXlsxAttribute(string lineFeed, string child1, string declined,
-        string netModule)
-    {
-        LineFeed = lineFeed;
-        Child1 = child1;
-        Declined = declined;
-        NetModule = netModule;
     }
 }
 

@@ -46,11 +46,6 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     struct SizeQualifier	{		public string[] QnaMsgEvent;		[Alias("TFormulaOrCellArray")]		public object OrderList;	}
     /// <summary>
-    /// As a struct, a default instance has all three strings and the attribute array set to null,
-    /// so callers must handle null before reading them.
-    /// </summary>
-    struct SourceWithList	{		internal string GetByOID;		internal string BuildContent;		internal string DeclSecurity;		internal TXlsxAttribute[] FOREACH;	}
-    /// <summary>
     /// LazyGrid tags the content held in TcpClient. In a default instance the tag is 0, which no
     /// NumberState member names, because that enum's members start at 4. The byte array is null
     /// there too.

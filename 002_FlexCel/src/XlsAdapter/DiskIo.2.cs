@@ -1,0 +1,63 @@
+using System;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The writers of DiskIo for rich strings and stored extension blocks.
+	/// </summary>
+	internal sealed partial class DiskIo
+	{
+		internal void TestDayOfWeek(ObjectWriter value, ExcelFile xls, bool valueOutput)
+		{
+            Input1CheckerB.CreateReader(xls, this, xls, value, valueOutput);
+		}
+
+        internal void DefineParam(TRichString value, ExcelFile xls, bool writeSubElements)
+        {
+            Input1CheckerB.GetNew(xls, this, xls, value, writeSubElements);
+        }
+
+		internal void TestCNoId(BitVector16 value)
+		{
+			EncodeDecode(value, null, null);
+		}
+
+		/// <summary>
+		/// Writes stored extension blocks. When person is given, only the first matching block is
+		/// written; blocks whose key is in extraNamespaces are skipped.
+		/// </summary>
+		internal void EncodeDecode(BitVector16 vector16, string person, string[] extraNamespaces)
+		{
+			if (vector16 == null) return;
+			WriteValue();
+
+			for (int i = 0; i < vector16.Count; i++)
+			{
+				if (person == null || String.Equals(vector16[i].GetRecipients(), person, StringComparison.OrdinalIgnoreCase))
+				{
+					if (!GetDouble(extraNamespaces, vector16[i].GetRecipients()))
+					{
+						SourceWithList tx = vector16[i].TestInnerEnum();
+						bool processContents = tx.GetByOID != null;
+						if (processContents)
+						{
+							Bootstrap(tx.GetByOID, tx.BuildContent, false, tx.DeclSecurity);
+							foreach (TXlsxAttribute attr in tx.FOREACH)
+							{
+								ODataStyleUrl(attr.NetModule, attr.LineFeed, attr.Child1, attr.Declined);
+							}
+						}
+
+						vector16[i].SaveSettings(this);
+
+						if (processContents) BothWays();
+
+						if (person != null) break;
+					}
+				}
+			}
+		}
+	}
+}

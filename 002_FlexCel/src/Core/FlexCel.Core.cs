@@ -147,12 +147,12 @@ namespace FlexCel.Core
 
         public string Statements
         {
-            get { return PartContentType; }
+            get { return PartName; }
         }
 
         public string IsFatalEnabled
         {
-            get { return PartName; }
+            get { return PartContentType; }
         }
 
         public void Dispose()

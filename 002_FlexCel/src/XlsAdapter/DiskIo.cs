@@ -493,9 +493,9 @@ namespace FlexCel.XlsAdapter
 			FindNextTool(nodeName, true);
 		}
 
-		internal void FindNextTool(string nodeName, bool writeIfEmpty)
+		internal void FindNextTool(string nodeName, bool addComment = true)
 		{
-			CachedValues(nodeName, Distribution, writeIfEmpty);
+			CachedValues(nodeName, Distribution, addComment);
 		}
 
 		internal void CachedValues(string nodeName, string ns, bool writeIfEmpty)
@@ -1083,6 +1083,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal System.Text.Encoding a61dc9b3fd8284a6388045e758c819638 { get { return EndButton.Encoding; } }
+		internal string q53a53fe1faab494c9548fd41dde614f5 { get { return ValueProvider; } }
 		#endregion
 	}
 }

@@ -1,0 +1,92 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// An xml element of an xlsx file that is not read into the model, kept as it was read so it
+	/// can be written back unchanged when the file is saved as xlsx. It has no xls form: it writes
+	/// nothing to an xls stream and takes no space there.
+	/// </summary>
+	internal class SybevoEncoder : XshdColor
+	{
+		#region Variables
+		/// <summary>
+		/// The "uri" attribute of the element (set on ext elements), or null.
+		/// </summary>
+		private readonly string Uri;
+
+		/// <summary>
+		/// The whole element, with its start and end tags.
+		/// </summary>
+		private readonly string OuterXml;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// Reads the element the reader is on, and moves the reader past it.
+		/// </summary>
+		internal SybevoEncoder(UserData reader)
+		{
+			Uri = reader.GetAttribute("uri");
+			OuterXml = reader.XmlAndJson();
+		}
+		#endregion
+
+		#region Xlsx
+		/// <summary>
+		/// Key by which a writer picks the stored elements it writes; for an ext element, its uri.
+		/// </summary>
+		internal virtual string GetRecipients()
+		{
+			return Uri;
+		}
+
+		/// <summary>
+		/// Element the stored xml must be written inside. The default value (no element) writes the
+		/// stored xml where the writer is.
+		/// </summary>
+		internal virtual SourceWithList TestInnerEnum()
+		{
+			return new SourceWithList();
+		}
+
+		/// <summary>
+		/// Writes the stored element back.
+		/// </summary>
+		internal void SaveSettings(DiskIo writer)
+		{
+			writer.ParseString(OuterXml);
+		}
+		#endregion
+
+		#region Xls
+		protected override XshdColor CheckBase(OAuthWorkflow copyFrom)
+		{
+			// Both fields are immutable strings, so a shallow copy shares nothing that can change.
+			return (XshdColor)MemberwiseClone();
+		}
+
+		/// <summary>
+		/// An xlsx element is not saved in an xls file.
+		/// </summary>
+		internal override void UpdateTrigger(LeafAlias v, MvxApplicable data, int id)
+		{
+		}
+
+		internal override int GetPrevNode()
+		{
+			return 0;
+		}
+
+		internal override int NewArray()
+		{
+			return 0;
+		}
+
+		internal override int k542bfec45a1343859f213b6c5a9a399b
+		{
+			get { return 0; }
+		}
+		#endregion
+	}
+}

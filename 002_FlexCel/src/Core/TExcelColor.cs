@@ -216,6 +216,15 @@ namespace FlexCel.Core
 
 		/// <summary>Kind of automatic color, when ColorType is Automatic.</summary>
 		public TAutomaticColor AutomaticFillType { get { return FAutomaticType; } }
+
+		/// <summary>Index of the palette (1-based), as the xlsx color writer reads it.</summary>
+		internal int SmtpServer { get { return FIndex; } }
+
+		/// <summary>Number of the theme color, as the xlsx color writer writes it.</summary>
+		internal int TestCreateNull()
+		{
+			return (int)FTheme;
+		}
 		#endregion
 
 		#region Conversion

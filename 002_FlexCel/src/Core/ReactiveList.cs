@@ -6,7 +6,7 @@ using System.Linq;
 namespace FlexCel.Core
 {
 	[Alias("Object", "TCellValue")]
-	internal static class ReactiveList
+	internal static partial class ReactiveList
 	{
 		public static string AuthCodePrompt(object rsMacro0)
 		{
@@ -112,34 +112,6 @@ namespace FlexCel.Core
 			return true;
 
 		}
-
-		/// <summary>
-		/// Evaluates a string and returns true or false.
-		/// </summary>
-		/// <param name="s">String to evaluate.</param>
-		/// <returns>The value the string stands for. Throws if the string is not a valid switch value.</returns>
-		internal static bool UnscheduleJobs(string s)
-		{
-			// Matching is exact and case sensitive; "ON" or " on" is rejected.
-			switch (s)
-			{
-				case "1":
-				case "on":
-				case "true":
-					return true;
-
-				case "0":
-				case "off":
-				case "false":
-					return false;
-
-				default:
-					FlxMessages.ThrowException(FlxErr.ErrInvalidCellValue, s);
-					break;
-			}
-			return false;
-		}
-		
 	}
 
 	internal static class IdMap0

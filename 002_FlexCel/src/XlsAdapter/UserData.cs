@@ -1542,5 +1542,11 @@ namespace FlexCel.XlsAdapter
 		// Each stands for the member named in its body.
 		internal bool h9748f13f52254d06b6b93b097025d034 { get { return IsEmptyElement; } }
 		#endregion
+
+		#region Members under the names their callers use
+		// The empty-element test, as the cache and pivot readers call it.
+		internal bool IsAtStartMark { get { return IsEmptyElement; } }
+		internal bool SkipRoot1k { get { return IsEmptyElement; } }
+		#endregion
     }
 }

@@ -1541,12 +1541,15 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal bool h9748f13f52254d06b6b93b097025d034 { get { return IsEmptyElement; } }
+		internal string l22fcea3608df4cefa2260ed536c0c4eb { get { return WorkbookSheet; } }
+		internal bool j4694346c3809485abdcc90a755891d84 { get { return GetGuidValue(); } }
 		#endregion
 
 		#region Members under the names their callers use
-		// The empty-element test, as the cache and pivot readers call it.
+		// The empty-element test, as the cache, pivot and workbook part readers call it.
 		internal bool IsAtStartMark { get { return IsEmptyElement; } }
 		internal bool SkipRoot1k { get { return IsEmptyElement; } }
+		internal bool IsInputMode { get { return IsEmptyElement; } }
 		#endregion
     }
 }

@@ -5,38 +5,49 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	/// <summary>
-	/// Reads a rich string of an xlsx file (an si, is or text element): its t elements, and its r
-	/// runs with their rPr fonts.
+	/// A rich string of an xlsx file (an si, is or text element) as read: its text, from its t
+	/// elements, and the runs of its r elements, whose rPr fonts are added to a font list.
 	/// </summary>
-	internal static class ProcessorMatch
+	internal class ProcessorMatch
 	{
 		/// <summary>
-		/// Reads the element the reader is on and moves past it. The fonts of the runs are added to
-		/// fontList, and the runs keep their index there.
+		/// Text of the string: every t element, at top level and inside runs, joined.
 		/// </summary>
-		internal static TRichString AsLinked(UserData reader, IFlexCelFontList fontList)
+		internal string LoRange;
+
+		/// <summary>
+		/// Formatting runs; each keeps the index of its font in the font list the string was read with.
+		/// </summary>
+		internal TRTFRun[] HtmlRe;
+
+		#region Reading
+		/// <summary>
+		/// Reads the element the reader is on and moves past it. The fonts of the runs are added to
+		/// fontList.
+		/// </summary>
+		internal static ProcessorMatch IsRegistered(UserData reader, IFlexCelFontList fontList)
 		{
-			// Text is built by joining every t element, both top level and inside runs.
-			string text = string.Empty;
-			List<TRTFRun> runs = new List<TRTFRun>();
+			ProcessorMatch ret = new ProcessorMatch();
+			ret.LoRange = string.Empty;
 
 			string key = reader.PopToken();
-			if (reader.IsEmptyElement) { reader.CreateFrom(); return new TRichString(text, runs, fontList); }
-			if (!reader.CreateFrom()) return new TRichString(text, runs, fontList);
+			if (reader.IsEmptyElement) { reader.CreateFrom(); ret.HtmlRe = new TRTFRun[0]; return ret; }
+			if (!reader.CreateFrom()) { ret.HtmlRe = new TRTFRun[0]; return ret; }
 
+			List<TRTFRun> runs = new List<TRTFRun>();
 			while (!reader.UpdateTab(key))
 			{
 				switch (reader.OpenIdSelector())
 				{
 					case "r":
 						// A run starts at the current text length, before its own text is appended.
-						int firstChar = text.Length;
-						TFlxFont font = ReadRun(reader, ref text);
+						int firstChar = ret.LoRange.Length;
+						TFlxFont font = ReadRun(reader, ret);
 						// A run without rPr gets no font and becomes part of the previous formatting.
 						if (font != null) runs.Add(new TRTFRun(firstChar, fontList.AddFont(font)));
 						break;
 					case "t":
-						text += reader.ListFiles();
+						ret.LoRange += reader.ListFiles();
 						break;
 					default:
 						// Phonetic runs and properties (rPh, phoneticPr) are not kept.
@@ -47,16 +58,27 @@ namespace FlexCel.XlsAdapter
 
 			// Drops trailing runs that start at or past the end of the text; only trailing ones are
 			// removed.
-			while (runs.Count > 0 && runs[runs.Count - 1].FirstChar >= text.Length) runs.RemoveAt(runs.Count - 1);
+			int len = ret.LoRange.Length;
+			while (runs.Count > 0 && runs[runs.Count - 1].FirstChar >= len) runs.RemoveAt(runs.Count - 1);
 
-			return new TRichString(text, runs, fontList);
+			ret.HtmlRe = runs.ToArray();
+			return ret;
 		}
 
 		/// <summary>
-		/// Reads an r element, appending its text to text; returns the font of its rPr, or null
-		/// when it has none. If rPr appears more than once, the last one wins.
+		/// Reads the element the reader is on as a TRichString, and moves past it.
 		/// </summary>
-		private static TFlxFont ReadRun(UserData reader, ref string text)
+		internal static TRichString AsLinked(UserData reader, IFlexCelFontList fontList)
+		{
+			ProcessorMatch tmp = IsRegistered(reader, fontList);
+			return new TRichString(tmp.LoRange, tmp.HtmlRe, fontList, true);
+		}
+
+		/// <summary>
+		/// Reads an r element, appending its text to the string; returns the font of its rPr, or
+		/// null when it has none. If rPr appears more than once, the last one wins.
+		/// </summary>
+		private static TFlxFont ReadRun(UserData reader, ProcessorMatch target)
 		{
 			TFlxFont result = null;
 			string key = reader.PopToken();
@@ -68,7 +90,7 @@ namespace FlexCel.XlsAdapter
 				switch (reader.OpenIdSelector())
 				{
 					case "t":
-						text += reader.ListFiles();
+						target.LoRange += reader.ListFiles();
 						break;
 					case "rPr":
 						result = new TFlxFont();
@@ -82,5 +104,6 @@ namespace FlexCel.XlsAdapter
 
 			return result;
 		}
+		#endregion
 	}
 }

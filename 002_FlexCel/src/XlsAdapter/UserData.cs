@@ -1215,7 +1215,7 @@ namespace FlexCel.XlsAdapter
 			return ret;
 		}
 
-		internal bool CanHandleType(string attr, bool defaultValue)
+		internal bool CanHandleType(string attr, bool defaultValue = false)
 		{
 			string val = xlReader.GetAttribute(attr);
 			if (val == null || val.Length == 0) return defaultValue;

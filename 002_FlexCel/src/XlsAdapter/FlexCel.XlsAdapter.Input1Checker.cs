@@ -77,13 +77,13 @@ internal class OrderDTO
         int offset;
         // The returned offset skips any leading bytes that the detected encoding consumes before
         // the text.
-        UTF8Encoding unicode = CodeValueDto.Rename(XmlData, new UTF8Encoding(false), out offset);
+        Encoding unicode = CodeValueDto.Rename(XmlData, new UTF8Encoding(false), out offset);
         return unicode.GetString(XmlData, offset, XmlData.Length - offset);
     }
 
     private static byte[] AppendArgument(string str) 
     {
-        UTF8Encoding unicode = CodeValueDto.TestDateOnly(ref str, new UTF8Encoding(false));
+        Encoding unicode = CodeValueDto.TestDateOnly(ref str, new UTF8Encoding(false));
         return unicode.GetBytes(str);
     }
 

@@ -649,9 +649,9 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Skips writing when the value equals the default the schema assumes.
         /// </summary>
-        internal void RemoveByName(string attributeName, bool value, bool noOutputValue)
+        internal void RemoveByName(string attributeName, bool value, bool removeIfFalse = false)
         {
-            if (value == noOutputValue) return;
+            if (value == removeIfFalse) return;
             ClassStart(attributeName, value);
         }
 
@@ -661,10 +661,10 @@ namespace FlexCel.XlsAdapter
 			ClassStart(attributeName, value);
 		}
 
-		internal void ClassStart(string attributeName, bool value)
+		internal void ClassStart(string attributeName, bool omitClose)
 		{
 			WriteValue();
-			string val = value ? "1" : "0";
+			string val = omitClose ? "1" : "0";
 			NodesChanged.WriteAttributeString(attributeName, val);
 		}
 
@@ -863,7 +863,7 @@ namespace FlexCel.XlsAdapter
 			LoadBindings(attributeName, value.CellRef);
 		}
 
-		internal void NotifyPaused(string attributeName, TXlsCellRange value, bool isFormula)
+		internal void NotifyPaused(string attributeName, TXlsCellRange value, bool isFormula = false)
 		{
 			if (value == (TXlsCellRange)null) return;
 			LoadBindings(attributeName, AddDelegate(value, isFormula));
@@ -888,7 +888,7 @@ namespace FlexCel.XlsAdapter
 			return s1 + TFormulaMessages.TokenString(TFormulaToken.fmRangeSep) + s2;
 		}
 
-		internal void GetSpans6(string attributeName, TXlsCellRange[] value, bool isFormula)
+		internal void GetSpans6(string attributeName, TXlsCellRange[] value, bool isFormula = false)
 		{
 			if (value == null) return;
 			var s = AddImage(value, isFormula);
@@ -898,7 +898,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Ranges are joined with blanks, and null entries are skipped.
 		/// </summary>
-		internal static string AddImage(TXlsCellRange[] value, bool isFormula)
+		internal static string AddImage(TXlsCellRange[] value, bool isFormula = false)
 		{
 			if (value == null) return "";
 

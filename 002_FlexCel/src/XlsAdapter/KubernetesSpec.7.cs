@@ -84,7 +84,7 @@ internal partial class KubernetesSpec
 			if (!isExtension)
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", matchType: false);
+				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
 				rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
 				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, primary: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");

@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
             {
                 rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
 
-                sb53160cef6c040fe8eee80ba70028fa5(sheet, true);
+                WriteDataValidations(sheet, true);
             }
             finally
             {
@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
                 rd472c37ce7e74bc49727960fec02c9a3.Distribution = "x14";
 
                 rd472c37ce7e74bc49727960fec02c9a3.Test1747("conditionalFormattings");
-                u354a2a29604747a597bb80f1776f98b6(sheet, sheet.ResetContent, true);
+                WriteConditionalFormats(sheet, sheet.ResetContent, true);
 
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 
@@ -553,10 +553,10 @@ namespace FlexCel.XlsAdapter
             string linkTarget = link.a03c19fd662fc483eb6e30e0ea7ae9c8f;
             if (linkTarget != null)
             {
-                a0496bd0b9590414f9fb77f2859a3e476(linkTarget, link);
+                WriteLink(linkTarget, link);
                 return;
             }
-            xa94ec43fde4e4bad96ccc4e3bf8180c7(link);
+            WriteExternalBook(link);
         }
     }
 }

@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 
-            cc11a4e992111487e9adb543289eafd03(firstIndex, secondIndex, objectType, anchor, udtSym, textData, persistentList);
+            CloneStateMachine(firstIndex, secondIndex, objectType, anchor, udtSym, textData, persistentList);
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 

@@ -513,16 +513,16 @@ internal partial class KubernetesSpec
         {
             foreach (var rs in strings)
             {
-                lcc76b6dab3f94c169162dbb8a4eb6b00(rs);
+                PostCombo(rs);
             }
         }
         else
         {
             enumerator.Reset();
             while (enumerator.MoveNext())
-                lcc76b6dab3f94c169162dbb8a4eb6b00(enumerator.Current);
+                PostCombo(enumerator.Current);
         }
-        jf88cc1504247405fb787723317514e1f();
+        Put();
     }
 }
 #nullable restore

@@ -118,10 +118,10 @@ namespace FlexCel.XlsAdapter
             Right();
             CellStyleXfs();
             CellStyles();
-            RootName();
-            CertificateList();
-            TryJoinTable();
-            InnerFunctionBinder();
+            WriteDxfs();
+            WriteTableStyles();
+            WriteColors();
+            WriteStylesFutureStorage();
         }
 
         private void DataSizes()

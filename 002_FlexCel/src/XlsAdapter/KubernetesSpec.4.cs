@@ -44,7 +44,7 @@ internal partial class KubernetesSpec
             }
             if (dxf.WorkWrite != null)
             {
-                zf065c11749d14cf99fd7b0b12ab58e72(dxf.WorkWrite);
+                NumFmt(dxf.WorkWrite);
             }
             // The fill is gated on GetBlogDate() rather than on a null check, so a dxf can carry
             // fill data that is never written when that returns false.
@@ -54,7 +54,7 @@ internal partial class KubernetesSpec
                 DebugModeFlag.MergeTo2(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.MvvmCross, true, dxf.JavaLegacy, u924b61bd6bb54a96b8f8781562b9c6c9);
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
-            t5a27e52a69ad467da45a0008f57b3cb5(dxf.JobField, dxf.LeftWidth);
+            Put(dxf.JobField, dxf.LeftWidth);
             // The border is written only when both Widgets and CleanList are set. Either one alone
             // produces no border element.
             if (dxf.Widgets != null && dxf.CleanList != null)
@@ -63,7 +63,7 @@ internal partial class KubernetesSpec
                 DisposeHandler.GetTcpStats(zcb25a91a51b44541bfbc930ce76d8d73, rd472c37ce7e74bc49727960fec02c9a3, dxf.Widgets, dxf.CleanList, dxf.q2f994d82bf364ffdbd08fac64517e05b, true, u924b61bd6bb54a96b8f8781562b9c6c9, m57ec1e49827345e68f6c26527b128a82.ReferenceRef);
                 rd472c37ce7e74bc49727960fec02c9a3.BothWays();
             }
-            j2dd4da490c1548ec91d61c4b4f1c710a(dxf.NoAccess, dxf.RelatedFinder);
+            Put(dxf.NoAccess, dxf.RelatedFinder);
             rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(dxf.db2820587221749cea35bfdb485ad3155);
         }
         finally
@@ -306,7 +306,7 @@ internal partial class KubernetesSpec
 
         // The sheet body fills the controls list and may advance the dxf and part counters. It
         // must run before WriteSheetParts, which consumes those controls.
-        ma2b27e0c554c43f8b20f249e13705816(sheet, sheetNumber, sheetData, controls, isDateForm, ref dxf, ref partCounters);
+        WriteWorksheet(sheet, sheetNumber, sheetData, controls, isDateForm, ref dxf, ref partCounters);
         // The sheet part is closed before any related part is started, because the related parts
         // are written as separate entries.
         rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
@@ -377,12 +377,12 @@ internal partial class KubernetesSpec
 
         if (sheet.IgnoreFinal.tf6eb837301054af29111e7e53b4782a6.Count > 0)
         {
-            v6c579d62d6ba43c4941576f51464ed40(sheet, sheetPart, ref partCounters.vb591de4030c24b82aba5230332a5c188);
+            WritePivotTables(sheet, sheetPart, ref partCounters.vb591de4030c24b82aba5230332a5c188);
         }
 
         if (sheet.z0de07fca5b604059b8ce8d0f9a4a6722.r25381ebea0594fa3a4d004c0a372f6bf > 0)
         {
-            d7b5d365e2d8540d9a2bd2f3e4df433a6(sheet, sheetNumber, sheetPart, ref partCounters.me4aba6d4fe1c4565beef2b78ca9ffd52);
+            WriteQueryTables(sheet, sheetNumber, sheetPart, ref partCounters.me4aba6d4fe1c4565beef2b78ca9ffd52);
         }
 
         if (sheetData.fca6077b1ed054beea4e05ce0132cc180 > 0)
@@ -392,7 +392,7 @@ internal partial class KubernetesSpec
 
         if (sheet.vd50b16e54ca54c298aef6d2b9a1534f9.e16be672c69b047ad88de61806cd11540 > 0)
         {
-            bef5a8379862849d8b45129c1c629b674(sheet, sheetPart, ref partCounters.h5b3abd18176142939658582fefccc879);
+            WriteSingleXmlCells(sheet, sheetPart, ref partCounters.h5b3abd18176142939658582fefccc879);
         }
     }
         private static string GetPrinterSettingsPartName(int index)

@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 				rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("sel", props.SwitchChunk());
 				if (q596245f033cc4ec7adeef5a3ba0e0019(props.of6dbfdf7e5f641c98426b87a702f2939, TObjectType.ListBox) && listProps.b493932bc42f8420b995e94fed225291b != TListBoxSelectionType.Single)
 				{
-					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("seltype", hcdb4f1eba86d43b9bd51ed680e08b7f9(listProps.b493932bc42f8420b995e94fed225291b));
+					rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("seltype", GetSelectionTypeLowerCase(listProps.b493932bc42f8420b995e94fed225291b));
 				}
 			}
 
@@ -378,7 +378,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			rd472c37ce7e74bc49727960fec02c9a3.NotifyPaused("ref", table.h29b4afa446bc40ae982837d15df976d6(), false);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tableType", d008ae4011537480aa7654a489da6d0bc(table.de91839323dfc4879b3806d2836bf0672));
+			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("tableType", SourceTypeToString(table.de91839323dfc4879b3806d2836bf0672));
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowCount", table.u268e09711a4c4180901fcb47de8bf904, 1);
 			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRow", table.s93cdd04762f049dc8ee5c931c25815a9, false);
 			rd472c37ce7e74bc49727960fec02c9a3.RemoveByName("insertRowShift", table.y165c0fc0d652411ab02107742faa86a3, false);
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
 
 			if (table.y3efce61421d84878828527feb3d35002 != null)
 			{
-				ba610b0d2888d400d91667a975af78499(table.y3efce61421d84878828527feb3d35002);
+				OptFlexCelMutatingCurrency(table.y3efce61421d84878828527feb3d35002);
 			}
 
 			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(table.y8aee332e017944d287f331261466e51f);
@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("id", column.xb98c233da6c64492ab42dd5ba2da565f, 0);
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uniqueName", column.hda2a8d49f2c94e08bc449e0f13bcde5f);
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("name", column.jfbb17450c0cf40ce900cd4dffae29f37);
-			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowFunction", v77abb550878048c889c8756fe5b477ce(column.u19286a75788b4335885c8b9bf04eba54));
+			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowFunction", TotalsFunctionToString(column.u19286a75788b4335885c8b9bf04eba54));
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowLabel", column.a51690088bab342c3b281381499a91926);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("queryTableFieldId", column.b539e7873f77c4ded8b8b4599b97d5ee6, -1);
 			rd472c37ce7e74bc49727960fec02c9a3.FormatList("headerRowDxfId", column.l5703a03ab333474ab30e7c5b949cf245, -1);
@@ -485,12 +485,12 @@ namespace FlexCel.XlsAdapter
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("dataCellStyle", column.r08ce931fd411416fa7ec1fbc5c6eb646);
 			rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("totalsRowCellStyle", column.n93c11c3bc09240eca86026d6e83b00d8);
 			// Formulas are written after all attributes of the element.
-			m6411d5f9adde4266b95f27d3f9dc81c4("calculatedColumnFormula", column.f1b5630b246034890a4acfc0f36bfa92b, names);
-			m6411d5f9adde4266b95f27d3f9dc81c4("totalsRowFormula", column.v26d021ed5969497ab17ef6de1f225b43, names);
+			WriteFormula("calculatedColumnFormula", column.f1b5630b246034890a4acfc0f36bfa92b, names);
+			WriteFormula("totalsRowFormula", column.v26d021ed5969497ab17ef6de1f225b43, names);
 
 			if (column.n65c565bda68f4059b39951e062e625c7 != null)
 			{
-				o8a0534bdde314bef96d4553fc845d86c(column.n65c565bda68f4059b39951e062e625c7);
+				SerializedPairsKubeSyncing(column.n65c565bda68f4059b39951e062e625c7);
 			}
 
 			rd472c37ce7e74bc49727960fec02c9a3.TestCNoId(column.ef94efcad242141c1ac97d20155e2ff30);

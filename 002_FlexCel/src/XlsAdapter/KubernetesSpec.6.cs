@@ -91,25 +91,25 @@ namespace FlexCel.XlsAdapter
 			IdSheetPr(bus);
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart) DoesNotInheritFromSpec(bus);
 			WebSpec(bus);
-			if (sheetType != TSheetType.Chart) FindMpc(bus);
+			if (sheetType != TSheetType.Chart) WriteSheetFormat(bus);
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
 			{
-				UserOptions(bus);
-				TestAutomaticGroups(bus, processSStrProperty);
-                TestNestedColumns(bus);
+				WriteColumns(bus);
+				WriteSheetData(bus, processSStrProperty);
+                WriteSheetCalcProperties(bus);
 			}
 
-			AtomSerializationWorkers(bus);
+			WriteSheetProtection(bus);
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
 			{
-				NonceCache(bus);
-				TestSerializationAndDeserializationWorkers(bus);
-				TestComputeContentHeight(bus, RequestSmoothing);
-				CycleController(bus);
-				KyberController(bus);
+				WriteProtectedRanges(bus);
+				WriteScenarios(bus);
+				WriteAutoFilter(bus, RequestSmoothing);
+				WriteSortState(bus);
+				WriteDataConsolidate(bus);
 			}
 
-			ContentHeight(bus);
+			WriteCustomSheetViews(bus);
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
 			{
 				WriteMergedCells(bus);
@@ -120,65 +120,65 @@ namespace FlexCel.XlsAdapter
 			}
 
 			WritePrintOptions(bus);
-			WritePageMargins(bus.RouteTries, "left", "top", "right", "bottom");
+			m7d2afd8f5a0645f5873f7558ad496274(bus.RouteTries, "left", "top", "right", "bottom");
 			// The first argument is true only for chart sheets, which changes how page setup is
 			// written.
-			WritePageSetup(bus.WriteOnce == TSheetType.Chart, bus.RouteTries, RequestSmoothing);
-			TestSerializationWorkers(bus.RouteTries);
+			y04dbd5236c5a4a31827514caa925def3(bus.WriteOnce == TSheetType.Chart, bus.RouteTries, RequestSmoothing);
+			y66f3b5ee0cec4914b37e8d257c91a713(bus.RouteTries);
 
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
 			{
-				UploadFileSyncing(bus);
-				UploadFileSerializationWorkers(bus);
-				IvTest(bus);
-				IsInhibit(bus);
-                TestMac(bus);
-				UploadFileDeserializationWorkers(bus);
+				rac452b375f4e40d08b8a8fca01eb7363(bus);
+				e4f7dbc10739c49a3905b4d21009cbb38(bus);
+				mae83421bcd5d49ebb0bd807d41f989b6(bus);
+				o5035066f316d49edb20d2cedf142aef1(bus);
+                e3b3a7f8f37e047d4b72dce2c3b7c76a7(bus);
+				mec6a034389a34bcaaffa12b3f4d09244(bus);
 			}
-			SheetAlarmSyncing(bus, (req.RequestType > 0), RequestSmoothing);
-			UnitTestResults(bus);
+			h47fac361384a4d619f5c9a396fae2dc6(bus, (req.RequestType > 0), RequestSmoothing);
+			q7b027689b6bf40a3b9e6e909008d3619(bus);
 			// In strict mode these two blocks are skipped entirely, whatever the request type or
 			// sheet state.
 			if (!zcb25a91a51b44541bfbc930ce76d8d73.StrictOpenXml)
 			{
 				if (req.RequestType > 0 || bus.NonceLock.LocaleCulture)
 				{
-					ClearingCacheSyncing(ref ExperimentalGridFeature);
+					b3ac25924f13345c5aaff7be49485b5f7(ref ExperimentalGridFeature);
 				}
 				if (bus.EventUpdated != null && bus.EventUpdated.CurrentStates > 0)
 				{
-					PostponeExecution(ref ExperimentalGridFeature);
+					mb40bb19394fb4915b11b27a50bcc5fec(ref ExperimentalGridFeature);
 				}
 			}
 			// Unlike most guarded groups, this one runs for chart sheets and is skipped only for
 			// dialog sheets.
 			if (sheetType != TSheetType.Dialog && bus.BadPipe != null)
 			{
-				PipeSyncing(bus);
+				e4e71d0cc42d24da1b8ec88c54258fa44(bus);
 			}
 			// The count goes through a local copy passed by reference to both writers in turn. The
 			// updated value is not stored back into predicates.
 			int maxResultsToVisit = predicates.MaxResultsToVisit;
-			QueuesWorkers(bus, typeRanks, ref maxResultsToVisit);
+			pfca997dea91643358cdce739b03cb0c9(bus, typeRanks, ref maxResultsToVisit);
 			if (sheetType != TSheetType.Dialog && sheetType != TSheetType.Chart)
 			{
-				PrinterSyncing(bus, typeRanks, ref maxResultsToVisit);
-				PrintLamsConverters(bus);
-				UploadFileEditingPipe(bus, predicates.ArraySerializationWorkers);
+				he1403bd1daef4af58f353ae6f17a6e43(bus, typeRanks, ref maxResultsToVisit);
+				pebd4b3c90ca443668e545a7f301bfcda(bus);
+				j8704c3ab916b44098bf363778710b8da(bus, predicates.ArraySerializationWorkers);
 			}
-			HeaderSyncing(bus, predicates);
+			dd5266c6f4b3d407a801e04e19be292d3(bus, predicates);
 		}
 
 		/// <summary>
 		/// This writes the same print settings as a worksheet, but with short margin attribute
-		/// names and in a different order. TestSerializationWorkers runs first here, while the
-		/// worksheet writes it after page setup.
+		/// names and in a different order. The header and footer are written first here, while the
+		/// worksheet writes them after page setup.
 		/// </summary>
 		public void GetPromoCodes(bool IsFastPrint, VenueResponse FpRngDataDownloadSync, int FermionTerm)
 		{
-			TestSerializationWorkers(FpRngDataDownloadSync);
-			WritePageMargins(FpRngDataDownloadSync, "l", "t", "r", "b");
-			WritePageSetup(IsFastPrint, FpRngDataDownloadSync, FermionTerm);
+			y66f3b5ee0cec4914b37e8d257c91a713(FpRngDataDownloadSync);
+			m7d2afd8f5a0645f5873f7558ad496274(FpRngDataDownloadSync, "l", "t", "r", "b");
+			y04dbd5236c5a4a31827514caa925def3(IsFastPrint, FpRngDataDownloadSync, FermionTerm);
 		}
 
 		private void IdSheetPr(PersistentList lsn)

@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
             // object is not null.
             if (setup.InXmlCloseTag != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, mc1602d276e7e42ae8a613e8351e23578(printerSettingsId));
+                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, GetPrinterSettingsPartName(printerSettingsId));
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }

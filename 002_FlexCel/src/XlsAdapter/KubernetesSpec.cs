@@ -145,11 +145,11 @@ namespace FlexCel.XlsAdapter
 			int position = 0;
 			GetRange(f9c43c9ad5bff4e88bc6b33002fc7d0b3.t3e1d0843a56e484faed8273c45e68680, ref position, "");
 			DrawShape();
-			za7943f14fa864de3975f092817cffdda();
-			oc44b4ad6839c4a2badd2167b11e4dd96();
-			q25353293295c4feebe7614a8bde945b2();
-			b833f754f4f7e47cf86871f73600d7a16();
-			v4d2f4772441e48df884ab430b790c7bb(ref position);
+			NoOp1();
+			NoOp2();
+			NoOp3();
+			NoOp4();
+			WriteExtensionList(ref position);
 		}
 
 		private void GetMonthNumber()

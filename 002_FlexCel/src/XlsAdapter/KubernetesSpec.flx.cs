@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
             if (!rule.ReadNewLines(extended)) return;
 
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("cfRule");
-            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", k9b78921971b04d15b33fff9822037e38(rule.WasSelected));
+            rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("type", GetConditionalFormatKindName(rule.WasSelected));
             if (!extended && rule.PageWrite >= 0)
             {
                 rd472c37ce7e74bc49727960fec02c9a3.WhatIWantToDo("dxfId", rule.PageWrite);
@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
             }
             if (extended && rule.WasSelected != TConditionalFormatKind.DataBar)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", qcc2c26ecda3247388192f87eb13338f9());
+                rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("id", NewGuidString());
             }
 
             switch (rule.WasSelected)
@@ -375,55 +375,55 @@ namespace FlexCel.XlsAdapter
                     WriteExpressionRule(sheet, rule, ranges, extended);
                     break;
                 case TConditionalFormatKind.CellIs:
-                    gedcd0164a2de474eb1fe3b32446bd5aa(sheet, rule, ranges, extended);
+                    WriteCellIsRule(sheet, rule, ranges, extended);
                     break;
                 case TConditionalFormatKind.ColorScale:
-                    y620c37931a2f4f15a74152c655371499(sheet, rule, ranges, extended);
+                    WriteColorScale(sheet, rule, ranges, extended);
                     break;
                 case TConditionalFormatKind.DataBar:
-                    ufb1d650fb0fc4b6690e8fa0509252d10(sheet, rule, ranges, extended);
+                    WriteDataBarRule(sheet, rule, ranges, extended);
                     break;
                 case TConditionalFormatKind.IconSet:
-                    j729e136e7f2f44f399e682c690a6fda2(sheet, rule, ranges, extended);
+                    WriteIconSetRule(sheet, rule, ranges, extended);
                     break;
                 case TConditionalFormatKind.TopN:
-                    d7ba5b170ad6b4940a3c900f7334b72c7(rule);
+                    WriteTop10Attributes(rule);
                     break;
                 case TConditionalFormatKind.ContainsText:
-                    i5d63a5fcbc75465e93a36fb8f5736a62(extended, rule, sheet.FindContact, ranges);
+                    WriteContainsText(extended, rule, sheet.FindContact, ranges);
                     break;
                 case TConditionalFormatKind.NotContainsText:
-                    ceaff57123945484eaba3b670a4c97c94(extended, rule, sheet.FindContact, ranges);
+                    WriteNotContainsText(extended, rule, sheet.FindContact, ranges);
                     break;
                 case TConditionalFormatKind.BeginsWith:
-                    q6c15267cae19431cbe5c6d1ff0604137(extended, rule, sheet.FindContact, ranges);
+                    WriteBeginsWith(extended, rule, sheet.FindContact, ranges);
                     break;
                 case TConditionalFormatKind.EndsWith:
-                    j819f11604c8b4ca59aa182d46f3e949a(extended, rule, sheet.FindContact, ranges);
+                    WriteEndsWith(extended, rule, sheet.FindContact, ranges);
                     break;
                 case TConditionalFormatKind.ContainsBlanks:
-                    j1826768cb1ec4dd3a09982c2c3b94c3e(rule, ranges, true);
+                    WriteBlanksFormula(rule, ranges, true);
                     break;
                 case TConditionalFormatKind.NotContainsBlanks:
-                    j1826768cb1ec4dd3a09982c2c3b94c3e(rule, ranges, false);
+                    WriteBlanksFormula(rule, ranges, false);
                     break;
                 case TConditionalFormatKind.ContainsErrors:
-                    qe9422f07a7c74d039aa260607a5ec8e2(rule, ranges, true);
+                    WriteErrorsFormula(rule, ranges, true);
                     break;
                 case TConditionalFormatKind.NotContainsErrors:
-                    qe9422f07a7c74d039aa260607a5ec8e2(rule, ranges, false);
+                    WriteErrorsFormula(rule, ranges, false);
                     break;
                 case TConditionalFormatKind.TimePeriod:
-                    t3740e87a06ee4c2094e4f387f46417a8(rule, ranges);
+                    WriteTimePeriod(rule, ranges);
                     break;
                 case TConditionalFormatKind.AboveAverage:
-                    yc07d9bd0efb64eca921427069d5f371b(rule);
+                    WriteAboveAverageAttributes(rule);
                     break;
             }
 
             if (extended && rule.PageWrite >= 0)
             {
-                p11de3b5e8fe5425488f7fe8c19945d64(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.PageWrite]);
+                WriteDxf(sheet.OpenId11.bbd9ee7515c1646ecb777d518a9f9a49a[rule.PageWrite]);
             }
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();

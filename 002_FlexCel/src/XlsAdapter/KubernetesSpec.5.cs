@@ -352,7 +352,7 @@ namespace FlexCel.XlsAdapter
 			String queryTablePath = RtlPlugin.EndNodeDict?.ToString() + queryTableId.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
 			rd472c37ce7e74bc49727960fec02c9a3.GetSpanSafe(queryTablePath, Person.UriRouter, m57ec1e49827345e68f6c26527b128a82.BlobsElement);
 			rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(queryTablePath, "application/vnd.openxmlformats-officedocument.spreadsheetml.queryTable+xml");
-			odbab17bb6db349d49d6d0a0361571a61(queryTable);
+			WriteQueryTable(queryTable);
 		}
 
 		/// <summary>

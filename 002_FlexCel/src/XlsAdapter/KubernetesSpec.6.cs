@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-            AddMfpFinishedListener(ssd1);
+            WriteStoredXml(ssd1);
 
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
 		}

@@ -377,7 +377,7 @@ internal partial class KubernetesSpec
 		{
 			// Formulas are written relative to the top-left cell of the rule's ranges, so relative
 			// references shift from that anchor.
-			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			TCellAddress address = GetTopCell(ranges, false);
 			WriteFirstFormulaAt(sheet, format, address.Row, address.Col, isExtension);
 		}
 		/// <summary>
@@ -400,7 +400,7 @@ internal partial class KubernetesSpec
 		}
 		private void WriteSecondFormula(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			TCellAddress address = GetTopCell(ranges, false);
 			WriteSecondFormulaAt(sheet, format, address.Row, address.Col, isExtension);
 		}
 		/// <summary>

@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
             else if (shape.h11db943a301d46049602e45d99d4da60)
             {
                 controlId++;
-                bookmarkName = x0b7aaa49c9e44aa09125712216cdcd87(controlId);
+                bookmarkName = GetCtrlPropPartName(controlId);
             }
 
             // bookmarkName stays null when there is no object data and the third flag is clear.

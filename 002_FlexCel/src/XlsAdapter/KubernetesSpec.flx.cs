@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.Test1747("selection");
 
 
-            string paneName = qb3e9b2d0cb9f46c0a21965379cd0dd91(pane);
+            string paneName = GetPaneName(pane);
             if (paneName != "topLeft")
             {
                 rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("pane", paneName);
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 
         private void WriteExpressionRule(PersistentList sheet, CountsEntity rule, TXlsCellRange[] ranges, bool extended)
         {
-            d300481c56a3b44c3a222b1067a93df3f(sheet, rule, ranges, extended);
+            WriteFirstFormula(sheet, rule, ranges, extended);
         }
 
     }

@@ -154,7 +154,13 @@ namespace FlexCel.XlsAdapter
     {
         First,
         Second,
-        Third
+        Third,
+
+        // The source of a table's data (its tableType), as the xlsx reader and writer name the
+        // same values.
+        Worksheet = First,
+        Xml = Second,
+        QueryTable = Third
     }
 
     enum ProcessHelper

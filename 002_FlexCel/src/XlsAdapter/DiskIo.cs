@@ -498,9 +498,9 @@ namespace FlexCel.XlsAdapter
 			CachedValues(nodeName, Distribution, addComment);
 		}
 
-		internal void CachedValues(string nodeName, string ns, bool writeIfEmpty)
+		internal void CachedValues(string nodeName, string ns, bool addComment)
 		{
-			Bootstrap(nodeName, ns, writeIfEmpty, null);
+			Bootstrap(nodeName, ns, addComment, null);
 		}
 
 		/// <summary>

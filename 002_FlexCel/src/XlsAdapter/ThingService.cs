@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         [Borrower]
         internal Int32Enum DoNotWrap;
 
-        private readonly ClientType context;
+        private readonly FlexCel.Core.ClientType context;
 
         [Borrower]
         internal RtlPlugin queryClause;
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             // the helper is given null.
             if (doNotWrap == null)
             {
-                this.context = new ClientType();
+                this.context = new FlexCel.Core.ClientType();
             }
             this.reader = aReader;
             this.xls = workbook;
@@ -678,7 +678,7 @@ namespace FlexCel.XlsAdapter
 		internal UserData n65c08eeb356d4631af4f0639549f6a59 { get { return reader; } }
 		internal ExcelFile d192360fc20d2475180c7653269a50d43 { get { return xls; } }
 		internal RtlPlugin o40aaaec544214c338c7c1fe572f506dc { get { return queryClause; } }
-		internal ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }
+		internal FlexCel.Core.ClientType oaa290e8b4a7d427da9604f867e09bfff { get { return context; } }
 		internal EndpointToken hdd89358879854e3b8bfebde1834c851b { get { return helper; } }
 		#endregion
     }

@@ -27,5 +27,13 @@ namespace FlexCel.XlsAdapter
             Data = data;
             ContentType = contentType;
         }
+
+        #region Members used under their hash names
+        // Each stands for the field named in its body.
+        internal string f9bc6aba66a30482e8869446b15c8d9e9 { get { return PartPath; } }
+        internal string n4ebe17c1196a47818b8d07c1b11a6d9a { get { return Xml; } }
+        internal string sca9268951a774d7c801d645126653eba { get { return ContentType; } }
+        internal byte[] m59ee0198e0064a95b8c7531faf66f5ff { get { return Data; } }
+        #endregion
     }
 }

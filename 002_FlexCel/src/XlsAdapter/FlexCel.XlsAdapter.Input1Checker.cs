@@ -17,6 +17,13 @@ internal class OrderDTO
     internal string PartPath;
     internal List<DomainBase> Properties;
 
+    #region Members used under their hash names
+    // Each stands for the field named in its body.
+    internal List<DomainBase> dbd3bab55f8534be890090e00cd26e515 { get { return Properties; } }
+    internal byte[] ac32d90fe319f49edab875042d6c17179 { get { return XmlData; } }
+    internal string y26681680a2fe4382a4f1aade383e6638 { get { return PartPath; } }
+    #endregion
+
     // Constructor for a CustomPart but without initialization of the CustomProperty part.
     internal OrderDTO(string path, byte[] data)
     {

@@ -200,6 +200,24 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Reads the column letters of a reference that start at pos ("C5" from 0 gives column 3) and
+		/// returns the position after them, or -1 when there are no letters there. With checkMax, a
+		/// column past the last column of a sheet also gives -1.
+		/// </summary>
+		internal static int ClearCache(string reference, int pos, bool checkMax, out int col)
+		{
+			col = 0;
+			int end = pos;
+			while (end < reference.Length && IsLetter(reference[end])) end++;
+			if (end == pos) return -1;
+
+			col = DecodeColumn(reference.Substring(pos, end - pos));
+			if (col < 0) return -1;
+			if (checkMax && col > FlxConsts.Max_Columns + 1) return -1;
+			return end;
+		}
+
+		/// <summary>
 		/// Returns the sheet name as it must be written in a reference: unchanged when it is a plain
 		/// name, else between single quotes with any quote inside doubled ("'My Sheet'").
 		/// </summary>

@@ -12,6 +12,16 @@ namespace FlexCel.Core
 	{
 		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
 
+		#region Fixed point
+		/// <summary>
+		/// The value of a 16.16 fixed point number (65536 is 1).
+		/// </summary>
+		internal static double ToJson(long fixedPoint)
+		{
+			return fixedPoint / 65536.0;
+		}
+		#endregion
+
 		#region Access
 		/// <summary>Number of options.</summary>
 		public int Count { get { return FList.Count; } }

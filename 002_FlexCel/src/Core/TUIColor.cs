@@ -48,6 +48,14 @@ namespace FlexCel.Core
 			return new TUIColor(ToByte(alpha, "alpha"), ToByte(red, "red"), ToByte(green, "green"), ToByte(blue, "blue"));
 		}
 
+		/// <summary>
+		/// The color of a packed 0xAARRGGBB value.
+		/// </summary>
+		internal static TUIColor ToMont(int argb)
+		{
+			return FromArgb((argb >> 24) & 0xFF, (argb >> 16) & 0xFF, (argb >> 8) & 0xFF, argb & 0xFF);
+		}
+
 		private static byte ToByte(int value, string name)
 		{
 			if (value < 0 || value > 255) throw new ArgumentOutOfRangeException(name, value, "A color component must be between 0 and 255.");

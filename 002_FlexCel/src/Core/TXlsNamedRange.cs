@@ -99,6 +99,48 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Names the built-in names have in xlsx files, after "_xlnm.", indexed by InternalNameRange.
+		/// </summary>
+		private static readonly string[] XlsxBuiltInNames =
+		{
+			"Consolidate_Area", "Auto_Open", "Auto_Close", "Extract", "Database", "Criteria", "Print_Area",
+			"Print_Titles", "Recorder", "Data_Form", "Auto_Activate", "Auto_Deactivate", "Sheet_Title", "_FilterDatabase"
+		};
+
+		private const string XlsxBuiltInPrefix = "_xlnm.";
+
+		/// <summary>
+		/// The name as an xlsx file writes it: a built-in name (one character) becomes "_xlnm." and its
+		/// name, any other name stays as it is.
+		/// </summary>
+		internal static string ComputeNames(string name)
+		{
+			if (name != null && name.Length == 1 && name[0] < XlsxBuiltInNames.Length) return XlsxBuiltInPrefix + XlsxBuiltInNames[name[0]];
+			return name;
+		}
+
+		/// <summary>
+		/// The name as it is kept, from the name in an xlsx file: "_xlnm." and a built-in name give the
+		/// one-character name of that built-in name and isBuiltIn true; any other name stays as it is.
+		/// </summary>
+		internal static string GetReplies(string xlsxName, out bool isBuiltIn)
+		{
+			isBuiltIn = false;
+			if (xlsxName == null || !xlsxName.StartsWith(XlsxBuiltInPrefix, StringComparison.OrdinalIgnoreCase)) return xlsxName;
+
+			string builtIn = xlsxName.Substring(XlsxBuiltInPrefix.Length);
+			for (int i = 0; i < XlsxBuiltInNames.Length; i++)
+			{
+				if (string.Equals(builtIn, XlsxBuiltInNames[i], StringComparison.OrdinalIgnoreCase))
+				{
+					isBuiltIn = true;
+					return GetInternalName((InternalNameRange)i);
+				}
+			}
+			return xlsxName;
+		}
+
+		/// <summary>
 		/// True if text can be the name of a range: it starts with a letter, "_" or "\", goes on with letters,
 		/// digits, ".", "_" or "\", and is not a cell reference. isBuiltIn gets true for the one-character names of
 		/// built-in names.

@@ -103,6 +103,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The window of the active sheet that the active window shows, under the name the sheet view members read it by: the same as SyncApiCbClass.
+		/// </summary>
+		private SparkleProcess b93b9a110092b4710860ac753e81834db => SyncApiCbClass;
+
+		/// <summary>
 		/// The currently active window.
 		/// </summary>
 		/// <remarks>When reading a file, this represents the window that was selected when the file was saved. When creating a new file from a template, this will be the active window in the template.
@@ -324,7 +329,7 @@ namespace FlexCel.XlsAdapter
 			Logical3();
 			for (int i = 0; i < (range1).Length; i++) 
 			{
-				if (range1[i] == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRange, ReactiveList.AuthCodePrompt(null));
+				if (range1[i] == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRange, FlexCel.Core.ReactiveList.AuthCodePrompt(null));
 				IsSubtypeOf(range1[i].Top, range1[i].Left);
 				IsSubtypeOf(range1[i].Bottom, range1[i].Right);
 			}
@@ -695,7 +700,7 @@ namespace FlexCel.XlsAdapter
 					ResetContext(aStream, false, fileEncoding, false);
 					break;
 				case TFileFormats.Text:
-					using (StreamReader sr = new StreamReader(new ConstSym(aStream), ExcelFile.EncodingNotNull(fileEncoding), detectEncodingFromByteOrderMarks))
+					using (StreamReader sr = new StreamReader(new FlexCel.Core.BatchSample(aStream), ExcelFile.EncodingNotNull(fileEncoding), detectEncodingFromByteOrderMarks))
 					{
 						BuildDatabase(sr, delimiter, firstRow, firstCol, columnFormats, dateFormats);
 					}

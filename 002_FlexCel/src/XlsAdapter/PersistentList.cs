@@ -1,0 +1,705 @@
+using System;
+using System.Collections.Generic;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	//************************************************************
+	/// <summary>
+	/// One sheet of a workbook, as the sheet list (<see cref="InstallCommand"/>) holds it: its
+	/// bounds (begin and end records, kept by <see cref="ArraySeq_sbyte"/>), its options, columns,
+	/// cells, drawing, notes, protection and page setup. Worksheets and dialog sheets are
+	/// <see cref="ClassD"/>, macro sheets <see cref="CustomStore"/>, and sheets of other kinds
+	/// <see cref="ModuleReader"/>.
+	/// </summary>
+	internal abstract class PersistentList : ArraySeq_sbyte
+	//************************************************************
+	{
+		#region Parts
+		/// <summary>
+		/// The workbook data this sheet belongs to.
+		/// </summary>
+		internal IndexOrder OpenId11;
+
+		/// <summary>
+		/// The identifier of this sheet; it does not change while the sheet lives, and the sheet
+		/// list finds a sheet by it.
+		/// </summary>
+		internal readonly Guid IsControl;
+
+		/// <summary>The sheet options (dialog flag, outline and sync settings).</summary>
+		internal HostBase DefaultUser;
+		/// <summary>The column list: widths, formats and options of the columns.</summary>
+		internal EmptyExpr LocalId;
+		/// <summary>The cells and rows of the sheet.</summary>
+		internal DtoType FindContact;
+		/// <summary>The chart records of the sheet (a chart sheet's chart; empty for other kinds).</summary>
+		internal RuntimeOS TokenMissing;
+		/// <summary>The objects of the sheet (images, shapes, comments' boxes, controls).</summary>
+		internal ManProcSymMips NonceLock;
+		/// <summary>The images of the page headers and footers.</summary>
+		internal ManProcSymMips EventUpdated;
+		/// <summary>The notes (comments) of the sheet.</summary>
+		internal TimedLock PARAMS;
+		/// <summary>The protection of the sheet.</summary>
+		internal SQLiteDelegate AllToDoItems;
+		/// <summary>The page setup (margins, centering, printer settings).</summary>
+		internal VenueResponse RouteTries;
+		/// <summary>
+		/// The sheet's extra options: its tab color, and whether it is published and its conditional
+		/// formats calculated; null when it has none.
+		/// </summary>
+		internal ParseMaster XmlOpenTag;
+		/// <summary>The sheet's background image, or null.</summary>
+		internal TaskCheckpoint BadPipe;
+		/// <summary>The tables of the sheet.</summary>
+		internal Service1 InvalidRequest;
+		/// <summary>The hyperlinks of the sheet.</summary>
+		internal BigIntOps PropertyTest;
+		/// <summary>The merged cells of the sheet.</summary>
+		internal CustomDateTime Executed;
+		/// <summary>The conditional formats of the sheet.</summary>
+		internal SliceQualifier ResetContent;
+		/// <summary>The filter mode and kept extension of the sheet's autofilter.</summary>
+		internal SheetAutoFilter Cres3;
+		/// <summary>The single cells mapped to XML elements.</summary>
+		internal Model1 vd50b16e54ca54c298aef6d2b9a1534f9;
+		/// <summary>The code name of the sheet, or null when it has none.</summary>
+		internal FieldsSample CodeNameRecord;
+
+		/// <summary>The slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
+		internal List<string> WindowTitle;
+		/// <summary>The table slicer lists of the sheet (the slicer parts they point to), as the xlsx reader adds them.</summary>
+		internal List<string> SimpleCharacters;
+		/// <summary>The extension elements of the sheet that are kept as read and written back.</summary>
+		internal BitVector16 le62f88aba6a74b27b3542ab3672bb40e;
+
+		/// <summary>The unique ids of the sheet's revisions, as read.</summary>
+		internal List<RouteResponses> TryingToNotify;
+		#endregion
+
+		#region Names the xlsx reader and writer use
+		/// <summary>The slicers of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<string> d6d10ea9b03604cda975ed62e5834922b => WindowTitle;
+		/// <summary>The table slicers of the sheet, under the name the xlsx writer reads them by.</summary>
+		internal List<string> qb43d4b32581d4c049af3d75133686458 => SimpleCharacters;
+
+		/// <summary>
+		/// Keeps an extension element of the sheet that is not read into its parts, so it is written
+		/// back as it came.
+		/// </summary>
+		internal void GetScanner(SybevoEncoder element)
+		{
+			BitVector16.ForProperty(ref le62f88aba6a74b27b3542ab3672bb40e, element);
+		}
+
+		/// <summary>The single cells mapped to XML elements, under the name the xlsx reader uses.</summary>
+		internal Model1 Model => vd50b16e54ca54c298aef6d2b9a1534f9;
+		#endregion
+
+		#region Bounds
+		/// <summary>
+		/// The record that opens the sheet (the same as <see cref="ArraySeq_sbyte.Source"/>).
+		/// </summary>
+		internal SQLite3 apiType
+		{
+			get { return Source; }
+			set { Source = value; }
+		}
+
+		/// <summary>
+		/// The record that closes the sheet (the same as <see cref="ArraySeq_sbyte.TableKeywords"/>).
+		/// </summary>
+		internal CookieParser secPathSegment
+		{
+			get { return TableKeywords; }
+			set { TableKeywords = value; }
+		}
+		#endregion
+
+		#region Creation
+		/// <summary>
+		/// Builds the parts of a sheet. When isCopy and isClone are both true only the workbook and
+		/// the id are set, and the caller fills every part. When only isCopy is true, the options,
+		/// protection, page setup and views stay null here, for the caller to hand over from the
+		/// sheet it copies.
+		/// </summary>
+		internal PersistentList(IndexOrder parent, bool isCopy, bool isClone, Guid id, bool isMacro)
+		{
+			IsControl = id;
+			OpenId11 = parent;
+			if (isCopy && isClone) return;
+
+			if (!isCopy)
+			{
+				DefaultUser = new HostBase();
+			}
+			// Made before the cells, which take it in their constructor.
+			LocalId = new EmptyExpr(parent, false);
+			FindContact = new DtoType(parent, LocalId, DefaultUser, isMacro);
+			TokenMissing = new RuntimeOS(parent);
+			NonceLock = new ManProcSymMips();
+			EventUpdated = new ManProcSymMips();
+			PARAMS = new TimedLock();
+			if (!isCopy)
+			{
+				AllToDoItems = new SQLiteDelegate();
+				RouteTries = new VenueResponse();
+				IntentProperty = new SparkleProcess[] { new SparkleProcess() };
+			}
+			InvalidRequest = new Service1();
+			PropertyTest = new BigIntOps();
+			Executed = new CustomDateTime();
+			ResetContent = new SliceQualifier();
+			Cres3 = new SheetAutoFilter();
+			vd50b16e54ca54c298aef6d2b9a1534f9 = new Model1();
+
+			WindowTitle = new List<string>();
+			SimpleCharacters = new List<string>();
+			TryingToNotify = new List<RouteResponses>();
+		}
+
+		/// <summary>
+		/// Makes a new, empty sheet of the same kind as this one.
+		/// </summary>
+		protected abstract PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
+		#endregion
+
+		#region Sheet type
+		/// <summary>
+		/// The kind of this sheet (worksheet, dialog, chart, macro or other).
+		/// </summary>
+		internal abstract TSheetType SubPath { get; }
+
+		/// <summary>The kind of this sheet, under the name the workbook reads it by.</summary>
+		internal TSheetType _sheetType => SubPath;
+		/// <summary>The kind of this sheet, under the name the xlsx writer reads it by.</summary>
+		internal TSheetType ybd5d52be74d44e0a9df1657eb8501f85 => SubPath;
+		/// <summary>The kind of this sheet, under the name the page-setup writer reads it by.</summary>
+		internal TSheetType WriteOnce => SubPath;
+
+		/// <summary>
+		/// Off for this base class, and setting it changes nothing; macro sheets keep the value they
+		/// are given.
+		/// </summary>
+		internal virtual bool IsIgnoreable
+		{
+			get { return false; }
+			set { }
+		}
+
+		/// <summary>
+		/// True for an international macro sheet, under the name the xlsx writer reads it by to pick
+		/// the part it writes the sheet to: the same as <see cref="IsIgnoreable"/>.
+		/// </summary>
+		internal bool z992c6785a2d640728cdcba19920aa799 => IsIgnoreable;
+		#endregion
+
+		#region Windows
+		/// <summary>
+		/// The view of this sheet in each workbook window, in window order.
+		/// </summary>
+		internal SparkleProcess[] IntentProperty;
+
+		/// <summary>
+		/// The kind of this sheet, as a new view is set up for it.
+		/// </summary>
+		internal TSheetType PendingBlock => SubPath;
+
+		/// <summary>
+		/// Adds an empty view at the end, for a window added to the workbook; the caller sets it up.
+		/// </summary>
+		internal void ParseBlobEntry()
+		{
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[1];
+			}
+			else
+			{
+				Array.Resize(ref IntentProperty, IntentProperty.Length + 1);
+			}
+
+			IntentProperty[IntentProperty.Length - 1] = new SparkleProcess();
+		}
+
+		/// <summary>
+		/// Sets the view of window <paramref name="window"/>, as read from a file. Windows that the
+		/// workbook does not have are ignored.
+		/// </summary>
+		internal void RemoveLink(SparkleProcess view, int window)
+		{
+			if (window < 0 || window >= OpenId11.ClauseHandlers.Length) return;
+
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[window + 1];
+			}
+			else if (window >= IntentProperty.Length)
+			{
+				Array.Resize(ref IntentProperty, window + 1);
+			}
+
+			IntentProperty[window] = view;
+		}
+
+		/// <summary>
+		/// Removes the view of a window deleted from the workbook. An index outside the views is
+		/// ignored.
+		/// </summary>
+		internal void CreateCommand(int window)
+		{
+			if (IntentProperty == null || IntentProperty.Length == 0) return;
+			if (window < 0 || window >= IntentProperty.Length) return;
+
+			SparkleProcess[] views = new SparkleProcess[IntentProperty.Length - 1];
+			int j = 0;
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				if (i != window)
+				{
+					views[j] = IntentProperty[i];
+					j++;
+				}
+			}
+
+			IntentProperty = views;
+		}
+
+		/// <summary>
+		/// Makes sure there is at least one view, set up for the kind of this sheet.
+		/// </summary>
+		private void EnsureView()
+		{
+			if (IntentProperty == null || IntentProperty.Length == 0)
+			{
+				ParseBlobEntry();
+				IntentProperty[0].AddMoreTask(SubPath);
+			}
+		}
+
+		/// <summary>
+		/// Gives the sheet one view for each window of the workbook (one when the workbook has no
+		/// window list), each set up for the kind of this sheet.
+		/// </summary>
+		internal void GetTaskType()
+		{
+			int windows = OpenId11.ClauseHandlers == null ? 1 : OpenId11.ClauseHandlers.Length;
+
+			if (IntentProperty == null)
+			{
+				IntentProperty = new SparkleProcess[windows];
+			}
+			else if (IntentProperty.Length != windows)
+			{
+				Array.Resize(ref IntentProperty, windows);
+			}
+
+			for (int i = 0; i < windows; i++)
+			{
+				if (IntentProperty[i] == null) IntentProperty[i] = new SparkleProcess();
+				IntentProperty[i].AddMoreTask(SubPath);
+			}
+		}
+
+		/// <summary>
+		/// The last view of the sheet; a sheet with no view gets one first.
+		/// </summary>
+		internal SparkleProcess a23f72c4729144a6daa6b79f20e7bbc01
+		{
+			get
+			{
+				EnsureView();
+				return IntentProperty[IntentProperty.Length - 1];
+			}
+		}
+
+		/// <summary>
+		/// True when the sheet is selected in window <paramref name="window"/>.
+		/// </summary>
+		internal bool DoEscapeTest(int window)
+		{
+			return IntentProperty[window].NicknameRow.IsSelected;
+		}
+
+		/// <summary>
+		/// Selects or unselects the sheet in window <paramref name="window"/>.
+		/// </summary>
+		internal void FromStringTest(int window, bool selected)
+		{
+			IntentProperty[window].NicknameRow.IsSelected = selected;
+		}
+
+		/// <summary>
+		/// The zoom of the sheet in window <paramref name="window"/>; 100 when the view has no zoom.
+		/// </summary>
+		internal int HandleProvider(int window)
+		{
+			if (IntentProperty[window].Alias == null) return 100;
+			return IntentProperty[window].Alias.Zoom;
+		}
+
+		/// <summary>
+		/// Sets the zoom of the sheet in window <paramref name="window"/>, and the zoom of the view
+		/// type that the window shows.
+		/// </summary>
+		internal void CreateMap(int window, int zoom)
+		{
+			SparkleProcess view = IntentProperty[window];
+			if (view.Alias == null) view.Alias = new ActivityEx(100);
+			view.Alias.Zoom = zoom;
+
+			switch (GetViewType(window))
+			{
+				case TSheetViewType.Normal:
+					view.NicknameRow.NormalZoom = zoom;
+					return;
+				case TSheetViewType.PageBreakPreview:
+					view.NicknameRow.PageBreakZoom = zoom;
+					return;
+				case TSheetViewType.PageLayout:
+					if (view.Inclock != null) view.Inclock.Zoom = zoom;
+					return;
+			}
+		}
+
+		/// <summary>
+		/// The view type that window <paramref name="window"/> shows. Page break preview wins over
+		/// page layout when both are set.
+		/// </summary>
+		private TSheetViewType GetViewType(int window)
+		{
+			SparkleProcess view = IntentProperty[window];
+			TSheetViewType viewType = TSheetViewType.Normal;
+
+			if (view.Inclock != null && view.Inclock.PageLayoutView) viewType = TSheetViewType.PageLayout;
+			if ((view.NicknameRow.SheetZoom & TSheetOptions.PageBreakView) != 0) viewType = TSheetViewType.PageBreakPreview;
+
+			return viewType;
+		}
+
+		/// <summary>
+		/// The view settings of the sheet in window <paramref name="window"/>: view type, zooms, rulers
+		/// and white space.
+		/// </summary>
+		internal TSheetView SingleQuotes(int window)
+		{
+			SparkleProcess view = IntentProperty[window];
+			TSheetViewType viewType = GetViewType(window);
+			int zoomNormal = view.NicknameRow.NormalZoom;
+			int zoomPageBreakPreview = view.NicknameRow.PageBreakZoom;
+
+			bool showWhitespace = true;
+			bool showRulers = true;
+			int zoomPageLayout = 0;
+
+			if (view.Inclock != null)
+			{
+				showWhitespace = view.Inclock.WhitespaceVisible;
+				showRulers = view.Inclock.RulerVisible;
+				zoomPageLayout = view.Inclock.Zoom;
+			}
+
+			return new TSheetView(viewType, showWhitespace, showRulers, zoomNormal, zoomPageLayout, zoomPageBreakPreview);
+		}
+
+		/// <summary>
+		/// Sets the view settings of the sheet in window <paramref name="window"/>. The zoom of the
+		/// window becomes the zoom of the view type set; a zoom of 0 there means 100, or 60 for page
+		/// break preview. A null value changes nothing.
+		/// </summary>
+		internal void TogglePause(TSheetView sheetView, int window)
+		{
+			if (sheetView == null) return;
+			SparkleProcess view = IntentProperty[window];
+
+			if (view.Inclock == null)
+			{
+				view.Inclock = new FadeInFunction(sheetView.ZoomPageLayout, sheetView.ViewType == TSheetViewType.PageLayout, sheetView.ShowRulers, !sheetView.ShowWhitespace);
+			}
+			else
+			{
+				view.Inclock.Zoom = sheetView.ZoomPageLayout;
+				view.Inclock.PageLayoutView = sheetView.ViewType == TSheetViewType.PageLayout;
+				view.Inclock.RulerVisible = sheetView.ShowRulers;
+				view.Inclock.WhitespaceVisible = sheetView.ShowWhitespace;
+			}
+
+			view.NicknameRow.NormalZoom = sheetView.ZoomNormal;
+			view.NicknameRow.PageBreakZoom = sheetView.ZoomPageBreakPreview;
+
+			if (view.Alias == null) view.Alias = new ActivityEx(100);
+
+			switch (sheetView.ViewType)
+			{
+				case TSheetViewType.Normal:
+					view.NicknameRow.OptionFlags &= ~(int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomNormal, 100);
+					return;
+				case TSheetViewType.PageLayout:
+					view.NicknameRow.OptionFlags &= ~(int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomPageLayout, 100);
+					return;
+				case TSheetViewType.PageBreakPreview:
+					view.NicknameRow.OptionFlags |= (int)TSheetOptions.PageBreakView;
+					view.Alias.Zoom = ZoomOrDefault(sheetView.ZoomPageBreakPreview, 60);
+					return;
+			}
+		}
+
+		private static int ZoomOrDefault(int zoom, int defaultZoom)
+		{
+			if (zoom == 0) return defaultZoom;
+			return zoom;
+		}
+		#endregion
+
+		#region Row heights and column widths
+		/// <summary>
+		/// The default height of the rows, in twips: the height of the sheet options, 255 when they
+		/// have none.
+		/// </summary>
+		internal int PartId
+		{
+			get
+			{
+				if (DefaultUser.Owner == null) return 255;
+				return DefaultUser.Owner.RowHeight;
+			}
+			set
+			{
+				DefaultUser.WriteMembers();
+				DefaultUser.Owner.RowHeight = value;
+			}
+		}
+
+		/// <summary>The default height of the rows, under the name the xlsx reader and writer use.</summary>
+		internal int k420c358e9685490bbd7ca81de9587f01
+		{
+			get { return PartId; }
+			set { PartId = value; }
+		}
+
+		/// <summary>
+		/// The default height of the rows as shown: 0 when rows are hidden by default and, with
+		/// <paramref name="visual"/>, the height that the default font gives when the height is not
+		/// custom.
+		/// </summary>
+		internal int ExecuteSQL(bool visual)
+		{
+			return DefaultUser.ResetEnum(OpenId11, visual);
+		}
+
+		/// <summary>
+		/// The height of a row (0 based), in twips. A row with no height of its own has the default
+		/// height; with <paramref name="visual"/> a hidden row has height 0.
+		/// </summary>
+		internal int SerializeXNode(int row, bool visual)
+		{
+			int result = FindContact.DoXmlEscape(row, visual);
+			if (result < 0) return ExecuteSQL(false);
+			return result;
+		}
+
+		/// <summary>
+		/// The signed sum of the heights of the rows from <paramref name="firstRow"/> up to, and not
+		/// including, <paramref name="lastRow"/>, each in 1/255 of a twip; going up gives the same sum
+		/// negated.
+		/// </summary>
+		internal long OnModulesAdded(int firstRow, int lastRow)
+		{
+			long result = 0;
+			for (int row = firstRow; row < lastRow; row++)
+			{
+				result += SerializeXNode(row, true) * 255;
+			}
+			for (int row = firstRow; row > lastRow; row--)
+			{
+				result -= SerializeXNode(row - 1, true) * 255;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The width of a column (0 based), in 1/256 of a character. A column with no block, one that
+		/// takes the default width, or a hidden one of width 0 has the default width; with
+		/// <paramref name="visual"/> a hidden column has width 0.
+		/// </summary>
+		internal int RunAsPrompt(int col, bool visual)
+		{
+			MyAsyncTarget column = LocalId.AddBeforeStop(col);
+			if (column == null) return LocalId.SyncCount;
+			bool hidden = (column.FnDo10 & 1) == 1;
+			if (visual && hidden) return 0;
+			if (column.RequireColumns()) return LocalId.SyncCount;
+			if (column.LetfnSym == 0 && hidden) return LocalId.SyncCount;
+			return column.LetfnSym;
+		}
+		#endregion
+
+		#region Code name and tab color
+		/// <summary>
+		/// The code name of the sheet; an empty string when it has none.
+		/// </summary>
+		internal string CodeName
+		{
+			get
+			{
+				if (CodeNameRecord == null) return string.Empty;
+				return CodeNameRecord.OperatorsMask;
+			}
+		}
+
+		/// <summary>The code name of the sheet, under the name the workbook reads it by.</summary>
+		internal string SheetName => CodeName;
+
+		/// <summary>
+		/// Sets the code name of the sheet; null or an empty string removes it. With
+		/// <paramref name="check"/> an invalid name throws.
+		/// </summary>
+		internal void ArglistCall(string codeName, bool check)
+		{
+			if (codeName == null || codeName.Length == 0)
+			{
+				CodeNameRecord = null;
+				return;
+			}
+
+			if (check) FieldsSample.BoolValueBasic(codeName, true);
+			CodeNameRecord = new FieldsSample(codeName);
+		}
+
+		/// <summary>
+		/// The color of the sheet's tab; automatic when it has none.
+		/// </summary>
+		internal TExcelColor OnMouseHover()
+		{
+			if (XmlOpenTag == null) return TExcelColor.Automatic;
+			return XmlOpenTag.LocalTimeTest();
+		}
+
+		/// <summary>
+		/// Sets the color of the sheet's tab; automatic removes it.
+		/// </summary>
+		internal void ReadInt16(TExcelColor tabColor)
+		{
+			if (tabColor.IsAutomatic)
+			{
+				XmlOpenTag = null;
+				return;
+			}
+
+			if (XmlOpenTag == null) XmlOpenTag = new ParseMaster(tabColor);
+			else XmlOpenTag.RenderContacts(tabColor);
+		}
+		#endregion
+
+		#region Protection
+		/// <summary>
+		/// What the protection of the sheet protects. A missing objects or scenarios record means
+		/// they are protected; the extended record, when the sheet has it, decides those two and the
+		/// rest, and without it cells can be selected.
+		/// </summary>
+		internal TSheetProtectionOptions GetMsgTypeId()
+		{
+			TSheetProtectionOptions protection = new TSheetProtectionOptions();
+			SQLiteDelegate records = AllToDoItems;
+
+			protection.Contents = records.LowerBounds != null && records.LowerBounds.IsEnabled;
+			protection.Objects = records.VimBufferImpl == null || records.VimBufferImpl.IsEnabled;
+			protection.Scenarios = records.JsonMetadata2 == null || records.JsonMetadata2.IsEnabled;
+
+			ValueConverter ext = records.FlagSealed;
+			if (ext != null)
+			{
+				// Objects and scenarios are kept inverted in the extended record.
+				protection.Objects = !ext.PopMode(0);
+				protection.Scenarios = !ext.PopMode(1);
+				protection.CellFormatting = ext.PopMode(2);
+				protection.ColumnFormatting = ext.PopMode(3);
+				protection.RowFormatting = ext.PopMode(4);
+				protection.InsertColumns = ext.PopMode(5);
+				protection.InsertRows = ext.PopMode(6);
+				protection.InsertHyperlinks = ext.PopMode(7);
+				protection.DeleteColumns = ext.PopMode(8);
+				protection.DeleteRows = ext.PopMode(9);
+				protection.SelectLockedCells = ext.PopMode(10);
+				protection.SortCellRange = ext.PopMode(11);
+				protection.EditAutoFilters = ext.PopMode(12);
+				protection.EditPivotTables = ext.PopMode(13);
+				protection.SelectUnlockedCells = ext.PopMode(14);
+			}
+			else
+			{
+				protection.SelectLockedCells = true;
+				protection.SelectUnlockedCells = true;
+			}
+
+			return protection;
+		}
+
+		/// <summary>
+		/// Sets what the protection of the sheet protects; null means nothing is protected.
+		/// </summary>
+		internal void WarnException(TSheetProtectionOptions protection)
+		{
+			SQLiteDelegate records = AllToDoItems;
+			if (protection == null) protection = new TSheetProtectionOptions(false);
+
+			if (records.LowerBounds == null) records.LowerBounds = new EmbossEffect();
+			records.LowerBounds.IsEnabled = protection.Contents;
+
+			if (records.JsonMetadata2 == null) records.JsonMetadata2 = new CurvesData();
+			records.JsonMetadata2.IsEnabled = protection.Scenarios;
+
+			if (records.VimBufferImpl == null) records.VimBufferImpl = new DataBuilder();
+			records.VimBufferImpl.IsEnabled = protection.Objects;
+
+			if (records.FlagSealed == null) records.FlagSealed = new ValueConverter();
+			ValueConverter ext = records.FlagSealed;
+			ext.TestMapMember(0, !protection.Objects);
+			ext.TestMapMember(1, !protection.Scenarios);
+			ext.TestMapMember(2, protection.CellFormatting);
+			ext.TestMapMember(3, protection.ColumnFormatting);
+			ext.TestMapMember(4, protection.RowFormatting);
+			ext.TestMapMember(5, protection.InsertColumns);
+			ext.TestMapMember(6, protection.InsertRows);
+			ext.TestMapMember(7, protection.InsertHyperlinks);
+			ext.TestMapMember(8, protection.DeleteColumns);
+			ext.TestMapMember(9, protection.DeleteRows);
+			ext.TestMapMember(10, protection.SelectLockedCells);
+			ext.TestMapMember(11, protection.SortCellRange);
+			ext.TestMapMember(12, protection.EditAutoFilters);
+			ext.TestMapMember(13, protection.EditPivotTables);
+			ext.TestMapMember(14, protection.SelectUnlockedCells);
+		}
+		#endregion
+
+		#region Default values
+		/// <summary>
+		/// Gives the sheet the records it needs and did not read: the begin record for its kind,
+		/// the end record, the required sheet options and page setup, and one view for each
+		/// workbook window. Records read from a file are kept.
+		/// Derived sheet kinds can add their own defaults.
+		/// </summary>
+		internal virtual void MatchFor()
+		{
+			if (Source == null) Source = SQLite3.EnumeratorTest(SubPath);
+			if (TableKeywords == null) TableKeywords = new CookieParser();
+			if (DefaultUser != null) DefaultUser.WriteMembers();
+			if (RouteTries != null) RouteTries.WriteRaw(false);
+			GetTaskType();
+		}
+
+		/// <summary>
+		/// Makes sure the sheet options have the parts that writing them needs (outline levels and
+		/// default row height), making them with their defaults when missing.
+		/// </summary>
+		internal void NotOfType()
+		{
+			DefaultUser.WriteMembers();
+		}
+		#endregion
+	}
+}

@@ -5,10 +5,8 @@ using System.Globalization;
 using System.IO;
 using FlexCel.Core;
 using FlexCel.Render;
-using FlexCel.Render.Internal;
 using System.Diagnostics.CodeAnalysis;
 using System.Data.Common;
-using FlexCel.Report.Internal;
 
 #nullable disable
 
@@ -34,7 +32,7 @@ namespace FlexCel.Report
 				if (string.Equals(ads3, ReportTag.ConfigTag(ConfigTagEnum.SQL), StringComparison.OrdinalIgnoreCase))
 				{
 					if (sql[checked(sql.Length - 1)] != ReportTag.StrCloseParen) FlxMessages.ThrowException(FlxErr.ErrInvalidSqlParen, sql);
-					ads = new BookSearchItem(type, null, AcquireLease(type, sql.Substring(fs3 + 1, checked(sql.Length - fs3 - 2))), true);
+					ads = new ArraySeq(type, null, AcquireLease(type, sql.Substring(fs3 + 1, checked(sql.Length - fs3 - 2))), true);
 					ads2 = false;
 				}
 				else if (string.Equals(ads3, ReportTag.ConfigTag(ConfigTagEnum.Split), StringComparison.OrdinalIgnoreCase))
@@ -63,7 +61,7 @@ namespace FlexCel.Report
 					// The user-table argument is evaluated as an expression before the event is
 					// raised. No table is registered on this path.
 					ReadAllForward(eg, -1, null).RunAndWait(0, 0, 0, 0, b884);
-					eg = ReactiveList.AuthCodePrompt(b884.ServerTooBusy);
+					eg = FlexCel.Core.ReactiveList.AuthCodePrompt(b884.ServerTooBusy);
 					OnUserTable(new UserTableEventArgs(type, eg));
 					return;
 				}
@@ -98,8 +96,8 @@ namespace FlexCel.Report
 			{
 				BlobEntity ads4 = Destroy(sql, true, location);
 				if (ads4 == null) return;
-				ads = ads4.mf4eb6489957843239afa52b7494b43e7;
-				tableName = ads4.r0588a63a34f44147be44edb56f2b4b68;
+				ads = ads4.Table;
+				tableName = ads4.TablePath;
 			}
 
 			// top, when given, replaces the table name taken from the source.
@@ -128,8 +126,8 @@ namespace FlexCel.Report
 			BlobEntity fd2 = Destroy(tableNames[1], true, location);
 			if (fd2 == null) return;
 
-			if (f42.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[0]);
-			if (fd2.mf4eb6489957843239afa52b7494b43e7 == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[1]);
+			if (f42.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[0]);
+			if (fd2.Table == null) FlxMessages.ThrowException(FlxErr.ErrInvalidRelationshipDatasetNull, location, tableNames[1]);
 
 			string[] a4d = new string[fieldPairs.Length];
 			string[] b4d = new string[fieldPairs.Length];
@@ -144,8 +142,8 @@ namespace FlexCel.Report
 
 				// Both columns must exist before the relationship is registered. A missing column
 				// raises an error that names the column and the table.
-				if (f42.mf4eb6489957843239afa52b7494b43e7.GetColumn(fieldNames[0]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[0], f42.n3228a111c0ea45e3858c72bda304dd4d);
-				if (fd2.mf4eb6489957843239afa52b7494b43e7.GetColumn(fieldNames[1]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[1], fd2.n3228a111c0ea45e3858c72bda304dd4d);
+				if (f42.Table.GetColumn(fieldNames[0]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[0], f42.DataName);
+				if (fd2.Table.GetColumn(fieldNames[1]) < 0) FlxMessages.ThrowException(FlxErr.ErrColumNotFound, fieldNames[1], fd2.DataName);
 
 				a4d[vd] = fieldNames[0];
 				b4d[vd] = fieldNames[1]; 
@@ -153,7 +151,7 @@ namespace FlexCel.Report
 				vd = checked(vd + 1);
 			}
 
-			Event1.IsUriAllowable(new DetachCommand(f42.n3228a111c0ea45e3858c72bda304dd4d, fd2.n3228a111c0ea45e3858c72bda304dd4d, a4d, b4d));
+			Event1.IsRelativeUrl(new HueFixture(f42.DataName, fd2.DataName, a4d, b4d));
 		}
 
 		private void TraceWriteTest(int row)
@@ -303,18 +301,18 @@ namespace FlexCel.Report
 			// Slot 0 is kept free so each Assignment can link to the previous one (arc[ap - 1]).
 			// That makes the length one more than the combined count of both lists. Example: 2
 			// entries plus 3 entries gives 6 slots, filled at 1 to 5.
-			int kt = checked(LessEqual.i0267abd26fee4dfb8aa08c69cbdf0c84 + Label6.i0267abd26fee4dfb8aa08c69cbdf0c84 + 1);
+			int kt = checked(LessEqual.Count + Label6.Count + 1);
 			arc = new Assignment[kt];
             int ap = 1;
-            foreach (BlobEntity cd in LessEqual.t127b9ac39ed2420aaa438e2a0d7bba1d)
+            foreach (BlobEntity cd in LessEqual.EntityChildren)
             {
-                arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.n3228a111c0ea45e3858c72bda304dd4d, CastTask.UNSUPPORTED, false, cd.n3228a111c0ea45e3858c72bda304dd4d, false);
+                arc[ap] = new Assignment(KeyServiceName, cd.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), cd.DataName, CastTask.UNSUPPORTED, false, cd.DataName, false);
                 ap = checked(ap + 1);
             }
 
-            foreach (BlobEntity rgdatabinding in Label6.t127b9ac39ed2420aaa438e2a0d7bba1d)
+            foreach (BlobEntity rgdatabinding in Label6.EntityChildren)
             {
-                arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.n3228a111c0ea45e3858c72bda304dd4d, CastTask.UNSUPPORTED, false, rgdatabinding.n3228a111c0ea45e3858c72bda304dd4d, false);
+                arc[ap] = new Assignment(KeyServiceName, rgdatabinding.IListRemove(null, Event1, Stdout), null, arc[checked(ap - 1)], TXlsCellRange.FullRange(), rgdatabinding.DataName, CastTask.UNSUPPORTED, false, rgdatabinding.DataName, false);
                 ap = checked(ap + 1);
             }
 
@@ -344,7 +342,7 @@ namespace FlexCel.Report
 						{
 							// A sheet name holding a single plain value has no tags, so the sheet
 							// is left as it is.
-							if (hei.g28edd156e04c480d85fdff1492857f65 == 1 && hei[0].ActionResolver == PlayerSetting.NONE) continue;
+							if (hei.Count == 1 && hei[0].ActionResolver == TValueType.Const) continue;
 
 							Assignment hj = ReadX86Image(hei);
 							if (hj != null) hj.RemoveHead(fx);
@@ -352,7 +350,7 @@ namespace FlexCel.Report
 							// A data source with zero records means the template sheet produces no
 							// output. It is removed, and the counter steps back only when
 							// AddLocation reports a removal.
-							if (hj != null && hj.ce83e67e7e25849c4b8d6ba21b830ed92 == 0)
+							if (hj != null && hj.Extension == 0)
 							{
 								if (AddLocation(sheet)) sheet = checked(sheet - 1);
 								continue;
@@ -388,7 +386,7 @@ namespace FlexCel.Report
                             int hn = 0;
 							if (hj != null)
 							{
-								hn = checked(hj.ce83e67e7e25849c4b8d6ba21b830ed92 - 1);
+								hn = checked(hj.Extension - 1);
 							}
 							if (hn > 0)
 							{
@@ -444,7 +442,7 @@ namespace FlexCel.Report
 					{
 						if (artf != null)
 						{
-							artf.n747ea53593904b6aba3e1a6f107f4602 = null;
+							artf.MapParent = null;
 							artf.ShortenThis(KeyServiceName);
 						}
 					}
@@ -507,7 +505,7 @@ namespace FlexCel.Report
 
 		private void Test2793(ref Assignment root, bool useNamedRange, List<BaseEntity> firstList, List<BaseEntity> secondList)
 		{
-			SelfId.FindRelated(FlexCelReportProgressPhase.ReadTemplate);
+			SelfId.SetPhase(FlexCelReportProgressPhase.ReadTemplate);
 
 			MakeDelete(root, firstList, secondList);
 			ApplyOpacity(ref root, useNamedRange, firstList, secondList);
@@ -524,8 +522,8 @@ namespace FlexCel.Report
 			{
 				TwoTags(xcf8, opts);
 
-				Assignment rs = xcf8.ebda12587a90f47519f7bc3e62d76b121;
-				string rangeName = xcf8.d291f5fe41c6f4b7d8868f1b49c2630fc; 
+				Assignment rs = xcf8.Parent;
+				string rangeName = xcf8.Tag; 
 				TXlsCellRange range = null;
 				if (useNamedRange)
 				{

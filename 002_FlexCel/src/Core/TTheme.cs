@@ -13,30 +13,35 @@ namespace FlexCel.Core
 		public TTheme()
 		{
 			Elements = new TThemeElements();
-			ThemeVersion = TExcelFileFormat.v2007;
+			ThemeVersion = Version2007;
 		}
+
+		/// <summary>Version number of the standard theme of Excel 2007 and 2010, as files store it (THEME record, defaultThemeVersion).</summary>
+		internal const int Version2007 = 124226;
 
 		/// <summary>Parts of the theme.</summary>
 		public TThemeElements Elements { get; set; }
 
-		/// <summary>Version of Excel whose standard theme this is.</summary>
-		public TExcelFileFormat ThemeVersion { get; set; }
+		/// <summary>Version number of the standard theme this is, as files store it (dwThemeVersion of the xls THEME record,
+		/// defaultThemeVersion of an xlsx workbook); 0 for a theme that is no standard one.</summary>
+		public int ThemeVersion { get; set; }
 
 		/// <summary>True when this is the standard theme of Excel 2007 and 2010.</summary>
 		public bool IsStandard2007
 		{
-			get { return ThemeVersion == TExcelFileFormat.v2007; }
+			get { return ThemeVersion == Version2007; }
 		}
 
 		/// <summary>
-		/// The version of the standard theme of a file format: Excel 2007 and 2010 share one, 2013 to 2021 another,
-		/// and 2023 has its own.
+		/// The version number of the standard theme of a file format, as Excel stores it: 124226 for Excel 2007 and 2010,
+		/// 153222 for 2013, 164011 for 2016 to 2021 and 202300 for 2023. The empty workbook templates carry the same numbers.
 		/// </summary>
-		public static TExcelFileFormat GetThemeVersion(TExcelFileFormat fileFormat)
+		public static int GetThemeVersion(TExcelFileFormat fileFormat)
 		{
-			if (fileFormat <= TExcelFileFormat.v2010) return TExcelFileFormat.v2007;
-			if (fileFormat < TExcelFileFormat.v2023) return TExcelFileFormat.v2013;
-			return TExcelFileFormat.v2023;
+			if (fileFormat <= TExcelFileFormat.v2010) return Version2007;
+			if (fileFormat == TExcelFileFormat.v2013) return 153222;
+			if (fileFormat < TExcelFileFormat.v2023) return 164011;
+			return 202300;
 		}
 
 		/// <summary>

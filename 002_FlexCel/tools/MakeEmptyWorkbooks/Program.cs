@@ -1,7 +1,10 @@
 // Writes the empty workbook templates that XlsAdapter loads for a new file (FlexCel.XlsAdapter.EmptyFiles.zip and the
 // loose EmptyWorkbook*.xls resources): a BIFF8 workbook in an OLE2 compound file, as NPOI writes it, with the standard
 // fonts, number formats, XFs and styles and one empty sheet "Sheet1". The templates differ only in the default font
-// (4 FONT records) and the sheet's default row height. Usage: mono MakeEmptyWorkbooks.exe <folder of src/XlsAdapter>
+// (4 FONT records), the sheet's default row height and, from Excel 2007 on, a THEME record that names the standard
+// theme by its version (124226 Excel 2007/2010, 153222 Excel 2013, 164011 Excel 2016-2021, 202300 Excel 2023), with no
+// theme package: the reader takes that theme from EmptyThemes.zip.
+// Usage: mono MakeEmptyWorkbooks.exe <folder of src/XlsAdapter>
 using System.IO;
 using System.IO.Compression;
 using NPOI.HSSF.Record;
@@ -9,7 +12,7 @@ using NPOI.HSSF.UserModel;
 
 static class Program
 {
-	static byte[] Workbook(string fontName, short fontPoints, short rowHeightTwips, byte family)
+	static byte[] Workbook(string fontName, short fontPoints, short rowHeightTwips, byte family, int themeVersion)
 	{
 		HSSFWorkbook wb = new HSSFWorkbook();
 		foreach (Record r in wb.InternalWorkbook.Records)
@@ -22,6 +25,14 @@ static class Program
 			font.FontName = fontName;
 			font.FontHeight = (short)(fontPoints * 20);
 			font.Family = family;
+		}
+		if (themeVersion != 0)
+		{
+			// THEME (0x0896): FrtHeader (rt, grbitFrt, 8 reserved bytes) and dwThemeVersion, placed last before EOF.
+			byte[] theme = new byte[16];
+			theme[0] = 0x96; theme[1] = 0x08;
+			System.BitConverter.GetBytes(themeVersion).CopyTo(theme, 12);
+			wb.InternalWorkbook.Records.Insert(wb.InternalWorkbook.Records.Count - 1, new UnknownRecord(0x0896, theme));
 		}
 		var sheet = wb.CreateSheet("Sheet1");
 		foreach (RecordBase r in ((HSSFSheet)sheet).Sheet.Records)
@@ -37,11 +48,13 @@ static class Program
 
 	static void Main(string[] args)
 	{
-		byte[] v2003 = Workbook("Arial", 10, 255, 0);
-		byte[] v2007 = Workbook("Calibri", 11, 300, 2);
-		byte[] v2023 = Workbook("Aptos Narrow", 11, 288, 2);
+		byte[] v2003 = Workbook("Arial", 10, 255, 0, 0);
+		byte[] v2007 = Workbook("Calibri", 11, 300, 2, 124226);
+		byte[] v2013 = Workbook("Calibri", 11, 300, 2, 153222);
+		byte[] v2016 = Workbook("Calibri", 11, 300, 2, 164011);
+		byte[] v2023 = Workbook("Aptos Narrow", 11, 288, 2, 202300);
 		string[] names = { "EmptyWorkbook.xls", "EmptyWorkbook2007.xls", "EmptyWorkbook2010.xls", "EmptyWorkbook2013.xls", "EmptyWorkbook2016.xls", "EmptyWorkbook2019.xls", "EmptyWorkbook2023.xls" };
-		byte[][] data = { v2003, v2007, v2007, v2007, v2007, v2007, v2023 };
+		byte[][] data = { v2003, v2007, v2007, v2013, v2016, v2016, v2023 };
 		using (FileStream fs = File.Create(Path.Combine(args[0], "EmptyFiles.zip")))
 		using (ZipArchive zip = new ZipArchive(fs, ZipArchiveMode.Create))
 		{

@@ -83,7 +83,7 @@ namespace FlexCel.Report
         {
             TRichString[] values = new TRichString[4];
             VNodeInfo.GetActiveFrame(style1, style2, values, true);
-            TAggregateType aggregateType = ActivateItem(ReactiveList.AuthCodePrompt(values[0]));
+            TAggregateType aggregateType = ActivateItem(FlexCel.Core.ReactiveList.AuthCodePrompt(values[0]));
 
             string dataSetName, fieldName;
             TRichString extraText;
@@ -104,9 +104,9 @@ namespace FlexCel.Report
             }
 
             int fieldIndex = -1;
-            if (valueScope == null) fieldIndex = ds.ServerScope11.ParseResult(fieldName);
+            if (valueScope == null) fieldIndex = ds.FileName.ParseResult(fieldName);
 
-            return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, ReactiveList.AuthCodePrompt(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
+            return new MvxCommand(Convert.ToString((string)style1, CultureInfo.CurrentCulture), res, ds, fieldIndex, valueScope, filterScope, FlexCel.Core.ReactiveList.AuthCodePrompt(values[2]), aggregateType, TValueType.Aggregate, xls.OptionsDates1904);
         }
 
         private static TAggregateType ActivateItem(string aggregateName)
@@ -117,7 +117,7 @@ namespace FlexCel.Report
             if (string.Equals(aggregateName, ReportTag.StrAggMin, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Min;
             if (string.Equals(aggregateName, ReportTag.StrAggCount, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Count;
 
-            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, ReactiveList.AuthCodePrompt(aggregateName));
+            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.ReactiveList.AuthCodePrompt(aggregateName));
             return TAggregateType.Sum;
         }
 
@@ -127,7 +127,7 @@ namespace FlexCel.Report
             arg.LocalEnvVar = ActionResolver;
             if (ColumnDouble()) { arg.ServerTooBusy = TrialsCount; return; }
 
-            ServiceElement a = InitMap.ServerScope11;
+            ServiceElement a = InitMap.FileName;
 
             if (AssemblyScope == null && H0123Terms == null && a.OnTextEntered(TypeofGenList, DeserializeXml(arg), out var result))
             {

@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
             // object is not null.
             if (setup.InXmlCloseTag != null)
             {
-                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, mc1602d276e7e42ae8a613e8351e23578(printerSettingsId));
+                rd472c37ce7e74bc49727960fec02c9a3.HasIdentifier("id", rd472c37ce7e74bc49727960fec02c9a3.q53a53fe1faab494c9548fd41dde614f5, GetPrinterSettingsPartName(printerSettingsId));
             }
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
             else if (shape.h11db943a301d46049602e45d99d4da60)
             {
                 controlId++;
-                bookmarkName = x0b7aaa49c9e44aa09125712216cdcd87(controlId);
+                bookmarkName = GetCtrlPropPartName(controlId);
             }
 
             // bookmarkName stays null when there is no object data and the third flag is clear.

@@ -52,7 +52,7 @@ namespace FlexCel.Core
         [Keep]
         private static byte[] GetInternalMD5Hash(byte[] Data)
         {
-            using (InputTypeModel md5 = SearchScope.Tilde1("MD5")) return md5.ConnectSslTo(Data);
+            using (CSharp718 md5 = DoNext.NewOid("MD5")) return md5.ComRelease(Data);
         }
 
         private static byte[] GetSystemMD5Hash([Keep] byte[] Data)

@@ -9,7 +9,6 @@ using FlexCel.Pdf;
 #region Uses
 using FlexCel.Core;
 using FlexCel.Render;
-using FlexCel.Render.Transform;
 using FlexCel.XlsAdapter;
 #endregion
 

@@ -498,22 +498,6 @@ namespace FlexCel.Core
 	}
 	#endregion
 
-	#region EffectsActions
-	internal class EffectsActions
-	{
-		internal bool SafeBStrArray;
-		internal bool KeyMap;
-		internal bool MockDatabase;
-
-		internal EffectsActions(bool ParameterType, bool GuidNull, bool Decimal1)
-		{
-			SafeBStrArray = ParameterType;
-			KeyMap = GuidNull;
-			MockDatabase = Decimal1;
-		}
-	}
-	#endregion
-
 	#region ProviderTypes
 	/// <summary>
 	/// Holds the positions found while splitting one number-format section. Every position starts

@@ -181,7 +181,7 @@ namespace FlexCel.Core
             //Contains true if we were able to evaluate the condition.
             //False if there was a type error.
             //True By default if it is the "otherwise" Condition.
-            OptionChanged[] Subscription = new OptionChanged[4]; 
+            EffectsActions[] Subscription = new EffectsActions[4]; 
 
             for (int i = 0; i < Emit1StreamId; i++)
             {
@@ -191,7 +191,7 @@ namespace FlexCel.Core
                 bool Dummy, GTEQUAL, LEGREATEREQUAL;
                 if (SkipEOL(Events, Protocol[i].NetFxNotFound, IsImportant, out Dummy, out GTEQUAL, out LEGREATEREQUAL))
                 {
-                    Subscription[i] = new OptionChanged(GTEQUAL, LEGREATEREQUAL, !Dummy);
+                    Subscription[i] = new EffectsActions(GTEQUAL, LEGREATEREQUAL, !Dummy);
                     if (Dummy)
                     {
                         EventBus = RemoveSuffix(Subscription, Emit1StreamId, i, IsImportant);
@@ -218,7 +218,7 @@ namespace FlexCel.Core
         /// Otherwise section 2 or 3 is used, and if that one is not Initial, section 0. Example:
         /// "0;0" with -5 picks section 1.
         /// </summary>
-        private static bool TogglePause(OptionChanged[] IsInUpdate, bool[] CompensationId, int Evaluating, ref int JobKey, double IfNoneMatch)
+        private static bool TogglePause(EffectsActions[] IsInUpdate, bool[] CompensationId, int Evaluating, ref int JobKey, double IfNoneMatch)
         {
             if (IsInUpdate[0] == null)
             {
@@ -235,7 +235,7 @@ namespace FlexCel.Core
                     if (CompensationId[1])
                     {
                         JobKey = 1;
-                        return (Evaluating != 2 || IsInUpdate[0] == null || IsInUpdate[0].InRemoval);
+                        return (Evaluating != 2 || IsInUpdate[0] == null || IsInUpdate[0].KeyMap);
                     }
                 }
             }
@@ -252,18 +252,18 @@ namespace FlexCel.Core
         }
 
         /// <summary>
-        /// If the matched section has a result, its TryKeywordRole is returned. Otherwise true only
+        /// If the matched section has a result, its SafeBStrArray is returned. Otherwise true only
         /// when exactly one result and at most one null appear among the sections, and that one
-        /// result is InRemoval.
+        /// result is KeyMap.
         /// </summary>
-        private static bool RemoveSuffix(OptionChanged[] CurrentSize, int EncodedMacKey, int SmtpUserName, double Footer)
+        private static bool RemoveSuffix(EffectsActions[] CurrentSize, int EncodedMacKey, int SmtpUserName, double Footer)
         {
             if (CurrentSize[SmtpUserName] != null)
-                return CurrentSize[SmtpUserName].TryKeywordRole;
+                return CurrentSize[SmtpUserName].SafeBStrArray;
 
             int NotNullCount = 0;
             int NullCount = 0;
-            OptionChanged NotNull = null;
+            EffectsActions NotNull = null;
             for (int i = 0; i < EncodedMacKey; i++)
             {
                 if (CurrentSize[i] != null)
@@ -279,7 +279,7 @@ namespace FlexCel.Core
                 }
             }
 
-            return NotNull != null && NotNull.InRemoval;
+            return NotNull != null && NotNull.KeyMap;
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace FlexCel.Core
             string Condition = HasLoadError.Substring(LocalIndex, EndBracket);
 
             double Value = 0;
-            IndentEnumBody = !KVPair.FixUpOldFormat(Condition, Transport, out Value);
+            IndentEnumBody = !BaseType.OnReconnecting(Condition, Transport, out Value);
             return Value;
         }
 

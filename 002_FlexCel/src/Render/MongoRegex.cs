@@ -28,7 +28,7 @@ namespace FlexCel.Render
 		private double[] CurrentMatrix;
 		internal const string Unresolved = "http://www.w3.org/1999/xlink";
 		private const string SvgNamespace = "http://www.w3.org/2000/svg";
-		private readonly Stack<CompileHogan> SavedStates = [];
+		private readonly Stack<HelpActions> SavedStates = [];
 
 		internal MongoRegex(XmlWriter writer, string baseName, bool linksInNewWindow)
 		{
@@ -1051,7 +1051,7 @@ namespace FlexCel.Render
 
 		public override void SaveState()
 		{
-			SavedStates.Push(new CompileHogan(OpenGroups, GetMatrix()));
+			SavedStates.Push(new HelpActions(OpenGroups, GetMatrix()));
 		}
 
 		/// <summary>
@@ -1060,11 +1060,11 @@ namespace FlexCel.Render
 		/// </summary>
 		public override void RestoreState()
 		{
-			CompileHogan s = SavedStates.Pop();
+			HelpActions s = SavedStates.Pop();
 			// The group count saved at SaveState is the level to unwind to. The number of groups
 			// closed is the difference from the current count.
-			CloseGroups(OpenGroups - s.Startpoint);
-			CurrentMatrix = s.EncodingLookup;
+			CloseGroups(OpenGroups - s.Id);
+			CurrentMatrix = s.Matrix;
 		}
 
 		public override void AddHyperlink(double left, double top, double width, double height, string fileName, string toolTip)

@@ -8,7 +8,7 @@ namespace FlexCel.Core;
 /// A rich text together with the reading order of the place it is shown in, and what the renderer needs to know
 /// about its direction.
 /// </summary>
-public class TTextAndUnicodeInfo
+public partial class TTextAndUnicodeInfo
 {
 	private readonly TRichString FText;
 	private readonly TFlxReadingOrder FContextReadingOrder;

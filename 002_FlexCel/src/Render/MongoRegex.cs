@@ -571,9 +571,9 @@ namespace FlexCel.Render
 		public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration extraData, TUIPen markerPen, TUIBrush brush,
 			ref double x, double baseLineY, bool measureOnly, double lineSpacingPixels, TUIInfo info)
 		{
-			// Text whose start point fails the PointOutside check is skipped before anything is
+			// Text whose start point fails the CaretLayer range check is skipped before anything is
 			// written.
-			if (PointOutside.CheckOnly(x, baseLineY)) return;	//Optimization
+			if (FlexCel.Core.CaretLayer.CancelStart(x, baseLineY)) return;	//Optimization
 
 			TFlxReadingOrder ro = text.DefinedReadingOrder();
 

@@ -17,7 +17,6 @@ using Rectangle = System.Drawing.Rectangle;
 #endif
 
 using FlexCel.Core;
-using FlexCel.Drawing;
 using FlexCel.XlsAdapter;
 
 namespace FlexCel.Render

@@ -36,7 +36,7 @@ static internal class StatController
             // Guess the fitting count from the width ratio. For example, 40 letters measuring 200
             // against a limit of 100 gives 20. It is never below 1.
             length = Math.Max((int)Math.Round(length * maxWidth / width), 1);
-            Type1Point2.NumberBasic(text.Text.Value, start, ref length);
+            FlexCel.Core.InsertedNode.ToRgbColor(text.Text.Value, start, ref length);
             width = ShouldEqual(g, fontCache, scale, font,
                 text.Substring(start, length), out descent).Width;
 
@@ -47,7 +47,7 @@ static internal class StatController
                 while (length > 1 && width > maxWidth)
                 {
                     length--;
-                    Type1Point2.SelectTemplate(text.Text.Value, start, ref length);
+                    FlexCel.Core.InsertedNode.PeekTriggers(text.Text.Value, start, ref length);
                     width = ShouldEqual(g, fontCache, scale, font,
                         text.Substring(start, length), out descent).Width;
                 }
@@ -59,7 +59,7 @@ static internal class StatController
                 while (width < maxWidth)
                 {
                     int newLength = length + 1;
-                    Type1Point2.NumberBasic(text.Text.Value, start, ref newLength);
+                    FlexCel.Core.InsertedNode.ToRgbColor(text.Text.Value, start, ref newLength);
                     width = ShouldEqual(g, fontCache, scale, font,
                         text.Substring(start, newLength), out descent).Width;
 
@@ -97,7 +97,7 @@ static internal class StatController
             if (oneCharPerLine)
             {
                 charCount = 1;
-                Type1Point2.NumberBasic(s, position, ref charCount);
+                FlexCel.Core.InsertedNode.ToRgbColor(s, position, ref charCount);
             }
             else
             {
@@ -108,11 +108,11 @@ static internal class StatController
                 if (charCount <= 0) charCount = 1;
 
                 //FindBreak
-                Type1Point2.NumberBasic(s, position, ref charCount);
+                FlexCel.Core.InsertedNode.ToRgbColor(s, position, ref charCount);
                 int fitCount = charCount;
 
                 int firstCharCount = 1;
-                Type1Point2.NumberBasic(s, position, ref firstCharCount);
+                FlexCel.Core.InsertedNode.ToRgbColor(s, position, ref firstCharCount);
 
 
                 // Step back only when the cut lands in the middle of a word. If it falls on

@@ -155,7 +155,7 @@ namespace FlexCel.Render
 					// Left and Top of the gradient are fractions of the bounds: Left 0.5 on a
 					// 100-wide cell starting at 20 puts the center at x = 70.
 					TPointF center = new TPointF(bounds.Left + rg.Left * bounds.Width, bounds.Top + rg.Top * bounds.Height);
-					TUIPathGradientBrush ret2 = TUIPathGradientBrush.IsProtocolUrl(true, bounds, center);
+					TUIPathGradientBrush ret2 = TUIPathGradientBrush.Create(true, bounds, center);
                     ret2.CenterColor = cl1;
 					ret2.SurroundColor = cl2;
 					// The path brush runs from the center outward, so the blend is inverted to

@@ -16,6 +16,12 @@ namespace FlexCel.Render
 {
     internal partial class CastEnumerable
 	{
+		/// <summary>
+		/// With HTML 3.2, whether the images of the sheet are laid out as rows of their own instead of inside the cells
+		/// they cover. Nothing sets it, so images go inside the cells.
+		/// </summary>
+		private bool CommentParser;
+
 		#region Styling
 
         private string GetMessageById(BulgeEffect outStream, ExcelFile xls, SectionSym sheetData, int col, int colCount)

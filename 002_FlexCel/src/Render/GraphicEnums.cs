@@ -31,12 +31,6 @@ namespace FlexCel.Render
         FakeDnsIpsEnv = 0
     }
 
-    internal interface ImportFixture
-    {   
-        FlexCel.Core.TUIRectangle MoveThumb(FlexCel.Core.TXlsCellRange Arbiters, FlexCel.Core.TUIRectangle ServiceCtor, FlexCel.Core.TClientAnchor Flushes);
-        void BeginMethod(int Hasher, int Columns, RuleBuilder ServerInstance, StubNode IsOnce, ref FlexCel.Core.TUIRectangle CommandTimeout, ref FlexCel.Core.TUIRectangle ListenPort);
-    }
-
     internal enum DisplayModel: int
     {
         MultiPolygon = 0,

@@ -96,7 +96,7 @@ namespace FlexCel.Render
                                 // The chart area is inflated by ten Loadsize on each side, more
                                 // than the sheet frame uses.
                                 rr.Inflate(Loadsize * 10, Loadsize * 10);
-                                NullableEnums hfs = new NullableEnums(AlphaLower, oe6a11b4dbd90420181f948276275aab9, shp, new CV_CFL_FPKG(MiniWeb.MaxPossibleAge, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
+                                NullableEnums hfs = new NullableEnums(AlphaLower, oe6a11b4dbd90420181f948276275aab9, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
 
                                 GoToStatement he = new GoToStatement(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, IdLength, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, rr, OffExHdlr);
                                 he.MoveOffsetTo(hfs, 1, ReadInsights, false);

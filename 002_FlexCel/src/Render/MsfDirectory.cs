@@ -331,7 +331,7 @@ namespace FlexCel.Render
         /// </summary>
         protected bool DateTimeTest(bool isFilling)
         {
-            return TypeOf.MemoizePeriod == default(MiniWeb) || !isFilling;
+            return TypeOf.MemoizePeriod == default(RuntimeOS) || !isFilling;
         }
 
         private static TUIColorBlend MirrorBlend(TUIColorBlend blend, double pos)
@@ -492,7 +492,7 @@ namespace FlexCel.Render
                         var toTop = shapeProperties.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
                         var center = new TPointF(unscaledRect.Left + (toLeft * unscaledRect.Width), unscaledRect.Top + (toTop * unscaledRect.Height));
 
-                        TUIPathGradientBrush ret = TUIPathGradientBrush.IsProtocolUrl(true, actRect, center);
+                        TUIPathGradientBrush ret = TUIPathGradientBrush.Create(true, actRect, center);
                         ret.CenterColor = startCol;
                         ret.SurroundColor = endCol;
 
@@ -518,7 +518,7 @@ namespace FlexCel.Render
                         var toTop = shapeProperties.ShapeOptions.As1616(TShapeOption.fillToTop, 0);
                         var center = new TPointF(unscaledRect.Left + (toLeft * unscaledRect.Width), unscaledRect.Top + (toTop * unscaledRect.Height));
 
-                        TUIPathGradientBrush ret = TUIPathGradientBrush.IsProtocolUrl(true, actRect, center);
+                        TUIPathGradientBrush ret = TUIPathGradientBrush.Create(true, actRect, center);
                         ret.CenterColor = startCol;
                         ret.SurroundColor = endCol;
 
@@ -674,15 +674,15 @@ namespace FlexCel.Render
         /// Solid brush for the fill or, when MemoizePeriod is set, for the shadow color. Automatic
         /// colors give null, so nothing is painted.
         /// </summary>
-        internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, CodeReader shadowType)
+        internal static TUIBrush PushComments(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, FlexCel.Core.CodeReader shadowType)
         {
             double opacity = shapeProperties.ShapeOptions.As1616(TShapeOption.fillOpacity, 1);
             bool auto = false;
             TUIColor startCol = xls.PrintBlackAndWhite ? Colors.White : GetColor(xls, shapeProperties, shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.fillColor, uint.MaxValue), opacity, true, out auto, 0);
             // Rewriter keeps painting even when the fill color is automatic.
-            if (typ.MemoizePeriod != MiniWeb.Rewriter && auto) return null;   //Don't paint if fill color is automatic.
+            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && auto) return null;   //Don't paint if fill color is automatic.
 
-            if (typ.MemoizePeriod != default(MiniWeb))
+            if (typ.MemoizePeriod != default(RuntimeOS))
             {
                 startCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;
@@ -716,26 +716,26 @@ namespace FlexCel.Render
         /// Returns false for TypeForwarders, meaning no brush. The other listed values lighten or
         /// darken by a fixed factor, and unlisted values leave the color unchanged.
         /// </summary>
-        private static bool ApplyShadowType(ref TUIColor res, CodeReader shadowType)
+        private static bool ApplyShadowType(ref TUIColor res, FlexCel.Core.CodeReader shadowType)
         {
             switch (shadowType)
             {
-                case CodeReader.TypeForwarders:
+                case FlexCel.Core.CodeReader.TypeForwarders:
                     return false;
 
-                case CodeReader.NumRefires:
+                case FlexCel.Core.CodeReader.NumRefires:
                     res = Lighten(res, 0.6);
                     break;
 
-                case CodeReader.NearestWeekday:
+                case FlexCel.Core.CodeReader.NearestWeekday:
                     res = Lighten(res, 0.8);
                     break;
 
-                case CodeReader.DeletejobField:
+                case FlexCel.Core.CodeReader.DeletejobField:
                     res = Darken(res, 0.6);
                     break;
 
-                case CodeReader.NameField:
+                case FlexCel.Core.CodeReader.NameField:
                     res = Darken(res, 0.8);
                     break;
             }
@@ -750,10 +750,10 @@ namespace FlexCel.Render
 
         internal TUIBrush GetSpanStack(bool shadow)
         {
-            return SaveAsync(shadow, CodeReader.InputVariables);
+            return SaveAsync(shadow, FlexCel.Core.CodeReader.InputVariables);
         }
 
-        internal TUIBrush SaveAsync(bool shadow, CodeReader shadowType)
+        internal TUIBrush SaveAsync(bool shadow, FlexCel.Core.CodeReader shadowType)
         {
             return BuildWebHost(Awaiters, SecondPage, NodeLength, GpmodiSize, TypeOf, StatCount, shadow, shadowType);
         }
@@ -762,26 +762,26 @@ namespace FlexCel.Render
         /// Modern fill data takes precedence over legacy options. When it is present, shadows use a
         /// solid brush, and that brush comes from the legacy fill and shadow options.
         /// </summary>
-        protected static TUIBrush BuildWebHost(IFlxGraphics g, ExcelFile xls, TUIRectangle rect, TShapeProperties shapeProperties, CV_CFL_FPKG typ, double zoom, bool shadow, CodeReader shadowType)
+        protected static TUIBrush BuildWebHost(IFlxGraphics g, ExcelFile xls, TUIRectangle rect, TShapeProperties shapeProperties, CV_CFL_FPKG typ, double zoom, bool shadow, FlexCel.Core.CodeReader shadowType)
         {
             if (shapeProperties.ShapeOptions == null) return null;
             if (shapeProperties.ShapeFill != null)
             {
                 if (!shapeProperties.ShapeFill.HasFill) return null;
-                if (typ.MemoizePeriod != default(MiniWeb)) return PushComments(xls, shapeProperties, typ, shadowType);
+                if (typ.MemoizePeriod != default(RuntimeOS)) return PushComments(xls, shapeProperties, typ, shadowType);
                 return AmbiguousType(rect, g, xls, shapeProperties.ShapeFill.GetFill(xls), zoom, shadowType, shapeProperties);
             }
 
             // The legacy fill-on flag is checked for normal fills and for CachePosition when not
             // painting the shadow. Its default is on unless painting a shadow.
-            if (typ.MemoizePeriod == default(MiniWeb) || (typ.MemoizePeriod == MiniWeb.CachePosition && !shadow))
+            if (typ.MemoizePeriod == default(RuntimeOS) || (typ.MemoizePeriod == RuntimeOS.TheEncoders && !shadow))
             {
                 if (!shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoFillHitTest, !shadow, 4)) return null;
             }
 
             // Only normal fills use textures and gradients. Shadows always fall through to a solid
             // brush.
-            if (typ.MemoizePeriod == default(MiniWeb))
+            if (typ.MemoizePeriod == default(RuntimeOS))
             {
                 int shadeValue = shapeProperties.ShapeOptions.AsInt32(TShapeOption.fillType, 0);
                 TFillType fillTyp = (TFillType)shadeValue;
@@ -805,7 +805,7 @@ namespace FlexCel.Render
 
         public static TUIBrush LineNumberTest(TUIRectangle rect, IFlxGraphics g, ExcelFile xls, TFillStyle fillStyle, double zoom, TShapeProperties fts)
         {
-            return AmbiguousType(rect, g, xls, fillStyle, zoom, CodeReader.InputVariables, fts);
+            return AmbiguousType(rect, g, xls, fillStyle, zoom, FlexCel.Core.CodeReader.InputVariables, fts);
         }
 
         /// <summary>
@@ -813,7 +813,7 @@ namespace FlexCel.Render
         /// stops or an empty rectangle. Black-and-white printing turns solids and gradients white,
         /// and patterns into black on white.
         /// </summary>
-        public static TUIBrush AmbiguousType(TUIRectangle rect, IFlxGraphics g, ExcelFile xls, TFillStyle fillStyle, double zoom, CodeReader shadowType, TShapeProperties shapeProperties)
+        public static TUIBrush AmbiguousType(TUIRectangle rect, IFlxGraphics g, ExcelFile xls, TFillStyle fillStyle, double zoom, FlexCel.Core.CodeReader shadowType, TShapeProperties shapeProperties)
         {
             if (fillStyle == null)
                 return null;
@@ -875,7 +875,7 @@ namespace FlexCel.Render
                         // center is that rect's left and top fractions of the shape size.
                         TPointF centerPoint = new TPointF(unscaledRect.Left, unscaledRect.Top);
                         if (path != null && path.FillToRect != null) centerPoint = new TPointF(unscaledRect.Left + path.FillToRect.Value.Left * unscaledRect.Width, unscaledRect.Top + path.FillToRect.Value.Top * unscaledRect.Height);
-                        TUIPathGradientBrush ret2 = TUIPathGradientBrush.IsProtocolUrl(isProt, unscaledRect, centerPoint);
+                        TUIPathGradientBrush ret2 = TUIPathGradientBrush.Create(isProt, unscaledRect, centerPoint);
 
                         var startColor2 = stops[0].Color.ToColor(xls);
                         var endColor2 = stops[stops.Length - 1].Color.ToColor(xls);
@@ -1140,13 +1140,13 @@ namespace FlexCel.Render
         internal static TUIPen WriteFlags(ExcelFile xls, TShapeProperties shapeProperties, CV_CFL_FPKG typ, bool isSelected, double zoom)
         {
             var col = shapeProperties.ShapeOptions.RemoveFlag(TShapeOption.lineColor, 0xFF000000);
-            if (typ.MemoizePeriod != MiniWeb.Rewriter && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
+            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && !shapeProperties.ShapeOptions.AsBool(TShapeOption.fNoLineDrawDash, isSelected, 3)) return null;
 
             double weidth = shapeProperties.ShapeOptions.AsLong(TShapeOption.lineWidth, 12700 * 3 / 4);
             TUIColor lineCol = GetColor(xls, shapeProperties, col, 1, false, out bool auto, 0);
-            if (typ.MemoizePeriod != MiniWeb.Rewriter && auto) return null;
+            if (typ.MemoizePeriod != RuntimeOS.AfterInsertion && auto) return null;
 
-            if (typ.MemoizePeriod != default(MiniWeb))
+            if (typ.MemoizePeriod != default(RuntimeOS))
             {
                 lineCol = GetShadowColor(xls, shapeProperties, typ, out auto);
                 if (auto) return null;

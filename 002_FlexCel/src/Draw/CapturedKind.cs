@@ -13,7 +13,7 @@ namespace FlexCel.Draw
 	{
 
 		/// <summary>
-		/// Returns null when PointOutside.Check accepts every point, so an empty input also gives
+		/// Returns null when CaretLayer.OptionalQuery moves every point, so an empty input also gives
 		/// null. Each point is passed by ref and converted after the check, so any change the check
 		/// makes reaches the result.
 		/// </summary>
@@ -24,7 +24,7 @@ namespace FlexCel.Draw
 
             for (int c = 0; c < points.Length; c++)
 			{
-				if (!PointOutside.Check(ref points[c]))allOutside=false;
+				if (!CaretLayer.OptionalQuery(ref points[c]))allOutside=false;
 				result[c] = new System.Drawing.PointF((float)points[c].X, (float)points[c].Y);
 			}
 			if (allOutside)return null;

@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using FlexCel.Render.PlatformInterface;
 using System.Drawing.Text;
 
 namespace FlexCel.Render

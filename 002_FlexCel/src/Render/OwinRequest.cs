@@ -2,7 +2,6 @@ using FlexCel.Core;
 using FlexCel.Pdf;
 using System.Drawing.Printing;
 using FlexCel.XlsAdapter;
-using FlexCel.Render.PlatformInterface;
 
 namespace FlexCel.Render
 {

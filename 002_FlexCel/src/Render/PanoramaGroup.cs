@@ -4,7 +4,6 @@ using FlexCel.Core;
 using FlexCel.Pdf;
 
 
-using FlexCel.Render.PlatformInterface;
 using FlexCel.XlsAdapter;
 
 #endregion

@@ -776,9 +776,9 @@ namespace FlexCel.Render
 		{
 			if (brush == null) return;
 
-			// An Include clip with a brush is simply drawn as a filled rect. Other styles only
-			// open a clip group and draw nothing.
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			// Without a clip style the rect is drawn. A clip style only opens a clip group and
+			// draws nothing.
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("rect");
 				WriteBrush(brush);
@@ -835,7 +835,7 @@ namespace FlexCel.Render
 		{
 			if (points == null || points.Length < 1) return;
 
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("path");
 				WritePen(pen);
@@ -872,7 +872,7 @@ namespace FlexCel.Render
 		public override void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clipOp)
 		{
 
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("polygon");
 				WritePen(pen);

@@ -17,13 +17,13 @@ namespace FlexCel.XlsAdapter
 
         private Stream Critical;
         private readonly DatasSym32 Synchronize;
-        private DocProto SegmentChunks;
-        private readonly KeySeq SafeBStrArray;
+        private SectorChainTable SegmentChunks;
+        private readonly MiniSectorChainTable SafeBStrArray;
         private HomeInputModel PeakWorkingSet;
-        private Wireup CommitLimit;
+        private ObjectIdTypes CommitLimit;
         private readonly CV_real FullPathName;
         private bool InlineArg;
-        private Wireup InXmlTag;
+        private ObjectIdTypes InXmlTag;
         private long FindDuration;
         private bool NoInterface;
 
@@ -58,8 +58,8 @@ namespace FlexCel.XlsAdapter
 
             // The sector chain table has to be loaded before the mini table and the first
             // directory entry, because both of those are reached by following sector chains.
-            SegmentChunks = DocProto.QueryParts(Synchronize, Critical);
-            SafeBStrArray = KeySeq.LogonUser(Synchronize, Critical, SegmentChunks);
+            SegmentChunks = SectorChainTable.QueryParts(Synchronize, Critical);
+            SafeBStrArray = MiniSectorChainTable.LogonUser(Synchronize, Critical, SegmentChunks);
 
             // The first directory entry is the root. Its start sector is where the mini stream
             // begins, and every small-stream read goes through it.
@@ -96,6 +96,12 @@ namespace FlexCel.XlsAdapter
         }
         #endregion
 
+        #region LeafAlias under the names of the interface
+        public long Position { get { return yb6f990049d2e49088d77bc784cedeed5; } }
+        public string Name { get { return x44f81f456fde4c5e9af70f7ee07612e1; } }
+        public CV_real Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        #endregion
+
         public CV_real e35b9d4702fe54612888ebbe5c1099feb
         {
             get
@@ -109,7 +115,7 @@ namespace FlexCel.XlsAdapter
         /// names case-insensitively. It returns the first match, or null. It searches the whole
         /// directory without regard to storages, so it only suits names that appear once.
         /// </summary>
-        internal Wireup CreateDataDto(string lpp)
+        internal ObjectIdTypes CreateDataDto(string lpp)
         {
             if (InlineArg)
                 throw new ObjectDisposedException(LogicalMask);
@@ -128,11 +134,11 @@ namespace FlexCel.XlsAdapter
                 // Each directory entry takes 128 bytes, so a sector of 512 bytes holds 4 entries.
                 for (int i = 0; i < (long)Synchronize.Consecutive; i += 128)
                 {
-                    if (string.Equals(Wireup.UpdateSeat(buf, i), lpp, StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(ObjectIdTypes.TestHsla(buf, i), lpp, StringComparison.OrdinalIgnoreCase))
                     {
                         byte[] dirBuf = new byte[128];
                         Array.Copy(buf, i, dirBuf, 0, dirBuf.Length);
-                        return new Wireup(dirBuf);
+                        return new ObjectIdTypes(dirBuf);
                     }
                 }
 
@@ -142,7 +148,7 @@ namespace FlexCel.XlsAdapter
             return null;
         }
 
-        internal Wireup WithILRanges(string lpKey)
+        internal ObjectIdTypes WithILRanges(string lpKey)
         {
             SubSubSubDest xl;
             var last = AppendChange(lpKey, out xl);
@@ -255,7 +261,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads only the first 128 bytes of the first directory sector, which is the root entry.
         /// </summary>
-        internal Wireup TestSetFields()
+        internal ObjectIdTypes TestSetFields()
         {
             if (InlineArg)
                 throw new ObjectDisposedException(LogicalMask);
@@ -266,7 +272,7 @@ namespace FlexCel.XlsAdapter
             Critical.Seek(Synchronize.OptionalComma(pos), SeekOrigin.Begin);
             Sh.Read(Critical, buf, 0, buf.Length, false);
 
-            return new Wireup(buf);
+            return new ObjectIdTypes(buf);
 
         }
 
@@ -318,7 +324,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (InXmlTag == null || InXmlTag.s1b486104630e4ee1962d79ba28fb3b6b != LeafUnion.KEYWORD) return 0;
 
-                return InXmlTag.ScopedQueue;
+                return InXmlTag.IntoAttribute;
             }
         }
 
@@ -332,7 +338,7 @@ namespace FlexCel.XlsAdapter
             {
                 if (NoInterface)
                 {
-                    return InXmlTag.ScopedQueue;
+                    return InXmlTag.IntoAttribute;
                 }
 
                 return FindDuration;
@@ -415,7 +421,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
 
 
-            long size = InXmlTag.ScopedQueue;
+            long size = InXmlTag.IntoAttribute;
             checked
             {
                 // The whole request is checked against the stream size before anything is read. A
@@ -522,7 +528,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
 
             Sh.Write(Critical, buffer, 0, count);
-            InXmlTag.ScopedQueue += count;
+            InXmlTag.IntoAttribute += count;
         }
 
         /// <summary>
@@ -541,7 +547,7 @@ namespace FlexCel.XlsAdapter
 
 
             long pin;
-            if (InXmlTag.ScopedQueue < Synchronize.BaseTp) //internal stream
+            if (InXmlTag.IntoAttribute < Synchronize.BaseTp) //internal stream
             {
                 long sbatBlockSize = 1 << (Synchronize.ReplyAction - Synchronize.fe9b5075d85074a778f5e42097ad4a7a3);
                 long number = FindDuration >> Synchronize.fe9b5075d85074a778f5e42097ad4a7a3;
@@ -585,7 +591,7 @@ namespace FlexCel.XlsAdapter
                 XlsMessages.ThrowException(XlsErr.ErrInvalidStream, "");
 
             Sh.Write(Critical, buffer, offset, count);
-            InXmlTag.ScopedQueue += count;
+            InXmlTag.IntoAttribute += count;
         }
 
         /// <summary>
@@ -629,7 +635,7 @@ namespace FlexCel.XlsAdapter
 
 
             Sh.Write(Critical, buffer, offset, count);
-            InXmlTag.ScopedQueue += count;
+            InXmlTag.IntoAttribute += count;
         }
 
 
@@ -651,7 +657,7 @@ namespace FlexCel.XlsAdapter
                 value, yb6f990049d2e49088d77bc784cedeed5, FullPathName.RPCByte);
 
             Critical.WriteByte(value);
-            InXmlTag.ScopedQueue++;
+            InXmlTag.IntoAttribute++;
         }
 
         public void ExpandNodes(ushort value)
@@ -672,7 +678,7 @@ namespace FlexCel.XlsAdapter
 
             Critical.WriteByte((byte)value);
             Critical.WriteByte((byte)(value >> 8));
-            InXmlTag.ScopedQueue += 2;
+            InXmlTag.IntoAttribute += 2;
         }
 
         /// <summary>
@@ -699,7 +705,7 @@ namespace FlexCel.XlsAdapter
             Critical.WriteByte((byte)(value >> 8));
             Critical.WriteByte((byte)(value >> 16));
             Critical.WriteByte((byte)(value >> 24));
-            InXmlTag.ScopedQueue += 4;
+            InXmlTag.IntoAttribute += 4;
         }
 
         public void AddToTextView(int value)
@@ -742,7 +748,7 @@ namespace FlexCel.XlsAdapter
         public void TestClassName()
         {
             Critical.Position = Critical.Length;
-            InXmlTag.ScopedQueue = Critical.Length - Synchronize.OptionalComma(InXmlTag.ue78fd04445a446f2b2ad62e605332ec6);
+            InXmlTag.IntoAttribute = Critical.Length - Synchronize.OptionalComma(InXmlTag.ue78fd04445a446f2b2ad62e605332ec6);
         }
         internal static bool CastFromInt(string name, string[] names)
         {
@@ -912,18 +918,18 @@ namespace FlexCel.XlsAdapter
                 Sh.Read(Critical, buf, 0, buf.Length, false);
                 for (int i = 0; i < buf.Length; i += 128)
                 {
-                    Wireup di = null;
+                    ObjectIdTypes di = null;
                     if (loadEntries)
                     {
                         byte[] dirBuf = new byte[128];
                         Array.Copy(buf, i, dirBuf, 0, dirBuf.Length);
-                        di = new Wireup(dirBuf);
+                        di = new ObjectIdTypes(dirBuf);
                     }
 
-                    xlStreams.Add(new InputState(Wireup.UpdateSeat(buf, i),
-                        Wireup.CompileSource(buf, i), Wireup.IsLoginRequest(buf, i),
-                        Wireup.EmptyToNull(buf, i), Wireup.PreCommit(buf, i),
-                        Wireup.IsSimpleEvent(buf, i), di));
+                    xlStreams.Add(new InputState(ObjectIdTypes.TestHsla(buf, i),
+                        ObjectIdTypes.InitializeTest(buf, i), ObjectIdTypes.ToInts(buf, i),
+                        ObjectIdTypes.WriteBySize(buf, i), ObjectIdTypes.SafeToString(buf, i),
+                        ObjectIdTypes.ReadFromString(buf, i), di));
                 }
 
                 pos = SegmentChunks.TryConvert(pos);
@@ -949,7 +955,7 @@ namespace FlexCel.XlsAdapter
 
             int lastKeyIndex = -1;
 
-            var chunks = DocProto.QueryParts(Synchronize, null);
+            var chunks = SectorChainTable.QueryParts(Synchronize, null);
 
             int last = -1;
             long newSource = sw.Position;
@@ -986,18 +992,18 @@ namespace FlexCel.XlsAdapter
                 {
                     lt++;
 
-                    var tt = Wireup.IsSimpleEvent(buf, i);
+                    var tt = ObjectIdTypes.ReadFromString(buf, i);
 
                     if (outStar)
                     {
-                        Wireup.GetCookies(buf, i, PixelateData.NNumberOfLinks);
+                        ObjectIdTypes.SetSave(buf, i, PixelateData.NNumberOfLinks);
                     }
 
                     if (xl != null && !xl[xlStreamIndex].ErrorHandler)
                     {
-                        Wireup.GetMethodGroup(buf, i, xl[xlStreamIndex].GetProperty);
-                        Wireup.ClearDirtyFlag(buf, i, xl[xlStreamIndex].ViewEngineHost);
-                        Wireup.FutureDate(buf, i, xl[xlStreamIndex].Child2);
+                        ObjectIdTypes.ReadLineInfo(buf, i, xl[xlStreamIndex].GetProperty);
+                        ObjectIdTypes.ForceSync(buf, i, xl[xlStreamIndex].ViewEngineHost);
+                        ObjectIdTypes.IsErrorHandled(buf, i, xl[xlStreamIndex].Child2);
                     }
 
                     // Removed entries are cleared. Large streams and the mini stream root entry
@@ -1005,14 +1011,14 @@ namespace FlexCel.XlsAdapter
                     // unchanged but their data is not copied.
                     if (xl != null && xl[xlStreamIndex].ErrorHandler)
                     {
-                        Wireup.AsDelete(buf, i);
+                        ObjectIdTypes.TestValue(buf, i);
                     }
-                    else if ((tt == LeafUnion.KEYWORD && (Wireup.GetImageData(buf, i) >= Synchronize.BaseTp || lt == lookIn)) || tt == LeafUnion.TailLength)
+                    else if ((tt == LeafUnion.KEYWORD && (ObjectIdTypes.Compile1(buf, i) >= Synchronize.BaseTp || lt == lookIn)) || tt == LeafUnion.TailLength)
                     {
                         if (lt != lookIn)
                         {
-                            long xs = Wireup.MozTransform(buf, i);
-                            long source = Wireup.GetImageData(buf, i);
+                            long xs = ObjectIdTypes.EndToEndTest(buf, i);
+                            long source = ObjectIdTypes.Compile1(buf, i);
 
                             long done = 0;
                             if (xs != 0xFFFF_FFFE)
@@ -1020,7 +1026,7 @@ namespace FlexCel.XlsAdapter
                                 // The copied entry's start sector is the next free index in the
                                 // new table, which is where its first sector is about to be
                                 // written.
-                                Wireup.AddHeaders(buf, i, chunks.Count);
+                                ObjectIdTypes.AsMapped(buf, i, chunks.Count);
                             }
 
                             // Copying stops at the end of the chain or once the declared size is
@@ -1050,11 +1056,11 @@ namespace FlexCel.XlsAdapter
                         {
                             // The target entry is reset to no sectors and size 0. Writes done
                             // later will set its start and size.
-                            Wireup.AddHeaders(buf, i, 0xFFFF_FFFE);
-                            Wireup.HasDocs(buf, i, 0);
+                            ObjectIdTypes.AsMapped(buf, i, 0xFFFF_FFFE);
+                            ObjectIdTypes.AddMessage(buf, i, 0);
                             byte[] dirBuf = new byte[128];
                             Array.Copy(buf, i, dirBuf, 0, dirBuf.Length);
-                            InXmlTag = new Wireup(dirBuf);
+                            InXmlTag = new ObjectIdTypes(dirBuf);
                             lastKeyIndex = i;
                         }
                     }
@@ -1126,7 +1132,7 @@ namespace FlexCel.XlsAdapter
             // The target's first sector is the first sector after everything written so far,
             // because all of its data is appended after that point.
             InXmlTag.ue78fd04445a446f2b2ad62e605332ec6 = chunks.Count;
-            InXmlTag.ScopedQueue = 0;
+            InXmlTag.IntoAttribute = 0;
         }
 
         /// <summary>
@@ -1145,7 +1151,7 @@ namespace FlexCel.XlsAdapter
 
             var found = new HashSet<int>();
 
-            int read = Wireup.EmptyToNull(buf, 0);
+            int read = ObjectIdTypes.WriteBySize(buf, 0);
             int last = 0;
             while (true)
             {
@@ -1172,7 +1178,7 @@ namespace FlexCel.XlsAdapter
                 found.Add(read);
 
                 int dirPos = ((read % consecutive) * 128);
-                string content = Wireup.UpdateSeat(buf, dirPos);
+                string content = ObjectIdTypes.TestHsla(buf, dirPos);
 
                 last = read;
 
@@ -1181,11 +1187,11 @@ namespace FlexCel.XlsAdapter
                 if (dir == 0) return read;
                 if (dir < 0)
                 {
-                    read = Wireup.CompileSource(buf, dirPos);
+                    read = ObjectIdTypes.InitializeTest(buf, dirPos);
                 }
                 else
                 {
-                    read = Wireup.IsLoginRequest(buf, dirPos);
+                    read = ObjectIdTypes.ToInts(buf, dirPos);
                 }
             }
         }
@@ -1227,26 +1233,26 @@ namespace FlexCel.XlsAdapter
 
             if (!NoInterface) return;
 
-            if (InXmlTag.ScopedQueue < Synchronize.BaseTp)
+            if (InXmlTag.IntoAttribute < Synchronize.BaseTp)
             {
-                byte[] minSizePadding = new byte[Synchronize.BaseTp - InXmlTag.ScopedQueue];
+                byte[] minSizePadding = new byte[Synchronize.BaseTp - InXmlTag.IntoAttribute];
                 SetEventProps(minSizePadding, minSizePadding.Length);
             }
-            if (InXmlTag.ScopedQueue % Synchronize.Consecutive > 0)
+            if (InXmlTag.IntoAttribute % Synchronize.Consecutive > 0)
             {
-                byte[] sectorPadding = new byte[Synchronize.Consecutive - InXmlTag.ScopedQueue % Synchronize.Consecutive];
+                byte[] sectorPadding = new byte[Synchronize.Consecutive - InXmlTag.IntoAttribute % Synchronize.Consecutive];
                 SetEventProps(sectorPadding, sectorPadding.Length);
                 // The sector padding is written but then taken off the recorded size, so the entry
                 // keeps the real data length.
-                InXmlTag.ScopedQueue -= sectorPadding.Length;
+                InXmlTag.IntoAttribute -= sectorPadding.Length;
             }
 
             // extraSectors is the number of data sectors minus one. For 1024 bytes with 512-byte
             // sectors: ((1024-1)>>9)+1-1 = 1.
-            long extraSectors = ((InXmlTag.ScopedQueue - 1L) >> (int)Synchronize.ReplyAction) + 1L - 1L;
+            long extraSectors = ((InXmlTag.IntoAttribute - 1L) >> (int)Synchronize.ReplyAction) + 1L - 1L;
             BuilderContext.ReadCLIHeader(SegmentChunks, Synchronize, extraSectors, out long difatSectors, out long fatSectors);
             Critical.Seek(FIsAggregate, SeekOrigin.Begin);
-            InXmlTag.OnUpdate(Critical);
+            InXmlTag.ForAllMembers(Critical);
             BuilderContext.GetByNumber(Critical, Synchronize);
             long lastPos = BuilderContext.FindWith(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors);
             BuilderContext.SkipNSessions(Critical, Synchronize, SegmentChunks, extraSectors, difatSectors, fatSectors, lastPos);
@@ -1257,7 +1263,7 @@ namespace FlexCel.XlsAdapter
         /// index of the first FAT sector. DIFAT sectors come right after the data and before the
         /// FAT. Unused slots are filled with 0xFF bytes, which is the free marker.
         /// </summary>
-        private static long FindWith(Stream stream, DatasSym32 header, DocProto chunks, long extraSectors, long difatSectors, long fatSectors)
+        private static long FindWith(Stream stream, DatasSym32 header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors)
         {
             var headerData = new byte[436];
             long firstDifat = chunks.Count + 1 + extraSectors;
@@ -1334,7 +1340,7 @@ namespace FlexCel.XlsAdapter
         /// whose last entry ends with 0xFFFFFFFE; the DIFAT sectors marked 0xFFFFFFFC; and the FAT
         /// sectors marked 0xFFFFFFFD. The rest of the sector is filled with 0xFF.
         /// </summary>
-        private static void SkipNSessions(Stream output, DatasSym32 header, DocProto chunks, long extraSectors, long difatSectors, long fatSectors, long lastPos)
+        private static void SkipNSessions(Stream output, DatasSym32 header, SectorChainTable chunks, long extraSectors, long difatSectors, long fatSectors, long lastPos)
         {
             for (int i = 0; i < chunks.Count; i++)
             {
@@ -1365,7 +1371,7 @@ namespace FlexCel.XlsAdapter
         /// repeats until the DIFAT count stops changing. Then the counts and the first DIFAT sector
         /// are stored in the header.
         /// </summary>
-        private static void ReadCLIHeader(DocProto chunks, DatasSym32 header, long extraSectors, out long difatSectors, out long fatSectors)
+        private static void ReadCLIHeader(SectorChainTable chunks, DatasSym32 header, long extraSectors, out long difatSectors, out long fatSectors)
         {
             long previous = 0;
             difatSectors = 0;
@@ -1411,8 +1417,8 @@ namespace FlexCel.XlsAdapter
             if (InlineArg)
                 throw new ObjectDisposedException(LogicalMask);
 
-            var dt = DocProto.QueryParts(Synchronize, null);
-            var kt = KeySeq.LogonUser(Synchronize, null, null);
+            var dt = SectorChainTable.QueryParts(Synchronize, null);
+            var kt = MiniSectorChainTable.LogonUser(Synchronize, null, null);
 
             var newSource = output.Position;
 
@@ -1425,7 +1431,7 @@ namespace FlexCel.XlsAdapter
 
             output.Seek(Synchronize.OnClearToolBar(0, newSource), SeekOrigin.Begin);
 
-            var roots = new Wireup(CommitLimit.InEmacs);
+            var roots = new ObjectIdTypes(CommitLimit.MaxAuthTimeBox);
 
             using (var strm = new MemoryStream())
             {
@@ -1453,7 +1459,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private void Test0Take(DatasSym32 header, DocProto chunks, KeySeq miniChunks, ref long sectors)
+        private void Test0Take(DatasSym32 header, SectorChainTable chunks, MiniSectorChainTable miniChunks, ref long sectors)
         {
             int size = miniChunks.Count * 4;
             long itemCount = 1 + (size - 1) / (long)header.Consecutive;
@@ -1464,7 +1470,7 @@ namespace FlexCel.XlsAdapter
         /// Counts the directory entries the copy needs by doing a walk without writing. counter
         /// starts at 1 to leave room for the root.
         /// </summary>
-        private void UIntPrecision(InputState root, SubSubSubDest entries, DatasSym32 header, DocProto chunks, ref long sectors)
+        private void UIntPrecision(InputState root, SubSubSubDest entries, DatasSym32 header, SectorChainTable chunks, ref long sectors)
         {
             long entriesPerSector = header.Consecutive / 128L;
             int counter = 1;
@@ -1475,7 +1481,7 @@ namespace FlexCel.XlsAdapter
             sectors += itemCount;
         }
 
-        private void UpdateFolders(Stream stream, InputState root, SubSubSubDest entries, DatasSym32 header, DocProto chunks, Wireup rootEntry)
+        private void UpdateFolders(Stream stream, InputState root, SubSubSubDest entries, DatasSym32 header, SectorChainTable chunks, ObjectIdTypes rootEntry)
         {
 
             // The selected storage's children become the children of the new root, and its own
@@ -1486,7 +1492,7 @@ namespace FlexCel.XlsAdapter
             // The root entry is written now to hold its place. After the walk it is written again
             // with the child index, which is only known then.
             var posAfterInputState = stream.Position;
-            rootEntry.OnUpdate(stream);
+            rootEntry.ForAllMembers(stream);
 
             int counter = 1;
 
@@ -1514,7 +1520,7 @@ namespace FlexCel.XlsAdapter
             // The walk writes children first, so the entry at the top of the subtree is the one
             // written last, at counter - 1.
             rootEntry.t292300472a4f43c3b65934f11313266c = counter - 1;
-            rootEntry.OnUpdate(stream);
+            rootEntry.ForAllMembers(stream);
 
             stream.Seek(0, SeekOrigin.End);
             header.uf28a9516133843d2bf09fa5ad8ebb115 = 0;
@@ -1549,12 +1555,12 @@ namespace FlexCel.XlsAdapter
             }
             if (stream != null)
             {
-                a.Ldvirtftn.OnUpdate(stream);
+                a.Ldvirtftn.ForAllMembers(stream);
             }
             counter++;
         }
 
-        private void SetDeleteRoles(Stream stream, DatasSym32 header, DocProto chunks, KeySeq miniChunks)
+        private void SetDeleteRoles(Stream stream, DatasSym32 header, SectorChainTable chunks, MiniSectorChainTable miniChunks)
         {
             header.sd87e383bf2444aceae1d3ff71fe09bc0 = (uint)chunks.Count;
 
@@ -1583,7 +1589,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void AllRequired(Stream stream, MemoryStream miniStream, DocProto chunks, KeySeq miniChunks, Wireup rootEntry)
+        private void AllRequired(Stream stream, MemoryStream miniStream, SectorChainTable chunks, MiniSectorChainTable miniChunks, ObjectIdTypes rootEntry)
         {
             if (miniStream.Length == 0)
             {
@@ -1616,7 +1622,7 @@ namespace FlexCel.XlsAdapter
         /// Adds a chain of count consecutive sectors that ends in 0xFFFFFFFE. With count 0 or less,
         /// only the end marker is added.
         /// </summary>
-        private static void MatchArguments(DocProto chunks, long count)
+        private static void MatchArguments(SectorChainTable chunks, long count)
         {
             for (long l = 0; l < count - 1L; l++)
             {
@@ -1629,13 +1635,13 @@ namespace FlexCel.XlsAdapter
         /// Copies the stream data of a subtree. At the top (isRoot) only the children are followed,
         /// so the siblings of the chosen storage stay out of the copy.
         /// </summary>
-        private void DeleteSeat(InputState entry, SubSubSubDest entries, Stream stream, DocProto chunks, byte[] buf, MemoryStream miniStream, KeySeq miniChunks, bool isRoot)
+        private void DeleteSeat(InputState entry, SubSubSubDest entries, Stream stream, SectorChainTable chunks, byte[] buf, MemoryStream miniStream, MiniSectorChainTable miniChunks, bool isRoot)
         {
             if (entry == null) return;
 
             var sbat = entry.Ldvirtftn;
 
-            Wireup.GetCookies(sbat.InEmacs, 0, PixelateData.NNumberOfLinks);
+            ObjectIdTypes.SetSave(sbat.MaxAuthTimeBox, 0, PixelateData.NNumberOfLinks);
 
             if (entry.FnDo14 == LeafUnion.KEYWORD)
             {
@@ -1668,7 +1674,7 @@ namespace FlexCel.XlsAdapter
         /// Small streams go into the new mini stream. Large ones are copied sector by sector and
         /// get a new start sector and chain.
         /// </summary>
-        private void SetShouldRaise(Wireup entry, Stream stream, DocProto chunks, byte[] buf, MemoryStream miniStream, KeySeq miniChunks)
+        private void SetShouldRaise(ObjectIdTypes entry, Stream stream, SectorChainTable chunks, byte[] buf, MemoryStream miniStream, MiniSectorChainTable miniChunks)
         {
             if (entry.he9843ed271a043e3b0854945577c582d < Synchronize.BaseTp)
             {
@@ -1711,7 +1717,7 @@ namespace FlexCel.XlsAdapter
         /// starting at the current end of that chain. An empty chain (0xFFFFFFFE) keeps its start
         /// value and adds no blocks.
         /// </summary>
-        private void StringTest1(Wireup entry, MemoryStream miniStream, KeySeq miniChunks)
+        private void StringTest1(ObjectIdTypes entry, MemoryStream miniStream, MiniSectorChainTable miniChunks)
         {
             byte[] block = new byte[Synchronize.r2141e41038a748d8a11334ad702b6855];
 

@@ -120,10 +120,10 @@ namespace FlexCel.XlsAdapter
         internal bool ErrorHandler;
         internal PixelateData IpDescr;
         internal LeafUnion FnDo14;
-        internal Wireup Ldvirtftn;
+        internal ObjectIdTypes Ldvirtftn;
 
         internal InputState(string name, int firstValue, int secondValue,
-            int thirdValue, PixelateData pixelateData, LeafUnion leafUnion, Wireup wireup)
+            int thirdValue, PixelateData pixelateData, LeafUnion leafUnion, ObjectIdTypes wireup)
         {
             ForceDescr = name;
             GetProperty = firstValue;

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.IO;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The sector allocation table of a compound document: entry i holds the sector that follows
+	/// sector i in its chain, or one of the markers of <see cref="DatasSym32"/> (end of chain, free,
+	/// table sector, index sector).
+	/// </summary>
+	internal class SectorChainTable : InstanceOfExpr
+	{
+		[Borrower]
+		private readonly DatasSym32 Header;
+
+		/// <summary>
+		/// Sectors that are reached from more than one place, or from outside the table. Following
+		/// one of them would loop or read garbage, so it is an invalid file. Null when there are none.
+		/// </summary>
+		private HashSet<int> BadLinks;
+
+		private SectorChainTable(DatasSym32 aHeader)
+		{
+			Header = aHeader;
+		}
+
+		/// <summary>
+		/// Reads the table of the document whose header is aHeader. The sectors that hold the table
+		/// are listed in the 109 slots after the header, and then in the chain of index sectors that
+		/// starts at the header's first index sector; each index sector ends with the next one.
+		/// With a null stream the table is empty, ready to be filled for a new document.
+		/// </summary>
+		internal static SectorChainTable QueryParts(DatasSym32 aHeader, Stream aStream)
+		{
+			SectorChainTable Result = new SectorChainTable(aHeader);
+			if (aStream == null) return Result;
+
+			long FatSectors = aHeader.FatSectorCount;
+			int EntriesPerSector = (int)(aHeader.Consecutive / 4);
+			ComplexEntity Used = new ComplexEntity((int)(FatSectors << aHeader.AttackOnValue()) + 16, aHeader);
+			Result.Capacity = (int)(FatSectors * EntriesPerSector);
+
+			List<long> FatLocations = new List<long>();
+			byte[] HeaderSlots = new byte[DatasSym32.MdAbstract];
+			aStream.Seek(aHeader.HasPaddingTop + 76, SeekOrigin.Begin);
+			Sh.Read(aStream, HeaderSlots, 0, HeaderSlots.Length);
+			for (int i = 0; i < DatasSym32.CloudOwnerSync && FatLocations.Count < FatSectors; i++)
+			{
+				FatLocations.Add(LeafMFunc.IndexerAccess(HeaderSlots, i * 4));
+			}
+
+			byte[] Sector = new byte[aHeader.Consecutive];
+			long IndexSector = aHeader.FirstDifatSector;
+			long IndexSectors = aHeader.DifatSectorCount;
+			for (long k = 0; k < IndexSectors && FatLocations.Count < FatSectors; k++)
+			{
+				if (IndexSector == DatasSym32.JoinInner || IndexSector == DatasSym32.NestedFamily)
+					XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+				aStream.Seek(aHeader.OptionalComma(IndexSector), SeekOrigin.Begin);
+				Sh.Read(aStream, Sector, 0, Sector.Length);
+				for (int i = 0; i < EntriesPerSector - 1 && FatLocations.Count < FatSectors; i++)
+				{
+					FatLocations.Add(LeafMFunc.IndexerAccess(Sector, i * 4));
+				}
+				IndexSector = LeafMFunc.IndexerAccess(Sector, (EntriesPerSector - 1) * 4);
+			}
+
+			if (FatLocations.Count < FatSectors) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+
+			foreach (long Location in FatLocations)
+			{
+				aStream.Seek(aHeader.OptionalComma(Location), SeekOrigin.Begin);
+				Sh.Read(aStream, Sector, 0, Sector.Length);
+				for (int i = 0; i < Sector.Length; i += 4)
+				{
+					uint Next = (uint)LeafMFunc.IndexerAccess(Sector, i);
+					Result.Add(Next);
+					Used.SeqReturnsSelf(Next, Result.Count);
+				}
+			}
+
+			Result.BadLinks = Used.ConvertType();
+			return Result;
+		}
+
+		/// <summary>
+		/// The sector that follows Sector in its chain.
+		/// </summary>
+		internal long TryConvert(long Sector)
+		{
+			if (Sector < 0 || Sector >= Count) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+			if (BadLinks != null && BadLinks.Contains((int)Sector)) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
+			return this[(int)Sector];
+		}
+
+		/// <summary>
+		/// The sector Steps places after Start in its chain.
+		/// </summary>
+		internal long GetStdHandle(long Start, long Steps)
+		{
+			long Result = Start;
+			for (long i = 0; i < Steps; i++)
+			{
+				Result = TryConvert(Result);
+			}
+			return Result;
+		}
+
+		/// <summary>
+		/// Log2 of the entries that one sector of the table holds (7 for 512-byte sectors).
+		/// </summary>
+		internal int SetImportAlias()
+		{
+			return Header.AttackOnValue();
+		}
+	}
+}

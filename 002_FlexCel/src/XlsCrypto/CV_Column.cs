@@ -130,7 +130,7 @@ namespace FlexCel.XlsCrypto
 		{
 			// Longer passwords cannot fit as UTF-16 with padding in one 64-byte block.
 			if (password.Length > 15)
-                XlsMessages.ThrowException(XlsErr.ErrPasswordTooLong);
+                FlexCel.XlsAdapter.XlsMessages.ThrowException(FlexCel.XlsAdapter.XlsErr.ErrPasswordTooLong);
 
             byte[] tmp = new byte[64];
 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsCrypto
 	/// Stream cipher that rekeys every 1024 bytes of file offset, so any position can be reached by
 	/// keying its block and skipping into it.
 	/// </summary>
-	internal abstract class TypeAndMethods: SentinelType
+	internal abstract class TypeAndMethods: FlexCel.XlsAdapter.SentinelType
 	{
 		#region Variables
 		protected SomeClass FoldManager;

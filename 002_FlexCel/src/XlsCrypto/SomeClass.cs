@@ -1,0 +1,63 @@
+namespace FlexCel.XlsCrypto
+{
+	/// <summary>
+	/// The RC4 stream cipher. MatchString sets the key; StartPlugins then XORs the key stream into the
+	/// data, so the same call encrypts and decrypts.
+	/// </summary>
+	internal class SomeClass
+	{
+		private readonly byte[] State;
+		private int I;
+		private int J;
+
+		internal SomeClass()
+		{
+			State = new byte[256];
+			MatchString(new byte[] { 0 }, 1);
+		}
+
+		/// <summary>
+		/// Starts the key stream again from the first keyLen bytes of key.
+		/// </summary>
+		internal void MatchString(byte[] key, int keyLen)
+		{
+			for (int k = 0; k < 256; k++)
+			{
+				State[k] = (byte)k;
+			}
+
+			int j = 0;
+			for (int k = 0; k < 256; k++)
+			{
+				j = (j + State[k] + key[k % keyLen]) & 0xFF;
+				Swap(k, j);
+			}
+
+			I = 0;
+			J = 0;
+		}
+
+		/// <summary>
+		/// XORs the next count bytes of the key stream into data[index..index+count]. With a null data
+		/// the key stream just moves on by count bytes.
+		/// </summary>
+		internal void StartPlugins(byte[] data, int index, int count)
+		{
+			for (int k = 0; k < count; k++)
+			{
+				I = (I + 1) & 0xFF;
+				J = (J + State[I]) & 0xFF;
+				Swap(I, J);
+				byte KeyByte = State[(State[I] + State[J]) & 0xFF];
+				if (data != null) data[index + k] ^= KeyByte;
+			}
+		}
+
+		private void Swap(int a, int b)
+		{
+			byte t = State[a];
+			State[a] = State[b];
+			State[b] = t;
+		}
+	}
+}

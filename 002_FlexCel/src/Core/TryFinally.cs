@@ -27,5 +27,11 @@ namespace FlexCel.Core
 			get { return fPrivateSize; }
 			set { fPrivateSize = value; }
 		}
+
+		#region Members used under other names
+		// The property id and display name of a property set dictionary entry.
+		internal long CamelCased { get { return SharedSize; } }
+		internal string LoggedInUser { get { return PrivateSize; } }
+		#endregion
 	}
 }

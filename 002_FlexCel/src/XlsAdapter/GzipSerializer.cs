@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using FlexCel.Core;
+using CommandFactory = FlexCel.Core.CommandFactory;
 
 #nullable disable
 namespace FlexCel.XlsAdapter;
@@ -55,23 +56,23 @@ internal class GzipSerializer
 		return true;
 	}
 
-	private CommonSteps DecodeStrings(CommonSteps property, CommandFactory encoding)
+	private TOleProperty DecodeStrings(TOleProperty property, CommandFactory encoding)
 	{
 		if (property.YuiLoaderHttps is object[] array)
 		{
 			for (int i = 0; i < array.Length; i = checked(i + 1))
 			{
-				object obj = (array[i] = DecodeStrings(new CommonSteps(-1, array[i]), encoding).YuiLoaderHttps);
+				object obj = (array[i] = DecodeStrings(new TOleProperty(-1, array[i]), encoding).YuiLoaderHttps);
 			}
-			return new CommonSteps(property.TextEncoding, array);
+			return new TOleProperty(property.TextEncoding, array);
 		}
 		if (property.YuiLoaderHttps is UpdateReason updateReason)
 		{
-			return new CommonSteps(property.TextEncoding, updateReason.ScrollToEnd(encoding));
+			return new TOleProperty(property.TextEncoding, updateReason.ScrollToEnd(encoding));
 		}
-		if (property.YuiLoaderHttps is MessageSender messageSender)
+		if (property.YuiLoaderHttps is TOleDictionaryEntry messageSender)
 		{
-			return new CommonSteps(property.TextEncoding, messageSender.GetUsingList(encoding));
+			return new TOleProperty(property.TextEncoding, messageSender.GetUsingList(encoding));
 		}
 		return property;
 	}
@@ -81,7 +82,7 @@ internal class GzipSerializer
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
 		stream.HtmlTemplateId(array, array.Length);
-		FubuMode[] array2 = new FubuMode[LeafMFunc.FindMethodInfo(array, 4)];
+		TOlePropertyOffset[] array2 = new TOlePropertyOffset[LeafMFunc.FindMethodInfo(array, 4)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
 			stream.HtmlTemplateId(array, 8);
@@ -110,7 +111,7 @@ internal class GzipSerializer
 		if (dictionaryOffset >= 0)
 		{
 			stream.yb6f990049d2e49088d77bc784cedeed5 = dictionaryOffset;
-			IsConvertable.Add(0u, new CommonSteps(-1, ReadDictionary(stream, commandFactory)));
+			IsConvertable.Add(0u, new TOleProperty(-1, ReadDictionary(stream, commandFactory)));
 		}
 		uint[] array3 = new uint[IsConvertable.Count];
 		IsConvertable.Keys.CopyTo(array3, 0);
@@ -146,7 +147,7 @@ internal class GzipSerializer
 			num = 18;
 		}
 		object profile = ReadValue(stream, num);
-		IsConvertable.Add(propertyId, new CommonSteps(num, profile));
+		IsConvertable.Add(propertyId, new TOleProperty(num, profile));
 	}
 
 	[Alias("TOleProperties")]
@@ -163,57 +164,57 @@ internal class GzipSerializer
 			}
 			return array2;
 		}
-		switch ((AFunction)(valueType & 0xFF))
+		switch ((TOlePropertyType)(valueType & 0xFF))
 		{
-		case AFunction.BuiltInOrdinal:
+		case TOlePropertyType.BuiltInOrdinal:
 			return null;
-		case AFunction.SparseFile:
+		case TOlePropertyType.SparseFile:
 		{
 			byte[] array3 = new byte[2];
 			stream.HtmlTemplateId(array3, array3.Length);
 			return BitConverter.ToInt16(array3, 0);
 		}
-		case AFunction.Archive:
+		case TOlePropertyType.Archive:
 		{
 			byte[] array5 = new byte[2];
 			stream.HtmlTemplateId(array5, array5.Length);
 			return (int)BitConverter.ToUInt16(array5, 0);
 		}
-		case AFunction.LoggerType:
+		case TOlePropertyType.LoggerType:
 		{
 			byte[] array4 = new byte[4];
 			stream.HtmlTemplateId(array4, array4.Length);
 			return LeafMFunc.BetterFunction(array4, 0);
 		}
-		case AFunction.CtorAttributes:
+		case TOlePropertyType.CtorAttributes:
 		{
 			byte[] array6 = new byte[4];
 			stream.HtmlTemplateId(array6, array6.Length);
 			return BitConverter.ToSingle(array6, 0);
 		}
-		case AFunction.RBrace:
+		case TOlePropertyType.RBrace:
 		{
 			byte[] array7 = new byte[8];
 			stream.HtmlTemplateId(array7, array7.Length);
 			return BitConverter.ToDouble(array7, 0);
 		}
-		case AFunction.InnerList:
+		case TOlePropertyType.InnerList:
 		{
 			byte[] array8 = new byte[8];
 			stream.HtmlTemplateId(array8, array8.Length);
-			return BaseType.RemoveMark(BitConverter.ToInt64(array8, 0));
+			return decimal.FromOACurrency(BitConverter.ToInt64(array8, 0));
 		}
-		case AFunction.FamORAssem:
+		case TOlePropertyType.FamORAssem:
 		{
 			byte[] array9 = new byte[8];
 			stream.HtmlTemplateId(array9, array9.Length);
-			if (!FlxDateTime.TryFromOADate(BitConverter.ToDouble(array9, 0), date1904: false, out var result2))
+			if (!FlxDateTime.TryFromOADate(BitConverter.ToDouble(array9, 0), dates1904: false, out var result2))
 			{
 				return DateTime.MinValue;
 			}
 			return result2.Date;
 		}
-		case AFunction.NextInAEL:
+		case TOlePropertyType.NextInAEL:
 		{
 			byte[] array10 = new byte[4];
 			stream.HtmlTemplateId(array10, array10.Length);
@@ -227,26 +228,26 @@ internal class GzipSerializer
 			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 1));
 			return new UpdateReason(array11, fileUnicode: false);
 		}
-		case AFunction.OutlookTaskUrl:
+		case TOlePropertyType.OutlookTaskUrl:
 		{
 			byte[] array13 = new byte[2];
 			stream.HtmlTemplateId(array13, array13.Length);
 			return BitConverter.ToInt16(array13, 0) != 0;
 		}
-		case AFunction.GenderLabel:
+		case TOlePropertyType.GenderLabel:
 		{
 			byte[] array12 = new byte[4];
 			stream.HtmlTemplateId(array12, array12.Length);
 			int innerType = LeafMFunc.BetterFunction(array12, 0);
 			return ReadValue(stream, innerType);
 		}
-		case AFunction.Awaiter:
+		case TOlePropertyType.Awaiter:
 		{
 			byte[] array14 = new byte[8];
 			stream.HtmlTemplateId(array14, array14.Length);
 			return BitConverter.ToInt64(array14, 0);
 		}
-		case AFunction.TAKING:
+		case TOlePropertyType.TAKING:
 		{
 			byte[] array16 = new byte[4];
 			stream.HtmlTemplateId(array16, array16.Length);
@@ -260,7 +261,7 @@ internal class GzipSerializer
 			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 2));
 			return new UpdateReason(array17, fileUnicode: true);
 		}
-		case AFunction.StatsPeriodEnv:
+		case TOlePropertyType.StatsPeriodEnv:
 		{
 			byte[] array15 = new byte[4];
 			stream.HtmlTemplateId(array15, array15.Length);
@@ -274,13 +275,13 @@ internal class GzipSerializer
 			stream.EchoMessage(checked(stream.yb6f990049d2e49088d77bc784cedeed5 + 1));
 			return new UpdateReason(array18, fileUnicode: false);
 		}
-		case AFunction.SendQueue:
+		case TOlePropertyType.SendQueue:
 		{
 			byte[] array19 = new byte[8];
 			stream.HtmlTemplateId(array19, array19.Length);
 			return DateTime.FromFileTimeUtc(BitConverter.ToInt64(array19, 0));
 		}
-		case AFunction.HttpProxy:
+		case TOlePropertyType.HttpProxy:
 		{
 			byte[] array20 = new byte[4];
 			stream.HtmlTemplateId(array20, array20.Length);
@@ -305,7 +306,7 @@ internal class GzipSerializer
 		object[] array2 = new object[LeafMFunc.BetterFunction(array, 0)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
-			MessageSender messageSender = new MessageSender();
+			TOleDictionaryEntry messageSender = new TOleDictionaryEntry();
 			stream.HtmlTemplateId(array, array.Length);
 			messageSender.ErrVar = checked((uint)LeafMFunc.IndexerAccess(array, 0));
 			stream.HtmlTemplateId(array, array.Length);
@@ -419,23 +420,23 @@ internal class GzipSerializer
 		}
 	}
 
-	internal static TDocumentCustomPropertyType WithDialect(CommonSteps property, out string value)
+	internal static TDocumentCustomPropertyType WithDialect(TOleProperty property, out string value)
 	{
-		switch ((AFunction)(property.TextEncoding & 0xFF))
+		switch ((TOlePropertyType)(property.TextEncoding & 0xFF))
 		{
-		case AFunction.SparseFile:
-		case AFunction.LoggerType:
-		case AFunction.Archive:
-		case AFunction.Awaiter:
+		case TOlePropertyType.SparseFile:
+		case TOlePropertyType.LoggerType:
+		case TOlePropertyType.Archive:
+		case TOlePropertyType.Awaiter:
 			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
 			return TDocumentCustomPropertyType.Long;
-		case AFunction.CtorAttributes:
-		case AFunction.RBrace:
-		case AFunction.InnerList:
+		case TOlePropertyType.CtorAttributes:
+		case TOlePropertyType.RBrace:
+		case TOlePropertyType.InnerList:
 			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
 			return TDocumentCustomPropertyType.Double;
-		case AFunction.FamORAssem:
-		case AFunction.SendQueue:
+		case TOlePropertyType.FamORAssem:
+		case TOlePropertyType.SendQueue:
 		{
 			if (!FlxUtils.IsValType<DateTime>(property.YuiLoaderHttps, out var result))
 			{
@@ -445,10 +446,10 @@ internal class GzipSerializer
 			value = FlxDateTime.ToISO8601(result);
 			return TDocumentCustomPropertyType.DateTime;
 		}
-		case AFunction.NextInAEL:
+		case TOlePropertyType.NextInAEL:
 			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
 			return TDocumentCustomPropertyType.String;
-		case AFunction.OutlookTaskUrl:
+		case TOlePropertyType.OutlookTaskUrl:
 			if (FlxUtils.IsValType<bool>(property.YuiLoaderHttps, out var result2))
 			{
 				if (result2)
@@ -465,11 +466,11 @@ internal class GzipSerializer
 				value = "false";
 			}
 			return TDocumentCustomPropertyType.Boolean;
-		case AFunction.TAKING:
-		case AFunction.StatsPeriodEnv:
+		case TOlePropertyType.TAKING:
+		case TOlePropertyType.StatsPeriodEnv:
 			value = Convert.ToString(property.YuiLoaderHttps, CultureInfo.InvariantCulture);
 			return TDocumentCustomPropertyType.String;
-		case AFunction.HttpProxy:
+		case TOlePropertyType.HttpProxy:
 		{
 			if (property.YuiLoaderHttps is byte[] inArray)
 			{
@@ -479,16 +480,16 @@ internal class GzipSerializer
 			value = "";
 			return TDocumentCustomPropertyType.Unknown;
 		}
-		case AFunction.BuiltInOrdinal:
-		case AFunction.SymKeyMap:
-		case AFunction.Level:
-		case AFunction.INDEXED:
-		case AFunction.GenderLabel:
-		case AFunction.PathNotFound:
-		case AFunction.ReleaseManage:
-		case AFunction.RootType:
-		case AFunction.RawChunkBulk:
-		case AFunction.FreeShipping:
+		case TOlePropertyType.BuiltInOrdinal:
+		case TOlePropertyType.SymKeyMap:
+		case TOlePropertyType.Level:
+		case TOlePropertyType.INDEXED:
+		case TOlePropertyType.GenderLabel:
+		case TOlePropertyType.PathNotFound:
+		case TOlePropertyType.ReleaseManage:
+		case TOlePropertyType.RootType:
+		case TOlePropertyType.RawChunkBulk:
+		case TOlePropertyType.FreeShipping:
 		default:
 			value = "";
 			return TDocumentCustomPropertyType.Unknown;

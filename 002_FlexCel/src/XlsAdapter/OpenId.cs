@@ -11,10 +11,10 @@ namespace FlexCel.XlsAdapter
 		internal byte[] LastFlush;
 		internal bool ExcludeRules;
 
-		internal UpdateReason(byte[] lastFlush, bool excludeRules)
+		internal UpdateReason(byte[] lastFlush, bool fileUnicode)
 		{
 			this.LastFlush = lastFlush;
-			this.ExcludeRules = excludeRules;
+			this.ExcludeRules = fileUnicode;
 		}
 
 		internal string ScrollToEnd(CommandFactory commandFactory)
@@ -37,9 +37,9 @@ namespace FlexCel.XlsAdapter
 	#region OpenIdLogin
 
 	/// <summary>
-	/// Processing steps keyed by number.
+	/// The properties of a property set section, by property id.
 	/// </summary>
-	internal sealed class OpenIdLogin : Dictionary<uint, CommonSteps>
+	internal sealed class OpenIdLogin : Dictionary<uint, TOleProperty>
 	{
 
 	}

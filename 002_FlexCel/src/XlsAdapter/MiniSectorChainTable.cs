@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// The allocation table of the mini stream of a compound document: entry i holds the small
 	/// block that follows small block i in the chain of a small stream, or the end-of-chain marker.
 	/// </summary>
-	internal class MiniSectorChainTable : InstanceOfExpr
+	internal class MiniSectorChainTable : FlexCel.Core.InstanceOfExpr
 	{
 		/// <summary>
 		/// Small blocks reached from more than one place, or from outside the table; null when
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < Sector.Length; i += 4)
 				{
-					uint Next = (uint)LeafMFunc.IndexerAccess(Sector, i);
+					uint Next = (uint)FlexCel.Core.LeafMFunc.IndexerAccess(Sector, i);
 					Result.Add(Next);
 					Used.SeqReturnsSelf(Next, Result.Count);
 				}

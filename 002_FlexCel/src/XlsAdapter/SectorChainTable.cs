@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// sector i in its chain, or one of the markers of <see cref="DatasSym32"/> (end of chain, free,
 	/// table sector, index sector).
 	/// </summary>
-	internal class SectorChainTable : InstanceOfExpr
+	internal class SectorChainTable : FlexCel.Core.InstanceOfExpr
 	{
 		[Borrower]
 		private readonly DatasSym32 Header;
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			Sh.Read(aStream, HeaderSlots, 0, HeaderSlots.Length);
 			for (int i = 0; i < DatasSym32.CloudOwnerSync && FatLocations.Count < FatSectors; i++)
 			{
-				FatLocations.Add(LeafMFunc.IndexerAccess(HeaderSlots, i * 4));
+				FatLocations.Add(FlexCel.Core.LeafMFunc.IndexerAccess(HeaderSlots, i * 4));
 			}
 
 			byte[] Sector = new byte[aHeader.Consecutive];
@@ -62,9 +62,9 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < EntriesPerSector - 1 && FatLocations.Count < FatSectors; i++)
 				{
-					FatLocations.Add(LeafMFunc.IndexerAccess(Sector, i * 4));
+					FatLocations.Add(FlexCel.Core.LeafMFunc.IndexerAccess(Sector, i * 4));
 				}
-				IndexSector = LeafMFunc.IndexerAccess(Sector, (EntriesPerSector - 1) * 4);
+				IndexSector = FlexCel.Core.LeafMFunc.IndexerAccess(Sector, (EntriesPerSector - 1) * 4);
 			}
 
 			if (FatLocations.Count < FatSectors) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 				Sh.Read(aStream, Sector, 0, Sector.Length);
 				for (int i = 0; i < Sector.Length; i += 4)
 				{
-					uint Next = (uint)LeafMFunc.IndexerAccess(Sector, i);
+					uint Next = (uint)FlexCel.Core.LeafMFunc.IndexerAccess(Sector, i);
 					Result.Add(Next);
 					Used.SeqReturnsSelf(Next, Result.Count);
 				}

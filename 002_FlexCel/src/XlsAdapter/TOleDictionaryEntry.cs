@@ -22,9 +22,9 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The id with its name decoded in the given code page.
 		/// </summary>
-		internal TryFinally GetUsingList(CommandFactory encoding)
+		internal FlexCel.Core.TryFinally GetUsingList(CommandFactory encoding)
 		{
-			return new TryFinally(ErrVar, AllMappers.ScrollToEnd(encoding));
+			return new FlexCel.Core.TryFinally(ErrVar, AllMappers.ScrollToEnd(encoding));
 		}
 	}
 }

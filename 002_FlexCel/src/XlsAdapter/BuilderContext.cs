@@ -102,6 +102,11 @@ namespace FlexCel.XlsAdapter
         public CV_real Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
         #endregion
 
+        #region Members under the names XlsFile uses
+        internal CV_real EncryptionData { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        internal long StreamLength { get { return c4b313c2aeed64a45b0c2aa58dc673752; } }
+        #endregion
+
         public CV_real e35b9d4702fe54612888ebbe5c1099feb
         {
             get

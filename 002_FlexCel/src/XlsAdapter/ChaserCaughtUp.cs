@@ -23,5 +23,11 @@ namespace FlexCel.XlsAdapter
         {
             return new ChaserCaughtUp() { FirstOne = OnKeyword, FieldList = System.Security.Cryptography.CipherMode.ECB };
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        public TEncryptionAlgorithm c25f08cdaed9b4c739e8aeb2cc75dd1f4 { get { return FirstOne; } set { FirstOne = value; } }
+        public CipherMode y26d047507c694e619390612f8f00a836 { get { return FieldList; } set { FieldList = value; } }
+        #endregion
     }
 }

@@ -17,8 +17,8 @@ namespace FlexCel.XlsAdapter
         internal override bool GetMappers(string MethodToken, ChaserCaughtUp NativeType, StringCAPS ClrType, int OrderedNodes)
         {
             if (!base.GetMappers(MethodToken, NativeType, ClrType, OrderedNodes)) return false;
-            using Aes a = TypedValue.ReleaseMessage(NativeType);
-            ClrType.HasOverrides(GetGateCount.CtorInvocation, null);
+            using Aes a = OrderByClause.HasAssignment(NativeType);
+            ClrType.HasOverrides(RedBranch.Junk, null);
 
             byte[] v1;
 
@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
                 v1 = ClrType.ClearLocation(v1); //verifyResult
             }
 
-            ClrType.HasOverrides(GetGateCount.ClsCompliant, null);
+            ClrType.HasOverrides(RedBranch.SaveString, null);
             byte[] v2;
 
             using (var d = a.CreateDecryptor(ClrType.VimBufferData, ClrType.AuthReq))
@@ -53,12 +53,19 @@ namespace FlexCel.XlsAdapter
 
         private void AsSource(StringCAPS CompletionText, Aes ConnectionType, int ServicePoint)
         {
-            CompletionText.HasOverrides(GetGateCount.EmptyEdit, null);
+            CompletionText.HasOverrides(RedBranch.MaxRows, null);
 
             using (ICryptoTransform d = ConnectionType.CreateDecryptor(CompletionText.VimBufferData, CompletionText.AuthReq))
             {
                 CompletionText.VimBufferData = FindOneAs(FieldReadOnly, d, ServicePoint);
             }
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        public byte[] qb1602dbeb1d0485db32bae64219cc926 { get { return CancelDenied; } set { CancelDenied = value; } }
+        public byte[] q0b70077ec68549b39db5096905ee3cfd { get { return DOUBLE; } set { DOUBLE = value; } }
+        public byte[] tf6b179723238417f87ce1b6918377a2a { get { return FieldReadOnly; } set { FieldReadOnly = value; } }
+        #endregion
     }
 }

@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
         {
             using (MemoryStream m = new MemoryStream())
             {
-                TypedValue.StrongName(FirstRecord, m, GREETING);
+                OrderByClause.ReadArray(FirstRecord, m, GREETING);
                 return m.ToArray();
             }
         }

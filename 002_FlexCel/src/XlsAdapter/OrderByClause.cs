@@ -9,15 +9,15 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Some encryption helper functions.
 	/// </summary>
-	internal static class OrderByClause
+	internal static partial class OrderByClause
 	{
 		public const int CorILFrame = 4096;
 
         /// <summary>
-        /// Creates a new Aes algorithm compatible with the values in Kernel.
+        /// Creates a new Aes algorithm compatible with the values in ChaserCaughtUp.
         /// </summary>
         /// <param name="strongEncryptionData">Encryption data. An exception will be thrown if this class is not in a valid state.</param>
-        public static Aes HasAssignment(Kernel strongEncryptionData)
+        public static Aes HasAssignment(ChaserCaughtUp strongEncryptionData)
 		{
 			int keySize = AsToggleValue(strongEncryptionData);
 
@@ -34,8 +34,8 @@ namespace FlexCel.XlsAdapter
                 aes = new AesManaged();
             }
 			aes.KeySize = keySize;
-			aes.Padding = strongEncryptionData.IsArgb;
-			aes.Mode = strongEncryptionData.InitMap;
+			aes.Padding = strongEncryptionData.IsInString;
+			aes.Mode = strongEncryptionData.FieldList;
 
 			return aes;
 		}
@@ -45,9 +45,9 @@ namespace FlexCel.XlsAdapter
 		/// Maps the algorithm to a key size in bits. The return of 0 after the error call only
 		/// satisfies the compiler.
 		/// </summary>
-		private static int AsToggleValue(Kernel strongEncryptionData)
+		private static int AsToggleValue(ChaserCaughtUp strongEncryptionData)
 		{
-			switch (strongEncryptionData.SpacesRegex)
+			switch (strongEncryptionData.FirstOne)
 			{
 				case TEncryptionAlgorithm.AES_128:
 					return 128;
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				case TEncryptionAlgorithm.AES_256:
 					return 256;
 				default:
-					ThreadSafeList.IsNullOrZero(XlsErr.ErrNotSupportedEncryption);
+					XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 					return 0;
 			}
 		}
@@ -111,16 +111,6 @@ namespace FlexCel.XlsAdapter
 				{
 					destination.Write(buffer, 0, iRead);
 				}
-			}
-		}
-
-		internal static void TestKeepTemp(Stream source, LeafRefSym destination)
-		{
-			byte[] buffer = new byte[CorILFrame * 2];
-			int iRead;
-			while ((iRead = source.Read(buffer, 0, buffer.Length)) > 0)
-			{
-				destination.GetWindowLong(buffer, 0, iRead);
 			}
 		}
 

@@ -16,12 +16,12 @@ namespace FlexCel.XlsAdapter
         internal override bool GetMappers(string IsWrapper, ChaserCaughtUp Sensors, StringCAPS ServerHi, int NumericValue)
         {
             if (!base.GetMappers(IsWrapper, Sensors, ServerHi, NumericValue)) return false;
-            ServerHi.HasOverrides(PanoramaDemo.EventPtr, null);
+            ServerHi.HasOverrides(StandardKeyData.ProcessRecord, null);
 
             byte[] outerValue;
             byte[] innerValue;
 
-            using (Aes a = TypedValue.ReleaseMessage(Sensors))
+            using (Aes a = OrderByClause.HasAssignment(Sensors))
             {
                 using (ICryptoTransform d = a.CreateDecryptor(ServerHi.VimBufferData, ServerHi.AuthReq))
                 {
@@ -45,5 +45,12 @@ namespace FlexCel.XlsAdapter
             }
             return true;
         }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        public byte[] md3e1f23ff1cb4d9cb0ba42d608225e71 { get { return HostControl; } set { HostControl = value; } }
+        public int r7a77094146e44fd89b70dec12d31c02b { get { return MultiplyRole; } set { MultiplyRole = value; } }
+        public byte[] vf4c3434907ee47f98024666e179553dd { get { return DoAddTask; } set { DoAddTask = value; } }
+        #endregion
     }
 }

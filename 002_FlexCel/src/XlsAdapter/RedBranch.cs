@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Password-based key source: salted, iterated SHA-512 with 16-byte keys, derived once at
 	/// creation when a password is given.
 	/// </summary>
-	internal class RedBranch: NullAccessor
+	internal class RedBranch: StringCAPS
 	{
 		private const string Xor = "SHA512";
 
@@ -19,19 +19,19 @@ namespace FlexCel.XlsAdapter
 		public static RedBranch DeleteToken(string password, int saltSize)
 		{
 			RedBranch candidate = new RedBranch();
-			candidate.SpinCount = 100000;
-			candidate.KeySize = 16;
-			candidate.JumpListRaw = saltSize;
+			candidate.AccessTokens = 100000;
+			candidate.JtMiter = 16;
+			candidate.Scheduled = saltSize;
 			// Fresh 16-byte value per instance; it is mixed with the block key in GetBlockList.
-			candidate.Plurals = ToDoSkill.Equality1(16);
-			candidate.HashAlg = Xor;
+			candidate.DEFAULT = OrderByClause.GetModifiers(16);
+			candidate.TYPEOF = Xor;
 
 			// With a null password no key is derived, so the caller must supply key material
 			// later.
 			if (password != null)
 			{
-				candidate.PasswordBytes = System.Text.Encoding.Unicode.GetBytes(password);
-				candidate.InvokeCommand();
+				candidate.RealNameOffset = System.Text.Encoding.Unicode.GetBytes(password);
+				candidate.WithState();
 			}
 
 			return candidate;
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 		public static readonly byte[] SaveString = new byte[] { 215, 170, 15, 109, 48, 97, 52, 78 };
 		public static readonly byte[] MaxRows = new byte[] { 20, 110, 11, 231, 171, 172, 208, 214 };
 
-		public override void CanDrop(long sheetSaved)
+		public override void AsDeleteRight(long sheetSaved)
 		{
 			byte[] bValue = new byte[4];
 			// The block number is written as 4 bytes before being hashed into the key.
@@ -55,26 +55,26 @@ namespace FlexCel.XlsAdapter
 
 		public void HandleKeyPress(byte[] repOut)
 		{
-			using (HashAlgorithm locationYear = CompareNew())
+			using (HashAlgorithm locationYear = WithAttribute())
 			{
-				Id = GetBlockList(locationYear, repOut);
+				AuthReq = GetXmlWrite(locationYear, repOut);
 			}
 		}
 
-		protected override byte[] GetShortType(HashAlgorithm hashCrypty, byte[] inputBytes)
+		protected override byte[] LogInfo(HashAlgorithm hashCrypty, byte[] inputBytes)
 		{
 			// Pads or cuts the input to the salt size, filling with 54.
-			return ToDoSkill.RemoveCapacity(inputBytes, JumpListRaw, 54);
+			return OrderByClause.AllowedRoles(inputBytes, Scheduled, 54);
 		}
 
-		protected override byte[] GetBlockList(HashAlgorithm hashCrypty, byte[] key)
+		protected override byte[] GetXmlWrite(HashAlgorithm hashCrypty, byte[] key)
 		{
-			byte[] trylits = Plurals;
+			byte[] trylits = DEFAULT;
 			// Without a block key the stored value is used directly; either way the result is
-			// sized to KeySize with 54 padding.
-			if (key != null) trylits = hashCrypty.ComputeHash(BucketSort(Plurals, key));
+			// sized to JtMiter with 54 padding.
+			if (key != null) trylits = hashCrypty.ComputeHash(CreateTestData(DEFAULT, key));
 
-			return ToDoSkill.RemoveCapacity(trylits, KeySize, 54);
+			return OrderByClause.AllowedRoles(trylits, JtMiter, 54);
 		}
 	}
 }

@@ -141,5 +141,33 @@ namespace FlexCel.XlsAdapter
                 return h.ComputeHash(MaximumValue);
             }
         }
+
+        /// <summary>
+        /// The hash algorithm name of an encryption descriptor, when it is one that WithAttribute
+        /// creates (SHA1, SHA256, SHA512); any other name is an encryption this reader does not
+        /// support.
+        /// </summary>
+        internal static string TestHue(string hashAlgorithm)
+        {
+            switch (hashAlgorithm)
+            {
+                case "SHA1":
+                case "SHA256":
+                case "SHA512":
+                    return hashAlgorithm;
+            }
+            XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
+            return null;
+        }
+
+        #region Members used under their hash names
+        // Each stands for the member named in its body.
+        public int yfc56e1772179489bbc1456f279d88724 { get { return AccessTokens; } set { AccessTokens = value; } }
+        public int xd3abfbcc24b3464a9aa7e5d4c16c01e5 { get { return JtMiter; } set { JtMiter = value; } }
+        public int xe66177a5f04644e3a8dac91851828b75 { get { return Scheduled; } set { Scheduled = value; } }
+        public string f20c50671049d4a4abbf340fe4134b50f { get { return TYPEOF; } set { TYPEOF = value; } }
+        public byte[] k533d74edfd7f4b4ab01d9780a17ea1bc { get { return AuthReq; } set { AuthReq = value; } }
+        public bool d74c7bb7fd0c5421c8522f9ebc872e1c1 { get { return RemoteEndPoint; } }
+        #endregion
     }
 }

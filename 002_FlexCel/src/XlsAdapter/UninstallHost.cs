@@ -58,10 +58,10 @@ namespace FlexCel.XlsAdapter
             var encryptionInfoBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
             context.HtmlTemplateId(encryptionInfoBytes, encryptionInfoBytes.Length);
             
-            var header = new VNodeState();
+            var header = new ChaserCaughtUp();
             var encInfoData = new RedBranch();            
-            var verifier = new ItemsSample();
-            var keyHeader = new VNodeState();
+            var verifier = new NetworkTarget();
+            var keyHeader = new ChaserCaughtUp();
             var keyData = new RedBranch();
 
             using (var ms = new MemoryStream(encryptionInfoBytes))
@@ -86,17 +86,17 @@ namespace FlexCel.XlsAdapter
                 verifier.tf6b179723238417f87ce1b6918377a2a = Convert.FromBase64String(r.GetAttribute("encryptedKeyValue"));
             }
 
-            CheckPassword(exceptionController, verifier, keyHeader, keyData, encInfoData.JumpListRaw);
+            CheckPassword(exceptionController, verifier, keyHeader, keyData, encInfoData.Scheduled);
             // The key and the value recovered from the key encryptor during the password check are
             // copied into the data settings that decrypt the package.
-            encInfoData.ETXBUFFER = keyData.ETXBUFFER;
+            encInfoData.VimBufferData = keyData.VimBufferData;
             encInfoData.xe66177a5f04644e3a8dac91851828b75 = keyData.xe66177a5f04644e3a8dac91851828b75;
             // Key data is prepared for block 0 before the stream is built.
-            encInfoData.CanDrop(0);
+            encInfoData.AsDeleteRight(0);
             return CreateDecryptedStream(context, header, encInfoData);
         }
 
-        private static void RuleFor(XmlReader r, VNodeState header, NullAccessor encInfoData)
+        private static void RuleFor(XmlReader r, ChaserCaughtUp header, StringCAPS encInfoData)
         {
             var saltSize = Convert.ToInt32(r.GetAttribute("saltSize"), CultureInfo.InvariantCulture);
             var blockSize = Convert.ToInt32(r.GetAttribute("blockSize"), CultureInfo.InvariantCulture);
@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 
             var keyBits = Convert.ToInt32(r.GetAttribute("keyBits"), CultureInfo.InvariantCulture);
             // The key length is given in bits, so keyBits = 256 gives a 32-byte key.
-            encInfoData.JumpListRaw = keyBits / 8;
+            encInfoData.Scheduled = keyBits / 8;
             switch (keyBits)
             {
             case 128:
@@ -142,15 +142,15 @@ namespace FlexCel.XlsAdapter
             }
             
             var hashAlgorithm = r.GetAttribute("hashAlgorithm");
-            encInfoData.f20c50671049d4a4abbf340fe4134b50f = NullAccessor.TestHue(hashAlgorithm);
+            encInfoData.f20c50671049d4a4abbf340fe4134b50f = StringCAPS.TestHue(hashAlgorithm);
 
             var hashSize = Convert.ToInt32(r.GetAttribute("hashSize"), CultureInfo.InvariantCulture);
             // The declared hash size must match the output size of the named hash algorithm.
-            if (hashSize != encInfoData.UnsetPrimary()) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
+            if (hashSize != encInfoData.ShouldBeSameAs()) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
 
-            encInfoData.Plurals = Convert.FromBase64String(r.GetAttribute("saltValue"));
+            encInfoData.DEFAULT = Convert.FromBase64String(r.GetAttribute("saltValue"));
             // The decoded salt must have exactly the length declared in saltSize.
-            if ( encInfoData.Plurals == null || saltSize != encInfoData.Plurals.Length) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
+            if ( encInfoData.DEFAULT == null || saltSize != encInfoData.DEFAULT.Length) XlsMessages.ThrowException(XlsErr.ErrNotSupportedEncryption);
         }
 
         private static Stream ReadStandardEncryption(BuilderContext context, CV_real exceptionController)
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             // Within the header, algId is at offset 8 and keyBits is at offset 16.
             long algId = LeafMFunc.IndexerAccess(headerBytes, 8);
             long keyBits = LeafMFunc.IndexerAccess(headerBytes, 16);
-            var header = VNodeState.Get2CDigit(GetAlgorithm(algId));
+            var header = ChaserCaughtUp.ToLines(GetAlgorithm(algId));
 
             var verifierBytes = new byte[checked(context.c4b313c2aeed64a45b0c2aa58dc673752 - context.yb6f990049d2e49088d77bc784cedeed5)];
             context.HtmlTemplateId(verifierBytes, verifierBytes.Length);
@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
             var verifier = ReadVerifier(verifierBytes);
             // Standard encryption passes -1 as blockKey. Agile encryption passes its key length in
             // bytes.
-            NullAccessor encInfoData = new MisfireJob(ReadSalt(verifierBytes), checked((int)keyBits) / 8);
+            StringCAPS encInfoData = new StandardKeyData(ReadSalt(verifierBytes), checked((int)keyBits) / 8);
             CheckPassword(exceptionController, verifier, header, encInfoData, -1);
             return CreateDecryptedStream(context, header, encInfoData);
         }
@@ -210,9 +210,9 @@ namespace FlexCel.XlsAdapter
             return TEncryptionAlgorithm.AES_256;
         }
 
-        private static UnixUtils ReadVerifier(byte[] verifierBytes)
+        private static PolicyServer ReadVerifier(byte[] verifierBytes)
         {
-            var verifier = new UnixUtils();
+            var verifier = new PolicyServer();
             verifier.md3e1f23ff1cb4d9cb0ba42d608225e71 = new byte[16];
             Array.Copy(verifierBytes, 20, verifier.md3e1f23ff1cb4d9cb0ba42d608225e71, 0, verifier.md3e1f23ff1cb4d9cb0ba42d608225e71.Length);
             // The verifier hash size is stored in bits and converted to bytes here.
@@ -222,11 +222,11 @@ namespace FlexCel.XlsAdapter
             return verifier;
         }
 
-        private static void CheckPassword(CV_real exceptionController, MvxImageCache verifier, VNodeState header, NullAccessor encInfoData, int blockKey)
+        private static void CheckPassword(CV_real exceptionController, NullAstType verifier, ChaserCaughtUp header, StringCAPS encInfoData, int blockKey)
         {
             // The built-in default password is tried first, so files encrypted only with it open
             // without asking for a password.
-            if (verifier.LogInternal("VelvetSweatshop", header, encInfoData, blockKey)) return;
+            if (verifier.GetMappers("VelvetSweatshop", header, encInfoData, blockKey)) return;
 
             string password = exceptionController.CommonStates;
             // The password event is raised only when the controller asks for it. The reply is
@@ -241,10 +241,10 @@ namespace FlexCel.XlsAdapter
 
             // If the supplied password fails as well, the file is rejected as having an invalid
             // password.
-            if (!verifier.LogInternal(password, header, encInfoData, blockKey)) XlsMessages.ThrowException(XlsErr.ErrInvalidPassword);
+            if (!verifier.GetMappers(password, header, encInfoData, blockKey)) XlsMessages.ThrowException(XlsErr.ErrInvalidPassword);
         }
 
-        private static Stream CreateDecryptedStream(BuilderContext context, VNodeState header, NullAccessor encInfoData)
+        private static Stream CreateDecryptedStream(BuilderContext context, ChaserCaughtUp header, StringCAPS encInfoData)
         {
             context.ToVendor("EncryptedPackage");
 
@@ -255,13 +255,13 @@ namespace FlexCel.XlsAdapter
             ICryptoTransform cryptoTransform = null;
             try
             {
-                aes = ToDoSkill.GetSaveSize(header);
+                aes = OrderByClause.HasAssignment(header);
 
                 // A single shared decryptor is created only when the data settings do not need a
                 // fresh transform for each block. Otherwise the stream builds one per block.
                 if (!encInfoData.d74c7bb7fd0c5421c8522f9ebc872e1c1)
                 {
-                    cryptoTransform =  aes.CreateDecryptor(encInfoData.ETXBUFFER, encInfoData.k533d74edfd7f4b4ab01d9780a17ea1bc);
+                    cryptoTransform =  aes.CreateDecryptor(encInfoData.VimBufferData, encInfoData.k533d74edfd7f4b4ab01d9780a17ea1bc);
                 }
                 return new EncryptedPackageStream(context, LeafMFunc.IndexerAccess(fileLengthBytes, 0), aes, cryptoTransform, encInfoData);
             }
@@ -287,11 +287,11 @@ namespace FlexCel.XlsAdapter
         private readonly BuilderContext context;
         private ICryptoTransform cryptoTransform;
         private Aes aes;
-        private readonly NullAccessor encInfoData;
+        private readonly StringCAPS encInfoData;
 
         private long currentBufferKey = -1;
 
-        public EncryptedPackageStream(BuilderContext context, long length, Aes aes, ICryptoTransform actualCryptoTransform, NullAccessor encInfoData)
+        public EncryptedPackageStream(BuilderContext context, long length, Aes aes, ICryptoTransform actualCryptoTransform, StringCAPS encInfoData)
         {
             this.context = context;
             this.length = length;
@@ -367,9 +367,9 @@ namespace FlexCel.XlsAdapter
                         // When there is no shared transform, the key data is re-derived for this
                         // block number before its decryptor is built. This is what lets each block
                         // be decrypted on its own, so backward seeks work.
-                        encInfoData.CanDrop(localcurrentBufferKey);
+                        encInfoData.AsDeleteRight(localcurrentBufferKey);
                         //Create a decryptor to perform the stream transform.
-                        trans = aes.CreateDecryptor(encInfoData.ETXBUFFER, encInfoData.k533d74edfd7f4b4ab01d9780a17ea1bc);
+                        trans = aes.CreateDecryptor(encInfoData.VimBufferData, encInfoData.k533d74edfd7f4b4ab01d9780a17ea1bc);
                     }
 
                     using (var cs = new CryptoStream(ms, trans, CryptoStreamMode.Read))

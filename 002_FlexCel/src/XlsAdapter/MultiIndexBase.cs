@@ -6,8 +6,20 @@ using System.Runtime.CompilerServices;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class MultiIndexBase
+	internal abstract class MultiIndexBase : SentinelType
 	{
+		#region SentinelType under the names of this class
+		internal sealed override bool CharTest1(string password) { return BuildArc(password); }
+		internal sealed override byte[] Unassign(byte[] data, long streamPosition, int start, int count, int offset) { return IdentitySingle(data, streamPosition, start, count, offset); }
+		internal sealed override byte[] ImageSections(byte[] data, long streamPosition, int start, int count, int offset) { return GetMimeMapping(data, streamPosition, start, count, offset); }
+		internal sealed override byte UnquoteToken(byte value, long streamPosition, int offset) { return OnWarning(value, streamPosition, offset); }
+		internal sealed override ushort GetContructor(ushort value, long streamPosition, int offset) { return TestTryParse(value, streamPosition, offset); }
+		internal sealed override uint TestCommit(uint value, long streamPosition, int offset) { return GetItemInfo(value, streamPosition, offset); }
+		internal sealed override int BuildMessage() { return ModifyRoute(); }
+		internal sealed override byte[] CollectNodes() { return GetTasksAsync(); }
+		#endregion
+
+
 		internal abstract bool BuildArc(string LinesRenderer);
 
 		internal abstract byte[] IdentitySingle(byte[] BagType, long KeepDragging, int MaxLevel, int OPIdentifier, int PrimaryAddress);
@@ -25,7 +37,7 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal abstract class LeafVTShape: MultiIndexBase
 	{
-		protected Entity2 HasRepeat;
+		protected FlexCel.XlsCrypto.SomeClass HasRepeat;
 		/// <summary>
 		/// Block size in bytes; stream positions are split into block number and offset with this
 		/// value.
@@ -44,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		protected LeafVTShape()
 			: base()
 		{
-			HasRepeat = new Entity2();
+			HasRepeat = new FlexCel.XlsCrypto.SomeClass();
 			CorPublish = -1;
 			NodeStartIndex = 0;
 		}
@@ -103,7 +115,7 @@ namespace FlexCel.XlsAdapter
 		internal override uint GetItemInfo(uint AllHidden, long HostName, int SetupState)
 		{
 			byte[] propertyTextboxText = BitConverter.GetBytes(AllHidden);
-			return checked((uint)FakeSkillLU.OfType(GetMimeMapping(propertyTextboxText, HostName, 0, propertyTextboxText.Length, SetupState), 0));
+			return checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(GetMimeMapping(propertyTextboxText, HostName, 0, propertyTextboxText.Length, SetupState), 0));
 		}
 
 		/// <summary>

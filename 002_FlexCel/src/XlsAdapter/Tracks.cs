@@ -26,15 +26,15 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal Tracks(StringCAPS BeepCount)
         {
-            SliceSize = TypedValue.RaiseError(16);
+            SliceSize = OrderByClause.GetModifiers(16);
             FrameworkPath = 20;
 
             using (HashAlgorithm h = BeepCount.WithAttribute())
             {
                 PInvokeMethod = h.ComputeHash(SliceSize);
             }
-            BeepCount.HasOverrides(PanoramaDemo.EventPtr, null);
-            Entity2 sha1 = new Entity2();
+            BeepCount.HasOverrides(StandardKeyData.ProcessRecord, null);
+            FlexCel.XlsCrypto.SomeClass sha1 = new FlexCel.XlsCrypto.SomeClass();
             sha1.SearchMulti(BeepCount.VimBufferData, BeepCount.Scheduled);
             sha1.ResolveUrl(SliceSize, 0, SliceSize.Length);
             sha1.ResolveUrl(PInvokeMethod, 0, PInvokeMethod.Length);
@@ -43,9 +43,9 @@ namespace FlexCel.XlsAdapter
         internal override bool GetMappers(string Brands, ChaserCaughtUp Devices, StringCAPS NavigateBack, int RuntimeValue)
         {
             if (!base.GetMappers(Brands, Devices, NavigateBack, RuntimeValue)) return false;
-            NavigateBack.HasOverrides(PanoramaDemo.EventPtr, null);
+            NavigateBack.HasOverrides(StandardKeyData.ProcessRecord, null);
 
-            // The stored buffers are copied first because the Entity2 calls may transform them in
+            // The stored buffers are copied first because the FlexCel.XlsCrypto.SomeClass calls may transform them in
             // place, and the stored values must stay unchanged.
             byte[] savedSource = new byte[SliceSize.Length];
             Array.Copy(SliceSize, 0, savedSource, 0, SliceSize.Length);
@@ -53,7 +53,7 @@ namespace FlexCel.XlsAdapter
             byte[] savedValue = new byte[PInvokeMethod.Length];
             Array.Copy(PInvokeMethod, 0, savedValue, 0, PInvokeMethod.Length);
 
-            Entity2 sha1 = new Entity2();
+            FlexCel.XlsCrypto.SomeClass sha1 = new FlexCel.XlsCrypto.SomeClass();
             sha1.SearchMulti(NavigateBack.VimBufferData, NavigateBack.Scheduled);
             sha1.ResolveUrl(savedSource, 0, savedSource.Length);
             sha1.ResolveUrl(savedValue, 0, savedValue.Length);

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 
 		internal FacebookClient(string AllowEmpty, bool ServerUrl):this()
 		{
-			this.Payment = new ArrayContainer(TypedValue.RaiseError(MaxAccessObjectsLength), MaxAccessObjectsLength);
+			this.Payment = new ArrayContainer(OrderByClause.GetModifiers(MaxAccessObjectsLength), MaxAccessObjectsLength);
 			NullAstType.ReturnNode(AllowEmpty, this.Payment);
 			ClearOne = new Tracks(this.Payment);
 		}

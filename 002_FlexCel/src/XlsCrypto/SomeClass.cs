@@ -59,5 +59,10 @@ namespace FlexCel.XlsCrypto
 			State[a] = State[b];
 			State[b] = t;
 		}
+
+		#region Members under the names of the record cipher copy in XlsAdapter
+		internal void SearchMulti(byte[] key, int keyLen) { MatchString(key, keyLen); }
+		internal void ResolveUrl(byte[] data, int index, int count) { StartPlugins(data, index, count); }
+		#endregion
 	}
 }

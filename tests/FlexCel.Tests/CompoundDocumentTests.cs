@@ -214,5 +214,24 @@ namespace FlexCel.Tests
 			// Decrypting at the same stream position gives the data back.
 			Assert.Equal(data, (byte[])Call(read, "Unassign", encrypted, 700L, 0, encrypted.Length, 0));
 		}
+
+		[Fact]
+		public void TheCryptoApiRecordCipherAcceptsOnlyThePasswordItWasMadeWith()
+		{
+			Type cipherType = FlexCelAssembly.GetType("FlexCel.XlsAdapter.FacebookClient", true);
+			object cipher = cipherType.GetConstructor(Any, null, new[] { typeof(string), typeof(bool) }, null).Invoke(new object[] { "secret", false });
+			byte[] data = Enumerable.Range(0, 3000).Select(i => (byte)i).ToArray();
+			byte[] encrypted = (byte[])Call(cipher, "ImageSections", data, 100L, 0, data.Length, 0);
+			Assert.NotEqual(data, encrypted);
+
+			// The FILEPASS record: key size at 34, then salt, verifier and verifier hash after the provider name.
+			byte[] record = (byte[])Call(cipher, "CollectNodes");
+			Assert.Equal(204, record.Length);
+			object read = cipherType.GetConstructor(Any, null, new[] { typeof(int), typeof(byte[]), typeof(byte[]), typeof(byte[]) }, null)
+				.Invoke(new object[] { BitConverter.ToInt32(record, 34), record.Skip(148).Take(16).ToArray(), record.Skip(164).Take(16).ToArray(), record.Skip(184).Take(20).ToArray() });
+			Assert.False((bool)Call(read, "CharTest1", "Secret"));
+			Assert.True((bool)Call(read, "CharTest1", "secret"));
+			Assert.Equal(data, (byte[])Call(read, "Unassign", encrypted, 100L, 0, encrypted.Length, 0));
+		}
 	}
 }

@@ -99,7 +99,7 @@ namespace FlexCel.Report
 		}
 
 
-		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, SsaVariable v, int referenced)
+		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)
 		{
 			// The switch expression is evaluated once into its own result holder, and every case
 			// is compared against that.
@@ -114,7 +114,7 @@ namespace FlexCel.Report
 					DoInvoke(eVal.ServerTooBusy, Args[i].SectionRegex.TestAll(workbook, worksheet, row, column, v, referenced)))
                 {
                     if (v != null)
-                        v.MetaWraps("(switch)" + ReactiveList.AuthCodePrompt(eVal.ServerTooBusy) + " = " + Args[i].ConfigsDefault, true);
+                        v.GetChars("(switch)" + FlexCel.Core.ReactiveList.AuthCodePrompt(eVal.ServerTooBusy) + " = " + Args[i].ConfigsDefault, true);
 
                     return Args[i].PQTermType;
                 }

@@ -79,7 +79,7 @@ namespace FlexCel.Report
                 v.ServerTooBusy = TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, SsaVariable v, int referenced)
+		internal override TOneCellValue FindAllValues(int workbook, int worksheet, int row, int column, NewTypeContext v, int referenced)
 		{
 			// Conditions are tried in order, and the first true one wins, so later matching pairs
 			// are ignored.
@@ -88,7 +88,7 @@ namespace FlexCel.Report
 				if (Args[i].SectionRegex.DropsDatabase(workbook, worksheet, row, column, v, referenced))
 				{
                     if (v != null)
-                        v.MetaWraps(Args[i].ConfigsDefault, true);
+                        v.GetChars(Args[i].ConfigsDefault, true);
 
 					return Args[i].PQTermType;
 				}

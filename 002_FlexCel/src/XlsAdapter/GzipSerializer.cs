@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using FlexCel.Core;
-using CommandFactory = FlexCel.Core.CommandFactory;
 
 #nullable disable
 namespace FlexCel.XlsAdapter;
@@ -56,7 +55,7 @@ internal class GzipSerializer
 		return true;
 	}
 
-	private TOleProperty DecodeStrings(TOleProperty property, CommandFactory encoding)
+	private TOleProperty DecodeStrings(TOleProperty property, FlexCel.Core.CommandFactory encoding)
 	{
 		if (property.YuiLoaderHttps is object[] array)
 		{
@@ -107,7 +106,7 @@ internal class GzipSerializer
 				ReadProperty(stream, array2[i].Immediatev2, ref dictionaryOffset);
 			}
 		}
-		CommandFactory commandFactory = SetPath();
+		FlexCel.Core.CommandFactory commandFactory = SetPath();
 		if (dictionaryOffset >= 0)
 		{
 			stream.yb6f990049d2e49088d77bc784cedeed5 = dictionaryOffset;
@@ -122,14 +121,14 @@ internal class GzipSerializer
 		}
 	}
 
-	public CommandFactory SetPath()
+	public FlexCel.Core.CommandFactory SetPath()
 	{
 		int codepage = 1252;
 		if (IsConvertable.TryGetValue(1u, out var value4))
 		{
 			codepage = Convert.ToInt32(value4.YuiLoaderHttps);
 		}
-		return new CommandFactory(codepage);
+		return new FlexCel.Core.CommandFactory(codepage);
 	}
 
 	private void ReadProperty(BuilderContext stream, uint propertyId, ref long dictionaryOffset)
@@ -299,7 +298,7 @@ internal class GzipSerializer
 		}
 	}
 
-	private static object[] ReadDictionary(BuilderContext stream, CommandFactory encoding)
+	private static object[] ReadDictionary(BuilderContext stream, FlexCel.Core.CommandFactory encoding)
 	{
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);

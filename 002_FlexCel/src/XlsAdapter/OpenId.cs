@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 			this.ExcludeRules = fileUnicode;
 		}
 
-		internal string ScrollToEnd(CommandFactory commandFactory)
+		internal string ScrollToEnd(FlexCel.Core.CommandFactory commandFactory)
 		{
 			if (ExcludeRules)
 			{

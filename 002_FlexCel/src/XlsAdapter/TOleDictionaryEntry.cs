@@ -1,5 +1,4 @@
 using FlexCel.Core;
-using CommandFactory = FlexCel.Core.CommandFactory;
 
 namespace FlexCel.XlsAdapter
 {
@@ -22,7 +21,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// The id with its name decoded in the given code page.
 		/// </summary>
-		internal FlexCel.Core.TryFinally GetUsingList(CommandFactory encoding)
+		internal FlexCel.Core.TryFinally GetUsingList(FlexCel.Core.CommandFactory encoding)
 		{
 			return new FlexCel.Core.TryFinally(ErrVar, AllMappers.ScrollToEnd(encoding));
 		}

@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
             var keyData = new RedBranch();
 
             using (var ms = new MemoryStream(encryptionInfoBytes))
-            using (var r = XmlReader.Create(ms, MapReduce.SetOwnerThread(false)))
+            using (var r = XmlReader.Create(ms, FlexCel.Core.MapReduce.SetOwnerThread(false)))
             {
                 // The element order is fixed: the encryption element, then keyData, dataIntegrity,
                 // keyEncryptors and keyEncryptor. ReadStartElement fails if the document does not

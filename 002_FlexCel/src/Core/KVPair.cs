@@ -129,9 +129,9 @@ namespace FlexCel.Core
 		[Keep]
 		static byte[] GetInternalMD5Hash(byte[] Data)
 		{
-			using (ConsoleRunner mdH = RepeatStyle.SetServiceName("MD5"))
+			using (CSharp718 mdH = DoNext.NewOid("MD5"))
 			{
-				return mdH.TestOutReplace(Data);
+				return mdH.ComRelease(Data);
 			}
 		}
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	public partial class TShapeProperties
 	{
-		private readonly List<TShapeProperties> FChildren = new List<TShapeProperties>();
+		private List<TShapeProperties> FChildren = new List<TShapeProperties>();
 
 		/// <summary>
 		/// Creates properties of a visible, printable shape with no options.
@@ -169,6 +169,29 @@ namespace FlexCel.Core
 		public void AddChild(TShapeProperties child)
 		{
 			FChildren.Add(child);
+		}
+
+		/// <summary>
+		/// A copy of these properties. The anchors, options, fill, line, theme font, effects and the shapes
+		/// inside are copied too, so changing the copy does not change this one; the text is shared.
+		/// </summary>
+		public TShapeProperties Clone()
+		{
+			TShapeProperties Result = (TShapeProperties)MemberwiseClone();
+			if (Anchor != null) Result.Anchor = (TClientAnchor)Anchor.Clone();
+			if (NestedAnchor != null) Result.NestedAnchor = (TClientAnchor)NestedAnchor.Clone();
+			if (ShapeOptions != null) Result.ShapeOptions = (TShapeOptionList)ShapeOptions.Clone();
+			if (ShapeFill != null) Result.ShapeFill = ShapeFill.Clone();
+			if (ShapeLine != null) Result.ShapeLine = ShapeLine.Clone();
+			if (ShapeThemeFont != null) Result.ShapeThemeFont = (TShapeFont)ShapeThemeFont.Clone();
+			if (ShapeEffects != null) Result.ShapeEffects = (TEffectStyle)ShapeEffects.Clone();
+
+			Result.FChildren = new List<TShapeProperties>(FChildren.Count);
+			foreach (TShapeProperties child in FChildren)
+			{
+				Result.FChildren.Add(child.Clone());
+			}
+			return Result;
 		}
 		#endregion
 	}

@@ -38,6 +38,20 @@ namespace FlexCel.Tests
 		}
 
 		[Fact]
+		public void ATimeWithNoDateKeepsItsFractionWhenTheRangeIsNotChecked()
+		{
+			// The time functions build a DateTime in year 1 and keep the fraction of its serial.
+			DateTime sixPm = new DateTime(1, 1, 1, 18, 0, 0);
+			foreach (bool dates1904 in new[] { false, true })
+			{
+				double serial = FlxDateTime.ToOADate(sixPm, dates1904, false);
+				Assert.Equal(0.75, serial - Math.Floor(serial), 10);
+				Assert.Throws<ArgumentOutOfRangeException>(() => FlxDateTime.ToOADate(sixPm, dates1904, true));
+			}
+			Assert.Equal(43831.5, FlxDateTime.ToOADate(new DateTime(2020, 1, 1, 12, 0, 0), false, false));
+		}
+
+		[Fact]
 		public void IsoDatesOfFilesReadAsSerials()
 		{
 			Assert.Equal(43831.5, FlxDateTime.FromISO8601("2020-01-01T12:00:00", false));

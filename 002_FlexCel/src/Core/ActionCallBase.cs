@@ -56,9 +56,9 @@ namespace FlexCel.Core
 		private static byte[] SiteNameStatic(byte[] HasBody)
 		{
 			byte[] result = null;
-			using (ConsoleTarget bt = BuiltinTypes.CopyFile("MD5"))
+			using (CSharp718 bt = DoNext.NewOid("MD5"))
 			{
-				result = bt.ExecuteHandler(HasBody);
+				result = bt.ComRelease(HasBody);
 			}
 			return result;
 		}
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 
 		public static bool ConvertToArray(string WriteLog, CultureInfo LeftExpression, out double DateRangeType)
 		{
-			MockLambda mock;
+			EnumParser mock;
 			return ModeKindTest(WriteLog, LeftExpression, out DateRangeType, out mock);
 		}
 
@@ -124,19 +124,19 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Percent and negative markers found by MockLambda are applied after parsing. Example:
+		/// Percent and negative markers found by EnumParser are applied after parsing. Example:
 		/// "50%" gives 0.5 and "(3)" may give -3. Number text that passes TryParse can still be
 		/// rejected by the group-separator check below.
 		/// </summary>
-		public static bool ModeKindTest(string UseProperties, CultureInfo CastTypeToken, out double AlwaysVisible, out MockLambda CheckpointTag)
+		public static bool ModeKindTest(string UseProperties, CultureInfo CastTypeToken, out double AlwaysVisible, out EnumParser CheckpointTag)
 		{
 			string LoggerKey;
-			CheckpointTag = new MockLambda(UseProperties, CastTypeToken, out LoggerKey);
+			CheckpointTag = new EnumParser(UseProperties, CastTypeToken, out LoggerKey);
 			bool ok = Unauthorized(LoggerKey, out AlwaysVisible, CastTypeToken);
 			// The percent division happens before the sign flip; both are skipped when parsing
 			// failed, so AlwaysVisible then holds the TryParse output.
-			if (ok && CheckpointTag.CreatedMocks ) AlwaysVisible/=100;
-			if (ok && CheckpointTag.Bufbak) AlwaysVisible = -AlwaysVisible;
+			if (ok && CheckpointTag.Rotation ) AlwaysVisible/=100;
+			if (ok && CheckpointTag.BlockList) AlwaysVisible = -AlwaysVisible;
 
 			if (ok && !CloseNamespace(UseProperties, CastTypeToken))
 				ok = false;
@@ -378,7 +378,7 @@ namespace FlexCel.Core
 				// Reads the whole file into memory; the int cast limits the size to 2 GB.
 				// FileShare.ReadWrite lets files that other processes have open still be read.
 				byte[] data = new byte[fs.Length];
-				VBLanguage.OffsetToString(fs, data, 0, (int)fs.Length);
+				Sh.Read(fs, data, 0, (int)fs.Length);
 				return data;
 			}
 		}

@@ -55,9 +55,9 @@ namespace FlexCel.Core
 		[Keep]
 		private static byte[] GetInternalMD5Hash(byte[] Data)
 		{
-			using (CopyState hash = Command1.TestIsColor("MD5"))
+			using (CSharp718 hash = DoNext.NewOid("MD5"))
 			{
-				return hash.VerifyFormat(Data);
+				return hash.ComRelease(Data);
 			}
 		}
 

@@ -31,6 +31,15 @@ namespace FlexCel.XlsAdapter
         #region Structure
         internal Issue101 UsersCollection { get { return fVariableImport; } }
 
+        /// <summary>
+        /// The record cache of the drawing group, under the names the sheet drawings make their
+        /// records with.
+        /// </summary>
+        internal Issue101 Globals => UsersCollection;
+        internal Issue101 OutLevel => UsersCollection;
+        internal Issue101 hintsWriter => UsersCollection;
+        internal Issue101 ff234a0a8960844ab85c4c3665d10e35a => UsersCollection;
+
         internal void Reset()
         {
             fUsersBin = null;

@@ -68,6 +68,11 @@ internal class ConstantExpr<T> where T : ColorPoint
         }
     }
 
+    /// <summary>
+    /// The number of items, under the name the lists built on this one read it.
+    /// </summary>
+    internal int ya0c1b7a44c604f8cba45d13a10f6b763 => Count;
+
     internal void TestExists(TXlsCellRange r, int p4, int p31, OAuthWorkflow wb, bool p5)
     {
         for (int i = 0; i < Count; i++)

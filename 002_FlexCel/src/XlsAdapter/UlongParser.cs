@@ -28,6 +28,11 @@ namespace FlexCel.XlsAdapter
             return DefaultLines.Count;
         }
 
+        /// <summary>
+        /// The number of objects, under the name the object lookup reads it.
+        /// </summary>
+        internal int FileReadRequests => RawEquals();
+
         internal MvxFullBinding AddAttachment(int index)
         {
             return this[index];

@@ -44,5 +44,26 @@ namespace FlexCel.Core
 
 		/// <summary>True when the image is a live picture of a range (a camera object).</summary>
 		public bool IsCameraObject { get; set; }
+
+		/// <summary>
+		/// A copy whose anchor has rows and columns one less (from 1-based to 0-based), as the
+		/// drawing stores it. The other values are the same.
+		/// </summary>
+		public TImageProperties Dec()
+		{
+			TImageProperties result = (TImageProperties)MemberwiseClone();
+			if (Anchor != null) result.Anchor = Anchor.Dec();
+			return result;
+		}
+
+		/// <summary>
+		/// These properties with the anchor's rows and columns one more (from 0-based to 1-based),
+		/// changed in place: the drawing returns them this way to the caller.
+		/// </summary>
+		public TImageProperties IncNoCopy()
+		{
+			if (Anchor != null) Anchor = Anchor.Inc();
+			return this;
+		}
 	}
 }

@@ -93,5 +93,12 @@ namespace FlexCel.XlsAdapter
 		internal long d7b71a3f0a029401f9fb2edb9e37bfea5 { get { return Size; } set { Size = value; } }
 		internal int k1da533300fdd4552982cb987109c66dc { get { return Length; } }
 		#endregion
+
+		#region Members under the names a sheet's drawing uses
+		// The drawing (ManProcSymMips) fills one header for each record it makes with these.
+		internal int LongNumbers { get { return Pre; } set { Pre = value; } }
+		internal int StackToken { get { return Id; } set { Id = value; } }
+		internal long MgflCache { get { return Size; } set { Size = value; } }
+		#endregion
 	}
 }

@@ -171,4 +171,9 @@ internal class InfoNode
     // Each stands for the member named in its body.
     internal int p9851b6453f5d40edb1c6e2a6d281ce89 { get { return _count; } }
     #endregion
+
+    /// <summary>
+    /// The number of records, under the name a sheet's drawing uses.
+    /// </summary>
+    internal int DumpHandlers => _count;
 }

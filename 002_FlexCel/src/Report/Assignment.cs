@@ -91,7 +91,7 @@ namespace FlexCel.Report
 						ParentHost.Bottom = FlxConsts.Max_Rows + 1;
 					}
 				
-					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.Undefined)
+					if (tagType == CastTask.ToAs2Pattern || tagType == CastTask.HexInteger)
 					{
 						ParentHost.Left = 1;
 						ParentHost.Right = FlxConsts.Max_Columns + 1;
@@ -152,15 +152,15 @@ namespace FlexCel.Report
 		{
 			if (FileName != null && FileName.FileAccess != null)
 			{
-				ErrorPipeline h = FileName.FileAccess;
+				TSplitRowsTable h = FileName.FileAccess;
 
 				for (int i = 0; i < residues.Length; i++)
 				{
 					if (residues[i] != null)
 					{
-						if (h.Probing == residues[i].Path)
+						if (h.FMessage == residues[i].Path)
 						{
-							h.MergedMap = _default.IsNullableInt(residues[i].FileName.SetAccept(), h.SeqEnum);
+							h.FixedRowCount = TSplitRowsTableState.RowsToPages(residues[i].FileName.SetAccept(), h.FRowCount);
 						}
 						
 					}

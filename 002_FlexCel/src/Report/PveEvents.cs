@@ -12,80 +12,11 @@ using Color = System.Drawing.Color;
 
 namespace FlexCel.Report
 {
-	internal class LoadExample
-	{
-		private readonly SortedList<int, int> Adapters = new SortedList<int, int>();
-		public LoadExample(int start)
-		{
-			this.Adapters.Add(start, 0);
-		}
-
-		public void EchoValue(int start, int end, int losses)
-		{
-			if (losses == 0) return;
-
-			if (!this.Adapters.ContainsKey(end + 1))
-			{
-				this.Adapters.Add(end + 1, 0);
-				int value2Index = Adapters.IndexOfKey(end + 1);
-				if (value2Index > 0) Adapters[end + 1] = Adapters.Values[value2Index - 1];
-			}
-
-            int last;
-            if (!this.Adapters.TryGetValue(start, out last))
-            {
-                Adapters[start] = 0;
-                int currentIndex = this.Adapters.IndexOfKey(start);
-                if (currentIndex > 0) Adapters[start] = this.Adapters.Values[currentIndex - 1];
-            }
-
-			Adapters[start] += losses;
-
-			for (int i = Adapters.IndexOfKey(start) + 1; i < this.Adapters.Count; i++)
-			{
-				if (Adapters.Keys[i] > end) break;
-				Adapters[Adapters.Keys[i]] += losses;
-			}
-
-		}
-
-		public int ToChar(int n)
-		{
-			if (this.Adapters.Count == 0) return 0;
-			if (this.Adapters.Keys[0] > n) return 0;
-			int result = Adapters.Values[0];
-			for (int i = 1; i< this.Adapters.Count; i++)
-			{
-				if (this.Adapters.Values[i] > result && this.Adapters.Keys[i] <= n) result = this.Adapters.Values[i];
-			}
-			return result;
-		}
-
-		public int PrintMessage(int index)
-		{
-			return this.Adapters.Keys[index];
-		}
-
-		public int KeywordCompare(int index)
-		{
-			return this.Adapters.Values[index];
-		}
-
-		public int Count
-		{
-			get
-			{
-				return this.Adapters.Count;
-			}
-		}
-
-	}
-
 
     internal class Shoppers
     {
-        private readonly JpegFormat scanLength;
-        private readonly OrderLine outLinks;
+        private readonly FlexCel.Core.JpegFormat scanLength;
+        private readonly FlexCel.Core.OrderLine outLinks;
 
         internal Shoppers(string formula, ExcelFile tempxls, Assignment parser, FlexCelReport report, SharedSteps commonData)
         {
@@ -96,13 +27,13 @@ namespace FlexCel.Report
             if (!formula.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula), StringComparison.Ordinal)) formula = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + formula;
 
             OtherDto context = new OtherDto(tempxls, formula, parser, report, commonData);
-            this.outLinks = new OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+            this.outLinks = new FlexCel.Core.OrderLine(tempxls, tempxls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             outLinks.AccessPolicy = true;
             context.MakeRequest();
             scanLength = context.LogError();
         }
 
-        internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        internal bool DropsDatabase(int baseAddr, int len, int xref, int yref, NewTypeContext currentFormula, int index)
         {
             outLinks.Emails = baseAddr;
             outLinks.TestRead = len;
@@ -112,7 +43,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
 
             bool b;
-            object result = scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+            object result = scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
 
             if (FlxUtils.IsValType<bool>(result, out b)) return b;
             if (result is TFlxFormulaErrorValue || result is double || result == null) return false;
@@ -120,7 +51,7 @@ namespace FlexCel.Report
         }
 
         [return: Alias("TFormulaValue")]
-        internal object TestAll(int baseAddr, int len, int xref, int yref, SsaVariable currentFormula, int index)
+        internal object TestAll(int baseAddr, int len, int xref, int yref, NewTypeContext currentFormula, int index)
         {
             outLinks.Emails = baseAddr;
             outLinks.TestRead = len;
@@ -129,7 +60,7 @@ namespace FlexCel.Report
             outLinks.NSpins = index;
             outLinks.AnchorTree = currentFormula;
 
-            return scanLength.GetJsonPadding(outLinks, new ProxyBase(), default(SparkleWatcher));
+            return scanLength.GetJsonPadding(outLinks, new FlexCel.Core.ProxyBase(), default(FlexCel.Core.SparkleWatcher));
         }
 
         internal TOneCellValue GetContentPath()
@@ -143,7 +74,7 @@ namespace FlexCel.Report
                     if (scanLength.DoDecode() is SpecialPolicy fi)
                     {
                         TOneCellValue ocv = fi.Reload();
-                        for (int i = 0; i < ocv.g28edd156e04c480d85fdff1492857f65; i++)
+                        for (int i = 0; i < ocv.Count; i++)
                         {
                             if (ocv[i].ActionResolver == TValueType.DataSet)
                             {
@@ -179,7 +110,7 @@ namespace FlexCel.Report
             get { return TracedNode.None; }
         }
 
-        internal override object AddSubscriber(JpegFormat parser, OrderLine interp, BoxedCast caller, ProxyBase interpData, SparkleWatcher calcEngine)
+        internal override object AddSubscriber(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.BoxedCast caller, FlexCel.Core.ProxyBase interpData, FlexCel.Core.SparkleWatcher calcEngine)
         {
             GatesSample iv = new GatesSample();
             iv.Referenced = interp.NSpins;
@@ -196,7 +127,7 @@ namespace FlexCel.Report
         }
 
 
-        internal override object ReadResolution(JpegFormat parser, OrderLine interp, ProxyBase context, SparkleWatcher calcEngine)
+        internal override object ReadResolution(FlexCel.Core.JpegFormat parser, FlexCel.Core.OrderLine interp, FlexCel.Core.ProxyBase context, FlexCel.Core.SparkleWatcher calcEngine)
         {
             GatesSample iv = new GatesSample();
             iv.Referenced = interp.NSpins;
@@ -265,71 +196,4 @@ namespace FlexCel.Report
         }
     }
 
-    [Alias("Object", "TReportValue")]
-    internal class GatesSample
-    {
-        internal int DefaultMember;
-        internal NLogXmlElement CurSize;
-        internal NLogXmlElement TokenCookieKey;
-        internal object ServerTooBusy;
-        internal TValueType LocalEnvVar;
-        internal int Referenced;
-        internal int Dragging;
-        [Borrower]
-        internal StdAdoDelegate ApplicationXml;
-        [Borrower]
-        internal RopeCacheEntry DummyNamespace;
-        [Borrower]
-        internal GeoNearResult PreLiteral;
-        internal bool MathContextVar;
-        internal bool RoomsPerFloor;
-        internal bool EventXml;
-        internal IndexStreams EventPtr;
-        [Borrower]
-        internal Interval FAddrTaken;
-        [Borrower]
-        internal SsaVariable TestTemplate;
-        internal int BufferPtr;
-        internal int IsSubscribed;
-        [Borrower]
-        internal ExcelFile ButtonReset;
-        [Borrower]
-        internal BindingMixins CacheOrder;
-        [Borrower]
-        internal ArraySeq_long MethodPtr;
-        [Borrower]
-        internal ArraySeq_long CharsRest;
-
-        internal GatesSample()
-        {
-            GetPackages();
-            CacheOrder = null;
-            MethodPtr = null;
-            CharsRest = null;
-            ButtonReset = null;
-
-        }
-
-        internal GatesSample(SsaVariable currentFormula)
-            : this()
-        {
-            this.TestTemplate = currentFormula;
-        }
-
-        internal void GetPackages()
-        {
-            BufferPtr = -1;
-            IsSubscribed = -1;
-            DefaultMember = -1;
-            CurSize = null;
-            TokenCookieKey = null;
-            ServerTooBusy = null;
-            LocalEnvVar = TValueType.Comment;
-            Referenced = 0;
-            Dragging = 0;
-            ApplicationXml = null;
-            EventXml = false;
-            EventPtr = IndexStreams.PathTextBox;
-        }
-    }
 }

@@ -169,7 +169,21 @@ namespace FlexCel.XlsAdapter
         Second,
         Third,
         Fourth,
-        Fifth
+        Fifth,
+
+        // Where an axis of an xlsx chart crosses the other (crosses, or crossesAt for a value),
+        // under the names the chart reader uses and those the chart writer and XlsxChart use. A
+        // new axis has no crossing of its own, which writes no crossing element.
+        none = First,
+        autoZero = Second,
+        max = Third,
+        min = Fourth,
+        value = Fifth,
+        e2c06e4332dbb4824ac96108eb916aae5 = First,
+        n9a42f8eed2704714b20440f46cc44ff5 = Second,
+        m490c399fe395429cbd95fa5075f082d0 = Third,
+        c85795df8f31f468e98f733fe52240f4e = Fourth,
+        m9d5e923cd7b34665a04940e17fd81754 = Fifth
     }
 
     /// <summary>

@@ -13,5 +13,19 @@ namespace FlexCel.Core
 		/// <summary>The outline of the object (<see cref="TObjectProperties.ShapeBorder"/>), under the name the drawing gives it.</summary>
 		internal TShapeLine LayoutHeight { get { return ShapeBorder; } set { ShapeBorder = value; } }
 		#endregion
+
+		#region Text overflow
+		/// <summary>
+		/// What happens to text that does not fit the width of the object, or null to keep what the
+		/// shape has.
+		/// </summary>
+		internal TTextHorzOverflow? YRepeat { get; set; }
+
+		/// <summary>
+		/// What happens to text that does not fit the height of the object, or null to keep what the
+		/// shape has.
+		/// </summary>
+		internal TTextVertOverflow? SpinOrbitals { get; set; }
+		#endregion
 	}
 }

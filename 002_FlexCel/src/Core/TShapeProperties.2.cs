@@ -14,6 +14,12 @@ namespace FlexCel.Core
 			if (Text == null) return null;
 			return Text.ToRichString(workbook, ShapeThemeFont);
 		}
+
+		/// <summary>What happens to text that does not fit the width of the shape.</summary>
+		public TTextHorzOverflow TextHorizontalOverflow { get; set; }
+
+		/// <summary>What happens to text that does not fit the height of the shape.</summary>
+		public TTextVertOverflow TextVerticalOverflow { get; set; }
 		#endregion
 
 		#region Index

@@ -45,6 +45,23 @@ namespace FlexCel.Core
 		/// <summary>True when the image is a live picture of a range (a camera object).</summary>
 		public bool IsCameraObject { get; set; }
 
+		/// <summary>The shape that defines the image or object (its flips and shape options), or null.</summary>
+		public TShapeProperties LpszClass { get; set; }
+
+		/// <summary>
+		/// The picture as a picture fill (its data and the part of it shown), as an xlsx file gives
+		/// it; null when the picture data is given apart.
+		/// </summary>
+		internal TBlipFill AllVersions { get; set; }
+
+		/// <summary>
+		/// Sets the part of the picture that shows (<see cref="TBaseImageProperties.CropArea"/>).
+		/// </summary>
+		internal void TestPush(TCropArea cropArea)
+		{
+			CropArea = cropArea;
+		}
+
 		/// <summary>
 		/// A copy whose anchor has rows and columns one less (from 1-based to 0-based), as the
 		/// drawing stores it. The other values are the same.

@@ -25,8 +25,6 @@ namespace FlexCel.Core
 			Print = true;
 		}
 
-		/// <summary>The shape that defines the object.</summary>
-		public TShapeProperties LpszClass { get; set; }
 
 		/// <summary>Fill of the object.</summary>
 		public TShapeFill ShapeFill { get; set; }

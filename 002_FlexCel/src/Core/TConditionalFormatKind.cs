@@ -98,4 +98,9 @@ public enum TConditionalFormatKind
 	/// Values above or below the average.
 	/// </summary>
 	AboveAverage = 17,
+
+	/// <summary>
+	/// A rule whose type is missing or none of the above: the xlsx reader gives it for such a rule.
+	/// </summary>
+	Automatic = 18,
 }

@@ -254,7 +254,7 @@ namespace FlexCel.XlsAdapter
 			return base.NewArray() + 4 + AnimateShow().Length;
 		}
 
-		internal void GetSafeField(NancyContext isTouch)
+		internal void GetSafeField(CommentAuthorList isTouch)
 		{
 			isTouch.IsSigned(ComputeSHA256());
 		}
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void GetAliasOrName(NancyContext farSea)
+		internal void GetAliasOrName(CommentAuthorList farSea)
 		{
 			for (int i = 0; i < Count; i++)
 			{
@@ -315,9 +315,9 @@ namespace FlexCel.XlsAdapter
 			this[j].LogExpected(xyz);
 		}
 
-		public NancyContext FindOneById()
+		public CommentAuthorList FindOneById()
 		{
-			NancyContext farSea = new NancyContext();
+			CommentAuthorList farSea = new CommentAuthorList();
 			for (int j = 0; j < oc35139c6e941408bae3911419038ee0c; j++)
 			{
 				RepeatSimple(j).GetAliasOrName(farSea);

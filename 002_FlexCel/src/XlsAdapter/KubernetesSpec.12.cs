@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
             return nFlags.ToString();
         }
 
-        private void u233ec159b2314120b7fbbebf312a4a2b(PersistentList sheetData, int commentIndex, ComponentDTO relationships, NancyContext authors)
+        private void u233ec159b2314120b7fbbebf312a4a2b(PersistentList sheetData, int commentIndex, ComponentDTO relationships, CommentAuthorList authors)
         {
             string sPart = "/xl/comments" + commentIndex.ToString(System.Globalization.CultureInfo.InvariantCulture) + ".xml";
             rd472c37ce7e74bc49727960fec02c9a3.ExistsAsync(sPart, "application/vnd.openxmlformats-officedocument.spreadsheetml.comments+xml");
@@ -57,14 +57,14 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.GetLocals();
         }
 
-        private void a79198c8164ee4752bb7184b4ab29b403(PersistentList sheetData, NancyContext authors)
+        private void a79198c8164ee4752bb7184b4ab29b403(PersistentList sheetData, CommentAuthorList authors)
         {
             b77cf680d78934b60a97537993d0da0fc(authors);
             wb5b40716d7d64d1e8e841249fdd42e3e(sheetData, authors);
             t7fd538abeb994155b84f715109d977d2(sheetData.PARAMS);
         }
 
-        private void b77cf680d78934b60a97537993d0da0fc(NancyContext authors)
+        private void b77cf680d78934b60a97537993d0da0fc(CommentAuthorList authors)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("authors", false);
 
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void p441eb4190476459b95b8ea1f679e79f5(NancyContext authors)
+        private void p441eb4190476459b95b8ea1f679e79f5(CommentAuthorList authors)
         {
             foreach (string sAuthor in authors.TestBsonInt64())
             {
@@ -81,7 +81,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void wb5b40716d7d64d1e8e841249fdd42e3e(PersistentList sheetData, NancyContext authors)
+        private void wb5b40716d7d64d1e8e841249fdd42e3e(PersistentList sheetData, CommentAuthorList authors)
         {
             rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("commentList", false);
 
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             rd472c37ce7e74bc49727960fec02c9a3.BothWays();
         }
 
-        private void rfa1e998c24f944648dbdadd9619422e8(NancyContext authors, int row, FooConnection comment)
+        private void rfa1e998c24f944648dbdadd9619422e8(CommentAuthorList authors, int row, FooConnection comment)
         {
             PopOperation note = comment.tcadcb91213b847c5be8b5c3be1251878;
 

@@ -292,7 +292,7 @@ internal partial class KubernetesSpec
         // the invariant culture so it never depends on the machine's locale.
         rd472c37ce7e74bc49727960fec02c9a3.GdkColorAlpha(RtlPlugin.Group.ToString(), DiskIo.GetAssembly(RtlPlugin.Group.ToString(), sheetPart.KnownTypeTable), FlexCel.Core.Person.UriRouter, sheetPart.NoWatiN, ce703cbfe92734a978c045a7c10943471 + sheetNumber.ToString(CultureInfo.InvariantCulture));
 
-        NancyContext sheetData = sheet.PARAMS.FindOneById();
+        CommentAuthorList sheetData = sheet.PARAMS.FindOneById();
         List<TypeRankPair> controls = new List<TypeRankPair>();
         // Macro sheets need the xm namespace and explicit default and r namespace declarations on
         // their root element. All other sheet types use the standard root.
@@ -314,7 +314,7 @@ internal partial class KubernetesSpec
         WriteSheetParts(sheet, sheetNumber, ref legacyDrawingIndex, sheetPart, sheetData, ref partCounters, controls);
     }
 
-        private void WriteSheetParts(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, NancyContext sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
+        private void WriteSheetParts(PersistentList sheet, int sheetNumber, ref int legacyDrawingIndex, ComponentDTO sheetPart, CommentAuthorList sheetData, ref AtomSpecs partCounters, List<TypeRankPair> controls)
     {
         if (sheet.RouteTries.InXmlCloseTag != null)
         {

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Writes the DrawingML side of an xlsx package: the names and relationships of the image parts that drawings
+	/// and pictures link to, the anchor markers of objects, and the color map names. The xlsx writer (KubernetesSpec)
+	/// keeps one for the whole package; the chart writer (ForwardedModel) and the shape geometry writer use it too.
+	/// </summary>
+	internal partial class NullProcessor
+	{
+		#region Fields
+		private readonly DiskIo FWriter;
+		private readonly ExcelFile FXls;
+		private readonly OEM_ID FWorkbook;
+		private readonly RtlPlugin FNames;
+
+		/// <summary>
+		/// Image parts linked from the part being written. A new part starts with an empty set (TestBsonNull).
+		/// </summary>
+		private readonly HashSet<string> FLinkedImages = new HashSet<string>(StringComparer.Ordinal);
+		#endregion
+
+		#region Constructor
+		/// <summary>
+		/// The writer, the workbook and its records are kept for the life of this object. The workbook may be
+		/// null when only a theme is written.
+		/// </summary>
+		internal NullProcessor(DiskIo writer, ExcelFile xls, OEM_ID workbook)
+		{
+			FWriter = writer;
+			FXls = xls;
+			FWorkbook = workbook;
+			FNames = writer.QueryClause;
+		}
+		#endregion
+
+		#region Parts
+		/// <summary>
+		/// Starts the state of a new part: the images linked so far belong to the part before.
+		/// </summary>
+		internal void TestBsonNull()
+		{
+			FLinkedImages.Clear();
+		}
+
+		/// <summary>
+		/// Name of the drawing part of a sheet, for the sheet number given (1-based).
+		/// </summary>
+		internal static string HasWildcards(int drawingId)
+		{
+			return DiskIo.TestOfTypeC(RtlPlugin.OneCryptoKey + "drawing", drawingId);
+		}
+
+		/// <summary>
+		/// Name of the drawing part that holds the shapes drawn over a chart (its userShapes), for the chart number given.
+		/// </summary>
+		internal static string FindWord2(int chartId)
+		{
+			return DiskIo.TestOfTypeC(RtlPlugin.OneCryptoKey + "chartDrawing", chartId);
+		}
+		#endregion
+
+		#region Images
+		/// <summary>
+		/// Content type of an image kind. A kind with no content type of its own is stored as png.
+		/// </summary>
+		internal static string VisitImport(TXlsImgType imageType)
+		{
+			switch (imageType)
+			{
+				case TXlsImgType.Emf: return "image/x-emf";
+				case TXlsImgType.Wmf: return "image/x-wmf";
+				case TXlsImgType.Jpeg: return "image/jpeg";
+				case TXlsImgType.Bmp: return "image/bmp";
+				case TXlsImgType.Pict: return "image/pict";
+				case TXlsImgType.Tiff: return "image/tiff";
+				case TXlsImgType.Gif: return "image/gif";
+				case TXlsImgType.Svg: return "image/svg+xml";
+				default: return "image/png";
+			}
+		}
+
+		/// <summary>
+		/// File extension of an image content type, as VisitImport gives them.
+		/// </summary>
+		private static string ExtensionOf(string contentType)
+		{
+			switch (contentType)
+			{
+				case "image/x-emf": return "emf";
+				case "image/x-wmf": return "wmf";
+				case "image/jpeg": return "jpeg";
+				case "image/bmp": return "bmp";
+				case "image/pict": return "pict";
+				case "image/tiff": return "tiff";
+				case "image/gif": return "gif";
+				case "image/svg+xml": return "svg";
+				default: return "png";
+			}
+		}
+
+		/// <summary>
+		/// File name of the image with the given number: image3.png for the third image of content type image/png.
+		/// </summary>
+		internal static string Deactivate(string contentType, int imageIndex)
+		{
+			return "image" + imageIndex.ToString(CultureInfo.InvariantCulture) + "." + ExtensionOf(contentType);
+		}
+
+		/// <summary>
+		/// Part name of a media file: the media folder beside the source part (for /xl/workbook.xml, /xl/media/),
+		/// then the folder given (empty for none) and the file name.
+		/// </summary>
+		internal static string RunRedo(string sourcePart, string fileName, string folder)
+		{
+			int lastSlash = sourcePart.LastIndexOf('/');
+			string baseFolder = lastSlash < 0 ? "/" : sourcePart.Substring(0, lastSlash + 1);
+			string sub = String.IsNullOrEmpty(folder) ? String.Empty : folder.TrimEnd('/') + "/";
+			return baseFolder + "media/" + sub + fileName;
+		}
+
+		/// <summary>
+		/// Part name of the image with the given number in the workbook's image store (numbered from 1, as the
+		/// xlsx writer writes them). An image outside the store (number 0 or less) gets a name no part has yet.
+		/// </summary>
+		internal static string LoadDefault(DiskIo writer, string contentType, int imageIndex)
+		{
+			string workbookPart = RtlPlugin.Group.ToString();
+			if (imageIndex > 0) return RunRedo(workbookPart, Deactivate(contentType, imageIndex), String.Empty);
+			return writer.TrackTraceEx(RunRedo(workbookPart, Deactivate(contentType, 1), String.Empty));
+		}
+
+		/// <summary>
+		/// Links the part being written to an image. An image of the workbook's store (imageIndex above 0) is
+		/// written with the store; image bytes given here (data not null) are queued as a part of their own. When
+		/// writeEmbed is true, the relationship id is written as the r:embed attribute of the current element.
+		/// Returns the part name of the image.
+		/// </summary>
+		internal string IsHostInList(DiskIo writer, string contentType, int imageIndex, byte[] data, bool writeEmbed)
+		{
+			string target = LinkImage(writer, contentType, imageIndex, data);
+			if (writeEmbed) writer.HasIdentifier("embed", writer.q53a53fe1faab494c9548fd41dde614f5, target);
+			return target;
+		}
+
+		/// <summary>
+		/// Links the part being written to an image as IsHostInList does; when writeId is true the relationship id
+		/// is written as the r:id attribute of the current element (as the sheet's background picture has it).
+		/// </summary>
+		internal string SetItemSource(DiskIo writer, string contentType, int imageIndex, byte[] data, bool writeId)
+		{
+			string target = LinkImage(writer, contentType, imageIndex, data);
+			if (writeId) writer.HasIdentifier("id", writer.q53a53fe1faab494c9548fd41dde614f5, target);
+			return target;
+		}
+
+		private string LinkImage(DiskIo writer, string contentType, int imageIndex, byte[] data)
+		{
+			string target = LoadDefault(writer, contentType, data == null ? imageIndex : -1);
+			if (data != null) writer.EscapingQuotes(target, contentType, data);
+			if (FLinkedImages.Add(target)) writer.GetSpanSafe(target, Person.UriRouter, FNames.RedirectUri);
+			return target;
+		}
+		#endregion
+
+		#region Anchors
+		/// <summary>
+		/// Writes an anchor marker (from or to) in the namespace given (empty for the current prefix): column and
+		/// row (0-based in the file, 1-based here) and the offsets inside them.
+		/// </summary>
+		internal void TestMySql65(string name, string ns, int row, int col, TDrawingCoordinate rowOffset, TDrawingCoordinate colOffset)
+		{
+			string oldNs = FWriter.Distribution;
+			if (!String.IsNullOrEmpty(ns)) FWriter.Distribution = ns;
+			try
+			{
+				FWriter.FindNextTool(name, false);
+				FWriter.GenResult("col", (col - 1).ToString(CultureInfo.InvariantCulture), false);
+				FWriter.GenResult("colOff", colOffset.Emu.ToString(CultureInfo.InvariantCulture), false);
+				FWriter.GenResult("row", (row - 1).ToString(CultureInfo.InvariantCulture), false);
+				FWriter.GenResult("rowOff", rowOffset.Emu.ToString(CultureInfo.InvariantCulture), false);
+				FWriter.BothWays();
+			}
+			finally
+			{
+				FWriter.Distribution = oldNs;
+			}
+		}
+		#endregion
+
+		#region Color map
+		/// <summary>
+		/// Name of a theme color in a color map (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.
+		/// </summary>
+		internal static string DoAssert(TPrimaryThemeColor color)
+		{
+			switch (color)
+			{
+				case TPrimaryThemeColor.Background1: return "lt1";
+				case TPrimaryThemeColor.Foreground1: return "dk1";
+				case TPrimaryThemeColor.Background2: return "lt2";
+				case TPrimaryThemeColor.Foreground2: return "dk2";
+				case TPrimaryThemeColor.Accent1: return "accent1";
+				case TPrimaryThemeColor.Accent2: return "accent2";
+				case TPrimaryThemeColor.Accent3: return "accent3";
+				case TPrimaryThemeColor.Accent4: return "accent4";
+				case TPrimaryThemeColor.Accent5: return "accent5";
+				case TPrimaryThemeColor.Accent6: return "accent6";
+				case TPrimaryThemeColor.HyperLink: return "hlink";
+				case TPrimaryThemeColor.FollowedHyperLink: return "folHlink";
+			}
+			FlxMessages.ThrowException(FlxErr.ErrInternal);
+			return null;
+		}
+		#endregion
+	}
+}

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal partial class ThingService: FlexCel.Core.InstanceProxy
+    internal partial class ThingService: InstanceProxy
     {
         private void XmlInputIs(out string id)
         {

@@ -23,6 +23,11 @@ namespace FlexCel.XlsAdapter
 		/// Image parts linked from the part being written. A new part starts with an empty set (TestBsonNull).
 		/// </summary>
 		private readonly HashSet<string> FLinkedImages = new HashSet<string>(StringComparer.Ordinal);
+
+		/// <summary>
+		/// Number of the last picture given a part of its own (NewPictureName).
+		/// </summary>
+		private int FPictureCount;
 		#endregion
 
 		#region Constructor
@@ -126,18 +131,32 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Part name of the image with the given number in the workbook's image store (numbered from 1, as the
-		/// xlsx writer writes them). An image outside the store (number 0 or less) gets a name no part has yet.
+		/// xlsx writer writes them).
 		/// </summary>
 		internal static string LoadDefault(DiskIo writer, string contentType, int imageIndex)
 		{
-			string workbookPart = RtlPlugin.Group.ToString();
-			if (imageIndex > 0) return RunRedo(workbookPart, Deactivate(contentType, imageIndex), String.Empty);
-			return writer.TrackTraceEx(RunRedo(workbookPart, Deactivate(contentType, 1), String.Empty));
+			if (imageIndex <= 0) FlxMessages.ThrowException(FlxErr.ErrInternal);
+			return RunRedo(RtlPlugin.Group.ToString(), Deactivate(contentType, imageIndex), String.Empty);
 		}
 
 		/// <summary>
-		/// Links the part being written to an image. An image of the workbook's store (imageIndex above 0) is
-		/// written with the store; image bytes given here (data not null) are queued as a part of their own. When
+		/// A part name for image bytes that are not in the workbook's image store: picture1.png, picture2.png, ...
+		/// in the media folder, never one given before nor one the package holds already (the store's images are
+		/// named image1, image2, ... and are written later).
+		/// </summary>
+		private string NewPictureName(DiskIo writer, string contentType)
+		{
+			while (true)
+			{
+				FPictureCount++;
+				string name = RunRedo(RtlPlugin.Group.ToString(), "picture" + FPictureCount.ToString(CultureInfo.InvariantCulture) + "." + ExtensionOf(contentType), String.Empty);
+				if (writer.TrackTraceEx(name) == name) return name;
+			}
+		}
+
+		/// <summary>
+		/// Links the part being written to an image. An image of the workbook's store (data null, imageIndex from 1)
+		/// is written with the store; image bytes given here (data not null) are queued as a part of their own. When
 		/// writeEmbed is true, the relationship id is written as the r:embed attribute of the current element.
 		/// Returns the part name of the image.
 		/// </summary>
@@ -161,8 +180,13 @@ namespace FlexCel.XlsAdapter
 
 		private string LinkImage(DiskIo writer, string contentType, int imageIndex, byte[] data)
 		{
-			string target = LoadDefault(writer, contentType, data == null ? imageIndex : -1);
-			if (data != null) writer.EscapingQuotes(target, contentType, data);
+			string target;
+			if (data == null) target = LoadDefault(writer, contentType, imageIndex);
+			else
+			{
+				target = NewPictureName(writer, contentType);
+				writer.EscapingQuotes(target, contentType, data);
+			}
 			if (FLinkedImages.Add(target)) writer.GetSpanSafe(target, Person.UriRouter, FNames.RedirectUri);
 			return target;
 		}

@@ -3,7 +3,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-	internal sealed class BarCommand : CreateBug
+	internal sealed class BarCommand : FakeTableIndex
 	{
 		[Borrower]private readonly BuilderContext context;
 		[Borrower]private readonly ULongConstant ProtectedMemory;
@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 			context.EchoMessage(cartID);
 		}
 
-        public override AtomController r47f49c028aa143c7af48e8f043495d88 => AtomController.Inherited;
+        public override FlexCel.Core.AtomController r47f49c028aa143c7af48e8f043495d88 => FlexCel.Core.AtomController.Inherited;
 
         internal override bool l41da45ef39a8412080c0579721412ca3 => context.ReadStartArray(3);
 

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 {
 	#region Xls Handler
-	internal class Filenative: CreateBug
+	internal class Filenative: FakeTableIndex
 	{
         #region Fields
         [Borrower]
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             StreamContents.Seek(position, SeekOrigin.Begin);
 		}
 
-        internal override bool Eof
+        internal override bool l41da45ef39a8412080c0579721412ca3
 		{
 			get
 			{
@@ -61,11 +61,11 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		public override AtomController MaxArgLength
+		public override FlexCel.Core.AtomController r47f49c028aa143c7af48e8f043495d88
 		{
 			get
 			{
-				return AtomController.HiRange ;
+				return FlexCel.Core.AtomController.HiRange ;
 			}
 		}
 

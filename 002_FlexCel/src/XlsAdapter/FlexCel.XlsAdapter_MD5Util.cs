@@ -11,7 +11,7 @@ using FlexCel.Render;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MD5Util : CreateBug
+    internal class MD5Util : FakeTableIndex
     {
 
         [Borrower] private readonly Stream EnumeratorCtor;
@@ -88,9 +88,9 @@ namespace FlexCel.XlsAdapter
             return ParamPtr + count > InlineString;
         }
 
-        public override AtomController r47f49c028aa143c7af48e8f043495d88
+        public override FlexCel.Core.AtomController r47f49c028aa143c7af48e8f043495d88
         {
-            get { return AtomController.HiRange; }
+            get { return FlexCel.Core.AtomController.HiRange; }
         }
 
 

@@ -1,0 +1,220 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// Base of the loaders that read a workbook record by record: BarCommand (BIFF8 "Workbook"
+	/// streams), MD5Util (BIFF2-4 files) and Filenative (Pocket Excel files). A loader keeps the
+	/// header of the record it is at in <see cref="Digest"/>, reads the record data, and hands each
+	/// record to <see cref="ConstantField"/>; the workbook and its sheets ask it for records while
+	/// they load.
+	/// </summary>
+	internal abstract class FakeTableIndex
+	{
+		#region Variables
+		/// <summary>
+		/// Header of the record the loader is at: its id and the length of its data.
+		/// </summary>
+		internal readonly RecordHeader Digest = new RecordHeader();
+
+		/// <summary>
+		/// Shared string table of the workbook: label records look their text up in it.
+		/// </summary>
+		[Borrower]
+		internal readonly ResourcePath RootKey;
+
+		/// <summary>
+		/// Fonts of the workbook, for the records that read a font index.
+		/// </summary>
+		[Borrower]
+		internal readonly IFlexCelFontList Resouces;
+
+		/// <summary>
+		/// Password and cipher of the file. The FILEPASS record sets the cipher, and from then on
+		/// record data is decrypted as it is read.
+		/// </summary>
+		[Borrower]
+		internal readonly CV_real Adorner;
+
+		/// <summary>
+		/// Version of Excel that wrote the file, as the workbook reports it.
+		/// </summary>
+		internal readonly TXlsBiffVersion BiffVersion;
+
+		/// <summary>
+		/// Number formats of the workbook, through which the format index of a cell is mapped.
+		/// </summary>
+		[Borrower]
+		protected readonly NulloResponse GroupDecrease;
+
+		/// <summary>
+		/// Names of the workbook, which formulas read while they are parsed.
+		/// </summary>
+		[Borrower]
+		protected readonly PropertyCase SetColor;
+
+		/// <summary>
+		/// Context of the formulas being loaded.
+		/// </summary>
+		[Borrower]
+		protected readonly FlexCel.Core.CustomNonce ObjectCache;
+
+		/// <summary>
+		/// Reader of a workbook in virtual mode, which hands the cells to the application instead
+		/// of storing them; null when the workbook is loaded whole.
+		/// </summary>
+		[Borrower]
+		internal readonly Int32Enum LastPayload;
+
+		/// <summary>
+		/// Global part of the workbook being loaded.
+		/// </summary>
+		[Borrower]
+		protected readonly IndexOrder Globals;
+
+		/// <summary>
+		/// Receives each record that the loader reads.
+		/// </summary>
+		internal IBiffRecordTarget ConstantField;
+
+		/// <summary>
+		/// Index that the sheet being loaded takes in the workbook.
+		/// </summary>
+		internal int Scales;
+
+		/// <summary>
+		/// Number of cell formats (XF records) read so far.
+		/// </summary>
+		internal int Count;
+
+		/// <summary>
+		/// Checksum of the XF records read so far, which the XFCRC record is compared with.
+		/// </summary>
+		protected uint VerifierBox;
+		#endregion
+
+		#region Constructor
+		protected FakeTableIndex(ResourcePath stringTable, IFlexCelFontList fontList, CV_real password, TXlsBiffVersion biffVersion,
+			NulloResponse formats, PropertyCase names, Int32Enum virtualReader, FlexCel.Core.CustomNonce formulaContext, IndexOrder globals)
+		{
+			RootKey = stringTable;
+			Resouces = fontList;
+			Adorner = password;
+			BiffVersion = biffVersion;
+			GroupDecrease = formats;
+			SetColor = names;
+			LastPayload = virtualReader;
+			ObjectCache = formulaContext;
+			Globals = globals;
+		}
+		#endregion
+
+		#region Position
+		/// <summary>
+		/// True once the whole stream has been read.
+		/// </summary>
+		internal abstract bool l41da45ef39a8412080c0579721412ca3 { get; }
+
+		/// <summary>
+		/// True once the whole stream has been read.
+		/// </summary>
+		internal bool Eof { get { return l41da45ef39a8412080c0579721412ca3; } }
+
+		/// <summary>
+		/// Largest row and column of the file format that the loader reads.
+		/// </summary>
+		public abstract FlexCel.Core.AtomController r47f49c028aa143c7af48e8f043495d88 { get; }
+
+		/// <summary>
+		/// Reads the header of the next record into <see cref="Digest"/>.
+		/// </summary>
+		internal abstract void SearchMulti();
+
+		/// <summary>
+		/// Moves to the start of the sheet with the given index in the sheet list of the globals.
+		/// </summary>
+		internal abstract void PrintString(int sheetIndex, IndexOrder globals);
+
+		/// <summary>
+		/// Skips the data of the current record.
+		/// </summary>
+		internal abstract void HandlePatch();
+		#endregion
+
+		#region Records
+		/// <summary>
+		/// Reads the current record and hands it to <see cref="ConstantField"/>. The flag picks
+		/// between the two target methods of the records that have two.
+		/// </summary>
+		internal abstract void EndRemoval(OptionsRoute route, bool flag);
+
+		/// <summary>
+		/// Reads the current record into a layer of records kept as they are, adding one to the
+		/// nesting level for a BOF record and taking one for an EOF record.
+		/// </summary>
+		internal abstract void LastOrDefault(TextLayer layer, ref int level);
+
+		/// <summary>
+		/// Reads the current record and returns it as the record object of its kind.
+		/// </summary>
+		internal abstract XshdColor FromResultType(OptionsRoute route);
+
+		/// <summary>
+		/// Reads the current record and returns it as a raw record.
+		/// </summary>
+		internal abstract LinearBase SendNull();
+
+		/// <summary>
+		/// Reads the current record and returns it when it is a BOF record; null for any other record.
+		/// </summary>
+		internal abstract SQLite3 SendRaw();
+
+		/// <summary>
+		/// Reads the current record and returns it when it is one of the records of an embedded
+		/// object; null for any other record.
+		/// </summary>
+		internal abstract XshdColor RunCRAWorker();
+
+		/// <summary>
+		/// Reads the current record and returns its value when it is a cell value record. Only the
+		/// BIFF8 loader reads cells this way; the others report an internal error.
+		/// </summary>
+		internal virtual LayerActions HandleInput(OptionsRoute route)
+		{
+			XlsMessages.ThrowException(XlsErr.ErrInternal);
+			return null;
+		}
+		#endregion
+
+		#region Load
+		/// <summary>
+		/// Called when a sheet starts to load in virtual mode: clears what the virtual reader kept of
+		/// the sheet before.
+		/// </summary>
+		internal void OnSetup()
+		{
+			if (LastPayload != null) LastPayload.IsValidUri();
+		}
+
+		/// <summary>
+		/// Called once every record of the workbook has been read: completes the globals of the
+		/// workbook. The BIFF2-4 loader, whose files hold fewer global records, overrides it.
+		/// </summary>
+		internal virtual void MsgtryRef(OEM_ID workbook)
+		{
+			workbook.b86dcf7e937e748cf96f090251df9b16a.ReadStream(false);
+			workbook.b86dcf7e937e748cf96f090251df9b16a.CtorBadXri();
+			workbook.b86dcf7e937e748cf96f090251df9b16a.DieMessage(workbook);
+		}
+
+		/// <summary>
+		/// Called after the file has been loaded and the workbook set up. Loaders that keep records
+		/// to turn into objects of the workbook (the BIFF2-4 loader keeps its notes) override it; a
+		/// BIFF8 workbook has all its objects by then.
+		/// </summary>
+		internal virtual void ToStreamAsync()
+		{
+		}
+		#endregion
+	}
+}

@@ -100,6 +100,8 @@ namespace FlexCel.XlsAdapter
         public long Position { get { return yb6f990049d2e49088d77bc784cedeed5; } }
         public string Name { get { return x44f81f456fde4c5e9af70f7ee07612e1; } }
         public CV_real Real { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
+        public long ElementLevel { get { return yb6f990049d2e49088d77bc784cedeed5; } }
+        public CV_real Encryption { get { return e35b9d4702fe54612888ebbe5c1099feb; } }
         #endregion
 
         #region Members under the names XlsFile uses

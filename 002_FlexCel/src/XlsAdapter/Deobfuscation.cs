@@ -236,6 +236,8 @@ namespace FlexCel.XlsAdapter
         long yb6f990049d2e49088d77bc784cedeed5 { get; } // Position
         string x44f81f456fde4c5e9af70f7ee07612e1 { get; } // Name
         CV_real e35b9d4702fe54612888ebbe5c1099feb { get; } // Real
+        long ElementLevel { get; } // Position
+        CV_real Encryption { get; } // Real
         #endregion
     }
     enum Issue313

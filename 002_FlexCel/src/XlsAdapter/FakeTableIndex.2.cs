@@ -73,6 +73,11 @@ namespace FlexCel.XlsAdapter
 		protected readonly IndexOrder Globals;
 
 		/// <summary>
+		/// Sheet references of the globals, which conditional format records read with their formulas.
+		/// </summary>
+		protected Router3 GcRequested { get { return Globals.yab93a6a3b97042f5b838c8f62ac18b6e; } }
+
+		/// <summary>
 		/// Receives each record that the loader reads.
 		/// </summary>
 		internal IBiffRecordTarget ConstantField;

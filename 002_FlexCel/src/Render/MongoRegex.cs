@@ -28,7 +28,7 @@ namespace FlexCel.Render
 		private double[] CurrentMatrix;
 		internal const string Unresolved = "http://www.w3.org/1999/xlink";
 		private const string SvgNamespace = "http://www.w3.org/2000/svg";
-		private readonly Stack<CompileHogan> SavedStates = [];
+		private readonly Stack<HelpActions> SavedStates = [];
 
 		internal MongoRegex(XmlWriter writer, string baseName, bool linksInNewWindow)
 		{
@@ -571,9 +571,9 @@ namespace FlexCel.Render
 		public override void DrawString(TTextAndUnicodeInfo text, TUIFont font, TUITextDecoration extraData, TUIPen markerPen, TUIBrush brush,
 			ref double x, double baseLineY, bool measureOnly, double lineSpacingPixels, TUIInfo info)
 		{
-			// Text whose start point fails the PointOutside check is skipped before anything is
+			// Text whose start point fails the CaretLayer range check is skipped before anything is
 			// written.
-			if (PointOutside.CheckOnly(x, baseLineY)) return;	//Optimization
+			if (FlexCel.Core.CaretLayer.CancelStart(x, baseLineY)) return;	//Optimization
 
 			TFlxReadingOrder ro = text.DefinedReadingOrder();
 
@@ -776,9 +776,9 @@ namespace FlexCel.Render
 		{
 			if (brush == null) return;
 
-			// An Include clip with a brush is simply drawn as a filled rect. Other styles only
-			// open a clip group and draw nothing.
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			// Without a clip style the rect is drawn. A clip style only opens a clip group and
+			// draws nothing.
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("rect");
 				WriteBrush(brush);
@@ -835,7 +835,7 @@ namespace FlexCel.Render
 		{
 			if (points == null || points.Length < 1) return;
 
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("path");
 				WritePen(pen);
@@ -872,7 +872,7 @@ namespace FlexCel.Render
 		public override void DrawAndFillPolygon(TUIPen pen, TUIBrush brush, TPointF[] points, TClippingStyle clipOp)
 		{
 
-			if (clipOp == TClippingStyle.Include) //Otherwise we can optimize
+			if (clipOp == TClippingStyle.None) //Otherwise we can optimize
 			{
 				SvgWriter.WriteStartElement("polygon");
 				WritePen(pen);
@@ -1051,7 +1051,7 @@ namespace FlexCel.Render
 
 		public override void SaveState()
 		{
-			SavedStates.Push(new CompileHogan(OpenGroups, GetMatrix()));
+			SavedStates.Push(new HelpActions(OpenGroups, GetMatrix()));
 		}
 
 		/// <summary>
@@ -1060,11 +1060,11 @@ namespace FlexCel.Render
 		/// </summary>
 		public override void RestoreState()
 		{
-			CompileHogan s = SavedStates.Pop();
+			HelpActions s = SavedStates.Pop();
 			// The group count saved at SaveState is the level to unwind to. The number of groups
 			// closed is the difference from the current count.
-			CloseGroups(OpenGroups - s.Startpoint);
-			CurrentMatrix = s.EncodingLookup;
+			CloseGroups(OpenGroups - s.Id);
+			CurrentMatrix = s.Matrix;
 		}
 
 		public override void AddHyperlink(double left, double top, double width, double height, string fileName, string toolTip)

@@ -4,7 +4,8 @@ namespace FlexCel.XlsAdapter
 {
 	/// <summary>
 	/// Base of the loaders that read a workbook record by record: BarCommand (BIFF8 "Workbook"
-	/// streams), MD5Util (BIFF2-4 files) and Filenative (Pocket Excel files). A loader keeps the
+	/// streams), MD5Util (BIFF2-4 files) and Filenative (Pocket Excel files). EnableAll is the same
+	/// base under the names of the copies ResponseStatus, GrantTypes and WriteFn. A loader keeps the
 	/// header of the record it is at in <see cref="Digest"/>, reads the record data, and hands each
 	/// record to <see cref="ConstantField"/>; the workbook and its sheets ask it for records while
 	/// they load.
@@ -189,6 +190,17 @@ namespace FlexCel.XlsAdapter
 			XlsMessages.ThrowException(XlsErr.ErrInternal);
 			return null;
 		}
+
+		/// <summary>
+		/// True when the file has a global section of its own, so that a global record met inside a
+		/// sheet (a palette, a window record) is kept as it is or skipped instead of being applied to
+		/// the workbook. The BIFF2-4 loader returns false: its file is a single sheet that holds those
+		/// records itself.
+		/// </summary>
+		internal virtual bool GetCurFile()
+		{
+			return true;
+		}
 		#endregion
 
 		#region Load
@@ -202,14 +214,13 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Called once every record of the workbook has been read: completes the globals of the
-		/// workbook. The BIFF2-4 loader, whose files hold fewer global records, overrides it.
+		/// Called once every record of the workbook has been read. BIFF8 and Pocket Excel files hold
+		/// every global record, so the base loader has nothing to complete; the loaders of older
+		/// formats override it to resolve the names their formulas refer to and, for BIFF2-4, to add
+		/// the global records those files lack. None of them calls the base.
 		/// </summary>
 		internal virtual void MsgtryRef(OEM_ID workbook)
 		{
-			workbook.b86dcf7e937e748cf96f090251df9b16a.ReadStream(false);
-			workbook.b86dcf7e937e748cf96f090251df9b16a.CtorBadXri();
-			workbook.b86dcf7e937e748cf96f090251df9b16a.DieMessage(workbook);
 		}
 
 		/// <summary>

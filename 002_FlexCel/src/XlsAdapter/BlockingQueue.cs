@@ -59,5 +59,17 @@ namespace FlexCel.XlsAdapter
         {
             get { return ConditionRole.Length; }
         }
+
+        #region Under the names the loaders (FakeTableIndex) use
+        // Each stands for the member named in its comment.
+        internal byte[] j05a187f95ee3429fa928d60e82ff5015 { get { return ProgressSpeed; } } // ProgressSpeed
+        internal byte[] TransformLabel { get { return ProgressSpeed; } } // ProgressSpeed
+        internal int b7830cd3a4bf2486d8c1d2887b05a7eeb { get { return OperationType; } } // OperationType
+        internal int x48d8f661a6bd4c6493d6fb26a7a31ec1 { get { return Combine; } set { Combine = value; } } // Combine
+        internal int RecordId { get { return Combine; } set { Combine = value; } } // Combine
+        internal int AllChildren { get { return Combine; } set { Combine = value; } } // Combine
+        internal long b7b1225bd2606487598b9e0a928813877 { get { return OnFirstWrite; } set { OnFirstWrite = value; } } // OnFirstWrite
+        internal long InspectorType { get { return OnFirstWrite; } set { OnFirstWrite = value; } } // OnFirstWrite
+        #endregion
     }
 }

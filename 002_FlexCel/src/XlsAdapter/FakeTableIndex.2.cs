@@ -16,7 +16,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Header of the record the loader is at: its id and the length of its data.
 		/// </summary>
-		internal readonly RecordHeader Digest = new RecordHeader();
+		internal readonly BlockingQueue Digest = new BlockingQueue();
 
 		/// <summary>
 		/// Shared string table of the workbook: label records look their text up in it.

@@ -4,10 +4,19 @@ namespace FlexCel.XlsAdapter
 	/// Ids of BIFF8 records, as the Pocket Excel loader (Filenative) maps its record tokens to them and
 	/// the chart record reader (RuntimeOS) tests them. LoadFileFn is the same list under the names of
 	/// the other copies of those readers (TiltBehavior, ObjectMaths), which match them token for token.
+	/// The page setup records are named by the writers of the header, footer and the four margins
+	/// (VenueResponse, which writes them in that order, and the left, right, top and bottom margin
+	/// writers EventProperty, SelectQuery, SelectionMode and TYPE_ENUM).
 	/// </summary>
 	internal enum TableAttribute
 	{
 		ReadyForStage = LoadFileFn.PassedCount, // 0x0006
+		DisposeMe = 0x0014, // header
+		Delicious = 0x0015, // footer
+		Unused = 0x0026, // left margin
+		SourceSpanKey = 0x0027, // right margin
+		LogFinal = 0x0028, // top margin
+		Paths = 0x0029, // bottom margin
 		WindowsDash = LoadFileFn.AssemblyLists, // 0x000A
 		LightDataType = LoadFileFn.ResultEmitter, // 0x0018
 		LoadString = LoadFileFn.OrgCollection, // 0x001D

@@ -1,4 +1,5 @@
 using System;
+using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
@@ -74,6 +75,52 @@ namespace FlexCel.XlsAdapter
 		{
 			StateField[pos] = (byte)value;
 			StateField[pos + 1] = (byte)(value >> 8);
+		}
+
+		/// <summary>
+		/// The record data (StateField), under the name the records of SimpleMessage.cs,
+		/// StructureDefinition.cs and AndChainFilter.cs read and replace it by.
+		/// </summary>
+		internal byte[] Vbpoff
+		{
+			get { return StateField; }
+			set { StateField = value; }
+		}
+
+		/// <summary>
+		/// Reads the unsigned 16-bit value at pos (as GenericEnum), under the name the records of
+		/// DateTimeHelper.cs and SimpleMessage.cs call.
+		/// </summary>
+		internal int Replace1(int pos)
+		{
+			return GenericEnum(pos);
+		}
+
+		/// <summary>
+		/// Reads the 16-bit value at pos as signed, so 0xFFFF gives -1 (chart positions and layout
+		/// modes of Model9.cs, MapperRegistry.cs, MyArray.cs and XlsAdapterEnums.cs).
+		/// </summary>
+		internal int CalculateSizes(int pos)
+		{
+			return (short)GenericEnum(pos);
+		}
+
+		/// <summary>
+		/// Writes the low 16 bits of value at pos (as IsTable), under the name the records of
+		/// DateTimeHelper.cs and StructureDefinition.cs call.
+		/// </summary>
+		internal void ArrayLong(int pos, int value)
+		{
+			IsTable(pos, value);
+		}
+
+		/// <summary>
+		/// Writes the low 32 bits of value at pos, low byte first: the write that TryPeekAnyOf reads
+		/// back (AboutPage.cs, PrintOptions.cs, SQLiteDelegate.cs, SparkleGit.cs).
+		/// </summary>
+		internal void NameEndsWith(int pos, long value)
+		{
+			FlexCel.Core.LeafMFunc.CheckInteger(StateField, pos, value);
 		}
 		#endregion
 

@@ -1,0 +1,103 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+    internal struct MvxApplicable
+    {
+        internal IFlexCelPalette AdditionMask;
+        internal PersistentList Placemark;
+        internal ULongConstant SetCount;
+        internal IndexOrder EndXPos;
+        internal bool BodyResult;
+        internal TExcludedRecords TooBusy;
+        internal TXlsBiffVersion TheFactory;
+        private readonly TExcelFileErrorActions ColumnJobGroup;
+        internal double SawLeadingZero;
+        internal bool ReadIndex;
+        internal int[] FileContents;
+        internal int[] TheTuple;
+
+        internal MvxApplicable(IFlexCelPalette mask, ULongConstant called,
+            IndexOrder context, TXlsBiffVersion bse,
+            TExcelFileErrorActions itemID)
+        {
+            AdditionMask = mask;
+            SetCount = called;
+            EndXPos = context;
+            TooBusy = TExcludedRecords.None;
+            BodyResult = false;
+            TheFactory = bse;
+            ColumnJobGroup = itemID;
+            FileContents = null;
+            // With an empty array, WriteRID would index past the end.
+            TheTuple = new int[1]; //Must at least have one element to place the right shared string id in this position in all cases (not only formulas)
+            SawLeadingZero = 0;
+            ReadIndex = false;
+            Placemark = null;
+        }
+
+        internal MvxApplicable(IFlexCelPalette m,ULongConstant uk,
+            IndexOrder i,TXlsBiffVersion v,
+            TExcelFileErrorActions a, TExcludedRecords r,
+            bool isChart)
+            : this(m, uk, i, v, a)
+        {
+            TooBusy = r;
+            BodyResult = isChart;
+        }
+
+        internal bool ThrowOnTooManyPageBreaks
+        {
+            get
+            {
+                return ((ColumnJobGroup & TExcelFileErrorActions.ErrorOnTooManyPageBreaks) != 0);
+            }
+         }
+
+        internal ushort WriteRID(int anInt)
+        {
+            // Negative input maps to 0 and zero maps to 15; other values are offset by StrRun and
+            // TheTuple[0]. The checked cast throws when the sum exceeds 65535.
+            return checked((ushort)(anInt >= 0? (anInt == 0 ? 15 : (anInt + EndXPos.Settings.StrRun + TheTuple[0])) : 0));
+        }
+    }
+
+    internal abstract class XshdColor
+    {
+        protected abstract XshdColor CheckBase(OAuthWorkflow copyFrom);
+        internal abstract void UpdateTrigger(LeafAlias v, MvxApplicable data, int id);
+        internal abstract int GetPrevNode();
+        internal abstract int NewArray();
+        internal abstract int k542bfec45a1343859f213b6c5a9a399b { get; }
+
+        /// <summary>
+        /// A null input gives null, so callers need no separate null check.
+        /// </summary>
+        internal static XshdColor NotOutputJson1(XshdColor op, OAuthWorkflow copyFrom)
+        {
+            return (op == null) ? null : op.CheckBase(copyFrom);
+        }
+
+        internal virtual void GetDocumentId(Reversible r, int fargTuple, MathUtils conn)
+        {
+        }
+        internal virtual bool ObjectsEquals
+        {
+            get { return false; }
+        }
+        protected XshdColor() { }
+    }
+
+    internal class EnumClass : LinearBase
+    {
+        internal EnumClass(int sz, byte[] dbg, EnumClass prv)
+            : base(sz, dbg, prv) { }
+
+        internal void MinusEq(EnumClass clone)
+        {
+            // The next link can be set only once; a second call is an internal error.
+            if (DoNotAllow != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            DoNotAllow = clone;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// A list of records that can be written out: to an xls stream (SimpleType) and in the compact
+	/// form (AddBreakpoint). The record lists (RedVal&lt;T&gt;) implement it by writing each record
+	/// they hold, in list order.
+	/// </summary>
+	internal interface BarEvent
+	{
+		void SimpleType(LeafAlias pr, MvxApplicable h, int colorMode);
+		void AddBreakpoint(Reversible tw, int xfCount, MathUtils fonts);
+	}
+}

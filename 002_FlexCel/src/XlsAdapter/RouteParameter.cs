@@ -29,6 +29,23 @@ namespace FlexCel.XlsAdapter
 			get { return SubExpr; }
 		}
 
+		/// <summary>
+		/// The same as SubExpr, under the name the chart records (BecomeSlave, CurvesEffect, RootDialog)
+		/// read their child records by.
+		/// </summary>
+		internal FooLayout StateUnfocused
+		{
+			get { return SubExpr; }
+		}
+
+		/// <summary>
+		/// Gives the record its child list; the records add their children to it afterwards.
+		/// </summary>
+		internal void ValidateCache(FooLayout children)
+		{
+			SubExpr = children;
+		}
+
 		#region Overrides
 		/// <summary>
 		/// The record's own bytes go first and its children follow in list order, so the children

@@ -10,7 +10,7 @@ using FlexCel.Core;
 /// The sheets themselves are held beside it, by <see cref="OEM_ID"/>.
 /// Several members are the same data under another name, as the readers and writers call them.
 /// </summary>
-internal class IndexOrder
+internal partial class IndexOrder
 {
 	#region Workbook
 	/// <summary>

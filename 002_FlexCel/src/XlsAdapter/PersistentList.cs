@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 	/// <see cref="ClassD"/>, macro sheets <see cref="CustomStore"/>, and sheets of other kinds
 	/// <see cref="ModuleReader"/>.
 	/// </summary>
-	internal abstract class PersistentList : ArraySeq_sbyte
+	internal abstract partial class PersistentList : ArraySeq_sbyte
 	//************************************************************
 	{
 		#region Parts

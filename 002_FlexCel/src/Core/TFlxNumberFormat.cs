@@ -173,7 +173,7 @@ namespace FlexCel.Core
         ///	<returns>A formatted string and any additional runs needed for the format (if colors or fonts are used in the format string).</returns>
         public static TRichString FormatValue(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats)
         {
-            return LowerBound(Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, false);
+            return LowerBound(Value, Format, ref aColor, Workbook, default(FrameProcSym), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, false);
         }
 
         internal static TRichString AliasedType(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, bool HideZeroValues, string InvalidDateText)
@@ -182,10 +182,10 @@ namespace FlexCel.Core
             bool HasTime;
             int Dummy1;
             TAdaptativeFormats Dummy;
-            return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasDate, out HasTime, out Dummy1, out Dummy, HideZeroValues, InvalidDateText, false);
+            return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, default(FrameProcSym), out HasDate, out HasTime, out Dummy1, out Dummy, HideZeroValues, InvalidDateText, false);
         }
 
-        internal static TRichString NewLines1(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, bool HideZeroValues, bool IgnorePrintErrors)
+        internal static TRichString NewLines1(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, FrameProcSym GeneralSettings, bool HideZeroValues, bool IgnorePrintErrors)
         {
             bool HasDate;
             bool HasTime;
@@ -194,12 +194,12 @@ namespace FlexCel.Core
             return LowerBound(Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out Dummy, HideZeroValues, IgnorePrintErrors);
         }
 
-        internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, bool IgnorePrintErrors)
+        internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, FrameProcSym GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, bool IgnorePrintErrors)
         {
             return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, HideZeroValues, "###################", IgnorePrintErrors);
         }
 
-        internal static TRichString IsPluginLoaded(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
+        internal static TRichString IsPluginLoaded(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, FrameProcSym GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
         {
             TFormula f = Value as TFormula;
             AdaptativeFormats = null;
@@ -270,8 +270,52 @@ namespace FlexCel.Core
             TAdaptativeFormats Dummy;
             int Dummy1;
             // HasTime and HasDate are passed in swapped order, but both are discarded here.
-            return LowerBound(Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasTime, out HasDate, out Dummy1, out Dummy, Workbook != null && Workbook.HideZeroValues, ignorePrintErrors);
+            return LowerBound(Value, Format, ref aColor, Workbook, default(FrameProcSym), out HasTime, out HasDate, out Dummy1, out Dummy, Workbook != null && Workbook.HideZeroValues, ignorePrintErrors);
         }
+
+        #region The names other units call these by
+        // The renderers, the chart code and the file readers format values through these names.
+
+        /// <summary>
+        /// <see cref="FormatValue(object, string, ref TUIColor, ExcelFile)"/> under the name the renderers call it by.
+        /// </summary>
+        internal static TRichString CheckCharacter(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook)
+        {
+            return FormatValue(Value, Format, ref aColor, Workbook);
+        }
+
+        /// <summary>
+        /// <see cref="FormatValue(object, string, ref TUIColor, ExcelFile, bool)"/> under the name the renderers call it by.
+        /// </summary>
+        internal static TRichString CheckCharacter(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, bool ignorePrintErrors)
+        {
+            return FormatValue(Value, Format, ref aColor, Workbook, ignorePrintErrors);
+        }
+
+        /// <summary>
+        /// <see cref="AliasedType"/> under the name the chart code and the file readers call it by.
+        /// </summary>
+        internal static TRichString MatchMethod(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, bool HideZeroValues, string InvalidDateText)
+        {
+            return AliasedType(Value, Format, ref aColor, Workbook, HideZeroValues, InvalidDateText);
+        }
+
+        /// <summary>
+        /// <see cref="NewLines1"/> under the name its callers use.
+        /// </summary>
+        internal static TRichString PeekLast(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, FrameProcSym GeneralSettings, bool HideZeroValues, bool IgnorePrintErrors)
+        {
+            return NewLines1(Value, Format, ref aColor, Workbook, GeneralSettings, HideZeroValues, IgnorePrintErrors);
+        }
+
+        /// <summary>
+        /// <see cref="IsPluginLoaded"/> under the name its callers use.
+        /// </summary>
+        internal static TRichString ShowVars(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, FrameProcSym GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
+        {
+            return IsPluginLoaded(FormatCulture, Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, HideZeroValues, InvalidDateText, IgnorePrintErrors);
+        }
+        #endregion
 
         /// <summary>
         /// Returns true if the Format contains a date or time.
@@ -1440,7 +1484,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static string FormatNumberValue(System.Globalization.CultureInfo FormatCulture, IFlexCelPalette Palette, double Value, bool OwnSign, string Format, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatNumberValue(System.Globalization.CultureInfo FormatCulture, IFlexCelPalette Palette, double Value, bool OwnSign, string Format, bool Dates1904, FrameProcSym GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             // NaN and infinities can be neither placed nor dated, so they show as the #NUM! error
             // in the print-error style.
@@ -1737,7 +1781,7 @@ namespace FlexCel.Core
 
     #endregion
 
-        private static string FormatCellValue(IFlexCelPalette Palette, object Value, PricingService Fmt, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, out TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatCellValue(IFlexCelPalette Palette, object Value, PricingService Fmt, bool Dates1904, FrameProcSym GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, out TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             AdaptativeFormats = new TAdaptativeFormats();
             HasDate = false;
@@ -1748,7 +1792,7 @@ namespace FlexCel.Core
             return FormatByType(Palette, ref Value, Fmt, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
         }
 
-        private static string FormatByType(IFlexCelPalette Palette, ref object Value, PricingService Fmt, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatByType(IFlexCelPalette Palette, ref object Value, PricingService Fmt, bool Dates1904, FrameProcSym GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             char[] chars = Value as char[];
             if (chars != null) Value = new string(chars);
@@ -1826,7 +1870,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static string FormatGeneral(object Value, LoggerImpl GeneralSettings, TPrintErrors PrintErrors)
+        private static string FormatGeneral(object Value, FrameProcSym GeneralSettings, TPrintErrors PrintErrors)
         {
             if (Value is TFlxFormulaErrorValue) return FormatError(PrintErrors, (TFlxFormulaErrorValue)Value);
 
@@ -1838,12 +1882,12 @@ namespace FlexCel.Core
                 if (FlxUtils.IsSubnormal(d)) return "0";
 
                 double AbsValue = Math.Abs(d);
-                int Digits = GeneralSettings.ReaderId;
-                // Example with ReaderId 10 and FriendlyName 11: values under 1e10 keep 10
+                int Digits = GeneralSettings.ActiveDocument;
+                // Example with ActiveDocument 10 and CronExpression 11: values under 1e10 keep 10
                 // significant digits, values from 1e10 to 1e11 keep 11, and larger ones drop to 6
                 // in exponent form.
-                if (AbsValue >= Math.Pow(10, GeneralSettings.FriendlyName)) Digits = 6;
-                else if (AbsValue >= Math.Pow(10, GeneralSettings.ReaderId)) Digits = GeneralSettings.FriendlyName;
+                if (AbsValue >= Math.Pow(10, GeneralSettings.CronExpression)) Digits = 6;
+                else if (AbsValue >= Math.Pow(10, GeneralSettings.ActiveDocument)) Digits = GeneralSettings.CronExpression;
 
                 return d.ToString("G" + Digits.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
             }

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal class Attendee
 	{
 		internal string CoreQueue;
-		internal JpegFormat[] SqlInsertLock;
+		internal NoCodec[] SqlInsertLock;
 		internal int SizeOrders;
 		internal bool[] GuidNull;
 
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		internal Attendee(CultureInfo NoCallback, string BuiltinTypes)
 		{
 			CoreQueue = BuiltinTypes;
-			SqlInsertLock = new JpegFormat[4];
+			SqlInsertLock = new NoCodec[4];
 			GuidNull = new bool[4];
 			BlueLevels = NoCallback;
 			if (CoreQueue != null)	
@@ -31,9 +31,9 @@ namespace FlexCel.Core
 			// With four sections the fourth is for text, so a fourth section other than "@"
 			// counts; a single section counts only when it holds an unquoted '@' and is not
 			// exactly "@".
-			if (SizeOrders >= 4 && SqlInsertLock[3].TextTop != "@") return true;
-			if (SizeOrders == 1 && SqlInsertLock[0].TextTop != null && SqlInsertLock[0].TextTop != "@"
-				&& UlongParser.TrySetValue3(SqlInsertLock[0].TextTop, '@')) return true;
+			if (SizeOrders >= 4 && SqlInsertLock[3].SafeArray != "@") return true;
+			if (SizeOrders == 1 && SqlInsertLock[0].SafeArray != null && SqlInsertLock[0].SafeArray != "@"
+				&& UlongParser.TrySetValue3(SqlInsertLock[0].SafeArray, '@')) return true;
 			return false;		
 		}
 
@@ -76,11 +76,11 @@ namespace FlexCel.Core
 					bool FallbackValue;
 					bool DefaultText;
 					// A bracket that parses as a condition records its start (just after '[') in
-					// INTERFACE; zero means the section has no condition, which is why
-					// OnProgramExit tests INTERFACE > 0.
+					// Briefcase; zero means the section has no condition, which is why
+					// OnProgramExit tests Briefcase > 0.
 					if (MembersDefault(UseCheckpoints, i + 1, 0, out DefaultText, out NoSectionData, out FallbackValue))
 
-						SqlInsertLock[ContentImports].INTERFACE = (i + 1);
+						SqlInsertLock[ContentImports].Briefcase = (i + 1);
 
 					while (i < CoreQueue.Length && CoreQueue[i] != ']') ++i;
 					++i;
@@ -88,9 +88,9 @@ namespace FlexCel.Core
 				}
 				if (CoreQueue[i] == ';') 
 				{
-					// An empty section (two ';' in a row) leaves TextTop null rather than storing
+					// An empty section (two ';' in a row) leaves SafeArray null rather than storing
 					// an empty string.
-					if (i > SubType) SqlInsertLock[ContentImports].TextTop = CheckNumeric(CoreQueue, SubType, i - SubType);
+					if (i > SubType) SqlInsertLock[ContentImports].SafeArray = CheckNumeric(CoreQueue, SubType, i - SubType);
 					++ContentImports;
 					SizeOrders = ContentImports;
 					// A fifth ';' ends parsing early, so anything after the fourth section is
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 				}
 				++i;
 			}
-			if (i > SubType) SqlInsertLock[ContentImports].TextTop = CheckNumeric(CoreQueue, SubType, i - SubType);
+			if (i > SubType) SqlInsertLock[ContentImports].SafeArray = CheckNumeric(CoreQueue, SubType, i - SubType);
 			++ContentImports;
 			SizeOrders = ContentImports;
 			PrintString();
@@ -127,14 +127,14 @@ namespace FlexCel.Core
 			for (int i = 0; i < SizeOrders; ++i)
 			{
 				if (i >= 3) break;
-				if (SqlInsertLock[i].TextTop != null && UlongParser.TrySetValue3(SqlInsertLock[i].TextTop, '@')) 
+				if (SqlInsertLock[i].SafeArray != null && UlongParser.TrySetValue3(SqlInsertLock[i].SafeArray, '@')) 
 				{
 					SqlInsertLock[3] = SqlInsertLock[i];
 					GuidNull[3] = true;
 					for (int j = i; j < 3; ++j) 
 					{
 						GuidNull[j] = false;
-						SqlInsertLock[j] = new JpegFormat();
+						SqlInsertLock[j] = new NoCodec();
 					}
 					SizeOrders = 4;
 					return;
@@ -157,8 +157,8 @@ namespace FlexCel.Core
 				IsPointer = false;
 				return string.Empty;
 			}
-			if (SqlInsertLock[Index].TextTop == null) return string.Empty;
-			return SqlInsertLock[Index].TextTop;
+			if (SqlInsertLock[Index].SafeArray == null) return string.Empty;
+			return SqlInsertLock[Index].SafeArray;
 		}
 
 		/// <summary>
@@ -168,15 +168,15 @@ namespace FlexCel.Core
 		/// </summary>
 		private int OnProgramExit(CultureInfo LastUsedAt, double CurrentLayer, out bool FromAssetPath)
 		{
-			OrderSeats[] CondIndex = new OrderSeats[4];
+			ControllerBase[] CondIndex = new ControllerBase[4];
 			for (int i = 0; i < SizeOrders; ++i)
 			{
 				bool HasIdleT;
 				bool ExcludedForProject;
 				bool DocumentMode;
-				if (SqlInsertLock[i].INTERFACE > 0 && MembersDefault(LastUsedAt, SqlInsertLock[i].INTERFACE, CurrentLayer, out HasIdleT, out ExcludedForProject, out DocumentMode)) 
+				if (SqlInsertLock[i].Briefcase > 0 && MembersDefault(LastUsedAt, SqlInsertLock[i].Briefcase, CurrentLayer, out HasIdleT, out ExcludedForProject, out DocumentMode)) 
 				{
-					CondIndex[i] = new OrderSeats(ExcludedForProject, DocumentMode, !HasIdleT);
+					CondIndex[i] = new ControllerBase(ExcludedForProject, DocumentMode, !HasIdleT);
 					if (HasIdleT) 
 					{
 						FromAssetPath = CreateProject(CondIndex, SizeOrders, i, CurrentLayer);
@@ -186,13 +186,13 @@ namespace FlexCel.Core
 			}
 			int Id = -1;
 			FromAssetPath = RemoveConneg(CondIndex, GuidNull, SizeOrders, ref Id, CurrentLayer);
-            if (SqlInsertLock[Id].INTERFACE > 0) 
+            if (SqlInsertLock[Id].Briefcase > 0) 
 				return SizeOrders+1;
 			else 
 				return Id;
 		}
 
-		private static bool RemoveConneg(OrderSeats[] PrivateData, bool[] LocalIndex, int OpenTime, ref int IntValues, double BindingMode)
+		private static bool RemoveConneg(ControllerBase[] PrivateData, bool[] LocalIndex, int OpenTime, ref int IntValues, double BindingMode)
 		{
 			// Section 0 takes positives, and also every value when there is one section, or zero
 			// too when there are only two.
@@ -205,8 +205,8 @@ namespace FlexCel.Core
 			{
 				IntValues = 1;
 				// With two sections and a conditional first one, the second is flagged only when
-				// the first condition was marked Projections.
-				return OpenTime != 2 || PrivateData[0] == null || PrivateData[0].Projections; //for logical and, only when it is TrueOnly										
+				// the first condition was marked Direct.
+				return OpenTime != 2 || PrivateData[0] == null || PrivateData[0].Direct; //for logical and, only when it is TrueOnly										
 			}
 			if (PrivateData[2] == null) IntValues = 2;
 			else IntValues = 3;
@@ -219,12 +219,12 @@ namespace FlexCel.Core
 		/// Decides the flag for a matched conditional section; with more than one section of either
 		/// kind the answer is false.
 		/// </summary>
-		private static bool CreateProject(OrderSeats[] Duration, int CanSetText, int ImportAction, double AppSecret)
+		private static bool CreateProject(ControllerBase[] Duration, int CanSetText, int ImportAction, double AppSecret)
 		{
-			if (Duration[ImportAction] != null) return Duration[ImportAction].XmlComment;
+			if (Duration[ImportAction] != null) return Duration[ImportAction].Framesize;
 			int FalseFormula = 0;
 			int TrueFormula = 0;
-			OrderSeats True = null;			
+			ControllerBase True = null;			
 			for (int i = 0; i < CanSetText; ++i) 
 			{
 				if (Duration[i] != null) 
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 				}
 			}
 			if (True == null) return false;
-			return True.Projections;
+			return True.Direct;
 		}
 
 		private static int SetTables(string DifferentProp, string IsDebugging, int EventTypes)

@@ -173,7 +173,7 @@ namespace FlexCel.Core
         ///	<returns>A formatted string and any additional runs needed for the format (if colors or fonts are used in the format string).</returns>
         public static TRichString FormatValue(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats)
         {
-            return LowerBound(Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, false);
+            return LowerBound(Value, Format, ref aColor, Workbook, default(Disable), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, false);
         }
 
         internal static TRichString AliasedType(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, bool HideZeroValues, string InvalidDateText)
@@ -182,10 +182,10 @@ namespace FlexCel.Core
             bool HasTime;
             int Dummy1;
             TAdaptativeFormats Dummy;
-            return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasDate, out HasTime, out Dummy1, out Dummy, HideZeroValues, InvalidDateText, false);
+            return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, default(Disable), out HasDate, out HasTime, out Dummy1, out Dummy, HideZeroValues, InvalidDateText, false);
         }
 
-        internal static TRichString NewLines1(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, bool HideZeroValues, bool IgnorePrintErrors)
+        internal static TRichString NewLines1(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, bool HideZeroValues, bool IgnorePrintErrors)
         {
             bool HasDate;
             bool HasTime;
@@ -194,12 +194,12 @@ namespace FlexCel.Core
             return LowerBound(Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out Dummy, HideZeroValues, IgnorePrintErrors);
         }
 
-        internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, bool IgnorePrintErrors)
+        internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, bool IgnorePrintErrors)
         {
             return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, HideZeroValues, "###################", IgnorePrintErrors);
         }
 
-        internal static TRichString IsPluginLoaded(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, LoggerImpl GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
+        internal static TRichString IsPluginLoaded(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
         {
             TFormula f = Value as TFormula;
             AdaptativeFormats = null;
@@ -218,12 +218,12 @@ namespace FlexCel.Core
                 return new TRichString(string.Empty);
             }
 
-            ExplicitBlock Fmt = new ExplicitBlock(FormatCulture, Format);
+            Attendee Fmt = new Attendee(FormatCulture, Format);
             TRichString text = Value as TRichString;
             if (text != null)
             {
                 // Rich text is returned with its formatting when no section applies to text.
-                if  (!Fmt.AllTaskGroups()) return text;
+                if  (!Fmt.LogInternal()) return text;
             }
 
             bool DateSystem1904 = Workbook != null && Workbook.OptionsDates1904;
@@ -270,7 +270,7 @@ namespace FlexCel.Core
             TAdaptativeFormats Dummy;
             int Dummy1;
             // HasTime and HasDate are passed in swapped order, but both are discarded here.
-            return LowerBound(Value, Format, ref aColor, Workbook, default(LoggerImpl), out HasTime, out HasDate, out Dummy1, out Dummy, Workbook != null && Workbook.HideZeroValues, ignorePrintErrors);
+            return LowerBound(Value, Format, ref aColor, Workbook, default(Disable), out HasTime, out HasDate, out Dummy1, out Dummy, Workbook != null && Workbook.HideZeroValues, ignorePrintErrors);
         }
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace FlexCel.Core
                 if (Pos < Format.Length - 1) Result.Append(Format[Pos + 1]);
                 // Surrogate pairs and similar two-char units are copied whole so a character is
                 // not split in half.
-                if (Type1Point2.WebChat(Format, Pos + 1))
+                if (SocketArgsPool.ToDigitalTwins(Format, Pos + 1))
                 {
                     Pos++;
                     Result.Append(Format[Pos + 1]);
@@ -438,7 +438,7 @@ namespace FlexCel.Core
                     // The fill character's position is recorded so a renderer can repeat it to
                     // fill the cell width.
                     AdaptativeFormats.WildcardPos = Result.Length - 1;
-                    if (Type1Point2.WebChat(Format, Pos + 1))
+                    if (SocketArgsPool.ToDigitalTwins(Format, Pos + 1))
                     {
                         Pos++;
                     }
@@ -457,7 +457,7 @@ namespace FlexCel.Core
                     // can size the gap.
                     AdaptativeFormats.AddSeparator(Format, Pos + 1, Result.Length - 1);
                 }
-                if (Type1Point2.WebChat(Format, Pos + 1))
+                if (SocketArgsPool.ToDigitalTwins(Format, Pos + 1))
                 {
                     Pos++;
                 }
@@ -873,7 +873,7 @@ namespace FlexCel.Core
 
             AnnotationSym DigitPos = new AnnotationSym();
             AnnotationSym ExpDigitPos = new AnnotationSym();
-            LogEventInfo ThousandsPos = new LogEventInfo();
+            Base64Helpers ThousandsPos = new Base64Helpers();
 
             int EPos;
             bool EMinus;
@@ -1171,7 +1171,7 @@ namespace FlexCel.Core
             while (hasDigit);
         }
 
-        private static bool ApplyThousandsScaling(LogEventInfo ThousandsPos, int LastDigitPos, ref double Value)
+        private static bool ApplyThousandsScaling(Base64Helpers ThousandsPos, int LastDigitPos, ref double Value)
         {		//True if we are showing thousands separators. Commas after the last digit divide the value by 1000.
             for (int x = ThousandsPos.Count - 1; x >= 0; x--)
             {
@@ -1219,7 +1219,7 @@ namespace FlexCel.Core
 
         #region NumberFormat reading rutines
 
-        private static bool ParseNumberFormat(System.Globalization.CultureInfo FormatCulture, string Format, System.Globalization.CultureInfo Culture, int CalendarType, int NumeralSystem, ref int Pos, System.Text.StringBuilder Result, TAdaptativeFormats AdaptativeFormats, AnnotationSym DigitPos, AnnotationSym ExpDigitPos, LogEventInfo ThousandsPos, ref double Value, out bool ExpMinus, out int ExpPos, out Element Fraction, ref int PercentCount)
+        private static bool ParseNumberFormat(System.Globalization.CultureInfo FormatCulture, string Format, System.Globalization.CultureInfo Culture, int CalendarType, int NumeralSystem, ref int Pos, System.Text.StringBuilder Result, TAdaptativeFormats AdaptativeFormats, AnnotationSym DigitPos, AnnotationSym ExpDigitPos, Base64Helpers ThousandsPos, ref double Value, out bool ExpMinus, out int ExpPos, out Element Fraction, ref int PercentCount)
         {
             Fraction = new Element(Format, Pos);
             ExpMinus = false;
@@ -1260,7 +1260,7 @@ namespace FlexCel.Core
                             Result.Append(Format[Pos + 1]);
                             AdaptativeFormats.WildcardPos = Result.Length - 1;
                             Pos ++;
-                            if (Type1Point2.WebChat(Format, Pos)) Pos += 1;
+                            if (SocketArgsPool.ToDigitalTwins(Format, Pos)) Pos += 1;
                         }
                         break;
                     case '\"':
@@ -1295,7 +1295,7 @@ namespace FlexCel.Core
                         if (Pos + 1 < Format.Length)
                         {
                             Result.Append(Format[Pos + 1]);
-                            if (Type1Point2.WebChat(Format, Pos))
+                            if (SocketArgsPool.ToDigitalTwins(Format, Pos))
                             {
                                 Pos++;
                                 Result.Append(Format[Pos + 1]);
@@ -1311,7 +1311,7 @@ namespace FlexCel.Core
                             AdaptativeFormats.AddSeparator(Format, Pos + 1, Result.Length - 1);
                         }
                         Pos++;
-                        if (Type1Point2.WebChat(Format, Pos))
+                        if (SocketArgsPool.ToDigitalTwins(Format, Pos))
                         {
                             Pos += 1;
                         }
@@ -1356,7 +1356,7 @@ namespace FlexCel.Core
             return DigitPos.MessageLog > 0 || ExpDigitPos.MessageLog > 0;
         }
 
-        private static void AddThousandsSeparator(LogEventInfo ThousandsPos, System.Text.StringBuilder Text, string Format, int Pos)
+        private static void AddThousandsSeparator(Base64Helpers ThousandsPos, System.Text.StringBuilder Text, string Format, int Pos)
         {
             // A comma at the start or after a letter is only text.
             if (Pos == 0 || char.IsLetter(Format[Pos - 1]))
@@ -1440,7 +1440,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static string FormatNumberValue(System.Globalization.CultureInfo FormatCulture, IFlexCelPalette Palette, double Value, bool OwnSign, string Format, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatNumberValue(System.Globalization.CultureInfo FormatCulture, IFlexCelPalette Palette, double Value, bool OwnSign, string Format, bool Dates1904, Disable GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             // NaN and infinities can be neither placed nor dated, so they show as the #NUM! error
             // in the print-error style.
@@ -1532,15 +1532,15 @@ namespace FlexCel.Core
             return Text;
         }
 
-        private static string FormatText(IFlexCelPalette Palette, object Value, ExplicitBlock Fmt, ref TUIColor AColor, TAdaptativeFormats AdaptativeFormats)
+        private static string FormatText(IFlexCelPalette Palette, object Value, Attendee Fmt, ref TUIColor AColor, TAdaptativeFormats AdaptativeFormats)
         {
-            string Format = Fmt.FaultBlock;
+            string Format = Fmt.CoreQueue;
             // With fewer than four sections, text is formatted by the first section only if it
             // holds an '@'; otherwise it is shown as is, taking that section's colour only when
             // the section is empty or "General".
-            if (Fmt.KeyMap < 4)
+            if (Fmt.SizeOrders < 4)
             {
-                Format = Fmt.Mkrefany[0].HasSemantics;
+                Format = Fmt.SqlInsertLock[0].SafeArray;
                 if (Format == null || Format.IndexOf('@') < 0)
                 {
                     int pos= 0;
@@ -1557,7 +1557,7 @@ namespace FlexCel.Core
             else
             {
                 // The fourth section is the text section.
-                Format = Fmt.Mkrefany[3].HasSemantics;
+                Format = Fmt.SqlInsertLock[3].SafeArray;
                 if (Format == null) Format = string.Empty;
             }
 
@@ -1726,18 +1726,18 @@ namespace FlexCel.Core
 
     #endregion
 
-        private static string FormatCellValue(IFlexCelPalette Palette, object Value, ExplicitBlock Fmt, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, out TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatCellValue(IFlexCelPalette Palette, object Value, Attendee Fmt, bool Dates1904, Disable GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, out TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             AdaptativeFormats = new TAdaptativeFormats();
             HasDate = false;
             HasTime = false;
             // A null or empty format string means General.
-            if (string.IsNullOrEmpty(Fmt.FaultBlock)) return FormatGeneral(Value, GeneralSettings, PrintErrors);
+            if (string.IsNullOrEmpty(Fmt.CoreQueue)) return FormatGeneral(Value, GeneralSettings, PrintErrors);
 
             return FormatByType(Palette, ref Value, Fmt, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
         }
 
-        private static string FormatByType(IFlexCelPalette Palette, ref object Value, ExplicitBlock Fmt, bool Dates1904, LoggerImpl GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
+        private static string FormatByType(IFlexCelPalette Palette, ref object Value, Attendee Fmt, bool Dates1904, Disable GeneralSettings, ref TUIColor AColor, ref bool HasDate, ref bool HasTime, ref int PercentCount, TAdaptativeFormats AdaptativeFormats, string InvalidDateText, TPrintErrors PrintErrors)
         {
             char[] chars = Value as char[];
             if (chars != null) Value = new string(chars);
@@ -1755,7 +1755,7 @@ namespace FlexCel.Core
                         bool SectionFound;
                         bool OwnSign;
                         bool IsGeneral;
-                        string SectionFormat = Fmt.GetTestPlans(d, out SectionFound, out OwnSign, out IsGeneral);
+                        string SectionFormat = Fmt.EnableTracing(d, out SectionFound, out OwnSign, out IsGeneral);
                         // No section matches the value, for example a negative number when a
                         // condition excludes it, and the cell shows "#" marks.
                         if (!SectionFound) return "###################";
@@ -1770,7 +1770,7 @@ namespace FlexCel.Core
                             return InvalidDateText;
                         }
 
-                        return FormatNumberValue(Fmt.InvalidMd5, Palette, d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
+                        return FormatNumberValue(Fmt.BlueLevels, Palette, d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
                     }
 
                 case TCellType.DateTime:
@@ -1781,7 +1781,7 @@ namespace FlexCel.Core
                         bool SectionFound;
                         bool OwnSign;
                         bool IsGeneral;
-                        string SectionFormat = Fmt.GetTestPlans(d, out SectionFound, out OwnSign, out IsGeneral);
+                        string SectionFormat = Fmt.EnableTracing(d, out SectionFound, out OwnSign, out IsGeneral);
                         if (!SectionFound) return InvalidDateText;
                         if (IsGeneral) return FormatGeneral(Value, GeneralSettings, PrintErrors);
 
@@ -1793,10 +1793,10 @@ namespace FlexCel.Core
                             if (!Dates1904) return InvalidDateText;
                             // In the 1904 system negative dates are shown as the magnitude with a
                             // leading minus; in 1900 they are invalid.
-                            return "-" + FormatNumberValue(Fmt.InvalidMd5, Palette, -d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
+                            return "-" + FormatNumberValue(Fmt.BlueLevels, Palette, -d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
                         }
 
-                        return FormatNumberValue(Fmt.InvalidMd5, Palette, d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
+                        return FormatNumberValue(Fmt.BlueLevels, Palette, d, OwnSign, SectionFormat, Dates1904, GeneralSettings, ref AColor, ref HasDate, ref HasTime, ref PercentCount, AdaptativeFormats, InvalidDateText, PrintErrors);
                     }
 
                 case TCellType.String:
@@ -1815,7 +1815,7 @@ namespace FlexCel.Core
             }
         }
 
-        private static string FormatGeneral(object Value, LoggerImpl GeneralSettings, TPrintErrors PrintErrors)
+        private static string FormatGeneral(object Value, Disable GeneralSettings, TPrintErrors PrintErrors)
         {
             if (Value is TFlxFormulaErrorValue) return FormatError(PrintErrors, (TFlxFormulaErrorValue)Value);
 
@@ -1827,12 +1827,12 @@ namespace FlexCel.Core
                 if (FlxUtils.IsSubnormal(d)) return "0";
 
                 double AbsValue = Math.Abs(d);
-                int Digits = GeneralSettings.ReaderId;
-                // Example with ReaderId 10 and FriendlyName 11: values under 1e10 keep 10
+                int Digits = GeneralSettings.IsBase;
+                // Example with IsBase 10 and Political 11: values under 1e10 keep 10
                 // significant digits, values from 1e10 to 1e11 keep 11, and larger ones drop to 6
                 // in exponent form.
-                if (AbsValue >= Math.Pow(10, GeneralSettings.FriendlyName)) Digits = 6;
-                else if (AbsValue >= Math.Pow(10, GeneralSettings.ReaderId)) Digits = GeneralSettings.FriendlyName;
+                if (AbsValue >= Math.Pow(10, GeneralSettings.Political)) Digits = 6;
+                else if (AbsValue >= Math.Pow(10, GeneralSettings.IsBase)) Digits = GeneralSettings.Political;
 
                 return d.ToString("G" + Digits.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);
             }

@@ -1,0 +1,65 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using FlexCel.Core;
+using Xunit;
+
+namespace FlexCel.Tests
+{
+	public class TFlxNumberFormatTests
+	{
+		private static string Fmt(object value, string format)
+		{
+			CultureInfo saved = Thread.CurrentThread.CurrentCulture;
+			Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+			try
+			{
+				return TFlxNumberFormat.FormatValue(value, format, null);
+			}
+			finally
+			{
+				Thread.CurrentThread.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
+		public void FormatsNumbersWithDecimalsAndThousands()
+		{
+			Assert.Equal("1,234.50", Fmt(1234.5, "#,##0.00"));
+			Assert.Equal("12.5%", Fmt(0.125, "0.0%"));
+			Assert.Equal("1235", Fmt(1234567.0, "0,"));
+		}
+
+		[Fact]
+		public void SectionsPickTheFormatBySignAndText()
+		{
+			// The second section formats negatives without adding its own minus sign.
+			Assert.Equal("(5.00)", Fmt(-5.0, "0.00;(0.00)"));
+			// With one section a negative value keeps its minus sign.
+			Assert.Equal("-5.00", Fmt(-5.0, "0.00"));
+			Assert.Equal("zero", Fmt(0.0, "0;-0;\"zero\""));
+			Assert.Equal("text: abc", Fmt("abc", "0;-0;0;\"text: \"@"));
+		}
+
+		[Fact]
+		public void ConditionsChooseTheSection()
+		{
+			Assert.Equal("big", Fmt(150.0, "[>100]\"big\";\"small\""));
+			Assert.Equal("small", Fmt(50.0, "[>100]\"big\";\"small\""));
+			// A matched condition that only holds negatives shows no minus sign; one that also
+			// holds positives keeps it; the other section of two takes the sign of the rest.
+			Assert.Equal("5", Fmt(-5.0, "[<0]0"));
+			Assert.Equal("-3", Fmt(-3.0, "[<5]0;0"));
+			Assert.Equal("5", Fmt(-5.0, "[>=0]0;0"));
+			Assert.Equal("-5", Fmt(-5.0, "[>100]\"big\";0"));
+		}
+
+		[Fact]
+		public void FormatsDatesFromSerialNumbers()
+		{
+			// 45000 is 15 March 2023 in the 1900 date system.
+			Assert.Equal("2023-03-15", Fmt(45000.0, "yyyy-mm-dd"));
+			Assert.Equal("15-Mar-23 12:00", Fmt(45000.5, "dd-mmm-yy hh:mm"));
+		}
+	}
+}

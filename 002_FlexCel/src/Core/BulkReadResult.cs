@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			int decs;
 			TAdaptativeFormats af;
 			return TFlxNumberFormat.IsPluginLoaded(ci, value, s, 
-				ref color, null, default(LoggerImpl), 
+				ref color, null, default(Disable), 
 				out complexFormat, out startedWithNeg, out decs, 
 				out af, false, "###################", handleIfs).ToString();
 		}

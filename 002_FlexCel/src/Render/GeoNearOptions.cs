@@ -556,7 +556,7 @@ namespace FlexCel.Render
                     case TPlotEmptyCells.NotPlotted:
                         return null;
                     case TPlotEmptyCells.Zero:
-                        return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(LoggerImpl), false, false);
+                        return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(Disable), false, false);
                 }
             }
             if (FlxUtils.IsValType<TFlxFormulaErrorValue>(value, out errorValue))
@@ -570,7 +570,7 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(LoggerImpl), false, false);
+                    return TFlxNumberFormat.NewLines1(0, format, ref color, this.SignRequest, default(Disable), false, false);
                 }
             }
             return TFlxNumberFormat.AliasedType(value, format, ref color, this.SignRequest, false, "");

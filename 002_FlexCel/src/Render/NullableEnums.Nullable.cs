@@ -70,7 +70,7 @@ namespace FlexCel.Render
         private static TRichString OnLayerAdded(object value, string format, ref TUIColor color, ExcelFile xls, out bool incompatibleWithSomeObjects, out bool dateFound, out int digits, bool sipFormatting)
         {
             TAdaptativeFormats adaptativeFormats;
-            return TFlxNumberFormat.IsPluginLoaded(CultureInfo.InvariantCulture, value, format, ref color, xls, default(LoggerImpl), out incompatibleWithSomeObjects, out dateFound, out digits, out adaptativeFormats, sipFormatting, "", false);
+            return TFlxNumberFormat.IsPluginLoaded(CultureInfo.InvariantCulture, value, format, ref color, xls, default(Disable), out incompatibleWithSomeObjects, out dateFound, out digits, out adaptativeFormats, sipFormatting, "", false);
         }
 
 		private void TestMax(MapObserver mapObserver, int i, int j, string toolTip, double scale, ref TUIColor color, out string legend, string format)

@@ -72,7 +72,7 @@ internal static class SuperKlass
         {
             // Characters are read in visual order; each is mirrored when its own level (taken at
             // its logical index) falls in the range NeedsMirroring accepts.
-            reordered[i] = BsonHelper.IAmSomeMethod(text.Text[order[i]], NeedsMirroring(levels[order[i]]));
+            reordered[i] = FlexCel.Core.BsonHelper.IAmSomeMethod(text.Text[order[i]], NeedsMirroring(levels[order[i]]));
             int charRun = text.Text.GetFontForChar(order[i]);
             // A character with no run of its own takes the cell's default font, added to the
             // workbook; the first visual character is excluded, so text starting in default format
@@ -214,9 +214,9 @@ internal static class SuperKlass
         string fill = string.Empty;
 
         // The fill unit is the character at the wildcard position, plus its following character
-        // when Type1Point2.WebChat reports a pair there, so a two-char unit is never split.
+        // when it starts a surrogate pair there, so a two-char unit is never split.
         fill += text[wildcardPos];
-        if (Type1Point2.WebChat(text, wildcardPos) && wildcardPos + 1 < text.Length) fill += text[wildcardPos + 1];
+        if (FlexCel.Core.SocketArgsPool.ToDigitalTwins(text, wildcardPos) && wildcardPos + 1 < text.Length) fill += text[wildcardPos + 1];
 
         string original = text;
         // The loop starts from the text with the fill removed, so a width that already overflows
@@ -617,7 +617,7 @@ internal static class SuperKlass
             x += canvas.IncX(advance, readingOrder);
             j = separator.Pos + 1;
             // When the separator begins a two-char unit, the following char is skipped too.
-            if (j - 1 < text.Length && Type1Point2.WebChat(text, j - 1)) j = j + 1;
+            if (j - 1 < text.Length && FlexCel.Core.SocketArgsPool.ToDigitalTwins(text, j - 1)) j = j + 1;
         }
 
         TTextAndUnicodeInfo rest = new TTextAndUnicodeInfo((TRichString)text.Substring(j), contextReadingOrder);

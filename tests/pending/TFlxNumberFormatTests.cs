@@ -52,6 +52,8 @@ namespace FlexCel.Tests
 			Assert.Equal("-3", Fmt(-3.0, "[<5]0;0"));
 			Assert.Equal("5", Fmt(-5.0, "[>=0]0;0"));
 			Assert.Equal("-5", Fmt(-5.0, "[>100]\"big\";0"));
+			// When every section is conditional and none holds, the cell shows # marks.
+			Assert.Equal("###################", Fmt(5.0, "[>100]0;[<-100]0;[=0]0"));
 		}
 
 		[Fact]

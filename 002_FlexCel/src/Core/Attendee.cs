@@ -151,12 +151,15 @@ namespace FlexCel.Core
 		{
 			IsPointer = true;
 			int Index = OnProgramExit(BlueLevels, ScriptPack, out MenuBar);
-			HomePath = !GuidNull[Index];
+			// OnProgramExit answers SizeOrders+1 (up to 5, past the 4 slots) when no section
+			// applies, so the bounds are tested before a slot is read.
 			if (Index >= SizeOrders)
 			{
 				IsPointer = false;
+				HomePath = false;
 				return string.Empty;
 			}
+			HomePath = !GuidNull[Index];
 			if (SqlInsertLock[Index].SafeArray == null) return string.Empty;
 			return SqlInsertLock[Index].SafeArray;
 		}

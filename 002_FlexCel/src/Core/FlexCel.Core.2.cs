@@ -20,7 +20,7 @@ internal class ControllerBase
 }
 internal class AnnotationSym
 {
-    private readonly ReadIndexStats OpacitySlider = new ReadIndexStats();
+    private readonly InstanceOfExpr OpacitySlider = new InstanceOfExpr();
     internal int DragSize;
     internal int Allocations;
     internal int MessageLog {
@@ -440,7 +440,7 @@ internal class OrderLine
     internal bool CurrentSearch;
     internal bool AccessPolicy;
     [Borrower]
-    internal SsaVariable AnchorTree;
+    internal NewTypeContext AnchorTree;
     internal int NSpins;
     internal bool Html4Colors;
     internal OrderLine(ExcelFile Endpoints, int LinkedId, int Logger, int Capped, int RoleId, int AllModes, int Unacknowledged, int OptionValues, bool SpaMassage)
@@ -459,7 +459,7 @@ internal class OrderLine
         Html4Colors = Endpoints != null && Endpoints.OptionsDates1904;
     }
     /// <summary>
-    /// MemberwiseClone is shallow, so the clone shares the workbook and SsaVariable references.
+    /// MemberwiseClone is shallow, so the clone shares the workbook and NewTypeContext references.
     /// </summary>
     internal OrderLine XorOperator()
     {

@@ -52,7 +52,7 @@ namespace FlexCel.Core
 		internal void GetCaretLine(TUnsupportedFormulaErrorType Details, string Producers)
 		{
 			if (HeadersIndex != null)
-                HeadersIndex.GetContexts(Details, Producers);
+                HeadersIndex.CollectMethods(Details, Producers);
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace FlexCel.Core
         /// Writes an array as one bracketed group per column; a one-dimensional array counts as a
         /// single column.
         /// </summary>
-        private void GetPinvokeMap(ExcelFile Features, StringBuilder UndoStack, TFlxFont NullTwo, WarpData MarshalInfo, Array PocoProperty)
+        private void GetPinvokeMap(ExcelFile Features, StringBuilder UndoStack, TFlxFont NullTwo, NotAuthorized MarshalInfo, Array PocoProperty)
         {
             int RankCount =
                 PocoProperty.Rank < 2
@@ -164,7 +164,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void NameChange(ExcelFile Assert, int RouteInvoker, TFlxFont StopOnEof, WarpData StartOver, TExcelColor NodeView)
+        private void NameChange(ExcelFile Assert, int RouteInvoker, TFlxFont StopOnEof, NotAuthorized StartOver, TExcelColor NodeView)
         {
             TRTFRun RTFRun;
             RTFRun.FirstChar = RouteInvoker;
@@ -175,7 +175,7 @@ namespace FlexCel.Core
             StartOver.Add(RTFRun);
         }
 
-        private void SetHandler(ExcelFile Topics, StringBuilder Favorited, TFlxFont InMainThread, WarpData BsonType, object Expressions)
+        private void SetHandler(ExcelFile Topics, StringBuilder Favorited, TFlxFont InMainThread, NotAuthorized BsonType, object Expressions)
         {
             if (Expressions == null)
             {
@@ -215,7 +215,7 @@ namespace FlexCel.Core
         /// </summary>
         public TRichString SetProcedures(ExcelFile AppGuid, int EffectData)
         {
-			WarpData WarpIndices = new WarpData();
+			NotAuthorized WarpIndices = new NotAuthorized();
             StringBuilder SB = new StringBuilder();
             TFlxFont DefaultFont = AppGuid.GetFormat(EffectData).Font;
             DefaultFont.Style = TFlxFontStyles.Bold;

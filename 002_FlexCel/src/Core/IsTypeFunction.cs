@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
 using System.Diagnostics.CodeAnalysis;
-using FlexCel.Core.Math;
-using FlexCel.Serializer;
 
 namespace FlexCel.Core
 {
@@ -400,7 +398,7 @@ namespace FlexCel.Core
             bool Counter9, bool ItemChanged, bool AsBsonDocument)
         {
 
-            ScriptResult TwoRef = null;
+            ParserService TwoRef = null;
             ServiceManager = null;
             Rotate180 = null;
 
@@ -410,8 +408,8 @@ namespace FlexCel.Core
 
             if (LuisActionType != null) return (TFlxFormulaErrorValue)255;
 
-            if (TwoRef.PaddingLeft != 1) return AnythingElse;
-            // Each entry of ScriptResult holds a two-element ConversionType[] with the first and
+            if (TwoRef.OldNode != 1) return AnythingElse;
+            // Each entry of ParserService holds a two-element ConversionType[] with the first and
             // last corner of the area.
             ServiceManager = ((ConversionType[])TwoRef[0]) [0];
             Rotate180 = ((ConversionType[])TwoRef[0]) [1];
@@ -430,25 +428,25 @@ namespace FlexCel.Core
         /// </summary>
         internal static TFlxFormulaErrorValue ReadFromStream(object RootPath, out ConversionType IsRuntime, out ConversionType Marker, TFlxFormulaErrorValue BundleState)
         {
-            ScriptResult Ref = null;
+            ParserService Ref = null;
 
             IsRuntime = null;
             Marker = null;
             TFlxFormulaErrorValue Err = PerformDown(RootPath, out Ref, BundleState);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-            if (Ref.PaddingLeft != 1) return BundleState;
+            if (Ref.OldNode != 1) return BundleState;
             IsRuntime = ((ConversionType[])Ref[0])[0];
             Marker = ((ConversionType[])Ref[0])[1];
             return (TFlxFormulaErrorValue)255;
         }
 
-        protected static TFlxFormulaErrorValue DecompileNodes(JpegFormat Dialect, OrderLine Unmute, ProxyBase SearchMode, SparkleWatcher FromFormat, out ScriptResult UpperBound, out object[,] Assistant, bool ILRange)
+        protected static TFlxFormulaErrorValue DecompileNodes(JpegFormat Dialect, OrderLine Unmute, ProxyBase SearchMode, SparkleWatcher FromFormat, out ParserService UpperBound, out object[,] Assistant, bool ILRange)
         {
             return WarnFormat(Dialect, Unmute, SearchMode, FromFormat, out UpperBound, out Assistant, TFlxFormulaErrorValue.ErrRef, ILRange, true, true);
         }
 
-        protected static TFlxFormulaErrorValue WarnFormat(JpegFormat HasCoordinates, OrderLine FullNames, ProxyBase ShowEmails, SparkleWatcher Bundles, out ScriptResult IsFlaged, out object[,] DisplayFlags, TFlxFormulaErrorValue Brands,
+        protected static TFlxFormulaErrorValue WarnFormat(JpegFormat HasCoordinates, OrderLine FullNames, ProxyBase ShowEmails, SparkleWatcher Bundles, out ParserService IsFlaged, out object[,] DisplayFlags, TFlxFormulaErrorValue Brands,
             bool DayData, bool Synthesized, bool TimeSeconds)
         {
             bool PotentialMatches;
@@ -458,7 +456,7 @@ namespace FlexCel.Core
 
         //The difference between this function and PerformDown, is that this will evaluate out[,].
         //PerformDown will return the out[,] but not evaluate it.
-        internal static TFlxFormulaErrorValue ItemQuestion1(JpegFormat ShowIcon, OrderLine PreviewLink, ProxyBase LeftMargins, SparkleWatcher BsonNull, out ScriptResult HasStackTrace, out object[,] UploadDate, TFlxFormulaErrorValue IsAutoClass, bool TypeId,
+        internal static TFlxFormulaErrorValue ItemQuestion1(JpegFormat ShowIcon, OrderLine PreviewLink, ProxyBase LeftMargins, SparkleWatcher BsonNull, out ParserService HasStackTrace, out object[,] UploadDate, TFlxFormulaErrorValue IsAutoClass, bool TypeId,
             bool CaretOffset, bool FauxHomePath, out bool SomeBoolean, bool Metadata)
         {
             HasStackTrace = null;
@@ -630,10 +628,10 @@ namespace FlexCel.Core
         /// Converts an object that could be a scriptresult, an object[,] ,a ref, an array ref or an error into
         /// a scriptresult or an error.
         /// </summary>
-        internal static TFlxFormulaErrorValue PerformDown(object DateTimeField, out ScriptResult LinesRenderer, TFlxFormulaErrorValue ButtonText)
+        internal static TFlxFormulaErrorValue PerformDown(object DateTimeField, out ParserService LinesRenderer, TFlxFormulaErrorValue ButtonText)
         {
             LinesRenderer = null;
-            ScriptResult Ref = DateTimeField as ScriptResult;
+            ParserService Ref = DateTimeField as ParserService;
             if (Ref != null)
             {
                 LinesRenderer = Ref;
@@ -657,11 +655,11 @@ namespace FlexCel.Core
 			};
 
             // A part that is not a reference, such as a number, gives the caller's error instead
-            // of a ScriptResult.
+            // of a ParserService.
             if (Refs[0] == null) return ButtonText;
             if (Refs[1] == null) return ButtonText;
 
-            LinesRenderer = new ScriptResult(Refs);
+            LinesRenderer = new ParserService(Refs);
             return (TFlxFormulaErrorValue)255;
         }
 
@@ -764,14 +762,14 @@ namespace FlexCel.Core
         /// RuleType entries serve as defaults. When ErrorReporting is set, an error is stored in
         /// place of the value and the loop goes on; otherwise the first error stops the read.
         /// </summary>
-        protected static object DeleteStreams(JpegFormat VerifiedEmail, OrderLine CurrentEntries, ProxyBase WriteCount3, SparkleWatcher ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, PdbSource[] LineStrings, bool ErrorReporting)
+        protected static object DeleteStreams(JpegFormat VerifiedEmail, OrderLine CurrentEntries, ProxyBase WriteCount3, SparkleWatcher ToolbarIcon, int ThrowException, ref object[] RuleType, ref object[][,] EmittedEvents, TypeMapMapper[] LineStrings, bool ErrorReporting)
         {
             //It's done inverse to change order only reverse order gives out-of-range errors that MS Excel presents.
             for (int i = ThrowException - 1; i >= 0; i--) //Convert to Num
             {
                 switch (LineStrings[i])
                 {
-                    case PdbSource.OVERRIDE: //Int
+                    case TypeMapMapper.TreeNodes: //Int
                         {
                             int Val = (int)RuleType[i];
                             object err = Commands2(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -786,7 +784,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.Correct: //Test sub
+                    case TypeMapMapper.AwaitingStx: //Test sub
                         {
                             int Val = (int)RuleType[i];
                             object err = BeforeScenario(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -801,7 +799,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.NestedTypes: //Double
+                    case TypeMapMapper.MethodFilter: //Double
                         {
                             double Val = (double)RuleType[i];
                             object err = Without(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -816,7 +814,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.HttpPortJson: //string
+                    case TypeMapMapper.OffParent: //string
                         {
                             string Val = (string)RuleType[i];
                             object err = EndClearPages(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -831,7 +829,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.Brtrue: //bool
+                    case TypeMapMapper.TokenString: //bool
                         {
                             bool Val = (bool)RuleType[i];
                             object err = ReplaceChar3(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -846,7 +844,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.SnSectionHdr: //object
+                    case TypeMapMapper.LoadedState: //object
                         {
                             object Val = RuleType[i];
                             object err = AddSetting(VerifiedEmail, CurrentEntries, WriteCount3, ToolbarIcon, ref Val, out EmittedEvents[i]);
@@ -861,7 +859,7 @@ namespace FlexCel.Core
                             }
                         }
                         break;
-                    case PdbSource.IdGenerator: //string[,]
+                    case TypeMapMapper.Navigators: //string[,]
                         {
                             string Val = (string)RuleType[i];
                             object[,] Result = null;
@@ -911,11 +909,11 @@ namespace FlexCel.Core
         /// returns false. A BlobContext cell takes IsLcid, the original default. The object kind
         /// lets errors through as values.
         /// </summary>
-        protected static bool CheckIsFaulted(ref object[,] NSDiag, ref object[,] LeaseId, int AddDevices, int RouteLength, object IsLcid, out object CompletionText, PdbSource ResponseStatus, bool Content)
+        protected static bool CheckIsFaulted(ref object[,] NSDiag, ref object[,] LeaseId, int AddDevices, int RouteLength, object IsLcid, out object CompletionText, TypeMapMapper ResponseStatus, bool Content)
         {
             CompletionText = TFlxFormulaErrorValue.ErrNA;
             object Val = EnumDiff(LeaseId, AddDevices, RouteLength);
-            if (Val is TFlxFormulaErrorValue && ResponseStatus != PdbSource.SnSectionHdr)
+            if (Val is TFlxFormulaErrorValue && ResponseStatus != TypeMapMapper.LoadedState)
             {
                 NSDiag[AddDevices, RouteLength] = Val;
                 return false;
@@ -931,7 +929,7 @@ namespace FlexCel.Core
 
             switch (ResponseStatus)
             {
-                case PdbSource.OVERRIDE:
+                case TypeMapMapper.TreeNodes:
                     int IVal;
                     if (!ApplyInputType(Val, out IVal, out TmpErr))
                     {
@@ -942,7 +940,7 @@ namespace FlexCel.Core
                     CompletionText = IVal;
                     return true;
 
-                case PdbSource.Correct:
+                case TypeMapMapper.AwaitingStx:
                     int IVal2;
                     if (!SpecTestSub(Val, out IVal2, out TmpErr))
                     {
@@ -952,7 +950,7 @@ namespace FlexCel.Core
                     CompletionText = IVal2;
                     return true;
 
-                case PdbSource.NestedTypes:
+                case TypeMapMapper.MethodFilter:
                     double DVal;
 
                     if (!Whitespace(Val, out DVal, Content))
@@ -964,12 +962,12 @@ namespace FlexCel.Core
                     CompletionText = DVal;
                     return true;
 
-                case PdbSource.HttpPortJson:
+                case TypeMapMapper.OffParent:
                     CompletionText = ReactiveList.AuthCodePrompt(Val);
                     return true;
 
 
-                case PdbSource.Brtrue:
+                case TypeMapMapper.TokenString:
                     if (Val == null)
                         CompletionText = false;
                     else
@@ -986,11 +984,11 @@ namespace FlexCel.Core
 
                     return true;
 
-                case PdbSource.SnSectionHdr:
+                case TypeMapMapper.LoadedState:
                     CompletionText = Val;
                     return true;
 
-                case PdbSource.IdGenerator:
+                case TypeMapMapper.Navigators:
                     {
                         object[,] AsArray = Val as object[,];
                         if (AsArray != null)
@@ -1170,7 +1168,7 @@ namespace FlexCel.Core
         /// broadcast, and cells outside a smaller array give ErrNA. Otherwise it runs once on the
         /// scalar values.
         /// </summary>
-        protected object DeployElevated(JpegFormat FixedLength, OrderLine ExpiredMessage, ProxyBase VimBufferData, SparkleWatcher Expired, int Iteration, ref object[] ProfileName, PdbSource[] UrlReferrer, bool IsInvalid)
+        protected object DeployElevated(JpegFormat FixedLength, OrderLine ExpiredMessage, ProxyBase VimBufferData, SparkleWatcher Expired, int Iteration, ref object[] ProfileName, TypeMapMapper[] UrlReferrer, bool IsInvalid)
         {
             // The defaults must be copied before DeleteStreams overwrites ProfileName, because
             // CheckIsFaulted needs the original default for each cell.

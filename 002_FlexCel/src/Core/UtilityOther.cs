@@ -773,17 +773,6 @@ namespace FlexCel.Core
         IsInitialized,
     }
 
-    internal enum TypeMapMapper
-    {
-        AwaitingStx, 
-        TreeNodes, 
-        MethodFilter, 
-        OffParent, 
-        TokenString, 
-        LoadedState, 
-        Navigators,
-    }
-
     internal enum FirstClass
     {
         InputModelOnly,

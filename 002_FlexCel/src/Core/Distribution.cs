@@ -384,7 +384,7 @@ namespace FlexCel.Core
 			if (rowArg is TFlxFormulaErrorValue) return rowArg;
 			object[,] rowValues = TestEq2(rowArg);
 			
-			ScriptResult areas = null;
+			ParserService areas = null;
 			object[,]? arrayValues = null;
 			TFlxFormulaErrorValue error = IsTypeFunction.WarnFormat(evaluator, context, calcState, calcStack, out areas, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			// 255 is used as the no-error marker throughout this class.
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 
 
 		[return: Alias("TFormulaValue")]
-		private object BlockAndBail(OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ScriptResult areas, bool isArray )
+		private object BlockAndBail(OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack, bool asReference,  object[,] arrayValues, int areaNumber, object rowValue, object colValue, ParserService areas, bool isArray )
 		{
 			int row;
 			int col;
@@ -504,9 +504,9 @@ namespace FlexCel.Core
 			
 			// Areas are stored in reverse order, so area number n maps to slot PaddingLeft - n.
 			// For example, with 3 areas, area 1 is slot 2.
-			if (areaNumber < 1 || areaNumber > areas.PaddingLeft) return TFlxFormulaErrorValue.ErrRef;
+			if (areaNumber < 1 || areaNumber > areas.OldNode) return TFlxFormulaErrorValue.ErrRef;
 
-			areaNumber = checked(areas.PaddingLeft - areaNumber);
+			areaNumber = checked(areas.OldNode - areaNumber);
 			ConversionType first = areas[areaNumber][0];
 			ConversionType last = areas[areaNumber][1];
 

@@ -499,12 +499,6 @@ namespace FlexCel.Core
         MemberRole = -5,
     };
 
-    internal struct MethodCore
-    {
-        public CommandB[,] VerticalOffset;
-        public FlexCel.Render.ActionEndpoint AttributeName;
-    }
-
     internal struct LeafUOct
     {
         public const TFlxFormulaErrorValue NewSizeRequest = (TFlxFormulaErrorValue)255;

@@ -6,34 +6,34 @@ namespace FlexCel.Core
 	/// Picks one value from an argument list by a 1-based position. The flag passed to the base is
 	/// handed to every lookup and is the only difference between the two sealed subclasses.
 	/// </summary>
-	internal abstract class LeafLong : Evaluator
+	internal abstract class LeafLong : SpecialMessage
 	{
 		
 		private readonly bool NullGuard;
 
-		protected LeafLong(bool errorScheduled, SortHelpers units, ArrayWrapper allVariables):base(2, units, allVariables)
+		protected LeafLong(bool errorScheduled, TracedNode units, AuthorityFake allVariables):base(2, units, allVariables)
 		{
 			this.NullGuard = errorScheduled;
 		}
 
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			return LeafLong.WasObserved(this.NullGuard, client, state, skip, rows);
 		}
 
-		internal static object WasObserved(bool useCache, BaseClass client, InsertMarker state, StopOption skip, MyEnum2 rows)
+		internal static object WasObserved(bool useCache, JpegFormat client, OrderLine state, ProxyBase skip, SparkleWatcher rows)
 		{
 			// The first argument is the position; it may be a single number or an array of
 			// positions.
-			object key = client.InsertItemAt(state, skip, rows);
+			object key = client.OffsetPolygons(state, skip, rows);
 			if (key is TFlxFormulaErrorValue)
 				return key;
 			object[,] keys, values;
 			// Array of positions: each element is resolved on its own and the results come back in
 			// an array of the same shape.
-			if(CheckIdWindow.CanProcess2(key, out keys, out values))
+			if(IsTypeFunction.CanProcess2(key, out keys, out values))
 			{
-				int baseDimLen = client.Collect();
+				int baseDimLen = client.AssignTest();
 
 				for (int i = 0; i < keys.GetLength(0); i++)
 				{
@@ -41,36 +41,36 @@ namespace FlexCel.Core
 					{
 						int iKeyUsed;
 						TFlxFormulaErrorValue v;
-						if (!CheckIdWindow.OnDrop(values[i,j],  out iKeyUsed, out v)) return v;
+						if (!IsTypeFunction.SpecTestSub(values[i,j],  out iKeyUsed, out v)) return v;
 						// Positions are 1-based; zero or negative gives #NUM.
 						if (iKeyUsed <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 						// Resets the argument cursor to the same point before every element, so
 						// each lookup starts from the first value argument rather than from where
 						// the previous one stopped.
-						client.TryMoveToAnyOf(baseDimLen);
+						client.FillProperties(baseDimLen);
 
 						keys[i,j] =  GetWriteLock(useCache, client, state, iKeyUsed, skip, rows);
 					}
 				}
 
-				return CheckIdWindow.ShouldBeEmpty(keys);
+				return IsTypeFunction.SetFullName(keys);
 			}
 
 			int iKey;
 			TFlxFormulaErrorValue error;
-			if(!CheckIdWindow.OnDrop(key, out iKey, out error)) return error;
+			if(!IsTypeFunction.SpecTestSub(key, out iKey, out error)) return error;
 			if (iKey <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return GetWriteLock(useCache, client, state, iKey, skip, rows);
 		}
-		private static object GetWriteLock(bool useCache, BaseClass client, InsertMarker state, int iKey, StopOption skip, MyEnum2 rows)
+		private static object GetWriteLock(bool useCache, JpegFormat client, OrderLine state, int iKey, ProxyBase skip, SparkleWatcher rows)
 		{ 
 			CV_PROCFLAGS flags = new CV_PROCFLAGS(iKey, useCache);
-			object value = client.GetStore(state, flags, skip, rows);
+			object value = client.ReleaseReader(state, flags, skip, rows);
 
 			if (value is object[,]) 
-				value = flags.DrawShadow((object[,])value);
-			value = CheckIdWindow.GetPart(value, state.PageWrite);
+				value = flags.Test1747Case2((object[,])value);
+			value = IsTypeFunction.ReadFile(value, state.Html4Colors);
 			
 			// Position 1 is accepted even when the flags report no match; any other unmatched
 			// position is #NUM.
@@ -81,18 +81,18 @@ namespace FlexCel.Core
 			if (value is double) return value;
 
 			double evaluatedValue;
-			if(!CheckIdWindow.SetHint(value, out evaluatedValue, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(value, out evaluatedValue, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			return evaluatedValue;
 		}
 	}
 
 	internal sealed class MisfireExample : LeafLong
 	{
-		internal MisfireExample(SortHelpers parameters, ArrayWrapper range): base(true, parameters, range){}
+		internal MisfireExample(TracedNode parameters, AuthorityFake range): base(true, parameters, range){}
 	}
 
 	internal sealed class NuGetPack : LeafLong
 	{
-		internal NuGetPack(SortHelpers parameters, ArrayWrapper range): base(false, parameters, range){}
+		internal NuGetPack(TracedNode parameters, AuthorityFake range): base(false, parameters, range){}
 	}
 }

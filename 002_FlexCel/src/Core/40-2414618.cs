@@ -2,31 +2,31 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class PowFixture: TypeRankPair
+	internal sealed class PowFixture: PowerManagment
 	{
-		internal PowFixture(SortHelpers parameters, ArrayWrapper range): base(parameters, range){}
+		internal PowFixture(TracedNode parameters, AuthorityFake range): base(parameters, range){}
 
 		/// <summary>
 		/// The standard normal cumulative value of the argument; the second flag is ignored.
 		/// </summary>
-		protected override object GetMethodSpec(double probability, bool skipWidth)
+		protected override object MinusKey1(double probability, bool skipWidth)
 		{ 
-			return LeafShort.ValidateCopier(probability);
+			return Article.ValidateCopier(probability);
 		}
 
 	}
 
-	internal sealed class CloudQueue: TypeRankPair
+	internal sealed class CloudQueue: PowerManagment
 	{
-		internal CloudQueue(SortHelpers parameters, ArrayWrapper range): base(parameters, range){}
+		internal CloudQueue(TracedNode parameters, AuthorityFake range): base(parameters, range){}
 
-		protected override object GetMethodSpec(double probability, bool skipWidth)
+		protected override object MinusKey1(double probability, bool skipWidth)
 		{
 			double targetValue = probability;
 			// The inverse is only defined strictly inside (0,1); both 0 and 1 give #NUM.
 			if (targetValue <= 0 || targetValue >= 1) return TFlxFormulaErrorValue.ErrNum;
 
-			return LeafShort.LongDateTest(targetValue);
+			return Article.LongDateTest(targetValue);
 		}
 
 	}

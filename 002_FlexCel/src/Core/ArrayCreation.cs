@@ -6,9 +6,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Inverse gamma, arguments read last to first: beta, alpha, probability.
 	/// </summary>
-	internal sealed class ArrayCreation: LeafShort
+	internal sealed class ArrayCreation: Article
 	{
-		internal ArrayCreation(SortHelpers units, ArrayWrapper allVariables): base(3, units, allVariables){}
+		internal ArrayCreation(TracedNode units, AuthorityFake allVariables): base(3, units, allVariables){}
 
 		/// <summary>
 		/// Solves P(nu, x/scale)=prob by Newton steps kept inside a bisection bracket [lower, pu],
@@ -26,13 +26,13 @@ namespace FlexCel.Core
 			double x;
 
 			ph = 1;
-			double tol = LeafShort.StoreValue(); /* Relative error tolerance */
+			double tol = Article.StoreValue(); /* Relative error tolerance */
             double eps = 1e-14;	/* Convergence criterion */
 
 			// Calculate initial guess for inverse gamma distribution.
 			double a = 1/(9*nu);
 			// Wilson–Hilferty cube approximation gives the starting point.
-			x = 1 - a - LeafShort.LongDateTest(prob)*Math.Sqrt(a);
+			x = 1 - a - Article.LongDateTest(prob)*Math.Sqrt(a);
 			x = nu*x*x*x*scale;
     
 			lgm = Schedule.AsJson(nu);
@@ -110,24 +110,24 @@ namespace FlexCel.Core
 			return Double.NaN; // didn't converge
 		}
 
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			double dNu;
-			object oNu = client.InsertItemAt(state, skip, rows);
+			object oNu = client.OffsetPolygons(state, skip, rows);
 			if (oNu is TFlxFormulaErrorValue) return oNu;
-			if(!CheckIdWindow.SetHint(oNu, out dNu, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oNu, out dNu, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dNu <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dScale;
-			object oScale = client.InsertItemAt(state, skip, rows);
+			object oScale = client.OffsetPolygons(state, skip, rows);
 			if (oScale is TFlxFormulaErrorValue) return oScale;
-			if(!CheckIdWindow.SetHint(oScale, out dScale, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oScale, out dScale, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dScale <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dProb;
-			object oProb = client.InsertItemAt(state, skip, rows);
+			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!CheckIdWindow.SetHint(oProb, out dProb, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oProb, out dProb, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dProb < 0 || dProb > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			// The parameter names differ from the helper's: alpha goes in as nu and beta as scale.

@@ -3,20 +3,20 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Compares two values as text, so true compares equal to the text of the TRUE token.
 	/// </summary>
-	internal sealed class ArrayShape: Evaluator
+	internal sealed class ArrayShape: SpecialMessage
 	{
-		 internal ArrayShape(SortHelpers OutputType, ArrayWrapper LocalInfo) : base(2, OutputType, LocalInfo) { }
+		 internal ArrayShape(TracedNode OutputType, AuthorityFake LocalInfo) : base(2, OutputType, LocalInfo) { }
 
-		internal override object HashSettings(BaseClass BookingPlace, InsertMarker DatabaseReset, CastTask IsPaused, StopOption PostRequest, MyEnum2 TabCount)
+		internal override object AddSubscriber(JpegFormat BookingPlace, OrderLine DatabaseReset, BoxedCast IsPaused, ProxyBase PostRequest, SparkleWatcher TabCount)
 		{
-			object Response20_2 = BookingPlace.InsertItemAt(DatabaseReset, PostRequest, TabCount);
+			object Response20_2 = BookingPlace.OffsetPolygons(DatabaseReset, PostRequest, TabCount);
 			if (Response20_2 is TFlxFormulaErrorValue) return Response20_2;
-			object ElementCount0 = BookingPlace.InsertItemAt(DatabaseReset, PostRequest, TabCount);
+			object ElementCount0 = BookingPlace.OffsetPolygons(DatabaseReset, PostRequest, TabCount);
 			if (ElementCount0 is TFlxFormulaErrorValue) return ElementCount0;
 
 			// A boolean is turned into its token text, so its spelling follows the formula token
 			// names and not bool.ToString.
-			string DocContextPs1 = Anchor.LoadLayout(Response20_2);
+			string DocContextPs1 = ReactiveList.AuthCodePrompt(Response20_2);
 			if (Response20_2 is bool)
 			{
 				if ((bool)Response20_2)
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 					DocContextPs1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
 			}
 
-			string SerializationSelfReferenceState = Anchor.LoadLayout(ElementCount0);
+			string SerializationSelfReferenceState = ReactiveList.AuthCodePrompt(ElementCount0);
 			if (ElementCount0 is bool)
 			{
 				if ((bool)ElementCount0)

@@ -6,16 +6,16 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class AstBuilder : LoggingLevel
 {
-	internal AstBuilder(SortHelpers LongCaption, ArrayWrapper Histogram)
+	internal AstBuilder(TracedNode LongCaption, AuthorityFake Histogram)
 		: base(2, LongCaption, Histogram)
 	{
 	}
 
-	internal override object HashSettings(BaseClass ToolTip, InsertMarker PocoProperty, CastTask Myself, StopOption DebugMode, MyEnum2 Immediate)
+	internal override object AddSubscriber(JpegFormat ToolTip, OrderLine PocoProperty, BoxedCast Myself, ProxyBase DebugMode, SparkleWatcher Immediate)
 	{
-		object firstValue = ToolTip.GetStore(PocoProperty, LeafCmplx80.Underlying, DebugMode, Immediate);
+		object firstValue = ToolTip.ReleaseReader(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
 		object[,] firstArray = firstValue as object[,];
-		object secondValue = ToolTip.GetStore(PocoProperty, LeafCmplx80.Underlying, DebugMode, Immediate);
+		object secondValue = ToolTip.ReleaseReader(PocoProperty, PositionMode.TheDescription, DebugMode, Immediate);
 		object[,] secondArray = secondValue as object[,];
 		if (firstValue is double)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class BindingMixins: DbMetadata
     {
-        internal BindingMixins(int StreamsToSend, SortHelpers OptionKeyword, ArrayWrapper ToDoSynonym)
+        internal BindingMixins(int StreamsToSend, TracedNode OptionKeyword, AuthorityFake ToDoSynonym)
             : base(StreamsToSend, OptionKeyword, ToDoSynonym)
         {
         }
@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the by-column flag, the sort orders, then the
         /// sort keys. Each one is read only when the argument count reaches it.
         /// </summary>
-        protected override object InvokeObject(BaseClass GivenName, InsertMarker CorObjectValue, StopOption MaxCount, MyEnum2 OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out NameStyle[] Algorithm)
+        protected override object InvokeObject(JpegFormat GivenName, OrderLine CorObjectValue, ProxyBase MaxCount, SparkleWatcher OptionalValue, out bool Synthesized, out TSortOrder[] Country, out int[] SyntaxErrors, out ArrayContainer[] Algorithm)
         {
             SyntaxErrors = null;
             Algorithm = null;
@@ -23,9 +23,9 @@ namespace FlexCel.Core
             // A missing or null by-column argument leaves Synthesized false, so rows are sorted.
             if (this.Location > 3)
             {
-                object ItemHideGrid = GivenName.InsertItemAt(CorObjectValue, MaxCount, OptionalValue);
+                object ItemHideGrid = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemHideGrid is TFlxFormulaErrorValue) return ItemHideGrid;
-                if (ItemHideGrid != null && !(ItemHideGrid is ServiceAdded) && !CheckIdWindow.HandleEsc(ItemHideGrid, out Synthesized))
+                if (ItemHideGrid != null && !(ItemHideGrid is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemHideGrid, out Synthesized))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -35,7 +35,7 @@ namespace FlexCel.Core
             TSortOrder[] Local_NewSortOrder = new TSortOrder[1] { TSortOrder.Ascending };
             if (this.Location > 2)
             {
-                object ItemNewSortOrder = GivenName.InsertItemAt(CorObjectValue, MaxCount, OptionalValue);
+                object ItemNewSortOrder = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemNewSortOrder is TFlxFormulaErrorValue) return ItemNewSortOrder;
 
                 TFlxFormulaErrorValue SortOrderError = FromBgr(ItemNewSortOrder,
@@ -63,7 +63,7 @@ namespace FlexCel.Core
             int[] Local_NewKeys = new int[] { 1 };
             if (this.Location > 1)
             {
-                object ItemNewKeys = GivenName.InsertItemAt(CorObjectValue, MaxCount, OptionalValue);
+                object ItemNewKeys = GivenName.OffsetPolygons(CorObjectValue, MaxCount, OptionalValue);
                 if (ItemNewKeys is TFlxFormulaErrorValue) return ItemNewKeys;
 
                 TFlxFormulaErrorValue KeysError = FromBgr(ItemNewKeys,
@@ -112,7 +112,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object ReadSections(InsertMarker Scheduler, StopOption ReqStream, MyEnum2 ChildNodes, EventQuery Devices, bool LastEventId, Razor2[] WrappedObject, EventQuery DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, NameStyle[] Immortal)
+        protected override object ReadSections(OrderLine Scheduler, ProxyBase ReqStream, SparkleWatcher ChildNodes, ConversionType Devices, bool LastEventId, BasicBehavior[] WrappedObject, ConversionType DefaultFlags, int[] DetailKey, TSortOrder[] MappingStore, object[,] OrderReference, ArrayContainer[] Immortal)
         {
             if (Devices != null)
             {
@@ -129,11 +129,11 @@ namespace FlexCel.Core
             {
                 if (LastEventId)
                 {
-                    if (!TestTake2(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.HeadersIndex.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!TestTake2(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
                 else
                 {
-                    if (!GetDialogUrl(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.HeadersIndex.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!GetDialogUrl(WrappedObject, OrderReference, DetailKey, MappingStore, Scheduler.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else
@@ -149,23 +149,23 @@ namespace FlexCel.Core
         /// Builds one entry per region row. Its sort values are the cells at the key columns, and
         /// the entry's index is the row offset from the region's top.
         /// </summary>
-        static bool AppendPrintTo(InsertMarker DirectlyToMe, StopOption IsRecurContext, MyEnum2 Departures, Razor2[] NavigateUri, EventQuery CorThread, EventQuery SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
+        static bool AppendPrintTo(OrderLine DirectlyToMe, ProxyBase IsRecurContext, SparkleWatcher Departures, BasicBehavior[] NavigateUri, ConversionType CorThread, ConversionType SpaWaxing, int[] ProcessId, TSortOrder[] TimeLocked)
         {
-            for (int i = CorThread.BotToUser; i <= SpaWaxing.BotToUser; i++)
+            for (int i = CorThread.GetterRole; i <= SpaWaxing.GetterRole; i++)
             {
                 object[] ItemResults = new object[ProcessId.Length];
                 for (int j = 0; j < ProcessId.Length; j++)
                 {
                     // Each key must fall inside the region width. Example: a 3-column region
                     // accepts keys 1 to 3.
-                    if (ProcessId[j] <= 0 || ProcessId[j] > SpaWaxing.Thumbsup - CorThread.Thumbsup + 1) return false;
+                    if (ProcessId[j] <= 0 || ProcessId[j] > SpaWaxing.Scrollable - CorThread.Scrollable + 1) return false;
 
-                    ItemResults[j] = CorThread.FirstString.CanExecuteRedo(CorThread.Chunk0, i, CorThread.Thumbsup + ProcessId[j] - 1, -1, IsRecurContext, Departures);
+                    ItemResults[j] = CorThread.Defaulto.Adjust(CorThread.FireMethod, i, CorThread.Scrollable + ProcessId[j] - 1, -1, IsRecurContext, Departures);
 
                     //Errors are NEVER propagated, as if you get an error in a sorted list, all the list would become an error, because row j would not be equal to row j - 1.
                 }
 
-                NavigateUri[i - CorThread.BotToUser] = new Razor2(i - CorThread.BotToUser, ItemResults, TimeLocked, null, DirectlyToMe.HeadersIndex.OptionsDates1904);
+                NavigateUri[i - CorThread.GetterRole] = new BasicBehavior(i - CorThread.GetterRole, ItemResults, TimeLocked, null, DirectlyToMe.QuitRequested.OptionsDates1904);
             }
             return true;
         }
@@ -174,21 +174,21 @@ namespace FlexCel.Core
         /// This is the column-wise counterpart. There is one entry per region column, and keys
         /// select rows within the region height.
         /// </summary>
-        static bool RenameProject(InsertMarker AsToken, StopOption EndRegexType, MyEnum2 Inches, Razor2[] MaxQueueSize, EventQuery Jobtype, EventQuery IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
+        static bool RenameProject(OrderLine AsToken, ProxyBase EndRegexType, SparkleWatcher Inches, BasicBehavior[] MaxQueueSize, ConversionType Jobtype, ConversionType IsTraceEnabled, int[] ResponseType, TSortOrder[] PropInt)
         {
-            for (int i = Jobtype.Thumbsup; i <= IsTraceEnabled.Thumbsup; i++)
+            for (int i = Jobtype.Scrollable; i <= IsTraceEnabled.Scrollable; i++)
             {
                 object[] ItemResults = new object[ResponseType.Length];
                 for (int j = 0; j < ResponseType.Length; j++)
                 {
-                    if (ResponseType[j] <= 0 || ResponseType[j] > IsTraceEnabled.BotToUser - Jobtype.BotToUser + 1) return false;
+                    if (ResponseType[j] <= 0 || ResponseType[j] > IsTraceEnabled.GetterRole - Jobtype.GetterRole + 1) return false;
 
-                    ItemResults[j] = Jobtype.FirstString.CanExecuteRedo(Jobtype.Chunk0, Jobtype.BotToUser + ResponseType[j] - 1, i, -1, EndRegexType, Inches);
+                    ItemResults[j] = Jobtype.Defaulto.Adjust(Jobtype.FireMethod, Jobtype.GetterRole + ResponseType[j] - 1, i, -1, EndRegexType, Inches);
 
                     //Errors are NEVER propagated, as if you get an error in a sorted list, all the list would become an error, because row j would not be equal to row j - 1.
                 }
 
-                MaxQueueSize[i - Jobtype.Thumbsup] = new Razor2(i - Jobtype.Thumbsup, ItemResults, PropInt, null, AsToken.HeadersIndex.OptionsDates1904);
+                MaxQueueSize[i - Jobtype.Scrollable] = new BasicBehavior(i - Jobtype.Scrollable, ItemResults, PropInt, null, AsToken.QuitRequested.OptionsDates1904);
             }
             return true;
         }
@@ -197,7 +197,7 @@ namespace FlexCel.Core
         /// This is the array counterpart of AppendPrintTo. Keys are 1-based column numbers of the
         /// array.
         /// </summary>
-        static bool GetDialogUrl(Razor2[] BaseURI, object[,] SpaRoom10, int[] Payload, TSortOrder[] LuisServices, bool CountChanged)
+        static bool GetDialogUrl(BasicBehavior[] BaseURI, object[,] SpaRoom10, int[] Payload, TSortOrder[] LuisServices, bool CountChanged)
         {
             for (int i = 0; i < SpaRoom10.GetLength(0); i++)
             {
@@ -209,7 +209,7 @@ namespace FlexCel.Core
                     ItemResults[j] = SpaRoom10[i, Payload[j] - 1];
                 }
 
-                BaseURI[i] = new Razor2(i, ItemResults, LuisServices, null, CountChanged);
+                BaseURI[i] = new BasicBehavior(i, ItemResults, LuisServices, null, CountChanged);
             }
 
             return true;
@@ -219,7 +219,7 @@ namespace FlexCel.Core
         /// This is the array counterpart of RenameProject. There is one entry per array column, and
         /// keys are 1-based row numbers.
         /// </summary>
-        static bool TestTake2(Razor2[] HasSetter, object[,] RetentionDays, int[] HasYield, TSortOrder[] ClrType, bool MimeTypes)
+        static bool TestTake2(BasicBehavior[] HasSetter, object[,] RetentionDays, int[] HasYield, TSortOrder[] ClrType, bool MimeTypes)
         {
             for (int i = 0; i < RetentionDays.GetLength(1); i++)
             {
@@ -231,7 +231,7 @@ namespace FlexCel.Core
                     ItemResults[j] = RetentionDays[HasYield[j] - 1, i];
                 }
 
-                HasSetter[i] = new Razor2(i, ItemResults, ClrType, null, MimeTypes);
+                HasSetter[i] = new BasicBehavior(i, ItemResults, ClrType, null, MimeTypes);
             }
 
             return true;

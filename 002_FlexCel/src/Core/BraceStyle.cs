@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BraceStyle:TypeRankPair
+	internal sealed class BraceStyle:PowerManagment
 	{
-		internal BraceStyle(SortHelpers Chase, ArrayWrapper LAG):base(Chase, LAG){}
+		internal BraceStyle(TracedNode Chase, AuthorityFake LAG):base(Chase, LAG){}
 	
 		/// <summary>
 		/// Secant is 1/cos(x). A cosine of exactly 0 gives #DIV/0!.
 		/// </summary>
-		protected override object GetMethodSpec(double Context, bool SignedExpr)
+		protected override object MinusKey1(double Context, bool SignedExpr)
 		{
 			double Ret = Math.Cos(Context);
 			return Ret == 0 ? TFlxFormulaErrorValue.ErrDiv0 : 1/Ret;

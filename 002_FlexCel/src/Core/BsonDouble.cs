@@ -6,36 +6,36 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class BsonDouble : BsonSymbol
 {
-	internal BsonDouble(int IsImportant, SortHelpers AllEvents1, ArrayWrapper ReadCallCount)
+	internal BsonDouble(int IsImportant, TracedNode AllEvents1, AuthorityFake ReadCallCount)
 		: base(IsImportant, AllEvents1, ReadCallCount, 1, SizeOnDisk: false, OpeningBracket: false)
 	{
 	}
 
-	internal override object HashSettings(BaseClass Statement, InsertMarker IgnoreFailures, CastTask LoadedScripts, StopOption SomeProp, MyEnum2 IsError)
+	internal override object AddSubscriber(JpegFormat Statement, OrderLine IgnoreFailures, BoxedCast LoadedScripts, ProxyBase SomeProp, SparkleWatcher IsError)
 	{
 		// The function number comes after the data arguments, so it is read first and the position
 		// is restored before the data is evaluated.
-		int savedPosition = Statement.Collect();
-		for (int i = TotalItems; i < AllEscaped; i = checked(i + 1))
+		int savedPosition = Statement.AssignTest();
+		for (int i = CurrentTotal; i < Unmanaged; i = checked(i + 1))
 		{
-			if (!Statement.GetLines4())
+			if (!Statement.Retrieve())
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 		}
-		object value = Statement.InsertItemAt(IgnoreFailures, SomeProp, IsError);
+		object value = Statement.OffsetPolygons(IgnoreFailures, SomeProp, IsError);
 		if (value is TFlxFormulaErrorValue)
 		{
 			return value;
 		}
 		TFlxFormulaErrorValue error;
-		if (!CheckIdWindow.ApplyToHelper(value, out var functionIndex, out error))
+		if (!IsTypeFunction.ApplyInputType(value, out var functionIndex, out error))
 		{
 			return error;
 		}
-		Statement.TryMoveToAnyOf(savedPosition);
-		StopOption options = SomeProp.ValidateRunAs();
-		options.RunOnce = true;
+		Statement.FillProperties(savedPosition);
+		ProxyBase options = SomeProp.Redraw();
+		options.TotalCount = true;
 		options.Label4 = false;
 		// A number above 100 selects the variant that sets Label4. For example, 109 runs function
 		// 9 with Label4 on.
@@ -48,6 +48,6 @@ internal sealed class BsonDouble : BsonSymbol
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		return GetAwaiter(Statement, IgnoreFailures, SomeProp, ref IsError, functionIndex, options);
+		return TestFSync(Statement, IgnoreFailures, SomeProp, ref IsError, functionIndex, options);
 	}
 }

@@ -4,9 +4,9 @@ namespace FlexCel.Core;
 /// Base for the aggregate functions that take a function number and then dispatch to a shared
 /// evaluator for each numbered function.
 /// </summary>
-internal class BsonSymbol : UserValidator
+internal class BsonSymbol : PropertyKey
 {
-	internal BsonSymbol(int SQLite, SortHelpers TypeMaps, ArrayWrapper Product, int ConsumedData, bool SizeOnDisk, bool OpeningBracket)
+	internal BsonSymbol(int SQLite, TracedNode TypeMaps, AuthorityFake Product, int ConsumedData, bool SizeOnDisk, bool OpeningBracket)
 		: base(SQLite, TypeMaps, Product, ConsumedData, SizeOnDisk, OpeningBracket)
 	{
 	}
@@ -16,7 +16,7 @@ internal class BsonSymbol : UserValidator
 	/// here, and 12 to 19 only from the one that caps the index at 19. After evaluating, the
 	/// leading arguments are skipped again so the argument stack stays balanced.
 	/// </summary>
-	protected object GetAwaiter(BaseClass IsHidden, InsertMarker MaxRedirects, StopOption Base64Encoder, ref MyEnum2 BookName, int CommandText, StopOption ContinueToken)
+	protected object TestFSync(JpegFormat IsHidden, OrderLine MaxRedirects, ProxyBase Base64Encoder, ref SparkleWatcher BookName, int CommandText, ProxyBase ContinueToken)
 	{
 		object result = null;
 		// AllEscaped - TotalItems is the number of data arguments, meaning the arguments after the
@@ -24,43 +24,43 @@ internal class BsonSymbol : UserValidator
 		switch (CommandText)
 		{
 		case 1:
-			result = CanExecuteUndo(IsHidden, MaxRedirects, UrlCategory.ShouldEmbedUrl, ContinueToken, BookName, Names: false);
-			if (!HandleDragOver(IsHidden))
+			result = WriteEnd(IsHidden, MaxRedirects, Evaluator.ShouldEmbedUrl, ContinueToken, BookName, Names: false);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 2:
-			result = CanExecuteUndo(IsHidden, MaxRedirects, UrlCategory.InlineObjects, ContinueToken, BookName, Names: true);
-			if (!HandleDragOver(IsHidden))
+			result = WriteEnd(IsHidden, MaxRedirects, Evaluator.InlineObjects, ContinueToken, BookName, Names: true);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 3:
-			result = CanExecuteUndo(IsHidden, MaxRedirects, UrlCategory.NavPage2, ContinueToken, BookName, Names: true);
-			if (!HandleDragOver(IsHidden))
+			result = WriteEnd(IsHidden, MaxRedirects, Evaluator.NavPage2, ContinueToken, BookName, Names: true);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 4:
-			result = base.HashSettings(IsHidden, MaxRedirects, CastTask.NodesPool, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.MinErrDist, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 5:
-			result = base.HashSettings(IsHidden, MaxRedirects, CastTask.RemoteAddress, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.RemoteAddress, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 6:
-			result = base.HashSettings(IsHidden, MaxRedirects, CastTask.IterationCount, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.IterationCount, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -68,22 +68,22 @@ internal class BsonSymbol : UserValidator
 		case 7:
 			// Cases 7 and 8 differ only in the last count argument, which is subtracted from the
 			// value count. With 1 the divisor is n-1, and with 0 it is n.
-			result = MemberIcon.GetPixelSize(checked(AllEscaped - TotalItems), CurrentLocale: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = MemberIcon.GetPixelSize(checked(Unmanaged - CurrentTotal), CurrentLocale: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 8:
-			result = MemberIcon.GetPixelSize(checked(AllEscaped - TotalItems), CurrentLocale: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = MemberIcon.GetPixelSize(checked(Unmanaged - CurrentTotal), CurrentLocale: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 9:
-			result = base.HashSettings(IsHidden, MaxRedirects, CastTask.InEmacs, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = base.AddSubscriber(IsHidden, MaxRedirects, BoxedCast.InEmacs, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -91,103 +91,103 @@ internal class BsonSymbol : UserValidator
 		case 10:
 			// Cases 10 and 11 differ in the same way: the sum of squared deviations is divided by
 			// n-1 or by n.
-			result = Pattern.GetFakePeoples(AllEscaped, TotalItems, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, SerializeJson: false, MainAssembly: false, 1, IsHidden, MaxRedirects, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 11:
-			result = Pattern.GetFakePeoples(AllEscaped, TotalItems, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = Pattern.GetFakePeoples(Unmanaged, CurrentTotal, SerializeJson: false, MainAssembly: false, 0, IsHidden, MaxRedirects, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 12:
-			result = EventExpr.AsSerialized(IsHidden, MaxRedirects, checked(AllEscaped - TotalItems), ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = EventExpr.AsSerialized(IsHidden, MaxRedirects, checked(Unmanaged - CurrentTotal), ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 13:
-			result = TextAnchorNode.SortArray(checked(AllEscaped - TotalItems), IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			result = TextAnchorNode.SortArray(checked(Unmanaged - CurrentTotal), IsHidden, MaxRedirects, ContinueToken, BookName);
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 14:
 			// Cases 14 to 19 take exactly two data arguments, and any other count gives #VALUE!.
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = LeafLong.WasObserved(StringComparing: true, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 15:
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = LeafLong.WasObserved(StringComparing: false, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 16:
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = UnaryPixelOps.GetArgArray(leftToRight: false, clean: false, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 17:
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = UnaryPixelOps.GetArgArray(leftToRight: true, clean: false, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 18:
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = UnaryPixelOps.GetArgArray(leftToRight: false, clean: true, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		case 19:
-			if (checked(AllEscaped - TotalItems) != 2)
+			if (checked(Unmanaged - CurrentTotal) != 2)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			result = UnaryPixelOps.GetArgArray(leftToRight: true, clean: true, IsHidden, MaxRedirects, ContinueToken, BookName);
-			if (!HandleDragOver(IsHidden))
+			if (!SetLineInfo(IsHidden))
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 			return result;
 		default:
 			// Unknown function numbers are reported as unsupported and give #VALUE!.
-			MaxRedirects.GetCaretLine(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, TwoWay.ResourceFiles);
+			MaxRedirects.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, TwoWay.ResourceFiles);
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 	}
@@ -196,11 +196,11 @@ internal class BsonSymbol : UserValidator
 	/// Consumes the TotalItems leading arguments. It returns false when one cannot be read, which
 	/// makes the caller return #N/A.
 	/// </summary>
-	private bool HandleDragOver(BaseClass ModelValidator)
+	private bool SetLineInfo(JpegFormat ModelValidator)
 	{
-		for (int i = 0; i < TotalItems; i = checked(i + 1))
+		for (int i = 0; i < CurrentTotal; i = checked(i + 1))
 		{
-			if (!ModelValidator.GetLines4())
+			if (!ModelValidator.Retrieve())
 			{
 				return false;
 			}
@@ -212,27 +212,27 @@ internal class BsonSymbol : UserValidator
 	/// Folds one value into a running accumulator. MinifyOutput marks the first value, which seeds
 	/// max, min and product. Sum needs no seed because it starts from zero.
 	/// </summary>
-	internal override void TestAccess(double IsNestedFamily, ref double Unfold, bool MinifyOutput, CastTask LineNumbers)
+	internal override void Start4(double IsNestedFamily, ref double Unfold, bool MinifyOutput, BoxedCast LineNumbers)
 	{
-		if (LineNumbers == CastTask.NodesPool)
+		if (LineNumbers == BoxedCast.MinErrDist)
 		{
 			if (MinifyOutput || IsNestedFamily > Unfold)
 			{
 				Unfold = IsNestedFamily;
 			}
 		}
-		else if (LineNumbers == CastTask.RemoteAddress)
+		else if (LineNumbers == BoxedCast.RemoteAddress)
 		{
 			if (MinifyOutput || IsNestedFamily < Unfold)
 			{
 				Unfold = IsNestedFamily;
 			}
 		}
-		else if (LineNumbers == CastTask.InEmacs)
+		else if (LineNumbers == BoxedCast.InEmacs)
 		{
 			Unfold += IsNestedFamily;
 		}
-		else if (LineNumbers == CastTask.IterationCount)
+		else if (LineNumbers == BoxedCast.IterationCount)
 		{
 			// The product is seeded with the first value, not 1, so that a single value v gives v.
 			if (MinifyOutput)

@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-    internal sealed class CV_CFL_FPKG: Evaluator
+    internal sealed class CV_CFL_FPKG: SpecialMessage
     {
-        internal CV_CFL_FPKG(int YesterdayLower, SortHelpers AppDomainID, ArrayWrapper IsVector)
+        internal CV_CFL_FPKG(int YesterdayLower, TracedNode AppDomainID, AuthorityFake IsVector)
             : base(YesterdayLower, AppDomainID, IsVector)
         {
         }
@@ -11,21 +11,21 @@ namespace FlexCel.Core
         /// Arguments come off the evaluation stack last-first: the formula to apply, then the
         /// range, then the initial value.
         /// </summary>
-        internal override object HashSettings(BaseClass Slider, InsertMarker SkipDbVerify, CastTask IsoDateUtc, StopOption IsEditable, MyEnum2 IsSynchronized)
+        internal override object AddSubscriber(JpegFormat Slider, OrderLine SkipDbVerify, BoxedCast IsoDateUtc, ProxyBase IsEditable, SparkleWatcher IsSynchronized)
         {
             FnExpr ExprItem2;
             // The last argument must be a formula expression. Any other value yields #VALUE!
             // before the other arguments are read.
-            if ((ExprItem2 = Slider.InsertItemAt(SkipDbVerify, IsEditable, IsSynchronized) as FnExpr) == null) { return TFlxFormulaErrorValue.ErrValue; }
+            if ((ExprItem2 = Slider.OffsetPolygons(SkipDbVerify, IsEditable, IsSynchronized) as FnExpr) == null) { return TFlxFormulaErrorValue.ErrValue; }
 
             object[,] Range2;
             int MaxRow2;
             int MaxCol2;
-            EventQuery Range2Region;
-            EventQuery FullRange2Region;
+            ConversionType Range2Region;
+            ConversionType FullRange2Region;
             object AccumulatedValue;
 
-            TFlxFormulaErrorValue RangeError = CheckIdWindow.ShowInternal(Slider, SkipDbVerify, IsEditable, IsSynchronized, out Range2Region, out FullRange2Region, out Range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(Slider, SkipDbVerify, IsEditable, IsSynchronized, out Range2Region, out FullRange2Region, out Range2, TFlxFormulaErrorValue.ErrRef, true, true, false);
             // The cast to 255 is the "no error" marker that ShowInternal returns.
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
@@ -33,10 +33,10 @@ namespace FlexCel.Core
             }
             // The initial value can be the missing-argument marker (ServiceAdded). The loop then
             // starts with the first cell instead of calling the formula.
-            AccumulatedValue = Slider.InsertItemAt(SkipDbVerify, IsEditable, IsSynchronized);
+            AccumulatedValue = Slider.OffsetPolygons(SkipDbVerify, IsEditable, IsSynchronized);
 
             object SizeResult;
-            if (!CheckIdWindow.TestAddSet(Range2Region, FullRange2Region, Range2, out MaxRow2, out MaxCol2, out SizeResult))
+            if (!IsTypeFunction.IsInReplace2(Range2Region, FullRange2Region, Range2, out MaxRow2, out MaxCol2, out SizeResult))
             {
                 return SizeResult;
             }
@@ -57,23 +57,23 @@ namespace FlexCel.Core
                         // The two bound parameters are, in order, the running accumulator and the
                         // current cell value. Their position decides which formula parameter
                         // receives which.
-                        ToDoStrings ProperType0 = new ToDoStrings(null, AccumulatedValue);
-                        ToDoStrings ProperType1 = new ToDoStrings(null, AddToLog(IsEditable, IsSynchronized, Range2, Range2Region, FullRange2Region, i, j));
-                        ToDoStrings[] assignment = new ToDoStrings[] { ProperType0, ProperType1 };
+                        GetCommand ProperType0 = new GetCommand(null, AccumulatedValue);
+                        GetCommand ProperType1 = new GetCommand(null, AddToLog(IsEditable, IsSynchronized, Range2, Range2Region, FullRange2Region, i, j));
+                        GetCommand[] assignment = new GetCommand[] { ProperType0, ProperType1 };
 
                         // The binding layer is pushed for this call only. The finally block pops
                         // it so that a throwing formula does not leave stale bindings for the next
                         // cell or the caller.
-                        IsEditable.Layer.AddAssignment(assignment);
+                        IsEditable.VersionField.NullSafeTrim(assignment);
                         try
                         {
                             // The formula's result is read as a single value. That value feeds the
                             // next cell and is also stored in this cell of the result.
-                            AccumulatedValue = CheckIdWindow.ReadCallSite(ExprItem2.ContainsPoint(SkipDbVerify, IsoDateUtc, IsEditable, IsSynchronized));
+                            AccumulatedValue = IsTypeFunction.Answer(ExprItem2.ResolvePrefix(SkipDbVerify, IsoDateUtc, IsEditable, IsSynchronized));
                         }
                         finally
                         {
-                            IsEditable.Layer.GetSentences4();
+                            IsEditable.VersionField.GetSessionID();
                         }
                     }
                     else

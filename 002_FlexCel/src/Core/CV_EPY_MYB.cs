@@ -11,15 +11,15 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class NameStyle
     {
-        internal readonly InsertMarker Markdown;
-        internal readonly StopOption SearchService;
-        internal readonly MyEnum2 TypeCache;
+        internal readonly OrderLine Markdown;
+        internal readonly ProxyBase SearchService;
+        internal readonly SparkleWatcher TypeCache;
         internal readonly object[,] Include;
-        internal readonly EventQuery Isflat32;
-        internal readonly EventQuery LeftShift;
+        internal readonly ConversionType Isflat32;
+        internal readonly ConversionType LeftShift;
         internal readonly bool FILECHKSMS;
 
-        internal NameStyle(InsertMarker SwitchSections, StopOption ContentLength, MyEnum2 OptionalList, object[,] BindingParser, EventQuery IsExpando, EventQuery IsUnmanaged, bool MinVersion)
+        internal NameStyle(OrderLine SwitchSections, ProxyBase ContentLength, SparkleWatcher OptionalList, object[,] BindingParser, ConversionType IsExpando, ConversionType IsUnmanaged, bool MinVersion)
         {
             Markdown = SwitchSections;
             SearchService = ContentLength;
@@ -40,12 +40,12 @@ namespace FlexCel.Core
             {
                 //column, row.
                 if (Include != null) return Include[DefaultToken, IsInterface];
-                return Isflat32.FirstString.CanExecuteRedo(Isflat32.Chunk0, Isflat32.BotToUser + DefaultToken, Isflat32.Thumbsup + IsInterface, -1, SearchService, TypeCache);
+                return Isflat32.Defaulto.Adjust(Isflat32.FireMethod, Isflat32.GetterRole + DefaultToken, Isflat32.Scrollable + IsInterface, -1, SearchService, TypeCache);
             }
 
             //Row, Column.
             if (Include != null) return Include[IsInterface, DefaultToken];
-            return Isflat32.FirstString.CanExecuteRedo(Isflat32.Chunk0, Isflat32.BotToUser + IsInterface, Isflat32.Thumbsup + DefaultToken, -1, SearchService, TypeCache);
+            return Isflat32.Defaulto.Adjust(Isflat32.FireMethod, Isflat32.GetterRole + IsInterface, Isflat32.Scrollable + DefaultToken, -1, SearchService, TypeCache);
         }
 
         /// <summary>
@@ -65,10 +65,10 @@ namespace FlexCel.Core
                 switch (Editing)
                 {
                     case 0:
-                        return LeftShift.Thumbsup - Isflat32.Thumbsup + 1;
+                        return LeftShift.Scrollable - Isflat32.Scrollable + 1;
 
                     case 1:
-                        return LeftShift.BotToUser - Isflat32.BotToUser + 1;
+                        return LeftShift.GetterRole - Isflat32.GetterRole + 1;
                 }
             }
             else
@@ -81,10 +81,10 @@ namespace FlexCel.Core
                 switch (Editing)
                 {
                     case 0:
-                        return LeftShift.BotToUser - Isflat32.BotToUser + 1;
+                        return LeftShift.GetterRole - Isflat32.GetterRole + 1;
 
                     case 1:
-                        return LeftShift.Thumbsup - Isflat32.Thumbsup + 1;
+                        return LeftShift.Scrollable - Isflat32.Scrollable + 1;
                 }
             }
 
@@ -99,12 +99,12 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Invert
     {
-        public readonly NameStyle IsInterface;
+        public readonly ArrayContainer IsInterface;
 
         public int OPTIONS;
 
 
-        public Invert(NameStyle PrefixText, int NullableInt)
+        public Invert(ArrayContainer PrefixText, int NullableInt)
         {
             IsInterface = PrefixText;
             OPTIONS = NullableInt;
@@ -208,7 +208,7 @@ namespace FlexCel.Core
         /// Writes the item into output slot SchedulerType, as a column when FILECHKSMS is set and
         /// as a row otherwise.
         /// </summary>
-        public void GetPoints5(object[,] Surname, NameStyle DataPath, int SchedulerType)
+        public void GetPoints5(object[,] Surname, ArrayContainer DataPath, int SchedulerType)
         {
             if (DataPath.FILECHKSMS)
             {
@@ -227,9 +227,9 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ThreadSym32: Evaluator
+    internal sealed class ThreadSym32: SpecialMessage
     {
-        internal ThreadSym32(int ConnectionMode, SortHelpers EqualsSign, ArrayWrapper AsLocalTime)
+        internal ThreadSym32(int ConnectionMode, TracedNode EqualsSign, AuthorityFake AsLocalTime)
             : base(ConnectionMode, EqualsSign, AsLocalTime)
         {
         }
@@ -238,15 +238,15 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the exactly-once flag, the by-column flag, then
         /// the range.
         /// </summary>
-        internal override object HashSettings(BaseClass LoginValidator, InsertMarker SpaRoom7, CastTask QueryCompleted, StopOption Values6, MyEnum2 Squirrel)
+        internal override object AddSubscriber(JpegFormat LoginValidator, OrderLine SpaRoom7, BoxedCast QueryCompleted, ProxyBase Values6, SparkleWatcher Squirrel)
         {
             bool FiafIfImplicitIntersection = false;
 
             if (this.Location > 2)
             {
-                object ItemFiafIfImplicitIntersection = LoginValidator.InsertItemAt(SpaRoom7, Values6, Squirrel);
+                object ItemFiafIfImplicitIntersection = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
                 if (ItemFiafIfImplicitIntersection is TFlxFormulaErrorValue) return ItemFiafIfImplicitIntersection;
-                if (ItemFiafIfImplicitIntersection != null && !(ItemFiafIfImplicitIntersection is ServiceAdded) && !CheckIdWindow.HandleEsc(ItemFiafIfImplicitIntersection, out FiafIfImplicitIntersection))
+                if (ItemFiafIfImplicitIntersection != null && !(ItemFiafIfImplicitIntersection is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemFiafIfImplicitIntersection, out FiafIfImplicitIntersection))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -255,23 +255,23 @@ namespace FlexCel.Core
             bool WsIgnoreBlanks = false;
             if (this.Location > 1)
             {
-                object ItemWsIgnoreBlanks = LoginValidator.InsertItemAt(SpaRoom7, Values6, Squirrel);
+                object ItemWsIgnoreBlanks = LoginValidator.OffsetPolygons(SpaRoom7, Values6, Squirrel);
                 if (ItemWsIgnoreBlanks is TFlxFormulaErrorValue) return ItemWsIgnoreBlanks;
-                if (ItemWsIgnoreBlanks != null && !(ItemWsIgnoreBlanks is ServiceAdded) && !CheckIdWindow.HandleEsc(ItemWsIgnoreBlanks, out WsIgnoreBlanks))
+                if (ItemWsIgnoreBlanks != null && !(ItemWsIgnoreBlanks is ServiceAdded) && !IsTypeFunction.UpdateSeats(ItemWsIgnoreBlanks, out WsIgnoreBlanks))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             object[,] InputRange;
-            EventQuery InputRangeRegion;
-            EventQuery InputFullRangeRegion;
-            TFlxFormulaErrorValue RangeError = CheckIdWindow.ShowInternal(LoginValidator, SpaRoom7, Values6, Squirrel, out InputRangeRegion, out InputFullRangeRegion, out InputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType InputRangeRegion;
+            ConversionType InputFullRangeRegion;
+            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(LoginValidator, SpaRoom7, Values6, Squirrel, out InputRangeRegion, out InputFullRangeRegion, out InputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
                 return RangeError;
             }
-            var VersionMin = new NameStyle(SpaRoom7, Values6, Squirrel, InputRange, InputRangeRegion, InputFullRangeRegion, WsIgnoreBlanks);
+            var VersionMin = new ArrayContainer(SpaRoom7, Values6, Squirrel, InputRange, InputRangeRegion, InputFullRangeRegion, WsIgnoreBlanks);
 
             return PushBack(VersionMin, FiafIfImplicitIntersection);
         }
@@ -280,7 +280,7 @@ namespace FlexCel.Core
         /// Items are kept in first-appearance order. With OldPlan set, items seen more than once
         /// are dropped entirely. Example: rows A, B, A give A, B, or only B when OldPlan is set.
         /// </summary>
-        private object PushBack(NameStyle IsBoundary, bool OldPlan)
+        private object PushBack(ArrayContainer IsBoundary, bool OldPlan)
         {
 
             List<MethodSig> NoMatch = new List<MethodSig>();

@@ -5,153 +5,153 @@ namespace FlexCel.Core
 {
     internal class CommandHelper: ControlFlow
     {
-        internal CommandHelper(int Type, SortHelpers OList, ArrayWrapper Stack)
+        internal CommandHelper(int Type, TracedNode OList, AuthorityFake Stack)
             :
             base(Type, OList, Stack)
         {
 
         }
 
-        protected override void BuildStatement(double Val, bool ToN, ref AllUsersReader Op)
+        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
         {
             // Only numeric cells add to the sum; text and blanks are ignored.
-            if (ToN) Op.KeyFinder += Val;
+            if (ToN) Op.TheThirdChain += Val;
         }
 
-        protected override void ParseLong(long LeftCount, long FirstCount, ref AllUsersReader Op, MongoQueryable Arr)
+        protected override void ParseLong(long LeftCount, long FirstCount, ref SettingAmount Op, SpecBaseBase Arr)
         {
 
         }
-        protected override object ThisIsHome(AllUsersReader Op)
+        protected override object FetchPage(SettingAmount Op)
         {
-            return Op.KeyFinder;
+            return Op.TheThirdChain;
         }
 
     }
     internal class PortSetting : ControlFlow
     {
-        internal PortSetting(SortHelpers OList, ArrayWrapper Stack)
+        internal PortSetting(TracedNode OList, AuthorityFake Stack)
             :
             base(2, OList, Stack)
         {
         }
 
-        protected override void BuildStatement(double Val, bool ToN, ref AllUsersReader Op)
+        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
         {
-            AllUsersReader Operation = Op;
-            Operation.CatchBlocks += 1;
+            SettingAmount Operation = Op;
+            Operation.TypeRole += 1;
         }
 
-        protected override void ParseLong(long LeftCount, long FirstCount, ref AllUsersReader Op, MongoQueryable Arr)
+        protected override void ParseLong(long LeftCount, long FirstCount, ref SettingAmount Op, SpecBaseBase Arr)
         {
             // Cells never visited are empty, and they are counted only when the criterion accepts
             // an empty value.
             if (Arr.DataConsumer(null))
             {
-                AllUsersReader Operation = Op;
-                Operation.CatchBlocks += (FirstCount - LeftCount);
+                SettingAmount Operation = Op;
+                Operation.TypeRole += (FirstCount - LeftCount);
             }
         }
 
-        protected override object ThisIsHome(AllUsersReader Op)
+        protected override object FetchPage(SettingAmount Op)
         {
-            return (double)Op.CatchBlocks;
+            return (double)Op.TypeRole;
         }
     }
-    internal class VersionCommand : SomethingA
+    internal class VersionCommand : BsonInfo
     {
-        internal VersionCommand(int OtherIndex, SortHelpers OList, ArrayWrapper Stack)
+        internal VersionCommand(int OtherIndex, TracedNode OList, AuthorityFake Stack)
             :
             base(OtherIndex, OList, Stack, 1)
         {
 
         }
 
-        protected override void BuildStatement(double Val, bool ToN, ref AllUsersReader Op)
+        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
         {
             if (ToN)
             {
-                Op.KeyFinder += Val;
-                AllUsersReader Operation = Op;
-                Operation.CatchBlocks += 1;
+                Op.TheThirdChain += Val;
+                SettingAmount Operation = Op;
+                Operation.TypeRole += 1;
             }
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref AllUsersReader Owner, int ID, int Location, OutputTarget HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
         {
 
         }
 
 
-        protected override object ThisIsHome(AllUsersReader Op)
+        protected override object FetchPage(SettingAmount Op)
         {
             // No numeric match leaves nothing to divide by, so the result is #DIV/0!.
-            if (Op.CatchBlocks <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (Op.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Sum and count grow together, so the result is the mean of matching numeric cells
             // only.
-            return Op.KeyFinder / Op.CatchBlocks;
+            return Op.TheThirdChain / Op.TypeRole;
         }
     }
-    internal class ReaderTick : SomethingA
+    internal class ReaderTick : BsonInfo
     {
-        internal ReaderTick(int OtherIndex, SortHelpers OList, ArrayWrapper Stack)
+        internal ReaderTick(int OtherIndex, TracedNode OList, AuthorityFake Stack)
             :
             base(OtherIndex, OList, Stack, 0)
         {
 
         }
 
-        protected override void BuildStatement(double Val, bool ToN, ref AllUsersReader Op)
+        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
         {
-            AllUsersReader Operation = Op;
-            Operation.CatchBlocks+= 1;
+            SettingAmount Operation = Op;
+            Operation.TypeRole+= 1;
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref AllUsersReader Owner, int ID, int Location, OutputTarget HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
         {
             // Cells never visited are empty. The difference Threshold - MyAccNumber is added only
             // when the criteria accept an empty cell.
             if (Iterator(HideApp, null, ID, Location))
             {
-                AllUsersReader Operation = Owner;
-                Operation.CatchBlocks += (Threshold - MyAccNumber);
+                SettingAmount Operation = Owner;
+                Operation.TypeRole += (Threshold - MyAccNumber);
             }
         }
 
-        protected override object ThisIsHome(AllUsersReader Op)
+        protected override object FetchPage(SettingAmount Op)
         {
-            return (double)Op.CatchBlocks;
+            return (double)Op.TypeRole;
         }
 
 
     }   
-    internal class StubConnection: SomethingA
+    internal class StubConnection: BsonInfo
     {
-        internal StubConnection(int OtherIndex, SortHelpers OList, ArrayWrapper Stack):
+        internal StubConnection(int OtherIndex, TracedNode OList, AuthorityFake Stack):
             base(OtherIndex,OList, Stack, 1)
         {
 
         }
 
-        protected override void BuildStatement(double Val, bool ToN, ref AllUsersReader Op)
+        protected override void ClearRules(double Val, bool ToN, ref SettingAmount Op)
         {
             if (ToN)
             {
                 // CatchBlocks == 0 means no number has been seen yet, so the first numeric match
                 // seeds the minimum even when it is above the starting value.
-                if (Val < Op.KeyFinder || Op.CatchBlocks == 0)
+                if (Val < Op.TheThirdChain || Op.TypeRole == 0)
                 {
-                    Op.KeyFinder = Val;
-                    Op.CatchBlocks = 1;
+                    Op.TheThirdChain = Val;
+                    Op.TypeRole = 1;
                 }
             }
         }
-        protected override void WriteDelete(long MyAccNumber, long Threshold, ref AllUsersReader Owner, int ID, int Location, OutputTarget HideApp)
+        protected override void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp)
         {
 
         }
 
-        protected override object ThisIsHome(AllUsersReader Op)
+        protected override object FetchPage(SettingAmount Op)
         {
-            return Op.KeyFinder;
+            return Op.TheThirdChain;
         }
 
 

@@ -2,15 +2,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class CommitsSample:MyEnum
+	internal sealed class CommitsSample:ScopeWrapper
 	{
-		internal CommitsSample(int CacheId, SortHelpers RowType, ArrayWrapper NextNumericFormat):base(CacheId, RowType, NextNumericFormat){}
+		internal CommitsSample(int CacheId, TracedNode RowType, AuthorityFake NextNumericFormat):base(CacheId, RowType, NextNumericFormat){}
 
 		
 		/// <summary>
 		/// Keeps the first FailCounter characters. Shorter text is returned unchanged.
 		/// </summary>
-		internal override object  TestSerialize1(string LineTrackers, int FailCounter)
+		internal override object  HasColumn(string LineTrackers, int FailCounter)
 		{
 			if (LineTrackers.Length > FailCounter) return LineTrackers.Substring(0, FailCounter);
 			return LineTrackers;

@@ -7,10 +7,10 @@ namespace FlexCel.Core
         /// <summary>
         /// Reports whether a candidate cell satisfies this criterion.
         /// </summary>
-        internal abstract bool GetXsdType(ExcelFile EmployeeId, StopOption IsLoaded, MyEnum2 WebSiteName, int RequestLimit, int HalfAnHour);
+        internal abstract bool ExitProcess(ExcelFile EmployeeId, ProxyBase IsLoaded, SparkleWatcher WebSiteName, int RequestLimit, int HalfAnHour);
     }
 
-    internal class ReadEventsBody : MongoQueryable
+    internal class ReadEventsBody : SpecBaseBase
     {
         private readonly bool CatchScope;
         internal ReadEventsBody(RelationType ImageUrl, int NoOptimization, bool CurLength) : base(ImageUrl, NoOptimization)
@@ -35,7 +35,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class SecureData : MongoQueryable
+    internal class SecureData : SpecBaseBase
     {
         private readonly double LineEndingMode;
         internal SecureData(RelationType FieldProps, int IsInMemory, double CounterHelp) : base(FieldProps, IsInMemory)
@@ -61,13 +61,13 @@ namespace FlexCel.Core
             {
                 // Non-numeric values are parsed with the current culture, so text such as "1,5"
                 // may equal 1.5 under some locales.
-                double Uri = 0; if (BaseType.OnReconnecting(Anchor.LoadLayout(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
+                double Uri = 0; if (BaseType.OnReconnecting(ReactiveList.AuthCodePrompt(IsBsonArray), System.Globalization.CultureInfo.CurrentCulture, out Uri) && Uri == this.LineEndingMode) return true;
             }
             return false;
         }
     }
 
-    internal class AlphaFunction : MongoQueryable
+    internal class AlphaFunction : SpecBaseBase
     {
         private readonly TFlxFormulaErrorValue TransStart;
         internal AlphaFunction(RelationType RelevantFormat, int AddressFamily, TFlxFormulaErrorValue DateOfBirth) : base(RelevantFormat, AddressFamily)
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class ParserLocation : MongoQueryable
+    internal class ParserLocation : SpecBaseBase
     {
         private readonly string Layout;
         internal ParserLocation(RelationType References, int ShowNext, string Palette) : base(References, ShowNext)
@@ -112,11 +112,11 @@ namespace FlexCel.Core
         {
             // Equality is ordinal and ignores case, while ordering in the method above is
             // culture-aware. The two can disagree for some letters.
-            return string.Equals(Anchor.LoadLayout(BindableWidth), this.Layout, System.StringComparison.OrdinalIgnoreCase);
+            return string.Equals(ReactiveList.AuthCodePrompt(BindableWidth), this.Layout, System.StringComparison.OrdinalIgnoreCase);
         }
     }
 
-    internal class CaptureNetwork : MongoQueryable
+    internal class CaptureNetwork : SpecBaseBase
     {
         private readonly string Constant;
         private readonly bool Smiley;
@@ -125,7 +125,7 @@ namespace FlexCel.Core
         {
             this.Constant = Cookie;
             // Computed once from the pattern text and used to decide whether wildcard rules apply.
-            this.Smiley = CheckIdWindow.ClearExpired(Cookie);
+            this.Smiley = IsTypeFunction.ClearExpired(Cookie);
             this.MessageLength = PauseRequested;
         }
         internal override bool SetGitConfig(object IntoIdentifier, ref int ResultUrl)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
             if (SecondOne == null) { if (this.MessageLength) return false; return string.IsNullOrEmpty(this.Constant) && !this.Smiley; }
             if (SecondOne is string Nick)
             {
-                int x = CheckIdWindow.SetAttributes(Nick, this.Constant, this.Constant, this.Smiley, true, false, out var error);
+                int x = IsTypeFunction.SetAttributes(Nick, this.Constant, this.Constant, this.Smiley, true, false, out var error);
                 // A match requires both a zero comparison and no error from the pattern
                 // comparison.
                 return error == (TFlxFormulaErrorValue)255 && x == 0;
@@ -160,40 +160,40 @@ namespace FlexCel.Core
         internal override bool TestIsPixel(object OkCommand) { return !ReadToEnd(OkCommand); }
     }
 
-    internal class DockGroupType : Entity
+    internal class DockGroupType : EventField
     {
-        internal override bool GetXsdType(ExcelFile ControlWorkQ, StopOption SnapshotTime, MyEnum2 NewReference, int LastMessage, int IsComplex)
+        internal override bool ExitProcess(ExcelFile ControlWorkQ, ProxyBase SnapshotTime, SparkleWatcher NewReference, int LastMessage, int IsComplex)
         {
             // This criterion never matches any cell.
             return false;
         }
     }
 
-    internal sealed class Scenarios : Entity
+    internal sealed class Scenarios : EventField
     {
-        private readonly BaseClass Definition;
-        private readonly InsertMarker MinRevision;
+        private readonly JpegFormat Definition;
+        private readonly OrderLine MinRevision;
         private readonly int Remote;
-        internal Scenarios(BaseClass Attendance, ExcelFile AsDateTime, int LogOnProvider, SuperKlass AddedItems, int EventMinute)
+        internal Scenarios(JpegFormat Attendance, ExcelFile AsDateTime, int LogOnProvider, SuperKlass AddedItems, int EventMinute)
         {
             Definition = Attendance;
-            MinRevision = new InsertMarker(AsDateTime, LogOnProvider, AddedItems.ColumnBucket, AddedItems.Initialized, AddedItems.CacheControl, AddedItems.TokenCache, 0, 0, false);
+            MinRevision = new OrderLine(AsDateTime, LogOnProvider, AddedItems.ColumnBucket, AddedItems.Initialized, AddedItems.CacheControl, AddedItems.TokenCache, 0, 0, false);
             // The stored offset is one past the given value and is subtracted from each row passed
             // in.
             Remote = EventMinute + 1;
         }
-        internal override bool GetXsdType(ExcelFile Streams, StopOption ConnectionId, MyEnum2 TheProperty, int ShowError, int SelectionPath)
+        internal override bool ExitProcess(ExcelFile Streams, ProxyBase ConnectionId, SparkleWatcher TheProperty, int ShowError, int SelectionPath)
         {
             // The shared marker is mutated on every call, so one instance must not be evaluated
             // concurrently.
             MinRevision.Committed2 = SelectionPath - Remote;
             // When the result cannot be read as a boolean, the criterion is treated as not
             // matched.
-            if (CheckIdWindow.HandleEsc(Definition.Primitives2(MinRevision, ConnectionId, TheProperty), out bool TemplateInfo)) return TemplateInfo; return false;
+            if (IsTypeFunction.UpdateSeats(Definition.Primitives2(MinRevision, ConnectionId, TheProperty), out bool TemplateInfo)) return TemplateInfo; return false;
         }
     }
 
-    internal class UacHelper : Nested
+    internal class UacHelper : BaseAuto
     {
         internal double Finders, CsrfHookName; internal bool CommonShPaths = true;
     }

@@ -10,22 +10,22 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class Connection: Evaluator
+	sealed class Connection: SpecialMessage
 	{
 
-		internal Connection(SortHelpers errorReporting, ArrayWrapper cbAbstract)
+		internal Connection(TracedNode errorReporting, AuthorityFake cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}
 
-		internal override object HashSettings(BaseClass _oldValue, InsertMarker insertMerge, CastTask newValue, StopOption ternExpr, MyEnum2 blockExpr)
+		internal override object AddSubscriber(JpegFormat _oldValue, OrderLine insertMerge, BoxedCast newValue, ProxyBase ternExpr, SparkleWatcher blockExpr)
 		{
-			object xTime = _oldValue.InsertItemAt(insertMerge, ternExpr, blockExpr);
+			object xTime = _oldValue.OffsetPolygons(insertMerge, ternExpr, blockExpr);
 
-			int cp = _oldValue.Collect();
-			object fromDate = _oldValue.InsertItemAt(insertMerge, ternExpr, blockExpr);
-			_oldValue.TryMoveToAnyOf(cp);
-			_oldValue.GetLines4();
+			int cp = _oldValue.AssignTest();
+			object fromDate = _oldValue.OffsetPolygons(insertMerge, ternExpr, blockExpr);
+			_oldValue.FillProperties(cp);
+			_oldValue.Retrieve();
 
 			object[,] fromDateArray = fromDate as object[,];
 			object[,] xTimeArray = xTime as object[,];
@@ -39,7 +39,7 @@ namespace FlexCel.Core
 						{
 							if (xTimeArray != null)
 							{
-								fromDateArray[r,c] = CheckIdWindow.TestSaveClass(xTimeArray, r,c);
+								fromDateArray[r,c] = IsTypeFunction.EnumDiff(xTimeArray, r,c);
 							}
 							else
 							{

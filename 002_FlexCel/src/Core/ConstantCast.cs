@@ -5,26 +5,26 @@ namespace FlexCel.Core
 {
     internal sealed class ConstantCast : ArrayComparer
 	{
-        internal ConstantCast(int PeerService, SortHelpers TrainNumber, ArrayWrapper Habits) : base(PeerService, TrainNumber, Habits)
+        internal ConstantCast(int PeerService, TracedNode TrainNumber, AuthorityFake Habits) : base(PeerService, TrainNumber, Habits)
 		{}
 
         /// <summary>
         /// With more than two arguments, the first is the minimum length and the next two are the
         /// base and the number.
         /// </summary>
-        protected override object VariadicArgs3d(double[] ImpersonationToken, bool CouponText)
+        protected override object BinaryFold(double[] ImpersonationToken, bool CouponText)
 		{
 			TFlxFormulaErrorValue Text;
 			int MinLength = 0;
 			int ArgPos = 0;
 			if (ImpersonationToken.Length > 2)
 			{
-				if (!CheckIdWindow.ApplyToHelper(ImpersonationToken[ArgPos], out MinLength, out Text)) return Text;
+				if (!IsTypeFunction.ApplyInputType(ImpersonationToken[ArgPos], out MinLength, out Text)) return Text;
                 ArgPos = checked(ArgPos + 1);
 			}
 
 			int NumberBase;
-			if (!CheckIdWindow.ApplyToHelper(ImpersonationToken[ArgPos], out NumberBase, out Text)) return Text;
+			if (!IsTypeFunction.ApplyInputType(ImpersonationToken[ArgPos], out NumberBase, out Text)) return Text;
             ArgPos = checked(ArgPos + 1);
 
 			// Only bases 2 to 36 are accepted, since digits go from 0 to 9 and then A to Z.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			long N;
 			// The number must lie between 0 and 2^53, which is within the range a double holds
 			// exactly.
-			if (!CheckIdWindow.DeleteClient(ImpersonationToken[ArgPos], 0, 0x20000000000000L, true, out N, out Text)) return Text;
+			if (!IsTypeFunction.DeleteClient(ImpersonationToken[ArgPos], 0, 0x20000000000000L, true, out N, out Text)) return Text;
 
 			string Ret = ToBase(N, NumberBase);
 			// The result is padded with leading zeros up to MinLength. For example, 5 in base 2

@@ -8,23 +8,23 @@ namespace FlexCel.Core
     /// sort entry (Razor2) per row or column. This class copies the source into the result in the
     /// order of those entries.
     /// </summary>
-    internal abstract class DbMetadata: Evaluator
+    internal abstract class DbMetadata: SpecialMessage
     {
-        protected abstract object ReadSections(InsertMarker ImageFormats, StopOption BodyHandler, MyEnum2 IsImplicit, EventQuery MessageList, bool HasParams, Razor2[] Denominator, EventQuery IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, NameStyle[] EmployerIds);
-        protected abstract object InvokeObject(BaseClass ResponseLength, InsertMarker OutputFile, StopOption IsAbsolute, MyEnum2 EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out NameStyle[] ThisName);
+        protected abstract object ReadSections(OrderLine ImageFormats, ProxyBase BodyHandler, SparkleWatcher IsImplicit, ConversionType MessageList, bool HasParams, BasicBehavior[] Denominator, ConversionType IsGetter, int[] FileBasename, TSortOrder[] CancelCommand, object[,] AccessorSecond, ArrayContainer[] EmployerIds);
+        protected abstract object InvokeObject(JpegFormat ResponseLength, OrderLine OutputFile, ProxyBase IsAbsolute, SparkleWatcher EncodeMessage, out bool Modules, out TSortOrder[] ViewState, out int[] IsAccepted, out ArrayContainer[] ThisName);
 
-        internal DbMetadata(int CustomerName, SortHelpers AuthorityUrl, ArrayWrapper LocalInfo)
+        internal DbMetadata(int CustomerName, TracedNode AuthorityUrl, AuthorityFake LocalInfo)
             : base(CustomerName, AuthorityUrl, LocalInfo)
         {
         }
 
-        internal override object HashSettings(BaseClass BlacklistHosts, InsertMarker OldProxy, CastTask InDocument, StopOption UnitPrice, MyEnum2 AcceptTypes)
+        internal override object AddSubscriber(JpegFormat BlacklistHosts, OrderLine OldProxy, BoxedCast InDocument, ProxyBase UnitPrice, SparkleWatcher AcceptTypes)
         {
             #region Calc_params
             bool Selectfield;
             TSortOrder[] SortOrders;
             int[] ListsType;
-            NameStyle[] OptionsModule;
+            ArrayContainer[] OptionsModule;
             //We need to evaluate the parameters BEFORE evaluating the range.
             object ParamsResult = InvokeObject(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out Selectfield, out SortOrders, out ListsType, out OptionsModule);
             if (ParamsResult != null) return ParamsResult;
@@ -33,23 +33,23 @@ namespace FlexCel.Core
             object[,] inputRange;
             int MaxRow;
             int MaxCol;
-            EventQuery FieldsListRegion;
-            EventQuery FullFieldsListRegion;
-            TFlxFormulaErrorValue RangeError = CheckIdWindow.ShowInternal(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out FieldsListRegion, out FullFieldsListRegion, out inputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType FieldsListRegion;
+            ConversionType FullFieldsListRegion;
+            TFlxFormulaErrorValue RangeError = IsTypeFunction.GetStackValue(BlacklistHosts, OldProxy, UnitPrice, AcceptTypes, out FieldsListRegion, out FullFieldsListRegion, out inputRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (RangeError != (TFlxFormulaErrorValue)255)
             {
                 return RangeError;
             }
 
             object SizeResult;
-            if (!CheckIdWindow.TestAddSet(FieldsListRegion, FullFieldsListRegion, inputRange, out MaxRow, out MaxCol, out SizeResult))
+            if (!IsTypeFunction.IsInReplace2(FieldsListRegion, FullFieldsListRegion, inputRange, out MaxRow, out MaxCol, out SizeResult))
             {
                 return SizeResult;
             }
 
             // When Selectfield is set, there is one entry per column. Otherwise there is one entry
             // per row.
-            Razor2[] NewDataFields = new Razor2[Selectfield ? MaxCol : MaxRow];
+            BasicBehavior[] NewDataFields = new BasicBehavior[Selectfield ? MaxCol : MaxRow];
             ParamsResult = ReadSections(OldProxy, UnitPrice, AcceptTypes, FieldsListRegion, Selectfield, NewDataFields, FullFieldsListRegion, ListsType, SortOrders, inputRange, OptionsModule);
             // ReadSections follows the same convention: null means success, anything else is
             // returned as the result.
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
             // The output loops below read TakeWhile from each entry in array order. Whatever order
             // this call leaves NewDataFields in becomes the order of the output.
-            CharacterClass.CtorNullMember<Razor2>(NewDataFields);
+            CharacterClass.CtorNullMember<BasicBehavior>(NewDataFields);
 
             object[,] result = new object[MaxRow, MaxCol];
 
@@ -114,7 +114,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < b.GetLength(0); i++)
                     {
                         int Expire;
-                        if (!CheckIdWindow.OnDrop(b[i, 0], out Expire, out a)) { return a; }
+                        if (!IsTypeFunction.SpecTestSub(b[i, 0], out Expire, out a)) { return a; }
                         if (!IsWarnEnabled(i, Expire)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -125,7 +125,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < b.GetLength(1); i++)
                     {
                         int Expire;
-                        if (!CheckIdWindow.OnDrop(b[0, i], out Expire, out a)) { return a; }
+                        if (!IsTypeFunction.SpecTestSub(b[0, i], out Expire, out a)) { return a; }
                         if (!IsWarnEnabled(i, Expire)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -133,7 +133,7 @@ namespace FlexCel.Core
             else
             {
                 int Expire;
-                if (!CheckIdWindow.OnDrop(PropertyList, out Expire, out a)) { return a; }
+                if (!IsTypeFunction.SpecTestSub(PropertyList, out Expire, out a)) { return a; }
                 if (!IsWarnEnabled(0, Expire)) return TFlxFormulaErrorValue.ErrValue;
             }
             return (TFlxFormulaErrorValue)255;
@@ -151,7 +151,7 @@ namespace FlexCel.Core
         /// Result row i takes the source row at the position held in the i-th entry's TakeWhile.
         /// Columns are kept as they are.
         /// </summary>
-        private void ReplyError(object[,] Optimization, Razor2[] DataSubtypeId, object[,] TimeSeconds)
+        private void ReplyError(object[,] Optimization, BasicBehavior[] DataSubtypeId, object[,] TimeSeconds)
         {
             for (int i = 0; i < TimeSeconds.GetLength(0); i++)
             {
@@ -166,7 +166,7 @@ namespace FlexCel.Core
         /// Result column j takes the source column at the position held in the j-th entry's
         /// TakeWhile. Rows are kept as they are.
         /// </summary>
-        private void GetDataFields(object[,] Guilty, Razor2[] GlobalLock, object[,] CodeEditor)
+        private void GetDataFields(object[,] Guilty, BasicBehavior[] GlobalLock, object[,] CodeEditor)
         {
             for (int i = 0; i < CodeEditor.GetLength(0); i++)
             {
@@ -181,13 +181,13 @@ namespace FlexCel.Core
         /// This does the same as ReplyError, reading from the sheet region. Entry TakeWhile values
         /// are offsets from the region's top row.
         /// </summary>
-        private void ListChangesets(object[,] Information, InsertMarker RawJson, StopOption Member, MyEnum2 AliasToken, Razor2[] ServiceCfg, EventQuery Breakpoint, EventQuery IsAtLineBegin)
+        private void ListChangesets(object[,] Information, OrderLine RawJson, ProxyBase Member, SparkleWatcher AliasToken, BasicBehavior[] ServiceCfg, ConversionType Breakpoint, ConversionType IsAtLineBegin)
         {
-            for (int i = 0; i < IsAtLineBegin.BotToUser - Breakpoint.BotToUser + 1; i++)
+            for (int i = 0; i < IsAtLineBegin.GetterRole - Breakpoint.GetterRole + 1; i++)
             {
-                for (int j = 0; j < IsAtLineBegin.Thumbsup - Breakpoint.Thumbsup + 1; j++)
+                for (int j = 0; j < IsAtLineBegin.Scrollable - Breakpoint.Scrollable + 1; j++)
                 {
-                    Information[i, j] = Breakpoint.FirstString.CanExecuteRedo(Breakpoint.Chunk0, Breakpoint.BotToUser + ServiceCfg[i].TakeWhile, Breakpoint.Thumbsup + j, -1, Member, AliasToken);
+                    Information[i, j] = Breakpoint.Defaulto.Adjust(Breakpoint.FireMethod, Breakpoint.GetterRole + ServiceCfg[i].TakeWhile, Breakpoint.Scrollable + j, -1, Member, AliasToken);
                 }
             }
         }
@@ -196,13 +196,13 @@ namespace FlexCel.Core
         /// This does the same as GetDataFields, reading from the sheet region. Entry TakeWhile
         /// values are offsets from the region's left column.
         /// </summary>
-        private void Pluralize(object[,] SignReturnTo, InsertMarker DataType, StopOption CacheDecorator, MyEnum2 EmptyContent, Razor2[] RepeatInterval, EventQuery IsProcessed, EventQuery Tokens)
+        private void Pluralize(object[,] SignReturnTo, OrderLine DataType, ProxyBase CacheDecorator, SparkleWatcher EmptyContent, BasicBehavior[] RepeatInterval, ConversionType IsProcessed, ConversionType Tokens)
         {
-            for (int i = 0; i < Tokens.BotToUser - IsProcessed.BotToUser + 1; i++)
+            for (int i = 0; i < Tokens.GetterRole - IsProcessed.GetterRole + 1; i++)
             {
-                for (int j = 0; j < Tokens.Thumbsup - IsProcessed.Thumbsup + 1; j++)
+                for (int j = 0; j < Tokens.Scrollable - IsProcessed.Scrollable + 1; j++)
                 {
-                    SignReturnTo[i, j] = IsProcessed.FirstString.CanExecuteRedo(IsProcessed.Chunk0, IsProcessed.BotToUser + i, IsProcessed.Thumbsup + RepeatInterval[j].TakeWhile, -1, CacheDecorator, EmptyContent);
+                    SignReturnTo[i, j] = IsProcessed.Defaulto.Adjust(IsProcessed.FireMethod, IsProcessed.GetterRole + i, IsProcessed.Scrollable + RepeatInterval[j].TakeWhile, -1, CacheDecorator, EmptyContent);
                 }
             }
         }

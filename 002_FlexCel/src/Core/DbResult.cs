@@ -5,28 +5,28 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class DbResult : BsonSymbol
 {
-	internal DbResult(int OnSerialized, SortHelpers IndexSizes, ArrayWrapper MessageVersion)
+	internal DbResult(int OnSerialized, TracedNode IndexSizes, AuthorityFake MessageVersion)
 		: base(OnSerialized, IndexSizes, MessageVersion, 2, SizeOnDisk: false, OpeningBracket: false)
 	{
 	}
 
-	internal override object HashSettings(BaseClass FilterString, InsertMarker RegisterText, CastTask AddressLine1, StopOption SpaRoom15, MyEnum2 CatchToken)
+	internal override object AddSubscriber(JpegFormat FilterString, OrderLine RegisterText, BoxedCast AddressLine1, ProxyBase SpaRoom15, SparkleWatcher CatchToken)
 	{
-		int savedPosition = FilterString.Collect();
-		for (int i = TotalItems; i < AllEscaped; i = checked(i + 1))
+		int savedPosition = FilterString.AssignTest();
+		for (int i = CurrentTotal; i < Unmanaged; i = checked(i + 1))
 		{
-			if (!FilterString.GetLines4())
+			if (!FilterString.Retrieve())
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 		}
-		object modeValue = FilterString.InsertItemAt(RegisterText, SpaRoom15, CatchToken);
+		object modeValue = FilterString.OffsetPolygons(RegisterText, SpaRoom15, CatchToken);
 		if (modeValue is TFlxFormulaErrorValue)
 		{
 			return modeValue;
 		}
 		TFlxFormulaErrorValue error;
-		if (!CheckIdWindow.ApplyToHelper(modeValue, out var mode, out error))
+		if (!IsTypeFunction.ApplyInputType(modeValue, out var mode, out error))
 		{
 			return error;
 		}
@@ -34,17 +34,17 @@ internal sealed class DbResult : BsonSymbol
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		object functionValue = FilterString.InsertItemAt(RegisterText, SpaRoom15, CatchToken);
+		object functionValue = FilterString.OffsetPolygons(RegisterText, SpaRoom15, CatchToken);
 		if (functionValue is TFlxFormulaErrorValue)
 		{
 			return functionValue;
 		}
-		if (!CheckIdWindow.ApplyToHelper(functionValue, out var functionIndex, out error))
+		if (!IsTypeFunction.ApplyInputType(functionValue, out var functionIndex, out error))
 		{
 			return error;
 		}
-		FilterString.TryMoveToAnyOf(savedPosition);
-		StopOption options = SpaRoom15.ValidateRunAs();
+		FilterString.FillProperties(savedPosition);
+		ProxyBase options = SpaRoom15.Redraw();
 		// The mode bits work like this: modes 0 to 3 set RunOnce, odd modes set Label4, and modes
 		// 2, 3, 6 and 7 set EdgeStatus. For example, mode 3 sets all three.
 		options.RunOnce = mode <= 3;
@@ -54,6 +54,6 @@ internal sealed class DbResult : BsonSymbol
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		return GetAwaiter(FilterString, RegisterText, SpaRoom15, ref CatchToken, functionIndex, options);
+		return TestFSync(FilterString, RegisterText, SpaRoom15, ref CatchToken, functionIndex, options);
 	}
 }

@@ -14,7 +14,7 @@ namespace FlexCel.Core
 
         #region Constructors
 
-		internal DbiDbgHdr( int DefaultLocator, SortHelpers EncryptedKey, ArrayWrapper OperatorName ): base( DefaultLocator, EncryptedKey, OperatorName )
+		internal DbiDbgHdr( int DefaultLocator, TracedNode EncryptedKey, AuthorityFake OperatorName ): base( DefaultLocator, EncryptedKey, OperatorName )
 		{
 		
 		}
@@ -24,14 +24,14 @@ namespace FlexCel.Core
 		[return: Alias("TFormulaValue")]
 		private static object ForMode( ExcelFile IsDesktopWin32, 
 			int Frontbrakes, int IsFooBarred, int XrdsUrl, int AsDouble, 
-			StopOption Bookmarks,MyEnum2 KeystoreName, int MaxLocal)
+			ProxyBase Bookmarks,SparkleWatcher KeystoreName, int MaxLocal)
 		{           
 			// The offset is 1-based inside the range. Example: with IsFooBarred 5 and AsDouble 3
 			// the result column is 7, and it must not pass XrdsUrl, the last column.
 			if (checked(IsFooBarred + AsDouble - 1) > XrdsUrl) return TFlxFormulaErrorValue.ErrRef;
 
 			object Draw;
-			Draw = IsDesktopWin32.CanExecuteRedo(Frontbrakes, MaxLocal, checked(IsFooBarred + AsDouble - 1), -1, Bookmarks, KeystoreName);
+			Draw = IsDesktopWin32.Adjust(Frontbrakes, MaxLocal, checked(IsFooBarred + AsDouble - 1), -1, Bookmarks, KeystoreName);
 			return Draw;
 		}
 
@@ -43,26 +43,26 @@ namespace FlexCel.Core
             return IsVariadic[QueryResult, checked(Nested - 1)];
         }
 
-		protected override object TestTwoMinKeys(ExcelFile UrlData, int BodyString, int IsSerializable, int Value2fff, int AutoReload, int BirthdayDT, object TargetPath, int Writable, StopOption Street2,MyEnum2 Fullscreen)
+		protected override object TestTwoMinKeys(ExcelFile UrlData, int BodyString, int IsSerializable, int Value2fff, int AutoReload, int BirthdayDT, object TargetPath, int Writable, ProxyBase Street2,SparkleWatcher Fullscreen)
 		{
             return GoToFile1(UrlData, BodyString, IsSerializable, Value2fff, AutoReload, BirthdayDT, TargetPath, Street2, Fullscreen, false, HtmlResponse.LastWritten, TFlxFormulaErrorValue.ErrNA, (int Binary) => ForMode(UrlData, BodyString, Value2fff, BirthdayDT, Writable, Street2, Fullscreen, Binary));
 		}
 
-		public static object GoToFile1 (ExcelFile Matching, int FlushTimeout, int TheTextBox, int FSyncTrue, int LoadedSchemas, int CodeMappings, object IsDefaultValue, StopOption DataTypeId, MyEnum2 PostComments, bool BTreeMatches, HtmlResponse ValidationData, object MultipleEntry, Func<int, object> WriteLineImpl)
+		public static object GoToFile1 (ExcelFile Matching, int FlushTimeout, int TheTextBox, int FSyncTrue, int LoadedSchemas, int CodeMappings, object IsDefaultValue, ProxyBase DataTypeId, SparkleWatcher PostComments, bool BTreeMatches, HtmlResponse ValidationData, object MultipleEntry, Func<int, object> WriteLineImpl)
         {
-            object DailyToken = CheckIdWindow.GetPart(IsDefaultValue, Matching.OptionsDates1904);
+            object DailyToken = IsTypeFunction.ReadFile(IsDefaultValue, Matching.OptionsDates1904);
             int Shift1 = 0;
             int Shift2 = 0;
-            CheckIdWindow.PutIfAbsent(ref Shift1, ref Shift2, ref TheTextBox, ref FSyncTrue, ref LoadedSchemas, ref CodeMappings);
+            IsTypeFunction.SendRunnerPage(ref Shift1, ref Shift2, ref TheTextBox, ref FSyncTrue, ref LoadedSchemas, ref CodeMappings);
 
             bool isQuietTraceQuote = ValidationData == HtmlResponse.PermToken || ValidationData == HtmlResponse.PInvokeImpl;
-            if (Matching.BaseMockUri != null)
+            if (Matching.Identifier != null)
             {
                 int Offset;
                 // A cached lookup index may answer straight away. On a miss with a nearest-match
                 // mode, the cache is told to build the data it needs for this range.
-                if (Matching.BaseMockUri.AsNumber(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, DailyToken, BTreeMatches, out Offset)) return WriteLineImpl(Offset);
-                if (isQuietTraceQuote) Matching.BaseMockUri.SquarePositive(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches);
+                if (Matching.Identifier.AsNumber(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, DailyToken, BTreeMatches, out Offset)) return WriteLineImpl(Offset);
+                if (isQuietTraceQuote) Matching.Identifier.SquarePositive(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches);
             }
             // Rows past the last used row plus one are all empty, so the scan stops there. It
             // never goes below the first row, so an empty sheet still checks the first row.
@@ -74,20 +74,20 @@ namespace FlexCel.Core
             object SortedSnapshot = null;
             int SortedOffset = -1;
 
-            if (Matching.BaseMockUri != null && IsPartialIsQuietMode(ValidationData, DailyToken))
+            if (Matching.Identifier != null && IsPartialIsQuietMode(ValidationData, DailyToken))
             {
                 // Rows up to First were already covered by the cache, so the linear scan starts at
                 // First + 1. The cache also supplies a starting best candidate for nearest
                 // matches.
-                First = Matching.BaseMockUri.ParseBool(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, checked(TheTextBox - 1));
+                First = Matching.Identifier.ParseBool(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, checked(TheTextBox - 1));
                 SearchStart = checked(First + 1);
                 if (ValidationData == HtmlResponse.PermToken)
                 {
-                    SortedSnapshot = Matching.BaseMockUri.CreateSnapshot(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, DailyToken, true, out SortedOffset);
+                    SortedSnapshot = Matching.Identifier.CreateSnapshot(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, DailyToken, true, out SortedOffset);
                 }
                 else if (ValidationData == HtmlResponse.PInvokeImpl)
                 {
-                    SortedSnapshot = Matching.BaseMockUri.CreateSnapshot(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, DailyToken, false, out SortedOffset);
+                    SortedSnapshot = Matching.Identifier.CreateSnapshot(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, DailyToken, false, out SortedOffset);
                 }
             }
 
@@ -96,13 +96,13 @@ namespace FlexCel.Core
                 // For a backward search the row runs from the bottom up. Last still counts up,
                 // which keeps the cache's progress counter moving forward.
                 int CollectionIndex = BTreeMatches ? checked(TheTextBox + HReversePolish - Last) : Last;
-                object PrevElement = Matching.CanExecuteRedo(FlushTimeout, CollectionIndex, FSyncTrue, -1, DataTypeId, PostComments);
-                object EndPos = CheckIdWindow.GetPart(PrevElement, Matching.OptionsDates1904);
+                object PrevElement = Matching.Adjust(FlushTimeout, CollectionIndex, FSyncTrue, -1, DataTypeId, PostComments);
+                object EndPos = IsTypeFunction.ReadFile(PrevElement, Matching.OptionsDates1904);
 
                 // Only rows not yet seen by the cache are fed into it.
-                if (Matching.BaseMockUri != null && Last > First)
+                if (Matching.Identifier != null && Last > First)
                 {
-                    Matching.BaseMockUri.ConstantName(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, CollectionIndex, EndPos, Last, isQuietTraceQuote);
+                    Matching.Identifier.ConstantName(FlushTimeout, TheTextBox, FSyncTrue, LoadedSchemas, CodeMappings, BTreeMatches, CollectionIndex, EndPos, Last, isQuietTraceQuote);
                 }
                 // The exact match is returned at once. In a nearest-match mode the loop keeps
                 // going so it can track the best candidate.
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 
         private static bool IsNullable(object ADC34)
         {
-            return CheckIdWindow.ClearExpired(ADC34 as string);
+            return IsTypeFunction.ClearExpired(ADC34 as string);
         }
 
 		protected override object CreateManager(object[,] IsFire, object Selector, int BirthdayDate, bool IsDictionary)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
 		public static object FormatList(object[,] IsNested, object SubNarf, bool Lightness, bool RouteUrl, HtmlResponse Charset, object RogueProperty, Func<int, object> NumberOfYields)
         {
-            object DailyToken = CheckIdWindow.GetPart(SubNarf, Lightness);
+            object DailyToken = IsTypeFunction.ReadFile(SubNarf, Lightness);
 			int TotalRows = IsNested.GetLength(0);
 
             object SetQuoteStyle = null;
@@ -158,7 +158,7 @@ namespace FlexCel.Core
 				// When RouteUrl is true, rows are read from last to first, so the first match
 				// found is the last one in the array.
 				int CollectionIndex = RouteUrl == true ? checked(TotalRows - 1 - Row) : Row;
-                object Len = CheckIdWindow.GetPart(IsNested[CollectionIndex, 0], Lightness);
+                object Len = IsTypeFunction.ReadFile(IsNested[CollectionIndex, 0], Lightness);
 								
 				if (TestCAsA(Len, DailyToken, Charset == HtmlResponse.LastWritten)) return NumberOfYields(CollectionIndex);
 				SetQuoteStyle = EnsureVisible(Charset, SetQuoteStyle, Len, DailyToken, ref SetQuoteValue, CollectionIndex);
@@ -172,25 +172,25 @@ namespace FlexCel.Core
 			return RogueProperty;
 		}
 
-        protected override object SetStrictMode(ExcelFile VersionMinor, int Scheme, int AuthorSummary, int DefaultSchema, int DigitsValue, int StatusCode, object Artist, int Indexed, StopOption HandleColumn, MyEnum2 IsUserDefined)
+        protected override object SetStrictMode(ExcelFile VersionMinor, int Scheme, int AuthorSummary, int DefaultSchema, int DigitsValue, int StatusCode, object Artist, int Indexed, ProxyBase HandleColumn, SparkleWatcher IsUserDefined)
         {
             return GetJoinClauses(VersionMinor, Scheme, AuthorSummary, DefaultSchema, DigitsValue, StatusCode, Artist, HandleColumn, IsUserDefined, false, true, HtmlResponse.PInvokeImpl, TFlxFormulaErrorValue.ErrNA, (int ThreadPoolType) => ForMode(VersionMinor, Scheme, DefaultSchema, StatusCode, Indexed, HandleColumn, IsUserDefined, ThreadPoolType));
         }
 
-		public static object GetJoinClauses(ExcelFile ViewModelPath, int Bookmark, int AnotherId, int IsLcid, int GuidValue, int BaseIdentifier, object DailyToken, StopOption WholeSalePrice, MyEnum2 AccessTokenUrl, bool DatabaseName, bool Chunks, HtmlResponse Primary, object ExpirationTime, Func<int, object> MockDatabase)
+		public static object GetJoinClauses(ExcelFile ViewModelPath, int Bookmark, int AnotherId, int IsLcid, int GuidValue, int BaseIdentifier, object DailyToken, ProxyBase WholeSalePrice, SparkleWatcher AccessTokenUrl, bool DatabaseName, bool Chunks, HtmlResponse Primary, object ExpirationTime, Func<int, object> MockDatabase)
         {
             // A binary search needs an ordering, so the exact-only mode is rejected with a value
             // error.
             if (Primary == HtmlResponse.LastWritten) return TFlxFormulaErrorValue.ErrValue;
-            object SearchValue = CheckIdWindow.GetPart(DailyToken, ViewModelPath.OptionsDates1904);
+            object SearchValue = IsTypeFunction.ReadFile(DailyToken, ViewModelPath.OptionsDates1904);
             int SearchStart = 0, First = 0;
-            CheckIdWindow.PutIfAbsent(ref SearchStart, ref First, ref AnotherId, ref IsLcid, ref GuidValue, ref BaseIdentifier);
+            IsTypeFunction.SendRunnerPage(ref SearchStart, ref First, ref AnotherId, ref IsLcid, ref GuidValue, ref BaseIdentifier);
 
             bool RangeTypeQuote;
             return TestFullOptions(ViewModelPath, Bookmark, AnotherId, IsLcid, GuidValue, BaseIdentifier, SearchValue, WholeSalePrice, AccessTokenUrl, DatabaseName, Chunks, Primary, ExpirationTime, out RangeTypeQuote, MockDatabase, AnotherId, GuidValue);
         }
 
-		private static object TestFullOptions(ExcelFile BinaryData, int ContinueKind, int AString, int TimeDelta, int Prefix, int PostRequest, object VersionMajor, StopOption RawBytes, MyEnum2 ResetPeriod, bool FullText, bool KeysAsRegexs, HtmlResponse DefaultSize, object Morning, out bool Address, Func<int, object> Callstack, int ParameterName, int HasProperties)
+		private static object TestFullOptions(ExcelFile BinaryData, int ContinueKind, int AString, int TimeDelta, int Prefix, int PostRequest, object VersionMajor, ProxyBase RawBytes, SparkleWatcher ResetPeriod, bool FullText, bool KeysAsRegexs, HtmlResponse DefaultSize, object Morning, out bool Address, Func<int, object> Callstack, int ParameterName, int HasProperties)
 		{
             // Low and High are offsets from AString, and High is exclusive. Example: rows 3 to 7
             // give Plus1 = 5.
@@ -201,11 +201,11 @@ namespace FlexCel.Core
 			while (Low < High)
 			{
 				int IteratorBegin = checked(Low + High) / 2;
-                object RParen = BinaryData.CanExecuteRedo(ContinueKind, checked(AString + IteratorBegin), TimeDelta, -1, RawBytes, ResetPeriod);
+                object RParen = BinaryData.Adjust(ContinueKind, checked(AString + IteratorBegin), TimeDelta, -1, RawBytes, ResetPeriod);
                 TFlxFormulaErrorValue Noir = TFlxFormulaErrorValue.ErrNA;
                 // A null cell compares as equal, so Noir keeps its ErrNA value and goes down the
                 // error path instead of being taken as a match.
-                int CompReturn = RParen == null ? 0 : CheckIdWindow.SetMin(CheckIdWindow.GetPart(RParen, BinaryData.OptionsDates1904), VersionMajor, out Noir);
+                int CompReturn = RParen == null ? 0 : IsTypeFunction.SetMin(IsTypeFunction.ReadFile(RParen, BinaryData.OptionsDates1904), VersionMajor, out Noir);
                 if (Noir != NoError)
                 {
                     // A comparison error at the probe means the probe cannot steer the search, so
@@ -260,10 +260,10 @@ namespace FlexCel.Core
 
 			if (Address == true)
 			{
-                object Shortcut = BinaryData.CanExecuteRedo(ContinueKind, checked(AString + Low), TimeDelta, -1, RawBytes, ResetPeriod);
+                object Shortcut = BinaryData.Adjust(ContinueKind, checked(AString + Low), TimeDelta, -1, RawBytes, ResetPeriod);
                 // A blank cell counts as a hit only for a nearest-larger search that is not asking
                 // for the last match.
-                if (CheckIdWindow.GetCharAt(Shortcut, VersionMajor) || (Shortcut == null && !KeysAsRegexs && DefaultSize == HtmlResponse.PermToken))
+                if (IsTypeFunction.GetCharAt(Shortcut, VersionMajor) || (Shortcut == null && !KeysAsRegexs && DefaultSize == HtmlResponse.PermToken))
 				{
                     return Callstack(checked(AString + Low));
 				}
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			return Morning;
 		}
 
-        private static int FollowTailToStart(object Instructions, ExcelFile Stop, int Mode, int EyeOffset, int MaxLines, int PreviewSize, int WideWidth, bool Wait, StopOption EqualToArea, MyEnum2 IsBackward)
+        private static int FollowTailToStart(object Instructions, ExcelFile Stop, int Mode, int EyeOffset, int MaxLines, int PreviewSize, int WideWidth, bool Wait, ProxyBase EqualToArea, SparkleWatcher IsBackward)
         {
             // When Wait is true the scan moves down to the last equal cell. Otherwise it moves up
             // to the first one. Blanks and error cells are stepped over without ending the run.
@@ -282,7 +282,7 @@ namespace FlexCel.Core
                 while (WideWidth < MaxLines)
                 {
                     WideWidth = checked(WideWidth + 1);
-                    object ForegroundName = Stop.CanExecuteRedo(Mode, WideWidth, PreviewSize, -1, EqualToArea, IsBackward);
+                    object ForegroundName = Stop.Adjust(Mode, WideWidth, PreviewSize, -1, EqualToArea, IsBackward);
                     if (ForegroundName != null && !(ForegroundName is TFlxFormulaErrorValue))
                     {
                         if (TestCAsA(ForegroundName, Instructions, false)) KeepFirst = WideWidth; else return KeepFirst;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
                 while (WideWidth > EyeOffset)
                 {
                     WideWidth = checked(WideWidth - 1);
-                    object SeriesData = Stop.CanExecuteRedo(Mode, WideWidth, PreviewSize, -1, EqualToArea, IsBackward);
+                    object SeriesData = Stop.Adjust(Mode, WideWidth, PreviewSize, -1, EqualToArea, IsBackward);
                     if (SeriesData != null && !(SeriesData is TFlxFormulaErrorValue))
                     {
                         if (TestCAsA(SeriesData, Instructions, false)) KeepLast = WideWidth; else return KeepLast;
@@ -317,7 +317,7 @@ namespace FlexCel.Core
             // Binary search over an array has no exact-only mode. That combination gives a value
             // error.
             if (AsBsonNull == HtmlResponse.LastWritten) return TFlxFormulaErrorValue.ErrValue;
-            object DailyToken = CheckIdWindow.GetPart(ContainerPort, MemberMapping);
+            object DailyToken = IsTypeFunction.ReadFile(ContainerPort, MemberMapping);
             int Low = 0;
 			int High = IdeTokenCache.GetLength(0);
 
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 				int IteratorBegin = checked(ProvenancePath + Exceptions) / 2;
 
                 TFlxFormulaErrorValue ABinarySearchError;
-                int CompReturn = CheckIdWindow.SetMin(CreateInstance[IteratorBegin, 0], Geolocation, out ABinarySearchError);
+                int CompReturn = IsTypeFunction.SetMin(CreateInstance[IteratorBegin, 0], Geolocation, out ABinarySearchError);
 
                 if (ABinarySearchError != NoError)
                 {
@@ -388,7 +388,7 @@ namespace FlexCel.Core
 			if (SourceFile == true)
 			{
 				object KeysDual = CreateInstance[ProvenancePath, 0];
-                if (CheckIdWindow.GetCharAt(KeysDual, Geolocation) || (KeysDual == null && !Second && UserId == HtmlResponse.PermToken))
+                if (IsTypeFunction.GetCharAt(KeysDual, Geolocation) || (KeysDual == null && !Second && UserId == HtmlResponse.PermToken))
 				{
                     return BeginLine(ProvenancePath);
 				}

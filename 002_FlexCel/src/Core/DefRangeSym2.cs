@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class DefRangeSym2 : EnumerableEx
 {
-	internal DefRangeSym2(SortHelpers UserBinPath, ArrayWrapper RequiredInput)
+	internal DefRangeSym2(TracedNode UserBinPath, AuthorityFake RequiredInput)
 		: base(2, UserBinPath, RequiredInput, true)
 	{
 	}

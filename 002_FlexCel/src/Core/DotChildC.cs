@@ -4,13 +4,13 @@ namespace FlexCel.Core
 {
 	internal sealed class DotChildC:WCount
 	{
-		internal DotChildC(SortHelpers FullTypeId, ArrayWrapper MissingId):base(FullTypeId, MissingId) {}
+		internal DotChildC(TracedNode FullTypeId, AuthorityFake MissingId):base(FullTypeId, MissingId) {}
 		
 		/// <summary>
 		/// Empty text gives #VALUE!. Otherwise the result is the code point of the first character,
 		/// with a surrogate pair read as one value.
 		/// </summary>
-		protected override object FindPlugin(string Threshold, bool Mirrored)
+		protected override object ParseScript(string Threshold, bool Mirrored)
 		{
 			if (Threshold == null || Threshold.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
 			return char.ConvertToUtf32(Threshold, 0);

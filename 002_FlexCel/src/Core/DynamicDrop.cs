@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		internal bool Ldvirtftn;
 		internal bool KillCursors;
 
-		internal DynamicDrop(SortHelpers ChildSpaces, int DoubleProperty, int IsAllDay, bool ServerCount, bool IsLinkMetaData, int TypeCharacter, int Statement, bool LastWarning, bool CanToggle)
+		internal DynamicDrop(TracedNode ChildSpaces, int DoubleProperty, int IsAllDay, bool ServerCount, bool IsLinkMetaData, int TypeCharacter, int Statement, bool LastWarning, bool CanToggle)
 			: base(0, ChildSpaces)
 		{
 			ErrorMessage = DoubleProperty;
@@ -31,51 +31,51 @@ namespace FlexCel.Core
 
 		#region Abstract Methods
 
-		internal override object HashSettings(BaseClass ReplicaSetName, InsertMarker Collection, CastTask WMajority, StopOption AcceptChanges, MyEnum2 ListItemValue)
+		internal override object AddSubscriber(JpegFormat ReplicaSetName, OrderLine Collection, BoxedCast WMajority, ProxyBase AcceptChanges, SparkleWatcher ListItemValue)
 		{
 			// A reference already flagged invalid evaluates to #REF! without resolving its
 			// corners.
-			if (BuildIntroCard()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			// Each corner is resolved against the evaluation context, so a relative corner follows
 			// the cell being evaluated.
-			int cas3_1_1 = CloseElement(ErrorMessage, OverloadViewer, OverloadViewer, Collection);
-			int cas3_1_2 = RegisterSkills(Builders, KeyField, KeyField, Collection);
+			int cas3_1_1 = GoAfter(ErrorMessage, OverloadViewer, OverloadViewer, Collection);
+			int cas3_1_2 = Intersects(Builders, KeyField, KeyField, Collection);
 
-			int cas3_2_1 = CloseElement(StartingFrom, Ldvirtftn, Ldvirtftn, Collection);
-			int cas3_2_2 = RegisterSkills(ResolverType, KillCursors, KillCursors, Collection);
+			int cas3_2_1 = GoAfter(StartingFrom, Ldvirtftn, Ldvirtftn, Collection);
+			int cas3_2_2 = Intersects(ResolverType, KillCursors, KillCursors, Collection);
 
 			// Both corners must be valid on the current sheet; if either lands outside it, the
 			// whole area gives #REF!.
-			if (!AddTaskAsync(Collection, Collection.ARGLIST, cas3_1_1, cas3_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!AddTaskAsync(Collection, Collection.ARGLIST, cas3_2_1, cas3_2_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Collection, Collection.CommandReject, cas3_1_1, cas3_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Collection, Collection.CommandReject, cas3_2_1, cas3_2_2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// The resolved indexes are zero-based and the callee takes one-based rows and columns,
 			// hence the +1 on every corner.
-			return WMajority.TestNear(Collection, "", Collection.ARGLIST, Collection.ARGLIST, cas3_1_1 + 1, cas3_1_2 + 1, cas3_2_1 + 1, cas3_2_2 + 1, AcceptChanges, ListItemValue);
+			return WMajority.OnFailed(Collection, "", Collection.CommandReject, Collection.CommandReject, cas3_1_1 + 1, cas3_1_2 + 1, cas3_2_1 + 1, cas3_2_2 + 1, AcceptChanges, ListItemValue);
 		}
 
-		internal override object SwapPoints(BaseClass IsMono, InsertMarker Commands, StopOption SequenceID, MyEnum2 UnsafeToken)
+		internal override object ReadResolution(JpegFormat IsMono, OrderLine Commands, ProxyBase SequenceID, SparkleWatcher UnsafeToken)
 		{
-			if (BuildIntroCard()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
-			int cas4_1_1 = CloseElement(ErrorMessage, OverloadViewer, OverloadViewer, Commands);
-			int cas4_1_2 = RegisterSkills(Builders, KeyField, KeyField, Commands);
+			int cas4_1_1 = GoAfter(ErrorMessage, OverloadViewer, OverloadViewer, Commands);
+			int cas4_1_2 = Intersects(Builders, KeyField, KeyField, Commands);
 
-			int cas4_2_1 = CloseElement(StartingFrom, Ldvirtftn, Ldvirtftn, Commands);
-			int cas4_2_2 = RegisterSkills(ResolverType, KillCursors, KillCursors, Commands);
+			int cas4_2_1 = GoAfter(StartingFrom, Ldvirtftn, Ldvirtftn, Commands);
+			int cas4_2_2 = Intersects(ResolverType, KillCursors, KillCursors, Commands);
 
-			if (!AddTaskAsync(Commands, Commands.ARGLIST, cas4_1_1, cas4_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!AddTaskAsync(Commands, Commands.ARGLIST, cas4_2_1, cas4_2_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Commands, Commands.CommandReject, cas4_1_1, cas4_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(Commands, Commands.CommandReject, cas4_2_1, cas4_2_2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// Each corner becomes its own one-cell reference, so callers get both ends of the area
 			// rather than one range.
-			return new EventQuery[2] { new EventQuery(Commands.HeadersIndex, Commands.ARGLIST, cas4_1_1 + 1, cas4_1_2 + 1), new EventQuery(Commands.HeadersIndex, Commands.ARGLIST, cas4_2_1 + 1, cas4_2_2 + 1) };
+			return new ConversionType[2] { new ConversionType(Commands.QuitRequested, Commands.CommandReject, cas4_1_1 + 1, cas4_1_2 + 1), new ConversionType(Commands.QuitRequested, Commands.CommandReject, cas4_2_1 + 1, cas4_2_2 + 1) };
 		}
 
-		internal override bool StartPeek(CheckIdWindow ControlPoints)
+		internal override bool GetCursorPos(IsTypeFunction ControlPoints)
 		{
-			if (!base.StartPeek(ControlPoints)) return false;
+			if (!base.GetCursorPos(ControlPoints)) return false;
 			DynamicDrop cas5_1_1 = ControlPoints as DynamicDrop;
 			if (cas5_1_1 == null) return false;
 
@@ -89,52 +89,52 @@ namespace FlexCel.Core
 
 		internal int ShouldExist(int BookName)
 		{
-			return MakeArc(ErrorMessage, OverloadViewer, OverloadViewer, BookName, 0);
+			return TestDivRem(ErrorMessage, OverloadViewer, OverloadViewer, BookName, 0);
 		}
 
 		internal int FindTypeOrNull(int FauxResultPath)
 		{
-			return FindOneByIdAs(Builders, KeyField, KeyField, FauxResultPath, 0);
+			return AddTerminal(Builders, KeyField, KeyField, FauxResultPath, 0);
 		}
 
-		internal int VerifyFileHash(int Offset)
+		internal int ConvertToBson(int Offset)
 		{
-			return MakeArc(StartingFrom, Ldvirtftn, Ldvirtftn, Offset, 0);
+			return TestDivRem(StartingFrom, Ldvirtftn, Ldvirtftn, Offset, 0);
 		}
 
 		internal int AcceptJson(int History)
 		{
-			return FindOneByIdAs(ResolverType, KillCursors, KillCursors, History, 0);
+			return AddTerminal(ResolverType, KillCursors, KillCursors, History, 0);
 		}
 
-		internal override void FindWord4()
+		internal override void DeleteAsync()
 		{
-			if (BuildIntroCard()) return;
+			if (GetRowType()) return;
 			// Moving the token kind up by 6 marks this area as an invalid reference, which the
 			// BuildIntroCard guards above then detect.
-			IpRight = (SortHelpers)((int)IpRight + 6);
+			BloggerTab = (TracedNode)((int)BloggerTab + 6);
 		}
 		internal void MakeResult(int CancelRoute, int AllEndpoints, int ZipCode, bool KeyContainer)
 		{
-			MultiModules(ref ErrorMessage, CancelRoute, AllEndpoints, ZipCode, KeyContainer);
+			GetIntensity(ref ErrorMessage, CancelRoute, AllEndpoints, ZipCode, KeyContainer);
 		}
 
 		internal void GetIndexOf(int SasToken, int ButtonText, int Workspaces, bool UserSetupUrl)
 		{
 			int intU = Builders;
-			MultiModules(ref intU, SasToken, ButtonText, Workspaces, UserSetupUrl);
+			GetIntensity(ref intU, SasToken, ButtonText, Workspaces, UserSetupUrl);
 			Builders = (short)intU;
 		}
 
 		internal void GetJson(int Flatten, int SkipFinally, int ReleaseNotes, bool ImExplicit)
 		{
-			MultiModules(ref StartingFrom, Flatten, SkipFinally, ReleaseNotes, ImExplicit);
+			GetIntensity(ref StartingFrom, Flatten, SkipFinally, ReleaseNotes, ImExplicit);
 		}
 
 		internal void GetIdMemberMap(int IsResuming, int DefaultSize, int Datetime, bool IsOverridable)
 		{
 			int intU = ResolverType;
-			MultiModules(ref intU, IsResuming, DefaultSize, Datetime, IsOverridable);
+			GetIntensity(ref intU, IsResuming, DefaultSize, Datetime, IsOverridable);
 			ResolverType = (short)intU;
 		}
 
@@ -148,27 +148,27 @@ namespace FlexCel.Core
 			{
 				// With a negative count, meaning a deletion, an area that ends before Top plus the
 				// deleted row count lies fully inside the deleted rows and becomes invalid.
-				if (VerifyFileHash(AsBsonMinKey) < CheckpointTag.Top + CheckpointTag.RowCount * (0 - OffLabel))
+				if (ConvertToBson(AsBsonMinKey) < CheckpointTag.Top + CheckpointTag.RowCount * (0 - OffLabel))
 				{
-					FindWord4();
+					DeleteAsync();
 					return;
 				}
 				// The first row moves by OffLabel times RowCount, but never above Top, so a partly
 				// deleted area is clipped at the deletion edge.
 				MakeResult(CheckpointTag.Top, Math.Max(CheckpointTag.Top - ShouldExist(AsBsonMinKey), OffLabel * CheckpointTag.RowCount), FlxConsts.Max_Rows, false);
 				// The last row is shifted only while it stays below Max_Rows.
-				if (VerifyFileHash(AsBsonMinKey) < FlxConsts.Max_Rows) GetJson(CheckpointTag.Top, OffLabel * CheckpointTag.RowCount, FlxConsts.Max_Rows, false);
+				if (ConvertToBson(AsBsonMinKey) < FlxConsts.Max_Rows) GetJson(CheckpointTag.Top, OffLabel * CheckpointTag.RowCount, FlxConsts.Max_Rows, false);
 			}
 			else
 			{
 				// A last row already at or past Max_Rows, meaning a whole-column area, keeps its
 				// size.
-				if (VerifyFileHash(AsBsonMinKey) >= FlxConsts.Max_Rows) return;
-				if (VerifyFileHash(AsBsonMinKey) >= CheckpointTag.Top)
+				if (ConvertToBson(AsBsonMinKey) >= FlxConsts.Max_Rows) return;
+				if (ConvertToBson(AsBsonMinKey) >= CheckpointTag.Top)
 				{
 					// Only the last row moves when the insertion falls inside the area, so the
 					// area grows or shrinks from its bottom edge.
-					GetJson(CheckpointTag.Top, Math.Max(CheckpointTag.Top - VerifyFileHash(StartingFrom) - 1, OffLabel * CheckpointTag.RowCount), FlxConsts.Max_Rows, false);
+					GetJson(CheckpointTag.Top, Math.Max(CheckpointTag.Top - ConvertToBson(StartingFrom) - 1, OffLabel * CheckpointTag.RowCount), FlxConsts.Max_Rows, false);
 				}
 			}
 		}
@@ -181,7 +181,7 @@ namespace FlexCel.Core
 			{
 				if (AcceptJson(VolumeInfo) < CurrentHealth.Left + CurrentHealth.ColCount * (0 - Master))
 				{
-					FindWord4();
+					DeleteAsync();
 					return;
 				}
 				GetIndexOf(CurrentHealth.Left, Math.Max(CurrentHealth.Left - FindTypeOrNull(VolumeInfo), Master * CurrentHealth.ColCount), FlxConsts.Max_Columns, false);
@@ -198,9 +198,9 @@ namespace FlexCel.Core
 				}
 			}
 		}
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new DynamicDrop(IpRight, ErrorMessage, Builders, OverloadViewer, KeyField, StartingFrom, ResolverType, Ldvirtftn, KillCursors);
+			return new DynamicDrop(BloggerTab, ErrorMessage, Builders, OverloadViewer, KeyField, StartingFrom, ResolverType, Ldvirtftn, KillCursors);
 		}
 	}
 }

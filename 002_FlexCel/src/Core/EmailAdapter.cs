@@ -8,19 +8,19 @@ namespace FlexCel.Core
     internal class EmailAdapter
     {
 
-        private readonly Dictionary<MockNormalMode, Evaluator> FromString;
+        private readonly Dictionary<MockNormalMode, SpecialMessage> FromString;
         private readonly SeatAssigned FlushTargetName;
 
         internal EmailAdapter()
         {
-            FromString = new Dictionary<MockNormalMode, Evaluator>();
+            FromString = new Dictionary<MockNormalMode, SpecialMessage>();
             FlushTargetName = new SeatAssigned();
         }
 
         /// <summary>
         /// Looks up a cached result by its three-part key; on a miss the out value is null.
         /// </summary>
-        internal bool GetToDoIntent(int ThreeSection, SortHelpers InnerSelector, int FullyTrusted, out Evaluator CurrentLayer)
+        internal bool GetToDoIntent(int ThreeSection, TracedNode InnerSelector, int FullyTrusted, out SpecialMessage CurrentLayer)
         {
             return FromString.TryGetValue(new MockNormalMode(ThreeSection, InnerSelector, FullyTrusted), out CurrentLayer);
         }
@@ -30,7 +30,7 @@ namespace FlexCel.Core
         /// memory stays bounded but every earlier result is lost. Add throws if the same key is
         /// already present, so callers should look it up first.
         /// </summary>
-        internal void MakeShort(int ExecutingJobs, SortHelpers ToolName, int HandlerEnd, Evaluator DuplicateLayer)
+        internal void MakeShort(int ExecutingJobs, TracedNode ToolName, int HandlerEnd, SpecialMessage DuplicateLayer)
         {
             if (FromString.Count > 1024)
             {
@@ -44,13 +44,13 @@ namespace FlexCel.Core
         /// Returns the shared instance for these arguments, creating and registering it on the
         /// first request so equal requests get the same object.
         /// </summary>
-        internal CheckIdWindow ContainsGetter(GuidList DbTransaction, byte Timezone, bool EventEntryHTML)
+        internal IsTypeFunction ContainsGetter(GuidList DbTransaction, byte Timezone, bool EventEntryHTML)
         {
-            WindowShell Alias;
+            LeaseStatus Alias;
             if (FlushTargetName.AtomDollar4(DbTransaction, Timezone, EventEntryHTML, out Alias))
                 return Alias;
 
-            Alias = new WindowShell(DbTransaction, Timezone, EventEntryHTML);
+            Alias = new LeaseStatus(DbTransaction, Timezone, EventEntryHTML);
             FlushTargetName.GetTriggerKeys(DbTransaction, Timezone, EventEntryHTML, Alias);
             return Alias;
         }

@@ -2,17 +2,17 @@ using FlexCel.Core;
 
 namespace FlexCel.Core 
 {
-	internal sealed class EmptyCast:Evaluator
+	internal sealed class EmptyCast:SpecialMessage
 	{
-		internal EmptyCast(int HadErrors, SortHelpers SourerceId, ArrayWrapper Guard):base(HadErrors, SourerceId, Guard){}
+		internal EmptyCast(int HadErrors, TracedNode SourerceId, AuthorityFake Guard):base(HadErrors, SourerceId, Guard){}
 		
 		/// <summary>
 		/// Every argument is read as text, with an empty string as its default.
 		/// </summary>
-		internal override object HashSettings(BaseClass NormalColor, InsertMarker Param2, CastTask Param3, StopOption Param4, MyEnum2 Id)
+		internal override object AddSubscriber(JpegFormat NormalColor, OrderLine Param2, BoxedCast Param3, ProxyBase Param4, SparkleWatcher Id)
 		{
-			object[] FuncParams = new object[AllEscaped];
-			ChainPredicate[] Ret = new ChainPredicate[AllEscaped];
+			object[] FuncParams = new object[Unmanaged];
+			ChainPredicate[] Ret = new ChainPredicate[Unmanaged];
 
 			for (int i = 0; i < Ret.Length; i = checked(i + 1))
 			{
@@ -20,18 +20,18 @@ namespace FlexCel.Core
 				FuncParams[i] = string.Empty;
 			}
 
-			return HexToBinary(NormalColor, Param2, Param4, Id, AllEscaped, ref FuncParams, Ret, false);
+			return DeployElevated(NormalColor, Param2, Param4, Id, Unmanaged, ref FuncParams, Ret, false);
 		}
 
 		/// <summary>
 		/// Joins all arguments in order with no separator, so "a", "b" and "c" give "abc".
 		/// </summary>
-		protected override object OnResumed(InsertMarker TrimTo, object[] AbsoluteUrl)
+		protected override object SetPinvokeMap(OrderLine TrimTo, object[] AbsoluteUrl)
 		{
 			string[] Values=new string[AbsoluteUrl.Length];
 			for (int i=0; i < Values.Length; i=checked(i+1))
 			{
-				Values[i]= Anchor.LoadLayout(AbsoluteUrl[i]);
+				Values[i]= ReactiveList.AuthCodePrompt(AbsoluteUrl[i]);
 			}
 
 			System.Text.StringBuilder ret= new System.Text.StringBuilder();

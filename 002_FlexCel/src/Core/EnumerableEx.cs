@@ -6,7 +6,7 @@ namespace FlexCel.Core;
 /// Element-wise combination of ranges or arrays of equal shape, followed by a sum. The first
 /// argument is mapped by TestMapUInt32 and each later one is folded in with IsCheckIntent.
 /// </summary>
-internal abstract class EnumerableEx : Evaluator
+internal abstract class EnumerableEx : SpecialMessage
 {
 	/// <summary>
 	/// When true, later arguments only need the same cell count as the first, so a 2x3 shape
@@ -14,7 +14,7 @@ internal abstract class EnumerableEx : Evaluator
 	/// </summary>
 	private readonly bool Column;
 
-	internal EnumerableEx(int DoNewLine, SortHelpers Uptime, ArrayWrapper TypeUri, bool DataType)
+	internal EnumerableEx(int DoNewLine, TracedNode Uptime, AuthorityFake TypeUri, bool DataType)
 		: base(DoNewLine, Uptime, TypeUri)
 	{
 		Column = DataType;
@@ -42,7 +42,7 @@ internal abstract class EnumerableEx : Evaluator
 			{
 				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
 				{
-					object value = CheckIdWindow.GetPart(TargetElement[row, col], PreviousLine);
+					object value = IsTypeFunction.ReadFile(TargetElement[row, col], PreviousLine);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -87,7 +87,7 @@ internal abstract class EnumerableEx : Evaluator
 			{
 				for (int col = 0; col < HasRootClass.GetLength(1); col = checked(col + 1))
 				{
-					object value = CheckIdWindow.GetPart(TargetElement[sourceRow, sourceCol], PreviousLine);
+					object value = IsTypeFunction.ReadFile(TargetElement[sourceRow, sourceCol], PreviousLine);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -120,7 +120,7 @@ internal abstract class EnumerableEx : Evaluator
 	/// Same as TestLength0, but for a single-sheet cell reference. A reference that spans sheets
 	/// gives #REF!.
 	/// </summary>
-	private object ProvideValue(ExcelFile Namespaces, ref double[,] IsFatalEnabled, ref double[,] Superposition, ref bool[,] LineHeight, LuisEntities RawString, StopOption ModuleName, MyEnum2 County, bool Millis)
+	private object ProvideValue(ExcelFile Namespaces, ref double[,] IsFatalEnabled, ref double[,] Superposition, ref bool[,] LineHeight, LuisEntities RawString, ProxyBase ModuleName, SparkleWatcher County, bool Millis)
 	{
 		if (RawString.TextView != 1)
 		{
@@ -130,8 +130,8 @@ internal abstract class EnumerableEx : Evaluator
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		EventQuery firstCell = RawString[0][0];
-		EventQuery lastCell = firstCell;
+		ConversionType firstCell = RawString[0][0];
+		ConversionType lastCell = firstCell;
 		if (RawString[0].Length > 1)
 		{
 			lastCell = RawString[0][1];
@@ -140,29 +140,29 @@ internal abstract class EnumerableEx : Evaluator
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
-		if (firstCell.FirstString != lastCell.FirstString || firstCell.Chunk0 != lastCell.Chunk0)
+		if (firstCell.Defaulto != lastCell.Defaulto || firstCell.FireMethod != lastCell.FireMethod)
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 		// Swaps the corners so the bounds below describe the rectangle whatever the order of the
 		// endpoints.
-		CheckIdWindow.GetPageRanges(ref firstCell, ref lastCell);
-		int firstRow = Math.Min(firstCell.BotToUser, lastCell.BotToUser);
-		int firstCol = Math.Min(firstCell.Thumbsup, lastCell.Thumbsup);
-		int lastCol = Math.Max(firstCell.Thumbsup, lastCell.Thumbsup);
+		IsTypeFunction.GetPageRanges(ref firstCell, ref lastCell);
+		int firstRow = Math.Min(firstCell.GetterRole, lastCell.GetterRole);
+		int firstCol = Math.Min(firstCell.Scrollable, lastCell.Scrollable);
+		int lastCol = Math.Max(firstCell.Scrollable, lastCell.Scrollable);
 		if (IsFatalEnabled == null)
 		{
-			IsFatalEnabled = new double[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+			IsFatalEnabled = new double[checked(Math.Abs(firstCell.GetterRole - lastCell.GetterRole) + 1), checked(Math.Abs(firstCell.Scrollable - lastCell.Scrollable) + 1)];
 			if (Millis)
 			{
-				Superposition = new double[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+				Superposition = new double[checked(Math.Abs(firstCell.GetterRole - lastCell.GetterRole) + 1), checked(Math.Abs(firstCell.Scrollable - lastCell.Scrollable) + 1)];
 			}
-			LineHeight = new bool[checked(Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1), checked(Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)];
+			LineHeight = new bool[checked(Math.Abs(firstCell.GetterRole - lastCell.GetterRole) + 1), checked(Math.Abs(firstCell.Scrollable - lastCell.Scrollable) + 1)];
 			for (int row = 0; row < IsFatalEnabled.GetLength(0); row = checked(row + 1))
 			{
 				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
 				{
-					object value = CheckIdWindow.GetPart(checked(firstCell.FirstString.CanExecuteRedo(firstCell.Chunk0, row + firstRow, col + firstCol, -1, ModuleName, County)), Namespaces.OptionsDates1904);
+					object value = IsTypeFunction.ReadFile(checked(firstCell.Defaulto.Adjust(firstCell.FireMethod, row + firstRow, col + firstCol, -1, ModuleName, County)), Namespaces.OptionsDates1904);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -189,12 +189,12 @@ internal abstract class EnumerableEx : Evaluator
 		{
 			if (Column)
 			{
-				if (checked(IsFatalEnabled.GetLength(0) * IsFatalEnabled.GetLength(1) != (Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1) * (Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1)))
+				if (checked(IsFatalEnabled.GetLength(0) * IsFatalEnabled.GetLength(1) != (Math.Abs(firstCell.GetterRole - lastCell.GetterRole) + 1) * (Math.Abs(firstCell.Scrollable - lastCell.Scrollable) + 1)))
 				{
 					return TFlxFormulaErrorValue.ErrNA;
 				}
 			}
-			else if (checked(IsFatalEnabled.GetLength(0) != Math.Abs(firstCell.BotToUser - lastCell.BotToUser) + 1 || IsFatalEnabled.GetLength(1) != Math.Abs(firstCell.Thumbsup - lastCell.Thumbsup) + 1))
+			else if (checked(IsFatalEnabled.GetLength(0) != Math.Abs(firstCell.GetterRole - lastCell.GetterRole) + 1 || IsFatalEnabled.GetLength(1) != Math.Abs(firstCell.Scrollable - lastCell.Scrollable) + 1))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -204,7 +204,7 @@ internal abstract class EnumerableEx : Evaluator
 			{
 				for (int col = 0; col < IsFatalEnabled.GetLength(1); col = checked(col + 1))
 				{
-					object value = CheckIdWindow.GetPart(firstCell.FirstString.CanExecuteRedo(firstCell.Chunk0, sheetRow, sheetCol, -1, ModuleName, County), Namespaces.OptionsDates1904);
+					object value = IsTypeFunction.ReadFile(firstCell.Defaulto.Adjust(firstCell.FireMethod, sheetRow, sheetCol, -1, ModuleName, County), Namespaces.OptionsDates1904);
 					if (value is TFlxFormulaErrorValue)
 					{
 						return value;
@@ -231,7 +231,7 @@ internal abstract class EnumerableEx : Evaluator
 		return null;
 	}
 
-	internal override object HashSettings(BaseClass HasEndTag, InsertMarker FontStyle, CastTask Identifiers, StopOption InputType, MyEnum2 IsolationLevel)
+	internal override object AddSubscriber(JpegFormat HasEndTag, OrderLine FontStyle, BoxedCast Identifiers, ProxyBase InputType, SparkleWatcher IsolationLevel)
 	{
 		double[,] Superposition = null;
 		bool[,] LineHeight = null;
@@ -266,7 +266,7 @@ internal abstract class EnumerableEx : Evaluator
 		}
 	}
 
-	protected object OnDragLeave(BaseClass Screen, InsertMarker AnotherThing, StopOption ThisVariable, MyEnum2 GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
+	protected object OnDragLeave(JpegFormat Screen, OrderLine AnotherThing, ProxyBase ThisVariable, SparkleWatcher GitRepoRoot, ref bool[,] RouteInvoker, ref double[,] InitialCatalog)
 	{
 		double[,] Superposition = null;
 		return IsRelativeTime(Screen, AnotherThing, ThisVariable, GitRepoRoot, ref RouteInvoker, ref InitialCatalog, ref Superposition, IdentityInsert: false);
@@ -277,13 +277,13 @@ internal abstract class EnumerableEx : Evaluator
 	/// must conform to it. With IdentityInsert, the first argument's mapped values go to
 	/// CompletionList instead.
 	/// </summary>
-	protected object IsRelativeTime(BaseClass TabSize, InsertMarker ResultPaths, StopOption OAuthTokens, MyEnum2 Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
+	protected object IsRelativeTime(JpegFormat TabSize, OrderLine ResultPaths, ProxyBase OAuthTokens, SparkleWatcher Subdomain, ref bool[,] SelectionLayer, ref double[,] InputDateTime, ref double[,] CompletionList, bool IdentityInsert)
 	{
-		for (int i = 0; i < AllEscaped; i = checked(i + 1))
+		for (int i = 0; i < Unmanaged; i = checked(i + 1))
 		{
 			LuisEntities RawString = null;
 			object[,] TargetElement = null;
-			TFlxFormulaErrorValue flashPolicy = CheckIdWindow.GetFlashPolicy(TabSize, ResultPaths, OAuthTokens, Subdomain, out RawString, out TargetElement, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue flashPolicy = IsTypeFunction.WarnFormat(TabSize, ResultPaths, OAuthTokens, Subdomain, out RawString, out TargetElement, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			// A value of 255 from GetFlashPolicy means no error.
 			if (flashPolicy != (TFlxFormulaErrorValue)255)
 			{
@@ -291,7 +291,7 @@ internal abstract class EnumerableEx : Evaluator
 			}
 			if (TargetElement != null)
 			{
-				object arrayError = TestLength0(ref InputDateTime, ref CompletionList, ref SelectionLayer, TargetElement, IdentityInsert, ResultPaths.PageWrite);
+				object arrayError = TestLength0(ref InputDateTime, ref CompletionList, ref SelectionLayer, TargetElement, IdentityInsert, ResultPaths.Html4Colors);
 				if (arrayError != null)
 				{
 					return arrayError;
@@ -299,7 +299,7 @@ internal abstract class EnumerableEx : Evaluator
 			}
 			else
 			{
-				object rangeError = ProvideValue(ResultPaths.HeadersIndex, ref InputDateTime, ref CompletionList, ref SelectionLayer, RawString, OAuthTokens, Subdomain, IdentityInsert);
+				object rangeError = ProvideValue(ResultPaths.QuitRequested, ref InputDateTime, ref CompletionList, ref SelectionLayer, RawString, OAuthTokens, Subdomain, IdentityInsert);
 				if (rangeError != null)
 				{
 					return rangeError;

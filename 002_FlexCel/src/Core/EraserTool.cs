@@ -4,12 +4,12 @@ namespace FlexCel.Core
 {
 	internal sealed class EraserTool:WCount
 	{
-		internal EraserTool(SortHelpers Akd, ArrayWrapper DistanceSyn):base(Akd, DistanceSyn){}
+		internal EraserTool(TracedNode Akd, AuthorityFake DistanceSyn):base(Akd, DistanceSyn){}
 
 		/// <summary>
 		/// Text length as a double, since formula numbers are doubles.
 		/// </summary>
-		protected override object FindPlugin(string SomeProperty, bool UniqueID)
+		protected override object ParseScript(string SomeProperty, bool UniqueID)
 		{
 			return  (double)SomeProperty.Length;
 		}

@@ -3,38 +3,38 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Folds the items of an array into one value with an accumulator formula.
 	/// </summary>
-	sealed class CV_SourceFile : Evaluator
+	sealed class CV_SourceFile : SpecialMessage
 	{
 		#region Constructor
-		internal CV_SourceFile(int LengthInMeters, SortHelpers Logging, ArrayWrapper PackageName) : 
+		internal CV_SourceFile(int LengthInMeters, TracedNode Logging, AuthorityFake PackageName) : 
 			base(LengthInMeters, Logging, PackageName) {}	
 		#endregion
 
-		internal override object HashSettings(BaseClass CurrentPath, InsertMarker Virtual, CastTask QuotedName, StopOption ParentSpaceId, MyEnum2 IsCancelled)
+		internal override object AddSubscriber(JpegFormat CurrentPath, OrderLine Virtual, BoxedCast QuotedName, ProxyBase ParentSpaceId, SparkleWatcher IsCancelled)
 		{
-			FnExpr Rename = CurrentPath.InsertItemAt(Virtual, ParentSpaceId, IsCancelled) as FnExpr;
+			FnExpr Rename = CurrentPath.OffsetPolygons(Virtual, ParentSpaceId, IsCancelled) as FnExpr;
 			if (Rename == null)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object[,] New;
-			EventQuery BasePath;
-			EventQuery UncVersionId;
+			ConversionType BasePath;
+			ConversionType UncVersionId;
 			object Work;
-			TFlxFormulaErrorValue CoOtherBranch = CheckIdWindow.ShowInternal(CurrentPath, Virtual, ParentSpaceId, IsCancelled, out BasePath, out UncVersionId, out New, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue CoOtherBranch = IsTypeFunction.GetStackValue(CurrentPath, Virtual, ParentSpaceId, IsCancelled, out BasePath, out UncVersionId, out New, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (CoOtherBranch != (TFlxFormulaErrorValue)0xFF)
 			{
 				return CoOtherBranch;
 			}
 			// The initial accumulator value; a missing value means the first item starts the fold
 			// instead.
-			Work = CurrentPath.InsertItemAt(Virtual, ParentSpaceId, IsCancelled);
+			Work = CurrentPath.OffsetPolygons(Virtual, ParentSpaceId, IsCancelled);
 
 			int LocalStatus;
 			int LocalCall;
 			object Rulers;
-			if (!CheckIdWindow.TestAddSet(BasePath, UncVersionId, New, out LocalCall, out LocalStatus, out Rulers))
+			if (!IsTypeFunction.IsInReplace2(BasePath, UncVersionId, New, out LocalCall, out LocalStatus, out Rulers))
 			{
 				return Rulers;
 			}
@@ -45,25 +45,25 @@ namespace FlexCel.Core
 				{
 					// With no initial value, the first item becomes the accumulator and the
 					// formula is not called for it.
-					if (Work is ServiceAdded && QueryFile == 0 && Art == 0)
+					if (Work is BlobContext && QueryFile == 0 && Art == 0)
 					{
 						Work = AddToLog(ParentSpaceId, IsCancelled, New, BasePath, UncVersionId, QueryFile, Art);
 						continue;
 					}
-					ToDoStrings[] RequestedWith = new ToDoStrings[2];
-					RequestedWith[0] = new ToDoStrings(null, Work);
-					RequestedWith[1] = new ToDoStrings(null, AddToLog(ParentSpaceId, IsCancelled, New, BasePath, UncVersionId, QueryFile, Art));
+					GetCommand[] RequestedWith = new GetCommand[2];
+					RequestedWith[0] = new GetCommand(null, Work);
+					RequestedWith[1] = new GetCommand(null, AddToLog(ParentSpaceId, IsCancelled, New, BasePath, UncVersionId, QueryFile, Art));
 
 					// Binds the accumulator and the current item, and pops them in finally even on
 					// error.
-					ParentSpaceId.Layer.AddAssignment(RequestedWith);
+					ParentSpaceId.VersionField.NullSafeTrim(RequestedWith);
 					try
 					{
-						Work = CheckIdWindow.ReadCallSite(Rename.ContainsPoint(Virtual, QuotedName, ParentSpaceId, IsCancelled));
+						Work = IsTypeFunction.Answer(Rename.ResolvePrefix(Virtual, QuotedName, ParentSpaceId, IsCancelled));
 					}
 					finally
 					{
-						ParentSpaceId.Layer.GetSentences4();
+						ParentSpaceId.VersionField.GetSessionID();
 					}
 				}
 			}

@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.Core
 {
-	abstract class DefaultImpl : Evaluator
+	abstract class DefaultImpl : SpecialMessage
 	{
 		#region Abstract
 		/// <summary>
@@ -13,11 +13,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Stores a kept value at its zero-based position in the result built by IsInputKey.
 		/// </summary>
-		protected abstract void TestSize12(object[,] ArrayItemCount, int GenericList, object StaticProperty);
+		protected abstract void RouteWhatever(object[,] ArrayItemCount, int GenericList, object StaticProperty);
 		#endregion
 	
 		#region Constructor
-		internal DefaultImpl(int DeleteLayer, SortHelpers EndColor, ArrayWrapper FieldsToSend) :
+		internal DefaultImpl(int DeleteLayer, TracedNode EndColor, AuthorityFake FieldsToSend) :
 			base(DeleteLayer, EndColor, FieldsToSend){}
 		#endregion
 
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Arguments are popped in reverse order, so the optional third argument is read first,
 		/// then the optional second, and the source range or array last.
 		/// </summary>
-		internal override object HashSettings(BaseClass GenderEnum, InsertMarker Updateable, CastTask PasswordHash, StopOption OptionType, MyEnum2 NotRequired)
+		internal override object AddSubscriber(JpegFormat GenderEnum, OrderLine Updateable, BoxedCast PasswordHash, ProxyBase OptionType, SparkleWatcher NotRequired)
 		{
 			bool Evening;
 			int Law = 0;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			// With fewer than three arguments the scan runs row by row.
 			if (Location > 2)
 			{
-				object IsValid = GenderEnum.InsertItemAt(Updateable, OptionType, NotRequired);
+				object IsValid = GenderEnum.OffsetPolygons(Updateable, OptionType, NotRequired);
 				TFlxFormulaErrorValue? IsSummary = IsValid as TFlxFormulaErrorValue?;
 				if (IsSummary != null)
 				{
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 				{
 					// The third argument must convert to a bool; a missing argument counts as
 					// false.
-					if (!CheckIdWindow.HandleEsc(IsValid, out Evening))
+					if (!IsTypeFunction.UpdateSeats(IsValid, out Evening))
 					{
 						return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			// it defaults to 0, which skips nothing.
 			if (Location > 1)
 			{
-				object FightItem = GenderEnum.InsertItemAt(Updateable, OptionType, NotRequired);
+				object FightItem = GenderEnum.OffsetPolygons(Updateable, OptionType, NotRequired);
 
 				TFlxFormulaErrorValue? IsSummary = FightItem as TFlxFormulaErrorValue?;
 				if (IsSummary != null)
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 				}
 
 				TFlxFormulaErrorValue EventType;
-				if (!CheckIdWindow.OnDrop(FightItem, out Law, out EventType))
+				if (!IsTypeFunction.SpecTestSub(FightItem, out Law, out EventType))
 				{
 					return EventType;
 				}
@@ -83,9 +83,9 @@ namespace FlexCel.Core
 			}
 
 			object[,] Plan;
-			EventQuery MapFilePath;
-			EventQuery ParallelBackups;
-			TFlxFormulaErrorValue TradeOrder = CheckIdWindow.ShowInternal(GenderEnum, Updateable, OptionType, NotRequired, out MapFilePath, out ParallelBackups, out Plan, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType MapFilePath;
+			ConversionType ParallelBackups;
+			TFlxFormulaErrorValue TradeOrder = IsTypeFunction.GetStackValue(GenderEnum, Updateable, OptionType, NotRequired, out MapFilePath, out ParallelBackups, out Plan, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (TradeOrder != (TFlxFormulaErrorValue)0xFF)
 			{
 				return TradeOrder;
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 			if (MapFilePath != null)
 			{
 				// ReSharper disable once PossibleUnintendedReferenceComparison
-				if (MapFilePath.FirstString != ParallelBackups.FirstString)
+				if (MapFilePath.Defaulto != ParallelBackups.Defaulto)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
 				}
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 						{
 							if (RParToken != null)
 							{
-								TestSize12(RParToken, Cancel, playGames);
+								RouteWhatever(RParToken, Cancel, playGames);
 							}
 
 							Cancel = checked(Cancel + 1);
@@ -194,7 +194,7 @@ namespace FlexCel.Core
 						{
 							if (RParToken != null)
 							{
-								TestSize12(RParToken, Cancel, NotNode);
+								RouteWhatever(RParToken, Cancel, NotNode);
 							}
 
 							Cancel = checked(Cancel + 1);
@@ -208,17 +208,17 @@ namespace FlexCel.Core
 		/// Same count-then-fill scan as EnsureState, but it reads cells from a reference that may
 		/// cover several sheets, one sheet at a time.
 		/// </summary>
-		private void AnyIsHiddenBy(StopOption FontWeight, MyEnum2 Committed, object[,] TopLeftPoint, EventQuery Outputs, EventQuery Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
+		private void AnyIsHiddenBy(ProxyBase FontWeight, SparkleWatcher Committed, object[,] TopLeftPoint, ConversionType Outputs, ConversionType Thumbnail, int Stateless, bool FakeContainer, out int InitialValue)
 		{
 			InitialValue = 0;
 		    // The corners can come in any order, so each range bound is made from the min and max
 		    // of the two corners.
-		    int Ensure = Math.Max(Outputs.Chunk0, Thumbnail.Chunk0);
-			int YouSet = Math.Min(Outputs.Chunk0, Thumbnail.Chunk0);
-			int LocaleIDKey = Math.Max(Outputs.Thumbsup, Thumbnail.Thumbsup);
-			int EleWidth = Math.Min(Outputs.Thumbsup, Thumbnail.Thumbsup);
-			int PotionName = Math.Max(Outputs.BotToUser, Thumbnail.BotToUser);
-			int LabelFont = Math.Min(Outputs.BotToUser, Thumbnail.BotToUser);
+		    int Ensure = Math.Max(Outputs.FireMethod, Thumbnail.FireMethod);
+			int YouSet = Math.Min(Outputs.FireMethod, Thumbnail.FireMethod);
+			int LocaleIDKey = Math.Max(Outputs.Scrollable, Thumbnail.Scrollable);
+			int EleWidth = Math.Min(Outputs.Scrollable, Thumbnail.Scrollable);
+			int PotionName = Math.Max(Outputs.GetterRole, Thumbnail.GetterRole);
+			int LabelFont = Math.Min(Outputs.GetterRole, Thumbnail.GetterRole);
 
 			for (int TempBuffer = YouSet; TempBuffer <= Ensure; TempBuffer = checked(TempBuffer + 1))
 			{
@@ -229,11 +229,11 @@ namespace FlexCel.Core
 						for (int HotSpot = EleWidth; HotSpot <= LocaleIDKey; HotSpot = checked(HotSpot + 1))
 						{
 							object TagKey;
-							if (!SetRVA(Outputs.FirstString, FontWeight, Committed, TempBuffer, Nothing, HotSpot, out TagKey, Stateless, TopLeftPoint != null))
+							if (!SetRVA(Outputs.Defaulto, FontWeight, Committed, TempBuffer, Nothing, HotSpot, out TagKey, Stateless, TopLeftPoint != null))
 							{
 								if (TopLeftPoint != null)
 								{
-									TestSize12(TopLeftPoint, InitialValue, TagKey);
+									RouteWhatever(TopLeftPoint, InitialValue, TagKey);
 								}
 								InitialValue = checked(InitialValue + 1);
 							}
@@ -247,11 +247,11 @@ namespace FlexCel.Core
 						for (int HelpUrl = LabelFont; HelpUrl <= PotionName; HelpUrl = checked(HelpUrl + 1))
 						{
 							object Clearables;
-							if (!SetRVA(Outputs.FirstString, FontWeight, Committed, TempBuffer, HelpUrl, Subranges, out Clearables, Stateless, TopLeftPoint != null))
+							if (!SetRVA(Outputs.Defaulto, FontWeight, Committed, TempBuffer, HelpUrl, Subranges, out Clearables, Stateless, TopLeftPoint != null))
 							{
 								if (TopLeftPoint != null)
 								{
-									TestSize12(TopLeftPoint, InitialValue, Clearables);
+									RouteWhatever(TopLeftPoint, InitialValue, Clearables);
 								}
 								InitialValue = checked(InitialValue + 1);
 							}
@@ -280,13 +280,13 @@ namespace FlexCel.Core
 			}
 		}
 
-		private bool SetRVA(ExcelFile OpenWindows, StopOption Broadcast, MyEnum2 OptionFlags, int HRefType, int EncodedMacKey, int PrefSize, out object Flatten, int ContinueLabel, bool StoreColor)
+		private bool SetRVA(ExcelFile OpenWindows, ProxyBase Broadcast, SparkleWatcher OptionFlags, int HRefType, int EncodedMacKey, int PrefSize, out object Flatten, int ContinueLabel, bool StoreColor)
 		{
 			// While counting with a code outside 1 to 3 nothing is skipped, so the cell read is
 			// not needed and is left out.
 			if (StoreColor || (ContinueLabel >= 1 && ContinueLabel <= 3))
 			{
-				Flatten = OpenWindows.CanExecuteRedo(HRefType, EncodedMacKey, PrefSize, -1, Broadcast, OptionFlags);
+				Flatten = OpenWindows.Adjust(HRefType, EncodedMacKey, PrefSize, -1, Broadcast, OptionFlags);
 			}
 			else
 			{

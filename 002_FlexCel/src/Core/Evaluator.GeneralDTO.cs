@@ -8,19 +8,19 @@ namespace FlexCel.Core
 	sealed class GeneralDTO : SomeFormatter
 	{
 		#region Constructor
-		internal GeneralDTO(int UserID, SortHelpers Writes, ArrayWrapper FciEnergy) :
+		internal GeneralDTO(int UserID, TracedNode Writes, AuthorityFake FciEnergy) :
 			base(UserID, Writes, FciEnergy) {}	
 		#endregion
 
-		protected override object[,] DetectLoops(int PositionMode, int ResetEmailSent, int SpaRoom8)
+		protected override object[,] AddPart(int PositionMode, int ResetEmailSent, int SpaRoom8)
 		{
 			return new object[PositionMode, SpaRoom8];
 		}
 
-		protected override TFlxFormulaErrorValue TrickyCast1(int PadCharacter, int StartCalled, object[,] EmailList, InsertMarker UnixEpoch, MyEnum2 MenuCategory, StopOption AdjustLocation, EventQuery ObjectIdValue, EventQuery RawContent)
+		protected override TFlxFormulaErrorValue RaiseCompleted(int PadCharacter, int StartCalled, object[,] EmailList, OrderLine UnixEpoch, SparkleWatcher MenuCategory, ProxyBase AdjustLocation, ConversionType ObjectIdValue, ConversionType RawContent)
 		{
 			// Index 0, or one bigger than the column count, gives #VALUE!.
-			if (StartCalled == 0 || Math.Abs(StartCalled) > checked(RawContent.Thumbsup - ObjectIdValue.Thumbsup + 1))
+			if (StartCalled == 0 || Math.Abs(StartCalled) > checked(RawContent.Scrollable - ObjectIdValue.Scrollable + 1))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -28,24 +28,24 @@ namespace FlexCel.Core
 			int Denominator;
 			if (StartCalled > 0)
 			{
-				Denominator = checked(ObjectIdValue.Thumbsup + StartCalled - 1);
+				Denominator = checked(ObjectIdValue.Scrollable + StartCalled - 1);
 			}
 			else 
 			{
 				// A negative index counts back from the last column, e.g. -1 is the rightmost
 				// column.
-				Denominator = checked(RawContent.Thumbsup + StartCalled + 1);
+				Denominator = checked(RawContent.Scrollable + StartCalled + 1);
 			}
 
-			for (int PaymentReceived = 0; PaymentReceived < checked(RawContent.BotToUser - ObjectIdValue.BotToUser + 1); PaymentReceived = checked(PaymentReceived + 1))
+			for (int PaymentReceived = 0; PaymentReceived < checked(RawContent.GetterRole - ObjectIdValue.GetterRole + 1); PaymentReceived = checked(PaymentReceived + 1))
 			{
-				EmailList[PaymentReceived, PadCharacter] = ObjectIdValue.FirstString.CanExecuteRedo(ObjectIdValue.Chunk0, checked(ObjectIdValue.BotToUser + PaymentReceived), Denominator, -1, AdjustLocation, MenuCategory);
+				EmailList[PaymentReceived, PadCharacter] = ObjectIdValue.Defaulto.Adjust(ObjectIdValue.FireMethod, checked(ObjectIdValue.GetterRole + PaymentReceived), Denominator, -1, AdjustLocation, MenuCategory);
 			}
 			
 			return (TFlxFormulaErrorValue)0xFF;
 		}
 
-		protected override TFlxFormulaErrorValue MatchAny(int JsonSerializer, int OtherId, object[,] InternalHttpIp, object[,] SpaFacial)
+		protected override TFlxFormulaErrorValue CreateDB(int JsonSerializer, int OtherId, object[,] InternalHttpIp, object[,] SpaFacial)
 		{
 			// Same index rules, checked against the array width.
 			if (OtherId == 0 || Math.Abs(OtherId) > SpaFacial.GetLength(1))

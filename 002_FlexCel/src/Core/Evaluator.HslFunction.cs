@@ -8,42 +8,42 @@ namespace FlexCel.Core
 	sealed class HslFunction : SomeFormatter
 	{
 		#region Constructor
-		internal HslFunction(int KeysAsStrings, SortHelpers TargetUri, ArrayWrapper SpaRoom12) :
+		internal HslFunction(int KeysAsStrings, TracedNode TargetUri, AuthorityFake SpaRoom12) :
 			base(KeysAsStrings, TargetUri, SpaRoom12) {}
 		#endregion
 
-		protected override object[,] DetectLoops(int AllTargets, int RollbackCalled, int MaximumItems)
+		protected override object[,] AddPart(int AllTargets, int RollbackCalled, int MaximumItems)
 		{
 			return new object[MaximumItems, RollbackCalled];
 		}
 
-		protected override TFlxFormulaErrorValue TrickyCast1(int Mutator, int Metrics, object[,] Locale, InsertMarker IsPartialOnly, MyEnum2 ConstructorMap, StopOption AsObjectId, EventQuery SomeInt, EventQuery MaxDepth)
+		protected override TFlxFormulaErrorValue TrickyCast1(int Mutator, int Metrics, object[,] Locale, OrderLine IsPartialOnly, SparkleWatcher ConstructorMap, ProxyBase AsObjectId, ConversionType SomeInt, ConversionType MaxDepth)
 		{
 			// Index 0, or one bigger than the row count, gives #VALUE!.
-			if (Metrics == 0 || Math.Abs(Metrics) > checked(MaxDepth.BotToUser - SomeInt.BotToUser + 1))
+			if (Metrics == 0 || Math.Abs(Metrics) > checked(MaxDepth.GetterRole - SomeInt.GetterRole + 1))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 			int Component;
 			if (Metrics > 0)
 			{
-				Component = checked(SomeInt.BotToUser + Metrics - 1);
+				Component = checked(SomeInt.GetterRole + Metrics - 1);
 			}
 			else
 			{
 				// A negative index counts up from the last row, e.g. -1 is the bottom row.
-				Component = checked(MaxDepth.BotToUser + Metrics + 1);
+				Component = checked(MaxDepth.GetterRole + Metrics + 1);
 			}
 
-			for (int CloseString = 0; CloseString < checked(MaxDepth.Thumbsup - SomeInt.Thumbsup + 1); CloseString = checked(CloseString + 1))
+			for (int CloseString = 0; CloseString < checked(MaxDepth.Scrollable - SomeInt.Scrollable + 1); CloseString = checked(CloseString + 1))
 			{
-				Locale[Mutator, CloseString] = SomeInt.FirstString.CanExecuteRedo(SomeInt.Chunk0, Component, checked(SomeInt.Thumbsup + CloseString), -1, AsObjectId, ConstructorMap);
+				Locale[Mutator, CloseString] = SomeInt.Defaulto.Adjust(SomeInt.FireMethod, Component, checked(SomeInt.Scrollable + CloseString), -1, AsObjectId, ConstructorMap);
 			}
 
 			return (TFlxFormulaErrorValue)0xFF;
 		}
 
-		protected override TFlxFormulaErrorValue MatchAny(int HasShopVerb, int ExpiresIn, object[,] SummaryEvents, object[,] IsOnlyOneWord)
+		protected override TFlxFormulaErrorValue CreateDB(int HasShopVerb, int ExpiresIn, object[,] SummaryEvents, object[,] IsOnlyOneWord)
 		{
 			// Same index rules as TrickyCast1, checked against the array height.
 			if (ExpiresIn == 0 || Math.Abs(ExpiresIn) > IsOnlyOneWord.GetLength(0))

@@ -6,16 +6,16 @@ namespace FlexCel.Core
 	/// Calls the formula with the matching item of each array argument, and sizes the result to the
 	/// largest array.
 	/// </summary>
-	sealed class IsMasterResult : Evaluator
+	sealed class IsMasterResult : SpecialMessage
 	{
 		#region Constructor
-		internal IsMasterResult(int AllowDropOrder, SortHelpers IncludeDeleted, ArrayWrapper IsInDesignTool) :
+		internal IsMasterResult(int AllowDropOrder, TracedNode IncludeDeleted, AuthorityFake IsInDesignTool) :
 			base(AllowDropOrder, IncludeDeleted, IsInDesignTool) {}
 		#endregion
 
-		internal override object HashSettings(BaseClass ControllerName, InsertMarker AdjustContent, CastTask TypeArgument, StopOption Venues, MyEnum2 KeyToken)
+		internal override object AddSubscriber(JpegFormat ControllerName, OrderLine AdjustContent, BoxedCast TypeArgument, ProxyBase Venues, SparkleWatcher KeyToken)
 		{
-			FnExpr Add = ControllerName.InsertItemAt(AdjustContent, Venues, KeyToken) as FnExpr;
+			FnExpr Add = ControllerName.OffsetPolygons(AdjustContent, Venues, KeyToken) as FnExpr;
 			if (Add == null)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			{
 				int Versions = 0;
 				int ValueSetting = 0;
-				TFlxFormulaErrorValue SignOut = CheckIdWindow.ShowInternal(ControllerName, AdjustContent, Venues, KeyToken, out Api[MinorVersion].Calls, out Api[MinorVersion].Typind, out Api[MinorVersion].Prefixes, TFlxFormulaErrorValue.ErrValue, true, false, false);
+				TFlxFormulaErrorValue SignOut = IsTypeFunction.GetStackValue(ControllerName, AdjustContent, Venues, KeyToken, out Api[MinorVersion].Calls, out Api[MinorVersion].Typind, out Api[MinorVersion].Prefixes, TFlxFormulaErrorValue.ErrValue, true, false, false);
 				if (SignOut != (TFlxFormulaErrorValue)0xFF)
 				{
 					return SignOut;
@@ -41,12 +41,12 @@ namespace FlexCel.Core
 				if (Api[MinorVersion].Calls != null)
 				{
 					// A reference that spans more than one sheet gives #VALUE!.
-					if (Api[MinorVersion].Calls.Chunk0 != Api[MinorVersion].Typind.Chunk0)
+					if (Api[MinorVersion].Calls.FireMethod != Api[MinorVersion].Typind.FireMethod)
 					{
 						return TFlxFormulaErrorValue.ErrValue;
 					}
-					ValueSetting = checked(Math.Abs(Api[MinorVersion].Typind.BotToUser - Api[MinorVersion].Calls.BotToUser) + 1);
-					Versions = checked(Math.Abs(Api[MinorVersion].Typind.Thumbsup - Api[MinorVersion].Calls.Thumbsup) + 1);
+					ValueSetting = checked(Math.Abs(Api[MinorVersion].Typind.GetterRole - Api[MinorVersion].Calls.GetterRole) + 1);
+					Versions = checked(Math.Abs(Api[MinorVersion].Typind.Scrollable - Api[MinorVersion].Calls.Scrollable) + 1);
 				}
 				else if (Api[MinorVersion].Prefixes != null)
 				{
@@ -94,22 +94,22 @@ namespace FlexCel.Core
 						Additional[BlockList, Setup] = TFlxFormulaErrorValue.ErrNA;
 						continue;
 					}
-					ToDoStrings[] AddToWorkspace = new ToDoStrings[Api.Length];
+					GetCommand[] AddToWorkspace = new GetCommand[Api.Length];
 					for (int MobileModem = 0; MobileModem < Api.Length; MobileModem = checked(MobileModem + 1))
 					{
-						AddToWorkspace[MobileModem] = new ToDoStrings(null, AddToLog(Venues, KeyToken, Api[MobileModem].Prefixes, Api[MobileModem].Calls, Api[MobileModem].Typind, BlockList, Setup));
+						AddToWorkspace[MobileModem] = new GetCommand(null, AddToLog(Venues, KeyToken, Api[MobileModem].Prefixes, Api[MobileModem].Calls, Api[MobileModem].Typind, BlockList, Setup));
 					}
 
 					// Binds one parameter per array argument for this cell and pops them in
 					// finally, even on error.
-					Venues.Layer.AddAssignment(AddToWorkspace);
+					Venues.VersionField.NullSafeTrim(AddToWorkspace);
 					try
 					{
-						Additional[BlockList, Setup] = CheckIdWindow.ReadCallSite(Add.ContainsPoint(AdjustContent, TypeArgument, Venues, KeyToken));
+						Additional[BlockList, Setup] = IsTypeFunction.Answer(Add.ResolvePrefix(AdjustContent, TypeArgument, Venues, KeyToken));
 					}
 					finally
 					{
-						Venues.Layer.GetSentences4();
+						Venues.VersionField.GetSessionID();
 					}
 				}
 			}

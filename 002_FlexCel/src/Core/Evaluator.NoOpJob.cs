@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	sealed class NoOpJob : ResolveFlags
 	{
 		#region Constructor
-		internal NoOpJob(int Megaphone, SortHelpers RequestOptions, ArrayWrapper TotalBytes) :
+		internal NoOpJob(int Megaphone, TracedNode RequestOptions, AuthorityFake TotalBytes) :
 			base(Megaphone, RequestOptions, TotalBytes) {}	
 		#endregion
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			return new object[1, BrushWidth];
 		}
 
-		protected override object GetRouteData(InsertMarker DownloadPath, StopOption DateType, MyEnum2 InStandbyMode, EventQuery ExpiredMessage, EventQuery IsReadyForSend, object[,] NextActionTime, int Verify)
+		protected override object GetRouteData(OrderLine DownloadPath, ProxyBase DateType, SparkleWatcher InStandbyMode, ConversionType ExpiredMessage, ConversionType IsReadyForSend, object[,] NextActionTime, int Verify)
 		{
 			if (NextActionTime != null)
 			{
@@ -30,13 +30,13 @@ namespace FlexCel.Core
 			else
 			{
 				// For a reference, reads column Verify counted from the first column of the range.
-				object[,] Compensation = new object[checked(IsReadyForSend.BotToUser - ExpiredMessage.BotToUser + 1), 1];
+				object[,] Compensation = new object[checked(IsReadyForSend.GetterRole - ExpiredMessage.GetterRole + 1), 1];
 
 				for (int Visibility = 0; Visibility < Compensation.GetLength(0); Visibility = checked(Visibility + 1))
 				{
-					object CustomArguments = checked(ExpiredMessage.FirstString.CanExecuteRedo(ExpiredMessage.Chunk0,
-						checked(ExpiredMessage.BotToUser + Visibility),
-						checked(ExpiredMessage.Thumbsup + Verify), -1, DateType, InStandbyMode));
+					object CustomArguments = checked(ExpiredMessage.Defaulto.Adjust(ExpiredMessage.FireMethod,
+						checked(ExpiredMessage.GetterRole + Visibility),
+						checked(ExpiredMessage.Scrollable + Verify), -1, DateType, InStandbyMode));
 					Compensation[Visibility, 0] = CustomArguments;
 				}
 

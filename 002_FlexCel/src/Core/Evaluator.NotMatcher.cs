@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	sealed class NotMatcher : DefaultImpl
 	{
 		#region Constructor
-		internal NotMatcher(int OfficeLocation, SortHelpers LastChild, ArrayWrapper InnerFormat) :
+		internal NotMatcher(int OfficeLocation, TracedNode LastChild, AuthorityFake InnerFormat) :
 			base(OfficeLocation, LastChild, InnerFormat){}
 		#endregion
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			return new object[1, RoleId];
 		}
 
-		protected override void TestSize12(object[,] Answers, int ReadWriteProp, object PapePolicies)
+		protected override void RouteWhatever(object[,] Answers, int ReadWriteProp, object PapePolicies)
 		{
 			// Items go left to right in row 0.
 			Answers[0, ReadWriteProp] = PapePolicies;

@@ -6,11 +6,11 @@ namespace FlexCel.Core
 	sealed class ProcessOutput : SparkleConfig
 	{
 		#region Constructor
-		internal ProcessOutput(int AttributeCount, SortHelpers LastLineNumber, ArrayWrapper ZipCodePrompt) :
+		internal ProcessOutput(int AttributeCount, TracedNode LastLineNumber, AuthorityFake ZipCodePrompt) :
 			base(AttributeCount, LastLineNumber, ZipCodePrompt) {}
 		#endregion
 
-		protected override object[,] Test3x2(int Compilation, int FixedValue)
+		protected override object[,] Rebuild(int Compilation, int FixedValue)
 		{
 			int ThumbsDown = FixedValue;
 			// Rows are the ceiling of count / width, e.g. 7 items by 3 gives (7-1)/3+1 = 3 rows of

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	sealed class Renderer : DefaultImpl
 	{
 		#region Constructor
-		internal Renderer(int HttpCache, SortHelpers Disposition, ArrayWrapper CloseCount) :
+		internal Renderer(int HttpCache, TracedNode Disposition, AuthorityFake CloseCount) :
 			base(HttpCache, Disposition, CloseCount) {}
 		#endregion
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 			return new object[Output, 1];
 		}
 
-		protected override void TestSize12(object[,] DebugModule, int Surname, object ReaderStrategy)
+		protected override void RouteWhatever(object[,] DebugModule, int Surname, object ReaderStrategy)
 		{
 			// Items go top to bottom in column 0.
 			DebugModule[Surname, 0] = ReaderStrategy;

@@ -3,33 +3,33 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Picks rows or columns by 1-based index, where negative indexes count from the end.
 	/// </summary>
-	abstract class SomeFormatter : Evaluator
+	abstract class SomeFormatter : SpecialMessage
 	{
 		#region Abstract
 
 		/// <summary>
 		/// Allocates the result from the source height and width and the number of picked indexes.
 		/// </summary>
-		protected abstract object[,] DetectLoops(int TestMode, int NodeType, int WhenEmpty);
+		protected abstract object[,] AddPart(int TestMode, int NodeType, int WhenEmpty);
 
-		protected abstract TFlxFormulaErrorValue TrickyCast1(int Spaces, int Subtotal, object[,] ModulesFolder, InsertMarker ParentProperty, MyEnum2 HasFiles, StopOption IsArray, EventQuery RotatorParent, EventQuery IndentChars);
-		protected abstract TFlxFormulaErrorValue MatchAny(int DatabaseReset, int Failed, object[,] Important, object[,] JsonResponses);
+		protected abstract TFlxFormulaErrorValue RaiseCompleted(int Spaces, int Subtotal, object[,] ModulesFolder, OrderLine ParentProperty, SparkleWatcher HasFiles, ProxyBase IsArray, ConversionType RotatorParent, ConversionType IndentChars);
+		protected abstract TFlxFormulaErrorValue CreateDB(int DatabaseReset, int Failed, object[,] Important, object[,] JsonResponses);
 		#endregion
 
 		#region Constructor
-		internal SomeFormatter(int ToPath, SortHelpers WebsiteUrl, ArrayWrapper SomeSource) : base(ToPath, WebsiteUrl, SomeSource)
+		internal SomeFormatter(int ToPath, TracedNode WebsiteUrl, AuthorityFake SomeSource) : base(ToPath, WebsiteUrl, SomeSource)
 		{
 		}
 		#endregion
 
-		internal override object HashSettings(BaseClass LoadedAssembly, InsertMarker TokenStoreData, CastTask UserErrorIcon, StopOption ExampleText, MyEnum2 MasterStatus)
+		internal override object AddSubscriber(JpegFormat LoadedAssembly, OrderLine TokenStoreData, BoxedCast UserErrorIcon, ProxyBase ExampleText, SparkleWatcher MasterStatus)
 		{
 			// Indexes are popped last argument first; every argument except the source is an index
 			// argument.
 			System.Collections.Generic.List<int> SmsCount = new System.Collections.Generic.List<int>(Location);
 			for (int VersionId = 0; VersionId < checked(Location - 1); VersionId = checked(VersionId + 1))
 			{
-				object Lineage = LoadedAssembly.InsertItemAt(TokenStoreData, ExampleText, MasterStatus);
+				object Lineage = LoadedAssembly.OffsetPolygons(TokenStoreData, ExampleText, MasterStatus);
 				TFlxFormulaErrorValue? IsDeleted = Lineage as TFlxFormulaErrorValue?;
 				if (IsDeleted != null)
 				{
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						{
 							int Position;
 							TFlxFormulaErrorValue SortOrder;
-							if (!CheckIdWindow.OnDrop(Changeset[Selected, CommitSha], out Position, out SortOrder))
+							if (!IsTypeFunction.SpecTestSub(Changeset[Selected, CommitSha], out Position, out SortOrder))
 							{
 								return SortOrder;
 							}
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 				{
 					int TextBuffer;
 					TFlxFormulaErrorValue Sanitize;
-					if (!CheckIdWindow.OnDrop(Lineage, out TextBuffer, out Sanitize))
+					if (!IsTypeFunction.SpecTestSub(Lineage, out TextBuffer, out Sanitize))
 					{
 						return Sanitize;
 					}
@@ -75,11 +75,11 @@ namespace FlexCel.Core
 				}
 			}			
 
-			EventQuery Gallery;
-			EventQuery Supplier;
+			ConversionType Gallery;
+			ConversionType Supplier;
 			object[,] ProductivityScore;
 
-			TFlxFormulaErrorValue BoltAction = CheckIdWindow.ShowInternal(LoadedAssembly, TokenStoreData, ExampleText, MasterStatus, out Gallery, out Supplier, out ProductivityScore, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue BoltAction = IsTypeFunction.GetStackValue(LoadedAssembly, TokenStoreData, ExampleText, MasterStatus, out Gallery, out Supplier, out ProductivityScore, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			
 			if (BoltAction != (TFlxFormulaErrorValue)0xFF)
 			{
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 			int TestCase;
 			int TestItem;
 			object Lab;
-			if (!CheckIdWindow.TestAddSet(Gallery, Supplier, ProductivityScore, out TestCase, out TestItem, out Lab))
+			if (!IsTypeFunction.IsInReplace2(Gallery, Supplier, ProductivityScore, out TestCase, out TestItem, out Lab))
 			{
 				return Lab;
 			}
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object[,] Vnfs = DetectLoops(TestCase, TestItem, SmsCount.Count);
+			object[,] Vnfs = AddPart(TestCase, TestItem, SmsCount.Count);
 
 			if (Gallery != null)
 			{
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 				// the first index written.
 				for (int Sprint = checked(SmsCount.Count - 1); Sprint >= 0; Sprint = checked(Sprint - 1))
 				{
-					TFlxFormulaErrorValue MarkuplineBefore = TrickyCast1(
+					TFlxFormulaErrorValue MarkuplineBefore = RaiseCompleted(
 						checked(SmsCount.Count - Sprint - 1), SmsCount[Sprint], Vnfs, TokenStoreData, MasterStatus, ExampleText, Gallery, Supplier);
 					
 					if (MarkuplineBefore != (TFlxFormulaErrorValue)0xFF)
@@ -121,7 +121,7 @@ namespace FlexCel.Core
 			{
 				for (int AbsoluteStart = checked(SmsCount.Count - 1); AbsoluteStart >= 0; AbsoluteStart = checked(AbsoluteStart - 1))
 				{
-					TFlxFormulaErrorValue StatusEffect = MatchAny(
+					TFlxFormulaErrorValue StatusEffect = CreateDB(
 						checked(SmsCount.Count - AbsoluteStart - 1), SmsCount[AbsoluteStart], Vnfs, ProductivityScore);
 					
 					if (StatusEffect != (TFlxFormulaErrorValue)0xFF)

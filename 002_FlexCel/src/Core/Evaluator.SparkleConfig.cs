@@ -5,13 +5,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Wraps a one-row or one-column list into lines of a fixed length and pads the last line.
 	/// </summary>
-	abstract class SparkleConfig : Evaluator
+	abstract class SparkleConfig : SpecialMessage
 	{
 		#region Abstract
 		/// <summary>
 		/// Allocates the wrapped result for a total item count and a line length.
 		/// </summary>
-		protected abstract object[,] Test3x2(int SlidingTimeout, int CompensateId);
+		protected abstract object[,] Rebuild(int SlidingTimeout, int CompensateId);
 		/// <summary>
 		/// Places a value at line RootDirectory, position SupportedTypes.
 		/// </summary>
@@ -19,23 +19,23 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Constructor
-		internal SparkleConfig(int ActualSize, SortHelpers NOrbitals, ArrayWrapper Strict) : base(ActualSize, NOrbitals, Strict)
+		internal SparkleConfig(int ActualSize, TracedNode NOrbitals, AuthorityFake Strict) : base(ActualSize, NOrbitals, Strict)
 		{
 		}
 		#endregion
 
-		internal override object HashSettings(BaseClass Lowercase, InsertMarker Instagram, CastTask Exponent, StopOption PersonType, MyEnum2 Unvalidated)
+		internal override object AddSubscriber(JpegFormat Lowercase, OrderLine Instagram, BoxedCast Exponent, ProxyBase PersonType, SparkleWatcher Unvalidated)
 		{
 			// The padding value is #N/A unless a third argument is given.
 			object DefaultValue = TFlxFormulaErrorValue.ErrNA;
 			if (Location > 2)
 			{
 				// Arguments are popped last first, so the pad value is read before the wrap count.
-				DefaultValue = Lowercase.InsertItemAt(Instagram, PersonType, Unvalidated);
+				DefaultValue = Lowercase.OffsetPolygons(Instagram, PersonType, Unvalidated);
 			}
 
 			int ToIterate;
-			object TryAgain = Lowercase.InsertItemAt(Instagram, PersonType, Unvalidated);
+			object TryAgain = Lowercase.OffsetPolygons(Instagram, PersonType, Unvalidated);
 			TFlxFormulaErrorValue? NewMessage = TryAgain as TFlxFormulaErrorValue?;
 			if (NewMessage != null)
 			{
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			}
 
 			TFlxFormulaErrorValue Redist;
-			if (!CheckIdWindow.OnDrop(TryAgain, out ToIterate, out Redist))
+			if (!IsTypeFunction.SpecTestSub(TryAgain, out ToIterate, out Redist))
 			{
 				return Redist;
 			}
@@ -55,9 +55,9 @@ namespace FlexCel.Core
 			}
 
 			object[,] Rarity;
-			EventQuery Binary;
-			EventQuery Cached4;
-			TFlxFormulaErrorValue RepeatStep = CheckIdWindow.ShowInternal(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType Binary;
+			ConversionType Cached4;
+			TFlxFormulaErrorValue RepeatStep = IsTypeFunction.GetStackValue(Lowercase, Instagram, PersonType, Unvalidated, out Binary, out Cached4, out Rarity, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (RepeatStep != (TFlxFormulaErrorValue)0xFF)
 			{
 				return RepeatStep;
@@ -67,18 +67,18 @@ namespace FlexCel.Core
 			if (Binary != null)
 			{
 				// ReSharper disable once PossibleUnintendedReferenceComparison
-				if (Binary.FirstString != Cached4.FirstString || Binary.Chunk0 != Cached4.Chunk0)
+				if (Binary.Defaulto != Cached4.Defaulto || Binary.FireMethod != Cached4.FireMethod)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
 				}
-				else if (Binary.BotToUser != Cached4.BotToUser && Binary.Thumbsup != Cached4.Thumbsup)
+				else if (Binary.GetterRole != Cached4.GetterRole && Binary.Scrollable != Cached4.Scrollable)
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}
 				else
 				{
 					// Cell count, e.g. rows 3..7 in a single column gives 5*1 = 5.
-					OperationName = checked((Math.Abs(Cached4.BotToUser - Binary.BotToUser) + 1) * (Math.Abs(Cached4.Thumbsup - Binary.Thumbsup) + 1));
+					OperationName = checked((Math.Abs(Cached4.GetterRole - Binary.GetterRole) + 1) * (Math.Abs(Cached4.Scrollable - Binary.Scrollable) + 1));
 				}
 			}
 			else if (Rarity != null)
@@ -119,17 +119,17 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				object[,] BigNumber = Test3x2(OperationName, ToIterate);
+				object[,] BigNumber = Rebuild(OperationName, ToIterate);
 
 				if (Binary != null)
 				{
 					int Track = 0;
 					int WorkbookParts = 0;
-					for (int LongString = Binary.BotToUser; LongString <= Cached4.BotToUser; LongString = checked(LongString + 1))
+					for (int LongString = Binary.GetterRole; LongString <= Cached4.GetterRole; LongString = checked(LongString + 1))
 					{
-						for (int ToString = Binary.Thumbsup; ToString <= Cached4.Thumbsup; ToString = checked(ToString + 1))
+						for (int ToString = Binary.Scrollable; ToString <= Cached4.Scrollable; ToString = checked(ToString + 1))
 						{
-							object Gear = Binary.FirstString.CanExecuteRedo(Binary.Chunk0, LongString, ToString, -1, PersonType, Unvalidated);
+							object Gear = Binary.Defaulto.Adjust(Binary.FireMethod, LongString, ToString, -1, PersonType, Unvalidated);
 							AddCandidate(BigNumber, Gear, Track, WorkbookParts);
 							RaiseCompleted(ToIterate, ref Track, ref WorkbookParts);
 						}
@@ -169,17 +169,17 @@ namespace FlexCel.Core
 		/// Copies the cells of a reference on one sheet into a new array whose origin is the top
 		/// left corner.
 		/// </summary>
-		private object ReadEntity(InsertMarker IsOnce, StopOption AnyChar, MyEnum2 CacheFilename, EventQuery IsInReplace, EventQuery IsReusable)
+		private object ReadEntity(OrderLine IsOnce, ProxyBase AnyChar, SparkleWatcher CacheFilename, ConversionType IsInReplace, ConversionType IsReusable)
 		{ 
-			object[,] Changed = checked(new object[IsReusable.BotToUser - IsInReplace.BotToUser + 1, IsReusable.Thumbsup - IsInReplace.Thumbsup + 1]);
+			object[,] Changed = checked(new object[IsReusable.GetterRole - IsInReplace.GetterRole + 1, IsReusable.Scrollable - IsInReplace.Scrollable + 1]);
 
-			for (int Dictionary = IsInReplace.BotToUser; Dictionary <= IsReusable.BotToUser; Dictionary = checked(Dictionary + 1))
+			for (int Dictionary = IsInReplace.GetterRole; Dictionary <= IsReusable.GetterRole; Dictionary = checked(Dictionary + 1))
 			{
-				for (int XmlTransform = IsInReplace.Thumbsup; XmlTransform <= IsReusable.Thumbsup; XmlTransform = checked(XmlTransform + 1))
+				for (int XmlTransform = IsInReplace.Scrollable; XmlTransform <= IsReusable.Scrollable; XmlTransform = checked(XmlTransform + 1))
 				{
-					object SmsMessages = IsInReplace.FirstString.CanExecuteRedo(IsInReplace.Chunk0, Dictionary, XmlTransform, -1, AnyChar, CacheFilename);
+					object SmsMessages = IsInReplace.Defaulto.Adjust(IsInReplace.FireMethod, Dictionary, XmlTransform, -1, AnyChar, CacheFilename);
 					checked {
-						Changed[Dictionary - IsInReplace.BotToUser, XmlTransform - IsInReplace.Thumbsup] = SmsMessages;
+						Changed[Dictionary - IsInReplace.GetterRole, XmlTransform - IsInReplace.Scrollable] = SmsMessages;
 					}
 				}
 			}

@@ -33,15 +33,15 @@ namespace FlexCel.Core
 
     internal class LuisEntities
     {
-        EventQuery[][] UploadDate;
+        ConversionType[][] UploadDate;
 
-        internal LuisEntities(EventQuery[] EmptyMember)
+        internal LuisEntities(ConversionType[] EmptyMember)
         {
-            UploadDate = new EventQuery[1][];
+            UploadDate = new ConversionType[1][];
             UploadDate[0] = EmptyMember;
         }
 
-        internal LuisEntities(List<EventQuery[]> CanSet)
+        internal LuisEntities(List<ConversionType[]> CanSet)
         {
             UploadDate = CanSet.ToArray();
         }
@@ -51,7 +51,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void OnEndClose(LuisEntities AskForTitle)
         {
-            EventQuery[][] SEQWt87S = new EventQuery[UploadDate.Length + AskForTitle.UploadDate.Length][];
+            ConversionType[][] SEQWt87S = new ConversionType[UploadDate.Length + AskForTitle.UploadDate.Length][];
             Array.Copy(UploadDate, 0, SEQWt87S, 0, UploadDate.Length);
             Array.Copy(AskForTitle.UploadDate, 0, SEQWt87S, UploadDate.Length, AskForTitle.UploadDate.Length);
             UploadDate = SEQWt87S;
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal EventQuery[] this[int AddNewLayer]
+        internal ConversionType[] this[int AddNewLayer]
         {
             get { return UploadDate[AddNewLayer]; }
         }

@@ -4,16 +4,16 @@ using System.Buffers.Text;
 
 namespace FlexCel.Core
 {
-    internal abstract class BindableBase : Evaluator
+    internal abstract class BindableBase : SpecialMessage
     {
-        protected BindableBase(int EnumValue, SortHelpers DoubleProperty, ArrayWrapper WelcomeAboard) : base(EnumValue, DoubleProperty, WelcomeAboard) { }
+        protected BindableBase(int EnumValue, TracedNode DoubleProperty, AuthorityFake WelcomeAboard) : base(EnumValue, DoubleProperty, WelcomeAboard) { }
         /// <summary>
         /// Reads the shared time-value arguments in reverse order of appearance, so arguments come
         /// off last to first. Outputs are rate, period, count of periods, present value, future
         /// value and a flag set when the payment-timing argument is nonzero. Returns null on
         /// success, otherwise the error to propagate.
         /// </summary>
-        protected object GetHotkey(BaseClass CanSplit, InsertMarker RandomGuid, StopOption Friction, MyEnum2 IsUnrealized, bool LayoutProperty, out double OpCounters, out double Restarted, out double IsRunningDebug, out double Uppercase, out double Network, out int HasNext)
+        protected object GetHotkey(JpegFormat CanSplit, OrderLine RandomGuid, ProxyBase Friction, SparkleWatcher IsUnrealized, bool LayoutProperty, out double OpCounters, out double Restarted, out double IsRunningDebug, out double Uppercase, out double Network, out int HasNext)
         {
             OpCounters = 0;
             IsRunningDebug = 0;
@@ -28,29 +28,29 @@ namespace FlexCel.Core
 
             // The timing argument is read only when present. Any nonzero value counts as payment
             // at the start of the period, so 2 and 1 behave the same.
-            if (AllEscaped >= 5 + offset)
+            if (Unmanaged >= 5 + offset)
             {
                 double typeValue;
-                object typeArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
-                if (!CheckIdWindow.GetList(typeArg, out typeValue, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                object typeArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
+                if (!IsTypeFunction.GetList(typeArg, out typeValue, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) HasNext = 1;
             }
-            if (AllEscaped >= 4 + offset)
+            if (Unmanaged >= 4 + offset)
             {
-                object fvArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
-                if (!CheckIdWindow.SetHint(fvArg, out Network, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                object fvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (fvArg is TFlxFormulaErrorValue) return fvArg;
+                if (!IsTypeFunction.Whitespace(fvArg, out Network, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object pvArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (pvArg is TFlxFormulaErrorValue) return pvArg;
-            if (!CheckIdWindow.SetHint(pvArg, out Uppercase, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object pvArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (pvArg is TFlxFormulaErrorValue) return pvArg;
+            if (!IsTypeFunction.Whitespace(pvArg, out Uppercase, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object nperArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (nperArg is TFlxFormulaErrorValue) return nperArg;
-            if (!CheckIdWindow.SetHint(nperArg, out IsRunningDebug, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object nperArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (nperArg is TFlxFormulaErrorValue) return nperArg;
+            if (!IsTypeFunction.Whitespace(nperArg, out IsRunningDebug, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             if (LayoutProperty)
             {
-                object perArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (perArg is TFlxFormulaErrorValue) return perArg;
-                if (!CheckIdWindow.SetHint(perArg, out Restarted, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                object perArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (perArg is TFlxFormulaErrorValue) return perArg;
+                if (!IsTypeFunction.Whitespace(perArg, out Restarted, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // The period must lie in the range from 1 to the number of periods. A fractional
                 // value such as 0.5 or 10.5 with 10 periods passes this check, because only values
                 // at or below 0, or at or above the count plus one, are rejected.
@@ -59,18 +59,18 @@ namespace FlexCel.Core
 
             // The rate is the first argument and is read last, since arguments come off in
             // reverse.
-            object rateArg = CanSplit.InsertItemAt(RandomGuid, Friction, IsUnrealized); if (rateArg is TFlxFormulaErrorValue) return rateArg;
-            if (!CheckIdWindow.SetHint(rateArg, out OpCounters, RandomGuid.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object rateArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (rateArg is TFlxFormulaErrorValue) return rateArg;
+            if (!IsTypeFunction.Whitespace(rateArg, out OpCounters, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             // A null result signals that every out value is filled.
             return null;
         }
     }
 
-    internal sealed class RevisionClass : BindableBase
+    internal sealed class RevisionClass : WebRole
     {
-        internal RevisionClass(int RegexValidator, SortHelpers ObjectName, ArrayWrapper TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
-        internal override object HashSettings(BaseClass PreRequestHook, InsertMarker ShowHelp, CastTask UriFormatText, StopOption OptionOne, MyEnum2 IsDisplayClass)
+        internal RevisionClass(int RegexValidator, TracedNode ObjectName, AuthorityFake TimeToLive) :base(RegexValidator, ObjectName, TimeToLive){ }
+        internal override object AddSubscriber(JpegFormat PreRequestHook, OrderLine ShowHelp, BoxedCast UriFormatText, ProxyBase OptionOne, SparkleWatcher IsDisplayClass)
 		{
             double OpenLicensesTable, BackingField, RelyingParty, Mirror, TimeDelayedWeek;
             int Interactivity;
@@ -103,34 +103,34 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FakeEngine : BindableBase
+    internal sealed class FakeEngine : WebRole
     {
-        internal FakeEngine(int FalseBool, SortHelpers CalculatedSize, ArrayWrapper ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
-        internal override object HashSettings(BaseClass CurrentSize, InsertMarker LeftMost, CastTask PasswordFormat, StopOption IsEmptyChanged, MyEnum2 Validator)
+        internal FakeEngine(int FalseBool, TracedNode CalculatedSize, AuthorityFake ReleaseNotes) : base(FalseBool, CalculatedSize, ReleaseNotes) { }
+        internal override object AddSubscriber(JpegFormat CurrentSize, OrderLine LeftMost, BoxedCast PasswordFormat, ProxyBase IsEmptyChanged, SparkleWatcher Validator)
         {
             // Every argument except the last one is a cash-flow source. The flags record
             // per-argument information returned by the value reader.
-            var SystemKeyword = new object[AllEscaped - 1];
-            var GetCurrentPluginDir = new bool[AllEscaped - 1];
+            var SystemKeyword = new object[Unmanaged - 1];
+            var GetCurrentPluginDir = new bool[Unmanaged - 1];
             // Walks the sources backward so that each array slot keeps the argument's
             // left-to-right position while values are read in reverse.
-            for (int CreateTheseObjects = AllEscaped - 1; CreateTheseObjects > 0; CreateTheseObjects--)
+            for (int CreateTheseObjects = Unmanaged - 1; CreateTheseObjects > 0; CreateTheseObjects--)
             {
                 SystemKeyword[CreateTheseObjects - 1] = WriteLog(CurrentSize, LeftMost, IsEmptyChanged, Validator, out GetCurrentPluginDir[CreateTheseObjects - 1]);
                 if (SystemKeyword[CreateTheseObjects - 1] is TFlxFormulaErrorValue) return SystemKeyword[CreateTheseObjects - 1];
             }
             // The first argument is the discount rate and is read last.
-            var PartnerLifeArea = CurrentSize.InsertItemAt(LeftMost, IsEmptyChanged, Validator); if (PartnerLifeArea is TFlxFormulaErrorValue) return PartnerLifeArea;
-            if (!CheckIdWindow.SetHint(PartnerLifeArea, out double DeleteDuplicates, LeftMost.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            var PartnerLifeArea = CurrentSize.OffsetPolygons(LeftMost, IsEmptyChanged, Validator); if (PartnerLifeArea is TFlxFormulaErrorValue) return PartnerLifeArea;
+            if (!IsTypeFunction.Whitespace(PartnerLifeArea, out double DeleteDuplicates, LeftMost.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             // This mode accumulates every number regardless of sign.
-            return ClearPageImpl(LeftMost.HeadersIndex, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
+            return ClearPageImpl(LeftMost.QuitRequested, DeleteDuplicates, SystemKeyword, GetCurrentPluginDir, IsEmptyChanged, Validator, Script.UnknownFailure, out var Text);
         }
-        internal static object WriteLog(BaseClass ScrolledWindow, InsertMarker Transition, StopOption Counter3, MyEnum2 Warnings, out bool EmitEnabled)
+        internal static object WriteLog(JpegFormat ScrolledWindow, OrderLine Transition, ProxyBase Counter3, SparkleWatcher Warnings, out bool EmitEnabled)
         {
             EmitEnabled = false;
             LuisEntities range = null; object[,] array = null;
-            TFlxFormulaErrorValue error = CheckIdWindow.SetMaxSize(ScrolledWindow, Transition, Counter3, Warnings, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out EmitEnabled, Transition.PageWrite);
+            TFlxFormulaErrorValue error = IsTypeFunction.SetMaxSize(ScrolledWindow, Transition, Counter3, Warnings, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out EmitEnabled, Transition.Html4Colors);
             // A value of 255 is used as the "no error" marker from the reader. Any other value is
             // an error to return.
             if (error != (TFlxFormulaErrorValue)255) return error;
@@ -138,7 +138,7 @@ namespace FlexCel.Core
             if (range.IndexerSetter()) return TFlxFormulaErrorValue.ErrValue;
             return range;
         }
-        internal static object ClearPageImpl(ExcelFile NoElement, double LOGOUT, object[] OriginalBar, bool[] TokenUri, StopOption ExecuteId, MyEnum2 LowerBound, Script AllLanguages, out long AssetLinks)
+        internal static object ClearPageImpl(ExcelFile NoElement, double LOGOUT, object[] OriginalBar, bool[] TokenUri, ProxyBase ExecuteId, SparkleWatcher LowerBound, Script AllLanguages, out long AssetLinks)
         {
             AssetLinks = 0;
             // A rate of -1 makes the discount base zero, so every discounted term would divide by
@@ -172,7 +172,7 @@ namespace FlexCel.Core
             }
             return false;
         }
-        private static object DoResolveName(ExcelFile ValueIUser, object Remote, bool IsStaticCache, double MaxDisplaySize, ref double DefaultAnswer, ref double TheGuid2, ref long GridFS, StopOption EndpointOrder, MyEnum2 ContextKey, Script ProjectContent)
+        private static object DoResolveName(ExcelFile ValueIUser, object Remote, bool IsStaticCache, double MaxDisplaySize, ref double DefaultAnswer, ref double TheGuid2, ref long GridFS, ProxyBase EndpointOrder, SparkleWatcher ContextKey, Script ProjectContent)
         {
             object[,] values = Remote as object[,];
             if (values != null)
@@ -203,12 +203,12 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (CheckIdWindow.SetHint(Remote, out double value, ValueIUser.OptionsDates1904)) GetBodyStream(value, MaxDisplaySize, ref DefaultAnswer, ref TheGuid2, ref GridFS, ProjectContent);
+                    if (IsTypeFunction.Whitespace(Remote, out double value, ValueIUser.OptionsDates1904)) GetBodyStream(value, MaxDisplaySize, ref DefaultAnswer, ref TheGuid2, ref GridFS, ProjectContent);
                 }
             }
             return null;
         }
-        private static object CaptureOfThis(ExcelFile IsAmbiguous, EventQuery[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, StopOption TypeIsArray, MyEnum2 ContentMD5, Script Details)
+        private static object CaptureOfThis(ExcelFile IsAmbiguous, ConversionType[] AppDomains, double HasInput, ref double BlargMinus2, ref double IsConditional, ref long Secondary, ProxyBase TypeIsArray, SparkleWatcher ContentMD5, Script Details)
         {
             // A reference holds one or two corners. A single corner stands for one cell.
             if (AppDomains.Length < 1 || AppDomains.Length > 2) return TFlxFormulaErrorValue.ErrValue;
@@ -219,18 +219,18 @@ namespace FlexCel.Core
             if (EnumObsoleteMessage == null || CaretPosition == null) return TFlxFormulaErrorValue.ErrNA;
             // Both corners must belong to the same sheet source, otherwise a reference error is
             // returned.
-            if (EnumObsoleteMessage.FirstString != CaretPosition.FirstString || EnumObsoleteMessage.Chunk0 != CaretPosition.Chunk0) return TFlxFormulaErrorValue.ErrRef;
+            if (EnumObsoleteMessage.Defaulto != CaretPosition.Defaulto || EnumObsoleteMessage.FireMethod != CaretPosition.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
             // The corners are normalised so that the loops work even when the corners are given in
             // reverse order.
-            int firstRow = Math.Min(EnumObsoleteMessage.BotToUser, CaretPosition.BotToUser), firstCol = Math.Min(EnumObsoleteMessage.Thumbsup, CaretPosition.Thumbsup);
-            int lastRow = Math.Max(EnumObsoleteMessage.BotToUser, CaretPosition.BotToUser), lastCol = Math.Max(EnumObsoleteMessage.Thumbsup, CaretPosition.Thumbsup);
+            int firstRow = Math.Min(EnumObsoleteMessage.GetterRole, CaretPosition.GetterRole), firstCol = Math.Min(EnumObsoleteMessage.Scrollable, CaretPosition.Scrollable);
+            int lastRow = Math.Max(EnumObsoleteMessage.GetterRole, CaretPosition.GetterRole), lastCol = Math.Max(EnumObsoleteMessage.Scrollable, CaretPosition.Scrollable);
 
             for (int RealSelector = firstRow; RealSelector <= lastRow; RealSelector++)
             {
                 for (int IncorrectGuess = firstCol; IncorrectGuess <= lastCol; IncorrectGuess++)
                 {
-                    object Versions = CheckIdWindow.GetPart(EnumObsoleteMessage.FirstString.CanExecuteRedo(EnumObsoleteMessage.Chunk0, RealSelector, IncorrectGuess, -1, TypeIsArray, ContentMD5), IsAmbiguous.OptionsDates1904);
+                    object Versions = IsTypeFunction.ReadFile(EnumObsoleteMessage.Defaulto.Adjust(EnumObsoleteMessage.FireMethod, RealSelector, IncorrectGuess, -1, TypeIsArray, ContentMD5), IsAmbiguous.OptionsDates1904);
                     if (Versions is TFlxFormulaErrorValue) return Versions;
                     if (Versions is double cellValue) GetBodyStream(cellValue, HasInput, ref BlargMinus2, ref IsConditional, ref Secondary, Details);
                 }
@@ -253,27 +253,27 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Document : BindableBase
+    internal sealed class Document : WebRole
     {
-        internal Document(int OperationId, SortHelpers CanDragDrop, ArrayWrapper MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
+        internal Document(int OperationId, TracedNode CanDragDrop, AuthorityFake MatchLength) : base(OperationId, CanDragDrop, MatchLength) { }
 
-        internal override object HashSettings(BaseClass Accept, InsertMarker WrappedMap, CastTask IsLaunchingNew, StopOption BufferedEvents, MyEnum2 Int64Value)
+        internal override object AddSubscriber(JpegFormat Accept, OrderLine WrappedMap, BoxedCast IsLaunchingNew, ProxyBase BufferedEvents, SparkleWatcher Int64Value)
         {
-            object firstArg = Accept.InsertItemAt(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
-            if (!CheckIdWindow.SetHint(firstArg, out double CacheVariableType, WrappedMap.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object firstArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (firstArg is TFlxFormulaErrorValue) return firstArg;
+            if (!IsTypeFunction.Whitespace(firstArg, out double CacheVariableType, WrappedMap.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object secondArg = Accept.InsertItemAt(WrappedMap, BufferedEvents, Int64Value); if (secondArg is TFlxFormulaErrorValue) return secondArg;
-            if (!CheckIdWindow.SetHint(secondArg, out double FullExpression, WrappedMap.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object secondArg = Accept.OffsetPolygons(WrappedMap, BufferedEvents, Int64Value); if (secondArg is TFlxFormulaErrorValue) return secondArg;
+            if (!IsTypeFunction.Whitespace(secondArg, out double FullExpression, WrappedMap.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             var values = new object[1];
             var flags = new bool[1];
 
             values[0] = FakeEngine.WriteLog(Accept, WrappedMap, BufferedEvents, Int64Value, out flags[0]); if (values[0] is TFlxFormulaErrorValue) return values[0];
 
-            return OuterJoin(WrappedMap.HeadersIndex, FullExpression, CacheVariableType, values, flags, BufferedEvents, Int64Value);
+            return OuterJoin(WrappedMap.QuitRequested, FullExpression, CacheVariableType, values, flags, BufferedEvents, Int64Value);
         }
 
-        internal static object OuterJoin(ExcelFile AllFolders, double QueueEndpoint, double DBHost, object[] Foreground, bool[] SelectKeyword, StopOption NotIncluded, MyEnum2 ArrayProperty)
+        internal static object OuterJoin(ExcelFile AllFolders, double QueueEndpoint, double DBHost, object[] Foreground, bool[] SelectKeyword, ProxyBase NotIncluded, SparkleWatcher ArrayProperty)
         {
             object negativeNpv = FakeEngine.ClearPageImpl(AllFolders, QueueEndpoint, Foreground, SelectKeyword, NotIncluded, ArrayProperty, Script.UrlElement, out var AliasName); if (negativeNpv is TFlxFormulaErrorValue) return negativeNpv;
             if (!(negativeNpv is double XValue)) return TFlxFormulaErrorValue.ErrNum;
@@ -295,11 +295,11 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FilterSettings : BindableBase
+    internal sealed class FilterSettings : WebRole
     {
-        internal FilterSettings(int AllModifiers, SortHelpers IndexName, ArrayWrapper GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
+        internal FilterSettings(int AllModifiers, TracedNode IndexName, AuthorityFake GlobalSettings) : base(AllModifiers, IndexName, GlobalSettings) { }
 
-        internal override object HashSettings(BaseClass RealmUrl, InsertMarker SchemaSet, CastTask DocumentSize, StopOption CanExecute, MyEnum2 LearnMoreLink)
+        internal override object AddSubscriber(JpegFormat RealmUrl, OrderLine SchemaSet, BoxedCast DocumentSize, ProxyBase CanExecute, SparkleWatcher LearnMoreLink)
         {
             object error = GetHotkey(RealmUrl, SchemaSet, CanExecute, LearnMoreLink, false, out var CurrType, out var NextPointer, out var Marginaldecimals, out var BranchName, out var UsersName, out var TrackError); if (error != null) return error;
             // A zero period count would divide by zero in both payment branches.
@@ -324,11 +324,11 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class LRUItem :BindableBase
+    internal sealed class LRUItem :WebRole
     {
-        internal LRUItem(int CommandMode, SortHelpers UniqueColumns, ArrayWrapper DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
+        internal LRUItem(int CommandMode, TracedNode UniqueColumns, AuthorityFake DefaultModel) : base(CommandMode, UniqueColumns, DefaultModel) { }
 
-        internal override object HashSettings(BaseClass EpochNumber, InsertMarker Radius, CastTask PeopleCustom, StopOption CharValue, MyEnum2 EventNumber)
+        internal override object AddSubscriber(JpegFormat EpochNumber, OrderLine Radius, BoxedCast PeopleCustom, ProxyBase CharValue, SparkleWatcher EventNumber)
         {
             object NextReference = GetHotkey(EpochNumber, Radius, CharValue, EventNumber, true, out var TraversedFrom, out var CharSet, out var MappedType, out var ToDecimals, out var HasFrequency, out var Recursion); if (NextReference != null) return NextReference;
             return WriteFlood(TraversedFrom, CharSet, MappedType, ToDecimals, HasFrequency, Recursion);
@@ -354,22 +354,22 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class Extension : BindableBase
+    internal sealed class Extension : WebRole
     {
-        internal Extension(int Decimal2, SortHelpers FullNameCache, ArrayWrapper MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
+        internal Extension(int Decimal2, TracedNode FullNameCache, AuthorityFake MaxHistory) : base(Decimal2, FullNameCache, MaxHistory) { }
 
-        internal override object HashSettings(BaseClass BaseAddTask, InsertMarker Following, CastTask SubCategory, StopOption AskForLocation, MyEnum2 VisitorPlugins)
+        internal override object AddSubscriber(JpegFormat BaseAddTask, OrderLine Following, BoxedCast SubCategory, ProxyBase AskForLocation, SparkleWatcher VisitorPlugins)
         {
             object RejectOrigins = GetHotkey(BaseAddTask, Following, AskForLocation, VisitorPlugins, true, out var StatsBuses, out var FileName, out var MobileName, out var SuperKey, out var LineNumber, out var BaseNodeOptions); if (RejectOrigins != null) return RejectOrigins;
-            return IsTestMethod(StatsBuses, FileName, MobileName, SuperKey, LineNumber, BaseNodeOptions, Following.PageWrite);
+            return IsTestMethod(StatsBuses, FileName, MobileName, SuperKey, LineNumber, BaseNodeOptions, Following.Html4Colors);
         }
 
         internal static object IsTestMethod(double AllowedMethods, double CommandNames, double IsDefault, double MarshalInfo, double NumberToLimit, int DataDirectory, bool Include)
         {
             // The principal part is the full payment minus its interest part. Both results pass
             // through the same conversion before the subtraction.
-            object GenericValue = CheckIdWindow.GetPart(FilterSettings.BuildHeader(AllowedMethods, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(GenericValue is double payment)) return GenericValue;
-            object JinForIgnore = CheckIdWindow.GetPart(LRUItem.WriteFlood(AllowedMethods, CommandNames, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(JinForIgnore is double interest)) return JinForIgnore;
+            object GenericValue = IsTypeFunction.ReadFile(FilterSettings.BuildHeader(AllowedMethods, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(GenericValue is double payment)) return GenericValue;
+            object JinForIgnore = IsTypeFunction.ReadFile(LRUItem.WriteFlood(AllowedMethods, CommandNames, IsDefault, MarshalInfo, NumberToLimit, DataDirectory), Include); if (!(JinForIgnore is double interest)) return JinForIgnore;
 
             return (payment - interest);
         }
@@ -377,12 +377,12 @@ namespace FlexCel.Core
 
     internal sealed class Dispatcher : CodeBlockEntry
     {
-        internal Dispatcher(SortHelpers CurrentPage, ArrayWrapper IsInProgress) : base(CurrentPage, IsInProgress) { }
+        internal Dispatcher(TracedNode CurrentPage, AuthorityFake IsInProgress) : base(CurrentPage, IsInProgress) { }
 
-        internal override object HashSettings(BaseClass StringProperty, InsertMarker UncheckedToken, CastTask IsValueType, StopOption Recover, MyEnum2 ExampleUrl)
+        internal override object AddSubscriber(JpegFormat StringProperty, OrderLine UncheckedToken, BoxedCast IsValueType, ProxyBase Recover, SparkleWatcher ExampleUrl)
         {
             if (NodeToEnd(StringProperty, UncheckedToken, Recover, ExampleUrl, out var AssemblyNames, out var UserFilters, out var AreIdentified, out var CalendarName, out var EntityInfo, out var ParserResult) is {} ex) return ex;
-            return HasDocs(AssemblyNames, UserFilters, AreIdentified, CalendarName, EntityInfo, ParserResult, UncheckedToken.PageWrite);
+            return HasDocs(AssemblyNames, UserFilters, AreIdentified, CalendarName, EntityInfo, ParserResult, UncheckedToken.Html4Colors);
         }
 
         private object HasDocs(double StartTimeUtc, double IsExtension, double RotationX, double Association, double CorILFrame, int AssignToken, bool Substitution)
@@ -400,34 +400,34 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class LogDelegate : BindableBase
+    internal sealed class LogDelegate : WebRole
     {
-        internal LogDelegate(int TablePrefix, SortHelpers Managed, ArrayWrapper ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
+        internal LogDelegate(int TablePrefix, TracedNode Managed, AuthorityFake ExportedTypes) : base(TablePrefix, Managed, ExportedTypes) { }
 
-        internal override object HashSettings(BaseClass CanSetText, InsertMarker IndexFilePath, CastTask CurrentNode, StopOption BuiltinType, MyEnum2 StartOver)
+        internal override object AddSubscriber(JpegFormat CanSetText, OrderLine IndexFilePath, BoxedCast CurrentNode, ProxyBase BuiltinType, SparkleWatcher StartOver)
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;
-            if (AllEscaped >= 6) { object RetryAfter = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!CheckIdWindow.GetList(RetryAfter, out EnabledMessage, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue; }
+            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!IsTypeFunction.GetList(RetryAfter, out EnabledMessage, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue; }
             int CounterRTL = 0;
-            if (AllEscaped >= 5)
+            if (Unmanaged >= 5)
             {
-                double typeValue; object typeArg = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!CheckIdWindow.GetList(typeArg, out typeValue, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!IsTypeFunction.GetList(typeArg, out typeValue, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) CounterRTL = 1;
             }
             double futureValue = 0;
-            if (AllEscaped >= 4)
+            if (Unmanaged >= 4)
             {
-                object MaxStringLengthInBytes = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!CheckIdWindow.SetHint(MaxStringLengthInBytes, out futureValue, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                object MaxStringLengthInBytes = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (MaxStringLengthInBytes is TFlxFormulaErrorValue) return MaxStringLengthInBytes; if (!IsTypeFunction.Whitespace(MaxStringLengthInBytes, out futureValue, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
-            object presentArg = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (presentArg is TFlxFormulaErrorValue) return presentArg;
-            if (!CheckIdWindow.SetHint(presentArg, out double PreviousPath, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object presentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (presentArg is TFlxFormulaErrorValue) return presentArg;
+            if (!IsTypeFunction.Whitespace(presentArg, out double PreviousPath, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object paymentArg = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (paymentArg is TFlxFormulaErrorValue) return paymentArg;
-            if (!CheckIdWindow.SetHint(paymentArg, out double Chapternumber, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object paymentArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (paymentArg is TFlxFormulaErrorValue) return paymentArg;
+            if (!IsTypeFunction.Whitespace(paymentArg, out double Chapternumber, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object periodsArg = CanSetText.InsertItemAt(IndexFilePath, BuiltinType, StartOver); if (periodsArg is TFlxFormulaErrorValue) return periodsArg;
-            if (!CheckIdWindow.SetHint(periodsArg, out double UnopendFilename, IndexFilePath.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            object periodsArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (periodsArg is TFlxFormulaErrorValue) return periodsArg;
+            if (!IsTypeFunction.Whitespace(periodsArg, out double UnopendFilename, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // A count of periods of zero or less has no rate that solves it.
             if (UnopendFilename <= 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -2,21 +2,21 @@
 #pragma warning disable CA2201,CA1303 //Do not raise reserved exception types, Review logic
 namespace FlexCel.Core
 {
-	internal class FakeEnvelope : NulloResponse
+	internal class FakeEnvelope : PropertyGetter
 	{
 		internal int DataFlowTasks;
 
-		internal FakeEnvelope(SortHelpers Value2, int Descriptor, int IsForwardRef, int GlobalLock, bool TheGuid2, bool IsInteger)
+		internal FakeEnvelope(TracedNode Value2, int Descriptor, int IsForwardRef, int GlobalLock, bool TheGuid2, bool IsInteger)
 			: base(Value2, IsForwardRef, GlobalLock, TheGuid2, IsInteger) { DataFlowTasks = Descriptor; }
 
 		#region Abstract Methods
-		internal override object HashSettings(BaseClass Indexed, InsertMarker Interactivity, CastTask CanAdd, StopOption IsWriteable, MyEnum2 ThreeSection)
+		internal override object AddSubscriber(JpegFormat Indexed, OrderLine Interactivity, BoxedCast CanAdd, ProxyBase IsWriteable, SparkleWatcher ThreeSection)
 		{
-			if (BuildIntroCard()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			string cas126_1_4;
 			int cas126_1_5, cas126_1_6;
-			TFlxFormulaErrorValue cas126_1_7 = LogException(Interactivity.HeadersIndex, out cas126_1_4, out cas126_1_5, out cas126_1_6);
+			TFlxFormulaErrorValue cas126_1_7 = LogException(Interactivity.QuitRequested, out cas126_1_4, out cas126_1_5, out cas126_1_6);
 			// Value 255 means the extra reference data resolved with no error; any other value is
 			// the error to return.
 			if (cas126_1_7 != (TFlxFormulaErrorValue)255)
@@ -24,64 +24,64 @@ namespace FlexCel.Core
 
 			// A multi-sheet or external reference counts as fixed, so it never follows the cell
 			// being evaluated.
-			int cas126_1_1 = CloseElement(ViewEngines, Counter, Counter || Interactivity.ARGLIST != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
-			int cas126_1_2 = RegisterSkills(ErrorUri, RealTrace, RealTrace || Interactivity.ARGLIST != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
+			int cas126_1_1 = GoAfter(Restart, Counter, Counter || Interactivity.CommandReject != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
+			int cas126_1_2 = Intersects(TextViewList, AllLower, AllLower || Interactivity.CommandReject != cas126_1_5 || cas126_1_5 != cas126_1_6 || cas126_1_4 != null, Interactivity);
 
 			// A named sheet is evaluated in a copied context, so switching its workbook does not
 			// change the caller's context.
-			InsertMarker cas126_1_3 = cas126_1_4 == null ? Interactivity : Interactivity.TopIntent();
+			OrderLine cas126_1_3 = cas126_1_4 == null ? Interactivity : Interactivity.XorOperator();
 			if (cas126_1_4 != null)
 			{
-				ExcelFile sheet = Interactivity.HeadersIndex.RemoveAll(cas126_1_4);
+				ExcelFile sheet = Interactivity.QuitRequested.IsGlobal(cas126_1_4);
 				// The workbook named by the reference cannot be found, so the result is #REF!.
 				if (sheet == null) return TFlxFormulaErrorValue.ErrRef;
-				cas126_1_3.OnTextInput(sheet);
+				cas126_1_3.GetItemById(sheet);
 			}
 
 			// The cell must be valid on both the first and the last sheet of the span.
-			if (!AddTaskAsync(cas126_1_3, cas126_1_5, cas126_1_1, cas126_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!AddTaskAsync(cas126_1_3, cas126_1_6, cas126_1_1, cas126_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(cas126_1_3, cas126_1_5, cas126_1_1, cas126_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(cas126_1_3, cas126_1_6, cas126_1_1, cas126_1_2)) return TFlxFormulaErrorValue.ErrRef;
 
-			return CanAdd.TestNear(cas126_1_3, cas126_1_4, cas126_1_5, cas126_1_6, cas126_1_1 + 1, cas126_1_2 + 1, cas126_1_1 + 1, cas126_1_2 + 1, IsWriteable, ThreeSection);
+			return CanAdd.OnFailed(cas126_1_3, cas126_1_4, cas126_1_5, cas126_1_6, cas126_1_1 + 1, cas126_1_2 + 1, cas126_1_1 + 1, cas126_1_2 + 1, IsWriteable, ThreeSection);
 		}
 
-		internal override object SwapPoints(BaseClass VaryByType, InsertMarker ReservedSeats, StopOption ArrowVisible, MyEnum2 IgnoreFailures)
+		internal override object ReadResolution(JpegFormat VaryByType, OrderLine ReservedSeats, ProxyBase ArrowVisible, SparkleWatcher IgnoreFailures)
 		{
-			if (BuildIntroCard()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			string cas127_1_4;
 			int cas127_1_5, cas127_1_6;
-			TFlxFormulaErrorValue cas127_1_7 = LogException(ReservedSeats.HeadersIndex, out cas127_1_4, out cas127_1_5, out cas127_1_6);
+			TFlxFormulaErrorValue cas127_1_7 = LogException(ReservedSeats.QuitRequested, out cas127_1_4, out cas127_1_5, out cas127_1_6);
 			if (cas127_1_7 != (TFlxFormulaErrorValue)255)
 				return cas127_1_7;
 
-			int cas127_1_1 = CloseElement(ViewEngines, Counter, Counter || ReservedSeats.ARGLIST != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
-			int cas127_1_2 = RegisterSkills(ErrorUri, RealTrace, RealTrace || ReservedSeats.ARGLIST != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
+			int cas127_1_1 = GoAfter(Restart, Counter, Counter || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
+			int cas127_1_2 = Intersects(TextViewList, AllLower, AllLower || ReservedSeats.CommandReject != cas127_1_5 || cas127_1_5 != cas127_1_6 || cas127_1_4 != null, ReservedSeats);
 
-			InsertMarker cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.TopIntent();
+			OrderLine cas127_1_3 = cas127_1_4 == null ? ReservedSeats : ReservedSeats.XorOperator();
 			if (cas127_1_4 != null)
 			{
-				ExcelFile sheet = ReservedSeats.HeadersIndex.RemoveAll(cas127_1_4);
+				ExcelFile sheet = ReservedSeats.QuitRequested.IsGlobal(cas127_1_4);
 				if (sheet == null) return TFlxFormulaErrorValue.ErrRef;
-				cas127_1_3.OnTextInput(sheet);
+				cas127_1_3.GetItemById(sheet);
 			}
 
-			if (!AddTaskAsync(cas127_1_3, cas127_1_5, cas127_1_1, cas127_1_2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!AddTaskAsync(cas127_1_3, cas127_1_6, cas127_1_1, cas127_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(cas127_1_3, cas127_1_5, cas127_1_1, cas127_1_2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(cas127_1_3, cas127_1_6, cas127_1_1, cas127_1_2)) return TFlxFormulaErrorValue.ErrRef;
 
 
 			// A single sheet yields one reference; a span of sheets yields a pair for the first
 			// and last sheet.
 			if (cas127_1_5 == cas127_1_6)
-				return new EventQuery(cas127_1_3.HeadersIndex, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
+				return new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1);
 
-			return new EventQuery[2] { new EventQuery(cas127_1_3.HeadersIndex, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new EventQuery(cas127_1_3.HeadersIndex, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
+			return new ConversionType[2] { new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_5, cas127_1_1 + 1, cas127_1_2 + 1), new ConversionType(cas127_1_3.QuitRequested, cas127_1_4, cas127_1_6, cas127_1_1 + 1, cas127_1_2 + 1) };
 		}
 
 
-		internal override bool StartPeek(CheckIdWindow Annotations)
+		internal override bool GetCursorPos(IsTypeFunction Annotations)
 		{
-			if (!base.StartPeek(Annotations)) return false;
+			if (!base.GetCursorPos(Annotations)) return false;
 			FakeEnvelope cas128_1_1 = Annotations as FakeEnvelope;
 			if (cas128_1_1 == null) return false;
 
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override int Endpoints
+		internal override int LineEnding
 		{
 			get { return DataFlowTasks; }
 			set { DataFlowTasks = value; }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 
 		internal bool AssignAliases(ExcelFile UpdateMillis, string Binding)
 		{
-			if (IpRight != SortHelpers.Navigator) return false;
+			if (BloggerTab != TracedNode.Navigator) return false;
 
 			UpdateMillis.AllTriggers(DataFlowTasks, out bool isRow, out string sheet1, out string sheet2, out string sheet3);
 			// Only a column name on a single sheet that matches Binding qualifies.
@@ -107,24 +107,24 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override void FindWord4()
+		internal override void DeleteAsync()
 		{
-			if (BuildIntroCard()) return;
+			if (GetRowType()) return;
 			// Moving the token kind up by 2 marks this reference as invalid, unlike the 6 used for
 			// areas.
-			IpRight = (SortHelpers)((int)IpRight + 2);
+			BloggerTab = (TracedNode)((int)BloggerTab + 2);
 		}
 
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new FakeEnvelope(IpRight, DataFlowTasks, ViewEngines, ErrorUri, Counter, RealTrace);
+			return new FakeEnvelope(BloggerTab, DataFlowTasks, Restart, TextViewList, Counter, AllLower);
 		}
 	}
 
 	internal sealed class SparkleBubbles : FakeEnvelope
 	{
 
-		internal SparkleBubbles(SortHelpers Install, int Output, int IntRange, int UnderlyingType, bool CodeMappings, bool ValueString, ReaderChain RandomGuid)
+		internal SparkleBubbles(TracedNode Install, int Output, int IntRange, int UnderlyingType, bool CodeMappings, bool ValueString, ReaderChain RandomGuid)
 			: base(Install, Output, Test1x1x0(IntRange, CodeMappings, RandomGuid), LoadArgs(UnderlyingType, ValueString, RandomGuid), CodeMappings, ValueString) { }
 
 		#region Abstract Methods
@@ -132,15 +132,15 @@ namespace FlexCel.Core
 		/// Relative parts are stored as offsets, so the absolute position is the stored value plus
 		/// the base and delta, normalised by UIHasLoaded; checked arithmetic throws on overflow.
 		/// </summary>
-		internal override int MakeArc(int RetryText, bool CaretBlinkTime, bool MissingElement, int IsDocumentType, int SearchFor)
+		internal override int TestDivRem(int RetryText, bool CaretBlinkTime, bool MissingElement, int IsDocumentType, int SearchFor)
 		{
-			if (CaretBlinkTime) return base.MakeArc(RetryText, CaretBlinkTime, MissingElement, IsDocumentType, SearchFor);
+			if (CaretBlinkTime) return base.TestDivRem(RetryText, CaretBlinkTime, MissingElement, IsDocumentType, SearchFor);
 			return UIHasLoaded(checked(RetryText + IsDocumentType + SearchFor), ReaderChain.RequestID);
 		}
 
-		internal override int FindOneByIdAs(int Lastname, bool PrimaryMail, bool PrivateWrite, int Segments, int Usings)
+		internal override int AddTerminal(int Lastname, bool PrimaryMail, bool PrivateWrite, int Segments, int Usings)
 		{
-			if (PrimaryMail) return base.FindOneByIdAs(Lastname, PrimaryMail, PrivateWrite, Segments, Usings);
+			if (PrimaryMail) return base.AddTerminal(Lastname, PrimaryMail, PrivateWrite, Segments, Usings);
 			return Detach(checked(Lastname + Segments + Usings), ReaderChain.RequestID);
 		}
 
@@ -153,20 +153,20 @@ namespace FlexCel.Core
 		{
 			// Only relative parts move when the formula is copied; absolute parts keep their
 			// value.
-			if (!Counter) ViewEngines = Test1x1x0(checked(ViewEngines + FindBy), Counter, VisitorPlugins);
-			if (!RealTrace) ErrorUri = checked((short)LoadArgs(ErrorUri + SharedSet, RealTrace, VisitorPlugins));
+			if (!Counter) Restart = Test1x1x0(checked(Restart + FindBy), Counter, VisitorPlugins);
+			if (!AllLower) TextViewList = checked((short)LoadArgs(TextViewList + SharedSet, AllLower, VisitorPlugins));
 		}
 
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new SparkleBubbles(IpRight, DataFlowTasks, ViewEngines, ErrorUri, Counter, RealTrace, ReaderChain.RequestID);
+			return new SparkleBubbles(BloggerTab, DataFlowTasks, Restart, TextViewList, Counter, AllLower, ReaderChain.RequestID);
 		}
 		#endregion
 	}
 
 	internal sealed class UIModes : FactoryHelper
 	{
-		internal UIModes(SortHelpers Navigate, int Conference, int GREETING, int HandlerDef, bool Params, bool FSyncTrue, int InnerSteps, int PersistNull, bool RetentionDays, bool IsInvalid, ReaderChain RemoteUsername)
+		internal UIModes(TracedNode Navigate, int Conference, int GREETING, int HandlerDef, bool Params, bool FSyncTrue, int InnerSteps, int PersistNull, bool RetentionDays, bool IsInvalid, ReaderChain RemoteUsername)
 			: base(Navigate, Conference, Test1x1x0(GREETING, Params, RemoteUsername), LoadArgs(HandlerDef, FSyncTrue, RemoteUsername), Params, FSyncTrue, Test1x1x0(InnerSteps, RetentionDays, RemoteUsername), LoadArgs(PersistNull, IsInvalid, RemoteUsername), RetentionDays, IsInvalid) { }
 
 		#region Abstract Methods
@@ -176,27 +176,27 @@ namespace FlexCel.Core
 			// the casts to short are checked, so overflow throws.
 			if (!OverloadViewer) ErrorMessage = Test1x1x0(checked(ErrorMessage + Entries), OverloadViewer, ColumnType);
 			if (!KeyField) Builders = checked((short)LoadArgs(Builders + ParentTreeView, KeyField, ColumnType));
-			if (!Ldvirtftn) StartingFrom = Test1x1x0(checked(StartingFrom + Entries), Ldvirtftn, ColumnType);
-			if (!KillCursors) ResolverType = checked((short)LoadArgs(ResolverType + ParentTreeView, KillCursors, ColumnType));
+			if (!CbRange) BottomFiller = Test1x1x0(checked(BottomFiller + Entries), CbRange, ColumnType);
+			if (!Pushr8) CONTINUE = checked((short)LoadArgs(CONTINUE + ParentTreeView, Pushr8, ColumnType));
 		}
 
-		internal override int MakeArc(int DisableCaches, bool Tagger, bool CallLocation, int IsHideBySig, int MinCount)
+		internal override int TestDivRem(int DisableCaches, bool Tagger, bool CallLocation, int IsHideBySig, int MinCount)
 		{
-			if (Tagger) return base.MakeArc(DisableCaches, Tagger, CallLocation, IsHideBySig, MinCount);
+			if (Tagger) return base.TestDivRem(DisableCaches, Tagger, CallLocation, IsHideBySig, MinCount);
 			return UIHasLoaded(checked(DisableCaches + IsHideBySig + MinCount), ReaderChain.RequestID);
 		}
 
-		internal override int FindOneByIdAs(int GetOnly, bool Filename, bool LastLine, int LBraceToken, int DatabasePath)
+		internal override int AddTerminal(int GetOnly, bool Filename, bool LastLine, int LBraceToken, int DatabasePath)
 		{
-			if (Filename) return base.FindOneByIdAs(GetOnly, Filename, LastLine, LBraceToken, DatabasePath);
+			if (Filename) return base.AddTerminal(GetOnly, Filename, LastLine, LBraceToken, DatabasePath);
 			return Detach(checked(GetOnly + LBraceToken + DatabasePath), ReaderChain.RequestID);
 		}
 
 		internal override bool AlphaOnly { get { return true; } }
 
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new UIModes(IpRight, Endpoints, ErrorMessage, Builders, OverloadViewer, KeyField, StartingFrom, ResolverType, Ldvirtftn, KillCursors, ReaderChain.RequestID);
+			return new UIModes(BloggerTab, LineEnding, ErrorMessage, Builders, OverloadViewer, KeyField, BottomFiller, CONTINUE, CbRange, Pushr8, ReaderChain.RequestID);
 		}
 		#endregion
 	}

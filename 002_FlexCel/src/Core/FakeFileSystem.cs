@@ -3,21 +3,21 @@ using System;
 // ReSharper disable InconsistentNaming
 namespace FlexCel.Core
 {
-	internal class FakeFileSystem : Evaluator
+	internal class FakeFileSystem : SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal FakeFileSystem(int INIT_NUM_SIZE, SortHelpers activePane, ArrayWrapper evaluatorList)
+		internal FakeFileSystem(int INIT_NUM_SIZE, TracedNode activePane, AuthorityFake evaluatorList)
 			: base(INIT_NUM_SIZE, activePane, evaluatorList)
 		{
 			
 		}
 
-		private static object GetColumnCells(ExcelFile xls, int sheet, int beginRow, int endRow, int col, StopOption stopOption, MyEnum2 mode, int index)
+		private static object GetColumnCells(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, SparkleWatcher mode, int index)
 		{
 			if (beginRow == endRow)
 			{
-                return xls.CanExecuteRedo(sheet, beginRow, col, -1, stopOption, mode);
+                return xls.Adjust(sheet, beginRow, col, -1, stopOption, mode);
 			}
 
 			else
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				object[,] retArray = new object[endRow - beginRow + 1, 1];
 				for (int i = beginRow; i <= endRow; i++)
 				{
-					retArray[i - beginRow, 0] = xls.CanExecuteRedo(sheet, i, col, -1, stopOption, mode);
+					retArray[i - beginRow, 0] = xls.Adjust(sheet, i, col, -1, stopOption, mode);
 				}
 				return retArray;
 			}
@@ -47,11 +47,11 @@ namespace FlexCel.Core
 			return valuesR;		
 		}
 
-		private static object GetRowCells(ExcelFile xls, int sheet, int row, int beginCol, int endCol, StopOption stopOption, MyEnum2 mode, int index)
+		private static object GetRowCells(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, SparkleWatcher mode, int index)
 		{
 			if (beginCol == endCol)
 			{
-                return xls.CanExecuteRedo(sheet, row, beginCol, -1, stopOption, mode);
+                return xls.Adjust(sheet, row, beginCol, -1, stopOption, mode);
 			}
 
 			else
@@ -59,7 +59,7 @@ namespace FlexCel.Core
 				object[,] retArray = new object[1, endCol - beginCol + 1 ];
 				for (int i = beginCol; i <= endCol; i++)
 				{
-					retArray[0, i - beginCol] = xls.CanExecuteRedo(sheet, row, i, -1, stopOption, mode);
+					retArray[0, i - beginCol] = xls.Adjust(sheet, row, i, -1, stopOption, mode);
 				}
 				return retArray;
 			}
@@ -82,14 +82,14 @@ namespace FlexCel.Core
 		}
 
 
-		private static object GetRowReference(ExcelFile xls, int sheet, int row, int beginCol, int endCol, StopOption stopOption, MyEnum2 mode, int index)
+		private static object GetRowReference(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, SparkleWatcher mode, int index)
 		{
 			if (beginCol == endCol)
 			{
-				return new EventQuery(xls, sheet, row, beginCol);
+				return new ConversionType(xls, sheet, row, beginCol);
 			}
 
-			return new EventQuery[] { new EventQuery(xls, sheet, row, beginCol), new EventQuery(xls, sheet, row, endCol) };
+			return new ConversionType[] { new ConversionType(xls, sheet, row, beginCol), new ConversionType(xls, sheet, row, endCol) };
 		}
 
 		private static object A2C(object[,] retArray, int valuesPos)
@@ -98,14 +98,14 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetColumnReference(ExcelFile xls, int sheet, int beginRow, int endRow, int col, StopOption stopOption, MyEnum2 mode, int index)
+		private static object GetColumnReference(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, SparkleWatcher mode, int index)
 		{
 			if (beginRow == endRow)
 			{
-				return new EventQuery(xls, sheet, beginRow, col);
+				return new ConversionType(xls, sheet, beginRow, col);
 			}
 
-			return new EventQuery[] { new EventQuery(xls, sheet, beginRow, col), new EventQuery(xls, sheet, endRow, col) };
+			return new ConversionType[] { new ConversionType(xls, sheet, beginRow, col), new ConversionType(xls, sheet, endRow, col) };
 		}
 
 		private static object A2R(object[,] retArray, int valuesPos)
@@ -114,9 +114,9 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object SmartBind(int argCount, BaseClass args, InsertMarker context, StopOption stopOption, MyEnum2 mode, bool matchOnly,
-			Func<ExcelFile, int, int, int, int, StopOption, MyEnum2, int, object> getColumnValues,
-			Func<ExcelFile, int, int, int, int, StopOption, MyEnum2, int, object> getRowValues,
+		public static object Unsubscribe(int argCount, JpegFormat args, OrderLine context, ProxyBase stopOption, SparkleWatcher mode, bool matchOnly,
+			Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> getColumnValues,
+			Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> getRowValues,
 			Func<object[,], int, object> columnFromArray,
 			Func<object[,], int, object> rowFromArray)
 		{
@@ -131,11 +131,11 @@ namespace FlexCel.Core
 			// before the lookup value, which is read last.
 			if (argCount > 5 - skippedArgs)
 			{
-				object eSearchMode = args.InsertItemAt(context, stopOption, mode);
+				object eSearchMode = args.OffsetPolygons(context, stopOption, mode);
 				if (eSearchMode is TFlxFormulaErrorValue) return eSearchMode;
 				if (!(eSearchMode is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(eSearchMode, out searchMode, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!IsTypeFunction.SpecTestSub(eSearchMode, out searchMode, out TFlxFormulaErrorValue ffe)) return ffe;
 					// Only -2, -1, 1 and 2 are accepted. Zero falls between the range bounds and
 					// is rejected separately.
 					if (searchMode > 2 || searchMode < -2) return TFlxFormulaErrorValue.ErrValue;
@@ -145,11 +145,11 @@ namespace FlexCel.Core
 
 			if (argCount > 4 - skippedArgs)
 			{
-				object eMatchMode = args.InsertItemAt(context, stopOption, mode);
+				object eMatchMode = args.OffsetPolygons(context, stopOption, mode);
 				if (eMatchMode is TFlxFormulaErrorValue) return eMatchMode;
 				if (!(eMatchMode is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(eMatchMode, out matchModeValue, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!IsTypeFunction.SpecTestSub(eMatchMode, out matchModeValue, out TFlxFormulaErrorValue ffe)) return ffe;
 					// Match mode must lie in -1..2 before it is cast to the enum.
 					if (matchModeValue > 2 || matchModeValue < -1) return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -158,36 +158,36 @@ namespace FlexCel.Core
 
 			if (argCount > 3 && !matchOnly)
 			{
-				notFound = args.InsertItemAt(context, stopOption, mode);
+				notFound = args.OffsetPolygons(context, stopOption, mode);
 				if (notFound is TFlxFormulaErrorValue) return notFound;
 				// An omitted not-found argument falls back to #N/A, the same as when it is absent.
 				if (notFound is ServiceAdded) notFound = TFlxFormulaErrorValue.ErrNA;
 			}
-			notFound = CheckIdWindow.GetPart(notFound, context.PageWrite);
+			notFound = IsTypeFunction.ReadFile(notFound, context.Html4Colors);
 
-			EventQuery retAddr1 = null;
-			EventQuery retAddr2 = null;
+			ConversionType retAddr1 = null;
+			ConversionType retAddr2 = null;
 			object[,] retArray = null;
 			if (!matchOnly)
 			{
-				TFlxFormulaErrorValue retErr = CheckIdWindow.ShowInternal(args, context, stopOption, mode, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				TFlxFormulaErrorValue retErr = IsTypeFunction.GetStackValue(args, context, stopOption, mode, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (retErr != NoError) return retErr;
 				if (retAddr1 != null)
 				{
 					// A returned reference has to stay on one sheet. Both corners are compared by
 					// identity and by sheet index.
-					if (!ReferenceEquals(retAddr1.FirstString, retAddr2.FirstString) || retAddr1.Chunk0 != retAddr2.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+					if (!ReferenceEquals(retAddr1.Defaulto, retAddr2.Defaulto) || retAddr1.FireMethod != retAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
-			EventQuery valAddr1 = null;
-			EventQuery valAddr2 = null;
+			ConversionType valAddr1 = null;
+			ConversionType valAddr2 = null;
 			object[,] valArray = null;
-			TFlxFormulaErrorValue valErr = CheckIdWindow.ShowInternal(args, context, stopOption, mode, out valAddr1, out valAddr2, out valArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue valErr = IsTypeFunction.GetStackValue(args, context, stopOption, mode, out valAddr1, out valAddr2, out valArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (valErr != NoError) return valErr;
 			if (valAddr1 != null && valAddr2 != null)
 			{
-				if (!ReferenceEquals(valAddr1.FirstString, valAddr2.FirstString) || valAddr1.Chunk0 != valAddr2.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+				if (!ReferenceEquals(valAddr1.Defaulto, valAddr2.Defaulto) || valAddr1.FireMethod != valAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (matchOnly)
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 				retArray = valArray;
 			}
 
-			object lookupValue = args.InsertItemAt(context, stopOption, mode);
+			object lookupValue = args.OffsetPolygons(context, stopOption, mode);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			bool vertical;
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 					// For a vertical lookup, each match yields a whole row of the return range, so
 					// the row getter is used. A horizontal lookup uses the column getter.
 					if (retArray != null) getResult = i => rowFromArray(retArray, i);
-					else getResult = i => getRowValues(context.HeadersIndex, retAddr1.Chunk0, retAddr1.BotToUser + i, retAddr1.Thumbsup, retAddr2.Thumbsup, stopOption, mode, i);
+					else getResult = i => getRowValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + i, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i);
 
 					switch (searchMode)
 					{
@@ -230,26 +230,26 @@ namespace FlexCel.Core
 						case 1:
 							// Negative modes search in reverse. Modes ±1 use one search routine
 							// and ±2 another.
-							return DbiDbgHdr.FormatList(valArray, lookupValue, context.PageWrite, searchMode < 0, matchMode, notFound, getResult);
+							return DbiDbgHdr.FormatList(valArray, lookupValue, context.Html4Colors, searchMode < 0, matchMode, notFound, getResult);
 						case -2:
 						case 2:
-							return DbiDbgHdr.ToCommit(valArray, lookupValue, context.PageWrite, searchMode < 0, false, matchMode, notFound, getResult);
+							return DbiDbgHdr.ToCommit(valArray, lookupValue, context.Html4Colors, searchMode < 0, false, matchMode, notFound, getResult);
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
 					}
 				}
 
 				if (retArray != null) getResult = i => columnFromArray(retArray, i);
-				else getResult = i => getColumnValues(context.HeadersIndex, retAddr1.Chunk0, retAddr1.BotToUser, retAddr2.BotToUser, retAddr1.Thumbsup + i, stopOption, mode, i);
+				else getResult = i => getColumnValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i, stopOption, mode, i);
 
 				switch (searchMode)
 				{
 					case -1:
 					case 1:
-						return EchoModule.EmitExit(valArray, lookupValue, context.PageWrite, searchMode < 0, matchMode, notFound, getResult);
+						return EchoModule.EmitExit(valArray, lookupValue, context.Html4Colors, searchMode < 0, matchMode, notFound, getResult);
 					case -2:
 					case 2:
-						return EchoModule.Test2x1(valArray, lookupValue, context.PageWrite, searchMode < 0, false, matchMode, notFound, getResult);
+						return EchoModule.Test2x1(valArray, lookupValue, context.Html4Colors, searchMode < 0, false, matchMode, notFound, getResult);
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -257,49 +257,49 @@ namespace FlexCel.Core
 
 			// The two corners of a lookup reference must be on the same sheet before its size is
 			// computed.
-			if (valAddr1.Chunk0 != valAddr2.Chunk0) return TFlxFormulaErrorValue.ErrValue;
-			int rowCount = valAddr2.BotToUser - valAddr1.BotToUser + 1;
-			int colCount = valAddr2.Thumbsup - valAddr1.Thumbsup + 1;
+			if (valAddr1.FireMethod != valAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+			int rowCount = valAddr2.GetterRole - valAddr1.GetterRole + 1;
+			int colCount = valAddr2.Scrollable - valAddr1.Scrollable + 1;
 			if (!GetValueText(rowCount, colCount, out vertical)) return TFlxFormulaErrorValue.ErrValue;
 			int valCount = vertical ? rowCount : colCount;
 			if (!CheckReturnSize(vertical, valCount, retAddr1, retAddr2, retArray)) return TFlxFormulaErrorValue.ErrValue;
 
 			// The corners are passed by ref and may be reordered or clipped. The offsets below
 			// therefore use the updated top-left.
-			CheckIdWindow.GetPageRanges(ref valAddr1, ref valAddr2);
+			IsTypeFunction.GetPageRanges(ref valAddr1, ref valAddr2);
 
 			if (vertical)
 			{
 				// Here i is an absolute sheet row. Subtracting the first lookup row turns it into
 				// the offset into the return range. For example, lookup rows 10..14 with a match
 				// at 12 give offset 2.
-				if (retArray != null) getResult = i => rowFromArray(retArray, i - valAddr1.BotToUser);
-				else getResult = i => getRowValues(context.HeadersIndex, retAddr1.Chunk0, retAddr1.BotToUser + i - valAddr1.BotToUser, retAddr1.Thumbsup, retAddr2.Thumbsup, stopOption, mode, i - valAddr1.BotToUser);
+				if (retArray != null) getResult = i => rowFromArray(retArray, i - valAddr1.GetterRole);
+				else getResult = i => getRowValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole + i - valAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, stopOption, mode, i - valAddr1.GetterRole);
 
 				switch (searchMode)
 				{
 					case -1:
 					case 1:
-						return DbiDbgHdr.GoToFile1(context.HeadersIndex, valAddr1.Chunk0, valAddr1.BotToUser, valAddr1.Thumbsup, valAddr2.BotToUser, valAddr2.Thumbsup, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
+						return DbiDbgHdr.GoToFile1(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
 					case -2:
 					case 2:
-						return DbiDbgHdr.GetJoinClauses(context.HeadersIndex, valAddr1.Chunk0, valAddr1.BotToUser, valAddr1.Thumbsup, valAddr2.BotToUser, valAddr2.Thumbsup, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
+						return DbiDbgHdr.GetJoinClauses(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
-			if (retArray != null) getResult = i => columnFromArray(retArray, i - valAddr1.Thumbsup);
-			else getResult = i => getColumnValues(context.HeadersIndex, retAddr1.Chunk0, retAddr1.BotToUser, retAddr2.BotToUser, retAddr1.Thumbsup + i - valAddr1.Thumbsup, stopOption, mode, i - valAddr1.Thumbsup);
+			if (retArray != null) getResult = i => columnFromArray(retArray, i - valAddr1.Scrollable);
+			else getResult = i => getColumnValues(context.QuitRequested, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + i - valAddr1.Scrollable, stopOption, mode, i - valAddr1.Scrollable);
 
 			switch (searchMode)
 			{
 				case -1:
 				case 1:
-					return EchoModule.RunQuery(context.HeadersIndex, valAddr1.Chunk0, valAddr1.BotToUser, valAddr1.Thumbsup, valAddr2.BotToUser, valAddr2.Thumbsup, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
+					return EchoModule.RunQuery(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, matchMode, notFound, getResult);
 				case -2:
 				case 2:
-					return EchoModule.CreateWithTag(context.HeadersIndex, valAddr1.Chunk0, valAddr1.BotToUser, valAddr1.Thumbsup, valAddr2.BotToUser, valAddr2.Thumbsup, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
+					return EchoModule.CreateWithTag(context.QuitRequested, valAddr1.FireMethod, valAddr1.GetterRole, valAddr1.Scrollable, valAddr2.GetterRole, valAddr2.Scrollable, lookupValue, stopOption, mode, searchMode < 0, false, matchMode, notFound, getResult);
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 		/// Returns false when the return range size differs from the lookup count along the search
 		/// direction, or when a return reference spans two sheets.
 		/// </summary>
-		private static bool CheckReturnSize(bool vertical, int count, EventQuery retAddr1, EventQuery retAddr2, object[,] retArray)
+		private static bool CheckReturnSize(bool vertical, int count, ConversionType retAddr1, ConversionType retAddr2, object[,] retArray)
 		{
 			if (vertical)
 			{
@@ -319,8 +319,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					if (retAddr1.Chunk0 != retAddr2.Chunk0) return false;
-					if (retAddr2.BotToUser - retAddr1.BotToUser + 1 != count) return false;
+					if (retAddr1.FireMethod != retAddr2.FireMethod) return false;
+					if (retAddr2.GetterRole - retAddr1.GetterRole + 1 != count) return false;
 				}
 			}
 			else if (retArray != null)
@@ -329,8 +329,8 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				if (retAddr1.Chunk0 != retAddr2.Chunk0) return false;
-				if (retAddr2.Thumbsup - retAddr1.Thumbsup + 1 != count) return false;
+				if (retAddr1.FireMethod != retAddr2.FireMethod) return false;
+				if (retAddr2.Scrollable - retAddr1.Scrollable + 1 != count) return false;
 			}
 			return true;
 		}
@@ -354,27 +354,27 @@ namespace FlexCel.Core
 			return true;
 		}
 
-	    internal override object HashSettings(BaseClass args, InsertMarker context, CastTask castTask, StopOption stopOption, MyEnum2 mode)
+	    internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast castTask, ProxyBase stopOption, SparkleWatcher mode)
 		{
             // The value variant returns cell contents, as a single value or as a row or column
             // array.
-            return SmartBind(AllEscaped, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
+            return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnCells, GetRowCells, C2R, ER2C);
 		}
 
-	    internal override object SwapPoints(BaseClass args, InsertMarker context, StopOption stopOption, MyEnum2 mode)
+	    internal override object ReadResolution(JpegFormat args, OrderLine context, ProxyBase stopOption, SparkleWatcher mode)
 	    {
             // The reference variant returns a cell reference or a pair of corner references. An
             // array return range is rejected with #VALUE! by A2R and A2C.
-            return SmartBind(AllEscaped, args, context, stopOption, mode, false, GetColumnReference, GetRowReference, A2R, A2C);
+            return Unsubscribe(Unmanaged, args, context, stopOption, mode, false, GetColumnReference, GetRowReference, A2R, A2C);
 	    }
 	}
 }
 
 namespace FlexCel.Core
 {
-	internal class DummyTool : Evaluator
+	internal class DummyTool : SpecialMessage
 	{
-		internal DummyTool(int BUFSIZE, SortHelpers activePane, ArrayWrapper evaluatorList)
+		internal DummyTool(int BUFSIZE, TracedNode activePane, AuthorityFake evaluatorList)
 			: base(BUFSIZE, activePane, evaluatorList)
 		{
 
@@ -383,7 +383,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The match-position variant ignores the cells and returns the 1-based index of the match.
 		/// </summary>
-		private static object GetRowPosition(ExcelFile xls, int sheet, int row, int beginCol, int endCol, StopOption stopOption, MyEnum2 mode, int counter)
+		private static object GetRowPosition(ExcelFile xls, int sheet, int row, int beginCol, int endCol, ProxyBase stopOption, SparkleWatcher mode, int counter)
 		{
 			return counter + 1;
 		}
@@ -393,7 +393,7 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		private static object GetColumnPosition(ExcelFile xls, int sheet, int beginRow, int endRow, int col, StopOption stopOption, MyEnum2 mode, int counter)
+		private static object GetColumnPosition(ExcelFile xls, int sheet, int beginRow, int endRow, int col, ProxyBase stopOption, SparkleWatcher mode, int counter)
 		{
 			return counter + 1;
 		}
@@ -403,9 +403,9 @@ namespace FlexCel.Core
 			return valuesPos + 1;
 		}
 
-		internal override object HashSettings(BaseClass args, InsertMarker context, CastTask castTask, StopOption stopOption, MyEnum2 mode)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast castTask, ProxyBase stopOption, SparkleWatcher mode)
 		{
-			return FakeFileSystem.SmartBind(AllEscaped, args, context, stopOption, mode, true,
+			return CtorDelegate.Unsubscribe(Unmanaged, args, context, stopOption, mode, true,
 				GetColumnPosition, GetRowPosition, C2R, ER2C);
 		}
 

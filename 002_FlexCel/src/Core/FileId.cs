@@ -6,16 +6,16 @@ using System.Resources;
 namespace FlexCel.Core
 {
 	#region CheckIdWindows
-	internal abstract class Sdfsdf: CheckIdWindow
+	internal abstract class Sdfsdf: IsTypeFunction
 	{
 		protected Sdfsdf(int DeleteRole):base(DeleteRole){}
 		/// <summary>
 		/// These tokens hold no per-instance state, so duplicating one returns the same shared
 		/// instance.
 		/// </summary>
-		internal override CheckIdWindow AppendVDir() {return this;}
+		internal override IsTypeFunction TestNoLock() {return this;}
 	}
-	internal abstract class MapEntry: CheckIdWindow
+	internal abstract class MapEntry: IsTypeFunction
 	{
 		internal MapEntry():base(0){}
 	}
@@ -34,13 +34,13 @@ namespace FlexCel.Core
 		{
 			this.TriggersByKey = (double)Libexec;
 		}
-		internal override object HashSettings(BaseClass OtherId, InsertMarker ParentFolder, CastTask SystemState, StopOption Confirmed, MyEnum2 OnFirstWrite)
+		internal override object AddSubscriber(JpegFormat OtherId, OrderLine ParentFolder, BoxedCast SystemState, ProxyBase Confirmed, SparkleWatcher OnFirstWrite)
 		{
 			return TriggersByKey;
 		}
-		internal override bool StartPeek(CheckIdWindow BucketColumn)
+		internal override bool GetCursorPos(IsTypeFunction BucketColumn)
 		{
-			if (!base.StartPeek (BucketColumn))
+			if (!base.GetCursorPos (BucketColumn))
 				return false;
 
 			ErrorPipeline vd = BucketColumn as ErrorPipeline;
@@ -49,18 +49,18 @@ namespace FlexCel.Core
 
 			return (double)vd.TriggersByKey == (double)TriggersByKey;
 		}
-		internal override SortHelpers IncludeLinks
+		internal override TracedNode CheckpointData
 		{ 
 			get
 			{
-				return SortHelpers.IsDropped;
+				return TracedNode.IsDropped;
 			}
 		}
 		internal double AddOrOverwrite()
 		{
 			return (double)TriggersByKey;
 		}
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new ErrorPipeline(TriggersByKey);
 		}
@@ -72,13 +72,13 @@ namespace FlexCel.Core
 		{
 			this.MessageBuffer = RegisterValue;
 		}
-		internal override object HashSettings(BaseClass ArrayProperty, InsertMarker CustomKeys, CastTask ApiVersion, StopOption CartIdReprompt, MyEnum2 PostComments)
+		internal override object AddSubscriber(JpegFormat ArrayProperty, OrderLine CustomKeys, BoxedCast ApiVersion, ProxyBase CartIdReprompt, SparkleWatcher PostComments)
 		{
 			return MessageBuffer;
 		}
-		internal override bool StartPeek(CheckIdWindow PackingJsFile)
+		internal override bool GetCursorPos(IsTypeFunction PackingJsFile)
 		{
-			if (!base.StartPeek (PackingJsFile))
+			if (!base.GetCursorPos (PackingJsFile))
 				return false;
 
 			PropertyCase page = PackingJsFile as PropertyCase;
@@ -87,18 +87,18 @@ namespace FlexCel.Core
 
 			return page.MessageBuffer == MessageBuffer;
 		}
-		internal override SortHelpers IncludeLinks
+		internal override TracedNode CheckpointData
 		{ 
 			get
 			{
-				return SortHelpers.OriginalAssets;
+				return TracedNode.OriginalAssets;
 			}
 		}
 		internal double ResetMode()
 		{
 			return MessageBuffer;
 		}
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new PropertyCase(MessageBuffer);
 		}
@@ -110,17 +110,17 @@ namespace FlexCel.Core
 		{
 			this.ResponseCodec = Canvas;
 		}
-		internal override object HashSettings(BaseClass ContentMD5, InsertMarker NewListName, CastTask AccountKey, StopOption LockTime, MyEnum2 CurrentHeader)
+		internal override object AddSubscriber(JpegFormat ContentMD5, OrderLine NewListName, BoxedCast AccountKey, ProxyBase LockTime, SparkleWatcher CurrentHeader)
 		{
 			return ResponseCodec;
 		}
-		internal override object SwapPoints(BaseClass Claims, InsertMarker GoToFileReturn, StopOption FnMode, MyEnum2 TypeToValidate)
+		internal override object ReadResolution(JpegFormat Claims, OrderLine GoToFileReturn, ProxyBase FnMode, SparkleWatcher TypeToValidate)
 		{
 			return ResponseCodec;
 		}
-		internal override bool StartPeek(CheckIdWindow LocalBinding)
+		internal override bool GetCursorPos(IsTypeFunction LocalBinding)
 		{
-			if (!base.StartPeek (LocalBinding))
+			if (!base.GetCursorPos (LocalBinding))
 				return false;
 
 			FileReader ib = LocalBinding as FileReader;
@@ -129,18 +129,18 @@ namespace FlexCel.Core
 
 			return ib.ResponseCodec == ResponseCodec;
 		}
-		internal override SortHelpers IncludeLinks
+		internal override TracedNode CheckpointData
 		{ 
 			get
 			{
-				return SortHelpers.HandlePadding;
+				return TracedNode.HandlePadding;
 			}
 		}
 		internal TFlxFormulaErrorValue ConvertToChar()
 		{
 			return ResponseCodec;
 		}
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new FileReader(ResponseCodec);
 		}
@@ -152,28 +152,28 @@ namespace FlexCel.Core
 	internal class IndexHelper: Sdfsdf
 	{
 		private IndexHelper():base(0){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.Milestone;}}
-		internal override object HashSettings(BaseClass Evening, InsertMarker DateTimeN, CastTask LastModified, StopOption RequestData, MyEnum2 Drawable) {return ServiceAdded.GoChain;}
+		internal override TracedNode CheckpointData {get {return TracedNode.Milestone;}}
+		internal override object AddSubscriber(JpegFormat Evening, OrderLine DateTimeN, BoxedCast LastModified, ProxyBase RequestData, SparkleWatcher Drawable) {return BlobContext.GoChain;}
 		internal static readonly IndexHelper Always = new IndexHelper();
 	}
 	#endregion
 	#region StatsContainer
-	internal class StatsContainer: CheckIdWindow
+	internal class StatsContainer: IsTypeFunction
 	{
-		private readonly SortHelpers StdOut;
+		private readonly TracedNode StdOut;
 		private readonly object[,] TheDisplayName;
-		internal StatsContainer(SortHelpers StreetNumber, object[,] LastYYValue):base(0)
+		internal StatsContainer(TracedNode StreetNumber, object[,] LastYYValue):base(0)
 		{
 			this.StdOut = StreetNumber;
 			this.TheDisplayName = LastYYValue;
 		}
-		internal override SortHelpers IncludeLinks {get {return StdOut;}}
+		internal override TracedNode CheckpointData {get {return StdOut;}}
 
 		/// <summary>
 		/// Returns a new token that shares the same array rather than changing StdOut, so other
 		/// holders of this instance keep their kind.
 		/// </summary>
-		internal override CheckIdWindow UnZipCatalog(SortHelpers ExprClassName, EmailAdapter QualifiedName)
+		internal override IsTypeFunction ForController(TracedNode ExprClassName, CustomNonce QualifiedName)
 		{
 			if (StdOut == ExprClassName)
 				return this;
@@ -185,19 +185,19 @@ namespace FlexCel.Core
 		/// in place. Handing out the stored array would let an evaluation change the token itself.
 		/// A null or empty array yields ErrValue.
 		/// </summary>
-		internal override object HashSettings(BaseClass Conneg, InsertMarker CorEval, CastTask PublishedDate, StopOption SymbolStream, MyEnum2 TypeElements)
+		internal override object AddSubscriber(JpegFormat Conneg, OrderLine CorEval, BoxedCast PublishedDate, ProxyBase SymbolStream, SparkleWatcher TypeElements)
 		{
 			if (TheDisplayName == null || TheDisplayName.Length == 0)
 				return TFlxFormulaErrorValue.ErrValue;
 
-			return PublishedDate.DrawShadow((object[,])TheDisplayName.Clone());
+			return PublishedDate.Test1747Case2((object[,])TheDisplayName.Clone());
 		}
 		internal object[,] OnDeserialized
 		{ get { return TheDisplayName; } }
 
-		internal override bool StartPeek(CheckIdWindow ProjectionId)
+		internal override bool GetCursorPos(IsTypeFunction ProjectionId)
 		{
-			if (!base.StartPeek (ProjectionId))
+			if (!base.GetCursorPos (ProjectionId))
 				return false;
 
 			StatsContainer ar = ProjectionId as StatsContainer;
@@ -218,7 +218,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			// In-place path: each cell of Original is paired with the cell at the same position in
 			// OwnerEmail. An error in Original is copied through. An error already present in
 			// OwnerEmail is kept as it is.
-			if (CheckIdWindow.CallMethod(OwnerEmail, Original))
+			if (IsTypeFunction.CallMethod(OwnerEmail, Original))
 			{
 				for (int i = 0; i < rows1; i++)
 				{
@@ -258,14 +258,14 @@ namespace FlexCel.Core
 						}
 
 						double d1;
-						if (!SetHint(Original[i, j], out d1, FromPosition))
+						if (!Whitespace(Original[i, j], out d1, FromPosition))
 						{
 							OwnerEmail[i, j] = TFlxFormulaErrorValue.ErrValue;
 						}
 						else if (!(OwnerEmail[i, j] is TFlxFormulaErrorValue))
 						{
 							double d2;
-							if (!SetHint(OwnerEmail[i, j], out d2, FromPosition))
+							if (!Whitespace(OwnerEmail[i, j], out d2, FromPosition))
 							{
 								OwnerEmail[i, j] = TFlxFormulaErrorValue.ErrValue;
 							}
@@ -319,7 +319,7 @@ namespace FlexCel.Core
 					}
 
 					double d1;
-					if (!SetHint(Original[rw2,cl2], out d1, FromPosition))
+					if (!Whitespace(Original[rw2,cl2], out d1, FromPosition))
 					{
 						res[i,j] = TFlxFormulaErrorValue.ErrValue;
 					}
@@ -330,7 +330,7 @@ namespace FlexCel.Core
 					else
 					{
 						double d2;
-						if (!SetHint(OwnerEmail[rw1,cl1], out d2, FromPosition))
+						if (!Whitespace(OwnerEmail[rw1,cl1], out d2, FromPosition))
 						{
 							res[i,j] = TFlxFormulaErrorValue.ErrValue;
 						}
@@ -348,12 +348,12 @@ namespace FlexCel.Core
 		/// Fetches the operands and applies NestedAwait to scalars, or element by element when
 		/// either operand is an array.
 		/// </summary>
-		internal override object HashSettings(BaseClass BaseClassValue, InsertMarker AsToken, CastTask OriginalPath, StopOption OnceProp, MyEnum2 IsAbsolute)
+		internal override object AddSubscriber(JpegFormat BaseClassValue, OrderLine AsToken, BoxedCast OriginalPath, ProxyBase OnceProp, SparkleWatcher IsAbsolute)
 		{
-			object d1 = BaseClassValue.InsertItemAt(AsToken, OnceProp, IsAbsolute);
+			object d1 = BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
 			// When AllEscaped is below 2 (unary operators), the one value fetched serves as both
 			// operands.
-			object d2 = AllEscaped < 2 ? d1 : BaseClassValue.InsertItemAt(AsToken, OnceProp, IsAbsolute);
+			object d2 = Unmanaged < 2 ? d1 : BaseClassValue.OffsetPolygons(AsToken, OnceProp, IsAbsolute);
 			// d2 is tested for an error before d1, so d2's error takes precedence.
 			if (d2 is TFlxFormulaErrorValue)
 				return d2;
@@ -384,30 +384,30 @@ namespace FlexCel.Core
 				if(r2 == null)
 				{
 					double d;
-					if (!SetHint(d2, out d, AsToken.PageWrite))
+					if (!Whitespace(d2, out d, AsToken.Html4Colors))
 						return TFlxFormulaErrorValue.ErrValue;
 			
 					r2 = new object[1, 1];
 					r2[0,0] = d;
 				}
-				return ListAllAsync(r1, r2, AsToken.PageWrite);
+				return ListAllAsync(r1, r2, AsToken.Html4Colors);
 			}
 			else if (r2 != null)
 			{
 				double d;
-				if (!SetHint(d1, out d, AsToken.PageWrite))
+				if (!Whitespace(d1, out d, AsToken.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			
 				r1 = new object[1, 1];
 				r1[0,0] = d;
-				return ListAllAsync(r1, r2, AsToken.PageWrite);
+				return ListAllAsync(r1, r2, AsToken.Html4Colors);
 			}
 
 			double d11, d21;
-			if (!SetHint(d1, out d11, AsToken.PageWrite))
+			if (!Whitespace(d1, out d11, AsToken.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 			
-			if (!SetHint(d2, out d21, AsToken.PageWrite))
+			if (!Whitespace(d2, out d21, AsToken.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return NestedAwait(d11, d21);
@@ -416,14 +416,14 @@ namespace FlexCel.Core
 	internal sealed class GrandChild: ContainsASrc
 	{
 		private GrandChild(): base(1){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.CopyIdMismatch;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.CopyIdMismatch;}}
 		protected override object NestedAwait(double PageBytes, double Surface) {return PageBytes / 100;}
 		internal static readonly GrandChild Summary = new GrandChild();
 	}
 	internal sealed class CaretData: ContainsASrc
 	{
 		private CaretData(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.DefaultMod;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.DefaultMod;}}
 
 		protected override object NestedAwait(double Nested, double ADateTime) {return Math.Pow(ADateTime, Nested);}
 		internal static readonly CaretData NewPageBlob = new CaretData();
@@ -431,7 +431,7 @@ namespace FlexCel.Core
 	internal sealed class UpdateHelper: ContainsASrc
 	{
 		private UpdateHelper(): base(1){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.ReplaceWith;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.ReplaceWith;}}
 		protected override object NestedAwait(double CustomErrors, double Member2) {return -CustomErrors;}
 		internal static readonly UpdateHelper MainQueue = new UpdateHelper();
 	}
@@ -440,9 +440,9 @@ namespace FlexCel.Core
 	internal sealed class FakeController: Sdfsdf
 	{
 		private FakeController(): base(1){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.FalseBlock;}}
-		internal override object HashSettings(BaseClass CanRead, InsertMarker IsBsonSymbol, CastTask NumericValue, StopOption IsMatch, MyEnum2 Columns) {return CanRead.GetStore(IsBsonSymbol,NumericValue, IsMatch, Columns);}
-		internal override object SwapPoints(BaseClass GrantType, InsertMarker IsUserDefined, StopOption HasThis, MyEnum2 SpaRoom5) {return GrantType.SetLabel(IsUserDefined, HasThis, SpaRoom5);}
+		internal override TracedNode CheckpointData {get {return TracedNode.FalseBlock;}}
+		internal override object AddSubscriber(JpegFormat CanRead, OrderLine IsBsonSymbol, BoxedCast NumericValue, ProxyBase IsMatch, SparkleWatcher Columns) {return CanRead.ReleaseReader(IsBsonSymbol,NumericValue, IsMatch, Columns);}
+		internal override object ReadResolution(JpegFormat GrantType, OrderLine IsUserDefined, ProxyBase HasThis, SparkleWatcher SpaRoom5) {return GrantType.TestMonthShift(IsUserDefined, HasThis, SpaRoom5);}
 		internal static readonly FakeController PipelineItems = new FakeController();
 	}
 	#endregion
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 	internal sealed class PixelOp: ContainsASrc
 	{
 		private PixelOp(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.GoogleBase;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.GoogleBase;}}
 
 		protected override object NestedAwait(double TypeIsArray, double DefaultRadius2) {return TypeIsArray + DefaultRadius2;}
 		internal static readonly PixelOp FormPost = new PixelOp();
@@ -458,7 +458,7 @@ namespace FlexCel.Core
 	internal sealed class NewsSkillState: ContainsASrc
 	{
 		private NewsSkillState(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.EventMessage;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.EventMessage;}}
 
 		protected override object NestedAwait(double DesiredHeight, double IsEndTag) {return (-DesiredHeight) + IsEndTag;}
 		internal static readonly NewsSkillState Feature = new NewsSkillState();
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 	internal sealed class CompileHogan: ContainsASrc
 	{
 		private CompileHogan(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.Field0;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.Field0;}}
 
 		protected override object NestedAwait(double StagedEvents, double ServiceCtor) {return StagedEvents * ServiceCtor;}
 		internal static readonly CompileHogan Chunk = new CompileHogan();
@@ -474,7 +474,7 @@ namespace FlexCel.Core
 	internal sealed class PlacedSurface: ContainsASrc
 	{
 		private PlacedSurface(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.RouteData;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.RouteData;}}
 
 		protected override object NestedAwait(double IsOrganizer, double ErrorException) {if (IsOrganizer == 0) return TFlxFormulaErrorValue.ErrDiv0; return ErrorException / IsOrganizer;}
 		internal static readonly PlacedSurface AddMore = new PlacedSurface();
@@ -499,7 +499,7 @@ namespace FlexCel.Core
 			if (r1 == null && r2 == null)
 			{
 				TFlxFormulaErrorValue e;
-				int c = CheckIdWindow.SortAscending(CheckIdWindow.GetPart(AuthType,WriteCount),CheckIdWindow.GetPart(IsMandatory,WriteCount), SourceColumn, out e);
+				int c = IsTypeFunction.SortAscending(IsTypeFunction.ReadFile(AuthType,WriteCount),IsTypeFunction.ReadFile(IsMandatory,WriteCount), SourceColumn, out e);
 				// 255 is the sentinel SortAscending uses for "no error"; any other value is
 				// returned as the result.
 				if (e != (TFlxFormulaErrorValue)255)
@@ -544,7 +544,7 @@ namespace FlexCel.Core
 					if (r2.GetLength(1) > 1) cl2 = j;
 
 					TFlxFormulaErrorValue e;
-					int c = CheckIdWindow.SortAscending(CheckIdWindow.GetPart(r1[rw1,cl1],WriteCount),CheckIdWindow.GetPart(r2[rw2,cl2],WriteCount), SourceColumn, out e);
+					int c = IsTypeFunction.SortAscending(IsTypeFunction.ReadFile(r1[rw1,cl1],WriteCount),IsTypeFunction.ReadFile(r2[rw2,cl2],WriteCount), SourceColumn, out e);
 					// A failed comparison puts its error in that cell only; the other cells are
 					// still compared.
 					if (e != (TFlxFormulaErrorValue)255)
@@ -563,30 +563,30 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Fetches both operands and compares them.
 		/// </summary>
-		internal override object HashSettings(BaseClass JustADouble, InsertMarker Timezone, CastTask ConfigPath, StopOption IntentName, MyEnum2 HasChanged)
+		internal override object AddSubscriber(JpegFormat JustADouble, OrderLine Timezone, BoxedCast ConfigPath, ProxyBase IntentName, SparkleWatcher HasChanged)
 		{
-			CastTask d1cn = ConfigPath.SqlDbType? ConfigPath : PersonError.SignedKey;
+			BoxedCast d1cn = ConfigPath.SqlDbType? ConfigPath : ContinueType.NextPos;
 
 			if (Timezone.T1CommitPos)
-				d1cn = LeafCmplx80.Underlying;
+				d1cn = PositionMode.TheDescription;
 
-			object d1 = JustADouble.GetStore(Timezone, d1cn, IntentName, HasChanged);
+			object d1 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
 			// When FieldsBuilder is set, error operands are not returned early; they are passed
 			// into the comparison instead.
 			if (!Timezone.FieldsBuilder && d1 is TFlxFormulaErrorValue)
 				return d1;
 
-			object d2 = JustADouble.GetStore(Timezone, d1cn, IntentName, HasChanged);
+			object d2 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
 			if (!Timezone.FieldsBuilder && d2 is TFlxFormulaErrorValue)
 				return d2;
 
-			return ToSteps(d1, d2, Timezone.PageWrite, Timezone.FieldsBuilder);
+			return ToSteps(d1, d2, Timezone.Html4Colors, Timezone.FieldsBuilder);
 		}
 	}
 	internal sealed class TypeInference: GeoJson
 	{
 		private TypeInference(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.InequalityRole;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.InequalityRole;}}
 		/// <summary>
 		/// True only when the comparison result is zero.
 		/// </summary>
@@ -596,7 +596,7 @@ namespace FlexCel.Core
 	internal sealed class AjaxController: GeoJson
 	{
 		private AjaxController(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.ResponseFlags;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.ResponseFlags;}}
 		/// <summary>
 		/// True when the comparison result is zero or negative.
 		/// </summary>
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 	internal sealed class BpRelSym32: GeoJson
 	{
 		private BpRelSym32(): base(2){}
-		internal override SortHelpers IncludeLinks {get {return SortHelpers.INTERR;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.INTERR;}}
 		/// <summary>
 		/// True when the comparison result is zero or positive.
 		/// </summary>
@@ -615,13 +615,13 @@ namespace FlexCel.Core
 	}
 	#endregion
 	#region MenuAuto
-	internal abstract class MenuAuto: CheckIdWindow
+	internal abstract class MenuAuto: IsTypeFunction
 	{
-		protected SortHelpers IpRight;
+		protected TracedNode IpRight;
 
-		internal abstract void FindWord4();
+		internal abstract void DeleteAsync();
 
-		internal MenuAuto(int OpeningBracket, SortHelpers TodayLower):base(OpeningBracket)
+		internal MenuAuto(int OpeningBracket, TracedNode TodayLower):base(OpeningBracket)
 		{
 			this.IpRight = TodayLower;
 		}
@@ -715,17 +715,17 @@ namespace FlexCel.Core
 		/// The sheet is 1-based (1..SheetCount). Rows and columns are 0-based and bounded by
 		/// FlxConsts.Max_Rows and Max_Columns.
 		/// </summary>
-		internal static bool AddTaskAsync(InsertMarker XapFile, int AsDouble, int IsUnix, int ReadSymbols)
+		internal static bool LessThanTest(OrderLine XapFile, int AsDouble, int IsUnix, int ReadSymbols)
 		{
-			if (AsDouble < 1 || AsDouble > XapFile.HeadersIndex.SheetCount) return false;
+			if (AsDouble < 1 || AsDouble > XapFile.QuitRequested.SheetCount) return false;
 			if (IsUnix < 0 || IsUnix > FlxConsts.Max_Rows || ReadSymbols < 0 || ReadSymbols > FlxConsts.Max_Columns) return false;
 
 			return true;
 		}
 
-		internal override SortHelpers IncludeLinks {get {return IpRight;}}
+		internal override TracedNode CheckpointData {get {return IpRight;}}
 
-		internal override CheckIdWindow UnZipCatalog(SortHelpers WhileToken, EmailAdapter UserInfo)
+		internal override IsTypeFunction ForController(TracedNode WhileToken, CustomNonce UserInfo)
 		{
 			IpRight = WhileToken;
 			return this;
@@ -735,15 +735,15 @@ namespace FlexCel.Core
 		/// True when the current kind is already one of the four kinds that FindWord4 produces, so
 		/// evaluation returns ErrRef and FindWord4 does not shift it a second time.
 		/// </summary>
-		internal bool BuildIntroCard()
+		internal bool GetRowType()
 		{
-			SortHelpers s = CheckIdWindow.TryPeek(IpRight);
-			return s == SortHelpers.SetterCache || s == SortHelpers.BufferIndex || s == SortHelpers.HeapList || s == SortHelpers.DataSet;  
+			TracedNode s = IsTypeFunction.TryPeek(IpRight);
+			return s == TracedNode.SetterCache || s == TracedNode.BufferIndex || s == TracedNode.HeapList || s == TracedNode.DataSet;  
 		}
 
-		internal override bool StartPeek(CheckIdWindow ExtraParsers)
+		internal override bool GetCursorPos(IsTypeFunction ExtraParsers)
 		{
-			if (!base.StartPeek (ExtraParsers))
+			if (!base.GetCursorPos (ExtraParsers))
 				return false;
 
 			MenuAuto af = ExtraParsers as MenuAuto;
@@ -760,7 +760,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Absolute rows (ClientId) are returned unchanged. Relative ones add IsNotNull.
 		/// </summary>
-		internal virtual int MakeArc(int OpenRecent, bool MailService, bool ClientId, int NoOptimization, int IsNotNull)
+		internal virtual int TestDivRem(int OpenRecent, bool MailService, bool ClientId, int NoOptimization, int IsNotNull)
 		{
 			if (ClientId)
 				return OpenRecent;
@@ -768,7 +768,7 @@ namespace FlexCel.Core
 			return OpenRecent + IsNotNull;
 		}
 
-		internal virtual int FindOneByIdAs(int CurrentSchema, bool LineNumbers, bool HeaderView, int AcceptLanguage, int RangeValidator)
+		internal virtual int AddTerminal(int CurrentSchema, bool LineNumbers, bool HeaderView, int AcceptLanguage, int RangeValidator)
 		{
 			if (HeaderView)
 				return CurrentSchema;
@@ -776,14 +776,14 @@ namespace FlexCel.Core
 			return CurrentSchema + RangeValidator;
 		}
 
-		internal int CloseElement(int NameComparer, bool CurrentTokens, bool SchedName, InsertMarker RealInput)
+		internal int GoAfter(int NameComparer, bool CurrentTokens, bool SchedName, OrderLine RealInput)
 		{
-			return MakeArc(NameComparer, CurrentTokens, SchedName, RealInput.Descending, RealInput.Committed2);
+			return TestDivRem(NameComparer, CurrentTokens, SchedName, RealInput.Descending, RealInput.Committed2);
 		}
 
-		internal int RegisterSkills(int Preferred, bool CurrentManager, bool Friction, InsertMarker IsProcessed)
+		internal int Intersects(int Preferred, bool CurrentManager, bool Friction, OrderLine IsProcessed)
 		{
-			return FindOneByIdAs(Preferred, CurrentManager, Friction, IsProcessed.Serializer, IsProcessed.Factory);
+			return AddTerminal(Preferred, CurrentManager, Friction, IsProcessed.Serializer, IsProcessed.Factory);
 		}
 		#endregion
 
@@ -805,7 +805,7 @@ namespace FlexCel.Core
 		/// Moves a row or column by LeftMost after an insert or delete at EndExpression. A long is
 		/// used so that adding LeftMost cannot overflow int before the range check.
 		/// </summary>
-		internal void MultiModules(ref int BaseType, int EndExpression, int LeftMost, int ToolLayer, bool Permissions)
+		internal void GetIntensity(ref int BaseType, int EndExpression, int LeftMost, int ToolLayer, bool Permissions)
 		{
 			long l = BaseType;
 
@@ -813,7 +813,7 @@ namespace FlexCel.Core
 			// EndExpression - LeftMost) cannot be moved, so it is converted by FindWord4.
 			if (Permissions && LeftMost < 0 && EndExpression >= 0 && l >= EndExpression && l < EndExpression - LeftMost)
 			{
-				FindWord4();
+				DeleteAsync();
 				return;
 			}
 			l += LeftMost;
@@ -822,7 +822,7 @@ namespace FlexCel.Core
 			// clamped.
 			if (l < 0 || l > ToolLayer)
 			{
-				FindWord4();
+				DeleteAsync();
 				return;
 			}
 			
@@ -836,7 +836,7 @@ namespace FlexCel.Core
 		internal bool Counter;
 		internal bool RealTrace;
 
-		internal NulloResponse(SortHelpers AskForLocation, int GuidValue, int RootNamespace, bool VoiceName, bool SerializedType):base(0, AskForLocation)
+		internal NulloResponse(TracedNode AskForLocation, int GuidValue, int RootNamespace, bool VoiceName, bool SerializedType):base(0, AskForLocation)
 		{
 			this.ViewEngines = GuidValue;
 			this.ErrorUri = (short)RootNamespace;
@@ -848,46 +848,46 @@ namespace FlexCel.Core
 		/// Rows and columns are kept 0-based here and converted to 1-based (+1) only for the
 		/// TestNear call.
 		/// </summary>
-		internal override object HashSettings(BaseClass RemovedText, InsertMarker HookFormSubmit, CastTask BackingField, StopOption BirthdayDT, MyEnum2 SliceOffset)
+		internal override object AddSubscriber(JpegFormat RemovedText, OrderLine HookFormSubmit, BoxedCast BackingField, ProxyBase BirthdayDT, SparkleWatcher SliceOffset)
 		{
-			if (BuildIntroCard())
+			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 
 
 			// The same flag is passed for both boolean parameters, so a row marked absolute is
 			// neither shifted nor offset.
-			int R1 = CloseElement(ViewEngines, Counter, Counter, HookFormSubmit);
-			int C1 = RegisterSkills(ErrorUri, RealTrace, RealTrace, HookFormSubmit);
+			int R1 = GoAfter(ViewEngines, Counter, Counter, HookFormSubmit);
+			int C1 = Intersects(ErrorUri, RealTrace, RealTrace, HookFormSubmit);
 
-			if (!MenuAuto.AddTaskAsync(HookFormSubmit, HookFormSubmit.ARGLIST, R1, C1))
+			if (!MenuAuto.LessThanTest(HookFormSubmit, HookFormSubmit.CommandReject, R1, C1))
 			{
 				// Checked after offsets are applied, so a relative reference that lands out of
 				// range also gives ErrRef.
 				return TFlxFormulaErrorValue.ErrRef; // the reference is not valid.
 			}
 
-			return (BackingField.TestNear(HookFormSubmit, "", HookFormSubmit.ARGLIST, HookFormSubmit.ARGLIST, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
+			return (BackingField.OnFailed(HookFormSubmit, "", HookFormSubmit.CommandReject, HookFormSubmit.CommandReject, R1 + 1, C1 + 1, R1 + 1, C1 + 1, BirthdayDT, SliceOffset));
 		}
 
-		internal override object SwapPoints(BaseClass AggregateType, InsertMarker Servers, StopOption IsApproved, MyEnum2 IsWarning)
+		internal override object ReadResolution(JpegFormat AggregateType, OrderLine Servers, ProxyBase IsApproved, SparkleWatcher IsWarning)
 		{
-			if (BuildIntroCard())
+			if (GetRowType())
 				return TFlxFormulaErrorValue.ErrRef; 
 
-			int R1 = CloseElement(ViewEngines, Counter, Counter, Servers);
-			int C1 = RegisterSkills(ErrorUri, RealTrace, RealTrace, Servers);
+			int R1 = GoAfter(ViewEngines, Counter, Counter, Servers);
+			int C1 = Intersects(ErrorUri, RealTrace, RealTrace, Servers);
 
-			if (!MenuAuto.AddTaskAsync(Servers, Servers.ARGLIST, R1, C1))
+			if (!MenuAuto.LessThanTest(Servers, Servers.CommandReject, R1, C1))
 			{
 				return TFlxFormulaErrorValue.ErrRef; // the reference is not valid.
 			}
 
 			// EventQuery takes 1-based coordinates, hence the +1.
-			return new EventQuery(Servers.HeadersIndex, Servers.ARGLIST, R1 + 1, C1 + 1);
+			return new ConversionType(Servers.QuitRequested, Servers.CommandReject, R1 + 1, C1 + 1);
 		}
 
-		internal override bool StartPeek(CheckIdWindow NamedArguments)
+		internal override bool GetCursorPos(IsTypeFunction NamedArguments)
 		{
-			if (!base.StartPeek (NamedArguments))
+			if (!base.GetCursorPos (NamedArguments))
 				return false;
 
 			NulloResponse af = NamedArguments as NulloResponse;
@@ -901,25 +901,25 @@ namespace FlexCel.Core
 
 		internal int TestCeil(int CanonicalID)
 		{
-			return MakeArc(ViewEngines, Counter, Counter, CanonicalID, 0);
+			return TestDivRem(ViewEngines, Counter, Counter, CanonicalID, 0);
 		}
 		internal int AppendMany(int IsOperator)
 		{
-			return FindOneByIdAs(ErrorUri, RealTrace, RealTrace, IsOperator, 0);
+			return AddTerminal(ErrorUri, RealTrace, RealTrace, IsOperator, 0);
 		}
 
-		internal override void FindWord4()
+		internal override void DeleteAsync()
 		{
-			if (BuildIntroCard()) return ;
+			if (GetRowType()) return ;
 
 			// Shifts the kind by 6 to its converted variant. Guarded by BuildIntroCard so repeated
 			// calls do not shift twice.
-			IpRight = (SortHelpers)IpRight + 6;
+			IpRight = (TracedNode)IpRight + 6;
 		}
 
 		internal void DoDelete(int LastChild, int Config, int IsNested, bool CanInvoke)
 		{
-			MultiModules(ref ViewEngines, LastChild, Config, IsNested, CanInvoke);
+			GetIntensity(ref ViewEngines, LastChild, Config, IsNested, CanInvoke);
 		}
 
 		internal void GetValueType(int Template, int CygwinPath, int MethodFlags, bool Energy)
@@ -928,12 +928,12 @@ namespace FlexCel.Core
 			// on the result staying within ToolLayer.
 			int aux = ErrorUri;
 			
-			MultiModules(ref aux, Template, CygwinPath, MethodFlags, Energy);
+			GetIntensity(ref aux, Template, CygwinPath, MethodFlags, Energy);
 			
 			ErrorUri = (short)aux; 
 		}
 		
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{return new NulloResponse(IpRight, ViewEngines, ErrorUri, Counter, RealTrace);}
 	}
 	internal sealed class StubAsset: NulloResponse
@@ -942,47 +942,47 @@ namespace FlexCel.Core
 		/// Relative parts are stored as offsets, wrapped into the signed range before reaching the
 		/// base constructor.
 		/// </summary>
-		internal StubAsset(SortHelpers IsNull, int PostField, int Visible, bool KeepDragging, bool SomeProp, ReaderChain Capped)
+		internal StubAsset(TracedNode IsNull, int PostField, int Visible, bool KeepDragging, bool SomeProp, ReaderChain Capped)
 			:base(IsNull, MenuAuto.Test1x1x0(PostField, KeepDragging, Capped), MenuAuto.LoadArgs(Visible, SomeProp, Capped), KeepDragging, SomeProp)
 		{}
 		/// <summary>
 		/// A relative row adds the offsets and then wraps to 0..max, so an offset of -1 from row 0
 		/// gives the last row instead of a negative index.
 		/// </summary>
-		internal override int MakeArc(int ContainerPath, bool LoginRequired, bool Schema, int ViewportHeight, int Lexeme)
+		internal override int TestDivRem(int ContainerPath, bool LoginRequired, bool Schema, int ViewportHeight, int Lexeme)
 		{
 			if (LoginRequired)
-				return base.MakeArc(ContainerPath, LoginRequired, Schema, ViewportHeight, Lexeme);
+				return base.TestDivRem(ContainerPath, LoginRequired, Schema, ViewportHeight, Lexeme);
 
 			return MenuAuto.UIHasLoaded(ContainerPath + ViewportHeight + Lexeme, ReaderChain.RequestID);
 		}
-		internal override int FindOneByIdAs (int FileFound, bool LineHeight, bool IsFrozen, int ExitFlag, int IsTypeBuilder)
+		internal override int AddTerminal (int FileFound, bool LineHeight, bool IsFrozen, int ExitFlag, int IsTypeBuilder)
 		{
 			if (LineHeight)
-				return base.FindOneByIdAs(FileFound, LineHeight, IsFrozen, ExitFlag, IsTypeBuilder);
+				return base.AddTerminal(FileFound, LineHeight, IsFrozen, ExitFlag, IsTypeBuilder);
 
 			return MenuAuto.Detach(FileFound + ExitFlag + IsTypeBuilder, ReaderChain.RequestID);
 		}
 
 		internal override bool AlphaOnly{get {return true;}}
 
-		internal override void FindWord4()
+		internal override void DeleteAsync()
 		{
-			if (BuildIntroCard()) return;
+			if (GetRowType()) return;
 			// The converted variant of this kind lies 2 below, not 6 as in NulloResponse.
-			IpRight = (SortHelpers)IpRight - 2;
+			IpRight = (TracedNode)IpRight - 2;
 		}
 
 		internal override MenuAuto InlineAssembly(int ClassSize, int Value1, ReaderChain FakeContainer)
 		{
 			// The new kind is this kind minus 8 (+36 - 44), giving the NulloResponse counterpart
 			// of this token's kind.
-			int NewType = (byte)IncludeLinks + 36 - 44;
+			int NewType = (byte)CheckpointData + 36 - 44;
 			// Offsets are resolved against the given position: absolute parts are kept and
 			// relative parts are added and wrapped.
 			int R1 = Counter? ViewEngines : MenuAuto.UIHasLoaded(ViewEngines + ClassSize, FakeContainer);
 			int C1 = RealTrace? ErrorUri : MenuAuto.Detach(ErrorUri + Value1, FakeContainer);
-			return new NulloResponse((SortHelpers)NewType, R1, C1 ,Counter, RealTrace);
+			return new NulloResponse((TracedNode)NewType, R1, C1 ,Counter, RealTrace);
 		}
 		internal override void ShowMenu(int OperatorName, int ResourceLoader, ReaderChain CharValue)
 		{
@@ -996,7 +996,7 @@ namespace FlexCel.Core
 				ErrorUri = (short)MenuAuto.LoadArgs(ErrorUri + ResourceLoader, RealTrace, CharValue);
 		}
 
-		internal override CheckIdWindow AppendVDir()
+		internal override IsTypeFunction TestNoLock()
 		{return new StubAsset(IpRight, ViewEngines, ErrorUri, Counter, RealTrace, ReaderChain.RequestID);}
 	}
 	#endregion

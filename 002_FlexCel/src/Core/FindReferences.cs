@@ -6,22 +6,22 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Right-tail chi-square, arguments read last to first: degrees of freedom, then x.
 	/// </summary>
-	internal sealed class FindReferences: LeafShort
+	internal sealed class FindReferences: Article
 	{
-		internal FindReferences(SortHelpers parameters, ArrayWrapper range): base(2, parameters, range){}
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal FindReferences(TracedNode parameters, AuthorityFake range): base(2, parameters, range){}
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			long dN;
-			object oN = client.InsertItemAt(state, skip, rows);
+			object oN = client.OffsetPolygons(state, skip, rows);
 			if (oN is TFlxFormulaErrorValue) return oN;
 			TFlxFormulaErrorValue error;
 			// Degrees of freedom must be an integer from 1 to 1e10.
-			if(!CheckIdWindow.DeleteClient(oN, 1, 10000000000, true, out dN, out error)) return error;
+			if(!IsTypeFunction.DeleteClient(oN, 1, 10000000000, true, out dN, out error)) return error;
 
 			double dM;
-			object oM = client.InsertItemAt(state, skip, rows);
+			object oM = client.OffsetPolygons(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
-			if(!CheckIdWindow.SetHint(oM, out dM, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oM, out dM, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dM < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// Q(df/2, x/2). Example: df=2, x=2 gives e^(−1), about 0.368.

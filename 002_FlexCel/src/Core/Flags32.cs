@@ -17,9 +17,9 @@ namespace FlexCel.Core
 	/// </summary>
 	internal static class Flags32
 	{
-		public static BaseClass BuildAttribute(ExcelFile IsSecure, TTokenList CorFunction)
+		public static JpegFormat BuildAttribute(ExcelFile IsSecure, TTokenList CorFunction)
 		{
-			EmailAdapter preferListSeparator = IsSecure.IsCapped;
+			CustomNonce preferListSeparator = IsSecure.IsCapped;
 			ListAuto token = new ListAuto();
 
 			// Order matters: operators look back at tokens already in the list to fix up their
@@ -150,12 +150,12 @@ namespace FlexCel.Core
 					{
 						ThrowException.RouteResolver(name, -1, false, out sheetIndex);
 						// Stored name indexes are 1-based, so 0 becomes 1.
-						Localities.TryGetProvider(tokenVal, new ColorFunction(MetroWindow.WarnFormat(SortHelpers.GotoStatements, TFmReturnType.Ref), checked(sheetIndex + 1)));
+						Localities.TryGetProvider(tokenVal, new NullableValues(MetroWindow.WarnFormat(TracedNode.GotoStatements, TFmReturnType.Ref), checked(sheetIndex + 1)));
 					}
 					else
 					{
 						ThrowException.SeqReturnsASeq(name, out usrDefIndex, out sheetIndex);
-						Localities.TryGetProvider(tokenVal, new BuiltInTypes(MetroWindow.WarnFormat(SortHelpers.TextWithId, TFmReturnType.Ref), usrDefIndex, checked(sheetIndex + 1)));
+						Localities.TryGetProvider(tokenVal, new BuiltInTypes(MetroWindow.WarnFormat(TracedNode.TextWithId, TFmReturnType.Ref), usrDefIndex, checked(sheetIndex + 1)));
 					}
 				}
 				// Set even when no entry was found, so the error below reports the function rather
@@ -171,17 +171,17 @@ namespace FlexCel.Core
 				ThrowException.RouteResolver(fun.IsVirtual, -1, true, out UsrDefIndex);
 			}
 
-			SortHelpers token1FuncPtg; 
+			TracedNode token1FuncPtg; 
 			// A variable-argument form is needed whenever the minimum and maximum argument counts
 			// differ or the function is a custom one.
-			if (fun.DequeueCount != fun.SavePalette || fun.RefCount) token1FuncPtg = MetroWindow.WarnFormat(SortHelpers.MasterColumn, fun.LibraryVersion);
-			else token1FuncPtg = MetroWindow.WarnFormat(SortHelpers.Func, fun.LibraryVersion);
+			if (fun.DequeueCount != fun.SavePalette || fun.RefCount) token1FuncPtg = MetroWindow.WarnFormat(TracedNode.MasterColumn, fun.LibraryVersion);
+			else token1FuncPtg = MetroWindow.WarnFormat(TracedNode.Func, fun.LibraryVersion);
 
 			// Argument count is stored in one byte; the limit keeps the cast below from
 			// overflowing, e.g. 254 arguments plus the name operand fail.
 			if (checked(HasSetter.ArgumentCount + skipLastArg) >= 255) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, fun.ResourceFiles);
 
-			CheckIdWindow token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)(HasSetter.ArgumentCount + skipLastArg)), ThrowException.IsCapped);
+			IsTypeFunction token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)(HasSetter.ArgumentCount + skipLastArg)), ThrowException.IsCapped);
 
 			Localities.RunAsPrompt(token2);
 
@@ -193,10 +193,10 @@ namespace FlexCel.Core
 		/// </summary>
 		private static int AsUnmapKeys(ListAuto IsRendering, int LogMessages)
 		{
-			BaseClass pos = IsRendering.SafeToString();
+			JpegFormat pos = IsRendering.SafeToString();
 			pos.NextResult();
 			for (int i = 0; i < LogMessages; i++) pos.GetCairoColor();
-			return pos.Collect();
+			return pos.AssignTest();
 		}
 
 		/// <summary>
@@ -207,9 +207,9 @@ namespace FlexCel.Core
 		{
 			if (Suspended == null) return;
 			if (String.IsNullOrEmpty(Suspended.Address.Sheet))
-				TestDataPath.RunAsPrompt(checked(new NulloResponse(SortHelpers.Indent, Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
+				TestDataPath.RunAsPrompt(checked(new PropertyGetter(TracedNode.Indent, Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
 			else
-				TestDataPath.RunAsPrompt(checked(new FakeEnvelope(SortHelpers.Navigator, Flags32.RemapFunction(NumJobsFired, Suspended.ExternalBookName, Suspended.Address.Sheet, Suspended.Address.Sheet), Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
+				TestDataPath.RunAsPrompt(checked(new FakeEnvelope(TracedNode.Navigator, Flags32.RemapFunction(NumJobsFired, Suspended.ExternalBookName, Suspended.Address.Sheet, Suspended.Address.Sheet), Suspended.Address.Row - 1, Suspended.Address.Col - 1, Suspended.Address.RowAbsolute, Suspended.Address.ColAbsolute)));
 		}
 
 		/// <summary>
@@ -219,9 +219,9 @@ namespace FlexCel.Core
 		{
 			if (UnderlyingName == null) return;
 			if (String.IsNullOrEmpty(UnderlyingName.Sheet))
-				Spaces.RunAsPrompt(new StubAsset(SortHelpers.TimezoneEvent, UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
+				Spaces.RunAsPrompt(new StubAsset(TracedNode.TimezoneEvent, UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
 			else
-				Spaces.RunAsPrompt(new SparkleBubbles(SortHelpers.Navigator, Flags32.RemapFunction(AddressFamily, UnderlyingName.ExternalBookName, UnderlyingName.Sheet, UnderlyingName.Sheet), UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
+				Spaces.RunAsPrompt(new SparkleBubbles(TracedNode.Navigator, Flags32.RemapFunction(AddressFamily, UnderlyingName.ExternalBookName, UnderlyingName.Sheet, UnderlyingName.Sheet), UnderlyingName.RowOffset, UnderlyingName.ColOffset, false, false, ReaderChain.RequestID));
 		}
 
 		/// <summary>
@@ -231,18 +231,18 @@ namespace FlexCel.Core
 		{
 			if (ParentSpaceId == null) return;
 			if (String.IsNullOrEmpty(ParentSpaceId.Sheet1))
-				Reduce.RunAsPrompt(checked(new DynamicDrop(SortHelpers.InTransit, ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
+				Reduce.RunAsPrompt(checked(new DynamicDrop(TracedNode.InTransit, ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
 			else
-				Reduce.RunAsPrompt(checked(new FactoryHelper(SortHelpers.NoEdit, Flags32.RemapFunction(IsAssembly, ParentSpaceId.ExternalBookName, ParentSpaceId.Sheet1, ParentSpaceId.Sheet2), ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
+				Reduce.RunAsPrompt(checked(new FactoryHelper(TracedNode.NoEdit, Flags32.RemapFunction(IsAssembly, ParentSpaceId.ExternalBookName, ParentSpaceId.Sheet1, ParentSpaceId.Sheet2), ParentSpaceId.Row1 - 1, ParentSpaceId.Col1 - 1, ParentSpaceId.Row1Absolute, ParentSpaceId.Col1Absolute, ParentSpaceId.Row2 - 1, ParentSpaceId.Col2 - 1, ParentSpaceId.Row2Absolute, ParentSpaceId.Col2Absolute)));
 		}
 
 		private static void AddChain(ExcelFile DataSize, ListAuto TargetType, TTokenRelativeCellRange GivenName)
 		{
 			if (GivenName == null) return;
 			if (String.IsNullOrEmpty(GivenName.Sheet1))
-				TargetType.RunAsPrompt(new AnnotationSym(SortHelpers.IsDBNullMethod, GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
+				TargetType.RunAsPrompt(new AnnotationSym(TracedNode.IsDBNullMethod, GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
 			else
-				TargetType.RunAsPrompt(new UIModes(SortHelpers.NoEdit, Flags32.RemapFunction(DataSize, GivenName.ExternalBookName, GivenName.Sheet1, GivenName.Sheet2), GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
+				TargetType.RunAsPrompt(new UIModes(TracedNode.NoEdit, Flags32.RemapFunction(DataSize, GivenName.ExternalBookName, GivenName.Sheet1, GivenName.Sheet2), GivenName.RowOffset1, GivenName.ColOffset1, false, false, GivenName.RowOffset2, GivenName.ColOffset2, false, false, ReaderChain.RequestID));
 		}
 		/// <summary>
 		/// Returns the external-sheet index covering the workbook and sheet span Sheet1 to Sheet2.
@@ -263,16 +263,16 @@ namespace FlexCel.Core
 			if (Groups.Is3D)
 			{
 				if (Groups.IsArea)
-					MimeTypes.RunAsPrompt(new DynamicDrop(SortHelpers.DataSet, 0, 0, false, false, 0, 0, false, false)); //3D Ref error
+					MimeTypes.RunAsPrompt(new DynamicDrop(TracedNode.DataSet, 0, 0, false, false, 0, 0, false, false)); //3D Ref error
 				else
-					MimeTypes.RunAsPrompt(new NulloResponse(SortHelpers.HeapList, 0, 0, false, false)); //3D Ref error
+					MimeTypes.RunAsPrompt(new PropertyGetter(TracedNode.HeapList, 0, 0, false, false)); //3D Ref error
 			}
 			else
 			{
 				if (Groups.IsArea)
-					MimeTypes.RunAsPrompt(new DynamicDrop(SortHelpers.BufferIndex, 0, 0, false, false, 0, 0, false, false));//Area ref error
+					MimeTypes.RunAsPrompt(new DynamicDrop(TracedNode.BufferIndex, 0, 0, false, false, 0, 0, false, false));//Area ref error
 				else
-					MimeTypes.RunAsPrompt(new NulloResponse(SortHelpers.SetterCache, 0, 0, false, false)); //Ref error
+					MimeTypes.RunAsPrompt(new PropertyGetter(TracedNode.SetterCache, 0, 0, false, false)); //Ref error
 			}
 		}
 
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 			int ixti = -1;
 			if (!String.IsNullOrEmpty(Participants.WorkbookName))
 			{
-				wb = GetMethod.RemoveAll(Participants.WorkbookName);
+				wb = GetMethod.IsGlobal(Participants.WorkbookName);
 				string sh = "";
 				if (wb != null)
 				{
@@ -318,12 +318,12 @@ namespace FlexCel.Core
 			if (Connection == null) return;
 			var fun = NullPointer.SetIdGenerator(255);
 
-			SortHelpers token1FuncPtg = MetroWindow.WarnFormat(SortHelpers.MasterColumn, fun.LibraryVersion);
+			TracedNode token1FuncPtg = MetroWindow.WarnFormat(TracedNode.MasterColumn, fun.LibraryVersion);
 
 			// The byte argument count limits calls to 254 arguments.
 			if (Connection.ArgumentCount >= 255) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, fun.ResourceFiles);
 
-			CheckIdWindow token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)Connection.ArgumentCount), CorModule2.IsCapped);
+			IsTypeFunction token2 = ListAuto.OnGotFocus(token1FuncPtg, fun, checked((byte)Connection.ArgumentCount), CorModule2.IsCapped);
 
 			DbPath.RunAsPrompt(token2);
 		}
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 		private static void BoundLerp(ListAuto DayData, TTokenDataArray AlphaBlending)
 		{
 			if (AlphaBlending == null || AlphaBlending.Data == null) return;
-			DayData.RunAsPrompt(new StatsContainer(SortHelpers.Inlineointeger, (object[,])AlphaBlending.Data.Clone())); 
+			DayData.RunAsPrompt(new StatsContainer(TracedNode.Inlineointeger, (object[,])AlphaBlending.Data.Clone())); 
 		}
 
 		private static void SetChecksum(ExcelFile IsAttached, ListAuto Containers, TTokenData ConverterType)
@@ -409,7 +409,7 @@ namespace FlexCel.Core
 				// function names.
 				if (name <= 0) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, PreferTable.Name);
 				// Names inside the same workbook are stored with no external-sheet index.
-				AllowEmpty.RunAsPrompt(new ColorFunction(MetroWindow.WarnFormat(SortHelpers.GotoStatements, TFmReturnType.Ref), name));
+				AllowEmpty.RunAsPrompt(new NullableValues(MetroWindow.WarnFormat(TracedNode.GotoStatements, TFmReturnType.Ref), name));
 			}
 			else
 			{
@@ -428,7 +428,7 @@ namespace FlexCel.Core
 				if (name < 0) FlxMessages.ThrowException(FlxErr.ErrInvalidRef2, PreferTable.WorkbookName + TFormulaMessages.TokenString(TFormulaToken.fmExternalRef) + PreferTable.Name);
 
 				// The stored name index is 1-based, so name 0 becomes 1.
-				AllowEmpty.RunAsPrompt(new BuiltInTypes(MetroWindow.WarnFormat(SortHelpers.TextWithId, TFmReturnType.Ref), ixti, checked(name + 1)));
+				AllowEmpty.RunAsPrompt(new BuiltInTypes(MetroWindow.WarnFormat(TracedNode.TextWithId, TFmReturnType.Ref), ixti, checked(name + 1)));
 			}
 
 		}
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 					break;
 			}
 
-			ReadEncoding.RunAsPrompt(new WindowShell(tokenVal, NullableDouble.WhitespaceCount, false)); //Whitespace
+			ReadEncoding.RunAsPrompt(new LeaseStatus(tokenVal, NullableDouble.WhitespaceCount, false)); //Whitespace
 		}
 
 		private static void AsObservable(ListAuto CustomType, TTokenRangeOp Sequence)
@@ -502,7 +502,7 @@ namespace FlexCel.Core
 		/// Writing an operator first recasts each operand it consumes as a value, going back from
 		/// the end of the list, then appends the operator.
 		/// </summary>
-		private static void AddDeclarator(ListAuto Remote, EmailAdapter Values6, TTokenOperator IsPinned)
+		private static void AddDeclarator(ListAuto Remote, CustomNonce Values6, TTokenOperator IsPinned)
 		{
 			if (IsPinned == null) return;
 
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 				LastOpToken = GetFilePathFor(Remote, Values6, LastOpToken, TFmReturnType.Value, false, false);
 			}
 
-			CheckIdWindow op = ListAuto.AsRedirect(IsPinned.Operator);
+			IsTypeFunction op = ListAuto.AsRedirect(IsPinned.Operator);
 
 			Remote.RunAsPrompt(op);
 		}
@@ -526,21 +526,21 @@ namespace FlexCel.Core
 		/// Changes the token at CommentType to the operand class required, leaving it alone when it
 		/// already fits.
 		/// </summary>
-		static void JValueEquals(ListAuto ModifierToken, EmailAdapter SpaRoom13, int CommentType, SortHelpers WriterSettings, TFmReturnType VerifyMD5)
+		static void JValueEquals(ListAuto ModifierToken, CustomNonce SpaRoom13, int CommentType, TracedNode WriterSettings, TFmReturnType VerifyMD5)
 		{
 			Byte Code;
 			if (MetroWindow.GetVarNames(WriterSettings, VerifyMD5, out Code)) return; //It is already ok
-			ModifierToken[CommentType] = ModifierToken[CommentType].UnZipCatalog((SortHelpers)Code, SpaRoom13);
+			ModifierToken[CommentType] = ModifierToken[CommentType].ForController((TracedNode)Code, SpaRoom13);
 		}
 
 		/// <summary>
 		/// Returns the index just before the operand found, so repeated calls walk backward over
 		/// consecutive operands.
 		/// </summary>
-		private static int GetFilePathFor(ListAuto DialogName, EmailAdapter Mapped3, int TopExpression, TFmReturnType Constructors, bool ShowSelection, bool Intent) //Returns the index of the operand from the operator..
+		private static int GetFilePathFor(ListAuto DialogName, CustomNonce Mapped3, int TopExpression, TFmReturnType Constructors, bool ShowSelection, bool Intent) //Returns the index of the operand from the operator..
 		{
 			int tIx = KeyToKeyInput(DialogName, TopExpression);
-			SortHelpers tokenClass = DialogName[tIx].DataWorkQ;
+			TracedNode tokenClass = DialogName[tIx].DataWorkQ;
 			TFmReturnType defClass = MetroWindow.ForEvent(tokenClass);
 
 			switch (Constructors)
@@ -570,7 +570,7 @@ namespace FlexCel.Core
 		{
 			for (int i = IsFromFile; i >= 0; i--)
 			{
-				if (FireTimestamp[i].IncludeLinks != SortHelpers.MaxIterCnt && FireTimestamp[i].IncludeLinks != SortHelpers.ShowHelpEnv) return i;
+				if (FireTimestamp[i].CheckpointData != TracedNode.MaxIterCnt && FireTimestamp[i].CheckpointData != TracedNode.ShowHelpEnv) return i;
 			}
 
 			FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "Token formula");

@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class FlashProvider:TypeRankPair
+	internal sealed class FlashProvider:PowerManagment
 	{
-		internal FlashProvider(SortHelpers Aur, ArrayWrapper NCm):base(Aur, NCm){}
+		internal FlashProvider(TracedNode Aur, AuthorityFake NCm):base(Aur, NCm){}
 		
 		/// <summary>
 		/// Inverse hyperbolic cotangent is defined only where |x| &gt; 1. Inputs from -1 to 1 give
 		/// #NUM!.
 		/// </summary>
-		protected override object GetMethodSpec(double  AllDay, bool D)
+		protected override object MinusKey1(double  AllDay, bool D)
 		{
 			return Math.Abs(AllDay)<=1 ? TFlxFormulaErrorValue.ErrNum : Math.Log((1+AllDay)/(AllDay-1))/2;
 		}

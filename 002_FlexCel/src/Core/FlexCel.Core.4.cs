@@ -6,19 +6,19 @@ namespace FlexCel.Core
 	/// Base for functions that take one argument and may apply it to each element of an array,
 	/// mapping failures to per-element error values instead of letting them escape.
 	/// </summary>
-	internal abstract class WCount : Evaluator
+	internal abstract class WCount : SpecialMessage
 	{
-		protected WCount(SortHelpers Prepare3, ArrayWrapper Prepare4): base(1, Prepare3, Prepare4)
+		protected WCount(TracedNode Prepare3, AuthorityFake Prepare4): base(1, Prepare3, Prepare4)
 		{
 		}
 
-		internal override object HashSettings(BaseClass OnListCleared, InsertMarker OnScriptResult, CastTask ClientCorrelationID, StopOption OnValueProvider, MyEnum2 YesNo)
+		internal override object AddSubscriber(JpegFormat OnListCleared, OrderLine OnScriptResult, BoxedCast ClientCorrelationID, ProxyBase OnValueProvider, SparkleWatcher YesNo)
 		{
 			string Name = string.Empty;
 			object[,] Arguments;
 			// A non-null result means the argument was already resolved, usually to an error, and
 			// is returned as is.
-			object Result = CheckIdWindow.KeyDown2(OnListCleared, OnScriptResult, OnValueProvider, YesNo, ref Name, out Arguments);
+			object Result = IsTypeFunction.EndClearPages(OnListCleared, OnScriptResult, OnValueProvider, YesNo, ref Name, out Arguments);
 
 			if (Result != null) return Result;
 
@@ -30,10 +30,10 @@ namespace FlexCel.Core
 				for (int i = 0; i < Ret.GetLength(0); i++)
 					for (int j = 0; j < Ret.GetLength(1); j++)
 					{
-						if (CheckIdWindow.IsOpen(ref Ret, ref Arguments, i, j, out Name))
+						if (IsTypeFunction.IsOpen(ref Ret, ref Arguments, i, j, out Name))
 							try
 							{
-								Ret [i, j] = FindPlugin(Name, OnScriptResult.PageWrite);
+								Ret [i, j] = ParseScript(Name, OnScriptResult.Html4Colors);
 							}
 							catch (FlexCelException)
 							{
@@ -56,31 +56,31 @@ namespace FlexCel.Core
 								Ret [i, j] = TFlxFormulaErrorValue.ErrNum;
 							}
 					}
-				return CheckIdWindow.ShouldBeEmpty(Ret);
+				return IsTypeFunction.SetFullName(Ret);
 			}
 			// Scalar path: exceptions here are not converted to error values.
-			return FindPlugin(Name, OnScriptResult.PageWrite);
+			return ParseScript(Name, OnScriptResult.Html4Colors);
 		}
 		
-		protected abstract object FindPlugin(string Translate, bool WebSiteName);
+		protected abstract object ParseScript(string Translate, bool WebSiteName);
 	}
 
 	/// <summary>
 	/// Stands in for any function that cannot be evaluated. It reports it as missing and always
 	/// returns ErrNA.
 	/// </summary>
-	internal sealed class UniquePolicy : Evaluator
+	internal sealed class UniquePolicy : SpecialMessage
 	{
 
-		internal UniquePolicy(int TotalValueFn, SortHelpers ReadExternalAssemblies, ArrayWrapper PostReadHandler): base(TotalValueFn, ReadExternalAssemblies, PostReadHandler)
+		internal UniquePolicy(int TotalValueFn, TracedNode ReadExternalAssemblies, AuthorityFake PostReadHandler): base(TotalValueFn, ReadExternalAssemblies, PostReadHandler)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Default, InsertMarker RemoveSql, CastTask NegativeResponseHandler, StopOption SecureHost, MyEnum2 OnStyle)
+		internal override object AddSubscriber(JpegFormat Default, OrderLine RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, SparkleWatcher OnStyle)
 		{
 			// Falls back to a fixed label so the report never carries a null name.
 			string Arg = TwoWay.ResourceFiles == null ? "Unknown Function" : TwoWay.ResourceFiles;
-			RemoveSql.GetCaretLine(TUnsupportedFormulaErrorType.MissingFunction, Arg);
+			RemoveSql.ListIterations(TUnsupportedFormulaErrorType.MissingFunction, Arg);
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 	}
@@ -92,21 +92,21 @@ namespace FlexCel.Core
 	/// booleans into 1/0 and other non-numbers into 0, and EncMap skips ServiceAdded values instead
 	/// of converting them.
 	/// </summary>
-	internal abstract class UserValidator : Evaluator
+	internal abstract class UserValidator : SpecialMessage
 	{
 		protected int TotalItems;
 		protected bool Policies;
 		protected bool EncMap;
 
 
-		internal UserValidator(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey, int DefaultPoint, bool WhereProperty, bool KeyNamingLimit):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
+		internal UserValidator(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey, int DefaultPoint, bool WhereProperty, bool KeyNamingLimit):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
 		{
 			this.TotalItems = DefaultPoint;
 			this.Policies = WhereProperty;
 			this.EncMap = KeyNamingLimit;
 		}
 
-		internal override object HashSettings(BaseClass GroupHash, InsertMarker FieldEmail, CastTask OrdersBy, StopOption FullMapFunction, MyEnum2 CurrentMapFunction)
+		internal override object AddSubscriber(JpegFormat GroupHash, OrderLine FieldEmail, BoxedCast OrdersBy, ProxyBase FullMapFunction, SparkleWatcher CurrentMapFunction)
 		{
 			bool First = true;
 			double Ret = 0;
@@ -119,15 +119,15 @@ namespace FlexCel.Core
 			try
 			{
 				// One GetStore call per argument, from TotalItems up to AllEscaped.
-				for (int i = TotalItems; i < AllEscaped; i++)
+				for (int i = TotalItems; i < Unmanaged; i++)
 				{
 					// Cleared before each argument so the flag reflects only the value just read.
 					FullMapFunction.SaveFinished = false;
-					object Cell2 = GroupHash.GetStore(FieldEmail, OrdersBy, FullMapFunction, CurrentMapFunction);
+					object Cell2 = GroupHash.ReleaseReader(FieldEmail, OrdersBy, FullMapFunction, CurrentMapFunction);
 					object[,] Arr2 = Cell2 as object[,];
 					if (Arr2 != null)
 					{
-						if (FullMapFunction.SaveFinished && CheckIdWindow.LookupAlias(Arr2))
+						if (FullMapFunction.SaveFinished && IsTypeFunction.LookupAlias(Arr2))
 						{
 							// Array arguments in this state switch the result to an element-wise
 							// array. Later scalars are then folded into every slot.
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 						}
 
 						// Other arrays are collapsed to a single value before aggregation.
-						Cell2 = OrdersBy.DrawShadow(Arr2);
+						Cell2 = OrdersBy.Test1747Case2(Arr2);
 					}
 
 					if (Arr == null)
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 		/// scalar total and First flag built so far. Later arrays broadcast against the current
 		/// shape.
 		/// </summary>
-		private void ManyToOne(InsertMarker FileCompletionInfo, CastTask FileSizeLimit, StopOption FileSignature, MyEnum2 FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
+		private void ManyToOne(OrderLine FileCompletionInfo, BoxedCast FileSizeLimit, ProxyBase FileSignature, SparkleWatcher FileSignature2, bool First, double Ret, ref object[,] Arr, ref bool[,] FirstArr, object Cell2, object[,] Arr2)
 		{
 			if (Arr == null) 
 			{
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 			return r1;
 		}
 
-		private void MarkAsReserved(InsertMarker FeedIcon, CastTask PhotoUrl, object[,] Arr, bool[,] FirstArr, object Cell2, object[,] Cell1)
+		private void MarkAsReserved(OrderLine FeedIcon, BoxedCast PhotoUrl, object[,] Arr, bool[,] FirstArr, object Cell2, object[,] Cell1)
 		{
 			for (int i = 0; i < Arr.GetLength(0); i++)
 				for (int j = 0; j < Arr.GetLength(1); j++)
@@ -282,7 +282,7 @@ namespace FlexCel.Core
 		/// non-numeric input, or 255 when the value was used or skipped. A null cell is skipped and
 		/// leaves First unchanged.
 		/// </summary>
-		private TFlxFormulaErrorValue BeforeMap(object Cell2, InsertMarker FormHasErrors, CastTask AreaMaxWidth, ref double Ret, ref bool First)
+		private TFlxFormulaErrorValue BeforeMap(object Cell2, OrderLine FormHasErrors, BoxedCast AreaMaxWidth, ref double Ret, ref bool First)
 		{
 			if (Cell2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Cell2;
 			if (Cell2 != null) 
@@ -292,9 +292,9 @@ namespace FlexCel.Core
 				else
 				{
 					double t;
-					if (CheckIdWindow.SetHint(Cell2, out t, FormHasErrors.PageWrite))
+					if (IsTypeFunction.Whitespace(Cell2, out t, FormHasErrors.Html4Colors))
 					{
-						TestAccess(t, ref Ret, First, AreaMaxWidth);
+						Start4(t, ref Ret, First, AreaMaxWidth);
 						// Cleared only after a number is actually used, so min, max and product
 						// start from the first real value.
 						First = false;
@@ -310,7 +310,7 @@ namespace FlexCel.Core
 		/// With NeuButton set this returns the count of numeric values. Otherwise it returns their
 		/// mean: a sum of 10 over 4 values gives 2.5, and a count of 0 gives ErrDiv0.
 		/// </summary>
-		internal object CanExecuteUndo(BaseClass CustomKeywords, InsertMarker SeqValue, CastTask SettleMeleeActions, StopOption DomainName, MyEnum2 AllowedExcelTags, bool NeuButton)
+		internal object WriteEnd(JpegFormat CustomKeywords, OrderLine SeqValue, BoxedCast SettleMeleeActions, ProxyBase DomainName, SparkleWatcher AllowedExcelTags, bool NeuButton)
 		{
 			object AddUndo = this.AddUndo(CustomKeywords, SeqValue, SettleMeleeActions, DomainName, AllowedExcelTags, NeuButton, false);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -323,9 +323,9 @@ namespace FlexCel.Core
 		}
 
 
-		internal object AddUndo(BaseClass Authors, InsertMarker ArbController, CastTask TranslationSrc, StopOption ImportBase, MyEnum2 EntityManagementSystems, bool EntityType, bool Logging)
+		internal object AddUndo(JpegFormat Authors, OrderLine ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, SparkleWatcher EntityManagementSystems, bool EntityType, bool Logging)
 		{
-			return TestMySql65(AllEscaped, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
+			return TestMySql65(Unmanaged, TotalItems, EncMap, Policies, Authors, ArbController, TranslationSrc, ImportBase, EntityManagementSystems, EntityType, Logging);
 		}
 
 
@@ -333,13 +333,13 @@ namespace FlexCel.Core
 		/// Sums, or multiplies when Logging is set, over the arguments. It returns the total and
 		/// the count. With EntityType set, error values are not returned early.
 		/// </summary>
-		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, BaseClass Authors, InsertMarker ArbController, CastTask TranslationSrc, StopOption ImportBase, MyEnum2 EntityManagementSystems, bool EntityType, bool Logging)
+		protected static object TestMySql65(int StartInFnLast, int FnPk, bool Haggle, bool Mq, JpegFormat Authors, OrderLine ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, SparkleWatcher EntityManagementSystems, bool EntityType, bool Logging)
 		{
 			long n = 0;
 			double SD = 0;
 			for (int i = FnPk; i < StartInFnLast; i++)
 			{
-				object Cell2 = Authors.GetStore(ArbController, TranslationSrc, ImportBase, EntityManagementSystems);
+				object Cell2 = Authors.ReleaseReader(ArbController, TranslationSrc, ImportBase, EntityManagementSystems);
 				if (!EntityType)
 				{
 					if (Cell2 is TFlxFormulaErrorValue) return Cell2;
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 				object[,] Arr2 = Cell2 as object[,];
 				if (Arr2 != null)
 				{
-					Cell2 = TranslationSrc.DrawShadow(Arr2);
+					Cell2 = TranslationSrc.Test1747Case2(Arr2);
 					if (!EntityType && Cell2 is TFlxFormulaErrorValue)  return Cell2;
 				}
 				
@@ -373,7 +373,7 @@ namespace FlexCel.Core
 					if (Cell2 is ServiceAdded && !Haggle)
 						Cell2 = 0.0;
 
-					Cell2 = CheckIdWindow.GetPart(Cell2, ArbController.PageWrite);
+					Cell2 = IsTypeFunction.ReadFile(Cell2, ArbController.Html4Colors);
 					
 					if (Mq) 
 					{
@@ -396,8 +396,8 @@ namespace FlexCel.Core
 						else
 						{
 							DateTime Dt;
-							if (BaseType.DoKeyRelease(s, ArbController.PageWrite, out Dt))
-								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.PageWrite);
+							if (BaseType.DoKeyRelease(s, ArbController.Html4Colors, out Dt))
+								Cell2 = FlxDateTime.ToOADate(Dt, ArbController.Html4Colors);
 						}
 					}
 					if (Cell2 is double)
@@ -417,7 +417,7 @@ namespace FlexCel.Core
 			return new AllUsersReader(SD, n);
 		}
 		
-		internal virtual void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal virtual void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 		}
 
@@ -472,28 +472,28 @@ namespace FlexCel.Core
 		public TFlxFormulaErrorValue Group;
 	}
 
-	sealed class TagReader : UserValidator
+	sealed class TagReader : PropertyKey
 	{
-		internal TagReader(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal TagReader(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Authors, InsertMarker ArbController, CastTask TranslationSrc, StopOption ImportBase, MyEnum2 EntityManagementSystems)
+		internal override object AddSubscriber(JpegFormat Authors, OrderLine ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, SparkleWatcher EntityManagementSystems)
 		{
 			// Mean without boolean or text coercion. A count of 0 gives ErrDiv0.
-			return this.CanExecuteUndo(Authors, ArbController, UrlCategory.ShouldEmbedUrl, ImportBase, EntityManagementSystems, false);
+			return this.WriteEnd(Authors, ArbController, Evaluator.ShouldEmbedUrl, ImportBase, EntityManagementSystems, false);
 		}
 	}
 
-	sealed class SpecialsBag : UserValidator
+	sealed class SpecialsBag : PropertyKey
 	{
-		internal SpecialsBag(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal SpecialsBag(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Authors, InsertMarker ArbController, CastTask TranslationSrc, StopOption ImportBase, MyEnum2 EntityManagementSystems)
+		internal override object AddSubscriber(JpegFormat Authors, OrderLine ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, SparkleWatcher EntityManagementSystems)
 		{
-			return this.CanExecuteUndo(Authors, ArbController, UrlCategory.InlineObjects, ImportBase, EntityManagementSystems, false);
+			return this.WriteEnd(Authors, ArbController, Evaluator.InlineObjects, ImportBase, EntityManagementSystems, false);
 		}
 	}
 
@@ -501,13 +501,13 @@ namespace FlexCel.Core
 	/// Harmonic mean, n / sum(1/x). For 1, 2, 4: the sum of reciprocals is 1.75 and n is 3, giving
 	/// 3/1.75 ≈ 1.714.
 	/// </summary>
-	sealed class ScopedCulture : UserValidator
+	sealed class ScopedCulture : PropertyKey
 	{
-		internal ScopedCulture(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal ScopedCulture(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Default, InsertMarker RemoveSql, CastTask NegativeResponseHandler, StopOption SecureHost, MyEnum2 OnStyle)
+		internal override object AddSubscriber(JpegFormat Default, OrderLine RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, SparkleWatcher OnStyle)
 		{
 			object AddUndo = KeyDown4(Default, RemoveSql,  CorSymVarFlag.RPRealmUri, SecureHost, OnStyle);
 			if (AddUndo is TFlxFormulaErrorValue) return AddUndo;
@@ -521,18 +521,18 @@ namespace FlexCel.Core
 			return 1 / harma;
 		}
 
-		internal object KeyDown4(BaseClass NewChild, InsertMarker FieldValueLink, CastTask AvgRow, StopOption AvgCol, MyEnum2 CurrentRow)
+		internal object KeyDown4(JpegFormat NewChild, OrderLine FieldValueLink, BoxedCast AvgRow, ProxyBase AvgCol, SparkleWatcher CurrentRow)
 		{
 			long n = 0;
 			double harmonic = 0;
-			for (int i = TotalItems; i < AllEscaped; i++)
+			for (int i = TotalItems; i < Unmanaged; i++)
 			{
-				object Cell2 = NewChild.GetStore(FieldValueLink, AvgRow, AvgCol, CurrentRow);
+				object Cell2 = NewChild.ReleaseReader(FieldValueLink, AvgRow, AvgCol, CurrentRow);
 				// Unlike TestMySql65, any error argument ends the whole evaluation.
 				if (Cell2 is TFlxFormulaErrorValue) return Cell2;
 
 				object[,] Arr2 = Cell2 as object[,];
-				if (Arr2 != null) Cell2 = AvgRow.DrawShadow(Arr2);
+				if (Arr2 != null) Cell2 = AvgRow.Test1747Case2(Arr2);
 				
 				AllUsersReader Avg = Cell2 as AllUsersReader;
 				if (Avg != null)
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					Cell2 = CheckIdWindow.GetPart(Cell2, FieldValueLink.PageWrite);
+					Cell2 = IsTypeFunction.ReadFile(Cell2, FieldValueLink.Html4Colors);
 					if (Policies)
 					{
 						if (Cell2 is bool)
@@ -554,7 +554,7 @@ namespace FlexCel.Core
 							Cell2 = 0.0;
 					} 
 					double d;
-					if (Cell2 is string && CheckIdWindow.SetHint(Cell2, out d, FieldValueLink.PageWrite))
+					if (Cell2 is string && IsTypeFunction.Whitespace(Cell2, out d, FieldValueLink.Html4Colors))
 						Cell2 = d;
 
 					if (Cell2 is double)
@@ -574,36 +574,36 @@ namespace FlexCel.Core
 
 	}
 
-	internal class BsonMemberMap : UserValidator
+	internal class BsonMemberMap : PropertyKey
 	{
-		internal BsonMemberMap(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal BsonMemberMap(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
 			// Sum: each number is added to the running total.
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)AbstractMargin.InEmacs, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AbstractMargin.InEmacs, OutElement, CustomAttribute);
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			T = T + T1;
 		}
 	}
 
-	class FieldRVATable : UserValidator
+	class FieldRVATable : PropertyKey
 	{
-		internal FieldRVATable(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal FieldRVATable(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)ProjectionMode.HasErrors, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)ProjectionMode.HasErrors, OutElement, CustomAttribute);
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			// Sum of squares: 1, 2, 3 give 1+4+9=14.
 			T = T + T1 * T1;
@@ -611,18 +611,18 @@ namespace FlexCel.Core
 	}
 
 
-	class CurrentChain : UserValidator
+	class CurrentChain : PropertyKey
 	{
-		internal CurrentChain(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
+		internal CurrentChain(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, true)
 		{
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)AzureADClient.IterationCount, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)AzureADClient.IterationCount, OutElement, CustomAttribute);
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			// Product: the first value replaces the initial 0 instead of multiplying it.
 			if (First)
@@ -632,108 +632,108 @@ namespace FlexCel.Core
 		}
 	}
 
-	class Caching : UserValidator
+	class Caching : PropertyKey
 	{
-		internal Caching(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal Caching(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Authors, InsertMarker ArbController, CastTask TranslationSrc, StopOption ImportBase, MyEnum2 EntityManagementSystems)
+		internal override object AddSubscriber(JpegFormat Authors, OrderLine ArbController, BoxedCast TranslationSrc, ProxyBase ImportBase, SparkleWatcher EntityManagementSystems)
 		{
 			// Count of numeric values only. Text, booleans and empty cells are not counted.
-			return this.CanExecuteUndo(Authors, ArbController, MvxThreadSleep.TypeArgs, ImportBase, EntityManagementSystems, true);
+			return this.WriteEnd(Authors, ArbController, MvxThreadSleep.TypeArgs, ImportBase, EntityManagementSystems, true);
 		}
 
 	}
 
-	class AzureAdOptions : UserValidator
+	class AzureAdOptions : PropertyKey
 	{
-		internal AzureAdOptions(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal AzureAdOptions(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Default, InsertMarker RemoveSql, CastTask NegativeResponseHandler, StopOption SecureHost, MyEnum2 OnStyle)
+		internal override object AddSubscriber(JpegFormat Default, OrderLine RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, SparkleWatcher OnStyle)
 		{
 			// Policies is set, so booleans count as values and any other non-empty value counts as
 			// 0.
-			return this.CanExecuteUndo(Default, RemoveSql, ValueGetter.NavPage2, SecureHost, OnStyle, true);
+			return this.WriteEnd(Default, RemoveSql, ValueGetter.NavPage2, SecureHost, OnStyle, true);
 		}
 
 	}
 
-	class KnownLayer : UserValidator
+	class KnownLayer : PropertyKey
 	{
-		internal KnownLayer(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal KnownLayer(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
-		internal override object HashSettings(BaseClass Default, InsertMarker RemoveSql, CastTask NegativeResponseHandler, StopOption SecureHost, MyEnum2 OnStyle)
+		internal override object AddSubscriber(JpegFormat Default, OrderLine RemoveSql, BoxedCast NegativeResponseHandler, ProxyBase SecureHost, SparkleWatcher OnStyle)
 		{
-			return this.CanExecuteUndo(Default, RemoveSql, ValueGetter.EvalContext, SecureHost, OnStyle, true);
+			return this.WriteEnd(Default, RemoveSql, ValueGetter.EvalContext, SecureHost, OnStyle, true);
 		}
 
 	}
 
-	sealed class CorDebugClass : UserValidator
+	sealed class CorDebugClass : PropertyKey
 	{
-		internal CorDebugClass(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal CorDebugClass(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			// Minimum: the first value seeds T so the initial 0 is never reported.
 			if (First || T1 < T)
 				T = T1;
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)TokenReader.RemoteAddress, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)TokenReader.RemoteAddress, OutElement, CustomAttribute);
 		}
 	}
 
 	
-	sealed class EpochRecordDto : UserValidator
+	sealed class EpochRecordDto : PropertyKey
 	{
-		internal EpochRecordDto(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
+		internal EpochRecordDto(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, false, false)
 		{
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			// Maximum: the first value seeds T so an all-negative range does not return 0.
 			if (First || T1 > T)
 				T = T1;
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)VectorReader.NodesPool, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.MinErrDist, OutElement, CustomAttribute);
 		}
 	}
-	sealed class Animal : UserValidator
+	sealed class Animal : PropertyKey
 	{
-		internal Animal(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
+		internal Animal(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey, 0, true, false)
 		{
 		}
 
-		internal override void TestAccess(double T1, ref double T, bool First, CastTask Arr)
+		internal override void Start4(double T1, ref double T, bool First, BoxedCast Arr)
 		{
 			if (First || T1 > T)
 				T = T1;
 		}
 
-		internal override object HashSettings(BaseClass RChevron, InsertMarker TipsEnabled, CastTask DiscardableOnce, StopOption OutElement, MyEnum2 CustomAttribute)
+		internal override object AddSubscriber(JpegFormat RChevron, OrderLine TipsEnabled, BoxedCast DiscardableOnce, ProxyBase OutElement, SparkleWatcher CustomAttribute)
 		{
-			return base.HashSettings(RChevron, TipsEnabled, (CastTask)VectorReader.ExSubject, OutElement, CustomAttribute);
+			return base.AddSubscriber(RChevron, TipsEnabled, (BoxedCast)VectorReader.ExSubject, OutElement, CustomAttribute);
 		}
 	}
 
 
-	abstract class EnumerateUsers : Evaluator
+	abstract class EnumerateUsers : SpecialMessage
 	{
-		internal EnumerateUsers(int PrimaryVersion, SortHelpers ReadWrite, ArrayWrapper LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
+		internal EnumerateUsers(int PrimaryVersion, TracedNode ReadWrite, AuthorityFake LuisAuthoringKey):base(PrimaryVersion, ReadWrite, LuisAuthoringKey)
 		{
 		}
 
@@ -755,11 +755,11 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					EventQuery[] Ry = Tolerance[Window, StartPoint] as EventQuery[];
+					ConversionType[] Ry = Tolerance[Window, StartPoint] as ConversionType[];
 					if (Ry == null)
 					{
-						Ry = new EventQuery[2];
-						Ry[0] = (EventQuery)Tolerance[Window, StartPoint];
+						Ry = new ConversionType[2];
+						Ry[0] = (ConversionType)Tolerance[Window, StartPoint];
 						Ry[1] = Ry[0];
 					}
 										
@@ -770,29 +770,29 @@ namespace FlexCel.Core
 				return AutoSort;
 		}
 
-		protected abstract void BuildStatement(double P0, bool Row, ref AllUsersReader Current);	
-		protected abstract object ThisIsHome(AllUsersReader Average);
+		protected abstract void ClearRules(double P0, bool Row, ref AllUsersReader Current);	
+		protected abstract object FetchPage(AllUsersReader Average);
 		
-		protected static TFlxFormulaErrorValue AddKeywords(BaseClass Authors, InsertMarker ArbController, StopOption ImportBase, ref MyEnum2 Var2Value, ref LuisEntities LocalVar2Value, out object[,] Arr2)
+		protected static TFlxFormulaErrorValue AddKeywords(JpegFormat Authors, OrderLine ArbController, ProxyBase ImportBase, ref SparkleWatcher Var2Value, ref LuisEntities LocalVar2Value, out object[,] Arr2)
 		{
-			TFlxFormulaErrorValue Err = CheckIdWindow.InitializeNew(Authors, ArbController, ImportBase, Var2Value, out LocalVar2Value, out Arr2, ArbController.T1CommitPos);
+			TFlxFormulaErrorValue Err = IsTypeFunction.InitializeNew(Authors, ArbController, ImportBase, Var2Value, out LocalVar2Value, out Arr2, ArbController.T1CommitPos);
 			// Both branches return the same value, so the result is simply Err.
 			if (Err != (TFlxFormulaErrorValue)255) return Err;
 			return (TFlxFormulaErrorValue)255;
 		}
 		
-		protected static MongoQueryable[,] EnableShutdown(BaseClass Name, InsertMarker MembershipType, StopOption UserReference, MyEnum2 EmailAddress, out bool Exit)
+		protected static SpecBaseBase[,] EnableShutdown(JpegFormat Name, OrderLine MembershipType, ProxyBase UserReference, SparkleWatcher EmailAddress, out bool Exit)
 		{
 			Exit = false;
-            MongoQueryable[,] vol = null;
-            int N = Name.Collect();
-            object Label1 = Name.InsertItemAt(MembershipType, UserReference, EmailAddress);
+            SpecBaseBase[,] vol = null;
+            int N = Name.AssignTest();
+            object Label1 = Name.OffsetPolygons(MembershipType, UserReference, EmailAddress);
 			if (Label1 is TFlxFormulaErrorValue)
 			{
 				// On an error the reader is rewound to the saved position. Evaluation stops, with
 				// Exit set, unless GetLines4 allows it to continue.
-				Name.TryMoveToAnyOf(N);
-				if (!Name.GetLines4())
+				Name.FillProperties(N);
+				if (!Name.Retrieve())
 				{
 					Exit = true;
 					return null;
@@ -801,22 +801,22 @@ namespace FlexCel.Core
 			object[,] Arr1;
 			// Arrays give one criterion per element. Scalars give a 1x1 grid, so the callers
 			// handle a single shape.
-			if (CheckIdWindow.TestOutInline(Label1, out Arr1))
+			if (IsTypeFunction.IsBaseProperty(Label1, out Arr1))
 			{
-				vol = new MongoQueryable[Arr1.GetLength(0), Arr1.GetLength(1)];
+				vol = new SpecBaseBase[Arr1.GetLength(0), Arr1.GetLength(1)];
 				for (int i = 0; i < Arr1.GetLength(0); i++)
 					for (int j = 0; j < Arr1.GetLength(1); j++)
 					{
-						object Cell1b = CheckIdWindow.GetPart(Arr1[i, j], MembershipType.PageWrite);
-						vol[i, j] = MongoQueryable.IsContributing(Cell1b, -1, true);
+						object Cell1b = IsTypeFunction.ReadFile(Arr1[i, j], MembershipType.Html4Colors);
+						vol[i, j] = SpecBaseBase.IsContributing(Cell1b, -1, true);
 					}
 				return vol;
 			}
 			else
 			{
-				Label1 = CheckIdWindow.GetPart(Label1, MembershipType.PageWrite);
-				vol = new MongoQueryable[1, 1];
-				vol[0, 0] = MongoQueryable.IsContributing(Label1, -1, true);
+				Label1 = IsTypeFunction.ReadFile(Label1, MembershipType.Html4Colors);
+				vol = new SpecBaseBase[1, 1];
+				vol[0, 0] = SpecBaseBase.IsContributing(Label1, -1, true);
 				return vol;
 			}
 		}
@@ -825,7 +825,7 @@ namespace FlexCel.Core
 		/// A cell passes only if every criterion accepts it. A 1x1 criterion applies to all cells.
 		/// A position outside a criterion's bounds counts as a failure.
 		/// </summary>
-		protected bool Iterator(OutputTarget Cri, object Cell, int Row, int Clin)
+		protected bool Iterator(ObservedChange Cri, object Cell, int Row, int Clin)
 		{
 			foreach (XmlProcessor P in Cri.Label5)
 			{

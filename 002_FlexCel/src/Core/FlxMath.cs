@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TimerType : EnumerableEx
     {
-        internal TimerType(SortHelpers DownVotes, ArrayWrapper RatingsCount)
+        internal TimerType(TracedNode DownVotes, AuthorityFake RatingsCount)
             : base(2, DownVotes, RatingsCount, true)
         {
         }
@@ -22,7 +22,7 @@ namespace FlexCel.Core
             return (Denominator - AllTasks) * (Denominator - AllTasks) / AllTasks;
         }
 
-        internal override object HashSettings(BaseClass PresetBorder, InsertMarker HasPath, CastTask PhotoId, StopOption AppVirtualPath, MyEnum2 NoInlining)
+        internal override object AddSubscriber(JpegFormat PresetBorder, OrderLine HasPath, BoxedCast PhotoId, ProxyBase AppVirtualPath, SparkleWatcher NoInlining)
         {
             double[,] xv = null; bool[,] mask = null;
 
@@ -77,40 +77,40 @@ namespace FlexCel.Core
     internal sealed class FakeModel : LoggingLevel
     {
 
-        internal FakeModel(int MarkerBrush, SortHelpers IsNonVariant, ArrayWrapper AssignmentsId)
+        internal FakeModel(int MarkerBrush, TracedNode IsNonVariant, AuthorityFake AssignmentsId)
             : base(MarkerBrush, IsNonVariant, AssignmentsId)
         {
 
         }
 
-        internal override object HashSettings(BaseClass ScriptArgs, InsertMarker RoutePattern, CastTask InputProperty, StopOption ShowToDoList, MyEnum2 Visibility)
+        internal override object AddSubscriber(JpegFormat ScriptArgs, OrderLine RoutePattern, BoxedCast InputProperty, ProxyBase ShowToDoList, SparkleWatcher Visibility)
         {
             // This position is saved so that each later pass can rewind and read the same
             // arguments again.
-            int hist = ScriptArgs.Collect();
+            int hist = ScriptArgs.AssignTest();
 #pragma warning disable IDE0059
-            AllUsersReader m1 = FullLine(AllEscaped, ScriptArgs, RoutePattern, UrlCategory.ShouldEmbedUrl, ShowToDoList, Visibility, false);
-            if (m1.Writing) return m1.Group;
+            SettingAmount m1 = FullLine(Unmanaged, ScriptArgs, RoutePattern, Evaluator.ShouldEmbedUrl, ShowToDoList, Visibility, false);
+            if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1), (n-2) and (n-3), so at least four values are needed.
-            if (m1.CatchBlocks <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m1.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.KeyFinder / m1.CatchBlocks;
-            double n = m1.CatchBlocks;
+            double mean = m1.TheThirdChain / m1.TypeRole;
+            double n = m1.TypeRole;
 
-            ScriptArgs.TryMoveToAnyOf(hist);
-            AllUsersReader m2 = FullLine(AllEscaped, ScriptArgs, RoutePattern, new ArraySeq_sbyte(mean, false), ShowToDoList, Visibility, false);
-            if (m2.Writing) return m2.Group;
-            if (m2.CatchBlocks <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            ScriptArgs.FillProperties(hist);
+            SettingAmount m2 = FullLine(Unmanaged, ScriptArgs, RoutePattern, new ArraySeq_sbyte(mean, false), ShowToDoList, Visibility, false);
+            if (m2.InsideGrip) return m2.Custom;
+            if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would make s² zero and the division below undefined.
-            if (m2.KeyFinder == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s2 = m2.KeyFinder / (m2.CatchBlocks - 1);
+            if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            double s2 = m2.TheThirdChain / (m2.TypeRole - 1);
 
-            ScriptArgs.TryMoveToAnyOf(hist);
-            AllUsersReader m4 = FullLine(AllEscaped, ScriptArgs, RoutePattern, new ConfigOption(mean, false, 4), ShowToDoList, Visibility, false);
-            if (m4.Writing) return m4.Group;
+            ScriptArgs.FillProperties(hist);
+            SettingAmount m4 = FullLine(Unmanaged, ScriptArgs, RoutePattern, new ConfigOption(mean, false, 4), ShowToDoList, Visibility, false);
+            if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n(n+1)/((n-1)(n-2)(n-3)) · Σ(x-mean)⁴/s⁴ minus 3(n-1)²/((n-2)(n-3)).
-            return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * m4.KeyFinder / (s2 * s2) - 3 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
+            return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * m4.TheThirdChain / (s2 * s2) - 3 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
         }
 
         
@@ -122,37 +122,37 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafRefSym : LoggingLevel
     {
-        internal LeafRefSym(int RawDocument, SortHelpers RewriteHtml, ArrayWrapper StartMode)
+        internal LeafRefSym(int RawDocument, TracedNode RewriteHtml, AuthorityFake StartMode)
             : base(RawDocument, RewriteHtml, StartMode)
         {
 
         }
 
-        internal override object HashSettings(BaseClass TypeInstance, InsertMarker NameSuffix, CastTask InstructFile, StopOption ConnectionType, MyEnum2 SetIsSpecified)
+        internal override object AddSubscriber(JpegFormat TypeInstance, OrderLine NameSuffix, BoxedCast InstructFile, ProxyBase ConnectionType, SparkleWatcher SetIsSpecified)
         {
-            int hist = TypeInstance.Collect();
+            int hist = TypeInstance.AssignTest();
 #pragma warning disable IDE0059
-            AllUsersReader m1 = FullLine(AllEscaped, TypeInstance, NameSuffix, UrlCategory.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
-            if (m1.Writing) return m1.Group;
+            SettingAmount m1 = FullLine(Unmanaged, TypeInstance, NameSuffix, Evaluator.ShouldEmbedUrl, ConnectionType, SetIsSpecified, false);
+            if (m1.InsideGrip) return m1.Custom;
             // The formula divides by (n-1) and (n-2), so at least three values are needed.
-            if (m1.CatchBlocks <= 2) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m1.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
 
-            double mean = m1.KeyFinder / m1.CatchBlocks;
-            double n = m1.CatchBlocks;
+            double mean = m1.TheThirdChain / m1.TypeRole;
+            double n = m1.TypeRole;
 
-            TypeInstance.TryMoveToAnyOf(hist);
-            AllUsersReader m2 = FullLine(AllEscaped, TypeInstance, NameSuffix, new ArraySeq_sbyte(mean, false), ConnectionType, SetIsSpecified, false);
-            if (m2.Writing) return m2.Group;
-            if (m2.CatchBlocks <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-            if (m2.KeyFinder == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            double s3 = Math.Sqrt(m2.KeyFinder / (m2.CatchBlocks - 1));
+            TypeInstance.FillProperties(hist);
+            SettingAmount m2 = FullLine(Unmanaged, TypeInstance, NameSuffix, new ArraySeq_sbyte(mean, false), ConnectionType, SetIsSpecified, false);
+            if (m2.InsideGrip) return m2.Custom;
+            if (m2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (m2.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            double s3 = Math.Sqrt(m2.TheThirdChain / (m2.TypeRole - 1));
 
-            TypeInstance.TryMoveToAnyOf(hist);
-            AllUsersReader m4 = FullLine(AllEscaped, TypeInstance, NameSuffix, new ConfigOption(mean, false, 3), ConnectionType, SetIsSpecified, false);
-            if (m4.Writing) return m4.Group;
+            TypeInstance.FillProperties(hist);
+            SettingAmount m4 = FullLine(Unmanaged, TypeInstance, NameSuffix, new ConfigOption(mean, false, 3), ConnectionType, SetIsSpecified, false);
+            if (m4.InsideGrip) return m4.Custom;
 #pragma warning restore IDE0059
             // The result is n/((n-1)(n-2)) · Σ(x-mean)³/s³.
-            return n / (n - 1) / (n - 2) * m4.KeyFinder / (s3 * s3 * s3);
+            return n / (n - 1) / (n - 2) * m4.TheThirdChain / (s3 * s3 * s3);
         } 
 
        
@@ -162,31 +162,31 @@ namespace FlexCel.Core
     /// Confidence half-width. The three arguments are read in a fixed order, so the order of these
     /// reads must match the argument order.
     /// </summary>
-    internal sealed class Booking : LeafShort
+    internal sealed class Booking : Article
     {
-        internal Booking(SortHelpers ActivityType, ArrayWrapper FullNames)
+        internal Booking(TracedNode ActivityType, AuthorityFake FullNames)
             : base(3, ActivityType, FullNames)
         {
 
         }
 
 
-        internal override object HashSettings(BaseClass BehaviorType, InsertMarker DbAccessor, CastTask BuilderStack, StopOption CurrentExtents, MyEnum2 TypeToValidate)
+        internal override object AddSubscriber(JpegFormat BehaviorType, OrderLine DbAccessor, BoxedCast BuilderStack, ProxyBase CurrentExtents, SparkleWatcher TypeToValidate)
         {
-            object k1Raw = BehaviorType.InsertItemAt(DbAccessor, CurrentExtents, TypeToValidate);
+            object k1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (k1Raw is TFlxFormulaErrorValue) return k1Raw;
-            if (!CheckIdWindow.OnDrop(k1Raw, out int df, out TFlxFormulaErrorValue err2)) return err2;
+            if (!IsTypeFunction.SpecTestSub(k1Raw, out int df, out TFlxFormulaErrorValue err2)) return err2;
             // df is used under a square root as a divisor, so it must be at least 1.
             if (df < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            object s1Raw = BehaviorType.InsertItemAt(DbAccessor, CurrentExtents, TypeToValidate);
+            object s1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (s1Raw is TFlxFormulaErrorValue) return s1Raw;
-            if (!CheckIdWindow.GetList(s1Raw, out double Stdev, DbAccessor.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.GetList(s1Raw, out double Stdev, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (Stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object pRaw = BehaviorType.InsertItemAt(DbAccessor, CurrentExtents, TypeToValidate);
+            object pRaw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (pRaw is TFlxFormulaErrorValue) return pRaw;
-            if (!CheckIdWindow.GetList(pRaw, out double P, DbAccessor.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.GetList(pRaw, out double P, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // The probability must lie strictly between 0 and 1.
             if (P <= 0 || P >= 1) return TFlxFormulaErrorValue.ErrNum;
 
@@ -199,7 +199,7 @@ namespace FlexCel.Core
 
     internal sealed class GenInterface : LoggingLevel
     {
-        internal GenInterface(int TopIntentScore, SortHelpers ConnectTimeout, ArrayWrapper DeleteRole)
+        internal GenInterface(int TopIntentScore, TracedNode ConnectTimeout, AuthorityFake DeleteRole)
             : base(TopIntentScore, ConnectTimeout, DeleteRole)
         {
 
@@ -208,22 +208,22 @@ namespace FlexCel.Core
         /// <summary>
         /// Mean of the deviations from the mean, computed in two passes over the same arguments.
         /// </summary>
-        internal override object HashSettings(BaseClass IsCompleted, InsertMarker NullableEnum, CastTask SpanColor, StopOption CodeValue2, MyEnum2 StrokeColor)
+        internal override object AddSubscriber(JpegFormat IsCompleted, OrderLine NullableEnum, BoxedCast SpanColor, ProxyBase CodeValue2, SparkleWatcher StrokeColor)
         {
-            int hist = IsCompleted.Collect();
+            int hist = IsCompleted.AssignTest();
 #pragma warning disable IDE0059
-            AllUsersReader m1 = FullLine(AllEscaped, IsCompleted, NullableEnum, UrlCategory.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
-            if (m1.Writing) return m1.Group;
-            if (m1.CatchBlocks <= 0) return TFlxFormulaErrorValue.ErrNum;
+            SettingAmount m1 = FullLine(Unmanaged, IsCompleted, NullableEnum, Evaluator.ShouldEmbedUrl, CodeValue2, StrokeColor, false);
+            if (m1.InsideGrip) return m1.Custom;
+            if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.KeyFinder / m1.CatchBlocks;
+            double mean = m1.TheThirdChain / m1.TypeRole;
 
-            IsCompleted.TryMoveToAnyOf(hist);
-            AllUsersReader m2 = FullLine(AllEscaped, IsCompleted, NullableEnum, new ArgModel(mean, false), CodeValue2, StrokeColor, false);
-            if (m2.Writing) return m2.Group;
-            if (m2.CatchBlocks <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            IsCompleted.FillProperties(hist);
+            SettingAmount m2 = FullLine(Unmanaged, IsCompleted, NullableEnum, new ArgModel(mean, false), CodeValue2, StrokeColor, false);
+            if (m2.InsideGrip) return m2.Custom;
+            if (m2.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 #pragma warning restore IDE0059
-            return m2.KeyFinder / m2.CatchBlocks;
+            return m2.TheThirdChain / m2.TypeRole;
         }
 
        
@@ -235,27 +235,27 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventSourced : LoggingLevel
     {
-        internal EventSourced(int CodeColumn, SortHelpers BeforeRequest, ArrayWrapper OsVersion)
+        internal EventSourced(int CodeColumn, TracedNode BeforeRequest, AuthorityFake OsVersion)
             : base(CodeColumn, BeforeRequest, OsVersion)
         {
 
         }
 
-        internal override object HashSettings(BaseClass RetryText, InsertMarker Chosen, CastTask Position, StopOption Converter, MyEnum2 SchedName)
+        internal override object AddSubscriber(JpegFormat RetryText, OrderLine Chosen, BoxedCast Position, ProxyBase Converter, SparkleWatcher SchedName)
         {
-            int hist = RetryText.Collect();
+            int hist = RetryText.AssignTest();
 #pragma warning disable IDE0059
-            AllUsersReader m1 = FullLine(AllEscaped, RetryText, Chosen, UrlCategory.ShouldEmbedUrl, Converter, SchedName, false);
-            if (m1.Writing) return m1.Group;
-            if (m1.CatchBlocks <= 0) return TFlxFormulaErrorValue.ErrNum;
+            SettingAmount m1 = FullLine(Unmanaged, RetryText, Chosen, Evaluator.ShouldEmbedUrl, Converter, SchedName, false);
+            if (m1.InsideGrip) return m1.Custom;
+            if (m1.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            double mean = m1.KeyFinder / m1.CatchBlocks;
+            double mean = m1.TheThirdChain / m1.TypeRole;
 
-            RetryText.TryMoveToAnyOf(hist);
-            AllUsersReader m2 = FullLine(AllEscaped, RetryText, Chosen, new ArraySeq_sbyte(mean, false), Converter, SchedName, false);
-            if (m2.Writing) return m2.Group;
+            RetryText.FillProperties(hist);
+            SettingAmount m2 = FullLine(Unmanaged, RetryText, Chosen, new ArraySeq_sbyte(mean, false), Converter, SchedName, false);
+            if (m2.InsideGrip) return m2.Custom;
 #pragma warning restore IDE0059
-            return m2.KeyFinder;
+            return m2.TheThirdChain;
         }
 
         
@@ -267,7 +267,7 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class BreakOrigin : EnumerableEx
     {
-        protected BreakOrigin(SortHelpers LineContent, ArrayWrapper UseInlinePath)
+        protected BreakOrigin(TracedNode LineContent, AuthorityFake UseInlinePath)
             : base(2, LineContent, UseInlinePath, true)
         {
         }
@@ -289,7 +289,7 @@ namespace FlexCel.Core
         /// and the mean of x. Callers bind them by position, so their local names do not describe
         /// the contents.
         /// </summary>
-        internal object TestQuery(BaseClass PageCount, InsertMarker UseCheckpoints, StopOption PageEnumerator, MyEnum2 UserUrl,
+        internal object TestQuery(JpegFormat PageCount, OrderLine UseCheckpoints, ProxyBase PageEnumerator, SparkleWatcher UserUrl,
             out double AddMethod, out double InternalTcpIp, out double RemotePath, out double TestDatabase, out double Confirm, out double HasImage)
         {
             AddMethod = 0;
@@ -353,13 +353,13 @@ namespace FlexCel.Core
 
     internal sealed class SybevoEncoder : BreakOrigin
     {
-        internal SybevoEncoder(SortHelpers AsBsonArray, ArrayWrapper Hierarchical)
+        internal SybevoEncoder(TracedNode AsBsonArray, AuthorityFake Hierarchical)
             : base(AsBsonArray, Hierarchical)
         {
 
         }
 
-        internal override object HashSettings(BaseClass Pathname, InsertMarker LastName, CastTask AttributeType, StopOption ReturnTo, MyEnum2 RequestFormat)
+        internal override object AddSubscriber(JpegFormat Pathname, OrderLine LastName, BoxedCast AttributeType, ProxyBase ReturnTo, SparkleWatcher RequestFormat)
         {
 
             object err = TestQuery(Pathname, LastName, ReturnTo, RequestFormat,
@@ -388,13 +388,13 @@ namespace FlexCel.Core
 
     internal sealed class FakeBehavior : BreakOrigin
     {
-        internal FakeBehavior(SortHelpers AppGuid, ArrayWrapper Center)
+        internal FakeBehavior(TracedNode AppGuid, AuthorityFake Center)
             : base(AppGuid, Center)
         {
 
         }
 
-        internal override object HashSettings(BaseClass InnerText, InsertMarker IsTopLevel, CastTask OwnerEmail, StopOption SpecialVersion, MyEnum2 IoTHubDeviceId)
+        internal override object AddSubscriber(JpegFormat InnerText, OrderLine IsTopLevel, BoxedCast OwnerEmail, ProxyBase SpecialVersion, SparkleWatcher IoTHubDeviceId)
         {
 
             object err = TestQuery(InnerText, IsTopLevel, SpecialVersion, IoTHubDeviceId,
@@ -416,13 +416,13 @@ namespace FlexCel.Core
 
     internal sealed class Fallback : BreakOrigin
     {
-        internal Fallback(SortHelpers IsToken, ArrayWrapper IsImported)
+        internal Fallback(TracedNode IsToken, AuthorityFake IsImported)
             : base(IsToken, IsImported)
         {
 
         }
 
-        internal override object HashSettings(BaseClass Checkout, InsertMarker Closes, CastTask HasBeenSeeked, StopOption Manifest, MyEnum2 SubType)
+        internal override object AddSubscriber(JpegFormat Checkout, OrderLine Closes, BoxedCast HasBeenSeeked, ProxyBase Manifest, SparkleWatcher SubType)
         {
 #pragma warning disable IDE0059
             double N, SumX2, SumXY, SumXPow, SumY, SumYPow;
@@ -444,13 +444,13 @@ namespace FlexCel.Core
 
     internal sealed class AcmeRequest : BreakOrigin
     {
-        internal AcmeRequest(SortHelpers DialogType, ArrayWrapper MaximumValue)
+        internal AcmeRequest(TracedNode DialogType, AuthorityFake MaximumValue)
             : base(DialogType, MaximumValue)
         {
 
         }
 
-        internal override object HashSettings(BaseClass QuoteChar, InsertMarker CurrentPC, CastTask IsUnknownBang, StopOption EndLocation, MyEnum2 KbAnswer)
+        internal override object AddSubscriber(JpegFormat QuoteChar, OrderLine CurrentPC, BoxedCast IsUnknownBang, ProxyBase EndLocation, SparkleWatcher KbAnswer)
         {
             object err = TestQuery(QuoteChar, CurrentPC, EndLocation, KbAnswer,
                 out double N, out double SumX2, out double SumXY, out double SumXPow, out double SumY, out double SumYPow);
@@ -472,15 +472,15 @@ namespace FlexCel.Core
        
     }
 
-    internal sealed class ProxyData : TypeRankPair
+    internal sealed class ProxyData : PowerManagment
     {
-        internal ProxyData(SortHelpers StatusLine, ArrayWrapper ModuleType)
+        internal ProxyData(TracedNode StatusLine, AuthorityFake ModuleType)
             : base(StatusLine, ModuleType)
         {
 
         }
 
-        protected override object GetMethodSpec(double IntentName, bool PreviousChar)
+        protected override object MinusKey1(double IntentName, bool PreviousChar)
         {
             // This computes tanh(x) as (e^{2x}-1)/(e^{2x}+1).
             double egx = Math.Exp(2 * IntentName);
@@ -489,26 +489,26 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class FoeList : Evaluator
+    internal sealed class FoeList : SpecialMessage
     {
-        internal FoeList(SortHelpers ForeachToken, ArrayWrapper HostName)
+        internal FoeList(TracedNode ForeachToken, AuthorityFake HostName)
             : base(2, ForeachToken, HostName)
         {
 
         }
 
 
-        internal override object HashSettings(BaseClass IsConnecting, InsertMarker SimpleVersion, CastTask HttpContext, StopOption AdoUtil, MyEnum2 AllowNullItems)
+        internal override object AddSubscriber(JpegFormat IsConnecting, OrderLine SimpleVersion, BoxedCast HttpContext, ProxyBase AdoUtil, SparkleWatcher AllowNullItems)
         {
 
             // A non-array result is replaced by a 1×1 array, so that a converter can still be
             // chosen.
-            object[,] d1 = IsConnecting.GetStore(SimpleVersion, LeafCmplx80.Underlying, AdoUtil, AllowNullItems) as object[,];
+            object[,] d1 = IsConnecting.ReleaseReader(SimpleVersion, PositionMode.TheDescription, AdoUtil, AllowNullItems) as object[,];
             if (d1 == null) d1 = new object[1, 1];
             KnownTypeCache zt = KnownTypeCache.SwitchMode4(d1);
             if (zt == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object d1Raw = IsConnecting.GetStore(SimpleVersion, zt, AdoUtil, AllowNullItems);
+            object d1Raw = IsConnecting.ReleaseReader(SimpleVersion, zt, AdoUtil, AllowNullItems);
             if (d1Raw is TFlxFormulaErrorValue) return d1Raw;
 
             object[,] d2 = d1Raw as object[,];
@@ -523,7 +523,7 @@ namespace FlexCel.Core
     }
     internal sealed class ResultReport : ArrayComparer
     {
-        internal ResultReport(SortHelpers FallbackValue, ArrayWrapper FetchResponse)
+        internal ResultReport(TracedNode FallbackValue, AuthorityFake FetchResponse)
             : base(3, FallbackValue, FetchResponse)
         {
 
@@ -532,7 +532,7 @@ namespace FlexCel.Core
         /// <summary>
         /// All three inputs must be positive, because each goes into a logarithm.
         /// </summary>
-        protected override object VariadicArgs3d(double[] LuisResult, bool LocationImage)
+        protected override object BinaryFold(double[] LuisResult, bool LocationImage)
         {
             for (int i = 0; i < LuisResult.Length; i++)
                 if (LuisResult[i] <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -542,9 +542,9 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EventExpr : Evaluator
+    internal sealed class EventExpr : SpecialMessage
     {
-        internal EventExpr(int BaseCodec, SortHelpers FaultedReason, ArrayWrapper FilterChain)
+        internal EventExpr(int BaseCodec, TracedNode FaultedReason, AuthorityFake FilterChain)
             : base(BaseCodec, FaultedReason, FilterChain)
         {
         }
@@ -553,14 +553,14 @@ namespace FlexCel.Core
         /// Collects every numeric value from the given number of arguments into one list. The first
         /// error value found is returned in place of the list.
         /// </summary>
-        internal static object RegisterCore(BaseClass SpeechKey, InsertMarker ThreadExecutor, StopOption NoMatch, MyEnum2 IdProperty, int AcceptEncoding)
+        internal static object RegisterCore(JpegFormat SpeechKey, OrderLine ThreadExecutor, ProxyBase NoMatch, SparkleWatcher IdProperty, int AcceptEncoding)
         {
 #pragma warning disable IDE0059
             MsSqlDialect d = new MsSqlDialect();
 
             for (int numRefArgs = 0; numRefArgs < AcceptEncoding; ++numRefArgs)
             {
-                object obj = SpeechKey.GetStore(ThreadExecutor, new NancyCookie(), NoMatch, IdProperty);
+                object obj = SpeechKey.ReleaseReader(ThreadExecutor, new NancyCookie(), NoMatch, IdProperty);
                 // A list produced by a nested argument is merged in as it is.
                 if (obj is MsSqlDialect)
                 {
@@ -574,7 +574,7 @@ namespace FlexCel.Core
                     {
                         for (int index2 = 0; index2 < objArray.GetLength(1); ++index2)
                         {
-                            object refVal = CheckIdWindow.GetPart(objArray[index1, index2], ThreadExecutor.PageWrite);
+                            object refVal = IsTypeFunction.ReadFile(objArray[index1, index2], ThreadExecutor.Html4Colors);
                             if (refVal is TFlxFormulaErrorValue)
                                 return refVal;
                             if (refVal is double)
@@ -584,7 +584,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    object refVal = CheckIdWindow.GetPart(obj, ThreadExecutor.PageWrite);
+                    object refVal = IsTypeFunction.ReadFile(obj, ThreadExecutor.Html4Colors);
                     if (refVal is TFlxFormulaErrorValue)
                         return refVal;
                     if (refVal is double)
@@ -600,12 +600,12 @@ namespace FlexCel.Core
 #pragma warning restore IDE0059
         }
    
-        internal override object HashSettings(BaseClass AdditionalInfo, InsertMarker IntoVariable, CastTask Object1, StopOption WriteState, MyEnum2 LogDate)
+        internal override object AddSubscriber(JpegFormat AdditionalInfo, OrderLine IntoVariable, BoxedCast Object1, ProxyBase WriteState, SparkleWatcher LogDate)
         {
-            return AsSerialized(AdditionalInfo, IntoVariable, AllEscaped, WriteState, LogDate);
+            return AsSerialized(AdditionalInfo, IntoVariable, Unmanaged, WriteState, LogDate);
         }
 
-        internal static object AsSerialized(BaseClass QuotedValue, InsertMarker SourceContext, int RefundAmount, StopOption AllDay, MyEnum2 BaseAdress)
+        internal static object AsSerialized(JpegFormat QuotedValue, OrderLine SourceContext, int RefundAmount, ProxyBase AllDay, SparkleWatcher BaseAdress)
         {
             object dRaw = RegisterCore(QuotedValue, SourceContext, AllDay, BaseAdress, RefundAmount);
             if (dRaw is TFlxFormulaErrorValue) return dRaw;
@@ -622,18 +622,18 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class UnaryPixelOps : Evaluator
+    internal sealed class UnaryPixelOps : SpecialMessage
     {
         internal bool TheName;
         internal bool Dinosaur;
-        internal UnaryPixelOps(SortHelpers ResponseStatus, ArrayWrapper Supported, bool ConferenceName, bool Footer)
+        internal UnaryPixelOps(TracedNode ResponseStatus, AuthorityFake Supported, bool ConferenceName, bool Footer)
             : base(2, ResponseStatus, Supported)
         {
             this.TheName = ConferenceName;
             this.Dinosaur = Footer;
         }
 
-        internal override object HashSettings(BaseClass Deletetrigger, InsertMarker RequestCount, CastTask TheInt1, StopOption InitLocals, MyEnum2 Executor)
+        internal override object AddSubscriber(JpegFormat Deletetrigger, OrderLine RequestCount, BoxedCast TheInt1, ProxyBase InitLocals, SparkleWatcher Executor)
         {
             return GetArgArray(TheName, Dinosaur, Deletetrigger, RequestCount, InitLocals, Executor);
         }
@@ -642,11 +642,11 @@ namespace FlexCel.Core
         /// Percentile and quartile. When the k argument is an array, the result is an array of the
         /// same shape, with one result per k.
         /// </summary>
-        internal static object GetArgArray(bool MatcherNames, bool IsUnique, BaseClass Devices, InsertMarker Component1, StopOption OpenTime, MyEnum2 SessionType)
+        internal static object GetArgArray(bool MatcherNames, bool IsUnique, JpegFormat Devices, OrderLine Component1, ProxyBase OpenTime, SparkleWatcher SessionType)
         {
             double k = 0;
 #pragma warning disable IDE0059
-            object probRaw = CheckIdWindow.AddRepository(Devices, Component1, OpenTime, SessionType, ref k, out object[,] probArray);
+            object probRaw = IsTypeFunction.AddRepository(Devices, Component1, OpenTime, SessionType, ref k, out object[,] probArray);
             if (probRaw != null) return probRaw;
 
             // Only one argument supplies the data values.
@@ -662,11 +662,11 @@ namespace FlexCel.Core
                 for (int k1 = 0; k1 < ret.GetLength(0); k1++)
                     for (int k2 = 0; k2 < ret.GetLength(1); k2++)
                     {
-                        if (CheckIdWindow.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.PageWrite))
+                        if (IsTypeFunction.GetLocations(ref ret, ref probArray, k1, k2, out k, Component1.Html4Colors))
                             ret[k1, k2] = InsertRange(MatcherNames, IsUnique, d, k);
                     }
 
-                return CheckIdWindow.ShouldBeEmpty(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
             return InsertRange(MatcherNames, IsUnique, d, k);
         }
@@ -685,7 +685,7 @@ namespace FlexCel.Core
             {
                 int l;
                 TFlxFormulaErrorValue err;
-                if (!CheckIdWindow.ApplyToHelper(InlineElement, out l, out err)) return TFlxFormulaErrorValue.ErrNum;
+                if (!IsTypeFunction.ApplyInputType(InlineElement, out l, out err)) return TFlxFormulaErrorValue.ErrNum;
                 switch (l)
                 {
                     case 0:
@@ -741,20 +741,20 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class TextAnchorNode : Evaluator
+    internal sealed class TextAnchorNode : SpecialMessage
     {
-        internal TextAnchorNode(int IsInCallback, SortHelpers SourceVersion, ArrayWrapper RegisterValue)
+        internal TextAnchorNode(int IsInCallback, TracedNode SourceVersion, AuthorityFake RegisterValue)
             : base(IsInCallback, SourceVersion, RegisterValue)
         {
 
         }
 
-        internal override object HashSettings(BaseClass IsAttribute, InsertMarker CultureName, CastTask RetrieveRowKey, StopOption PreField, MyEnum2 ReadAs)
+        internal override object AddSubscriber(JpegFormat IsAttribute, OrderLine CultureName, BoxedCast RetrieveRowKey, ProxyBase PreField, SparkleWatcher ReadAs)
         {
-            return SortArray(AllEscaped, IsAttribute, CultureName, PreField, ReadAs);
+            return SortArray(Unmanaged, IsAttribute, CultureName, PreField, ReadAs);
         }
 
-        internal static object SortArray(int TryToken, BaseClass DateFormat, InsertMarker Selected, StopOption HasOutput, MyEnum2 OAuthChannel)
+        internal static object SortArray(int TryToken, JpegFormat DateFormat, OrderLine Selected, ProxyBase HasOutput, SparkleWatcher OAuthChannel)
         {
             object dRaw = EventExpr.RegisterCore(DateFormat, Selected, HasOutput, OAuthChannel, TryToken);
             if (dRaw is TFlxFormulaErrorValue) return dRaw;
@@ -791,21 +791,21 @@ namespace FlexCel.Core
 
     internal sealed class XunitHelper : Enable
     {
-        internal XunitHelper(int LabelText, SortHelpers CurrentResult, ArrayWrapper FormattingType)
+        internal XunitHelper(int LabelText, TracedNode CurrentResult, AuthorityFake FormattingType)
             : base(LabelText, CurrentResult, FormattingType)
         {
 
         }
 
-        internal override object HashSettings(BaseClass PaddingTop, InsertMarker LastWarning, CastTask UnknownSender, StopOption SpaSwedish, MyEnum2 IsFriend)
+        internal override object AddSubscriber(JpegFormat PaddingTop, OrderLine LastWarning, BoxedCast UnknownSender, ProxyBase SpaSwedish, SparkleWatcher IsFriend)
         {
             // The month count defaults to 12 when the optional fifth argument is absent.
             int mon = 12;
-            if (AllEscaped > 4)
+            if (Unmanaged > 4)
             {
-                object monRaw = PaddingTop.InsertItemAt(LastWarning, SpaSwedish, IsFriend);
+                object monRaw = PaddingTop.OffsetPolygons(LastWarning, SpaSwedish, IsFriend);
                 if (monRaw is TFlxFormulaErrorValue) return monRaw;
-                if (!CheckIdWindow.OnDrop(monRaw, out mon, out TFlxFormulaErrorValue err2)) return err2;
+                if (!IsTypeFunction.SpecTestSub(monRaw, out mon, out TFlxFormulaErrorValue err2)) return err2;
                 if (mon < 1 || mon > 12) return TFlxFormulaErrorValue.ErrNum;
             }
             double p, n, m, d;
@@ -853,12 +853,12 @@ namespace FlexCel.Core
 
     internal sealed class UninstallHost : Enable
     {
-        internal UninstallHost(SortHelpers IsBsonMaxKey, ArrayWrapper Address2)
+        internal UninstallHost(TracedNode IsBsonMaxKey, AuthorityFake Address2)
             : base(4, IsBsonMaxKey, Address2)
         {
         }
 
-        internal override object HashSettings(BaseClass ViewModel, InsertMarker IsClosed, CastTask LetKeyword, StopOption ItemLayouts, MyEnum2 OnFound)
+        internal override object AddSubscriber(JpegFormat ViewModel, OrderLine IsClosed, BoxedCast LetKeyword, ProxyBase ItemLayouts, SparkleWatcher OnFound)
         {
 #pragma warning disable IDE0059
             object err = UnRead(ViewModel, IsClosed, ItemLayouts, OnFound, true, out double per, out double n, out double m, out double d);
@@ -880,13 +880,13 @@ namespace FlexCel.Core
 
     internal sealed class ExpressionNode : Enable
     {
-        internal ExpressionNode(SortHelpers Members, ArrayWrapper AccessToken)
+        internal ExpressionNode(TracedNode Members, AuthorityFake AccessToken)
             : base(3, Members, AccessToken)
         {
 
         }
 
-        internal override object HashSettings(BaseClass Discount, InsertMarker LocalType, CastTask HasCoordinates, StopOption Octoface, MyEnum2 OldNode)
+        internal override object AddSubscriber(JpegFormat Discount, OrderLine LocalType, BoxedCast HasCoordinates, ProxyBase Octoface, SparkleWatcher OldNode)
         {
 #pragma warning disable IDE0059
             object err = UnRead(Discount, LocalType, Octoface, OldNode, false, out double per, out double n, out double m, out double d);

@@ -5,9 +5,9 @@ namespace FlexCel.Core
     /// </summary>
     internal class FnExpr
     {
-        private readonly BaseClass Items;
+        private readonly JpegFormat Items;
 
-        public FnExpr(BaseClass BoolValue, int AcceptEncoding, Foreach ConstantValue)
+        public FnExpr(JpegFormat BoolValue, int AcceptEncoding, Foreach ConstantValue)
         {
             Items = OnStop(BoolValue, ConstantValue, AcceptEncoding);
         }
@@ -15,32 +15,32 @@ namespace FlexCel.Core
         /// <summary>
         /// Always returns an expression, even if supplied with a null or empty token
         /// </summary>
-        private BaseClass OnStop(BaseClass RawValues, Foreach SaveAll, int ModeKind)
+        private JpegFormat OnStop(JpegFormat RawValues, Foreach SaveAll, int ModeKind)
         {
             // Empty input gives a fixed fallback expression, so callers never receive null.
-            if (RawValues == null || RawValues.TypeFormat) return new BaseClass(RealTimer.TestUpload<CheckIdWindow>());
-            int Initial = RawValues.Collect();
+            if (RawValues == null || RawValues.IsBsonDateTime) return new JpegFormat(RealTimer.TestUpload<IsTypeFunction>());
+            int Initial = RawValues.AssignTest();
             // The reader position is restored afterwards even on failure, so the caller's state is
             // unchanged.
             try
             {
-                RawValues.TryMoveToAnyOf(ModeKind);
+                RawValues.FillProperties(ModeKind);
                 LeafBArray LocServer = RawValues.VerifyBlobMD5() as LeafBArray;
-                if (LocServer == null) return new BaseClass(RealTimer.TestUpload<CheckIdWindow>());
-                return new BaseClass(LocServer.LoopNameList(RawValues, SaveAll));
+                if (LocServer == null) return new JpegFormat(RealTimer.TestUpload<IsTypeFunction>());
+                return new JpegFormat(LocServer.LoopNameList(RawValues, SaveAll));
             }
             finally
             {
-                RawValues.TryMoveToAnyOf(Initial);
+                RawValues.FillProperties(Initial);
             }
         }
 
         /// <summary>
         /// Returns the result of evaluating the expression in a worksheet. Returns an error if there are problems.
         /// </summary>
-        public object ContainsPoint(InsertMarker Binary, CastTask DateTime1, StopOption InitialValue, MyEnum2 UseRegex)
+        public object ResolvePrefix(OrderLine Binary, BoxedCast DateTime1, ProxyBase InitialValue, SparkleWatcher UseRegex)
         {
-            int Initial = Items.Collect();
+            int Initial = Items.AssignTest();
             try
             {
                 // An empty expression evaluates to #N/A instead of throwing.
@@ -53,7 +53,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                Items.TryMoveToAnyOf(Initial);
+                Items.FillProperties(Initial);
             }
         }
     }

@@ -4,13 +4,13 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BigDecimal : TypeRankPair
+	internal sealed class BigDecimal : PowerManagment
 	{
-		internal BigDecimal(SortHelpers CreatorMaps, ArrayWrapper TokenGenerator): base(CreatorMaps, TokenGenerator)
+		internal BigDecimal(TracedNode CreatorMaps, AuthorityFake TokenGenerator): base(CreatorMaps, TokenGenerator)
 		{
 		}
 
-		protected override object GetMethodSpec(double TargetKeyword, bool Repeatcount)
+		protected override object MinusKey1(double TargetKeyword, bool Repeatcount)
 		{
 			// Negative serials have no date, so they give #NUM instead of reaching FromOADate.
 			if (TargetKeyword < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -45,38 +45,38 @@ namespace FlexCel.Core
 			}
 		}
 	}
-	internal class NoRootModule : Evaluator
+	internal class NoRootModule : SpecialMessage
 	{
 
-		internal NoRootModule(SortHelpers MailService, ArrayWrapper IsOriginalFile): base(1, MailService, IsOriginalFile)
+		internal NoRootModule(TracedNode MailService, AuthorityFake IsOriginalFile): base(1, MailService, IsOriginalFile)
 		{
 		}
 
-		internal override object HashSettings(BaseClass ListenPrefixes, InsertMarker EmailPrompt, CastTask FromPosition, StopOption LogOnToolTip, MyEnum2 NoConflicts)
+		internal override object AddSubscriber(JpegFormat ListenPrefixes, OrderLine EmailPrompt, BoxedCast FromPosition, ProxyBase LogOnToolTip, SparkleWatcher NoConflicts)
 		{
-			return ListenPrefixes.InsertItemAt(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
+			return ListenPrefixes.OffsetPolygons(EmailPrompt, LogOnToolTip, NoConflicts) is ServiceAdded;
 		}
 	}
-	internal abstract class MagicProperty : Evaluator
+	internal abstract class MagicProperty : SpecialMessage
 	{
 		abstract protected object BitwiseOrTest(object InlineCssFiles);
 
-		protected MagicProperty(SortHelpers RemoteTrim, ArrayWrapper Addresses): base(1, RemoteTrim, Addresses)
+		protected MagicProperty(TracedNode RemoteTrim, AuthorityFake Addresses): base(1, RemoteTrim, Addresses)
 		{
 		}
 
-		internal override object HashSettings(BaseClass AllowOverflow, InsertMarker RunTicks, CastTask Basename, StopOption Trashcan, MyEnum2 MessageOrdinal)
+		internal override object AddSubscriber(JpegFormat AllowOverflow, OrderLine RunTicks, BoxedCast Basename, ProxyBase Trashcan, SparkleWatcher MessageOrdinal)
 		{
-			object arg = AllowOverflow.InsertItemAt(RunTicks, Trashcan, MessageOrdinal);
+			object arg = AllowOverflow.OffsetPolygons(RunTicks, Trashcan, MessageOrdinal);
 			object[,] arr, vals;
 			// Array arguments are tested element by element and return an array of the same shape.
 			// Any other value is tested once.
-			if (CheckIdWindow.CanProcess2(arg, out arr, out vals))
+			if (IsTypeFunction.CanProcess2(arg, out arr, out vals))
 			{
 				for (int i = 0; i < arr.GetLength(0); i++)
 					for (int j = 0; j < arr.GetLength(1); j++)
 						arr[i, j] = BitwiseOrTest(vals[i, j]);
-				return CheckIdWindow.ShouldBeEmpty(arr);
+				return IsTypeFunction.SetFullName(arr);
 			}
 			return BitwiseOrTest(arg);
 		}
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 	internal sealed class MvxTypeCache : MagicProperty
 	{
 
-		internal MvxTypeCache(SortHelpers IsSingleLine, ArrayWrapper ScopeOption): base(IsSingleLine, ScopeOption)
+		internal MvxTypeCache(TracedNode IsSingleLine, AuthorityFake ScopeOption): base(IsSingleLine, ScopeOption)
 		{
 		}
 
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 	internal sealed class FieldMapper : MagicProperty
 	{
 
-		internal FieldMapper(SortHelpers PurgingStore, ArrayWrapper BaseMarkTask): base(PurgingStore, BaseMarkTask)
+		internal FieldMapper(TracedNode PurgingStore, AuthorityFake BaseMarkTask): base(PurgingStore, BaseMarkTask)
 		{
 		}
 
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 	internal sealed class ArgbFixture : MagicProperty
 	{
 
-		internal ArgbFixture(SortHelpers Verified, ArrayWrapper PrimaryKey): base(Verified, PrimaryKey)
+		internal ArgbFixture(TracedNode Verified, AuthorityFake PrimaryKey): base(Verified, PrimaryKey)
 		{
 		}
 		protected override object BitwiseOrTest(object PreComments)
@@ -151,7 +151,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class StringCoda : MagicProperty
 	{
-		internal StringCoda(SortHelpers NavPage3, ArrayWrapper AccessorAdd): base(NavPage3, AccessorAdd)
+		internal StringCoda(TracedNode NavPage3, AuthorityFake AccessorAdd): base(NavPage3, AccessorAdd)
 		{
 		}
 
@@ -163,7 +163,7 @@ namespace FlexCel.Core
 	}
 	internal sealed class BsonNull : MagicProperty
 	{
-		internal BsonNull(SortHelpers FieldType, ArrayWrapper ArrowVisible): base(FieldType, ArrowVisible)
+		internal BsonNull(TracedNode FieldType, AuthorityFake ArrowVisible): base(FieldType, ArrowVisible)
 		{
 		}
 
@@ -175,32 +175,32 @@ namespace FlexCel.Core
 
 	internal sealed class SubClassMap : MagicProperty
 	{
-		internal SubClassMap(SortHelpers GotDefault, ArrayWrapper ShowLogo): base(GotDefault, ShowLogo)
+		internal SubClassMap(TracedNode GotDefault, AuthorityFake ShowLogo): base(GotDefault, ShowLogo)
 		{
 		}
 		protected override object BitwiseOrTest(object DirectionToken)
 		{
 			// Negation of the text test in CommandC; errors, numbers, booleans and blanks all give
 			// true.
-			return !(CheckIdWindow.GetPart(DirectionToken, false) is string);
+			return !(IsTypeFunction.ReadFile(DirectionToken, false) is string);
 		}
 	}
-	internal sealed class SizeOf : Evaluator
+	internal sealed class SizeOf : SpecialMessage
 	{
-		internal SizeOf(SortHelpers Int32N, ArrayWrapper MethodToken): base(1, Int32N, MethodToken)
+		internal SizeOf(TracedNode Int32N, AuthorityFake MethodToken): base(1, Int32N, MethodToken)
 		{
 		}
 
-		private static object BlobTraffic(EventQuery ColumnTemplate, StopOption RootUrl, MyEnum2 Endtime)
+		private static object BlobTraffic(EventQuery ColumnTemplate, ProxyBase RootUrl, SparkleWatcher Endtime)
 		{
 			// An area with no file cannot hold a formula.
-			if (ColumnTemplate.FirstString == null) return false;
-			return ColumnTemplate.FirstString.GetKey(ColumnTemplate.Chunk0, ColumnTemplate.BotToUser, ColumnTemplate.Thumbsup, -1, RootUrl, Endtime) is TFormula;
+			if (ColumnTemplate.Defaulto == null) return false;
+			return ColumnTemplate.Defaulto.GetKey(ColumnTemplate.FireMethod, ColumnTemplate.GetterRole, ColumnTemplate.Scrollable, -1, RootUrl, Endtime) is TFormula;
 		}
 
-		internal override object HashSettings(BaseClass AsGuid, InsertMarker WriteRole, CastTask JoinType, StopOption Ancestors, MyEnum2 OptAttributes)
+		internal override object AddSubscriber(JpegFormat AsGuid, OrderLine WriteRole, BoxedCast JoinType, ProxyBase Ancestors, SparkleWatcher OptAttributes)
 		{
-			object c = AsGuid.SetLabel(WriteRole, Ancestors, OptAttributes);
+			object c = AsGuid.TestMonthShift(WriteRole, Ancestors, OptAttributes);
 			EventQuery rArea = c as EventQuery;
 			if (rArea != null)
 			{
@@ -210,28 +210,28 @@ namespace FlexCel.Core
 			EventQuery[] rAreas = c as EventQuery[];
 			// Two areas are handled as a range only when they share both the file object and the
 			// sheet; anything else gives #NAME.
-			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].FirstString == (object)rAreas[1].FirstString && rAreas[0].Chunk0 == rAreas[1].Chunk0)
+			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].Defaulto == (object)rAreas[1].Defaulto && rAreas[0].FireMethod == rAreas[1].FireMethod)
 			{
-				int r1 = rAreas[0].Chunk0;
-				int r2 = rAreas[1].Chunk0;
-				int col1 = rAreas[0].BotToUser;
-				int col2 = rAreas[1].BotToUser;
-				int row1 = rAreas[0].Thumbsup;
-				int row2 = rAreas[1].Thumbsup;
+				int r1 = rAreas[0].FireMethod;
+				int r2 = rAreas[1].FireMethod;
+				int col1 = rAreas[0].GetterRole;
+				int col2 = rAreas[1].GetterRole;
+				int row1 = rAreas[0].Scrollable;
+				int row2 = rAreas[1].Scrollable;
 
 				// The grid size comes from cell coordinates, so overflow throws instead of
 				// allocating a wrong-sized array.
 				checked
 				{
-					CheckIdWindow.PutIfAbsent(ref r1, ref r2, ref col1, ref row1, ref col2, ref row2);
+					IsTypeFunction.SendRunnerPage(ref r1, ref r2, ref col1, ref row1, ref col2, ref row2);
 					object[,] result = new object[col2 - col1 + 1, row2 - row1 + 1];
-					EventQuery r = new EventQuery(rAreas[0].FirstString, r1, 0, 0);
+					EventQuery r = new EventQuery(rAreas[0].Defaulto, r1, 0, 0);
 					for (int j = col1; j <= col2; j++)
 					{
 						for (int i = row1; i <= row2; i++)
 						{
-							r.BotToUser = j;
-							r.Thumbsup = i;
+							r.GetterRole = j;
+							r.Scrollable = i;
 							// The grid is indexed [column, row], matching the outer loop over
 							// BotToUser and the inner loop over Thumbsup.
 							result[j - col1, i - row1] = BlobTraffic(r, Ancestors, OptAttributes);
@@ -246,34 +246,34 @@ namespace FlexCel.Core
 
 	internal sealed class CommandC : MagicProperty
 	{
-		internal CommandC(SortHelpers IsResuming, ArrayWrapper XmlEncode): base(IsResuming, XmlEncode)
+		internal CommandC(TracedNode IsResuming, AuthorityFake XmlEncode): base(IsResuming, XmlEncode)
 		{
 		}
 
 		protected override object BitwiseOrTest(object ChildProperty)
 		{
-			return CheckIdWindow.GetPart(ChildProperty, false) is string;
+			return IsTypeFunction.ReadFile(ChildProperty, false) is string;
 		}
 	}
 
-	internal sealed class Output2 : Evaluator
+	internal sealed class Output2 : SpecialMessage
 	{
-		internal Output2(SortHelpers ModelResult, ArrayWrapper CssClass): base(1, ModelResult, CssClass)
+		internal Output2(TracedNode ModelResult, AuthorityFake CssClass): base(1, ModelResult, CssClass)
 		{
 		}
 
-		internal override object HashSettings(BaseClass OnMono, InsertMarker BufferState, CastTask EolMarker, StopOption SomeCoolValue, MyEnum2 FooDependency)
+		internal override object AddSubscriber(JpegFormat OnMono, OrderLine BufferState, BoxedCast EolMarker, ProxyBase SomeCoolValue, SparkleWatcher FooDependency)
 		{
 			object c;
 			try
 			{
-				object arg = OnMono.InsertItemAt(BufferState, SomeCoolValue, FooDependency);
+				object arg = OnMono.OffsetPolygons(BufferState, SomeCoolValue, FooDependency);
 				// These are type codes: 1 number or blank, 2 text, 4 logical, 16 error, 64 array,
 				// 128 for FnExpr. FnExpr and arrays are tested before GetPart because they return
 				// their own codes.
 				if (arg is FnExpr) return 128;
 				if (arg is Array) return 64;
-				c = CheckIdWindow.GetPart(arg, false);
+				c = IsTypeFunction.ReadFile(arg, false);
 			}
 			catch (Exception)
 			{
@@ -287,76 +287,76 @@ namespace FlexCel.Core
 			return 16;
 		}
 	}
-	internal sealed class WithSym32 : Evaluator
+	internal sealed class WithSym32 : SpecialMessage
 	{
-		internal WithSym32(SortHelpers SerializedData, ArrayWrapper DefaultKey): base(0, SerializedData, DefaultKey)
+		internal WithSym32(TracedNode SerializedData, AuthorityFake DefaultKey): base(0, SerializedData, DefaultKey)
 		{
 		}
-		internal override object HashSettings(BaseClass NullString, InsertMarker CounterType, CastTask MaxStackSize, StopOption Author, MyEnum2 AllPlans)
+		internal override object AddSubscriber(JpegFormat NullString, OrderLine CounterType, BoxedCast MaxStackSize, ProxyBase Author, SparkleWatcher AllPlans)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 	}
 
-	internal sealed class EventA : Evaluator
+	internal sealed class EventA : SpecialMessage
 	{
-		internal EventA(int CardText, SortHelpers MergePolicy, ArrayWrapper ShadowSize): base(CardText, MergePolicy, ShadowSize)
+		internal EventA(int CardText, TracedNode MergePolicy, AuthorityFake ShadowSize): base(CardText, MergePolicy, ShadowSize)
 		{
 		}
 
-		internal override object HashSettings(BaseClass IfToken, InsertMarker LeafChildren, CastTask InnerValidator, StopOption Delete, MyEnum2 Int64N)
+		internal override object AddSubscriber(JpegFormat IfToken, OrderLine LeafChildren, BoxedCast InnerValidator, ProxyBase Delete, SparkleWatcher Int64N)
 		{
 			// With no argument, LeafChildren.ARGLIST is returned directly.
-			if (this.AllEscaped < 1) return LeafChildren.ARGLIST;
-			int x = IfToken.Collect();
-			object result = IfToken.SetLabel(LeafChildren, Delete, Int64N);
+			if (this.Unmanaged < 1) return LeafChildren.CommandReject;
+			int x = IfToken.AssignTest();
+			object result = IfToken.TestMonthShift(LeafChildren, Delete, Int64N);
 
 			if (result is TFlxFormulaErrorValue)
 			{
 				if ((TFlxFormulaErrorValue)result != TFlxFormulaErrorValue.ErrNA) return result;
-				IfToken.TryMoveToAnyOf(x);
-				result = IfToken.InsertItemAt(LeafChildren, Delete, Int64N);
-				string vText = Anchor.LoadLayout(result);
-				int index = LeafChildren.HeadersIndex.GetSheetIndex(vText, false);
+				IfToken.FillProperties(x);
+				result = IfToken.OffsetPolygons(LeafChildren, Delete, Int64N);
+				string vText = ReactiveList.AuthCodePrompt(result);
+				int index = LeafChildren.QuitRequested.GetSheetIndex(vText, false);
 				// An unknown sheet name gives an index of 0 or less and is reported as #N/A.
 				if (index <= 0) return TFlxFormulaErrorValue.ErrNA;
 				return index;
 			}
 
 			EventQuery rArea = result as EventQuery;
-			if (rArea != null) return rArea.Chunk0;
+			if (rArea != null) return rArea.FireMethod;
 
 			EventQuery[] rAreas = result as EventQuery[];
 			// A two-area reference gives the sheet of its first area only when both areas are in
 			// the same file.
-			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].FirstString == (object)rAreas[1].FirstString)
+			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].Defaulto == (object)rAreas[1].Defaulto)
 			{
-				return rAreas[0].Chunk0;
+				return rAreas[0].FireMethod;
 			}
 			return TFlxFormulaErrorValue.ErrName;
 		}
 	}
 
-	internal sealed class DarkenBlendOp : Evaluator
+	internal sealed class DarkenBlendOp : SpecialMessage
 	{
 
-		internal DarkenBlendOp(int DesiredValue, SortHelpers Multiply, ArrayWrapper DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
+		internal DarkenBlendOp(int DesiredValue, TracedNode Multiply, AuthorityFake DefaultWidth): base(DesiredValue, Multiply, DefaultWidth)
 		{
 		}
 
-		internal override object HashSettings(BaseClass AuthorCountry, InsertMarker Handled, CastTask SmtpUserName, StopOption IsRuntime, MyEnum2 ShippingCode)
+		internal override object AddSubscriber(JpegFormat AuthorCountry, OrderLine Handled, BoxedCast SmtpUserName, ProxyBase IsRuntime, SparkleWatcher ShippingCode)
 		{
 			// With no argument, the count of all sheets is returned.
-			if (this.AllEscaped < 1) return Handled.HeadersIndex.SheetCount;
-			int x = AuthorCountry.Collect();
-			object result = AuthorCountry.SetLabel(Handled, IsRuntime, ShippingCode);
+			if (this.Unmanaged < 1) return Handled.QuitRequested.SheetCount;
+			int x = AuthorCountry.AssignTest();
+			object result = AuthorCountry.TestMonthShift(Handled, IsRuntime, ShippingCode);
 
 			if (result is TFlxFormulaErrorValue)
 			{
 				if ((TFlxFormulaErrorValue)result != TFlxFormulaErrorValue.ErrNA) return result;
-				AuthorCountry.TryMoveToAnyOf(x);
+				AuthorCountry.FillProperties(x);
 
-				result = AuthorCountry.InsertItemAt(Handled, IsRuntime, ShippingCode);
+				result = AuthorCountry.OffsetPolygons(Handled, IsRuntime, ShippingCode);
 				// A text argument that is not a sheet reference gives #VALUE; any other
 				// non-reference gives #N/A.
 				if (result is TRichString || result is string) return TFlxFormulaErrorValue.ErrValue;
@@ -366,27 +366,27 @@ namespace FlexCel.Core
 			if (result is EventQuery) return 1;
 
 			EventQuery[] rAreas = result as EventQuery[];
-			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].FirstString == (object)rAreas[1].FirstString)
+			if (rAreas != null && rAreas.Length == 2 && (object)rAreas[0].Defaulto == (object)rAreas[1].Defaulto)
 			{
 				checked 
 				{
 					// Sheets are counted inclusively: a reference from sheet 2 to sheet 5 gives 3
 					// + 1 = 4, and the order of the areas does not matter.
-					return Math.Abs(rAreas[0].Chunk0 - rAreas[1].Chunk0) + 1;
+					return Math.Abs(rAreas[0].FireMethod - rAreas[1].FireMethod) + 1;
 				}
 			}
 			return TFlxFormulaErrorValue.ErrName;
 		}
 	}
 
-	internal class HttpWorkItems : Evaluator
+	internal class HttpWorkItems : SpecialMessage
 	{
 
-		internal HttpWorkItems(int Contact, SortHelpers IsBsonNull, ArrayWrapper Keyboard): base(Contact, IsBsonNull, Keyboard)
+		internal HttpWorkItems(int Contact, TracedNode IsBsonNull, AuthorityFake Keyboard): base(Contact, IsBsonNull, Keyboard)
 		{
 		}
 
-		private object Recycle(BaseClass NotIgnored, InsertMarker AsBsonDocument, StopOption Member3, MyEnum2 UriElements, out ExcelFile IsComment, out ExcelFile NullableDate, ref int Categories, ref int InstanceCache, ref int CurrentIndent, ref int RenderResult, ref int PromptText, ref int Boundary)
+		private object Recycle(JpegFormat NotIgnored, OrderLine AsBsonDocument, ProxyBase Member3, SparkleWatcher UriElements, out ExcelFile IsComment, out ExcelFile NullableDate, ref int Categories, ref int InstanceCache, ref int CurrentIndent, ref int RenderResult, ref int PromptText, ref int Boundary)
 		{
 			IsComment = null;
 			NullableDate = null;
@@ -397,30 +397,30 @@ namespace FlexCel.Core
 			// are more than four and the fourth when there are more than three. A missing argument
 			// leaves the shift at 0, and an explicit 0 gives #REF.
 			int shift1 = 0;
-			if (AllEscaped > 4)
+			if (Unmanaged > 4)
 			{
-				object shifto = NotIgnored.InsertItemAt(AsBsonDocument, Member3, UriElements);
+				object shifto = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(shifto, out shift1, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(shifto, out shift1, out err)) return err;
 					if (shift1 == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
 
 			int shift2 = 0;
-			if (AllEscaped > 3)
+			if (Unmanaged > 3)
 			{
-				object shifto = NotIgnored.InsertItemAt(AsBsonDocument, Member3, UriElements);
+				object shifto = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
 				if (shifto is TFlxFormulaErrorValue) return shifto;
 				if (!(shifto is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(shifto, out shift2, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(shifto, out shift2, out err)) return err;
 					if (shift2 == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
 
-			object o = NotIgnored.InsertItemAt(AsBsonDocument, Member3, UriElements);
+			object o = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			// When an array is given as an offset, only its top-left element is used.
@@ -429,9 +429,9 @@ namespace FlexCel.Core
 			{
 				o = arrayOfShifts[0, 0];
 			}
-			if (!CheckIdWindow.OnDrop(o, out int rShift, out err)) return err;
+			if (!IsTypeFunction.SpecTestSub(o, out int rShift, out err)) return err;
 
-			object o2 = NotIgnored.InsertItemAt(AsBsonDocument, Member3, UriElements);
+			object o2 = NotIgnored.OffsetPolygons(AsBsonDocument, Member3, UriElements);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 
 			object[,] arrayOfShifts2 = o2 as object[,];
@@ -439,7 +439,7 @@ namespace FlexCel.Core
 			{
 				o2 = arrayOfShifts2[0, 0];
 			}
-			if (!CheckIdWindow.OnDrop(o2, out int cShift, out err)) return err;
+			if (!IsTypeFunction.SpecTestSub(o2, out int cShift, out err)) return err;
 
 			checked
 			{
@@ -461,19 +461,19 @@ namespace FlexCel.Core
 
 			EventQuery r1 = null, r2 = null;
 			object[,] arrayRefs3 = null;
-			var errref = CheckIdWindow.Error1599(NotIgnored, AsBsonDocument, Member3, UriElements, out r1, out r2, out arrayRefs3, false);
+			var errref = IsTypeFunction.Error1599(NotIgnored, AsBsonDocument, Member3, UriElements, out r1, out r2, out arrayRefs3, false);
 			// 255 is the marker for no error; any other value is returned as the error.
 			if (errref != (TFlxFormulaErrorValue)(byte)255) return errref;
 
-			checked{CurrentIndent = r1.BotToUser + cShift;}
+			checked{CurrentIndent = r1.GetterRole + cShift;}
 			// Every corner is checked against the sheet limits after shifting. A result outside
 			// 1..Max+1 gives #REF instead of wrapping.
 			if (CurrentIndent < 1 || CurrentIndent > Math.Min(FlxConsts.Max_Rows + 1, FlxConsts.Max_Rows + 1)) return TFlxFormulaErrorValue.ErrRef;
 
-			checked{RenderResult = r1.Thumbsup + rShift;}
+			checked{RenderResult = r1.Scrollable + rShift;}
 			if (RenderResult < 1 || RenderResult > Math.Min(FlxConsts.Max_Columns + 1, FlxConsts.Max_Columns + 1)) return TFlxFormulaErrorValue.ErrRef;
 
-			checked{PromptText = r2.BotToUser + cShift;}
+			checked{PromptText = r2.GetterRole + cShift;}
 			// An explicit extent replaces the far corner with start + extent - 1, so the size of
 			// the source reference is ignored.
 			if (shift2 != 0)
@@ -481,21 +481,21 @@ namespace FlexCel.Core
 
 			if (PromptText < 1 || PromptText > Math.Min(FlxConsts.Max_Rows + 1, FlxConsts.Max_Rows + 1)) return TFlxFormulaErrorValue.ErrRef;
 
-			checked{Boundary = r2.Thumbsup + rShift;}
+			checked{Boundary = r2.Scrollable + rShift;}
 			if (shift1 != 0)
 				checked{Boundary = RenderResult + shift1 - 1;}
 
 			if (Boundary < 1 || Boundary > Math.Min(FlxConsts.Max_Columns + 1, FlxConsts.Max_Columns + 1)) return TFlxFormulaErrorValue.ErrRef;
 
-			IsComment = r1.FirstString;
-			NullableDate = r2.FirstString;
-			Categories = r1.Chunk0;
-			InstanceCache = r2.Chunk0;
+			IsComment = r1.Defaulto;
+			NullableDate = r2.Defaulto;
+			Categories = r1.FireMethod;
+			InstanceCache = r2.FireMethod;
 
 			return null;
 		}
 
-		internal override object HashSettings(BaseClass SampleSize, InsertMarker MailAddress, CastTask HasOutModifier, StopOption AutoHideDelay, MyEnum2 Actions)
+		internal override object AddSubscriber(JpegFormat SampleSize, OrderLine MailAddress, BoxedCast HasOutModifier, ProxyBase AutoHideDelay, SparkleWatcher Actions)
 		{
 			int row1 = 0;
 			int row2 = 0;
@@ -523,7 +523,7 @@ namespace FlexCel.Core
 				// sheets gives #VALUE.
 				if (row1 != row2) return TFlxFormulaErrorValue.ErrValue;
 
-				CheckIdWindow.PutIfAbsent(ref row1, ref row2, ref col1, ref col2, ref rShift, ref cShift);
+				IsTypeFunction.SendRunnerPage(ref row1, ref row2, ref col1, ref col2, ref rShift, ref cShift);
 
 				object[,] result = checked(new object[rShift - col1 + 1, cShift - col2 + 1]);
 
@@ -531,23 +531,23 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < result.GetLength(1); j++)
 					{
-						result[i, j] = checked(r1.CanExecuteRedo(row1, col1 + i, col2 + j, -1, AutoHideDelay, Actions));
+						result[i, j] = checked(r1.Adjust(row1, col1 + i, col2 + j, -1, AutoHideDelay, Actions));
 						// The evaluation flag GoodXri is checked after each read, and the whole
 						// result becomes #N/A as soon as it is set.
-						if (AutoHideDelay.GoodXri) return TFlxFormulaErrorValue.ErrNA;
+						if (AutoHideDelay.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return CheckIdWindow.ShouldBeEmpty(result);
+				return IsTypeFunction.SetFullName(result);
 			}
 
-			InsertMarker c = MailAddress.TopIntent();
-			c.ARGLIST = row1;
-			c.OnTextInput(r1);
+			OrderLine c = MailAddress.XorOperator();
+			c.CommandReject = row1;
+			c.GetItemById(r1);
 
-			return HasOutModifier.TestNear(c, "", row1, row2, col1, col2, rShift, cShift, AutoHideDelay, Actions);
+			return HasOutModifier.OnFailed(c, "", row1, row2, col1, col2, rShift, cShift, AutoHideDelay, Actions);
 		}
 
-		internal override object SwapPoints(BaseClass PrivateWrite, InsertMarker ActiveText, StopOption InputCount, MyEnum2 ProfileName)
+		internal override object ReadResolution(JpegFormat PrivateWrite, OrderLine ActiveText, ProxyBase InputCount, SparkleWatcher ProfileName)
 		{
 			int row1 = 0;
 			int row2 = 0;
@@ -575,9 +575,9 @@ namespace FlexCel.Core
 	/// Objects that can produce a value.
 	/// </summary>
 	[Alias("Object", "TFormulaValue")]
-	internal abstract class GrantType : Evaluator
+	internal abstract class GrantType : SpecialMessage
 	{
-		internal GrantType(int BaseClassMap, SortHelpers SkillIds, ArrayWrapper DateTime3): base(BaseClassMap, SkillIds, DateTime3)
+		internal GrantType(int BaseClassMap, TracedNode SkillIds, AuthorityFake DateTime3): base(BaseClassMap, SkillIds, DateTime3)
 		{
 		}
 
@@ -624,7 +624,7 @@ namespace FlexCel.Core
 		private static object TestEditGreen(object Frames, object AnIEnumerable, object DataForSpan, int OutputMode, ref int DateEntered, int SeatName)
 		{
 			TFlxFormulaErrorValue err = TFlxFormulaErrorValue.ErrNA;
-			int result = Frames == null ? 0 : CheckIdWindow.SetMin(Frames, AnIEnumerable, out err);
+			int result = Frames == null ? 0 : IsTypeFunction.SetMin(Frames, AnIEnumerable, out err);
 
 			// In a downward search a blank cell can still set the position, but only when nothing
 			// has been recorded yet (-1).
@@ -643,7 +643,7 @@ namespace FlexCel.Core
 				else
 				{
 					TFlxFormulaErrorValue err2 = TFlxFormulaErrorValue.ErrNA;
-					int result2 = Frames == null ? 0 : CheckIdWindow.SetMin(Frames, DataForSpan, out err2);
+					int result2 = Frames == null ? 0 : IsTypeFunction.SetMin(Frames, DataForSpan, out err2);
 					if (err2 == (TFlxFormulaErrorValue)(byte)255 && checked(result2 * OutputMode) > 0)
 					{
 						DataForSpan = Frames;
@@ -655,58 +655,58 @@ namespace FlexCel.Core
 			return DataForSpan;
 		}
 
-		abstract protected object TestTwoMinKeys(ExcelFile LogOutput, int MultiMedia, int IntProperty3, int LengthLength, int SubValue, int Intent, object Sprites, int Copyright, StopOption LockToken, MyEnum2 IconForeground);
+		abstract protected object TestTwoMinKeys(ExcelFile LogOutput, int MultiMedia, int IntProperty3, int LengthLength, int SubValue, int Intent, object Sprites, int Copyright, ProxyBase LockToken, SparkleWatcher IconForeground);
 		abstract protected object CreateManager(object[,] OutputFiles, object PropertyA, int UserMapper, bool HasGet);
-		abstract protected object SetStrictMode(ExcelFile ModFlags, int KnownTypeCode, int ImageId, int WebRootUrl, int PurgeStorage, int Values1, object ReaderType, int SubProp, StopOption GrocerySynonym, MyEnum2 DateTimeUtc);
+		abstract protected object SetStrictMode(ExcelFile ModFlags, int KnownTypeCode, int ImageId, int WebRootUrl, int PurgeStorage, int Values1, object ReaderType, int SubProp, ProxyBase GrocerySynonym, SparkleWatcher DateTimeUtc);
 		abstract protected object Orientation(object[,] OnceProperties, object EffectiveName, int Conference, bool OrderDate);
 
-		internal override object HashSettings(BaseClass IsLast, InsertMarker WebMethod, CastTask TypeSystem, StopOption Conneg, MyEnum2 ImageSource)
+		internal override object AddSubscriber(JpegFormat IsLast, OrderLine WebMethod, BoxedCast TypeSystem, ProxyBase Conneg, SparkleWatcher ImageSource)
 		{
 			bool createNewArray = true;
 
-			if (this.AllEscaped > 3)
+			if (this.Unmanaged > 3)
 			{
-				object preserve = IsLast.InsertItemAt(WebMethod, Conneg, ImageSource);
+				object preserve = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
 				if (preserve is TFlxFormulaErrorValue) return preserve;
 				// The optional fourth argument selects between the two pairs of abstract
 				// overrides; a value that cannot be read as this choice gives #VALUE.
-				if (!CheckIdWindow.HandleEsc(preserve, out createNewArray)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(preserve, out createNewArray)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArraySize = IsLast.InsertItemAt(WebMethod, Conneg, ImageSource);
+			object ArraySize = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
 			if (ArraySize is TFlxFormulaErrorValue) return ArraySize;
 			// A size below 1 returns err, the error left by OnDrop.
-			if (!CheckIdWindow.OnDrop(ArraySize, out int sz, out TFlxFormulaErrorValue err) || sz < 1) return err;
+			if (!IsTypeFunction.SpecTestSub(ArraySize, out int sz, out TFlxFormulaErrorValue err) || sz < 1) return err;
 
 			EventQuery r1 = null;
 			EventQuery r2 = null;
 			object[,] arrayRefs2 = null;
 
-			TFlxFormulaErrorValue errref = CheckIdWindow.ShowInternal(IsLast, WebMethod, Conneg, ImageSource, out r1, out r2, out arrayRefs2, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue errref = IsTypeFunction.GetStackValue(IsLast, WebMethod, Conneg, ImageSource, out r1, out r2, out arrayRefs2, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (errref != (TFlxFormulaErrorValue)(byte)255) return errref;
 
 			if (r1 != null)
 			{
 				// The searched range must lie in one file and on one sheet.
-				if ((object)r1.FirstString != (object)r2.FirstString || r1.Chunk0 != r2.Chunk0) return TFlxFormulaErrorValue.ErrRef;
+				if ((object)r1.Defaulto != (object)r2.Defaulto || r1.FireMethod != r2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			}
-			CheckIdWindow.GetPageRanges(ref r1, ref r2);
+			IsTypeFunction.GetPageRanges(ref r1, ref r2);
 
-			object bytes = IsLast.InsertItemAt(WebMethod, Conneg, ImageSource);
+			object bytes = IsLast.OffsetPolygons(WebMethod, Conneg, ImageSource);
 			if (bytes is TFlxFormulaErrorValue) return bytes;
 
 			if (arrayRefs2 != null)
 			{
-				if (createNewArray) return Orientation(arrayRefs2, bytes, sz, WebMethod.PageWrite);
+				if (createNewArray) return Orientation(arrayRefs2, bytes, sz, WebMethod.Html4Colors);
 				// Outside the array-creating mode, a blank or missing key gives #N/A before the
 				// search runs.
 				if (bytes == null || bytes is ServiceAdded) return TFlxFormulaErrorValue.ErrNA;
-				return CreateManager(arrayRefs2, bytes, sz, WebMethod.PageWrite);
+				return CreateManager(arrayRefs2, bytes, sz, WebMethod.Html4Colors);
 			}
 
-			if (createNewArray) return SetStrictMode(r1.FirstString, r1.Chunk0, r1.BotToUser, r1.Thumbsup, r2.BotToUser, r2.Thumbsup, bytes, sz, Conneg, ImageSource);
+			if (createNewArray) return SetStrictMode(r1.Defaulto, r1.FireMethod, r1.GetterRole, r1.Scrollable, r2.GetterRole, r2.Scrollable, bytes, sz, Conneg, ImageSource);
 			if (bytes == null || bytes is ServiceAdded) return TFlxFormulaErrorValue.ErrNA;
-			return TestTwoMinKeys(r1.FirstString, r1.Chunk0, r1.BotToUser, r1.Thumbsup, r2.BotToUser, r2.Thumbsup, bytes, sz, Conneg, ImageSource);
+			return TestTwoMinKeys(r1.Defaulto, r1.FireMethod, r1.GetterRole, r1.Scrollable, r2.GetterRole, r2.Scrollable, bytes, sz, Conneg, ImageSource);
 		}
 
 	}

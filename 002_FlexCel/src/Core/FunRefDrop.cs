@@ -36,19 +36,19 @@ namespace FlexCel.Core
 
 		internal ZeroIdChecker() : base(2) {}
 
-		internal override object HashSettings(BaseClass PointerAddress, InsertMarker MagicDate, CastTask SubSomething, StopOption Payload, MyEnum2 SortFly)
+		internal override object AddSubscriber(JpegFormat PointerAddress, OrderLine MagicDate, BoxedCast SubSomething, ProxyBase Payload, SparkleWatcher SortFly)
 		{
-			object result = SwapPoints(PointerAddress, MagicDate, Payload, SortFly);
+			object result = ReadResolution(PointerAddress, MagicDate, Payload, SortFly);
 			// Errors from the argument refs propagate unchanged.
 			if (result is TFlxFormulaErrorValue) return result;
 
-			if (result is EventQuery[] cas20_1_3)
+			if (result is ConversionType[] cas20_1_3)
 			{
 				// Both corners must lie on the evaluating workbook and the same sheet, otherwise
 				// the result is #REF!.
-				if (MagicDate.HeadersIndex != cas20_1_3[0].FirstString || cas20_1_3[0].FirstString != cas20_1_3[1].FirstString) return TFlxFormulaErrorValue.ErrRef;
+				if (MagicDate.QuitRequested != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
-                return SubSomething.TestNear(MagicDate, cas20_1_3[0].IndexDir, cas20_1_3[0].Chunk0, cas20_1_3[0].Chunk0, cas20_1_3[0].BotToUser, cas20_1_3[0].Thumbsup, cas20_1_3[1].BotToUser, cas20_1_3[1].Thumbsup, Payload, SortFly);
+                return SubSomething.OnFailed(MagicDate, cas20_1_3[0].ProgramStart, cas20_1_3[0].FireMethod, cas20_1_3[0].FireMethod, cas20_1_3[0].GetterRole, cas20_1_3[0].Scrollable, cas20_1_3[1].GetterRole, cas20_1_3[1].Scrollable, Payload, SortFly);
 			}
 			
 			LuisEntities cas20_2_1 = result as LuisEntities;
@@ -59,11 +59,11 @@ namespace FlexCel.Core
 				{
 					if (resultE is TFlxFormulaErrorValue) return resultE;
 					cas20_1_3 = cas20_2_1[cas20_2_4];
-					if (MagicDate.HeadersIndex != cas20_1_3[0].FirstString || cas20_1_3[0].FirstString != cas20_1_3[1].FirstString) return TFlxFormulaErrorValue.ErrRef; //only if there are more than one.
+					if (MagicDate.QuitRequested != cas20_1_3[0].Defaulto || cas20_1_3[0].Defaulto != cas20_1_3[1].Defaulto) return TFlxFormulaErrorValue.ErrRef; //only if there are more than one.
 					// Each region is evaluated separately and the results are joined into one
 					// value.
-					resultE = SubSomething.AddDefinition(resultE, SubSomething.TestNear(MagicDate, cas20_1_3[0].IndexDir, cas20_1_3[0].Chunk0,
-						cas20_1_3[1].Chunk0, cas20_1_3[0].BotToUser, cas20_1_3[0].Thumbsup, cas20_1_3[1].BotToUser, cas20_1_3[1].Thumbsup, Payload, SortFly), MagicDate.PageWrite);
+					resultE = SubSomething.AddDefinition(resultE, SubSomething.OnFailed(MagicDate, cas20_1_3[0].ProgramStart, cas20_1_3[0].FireMethod,
+						cas20_1_3[1].FireMethod, cas20_1_3[0].GetterRole, cas20_1_3[0].Scrollable, cas20_1_3[1].GetterRole, cas20_1_3[1].Scrollable, Payload, SortFly), MagicDate.Html4Colors);
 				}
 				return resultE;
 			}
@@ -71,17 +71,17 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-		internal override object SwapPoints(BaseClass ContentToShow, InsertMarker JustAInt32, StopOption BodyString, MyEnum2 Easting)
+		internal override object ReadResolution(JpegFormat ContentToShow, OrderLine JustAInt32, ProxyBase BodyString, SparkleWatcher Easting)
 		{
 			LuisEntities arg0 = null;
 			object[,] scalar = null;
 			// Both calls read from the same argument stream, so the first call takes the first ref
 			// and the second call the next.
-			TFlxFormulaErrorValue stop = CheckIdWindow.GetFlashPolicy(ContentToShow, JustAInt32, BodyString, Easting, out arg0, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue stop = IsTypeFunction.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg0, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			LuisEntities arg1 = null;
-			stop = CheckIdWindow.GetFlashPolicy(ContentToShow, JustAInt32, BodyString, Easting, out arg1, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			stop = IsTypeFunction.WarnFormat(ContentToShow, JustAInt32, BodyString, Easting, out arg1, out scalar, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			return MoveThumb(arg0, arg1);
@@ -99,18 +99,18 @@ namespace FlexCel.Core
 	{
 		private DebugLogger() { }
 
-		internal override SortHelpers IncludeLinks { get { return SortHelpers.Configs; } }
+		internal override TracedNode CheckpointData { get { return TracedNode.Configs; } }
 
 		internal static readonly DebugLogger Scoped = new DebugLogger();
 
 		protected override object MoveThumb(LuisEntities LBracketToken, LuisEntities ServiceBus)
 		{
-			List<EventQuery[]> ichunks = new List<EventQuery[]>();
+			List<ConversionType[]> ichunks = new List<ConversionType[]>();
 			for (int i = 0; i < LBracketToken.TextView; i ++) 
 			{
 				for (int j = 0; j < ServiceBus.TextView; j ++) 
 				{
-					EventQuery[] ichunk = TestDistinctX(LBracketToken[i], ServiceBus[j]);
+					ConversionType[] ichunk = TestDistinctX(LBracketToken[i], ServiceBus[j]);
 					if (ichunk != null) ichunks.Add(ichunk);
 				}
 			}
@@ -123,29 +123,29 @@ namespace FlexCel.Core
 			return new LuisEntities(ichunks);
 		}
 
-		protected static EventQuery[] TestDistinctX(EventQuery[] OAuthTokens, EventQuery[] IsReadonly)
+		protected static ConversionType[] TestDistinctX(ConversionType[] OAuthTokens, ConversionType[] IsReadonly)
 		{
 			// Areas intersect only on the same sheet and workbook; null means there is no overlap.
-			if (OAuthTokens[0].Chunk0 != OAuthTokens[1].Chunk0) return null;
-			if (IsReadonly[0].Chunk0 != OAuthTokens[1].Chunk0) return null;
-			if (OAuthTokens[0].Chunk0 != IsReadonly[0].Chunk0) return null;
+			if (OAuthTokens[0].FireMethod != OAuthTokens[1].FireMethod) return null;
+			if (IsReadonly[0].FireMethod != OAuthTokens[1].FireMethod) return null;
+			if (OAuthTokens[0].FireMethod != IsReadonly[0].FireMethod) return null;
 
-			if (OAuthTokens[0].IndexDir != OAuthTokens[1].IndexDir) return null;
-			if (IsReadonly[0].IndexDir != OAuthTokens[1].IndexDir) return null;
-			if (OAuthTokens[0].IndexDir != IsReadonly[0].IndexDir) return null;
+			if (OAuthTokens[0].ProgramStart != OAuthTokens[1].ProgramStart) return null;
+			if (IsReadonly[0].ProgramStart != OAuthTokens[1].ProgramStart) return null;
+			if (OAuthTokens[0].ProgramStart != IsReadonly[0].ProgramStart) return null;
 
-			EventQuery[] ichunk = new EventQuery[]
+			ConversionType[] ichunk = new ConversionType[]
 				{
-					new EventQuery(OAuthTokens[0].FirstString, OAuthTokens[0].IndexDir, OAuthTokens[0].Chunk0,
-					Math.Max(Math.Min(OAuthTokens[0].BotToUser, OAuthTokens[1].BotToUser), Math.Min(IsReadonly[0].BotToUser, IsReadonly[1].BotToUser)),
-					Math.Max(Math.Min(OAuthTokens[0].Thumbsup, OAuthTokens[1].Thumbsup), Math.Min(IsReadonly[0].Thumbsup, IsReadonly[1].Thumbsup))),
-					new EventQuery(OAuthTokens[0].FirstString, OAuthTokens[0].IndexDir, OAuthTokens[0].Chunk0,
-					Math.Min(Math.Max(OAuthTokens[0].BotToUser, OAuthTokens[1].BotToUser), Math.Max(IsReadonly[0].BotToUser, IsReadonly[1].BotToUser)),
-					Math.Min(Math.Max(OAuthTokens[0].Thumbsup, OAuthTokens[1].Thumbsup), Math.Max(IsReadonly[0].Thumbsup, IsReadonly[1].Thumbsup)))
+					new ConversionType(OAuthTokens[0].Defaulto, OAuthTokens[0].ProgramStart, OAuthTokens[0].FireMethod,
+					Math.Max(Math.Min(OAuthTokens[0].GetterRole, OAuthTokens[1].GetterRole), Math.Min(IsReadonly[0].GetterRole, IsReadonly[1].GetterRole)),
+					Math.Max(Math.Min(OAuthTokens[0].Scrollable, OAuthTokens[1].Scrollable), Math.Min(IsReadonly[0].Scrollable, IsReadonly[1].Scrollable))),
+					new ConversionType(OAuthTokens[0].Defaulto, OAuthTokens[0].ProgramStart, OAuthTokens[0].FireMethod,
+					Math.Min(Math.Max(OAuthTokens[0].GetterRole, OAuthTokens[1].GetterRole), Math.Max(IsReadonly[0].GetterRole, IsReadonly[1].GetterRole)),
+					Math.Min(Math.Max(OAuthTokens[0].Scrollable, OAuthTokens[1].Scrollable), Math.Max(IsReadonly[0].Scrollable, IsReadonly[1].Scrollable)))
 				};
 
 			// When a minimum exceeds the maximum, the areas do not overlap.
-			if (ichunk[0].Thumbsup > ichunk[1].Thumbsup || ichunk[0].BotToUser > ichunk[1].BotToUser) return null;
+			if (ichunk[0].Scrollable > ichunk[1].Scrollable || ichunk[0].GetterRole > ichunk[1].GetterRole) return null;
 			return ichunk;
 		}
 	}
@@ -157,31 +157,31 @@ namespace FlexCel.Core
 	{
 		private OutputNode() : base(2) { }
 
-		internal override SortHelpers IncludeLinks { get { return SortHelpers.CausedByTag; } }
+		internal override TracedNode CheckpointData { get { return TracedNode.CausedByTag; } }
 
 		internal static readonly OutputNode ScrollMode = new OutputNode();
 
-		internal override object HashSettings(BaseClass CurrentBlock, InsertMarker OptionValues, CastTask IssuedUtc, StopOption ChangeSets, MyEnum2 WriteEncoding)
+		internal override object AddSubscriber(JpegFormat CurrentBlock, OrderLine OptionValues, BoxedCast IssuedUtc, ProxyBase ChangeSets, SparkleWatcher WriteEncoding)
 		{
-			object arg0 = CurrentBlock.GetStore(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
+			object arg0 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg0 is TFlxFormulaErrorValue) return arg0;
 
-			object arg1 = CurrentBlock.GetStore(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
+			object arg1 = CurrentBlock.ReleaseReader(OptionValues, IssuedUtc, ChangeSets, WriteEncoding);
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 
 			// The two values are joined, not intersected.
-			return IssuedUtc.AddDefinition(arg0, arg1, OptionValues.PageWrite);
+			return IssuedUtc.AddDefinition(arg0, arg1, OptionValues.Html4Colors);
 		}
 
-		internal override object SwapPoints(BaseClass Incoming, InsertMarker OnlyInB, StopOption AdoUtil, MyEnum2 ErrorType)
+		internal override object ReadResolution(JpegFormat Incoming, OrderLine OnlyInB, ProxyBase AdoUtil, SparkleWatcher ErrorType)
 		{
 			LuisEntities arg0 = null;
 			object[,] scalar = null;
-			TFlxFormulaErrorValue stop = CheckIdWindow.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg0, out scalar, false);
+			TFlxFormulaErrorValue stop = IsTypeFunction.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg0, out scalar, false);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			LuisEntities arg1 = null;
-			stop = CheckIdWindow.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg1, out scalar, false);
+			stop = IsTypeFunction.InitializeNew(Incoming, OnlyInB, AdoUtil, ErrorType, out arg1, out scalar, false);
 			if (stop != (TFlxFormulaErrorValue)255) return stop;
 
 			// The second ref's areas are appended to the first, forming the union.
@@ -193,39 +193,39 @@ namespace FlexCel.Core
 
 	internal struct ArrayWrapper
 	{
-		internal EmailAdapter Unknown;
+		internal CustomNonce Unknown;
 
         internal GetHandler IgnoreFinal;
 
-        internal ArrayWrapper(GetHandler Tracks, EmailAdapter CurrentDomain)
+        internal ArrayWrapper(GetHandler Tracks, CustomNonce CurrentDomain)
 		{
 			IgnoreFinal = Tracks;
 			Unknown = CurrentDomain;
 		}
 	}
 
-    internal abstract class TypeRankPair : Evaluator
+    internal abstract class TypeRankPair : SpecialMessage
 	{
 
 		#region Abstract Methods
 
-		protected TypeRankPair(SortHelpers SubscriptionId, ArrayWrapper WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
+		protected TypeRankPair(TracedNode SubscriptionId, AuthorityFake WithTheSubject) : base(1, SubscriptionId, WithTheSubject) { }
 
-		internal override object HashSettings(BaseClass Headliner, InsertMarker BirthYear, CastTask CanonicalXri, StopOption HashAlgorithm, MyEnum2 ResultType)
+		internal override object AddSubscriber(JpegFormat Headliner, OrderLine BirthYear, BoxedCast CanonicalXri, ProxyBase HashAlgorithm, SparkleWatcher ResultType)
 		{
 			double scalar0 = 0;
-			object stop = CheckIdWindow.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);
+			object stop = IsTypeFunction.AddRepository(Headliner, BirthYear, HashAlgorithm, ResultType, ref scalar0, out object[,] ret);
 			if (stop != null) return stop;
 			if (ret != null)
 			{
 				object[,] retE = new object[ret.GetLength(0), ret.GetLength(1)];
 				for (int i = 0; i < retE.GetLength(0); i++)
 					for (int j = 0; j < retE.GetLength(1); j++)
-						if (CheckIdWindow.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.PageWrite))
+						if (IsTypeFunction.GetLocations(ref retE, ref ret, i, j, out scalar0, BirthYear.Html4Colors))
 						{
 							try
 							{
-								retE[i, j] = GetMethodSpec(scalar0, BirthYear.PageWrite);
+								retE[i, j] = MinusKey1(scalar0, BirthYear.Html4Colors);
 							}
 							catch (FlexCelException) { retE[i, j] = TFlxFormulaErrorValue.ErrNA; }
 							catch (FormatException) { retE[i, j] = TFlxFormulaErrorValue.ErrValue; }
@@ -233,14 +233,14 @@ namespace FlexCel.Core
 							catch (ArithmeticException) { retE[i, j] = TFlxFormulaErrorValue.ErrValue; }
 							catch (ArgumentOutOfRangeException) { retE[i, j] = TFlxFormulaErrorValue.ErrNum; }
 						}
-				return CheckIdWindow.ShouldBeEmpty(retE);
+				return IsTypeFunction.SetFullName(retE);
 			}
 
 			// Scalar input is not wrapped, so exceptions here reach the caller.
-			return GetMethodSpec(scalar0, BirthYear.PageWrite);
+			return MinusKey1(scalar0, BirthYear.Html4Colors);
 		}
 
-		protected abstract object GetMethodSpec(double LoadedScripts, bool TestContext);
+		protected abstract object MinusKey1(double LoadedScripts, bool TestContext);
 
 		#endregion
 

@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class GetResult:TypeRankPair
+	internal sealed class GetResult:PowerManagment
 	{
-		internal GetResult(SortHelpers LocTable, ArrayWrapper DocumentType):base(LocTable, DocumentType) {}
+		internal GetResult(TracedNode LocTable, AuthorityFake DocumentType):base(LocTable, DocumentType) {}
 		
 		/// <summary>
 		/// Sine of an angle given in radians.
 		/// </summary>
-		protected override object GetMethodSpec(double Appt, bool VolatileChanges)
+		protected override object MinusKey1(double Appt, bool VolatileChanges)
 		{
 			return Math.Sin(Appt);
 		}

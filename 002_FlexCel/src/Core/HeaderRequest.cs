@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class HeaderRequest : EnumerableEx
 {
-	internal HeaderRequest(SortHelpers Int64Property, ArrayWrapper RequestMessage)
+	internal HeaderRequest(TracedNode Int64Property, AuthorityFake RequestMessage)
 		: base(2, Int64Property, RequestMessage, true)
 	{
 	}

@@ -2,14 +2,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class HoistedThis: TypeRankPair
+	internal sealed class HoistedThis: PowerManagment
 	{
-		internal HoistedThis(SortHelpers parameters, ArrayWrapper range): base(parameters, range){}
+		internal HoistedThis(TracedNode parameters, AuthorityFake range): base(parameters, range){}
 
 		/// <summary>
 		/// Log-gamma as a worksheet function; zero or a negative argument gives #NUM.
 		/// </summary>
-		protected override object GetMethodSpec(double x, bool v3)
+		protected override object MinusKey1(double x, bool v3)
 		{ 
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return Schedule.AsJson(x);

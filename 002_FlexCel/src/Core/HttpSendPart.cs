@@ -3,29 +3,29 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class HttpSendPart:Evaluator
+	internal sealed class HttpSendPart:SpecialMessage
 	{
-		public HttpSendPart(SortHelpers AddressType, ArrayWrapper Mist):base(3, AddressType, Mist){}
+		public HttpSendPart(TracedNode AddressType, AuthorityFake Mist):base(3, AddressType, Mist){}
 
 		/// <summary>
 		/// The arguments are read length first, then start, then text. If any of them is an array,
 		/// the function is applied per cell.
 		/// </summary>
-		internal override object HashSettings(BaseClass Param1, InsertMarker Param2, CastTask Param3, StopOption Param4, MyEnum2 Param5)
+		internal override object AddSubscriber(JpegFormat Param1, OrderLine Param2, BoxedCast Param3, ProxyBase Param4, SparkleWatcher Param5)
 		{
 			object[,] Arr1;
 			object[,] Arr2;
 			object[,] Arr3;
 			int Length = 0;
-			Object ErrVal = CheckIdWindow.EndToEndTest(Param1, Param2, Param4, Param5, ref Length, out Arr1);
+			Object ErrVal = IsTypeFunction.Commands2(Param1, Param2, Param4, Param5, ref Length, out Arr1);
 			if (ErrVal != null) return ErrVal;
 			
 			int StartPos = 0;
-			ErrVal = CheckIdWindow.EndToEndTest(Param1, Param2, Param4, Param5, ref StartPos, out Arr2);
+			ErrVal = IsTypeFunction.Commands2(Param1, Param2, Param4, Param5, ref StartPos, out Arr2);
 			if (ErrVal != null) return ErrVal;
 			
 			string Text = string.Empty;
-			ErrVal = CheckIdWindow.KeyDown2(Param1, Param2, Param4, Param5, ref Text, out Arr3);
+			ErrVal = IsTypeFunction.EndClearPages(Param1, Param2, Param4, Param5, ref Text, out Arr3);
 			if (ErrVal != null) return ErrVal;
 					
 			if (Arr1 != null || Arr2 != null || Arr3 != null) 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 				object[,] Ret;
 				// Builds the result array that covers all the array arguments before the per-cell
 				// loop.
-				CheckIdWindow.MDCTest2(ref Arr1, ref Arr3, ref Arr2, Length, Text, StartPos, out Ret);
+				IsTypeFunction.Populate(ref Arr1, ref Arr3, ref Arr2, Length, Text, StartPos, out Ret);
 				
 				for (int r = 0; r < Ret.GetLength(0); r = checked(r + 1))
 				{
@@ -41,14 +41,14 @@ namespace FlexCel.Core
 					{
 						// A cell is computed only when all three of its inputs resolve. Otherwise
 						// the value already set in Ret is kept.
-						if (CheckIdWindow.DrawRectangle(ref Ret, ref Arr1, r, c, out Length)
-							&& CheckIdWindow.DrawRectangle(ref Ret, ref Arr2, r, c, out StartPos)
-							&& CheckIdWindow.IsOpen(ref Ret, ref Arr3, r, c, out Text)
+						if (IsTypeFunction.DrawRectangle(ref Ret, ref Arr1, r, c, out Length)
+							&& IsTypeFunction.DrawRectangle(ref Ret, ref Arr2, r, c, out StartPos)
+							&& IsTypeFunction.IsOpen(ref Ret, ref Arr3, r, c, out Text)
 							)
 							Ret[r,c] = Mid(Text, StartPos, Length);			
 					}				
 				}
-				return CheckIdWindow.ShouldBeEmpty(Ret);			
+				return IsTypeFunction.SetFullName(Ret);			
 			}
 
 			return Mid(Text, StartPos, Length);

@@ -8,18 +8,18 @@ namespace FlexCel.Core
 	internal sealed class HumanGender: ArrayComparer
 	{
 
-		internal HumanGender(SortHelpers ItemBox, ArrayWrapper IsRequired): base(3, ItemBox, IsRequired)
+		internal HumanGender(TracedNode ItemBox, AuthorityFake IsRequired): base(3, ItemBox, IsRequired)
 		{
 			
 		}
 
-		protected override object VariadicArgs3d(double[] Inputs, bool Lastname)
+		protected override object BinaryFold(double[] Inputs, bool Lastname)
 		{
 			TFlxFormulaErrorValue CommandEscape;
 
-			if (!CheckIdWindow.OnDrop(Inputs[0], out int Day, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
-			if (!CheckIdWindow.OnDrop(Inputs[1], out int Month7, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
-			if (!CheckIdWindow.ApplyToHelper(Inputs[2], out int Year5, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(Inputs[0], out int Day, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(Inputs[1], out int Month7, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(Inputs[2], out int Year5, out CommandEscape)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are taken as offsets from 1900. For example, 5 becomes 1905.
 			if (Year5 < 1900) Year5 += 1900;

@@ -13,28 +13,28 @@ namespace FlexCel.Core
 
 #region Toxicokinetics
 
-	internal sealed class GetEventPrompt: Evaluator
+	internal sealed class GetEventPrompt: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal GetEventPrompt(SortHelpers aHelper, ArrayWrapper aWrapper): base(1, aHelper, aWrapper)	{}
+		internal GetEventPrompt(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
-			EventQuery refTopLeft;
-			EventQuery refBotRight;
+			ConversionType refTopLeft;
+			ConversionType refBotRight;
 			object[,] Values;
 
-			TFlxFormulaErrorValue iErrValue = CheckIdWindow.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
+			TFlxFormulaErrorValue iErrValue = IsTypeFunction.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 
 			if (refTopLeft != null && refBotRight != null)
 			{
-				if (refTopLeft.FirstString != refBotRight.FirstString || refTopLeft.Chunk0 != refBotRight.Chunk0)
+				if (refTopLeft.Defaulto != refBotRight.Defaulto || refTopLeft.FireMethod != refBotRight.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
-				return Math.Abs(refBotRight.BotToUser - refTopLeft.BotToUser) + 1;
+				return Math.Abs(refBotRight.GetterRole - refTopLeft.GetterRole) + 1;
 			}
 
 			if (Values != null)
@@ -45,29 +45,29 @@ namespace FlexCel.Core
 	}
 
 
-	internal sealed class AssocFn: Evaluator
+	internal sealed class AssocFn: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal AssocFn(SortHelpers aHelper, ArrayWrapper aWrapper): base(1, aHelper, aWrapper)	{}
+		internal AssocFn(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
-			EventQuery refTopLeft;
-			EventQuery refBotRight;
+			ConversionType refTopLeft;
+			ConversionType refBotRight;
 			object[,] Values;
 			
-			TFlxFormulaErrorValue iErrValue = CheckIdWindow.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
+			TFlxFormulaErrorValue iErrValue = IsTypeFunction.Error1599(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 			
 			if (refTopLeft != null && refBotRight != null)
 			{
-				if (refTopLeft.FirstString != refBotRight.FirstString || refTopLeft.Chunk0 != refBotRight.Chunk0)
+				if (refTopLeft.Defaulto != refBotRight.Defaulto || refTopLeft.FireMethod != refBotRight.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
-				return Math.Abs(refBotRight.Thumbsup - refTopLeft.Thumbsup) + 1;
+				return Math.Abs(refBotRight.Scrollable - refTopLeft.Scrollable) + 1;
 			}
 
 			if (Values != null)
@@ -78,43 +78,43 @@ namespace FlexCel.Core
 	}
  
 
-	internal sealed class HttpBeginSend: Evaluator
+	internal sealed class HttpBeginSend: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal HttpBeginSend(SortHelpers aHelper, ArrayWrapper aWrapper): base(1, aHelper, aWrapper)	{}
+		internal HttpBeginSend(TracedNode aHelper, AuthorityFake aWrapper): base(1, aHelper, aWrapper)	{}
 
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
-			EventQuery refTopLeft;
-			EventQuery refBotRight;
+			ConversionType refTopLeft;
+			ConversionType refBotRight;
 			object[,] Values;
 			
-			TFlxFormulaErrorValue iErrValue = CheckIdWindow.ParseOneGate(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue iErrValue = IsTypeFunction.SetFontFamily(aStack, aContext, aState, aMode, out refTopLeft, out refBotRight, out Values, TFlxFormulaErrorValue.ErrValue, true);
 			if (iErrValue != NoError)
 				return iErrValue;
 			
 			if (refTopLeft != null && refBotRight != null)
 			{
-				if (refTopLeft.FirstString != refBotRight.FirstString || refTopLeft.Chunk0 != refBotRight.Chunk0)
+				if (refTopLeft.Defaulto != refBotRight.Defaulto || refTopLeft.FireMethod != refBotRight.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
 				if (!aContext.T1CommitPos)
 					return TFlxFormulaErrorValue.ErrValue;
 
-				object[,] ret = new object[refBotRight.Thumbsup - refTopLeft.Thumbsup + 1, refBotRight.BotToUser - refTopLeft.BotToUser + 1];
-				for (int c = refTopLeft.BotToUser; c <= refBotRight.BotToUser; c++)
+				object[,] ret = new object[refBotRight.Scrollable - refTopLeft.Scrollable + 1, refBotRight.GetterRole - refTopLeft.GetterRole + 1];
+				for (int c = refTopLeft.GetterRole; c <= refBotRight.GetterRole; c++)
 				{
-					for (int r = refTopLeft.Thumbsup; r <= refBotRight.Thumbsup; r++)
+					for (int r = refTopLeft.Scrollable; r <= refBotRight.Scrollable; r++)
 					{
-						ret[r- refTopLeft.Thumbsup,c- refTopLeft.BotToUser] = refTopLeft.FirstString.CanExecuteRedo(refTopLeft.Chunk0, c, r, -1, aState, aMode);
-						if (aState.GoodXri)
+						ret[r- refTopLeft.Scrollable,c- refTopLeft.GetterRole] = refTopLeft.Defaulto.Adjust(refTopLeft.FireMethod, c, r, -1, aState, aMode);
+						if (aState.StateDef)
 							return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
 
-				return CheckIdWindow.ShouldBeEmpty(ret);
+				return IsTypeFunction.SetFullName(ret);
 			}
 
 			if (Values != null)
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 					}
 				}
 				
-				return CheckIdWindow.ShouldBeEmpty(aRet);
+				return IsTypeFunction.SetFullName(aRet);
 			}
 			
 			return TFlxFormulaErrorValue.ErrRef;
@@ -139,10 +139,10 @@ namespace FlexCel.Core
 	internal sealed class BsonInt32: ArrayComparer
 	{
 
-		internal BsonInt32(SortHelpers aHelper, ArrayWrapper aWrapper): base(2, aHelper, aWrapper)	{}
+		internal BsonInt32(TracedNode aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			return aArgs[1] % aArgs[0];
 		}
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 	internal abstract class FooBase: ArrayComparer
 	{
 
-		internal FooBase(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal FooBase(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
 		protected override void OnInlineBranch(ref double[] aArgs)
@@ -169,10 +169,10 @@ namespace FlexCel.Core
 	internal sealed class MainResponses: FooBase
 	{
 
-		internal MainResponses(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal MainResponses(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			double Num;
 
@@ -209,10 +209,10 @@ namespace FlexCel.Core
 	internal sealed class OrderUpdated: ArrayComparer
 	{
 
-		internal OrderUpdated(SortHelpers aHelper, ArrayWrapper aWrapper): base(2, aHelper, aWrapper)	{}
+		internal OrderUpdated(TracedNode aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			double Significance = aArgs[0];
 			double Value = aArgs[1];
@@ -249,10 +249,10 @@ namespace FlexCel.Core
 	internal sealed class AwaitStatement: FooBase
 	{
 
-		internal AwaitStatement(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal AwaitStatement(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			double Num;
 			double Den = 1;
@@ -281,10 +281,10 @@ namespace FlexCel.Core
 	internal sealed class HttpMultipart: FooBase
 	{
 
-		internal HttpMultipart(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HttpMultipart(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			double Num;
 			double Den = 1;
@@ -320,16 +320,16 @@ namespace FlexCel.Core
 
 	internal abstract class IntParser: ArrayComparer
 	{
-		internal IntParser(SortHelpers aHelper, ArrayWrapper aWrapper): base(2, aHelper, aWrapper)	{}
+		internal IntParser(TracedNode aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
 
 		protected abstract double DecompileAsync(double aValue);
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			int aPlace;
 			TFlxFormulaErrorValue iErrValue;
-			if (!CheckIdWindow.OnDrop(aArgs[0], out aPlace, out iErrValue))
+			if (!IsTypeFunction.SpecTestSub(aArgs[0], out aPlace, out iErrValue))
 				return iErrValue;
 
 			double Res = aArgs[1];
@@ -367,7 +367,7 @@ namespace FlexCel.Core
 	internal sealed class IteratorStorey: IntParser
 	{
 
-		internal IteratorStorey(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal IteratorStorey(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override double DecompileAsync(double aValue)
@@ -394,7 +394,7 @@ namespace FlexCel.Core
 	internal sealed class AttrRegRel: IntParser
 	{
 
-		internal AttrRegRel(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal AttrRegRel(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override double DecompileAsync(double aValue)
@@ -419,7 +419,7 @@ namespace FlexCel.Core
 
 	internal sealed class GuyWithService: ProxyBase
 	{ 
-		internal GuyWithService(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal GuyWithService(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override bool SendPackage(double aValue)
 		{
@@ -430,7 +430,7 @@ namespace FlexCel.Core
 
 	internal sealed class TenantType: ProxyBase
 	{ 
-		internal TenantType(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal TenantType(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 		protected override bool SendPackage(double aValue)
 		{
@@ -439,34 +439,34 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class TwoExtension: TypeRankPair
+	internal sealed class TwoExtension: PowerManagment
 	{
 
-		internal TwoExtension(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal TwoExtension(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			return Math.Exp(aValue);
 		}
 	}
 
-	internal sealed class InternalType : TypeRankPair
+	internal sealed class InternalType : PowerManagment
 	{
 
-		internal InternalType(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal InternalType(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			return Math.Floor(aValue);
 		}
 	}
 
-	internal sealed class UpdateSettings : TypeRankPair
+	internal sealed class UpdateSettings : PowerManagment
 	{
 
-		internal UpdateSettings(SortHelpers aHelper, ArrayWrapper aWrapper) : base(aHelper, aWrapper)	{}
+		internal UpdateSettings(TracedNode aHelper, AuthorityFake aWrapper) : base(aHelper, aWrapper)	{}
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			if (aValue < 0)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -475,32 +475,32 @@ namespace FlexCel.Core
 		}
 	}
  
-	internal class HttpMessage: Evaluator
+	internal class HttpMessage: SpecialMessage
 	{
 
-		internal HttpMessage(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HttpMessage(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
 			double Arg1 = 10;
 
-			if (AllEscaped > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
+			if (Unmanaged > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
-				object ArgObj1 = aStack.InsertItemAt(aContext, aState, aMode);
+				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!CheckIdWindow.SetHint(ArgObj1, out Arg1, aContext.PageWrite)) 
+				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Html4Colors)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArgObj = aStack.InsertItemAt(aContext, aState, aMode);
+			object ArgObj = aStack.OffsetPolygons(aContext, aState, aMode);
 			if (ArgObj is TFlxFormulaErrorValue)
 				return ArgObj;
 
 			double Arg;
-			if (!CheckIdWindow.SetHint(ArgObj, out Arg, aContext.PageWrite)) 
+			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Html4Colors)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
 			if (Arg < 0)
@@ -510,11 +510,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class ReaderBase : TypeRankPair
+	internal sealed class ReaderBase : PowerManagment
 	{
-		internal ReaderBase(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal ReaderBase(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			if (aValue < 0)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -526,30 +526,30 @@ namespace FlexCel.Core
 	internal sealed class BaseCalendar: ArrayComparer
 	{
 
-		internal BaseCalendar(SortHelpers aHelper, ArrayWrapper aWrapper): base(2, aHelper, aWrapper)	{}
+		internal BaseCalendar(TracedNode aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			/*Power operator*/
 			return Math.Pow(aArgs[1], aArgs[0]);
 		}
 	}
 
-	internal sealed class MessageChunk : Evaluator
+	internal sealed class MessageChunk : SpecialMessage
 	{
 
-		internal MessageChunk(SortHelpers aHelper, ArrayWrapper aWrapper): base(0, aHelper, aWrapper)	{}
+		internal MessageChunk(TracedNode aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
 
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
 			return Math.PI;
 		}
 
 	}
 
-	internal sealed class UriElement : Evaluator
+	internal sealed class UriElement : SpecialMessage
 	{
 		#region Fields (1) 
 
@@ -559,13 +559,13 @@ namespace FlexCel.Core
 
 		#region Constructors (1) 
 
-		internal UriElement(SortHelpers aHelper, ArrayWrapper aWrapper): base(0, aHelper, aWrapper)	{}
+		internal UriElement(TracedNode aHelper, AuthorityFake aWrapper): base(0, aHelper, aWrapper)	{}
 
 		#endregion Constructors 
 
 		#region Methods (1) 
 		
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
 			return RandomGen.NextDouble();
 		}
@@ -573,26 +573,26 @@ namespace FlexCel.Core
 		#endregion Methods 
 	}
 
-	internal sealed class PersonRaw: TypeRankPair
+	internal sealed class PersonRaw: PowerManagment
 	{
 
-		internal PersonRaw(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal PersonRaw(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			return (double)Math.Sign(aValue);
 		}
 	} 
  
 
-	internal sealed class DetailDto: TypeRankPair
+	internal sealed class DetailDto: PowerManagment
 	{
 
-		internal DetailDto(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal DetailDto(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			if (aValue < 0)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -601,34 +601,34 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HashSetList: Evaluator
+	internal sealed class HashSetList: SpecialMessage
 	{
-		internal HashSetList(int aArgCount, SortHelpers aHelper, ArrayWrapper aWrapper): base(aArgCount, aHelper, aWrapper)	{}
+		internal HashSetList(int aArgCount, TracedNode aHelper, AuthorityFake aWrapper): base(aArgCount, aHelper, aWrapper)	{}
 
 
-		internal override object HashSettings(BaseClass aStack, InsertMarker aContext, CastTask aCell, StopOption aState, MyEnum2 aMode)
+		internal override object AddSubscriber(JpegFormat aStack, OrderLine aContext, BoxedCast aCell, ProxyBase aState, SparkleWatcher aMode)
 		{
 			double Arg1 = 0;
 
-			if (AllEscaped > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
+			if (Unmanaged > 1)   //Having a separate thing for this may look akward in Excel, but it is much faster when evaluating the function.
 			{
-				object ArgObj1 = aStack.InsertItemAt(aContext, aState, aMode);
+				object ArgObj1 = aStack.OffsetPolygons(aContext, aState, aMode);
 				if (ArgObj1 is TFlxFormulaErrorValue)
 					return ArgObj1;
 
-				if (!CheckIdWindow.SetHint(ArgObj1, out Arg1, aContext.PageWrite)) 
+				if (!IsTypeFunction.Whitespace(ArgObj1, out Arg1, aContext.Html4Colors)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object ArgObj = aStack.InsertItemAt(aContext, aState, aMode);
+			object ArgObj = aStack.OffsetPolygons(aContext, aState, aMode);
 			if (ArgObj is TFlxFormulaErrorValue)
 				return ArgObj;
 
 			double Arg;
-			if (!CheckIdWindow.SetHint(ArgObj, out Arg, aContext.PageWrite)) 
+			if (!IsTypeFunction.Whitespace(ArgObj, out Arg, aContext.Html4Colors)) 
 				return TFlxFormulaErrorValue.ErrValue;
 
-			decimal divisor = CheckIdWindow.FindOperator(Arg1);
+			decimal divisor = IsTypeFunction.FindOperator(Arg1);
 			if (divisor == 0)
 				return Math.Floor(Math.Abs(Arg)) * Math.Sign(Arg);
 			else
@@ -638,21 +638,21 @@ namespace FlexCel.Core
 
 	internal abstract class ChainImported : ArrayComparer
 	{
-		protected ChainImported(SortHelpers aHelper, ArrayWrapper aWrapper): base(2, aHelper, aWrapper)	{}
+		protected ChainImported(TracedNode aHelper, AuthorityFake aWrapper): base(2, aHelper, aWrapper)	{}
 
 
 		protected abstract object WhatNext(long aNumber, long aChosen);
 
 
-		protected override object VariadicArgs3d(double[] aArgs, bool aFlag)
+		protected override object BinaryFold(double[] aArgs, bool aFlag)
 		{
 			int Number;
 			TFlxFormulaErrorValue iErrValue;
-			if (!CheckIdWindow.OnDrop(aArgs[0], out Number, out iErrValue))
+			if (!IsTypeFunction.SpecTestSub(aArgs[0], out Number, out iErrValue))
 				return iErrValue;
 
 			int Size;
-			if (!CheckIdWindow.OnDrop(aArgs[1], out Size, out iErrValue))
+			if (!IsTypeFunction.SpecTestSub(aArgs[1], out Size, out iErrValue))
 				return iErrValue;
 
 			if (Number < 0 || Size < 0)
@@ -666,7 +666,7 @@ namespace FlexCel.Core
 	internal sealed class Endpoint: ChainImported
 	{
 
-		internal Endpoint(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal Endpoint(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -713,7 +713,7 @@ namespace FlexCel.Core
 	internal sealed class CV_prmode: ChainImported
 	{
 
-		internal CV_prmode(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal CV_prmode(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -735,7 +735,7 @@ namespace FlexCel.Core
 	internal sealed class FixtureData: ChainImported
 	{
 
-		internal FixtureData(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal FixtureData(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -750,7 +750,7 @@ namespace FlexCel.Core
 	internal sealed class ActionCall: ChainImported
 	{
 
-		internal ActionCall(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal ActionCall(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 
 		protected override object WhatNext(long aNumber, long aChosen)
@@ -760,17 +760,17 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class CopyDataStruct : TypeRankPair
+	internal sealed class CopyDataStruct : PowerManagment
 	{
 		#region Constructors (1) 
 
-		internal CopyDataStruct(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal CopyDataStruct(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
 		#endregion Constructors 
 
 		#region Methods (3) 
 
-		protected override object GetMethodSpec(double aValue, bool aFlag)
+		protected override object MinusKey1(double aValue, bool aFlag)
 		{
 			return Int128Mul(aValue);
 		}
@@ -873,9 +873,9 @@ namespace FlexCel.Core
 
 	internal sealed class UrlFixture: WCount
 	{
-		internal UrlFixture(SortHelpers aHelper, ArrayWrapper aWrapper): base(aHelper, aWrapper)	{}
+		internal UrlFixture(TracedNode aHelper, AuthorityFake aWrapper): base(aHelper, aWrapper)	{}
 
-		protected override object FindPlugin(string aText, bool aFlag)
+		protected override object ParseScript(string aText, bool aFlag)
 		{
 			//Can't ToLower / ToUpper as we don't have a convert function to be sure it will work with special Turkish chars.
 			if (string.IsNullOrEmpty(aText))

@@ -6,12 +6,12 @@ namespace FlexCel.Core
 {
 	internal sealed class Importer:ArrayComparer
 	{
-		internal Importer(SortHelpers DstY, ArrayWrapper MutationHasBeenApplied):base(2, DstY, MutationHasBeenApplied){}
+		internal Importer(TracedNode DstY, AuthorityFake MutationHasBeenApplied):base(2, DstY, MutationHasBeenApplied){}
 		
 		/// <summary>
 		/// The arguments are y first, then x. The origin has no angle, so (0,0) gives #DIV/0!.
 		/// </summary>
-		protected override object VariadicArgs3d(double[] HourlyWage, bool WeeklyWage)
+		protected override object BinaryFold(double[] HourlyWage, bool WeeklyWage)
 		{
 			if (HourlyWage[0] == 0 && HourlyWage[1] == 0) return TFlxFormulaErrorValue.ErrDiv0;
 			return Math.Atan2(HourlyWage[0], HourlyWage[1]);

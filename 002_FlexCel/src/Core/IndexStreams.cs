@@ -6,37 +6,37 @@ namespace FlexCel.Core
 	/// Formats a number as currency text with the current culture, 2 decimals by default, and
 	/// limited as in the fixed-text function.
 	/// </summary>
-	internal sealed class IndexStreams: Evaluator
+	internal sealed class IndexStreams: SpecialMessage
 	{
 
-		internal IndexStreams(int IsBinary, SortHelpers FSNormalize, ArrayWrapper MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
+		internal IndexStreams(int IsBinary, TracedNode FSNormalize, AuthorityFake MailSourceType): base(IsBinary, FSNormalize, MailSourceType)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass MapValue, InsertMarker ItemType, CastTask BoundType, StopOption SslSettings, MyEnum2 ResetPeriod)
+		internal override object AddSubscriber(JpegFormat MapValue, OrderLine ItemType, BoxedCast BoundType, ProxyBase SslSettings, SparkleWatcher ResetPeriod)
 		{
 			int CorePath = 2;
-			if (AllEscaped > 1)
+			if (Unmanaged > 1)
 			{
-				object DbCommandOptions0 = MapValue.InsertItemAt(ItemType, SslSettings, ResetPeriod);
+				object DbCommandOptions0 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
 				if (DbCommandOptions0 is TFlxFormulaErrorValue) return DbCommandOptions0;
-				if (!CheckIdWindow.OnDrop(DbCommandOptions0, out CorePath, out TFlxFormulaErrorValue CalculateInternal1)) return CalculateInternal1;
+				if (!IsTypeFunction.SpecTestSub(DbCommandOptions0, out CorePath, out TFlxFormulaErrorValue CalculateInternal1)) return CalculateInternal1;
 			}
 
 			if (CorePath > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object HttpRequest0_3 = MapValue.InsertItemAt(ItemType, SslSettings, ResetPeriod);
+			object HttpRequest0_3 = MapValue.OffsetPolygons(ItemType, SslSettings, ResetPeriod);
 			if (HttpRequest0_3 is TFlxFormulaErrorValue) return HttpRequest0_3;
 
 			double GetConfigString1_4 = 0;
-			if (!CheckIdWindow.GetList(HttpRequest0_3, out GetConfigString1_4, ItemType.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.GetList(HttpRequest0_3, out GetConfigString1_4, ItemType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			int ConnectionString6_6 = CorePath;
 			if (ConnectionString6_6 < 0) ConnectionString6_6 = 0;
 			if (ConnectionString6_6 > 15) ConnectionString6_6 = 15;
 
-			GetConfigString1_4 = CheckIdWindow.WithDialect(GetConfigString1_4, CorePath);
+			GetConfigString1_4 = IsTypeFunction.WithDialect(GetConfigString1_4, CorePath);
 
 			CultureInfo Blem3_2 = (CultureInfo)CultureInfo.CurrentCulture.Clone();
 			// In 97-2003 compatibility mode, negative currency uses pattern 12 rather than the

@@ -7,33 +7,33 @@ namespace FlexCel.Core
 	/// Normal distribution. Arguments are read last to first: the cumulative flag, then sigma, mu
 	/// and x.
 	/// </summary>
-	internal sealed class Issue101 : LeafShort
+	internal sealed class Issue101 : Article
 	{
-		internal Issue101(SortHelpers parameters, ArrayWrapper range): base(4, parameters, range){}
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal Issue101(TracedNode parameters, AuthorityFake range): base(4, parameters, range){}
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			bool densityFunction;
-			object oProb = client.InsertItemAt(state, skip, rows);
+			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!CheckIdWindow.HandleEsc(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dSigma;
-			object oSigma = client.InsertItemAt(state, skip, rows);
+			object oSigma = client.OffsetPolygons(state, skip, rows);
 			if (oSigma is TFlxFormulaErrorValue) return oSigma;
-			if(!CheckIdWindow.SetHint(oSigma, out dSigma, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oSigma, out dSigma, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero sigma would divide by zero in the standardisation below, so it is rejected
 			// with #NUM.
 			if (dSigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dMu;
-			object oMu = client.InsertItemAt(state, skip, rows);
+			object oMu = client.OffsetPolygons(state, skip, rows);
 			if (oMu is TFlxFormulaErrorValue) return oMu;
-			if(!CheckIdWindow.SetHint(oMu, out dMu, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oMu, out dMu, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dX;
-			object oX = client.InsertItemAt(state, skip, rows);
+			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!CheckIdWindow.SetHint(oX, out dX, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oX, out dX, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Standardised value z. Example: x=12, mu=10, sigma=2 gives z=1.
 			double resultado = (dX - dMu) / dSigma;

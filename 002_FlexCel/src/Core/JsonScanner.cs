@@ -6,30 +6,30 @@ namespace FlexCel.Core
 	/// Formats a number as fixed text with a given number of decimals, 2 by default. A third
 	/// argument set to true drops the group separators ("F" format instead of "N").
 	/// </summary>
-	internal sealed class JsonScanner: Evaluator
+	internal sealed class JsonScanner: SpecialMessage
 	{
 
-		internal JsonScanner(int IsNullableType, SortHelpers ManagedType, ArrayWrapper InstanceType): base(IsNullableType, ManagedType, InstanceType)
+		internal JsonScanner(int IsNullableType, TracedNode ManagedType, AuthorityFake InstanceType): base(IsNullableType, ManagedType, InstanceType)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass FixedToken, InsertMarker SomeCoolValues, CastTask IsInternal, StopOption ShowTitleBar, MyEnum2 IsHealthy)
+		internal override object AddSubscriber(JpegFormat FixedToken, OrderLine SomeCoolValues, BoxedCast IsInternal, ProxyBase ShowTitleBar, SparkleWatcher IsHealthy)
 		{
 			bool Cleaned = false;
-			if (AllEscaped > 2)
+			if (Unmanaged > 2)
 			{
-				object Type84 = FixedToken.InsertItemAt(SomeCoolValues, ShowTitleBar, IsHealthy);
+				object Type84 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (Type84 is TFlxFormulaErrorValue) return Type84;
-				if (!CheckIdWindow.HandleEsc(Type84, out Cleaned)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(Type84, out Cleaned)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int RealTime = 2;
-			if (AllEscaped > 1)
+			if (Unmanaged > 1)
 			{
-				object SetMatrix1_9 = FixedToken.InsertItemAt(SomeCoolValues, ShowTitleBar, IsHealthy);
+				object SetMatrix1_9 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 				if (SetMatrix1_9 is TFlxFormulaErrorValue) return SetMatrix1_9;
-				if (!CheckIdWindow.OnDrop(SetMatrix1_9, out RealTime, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
+				if (!IsTypeFunction.SpecTestSub(SetMatrix1_9, out RealTime, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 			}
 
 			// More than 127 decimals gives #VALUE!. A negative count rounds to the left of the
@@ -37,9 +37,9 @@ namespace FlexCel.Core
 			if (RealTime > 127) return TFlxFormulaErrorValue.ErrValue;
 
 			double ActiveDirectory4_2 = 0;
-			object Native3_4 = FixedToken.InsertItemAt(SomeCoolValues, ShowTitleBar, IsHealthy);
+			object Native3_4 = FixedToken.OffsetPolygons(SomeCoolValues, ShowTitleBar, IsHealthy);
 			if (Native3_4 is TFlxFormulaErrorValue) return Native3_4;
-			if (!CheckIdWindow.GetList(Native3_4, out ActiveDirectory4_2, SomeCoolValues.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.GetList(Native3_4, out ActiveDirectory4_2, SomeCoolValues.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			int InterfaceType9_2 = RealTime;
 			// .NET format strings are clamped to 0..15 digits here. For example, 20 decimals
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 			if (InterfaceType9_2 < 0) InterfaceType9_2 = 0;
 			if (InterfaceType9_2 > 15) InterfaceType9_2 = 15;
 
-			ActiveDirectory4_2 = CheckIdWindow.WithDialect(ActiveDirectory4_2, RealTime);
+			ActiveDirectory4_2 = IsTypeFunction.WithDialect(ActiveDirectory4_2, RealTime);
 
 			string Nfsn9 = Cleaned ? "F" : "N";
 			string LocalName = ActiveDirectory4_2.ToString(Nfsn9 + InterfaceType9_2.ToString(CultureInfo.InvariantCulture), CultureInfo.CurrentCulture);

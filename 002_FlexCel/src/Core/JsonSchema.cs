@@ -5,40 +5,40 @@ namespace FlexCel.Core
     /// <summary>
     /// Ranks a number within one or more areas. OpAssociations selects the averaged rank for ties.
     /// </summary>
-    internal sealed class JsonSchema: Evaluator
+    internal sealed class JsonSchema: SpecialMessage
     {
         private readonly bool OpAssociations;
-        internal JsonSchema(int OnceOnly, SortHelpers TargetIdentity, ArrayWrapper ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)
+        internal JsonSchema(int OnceOnly, TracedNode TargetIdentity, AuthorityFake ToolToolBar, bool DeleteAllTasks) : base(OnceOnly, TargetIdentity, ToolToolBar)
         {
             OpAssociations = DeleteAllTasks;
         }
 
 
-        internal override object HashSettings(BaseClass UpdateMD5, InsertMarker BodyOnly, CastTask Normal, StopOption ElementTrie, MyEnum2 BoolNull)
+        internal override object AddSubscriber(JpegFormat UpdateMD5, OrderLine BodyOnly, BoxedCast Normal, ProxyBase ElementTrie, SparkleWatcher BoolNull)
         {
             // Order 0 ranks descending; any nonzero value ranks ascending.
             int Token = 0;
-            if (AllEscaped > 2)
+            if (Unmanaged > 2)
             {
-                object FirstNumber = UpdateMD5.InsertItemAt(BodyOnly, ElementTrie, BoolNull);
+                object FirstNumber = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
                 if (FirstNumber is TFlxFormulaErrorValue) return FirstNumber;
                 TFlxFormulaErrorValue Msg;
-                if (!CheckIdWindow.OnDrop(FirstNumber, out Token, out Msg)) return Msg;
+                if (!IsTypeFunction.SpecTestSub(FirstNumber, out Token, out Msg)) return Msg;
             }
 
             LuisEntities R;
             object[,] S;
-            TFlxFormulaErrorValue Res1 = CheckIdWindow.GetFlashPolicy(UpdateMD5, BodyOnly, ElementTrie, BoolNull, out R, out S, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            TFlxFormulaErrorValue Res1 = IsTypeFunction.WarnFormat(UpdateMD5, BodyOnly, ElementTrie, BoolNull, out R, out S, TFlxFormulaErrorValue.ErrNA, false, true, true);
             if (Res1 != (TFlxFormulaErrorValue)255) return Res1;
 
             // The ranked set must be a reference; inline arrays give #REF!.
             if (R == null) return TFlxFormulaErrorValue.ErrRef;
             
-            object Result = UpdateMD5.InsertItemAt(BodyOnly, ElementTrie, BoolNull);
+            object Result = UpdateMD5.OffsetPolygons(BodyOnly, ElementTrie, BoolNull);
             if (Result is TFlxFormulaErrorValue) return Result;
 
             double Value1;
-            if (!CheckIdWindow.GetList(Result, out Value1, BodyOnly.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.GetList(Result, out Value1, BodyOnly.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 
             long Acum = 0;
@@ -46,12 +46,12 @@ namespace FlexCel.Core
             long Count = 1;
             for (int c = 0; c < R.TextView; c++)
             {
-                EventQuery[] Stream = R[c];
+                ConversionType[] Stream = R[c];
                 if (Stream.Length == 2)
                 {
-                    if (Stream[0].FirstString != Stream[1].FirstString)	return TFlxFormulaErrorValue.ErrRef;
+                    if (Stream[0].Defaulto != Stream[1].Defaulto)	return TFlxFormulaErrorValue.ErrRef;
 
-                    TFlxFormulaErrorValue Res = MarshalParamTo(Stream[0].FirstString, Stream[0].Chunk0, Stream[1].Chunk0, Stream[0].BotToUser, Stream[0].Thumbsup, Stream[1].BotToUser, Stream[1].Thumbsup, Value1, Token, ElementTrie, BoolNull, ref Acum, ref Count);
+                    TFlxFormulaErrorValue Res = MarshalParamTo(Stream[0].Defaulto, Stream[0].FireMethod, Stream[1].FireMethod, Stream[0].GetterRole, Stream[0].Scrollable, Stream[1].GetterRole, Stream[1].Scrollable, Value1, Token, ElementTrie, BoolNull, ref Acum, ref Count);
                     if (Res != (TFlxFormulaErrorValue)255) return Res;
                 }				
             }
@@ -71,9 +71,9 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, StopOption LeftMargins, MyEnum2 LChevron, ref long ShowPrevious, ref long TopFrames)
+        internal static TFlxFormulaErrorValue MarshalParamTo(ExcelFile Shopping, int MachineName, int Instructions, int MyAddress, int BaseTimeUtc, int Performers, int NotNullOne, double TotalSize, int HistorySize, ProxyBase LeftMargins, SparkleWatcher LChevron, ref long ShowPrevious, ref long TopFrames)
         {
-			CheckIdWindow.PutIfAbsent(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
+			IsTypeFunction.SendRunnerPage(ref MachineName, ref Instructions, ref MyAddress, ref BaseTimeUtc, ref Performers, ref NotNullOne);
            
             for (int i = MachineName; i <= Instructions; i++)
             {
@@ -93,7 +93,7 @@ namespace FlexCel.Core
                         if (Col > NotNullOne || Col == 0) { ColNext--; continue; }
                         if (Col < BaseTimeUtc) break;
 
-                        object R = CheckIdWindow.GetPart(Shopping.CanExecuteRedo(i, j, Col, ColNext, LeftMargins, LChevron), Shopping.OptionsDates1904);
+                        object R = IsTypeFunction.ReadFile(Shopping.Adjust(i, j, Col, ColNext, LeftMargins, LChevron), Shopping.OptionsDates1904);
 
                         // Any error cell in the areas makes the whole rank an error.
                         if (R is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)R;

@@ -5,16 +5,16 @@ namespace FlexCel.Core
 	/// arguments are a delimiter list and an ignore-empty flag, and the joined values start at the
 	/// third argument.
 	/// </summary>
-	internal sealed class LessEngine: Evaluator
+	internal sealed class LessEngine: SpecialMessage
 	{
 		private readonly bool NestedClass;
 
-		internal LessEngine(int Configurates, SortHelpers LifetimeEvent, ArrayWrapper AddedItems, bool JobFiles): base(Configurates, LifetimeEvent, AddedItems)
+		internal LessEngine(int Configurates, TracedNode LifetimeEvent, AuthorityFake AddedItems, bool JobFiles): base(Configurates, LifetimeEvent, AddedItems)
 		{
 			NestedClass = JobFiles;
 		}
 
-		internal override object HashSettings(BaseClass BadExtension, InsertMarker ConversationId, CastTask EncodeMessage, StopOption NodeData, MyEnum2 AdjustTime)
+		internal override object AddSubscriber(JpegFormat BadExtension, OrderLine ConversationId, BoxedCast EncodeMessage, ProxyBase NodeData, SparkleWatcher AdjustTime)
 		{
 			string[] TransportName = RealTimer.TestUpload<string>();
 			bool Http20 = true;
@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			if (Hangs4)
 				return TFlxFormulaErrorValue.ErrNA;
 
-			int InProcessKeepaliveTimeout = BadExtension.Collect();
+			int InProcessKeepaliveTimeout = BadExtension.AssignTest();
 			// With the flag set there is no delimiter argument, so an empty delimiter list is used
 			// and every argument is joined.
 			if (!NestedClass)
@@ -34,16 +34,16 @@ namespace FlexCel.Core
 
 				// Moves the reader to the second argument, the ignore-empty flag. The reader is
 				// put back at the end by SetElement.
-				BadExtension.TryMoveToAnyOf(CreateNodeList3[CreateNodeList3.Length - 2]);
+				BadExtension.FillProperties(CreateNodeList3[CreateNodeList3.Length - 2]);
 				Http20 = true;
-				object DependChangeY9 = CheckIdWindow.GetScore(BadExtension, ConversationId, NodeData, AdjustTime, ref Http20, out OptionPreserveFullEmptyTags);
+				object DependChangeY9 = IsTypeFunction.GetScore(BadExtension, ConversationId, NodeData, AdjustTime, ref Http20, out OptionPreserveFullEmptyTags);
 				if (DependChangeY9 != null) return DependChangeY9;
 
-				EventQuery EventLogRoutines0 = null;
-				EventQuery UserSuppliedFormatter = null;
+				ConversionType EventLogRoutines0 = null;
+				ConversionType UserSuppliedFormatter = null;
 				object[,] TraceWithMessage = null;
 
-				TFlxFormulaErrorValue PickupDirectorySwitchingProtocols = CheckIdWindow.ShowInternal(BadExtension, ConversationId, NodeData,
+				TFlxFormulaErrorValue PickupDirectorySwitchingProtocols = IsTypeFunction.GetStackValue(BadExtension, ConversationId, NodeData,
 					AdjustTime, out EventLogRoutines0, out UserSuppliedFormatter, out TraceWithMessage,
 					TFlxFormulaErrorValue.ErrValue, true, true, false);
 				if (PickupDirectorySwitchingProtocols != TFlxFormulaErrorValue.ErrUnknown) return PickupDirectorySwitchingProtocols;
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 					if (EventLogRoutines0 == null || UserSuppliedFormatter == null)
 						return TFlxFormulaErrorValue.ErrNA;
 
-					if (EventLogRoutines0.FirstString != UserSuppliedFormatter.FirstString)
+					if (EventLogRoutines0.Defaulto != UserSuppliedFormatter.Defaulto)
 						return TFlxFormulaErrorValue.ErrRef;
 
 					TransportName = FinalizeType(EventLogRoutines0, UserSuppliedFormatter, NodeData, AdjustTime);
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 				{
 					if (OptionPreserveFullEmptyTags[DriversPath, Description] is TFlxFormulaErrorValue)
 						InvalidMemberException5[DriversPath, Description] = OptionPreserveFullEmptyTags[DriversPath, Description];
-					else if (!CheckIdWindow.HandleEsc(OptionPreserveFullEmptyTags[DriversPath, Description], out bool RecvThread))
+					else if (!IsTypeFunction.UpdateSeats(OptionPreserveFullEmptyTags[DriversPath, Description], out bool RecvThread))
 						InvalidMemberException5[DriversPath, Description] = TFlxFormulaErrorValue.ErrValue;
 					else
 						InvalidMemberException5[DriversPath, Description] = SetElement(BadExtension, ConversationId, NodeData, AdjustTime, TransportName, RecvThread, CreateNodeList3, InProcessKeepaliveTimeout);
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 		/// Arguments are read in reverse from the saved positions, so index AllEscaped - 1 - i
 		/// gives the i-th value in order.
 		/// </summary>
-		private object SetElement(BaseClass DefaultOffset, InsertMarker AdjustDuration, StopOption AsBsonArray, MyEnum2 ResolvedLinkTo,
+		private object SetElement(JpegFormat DefaultOffset, OrderLine AdjustDuration, ProxyBase AsBsonArray, SparkleWatcher ResolvedLinkTo,
 			string[] Supported, bool TestValue, int[] FaultedReason, int PropertyType)
 		{
 			 DefTypeParser Exceptional7 = new(Supported, TestValue);
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 			string ArrayItems = string.Empty;
 			int Interim5_2 = 0;
 
-			for (int RanToCompletion = Feedback; RanToCompletion < AllEscaped; RanToCompletion++)
+			for (int RanToCompletion = Feedback; RanToCompletion < Unmanaged; RanToCompletion++)
 			{
 				// The next delimiter is taken only after something has been appended, so
 				// delimiters cycle through the list only between pieces that were really written.
@@ -105,12 +105,12 @@ namespace FlexCel.Core
 					Interim5_2 = FieldDefinition0.Length;
 				}
 
-				DefaultOffset.TryMoveToAnyOf(FaultedReason[AllEscaped - 1 - RanToCompletion]);
+				DefaultOffset.FillProperties(FaultedReason[Unmanaged - 1 - RanToCompletion]);
 
-				object SpinAsync = DefaultOffset.GetStore(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
-				if (SpinAsync is object[,] Param4) SpinAsync = Exceptional7.DrawShadow(Param4);
+				object SpinAsync = DefaultOffset.ReleaseReader(AdjustDuration, Exceptional7, AsBsonArray, ResolvedLinkTo);
+				if (SpinAsync is object[,] Param4) SpinAsync = Exceptional7.Test1747Case2(Param4);
 				if (SpinAsync is TFlxFormulaErrorValue) return SpinAsync;
-				string EventHandle = Anchor.LoadLayout(SpinAsync);
+				string EventHandle = ReactiveList.AuthCodePrompt(SpinAsync);
 
 				// An empty piece gets no delimiter when empties are ignored. When they are kept,
 				// every piece after the first gets one.
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 
 			// Puts the reader back where it was before the arguments were read, so the token
 			// stream stays in step.
-			DefaultOffset.TryMoveToAnyOf(PropertyType);
+			DefaultOffset.FillProperties(PropertyType);
 
 			if (FieldDefinition0.Length > 32767)
 				return TFlxFormulaErrorValue.ErrValue;
@@ -135,19 +135,19 @@ namespace FlexCel.Core
 			return FieldDefinition0.ToString();
 		}
 
-		private string[] FinalizeType(EventQuery AccessorSecond, EventQuery CamelCased, StopOption Candidates, MyEnum2 HtmlAttributes)
+		private string[] FinalizeType(ConversionType AccessorSecond, ConversionType CamelCased, ProxyBase Candidates, SparkleWatcher HtmlAttributes)
 		{
 			// Sized columns × rows × sheets. For example, A1:B3 on one sheet gives 2*3*1 = 6
 			// slots, filled sheet first, then row, then column.
-			string[] InvalidPaths = new string[(CamelCased.Thumbsup - AccessorSecond.Thumbsup + 1)*(CamelCased.BotToUser - AccessorSecond.BotToUser + 1) * (CamelCased.Chunk0 - AccessorSecond.Chunk0 + 1)];
+			string[] InvalidPaths = new string[(CamelCased.Scrollable - AccessorSecond.Scrollable + 1)*(CamelCased.GetterRole - AccessorSecond.GetterRole + 1) * (CamelCased.FireMethod - AccessorSecond.FireMethod + 1)];
 			int Backend = 0;
 
-			for (int FullMultimethodName = AccessorSecond.Chunk0; FullMultimethodName <= CamelCased.Chunk0; FullMultimethodName++)
-				for (int SubscriptionId = AccessorSecond.BotToUser; SubscriptionId <= CamelCased.BotToUser; SubscriptionId++)
-					for (int FrameType = AccessorSecond.Thumbsup; FrameType <= CamelCased.Thumbsup; FrameType++)
+			for (int FullMultimethodName = AccessorSecond.FireMethod; FullMultimethodName <= CamelCased.FireMethod; FullMultimethodName++)
+				for (int SubscriptionId = AccessorSecond.GetterRole; SubscriptionId <= CamelCased.GetterRole; SubscriptionId++)
+					for (int FrameType = AccessorSecond.Scrollable; FrameType <= CamelCased.Scrollable; FrameType++)
 					{
-						InvalidPaths[Backend] = Anchor.LoadLayout(
-							AccessorSecond.FirstString.CanExecuteRedo(FullMultimethodName, SubscriptionId, FrameType, -1, Candidates, HtmlAttributes));
+						InvalidPaths[Backend] = ReactiveList.AuthCodePrompt(
+							AccessorSecond.Defaulto.Adjust(FullMultimethodName, SubscriptionId, FrameType, -1, Candidates, HtmlAttributes));
 						Backend++;
 					}
 
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 			for (int SourceCode = 0; SourceCode < NotAvailable.GetLength(0); SourceCode++)
 				for (int CompilerPath = 0; CompilerPath < NotAvailable.GetLength(1); CompilerPath++)
 				{
-					NotFound[DocumentOrderShifted2] = Anchor.LoadLayout(NotAvailable[SourceCode, CompilerPath]);
+					NotFound[DocumentOrderShifted2] = ReactiveList.AuthCodePrompt(NotAvailable[SourceCode, CompilerPath]);
 					DocumentOrderShifted2++;
 				}
 			return NotFound;

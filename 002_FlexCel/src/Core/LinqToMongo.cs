@@ -5,13 +5,13 @@ namespace FlexCel.Core
 {
 	internal sealed class LinqToMongo:WCount
 	{
-		internal LinqToMongo(SortHelpers Archetype, ArrayWrapper NotProgram):base(Archetype, NotProgram) {}
+		internal LinqToMongo(TracedNode Archetype, AuthorityFake NotProgram):base(Archetype, NotProgram) {}
 		
 		/// <summary>
 		/// A letter that follows another letter becomes lower case. Every other character becomes
 		/// upper case, so "hello world" gives "Hello World".
 		/// </summary>
-		protected override object FindPlugin(string GrocerySynonym, bool TimeLocked)
+		protected override object ParseScript(string GrocerySynonym, bool TimeLocked)
 		{
 			char[] Test = GrocerySynonym.ToCharArray();
 

@@ -15,14 +15,14 @@ namespace FlexCel.Core
 {
 	internal class ListAuto
 	{
-		private readonly List<CheckIdWindow> Tokens;
+		private readonly List<IsTypeFunction> Tokens;
 
 		internal ListAuto()
 		{
-			Tokens = new List<CheckIdWindow>();
+			Tokens = new List<IsTypeFunction>();
 		}
 
-		internal CheckIdWindow this[int index]
+		internal IsTypeFunction this[int index]
 		{
 			get
 			{
@@ -42,12 +42,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal void RunAsPrompt(CheckIdWindow Token)
+		internal void RunAsPrompt(IsTypeFunction Token)
 		{
 			Tokens.Add(Token);
 		}
 
-		internal void TryGetProvider(int Index, CheckIdWindow Token)
+		internal void TryGetProvider(int Index, IsTypeFunction Token)
 		{
 			Tokens.Insert(Index, Token);
 		}
@@ -57,9 +57,9 @@ namespace FlexCel.Core
 			Tokens.RemoveAt(Index);
 		}
 
-		internal void CreateRequest(BaseClass Source)
+		internal void CreateRequest(JpegFormat Source)
 		{
-			foreach (CheckIdWindow cd in (IEnumerable)Source)
+			foreach (IsTypeFunction cd in (IEnumerable)Source)
 			{
 				Tokens.Add(cd);
 			}
@@ -70,12 +70,12 @@ namespace FlexCel.Core
 			Tokens.Clear();
 		}
 
-		internal BaseClass SafeToString()
+		internal JpegFormat SafeToString()
 		{
-			return new BaseClass(Tokens.ToArray());
+			return new JpegFormat(Tokens.ToArray());
 		}
 
-		public static CheckIdWindow AsRedirect(TOperator Op)
+		public static IsTypeFunction AsRedirect(TOperator Op)
 		{
 			switch (Op)
 			{
@@ -124,22 +124,22 @@ namespace FlexCel.Core
 				case TOperator.GT:
 					return StructInfo.VersionString;
 			}
-			return new ListComparer(2, (SortHelpers)checked((byte)Op));
+			return new ListComparer(2, (TracedNode)checked((byte)Op));
 		}
 
-		public static Evaluator OnGotFocus(SortHelpers TokenKind, GetHandler Handler, byte ArgCount, EmailAdapter Evaluators)
+		public static SpecialMessage OnGotFocus(TracedNode TokenKind, GetHandler Handler, byte ArgCount, CustomNonce Evaluators)
 		{
-			Evaluator Result;
+			SpecialMessage Result;
 			if (Evaluators.GetToDoIntent(Handler.Counter6, TokenKind, ArgCount, out Result))
 				return Result;
-			ArrayWrapper Args;
+			AuthorityFake Args;
 			Args.IgnoreFinal = Handler;
 			Args.Unknown = Evaluators;
 			Result = CreateEvaluator(TokenKind, Args, ArgCount);
 			return Result;
 		}
 
-		private static Evaluator CreateEvaluator(SortHelpers localValue, ArrayWrapper field, byte storeInDb)
+		private static SpecialMessage CreateEvaluator(TracedNode localValue, AuthorityFake field, byte storeInDb)
 		{
 			switch (field.IgnoreFinal.Counter6)
 			{
@@ -1023,7 +1023,7 @@ namespace FlexCel.Core
 					return new SetterBinder(storeInDb, localValue, field);
 
 				case 608:
-					return new FakeFileSystem(storeInDb, localValue, field);
+					return new CtorDelegate(storeInDb, localValue, field);
 
 				case 609:
 					return new DummyTool(storeInDb, localValue, field);

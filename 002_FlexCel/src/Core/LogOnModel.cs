@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	internal sealed class LogOnModel: WCount
 	{
 
-		internal LogOnModel(SortHelpers IsOver9000, ArrayWrapper FlowDirection): base(IsOver9000, FlowDirection)
+		internal LogOnModel(TracedNode IsOver9000, AuthorityFake FlowDirection): base(IsOver9000, FlowDirection)
 		{
 			
 		}
 
-		protected override object FindPlugin(string SafePaths, bool IsCool)
+		protected override object ParseScript(string SafePaths, bool IsCool)
 		{
 			if (!BaseType.DoKeyRelease(SafePaths, IsCool, out DateTime PhotoPath1)) return TFlxFormulaErrorValue.ErrValue;
 

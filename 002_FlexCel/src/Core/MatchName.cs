@@ -6,26 +6,26 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Exponential distribution, arguments read last to first: cumulative flag, lambda, x.
 	/// </summary>
-	internal sealed class MatchName: LeafShort
+	internal sealed class MatchName: Article
 	{
-		internal MatchName(SortHelpers parameters, ArrayWrapper range): base(3, parameters, range){}
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal MatchName(TracedNode parameters, AuthorityFake range): base(3, parameters, range){}
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			bool densityFunction;
-			object oProb = client.InsertItemAt(state, skip, rows);
+			object oProb = client.OffsetPolygons(state, skip, rows);
 			if (oProb is TFlxFormulaErrorValue) return oProb;
-			if(!CheckIdWindow.HandleEsc(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.UpdateSeats(oProb, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dLambda;
-			object oLambda = client.InsertItemAt(state, skip, rows);
+			object oLambda = client.OffsetPolygons(state, skip, rows);
 			if (oLambda is TFlxFormulaErrorValue) return oLambda;
-			if(!CheckIdWindow.SetHint(oLambda, out dLambda, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oLambda, out dLambda, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dLambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
-			object oX = client.InsertItemAt(state, skip, rows);
+			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!CheckIdWindow.SetHint(oX, out dX, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oX, out dX, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			// Negative x is rejected rather than given zero density.
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 

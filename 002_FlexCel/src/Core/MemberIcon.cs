@@ -11,16 +11,16 @@ internal abstract class MemberIcon : LoggingLevel
 
 	protected bool TailLength;
 
-	internal MemberIcon(int NullTwo, SortHelpers TotalIndexSize, ArrayWrapper LayoutNames, int Version2, bool TableEndpoint)
+	internal MemberIcon(int NullTwo, TracedNode TotalIndexSize, AuthorityFake LayoutNames, int Version2, bool TableEndpoint)
 		: base(NullTwo, TotalIndexSize, LayoutNames)
 	{
 		RequestTokens = Version2;
 		TailLength = TableEndpoint;
 	}
 
-	internal override object HashSettings(BaseClass ViewportHeight, InsertMarker Organization, CastTask Updated, StopOption IndentCaseBody, MyEnum2 AdapterType)
+	internal override object AddSubscriber(JpegFormat ViewportHeight, OrderLine Organization, BoxedCast Updated, ProxyBase IndentCaseBody, SparkleWatcher AdapterType)
 	{
-		return GetPixelSize(AllEscaped, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
+		return GetPixelSize(Unmanaged, TailLength, RequestTokens, ViewportHeight, Organization, IndentCaseBody, AdapterType);
 	}
 
 	/// <summary>
@@ -28,32 +28,32 @@ internal abstract class MemberIcon : LoggingLevel
 	/// population form. For example, the values 2, 4, 6 have mean 4 and squared deviations summing
 	/// to 8, so the sample result is sqrt(8/2) = 2.
 	/// </summary>
-	internal static object GetPixelSize(int IsForwardRef, bool CurrentLocale, int SequenceNumber, BaseClass SetType, InsertMarker StringA, StopOption ReflectionName, MyEnum2 Encodings)
+	internal static object GetPixelSize(int IsForwardRef, bool CurrentLocale, int SequenceNumber, JpegFormat SetType, OrderLine StringA, ProxyBase ReflectionName, SparkleWatcher Encodings)
 	{
-		UrlCategory Remainder = (CurrentLocale ? UrlCategory.InlineObjects : UrlCategory.ShouldEmbedUrl);
-		int savedPosition = SetType.Collect();
-		AllUsersReader firstPass = FullLine(IsForwardRef, SetType, StringA, Remainder, ReflectionName, Encodings, CurrentLocale);
-		if (firstPass.Writing)
+		Evaluator Remainder = (CurrentLocale ? Evaluator.InlineObjects : Evaluator.ShouldEmbedUrl);
+		int savedPosition = SetType.AssignTest();
+		SettingAmount firstPass = FullLine(IsForwardRef, SetType, StringA, Remainder, ReflectionName, Encodings, CurrentLocale);
+		if (firstPass.InsideGrip)
 		{
-			return firstPass.Group;
+			return firstPass.Custom;
 		}
-		if (firstPass.CatchBlocks <= 0L)
+		if (firstPass.TypeRole <= 0L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		double mean = firstPass.KeyFinder / firstPass.CatchBlocks;
+		double mean = firstPass.TheThirdChain / firstPass.TypeRole;
 		// The argument position is restored so the second pass reads the same arguments again.
-		SetType.TryMoveToAnyOf(savedPosition);
-		AllUsersReader secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
-		if (secondPass.Writing)
+		SetType.FillProperties(savedPosition);
+		SettingAmount secondPass = FullLine(IsForwardRef, SetType, StringA, new ArraySeq_sbyte(mean, CurrentLocale), ReflectionName, Encodings, CurrentLocale);
+		if (secondPass.InsideGrip)
 		{
-			return secondPass.Group;
+			return secondPass.Custom;
 		}
 		// At least two values are required here, even when the divisor is n.
-		if (secondPass.CatchBlocks <= 1L)
+		if (secondPass.TypeRole <= 1L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
-		return Math.Sqrt(secondPass.KeyFinder / checked(secondPass.CatchBlocks - SequenceNumber));
+		return Math.Sqrt(secondPass.TheThirdChain / checked(secondPass.TypeRole - SequenceNumber));
 	}
 }

@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core 
 {
-	internal sealed class MoneyFormatter:TypeRankPair
+	internal sealed class MoneyFormatter:PowerManagment
 	{
-		internal MoneyFormatter(SortHelpers Boeing, ArrayWrapper PreferenceHandler):base(Boeing, PreferenceHandler){}
+		internal MoneyFormatter(TracedNode Boeing, AuthorityFake PreferenceHandler):base(Boeing, PreferenceHandler){}
 		
 		/// <summary>
 		/// Hyperbolic secant, 2/(e^x + e^-x). The sum can be 0 only after underflow, and that case
 		/// gives #DIV/0!.
 		/// </summary>
-		protected override object GetMethodSpec(double Entiiyname, bool ArrayListEcho)
+		protected override object MinusKey1(double Entiiyname, bool ArrayListEcho)
 		{
 			double Ret1 = Math.Exp(Entiiyname);
 			double Ret2 = Math.Exp(-Entiiyname);

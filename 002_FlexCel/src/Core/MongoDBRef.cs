@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoDBRef:TypeRankPair
+	internal sealed class MongoDBRef:PowerManagment
 	{
-		internal MongoDBRef(SortHelpers SecondZoneÜbertragungsÄÜ, ArrayWrapper CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
+		internal MongoDBRef(TracedNode SecondZoneÜbertragungsÄÜ, AuthorityFake CustomerÆøå):base(SecondZoneÜbertragungsÄÜ, CustomerÆøå) 
 		{}
 		
 		/// <summary>
 		/// Converts degrees to radians: 180 gives pi.
 		/// </summary>
-		protected override object GetMethodSpec(double Noun, bool Document)
+		protected override object MinusKey1(double Noun, bool Document)
 		{
 			return Noun * Math.PI / 180;
 		}

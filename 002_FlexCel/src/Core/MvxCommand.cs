@@ -9,12 +9,12 @@ namespace FlexCel.Core
 	internal sealed class MvxCommand: ArrayComparer
 	{
 
-		internal MvxCommand(int FontSize, SortHelpers IsPrivate, ArrayWrapper EraseSelection): base(FontSize, IsPrivate, EraseSelection)
+		internal MvxCommand(int FontSize, TracedNode IsPrivate, AuthorityFake EraseSelection): base(FontSize, IsPrivate, EraseSelection)
 		{
 			
 		}
 
-		protected override object VariadicArgs3d(double[] FubuRequest, bool AcceptWildcard)
+		protected override object BinaryFold(double[] FubuRequest, bool AcceptWildcard)
 		{
 			int RetMessage2 = 1;
 			double HttpStream = FubuRequest[0];

@@ -3,28 +3,28 @@ using System;
 namespace FlexCel.Core
 {
     #region BuiltIn Types
-    internal class BuiltInTypes : ColorFunction
+    internal class BuiltInTypes : NullableValues
     {
         internal int JavaLegacy;
 
-        internal BuiltInTypes(SortHelpers f, int filename, int tokenizer) : base(f, tokenizer)
+        internal BuiltInTypes(TracedNode f, int filename, int tokenizer) : base(f, tokenizer)
         {
             JavaLegacy = filename;
         }
 
         #region Coloring
-        internal override bool ColorCompare(InsertMarker Details)
+        internal override bool ColorCompare(OrderLine Details)
         {
             string extName, address;
             int address2;
             bool isRange, isRef;
 
-            Details.HeadersIndex.PrintText(JavaLegacy, DefaultLocale, out extName, out address, out address2, out isRange, out isRef);
+            Details.QuitRequested.PrintText(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             return isRange;
         }
         #endregion
 
-        protected override bool FileHandler(BaseClass Receipt, InsertMarker WorkingDir, CastTask SchemaLocation, out object filter, out BaseClass Ver, StopOption OrOperator, MyEnum2 AppLocale)
+        protected override bool DetectNetFx(JpegFormat Receipt, OrderLine WorkingDir, BoxedCast SchemaLocation, out object filter, out JpegFormat Ver, ProxyBase OrOperator, SparkleWatcher AppLocale)
         {
             string extName, address;
             int address2;
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
             // Resolves the built-in name at index JavaLegacy. The out values show whether the name
             // is a reference into an external book, a function name, or a plain name.
-            Ver = WorkingDir.HeadersIndex.PrintText(JavaLegacy, DefaultLocale, out extName, out address, out address2, out isRange, out isRef);
+            Ver = WorkingDir.QuitRequested.PrintText(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             if (isRef)
             {
                 filter = TFlxFormulaErrorValue.ErrNA;
@@ -46,24 +46,24 @@ namespace FlexCel.Core
                     // A function name that is also defined as a workbook-level or sheet-level
                     // named range is reported as a missing function with #REF!. It is not
                     // evaluated.
-                    if (WorkingDir.HeadersIndex.FindNamedRange(address, 0) >= 0 || WorkingDir.HeadersIndex.FindNamedRange(address, WorkingDir.ARGLIST) >= 0)
+                    if (WorkingDir.QuitRequested.FindNamedRange(address, 0) >= 0 || WorkingDir.QuitRequested.FindNamedRange(address, WorkingDir.CommandReject) >= 0)
                     {
-                        TriggerInvoke(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
+                        GetScore(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
                         filter = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
 
-                    if (!WorkingDir.HeadersIndex.IsDefinedFunction(address))
+                    if (!WorkingDir.QuitRequested.IsDefinedFunction(address))
                     {
-                        filter = TriggerInvoke(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
+                        filter = GetScore(WorkingDir, TUnsupportedFormulaErrorType.MissingFunction, address);
                         return false;
                     }
 
-                    filter = TrySetValue1(address, WorkingDir, OrOperator, AppLocale);
+                    filter = WordFromBlank(address, WorkingDir, OrOperator, AppLocale);
                     return false;
                 }
 
-                var exportOptions = WorkingDir.HeadersIndex.RemoveAll(extName);
+                var exportOptions = WorkingDir.QuitRequested.IsGlobal(extName);
                 if (exportOptions != null)
                 {
                     int pos = exportOptions.FindNamedRange(address, address2);
@@ -83,23 +83,23 @@ namespace FlexCel.Core
 
                     // The external name is evaluated in a copy of the cell context that points at
                     // the other workbook. The caller's context is left unchanged.
-                    InsertMarker of = WorkingDir.TopIntent();
-                    var savedBook = WorkingDir.HeadersIndex.RemoveAll(extName);
+                    OrderLine of = WorkingDir.XorOperator();
+                    var savedBook = WorkingDir.QuitRequested.IsGlobal(extName);
                     if (savedBook == null)
                     {
                         filter = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
 
-                    of.OnTextInput(savedBook);
-                    filter = of.HeadersIndex.TestSave(pos, address2, SchemaLocation, OrOperator, AppLocale);
+                    of.GetItemById(savedBook);
+                    filter = of.QuitRequested.TestSave(pos, address2, SchemaLocation, OrOperator, AppLocale);
                     return false;
                 }
 
-                filter = TriggerInvoke(WorkingDir, TUnsupportedFormulaErrorType.ExternalReference, extName);
+                filter = GetScore(WorkingDir, TUnsupportedFormulaErrorType.ExternalReference, extName);
                 return false;
             }
-            else if (Ver == null || Ver.TypeFormat)
+            else if (Ver == null || Ver.IsBsonDateTime)
             {
                 filter = TFlxFormulaErrorValue.ErrName;
                 return false;
@@ -115,9 +115,9 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool StartPeek(CheckIdWindow ClientTiming)
+        internal override bool GetCursorPos(IsTypeFunction ClientTiming)
         {
-            if (!base.StartPeek(ClientTiming)) return false;
+            if (!base.GetCursorPos(ClientTiming)) return false;
 
             BuiltInTypes t = ClientTiming as BuiltInTypes;
 
@@ -128,7 +128,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override int Endpoints
+        internal override int LineEnding
         {
             get
             {
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 
     #endregion
 
-    internal class TiltBehavior : CheckIdWindow
+    internal class TiltBehavior : IsTypeFunction
     {
         internal int Divide;
         internal int ColorInHigh;
@@ -154,17 +154,17 @@ namespace FlexCel.Core
             ColorInHigh = col;
         }
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return SortHelpers.Calltype;
+                return TracedNode.Calltype;
             }
         }
 
-        internal override bool StartPeek(CheckIdWindow ShowFiles)
+        internal override bool GetCursorPos(IsTypeFunction ShowFiles)
         {
-            if (!base.StartPeek(ShowFiles)) return false;
+            if (!base.GetCursorPos(ShowFiles)) return false;
 
             TiltBehavior cr = ShowFiles as TiltBehavior;
 
@@ -175,13 +175,13 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object HashSettings(BaseClass IsVisible, InsertMarker ClassInfo, CastTask Zip, StopOption HasMessagePassword, MyEnum2 ConfirmDelete)
+        internal override object AddSubscriber(JpegFormat IsVisible, OrderLine ClassInfo, BoxedCast Zip, ProxyBase HasMessagePassword, SparkleWatcher ConfirmDelete)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
     }
 
-    internal abstract class TimeZoneUtil : CheckIdWindow
+    internal abstract class TimeZoneUtil : IsTypeFunction
     {
         protected TimeZoneUtil(int i) : base(i)
         {
@@ -189,19 +189,19 @@ namespace FlexCel.Core
 
         #region Function
         override
-        internal object HashSettings(BaseClass modified, InsertMarker OnCellChanged, CastTask SecondPage, StopOption OIDs, MyEnum2 MustOse)
+        internal object AddSubscriber(JpegFormat modified, OrderLine OnCellChanged, BoxedCast SecondPage, ProxyBase OIDs, SparkleWatcher MustOse)
         {
-            return modified.GetStore(OnCellChanged, SecondPage, OIDs, MustOse);
+            return modified.ReleaseReader(OnCellChanged, SecondPage, OIDs, MustOse);
         }
 
         override
-        internal object SwapPoints(BaseClass tokens, InsertMarker IncludedObjects, StopOption PasswordPage, MyEnum2 ReportEvents)
+        internal object ReadResolution(JpegFormat tokens, OrderLine IncludedObjects, ProxyBase PasswordPage, SparkleWatcher ReportEvents)
         {
-            return tokens.SetLabel(IncludedObjects, PasswordPage, ReportEvents);
+            return tokens.TestMonthShift(IncludedObjects, PasswordPage, ReportEvents);
         }
 
         override
-        internal bool RemoveCalendar(BaseClass Text)
+        internal bool RemoveCalendar(JpegFormat Text)
         {
             return Text.VerifyBlobMD5().RemoveCalendar(Text);
         }
@@ -221,15 +221,15 @@ namespace FlexCel.Core
         /// </summary>
         static internal readonly BlobEntity ConfirmNo = new BlobEntity();
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return SortHelpers.MaxIterCnt;
+                return TracedNode.MaxIterCnt;
             }
         }
 
-        internal override CheckIdWindow AppendVDir()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -247,17 +247,17 @@ namespace FlexCel.Core
             Anonymous = id;
         }
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return SortHelpers.ValidTypes;
+                return TracedNode.ValidTypes;
             }
         }
 
-        internal override bool StartPeek(CheckIdWindow SelectEntries)
+        internal override bool GetCursorPos(IsTypeFunction SelectEntries)
         {
-            if (!base.StartPeek(SelectEntries)) return false;
+            if (!base.GetCursorPos(SelectEntries)) return false;
 
             SampleWcf i = SelectEntries as SampleWcf;
 
@@ -288,17 +288,17 @@ namespace FlexCel.Core
 
     internal class Artists : TimeZoneUtil
     {
-        private SortHelpers TestEndMarker;
+        private TracedNode TestEndMarker;
 
         internal int MaxCopyTime;
 
-        internal Artists(SortHelpers source, int endIndex) : base(0)
+        internal Artists(TracedNode source, int endIndex) : base(0)
         {
             TestEndMarker = source;
             MaxCopyTime = endIndex;
         }
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
@@ -306,16 +306,16 @@ namespace FlexCel.Core
             }
         }
 
-        internal override CheckIdWindow UnZipCatalog(SortHelpers newToken, EmailAdapter newErrorIndex)
+        internal override IsTypeFunction ForController(TracedNode newToken, CustomNonce newErrorIndex)
         {
             // The node's token is changed in place, and the same instance is returned.
             TestEndMarker = newToken;
             return this;
         }
 
-        internal override bool StartPeek(CheckIdWindow SelectList)
+        internal override bool GetCursorPos(IsTypeFunction SelectList)
         {
-            if (!base.StartPeek(SelectList)) return false;
+            if (!base.GetCursorPos(SelectList)) return false;
 
             Artists of = SelectList as Artists;
             if (of == null) return false;
@@ -332,13 +332,13 @@ namespace FlexCel.Core
     {
         internal DelayedOption[] EpochTime;
 
-        internal Notification(SortHelpers token, DelayedOption[] valueArray, int valueData)
+        internal Notification(TracedNode token, DelayedOption[] valueArray, int valueData)
             : base(token, valueData)
         {
             EpochTime = valueArray;
         }
 
-        internal override CheckIdWindow AppendVDir()
+        internal override IsTypeFunction TestNoLock()
         {
             Notification n = (Notification)MemberwiseClone();
             // The array is cloned so that changes to the copy's items do not affect this node.
@@ -347,9 +347,9 @@ namespace FlexCel.Core
             return n;
         }
 
-        internal override bool StartPeek(CheckIdWindow Info2)
+        internal override bool GetCursorPos(IsTypeFunction Info2)
         {
-            if (!base.StartPeek(Info2)) return false;
+            if (!base.GetCursorPos(Info2)) return false;
 
             Notification ln = Info2 as Notification;
 
@@ -367,14 +367,14 @@ namespace FlexCel.Core
     {
         internal TFlxFormulaErrorValue ValueToString;
 
-        internal MvxTraceLevel(SortHelpers token, TFlxFormulaErrorValue errorValue, int itemData) : base(token, itemData)
+        internal MvxTraceLevel(TracedNode token, TFlxFormulaErrorValue errorValue, int itemData) : base(token, itemData)
         {
             ValueToString = errorValue;
         }
 
-        internal override bool StartPeek(CheckIdWindow ProvideEntry)
+        internal override bool GetCursorPos(IsTypeFunction ProvideEntry)
         {
-            if (!base.StartPeek(ProvideEntry)) return false;
+            if (!base.GetCursorPos(ProvideEntry)) return false;
 
             MvxTraceLevel el = ProvideEntry as MvxTraceLevel;
 
@@ -391,28 +391,28 @@ namespace FlexCel.Core
 
     internal class BaseEntity : Artists
     {
-        internal BaseEntity(SortHelpers Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal BaseEntity(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class JoinType : Artists
     {
-        internal JoinType(SortHelpers Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal JoinType(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class CodeIssue : Artists
     {
-        internal CodeIssue(SortHelpers Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal CodeIssue(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
 
     internal class ClassMapBase : Artists
     {
-        internal ClassMapBase(SortHelpers Subarray, int SubIndex) : base(Subarray, SubIndex)
+        internal ClassMapBase(TracedNode Subarray, int SubIndex) : base(Subarray, SubIndex)
         {
         }
     }
@@ -425,11 +425,11 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return SortHelpers.ShowHelpEnv;
+                return TracedNode.ShowHelpEnv;
             }
         }
         #endregion
@@ -445,7 +445,7 @@ namespace FlexCel.Core
         private DbiModuleInfo() : base(0)
         { }
 
-        internal override CheckIdWindow AppendVDir()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -464,9 +464,9 @@ namespace FlexCel.Core
             Underline = SameNestedR1C1;
         }
 
-        internal override bool StartPeek(CheckIdWindow PackageGuid)
+        internal override bool GetCursorPos(IsTypeFunction PackageGuid)
         {
-            if (!base.StartPeek(PackageGuid)) return false;
+            if (!base.GetCursorPos(PackageGuid)) return false;
 
             WindowShell i = PackageGuid as WindowShell;
 
@@ -477,7 +477,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override CheckIdWindow AppendVDir()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -492,9 +492,9 @@ namespace FlexCel.Core
             CheckBlue = fptr;
         }
 
-        internal override bool StartPeek(CheckIdWindow RuleSet)
+        internal override bool GetCursorPos(IsTypeFunction RuleSet)
         {
-            if (!base.StartPeek(RuleSet)) return false;
+            if (!base.GetCursorPos(RuleSet)) return false;
 
             BsonBuffer r1c = RuleSet as BsonBuffer;
 
@@ -521,9 +521,9 @@ namespace FlexCel.Core
             ToolbarTop = valueArray;
         }
 
-        internal override bool StartPeek(CheckIdWindow Mno)
+        internal override bool GetCursorPos(IsTypeFunction Mno)
         {
-            if (!base.StartPeek(Mno)) return false;
+            if (!base.GetCursorPos(Mno)) return false;
 
             TableItem ln = Mno as TableItem;
 
@@ -555,18 +555,18 @@ namespace FlexCel.Core
         /// Its UnZipCatalog override returns this same shared instance, so the token change is
         /// ignored.
         /// </summary>
-        private BehaviorChain() : base(1, SortHelpers.ShowHelpEnv, new ArrayWrapper(NullPointer.SetIdGenerator(4), null))
+        private BehaviorChain() : base(1, TracedNode.ShowHelpEnv, new AuthorityFake(NullPointer.SetIdGenerator(4), null))
         {
         }
 
-        internal override CheckIdWindow UnZipCatalog(SortHelpers FromAssetPath, EmailAdapter HmacProvider)
+        internal override IsTypeFunction ForController(TracedNode FromAssetPath, CustomNonce HmacProvider)
         {
             return this;
         }
     }
 
 
-    internal abstract class JsonModule : CheckIdWindow
+    internal abstract class JsonModule : IsTypeFunction
     {
         protected readonly string Binders;
         internal JsonModule(string AType) : base(0)
@@ -575,7 +575,7 @@ namespace FlexCel.Core
         }
 
         #region Function
-        protected static object GetStats(InsertMarker theToken, CastTask schemaLocation, StopOption mOrFunction, MyEnum2 appLocale, [Alias("TFormulaValue")] object Name)
+        protected static object GetStats(OrderLine theToken, BoxedCast schemaLocation, ProxyBase mOrFunction, SparkleWatcher appLocale, [Alias("TFormulaValue")] object Name)
         {
             //Handle Local and external 3d range.
             TXls3DRange key3d = Name as TXls3DRange;
@@ -584,47 +584,47 @@ namespace FlexCel.Core
                 // An empty FileName means the 3D range is local. Any other value switches to a
                 // copy of the context that points at that external book, and #REF! is returned
                 // when the book is not available.
-                InsertMarker of = string.IsNullOrEmpty(key3d.FileName) ? theToken : theToken.TopIntent();
+                OrderLine of = string.IsNullOrEmpty(key3d.FileName) ? theToken : theToken.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
-                    var savedBook = theToken.HeadersIndex.RemoveAll(key3d.FileName);
+                    var savedBook = theToken.QuitRequested.IsGlobal(key3d.FileName);
                     if (savedBook == null)
                     {
                         return TFlxFormulaErrorValue.ErrRef;
                     }
-                    of.OnTextInput(savedBook);
+                    of.GetItemById(savedBook);
                 }
-                return schemaLocation.TestNear(of, key3d.FileName, key3d.Sheet1, key3d.Sheet2, key3d.Top, key3d.Left, key3d.Bottom, key3d.Right, mOrFunction, appLocale);
+                return schemaLocation.OnFailed(of, key3d.FileName, key3d.Sheet1, key3d.Sheet2, key3d.Top, key3d.Left, key3d.Bottom, key3d.Right, mOrFunction, appLocale);
             }
 
             return Name;
         }
 
-        protected static object OffsetPolygons(InsertMarker formulaCell, [Alias("TFormulaValue")] object startIndex)
+        protected static object OffsetPolygons(OrderLine formulaCell, [Alias("TFormulaValue")] object startIndex)
         {
             //Handle Local and external 3d range.
             TXls3DRange key3d = startIndex as TXls3DRange;
             if (key3d != null)
             {
-                InsertMarker of = string.IsNullOrEmpty(key3d.FileName) ? formulaCell : formulaCell.TopIntent();
+                OrderLine of = string.IsNullOrEmpty(key3d.FileName) ? formulaCell : formulaCell.XorOperator();
                 if (!string.IsNullOrEmpty(key3d.FileName))
                 {
-                    var savedBook = formulaCell.HeadersIndex.RemoveAll(key3d.FileName);
+                    var savedBook = formulaCell.QuitRequested.IsGlobal(key3d.FileName);
                     if (savedBook == null)
                     {
                         return TFlxFormulaErrorValue.ErrRef;
                     }
-                    of.OnTextInput(savedBook);
+                    of.GetItemById(savedBook);
                 }
 
                 // The range is turned into a pair of corner references: Sheet1/Top/Left and
                 // Sheet2/Bottom/Right.
-                return new EventQuery[] { new EventQuery(of.HeadersIndex, null, key3d.Sheet1, key3d.Top, key3d.Left), new EventQuery(of.HeadersIndex, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
+                return new ConversionType[] { new ConversionType(of.QuitRequested, null, key3d.Sheet1, key3d.Top, key3d.Left), new ConversionType(of.QuitRequested, null, key3d.Sheet2, key3d.Bottom, key3d.Right) };
             }
 
             // Only reference arrays and LuisEntities get through. Any other value cannot be used
             // where a reference is required.
-            if (!(startIndex is EventQuery[]) && !(startIndex is LuisEntities))
+            if (!(startIndex is ConversionType[]) && !(startIndex is LuisEntities))
             {
                 return TFlxFormulaErrorValue.ErrRef;
             }
@@ -633,9 +633,9 @@ namespace FlexCel.Core
         }
 
         #endregion
-        internal override bool StartPeek(CheckIdWindow LanguageChar)
+        internal override bool GetCursorPos(IsTypeFunction LanguageChar)
         {
-            if (!base.StartPeek(LanguageChar)) return false;
+            if (!base.GetCursorPos(LanguageChar)) return false;
 
             JsonModule s = LanguageChar as JsonModule;
             if (s == null) return false;
@@ -644,11 +644,11 @@ namespace FlexCel.Core
         }
 
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return SortHelpers.HandlePadding;
+                return TracedNode.HandlePadding;
             }
         }
 
@@ -673,13 +673,13 @@ namespace FlexCel.Core
         {
         }
 
-        internal CheckIdWindow TestInit(System.Collections.Generic.HashSet<string> comments, Foreach tin)
+        internal IsTypeFunction TestInit(System.Collections.Generic.HashSet<string> comments, Foreach tin)
         {
             // Names in the given set, and empty names, stay unbound. Any other name that tin can
             // resolve is replaced by a node that holds its value.
             if (comments.Contains(Binders) || string.IsNullOrEmpty(Binders))
             {
-                return AppendVDir();
+                return TestNoLock();
             }
 
             object value;
@@ -688,43 +688,43 @@ namespace FlexCel.Core
                 return new HostStartMode(Binders, value);
             }
 
-            return AppendVDir();
+            return TestNoLock();
         }
 
         #region Calculate
 
-        override internal object HashSettings(BaseClass DateTime, InsertMarker ServerTab, CastTask TabOrder, StopOption StyleID, MyEnum2 ObjAEvent)
+        override internal object AddSubscriber(JpegFormat DateTime, OrderLine ServerTab, BoxedCast TabOrder, ProxyBase StyleID, SparkleWatcher ObjAEvent)
         {
             // The value is looked up in the current binding layer at evaluation time, not when the
             // node is built.
-            StyleID.Layer.GetIndexName(Binders, out object value);
+            StyleID.VersionField.GetIndexName(Binders, out object value);
 
             return JsonModule.GetStats(ServerTab, TabOrder, StyleID, ObjAEvent, value);
         }
 
-        override internal object SwapPoints(BaseClass TabsUIWidgetFilter, InsertMarker TextSpan, StopOption SlugColors, MyEnum2 MaxParallels)
+        override internal object ReadResolution(JpegFormat TabsUIWidgetFilter, OrderLine TextSpan, ProxyBase SlugColors, SparkleWatcher MaxParallels)
         {
-            SlugColors.Layer.GetIndexName(Binders, out object value);
+            SlugColors.VersionField.GetIndexName(Binders, out object value);
             return JsonModule.OffsetPolygons(TextSpan, value);
         }
 
-        override internal SortHelpers DataWorkQ
+        override internal TracedNode DataWorkQ
         {
             get
             {
-                return SortHelpers.Processing;
+                return TracedNode.Processing;
             }
         }
 
-        override internal SortHelpers TenantName
+        override internal TracedNode TenantName
         {
             get
             {
-                return SortHelpers.Processing;
+                return TracedNode.Processing;
             }
         }
 
-        override internal CheckIdWindow AppendVDir()
+        override internal IsTypeFunction TestNoLock()
         {
             return new Language(Binders);
         }
@@ -741,19 +741,19 @@ namespace FlexCel.Core
         }
 
         #region Calculate
-        override internal object HashSettings(BaseClass tokens, InsertMarker formulaCell, CastTask evaluator, StopOption options, MyEnum2 mode)
+        override internal object AddSubscriber(JpegFormat tokens, OrderLine formulaCell, BoxedCast evaluator, ProxyBase options, SparkleWatcher mode)
         {
             return JsonModule.GetStats(formulaCell, evaluator, options, mode, StandAloneSig);
         }
 
-        override internal object SwapPoints(BaseClass tokens, InsertMarker formulaCell, StopOption options, MyEnum2 mode)
+        override internal object ReadResolution(JpegFormat tokens, OrderLine formulaCell, ProxyBase options, SparkleWatcher mode)
         {
             return JsonModule.OffsetPolygons(formulaCell, StandAloneSig);
         }
         #endregion
-        internal override bool StartPeek(CheckIdWindow DisposeWith)
+        internal override bool GetCursorPos(IsTypeFunction DisposeWith)
         {
-            if (!base.StartPeek(DisposeWith)) return false;
+            if (!base.GetCursorPos(DisposeWith)) return false;
 
             HostStartMode cr1c = DisposeWith as HostStartMode;
             if (cr1c == null) return false;
@@ -764,32 +764,32 @@ namespace FlexCel.Core
         }
 
         #region Properties
-        override internal SortHelpers DataWorkQ
+        override internal TracedNode DataWorkQ
         {
             get
             {
-                return SortHelpers.FStatement;
+                return TracedNode.FStatement;
             }
         }
 
-        override internal SortHelpers TenantName
+        override internal TracedNode TenantName
         {
             get
             {
-                return SortHelpers.FStatement;
+                return TracedNode.FStatement;
             }
         }
         #endregion
 
-        override internal CheckIdWindow AppendVDir()
+        override internal IsTypeFunction TestNoLock()
         {
             return new HostStartMode(Binders, StandAloneSig);
         }
     }
 
-    internal class CustomPolicy : Evaluator
+    internal class CustomPolicy : SpecialMessage
     {
-        internal CustomPolicy(int i, SortHelpers t, ArrayWrapper VirtualPaths)
+        internal CustomPolicy(int i, TracedNode t, AuthorityFake VirtualPaths)
             : base(i, t, VirtualPaths)
         {
         }
@@ -799,26 +799,26 @@ namespace FlexCel.Core
         /// bindings. All argument positions are recorded first, because they have to be revisited
         /// out of order.
         /// </summary>
-        override internal object HashSettings(BaseClass scalar, InsertMarker Visits, CastTask DataSetId, StopOption AddIns, MyEnum2 Serializer)
+        override internal object AddSubscriber(JpegFormat scalar, OrderLine Visits, BoxedCast DataSetId, ProxyBase AddIns, SparkleWatcher Serializer)
         {
             int[] positions = new int[Location];
 
             //Record the positions of all arguments.
             for (int i = 0; i < positions.Length; i++)
             {
-                positions[i] = scalar.Collect();
+                positions[i] = scalar.AssignTest();
                 scalar.GetCairoColor();
             }
 
             //Save current position.
-            int endPos = scalar.Collect();
+            int endPos = scalar.AssignTest();
 
             // The parameter list is made of (name, value) pairs followed by one body expression.
             // Example: Location 5 gives 2 pairs.
-            ToDoStrings[] ls = new ToDoStrings[(Location - 1) / 2];
+            GetCommand[] ls = new GetCommand[(Location - 1) / 2];
             // The bindings are pushed before they are filled in. The finally block always pops
             // them, including on the #N/A early return.
-            AddIns.Layer.AddAssignment(ls);
+            AddIns.VersionField.NullSafeTrim(ls);
             try
             {
                 // The arguments are walked from the last one backwards. Each pair uses two
@@ -826,67 +826,67 @@ namespace FlexCel.Core
                 int j = positions.Length - 1;
                 for (int i = ls.Length - 1; i >= 0; i--)
                 {
-                    scalar.TryMoveToAnyOf(positions[j]);
+                    scalar.FillProperties(positions[j]);
                     j--;
                     //Evaluate name.
-                    string name = scalar.InsertItemAt(Visits, AddIns, Serializer) as string;
+                    string name = scalar.OffsetPolygons(Visits, AddIns, Serializer) as string;
                     if (string.IsNullOrEmpty(name))
                     {
                         return TFlxFormulaErrorValue.ErrNA;
                     }
 
                     //Evaluate value
-                    scalar.TryMoveToAnyOf(positions[j]);
+                    scalar.FillProperties(positions[j]);
                     j--;
                     // Each value is evaluated in the caller's cell context before the body runs. A
                     // later name therefore never sees an earlier binding while its value is being
                     // computed.
-                    object o = CheckIdWindow.AtMinute(scalar.GetStore(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.PageWrite);
+                    object o = IsTypeFunction.AtMinute(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Html4Colors);
 
-                    ls[i] = new ToDoStrings(name, o);
+                    ls[i] = new GetCommand(name, o);
                 }
 
                 // The body sits at position 0 and is evaluated in a copy of the cell context with
                 // T1CommitPos set, so the bindings only apply inside that evaluation.
-                scalar.TryMoveToAnyOf(positions[0]);
-                InsertMarker of = Visits.TopIntent();
+                scalar.FillProperties(positions[0]);
+                OrderLine of = Visits.XorOperator();
                 of.T1CommitPos = true;
-                object result = scalar.InsertItemAt(of, AddIns, Serializer);
+                object result = scalar.OffsetPolygons(of, AddIns, Serializer);
 
                 // The cursor is put back after the last argument so that the caller keeps reading
                 // the token stream from where this node ends.
-                scalar.TryMoveToAnyOf(endPos);
+                scalar.FillProperties(endPos);
                 return result;
             }
             finally
             {
-                AddIns.Layer.GetSentences4();
+                AddIns.VersionField.GetSessionID();
             }
         }
     }
 
-    internal class MvxStopWatch : Evaluator
+    internal class MvxStopWatch : SpecialMessage
     {
-        internal MvxStopWatch(int firstArg, SortHelpers functionName, ArrayWrapper gtt)
+        internal MvxStopWatch(int firstArg, TracedNode functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)
         { }
 
-        override internal object HashSettings(BaseClass tokens, InsertMarker formulaCell, CastTask genericValues, StopOption order, MyEnum2 TaxCode)
+        override internal object AddSubscriber(JpegFormat tokens, OrderLine formulaCell, BoxedCast genericValues, ProxyBase order, SparkleWatcher TaxCode)
         {
             //Get the ranges.
-            EventQuery r1 = null;
-            EventQuery r2 = null;
+            ConversionType r1 = null;
+            ConversionType r2 = null;
             object?[,]? v = null;
             // Anything other than the ProtectedMemoryOffsetCrash status is an error produced while
             // reading the argument, and it is returned unchanged.
-            TFlxFormulaErrorValue ic = CheckIdWindow.ParseOneGate(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue ic = IsTypeFunction.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
             if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
             if (r1 != null)
             {
                 // The two corners must be on the same sheet object and the same chunk. Otherwise
                 // there is no single row or column to pick from.
-                if (!ReferenceEquals(r1.FirstString, r2.FirstString) || r1.Chunk0 != r2.Chunk0)
+                if (!ReferenceEquals(r1.Defaulto, r2.Defaulto) || r1.FireMethod != r2.FireMethod)
                 {
                     //Either the sheets are not in the same workbook or we are asking for multichunk range. 
                     return TFlxFormulaErrorValue.ErrRef;
@@ -894,23 +894,23 @@ namespace FlexCel.Core
 
                 if (r1.Thumbsup == r2.Thumbsup)
                 {
-                    if (r1.BotToUser == r2.BotToUser)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
-                        return r1.FirstString.CanExecuteRedo(r1.Chunk0, r1.BotToUser, r1.Thumbsup, -1, order, TaxCode);
+                        return r1.Defaulto.Adjust(r1.FireMethod, r1.GetterRole, r1.Thumbsup, -1, order, TaxCode);
                     }
 
                     // A single row is indexed by the formula cell's own column. Descending is
                     // zero-based, so one is added to compare it against the range bounds.
                     int col = formulaCell.Descending + 1;
-                    if (col < r1.BotToUser || col > r2.BotToUser)
+                    if (col < r1.GetterRole || col > r2.GetterRole)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    return r1.FirstString.CanExecuteRedo(r1.Chunk0, col, r1.Thumbsup, -1, order, TaxCode);
+                    return r1.Defaulto.Adjust(r1.FireMethod, col, r1.Thumbsup, -1, order, TaxCode);
                 }
 
-                if (r1.BotToUser == r2.BotToUser)
+                if (r1.GetterRole == r2.GetterRole)
                 {
                     // A single column is indexed by the formula cell's own row, converted the same
                     // way from a zero-based value.
@@ -919,7 +919,7 @@ namespace FlexCel.Core
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
-                    return r1.FirstString.CanExecuteRedo(r1.Chunk0, r1.BotToUser, row, -1, order, TaxCode);
+                    return r1.Defaulto.Adjust(r1.FireMethod, r1.GetterRole, row, -1, order, TaxCode);
                 }
 
                 // A block taller and wider than one cell has no implicit intersection, so it gives
@@ -942,19 +942,19 @@ namespace FlexCel.Core
         /// This is the dynamic-array form of the same selection. It returns a reference instead of
         /// a value, and it sets SaveFinished when a single cell or a column pick is returned.
         /// </summary>
-        override internal object SwapPoints(BaseClass tokens, InsertMarker formulaCell, StopOption order, MyEnum2 TaxCode)
+        override internal object ReadResolution(JpegFormat tokens, OrderLine formulaCell, ProxyBase order, SparkleWatcher TaxCode)
         {
             //Get the ranges.
-            EventQuery r1 = null;
-            EventQuery r2 = null;
+            ConversionType r1 = null;
+            ConversionType r2 = null;
             object?[,]? v = null;
 
-            TFlxFormulaErrorValue ic = CheckIdWindow.ParseOneGate(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue ic = IsTypeFunction.SetFontFamily(tokens, formulaCell, order, TaxCode, out r1, out r2, out v, TFlxFormulaErrorValue.ErrValue, true);
             if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
             if (r1 != null)
             {
-                if (!ReferenceEquals(r1.FirstString, r2.FirstString) || r1.Chunk0 != r2.Chunk0)
+                if (!ReferenceEquals(r1.Defaulto, r2.Defaulto) || r1.FireMethod != r2.FireMethod)
                 {
                     //Either the sheets are not in the same workbook or we are asking for multichunk range. 
                     return TFlxFormulaErrorValue.ErrRef;
@@ -962,22 +962,22 @@ namespace FlexCel.Core
 
                 if (r1.Thumbsup == r2.Thumbsup)
                 {
-                    if (r1.BotToUser == r2.BotToUser)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
                         order.SaveFinished = true;
                         return r1;
                     }
 
                     int col = formulaCell.Descending + 1;
-                    if (col < r1.BotToUser || col > r2.BotToUser)
+                    if (col < r1.GetterRole || col > r2.GetterRole)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    return new EventQuery(r1.FirstString, r1.Chunk0, col, r1.Thumbsup);
+                    return new ConversionType(r1.Defaulto, r1.FireMethod, col, r1.Thumbsup);
                 }
 
-                if (r1.BotToUser == r2.BotToUser)
+                if (r1.GetterRole == r2.GetterRole)
                 {
                     int row = formulaCell.Serializer + 1;
                     if (row < r1.Thumbsup || row > r2.Thumbsup)
@@ -986,7 +986,7 @@ namespace FlexCel.Core
                     }
 
                     order.SaveFinished = true;
-                    return new EventQuery(r1.FirstString, r1.Chunk0, r1.BotToUser, row);
+                    return new ConversionType(r1.Defaulto, r1.FireMethod, r1.GetterRole, row);
                 }
 
                 return TFlxFormulaErrorValue.ErrValue;
@@ -997,9 +997,9 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal class DummyNamespace : Evaluator
+    internal class DummyNamespace : SpecialMessage
     {
-        internal DummyNamespace(int firstArg, SortHelpers functionName, ArrayWrapper gtt)
+        internal DummyNamespace(int firstArg, TracedNode functionName, AuthorityFake gtt)
             : base(firstArg, functionName, gtt)
         { }
 
@@ -1009,24 +1009,24 @@ namespace FlexCel.Core
         /// arguments and checks for errors, so the result can be allocated once before the second
         /// pass copies the values.
         /// </summary>
-        override internal object HashSettings(BaseClass tokens, InsertMarker formulaCell, CastTask genericValues, StopOption order, MyEnum2 TaxCode)
+        override internal object AddSubscriber(JpegFormat tokens, OrderLine formulaCell, BoxedCast genericValues, ProxyBase order, SparkleWatcher TaxCode)
         {
             var matrixes = new object[Location][,];
             var rows = 0;
             var cols = 0;
-            var stays = new EventQuery[Location];
-            var ends = new EventQuery[Location];
+            var stays = new ConversionType[Location];
+            var ends = new ConversionType[Location];
 
             for (int i = 0; i < Location; i++)
             {
-                TFlxFormulaErrorValue ic = CheckIdWindow.ShowInternal(tokens, formulaCell, order, TaxCode, out stays[i], out ends[i], out matrixes[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue ic = IsTypeFunction.GetStackValue(tokens, formulaCell, order, TaxCode, out stays[i], out ends[i], out matrixes[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (ic != TFlxFormulaErrorValue.ProtectedMemoryOffsetCrash) return ic;
 
                 if (stays[i] != null)
                 {
                     // A range whose two corners come from different workbooks cannot be read as
                     // one block.
-                    if (!ReferenceEquals(stays[i].FirstString, ends[i].FirstString))
+                    if (!ReferenceEquals(stays[i].Defaulto, ends[i].Defaulto))
                     {
                         return TFlxFormulaErrorValue.ErrRef;
                     }
@@ -1044,10 +1044,10 @@ namespace FlexCel.Core
                     // the same axes the copy loop uses. When the start and end are on different
                     // chunks, the height is multiplied by the chunk count. Example: 4 rows spread
                     // over chunks 2..4 gives 12 rows.
-                    int newRows1 = System.Math.Abs(stays[i].BotToUser - ends[i].BotToUser) + 1;
-                    if (stays[i].Chunk0 != ends[i].Chunk0)
+                    int newRows1 = System.Math.Abs(stays[i].GetterRole - ends[i].GetterRole) + 1;
+                    if (stays[i].FireMethod != ends[i].FireMethod)
                     {
-                        newRows1 *= System.Math.Abs(stays[i].Chunk0 - ends[i].Chunk0) + 1;
+                        newRows1 *= System.Math.Abs(stays[i].FireMethod - ends[i].FireMethod) + 1;
                     }
 
                     rows += newRows1;
@@ -1100,14 +1100,14 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    int minChunk = Math.Min(stays[i].Chunk0, ends[i].Chunk0);
-                    int maxChunk = Math.Max(stays[i].Chunk0, ends[i].Chunk0);
+                    int minChunk = Math.Min(stays[i].FireMethod, ends[i].FireMethod);
+                    int maxChunk = Math.Max(stays[i].FireMethod, ends[i].FireMethod);
                     for (int cnk = minChunk; cnk <= maxChunk; cnk++)
                     {
                         int minu = Math.Min(stays[i].Thumbsup, ends[i].Thumbsup);
                         int maxu = Math.Max(stays[i].Thumbsup, ends[i].Thumbsup);
-                        int minu2 = Math.Min(stays[i].BotToUser, ends[i].BotToUser);
-                        int maxu2 = Math.Max(stays[i].BotToUser, ends[i].BotToUser);
+                        int minu2 = Math.Min(stays[i].GetterRole, ends[i].GetterRole);
+                        int maxu2 = Math.Max(stays[i].GetterRole, ends[i].GetterRole);
                         for (int u = minu2; u <= maxu2; u++)
                         {
                             for (int v = minu; v <= maxu; v++)
@@ -1115,7 +1115,7 @@ namespace FlexCel.Core
                                 // The target row is offset + (u - minu2) and the target column is
                                 // v - minu, so each block starts at column 0. Example: Thumbsup
                                 // running from 3 to 5 fills columns 0..2.
-                                ret[offset + u - minu2, v - minu] = stays[i].FirstString.CanExecuteRedo(cnk, u, v, -1, order, TaxCode);
+                                ret[offset + u - minu2, v - minu] = stays[i].Defaulto.Adjust(cnk, u, v, -1, order, TaxCode);
                             }
 
                             // Any range narrower than the widest argument is padded with #N/A on

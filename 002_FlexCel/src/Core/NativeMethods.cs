@@ -6,25 +6,25 @@ namespace FlexCel.Core
     /// Evaluates a function that picks a cell, row or column from a range or array by 1-based
     /// position; two entry points share one body.
     /// </summary>
-    internal class NativeMethods : Evaluator
+    internal class NativeMethods : SpecialMessage
     {
-        internal NativeMethods(int UsingToken, SortHelpers CanGet, ArrayWrapper Between) : base(UsingToken, CanGet, Between) { }
+        internal NativeMethods(int UsingToken, TracedNode CanGet, AuthorityFake Between) : base(UsingToken, CanGet, Between) { }
 
-        internal override object HashSettings(BaseClass MinRange, InsertMarker OriginalEvent, CastTask ImageLoader, StopOption CreatingStream, MyEnum2 AsBsonValue)
+        internal override object AddSubscriber(JpegFormat MinRange, OrderLine OriginalEvent, CastTask ImageLoader, ProxyBase CreatingStream, SparkleWatcher AsBsonValue)
         {
             // The value-returning form resolves cells through the CastTask, so SelectAll is false.
             return WriteToCache(MinRange, OriginalEvent, ImageLoader, CreatingStream, ref AsBsonValue, false);
         }
 
-        internal override object SwapPoints(BaseClass Expiration, InsertMarker AppSettings, StopOption TotalTime, MyEnum2 DebuggeeState)
+        internal override object ReadResolution(JpegFormat Expiration, OrderLine AppSettings, ProxyBase TotalTime, SparkleWatcher DebuggeeState)
         {
             // The reference-returning form asks for cell references instead of values, so
             // SelectAll is true.
-            return WriteToCache(Expiration, AppSettings, PersonError.SignedKey, TotalTime, ref DebuggeeState, true);
+            return WriteToCache(Expiration, AppSettings, ContinueType.NextPos, TotalTime, ref DebuggeeState, true);
         }
 
         [return: Alias("TFormulaValue")]
-		private object WriteToCache(BaseClass Duration, InsertMarker Processes, CastTask AccountName, StopOption EncodedName, ref MyEnum2 LastStatus, bool SelectAll)
+		private object WriteToCache(JpegFormat Duration, OrderLine Processes, CastTask AccountName, ProxyBase EncodedName, ref SparkleWatcher LastStatus, bool SelectAll)
 		{
 		    // Defaults to 1 when only two or three arguments are given; AllEscaped is the argument
 		    // count.
@@ -34,27 +34,27 @@ namespace FlexCel.Core
 			object[,] As = new object[,]{{ServiceAdded.GoChain}};
 		    // Arguments are popped last-first, so the fourth argument is read before the third,
 		    // the second and the source range.
-		    if (AllEscaped > 3)
+		    if (Unmanaged > 3)
 		    {
-		        object StartTokenIndex = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+		        object StartTokenIndex = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
                 if (StartTokenIndex is TFlxFormulaErrorValue) return StartTokenIndex;
                 TFlxFormulaErrorValue Msg;
-		        if (!CheckIdWindow.ApplyToHelper(StartTokenIndex, out Token, out Msg)) return Msg;
+		        if (!IsTypeFunction.ApplyInputType(StartTokenIndex, out Token, out Msg)) return Msg;
 		    }
 
-			if (AllEscaped > 2)
+			if (Unmanaged > 2)
 			{
-                object ResultValue = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+                object ResultValue = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
                 if (ResultValue is TFlxFormulaErrorValue) return ResultValue;
                 As = MakeUop(ResultValue);
 			}
-            object ActionDescriptor = Duration.InsertItemAt(Processes, EncodedName, LastStatus);
+            object ActionDescriptor = Duration.OffsetPolygons(Processes, EncodedName, LastStatus);
             if (ActionDescriptor is TFlxFormulaErrorValue) return ActionDescriptor;
 			object[,] Bs = MakeUop(ActionDescriptor);
 
 			LuisEntities Contexts;
 			object[,] Nexts;
-			TFlxFormulaErrorValue R = CheckIdWindow.GetFlashPolicy(Duration, Processes, EncodedName, LastStatus, out Contexts, out Nexts, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue R = IsTypeFunction.WarnFormat(Duration, Processes, EncodedName, LastStatus, out Contexts, out Nexts, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (R != (TFlxFormulaErrorValue)255) return R;
 		
 			// Row and column arguments may be arrays; the result takes the larger size in each
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			int Cols = Math.Max(As.GetLength(1), Bs.GetLength(1));
 			// With two scalars no array is built, and zero or negative positions keep their
 			// whole-row or whole-column meaning.
-			if (Rows == 1 && Cols == 1) return NotEncoded(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[0, 0], As[0, 0], Contexts, false);
+			if (Rows == 1 && Cols == 1) return BlockAndBail(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[0, 0], As[0, 0], Contexts, false);
 
 			object[,] Res = new object[Rows, Cols];
 			for (int i = 0; i < Rows; i++)
@@ -84,12 +84,12 @@ namespace FlexCel.Core
 					}
 					else
 					{
-						Res[i,j] = NotEncoded(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[Bi, Bj], As[Ai, Aj], Contexts, true);
+						Res[i,j] = BlockAndBail(Processes, AccountName, EncodedName, LastStatus, SelectAll, Nexts, Token, Bs[Bi, Bj], As[Ai, Aj], Contexts, true);
 					}
 
 				}
 				
-			return CheckIdWindow.ShouldBeEmpty(Res);
+			return IsTypeFunction.SetFullName(Res);
 		}
 
 
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         /// in Maximize. A position of 0 selects a whole row or column.
         /// </summary>
         [return: Alias("TFormulaValue")]
-		private object NotEncoded(InsertMarker FireTimeUtc, CastTask DataSize, StopOption NoSkipPrompt, MyEnum2 BindByName, bool SecondId, object[,] EpochId, int ShouldBeMapped, object CanRead, object Public, LuisEntities Maximize, bool Mapped1)
+		private object BlockAndBail(OrderLine FireTimeUtc, CastTask DataSize, ProxyBase NoSkipPrompt, SparkleWatcher BindByName, bool SecondId, object[,] EpochId, int ShouldBeMapped, object CanRead, object Public, LuisEntities Maximize, bool Mapped1)
 		{
             int RowsOrZero;
             TFlxFormulaErrorValue R1 = ToDecimal(CanRead, out RowsOrZero);
@@ -126,7 +126,7 @@ namespace FlexCel.Core
 
 		    // With only two arguments, the single number indexes along whichever dimension the
 		    // source has more than one of.
-		    bool Mapped2 = AllEscaped < 3;
+		    bool Mapped2 = Unmanaged < 3;
 
 
             // Inside array broadcasting, whole-row or whole-column results cannot fit in one cell,
@@ -189,20 +189,20 @@ namespace FlexCel.Core
 				// with 3 areas, area 1 maps to index 2.
 				ShouldBeMapped = Maximize.TextView - ShouldBeMapped;
 
-				EventQuery S1 = Maximize[ShouldBeMapped][0];
-				EventQuery S2 = Maximize[ShouldBeMapped][1];
+				ConversionType S1 = Maximize[ShouldBeMapped][0];
+				ConversionType S2 = Maximize[ShouldBeMapped][1];
 
                 // Both corners of an area must be on the same sheet and in the same file.
-                if (S1.FirstString != S2.FirstString || S1.Chunk0 != S2.Chunk0) return TFlxFormulaErrorValue.ErrRef;
+                if (S1.Defaulto != S2.Defaulto || S1.FireMethod != S2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
 
 				if (Mapped2)
 				{
-					if (S1.Thumbsup != S2.Thumbsup)
+					if (S1.Scrollable != S2.Scrollable)
 					{
                         // A horizontal single row takes the lone number as the column; a 2D area
                         // with only one number gives #REF!.
-                        if (S1.BotToUser != S2.BotToUser || RowsOrZero < 0) return TFlxFormulaErrorValue.ErrRef;
+                        if (S1.GetterRole != S2.GetterRole || RowsOrZero < 0) return TFlxFormulaErrorValue.ErrRef;
 
                         ColsOrZero = RowsOrZero;
                         RowsOrZero = 1;
@@ -216,21 +216,21 @@ namespace FlexCel.Core
 
 				// Positions are checked against the area size. For example, rows 5..7 allow row
 				// index 1 to 3.
-				if (RowsOrZero > S2.BotToUser - S1.BotToUser + 1) return TFlxFormulaErrorValue.ErrRef;
-				if (ColsOrZero > S2.Thumbsup - S1.Thumbsup + 1) return TFlxFormulaErrorValue.ErrRef;
+				if (RowsOrZero > S2.GetterRole - S1.GetterRole + 1) return TFlxFormulaErrorValue.ErrRef;
+				if (ColsOrZero > S2.Scrollable - S1.Scrollable + 1) return TFlxFormulaErrorValue.ErrRef;
 
 				if (RowsOrZero > 0 && ColsOrZero > 0)
 				{
-					int r2 = S1.BotToUser + RowsOrZero - 1;
-					int c2 = S1.Thumbsup + ColsOrZero - 1;
+					int r2 = S1.GetterRole + RowsOrZero - 1;
+					int c2 = S1.Scrollable + ColsOrZero - 1;
 
 					if (SecondId)
 					{
-						return new EventQuery(S1.FirstString, S1.Chunk0, r2, c2);
+						return new ConversionType(S1.Defaulto, S1.FireMethod, r2, c2);
 					}
 					else
 					{
-						return S1.FirstString.CanExecuteRedo(S1.Chunk0, r2, c2, -1, NoSkipPrompt, BindByName);
+						return S1.Defaulto.Adjust(S1.FireMethod, r2, c2, -1, NoSkipPrompt, BindByName);
 					}
 
 				}
@@ -239,25 +239,25 @@ namespace FlexCel.Core
 				// the full span along that dimension.
 				if (RowsOrZero > 0)
 				{
-					int r2 = S1.BotToUser + RowsOrZero - 1;
-					S1.BotToUser = r2;
-					S2.BotToUser = r2;
+					int r2 = S1.GetterRole + RowsOrZero - 1;
+					S1.GetterRole = r2;
+					S2.GetterRole = r2;
 				}
 
 				if (ColsOrZero > 0)
 				{
-					int c2 = S1.Thumbsup + ColsOrZero - 1;
-					S1.Thumbsup = c2;
-					S2.Thumbsup = c2;
+					int c2 = S1.Scrollable + ColsOrZero - 1;
+					S1.Scrollable = c2;
+					S2.Scrollable = c2;
 				}
 						
 				if (SecondId)
 				{
-					return new EventQuery[] {S1, S2};
+					return new ConversionType[] {S1, S2};
 				}
 				else
 				{
-					return DataSize.TestNear(FireTimeUtc, S1.IndexDir, S1.Chunk0, S2.Chunk0, S1.BotToUser, S1.Thumbsup, S2.BotToUser, S2.Thumbsup, NoSkipPrompt, BindByName);
+					return DataSize.OnFailed(FireTimeUtc, S1.ProgramStart, S1.FireMethod, S2.FireMethod, S1.GetterRole, S1.Scrollable, S2.GetterRole, S2.Scrollable, NoSkipPrompt, BindByName);
 				}
 			}
 
@@ -274,7 +274,7 @@ namespace FlexCel.Core
 			if (MemberProvider is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)MemberProvider;
 
 			TFlxFormulaErrorValue R;
-			if (!CheckIdWindow.ApplyToHelper(MemberProvider, out TableMappings, out R)) return R;
+			if (!IsTypeFunction.ApplyInputType(MemberProvider, out TableMappings, out R)) return R;
 			return (TFlxFormulaErrorValue)255;
 		}
 

@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class NullableEnums:TypeRankPair
+	internal sealed class NullableEnums:PowerManagment
 	{
-		internal NullableEnums(SortHelpers Address2, ArrayWrapper MaxCount1):base(Address2, MaxCount1){}
+		internal NullableEnums(TracedNode Address2, AuthorityFake MaxCount1):base(Address2, MaxCount1){}
 
 		/// <summary>
 		/// Inverse hyperbolic tangent, computed as half of ln(1+x) minus ln(1-x).
 		/// </summary>
-		protected override object GetMethodSpec(double Mashup, bool Lax)
+		protected override object MinusKey1(double Mashup, bool Lax)
 		{
 			return (Math.Log(1+Mashup) - Math.Log(1-Mashup))/2;
 		}

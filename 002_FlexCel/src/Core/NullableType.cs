@@ -3,15 +3,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Year of a date serial.
 	/// </summary>
-	internal sealed class NullableType: TypeRankPair
+	internal sealed class NullableType: PowerManagment
 	{
 
-		internal NullableType(SortHelpers Markdown, ArrayWrapper StartIndex): base(Markdown, StartIndex)
+		internal NullableType(TracedNode Markdown, AuthorityFake StartIndex): base(Markdown, StartIndex)
 		{
 			
 		}
 
-		protected override object GetMethodSpec(double EventDate, bool CurrentStepIn)
+		protected override object MinusKey1(double EventDate, bool CurrentStepIn)
 		{
 			return (double)FlxDateTime.FromOADate(EventDate, CurrentStepIn).Year;
 		}

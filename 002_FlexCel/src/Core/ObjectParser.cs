@@ -9,14 +9,14 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class ObjectParser: Evaluator
+	sealed class ObjectParser: SpecialMessage
 	{
-		internal ObjectParser(SortHelpers errorReporting, ArrayWrapper cbAbstract)
+		internal ObjectParser(TracedNode errorReporting, AuthorityFake cbAbstract)
 			: base(0, errorReporting, cbAbstract)
 		{
 		}
 
-		internal override object HashSettings(BaseClass showDir, InsertMarker onOwner, CastTask refresh, StopOption lookup, MyEnum2 include)
+		internal override object AddSubscriber(JpegFormat showDir, OrderLine onOwner, BoxedCast refresh, ProxyBase lookup, SparkleWatcher include)
 		{
 			return true;
 		}

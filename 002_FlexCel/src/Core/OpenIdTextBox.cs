@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class OpenIdTextBox : EnumerableEx
 {
-	internal OpenIdTextBox(SortHelpers ServiceType, ArrayWrapper MessageLength)
+	internal OpenIdTextBox(TracedNode ServiceType, AuthorityFake MessageLength)
 		: base(2, ServiceType, MessageLength, true)
 	{
 	}

@@ -7,29 +7,29 @@ namespace FlexCel.Core
 	/// Converts text to a number, trying a plain number first and then a date or time. Array input
 	/// gives an array of results.
 	/// </summary>
-	internal sealed class OrderResponses: Evaluator
+	internal sealed class OrderResponses: SpecialMessage
 	{
 
-		internal OrderResponses(SortHelpers Center, ArrayWrapper UserID): base(1, Center, UserID)
+		internal OrderResponses(TracedNode Center, AuthorityFake UserID): base(1, Center, UserID)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass PhysicalPaths, InsertMarker AspectRatio, CastTask WatermarkText, StopOption TestStream, MyEnum2 Devices)
+		internal override object AddSubscriber(JpegFormat PhysicalPaths, OrderLine AspectRatio, BoxedCast WatermarkText, ProxyBase TestStream, SparkleWatcher Devices)
 		{
-			object IsFormulaMissingrType86 = PhysicalPaths.InsertItemAt(AspectRatio, TestStream, Devices);
+			object IsFormulaMissingrType86 = PhysicalPaths.OffsetPolygons(AspectRatio, TestStream, Devices);
 			if (IsFormulaMissingrType86 is TFlxFormulaErrorValue) return IsFormulaMissingrType86;
 
-			if (CheckIdWindow.CanProcess2(IsFormulaMissingrType86, out object[,] IServiceDescription5, out object[,] ProxyDl0))
+			if (IsTypeFunction.CanProcess2(IsFormulaMissingrType86, out object[,] IServiceDescription5, out object[,] ProxyDl0))
 			{
 				for (int MaxRecvSpeed = 0; MaxRecvSpeed < IServiceDescription5.GetLength(0); MaxRecvSpeed++)
 					for (int TorrentFile = 0; TorrentFile < IServiceDescription5.GetLength(1); TorrentFile++)
-						IServiceDescription5[MaxRecvSpeed, TorrentFile] = ReadData(ProxyDl0[MaxRecvSpeed, TorrentFile], AspectRatio.PageWrite);
+						IServiceDescription5[MaxRecvSpeed, TorrentFile] = ReadData(ProxyDl0[MaxRecvSpeed, TorrentFile], AspectRatio.Html4Colors);
 
-				return CheckIdWindow.ShouldBeEmpty(IServiceDescription5);
+				return IsTypeFunction.SetFullName(IServiceDescription5);
 			}
 
-			return ReadData(IsFormulaMissingrType86, AspectRatio.PageWrite);
+			return ReadData(IsFormulaMissingrType86, AspectRatio.Html4Colors);
 		}
 
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			if (TypeSystem is DateTime) return FlxDateTime.ToOADate((DateTime)TypeSystem, OldPassword);
 
 			double TypeScriptFile8 = 0;
-			if (CheckIdWindow.GetList(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
+			if (IsTypeFunction.GetList(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}	

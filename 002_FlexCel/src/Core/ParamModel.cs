@@ -6,22 +6,22 @@ namespace FlexCel.Core
 	/// Base for functions that cut text at the n-th delimiter. Subclasses pick which part is
 	/// returned through InsertAfter.
 	/// </summary>
-	internal abstract class ParamModel: Evaluator
+	internal abstract class ParamModel: SpecialMessage
 	{
-		internal override object HashSettings(BaseClass RemoveDevices, InsertMarker TheBool2, CastTask Tagline, StopOption ItemsMoved, MyEnum2 IsExpanded)
+		internal override object AddSubscriber(JpegFormat RemoveDevices, OrderLine TheBool2, BoxedCast Tagline, ProxyBase ItemsMoved, SparkleWatcher IsExpanded)
 		{
 			
 			// Defaults in order: text, delimiters, instance (marked as not given), match mode,
 			// match-end flag, if-not-found value (#N/A).
 			object[] UIHints = new object[6]{string.Empty, string.Empty, ServiceAdded.GoChain, false, false, TFlxFormulaErrorValue.ErrNA};
-			return HexToBinary(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Location, ref UIHints, new ChainPredicate[]
+			return DeployElevated(RemoveDevices, TheBool2, ItemsMoved, IsExpanded, Location, ref UIHints, new ChainPredicate[]
 			{
-				ChainPredicate.Color, ChainPredicate.SignedVersion, ChainPredicate.Atypes, ChainPredicate.TaskContentML,
-				ChainPredicate.TaskContentML, ChainPredicate.Atypes
+				ChainPredicate.Color, ChainPredicate.SignedVersion, ChainPredicate.HttpPortJson, ChainPredicate.TaskContentML,
+				ChainPredicate.TaskContentML, ChainPredicate.HttpPortJson
 			}, false);
 		}
 
-		protected override object OnResumed(InsertMarker IsCompound, object[] PropInt)
+		protected override object SetPinvokeMap(OrderLine IsCompound, object[] PropInt)
 		{
 			string OnCalculate4 = (string)PropInt[0];
 			string[,] JsonFile0 = (string[,])PropInt[1];
@@ -30,11 +30,11 @@ namespace FlexCel.Core
 			if (PropInt[2] is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)PropInt[2];
 			bool ComplexOptimizations4 = !(PropInt[2] is ServiceAdded);
 			if (ComplexOptimizations4)
-				if (!CheckIdWindow.OnDrop(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
+				if (!IsTypeFunction.SpecTestSub(PropInt[2], out BorderStyle72, out TFlxFormulaErrorValue Active_Directory3_9_2)) return Active_Directory3_9_2;
 
 			bool FirstUpperCase = (bool)PropInt[3];
 			bool InArray2 = (bool)PropInt[4];
-			object DryRun2 = (PropInt[5] is TFlxFormulaErrorValue) ? PropInt[5] : Anchor.LoadLayout(PropInt[5]);
+			object DryRun2 = (PropInt[5] is TFlxFormulaErrorValue) ? PropInt[5] : ReactiveList.AuthCodePrompt(PropInt[5]);
 
 			// Instance 0 gives #VALUE!. A negative instance counts from the end.
 			if (BorderStyle72 == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal abstract string InsertAfter(string MimeType, int OpenConnection, int ContextFactory);
 
-		internal ParamModel(int AdoOptions, SortHelpers UseModalUi, ArrayWrapper MemberFinder): base(AdoOptions, UseModalUi, MemberFinder)
+		internal ParamModel(int AdoOptions, TracedNode UseModalUi, AuthorityFake MemberFinder): base(AdoOptions, UseModalUi, MemberFinder)
 		{
 			
 		}

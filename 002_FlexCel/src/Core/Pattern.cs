@@ -4,26 +4,26 @@ namespace FlexCel.Core;
 /// Variance computed in two passes. DerivedClass is subtracted from the count, with 1 for the
 /// sample form and 0 for the population form.
 /// </summary>
-internal sealed class Pattern : UserValidator
+internal sealed class Pattern : PropertyKey
 {
 	private readonly int DerivedClass;
 
-	internal Pattern(int NullOne, SortHelpers MoreOptions, ArrayWrapper ImportFromFile, int BeginCount, bool Points)
+	internal Pattern(int NullOne, TracedNode MoreOptions, AuthorityFake ImportFromFile, int BeginCount, bool Points)
 		: base(NullOne, MoreOptions, ImportFromFile, 0, Points, false)
 	{
 		DerivedClass = BeginCount;
 	}
 
-	internal override object HashSettings(BaseClass PreviousLevel, InsertMarker AggregateType, CastTask UseRegexText, StopOption PurgingStorage, MyEnum2 OpenConnection)
+	internal override object AddSubscriber(JpegFormat PreviousLevel, OrderLine AggregateType, BoxedCast UseRegexText, ProxyBase PurgingStorage, SparkleWatcher OpenConnection)
 	{
-		return GetFakePeoples(AllEscaped, TotalItems, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
+		return GetFakePeoples(Unmanaged, CurrentTotal, EncMap, Policies, DerivedClass, PreviousLevel, AggregateType, PurgingStorage, OpenConnection);
 	}
 
-	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, BaseClass AllTypes, InsertMarker Goodbye, StopOption BusinessPhones, MyEnum2 NotBetween)
+	internal static object GetFakePeoples(int Opener, int ParsedName, bool SerializeJson, bool MainAssembly, int CalendarBase, JpegFormat AllTypes, OrderLine Goodbye, ProxyBase BusinessPhones, SparkleWatcher NotBetween)
 	{
-		UrlCategory Remainder = (MainAssembly ? UrlCategory.InlineObjects : UrlCategory.ShouldEmbedUrl);
-		int savedPosition = AllTypes.Collect();
-		object firstPass = UserValidator.TestMySql65(Opener, ParsedName, SerializeJson, MainAssembly, AllTypes, Goodbye, Remainder, BusinessPhones, NotBetween, MatrixVul: false, TotalTime: false);
+		Evaluator Remainder = (MainAssembly ? Evaluator.InlineObjects : Evaluator.ShouldEmbedUrl);
+		int savedPosition = AllTypes.AssignTest();
+		object firstPass = PropertyKey.TestMySql65(Opener, ParsedName, SerializeJson, MainAssembly, AllTypes, Goodbye, Remainder, BusinessPhones, NotBetween, MatrixVul: false, TotalTime: false);
 		if (firstPass is TFlxFormulaErrorValue)
 		{
 			return firstPass;
@@ -33,20 +33,20 @@ internal sealed class Pattern : UserValidator
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
-		if (totals.CatchBlocks <= 0L)
+		if (totals.TypeRole <= 0L)
 		{
 			return TFlxFormulaErrorValue.ErrDiv0;
 		}
 		// The position is restored so the deviation pass reads the same arguments that the mean
 		// pass read.
-		AllTypes.TryMoveToAnyOf(savedPosition);
-		double mean = totals.KeyFinder / totals.CatchBlocks;
+		AllTypes.FillProperties(savedPosition);
+		double mean = totals.TheThirdChain / totals.TypeRole;
 		ArraySeq_sbyte average = new ArraySeq_sbyte(mean, MainAssembly);
 		double sumOfSquares = 0.0;
 		long count = 0L;
 		for (int i = ParsedName; i < Opener; i = checked(i + 1))
 		{
-			object value = AllTypes.GetStore(Goodbye, average, BusinessPhones, NotBetween);
+			object value = AllTypes.ReleaseReader(Goodbye, average, BusinessPhones, NotBetween);
 			if (value is TFlxFormulaErrorValue)
 			{
 				return value;
@@ -54,7 +54,7 @@ internal sealed class Pattern : UserValidator
 			AllUsersReader partial = value as AllUsersReader;
 			if (partial == null)
 			{
-				if (!CheckIdWindow.GetList(value, out var number, Goodbye.PageWrite))
+				if (!IsTypeFunction.GetList(value, out var number, Goodbye.Html4Colors))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -63,14 +63,14 @@ internal sealed class Pattern : UserValidator
 			}
 			else
 			{
-				if (partial.Writing)
+				if (partial.InsideGrip)
 				{
-					return partial.Group;
+					return partial.Custom;
 				}
 				// An aggregate partial result carries its own sum of squares and count, which are
 				// added in directly.
-				sumOfSquares += partial.KeyFinder;
-				count = checked(count + partial.CatchBlocks);
+				sumOfSquares += partial.TheThirdChain;
+				count = checked(count + partial.TypeRole);
 			}
 		}
 		// For example, the values 1, 2, 3 have mean 2 and a sum of squares of 2. That gives a

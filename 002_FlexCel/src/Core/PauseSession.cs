@@ -6,12 +6,12 @@ namespace FlexCel.Core
 {
 	internal sealed class PauseSession:WCount
 	{
-		internal PauseSession(SortHelpers MM, ArrayWrapper Eul):base(MM, Eul){}
+		internal PauseSession(TracedNode MM, AuthorityFake Eul):base(MM, Eul){}
 		
 		/// <summary>
 		/// Empty text gives #VALUE!. Otherwise the result is the byte value of the first character.
 		/// </summary>
-		protected override object FindPlugin(string ParamName, bool Angle)
+		protected override object ParseScript(string ParamName, bool Angle)
 		{
 			if (ParamName == null || ParamName.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
 			return EncodingHelper.GetEncoding(0).GetBytes(ParamName)[0];

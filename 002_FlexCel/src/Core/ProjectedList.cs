@@ -4,9 +4,9 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-    internal sealed class ProjectedList : Evaluator
+    internal sealed class ProjectedList : SpecialMessage
     {
-        internal ProjectedList(int Buttons, SortHelpers Expanded, ArrayWrapper IsWindows)
+        internal ProjectedList(int Buttons, TracedNode Expanded, AuthorityFake IsWindows)
             : base(Buttons, Expanded, IsWindows)
         {
         }
@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// Arguments come off the stack last-first: the optional if-empty value, then the
         /// condition, then the values range.
         /// </summary>
-        internal override object HashSettings(BaseClass XrdElements, InsertMarker Combine, CastTask DefaultVisible, StopOption AllRules, MyEnum2 TabStrip)
+        internal override object AddSubscriber(JpegFormat XrdElements, OrderLine Combine, BoxedCast DefaultVisible, ProxyBase AllRules, SparkleWatcher TabStrip)
         {
             #region Calc params
             object CalcErrorValues = TFlxFormulaErrorValue.ErrCalc;
@@ -23,7 +23,7 @@ namespace FlexCel.Core
             // argument keeps #CALC! as the empty result.
             if (this.Location > 2)
             {
-                CalcErrorValues = XrdElements.InsertItemAt(Combine, AllRules, TabStrip);
+                CalcErrorValues = XrdElements.OffsetPolygons(Combine, AllRules, TabStrip);
                 if (CalcErrorValues is ServiceAdded) CalcErrorValues = TFlxFormulaErrorValue.ErrCalc;
             }
             #endregion
@@ -32,16 +32,16 @@ namespace FlexCel.Core
             object[,] ConditionRange;
             int MaxRow1;
             int MaxCol1;
-            EventQuery ConditionRegion;
-            EventQuery FullConditionRegion;
-            TFlxFormulaErrorValue ConditionError = CheckIdWindow.ShowInternal(XrdElements, Combine, AllRules, TabStrip, out ConditionRegion, out FullConditionRegion, out ConditionRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType ConditionRegion;
+            ConversionType FullConditionRegion;
+            TFlxFormulaErrorValue ConditionError = IsTypeFunction.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ConditionRegion, out FullConditionRegion, out ConditionRange, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ConditionError != (TFlxFormulaErrorValue)255)
             {
                 return ConditionError;
             }
 
             object Condition;
-            if (!CheckIdWindow.TestAddSet(ConditionRegion, FullConditionRegion, ConditionRange, out MaxRow1, out MaxCol1, out Condition))
+            if (!IsTypeFunction.IsInReplace2(ConditionRegion, FullConditionRegion, ConditionRange, out MaxRow1, out MaxCol1, out Condition))
             {
                 return Condition;
             }
@@ -51,17 +51,17 @@ namespace FlexCel.Core
             object[,] ValuesDelim;
             int MaxRow;
             int MaxCol;
-            EventQuery ValuesDelimRegion;
-            EventQuery FullValuesDelimRegion;
+            ConversionType ValuesDelimRegion;
+            ConversionType FullValuesDelimRegion;
 
-            TFlxFormulaErrorValue ValuesError = CheckIdWindow.ShowInternal(XrdElements, Combine, AllRules, TabStrip, out ValuesDelimRegion, out FullValuesDelimRegion, out ValuesDelim, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue ValuesError = IsTypeFunction.GetStackValue(XrdElements, Combine, AllRules, TabStrip, out ValuesDelimRegion, out FullValuesDelimRegion, out ValuesDelim, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (ValuesError != (TFlxFormulaErrorValue)255)
             {
                 return ValuesError;
             }
 
             object ValuesSizeResult;
-            if (!CheckIdWindow.TestAddSet(ValuesDelimRegion, FullValuesDelimRegion, ValuesDelim, out MaxRow, out MaxCol, out ValuesSizeResult))
+            if (!IsTypeFunction.IsInReplace2(ValuesDelimRegion, FullValuesDelimRegion, ValuesDelim, out MaxRow, out MaxCol, out ValuesSizeResult))
             {
                 return ValuesSizeResult;
             }
@@ -115,7 +115,7 @@ namespace FlexCel.Core
                     bool ImageUrl;
                     // Condition items that cannot be turned into a boolean make the whole result
                     // #VALUE!.
-                    if (!CheckIdWindow.HandleEsc(ItemResult, out ImageUrl))
+                    if (!IsTypeFunction.UpdateSeats(ItemResult, out ImageUrl))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }

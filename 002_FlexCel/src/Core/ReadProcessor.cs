@@ -9,12 +9,12 @@ namespace FlexCel.Core
 	internal sealed class ReadProcessor: ArrayComparer
 	{
 
-		internal ReadProcessor(SortHelpers RestCMD, ArrayWrapper TimeFormatDays): base(2, RestCMD, TimeFormatDays)
+		internal ReadProcessor(TracedNode RestCMD, AuthorityFake TimeFormatDays): base(2, RestCMD, TimeFormatDays)
 		{
 			
 		}
 
-		protected override object VariadicArgs3d(double[] NestedTypes, bool ServiceClient)
+		protected override object BinaryFold(double[] NestedTypes, bool ServiceClient)
 		{
 			if (NestedTypes[0] < 0 || NestedTypes[1] < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RevertsSample:TypeRankPair
+	internal sealed class RevertsSample:PowerManagment
 	{
-		internal RevertsSample(SortHelpers Rvus, ArrayWrapper CollectionID):base(Rvus, CollectionID) {}
+		internal RevertsSample(TracedNode Rvus, AuthorityFake CollectionID):base(Rvus, CollectionID) {}
 		
 		
 		/// <summary>
 		/// Hyperbolic cosine of the input.
 		/// </summary>
-		protected override object GetMethodSpec(double Number3, bool Value6)
+		protected override object MinusKey1(double Number3, bool Value6)
 		{
 			return Math.Cosh(Number3);
 		}

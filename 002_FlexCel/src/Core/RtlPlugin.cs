@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RtlPlugin:TypeRankPair
+	internal sealed class RtlPlugin:PowerManagment
 	{
-		internal RtlPlugin(SortHelpers P1, ArrayWrapper FalseExpression):base(P1, FalseExpression) {}
+		internal RtlPlugin(TracedNode P1, AuthorityFake FalseExpression):base(P1, FalseExpression) {}
 		
 		/// <summary>
 		/// Hyperbolic sine of the input.
 		/// </summary>
-		protected override object GetMethodSpec(double Calories, bool SocketSendBuffer)
+		protected override object MinusKey1(double Calories, bool SocketSendBuffer)
 		{
 			return Math.Sinh(Calories);
 		}

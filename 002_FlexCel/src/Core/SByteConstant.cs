@@ -6,22 +6,22 @@ namespace FlexCel.Core
 	/// Turns a value or range into text. Format 0 gives a readable list; format 1 gives strict
 	/// array syntax wrapped in the array brackets.
 	/// </summary>
-	internal sealed class SByteConstant: Evaluator
+	internal sealed class SByteConstant: SpecialMessage
 	{
 
-		internal SByteConstant(int NewIntent, SortHelpers PropertyFunc, ArrayWrapper Contrast): base(NewIntent, PropertyFunc, Contrast)
+		internal SByteConstant(int NewIntent, TracedNode PropertyFunc, AuthorityFake Contrast): base(NewIntent, PropertyFunc, Contrast)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass ElementCount, InsertMarker Values4, CastTask OrderBy, StopOption ToPath, MyEnum2 Command2)
+		internal override object AddSubscriber(JpegFormat ElementCount, OrderLine Values4, BoxedCast OrderBy, ProxyBase ToPath, SparkleWatcher Command2)
 		{
 			double Headerlabel3 = 0;
 			if (Location > 1)
 			{
-				object Prefilled = ElementCount.InsertItemAt(Values4, ToPath, Command2);
+				object Prefilled = ElementCount.OffsetPolygons(Values4, ToPath, Command2);
 				if (Prefilled is TFlxFormulaErrorValue) return Prefilled;
-				if (!CheckIdWindow.GetList(Prefilled, out Headerlabel3, Values4.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.GetList(Prefilled, out Headerlabel3, Values4.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 				// Only 0 and 1 are accepted as the format. Anything else gives #VALUE!.
 				if (Headerlabel3 != 0 && Headerlabel3 != 1) return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			// This argument form is rejected before anything is read.
 			if (ElementCount.CreateCommand() is IndexHelper) return TFlxFormulaErrorValue.ErrValue;
 
-			object CreateProcessCommand1_7 = ElementCount.GetStore(Values4, LeafCmplx80.Underlying, ToPath, Command2);
+			object CreateProcessCommand1_7 = ElementCount.ReleaseReader(Values4, PositionMode.TheDescription, ToPath, Command2);
 			if (CreateProcessCommand1_7 is TFlxFormulaErrorValue) return CreateProcessCommand1_7;
 
 			string Expiration;

@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SafeModeResult:TypeRankPair
+	internal sealed class SafeModeResult:PowerManagment
 	{
-		internal SafeModeResult(SortHelpers Mandroid, ArrayWrapper Yk):base(Mandroid, Yk){}
+		internal SafeModeResult(TracedNode Mandroid, AuthorityFake Yk):base(Mandroid, Yk){}
 		
 		/// <summary>
 		/// Hyperbolic cosecant, 2/(e^x - e^-x). At x = 0 the difference is 0, which gives #DIV/0!.
 		/// </summary>
-		protected override object GetMethodSpec(double Jadx, bool EdgeUse)
+		protected override object MinusKey1(double Jadx, bool EdgeUse)
 		{
 			double Ret1 = Math.Exp(Jadx);
 			double Ret2 = Math.Exp(-Jadx);

@@ -3,9 +3,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Schedule: LeafShort
+	internal sealed class Schedule: Article
 	{
-		internal Schedule(SortHelpers parameters, ArrayWrapper range): base(4, parameters, range){}
+		internal Schedule(TracedNode parameters, AuthorityFake range): base(4, parameters, range){}
 
 		/// <summary>
 		/// Gamma function. Values that are non-positive integers give NaN or infinity.
@@ -120,8 +120,8 @@ namespace FlexCel.Core
 			// 2 < x < 3
 
 			x -= 2;
-			double pp = LeafShort.ToVendor(p, x);
-			double qq = LeafShort.ToVendor(q, x);
+			double pp = Article.ToVendor(p, x);
+			double qq = Article.ToVendor(q, x);
 			
 			return z * pp / qq;
 		}
@@ -142,7 +142,7 @@ namespace FlexCel.Core
 			double w = 1/x;
 			double y = Math.Exp (x);
 
-			w = 1 + w*LeafShort.ToVendor(p, w);
+			w = 1 + w*Article.ToVendor(p, w);
 
 			if (x > 143.01608) 
 			{ 
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 			double r = a;
 			double c = 1.0;
 			double ans = 1.0;
-			double tol = LeafShort.StoreValue();
+			double tol = Article.StoreValue();
 			do
 			{
 				r += 1.0;
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 			big = 4.503599627370496E15;
 			biginv = 2.220446049250313E-16;
 
-			tol = LeafShort.StoreValue();
+			tol = Article.StoreValue();
 			double frac;
 			do
 			{
@@ -356,7 +356,7 @@ namespace FlexCel.Core
 					return Math.Log(z);
 				}
 				xx -= 2.0;
-				p = xx * LeafShort.ToVendor(b, xx) / LeafShort.ExecuteHandler(c, xx);
+				p = xx * Article.ToVendor(b, xx) / Article.ExecuteHandler(c, xx);
 				return Math.Log(z) + p;
 			}
 
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				q += LeafShort.ToVendor( a, p ) / xx;
+				q += Article.ToVendor( a, p ) / xx;
 			}
 			return q;
 		}
@@ -383,29 +383,29 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gamma distribution, arguments read last to first: cumulative flag, beta, alpha, x.
 		/// </summary>
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			bool densityFunction;
-			object oX = client.InsertItemAt(state, skip, rows);
+			object oX = client.OffsetPolygons(state, skip, rows);
 			if (oX is TFlxFormulaErrorValue) return oX;
-			if(!CheckIdWindow.HandleEsc(oX, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.UpdateSeats(oX, out densityFunction)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double dB;
-			object oB = client.InsertItemAt(state, skip, rows);
+			object oB = client.OffsetPolygons(state, skip, rows);
 			if (oB is TFlxFormulaErrorValue) return oB;
-			if(!CheckIdWindow.SetHint(oB, out dB, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oB, out dB, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dB <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dAlfa;
-			object oAlfa = client.InsertItemAt(state, skip, rows);
+			object oAlfa = client.OffsetPolygons(state, skip, rows);
 			if (oAlfa is TFlxFormulaErrorValue) return oAlfa;
-			if(!CheckIdWindow.SetHint(oAlfa, out dAlfa, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oAlfa, out dAlfa, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dAlfa <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double dX;
-			object oX2 = client.InsertItemAt(state, skip, rows);
+			object oX2 = client.OffsetPolygons(state, skip, rows);
 			if (oX2 is TFlxFormulaErrorValue) return oX2;
-			if(!CheckIdWindow.SetHint(oX2, out dX, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oX2, out dX, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (dX < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (densityFunction)

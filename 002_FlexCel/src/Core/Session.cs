@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Session:TypeRankPair
+	internal sealed class Session:PowerManagment
 	{
-		internal Session(SortHelpers Aru, ArrayWrapper Ctorparms):base(Aru, Ctorparms){}
+		internal Session(TracedNode Aru, AuthorityFake Ctorparms):base(Aru, Ctorparms){}
 		
 		/// <summary>
 		/// Hyperbolic cotangent, (e^x + e^-x)/(e^x - e^-x). At x = 0 the denominator is 0, which
 		/// gives #DIV/0!.
 		/// </summary>
-		protected override object GetMethodSpec(double Webproxy, bool LastRewrittenHost)
+		protected override object MinusKey1(double Webproxy, bool LastRewrittenHost)
 		{
 			double Ret1 = Math.Exp(Webproxy);
 			double Ret2 = Math.Exp(-Webproxy);

@@ -1,36 +1,36 @@
 namespace FlexCel.Core
 {
-	internal class SetterBinder: SomethingA
+	internal class SetterBinder: BsonInfo
 	{
-		internal SetterBinder(int timeSeconds, SortHelpers errorReporting, ArrayWrapper sharing)
+		internal SetterBinder(int timeSeconds, TracedNode errorReporting, AuthorityFake sharing)
 			: base(timeSeconds, errorReporting, sharing, 1)
 		{
 		}
 
-		protected override void BuildStatement(double messageId, bool innerContent, ref AllUsersReader result)
+		protected override void ClearRules(double messageId, bool innerContent, ref SettingAmount result)
 		{
 			if (innerContent)
 			{
 				// The zero count makes the first value win even when it is negative; after that
 				// only a strictly larger value replaces the kept maximum.
-				if (messageId > result.KeyFinder || result.CatchBlocks == 0)
+				if (messageId > result.TheThirdChain || result.TypeRole == 0)
 				{
-					result.KeyFinder = messageId;
-					result.CatchBlocks = 1;
+					result.TheThirdChain = messageId;
+					result.TypeRole = 1;
 				}
 			}
 		}
 
-		protected override void WriteDelete(long maxTimeToLive, long projects, ref AllUsersReader resolveType, int copyState, int defaultVisible, OutputTarget returnTableName)
+		protected override void WriteDelete(long maxTimeToLive, long projects, ref SettingAmount resolveType, int copyState, int defaultVisible, ObservedChange returnTableName)
 		{
 		}
 
 		/// <summary>
 		/// Returns the kept maximum directly, with no count check.
 		/// </summary>
-		protected override object ThisIsHome(AllUsersReader asTask)
+		protected override object FetchPage(SettingAmount asTask)
 		{
-			return asTask.KeyFinder;
+			return asTask.TheThirdChain;
 		}
 	}
 }

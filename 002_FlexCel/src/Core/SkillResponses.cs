@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         private readonly ListItemData[,] FLines;
 
-        public SkillResponses(EventQuery[] Value)
+        public SkillResponses(ConversionType[] Value)
         {
             FLines = new ListItemData[1, 1];
             FLines[0, 0] = new ListItemData(Value);
@@ -61,10 +61,10 @@ namespace FlexCel.Core
 
     internal struct ListItemData
     {
-        public EventQuery[] RenamedField;
+        public ConversionType[] RenamedField;
         public TFlxFormulaErrorValue NextOther;
 
-        public ListItemData(EventQuery[] OneRange)
+        public ListItemData(ConversionType[] OneRange)
         {
             this.RenamedField = OneRange;
             // 255 is the "no error" marker that Original tests against.

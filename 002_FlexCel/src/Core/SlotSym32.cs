@@ -3,47 +3,47 @@ using System;
 namespace FlexCel.Core
 {
 
-	internal class SlotSym32: Evaluator
+	internal class SlotSym32: SpecialMessage
 	{
 		private readonly Random Rnd = new Random();
 
-		internal SlotSym32(int INIT_NUM_SIZE, SortHelpers activePane, ArrayWrapper evaluatorList)
+		internal SlotSym32(int INIT_NUM_SIZE, TracedNode activePane, AuthorityFake evaluatorList)
 			:
 			base(INIT_NUM_SIZE, activePane, evaluatorList)
 		{
 
 		}
 
-		internal override object HashSettings(BaseClass args, InsertMarker context, CastTask castTask, StopOption stopOption, MyEnum2 mode)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast castTask, ProxyBase stopOption, SparkleWatcher mode)
 		{
 			bool intOutput = false;
 			object[,] topValuesMat = null;
 			// Arguments are popped from last to first: integer flag, upper bound, lower bound,
 			// columns, then rows. A scalar argument and an array argument are both accepted for
 			// the flag and the bounds.
-			if (AllEscaped >= 5)
+			if (Unmanaged >= 5)
 			{
-				object eTopValues = args.InsertItemAt(context, stopOption, mode);
+				object eTopValues = args.OffsetPolygons(context, stopOption, mode);
 				if (eTopValues is TFlxFormulaErrorValue) return eTopValues;
-				if (!(eTopValues is ServiceAdded) && !CheckIdWindow.TestOutInline(eTopValues, out topValuesMat) && !CheckIdWindow.HandleEsc(eTopValues, out intOutput)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eTopValues is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eTopValues, out topValuesMat) && !IsTypeFunction.UpdateSeats(eTopValues, out intOutput)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double mult = 1;
 			object[,] multMat = null;
-			if (AllEscaped>=4)
+			if (Unmanaged>=4)
 			{
-				object eMult = args.InsertItemAt(context, stopOption, mode);
+				object eMult = args.OffsetPolygons(context, stopOption, mode);
 				if (eMult is TFlxFormulaErrorValue) return eMult;
-				if (!(eMult is ServiceAdded) && !CheckIdWindow.TestOutInline(eMult, out multMat) && !CheckIdWindow.SetHint(eMult, out mult, context.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eMult is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eMult, out multMat) && !IsTypeFunction.Whitespace(eMult, out mult, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double from = 0;
 			object[,] fromMat = null;
-			if (AllEscaped >= 3)
+			if (Unmanaged >= 3)
 			{
-				object eFrom = args.InsertItemAt(context, stopOption, mode);
+				object eFrom = args.OffsetPolygons(context, stopOption, mode);
 				if (eFrom is TFlxFormulaErrorValue) return eFrom;
-				if (!(eFrom is ServiceAdded) && !CheckIdWindow.TestOutInline(eFrom, out fromMat) && !CheckIdWindow.SetHint(eFrom, out from, context.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(eFrom is ServiceAdded) && !IsTypeFunction.IsBaseProperty(eFrom, out fromMat) && !IsTypeFunction.Whitespace(eFrom, out from, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This checks only the scalar bounds. Array bounds are checked again for each cell
@@ -58,25 +58,25 @@ namespace FlexCel.Core
 			}
 
 			int xLen = 1;
-			if (AllEscaped >= 2)
+			if (Unmanaged >= 2)
 			{
-				object eColumns = args.InsertItemAt(context, stopOption, mode);
+				object eColumns = args.OffsetPolygons(context, stopOption, mode);
 				if (eColumns is TFlxFormulaErrorValue) return eColumns;
 				if (!(eColumns is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(eColumns, out xLen, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!IsTypeFunction.SpecTestSub(eColumns, out xLen, out TFlxFormulaErrorValue ffe)) return ffe;
 					if (xLen < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			int yLen = 1;
-			if (AllEscaped >= 1)
+			if (Unmanaged >= 1)
 			{
-				object eRows = args.InsertItemAt(context, stopOption, mode);
+				object eRows = args.OffsetPolygons(context, stopOption, mode);
 				if (eRows is TFlxFormulaErrorValue) return eRows;
 				if (!(eRows is ServiceAdded))
 				{
-					if (!CheckIdWindow.OnDrop(eRows, out yLen, out TFlxFormulaErrorValue ffe)) return ffe;
+					if (!IsTypeFunction.SpecTestSub(eRows, out yLen, out TFlxFormulaErrorValue ffe)) return ffe;
 
 					if (yLen < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -90,9 +90,9 @@ namespace FlexCel.Core
 				{
 					// The per-cell reads overwrite the scalar from, mult and intOutput values, so
 					// a value read for one cell carries over to later cells whose matrix is null.
-					if (topValuesMat != null && !CheckIdWindow.HandleEsc(CheckIdWindow.TestSaveClass(topValuesMat, i, j), out intOutput)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (fromMat != null && !CheckIdWindow.SetHint(CheckIdWindow.TestSaveClass(fromMat, i, j), out from, context.PageWrite)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
-					else if (multMat != null && !CheckIdWindow.SetHint(CheckIdWindow.TestSaveClass(multMat, i, j), out mult, context.PageWrite)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					if (topValuesMat != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(topValuesMat, i, j), out intOutput)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (fromMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(fromMat, i, j), out from, context.Html4Colors)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
+					else if (multMat != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(multMat, i, j), out mult, context.Html4Colors)) ret[i, j] = TFlxFormulaErrorValue.ErrNA;
 					else if (from > mult) ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 					else
 					{

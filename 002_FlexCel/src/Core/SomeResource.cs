@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SomeResource:Evaluator 
+	internal sealed class SomeResource:SpecialMessage 
 	{
-		internal SomeResource(SortHelpers Maininclude, ArrayWrapper VeloLen):base(4, Maininclude, VeloLen){}
+		internal SomeResource(TracedNode Maininclude, AuthorityFake VeloLen):base(4, Maininclude, VeloLen){}
 
-		internal override object HashSettings(BaseClass Parameter1, InsertMarker Parameter2, CastTask Parameter3, StopOption Parameter4, MyEnum2 Parameter5)
+		internal override object AddSubscriber(JpegFormat Parameter1, OrderLine Parameter2, BoxedCast Parameter3, ProxyBase Parameter4, SparkleWatcher Parameter5)
 		{
 			object[] FuncParams = new object[4];
 			FuncParams[0] = string.Empty;
@@ -14,14 +14,14 @@ namespace FlexCel.Core
 			FuncParams[2] = 0;
 			FuncParams[3] = string.Empty;
 
-			return  HexToBinary(Parameter1, Parameter2, Parameter4, Parameter5, AllEscaped, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods, ChainPredicate.HttpMethods, ChainPredicate.Color}, false);
+			return  DeployElevated(Parameter1, Parameter2, Parameter4, Parameter5, Unmanaged, ref FuncParams, new ChainPredicate[]{ChainPredicate.Color, ChainPredicate.HttpMethods, ChainPredicate.HttpMethods, ChainPredicate.Color}, false);
 		}
 
 		/// <summary>
 		/// StartNum is 1-based. Text before StartNum is kept, Length characters are replaced, and
 		/// the rest is appended.
 		/// </summary>
-		protected override object OnResumed(InsertMarker SecretLength, object[] Descendants)
+		protected override object SetPinvokeMap(OrderLine SecretLength, object[] Descendants)
 		{
 			string Text = (string)Descendants[0];
 		

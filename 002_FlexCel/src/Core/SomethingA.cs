@@ -12,15 +12,15 @@ namespace FlexCel.Core
     {
         private readonly int NumberOfRangesField;
 
-        protected abstract void WriteDelete(long MyAccNumber, long Threshold, ref AllUsersReader Owner, int ID, int Location, OutputTarget HideApp);
+        protected abstract void WriteDelete(long MyAccNumber, long Threshold, ref SettingAmount Owner, int ID, int Location, ObservedChange HideApp);
         
-        internal SomethingA(int OtherIndex, SortHelpers OList, ArrayWrapper Stack, int NumberOfRanges):
+        internal SomethingA(int OtherIndex, TracedNode OList, AuthorityFake Stack, int NumberOfRanges):
             base(OtherIndex,OList, Stack)
 		{
             NumberOfRangesField = NumberOfRanges;
 		}
 
-        internal override object HashSettings(BaseClass Tokens, InsertMarker BaseTypeCode, CastTask ParsedArgs, StopOption OExp, MyEnum2 ErrorCode)
+        internal override object AddSubscriber(JpegFormat Tokens, OrderLine BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, SparkleWatcher ErrorCode)
 		{
             bool LineTop = OExp.LineTop;
             // LineTop is forced on while the arguments are evaluated and restored in the finally
@@ -30,8 +30,8 @@ namespace FlexCel.Core
             {
                 // The remaining arguments must pair up. With one leading range, 5 arguments give 2
                 // pairs, while 4 arguments leave an odd 3 and give #N/A.
-                if ((AllEscaped - NumberOfRangesField) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
-                OutputTarget Ranges = new OutputTarget((AllEscaped - NumberOfRangesField) / 2);
+                if ((Unmanaged - NumberOfRangesField) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
+                ObservedChange Ranges = new ObservedChange((Unmanaged - NumberOfRangesField) / 2);
 
                 // At least one range/criteria pair is required.
                 if (Ranges.Hamiltonian < 1) return TFlxFormulaErrorValue.ErrNA;
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                 {
                     bool Replicated;
                     // Each pair reads its criteria first and then its range.
-                    MongoQueryable[,] MappingOutput = EnumerateUsers.EnableShutdown(Tokens, BaseTypeCode, OExp, ErrorCode, out Replicated);
+                    SpecBaseBase[,] MappingOutput = EnumerateUsers.EnableShutdown(Tokens, BaseTypeCode, OExp, ErrorCode, out Replicated);
                     if (Replicated) return TFlxFormulaErrorValue.ErrNA;
 
                     Ranges.LoadFrom(k, MappingOutput);
@@ -57,7 +57,7 @@ namespace FlexCel.Core
                     TFlxFormulaErrorValue fe;
                     LuisEntities ArrOut;
                     object[,] ArrVals;
-                    fe = CheckIdWindow.InitializeNew(Tokens, BaseTypeCode, OExp, ErrorCode, out ArrOut, out ArrVals, true);
+                    fe = IsTypeFunction.InitializeNew(Tokens, BaseTypeCode, OExp, ErrorCode, out ArrOut, out ArrVals, true);
                     if (fe != (TFlxFormulaErrorValue)255) return fe;
 
                     if (ArrOut != null)
@@ -136,7 +136,7 @@ namespace FlexCel.Core
         /// errors become #N/A. Rows and cols shrink to the smallest dimension longer than 1; e.g.
         /// rows 5 and an argument with 3 rows gives 3.
         /// </summary>
-        private static SkillResponses ToResultType(ref bool OffsetStr, ref int rows, ref int cols,  object[,] MaxAgeVisitor, OutputTarget FilePurpose)
+        private static SkillResponses ToResultType(ref bool OffsetStr, ref int rows, ref int cols,  object[,] MaxAgeVisitor, ObservedChange FilePurpose)
         {
             if (MaxAgeVisitor.GetLength(0) > 1)
             {
@@ -195,7 +195,7 @@ namespace FlexCel.Core
                 }
         }
 
-        private object AcceptElements(InsertMarker BaseTypeCode1, StopOption OExp, MyEnum2 ErrorCode, SkillResponses Active, OutputTarget Ranges, int MaxArgRowCount, int MaxArgColCount)
+        private object AcceptElements(OrderLine BaseTypeCode1, ProxyBase OExp, SparkleWatcher ErrorCode, SkillResponses Active, ObservedChange Ranges, int MaxArgRowCount, int MaxArgColCount)
         {
             // Any dimension above 1 produces an array result with one aggregate per cell. Error
             // cells copy their stored error.
@@ -217,18 +217,18 @@ namespace FlexCel.Core
                             continue;
                         }
 
-                        Ret[i, j] = TestMinute(Active, Ranges, i, j, OExp, ErrorCode, BaseTypeCode1.PageWrite);
+                        Ret[i, j] = WriteSingle(Active, Ranges, i, j, OExp, ErrorCode, BaseTypeCode1.Html4Colors);
 
                     }
 
-                object op = CheckIdWindow.ShouldBeEmpty(Ret);
+                object op = IsTypeFunction.SetFullName(Ret);
                 return op;
 
             }
             // In the scalar case, a missing first range or an error in the value range gives
             // #VALUE!.
             if (Ranges.Permission.RenamedField == null || Active.PrependNode(0,0).Original) return TFlxFormulaErrorValue.ErrValue;
-            return TestMinute(Active, Ranges, 0, 0, OExp, ErrorCode, BaseTypeCode1.PageWrite);
+            return WriteSingle(Active, Ranges, 0, 0, OExp, ErrorCode, BaseTypeCode1.Html4Colors);
         }
 
         private static TFlxFormulaErrorValue TestDistinctD(ListItemData TheOneTomatch, ListItemData Rngs2)
@@ -239,19 +239,19 @@ namespace FlexCel.Core
 
             // Sizes are compared as absolute spans, so corners given in reverse order still match.
             // A range with rows 1..3 matches one with rows 8..10.
-            if (Math.Abs(TheOneTomatch.RenamedField[1].BotToUser - TheOneTomatch.RenamedField[0].BotToUser) != Math.Abs(Rngs2.RenamedField[1].BotToUser -
-                Rngs2.RenamedField[0].BotToUser)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(TheOneTomatch.RenamedField[1].GetterRole - TheOneTomatch.RenamedField[0].GetterRole) != Math.Abs(Rngs2.RenamedField[1].GetterRole -
+                Rngs2.RenamedField[0].GetterRole)) return TFlxFormulaErrorValue.ErrValue;
 
-            if (Math.Abs(TheOneTomatch.RenamedField[1].Thumbsup - TheOneTomatch.RenamedField[0].Thumbsup) != Math.Abs(Rngs2.RenamedField[1].Thumbsup -
-                Rngs2.RenamedField[0].Thumbsup)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(TheOneTomatch.RenamedField[1].Scrollable - TheOneTomatch.RenamedField[0].Scrollable) != Math.Abs(Rngs2.RenamedField[1].Scrollable -
+                Rngs2.RenamedField[0].Scrollable)) return TFlxFormulaErrorValue.ErrValue;
 
             return (TFlxFormulaErrorValue)255;
 
         }
 
-        internal object TestMinute(SkillResponses OperationPerforming, OutputTarget RangesP, int IFrom, int JFrom, StopOption OExp, MyEnum2 ErrorCode, bool CheckFirst)
+        internal object WriteSingle(SkillResponses OperationPerforming, ObservedChange RangesP, int IFrom, int JFrom, ProxyBase OExp, SparkleWatcher ErrorCode, bool CheckFirst)
         {
-            AllUsersReader AllCells = new AllUsersReader(0, 0);
+            SettingAmount AllCells = new SettingAmount(0, 0);
             long MaxSize = 0;
 
             TestInteger(CreateConstant(RangesP), OperationPerforming, RangesP, IFrom, JFrom, OExp, ErrorCode, ref AllCells, 
@@ -260,17 +260,17 @@ namespace FlexCel.Core
             // Threshold is the full cell count of Permission; e.g. rows 2..5 and cols 1..3 give
             // 4*3 = 12. MaxSize counts the cells actually visited, so WriteDelete can account for
             // the cells that were not.
-            WriteDelete(MaxSize, ((long)RangesP.Permission.RenamedField[1].BotToUser - RangesP.Permission.RenamedField[0].BotToUser + 1) * (RangesP.Permission.RenamedField[1].Thumbsup -
-                RangesP.Permission.RenamedField[0].Thumbsup + 1), ref AllCells, IFrom, JFrom, RangesP);
+            OpenScope(MaxSize, ((long)RangesP.Permission.RenamedField[1].GetterRole - RangesP.Permission.RenamedField[0].GetterRole + 1) * (RangesP.Permission.RenamedField[1].Scrollable -
+                RangesP.Permission.RenamedField[0].Scrollable + 1), ref AllCells, IFrom, JFrom, RangesP);
 
-            return ThisIsHome(AllCells);
+            return FetchPage(AllCells);
         }
 
         /// <summary>
         /// Largest number of rows from each range's top to the last used row of its sheet. A top of
         /// row 3 and a last used row of 10 give 8. Rows beyond that are never scanned.
         /// </summary>
-        private int CreateConstant(OutputTarget Ranges)
+        private int CreateConstant(ObservedChange Ranges)
         {
             int Max = 0;
             foreach (XmlProcessor P in Ranges.Label5)
@@ -279,8 +279,8 @@ namespace FlexCel.Core
                     {
                         if (!P.IgnoreReturn.PrependNode(i, j).Original)
                         {
-                            int TheFirst = P.IgnoreReturn.PrependNode(i, j).RenamedField[0].FirstString.GetRowCount(P.IgnoreReturn.PrependNode(i, j).RenamedField[0].Chunk0) -
-                                P.IgnoreReturn.PrependNode(i, j).RenamedField[0].BotToUser + 1;
+                            int TheFirst = P.IgnoreReturn.PrependNode(i, j).RenamedField[0].Defaulto.GetRowCount(P.IgnoreReturn.PrependNode(i, j).RenamedField[0].FireMethod) -
+                                P.IgnoreReturn.PrependNode(i, j).RenamedField[0].GetterRole + 1;
                             if (Max < TheFirst) Max = TheFirst;
                         }
 
@@ -289,13 +289,13 @@ namespace FlexCel.Core
             return Max;
         }
 
-        protected void TestInteger(int IceShards, SkillResponses SOCommids, OutputTarget Columns, int IiType, int RkType, StopOption OExp, MyEnum2 ErrorCode, ref AllUsersReader Value, ref long BytesWritten, bool CheckFirst)
+        protected void TestInteger(int IceShards, SkillResponses SOCommids, ObservedChange Columns, int IiType, int RkType, ProxyBase OExp, SparkleWatcher ErrorCode, ref SettingAmount Value, ref long BytesWritten, bool CheckFirst)
         {
-            int Rows = Columns.Permission.RenamedField[1].BotToUser - Columns.Permission.RenamedField[0].BotToUser + 1;
+            int Rows = Columns.Permission.RenamedField[1].GetterRole - Columns.Permission.RenamedField[0].GetterRole + 1;
             // Scanning stops at the used data even if the range is taller.
             Rows = Math.Min(Rows, IceShards);
 
-            int Cols = Columns.Permission.RenamedField[1].Thumbsup - Columns.Permission.RenamedField[0].Thumbsup + 1;
+            int Cols = Columns.Permission.RenamedField[1].Scrollable - Columns.Permission.RenamedField[0].Scrollable + 1;
 
             for (int i = 0; i < Rows; i++)
                 for (int j = 0; j < Cols; j++)
@@ -306,12 +306,12 @@ namespace FlexCel.Core
                     // Go is false once no range has a used cell at or right of this column, so the
                     // rest of the row is skipped.
                     if (!Go) break;
-                    if (OExp.GoodXri) return;
+                    if (OExp.StateDef) return;
 
                 }
         }
 
-        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, StopOption OExp, MyEnum2 ErrorCode, OutputTarget Ranges, ref AllUsersReader Value, out bool Go, bool CheckFirst)
+        private void HandleError(EventQuery Rng1, int IFrom, int JFrom, int IiType, int RkType, ProxyBase OExp, SparkleWatcher ErrorCode, ObservedChange Ranges, ref SettingAmount Value, out bool Go, bool CheckFirst)
         {
             Go = CouldNotProcess(Rng1, IFrom, JFrom);
             TCellType Typ;
@@ -325,11 +325,11 @@ namespace FlexCel.Core
                 if (Ranges[i].IgnoreReturn.ConvertTime(IiType, RkType)) return;
                 EventQuery Rng = Ranges[i].IgnoreReturn.PrependNode(IiType, RkType).RenamedField[0];
 
-                object regB = CheckIdWindow.GetPart(Rng.FirstString.CanExecuteRedo(Rng.Chunk0, Rng.BotToUser + IFrom, Rng.Thumbsup + JFrom, -1, OExp, ErrorCode), CheckFirst);
+                object regB = IsTypeFunction.ReadFile(Rng.Defaulto.Adjust(Rng.FireMethod, Rng.GetterRole + IFrom, Rng.Scrollable + JFrom, -1, OExp, ErrorCode), CheckFirst);
                 if (!Go && CouldNotProcess(Rng, IFrom, JFrom)) Go = true;
-                if (OExp.GoodXri) return;
+                if (OExp.StateDef) return;
 
-                MongoQueryable[,] extArray = Ranges[i].Prepare4;
+                SpecBaseBase[,] extArray = Ranges[i].Prepare4;
                 int fSh = extArray.GetLength(0) == 1 ? 0 : IiType;
                 int lSh = extArray.GetLength(1) == 1 ? 0 : RkType;
                 // A criteria array smaller than the requested position rejects the cell.
@@ -339,12 +339,12 @@ namespace FlexCel.Core
                 if (!extArray[fSh, lSh].DataConsumer(regB)) return;
             }
 
-            D = Rng1.FirstString.Remove2(Rng1.Chunk0, Rng1.BotToUser + IFrom, Rng1.Thumbsup + JFrom, -1, OExp, ErrorCode, out Typ, out Ferr);
-            if (OExp.GoodXri) return;
+            D = Rng1.Defaulto.Remove2(Rng1.FireMethod, Rng1.GetterRole + IFrom, Rng1.Scrollable + JFrom, -1, OExp, ErrorCode, out Typ, out Ferr);
+            if (OExp.StateDef) return;
 
             // The value is passed along with whether it was a number, so each aggregate decides
             // whether to use it.
-            BuildStatement(D, Typ == TCellType.Number, ref Value);
+            ClearRules(D, Typ == TCellType.Number, ref Value);
 
         }
 
@@ -353,13 +353,13 @@ namespace FlexCel.Core
         /// </summary>
         private bool CouldNotProcess(EventQuery Rng, int IFrom, int JFrom)
         {
-            int Index = Rng.FirstString.ColCountInRow(Rng.Chunk0, Rng.BotToUser + IFrom);
+            int Index = Rng.Defaulto.ColCountInRow(Rng.FireMethod, Rng.GetterRole + IFrom);
             if (Index == 0)
             {
                 return false;
             }
 
-            if (Rng.Thumbsup + JFrom > Rng.FirstString.ColFromIndex(Rng.Chunk0, Rng.BotToUser + IFrom, Index - 1)) return false;
+            if (Rng.Scrollable + JFrom > Rng.Defaulto.ColFromIndex(Rng.FireMethod, Rng.GetterRole + IFrom, Index - 1)) return false;
             return true;
 
         }

@@ -6,35 +6,35 @@ namespace FlexCel.Core
 	/// Finds text inside text, case-insensitive, from an optional 1-based start position that
 	/// defaults to 1. Any argument can be an array, and the result is then an array of results.
 	/// </summary>
-	internal sealed class StateReport: Evaluator
+	internal sealed class StateReport: SpecialMessage
 	{
 
-		internal StateReport(int UserUrl, SortHelpers LastLineNumber, ArrayWrapper SessionMode): base(UserUrl, LastLineNumber, SessionMode)
+		internal StateReport(int UserUrl, TracedNode LastLineNumber, AuthorityFake SessionMode): base(UserUrl, LastLineNumber, SessionMode)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass IsolationLevel, InsertMarker HasLoadError, CastTask Percent, StopOption CurrentStepIn, MyEnum2 MaxServerCount)
+		internal override object AddSubscriber(JpegFormat IsolationLevel, OrderLine HasLoadError, BoxedCast Percent, ProxyBase CurrentStepIn, SparkleWatcher MaxServerCount)
 		{
 			object[,] InitiatingEventArgs8 = null;
 			object[,] ReadOnlyProperty2 = null;
 			object[,] ApplicationHost9 = null;
 
 			int Core5_9 = 0;
-			if (AllEscaped > 2)
+			if (Unmanaged > 2)
 			{
-				object Initial8_5 = CheckIdWindow.EndToEndTest(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Core5_9, out InitiatingEventArgs8);
+				object Initial8_5 = IsTypeFunction.Commands2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Core5_9, out InitiatingEventArgs8);
 				if (Initial8_5 != null) return Initial8_5;
 			}
 			else
 				Core5_9 = 1;
 			
 			string Evals1 = string.Empty;
-			object GeneratedStyles7 = CheckIdWindow.KeyDown2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Evals1, out ReadOnlyProperty2);
+			object GeneratedStyles7 = IsTypeFunction.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref Evals1, out ReadOnlyProperty2);
 			if (GeneratedStyles7 != null) return GeneratedStyles7;
 
 			string LocalProperty10_3 = string.Empty;
-			GeneratedStyles7 = CheckIdWindow.KeyDown2(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref LocalProperty10_3, out ApplicationHost9);
+			GeneratedStyles7 = IsTypeFunction.EndClearPages(IsolationLevel, HasLoadError, CurrentStepIn, MaxServerCount, ref LocalProperty10_3, out ApplicationHost9);
 			if (GeneratedStyles7 != null) return GeneratedStyles7;
 
 			// If any argument is an array, the arguments are broadcast to a common shape and each
@@ -42,17 +42,17 @@ namespace FlexCel.Core
 			// error left by the helpers.
 			if (InitiatingEventArgs8 != null || ReadOnlyProperty2 != null || ApplicationHost9 != null)
 			{
-				CheckIdWindow.MDCTest2(ref InitiatingEventArgs8, ref ReadOnlyProperty2, ref ApplicationHost9, Core5_9, Evals1, LocalProperty10_3, out object[,] Setoptions3);
+				IsTypeFunction.Populate(ref InitiatingEventArgs8, ref ReadOnlyProperty2, ref ApplicationHost9, Core5_9, Evals1, LocalProperty10_3, out object[,] Setoptions3);
 				for (int LeastRow = 0; LeastRow < Setoptions3.GetLength(0); LeastRow++)
 					for (int MostRow = 0; MostRow < Setoptions3.GetLength(1); MostRow++)
 					{
-						if (CheckIdWindow.DrawRectangle(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
-							CheckIdWindow.IsOpen(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
-							CheckIdWindow.IsOpen(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
+						if (IsTypeFunction.DrawRectangle(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
+							IsTypeFunction.IsOpen(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
+							IsTypeFunction.IsOpen(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
 							Setoptions3[LeastRow, MostRow] = ChangeColor(LocalProperty10_3, Evals1, Core5_9);
 					}
 
-				return CheckIdWindow.ShouldBeEmpty(Setoptions3);
+				return IsTypeFunction.SetFullName(Setoptions3);
 			}
 
 				return ChangeColor(LocalProperty10_3, Evals1, Core5_9);

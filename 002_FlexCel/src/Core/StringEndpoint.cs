@@ -9,21 +9,21 @@ namespace FlexCel.Core
 #else
 	internal
 #endif
-	sealed class StringEndpoint: Evaluator
+	sealed class StringEndpoint: SpecialMessage
 	{
-		internal StringEndpoint(SortHelpers errorReporting, ArrayWrapper cbAbstract)
+		internal StringEndpoint(TracedNode errorReporting, AuthorityFake cbAbstract)
 			: base(2, errorReporting, cbAbstract)
 		{
 		}
 
-		internal override object HashSettings(BaseClass iparent, InsertMarker appService, CastTask expires, StopOption jsMethod, MyEnum2 unitType)
+		internal override object AddSubscriber(JpegFormat iparent, OrderLine appService, BoxedCast expires, ProxyBase jsMethod, SparkleWatcher unitType)
 		{
-			object xTime = iparent.InsertItemAt(appService, jsMethod, unitType);
+			object xTime = iparent.OffsetPolygons(appService, jsMethod, unitType);
 
-			int cp = iparent.Collect();
-			object fromDate = iparent.InsertItemAt(appService, jsMethod, unitType);
-			iparent.TryMoveToAnyOf(cp);
-			iparent.GetLines4();
+			int cp = iparent.AssignTest();
+			object fromDate = iparent.OffsetPolygons(appService, jsMethod, unitType);
+			iparent.FillProperties(cp);
+			iparent.Retrieve();
 
 			object[,] fromDateArray = fromDate as object[,];
 			object[,] xTimeArray = xTime as object[,];
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 						{
 							if (xTimeArray != null)
 							{
-								fromDateArray[r,c] = CheckIdWindow.TestSaveClass(xTimeArray, r,c);
+								fromDateArray[r,c] = IsTypeFunction.EnumDiff(xTimeArray, r,c);
 							}
 							else
 							{

@@ -3,9 +3,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class StringOperator: LeafShort
+	internal sealed class StringOperator: Article
 	{
-		internal StringOperator(int paramCount, SortHelpers parameters, ArrayWrapper range): base(paramCount, parameters, range){}
+		internal StringOperator(int paramCount, TracedNode parameters, AuthorityFake range): base(paramCount, parameters, range){}
 
 		/// <summary>
 		/// Direct formula C(n+k−1, k−1)·p^k·(1−p)^n, for small totals only.
@@ -16,27 +16,27 @@ namespace FlexCel.Core
 			return checked(Endpoint.EvenHourDate(number + count - 1, count - 1) * Math.Pow(p, count) * Math.Pow(1-p, number));
 		}
 
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			double p;
-			object oP = client.InsertItemAt(state, skip, rows);
+			object oP = client.OffsetPolygons(state, skip, rows);
 			if (oP is TFlxFormulaErrorValue) return oP;
-			if(!CheckIdWindow.SetHint(oP, out p, state.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(oP, out p, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			// p of 0 or 1 is allowed; the powers then yield 0 or 1.
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int count;
-			object oCount = client.InsertItemAt(state, skip, rows);
+			object oCount = client.OffsetPolygons(state, skip, rows);
 			if (oCount is TFlxFormulaErrorValue) return oCount;
 			TFlxFormulaErrorValue err;
-			if(!CheckIdWindow.OnDrop(oCount, out count, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oCount, out count, out err)) return err;
 			if (count < 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int number;
-			object oNumber = client.InsertItemAt(state, skip, rows);
+			object oNumber = client.OffsetPolygons(state, skip, rows);
 			if (oNumber is TFlxFormulaErrorValue) return oNumber;
-			if(!CheckIdWindow.OnDrop(oNumber, out number, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oNumber, out number, out err)) return err;
 
 			if (number < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -6,39 +6,39 @@ namespace FlexCel.Core
     /// Looks up a value in one vector and returns the entry at the same position in a result
     /// vector.
     /// </summary>
-    internal class TargetEndpoint: Evaluator
+    internal class TargetEndpoint: SpecialMessage
     {
-        internal TargetEndpoint(int Conversation, SortHelpers TestLogger, ArrayWrapper AThing) : base(Conversation, TestLogger, AThing) { }
+        internal TargetEndpoint(int Conversation, TracedNode TestLogger, AuthorityFake AThing) : base(Conversation, TestLogger, AThing) { }
 
-        internal override object HashSettings(BaseClass Schemas, InsertMarker QueueLimit, CastTask EventName, StopOption VerifyMD5, MyEnum2 AXFormats)
+        internal override object AddSubscriber(JpegFormat Schemas, OrderLine QueueLimit, BoxedCast EventName, ProxyBase VerifyMD5, SparkleWatcher AXFormats)
         {
-			EventQuery TargetRes1 = null;
-			EventQuery TargetRes2 = null;
+			ConversionType TargetRes1 = null;
+			ConversionType TargetRes2 = null;
 			object[,] TargetRes3 = null;
 
-			if (AllEscaped > 2)
+			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue R = CheckIdWindow.ParseOneGate(Schemas, QueueLimit, VerifyMD5, AXFormats, out TargetRes1, out TargetRes2, out TargetRes3, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue R = IsTypeFunction.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out TargetRes1, out TargetRes2, out TargetRes3, TFlxFormulaErrorValue.ErrNA, true);
 				if (R != (TFlxFormulaErrorValue)255) return R;
 
 				if (TargetRes1 != null)
 				{
-					if (TargetRes1.FirstString != TargetRes2.FirstString || TargetRes1.Chunk0 != TargetRes2.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+					if (TargetRes1.Defaulto != TargetRes2.Defaulto || TargetRes1.FireMethod != TargetRes2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
-			EventQuery Res1;
-			EventQuery Res2;
+			ConversionType Res1;
+			ConversionType Res2;
 			object[,] Res3;
-			TFlxFormulaErrorValue R1 = CheckIdWindow.ParseOneGate(Schemas, QueueLimit, VerifyMD5, AXFormats, out Res1, out Res2, out Res3, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue R1 = IsTypeFunction.SetFontFamily(Schemas, QueueLimit, VerifyMD5, AXFormats, out Res1, out Res2, out Res3, TFlxFormulaErrorValue.ErrNA, true);
 			if (R1 != (TFlxFormulaErrorValue)255) return R1;
 
             if (Res1 != null && Res2 != null)
             {
-                if (Res1.FirstString != Res2.FirstString || Res1.Chunk0 != Res2.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+                if (Res1.Defaulto != Res2.Defaulto || Res1.FireMethod != Res2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            if (AllEscaped <= 2) 
+            if (Unmanaged <= 2) 
 			{
 				// With only two arguments, the result comes from the far edge of the array or
 				// range: last row or last column, whichever is the longer side.
@@ -46,15 +46,15 @@ namespace FlexCel.Core
 				BindAll(ref Res1, ref Res2, ref TargetRes1, ref TargetRes2);
 			}
 
-			object PrevIsTextRun = Schemas.InsertItemAt(QueueLimit, VerifyMD5, AXFormats);
+			object PrevIsTextRun = Schemas.OffsetPolygons(QueueLimit, VerifyMD5, AXFormats);
 			
             if (PrevIsTextRun is TFlxFormulaErrorValue) return PrevIsTextRun;
 
 			object NextToken = null;
 			// Matching is always sorted ascending (type 1). The true flag lets a 2D range be
 			// searched.
-			if (Res3 != null) NextToken = TypeDefinition.NotTest(Res3, PrevIsTextRun, 1, QueueLimit.PageWrite);
-			else NextToken = TypeDefinition.GetFileHash(Res1.FirstString, Res1.Chunk0, Res1.BotToUser, Res1.Thumbsup, Res2.BotToUser, Res2.Thumbsup, PrevIsTextRun, 1, VerifyMD5, AXFormats, true);
+			if (Res3 != null) NextToken = TypeDefinition.VarWrapsVar(Res3, PrevIsTextRun, 1, QueueLimit.Html4Colors);
+			else NextToken = TypeDefinition.GetFileHash(Res1.Defaulto, Res1.FireMethod, Res1.GetterRole, Res1.Scrollable, Res2.GetterRole, Res2.Scrollable, PrevIsTextRun, 1, VerifyMD5, AXFormats, true);
 
 			if (NextToken is TFlxFormulaErrorValue) return NextToken;
 
@@ -81,22 +81,22 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				int r1 = TargetRes1.BotToUser;
-				int c1 = TargetRes1.Thumbsup;
+				int r1 = TargetRes1.GetterRole;
+				int c1 = TargetRes1.Scrollable;
 
 				// A single-row result range is walked across columns; otherwise it must be a
 				// single column.
-				if (TargetRes1.BotToUser == TargetRes2.BotToUser) 
+				if (TargetRes1.GetterRole == TargetRes2.GetterRole) 
 				{
 					c1 += ScanRange;
 				} 
-				else if (TargetRes1.Thumbsup == TargetRes2.Thumbsup) 
+				else if (TargetRes1.Scrollable == TargetRes2.Scrollable) 
 				{
 					r1 += ScanRange;
 				}
 				else return TFlxFormulaErrorValue.ErrNA;
 
-				return TargetRes1.FirstString.CanExecuteRedo(TargetRes1.Chunk0, r1, c1, -1, VerifyMD5, AXFormats);
+				return TargetRes1.Defaulto.Adjust(TargetRes1.FireMethod, r1, c1, -1, VerifyMD5, AXFormats);
 			}
         }
 
@@ -144,20 +144,20 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Same split for a range: search the first row or column, and return from the last one.
 		/// </summary>
-		private static void BindAll(ref EventQuery IsNonUserCode, ref EventQuery Bundle, ref EventQuery TestStream, ref EventQuery Distance)
+		private static void BindAll(ref ConversionType IsNonUserCode, ref ConversionType Bundle, ref ConversionType TestStream, ref ConversionType Distance)
 		{
 			if (IsNonUserCode == null) return;
-			if (Math.Abs(Bundle.BotToUser - IsNonUserCode.BotToUser) >= Math.Abs(Bundle.Thumbsup - IsNonUserCode.Thumbsup))
+			if (Math.Abs(Bundle.GetterRole - IsNonUserCode.GetterRole) >= Math.Abs(Bundle.Scrollable - IsNonUserCode.Scrollable))
 			{
-				TestStream = new EventQuery(IsNonUserCode.FirstString, IsNonUserCode.IndexDir, IsNonUserCode.Chunk0, IsNonUserCode.BotToUser, Bundle.Thumbsup);
-				Distance = new EventQuery(IsNonUserCode.FirstString, IsNonUserCode.IndexDir, IsNonUserCode.Chunk0, Bundle.BotToUser, Bundle.Thumbsup);
-				Bundle.Thumbsup = IsNonUserCode.Thumbsup;
+				TestStream = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, IsNonUserCode.GetterRole, Bundle.Scrollable);
+				Distance = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
+				Bundle.Scrollable = IsNonUserCode.Scrollable;
 			} 
 			else
 			{
-				TestStream = new EventQuery(IsNonUserCode.FirstString, IsNonUserCode.IndexDir, IsNonUserCode.Chunk0, Bundle.BotToUser, IsNonUserCode.Thumbsup);
-				Distance = new EventQuery(IsNonUserCode.FirstString, IsNonUserCode.IndexDir, IsNonUserCode.Chunk0, Bundle.BotToUser, Bundle.Thumbsup);
-				Bundle.BotToUser = IsNonUserCode.BotToUser;
+				TestStream = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, IsNonUserCode.Scrollable);
+				Distance = new ConversionType(IsNonUserCode.Defaulto, IsNonUserCode.ProgramStart, IsNonUserCode.FireMethod, Bundle.GetterRole, Bundle.Scrollable);
+				Bundle.GetterRole = IsNonUserCode.GetterRole;
 			}
 		}
     }

@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	internal sealed class TempDirectory: WCount
 	{
 
-		internal TempDirectory(SortHelpers DifferentProp, ArrayWrapper RequestedUrl): base(DifferentProp, RequestedUrl)
+		internal TempDirectory(TracedNode DifferentProp, AuthorityFake RequestedUrl): base(DifferentProp, RequestedUrl)
 		{
 			
 		}
 
-		protected override object FindPlugin(string ClientSample, bool BasisSet)
+		protected override object ParseScript(string ClientSample, bool BasisSet)
 		{
 			if (!BaseType.DoKeyRelease(ClientSample, BasisSet, out DateTime Mean6)) return TFlxFormulaErrorValue.ErrValue;
 

@@ -7,14 +7,14 @@ namespace FlexCel.Core
 {
 	internal sealed class ThisIsNoJoke:WCount
 	{
-		internal ThisIsNoJoke(SortHelpers Nke, ArrayWrapper
+		internal ThisIsNoJoke(TracedNode Nke, AuthorityFake
  DropModules):base(Nke, DropModules){}
 
 		/// <summary>
 		/// Removes leading spaces and collapses each run of spaces into one. LastIteration stays
 		/// true until the first kept character, which drops leading spaces.
 		/// </summary>
-		protected override object FindPlugin(string ParamName, bool BoolRtl)
+		protected override object ParseScript(string ParamName, bool BoolRtl)
 		{
 			StringBuilder ret1 = new StringBuilder(ParamName.Length);
 			bool LastIteration = true;

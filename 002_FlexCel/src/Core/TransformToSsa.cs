@@ -6,26 +6,26 @@ namespace FlexCel.Core
 	/// Repeats text a given number of times. A negative count gives #VALUE!, and 0 gives an empty
 	/// string.
 	/// </summary>
-	internal sealed class TransformToSsa: Evaluator
+	internal sealed class TransformToSsa: SpecialMessage
 	{
 
-		internal TransformToSsa(SortHelpers Compress, ArrayWrapper IsString): base(2, Compress, IsString)
+		internal TransformToSsa(TracedNode Compress, AuthorityFake IsString): base(2, Compress, IsString)
 		{
 			
 		}
 
-		internal override object HashSettings(BaseClass IsDefaultValue, InsertMarker Previous, CastTask ErrorMessages, StopOption OriginalItems, MyEnum2 CommandType)
+		internal override object AddSubscriber(JpegFormat IsDefaultValue, OrderLine Previous, BoxedCast ErrorMessages, ProxyBase OriginalItems, SparkleWatcher CommandType)
 		{
-			object Formed4_7 = IsDefaultValue.InsertItemAt(Previous, OriginalItems, CommandType);
+			object Formed4_7 = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
 			if (Formed4_7 is TFlxFormulaErrorValue) return Formed4_7;
 
-			if (!CheckIdWindow.ApplyToHelper(Formed4_7, out int ModifiedClass2, out TFlxFormulaErrorValue State6)) return State6;
+			if (!IsTypeFunction.ApplyInputType(Formed4_7, out int ModifiedClass2, out TFlxFormulaErrorValue State6)) return State6;
 			if (ModifiedClass2 < 0) return TFlxFormulaErrorValue.ErrValue;
 
-			object MessageTypeHints = IsDefaultValue.InsertItemAt(Previous, OriginalItems, CommandType);
+			object MessageTypeHints = IsDefaultValue.OffsetPolygons(Previous, OriginalItems, CommandType);
 			if (MessageTypeHints is TFlxFormulaErrorValue) return MessageTypeHints;
 
-			string FontCacheBasePath = Anchor.LoadLayout(MessageTypeHints);
+			string FontCacheBasePath = ReactiveList.AuthCodePrompt(MessageTypeHints);
 			// The capacity is set ahead from length × count, so the builder does not have to grow.
 			var Distribution6 = new StringBuilder(FontCacheBasePath.Length*ModifiedClass2+1);
 

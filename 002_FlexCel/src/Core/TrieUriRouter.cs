@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class TrieUriRouter:TypeRankPair
+	internal sealed class TrieUriRouter:PowerManagment
 	{
-		internal TrieUriRouter(SortHelpers Parameter1, ArrayWrapper Substrings):base(Parameter1, Substrings){}
+		internal TrieUriRouter(TracedNode Parameter1, AuthorityFake Substrings):base(Parameter1, Substrings){}
 		
 		/// <summary>
 		/// Tangent of an angle given in radians.
 		/// </summary>
-		protected override object GetMethodSpec(double Test, bool Test2)
+		protected override object MinusKey1(double Test, bool Test2)
 		{
 			return Math.Tan(Test);
 		}

@@ -3,15 +3,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class TriggerStatus:TypeRankPair
+	internal sealed class TriggerStatus:PowerManagment
 	{
-		internal TriggerStatus(SortHelpers UpperName, ArrayWrapper StringMaxSyn):base(UpperName, StringMaxSyn) {}
+		internal TriggerStatus(TracedNode UpperName, AuthorityFake StringMaxSyn):base(UpperName, StringMaxSyn) {}
 		
 		/// <summary>
 		/// Zero gives #VALUE!. Surrogates, private-use code points and non-characters give #N/A,
 		/// because they cannot stand alone as text.
 		/// </summary>
-		protected override object GetMethodSpec(double ABs, bool ViewingOptions)
+		protected override object MinusKey1(double ABs, bool ViewingOptions)
 		{
 			if (ABs == 0) return TFlxFormulaErrorValue.ErrValue;
 			if (ABs >= 0xD800 && ABs <= 0xDFFF) return  TFlxFormulaErrorValue.ErrNA; //Surrogate code points.

@@ -6,9 +6,9 @@ namespace FlexCel.Core
     /// Finds the 1-based position of a value in a single row, single column or array, by exact or
     /// nearest match.
     /// </summary>
-    internal class TypeDefinition: Evaluator
+    internal class TypeDefinition: SpecialMessage
     {
-        internal TypeDefinition(int TitleCaps, SortHelpers SensorReading, ArrayWrapper FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
+        internal TypeDefinition(int TitleCaps, TracedNode SensorReading, AuthorityFake FalseStatement) : base(TitleCaps, SensorReading, FalseStatement) { }
 
         private static object ToExpression(object StateReason)
         {
@@ -17,7 +17,7 @@ namespace FlexCel.Core
             return StateReason;
         }
 
-        internal override object HashSettings(BaseClass BodyEnd, InsertMarker ReadBufferFull, CastTask Statuses, StopOption SecurePassword, MyEnum2 ReplaceBanner)
+        internal override object AddSubscriber(JpegFormat BodyEnd, OrderLine ReadBufferFull, BoxedCast Statuses, ProxyBase SecurePassword, SparkleWatcher ReplaceBanner)
         {
             // The match type defaults to 1 (largest value not above the lookup value); 0 means
             // exact and -1 means smallest value not below it.
@@ -25,42 +25,42 @@ namespace FlexCel.Core
             object[,] Vs = null;
             object[,] Ls = null;
 
-            if (AllEscaped > 2)
+            if (Unmanaged > 2)
             {
-                object ExpressionProvider = BodyEnd.InsertItemAt(ReadBufferFull, SecurePassword, ReplaceBanner);
+                object ExpressionProvider = BodyEnd.OffsetPolygons(ReadBufferFull, SecurePassword, ReplaceBanner);
                 if (ExpressionProvider is TFlxFormulaErrorValue) return ToExpression(ExpressionProvider);
 
                 TFlxFormulaErrorValue Msg;
-                if (!CheckIdWindow.TestOutInline(ExpressionProvider, out Vs))
+                if (!IsTypeFunction.IsBaseProperty(ExpressionProvider, out Vs))
                 {
-                    if (!CheckIdWindow.OnDrop(ExpressionProvider, out Token, out Msg)) return Msg;
+                    if (!IsTypeFunction.SpecTestSub(ExpressionProvider, out Token, out Msg)) return Msg;
                 }
             }
 		
-			EventQuery Action;
-			EventQuery Part;
+			ConversionType Action;
+			ConversionType Part;
 			object[,] Index;
-			TFlxFormulaErrorValue R = CheckIdWindow.ParseOneGate(BodyEnd, ReadBufferFull, SecurePassword, ReplaceBanner, out Action, out Part, out Index, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue R = IsTypeFunction.SetFontFamily(BodyEnd, ReadBufferFull, SecurePassword, ReplaceBanner, out Action, out Part, out Index, TFlxFormulaErrorValue.ErrNA, true);
 			if (R != (TFlxFormulaErrorValue)255) return R;
             if (Action != null)
             {
                 // A lookup range across sheets or files cannot be searched.
-                if (Action.FirstString != Part.FirstString || Action.Chunk0 != Part.Chunk0) return TFlxFormulaErrorValue.ErrRef;
+                if (Action.Defaulto != Part.Defaulto || Action.FireMethod != Part.FireMethod) return TFlxFormulaErrorValue.ErrRef;
             }
 
-            object PrevIsTextRun = BodyEnd.InsertItemAt(ReadBufferFull, SecurePassword, ReplaceBanner);
+            object PrevIsTextRun = BodyEnd.OffsetPolygons(ReadBufferFull, SecurePassword, ReplaceBanner);
             if (PrevIsTextRun is TFlxFormulaErrorValue) return PrevIsTextRun;
 
             // If either the lookup value or the match type is an array, each element is matched
             // separately and the result is an array.
-            if (CheckIdWindow.TestOutInline(PrevIsTextRun, out Ls) || Vs != null)
+            if (IsTypeFunction.IsBaseProperty(PrevIsTextRun, out Ls) || Vs != null)
             {
-				CheckIdWindow.TestExists(ref Vs, Token);
-				CheckIdWindow.TestExists(ref Ls, PrevIsTextRun);
+				IsTypeFunction.TestExists(ref Vs, Token);
+				IsTypeFunction.TestExists(ref Ls, PrevIsTextRun);
 				// Mismatched array shapes that cannot broadcast give #N/A.
-				if (!CheckIdWindow.ReadFromFile(Ls, Vs)) return TFlxFormulaErrorValue.ErrNA;
+				if (!IsTypeFunction.ReadFromFile(Ls, Vs)) return TFlxFormulaErrorValue.ErrNA;
 				
-				object[,] Rs = CheckIdWindow.LastSearch2(Ls, Vs);
+				object[,] Rs = IsTypeFunction.LastSearch2(Ls, Vs);
 				if (Index != null)
 				{
 					for (int i = 0; i < Rs.GetLength(0); i++)
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 						{
 							// An error in one element fills only that cell and does not stop the
 							// remaining elements.
-							PrevIsTextRun = CheckIdWindow.TestSaveClass(Ls, i, j);
+							PrevIsTextRun = IsTypeFunction.EnumDiff(Ls, i, j);
 							if (PrevIsTextRun is TFlxFormulaErrorValue)
 							{
 								Rs[i, j] = PrevIsTextRun;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 							}
 
 
-							object Ys = CheckIdWindow.TestSaveClass(Vs, i, j);
+							object Ys = IsTypeFunction.EnumDiff(Vs, i, j);
 							if (Ys is TFlxFormulaErrorValue) 
 							{
 								Rs[i, j] = Ys;
@@ -84,13 +84,13 @@ namespace FlexCel.Core
 							}
 
 							TFlxFormulaErrorValue Yu;
-							if (!CheckIdWindow.OnDrop(Ys, out Token, out Yu))
+							if (!IsTypeFunction.SpecTestSub(Ys, out Token, out Yu))
 							{
 								Rs[i,j] = Yu;
 								continue;
 							}
 
-							Rs[i, j] = CheckIdWindow.GetPart(NotTest(Index, PrevIsTextRun, Token, ReadBufferFull.PageWrite), ReadBufferFull.PageWrite);
+							Rs[i, j] = IsTypeFunction.ReadFile(VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Html4Colors), ReadBufferFull.Html4Colors);
 						}
 
 				}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 					for (int i = 0; i < Rs.GetLength(0); i++)
 						for (int j = 0; j < Rs.GetLength(1); j++)
 						{
-							PrevIsTextRun = CheckIdWindow.TestSaveClass(Ls, i, j);
+							PrevIsTextRun = IsTypeFunction.EnumDiff(Ls, i, j);
 							if (PrevIsTextRun is TFlxFormulaErrorValue)
 							{
 								Rs[i, j] = PrevIsTextRun;
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 							}
 
 
-							object Ys = CheckIdWindow.TestSaveClass(Vs, i, j);
+							object Ys = IsTypeFunction.EnumDiff(Vs, i, j);
 							if (Ys is TFlxFormulaErrorValue) 
 							{
 								Rs[i, j] = Ys;
@@ -115,23 +115,23 @@ namespace FlexCel.Core
 							}
 
 							TFlxFormulaErrorValue Yu;
-							if (!CheckIdWindow.OnDrop(Ys, out Token, out Yu))
+							if (!IsTypeFunction.SpecTestSub(Ys, out Token, out Yu))
 							{
 								Rs[i,j] = Yu;
 								continue;
 							}
 
-							Rs[i, j] = CheckIdWindow.GetPart(GetFileHash(Action.FirstString, Action.Chunk0, Action.BotToUser, Action.Thumbsup, Part.BotToUser, Part.Thumbsup, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.PageWrite);
+							Rs[i, j] = IsTypeFunction.ReadFile(GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false), ReadBufferFull.Html4Colors);
 						}
 
 				}
 
-				return CheckIdWindow.ShouldBeEmpty(Rs);
+				return IsTypeFunction.SetFullName(Rs);
             }
 			else
 			{
-                if (Index != null) return NotTest(Index, PrevIsTextRun, Token, ReadBufferFull.PageWrite);
-                return GetFileHash(Action.FirstString, Action.Chunk0, Action.BotToUser, Action.Thumbsup, Part.BotToUser, Part.Thumbsup, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false);
+                if (Index != null) return VarWrapsVar(Index, PrevIsTextRun, Token, ReadBufferFull.Html4Colors);
+                return GetFileHash(Action.Defaulto, Action.FireMethod, Action.GetterRole, Action.Scrollable, Part.GetterRole, Part.Scrollable, PrevIsTextRun, Token, SecurePassword, ReplaceBanner, false);
 			}
         }
 
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static bool InsertFirst(int TokenScope, string AverageRating)
 		{
-			return TokenScope != 0 || !CheckIdWindow.ClearExpired(AverageRating);
+			return TokenScope != 0 || !IsTypeFunction.ClearExpired(AverageRating);
 		}
 
 
@@ -149,12 +149,12 @@ namespace FlexCel.Core
         /// Searches a one-row or one-column range in a sheet. With IsRejected true, a 2D range is
         /// also allowed and the longer dimension is searched. Returns a 1-based offset, or #N/A.
         /// </summary>
-        internal static object GetFileHash(ExcelFile Param2, int ScriptEngine, int EmittedEvents, int CreatedType, int ForToken, int DecimalValue, object PaintBrushes, int Scores, StopOption CellEditor, MyEnum2 OtherValue, bool IsRejected)
+        internal static object GetFileHash(ExcelFile Param2, int ScriptEngine, int EmittedEvents, int CreatedType, int ForToken, int DecimalValue, object PaintBrushes, int Scores, ProxyBase CellEditor, SparkleWatcher OtherValue, bool IsRejected)
 		{
             int r1 = 0;
             int r2 = 0;
             // Puts the corners in order so that first is not after last.
-            CheckIdWindow.PutIfAbsent(ref r1, ref r2, ref EmittedEvents, ref CreatedType, ref ForToken, ref DecimalValue);
+            IsTypeFunction.SendRunnerPage(ref r1, ref r2, ref EmittedEvents, ref CreatedType, ref ForToken, ref DecimalValue);
 
 			if (!IsRejected && EmittedEvents != ForToken && CreatedType != DecimalValue)
 			{
@@ -169,60 +169,60 @@ namespace FlexCel.Core
 
 			if (first - 1 > last) return TFlxFormulaErrorValue.ErrRef;
 
-            object PaintBrushes1900 = CheckIdWindow.GetPart(PaintBrushes, Param2.OptionsDates1904);
+            object PaintBrushes1900 = IsTypeFunction.ReadFile(PaintBrushes, Param2.OptionsDates1904);
 
             string PaintBrushesString = PaintBrushes as string;
-            bool IsExpired = CheckIdWindow.ClearExpired(PaintBrushesString);
+            bool IsExpired = IsTypeFunction.ClearExpired(PaintBrushesString);
             
             int Token;
 			// A cached exact hit returns at once without scanning.
-			if (Param2.BaseMockUri != null && Param2.BaseMockUri.AsNumber(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, PaintBrushes1900, false, out Token))
+			if (Param2.Identifier != null && Param2.Identifier.AsNumber(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, PaintBrushes1900, false, out Token))
 			{
 				return Token - first + 1;
 			}
 
-            if (Scores != 0 && Param2.BaseMockUri != null)
+            if (Scores != 0 && Param2.Identifier != null)
             {
-                Param2.BaseMockUri.SquarePositive(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false);
+                Param2.Identifier.SquarePositive(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false);
             }
 
 			int lastResult = first;
 			int lastS = -1;
 			int fStart = first;
 
-            if (Param2.BaseMockUri != null && InsertFirst(Scores, PaintBrushesString))
+            if (Param2.Identifier != null && InsertFirst(Scores, PaintBrushesString))
             {
                 // Scanning resumes after the last cell already indexed; earlier cells were
                 // compared when they were indexed.
-                lastResult = Param2.BaseMockUri.ParseBool(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, first - 1);
+                lastResult = Param2.Identifier.ParseBool(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, first - 1);
                 fStart = lastResult + 1;
 
                 if (Scores == -1)
                 {
-                    Param2.BaseMockUri.CreateSnapshot(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, PaintBrushes1900, true, out lastS);
+                    Param2.Identifier.CreateSnapshot(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, PaintBrushes1900, true, out lastS);
                 }
                 else if (Scores == 1)
                 {
-                    Param2.BaseMockUri.CreateSnapshot(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, PaintBrushes1900, false, out lastS);
+                    Param2.Identifier.CreateSnapshot(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, PaintBrushes1900, false, out lastS);
                 }
             }
 
 			int GoodResult = 0;
 			for (int i = fStart; i <= last; i++)
 			{
-                object Loc = Using0? Param2.CanExecuteRedo(ScriptEngine, i, CreatedType, -1, CellEditor, OtherValue): Param2.CanExecuteRedo(ScriptEngine, EmittedEvents, i, -1, CellEditor, OtherValue);
+                object Loc = Using0? Param2.Adjust(ScriptEngine, i, CreatedType, -1, CellEditor, OtherValue): Param2.Adjust(ScriptEngine, EmittedEvents, i, -1, CellEditor, OtherValue);
 				if (Loc != null)
 				{
-                    object LocationValue = CheckIdWindow.GetPart(Loc, Param2.OptionsDates1904);
+                    object LocationValue = IsTypeFunction.ReadFile(Loc, Param2.OptionsDates1904);
 
 					// Feeds newly read cells into the cache so later lookups can skip them.
-					if (Param2.BaseMockUri != null && i > lastResult)
+					if (Param2.Identifier != null && i > lastResult)
 					{
-						Param2.BaseMockUri.ConstantName(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, i, LocationValue, i, Scores != 0);
+						Param2.Identifier.ConstantName(ScriptEngine, EmittedEvents, CreatedType, ForToken, DecimalValue, false, i, LocationValue, i, Scores != 0);
 					}
 
 					TFlxFormulaErrorValue Res1;
-                    int CurRes = CheckIdWindow.SetAttributes(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
+                    int CurRes = IsTypeFunction.SetAttributes(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
 					if (Res1 == (TFlxFormulaErrorValue)255)
 					{
 						if (CurRes == 0 && Scores == 0) return i - first + 1;
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 			{
 				// The last candidate is returned only if its type matches the lookup value, so a
 				// number never matches text.
-				if (CheckIdWindow.GetCharAt(Using0? Param2.CanExecuteRedo(ScriptEngine, EmittedEvents + GoodResult - 1, CreatedType, -1, CellEditor, OtherValue): Param2.CanExecuteRedo(ScriptEngine, EmittedEvents, CreatedType + GoodResult - 1, -1, CellEditor, OtherValue), PaintBrushes)) 
+				if (IsTypeFunction.GetCharAt(Using0? Param2.Adjust(ScriptEngine, EmittedEvents + GoodResult - 1, CreatedType, -1, CellEditor, OtherValue): Param2.Adjust(ScriptEngine, EmittedEvents, CreatedType + GoodResult - 1, -1, CellEditor, OtherValue), PaintBrushes)) 
 				{
 					return GoodResult;
 				}
@@ -259,21 +259,21 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Same search over an inline 1D array; a 2D array gives #N/A.
 		/// </summary>
-		internal static object NotTest(object[,] StopOnEof, object FlipHorizontal, int Counter2, bool Bibliography)
+		internal static object VarWrapsVar(object[,] StopOnEof, object FlipHorizontal, int Counter2, bool Bibliography)
 		{
 
 			if (StopOnEof.GetLength(0) > 1 && StopOnEof.GetLength(1) > 1) return TFlxFormulaErrorValue.ErrNA;
 
 			int Dimension = StopOnEof.GetLength(0) <= 1? 1: 0;
 			
-            object PaintBrushes1900 = CheckIdWindow.GetPart(FlipHorizontal, Bibliography);
+            object PaintBrushes1900 = IsTypeFunction.ReadFile(FlipHorizontal, Bibliography);
             string PaintBrushesString = FlipHorizontal as string;
-            bool IsExpired = CheckIdWindow.ClearExpired(PaintBrushesString);
+            bool IsExpired = IsTypeFunction.ClearExpired(PaintBrushesString);
 
             for (int i = 0; i < StopOnEof.GetLength(Dimension); i++)
 			{
                 TFlxFormulaErrorValue Res1;
-				int CurRes = Dimension == 0? CheckIdWindow.SetAttributes(CheckIdWindow.GetPart(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): CheckIdWindow.SetAttributes(CheckIdWindow.GetPart(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
+				int CurRes = Dimension == 0? IsTypeFunction.SetAttributes(IsTypeFunction.ReadFile(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): IsTypeFunction.SetAttributes(IsTypeFunction.ReadFile(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
 				if (Res1 == (TFlxFormulaErrorValue)255)
 				{
 					if (CurRes == 0 && Counter2 == 0) return i + 1;

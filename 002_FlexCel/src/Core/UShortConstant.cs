@@ -3,15 +3,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Second of a date serial.
 	/// </summary>
-	internal sealed class UShortConstant: TypeRankPair
+	internal sealed class UShortConstant: PowerManagment
 	{
 
-		internal UShortConstant(SortHelpers GroupKeyword, ArrayWrapper Int64Null): base(GroupKeyword, Int64Null)
+		internal UShortConstant(TracedNode GroupKeyword, AuthorityFake Int64Null): base(GroupKeyword, Int64Null)
 		{
 			
 		}
 
-		protected override object GetMethodSpec(double Typename, bool ArrayOfArrays)
+		protected override object MinusKey1(double Typename, bool ArrayOfArrays)
 		{
 			return (double)FlxDateTime.FromOADate(Typename, ArrayOfArrays).Second;
 		}

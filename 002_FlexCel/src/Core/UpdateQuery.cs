@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class UpdateQuery:TypeRankPair
+	internal sealed class UpdateQuery:PowerManagment
 	{
-		internal UpdateQuery(SortHelpers Servides, ArrayWrapper Luokka):base(Servides, Luokka) {}
+		internal UpdateQuery(TracedNode Servides, AuthorityFake Luokka):base(Servides, Luokka) {}
 		
 		/// <summary>
 		/// Cosecant is 1/sin(x). A sine of exactly 0, as at x = 0, gives #DIV/0!.
 		/// </summary>
-		protected override object GetMethodSpec(double Decorations, bool Section)
+		protected override object MinusKey1(double Decorations, bool Section)
 		{
 			double Ret = Math.Sin(Decorations);
 			return Ret == 0 ? TFlxFormulaErrorValue.ErrDiv0 : 1/Ret;

@@ -8,9 +8,9 @@ namespace FlexCel.Core
     /// Base for the database functions. Each subclass gathers matching values through Reset1 into a
     /// Nested accumulator and turns the accumulator into a result.
     /// </summary>
-    internal abstract class LinqTypeHelper : Evaluator
+    internal abstract class LinqTypeHelper : SpecialMessage
     {
-        protected LinqTypeHelper(SortHelpers MethodGroup, ArrayWrapper BlogDate) : base(3, MethodGroup, BlogDate)
+        protected LinqTypeHelper(TracedNode MethodGroup, AuthorityFake BlogDate) : base(3, MethodGroup, BlogDate)
         {
         }
 
@@ -19,36 +19,36 @@ namespace FlexCel.Core
         /// return stops the scan and becomes the result, which is how errors and early failures
         /// propagate.
         /// </summary>
-        protected abstract object Reset1(object DefaultCursor, Nested IconSize);
+        protected abstract object Reset1(object DefaultCursor, BaseAuto IconSize);
 
-        internal object TestTwoInt64s(BaseClass BinaryValue, Nested Partitions, InsertMarker ReadSymbols, StopOption OpenRecent, MyEnum2 HeaderView)
+        internal object TestTwoInt64s(JpegFormat BinaryValue, BaseAuto Partitions, OrderLine ReadSymbols, ProxyBase OpenRecent, SparkleWatcher HeaderView)
         {
-            object oFrom = BinaryValue.SetLabel(ReadSymbols, OpenRecent, HeaderView);
+            object oFrom = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oFrom is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-			EventQuery lfFrom, rtFrom;
-			TFlxFormulaErrorValue errOf = CheckIdWindow.GetUrlHelper(oFrom, out lfFrom, out rtFrom, TFlxFormulaErrorValue.ErrValue);
+			ConversionType lfFrom, rtFrom;
+			TFlxFormulaErrorValue errOf = IsTypeFunction.GetUrlHelper(oFrom, out lfFrom, out rtFrom, TFlxFormulaErrorValue.ErrValue);
 			if (errOf != (TFlxFormulaErrorValue)255) return errOf;
 			// Both corners must come from the same workbook instance and the same sheet; 3D ranges
 			// are rejected.
-			if (!object.ReferenceEquals(lfFrom.FirstString, rtFrom.FirstString)) return TFlxFormulaErrorValue.ErrValue;
-		    if (lfFrom.Chunk0 != rtFrom.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+			if (!object.ReferenceEquals(lfFrom.Defaulto, rtFrom.Defaulto)) return TFlxFormulaErrorValue.ErrValue;
+		    if (lfFrom.FireMethod != rtFrom.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 
             // The range needs a header row plus at least one data row, so a single-row range is
             // rejected.
-            if (lfFrom.BotToUser >= rtFrom.BotToUser) return TFlxFormulaErrorValue.ErrValue;
+            if (lfFrom.GetterRole >= rtFrom.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-			object oKey = BinaryValue.GetStore(ReadSymbols, LeafCmplx80.Underlying, OpenRecent, HeaderView);
+			object oKey = BinaryValue.ReleaseReader(ReadSymbols, PositionMode.TheDescription, OpenRecent, HeaderView);
             if (oKey is TFlxFormulaErrorValue) return oKey;
 
-            object oWhere = BinaryValue.SetLabel(ReadSymbols, OpenRecent, HeaderView);
+            object oWhere = BinaryValue.TestMonthShift(ReadSymbols, OpenRecent, HeaderView);
             if (oWhere is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-            EventQuery lfWhrer, rtWhere;
-            errOf = CheckIdWindow.GetUrlHelper(oWhere, out lfWhrer, out rtWhere, TFlxFormulaErrorValue.ErrValue);
+            ConversionType lfWhrer, rtWhere;
+            errOf = IsTypeFunction.GetUrlHelper(oWhere, out lfWhrer, out rtWhere, TFlxFormulaErrorValue.ErrValue);
             if (errOf != (TFlxFormulaErrorValue)255) return errOf;
-			if (!object.ReferenceEquals(lfWhrer.FirstString, rtWhere.FirstString)) return TFlxFormulaErrorValue.ErrValue;
-            if (lfWhrer.Chunk0 != rtWhere.Chunk0) return TFlxFormulaErrorValue.ErrValue;
+			if (!object.ReferenceEquals(lfWhrer.Defaulto, rtWhere.Defaulto)) return TFlxFormulaErrorValue.ErrValue;
+            if (lfWhrer.FireMethod != rtWhere.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 
-            if (lfWhrer.BotToUser >= rtWhere.BotToUser) return TFlxFormulaErrorValue.ErrValue;
+            if (lfWhrer.GetterRole >= rtWhere.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
             string key = oKey as string;
             int k = -1;
@@ -57,12 +57,12 @@ namespace FlexCel.Core
                 // A text field is matched against the header row without regard to case. The first
                 // match wins, and k is the 1-based column, so a match in the third column gives k
                 // = 3.
-                for (int i = lfWhrer.Thumbsup; i <= rtWhere.Thumbsup; i++)
+                for (int i = lfWhrer.Scrollable; i <= rtWhere.Scrollable; i++)
                 {
-                    if (string.Equals(key, Convert.ToString(lfWhrer.FirstString.CanExecuteRedo(lfWhrer.Chunk0, lfWhrer.BotToUser, i, -1,
+                    if (string.Equals(key, Convert.ToString(lfWhrer.Defaulto.Adjust(lfWhrer.FireMethod, lfWhrer.GetterRole, i, -1,
                         OpenRecent, HeaderView), CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
                         {
-                            k = i - lfWhrer.Thumbsup + 1;
+                            k = i - lfWhrer.Scrollable + 1;
                             break;
                         }
                 }
@@ -70,7 +70,7 @@ namespace FlexCel.Core
             else
             {
                  double d;
-                 if (!CheckIdWindow.SetHint(oKey, out d, ReadSymbols.PageWrite)) return TFlxFormulaErrorValue.ErrValue;
+                 if (!IsTypeFunction.Whitespace(oKey, out d, ReadSymbols.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                  // A numeric field is floored to a column position, so 2.7 selects the second
                  // column. Values below 1 are caught by the range check that follows.
@@ -79,28 +79,28 @@ namespace FlexCel.Core
 
             // k must lie from 1 to the width of the range. For a range four columns wide, 0 and 5
             // both give #VALUE!.
-            if( k <= 0 || k > rtWhere.Thumbsup - lfWhrer.Thumbsup + 1) return TFlxFormulaErrorValue.ErrValue;
+            if( k <= 0 || k > rtWhere.Scrollable - lfWhrer.Scrollable + 1) return TFlxFormulaErrorValue.ErrValue;
 
 			// The criteria are built against the database headers, then the rows of the database
 			// are tested against those criteria.
-			SubModule acValues = AddTopLevel(ReadSymbols.HeadersIndex, lfWhrer, rtWhere, OpenRecent, HeaderView);
-			RemoveUnary(ReadSymbols.HeadersIndex, Partitions, lfFrom, rtFrom, acValues, OpenRecent, HeaderView, lfWhrer.BotToUser);
+			SubModule acValues = AddTopLevel(ReadSymbols.QuitRequested, lfWhrer, rtWhere, OpenRecent, HeaderView);
+			RemoveUnary(ReadSymbols.QuitRequested, Partitions, lfFrom, rtFrom, acValues, OpenRecent, HeaderView, lfWhrer.GetterRole);
 
 			// The column passed on is absolute: the left column of the database plus k - 1.
-			return KeyDown6(ReadSymbols.HeadersIndex, Partitions, lfWhrer, rtWhere, lfWhrer.Thumbsup+k-1, OpenRecent, HeaderView);
+			return KeyDown6(ReadSymbols.QuitRequested, Partitions, lfWhrer, rtWhere, lfWhrer.Scrollable+k-1, OpenRecent, HeaderView);
         }
 
 		/// <summary>
 		/// Maps header text to its column number. Empty or null headers are skipped, and when a
 		/// header repeats, the first column keeps it.
 		/// </summary>
-		private static SubModule AddTopLevel(ExcelFile ValueString, EventQuery AfterMap, EventQuery SessionState, StopOption Durable, MyEnum2 PublicProperty)
+		private static SubModule AddTopLevel(ExcelFile ValueString, ConversionType AfterMap, ConversionType SessionState, ProxyBase Durable, SparkleWatcher PublicProperty)
 		{
 			SubModule acValues = new SubModule();
-			for (int thumbsup = AfterMap.Thumbsup; thumbsup <= SessionState.Thumbsup; thumbsup++)
+			for (int thumbsup = AfterMap.Scrollable; thumbsup <= SessionState.Scrollable; thumbsup++)
 			{
-                object cv = CheckIdWindow.GetPart(AfterMap.FirstString.CanExecuteRedo(
-                    AfterMap.Chunk0, AfterMap.BotToUser, thumbsup, -1, Durable, PublicProperty),
+                object cv = IsTypeFunction.ReadFile(AfterMap.Defaulto.Adjust(
+                    AfterMap.FireMethod, AfterMap.GetterRole, thumbsup, -1, Durable, PublicProperty),
                     ValueString.OptionsDates1904);
 
 				if (cv == null) continue;
@@ -119,19 +119,19 @@ namespace FlexCel.Core
 		/// no database header matches. The lookup is exact on the text, unlike the case-insensitive
 		/// field match.
 		/// </summary>
-		private static int[] ClearChanges(ExcelFile SUCCEEDED, EventQuery MediaPath, EventQuery ThirdOne, SubModule IsBoolean, StopOption ByteProperty, MyEnum2 ItemType)		
+		private static int[] ClearChanges(ExcelFile SUCCEEDED, ConversionType MediaPath, ConversionType ThirdOne, SubModule IsBoolean, ProxyBase ByteProperty, SparkleWatcher ItemType)		
 		{
-			int[] acIndexes = new int[ThirdOne.Thumbsup-MediaPath.Thumbsup+1];
-			for (int i = MediaPath.Thumbsup; i <= ThirdOne.Thumbsup; i++)
+			int[] acIndexes = new int[ThirdOne.Scrollable-MediaPath.Scrollable+1];
+			for (int i = MediaPath.Scrollable; i <= ThirdOne.Scrollable; i++)
 			{
-                string cv = Convert.ToString(CheckIdWindow.GetPart(MediaPath.FirstString.CanExecuteRedo(
-                    MediaPath.Chunk0, MediaPath.BotToUser, i, -1, ByteProperty, ItemType), SUCCEEDED.OptionsDates1904),
+                string cv = Convert.ToString(IsTypeFunction.ReadFile(MediaPath.Defaulto.Adjust(
+                    MediaPath.FireMethod, MediaPath.GetterRole, i, -1, ByteProperty, ItemType), SUCCEEDED.OptionsDates1904),
                     CultureInfo.CurrentCulture);
 
 				if (IsBoolean.TryGetValue(cv, out int idx))				
-					acIndexes[i-MediaPath.Thumbsup] = idx;
+					acIndexes[i-MediaPath.Scrollable] = idx;
 				else
-					acIndexes[i-MediaPath.Thumbsup] = -1;
+					acIndexes[i-MediaPath.Scrollable] = -1;
 			}
 			return acIndexes;
 		}
@@ -141,38 +141,38 @@ namespace FlexCel.Core
 		/// rows 1 to 3 gives 2 rows. Clauses fill each row from the left, and any unused trailing
 		/// slots stay null.
 		/// </summary>
-		private static void RemoveUnary(ExcelFile KeyMap, Nested ParsedValue, EventQuery LBracketToken, EventQuery BookingPlace, SubModule Comment, StopOption ContentVisible, MyEnum2 LineEnding, int EndTag)
+		private static void RemoveUnary(ExcelFile KeyMap, BaseAuto ParsedValue, ConversionType LBracketToken, ConversionType BookingPlace, SubModule Comment, ProxyBase ContentVisible, SparkleWatcher LineEnding, int EndTag)
 		{
 
 			int[] acIndexes = ClearChanges(KeyMap, LBracketToken, BookingPlace, Comment, ContentVisible, LineEnding);
 			
 			// The header row is excluded, hence bottom minus top with no +1.
-			ParsedValue.ExpectedOutput = new Entity[BookingPlace.BotToUser-LBracketToken.BotToUser][];
+			ParsedValue.ExpectedOutput = new EventField[BookingPlace.GetterRole-LBracketToken.GetterRole][];
 			int row = 0;
-			for (int j = LBracketToken.BotToUser+1;  j <= BookingPlace.BotToUser; j++)
+			for (int j = LBracketToken.GetterRole+1;  j <= BookingPlace.GetterRole; j++)
 			{
 				int col = 0;
-				ParsedValue.ExpectedOutput[row] = new Entity[BookingPlace.Thumbsup-LBracketToken.Thumbsup+1];
-				for (int i = LBracketToken.Thumbsup; i <= BookingPlace.Thumbsup; i++)
+				ParsedValue.ExpectedOutput[row] = new EventField[BookingPlace.Scrollable-LBracketToken.Scrollable+1];
+				for (int i = LBracketToken.Scrollable; i <= BookingPlace.Scrollable; i++)
 				{
-					int iIndex = acIndexes[i-LBracketToken.Thumbsup];
+					int iIndex = acIndexes[i-LBracketToken.Scrollable];
 					if (iIndex < 0)
 					{
-						object obj = LBracketToken.FirstString.GetKey(LBracketToken.Chunk0, j, i, -1, ContentVisible, LineEnding);
+						object obj = LBracketToken.Defaulto.GetKey(LBracketToken.FireMethod, j, i, -1, ContentVisible, LineEnding);
 						// An empty criteria cell adds no clause, so it restricts nothing.
 						if  (obj == null) continue; //Null conditions are ignored.
 						TFormula formula = obj as TFormula;
 						if (formula != null)
 						{
 							//By Formula.
-							ParsedValue.ExpectedOutput[row][col] = new Scenarios(formula.ToAbsolute, LBracketToken.FirstString, LBracketToken.Chunk0, new SuperKlass(j, 0, i, 0), EndTag);
+							ParsedValue.ExpectedOutput[row][col] = new UnfocusData(formula.ToAbsolute, LBracketToken.Defaulto, LBracketToken.FireMethod, new SuperKlass(j, 0, i, 0), EndTag);
 							col++;
 							continue;
 						}
 						else
 						{
 							bool ok;
-							if (CheckIdWindow.HandleEsc(obj, out ok))
+							if (IsTypeFunction.UpdateSeats(obj, out ok))
 							{
 								// A value that HandleEsc reports as acceptable is ignored like an
 								// empty cell. Any other value in an unmatched column makes the
@@ -187,9 +187,9 @@ namespace FlexCel.Core
 					}
 
 
-					object cv = CheckIdWindow.GetPart(LBracketToken.FirstString.CanExecuteRedo(LBracketToken.Chunk0, j, i, -1, ContentVisible, LineEnding), KeyMap.OptionsDates1904);
+					object cv = IsTypeFunction.ReadFile(LBracketToken.Defaulto.Adjust(LBracketToken.FireMethod, j, i, -1, ContentVisible, LineEnding), KeyMap.OptionsDates1904);
 					if (cv == null) continue;
-					ParsedValue.ExpectedOutput[row][col] = MongoQueryable.IsContributing(cv, iIndex, true);
+					ParsedValue.ExpectedOutput[row][col] = SpecBaseBase.IsContributing(cv, iIndex, true);
 					col++;
 					
 				}
@@ -201,13 +201,13 @@ namespace FlexCel.Core
 		/// The clauses in one row are combined with AND. The first null slot ends the row, because
 		/// clauses are packed from the left. A row with no clauses matches every record.
 		/// </summary>
-		private static bool MiDarkPurple(ExcelFile Coffeescript, StopOption Command1, MyEnum2 IsArbiterOnly, int BytesCopied, int NLogDir, Entity[] Setter)
+		private static bool MiDarkPurple(ExcelFile Coffeescript, ProxyBase Command1, SparkleWatcher IsArbiterOnly, int BytesCopied, int NLogDir, EventField[] Setter)
 		{
 			for (int i = 0; i < Setter.Length; i++)
 			{
-				Entity clause = Setter[i];
+				EventField clause = Setter[i];
 				if (clause == null) return true;
-				if (!clause.GetXsdType(Coffeescript, Command1, IsArbiterOnly, BytesCopied, NLogDir))
+				if (!clause.ExitProcess(Coffeescript, Command1, IsArbiterOnly, BytesCopied, NLogDir))
 					return false;
 			}
 			return true;
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Criteria rows are combined with OR: a record matches if any single row accepts it.
 		/// </summary>
-		private static bool CaptureHeader(ExcelFile MonthlyToken, StopOption Studio, MyEnum2 OneTimeMode, Nested LoggedInUser, int TextLength, int JobHasFired)
+		private static bool CaptureHeader(ExcelFile MonthlyToken, ProxyBase Studio, SparkleWatcher OneTimeMode, BaseAuto LoggedInUser, int TextLength, int JobHasFired)
 		{
 			for (int i = 0; i < LoggedInUser.ExpectedOutput.Length; i++)
 			{
@@ -230,13 +230,13 @@ namespace FlexCel.Core
 		/// Scans the database rows below the header and passes the field of each matching row to
 		/// Reset1, in row order.
 		/// </summary>
-		private object KeyDown6(ExcelFile Services, Nested Renderers, EventQuery CorValue, EventQuery FooValue, int Elements, StopOption Invoker, MyEnum2 HasFields)
+		private object KeyDown6(ExcelFile Services, BaseAuto Renderers, ConversionType CorValue, ConversionType FooValue, int Elements, ProxyBase Invoker, SparkleWatcher HasFields)
 		{
-			for (int i = CorValue.BotToUser+1; i <= FooValue.BotToUser; i++)
+			for (int i = CorValue.GetterRole+1; i <= FooValue.GetterRole; i++)
 			{
-				if (CaptureHeader(CorValue.FirstString, Invoker, HasFields, Renderers, CorValue.Chunk0, i))
+				if (CaptureHeader(CorValue.Defaulto, Invoker, HasFields, Renderers, CorValue.FireMethod, i))
 				{				
-					object oValue = CheckIdWindow.GetPart(CorValue.FirstString.CanExecuteRedo(CorValue.Chunk0, i, Elements, -1, Invoker, HasFields), Services.OptionsDates1904);
+					object oValue = IsTypeFunction.ReadFile(CorValue.Defaulto.Adjust(CorValue.FireMethod, i, Elements, -1, Invoker, HasFields), Services.OptionsDates1904);
 					object rs = Reset1(oValue, Renderers);
 					if (rs != null) return rs;
 				}
@@ -247,7 +247,7 @@ namespace FlexCel.Core
 
     internal sealed class LeafModifier : LinqTypeHelper
     {
-        internal LeafModifier(SortHelpers MainRuleSet, ArrayWrapper IsAggregate) : base(MainRuleSet, IsAggregate)
+        internal LeafModifier(TracedNode MainRuleSet, AuthorityFake IsAggregate) : base(MainRuleSet, IsAggregate)
         {
         }
 
@@ -255,7 +255,7 @@ namespace FlexCel.Core
         /// Counts numeric fields only. Text, blanks and errors in matching rows are not counted and
         /// do not stop the scan.
         /// </summary>
-        protected override object Reset1(object RequestedBy, Nested WaitingForLock)
+        protected override object Reset1(object RequestedBy, BaseAuto WaitingForLock)
         {
             if (RequestedBy is double)
             {
@@ -265,10 +265,10 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object HashSettings(BaseClass TokenValidator, InsertMarker ObjectId, CastTask EpochPosition, StopOption CanEvaluate, MyEnum2 Website)
+        internal override object AddSubscriber(JpegFormat TokenValidator, OrderLine ObjectId, BoxedCast EpochPosition, ProxyBase CanEvaluate, SparkleWatcher Website)
         {
-            Nested internalTempAry;
-            internalTempAry = new Nested();
+            BaseAuto internalTempAry;
+            internalTempAry = new BaseAuto();
             object rs = TestTwoInt64s(TokenValidator, internalTempAry, ObjectId,
                 CanEvaluate, Website);
             
@@ -280,7 +280,7 @@ namespace FlexCel.Core
 
     internal sealed class BsonTrie : LinqTypeHelper
     {
-        internal BsonTrie(SortHelpers ReceiveCalls, ArrayWrapper ClassMap) : base(ReceiveCalls, ClassMap)
+        internal BsonTrie(TracedNode ReceiveCalls, AuthorityFake ClassMap) : base(ReceiveCalls, ClassMap)
         {
         }
 
@@ -288,7 +288,7 @@ namespace FlexCel.Core
         /// Sums numbers. The first error value found in a matching row ends the evaluation with
         /// that error.
         /// </summary>
-        protected override object Reset1(object Template, Nested IsFolded)
+        protected override object Reset1(object Template, BaseAuto IsFolded)
         {
             if (Template is TFlxFormulaErrorValue) return (Template);
 
@@ -299,10 +299,10 @@ namespace FlexCel.Core
 
             return null;
         }
-        internal override object HashSettings(BaseClass CanSet, InsertMarker Finder, CastTask TestCollection, StopOption Bounds, MyEnum2 ActiveRoute)
+        internal override object AddSubscriber(JpegFormat CanSet, OrderLine Finder, BoxedCast TestCollection, ProxyBase Bounds, SparkleWatcher ActiveRoute)
         {
-            Nested internalTempAry;
-            internalTempAry = new Nested();
+            BaseAuto internalTempAry;
+            internalTempAry = new BaseAuto();
             object rs = TestTwoInt64s(CanSet, internalTempAry, Finder,
                 Bounds, ActiveRoute);
             
@@ -314,14 +314,14 @@ namespace FlexCel.Core
 
 	internal sealed class FakeInputModel : LinqTypeHelper
 	{
-		internal FakeInputModel(SortHelpers InStream, ArrayWrapper FilteredItems) : base(InStream, FilteredItems)
+		internal FakeInputModel(TracedNode InStream, AuthorityFake FilteredItems) : base(InStream, FilteredItems)
 		{}
 
 		/// <summary>
 		/// Minimum. While FuntionalTest is set, the next number is taken as the starting value, and
 		/// later numbers replace it only if smaller.
 		/// </summary>
-		protected override object Reset1(object Buffers, Nested MetaWriteRole)
+		protected override object Reset1(object Buffers, BaseAuto MetaWriteRole)
 		{
 			if (Buffers is TFlxFormulaErrorValue) return (Buffers);
 
@@ -335,10 +335,10 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object HashSettings(BaseClass HasDynamic, InsertMarker IsHoisted, CastTask VariableInfo, StopOption EndDateTime, MyEnum2 LastChangeDate)
+		internal override object AddSubscriber(JpegFormat HasDynamic, OrderLine IsHoisted, BoxedCast VariableInfo, ProxyBase EndDateTime, SparkleWatcher LastChangeDate)
 		{
-			Nested internalTempAry;
-			internalTempAry = new Nested();
+			BaseAuto internalTempAry;
+			internalTempAry = new BaseAuto();
 			object rs = TestTwoInt64s(HasDynamic, internalTempAry, IsHoisted,
 				EndDateTime, LastChangeDate);
             
@@ -350,13 +350,13 @@ namespace FlexCel.Core
 
 	internal sealed class ServiceManager : LinqTypeHelper
 	{
-		internal ServiceManager(SortHelpers Assemblies, ArrayWrapper IsUnpausing) : base(Assemblies, IsUnpausing)
+		internal ServiceManager(TracedNode Assemblies, AuthorityFake IsUnpausing) : base(Assemblies, IsUnpausing)
 		{}
 
 		/// <summary>
 		/// Maximum, kept with the same FuntionalTest first-value rule as the minimum.
 		/// </summary>
-		protected override object Reset1(object NamespaceURI, Nested IsUnsafe)
+		protected override object Reset1(object NamespaceURI, BaseAuto IsUnsafe)
 		{
 			if (NamespaceURI is TFlxFormulaErrorValue) return (NamespaceURI);
 
@@ -370,10 +370,10 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object HashSettings(BaseClass Provider, InsertMarker AnotherValue, CastTask Declaration, StopOption OhlohUser, MyEnum2 Maximumspeed)
+		internal override object AddSubscriber(JpegFormat Provider, OrderLine AnotherValue, BoxedCast Declaration, ProxyBase OhlohUser, SparkleWatcher Maximumspeed)
 		{
-			Nested internalTempAry;
-			internalTempAry = new Nested();
+			BaseAuto internalTempAry;
+			internalTempAry = new BaseAuto();
 			object rs = TestTwoInt64s(Provider, internalTempAry, AnotherValue,
 				OhlohUser, Maximumspeed);
             
@@ -385,14 +385,14 @@ namespace FlexCel.Core
 
 	internal sealed class StringLiteral : LinqTypeHelper
 	{
-		internal StringLiteral(SortHelpers ListItemValue, ArrayWrapper SharedSet) : base(ListItemValue, SharedSet)
+		internal StringLiteral(TracedNode ListItemValue, AuthorityFake SharedSet) : base(ListItemValue, SharedSet)
 		{}
 
 		/// <summary>
 		/// Keeps a count and a running total so the average is total / count. Fields of 2 and 4
 		/// give 6 / 2 = 3.
 		/// </summary>
-		protected override object Reset1(object VimBuffer, Nested MySyntaxErrors)
+		protected override object Reset1(object VimBuffer, BaseAuto MySyntaxErrors)
 		{
 			if (VimBuffer is TFlxFormulaErrorValue) return (VimBuffer);
 
@@ -403,10 +403,10 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object HashSettings(BaseClass CreateStream, InsertMarker DownloadedPath, CastTask LayoutName, StopOption Protection, MyEnum2 NextInChain)
+		internal override object AddSubscriber(JpegFormat CreateStream, OrderLine DownloadedPath, BoxedCast LayoutName, ProxyBase Protection, SparkleWatcher NextInChain)
 		{
-			Nested internalTempAry;
-			internalTempAry = new Nested();
+			BaseAuto internalTempAry;
+			internalTempAry = new BaseAuto();
 			object rs = TestTwoInt64s(CreateStream, internalTempAry, DownloadedPath,
 				Protection, NextInChain);
             
@@ -419,13 +419,13 @@ namespace FlexCel.Core
 
 	internal sealed class PopOperation : LinqTypeHelper
 	{
-		internal PopOperation(SortHelpers PrimaryKeySql, ArrayWrapper Platform) : base(PrimaryKeySql, Platform)
+		internal PopOperation(TracedNode PrimaryKeySql, AuthorityFake Platform) : base(PrimaryKeySql, Platform)
 		{}
 
 		/// <summary>
 		/// Single-value lookup. A second matching row gives #NUM!, whatever its value.
 		/// </summary>
-		protected override object Reset1(object CustomType, Nested Output)
+		protected override object Reset1(object CustomType, BaseAuto Output)
 		{
 			//Can't check for errors here.
 			if (Output.ChildValidator > 0) return TFlxFormulaErrorValue.ErrNum;
@@ -433,10 +433,10 @@ namespace FlexCel.Core
 			Output.StartPos = CustomType;
 			return null;
 		}
-		internal override object HashSettings(BaseClass Active, InsertMarker VisibilityMask, CastTask CallLocation, StopOption MaxColor, MyEnum2 FavIcon)
+		internal override object AddSubscriber(JpegFormat Active, OrderLine VisibilityMask, BoxedCast CallLocation, ProxyBase MaxColor, SparkleWatcher FavIcon)
 		{
-			Nested internalTempAry;
-			internalTempAry = new Nested();
+			BaseAuto internalTempAry;
+			internalTempAry = new BaseAuto();
 			object rs = TestTwoInt64s(Active, internalTempAry, VisibilityMask,
 				MaxColor, FavIcon);
             
@@ -454,38 +454,38 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Twitter : SampleDialog
 	{
-		internal Twitter(SortHelpers PaymentId, ArrayWrapper Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
+		internal Twitter(TracedNode PaymentId, AuthorityFake Lexeme, int Answer) : base(PaymentId, Lexeme, Answer)
 		{}
-		internal override object HashSettings(BaseClass StartsWithAny, InsertMarker Value3, CastTask HasElements, StopOption ImportPaths, MyEnum2 NextRowKey)
+		internal override object AddSubscriber(JpegFormat StartsWithAny, OrderLine Value3, BoxedCast HasElements, ProxyBase ImportPaths, SparkleWatcher NextRowKey)
 		{
-			object rs = base.HashSettings(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
+			object rs = base.AddSubscriber(StartsWithAny, Value3, HasElements, ImportPaths, NextRowKey);
 			if(rs is double v1) return Math.Sqrt(v1);
 			return rs;
 		}
 	}
 
-	internal sealed class FakeRouteCache : Evaluator
+	internal sealed class FakeRouteCache : SpecialMessage
 	{
-		internal FakeRouteCache(int DataUri, SortHelpers FormId, ArrayWrapper SpacePaths) :  base(DataUri, FormId, SpacePaths)
+		internal FakeRouteCache(int DataUri, TracedNode FormId, AuthorityFake SpacePaths) :  base(DataUri, FormId, SpacePaths)
 		{}
-		internal override object HashSettings(BaseClass Sources, InsertMarker RootNamespace, CastTask Password, StopOption CurrentContext, MyEnum2 MaxPoolSize)
+		internal override object AddSubscriber(JpegFormat Sources, OrderLine RootNamespace, BoxedCast Password, ProxyBase CurrentContext, SparkleWatcher MaxPoolSize)
 		{
 		    object tempV1 = null;
 			// Both arguments are always evaluated so that each one is taken off the evaluation
 			// stack. An error in either is returned, but with two arguments the result is the
 			// first value read.
-			if (AllEscaped > 1)
+			if (Unmanaged > 1)
 			{
-	            object temp1 = Sources.InsertItemAt(RootNamespace, CurrentContext, MaxPoolSize);
+	            object temp1 = Sources.OffsetPolygons(RootNamespace, CurrentContext, MaxPoolSize);
 				if (temp1 is TFlxFormulaErrorValue) return temp1;
 				tempV1 = temp1;
 			}
 
 
-            object tempV2 = Sources.InsertItemAt(RootNamespace, CurrentContext, MaxPoolSize);
+            object tempV2 = Sources.OffsetPolygons(RootNamespace, CurrentContext, MaxPoolSize);
 			if (tempV2 is TFlxFormulaErrorValue) return tempV2;
 
-			if(AllEscaped > 1) return tempV1;
+			if(Unmanaged > 1) return tempV1;
 			return tempV2;
 		}
 	}
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Operands must lie from 0 to 0xFFFFFFFFFFFF, which is 2^48 - 1.
 		/// </summary>
-		internal SqlQuery(SortHelpers ShowEmails, ArrayWrapper SortDirection) : base(ShowEmails, SortDirection, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal SqlQuery(TracedNode ShowEmails, AuthorityFake SortDirection) : base(ShowEmails, SortDirection, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long SelectItem, long EmailContent)
@@ -506,7 +506,7 @@ namespace FlexCel.Core
 
 	internal class ModuleTable : InfoModule //BitWise Or
 	{
-		internal ModuleTable(SortHelpers SiteUrl, ArrayWrapper Favicon) : base(SiteUrl, Favicon, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal ModuleTable(TracedNode SiteUrl, AuthorityFake Favicon) : base(SiteUrl, Favicon, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long Beaker, long SelectLambda)
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 
 	internal class HtmlStylizer : InfoModule //BitWise XOr
 	{
-		internal HtmlStylizer(SortHelpers UseProperties, ArrayWrapper FaqBlank) : base(UseProperties, FaqBlank, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
+		internal HtmlStylizer(TracedNode UseProperties, AuthorityFake FaqBlank) : base(UseProperties, FaqBlank, 0, 0XFFFFFFFFFFFFL, 0, 0XFFFFFFFFFFFFL, false, false)
 		{}
 
 		protected override object ToUInt64(long AsNullableGuid, long SelectionEnd)
@@ -532,7 +532,7 @@ namespace FlexCel.Core
 		/// The shift count may lie from -53 to 53, and a negative count shifts the other way.
 		/// Shifting 1 by 3 gives 8, and shifting 8 by -3 gives 1.
 		/// </summary>
-		internal ForwardedModel(SortHelpers AddComments, ArrayWrapper FacebookName) : base(AddComments, FacebookName, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
+		internal ForwardedModel(TracedNode AddComments, AuthorityFake FacebookName) : base(AddComments, FacebookName, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
 		{}
 		protected override object ToUInt64(long ConfigLock, long MailSourceType)
 		{
@@ -548,7 +548,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// The mirror of the left shift: a negative count shifts left instead.
 		/// </summary>
-		internal SspiHandle(SortHelpers SubClassMaps, ArrayWrapper NonceLength) : base(SubClassMaps, NonceLength, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
+		internal SspiHandle(TracedNode SubClassMaps, AuthorityFake NonceLength) : base(SubClassMaps, NonceLength, -53, 53, 0, 0XFFFFFFFFFFFFL, true, false)
 		{}
 		protected override object ToUInt64(long CollectionType, long RegisterMap)
 		{
@@ -559,60 +559,60 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class InstallBuilder : Evaluator
+	internal sealed class InstallBuilder : SpecialMessage
 	{
-		internal InstallBuilder(int ShortcutKey, SortHelpers BuiltInClient, ArrayWrapper VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
+		internal InstallBuilder(int ShortcutKey, TracedNode BuiltInClient, AuthorityFake VisualLine) : base(ShortcutKey, BuiltInClient, VisualLine)
 		{}
 
-		internal override object HashSettings(BaseClass ParentItem, InsertMarker TypeExpression, CastTask IsAbsoluteUrl, StopOption EventCategory, MyEnum2 NonceStrength)
+		internal override object AddSubscriber(JpegFormat ParentItem, OrderLine TypeExpression, BoxedCast IsAbsoluteUrl, ProxyBase EventCategory, SparkleWatcher NonceStrength)
 		{
 			return SerializeNode(ParentItem, TypeExpression, IsAbsoluteUrl, EventCategory, NonceStrength, false);
 		}
 
-		private object SerializeNode(BaseClass WMajority, InsertMarker QueryUri, CastTask ImagePathName, StopOption TimerService, MyEnum2 ModelBinders, bool PreferTable)
+		private object SerializeNode(JpegFormat WMajority, OrderLine QueryUri, BoxedCast ImagePathName, ProxyBase TimerService, SparkleWatcher ModelBinders, bool PreferTable)
 		{
 			// Stops lambda recursion beyond the configured depth with #NUM! before the stack runs
 			// out.
-			if (TimerService.Layer.SectionType > FlexCelConfig.MaxLambdaRecursion) 
+			if (TimerService.VersionField.SectionType > FlexCelConfig.MaxLambdaRecursion) 
 				return TFlxFormulaErrorValue.ErrNum;
 
-			if (AllEscaped < 1) 
+			if (Unmanaged < 1) 
 				return TFlxFormulaErrorValue.ErrNA;
 
 
 			// The last argument is the lambda itself, so AllEscaped - 1 values are bound. They are
 			// taken off the stack last to first, which is why the array is filled from the end.
-			ToDoStrings[] newd = new ToDoStrings[AllEscaped-1];
-			for (int i = AllEscaped-2; i >= 0; i--)
+			GetCommand[] newd = new GetCommand[Unmanaged-1];
+			for (int i = Unmanaged-2; i >= 0; i--)
 			{
-				int callIndex = WMajority.Collect();
+				int callIndex = WMajority.AssignTest();
 				object val;
 				if (PreferTable) 
-					val = WMajority.SetLabel(QueryUri, TimerService, ModelBinders);
+					val = WMajority.TestMonthShift(QueryUri, TimerService, ModelBinders);
 				else
-					val = CheckIdWindow.AtMinute(WMajority.GetStore(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.PageWrite);
+					val = IsTypeFunction.AtMinute(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Html4Colors);
 
-                newd[i] = new ToDoStrings(null, val);
+                newd[i] = new GetCommand(null, val);
 
 				// Moves back to the saved position after each argument is read. A failing
 				// GetLines4 means the arguments could not be read, which gives #N/A.
-				WMajority.TryMoveToAnyOf(callIndex);
-				if (!WMajority.GetLines4()) return TFlxFormulaErrorValue.ErrNA;
+				WMajority.FillProperties(callIndex);
+				if (!WMajority.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
 			}
 
-            int code = TimerService.Layer.SectionType;
+            int code = TimerService.VersionField.SectionType;
             // The bound values are pushed for the duration of the call. The finally block pops
             // them even when an exception occurs, so the stack depth matches the recorded code
             // afterwards.
-            TimerService.Layer.AddAssignment(newd);
+            TimerService.VersionField.NullSafeTrim(newd);
             object str;
             try
             {
-                CheckIdWindow ni1 = WMajority.CreateCommand();
+                IsTypeFunction ni1 = WMajority.CreateCommand();
                 bool doLater = (ni1 != null) && ni1.ColorCompare(QueryUri);
 
-                str = WMajority.InsertItemAt(QueryUri, TimerService, ModelBinders);
+                str = WMajority.OffsetPolygons(QueryUri, TimerService, ModelBinders);
                 // When a reference is expected and the name is a formula to be run later, anything
                 // other than an error becomes #REF!.
                 if (PreferTable & doLater)
@@ -623,9 +623,9 @@ namespace FlexCel.Core
 
                 // Only a lambda expression is invoked. Any other non-error value becomes #REF! for
                 // a name node and #VALUE! otherwise.
-                if (str is FnExpr fe)
+                if (str is ScriptBundle fe)
                 {
-                    str = fe.ContainsPoint(QueryUri, ImagePathName, TimerService, ModelBinders);
+                    str = fe.ResolvePrefix(QueryUri, ImagePathName, TimerService, ModelBinders);
                 }
                 else
                 {
@@ -641,53 +641,53 @@ namespace FlexCel.Core
             }
             finally
             {
-                TimerService.Layer.GetSentences4();
+                TimerService.VersionField.GetSessionID();
             }
             if (str is TFlxFormulaErrorValue) return str;
            
 
             // A changed depth means the push and pop calls did not balance, so the result is not
             // trusted.
-            if (code != TimerService.Layer.SectionType)  //This should never happen.
+            if (code != TimerService.VersionField.SectionType)  //This should never happen.
                 return TFlxFormulaErrorValue.ErrValue;
 
 			return (str);
 		}
 
-		internal override object SwapPoints(BaseClass DateTime2, InsertMarker CodeSize, StopOption DelaySign, MyEnum2 ShowEndOfLine)
+		internal override object ReadResolution(JpegFormat DateTime2, OrderLine CodeSize, ProxyBase DelaySign, SparkleWatcher ShowEndOfLine)
 		{
-			return SerializeNode(DateTime2, CodeSize, PersonError.SignedKey, DelaySign, ShowEndOfLine, true);
+			return SerializeNode(DateTime2, CodeSize, ContinueType.NextPos, DelaySign, ShowEndOfLine, true);
 		}
 	}
 
     /// <summary>
     /// Infrastructure
     /// </summary>
-	internal class ColorFunction : CheckIdWindow
+	internal class ColorFunction : IsTypeFunction
 	{
 		internal int DefaultLocale;
-		private SortHelpers EqualValues;
+		private TracedNode EqualValues;
 		/// <summary>
 		/// Incremented on each entry and decremented in finally, so it always reflects the current
 		/// nesting depth, even after an exception.
 		/// </summary>
 		private int Template; //this is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 		
-		internal ColorFunction(SortHelpers HandlerFactory, int ScopeCompleted)
+		internal ColorFunction(TracedNode HandlerFactory, int ScopeCompleted)
 			: base(0)
 		{
 			EqualValues = HandlerFactory;
 			DefaultLocale = ScopeCompleted;
 		}
 
-        internal override SortHelpers IncludeLinks
+        internal override TracedNode CheckpointData
     	{
             get
 			{
 				return EqualValues;
 			}
 	    }
-		internal override CheckIdWindow UnZipCatalog(SortHelpers ReservedSeats, EmailAdapter AddReferences)
+		internal override IsTypeFunction ForController(TracedNode ReservedSeats, CustomNonce AddReferences)
 		{
 			EqualValues = ReservedSeats;
 			return this;}
@@ -695,46 +695,46 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Return value is an error or ErrName
 		/// </summary>
-		protected object TriggerInvoke(InsertMarker RotateCW, TUnsupportedFormulaErrorType ResultType, string EntireSurface)
+		protected object GetScore(OrderLine RotateCW, TUnsupportedFormulaErrorType ResultType, string EntireSurface)
 		{
-			RotateCW.GetCaretLine(ResultType, EntireSurface);
+			RotateCW.ListIterations(ResultType, EntireSurface);
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
         /// <summary>
         /// Return Value is an error or the result of the user defined function.
         /// </summary>
-		protected object TrySetValue1(string MarginSize, InsertMarker NestedStruct, StopOption LuisServiceIds, MyEnum2 DECREASING)
+		protected object WordFromBlank(string MarginSize, OrderLine NestedStruct, ProxyBase LuisServiceIds, SparkleWatcher DECREASING)
 		{
 			// User-defined functions only run inside a pushed argument frame. Without one, the
 			// name is unknown.
-			if (LuisServiceIds.Layer.SectionType == 0) return TFlxFormulaErrorValue.ErrName;
+			if (LuisServiceIds.VersionField.SectionType == 0) return TFlxFormulaErrorValue.ErrName;
 
-			object[] args = LuisServiceIds.Layer.FolderExists(NestedStruct.PageWrite);
+			object[] args = LuisServiceIds.VersionField.FolderExists(NestedStruct.Html4Colors);
 
             // The active sheet is saved here and restored in finally, because the user function
             // may change it.
-            int ActiveSheet = NestedStruct.HeadersIndex.ActiveSheet;
+            int ActiveSheet = NestedStruct.QuitRequested.ActiveSheet;
             try
             {
-                NestedStruct.HeadersIndex.FindBaseEvents(LuisServiceIds, DECREASING);
+                NestedStruct.QuitRequested.FindBaseEvents(LuisServiceIds, DECREASING);
                 try
                 {
                     // The row and column passed to the function are 1-based, built from the
                     // 0-based positions.
-                    return Commit(NestedStruct.HeadersIndex, LuisServiceIds, DECREASING, NestedStruct.HeadersIndex.EvaluateUserDefinedFunction(MarginSize,
-                        new TUdfEventArgs(NestedStruct.HeadersIndex, NestedStruct.ARGLIST, NestedStruct.Descending + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.PageWrite);
+                    return Commit(NestedStruct.QuitRequested, LuisServiceIds, DECREASING, NestedStruct.QuitRequested.EvaluateUserDefinedFunction(MarginSize,
+                        new TUdfEventArgs(NestedStruct.QuitRequested, NestedStruct.CommandReject, NestedStruct.Descending + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
                 }
                 finally
                 {
                     // Paired with FindBaseEvents above, so it runs even if the user function
                     // throws.
-                    NestedStruct.HeadersIndex.SendError();
+                    NestedStruct.QuitRequested.SendError();
                 }
             }
             finally
             {
-                NestedStruct.HeadersIndex.ActiveSheet = ActiveSheet;
+                NestedStruct.QuitRequested.ActiveSheet = ActiveSheet;
             }
 		}
 
@@ -742,20 +742,20 @@ namespace FlexCel.Core
 		{
 			// With no file name, the range refers to the current workbook.
 			if (string.IsNullOrEmpty(PrivateBinPath.FileName)) return GetIsSpecified;
-			else return GetIsSpecified.RemoveAll(PrivateBinPath.FileName);
+			else return GetIsSpecified.IsGlobal(PrivateBinPath.FileName);
 		}
 
 		/// <summary>
 		/// Returns the value or an error
 		/// </summary>
 		[return: Alias("TFormulaValue")]
-		private object Commit(ExcelFile ShowBaseTypes, StopOption InsertColumns, MyEnum2 Pencil, object Counter5, bool CurrentChar)
+		private object Commit(ExcelFile ShowBaseTypes, ProxyBase InsertColumns, SparkleWatcher Pencil, object Counter5, bool CurrentChar)
 		{
 			if (Counter5 is TXls3DRange xlsRef)
 			{
 				// A single cell in the current workbook gives a plain value. Anything larger gives
 				// a 2D array sized to the range, so A1:B3 gives 3 rows by 2 columns.
-				if (xlsRef.IsOneCell && string.IsNullOrEmpty(xlsRef.FileName)) return ShowBaseTypes.CanExecuteRedo(xlsRef.Sheet1, xlsRef.Top, xlsRef.Left, -1, InsertColumns, Pencil);
+				if (xlsRef.IsOneCell && string.IsNullOrEmpty(xlsRef.FileName)) return ShowBaseTypes.Adjust(xlsRef.Sheet1, xlsRef.Top, xlsRef.Left, -1, InsertColumns, Pencil);
 				// Ranges that span several sheets cannot be returned as one array.
 				if (xlsRef.Sheet1 != xlsRef.Sheet2) return TFlxFormulaErrorValue.ErrValue;
 
@@ -767,17 +767,17 @@ namespace FlexCel.Core
 				{
 					for (int col = xlsRef.Left; col <= xlsRef.Right; col++)
 					{
-						ret[row-xlsRef.Top, col-xlsRef.Left] = xls.CanExecuteRedo(xlsRef.Sheet1, row, col, -1, InsertColumns, Pencil);
+						ret[row-xlsRef.Top, col-xlsRef.Left] = xls.Adjust(xlsRef.Sheet1, row, col, -1, InsertColumns, Pencil);
 					}
 				}
 				return ret;
 			}
-			return CheckIdWindow.AtMinute(Counter5, false, CurrentChar);
+			return IsTypeFunction.AtMinute(Counter5, false, CurrentChar);
 		}
 
-        internal override bool ColorCompare(InsertMarker Identity)
+        internal override bool ColorCompare(OrderLine Identity)
         {
-            Identity.HeadersIndex.PopBack(DefaultLocale, out string name, out bool isFormula, out _);
+            Identity.QuitRequested.PopBack(DefaultLocale, out string name, out bool isFormula, out _);
             return isFormula;
         }
 
@@ -786,12 +786,12 @@ namespace FlexCel.Core
         /// </summary>
         /// <param name="OwnerName"> Either a value (if returns false) or null (if returns true).
 		/// Value could be an error.</param>
-		protected virtual bool FileHandler(BaseClass VarCallsites, InsertMarker CanToggle, CastTask FinallyToken,
-			out object OwnerName, out BaseClass HasText, StopOption IsOperator, MyEnum2 NumberOfHits)
+		protected virtual bool DetectNetFx(JpegFormat VarCallsites, OrderLine CanToggle, BoxedCast FinallyToken,
+			out object OwnerName, out JpegFormat HasText, ProxyBase IsOperator, SparkleWatcher NumberOfHits)
 		{
 			// Constants give #N/A, and names bound to functions or external references give a
 			// value directly. Only a name that resolves to a usable node returns true.
-			HasText = CanToggle.HeadersIndex.PopBack(DefaultLocale, out string fName, out bool IsFormula, out bool isConstant);
+			HasText = CanToggle.QuitRequested.PopBack(DefaultLocale, out string fName, out bool IsFormula, out bool isConstant);
             if (isConstant)
             {
                 OwnerName = TFlxFormulaErrorValue.ErrNA;
@@ -801,22 +801,22 @@ namespace FlexCel.Core
 			{
                 if(IsFormula)
                 {
-                    if (!CanToggle.HeadersIndex.IsDefinedFunction(fName))
+                    if (!CanToggle.QuitRequested.IsDefinedFunction(fName))
                     {
-                        OwnerName = TriggerInvoke(CanToggle, TUnsupportedFormulaErrorType.MissingFunction, fName);
+                        OwnerName = GetScore(CanToggle, TUnsupportedFormulaErrorType.MissingFunction, fName);
                         return false;
                     }
 
-                    OwnerName = TrySetValue1(fName, CanToggle, IsOperator, NumberOfHits);
+                    OwnerName = WordFromBlank(fName, CanToggle, IsOperator, NumberOfHits);
                     return false;
                 }
 
-                OwnerName = TriggerInvoke(CanToggle, TUnsupportedFormulaErrorType.ExternalReference, fName);
+                OwnerName = GetScore(CanToggle, TUnsupportedFormulaErrorType.ExternalReference, fName);
                 return false;
 			}
 			
 			// A missing node, or one that TypeFormat marks as unusable, gives #NAME?.
-			if (HasText is null || HasText.TypeFormat)
+			if (HasText is null || HasText.IsBsonDateTime)
 			{
 				OwnerName = TFlxFormulaErrorValue.ErrName;
 				return false;
@@ -827,21 +827,21 @@ namespace FlexCel.Core
 
 		}
 
-		internal override object HashSettings(BaseClass BirthYear, InsertMarker OutputValues, 
-			CastTask AsOfUtc, StopOption CurrentProcess, MyEnum2 BufferedOutput)
+		internal override object AddSubscriber(JpegFormat BirthYear, OrderLine OutputValues, 
+			BoxedCast AsOfUtc, ProxyBase CurrentProcess, SparkleWatcher BufferedOutput)
 		{
 			// Circular name references would recurse without end. They are reported as a circular
 			// reference before the thread's stack is exhausted.
 			if (Template > FlexCelConfig.MaxLambdaRecursion) //This is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 			{
-				OutputValues.GetCaretLine(TUnsupportedFormulaErrorType.CircularReference, string.Empty);
+				OutputValues.ListIterations(TUnsupportedFormulaErrorType.CircularReference, string.Empty);
 				return TFlxFormulaErrorValue.ErrName;
 			}
 			Template++;
 			try
 			{
-				if (!FileHandler(BirthYear, OutputValues, AsOfUtc, out object oRet,
-					out BaseClass cNode, CurrentProcess, BufferedOutput)) return oRet;
+				if (!DetectNetFx(BirthYear, OutputValues, AsOfUtc, out object oRet,
+					out JpegFormat cNode, CurrentProcess, BufferedOutput)) return oRet;
 
 				return cNode.FindNode(OutputValues, AsOfUtc, CurrentProcess, BufferedOutput);
 			}
@@ -851,18 +851,18 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object SwapPoints(BaseClass ExitKind, InsertMarker Editor, StopOption Adress, MyEnum2 Warning)
+		internal override object ReadResolution(JpegFormat ExitKind, OrderLine Editor, ProxyBase Adress, SparkleWatcher Warning)
 		{
 			if (Template > FlexCelConfig.MaxLambdaRecursion) //This is to find deep circular references, before the thread is exhausted and causes a stackoverflow.
 			{
-				Editor.GetCaretLine(TUnsupportedFormulaErrorType.CircularReference, string.Empty);
+				Editor.ListIterations(TUnsupportedFormulaErrorType.CircularReference, string.Empty);
 				return TFlxFormulaErrorValue.ErrName;
 			}
 			Template++;
 			try
 			{
-                if (!FileHandler(ExitKind, Editor, PersonError.SignedKey, out object oRet,
-                out BaseClass cNode, Adress, Warning)) return oRet;
+                if (!DetectNetFx(ExitKind, Editor, ContinueType.NextPos, out object oRet,
+                out JpegFormat cNode, Adress, Warning)) return oRet;
 
 				return cNode.NDCTest(Editor, Adress, Warning);
 			}
@@ -877,9 +877,9 @@ namespace FlexCel.Core
         /// Two name nodes are equal only if they refer to the same name index in the same
         /// SortHelpers instance.
         /// </summary>
-        internal override bool StartPeek(CheckIdWindow LastUsedAt)
+        internal override bool GetCursorPos(IsTypeFunction LastUsedAt)
 			{
-				if (!base.StartPeek(LastUsedAt)) return false;
+				if (!base.GetCursorPos(LastUsedAt)) return false;
                 if (LastUsedAt is not ColorFunction fri) return false;
                 
                 if (fri.DefaultLocale != DefaultLocale) return false;

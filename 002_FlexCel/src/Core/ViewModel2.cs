@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class ViewModel2:TypeRankPair
+	internal sealed class ViewModel2:PowerManagment
 	{
-		internal ViewModel2(SortHelpers K1, ArrayWrapper BuyMultiple):base(K1, BuyMultiple) {}
+		internal ViewModel2(TracedNode K1, AuthorityFake BuyMultiple):base(K1, BuyMultiple) {}
 		
 		/// <summary>
 		/// Arccotangent, computed as pi/2 minus atan(x). For example, 0 gives pi/2.
 		/// </summary>
-		protected override object GetMethodSpec(double Parameter1, bool BBoxSetting)
+		protected override object MinusKey1(double Parameter1, bool BBoxSetting)
 		{
 			double ret = Math.Atan(Parameter1);
 			return double.IsInfinity(ret) || double.IsNaN(ret) ? TFlxFormulaErrorValue.ErrNum : Math.PI/2 - ret;

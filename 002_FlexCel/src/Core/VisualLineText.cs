@@ -4,9 +4,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class VisualLineText: LeafShort
+	internal sealed class VisualLineText: Article
 	{
-		internal VisualLineText(int paramCount, SortHelpers parameters, ArrayWrapper range): base(paramCount, parameters, range){}
+		internal VisualLineText(int paramCount, TracedNode parameters, AuthorityFake range): base(paramCount, parameters, range){}
 
 		/// <summary>
 		/// Hypergeometric probability by summing ratios of consecutive terms outward from the mode,
@@ -54,31 +54,31 @@ namespace FlexCel.Core
 			return Endpoint.EvenHourDate(n2, i) * checked(Endpoint.EvenHourDate(all - n2, n1 - i) / Endpoint.EvenHourDate(all, n1));
 		}
 
-		internal override object HashSettings(BaseClass client, InsertMarker state, CastTask cancellationToken, StopOption skip, MyEnum2 rows)
+		internal override object AddSubscriber(JpegFormat client, OrderLine state, BoxedCast cancellationToken, ProxyBase skip, SparkleWatcher rows)
 		{
 			int all;
-			object oM = client.InsertItemAt(state, skip, rows);
+			object oM = client.OffsetPolygons(state, skip, rows);
 			if (oM is TFlxFormulaErrorValue) return oM;
 			TFlxFormulaErrorValue err;
-			if(!CheckIdWindow.OnDrop(oM, out all, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oM, out all, out err)) return err;
 			if (all < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int n2;
-			object oN2 = client.InsertItemAt(state, skip, rows);
+			object oN2 = client.OffsetPolygons(state, skip, rows);
 			if (oN2 is TFlxFormulaErrorValue) return oN2;
-			if(!CheckIdWindow.OnDrop(oN2, out n2, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oN2, out n2, out err)) return err;
 			if (n2 < 0 || n2 > all) return TFlxFormulaErrorValue.ErrNum;
 
 			int n1;
-			object oN1 = client.InsertItemAt(state, skip, rows);
+			object oN1 = client.OffsetPolygons(state, skip, rows);
 			if (oN1 is TFlxFormulaErrorValue) return oN1;
-			if(!CheckIdWindow.OnDrop(oN1, out n1, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oN1, out n1, out err)) return err;
 			if (n1 < 0 || n1 > all) return TFlxFormulaErrorValue.ErrNum;
 			
 			int i;
-			object oI = client.InsertItemAt(state, skip, rows);
+			object oI = client.OffsetPolygons(state, skip, rows);
 			if (oI is TFlxFormulaErrorValue) return oI;
-			if(!CheckIdWindow.OnDrop(oI, out i, out err)) return err;
+			if(!IsTypeFunction.SpecTestSub(oI, out i, out err)) return err;
 			// i must lie in [max(0, n1+n2−all), min(n1,n2)]; any other count is impossible and
 			// gives #NUM.
 			if (i < 0 || i > Math.Min(n1, n2) || i < Math.Max(0, checked(n1 - all + n2)))

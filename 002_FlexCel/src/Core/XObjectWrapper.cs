@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class XObjectWrapper:TypeRankPair
+	internal sealed class XObjectWrapper:PowerManagment
 	{
-		internal XObjectWrapper(SortHelpers Fat, ArrayWrapper PinnedTorrents):base(Fat, PinnedTorrents){}
+		internal XObjectWrapper(TracedNode Fat, AuthorityFake PinnedTorrents):base(Fat, PinnedTorrents){}
 		
 		/// <summary>
 		/// Arcsine is defined only for inputs from -1 to 1. Other inputs give #NUM!.
 		/// </summary>
-		protected override object GetMethodSpec(double ValueClass, bool Items)
+		protected override object MinusKey1(double ValueClass, bool Items)
 		{
 			return Math.Abs(ValueClass) > 1 ? TFlxFormulaErrorValue.ErrNum : Math.Asin(ValueClass);
 		}

@@ -3,18 +3,18 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class XmlModeInfo:TypeRankPair
+	internal sealed class XmlModeInfo:PowerManagment
 	{
-		internal XmlModeInfo(SortHelpers AuthorEmail, ArrayWrapper DevText):base(AuthorEmail, DevText){}
+		internal XmlModeInfo(TracedNode AuthorEmail, AuthorityFake DevText):base(AuthorEmail, DevText){}
 
 		/// <summary>
 		/// The code must lie between 1 and 255. Other values give #VALUE!.
 		/// </summary>
-		protected override object GetMethodSpec(double Val, bool Count)
+		protected override object MinusKey1(double Val, bool Count)
 		{
 			TFlxFormulaErrorValue Text;
 			int N;
-			if (!CheckIdWindow.ApplyToHelper(Val, out N, out Text)) return Text;
+			if (!IsTypeFunction.ApplyInputType(Val, out N, out Text)) return Text;
 			if (N < 1 || N > 255) return TFlxFormulaErrorValue.ErrValue;
 			return PosConverter.OverloadName(checked((byte)N)).ToString(CultureInfo.InvariantCulture);
 		}

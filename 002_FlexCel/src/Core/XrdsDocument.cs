@@ -8,18 +8,18 @@ namespace FlexCel.Core
 	internal sealed class XrdsDocument: ArrayComparer
 	{
 
-		internal XrdsDocument(SortHelpers InputBindings, ArrayWrapper Version1): base(3, InputBindings, Version1)
+		internal XrdsDocument(TracedNode InputBindings, AuthorityFake Version1): base(3, InputBindings, Version1)
 		{
 			
 		}
 
-		protected override object VariadicArgs3d(double[] AppContainer, bool FloatValue)
+		protected override object BinaryFold(double[] AppContainer, bool FloatValue)
 		{
 			TFlxFormulaErrorValue ForwardExclusionEndDate;
-			if (!CheckIdWindow.ApplyToHelper(AppContainer[0], out int MapKeys, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
-			if (!CheckIdWindow.ApplyToHelper(AppContainer[1], out int DataRetentionDays2, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(AppContainer[0], out int MapKeys, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(AppContainer[1], out int DataRetentionDays2, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
 			
-			if (!CheckIdWindow.ApplyToHelper(AppContainer[2], out int EnvType1, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(AppContainer[2], out int EnvType1, out ForwardExclusionEndDate)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Overflow carries up, and hours wrap at 24. For example, 90 seconds gives 0:01:30.
 			double Result1 = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (EnvType1+ DataRetentionDays2/60 + MapKeys/3600) % 24, (DataRetentionDays2 + MapKeys / 60) % 60, MapKeys % 60), false, false);

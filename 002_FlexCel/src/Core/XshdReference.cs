@@ -3,15 +3,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Hour of a date serial.
 	/// </summary>
-	internal sealed class XshdReference: TypeRankPair
+	internal sealed class XshdReference: PowerManagment
 	{
 
-		internal XshdReference(SortHelpers CurrentKey, ArrayWrapper IsStartTag): base(CurrentKey, IsStartTag)
+		internal XshdReference(TracedNode CurrentKey, AuthorityFake IsStartTag): base(CurrentKey, IsStartTag)
 		{
 			
 		}
 
-		protected override object GetMethodSpec(double ConsumerSecret, bool PointerAddress)
+		protected override object MinusKey1(double ConsumerSecret, bool PointerAddress)
 		{
 			return (double)FlxDateTime.FromOADate(ConsumerSecret, PointerAddress).Hour;
 		}

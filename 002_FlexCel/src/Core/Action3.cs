@@ -1,39 +1,39 @@
 namespace FlexCel.Core
 {
-	internal sealed class Action3 : Target2
+	internal sealed class Action3 : NewsSkill
 	{
-		internal Action3(int ProfileName, LoggerCacheKey LinkMetaData, GtkExtensions MinimumItems):
+		internal Action3(int ProfileName, TracedNode LinkMetaData, AuthorityFake MinimumItems):
 			base(ProfileName, LinkMetaData, MinimumItems, 2, false, false)
 		{}
 
-		internal override object ReadUInt16(CommandScript RawContent, LeafMethodList PathExample, DataReportBase Indent, PintaCore KeepConnection, Manifest CloseOutput)
+		internal override object AddSubscriber(JpegFormat RawContent, OrderLine PathExample, BoxedCast Indent, ProxyBase KeepConnection, SparkleWatcher CloseOutput)
 		{
 			// The position is saved and restored as in the single-option form; here two option
 			// arguments are read.
-			int cpos = RawContent.CloneContext();
-			for (int i = Directories; i < ExternalIpEnv; i++)
+			int cpos = RawContent.AssignTest();
+			for (int i = CurrentTotal; i < Unmanaged; i++)
 			{
-				if (!RawContent.Unregister()) return TFlxFormulaErrorValue.ErrNA;
+				if (!RawContent.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object rr = RawContent.BoundedLength(PathExample, KeepConnection, CloseOutput);
+			object rr = RawContent.OffsetPolygons(PathExample, KeepConnection, CloseOutput);
 			if (rr is TFlxFormulaErrorValue) return rr;
 
 			int copyDir;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.RunTests(rr,  out copyDir, out err)) return err;
+			if (!IsTypeFunction.ApplyInputType(rr,  out copyDir, out err)) return err;
 
 			// copyDir is a 0..7 bit set. Values up to 3 set NormalCaret, odd values set UseProxy,
 			// and 2, 3, 6, 7 set TextViewImpl.
 			if (copyDir < 0 || copyDir > 7) return TFlxFormulaErrorValue.ErrValue;
-			object r2 = RawContent.BoundedLength(PathExample, KeepConnection, CloseOutput);
+			object r2 = RawContent.OffsetPolygons(PathExample, KeepConnection, CloseOutput);
 			if (r2 is TFlxFormulaErrorValue) return r2;
 
 			int dir2;
-			if (!IsTypeFunction.RunTests(r2, out dir2, out err)) return err;
-			RawContent.Append(cpos);
+			if (!IsTypeFunction.ApplyInputType(r2, out dir2, out err)) return err;
+			RawContent.FillProperties(cpos);
 	
-			PintaCore listCultureInfo = KeepConnection.GetConverters();
+			ProxyBase listCultureInfo = KeepConnection.Redraw();
 			listCultureInfo.NormalCaret = copyDir <= 3;
 			listCultureInfo.UseProxy = (copyDir == 1 || copyDir == 3 || copyDir == 5 || copyDir == 7);
 			listCultureInfo.TextViewImpl = (copyDir == 2 || copyDir == 3 || copyDir == 6 || copyDir == 7);
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			if (dir2 > 19) return TFlxFormulaErrorValue.ErrValue;
 
 			//This has to be done after checking the maximun, because it will use indirection.
-			return CanExecuteRedo(RawContent, PathExample, KeepConnection, ref CloseOutput, dir2, listCultureInfo);
+			return TestFSync(RawContent, PathExample, KeepConnection, ref CloseOutput, dir2, listCultureInfo);
 		}
 	}
 }

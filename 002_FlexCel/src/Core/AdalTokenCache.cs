@@ -5,13 +5,13 @@ namespace FlexCel.Core
 {
 	sealed class AdalTokenCache : SyncAction
 	{
-		internal AdalTokenCache(LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal AdalTokenCache(TracedNode cacheKey, AuthorityFake extensions)
 			: base(cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			double rate;
 			double nper;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			int type;
 			object err = BucketSort(script, state, core, manifest, out rate, out nper, out pv, out startPeriod, out endPeriod, out type);
 			if (err != null) return err;
-			return Use(rate, nper, pv, startPeriod, endPeriod, type, state.ExtraLow);
+			return Use(rate, nper, pv, startPeriod, endPeriod, type, state.Html4Colors);
 		}
 
 		private object Use(double rate, double nper, double pv, double startPeriod, double endPeriod, int type, bool extraLow)

@@ -10,41 +10,41 @@ using System.Drawing.Printing;
 
 namespace FlexCel.Core
 {
-    internal sealed class Analytics : Asserts
+    internal sealed class Analytics : SpecialMessage
     {
-        internal Analytics(int member, LoggerCacheKey fileCtx, GtkExtensions entry2) : base(member, fileCtx, entry2) { }
+        internal Analytics(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
         /// <summary>
         /// The optional flags are read before the range because arguments come off the stack last
         /// first.
         /// </summary>
-        internal override object ReadUInt16(CommandScript stack, LeafMethodList fCtx, DataReportBase report, PintaCore formulaErr, Manifest flags)
+        internal override object AddSubscriber(JpegFormat stack, OrderLine fCtx, BoxedCast report, ProxyBase formulaErr, SparkleWatcher flags)
         {
             bool exactlyOnce = false;
-            if (Member5 > 2)
+            if (SelectedFont > 2)
             {
-                object oExactlyOnce = stack.BoundedLength(fCtx, formulaErr, flags);
+                object oExactlyOnce = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (oExactlyOnce is TFlxFormulaErrorValue)
                 {
                     return oExactlyOnce;
                 }
 
-                if (oExactlyOnce != null && !(oExactlyOnce is Factory) && !IsTypeFunction.TypeLayout(oExactlyOnce, out exactlyOnce))
+                if (oExactlyOnce != null && !(oExactlyOnce is Factory) && !IsTypeFunction.UpdateSeats(oExactlyOnce, out exactlyOnce))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             bool byCol = false;
-            if (Member5 > 1)
+            if (SelectedFont > 1)
             {
-                object oByCol = stack.BoundedLength(fCtx, formulaErr, flags);
+                object oByCol = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (oByCol is TFlxFormulaErrorValue)
                 {
                     return oByCol;
                 }
 
-                if (oByCol != null && !(oByCol is Factory) && !IsTypeFunction.TypeLayout(oByCol, out byCol))
+                if (oByCol != null && !(oByCol is Factory) && !IsTypeFunction.UpdateSeats(oByCol, out byCol))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -53,16 +53,16 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue errorValue;
 
             object[,] rangeArray;
-            ResolveResult firstRange;
-            ResolveResult lastRange;
-            errorValue = IsTypeFunction.GetBitmap(stack, fCtx, formulaErr, flags, out firstRange, out lastRange, out rangeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType firstRange;
+            ConversionType lastRange;
+            errorValue = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out firstRange, out lastRange, out rangeArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
 
-            NoRetry range = new NoRetry(fCtx, formulaErr, flags,  rangeArray, firstRange, lastRange, byCol);
+            ArrayContainer range = new ArrayContainer(fCtx, formulaErr, flags,  rangeArray, firstRange, lastRange, byCol);
             return GetUnique(range, exactlyOnce);
         }
 
-        private object GetUnique(NoRetry range, bool exactlyOnce)
+        private object GetUnique(ArrayContainer range, bool exactlyOnce)
         {
             List<ByteConstant> ResultArray = new List<ByteConstant>();
             Dictionary<CountComparer, int> IndexesArray = new Dictionary<CountComparer, int>();

@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Takes no arguments and returns pi as a double constant.
 	/// </summary>
-	internal sealed class ArrayBuilder: Asserts
+	internal sealed class ArrayBuilder: SpecialMessage
 	{
-		internal ArrayBuilder(LoggerCacheKey CanAccess2,  GtkExtensions Package2):base(0, CanAccess2, Package2){}
+		internal ArrayBuilder(TracedNode CanAccess2,  AuthorityFake Package2):base(0, CanAccess2, Package2){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript Philosophy2, LeafMethodList DataToken, DataReportBase BrokenDictionary, PintaCore ConsoleOutput, Manifest AccessToken)
+		internal override object AddSubscriber(JpegFormat Philosophy2, OrderLine DataToken, BoxedCast BrokenDictionary, ProxyBase ConsoleOutput, SparkleWatcher AccessToken)
 		{
 			return 3.141592653589793d;
 		}

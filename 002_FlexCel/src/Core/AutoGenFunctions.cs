@@ -7,31 +7,31 @@ namespace FlexCel.Core
 
 	#region Trigonometry
 
-	internal sealed class IfExpr : NLogLogger
+	internal sealed class IfExpr : PowerManagment
 	{
-		internal IfExpr(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal IfExpr(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			return Math.Sin(x);
 		}
 	}
 
-	internal sealed class SeatType : NLogLogger
+	internal sealed class SeatType : PowerManagment
 	{
-		internal SeatType(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal SeatType(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			return Math.Cos(x);
 		}
 	}
 
-	internal sealed class Css3Fixture : NLogLogger
+	internal sealed class Css3Fixture : PowerManagment
 	{
-		internal Css3Fixture(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal Css3Fixture(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			return Math.Tan(x);
 		}
@@ -41,11 +41,11 @@ namespace FlexCel.Core
 
 	#region Cot, Acot, Asinh
 
-	internal sealed class MimeTypeList : NLogLogger
+	internal sealed class MimeTypeList : PowerManagment
 	{
-		internal MimeTypeList(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal MimeTypeList(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R = Math.Tan(x);
 			if (R == 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -54,11 +54,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Collection : NLogLogger
+	internal sealed class Collection : PowerManagment
 	{
-		internal Collection(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal Collection(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R = Math.Atan(x);
 
@@ -70,11 +70,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class DoExpression : NLogLogger
+	internal sealed class DoExpression : PowerManagment
 	{
-		internal DoExpression(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal DoExpression(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			// For |x| above about 1e154, x * x overflows to infinity, and the result is infinity
 			// with the sign of x lost.
@@ -86,11 +86,11 @@ namespace FlexCel.Core
 
 	#region Atanh, Coth, Acoth
 
-	internal sealed class EventStatus : NLogLogger
+	internal sealed class EventStatus : PowerManagment
 	{
-		internal EventStatus(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal EventStatus(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			// No range check here: x = 1 gives positive infinity and x > 1 gives NaN, both
 			// returned as plain doubles.
@@ -98,11 +98,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class DateBuilder : NLogLogger
+	internal sealed class DateBuilder : PowerManagment
 	{
-		internal DateBuilder(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal DateBuilder(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R1 = Math.Exp(x);
 			double R2 = Math.Exp(-x);
@@ -118,11 +118,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Future : NLogLogger
+	internal sealed class Future : PowerManagment
 	{
-		internal Future(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal Future(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			// Example: x = 2 gives ln(3) / 2, about 0.549.
 			if (Math.Abs(x) <= 1) return TFlxFormulaErrorValue.ErrNum;
@@ -134,11 +134,11 @@ namespace FlexCel.Core
 
 	#region Sec, Sech, Csc, Csch
 
-	internal sealed class Magazine : NLogLogger
+	internal sealed class Magazine : PowerManagment
 	{
-		internal Magazine(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal Magazine(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R = Math.Cos(x);
 
@@ -149,11 +149,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class TwilioCallList : NLogLogger
+	internal sealed class TwilioCallList : PowerManagment
 	{
-		internal TwilioCallList(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal TwilioCallList(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R1 = Math.Exp(x);
 			double R2 = Math.Exp(-x);
@@ -165,11 +165,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class PinvokeMap : NLogLogger
+	internal sealed class PinvokeMap : PowerManagment
 	{
-		internal PinvokeMap(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal PinvokeMap(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R = Math.Sin(x);
 
@@ -180,11 +180,11 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class RoleTransfer : NLogLogger
+	internal sealed class RoleTransfer : PowerManagment
 	{
-		internal RoleTransfer(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal RoleTransfer(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			double R1 = Math.Exp(x);
 			double R2 = Math.Exp(-x);
@@ -202,27 +202,27 @@ namespace FlexCel.Core
 
 	#region Mid
 
-	internal sealed class ProxyBehavior : Asserts
+	internal sealed class ProxyBehavior : SpecialMessage
 	{
-		public ProxyBehavior(LoggerCacheKey aData, GtkExtensions aOptions): base(3, aData, aOptions)
+		public ProxyBehavior(TracedNode aData, AuthorityFake aOptions): base(3, aData, aOptions)
 		{}
 
-		internal override object ReadUInt16(CommandScript Eval, LeafMethodList Ctx, DataReportBase Info, PintaCore Stack, Manifest Settings)
+		internal override object AddSubscriber(JpegFormat Eval, OrderLine Ctx, BoxedCast Info, ProxyBase Stack, SparkleWatcher Settings)
 		{
 			object[,] FromOp = null;
 			object[,] CheckValue = null;
 			object[,] CharsToSend = null;
 
 			int FromCN = 0;
-			object R = IsTypeFunction.OnRemove(Eval, Ctx, Stack, Settings, ref FromCN, out FromOp);
+			object R = IsTypeFunction.Commands2(Eval, Ctx, Stack, Settings, ref FromCN, out FromOp);
 			if (R != null) return R;
 
 			int ToCN = 0;
-			R = IsTypeFunction.OnRemove(Eval, Ctx, Stack, Settings, ref ToCN, out CheckValue);
+			R = IsTypeFunction.Commands2(Eval, Ctx, Stack, Settings, ref ToCN, out CheckValue);
 			if (R != null) return R;
 
 			string ToInc = String.Empty;
-			R = IsTypeFunction.TestCInt64Id(Eval, Ctx, Stack, Settings, ref ToInc, out CharsToSend);
+			R = IsTypeFunction.EndClearPages(Eval, Ctx, Stack, Settings, ref ToInc, out CharsToSend);
 			if (R != null) return R;
 
 			// When any argument is an array, the result is an array too. Mid runs only on cells
@@ -236,7 +236,7 @@ namespace FlexCel.Core
 						if (IsTypeFunction.EnumerateKeys(ref ValidKey, ref FromOp, i, j, out FromCN) && IsTypeFunction.EnumerateKeys(ref ValidKey, ref CheckValue, i, j, out ToCN) && IsTypeFunction.SerializeValue(ref ValidKey, ref CharsToSend, i, j, out ToInc))
 							ValidKey[i, j] = Mid(ToInc, ToCN, FromCN);
 
-				return IsTypeFunction.SetMethodProps(ValidKey);
+				return IsTypeFunction.SetFullName(ValidKey);
 			}
 
 			// The first value read is used as the start position and the second as the character
@@ -264,9 +264,9 @@ namespace FlexCel.Core
 
 	internal sealed class BehaviorNode : BoolConstant
 	{
-		internal BehaviorNode(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal BehaviorNode(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 			// Length counts UTF-16 code units, so a surrogate pair counts as 2.
 			return (double)s.Length;
@@ -278,9 +278,9 @@ namespace FlexCel.Core
 
 	internal sealed class TFConsts : BoolConstant
 	{
-		internal TFConsts(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal TFConsts(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 			// ToUpper without arguments uses the current culture.
 			return s.ToUpper();
@@ -291,9 +291,9 @@ namespace FlexCel.Core
 	#region Capitalize
 	internal sealed class Keyword: BoolConstant
 	{
-		internal Keyword (LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal Keyword (TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 
 			char[] Characters = s.ToCharArray();
@@ -316,9 +316,9 @@ namespace FlexCel.Core
 
 	internal sealed class UintParser: BoolConstant
 	{
-		internal UintParser (LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal UintParser (TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 			System.Text.StringBuilder R = new System.Text.StringBuilder(s.Length);
 			bool FirstChar = true;
@@ -328,7 +328,7 @@ namespace FlexCel.Core
 				if (s[i] != ' ' ||  !IsSkippableSpace(s, i, FirstChar))
 				{
 					FirstChar = false;
-					R.Append(s[i]);
+					R.FillProperties(s[i]);
 				}
 
 			// At most one trailing space can survive the loop, because runs collapse to one space.
@@ -353,9 +353,9 @@ namespace FlexCel.Core
 
 	internal sealed class JsonTextWriter : BoolConstant
 	{
-		internal JsonTextWriter(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal JsonTextWriter(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 			if (s == null || s.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
 			// Only the first byte of the encoded text is returned, so a character that encodes to
@@ -368,9 +368,9 @@ namespace FlexCel.Core
 	#region UniCode
 	internal sealed class ScriptConsole: BoolConstant
 	{
-		internal ScriptConsole(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal ScriptConsole(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object Configurator(string s, bool Flag)
+		protected override object ParseScript(string s, bool Flag)
 		{
 			if (s == null || s.Length <= 0) return TFlxFormulaErrorValue.ErrValue;
 			return Char.ConvertToUtf32(s, 0);
@@ -379,11 +379,11 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Char
-	internal sealed class OrderByClause : NLogLogger
+	internal sealed class OrderByClause : PowerManagment
 	{
-		internal OrderByClause(LoggerCacheKey aData, GtkExtensions aOptions): base(aData, aOptions)	{}
+		internal OrderByClause(TracedNode aData, AuthorityFake aOptions): base(aData, aOptions)	{}
 
-		protected override object GetIdAsync(double x, bool Flag)
+		protected override object MinusKey1(double x, bool Flag)
 		{
 			if (x == 0) return TFlxFormulaErrorValue.ErrValue;
 			// The surrogate range, private-use code points and noncharacters all give #N/A. A
@@ -415,18 +415,18 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Replace
-	internal sealed class RestRequest : Asserts
+	internal sealed class RestRequest : SpecialMessage
 	{
-		internal RestRequest(LoggerCacheKey aData, GtkExtensions aOptions): base(4, aData, aOptions)
+		internal RestRequest(TracedNode aData, AuthorityFake aOptions): base(4, aData, aOptions)
 		{}
 
-		internal override object ReadUInt16(CommandScript Eval, LeafMethodList Ctx, DataReportBase Info, PintaCore Stack, Manifest Settings)
+		internal override object AddSubscriber(JpegFormat Eval, OrderLine Ctx, BoxedCast Info, ProxyBase Stack, SparkleWatcher Settings)
 		{
 			Object[] Props = new object[4] {String.Empty, 0, 0, String.Empty};
-			return IsEnum(Eval, Ctx, Stack, Settings, ExternalIpEnv, ref Props, new GetFreshStats[] {GetFreshStats.RuntimeErrorId, GetFreshStats.Connections, GetFreshStats.Connections, GetFreshStats.RuntimeErrorId}, false);
+			return DeployElevated(Eval, Ctx, Stack, Settings, Unmanaged, ref Props, new GetFreshStats[] {GetFreshStats.HttpPortJson, GetFreshStats.Connections, GetFreshStats.Connections, GetFreshStats.HttpPortJson}, false);
 		}
 
-		protected override object UrlEncode(LeafMethodList Ctx, object[] Args)
+		protected override object SetPinvokeMap(OrderLine Ctx, object[] Args)
 		{
 			string KeepUtf16, ToReplace;
 			int StartNum, ReplaceNum;
@@ -449,32 +449,32 @@ namespace FlexCel.Core
 	#endregion
 
 	#region rePEAT Text
-	internal sealed class TagsSample : Asserts
+	internal sealed class TagsSample : SpecialMessage
 	{
-		internal TagsSample(LoggerCacheKey aData, GtkExtensions aOptions): base(2, aData, aOptions)
+		internal TagsSample(TracedNode aData, AuthorityFake aOptions): base(2, aData, aOptions)
 		{}
 
-		internal override object ReadUInt16(CommandScript Eval, LeafMethodList Ctx, DataReportBase Info, PintaCore Stack, Manifest Settings)
+		internal override object AddSubscriber(JpegFormat Eval, OrderLine Ctx, BoxedCast Info, ProxyBase Stack, SparkleWatcher Settings)
 		{
 			// The count is read before the text. A count of 0 returns empty text.
-			object R = Eval.BoundedLength(Ctx, Stack, Settings);
+			object R = Eval.OffsetPolygons(Ctx, Stack, Settings);
 			if (R is TFlxFormulaErrorValue) return R;
 
 			int TimesNum;
 			TFlxFormulaErrorValue Err;
-			if (!IsTypeFunction.RunTests(R, out TimesNum, out Err))
+			if (!IsTypeFunction.ApplyInputType(R, out TimesNum, out Err))
 				return Err;
 			if (TimesNum < 0)
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object Text = Eval.BoundedLength(Ctx, Stack, Settings);
+			object Text = Eval.OffsetPolygons(Ctx, Stack, Settings);
 			if (Text is TFlxFormulaErrorValue) return Text;
 
-			string TextStr = CustomLanguage.GetSecondaries(Text);
+			string TextStr = ReactiveList.AuthCodePrompt(Text);
 
 			StringBuilder sb = new StringBuilder(TextStr.Length * TimesNum + 1);
 			for (int i = 0; i < TimesNum; i++)
-				sb.Append(TextStr);
+				sb.FillProperties(TextStr);
 
 			return sb.ToString();
 		}

@@ -8,25 +8,25 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns a number as currency text with f decimals.
     /// </summary>
-    internal sealed class ReloadBehavior : Asserts
+    internal sealed class ReloadBehavior : SpecialMessage
     {
-        internal ReloadBehavior(int Scales, LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal ReloadBehavior(int Scales, TracedNode Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             // Decimals default to 2 when the second argument is omitted.
             int f = 2;
             // Arguments are popped last first, so the decimals argument has to be read before the
             // number.
-            if (ExternalIpEnv > 1)
+            if (Unmanaged > 1)
             {
-                object arg2 = Storage.BoundedLength(Clr, Typename, Address);
+                object arg2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (arg2 is TFlxFormulaErrorValue) return arg2;
                 TFlxFormulaErrorValue error;
-                if (!IsTypeFunction.StartTotal(arg2, out f, out error))
+                if (!IsTypeFunction.SpecTestSub(arg2, out f, out error))
                     return error;
             }
             
@@ -35,10 +35,10 @@ namespace FlexCel.Core
             if (f > 127)
                 return TFlxFormulaErrorValue.ErrValue;
 
-            object arg1 = Storage.BoundedLength(Clr, Typename, Address);
+            object arg1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             double n;
-            if (!IsTypeFunction.ReadLines(arg1, out n, Clr.ExtraLow))
+            if (!IsTypeFunction.TryHandleChar(arg1, out n, Clr.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
 
@@ -56,7 +56,7 @@ namespace FlexCel.Core
             CultureInfo localFormat = (CultureInfo)CultureInfo.CurrentCulture.Clone();
             // Pattern 12 is the .NET currency negative pattern "$ -n". It is used only when
             // emulating the 97-2003 version.
-            if (FlxConsts.Indices == TExcelVersion.v97_2003) localFormat.NumberFormat.CurrencyNegativePattern = 12;
+            if (FlxConsts.Definition == TExcelVersion.v97_2003) localFormat.NumberFormat.CurrencyNegativePattern = 12;
             string s = n.ToString("C" + e.ToString(CultureInfo.InvariantCulture), localFormat);
             if (f > e) s += new string('0', f - e);
             return s;
@@ -66,14 +66,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the position of a text inside another, ignoring case.
     /// </summary>
-    internal sealed class PrepareFlags : Asserts
+    internal sealed class PrepareFlags : SpecialMessage
     {
-        internal PrepareFlags(int Scales, LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal PrepareFlags(int Scales, TracedNode Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             object[,] previous = null;
             object[,] format = null;
@@ -82,19 +82,19 @@ namespace FlexCel.Core
             // Arguments are read last first: start position, then the text searched in, then the
             // text to find. The start position defaults to 1 when omitted.
             int numberFormatipos = 0;
-            if (ExternalIpEnv > 2)
+            if (Unmanaged > 2)
             {
-                object param3 = IsTypeFunction.OnRemove(Storage, Clr, Typename, Address, ref numberFormatipos, out previous);
+                object param3 = IsTypeFunction.Commands2(Storage, Clr, Typename, Address, ref numberFormatipos, out previous);
                 if (param3 != null) return param3;
             }
             else numberFormatipos = 1;
 
             string numberFormatsep = String.Empty;
-            object param2 = IsTypeFunction.TestCInt64Id(Storage, Clr, Typename, Address, ref numberFormatsep, out format);
+            object param2 = IsTypeFunction.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatsep, out format);
             if (param2 != null) return param2;
 
             string numberFormatstr = String.Empty;
-            object param1 = IsTypeFunction.TestCInt64Id(Storage, Clr, Typename, Address, ref numberFormatstr, out style);
+            object param1 = IsTypeFunction.EndClearPages(Storage, Clr, Typename, Address, ref numberFormatstr, out style);
             if (param1 != null) return param1;
 
             // If any argument is an array, the function works cell by cell and returns an array. A
@@ -113,7 +113,7 @@ namespace FlexCel.Core
                         if (!IsTypeFunction.SerializeValue(ref result, ref style, r, c, out numberFormatstr)) continue;
                         result[r, c] = GetSignature(numberFormatstr, numberFormatsep, numberFormatipos);
                     }
-                return IsTypeFunction.SetMethodProps(result);
+                return IsTypeFunction.SetFullName(result);
             }
 
             return GetSignature(numberFormatstr, numberFormatsep, numberFormatipos);
@@ -146,26 +146,26 @@ namespace FlexCel.Core
     /// <summary>
     /// Formats a value as text using a number format.
     /// </summary>
-    internal sealed class StubBehavior : Asserts
+    internal sealed class StubBehavior : SpecialMessage
     {
-        internal StubBehavior(LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal StubBehavior(TracedNode Sizes, AuthorityFake Tolerance)
             : base(2, Sizes, Tolerance)
         {
         }
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             // The format text is the last argument, so it is popped first.
-            object param1 = Storage.BoundedLength(Clr, Typename, Address);
+            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
-            string nfs = CustomLanguage.GetSecondaries(param1);
+            string nfs = ReactiveList.AuthCodePrompt(param1);
 
-            object param2 = Storage.BoundedLength(Clr, Typename, Address);
+            object param2 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param2 is TFlxFormulaErrorValue) return param2;
 
             double val = 0;
             bool valueIdempotent = false;
-            if (IsTypeFunction.ReadLines(param2, out val, Clr.ExtraLow))
+            if (IsTypeFunction.TryHandleChar(param2, out val, Clr.Html4Colors))
             {
                 // Only doubles, text, rich text and nulls are replaced by their numeric value.
                 // Other types that convert, such as booleans, keep their own type for the
@@ -192,9 +192,9 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts a value or an array to text.
     /// </summary>
-    internal sealed class DbUtil : Asserts
+    internal sealed class DbUtil : SpecialMessage
     {
-        internal DbUtil(int Scales, LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal DbUtil(int Scales, TracedNode Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
@@ -203,16 +203,16 @@ namespace FlexCel.Core
         /// Member5 is the argument count. The optional second argument is the format, and it must
         /// be exactly 0 or 1.
         /// </summary>
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             double Arguments = 0;
 
-            if (Member5 > 1)
+            if (SelectedFont > 1)
             {
-                object p2 = Storage.BoundedLength(Clr, Typename, Address);
+                object p2 = Storage.OffsetPolygons(Clr, Typename, Address);
                 if (p2 is TFlxFormulaErrorValue) return p2;
 
-                bool good = IsTypeFunction.ReadLines(p2, out Arguments, Clr.ExtraLow);
+                bool good = IsTypeFunction.TryHandleChar(p2, out Arguments, Clr.Html4Colors);
 
                 if (!good || (Arguments != 0 && Arguments != 1))
                     return TFlxFormulaErrorValue.ErrValue;
@@ -223,7 +223,7 @@ namespace FlexCel.Core
 
             // The first argument may be an array or a range, so it is read as a whole rather than
             // as one value.
-            object param1 = Storage.GetMode(Clr, ChainUrlParams.Started, Typename, Address);
+            object param1 = Storage.ReleaseReader(Clr, PositionMode.TheDescription, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
             string returnValue;
@@ -238,9 +238,9 @@ namespace FlexCel.Core
                         // A separator goes before every item except the first. Its kind depends on
                         // whether the item starts a new row (see TestUnixEpoch).
                         if (r != 0 || c != 0)
-                            sb.Append(TestUnixEpoch(c, Arguments));
+                            sb.FillProperties(TestUnixEpoch(c, Arguments));
                         string val = GuidMapping.Update3D(Clr, values[r, c], Arguments);
-                        sb.Append(val);
+                        sb.FillProperties(val);
                     }
                 returnValue = sb.ToString();
             }
@@ -284,25 +284,25 @@ namespace FlexCel.Core
     /// <summary>
     /// Base for functions that return the text before or after a delimiter.
     /// </summary>
-    internal abstract class ETaggedRequest : Asserts
+    internal abstract class ETaggedRequest : SpecialMessage
     {
-        internal ETaggedRequest(int Scales, LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal ETaggedRequest(int Scales, TracedNode Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             // Default arguments, in order: text, delimiter, instance number (Factory marks an
             // omitted one), the two flags, and ErrNA as the value returned when nothing is found.
             object[] prms = new object[] { String.Empty, String.Empty, Factory.ElementResult, false, false, TFlxFormulaErrorValue.ErrNA };
-            return IsEnum(Storage, Clr, Typename, Address, Member5, ref prms, new GetFreshStats[] { GetFreshStats.RuntimeErrorId, GetFreshStats.IsAttached, GetFreshStats.Replacement, GetFreshStats.OrderId, GetFreshStats.OrderId, GetFreshStats.Replacement }, false);
+            return DeployElevated(Storage, Clr, Typename, Address, SelectedFont, ref prms, new GetFreshStats[] { GetFreshStats.HttpPortJson, GetFreshStats.IsAttached, GetFreshStats.Replacement, GetFreshStats.OrderId, GetFreshStats.OrderId, GetFreshStats.Replacement }, false);
         }
         /// <summary>
         /// Recs holds the evaluated arguments in the order given to IsEnum. The instance number is
         /// 1-based; a negative one counts occurrences from the end of the text.
         /// </summary>
-        protected override object UrlEncode(LeafMethodList Clr, object[] Recs)
+        protected override object SetPinvokeMap(OrderLine Clr, object[] Recs)
         {
             string buff = (string)Recs[0];
             string[,] words = (string[,])Recs[1];
@@ -311,11 +311,11 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue error;
             // An omitted instance number stays at 1 and also skips the length check below.
             bool whatToFindIsDefault = !(Recs[2] is Factory);
-            if (whatToFindIsDefault && !IsTypeFunction.StartTotal(Recs[2], out whatToFind, out error))
+            if (whatToFindIsDefault && !IsTypeFunction.SpecTestSub(Recs[2], out whatToFind, out error))
                 return error;
             bool skipPunct = (bool)Recs[3];
             bool startAtSelection = (bool)Recs[4];
-            object whatToReturn = Recs[5] is TFlxFormulaErrorValue? Recs[5] : CustomLanguage.GetSecondaries(Recs[5]);
+            object whatToReturn = Recs[5] is TFlxFormulaErrorValue? Recs[5] : ReactiveList.AuthCodePrompt(Recs[5]);
 
             // Instance 0 has no meaning in either direction, so it is rejected before any search.
             if (whatToFind == 0)
@@ -440,16 +440,16 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts text to a number.
     /// </summary>
-    internal sealed class NullDispatcher : Asserts
+    internal sealed class NullDispatcher : SpecialMessage
     {
-        internal NullDispatcher(LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal NullDispatcher(TracedNode Sizes, AuthorityFake Tolerance)
             : base(1, Sizes, Tolerance)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
-            object param1 = Storage.BoundedLength(Clr, Typename, Address);
+            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
 
@@ -461,10 +461,10 @@ namespace FlexCel.Core
             {
                 for (int r = 0; r < result.GetLength(0); r++)
                     for (int c = 0; c < result.GetLength(1); c++)
-                        result[r, c] = MakePrimitive(values[r, c], Clr.ExtraLow);
-                return IsTypeFunction.SetMethodProps(result);
+                        result[r, c] = MakePrimitive(values[r, c], Clr.Html4Colors);
+                return IsTypeFunction.SetFullName(result);
             }
-            return MakePrimitive(param1, Clr.ExtraLow);
+            return MakePrimitive(param1, Clr.Html4Colors);
         }
  
         /// <summary>
@@ -497,7 +497,7 @@ namespace FlexCel.Core
                 return FlxDateTime.ToOADate((DateTime)Mode, TokenChecker);
 
             double val = 0;
-            if (IsTypeFunction.ReadLines(Mode, out val, TokenChecker))
+            if (IsTypeFunction.TryHandleChar(Mode, out val, TokenChecker))
                 return val;
             
             return TFlxFormulaErrorValue.ErrValue;
@@ -507,14 +507,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Converts text to a number using the given decimal and group separators.
     /// </summary>
-    internal sealed class LinearClamped : Asserts
+    internal sealed class LinearClamped : SpecialMessage
     {
-        internal LinearClamped(int Scales, LoggerCacheKey Sizes, GtkExtensions Tolerance)
+        internal LinearClamped(int Scales, TracedNode Sizes, AuthorityFake Tolerance)
             : base(Scales, Sizes, Tolerance)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Storage, LeafMethodList Clr, DataReportBase Matrix, PintaCore Typename, Manifest Address)
+        internal override object AddSubscriber(JpegFormat Storage, OrderLine Clr, BoxedCast Matrix, ProxyBase Typename, SparkleWatcher Address)
         {
             char newDecimal;
             char newGroup;
@@ -526,7 +526,7 @@ namespace FlexCel.Core
             // Arguments are popped last first: group separator, decimal separator, then the text.
             // When they are omitted, both come from the current culture. cDefault is set only when
             // the group separator was omitted, and it allows the automatic swap in ForwardRequest.
-            if (ExternalIpEnv > 2)
+            if (Unmanaged > 2)
             {
                 if (!WordFromBlank(Storage, Clr, Typename, Address, out newGroup, out mask, out pEmpty)) { mask = null; newGroup = '\0'; }
             }
@@ -536,7 +536,7 @@ namespace FlexCel.Core
                 cDefault = true;
             }
 
-            if (ExternalIpEnv > 1)
+            if (Unmanaged > 1)
             {
                 if (!WordFromBlank(Storage, Clr, Typename, Address, out newDecimal, out newGroupArr, out any)) { newGroupArr = null; newDecimal = '\0'; }
             }
@@ -545,7 +545,7 @@ namespace FlexCel.Core
                 newDecimal = TestOneMinKey(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
             }
 
-            object param1 = Storage.BoundedLength(Clr, Typename, Address);
+            object param1 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param1 is TFlxFormulaErrorValue) return param1;
 
             // Errors from the separator arguments are returned only after the text has been read,
@@ -557,7 +557,7 @@ namespace FlexCel.Core
             object[,] values;
             // Array mode applies if the text or either separator is an array. Scalar separators
             // are then spread over every cell.
-            if (IsTypeFunction.GetSignarture(param1, out values) || newGroupArr != null || mask != null)
+            if (IsTypeFunction.IsBaseProperty(param1, out values) || newGroupArr != null || mask != null)
             {
                 IsCoreTable(ref values, ref newGroupArr, ref mask, param1, newDecimal, newGroup, out result);
                 for (int r = 0; r < result.GetLength(0); r++)
@@ -569,12 +569,12 @@ namespace FlexCel.Core
                         if (!IsTypeFunction.CheckNotNull(ref result, ref newGroupArr, r, c, out g)) continue;
                         if (!IsTypeFunction.CheckNotNull(ref result, ref mask, r, c, out n)) continue;
 
-                        result[r, c] = ForwardRequest(v, g, n, Clr.ExtraLow, cDefault);
+                        result[r, c] = ForwardRequest(v, g, n, Clr.Html4Colors, cDefault);
                     }
-                return IsTypeFunction.SetMethodProps(result);
+                return IsTypeFunction.SetFullName(result);
             }
 
-            return ForwardRequest(param1, newDecimal, newGroup, Clr.ExtraLow, cDefault);
+            return ForwardRequest(param1, newDecimal, newGroup, Clr.Html4Colors, cDefault);
         }
         
         /// <summary>
@@ -592,7 +592,7 @@ namespace FlexCel.Core
         }
         private void IsCoreTable(ref object[,] Map, ref char[,] Decimals, ref char[,] MoreDecimals, object MainTable, char DecimalSep, char GroupSep, out object[,] Result)
         {
-            IsTypeFunction.Test1Chunk(ref Map, MainTable);
+            IsTypeFunction.SetName(ref Map, MainTable);
 
             GetCurrentKey(ref Decimals, DecimalSep);
             GetCurrentKey(ref MoreDecimals, GroupSep);
@@ -607,13 +607,13 @@ namespace FlexCel.Core
             // OnInlineInt32 and AddIssue fill it.
             Result = new object[cols, rows];
         }
-        private bool WordFromBlank(CommandScript Storage, LeafMethodList Clr, PintaCore Typename, Manifest Address, out char newGroup, out char[,] arr1, out object err)
+        private bool WordFromBlank(JpegFormat Storage, OrderLine Clr, ProxyBase Typename, SparkleWatcher Address, out char newGroup, out char[,] arr1, out object err)
         {
             err = null;
             arr1 = null;
             newGroup = '\0';
 
-            object param2 = Storage.BoundedLength(Clr, Typename, Address);
+            object param2 = Storage.OffsetPolygons(Clr, Typename, Address);
             if (param2 is TFlxFormulaErrorValue) { err = param2; return false; }
 
             object[,] values;
@@ -647,7 +647,7 @@ namespace FlexCel.Core
         {
             if (CapCube is Factory)
                 return '\0';
-            string val = CustomLanguage.GetSecondaries(CapCube);
+            string val = ReactiveList.AuthCodePrompt(CapCube);
             if (String.IsNullOrEmpty(val))
                 return '\0';
 
@@ -753,7 +753,7 @@ namespace FlexCel.Core
             if (TestCommand is DateTime)
                 return FlxDateTime.ToOADate((DateTime)TestCommand, Childs);
 
-            if (IsTypeFunction.ReadLines(TestCommand, out val, Childs))
+            if (IsTypeFunction.TryHandleChar(TestCommand, out val, Childs))
                 return val;
 
             return TFlxFormulaErrorValue.ErrValue;
@@ -811,11 +811,11 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class OAuthControl : BoolConstant
     {
-        internal OAuthControl(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal OAuthControl(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }
-        protected override object Configurator(string Comment, bool CanExecuteInit)
+        protected override object ParseScript(string Comment, bool CanExecuteInit)
         {
             DateTime D;
             if (!BaseType.DoKeyRelease(Comment, CanExecuteInit, out D))
@@ -828,13 +828,13 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the day of a date.
     /// </summary>
-    internal sealed class TabStrip : NLogLogger
+    internal sealed class TabStrip : PowerManagment
     {
-        internal TabStrip(LoggerCacheKey ReloadBehavior, GtkExtensions Match)
+        internal TabStrip(TracedNode ReloadBehavior, AuthorityFake Match)
             : base(ReloadBehavior, Match)
         {
         }
-        protected override object GetIdAsync(double HasFired, bool IsArg)
+        protected override object MinusKey1(double HasFired, bool IsArg)
         {
             return (double)FlxDateTime.FromOADate(HasFired, IsArg).Day;
         }
@@ -842,14 +842,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the year of a date.
     /// </summary>
-    internal sealed class CountedTagger : NLogLogger
+    internal sealed class CountedTagger : PowerManagment
     {
-        internal CountedTagger(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal CountedTagger(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }
 
-        protected override object GetIdAsync(double Date, bool CanExecuteInit)
+        protected override object MinusKey1(double Date, bool CanExecuteInit)
         {
             return (double)FlxDateTime.FromOADate(Date, CanExecuteInit).Year;
         }
@@ -859,7 +859,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RestFnImpl : EntityProperty
     {
-        internal RestFnImpl(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal RestFnImpl(TracedNode Sizes, AuthorityFake Match)
             : base(3, Sizes, Match)
         {
         }
@@ -870,11 +870,11 @@ namespace FlexCel.Core
             int SendInt32;
             // The arguments arrive reversed: seconds, then minutes, then hours. Invalid values
             // give ErrNum rather than ErrValue.
-            if (!IsTypeFunction.RunTests(AssemblyId[0], out SendInt32, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!IsTypeFunction.ApplyInputType(AssemblyId[0], out SendInt32, out error)) return TFlxFormulaErrorValue.ErrNum;
             int Minutes;
-            if (!IsTypeFunction.RunTests(AssemblyId[1], out Minutes, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!IsTypeFunction.ApplyInputType(AssemblyId[1], out Minutes, out error)) return TFlxFormulaErrorValue.ErrNum;
             int Hours;
-            if (!IsTypeFunction.RunTests(AssemblyId[2], out Hours, out error)) return TFlxFormulaErrorValue.ErrNum;
+            if (!IsTypeFunction.ApplyInputType(AssemblyId[2], out Hours, out error)) return TFlxFormulaErrorValue.ErrNum;
 
             // Overflow carries upward and wraps at 24 hours. For example, 0 h, 90 min and 30 s
             // gives 01:30:30, and 25 h gives 01:00:00.
@@ -889,11 +889,11 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ConstantFold : BoolConstant
     {
-        internal ConstantFold(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal ConstantFold(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }
-        protected override object Configurator(string Carriers, bool CanExecuteInit)
+        protected override object ParseScript(string Carriers, bool CanExecuteInit)
         {
             DateTime D;
             if (!BaseType.DoKeyRelease(Carriers, CanExecuteInit, out D))
@@ -906,13 +906,13 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the hour of a date.
     /// </summary>
-    internal sealed class RatioOps : NLogLogger
+    internal sealed class RatioOps : PowerManagment
     {
-        internal RatioOps(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal RatioOps(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }     
-        protected override object GetIdAsync(double Date, bool CanExecuteInit)
+        protected override object MinusKey1(double Date, bool CanExecuteInit)
         {
             return (double)FlxDateTime.FromOADate(Date, CanExecuteInit).Hour;
         }
@@ -920,13 +920,13 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the minute of a date.
     /// </summary>
-    internal sealed class Department : NLogLogger
+    internal sealed class Department : PowerManagment
     {
-        internal Department(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal Department(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }
-        protected override object GetIdAsync(double DateTime, bool Use1904Date)
+        protected override object MinusKey1(double DateTime, bool Use1904Date)
         {
             return (double)FlxDateTime.FromOADate(DateTime, Use1904Date).Minute;
         }
@@ -934,14 +934,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the second of a date.
     /// </summary>
-    internal sealed class TcpType : NLogLogger
+    internal sealed class TcpType : PowerManagment
     {
-        internal TcpType(LoggerCacheKey Sizes, GtkExtensions Match)
+        internal TcpType(TracedNode Sizes, AuthorityFake Match)
             : base(Sizes, Match)
         {
         }
 
-        protected override object GetIdAsync(double Date, bool Use1904Date)
+        protected override object MinusKey1(double Date, bool Use1904Date)
         {
             return (double)FlxDateTime.FromOADate(Date, Use1904Date).Second;
         }

@@ -5,15 +5,15 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Binary : IsTypeFunction
 	{
-		private LoggerCacheKey Resolving;
+		private TracedNode Resolving;
 
-		internal Binary(int SystemFlags, LoggerCacheKey Tracks):
+		internal Binary(int SystemFlags, TracedNode Tracks):
 			base(SystemFlags)
 		{
 			Resolving = Tracks;
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		/// Changes the token kind on this instance and returns it, so any holder of this object
 		/// sees the change.
 		/// </summary>
-		internal override IsTypeFunction CountCommit(LoggerCacheKey ScopeOption, OpenIdButton SecondOne)
+		internal override IsTypeFunction ForController(TracedNode ScopeOption, CustomNonce SecondOne)
 		{
 			Resolving = ScopeOption;
 			return this;
@@ -36,21 +36,21 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Every evaluation records a FormulaTooComplex issue on the context and returns #N/A.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript Commands, LeafMethodList ResponseCodec, DataReportBase LineContent, PintaCore MainWindowBusy, Manifest UrlReferrer)
+		internal override object AddSubscriber(JpegFormat Commands, OrderLine ResponseCodec, BoxedCast LineContent, ProxyBase MainWindowBusy, SparkleWatcher UrlReferrer)
 		{
-			ResponseCodec.CleanName(TUnsupportedFormulaErrorType.FormulaTooComplex, string.Empty);
+			ResponseCodec.ListIterations(TUnsupportedFormulaErrorType.FormulaTooComplex, string.Empty);
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
 
-		internal override bool TimeEncode(IsTypeFunction LastMessage)
+		internal override bool GetCursorPos(IsTypeFunction LastMessage)
 		{
-			if (!base.TimeEncode(LastMessage)) return false;
+			if (!base.GetCursorPos(LastMessage)) return false;
 
 			Binary b = LastMessage as Binary;
 			if (b == null) return false;
 			// The argument count and the token kind must both match.
-			return b.ExternalIpEnv == this.ExternalIpEnv && b.Resolving == this.Resolving;
+			return b.Unmanaged == this.Unmanaged && b.Resolving == this.Resolving;
 
 		}
 	}

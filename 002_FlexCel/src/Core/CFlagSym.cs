@@ -15,23 +15,23 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class CFlagSym : Sensor
     {
-        internal CFlagSym(int member, LoggerCacheKey fileCtx, GtkExtensions entry2) : base(member, fileCtx, entry2) { }
+        internal CFlagSym(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
-        protected override object PEVerify(CommandScript stack, LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out NoRetry[] byArrays)
+        protected override object AddSubscriber(JpegFormat stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
         {
             sortIndexes = null;
             sortOrders = null;
             byCol = false;
             byArrays = null;
 
-            int argCount = Member5;
+            int argCount = SelectedFont;
             // Arguments after the first come in by-array and order pairs, so four or more
             // arguments must be an odd count; four gives ErrNA.
             if (argCount > 3 && (argCount - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
             // Two arguments mean one by-array with no order; five mean two pairs.
             int byArrayCount = (argCount < 3) ? 1 : (argCount - 1) / 2;
             sortOrders = new TSortOrder[byArrayCount];
-            byArrays = new NoRetry[byArrayCount];
+            byArrays = new ArrayContainer[byArrayCount];
 
             int firstColCount = -1;
             int firstRowCount = -1;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
                 //Sort order
                 if (argCount > 2)
                 {
-                    object temp = stack.BoundedLength(fCtx, formulaErr, flags);
+                    object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                     if (temp is TFlxFormulaErrorValue)
                     {
                         return temp;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
                     TFlxFormulaErrorValue err;
                     int sortOrder = 1;
                     // A Factory order keeps the default of 1, which is ascending.
-                    if (!(temp is Factory) && !IsTypeFunction.StartTotal(temp, out sortOrder, out err))
+                    if (!(temp is Factory) && !IsTypeFunction.SpecTestSub(temp, out sortOrder, out err))
                     {
                         return err;
                     }
@@ -67,12 +67,12 @@ namespace FlexCel.Core
 
                 //By array
                 object[,] arrayValues;
-                ResolveResult rangeStart, rangeEnd;
-                TFlxFormulaErrorValue errorValue = IsTypeFunction.GetBitmap(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                ConversionType rangeStart, rangeEnd;
+                TFlxFormulaErrorValue errorValue = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (errorValue != (TFlxFormulaErrorValue)255) return errorValue;
                 int rowCount; int colCount;
                 object errorCode;
-                if (!IsTypeFunction.MakeTypedRef(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
+                if (!IsTypeFunction.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
                 // A single-row by-array makes the sort run over columns; byCol ends holding the
                 // value from the first by-array.
                 byCol = rowCount == 1;
@@ -87,13 +87,13 @@ namespace FlexCel.Core
                     if (colCount != firstColCount && rowCount != firstRowCount) return TFlxFormulaErrorValue.ErrValue;
                 }
 
-                byArrays[iArg] = new NoRetry(fCtx, formulaErr, flags, arrayValues, rangeStart, rangeEnd, byCol);
+                byArrays[iArg] = new ArrayContainer(fCtx, formulaErr, flags, arrayValues, rangeStart, rangeEnd, byCol);
             }
 
             return null;
         }
 
-        protected override object TestCapacity(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, ResolveResult rangeStart, bool byCol, AttachCommand[] keys, ResolveResult rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, NoRetry[] byArrays)
+        protected override object TestCapacity(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
         {
             for (int i = 0; i < keys.Length; i++)
             {
@@ -105,7 +105,7 @@ namespace FlexCel.Core
                     if (byArrays[j].IgnoreFile(0) != keys.Length) return TFlxFormulaErrorValue.ErrValue;
                     args[j] = byArrays[j].AddBeforeSelf(i, 0);
                 }
-                keys[i] = new AttachCommand(i, args, sortOrders, null, fCtx.Executors.OptionsDates1904);
+                keys[i] = new BasicBehavior(i, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
             }
             return null;
         }

@@ -7,9 +7,9 @@ namespace FlexCel.Core
 	/// An area reference on the current sheet. It holds two corners, each with its own row and
 	/// column values and their flags.
 	/// </summary>
-	internal class CV_PMFR32_NVMA : DenialReason
+	internal class CV_PMFR32_NVMA : LessThanTest
 	{
-		internal CV_PMFR32_NVMA(LoggerCacheKey tokenId, int row1, int col1, bool row1Flag, bool col1Flag, int row2, int col2, bool row2Flag, bool col2Flag) : base(0, tokenId)
+		internal CV_PMFR32_NVMA(TracedNode tokenId, int row1, int col1, bool row1Flag, bool col1Flag, int row2, int col2, bool row2Flag, bool col2Flag) : base(0, tokenId)
 		{
 			this.SnXdata = row1;
 			// Columns are stored as short, and the checked cast throws on values that do not fit.
@@ -22,10 +22,10 @@ namespace FlexCel.Core
 			this.CommitAck = col2Flag;
 		}
 
-		internal override object ReadUInt16(CommandScript evaluator, LeafMethodList context, DataReportBase mode, PintaCore calcState, Manifest calcStack)
+		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// A reference already invalidated evaluates to #REF! without reading any cells.
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
@@ -37,20 +37,20 @@ namespace FlexCel.Core
 			int col2 = DisabledMode1(this.IterationCount, this.CommitAck, this.CommitAck, context);
 			// Both corners must pass the sheet bounds check. If either fails the whole area
 			// becomes #REF!.
-			if (!DenialReason.FromString(context, context.IdentitySym, row1, col1))
+			if (!LessThanTest.LessThanTest(context, context.CommandReject, row1, col1))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!DenialReason.FromString(context, context.IdentitySym, row2, col2))
+			if (!LessThanTest.LessThanTest(context, context.CommandReject, row2, col2))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			return checked(mode.RecordedLog(context, "", context.IdentitySym, context.IdentitySym, row1 + 1, col1 + 1, row2 + 1, col2 + 1, calcState, calcStack));
+			return checked(mode.OnFailed(context, "", context.CommandReject, context.CommandReject, row1 + 1, col1 + 1, row2 + 1, col2 + 1, calcState, calcStack));
 		}
 
-		internal override object QuotedString(CommandScript evaluator, LeafMethodList context, PintaCore calcState, Manifest calcStack)
+		internal override object ReadResolution(JpegFormat evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
@@ -58,19 +58,19 @@ namespace FlexCel.Core
 			int col1 = DisabledMode1(this.EnumMember, this.DynamicKeyword, this.DynamicKeyword, context);
 			int row2 = AddBuilder(this.ResetSubCount, this.ReminderText, this.ReminderText, context);
 			int col2 = DisabledMode1(this.IterationCount, this.CommitAck, this.CommitAck, context);
-			if (!DenialReason.FromString(context, context.IdentitySym, row1, col1))
+			if (!LessThanTest.LessThanTest(context, context.CommandReject, row1, col1))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!DenialReason.FromString(context, context.IdentitySym, row2, col2))
+			if (!LessThanTest.LessThanTest(context, context.CommandReject, row2, col2))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
 			// Returns the two corners as separate results, not as a single value.
-			return checked(new ResolveResult[]
+			return checked(new ConversionType[]
 			{
-				new ResolveResult(context.Executors, context.IdentitySym, row1 + 1, col1 + 1),
-				new ResolveResult(context.Executors, context.IdentitySym, row2 + 1, col2 + 1)
+				new ConversionType(context.QuitRequested, context.CommandReject, row1 + 1, col1 + 1),
+				new ConversionType(context.QuitRequested, context.CommandReject, row2 + 1, col2 + 1)
 			});
 		}
 
@@ -78,9 +78,9 @@ namespace FlexCel.Core
 		/// Two areas are equal only if the base data matches and all eight corner fields match,
 		/// flags included.
 		/// </summary>
-		internal override bool TimeEncode(IsTypeFunction other)
+		internal override bool GetCursorPos(IsTypeFunction other)
 		{
-			if (!base.TimeEncode(other))
+			if (!base.GetCursorPos(other))
 			{
 				return false;
 			}
@@ -124,13 +124,13 @@ namespace FlexCel.Core
 		/// Marks the reference as invalid by shifting its token id by 6. A reference already
 		/// invalid is left unchanged, so the shift never happens twice.
 		/// </summary>
-		internal override void ReadArray()
+		internal override void DeleteAsync()
 		{
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return;
 			}
-			this.SetKW += 6;
+			this.BloggerTab += 6;
 		}
 
 		internal void UpdateFiles(int start, int count, int maxValue, bool flag)
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 				// instead of shrinking.
 				if (this.Exception2(offset) < checked(range.Top + range.RowCount * -count))
 				{
-					this.ReadArray();
+					this.DeleteAsync();
 					return;
 				}
 				this.UpdateFiles(range.Top, checked(Math.Max(range.Top - this.UnmapMember(offset), count * range.RowCount)), FlxConsts.Max_Rows, false);
@@ -215,7 +215,7 @@ namespace FlexCel.Core
 				// invalid.
 				if (this.AddQueryInputs(offset) < checked(range.Left + range.ColCount * -count))
 				{
-					this.ReadArray();
+					this.DeleteAsync();
 					return;
 				}
 				this.TestRgba(range.Left, checked(Math.Max(range.Left - this.EnterFaulted(offset), count * range.ColCount)), FlxConsts.Max_Columns, false);
@@ -240,9 +240,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new CV_PMFR32_NVMA(this.SetKW, this.SnXdata, (int)this.EnumMember, this.ImportNothing, this.DynamicKeyword, this.ResetSubCount, (int)this.IterationCount, this.ReminderText, this.CommitAck);
+			return new CV_PMFR32_NVMA(this.BloggerTab, this.SnXdata, (int)this.EnumMember, this.ImportNothing, this.DynamicKeyword, this.ResetSubCount, (int)this.IterationCount, this.ReminderText, this.CommitAck);
 		}
 
 		internal int SnXdata;

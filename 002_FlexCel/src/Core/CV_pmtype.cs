@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the AND function.
 	/// </summary>
-	internal class CV_pmtype: DataReportBase
+	internal class CV_pmtype: BoxedCast
 	{
 		private CV_pmtype()
 		{
@@ -18,39 +18,39 @@ namespace FlexCel.Core
 		/// Returns the result of AND(range).
 		/// </summary>
 		/// <returns>A result or an error.</returns>
-		internal override object RecordedLog(LeafMethodList Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, PintaCore SetOnly, Manifest IsNotId)
+		internal override object OnFailed(OrderLine Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, ProxyBase SetOnly, SparkleWatcher IsNotId)
 		{
 			bool CState = false;
 
-			SetSerializer(ref RememberMe, ref ModulePath, ref FileReader, ref LastFinished, ref PaddingLeft, ref LineStrings);
+			SendRunnerPage(ref RememberMe, ref ModulePath, ref FileReader, ref LastFinished, ref PaddingLeft, ref LineStrings);
 
 			// When the range collapses to one cell, its evaluated value is returned as is, without
 			// the boolean conversion the loop applies.
 			if (RememberMe == ModulePath && FileReader == PaddingLeft && LastFinished == LineStrings) //单个单元格
 			{
-				return VisitChoice(Successor .Executors .SendToAsync(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.ExtraLow);
+				return VisitChoice(Successor .QuitRequested .Adjust(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.Html4Colors);
 			}
 
 			for (int s = RememberMe; s <= ModulePath; s++)
 			{
-				int RowCount = Successor.Executors .GetRowCount(s);
+				int RowCount = Successor.QuitRequested .GetRowCount(s);
 
 				for (int t = FileReader; t <= PaddingLeft; t++)
 				{
 					if (t > RowCount) break;
 
-					if (SetOnly .UseProxy && Successor.Executors.GetRowHidden(s, t)) continue;
+					if (SetOnly .Markers && Successor.QuitRequested.GetRowHidden(s, t)) continue;
 
 					// Columns are walked from the last stored index down, so the first column left
 					// of the range start ends the row.
-					for (int u = Successor .Executors .ColToIndex(s, t, LineStrings); u > 0; u--)
+					for (int u = Successor .QuitRequested .ColToIndex(s, t, LineStrings); u > 0; u--)
 					{
-						int ActCol = Successor .Executors .ColFromIndex(s, t, u);
+						int ActCol = Successor .QuitRequested .ColFromIndex(s, t, u);
 						if (ActCol > LineStrings || ActCol == 0) continue;
 						if (ActCol < LastFinished) break;
 
 
-						object obj = VisitChoice(Successor.Executors .SendToAsync(s, t, ActCol, u, SetOnly, IsNotId), Successor.ExtraLow);
+						object obj = VisitChoice(Successor.QuitRequested .Adjust(s, t, ActCol, u, SetOnly, IsNotId), Successor.Html4Colors);
 						TFlxFormulaErrorValue? ErrObj = obj as TFlxFormulaErrorValue?;
 						if (ErrObj != null)
 						{
@@ -59,10 +59,10 @@ namespace FlexCel.Core
 							if (SetOnly.TextViewImpl) continue;
 							return ErrObj;
 						}
-						if (SetOnly .Ellipsis) return TFlxFormulaErrorValue.ErrNA;
+						if (SetOnly .StateDef) return TFlxFormulaErrorValue.ErrNA;
 
 						bool b; //set when we convert value to boolean.
-						if (IsTypeFunction.TypeLayout(obj, out b))
+						if (IsTypeFunction.UpdateSeats(obj, out b))
 						{
 							// One false value settles AND, so the scan stops at once.
 							if (!b) return false;
@@ -88,18 +88,18 @@ namespace FlexCel.Core
 			// through unchanged.
 			if (SomeBool == null) return Template; //(not set)&y->y
 
-			if (!IsTypeFunction.TypeLayout(SomeBool, out X)) return TFlxFormulaErrorValue.ErrValue; //"hola"&y ->#VALUE!
+			if (!IsTypeFunction.UpdateSeats(SomeBool, out X)) return TFlxFormulaErrorValue.ErrValue; //"hola"&y ->#VALUE!
 
 			bool Y = false;
 			if (Template == null) return SomeBool; //x&(not set)->x
-			if (!IsTypeFunction.TypeLayout(Template, out Y)) return TFlxFormulaErrorValue.ErrValue; //x&"hola" ->#VALUE!
+			if (!IsTypeFunction.UpdateSeats(Template, out Y)) return TFlxFormulaErrorValue.ErrValue; //x&"hola" ->#VALUE!
 
 			return X & Y;
 		}
 
 
 		//Should work with Range
-		internal override object Test3x0(object[,] DisplayText)
+		internal override object Test1747Case2(object[,] DisplayText)
 		{
 			bool CState = false;
 			for (int r = 0; r < DisplayText.GetLength(0); r++)

@@ -6,14 +6,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the areas in a reference.
 	/// </summary>
-	internal sealed class Changing: Asserts
+	internal sealed class Changing: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal Changing(int IOQueue,  LoggerCacheKey WaitForDebugger, GtkExtensions MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
+		internal Changing(int IOQueue,  TracedNode WaitForDebugger, AuthorityFake MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript XmlString2, LeafMethodList AllowOd, DataReportBase GlobalData, PintaCore TimeToRun, Manifest InnerPort)
+		internal override object AddSubscriber(JpegFormat XmlString2, OrderLine AllowOd, BoxedCast GlobalData, ProxyBase TimeToRun, SparkleWatcher InnerPort)
 		{
 			DocumentLine range1;
 			object[,] Inner994 = null;

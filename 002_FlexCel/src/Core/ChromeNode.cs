@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the OR function.
 	/// </summary>
-	internal class ChromeNode: DataReportBase
+	internal class ChromeNode: BoxedCast
 	{
 		private ChromeNode()
 		{
@@ -20,38 +20,38 @@ namespace FlexCel.Core
 		/// Returns the result of OR(range).
 		/// </summary>
 		/// <returns>A result or an error.</returns>
-		internal override object RecordedLog(LeafMethodList Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, PintaCore SetOnly, Manifest IsNotId)
+		internal override object OnFailed(OrderLine Successor, string SmtpPort, int RememberMe, int ModulePath, int FileReader, int LastFinished, int PaddingLeft, int LineStrings, ProxyBase SetOnly, SparkleWatcher IsNotId)
 		{
 			bool CState = false;
 
-			SetSerializer(ref RememberMe, ref ModulePath, ref FileReader, ref LastFinished, ref PaddingLeft, ref LineStrings);
+			SendRunnerPage(ref RememberMe, ref ModulePath, ref FileReader, ref LastFinished, ref PaddingLeft, ref LineStrings);
 
 			// When the range collapses to one cell, its evaluated value is returned as is, without
 			// the boolean conversion the loop applies.
 			if (RememberMe == ModulePath && FileReader == PaddingLeft && LastFinished == LineStrings) //单个单元格
 			{
-				return VisitChoice(Successor .Executors.SendToAsync(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.ExtraLow);
+				return VisitChoice(Successor .QuitRequested.Adjust(RememberMe, FileReader, LastFinished, -1, SetOnly, IsNotId), Successor.Html4Colors);
 			}
 
 			for (int s = RememberMe; s <= ModulePath; s++)
 			{
-				int RowCount = Successor .Executors .GetRowCount(s);
+				int RowCount = Successor .QuitRequested .GetRowCount(s);
 
 				for (int t = FileReader; t <= PaddingLeft; t++)
 				{
 					if (t > RowCount) break;
 
-					if (SetOnly.UseProxy && Successor .Executors .GetRowHidden(s, t)) continue;
+					if (SetOnly.Markers && Successor .QuitRequested .GetRowHidden(s, t)) continue;
 
 					// Columns are walked from the last stored index down, so the first column left
 					// of the range start ends the row.
-					for (int u = Successor.Executors .ColToIndex(s, t, LineStrings); u > 0; u--)
+					for (int u = Successor.QuitRequested .ColToIndex(s, t, LineStrings); u > 0; u--)
 					{
-						int ActCol = Successor.Executors .ColFromIndex(s, t, u);
+						int ActCol = Successor.QuitRequested .ColFromIndex(s, t, u);
 						if (ActCol > LineStrings || ActCol == 0) continue;
 						if (ActCol < LastFinished) break;
 
-						object obj = VisitChoice(Successor .Executors .SendToAsync(s, t, ActCol, u, SetOnly, IsNotId), Successor .ExtraLow);
+						object obj = VisitChoice(Successor .QuitRequested .Adjust(s, t, ActCol, u, SetOnly, IsNotId), Successor .Html4Colors);
 						TFlxFormulaErrorValue? ErrObj = obj as TFlxFormulaErrorValue?;
 						if (ErrObj != null)
 						{
@@ -61,10 +61,10 @@ namespace FlexCel.Core
 							return ErrObj;
 						}
 
-						if (SetOnly .Ellipsis) return TFlxFormulaErrorValue.ErrNA;
+						if (SetOnly .StateDef) return TFlxFormulaErrorValue.ErrNA;
 
 						bool b; //set when we convert value to boolean.
-						if (IsTypeFunction.TypeLayout(obj, out b))
+						if (IsTypeFunction.UpdateSeats(obj, out b))
 						{
 							// One true value settles OR, so the scan stops at once.
 							if (b) return true;
@@ -90,11 +90,11 @@ namespace FlexCel.Core
 			// through unchanged.
 			if (ExpirationTime == null) return SpaRoom1; //(not set)|y -> y
 
-			if (!(IsTypeFunction.TypeLayout(ExpirationTime, out X))) return TFlxFormulaErrorValue.ErrValue; //"hola" | y -> #VALUE!
+			if (!(IsTypeFunction.UpdateSeats(ExpirationTime, out X))) return TFlxFormulaErrorValue.ErrValue; //"hola" | y -> #VALUE!
 
 			bool Y = false;
 			if (SpaRoom1 == null) return ExpirationTime; //x|(not set) -> x
-			if (!(IsTypeFunction.TypeLayout(SpaRoom1, out Y))) return TFlxFormulaErrorValue.ErrValue; //x | "hola" -> #VALUE!
+			if (!(IsTypeFunction.UpdateSeats(SpaRoom1, out Y))) return TFlxFormulaErrorValue.ErrValue; //x | "hola" -> #VALUE!
 
 
             return X | Y;
@@ -102,7 +102,7 @@ namespace FlexCel.Core
 
 
 		//Should work with Range
-		internal override object Test3x0(object[,] WindowCommands)
+		internal override object Test1747Case2(object[,] WindowCommands)
 		{
 			bool CState = false;
 			for (int r = 0; r < WindowCommands.GetLength(0); r++)

@@ -4,13 +4,13 @@ namespace FlexCel.Core
 {
 	sealed class ClaimsResponse : PointData
 	{
-		internal ClaimsResponse(LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal ClaimsResponse(TracedNode cacheKey, AuthorityFake extensions)
 			: base(3, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			double arg4;
 			double deviation;

@@ -6,27 +6,27 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the rows in a reference or an array.
 	/// </summary>
-	internal sealed class ColorPair: Asserts
+	internal sealed class ColorPair: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal ColorPair(LoggerCacheKey GetCookies,  GtkExtensions CurrentDocument):base(1, GetCookies, CurrentDocument){}
+		internal ColorPair(TracedNode GetCookies,  AuthorityFake CurrentDocument):base(1, GetCookies, CurrentDocument){}
 
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript CompleteCommand, LeafMethodList WorkingDir, DataReportBase TypeOptions, PintaCore ProcessSecurity, Manifest AttachDebugger)
+		internal override object AddSubscriber(JpegFormat CompleteCommand, OrderLine WorkingDir, BoxedCast TypeOptions, ProxyBase ProcessSecurity, SparkleWatcher AttachDebugger)
 		{
-			ResolveResult range1 = null;
-			ResolveResult range2 = null;
+			ConversionType range1 = null;
+			ConversionType range2 = null;
 			object[,] Inner992 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.BitwiseEnum(CompleteCommand, WorkingDir, ProcessSecurity, AttachDebugger, out range1, out range2, out Inner992, true);
+			TFlxFormulaErrorValue ErrVal = IsTypeFunction.Listen(CompleteCommand, WorkingDir, ProcessSecurity, AttachDebugger, out range1, out range2, out Inner992, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (range1 != null && range2 != null)
 			{
 				// Both ends of the range must be on the same sheet (TheCache and RemoveFirst),
 				// otherwise the result is #REF!.
-				if (range1.TheCache != range2.TheCache || range1.RemoveFirst != range2.RemoveFirst)
+				if (range1.Defaulto != range2.Defaulto || range1.RemoveFirst != range2.RemoveFirst)
 					return TFlxFormulaErrorValue.ErrRef;
 				else
 				{
@@ -34,7 +34,7 @@ namespace FlexCel.Core
 					// Checked turns an overflow into an exception instead of a wrong count.
 					checked
 					{
-						return Math.Abs(range2.Constants - range1.Constants) + 1;
+						return Math.Abs(range2.GetterRole - range1.GetterRole) + 1;
 					}
 				}
 			}

@@ -6,19 +6,19 @@ namespace FlexCel.Core
 	/// Applies a formula element by element across several arrays and fills an array of the largest
 	/// size.
 	/// </summary>
-	internal sealed class SendOverHttp : Asserts
+	internal sealed class SendOverHttp : SpecialMessage
 	{
 		#region Constructors
-		internal SendOverHttp(int Option, LoggerCacheKey UserAccount, GtkExtensions DefaultWindow): base(Option, UserAccount, DefaultWindow){}
+		internal SendOverHttp(int Option, TracedNode UserAccount, AuthorityFake DefaultWindow): base(Option, UserAccount, DefaultWindow){}
 		#endregion
 	
-		internal override object ReadUInt16(CommandScript TextAlignients, LeafMethodList Menu, DataReportBase PostRenderPage, PintaCore ThumbnailPath, Manifest KeyAlts)
+		internal override object AddSubscriber(JpegFormat TextAlignients, OrderLine Menu, BoxedCast PostRenderPage, ProxyBase ThumbnailPath, SparkleWatcher KeyAlts)
 		{
-			MixinsFixture VolatileExpr = TextAlignients.BoundedLength(Menu, ThumbnailPath, KeyAlts) as MixinsFixture;
+			MixinsFixture VolatileExpr = TextAlignients.OffsetPolygons(Menu, ThumbnailPath, KeyAlts) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// One slot per array argument, not counting the formula.
-			DtoObject[] m = new DtoObject[checked(Member5 - 1)];
+			DtoObject[] m = new DtoObject[checked(SelectedFont - 1)];
 
 			int maxRows = 0;
 			int maxCols = 0;
@@ -32,14 +32,14 @@ namespace FlexCel.Core
 				int rowCount = 0;
 				int colCount = 0;
 
-				TFlxFormulaErrorValue res = IsTypeFunction.GetBitmap(TextAlignients, Menu, ThumbnailPath, KeyAlts, out m[i].UnaryAddress, out m[i].SizeOf, out m[i].TheCall, TFlxFormulaErrorValue.ErrValue, true, false, false);
+				TFlxFormulaErrorValue res = IsTypeFunction.GetStackValue(TextAlignients, Menu, ThumbnailPath, KeyAlts, out m[i].UnaryAddress, out m[i].SizeOf, out m[i].TheCall, TFlxFormulaErrorValue.ErrValue, true, false, false);
 				if (res != TFlxFormulaErrorValue.ValueRef) return res;
 				
 					if (m[i].UnaryAddress != null)
 					{
-						if (m[i].UnaryAddress.RemoveFirst != m[i].SizeOf.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
-						colCount = checked(Math.Abs(m[i].SizeOf.Constants - m[i].UnaryAddress.Constants) + 1);
-						rowCount = checked(Math.Abs(m[i].SizeOf.SignRequest - m[i].UnaryAddress.SignRequest) + 1);
+						if (m[i].UnaryAddress.FireMethod != m[i].SizeOf.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+						colCount = checked(Math.Abs(m[i].SizeOf.GetterRole - m[i].UnaryAddress.GetterRole) + 1);
+						rowCount = checked(Math.Abs(m[i].SizeOf.Scrollable - m[i].UnaryAddress.Scrollable) + 1);
 						
 					}
 					else if (m[i].TheCall != null)
@@ -71,20 +71,20 @@ namespace FlexCel.Core
 					if (row >= maxStartRows || col >= maxStartCols) ret[row, col] = TFlxFormulaErrorValue.ErrNA;
 					else
 					{
-						LeafCmplx80[] vals = new LeafCmplx80[m.Length];
+						GetCommand[] vals = new GetCommand[m.Length];
 						for (int i = 0; i < m.Length; i++)
-							vals[i] = new LeafCmplx80(null, GetHttpMethod(ThumbnailPath, KeyAlts, m[i].TheCall, m[i].UnaryAddress, m[i].SizeOf, row, col));
+							vals[i] = new GetCommand(null, IsUpperCase(ThumbnailPath, KeyAlts, m[i].TheCall, m[i].UnaryAddress, m[i].SizeOf, row, col));
 
                         // Binds one parameter per array in argument order; finally always removes
                         // them.
-                        ThumbnailPath.ReferencedType.CommonHandle(vals);
+                        ThumbnailPath.VersionField.NullSafeTrim(vals);
 						try
 						{
 							ret[row, col] = IsTypeFunction.GetMappings(VolatileExpr.GetAclImpl(Menu, PostRenderPage, ThumbnailPath, KeyAlts));
 						}
 						finally
 						{
-							ThumbnailPath.ReferencedType.FixUpOldFormat();
+							ThumbnailPath.VersionField.GetSessionID();
 						}
 					}
 				}
@@ -97,41 +97,41 @@ namespace FlexCel.Core
 	/// Folds a range into one value by calling a formula with the accumulator and each element, row
 	/// by row.
 	/// </summary>
-	internal sealed class MacNewLine : Asserts
+	internal sealed class MacNewLine : SpecialMessage
 	{
 		#region Constructors
-		internal MacNewLine(int MAX113, LoggerCacheKey Commuting, GtkExtensions NodeType): base(MAX113, Commuting, NodeType){}
+		internal MacNewLine(int MAX113, TracedNode Commuting, AuthorityFake NodeType): base(MAX113, Commuting, NodeType){}
 		#endregion
 	
-		internal override object ReadUInt16(CommandScript Style, LeafMethodList ReturnErr, DataReportBase AllRecordsProcessed, PintaCore AllRecords, Manifest SendFlags)
+		internal override object AddSubscriber(JpegFormat Style, OrderLine ReturnErr, BoxedCast AllRecordsProcessed, ProxyBase AllRecords, SparkleWatcher SendFlags)
 		{
-			MixinsFixture VolatileExpr = Style.BoundedLength(ReturnErr, AllRecords, SendFlags) as MixinsFixture;
+			MixinsFixture VolatileExpr = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] accessor;
-			ResolveResult cStart, p;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetBitmap(Style, ReturnErr, AllRecords, SendFlags, out cStart, out p, out accessor, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType cStart, p;
+			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(Style, ReturnErr, AllRecords, SendFlags, out cStart, out p, out accessor, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			// Initial accumulator; when it is missing, the first element seeds it and is not
 			// passed to the formula.
-			object oReceiver = Style.BoundedLength(ReturnErr, AllRecords, SendFlags);
+			object oReceiver = Style.OffsetPolygons(ReturnErr, AllRecords, SendFlags);
 
 			int xLength, yLength; object oYLength;
-			if (!IsTypeFunction.MakeTypedRef(cStart, p, accessor, out yLength, out xLength, out oYLength)) return oYLength;
+			if (!IsTypeFunction.IsInReplace2(cStart, p, accessor, out yLength, out xLength, out oYLength)) return oYLength;
 			for (int row = 0; row < yLength; row++)
 			{
 				for (int col = 0; col < xLength; col++)
 				{
-					if (oReceiver is Factory && row == 0 && col == 0) oReceiver = GetHttpMethod(AllRecords, SendFlags, accessor, cStart, p, row, col);
+					if (oReceiver is BlobContext && row == 0 && col == 0) oReceiver = IsUpperCase(AllRecords, SendFlags, accessor, cStart, p, row, col);
 					else
 					{
-						LeafCmplx80[] vals = new LeafCmplx80[2];
-						vals[0] = new LeafCmplx80(null, oReceiver);
-						vals[1] = new LeafCmplx80(null, GetHttpMethod(AllRecords, SendFlags, accessor, cStart, p, row, col));
+						GetCommand[] vals = new GetCommand[2];
+						vals[0] = new GetCommand(null, oReceiver);
+						vals[1] = new GetCommand(null, IsUpperCase(AllRecords, SendFlags, accessor, cStart, p, row, col));
 
 
-                        AllRecords.ReferencedType.CommonHandle(vals);
+                        AllRecords.VersionField.NullSafeTrim(vals);
 						try
 						{
 							// The result of each call becomes the accumulator for the next
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 						}
 						finally
 						{
-							AllRecords.ReferencedType.FixUpOldFormat();
+							AllRecords.VersionField.GetSessionID();
 						}
 					}
 				}

@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-    internal class ContentType : Asserts
+    internal class ContentType : SpecialMessage
     {
-        internal ContentType(int LegacyPathFormat, LoggerCacheKey ChildState, GtkExtensions HasAdditions)
+        internal ContentType(int LegacyPathFormat, TracedNode ChildState, AuthorityFake HasAdditions)
             : base(LegacyPathFormat, ChildState, HasAdditions)
         {
         }
@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// index (offset 0 gives 1).
         /// </summary>
         static object HwndHook(ExcelFile Quality,
-          int LastDocument, int Checksum, int DetailColumn, int DayData, PintaCore MarkMap, Manifest TypeArguments, int HardwareId)
+          int LastDocument, int Checksum, int DetailColumn, int DayData, ProxyBase MarkMap, SparkleWatcher TypeArguments, int HardwareId)
         {
             return checked(HardwareId + 1);
         }
@@ -20,7 +20,7 @@ namespace FlexCel.Core
             return checked(MemberMapping + 1);
         }
         static object GetPrecision(ExcelFile ConsumedData,
-          int Resource, int Combinator, int FolderSize, int OriginalItems, PintaCore LocalEndPoint, Manifest NotifyChange, int IsFrozen)
+          int Resource, int Combinator, int FolderSize, int OriginalItems, ProxyBase LocalEndPoint, SparkleWatcher NotifyChange, int IsFrozen)
         {
             return checked(IsFrozen + 1);
         }
@@ -29,11 +29,11 @@ namespace FlexCel.Core
             return checked(PauseRequested + 1);
         }
 
-        internal override object ReadUInt16(CommandScript PublicKeyToken, LeafMethodList CurrentContent, DataReportBase TrackingNumber, PintaCore Boolean1, Manifest OtherSub)
+        internal override object AddSubscriber(JpegFormat PublicKeyToken, OrderLine CurrentContent, BoxedCast TrackingNumber, ProxyBase Boolean1, SparkleWatcher OtherSub)
         {
             // RemoteEndPoint true: the lookup vector also serves as the result, and all callbacks
             // return positions.
-            return XmlNamespace.BuildQnACard(ExternalIpEnv, PublicKeyToken, CurrentContent, Boolean1, OtherSub, true, GetPrecision, HwndHook, BindTo, GetDeepAlias);
+            return CtorDelegate.BuildQnACard(Unmanaged, PublicKeyToken, CurrentContent, Boolean1, OtherSub, true, GetPrecision, HwndHook, BindTo, GetDeepAlias);
         }
 
     }

@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-	internal class DoubleConstant: ActionOption
+	internal class DoubleConstant: PropertyKey
 	{
-		internal DoubleConstant(int ptgPos, LoggerCacheKey wwAnotherThing, GtkExtensions wwNewListName)
+		internal DoubleConstant(int ptgPos, TracedNode wwAnotherThing, AuthorityFake wwNewListName)
 			: base(ptgPos, wwAnotherThing, wwNewListName, 0, true, false)
 		{
 		}
@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		/// Passes EncodeMethod.SchemaChngd and true to BindBlob; this mode value is the only
 		/// difference from MvxSingleton.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript wwChrome, LeafMethodList wwDirectionToken, DataReportBase wwCompensateId, PintaCore wwActiveDocument, Manifest wwSendEmail)
+		internal override object AddSubscriber(JpegFormat wwChrome, OrderLine wwDirectionToken, BoxedCast wwCompensateId, ProxyBase wwActiveDocument, SparkleWatcher wwSendEmail)
 		{
-			return BindBlob(wwChrome, wwDirectionToken, EncodeMethod.SchemaChngd, wwActiveDocument, wwSendEmail, true);
+			return BindBlob(wwChrome, wwDirectionToken, GetSubstring.SchemaChngd, wwActiveDocument, wwSendEmail, true);
 		}
 	}
 }

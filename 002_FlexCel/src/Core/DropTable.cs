@@ -4,32 +4,32 @@ namespace FlexCel.Core
 	/// Builds a rows by columns array by running a formula once per cell with the 1-based row and
 	/// column as its two parameters.
 	/// </summary>
-	internal sealed class EventMapTable : Asserts
+	internal sealed class EventMapTable : SpecialMessage
 	{
 		#region Constructors
-		internal EventMapTable(int pSolution, LoggerCacheKey BMap, GtkExtensions EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
+		internal EventMapTable(int pSolution, TracedNode BMap, AuthorityFake EnumPoundSuffix): base(pSolution, BMap, EnumPoundSuffix){}
 		#endregion
 	
-		internal override object ReadUInt16(CommandScript EventMapTable, LeafMethodList PlugInfo, DataReportBase SourceValue, PintaCore UseRouting, Manifest UseGlobal)
+		internal override object AddSubscriber(JpegFormat EventMapTable, OrderLine PlugInfo, BoxedCast SourceValue, ProxyBase UseRouting, SparkleWatcher UseGlobal)
 		{
 			// Arguments come in reverse order, so the formula is read first and the sizes after
 			// it.
-			MixinsFixture VolatileExpr = EventMapTable.BoundedLength(PlugInfo, UseRouting, UseGlobal) as MixinsFixture;
+			MixinsFixture VolatileExpr = EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal) as MixinsFixture;
 			if (VolatileExpr == null) return TFlxFormulaErrorValue.ErrValue;
 
 			int options = 1;
-			object oOptions =  EventMapTable.BoundedLength(PlugInfo, UseRouting, UseGlobal);
+			object oOptions =  EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal);
 			if (oOptions is TFlxFormulaErrorValue) return oOptions;
 			TFlxFormulaErrorValue res;
 			// A missing argument keeps the default of 1.
-			if (!(oOptions is Factory) && !IsTypeFunction.StartTotal(oOptions, out options, out res)) return res;
+			if (!(oOptions is Factory) && !IsTypeFunction.SpecTestSub(oOptions, out options, out res)) return res;
 			
 			if (options <= 0) return TFlxFormulaErrorValue.ErrValue;
 
 			int ColumnStart = 1;
-			object oColumnStart =  EventMapTable.BoundedLength(PlugInfo, UseRouting, UseGlobal);
+			object oColumnStart =  EventMapTable.OffsetPolygons(PlugInfo, UseRouting, UseGlobal);
 			if (oColumnStart is TFlxFormulaErrorValue) return oColumnStart;
-			if (!(oColumnStart is Factory) && !IsTypeFunction.StartTotal(oColumnStart, out ColumnStart, out res)) return res;
+			if (!(oColumnStart is Factory) && !IsTypeFunction.SpecTestSub(oColumnStart, out ColumnStart, out res)) return res;
 			
 			if (ColumnStart <= 0) return TFlxFormulaErrorValue.ErrValue;
 
@@ -40,20 +40,20 @@ namespace FlexCel.Core
 			{
 				for (int col = 0; col < options; col++)
 				{
-					LeafCmplx80[] vals = new LeafCmplx80[2];
-					vals[0] = new LeafCmplx80(null, row + 1);
-					vals[1] = new LeafCmplx80(null, col + 1);
+					GetCommand[] vals = new GetCommand[2];
+					vals[0] = new GetCommand(null, row + 1);
+					vals[1] = new GetCommand(null, col + 1);
 
                     // Binds the parameters for this call; finally always removes them, even when
                     // evaluation throws.
-                    UseRouting.ReferencedType.CommonHandle(vals);
+                    UseRouting.VersionField.NullSafeTrim(vals);
 					try
 					{
 						ret[row, col] = VolatileExpr.GetAclImpl(PlugInfo, SourceValue, UseRouting, UseGlobal);
 					}
 					finally
 					{
-						UseRouting.ReferencedType.FixUpOldFormat();
+						UseRouting.VersionField.GetSessionID();
 					}
 				}
 			}
@@ -67,7 +67,7 @@ namespace FlexCel.Core
     internal sealed class WriteResult : TextAlignment
     {
         #region Constructors
-        internal WriteResult(int pThreads, LoggerCacheKey CPermutation, GtkExtensions ReferModeStyle)
+        internal WriteResult(int pThreads, TracedNode CPermutation, AuthorityFake ReferModeStyle)
             : base(pThreads, CPermutation, ReferModeStyle) { }
         #endregion
 
@@ -80,7 +80,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns column ConstantIndicator of the array or range as a vertical vector.
         /// </summary>
-        protected override object TestNormal(LeafMethodList FullPath, PintaCore SessState, Manifest FileStream, ResolveResult BufferReceive, ResolveResult ReasonPhraseSend, object[,] QuoteDate, int ConstantIndicator)
+        protected override object TestNormal(OrderLine FullPath, ProxyBase SessState, SparkleWatcher FileStream, ConversionType BufferReceive, ConversionType ReasonPhraseSend, object[,] QuoteDate, int ConstantIndicator)
         {
             if (QuoteDate != null)
             {
@@ -89,10 +89,10 @@ namespace FlexCel.Core
                     ret[i, 0] = QuoteDate[i, ConstantIndicator];
                 return ret;
             }
-            object[,] retv = new object[checked(ReasonPhraseSend.Constants - BufferReceive.Constants + 1), 1];
+            object[,] retv = new object[checked(ReasonPhraseSend.GetterRole - BufferReceive.GetterRole + 1), 1];
             for (int i = 0; i < retv.GetLength(0); i++)
             {
-                object retC = checked(BufferReceive.TheCache.SendToAsync(BufferReceive.RemoveFirst, BufferReceive.Constants + i, BufferReceive.SignRequest + ConstantIndicator, -1, SessState, FileStream));
+                object retC = checked(BufferReceive.Defaulto.Adjust(BufferReceive.FireMethod, BufferReceive.GetterRole + i, BufferReceive.Scrollable + ConstantIndicator, -1, SessState, FileStream));
                 retv[i, 0] = retC;
             }
             return retv;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
     internal sealed class AccessorFn : TextAlignment
     {
         #region Constructors
-        internal AccessorFn(int BaseLen, LoggerCacheKey DiscardCurrent, GtkExtensions TransitiveResult)
+        internal AccessorFn(int BaseLen, TracedNode DiscardCurrent, AuthorityFake TransitiveResult)
             : base(BaseLen, DiscardCurrent, TransitiveResult) { }
         #endregion
 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns row ShowformatResultCond of the array or range as a horizontal vector.
         /// </summary>
-        protected override object TestNormal(LeafMethodList TestFunction, PintaCore StreetAddress2, Manifest Filter, ResolveResult Ref, ResolveResult Col, object[,] GDKEventCrossing, int ShowformatResultCond)
+        protected override object TestNormal(OrderLine TestFunction, ProxyBase StreetAddress2, SparkleWatcher Filter, ConversionType Ref, ConversionType Col, object[,] GDKEventCrossing, int ShowformatResultCond)
         {
             if (GDKEventCrossing != null)
             {
@@ -133,10 +133,10 @@ namespace FlexCel.Core
                     ret[0, i] = GDKEventCrossing[ShowformatResultCond, i];
                 return ret;
             }
-            object[,] retv = new object[1, checked(Col.SignRequest - Ref.SignRequest + 1)];
+            object[,] retv = new object[1, checked(Col.Scrollable - Ref.Scrollable + 1)];
             for (int i = 0; i < retv.GetLength(1); i++)
             {
-                object retC = checked(Ref.TheCache.SendToAsync(Ref.RemoveFirst, Ref.Constants + ShowformatResultCond, Ref.SignRequest + i, -1, StreetAddress2, Filter));
+                object retC = checked(Ref.Defaulto.Adjust(Ref.FireMethod, Ref.GetterRole + ShowformatResultCond, Ref.Scrollable + i, -1, StreetAddress2, Filter));
                 retv[0, i] = retC;
             }
             return retv;

@@ -7,41 +7,41 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Filters a range by a single boolean row or column, keeping the matching rows or columns.
 	/// </summary>
-	internal sealed class EngineFactory : Asserts
+	internal sealed class EngineFactory : SpecialMessage
 	{
 		#region Constructors
-		internal EngineFactory(int MAX145, LoggerCacheKey XEnable, GtkExtensions TabsFlag): base(MAX145, XEnable, TabsFlag){}
+		internal EngineFactory(int MAX145, TracedNode XEnable, AuthorityFake TabsFlag): base(MAX145, XEnable, TabsFlag){}
 		#endregion
 
-		internal override object ReadUInt16(CommandScript MinLength, LeafMethodList VirusName, DataReportBase Scheduled, PintaCore MaxLength, Manifest Standard)
+		internal override object AddSubscriber(JpegFormat MinLength, OrderLine VirusName, BoxedCast Scheduled, ProxyBase MaxLength, SparkleWatcher Standard)
 		{
 			// Value returned when nothing matches; a missing third argument keeps it at #CALC!.
 			object oDefV = TFlxFormulaErrorValue.ErrCalc;
-			if (Member5 > 2)
+			if (SelectedFont > 2)
 			{
-				oDefV = MinLength.BoundedLength(VirusName, MaxLength, Standard);
+				oDefV = MinLength.OffsetPolygons(VirusName, MaxLength, Standard);
 				if (oDefV is Factory) oDefV = TFlxFormulaErrorValue.ErrCalc;
 			}
 
 			object[,] hB;
-			ResolveResult cStartB, pStartB;
+			ConversionType cStartB, pStartB;
 			// The include vector is read before the source range because arguments come in reverse
 			// order.
-			TFlxFormulaErrorValue result = IsTypeFunction.GetBitmap(MinLength, VirusName, MaxLength, Standard, out cStartB, out pStartB, out hB, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartB, out pStartB, out hB, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int xLengthB, yLengthB;
 			object ohLengthB;
-			if (!IsTypeFunction.MakeTypedRef(cStartB, pStartB, hB, out yLengthB, out xLengthB, out ohLengthB)) return ohLengthB;
+			if (!IsTypeFunction.IsInReplace2(cStartB, pStartB, hB, out yLengthB, out xLengthB, out ohLengthB)) return ohLengthB;
 
 			object[,] hR;
-			ResolveResult cStartR, pStartR;
-			result = IsTypeFunction.GetBitmap(MinLength, VirusName, MaxLength, Standard, out cStartR, out pStartR, out hR, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType cStartR, pStartR;
+			result = IsTypeFunction.GetStackValue(MinLength, VirusName, MaxLength, Standard, out cStartR, out pStartR, out hR, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int xLengthR, yLengthR;
 			object ohLengthR;
-			if (!IsTypeFunction.MakeTypedRef(cStartR, pStartR, hR, out yLengthR, out xLengthR, out ohLengthR)) return ohLengthR;
+			if (!IsTypeFunction.IsInReplace2(cStartR, pStartR, hR, out yLengthR, out xLengthR, out ohLengthR)) return ohLengthR;
 
 			// The condition must be one row or one column.
 			if (yLengthB != 1 && xLengthB != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -71,11 +71,11 @@ namespace FlexCel.Core
 			for (int y = 0; y < yLengthB; y++) 
 				for (int x = 0; x < xLengthB; x++)
 				{
-					object oB = GetHttpMethod(MaxLength, Standard, hB, cStartB, pStartB, y, x);
+					object oB = IsUpperCase(MaxLength, Standard, hB, cStartB, pStartB, y, x);
 					if (oB is TFlxFormulaErrorValue) return oB;
 					// A condition element that cannot be read as a boolean gives #VALUE!; an error
 					// element is returned as it is.
-					bool cond; if (!IsTypeFunction.TypeLayout(oB, out cond)) return TFlxFormulaErrorValue.ErrValue;
+					bool cond; if (!IsTypeFunction.UpdateSeats(oB, out cond)) return TFlxFormulaErrorValue.ErrValue;
 					if (cond) indexAccept.Add(byRow? y : x);
 				}
 			// No matches returns the default value instead of an empty array.
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 				{
 					for (int x = 0; x < xLengthR; x++)
 					{
-						object val = GetHttpMethod(MaxLength, Standard, hR, cStartR, pStartR, indexAccept[i], x);
+						object val = IsUpperCase(MaxLength, Standard, hR, cStartR, pStartR, indexAccept[i], x);
 						retR[i, x] = val;
 					}
 				}
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 				{
 					for (int y = 0; y < yLengthR; y++)
 					{
-						object val = GetHttpMethod(MaxLength, Standard, hR, cStartR, pStartR, y, indexAccept[i]);
+						object val = IsUpperCase(MaxLength, Standard, hR, cStartR, pStartR, y, indexAccept[i]);
 						retR[y, i] = val;
 					}
 				}

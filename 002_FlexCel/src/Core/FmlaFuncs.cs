@@ -10,10 +10,10 @@ namespace FlexCel.Core
 	{
 		
 		
-		private LoggerCacheKey SimpleOperand;
+		private TracedNode SimpleOperand;
 		[Borrower] protected JobRunShell JumpList;
 
-		protected Asserts(int Keyboard, LoggerCacheKey Priority, GtkExtensions IsXrds)
+		protected Asserts(int Keyboard, TracedNode Priority, AuthorityFake IsXrds)
 			: base(Keyboard)
 		{
 			this.SimpleOperand = Priority;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 				IsXrds.ChildModels.LoadCardJson(IsXrds.YyDefRed.WriterList, Priority, Keyboard, this);
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override void CaptureHeader(LoggerCacheKey IsWrapper)
+		internal override void CaptureHeader(TracedNode IsWrapper)
 		{
 			this.SimpleOperand = IsWrapper;
 		}
@@ -42,24 +42,24 @@ namespace FlexCel.Core
 		/// Returns this instance when the kind is unchanged. Otherwise it reuses a registered
 		/// variant with the same WriterList, kind and argument count, or makes and registers one.
 		/// </summary>
-		internal override IsTypeFunction CountCommit(LoggerCacheKey HoistedThis, OpenIdButton Transition)
+		internal override IsTypeFunction ForController(TracedNode HoistedThis, CustomNonce Transition)
 		{
 			if (HoistedThis == this.SimpleOperand) return this;
 
 			Asserts Native;
-			if (Transition.IsAssigned(JumpList.WriterList, HoistedThis, ExternalIpEnv, out Native)) return Native;
+			if (Transition.IsAssigned(JumpList.WriterList, HoistedThis, Unmanaged, out Native)) return Native;
 			// MemberwiseClone is a shallow copy, so the variant shares JumpList and the other
 			// reference fields with this instance.
 			Native = (Asserts)this.MemberwiseClone();
 			Native.SimpleOperand = HoistedThis;
-			Transition.LoadCardJson(JumpList.WriterList, HoistedThis, ExternalIpEnv, Native);
+			Transition.LoadCardJson(JumpList.WriterList, HoistedThis, Unmanaged, Native);
 			return Native;
 		}
 
 		/// <summary>
 		/// No copy is made. Callers that need a different kind must use CountCommit.
 		/// </summary>
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
@@ -73,13 +73,13 @@ namespace FlexCel.Core
 		/// JumpList is compared by reference. Two instances built from different helpers are never
 		/// equal, even with the same kind and argument count.
 		/// </summary>
-		internal override bool TimeEncode(IsTypeFunction InputBuilders)
+		internal override bool GetCursorPos(IsTypeFunction InputBuilders)
 		{
 			Asserts o = InputBuilders as Asserts;
 			if (o == null) return false;
 
 			if (o.SimpleOperand != this.SimpleOperand ||
-				o.ExternalIpEnv != ExternalIpEnv ||				
+				o.Unmanaged != Unmanaged ||				
 				o.JumpList != JumpList)
 				return false;
 
@@ -95,14 +95,14 @@ namespace FlexCel.Core
 	internal abstract class BoolConstant : Asserts
 	{
 
-		protected abstract object Configurator(string UsingStatement, bool RawString);
-		protected BoolConstant(LoggerCacheKey Param1, GtkExtensions BirthdayDate):
+		protected abstract object ParseScript(string UsingStatement, bool RawString);
+		protected BoolConstant(TracedNode Param1, AuthorityFake BirthdayDate):
 			base(1, Param1, BirthdayDate)
 		{
 		}
 
 		
-		internal override object ReadUInt16(CommandScript OptAttributes, LeafMethodList Script, DataReportBase IdleWaitTime, PintaCore NonSerialized, Manifest Counter6)
+		internal override object AddSubscriber(JpegFormat OptAttributes, OrderLine Script, BoxedCast IdleWaitTime, ProxyBase NonSerialized, SparkleWatcher Counter6)
 		{
 			
 			string cond = string.Empty;
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 			
 			// A non-null err ends evaluation at once. Otherwise args is set for an array argument,
 			// or cond holds the single string.
-			object err = TestCInt64Id(OptAttributes, Script, NonSerialized, Counter6, 
+			object err = EndClearPages(OptAttributes, Script, NonSerialized, Counter6, 
 				ref cond,
 				out args);
 
@@ -131,7 +131,7 @@ namespace FlexCel.Core
 							try
 							{
 								res[r,c] = 
-									Configurator(cond, Script.ExtraLow);
+									ParseScript(cond, Script.Html4Colors);
 
 							}
 							catch (FlexCelException)
@@ -157,9 +157,9 @@ namespace FlexCel.Core
 						}
 					}
 				}
-				return SetMethodProps(res);
+				return SetFullName(res);
 			}
-			return Configurator(cond, Script.ExtraLow);
+			return ParseScript(cond, Script.Html4Colors);
 		
 		}
 
@@ -178,7 +178,7 @@ namespace FlexCel.Core
         protected bool StaticClass;
         protected bool ClosesExprs;
         #endregion
-        internal ActionOption(int ConstructorMap, LoggerCacheKey UseV1MD5, GtkExtensions CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
+        internal ActionOption(int ConstructorMap, TracedNode UseV1MD5, AuthorityFake CanEvaluate, int DeletedCount, bool SubString, bool IndentEnumBody)
             : base(ConstructorMap, UseV1MD5, CanEvaluate)
         {
             this.Directories = DeletedCount;
@@ -186,7 +186,7 @@ namespace FlexCel.Core
             this.ClosesExprs = IndentEnumBody;
         }
 
-        internal override object ReadUInt16(CommandScript CuisinesIndian, LeafMethodList HandlerEnd, DataReportBase UsageTypes, PintaCore Gender, Manifest ForceLogLevel)
+        internal override object AddSubscriber(JpegFormat CuisinesIndian, OrderLine HandlerEnd, BoxedCast UsageTypes, ProxyBase Gender, SparkleWatcher ForceLogLevel)
         {
             // isStart stays true until the first number has been accumulated. GetExtensions uses
             // it to treat the first value differently.
@@ -197,14 +197,14 @@ namespace FlexCel.Core
 
             // OutStr is forced on while the arguments are read and restored in finally, even when
             // an argument throws.
-            bool wasOutStr = Gender.OutStr;
-            Gender.OutStr = true;
+            bool wasOutStr = Gender.BusEvents;
+            Gender.BusEvents = true;
             try
             {
-                for (int i = this.Directories; i < this.ExternalIpEnv; i++)
+                for (int i = this.Directories; i < this.Unmanaged; i++)
                 {
                     Gender.EmptyArray = false;
-                    object val = CuisinesIndian.GetMode(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
+                    object val = CuisinesIndian.ReleaseReader(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
 
                     object[,] oa = val as object[,];
                     if (oa != null)
@@ -221,7 +221,7 @@ namespace FlexCel.Core
                         {
                             // Any other array is reduced by Test3x0 to one value and handled like
                             // a scalar.
-                            val = UsageTypes.Test3x0(oa);
+                            val = UsageTypes.Test1747Case2(oa);
                         }
                     }
 
@@ -242,7 +242,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                Gender.OutStr = wasOutStr;
+                Gender.BusEvents = wasOutStr;
             }
             return res;
         }
@@ -252,7 +252,7 @@ namespace FlexCel.Core
         /// far, so earlier scalar arguments count in each element. Later calls resize the result to
         /// match the new array.
         /// </summary>
-        private void MaybeInit(LeafMethodList Transaction, DataReportBase ValueOne, PintaCore CorModule2, Manifest CurrentRuleSet, bool OtherIds, double LocalTime, ref object[,] StreetNumber, ref bool[,] ValueAsInt, object NuSpec, object[,] TabIndex)
+        private void MaybeInit(OrderLine Transaction, BoxedCast ValueOne, ProxyBase CorModule2, SparkleWatcher CurrentRuleSet, bool OtherIds, double LocalTime, ref object[,] StreetNumber, ref bool[,] ValueAsInt, object NuSpec, object[,] TabIndex)
         {
             object[,] idArray;
             if (StreetNumber == null)
@@ -331,7 +331,7 @@ namespace FlexCel.Core
             return AddedItems;
         }
 
-        private void QueueTraffic(LeafMethodList CtorInfo, DataReportBase NameKey, object[,] MoreData, bool[,] IsAutoLayout, object ContentMD5, object[,] DefaultSchema)
+        private void QueueTraffic(OrderLine CtorInfo, BoxedCast NameKey, object[,] MoreData, bool[,] IsAutoLayout, object ContentMD5, object[,] DefaultSchema)
         {
             for (int r = 0; r < MoreData.GetLength(0); r++)
                 for (int c = 0; c < MoreData.GetLength(1); c++)
@@ -371,7 +371,7 @@ namespace FlexCel.Core
         /// that cannot become a number gives #VALUE!. The first-value flag is cleared after the
         /// first number is added.
         /// </summary>
-        private TFlxFormulaErrorValue PointIsVertex(object ConferenceId, LeafMethodList NullTwo, DataReportBase Operator, ref double MoveLayerUp, ref bool SqlDbType)
+        private TFlxFormulaErrorValue PointIsVertex(object ConferenceId, OrderLine NullTwo, BoxedCast Operator, ref double MoveLayerUp, ref bool SqlDbType)
         {
             if (ConferenceId is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)ConferenceId;
             if (ConferenceId != null)
@@ -381,9 +381,9 @@ namespace FlexCel.Core
                 if (!(ClosesExprs && ConferenceId is Factory))
                 {
                     double val;
-                    if (Assignment(ConferenceId, out val, NullTwo.ExtraLow))
+                    if (Assignment(ConferenceId, out val, NullTwo.Html4Colors))
                     {
-                        GetExtensions(val, ref MoveLayerUp, SqlDbType, Operator);
+                        Start4(val, ref MoveLayerUp, SqlDbType, Operator);
                         SqlDbType = false;
                     }
                     else
@@ -400,7 +400,7 @@ namespace FlexCel.Core
         /// Returns either the count (when LastName is set) or the average. An average over zero
         /// values gives #DIV/0!.
         /// </summary>
-        internal object BindBlob(CommandScript KeepRule, LeafMethodList SerializedType, DataReportBase Combine, PintaCore UseXmlEncoding, Manifest ReadSymbols, bool LastName)
+        internal object WriteEnd(JpegFormat KeepRule, OrderLine SerializedType, BoxedCast Combine, ProxyBase UseXmlEncoding, SparkleWatcher ReadSymbols, bool LastName)
         {
             object ret = this.OutputJson1(KeepRule, SerializedType, Combine, UseXmlEncoding, ReadSymbols, LastName, false);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -408,15 +408,15 @@ namespace FlexCel.Core
             UnaryMutator a = ret as UnaryMutator;
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
-            if (LastName) return (double)a.CommitSequence;
+            if (LastName) return (double)a.TypeRole;
 
-            if (a.CommitSequence == 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return a.CallSetter / a.CommitSequence;
+            if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return a.TheThirdChain / a.TypeRole;
         }
 
-        internal object OutputJson1(CommandScript IsWriteable, LeafMethodList Terminal, DataReportBase IfToken, PintaCore DummyParameter, Manifest ValueUser, bool FunctionToken, bool ShowRoot)
+        internal object OutputJson1(JpegFormat IsWriteable, OrderLine Terminal, BoxedCast IfToken, ProxyBase DummyParameter, SparkleWatcher ValueUser, bool FunctionToken, bool ShowRoot)
         {
-            return ActionOption.Disable(this.ExternalIpEnv, this.Directories, this.ClosesExprs, this.StaticClass, IsWriteable, Terminal, IfToken, DummyParameter, ValueUser, FunctionToken, ShowRoot);
+            return PropertyKey.Disable(this.Unmanaged, this.Directories, this.ClosesExprs, this.StaticClass, IsWriteable, Terminal, IfToken, DummyParameter, ValueUser, FunctionToken, ShowRoot);
         }
 
         /// <summary>
@@ -424,21 +424,21 @@ namespace FlexCel.Core
         /// TypeFormat set, the first value is added to zero and later ones multiply. For example 2,
         /// 3, 4 give 2, then 6, then 24, with a count of 3.
         /// </summary>
-        protected static object Disable(int MsGraphToken, int HashAlgorithm, bool BaseTimeUtc, bool EventBus, CommandScript SubClassMaps, 
-            LeafMethodList KeyString, DataReportBase DateTimeValue, PintaCore TiltFactor, Manifest SpecialsBag, bool LBracketToken, bool TypeFormat)
+        protected static object Disable(int MsGraphToken, int HashAlgorithm, bool BaseTimeUtc, bool EventBus, JpegFormat SubClassMaps, 
+            OrderLine KeyString, BoxedCast DateTimeValue, ProxyBase TiltFactor, SparkleWatcher SpecialsBag, bool LBracketToken, bool TypeFormat)
         {
             long elems = 0;
             double res = 0;
             for (int i = HashAlgorithm; i < MsGraphToken; i++)
             {
-                object val = SubClassMaps.GetMode(KeyString, DateTimeValue, TiltFactor, SpecialsBag);
+                object val = SubClassMaps.ReleaseReader(KeyString, DateTimeValue, TiltFactor, SpecialsBag);
                 // Unless LBracketToken is set, the first error stops the aggregate. When it is
                 // set, an error is neither a number nor counted, so it is skipped.
                 if (!LBracketToken && val is TFlxFormulaErrorValue) return val;
                 object[,] oa = val as object[,];
                 if (oa != null)
                 {
-                    val = DateTimeValue.Test3x0(oa);
+                    val = DateTimeValue.Test1747Case2(oa);
                     if (!LBracketToken && val is TFlxFormulaErrorValue) return val;
                 }
 
@@ -449,10 +449,10 @@ namespace FlexCel.Core
                     // This stops an empty group from zeroing it.
                     if (TypeFormat && elems > 0)
                     {
-                        if (mv.CommitSequence > 0) res *= mv.CallSetter;
+                        if (mv.TypeRole > 0) res *= mv.TheThirdChain;
                     }
-                    else res += mv.CallSetter;
-                    elems += mv.CommitSequence;
+                    else res += mv.TheThirdChain;
+                    elems += mv.TypeRole;
                     continue;
                 }
 
@@ -460,7 +460,7 @@ namespace FlexCel.Core
                 // Unless BaseTimeUtc is set, a Factory value counts as 0.0.
                 if (val is Factory && !BaseTimeUtc)
                     val = 0.0;
-                val = BuildRoute(val, KeyString.ExtraLow);
+                val = ReadFile(val, KeyString.Html4Colors);
 
                 if (EventBus)
                 {
@@ -485,7 +485,7 @@ namespace FlexCel.Core
                     else
                     {
                         DateTime date;
-                        if (BaseType.DoKeyRelease(ts, KeyString.ExtraLow, out date)) val = FlxDateTime.ToOADate(date, KeyString.ExtraLow);
+                        if (BaseType.DoKeyRelease(ts, KeyString.Html4Colors, out date)) val = FlxDateTime.ToOADate(date, KeyString.Html4Colors);
                     }
                 }
 
@@ -504,7 +504,7 @@ namespace FlexCel.Core
             return new UnaryMutator(res, elems);
         }
 
-        internal virtual void GetExtensions(double ImageSource, ref double Copyright, bool FieldSelection, DataReportBase Mscorlib)
+        internal virtual void Start4(double ImageSource, ref double Copyright, bool FieldSelection, BoxedCast Mscorlib)
         {
         }
         #endregion
@@ -514,13 +514,13 @@ namespace FlexCel.Core
     /// Geometric mean: the product of the values raised to one over the count. For example, 2 and 8
     /// give 16^(1/2) = 4.
     /// </summary>
-    internal sealed class PolygonData : ActionOption
+    internal sealed class PolygonData : PropertyKey
     {
-        internal PolygonData(int ViewBag, LoggerCacheKey NoConflicts, GtkExtensions TextLines) :
+        internal PolygonData(int ViewBag, TracedNode NoConflicts, AuthorityFake TextLines) :
             base(ViewBag, NoConflicts, TextLines, 0, false, false) { }
 
         
-        internal override object ReadUInt16(CommandScript Surname, LeafMethodList CurrentFrame, DataReportBase ListTypeIds, PintaCore StartCalled, Manifest Principal)
+        internal override object AddSubscriber(JpegFormat Surname, OrderLine CurrentFrame, BoxedCast ListTypeIds, ProxyBase StartCalled, SparkleWatcher Principal)
         {
             object ret = this.OutputJson1(Surname, CurrentFrame, SimpleQuantity.GreaterThan, StartCalled, Principal, false, true);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -529,8 +529,8 @@ namespace FlexCel.Core
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
             // With no numeric values there is no mean, so the result is #NUM!.
-            if (a.CommitSequence == 0) return TFlxFormulaErrorValue.ErrNum;
-            return Math.Pow(a.CallSetter, 1.0 / a.CommitSequence);
+            if (a.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
+            return Math.Pow(a.TheThirdChain, 1.0 / a.TypeRole);
         }
     }
 
@@ -538,12 +538,12 @@ namespace FlexCel.Core
     /// Harmonic mean: the count divided by the sum of reciprocals. For example, 1, 2 and 4 give a
     /// sum of 1.75 and a count of 3, so 3/1.75 ≈ 1.714.
     /// </summary>
-    internal sealed class TypeOfField : ActionOption
+    internal sealed class TypeOfField : PropertyKey
     {
-        internal TypeOfField(int InvalidXri, LoggerCacheKey HasPublicKey, GtkExtensions HalfAnHour) :
+        internal TypeOfField(int InvalidXri, TracedNode HasPublicKey, AuthorityFake HalfAnHour) :
             base(InvalidXri, HasPublicKey, HalfAnHour, 0, false, false) { }
         
-        internal override object ReadUInt16(CommandScript PersonType, LeafMethodList ExtraParsers, DataReportBase NamespaceToken, PintaCore QueryUri, Manifest Expanded)
+        internal override object AddSubscriber(JpegFormat PersonType, OrderLine ExtraParsers, BoxedCast NamespaceToken, ProxyBase QueryUri, SparkleWatcher Expanded)
         {
             object ret = UpdateSearch(PersonType, ExtraParsers, UpdateWrapper.UtcNow, QueryUri, Expanded);
             if (ret is TFlxFormulaErrorValue) return ret;
@@ -552,10 +552,10 @@ namespace FlexCel.Core
             if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
             // With no numeric values the result is #N/A.
-            if (a.CommitSequence == 0)
+            if (a.TypeRole == 0)
                 return TFlxFormulaErrorValue.ErrNA;
 
-            double avg = a.CallSetter / a.CommitSequence;
+            double avg = a.TheThirdChain / a.TypeRole;
             if (avg == 0) return TFlxFormulaErrorValue.ErrNum;
             return 1.0 / avg;
         }
@@ -564,18 +564,18 @@ namespace FlexCel.Core
         /// Any error argument ends the calculation immediately. The result accumulates reciprocals,
         /// not the values themselves.
         /// </summary>
-        internal object UpdateSearch(CommandScript GenerationId, LeafMethodList DebugModule, DataReportBase QBitCount, PintaCore NextSibling, Manifest Models)
+        internal object UpdateSearch(JpegFormat GenerationId, OrderLine DebugModule, BoxedCast QBitCount, ProxyBase NextSibling, SparkleWatcher Models)
         {
             long elems = 0;
             double harm = 0;
-            for (int i = Directories; i < ExternalIpEnv; i++)
+            for (int i = Directories; i < Unmanaged; i++)
             {
-                object val = GenerationId.GetMode(DebugModule, QBitCount, NextSibling, Models);
+                object val = GenerationId.ReleaseReader(DebugModule, QBitCount, NextSibling, Models);
                 if (val is TFlxFormulaErrorValue) return val;
                 object[,] oa = val as object[,];
                 if (oa != null)
                 {
-                    val = QBitCount.Test3x0(oa);
+                    val = QBitCount.Test1747Case2(oa);
                 }
 
                 UnaryMutator mv = val as UnaryMutator;
@@ -583,12 +583,12 @@ namespace FlexCel.Core
                 {
                     // A nested partial result is taken as already holding reciprocals and counts,
                     // so it is added directly.
-                    harm += mv.CallSetter;
-                    elems += mv.CommitSequence;
+                    harm += mv.TheThirdChain;
+                    elems += mv.TypeRole;
                     continue;
                 }
 
-                val = BuildRoute(val, DebugModule.ExtraLow);
+                val = ReadFile(val, DebugModule.Html4Colors);
                 if (StaticClass)
                 {
                     if (val is bool)
@@ -603,7 +603,7 @@ namespace FlexCel.Core
 
                 double o;
                 // Only strings that convert are used. Other strings are skipped without error.
-                if (val is string && Assignment(val, out o, DebugModule.ExtraLow))
+                if (val is string && Assignment(val, out o, DebugModule.Html4Colors))
                     val = o;
 
                 if (val is double)
@@ -624,23 +624,23 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A plain sum over all arguments. ClosesExprs is on, so Factory values are skipped.
 	/// </summary>
-	internal class NewImageDialog : ActionOption
+	internal class NewImageDialog : PropertyKey
 	{
-		internal NewImageDialog(int QueryProtocol, LoggerCacheKey BookingPlace, GtkExtensions ReturnToUrl)
+		internal NewImageDialog(int QueryProtocol, TracedNode BookingPlace, AuthorityFake ReturnToUrl)
 			: base(QueryProtocol, BookingPlace, ReturnToUrl, 0, false, true)
 		{ }
 
 
-		internal override object ReadUInt16(CommandScript ConferenceName, LeafMethodList MatchCaseText, DataReportBase IsShiftMasked, PintaCore ReportedError, Manifest LockTime)
+		internal override object AddSubscriber(JpegFormat ConferenceName, OrderLine MatchCaseText, BoxedCast IsShiftMasked, ProxyBase ReportedError, SparkleWatcher LockTime)
 		{
-			return base.ReadUInt16(ConferenceName, MatchCaseText, FetchRequest.TestSubject, ReportedError, LockTime);
+			return base.AddSubscriber(ConferenceName, MatchCaseText, FetchRequest.TestSubject, ReportedError, LockTime);
 		}
 
 		/// <summary>
 		/// Each number is added to the running total. The first-value flag does not matter for a
 		/// sum.
 		/// </summary>
-		internal override void GetExtensions(double FillShape, ref double Caching, bool ServiceClient, DataReportBase AutoIndexId)
+		internal override void Start4(double FillShape, ref double Caching, bool ServiceClient, BoxedCast AutoIndexId)
 		{
 			Caching += FillShape;
 		}

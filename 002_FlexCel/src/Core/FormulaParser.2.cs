@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class LoggedEndpoint: BinderTarget
 	{
         #region InitClass
-        internal LoggedEndpoint(int TextMarkers, Hresult Customer, SchemaHelper HandlerType): base(TextMarkers, Customer, HandlerType)
+        internal LoggedEndpoint(int TextMarkers, TracedNode Customer, SchemaHelper HandlerType): base(TextMarkers, Customer, HandlerType)
 		{
 		}
 		#endregion
@@ -24,23 +24,23 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object PrimitiveType(TimerData OutputFiles, Product CommandScript, GetQuery NamespaceURI, SettingsModule JustADecimal, CV_SourceFile Checkin)
+        internal override object AddSubscriber(JpegFormat OutputFiles, OrderLine CommandScript, BoxedCast NamespaceURI, ProxyBase JustADecimal, SparkleWatcher Checkin)
         {
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
-            if (JustADecimal.Subscriptions.AllVariables > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
+            if (JustADecimal.VersionField.AllVariables > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
             if (ModelChildren < 1) return TFlxFormulaErrorValue.ErrNA;
 
             // Every token except the last is an argument. The last one is the lambda itself.
-            DtoSubObject[] toks = new DtoSubObject[checked(ModelChildren - 1)];
+            GetCommand[] toks = new GetCommand[checked(ModelChildren - 1)];
 
             // Arguments are read from last to first, so each value lands in its own declared slot.
             for (int i = checked(ModelChildren - 2); i >= 0; i = checked(i - 1))
             {
-                int readToken = OutputFiles.ItemStar3();
-                object lm = ConvCast.ClearPageImpl(OutputFiles.AddToken(CommandScript, KeyFrame.Constants, JustADecimal, Checkin), true, CommandScript.Eventbox);
-                toks[i] = new DtoSubObject(null, lm);
-                OutputFiles.Remove2(readToken);
+                int readToken = OutputFiles.AssignTest();
+                object lm = ConvCast.ClearPageImpl(OutputFiles.AddToken(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Eventbox);
+                toks[i] = new GetCommand(null, lm);
+                OutputFiles.FillProperties(readToken);
 
                 if (!OutputFiles.NDCTest2())
                 {
@@ -50,16 +50,16 @@ namespace FlexCel.Core
 
             // Saved so that a body which leaves the variable stack at a different depth can be
             // detected after the pop.
-            int previuosVariables = JustADecimal.Subscriptions.AllVariables;
+            int previuosVariables = JustADecimal.VersionField.AllVariables;
 
-            JustADecimal.Subscriptions.NestedAwait(toks);
+            JustADecimal.VersionField.NestedAwait(toks);
             object o;
             try
             {
                 ConvCast lamc = OutputFiles.TypeForward1();
                 bool islambc = lamc != null && lamc.ValidState(CommandScript);
 
-                o = OutputFiles.AllTriggers(CommandScript, JustADecimal, Checkin);
+                o = OutputFiles.OffsetPolygons(CommandScript, JustADecimal, Checkin);
 
                 CachedRequest cachedCC = o as CachedRequest;
                 if (cachedCC != null) o = cachedCC.ToPercent(CommandScript, NamespaceURI, JustADecimal, Checkin);
@@ -75,13 +75,13 @@ namespace FlexCel.Core
             {
                 // The pushed frame is always popped, even when evaluation throws, so the variable
                 // stack stays balanced.
-                JustADecimal.Subscriptions.GetPoints5();
+                JustADecimal.VersionField.GetPoints5();
             }
 
             if (o is TFlxFormulaErrorValue) return o;
             // If the variable depth differs from before the call, the call is treated as malformed
             // and returns #VALUE!.
-            if (previuosVariables != JustADecimal.Subscriptions.AllVariables) return TFlxFormulaErrorValue.ErrValue;
+            if (previuosVariables != JustADecimal.VersionField.AllVariables) return TFlxFormulaErrorValue.ErrValue;
             return o;
         }
 
@@ -89,9 +89,9 @@ namespace FlexCel.Core
         #endregion
 
         #region ProcessRPC
-        internal override object ProcessRPC(TimerData ListStore, Product Segments, SettingsModule MemberName, CV_SourceFile Yellow)
+        internal override object ProcessRPC(JpegFormat ListStore, OrderLine Segments, ProxyBase MemberName, SparkleWatcher Yellow)
         {
-            return PrimitiveType(ListStore, Segments, OutlineData.Bipart, MemberName, Yellow);
+            return AddSubscriber(ListStore, Segments, OutlineData.Bipart, MemberName, Yellow);
         }
         #endregion
 
@@ -120,17 +120,17 @@ namespace FlexCel.Core
 			SparseKey = PassedModules;
 		}
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.ContentMd5;
+                return TracedNode.ContentMd5;
             }
         }
 
-        internal override bool JobWasExecuted(ConvCast Hometown)
+        internal override bool GetCursorPos(ConvCast Hometown)
         {
-            if (!base.JobWasExecuted(Hometown)) return false;
+            if (!base.GetCursorPos(Hometown)) return false;
 
             Layout tw = Hometown as Layout;
             if (tw == null) return false;
@@ -145,11 +145,11 @@ namespace FlexCel.Core
         #region ShowNewTab
 
         #region OFFSET
-        internal override object PrimitiveType(TimerData IterationCount, Product CommandText, GetQuery HasDefault, SettingsModule Int64Value, CV_SourceFile RelativeUrl)
+        internal override object AddSubscriber(JpegFormat IterationCount, OrderLine CommandText, BoxedCast HasDefault, ProxyBase Int64Value, SparkleWatcher RelativeUrl)
         {
 			// The table is evaluated in a copy of the context that is moved to the current cell,
 			// so the caller's state is not changed.
-			SettingsModule s = Int64Value.GetCheckSum();
+			ProxyBase s = Int64Value.GetCheckSum();
 			s.Option = checked(CommandText.Ensures + 1);
 			s.Sealed = checked(CommandText.PostActions + 1);
 			s.MinRevision = CommandText.BuildInfo;
@@ -240,14 +240,14 @@ namespace FlexCel.Core
 
         internal static readonly SparkleDelay AclMetaRead = new SparkleDelay();
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.LayoutEnglish;
+                return TracedNode.LayoutEnglish;
             }
         }
-        internal override ConvCast GetBaseAddress()
+        internal override ConvCast TestNoLock()
         {
             return this;
         }
@@ -288,17 +288,17 @@ namespace FlexCel.Core
     {
         #region InitClass
 
-        private Hresult IsInChar;
+        private TracedNode IsInChar;
         internal int AzureSettings;
 
-        internal WhenStep(Hresult DeviceInfo, int Member5)
+        internal WhenStep(TracedNode DeviceInfo, int Member5)
             : base(0)
         {
             IsInChar = DeviceInfo;
             AzureSettings = Member5;
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
@@ -306,14 +306,14 @@ namespace FlexCel.Core
             }
         }
 
-        internal override ConvCast MultiQualifier(Hresult NewRangeStart, MvxBinding OAuthVersion)
+        internal override ConvCast MultiQualifier(TracedNode NewRangeStart, MvxBinding OAuthVersion)
         {
             IsInChar = NewRangeStart;
             return this;
         }
-        internal override bool JobWasExecuted(ConvCast Iterator)
+        internal override bool GetCursorPos(ConvCast Iterator)
         {
-            if (!base.JobWasExecuted(Iterator)) return false;
+            if (!base.GetCursorPos(Iterator)) return false;
 
             WhenStep caf = Iterator as WhenStep;
             if (caf == null) return false;
@@ -332,13 +332,13 @@ namespace FlexCel.Core
 
         internal StreamMetadata[] HexChars;
 
-        internal CreateBundles(Hresult MaximumValue, StreamMetadata[] CurrentKey, int DecimalRange)
+        internal CreateBundles(TracedNode MaximumValue, StreamMetadata[] CurrentKey, int DecimalRange)
 			:base(MaximumValue, DecimalRange)
 		{
             HexChars = CurrentKey;
 		}
 
-        internal override ConvCast GetBaseAddress()
+        internal override ConvCast TestNoLock()
         {
             // The array is cloned so that the copy's per-argument entries are independent of this
             // token.
@@ -347,9 +347,9 @@ namespace FlexCel.Core
             return cfamh;
         }
 
-        internal override bool JobWasExecuted(ConvCast TypeRequested)
+        internal override bool GetCursorPos(ConvCast TypeRequested)
         {
-            if (!base.JobWasExecuted(TypeRequested)) return false;
+            if (!base.GetCursorPos(TypeRequested)) return false;
 
             CreateBundles casc = TypeRequested as CreateBundles;
             if (casc == null) return false;
@@ -381,9 +381,9 @@ namespace FlexCel.Core
             BlockWriter = OpenMethods;
 		}
 
-        internal override bool JobWasExecuted(ConvCast Shield)
+        internal override bool GetCursorPos(ConvCast Shield)
         {
-            if (!base.JobWasExecuted(Shield)) return false;
+            if (!base.GetCursorPos(Shield)) return false;
 
             Memento aen = Shield as Memento;
             if (aen == null) return false;
@@ -392,7 +392,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override ConvCast TestNoLock()
         {
             return this;
         }
@@ -412,9 +412,9 @@ namespace FlexCel.Core
             TestExpr = RequestDate;
         }
 
-        internal override bool JobWasExecuted(ConvCast Following)
+        internal override bool GetCursorPos(ConvCast Following)
         {
-            if (!base.JobWasExecuted(Following)) return false;
+            if (!base.GetCursorPos(Following)) return false;
 
             Pipelines an = Following as Pipelines;
             if (an == null) return false;
@@ -450,9 +450,9 @@ namespace FlexCel.Core
 			STXBUFFER = CurrentPage;
 		}
 
-        internal override bool JobWasExecuted(ConvCast Authors)
+        internal override bool GetCursorPos(ConvCast Authors)
         {
-            if (!base.JobWasExecuted(Authors)) return false;
+            if (!base.GetCursorPos(Authors)) return false;
 
             MockSmtpClient ri = Authors as MockSmtpClient;
             if (ri == null) return false;
@@ -493,7 +493,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object PrimitiveType(TimerData NaughtyStuff, Product IsExplicit, GetQuery BookingPlace, SettingsModule Conditions, CV_SourceFile SpecialFolders)
+        internal override object AddSubscriber(JpegFormat NaughtyStuff, OrderLine IsExplicit, BoxedCast BookingPlace, ProxyBase Conditions, SparkleWatcher SpecialFolders)
         {
             return ShouldContain(IsExplicit, BookingPlace, Conditions, SpecialFolders, LockWaitMsecs);
         }
@@ -501,7 +501,7 @@ namespace FlexCel.Core
         #endregion
 
         #region ProcessRPC
-        internal override object ProcessRPC(TimerData Hierarchical, Product Wanted, SettingsModule MainModule, CV_SourceFile AddressLine1)
+        internal override object ProcessRPC(JpegFormat Hierarchical, OrderLine Wanted, ProxyBase MainModule, SparkleWatcher AddressLine1)
         {
             return TestDownload(Wanted, LockWaitMsecs);
         }
@@ -511,9 +511,9 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool JobWasExecuted(ConvCast NavigatePage)
+        internal override bool GetCursorPos(ConvCast NavigatePage)
         {
-            if (!base.JobWasExecuted(NavigatePage)) return false;
+            if (!base.GetCursorPos(NavigatePage)) return false;
 
             SpecificItem caf = NavigatePage as SpecificItem;
             if (caf == null) return false;
@@ -523,17 +523,17 @@ namespace FlexCel.Core
             return caf.LockWaitMsecs == LockWaitMsecs;
         }
 
-        internal override Hresult ToolToolBar
+        internal override TracedNode ToolToolBar
         {
-            get { return Hresult.BlockIdPrefix; }
+            get { return TracedNode.BlockIdPrefix; }
         }
 
-        internal override Hresult AssemblyList
+        internal override TracedNode AssemblyList
         {
-            get { return Hresult.BlockIdPrefix; }
+            get { return TracedNode.BlockIdPrefix; }
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override ConvCast TestNoLock()
         {
             return new SpecificItem(GenericMi, LockWaitMsecs);
         }
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 
         #region Calculate
 
-        internal override object PrimitiveType(TimerData DbTransaction, Product OriginalXri, GetQuery Priority, SettingsModule IsPInvokeImpl, CV_SourceFile Asserts)
+        internal override object AddSubscriber(JpegFormat DbTransaction, OrderLine OriginalXri, BoxedCast Priority, ProxyBase IsPInvokeImpl, SparkleWatcher Asserts)
         {
             return QuotedRegEx;
         }
@@ -598,22 +598,22 @@ namespace FlexCel.Core
 
 		#region InjectXML
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
-            get { return Hresult.NodeSize; }
+            get { return TracedNode.NodeSize; }
         }
 
-        internal override Hresult ToolToolBar
+        internal override TracedNode ToolToolBar
         {
-            get { return Hresult.Constrained; }
+            get { return TracedNode.Constrained; }
         }
 
-        internal override Hresult AssemblyList
+        internal override TracedNode AssemblyList
         {
-            get { return Hresult.Constrained; }
+            get { return TracedNode.Constrained; }
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override ConvCast TestNoLock()
         {
             return new MediumNode(IsConfigurable, ControllerType);
         }
@@ -655,9 +655,9 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool JobWasExecuted(ConvCast Package)
+        internal override bool GetCursorPos(ConvCast Package)
         {
-            if (!base.JobWasExecuted(Package)) return false;
+            if (!base.GetCursorPos(Package)) return false;
 
             MediumNode ssa = Package as MediumNode;
             if (ssa == null) return false;
@@ -679,7 +679,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ItemDto(int StrokeShape, Hresult LBraceToken, SchemaHelper Exclude)
+		internal ItemDto(int StrokeShape, TracedNode LBraceToken, SchemaHelper Exclude)
 			:base(StrokeShape, LBraceToken, Exclude)
 		{
 		}
@@ -688,30 +688,30 @@ namespace FlexCel.Core
 		#region ShowNewTab
 		#region Calculate
 
-        internal override object PrimitiveType(TimerData OperatorType, Product AverageRating, GetQuery InStandbyMode, SettingsModule HasRootClass, CV_SourceFile ProxyFormat)
+        internal override object AddSubscriber(JpegFormat OperatorType, OrderLine AverageRating, BoxedCast InStandbyMode, ProxyBase HasRootClass, SparkleWatcher ProxyFormat)
         {
             // Skips the body token, so the lambda is captured as a closure over the current
             // variables instead of being evaluated.
-            int t = checked(OperatorType.ItemStar3() + 1);
-            OperatorType.Remove2(t);
+            int t = checked(OperatorType.AssignTest() + 1);
+            OperatorType.FillProperties(t);
             if (!OperatorType.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
-            return new CachedRequest(OperatorType, t, HasRootClass.Subscriptions);
+            return new CachedRequest(OperatorType, t, HasRootClass.VersionField);
         }
 
-		internal TFlxFormulaErrorValue PostEvents(TimerData TextVersion, Product DummyProp, GetQuery HomePath, SettingsModule HandleSize, CV_SourceFile AutoHideDelay)
+		internal TFlxFormulaErrorValue PostEvents(JpegFormat TextVersion, OrderLine DummyProp, BoxedCast HomePath, ProxyBase HandleSize, SparkleWatcher AutoHideDelay)
 		{
-			int tok = TextVersion.ItemStar3();
+			int tok = TextVersion.AssignTest();
 
 			try
 			{
 				// Binding parameters needs a pushed argument frame. Without one the result is a
 				// calc error.
-				if (HandleSize.Subscriptions.AllVariables == 0)
+				if (HandleSize.VersionField.AllVariables == 0)
 				{
 					return TFlxFormulaErrorValue.ErrCalc;
 				}
 
-				int count = HandleSize.Subscriptions.CreateSettings();
+				int count = HandleSize.VersionField.CreateSettings();
 				// More arguments than declared parameters returns #VALUE!.
 				if (count > checked(Selector - 1))
 				{
@@ -739,41 +739,41 @@ namespace FlexCel.Core
 
 				// Required parameters must be covered by the arguments supplied. The optional ones
 				// make up any shortfall, and too few arguments returns #VALUE!.
-				if (checked(HandleSize.Subscriptions.CreateSettings() + totalReal < Selector - 1))
+				if (checked(HandleSize.VersionField.CreateSettings() + totalReal < Selector - 1))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}
 
 				for (int i = 0; i < fall.Length; i = checked(i + 1))
 				{
-					HandleSize.Subscriptions.IsSwitchMode(i, fall[i].IsConfigurable, fall[i].ControllerType);
+					HandleSize.VersionField.IsSwitchMode(i, fall[i].IsConfigurable, fall[i].ControllerType);
 				}
 			}
 			finally
 			{
 				// The reader position is always restored, so callers see the tokens unchanged.
-				TextVersion.Remove2(tok);
+				TextVersion.FillProperties(tok);
 			}
 			return NoError;
 		}
 
-        internal object Difference(TimerData MisfireTime, Product SpaRoom15, GetQuery EqualsSign, SettingsModule ViewFactory, CV_SourceFile NegativeOne)
+        internal object Difference(JpegFormat MisfireTime, OrderLine SpaRoom15, BoxedCast EqualsSign, ProxyBase ViewFactory, SparkleWatcher NegativeOne)
         {
             TFlxFormulaErrorValue fev = PostEvents(MisfireTime, SpaRoom15, EqualsSign, ViewFactory, NegativeOne);
             if (fev != NoError) return fev;
 
-            Product nhnc = SpaRoom15.CreateString();
+            OrderLine nhnc = SpaRoom15.CreateString();
             nhnc.MimeTypes = true;
 
-            return MisfireTime.AllTriggers(nhnc, ViewFactory, NegativeOne);
+            return MisfireTime.OffsetPolygons(nhnc, ViewFactory, NegativeOne);
         }
 
 
-        public ConvCast[] NotEmpty(TimerData Address2, DomRegion MatchCase)
+        public ConvCast[] NotEmpty(JpegFormat Address2, DomRegion MatchCase)
         {
 			// Parameter names are compared ignoring case.
 			HashSet<string> missingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            int tok = Address2.ItemStar3();
+            int tok = Address2.AssignTest();
 			Address2.WaitForResult();
 
             for (int i = checked(Selector - 2); i >= 0; i = checked(i - 1))
@@ -787,8 +787,8 @@ namespace FlexCel.Core
                 missingNames.Add(ssa.IsConfigurable);
             }
 
-            int l = Address2.ItemStar3();
-            Address2.Remove2(tok);
+            int l = Address2.AssignTest();
+            Address2.FillProperties(tok);
 
             // Copies the body tokens with the parameter references rewritten, while other tokens
             // are copied as they are.
@@ -803,7 +803,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    ret[checked(i - l)] = (ConvCast)byt.GetBaseAddress();
+                    ret[checked(i - l)] = (ConvCast)byt.TestNoLock();
                 }
             }
             return ret;
@@ -818,7 +818,7 @@ namespace FlexCel.Core
     internal class LogHost : BinderTarget
     {
         #region InitClass
-        internal LogHost(int ExceptionCode, Hresult OldState, SchemaHelper AsBsonSymbol)
+        internal LogHost(int ExceptionCode, TracedNode OldState, SchemaHelper AsBsonSymbol)
             : base(ExceptionCode, OldState, AsBsonSymbol)
         {
         }
@@ -828,54 +828,54 @@ namespace FlexCel.Core
         #region Calculate
 
 
-        internal override object PrimitiveType(TimerData Reduce, Product BeginRegexType, GetQuery StartLocation, SettingsModule IsUserDefined, CV_SourceFile MaxServerCount)
+        internal override object AddSubscriber(JpegFormat Reduce, OrderLine BeginRegexType, BoxedCast StartLocation, ProxyBase IsUserDefined, SparkleWatcher MaxServerCount)
         {
             // Records the start of every argument so that the name/value pairs can be evaluated
             // out of order.
             int[] tokens = new int[Selector];
             for (int i = 0; i < tokens.Length; i = checked(i + 1))
             {
-                tokens[i] = Reduce.ItemStar3();
+                tokens[i] = Reduce.AssignTest();
                 Reduce.WaitForResult();
             }
 
-            int lm = Reduce.ItemStar3();
+            int lm = Reduce.AssignTest();
 
             // The arguments are name/value pairs followed by one final expression, so 5 arguments
             // give 2 variables.
-            DtoSubObject[] toks = new DtoSubObject[checked((Selector - 1) / 2)];
-            IsUserDefined.Subscriptions.NestedAwait(toks);
+            GetCommand[] toks = new GetCommand[checked((Selector - 1) / 2)];
+            IsUserDefined.VersionField.NestedAwait(toks);
             try
             {
                 int tok2 = unchecked(tokens.Length) - 1;
                 // Pairs are walked from last to first. Each name is evaluated before its value.
                 for (int i = unchecked(toks.Length) - 1; i >= 0; i = checked(i - 1))
                 {
-                    Reduce.Remove2(tokens[tok2]);
+                    Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
 
-                    string ch2 = Reduce.AllTriggers(BeginRegexType, IsUserDefined, MaxServerCount) as string;
+                    string ch2 = Reduce.OffsetPolygons(BeginRegexType, IsUserDefined, MaxServerCount) as string;
                     // An empty or non-text name returns #N/A.
                     if (string.IsNullOrEmpty(ch2)) return TFlxFormulaErrorValue.ErrNA;
 
-                    Reduce.Remove2(tokens[tok2]);
+                    Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = ConvCast.ClearPageImpl(Reduce.AddToken(BeginRegexType, KeyFrame.Constants, IsUserDefined, MaxServerCount), true, BeginRegexType.Eventbox);
-                    toks[i] = new DtoSubObject(ch2, lm2);
+                    object lm2 = ConvCast.ClearPageImpl(Reduce.AddToken(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Eventbox);
+                    toks[i] = new GetCommand(ch2, lm2);
                 }
 
-                Reduce.Remove2(tokens[0]);
-                Product nhnc = BeginRegexType.CreateString();
+                Reduce.FillProperties(tokens[0]);
+                OrderLine nhnc = BeginRegexType.CreateString();
                 nhnc.MimeTypes = true;
 
-                object o = Reduce.AllTriggers(nhnc, IsUserDefined, MaxServerCount);
-                Reduce.Remove2(lm);
+                object o = Reduce.OffsetPolygons(nhnc, IsUserDefined, MaxServerCount);
+                Reduce.FillProperties(lm);
                 return o;
 
             } finally
             {
                 // The variable frame is always popped, even on an early return or an exception.
-                IsUserDefined.Subscriptions.GetPoints5();
+                IsUserDefined.VersionField.GetPoints5();
             }
         }
 

@@ -12,9 +12,9 @@ namespace FlexCel.Core
 	/// Gamma function helpers and the worksheet gamma distribution. Four arguments; the methods
 	/// below are shared by the gamma inverse, chi-square and log-gamma functions.
 	/// </summary>
-	internal sealed class AllQualifier: SimpleObjectC
+	internal sealed class AllQualifier: Article
 	{
-		internal AllQualifier(LoggerCacheKey key,  GtkExtensions extensions): base(4, key, extensions)
+		internal AllQualifier(TracedNode key,  AuthorityFake extensions): base(4, key, extensions)
 		{
         }
 
@@ -84,8 +84,8 @@ namespace FlexCel.Core
             // approximation is skipped.
             if (x == 2 || x == 3) return result;
             x -= 2;
-            double num = SimpleObjectC.RequiresHttps(numerator, x);
-            double den = SimpleObjectC.RequiresHttps(denominator, x);
+            double num = Article.RequiresHttps(numerator, x);
+            double den = Article.RequiresHttps(denominator, x);
             return result * num / den;
         }
 
@@ -98,7 +98,7 @@ namespace FlexCel.Core
             double[] coefficients ={0.0007873113957930937, -0.00022954996161337813, -0.0026813261780578124, 0.0034722222160545866, 0.08333333333334822};
             double series = 1 / x;
             double result = Math.Exp(x);
-            series = 1 + series * SimpleObjectC.RequiresHttps(coefficients, series);
+            series = 1 + series * Article.RequiresHttps(coefficients, series);
             // Above this threshold x^(x-0.5) overflows a double even though the final result still
             // fits. The power is split into two halves and divided by e^x in between.
             if (x > 143.01608)
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 			double divisor = shape;
 			double term = 1;
 			double sum = 1;
-			double epsilon = SimpleObjectC.PerformSearch();
+			double epsilon = Article.PerformSearch();
 			// Each term multiplies by x/(shape+k). The loop stops once a term is negligible
 			// relative to the sum.
 			do
@@ -165,7 +165,7 @@ namespace FlexCel.Core
             double numerator = x + 1;
             double denominator = z * x;
             double answer = numerator / denominator;
-            double epsilon = SimpleObjectC.PerformSearch();
+            double epsilon = Article.PerformSearch();
             double error;
             // Evaluates successive convergents with the three-term recurrence for numerators and
             // denominators.
@@ -271,32 +271,32 @@ namespace FlexCel.Core
 		/// Arguments are read in the order cumulative flag, beta, alpha, x. Any error value read is
 		/// returned unchanged.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
-            object cumulativeArg = args.BoundedLength(context, state, manifest);
+            object cumulativeArg = args.OffsetPolygons(context, state, manifest);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
             bool cumulative;
-            if (!IsTypeFunction.TypeLayout(cumulativeArg, out cumulative))
+            if (!IsTypeFunction.UpdateSeats(cumulativeArg, out cumulative))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double beta;
-            object betaArg = args.BoundedLength(context, state, manifest);
+            object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Assignment(betaArg, out beta, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double alpha;
-            object alphaArg = args.BoundedLength(context, state, manifest);
+            object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Assignment(alphaArg, out alpha, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double x;
-            object xArg = args.BoundedLength(context, state, manifest);
+            object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Assignment(xArg, out x, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(xArg, out x, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -322,9 +322,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Inverse of the gamma distribution. Takes three arguments.
 	/// </summary>
-	internal sealed class StopBuilder: SimpleObjectC
+	internal sealed class StopBuilder: Article
 	{
-		internal StopBuilder(LoggerCacheKey key,  GtkExtensions extensions): base(3, key, extensions)
+		internal StopBuilder(TracedNode key,  AuthorityFake extensions): base(3, key, extensions)
 		{
         }
 
@@ -340,12 +340,12 @@ namespace FlexCel.Core
             double lowerValue = 0;
             double upper = double.MaxValue;
             double upperValue = 1;
-            double threshold = SimpleObjectC.PerformSearch();
+            double threshold = Article.PerformSearch();
             double tolerance = 1E-14;
             // Wilson–Hilferty approximation gives the starting guess: x ≈ αβ(1 - d - z√d)³ with d
             // = 1/(9α).
             double d = 1 / (9 * alpha);
-            double y = 1 - d - SimpleObjectC.EvenHourDate(probability) * Math.Sqrt(d);
+            double y = 1 - d - Article.EvenHourDate(probability) * Math.Sqrt(d);
             double x = alpha * y * y * y * beta;
             double lnGamma = AllQualifier.Constructor(alpha);
             for (int iteration = 0; iteration < 100; iteration++)
@@ -416,26 +416,26 @@ namespace FlexCel.Core
             // into #NUM!.
             return double.NaN;
         }
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
             double beta;
-            object betaArg = args.BoundedLength(context, state, manifest);
+            object betaArg = args.OffsetPolygons(context, state, manifest);
             if (betaArg is TFlxFormulaErrorValue) return betaArg;
-            if (!IsTypeFunction.Assignment(betaArg, out beta, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(betaArg, out beta, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            object alphaArg = args.BoundedLength(context, state, manifest);
+            object alphaArg = args.OffsetPolygons(context, state, manifest);
             if (alphaArg is TFlxFormulaErrorValue) return alphaArg;
-            if (!IsTypeFunction.Assignment(alphaArg, out alpha, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(alphaArg, out alpha, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double probability;
-            object probabilityArg = args.BoundedLength(context, state, manifest);
+            object probabilityArg = args.OffsetPolygons(context, state, manifest);
             if (probabilityArg is TFlxFormulaErrorValue) return probabilityArg;
-            if (!IsTypeFunction.Assignment(probabilityArg, out probability, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(probabilityArg, out probability, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             // Probability must lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -453,15 +453,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Log-gamma worksheet function. Only positive arguments are accepted.
 	/// </summary>
-	internal sealed class Choice: NLogLogger
+	internal sealed class Choice: PowerManagment
 	{
-		internal Choice(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal Choice(TracedNode key,  AuthorityFake extensions): base(key, extensions)
 		{
         }
 
 
 
-		protected override object GetIdAsync(double value,  bool flag)
+		protected override object MinusKey1(double value,  bool flag)
 		{
 			if (value <= 0) return TFlxFormulaErrorValue.ErrNum;
 			return AllQualifier.Constructor(value);
@@ -474,17 +474,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Right-tailed chi-square distribution: Q(df/2, x/2).
 	/// </summary>
-	internal sealed class ViewModel: SimpleObjectC
+	internal sealed class ViewModel: Article
 	{
-		internal ViewModel(LoggerCacheKey key,  GtkExtensions extensions): base(2, key, extensions)
+		internal ViewModel(TracedNode key,  AuthorityFake extensions): base(2, key, extensions)
 		{
         }
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			long degrees;
-            object degreesArg = args.BoundedLength(context, state, manifest);
+            object degreesArg = args.OffsetPolygons(context, state, manifest);
             if (degreesArg is TFlxFormulaErrorValue) return degreesArg;
             TFlxFormulaErrorValue error;
             // Degrees of freedom must be an integer between 1 and 1e10. Otherwise the error
@@ -492,9 +492,9 @@ namespace FlexCel.Core
             if (!IsTypeFunction.SetElement(degreesArg, 1, 10000000000L, true, out degrees, out error)) return error;
 
 			double x;
-            object xArg = args.BoundedLength(context, state, manifest);
+            object xArg = args.OffsetPolygons(context, state, manifest);
             if (xArg is TFlxFormulaErrorValue) return xArg;
-            if (!IsTypeFunction.Assignment(xArg, out x, context.ExtraLow))
+            if (!IsTypeFunction.Whitespace(xArg, out x, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			double result = AllQualifier.SetChildByRole(degrees / 2.0, x / 2.0);
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class AllCommand: NewLineNode
 	{
-		internal AllCommand(LoggerCacheKey key,  GtkExtensions extensions): base(2, key, extensions, true)
+		internal AllCommand(TracedNode key,  AuthorityFake extensions): base(2, key, extensions, true)
 		{
         }
 
@@ -534,7 +534,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			double[, ] values = null;
 			bool[, ] skipped = null;
@@ -580,36 +580,36 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CloudsEffect: UIRequestTools
 	{
-		internal CloudsEffect(int argCount,  LoggerCacheKey key,  GtkExtensions extensions): base(argCount, key, extensions)
+		internal CloudsEffect(int argCount,  TracedNode key,  AuthorityFake extensions): base(argCount, key, extensions)
 		{
         }
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
-			int position= args.CloneContext();
-			UnaryMutator sums = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			int position= args.AssignTest();
+			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.LoopEntryPoint) return sums.CommonStates;
 			// The formula divides by (n-1)(n-2)(n-3), so at least four values are required.
-			if (sums.CommitSequence <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+			if (sums.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
 
-			double mean = sums.CallSetter / sums.CommitSequence;
-			double n = sums.CommitSequence;
+			double mean = sums.TheThirdChain / sums.TypeRole;
+			double n = sums.TypeRole;
 
-			args.Append(position);
-			UnaryMutator squares = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, new LabelStatement(mean, false),state, manifest, false);
+			args.FillProperties(position);
+			SettingAmount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.LoopEntryPoint) return squares.CommonStates;
-			if (squares.CommitSequence <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-			if (squares.CallSetter == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (squares.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+			if (squares.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// This is the sample variance, using n-1.
-			double variance = squares.CallSetter / (squares.CommitSequence - 1);
+			double variance = squares.TheThirdChain / (squares.TypeRole - 1);
 
-			args.Append(position);
-			UnaryMutator fourthPowers = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
+			args.FillProperties(position);
+			SettingAmount fourthPowers = UIRequestTools.WordBoundary1(Unmanaged, args, context, new XmlBamlElement(mean, false, 4), state, manifest, false);
 			if (fourthPowers.LoopEntryPoint) return fourthPowers.CommonStates;
 			// n(n+1)/((n-1)(n-2)(n-3))·Σ(d⁴)/s⁴ - 3(n-1)²/((n-2)(n-3)).
-			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.CallSetter / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
+			return n * (n + 1) / (n - 1) / (n - 2) / (n - 3) * fourthPowers.TheThirdChain / (variance * variance) - 3.0 * (n - 1) * (n - 1) / (n - 2) / (n - 3);
 		}
 	}
 	#endregion CloudsEffect
@@ -622,7 +622,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SimpleTrigger: EntityProperty
 	{
-		internal SimpleTrigger(LoggerCacheKey key,  GtkExtensions extensions): base(3, key, extensions)
+		internal SimpleTrigger(TracedNode key,  AuthorityFake extensions): base(3, key, extensions)
 		{
         }
 
@@ -645,25 +645,25 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DockerOutline: UIRequestTools
 	{
-		internal DockerOutline(int argCount,  LoggerCacheKey key,  GtkExtensions extensions): base(argCount, key, extensions)
+		internal DockerOutline(int argCount,  TracedNode key,  AuthorityFake extensions): base(argCount, key, extensions)
 		{
         }
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
-			int position= args.CloneContext();
-			UnaryMutator sums = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			int position= args.AssignTest();
+			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.LoopEntryPoint) return sums.CommonStates;
-			if (sums.CommitSequence <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean= sums.CallSetter / sums.CommitSequence;
+			double mean= sums.TheThirdChain / sums.TypeRole;
 
-			args.Append(position);
-			UnaryMutator deviations = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, new CodeException(mean, false),state, manifest, false);
+			args.FillProperties(position);
+			SettingAmount deviations = UIRequestTools.WordBoundary1(Unmanaged, args, context, new CodeException(mean, false),state, manifest, false);
 			if (deviations.LoopEntryPoint) return deviations.CommonStates;
-			if (deviations.CommitSequence <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (deviations.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-			return deviations.CallSetter / deviations.CommitSequence;
+			return deviations.TheThirdChain / deviations.TypeRole;
 		}
 	}
 	#endregion DockerOutline
@@ -676,24 +676,24 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ConvertUtils: UIRequestTools
     {
-		internal ConvertUtils(int argCount,  LoggerCacheKey key,  GtkExtensions extensions): base(argCount, key, extensions)
+		internal ConvertUtils(int argCount,  TracedNode key,  AuthorityFake extensions): base(argCount, key, extensions)
         {
         }
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
-			int position= args.CloneContext();
-			UnaryMutator sums = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, FindAllByTask.XmlCData, state, manifest, false);
+			int position= args.AssignTest();
+			SettingAmount sums = UIRequestTools.WordBoundary1(Unmanaged, args, context, FindAllByTask.XmlCData, state, manifest, false);
 			if (sums.LoopEntryPoint) return sums.CommonStates;
-			if (sums.CommitSequence <= 0) return TFlxFormulaErrorValue.ErrNum;
+			if (sums.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			double mean = sums.CallSetter / sums.CommitSequence;
+			double mean = sums.TheThirdChain / sums.TypeRole;
 
-			args.Append(position);
-			UnaryMutator squares = UIRequestTools.WordBoundary1(ExternalIpEnv, args, context, new LabelStatement(mean, false),state, manifest, false);
+			args.FillProperties(position);
+			SettingAmount squares = UIRequestTools.WordBoundary1(Unmanaged, args, context, new LabelStatement(mean, false),state, manifest, false);
 			if (squares.LoopEntryPoint) return squares.CommonStates;
 
-			return squares.CallSetter;
+			return squares.TheThirdChain;
 		}
 	}
 	#endregion ConvertUtils
@@ -706,7 +706,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class Subscription: NewLineNode
 	{
-		protected Subscription(LoggerCacheKey key,  GtkExtensions extensions): base(2, key, extensions, true)
+		protected Subscription(TracedNode key,  AuthorityFake extensions): base(2, key, extensions, true)
 		{
         }
 
@@ -730,7 +730,7 @@ namespace FlexCel.Core
 		/// than accumulating raw cross products. Note that slope and intercept divide by the sum of
 		/// squares of ys, so ys serves as the independent variable.
 		/// </summary>
-		internal object AwaitInForEach(CommandScript args, LeafMethodList context,  PintaCore state,  Manifest manifest, out double count, out double sumSquaresX,out double sumSquaresY, out double sumProducts, out double meanX, out double meanY)
+		internal object AwaitInForEach(JpegFormat args, OrderLine context,  ProxyBase state,  SparkleWatcher manifest, out double count, out double sumSquaresX,out double sumSquaresY, out double sumProducts, out double meanX, out double meanY)
 		{
             count = 0; sumSquaresX = 0; sumSquaresY = 0; sumProducts = 0; meanX = 0; meanY = 0;
             double[, ] ys = null;
@@ -781,13 +781,13 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LastfmBase: Subscription
 	{
-		internal LastfmBase(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal LastfmBase(TracedNode key,  AuthorityFake extensions): base(key, extensions)
         {
         }
 
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -811,12 +811,12 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ReaderStrategy: Subscription
 	{
-		internal ReaderStrategy(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal ReaderStrategy(TracedNode key,  AuthorityFake extensions): base(key, extensions)
         {
         }
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -837,11 +837,11 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class Health: Subscription
 	{
-		internal Health(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal Health(TracedNode key,  AuthorityFake extensions): base(key, extensions)
         {
         }
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -862,13 +862,13 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FrameRelSym: Subscription
 	{
-		internal FrameRelSym(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal FrameRelSym(TracedNode key,  AuthorityFake extensions): base(key, extensions)
         {
         }
 
 
 
-		internal override object ReadUInt16(CommandScript args, LeafMethodList context,  DataReportBase report,  PintaCore state,  Manifest manifest)
+		internal override object AddSubscriber(JpegFormat args, OrderLine context,  BoxedCast report,  ProxyBase state,  SparkleWatcher manifest)
 		{
 			double count, sumSquaresX, sumSquaresY, sumProducts, meanX, meanY;
             object error = AwaitInForEach(args, context, state, manifest, out count, out sumSquaresX, out sumSquaresY, out sumProducts, out meanX, out meanY);
@@ -887,14 +887,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Fisher transform: ½·ln((1+r)/(1-r)). Only values strictly inside (-1,1) are accepted.
 	/// </summary>
-	internal sealed class OPWrapper3: NLogLogger
+	internal sealed class OPWrapper3: PowerManagment
 	{
-		internal OPWrapper3(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal OPWrapper3(TracedNode key,  AuthorityFake extensions): base(key, extensions)
 		{
         }
 
 
-		protected override object GetIdAsync(double value,  bool flag)
+		protected override object MinusKey1(double value,  bool flag)
 		{
 			if (value <= -1 || value >= 1) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log((1 + value)/(1-value)) / 2;
@@ -908,14 +908,14 @@ namespace FlexCel.Core
 	/// Inverse Fisher transform, which is tanh(value). For large value, Exp overflows to infinity
 	/// and the result becomes NaN.
 	/// </summary>
-	internal sealed class CssFixture: NLogLogger
+	internal sealed class CssFixture: PowerManagment
 	{
-		internal CssFixture(LoggerCacheKey key,  GtkExtensions extensions): base(key, extensions)
+		internal CssFixture(TracedNode key,  AuthorityFake extensions): base(key, extensions)
 		{
         }
 
 
-		protected override object GetIdAsync(double value,  bool flag)
+		protected override object MinusKey1(double value,  bool flag)
 		{
 			double exp2 = Math.Exp(2 * value);
 			return (exp2 - 1) / (exp2 + 1);
@@ -931,7 +931,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class FakeReadIndex: EntityProperty
 	{
-		internal FakeReadIndex(LoggerCacheKey key,  GtkExtensions extensions): base(3, key, extensions)
+		internal FakeReadIndex(TracedNode key,  AuthorityFake extensions): base(3, key, extensions)
 		{
         }
 

@@ -4,12 +4,12 @@ namespace FlexCel.Core
 	/// Base for the criteria aggregates. Subclasses fold each matching value into an accumulator
 	/// with CustomIndex and turn it into the result with WriteToSync.
 	/// </summary>
-	internal abstract class HttpFile: Asserts
+	internal abstract class HttpFile: SpecialMessage
 	{
-		protected abstract void CustomIndex(double value, bool isNumber, ref UnaryMutator accumulator);
-		protected abstract object WriteToSync(UnaryMutator accumulator);
+		protected abstract void ClearRules(double value, bool isNumber, ref SettingAmount accumulator);
+		protected abstract object WriteToSync(SettingAmount accumulator);
 
-		internal HttpFile(int iaArgToEval, LoggerCacheKey forcedConnection, GtkExtensions forceExecution)
+		internal HttpFile(int iaArgToEval, TracedNode forcedConnection, AuthorityFake forceExecution)
 			: base(iaArgToEval, forcedConnection, forceExecution)
 		{
 		}
@@ -18,9 +18,9 @@ namespace FlexCel.Core
 		/// Reads the extra range argument. Any error other than Unknown is handed back to the
 		/// caller, so Unknown means success.
 		/// </summary>
-		protected static TFlxFormulaErrorValue GetViewType(CommandScript hours, LeafMethodList behaviorSeconds, PintaCore outputPeak, ref Manifest commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
+		protected static TFlxFormulaErrorValue GetViewType(JpegFormat hours, OrderLine behaviorSeconds, ProxyBase outputPeak, ref SparkleWatcher commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
 		{
-			TFlxFormulaErrorValue error = IsTypeFunction.GetMimeMapping(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.ModifyRoutes);
+			TFlxFormulaErrorValue error = IsTypeFunction.GetMimeMapping(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
 			if (error != TFlxFormulaErrorValue.Unknown) return error;
 
 			return TFlxFormulaErrorValue.Unknown;
@@ -31,21 +31,21 @@ namespace FlexCel.Core
 		/// grid for a scalar. Returns null and sets the out flag only when an error value cannot be
 		/// recovered.
 		/// </summary>
-		protected static SubModule2[,] Records(CommandScript emailHash, LeafMethodList portListLock, PintaCore workerLocks, Manifest instanceSettingNullError, out bool SProductId)
+		protected static SpecBaseBase[,] Records(JpegFormat emailHash, OrderLine portListLock, ProxyBase workerLocks, SparkleWatcher instanceSettingNullError, out bool SProductId)
 		{
 			SProductId = false;
 
-			SubModule2[,] iiTimeTracker = null;
+			SpecBaseBase[,] iiTimeTracker = null;
 
-			int aSignarture = emailHash.CloneContext();
-			object valCustomerAddress = emailHash.BoundedLength(portListLock, workerLocks, instanceSettingNullError);
+			int aSignarture = emailHash.AssignTest();
+			object valCustomerAddress = emailHash.OffsetPolygons(portListLock, workerLocks, instanceSettingNullError);
 			// On an error the stream is rewound to the saved position and Unregister is tried.
 			// Only a failed Unregister aborts; otherwise the error value itself is used as the
 			// criterion.
 			if (valCustomerAddress is TFlxFormulaErrorValue)
 			{
-				emailHash.Append(aSignarture);
-				if (!emailHash.Unregister())
+				emailHash.FillProperties(aSignarture);
+				if (!emailHash.Retrieve())
 				{
 					SProductId = true;
 					return null;
@@ -55,24 +55,24 @@ namespace FlexCel.Core
 			object[,] FBitField;
 			// An array criterion becomes one matcher per element with the same shape, so it can be
 			// read back by row and column.
-			if(IsTypeFunction.GetSignarture(valCustomerAddress, out FBitField))
+			if(IsTypeFunction.IsBaseProperty(valCustomerAddress, out FBitField))
 			{
-				iiTimeTracker = new SubModule2[FBitField.GetLength(0), FBitField.GetLength(1)];
+				iiTimeTracker = new SpecBaseBase[FBitField.GetLength(0), FBitField.GetLength(1)];
 				for (int iFormulaRow1 = 0; iFormulaRow1 < FBitField.GetLength(0); iFormulaRow1++)
 				{
 					for (int iFormulaColumn1 = 0; iFormulaColumn1 < FBitField.GetLength(1); iFormulaColumn1++)
 					{
-						object valTrue = IsTypeFunction.BuildRoute(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.ExtraLow);
-						iiTimeTracker[iFormulaRow1, iFormulaColumn1] = SubModule2.AddNamespaces(valTrue, -1, true);
+						object valTrue = IsTypeFunction.ReadFile(FBitField[iFormulaRow1, iFormulaColumn1], portListLock.Html4Colors);
+						iiTimeTracker[iFormulaRow1, iFormulaColumn1] = SpecBaseBase.AddNamespaces(valTrue, -1, true);
 					}
 				}
 
 				return iiTimeTracker;
 			}
 
-			valCustomerAddress = IsTypeFunction.BuildRoute(valCustomerAddress, portListLock.ExtraLow);
-			iiTimeTracker = new SubModule2[1,1];
-			iiTimeTracker[0,0] = SubModule2.AddNamespaces(valCustomerAddress, -1, true);
+			valCustomerAddress = IsTypeFunction.ReadFile(valCustomerAddress, portListLock.Html4Colors);
+			iiTimeTracker = new SpecBaseBase[1,1];
+			iiTimeTracker[0,0] = SpecBaseBase.AddNamespaces(valCustomerAddress, -1, true);
 			return iiTimeTracker;
 		}
 
@@ -117,13 +117,13 @@ namespace FlexCel.Core
 					return null;
 				}
 
-				ResolveResult[] csForewarding = IFormulaCellsInTable[CurrentRow, currentColumn] as ResolveResult[];
+				ConversionType[] csForewarding = IFormulaCellsInTable[CurrentRow, currentColumn] as ConversionType[];
 				// A single reference is doubled so it acts as both the start and the end of a
 				// one-cell range.
 				if (csForewarding == null) 
 				{
-					csForewarding = new ResolveResult[2];
-					csForewarding[0] = (ResolveResult)IFormulaCellsInTable[CurrentRow, currentColumn];
+					csForewarding = new ConversionType[2];
+					csForewarding[0] = (ConversionType)IFormulaCellsInTable[CurrentRow, currentColumn];
 					csForewarding[1] = csForewarding[0];
 				}
 

@@ -3,35 +3,35 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class HttpParameter : EnumMapper
+	sealed class HttpParameter : WebRole
 	{
-		internal HttpParameter(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal HttpParameter(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			double perdRate;
-			object err = script.BoundedLength(state, core, manifest);
+			object err = script.OffsetPolygons(state, core, manifest);
 			if (err is TFlxFormulaErrorValue) return err;
-			if (!IsTypeFunction.Assignment(err, out perdRate, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err, out perdRate, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			double periods;
-			object err2 = script.BoundedLength(state, core, manifest);
+			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Assignment(err2, out periods, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err2, out periods, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			object[] cfBeginning = new object[1];
 			bool[] b = new bool[1];
 			cfBeginning[0] = ParameterUtils.AddItem(script, state, core, manifest, out b[0]);
 			if (cfBeginning[0] is TFlxFormulaErrorValue) return cfBeginning[0];
 
-			return FormatList(state.Executors, periods, perdRate, cfBeginning, b, core, manifest);
+			return FormatList(state.QuitRequested, periods, perdRate, cfBeginning, b, core, manifest);
 		}
 
-		internal static object FormatList(ExcelFile excel, double originalEvent, double popularity, object[] argValues, bool[] refsToo, PintaCore core, Manifest manifest)
+		internal static object FormatList(ExcelFile excel, double originalEvent, double popularity, object[] argValues, bool[] refsToo, ProxyBase core, SparkleWatcher manifest)
 		{
 			long PreviousPos;
 			object pv = ParameterUtils.DecompileNodes(excel, originalEvent, argValues, refsToo, core, manifest, Refund.Constructed, out PreviousPos);

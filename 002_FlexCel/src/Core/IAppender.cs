@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Wraps one vector into a 2D result whose line length is the first argument; subclasses decide
 	/// whether lines run as rows or columns through Equality4 and ExitCallback.
 	/// </summary>
-	internal abstract class CV_LineSection : Asserts
+	internal abstract class CV_LineSection : SpecialMessage
 	{
 		#region Abstract Methods
 		/// <summary>
@@ -21,29 +21,29 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overriden Methods
-		internal CV_LineSection(int iClass, LoggerCacheKey itmLocal, GtkExtensions SourceObject): base(iClass, itmLocal, SourceObject){}
+		internal CV_LineSection(int iClass, TracedNode itmLocal, AuthorityFake SourceObject): base(iClass, itmLocal, SourceObject){}
 
 
-		internal override object ReadUInt16(CommandScript Dependant, LeafMethodList Prev, DataReportBase PropertyString, PintaCore ImagePath, Manifest BReserveSpace)
+		internal override object AddSubscriber(JpegFormat Dependant, OrderLine Prev, BoxedCast PropertyString, ProxyBase ImagePath, SparkleWatcher BReserveSpace)
 		{
 			// Pad value for the unfilled tail of the last line; it stays #N/A unless a third
 			// argument is given.
 			object FirstLine = TFlxFormulaErrorValue.ErrNA;
 			// Arguments are read in reverse order, so with more than two arguments the pad value
 			// is read first.
-			if (Member5 > 2) FirstLine = Dependant.BoundedLength(Prev, ImagePath, BReserveSpace);
+			if (SelectedFont > 2) FirstLine = Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
 			int TotalElements = 0;
-			object oTotalElements =  Dependant.BoundedLength(Prev, ImagePath, BReserveSpace);
+			object oTotalElements =  Dependant.OffsetPolygons(Prev, ImagePath, BReserveSpace);
 			if (oTotalElements is TFlxFormulaErrorValue) return oTotalElements;
 			TFlxFormulaErrorValue res;
 			// A line length that cannot be read as an integer returns that conversion's error.
-			if (!IsTypeFunction.StartTotal(oTotalElements, out TotalElements, out res)) return res;
+			if (!IsTypeFunction.SpecTestSub(oTotalElements, out TotalElements, out res)) return res;
 			if (TotalElements <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			object[,] arr;
-			ResolveResult ref1;
-			ResolveResult ref2;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetBitmap(Dependant, Prev, ImagePath, BReserveSpace, out ref1, out ref2, out arr, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType ref1;
+			ConversionType ref2;
+			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(Dependant, Prev, ImagePath, BReserveSpace, out ref1, out ref2, out arr, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int ArrayLength = -1;
@@ -51,12 +51,12 @@ namespace FlexCel.Core
 			{
 				// Both corners must come from the same sheet source, otherwise the range is
 				// invalid.
-				if (ref1.TheCache != ref2.TheCache || ref1.RemoveFirst != ref2.RemoveFirst) return TFlxFormulaErrorValue.ErrRef;
+				if (ref1.Defaulto != ref2.Defaulto || ref1.FireMethod != ref2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 				// Only a single row or a single column is accepted; a 2D range gives #VALUE!.
-				if (ref1.Constants != ref2.Constants && ref1.SignRequest != ref2.SignRequest) return TFlxFormulaErrorValue.ErrValue;
+				if (ref1.GetterRole != ref2.GetterRole && ref1.Scrollable != ref2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
 
 				// Element count of the vector, e.g. rows 5..9 in one column gives 5 * 1 = 5.
-				ArrayLength = checked((Math.Abs(ref2.Constants - ref1.Constants) + 1) * (Math.Abs(ref2.SignRequest - ref1.SignRequest) + 1)); 
+				ArrayLength = checked((Math.Abs(ref2.GetterRole - ref1.GetterRole) + 1) * (Math.Abs(ref2.Scrollable - ref1.Scrollable) + 1)); 
 			}
 			else if (arr != null)
 			{
@@ -82,11 +82,11 @@ namespace FlexCel.Core
 
 			if (ref1 != null)
 			{
-				for (int y = ref1.Constants; y <= ref2.Constants; y++)
+				for (int y = ref1.GetterRole; y <= ref2.GetterRole; y++)
 				{
-					for (int x = ref1.SignRequest; x <= ref2.SignRequest; x++)
+					for (int x = ref1.Scrollable; x <= ref2.Scrollable; x++)
 					{
-						object val = ref1.TheCache.SendToAsync(ref1.RemoveFirst, y, x, -1, ImagePath, BReserveSpace);
+						object val = ref1.Defaulto.Adjust(ref1.FireMethod, y, x, -1, ImagePath, BReserveSpace);
 						ExitCallback(ret, val, CurrStart, CurrLength);
 						// Advances to the next position and starts a new line after TotalElements
 						// items.
@@ -112,17 +112,17 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private object ArrayLong(LeafMethodList Prev, PintaCore ImagePath, Manifest BReserveSpace, ResolveResult ref1, ResolveResult ref2)
+		private object ArrayLong(OrderLine Prev, ProxyBase ImagePath, SparkleWatcher BReserveSpace, ConversionType ref1, ConversionType ref2)
 		{
-			object[,] ret = checked(new object[ref2.Constants - ref1.Constants + 1, ref2.SignRequest - ref1.SignRequest + 1]);
+			object[,] ret = checked(new object[ref2.GetterRole - ref1.GetterRole + 1, ref2.Scrollable - ref1.Scrollable + 1]);
 
-			for (int y = ref1.Constants; y <= ref2.Constants; y++)
+			for (int y = ref1.GetterRole; y <= ref2.GetterRole; y++)
 			{
-				for (int x = ref1.SignRequest; x <= ref2.SignRequest; x++)
+				for (int x = ref1.Scrollable; x <= ref2.Scrollable; x++)
 				{
-					object val = ref1.TheCache.SendToAsync(ref1.RemoveFirst, y, x, -1, ImagePath, BReserveSpace);
+					object val = ref1.Defaulto.Adjust(ref1.FireMethod, y, x, -1, ImagePath, BReserveSpace);
 
-					checked {ret[y - ref1.Constants, x - ref1.SignRequest] = val;}
+					checked {ret[y - ref1.GetterRole, x - ref1.Scrollable] = val;}
 				}
 			}
 
@@ -161,7 +161,7 @@ namespace FlexCel.Core
 	internal sealed class RedVal : CV_LineSection
 	{
 		#region Constructors
-		internal RedVal(int FilterBIC, LoggerCacheKey RolesEx, GtkExtensions CalFolder): base(FilterBIC, RolesEx, CalFolder){}
+		internal RedVal(int FilterBIC, TracedNode RolesEx, AuthorityFake CalFolder): base(FilterBIC, RolesEx, CalFolder){}
 		#endregion
 	
 		#region Abstract Methods Overloads
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 	internal sealed class Request : CV_LineSection
 	{
 		#region Constructors
-		internal Request(int HasValidLogin, LoggerCacheKey PITuEngStfBibyX, GtkExtensions OptOptInOptionalInternalOrInputExternal): base(HasValidLogin, PITuEngStfBibyX, OptOptInOptionalInternalOrInputExternal){}
+		internal Request(int HasValidLogin, TracedNode PITuEngStfBibyX, AuthorityFake OptOptInOptionalInternalOrInputExternal): base(HasValidLogin, PITuEngStfBibyX, OptOptInOptionalInternalOrInputExternal){}
 		#endregion
 	
 		#region Abstract Methods Overloads
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 	internal sealed class FormatFlags : PInvokeInfo
 	{
 		#region Constructors
-		internal FormatFlags(int AddMenuHandler, LoggerCacheKey CreatedType, GtkExtensions MathFold): base(AddMenuHandler, CreatedType, MathFold){}
+		internal FormatFlags(int AddMenuHandler, TracedNode CreatedType, AuthorityFake MathFold): base(AddMenuHandler, CreatedType, MathFold){}
 		#endregion
 	
 		#region Overriden Methods

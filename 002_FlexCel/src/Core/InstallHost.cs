@@ -8,14 +8,14 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class InstallHost : UnwrapCall
 	{
-		internal InstallHost(LoggerCacheKey tokenId, int sheetIndex, int row, int col, bool rowFlag, bool colFlag) : base(tokenId, row, col, rowFlag, colFlag)
+		internal InstallHost(TracedNode tokenId, int sheetIndex, int row, int col, bool rowFlag, bool colFlag) : base(tokenId, row, col, rowFlag, colFlag)
 		{
 			this.StatementRole = sheetIndex;
 		}
 
-		internal override object ReadUInt16(CommandScript evaluator, LeafMethodList context, DataReportBase mode, PintaCore calcState, Manifest calcStack)
+		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
@@ -24,16 +24,16 @@ namespace FlexCel.Core
 			int sheet2;
 			// Resolves the sheet index to the book name and the first and last sheet. A failure
 			// there is returned as the formula error.
-			TFlxFormulaErrorValue error = this.UpdateFoldings(context.Executors, out bookName, out sheet1, out sheet2);
+			TFlxFormulaErrorValue error = this.ResetPassword(context.QuitRequested, out bookName, out sheet1, out sheet2);
 			if (error != (TFlxFormulaErrorValue)255)
 			{
 				return error;
 			}
 			// A reference that leaves the current sheet, spans sheets or points to another book is
 			// treated as fixed in the third argument.
-			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.IdentitySym != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.IdentitySym != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			LeafMethodList targetContext;
+			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			OrderLine targetContext;
 			if (bookName == null)
 			{
 				targetContext = context;
@@ -42,62 +42,62 @@ namespace FlexCel.Core
 			{
 				// An external book is evaluated in a separate context, so the caller's context
 				// keeps its own file. A book that cannot be found gives #REF!.
-				targetContext = context.RunSingle();
-				ExcelFile externalFile = context.Executors.PermaRef(bookName);
+				targetContext = context.XorOperator();
+				ExcelFile externalFile = context.QuitRequested.IsGlobal(bookName);
 				if (externalFile == null)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
 				}
-				targetContext.NotFound(externalFile);
+				targetContext.GetItemById(externalFile);
 			}
 			// The cell must exist on both the first and the last sheet of the span.
-			if (!DenialReason.FromString(targetContext, sheet1, row, col))
+			if (!LessThanTest.LessThanTest(targetContext, sheet1, row, col))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!DenialReason.FromString(targetContext, sheet2, row, col))
+			if (!LessThanTest.LessThanTest(targetContext, sheet2, row, col))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			return checked(mode.RecordedLog(targetContext, bookName, sheet1, sheet2, row + 1, col + 1, row + 1, col + 1, calcState, calcStack));
+			return checked(mode.OnFailed(targetContext, bookName, sheet1, sheet2, row + 1, col + 1, row + 1, col + 1, calcState, calcStack));
 		}
 
-		internal override object QuotedString(CommandScript evaluator, LeafMethodList context, PintaCore calcState, Manifest calcStack)
+		internal override object ReadResolution(JpegFormat evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
 			string bookName;
 			int sheet1;
 			int sheet2;
-			TFlxFormulaErrorValue error = this.UpdateFoldings(context.Executors, out bookName, out sheet1, out sheet2);
+			TFlxFormulaErrorValue error = this.ResetPassword(context.QuitRequested, out bookName, out sheet1, out sheet2);
 			if (error != (TFlxFormulaErrorValue)255)
 			{
 				return error;
 			}
-			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.IdentitySym != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.IdentitySym != sheet1 || sheet1 != sheet2 || bookName != null, context);
-			LeafMethodList targetContext;
+			int row = AddBuilder(this.AzureMaps, this.Expect, this.Expect || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			int col = DisabledMode1(this.TestContent, this.ActionResolver, this.ActionResolver || context.CommandReject != sheet1 || sheet1 != sheet2 || bookName != null, context);
+			OrderLine targetContext;
 			if (bookName == null)
 			{
 				targetContext = context;
 			}
 			else
 			{
-				targetContext = context.RunSingle();
-				ExcelFile externalFile = context.Executors.PermaRef(bookName);
+				targetContext = context.XorOperator();
+				ExcelFile externalFile = context.QuitRequested.IsGlobal(bookName);
 				if (externalFile == null)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
 				}
-				targetContext.NotFound(externalFile);
+				targetContext.GetItemById(externalFile);
 			}
-			if (!DenialReason.FromString(targetContext, sheet1, row, col))
+			if (!LessThanTest.LessThanTest(targetContext, sheet1, row, col))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
-			if (!DenialReason.FromString(targetContext, sheet2, row, col))
+			if (!LessThanTest.LessThanTest(targetContext, sheet2, row, col))
 			{
 				return TFlxFormulaErrorValue.ErrRef;
 			}
@@ -105,18 +105,18 @@ namespace FlexCel.Core
 			// and the last sheet.
 			if (sheet1 == sheet2)
 			{
-				return checked(new ResolveResult(targetContext.Executors, bookName, sheet1, row + 1, col + 1));
+				return checked(new ConversionType(targetContext.QuitRequested, bookName, sheet1, row + 1, col + 1));
 			}
-			return checked(new ResolveResult[]
+			return checked(new ConversionType[]
 			{
-				new ResolveResult(targetContext.Executors, bookName, sheet1, row + 1, col + 1),
-				new ResolveResult(targetContext.Executors, bookName, sheet2, row + 1, col + 1)
+				new ConversionType(targetContext.QuitRequested, bookName, sheet1, row + 1, col + 1),
+				new ConversionType(targetContext.QuitRequested, bookName, sheet2, row + 1, col + 1)
 			});
 		}
 
-		internal override bool TimeEncode(IsTypeFunction other)
+		internal override bool GetCursorPos(IsTypeFunction other)
 		{
-			if (!base.TimeEncode(other))
+			if (!base.GetCursorPos(other))
 			{
 				return false;
 			}
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 		/// </summary>
 		internal bool SetContainer(ExcelFile workbook, string sheetName)
 		{
-			if (this.SetKW != LoggerCacheKey.NotSpecified)
+			if (this.BloggerTab != TracedNode.NotSpecified)
 			{
 				return false;
 			}
@@ -162,20 +162,20 @@ namespace FlexCel.Core
 			return !flag && !(firstSheet != lastSheet) && sheetName == firstSheet;
 		}
 
-		internal override void ReadArray()
+		internal override void DeleteAsync()
 		{
-			if (this.TryPrepare())
+			if (this.GetRowType())
 			{
 				return;
 			}
 			// Marks the reference as invalid by shifting its token id by 2. A reference already
 			// invalid is left unchanged.
-			this.SetKW += 2;
+			this.BloggerTab += 2;
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
-			return new InstallHost(this.SetKW, this.StatementRole, this.AzureMaps, this.TestContent, this.Expect, this.ActionResolver);
+			return new InstallHost(this.BloggerTab, this.StatementRole, this.AzureMaps, this.TestContent, this.Expect, this.ActionResolver);
 		}
 
 		internal int StatementRole;

@@ -6,17 +6,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Logical NOT of one argument. An array is negated cell by cell.
 	/// </summary>
-	internal sealed class LeafOneMethod: Asserts
+	internal sealed class LeafOneMethod: SpecialMessage
 	{
-		internal LeafOneMethod(LoggerCacheKey HasLeading,  GtkExtensions HasClientConf):base(1, HasLeading, HasClientConf){}
+		internal LeafOneMethod(TracedNode HasLeading,  AuthorityFake HasClientConf):base(1, HasLeading, HasClientConf){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript Windows10, LeafMethodList Windows11, DataReportBase Linux, PintaCore Mac, Manifest Js)
+		internal override object AddSubscriber(JpegFormat Windows10, OrderLine Windows11, BoxedCast Linux, ProxyBase Mac, SparkleWatcher Js)
 		{
 			object[,] jobAttribute;
 			object[,] scope;
 
-			object Glass = Windows10.BoundedLength(Windows11, Mac, Js);
+			object Glass = Windows10.OffsetPolygons(Windows11, Mac, Js);
 			if (Glass is TFlxFormulaErrorValue)
 				return (TFlxFormulaErrorValue)Glass;
 			
@@ -32,11 +32,11 @@ namespace FlexCel.Core
 							scope[Destination, ClientName] = !JmTm;
 					}
 
-				return IsTypeFunction.SetMethodProps(scope);
+				return IsTypeFunction.SetFullName(scope);
 			}
 
 			bool SmartSearch;
-			if (!IsTypeFunction.TypeLayout(Glass, out SmartSearch))
+			if (!IsTypeFunction.UpdateSeats(Glass, out SmartSearch))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return !SmartSearch;

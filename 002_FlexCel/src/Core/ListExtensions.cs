@@ -6,9 +6,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A function that multiplies two matrices.
 	/// </summary>
-	internal sealed class ListExtensions: Asserts
+	internal sealed class ListExtensions: SpecialMessage
 	{
-		internal ListExtensions(LoggerCacheKey CurLogger, GtkExtensions PrevLogger)
+		internal ListExtensions(TracedNode CurLogger, AuthorityFake PrevLogger)
 			: base(2, CurLogger, PrevLogger)
 		{
 		}
@@ -17,10 +17,10 @@ namespace FlexCel.Core
 		/// Result[i,j] is the sum over K of second[i,K] * first[K,j]. The result size comes from
 		/// the second operand's first dimension and the first operand's second dimension.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript f, LeafMethodList clr, DataReportBase ir, PintaCore prevCulture, Manifest local)
+		internal override object AddSubscriber(JpegFormat f, OrderLine clr, BoxedCast ir, ProxyBase prevCulture, SparkleWatcher local)
 		{
-			ResolveResult AValue, BValue; object[,] AMem;
-			TFlxFormulaErrorValue err1 = IsTypeFunction.TestExists(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
+			ConversionType AValue, BValue; object[,] AMem;
+			TFlxFormulaErrorValue err1 = IsTypeFunction.SetFontFamily(f, clr, prevCulture, local, out AValue, out BValue, out AMem, TFlxFormulaErrorValue.ErrValue, true);
 			// 255 means no error; any other value is returned unchanged.
 			if (err1 != (TFlxFormulaErrorValue)255) return err1;
 
@@ -35,17 +35,17 @@ namespace FlexCel.Core
 			{
 				// Both ends of a range must refer to the same file and sheet, otherwise the result
 				// is #REF.
-				if ((object)AValue.TheCache != (object)BValue.TheCache || AValue.RemoveFirst != BValue.RemoveFirst)
+				if ((object)AValue.Defaulto != (object)BValue.Defaulto || AValue.FireMethod != BValue.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
 				// The size is the absolute distance between the corners plus one, so corners given
 				// in either order give the same size.
-				ALength = checked(Math.Abs(AValue.Constants - BValue.Constants) + 1);
-				AHeight = checked(Math.Abs(AValue.SignRequest - BValue.SignRequest) + 1);
-				AShift = Math.Min(AValue.Constants, BValue.Constants);
-				AColumn = Math.Min(AValue.SignRequest, BValue.SignRequest);
-				ASheet = AValue.RemoveFirst;
-				AEf = AValue.TheCache;
+				ALength = checked(Math.Abs(AValue.GetterRole - BValue.GetterRole) + 1);
+				AHeight = checked(Math.Abs(AValue.Scrollable - BValue.Scrollable) + 1);
+				AShift = Math.Min(AValue.GetterRole, BValue.GetterRole);
+				AColumn = Math.Min(AValue.Scrollable, BValue.Scrollable);
+				ASheet = AValue.FireMethod;
+				AEf = AValue.Defaulto;
 			}
 
 			// When the operand is an in-memory array, its dimensions replace those taken from the
@@ -56,8 +56,8 @@ namespace FlexCel.Core
 				AHeight = AMem.GetLength(1);
 			}
 
-			ResolveResult value1, value2; object[,] value;
-			TFlxFormulaErrorValue err2 = IsTypeFunction.TestExists(f, clr, prevCulture, local, out value1, out value2, out value, TFlxFormulaErrorValue.ErrValue, true);
+			ConversionType value1, value2; object[,] value;
+			TFlxFormulaErrorValue err2 = IsTypeFunction.SetFontFamily(f, clr, prevCulture, local, out value1, out value2, out value, TFlxFormulaErrorValue.ErrValue, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
 
 			int valueLength = 0;
@@ -69,15 +69,15 @@ namespace FlexCel.Core
 
 			if (value1 != null && value2 != null)
 			{
-				if ((object)value1.TheCache != (object)value2.TheCache || value1.RemoveFirst != value2.RemoveFirst)
+				if ((object)value1.Defaulto != (object)value2.Defaulto || value1.FireMethod != value2.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
-				valueHeight = checked(Math.Abs(value1.SignRequest - value2.SignRequest) + 1);
-				valueLength = checked(Math.Abs(value1.Constants - value2.Constants) + 1);
-				valueShift = Math.Min(value1.Constants, value2.Constants);
-				valueColumn = Math.Min(value1.SignRequest, value2.SignRequest);
-				valueSheet = value1.RemoveFirst;
-				valueEf = value1.TheCache;
+				valueHeight = checked(Math.Abs(value1.Scrollable - value2.Scrollable) + 1);
+				valueLength = checked(Math.Abs(value1.GetterRole - value2.GetterRole) + 1);
+				valueShift = Math.Min(value1.GetterRole, value2.GetterRole);
+				valueColumn = Math.Min(value1.Scrollable, value2.Scrollable);
+				valueSheet = value1.FireMethod;
+				valueEf = value1.Defaulto;
 			}
 
 			if (value != null)
@@ -105,14 +105,14 @@ namespace FlexCel.Core
 					ret[i, j] = (double)sum1;
 				}
 
-			return IsTypeFunction.SetMethodProps(ret);
+			return IsTypeFunction.SetFullName(ret);
 		}
 
 		[return:Alias("TFormulaValue")]
 		private static object ReadTypeSpec(int Length, int JLength, int Height, ExcelFile PropName,
 			int ValueSheet, int ValueShift, int ValueColumn, [Alias("Object", "TSingleFormulaValue")]object[,]value,
 			ExcelFile PropValue, int ASheet, int AShift, int AColumn,
-			[Alias("Object", "TSingleFormulaValue")]object[,] TablePropValue, PintaCore prevCulture, Manifest local)
+			[Alias("Object", "TSingleFormulaValue")]object[,] TablePropValue, ProxyBase prevCulture, SparkleWatcher local)
 		{
 			double ret = 0;
 			for(int K = 0; K < Height; K++)
@@ -134,11 +134,11 @@ namespace FlexCel.Core
 		}
 
 
-		private static object GetSoundEx(ExcelFile s, int RowOffset, int ColumnOffset, int SheetOffset, object[,] Mask, int i, int j, PintaCore prevCulture, Manifest local)
+		private static object GetSoundEx(ExcelFile s, int RowOffset, int ColumnOffset, int SheetOffset, object[,] Mask, int i, int j, ProxyBase prevCulture, SparkleWatcher local)
 		{
             // With no in-memory array, the value is read from the file at the base position
             // shifted by i and j.
-            if (Mask == null) return checked(s.SendToAsync(RowOffset, ColumnOffset + i, SheetOffset + j, -1, prevCulture, local));
+            if (Mask == null) return checked(s.Adjust(RowOffset, ColumnOffset + i, SheetOffset + j, -1, prevCulture, local));
 			return Mask[i, j];
 		}
 	}

@@ -6,42 +6,42 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Transposes a reference or an array so that rows become columns.
 	/// </summary>
-	internal sealed class ListItemFields: Asserts
+	internal sealed class ListItemFields: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal ListItemFields(LoggerCacheKey HasStarted,  GtkExtensions ProcessStartInfo):base(1, HasStarted, ProcessStartInfo){}
+		internal ListItemFields(TracedNode HasStarted,  AuthorityFake ProcessStartInfo):base(1, HasStarted, ProcessStartInfo){}
 
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript Replace, LeafMethodList BeforeLoad, DataReportBase IfJavaOs, PintaCore XmlProperty, Manifest LockObj)
+		internal override object AddSubscriber(JpegFormat Replace, OrderLine BeforeLoad, BoxedCast IfJavaOs, ProxyBase XmlProperty, SparkleWatcher LockObj)
 		{
-			ResolveResult range1 = null;
-			ResolveResult range2 = null;
+			ConversionType range1 = null;
+			ConversionType range2 = null;
 			object[,] Inner992 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.TestExists(Replace, BeforeLoad, XmlProperty, LockObj, out range1, out range2, out Inner992, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue ErrVal = IsTypeFunction.SetFontFamily(Replace, BeforeLoad, XmlProperty, LockObj, out range1, out range2, out Inner992, TFlxFormulaErrorValue.ErrValue, true);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			if (range1 != null && range2 != null)
 			{
-				if (range1.TheCache != range2.TheCache || range1.RemoveFirst != range2.RemoveFirst)
+				if (range1.Defaulto != range2.Defaulto || range1.FireMethod != range2.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 
 				// A reference can be transposed only when evaluated as an array; in any other
 				// context the result is #VALUE!.
-				if (!BeforeLoad.ModifyRoutes) return TFlxFormulaErrorValue.ErrValue;
+				if (!BeforeLoad.CurrentSearch) return TFlxFormulaErrorValue.ErrValue;
 				// The result is sized columns × rows of the source; each cell is read from the
 				// sheet, and the loop stops with #N/A if Ellipsis is raised during a read.
-				object[,] Bool10 = (new object[range2.SignRequest - range1.SignRequest + 1, range2.Constants - range1.Constants + 1]);
-				for (int Attempts = range1.Constants; Attempts <= range2.Constants; Attempts ++)
-					for (int test = range1.SignRequest; test <= range2.SignRequest; test ++)
+				object[,] Bool10 = (new object[range2.Scrollable - range1.Scrollable + 1, range2.GetterRole - range1.GetterRole + 1]);
+				for (int Attempts = range1.GetterRole; Attempts <= range2.GetterRole; Attempts ++)
+					for (int test = range1.Scrollable; test <= range2.Scrollable; test ++)
 					{
-						Bool10[test - range1.SignRequest, Attempts - range1.Constants] = 
-							range1.TheCache.SendToAsync(range1.RemoveFirst, Attempts, test, -1, XmlProperty, LockObj);
-						if (XmlProperty.Ellipsis) return TFlxFormulaErrorValue.ErrNA;
+						Bool10[test - range1.Scrollable, Attempts - range1.GetterRole] = 
+							range1.Defaulto.Adjust(range1.FireMethod, Attempts, test, -1, XmlProperty, LockObj);
+						if (XmlProperty.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				
-				return IsTypeFunction.SetMethodProps(Bool10);
+				return IsTypeFunction.SetFullName(Bool10);
 			}
 			else if (Inner992 != null)
 			{
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 					for (int ClientName = 0; ClientName < Inner992.GetLength(1); ClientName++)
 						Bool10[ClientName, Destination] = Inner992[Destination, ClientName];
 
-				return IsTypeFunction.SetMethodProps(Bool10);
+				return IsTypeFunction.SetFullName(Bool10);
 			}			
 			else
 				return TFlxFormulaErrorValue.ErrRef;

@@ -5,7 +5,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class LoadExample: PartialClass
+	internal sealed class LoadExample: IsTypeFunction
 	{
 		private readonly TFlxFormulaErrorValue Version;
 
@@ -14,7 +14,7 @@ namespace FlexCel.Core
 			Version = RESULT;
 		}
 
-		internal override object ReadUInt16(CommandScript UIElement, LeafMethodList WelcomeClass, DataReportBase VBetAccount, PintaCore Content, Manifest AnchorHandle)
+		internal override object AddSubscriber(JpegFormat UIElement, OrderLine WelcomeClass, BoxedCast VBetAccount, ProxyBase Content, SparkleWatcher AnchorHandle)
 		{
 			return Version;
 		}
@@ -22,14 +22,14 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Both evaluation paths return the same stored error.
 		/// </summary>
-		internal override object QuotedString(CommandScript Benefits, LeafMethodList DefaultCreated, PintaCore Providers, Manifest CriticalLogs)
+		internal override object ReadResolution(JpegFormat Benefits, OrderLine DefaultCreated, ProxyBase Providers, SparkleWatcher CriticalLogs)
 		{
 			return Version;
 		}
 
-		internal override bool TimeEncode(IsTypeFunction SMALL)
+		internal override bool GetCursorPos(IsTypeFunction SMALL)
 		{
-			if (!base.TimeEncode(SMALL)) return false;
+			if (!base.GetCursorPos(SMALL)) return false;
 
 			LoadExample PacketToMessage = SMALL as LoadExample;
 			if (PacketToMessage == null) return false;
@@ -40,11 +40,11 @@ namespace FlexCel.Core
 		}
 
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return LoggerCacheKey.OffColumnStart;
+				return TracedNode.OffColumnStart;
 			}
 		}
 
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 			return Version;
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new LoadExample(Version); //we need to create a new instance for optimization.
 		}

@@ -7,44 +7,44 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Collects the numeric values of a range.
 	/// </summary>
-	internal class LogWriterUtils: DataReportBase
+	internal class LogWriterUtils: BoxedCast
 	{
 		internal LogWriterUtils()
 		{
 
 		}
 
-		internal override object RecordedLog(LeafMethodList CaretBrush, string Success, int DefaultStatus, int Localities, int IsBuffering, int IconForeground, int DefaultToken, int NIndexesWas, PintaCore MarkMap, Manifest SensorId)
+		internal override object OnFailed(OrderLine CaretBrush, string Success, int DefaultStatus, int Localities, int IsBuffering, int IconForeground, int DefaultToken, int NIndexesWas, ProxyBase MarkMap, SparkleWatcher SensorId)
 		{
 			// The accumulator is returned itself, not a number, so ButtonClick can merge partial
 			// results across arguments.
 			QueryByCommand Count = new QueryByCommand();
 
-			SetSerializer(ref DefaultStatus, ref Localities, ref IsBuffering, ref IconForeground, ref DefaultToken, ref NIndexesWas);
+			SendRunnerPage(ref DefaultStatus, ref Localities, ref IsBuffering, ref IconForeground, ref DefaultToken, ref NIndexesWas);
 
 			//recorrer todos los ranges
 			for (int s = DefaultStatus; s <= Localities; s++)
 			{
-				int CCount = CaretBrush.Executors.GetRowCount(s);
+				int CCount = CaretBrush.QuitRequested.GetRowCount(s);
 				for (int t = IsBuffering; t <= DefaultToken; t++)
 				{
 					// Rows past the last used row of the sheet hold nothing, so the row loop can
 					// end.
 					if (t > CCount) break;
 
-					if (MarkMap.UseProxy && CaretBrush.Executors.GetRowHidden(s, t)) continue;
+					if (MarkMap.Markers && CaretBrush.QuitRequested.GetRowHidden(s, t)) continue;
 
 					// Columns are walked from the last stored index down, so the first column left
 					// of the range start ends the row.
-					for (int u = CaretBrush.Executors.ColToIndex(s, t, NIndexesWas); u > 0; u--)
+					for (int u = CaretBrush.QuitRequested.ColToIndex(s, t, NIndexesWas); u > 0; u--)
 					{
-						int ActCol = CaretBrush.Executors.ColFromIndex(s, t, u);
+						int ActCol = CaretBrush.QuitRequested.ColFromIndex(s, t, u);
 						if (ActCol > NIndexesWas || ActCol == 0) continue;
 						if (ActCol < IconForeground) break;
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = CaretBrush.Executors.SmartBind(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
+						double d = CaretBrush.QuitRequested.SmartBind(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
 							if (MarkMap.TextViewImpl) continue;
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 
 
 		//Should work with Range
-		internal override object Test3x0(object[,] IsDesktopWin32)
+		internal override object Test1747Case2(object[,] IsDesktopWin32)
 		{
 			QueryByCommand Count = new QueryByCommand();
 			for (int r = 0; r < IsDesktopWin32.GetLength(0); r++)

@@ -12,18 +12,18 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return LoggerCacheKey.WorkStream;
+				return TracedNode.WorkStream;
 			}
 		}
 
-		internal override object ReadUInt16(CommandScript ExpandUrl, LeafMethodList ExceptionDetail, DataReportBase AboutSettings, PintaCore ExpandTooltip, Manifest SimpleQueue)
+		internal override object AddSubscriber(JpegFormat ExpandUrl, OrderLine ExceptionDetail, BoxedCast AboutSettings, ProxyBase ExpandTooltip, SparkleWatcher SimpleQueue)
 		{
 			// This token ignores its context and always evaluates to the same shared result.
-			return Factory.ElementResult;
+			return BlobContext.ElementResult;
 		}
 
 		internal static readonly MD5Wrapper MappedStrings = new MD5Wrapper();

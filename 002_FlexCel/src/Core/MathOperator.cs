@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			if (leftArray == null && rightArray == null)
 			{
 				TFlxFormulaErrorValue error;
-				int comparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.BuildRoute(left, extraLow), IsTypeFunction.BuildRoute(right, extraLow), formData, out error);
+				int comparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.ReadFile(left, extraLow), IsTypeFunction.ReadFile(right, extraLow), formData, out error);
 				// 255 is the sentinel meaning the comparison raised no error. Any other value is
 				// returned as the formula error.
 				if (error != (TFlxFormulaErrorValue)255)
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 							rightCol = j;
 						}
 						TFlxFormulaErrorValue cellError;
-						int cellComparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.BuildRoute(leftArray[leftRow, leftCol], extraLow), IsTypeFunction.BuildRoute(rightArray[rightRow, rightCol], extraLow), formData, out cellError);
+						int cellComparison = IsTypeFunction.ResolveSizeOf(IsTypeFunction.ReadFile(leftArray[leftRow, leftCol], extraLow), IsTypeFunction.ReadFile(rightArray[rightRow, rightCol], extraLow), formData, out cellError);
 						// A failing element stores its error in that cell while the other elements
 						// are still compared.
 						if (cellError != (TFlxFormulaErrorValue)255)
@@ -108,28 +108,28 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object ReadUInt16(CommandScript evaluator, LeafMethodList context, DataReportBase mode, PintaCore calcState, Manifest calcStack)
+		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
 		{
 			// The operand mode is passed through only when the current mode allows it. Otherwise
 			// operands are evaluated with the fixed mode.
-			DataReportBase operandMode = mode.SubJoinQuery ? mode : FieldsBuilder.InitOnly;
-			if (context.ModifyRoutes)
+			BoxedCast operandMode = mode.SubJoinQuery ? mode : ContinueType.NextPos;
+			if (context.CurrentSearch)
 			{
-				operandMode = ChainUrlParams.Started;
+				operandMode = PositionMode.TheDescription;
 			}
-			object first = evaluator.GetMode(context, operandMode, calcState, calcStack);
+			object first = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
 			// Without FormData an error operand short-circuits, and the second operand is not
 			// evaluated.
 			if (!context.FormData && (first is TFlxFormulaErrorValue))
 			{
 				return first;
 			}
-			object second = evaluator.GetMode(context, operandMode, calcState, calcStack);
+			object second = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
 			if (!context.FormData && (second is TFlxFormulaErrorValue))
 			{
 				return second;
 			}
-			return this.ParseNumberNaN(first, second, context.ExtraLow, context.FormData);
+			return this.ParseNumberNaN(first, second, context.Html4Colors, context.FormData);
 		}
 	}
 }

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// from the last one backwards; an array-typed match value switches to element-by-element
 	/// matching.
 	/// </summary>
-	internal sealed class MetadataReader: Asserts
+	internal sealed class MetadataReader: SpecialMessage
 	{
 		/// <summary>
 		/// Sentinel that the helper calls return when no error occurred, so any other value is a
@@ -17,10 +17,10 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal MetadataReader(int HasExternalField, LoggerCacheKey IsPrivate, GtkExtensions AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
+		internal MetadataReader(int HasExternalField, TracedNode IsPrivate, AuthorityFake AccumCond) : base (HasExternalField, IsPrivate, AccumCond){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript NextField, LeafMethodList CachePath, DataReportBase IsChanging, PintaCore IsQueued, Manifest PropertyType)
+		internal override object AddSubscriber(JpegFormat NextField, OrderLine CachePath, BoxedCast IsChanging, ProxyBase IsQueued, SparkleWatcher PropertyType)
 		{
 			return CanCutOrCopy(NextField, CachePath, IsChanging, IsQueued, PropertyType, false);
 		}
@@ -29,16 +29,16 @@ namespace FlexCel.Core
 		/// IsUserSettable selects which evaluation path reads the chosen result; the two entry
 		/// points differ only in this flag.
 		/// </summary>
-		private object CanCutOrCopy(CommandScript RootNames, LeafMethodList AppdomainId, DataReportBase CaseList, PintaCore MethodList, Manifest Context2, bool IsUserSettable)
+		private object CanCutOrCopy(JpegFormat RootNames, OrderLine AppdomainId, BoxedCast CaseList, ProxyBase MethodList, SparkleWatcher Context2, bool IsUserSettable)
 		{
 			bool fContainsArray;
 			// The positions of all arguments are collected first so the evaluator can jump to any
 			// of them out of order.
-			int[] keywildcard = CreateDynamic(RootNames, out fContainsArray);
+			int[] keywildcard = PullWrapped(RootNames, out fContainsArray);
 
 			// The evaluator position is saved here and restored in the finally block, so that
 			// every return path leaves it where the caller expects.
-			int apoll = RootNames.CloneContext();
+			int apoll = RootNames.AssignTest();
 			try
 			{
 				// Argument lists holding an inline array are not supported, and they yield #N/A.
@@ -49,8 +49,8 @@ namespace FlexCel.Core
 
 				// The match value is the final argument; an empty result is treated as false so it
 				// can still be compared.
-				RootNames.Append(keywildcard[jobname]);
-				object preventDefaults = RootNames.BoundedLength(AppdomainId, MethodList, Context2);
+				RootNames.FillProperties(keywildcard[jobname]);
+				object preventDefaults = RootNames.OffsetPolygons(AppdomainId, MethodList, Context2);
 				if (preventDefaults is TFlxFormulaErrorValue) 
 					return (TFlxFormulaErrorValue)preventDefaults;
 
@@ -58,14 +58,14 @@ namespace FlexCel.Core
 					preventDefaults = false;
 
 				object[,] callbackprefix;
-				if (IsTypeFunction.GetSignarture(preventDefaults, out callbackprefix))
+				if (IsTypeFunction.IsBaseProperty(preventDefaults, out callbackprefix))
 					return JoinKeywordFor(RootNames, AppdomainId, CaseList, MethodList, Context2, keywildcard, jobname, ref preventDefaults, ref callbackprefix, IsUserSettable);
 				else
 					return ReceiveNull(RootNames, AppdomainId, CaseList, MethodList, Context2, keywildcard,  jobname, ref preventDefaults, IsUserSettable);
 			}
 			finally
 			{
-				RootNames.Append(apoll);
+				RootNames.FillProperties(apoll);
 			}
 		}
 
@@ -76,12 +76,12 @@ namespace FlexCel.Core
 		/// the default, and it is returned unevaluated against anything. With no default and no
 		/// match the result is #N/A.
 		/// </summary>
-		private static object ReceiveNull(CommandScript IsRegister, LeafMethodList typeIdsPath, DataReportBase HasProject, PintaCore IsAdapterFunction, Manifest SubstrMatches, int[] LongeName, int Hindex, ref object IfPointer, bool DisablePercentage)
+		private static object ReceiveNull(JpegFormat IsRegister, OrderLine typeIdsPath, BoxedCast HasProject, ProxyBase IsAdapterFunction, SparkleWatcher SubstrMatches, int[] LongeName, int Hindex, ref object IfPointer, bool DisablePercentage)
 		{
 			for (int RootName = Hindex - 1; RootName >= 0; RootName-=2)
 			{
-				IsRegister.Append(LongeName[RootName]);
-				object CatchName = IsRegister.BoundedLength(typeIdsPath, IsAdapterFunction, SubstrMatches);
+				IsRegister.FillProperties(LongeName[RootName]);
+				object CatchName = IsRegister.OffsetPolygons(typeIdsPath, IsAdapterFunction, SubstrMatches);
 				if (RootName == 0)
 					return CatchName;
 
@@ -97,11 +97,11 @@ namespace FlexCel.Core
 
 				if ((bool)test) 
 				{
-					IsRegister.Append(LongeName[RootName - 1]);
-					object ReSharperSettingsProvider = DisablePercentage ? IsRegister.ResetLastError(typeIdsPath, IsAdapterFunction, SubstrMatches) : IsRegister.GetMode(typeIdsPath, HasProject, IsAdapterFunction, SubstrMatches);
+					IsRegister.FillProperties(LongeName[RootName - 1]);
+					object ReSharperSettingsProvider = DisablePercentage ? IsRegister.TestMonthShift(typeIdsPath, IsAdapterFunction, SubstrMatches) : IsRegister.ReleaseReader(typeIdsPath, HasProject, IsAdapterFunction, SubstrMatches);
 					// The position is moved back to the first argument before returning, so the
 					// caller's restore starts from a known place.
-					IsRegister.Append(LongeName[0]);
+					IsRegister.FillProperties(LongeName[0]);
 
 					return ReSharperSettingsProvider;
 				}
@@ -129,7 +129,7 @@ namespace FlexCel.Core
 		/// and a cell is fixed by the first candidate that matches it or errors. The loop stops
 		/// early once every cell is fixed.
 		/// </summary>
-		private static object JoinKeywordFor(CommandScript IsLocalConnection, LeafMethodList IsWalkBlocked, DataReportBase RegistryKey, PintaCore RawXml, Manifest RequestType, int[] ReplyCode, int MoreResults, ref object bottomSpan, ref object[,] topSpan, bool name)
+		private static object JoinKeywordFor(JpegFormat IsLocalConnection, OrderLine IsWalkBlocked, BoxedCast RegistryKey, ProxyBase RawXml, SparkleWatcher RequestType, int[] ReplyCode, int MoreResults, ref object bottomSpan, ref object[,] topSpan, bool name)
 		{
 			object[,] FailOver = new object[topSpan.GetLength(0), topSpan.GetLength(1)];
 			bool[,] Enter = new bool[topSpan.GetLength(0), topSpan.GetLength(1)];
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 
 			for (int HasInnerCatch = MoreResults - 1; HasInnerCatch >= 0; HasInnerCatch -= 2) 
 			{
-				IsLocalConnection.Append(ReplyCode[HasInnerCatch]);
+				IsLocalConnection.FillProperties(ReplyCode[HasInnerCatch]);
 
 				object[,] doneChecker;
 
@@ -149,12 +149,12 @@ namespace FlexCel.Core
 				// and therefore matches every cell still open.
 				if (HasInnerCatch > 0)
 				{
-					bottomSpan = IsLocalConnection.BoundedLength(IsWalkBlocked, RawXml, RequestType);
+					bottomSpan = IsLocalConnection.OffsetPolygons(IsWalkBlocked, RawXml, RequestType);
 
 					if (bottomSpan is TFlxFormulaErrorValue)
 						return (TFlxFormulaErrorValue)bottomSpan;
 
-					IsLocalConnection.Append(ReplyCode[HasInnerCatch - 1]);
+					IsLocalConnection.FillProperties(ReplyCode[HasInnerCatch - 1]);
 					doneChecker = TestQuartz640(bottomSpan);
 				}
 				else
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 					for (int GetName = 0; GetName < FailOver.GetLength(1); GetName++)
 						if (!Enter[Clazz, GetName])
 						{
-							object ChildrenManager = PageRange.ColumnDouble(TimeDecode(IsTypeFunction.ParseJsonDate(topSpan, Clazz, GetName), IsTypeFunction.ParseJsonDate(doneChecker, Clazz, GetName)));
+							object ChildrenManager = PageRange.ColumnDouble(TimeDecode(IsTypeFunction.EnumDiff(topSpan, Clazz, GetName), IsTypeFunction.EnumDiff(doneChecker, Clazz, GetName)));
                             
 							if (ChildrenManager is bool)	//if its error, its error, else is no match, try next
 							{
@@ -182,32 +182,32 @@ namespace FlexCel.Core
 										subset = true;
 
 										if (name)
-											test = IsLocalConnection.ResetLastError(IsWalkBlocked, RawXml, RequestType);
+											test = IsLocalConnection.TestMonthShift(IsWalkBlocked, RawXml, RequestType);
 										else
-											test = IsLocalConnection.GetMode(IsWalkBlocked, RegistryKey, RawXml, RequestType);
+											test = IsLocalConnection.ReleaseReader(IsWalkBlocked, RegistryKey, RawXml, RequestType);
 									}
 
 									// An array result supplies the value at the same cell; a
 									// scalar result fills every matching cell.
 									if (test is object[,] Copy)
-										FailOver[Clazz, GetName] = IsTypeFunction.ParseJsonDate(Copy, Clazz, GetName);
+										FailOver[Clazz, GetName] = IsTypeFunction.EnumDiff(Copy, Clazz, GetName);
 									else
 										FailOver[Clazz, GetName] = test;
 
-									Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetMethodProps(FailOver);
+									Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetFullName(FailOver);
 								}
 							}
 							else
 							{
 								// An error from the comparison is final for that cell, and the
 								// cell keeps #N/A.
-								Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetMethodProps(FailOver);
+								Enter[Clazz, GetName] = true; pending--; if (pending <= 0) return IsTypeFunction.SetFullName(FailOver);
 							}
 						}
 			}
 
 
-            return IsTypeFunction.SetMethodProps(FailOver);
+            return IsTypeFunction.SetFullName(FailOver);
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace FlexCel.Core
 		private static object[,] TestQuartz640(object LoadConfig10)
 		{
 		    object[,] ArrayBm373 = LoadConfig10 as object[,];
-		    IsTypeFunction.Test1Chunk(ref ArrayBm373, LoadConfig10);
+		    IsTypeFunction.SetName(ref ArrayBm373, LoadConfig10);
 		    return ArrayBm373;
 		}
 
@@ -224,9 +224,9 @@ namespace FlexCel.Core
 		#endregion
 	
 		#region Other
-		internal override object QuotedString(CommandScript LoadUserExtensions, LeafMethodList DeselectAllSubtag, PintaCore MarkDecode, Manifest TimezoneParameters)
+		internal override object ReadResolution(JpegFormat LoadUserExtensions, OrderLine DeselectAllSubtag, ProxyBase MarkDecode, SparkleWatcher TimezoneParameters)
 		{
-			return CanCutOrCopy( LoadUserExtensions,  DeselectAllSubtag, FieldsBuilder.InitOnly, MarkDecode, TimezoneParameters, true);
+			return CanCutOrCopy( LoadUserExtensions,  DeselectAllSubtag, ContinueType.NextPos, MarkDecode, TimezoneParameters, true);
 		}	
 		#endregion
 	}

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoHash : PartialClass
+	internal sealed class MongoHash : IsTypeFunction
 	{
 		private readonly double Tooltip;
 
@@ -12,14 +12,14 @@ namespace FlexCel.Core
 			Tooltip = CloneNode;
 		}
 
-		internal override object ReadUInt16(CommandScript LocationOf, LeafMethodList DocumentOptions, DataReportBase Username, PintaCore RecallKey, Manifest EmailAppend)
+		internal override object AddSubscriber(JpegFormat LocationOf, OrderLine DocumentOptions, BoxedCast Username, ProxyBase RecallKey, SparkleWatcher EmailAppend)
 		{
 			return Tooltip;
 		}
 
-		internal override bool TimeEncode(IsTypeFunction CssUrl)
+		internal override bool GetCursorPos(IsTypeFunction CssUrl)
 		{
-			if (!base.TimeEncode(CssUrl)) return false;
+			if (!base.GetCursorPos(CssUrl)) return false;
 
 			MongoHash Start = CssUrl as MongoHash;
 			if (Start == null) return false;
@@ -28,11 +28,11 @@ namespace FlexCel.Core
 			return Start.Tooltip == Tooltip; //comparing doubles is fine, since the same conversion was used.
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return LoggerCacheKey.VerBuild;
+				return TracedNode.VerBuild;
 			}
 		}
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			return Tooltip;
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new MongoHash(Tooltip); //we need to create a new instance for doubles.
 		}

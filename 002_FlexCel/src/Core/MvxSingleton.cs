@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-	internal class MvxSingleton: ActionOption
+	internal class MvxSingleton: PropertyKey
 	{
-		internal MvxSingleton(int ptgPos, LoggerCacheKey wwCounterType, GtkExtensions wwShowLogo)
+		internal MvxSingleton(int ptgPos, TracedNode wwCounterType, AuthorityFake wwShowLogo)
 			: base(ptgPos, wwCounterType, wwShowLogo, 0, true, false)
 		{
 		}
@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		/// Passes EncodeMethod.LastPartition and true to BindBlob; this mode value is the only
 		/// difference from DoubleConstant.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript wwBaseType, LeafMethodList wwWarningAssert, DataReportBase wwDateTime3, PintaCore wwFieldOfView, Manifest wwNearest)
+		internal override object AddSubscriber(JpegFormat wwBaseType, OrderLine wwWarningAssert, BoxedCast wwDateTime3, ProxyBase wwFieldOfView, SparkleWatcher wwNearest)
 		{
-			return BindBlob(wwBaseType, wwWarningAssert, EncodeMethod.LastPartition, wwFieldOfView, wwNearest, true);
+			return BindBlob(wwBaseType, wwWarningAssert, GetSubstring.LastPartition, wwFieldOfView, wwNearest, true);
 		}
 	}
 }

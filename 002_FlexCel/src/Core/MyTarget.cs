@@ -6,17 +6,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// XOR over any number of arguments, where a single argument may be an array.
 	/// </summary>
-	internal sealed class MyTarget : Asserts
+	internal sealed class MyTarget : SpecialMessage
 	{
-		internal MyTarget(int OpenIo,  LoggerCacheKey EnvName, GtkExtensions OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
+		internal MyTarget(int OpenIo,  TracedNode EnvName, AuthorityFake OpenSsl) : base(OpenIo, EnvName, OpenSsl){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript ReadAsyncY, LeafMethodList IsCallLocal, DataReportBase CopiedSet, PintaCore ArgIndex, Manifest WriteIconCallback)
+		internal override object AddSubscriber(JpegFormat ReadAsyncY, OrderLine IsCallLocal, BoxedCast CopiedSet, ProxyBase ArgIndex, SparkleWatcher WriteIconCallback)
 		{
 			bool Au = false;
-			for (int LoadTesseractEngine = 0; LoadTesseractEngine < ExternalIpEnv; LoadTesseractEngine++)
+			for (int LoadTesseractEngine = 0; LoadTesseractEngine < Unmanaged; LoadTesseractEngine++)
 			{
-				object SaveDesc = ReadAsyncY.GetMode(IsCallLocal, KnownTypeCache.BottomMargin, ArgIndex, WriteIconCallback);
+				object SaveDesc = ReadAsyncY.ReleaseReader(IsCallLocal, KnownTypeCache.BottomMargin, ArgIndex, WriteIconCallback);
 				if (SaveDesc is TFlxFormulaErrorValue)
 					return (TFlxFormulaErrorValue)SaveDesc;
 
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 								return (TFlxFormulaErrorValue)SaveDescArr[cycles, Clazz];
 
 							bool SaveDesc2;
-							if (!IsTypeFunction.TypeLayout(SaveDescArr[cycles, Clazz], out SaveDesc2))
+							if (!IsTypeFunction.UpdateSeats(SaveDescArr[cycles, Clazz], out SaveDesc2))
 								return TFlxFormulaErrorValue.ErrValue;
 							// Inside an array, a true value sets the result rather than toggling
 							// it, unlike the scalar branch below.
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 				else
 				{
 					bool SaveDesc2;
-					if (!IsTypeFunction.TypeLayout(SaveDesc, out SaveDesc2))
+					if (!IsTypeFunction.UpdateSeats(SaveDesc, out SaveDesc2))
 						return TFlxFormulaErrorValue.ErrValue;
 					Au ^= SaveDesc2;
 				}

@@ -4,16 +4,16 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class NLogApiMerger: Asserts
+    internal class NLogApiMerger: SpecialMessage
     {
-        internal NLogApiMerger(LoggerCacheKey Token,GtkExtensions Definition):base(1,Token,Definition)
+        internal NLogApiMerger(TracedNode Token,AuthorityFake Definition):base(1,Token,Definition)
         {
         }
 
-        internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+        internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
         {
             // True only when the evaluated argument is a Factory value.
-            return Tokens.BoundedLength(Info, State, Stack) is Factory;
+            return Tokens.OffsetPolygons(Info, State, Stack) is Factory;
         }
     }
 
@@ -21,16 +21,16 @@ namespace FlexCel.Core
 	/// Base for one-argument checks. An array argument is tested element by element and returned as
 	/// an array of results. Anything else is tested as a single value.
 	/// </summary>
-	internal abstract class Sentinel: Asserts
+	internal abstract class Sentinel: SpecialMessage
 	{
 		#region Interface
-		protected Sentinel(LoggerCacheKey Token, GtkExtensions Definition): base(1, Token, Definition)
+		protected Sentinel(TracedNode Token, AuthorityFake Definition): base(1, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
-			object Parameter = Tokens.BoundedLength(Info, State, Stack);
+			object Parameter = Tokens.OffsetPolygons(Info, State, Stack);
 
 			object[,] arr;
 			object[,] arrHint;
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 					for (int j = 0; j < arr.GetLength(1); j = checked(j + 1))
 						arr[i,j] = TextMessage(arrHint[i,j]);
 
-				return IsTypeFunction.SetMethodProps(arr);
+				return IsTypeFunction.SetFullName(arr);
 			}
 
 			return TextMessage(Parameter);
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 	{
 		#region Interface
 
-		internal HoganServices(LoggerCacheKey Token, GtkExtensions Definition): base(Token, Definition)
+		internal HoganServices(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 		#endregion
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 	internal sealed class ValueParser: Sentinel
 	{
 		#region Interface
-		internal ValueParser(LoggerCacheKey Token, GtkExtensions Definition): base(Token, Definition)
+		internal ValueParser(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -107,7 +107,7 @@ namespace FlexCel.Core
 	internal sealed class ObjectUtils: Sentinel
 	{
 		#region Interface
-		internal ObjectUtils(LoggerCacheKey Token, GtkExtensions Definition): base(Token, Definition)
+		internal ObjectUtils(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -122,7 +122,7 @@ namespace FlexCel.Core
 	internal sealed class AMapEntry: Sentinel
 	{
 		#region Interface
-		internal AMapEntry(LoggerCacheKey Token, GtkExtensions Definition): base(Token, Definition)
+		internal AMapEntry(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 	internal sealed class MapEnumerator: Sentinel
 	{
 		#region Interface
-		internal MapEnumerator(LoggerCacheKey Token, GtkExtensions Definition): base(Token, Definition)
+		internal MapEnumerator(TracedNode Token, AuthorityFake Definition): base(Token, Definition)
 		{
 		}
 
@@ -145,25 +145,25 @@ namespace FlexCel.Core
 		{
 			// The value is converted first, so the result is true whenever the converted value is
 			// not text.
-			return !((IsTypeFunction.BuildRoute(Value, false)) is string);
+			return !((IsTypeFunction.ReadFile(Value, false)) is string);
 		} 
 		#endregion
 
 	}
 
-	internal sealed class RedBranchVal : Asserts
+	internal sealed class RedBranchVal : SpecialMessage
 	{
 		#region Interface
-		internal RedBranchVal(LoggerCacheKey Token, GtkExtensions Definition):
+		internal RedBranchVal(TracedNode Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
 			// The argument is read as a reference, not as a value, so the formula of the cell
 			// itself can be inspected.
-			object Parameter = Tokens.ResetLastError(Info, State, Stack);
+			object Parameter = Tokens.TestMonthShift(Info, State, Stack);
 
 			ResolveResult plain = Parameter as ResolveResult;
 			if (plain != null) return IsFormulaCell(plain, State, Stack);
@@ -171,29 +171,29 @@ namespace FlexCel.Core
 			ResolveResult[] range = Parameter as ResolveResult[];
 			// Only a two-corner range on one cache and one sheet is expanded. Any other input
 			// gives #NAME?.
-			if (range != null && range.Length == 2 && range[0].TheCache == range[1].TheCache && range[0].RemoveFirst == range[1].RemoveFirst)
+			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
 			{
-				int sheet = range[0].RemoveFirst;
-				int sheetLast = range[1].RemoveFirst;
-				int minRow = range[0].Constants;
-				int maxRow = range[1].Constants;
-				int minCol = range[0].SignRequest;
-				int maxCol = range[1].SignRequest;
+				int sheet = range[0].FireMethod;
+				int sheetLast = range[1].FireMethod;
+				int minRow = range[0].GetterRole;
+				int maxRow = range[1].GetterRole;
+				int minCol = range[0].Scrollable;
+				int maxCol = range[1].Scrollable;
 
-				IsTypeFunction.CodeFor(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
+				IsTypeFunction.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
 
 				// The result array is indexed from the top-left corner of the range, so cell
 				// (minRow, minCol) goes into slot [0,0].
 				object[,] objResult = new object[checked(maxRow - minRow + 1), checked(maxCol - minCol + 1)];
 				// A single ResolveResult is reused for every cell, with only its row and column
 				// changed on each step.
-				ResolveResult range2 = new ResolveResult(range[0].TheCache, sheet, 0, 0); //Cache is the same for both sheets.
+				ResolveResult range2 = new ResolveResult(range[0].Defaulto, sheet, 0, 0); //Cache is the same for both sheets.
 
 				for (int j = minRow; j <= maxRow; j = checked(j + 1))
 					for (int k = minCol; k <= maxCol; k = checked(k + 1))
 					{
-						range2.Constants = j;
-						range2.SignRequest = k;
+						range2.GetterRole = j;
+						range2.Scrollable = k;
 						objResult[checked(j - minRow), checked(k - minCol)] = IsFormulaCell(range2, State, Stack);
 					}
 
@@ -203,51 +203,51 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
-		private static object IsFormulaCell(ResolveResult Cell, PintaCore State, Manifest Stack)
+		private static object IsFormulaCell(ResolveResult Cell, ProxyBase State, SparkleWatcher Stack)
 		{
 			// A reference without a cache counts as not being a formula.
-			if (Cell.TheCache == null) return false;
-			return Cell.TheCache.ForwardChar1(Cell.RemoveFirst, Cell.Constants, Cell.SignRequest, -1, State, Stack) is TFormula;
+			if (Cell.Defaulto == null) return false;
+			return Cell.Defaulto.OnLoggedIn(Cell.FireMethod, Cell.GetterRole, Cell.Scrollable, -1, State, Stack) is TFormula;
 		}
 		#endregion
 	}
 
-	internal sealed class DeleteMessage : Asserts
+	internal sealed class DeleteMessage : SpecialMessage
 	{
 		#region Interface
-		internal DeleteMessage(LoggerCacheKey Token, GtkExtensions Definition):
+		internal DeleteMessage(TracedNode Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		} 
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
-			object Parameter = Tokens.ResetLastError(Info, State, Stack);
+			object Parameter = Tokens.TestMonthShift(Info, State, Stack);
 
 			ResolveResult plain = Parameter as ResolveResult;
 			if (plain != null) return GetFormulaText(plain, State, Stack);
 
 			ResolveResult[] range = Parameter as ResolveResult[];
 			// Any other argument shape gives #VALUE!.
-			if (range != null && range.Length == 2 && range[0].TheCache == range[1].TheCache && range[0].RemoveFirst == range[1].RemoveFirst)
+			if (range != null && range.Length == 2 && range[0].Defaulto == range[1].Defaulto && range[0].FireMethod == range[1].FireMethod)
 			{
-				int sheet = range[0].RemoveFirst;
-				int sheetLast = range[1].RemoveFirst;
-				int minRow = range[0].Constants;
-				int maxRow = range[1].Constants;
-				int minCol = range[0].SignRequest;
-				int maxCol = range[1].SignRequest;
+				int sheet = range[0].FireMethod;
+				int sheetLast = range[1].FireMethod;
+				int minRow = range[0].GetterRole;
+				int maxRow = range[1].GetterRole;
+				int minCol = range[0].Scrollable;
+				int maxCol = range[1].Scrollable;
 
-				IsTypeFunction.CodeFor(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
+				IsTypeFunction.SendRunnerPage(ref sheet, ref sheetLast, ref minRow, ref minCol, ref maxRow, ref maxCol);
 
 				object[,] objResult = new object[checked(maxRow - minRow + 1), checked(maxCol - minCol + 1)];
-				ResolveResult range2 = new ResolveResult(range[0].TheCache, sheet, 0, 0); //Cache is the same for both sheets.
+				ResolveResult range2 = new ResolveResult(range[0].Defaulto, sheet, 0, 0); //Cache is the same for both sheets.
 
 				for (int j = minRow; j <= maxRow; j = checked(j + 1))
 					for (int k = minCol; k <= maxCol; k = checked(k + 1))
 					{
-						range2.Constants = j;
-						range2.SignRequest = k;
+						range2.GetterRole = j;
+						range2.Scrollable = k;
 						objResult[checked(j - minRow), checked(k - minCol)] = GetFormulaText(range2, State, Stack);
 					}
 
@@ -259,12 +259,12 @@ namespace FlexCel.Core
 		#endregion
 		
 		#region Implementation
-		private static object GetFormulaText(ResolveResult Cell, PintaCore State, Manifest Stack)
+		private static object GetFormulaText(ResolveResult Cell, ProxyBase State, SparkleWatcher Stack)
 		{
 			// Both a missing cache and a cell that holds no formula give #N/A.
-			if (Cell.TheCache == null) return TFlxFormulaErrorValue.ErrNA;
+			if (Cell.Defaulto == null) return TFlxFormulaErrorValue.ErrNA;
 
-			TFormula a = Cell.TheCache.ForwardChar1(Cell.RemoveFirst, Cell.Constants, Cell.SignRequest, -1, State, Stack) as TFormula;
+			TFormula a = Cell.Defaulto.OnLoggedIn(Cell.FireMethod, Cell.GetterRole, Cell.Scrollable, -1, State, Stack) as TFormula;
 			if (a == null) return TFlxFormulaErrorValue.ErrNA;
 
 			return a.Text;
@@ -272,25 +272,25 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Model1: Asserts
+	internal sealed class Model1: SpecialMessage
 	{
         #region Interface
-        internal Model1(LoggerCacheKey Token, GtkExtensions Definition):
+        internal Model1(TracedNode Token, AuthorityFake Definition):
 			base(1, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
 			object a;
 			// Any failure while evaluating or converting the argument is reported as an error
 			// type, code 16.
 			try
 			{
-				object obj = Tokens.BoundedLength(Info, State, Stack);
+				object obj = Tokens.OffsetPolygons(Info, State, Stack);
 				if (obj is MixinsFixture) return 128;
 				if (obj is Array) return 64;
-				a = IsTypeFunction.BuildRoute(obj, false);
+				a = IsTypeFunction.ReadFile(obj, false);
 			}
 			catch(Exception)
 			{
@@ -308,48 +308,48 @@ namespace FlexCel.Core
 		#endregion
 	}
 	
-	internal sealed class DiskIo: Asserts
+	internal sealed class DiskIo: SpecialMessage
 	{
         #region Interface
-        internal DiskIo(LoggerCacheKey Token, GtkExtensions Definition)
+        internal DiskIo(TracedNode Token, AuthorityFake Definition)
 			: base(0, Token, Definition)
 		{
 		}
 
-        internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+        internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
         #endregion
     }
 
-    internal sealed class ProfileFields: Asserts
+    internal sealed class ProfileFields: SpecialMessage
 	{
 		#region Interface
-		internal ProfileFields(int ParamCount, LoggerCacheKey Token, GtkExtensions Definition):
+		internal ProfileFields(int ParamCount, TracedNode Token, AuthorityFake Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
 			// At least two arguments are needed: the info kind and the reference.
-			if (ExternalIpEnv < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			ResolveResult a = null;
 			ResolveResult b = null;
 			object[,] arrB;
-			TFlxFormulaErrorValue errA = IsTypeFunction.BitwiseEnum(Tokens, Info, State, Stack, out a, out b, out arrB, false);
+			TFlxFormulaErrorValue errA = IsTypeFunction.Listen(Tokens, Info, State, Stack, out a, out b, out arrB, false);
 			// A value of 255 means no error was found. Any other value is an error that is passed
 			// on unchanged.
 			if (errA != (TFlxFormulaErrorValue)255) return errA;
 			if (a == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must lie in one workbook and on one sheet.
-			if (a.TheCache != b.TheCache || a.RemoveFirst != b.RemoveFirst || !IsTypeFunction.CreateExpando(a.RemoveFirst, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (a.Defaulto != b.Defaulto || a.FireMethod != b.FireMethod || !IsTypeFunction.CreateExpando(a.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object objC = Tokens.BoundedLength(Info, State, Stack);
+			object objC = Tokens.OffsetPolygons(Info, State, Stack);
 			if (objC is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)objC;
-			string tmp = CustomLanguage.GetSecondaries(objC); 
+			string tmp = ReactiveList.AuthCodePrompt(objC); 
 			if (tmp == null) return TFlxFormulaErrorValue.ErrValue;
 			// The info kind is matched lowercased against the English name and each localized
 			// spelling. An unknown kind gives #VALUE!.
@@ -377,7 +377,7 @@ namespace FlexCel.Core
 				case "vrstica":
 				case "sat":
 				case "рядок":
-				    return (double)a.Constants; //1 based
+				    return (double)a.GetterRole; //1 based
 
 				case "col":
 				case "columna":
@@ -397,7 +397,7 @@ namespace FlexCel.Core
 				case "sto":
 				case "süt":
 				case "стовпець":
-					return (double)a.SignRequest; //1 based
+					return (double)a.Scrollable; //1 based
 
 				case "address":
 				case "dirección":
@@ -418,17 +418,17 @@ namespace FlexCel.Core
 					string Parameter = string.Empty;
 					// The workbook name is added only when the reference points to another
 					// workbook that has a name.
-					if (Info.Executors != a.TheCache && a.LockErr != null)
+					if (Info.QuitRequested != a.Defaulto && a.LockErr != null)
 						Parameter += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + a.LockErr + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 
 					// The sheet name is added when either the workbook or the sheet differs from
 					// the calling cell.
-					if (Info.Executors != a.TheCache || Info.IdentitySym != a.RemoveFirst)
-						Parameter += a.TheCache.GetSheetName(a.RemoveFirst);
+					if (Info.QuitRequested != a.Defaulto || Info.CommandReject != a.FireMethod)
+						Parameter += a.Defaulto.GetSheetName(a.FireMethod);
 
-					TCellAddress t = new TCellAddress(Parameter, a.Constants,a.SignRequest, true, true);
-					if (Info.Executors.OptionsR1C1)
-						return t.CellRefR1C1(a.Constants, a.SignRequest);
+					TCellAddress t = new TCellAddress(Parameter, a.GetterRole,a.Scrollable, true, true);
+					if (Info.QuitRequested.OptionsR1C1)
+						return t.CellRefR1C1(a.GetterRole, a.Scrollable);
 					else
 						return t.CellRef;
 
@@ -452,7 +452,7 @@ namespace FlexCel.Core
 				case "innehåll":
 				case "içerik":
 				case "вміст":
-					return a.TheCache.SendToAsync(a.RemoveFirst, a.Constants, a.SignRequest, -1, State, Stack);
+					return a.Defaulto.Adjust(a.FireMethod, a.GetterRole, a.Scrollable, -1, State, Stack);
 
 				case "type":
 				case "tipo":
@@ -466,7 +466,7 @@ namespace FlexCel.Core
 				case "verditype":
 				case "тип":
 				case "tür":
-					object objType = a.TheCache.SendToAsync(a.RemoveFirst, a.Constants, a.SignRequest, -1, State, Stack);
+					object objType = a.Defaulto.Adjust(a.FireMethod, a.GetterRole, a.Scrollable, -1, State, Stack);
 					// Returns "b" for a blank cell, "l" for text or rich text, and "v" for
 					// anything else.
 					if (objType == null) return "b";
@@ -493,8 +493,8 @@ namespace FlexCel.Core
 				case "skydd":
 				case "koruma":
 				case "захист":
-					int fmt = a.TheCache.GetCellFormat(a.RemoveFirst,a.Constants,a.SignRequest);
-					if (a.TheCache.GetFormat(fmt).Locked) return 1;
+					int fmt = a.Defaulto.GetCellFormat(a.FireMethod,a.GetterRole,a.Scrollable);
+					if (a.Defaulto.GetFormat(fmt).Locked) return 1;
 					return 0;
 
 				case "prefix":
@@ -512,9 +512,9 @@ namespace FlexCel.Core
 				case "vloženýznak":
 				case "önek":
 				case "префікс":
-					int fmtP = a.TheCache.GetCellFormat(a.RemoveFirst,a.Constants,a.SignRequest);
-					object objP = a.TheCache.ForwardChar1(a.RemoveFirst,a.Constants,a.SignRequest, -1, State, Stack);
-					TFlxFormat fmtReal = a.TheCache.GetFormat(fmtP);
+					int fmtP = a.Defaulto.GetCellFormat(a.FireMethod,a.GetterRole,a.Scrollable);
+					object objP = a.Defaulto.OnLoggedIn(a.FireMethod,a.GetterRole,a.Scrollable, -1, State, Stack);
+					TFlxFormat fmtReal = a.Defaulto.GetFormat(fmtP);
 
 					// Only text cells get an alignment prefix. Every other cell gives an empty
 					// string.
@@ -558,7 +558,7 @@ namespace FlexCel.Core
 					// Column width is divided by 256 to get character units, and 0.75 is
 					// subtracted before rounding. For example, 2560 becomes round(9.25), which is
 					// 9. Negative results are clamped to 0.
-					double dResult = Math.Round(a.TheCache.GetColWidth(a.RemoveFirst, a.SignRequest, true) / 256d - 0.75);
+					double dResult = Math.Round(a.Defaulto.GetColWidth(a.FireMethod, a.Scrollable, true) / 256d - 0.75);
 					if (dResult < 0) return 0;
 					return dResult;
 
@@ -583,40 +583,40 @@ namespace FlexCel.Core
 				case "filnamn":
 				case "dosyaadi":
 				case "ім`я_файлу":
-                    string s = a.TheCache.ActiveFileName;
+                    string s = a.Defaulto.ActiveFileName;
                     // A workbook with no file name still produces "[]" followed by the sheet name.
                     if (s == null) s = "";
-					return "[" + System.IO.Path.GetFileName(s) + "]" +  a.TheCache.GetSheetName(a.RemoveFirst);
+					return "[" + System.IO.Path.GetFileName(s) + "]" +  a.Defaulto.GetSheetName(a.FireMethod);
 			}
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 		#endregion
 	}
 
-	internal sealed class LateBoundCtor: Asserts
+	internal sealed class LateBoundCtor: SpecialMessage
 	{
 		#region Interface
-		internal LateBoundCtor(int ParamCount, LoggerCacheKey Token, GtkExtensions Definition):
+		internal LateBoundCtor(int ParamCount, TracedNode Token, AuthorityFake Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
 			// With no argument, the sheet count of the calling workbook is returned.
-			if (ExternalIpEnv < 1)
-				return Info.Executors.SheetCount;
+			if (Unmanaged < 1)
+				return Info.QuitRequested.SheetCount;
 
 			// The token position is saved so the argument can be evaluated again as a value if
 			// reading it as a reference gives #N/A.
-			int p = Tokens.CloneContext();
-			object objA = Tokens.ResetLastError(Info, State, Stack);
+			int p = Tokens.AssignTest();
+			object objA = Tokens.TestMonthShift(Info, State, Stack);
 			
 			if (objA is TFlxFormulaErrorValue)
 			{
 				if ((TFlxFormulaErrorValue)objA != TFlxFormulaErrorValue.ErrNA) return objA;
-				Tokens.Append(p);
-				objA = Tokens.BoundedLength(Info, State, Stack);
+				Tokens.FillProperties(p);
+				objA = Tokens.OffsetPolygons(Info, State, Stack);
 				// When the argument is not a reference, text gives #VALUE! and anything else gives
 				// #N/A.
 				if (objA is TRichString || objA is string)
@@ -632,8 +632,8 @@ namespace FlexCel.Core
 			ResolveResult[] arrA = objA as ResolveResult[];
 			// A 3D range counts its sheets inclusively. For example, sheets 2 to 5 give 4, in
 			// either order.
-			if (arrA != null && arrA.Length == 2 && arrA[0].TheCache == arrA[1].TheCache)
-				return checked(Math.Abs(arrA[0].RemoveFirst - arrA[1].RemoveFirst) + 1);
+			if (arrA != null && arrA.Length == 2 && arrA[0].Defaulto == arrA[1].Defaulto)
+				return checked(Math.Abs(arrA[0].FireMethod - arrA[1].FireMethod) + 1);
 			
 			return TFlxFormulaErrorValue.ErrName;
 		}

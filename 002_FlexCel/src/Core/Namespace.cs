@@ -3,15 +3,15 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class Namespace : EnumMapper
+	sealed class Namespace : WebRole
 	{
-		internal Namespace(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal Namespace(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			double pv;
 			double fv;
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 			double nper;
 			double rate;
 			int isEndPayments;
-			object err = SendAll(script, state, core, manifest, false, out pv, out fv, out pmt, out nper, out rate, out isEndPayments);
+			object err = ChildQuery(script, state, core, manifest, false, out pv, out fv, out pmt, out nper, out rate, out isEndPayments);
 			if (err != null) return err;
 			return AtomDollar1(pv, pmt, nper, rate, isEndPayments);
 		}

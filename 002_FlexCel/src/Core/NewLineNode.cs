@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// from the first range; ToByte combines the stored value with the matching value of a later
     /// range.
     /// </summary>
-    internal abstract class NewLineNode : Asserts
+    internal abstract class NewLineNode : SpecialMessage
     {
         /// <summary>
         /// When true, later ranges only need the same cell count as the first; when false, their
@@ -17,7 +17,7 @@ namespace FlexCel.Core
         protected abstract double GetUserAsync(double LBraceToken);
         protected abstract double ToByte(double TimeHours, double DBPassword);
 
-        internal NewLineNode(int OAuthTokens, LoggerCacheKey WatermarkText, GtkExtensions ImExplicit, bool ExportedTypes):
+        internal NewLineNode(int OAuthTokens, TracedNode WatermarkText, AuthorityFake ImExplicit, bool ExportedTypes):
             base(OAuthTokens, WatermarkText, ImExplicit)
         {
             LayoutCache = ExportedTypes;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < NameToken.GetLength(1); j++)
                     {
-                        object vj = IsTypeFunction.BuildRoute(Object1[i,j], SnapshotAge);
+                        object vj = IsTypeFunction.ReadFile(Object1[i,j], SnapshotAge);
                         if (vj is TFlxFormulaErrorValue) return vj;
                         if (vj is double)
                         {
@@ -80,7 +80,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < NameToken.GetLength(1); j++)
                     {
-                        object v = IsTypeFunction.BuildRoute(Object1[k, l], SnapshotAge);
+                        object v = IsTypeFunction.ReadFile(Object1[k, l], SnapshotAge);
                         if (v is TFlxFormulaErrorValue) return v;
                         if (v is double)
                         {
@@ -114,22 +114,22 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as the array form, but reads a single-area reference cell by cell from the sheet.
         /// </summary>
-        private object ShowPolicy(ExcelFile SeatTypeId, ref double[,] FromAssetPath, ref double[,] EnumValue, ref bool[,] PrimalityTest, DocumentLine CommentUri, PintaCore LoggingRules, Manifest YesterdayLower, bool Caching)
+        private object ShowPolicy(ExcelFile SeatTypeId, ref double[,] FromAssetPath, ref double[,] EnumValue, ref bool[,] PrimalityTest, DocumentLine CommentUri, ProxyBase LoggingRules, SparkleWatcher YesterdayLower, bool Caching)
         {
             if (CommentUri.AssetFilenames != 1) return TFlxFormulaErrorValue.ErrValue;
             if (CommentUri[0].Length < 1 || CommentUri[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
-            ResolveResult TempHead = CommentUri[0][0];
-            ResolveResult TempHead2 = TempHead;
+            ConversionType TempHead = CommentUri[0][0];
+            ConversionType TempHead2 = TempHead;
 
             if (CommentUri[0].Length > 1) TempHead2 = CommentUri[0][1];
             if (TempHead == null || TempHead2 == null) return TFlxFormulaErrorValue.ErrNA;
             // Both ends must be on the same sheet and workbook, else #REF!.
-            if (TempHead.TheCache != TempHead2.TheCache || TempHead.RemoveFirst !=  TempHead2.RemoveFirst) return TFlxFormulaErrorValue.ErrRef;
+            if (TempHead.Defaulto != TempHead2.Defaulto || TempHead.FireMethod !=  TempHead2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
             IsTypeFunction.StatusMessage7(ref TempHead, ref TempHead2);
            
-            int TopRow = Math.Min(TempHead.Constants, TempHead2.Constants);
-            int LeftColumn = Math.Min(TempHead.SignRequest, TempHead2.SignRequest);
-            int RightColumn = Math.Max(TempHead.SignRequest, TempHead2.SignRequest);
+            int TopRow = Math.Min(TempHead.GetterRole, TempHead2.GetterRole);
+            int LeftColumn = Math.Min(TempHead.Scrollable, TempHead2.Scrollable);
+            int RightColumn = Math.Max(TempHead.Scrollable, TempHead2.Scrollable);
 
 
 
@@ -137,18 +137,18 @@ namespace FlexCel.Core
             {
                 // Size is the absolute span, so a 3-row by 2-column area gives [3,2] regardless of
                 // corner order.
-                FromAssetPath = new double[Math.Abs(TempHead.Constants - TempHead2.Constants) + 1, Math.Abs(TempHead.SignRequest - TempHead2.SignRequest) + 1];
+                FromAssetPath = new double[Math.Abs(TempHead.GetterRole - TempHead2.GetterRole) + 1, Math.Abs(TempHead.Scrollable - TempHead2.Scrollable) + 1];
                 if (Caching)
                 {
-                    EnumValue = new double[Math.Abs(TempHead.Constants - TempHead2.Constants) + 1, Math.Abs(TempHead.SignRequest - TempHead2.SignRequest) + 1];
+                    EnumValue = new double[Math.Abs(TempHead.GetterRole - TempHead2.GetterRole) + 1, Math.Abs(TempHead.Scrollable - TempHead2.Scrollable) + 1];
                 }
-                PrimalityTest = new bool[Math.Abs(TempHead.Constants - TempHead2.Constants) + 1, Math.Abs(TempHead.SignRequest - TempHead2.SignRequest) + 1];
+                PrimalityTest = new bool[Math.Abs(TempHead.GetterRole - TempHead2.GetterRole) + 1, Math.Abs(TempHead.Scrollable - TempHead2.Scrollable) + 1];
 
                 for (int i = 0; i < FromAssetPath.GetLength(0); i++)
                 {
                     for (int j = 0; j < FromAssetPath.GetLength(1); j++)
                     {
-                        object cellVal =  IsTypeFunction.BuildRoute(TempHead.TheCache.SendToAsync(TempHead.RemoveFirst, i + TopRow, j + LeftColumn, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
+                        object cellVal =  IsTypeFunction.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, i + TopRow, j + LeftColumn, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
                         if (cellVal is TFlxFormulaErrorValue) return cellVal;
                         if (cellVal is double)
                         {
@@ -169,11 +169,11 @@ namespace FlexCel.Core
             {
                 if (LayoutCache)
                 {
-                    if (FromAssetPath.GetLength(0) * FromAssetPath.GetLength(1) != (Math.Abs(TempHead.Constants - TempHead2.Constants) + 1) * (Math.Abs(TempHead.SignRequest - TempHead2.SignRequest) + 1)) return TFlxFormulaErrorValue.ErrNA;
+                    if (FromAssetPath.GetLength(0) * FromAssetPath.GetLength(1) != (Math.Abs(TempHead.GetterRole - TempHead2.GetterRole) + 1) * (Math.Abs(TempHead.Scrollable - TempHead2.Scrollable) + 1)) return TFlxFormulaErrorValue.ErrNA;
                 }
                 else
                 {
-                    if (FromAssetPath.GetLength(0) != Math.Abs(TempHead.Constants - TempHead2.Constants) + 1 || FromAssetPath.GetLength(1) != Math.Abs(TempHead.SignRequest - TempHead2.SignRequest) + 1) return TFlxFormulaErrorValue.ErrValue;
+                    if (FromAssetPath.GetLength(0) != Math.Abs(TempHead.GetterRole - TempHead2.GetterRole) + 1 || FromAssetPath.GetLength(1) != Math.Abs(TempHead.Scrollable - TempHead2.Scrollable) + 1) return TFlxFormulaErrorValue.ErrValue;
                 }
 
                 int r = TopRow;
@@ -182,7 +182,7 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < FromAssetPath.GetLength(1); j++)
                     {
-                        object cellVal = IsTypeFunction.BuildRoute(TempHead.TheCache.SendToAsync(TempHead.RemoveFirst, r, c, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
+                        object cellVal = IsTypeFunction.ReadFile(TempHead.Defaulto.Adjust(TempHead.FireMethod, r, c, -1, LoggingRules, YesterdayLower), SeatTypeId.OptionsDates1904);
                         if (cellVal is TFlxFormulaErrorValue) return cellVal;
                         if (cellVal is double)
                         {
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 
 
 
-        internal override object ReadUInt16(CommandScript NextTableName, LeafMethodList TypeProperty, DataReportBase Participants, PintaCore SpaRoom7, Manifest VisualColumn)
+        internal override object AddSubscriber(JpegFormat NextTableName, OrderLine TypeProperty, BoxedCast Participants, ProxyBase SpaRoom7, SparkleWatcher VisualColumn)
         {
             double[,] Val = null;
             bool[,] Err = null;
@@ -247,17 +247,17 @@ namespace FlexCel.Core
         }
 
 
-        protected object GetErrorNumber(CommandScript Subtype, LeafMethodList Quantity, PintaCore ViewLocator, Manifest IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
+        protected object GetErrorNumber(JpegFormat Subtype, OrderLine Quantity, ProxyBase ViewLocator, SparkleWatcher IsVector, ref bool[,] LowerBound, ref double[,] UniqueID)
         {
             double[,] tempBase = null;
             return MakePost(Subtype, Quantity, ViewLocator, IsVector, ref LowerBound, ref UniqueID, ref tempBase, false);
         }
 
-        protected object MakePost(CommandScript FilePath, LeafMethodList ShowLogo, PintaCore SomeList, Manifest AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
+        protected object MakePost(JpegFormat FilePath, OrderLine ShowLogo, ProxyBase SomeList, SparkleWatcher AfterMap, ref bool[,] ShowEmailIndex, ref double[,] SubNarf, ref double[,] Int32Null, bool FoldersPath)
         {
             // Each of the ExternalIpEnv arguments is either an array (TempVarInfo) or a reference
             // (TempBox1).
-            for (int i = 0; i  < ExternalIpEnv; i++)
+            for (int i = 0; i  < Unmanaged; i++)
             {
                 DocumentLine TempBox1;
                 object[,] TempVarInfo;
@@ -272,12 +272,12 @@ namespace FlexCel.Core
 
                 if (TempVarInfo != null)
                 {
-                    object MyErr = FloatToString(ref SubNarf,  ref Int32Null,  ref ShowEmailIndex, TempVarInfo, FoldersPath, ShowLogo.ExtraLow);
+                    object MyErr = FloatToString(ref SubNarf,  ref Int32Null,  ref ShowEmailIndex, TempVarInfo, FoldersPath, ShowLogo.Html4Colors);
                     if (MyErr != null) return MyErr;
                 }
                 else
                 {
-                    object MyErr = ShowPolicy(ShowLogo.Executors, ref SubNarf, ref Int32Null, ref ShowEmailIndex, TempBox1, SomeList, AfterMap, FoldersPath);
+                    object MyErr = ShowPolicy(ShowLogo.QuitRequested, ref SubNarf, ref Int32Null, ref ShowEmailIndex, TempBox1, SomeList, AfterMap, FoldersPath);
                     if (MyErr != null) return MyErr;
                 }
             }

@@ -16,18 +16,18 @@ namespace FlexCel.Core
     internal sealed class NoRetry
     {
         #region Variables
-        internal readonly LeafMethodList BadRequest;
-        internal readonly PintaCore SlashChar;
-        internal readonly Manifest Streams;
+        internal readonly OrderLine BadRequest;
+        internal readonly ProxyBase SlashChar;
+        internal readonly SparkleWatcher Streams;
 
         internal readonly object[,] MultiUpdate;
 
-        internal readonly ResolveResult Datetime;
-        internal readonly ResolveResult OpcodeBase;
+        internal readonly ConversionType Datetime;
+        internal readonly ConversionType OpcodeBase;
         internal readonly bool RealNameOffset;
         #endregion
 
-        internal NoRetry(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags,  object[,] arrayValues, ResolveResult rangeStart, ResolveResult rangeEnd, bool byCol)
+        internal NoRetry(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags,  object[,] arrayValues, ConversionType rangeStart, ConversionType rangeEnd, bool byCol)
         {
             BadRequest = fCtx;
             SlashChar = formulaErr;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
                     return MultiUpdate[position, item];
                 }
 
-                return Datetime.TheCache.SendToAsync(Datetime.RemoveFirst, Datetime.Constants + position, Datetime.SignRequest + item, -1, SlashChar, Streams);
+                return Datetime.Defaulto.Adjust(Datetime.FireMethod, Datetime.GetterRole + position, Datetime.Scrollable + item, -1, SlashChar, Streams);
             }
 
             if (MultiUpdate != null)
@@ -60,7 +60,7 @@ namespace FlexCel.Core
                 return MultiUpdate[item, position];
             }
 
-            return Datetime.TheCache.SendToAsync(Datetime.RemoveFirst, Datetime.Constants + item, Datetime.SignRequest + position, -1, SlashChar, Streams);
+            return Datetime.Defaulto.Adjust(Datetime.FireMethod, Datetime.GetterRole + item, Datetime.Scrollable + position, -1, SlashChar, Streams);
         }
 
         /// <summary>
@@ -77,8 +77,8 @@ namespace FlexCel.Core
                     return MultiUpdate.GetLength(dim);
                 }
 
-                if (dimension == 0) return OpcodeBase.SignRequest - Datetime.SignRequest + 1;
-                if (dimension == 1) return OpcodeBase.Constants - Datetime.Constants + 1;
+                if (dimension == 0) return OpcodeBase.Scrollable - Datetime.Scrollable + 1;
+                if (dimension == 1) return OpcodeBase.GetterRole - Datetime.GetterRole + 1;
             }
 
             if (MultiUpdate != null)
@@ -86,8 +86,8 @@ namespace FlexCel.Core
                 return MultiUpdate.GetLength(dimension);
             }
 
-            if (dimension == 0) return OpcodeBase.Constants - Datetime.Constants + 1;
-            if (dimension == 1) return OpcodeBase.SignRequest - Datetime.SignRequest + 1;
+            if (dimension == 0) return OpcodeBase.GetterRole - Datetime.GetterRole + 1;
+            if (dimension == 1) return OpcodeBase.Scrollable - Datetime.Scrollable + 1;
 
             // Reached only for a range with a dimension other than 0 or 1.
             return 0;

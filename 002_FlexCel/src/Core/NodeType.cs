@@ -3,58 +3,58 @@ using FlexCel.Xls;
 
 namespace FlexCel.Core
 {
-    internal class NodeType : Asserts
+    internal class NodeType : SpecialMessage
     {
         private readonly Random RequestPathKey = new Random();
 
-        internal NodeType(int KindName, LoggerCacheKey DECREASING, GtkExtensions UserId)
+        internal NodeType(int KindName, TracedNode DECREASING, AuthorityFake UserId)
             : base(KindName, DECREASING, UserId)
         {
         }
 
-        internal override object ReadUInt16(CommandScript UrlPathSegment, LeafMethodList IsFiltering, DataReportBase OldProxy, PintaCore AutoScroll, Manifest DateTimeUtc)
+        internal override object AddSubscriber(JpegFormat UrlPathSegment, OrderLine IsFiltering, BoxedCast OldProxy, ProxyBase AutoScroll, SparkleWatcher DateTimeUtc)
         {
             bool Integers = false;
             object[,] GetterMethod = null;
 
             // Optional arguments are popped from last to first; this one may be a per-cell array
             // or a single flag for whole numbers.
-            if (ExternalIpEnv > 4)
+            if (Unmanaged > 4)
             {
-                object Id_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
                     // Either an array of flags or one boolean is accepted; anything else gives
                     // #VALUE!.
-                    if (!IsTypeFunction.GetSignarture(Id_2, out GetterMethod) && !IsTypeFunction.TypeLayout(Id_2, out Integers)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.IsBaseProperty(Id_2, out GetterMethod) && !IsTypeFunction.UpdateSeats(Id_2, out Integers)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             double Top;
             object[,] TypeDeclaration = null;
-            if (ExternalIpEnv > 3)
+            if (Unmanaged > 3)
             {
                 Top = 1;
-                object Id_ = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_ = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_ is TFlxFormulaErrorValue) return Id_;
                 if (!(Id_ is Factory))
                 {
-                    if (!IsTypeFunction.GetSignarture(Id_, out TypeDeclaration) && !IsTypeFunction.Assignment(Id_, out Top, IsFiltering.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.IsBaseProperty(Id_, out TypeDeclaration) && !IsTypeFunction.Whitespace(Id_, out Top, IsFiltering.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Top = 1;
 
             double Bottom;
             object[,] BottomArray = null;
-            if (ExternalIpEnv > 2)
+            if (Unmanaged > 2)
             {
                 Bottom = 0;
-                object Id_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                object Id_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (Id_2 is TFlxFormulaErrorValue) return Id_2;
                 if (!(Id_2 is Factory))
                 {
-                    if (!IsTypeFunction.GetSignarture(Id_2, out BottomArray) && !IsTypeFunction.Assignment(Id_2, out Bottom, IsFiltering.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.IsBaseProperty(Id_2, out BottomArray) && !IsTypeFunction.Whitespace(Id_2, out Bottom, IsFiltering.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
             else Bottom = 0;
@@ -71,14 +71,14 @@ namespace FlexCel.Core
 
 
             int Cols;
-            if (ExternalIpEnv > 1)
+            if (Unmanaged > 1)
             {
-                object C_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                object C_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (C_2 is TFlxFormulaErrorValue) return C_2;
                 if (!(C_2 is Factory))
                 {
                     TFlxFormulaErrorValue C_4;
-                    if (!IsTypeFunction.StartTotal(C_2, out Cols, out C_4)) return C_4;
+                    if (!IsTypeFunction.SpecTestSub(C_2, out Cols, out C_4)) return C_4;
                     // Zero or negative sizes are rejected, so the result array always has at least
                     // one cell.
                     if (Cols < 1) return TFlxFormulaErrorValue.ErrValue;
@@ -88,14 +88,14 @@ namespace FlexCel.Core
             else Cols = 1;
 
             int Rows;
-            if (ExternalIpEnv > 0)
+            if (Unmanaged > 0)
             {
-                object R_2 = UrlPathSegment.BoundedLength(IsFiltering, AutoScroll, DateTimeUtc);
+                object R_2 = UrlPathSegment.OffsetPolygons(IsFiltering, AutoScroll, DateTimeUtc);
                 if (R_2 is TFlxFormulaErrorValue) return R_2;
                 if (!(R_2 is Factory))
                 {
                     TFlxFormulaErrorValue R_4;
-                    if (!IsTypeFunction.StartTotal(R_2, out Rows, out R_4)) return R_4;
+                    if (!IsTypeFunction.SpecTestSub(R_2, out Rows, out R_4)) return R_4;
                     if (Rows < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
                 else Rows = 1;
@@ -108,9 +108,9 @@ namespace FlexCel.Core
                 {
                     // Array arguments are read per cell and overwrite the scalar variables, so a
                     // cell with an unreadable entry gets #N/A while others proceed.
-                    if (GetterMethod != null && !(IsTypeFunction.TypeLayout(IsTypeFunction.ParseJsonDate(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (BottomArray != null && !(IsTypeFunction.Assignment(IsTypeFunction.ParseJsonDate(BottomArray, Rid, Cid), out Bottom, IsFiltering.ExtraLow))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
-                    else if (TypeDeclaration != null && !(IsTypeFunction.Assignment(IsTypeFunction.ParseJsonDate(TypeDeclaration, Rid, Cid), out Top, IsFiltering.ExtraLow))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    if (GetterMethod != null && !(IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(GetterMethod, Rid, Cid), out Integers))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (BottomArray != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomArray, Rid, Cid), out Bottom, IsFiltering.Html4Colors))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
+                    else if (TypeDeclaration != null && !(IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TypeDeclaration, Rid, Cid), out Top, IsFiltering.Html4Colors))) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrNA;
                     else if (Bottom > Top) TryClause[Rid, Cid] = TFlxFormulaErrorValue.ErrValue;
                     else
                     {

@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	/// Random number in [0,1). One Random instance is kept per function object so that repeated
 	/// calls are not reseeded.
 	/// </summary>
-	internal sealed class OpCodeNames: Asserts
+	internal sealed class OpCodeNames: SpecialMessage
 	{
-		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(LoggerCacheKey CspCompliance2,  GtkExtensions Manufacturer):base(0, CspCompliance2, Manufacturer){}
+		internal readonly Random AllowedSchemes = new Random(); internal OpCodeNames(TracedNode CspCompliance2,  AuthorityFake Manufacturer):base(0, CspCompliance2, Manufacturer){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript Philosophy10, LeafMethodList DescEn, DataReportBase BrokenDisplay3, PintaCore ExchangeSchema, Manifest ModificationType)
+		internal override object AddSubscriber(JpegFormat Philosophy10, OrderLine DescEn, BoxedCast BrokenDisplay3, ProxyBase ExchangeSchema, SparkleWatcher ModificationType)
 		{
 			return (AllowedSchemes).NextDouble();
 		}

@@ -10,16 +10,16 @@ namespace FlexCel.Core
 	/// criteria table, then feeds each matching value of the chosen field to ParseCRegTest. The
 	/// base is constructed with 3 as its first argument, matching the three operands.
 	/// </summary>
-	internal abstract class OrderLineItem: Asserts
+	internal abstract class OrderLineItem: SpecialMessage
 	{
 		/// <summary>
 		/// Called once per matching row. Returning non-null stops the scan and that value becomes
 		/// the result; returning null continues. Only the TFlxFormulaErrorValue and the ErrNum of
 		/// single-value lookup are returned this way.
 		/// </summary>
-		protected abstract object ParseCRegTest(object ChannelType, Streamable DelegateType);
+		protected abstract object ParseCRegTest(object ChannelType, BaseAuto DelegateType);
 
-		protected OrderLineItem(LoggerCacheKey RequiresSSL, GtkExtensions InStream) : base(3, RequiresSSL, InStream)
+		protected OrderLineItem(TracedNode RequiresSSL, AuthorityFake InStream) : base(3, RequiresSSL, InStream)
 		{
 			
 		}
@@ -31,57 +31,57 @@ namespace FlexCel.Core
 		/// Returns null when the scan finishes, so callers read the accumulated result from
 		/// HasAwait.
 		/// </summary>
-		internal object TestPercentage(CommandScript Description, Streamable HasAwait, LeafMethodList MainWindow, PintaCore IsStartTag, Manifest CompileUnits)
+		internal object CalcNewSizes(JpegFormat Description, BaseAuto HasAwait, OrderLine MainWindow, ProxyBase IsStartTag, SparkleWatcher CompileUnits)
 		{
-			object RangeObj = Description.ResetLastError(MainWindow, IsStartTag, CompileUnits);
+			object RangeObj = Description.TestMonthShift(MainWindow, IsStartTag, CompileUnits);
 			if(RangeObj is TFlxFormulaErrorValue)
 			{
 				return  TFlxFormulaErrorValue.ErrValue;
 			}
 
-			ResolveResult TheRange1 = null;
-			ResolveResult TheRange2 = null;
+			ConversionType TheRange1 = null;
+			ConversionType TheRange2 = null;
 
 			TFlxFormulaErrorValue Err = IsTypeFunction.OnTextChanged(RangeObj, out TheRange1, out TheRange2, TFlxFormulaErrorValue.ErrValue);
 			// 255 is the "no error" sentinel returned by OnTextChanged.
 			if(Err != (TFlxFormulaErrorValue)255) return Err;
 
 			// Both corners must be on the same sheet of the same file.
-			if(TheRange1.TheCache != TheRange2.TheCache || TheRange1.RemoveFirst != TheRange2.RemoveFirst)
+			if(TheRange1.Defaulto != TheRange2.Defaulto || TheRange1.FireMethod != TheRange2.FireMethod)
 			{
 				return  TFlxFormulaErrorValue.ErrValue;
 			}
 			// The first row of a range is its header, so a valid range needs at least one data row
 			// below it.
-			if (TheRange1.Constants >= TheRange2.Constants) 
+			if (TheRange1.GetterRole >= TheRange2.GetterRole) 
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object StartFrom = Description.GetMode(MainWindow, ChainUrlParams.Started, IsStartTag, CompileUnits);
+			object StartFrom = Description.ReleaseReader(MainWindow, PositionMode.TheDescription, IsStartTag, CompileUnits);
 			if (StartFrom is TFlxFormulaErrorValue) 
 			{
 				return StartFrom;
 			}
 
-			object BookmarkObj = Description.ResetLastError(MainWindow, IsStartTag, CompileUnits);
+			object BookmarkObj = Description.TestMonthShift(MainWindow, IsStartTag, CompileUnits);
 			if(BookmarkObj is TFlxFormulaErrorValue)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			ResolveResult TheBookmark1 = null;
-			ResolveResult TheBookmark2 = null;
+			ConversionType TheBookmark1 = null;
+			ConversionType TheBookmark2 = null;
 
 			Err = IsTypeFunction.OnTextChanged(BookmarkObj, out TheBookmark1, out TheBookmark2, TFlxFormulaErrorValue.ErrValue);
 			if(Err != (TFlxFormulaErrorValue)255) return Err;
 
-			if(TheBookmark1.TheCache != TheBookmark2.TheCache || TheBookmark1.RemoveFirst != TheBookmark2.RemoveFirst)
+			if(TheBookmark1.Defaulto != TheBookmark2.Defaulto || TheBookmark1.FireMethod != TheBookmark2.FireMethod)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			if (TheBookmark1.Constants >= TheBookmark2.Constants) 
+			if (TheBookmark1.GetterRole >= TheBookmark2.GetterRole) 
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -91,11 +91,11 @@ namespace FlexCel.Core
 			// For example, columns 3..6 with a match in column 5 give 3.
 			if (StartFrom is string)
 			{
-				for (int i = TheBookmark1.SignRequest; i <= TheBookmark2.SignRequest; i++)
+				for (int i = TheBookmark1.Scrollable; i <= TheBookmark2.Scrollable; i++)
 				{
-					if (string.Equals((string)StartFrom, Convert.ToString(TheBookmark1.TheCache.SendToAsync(TheBookmark1.RemoveFirst, TheBookmark1.Constants, i, -1, IsStartTag, CompileUnits), CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
+					if (string.Equals((string)StartFrom, Convert.ToString(TheBookmark1.Defaulto.Adjust(TheBookmark1.FireMethod, TheBookmark1.GetterRole, i, -1, IsStartTag, CompileUnits), CultureInfo.CurrentCulture), StringComparison.OrdinalIgnoreCase))
 					{
-						ChosenBookmark = i - TheBookmark1.SignRequest + 1;
+						ChosenBookmark = i - TheBookmark1.Scrollable + 1;
 						break;
 					}
 				}
@@ -103,7 +103,7 @@ namespace FlexCel.Core
 			else
 			{
 				double db;
-				if (!IsTypeFunction.Assignment(StartFrom, out db, MainWindow.ExtraLow))
+				if (!IsTypeFunction.Whitespace(StartFrom, out db, MainWindow.Html4Colors))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -112,35 +112,35 @@ namespace FlexCel.Core
 				ChosenBookmark = (int)Math.Floor(db);
 			}
 
-			if (ChosenBookmark <= 0 || ChosenBookmark > TheBookmark2.SignRequest - TheBookmark1.SignRequest + 1)
+			if (ChosenBookmark <= 0 || ChosenBookmark > TheBookmark2.Scrollable - TheBookmark1.Scrollable + 1)
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// Maps header text to its table column. This lets criteria columns be matched by name,
 			// not by position.
-			SetDelegate IndexLookup = VerifyString(MainWindow.Executors, TheBookmark1, TheBookmark2, IsStartTag, CompileUnits);
+			SetDelegate IndexLookup = VerifyString(MainWindow.QuitRequested, TheBookmark1, TheBookmark2, IsStartTag, CompileUnits);
 
 			// Builds the criteria rows into HasAwait.ConnectionId, and this must happen before the
 			// scan, because GetName reads them.
-			HttpRequest(MainWindow.Executors, HasAwait, TheRange1, TheRange2, IndexLookup, IsStartTag, CompileUnits, TheBookmark1.Constants);
+			HttpRequest(MainWindow.QuitRequested, HasAwait, TheRange1, TheRange2, IndexLookup, IsStartTag, CompileUnits, TheBookmark1.GetterRole);
 
 
 			// Converts the 1-based selector back to an absolute column, e.g. 5 + 3 - 1 = 7.
-			return OnInlineMethod(MainWindow.Executors, HasAwait, TheBookmark1, TheBookmark2, TheBookmark1.SignRequest + ChosenBookmark - 1, IsStartTag, CompileUnits);
+			return OnInlineMethod(MainWindow.QuitRequested, HasAwait, TheBookmark1, TheBookmark2, TheBookmark1.Scrollable + ChosenBookmark - 1, IsStartTag, CompileUnits);
 		}
 
 		/// <summary>
 		/// Empty or null header cells are skipped. On a duplicate header, only the leftmost column
 		/// is kept.
 		/// </summary>
-		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ResolveResult Customer, ResolveResult ConcreteType, PintaCore LuisAction, Manifest Comparison)
+		private static SetDelegate VerifyString(ExcelFile VirtualPaths, ConversionType Customer, ConversionType ConcreteType, ProxyBase LuisAction, SparkleWatcher Comparison)
 		{
 			SetDelegate IndexLookup = new SetDelegate();
 
-			for (int i = Customer.SignRequest; i <= ConcreteType.SignRequest; i++)
+			for (int i = Customer.Scrollable; i <= ConcreteType.Scrollable; i++)
 			{
-				object CellValue = IsTypeFunction.BuildRoute(Customer.TheCache.SendToAsync(Customer.RemoveFirst, Customer.Constants, i, -1, LuisAction, Comparison), VirtualPaths.OptionsDates1904);
+				object CellValue = IsTypeFunction.ReadFile(Customer.Defaulto.Adjust(Customer.FireMethod, Customer.GetterRole, i, -1, LuisAction, Comparison), VirtualPaths.OptionsDates1904);
 				if (CellValue != null)
 				{
 					string s = Convert.ToString(CellValue, CultureInfo.CurrentCulture);
@@ -160,20 +160,20 @@ namespace FlexCel.Core
 		/// For each criteria column, this gives the matching table column, or -1 when its header
 		/// text is not in the table.
 		/// </summary>
-		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ResolveResult NextStatement, ResolveResult Clauses, SetDelegate IncludeLinks, PintaCore HasGetHashCode, Manifest HadErrors)
+		private static int[] AddRouteAlias(ExcelFile NewImageWidth, ConversionType NextStatement, ConversionType Clauses, SetDelegate IncludeLinks, ProxyBase HasGetHashCode, SparkleWatcher HadErrors)
 		{
-			int[] ret = new int[Clauses.SignRequest - NextStatement.SignRequest + 1];
-			for (int i = NextStatement.SignRequest; i <= Clauses.SignRequest; i++)
+			int[] ret = new int[Clauses.Scrollable - NextStatement.Scrollable + 1];
+			for (int i = NextStatement.Scrollable; i <= Clauses.Scrollable; i++)
 			{
-				string s = Convert.ToString(IsTypeFunction.BuildRoute(NextStatement.TheCache.SendToAsync(NextStatement.RemoveFirst, NextStatement.Constants, i, -1, HasGetHashCode, HadErrors), NewImageWidth.OptionsDates1904), CultureInfo.CurrentCulture);
+				string s = Convert.ToString(IsTypeFunction.ReadFile(NextStatement.Defaulto.Adjust(NextStatement.FireMethod, NextStatement.GetterRole, i, -1, HasGetHashCode, HadErrors), NewImageWidth.OptionsDates1904), CultureInfo.CurrentCulture);
 				int idx;
 				if (IncludeLinks.TryGetValue(s, out idx))
 				{	
-					ret[i - NextStatement.SignRequest] = idx;
+					ret[i - NextStatement.Scrollable] = idx;
 				}
 				else
 				{
-					ret[i - NextStatement.SignRequest] = -1;
+					ret[i - NextStatement.Scrollable] = -1;
 				}
 			}
 			return ret;
@@ -185,30 +185,30 @@ namespace FlexCel.Core
 		/// with OR by GetName, while the conditions inside a row are joined with AND by
 		/// GetShortName. Filled slots are packed to the front, so a null slot ends the row.
 		/// </summary>
-		private static void HttpRequest(ExcelFile BookName, Streamable PendingInvite, ResolveResult Models, ResolveResult IDontWork, SetDelegate RatingsCount, PintaCore LetKeyword, Manifest NOrbitals, int IsBuiltIn)
+		private static void HttpRequest(ExcelFile BookName, BaseAuto PendingInvite, ConversionType Models, ConversionType IDontWork, SetDelegate RatingsCount, ProxyBase LetKeyword, SparkleWatcher NOrbitals, int IsBuiltIn)
 		{
 			int[] ratings = AddRouteAlias(BookName, Models, IDontWork, RatingsCount, LetKeyword, NOrbitals);
 
-			PendingInvite.ConnectionId = new Dynamic[IDontWork.Constants - Models.Constants][];
+			PendingInvite.ConnectionId = new Dynamic[IDontWork.GetterRole - Models.GetterRole][];
 
 			int o = 0;
 			int visibleOpposites;
-			for (int x = Models.Constants + 1; x <= IDontWork.Constants; x++)
+			for (int x = Models.GetterRole + 1; x <= IDontWork.GetterRole; x++)
 			{
 				int p = 0;
-				PendingInvite.ConnectionId[o] = new Dynamic[IDontWork.SignRequest - Models.SignRequest + 1];
+				PendingInvite.ConnectionId[o] = new Dynamic[IDontWork.Scrollable - Models.Scrollable + 1];
 
-				for (int y = Models.SignRequest; y <= IDontWork.SignRequest; y++)
+				for (int y = Models.Scrollable; y <= IDontWork.Scrollable; y++)
 				{
-					visibleOpposites = ratings[y - Models.SignRequest];
+					visibleOpposites = ratings[y - Models.Scrollable];
 					// A header found in the table turns a non-empty cell into a condition on that
 					// column. An empty cell adds nothing, so it matches anything.
 					if (visibleOpposites >= 0)
 					{
-						object RowVal = IsTypeFunction.BuildRoute(Models.TheCache.SendToAsync(Models.RemoveFirst, x, y, -1, LetKeyword, NOrbitals), BookName.OptionsDates1904);
+						object RowVal = IsTypeFunction.ReadFile(Models.Defaulto.Adjust(Models.FireMethod, x, y, -1, LetKeyword, NOrbitals), BookName.OptionsDates1904);
 						if (RowVal != null)
 						{
-							PendingInvite.ConnectionId[o][p] = SubModule2.AddNamespaces(RowVal, visibleOpposites, true);
+							PendingInvite.ConnectionId[o][p] = SpecBaseBase.AddNamespaces(RowVal, visibleOpposites, true);
 							p++;
 						}
 					}
@@ -216,19 +216,19 @@ namespace FlexCel.Core
 					{
 						// An unmatched header is only usable when the cell is a formula, which is
 						// evaluated per table row against IsBuiltIn. Empty cells are skipped.
-						object aobj = Models.TheCache.ForwardChar1(Models.RemoveFirst, x, y, -1, LetKeyword, NOrbitals);
+						object aobj = Models.Defaulto.OnLoggedIn(Models.FireMethod, x, y, -1, LetKeyword, NOrbitals);
 						if (aobj == null) continue;
 
 						TFormula f = aobj as TFormula;
 						if (f != null)
 						{
-							PendingInvite.ConnectionId[o][p] = new RgbFixture(f.CopiedFiles, Models.TheCache, Models.RemoveFirst, new NotJson2(x, 0, y, 0), IsBuiltIn);
+							PendingInvite.ConnectionId[o][p] = new RgbFixture(f.CopiedFiles, Models.Defaulto, Models.FireMethod, new NotJson2(x, 0, y, 0), IsBuiltIn);
 							p++;    
 							continue;
 						}
 
 						bool isvar;
-						if (IsTypeFunction.TypeLayout(aobj, out isvar))
+						if (IsTypeFunction.UpdateSeats(aobj, out isvar))
 						{	
 							if (isvar) continue; //invalid var. no column
 						}
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A null entry ends the row, so a row with no conditions matches every record.
 		/// </summary>
-		private static bool GetShortName(ExcelFile Updates, PintaCore JobInstance, Manifest ActiveRoute, int TheTextBox, int HtmlAttributes, Dynamic[] Detector)
+		private static bool GetShortName(ExcelFile Updates, ProxyBase JobInstance, SparkleWatcher ActiveRoute, int TheTextBox, int HtmlAttributes, Dynamic[] Detector)
 		{
 			for (int j = 0; j < Detector.Length; j++)
 			{
@@ -264,7 +264,7 @@ namespace FlexCel.Core
 		/// True when any criteria row matches. With no criteria rows, this is false and nothing is
 		/// aggregated.
 		/// </summary>
-		private static bool GetName(ExcelFile IsPrimitive, PintaCore Religion, Manifest HasInterfaces, Streamable ShowMinButton, int SomeProperty, int ClientType)
+		private static bool GetName(ExcelFile IsPrimitive, ProxyBase Religion, SparkleWatcher HasInterfaces, BaseAuto ShowMinButton, int SomeProperty, int ClientType)
 		{
 			for (int j = 0; j < ShowMinButton.ConnectionId.Length;j++)
 			{
@@ -277,16 +277,16 @@ namespace FlexCel.Core
 		}
 
 
-		private object OnInlineMethod(ExcelFile OutputCache, Streamable AddAnnotations, ResolveResult Viewport, ResolveResult RotationY, int UnexpectedType, PintaCore Confirmed, Manifest Relations)
+		private object OnInlineMethod(ExcelFile OutputCache, BaseAuto AddAnnotations, ConversionType Viewport, ConversionType RotationY, int UnexpectedType, ProxyBase Confirmed, SparkleWatcher Relations)
 		{
-			for (int i = Viewport.Constants + 1; i <= RotationY.Constants; i++)
+			for (int i = Viewport.GetterRole + 1; i <= RotationY.GetterRole; i++)
 			{
 				// Data rows start below the table header.
-				if (GetName(Viewport.TheCache, Confirmed, Relations, AddAnnotations, Viewport.RemoveFirst, i))
+				if (GetName(Viewport.Defaulto, Confirmed, Relations, AddAnnotations, Viewport.FireMethod, i))
 				{
-					object CellValue = Viewport.TheCache.SendToAsync(Viewport.RemoveFirst, i, UnexpectedType, -1, Confirmed, Relations);
+					object CellValue = Viewport.Defaulto.Adjust(Viewport.FireMethod, i, UnexpectedType, -1, Confirmed, Relations);
 
-					CellValue = IsTypeFunction.BuildRoute(CellValue, OutputCache.OptionsDates1904);
+					CellValue = IsTypeFunction.ReadFile(CellValue, OutputCache.OptionsDates1904);
 					object ret = ParseCRegTest(CellValue, AddAnnotations);
 					if (ret != null) 
 					{
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqlColumn : OrderLineItem
 	{
-		internal SqlColumn(LoggerCacheKey StepExpression, GtkExtensions ClientApp): base(StepExpression, ClientApp)
+		internal SqlColumn(TracedNode StepExpression, AuthorityFake ClientApp): base(StepExpression, ClientApp)
 		{
 		}
 
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 		/// Sum: only numbers are added. Other values are skipped, and an error value stops the
 		/// scan.
 		/// </summary>
-		protected override object ParseCRegTest(object NextCommandId, Streamable WrappedMap)
+		protected override object ParseCRegTest(object NextCommandId, BaseAuto WrappedMap)
 		{
 			if (!(NextCommandId is double))
 			{
@@ -320,10 +320,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object ReadUInt16(CommandScript DBUserName, LeafMethodList VarianceToken, DataReportBase ReadState, PintaCore NamespaceID, Manifest InnerContent)
+        internal override object AddSubscriber(JpegFormat DBUserName, OrderLine VarianceToken, BoxedCast ReadState, ProxyBase NamespaceID, SparkleWatcher InnerContent)
 		{
-			Streamable s = new Streamable();
-			object ret = this.TestPercentage(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
+			BaseAuto s = new BaseAuto();
+			object ret = this.CalcNewSizes(DBUserName, s, VarianceToken, NamespaceID, InnerContent); 
 			if (ret != null) return ret;
 			
 			return s.RedirectUri;
@@ -332,12 +332,12 @@ namespace FlexCel.Core
 
 	internal sealed class TextDocument : OrderLineItem
 	{
-		internal TextDocument(LoggerCacheKey TypeToValidate, GtkExtensions CanEvaluate): base(TypeToValidate, CanEvaluate)
+		internal TextDocument(TracedNode TypeToValidate, AuthorityFake CanEvaluate): base(TypeToValidate, CanEvaluate)
 		{
 		}
 
 
-		protected override object ParseCRegTest(object Shortened, Streamable BoolValue)
+		protected override object ParseCRegTest(object Shortened, BaseAuto BoolValue)
 		{
 			if (!(Shortened is double))
 			{
@@ -354,10 +354,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object ReadUInt16(CommandScript Conditions, LeafMethodList CountChanged, DataReportBase BaseAdress, PintaCore TryEnd, Manifest ImageSource)
+        internal override object AddSubscriber(JpegFormat Conditions, OrderLine CountChanged, BoxedCast BaseAdress, ProxyBase TryEnd, SparkleWatcher ImageSource)
 		{
-			Streamable s = new Streamable();
-			object ret = this.TestPercentage(Conditions, s, CountChanged, TryEnd, ImageSource); 
+			BaseAuto s = new BaseAuto();
+			object ret = this.CalcNewSizes(Conditions, s, CountChanged, TryEnd, ImageSource); 
 			if (ret != null) return ret;
 			
 			return s.RedirectUri;
@@ -366,12 +366,12 @@ namespace FlexCel.Core
 
 	internal sealed class MyCoolResolver : OrderLineItem
 	{
-		internal MyCoolResolver(LoggerCacheKey SampleSize, GtkExtensions TagCacheData): base(SampleSize, TagCacheData)
+		internal MyCoolResolver(TracedNode SampleSize, AuthorityFake TagCacheData): base(SampleSize, TagCacheData)
 		{
 		}
 
 
-		protected override object ParseCRegTest(object InStandbyMode, Streamable IsHoisted)
+		protected override object ParseCRegTest(object InStandbyMode, BaseAuto IsHoisted)
 		{
 			if (!(InStandbyMode is double))
 			{
@@ -385,10 +385,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object ReadUInt16(CommandScript FalseExpr, LeafMethodList Evaluating, DataReportBase MaximumSize, PintaCore TimeType, Manifest ArrayProperty)
+        internal override object AddSubscriber(JpegFormat FalseExpr, OrderLine Evaluating, BoxedCast MaximumSize, ProxyBase TimeType, SparkleWatcher ArrayProperty)
 		{
-			Streamable s = new Streamable();
-			object ret = this.TestPercentage(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
+			BaseAuto s = new BaseAuto();
+			object ret = this.CalcNewSizes(FalseExpr, s, Evaluating, TimeType, ArrayProperty); 
 			if (ret != null) return ret;
 
 			if (s.WarningLevel == 0)
@@ -401,12 +401,12 @@ namespace FlexCel.Core
 
 	internal sealed class StackAlloc : OrderLineItem
 	{
-		internal StackAlloc(LoggerCacheKey Adapter, GtkExtensions VerifyText): base(Adapter, VerifyText)
+		internal StackAlloc(TracedNode Adapter, AuthorityFake VerifyText): base(Adapter, VerifyText)
 		{
 		}
 
 
-		protected override object ParseCRegTest(object FacebookName, Streamable LocalFileName)
+		protected override object ParseCRegTest(object FacebookName, BaseAuto LocalFileName)
 		{
 			if (!(FacebookName is double))
 			{
@@ -420,11 +420,11 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object ReadUInt16(CommandScript Int64Null, LeafMethodList LookupIndex, DataReportBase RawString, PintaCore HomePath, Manifest AskForEndTime)
+        internal override object AddSubscriber(JpegFormat Int64Null, OrderLine LookupIndex, BoxedCast RawString, ProxyBase HomePath, SparkleWatcher AskForEndTime)
 		{
-			Streamable s = new Streamable();
+			BaseAuto s = new BaseAuto();
 			s.RedirectUri = 1;
-			object ret = this.TestPercentage(Int64Null, s, LookupIndex, HomePath, AskForEndTime); 
+			object ret = this.CalcNewSizes(Int64Null, s, LookupIndex, HomePath, AskForEndTime); 
 			if (ret != null) return ret;
 
 			if (s.Geometry) return 0; //all +err
@@ -435,7 +435,7 @@ namespace FlexCel.Core
 
 	internal sealed class OutlineData : OrderLineItem
 	{
-		internal OutlineData(LoggerCacheKey InsertBanner, GtkExtensions NullableInt): base(InsertBanner, NullableInt)
+		internal OutlineData(TracedNode InsertBanner, AuthorityFake NullableInt): base(InsertBanner, NullableInt)
 		{
 		}
 
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 		/// Single-value lookup: a second match gives ErrNum, and no match gives ErrValue in
 		/// ReadUInt16. It accepts any value, including errors and text.
 		/// </summary>
-		protected override object ParseCRegTest(object String3, Streamable MaxBatchSize)
+		protected override object ParseCRegTest(object String3, BaseAuto MaxBatchSize)
 		{
 			if (MaxBatchSize.WarningLevel > 0)
 			{
@@ -454,10 +454,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object ReadUInt16(CommandScript AdjustSubject, LeafMethodList UpdateDelay, DataReportBase Altitude, PintaCore OnCommitted, Manifest EventHubName)
+        internal override object AddSubscriber(JpegFormat AdjustSubject, OrderLine UpdateDelay, BoxedCast Altitude, ProxyBase OnCommitted, SparkleWatcher EventHubName)
 		{
-			Streamable s = new Streamable();
-			object ret = this.TestPercentage(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 
+			BaseAuto s = new BaseAuto();
+			object ret = this.CalcNewSizes(AdjustSubject, s, UpdateDelay, OnCommitted, EventHubName); 
 			if (ret != null) return ret;
 
 			if (s.WarningLevel != 1) 
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
 	internal sealed class GreenFixture : SourceRecorder
 	{
-		internal GreenFixture(LoggerCacheKey Orderings, GtkExtensions ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
+		internal GreenFixture(TracedNode Orderings, AuthorityFake ForToken, int ChangeSets): base(Orderings, ForToken, ChangeSets)
 		{
 		}
 	}

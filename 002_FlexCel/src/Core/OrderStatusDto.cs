@@ -1,31 +1,31 @@
 namespace FlexCel.Core
 {
-    internal sealed class OrderStatusDto : Asserts
+    internal sealed class OrderStatusDto : SpecialMessage
     {
-        internal OrderStatusDto(int Values5, LoggerCacheKey LengthLength, GtkExtensions Extensions):
+        internal OrderStatusDto(int Values5, TracedNode LengthLength, AuthorityFake Extensions):
             base(Values5, LengthLength, Extensions)
         {
         }
 
-        internal override object ReadUInt16(CommandScript SubscriptionId, LeafMethodList DefaultLocale, DataReportBase IsTrue, PintaCore CompiledRegex, Manifest Confidence)
+        internal override object AddSubscriber(JpegFormat SubscriptionId, OrderLine DefaultLocale, BoxedCast IsTrue, ProxyBase CompiledRegex, SparkleWatcher Confidence)
         {
             // Argument defaults used when the call omits them: style 1 (absolute row and column),
             // A1 notation, and no sheet name.
             object[] biffString = new object[]{ 0, 0, (int)1, true, string.Empty};
 
-            return IsEnum(SubscriptionId,  DefaultLocale,  CompiledRegex,  Confidence, this.ExternalIpEnv , ref biffString,
-                new GetFreshStats[] { GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.OrderId, GetFreshStats.RuntimeErrorId}, false);
+            return DeployElevated(SubscriptionId,  DefaultLocale,  CompiledRegex,  Confidence, this.Unmanaged , ref biffString,
+                new GetFreshStats[] { GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.Expired, GetFreshStats.OrderId, GetFreshStats.HttpPortJson}, false);
         }
 
-        protected override object UrlEncode(LeafMethodList IsTraceEnabled, object[] NotMapped2)
+        protected override object SetPinvokeMap(OrderLine IsTraceEnabled, object[] NotMapped2)
         {
             return DirectoryCopy(IsTraceEnabled,(int)NotMapped2[0], (int)NotMapped2[1], (int)NotMapped2[2], (bool)NotMapped2[3], (string) NotMapped2[4]);
         }
 
 
-        private static object DirectoryCopy(LeafMethodList Defines, int ReturnToUrl, int HandlerName, int MapPathsToWeb, bool IsWin32, string ViewBag)
+        private static object DirectoryCopy(OrderLine Defines, int ReturnToUrl, int HandlerName, int MapPathsToWeb, bool IsWin32, string ViewBag)
         {
-            if (FlxConsts.Indices == TExcelVersion.v97_2003)
+            if (FlxConsts.Definition == TExcelVersion.v97_2003)
             {
                 if (MapPathsToWeb <= 0 || MapPathsToWeb > 8) return TFlxFormulaErrorValue.ErrValue;
             }

@@ -3,60 +3,60 @@ using System;
 
 namespace FlexCel.Core
 {
-	sealed class ParseMode : EnumMapper
+	sealed class ParseMode : WebRole
 	{
-		internal ParseMode(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal ParseMode(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			// A missing guess defaults to 10%, and any nonzero type counts as payments at the
 			// start.
 			double guess = 0.1;
-			if (ExternalIpEnv >= 6)
+			if (Unmanaged >= 6)
 			{
-				object err6 = script.BoundedLength(state, core, manifest);
+				object err6 = script.OffsetPolygons(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
-				if (!IsTypeFunction.ReadLines(err6, out guess, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.TryHandleChar(err6, out guess, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int type = 0;
-			if (ExternalIpEnv >= 5)
+			if (Unmanaged >= 5)
 			{
 				double typesum;
-				object err6 = script.BoundedLength(state, core, manifest);
+				object err6 = script.OffsetPolygons(state, core, manifest);
 				if (err6 is TFlxFormulaErrorValue) return err6;
-				if (!IsTypeFunction.ReadLines(err6, out typesum, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.TryHandleChar(err6, out typesum, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (typesum != 0.0) type = 1;
 			}
 
 
 			double fv = 0;
-			if (ExternalIpEnv >= 4)
+			if (Unmanaged >= 4)
 			{
-				object err5 = script.BoundedLength(state, core, manifest);
+				object err5 = script.OffsetPolygons(state, core, manifest);
 				if (err5 is TFlxFormulaErrorValue) return err5;
-				if (!IsTypeFunction.Assignment(err5, out fv, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(err5, out fv, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double pv;
-			object err4 = script.BoundedLength(state, core, manifest);
+			object err4 = script.OffsetPolygons(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
-			if (!IsTypeFunction.Assignment(err4, out pv, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err4, out pv, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			double pmt;
-			object err3 = script.BoundedLength(state, core, manifest);
+			object err3 = script.OffsetPolygons(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
-			if (!IsTypeFunction.Assignment(err3, out pmt, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err3, out pmt, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			double nper;
-			object err2 = script.BoundedLength(state, core, manifest);
+			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Assignment(err2, out nper, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err2, out nper, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (nper <= 0) return TFlxFormulaErrorValue.ErrNum;
 

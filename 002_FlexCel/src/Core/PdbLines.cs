@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	internal abstract class PdbLines{
 		protected int FullName;
 
-		internal abstract object FocusItem(FieldAccessor BodyHandler, SuperClassA ItemConverter, EndArgSym Variadic, FakeProcessor MethodCount, ConvCast TempDirectory);
+		internal abstract object AddSubscriber(JpegFormat BodyHandler, OrderLine ItemConverter, BoxedCast Variadic, ProxyBase MethodCount, ConvCast TempDirectory);
 		internal abstract LeafSkip RemoteUrl{get;}
 
 		internal PdbLines(int PropInt)
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 
 		internal int FrameIndex {get {return FullName;}}
 
-		internal virtual bool ThreadNameTest(FieldAccessor SpaRoom10)
+		internal virtual bool ThreadNameTest(JpegFormat SpaRoom10)
 		{
 			for (int i = 0; i < FullName; i++)
 			{
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-        internal virtual object ToBool(FieldAccessor CurrentPC, SuperClassA OptionValue, FakeProcessor Values3, ConvCast Schema)
+        internal virtual object ToBool(JpegFormat CurrentPC, OrderLine OptionValue, ProxyBase Values3, ConvCast Schema)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -238,13 +238,13 @@ namespace FlexCel.Core
 
         #region Range
 
-        internal static TFlxFormulaErrorValue ApiVersion(FieldAccessor Terminal, SuperClassA ConstructorMap, FakeProcessor KindName, ConvCast AskForContent, out LinkedResource StreamRevision, out LinkedResource MidName, out object[,] AmountChanged, TFlxFormulaErrorValue OutputFiles, bool RouteLength)
+        internal static TFlxFormulaErrorValue ApiVersion(JpegFormat Terminal, OrderLine ConstructorMap, ProxyBase KindName, ConvCast AskForContent, out LinkedResource StreamRevision, out LinkedResource MidName, out object[,] AmountChanged, TFlxFormulaErrorValue OutputFiles, bool RouteLength)
         {
             return ParsePostValue(Terminal, ConstructorMap, KindName, AskForContent, out StreamRevision, out MidName, out AmountChanged, OutputFiles, RouteLength, true, true);
         }
 
 
-        internal static TFlxFormulaErrorValue ParsePostValue(FieldAccessor CacheDecorator, SuperClassA IsCancelled, FakeProcessor Departures, ConvCast Denominator, out LinkedResource ContentToShow, out LinkedResource Interactivity, out object[,] TargetResult, TFlxFormulaErrorValue TrimWhiteSpace, bool SourceContext, bool JobFiles, bool HasOperators)
+        internal static TFlxFormulaErrorValue ParsePostValue(JpegFormat CacheDecorator, OrderLine IsCancelled, ProxyBase Departures, ConvCast Denominator, out LinkedResource ContentToShow, out LinkedResource Interactivity, out object[,] TargetResult, TFlxFormulaErrorValue TrimWhiteSpace, bool SourceContext, bool JobFiles, bool HasOperators)
         {
             CloudBlockBlob TargetPath = null;
             ContentToShow = null;
@@ -263,7 +263,7 @@ namespace FlexCel.Core
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal static TFlxFormulaErrorValue MethodTests(FieldAccessor MinCount, SuperClassA HasBeenSeeked, FakeProcessor TheInt2, ConvCast CacheControl, out LinkedResource BindingCreator, out LinkedResource TableMappings, out object[,] MatchCase, bool CreatedAt)
+        internal static TFlxFormulaErrorValue MethodTests(JpegFormat MinCount, OrderLine HasBeenSeeked, ProxyBase TheInt2, ConvCast CacheControl, out LinkedResource BindingCreator, out LinkedResource TableMappings, out object[,] MatchCase, bool CreatedAt)
         {
             return ApiVersion(MinCount, HasBeenSeeked, TheInt2, CacheControl, out BindingCreator, out TableMappings, out MatchCase, TFlxFormulaErrorValue.ErrRef, CreatedAt);
         }
@@ -285,12 +285,12 @@ namespace FlexCel.Core
 
         #region Functions
 
-        protected static TFlxFormulaErrorValue AddAutoMapper(FieldAccessor BtmRightPoint, SuperClassA StateUrl, FakeProcessor PropertyFunc, ConvCast Touched, out CloudBlockBlob Customers, out object[,] DumbName, bool DecimalValue)
+        protected static TFlxFormulaErrorValue AddAutoMapper(JpegFormat BtmRightPoint, OrderLine StateUrl, ProxyBase PropertyFunc, ConvCast Touched, out CloudBlockBlob Customers, out object[,] DumbName, bool DecimalValue)
         {
             return SetDeleteRole(BtmRightPoint, StateUrl, PropertyFunc, Touched, out Customers, out DumbName, TFlxFormulaErrorValue.ErrRef, DecimalValue, true, true);
         }
 
-        protected static TFlxFormulaErrorValue SetDeleteRole(FieldAccessor ExceptionInfo, SuperClassA IsFixed, FakeProcessor ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
+        protected static TFlxFormulaErrorValue SetDeleteRole(JpegFormat ExceptionInfo, OrderLine IsFixed, ProxyBase ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
         {
             bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.LightDataType);
         }
@@ -301,7 +301,7 @@ namespace FlexCel.Core
         /// cell (the return is 255 and NotIgnored is null); or a CloudBlockBlob of references built
         /// by PrintBoolean.
         /// </summary>
-        internal static TFlxFormulaErrorValue DoRegistration(FieldAccessor HasWidget, SuperClassA Ancestors, FakeProcessor HasContent, ConvCast FastModInsert, out CloudBlockBlob NotIgnored, out object[,] UncheckedToken, TFlxFormulaErrorValue Buttons, bool SendEmail, bool HasValues, bool Relation, out bool EndTag, bool LoadedAssembly)
+        internal static TFlxFormulaErrorValue DoRegistration(JpegFormat HasWidget, OrderLine Ancestors, ProxyBase HasContent, ConvCast FastModInsert, out CloudBlockBlob NotIgnored, out object[,] UncheckedToken, TFlxFormulaErrorValue Buttons, bool SendEmail, bool HasValues, bool Relation, out bool EndTag, bool LoadedAssembly)
         {
             NotIgnored = null;
             UncheckedToken = null;
@@ -466,19 +466,19 @@ namespace FlexCel.Core
         /// A non-null return is the error to report. Missing arguments (ChildPrivate) leave the ref
         /// value unchanged, so the caller's default stays in place.
         /// </summary>
-        protected static object IsInSection(FieldAccessor IsCapped, SuperClassA RenderResult, FakeProcessor BindName, ConvCast AssistantLogo, ref int ObjectsToParse, out object[,] ResponseText)
+        protected static object IsInSection(JpegFormat IsCapped, OrderLine RenderResult, ProxyBase BindName, ConvCast AssistantLogo, ref int ObjectsToParse, out object[,] ResponseText)
         {
             ResponseText = null;
-            object V = IsCapped.GetFloatValue(RenderResult, BindName, AssistantLogo); if (V is TFlxFormulaErrorValue) return V;
+            object V = IsCapped.OffsetPolygons(RenderResult, BindName, AssistantLogo); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out ResponseText) && !(V is ChildPrivate) && !Uncollapse(V, out ObjectsToParse, out er)) return er;
             return null;
         }
 
-        protected static object FindBaseMember(FieldAccessor ThirdOne, SuperClassA NextMarker, FakeProcessor QueueEndpoint, ConvCast FlyWeight, bool WrittenEvents, long MethodGroup, long SlidingTimeout, ref long OnceProperties, out object[,] PeopleCustom)
+        protected static object FindBaseMember(JpegFormat ThirdOne, OrderLine NextMarker, ProxyBase QueueEndpoint, ConvCast FlyWeight, bool WrittenEvents, long MethodGroup, long SlidingTimeout, ref long OnceProperties, out object[,] PeopleCustom)
         {
             PeopleCustom = null;
-            object V = ThirdOne.GetFloatValue(NextMarker, QueueEndpoint, FlyWeight); if (V is TFlxFormulaErrorValue) return V;
+            object V = ThirdOne.OffsetPolygons(NextMarker, QueueEndpoint, FlyWeight); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out PeopleCustom) && !(V is ChildPrivate) && !RemovePair(V, MethodGroup, SlidingTimeout, WrittenEvents, out OnceProperties, out er)) return er;
             return null;
@@ -486,43 +486,43 @@ namespace FlexCel.Core
 
 
 
-        protected static object ClearContext(FieldAccessor CheckSum, SuperClassA TextArea, FakeProcessor KbQuestion, ConvCast InnerSteps, ref int IsPublic, out object[,] GlobalLock)
+        protected static object ClearContext(JpegFormat CheckSum, OrderLine TextArea, ProxyBase KbQuestion, ConvCast InnerSteps, ref int IsPublic, out object[,] GlobalLock)
         {
             GlobalLock = null;
-            object V = CheckSum.GetFloatValue(TextArea, KbQuestion, InnerSteps); if (V is TFlxFormulaErrorValue) return V;
+            object V = CheckSum.OffsetPolygons(TextArea, KbQuestion, InnerSteps); if (V is TFlxFormulaErrorValue) return V;
             TFlxFormulaErrorValue er;
             if (!WithTimeout(V, out GlobalLock) && !(V is ChildPrivate) && !RegisterMember(V, out IsPublic, out er)) return er;
             return null;
         }
 
-        protected static object FileSystem(FieldAccessor LastIndexSize, SuperClassA MyAmbrosia, FakeProcessor ItemId, ConvCast Combine, ref bool HasGetHashCode, out object[,] TypeConverters)
+        protected static object FileSystem(JpegFormat LastIndexSize, OrderLine MyAmbrosia, ProxyBase ItemId, ConvCast Combine, ref bool HasGetHashCode, out object[,] TypeConverters)
         {
             TypeConverters = null;
-            object V = LastIndexSize.GetFloatValue(MyAmbrosia, ItemId, Combine); if (V is TFlxFormulaErrorValue) return V;
+            object V = LastIndexSize.OffsetPolygons(MyAmbrosia, ItemId, Combine); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out TypeConverters) && !(V is ChildPrivate) && !LogExtension(V, out HasGetHashCode)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
 
-        protected static object GetDoubleValue(FieldAccessor StartYear, SuperClassA OldState, FakeProcessor CompareTo, ConvCast SASToken, ref double CryptoKey, out object[,] AString)
+        protected static object GetDoubleValue(JpegFormat StartYear, OrderLine OldState, ProxyBase CompareTo, ConvCast SASToken, ref double CryptoKey, out object[,] AString)
         {
             AString = null;
-            object V = StartYear.GetFloatValue(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
+            object V = StartYear.OffsetPolygons(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
 
-        protected static object UpdateSize(FieldAccessor NumberOfFiles, SuperClassA Expiration, FakeProcessor IsByRef, ConvCast IsSprite, ref string LogDate, out object[,] SpanColor)
+        protected static object UpdateSize(JpegFormat NumberOfFiles, OrderLine Expiration, ProxyBase IsByRef, ConvCast IsSprite, ref string LogDate, out object[,] SpanColor)
         {
             SpanColor = null;
-            object V = NumberOfFiles.GetFloatValue(Expiration, IsByRef, IsSprite); if (V is TFlxFormulaErrorValue) return V;
+            object V = NumberOfFiles.OffsetPolygons(Expiration, IsByRef, IsSprite); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out SpanColor) && !(V is ChildPrivate)) LogDate = InPlaceControl.TestPlugins(V);
             return null;
         }
 
-        protected static object ConstructUsing(FieldAccessor IsRendering, SuperClassA ColorOutHigh, FakeProcessor StreetName, ConvCast MaxDisplaySize, ref object LastLineNumber, out object[,] ReadOnly)
+        protected static object ConstructUsing(JpegFormat IsRendering, OrderLine ColorOutHigh, ProxyBase StreetName, ConvCast MaxDisplaySize, ref object LastLineNumber, out object[,] ReadOnly)
         {
             ReadOnly = null;
-            object V = IsRendering.GetFloatValue(ColorOutHigh, StreetName, MaxDisplaySize); if (V is TFlxFormulaErrorValue) return V;
+            object V = IsRendering.OffsetPolygons(ColorOutHigh, StreetName, MaxDisplaySize); if (V is TFlxFormulaErrorValue) return V;
             if (!WithTimeout(V, out ReadOnly) && !(V is ChildPrivate)) LastLineNumber = V;
             return null;
         }
@@ -538,14 +538,14 @@ namespace FlexCel.Core
         /// true, an error is stored in that argument's slot and parsing goes on; when it is false,
         /// the first error stops the parse.
         /// </summary>
-        protected static object ParseUndefined(FieldAccessor CurrentLayout, SuperClassA ListItemText, FakeProcessor CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, ResourceTypeIs[] HasCookies, bool GroupByAlias)
+        protected static object ParseUndefined(JpegFormat CurrentLayout, OrderLine ListItemText, ProxyBase CursorID, ConvCast Schemas, int MarginSize, ref object[] EqualsSign, ref object[][,] ClientSecret, TypeMapMapper[] HasCookies, bool GroupByAlias)
         {
             for (int k = MarginSize - 1; k >= 0; k--)
             {
                 switch (HasCookies[k])
                 {
 
-                    case ResourceTypeIs.Serializable:
+                    case TypeMapMapper.Serializable:
                         int int1 = (int)EqualsSign[k];
                         object t = IsInSection(CurrentLayout, ListItemText, CursorID, Schemas, ref int1, out ClientSecret[k]);
                         EqualsSign[k] = int1;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case ResourceTypeIs.Log4netLogger:
+                    case TypeMapMapper.Log4netLogger:
                         int int2 = (int)EqualsSign[k];
                         t = ClearContext(CurrentLayout, ListItemText, CursorID, Schemas, ref int2, out ClientSecret[k]);
                         EqualsSign[k] = int2;
@@ -567,7 +567,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case ResourceTypeIs.ShortName:
+                    case TypeMapMapper.ShortName:
                         double doub = (double)EqualsSign[k];
                         t = GetDoubleValue(CurrentLayout, ListItemText, CursorID, Schemas, ref doub, out ClientSecret[k]);
                         EqualsSign[k] = doub;
@@ -578,7 +578,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case ResourceTypeIs.SnapshotsRate:
+                    case TypeMapMapper.SnapshotsRate:
                         string s = (string)EqualsSign[k];
                         t = UpdateSize(CurrentLayout, ListItemText, CursorID, Schemas, ref s, out ClientSecret[k]);
                         EqualsSign[k] = s;
@@ -589,7 +589,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-                    case ResourceTypeIs.PriorityField:
+                    case TypeMapMapper.PriorityField:
                         bool bool1 = (bool)EqualsSign[k];
                         t = FileSystem(CurrentLayout, ListItemText, CursorID, Schemas, ref bool1, out ClientSecret[k]);
                         EqualsSign[k] = bool1;
@@ -600,7 +600,7 @@ namespace FlexCel.Core
                         }
                         break;
 
-					case ResourceTypeIs.ListView:
+					case TypeMapMapper.ListView:
 						object v1 = EqualsSign[k];
 						t = ConstructUsing(CurrentLayout, ListItemText, CursorID, Schemas,  ref v1, out ClientSecret[k]);
 						EqualsSign[k] = v1;
@@ -626,7 +626,7 @@ namespace FlexCel.Core
 		/// SnapshotsRate kinds that null is passed through as the value. A missing cell takes the
 		/// argument's original default.
 		/// </summary>
-		protected static bool AssertMapping(ref object[,] HasVariables, ref object[,] Compilation, int IsBuffering, int RequestID, object LivePreview, out object UseSsl, ResourceTypeIs TimesTriggered, bool CastTypeToken)
+		protected static bool AssertMapping(ref object[,] HasVariables, ref object[,] Compilation, int IsBuffering, int RequestID, object LivePreview, out object UseSsl, TypeMapMapper TimesTriggered, bool CastTypeToken)
 		{
 			UseSsl = TFlxFormulaErrorValue.ErrNA;
 
@@ -646,7 +646,7 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue error;
 			switch (TimesTriggered)
 			{
-				case ResourceTypeIs.Serializable:
+				case TypeMapMapper.Serializable:
 					int i;
 					if (!Uncollapse(mo, out i, out error))
 					{
@@ -656,7 +656,7 @@ namespace FlexCel.Core
 					UseSsl = i;
 					return true;
 					
-				case ResourceTypeIs.Log4netLogger:
+				case TypeMapMapper.Log4netLogger:
 					int i2;
 					if (!RegisterMember(mo, out i2, out error))
 					{
@@ -666,7 +666,7 @@ namespace FlexCel.Core
 					UseSsl = i2;
 					return true;
 	
-				case ResourceTypeIs.ShortName:
+				case TypeMapMapper.ShortName:
 					double d1;
 					if (!CharRight(mo, out d1, CastTypeToken))
 					{
@@ -676,11 +676,11 @@ namespace FlexCel.Core
 					UseSsl = d1;
 					return true;
 
-				case ResourceTypeIs.SnapshotsRate:
+				case TypeMapMapper.SnapshotsRate:
 					UseSsl = InPlaceControl.TestPlugins(mo);
 					return true;
 
-				case ResourceTypeIs.PriorityField:
+				case TypeMapMapper.PriorityField:
 					bool b1;
 					if (!LogExtension(mo, out b1))
 					{
@@ -690,7 +690,7 @@ namespace FlexCel.Core
 					UseSsl = b1;
 					return true;
 
-				case ResourceTypeIs.ListView:
+				case TypeMapMapper.ListView:
 					UseSsl = mo;
 					return true;
 			}
@@ -835,7 +835,7 @@ namespace FlexCel.Core
         /// original defaults are cloned before parsing, because ModifierToken is overwritten cell
         /// by cell.
         /// </summary>
-        protected object SendIntroCard(FieldAccessor Surface, SuperClassA Deletions, FakeProcessor FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, ResourceTypeIs[] FireTimestamp, bool CurrentMember)
+        protected object SendIntroCard(JpegFormat Surface, OrderLine Deletions, ProxyBase FirstOne, ConvCast AddNewLayer, int HasText, ref object[] ModifierToken, TypeMapMapper[] FireTimestamp, bool CurrentMember)
         {
             object[] DebugValues = (object[])ModifierToken.Clone();
             object[][,] us = new object[ModifierToken.Length][,];
@@ -889,7 +889,7 @@ namespace FlexCel.Core
             }
         }
 
-		protected virtual object ParseRuntime(SuperClassA Sublocation, object[] ToDoSynonym)
+		protected virtual object ParseRuntime(OrderLine Sublocation, object[] ToDoSynonym)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -973,7 +973,7 @@ namespace FlexCel.Core
         /// Reads up to FullName token positions while moving backwards. If the stream runs out
         /// early, IsDocumentType is set and the entries not yet filled stay 0.
         /// </summary>
-        protected int[] GetInt32 (FieldAccessor PendingInvite, out bool IsDocumentType)
+        protected int[] GetInt32 (JpegFormat PendingInvite, out bool IsDocumentType)
 		{
 			int[] retval = new int[FullName];
 			for (int i = 0; i < FullName; i++)

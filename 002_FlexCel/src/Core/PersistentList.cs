@@ -15,9 +15,9 @@ namespace FlexCel.Core
     internal sealed class PersistentList : Sensor
     {
         /// <inheritdoc />
-        internal PersistentList(int member, LoggerCacheKey fileCtx, GtkExtensions entry2) : base(member, fileCtx, entry2) { }
+        internal PersistentList(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
-        protected override object PEVerify(CommandScript stack, LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out NoRetry[] byArrays)
+        protected override object AddSubscriber(JpegFormat stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays)
         {
             sortIndexes = null;
             byArrays = null;
@@ -25,9 +25,9 @@ namespace FlexCel.Core
             byCol = false;
             // Arguments come off the stack last first, so the by-column flag is read before the
             // orders and the indexes.
-            if (Member5 > 3)
+            if (SelectedFont > 3)
             {
-                object temp = stack.BoundedLength(fCtx, formulaErr, flags);
+                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
                 // A missing or Factory argument keeps byCol false; any other non-boolean value is
                 // ErrValue.
-                if (temp != null && !(temp is Factory) && !IsTypeFunction.TypeLayout(temp, out byCol))
+                if (temp != null && !(temp is Factory) && !IsTypeFunction.UpdateSeats(temp, out byCol))
                 {
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -43,9 +43,9 @@ namespace FlexCel.Core
 
             // With no order argument there is one ascending order.
             TSortOrder[] sortOrder = new TSortOrder[1];
-            if (Member5 > 2)
+            if (SelectedFont > 2)
             {
-                object temp = stack.BoundedLength(fCtx, formulaErr, flags);
+                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;
@@ -74,9 +74,9 @@ namespace FlexCel.Core
             sortOrders = sortOrder;
             // With no index argument the sort uses the first position, 1-based.
             int[] key = new int[] { 1 };
-            if (Member5 > 1)
+            if (SelectedFont > 1)
             {
-                object temp = stack.BoundedLength(fCtx, formulaErr, flags);
+                object temp = stack.OffsetPolygons(fCtx, formulaErr, flags);
                 if (temp is TFlxFormulaErrorValue)
                 {
                     return temp;
@@ -121,7 +121,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object TestCapacity(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, ResolveResult rangeStart, bool byCol, AttachCommand[] keys, ResolveResult rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, NoRetry[] byArrays)
+        protected override object TestCapacity(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays)
         {
             if (rangeStart != null)
             {
@@ -130,8 +130,8 @@ namespace FlexCel.Core
             }
             else if (arrayValues != null)
             {
-                if (byCol) { if (!FillArrayColumnKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.Executors.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
-                else { if (!FillArrayRowKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.Executors.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
+                if (byCol) { if (!FillArrayColumnKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
+                else { if (!FillArrayRowKeys(keys, arrayValues, sortIndexes, sortOrders, fCtx.QuitRequested.OptionsDates1904)) return TFlxFormulaErrorValue.ErrValue; }
             }
             else
             {
@@ -142,42 +142,42 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static bool FillRangeRowKeys(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, AttachCommand[] keys, ResolveResult rangeStart, ResolveResult rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
+        private static bool FillRangeRowKeys(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, BasicBehavior[] keys, ConversionType rangeStart, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
         {
-            for (int j = rangeStart.Constants; j <= rangeEnd.Constants; j++)
+            for (int j = rangeStart.GetterRole; j <= rangeEnd.GetterRole; j++)
             {
                 object[] args = new object[sortIndexes.Length];
                 for (int i = 0; i < sortIndexes.Length; i++)
                 {
                     // Rechecked for each row because sortIndexes holds 1-based column offsets; 0
                     // or a value past the last column fails the whole sort.
-                    if (sortIndexes[i] <= 0 || sortIndexes[i] > rangeEnd.SignRequest - rangeStart.SignRequest + 1) return false;
-                    args[i] = rangeStart.TheCache.SendToAsync(rangeStart.RemoveFirst, j, rangeStart.SignRequest + sortIndexes[i] - 1, -1, formulaErr, flags);
+                    if (sortIndexes[i] <= 0 || sortIndexes[i] > rangeEnd.Scrollable - rangeStart.Scrollable + 1) return false;
+                    args[i] = rangeStart.Defaulto.Adjust(rangeStart.FireMethod, j, rangeStart.Scrollable + sortIndexes[i] - 1, -1, formulaErr, flags);
                 }
                 // The key stores its zero-based offset within the range so the later copy can find
                 // the original row.
-                keys[j - rangeStart.Constants] = new AttachCommand(j - rangeStart.Constants, args, sortOrders, null, fCtx.Executors.OptionsDates1904);
+                keys[j - rangeStart.GetterRole] = new BasicBehavior(j - rangeStart.GetterRole, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
             }
             return true;
         }
 
-        private static bool FillRangeColumnKeys(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, AttachCommand[] keys, ResolveResult rangeStart, ResolveResult rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
+        private static bool FillRangeColumnKeys(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, BasicBehavior[] keys, ConversionType rangeStart, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders)
         {
-            for (int i = rangeStart.SignRequest; i <= rangeEnd.SignRequest; i++)
+            for (int i = rangeStart.Scrollable; i <= rangeEnd.Scrollable; i++)
             {
                 object[] args = new object[sortIndexes.Length];
                 for (int j = 0; j < sortIndexes.Length; j++)
                 {
                     // When sorting by columns, the indexes select rows of the range.
-                    if (sortIndexes[j] <= 0 || sortIndexes[j] > rangeEnd.Constants - rangeStart.Constants + 1) return false;
-                    args[j] = rangeStart.TheCache.SendToAsync(rangeStart.RemoveFirst, rangeStart.Constants + sortIndexes[j] - 1, i, -1, formulaErr, flags);
+                    if (sortIndexes[j] <= 0 || sortIndexes[j] > rangeEnd.GetterRole - rangeStart.GetterRole + 1) return false;
+                    args[j] = rangeStart.Defaulto.Adjust(rangeStart.FireMethod, rangeStart.GetterRole + sortIndexes[j] - 1, i, -1, formulaErr, flags);
                 }
-                keys[i - rangeStart.SignRequest] = new AttachCommand(i - rangeStart.SignRequest, args, sortOrders, null, fCtx.Executors.OptionsDates1904);
+                keys[i - rangeStart.Scrollable] = new BasicBehavior(i - rangeStart.Scrollable, args, sortOrders, null, fCtx.QuitRequested.OptionsDates1904);
             }
             return true;
         }
 
-        private static bool FillArrayColumnKeys(AttachCommand[] keys, object[,] values, int[] sortIndexes, TSortOrder[] sortOrders, bool dates1904)
+        private static bool FillArrayColumnKeys(BasicBehavior[] keys, object[,] values, int[] sortIndexes, TSortOrder[] sortOrders, bool dates1904)
         {
             for (int j = 0; j < values.GetLength(1); j++)
             {
@@ -188,12 +188,12 @@ namespace FlexCel.Core
                     if (sortIndexes[i] <= 0 || sortIndexes[i] > values.GetLength(0)) return false;
                     args[i] = values[sortIndexes[i] - 1, j];
                 }
-                keys[j] = new AttachCommand(j, args, sortOrders, null, dates1904);
+                keys[j] = new BasicBehavior(j, args, sortOrders, null, dates1904);
             }
             return true;
         }
 
-        private static bool FillArrayRowKeys(AttachCommand[] keys, object[,] values, int[] sortIndexes, TSortOrder[] sortOrders, bool dates1904)
+        private static bool FillArrayRowKeys(BasicBehavior[] keys, object[,] values, int[] sortIndexes, TSortOrder[] sortOrders, bool dates1904)
         {
             for (int i = 0; i < values.GetLength(0); i++)
             {
@@ -203,7 +203,7 @@ namespace FlexCel.Core
                     if (sortIndexes[j] <= 0 || sortIndexes[j] > values.GetLength(1)) return false;
                     args[j] = values[i, sortIndexes[j] - 1];
                 }
-                keys[i] = new AttachCommand(i, args, sortOrders, null, dates1904);
+                keys[i] = new BasicBehavior(i, args, sortOrders, null, dates1904);
             }
             return true;
         }

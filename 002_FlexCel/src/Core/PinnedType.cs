@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Takes no arguments and always returns true.
 	/// </summary>
-	internal sealed class PinnedType: Asserts
+	internal sealed class PinnedType: SpecialMessage
 	{
-		internal PinnedType(LoggerCacheKey SourceNode,  GtkExtensions LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
+		internal PinnedType(TracedNode SourceNode,  AuthorityFake LongRunningHttpClient):base(0, SourceNode, LongRunningHttpClient){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript Plist, LeafMethodList DbCommand, DataReportBase AppSeed, PintaCore Tables, Manifest IoFiles)
+		internal override object AddSubscriber(JpegFormat Plist, OrderLine DbCommand, BoxedCast AppSeed, ProxyBase Tables, SparkleWatcher IoFiles)
 		{
 
 			return true;

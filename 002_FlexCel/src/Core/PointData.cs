@@ -2,9 +2,9 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	abstract class PointData : Asserts
+	abstract class PointData : SpecialMessage
 	{
-		protected PointData(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		protected PointData(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
@@ -14,41 +14,41 @@ namespace FlexCel.Core
 		/// Arguments are read last to first, so the optional fourth one is consumed before the
 		/// three required ones. Returns null on success, otherwise the error value to hand back.
 		/// </summary>
-		protected object ShouldExist(CommandScript script, LeafMethodList state, PintaCore core, Manifest manifest, bool checkSigns, out double arg4, out double arg3, out double arg2, out double arg1)
+		protected object ShouldExist(JpegFormat script, OrderLine state, ProxyBase core, SparkleWatcher manifest, bool checkSigns, out double arg4, out double arg3, out double arg2, out double arg1)
 		{
 			arg4 = 0;
 			arg3 = 0;
 			arg2 = 0;
 			arg1 = 0;
 
-			if (ExternalIpEnv >= 4)
+			if (Unmanaged >= 4)
 			{
-				object err = script.BoundedLength(state, core, manifest);
+				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
-				if (!IsTypeFunction.Assignment(err, out arg4, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(err, out arg4, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 				// With sign checks on, the fourth argument must be strictly positive while the
 				// second and third may be zero.
 				if (checkSigns && arg4 <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object err2 = script.BoundedLength(state, core, manifest);
+			object err2 = script.OffsetPolygons(state, core, manifest);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!IsTypeFunction.Assignment(err2, out arg3, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err2, out arg3, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg3 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object err3 = script.BoundedLength(state, core, manifest);
+			object err3 = script.OffsetPolygons(state, core, manifest);
 			if (err3 is TFlxFormulaErrorValue) return err3;
-			if (!IsTypeFunction.Assignment(err3, out arg2, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err3, out arg2, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (checkSigns && arg2 < 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object err4 = script.BoundedLength(state, core, manifest);
+			object err4 = script.OffsetPolygons(state, core, manifest);
 			if (err4 is TFlxFormulaErrorValue) return err4;
-			if (!IsTypeFunction.Assignment(err4, out arg1, state.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err4, out arg1, state.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}

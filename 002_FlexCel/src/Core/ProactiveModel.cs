@@ -8,14 +8,14 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ProactiveModel: HttpFile
 	{
-		protected abstract void GetPopReceipt(long waitingOn, long sizeCmp, ref UnaryMutator fbTemp, SubModule2 times);
+		protected abstract void GetPopReceipt(long waitingOn, long sizeCmp, ref SettingAmount fbTemp, SpecBaseBase times);
 
-		internal ProactiveModel(int uiCount, LoggerCacheKey trailingToken, GtkExtensions uiSizingPolicy)
+		internal ProactiveModel(int uiCount, TracedNode trailingToken, AuthorityFake uiSizingPolicy)
 			: base(uiCount, trailingToken, uiSizingPolicy)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript at_first_push, LeafMethodList supportsUnder, DataReportBase lastUpdatedGmt, PintaCore useOldTimes, Manifest workersOfficial)
+		internal override object AddSubscriber(JpegFormat at_first_push, OrderLine supportsUnder, BoxedCast lastUpdatedGmt, ProxyBase useOldTimes, SparkleWatcher workersOfficial)
 		{
 			DocumentLine ti = null;
 
@@ -24,28 +24,28 @@ namespace FlexCel.Core
  
 			// The flag is forced on for the whole evaluation and restored in finally, even when
 			// returning early with an error.
-			bool oldUseUtf = useOldTimes.OutStr;
-			useOldTimes.OutStr = true;
+			bool oldUseUtf = useOldTimes.BusEvents;
+			useOldTimes.BusEvents = true;
 			try
 			{
 				// A third argument is only read when more than two arguments were passed.
-				if(ExternalIpEnv > 2)
+				if(Unmanaged > 2)
 				{
 					TFlxFormulaErrorValue error = GetViewType(at_first_push, supportsUnder, useOldTimes, ref workersOfficial, ref ti, out AErrorHandling);
 					if (error != TFlxFormulaErrorValue.Unknown) return error;
 				}
 				
-				int resultXSecond1 = at_first_push.CloneContext();
-				object vaRes = at_first_push.BoundedLength(supportsUnder, useOldTimes, workersOfficial);
+				int resultXSecond1 = at_first_push.AssignTest();
+				object vaRes = at_first_push.OffsetPolygons(supportsUnder, useOldTimes, workersOfficial);
 				// Same rewind-and-retry as in Records. If Unregister fails, the result is #N/A.
 				if (vaRes is TFlxFormulaErrorValue)
 				{
-					at_first_push.Append(resultXSecond1);
-					if (!at_first_push.Unregister()) return TFlxFormulaErrorValue.ErrNA;
+					at_first_push.FillProperties(resultXSecond1);
+					if (!at_first_push.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 				}
 
 				DocumentLine c;
-				TFlxFormulaErrorValue error1 = IsTypeFunction.GetMimeMapping(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.ModifyRoutes);
+				TFlxFormulaErrorValue error1 = IsTypeFunction.GetMimeMapping(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.CurrentSearch);
 				if (error1 != TFlxFormulaErrorValue.Unknown) return error1;
 
 				// If either range argument came back as an array, the result is an array. Its size
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 						}
 					}
 
-					return IsTypeFunction.SetMethodProps(vResult);
+					return IsTypeFunction.SetFullName(vResult);
 				}
 				else
 				{
@@ -126,18 +126,18 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				useOldTimes.OutStr = oldUseUtf;
+				useOldTimes.BusEvents = oldUseUtf;
 			}
 		}
 
-		private object ResetPassword(LeafMethodList adminEmail, PintaCore proposedType, Manifest dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
+		private object ResetPassword(OrderLine adminEmail, ProxyBase proposedType, SparkleWatcher dcValue, DocumentLine generateDynamic, ref object currentView, DocumentLine DBConnnection)
 		{
 			// Only a result made of one area is accepted. Anything else, including the check
 			// reported by ResourceTypeIs, yields #VALUE!.
 			if (DBConnnection.ResourceTypeIs() || DBConnnection.AssetFilenames != 1) return TFlxFormulaErrorValue.ErrValue;
 
 			// Without a separate average range, the criteria range itself supplies the values.
-			DocumentLine nextRow = generateDynamic == null? DBConnnection: generateDynamic;
+			ScriptResult nextRow = generateDynamic == null? DBConnnection: generateDynamic;
 			if (nextRow.ResourceTypeIs() || nextRow.AssetFilenames != 1) return TFlxFormulaErrorValue.ErrValue;
 
 			object[,] MethodArray;
@@ -150,30 +150,30 @@ namespace FlexCel.Core
 				{
 					for (int currentColumn = 0; currentColumn < MethodArray.GetLength(1); currentColumn++)
 					{
-						currentView = IsTypeFunction.BuildRoute(PForWhile[CandidateRow, currentColumn], adminEmail.ExtraLow);
-						MethodArray[CandidateRow, currentColumn] = CreateOutRec(DBConnnection[0][0].TheCache, DBConnnection[0][0].RemoveFirst, DBConnnection[0][0].Constants, DBConnnection[0][0].SignRequest, DBConnnection[0][1].Constants, DBConnnection[0][1].SignRequest, nextRow[0][0].TheCache, nextRow[0][0].RemoveFirst, nextRow[0][0].Constants, nextRow[0][0].SignRequest, currentView, proposedType, dcValue);
+						currentView = IsTypeFunction.ReadFile(PForWhile[CandidateRow, currentColumn], adminEmail.Html4Colors);
+						MethodArray[CandidateRow, currentColumn] = CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 					}
 				}
 
-				return IsTypeFunction.SetMethodProps(MethodArray);
+				return IsTypeFunction.SetFullName(MethodArray);
 			}
 
-			currentView = IsTypeFunction.BuildRoute(currentView, adminEmail.ExtraLow);
-			return CreateOutRec(DBConnnection[0][0].TheCache, DBConnnection[0][0].RemoveFirst, DBConnnection[0][0].Constants, DBConnnection[0][0].SignRequest, DBConnnection[0][1].Constants, DBConnnection[0][1].SignRequest, nextRow[0][0].TheCache, nextRow[0][0].RemoveFirst, nextRow[0][0].Constants, nextRow[0][0].SignRequest, currentView, proposedType, dcValue);
+			currentView = IsTypeFunction.ReadFile(currentView, adminEmail.Html4Colors);
+			return CreateOutRec(DBConnnection[0][0].Defaulto, DBConnnection[0][0].FireMethod, DBConnnection[0][0].GetterRole, DBConnnection[0][0].Scrollable, DBConnnection[0][1].GetterRole, DBConnnection[0][1].Scrollable, nextRow[0][0].Defaulto, nextRow[0][0].FireMethod, nextRow[0][0].GetterRole, nextRow[0][0].Scrollable, currentView, proposedType, dcValue);
 		}
 
 		/// <summary>
 		/// Aggregates one range against one criterion. The second set of coordinates gives the
 		/// start of the range that supplies the values.
 		/// </summary>
-		internal object CreateOutRec(ExcelFile sourceFile, int yearMove, int BeginColumn, int currColII, int EndRow, int EndColumn, ExcelFile otherFile, int toColWcs, int otherFirstRow, int InvalidSQLStatementException, object Max2, PintaCore BeginRow, Manifest allowUnderscores)
+		internal object CreateOutRec(ExcelFile sourceFile, int yearMove, int BeginColumn, int currColII, int EndRow, int EndColumn, ExcelFile otherFile, int toColWcs, int otherFirstRow, int InvalidSQLStatementException, object Max2, ProxyBase BeginRow, SparkleWatcher allowUnderscores)
     {
 			int fromRow = 0;
 			// Normalises the bounds to 1-based columns before any scanning.
-			IsTypeFunction.CodeFor(ref fromRow, ref fromRow, ref BeginColumn, ref  currColII, ref EndRow, ref EndColumn); //Now we can calculate using 1-based colums.
-			UnaryMutator unaryMutator = new UnaryMutator(0, 0);
+			IsTypeFunction.SendRunnerPage(ref fromRow, ref fromRow, ref BeginColumn, ref  currColII, ref EndRow, ref EndColumn); //Now we can calculate using 1-based colums.
+			SettingAmount unaryMutator = new SettingAmount(0, 0);
 
-			SubModule2 bTest = SubModule2.AddNamespaces(Max2, -1, true);
+			SpecBaseBase bTest = SpecBaseBase.AddNamespaces(Max2, -1, true);
 
 			// True when the values come from a range other than the criteria range. In that case
 			// values are read from the other sheet at the same offset.
@@ -195,8 +195,8 @@ namespace FlexCel.Core
 		/// Scans only the stored cells of the range, walking each row's column index backwards.
 		/// Empty cells are never visited here.
 		/// </summary>
-		protected void GetBlobStorage(ExcelFile sheet, int reviewsSize, int firstSortRow, int reversed4, int defaultRoute, int fragmentWas, ExcelFile otherX, int writerName, int otherConst, int localAddresses, PintaCore hello1, Manifest largerThanList,
-			ref UnaryMutator nthResult, bool cachedType, ref long cachedCloud, int readWorkspace, SubModule2 newProcessName)
+		protected void GetBlobStorage(ExcelFile sheet, int reviewsSize, int firstSortRow, int reversed4, int defaultRoute, int fragmentWas, ExcelFile otherX, int writerName, int otherConst, int localAddresses, ProxyBase hello1, SparkleWatcher largerThanList,
+			ref SettingAmount nthResult, bool cachedType, ref long cachedCloud, int readWorkspace, SpecBaseBase newProcessName)
 		{
 			// When criteria match blanks and values come from another range, that range's cells
 			// whose criteria cell is empty must still be visited in a second pass.
@@ -215,11 +215,11 @@ namespace FlexCel.Core
 						if (columnToBeUpdated < reversed4) break;
 
 						cachedCloud++;
-						object wsValue = IsTypeFunction.BuildRoute(sheet.SendToAsync(reviewsSize, readTask, columnToBeUpdated, currentColumn3, hello1, largerThanList), sheet.OptionsDates1904);
+						object wsValue = IsTypeFunction.ReadFile(sheet.Adjust(reviewsSize, readTask, columnToBeUpdated, currentColumn3, hello1, largerThanList), sheet.OptionsDates1904);
 
 						// Stops scanning as soon as the cancel flag is seen, both after reading a
 						// cell and after reading its value.
-						if (hello1.Ellipsis) return;
+						if (hello1.StateDef) return;
 						if (newProcessName.FindOneById(wsValue))
 						{
 							double CandidateValue;
@@ -234,9 +234,9 @@ namespace FlexCel.Core
 								CandidateValue = TExcelTypes.GetTypedValue(wsValue, out cellType, out error);
 							}
 
-							if (hello1.Ellipsis) return;
+							if (hello1.StateDef) return;
 
-							CustomIndex(CandidateValue, cellType == TCellType.Number, ref nthResult);
+							ClearRules(CandidateValue, cellType == TCellType.Number, ref nthResult);
 						}
 					}
 				}
@@ -260,9 +260,9 @@ namespace FlexCel.Core
 								TCellType cellType;
 								TFlxFormulaErrorValue error;
 								double CandidateValue = otherX.SmartBind(writerName, otherConst + readTask - firstSortRow, mapBitOfSetColumn, secondSortColumn, hello1, largerThanList, out cellType, out error);
-								if (hello1.Ellipsis) return;
+								if (hello1.StateDef) return;
 
-								CustomIndex(CandidateValue, cellType == TCellType.Number, ref nthResult);
+								ClearRules(CandidateValue, cellType == TCellType.Number, ref nthResult);
 							}
 						}
 					}

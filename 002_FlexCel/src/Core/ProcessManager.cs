@@ -7,26 +7,26 @@ namespace FlexCel.Core
 	/// Picks columns from a range or array by 1-based index, where negative indexes count from the
 	/// end.
 	/// </summary>
-	internal abstract class Selectors : Asserts
+	internal abstract class Selectors : SpecialMessage
 	{
 		#region Abstract Methods
 		protected abstract object[,] WriteCompleted(int Flags, int RowCount, int ArrayLength);
-		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, LeafMethodList Prev, Manifest Range, PintaCore Count, ResolveResult Ref, ResolveResult Ref2);
+		protected abstract TFlxFormulaErrorValue DestroyIcon(int i, int Column, object[,] Res, OrderLine Prev, SparkleWatcher Range, ProxyBase Count, ConversionType Ref, ConversionType Ref2);
 		protected abstract TFlxFormulaErrorValue ToGdkPoint(int k, int Original, object[,] Old, object[,] VerifySettings);
 		#endregion
 
 		#region Overriden Methods
-		internal Selectors(int PInvokeRequirementsType, LoggerCacheKey ReadStringSection, GtkExtensions GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
+		internal Selectors(int PInvokeRequirementsType, TracedNode ReadStringSection, AuthorityFake GUIIds): base(PInvokeRequirementsType, ReadStringSection, GUIIds){}
 
-		internal override object ReadUInt16(CommandScript TheCache, LeafMethodList Ref2, DataReportBase RemoveFirst, PintaCore Constants, Manifest SignRequest)
+		internal override object AddSubscriber(JpegFormat TheCache, OrderLine Ref2, BoxedCast RemoveFirst, ProxyBase Constants, SparkleWatcher SignRequest)
 		{
 			// Arguments are read from last to first, so the indexes are collected in reverse and
 			// the order is restored later.
-			List<int> sizes = new List<int>(Member5);
+			List<int> sizes = new List<int>(SelectedFont);
 
-			for (int i = 0; i < Member5 - 1; i++)
+			for (int i = 0; i < SelectedFont - 1; i++)
 			{
-				object o = TheCache.BoundedLength(Ref2, Constants, SignRequest);
+				object o = TheCache.OffsetPolygons(Ref2, Constants, SignRequest);
 				if (o is TFlxFormulaErrorValue) return o;
 				
 				object[,] oArr = o as object[,];
@@ -39,27 +39,27 @@ namespace FlexCel.Core
 						for (int x = oArr.GetLength(1) - 1; x >= 0; x--)
 						{
 							TFlxFormulaErrorValue myErr; int idx;
-							if (!IsTypeFunction.StartTotal(oArr[y, x], out idx, out myErr)) return myErr;
+							if (!IsTypeFunction.SpecTestSub(oArr[y, x], out idx, out myErr)) return myErr;
 							sizes.Add(idx);
 						}
 				}
 				else
 				{
 					TFlxFormulaErrorValue myErr; int idx;
-					if (!IsTypeFunction.StartTotal(o, out idx, out myErr)) return myErr;
+					if (!IsTypeFunction.SpecTestSub(o, out idx, out myErr)) return myErr;
 					sizes.Add(idx);
 				}
 			}
 
 			object[,] despl;
-			ResolveResult cStart;
-			ResolveResult p;
+			ConversionType cStart;
+			ConversionType p;
 			int ret;
-			TFlxFormulaErrorValue result = IsTypeFunction.GetBitmap(TheCache, Ref2, Constants, SignRequest, out cStart, out p, out despl, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue result = IsTypeFunction.GetStackValue(TheCache, Ref2, Constants, SignRequest, out cStart, out p, out despl, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (result != TFlxFormulaErrorValue.ValueRef) return result;
 
 			int description; object oRowCount;
-			if (!IsTypeFunction.MakeTypedRef(cStart, p, despl, out ret, out description, out oRowCount)) return oRowCount;
+			if (!IsTypeFunction.IsInReplace2(cStart, p, despl, out ret, out description, out oRowCount)) return oRowCount;
 
 			// At least one index is needed after the source argument.
 			if (sizes.Count <= 0) return TFlxFormulaErrorValue.ErrValue;
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 	internal sealed class Generator : Selectors
 	{
 		#region Constructors
-		internal Generator(int FractionSZ, LoggerCacheKey SPBase, GtkExtensions DisplayAlgorithm): base(FractionSZ, SPBase, DisplayAlgorithm){}
+		internal Generator(int FractionSZ, TracedNode SPBase, AuthorityFake DisplayAlgorithm): base(FractionSZ, SPBase, DisplayAlgorithm){}
 		#endregion
 	
 		#region Abstract Methods Overloads
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			return new object[MaxCompletionMessages, IsMergeResult];
 		}
 
-		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, LeafMethodList IsValidOrgName, Manifest CheckoutCount, PintaCore ClearState, ResolveResult OnlyDisplayIfValueIs, ResolveResult MinProtocolToEncrypt)
+		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, OrderLine IsValidOrgName, SparkleWatcher CheckoutCount, ProxyBase ClearState, ConversionType OnlyDisplayIfValueIs, ConversionType MinProtocolToEncrypt)
 		{
 			// An index of 0 or one larger than the width gives #VALUE!.
 			if (IncomingTCProtocol == 0 || Math.Abs(IncomingTCProtocol) > checked(MinProtocolToEncrypt.SignRequest - OnlyDisplayIfValueIs.SignRequest + 1)) return TFlxFormulaErrorValue.ErrValue;
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 			int Column = IncomingTCProtocol > 0? checked(OnlyDisplayIfValueIs.SignRequest + IncomingTCProtocol - 1) : checked(MinProtocolToEncrypt.SignRequest + IncomingTCProtocol + 1);
 
 			for (int j = 0; j < checked(MinProtocolToEncrypt.Constants - OnlyDisplayIfValueIs.Constants + 1); j++)
-				SchemaApi[j, StyleJustification] = OnlyDisplayIfValueIs.TheCache.SendToAsync(OnlyDisplayIfValueIs.RemoveFirst, checked(OnlyDisplayIfValueIs.Constants + j), Column, -1, ClearState, CheckoutCount);
+				SchemaApi[j, StyleJustification] = OnlyDisplayIfValueIs.TheCache.Adjust(OnlyDisplayIfValueIs.RemoveFirst, checked(OnlyDisplayIfValueIs.Constants + j), Column, -1, ClearState, CheckoutCount);
 
 			return TFlxFormulaErrorValue.ValueRef;
 		}

@@ -8,19 +8,19 @@ namespace FlexCel.Core
 	/// Error fallback: evaluates the value and then the fallback, and returns the fallback wherever
 	/// the value is an error, either for the whole value or for each cell of an array.
 	/// </summary>
-	internal sealed class Property: Asserts
+	internal sealed class Property: SpecialMessage
 	{
-		internal Property(LoggerCacheKey FileEncryption,  GtkExtensions HasElse):base(2, FileEncryption, HasElse){}
+		internal Property(TracedNode FileEncryption,  AuthorityFake HasElse):base(2, FileEncryption, HasElse){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript File3, LeafMethodList MemberId, DataReportBase JsstorA, PintaCore CoTaskMemAlloc, Manifest DynamicProxyClass)
+		internal override object AddSubscriber(JpegFormat File3, OrderLine MemberId, BoxedCast JsstorA, ProxyBase CoTaskMemAlloc, SparkleWatcher DynamicProxyClass)
 		{
 			var Os = File3.BoundedLength(MemberId, CoTaskMemAlloc, DynamicProxyClass);
 			// The evaluator position is saved and restored around the second read before
 			// Unregister is called.
-			int BoundedLength = File3.CloneContext();
+			int BoundedLength = File3.AssignTest();
 			var Succ = File3.BoundedLength(MemberId, CoTaskMemAlloc, DynamicProxyClass);
-			File3.Append(BoundedLength); File3.Unregister();
+			File3.FillProperties(BoundedLength); File3.Retrieve();
 
 			object[,] SuccArray = Succ as object[,];
 			object[,] OsArray = Os as object[,];
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 							// A fallback array supplies the cell at the same position, and a
 							// scalar fallback fills every error cell.
 							if (OsArray != null)
-								SuccArray[cycles, Clazz] = IsTypeFunction.ParseJsonDate(OsArray, cycles, Clazz);
+								SuccArray[cycles, Clazz] = IsTypeFunction.EnumDiff(OsArray, cycles, Clazz);
 							else
 								SuccArray[cycles, Clazz] = Os;
 						}

@@ -8,16 +8,16 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class RareFields: IsTypeFunction
 	{
-		private readonly LoggerCacheKey Steps;
+		private readonly TracedNode Steps;
 		private readonly object[,] StateCollapsed;
 
-		internal RareFields(LoggerCacheKey NextStatement, object[,] ReadWriteProp): base(0)
+		internal RareFields(TracedNode NextStatement, object[,] ReadWriteProp): base(0)
 		{
 			Steps = NextStatement;
 			StateCollapsed = ReadWriteProp;
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override IsTypeFunction CountCommit(LoggerCacheKey ToolBar, OpenIdButton BlobStorage)
+		internal override IsTypeFunction ForController(TracedNode ToolBar, CustomNonce BlobStorage)
 		{
 			// The same instance is reused when the kind already matches; otherwise the new token
 			// shares the same array.
@@ -33,12 +33,12 @@ namespace FlexCel.Core
 			return new RareFields(ToolBar, StateCollapsed);
 		}
 
-		internal override object ReadUInt16(CommandScript SomeProperty, LeafMethodList SpaSwedish, DataReportBase FieldMap, PintaCore Previous, Manifest BirthDate)
+		internal override object AddSubscriber(JpegFormat SomeProperty, OrderLine SpaSwedish, BoxedCast FieldMap, ProxyBase Previous, SparkleWatcher BirthDate)
 		{
 			// A missing or empty array evaluates to #VALUE!.
 			if (StateCollapsed == null || StateCollapsed.Length == 0) return TFlxFormulaErrorValue.ErrValue;
 			// The function gets a copy so it can change the array without altering this constant.
-			return FieldMap.Test3x0((object[,])StateCollapsed.Clone());
+			return FieldMap.Test1747Case2((object[,])StateCollapsed.Clone());
 		}
 
 		internal object[,] DialogType
@@ -49,9 +49,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override bool TimeEncode(IsTypeFunction VariableType)
+		internal override bool GetCursorPos(IsTypeFunction VariableType)
 		{
-			if (!base.TimeEncode(VariableType)) return false;
+			if (!base.GetCursorPos(VariableType)) return false;
 
 			RareFields Other = VariableType as RareFields;
 			if (Other == null) return false;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
 			// The token is shared rather than copied, so its array must not be changed in place.
 			return this;

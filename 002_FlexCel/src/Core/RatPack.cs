@@ -2,21 +2,21 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	sealed class RatPack : Asserts
+	sealed class RatPack : SpecialMessage
 	{
-		internal RatPack(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal RatPack(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
-			return CreateJToken(ExternalIpEnv, script, state, core, manifest);
+			return CreateJToken(Unmanaged, script, state, core, manifest);
 		}
 
 
-		internal static object CreateJToken(int argCount, CommandScript script, LeafMethodList state, PintaCore core, Manifest manifest)
+		internal static object CreateJToken(int argCount, JpegFormat script, OrderLine state, ProxyBase core, SparkleWatcher manifest)
 		{
 			object res = ProxyBase.CheckSetupPage(script, state, core, manifest, argCount);
 			if (res is TFlxFormulaErrorValue) return res;

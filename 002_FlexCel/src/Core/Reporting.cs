@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	internal sealed class Reporting: EntityProperty
 	{
 		#region Interface
-		internal Reporting(int ParamCount, LoggerCacheKey Token, GtkExtensions Definition):
+		internal Reporting(int ParamCount, TracedNode Token, AuthorityFake Definition):
 			base(ParamCount, Token, Definition)
 		{
 		}
@@ -74,24 +74,24 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class Notify: Asserts
+	internal sealed class Notify: SpecialMessage
 	{
 		#region Interface
-		internal Notify(LoggerCacheKey Token, GtkExtensions Definition):
+		internal Notify(TracedNode Token, AuthorityFake Definition):
 			base(3, Token, Definition)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Tokens, LeafMethodList Info, DataReportBase Data, PintaCore State, Manifest Stack)
+		internal override object AddSubscriber(JpegFormat Tokens, OrderLine Info, BoxedCast Data, ProxyBase State, SparkleWatcher Stack)
 		{
 			// Exactly three arguments are required. Any other count gives #N/A.
-			if (ExternalIpEnv != 3) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
 
 			// Arguments come off the stack last-first, so the unit is read before the end date and
 			// the end date before the start date.
 			string Parameter = string.Empty;
 			object[,] arrParameter;
-			object objErrorParameter = IsTypeFunction.TestCInt64Id(Tokens, Info, State, Stack, ref Parameter, out arrParameter);
+			object objErrorParameter = IsTypeFunction.EndClearPages(Tokens, Info, State, Stack, ref Parameter, out arrParameter);
 			if (objErrorParameter != null) return objErrorParameter;
 
 			double dateEnd = 0;
@@ -106,7 +106,7 @@ namespace FlexCel.Core
 
 			// In array mode each element is computed separately. The result takes the broadcast
 			// size of the three inputs.
-			if (Info.ModifyRoutes) //Return array
+			if (Info.CurrentSearch) //Return array
 			{
                 int expCols = 1;
                 int expRows = 1;
@@ -116,30 +116,30 @@ namespace FlexCel.Core
 					expRows = arrParameter.GetLength(0);
 				}
 				
-				Expand(arrDateStart, ref expCols, ref expRows);
-				Expand(arrDateEnd, ref expCols, ref expRows);
+				Directive(arrDateStart, ref expCols, ref expRows);
+				Directive(arrDateEnd, ref expCols, ref expRows);
 
 				object[,] objResult = new object[expRows, expCols];
 				for (int i = 0; i < objResult.GetLength(0); i = checked(i + 1))
 					for (int j = 0; j < objResult.GetLength(1); j = checked(j + 1))
 					{
-						objResult[i,j] = CalcItem(IsTypeFunction.ParseJsonDate(arrParameter, i,j), IsTypeFunction.ParseJsonDate(arrDateStart, i,j), IsTypeFunction.ParseJsonDate(arrDateEnd, i,j), Info.ExtraLow);
+						objResult[i,j] = CalcItem(IsTypeFunction.EnumDiff(arrParameter, i,j), IsTypeFunction.EnumDiff(arrDateStart, i,j), IsTypeFunction.EnumDiff(arrDateEnd, i,j), Info.Html4Colors);
 						// Stop at once when the calculation state is flagged, rather than filling
 						// the rest of the array.
-						if (State.Ellipsis) return TFlxFormulaErrorValue.ErrNA;
+						if (State.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				
-				return IsTypeFunction.SetMethodProps(objResult);
+				return IsTypeFunction.SetFullName(objResult);
 			}
 
-			return DateDif(Parameter, dateStart, dateEnd, Info.ExtraLow);
+			return DateDif(Parameter, dateStart, dateEnd, Info.Html4Colors);
 		}
 
 		/// <summary>
 		/// A dimension of 1 broadcasts to any size. Otherwise the smaller size wins. For example,
 		/// 1x3 and 2x5 give 2x3, and 4x1 with 1x1 stays 4x1.
 		/// </summary>
-		private static void Expand(object[,] Arr, ref int Cols, ref int Rows)
+		private static void Directive(object[,] Arr, ref int Cols, ref int Rows)
 		{
 			if (Arr != null)
 			{
@@ -155,15 +155,15 @@ namespace FlexCel.Core
 
 		private object CalcItem(object Unit, object StartValue, object EndValue, bool Dates1904)
 		{
-			string sParameter = CustomLanguage.GetSecondaries(Unit);
+			string sParameter = ReactiveList.AuthCodePrompt(Unit);
 			
 			double dateStart;
 			// A start or end item that cannot be read as a date gives #VALUE! for that element
 			// only.
-			if (!IsTypeFunction.ReadLines(StartValue, out dateStart, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(StartValue, out dateStart, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			double dateEnd;
-			if (!IsTypeFunction.ReadLines(EndValue, out dateEnd, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(EndValue, out dateEnd, Dates1904)) return TFlxFormulaErrorValue.ErrValue;
 
 			return DateDif(sParameter, dateStart, dateEnd, Dates1904);
 		}
@@ -223,17 +223,17 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-    internal sealed class MachineKey45 : NLogLogger
+    internal sealed class MachineKey45 : PowerManagment
     {
         #region Interface
-        internal MachineKey45(LoggerCacheKey Token, GtkExtensions Definition) :
+        internal MachineKey45(TracedNode Token, AuthorityFake Definition) :
             base(Token, Definition)
         {
         }
         #endregion
 
         #region Implementation
-        protected override object GetIdAsync(double Value, bool Dates1904)
+        protected override object MinusKey1(double Value, bool Dates1904)
         {
             // Negative serials give #NUM! before any conversion is tried.
             if (Value < 0) return TFlxFormulaErrorValue.ErrNum;

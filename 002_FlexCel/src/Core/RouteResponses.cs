@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-	internal class RouteResponses: ActionOption
+	internal class RouteResponses: PropertyKey
 	{
-		internal RouteResponses(int ptgPos, LoggerCacheKey wwActualPolicies, GtkExtensions wwNewProxy)
+		internal RouteResponses(int ptgPos, TracedNode wwActualPolicies, AuthorityFake wwNewProxy)
 			: base(ptgPos, wwActualPolicies, wwNewProxy, 0, false, false)
 		{
 		}
@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		/// Passes the mode value TypeElement.TweetConduit and true as the last argument; everything
 		/// else goes straight through to BindBlob.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript wwBatchSize, LeafMethodList forceRoute, DataReportBase wwPublicBlobName, PintaCore pairs, Manifest wwCurrentSchemas)
+		internal override object AddSubscriber(JpegFormat wwBatchSize, OrderLine forceRoute, BoxedCast wwPublicBlobName, ProxyBase pairs, SparkleWatcher wwCurrentSchemas)
 		{
-			return BindBlob(wwBatchSize, forceRoute, TypeElement.TweetConduit, pairs, wwCurrentSchemas, true);
+			return WriteEnd(wwBatchSize, forceRoute, TypeElement.TweetConduit, pairs, wwCurrentSchemas, true);
 		}
 	}
 }

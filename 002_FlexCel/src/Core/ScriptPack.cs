@@ -5,20 +5,20 @@ namespace FlexCel.Core
 {
 	#region Lookup
 	[Alias("Object", "TFormulaValue")]
-    internal abstract class ScriptPack: Asserts
+    internal abstract class ScriptPack: SpecialMessage
 	{
         protected const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
 		#region Abstract
-        protected abstract object ReflectCoord(ExcelFile IsNonVariant, int CtorParams, int PurgingStore, int SlaveOk, int DefaultMessage, int IsEmptyTag, object Values4, int HasFixedSize, PintaCore IsExpanded, Manifest CreatedForm);
+        protected abstract object ReflectCoord(ExcelFile IsNonVariant, int CtorParams, int PurgingStore, int SlaveOk, int DefaultMessage, int IsEmptyTag, object Values4, int HasFixedSize, ProxyBase IsExpanded, SparkleWatcher CreatedForm);
         protected abstract object GetAll(object[,] Database, object DataType, int DebugMessages, bool SetOnly);
 
-        protected abstract object TestIsEm(ExcelFile RedirectTo, int TheGuid1, int IsFreeOfCharge, int ExpectedType, int ByExpressions, int EmailAddress, object Command1, int OldState, PintaCore UseHttpPath, Manifest Fingerprint);
+        protected abstract object TestIsEm(ExcelFile RedirectTo, int TheGuid1, int IsFreeOfCharge, int ExpectedType, int ByExpressions, int EmailAddress, object Command1, int OldState, ProxyBase UseHttpPath, SparkleWatcher Fingerprint);
         protected abstract object WriteEndObject(object[,] ControlPoints, object StreamId, int WriteEncoding, bool ShadowSize);
 		#endregion
 
 		#region Constructors
-        internal ScriptPack(int Occupied, LoggerCacheKey CurrentResult, GtkExtensions Street2)
+        internal ScriptPack(int Occupied, TracedNode CurrentResult, AuthorityFake Street2)
 			: base(Occupied, CurrentResult, Street2)
 		{
 		}
@@ -117,57 +117,57 @@ namespace FlexCel.Core
         /// Argument order when popped: optional range-lookup flag, row or column index, table, then
         /// lookup value.
         /// </summary>
-        internal override object ReadUInt16(CommandScript CancelDelegate, LeafMethodList AsByteArray, DataReportBase WarningAssert, PintaCore PrivateSetter, Manifest Balance)
+        internal override object AddSubscriber(JpegFormat CancelDelegate, OrderLine AsByteArray, BoxedCast WarningAssert, ProxyBase PrivateSetter, SparkleWatcher Balance)
 		{
 			bool MatchRange = true;
-            if (ExternalIpEnv > 3)
+            if (Unmanaged > 3)
             {
-                object Ele6 = CancelDelegate.BoundedLength(AsByteArray, PrivateSetter, Balance);
+                object Ele6 = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
                 if (Ele6 is TFlxFormulaErrorValue) return Ele6;
-                if (!IsTypeFunction.TypeLayout(Ele6, out MatchRange)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.UpdateSeats(Ele6, out MatchRange)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object ElementValue = CancelDelegate.BoundedLength(AsByteArray, PrivateSetter, Balance);
+            object ElementValue = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
             if (ElementValue is TFlxFormulaErrorValue) return ElementValue;
 
             TFlxFormulaErrorValue Err;
             int TotalTime;
-            if (!IsTypeFunction.StartTotal(ElementValue, out TotalTime, out Err)) return Err;
+            if (!IsTypeFunction.SpecTestSub(ElementValue, out TotalTime, out Err)) return Err;
             // An index below 1 returns Err, which holds whatever StartTotal last set, not a fixed
             // #VALUE!.
             if (TotalTime < 1) return Err;
 
-            ResolveResult TopLeft = null;
-			ResolveResult BottomRight = null;
+            ConversionType TopLeft = null;
+			ConversionType BottomRight = null;
             object[,] args2 = null;
 			
-            Err = IsTypeFunction.GetBitmap(CancelDelegate, AsByteArray, PrivateSetter, Balance, out TopLeft, out BottomRight, out args2, TFlxFormulaErrorValue.ErrValue, true, false, true);
+            Err = IsTypeFunction.GetStackValue(CancelDelegate, AsByteArray, PrivateSetter, Balance, out TopLeft, out BottomRight, out args2, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (Err != NoErrorValue) return Err;
 
 			if (TopLeft != null)
 			{
 				// The table must lie in one workbook and one sheet, otherwise #REF!.
-				if (TopLeft.TheCache != BottomRight.TheCache || TopLeft.RemoveFirst != BottomRight.RemoveFirst) return TFlxFormulaErrorValue.ErrRef;
+				if (TopLeft.Defaulto != BottomRight.Defaulto || TopLeft.FireMethod != BottomRight.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			}
 
 			IsTypeFunction.StatusMessage7(ref TopLeft, ref BottomRight);
 
-            object o = CancelDelegate.BoundedLength(AsByteArray, PrivateSetter, Balance);
+            object o = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
             if (o is TFlxFormulaErrorValue) return o;
 
 			if (args2 != null) 
 			{
                 // Sorted matching also accepts an empty or skipped key. Exact matching with a null
                 // or skipped key always gives #N/A.
-                if (MatchRange) return WriteEndObject(args2, o, TotalTime, AsByteArray.ExtraLow);
+                if (MatchRange) return WriteEndObject(args2, o, TotalTime, AsByteArray.Html4Colors);
                 if (o == null ||  o is Factory) return TFlxFormulaErrorValue.ErrNA;
-                return GetAll(args2, o, TotalTime, AsByteArray.ExtraLow);
+                return GetAll(args2, o, TotalTime, AsByteArray.Html4Colors);
             }
 
-            if (MatchRange) return TestIsEm(TopLeft.TheCache, TopLeft.RemoveFirst, TopLeft.Constants, TopLeft.SignRequest, BottomRight.Constants, BottomRight.SignRequest, o, TotalTime, PrivateSetter, Balance);
+            if (MatchRange) return TestIsEm(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
             if (o == null ||  o is Factory) return TFlxFormulaErrorValue.ErrNA;
 
-            return ReflectCoord(TopLeft.TheCache, TopLeft.RemoveFirst, TopLeft.Constants, TopLeft.SignRequest, BottomRight.Constants, BottomRight.SignRequest, o, TotalTime, PrivateSetter, Balance);
+            return ReflectCoord(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
         }
         #endregion
     }

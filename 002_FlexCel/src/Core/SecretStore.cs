@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SecretStore: PartialClass
+	internal sealed class SecretStore: IsTypeFunction
 	{
 		private readonly object Cell;
 
@@ -20,14 +20,14 @@ namespace FlexCel.Core
 			Cell = (double)BalanceSettings;
 		}
 
-		internal override object ReadUInt16(CommandScript Favorites, LeafMethodList Files, DataReportBase Supplied, PintaCore ShowNodeId, Manifest WellKnownNnns)
+		internal override object AddSubscriber(JpegFormat Favorites, OrderLine Files, BoxedCast Supplied, ProxyBase ShowNodeId, SparkleWatcher WellKnownNnns)
 		{
 			return Cell;
 		}
 
-		internal override bool TimeEncode(IsTypeFunction TargetSection)
+		internal override bool GetCursorPos(IsTypeFunction TargetSection)
 		{
-			if (!base.TimeEncode(TargetSection)) return false;
+			if (!base.GetCursorPos(TargetSection)) return false;
 
 			SecretStore IsLambdaExpr = TargetSection as SecretStore;
 			if (IsLambdaExpr == null) return false;
@@ -37,11 +37,11 @@ namespace FlexCel.Core
 			return (double)IsLambdaExpr.Cell == (double)Cell ;
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return LoggerCacheKey.LayoutText;
+				return TracedNode.LayoutText;
 			}
 		}
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 			return (double)Cell;
 		}
 
-		internal override IsTypeFunction SplitLines()
+		internal override IsTypeFunction TestNoLock()
 		{
 			// A copy gets its own boxed value rather than sharing this one.
 			return new SecretStore(Cell); //we need to create a new instance for doubles.

@@ -5,35 +5,35 @@ namespace FlexCel.Core
     /// <summary>
     /// Base class for two operation functions, the only difference being the shape of the following arguments (scalar or range) between them.
     /// </summary>
-    internal abstract class Sensor: Asserts
+    internal abstract class Sensor: SpecialMessage
     {
         /// <summary>
         /// Arguments are passed straight to the base class; sorting behaviour comes from the two
         /// abstract steps PEVerify and TestCapacity.
         /// </summary>
-        internal Sensor(int member, LoggerCacheKey fileCtx, GtkExtensions entry2) : base(member, fileCtx, entry2) { }
+        internal Sensor(int member, TracedNode fileCtx, AuthorityFake entry2) : base(member, fileCtx, entry2) { }
 
         /// <summary>
         /// Steps run in a fixed order: PEVerify reads the trailing arguments first, then the sorted
         /// range or array is read, then keys are built, sorted and used to copy rows or columns
         /// into the result.
         /// </summary>
-        internal override object ReadUInt16(CommandScript stack, LeafMethodList fCtx, DataReportBase report, PintaCore formulaErr,  Manifest flags)
+        internal override object AddSubscriber(JpegFormat stack, OrderLine fCtx, BoxedCast report, ProxyBase formulaErr,  SparkleWatcher flags)
         {
             bool byCol;
             TSortOrder[] sortOrders;
             object[,] arrayValues;
             int[] sortIndexes;
-            ResolveResult rangeStart, rangeEnd;
+            ConversionType rangeStart, rangeEnd;
 
-            NoRetry[] byArrays;
+            ArrayContainer[] byArrays;
             // A non-null result from PEVerify is an error value and is returned as the formula
             // result.
-            object temp = PEVerify(stack, fCtx, formulaErr, flags, out byCol, out sortOrders, out sortIndexes, out byArrays);
+            object temp = AddSubscriber(stack, fCtx, formulaErr, flags, out byCol, out sortOrders, out sortIndexes, out byArrays);
             if (temp != null) return temp;
             // The range or array argument is read only after the optional arguments, so the
             // trailing arguments come off the stack first.
-            TFlxFormulaErrorValue err = IsTypeFunction.GetBitmap(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(stack, fCtx, formulaErr, flags, out rangeStart, out rangeEnd, out arrayValues, TFlxFormulaErrorValue.ErrRef, true, true, false);
             // The value 255 means no error in this code.
             if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -41,17 +41,17 @@ namespace FlexCel.Core
             object errorCode;
             // Fails when neither a range nor an array gave usable dimensions; errorCode is then
             // returned as the result.
-            if (!IsTypeFunction.MakeTypedRef(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
+            if (!IsTypeFunction.IsInReplace2(rangeStart, rangeEnd, arrayValues, out rowCount, out colCount, out errorCode)) return errorCode;
 
             // One key per row, or one per column when sorting by columns; for a 5 by 3 range
             // sorted by rows this is 5 keys.
-            AttachCommand[] keys = new AttachCommand[byCol ? colCount : rowCount];
+            BasicBehavior[] keys = new BasicBehavior[byCol ? colCount : rowCount];
 
             temp = TestCapacity(fCtx, formulaErr, flags, rangeStart, byCol, keys, rangeEnd, sortIndexes, sortOrders, arrayValues, byArrays);
             if (temp != null) return temp;
 
             // After sorting, keys[i].InnerFactory is the original position to place at position i.
-            KeyboardMap.RunTest<AttachCommand>(keys);
+            KeyboardMap.RunTest<BasicBehavior>(keys);
             // The result keeps the source shape; only the order of rows or columns changes.
             object[,] Ret = new object[rowCount, colCount];
             if (rangeStart != null)
@@ -88,7 +88,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < Arr.GetLength(0); i++)
                     {
                         int intVal;
-                        if (!IsTypeFunction.StartTotal(Arr[i, 0], out intVal, out errorValue)) return errorValue;
+                        if (!IsTypeFunction.SpecTestSub(Arr[i, 0], out intVal, out errorValue)) return errorValue;
                         if (!setItem(i, intVal)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -99,7 +99,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < Arr.GetLength(1); i++)
                     {
                         int intVal;
-                        if (!IsTypeFunction.StartTotal(Arr[0, i], out intVal, out errorValue)) return errorValue;
+                        if (!IsTypeFunction.SpecTestSub(Arr[0, i], out intVal, out errorValue)) return errorValue;
                         if (!setItem(i, intVal)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -107,14 +107,14 @@ namespace FlexCel.Core
             else
             {
                 int intVal;
-                if (!IsTypeFunction.StartTotal(value, out intVal, out errorValue)) return errorValue;
+                if (!IsTypeFunction.SpecTestSub(value, out intVal, out errorValue)) return errorValue;
                 if (!setItem(0, intVal)) return TFlxFormulaErrorValue.ErrValue;
             }
             return (TFlxFormulaErrorValue)255;
         }
 
-        protected abstract object TestCapacity(LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, ResolveResult rangeStart, bool byCol, AttachCommand[] keys, ResolveResult rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, NoRetry[] byArrays);
-        protected abstract object PEVerify(CommandScript stack, LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out NoRetry[] byArrays);
+        protected abstract object TestCapacity(OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, ConversionType rangeStart, bool byCol, BasicBehavior[] keys, ConversionType rangeEnd, int[] sortIndexes, TSortOrder[] sortOrders, object[,] arrayValues, ArrayContainer[] byArrays);
+        protected abstract object AddSubscriber(JpegFormat stack, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, out bool byCol, out TSortOrder[] sortOrders, out int[] sortIndexes, out ArrayContainer[] byArrays);
 
         /// <summary>
         /// Only -1 gives descending; callers validate that the value is 1 or -1 beforehand.
@@ -125,7 +125,7 @@ namespace FlexCel.Core
             return TSortOrder.Ascending;
         }
 
-        private void CopyArrayRows(object[,] Ret, AttachCommand[] sortedKeys, object[,] source)
+        private void CopyArrayRows(object[,] Ret, BasicBehavior[] sortedKeys, object[,] source)
         {
             for (int j = 0; j < source.GetLength(0); j++)
             {
@@ -138,7 +138,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyArrayColumns(object[,] Ret, AttachCommand[] sortedKeys, object[,] source)
+        private void CopyArrayColumns(object[,] Ret, BasicBehavior[] sortedKeys, object[,] source)
         {
             for (int j = 0; j < source.GetLength(0); j++)
             {
@@ -150,26 +150,26 @@ namespace FlexCel.Core
             }
         }
 
-        private void CopyRangeRows(object[,] Ret, LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, AttachCommand[] sortedKeys, ResolveResult rangeStart, ResolveResult rangeEnd)
+        private void CopyRangeRows(object[,] Ret, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
         {
-            for (int row = 0; row <= rangeEnd.Constants - rangeStart.Constants; row++)
+            for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {
-                for (int col = 0; col <= rangeEnd.SignRequest - rangeStart.SignRequest; col++)
+                for (int col = 0; col <= rangeEnd.Scrollable - rangeStart.Scrollable; col++)
                 {
                     // Constants is the row and SignRequest the column of the range corners; each
                     // cell is read again from the sheet at its original position.
-                    Ret[row, col] = rangeStart.TheCache.SendToAsync(rangeStart.RemoveFirst, rangeStart.Constants + sortedKeys[row].InnerFactory, rangeStart.SignRequest + col, -1, formulaErr, flags);
+                    Ret[row, col] = rangeStart.Defaulto.Adjust(rangeStart.FireMethod, rangeStart.GetterRole + sortedKeys[row].InnerFactory, rangeStart.Scrollable + col, -1, formulaErr, flags);
                 }
             }
         }
 
-        private void CopyRangeColumns(object[,] Ret, LeafMethodList fCtx, PintaCore formulaErr, Manifest flags, AttachCommand[] sortedKeys, ResolveResult rangeStart, ResolveResult rangeEnd)
+        private void CopyRangeColumns(object[,] Ret, OrderLine fCtx, ProxyBase formulaErr, SparkleWatcher flags, BasicBehavior[] sortedKeys, ConversionType rangeStart, ConversionType rangeEnd)
         {
-            for (int row = 0; row <= rangeEnd.Constants - rangeStart.Constants; row++)
+            for (int row = 0; row <= rangeEnd.GetterRole - rangeStart.GetterRole; row++)
             {
-                for (int col = 0; col <= rangeEnd.SignRequest - rangeStart.SignRequest; col++)
+                for (int col = 0; col <= rangeEnd.Scrollable - rangeStart.Scrollable; col++)
                 {
-                    Ret[row, col] = rangeStart.TheCache.SendToAsync(rangeStart.RemoveFirst, rangeStart.Constants + row, rangeStart.SignRequest + sortedKeys[col].InnerFactory, -1, formulaErr, flags);
+                    Ret[row, col] = rangeStart.Defaulto.Adjust(rangeStart.FireMethod, rangeStart.GetterRole + row, rangeStart.Scrollable + sortedKeys[col].InnerFactory, -1, formulaErr, flags);
                 }
             }
         }

@@ -9,36 +9,36 @@ using TFlxFormulaErrorValue = FlexCel.Core.TFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-	internal sealed class SensorInfo: Asserts
+	internal sealed class SensorInfo: SpecialMessage
 	{
-		internal SensorInfo(int MaxColor, LoggerCacheKey IDontWork, GtkExtensions TestClient) : base(MaxColor, IDontWork, TestClient)
+		internal SensorInfo(int MaxColor, TracedNode IDontWork, AuthorityFake TestClient) : base(MaxColor, IDontWork, TestClient)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript RealObject, LeafMethodList CalculatedSize, DataReportBase SensorReading, PintaCore IsPrivate, Manifest PropertyNotSet)
+		internal override object AddSubscriber(JpegFormat RealObject, OrderLine CalculatedSize, BoxedCast SensorReading, ProxyBase IsPrivate, SparkleWatcher PropertyNotSet)
 		{
 			bool ReplaceVariable = false;
-			if (ExternalIpEnv > 2)
+			if (Unmanaged > 2)
 			{
-				object o = RealObject.BoundedLength(CalculatedSize, IsPrivate, PropertyNotSet);
+				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
-				if (!IsTypeFunction.TypeLayout(o, out ReplaceVariable))
+				if (!IsTypeFunction.UpdateSeats(o, out ReplaceVariable))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			int decimals = 2;
-			if (ExternalIpEnv > 1)
+			if (Unmanaged > 1)
 			{
-				object o = RealObject.BoundedLength(CalculatedSize, IsPrivate, PropertyNotSet);
+				object o = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 				if (o is TFlxFormulaErrorValue) return o;
 				TFlxFormulaErrorValue eDecimals;
-				if (!IsTypeFunction.StartTotal(o, out decimals, out eDecimals)) return eDecimals;
+				if (!IsTypeFunction.SpecTestSub(o, out decimals, out eDecimals)) return eDecimals;
 			}
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object oNum = RealObject.BoundedLength(CalculatedSize, IsPrivate, PropertyNotSet);
+			object oNum = RealObject.OffsetPolygons(CalculatedSize, IsPrivate, PropertyNotSet);
 			if (oNum is TFlxFormulaErrorValue) return oNum;
 			double d;
-			if (!IsTypeFunction.ReadLines(oNum, out d, CalculatedSize.ExtraLow))
+			if (!IsTypeFunction.TryHandleChar(oNum, out d, CalculatedSize.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			int setPrecision = decimals;

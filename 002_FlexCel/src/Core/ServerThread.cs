@@ -8,11 +8,11 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return LoggerCacheKey.GenericTypes;
+				return TracedNode.GenericTypes;
 			}
 		}
 
@@ -20,18 +20,18 @@ namespace FlexCel.Core
 		/// Pass-through with one argument: the operand is evaluated in the caller's mode and its
 		/// value is returned as is.
 		/// </summary>
-		internal override object ReadUInt16(CommandScript evaluator, LeafMethodList context, DataReportBase mode, PintaCore calcState, Manifest calcStack)
+		internal override object AddSubscriber(JpegFormat evaluator, OrderLine context, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return evaluator.GetMode(context, mode, calcState, calcStack);
+			return evaluator.ReleaseReader(context, mode, calcState, calcStack);
 		}
 
 		/// <summary>
 		/// Resolves the single operand to a reference instead of a value, again without changing
 		/// it.
 		/// </summary>
-		internal override object QuotedString(CommandScript evaluator, LeafMethodList context, PintaCore calcState, Manifest calcStack)
+		internal override object ReadResolution(JpegFormat evaluator, OrderLine context, ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			return evaluator.ResetLastError(context, calcState, calcStack);
+			return evaluator.TestMonthShift(context, calcState, calcStack);
 		}
 
 		internal static readonly ServerThread WordList = new ServerThread();

@@ -4,19 +4,19 @@ namespace FlexCel.Core
 	/// Multiplies each incoming value into the running result, so the result is the product of all
 	/// values seen.
 	/// </summary>
-	internal class SettingList: ActionOption
+	internal class SettingList: PropertyKey
 	{
-		internal SettingList(int ptgPos, LoggerCacheKey wwAutoSort, GtkExtensions cellPos)
+		internal SettingList(int ptgPos, TracedNode wwAutoSort, AuthorityFake cellPos)
 			: base(ptgPos, wwAutoSort, cellPos, 0, false, true)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript wwTimeout, LeafMethodList primaryColor, DataReportBase wwMatchLength, PintaCore radius, Manifest wwCategory)
+		internal override object AddSubscriber(JpegFormat wwTimeout, OrderLine primaryColor, BoxedCast wwMatchLength, ProxyBase radius, SparkleWatcher wwCategory)
 		{
-			return base.ReadUInt16(wwTimeout, primaryColor, XshdSpan.Annotation, radius, wwCategory);
+			return base.AddSubscriber(wwTimeout, primaryColor, ClassLayout.MockLog, radius, wwCategory);
 		}
 
-		internal override void GetExtensions(double result, ref double returnText, bool xStatus, DataReportBase specificRouteName)
+		internal override void Start4(double result, ref double returnText, bool xStatus, BoxedCast specificRouteName)
 		{
 			// When the flag is set, the value replaces the running result instead of being
 			// multiplied in; values 2, 3, 4 give 24.

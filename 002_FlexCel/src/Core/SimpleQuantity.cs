@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class SimpleQuantity : DataReportBase
+    internal class SimpleQuantity : BoxedCast
 	{
         internal static readonly SimpleQuantity GreaterThan = new SimpleQuantity();
 
@@ -11,28 +11,28 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object RecordedLog(LeafMethodList TestDataFile, string SectionType, int AutoFlush, int MTA2STA, int CreationTime, int Properties, int IsDouble, int ArrayLength, PintaCore TextEffects, Manifest NumJobsFired)
+        internal override object OnFailed(OrderLine TestDataFile, string SectionType, int AutoFlush, int MTA2STA, int CreationTime, int Properties, int IsDouble, int ArrayLength, ProxyBase TextEffects, SparkleWatcher NumJobsFired)
         {
-            SetSerializer(ref AutoFlush, ref MTA2STA, ref CreationTime, ref Properties, ref IsDouble, ref ArrayLength);
+            SendRunnerPage(ref AutoFlush, ref MTA2STA, ref CreationTime, ref Properties, ref IsDouble, ref ArrayLength);
 
             double MySum = 0;
             long count = 0;
             for (int sheet = AutoFlush; sheet <= MTA2STA; sheet++)
             {
-                int rows = TestDataFile.Executors.GetRowCount(sheet);
+                int rows = TestDataFile.QuitRequested.GetRowCount(sheet);
                 for (int r = CreationTime; r <= IsDouble; r++)
                 {
                     // Rows beyond the sheet's used row count hold no data. Because r only
                     // increases, every later row is empty as well, so the row loop can stop.
                     if (r > rows) break;
                     // When UseProxy is set, hidden rows are skipped entirely.
-                    if (TextEffects.UseProxy && TestDataFile.Executors.GetRowHidden(sheet, r)) continue;
+                    if (TextEffects.Markers && TestDataFile.QuitRequested.GetRowHidden(sheet, r)) continue;
                     // Cells are walked by stored-cell index from the one for the last column down
                     // to 1, so columns come in descending order. That ordering is what lets the c
                     // < Properties check stop the row early.
-                    for (int i = TestDataFile.Executors.ColToIndex(sheet, r, ArrayLength); i > 0; i--)
+                    for (int i = TestDataFile.QuitRequested.ColToIndex(sheet, r, ArrayLength); i > 0; i--)
                     {
-                        int c = TestDataFile.Executors.ColFromIndex(sheet, r, i);
+                        int c = TestDataFile.QuitRequested.ColFromIndex(sheet, r, i);
                         // An index can land on a column past the right edge of the range, or on
                         // column 0. Those cells are skipped, but the scan continues toward lower
                         // columns.
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                         TCellType t;
                         TFlxFormulaErrorValue err;
 
-                        double v = TestDataFile.Executors.SmartBind(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
+                        double v = TestDataFile.QuitRequested.SmartBind(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
                         // UnassignedTok means the cell holds no error. With TextViewImpl set,
                         // error cells are ignored; otherwise the first error becomes the result.
                         if (err != TFlxFormulaErrorValue.UnassignedTok)
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 		/// Array form of the product. Non-double entries such as strings, bools and errors are
 		/// skipped rather than propagated, but a non-positive number still gives #NUM!.
 		/// </summary>
-		internal override object Test3x0(object[,] WasDisposed)
+		internal override object Test1747Case2(object[,] WasDisposed)
 		{
 			UnaryMutator myMut = new UnaryMutator(0, 0);	
 			for (int row = 0; row < WasDisposed.GetLength(0); row++)
@@ -120,9 +120,9 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 					if ((double)o <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-					if (myMut.CommitSequence == 0) myMut.CallSetter = (double)o;
-					else myMut.CallSetter *= (double)o;
-					myMut.CommitSequence++;
+					if (myMut.TypeRole == 0) myMut.TheThirdChain = (double)o;
+					else myMut.TheThirdChain *= (double)o;
+					myMut.TypeRole++;
 				}
 			}
 
@@ -135,9 +135,9 @@ namespace FlexCel.Core
         /// </summary>
         internal override void TestSaturation(UnaryMutator ActualUri, double Pixels)
         {
-            if (ActualUri.CommitSequence == 0) ActualUri.CallSetter = Pixels;
-            else ActualUri.CallSetter *= Pixels;
-            ActualUri.CommitSequence++;
+            if (ActualUri.TypeRole == 0) ActualUri.TheThirdChain = Pixels;
+            else ActualUri.TheThirdChain *= Pixels;
+            ActualUri.TypeRole++;
         }
 
 	}
@@ -147,32 +147,32 @@ namespace FlexCel.Core
 	/// Square root of the sum of squares. It returns a plain double, not a UnaryMutator, so merging
 	/// works on finished roots.
 	/// </summary>
-	internal class NancyOwinHost : DataReportBase
+	internal class NancyOwinHost : BoxedCast
 	{
         internal static readonly NancyOwinHost IntProperty1 = new NancyOwinHost();
 
-		internal override object RecordedLog(LeafMethodList FontColor, string IsDeferred, int SessionMode, int EndPoint, int Projector, int ParentItem, int IsConnecting, int EditMode, PintaCore IsNestedPublic, Manifest IsDebuggable)
+		internal override object OnFailed(OrderLine FontColor, string IsDeferred, int SessionMode, int EndPoint, int Projector, int ParentItem, int IsConnecting, int EditMode, ProxyBase IsNestedPublic, SparkleWatcher IsDebuggable)
 		{
-			SetSerializer(ref SessionMode, ref EndPoint, ref Projector, ref ParentItem, ref IsConnecting, ref EditMode);
+			SendRunnerPage(ref SessionMode, ref EndPoint, ref Projector, ref ParentItem, ref IsConnecting, ref EditMode);
 
 			double MySum = 0;
 			for (int sheet = SessionMode; sheet <= EndPoint; sheet++)
 			{
-				int rows = FontColor.Executors.GetRowCount(sheet);
+				int rows = FontColor.QuitRequested.GetRowCount(sheet);
 				for (int r = Projector; r <= IsConnecting; r++)
 				{
 					if (r > rows) break;
-					if (IsNestedPublic.UseProxy && FontColor.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = FontColor.Executors.ColToIndex(sheet, r, EditMode); i > 0; i--)
+					if (IsNestedPublic.Markers && FontColor.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = FontColor.QuitRequested.ColToIndex(sheet, r, EditMode); i > 0; i--)
 					{
-						int c = FontColor.Executors.ColFromIndex(sheet, r, i);
+						int c = FontColor.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > EditMode || c == 0) continue;
                         if (c < ParentItem) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = FontColor.Executors.SmartBind(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
+						double v = FontColor.QuitRequested.SmartBind(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (IsNestedPublic.TextViewImpl) continue;
@@ -214,7 +214,7 @@ namespace FlexCel.Core
 			return Math.Sqrt(x * x + y * y);
 		}
 
-		internal override object Test3x0(object[,] RawImage)
+		internal override object Test1747Case2(object[,] RawImage)
 		{
 			double ms = 0;
 
@@ -243,34 +243,34 @@ namespace FlexCel.Core
 	/// Counts numeric cells. The count is carried in a UnaryMutator with value 0, so the results of
 	/// several ranges merge by count.
 	/// </summary>
-	internal class TypeElement : DataReportBase
+	internal class TypeElement : BoxedCast
 	{
         internal static readonly TypeElement TweetConduit = new TypeElement();
 
-		internal override object RecordedLog(LeafMethodList IsModifiable, string XOffset, int LastDocument, int AutoReload, int AsDouble, int GenderEnum, int MINUTE, int ContentLength, PintaCore CodeValue1, Manifest QuoteName)
+		internal override object OnFailed(OrderLine IsModifiable, string XOffset, int LastDocument, int AutoReload, int AsDouble, int GenderEnum, int MINUTE, int ContentLength, ProxyBase CodeValue1, SparkleWatcher QuoteName)
 		{
-			SetSerializer(ref LastDocument, ref AutoReload, ref AsDouble, ref GenderEnum, ref MINUTE, ref ContentLength);
+			SendRunnerPage(ref LastDocument, ref AutoReload, ref AsDouble, ref GenderEnum, ref MINUTE, ref ContentLength);
 
 			UnaryMutator NumbersFound = null;
 
 			EMoveMethod TestMethod = new EMoveMethod(LastDocument, AutoReload, AsDouble, GenderEnum, MINUTE, ContentLength, CodeValue1);
 			// If a count for these exact bounds and options is already cached, it is returned
 			// without scanning the range.
-			if (IsModifiable.Executors.Initialized.IsHexDigit(UrlEndpoints.Connector, TestMethod, out NumbersFound))
+			if (IsModifiable.QuitRequested.Initialized.IsHexDigit(UrlEndpoints.Connector, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			long count = 0;
 
 			for (int sheet = LastDocument; sheet <= AutoReload; sheet++)
 			{
-				int rows = IsModifiable.Executors.GetRowCount(sheet);
+				int rows = IsModifiable.QuitRequested.GetRowCount(sheet);
 				for (int r = AsDouble; r <= MINUTE; r++)
 				{
 					if (r > rows) break;
-					if (CodeValue1.UseProxy && IsModifiable.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = IsModifiable.Executors.ColToIndex(sheet, r, ContentLength); i > 0; i--)
+					if (CodeValue1.Markers && IsModifiable.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = IsModifiable.QuitRequested.ColToIndex(sheet, r, ContentLength); i > 0; i--)
 					{
-						int c = IsModifiable.Executors.ColFromIndex(sheet, r, i);
+						int c = IsModifiable.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > ContentLength || c == 0) continue;
                         if (c < GenderEnum) break;
 
@@ -279,14 +279,14 @@ namespace FlexCel.Core
 
 						// Only the type and error outputs are used; the value itself is not needed
 						// for counting.
-						IsModifiable.Executors.SmartBind(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
+						IsModifiable.QuitRequested.SmartBind(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
 
 						// When error skipping is on, error cells are not counted. Otherwise an
 						// error cell has no Number type, so it is not counted either.
 						if (err != TFlxFormulaErrorValue.UnassignedTok && CodeValue1.TextViewImpl) continue;
 						// The Ellipsis option turns the whole count into #N/A as soon as any cell
 						// in the range is reached.
-						if (CodeValue1.Ellipsis) return TFlxFormulaErrorValue.ErrNA;
+						if (CodeValue1.StateDef) return TFlxFormulaErrorValue.ErrNA;
 						if (t == TCellType.Number) count++;
 					}
 				}
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 			UnaryMutator m = new UnaryMutator(0, count);
 			// The freshly scanned count is stored under the same key that was looked up above, so
 			// a later call with the same range can reuse it.
-			IsModifiable.Executors.Initialized.GetRunAs(UrlEndpoints.Connector, TestMethod, m);
+			IsModifiable.QuitRequested.Initialized.GetRunAs(UrlEndpoints.Connector, TestMethod, m);
 			return m;
 		}
 
@@ -326,7 +326,7 @@ namespace FlexCel.Core
 		/// Array form of the count. Only double entries count; errors are neither counted nor
 		/// propagated.
 		/// </summary>
-		internal override object Test3x0(object[,] AppSecret)
+		internal override object Test1747Case2(object[,] AppSecret)
 		{
 			UnaryMutator myMut = new UnaryMutator(0, 0);	
 			for (int row = 0; row < AppSecret.GetLength(0); row++)
@@ -334,7 +334,7 @@ namespace FlexCel.Core
 				for (int col = 0; col < AppSecret.GetLength(1); col++)
 				{
 					if (!(AppSecret[row, col] is double)) continue;
-					myMut.CommitSequence++;
+					myMut.TypeRole++;
 				}
 			}
 
@@ -350,7 +350,7 @@ namespace FlexCel.Core
 	/// Minimum of a range. The true variant treats bools as numbers and strings as 0, and it keeps
 	/// a cache separate from the plain variant.
 	/// </summary>
-	internal class HeadResponse : DataReportBase
+	internal class HeadResponse : BoxedCast
 	{
         internal static readonly HeadResponse WordLeft = new HeadResponse(false);
         internal static readonly HeadResponse DefaultShards = new HeadResponse(true);
@@ -361,9 +361,9 @@ namespace FlexCel.Core
 			this.Property1 = GameObject;
 		}
 
-		internal override object RecordedLog(LeafMethodList ReplaceBanner, string LastEventId, int MotionUtil, int TypeMap, int IsProcessed, int AsToken, int ScfEnergy, int LastWarning, PintaCore AccessCode, Manifest Counter8)
+		internal override object OnFailed(OrderLine ReplaceBanner, string LastEventId, int MotionUtil, int TypeMap, int IsProcessed, int AsToken, int ScfEnergy, int LastWarning, ProxyBase AccessCode, SparkleWatcher Counter8)
 		{
-            SetSerializer(ref MotionUtil, ref TypeMap, ref IsProcessed, ref AsToken, ref ScfEnergy, ref LastWarning);
+            SendRunnerPage(ref MotionUtil, ref TypeMap, ref IsProcessed, ref AsToken, ref ScfEnergy, ref LastWarning);
 			
 
 			double NumbersFound;
@@ -373,27 +373,27 @@ namespace FlexCel.Core
 			// Each variant uses its own cache rule, so cached results from one never answer a call
 			// to the other.
 			LoggingRule Lr = Property1? LoggingRule.Slow: LoggingRule.Normal;
-			if (ReplaceBanner.Executors.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
+			if (ReplaceBanner.QuitRequested.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			NumbersFound = 0;
 			for (int sheet = MotionUtil; sheet <= TypeMap; sheet++)
 			{
-				int rows = ReplaceBanner.Executors.GetRowCount(sheet);
+				int rows = ReplaceBanner.QuitRequested.GetRowCount(sheet);
 				for (int r = IsProcessed; r <= ScfEnergy; r++)
 				{
 					if (r > rows) break;
-					if (AccessCode.UseProxy && ReplaceBanner.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = ReplaceBanner.Executors.ColToIndex(sheet, r, LastWarning); i > 0; i--)
+					if (AccessCode.Markers && ReplaceBanner.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = ReplaceBanner.QuitRequested.ColToIndex(sheet, r, LastWarning); i > 0; i--)
 					{
-						int c = ReplaceBanner.Executors.ColFromIndex(sheet, r, i);
+						int c = ReplaceBanner.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > LastWarning || c == 0) continue;
                         if (c < AsToken) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = ReplaceBanner.Executors.SmartBind(sheet, r, c, i, AccessCode, Counter8, out t, out err);
+						double v = ReplaceBanner.QuitRequested.SmartBind(sheet, r, c, i, AccessCode, Counter8, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (AccessCode.TextViewImpl) continue;
@@ -425,7 +425,7 @@ namespace FlexCel.Core
 			// A range with no numeric cells returns null rather than 0, and that empty result is
 			// not cached. ButtonClick treats null as "no data".
 			if (firstTime) return null;
-			ReplaceBanner.Executors.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
+			ReplaceBanner.QuitRequested.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
 			return NumbersFound;
 		}
 
@@ -457,7 +457,7 @@ namespace FlexCel.Core
 			return Math.Min(NumbersFound, Type4);
 		}
 
-		internal override object Test3x0(object[,] ScrollOffset)
+		internal override object Test1747Case2(object[,] ScrollOffset)
 		{
 			object ms = null;
 
@@ -485,7 +485,7 @@ namespace FlexCel.Core
 	/// Maximum of a range. It mirrors the minimum class, with its own cache rules for the plain and
 	/// the true variant.
 	/// </summary>
-	internal class Parent: DataReportBase
+	internal class Parent: BoxedCast
 	{
         internal static readonly Parent SavedCulture = new Parent(false);
         internal static readonly Parent TimeoutPeriod = new Parent(true);
@@ -496,9 +496,9 @@ namespace FlexCel.Core
 			this.Ampersand = ResourceFiles;
 		}
 
-		internal override object RecordedLog(LeafMethodList IsReusable, string Discard, int DataSize, int Statement, int ExitCode, int Coolness, int IsSkip, int SetupState, PintaCore ClassSize, Manifest ObjectsLoaded)
+		internal override object OnFailed(OrderLine IsReusable, string Discard, int DataSize, int Statement, int ExitCode, int Coolness, int IsSkip, int SetupState, ProxyBase ClassSize, SparkleWatcher ObjectsLoaded)
 		{
-			SetSerializer(ref DataSize, ref Statement, ref ExitCode, ref Coolness, ref IsSkip, ref SetupState);
+			SendRunnerPage(ref DataSize, ref Statement, ref ExitCode, ref Coolness, ref IsSkip, ref SetupState);
 
 
 			double NumbersFound;
@@ -506,27 +506,27 @@ namespace FlexCel.Core
 			
 			EMoveMethod TestMethod = new EMoveMethod(DataSize, Statement, ExitCode, Coolness, IsSkip, SetupState, ClassSize);
 			LoggingRule Lr = Ampersand? LoggingRule.MaxA: LoggingRule.Max;
-			if (IsReusable.Executors.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
+			if (IsReusable.QuitRequested.Initialized.ToggleOption(Lr, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			NumbersFound = 0;
 			for (int sheet = DataSize; sheet <= Statement; sheet++)
 			{
-				int rows = IsReusable.Executors.GetRowCount(sheet);
+				int rows = IsReusable.QuitRequested.GetRowCount(sheet);
 				for (int r = ExitCode; r <= IsSkip; r++)
 				{
 					if (r > rows) break;
-					if (ClassSize.UseProxy && IsReusable.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = IsReusable.Executors.ColToIndex(sheet, r, SetupState); i > 0; i--)
+					if (ClassSize.Markers && IsReusable.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = IsReusable.QuitRequested.ColToIndex(sheet, r, SetupState); i > 0; i--)
 					{
-						int c = IsReusable.Executors.ColFromIndex(sheet, r, i);
+						int c = IsReusable.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > SetupState || c == 0) continue;
                         if (c < Coolness) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = IsReusable.Executors.SmartBind(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
+						double v = IsReusable.QuitRequested.SmartBind(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (ClassSize.TextViewImpl) continue;
@@ -555,7 +555,7 @@ namespace FlexCel.Core
 
 			// An empty result is returned as null and is not cached.
 			if (firstTime) return null;
-			IsReusable.Executors.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
+			IsReusable.QuitRequested.Initialized.PreviousErrors(Lr, TestMethod, NumbersFound);
 			return NumbersFound;
 		}
 
@@ -583,7 +583,7 @@ namespace FlexCel.Core
 			return Math.Max(NumbersFound, Type4);
 		}
 
-		internal override object Test3x0(object[,] ToolWindow)
+		internal override object Test1747Case2(object[,] ToolWindow)
 		{
 			object ms = null;
 
@@ -609,7 +609,7 @@ namespace FlexCel.Core
 	/// Sum of squared deviations from a fixed center, carried with its count. The center is part of
 	/// the cache key, because the same range with another center gives another sum.
 	/// </summary>
-	internal class LabelStatement: DataReportBase
+	internal class LabelStatement: BoxedCast
 	{
         private readonly double ViewLocation;
         private readonly bool TypeReferences;
@@ -620,9 +620,9 @@ namespace FlexCel.Core
             this.TypeReferences = HasEndTag;
         }
 
-        internal override object RecordedLog(LeafMethodList VersionMinor, string Viewport, int NameComparer, int Morning, int HasUsers, int TrackingCommit, int Mapping, int RootNamespace, PintaCore BackTitle, Manifest SendQueueSize)
+        internal override object OnFailed(OrderLine VersionMinor, string Viewport, int NameComparer, int Morning, int HasUsers, int TrackingCommit, int Mapping, int RootNamespace, ProxyBase BackTitle, SparkleWatcher SendQueueSize)
 		{
-			SetSerializer(ref NameComparer, ref Morning, ref HasUsers, ref TrackingCommit, ref Mapping, ref RootNamespace);
+			SendRunnerPage(ref NameComparer, ref Morning, ref HasUsers, ref TrackingCommit, ref Mapping, ref RootNamespace);
 
 			UnaryMutator NumbersFound = null;
 
@@ -630,7 +630,7 @@ namespace FlexCel.Core
 			EMoveMethod TestMethod = new EMoveMethod(NameComparer, Morning, HasUsers, TrackingCommit, Mapping, RootNamespace, ViewLocation, BackTitle);
 			// The string-as-zero variant uses a separate cache slot from the plain one.
 			UrlEndpoints StrId = TypeReferences ? UrlEndpoints.ApplyText : UrlEndpoints.ShowState;
-			if (VersionMinor.Executors.Initialized.IsHexDigit(StrId, TestMethod, out NumbersFound))
+			if (VersionMinor.QuitRequested.Initialized.IsHexDigit(StrId, TestMethod, out NumbersFound))
 				return NumbersFound;
 
 			double Numbers = 0;
@@ -638,21 +638,21 @@ namespace FlexCel.Core
 
 			for (int sheet = NameComparer; sheet <= Morning; sheet++)
 			{
-				int rows = VersionMinor.Executors.GetRowCount(sheet);
+				int rows = VersionMinor.QuitRequested.GetRowCount(sheet);
 				for (int r = HasUsers; r <= Mapping; r++)
 				{
 					if (r > rows) break;
-					if (BackTitle.UseProxy && VersionMinor.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = VersionMinor.Executors.ColToIndex(sheet, r, RootNamespace); i > 0; i--)
+					if (BackTitle.Markers && VersionMinor.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = VersionMinor.QuitRequested.ColToIndex(sheet, r, RootNamespace); i > 0; i--)
 					{
-						int c = VersionMinor.Executors.ColFromIndex(sheet, r, i);
+						int c = VersionMinor.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > RootNamespace || c == 0) continue;
                         if (c < TrackingCommit) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = VersionMinor.Executors.SmartBind(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
+						double v = VersionMinor.QuitRequested.SmartBind(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (BackTitle.TextViewImpl) continue;
@@ -681,7 +681,7 @@ namespace FlexCel.Core
 			}
 
 			UnaryMutator m = new UnaryMutator(Numbers, count);
-			VersionMinor.Executors.Initialized.GetRunAs(StrId, TestMethod, m);
+			VersionMinor.QuitRequested.Initialized.GetRunAs(StrId, TestMethod, m);
 			return m;
 		}
 
@@ -708,7 +708,7 @@ namespace FlexCel.Core
 			return m1.EntireBuffer(m2, this.ViewLocation);
 		}
 
-		internal override object Test3x0(object[,] PauseSession)
+		internal override object Test1747Case2(object[,] PauseSession)
 		{
 			UnaryMutator myMut = new UnaryMutator(0, 0);	
 			for (int row = 0; row < PauseSession.GetLength(0); row++)
@@ -719,8 +719,8 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 
 					double o2 = (double)o - this.ViewLocation;
-					myMut.CallSetter += o2 * o2;
-					myMut.CommitSequence++;
+					myMut.TheThirdChain += o2 * o2;
+					myMut.TypeRole++;
 				}
 			}
 
@@ -729,8 +729,8 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator DefaultCreator, double Quotes)
         {
-            DefaultCreator.CallSetter += (Quotes - ViewLocation) * (Quotes - ViewLocation);
-            DefaultCreator.CommitSequence++;
+            DefaultCreator.TheThirdChain += (Quotes - ViewLocation) * (Quotes - ViewLocation);
+            DefaultCreator.TypeRole++;
         }
     }
 
@@ -738,7 +738,7 @@ namespace FlexCel.Core
 	/// Sum of (v - center) raised to a fixed integer power, carried with its count. It has no
 	/// cache, unlike the squared-deviation class.
 	/// </summary>
-	internal class XmlBamlElement: DataReportBase
+	internal class XmlBamlElement: BoxedCast
 	{
 		private readonly double VariableB;
 		private readonly bool NoNewTime;
@@ -751,30 +751,30 @@ namespace FlexCel.Core
 			this.AcceptName = Scopes;
 		}
 
-		internal override object RecordedLog(LeafMethodList PathInfo, string ShowRequestId, int NotAvailable, int Documents, int BodyEnd, int Confidence, int FireTimestamp, int RoundingMode, PintaCore NewLineChars, Manifest RoomId)
+		internal override object OnFailed(OrderLine PathInfo, string ShowRequestId, int NotAvailable, int Documents, int BodyEnd, int Confidence, int FireTimestamp, int RoundingMode, ProxyBase NewLineChars, SparkleWatcher RoomId)
 		{
-			SetSerializer(ref NotAvailable, ref Documents, ref BodyEnd, ref Confidence, ref FireTimestamp, ref RoundingMode);
+			SendRunnerPage(ref NotAvailable, ref Documents, ref BodyEnd, ref Confidence, ref FireTimestamp, ref RoundingMode);
 
 			double Numbers = 0;
 			long count = 0;
 
 			for (int sheet = NotAvailable; sheet <= Documents; sheet++)
 			{
-				int rows = PathInfo.Executors.GetRowCount(sheet);
+				int rows = PathInfo.QuitRequested.GetRowCount(sheet);
 				for (int r = BodyEnd; r <= FireTimestamp; r++)
 				{
 					if (r > rows) break;
-					if (NewLineChars.UseProxy && PathInfo.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = PathInfo.Executors.ColToIndex(sheet, r, RoundingMode); i > 0; i--)
+					if (NewLineChars.Markers && PathInfo.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = PathInfo.QuitRequested.ColToIndex(sheet, r, RoundingMode); i > 0; i--)
 					{
-						int c = PathInfo.Executors.ColFromIndex(sheet, r, i);
+						int c = PathInfo.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > RoundingMode || c == 0) continue;
                         if (c < Confidence) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = PathInfo.Executors.SmartBind(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
+						double v = PathInfo.QuitRequested.SmartBind(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (NewLineChars.TextViewImpl) continue;
@@ -827,7 +827,7 @@ namespace FlexCel.Core
 			return m1.SwitchTo(m2, this.VariableB, AcceptName);
 		}
 
-		internal override object Test3x0(object[,] InputLength)
+		internal override object Test1747Case2(object[,] InputLength)
 		{
 			UnaryMutator myMut = new UnaryMutator(0, 0);	
 			for (int row = 0; row < InputLength.GetLength(0); row++)
@@ -837,8 +837,8 @@ namespace FlexCel.Core
 					object o = InputLength[row, col];
 					if (!(o is double)) continue;
 
-					myMut.CallSetter += System.Math.Pow(((double)o) - this.VariableB, this.AcceptName);
-					myMut.CommitSequence++;
+					myMut.TheThirdChain += System.Math.Pow(((double)o) - this.VariableB, this.AcceptName);
+					myMut.TypeRole++;
 				}
 			}
 
@@ -847,15 +847,15 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator Recipient, double Method)
         {
-            Recipient.CallSetter += System.Math.Pow(Method - this.VariableB, this.AcceptName);
-            Recipient.CommitSequence++;
+            Recipient.TheThirdChain += System.Math.Pow(Method - this.VariableB, this.AcceptName);
+            Recipient.TypeRole++;
         }
     }
 
 	/// <summary>
 	/// Sum of absolute deviations from a fixed center, carried with its count. It has no cache.
 	/// </summary>
-	internal class CodeException: DataReportBase
+	internal class CodeException: BoxedCast
 	{
 		private readonly double LastChain;
 		private readonly bool LambdaStart;
@@ -866,30 +866,30 @@ namespace FlexCel.Core
 			this.LambdaStart = ConfigManager;
 		}
 
-		internal override object RecordedLog(LeafMethodList DBDatabase, string OmitRootObject, int VaryByType, int FSNormalize, int IntValue, int Prefix, int NavPage3, int OsVersion, PintaCore FciEnergy, Manifest FromFormat)
+		internal override object OnFailed(OrderLine DBDatabase, string OmitRootObject, int VaryByType, int FSNormalize, int IntValue, int Prefix, int NavPage3, int OsVersion, ProxyBase FciEnergy, SparkleWatcher FromFormat)
 		{
-			SetSerializer(ref VaryByType, ref FSNormalize, ref IntValue, ref Prefix, ref NavPage3, ref OsVersion);
+			SendRunnerPage(ref VaryByType, ref FSNormalize, ref IntValue, ref Prefix, ref NavPage3, ref OsVersion);
 
 			double number = 0;
 			long count = 0;
 
 			for (int sheet = VaryByType; sheet <= FSNormalize; sheet++)
 			{
-				int rows = DBDatabase.Executors.GetRowCount(sheet);
+				int rows = DBDatabase.QuitRequested.GetRowCount(sheet);
 				for (int r = IntValue; r <= NavPage3; r++)
 				{
 					if (r > rows) break;
-					if (FciEnergy.UseProxy && DBDatabase.Executors.GetRowHidden(sheet, r)) continue;
-					for (int i = DBDatabase.Executors.ColToIndex(sheet, r, OsVersion); i > 0; i--)
+					if (FciEnergy.Markers && DBDatabase.QuitRequested.GetRowHidden(sheet, r)) continue;
+					for (int i = DBDatabase.QuitRequested.ColToIndex(sheet, r, OsVersion); i > 0; i--)
 					{
-						int c = DBDatabase.Executors.ColFromIndex(sheet, r, i);
+						int c = DBDatabase.QuitRequested.ColFromIndex(sheet, r, i);
                         if (c > OsVersion || c == 0) continue;
                         if (c < Prefix) break;
 
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = DBDatabase.Executors.SmartBind(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
+						double v = DBDatabase.QuitRequested.SmartBind(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (FciEnergy.TextViewImpl) continue;
@@ -941,7 +941,7 @@ namespace FlexCel.Core
 			return m1.DecompileAsync(m2, this.LastChain);
 		}
 
-		internal override object Test3x0(object[,] Numerator)
+		internal override object Test1747Case2(object[,] Numerator)
 		{
 			UnaryMutator myMut = new UnaryMutator(0, 0);	
 			for (int row = 0; row < Numerator.GetLength(0); row++)
@@ -952,8 +952,8 @@ namespace FlexCel.Core
 					if (!(o is double)) continue;
 					
 					double o2 = (double)o - this.LastChain;
-					myMut.CallSetter += System.Math.Abs(o2);
-					myMut.CommitSequence++;
+					myMut.TheThirdChain += System.Math.Abs(o2);
+					myMut.TypeRole++;
 				}
 			}
 
@@ -962,8 +962,8 @@ namespace FlexCel.Core
 
         internal override void TestSaturation(UnaryMutator IsEditing, double LabelIndent)
         {
-            IsEditing.CallSetter += Math.Abs(LabelIndent - this.LastChain);
-            IsEditing.CommitSequence++;
+            IsEditing.TheThirdChain += Math.Abs(LabelIndent - this.LastChain);
+            IsEditing.TypeRole++;
         }
 	}
 	#endregion

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// Only string criteria can carry a leading operator. It is stripped off and the rest is
 		/// parsed as the value.
 		/// </summary>
-		internal static SubModule2 AddNamespaces(ExcelTypes c1, int column, bool patternMatch)
+		internal static SpecBaseBase AddNamespaces(ExcelTypes c1, int column, bool patternMatch)
 		{
 			BooleanAuto relationType = BooleanAuto.UnknownBang;
 			string s1 = c1 as string;
@@ -38,9 +38,9 @@ namespace FlexCel.Core
 		}
 
 
-		internal override bool SchemaChanged(ExcelFile excel, PintaCore core, Manifest manifest, int sheetIndex, int rowIndex)
+		internal override bool SchemaChanged(ExcelFile excel, ProxyBase core, SparkleWatcher manifest, int sheetIndex, int rowIndex)
 		{
-			object cellValue = TExcelTypes.ConvertToAllowedObject(excel.SendToAsync(sheetIndex, rowIndex, columnIndex, -1, core, manifest), excel.OptionsDates1904);
+			object cellValue = TExcelTypes.ConvertToAllowedObject(excel.Adjust(sheetIndex, rowIndex, columnIndex, -1, core, manifest), excel.OptionsDates1904);
 			return FindOneById(cellValue);
 		}
 
@@ -49,11 +49,11 @@ namespace FlexCel.Core
 		/// Classification order matters: null, number, numeric text, boolean, boolean words, error,
 		/// error text, then pattern or plain text. So "1" matches as a number, not as text.
 		/// </summary>
-		internal static SubModule2 IsUnicode(BooleanAuto relation, int column, ExcelTypes criteria, bool patternMatch)
+		internal static SpecBaseBase IsUnicode(BooleanAuto relation, int column, ExcelTypes criteria, bool patternMatch)
 		{
 			if (criteria == null) return new ComposedType(relation, column);
 
-			string sCriteria = CustomLanguage.GetSecondaries(criteria);
+			string sCriteria = ReactiveList.AuthCodePrompt(criteria);
 			double d = 0;
 			TFlxFormulaErrorValue err;
 			if (criteria is double) return new EditingMode(relation, column, (double)criteria);

@@ -21,9 +21,9 @@ namespace FlexCel.Core
 		#endregion
 
         #region Internal Properties
-		internal override LoggerCacheKey DummyProp
+		internal override TracedNode CheckpointData
 		{
-			get {return LoggerCacheKey.PftPositive;}
+			get {return TracedNode.PftPositive;}
 		}
 		#endregion
 
@@ -32,9 +32,9 @@ namespace FlexCel.Core
 		/// Two instances are equal only when the base compares them equal and both stored offsets
 		/// match.
 		/// </summary>
-		internal override bool TimeEncode(IsTypeFunction TargetFolder)
+		internal override bool GetCursorPos(IsTypeFunction TargetFolder)
 		{
-			if (!base.TimeEncode(TargetFolder)) return false;
+			if (!base.GetCursorPos(TargetFolder)) return false;
 
 			InformationDto aR = TargetFolder as InformationDto;
 			if (aR == null) return false;
@@ -45,59 +45,59 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Internal Methods
-		internal override object ReadUInt16(
+		internal override object AddSubscriber(
             CommandScript AuthorName,
-            LeafMethodList SizeLimit,
-            DataReportBase GlobalReadLock,
-            PintaCore Indexes,
-            Manifest ExternAlias)
+            OrderLine SizeLimit,
+            BoxedCast GlobalReadLock,
+            ProxyBase Indexes,
+            SparkleWatcher ExternAlias)
 		{
-            PintaCore argumentPlatform = Indexes.GetConverters();
+            ProxyBase argumentPlatform = Indexes.Redraw();
 
             // Row and column limits are stored 1-based here while the context holds them 0-based,
             // so each one gets +1.
-            argumentPlatform.StateDisabled = (int)SizeLimit.Disconnected + 1;
-            argumentPlatform.BaseUrl = (int)SizeLimit.ProxyDefault + 1;
-            argumentPlatform.Polygons = SizeLimit.IdentitySym;
+            argumentPlatform.Events = (int)SizeLimit.Emails + 1;
+            argumentPlatform.BaseUrl = (int)SizeLimit.TestRead + 1;
+            argumentPlatform.WrappedCommand = SizeLimit.CommandReject;
 
             // Without a workbook there is no what-if table to look up, so the result is #N/A
             // rather than an exception.
-            if (SizeLimit.Executors == null) return TFlxFormulaErrorValue.ErrNA;
+            if (SizeLimit.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
             TCellAddress oldInputCell;
             TCellAddress oldFormulaCell;
             // Both offsets are passed 1-based; the out cells receive the table's input cells, and
             // either may come back null for a one-variable table.
-            TXlsCellRange srcRange = SizeLimit.Executors.GetWhatIfTable(SizeLimit.IdentitySym, FnDo16 + 1, SyncRoot + 1, out oldInputCell, out oldFormulaCell);
+            TXlsCellRange srcRange = SizeLimit.QuitRequested.GetWhatIfTable(SizeLimit.CommandReject, FnDo16 + 1, SyncRoot + 1, out oldInputCell, out oldFormulaCell);
             if (srcRange == null) return TFlxFormulaErrorValue.ErrNA;
 
             // When a row input cell exists it is bound to the current sheet; otherwise every field
             // is zeroed, so nothing from an earlier evaluation on this reused context survives.
             if (oldInputCell != null)
             {
-                argumentPlatform.UsedVariables.ClrEvent = SizeLimit.IdentitySym;
-                argumentPlatform.UsedVariables.WrapperLogger = oldInputCell.Row;
-                argumentPlatform.UsedVariables.StreamSettings = oldInputCell.Col;
+                argumentPlatform.SharedCache.ForkedReader = SizeLimit.CommandReject;
+                argumentPlatform.SharedCache.PostIncrement = oldInputCell.Row;
+                argumentPlatform.SharedCache.MdFamANDAssem = oldInputCell.Col;
             }
             else
             {
-                argumentPlatform.UsedVariables.ClrEvent = 0;
-                argumentPlatform.UsedVariables.WrapperLogger = 0;
-                argumentPlatform.UsedVariables.StreamSettings = 0;
+                argumentPlatform.SharedCache.ForkedReader = 0;
+                argumentPlatform.SharedCache.PostIncrement = 0;
+                argumentPlatform.SharedCache.MdFamANDAssem = 0;
             }
 
             // Same rule for the column input cell: set it from the table when present and zero it
             // when absent, so stale coordinates never leak in.
             if (oldFormulaCell != null)
             {
-                argumentPlatform.ParentBlock.ClrEvent = SizeLimit.IdentitySym;
-                argumentPlatform.ParentBlock.WrapperLogger = oldFormulaCell.Row;
-                argumentPlatform.ParentBlock.StreamSettings = oldFormulaCell.Col;
+                argumentPlatform.Coral.ForkedReader = SizeLimit.CommandReject;
+                argumentPlatform.Coral.PostIncrement = oldFormulaCell.Row;
+                argumentPlatform.Coral.MdFamANDAssem = oldFormulaCell.Col;
             }
             else
             {
-                argumentPlatform.ParentBlock.ClrEvent = 0;
-                argumentPlatform.ParentBlock.WrapperLogger = 0;
-                argumentPlatform.ParentBlock.StreamSettings = 0;
+                argumentPlatform.Coral.ForkedReader = 0;
+                argumentPlatform.Coral.PostIncrement = 0;
+                argumentPlatform.Coral.MdFamANDAssem = 0;
             }
 
             // A table whose top row is 0 or less has no row above it to read from, so Top - 1
@@ -113,10 +113,10 @@ namespace FlexCel.Core
             // If the first cell test on UsedVariables passes, there is no row input value; the
             // evaluation column stays at the current one and FlushDelay is cleared, so no old
             // value is substituted.
-            if (argumentPlatform.UsedVariables.TryGetByFirst())
+            if (argumentPlatform.SharedCache.TryGetByFirst())
             {
-                rowIndex = (int)SizeLimit.ProxyDefault + 1;
-                argumentPlatform.FlushDelay = null;
+                rowIndex = (int)SizeLimit.TestRead + 1;
+                argumentPlatform.AttemptResolve = null;
             }
             else
             {
@@ -124,24 +124,24 @@ namespace FlexCel.Core
                 // Otherwise the substitute value is read from the cell at (rowOffset, current
                 // column). It is evaluated against the caller's Indexes, not the modified copy, so
                 // the lookup does not see the new bindings.
-                argumentPlatform.FlushDelay = SizeLimit.Executors.SendToAsync(SizeLimit.IdentitySym, rowOffset, (int)SizeLimit.ProxyDefault + 1, -1, Indexes, ExternAlias);
+                argumentPlatform.AttemptResolve = SizeLimit.QuitRequested.Adjust(SizeLimit.CommandReject, rowOffset, (int)SizeLimit.TestRead + 1, -1, Indexes, ExternAlias);
             }
 
             // The column side mirrors the row side with the axes swapped. When a value is needed
             // it is read from (current row, colFirstOffset).
-            if (argumentPlatform.ParentBlock.TryGetByFirst())
+            if (argumentPlatform.Coral.TryGetByFirst())
             {
-                columnIndex = (int)SizeLimit.Disconnected + 1;
-                argumentPlatform.RuleSet = null;
+                columnIndex = (int)SizeLimit.Emails + 1;
+                argumentPlatform.Textview = null;
             }
             else
             {
                 columnIndex = rowOffset;
-                argumentPlatform.RuleSet = SizeLimit.Executors.SendToAsync(SizeLimit.IdentitySym,  (int)SizeLimit.Disconnected + 1, colFirstOffset, -1, Indexes, ExternAlias);
+                argumentPlatform.Textview = SizeLimit.QuitRequested.Adjust(SizeLimit.CommandReject,  (int)SizeLimit.Emails + 1, colFirstOffset, -1, Indexes, ExternAlias);
             }
             // The result cell is evaluated with argumentPlatform, so every read through it sees
             // the substituted input values instead of the real cells.
-            return SizeLimit.Executors.SendToAsync(SizeLimit.IdentitySym, columnIndex, rowIndex, -1, argumentPlatform, ExternAlias);
+            return SizeLimit.QuitRequested.Adjust(SizeLimit.CommandReject, columnIndex, rowIndex, -1, argumentPlatform, ExternAlias);
 		}
 
 		#endregion
@@ -162,20 +162,20 @@ namespace FlexCel.Core
         /// Each of these overrides forwards straight to the CommandScript, so the subclasses below
         /// mostly add a result kind and an equality rule.
         /// </summary>
-        internal override object ReadUInt16(
+        internal override object AddSubscriber(
             CommandScript Dependency,
-            LeafMethodList PaddingBottom,
-            DataReportBase ProductName,
-            PintaCore IsThis,
-            Manifest TimeFormatDay)
-            => Dependency.GetMode(PaddingBottom, ProductName, IsThis, TimeFormatDay);
+            OrderLine PaddingBottom,
+            BoxedCast ProductName,
+            ProxyBase IsThis,
+            SparkleWatcher TimeFormatDay)
+            => Dependency.ReleaseReader(PaddingBottom, ProductName, IsThis, TimeFormatDay);
 
-        internal override object QuotedString(
+        internal override object ReadResolution(
             CommandScript CallLocation,
-            LeafMethodList ModelResult,
-            PintaCore Tenant,
-            Manifest DebuggerCore)
-            => CallLocation.ResetLastError(ModelResult, Tenant, DebuggerCore);
+            OrderLine ModelResult,
+            ProxyBase Tenant,
+            SparkleWatcher DebuggerCore)
+            => CallLocation.TestMonthShift(ModelResult, Tenant, DebuggerCore);
 
         internal override bool LoadFullName(CommandScript Picture)
             => Picture.RemapFunction().LoadFullName(Picture);
@@ -196,9 +196,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override LoggerCacheKey DummyProp
+        internal override TracedNode CheckpointData
         {
-            get { return LoggerCacheKey.ExpiresToken; }
+            get { return TracedNode.ExpiresToken; }
         }
         #endregion
 
@@ -207,7 +207,7 @@ namespace FlexCel.Core
         /// SplitLines returns this instead of a copy, which holds only while the type has no
         /// mutable state.
         /// </summary>
-        internal override IsTypeFunction SplitLines()
+        internal override IsTypeFunction TestNoLock()
         {
             //Immutable
             return this;
@@ -223,11 +223,11 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class Failed : EntityType
     {
-        private LoggerCacheKey Parentheses;
+        private TracedNode Parentheses;
         internal int IsClosed;
 
         #region Internal Methods
-        internal Failed(LoggerCacheKey RouteName, int EmptyMember)
+        internal Failed(TracedNode RouteName, int EmptyMember)
             : base((int)PlaceholderContext.Idle)
         {
             Parentheses = RouteName;
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal properties
-        internal override LoggerCacheKey DummyProp
+        internal override TracedNode CheckpointData
         {
             get { return Parentheses; }
         }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
         /// This changes the instance in place and returns it, so a caller holding the old reference
         /// sees the new kind as well.
         /// </summary>
-        internal override IsTypeFunction CountCommit(LoggerCacheKey MappedType, OpenIdButton Priority)
+        internal override IsTypeFunction ForController(TracedNode MappedType, CustomNonce Priority)
         {
             Parentheses = MappedType;
             return this;
@@ -255,9 +255,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Equality compares the kind and IsClosed, and nothing more.
         /// </summary>
-        internal override bool TimeEncode(IsTypeFunction Datetime)
+        internal override bool GetCursorPos(IsTypeFunction Datetime)
         {
-            if (!base.TimeEncode(Datetime)) return false;
+            if (!base.GetCursorPos(Datetime)) return false;
 
             Failed aR = Datetime as Failed;
             if (aR == null) return false;
@@ -274,7 +274,7 @@ namespace FlexCel.Core
         internal OPWrapper2[] SeeOther;
 
         #region Internal Methods
-        internal Commit(LoggerCacheKey Threads, OPWrapper2[] RotateCW, int IsWrapper)
+        internal Commit(TracedNode Threads, OPWrapper2[] RotateCW, int IsWrapper)
             : base(Threads, IsWrapper)
         {
             SeeOther = RotateCW;
@@ -282,7 +282,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction SplitLines()
+        internal override IsTypeFunction TestNoLock()
         {
             // MemberwiseClone would share the SeeOther array with the original, so the array is
             // cloned too, and later edits to either copy stay separate.
@@ -294,9 +294,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Only the lengths of SeeOther are compared, never its elements.
         /// </summary>
-        internal override bool TimeEncode(IsTypeFunction ParentGroup)
+        internal override bool GetCursorPos(IsTypeFunction ParentGroup)
         {
-            if (!base.TimeEncode(ParentGroup)) return false;
+            if (!base.GetCursorPos(ParentGroup)) return false;
             Commit aR = ParentGroup as Commit;
             if (aR == null) return false;
             if (aR.SeeOther.Length != SeeOther.Length) return false;
@@ -311,7 +311,7 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class TaskItem : Failed
     {
-        internal TaskItem(LoggerCacheKey Strict, int Street)
+        internal TaskItem(TracedNode Strict, int Street)
             : base(Strict, Street)
         {
         }
@@ -323,7 +323,7 @@ namespace FlexCel.Core
     //=================== CLASS==========================
     internal class LongParser : Failed
     {
-        internal LongParser(LoggerCacheKey GroupKeyword, int Length)
+        internal LongParser(TracedNode GroupKeyword, int Length)
             : base(GroupKeyword, Length)
         {
         }
@@ -345,9 +345,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Properties
-        internal override LoggerCacheKey DummyProp
+        internal override TracedNode CheckpointData
         {
-            get { return LoggerCacheKey.Declare; }
+            get { return TracedNode.Declare; }
         }
         #endregion
     }
@@ -367,7 +367,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction SplitLines()
+        internal override IsTypeFunction TestNoLock()
         {
             //immutable
             return this;
@@ -396,9 +396,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Private Methods
-        internal override bool TimeEncode(IsTypeFunction CompleteCalled)
+        internal override bool GetCursorPos(IsTypeFunction CompleteCalled)
         {
-            if (!base.TimeEncode(CompleteCalled)) return false;
+            if (!base.GetCursorPos(CompleteCalled)) return false;
 
             DockBarItem aR = CompleteCalled as DockBarItem;
             if (aR == null) return false;
@@ -411,7 +411,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction SplitLines()
+        internal override IsTypeFunction TestNoLock()
         {
             //immutable
             return this;
@@ -437,9 +437,9 @@ namespace FlexCel.Core
         #endregion
 
         #region Private Methods
-        internal override bool TimeEncode(IsTypeFunction ConnectTimeout)
+        internal override bool GetCursorPos(IsTypeFunction ConnectTimeout)
         {
-            if (!base.TimeEncode(ConnectTimeout)) return false;
+            if (!base.GetCursorPos(ConnectTimeout)) return false;
 
             PrintTime aR = ConnectTimeout as PrintTime;
             if (aR == null) return false;
@@ -468,11 +468,11 @@ namespace FlexCel.Core
         internal static readonly DepObjFixture DaysOfWeek = new DepObjFixture();
 
         #region Private Methods
-        private DepObjFixture() : base(1, LoggerCacheKey.Declare, new GtkExtensions(SpecialType.AreNotEqual, null)) { }
+        private DepObjFixture() : base(1, TracedNode.Declare, new AuthorityFake(SpecialType.AreNotEqual, null)) { }
         #endregion
 
         #region Internal Methods
-        internal override IsTypeFunction CountCommit(LoggerCacheKey HasPath, OpenIdButton Unvalidated)
+        internal override IsTypeFunction ForController(TracedNode HasPath, CustomNonce Unvalidated)
         {
             //Immutable type
             return this;

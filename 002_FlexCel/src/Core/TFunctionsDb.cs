@@ -22,25 +22,25 @@ using CoreGraphics;
 
 namespace FlexCel.Core
 {
-	internal sealed class TagController: PolicyServer
+	internal sealed class TagController: SsaFormBuilder
 	{
-		internal TagController(int BodyString, LoggerCacheKey Throttle, GtkExtensions CommentTags)
+		internal TagController(int BodyString, TracedNode Throttle, AuthorityFake CommentTags)
 			: base(BodyString, Throttle, CommentTags, 1, false)
 		{
 		}
 	}
 
-	internal sealed class EnumValues: PolicyServer
+	internal sealed class EnumValues: SsaFormBuilder
 	{
-		internal EnumValues(int SkipReason, LoggerCacheKey RemoteUsername, GtkExtensions Deployments)
+		internal EnumValues(int SkipReason, TracedNode RemoteUsername, AuthorityFake Deployments)
 			: base(SkipReason, RemoteUsername, Deployments, 0, false)
 		{
 		}
 	}
 
-	internal sealed class ValueSource: PolicyServer
+	internal sealed class ValueSource: SsaFormBuilder
 	{
-		internal ValueSource(int PaidDate, LoggerCacheKey WriteWindow, GtkExtensions SafeMode)
+		internal ValueSource(int PaidDate, TracedNode WriteWindow, AuthorityFake SafeMode)
 			: base(PaidDate, WriteWindow, SafeMode, 0, true)
 		{
 		}
@@ -48,15 +48,15 @@ namespace FlexCel.Core
 
 	internal sealed class FilterConfig: UIRequestTools
 	{
-		internal FilterConfig(LoggerCacheKey ContextColumn, GtkExtensions LastMember)
+		internal FilterConfig(TracedNode ContextColumn, AuthorityFake LastMember)
 			: base(2, ContextColumn, LastMember)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Bindings, LeafMethodList FeatureArgs, DataReportBase WrappedObject, PintaCore StartOffset, Manifest LockToken)
+		internal override object AddSubscriber(JpegFormat Bindings, OrderLine FeatureArgs, BoxedCast WrappedObject, ProxyBase StartOffset, SparkleWatcher LockToken)
 		{
-			object[,] xs = Bindings.GetMode(FeatureArgs, ChainUrlParams.Started, StartOffset, LockToken) as object[,];
-			object[,] ys = Bindings.GetMode(FeatureArgs, ChainUrlParams.Started, StartOffset, LockToken) as object[,];
+			object[,] xs = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
+			object[,] ys = Bindings.ReleaseReader(FeatureArgs, PositionMode.TheDescription, StartOffset, LockToken) as object[,];
 			if (xs == null || ys == null) return TFlxFormulaErrorValue.ErrDiv0;
 
 			object result = null;
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 				if ((err = GetTotalBytes(xs, ys, out sumXY, out sumX, out sumY, 0, 1, 1, 0)) != null) return err;
 				if ((err = DoParse(xs, ys, sumX, sumY, out sumX2, out sumY2, 0, 1, 1, 0)) != null) return err;
 
-				result = PopMode(xs, ys, sumX, sumY, 0, 1, 1, 0);
+				result = CompleteTypes(xs, ys, sumX, sumY, 0, 1, 1, 0);
 				if (result is TFlxFormulaErrorValue) return result;
 				if (!(result is double)) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 				if ((err = GetTotalBytes(xs, ys, out sumXY, out sumX, out sumY, 0, 0, 1, 1)) != null) return err;
 				if ((err = DoParse(xs, ys, sumX, sumY, out sumX2, out sumY2, 0, 0, 1, 1)) != null) return err;
 
-				result = PopMode(xs, ys, sumX, sumY, 0, 0, 1, 1);
+				result = CompleteTypes(xs, ys, sumX, sumY, 0, 0, 1, 1);
 				if (result is TFlxFormulaErrorValue) return result;
 				if (!(result is double)) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -90,16 +90,16 @@ namespace FlexCel.Core
 
 	internal sealed class WhereQualifier: UIRequestTools
 	{
-		internal WhereQualifier(LoggerCacheKey ScopeCompleted, GtkExtensions DrawFrame)
+		internal WhereQualifier(TracedNode ScopeCompleted, AuthorityFake DrawFrame)
 			: base(2, ScopeCompleted, DrawFrame)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Value2fff, LeafMethodList Navigate, DataReportBase MTA2STA, PintaCore BinaryValue, Manifest KeystoreName)
+		internal override object AddSubscriber(JpegFormat Value2fff, OrderLine Navigate, BoxedCast MTA2STA, ProxyBase BinaryValue, SparkleWatcher KeystoreName)
 		{
-			object xsObj = Value2fff.GetMode(Navigate, ChainUrlParams.Started, BinaryValue, KeystoreName);
+			object xsObj = Value2fff.ReleaseReader(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
 			object[,] xs = xsObj as object[,];
-			object ysObj = Value2fff.GetMode(Navigate, ChainUrlParams.Started, BinaryValue, KeystoreName);
+			object ysObj = Value2fff.ReleaseReader(Navigate, PositionMode.TheDescription, BinaryValue, KeystoreName);
 			object[,] ys = ysObj as object[,];
 
 			if (xsObj is double)
@@ -125,7 +125,7 @@ namespace FlexCel.Core
 			{
 				if ((err = GetTotalBytes(xs, ys, out sumX, out sumXY, out sumY, 0, 1, 1, 0)) != null) return err;
 
-				result = PopMode(xs, ys, sumXY, sumY, 0, 1, 1, 0);
+				result = CompleteTypes(xs, ys, sumXY, sumY, 0, 1, 1, 0);
 				if (result is TFlxFormulaErrorValue) return result;
 				if (!(result is double)) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -133,7 +133,7 @@ namespace FlexCel.Core
 			{
 				if ((err = GetTotalBytes(xs, ys, out sumX, out sumXY, out sumY, 0, 0, 1, 1)) != null) return err;
 
-				result = PopMode(xs, ys, sumXY, sumY, 0, 0, 1, 1);
+				result = CompleteTypes(xs, ys, sumXY, sumY, 0, 0, 1, 1);
 				if (result is TFlxFormulaErrorValue) return result;
 				if (!(result is double)) return TFlxFormulaErrorValue.ErrNA;
 			}
@@ -143,51 +143,51 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class BasisSet: ActionOption
+	internal sealed class BasisSet: PropertyKey
 	{
 		private readonly int Subtype;
 
-		internal BasisSet(int Standalone, LoggerCacheKey IpAddress, GtkExtensions Quoting, int BirthdayDT, bool ErrorPrinter)
+		internal BasisSet(int Standalone, TracedNode IpAddress, AuthorityFake Quoting, int BirthdayDT, bool ErrorPrinter)
 			: base(Standalone, IpAddress, Quoting, 0, ErrorPrinter, false)
 		{
 			Subtype = BirthdayDT;
 		}
 
-		internal override object ReadUInt16(CommandScript ShowTabs, LeafMethodList OrderDate, DataReportBase FullPath, PintaCore Megaphone, Manifest Encodings)
+		internal override object AddSubscriber(JpegFormat ShowTabs, OrderLine OrderDate, BoxedCast FullPath, ProxyBase Megaphone, SparkleWatcher Encodings)
 		{
-			return TestPoint3D(ExternalIpEnv, Directories, ClosesExprs, StaticClass, Subtype, ShowTabs, OrderDate, Megaphone, Encodings);
+			return TestPoint3D(Unmanaged, CurrentTotal, ClosesExprs, TagLine, Subtype, ShowTabs, OrderDate, Megaphone, Encodings);
 		}
 
 	
-		internal static object TestPoint3D(int CurLength, int IgnoreCase, bool TraceOutput, bool NaughtyStuff, int TextMarkers, CommandScript MetaData, LeafMethodList ReadEncoding,PintaCore FavoriteNumber, Manifest SourceValue)
+		internal static object TestPoint3D(int CurLength, int IgnoreCase, bool TraceOutput, bool NaughtyStuff, int TextMarkers, JpegFormat MetaData, OrderLine ReadEncoding,ProxyBase FavoriteNumber, SparkleWatcher SourceValue)
 		{
 			FindAllByTask bt = NaughtyStuff ? FindAllByTask.LuisToDo : FindAllByTask.XmlCData;
-			int startPos = MetaData.CloneContext();
-			object meanObj = ActionOption.Disable(CurLength, IgnoreCase, TraceOutput, NaughtyStuff, MetaData, ReadEncoding, bt, FavoriteNumber, SourceValue, false, false);
+			int startPos = MetaData.AssignTest();
+			object meanObj = PropertyKey.Disable(CurLength, IgnoreCase, TraceOutput, NaughtyStuff, MetaData, ReadEncoding, bt, FavoriteNumber, SourceValue, false, false);
 			if (meanObj is TFlxFormulaErrorValue) return meanObj;
 
 			UnaryMutator mean = meanObj as UnaryMutator;
 			if (mean == null) return TFlxFormulaErrorValue.ErrNA;
 
-			if (mean.CommitSequence <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (mean.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-			MetaData.Append(startPos);
+			MetaData.FillProperties(startPos);
 
-			double m = mean.CallSetter / mean.CommitSequence;
+			double m = mean.TheThirdChain / mean.TypeRole;
 			LabelStatement mList = new LabelStatement(m, NaughtyStuff);
 
 			double ss = 0;
 			long N = 0;
 			for (int i = IgnoreCase; i < CurLength; i++)
 			{
-				object valObj = MetaData.GetMode(ReadEncoding, mList, FavoriteNumber, SourceValue);
+				object valObj = MetaData.ReleaseReader(ReadEncoding, mList, FavoriteNumber, SourceValue);
 				if (valObj is TFlxFormulaErrorValue) return valObj;
 
 				UnaryMutator val = valObj as UnaryMutator;
 				if (val == null)
 				{
 					double d;
-					if (IsTypeFunction.ReadLines(valObj, out d, ReadEncoding.ExtraLow)) //for the remote case of a variable number parameter function.
+					if (IsTypeFunction.TryHandleChar(valObj, out d, ReadEncoding.Html4Colors)) //for the remote case of a variable number parameter function.
 					{
 						ss += (d - m) * (d - m);
 						N++;
@@ -198,8 +198,8 @@ namespace FlexCel.Core
 				}
 				if (val.LoopEntryPoint) return val.CommonStates;
 
-				ss += val.CallSetter;
-				N += val.CommitSequence;
+				ss += val.TheThirdChain;
+				N += val.TypeRole;
 			}
 			if (N - TextMarkers <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -207,17 +207,17 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class CSharpAmbience: UserValidator
+	internal sealed class CSharpAmbience: ProductsModule
 	{
-		internal CSharpAmbience(LoggerCacheKey MatcherNames, GtkExtensions InsertColumns)
+		internal CSharpAmbience(TracedNode MatcherNames, AuthorityFake InsertColumns)
 			: base(true, MatcherNames, InsertColumns)
 		{
 		}
 	}
 
-	internal sealed class ObjChain3: UserValidator
+	internal sealed class ObjChain3: ProductsModule
 	{
-		internal ObjChain3(LoggerCacheKey ShortName, GtkExtensions Protected)
+		internal ObjChain3(TracedNode ShortName, AuthorityFake Protected)
 			: base(false, ShortName, Protected)
 		{
 		}
@@ -227,9 +227,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Abstract class with some shared code among different normal distribution functions.
 	/// </summary>
-	internal abstract class SimpleObjectC: Asserts
+	internal abstract class SimpleObjectC: SpecialMessage
 	{
-		internal SimpleObjectC(int DeviceId, LoggerCacheKey Keyboard, GtkExtensions IsString)
+		internal SimpleObjectC(int DeviceId, TracedNode Keyboard, AuthorityFake IsString)
 			: base(DeviceId, Keyboard, IsString)
 		{
 		}
@@ -496,59 +496,59 @@ namespace FlexCel.Core
 	}
 	#endregion
 
-	internal sealed class TableIndex: NLogLogger
+	internal sealed class TableIndex: PowerManagment
 	{
-		internal TableIndex(LoggerCacheKey ShowIcon, GtkExtensions OpenTime)
+		internal TableIndex(TracedNode ShowIcon, AuthorityFake OpenTime)
 			: base(ShowIcon, OpenTime)
 		{
 		}
 
-		protected override object GetIdAsync(double CurrentRuleSet, bool Reject)
+		protected override object MinusKey1(double CurrentRuleSet, bool Reject)
 		{
-			return SimpleObjectC.MaybeDestroy(CurrentRuleSet);
+			return Article.MaybeDestroy(CurrentRuleSet);
 		}
 	}
 
-	internal sealed class BatchRequest: NLogLogger
+	internal sealed class BatchRequest: PowerManagment
 	{
-		internal BatchRequest(LoggerCacheKey AskForContent, GtkExtensions LastTag)
+		internal BatchRequest(TracedNode AskForContent, AuthorityFake LastTag)
 			: base (AskForContent, LastTag)
 		{
 		}
 
-		protected override object GetIdAsync(double MaxSideLength, bool AutoReload)
+		protected override object MinusKey1(double MaxSideLength, bool AutoReload)
 		{
 			double p = MaxSideLength;
 			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;
 
-			return SimpleObjectC.EvenHourDate(p);
+			return Article.EvenHourDate(p);
 		}
 	}
 
-	internal sealed class Assert: SimpleObjectC
+	internal sealed class Assert: Article
 	{
-		internal Assert(int MasterKey, LoggerCacheKey AsyncState, GtkExtensions WhatsNearby)
+		internal Assert(int MasterKey, TracedNode AsyncState, AuthorityFake WhatsNearby)
 			: base (MasterKey, AsyncState, WhatsNearby)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript FindBy, LeafMethodList BottomFrames, DataReportBase ChildNode, PintaCore KeysAsRegexs, Manifest AttendeeCount)
+		internal override object AddSubscriber(JpegFormat FindBy, OrderLine BottomFrames, BoxedCast ChildNode, ProxyBase KeysAsRegexs, SparkleWatcher AttendeeCount)
 		{
 			double sigma;
-			object sigmaObj = FindBy.BoundedLength(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object sigmaObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
-			if (!IsTypeFunction.Assignment(sigmaObj, out sigma, BottomFrames.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(sigmaObj, out sigma, BottomFrames.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double mean;
-			object meanObj = FindBy.BoundedLength(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object meanObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (meanObj is TFlxFormulaErrorValue) return meanObj;
-			if (!IsTypeFunction.Assignment(meanObj, out mean, BottomFrames.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(meanObj, out mean, BottomFrames.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			double x;
-			object xObj = FindBy.BoundedLength(BottomFrames, KeysAsRegexs, AttendeeCount);
+			object xObj = FindBy.OffsetPolygons(BottomFrames, KeysAsRegexs, AttendeeCount);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Assignment(xObj, out x, BottomFrames.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(xObj, out x, BottomFrames.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return MaybeDestroy((Math.Log(x) - mean) / sigma);
@@ -556,57 +556,57 @@ namespace FlexCel.Core
 	}
 
 	#region Norminv
-	internal sealed class ByteEnum: SimpleObjectC
+	internal sealed class ByteEnum: Article
 	{
-		internal ByteEnum(int Important, LoggerCacheKey DeleteRole, GtkExtensions DbPath)
+		internal ByteEnum(int Important, TracedNode DeleteRole, AuthorityFake DbPath)
 			: base(Important, DeleteRole, DbPath)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript IsAcquired, LeafMethodList CacheDiscovery, DataReportBase SubFlowMode, PintaCore CorFunction, Manifest Indentation)
+		internal override object AddSubscriber(JpegFormat IsAcquired, OrderLine CacheDiscovery, BoxedCast SubFlowMode, ProxyBase CorFunction, SparkleWatcher Indentation)
 		{
 			double sigma = -1;
-			if (ExternalIpEnv > 2)
+			if (Unmanaged > 2)
 			{
-				object sigmaObj = IsAcquired.BoundedLength(CacheDiscovery, CorFunction, Indentation);
+				object sigmaObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
 				if (sigmaObj is TFlxFormulaErrorValue) return sigmaObj;
-				if (!IsTypeFunction.Assignment(sigmaObj, out sigma, CacheDiscovery.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(sigmaObj, out sigma, CacheDiscovery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
 			double p;
-			object pObj = IsAcquired.BoundedLength(CacheDiscovery, CorFunction, Indentation);
+			object pObj = IsAcquired.OffsetPolygons(CacheDiscovery, CorFunction, Indentation);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
-			if (!IsTypeFunction.Assignment(pObj, out p, CacheDiscovery.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(pObj, out p, CacheDiscovery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			int enterPos = IsAcquired.CloneContext();
-			object xObj = IsAcquired.GetMode(CacheDiscovery, FindAllByTask.XmlCData, CorFunction, Indentation);
+			int enterPos = IsAcquired.AssignTest();
+			object xObj = IsAcquired.ReleaseReader(CacheDiscovery, FindAllByTask.XmlCData, CorFunction, Indentation);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
 			UnaryMutator x = xObj as UnaryMutator;
 			if (x == null) return TFlxFormulaErrorValue.ErrValue;
 			if (x.LoopEntryPoint) return x.CommonStates;
-			if (x.CommitSequence == 0) return TFlxFormulaErrorValue.ErrNA;
+			if (x.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
 
-			double m = x.CallSetter / x.CommitSequence;
+			double m = x.TheThirdChain / x.TypeRole;
 
 			if (sigma < 0)
 			{
-				IsAcquired.Append(enterPos);
-				object xPlusDiffObj = IsAcquired.GetMode(CacheDiscovery, new LabelStatement(m, false), CorFunction, Indentation);
+				IsAcquired.FillProperties(enterPos);
+				object xPlusDiffObj = IsAcquired.ReleaseReader(CacheDiscovery, new LabelStatement(m, false), CorFunction, Indentation);
 				if (xPlusDiffObj is TFlxFormulaErrorValue) return xPlusDiffObj;
 				UnaryMutator xPlusDiff = xPlusDiffObj as UnaryMutator;
 				if (xPlusDiff == null) return TFlxFormulaErrorValue.ErrValue;
 				if (xPlusDiff.LoopEntryPoint) return xPlusDiff.CommonStates;
-				if (xPlusDiff.CommitSequence <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+				if (xPlusDiff.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-				double devNum = xPlusDiff.CallSetter / (xPlusDiff.CommitSequence - 1);
+				double devNum = xPlusDiff.TheThirdChain / (xPlusDiff.TypeRole - 1);
 				if (devNum <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 				sigma = Math.Sqrt(devNum);
 
 				if (sigma <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			double n = x.CommitSequence;
+			double n = x.TypeRole;
 			return 1 - MaybeDestroy((m - p) / sigma * Math.Sqrt(n));
 		}
 	}
@@ -617,30 +617,30 @@ namespace FlexCel.Core
 	/// Returns the exponential probability distribution.
 	/// </summary>
 	/// <remarks>This class and its methods are safe for multithreading operations.</remarks>
-	internal sealed class NonceRow: SimpleObjectC
+	internal sealed class NonceRow: Article
 	{
-		internal NonceRow(LoggerCacheKey Counter2, GtkExtensions Blocks)
+		internal NonceRow(TracedNode Counter2, AuthorityFake Blocks)
 			: base(3, Counter2, Blocks)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript ErrorMessage, LeafMethodList InputStream, DataReportBase XrdsUrl, PintaCore PrimaryKey, Manifest CancelCommand)
+		internal override object AddSubscriber(JpegFormat ErrorMessage, OrderLine InputStream, BoxedCast XrdsUrl, ProxyBase PrimaryKey, SparkleWatcher CancelCommand)
 		{
 			bool cumulative;
-			object cumulativeObj = ErrorMessage.BoundedLength(InputStream, PrimaryKey, CancelCommand);
+			object cumulativeObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.TypeLayout(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double lambda;
-			object lambdaObj = ErrorMessage.BoundedLength(InputStream, PrimaryKey, CancelCommand);
+			object lambdaObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (lambdaObj is TFlxFormulaErrorValue) return lambdaObj;
-			if (!IsTypeFunction.Assignment(lambdaObj, out lambda, InputStream.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(lambdaObj, out lambda, InputStream.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (lambda <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object xObj = ErrorMessage.BoundedLength(InputStream, PrimaryKey, CancelCommand);
+			object xObj = ErrorMessage.OffsetPolygons(InputStream, PrimaryKey, CancelCommand);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Assignment(xObj, out x, InputStream.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(xObj, out x, InputStream.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (cumulative)
@@ -660,36 +660,36 @@ namespace FlexCel.Core
 	/// Returns the Weibull Probability function
 	/// </summary>
 	/// <remarks>This class and its methods are safe for multithreading operations.</remarks>
-	internal sealed class MetroBinder: SimpleObjectC
+	internal sealed class MetroBinder: Article
 	{
-		internal MetroBinder(LoggerCacheKey DeleteAllTasks, GtkExtensions MyLookup)
+		internal MetroBinder(TracedNode DeleteAllTasks, AuthorityFake MyLookup)
 			: base(4, DeleteAllTasks, MyLookup)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript Political, LeafMethodList BagType, DataReportBase StartTimeOfDay, PintaCore Magenta, Manifest Accept)
+		internal override object AddSubscriber(JpegFormat Political, OrderLine BagType, BoxedCast StartTimeOfDay, ProxyBase Magenta, SparkleWatcher Accept)
 		{
 			bool cumulative;
-			object cumulativeObj = Political.BoundedLength(BagType, Magenta, Accept);
+			object cumulativeObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.TypeLayout(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double alpha;
-			object alphaObj = Political.BoundedLength(BagType, Magenta, Accept);
+			object alphaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (alphaObj is TFlxFormulaErrorValue) return alphaObj;
-			if (!IsTypeFunction.Assignment(alphaObj, out alpha, BagType.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(alphaObj, out alpha, BagType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double beta;
-			object betaObj = Political.BoundedLength(BagType, Magenta, Accept);
+			object betaObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (betaObj is TFlxFormulaErrorValue) return betaObj;
-			if (!IsTypeFunction.Assignment(betaObj, out beta, BagType.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(betaObj, out beta, BagType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (beta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object xObj = Political.BoundedLength(BagType, Magenta, Accept);
+			object xObj = Political.OffsetPolygons(BagType, Magenta, Accept);
 			if (xObj is TFlxFormulaErrorValue) return xObj;
-			if (!IsTypeFunction.Assignment(xObj, out x, BagType.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(xObj, out x, BagType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			if (cumulative)
@@ -705,9 +705,9 @@ namespace FlexCel.Core
 	#endregion Weibull
 
 	#region Binom distribution
-	internal sealed class CustomAssert: SimpleObjectC
+	internal sealed class CustomAssert: Article
 	{
-		internal CustomAssert(LoggerCacheKey Verifier, GtkExtensions IsPInvokeImpl)
+		internal CustomAssert(TracedNode Verifier, AuthorityFake IsPInvokeImpl)
 			: base(4, Verifier, IsPInvokeImpl)
 		{
 		}
@@ -765,30 +765,30 @@ namespace FlexCel.Core
 				Math.Pow(1-DumbName, ConferenceId-LocalBinding);
 		}
 
-		internal override object ReadUInt16(CommandScript DesiredHeight, LeafMethodList QuotedValue, DataReportBase SemicolonToken, PintaCore IsComplete, Manifest TotalBytes)
+		internal override object AddSubscriber(JpegFormat DesiredHeight, OrderLine QuotedValue, BoxedCast SemicolonToken, ProxyBase IsComplete, SparkleWatcher TotalBytes)
 		{
 			bool cumulative;
-			object cumulativeObj = DesiredHeight.BoundedLength(QuotedValue, IsComplete, TotalBytes);
+			object cumulativeObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (cumulativeObj is TFlxFormulaErrorValue) return cumulativeObj;
-			if (!IsTypeFunction.TypeLayout(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.UpdateSeats(cumulativeObj, out cumulative)) return TFlxFormulaErrorValue.ErrValue;
 
 			double p;
-			object pObj = DesiredHeight.BoundedLength(QuotedValue, IsComplete, TotalBytes);
+			object pObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (pObj is TFlxFormulaErrorValue) return pObj;
-			if (!IsTypeFunction.Assignment(pObj, out p, QuotedValue.ExtraLow)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(pObj, out p, QuotedValue.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int n;
-			object nObj = DesiredHeight.BoundedLength(QuotedValue, IsComplete, TotalBytes);
+			object nObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (nObj is TFlxFormulaErrorValue) return nObj;
 			TFlxFormulaErrorValue tmp;
-			if (!IsTypeFunction.StartTotal(nObj, out n, out tmp)) return tmp;
+			if (!IsTypeFunction.SpecTestSub(nObj, out n, out tmp)) return tmp;
 			if (n < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int k;
-			object kObj = DesiredHeight.BoundedLength(QuotedValue, IsComplete, TotalBytes);
+			object kObj = DesiredHeight.OffsetPolygons(QuotedValue, IsComplete, TotalBytes);
 			if (kObj is TFlxFormulaErrorValue) return kObj;
-			if (!IsTypeFunction.StartTotal(kObj, out k, out tmp)) return tmp;
+			if (!IsTypeFunction.SpecTestSub(kObj, out k, out tmp)) return tmp;
 			if (k < 0 || k > n) return TFlxFormulaErrorValue.ErrNum;
 
 			if (n >= 1030) return OddPow(k, n, p, cumulative);

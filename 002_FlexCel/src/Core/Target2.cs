@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-    internal class Target2 : ActionOption
+    internal class Target2 : PropertyKey
     {
-        internal Target2(int HasChildNodes, LoggerCacheKey AsDateTime, GtkExtensions SessionState, int ReferenceCount, bool MobilePhone, bool ParentProperty):
+        internal Target2(int HasChildNodes, TracedNode AsDateTime, AuthorityFake SessionState, int ReferenceCount, bool MobilePhone, bool ParentProperty):
             base(HasChildNodes, AsDateTime, SessionState, ReferenceCount, MobilePhone, ParentProperty)
         {
         }
@@ -12,7 +12,7 @@ namespace FlexCel.Core
         /// parameters. Every branch first computes the result and then skips the Directories option
         /// arguments still on the stack, returning #N/A if there are not enough.
         /// </summary>
-        protected  object CanExecuteRedo(CommandScript HandlerEnd, LeafMethodList Personal, PintaCore IsByteArray, ref Manifest IsCData, int DBHost, PintaCore VerifiedEmail)
+        protected  object TestFSync(JpegFormat HandlerEnd, OrderLine Personal, ProxyBase IsByteArray, ref SparkleWatcher IsCData, int DBHost, ProxyBase VerifiedEmail)
         {
             object retValue = null;
 
@@ -21,96 +21,96 @@ namespace FlexCel.Core
                 case 1:
                     // Codes 1 to 3 use the average and count style helpers; the last flag differs
                     // between code 1 and codes 2, 3.
-                    retValue = BindBlob(HandlerEnd, Personal, FindAllByTask.XmlCData, VerifiedEmail, IsCData, false);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = WriteEnd(HandlerEnd, Personal, FindAllByTask.XmlCData, VerifiedEmail, IsCData, false);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 2:
-                    retValue = BindBlob(HandlerEnd, Personal, TypeElement.TweetConduit, VerifiedEmail, IsCData, true);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = WriteEnd(HandlerEnd, Personal, TypeElement.TweetConduit, VerifiedEmail, IsCData, true);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 3:
-                    retValue = BindBlob(HandlerEnd, Personal, EncodeMethod.SchemaChngd, VerifiedEmail, IsCData, true);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = WriteEnd(HandlerEnd, Personal, GetSubstring.SchemaChngd, VerifiedEmail, IsCData, true);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 4:
                     // Codes 4, 5, 6 and 9 reuse the base evaluator with the aggregate selectors
                     // that GetExtensions folds as max, min, product and sum.
-                    retValue = base.ReadUInt16(HandlerEnd, Personal, Parent.SavedCulture, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = base.AddSubscriber(HandlerEnd, Personal, Parent.SavedCulture, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 5:
-                    retValue = base.ReadUInt16(HandlerEnd, Personal, HeadResponse.WordLeft, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = base.AddSubscriber(HandlerEnd, Personal, HeadResponse.WordLeft, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 6:
-                    retValue = base.ReadUInt16(HandlerEnd, Personal, XshdSpan.Annotation, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = base.AddSubscriber(HandlerEnd, Personal, ClassLayout.MockLog, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 7:
                     // Codes 7 and 8 and 10 and 11 differ only in the 1 or 0 flag passed, giving
                     // the sample and population variants.
-                    retValue = PolicyServer.TryMasterJoin(this.ExternalIpEnv - Directories, false, 1, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = SsaFormBuilder.TryMasterJoin(this.Unmanaged - CurrentTotal, false, 1, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 8:
-                    retValue = PolicyServer.TryMasterJoin(this.ExternalIpEnv - Directories, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = SsaFormBuilder.TryMasterJoin(this.Unmanaged - CurrentTotal, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 9:
-                    retValue = base.ReadUInt16(HandlerEnd, Personal, FetchRequest.TestSubject, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = base.AddSubscriber(HandlerEnd, Personal, FetchRequest.TestSubject, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 10:
-                    retValue = BasisSet.TestPoint3D(this.ExternalIpEnv, Directories, false, false,  1, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = BasisSet.TestPoint3D(this.Unmanaged, CurrentTotal, false, false,  1, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 11:
-                    retValue = BasisSet.TestPoint3D(this.ExternalIpEnv, Directories, false, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = BasisSet.TestPoint3D(this.Unmanaged, CurrentTotal, false, false, 0, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 12:
-                    retValue = ProxyBase.ToSlaveOk(HandlerEnd, Personal, this.ExternalIpEnv - Directories, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = ProxyBase.ToSlaveOk(HandlerEnd, Personal, this.Unmanaged - CurrentTotal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 13:
-                    retValue = RatPack.CreateJToken(this.ExternalIpEnv - Directories, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    retValue = RatPack.CreateJToken(this.Unmanaged - CurrentTotal, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 14:
                     // Codes 14 to 19 need exactly one extra argument beyond the option parameters,
                     // otherwise #VALUE!.
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
-                    retValue = UserValidator.GetNeutralKey(true, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    retValue = ProductsModule.GetNeutralKey(true, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 15:
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
-                    retValue = UserValidator.GetNeutralKey(false, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
+                    retValue = ProductsModule.GetNeutralKey(false, HandlerEnd, Personal, VerifiedEmail, IsCData);
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 16:
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(false, false, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 17:
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(true, false, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 18:
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(false, true, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 case 19:
-                    if (this.ExternalIpEnv - Directories != 2) return TFlxFormulaErrorValue.ErrValue;
+                    if (this.Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
                     retValue = SourceMethod.UpdateRecord(true, true, HandlerEnd, Personal, VerifiedEmail, IsCData);
-                    if (!CheckBase(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
+                    if (!SetLineInfo(HandlerEnd)) return TFlxFormulaErrorValue.ErrNA;
                     return retValue;
                 default:
                     // Unknown codes are reported as unsupported before returning #VALUE!.
-                    Personal.CleanName(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, JumpList.LogOnToolTip);
+                    Personal.ListIterations(TUnsupportedFormulaErrorType.FunctionalityNotImplemented, FloatingWindow.LogOnToolTip);
                     return TFlxFormulaErrorValue.ErrValue;
             }
         }
@@ -118,11 +118,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Pops Directories values off the stack; returns false as soon as one is missing.
         /// </summary>
-        private bool CheckBase(CommandScript Escalate)
+        private bool SetLineInfo(JpegFormat Escalate)
         {
-            for (int i = 0; i < Directories; i++)
+            for (int i = 0; i < CurrentTotal; i++)
             {
-                if (!Escalate.Unregister()) return false;
+                if (!Escalate.Retrieve()) return false;
             }
             return true;
         }
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         /// the accumulator for max, min and product. Sum ignores it, so its accumulator must start
         /// at zero.
         /// </summary>
-        internal override void GetExtensions(double SomeField2, ref double OhlohProject, bool EndCount, DataReportBase ShortValue)
+        internal override void Start4(double SomeField2, ref double OhlohProject, bool EndCount, BoxedCast ShortValue)
         {
             if (ShortValue == Parent.SavedCulture)
             {
@@ -149,7 +149,7 @@ namespace FlexCel.Core
                 OhlohProject += SomeField2;
                 return;
             }
-            if (ShortValue == XshdSpan.Annotation)
+            if (ShortValue == ClassLayout.MockLog)
             {
                 if (EndCount)
                     OhlohProject = SomeField2;

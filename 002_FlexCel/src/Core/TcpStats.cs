@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// Base for the two-operand bitwise functions. Each operand is checked against a [low, high]
     /// range, and array operands are evaluated element by element.
     /// </summary>
-    internal abstract class TcpStats : Asserts
+    internal abstract class TcpStats : SpecialMessage
     {
          /// <summary>
          /// This is 2^48 - 1, the largest operand accepted.
@@ -25,7 +25,7 @@ namespace FlexCel.Core
          /// Each pair is (low, high, flag) for one operand, in the order: first operand, then
          /// second operand.
          /// </summary>
-         internal TcpStats(LoggerCacheKey PreField, GtkExtensions BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
+         internal TcpStats(TracedNode PreField, AuthorityFake BlogDate, long IsRendering, long CancelAdjust, long RouteIterator, long NameList, bool DecimalRange, bool IncrementValue)
             : base(2, PreField, BlogDate)
         {
             CachedChunks = new long[] { IsRendering, RouteIterator };
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             RootVisualImpl = new bool[] { DecimalRange, IncrementValue };
         }
 
-        internal override object ReadUInt16(CommandScript BarValue2, LeafMethodList SecretType, DataReportBase ListingContext, PintaCore RequestID, Manifest NotFor)
+        internal override object AddSubscriber(JpegFormat BarValue2, OrderLine SecretType, BoxedCast ListingContext, ProxyBase RequestID, SparkleWatcher NotFor)
         {
             object[][,] IgnoreLeafset = new object[2][,];
 
@@ -83,7 +83,7 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return IsTypeFunction.SetMethodProps(BarValue1);
+                return IsTypeFunction.SetFullName(BarValue1);
             }
 
             return OutlineEvent(Spec1, Spec2);
@@ -95,7 +95,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must be in 0..2^48-1.
         /// </summary>
-        internal DisableAll(LoggerCacheKey FooValue, GtkExtensions InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
+        internal DisableAll(TracedNode FooValue, AuthorityFake InvalidXri): base(FooValue, InvalidXri, 0 , TcpStats.Maximize, 0, TcpStats.Maximize, false , false) 
 		{
         }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The shift amount may be -53..53 and the value 0..2^48-1. A negative amount shifts right.
         /// </summary>
-        internal SetState(LoggerCacheKey Checklist, GtkExtensions ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
+        internal SetState(TracedNode Checklist, AuthorityFake ActualSize): base(Checklist, ActualSize, -53, 53, 0, TcpStats.Maximize, true,false) 
 		{
         }
 
@@ -131,17 +131,17 @@ namespace FlexCel.Core
     internal class NullAstType : IsTypeFunction
     {
         internal int FullMutex;
-        private LoggerCacheKey CoreQueue;
+        private TracedNode CoreQueue;
 
-        internal NullAstType(LoggerCacheKey Sections, int TitleBar)
+        internal NullAstType(TracedNode Sections, int TitleBar)
             : base(0)
         {
             CoreQueue = Sections;
             FullMutex = TitleBar;
         }
 
-        internal override LoggerCacheKey DummyProp { get { return CoreQueue; } }
-        internal override IsTypeFunction CountCommit(LoggerCacheKey DataTokens, OpenIdButton ParentId)
+        internal override TracedNode CheckpointData { get { return CoreQueue; } }
+        internal override IsTypeFunction ForController(TracedNode DataTokens, CustomNonce ParentId)
         {
             CoreQueue = DataTokens;
             return this;
@@ -151,9 +151,9 @@ namespace FlexCel.Core
         /// Records the unsupported-function reason on the evaluation context and always yields
         /// ErrName.
         /// </summary>
-        protected object CreateDeco(LeafMethodList AnimalProperty, TUnsupportedFormulaErrorType Exceptions, string IsVerbatim)
+        protected object GetScore(OrderLine AnimalProperty, TUnsupportedFormulaErrorType Exceptions, string IsVerbatim)
         {
-            AnimalProperty.CleanName(Exceptions, IsVerbatim);
+            AnimalProperty.ListIterations(Exceptions, IsVerbatim);
             return TFlxFormulaErrorValue.ErrName;
         }
 
@@ -162,48 +162,48 @@ namespace FlexCel.Core
         /// ScaffoldAction are restored in finally blocks, even if the function throws. With no
         /// arguments pending, the result is ErrName.
         /// </summary>
-        protected object AppendDigit(string MinLevel, LeafMethodList NewMember, PintaCore DerivedPerson, Manifest RequestResults)
+        protected object AppendDigit(string MinLevel, OrderLine NewMember, ProxyBase DerivedPerson, SparkleWatcher RequestResults)
         {
-            if (DerivedPerson.ReferencedType.SwitchToken == 0)  return TFlxFormulaErrorValue.ErrName;
+            if (DerivedPerson.VersionField.SwitchToken == 0)  return TFlxFormulaErrorValue.ErrName;
 
-            object[] Args = DerivedPerson.ReferencedType.SetService(NewMember.ExtraLow);
+            object[] Args = DerivedPerson.VersionField.SetService(NewMember.Html4Colors);
 
-            int prevSheet = NewMember.Executors.ActiveSheet;
+            int prevSheet = NewMember.QuitRequested.ActiveSheet;
             try
             {
-                NewMember.Executors.ScaffoldAction(DerivedPerson, RequestResults);
+                NewMember.QuitRequested.ScaffoldAction(DerivedPerson, RequestResults);
                 try
                 {
                     // Row and column are passed 1-based by adding 1 to each sum.
-                    return GetLocations(NewMember.Executors, DerivedPerson, RequestResults, NewMember.Executors.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.Executors, NewMember.IdentitySym, NewMember.Disconnected + 1 + NewMember.TenantTypeName, NewMember.ProxyDefault + 1 + NewMember.CallConvMask), Args), NewMember.ExtraLow);
+                    return GetLocations(NewMember.QuitRequested, DerivedPerson, RequestResults, NewMember.QuitRequested.EvaluateUserDefinedFunction(MinLevel, new TUdfEventArgs(NewMember.QuitRequested, NewMember.CommandReject, NewMember.Emails + 1 + NewMember.MissingType, NewMember.TestRead + 1 + NewMember.PendingSend), Args), NewMember.Html4Colors);
                 }
                 finally
                 {
-                     NewMember.Executors.NotifyHit();
+                     NewMember.QuitRequested.NotifyHit();
 
                 }
             }
             finally
             {
-                NewMember.Executors.ActiveSheet = prevSheet;
+                NewMember.QuitRequested.ActiveSheet = prevSheet;
             }
         }
 
         private static ExcelFile CheckReply(ExcelFile CartIdPrompt, TXls3DRange IsNotId)
         {
             if (string.IsNullOrEmpty(IsNotId.FileName)) return CartIdPrompt;
-            return CartIdPrompt.PermaRef(IsNotId.FileName);
+            return CartIdPrompt.IsGlobal(IsNotId.FileName);
         }
 
         [return: Alias("TFormulaValue")]
-        private object GetLocations(ExcelFile Customers, PintaCore ItemsSource, Manifest LeafChildren, object DatabaseName, bool LogToConsole)
+        private object GetLocations(ExcelFile Customers, ProxyBase ItemsSource, SparkleWatcher LeafChildren, object DatabaseName, bool LogToConsole)
         {
             TXls3DRange tx = DatabaseName as TXls3DRange;
             if (tx != null)
             {
                 // A single cell in the current file is read directly. Larger ranges must stay on
                 // one sheet and are copied out cell by cell, possibly from another workbook.
-                if (tx.IsOneCell && string.IsNullOrEmpty(tx.FileName)) return Customers.SendToAsync(tx.Sheet1, tx.Top, tx.Left, -1, ItemsSource, LeafChildren);
+                if (tx.IsOneCell && string.IsNullOrEmpty(tx.FileName)) return Customers.Adjust(tx.Sheet1, tx.Top, tx.Left, -1, ItemsSource, LeafChildren);
 
                 if (tx.Sheet1 != tx.Sheet2) return TFlxFormulaErrorValue.ErrValue;
                 ExcelFile rangeFile = CheckReply(Customers, tx);
@@ -215,7 +215,7 @@ namespace FlexCel.Core
                 {
                     for (int c = tx.Left; c <= tx.Right; c++)
                     {
-                        ret[r - tx.Top, c - tx.Left] = rangeFile.SendToAsync(tx.Sheet1, r, c, -1, ItemsSource, LeafChildren);
+                        ret[r - tx.Top, c - tx.Left] = rangeFile.Adjust(tx.Sheet1, r, c, -1, ItemsSource, LeafChildren);
                     }
                 }
                 return ret;
@@ -224,24 +224,24 @@ namespace FlexCel.Core
             return IsTypeFunction.HashAssemblies(DatabaseName, false, LogToConsole);
         }
 
-        internal override bool GetNestedType(LeafMethodList MainRuleSet)
+        internal override bool GetNestedType(OrderLine MainRuleSet)
         {
             string ExtName;
             bool isUDF;
             bool isDeleted;
 
-            MainRuleSet.Executors.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
+            MainRuleSet.QuitRequested.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
             return isUDF;
 
         }
 
-        protected virtual bool TryInvoke(CommandScript BaseString, LeafMethodList CommitID, DataReportBase Restart, out object RootElement, out CommandScript AddToDo, PintaCore Permissions, Manifest Effects)
+        protected virtual bool TryInvoke(JpegFormat BaseString, OrderLine CommitID, BoxedCast Restart, out object RootElement, out JpegFormat AddToDo, ProxyBase Permissions, SparkleWatcher Effects)
         {
             string ExtName;
             bool isUDF;
             bool isDeleted;
 
-            AddToDo = CommitID.Executors.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
+            AddToDo = CommitID.QuitRequested.CreateForm(FullMutex, out ExtName, out isUDF, out isDeleted);
             if (isDeleted)
             {
                 RootElement = TFlxFormulaErrorValue.ErrNA;
@@ -252,9 +252,9 @@ namespace FlexCel.Core
             {
                 if (isUDF)
                 {  //UDF
-                    if (!CommitID.Executors.IsDefinedFunction(ExtName))
+                    if (!CommitID.QuitRequested.IsDefinedFunction(ExtName))
                     {
-                        RootElement = CreateDeco(CommitID, TUnsupportedFormulaErrorType.MissingFunction, ExtName);
+                        RootElement = GetScore(CommitID, TUnsupportedFormulaErrorType.MissingFunction, ExtName);
                         return false;
                     }
                     else   //known UDF
@@ -266,7 +266,7 @@ namespace FlexCel.Core
                 else
                 {
                     //external reference
-                    RootElement = CreateDeco(CommitID, TUnsupportedFormulaErrorType.ExternalReference, ExtName);
+                    RootElement = GetScore(CommitID, TUnsupportedFormulaErrorType.ExternalReference, ExtName);
                     return false;
                 }
             }
@@ -282,13 +282,13 @@ namespace FlexCel.Core
         }
 
         int Queryable;
-        internal override object ReadUInt16(CommandScript ChunkNumber, LeafMethodList ExpirationTime, DataReportBase ContextType, PintaCore Northing, Manifest TextSnapshot)
+        internal override object AddSubscriber(JpegFormat ChunkNumber, OrderLine ExpirationTime, BoxedCast ContextType, ProxyBase Northing, SparkleWatcher TextSnapshot)
         {
             // A depth guard against name references that refer back to themselves. Going past
             // MaxLambdaRecursion is reported as a circular reference and returns ErrName.
             if (Queryable > FlexCelConfig.MaxLambdaRecursion)
             {
-                ExpirationTime.CleanName(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
+                ExpirationTime.ListIterations(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
                 return TFlxFormulaErrorValue.ErrName;
             }
 
@@ -298,7 +298,7 @@ namespace FlexCel.Core
             try
             {
                 object RootElement;
-                CommandScript AddToDo;
+                JpegFormat AddToDo;
                 if (!TryInvoke(ChunkNumber, ExpirationTime, ContextType, out RootElement, out AddToDo, Northing, TextSnapshot))
                 {
                     return RootElement;
@@ -312,11 +312,11 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object QuotedString(CommandScript Extrainfo, LeafMethodList UserInfo, PintaCore TypeInstance, Manifest Something)
+        internal override object ReadResolution(JpegFormat Extrainfo, OrderLine UserInfo, ProxyBase TypeInstance, SparkleWatcher Something)
         {
             if (Queryable > FlexCelConfig.MaxLambdaRecursion)
             {
-                UserInfo.CleanName(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
+                UserInfo.ListIterations(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
                 return TFlxFormulaErrorValue.ErrName;
             }
 
@@ -325,10 +325,10 @@ namespace FlexCel.Core
             try
             {
                 object RootElement;
-                CommandScript AddToDo;
+                JpegFormat AddToDo;
                 // QuotedString passes FieldsBuilder.InitOnly where ReadUInt16 passes its caller's
                 // DataReportBase.
-                if (!TryInvoke(Extrainfo, UserInfo, FieldsBuilder.InitOnly, out RootElement, out AddToDo, TypeInstance, Something))
+                if (!TryInvoke(Extrainfo, UserInfo, ContinueType.NextPos, out RootElement, out AddToDo, TypeInstance, Something))
                 {
                     return RootElement;
                 }
@@ -346,9 +346,9 @@ namespace FlexCel.Core
         /// Two references are equal only if they point to the same name index and have the same
         /// LoggerCacheKey.
         /// </summary>
-        internal override bool TimeEncode(IsTypeFunction Position)
+        internal override bool GetCursorPos(IsTypeFunction Position)
         {
-            if (!base.TimeEncode(Position)) return false;
+            if (!base.GetCursorPos(Position)) return false;
             NullAstType ptg = Position as NullAstType;
             if (ptg == null) return false;
             if (ptg.FullMutex != FullMutex || ptg.CoreQueue != CoreQueue) return false;
@@ -361,14 +361,14 @@ namespace FlexCel.Core
 
         internal int AltCtorDrops;
 
-        internal FullUrlModel(LoggerCacheKey NameComparer, int CurrentContext, int CANCELLED)
+        internal FullUrlModel(TracedNode NameComparer, int CurrentContext, int CANCELLED)
             : base(NameComparer, CANCELLED)
         {
             AltCtorDrops = CurrentContext;
         }
 
 
-        internal override bool GetNestedType(LeafMethodList Booking)
+        internal override bool GetNestedType(OrderLine Booking)
         {
             string ExtName;
             string TableName;
@@ -376,11 +376,11 @@ namespace FlexCel.Core
             bool isUDFRange;
             bool isDeleted;
 
-            Booking.Executors.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            Booking.QuitRequested.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             return isUDFRange;
         }
 
-        protected override bool TryInvoke(CommandScript Canvas, LeafMethodList BestCandidate, DataReportBase SmallInteger, out object WasSuccessful, out CommandScript FontFamily, PintaCore SelectionPath, Manifest IsPublic)
+        protected override bool TryInvoke(JpegFormat Canvas, OrderLine BestCandidate, BoxedCast SmallInteger, out object WasSuccessful, out JpegFormat FontFamily, ProxyBase SelectionPath, SparkleWatcher IsPublic)
         {
             string ExtName;
             string TableName;
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 
             // This resolves a name that may live in another workbook. The result in every case
             // except a plain local name is final, and false is returned.
-            FontFamily = BestCandidate.Executors.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            FontFamily = BestCandidate.QuitRequested.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             if (isDeleted)
             {
                 WasSuccessful = TFlxFormulaErrorValue.ErrNA;
@@ -404,16 +404,16 @@ namespace FlexCel.Core
 
                     // A name shadowing the UDF is reported as a missing function but returns
                     // ErrRef.
-                    if (BestCandidate.Executors.FindNamedRange(TableName, 0) >= 0 || BestCandidate.Executors.FindNamedRange(TableName, BestCandidate.IdentitySym) >= 0)
+                    if (BestCandidate.QuitRequested.FindNamedRange(TableName, 0) >= 0 || BestCandidate.QuitRequested.FindNamedRange(TableName, BestCandidate.CommandReject) >= 0)
                     {
-                        CreateDeco(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
+                        GetScore(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
                         WasSuccessful = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
 
-                    else if (!BestCandidate.Executors.IsDefinedFunction(TableName))
+                    else if (!BestCandidate.QuitRequested.IsDefinedFunction(TableName))
                     {
-                        WasSuccessful = CreateDeco(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
+                        WasSuccessful = GetScore(BestCandidate, TUnsupportedFormulaErrorType.MissingFunction, TableName);
                         return false;
                     }
                     else   //known UDF
@@ -424,7 +424,7 @@ namespace FlexCel.Core
                 }
                 
                 //external reference
-                ExcelFile EFile = BestCandidate.Executors.PermaRef(ExtName);
+                ExcelFile EFile = BestCandidate.QuitRequested.IsGlobal(ExtName);
                 if (EFile != null)
                 {
                     int Index = EFile.FindNamedRange(TableName, IndexType);
@@ -443,20 +443,20 @@ namespace FlexCel.Core
 
                     // The name is evaluated in a copy of the context pointed at the other
                     // workbook, so that the caller's context keeps its file.
-                    LeafMethodList r1 = BestCandidate.RunSingle();
+                    OrderLine r1 = BestCandidate.XorOperator();
 
-                    ExcelFile OtherFile = BestCandidate.Executors.PermaRef(ExtName);
+                    ExcelFile OtherFile = BestCandidate.QuitRequested.IsGlobal(ExtName);
                     if (OtherFile == null)
                     {
                         WasSuccessful = TFlxFormulaErrorValue.ErrRef;
                         return false;
                     }
-                    r1.NotFound(OtherFile);
-                    WasSuccessful = r1.Executors.ReadElemValue(Index, IndexType, SmallInteger, SelectionPath, IsPublic);
+                    r1.GetItemById(OtherFile);
+                    WasSuccessful = r1.QuitRequested.ReadElemValue(Index, IndexType, SmallInteger, SelectionPath, IsPublic);
                     return false;
                 }
                 
-                WasSuccessful = CreateDeco(BestCandidate, TUnsupportedFormulaErrorType.ExternalReference, ExtName);
+                WasSuccessful = GetScore(BestCandidate, TUnsupportedFormulaErrorType.ExternalReference, ExtName);
                 return false;
             }
             
@@ -475,9 +475,9 @@ namespace FlexCel.Core
         /// <summary>
         /// In addition to the base checks, the external-book index must also match.
         /// </summary>
-        internal override bool TimeEncode(IsTypeFunction References)
+        internal override bool GetCursorPos(IsTypeFunction References)
         {
-            if (!base.TimeEncode(References)) return false;
+            if (!base.GetCursorPos(References)) return false;
             FullUrlModel ptg = References as FullUrlModel;
             if (ptg == null) return false;
             if (ptg.AltCtorDrops != AltCtorDrops) return false;

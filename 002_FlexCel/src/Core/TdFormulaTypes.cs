@@ -22,10 +22,10 @@ namespace FlexCel.Core
         /// reference to another file first needs a separate context pointing at that file.
         /// </summary>
         protected static object SetLifetime (
-            LeafMethodList BigNumber,
-            DataReportBase AsBsonMaxKey,
-            PintaCore ParentAssembly,
-            Manifest Language,
+            OrderLine BigNumber,
+            BoxedCast AsBsonMaxKey,
+            ProxyBase ParentAssembly,
+            SparkleWatcher Language,
             [Alias("TFormulaValue")]
             object IsCool)
         {
@@ -34,18 +34,18 @@ namespace FlexCel.Core
             {
                 // A private copy is made only for an external file, so binding that file with
                 // NotFound does not change the caller's context.
-                LeafMethodList local = String.IsNullOrEmpty(excelRange.FileName) ? BigNumber : BigNumber.RunSingle();
+                OrderLine local = String.IsNullOrEmpty(excelRange.FileName) ? BigNumber : BigNumber.XorOperator();
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
-                    ExcelFile file = BigNumber.Executors.PermaRef(excelRange.FileName);
+                    ExcelFile file = BigNumber.QuitRequested.IsGlobal(excelRange.FileName);
                     // An external file that cannot be found gives #REF!.
                     if (file == null) return TFlxFormulaErrorValue.ErrRef;
 
-                    local.NotFound(file);
+                    local.GetItemById(file);
                 }
 
-                return AsBsonMaxKey.RecordedLog(local, excelRange.FileName, excelRange.Sheet1, excelRange.Sheet2, excelRange.Top, excelRange.Left, excelRange.Bottom, excelRange.Right, ParentAssembly, Language);
+                return AsBsonMaxKey.OnFailed(local, excelRange.FileName, excelRange.Sheet1, excelRange.Sheet2, excelRange.Top, excelRange.Left, excelRange.Bottom, excelRange.Right, ParentAssembly, Language);
             }
             return IsCool;
         }
@@ -55,27 +55,27 @@ namespace FlexCel.Core
         /// and anything that is not already a reference array or DocumentLine gives #REF!.
         /// </summary>
         protected static object ClearValues (
-            LeafMethodList Finder, 
+            OrderLine Finder, 
             [Alias("TFormulaValue")]
             object IsSingleton)
         {
             TXls3DRange excelRange = IsSingleton as TXls3DRange;
             if (excelRange != null)
             {
-                LeafMethodList local = String.IsNullOrEmpty(excelRange.FileName) ? Finder : Finder.RunSingle();
+                OrderLine local = String.IsNullOrEmpty(excelRange.FileName) ? Finder : Finder.XorOperator();
 
                 if (!String.IsNullOrEmpty(excelRange.FileName))
                 {
-                    ExcelFile file = Finder.Executors.PermaRef(excelRange.FileName);
+                    ExcelFile file = Finder.QuitRequested.IsGlobal(excelRange.FileName);
                     if (file == null) return TFlxFormulaErrorValue.ErrRef;
 
-                    local.NotFound(file);
+                    local.GetItemById(file);
                 }
 
-                return new ResolveResult[] { new ResolveResult(local.Executors, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
-                    new ResolveResult(local.Executors, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
+                return new ConversionType[] { new ConversionType(local.QuitRequested, null, excelRange.Sheet1, excelRange.Top, excelRange.Left),
+                    new ConversionType(local.QuitRequested, null, excelRange.Sheet2, excelRange.Bottom, excelRange.Right)};
             }
-            if (!(IsSingleton is ResolveResult[]) && !(IsSingleton is DocumentLine))
+            if (!(IsSingleton is ConversionType[]) && !(IsSingleton is DocumentLine))
             {
                 return TFlxFormulaErrorValue.ErrRef;
             }
@@ -83,9 +83,9 @@ namespace FlexCel.Core
         }
 
 
-        internal override bool TimeEncode(IsTypeFunction StartTag)
+        internal override bool GetCursorPos(IsTypeFunction StartTag)
         {
-            if (!base.TimeEncode(StartTag)) return false;
+            if (!base.GetCursorPos(StartTag)) return false;
             
             Cursor cSt = StartTag as Cursor;
             if (cSt == null) return false;
@@ -95,7 +95,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override LoggerCacheKey DummyProp { get { return LoggerCacheKey.OffColumnStart; } } 
+        internal override TracedNode CheckpointData { get { return TracedNode.OffColumnStart; } } 
 
 
         public string GetUsedMethods(bool UpdateMillis)
@@ -128,48 +128,48 @@ namespace FlexCel.Core
         {
             // Names in the excluded set, and empty names, are never bound; they keep a fresh copy
             // of the unbound node.
-            if (IsBackground.Contains(CryptoPassword) || string.IsNullOrEmpty(CryptoPassword)) return SplitLines();
+            if (IsBackground.Contains(CryptoPassword) || string.IsNullOrEmpty(CryptoPassword)) return TestNoLock();
 
             object val;
 
             if (LastKey.Start4(CryptoPassword, out val)) return new BasicTagger(CryptoPassword, val);
 
-            return SplitLines();
+            return TestNoLock();
         }
 
 
-        internal override object ReadUInt16(
-            CommandScript OriginalObject,
-            LeafMethodList Incoming,
-            DataReportBase PreviousLevel,
-            PintaCore UserName,
-            Manifest PInvokeInfo)
+        internal override object AddSubscriber(
+            JpegFormat OriginalObject,
+            OrderLine Incoming,
+            BoxedCast PreviousLevel,
+            ProxyBase UserName,
+            SparkleWatcher PInvokeInfo)
         {
             object val;
             // The return value of Start4 is ignored, so an unbound name passes whatever val holds
             // after the call to SetLifetime.
-            UserName.ReferencedType.Start4(CryptoPassword, out val);
+            UserName.VersionField.Start4(CryptoPassword, out val);
 
             return SetLifetime(Incoming, PreviousLevel, UserName, PInvokeInfo, val);
         }
 
-        internal override object QuotedString(
-            CommandScript SentimentScore,
-            LeafMethodList TiltFactor,
-            PintaCore Invoked,
-            Manifest Clients)
+        internal override object ReadResolution(
+            JpegFormat SentimentScore,
+            OrderLine TiltFactor,
+            ProxyBase Invoked,
+            SparkleWatcher Clients)
         {
             object val;
-            Invoked.ReferencedType.Start4(CryptoPassword, out val);
+            Invoked.VersionField.Start4(CryptoPassword, out val);
 
             return ClearValues(TiltFactor, val);
         }
 
 
-        internal override LoggerCacheKey IsCancelled { get { return LoggerCacheKey.StdInReader; } }
-        internal override LoggerCacheKey PreRequestHook { get { return LoggerCacheKey.StdInReader; } }
+        internal override TracedNode IsCancelled { get { return TracedNode.StdInReader; } }
+        internal override TracedNode PreRequestHook { get { return TracedNode.StdInReader; } }
 
-        internal override IsTypeFunction SplitLines()
+        internal override IsTypeFunction TestNoLock()
         {
             return new PayBillDialog(CryptoPassword);
         }
@@ -178,39 +178,39 @@ namespace FlexCel.Core
 
 	#region Array
 
-    internal class CustomerDTO : Asserts
+    internal class CustomerDTO : SpecialMessage
     {
-        internal CustomerDTO(int Virtual, LoggerCacheKey Signatures, GtkExtensions CurrentChar)
+        internal CustomerDTO(int Virtual, TracedNode Signatures, AuthorityFake CurrentChar)
             : base(Virtual, Signatures, CurrentChar)
         {
         }
 
-        internal override object ReadUInt16(
-            CommandScript OptionTwo,
-            LeafMethodList AllVariables,
-            DataReportBase MethodGroup,
-            PintaCore BeginColumn,
-            Manifest ReleaseNotes)
+        internal override object AddSubscriber(
+            JpegFormat OptionTwo,
+            OrderLine AllVariables,
+            BoxedCast MethodGroup,
+            ProxyBase BeginColumn,
+            SparkleWatcher ReleaseNotes)
         {
             // The backups are taken front to back, one per argument, so Backups[0] is the first
             // position and the last entry is the final argument.
-            int[] Backups = new int[Member5];
+            int[] Backups = new int[SelectedFont];
 
             for (int i = 0; i < Backups.Length; i++)
             {
-                Backups[i] = OptionTwo.CloneContext();
+                Backups[i] = OptionTwo.AssignTest();
                 OptionTwo.PeekMessage();
             }
 
-            int NamedClass = OptionTwo.CloneContext();
+            int NamedClass = OptionTwo.AssignTest();
 
             // The arguments are name and value pairs followed by one body expression. With 7
             // arguments that gives (7-1)/2 = 3 pairs.
-            LeafCmplx80[] NameChecks = new LeafCmplx80[(Member5 - 1) / 2];
+            GetCommand[] NameChecks = new GetCommand[(SelectedFont - 1) / 2];
 
             // The pairs are registered before they are filled in; the finally block unregisters
             // them even when a name fails and the method returns early.
-            BeginColumn.ReferencedType.CommonHandle(NameChecks);
+            BeginColumn.VersionField.NullSafeTrim(NameChecks);
 
 		    try
             {
@@ -220,81 +220,81 @@ namespace FlexCel.Core
                 // evaluated after the later pairs are already in place.
                 for (int i = NameChecks.Length - 1; i >= 0; i--)
                 {
-                    OptionTwo.Append(Backups[idx]);
+                    OptionTwo.FillProperties(Backups[idx]);
                     idx--;
-                    object nm = OptionTwo.BoundedLength(AllVariables, BeginColumn, ReleaseNotes);
+                    object nm = OptionTwo.OffsetPolygons(AllVariables, BeginColumn, ReleaseNotes);
 
                     string cs = nm as string;
                     // A name that evaluates to an empty string or a non-string makes the whole
                     // expression #N/A.
                     if (string.IsNullOrEmpty(cs)) return TFlxFormulaErrorValue.ErrNA;
-                    OptionTwo.Append(Backups[idx]);
+                    OptionTwo.FillProperties(Backups[idx]);
                     idx--;
 
-                    object v = IsTypeFunction.HashAssemblies(OptionTwo.GetMode(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.ExtraLow);
+                    object v = IsTypeFunction.HashAssemblies(OptionTwo.ReleaseReader(AllVariables, CopyInput.LoopContinue, BeginColumn, ReleaseNotes), true, AllVariables.Html4Colors);
 
-                    NameChecks[i] = new LeafCmplx80(cs, v);
+                    NameChecks[i] = new GetCommand(cs, v);
                 }
 
                 // The body is the first argument. It is evaluated in a separate context with
                 // ModifyRoutes set, then the script position goes back to where it was before the
                 // call.
-                OptionTwo.Append(Backups[0]);
+                OptionTwo.FillProperties(Backups[0]);
 
 
-                LeafMethodList ptgCtx = AllVariables.RunSingle();
-                ptgCtx.ModifyRoutes = true;
+                OrderLine ptgCtx = AllVariables.XorOperator();
+                ptgCtx.CurrentSearch = true;
 
-                object last = OptionTwo.BoundedLength(ptgCtx, BeginColumn, ReleaseNotes);
-                OptionTwo.Append(NamedClass);
+                object last = OptionTwo.OffsetPolygons(ptgCtx, BeginColumn, ReleaseNotes);
+                OptionTwo.FillProperties(NamedClass);
                 return last;
             }
             finally
             {
-                BeginColumn.ReferencedType.FixUpOldFormat();
+                BeginColumn.VersionField.GetSessionID();
             }
         }
     }
     #endregion
 
     #region MergedProperty
-    internal class OptionValue : Asserts
+    internal class OptionValue : SpecialMessage
     {
-        internal OptionValue(int DaysFormat, LoggerCacheKey LocationsBag, GtkExtensions PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
+        internal OptionValue(int DaysFormat, TracedNode LocationsBag, AuthorityFake PackageName) : base(DaysFormat, LocationsBag, PackageName) { }
 
-        internal override object ReadUInt16(
-            CommandScript SpaceAsPlus, 
-            LeafMethodList IsDeleted, 
-            DataReportBase DailyToken, 
-            PintaCore KeyUpdates, 
-            Manifest ReadMore)
+        internal override object AddSubscriber(
+            JpegFormat SpaceAsPlus, 
+            OrderLine IsDeleted, 
+            BoxedCast DailyToken, 
+            ProxyBase KeyUpdates, 
+            SparkleWatcher ReadMore)
         {
 
-            object[][,] Values = new object[Member5][,];
+            object[][,] Values = new object[SelectedFont][,];
 
-            ResolveResult[] Additions = new ResolveResult[Member5];
-            ResolveResult[] Removals = new ResolveResult[Member5];
+            ConversionType[] Additions = new ConversionType[SelectedFont];
+            ConversionType[] Removals = new ConversionType[SelectedFont];
 
             int Rows = 0;
             int Cols = 0;
 
-            for (int i = 0; i < Member5; i++)
+            for (int i = 0; i < SelectedFont; i++)
             {
-                TFlxFormulaErrorValue err = IsTypeFunction.GetBitmap(SpaceAsPlus, IsDeleted, KeyUpdates, ReadMore, out Additions[i], out Removals[i], out Values[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(SpaceAsPlus, IsDeleted, KeyUpdates, ReadMore, out Additions[i], out Removals[i], out Values[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // The value 255 means no error; any other value is returned at once.
                 if (err != (TFlxFormulaErrorValue)255) return err;
 
                 if (Additions[i] != null)
                 {
                     // A reference that spans two workbooks cannot be stacked.
-                    if (Additions[i].TheCache != Removals[i].TheCache) return TFlxFormulaErrorValue.ErrRef;
-                    int rCols = Math.Abs(Additions[i].SignRequest - Removals[i].SignRequest) + 1;
+                    if (Additions[i].Defaulto != Removals[i].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+                    int rCols = Math.Abs(Additions[i].Scrollable - Removals[i].Scrollable) + 1;
                     if (rCols > Cols) Cols = rCols;
 
-                    int rRows = Math.Abs(Additions[i].Constants - Removals[i].Constants) + 1;
+                    int rRows = Math.Abs(Additions[i].GetterRole - Removals[i].GetterRole) + 1;
                     // A 3D reference stacks every sheet, so the row count is multiplied by the
                     // sheet count. Rows 1 to 3 across sheets 2 to 4 give 3 × 3 = 9 rows.
-                    if (Additions[i].RemoveFirst != Removals[i].RemoveFirst) rRows *= Math.Abs(Additions[i].RemoveFirst - Removals[i].RemoveFirst) + 1;
+                    if (Additions[i].FireMethod != Removals[i].FireMethod) rRows *= Math.Abs(Additions[i].FireMethod - Removals[i].FireMethod) + 1;
 
                     Rows += rRows;
                 }
@@ -318,7 +318,7 @@ namespace FlexCel.Core
             int n = 0;
             // Arguments are read in reverse order, so the first argument ends up on top; this
             // matches the reversed order in which they were evaluated.
-            for (int k = Member5 - 1; k >= 0; k--)
+            for (int k = SelectedFont - 1; k >= 0; k--)
             {
                 if (Values[k] != null)
                 {
@@ -341,19 +341,19 @@ namespace FlexCel.Core
                 }
                 else if (Additions[k] != null)
                 {
-                    int start = Math.Min(Additions[k].RemoveFirst, Removals[k].RemoveFirst);
-                    int end = Math.Max(Additions[k].RemoveFirst, Removals[k].RemoveFirst);
+                    int start = Math.Min(Additions[k].FireMethod, Removals[k].FireMethod);
+                    int end = Math.Max(Additions[k].FireMethod, Removals[k].FireMethod);
                     for (int l = start; l <= end; l++)
                     {
-                        int c0 = Math.Min(Additions[k].SignRequest, Removals[k].SignRequest);
-                        int c1 = Math.Max(Additions[k].SignRequest, Removals[k].SignRequest);
-                        int r0 = Math.Min(Additions[k].Constants, Removals[k].Constants);
-                        int r1 = Math.Max(Additions[k].Constants, Removals[k].Constants);
+                        int c0 = Math.Min(Additions[k].Scrollable, Removals[k].Scrollable);
+                        int c1 = Math.Max(Additions[k].Scrollable, Removals[k].Scrollable);
+                        int r0 = Math.Min(Additions[k].GetterRole, Removals[k].GetterRole);
+                        int r1 = Math.Max(Additions[k].GetterRole, Removals[k].GetterRole);
                         for (int row = r0; row <= r1; row++)
                         {
                             for (int col = c0; col <= c1; col++)
                             {
-                                res[n + row - r0, col - c0] = Additions[k].TheCache.SendToAsync(l, row, col, -1, KeyUpdates, ReadMore);
+                                res[n + row - r0, col - c0] = Additions[k].Defaulto.Adjust(l, row, col, -1, KeyUpdates, ReadMore);
                             }
                             for (int j = c1 - c0 + 1; j < Cols; j++)
                             {
@@ -373,54 +373,54 @@ namespace FlexCel.Core
     #endregion
 
     #region Slider
-    internal abstract class ToolBarSlider : Asserts
+    internal abstract class ToolBarSlider : SpecialMessage
     {
-        internal ToolBarSlider(int ExplainEndKey, LoggerCacheKey NewIntent, GtkExtensions OrderReference)
+        internal ToolBarSlider(int ExplainEndKey, TracedNode NewIntent, AuthorityFake OrderReference)
             : base(ExplainEndKey, NewIntent, OrderReference)
         {}
 
-        internal override object ReadUInt16(
-            CommandScript CodeString,
-            LeafMethodList AskForAttendee,
-            DataReportBase Checkpoint,
-            PintaCore PhysicalPath, 
-            Manifest Component2)
+        internal override object AddSubscriber(
+            JpegFormat CodeString,
+            OrderLine AskForAttendee,
+            BoxedCast Checkpoint,
+            ProxyBase PhysicalPath, 
+            SparkleWatcher Component2)
         {
             // Optional arguments come off in reverse: the by-column flag only when there are more
             // than 2 arguments, then the skip mode when there are more than 1, then the source.
             bool callUs = false;
-            if (Member5 > 2)
+            if (SelectedFont > 2)
             {
-                object callUsTag = CodeString.BoundedLength(AskForAttendee, PhysicalPath, Component2);
+                object callUsTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
                 if (callUsTag is TFlxFormulaErrorValue) return callUsTag;
                 // A blank or missing by-column argument keeps the default of rows first.
                 if (callUsTag != null && !(callUsTag is Factory))
                 {
-                    if (!IsTypeFunction.TypeLayout(callUsTag, out callUs))
+                    if (!IsTypeFunction.UpdateSeats(callUsTag, out callUs))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             int flag = 0;
-            if (Member5 > 1)
+            if (SelectedFont > 1)
             {
-                object flagTag = CodeString.BoundedLength(AskForAttendee, PhysicalPath, Component2);
+                object flagTag = CodeString.OffsetPolygons(AskForAttendee, PhysicalPath, Component2);
                 if (flagTag is TFlxFormulaErrorValue) return flagTag;
                 TFlxFormulaErrorValue num;
-                if (!IsTypeFunction.StartTotal(flagTag, out flag, out num))
+                if (!IsTypeFunction.SpecTestSub(flagTag, out flag, out num))
                     return num;
             }
 
-            ResolveResult opA, opB;
+            ConversionType opA, opB;
             object[,] values;
-            TFlxFormulaErrorValue err = IsTypeFunction.GetBitmap(CodeString, AskForAttendee, PhysicalPath, Component2, out opA, out opB, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.GetStackValue(CodeString, AskForAttendee, PhysicalPath, Component2, out opA, out opB, out values, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (err != (TFlxFormulaErrorValue) byte.MaxValue) return err;
 
             int numMessages;
 
             if (opA != null)
             {
-                if (opA.TheCache != opB.TheCache) return TFlxFormulaErrorValue.ErrRef;
+                if (opA.Defaulto != opB.Defaulto) return TFlxFormulaErrorValue.ErrRef;
                 TryGetEntry(PhysicalPath, Component2, null, opA, opB, flag, callUs, out numMessages);
             }
             else if (values != null)
@@ -508,23 +508,23 @@ namespace FlexCel.Core
         }
 
         private void TryGetEntry(
-                    PintaCore IsProtected, 
-                    Manifest BuildNumber, 
+                    ProxyBase IsProtected, 
+                    SparkleWatcher BuildNumber, 
                     object[,] ParameterCount, 
-                    ResolveResult ValueAsInt, 
-                    ResolveResult TaggerFactory,
+                    ConversionType ValueAsInt, 
+                    ConversionType TaggerFactory,
                     int Flushes,
                     bool PaddingRight, out int MessageCount)
         {
             MessageCount = 0;
-            int s0 = Math.Min(ValueAsInt.RemoveFirst, TaggerFactory.RemoveFirst);
-            int s1 = Math.Max(ValueAsInt.RemoveFirst, TaggerFactory.RemoveFirst);
+            int s0 = Math.Min(ValueAsInt.FireMethod, TaggerFactory.FireMethod);
+            int s1 = Math.Max(ValueAsInt.FireMethod, TaggerFactory.FireMethod);
             for (int s = s0; s <= s1; s++)
             {
-                int c0 = Math.Min(ValueAsInt.SignRequest, TaggerFactory.SignRequest);
-                int c1 = Math.Max(ValueAsInt.SignRequest, TaggerFactory.SignRequest);
-                int r0 = Math.Min(ValueAsInt.Constants, TaggerFactory.Constants);
-                int r1 = Math.Max(ValueAsInt.Constants, TaggerFactory.Constants);
+                int c0 = Math.Min(ValueAsInt.Scrollable, TaggerFactory.Scrollable);
+                int c1 = Math.Max(ValueAsInt.Scrollable, TaggerFactory.Scrollable);
+                int r0 = Math.Min(ValueAsInt.GetterRole, TaggerFactory.GetterRole);
+                int r1 = Math.Max(ValueAsInt.GetterRole, TaggerFactory.GetterRole);
 
                 if (!PaddingRight)
                 {
@@ -533,7 +533,7 @@ namespace FlexCel.Core
                         for (int c = c0; c <= c1; c++)
                         {
                             object val;
-                            if (!TestGrayscale(ValueAsInt.TheCache, IsProtected, BuildNumber, s, r, c, out val, Flushes, ParameterCount != null))
+                            if (!TestGrayscale(ValueAsInt.Defaulto, IsProtected, BuildNumber, s, r, c, out val, Flushes, ParameterCount != null))
                             {
                                 if (ParameterCount != null) BuildCache(ParameterCount, MessageCount, val);
                                 MessageCount++;
@@ -548,7 +548,7 @@ namespace FlexCel.Core
                         for (int r = r0; r <= r1; r++)
                         {
                             object val;
-                            if (!TestGrayscale(ValueAsInt.TheCache, IsProtected, BuildNumber, s, r, c, out val, Flushes, ParameterCount != null))
+                            if (!TestGrayscale(ValueAsInt.Defaulto, IsProtected, BuildNumber, s, r, c, out val, Flushes, ParameterCount != null))
                             {
                                 if (ParameterCount != null) BuildCache(ParameterCount, MessageCount, val);
                                 MessageCount++;
@@ -579,14 +579,14 @@ namespace FlexCel.Core
             return false;
         }
 
-        private bool TestGrayscale(ExcelFile ArrayItemCount, PintaCore TargetPort,
-            Manifest CalendarName, int AuthorCountry, int Primary, int TimeSeconds, out object PersistCommit, int Separator,
+        private bool TestGrayscale(ExcelFile ArrayItemCount, ProxyBase TargetPort,
+            SparkleWatcher CalendarName, int AuthorCountry, int Primary, int TimeSeconds, out object PersistCommit, int Separator,
             bool PackageId)
         {
             // Cells are not read during the counting pass when no skipping is asked for, because
             // the count does not depend on their values.
             if (PackageId || (Separator >= 1 && Separator <= 3))
-                PersistCommit = ArrayItemCount.SendToAsync(AuthorCountry, Primary, TimeSeconds, -1, TargetPort, CalendarName);
+                PersistCommit = ArrayItemCount.Adjust(AuthorCountry, Primary, TimeSeconds, -1, TargetPort, CalendarName);
             else
                 PersistCommit = null;
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     internal class ThreeExtension: ScriptPack
 	{
         #region Constructors
-        internal ThreeExtension(int Succeed, LoggerCacheKey LogLevel, GtkExtensions Birthday)
+        internal ThreeExtension(int Succeed, TracedNode LogLevel, AuthorityFake Birthday)
 			: base(Succeed, LogLevel, Birthday)
 		{
         }
@@ -18,12 +18,12 @@ namespace FlexCel.Core
 
         #region Private
         [return: Alias("TFormulaValue")]
-        private static object AcquireReader(ExcelFile IsArbiter, int IoTHubDeviceId, int IntValue, int Int32Property, int IsAddOn, PintaCore ExceptionRef, Manifest HttpBadGateway, int InQueryString)
+        private static object AcquireReader(ExcelFile IsArbiter, int IoTHubDeviceId, int IntValue, int Int32Property, int IsAddOn, ProxyBase ExceptionRef, SparkleWatcher HttpBadGateway, int InQueryString)
         {
             // Row index n takes table row top + n - 1. If that lies below the table's bottom, the
             // result is #REF!. A top of 5 with n = 3 reads row 7.
             if (IntValue + IsAddOn - 1 > Int32Property) return TFlxFormulaErrorValue.ErrRef;
-            return IsArbiter.SendToAsync(IoTHubDeviceId, IntValue + IsAddOn - 1, InQueryString, -1, ExceptionRef, HttpBadGateway);
+            return IsArbiter.Adjust(IoTHubDeviceId, IntValue + IsAddOn - 1, InQueryString, -1, ExceptionRef, HttpBadGateway);
         }
 
         public static object GetFullText(object[,] Conventions, int HasCreatorMaps, int XamlSource)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
             return Conventions[HasCreatorMaps - 1, XamlSource];
         }
 
-        protected override object ReflectCoord(ExcelFile AppDomainID, int ProgressSpeed, int TypeIsArray, int AddressExample, int DownloadPath, int TypeUri, object IsGuid, int HasStackTrace, PintaCore UpdatedTime, Manifest Initializer)
+        protected override object ReflectCoord(ExcelFile AppDomainID, int ProgressSpeed, int TypeIsArray, int AddressExample, int DownloadPath, int TypeUri, object IsGuid, int HasStackTrace, ProxyBase UpdatedTime, SparkleWatcher Initializer)
         {
             return GetCode(AppDomainID, ProgressSpeed, TypeIsArray, AddressExample, DownloadPath, TypeUri, IsGuid, UpdatedTime, Initializer, false, LogWriter.Helper, TFlxFormulaErrorValue.ErrNA, delegate(int JumpOrigins)
             {
@@ -45,17 +45,17 @@ namespace FlexCel.Core
         /// Linear scan over a row using the sheet's sparse column index, so empty cells are not all
         /// visited. Corlib scans from right to left.
         /// </summary>
-        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, PintaCore DisabledMode, Manifest Distinct, bool Corlib, LogWriter LabelIndent, object Briefcase, Func<int, object> Extract)
+        public static object GetCode(ExcelFile TaskQueue, int ButtonWidget, int SmtpPort, int CorDebug, int NoOptimization, int TheImage, object Readers, ProxyBase DisabledMode, SparkleWatcher Distinct, bool Corlib, LogWriter LabelIndent, object Briefcase, Func<int, object> Extract)
         {
             // The key is normalized with the workbook's date system so it compares like cell
             // values do.
-            object Surrogate = IsTypeFunction.BuildRoute(Readers, TaskQueue.OptionsDates1904);
+            object Surrogate = IsTypeFunction.ReadFile(Readers, TaskQueue.OptionsDates1904);
 
             int FirstI = 0;
             int LastI = 0;
             // Orders the bounds so the first column is at most the last, keeping the loop range
             // valid when the corners are given reversed.
-            IsTypeFunction.CodeFor(ref FirstI, ref LastI, ref SmtpPort, ref CorDebug, ref NoOptimization, ref TheImage);
+            IsTypeFunction.SendRunnerPage(ref FirstI, ref LastI, ref SmtpPort, ref CorDebug, ref NoOptimization, ref TheImage);
 
             int StartI = TaskQueue.ColToIndex(ButtonWidget, SmtpPort, CorDebug);
             int EndI = TaskQueue.ColToIndex(ButtonWidget, SmtpPort, TheImage);
@@ -95,7 +95,7 @@ namespace FlexCel.Core
                     if (!Found)
                     {
                         //similarly to exact matches, empty cells and error cells bodered the compare, so just forget about them.
-                        object Local1 = IsTypeFunction.BuildRoute(TaskQueue.SendToAsync(ButtonWidget, SmtpPort, CurrentMinMax, -1, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
+                        object Local1 = IsTypeFunction.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, CurrentMinMax, -1, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
                         if (ScriptPack.IsReferenced(Local1, Surrogate, LabelIndent == LogWriter.Helper))
                         {
@@ -128,7 +128,7 @@ namespace FlexCel.Core
                     if (Index > TheImage) break;
                 }
 
-                object Local2 = IsTypeFunction.BuildRoute(TaskQueue.SendToAsync(ButtonWidget, SmtpPort, Index, Idx, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
+                object Local2 = IsTypeFunction.ReadFile(TaskQueue.Adjust(ButtonWidget, SmtpPort, Index, Idx, DisabledMode, Distinct), TaskQueue.OptionsDates1904);
 
                 if (ScriptPack.IsReferenced(Local2, Surrogate, LabelIndent == LogWriter.Helper))
                 {
@@ -158,7 +158,7 @@ namespace FlexCel.Core
         /// </summary>
         public static object GzipEchoValue(object[,] Secondaries, object KeyName, bool NumberReturned, bool AllTasks, LogWriter TheItems, object MessageLength, Func<int, object> Sensors)
         {
-            object Surrogate = IsTypeFunction.BuildRoute(KeyName, NumberReturned);
+            object Surrogate = IsTypeFunction.ReadFile(KeyName, NumberReturned);
 
             int NumPrimaries = Secondaries.GetLength(1);
 
@@ -169,7 +169,7 @@ namespace FlexCel.Core
                 int Idx = AllTasks ? NumPrimaries - i - 1 : i;
                 //similarly to exact matches, empty cells and error cells bodered the compare, so just forget about them.
 
-                object Local1 = IsTypeFunction.BuildRoute(Secondaries[0, Idx], NumberReturned);
+                object Local1 = IsTypeFunction.ReadFile(Secondaries[0, Idx], NumberReturned);
 
 
                 if (ScriptPack.IsReferenced(Local1, Surrogate, TheItems == LogWriter.Helper))
@@ -187,7 +187,7 @@ namespace FlexCel.Core
             return MessageLength;
         }
 
-        protected override object TestIsEm(ExcelFile TargetElement, int ActiveElements, int TrimWhiteSpace, int ToolBar, int DispatchIntent, int ArgTypes, object DatePlaced, int CorProcess, PintaCore LeaseId, Manifest SomeInt)
+        protected override object TestIsEm(ExcelFile TargetElement, int ActiveElements, int TrimWhiteSpace, int ToolBar, int DispatchIntent, int ArgTypes, object DatePlaced, int CorProcess, ProxyBase LeaseId, SparkleWatcher SomeInt)
         {
             return IsAllUpperCase(TargetElement, ActiveElements, TrimWhiteSpace, ToolBar, DispatchIntent, ArgTypes, DatePlaced, LeaseId, SomeInt, false, true, LogWriter.UserToken, TFlxFormulaErrorValue.ErrNA,
                 delegate(int WindowTitle)
@@ -196,17 +196,17 @@ namespace FlexCel.Core
                 });
         }
 
-        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, PintaCore AccelGroup, Manifest CleanShutdown, bool IndentString, bool TextEditor, LogWriter TrueExpr, object Folders, Func<int, object> QueryUrl)
+        public static object IsAllUpperCase(ExcelFile IsLastPage, int IndexLocals, int PasswordHash, int AString, int ResourceLoader, int Decimal2, object TotalTime, ProxyBase AccelGroup, SparkleWatcher CleanShutdown, bool IndentString, bool TextEditor, LogWriter TrueExpr, object Folders, Func<int, object> QueryUrl)
         {
             // Binary search needs an ordering, so the exact mode (Helper) has no meaning here and
             // gives #VALUE!.
             if (TrueExpr == LogWriter.Helper) return TFlxFormulaErrorValue.ErrValue;
 
-            object Surrogate = IsTypeFunction.BuildRoute(TotalTime, IsLastPage.OptionsDates1904);
+            object Surrogate = IsTypeFunction.ReadFile(TotalTime, IsLastPage.OptionsDates1904);
 
             int Row0 = 0;
             int Row1 = 0;
-            IsTypeFunction.CodeFor(ref Row0, ref Row1, ref PasswordHash, ref AString, ref ResourceLoader, ref Decimal2);
+            IsTypeFunction.SendRunnerPage(ref Row0, ref Row1, ref PasswordHash, ref AString, ref ResourceLoader, ref Decimal2);
             bool Found; //not needed, if not found it will return after the first if.
             return Orientation(IsLastPage, IndexLocals, PasswordHash, AString, ResourceLoader, Decimal2, Surrogate, AccelGroup, CleanShutdown, IndentString, TextEditor, TrueExpr, Folders, out Found, QueryUrl, AString, Decimal2);
         }
@@ -216,7 +216,7 @@ namespace FlexCel.Core
         /// right half is searched first by recursion, then the left, since it cannot tell which way
         /// to go.
         /// </summary>
-        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, PintaCore PictureUrl, Manifest IsCompound, bool IndentCaseBody, bool TokenNotFound, LogWriter AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
+        private static object Orientation(ExcelFile IsInDesignTime, int QueueCount, int PaintBrushes, int LogOnType, int JobFactory, int Inline, object UsingStatement, ProxyBase PictureUrl, SparkleWatcher IsCompound, bool IndentCaseBody, bool TokenNotFound, LogWriter AspectRatio, object SetupState, out bool RouteUrl, Func<int, object> ChildrenTokens, int DeviceId, int ContinueKind)
         {
             // The search runs over the half-open range [min, max) of offsets from the first
             // column. A range of columns 3..7 gives Size 5.
@@ -228,9 +228,9 @@ namespace FlexCel.Core
             {
                 int mid = (min + max) / 2;
 
-                object val = IsInDesignTime.SendToAsync(QueueCount, PaintBrushes, LogOnType + mid, -1, PictureUrl, IsCompound);
+                object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + mid, -1, PictureUrl, IsCompound);
                 TFlxFormulaErrorValue LocalError = TFlxFormulaErrorValue.ErrNA;
-                int CompareResult = val == null ? 0 : IsTypeFunction.IsSame(IsTypeFunction.BuildRoute(val, IsInDesignTime.OptionsDates1904), UsingStatement, out LocalError);
+                int CompareResult = val == null ? 0 : IsTypeFunction.IsSame(IsTypeFunction.ReadFile(val, IsInDesignTime.OptionsDates1904), UsingStatement, out LocalError);
 
                 if (LocalError != NoErrorValue)
                 {
@@ -275,7 +275,7 @@ namespace FlexCel.Core
             RouteUrl = !(min < 0 || LogOnType + min > ContinueKind);
             if (RouteUrl)
             {
-                object val = IsInDesignTime.SendToAsync(QueueCount, PaintBrushes, LogOnType + min, -1, PictureUrl, IsCompound);
+                object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + min, -1, PictureUrl, IsCompound);
                 // GetTokenString decides whether the neighbour is accepted. In the Require mode an
                 // empty cell is also accepted unless TokenNotFound is set.
                 if (IsTypeFunction.GetTokenString(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == LogWriter.Require)) return ChildrenTokens(LogOnType + min);
@@ -287,7 +287,7 @@ namespace FlexCel.Core
         /// From a matching column it walks outward while cells still match, skipping empty and
         /// error cells, and returns the outermost match.
         /// </summary>
-        private static int AsUInt64(object Topics, ExcelFile CustomErrors, int DBDatabase, int CaseToken, int SecurePassword, int CompletionList, int ImageFormats, bool Temperature, PintaCore IsShutdown, Manifest Reputation)
+        private static int AsUInt64(object Topics, ExcelFile CustomErrors, int DBDatabase, int CaseToken, int SecurePassword, int CompletionList, int ImageFormats, bool Temperature, ProxyBase IsShutdown, SparkleWatcher Reputation)
         {
             if (Temperature) //search bigger
             {
@@ -295,7 +295,7 @@ namespace FlexCel.Core
                 while (ImageFormats < CompletionList)
                 {
                     ImageFormats++;
-                    object val = CustomErrors.SendToAsync(DBDatabase, CaseToken, ImageFormats, -1, IsShutdown, Reputation);
+                    object val = CustomErrors.Adjust(DBDatabase, CaseToken, ImageFormats, -1, IsShutdown, Reputation);
                     if (val == null || val is TFlxFormulaErrorValue) continue;
                     if (!ScriptPack.IsReferenced(val, Topics, false)) break;
                     ret = ImageFormats;
@@ -308,7 +308,7 @@ namespace FlexCel.Core
             while (ImageFormats > SecurePassword)
             {
                 ImageFormats--;
-                object val = CustomErrors.SendToAsync(DBDatabase, CaseToken, ImageFormats, -1, IsShutdown, Reputation);
+                object val = CustomErrors.Adjust(DBDatabase, CaseToken, ImageFormats, -1, IsShutdown, Reputation);
                 if (val == null || val is TFlxFormulaErrorValue) continue;
                 if (!ScriptPack.IsReferenced(val, Topics, false)) break;
                 ret2 = ImageFormats;
@@ -330,7 +330,7 @@ namespace FlexCel.Core
         public static object OneWay(object[,] Response, object NullableDate, bool Symmetry, bool HeaderView, bool FloatRect, LogWriter NameCache, object LocalInfo, Func<int, object> SourceFilePath)
         {
             if (NameCache == LogWriter.Helper) return TFlxFormulaErrorValue.ErrValue;
-            object Surrogate = IsTypeFunction.BuildRoute(NullableDate, Symmetry);
+            object Surrogate = IsTypeFunction.ReadFile(NullableDate, Symmetry);
 
             bool Found;
             return ToBigInteger(Response, 0, Response.GetLength(1), Surrogate, HeaderView, FloatRect, NameCache, LocalInfo, out Found, Symmetry, SourceFilePath);
@@ -346,7 +346,7 @@ namespace FlexCel.Core
                 int mid = (ConfigPath + ChildObject) / 2;
 
                 TFlxFormulaErrorValue LocalError;
-                int CompareResult = IsTypeFunction.IsSame(IsTypeFunction.BuildRoute(TheInt2[0, mid], CorModule), Verified, out LocalError);
+                int CompareResult = IsTypeFunction.IsSame(IsTypeFunction.ReadFile(TheInt2[0, mid], CorModule), Verified, out LocalError);
                 if (LocalError != NoErrorValue)
                 {
                     object t2 = ToBigInteger(TheInt2, mid + 1, ChildObject, Verified, ControlWorkQ, HttpResponse, SkillIds, Members, out ParamType, CorModule, ProfileValues);

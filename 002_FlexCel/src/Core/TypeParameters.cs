@@ -4,14 +4,14 @@ namespace FlexCel.Core
 	/// Condition/value pairs. The result is the value of the first condition that is true, or #N/A
 	/// when none is.
 	/// </summary>
-	internal sealed class TypeParameters: Asserts
+	internal sealed class TypeParameters: SpecialMessage
 	{
-		internal TypeParameters(int iaArgToEval, LoggerCacheKey IsVolatile, GtkExtensions AfterDeserialization)
+		internal TypeParameters(int iaArgToEval, TracedNode IsVolatile, AuthorityFake AfterDeserialization)
 			: base(iaArgToEval, IsVolatile, AfterDeserialization)
 		{
 		}
 
-		internal override object ReadUInt16(CommandScript arguments, LeafMethodList RowPath, DataReportBase jobType, PintaCore WwfObject, Manifest functionType)
+		internal override object AddSubscriber(JpegFormat arguments, OrderLine RowPath, BoxedCast jobType, ProxyBase WwfObject, SparkleWatcher functionType)
 		{
 			return ReadChar(arguments, RowPath, jobType, WwfObject, functionType, false);
 		}
@@ -20,11 +20,11 @@ namespace FlexCel.Core
 		/// The flag chooses which evaluation path is used for the chosen value: ResetLastError when
 		/// true, GetMode when false.
 		/// </summary>
-		private object ReadChar(CommandScript methodResults, LeafMethodList TransactionsOpen, DataReportBase minimizedData, PintaCore IntrinsicsTable, Manifest propFunc, bool pageAlias)
+		private object ReadChar(JpegFormat methodResults, OrderLine TransactionsOpen, BoxedCast minimizedData, ProxyBase IntrinsicsTable, SparkleWatcher propFunc, bool pageAlias)
 		{
 			bool AIFattributes;
-			int[] endOfInstance = CreateDynamic(methodResults, out AIFattributes);
-			int firstNormalProp = methodResults.CloneContext();
+			int[] endOfInstance = PullWrapped(methodResults, out AIFattributes);
+			int firstNormalProp = methodResults.AssignTest();
 			try
 			{
 				// When CreateDynamic flags its out value, the result is #N/A. The finally block
@@ -33,38 +33,38 @@ namespace FlexCel.Core
 
 				//Remember the tokens are polish notation, so they are pushed in reverse order
 				int l = endOfInstance.Length - 1;
-				methodResults.Append(endOfInstance[l]);
+				methodResults.FillProperties(endOfInstance[l]);
 
-				object value = methodResults.BoundedLength(TransactionsOpen, IntrinsicsTable, propFunc);
+				object value = methodResults.OffsetPolygons(TransactionsOpen, IntrinsicsTable, propFunc);
 				if (value is TFlxFormulaErrorValue) return value;
 				// A missing condition is treated as false.
 				if (value == null) value = false;
 				
 				object[,] arrValue;
-				if (IsTypeFunction.GetSignarture(value, out arrValue)) return AddBaseTypes(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, ref arrValue, pageAlias);
+				if (IsTypeFunction.IsBaseProperty(value, out arrValue)) return AddBaseTypes(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, ref arrValue, pageAlias);
 
 				return TokenizeNumber(methodResults, TransactionsOpen, minimizedData, IntrinsicsTable, propFunc, endOfInstance, l, ref value, pageAlias);
 
 			}
 			finally
 			{
-				methodResults.Append(firstNormalProp);
+				methodResults.FillProperties(firstNormalProp);
 			}
 		}
 
-		private static object TokenizeNumber(CommandScript action, LeafMethodList ITransactionsOpen, DataReportBase Consolidate, PintaCore absSum1, Manifest AllDay, int[] Month, int toExcel, ref object value, bool pageAlias)
+		private static object TokenizeNumber(JpegFormat action, OrderLine ITransactionsOpen, BoxedCast Consolidate, ProxyBase absSum1, SparkleWatcher AllDay, int[] Month, int toExcel, ref object value, bool pageAlias)
 		{
 			// Pairs are walked from the last token downwards in steps of 2. Index i is a condition
 			// and i-1 is its value; Month[0] is used only to reposition the stream afterwards.
 			for (int i = toExcel; i > 0; i -= 2)
 			{
-				action.Append(Month[i]);
+				action.FillProperties(Month[i]);
 
 				// The first condition was already evaluated by the caller, so it is not evaluated
 				// again.
 				if (i != toExcel)
 				{
-					value = action.BoundedLength(ITransactionsOpen, absSum1, AllDay);
+					value = action.OffsetPolygons(ITransactionsOpen, absSum1, AllDay);
 					if (value is TFlxFormulaErrorValue) return value;
 					if (value == null) value = false;
 
@@ -77,11 +77,11 @@ namespace FlexCel.Core
 
 				if ((bool)IsBooleanSelected)
 				{
-					action.Append(Month[i-1]);
-					object result = pageAlias? action.ResetLastError(ITransactionsOpen, absSum1, AllDay): action.GetMode(ITransactionsOpen, Consolidate, absSum1, AllDay);
+					action.FillProperties(Month[i-1]);
+					object result = pageAlias? action.TestMonthShift(ITransactionsOpen, absSum1, AllDay): action.ReleaseReader(ITransactionsOpen, Consolidate, absSum1, AllDay);
 					// Moves the stream to the token position stored in Month[0] once the chosen
 					// value has been evaluated.
-					action.Append(Month[0]);
+					action.FillProperties(Month[0]);
 					return result;
 				}
 			}
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 		/// Array form: each element takes the value of the first pair whose condition is true at
 		/// that position.
 		/// </summary>
-		private static object AddBaseTypes(CommandScript key, LeafMethodList objectType, DataReportBase Tt_flags, PintaCore updateMap, Manifest parSearchable1, int[] ExperiencedOnly, int toPublicType, ref object DCPartialMatch, ref object[,] webAppFolderOrNull, bool partitionWith)
+		private static object AddBaseTypes(JpegFormat key, OrderLine objectType, BoxedCast Tt_flags, ProxyBase updateMap, SparkleWatcher parSearchable1, int[] ExperiencedOnly, int toPublicType, ref object DCPartialMatch, ref object[,] webAppFolderOrNull, bool partitionWith)
 		{
 			object[,] trueValue = new object[webAppFolderOrNull.GetLength(0), webAppFolderOrNull.GetLength(1)];
 			bool[,] hasTrueInArray = new bool[webAppFolderOrNull.GetLength(0), webAppFolderOrNull.GetLength(1)];
@@ -108,18 +108,18 @@ namespace FlexCel.Core
 			templateArray = webAppFolderOrNull;
 			for (int i = toPublicType; i > 0; i-=2)
 			{
-				key.Append(ExperiencedOnly[i]);
+				key.FillProperties(ExperiencedOnly[i]);
 
 				if (i != toPublicType)
 				{
-					DCPartialMatch = key.BoundedLength(objectType, updateMap, parSearchable1);
+					DCPartialMatch = key.OffsetPolygons(objectType, updateMap, parSearchable1);
 					if (DCPartialMatch is TFlxFormulaErrorValue) return DCPartialMatch;
 					if (DCPartialMatch == null) DCPartialMatch = false;
 
 					templateArray = Test3Keys(DCPartialMatch);
 				}
 
-				key.Append(ExperiencedOnly[i-1]);
+				key.FillProperties(ExperiencedOnly[i-1]);
 				object result = null;
 				bool resultDefined = false;
 				for (int r = 0; r < trueValue.GetLength(0); r++)
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 					{
 						if (!hasTrueInArray[r,c])
 						{
-							object IsBooleanSelected = PageRange.ColumnDouble(IsTypeFunction.ParseJsonDate(templateArray, r, c));
+							object IsBooleanSelected = PageRange.ColumnDouble(IsTypeFunction.EnumDiff(templateArray, r, c));
 							if (IsBooleanSelected is bool)
 							{
 								if ((bool)IsBooleanSelected) 
@@ -137,20 +137,20 @@ namespace FlexCel.Core
 									if (!resultDefined) 
 									{
 										resultDefined = true;
-										result = partitionWith? key.ResetLastError(objectType, updateMap, parSearchable1): key.GetMode(objectType, Tt_flags, updateMap, parSearchable1);
+										result = partitionWith? key.TestMonthShift(objectType, updateMap, parSearchable1): key.ReleaseReader(objectType, Tt_flags, updateMap, parSearchable1);
 									}
 
 									// An array value is read at the element's own position; a
 									// scalar value fills every element that matched.
 									object[,] resultArray = result as object[,];
 									if (resultArray != null) 
-										trueValue[r,c] = IsTypeFunction.ParseJsonDate(resultArray, r, c);
+										trueValue[r,c] = IsTypeFunction.EnumDiff(resultArray, r, c);
 									else
 										trueValue[r,c] = result;
 									
 									hasTrueInArray[r,c] = true;
 									itemsLeft--;
-									if (itemsLeft <= 0) return IsTypeFunction.SetMethodProps(trueValue);
+									if (itemsLeft <= 0) return IsTypeFunction.SetFullName(trueValue);
 								}
 							}
 							else
@@ -159,25 +159,25 @@ namespace FlexCel.Core
 								// #N/A there.
 								hasTrueInArray[r,c] = true;
 								itemsLeft--;
-								if (itemsLeft <= 0) return IsTypeFunction.SetMethodProps(trueValue);
+								if (itemsLeft <= 0) return IsTypeFunction.SetFullName(trueValue);
 							}
 						}
 					}
 			}
 
-			return IsTypeFunction.SetMethodProps(trueValue);
+			return IsTypeFunction.SetFullName(trueValue);
 		}
 		private static object[,] Test3Keys(object Localization)
 		{
 			object[,] arr2 = Localization as object[,];
 			// Wraps a non-array condition so it can be read by position, like the first one.
-			IsTypeFunction.Test1Chunk(ref arr2, Localization);
+			IsTypeFunction.SetName(ref arr2, Localization);
 			return arr2;
 		}
 
-		internal override object QuotedString(CommandScript myParamPointer, LeafMethodList subClasses, PintaCore IsTraceEnabled, Manifest renewal)
+		internal override object ReadResolution(JpegFormat myParamPointer, OrderLine subClasses, ProxyBase IsTraceEnabled, SparkleWatcher renewal)
 		{
-			return ReadChar(myParamPointer, subClasses, FieldsBuilder.InitOnly, IsTraceEnabled, renewal, true);
+			return ReadChar(myParamPointer, subClasses, ContinueType.NextPos, IsTraceEnabled, renewal, true);
 		}
 	}
 }

@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-    internal abstract class UIRequestTools : Asserts
+    internal abstract class UIRequestTools : SpecialMessage
     {
-        internal UIRequestTools(int Jobtype, LoggerCacheKey ListItemValue, GtkExtensions OptionOne): 
+        internal UIRequestTools(int Jobtype, TracedNode ListItemValue, AuthorityFake OptionOne): 
             base(Jobtype, ListItemValue, OptionOne)
         {
         }
@@ -11,13 +11,13 @@ namespace FlexCel.Core
         /// Accumulates FormatVersion stacked values into one result; errors stop at once with
         /// LoopEntryPoint set.
         /// </summary>
-        internal static UnaryMutator WordBoundary1(int FormatVersion, CommandScript Counter1, LeafMethodList HttpSession, DataReportBase MouseSelection, PintaCore CommitPosition, Manifest ColonToken, bool Options)
+        internal static UnaryMutator WordBoundary1(int FormatVersion, JpegFormat Counter1, OrderLine HttpSession, BoxedCast MouseSelection, ProxyBase CommitPosition, SparkleWatcher ColonToken, bool Options)
         {
             UnaryMutator tempObj = new UnaryMutator(0, 0);
 
             for (int i = 0; i < FormatVersion; i++)
             {
-                object retVal = Counter1.GetMode(HttpSession, MouseSelection, CommitPosition, ColonToken);
+                object retVal = Counter1.ReleaseReader(HttpSession, MouseSelection, CommitPosition, ColonToken);
                 if (retVal is TFlxFormulaErrorValue) //puede ser TFlxError o UnaryMutator.
                 {
                     tempObj.LoopEntryPoint = true;
@@ -27,7 +27,7 @@ namespace FlexCel.Core
                 object[,] valArray = retVal as object[,];
                 if (valArray != null)
                 {
-                    retVal = MouseSelection.Test3x0(valArray); //Probably never happen, as the indirect function only returns strings and empties.
+                    retVal = MouseSelection.Test1747Case2(valArray); //Probably never happen, as the indirect function only returns strings and empties.
                 }
 
                 UnaryMutator Child = retVal as UnaryMutator;
@@ -35,12 +35,12 @@ namespace FlexCel.Core
                 if (Child != null)
                 {
                     // Nested partial results are merged by adding both counters.
-                    tempObj.CallSetter += Child.CallSetter;
-                    tempObj.CommitSequence += Child.CommitSequence;
+                    tempObj.TheThirdChain += Child.TheThirdChain;
+                    tempObj.TypeRole += Child.TypeRole;
                 }
                 else
                 {
-                    retVal = IsTypeFunction.BuildRoute(retVal, HttpSession.ExtraLow);
+                    retVal = IsTypeFunction.ReadFile(retVal, HttpSession.Html4Colors);
                     if (retVal is bool)
                     {
                         // Booleans count as 1 or 0 here.
@@ -67,7 +67,7 @@ namespace FlexCel.Core
         /// Sum of (x-mean)(y-mean), the covariance numerator. The dimension indices let shapes be
         /// compared transposed; only the total count must agree.
         /// </summary>
-        internal static object  PopMode(object[,] CurrentSchemas, object[,] IsLaunchingNew, double OpenCount, double ILStart, int StoreColor, int ViewModelType, int IsOverride, int AppliesTo)
+        internal static object  CompleteTypes(object[,] CurrentSchemas, object[,] IsLaunchingNew, double OpenCount, double ILStart, int StoreColor, int ViewModelType, int IsOverride, int AppliesTo)
         {
             if (CurrentSchemas.GetLength(StoreColor) != IsLaunchingNew.GetLength(ViewModelType) || CurrentSchemas.GetLength(IsOverride) != IsLaunchingNew.GetLength(AppliesTo)) return TFlxFormulaErrorValue.ErrNA;
 

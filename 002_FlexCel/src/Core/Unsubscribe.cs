@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the FREQUENCY function.
 	/// </summary>
-	internal class Unsubscribe: DataReportBase
+	internal class Unsubscribe: BoxedCast
 	{
 		private readonly List<CheckIdWindow> FilePrefix; //sorted array of values.
 
@@ -51,32 +51,32 @@ namespace FlexCel.Core
 			return Input;
 		}
 
-		internal override object RecordedLog(LeafMethodList Overview, string Visible, int KeysAsStrings, int IsWin32, int ExceptionType, int MetadataName, int NameStyle, int SaveAs, PintaCore FilteredItems, Manifest RequiredInput)
+		internal override object OnFailed(OrderLine Overview, string Visible, int KeysAsStrings, int IsWin32, int ExceptionType, int MetadataName, int NameStyle, int SaveAs, ProxyBase FilteredItems, SparkleWatcher RequiredInput)
 		{
 			// One slot past the bins counts values greater than every bin.
 			double[] Count = new double[FilePrefix.Count + 1];
 
-			SetSerializer(ref KeysAsStrings, ref IsWin32, ref ExceptionType, ref MetadataName, ref NameStyle, ref SaveAs);
+			SendRunnerPage(ref KeysAsStrings, ref IsWin32, ref ExceptionType, ref MetadataName, ref NameStyle, ref SaveAs);
 
 			//recorrer todos los ranges
 			for (int s = KeysAsStrings; s <= IsWin32; s++)
 			{
-				int CCount = Overview.Executors.GetRowCount(s);
+				int CCount = Overview.QuitRequested.GetRowCount(s);
 				for (int t = ExceptionType; t <= NameStyle; t++)
 				{
 					if (t > CCount) break;
 
-					if (FilteredItems.UseProxy && Overview.Executors.GetRowHidden(s, t)) continue;
+					if (FilteredItems.Markers && Overview.QuitRequested.GetRowHidden(s, t)) continue;
 
-					for (int u = Overview.Executors.ColToIndex(s, t, SaveAs); u > 0; u--)
+					for (int u = Overview.QuitRequested.ColToIndex(s, t, SaveAs); u > 0; u--)
 					{
-						int ActCol = Overview.Executors.ColFromIndex(s, t, u);
+						int ActCol = Overview.QuitRequested.ColFromIndex(s, t, u);
 						if (ActCol > SaveAs || ActCol == 0) continue;
 						if (ActCol < MetadataName) break;
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = Overview.Executors.SmartBind(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
+						double d = Overview.QuitRequested.SmartBind(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
 							if (FilteredItems.TextViewImpl) continue;
@@ -127,7 +127,7 @@ namespace FlexCel.Core
 
 
 		//Should work with range.
-		internal override object Test3x0(object[,] Nullreal)
+		internal override object Test1747Case2(object[,] Nullreal)
 		{
 			double[] Count = new double[FilePrefix.Count + 1];
 			for (int r = 0; r < Nullreal.GetLength(0); r++)

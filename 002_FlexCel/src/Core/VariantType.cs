@@ -2,15 +2,15 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	sealed class VariantType : EnumMapper
+	sealed class VariantType : WebRole
 	{
-		internal VariantType(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal VariantType(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			double rate;
 			double nper;
@@ -18,9 +18,9 @@ namespace FlexCel.Core
 			double fv;
 			double pv;
 			int isEndPayments;
-			object err = SendAll(script, state, core, manifest, true, out rate, out nper, out pmt, out fv, out pv, out isEndPayments);
+			object err = ChildQuery(script, state, core, manifest, true, out rate, out nper, out pmt, out fv, out pv, out isEndPayments);
 			if (err != null) return err;
-			return SpreadSregToAX(rate, nper, pmt, fv, pv, isEndPayments, state.ExtraLow);
+			return SpreadSregToAX(rate, nper, pmt, fv, pv, isEndPayments, state.Html4Colors);
 		}
 
 		/// <summary>
@@ -30,10 +30,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static object SpreadSregToAX(double rate, double per, double nper, double pv, double fv, int type, bool extraLow)
 		{
-			object cumIpmt1 = IsTypeFunction.BuildRoute(OAuthWindow.Interpolate(rate, nper, pv, fv, type), extraLow);
+			object cumIpmt1 = IsTypeFunction.ReadFile(OAuthWindow.Interpolate(rate, nper, pv, fv, type), extraLow);
 			if (!(cumIpmt1 is double)) return cumIpmt1;
 
-			object cumIpmt2 = IsTypeFunction.BuildRoute(BlockCaret.PushContext(rate, per, nper, pv, fv, type), extraLow);
+			object cumIpmt2 = IsTypeFunction.ReadFile(BlockCaret.PushContext(rate, per, nper, pv, fv, type), extraLow);
 			if (!(cumIpmt2 is double)) return cumIpmt2;
 
 			return (double)cumIpmt1 - (double)cumIpmt2;

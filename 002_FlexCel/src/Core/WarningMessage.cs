@@ -5,21 +5,21 @@ namespace FlexCel.Core
 {
 	sealed class WarningMessage : PointData
 	{
-		internal WarningMessage(int argCount, LoggerCacheKey cacheKey, GtkExtensions extensions)
+		internal WarningMessage(int argCount, TracedNode cacheKey, AuthorityFake extensions)
 			: base(argCount, cacheKey, extensions)
 		{
 
 		}
 
-		internal override object ReadUInt16(CommandScript script, LeafMethodList state, DataReportBase report, PintaCore core, Manifest manifest)
+		internal override object AddSubscriber(JpegFormat script, OrderLine state, BoxedCast report, ProxyBase core, SparkleWatcher manifest)
 		{
 			int itemCount = 12;
-			if (ExternalIpEnv > 4)
+			if (Unmanaged > 4)
 			{
-				object err = script.BoundedLength(state, core, manifest);
+				object err = script.OffsetPolygons(state, core, manifest);
 				if (err is TFlxFormulaErrorValue) return err;
 				TFlxFormulaErrorValue countErr;
-				if (!IsTypeFunction.StartTotal(err, out itemCount, out countErr)) return countErr;
+				if (!IsTypeFunction.SpecTestSub(err, out itemCount, out countErr)) return countErr;
 
 				if (itemCount < 1 || itemCount > 12) return TFlxFormulaErrorValue.ErrNum;
 			}

@@ -11,14 +11,14 @@ namespace FlexCel.Core
    /// </summary>
    internal class DocumentLine
    {
-       private ResolveResult[][] fResolveResult;
+       private ConversionType[][] fResolveResult;
 
-       internal DocumentLine(ResolveResult[] rawDocument)
+       internal DocumentLine(ConversionType[] rawDocument)
        {
-          fResolveResult = new ResolveResult[][] {rawDocument};
+          fResolveResult = new ConversionType[][] {rawDocument};
        }
 
-       internal DocumentLine(List<ResolveResult[]> loadedSchemas)
+       internal DocumentLine(List<ConversionType[]> loadedSchemas)
        {
           fResolveResult = loadedSchemas.ToArray();
        }
@@ -29,7 +29,7 @@ namespace FlexCel.Core
        /// </summary>
        internal void TryReadNext(DocumentLine isFromFile)
        {
-          ResolveResult[][] ret = new ResolveResult[fResolveResult.Length + isFromFile.fResolveResult.Length][];
+          ConversionType[][] ret = new ConversionType[fResolveResult.Length + isFromFile.fResolveResult.Length][];
           Array.Copy(fResolveResult, 0, ret, 0, fResolveResult.Length);
           Array.Copy(isFromFile.fResolveResult, 0, ret, fResolveResult.Length, isFromFile.fResolveResult.Length);
           fResolveResult = ret;
@@ -37,17 +37,17 @@ namespace FlexCel.Core
 
        internal int AssetFilenames { get { return fResolveResult.Length; } }
 
-       internal ResolveResult[] this[int index] { get { return fResolveResult[index]; } }
+       internal ConversionType[] this[int index] { get { return fResolveResult[index]; } }
 
        /// <summary>
        /// Every inner array must hold at least two entries, because 0 and 1 are read
        /// unconditionally. The cache comparison is by reference.
        /// </summary>
-       internal bool ResourceTypeIs()
+       internal bool TypeMapMapper()
        {
           for (int i = 0; i < fResolveResult.Length; i++)
           {
-             if ((object)fResolveResult[i][0].TheCache != (object)fResolveResult[i][1].TheCache || fResolveResult[i][0].RemoveFirst != fResolveResult[i][1].RemoveFirst)
+             if ((object)fResolveResult[i][0].Defaulto != (object)fResolveResult[i][1].Defaulto || fResolveResult[i][0].FireMethod != fResolveResult[i][1].FireMethod)
              {
                 return true;
              }
@@ -156,10 +156,10 @@ namespace FlexCel.Core
 
    internal struct SQLiteDelegate
    {
-       public WorkbookExcerpt InIterator;
-       public Manifest ObjectDef;
+       public ProxyBase InIterator;
+       public SparkleWatcher ObjectDef;
 
-       public SQLiteDelegate(WorkbookExcerpt tokenStoreData, Manifest textViewState)
+       public SQLiteDelegate(ProxyBase tokenStoreData, SparkleWatcher textViewState)
        {
           InIterator = tokenStoreData;
           this.ObjectDef = textViewState;
@@ -198,9 +198,9 @@ namespace FlexCel.Core
        /// Copies the option flags, counters, keys and cell values. MovedToPath, OutStr, EmptyArray
        /// and ReferencedType start fresh in the new instance.
        /// </summary>
-       internal WorkbookExcerpt GetConverters()
+       internal ProxyBase Redraw()
        {
-          return new WorkbookExcerpt
+          return new ProxyBase
           {
              UseProxy = UseProxy,
              TextViewImpl = TextViewImpl,
@@ -761,19 +761,19 @@ namespace FlexCel.Core
    [SuppressMessage("Microsoft.Performance", "CA1813:AvoidUnsealedAttributes")]
    internal abstract class DataReportBase
    {
-       internal abstract object RecordedLog(LeafMethodList routedArgs, string arg2, int p2, int p3, int p4, int p5, int p6, int p7, WorkbookExcerpt workbookExcerpt, Manifest manifest);
+       internal abstract object OnFailed(OrderLine routedArgs, string arg2, int p2, int p3, int p4, int p5, int p6, int p7, ProxyBase workbookExcerpt, SparkleWatcher manifest);
 
        internal abstract object ButtonClick(object browserScripts, object currentBrowser, bool nothingDoing);
 
-       internal abstract object Test3x0(object[,] testSchemaPath);
+       internal abstract object Test1747Case2(object[,] testSchemaPath);
 
        internal virtual void TestSaturation(UnaryMutator unaryMutator, double result)
        {
        }
 
-       protected static void SetSerializer(ref int p2, ref int p3, ref int p4, ref int p5, ref int p6, ref int p7)
+       protected static void SendRunnerPage(ref int p2, ref int p3, ref int p4, ref int p5, ref int p6, ref int p7)
        {
-          IsTypeFunction.CodeFor(ref p2, ref p3, ref p4, ref p5, ref p6, ref p7);
+          IsTypeFunction.SendRunnerPage(ref p2, ref p3, ref p4, ref p5, ref p6, ref p7);
        }
 
        protected static object VisitChoice(object entityObject, bool needsParenthesis)
@@ -783,9 +783,9 @@ namespace FlexCel.Core
 
        internal virtual bool SubJoinQuery { get { return false; } }
    }
-   internal abstract class TextboxHelper : DataReportBase
+   internal abstract class TextboxHelper : BoxedCast
    {
-       internal override object RecordedLog(LeafMethodList arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, WorkbookExcerpt workbookExcerpt, Manifest manifest)
+       internal override object OnFailed(OrderLine arg1, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, ProxyBase workbookExcerpt, SparkleWatcher manifest)
        {
           // Both corner pairs must pass CreateExpando, or the result is #VALUE!.
           if (!IsTypeFunction.CreateExpando(arg3, arg5, arg6)) return TFlxFormulaErrorValue.ErrValue;
@@ -798,25 +798,25 @@ namespace FlexCel.Core
              {
                 if (arg6 == arg8)
                 {
-                   return arg1.Executors.SendToAsync(arg3, arg5, arg6, -1, workbookExcerpt, manifest);
+                   return arg1.QuitRequested.Adjust(arg3, arg5, arg6, -1, workbookExcerpt, manifest);
                 }
                 // When the rows match, the column is taken from arg1's ProxyDefault + 1 +
                 // CallConvMask and must lie inside the range's columns. For example, 2 + 1 + 0 = 3
                 // is accepted for columns 1 to 5.
-                int color = arg1.ProxyDefault + 1 + arg1.CallConvMask;
+                int color = arg1.TestRead + 1 + arg1.PendingSend;
                 if (color >= arg6 && color <= arg8)
                 {
-                   return arg1.Executors.SendToAsync(arg3, arg5, color, -1, workbookExcerpt, manifest);
+                   return arg1.QuitRequested.Adjust(arg3, arg5, color, -1, workbookExcerpt, manifest);
                 }
              }
              // When the columns match, the row comes from Disconnected + 1 + TenantTypeName and
              // must lie within the row bounds.
              if (arg6 == arg8)
              {
-                int color = arg1.Disconnected + 1 + arg1.TenantTypeName;
+                int color = arg1.Emails + 1 + arg1.MissingType;
                 if (color >= arg5 && color <= arg7)
                 {
-                   return arg1.Executors.SendToAsync(arg3, color, arg6, -1, workbookExcerpt, manifest);
+                   return arg1.QuitRequested.Adjust(arg3, color, arg6, -1, workbookExcerpt, manifest);
                 }
              }
           }
@@ -830,15 +830,15 @@ namespace FlexCel.Core
    }
    internal class FieldsBuilder : TextboxHelper
    {
-       internal override object Test3x0(object[,] values)
+       internal override object Test1747Case2(object[,] values)
        {
           return values;
        }
 
-       internal static readonly FieldsBuilder InitOnly = new FieldsBuilder();
+       internal static readonly ContinueType InitOnly = new ContinueType();
    }
 
-   internal class FindAllByTask : DataReportBase
+   internal class FindAllByTask : BoxedCast
    {
        internal static readonly FindAllByTask XmlCData = new FindAllByTask(false);
 
@@ -850,42 +850,42 @@ namespace FlexCel.Core
           FlagStatic = isProvenance;
        }
 
-       internal override object RecordedLog(LeafMethodList methodData, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, WorkbookExcerpt workbookExcerpt, Manifest manifest)
+       internal override object OnFailed(OrderLine methodData, string arg2, int arg3, int arg4, int arg5, int arg6, int arg7, int arg8, ProxyBase workbookExcerpt, SparkleWatcher manifest)
        {
           // Corners are normalized first, so the loops below can assume start <= end.
-          DataReportBase.SetSerializer(ref arg3, ref arg4, ref arg5, ref arg6, ref arg7, ref arg8);
+          BoxedCast.SendRunnerPage(ref arg3, ref arg4, ref arg5, ref arg6, ref arg7, ref arg8);
 
           UnaryMutator calcData = null;
           EMoveMethod testData = new EMoveMethod(arg3, arg4, arg5, arg6, arg7, arg8, workbookExcerpt);
           UrlEndpoints funcType = FlagStatic ? UrlEndpoints.LuisNoProvenance : UrlEndpoints.XmlNoProvenance;
           // A cached total for the same normalized range and options is returned without scanning.
-          if (methodData.Executors.Initialized.IsHexDigit(funcType, testData, out calcData)) return calcData;
+          if (methodData.QuitRequested.Initialized.IsHexDigit(funcType, testData, out calcData)) return calcData;
           double result = 0;
           long stars = 0;
           for (int sheet = arg3; sheet <= arg4; sheet++)
           {
-             int rowNo = methodData.Executors.GetRowCount(sheet);
+             int rowNo = methodData.QuitRequested.GetRowCount(sheet);
              for (int row = arg5; row <= arg7; row++)
              {
                 // Rows past the sheet's row count hold no cells, so the rest of the range is
                 // skipped.
                 if (row > rowNo)
                    break;
-                if (workbookExcerpt.UseProxy && methodData.Executors.GetRowHidden(sheet, row))
+                if (workbookExcerpt.UseProxy && methodData.QuitRequested.GetRowHidden(sheet, row))
                    continue;
                 // Walks stored cells from the index of arg8 downward. Columns above arg8 or equal
                 // to 0 are skipped. The first column below arg6 ends the row, because earlier
                 // indexes hold smaller columns.
-                for (int i = methodData.Executors.ColToIndex(sheet, row, arg8); i > 0; i--)
+                for (int i = methodData.QuitRequested.ColToIndex(sheet, row, arg8); i > 0; i--)
                 {
-                   int col = methodData.Executors.ColFromIndex(sheet, row, i);
+                   int col = methodData.QuitRequested.ColFromIndex(sheet, row, i);
                    if (col > arg8 || col == 0) continue;
                    if (col < arg6)
                       break;
 
                    TCellType cellType;
                    TFlxFormulaErrorValue err;
-                   double val = methodData.Executors.SmartBind(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
+                   double val = methodData.QuitRequested.SmartBind(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
                    if (err != TFlxFormulaErrorValue.Unknown)
                    {
                       // With TextViewImpl set, error cells are skipped. Otherwise the first error
@@ -905,7 +905,7 @@ namespace FlexCel.Core
           }
           UnaryMutator ret = new UnaryMutator(result, stars);
           // The result is stored only if the cache has room and the key is cacheable.
-          methodData.Executors.Initialized.GetRunAs(funcType, testData, ret);
+          methodData.QuitRequested.Initialized.GetRunAs(funcType, testData, ret);
           return ret;
 
        }
@@ -943,7 +943,7 @@ namespace FlexCel.Core
        /// Array arguments count only double elements. The first error element found, in row-major
        /// order, is returned as is.
        /// </summary>
-       internal override object Test3x0(object[,] testSchemaPath)
+       internal override object Test1747Case2(object[,] testSchemaPath)
        {
           UnaryMutator ret = new UnaryMutator(0, 0);
           for (int i = 0; i < testSchemaPath.GetLength(0); i++)
@@ -954,8 +954,8 @@ namespace FlexCel.Core
                 if (temp is TFlxFormulaErrorValue) return temp;
                 if (temp is double)
                 {
-                   ret.CallSetter += (double)temp;
-                   ret.CommitSequence++;
+                   ret.TheThirdChain += (double)temp;
+                   ret.TypeRole++;
                 }
              }
           }
@@ -963,8 +963,8 @@ namespace FlexCel.Core
        }
        internal override void TestSaturation(UnaryMutator unaryMutator, double result)
        {
-          unaryMutator.CallSetter += result;
-          unaryMutator.CommitSequence++;
+          unaryMutator.TheThirdChain += result;
+          unaryMutator.TypeRole++;
        }
    }
 }

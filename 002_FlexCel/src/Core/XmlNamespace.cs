@@ -4,9 +4,9 @@ using System.Drawing;
 
 namespace FlexCel.Core
 {
-    internal class XmlNamespace : Asserts
+    internal class XmlNamespace : SpecialMessage
     {
-        internal XmlNamespace(int IteratorPrototype, LoggerCacheKey SharedExpirationFuture, GtkExtensions MemberOptionAttribute)
+        internal XmlNamespace(int IteratorPrototype, TracedNode SharedExpirationFuture, AuthorityFake MemberOptionAttribute)
             : base(IteratorPrototype, SharedExpirationFuture, MemberOptionAttribute)
         { }
         /// <summary>
@@ -14,13 +14,13 @@ namespace FlexCel.Core
         /// returned as a scalar rather than a 1x1 array.
         /// </summary>
         static object ThunkField(ExcelFile LastChild,
-          int ServerVersion, int Weights, int Brightness, int LastEventId, PintaCore WhiteSpaceText, Manifest RemoveAccessor, int DataUnitType)
+          int ServerVersion, int Weights, int Brightness, int LastEventId, ProxyBase WhiteSpaceText, SparkleWatcher RemoveAccessor, int DataUnitType)
         {
-            if (Brightness == LastEventId) return LastChild.SendToAsync(ServerVersion, Weights, Brightness, -1, WhiteSpaceText, RemoveAccessor);
+            if (Brightness == LastEventId) return LastChild.Adjust(ServerVersion, Weights, Brightness, -1, WhiteSpaceText, RemoveAccessor);
 
             object[,] B = new object[1, checked(LastEventId - Brightness + 1)];
             for (int Cid = Brightness; Cid <= LastEventId; Cid = checked(Cid + 1))
-                B[0, checked(Cid - Brightness)] = LastChild.SendToAsync(ServerVersion, Weights, Cid, -1, WhiteSpaceText, RemoveAccessor);
+                B[0, checked(Cid - Brightness)] = LastChild.Adjust(ServerVersion, Weights, Cid, -1, WhiteSpaceText, RemoveAccessor);
             return B;
         }
         /// <summary>
@@ -42,13 +42,13 @@ namespace FlexCel.Core
         /// Column counterpart of ThunkField: reads one column between two row bounds.
         /// </summary>
         static object ColumnName16(ExcelFile LeftExpression,
-          int IsListCreated, int NumberOfErrors, int LastListType, int Tomorrow, PintaCore FileNames, Manifest HasWidget, int KnownTypeCode)
+          int IsListCreated, int NumberOfErrors, int LastListType, int Tomorrow, ProxyBase FileNames, SparkleWatcher HasWidget, int KnownTypeCode)
         {
-            if (NumberOfErrors == LastListType) return LeftExpression.SendToAsync(IsListCreated, NumberOfErrors, Tomorrow, -1, FileNames, HasWidget);
+            if (NumberOfErrors == LastListType) return LeftExpression.Adjust(IsListCreated, NumberOfErrors, Tomorrow, -1, FileNames, HasWidget);
 
             object[,] B = new object[checked(LastListType - NumberOfErrors + 1), 1];
             for (int Rid = NumberOfErrors; Rid <= LastListType; Rid = checked(Rid + 1))
-                B[checked(Rid - NumberOfErrors), 0] = LeftExpression.SendToAsync(IsListCreated, Rid, Tomorrow, -1, FileNames, HasWidget);
+                B[checked(Rid - NumberOfErrors), 0] = LeftExpression.Adjust(IsListCreated, Rid, Tomorrow, -1, FileNames, HasWidget);
             return B;
         }
 
@@ -63,32 +63,32 @@ namespace FlexCel.Core
             return C;
         }
         static object AtomDollar4(ExcelFile FinallyToken,
-          int GroupHeight, int ColorInHigh, int FavoriteTeams, int StartCalled, PintaCore CallZone, Manifest Operands, int SequenceID)
+          int GroupHeight, int ColorInHigh, int FavoriteTeams, int StartCalled, ProxyBase CallZone, SparkleWatcher Operands, int SequenceID)
         {
             // A single column span yields one reference; otherwise a pair for both ends of the
             // row.
-            if (FavoriteTeams == StartCalled) return new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams);
-            return new ResolveResult[] { new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams), new ResolveResult(FinallyToken, GroupHeight, ColorInHigh, StartCalled) };
+            if (FavoriteTeams == StartCalled) return new ConversionType(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams);
+            return new ConversionType[] { new ConversionType(FinallyToken, GroupHeight, ColorInHigh, FavoriteTeams), new ConversionType(FinallyToken, GroupHeight, ColorInHigh, StartCalled) };
         }
         static object AcquireChunk(object[,] IsEditing, int Business)
         {
             return TFlxFormulaErrorValue.ErrValue;
         }
         static object ResetSelection(ExcelFile Sensitive,
-          int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, PintaCore SyncRoot, Manifest StaticName, int Venues)
+          int EpochPosition, int WholeSalePrice, int ErrorText, int ForeignKeysSql, ProxyBase SyncRoot, SparkleWatcher StaticName, int Venues)
         {
-            if (WholeSalePrice == ErrorText) return new ResolveResult(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
-            return new ResolveResult[] { new ResolveResult(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new ResolveResult(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
+            if (WholeSalePrice == ErrorText) return new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql);
+            return new ConversionType[] { new ConversionType(Sensitive, EpochPosition, WholeSalePrice, ForeignKeysSql), new ConversionType(Sensitive, EpochPosition, ErrorText, ForeignKeysSql) };
         }
         static object DeleteAllAsync(object[,] Interceptor, int GenderEnum)
         {
             return TFlxFormulaErrorValue.ErrValue;
         }
 
-        public static object BuildQnACard(int SasToken, CommandScript UserAgent,
-          LeafMethodList DequeueCount, PintaCore IsInReplace, Manifest IsEventBus, bool RemoteEndPoint,
-          Func<ExcelFile, int, int, int, int, PintaCore, Manifest, int, object> Sparkplugs,
-          Func<ExcelFile, int, int, int, int, PintaCore, Manifest, int, object> IsPreserveSig,
+        public static object BuildQnACard(int SasToken, JpegFormat UserAgent,
+          OrderLine DequeueCount, ProxyBase IsInReplace, SparkleWatcher IsEventBus, bool RemoteEndPoint,
+          Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> Sparkplugs,
+          Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> IsPreserveSig,
           Func<object[,], int, object> Plugins,
           Func<object[,], int, object> SymbolWriter)
         {
@@ -107,11 +107,11 @@ namespace FlexCel.Core
             // (match/search mode) is popped first and only when enough arguments were passed.
             if (SasToken > (5 - S))
             {
-                object R = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                object R = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
                 if (R is TFlxFormulaErrorValue) return R;
                 if (!(R is Factory))
                 {
-                    if (!IsTypeFunction.StartTotal(R, out RowCount, out TFlxFormulaErrorValue RowCount_2)) return RowCount_2;
+                    if (!IsTypeFunction.SpecTestSub(R, out RowCount, out TFlxFormulaErrorValue RowCount_2)) return RowCount_2;
                     // Valid values are 1, -1, 2 and -2; the sign selects reverse search and
                     // magnitude 2 selects the binary search path.
                     if (RowCount > 2 || RowCount < -2) return TFlxFormulaErrorValue.ErrValue;
@@ -122,11 +122,11 @@ namespace FlexCel.Core
 
             if (SasToken > (4 - S))
             {
-                object C = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                object C = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
                 if (C is TFlxFormulaErrorValue) return C;
                 if (!(C is Factory))
                 {
-                    if (!IsTypeFunction.StartTotal(C, out ColCount, out TFlxFormulaErrorValue ColCount_2)) return ColCount_2;
+                    if (!IsTypeFunction.SpecTestSub(C, out ColCount, out TFlxFormulaErrorValue ColCount_2)) return ColCount_2;
                     // Accepted range is -1 to 2; the value is cast to LogWriter as the match type.
                     if (ColCount > 2 || ColCount < -1) return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -136,7 +136,7 @@ namespace FlexCel.Core
 
             if (SasToken > 3 && !RemoteEndPoint)
             {
-                First = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+                First = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
                 if (First is TFlxFormulaErrorValue) return First;
                 // An omitted not-found argument keeps the #N/A default.
                 if (First is Factory) First = TFlxFormulaErrorValue.ErrNA;
@@ -144,35 +144,35 @@ namespace FlexCel.Core
 
             // Resolves the not-found value against the current cell context before it is handed to
             // the search routines.
-            First = IsTypeFunction.BuildRoute(First, DequeueCount.ExtraLow);
+            First = IsTypeFunction.ReadFile(First, DequeueCount.Html4Colors);
 
-            ResolveResult Local_retAddr1 = null;
-            ResolveResult Local_retAddr2 = null;
+            ConversionType Local_retAddr1 = null;
+            ConversionType Local_retAddr2 = null;
             object[,] Local_retArray = null; //if !=null, it is a constant array
 
             // The result vector is popped before the lookup vector only when it is a distinct
             // argument, because it sits above it on the stack.
             if (!RemoteEndPoint)
             {
-                var gra = IsTypeFunction.GetBitmap(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_retAddr1, out Local_retAddr2, out Local_retArray,
+                var gra = IsTypeFunction.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_retAddr1, out Local_retAddr2, out Local_retArray,
                     TFlxFormulaErrorValue.ErrValue, true, false, true);
                 if (gra != TFlxFormulaErrorValue.EvaluatedOk) return gra;
                 if (Local_retAddr1 != null)
                 {
                     // A result range spanning two sheets cannot be indexed as one vector.
-                    if (Local_retAddr1.TheCache != Local_retAddr2.TheCache || Local_retAddr1.RemoveFirst != Local_retAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+                    if (Local_retAddr1.Defaulto != Local_retAddr2.Defaulto || Local_retAddr1.FireMethod != Local_retAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
-            ResolveResult Local_valAddr1 = null;
-            ResolveResult Local_valAddr2 = null;
+            ConversionType Local_valAddr1 = null;
+            ConversionType Local_valAddr2 = null;
             object[,] Local_valArray = null;
-            var gr = IsTypeFunction.GetBitmap(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
+            var gr = IsTypeFunction.GetStackValue(UserAgent, DequeueCount, IsInReplace, IsEventBus, out Local_valAddr1, out Local_valAddr2, out Local_valArray,
                 TFlxFormulaErrorValue.ErrValue, true, false, true);
             if (gr != TFlxFormulaErrorValue.EvaluatedOk) return gr;
             if (Local_valAddr1 != null && Local_valAddr2 != null)
             {
-                if (Local_valAddr1.TheCache != Local_valAddr2.TheCache || Local_valAddr1.RemoveFirst != Local_valAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+                if (Local_valAddr1.Defaulto != Local_valAddr2.Defaulto || Local_valAddr1.FireMethod != Local_valAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
             }
 
             // For the shared-vector form the result comes from the lookup vector itself, so the
@@ -185,7 +185,7 @@ namespace FlexCel.Core
             }
 
             // The lookup value is the first argument, so it is popped last.
-            Finish = UserAgent.BoundedLength(DequeueCount, IsInReplace, IsEventBus);
+            Finish = UserAgent.OffsetPolygons(DequeueCount, IsInReplace, IsEventBus);
             if (Finish is TFlxFormulaErrorValue) return Finish;
 
             // Constant arrays are searched in memory; ranges take the cell-reading path below.
@@ -207,17 +207,17 @@ namespace FlexCel.Core
                         case -1:
                             // The callback receives a zero-based index into the lookup vector and
                             // maps it to the matching item of the result.
-                            if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                            if (Local_retArray != null) return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
-                            return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
-                                (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId));
+                            return FieldFill.GetVisualLine(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                                (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
 
                         case 2:
                         case -2:
-                            if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                            if (Local_retArray != null) return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
                                 (int FromId) => SymbolWriter(Local_retArray, FromId));
-                            return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
-                                (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId));
+                            return FieldFill.CurriedLambda(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                                (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId));
                     }
                 }
                 else
@@ -226,18 +226,18 @@ namespace FlexCel.Core
                     {
                         case 1:
                         case -1:
-                            if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
+                            if (Local_retArray != null) return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
-                            return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, ResolveType, First,
-                                (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD, IsInReplace, IsEventBus, RestCMD));
+                            return ThreeExtension.GzipEchoValue(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, ResolveType, First,
+                                (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
 
 
                         case 2:
                         case -2:
-                            if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
+                            if (Local_retArray != null) return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
                                 (int RestCMD) => Plugins(Local_retArray, RestCMD));
-                            return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.ExtraLow, RowCount < 0, false, ResolveType, First,
-                                (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD, IsInReplace, IsEventBus, RestCMD));
+                            return ThreeExtension.OneWay(Local_valArray, Finish, DequeueCount.Html4Colors, RowCount < 0, false, ResolveType, First,
+                                (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD, IsInReplace, IsEventBus, RestCMD));
                     }
                 }
                 // Reached only if RowCount somehow fell outside the cases above.
@@ -245,11 +245,11 @@ namespace FlexCel.Core
             }
 
             // Ranges spanning sheets cannot be searched.
-            if (Local_valAddr1.RemoveFirst != Local_valAddr2.RemoveFirst) return TFlxFormulaErrorValue.ErrValue;
+            if (Local_valAddr1.FireMethod != Local_valAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 
             // For a range covering B2:B5 this gives 1 and 4, making it a column of 4 cells.
-            int ColCount_3 = checked(Local_valAddr2.Constants - Local_valAddr1.Constants + 1);
-            int RowCount_3 = checked(Local_valAddr2.SignRequest - Local_valAddr1.SignRequest + 1);
+            int ColCount_3 = checked(Local_valAddr2.GetterRole - Local_valAddr1.GetterRole + 1);
+            int RowCount_3 = checked(Local_valAddr2.Scrollable - Local_valAddr1.Scrollable + 1);
 
             //Column or Row?
             if (!ReadFrom(ColCount_3, RowCount_3, out bool IsColumn_2)) return TFlxFormulaErrorValue.ErrValue;
@@ -265,17 +265,17 @@ namespace FlexCel.Core
                 {
                     case 1:
                     case -1:
-                        if (Local_retArray != null) return FieldFill.HasModifierKey(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.Constants));
-                        return FieldFill.HasModifierKey(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId - Local_valAddr1.Constants, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId - Local_valAddr1.Constants));
+                        if (Local_retArray != null) return FieldFill.HasModifierKey(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.GetterRole));
+                        return FieldFill.HasModifierKey(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
 
                     case 2:
                     case -2:
-                        if (Local_retArray != null) return FieldFill.PerformCut(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.Constants));
-                        return FieldFill.PerformCut(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int FromId) => IsPreserveSig(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants + FromId - Local_valAddr1.Constants, Local_retAddr1.SignRequest, Local_retAddr2.SignRequest, IsInReplace, IsEventBus, FromId - Local_valAddr1.Constants));
+                        if (Local_retArray != null) return FieldFill.PerformCut(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int FromId) => SymbolWriter(Local_retArray, FromId - Local_valAddr1.GetterRole));
+                        return FieldFill.PerformCut(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int FromId) => IsPreserveSig(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole + FromId - Local_valAddr1.GetterRole, Local_retAddr1.Scrollable, Local_retAddr2.Scrollable, IsInReplace, IsEventBus, FromId - Local_valAddr1.GetterRole));
                 }
             }
             else
@@ -284,17 +284,17 @@ namespace FlexCel.Core
                 {
                     case 1:
                     case -1:
-                        if (Local_retArray != null) return ThreeExtension.GetCode(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.SignRequest));
-                        return ThreeExtension.GetCode(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
-                          (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD - Local_valAddr1.SignRequest, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.SignRequest));
+                        if (Local_retArray != null) return ThreeExtension.GetCode(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.Scrollable));
+                        return ThreeExtension.GetCode(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
 
                     case 2:
                     case -2:
-                        if (Local_retArray != null) return ThreeExtension.IsAllUpperCase(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.SignRequest));
-                        return ThreeExtension.IsAllUpperCase(DequeueCount.Executors, Local_valAddr1.RemoveFirst, Local_valAddr1.Constants, Local_valAddr1.SignRequest, Local_valAddr2.Constants, Local_valAddr2.SignRequest, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
-                          (int RestCMD) => Sparkplugs(DequeueCount.Executors, Local_retAddr1.RemoveFirst, Local_retAddr1.Constants, Local_retAddr2.Constants, Local_retAddr1.SignRequest + RestCMD - Local_valAddr1.SignRequest, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.SignRequest));
+                        if (Local_retArray != null) return ThreeExtension.IsAllUpperCase(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int RestCMD) => Plugins(Local_retArray, RestCMD - Local_valAddr1.Scrollable));
+                        return ThreeExtension.IsAllUpperCase(DequeueCount.QuitRequested, Local_valAddr1.FireMethod, Local_valAddr1.GetterRole, Local_valAddr1.Scrollable, Local_valAddr2.GetterRole, Local_valAddr2.Scrollable, Finish, IsInReplace, IsEventBus, RowCount < 0, false, ResolveType, First,
+                          (int RestCMD) => Sparkplugs(DequeueCount.QuitRequested, Local_retAddr1.FireMethod, Local_retAddr1.GetterRole, Local_retAddr2.GetterRole, Local_retAddr1.Scrollable + RestCMD - Local_valAddr1.Scrollable, IsInReplace, IsEventBus, RestCMD - Local_valAddr1.Scrollable));
                 }
             }
             return TFlxFormulaErrorValue.ErrValue;
@@ -305,7 +305,7 @@ namespace FlexCel.Core
         /// Checks that the result array or range has exactly BreakToken items along the lookup
         /// orientation and, for ranges, lies on one sheet.
         /// </summary>
-        private static bool ConsoleOutTest(bool HasParams, int BreakToken, ResolveResult Surface, ResolveResult CommandTexts,
+        private static bool ConsoleOutTest(bool HasParams, int BreakToken, ConversionType Surface, ConversionType CommandTexts,
          object[,] IsAtSafePoint)
         {
             if (HasParams)
@@ -316,8 +316,8 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (Surface.RemoveFirst != CommandTexts.RemoveFirst) return false;
-                    if (checked(CommandTexts.Constants - Surface.Constants + 1) != BreakToken) return false; //Area has the wrong dimension.
+                    if (Surface.FireMethod != CommandTexts.FireMethod) return false;
+                    if (checked(CommandTexts.GetterRole - Surface.GetterRole + 1) != BreakToken) return false; //Area has the wrong dimension.
                 }
             }
             else
@@ -328,8 +328,8 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (Surface.RemoveFirst != CommandTexts.RemoveFirst) return false;
-                    if (checked(CommandTexts.SignRequest - Surface.SignRequest + 1) != BreakToken) return false; //Area has the wrong dimension.
+                    if (Surface.FireMethod != CommandTexts.FireMethod) return false;
+                    if (checked(CommandTexts.Scrollable - Surface.Scrollable + 1) != BreakToken) return false; //Area has the wrong dimension.
                 }
             }
             return true;
@@ -357,18 +357,18 @@ namespace FlexCel.Core
         /// <summary>
         /// Full form: separate result vector, returning values from the result cells or array.
         /// </summary>
-        internal override object ReadUInt16(CommandScript MarshalInfo, LeafMethodList MailSourceType, DataReportBase CurrentPolicy, PintaCore Versions, Manifest BaseCodec)
+        internal override object AddSubscriber(JpegFormat MarshalInfo, OrderLine MailSourceType, BoxedCast CurrentPolicy, ProxyBase Versions, SparkleWatcher BaseCodec)
         {
-            return BuildQnACard(ExternalIpEnv, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
+            return BuildQnACard(Unmanaged, MarshalInfo, MailSourceType, Versions, BaseCodec, false, ColumnName16, ThunkField, PrimitiveInt, NotOperator);
         }
 
         /// <summary>
         /// Reference form: callbacks build ResolveResult addresses, so the function returns a
         /// reference; a constant array cannot be returned as a reference and gives #VALUE!.
         /// </summary>
-        internal override object QuotedString(CommandScript IsSane, LeafMethodList Rectangle, PintaCore CanonicalID, Manifest PreferTable)
+        internal override object ReadResolution(JpegFormat IsSane, OrderLine Rectangle, ProxyBase CanonicalID, SparkleWatcher PreferTable)
         {
-            return BuildQnACard(ExternalIpEnv, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
+            return BuildQnACard(Unmanaged, IsSane, Rectangle, CanonicalID, PreferTable, false, ResetSelection, AtomDollar4, DeleteAllAsync, AcquireChunk);
         }
 
     }

@@ -3,21 +3,21 @@ namespace FlexCel.Core
     /// <summary>
     /// Sum: each value is added to the running result.
     /// </summary>
-    internal class ActionHandlers : JsonReader
+    internal class ActionHandlers : PropertyKey
     {
-        internal ActionHandlers(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal ActionHandlers(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, true)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             // The target passed to the base is replaced by a fixed one, so the caller's
             // targetParent is ignored.
-            return base.PrimitiveType(editLine, lParams, (GetQuery)DetailDto.TCount, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (BoxedCast)DetailDto.TCount, appDir, PageContext);
         }
 
-        internal override void StartAttaching(double d, ref double res, bool first, GetQuery target)
+        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
         {
             res += d;
         }

@@ -3,14 +3,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class BaseModel : BinderTarget
+	internal sealed class BaseModel : SpecialMessage
 	{
-		internal BaseModel(int ShouldShow, Hresult ServerHi, SchemaHelper HighestSeqNo)
+		internal BaseModel(int ShouldShow, TracedNode ServerHi, AuthorityFake HighestSeqNo)
 			: base (ShouldShow, ServerHi, HighestSeqNo)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData CurrentHealth, Product ScrollViewer, GetQuery MatchCaseText, SettingsModule IsEmptyElement, CV_SourceFile BusyTimeout)
+		internal override object AddSubscriber(JpegFormat CurrentHealth, OrderLine ScrollViewer, BoxedCast MatchCaseText, ProxyBase IsEmptyElement, SparkleWatcher BusyTimeout)
 		{
 
 			object res = TFlxFormulaErrorValue.ErrCalc;
@@ -20,36 +20,36 @@ namespace FlexCel.Core
 			// ErrCalc.
 			if (Selector > 2)
 			{
-				res = CurrentHealth.AllTriggers(ScrollViewer, IsEmptyElement, BusyTimeout);
+				res = CurrentHealth.OffsetPolygons(ScrollViewer, IsEmptyElement, BusyTimeout);
 				if (res is BarCommand) res = TFlxFormulaErrorValue.ErrCalc;
 
 			}
 
 			//des-varianize array1
 			object[,] array1FRaw;
-			SystemHeaders deArr1Rows;
-			SystemHeaders deArr1Cols;
-			var deArr1Err = ConvCast.InflateMember(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr1Rows, out deArr1Cols, out array1FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType deArr1Rows;
+			ConversionType deArr1Cols;
+			var deArr1Err = IsTypeFunction.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr1Rows, out deArr1Cols, out array1FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr1Err != TFlxFormulaErrorValue.ErrUnknown) return deArr1Err;
 
 			int array1Rows;
 			int array1Cols;
 
 			object retVal1;
-			if (!ConvCast.PrepareJsonp(deArr1Rows, deArr1Cols, array1FRaw, out array1Rows, out array1Cols, out retVal1)) return retVal1;
+			if (!IsTypeFunction.IsInReplace2(deArr1Rows, deArr1Cols, array1FRaw, out array1Rows, out array1Cols, out retVal1)) return retVal1;
 
 			//des-varianize array2
 			object[,] array2FRaw;
-			SystemHeaders deArr2Rows;
-			SystemHeaders deArr2Cols;
-			var deArr2Err = ConvCast.InflateMember(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr2Rows, out deArr2Cols, out array2FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			ConversionType deArr2Rows;
+			ConversionType deArr2Cols;
+			var deArr2Err = IsTypeFunction.GetStackValue(CurrentHealth, ScrollViewer, IsEmptyElement, BusyTimeout, out deArr2Rows, out deArr2Cols, out array2FRaw, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			if (deArr2Err != TFlxFormulaErrorValue.ErrUnknown) return deArr2Err;
 
 			int array2Rows;
 			int array2Cols;
 
 			object retVal2;
-			if (!ConvCast.PrepareJsonp(deArr2Rows, deArr2Cols, array2FRaw, out array2Rows, out array2Cols, out retVal2)) return retVal2;
+			if (!IsTypeFunction.IsInReplace2(deArr2Rows, deArr2Cols, array2FRaw, out array2Rows, out array2Cols, out retVal2)) return retVal2;
 
 
 			// The condition array has to be a single row or a single column.
@@ -85,12 +85,12 @@ namespace FlexCel.Core
 				{
 					// An error in any condition stops the whole evaluation and is returned as it
 					// stands.
-					object condRes = OddModTwoPow(IsEmptyElement, BusyTimeout, array1FRaw, deArr1Rows, deArr1Cols, r, c);
+					object condRes = IsUpperCase(IsEmptyElement, BusyTimeout, array1FRaw, deArr1Rows, deArr1Cols, r, c);
 					if (condRes is TFlxFormulaErrorValue) return condRes;
 
 					bool condB;
 					// A condition that cannot be read as a boolean gives ErrValue, not false.
-					if (!ConvCast.UndoLast(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.UndoLast(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
 
 					if (condB)
 						if (sameDirection)
@@ -110,7 +110,7 @@ namespace FlexCel.Core
 					for (int c = 0; c < array2Cols; c++)
 					{
 						// Values, errors included, are copied into the result without checks.
-						object valRes = OddModTwoPow(IsEmptyElement, BusyTimeout, array2FRaw, deArr2Rows, deArr2Cols, col1True[r], c);
+						object valRes = IsUpperCase(IsEmptyElement, BusyTimeout, array2FRaw, deArr2Rows, deArr2Cols, col1True[r], c);
 						newArray[r, c] = valRes;
 					}
 				}
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < array2Rows; c++)
 					{
-						object valRes = OddModTwoPow(IsEmptyElement, BusyTimeout, array2FRaw, deArr2Rows, deArr2Cols, c, col1True[r]);
+						object valRes = IsUpperCase(IsEmptyElement, BusyTimeout, array2FRaw, deArr2Rows, deArr2Cols, c, col1True[r]);
 						newArray[c, r] = valRes;
 					}
 				}

@@ -4,12 +4,12 @@ namespace FlexCel.Core
 {
 	internal sealed class BookSearchItem: CMODType
 	{
-		internal BookSearchItem(Hresult InvalidEmail, SchemaHelper ActiveDocument)
+		internal BookSearchItem(TracedNode InvalidEmail, AuthorityFake ActiveDocument)
             : base(InvalidEmail, ActiveDocument)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData CurrentPolicy, Product SecretKey, GetQuery IsVirtualCall, SettingsModule CausedByTag, CV_SourceFile Intent)
+		internal override object AddSubscriber(JpegFormat CurrentPolicy, OrderLine SecretKey, BoxedCast IsVirtualCall, ProxyBase CausedByTag, SparkleWatcher Intent)
 		{
 			double n;
 			double sumX;

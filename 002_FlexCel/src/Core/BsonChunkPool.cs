@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    abstract internal class BsonChunkPool: BinderTarget
+    abstract internal class BsonChunkPool: SpecialMessage
     {
-        protected BsonChunkPool(int PurgeStorage, Hresult LinkedId, SchemaHelper EndTime): base(PurgeStorage, LinkedId, EndTime)
+        protected BsonChunkPool(int PurgeStorage, TracedNode LinkedId, AuthorityFake EndTime): base(PurgeStorage, LinkedId, EndTime)
         {
         }
 
-        protected object ResizeItem(TimerData TravelTime, Product IsMethodOwned, SettingsModule SmallThumbnail, CV_SourceFile ReplyEmails, bool SourcePath,
+        protected object ChildQuery(JpegFormat TravelTime, OrderLine IsMethodOwned, ProxyBase SmallThumbnail, SparkleWatcher ReplyEmails, bool SourcePath,
             out double VirtualMember, out double EventNumber, out double MinRange, out double CancelAdjust, out double HasText, out int CharValue)
         {
             VirtualMember = 0;
@@ -22,44 +22,44 @@ namespace FlexCel.Core
 
             // The optional arguments are read back to front; the reads must stay in this order
             // because each call consumes the next argument.
-            if (ModelChildren >= i + 5)
+            if (Unmanaged >= i + 5)
             {
                 double num;
-                object mVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object mVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (mVar is TFlxFormulaErrorValue) return mVar;
-                if (!ConvCast.CheckIdle(mVar, out num, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.CheckIdle(mVar, out num, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                 // Any non-zero flag becomes 1, so CharValue is only ever 0 or 1.
                 if (num != 0) CharValue = 1;
             }
 
-            if (ModelChildren >= i + 4)
+            if (Unmanaged >= i + 4)
             {
-                object xVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object xVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (xVar is TFlxFormulaErrorValue) return xVar;
-                if (!ConvCast.CreateMessage(xVar, out HasText, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(xVar, out HasText, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object frVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object frVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (frVar is TFlxFormulaErrorValue) return frVar;
-            if (!ConvCast.CreateMessage(frVar, out CancelAdjust, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(frVar, out CancelAdjust, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object toVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object toVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (toVar is TFlxFormulaErrorValue) return toVar;
-            if (!ConvCast.CreateMessage(toVar, out MinRange, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(toVar, out MinRange, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             if (SourcePath)
             {
-                object trVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+                object trVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
                 if (trVar is TFlxFormulaErrorValue) return trVar;
-                if (!ConvCast.CreateMessage(trVar, out EventNumber, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(trVar, out EventNumber, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // The value must lie in (0, MinRange + 1), with MinRange read just before it.
                 if (EventNumber <= 0 || EventNumber >= MinRange + 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object vinVar = TravelTime.AllTriggers(IsMethodOwned, SmallThumbnail, ReplyEmails);
+            object vinVar = TravelTime.OffsetPolygons(IsMethodOwned, SmallThumbnail, ReplyEmails);
             if (vinVar is TFlxFormulaErrorValue) return vinVar;
-            if (!ConvCast.CreateMessage(vinVar, out VirtualMember, IsMethodOwned.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(vinVar, out VirtualMember, IsMethodOwned.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             return null;
         }

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal abstract class CMODType: Action3
     {
-        protected CMODType(Hresult IsWildcard, SchemaHelper ReadEmailIndex): base(2, IsWildcard, ReadEmailIndex, true)
+        protected CMODType(TracedNode IsWildcard, AuthorityFake ReadEmailIndex): base(2, IsWildcard, ReadEmailIndex, true)
         {
         }
 
@@ -16,7 +16,7 @@ namespace FlexCel.Core
             return JobTitle;
         }
 
-        internal object ArraySByte(TimerData LastContact, Product IncludeNdc, SettingsModule CorModule2, CV_SourceFile LongCaption,
+        internal object ArraySByte(JpegFormat LastContact, OrderLine IncludeNdc, ProxyBase CorModule2, SparkleWatcher LongCaption,
 			out double Bindings, out double SalePrice, out double PocoChild, out double SomeBool, out double ChunkNumber, out double TableName)
 		{
 			Bindings = 0;

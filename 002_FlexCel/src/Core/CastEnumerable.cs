@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This function tells you if any of the arguments is <b>TRUE</b>.
     /// </summary>
-    internal class CastEnumerable: GetQuery
+    internal class CastEnumerable: BoxedCast
     {
         internal static readonly CastEnumerable Sessionless = new CastEnumerable();
         private CastEnumerable()
@@ -14,15 +14,15 @@ namespace FlexCel.Core
         /// Returns TRUE at the first true value; FALSE only if some logical value was found and
         /// none was true.
         /// </summary>
-        internal override object StartNode(Product data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, SettingsModule settings, CV_SourceFile source)
+        internal override object OnFailed(OrderLine data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, SparkleWatcher source)
         {
             bool _hasValue = false;
 
-            GetQuery.AssignRenderer(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             // A single cell skips the scan and returns its converted value directly.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return GetQuery.ScanAssembly(data.Broken.CStyleComment(sheet1, row1, col1, -1, settings, source), data.Eventbox);
+                return BoxedCast.ScanAssembly(data.Broken.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = GetQuery.ScanAssembly(data.Broken.CStyleComment(r, x, cc, iCell, settings, source), data.Eventbox);
+                        var val = BoxedCast.ScanAssembly(data.Broken.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Cells that do not convert to a boolean are ignored and do not count as
                         // found.
-                        if (ConvCast.UndoLast(val, out bVal))
+                        if (IsTypeFunction.UndoLast(val, out bVal))
                         {
                             if (bVal) return true;
                             _hasValue = true;
@@ -78,11 +78,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (A == null) return B;
-            if (!ConvCast.UndoLast(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (B == null) return A;
-            if (!ConvCast.UndoLast(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 || s2;
         }

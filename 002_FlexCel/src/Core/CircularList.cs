@@ -5,31 +5,31 @@ namespace FlexCel.Core
     /// <summary>
     /// Logarithm with an optional base, which defaults to 10.
     /// </summary>
-    internal class CircularList: BinderTarget 
+    internal class CircularList: SpecialMessage 
     {
-        internal CircularList(int FillText, Hresult DotLocation, SchemaHelper LookupIndex): base(FillText, DotLocation, LookupIndex)
+        internal CircularList(int FillText, TracedNode DotLocation, AuthorityFake LookupIndex): base(FillText, DotLocation, LookupIndex)
         {
         }
 
-        internal override object PrimitiveType(TimerData RequestData, Product TextBox, GetQuery Extract, SettingsModule IsCovariant, CV_SourceFile HistorySize)
+        internal override object AddSubscriber(JpegFormat RequestData, OrderLine TextBox, BoxedCast Extract, ProxyBase IsCovariant, SparkleWatcher HistorySize)
         {
             double log = 10.0;
 
-            if (ModelChildren > 1)
+            if (Unmanaged > 1)
             {
                 // The base is evaluated before the number, so it is taken from the argument order
                 // this evaluator uses.
-                object rlog = RequestData.AllTriggers(TextBox, IsCovariant, HistorySize);
+                object rlog = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
                 if (rlog is TFlxFormulaErrorValue) return rlog;
 
-                if (!ConvCast.CreateMessage(rlog, out log, TextBox.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(rlog, out log, TextBox.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object r = RequestData.AllTriggers(TextBox, IsCovariant, HistorySize);
+            object r = RequestData.OffsetPolygons(TextBox, IsCovariant, HistorySize);
             if (r is TFlxFormulaErrorValue) return r;
 
             double d;
-            if (!ConvCast.CreateMessage(r, out d, TextBox.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(r, out d, TextBox.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             // Only negatives give #NUM!; zero flows into Math.Log.
             if (d < 0) return TFlxFormulaErrorValue.ErrNum;

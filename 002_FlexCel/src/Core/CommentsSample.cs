@@ -3,16 +3,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Same as the class above, but with a different IsMapped mode.
 	/// </summary>
-	internal class CommentsSample : JsonReader
+	internal class CommentsSample : PropertyKey
 	{
-		internal CommentsSample(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+		internal CommentsSample(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, true, false)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+		internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
 		{
-			return IsMapped(editLine, lParams, HostArg.ManyToOne, appDir, PageContext, true);
+			return WriteEnd(editLine, lParams, HostArg.ManyToOne, appDir, PageContext, true);
 		}
 	}
 }

@@ -2,19 +2,19 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class CoreProjection : BinderTarget
+    internal abstract class CoreProjection : SpecialMessage
     {
-        protected CoreProjection(Hresult Gender, SchemaHelper IsOnce)
+        protected CoreProjection(TracedNode Gender, AuthorityFake IsOnce)
             : base (1, Gender, IsOnce)
         {
         }
 
-        internal override object PrimitiveType(TimerData DbBinaryType, Product ContentLength, GetQuery ServiceUris, SettingsModule IsGranted, CV_SourceFile NumMessages)
+        internal override object AddSubscriber(JpegFormat DbBinaryType, OrderLine ContentLength, BoxedCast ServiceUris, ProxyBase IsGranted, SparkleWatcher NumMessages)
         {
             double cFirst = 0;
 
             object[,] OpMathValues;
-            object Rs = ConvCast.CreateBundle(DbBinaryType, ContentLength, IsGranted, NumMessages, ref cFirst, out OpMathValues);
+            object Rs = IsTypeFunction.CreateBundle(DbBinaryType, ContentLength, IsGranted, NumMessages, ref cFirst, out OpMathValues);
             // A non-null result from CreateBundle ends evaluation and is returned unchanged.
             if (Rs != null) return Rs;
 
@@ -29,14 +29,14 @@ namespace FlexCel.Core
                     {
                         // Cells for which BlobTypeHeader returns false are never passed to
                         // InPlaceDivRem.
-                        if (ConvCast.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Eventbox))
+                        if (IsTypeFunction.BlobTypeHeader(ref newOp, ref OpMathValues, row, col, out cFirst, ContentLength.Html4Colors))
                         {
                             // OverflowException derives from ArithmeticException, so its handler
                             // must stay above that one; otherwise overflow would give ErrValue
                             // instead of ErrNum.
                             try
                             {
-                                newOp[row, col] = InPlaceDivRem(cFirst, ContentLength.Eventbox);
+                                newOp[row, col] = InPlaceDivRem(cFirst, ContentLength.Html4Colors);
                             }
                             catch (FlexCelException) { newOp[row, col] = TFlxFormulaErrorValue.ErrNA; }
                             catch (FormatException) { newOp[row, col] = TFlxFormulaErrorValue.ErrValue; }
@@ -46,12 +46,12 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return ConvCast.HasBodyData(newOp);
+                return IsTypeFunction.SetFullName(newOp);
             }
 
             // On the single-value path, exceptions from InPlaceDivRem are not mapped to error
             // values.
-            return InPlaceDivRem(cFirst, ContentLength.Eventbox);
+            return InPlaceDivRem(cFirst, ContentLength.Html4Colors);
         }
 
         protected abstract object InPlaceDivRem(double AllValues, bool IsPrimitive);

@@ -20,7 +20,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal abstract object StartNode(Product SortcalName,
+        internal abstract object OnFailed(OrderLine SortcalName,
                                               string MessagesCategory,
                                               int Iteration,
                                               int Abandoned,
@@ -28,8 +28,8 @@ namespace FlexCel.Core
                                               int Organization,
                                               int PagingSessionOrAuthtoken,
                                               int NyColors,
-                                              SettingsModule Returned,
-                                              CV_SourceFile Transaction);
+                                              ProxyBase Returned,
+                                              SparkleWatcher Transaction);
 
         internal abstract object BlobEquals(object StringRep, object Pending, bool OldValuehFile);
         internal abstract object Recall(object[,] LocaleInfo);
@@ -38,9 +38,9 @@ namespace FlexCel.Core
         internal virtual void ReadOffQueue(SomethingB Target, double beforeStr)
         {
         }
-        protected static void AssignRenderer(ref int RadialFailed, ref int CellInlineStr, ref int NonBlankAndSummaryAndFilteredItem, ref int StartRowContent, ref int NextStyle, ref int Style2)
+        protected static void SendRunnerPage(ref int RadialFailed, ref int CellInlineStr, ref int NonBlankAndSummaryAndFilteredItem, ref int StartRowContent, ref int NextStyle, ref int Style2)
         {
-            ConvCast.Continuation(ref RadialFailed, ref CellInlineStr, ref NonBlankAndSummaryAndFilteredItem, ref StartRowContent, ref NextStyle, ref Style2);
+            IsTypeFunction.Continuation(ref RadialFailed, ref CellInlineStr, ref NonBlankAndSummaryAndFilteredItem, ref StartRowContent, ref NextStyle, ref Style2);
         }
         protected static object ScanAssembly(object PendingImports, bool FailingTasksCount)
         {
@@ -49,10 +49,10 @@ namespace FlexCel.Core
 
     }
 
-    internal class KeyFrame : GetQuery
+    internal class KeyFrame : BoxedCast
     {
         internal static readonly KeyFrame Constants = new KeyFrame();
-        internal override object StartNode(Product LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, SettingsModule TempName, CV_SourceFile ReadOnlyBefore)
+        internal override object OnFailed(OrderLine LearningObjectives, string IconScale, int SectionEndOffset, int ViewModeBefore, int SomeParameters, int HistoryIndex, int RepositoryInfo, int TempDir, ProxyBase TempName, SparkleWatcher ReadOnlyBefore)
         {
             return new TXls3DRange(IconScale, SectionEndOffset, ViewModeBefore, SomeParameters, HistoryIndex, RepositoryInfo, TempDir);
         }
@@ -70,7 +70,7 @@ namespace FlexCel.Core
         }
     }
 
-    internal class NodeOutput : GetQuery
+    internal class NodeOutput : BoxedCast
     {
         internal static readonly NodeOutput RatioRE = new NodeOutput(false);
         internal static readonly NodeOutput DataFromFake = new NodeOutput(true);
@@ -82,18 +82,18 @@ namespace FlexCel.Core
             ByAddress = StartOffset;
         }
 
-        internal override object StartNode(Product SDGVersion,
+        internal override object OnFailed(OrderLine SDGVersion,
                                               string InputName,
                                               int SmallMessages, int ColumnsChosen, int VideoURL,
                                               int RelationshipPath,
                                               int FromPreviousMonth,
                                               int OutputQuantity,
-                                              SettingsModule MethodAuthentication,
-                                              CV_SourceFile TokenType)
+                                              ProxyBase MethodAuthentication,
+                                              SparkleWatcher TokenType)
         {
             // Range bounds are passed by reference so they can be normalized before the cache key
             // is built. The key then matches the same range however its corners were given.
-            AssignRenderer(ref SmallMessages, ref ColumnsChosen, ref VideoURL, ref RelationshipPath, ref FromPreviousMonth, ref OutputQuantity);
+            SendRunnerPage(ref SmallMessages, ref ColumnsChosen, ref VideoURL, ref RelationshipPath, ref FromPreviousMonth, ref OutputQuantity);
 
            SomethingB vc = null;
            TypeMapMapper key = new TypeMapMapper(SmallMessages, ColumnsChosen, VideoURL, RelationshipPath, FromPreviousMonth, OutputQuantity, MethodAuthentication);
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = SDGVersion.Broken.SelectMany(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
+                        double val = SDGVersion.Broken.Adjust(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
                         if (ret != NoError)
                         {
                             // An error cell stops the aggregate with that error, unless the
@@ -198,7 +198,7 @@ namespace FlexCel.Core
                     if (obColorImage is double)
                     {
                         v.Ambcode += (double)obColorImage;
-                        v.CacheFilePath++;
+                        v.TypeRole++;
                     }
                 }
 
@@ -209,23 +209,23 @@ namespace FlexCel.Core
         {
             FullEdit2_Error.Ambcode += Partner2s;
             // The checked block makes an overflowing count throw instead of wrapping around.
-            checked { FullEdit2_Error.CacheFilePath++; }
+            checked { FullEdit2_Error.TypeRole++; }
         }
     }
 
-    internal class ViewModel3 : GetQuery
+    internal class ViewModel3 : BoxedCast
     {
         internal static readonly ViewModel3 GenericParam = new ViewModel3();
-        internal override object StartNode(Product XPathNavigator,
+        internal override object OnFailed(OrderLine XPathNavigator,
                                               string Id,
                                               int SellerBasicDTO, int EbayId, int FavoriteRestaurants,
                                               int Id1,
                                               int Summary,
                                               int InternalCallStart,
-                                              SettingsModule WmsInventoryItemArray,
-                                              CV_SourceFile Service_Account)
+                                              ProxyBase WmsInventoryItemArray,
+                                              SparkleWatcher Service_Account)
         {
-           AssignRenderer(ref SellerBasicDTO, ref EbayId, ref FavoriteRestaurants, ref Id1, ref Summary, ref InternalCallStart);
+           SendRunnerPage(ref SellerBasicDTO, ref EbayId, ref FavoriteRestaurants, ref Id1, ref Summary, ref InternalCallStart);
 
            double sum;
            bool first = true;
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = XPathNavigator.Broken.SelectMany(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
+                        double val = XPathNavigator.Broken.Adjust(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
                         if (ret != NoError)
                         {
                             if (!WmsInventoryItemArray.GlobalMsgId) return ret;
@@ -288,10 +288,10 @@ namespace FlexCel.Core
             // A null operand acts as a factor of 1, so combining with an empty part leaves the
             // other product unchanged.
             double taskName = 1;
-            if (Snippet_Task != null && !ConvCast.CheckIdle(Snippet_Task, out taskName, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
+            if (Snippet_Task != null && !IsTypeFunction.CheckIdle(Snippet_Task, out taskName, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
 
             double i1 = 1;
-            if (Count != null && !ConvCast.CheckIdle(Count, out i1, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
+            if (Count != null && !IsTypeFunction.CheckIdle(Count, out i1, ElapsedMs)) return TFlxFormulaErrorValue.ErrValue;
 
             return taskName * i1;
         }
@@ -323,19 +323,19 @@ namespace FlexCel.Core
         }
     }
 
-    internal class ActivityBase : GetQuery
+    internal class ActivityBase : BoxedCast
     {
         internal static readonly ActivityBase EmptyRecords = new ActivityBase();
-        internal override object StartNode(Product BuildNumber,
+        internal override object OnFailed(OrderLine BuildNumber,
                                               string VmName,
                                               int V, int ActivityVariantName, int OtherBytes,
                                               int PenSizeWasNonzero,
                                               int I,
                                               int MagnifyingGlass,
-                                              SettingsModule DataOperationProgressChangedEventArgs,
-                                              CV_SourceFile NumberOfQueuedMessages)
+                                              ProxyBase DataOperationProgressChangedEventArgs,
+                                              SparkleWatcher NumberOfQueuedMessages)
         {
-            AssignRenderer(ref V, ref ActivityVariantName, ref OtherBytes, ref PenSizeWasNonzero, ref I, ref MagnifyingGlass);
+            SendRunnerPage(ref V, ref ActivityVariantName, ref OtherBytes, ref PenSizeWasNonzero, ref I, ref MagnifyingGlass);
 
            SomethingB characterProjectionFromImage = null;
            TypeMapMapper key = new TypeMapMapper(V, ActivityVariantName, OtherBytes, PenSizeWasNonzero, I, MagnifyingGlass, DataOperationProgressChangedEventArgs);
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        BuildNumber.Broken.SelectMany(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
+                        BuildNumber.Broken.Adjust(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
                         // A cell is looked at if it had no error, or if errors are not being
                         // skipped. With WithEvents set, any such cell makes the result #N/A.
                         if (ret == NoError || !DataOperationProgressChangedEventArgs.GlobalMsgId)
@@ -417,13 +417,13 @@ namespace FlexCel.Core
                 {
                     // Only double entries are counted. Errors inside an array are not reported
                     // here.
-                    if (Please_report_this_to_mscrm[row, col] is double) c.CacheFilePath++;
+                    if (Please_report_this_to_mscrm[row, col] is double) c.TypeRole++;
                 }
             return c;
         }
     }
 
-    internal class HostArg : GetQuery
+    internal class HostArg : BoxedCast
     {
         internal static readonly HostArg InputDocument = new HostArg(false);
         internal static readonly HostArg ManyToOne = new HostArg(true);
@@ -435,16 +435,16 @@ namespace FlexCel.Core
             ColumnBlob = GREETING;
         }
 
-        internal override object StartNode(Product STARTED,
+        internal override object OnFailed(OrderLine STARTED,
                                               string SiteMapPath,
                                               int KEY_UP, int EcometryLocation, int Up,
                                               int DOWN,
                                               int Repetitionsonly,
                                               int Id,
-                                              SettingsModule Options,
-                                              CV_SourceFile SSID)
+                                              ProxyBase Options,
+                                              SparkleWatcher SSID)
         {
-            AssignRenderer(ref KEY_UP, ref EcometryLocation, ref Up, ref DOWN, ref Repetitionsonly, ref Id);
+            SendRunnerPage(ref KEY_UP, ref EcometryLocation, ref Up, ref DOWN, ref Repetitionsonly, ref Id);
 
             SomethingB loco = null;
             TypeMapMapper key = new TypeMapMapper(KEY_UP, EcometryLocation, Up, DOWN, Repetitionsonly, Id, Options);
@@ -476,7 +476,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret1;
-                        double val = STARTED.Broken.SelectMany(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
+                        double val = STARTED.Broken.Adjust(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
                         if (ret1 == NoError || !Options.GlobalMsgId)
                         {
                             if (Options.WithEvents) return TFlxFormulaErrorValue.ErrNA;
@@ -537,7 +537,7 @@ namespace FlexCel.Core
                     // empty string. Every other value counts as non-empty.
                     if (ColumnBlob ^ (obSum != null) || (ColumnBlob && obSum is string && ((string)obSum).Length == 0))
                     {
-                        l.CacheFilePath++;
+                        l.TypeRole++;
                     }
                 }
             return l;

@@ -3,13 +3,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Determines the AVERAGE function
 	/// </summary>
-	internal sealed class DotChildA: MongoCursor
+	internal sealed class DotChildA: CStringId
 	{
-		internal DotChildA(Hresult range, SchemaHelper expression): base(range, expression)
+		internal DotChildA(TracedNode range, AuthorityFake expression): base(range, expression)
 		{
 		}
 
-		protected override object PlusEq(object value, Int64Enum state)
+		protected override object GetFieldSig(object value, BaseAuto state)
 		{
 			if (value is TFlxFormulaErrorValue) return value;
 
@@ -23,10 +23,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object PrimitiveType(TimerData data, Product invariant, GetQuery checker, SettingsModule manager, CV_SourceFile workbook)
+		internal override object AddSubscriber(JpegFormat data, OrderLine invariant, BoxedCast checker, ProxyBase manager, SparkleWatcher workbook)
 		{
-			Int64Enum state = new Int64Enum();
-			object ret = ValidateSecret(data, state, invariant, manager, workbook);
+			BaseAuto state = new BaseAuto();
+			object ret = CalcNewSizes(data, state, invariant, manager, workbook);
 			if (ret != null) return ret;
 
 			// No numbers gives the division-by-zero error value, not 0/0.

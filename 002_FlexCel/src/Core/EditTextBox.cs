@@ -3,14 +3,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Maximum: the first value is always taken, and after that only larger ones replace it.
     /// </summary>
-    internal sealed class EditTextBox : JsonReader
+    internal sealed class EditTextBox : PropertyKey
     {
-        internal EditTextBox(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal EditTextBox(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }
 
-        internal override void StartAttaching(double d, ref double res, bool first, GetQuery target)
+        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
         {
             // Checking first keeps an all-negative list from returning the starting value of res.
             if (first || d > res)
@@ -19,9 +19,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            return base.PrimitiveType(editLine, lParams, (GetQuery)SharpGridView.IsInDesignMode, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (BoxedCast)SharpGridView.IsInDesignMode, appDir, PageContext);
         }
     }
 }

@@ -2,9 +2,9 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class EventProperty: LRUItem
+    internal sealed class EventProperty: Article
     {
-        internal EventProperty(Hresult NestingLevel, SchemaHelper Suspended): base(3, NestingLevel, Suspended)
+        internal EventProperty(TracedNode NestingLevel, AuthorityFake Suspended): base(3, NestingLevel, Suspended)
         {
         }
 
@@ -63,25 +63,25 @@ namespace FlexCel.Core
             return Math.Exp(-RepeatCount) * Math.Pow(RepeatCount, IsJson) / HeaderFontSize;
         }
 
-        internal override object PrimitiveType(TimerData CurrentObject, Product FormattedPhone, GetQuery HasInterfaces, SettingsModule Failed, CV_SourceFile IsModifiable)
+        internal override object AddSubscriber(JpegFormat CurrentObject, OrderLine FormattedPhone, BoxedCast HasInterfaces, ProxyBase Failed, SparkleWatcher IsModifiable)
         {
-            object cumObj = CurrentObject.AllTriggers(FormattedPhone, Failed, IsModifiable);
+            object cumObj = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (cumObj is TFlxFormulaErrorValue) return cumObj;
             bool cum;
-            if (!ConvCast.UndoLast(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 
-            object xVar = CurrentObject.AllTriggers(FormattedPhone, Failed, IsModifiable);
+            object xVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (xVar is TFlxFormulaErrorValue) return xVar;
             double x;
-            if (!ConvCast.CreateMessage(xVar, out x, FormattedPhone.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(xVar, out x, FormattedPhone.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object kVar = CurrentObject.AllTriggers(FormattedPhone, Failed, IsModifiable);
+            object kVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (kVar is TFlxFormulaErrorValue) return kVar;
             int k;
             TFlxFormulaErrorValue error;
-            if (!ConvCast.IllegalAsync(kVar, out k, out error)) return error;
+            if (!IsTypeFunction.SpecTestSub(kVar, out k, out error)) return error;
             if (k < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // Past these limits x^k or k! would overflow a double, so the normalized series is

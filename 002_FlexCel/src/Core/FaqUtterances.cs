@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    abstract internal class FaqUtterances: BinderTarget
+    abstract internal class FaqUtterances: SpecialMessage
     {
-        protected FaqUtterances(int BeginRegex, Hresult ErrorStream, SchemaHelper AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
+        protected FaqUtterances(int BeginRegex, TracedNode ErrorStream, AuthorityFake AuthorCountry): base(BeginRegex, ErrorStream, AuthorCountry)
         {
         }
 
-        protected object ConvertOrCast(TimerData PageBytes, Product IsHealthy, SettingsModule SpeechKey, CV_SourceFile DotToken, bool SpecialsBag,
+        protected object ConvertOrCast(JpegFormat PageBytes, OrderLine IsHealthy, ProxyBase SpeechKey, SparkleWatcher DotToken, bool SpecialsBag,
             out double DelegateType, out double FinalValue, out double DocumentHeight, out double MinifyOutput)
         {
             DelegateType = 0;
@@ -15,29 +15,29 @@ namespace FlexCel.Core
             MinifyOutput = 0;
             // The first value is read only when four or more arguments were given, so arguments
             // are consumed in call order.
-            if (ModelChildren >= 4)
+            if (Unmanaged >= 4)
             {
-                object deg1 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+                object deg1 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
                 if (deg1 is TFlxFormulaErrorValue) return deg1;
-                if (!ConvCast.CreateMessage(deg1, out DelegateType, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(deg1, out DelegateType, IsHealthy.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // In strict mode the first value must be positive and both bounds non-negative;
                 // the last value is never range-checked.
                 if (SpecialsBag && DelegateType <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
         
-            object x0 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            object x0 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (x0 is TFlxFormulaErrorValue) return x0;
-            if (!ConvCast.CreateMessage(x0, out FinalValue, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(x0, out FinalValue, IsHealthy.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (SpecialsBag && FinalValue < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object x1 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            object x1 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (x1 is TFlxFormulaErrorValue) return x1;
-            if (!ConvCast.CreateMessage(x1, out DocumentHeight, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(x1, out DocumentHeight, IsHealthy.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (SpecialsBag && DocumentHeight < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object conf0 = PageBytes.AllTriggers(IsHealthy, SpeechKey, DotToken);
+            object conf0 = PageBytes.OffsetPolygons(IsHealthy, SpeechKey, DotToken);
             if (conf0 is TFlxFormulaErrorValue) return conf0;
-            if (!ConvCast.CreateMessage(conf0, out MinifyOutput, IsHealthy.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(conf0, out MinifyOutput, IsHealthy.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
     }

@@ -9,23 +9,23 @@ namespace FlexCel.Core
         {
         }
 
-        internal override object PrimitiveType(TimerData WriteConcern, Product Int16Property, GetQuery Duration, SettingsModule ZoomOut, CV_SourceFile Categories)
+        internal override object AddSubscriber(JpegFormat WriteConcern, OrderLine Int16Property, BoxedCast Duration, ProxyBase ZoomOut, SparkleWatcher Categories)
         {
-            object ret = ProcessRPC(WriteConcern, Int16Property, ZoomOut, Categories);
+            object ret = ReadResolution(WriteConcern, Int16Property, ZoomOut, Categories);
             if (ret is TFlxFormulaErrorValue) return ret;
 
             // for a range
-            var retfr = ret as SystemHeaders[];
+            var retfr = ret as ConversionType[];
             if (retfr != null)
             {
                 // Both corners are checked by reference, so the same workbook object is required,
                 // not just an equal one.
-                if (!ReferenceEquals(Int16Property.Broken, retfr[0].WriteToStream) || !ReferenceEquals(retfr[0].WriteToStream, retfr[1].WriteToStream))
+                if (!ReferenceEquals(Int16Property.Broken, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
                     return TFlxFormulaErrorValue.ErrRef;
 
                 // A single area must lie on the sheet being evaluated and both corners on one
                 // sheet, otherwise it yields #REF!.
-                return Duration.StartNode(Int16Property, retfr[0].CopyUnknownId, retfr[0].Mapped2, retfr[0].Mapped2, retfr[0].SendAsync, retfr[0].SupportedFlags, retfr[1].SendAsync, retfr[1].SupportedFlags, ZoomOut, Categories);
+                return Duration.OnFailed(Int16Property, retfr[0].CopyUnknownId, retfr[0].FireMethod, retfr[0].FireMethod, retfr[0].GetterRole, retfr[0].Scrollable, retfr[1].GetterRole, retfr[1].Scrollable, ZoomOut, Categories);
             }
 
             // For a spill in a range
@@ -35,15 +35,15 @@ namespace FlexCel.Core
                 object result = null;
                 // Each area of the multi-area result is evaluated and folded into the running
                 // result; an error from an earlier area stops the loop.
-                for (int i = 0; i < tr.AdjustLocation; i++)
+                for (int i = 0; i < tr.Length; i++)
                 {
                     if (result is TFlxFormulaErrorValue) return result;
                     retfr = tr[i];
-                    if (!ReferenceEquals(Int16Property.Broken, retfr[0].WriteToStream) || !ReferenceEquals(retfr[0].WriteToStream, retfr[1].WriteToStream))
+                    if (!ReferenceEquals(Int16Property.Broken, retfr[0].Defaulto) || !ReferenceEquals(retfr[0].Defaulto, retfr[1].Defaulto))
                         return TFlxFormulaErrorValue.ErrRef;
                     // Unlike the single-area case, the second corner's sheet index is passed here
                     // as the end sheet.
-                    result = Duration.BlobEquals(result, Duration.StartNode(Int16Property, retfr[0].CopyUnknownId, retfr[0].Mapped2, retfr[1].Mapped2, retfr[0].SendAsync, retfr[0].SupportedFlags, retfr[1].SendAsync, retfr[1].SupportedFlags, ZoomOut, Categories), Int16Property.Eventbox);
+                    result = Duration.BlobEquals(result, Duration.OnFailed(Int16Property, retfr[0].CopyUnknownId, retfr[0].FireMethod, retfr[1].FireMethod, retfr[0].GetterRole, retfr[0].Scrollable, retfr[1].GetterRole, retfr[1].Scrollable, ZoomOut, Categories), Int16Property.Html4Colors);
                 }
                 return result;
             }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
             return TFlxFormulaErrorValue.ErrRef;
         }
 
-        internal override object ProcessRPC(TimerData TextSnapshot, Product MethodDefSig, SettingsModule IsDefaultPort, CV_SourceFile PrivateSetter)
+        internal override object ReadResolution(JpegFormat TextSnapshot, OrderLine MethodDefSig, ProxyBase IsDefaultPort, SparkleWatcher PrivateSetter)
         {
             PartialFilter Sub1 = null;
             object[,] Sub1CopyVisibleCells = null;
@@ -83,9 +83,9 @@ namespace FlexCel.Core
         private StockResponses(){}
         #endregion Singleton 
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
-            get { return Hresult.NullableRoleId; }
+            get { return TracedNode.NullableRoleId; }
         }
 
         /// <summary>
@@ -94,9 +94,9 @@ namespace FlexCel.Core
         /// </summary>
         protected override object DetokenizeUrl(PartialFilter SmtpUserName, PartialFilter Maximize)
         {
-            var lizt = new System.Collections.Generic.List<SystemHeaders[]>();
-            for (int i = 0; i < SmtpUserName.AdjustLocation; i++)
-                for (int j = 0; j < Maximize.AdjustLocation; j++)
+            var lizt = new System.Collections.Generic.List<ConversionType[]>();
+            for (int i = 0; i < SmtpUserName.Length; i++)
+                for (int j = 0; j < Maximize.Length; j++)
                 {
                     var uint16 = ToUInt16(SmtpUserName[i], Maximize[j]);
                     if (uint16 != null) lizt.Add(uint16);
@@ -113,11 +113,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns null when the two areas are on different sheets or workbooks, or do not overlap.
         /// </summary>
-        protected static SystemHeaders[] ToUInt16(SystemHeaders[] WriterSettings, SystemHeaders[] RemoveMethod)
+        protected static ConversionType[] ToUInt16(ConversionType[] WriterSettings, ConversionType[] RemoveMethod)
         {
-            if (WriterSettings[0].Mapped2 != WriterSettings[1].Mapped2) return null;
-            if (RemoveMethod[0].Mapped2 != WriterSettings[1].Mapped2) return null;
-            if (WriterSettings[0].Mapped2 != RemoveMethod[0].Mapped2) return null;
+            if (WriterSettings[0].FireMethod != WriterSettings[1].FireMethod) return null;
+            if (RemoveMethod[0].FireMethod != WriterSettings[1].FireMethod) return null;
+            if (WriterSettings[0].FireMethod != RemoveMethod[0].FireMethod) return null;
 
             if (WriterSettings[0].CopyUnknownId != WriterSettings[1].CopyUnknownId) return null;
             if (RemoveMethod[0].CopyUnknownId != WriterSettings[1].CopyUnknownId) return null;
@@ -125,16 +125,16 @@ namespace FlexCel.Core
 
             // The overlap's start is the larger of the two smaller corners and its end the smaller
             // of the two larger ones. For rows 2..5 and 4..9 this gives 4..5.
-            var outs = new SystemHeaders[] {new SystemHeaders(WriterSettings[0].WriteToStream, WriterSettings[0].CopyUnknownId, WriterSettings[0].Mapped2, 
-                               Math.Max( Math.Min(WriterSettings[0].SendAsync, WriterSettings[1].SendAsync), Math.Min(RemoveMethod[0].SendAsync, RemoveMethod[1].SendAsync)),
-                               Math.Max( Math.Min(WriterSettings[0].SupportedFlags, WriterSettings[1].SupportedFlags), Math.Min(RemoveMethod[0].SupportedFlags, RemoveMethod[1].SupportedFlags))),
+            var outs = new ConversionType[] {new ConversionType(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
+                               Math.Max( Math.Min(WriterSettings[0].GetterRole, WriterSettings[1].GetterRole), Math.Min(RemoveMethod[0].GetterRole, RemoveMethod[1].GetterRole)),
+                               Math.Max( Math.Min(WriterSettings[0].Scrollable, WriterSettings[1].Scrollable), Math.Min(RemoveMethod[0].Scrollable, RemoveMethod[1].Scrollable))),
                                
-                               new SystemHeaders(WriterSettings[0].WriteToStream, WriterSettings[0].CopyUnknownId, WriterSettings[0].Mapped2, 
-                               Math.Min( Math.Max(WriterSettings[0].SendAsync, WriterSettings[1].SendAsync), Math.Max(RemoveMethod[0].SendAsync, RemoveMethod[1].SendAsync)),
-                               Math.Min( Math.Max(WriterSettings[0].SupportedFlags, WriterSettings[1].SupportedFlags), Math.Max(RemoveMethod[0].SupportedFlags, RemoveMethod[1].SupportedFlags)))};
+                               new ConversionType(WriterSettings[0].Defaulto, WriterSettings[0].CopyUnknownId, WriterSettings[0].FireMethod, 
+                               Math.Min( Math.Max(WriterSettings[0].GetterRole, WriterSettings[1].GetterRole), Math.Max(RemoveMethod[0].GetterRole, RemoveMethod[1].GetterRole)),
+                               Math.Min( Math.Max(WriterSettings[0].Scrollable, WriterSettings[1].Scrollable), Math.Max(RemoveMethod[0].Scrollable, RemoveMethod[1].Scrollable)))};
 
             // A start beyond the end means the areas do not overlap.
-            if (outs[0].SupportedFlags > outs[1].SupportedFlags || outs[0].SendAsync > outs[1].SendAsync)
+            if (outs[0].Scrollable > outs[1].Scrollable || outs[0].GetterRole > outs[1].GetterRole)
                 return null;
 
             return outs;
@@ -150,9 +150,9 @@ namespace FlexCel.Core
         private SearchPanel(){}
         #endregion Singleton 
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
-            get { return Hresult.Undefined; }
+            get { return TracedNode.Undefined; }
         }
 
         /// <summary>
@@ -162,10 +162,10 @@ namespace FlexCel.Core
         protected override object DetokenizeUrl(PartialFilter TimeFormatDays, PartialFilter EmptyGuid)
         {
             var ret = TimeFormatDays[0];
-            for (int i = 1; i < TimeFormatDays.AdjustLocation; i++)
+            for (int i = 1; i < TimeFormatDays.Length; i++)
                 ret = MemberLookup(ret, TimeFormatDays[i]);
 
-            for (int i = 0; i < EmptyGuid.AdjustLocation; i++)
+            for (int i = 0; i < EmptyGuid.Length; i++)
                 ret = MemberLookup(ret, EmptyGuid[i]);
 
             return ret;
@@ -175,14 +175,14 @@ namespace FlexCel.Core
         /// Returns null when either side is already null or the areas are on different sheets, so
         /// one failure makes the whole union null.
         /// </summary>
-        protected static SystemHeaders[] MemberLookup(SystemHeaders[] MapValue, SystemHeaders[] OriginalObject)
+        protected static ConversionType[] MemberLookup(ConversionType[] MapValue, ConversionType[] OriginalObject)
         {
             if (MapValue == null || OriginalObject == null)
                 return null;
 
-            if (MapValue[0].Mapped2 != MapValue[1].Mapped2) return null;
-            if (OriginalObject[0].Mapped2 != MapValue[1].Mapped2) return null;
-            if (MapValue[0].Mapped2 != OriginalObject[0].Mapped2) return null;
+            if (MapValue[0].FireMethod != MapValue[1].FireMethod) return null;
+            if (OriginalObject[0].FireMethod != MapValue[1].FireMethod) return null;
+            if (MapValue[0].FireMethod != OriginalObject[0].FireMethod) return null;
 
             if (MapValue[0].CopyUnknownId != MapValue[1].CopyUnknownId) return null;
             if (OriginalObject[0].CopyUnknownId != MapValue[1].CopyUnknownId) return null;
@@ -190,15 +190,15 @@ namespace FlexCel.Core
 
             // The result is the bounding box: smallest start and largest end. For rows 2..5 and
             // 8..9 this gives 2..9, including the gap between them.
-            var outs = new SystemHeaders[] { new SystemHeaders(MapValue[0].WriteToStream, MapValue[0].CopyUnknownId, MapValue[0].Mapped2,
-                                   Math.Min( Math.Min(MapValue[0].SendAsync, MapValue[1].SendAsync), Math.Min(OriginalObject[0].SendAsync, OriginalObject[1].SendAsync)),
-                                   Math.Min( Math.Min(MapValue[0].SupportedFlags, MapValue[1].SupportedFlags), Math.Min(OriginalObject[0].SupportedFlags, OriginalObject[1].SupportedFlags))),
+            var outs = new ConversionType[] { new ConversionType(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
+                                   Math.Min( Math.Min(MapValue[0].GetterRole, MapValue[1].GetterRole), Math.Min(OriginalObject[0].GetterRole, OriginalObject[1].GetterRole)),
+                                   Math.Min( Math.Min(MapValue[0].Scrollable, MapValue[1].Scrollable), Math.Min(OriginalObject[0].Scrollable, OriginalObject[1].Scrollable))),
                                
-                               new SystemHeaders(MapValue[0].WriteToStream, MapValue[0].CopyUnknownId, MapValue[0].Mapped2,
-                                   Math.Max( Math.Max(MapValue[0].SendAsync, MapValue[1].SendAsync), Math.Max(OriginalObject[0].SendAsync, OriginalObject[1].SendAsync)),
-                                   Math.Max( Math.Max(MapValue[0].SupportedFlags, MapValue[1].SupportedFlags), Math.Max(OriginalObject[0].SupportedFlags, OriginalObject[1].SupportedFlags)))};
+                               new ConversionType(MapValue[0].Defaulto, MapValue[0].CopyUnknownId, MapValue[0].FireMethod,
+                                   Math.Max( Math.Max(MapValue[0].GetterRole, MapValue[1].GetterRole), Math.Max(OriginalObject[0].GetterRole, OriginalObject[1].GetterRole)),
+                                   Math.Max( Math.Max(MapValue[0].Scrollable, MapValue[1].Scrollable), Math.Max(OriginalObject[0].Scrollable, OriginalObject[1].Scrollable)))};
 
-            if (outs[0].SupportedFlags > outs[1].SupportedFlags || outs[0].SendAsync > outs[1].SendAsync)
+            if (outs[0].Scrollable > outs[1].Scrollable || outs[0].GetterRole > outs[1].GetterRole)
                 return null;
 
             return outs;

@@ -2,12 +2,12 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class BinderTarget:ConvCast
+    internal abstract class BinderTarget:IsTypeFunction
     {
-        private Hresult RpAssociations;
+        private TracedNode RpAssociations;
         [Borrower] protected FloatLiteral BaseUriList;
 
-        protected BinderTarget(int CurrentNode, Hresult Callstack, SchemaHelper RequestUri):base(CurrentNode)
+        protected BinderTarget(int CurrentNode, TracedNode Callstack, AuthorityFake RequestUri):base(CurrentNode)
         {
             this.RpAssociations = Callstack;
             this.BaseUriList = RequestUri.FtrCtr;
@@ -17,7 +17,7 @@ namespace FlexCel.Core
                 RequestUri.Identification.SendHelpPage(RequestUri.FtrCtr.VerticalOffset, Callstack, CurrentNode, this);
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
@@ -25,7 +25,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override void SelectCalendar(Hresult PreviousChar)
+        internal override void SelectCalendar(TracedNode PreviousChar)
         {
             RpAssociations = PreviousChar;
         }
@@ -34,17 +34,17 @@ namespace FlexCel.Core
         /// Returns this same instance when the kind does not change; otherwise it reuses a cached
         /// token, or clones this one, retypes the clone and caches it.
         /// </summary>
-        internal override ConvCast MultiQualifier(Hresult AsBsonMaxKey, MvxBinding FilterStart)
+        internal override IsTypeFunction ForController(TracedNode AsBsonMaxKey, CustomNonce FilterStart)
         {
             if (AsBsonMaxKey == this.RpAssociations) return this;
             BinderTarget ret;
 
-            if (FilterStart.CollapseText(BaseUriList.VerticalOffset, AsBsonMaxKey, this.ModelChildren, out ret))
+            if (FilterStart.CollapseText(BaseUriList.VerticalOffset, AsBsonMaxKey, this.Unmanaged, out ret))
                 return ret;
             ret = (BinderTarget)MemberwiseClone();
             ret.RpAssociations = AsBsonMaxKey;
 
-            FilterStart.SendHelpPage(BaseUriList.VerticalOffset, AsBsonMaxKey, this.ModelChildren, ret);
+            FilterStart.SendHelpPage(BaseUriList.VerticalOffset, AsBsonMaxKey, this.Unmanaged, ret);
 
             return ret;
         }
@@ -52,7 +52,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Tokens of this kind are shared, so copying returns the same instance.
         /// </summary>
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -62,14 +62,14 @@ namespace FlexCel.Core
             return BaseUriList;
         }
 
-        internal override bool JobWasExecuted(ConvCast CurrentVal)
+        internal override bool GetCursorPos(IsTypeFunction CurrentVal)
         {
             var o = CurrentVal as BinderTarget;
             if (o == null) return false;
 
             // The descriptor is compared by reference, so two tokens built from separate but equal
             // descriptors are not equal.
-            if (o.RpAssociations != RpAssociations || o.ModelChildren != ModelChildren || !ReferenceEquals(o.BaseUriList, BaseUriList))
+            if (o.RpAssociations != RpAssociations || o.Unmanaged != Unmanaged || !ReferenceEquals(o.BaseUriList, BaseUriList))
                 return false;
 
             return true;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
 
     internal abstract class LambdaMethod : BinderTarget
     {
-        protected LambdaMethod(int DotToken, Hresult Counter2, SchemaHelper GameObject)
+        protected LambdaMethod(int DotToken, TracedNode Counter2, AuthorityFake GameObject)
             : base(DotToken, Counter2, GameObject)
         {
         }
@@ -87,16 +87,16 @@ namespace FlexCel.Core
         /// Evaluates each argument as a number. If any of them is an array, the function runs cell
         /// by cell and the result is an array.
         /// </summary>
-        internal override object PrimitiveType(TimerData AdditionalKeys, Product TodayLower, GetQuery Customers, SettingsModule Initializer, CV_SourceFile HasChildren)
+        internal override object AddSubscriber(JpegFormat AdditionalKeys, OrderLine TodayLower, BoxedCast Customers, ProxyBase Initializer, SparkleWatcher HasChildren)
         {
-            double[] arr = new double[ModelChildren];
-            object[][,] T = new object[ModelChildren][,];
+            double[] arr = new double[Unmanaged];
+            object[][,] T = new object[Unmanaged][,];
             // Subclasses may fill default values here before the arguments overwrite them.
             CommonMethods(ref arr);
 
             bool err = false;
 
-            for (int i = 0; i < ModelChildren; i++)
+            for (int i = 0; i < Unmanaged; i++)
             {
                 var ret = CreateBundle(AdditionalKeys, TodayLower, Initializer, HasChildren, ref arr[i], out T[i]);
                 // A non-null return is an error or final value from reading an argument and is
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 
                 // Works out the result size from every pair of neighbouring arguments; checked
                 // makes size overflow throw.
-                for (int i = 0; i < ModelChildren - 1; i++)
+                for (int i = 0; i < Unmanaged - 1; i++)
                 {
                     checked
                     {
@@ -125,12 +125,12 @@ namespace FlexCel.Core
                     for (int j = 0; j < ret3.GetLength(1); j++)
                     {
                         bool skipit = false;
-                        for (int k = 0; k < ModelChildren; k++)
+                        for (int k = 0; k < Unmanaged; k++)
                         {
                             // A cell whose argument cannot be read for this position keeps
                             // whatever BlobTypeHeader left in it, and the function is not called
                             // for it.
-                            if (!BlobTypeHeader(ref ret3, ref T[k], i, j, out arr[k], TodayLower.Eventbox))
+                            if (!BlobTypeHeader(ref ret3, ref T[k], i, j, out arr[k], TodayLower.Html4Colors))
                             {
                                 skipit = true;
                                 break;
@@ -144,7 +144,7 @@ namespace FlexCel.Core
                             // ArithmeticException because it derives from it.
                             try
                             {
-                                ret3[i, j] = ParseNew(arr, TodayLower.Eventbox);
+                                ret3[i, j] = ParseNew(arr, TodayLower.Html4Colors);
                             }
                             catch (FlexCelException)
                             {
@@ -169,10 +169,10 @@ namespace FlexCel.Core
                         }
                     }
 
-                return HasBodyData(ret3);
+                return SetFullName(ret3);
             }
             else
-                return ParseNew(arr, TodayLower.Eventbox);
+                return ParseNew(arr, TodayLower.Html4Colors);
         }
 
         protected abstract object ParseNew(double[] TokenResponse, bool AddedItems);
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 
     internal abstract class SeatsReserved : BinderTarget
     {
-        protected SeatsReserved(Hresult LastModified, SchemaHelper OAuthChannel)
+        protected SeatsReserved(TracedNode LastModified, AuthorityFake OAuthChannel)
             : base(1, LastModified, OAuthChannel)
         {
         }
@@ -191,11 +191,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Same scheme as the numeric version, but for a single text argument.
         /// </summary>
-        internal override object PrimitiveType(TimerData DateTimeValue, Product FaultedReason, GetQuery Timezone, SettingsModule EndColumn, CV_SourceFile LocalTime)
+        internal override object AddSubscriber(JpegFormat DateTimeValue, OrderLine FaultedReason, BoxedCast Timezone, ProxyBase EndColumn, SparkleWatcher LocalTime)
         {
             string Key = string.Empty;
             object[,] T;
-            var ret = CheckEnough(DateTimeValue, FaultedReason, EndColumn, LocalTime, ref Key, out T);
+            var ret = EndClearPages(DateTimeValue, FaultedReason, EndColumn, LocalTime, ref Key, out T);
             if (ret != null) return ret;
 
             if (T != null)
@@ -209,7 +209,7 @@ namespace FlexCel.Core
                         {
                             try
                             {
-                                ret3[i, j] = GetSetPublic(Key, FaultedReason.Eventbox);
+                                ret3[i, j] = GetSetPublic(Key, FaultedReason.Html4Colors);
                             }
                             catch (FlexCelException)
                             {
@@ -234,10 +234,10 @@ namespace FlexCel.Core
                         }
                     }
 
-                return HasBodyData(ret3);
+                return SetFullName(ret3);
             }
             else
-                return GetSetPublic(Key, FaultedReason.Eventbox);
+                return GetSetPublic(Key, FaultedReason.Html4Colors);
         }
 
         protected abstract object GetSetPublic(string InfoMessages, bool WriterList);
@@ -246,12 +246,12 @@ namespace FlexCel.Core
 
     internal sealed class DestinationFoo : BinderTarget
     {
-        internal DestinationFoo(int PropertyMapped, Hresult Studio, SchemaHelper FileID)
+        internal DestinationFoo(int PropertyMapped, TracedNode Studio, AuthorityFake FileID)
             : base(PropertyMapped, Studio, FileID)
         {
         }
 
-        internal override object PrimitiveType(TimerData WriteEncoding, Product StepRanges, GetQuery FooValueBar, SettingsModule BodyHandler, CV_SourceFile MultipleEntry)
+        internal override object AddSubscriber(JpegFormat WriteEncoding, OrderLine StepRanges, BoxedCast FooValueBar, ProxyBase BodyHandler, SparkleWatcher MultipleEntry)
         {
             // Records the function as unsupported, using a fixed label when it has no name, and
             // evaluates to #N/A.

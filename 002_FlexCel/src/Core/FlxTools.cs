@@ -9,13 +9,13 @@ namespace FlexCel.Core
     /// Base for tokens that carry no per-instance state. GetBaseAddress returns the same object
     /// instead of a copy, so the static singleton instances are shared.
     /// </summary>
-    internal abstract class PoiInfo : ConvCast
+    internal abstract class PoiInfo : IsTypeFunction
     {
         protected PoiInfo(int untreatedElements) : base(untreatedElements)
         {
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             return this;
         }
@@ -37,14 +37,14 @@ namespace FlexCel.Core
         /// <summary>
         /// Always returns the stored double, whatever the evaluation context is.
         /// </summary>
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
             return myObject;
         }
 
-        internal override bool JobWasExecuted(ConvCast proxyHost)
+        internal override bool GetCursorPos(IsTypeFunction proxyHost)
         {
-            if (!base.JobWasExecuted(proxyHost)) return false;
+            if (!base.GetCursorPos(proxyHost)) return false;
             HasUnits xFuncFormulaConst = proxyHost as HasUnits;
             if (xFuncFormulaConst == null) return false;
             // Two constants are equal only when their numeric values match exactly, with no
@@ -52,11 +52,11 @@ namespace FlexCel.Core
             return (double)xFuncFormulaConst.myObject == (double)myObject;
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.LineKey;
+                return TracedNode.LineKey;
             }
         }
 
@@ -65,7 +65,7 @@ namespace FlexCel.Core
             return (double)myObject;
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             return new HasUnits(myObject);
         }
@@ -80,24 +80,24 @@ namespace FlexCel.Core
             myDouble = d;
         }
 
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
             return myDouble;
         }
 
-        internal override bool JobWasExecuted(ConvCast proxyHost)
+        internal override bool GetCursorPos(IsTypeFunction proxyHost)
         {
-            if (!base.JobWasExecuted(proxyHost)) return false;
+            if (!base.GetCursorPos(proxyHost)) return false;
             ParserContext xFuncFormulaConst = proxyHost as ParserContext;
             if (xFuncFormulaConst == null) return false;
             return xFuncFormulaConst.myDouble == myDouble;
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.CompleteOnEOF;
+                return TracedNode.CompleteOnEOF;
             }
         }
 
@@ -110,7 +110,7 @@ namespace FlexCel.Core
         /// A new instance is returned because this token holds a value, unlike the shared PoiInfo
         /// tokens.
         /// </summary>
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             return new ParserContext(myDouble);
         }
@@ -151,12 +151,12 @@ namespace FlexCel.Core
                         else
                         {
                             double d2;
-                            if (!CreateMessage(arr2[r, c], out d2, ignoreEmptyText))
+                            if (!Whitespace(arr2[r, c], out d2, ignoreEmptyText))
                                 arr1[r, c] = TFlxFormulaErrorValue.ErrValue;
                             else if (!(arr1[r, c] is TFlxFormulaErrorValue))
                             {
                                 double d1;
-                                if (!CreateMessage(arr1[r, c], out d1, ignoreEmptyText))
+                                if (!Whitespace(arr1[r, c], out d1, ignoreEmptyText))
                                     arr1[r, c] = TFlxFormulaErrorValue.ErrValue;
                                 else
                                     arr1[r, c] = OnEnter(d1, d2);
@@ -194,7 +194,7 @@ namespace FlexCel.Core
                         else
                         {
                             double d2;
-                            if (!CreateMessage(arr2[rr2, cc2], out d2, ignoreEmptyText))
+                            if (!Whitespace(arr2[rr2, cc2], out d2, ignoreEmptyText))
                                 ret[r, c] = TFlxFormulaErrorValue.ErrValue;
                             else
                             {
@@ -203,7 +203,7 @@ namespace FlexCel.Core
                                 else
                                 {
                                     double d1;
-                                    if (!CreateMessage(arr1[rr1, cc1], out d1, ignoreEmptyText))
+                                    if (!Whitespace(arr1[rr1, cc1], out d1, ignoreEmptyText))
                                         ret[r, c] = TFlxFormulaErrorValue.ErrValue;
                                     else
                                         ret[r, c] = OnEnter(d1, d2);
@@ -220,10 +220,10 @@ namespace FlexCel.Core
         /// Evaluates one or two operands. With fewer than two arguments, o2 is the same value as
         /// o1, so a unary operator sees one number twice.
         /// </summary>
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
-            object o1 = sheetName.AllTriggers(useExceptions, packageFormat, handleMap);
-            object o2 = ModelChildren < 2 ? o1 : sheetName.AllTriggers(useExceptions, packageFormat, handleMap);
+            object o1 = sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
+            object o2 = Unmanaged < 2 ? o1 : sheetName.OffsetPolygons(useExceptions, packageFormat, handleMap);
             // An error in the second evaluated value wins over one in the first.
             if (o2 is TFlxFormulaErrorValue) return o2;
             // Scalar fast path: two doubles need no conversion.
@@ -251,31 +251,31 @@ namespace FlexCel.Core
                 if (n2 == null)
                 {
                     double d2;
-                    if (!CreateMessage(o2, out d2, useExceptions.Eventbox))
+                    if (!Whitespace(o2, out d2, useExceptions.Html4Colors))
                         return TFlxFormulaErrorValue.ErrValue;
 
                     n2 = new object[1, 1];
                     n2[0, 0] = d2;
 
                 }
-                return Transport(n1, n2, useExceptions.Eventbox);
+                return Transport(n1, n2, useExceptions.Html4Colors);
 
             }
             if (n2 != null)
             {
                 double d1;
-                if (!CreateMessage(o1, out d1, useExceptions.Eventbox))
+                if (!Whitespace(o1, out d1, useExceptions.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 n1 = new object[1, 1];
                 n1[0, 0] = d1;
-                return Transport(n1, n2, useExceptions.Eventbox);
+                return Transport(n1, n2, useExceptions.Html4Colors);
             }
 
             // Remaining cases, such as text or booleans, go through CreateMessage. A value that
             // cannot be converted yields ErrValue.
-            if (!CreateMessage(o1, out dd1, useExceptions.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
-            if (!CreateMessage(o2, out dd2, useExceptions.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!Whitespace(o1, out dd1, useExceptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!Whitespace(o2, out dd2, useExceptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             return OnEnter(dd1, dd2);
 
         }
@@ -287,11 +287,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.Exprs;
+                return TracedNode.Exprs;
             }
         }
 
@@ -311,11 +311,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.ModifierTable;
+                return TracedNode.ModifierTable;
             }
         }
 
@@ -333,11 +333,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.DoWhilePattern;
+                return TracedNode.DoWhilePattern;
             }
         }
 
@@ -356,11 +356,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.ZoomFactor;
+                return TracedNode.ZoomFactor;
             }
         }
 
@@ -378,25 +378,25 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.Arglist;
+                return TracedNode.Arglist;
             }
         }
 
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
             // Both slots start as empty strings, so an argument that is never filled joins as "".
             object[] evaluatedArgs = new object[2]{string.Empty, string.Empty};
             return AsWithEndCount(sheetName, useExceptions, packageFormat, handleMap, 2, ref evaluatedArgs, new Selection[2]{Selection.CreateAlways, Selection.CreateAlways}, false);
         }
 
-        protected override object Supervise(Product useExceptions, object[] evaluatedArgs)
+        protected override object SetPinvokeMap(OrderLine useExceptions, object[] evaluatedArgs)
         {
             // The text forms of the two arguments are joined in argument order.
-            return Logger.MakeResult(evaluatedArgs[0]) + Logger.MakeResult(evaluatedArgs[1]);
+            return ReactiveList.AuthCodePrompt(evaluatedArgs[0]) + ReactiveList.AuthCodePrompt(evaluatedArgs[1]);
         }
 
         internal static readonly DbConnectionEx TheHttpMethod = new DbConnectionEx();
@@ -408,11 +408,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.LogPosition;
+                return TracedNode.LogPosition;
             }
         }
 
@@ -431,11 +431,11 @@ namespace FlexCel.Core
         {
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Hresult.TextResource;
+                return TracedNode.TextResource;
             }
         }
 
@@ -448,12 +448,12 @@ namespace FlexCel.Core
         internal static readonly EmptySelection YyFinal = new EmptySelection();
     }
 
-    internal abstract class RenderStatus : ConvCast
+    internal abstract class RenderStatus : IsTypeFunction
     {
-        protected Hresult AllLower;
-        internal abstract void TestBadInsert();
+        protected TracedNode AllLower;
+        internal abstract void DeleteAsync();
 
-        internal RenderStatus(int Parameters, Hresult Axes): base(Parameters)
+        internal RenderStatus(int Parameters, TracedNode Axes): base(Parameters)
         {
             AllLower = Axes;
         }
@@ -561,7 +561,7 @@ namespace FlexCel.Core
         /// Sheet indexes are 1-based. Rows and columns are zero-based and inclusive of the Max_
         /// values.
         /// </summary>
-        internal static bool GetRawResponse(Product processStage, int sheetIndex, int row, int col)
+        internal static bool LessThanTest(OrderLine processStage, int sheetIndex, int row, int col)
         {
             if (sheetIndex < 1 || sheetIndex > processStage.Broken.SheetCount) return false;
 
@@ -571,28 +571,28 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override Hresult IsEverAssigned => AllLower;
+        internal override TracedNode CheckpointData => AllLower;
 
         /// <summary>
         /// Changes the kind in place and returns the same instance, not a copy.
         /// </summary>
-        internal override ConvCast MultiQualifier(Hresult specialSum, MvxBinding colFunc)
+        internal override IsTypeFunction ForController(TracedNode specialSum, CustomNonce colFunc)
         {
             AllLower = specialSum;
             return this;
         }
 
-        internal bool CanBind()
+        internal bool GetRowType()
         {
             // The reference is treated as already invalid when the mapped kind is one of these
             // four values. Evaluation then yields ErrRef.
-            Hresult refType = MoveToRVA(AllLower);
-            return refType is Hresult.DllImport or Hresult.PortStart or Hresult.Boundary or Hresult.ElementStart;
+            TracedNode refType = MoveToRVA(AllLower);
+            return refType is TracedNode.DllImport or TracedNode.PortStart or TracedNode.Boundary or TracedNode.ElementStart;
         }
 
-        internal override bool JobWasExecuted(ConvCast CXL)
+        internal override bool GetCursorPos(IsTypeFunction CXL)
         {
-            if (!base.JobWasExecuted(CXL)) return false;
+            if (!base.GetCursorPos(CXL)) return false;
             RenderStatus xCellFormulaRef = CXL as RenderStatus;
             if (xCellFormulaRef == null) return false;
             if (xCellFormulaRef.AllLower != AllLower) return false;
@@ -613,12 +613,12 @@ namespace FlexCel.Core
             return SecondFractional ? first : first + second;
         }
 
-        internal int WriteException(int first, bool FirstFractional, bool SecondFractional, Product process)
+        internal int GoAfter(int first, bool FirstFractional, bool SecondFractional, OrderLine process)
         {
-            return UpdateSearch(first, FirstFractional, SecondFractional, process.Ensures, process.Opcast);
+            return UpdateSearch(first, FirstFractional, SecondFractional, process.Emails, process.Opcast);
         }
 
-        internal int ReadTokenFrom(int first, bool FirstFractional, bool SecondFractional, Product process)
+        internal int Intersects(int first, bool FirstFractional, bool SecondFractional, OrderLine process)
         {
             return Process32First(first, FirstFractional, SecondFractional, process.PostActions, process.ItemProperty);
         }
@@ -645,7 +645,7 @@ namespace FlexCel.Core
         /// limits cannot wrap before the range check. When the target is left unchanged, n keeps
         /// its old value.
         /// </summary>
-        internal void PutSetting(ref int n, int side1, int side2, int side3, bool fixeds)
+        internal void GetIntensity(ref int n, int side1, int side2, int side3, bool fixeds)
         {
             long arg = n;
             // With fixeds set, a removal that covers n invalidates the reference instead of moving
@@ -653,7 +653,7 @@ namespace FlexCel.Core
             // side1 = 5 and side2 = -3 cover 5, 6 and 7.
             if (fixeds && side2 < 0 && side1 >= 0 && arg >= side1 && arg < side1 - side2)
             {
-                TestBadInsert();
+                DeleteAsync();
                 return;
             }
 
@@ -662,7 +662,7 @@ namespace FlexCel.Core
             // invalidated rather than clamped.
             if (arg < 0 || arg > side3)
             {
-                TestBadInsert();
+                DeleteAsync();
                 return;
             }
             n = (int)arg;
@@ -678,7 +678,7 @@ namespace FlexCel.Core
         internal bool Absrow;
         internal bool Abscol;
 
-        internal ConnectionData(Hresult specialSum, int n1, int n2, bool b1, bool b2): base (0, specialSum)
+        internal ConnectionData(TracedNode specialSum, int n1, int n2, bool b1, bool b2): base (0, specialSum)
         {
             Row = n1;
             Col = (short)n2;
@@ -686,43 +686,43 @@ namespace FlexCel.Core
             Abscol = b2;
         }
 
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
             // Checked before any coordinate work, so an invalid reference never reads its stored
             // row or column.
-            if (CanBind())
+            if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
 
-            int r1 = WriteException(Row, Absrow, Absrow, useExceptions);
-            int c1 = ReadTokenFrom(Col, Abscol, Abscol, useExceptions);
+            int r1 = GoAfter(Row, Absrow, Absrow, useExceptions);
+            int c1 = Intersects(Col, Abscol, Abscol, useExceptions);
 
             // The row and column are checked against the sheet limits after the offsets are
             // applied, not before.
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Coordinates are zero-based here but passed on 1-based, hence the +1. A single cell
             // is passed as a range whose corners are equal.
-            return useField.StartNode(useExceptions, "", useExceptions.BuildInfo, useExceptions.BuildInfo, r1 + 1, c1 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
+            return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r1 + 1, c1 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
-        internal override object ProcessRPC(TimerData sheetName, Product useExceptions, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object ReadResolution(JpegFormat sheetName, OrderLine useExceptions, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
-            if (CanBind())
+            if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
 
-            int r1 = WriteException(Row, Absrow, Absrow, useExceptions);
-            int c1 = ReadTokenFrom(Col, Abscol, Abscol, useExceptions);
+            int r1 = GoAfter(Row, Absrow, Absrow, useExceptions);
+            int c1 = Intersects(Col, Abscol, Abscol, useExceptions);
 
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return new SystemHeaders(useExceptions.Broken, useExceptions.BuildInfo, r1 + 1, c1 + 1);
+            return new ConversionType(useExceptions.Broken, useExceptions.CommandReject, r1 + 1, c1 + 1);
         }
 
-        internal override bool JobWasExecuted(ConvCast CXL)
+        internal override bool GetCursorPos(IsTypeFunction CXL)
         {
-            if (!base.JobWasExecuted(CXL)) return false;
+            if (!base.GetCursorPos(CXL)) return false;
             ConnectionData xCellFormulaRef = CXL as ConnectionData;
             if (xCellFormulaRef == null) return false;
             if (xCellFormulaRef.Row != Row || xCellFormulaRef.Col != Col
@@ -744,26 +744,26 @@ namespace FlexCel.Core
         /// Returns early when CanBind already reports the reference invalid, so the kind is never
         /// shifted twice. SimpleRecord uses -2 instead of 6.
         /// </summary>
-        internal override void TestBadInsert()
+        internal override void DeleteAsync()
         {
-            if (CanBind())
+            if (GetRowType())
                 return;
-            AllLower = (Hresult)((int)AllLower + 6);
+            AllLower = (TracedNode)((int)AllLower + 6);
         }
 
         internal void RootDirectory(int side1, int side2, int side3, bool side4)
         {
-            PutSetting(ref Row, side1, side2, side3, side4);
+            GetIntensity(ref Row, side1, side2, side3, side4);
         }
 
         internal void GetJsonPadding(int side1, int side2, int side3, bool side4)
         {
             int n = Col;
-            PutSetting(ref n, side1, side2, side3, side4);
+            GetIntensity(ref n, side1, side2, side3, side4);
             Col = (short)n;
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             return new ConnectionData(AllLower, Row, Col, Absrow, Abscol);
         }
@@ -775,7 +775,7 @@ namespace FlexCel.Core
         /// Relative coordinates are stored already wrapped into the signed offset range. Absolute
         /// ones are stored as they are.
         /// </summary>
-        internal SimpleRecord(Hresult specialSum, int n1, int n2, bool b1, bool b2, QueueStats newSor) : base(specialSum, BeginPutBlock(n1, b1, newSor), GetDriveRoots(n2, b2, newSor), b1, b2)
+        internal SimpleRecord(TracedNode specialSum, int n1, int n2, bool b1, bool b2, QueueStats newSor) : base(specialSum, BeginPutBlock(n1, b1, newSor), GetDriveRoots(n2, b2, newSor), b1, b2)
         {
         }
 
@@ -794,12 +794,12 @@ namespace FlexCel.Core
 
         internal override bool IsPartial => true;
 
-        internal override void TestBadInsert()
+        internal override void DeleteAsync()
         {
-            if (CanBind())
+            if (GetRowType())
                 return;
 
-            AllLower = (Hresult)((int)AllLower + -2);
+            AllLower = (TracedNode)((int)AllLower + -2);
 
         }
 
@@ -807,11 +807,11 @@ namespace FlexCel.Core
         {
             // The low byte of the kind is moved down by 8 (36 - 44). The result is used as the
             // kind of the resolved reference.
-            int newType = (byte)(int)IsEverAssigned + 36 - 44;
+            int newType = (byte)(int)CheckpointData + 36 - 44;
             // Only relative parts are shifted and wrapped. Absolute parts keep their stored value.
             int newRow = (Absrow ? Row : EnsureLoaded(Row + side1, ParametersJSON));
             int newCol = (Abscol ? Col : TestRemoveAt(Col + side2, ParametersJSON));
-            return new ConnectionData((Hresult)newType, newRow, newCol, Absrow, Abscol);
+            return new ConnectionData((TracedNode)newType, newRow, newCol, Absrow, Abscol);
         }
 
         internal override void ChangeValue(int n1, int n2, QueueStats newSor)
@@ -825,7 +825,7 @@ namespace FlexCel.Core
                 Col = (short)GetDriveRoots(Col + n2, Abscol, newSor);
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             // PromptNow is passed so the stored offsets are wrapped with the column limit that
             // matches Max_Columns.
@@ -844,7 +844,7 @@ namespace FlexCel.Core
         internal bool Absrow1;
         internal bool Abscol0;
         internal bool Abscol1;
-        internal ActionQueue(Hresult specialSum, int n1, int n2, bool b1, bool b2, int n3, int n4, bool b3, bool b4) : base(0, specialSum)
+        internal ActionQueue(TracedNode specialSum, int n1, int n2, bool b1, bool b2, int n3, int n4, bool b3, bool b4) : base(0, specialSum)
         {
             Row0 = n1;
             Col0 = (short)n2;
@@ -856,50 +856,50 @@ namespace FlexCel.Core
             Abscol1 = b4;
         }
 
-        internal override object PrimitiveType(TimerData sheetName, Product useExceptions, GetQuery useField, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object AddSubscriber(JpegFormat sheetName, OrderLine useExceptions, BoxedCast useField, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
-            if (CanBind())
+            if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Each corner resolves on its own, so a range may mix absolute and relative ends.
-            int r0 = WriteException(Row0, Absrow0, Absrow0, useExceptions);
-            int c0 = ReadTokenFrom(Col0, Abscol0, Abscol0, useExceptions);
-            int r1 = WriteException(Row1, Absrow1, Absrow1, useExceptions);
-            int c1 = ReadTokenFrom(Col1, Abscol1, Abscol1, useExceptions);
+            int r0 = GoAfter(Row0, Absrow0, Absrow0, useExceptions);
+            int c0 = Intersects(Col0, Abscol0, Abscol0, useExceptions);
+            int r1 = GoAfter(Row1, Absrow1, Absrow1, useExceptions);
+            int c1 = Intersects(Col1, Abscol1, Abscol1, useExceptions);
 
             // Either corner being out of bounds makes the whole range ErrRef.
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r0, c0))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r0, c0))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            return useField.StartNode(useExceptions, "", useExceptions.BuildInfo, useExceptions.BuildInfo, r0 + 1, c0 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
+            return useField.OnFailed(useExceptions, "", useExceptions.CommandReject, useExceptions.CommandReject, r0 + 1, c0 + 1, r1 + 1, c1 + 1, packageFormat, handleMap);
         }
 
-        internal override object ProcessRPC(TimerData sheetName, Product useExceptions, SettingsModule packageFormat, CV_SourceFile handleMap)
+        internal override object ReadResolution(JpegFormat sheetName, OrderLine useExceptions, ProxyBase packageFormat, SparkleWatcher handleMap)
         {
-            if (CanBind())
+            if (GetRowType())
                 return TFlxFormulaErrorValue.ErrRef;
 
-            int r0 = WriteException(Row0, Absrow0, Absrow0, useExceptions);
-            int c0 = ReadTokenFrom(Col0, Abscol0, Abscol0, useExceptions);
-            int r1 = WriteException(Row1, Absrow1, Absrow1, useExceptions);
-            int c1 = ReadTokenFrom(Col1, Abscol1, Abscol1, useExceptions);
+            int r0 = GoAfter(Row0, Absrow0, Absrow0, useExceptions);
+            int c0 = Intersects(Col0, Abscol0, Abscol0, useExceptions);
+            int r1 = GoAfter(Row1, Absrow1, Absrow1, useExceptions);
+            int c1 = Intersects(Col1, Abscol1, Abscol1, useExceptions);
 
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r0, c0))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r0, c0))
                 return TFlxFormulaErrorValue.ErrRef;
 
-            if (!GetRawResponse(useExceptions, (int)useExceptions.BuildInfo, r1, c1))
+            if (!LessThanTest(useExceptions, (int)useExceptions.CommandReject, r1, c1))
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners in order as 1-based coordinates, not one combined value.
-            return new SystemHeaders[] { new SystemHeaders(useExceptions.Broken, useExceptions.BuildInfo, r0 + 1, c0 + 1), new SystemHeaders(useExceptions.Broken, useExceptions.BuildInfo, r1 + 1, c1 + 1) };
+            return new ConversionType[] { new ConversionType(useExceptions.Broken, useExceptions.CommandReject, r0 + 1, c0 + 1), new ConversionType(useExceptions.Broken, useExceptions.CommandReject, r1 + 1, c1 + 1) };
         }
 
-        internal override bool JobWasExecuted(ConvCast CXL)
+        internal override bool GetCursorPos(IsTypeFunction CXL)
         {
-            if (!base.JobWasExecuted(CXL)) return false;
+            if (!base.GetCursorPos(CXL)) return false;
             ActionQueue xXRangyFormulaRef = CXL as ActionQueue;
             if (xXRangyFormulaRef == null) return false;
             if (xXRangyFormulaRef.Row0 != Row0 || xXRangyFormulaRef.Col0 != Col0 || xXRangyFormulaRef.Absrow0 != Absrow0 || xXRangyFormulaRef.Abscol0 != Abscol0) return false;
@@ -927,36 +927,36 @@ namespace FlexCel.Core
             return Process32First(Col1, Abscol1, Abscol1, arg, 0);
         }
 
-        internal override void TestBadInsert()
+        internal override void DeleteAsync()
         {
-            if (CanBind())
+            if (GetRowType())
                 return;
 
-            AllLower = (Hresult)((int)AllLower + 6);
+            AllLower = (TracedNode)((int)AllLower + 6);
         }
 
         internal void LiteralTest(int n1, int n2, int n3, bool b1)
         {
-            PutSetting(ref Row0, n1, n2, n3, b1);
+            GetIntensity(ref Row0, n1, n2, n3, b1);
         }
 
         internal void NoCycle(int n1, int n2, int n3, bool b1)
         {
             int n = Col0;
-            PutSetting(ref n, n1, n2, n3, b1);
+            GetIntensity(ref n, n1, n2, n3, b1);
             Col0 = (short)n;
         }
 
 
         internal void CheckExponent(int n1, int n2, int n3, bool b1)
         {
-            PutSetting(ref Row1, n1, n2, n3, b1);
+            GetIntensity(ref Row1, n1, n2, n3, b1);
         }
 
         internal void DocumentBody(int n1, int n2, int n3, bool b1)
         {
             int n = Col1;
-            PutSetting(ref n, n1, n2, n3, b1);
+            GetIntensity(ref n, n1, n2, n3, b1);
             Col1 = (short)n;
         }
 
@@ -979,7 +979,7 @@ namespace FlexCel.Core
             {
                 if (SetRequestSync(side1) < fclRows.Top + fclRows.RowCount * -side3)
                 {
-                    TestBadInsert();
+                    DeleteAsync();
                     return;
                 }
 
@@ -1018,7 +1018,7 @@ namespace FlexCel.Core
             {
                 if (Search1(side1) < fclCol.Left + fclCol.ColCount * -side3)
                 {
-                    TestBadInsert();
+                    DeleteAsync();
                     return;
                 }
 
@@ -1041,7 +1041,7 @@ namespace FlexCel.Core
                         false);
         }
 
-        internal override ConvCast GetBaseAddress()
+        internal override IsTypeFunction TestNoLock()
 		{
             return new ActionQueue(AllLower, Row0, Col0, Absrow0, Abscol0, Row1, Col1, Absrow1, Abscol1);
         }

@@ -3,13 +3,13 @@ namespace FlexCel.Core
     /// <summary>
     /// Takes no arguments and always returns the logical constant false.
     /// </summary>
-    internal sealed class FooValidator: BinderTarget
+    internal sealed class FooValidator: SpecialMessage
     {
-        internal FooValidator(Hresult OptionalInt, SchemaHelper Dispatcher): base(0, OptionalInt, Dispatcher)
+        internal FooValidator(TracedNode OptionalInt, AuthorityFake Dispatcher): base(0, OptionalInt, Dispatcher)
         {
         }
 
-        internal override object PrimitiveType(TimerData OtherMethods, Product IsUnsafe, GetQuery MaxLength, SettingsModule Geography, CV_SourceFile NextActionTime)
+        internal override object AddSubscriber(JpegFormat OtherMethods, OrderLine IsUnsafe, BoxedCast MaxLength, ProxyBase Geography, SparkleWatcher NextActionTime)
         {
             return false;
         }

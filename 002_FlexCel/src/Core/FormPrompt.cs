@@ -4,25 +4,25 @@ namespace FlexCel.Core
 	/// True for a single reference, or for a pair of references that share the same target object
 	/// and the same Mapped2 value.
 	/// </summary>
-	internal sealed class FormPrompt: BinderTarget
+	internal sealed class FormPrompt: SpecialMessage
 	{
-		internal FormPrompt(Hresult ConsumerKey, SchemaHelper ConsumerSecret)
+		internal FormPrompt(TracedNode ConsumerKey, AuthorityFake ConsumerSecret)
 			: base (1, ConsumerKey, ConsumerSecret)
 		{
 		}
 
 
-		internal override object PrimitiveType(TimerData Notnull, Product ClosingBracket, GetQuery ReturnToUrl, SettingsModule Decimal2, CV_SourceFile LuisActionType)
+		internal override object AddSubscriber(JpegFormat Notnull, OrderLine ClosingBracket, BoxedCast ReturnToUrl, ProxyBase Decimal2, SparkleWatcher LuisActionType)
 		{
-			object o = Notnull.Lines1(ClosingBracket, Decimal2, LuisActionType);
-			SystemHeaders[] arr = o as SystemHeaders[];
+			object o = Notnull.TestMonthShift(ClosingBracket, Decimal2, LuisActionType);
+			ConversionType[] arr = o as ConversionType[];
 			if (arr != null)
 			{
 				// Pairs that differ in either the target object or Mapped2 are not accepted as one
 				// reference.
-				if (!object.ReferenceEquals(arr[0].WriteToStream, arr[1].WriteToStream) || arr[0].Mapped2 != arr[1].Mapped2) return false;
+				if (!object.ReferenceEquals(arr[0].Defaulto, arr[1].Defaulto) || arr[0].FireMethod != arr[1].FireMethod) return false;
 			}
-			return o is SystemHeaders || arr != null;
+			return o is ConversionType || arr != null;
 		}
 	}
 }

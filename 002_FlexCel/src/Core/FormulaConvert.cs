@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// Base for variance-style aggregates that walk their arguments twice, first for the count and
 	/// sum, then for the squared deviations from the mean.
 	/// </summary>
-	internal class CaptureStream : MongoCursor
+	internal class CaptureStream : CStringId
 	{
         #region Variables
         /// <summary>
@@ -19,12 +19,12 @@ namespace FlexCel.Core
         private readonly int CorrelationId;
         #endregion
 
-		protected CaptureStream(Hresult ListItemValue, SchemaHelper NewScreenshot, int IsCompound) : base(ListItemValue, NewScreenshot)
+		protected CaptureStream(TracedNode ListItemValue, AuthorityFake NewScreenshot, int IsCompound) : base(ListItemValue, NewScreenshot)
 		{
             CorrelationId = IsCompound;
 		}
 
-		protected override object PlusEq (object Authenticator, Int64Enum IsByRef)
+		protected override object GetFieldSig (object Authenticator, BaseAuto IsByRef)
 		{
 			// An error argument is handed back unchanged so that it stops the aggregate and
 			// becomes the result.
@@ -54,15 +54,15 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object PrimitiveType(TimerData SizeLimit, Product HasClrType, GetQuery IsNestedFamily, SettingsModule RBracketToken, CV_SourceFile SecretColumn)
+        internal override object AddSubscriber(JpegFormat SizeLimit, OrderLine HasClrType, BoxedCast IsNestedFamily, ProxyBase RBracketToken, SparkleWatcher SecretColumn)
         {
             DropData data = new DropData();
 
             // The token position is saved here so that the second pass can rewind and read the
             // same arguments again.
-            int ns = SizeLimit.ItemStar3();
+            int ns = SizeLimit.AssignTest();
 
-            object varianceResult = ValidateSecret(SizeLimit, data, HasClrType, RBracketToken, SecretColumn);
+            object varianceResult = CalcNewSizes(SizeLimit, data, HasClrType, RBracketToken, SecretColumn);
             if (varianceResult != null) return varianceResult;
 
             // With an offset of 1, a single value gives 1 - 1 = 0 and returns a divide-by-zero
@@ -78,8 +78,8 @@ namespace FlexCel.Core
 
             // Rewinds to the saved position so that the second pass sees exactly the tokens the
             // first pass consumed.
-            SizeLimit.Remove2(ns);
-            varianceResult = ValidateSecret(SizeLimit, data, HasClrType, RBracketToken, SecretColumn);
+            SizeLimit.FillProperties(ns);
+            varianceResult = CalcNewSizes(SizeLimit, data, HasClrType, RBracketToken, SecretColumn);
             if (varianceResult != null) return varianceResult;
 
             // Example with offset 1: values 2 and 4 give a sum of squares of 2 and a divisor of 2
@@ -95,15 +95,15 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class PanoramaGroup: CaptureStream
 	{
-		internal PanoramaGroup(Hresult NameFullPath, SchemaHelper IsRemoveOn, int HasOverrides): base(NameFullPath, IsRemoveOn, HasOverrides)
+		internal PanoramaGroup(TracedNode NameFullPath, AuthorityFake IsRemoveOn, int HasOverrides): base(NameFullPath, IsRemoveOn, HasOverrides)
 		{
 
 		}
 
 
-        internal override object PrimitiveType(TimerData Overwrite, Product AddNewLayer, GetQuery SubCategory, SettingsModule FooDependency, CV_SourceFile LongPrimitive)
+        internal override object AddSubscriber(JpegFormat Overwrite, OrderLine AddNewLayer, BoxedCast SubCategory, ProxyBase FooDependency, SparkleWatcher LongPrimitive)
         {
-            object o = base.PrimitiveType(Overwrite, AddNewLayer, SubCategory, FooDependency, LongPrimitive);
+            object o = base.AddSubscriber(Overwrite, AddNewLayer, SubCategory, FooDependency, LongPrimitive);
             // Only a numeric variance goes through the square root. Error values pass through
             // unchanged.
             if (o is double) return Math.Sqrt((double)o);
@@ -113,7 +113,7 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Bitwise
-	internal abstract class NotNullAdapter: BinderTarget
+	internal abstract class NotNullAdapter: SpecialMessage
 	{
         #region Variables
         /// <summary>
@@ -131,22 +131,22 @@ namespace FlexCel.Core
 		/// The two operand ranges are kept per argument. Index 0 holds the lower bound, the upper
 		/// bound and the sign flag of the first argument, and index 1 holds those of the second.
 		/// </summary>
-		internal NotNullAdapter(Hresult CorType, SchemaHelper Methodk, long LineStrings, long NewItems, long Deletions, long Dependencies, bool GenericType, bool Durable): base(2, CorType, Methodk)
+		internal NotNullAdapter(TracedNode CorType, AuthorityFake Methodk, long LineStrings, long NewItems, long Deletions, long Dependencies, bool GenericType, bool Durable): base(2, CorType, Methodk)
 		{
             FNoName = new long[]{LineStrings, Deletions};
             ASSIGN = new long[] {NewItems, Dependencies};
             ExternalIpJson = new bool[]{GenericType, Durable};
 		}
 
-        internal override object PrimitiveType(TimerData DisplayText, Product HasMethods, GetQuery CloseAll, SettingsModule CompiledType, CV_SourceFile ListingContext)
+        internal override object AddSubscriber(JpegFormat DisplayText, OrderLine HasMethods, BoxedCast CloseAll, ProxyBase CompiledType, SparkleWatcher ListingContext)
         {
             object[][,] o = new object[2][,];
 
             long d = 0;
-            object r = ConvCast.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[0], FNoName[0], ASSIGN[0], ref d, out o[0]);
+            object r = IsTypeFunction.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[0], FNoName[0], ASSIGN[0], ref d, out o[0]);
             if (r != null) return r;
             long e = 0;
-            r = ConvCast.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[1], FNoName[1], ASSIGN[1], ref e, out o[1]);
+            r = IsTypeFunction.CreateResult(DisplayText, HasMethods, CompiledType, ListingContext, ExternalIpJson[1], FNoName[1], ASSIGN[1], ref e, out o[1]);
             if (r != null) return r;
 
             // When either argument is an array, the operation is applied element by element over
@@ -155,7 +155,7 @@ namespace FlexCel.Core
             {
                 int rows = 1;
                 int cols = 1;
-                ConvCast.MakeLevelsAuto(ref o[0], ref o[1], d, e, ref rows, ref cols);
+                IsTypeFunction.MakeLevelsAuto(ref o[0], ref o[1], d, e, ref rows, ref cols);
 
                 object[,] res = new object[rows, cols];
 
@@ -168,7 +168,7 @@ namespace FlexCel.Core
                         {
                             // When an element fails conversion or range checks, that cell keeps
                             // whatever GoPartial put there and the operation is skipped for it.
-                            if (!ConvCast.GoPartial(ExternalIpJson[ii], FNoName[ii], ASSIGN[ii], ref res, ref o[ii], ro, ri, out cd[ii]))
+                            if (!IsTypeFunction.GoPartial(ExternalIpJson[ii], FNoName[ii], ASSIGN[ii], ref res, ref o[ii], ro, ri, out cd[ii]))
                             {
                                 incomplete = true;
                                 break;
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 
                         if (!incomplete) res[ro, ri] = MoveViewUp(cd[0], cd[1]);
                     }
-                return ConvCast.HasBodyData(res);
+                return IsTypeFunction.SetFullName(res);
             }
 
             return MoveViewUp(d, e);
@@ -189,7 +189,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class Kernel: NotNullAdapter
     {
-        internal Kernel(Hresult Nester, SchemaHelper RawString): base(Nester, RawString, 0, NotNullAdapter.MaxYear, 0, NotNullAdapter.MaxYear, false, false)
+        internal Kernel(TracedNode Nester, AuthorityFake RawString): base(Nester, RawString, 0, NotNullAdapter.MaxYear, 0, NotNullAdapter.MaxYear, false, false)
         {
         }
 
@@ -204,7 +204,7 @@ namespace FlexCel.Core
         /// <summary>
         /// The shift amount may be negative (-53..53), while the value must stay within 0..2^48-1.
         /// </summary>
-        internal JsonProperty(Hresult ByteValue, SchemaHelper IntRange): base(ByteValue, IntRange, -53, 53, 0, NotNullAdapter.MaxYear, true, false)
+        internal JsonProperty(TracedNode ByteValue, AuthorityFake IntRange): base(ByteValue, IntRange, -53, 53, 0, NotNullAdapter.MaxYear, true, false)
         {
         }
 

@@ -12,10 +12,10 @@ namespace FlexCel.Core
     /// Calls a lambda. The arguments are bound as unnamed local values, and then the lambda body is
     /// evaluated.
     /// </summary>
-    internal sealed class LoggedEndpoint: BinderTarget
+    internal sealed class LoggedEndpoint: SpecialMessage
 	{
         #region InitClass
-        internal LoggedEndpoint(int TextMarkers, TracedNode Customer, SchemaHelper HandlerType): base(TextMarkers, Customer, HandlerType)
+        internal LoggedEndpoint(int TextMarkers, TracedNode Customer, AuthorityFake HandlerType): base(TextMarkers, Customer, HandlerType)
 		{
 		}
 		#endregion
@@ -29,20 +29,20 @@ namespace FlexCel.Core
             // Caps nested lambda calls so that runaway recursion returns a #NUM! error instead of
             // overflowing the stack.
             if (JustADecimal.VersionField.AllVariables > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
-            if (ModelChildren < 1) return TFlxFormulaErrorValue.ErrNA;
+            if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
 
             // Every token except the last is an argument. The last one is the lambda itself.
-            GetCommand[] toks = new GetCommand[checked(ModelChildren - 1)];
+            GetCommand[] toks = new GetCommand[checked(Unmanaged - 1)];
 
             // Arguments are read from last to first, so each value lands in its own declared slot.
-            for (int i = checked(ModelChildren - 2); i >= 0; i = checked(i - 1))
+            for (int i = checked(Unmanaged - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
-                object lm = ConvCast.ClearPageImpl(OutputFiles.AddToken(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Eventbox);
+                object lm = IsTypeFunction.ClearPageImpl(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Html4Colors);
                 toks[i] = new GetCommand(null, lm);
                 OutputFiles.FillProperties(readToken);
 
-                if (!OutputFiles.NDCTest2())
+                if (!OutputFiles.Retrieve())
                 {
                     return TFlxFormulaErrorValue.ErrNA;
                 }
@@ -52,11 +52,11 @@ namespace FlexCel.Core
             // detected after the pop.
             int previuosVariables = JustADecimal.VersionField.AllVariables;
 
-            JustADecimal.VersionField.NestedAwait(toks);
+            JustADecimal.VersionField.NullSafeTrim(toks);
             object o;
             try
             {
-                ConvCast lamc = OutputFiles.TypeForward1();
+                IsTypeFunction lamc = OutputFiles.TypeForward1();
                 bool islambc = lamc != null && lamc.ValidState(CommandScript);
 
                 o = OutputFiles.OffsetPolygons(CommandScript, JustADecimal, Checkin);
@@ -75,7 +75,7 @@ namespace FlexCel.Core
             {
                 // The pushed frame is always popped, even when evaluation throws, so the variable
                 // stack stays balanced.
-                JustADecimal.VersionField.GetPoints5();
+                JustADecimal.VersionField.GetSessionID();
             }
 
             if (o is TFlxFormulaErrorValue) return o;
@@ -88,10 +88,10 @@ namespace FlexCel.Core
 
         #endregion
 
-        #region ProcessRPC
-        internal override object ProcessRPC(JpegFormat ListStore, OrderLine Segments, ProxyBase MemberName, SparkleWatcher Yellow)
+        #region ReadResolution
+        internal override object ReadResolution(JpegFormat ListStore, OrderLine Segments, ProxyBase MemberName, SparkleWatcher Yellow)
         {
-            return AddSubscriber(ListStore, Segments, OutlineData.Bipart, MemberName, Yellow);
+            return AddSubscriber(ListStore, Segments, ContinueType.NextPos, MemberName, Yellow);
         }
         #endregion
 
@@ -106,7 +106,7 @@ namespace FlexCel.Core
     /// What-if data table lookup. The two fields are row and column offsets, and each is stored
     /// 0-based and used after adding 1.
     /// </summary>
-    internal class Layout: ConvCast
+    internal class Layout: IsTypeFunction
 	{
         #region InitClass
 
@@ -128,7 +128,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal override bool GetCursorPos(ConvCast Hometown)
+        internal override bool GetCursorPos(IsTypeFunction Hometown)
         {
             if (!base.GetCursorPos(Hometown)) return false;
 
@@ -150,23 +150,23 @@ namespace FlexCel.Core
 			// The table is evaluated in a copy of the context that is moved to the current cell,
 			// so the caller's state is not changed.
 			ProxyBase s = Int64Value.GetCheckSum();
-			s.Option = checked(CommandText.Ensures + 1);
+			s.Option = checked(CommandText.Emails + 1);
 			s.Sealed = checked(CommandText.PostActions + 1);
-			s.MinRevision = CommandText.BuildInfo;
+			s.MinRevision = CommandText.CommandReject;
 
 			if (CommandText.Broken == null) return TFlxFormulaErrorValue.ErrNA;
 
 			TCellAddress setFormula, actRangeCache;
 			// The offsets are passed 1-based, for example SourceCount 0 asks for row 1.
-			TXlsCellRange r = checked(CommandText.Broken.GetWhatIfTable(CommandText.BuildInfo, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
+			TXlsCellRange r = checked(CommandText.Broken.GetWhatIfTable(CommandText.CommandReject, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
 			if (r == null) return TFlxFormulaErrorValue.ErrNA;
 
 			if (setFormula != null)
 			{
 				// An absent input cell is stored as an all-zero address.
-				s.Poly1Idx.NameField = CommandText.BuildInfo;
-				s.Poly1Idx.TypeOperand = setFormula.Row;
-				s.Poly1Idx.VerFEMinor =  setFormula.Col;
+				s.Poly1Idx.NameField = CommandText.CommandReject;
+				s.Poly1Idx.TypeOperand = setFormula.Restart;
+				s.Poly1Idx.VerFEMinor =  setFormula.TextViewList;
 			}
 			else
 			{
@@ -177,9 +177,9 @@ namespace FlexCel.Core
 
 			if (actRangeCache != null)
 			{
-				s.Facility.NameField = CommandText.BuildInfo;
-				s.Facility.TypeOperand = actRangeCache.Row;
-				s.Facility.VerFEMinor = actRangeCache.Col;
+				s.Facility.NameField = CommandText.CommandReject;
+				s.Facility.TypeOperand = actRangeCache.Restart;
+				s.Facility.VerFEMinor = actRangeCache.TextViewList;
 			}
 			else
 			{
@@ -207,22 +207,22 @@ namespace FlexCel.Core
 			else
 			{
 				z = newCol;
-				s.AllMemberMaps = CommandText.Broken.CStyleComment(CommandText.BuildInfo, newRow, checked(CommandText.PostActions + 1), -1, Int64Value, RelativeUrl);
+				s.AllMemberMaps = CommandText.Broken.Adjust(CommandText.CommandReject, newRow, checked(CommandText.PostActions + 1), -1, Int64Value, RelativeUrl);
 			}
 
 			if (s.Facility.Rebase())
 			{
-				w = checked(CommandText.Ensures + 1);
+				w = checked(CommandText.Emails + 1);
 				s.LoopLocals = null;
 			}
 			else
 			{
 				w = newRow;
-				s.LoopLocals = CommandText.Broken.CStyleComment(CommandText.BuildInfo, checked(CommandText.Ensures + 1), newCol, -1, Int64Value, RelativeUrl);
+				s.LoopLocals = CommandText.Broken.Adjust(CommandText.CommandReject, checked(CommandText.Emails + 1), newCol, -1, Int64Value, RelativeUrl);
 			}
 
 			// The result cell is evaluated with the substituted inputs held in the copied context.
-			return CommandText.Broken.CStyleComment(CommandText.BuildInfo, w, z, -1, s, RelativeUrl);
+			return CommandText.Broken.Adjust(CommandText.CommandReject, w, z, -1, s, RelativeUrl);
         }
         #endregion
 
@@ -247,7 +247,7 @@ namespace FlexCel.Core
                 return TracedNode.LayoutEnglish;
             }
         }
-        internal override ConvCast TestNoLock()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -306,12 +306,12 @@ namespace FlexCel.Core
             }
         }
 
-        internal override ConvCast MultiQualifier(TracedNode NewRangeStart, MvxBinding OAuthVersion)
+        internal override IsTypeFunction ForController(TracedNode NewRangeStart, CustomNonce OAuthVersion)
         {
             IsInChar = NewRangeStart;
             return this;
         }
-        internal override bool GetCursorPos(ConvCast Iterator)
+        internal override bool GetCursorPos(IsTypeFunction Iterator)
         {
             if (!base.GetCursorPos(Iterator)) return false;
 
@@ -338,7 +338,7 @@ namespace FlexCel.Core
             HexChars = CurrentKey;
 		}
 
-        internal override ConvCast TestNoLock()
+        internal override IsTypeFunction TestNoLock()
         {
             // The array is cloned so that the copy's per-argument entries are independent of this
             // token.
@@ -347,7 +347,7 @@ namespace FlexCel.Core
             return cfamh;
         }
 
-        internal override bool GetCursorPos(ConvCast TypeRequested)
+        internal override bool GetCursorPos(IsTypeFunction TypeRequested)
         {
             if (!base.GetCursorPos(TypeRequested)) return false;
 
@@ -381,7 +381,7 @@ namespace FlexCel.Core
             BlockWriter = OpenMethods;
 		}
 
-        internal override bool GetCursorPos(ConvCast Shield)
+        internal override bool GetCursorPos(IsTypeFunction Shield)
         {
             if (!base.GetCursorPos(Shield)) return false;
 
@@ -392,7 +392,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override ConvCast TestNoLock()
+        internal override IsTypeFunction TestNoLock()
         {
             return this;
         }
@@ -412,7 +412,7 @@ namespace FlexCel.Core
             TestExpr = RequestDate;
         }
 
-        internal override bool GetCursorPos(ConvCast Following)
+        internal override bool GetCursorPos(IsTypeFunction Following)
         {
             if (!base.GetCursorPos(Following)) return false;
 
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 			STXBUFFER = CurrentPage;
 		}
 
-        internal override bool GetCursorPos(ConvCast Authors)
+        internal override bool GetCursorPos(IsTypeFunction Authors)
         {
             if (!base.GetCursorPos(Authors)) return false;
 
@@ -500,8 +500,8 @@ namespace FlexCel.Core
 
         #endregion
 
-        #region ProcessRPC
-        internal override object ProcessRPC(JpegFormat Hierarchical, OrderLine Wanted, ProxyBase MainModule, SparkleWatcher AddressLine1)
+        #region ReadResolution
+        internal override object ReadResolution(JpegFormat Hierarchical, OrderLine Wanted, ProxyBase MainModule, SparkleWatcher AddressLine1)
         {
             return TestDownload(Wanted, LockWaitMsecs);
         }
@@ -511,7 +511,7 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool GetCursorPos(ConvCast NavigatePage)
+        internal override bool GetCursorPos(IsTypeFunction NavigatePage)
         {
             if (!base.GetCursorPos(NavigatePage)) return false;
 
@@ -523,7 +523,7 @@ namespace FlexCel.Core
             return caf.LockWaitMsecs == LockWaitMsecs;
         }
 
-        internal override TracedNode ToolToolBar
+        internal override TracedNode CommandNames
         {
             get { return TracedNode.BlockIdPrefix; }
         }
@@ -533,7 +533,7 @@ namespace FlexCel.Core
             get { return TracedNode.BlockIdPrefix; }
         }
 
-        internal override ConvCast TestNoLock()
+        internal override IsTypeFunction TestNoLock()
         {
             return new SpecificItem(GenericMi, LockWaitMsecs);
         }
@@ -551,7 +551,7 @@ namespace FlexCel.Core
     /// <summary>
     /// Name token for a lambda parameter. The flag marks a parameter as optional.
     /// </summary>
-    internal sealed class MediumNode : ConvCast
+    internal sealed class MediumNode : IsTypeFunction
     {
 
         #region InitNames
@@ -603,7 +603,7 @@ namespace FlexCel.Core
             get { return TracedNode.NodeSize; }
         }
 
-        internal override TracedNode ToolToolBar
+        internal override TracedNode CommandNames
         {
             get { return TracedNode.Constrained; }
         }
@@ -613,7 +613,7 @@ namespace FlexCel.Core
             get { return TracedNode.Constrained; }
         }
 
-        internal override ConvCast TestNoLock()
+        internal override IsTypeFunction TestNoLock()
         {
             return new MediumNode(IsConfigurable, ControllerType);
         }
@@ -655,7 +655,7 @@ namespace FlexCel.Core
 
         #region HandleCacheErrors
 
-        internal override bool GetCursorPos(ConvCast Package)
+        internal override bool GetCursorPos(IsTypeFunction Package)
         {
             if (!base.GetCursorPos(Package)) return false;
 
@@ -671,7 +671,7 @@ namespace FlexCel.Core
 	#region HSSFTokens
 
 	#region SortMode
-	internal class ItemDto: BinderTarget
+	internal class ItemDto: SpecialMessage
 	{
 		#region InitClass
 		/// <summary>
@@ -679,7 +679,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ItemDto(int StrokeShape, TracedNode LBraceToken, SchemaHelper Exclude)
+		internal ItemDto(int StrokeShape, TracedNode LBraceToken, AuthorityFake Exclude)
 			:base(StrokeShape, LBraceToken, Exclude)
 		{
 		}
@@ -694,7 +694,7 @@ namespace FlexCel.Core
             // variables instead of being evaluated.
             int t = checked(OperatorType.AssignTest() + 1);
             OperatorType.FillProperties(t);
-            if (!OperatorType.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
+            if (!OperatorType.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             return new CachedRequest(OperatorType, t, HasRootClass.VersionField);
         }
 
@@ -763,13 +763,13 @@ namespace FlexCel.Core
             if (fev != NoError) return fev;
 
             OrderLine nhnc = SpaRoom15.CreateString();
-            nhnc.MimeTypes = true;
+            nhnc.CurrentSearch = true;
 
             return MisfireTime.OffsetPolygons(nhnc, ViewFactory, NegativeOne);
         }
 
 
-        public ConvCast[] NotEmpty(JpegFormat Address2, DomRegion MatchCase)
+        public IsTypeFunction[] NotEmpty(JpegFormat Address2, DomRegion MatchCase)
         {
 			// Parameter names are compared ignoring case.
 			HashSet<string> missingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -781,7 +781,7 @@ namespace FlexCel.Core
                 MediumNode ssa = Address2.TestIPv4() as MediumNode;
                 if (ssa == null)
                 {
-                    return Combinator.SetItemsSource<ConvCast>();
+                    return Combinator.SetItemsSource<IsTypeFunction>();
                 }
 
                 missingNames.Add(ssa.IsConfigurable);
@@ -792,10 +792,10 @@ namespace FlexCel.Core
 
             // Copies the body tokens with the parameter references rewritten, while other tokens
             // are copied as they are.
-            ConvCast[] ret = new ConvCast[checked(tok - l + 1)];
+            IsTypeFunction[] ret = new IsTypeFunction[checked(tok - l + 1)];
             for (int i = l; i < checked(tok + 1); i = checked(i + 1))
             {
-                ConvCast byt = Address2.GetMembers(i);
+                IsTypeFunction byt = Address2.GetMembers(i);
                 WhereQualifier nq = byt as WhereQualifier;
                 if (nq != null)
                 {
@@ -803,7 +803,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    ret[checked(i - l)] = (ConvCast)byt.TestNoLock();
+                    ret[checked(i - l)] = (IsTypeFunction)byt.TestNoLock();
                 }
             }
             return ret;
@@ -815,10 +815,10 @@ namespace FlexCel.Core
 
 	#region Sheets
 
-    internal class LogHost : BinderTarget
+    internal class LogHost : SpecialMessage
     {
         #region InitClass
-        internal LogHost(int ExceptionCode, TracedNode OldState, SchemaHelper AsBsonSymbol)
+        internal LogHost(int ExceptionCode, TracedNode OldState, AuthorityFake AsBsonSymbol)
             : base(ExceptionCode, OldState, AsBsonSymbol)
         {
         }
@@ -844,7 +844,7 @@ namespace FlexCel.Core
             // The arguments are name/value pairs followed by one final expression, so 5 arguments
             // give 2 variables.
             GetCommand[] toks = new GetCommand[checked((Selector - 1) / 2)];
-            IsUserDefined.VersionField.NestedAwait(toks);
+            IsUserDefined.VersionField.NullSafeTrim(toks);
             try
             {
                 int tok2 = unchecked(tokens.Length) - 1;
@@ -860,13 +860,13 @@ namespace FlexCel.Core
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = ConvCast.ClearPageImpl(Reduce.AddToken(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Eventbox);
+                    object lm2 = IsTypeFunction.ClearPageImpl(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Html4Colors);
                     toks[i] = new GetCommand(ch2, lm2);
                 }
 
                 Reduce.FillProperties(tokens[0]);
                 OrderLine nhnc = BeginRegexType.CreateString();
-                nhnc.MimeTypes = true;
+                nhnc.CurrentSearch = true;
 
                 object o = Reduce.OffsetPolygons(nhnc, IsUserDefined, MaxServerCount);
                 Reduce.FillProperties(lm);
@@ -875,7 +875,7 @@ namespace FlexCel.Core
             } finally
             {
                 // The variable frame is always popped, even on an early return or an exception.
-                IsUserDefined.VersionField.GetPoints5();
+                IsUserDefined.VersionField.GetSessionID();
             }
         }
 

@@ -6,23 +6,23 @@ namespace FlexCel.Core
     /// Geometric mean: the base helper returns a product and a count, and the result is the
     /// count-th root of that product.
     /// </summary>
-    internal sealed class FrameCookie : JsonReader
+    internal sealed class FrameCookie : PropertyKey
     {
-        internal FrameCookie(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal FrameCookie(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {}
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             object r = ValidateString(editLine, lParams, ConvertUtils.CbParams, appDir, PageContext, false, true);
             
             if (r is TFlxFormulaErrorValue) return r;
-            if (r is not SomethingB p) return TFlxFormulaErrorValue.ErrNA;
+            if (r is not SettingAmount p) return TFlxFormulaErrorValue.ErrNA;
             // A zero count means no numbers were found, which gives a #NUM error here instead of
             // raising to an infinite power.
-            if (p.CacheFilePath == 0) return TFlxFormulaErrorValue.ErrNum;
+            if (p.TypeRole == 0) return TFlxFormulaErrorValue.ErrNum;
             // Example: the product 8 over 3 values gives 8^(1/3) = 2.
-            return Math.Pow(p.Ambcode, 1 / (double)p.CacheFilePath);
+            return Math.Pow(p.Ambcode, 1 / (double)p.TypeRole);
 
         }
     }

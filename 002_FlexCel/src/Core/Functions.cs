@@ -15,18 +15,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Concatenates 
 	/// </summary>
-	internal sealed class MongoOp : BinderTarget
+	internal sealed class MongoOp : SpecialMessage
 	{
 
-		internal MongoOp(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal MongoOp(int BinderContext, TracedNode Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			// One slot per argument, each preset to empty text and always selected, so a missing
 			// value joins as nothing.
-			object[] oValues = new object[ModelChildren];
+			object[] oValues = new object[Unmanaged];
 
-			Selection[] sels = new Selection[ModelChildren];
+			Selection[] sels = new Selection[Unmanaged];
 			for (int i = 0; i < sels.Length; i++) 
 			{
 				sels[i] = Selection.CreateAlways;
@@ -35,19 +35,19 @@ namespace FlexCel.Core
 			
 			// The last argument is false; evaluation and the array expansion over arguments are
 			// left to the base class, which then calls Supervise.
-			return AsWithEndCount(AndNotClause, EndPage, UsesDns, GlobalParams, ModelChildren, ref oValues, sels, false);
+			return AsWithEndCount(AndNotClause, EndPage, UsesDns, GlobalParams, Unmanaged, ref oValues, sels, false);
 		}
 
 		/// <summary>
 		/// Joins the evaluated values in order, converting each to text. With no values the result
 		/// is an empty string.
 		/// </summary>
-		protected override object Supervise(Product AuthScheme, object[] EndDate) 
+		protected override object SetPinvokeMap(OrderLine AuthScheme, object[] EndDate) 
 		{
 			StringBuilder sb = new StringBuilder();
 
 			for (int j = 0; j < EndDate.Length; j++) 
-				sb.Append(Logger.MakeResult(EndDate[j]));
+				sb.Append(ReactiveList.AuthCodePrompt(EndDate[j]));
 
 			return sb.ToString();
 		}
@@ -58,22 +58,22 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Checks if two expressions are alike
 	/// </summary>
-	internal sealed class LineEndingMode: BinderTarget
+	internal sealed class LineEndingMode: SpecialMessage
 	{
-		internal LineEndingMode(Hresult DefaultLayout, SchemaHelper Eventbox): base(2, DefaultLayout, Eventbox){}
+		internal LineEndingMode(TracedNode DefaultLayout, AuthorityFake Eventbox): base(2, DefaultLayout, Eventbox){}
 
-		internal override object PrimitiveType(TimerData PopupMenu, Product TabPages, GetQuery RuntimeItem, SettingsModule OlderThan, CV_SourceFile NumberGroups)
+		internal override object AddSubscriber(JpegFormat PopupMenu, OrderLine TabPages, BoxedCast RuntimeItem, ProxyBase OlderThan, SparkleWatcher NumberGroups)
 		{
 			// The second argument is read first because arguments are read from last to first;
 			// equality is symmetric, so the order does not matter here.
-			object s1 = PopupMenu.AllTriggers(TabPages, OlderThan, NumberGroups);
+			object s1 = PopupMenu.OffsetPolygons(TabPages, OlderThan, NumberGroups);
 			if (s1 is TFlxFormulaErrorValue) return s1;
 
 
-			object s2 = PopupMenu.AllTriggers(TabPages, OlderThan, NumberGroups);
+			object s2 = PopupMenu.OffsetPolygons(TabPages, OlderThan, NumberGroups);
 			if (s2 is TFlxFormulaErrorValue) return s2;
 
-			string s1r = Logger.MakeResult(s1);
+			string s1r = ReactiveList.AuthCodePrompt(s1);
 
 			// Booleans are compared by their formula token text so that both sides use the same
 			// spelling of TRUE and FALSE.
@@ -83,7 +83,7 @@ namespace FlexCel.Core
 				else 
 					s1r = TFormulaMessages.TokenString(TFormulaToken.fmFalse);
 			
-			string s2r= Logger.MakeResult(s2);
+			string s2r= ReactiveList.AuthCodePrompt(s2);
 
 			if (s2 is bool) 
 				if ((bool)s2) 
@@ -103,44 +103,44 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns text formated as a number
 	/// </summary>
-	internal sealed class BigModel: BinderTarget
+	internal sealed class BigModel: SpecialMessage
 	{
-		internal BigModel(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal BigModel(int BinderContext, TracedNode Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			bool comma = false;
 			int decimals = 2;
 
 			// Arguments are read from last to first: the comma flag, then the decimals, then the
 			// value. This order must match how the arguments are stored.
-			if (ModelChildren > 2)
+			if (Unmanaged > 2)
 			{
-				object os = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
 
-				if (!ConvCast.UndoLast(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UndoLast(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			if (ModelChildren > 1)
+			if (Unmanaged > 1)
 			{
-				object od = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
-				if (!ConvCast.IllegalAsync(od, out decimals, out err)) return err;
+				if (!IsTypeFunction.SpecTestSub(od, out decimals, out err)) return err;
 
 			}
 
 			// Decimal counts above 127 are rejected before the value argument is read.
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object on = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			object on = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (on is TFlxFormulaErrorValue) return on;
 
 
 			double n;
-			if (!ConvCast.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
 			// Rounding uses the unclamped decimals, so a negative count rounds left of the point.
 			// Example: 1234 with -2 becomes 1200, shown with 0 decimals.
-			n = ConvCast.DemandAdmin(n, decimals);
+			n = IsTypeFunction.DemandAdmin(n, decimals);
 
 			// "F" gives plain digits with no group separators and "N" gives grouped digits, both
 			// in the current culture.
@@ -172,37 +172,37 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns text formated as a number
 	/// </summary>
-	internal sealed class SubDictionary: BinderTarget
+	internal sealed class SubDictionary: SpecialMessage
 	{
-		internal SubDictionary(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal SubDictionary(int BinderContext, TracedNode Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			int decimals = 2;
-			if (ModelChildren > 1)
+			if (Unmanaged > 1)
 			{
-				object od = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				object od = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (od is TFlxFormulaErrorValue) return od;
 
 				TFlxFormulaErrorValue err;
-				if (!ConvCast.IllegalAsync(od, out decimals, out err)) return err;
+				if (!IsTypeFunction.SpecTestSub(od, out decimals, out err)) return err;
 
 			}
 
 			if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object on = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			object on = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (on is TFlxFormulaErrorValue) return on;
 
 
 			double n;
-			if (!ConvCast.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
 			if (iround > 15) iround = 15;
 
-			n = ConvCast.DemandAdmin(n, decimals);
+			n = IsTypeFunction.DemandAdmin(n, decimals);
 
 			// The culture is cloned so that changing the negative currency pattern leaves the
 			// shared current culture untouched.
@@ -223,11 +223,11 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the position of a text inside another text
 	/// </summary>
-	internal sealed class TypeOfMethod: BinderTarget
+	internal sealed class TypeOfMethod: SpecialMessage
 	{
-		internal TypeOfMethod(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal TypeOfMethod(int BinderContext, TracedNode Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			object[,] o = null;
 
@@ -235,9 +235,9 @@ namespace FlexCel.Core
 
 			// Arguments are read from last to first: start, then the text, then the separator,
 			// which is the text searched for.
-			if (ModelChildren > 2)
+			if (Unmanaged > 2)
 			{
-				object err = ConvCast.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
+				object err = IsTypeFunction.TestReconnect(AndNotClause, EndPage, UsesDns, GlobalParams, ref start, out o);
 				if (err != null) return err;
 			}
 			else
@@ -246,12 +246,12 @@ namespace FlexCel.Core
 			//Text
 			string text = string.Empty;
 
-			object errInfo = ConvCast.CheckEnough(AndNotClause, EndPage, UsesDns, GlobalParams, ref text, out object[,] t);
+			object errInfo = IsTypeFunction.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref text, out object[,] t);
             if (errInfo != null) return errInfo;
 
 			//Separator
 			string sep = string.Empty;
-			errInfo = ConvCast.CheckEnough(AndNotClause, EndPage, UsesDns, GlobalParams, ref sep, out object[,] s);
+			errInfo = IsTypeFunction.EndClearPages(AndNotClause, EndPage, UsesDns, GlobalParams, ref sep, out object[,] s);
             if (errInfo != null) return errInfo;
 
 
@@ -263,21 +263,21 @@ namespace FlexCel.Core
 
 
 				object[,] all;
-				ConvCast.CompleteRaw(ref o, ref t, ref s, start, text, sep, out all);
+				IsTypeFunction.CompleteRaw(ref o, ref t, ref s, start, text, sep, out all);
 				for (int i = 0; i < all.GetLength(0); i++)
 					for (int j = 0; j < all.GetLength(1); j++ )
 					{
 						// A cell is searched only if all three of its values convert; otherwise it
 						// keeps the value CompleteRaw placed there.
 						if (
-							ConvCast.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
-							ConvCast.SendPlotPoints(ref all, ref t, i, j, out string thisText) && 
-							ConvCast.SendPlotPoints(ref all, ref s, i, j, out string thisSep)
+							IsTypeFunction.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
+							IsTypeFunction.SendPlotPoints(ref all, ref t, i, j, out string thisText) && 
+							IsTypeFunction.SendPlotPoints(ref all, ref s, i, j, out string thisSep)
 							)
 								all[i,j] = OnAnnouncement(thisSep, thisText, thisStart);
 							
 					}
-				return ConvCast.HasBodyData(all);
+				return IsTypeFunction.SetFullName(all);
 			}
 
 			return OnAnnouncement(sep, text, start);
@@ -307,11 +307,11 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns an array as text
 	/// </summary>
-	internal sealed class GivenCodeThen: BinderTarget
+	internal sealed class GivenCodeThen: SpecialMessage
 	{
-		internal GivenCodeThen(int BinderContext, Hresult Detachment, SchemaHelper ConfigValue): base(BinderContext, Detachment, ConfigValue){}
+		internal GivenCodeThen(int BinderContext, TracedNode Detachment, AuthorityFake ConfigValue): base(BinderContext, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			double isColumn = 0;
 
@@ -319,15 +319,15 @@ namespace FlexCel.Core
 			// uses array separators.
 			if (Selector > 1)
 			{
-				object os = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
-				if (!ConvCast.CheckIdle(os, out isColumn, EndPage.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
 				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (AndNotClause.TypeForward1() is MyRequestModel) return TFlxFormulaErrorValue.ErrValue;
 
-			object o = AndNotClause.AddToken(EndPage, MongoSymbol.ActiveActive, UsesDns, GlobalParams);
+			object o = AndNotClause.ReleaseReader(EndPage, PositionMode.TheDescription, UsesDns, GlobalParams);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			object [,] oArray = o as object[,];
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldReference: LeafUQuad
 	{
-		internal FieldReference(int ReadPos, Hresult Requests, SchemaHelper ErrorCount)
+		internal FieldReference(int ReadPos, TracedNode Requests, AuthorityFake ErrorCount)
 			: base(ReadPos, Requests, ErrorCount) {}
 
 
@@ -403,7 +403,7 @@ namespace FlexCel.Core
 
 	internal sealed class MyEndpoints: LeafUQuad
 	{
-		internal MyEndpoints(int ReadPos, Hresult Requests, SchemaHelper ErrorCount)
+		internal MyEndpoints(int ReadPos, TracedNode Requests, AuthorityFake ErrorCount)
 			: base(ReadPos, Requests, ErrorCount) { }
 
 		internal override string ConsAddsAtEnd(string CamelKey, int InstanceString, int ConnectString)
@@ -433,17 +433,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the value as text
 	/// </summary>
-	internal sealed class ContentFormat: BinderTarget
+	internal sealed class ContentFormat: SpecialMessage
 	{
 
-		internal ContentFormat(Hresult Detachment, SchemaHelper ConfigValue): base(1, Detachment, ConfigValue){}
+		internal ContentFormat(TracedNode Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
-			object oValues = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
 
-			string s = ConvCast.LastOrDefault(oValues, EndPage.Eventbox) as string;
+			string s = IsTypeFunction.ReadFile(oValues, EndPage.Eventbox) as string;
 			// Values that do not convert to text give an empty string, not an error.
 			if (s == null) return string.Empty;
 
@@ -455,11 +455,11 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the value as a number
 	/// </summary>
-	internal sealed class GotoCase: BinderTarget
+	internal sealed class GotoCase: SpecialMessage
 	{
-		internal GotoCase(Hresult Detachment, SchemaHelper ConfigValue): base(1, Detachment, ConfigValue){}
+		internal GotoCase(TracedNode Detachment, AuthorityFake ConfigValue): base(1, Detachment, ConfigValue){}
 
-		internal override object PrimitiveType(TimerData AndNotClause, Product EndPage, GetQuery RootPage, SettingsModule UsesDns, CV_SourceFile GlobalParams)
+		internal override object AddSubscriber(JpegFormat AndNotClause, OrderLine EndPage, BoxedCast RootPage, ProxyBase UsesDns, SparkleWatcher GlobalParams)
 		{
 			object oValues;
 			// ShortName is turned on only while the argument is evaluated and is restored in
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 				// Cleared before evaluation so that after it, a true value can only have been set
 				// by this evaluation. It selects the per-cell conversion of arrays below.
 				UsesDns.MediaTypeKey = false;
-				oValues = AndNotClause.AllTriggers(EndPage, UsesDns, GlobalParams);
+				oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (oValues is TFlxFormulaErrorValue) return oValues;
 			}
 			finally
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 				UsesDns.ShortName = oldUsAm;
 			}
 
-			if (oValues is object[,] o && UsesDns.MediaTypeKey && ConvCast.CreateTextMap(o))
+			if (oValues is object[,] o && UsesDns.MediaTypeKey && IsTypeFunction.CreateTextMap(o))
 			{
 				object[,] ret = new object[o.GetLength(0), o.GetLength(1)];
 				for (int i = 0; i < o.GetLength(0); i++)
@@ -492,9 +492,9 @@ namespace FlexCel.Core
 			return AsyncStepInto(EndPage, oValues);
 		}
 
-		private static object AsyncStepInto(Product EventBox, object oValues)
+		private static object AsyncStepInto(OrderLine EventBox, object oValues)
 		{
-			object o = ConvCast.LastOrDefault(oValues, EventBox.Eventbox);
+			object o = IsTypeFunction.ReadFile(oValues, EventBox.Eventbox);
 			// TRUE becomes 1 and FALSE becomes 0. Dates become serial numbers, numbers pass
 			// through, and anything else becomes 0.
 			if (o is bool) 

@@ -7,30 +7,30 @@ namespace FlexCel.Core
 	/// Converts one argument to a number, cell by cell when the argument yields an array, so a
 	/// range input gives an array result.
 	/// </summary>
-	internal sealed class HashSet: BinderTarget
+	internal sealed class HashSet: SpecialMessage
 	{
-		internal HashSet(Hresult CacheEnabled, SchemaHelper ChunkFooter)
+		internal HashSet(TracedNode CacheEnabled, AuthorityFake ChunkFooter)
 			: base (1, CacheEnabled, ChunkFooter)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData CommitPosition, Product KeysAsStrings, GetQuery KeyName, SettingsModule CommandSuffix, CV_SourceFile ContextInfo)
+		internal override object AddSubscriber(JpegFormat CommitPosition, OrderLine KeysAsStrings, BoxedCast KeyName, ProxyBase CommandSuffix, SparkleWatcher ContextInfo)
 		{
-			object o = CommitPosition.AllTriggers(KeysAsStrings, CommandSuffix, ContextInfo);
+			object o = CommitPosition.OffsetPolygons(KeysAsStrings, CommandSuffix, ContextInfo);
 			// Errors in the argument pass through unchanged instead of becoming a new error.
 			if (o is TFlxFormulaErrorValue) return o;
 
 			object[,] res, args;
-			if (ConvCast.ExecuteView(o, out res, out args))
+			if (IsTypeFunction.ExecuteView(o, out res, out args))
 			{
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
-						res[i,j] = ShowInTopPane(args[i,j], KeysAsStrings.Eventbox);
+						res[i,j] = ShowInTopPane(args[i,j], KeysAsStrings.Html4Colors);
 
-				return ConvCast.HasBodyData(res);
+				return IsTypeFunction.SetFullName(res);
 			}
 
-			return ShowInTopPane(o, KeysAsStrings.Eventbox);
+			return ShowInTopPane(o, KeysAsStrings.Html4Colors);
 		}
 
 		private static object ShowInTopPane(object NodeValue, bool CanRedo)
@@ -45,9 +45,9 @@ namespace FlexCel.Core
 				double dblArg = 0;
 				// Text is tried as a number in the current culture first and only then as a date,
 				// so a string that parses as both becomes the number.
-				if (Address.AsNumberValue(sarg, System.Globalization.CultureInfo.CurrentCulture, out dblArg)) return dblArg;
+				if (BaseType.OnReconnecting(sarg, System.Globalization.CultureInfo.CurrentCulture, out dblArg)) return dblArg;
 				DateTime date;
-				if (Address.TestGrayscale(sarg, CanRedo, out date)) return FlxDateTime.ToOADate(date, CanRedo);
+				if (BaseType.DoKeyRelease(sarg, CanRedo, out date)) return FlxDateTime.ToOADate(date, CanRedo);
 
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 			if (NodeValue is DateTime) return FlxDateTime.ToOADate((DateTime)NodeValue, CanRedo);
 
 			double d = 0;
-			if (ConvCast.CheckIdle(NodeValue, out d, CanRedo)) return d;
+			if (IsTypeFunction.CheckIdle(NodeValue, out d, CanRedo)) return d;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}

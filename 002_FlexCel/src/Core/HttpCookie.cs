@@ -4,19 +4,19 @@ namespace FlexCel.Core
     /// AND over all arguments. Each array element counts on its own, and the first error returned
     /// wins.
     /// </summary>
-    internal sealed class HttpCookie : BinderTarget
+    internal sealed class HttpCookie : SpecialMessage
     {
-        internal HttpCookie(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal HttpCookie(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             // It starts true, so AND with no arguments gives TRUE.
             bool anyTrue = true;
-            for (int i = 0; i < ModelChildren; i++)
+            for (int i = 0; i < Unmanaged; i++)
             {
-                object r = editLine.AddToken(lParams, TimeOutState.Anonymous, appDir, PageContext);
+                object r = editLine.ReleaseReader(lParams, TimeOutState.Anonymous, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;
 
                 if (r is object[,] rarr)
@@ -27,14 +27,14 @@ namespace FlexCel.Core
                         {
                             if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
                             // Any element that cannot be converted to a boolean gives #VALUE.
-                            if (!ConvCast.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!IsTypeFunction.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
                             if (!infoCount) anyTrue = false;
                         }
                     }
                 }
                 else
                 {
-                    if (!ConvCast.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
                     anyTrue &= scanPoint;
                 }
             }

@@ -3,19 +3,19 @@ namespace FlexCel.Core
     /// <summary>
     /// Product: the first value seeds the result and each later value multiplies it.
     /// </summary>
-    internal class Indirection : JsonReader
+    internal class Indirection : PropertyKey
     {
-        internal Indirection(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal Indirection(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, true)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            return base.PrimitiveType(editLine, lParams, (GetQuery)ViewModel3.GenericParam, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (BoxedCast)ViewModel3.GenericParam, appDir, PageContext);
         }
 
-        internal override void StartAttaching(double d, ref double res, bool first, GetQuery target)
+        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
         {
             // Seeding from the first value keeps an initial res of 0 from forcing the product to
             // 0.

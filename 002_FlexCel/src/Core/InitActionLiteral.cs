@@ -1,30 +1,30 @@
 namespace FlexCel.Core
 {
-	internal sealed class MethodSpec: BsonChunkPool
+	internal sealed class MethodSpec: WebRole
 	{
 		/// <summary>
 		/// Spreadsheet function with a fixed argument order: periods, then a value read as a
 		/// number, then one payment range or list.
 		/// </summary>
-		internal MethodSpec(int IsExecuting, Hresult ArrowToken, SchemaHelper IsoDateLocal)
+		internal MethodSpec(int IsExecuting, TracedNode ArrowToken, AuthorityFake IsoDateLocal)
 			: base(IsExecuting, ArrowToken, IsoDateLocal)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData PartitionKey, Product AuthorName, GetQuery GivenName, SettingsModule JobType, CV_SourceFile IsApproved)
+		internal override object AddSubscriber(JpegFormat PartitionKey, OrderLine AuthorName, BoxedCast GivenName, ProxyBase JobType, SparkleWatcher IsApproved)
 		{
 			double nPeriods;
 			// Arguments are pulled off in order, so the number of periods must be read before the
 			// second value and the payments.
-			object n = PartitionKey.AllTriggers(AuthorName, JobType, IsApproved);
+			object n = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);
 			if (n is TFlxFormulaErrorValue) return n;
 			// A value that converts to no number gives #VALUE!, while an error value passed in is
 			// returned unchanged.
-			if (!ConvCast.CreateMessage(n, out nPeriods, AuthorName.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(n, out nPeriods, AuthorName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			double presentValue;
-			object p = PartitionKey.AllTriggers(AuthorName, JobType, IsApproved);			
+			object p = PartitionKey.OffsetPolygons(AuthorName, JobType, IsApproved);			
 			if (p is TFlxFormulaErrorValue) return p;
-			if (!ConvCast.CreateMessage(p, out presentValue, AuthorName.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(p, out presentValue, AuthorName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			object[] payments = new object[1];
 			bool[] pmtsArePercentages = new bool[1];
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		/// value of the positives) / (present value of the negatives * (1 + finance rate))) ^ (1 /
 		/// (n - 1)) - 1.
 		/// </summary>
-		internal static object MapVirtualKey(ExcelFile ActualUri, double RequiresAmount, double TranslationKey, object[] IsSized, bool[] ModifierToken, SettingsModule ThreadLocks, CV_SourceFile SUCCEEDED)
+		internal static object MapVirtualKey(ExcelFile ActualUri, double RequiresAmount, double TranslationKey, object[] IsSized, bool[] ModifierToken, ProxyBase ThreadLocks, SparkleWatcher SUCCEEDED)
 		{
 			long lastPay;
 			// Both passes over the payments report how many values they saw, and the two counts
@@ -76,22 +76,22 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal sealed class Commands: BsonChunkPool
+    internal sealed class Commands: WebRole
     {
         /// <summary>
         /// Number-of-periods function, the count of payments needed to move a present value to a
         /// future value at a fixed rate.
         /// </summary>
-        internal Commands(int OpenRecent, Hresult UseInlinePath, SchemaHelper ExpandedIcon)
+        internal Commands(int OpenRecent, TracedNode UseInlinePath, AuthorityFake ExpandedIcon)
             : base(OpenRecent, UseInlinePath, ExpandedIcon)
         {
         }
 
-        internal override object PrimitiveType(TimerData SubjectFormat, Product CurrentView, GetQuery MaxColor, SettingsModule EventStreamId, CV_SourceFile DefaultLocator)
+        internal override object AddSubscriber(JpegFormat SubjectFormat, OrderLine CurrentView, BoxedCast MaxColor, ProxyBase EventStreamId, SparkleWatcher DefaultLocator)
         {
         	double joinVal, leftVal, rightVal, leftVal2, rightVal2;
             int method;
-            object err = ResizeItem(SubjectFormat, CurrentView, EventStreamId, DefaultLocator, false, out joinVal, out leftVal, out rightVal, out leftVal2, out rightVal2, out method);
+            object err = ChildQuery(SubjectFormat, CurrentView, EventStreamId, DefaultLocator, false, out joinVal, out leftVal, out rightVal, out leftVal2, out rightVal2, out method);
             if(err != null) return err;
 
             // A rate at or below -1 makes log(1 + rate) undefined or complex, so the result is
@@ -133,21 +133,21 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class FooInputModel: BsonChunkPool
+    internal sealed class FooInputModel: WebRole
     {
         /// <summary>
         /// Periodic-payment function. It fails with #DIV/0! when the number of periods is zero.
         /// </summary>
-        internal FooInputModel(int KbQuestion, Hresult WithHeader, SchemaHelper ContextFactory)
+        internal FooInputModel(int KbQuestion, TracedNode WithHeader, AuthorityFake ContextFactory)
             : base(KbQuestion, WithHeader, ContextFactory)
         {
         }
 
-        internal override object PrimitiveType(TimerData Mapped, Product ServiceBus, GetQuery HasElements, SettingsModule Storey, CV_SourceFile Chosen)
+        internal override object AddSubscriber(JpegFormat Mapped, OrderLine ServiceBus, BoxedCast HasElements, ProxyBase Storey, SparkleWatcher Chosen)
         {
             double TF_Interest, TF_AmountPaidLess1, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ResizeItem(Mapped, ServiceBus, Storey, Chosen, false, out TF_Interest, out TF_AmountPaidLess1, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ChildQuery(Mapped, ServiceBus, Storey, Chosen, false, out TF_Interest, out TF_AmountPaidLess1, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
             if (TF_PeriodicPayment == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -175,22 +175,22 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class ReifyParser: BsonChunkPool
+    internal sealed class ReifyParser: WebRole
     {
         /// <summary>
         /// Interest part of one payment. The arguments are read with the flag set to true, unlike
         /// the plain payment function.
         /// </summary>
-        internal ReifyParser(int EndExpression, Hresult AsBsonMaxKey, SchemaHelper IsNotNull)
+        internal ReifyParser(int EndExpression, TracedNode AsBsonMaxKey, AuthorityFake IsNotNull)
             : base(EndExpression, AsBsonMaxKey, IsNotNull)
         {
         }
 
-        internal override object PrimitiveType(TimerData Venues, Product Variadic, GetQuery OldPlan, SettingsModule SerializedType, CV_SourceFile TagName)
+        internal override object AddSubscriber(JpegFormat Venues, OrderLine Variadic, BoxedCast OldPlan, ProxyBase SerializedType, SparkleWatcher TagName)
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ResizeItem(Venues, Variadic, SerializedType, TagName, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ChildQuery(Venues, Variadic, SerializedType, TagName, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
            
             return CreateMainMenu(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate);
@@ -220,36 +220,36 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class UnicodeString: BsonChunkPool
+    internal sealed class UnicodeString: WebRole
     {
         /// <summary>
         /// Principal part of one payment, found as the whole payment minus its interest part.
         /// </summary>
-        internal UnicodeString(int StartsLine, Hresult BindByName, SchemaHelper CommandNames)
+        internal UnicodeString(int StartsLine, TracedNode BindByName, AuthorityFake CommandNames)
             : base(StartsLine, BindByName, CommandNames)
         {
         }
 
-        internal override object PrimitiveType(TimerData CanBeSet, Product AdminDistrict, GetQuery RankCode, SettingsModule Properties, CV_SourceFile VerifyMD5)
+        internal override object AddSubscriber(JpegFormat CanBeSet, OrderLine AdminDistrict, BoxedCast RankCode, ProxyBase Properties, SparkleWatcher VerifyMD5)
         {
             double TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue;
             int TF_DueDate;
-        	object err = ResizeItem(CanBeSet, AdminDistrict, Properties, VerifyMD5, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
+        	object err = ChildQuery(CanBeSet, AdminDistrict, Properties, VerifyMD5, true, out TF_Amount, out TF_Rate, out TF_PeriodicPayment, out TF_PresentValue, out TF_FutureValue, out TF_DueDate);
             if (err != null) return err;
 
-            return PerformDown(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate, AdminDistrict.Eventbox);
+            return PerformDown(TF_Amount, TF_Rate, TF_PeriodicPayment, TF_PresentValue, TF_FutureValue, TF_DueDate, AdminDistrict.Html4Colors);
         }
 
         internal static object PerformDown(double LeaseState, double SlidingTimeout, double Context, double Metadata, double RootElement, int IListProperty, bool ForwardEmails)
         {
         	// Each part goes through the same conversion with the caller's flag before the
         	// subtraction, and any non-number result is returned as it is.
-        	object first = ConvCast.LastOrDefault(FooInputModel.GetFolderValue(LeaseState, Context, Metadata, RootElement, IListProperty), ForwardEmails);
+        	object first = IsTypeFunction.ReadFile(FooInputModel.GetFolderValue(LeaseState, Context, Metadata, RootElement, IListProperty), ForwardEmails);
             if (!(first is double)) return first;
 
             double firstd = (double)first;
 
-            object second = ConvCast.LastOrDefault(ReifyParser.CreateMainMenu(LeaseState, SlidingTimeout, Context, Metadata, RootElement, IListProperty), ForwardEmails);
+            object second = IsTypeFunction.ReadFile(ReifyParser.CreateMainMenu(LeaseState, SlidingTimeout, Context, Metadata, RootElement, IListProperty), ForwardEmails);
             if (!(second is double)) return second;
 
             double secondd = (double)second;

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// Adds the squared differences between the numbers in the arguments and a given mean, and counts them. <br />
     /// When text values are included, booleans count as numbers and strings count as 0.
     /// </summary>
-    internal class InvokeExpr: GetQuery
+    internal class InvokeExpr: BoxedCast
     {
         private readonly double _mean;
         private readonly bool _includeText;
@@ -17,9 +17,9 @@ namespace FlexCel.Core
             this._includeText = includeText;
         }
 
-        internal override object StartNode(Product data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, SettingsModule settings, CV_SourceFile source)
+        internal override object OnFailed(OrderLine data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, SparkleWatcher source)
         {
-            GetQuery.AssignRenderer(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             SomethingB cached = null;
             // The key includes the mean and the settings, so a result is reused only for the same
             // area, mean and options.
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.Broken.SelectMany(r, c, cc, iCell, settings, source, out ct, out err);
+                        double val = data.Broken.Adjust(r, c, cc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // An error returned here is never stored in the cache.
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     {
                         double diff = ((double)val) - _mean;
                         result.Ambcode += diff * diff;
-                        result.CacheFilePath++;
+                        result.TypeRole++;
                     }
                 }
             }
@@ -134,7 +134,7 @@ namespace FlexCel.Core
         internal override void ReadOffQueue(SomethingB target, double value)
         {
             target.Ambcode += (value - _mean) * (value - _mean);
-            target.CacheFilePath++;
+            target.TypeRole++;
         }
     }
 }

@@ -4,24 +4,24 @@ namespace FlexCel.Core
     /// Harmonic mean: it sums the reciprocals of the values, then returns the count divided by that
     /// sum.
     /// </summary>
-    internal sealed class ItemToMap : JsonReader
+    internal sealed class ItemToMap : PropertyKey
     {
-        internal ItemToMap(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal ItemToMap(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             object r = GoToDefinition(editLine, lParams, UnknownOption.Version1MD5, appDir, PageContext);
 
             if (r is TFlxFormulaErrorValue) return r;
-            if (r is not SomethingB cnt) return TFlxFormulaErrorValue.ErrNA;
+            if (r is not SettingAmount cnt) return TFlxFormulaErrorValue.ErrNA;
             // No values counted gives #N/A, not #NUM.
-            if (cnt.CacheFilePath == 0) return TFlxFormulaErrorValue.ErrNA;
+            if (cnt.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
             // Ambcode holds the sum of reciprocals, so res is their mean. For 2 and 4 that is
             // (0.5+0.25)/2 = 0.375, and 1/0.375 ≈ 2.667.
-            double res = cnt.Ambcode / cnt.CacheFilePath;
+            double res = cnt.Ambcode / cnt.TypeRole;
             if (res == 0) return TFlxFormulaErrorValue.ErrNum;
             return 1/res;
         }
@@ -29,14 +29,14 @@ namespace FlexCel.Core
         /// Accumulates the sum of reciprocals and the value count over every argument. It stops at
         /// the first error or at any value that is not positive.
         /// </summary>
-        internal object GoToDefinition(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal object GoToDefinition(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             long count = 0;
             double res = 0;
 
-            for (int i = NameProperty; i < ModelChildren; i++)
+            for (int i = NameProperty; i < Unmanaged; i++)
             {
-                object r = editLine.AddToken(lParams, targetParent, appDir, PageContext);
+                object r = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
                 
                 if (r is TFlxFormulaErrorValue) return r;
                 
@@ -44,11 +44,11 @@ namespace FlexCel.Core
                 // partial sum and count directly.
                 if (r is object[,] arr) r = targetParent.Recall(arr);
                 
-                if (r is SomethingB cnt) {res += cnt.Ambcode; count += cnt.CacheFilePath;}
+                if (r is SettingAmount cnt) {res += cnt.Ambcode; count += cnt.TypeRole;}
                 else
                 {
                     //We have already calculated references. Anything else, we'll check.
-                    r = ConvCast.LastOrDefault(r, lParams.Eventbox);
+                    r = IsTypeFunction.ReadFile(r, lParams.Html4Colors);
 
                     // In this mode a boolean counts as 1 or 0, and any other non-null value that
                     // is not a double becomes 0. A 0 then fails the positive check below.
@@ -59,7 +59,7 @@ namespace FlexCel.Core
                         else if (r != null && r is not double) r = 0.0;
                     }
 
-                    if (r is string && ConvCast.CreateMessage(r, out double rd, lParams.Eventbox)) 
+                    if (r is string && IsTypeFunction.Whitespace(r, out double rd, lParams.Html4Colors)) 
                         r = rd;
 
                     if (r is double)
@@ -73,7 +73,7 @@ namespace FlexCel.Core
                 }
             }
 
-            return new SomethingB(res, count);
+            return new SettingAmount(res, count);
         }
     }
 }

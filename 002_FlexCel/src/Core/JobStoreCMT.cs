@@ -7,14 +7,14 @@ namespace FlexCel.Core
 	/// Converts text to a number with an optional decimal separator (second argument) and group
 	/// separator (third argument), each of which may also be an array.
 	/// </summary>
-	internal sealed class JobStoreCMT: BinderTarget
+	internal sealed class JobStoreCMT: SpecialMessage
 	{
-		internal JobStoreCMT(int Usings, Hresult PaintBrushes, SchemaHelper Keyboard)
+		internal JobStoreCMT(int Usings, TracedNode PaintBrushes, AuthorityFake Keyboard)
 			: base (Usings, PaintBrushes, Keyboard)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData LogToConsole, Product ExceptionText, GetQuery Chrome, SettingsModule EventHubName, CV_SourceFile Channel)
+		internal override object AddSubscriber(JpegFormat LogToConsole, OrderLine ExceptionText, BoxedCast Chrome, ProxyBase EventHubName, SparkleWatcher Channel)
 		{
 			char decimalSep;
 			char groupSep;
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
 			// With no third argument the group separator comes from the current culture, and that
 			// default marks the call so KeyDown1 may resolve a clash with the decimal separator.
-			if (ModelChildren > 2) 
+			if (Unmanaged > 2) 
 			{
 				// Note the out parameters cross over: the third argument's array lands in dSepAr
 				// and the second's in gSepAr, and KeyDown1 receives the scalars as (decimal,
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				isValueModifier = true;
 			}
 
-			if (ModelChildren > 1) 
+			if (Unmanaged > 1) 
 			{
 				if (!AddWhitespace(LogToConsole, ExceptionText, EventHubName, Channel, out decimalSep, out gSepAr, out gSepErr))
 				{
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 			// The value argument is evaluated after the separators, but its error is returned
 			// ahead of any separator error.
-			object o = LogToConsole.AllTriggers(ExceptionText, EventHubName, Channel);
+			object o = LogToConsole.OffsetPolygons(ExceptionText, EventHubName, Channel);
 			if (o is TFlxFormulaErrorValue) return o;
 
 			if (gSepErr != null) return gSepErr;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 			object[,] res, valArr;
 			// The array path is taken if any of the three inputs is an array; scalar inputs are
 			// then widened to 1x1 arrays.
-			if (ConvCast.GetCurFile(o, out valArr) || gSepAr != null || dSepAr != null)
+			if (IsTypeFunction.GetCurFile(o, out valArr) || gSepAr != null || dSepAr != null)
 			{
 				FromSlaveOk(ref valArr, ref gSepAr, ref dSepAr, o, decimalSep, groupSep, out res);
 
@@ -79,18 +79,18 @@ namespace FlexCel.Core
 					{
 						object arg;
 						char gSepCell, dSepCell;
-						if (ConvCast.ProcessLine(ref res, ref valArr, i, j, out arg) &&
-							ConvCast.Recycle(ref res, ref gSepAr, i, j, out gSepCell) &&
-							ConvCast.Recycle(ref res, ref dSepAr, i, j, out dSepCell))
+						if (IsTypeFunction.ProcessLine(ref res, ref valArr, i, j, out arg) &&
+							IsTypeFunction.Recycle(ref res, ref gSepAr, i, j, out gSepCell) &&
+							IsTypeFunction.Recycle(ref res, ref dSepAr, i, j, out dSepCell))
 						{
-							res[i, j] = KeyDown1(arg, gSepCell, dSepCell, ExceptionText.Eventbox, isValueModifier);
+							res[i, j] = KeyDown1(arg, gSepCell, dSepCell, ExceptionText.Html4Colors, isValueModifier);
 						}
 					}
 
-				return (ConvCast.HasBodyData(res));
+				return (IsTypeFunction.SetFullName(res));
 			}
 
-			return KeyDown1(o, decimalSep, groupSep, ExceptionText.Eventbox, isValueModifier);
+			return KeyDown1(o, decimalSep, groupSep, ExceptionText.Html4Colors, isValueModifier);
 		}
 
 		/// <summary>
@@ -113,14 +113,14 @@ namespace FlexCel.Core
 		/// </summary>
 		private void FromSlaveOk(ref object[,] OptionTwo, ref char[,] Restore, ref char[,] Stepper, object FormId, char SysInfo, char Unfold, out object[,] Separator)
 		{
-			ConvCast.ReDraw(ref OptionTwo, FormId);
+			IsTypeFunction.SetName(ref OptionTwo, FormId);
 			Unsubscribe(ref Restore, SysInfo);
 			Unsubscribe(ref Stepper, Unfold);
 
 			int cols = 1;
 			int rows = 1;
 
-			ConvCast.WriteVariables(OptionTwo, ref rows, ref cols);
+			IsTypeFunction.WriteVariables(OptionTwo, ref rows, ref cols);
 			DropIndex(Restore, ref rows, ref cols);
 			DropIndex(Stepper, ref rows, ref cols);
 
@@ -132,13 +132,13 @@ namespace FlexCel.Core
 		/// Returns false only when the argument evaluates to an error, which goes out in
 		/// DoubleProperty; otherwise fills either the char array or the single char.
 		/// </summary>
-		private bool AddWhitespace(TimerData EndRegex, Product AsBytes, SettingsModule StartTimeUtc, CV_SourceFile ActiveDocument, out char Outputs, out char[,] Restaurants, out object DoubleProperty)
+		private bool AddWhitespace(JpegFormat EndRegex, OrderLine AsBytes, ProxyBase StartTimeUtc, SparkleWatcher ActiveDocument, out char Outputs, out char[,] Restaurants, out object DoubleProperty)
 		{
 			DoubleProperty = null;
 			Restaurants = null;
 			Outputs = '\0';
 
-			object gSepObj = EndRegex.AllTriggers(AsBytes, StartTimeUtc, ActiveDocument);
+			object gSepObj = EndRegex.OffsetPolygons(AsBytes, StartTimeUtc, ActiveDocument);
 			if (gSepObj is TFlxFormulaErrorValue)
 			{
 				DoubleProperty = gSepObj;
@@ -171,7 +171,7 @@ namespace FlexCel.Core
 		private static char SetToInvalid(object Members)
 		{
 			if (Members is BarCommand) return '\0';
-			string s = Logger.MakeResult(Members);
+			string s = ReactiveList.AuthCodePrompt(Members);
 			if (String.IsNullOrEmpty(s)) return '\0';
 			return s[0];
 		}
@@ -267,8 +267,8 @@ namespace FlexCel.Core
 				ci.NumberFormat.CurrencyGroupSeparator = XOffset.ToString();
 				ci.NumberFormat.PercentGroupSeparator = XOffset.ToString();
 
-				if (Address.AsNumberValue(text, ci, out val)) return val * times;
-				if (Address.TestGrayscale(text, ReadRole, out date)) return FlxDateTime.ToOADate(date, ReadRole);
+				if (BaseType.OnReconnecting(text, ci, out val)) return val * times;
+				if (BaseType.DoKeyRelease(text, ReadRole, out date)) return FlxDateTime.ToOADate(date, ReadRole);
 
 				return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -277,7 +277,7 @@ namespace FlexCel.Core
 			if (NoConflicts is DateTime) return FlxDateTime.ToOADate((DateTime)NoConflicts, ReadRole);
 
 			double dval = 0;
-			if (ConvCast.CheckIdle(NoConflicts, out dval, ReadRole)) return dval;
+			if (IsTypeFunction.CheckIdle(NoConflicts, out dval, ReadRole)) return dval;
 
 			return TFlxFormulaErrorValue.ErrValue;
 

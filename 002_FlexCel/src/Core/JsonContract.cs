@@ -1,27 +1,27 @@
 namespace FlexCel.Core
 {
-	internal sealed class JsonContract: BinderTarget
+	internal sealed class JsonContract: SpecialMessage
 	{
 		internal bool ReturnValues;
 		internal bool StatsLock;
-		internal JsonContract(Hresult BTreeLocations, SchemaHelper ErrorException, bool WithTheSubject, bool StorageSize): base(2, BTreeLocations, ErrorException)
+		internal JsonContract(TracedNode BTreeLocations, AuthorityFake ErrorException, bool WithTheSubject, bool StorageSize): base(2, BTreeLocations, ErrorException)
 		{
 			ReturnValues = WithTheSubject;
 			StatsLock = StorageSize;
 		}
 		
-		internal override object PrimitiveType(TimerData Formatters, Product GetName, GetQuery PublicKey, SettingsModule SasToken, CV_SourceFile Participant)
+		internal override object AddSubscriber(JpegFormat Formatters, OrderLine GetName, BoxedCast PublicKey, ProxyBase SasToken, SparkleWatcher Participant)
 		{
 			return GetImports(ReturnValues, StatsLock, Formatters, GetName, SasToken, Participant);
 		}
 
 
-		internal static object GetImports(bool NamingStyle, bool TargetElement, TimerData Profile, Product INCREASING, SettingsModule DnsSafeHost, CV_SourceFile ShortcutKey)
+		internal static object GetImports(bool NamingStyle, bool TargetElement, JpegFormat Profile, OrderLine INCREASING, ProxyBase DnsSafeHost, SparkleWatcher ShortcutKey)
 		{
 			double value = 0;
 			object[,] valR;
 			
-			object oArg = ConvCast.CreateBundle(Profile, INCREASING, DnsSafeHost, ShortcutKey, ref value, out valR);
+			object oArg = IsTypeFunction.CreateBundle(Profile, INCREASING, DnsSafeHost, ShortcutKey, ref value, out valR);
 			if (oArg != null) return oArg;
 
 			object rankArrayObj = MethodAction.AssertLog(Profile, INCREASING, DnsSafeHost, ShortcutKey, 1);
@@ -39,13 +39,13 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < res.GetLength(1); c++)
 					{
-						if (ConvCast.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Eventbox))
+						if (IsTypeFunction.BlobTypeHeader(ref res, ref valR, r, c, out value, INCREASING.Html4Colors))
 						{
 							res[r, c] = GetTasksAsync(NamingStyle, TargetElement, rankArray, value);
 						}
 					}
 				}
-				return ConvCast.HasBodyData(res);
+				return IsTypeFunction.SetFullName(res);
 			}
 			return GetTasksAsync(NamingStyle, TargetElement, rankArray, value);
 		}
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 			if (IsCancelled)
 			{
 				
-				if (!ConvCast.EmailAddress(DetailTable, out rType, out TFlxFormulaErrorValue invalidType)) return TFlxFormulaErrorValue.ErrNum;
+				if (!IsTypeFunction.ApplyInputType(DetailTable, out rType, out TFlxFormulaErrorValue invalidType)) return TFlxFormulaErrorValue.ErrNum;
 				switch (rType)
 				{
 					case 0:

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal sealed class LeafAlias : ConvCast
+    internal sealed class LeafAlias : IsTypeFunction
     {
         private readonly string NormalizedPath;
         private readonly string Forwarded;
@@ -11,27 +11,27 @@ namespace FlexCel.Core
             this.Forwarded = Creator;
         }
 
-        internal override Hresult IsEverAssigned
+        internal override TracedNode CheckpointData
         {
-            get { return Hresult.NodeSize; }
+            get { return TracedNode.NodeSize; }
         }
 
         /// <summary>
         /// This token cannot be evaluated and always yields #N/A.
         /// </summary>
-        internal override object PrimitiveType(TimerData IsReplicaSet, Product ShowMinimized, GetQuery NonceLength, SettingsModule AreSame, CV_SourceFile PagePos)
+        internal override object AddSubscriber(JpegFormat IsReplicaSet, OrderLine ShowMinimized, BoxedCast NonceLength, ProxyBase AreSame, SparkleWatcher PagePos)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override Hresult ToolToolBar
+        internal override TracedNode CommandNames
         {
-            get { return Hresult.Referenced; }
+            get { return TracedNode.Referenced; }
         }
 
-        internal override Hresult AssemblyList
+        internal override TracedNode AssemblyList
         {
-            get { return Hresult.Referenced; }
+            get { return TracedNode.Referenced; }
         }
 
         public string AcceptsHtml()

@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the type of argument.
 	/// </summary>
-	internal sealed class LeafEndPreComp: BinderTarget
+	internal sealed class LeafEndPreComp: SpecialMessage
 	{
-		internal LeafEndPreComp(Hresult CanSeek, SchemaHelper ExceptionType)
+		internal LeafEndPreComp(TracedNode CanSeek, AuthorityFake ExceptionType)
 			: base (1, CanSeek, ExceptionType)
 		{
 		}
@@ -16,16 +16,16 @@ namespace FlexCel.Core
 		/// Codes: number 1, text 2, boolean 4, error or failure 16, array 64, and 128 for
 		/// CachedRequest.
 		/// </summary>
-		internal override object PrimitiveType(TimerData LoadedTriggers, Product Artist, GetQuery PolicyUrl, SettingsModule Client, CV_SourceFile ExpiredMessage)
+		internal override object AddSubscriber(JpegFormat LoadedTriggers, OrderLine Artist, BoxedCast PolicyUrl, ProxyBase Client, SparkleWatcher ExpiredMessage)
 		{
 			object arg;
 			try
 			{
-				object o = LoadedTriggers.AllTriggers(Artist, Client, ExpiredMessage);
+				object o = LoadedTriggers.OffsetPolygons(Artist, Client, ExpiredMessage);
 				if (o is CachedRequest) return 128;
 				if (o is Array) return 64;
 
-				arg = ConvCast.LastOrDefault(o, false);
+				arg = IsTypeFunction.ReadFile(o, false);
 			}
 			catch (Exception)
 			{

@@ -2,9 +2,9 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class LinkedResource: LRUItem
+    internal sealed class LinkedResource: Article
     {
-        internal LinkedResource(Hresult FontFamily, SchemaHelper FontColor): base(3, FontFamily, FontColor)
+        internal LinkedResource(TracedNode FontFamily, AuthorityFake FontColor): base(3, FontFamily, FontColor)
         {
         }
 
@@ -102,24 +102,24 @@ namespace FlexCel.Core
         }
 
 
-        internal override object PrimitiveType(TimerData ViewName, Product TagSet, GetQuery MapPathsToWeb, SettingsModule TargetIdentity, CV_SourceFile NumberToTake)
+        internal override object AddSubscriber(JpegFormat ViewName, OrderLine TagSet, BoxedCast MapPathsToWeb, ProxyBase TargetIdentity, SparkleWatcher NumberToTake)
         {
-            object df1Var = ViewName.AllTriggers(TagSet, TargetIdentity, NumberToTake);
+            object df1Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (df1Var is TFlxFormulaErrorValue) return df1Var;
             double df1;
-            if (!ConvCast.CreateMessage(df1Var, out df1, TagSet.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(df1Var, out df1, TagSet.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (df1 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object df2Var = ViewName.AllTriggers(TagSet, TargetIdentity, NumberToTake);
+            object df2Var = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (df2Var is TFlxFormulaErrorValue) return df2Var;
             double df2;
-            if (!ConvCast.CreateMessage(df2Var, out df2, TagSet.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(df2Var, out df2, TagSet.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (df2 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object probVar = ViewName.AllTriggers(TagSet, TargetIdentity, NumberToTake);
+            object probVar = ViewName.OffsetPolygons(TagSet, TargetIdentity, NumberToTake);
             if (probVar is TFlxFormulaErrorValue) return probVar;
             double prob;
-            if (!ConvCast.CreateMessage(probVar, out prob, TagSet.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(probVar, out prob, TagSet.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (prob < 0 || prob > 1) return TFlxFormulaErrorValue.ErrNum;
 
             // The arguments are passed in swapped order: the second value is the shape and the

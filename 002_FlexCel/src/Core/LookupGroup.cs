@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Aggregates numbers against a target: count below it, largest below it, smallest at or above
 	/// it, and total count; partial results from several ranges merge in BlobEquals.
 	/// </summary>
-	internal class LookupGroup: GetQuery
+	internal class LookupGroup: BoxedCast
 	{
 		private readonly double BytesToSkip;
 
@@ -15,9 +15,9 @@ namespace FlexCel.Core
 			BytesToSkip = OtherIds;
 		}
 
-		internal override object StartNode(Product IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, SettingsModule QueryTimeout, CV_SourceFile HasLayoutInfo)
+		internal override object OnFailed(OrderLine IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, ProxyBase QueryTimeout, SparkleWatcher HasLayoutInfo)
 		{
-			AssignRenderer(ref DefaultTitle, ref BundleState, ref TomorrowLower, ref Millisecond, ref Claims, ref EntireSurface);
+			SendRunnerPage(ref DefaultTitle, ref BundleState, ref TomorrowLower, ref Millisecond, ref Claims, ref EntireSurface);
 
 			SlowStream Result = new SlowStream();
 
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-						double l = IsGeneral.Broken.SelectMany(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
+						double l = IsGeneral.Broken.Adjust(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
 
 						// 255 means no error; with GlobalMsgId set, errors are ignored instead of
 						// returned.

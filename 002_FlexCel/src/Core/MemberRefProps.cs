@@ -4,25 +4,25 @@ namespace FlexCel.Core
     /// Logical negation of its single argument, applied either to one value or element by element
     /// across an array.
     /// </summary>
-    internal sealed class MemberRefProps: BinderTarget
+    internal sealed class MemberRefProps: SpecialMessage
     {
-        internal MemberRefProps(Hresult BusyTimeout, SchemaHelper Rating): base(1, BusyTimeout, Rating)
+        internal MemberRefProps(TracedNode BusyTimeout, AuthorityFake Rating): base(1, BusyTimeout, Rating)
         {
         }
 
-        internal override object PrimitiveType(TimerData HasChanged, Product VisualLineMode, GetQuery IsEndElement, SettingsModule IsZeroInteger, CV_SourceFile RunCommandFunc)
+        internal override object AddSubscriber(JpegFormat HasChanged, OrderLine VisualLineMode, BoxedCast IsEndElement, ProxyBase IsZeroInteger, SparkleWatcher RunCommandFunc)
         {
-            object r = HasChanged.AllTriggers(VisualLineMode, IsZeroInteger, RunCommandFunc);
+            object r = HasChanged.OffsetPolygons(VisualLineMode, IsZeroInteger, RunCommandFunc);
             if (r is TFlxFormulaErrorValue) return r;
 
             object[,] data1;
             object[,] flgs1;
             // A value that is not an array is coerced to a boolean; anything that cannot be
             // coerced gives #VALUE!.
-            if (!ConvCast.ExecuteView(r, out data1, out flgs1))
+            if (!IsTypeFunction.ExecuteView(r, out data1, out flgs1))
             {
                 bool b;
-                if (!ConvCast.UndoLast(r, out b)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.UndoLast(r, out b)) return TFlxFormulaErrorValue.ErrValue;
                 return !b;
             }
 
@@ -31,10 +31,10 @@ namespace FlexCel.Core
             {
                 bool v;
                 // Elements that fail the boolean conversion are left as they are.
-                if (ConvCast.TextView1(ref data1, ref flgs1, row, col, out v)) data1[row, col] = !v;
+                if (IsTypeFunction.TextView1(ref data1, ref flgs1, row, col, out v)) data1[row, col] = !v;
             }
 
-            return ConvCast.HasBodyData(data1);
+            return IsTypeFunction.SetFullName(data1);
         }
     }
 }

@@ -4,14 +4,14 @@ namespace FlexCel.Core
 {
     internal sealed class ModelBind: SentimentScore
     {
-        internal ModelBind(Hresult PapePolicies, SchemaHelper NonceStrength): base(2, PapePolicies, NonceStrength)
+        internal ModelBind(TracedNode PapePolicies, AuthorityFake NonceStrength): base(2, PapePolicies, NonceStrength)
         {
         }
 
-        internal override object PrimitiveType(TimerData Context, Product CanonicalUrl, GetQuery Extract, SettingsModule CanTimeout, CV_SourceFile CreatedOn)
+        internal override object AddSubscriber(JpegFormat Context, OrderLine CanonicalUrl, BoxedCast Extract, ProxyBase CanTimeout, SparkleWatcher CreatedOn)
         {
-            object[,] argRange1 = Context.AddToken(CanonicalUrl, MongoSymbol.ActiveActive, CanTimeout, CreatedOn) as object[,];
-            object[,] argRange2 = Context.AddToken(CanonicalUrl, MongoSymbol.ActiveActive, CanTimeout, CreatedOn) as object[,];
+            object[,] argRange1 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
+            object[,] argRange2 = Context.ReleaseReader(CanonicalUrl, PositionMode.TheDescription, CanTimeout, CreatedOn) as object[,];
             // Both range arguments must come back as two-dimensional arrays; anything else yields
             // a divide-by-zero error rather than a value error.
             if (argRange1 == null || argRange2 == null) return TFlxFormulaErrorValue.ErrDiv0;

@@ -3,47 +3,47 @@ namespace FlexCel.Core
     /// <summary>
     /// Row number of a reference, or of the cell holding the formula when called with no arguments.
     /// </summary>
-    internal sealed class MongoMinKey: BinderTarget
+    internal sealed class MongoMinKey: SpecialMessage
     {
-        internal MongoMinKey(int ColorOutLow, Hresult TestDatabase, SchemaHelper UserErrorIcon): base(ColorOutLow, TestDatabase, UserErrorIcon)
+        internal MongoMinKey(int ColorOutLow, TracedNode TestDatabase, AuthorityFake UserErrorIcon): base(ColorOutLow, TestDatabase, UserErrorIcon)
         {
         }
 
-        internal override object PrimitiveType(TimerData Center, Product IsOrganizer, GetQuery EqualValidator, SettingsModule Params, CV_SourceFile SpaWaxing)
+        internal override object AddSubscriber(JpegFormat Center, OrderLine IsOrganizer, BoxedCast EqualValidator, ProxyBase Params, SparkleWatcher SpaWaxing)
         {
             //will do the same as row in excel
-            if (ModelChildren == 0)
+            if (Unmanaged == 0)
             {
                 int idx = 1;
                 int count = IsOrganizer.Sessions;
                 // A single cell, or no multi-row extent, yields a scalar: the base row plus one
                 // plus the offset, since rows are one-based here.
-                if (count <= 0 || (idx == 1 && count == 1)) return (double)(IsOrganizer.Ensures + 1 + IsOrganizer.Opcast);
+                if (count <= 0 || (idx == 1 && count == 1)) return (double)(IsOrganizer.Emails + 1 + IsOrganizer.Opcast);
                 object[,] ret = new object[count, idx];
                 for (int i = 0; i < count; i++)
                     for (int j = 0; j < idx; j++)
-                        ret[i, j] = (double)(IsOrganizer.Ensures + 1 + i + IsOrganizer.Opcast);
+                        ret[i, j] = (double)(IsOrganizer.Emails + 1 + i + IsOrganizer.Opcast);
 
                 return ret;
             }
 
-            SystemHeaders ordinal1 = null;
-            SystemHeaders ordinal2 = null;
+            ConversionType ordinal1 = null;
+            ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = ConvCast.GetPrefixes(Center, IsOrganizer, Params, SpaWaxing, out ordinal1, out ordinal2, out iotaRef, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.Listen(Center, IsOrganizer, Params, SpaWaxing, out ordinal1, out ordinal2, out iotaRef, false);
             // 255 is the no-error marker returned by the reference helper.
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             // In array context every row of the range is returned as a one-column array; otherwise
             // only the first row counts.
-            if (IsOrganizer.MimeTypes)
+            if (IsOrganizer.CurrentSearch)
             {
-                object[,] ret = new object[ordinal2.SendAsync - ordinal1.SendAsync + 1, 1];
-                for (int i = ordinal1.SendAsync; i <= ordinal2.SendAsync; i++) ret[i - ordinal1.SendAsync, 0] = (double)i;
-                return ConvCast.HasBodyData(ret);
+                object[,] ret = new object[ordinal2.GetterRole - ordinal1.GetterRole + 1, 1];
+                for (int i = ordinal1.GetterRole; i <= ordinal2.GetterRole; i++) ret[i - ordinal1.GetterRole, 0] = (double)i;
+                return IsTypeFunction.SetFullName(ret);
             }
-            return (double)ordinal1.SendAsync;
+            return (double)ordinal1.GetterRole;
         }
     }
 }

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This function tells you if an odd number of the arguments are <b>TRUE</b>.
     /// </summary>
-    internal class NamingRule: GetQuery
+    internal class NamingRule: BoxedCast
     {
         internal static readonly NamingRule Resume = new NamingRule();
         private NamingRule()
@@ -14,16 +14,16 @@ namespace FlexCel.Core
         /// The result is the running XOR, so it is TRUE when an odd number of values are TRUE.
         /// Example: TRUE, TRUE, TRUE gives TRUE.
         /// </summary>
-        internal override object StartNode(Product data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, SettingsModule settings, CV_SourceFile source)
+        internal override object OnFailed(OrderLine data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, SparkleWatcher source)
         {
             bool _hasValue = false;
             bool op2 = false;
 
-            GetQuery.AssignRenderer(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             // A single cell returns its converted value directly, without the XOR loop.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return GetQuery.ScanAssembly(data.Broken.CStyleComment(sheet1, row1, col1, -1, settings, source), data.Eventbox);
+                return BoxedCast.ScanAssembly(data.Broken.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
@@ -41,7 +41,7 @@ namespace FlexCel.Core
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = GetQuery.ScanAssembly(data.Broken.CStyleComment(r, x, cc, iCell, settings, source), data.Eventbox);
+                        var val = BoxedCast.ScanAssembly(data.Broken.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;
@@ -53,7 +53,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Only values that convert to a boolean take part in the parity; others
                         // are skipped.
-                        if (ConvCast.UndoLast(val, out bVal))
+                        if (IsTypeFunction.UndoLast(val, out bVal))
                         {
                             op2 = op2 ^ bVal;
                             _hasValue = true;
@@ -78,11 +78,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (value1 == null) return value2;
-            if (!ConvCast.UndoLast(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (value2 == null) return value1;
-            if (!ConvCast.UndoLast(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 ^ s2;
         }

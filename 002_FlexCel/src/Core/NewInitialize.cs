@@ -3,19 +3,19 @@ namespace FlexCel.Core
     /// <summary>
     /// OR over all arguments, handled the same way as AND but true as soon as any element is true.
     /// </summary>
-    internal sealed class NewInitialize : BinderTarget
+    internal sealed class NewInitialize : SpecialMessage
     {
-        internal NewInitialize(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal NewInitialize(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             // It starts false, so OR with no arguments gives FALSE.
             bool anyTrue = false;
-            for (int i = 0; i < ModelChildren; i++)
+            for (int i = 0; i < Unmanaged; i++)
             {
-                object r = editLine.AddToken(lParams, NamingRule.Resume, appDir, PageContext);
+                object r = editLine.ReleaseReader(lParams, NamingRule.Resume, appDir, PageContext);
                 if (r is TFlxFormulaErrorValue) return r;
 
                 if (r is object[,] rarr)
@@ -25,7 +25,7 @@ namespace FlexCel.Core
                         for (int aj = 0; aj < rarr.GetLength(1); aj++)
                         {
                             if (rarr[ai, aj] is TFlxFormulaErrorValue err) return err;
-                            if (!ConvCast.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!IsTypeFunction.UndoLast(rarr[ai, aj], out bool infoCount)) return TFlxFormulaErrorValue.ErrValue;
                             // It does not stop on the first true value, so later errors still
                             // propagate.
                             if (infoCount) anyTrue = true;
@@ -34,7 +34,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    if (!ConvCast.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UndoLast(r, out bool scanPoint)) return TFlxFormulaErrorValue.ErrValue;
                     anyTrue |= scanPoint;
                 }
             }

@@ -3,20 +3,20 @@ namespace FlexCel.Core
     /// <summary>
     /// Sum of squares: each value adds d*d, so 3 and 4 give 25.
     /// </summary>
-    internal class OAuthViewModel : JsonReader
+    internal class OAuthViewModel : PropertyKey
     {
-        internal OAuthViewModel(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal OAuthViewModel(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, true)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             // The caller's targetParent is ignored in favour of a fixed target.
-            return base.PrimitiveType(editLine, lParams, (GetQuery)RectangleTool.DoneEvent, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (BoxedCast)RectangleTool.DoneEvent, appDir, PageContext);
         }
 
-        internal override void StartAttaching(double d, ref double res, bool first, GetQuery target)
+        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
         {
             res += d * d;
         }

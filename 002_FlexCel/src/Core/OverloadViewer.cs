@@ -13,20 +13,20 @@ namespace FlexCel.Core
 		/// Created once in the constructor and never replaced, so it is never null. Only its
 		/// contents change.
 		/// </summary>
-		private readonly List<ConvCast> WaitTime;
+		private readonly List<IsTypeFunction> WaitTime;
 
 		/// <summary>
 		/// Main constructor.
 		/// </summary>
 		internal OverloadViewer()
 		{
-			WaitTime = new List<ConvCast>();
+			WaitTime = new List<IsTypeFunction>();
 		}
 
 		/// <summary>
 		/// Accessor to the FormulaTokens.
 		/// </summary>
-		internal ConvCast this[int IncludeLinks] 
+		internal IsTypeFunction this[int IncludeLinks] 
 		{
 			// Reading or writing an index below 0 or at or past FailureReason throws
 			// ArgumentOutOfRangeException. The setter replaces an existing slot and never grows
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 		/// Ads a FormulaToken to this array.
 		/// </summary>
 		/// <param name="ThrowToken">Token to add to array.</param>
-		internal void AskToCancel(ConvCast ThrowToken)
+		internal void AskToCancel(IsTypeFunction ThrowToken)
 		{
 			// Appends to the end. Null and duplicate entries are accepted, because List<T> stores
 			// them as given.
@@ -56,7 +56,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="DuplicateLayer">Location where the token should be inserted.</param>
 		/// <param name="Unacknowledged">Token to insert.</param>
-		internal void CalcChunkNum(int DuplicateLayer, ConvCast Unacknowledged)
+		internal void CalcChunkNum(int DuplicateLayer, IsTypeFunction Unacknowledged)
 		{	
 			// DuplicateLayer may range from 0 to FailureReason inclusive. Passing FailureReason
 			// appends at the end, and any value outside that range throws
@@ -85,7 +85,7 @@ namespace FlexCel.Core
 			// Copies each token of IsInDesignTime onto the end in enumeration order. The tokens
 			// themselves are the same references, not clones. An empty IsInDesignTime leaves this
 			// list unchanged.
-			foreach (ConvCast FormulaToken in IsInDesignTime)
+			foreach (IsTypeFunction FormulaToken in IsInDesignTime)
 			{WaitTime.Add(FormulaToken);}
 		}
 
@@ -114,7 +114,7 @@ namespace FlexCel.Core
 		/// instance, so callers receive the same object on every call for those operators. Other
 		/// operators get a new BoxedCast on each call.
 		/// </summary>
-		public static ConvCast IntroCard(TOperator Bodies)
+		public static IsTypeFunction IntroCard(TOperator Bodies)
 		{
             switch (Bodies)
             {
@@ -163,9 +163,9 @@ namespace FlexCel.Core
 		/// WrittenEvents.CollapseText wins; otherwise a new one is built from Func's numeric id,
 		/// with FileFound and OpenConnection passed through unchanged.
 		/// </summary>
-		public static BinderTarget PerformDelete(TracedNode FileFound, FloatLiteral Func, byte OpenConnection, MvxBinding WrittenEvents)
+		public static SpecialMessage PerformDelete(TracedNode FileFound, FloatLiteral Func, byte OpenConnection, CustomNonce WrittenEvents)
 		{
-			BinderTarget Token;
+			SpecialMessage Token;
 			// The lookup on WrittenEvents runs first, keyed by the function id
 			// (Func.VerticalOffset), FileFound and OpenConnection. When it reports success, that
 			// token is returned as is and CreateJToken is never reached, so nothing new is built
@@ -175,7 +175,7 @@ namespace FlexCel.Core
 			// SchemaHelper is filled field by field without a constructor call. Both fields,
 			// FtrCtr and Identification, must be set before it is passed on, because the token
 			// constructors receive this value together with the id that CreateJToken switches on.
-			SchemaHelper Get;
+			AuthorityFake Get;
 			Get.FtrCtr = Func;
 			Get.Identification = WrittenEvents;		
 			// Token is reassigned here, so any value left in it by a failed CollapseText call is
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 		/// moved or added, check the argument list of the class it builds. Any id not listed falls
 		/// to the default branch, so an unknown id still yields a token instead of an exception.
 		/// </summary>
-		private static BinderTarget CreateJToken(TracedNode LoggedInUser, SchemaHelper Func, byte MainMenu)
+		private static SpecialMessage CreateJToken(TracedNode LoggedInUser, AuthorityFake Func, byte MainMenu)
 		{
             // Several ids lead to the same class, sometimes with different extra arguments. For
             // example, 273 and 520 both build TcpSendService, and 290 builds SimpleFactory with 3.
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 				return new CommentsSample(MainMenu, LoggedInUser, Func);
 
             case 1:
-				return new UserCast(MainMenu, LoggedInUser, Func);
+				return new CV_prop(MainMenu, LoggedInUser, Func);
 
             case 31:
 				return new WhitespaceNode(LoggedInUser, Func);

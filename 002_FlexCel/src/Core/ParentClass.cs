@@ -7,10 +7,10 @@ namespace FlexCel.Core;
 /// Errors from reading the arguments are returned unchanged; otherwise the result is a total over a
 /// whole-number range.
 /// </summary>
-internal sealed class ParentClass(Hresult LastWriteTime, SchemaHelper Forename) : OcticonPath(LastWriteTime, Forename)
+internal sealed class ParentClass(TracedNode LastWriteTime, AuthorityFake Forename) : OcticonPath(LastWriteTime, Forename)
 {
 
-    internal override object PrimitiveType(TimerData IsZeroInteger, Product DetailKey, GetQuery Bodychassis, SettingsModule DirectlyToMe, CV_SourceFile AnIEnumerable)
+    internal override object AddSubscriber(JpegFormat IsZeroInteger, OrderLine DetailKey, BoxedCast Bodychassis, ProxyBase DirectlyToMe, SparkleWatcher AnIEnumerable)
     {      
 
 
@@ -18,7 +18,7 @@ internal sealed class ParentClass(Hresult LastWriteTime, SchemaHelper Forename) 
 		if (result != null) return result;
 
 
-		return FlushLog(midPoint, stdDev, min, max, dif, sum, DetailKey.Eventbox); 
+		return FlushLog(midPoint, stdDev, min, max, dif, sum, DetailKey.Html4Colors); 
 	} 
 
     /// <summary>

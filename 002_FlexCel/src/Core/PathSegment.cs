@@ -2,62 +2,62 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class PathSegment: LRUItem
+    internal sealed class PathSegment: Article
     {
-        internal PathSegment(int AstNodes, Hresult Repository, SchemaHelper LockOnInsert): base(AstNodes, Repository, LockOnInsert)
+        internal PathSegment(int AstNodes, TracedNode Repository, AuthorityFake LockOnInsert): base(AstNodes, Repository, LockOnInsert)
         {
         }
 
-        internal override object PrimitiveType(TimerData MyMessages, Product CompletedTask, GetQuery IsResuming, SettingsModule IsEditing, CV_SourceFile Ordered)
+        internal override object AddSubscriber(JpegFormat MyMessages, OrderLine CompletedTask, BoxedCast IsResuming, ProxyBase IsEditing, SparkleWatcher Ordered)
         {
             double diff = -1;
             // The deviation argument is read only when more than two arguments were given;
             // otherwise diff stays -1 and is derived from the data below.
-            if (ModelChildren > 2)
+            if (Unmanaged > 2)
             {
-                object diffVar = MyMessages.AllTriggers(CompletedTask, IsEditing, Ordered);
+                object diffVar = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
                 if (diffVar is TFlxFormulaErrorValue) return diffVar;
-                if (!ConvCast.CreateMessage(diffVar, out diff, CompletedTask.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(diffVar, out diff, CompletedTask.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (diff <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
-            object x2Var = MyMessages.AllTriggers(CompletedTask, IsEditing, Ordered);
+            object x2Var = MyMessages.OffsetPolygons(CompletedTask, IsEditing, Ordered);
             if (x2Var is TFlxFormulaErrorValue) return x2Var;
             double x2;
-            if (!ConvCast.CreateMessage(x2Var, out x2, CompletedTask.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(x2Var, out x2, CompletedTask.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            int y = MyMessages.ItemStar3();
+            int y = MyMessages.AssignTest();
 
-            object yObj = MyMessages.AddToken(CompletedTask, NodeOutput.RatioRE, IsEditing, Ordered);
+            object yObj = MyMessages.ReleaseReader(CompletedTask, NodeOutput.RatioRE, IsEditing, Ordered);
             if (yObj is TFlxFormulaErrorValue) return yObj;
             SomethingB agg = yObj as SomethingB;
             if (agg == null) return TFlxFormulaErrorValue.ErrValue;
             // The aggregate carries an error flag; a stored error is returned as is, before any
             // division by the count.
             if (agg.NElectrons) return agg.Stderr;
-            if (agg.CacheFilePath == 0) return TFlxFormulaErrorValue.ErrNA;
-            double meanY = agg.Ambcode / agg.CacheFilePath;
+            if (agg.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
+            double meanY = agg.Ambcode / agg.TypeRole;
 
             if (diff < 0)
             {
                 // The state is rewound to the saved position y so the same range can be read a
                 // second time, now aggregating squared deviations from meanY.
-                MyMessages.Remove2(y);
+                MyMessages.FillProperties(y);
 
-                object aggObj = MyMessages.AddToken(CompletedTask, new InvokeExpr(meanY, false), IsEditing, Ordered);
+                object aggObj = MyMessages.ReleaseReader(CompletedTask, new InvokeExpr(meanY, false), IsEditing, Ordered);
                 if (aggObj is TFlxFormulaErrorValue) return aggObj;
                 SomethingB agg2 = aggObj as SomethingB;
                 if (agg2 == null) return TFlxFormulaErrorValue.ErrValue;
                 if (agg2.NElectrons) return agg2.Stderr;
                 // Sample variance divides by n-1, so at least two values are required.
-                if (agg2.CacheFilePath <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+                if (agg2.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-                double variance = agg2.Ambcode / (agg2.CacheFilePath - 1);
+                double variance = agg2.Ambcode / (agg2.TypeRole - 1);
                 if (variance <= 0) return TFlxFormulaErrorValue.ErrDiv0;
                 diff = Math.Sqrt(variance);
                 if (diff <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             }
 
-            double count = agg.CacheFilePath;
+            double count = agg.TypeRole;
 
             // Standard z statistic: with mean 5, x 4, sigma 2 and 16 values, z = (5-4)/2*4 = 2.
             double Bigz = (meanY - x2) / diff * Math.Sqrt(count);

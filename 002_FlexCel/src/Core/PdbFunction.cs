@@ -2,17 +2,17 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class PdbFunction : JsonReader
+	internal sealed class PdbFunction : PropertyKey
 	{
-		internal PdbFunction(int OriginalPath, Hresult HasDynamic, SchemaHelper Attendees):base(OriginalPath, HasDynamic, Attendees, 0, true, false)
+		internal PdbFunction(int OriginalPath, TracedNode HasDynamic, AuthorityFake Attendees):base(OriginalPath, HasDynamic, Attendees, 0, true, false)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData Marker, Product InvalidUri, GetQuery StartLocation, SettingsModule HasRows, CV_SourceFile TokenValidator)
+		internal override object AddSubscriber(JpegFormat Marker, OrderLine InvalidUri, BoxedCast StartLocation, ProxyBase HasRows, SparkleWatcher TokenValidator)
 		{
 			// Delegates to the shared database-function evaluation with a fixed source choice and
 			// a false last flag.
-			return this.IsMapped(Marker, InvalidUri, NodeOutput.DataFromFake, HasRows, TokenValidator, false);
+			return this.WriteEnd(Marker, InvalidUri, NodeOutput.DataFromFake, HasRows, TokenValidator, false);
 		}
 	}
 }

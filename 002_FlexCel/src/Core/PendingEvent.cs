@@ -3,9 +3,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the IsBlank function
 	/// </summary>
-	internal class PendingEvent: BinderTarget
+	internal class PendingEvent: SpecialMessage
 	{
-		internal PendingEvent(Hresult Variance, SchemaHelper ExpiresColumn)
+		internal PendingEvent(TracedNode Variance, AuthorityFake ExpiresColumn)
 			: base (1, Variance, ExpiresColumn)
 		{
 		}
@@ -13,9 +13,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// True only when the argument evaluates to a blank cell; empty text is not blank.
 		/// </summary>
-		internal override object PrimitiveType(TimerData SymbolWriter, Product Allocation, GetQuery ModelValidator, SettingsModule DummyDataTable, CV_SourceFile ShowVersion)
+		internal override object AddSubscriber(JpegFormat SymbolWriter, OrderLine Allocation, BoxedCast ModelValidator, ProxyBase DummyDataTable, SparkleWatcher ShowVersion)
 		{
-			return SymbolWriter.AllTriggers(Allocation, DummyDataTable, ShowVersion) is BarCommand;
+			return SymbolWriter.OffsetPolygons(Allocation, DummyDataTable, ShowVersion) is BarCommand;
 		}
 
 	}

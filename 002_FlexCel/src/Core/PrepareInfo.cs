@@ -3,19 +3,19 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the indicated argument from the arg_num second argument in a variable number of arguments
 	/// </summary>
-	internal class PrepareInfo: BinderTarget
+	internal class PrepareInfo: SpecialMessage
 	{
-		internal PrepareInfo(int Cusine, Hresult RawValues, SchemaHelper IsExtension)
+		internal PrepareInfo(int Cusine, TracedNode RawValues, AuthorityFake IsExtension)
 			: base(Cusine, RawValues, IsExtension)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData Tagger, Product ChildRules, GetQuery ExitKindToken, SettingsModule Directories, CV_SourceFile AppContainer)
+		internal override object AddSubscriber(JpegFormat Tagger, OrderLine ChildRules, BoxedCast ExitKindToken, ProxyBase Directories, SparkleWatcher AppContainer)
 		{
 			// Only the first argument, the index, is evaluated eagerly as a number; the rest stay
 			// unevaluated until chosen.
-			object[] pre = new object[ModelChildren];
-			Selection[] evaluators = new Selection[ModelChildren];
+			object[] pre = new object[Unmanaged];
+			Selection[] evaluators = new Selection[Unmanaged];
 			for (int i = 1; i < evaluators.Length; i++)
 			{
 				evaluators[i] = Selection.EntitiesLock;
@@ -25,15 +25,15 @@ namespace FlexCel.Core
 			evaluators[0] = Selection.CompletedDel;
 			pre[0] = 0;
 
-			return AsWithEndCount(Tagger, ChildRules, Directories, AppContainer, ModelChildren, ref pre, evaluators, true); //we cannot use pre arguments here, because of the {0,0} syntax that gets threated as an array
+			return AsWithEndCount(Tagger, ChildRules, Directories, AppContainer, Unmanaged, ref pre, evaluators, true); //we cannot use pre arguments here, because of the {0,0} syntax that gets threated as an array
 		}
 
-		protected override object Supervise(Product HasAwait, object[] FilterChain) 
+		protected override object SetPinvokeMap(OrderLine HasAwait, object[] FilterChain) 
 		{
 			int argNum = (int)FilterChain[0];
 			// The index must be from 1 to the count of choices; a fractional index is truncated by
 			// the cast, e.g. 2.7 picks choice 2.
-			if (argNum <= 0 || argNum > ModelChildren - 1) return TFlxFormulaErrorValue.ErrValue;
+			if (argNum <= 0 || argNum > Unmanaged - 1) return TFlxFormulaErrorValue.ErrValue;
 			return FilterChain[argNum];
 		}
 	}

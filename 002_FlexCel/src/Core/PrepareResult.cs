@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-	internal sealed class PrepareResult: MongoCursor
+	internal sealed class PrepareResult: CStringId
 	{
-		internal PrepareResult(Hresult range, SchemaHelper expression):base(range, expression)
+		internal PrepareResult(TracedNode range, AuthorityFake expression):base(range, expression)
 		{
 		}
 
-		protected override object PlusEq(object value, Int64Enum state)
+		protected override object GetFieldSig(object value, BaseAuto state)
 		{
 			// An error value is returned at once, so it stops the sum and becomes the result.
 			if (value is TFlxFormulaErrorValue) return value;
@@ -15,10 +15,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object PrimitiveType(TimerData data, Product invariant, GetQuery checker, SettingsModule manager, CV_SourceFile workbook)
+		internal override object AddSubscriber(JpegFormat data, OrderLine invariant, BoxedCast checker, ProxyBase manager, SparkleWatcher workbook)
 		{
-			Int64Enum state = new Int64Enum();
-			object ret = ValidateSecret(data, state, invariant, manager, workbook);
+			BaseAuto state = new BaseAuto();
+			object ret = CalcNewSizes(data, state, invariant, manager, workbook);
 			if (ret != null) return ret;
 
 			return state.ImportSym;

@@ -4,14 +4,14 @@ namespace FlexCel.Core
     /// Maximum like the class above, but built with the first base flag set and using a different
     /// target.
     /// </summary>
-    internal sealed class QualifiedType : JsonReader
+    internal sealed class QualifiedType : PropertyKey
     {
-        internal QualifiedType(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal QualifiedType(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, true, false)
         {
         }
 
-        internal override void StartAttaching(double d, ref double res, bool first, GetQuery target)
+        internal override void Start4(double d, ref double res, bool first, BoxedCast target)
         {
             if (first || d > res)
             {
@@ -19,9 +19,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            return base.PrimitiveType(editLine, lParams, (GetQuery)SharpGridView.Consecutive, appDir, PageContext);
+            return base.AddSubscriber(editLine, lParams, (BoxedCast)SharpGridView.Consecutive, appDir, PageContext);
         }
     }
 }

@@ -3,13 +3,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Determines the MAX function
 	/// </summary>
-	internal sealed class QueryLetClause: MongoCursor
+	internal sealed class QueryLetClause: CStringId
 	{
-		internal QueryLetClause(Hresult range, SchemaHelper expression): base(range, expression)
+		internal QueryLetClause(TracedNode range, AuthorityFake expression): base(range, expression)
 		{
 		}
 
-		protected override object PlusEq(object value, Int64Enum state)
+		protected override object GetFieldSig(object value, BaseAuto state)
 		{
 			if (value is TFlxFormulaErrorValue) return value;
 			if (value is double)
@@ -25,10 +25,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object PrimitiveType(TimerData data, Product invariant, GetQuery checker, SettingsModule manager, CV_SourceFile workbook)
+		internal override object AddSubscriber(JpegFormat data, OrderLine invariant, BoxedCast checker, ProxyBase manager, SparkleWatcher workbook)
 		{
-			Int64Enum state = new Int64Enum();
-			object ret = ValidateSecret(data, state, invariant, manager, workbook);
+			BaseAuto state = new BaseAuto();
+			object ret = CalcNewSizes(data, state, invariant, manager, workbook);
 			// A non-null result from ValidateSecret is returned unchanged instead of the maximum.
 			if (ret != null) return ret;
 

@@ -3,40 +3,40 @@ namespace FlexCel.Core
     /// <summary>
     /// Transposes a range or an array, so a 2-row by 3-column input becomes 3 rows by 2 columns.
     /// </summary>
-    internal sealed class ReplaySettings: BinderTarget
+    internal sealed class ReplaySettings: SpecialMessage
     {
-        internal ReplaySettings(Hresult BestPhoto, SchemaHelper NameKey): base(1, BestPhoto, NameKey)
+        internal ReplaySettings(TracedNode BestPhoto, AuthorityFake NameKey): base(1, BestPhoto, NameKey)
         {
         }
 
-        internal override object PrimitiveType(TimerData Palette, Product QueryPath, GetQuery Orientation, SettingsModule OnMono, CV_SourceFile MediaType)
+        internal override object AddSubscriber(JpegFormat Palette, OrderLine QueryPath, BoxedCast Orientation, ProxyBase OnMono, SparkleWatcher MediaType)
         {
-            SystemHeaders ordinal1 = null;
-            SystemHeaders ordinal2 = null;
+            ConversionType ordinal1 = null;
+            ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = ConvCast.CalcLevels(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue err = IsTypeFunction.CalcLevels(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (ordinal1!= null && ordinal2!= null)
             {
-                if (ordinal1.WriteToStream != ordinal2.WriteToStream || ordinal1.Mapped2 != ordinal2.Mapped2) return TFlxFormulaErrorValue.ErrRef;
+                if (ordinal1.Defaulto != ordinal2.Defaulto || ordinal1.FireMethod != ordinal2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
                 // A range can only be transposed when evaluated as an array; otherwise the result
                 // is #VALUE!.
-                if (!QueryPath.MimeTypes)  return TFlxFormulaErrorValue.ErrValue;
+                if (!QueryPath.CurrentSearch)  return TFlxFormulaErrorValue.ErrValue;
 
-                object[,] ret = new object[ordinal2.SupportedFlags - ordinal1.SupportedFlags + 1, ordinal2.SendAsync - ordinal1.SendAsync + 1];
-                for (int i = ordinal1.SendAsync; i <= ordinal2.SendAsync; i++)
-                for (int j = ordinal1.SupportedFlags; j <= ordinal2.SupportedFlags; j++)
+                object[,] ret = new object[ordinal2.Scrollable - ordinal1.Scrollable + 1, ordinal2.GetterRole - ordinal1.GetterRole + 1];
+                for (int i = ordinal1.GetterRole; i <= ordinal2.GetterRole; i++)
+                for (int j = ordinal1.Scrollable; j <= ordinal2.Scrollable; j++)
                 {
                     // Source row i and column j land at [j, i] of the result, offset to zero.
-                    ret[j - ordinal1.SupportedFlags, i - ordinal1.SendAsync] = ordinal1.WriteToStream.CStyleComment(ordinal1.Mapped2, i, j, -1, OnMono, MediaType);
+                    ret[j - ordinal1.Scrollable, i - ordinal1.GetterRole] = ordinal1.Defaulto.Adjust(ordinal1.FireMethod, i, j, -1, OnMono, MediaType);
                     // Checked after every cell read so a flagged evaluation stops at once with
                     // #N/A.
                     if (OnMono.WithEvents) return TFlxFormulaErrorValue.ErrNA;
                 }
-                return ConvCast.HasBodyData(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
 
             if (iotaRef != null)
@@ -46,7 +46,7 @@ namespace FlexCel.Core
                     for (int j = 0; j < iotaRef.GetLength(1); j++)
                         ret[j, i] = iotaRef[i, j];
 
-                return ConvCast.HasBodyData(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
 
             return TFlxFormulaErrorValue.ErrRef;

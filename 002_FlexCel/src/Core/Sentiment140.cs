@@ -4,51 +4,51 @@ namespace FlexCel.Core
 {
 	using TFormulaValue = System.Object;
 
-	internal class Sentiment140: BinderTarget
+	internal class Sentiment140: SpecialMessage
 	{
-		internal Sentiment140(int paramCount, Hresult token, SchemaHelper helper): base(paramCount, token, helper)
+		internal Sentiment140(int paramCount, TracedNode token, AuthorityFake helper): base(paramCount, token, helper)
 		{
 		}
-		internal override TFormulaValue PrimitiveType(TimerData parameters, Product state, GetQuery query, SettingsModule settings, CV_SourceFile source)
+		internal override TFormulaValue AddSubscriber(JpegFormat parameters, OrderLine state, BoxedCast query, ProxyBase settings, SparkleWatcher source)
 		{
 			return TryCreateJoin(parameters, state, query, settings, ref source, false);
 		}
-		internal override TFormulaValue ProcessRPC(TimerData parameters, Product state, SettingsModule settings, CV_SourceFile source) 
+		internal override TFormulaValue ReadResolution(JpegFormat parameters, OrderLine state, ProxyBase settings, SparkleWatcher source) 
 		{
-			return TryCreateJoin(parameters, state, OutlineData.Bipart, settings, ref source, true);
+			return TryCreateJoin(parameters, state, ContinueType.NextPos, settings, ref source, true);
 		}
 
 		//returns TFormulaValue
-		private TFormulaValue TryCreateJoin(TimerData parameters, Product state, GetQuery query, SettingsModule settings, ref CV_SourceFile source, bool returnRef)
+		private TFormulaValue TryCreateJoin(JpegFormat parameters, OrderLine state, BoxedCast query, ProxyBase settings, ref SparkleWatcher source, bool returnRef)
 		{
 			int areaNum = 1;
 			// Parameters are read in reverse, so the optional area number comes first, then
 			// column, row and finally the range.
-			if (ModelChildren > 3)
+			if (Unmanaged > 3)
 			{
-				TFormulaValue areaParam = parameters.AllTriggers(state, settings, source);
+				TFormulaValue areaParam = parameters.OffsetPolygons(state, settings, source);
 				if (areaParam is TFlxFormulaErrorValue) return areaParam;
 				TFlxFormulaErrorValue areaError;
-				if (!ConvCast.EmailAddress(areaParam, out areaNum, out areaError)) return areaError;
+				if (!IsTypeFunction.ApplyInputType(areaParam, out areaNum, out areaError)) return areaError;
 			}
 
 			// When the column argument is omitted, a one-cell placeholder stands in for it and is
 			// resolved later as an empty column index.
 			var colParams = new TFormulaValue[1, 1] { { BarCommand.LastPayload } };
-			if (ModelChildren > 2)
+			if (Unmanaged > 2)
 			{
-				TFormulaValue colParam = parameters.AllTriggers(state, settings, source);
+				TFormulaValue colParam = parameters.OffsetPolygons(state, settings, source);
 				if (colParam is TFlxFormulaErrorValue) return colParam;
 				colParams = BuildUri(colParam);
 			}
 
-			TFormulaValue rowParam = parameters.AllTriggers(state, settings, source);
+			TFormulaValue rowParam = parameters.OffsetPolygons(state, settings, source);
 			if (rowParam is TFlxFormulaErrorValue) return rowParam;
 			var rowParams = BuildUri(rowParam);
 
 			PartialFilter ranges;
 			TFormulaValue[,] array;
-			var rangeError = ConvCast.GetErrorNumber(parameters, state, settings, source, out ranges, out array, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			var rangeError = IsTypeFunction.GetErrorNumber(parameters, state, settings, source, out ranges, out array, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (rangeError != TFlxFormulaErrorValue.ErrNoError) return rangeError;
 
 			// Row and column arguments broadcast against each other; the result takes the larger
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			int cols = Math.Max(colParams.GetLength(1), rowParams.GetLength(1));
 
 			if (rows == 1 && cols == 1)
-				return SendPhone(state, query, settings, source, returnRef, array, areaNum, rowParams[0, 0], colParams[0, 0], ranges, false);
+				return BlockAndBail(state, query, settings, source, returnRef, array, areaNum, rowParams[0, 0], colParams[0, 0], ranges, false);
 			
 			var result = new TFormulaValue[rows, cols];
 			for (int r = 0; r < rows; r++)
@@ -75,10 +75,10 @@ namespace FlexCel.Core
 					if (rowR >= rowParams.GetLength(0) || rowC >= rowParams.GetLength(1) || colR >= colParams.GetLength(0) || colC >= colParams.GetLength(1))
 						result[r, c] = TFlxFormulaErrorValue.ErrNA;
 					else
-						result[r, c] = SendPhone(state, query, settings, source, returnRef, array, areaNum, rowParams[rowR, rowC], colParams[colR, colC], ranges, true);
+						result[r, c] = BlockAndBail(state, query, settings, source, returnRef, array, areaNum, rowParams[rowR, rowC], colParams[colR, colC], ranges, true);
 				}
 
-			return ConvCast.HasBodyData(result);
+			return IsTypeFunction.SetFullName(result);
 		}
 		private object[,] BuildUri(object value)
 		{
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		private TFormulaValue SendPhone(Product state, GetQuery query, SettingsModule settings, CV_SourceFile source, bool returnRef, TFormulaValue[,] array, int areaNum, TFormulaValue rowParam, TFormulaValue colParam, PartialFilter ranges, bool expanding)
+		private TFormulaValue BlockAndBail(OrderLine state, BoxedCast query, ProxyBase settings, SparkleWatcher source, bool returnRef, TFormulaValue[,] array, int areaNum, TFormulaValue rowParam, TFormulaValue colParam, PartialFilter ranges, bool expanding)
 		{
 			TFlxFormulaErrorValue rowError;
 			int row;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
 
 				// With only row given, a single-column array takes the row as its index, and a
 				// single-row array treats the row number as a column.
-				if (ModelChildren < 3 || expanding && col < 0)
+				if (Unmanaged < 3 || expanding && col < 0)
 				{
 					if (array.GetLength(1) == 1)
 						col = 1;
@@ -162,64 +162,64 @@ namespace FlexCel.Core
 
 			// Area numbers are 1-based, but the list is stored in reverse order, so area 1 maps to
 			// the last entry.
-			if (areaNum < 1 || areaNum > ranges.AdjustLocation) return TFlxFormulaErrorValue.ErrRef;
+			if (areaNum < 1 || areaNum > ranges.Length) return TFlxFormulaErrorValue.ErrRef;
 
-			areaNum = ranges.AdjustLocation - areaNum;
+			areaNum = ranges.Length - areaNum;
 
-			SystemHeaders TopStream = ranges[areaNum][0];
-			SystemHeaders BottomStream = ranges[areaNum][1];
+			ConversionType TopStream = ranges[areaNum][0];
+			ConversionType BottomStream = ranges[areaNum][1];
 			// The chosen area must lie on one sheet of one workbook or the result is #REF!.
-			if (TopStream.WriteToStream != BottomStream.WriteToStream || !Equals(TopStream.Mapped2, BottomStream.Mapped2)) return TFlxFormulaErrorValue.ErrRef;
+			if (TopStream.Defaulto != BottomStream.Defaulto || !Equals(TopStream.FireMethod, BottomStream.FireMethod)) return TFlxFormulaErrorValue.ErrRef;
 
-			if (ModelChildren < 3)
+			if (Unmanaged < 3)
 			{
-				if (TopStream.SupportedFlags == BottomStream.SupportedFlags)
+				if (TopStream.Scrollable == BottomStream.Scrollable)
 					col = 1;
 				else
 				{
 					// With two arguments against a multi-column range, the range must be a single
 					// row; the row number then acts as the column.
-					if (TopStream.SendAsync != BottomStream.SendAsync || row < 0) return TFlxFormulaErrorValue.ErrRef;
+					if (TopStream.GetterRole != BottomStream.GetterRole || row < 0) return TFlxFormulaErrorValue.ErrRef;
 					col = row;
 					row = 1;
 				}
 			}
 
 			if (row < 0) row = 0;
-			if (row > BottomStream.SendAsync - TopStream.SendAsync + 1) return TFlxFormulaErrorValue.ErrRef;
-			if (col > BottomStream.SupportedFlags - TopStream.SupportedFlags + 1) return TFlxFormulaErrorValue.ErrRef;
+			if (row > BottomStream.GetterRole - TopStream.GetterRole + 1) return TFlxFormulaErrorValue.ErrRef;
+			if (col > BottomStream.Scrollable - TopStream.Scrollable + 1) return TFlxFormulaErrorValue.ErrRef;
 
 			if (row > 0 && col > 0)
 			{
 				// Offsets are 1-based, so row 2 of a range starting at row 10 is sheet row 10 + 2
 				// - 1 = 11.
-				int NewRow = TopStream.SendAsync + row - 1;
-				int NewCol = TopStream.SupportedFlags + col - 1;
-				if (returnRef) return new SystemHeaders(TopStream.WriteToStream, TopStream.Mapped2, NewRow, NewCol);
-				return TopStream.WriteToStream.CStyleComment(TopStream.Mapped2, NewRow, NewCol, -1, settings, source);
+				int NewRow = TopStream.GetterRole + row - 1;
+				int NewCol = TopStream.Scrollable + col - 1;
+				if (returnRef) return new ConversionType(TopStream.Defaulto, TopStream.FireMethod, NewRow, NewCol);
+				return TopStream.Defaulto.Adjust(TopStream.FireMethod, NewRow, NewCol, -1, settings, source);
 			}
 
 			// A zero row or column keeps the full span on that axis, producing a whole row or
 			// column of the area.
 			if (row > 0)
 			{
-				int newRow = TopStream.SendAsync + row - 1;
+				int newRow = TopStream.GetterRole + row - 1;
 				// Both corners are modified in place; they are the same objects held in ranges.
-				TopStream.SendAsync = newRow;
-				BottomStream.SendAsync = newRow;
+				TopStream.GetterRole = newRow;
+				BottomStream.GetterRole = newRow;
 			}
 
 			if (col > 0)
 			{
-				int newCol = TopStream.SupportedFlags + col - 1;
-				TopStream.SupportedFlags = newCol;
-				BottomStream.SupportedFlags = newCol;
+				int newCol = TopStream.Scrollable + col - 1;
+				TopStream.Scrollable = newCol;
+				BottomStream.Scrollable = newCol;
 			}
 
 			if (returnRef) return new[] { TopStream, BottomStream };
 
-			return query.StartNode(state, TopStream.CopyUnknownId, TopStream.Mapped2, BottomStream.Mapped2, TopStream.SendAsync, TopStream.SupportedFlags,
-						BottomStream.SendAsync, BottomStream.SupportedFlags, settings, source);
+			return query.OnFailed(state, TopStream.CopyUnknownId, TopStream.FireMethod, BottomStream.FireMethod, TopStream.GetterRole, TopStream.Scrollable,
+						BottomStream.GetterRole, BottomStream.Scrollable, settings, source);
 
 		}
 		private TFlxFormulaErrorValue TypeForward2(TFormulaValue value, out int index)
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 				return (TFlxFormulaErrorValue)value;
 
 			TFlxFormulaErrorValue error;
-			if (!ConvCast.EmailAddress(value, out index, out error)) return error;
+			if (!IsTypeFunction.ApplyInputType(value, out index, out error)) return error;
 
 			return TFlxFormulaErrorValue.ErrNoError;
 		}

@@ -3,16 +3,16 @@ namespace FlexCel.Core
     /// <summary>
     /// Delegates to IsMapped with a fixed mode. The constructor passes false for both flags.
     /// </summary>
-    internal class SimpleService : JsonReader
+    internal class SimpleService : PropertyKey
     {
-        internal SimpleService(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal SimpleService(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 0, false, false)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            return IsMapped(editLine, lParams, ActivityBase.EmptyRecords, appDir, PageContext, true);
+            return WriteEnd(editLine, lParams, ActivityBase.EmptyRecords, appDir, PageContext, true);
         }
     }
 }

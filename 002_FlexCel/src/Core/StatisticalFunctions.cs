@@ -9,45 +9,45 @@ namespace FlexCel.Core
     /// one-row range through the calling cell's row or column, and an array through its first
     /// element.
     /// </summary>
-    internal class SCM_ACCESS : BinderTarget
+    internal class SCM_ACCESS : SpecialMessage
     {
-        internal SCM_ACCESS(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustMatch): 
+        internal SCM_ACCESS(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
 
-        internal override object PrimitiveType(TimerData opt, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile oo)
+        internal override object PrimitiveType(JpegFormat opt, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher oo)
         {
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = ConvCast.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = IsTypeFunction.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
             {
                 // Case 1 : reference:
-                if (cr1.WriteToStream != cr2.WriteToStream || cr1.Mapped2 != cr2.Mapped2 )
+                if (cr1.Defaulto != cr2.Defaulto || cr1.FireMethod != cr2.FireMethod )
                     return TFlxFormulaErrorValue.ErrRef; //different sheets or workbooks are not allwed.
 
-                if (cr1.SupportedFlags == cr2.SupportedFlags)
+                if (cr1.Scrollable == cr2.Scrollable)
                 {
                     if (cr1.SendAsync == cr2.SendAsync)
                     {
                         // A single cell is read directly, with no dependence on where the formula
                         // sits.
-                        return cr1.WriteToStream.CStyleComment(cr1.Mapped2, cr1.SendAsync, cr1.SupportedFlags, -1, data, oo);
+                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync, cr1.Scrollable, -1, data, oo);
                     }
 
                     // Row and column offsets are taken from the context as zero-based, so adding 1
                     // gives the one-based row that lines up with the range bounds.
-                    int newRow = checked(ctx.Ensures + 1);
+                    int newRow = checked(ctx.Emails + 1);
                     // A one-column range picks the row of the calling cell; if that row falls
                     // outside the range there is no value to pick, so the result is #VALUE!.
                     if (newRow < cr1.SendAsync || newRow > cr2.SendAsync) return TFlxFormulaErrorValue.ErrValue;
-                    return cr1.WriteToStream.CStyleComment(cr1.Mapped2, newRow, cr1.SupportedFlags, -1, data, oo);                
+                    return cr1.Defaulto.Adjust(cr1.FireMethod, newRow, cr1.Scrollable, -1, data, oo);                
                 }
                 else
                 {
@@ -56,8 +56,8 @@ namespace FlexCel.Core
                         // A one-row range picks the column of the calling cell, using the same
                         // zero-based to one-based shift as for rows.
                         int newCol = checked(ctx.PostActions + 1);
-                        if (newCol < cr1.SupportedFlags || newCol > cr2.SupportedFlags) return TFlxFormulaErrorValue.ErrValue;
-                        return cr1.WriteToStream.CStyleComment(cr1.Mapped2, cr1.SendAsync, newCol, -1, data, oo);                
+                        if (newCol < cr1.Scrollable || newCol > cr2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
+                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync, newCol, -1, data, oo);                
                     }
                     // A range that is neither one row nor one column cannot be reduced to one cell
                     // here, so it gives #VALUE!.
@@ -77,21 +77,21 @@ namespace FlexCel.Core
         /// Same selection as PrimitiveType, but returns a reference instead of the cell value so
         /// the result can be used where a reference is expected.
         /// </summary>
-        internal override object ProcessRPC(TimerData opt, Product ctx, SettingsModule data, CV_SourceFile oo)
+        internal override object ReadResolution(JpegFormat opt, OrderLine ctx, ProxyBase data, SparkleWatcher oo)
         {
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = ConvCast.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = IsTypeFunction.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
             {
-                if (cr1.WriteToStream != cr2.WriteToStream || cr1.Mapped2 != cr2.Mapped2 )
+                if (cr1.Defaulto != cr2.Defaulto || cr1.FireMethod != cr2.FireMethod )
                     return TFlxFormulaErrorValue.ErrRef; //different sheets or workbooks are not allwed.
 
-                if (cr1.SupportedFlags == cr2.SupportedFlags)
+                if (cr1.Scrollable == cr2.Scrollable)
                 {
                     if (cr1.SendAsync == cr2.SendAsync)
                     {
@@ -101,20 +101,20 @@ namespace FlexCel.Core
                         return cr1;
                     }
 
-                    int newRow = checked(ctx.Ensures + 1);
+                    int newRow = checked(ctx.Emails + 1);
                     if (newRow < cr1.SendAsync || newRow > cr2.SendAsync) return TFlxFormulaErrorValue.ErrValue;
                     // The new reference keeps the sheet and workbook of the first corner and pins
                     // the row found from the calling cell.
-                    return new SystemHeaders(cr1.WriteToStream, cr1.Mapped2, newRow, cr1.SupportedFlags);
+                    return new ConversionType(cr1.Defaulto, cr1.FireMethod, newRow, cr1.Scrollable);
                 }
                 else
                 {
                     if (cr1.SendAsync == cr2.SendAsync)
                     {
                         int newCol = checked(ctx.PostActions + 1);
-                        if (newCol < cr1.SupportedFlags || newCol > cr2.SupportedFlags) return TFlxFormulaErrorValue.ErrValue;
+                        if (newCol < cr1.Scrollable || newCol > cr2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         data.MediaTypeKey = true;
-                        return new SystemHeaders(cr1.WriteToStream, cr1.Mapped2, cr1.SendAsync, newCol);
+                        return new ConversionType(cr1.Defaulto, cr1.FireMethod, cr1.SendAsync, newCol);
                     }
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -129,43 +129,43 @@ namespace FlexCel.Core
     /// Stacks every argument vertically into one array. It is as wide as the widest argument, and
     /// narrower rows are padded with #N/A.
     /// </summary>
-    internal class InstanceOption : BinderTarget
+    internal class InstanceOption : SpecialMessage
     {
-        internal InstanceOption(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustMatch): 
+        internal InstanceOption(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustMatch): 
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
 
-        internal override object PrimitiveType(TimerData sheet, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile oc)
+        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher oc)
         {
             // The arrays are sized by the argument count; a slot is filled with either a reference
             // pair or an array, as returned by InflateMember.
             object[][,] args = new object[Selector][,];
-            SystemHeaders[] crArg1 = new SystemHeaders[Selector];
-            SystemHeaders[] crArg2 = new SystemHeaders[Selector];
+            ConversionType[] crArg1 = new ConversionType[Selector];
+            ConversionType[] crArg2 = new ConversionType[Selector];
 
             int resultWidth = 0;
             int resultHeight = 0;
 
             for (int i = 0; i < Selector; i++)
             {
-                TFlxFormulaErrorValue res = ConvCast.InflateMember(sheet, ctx, data, oc, out crArg1[i], out crArg2[i], out args[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue res = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out crArg1[i], out crArg2[i], out args[i], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (res != TFlxFormulaErrorValue.ok) return res;
 
                 if (crArg1[i] != null)
                 {
                     // Both corners have to come from the same workbook. A range spanning several
                     // sheets is allowed and adds one block of rows per sheet.
-                    if (crArg1[i].WriteToStream != crArg2[i].WriteToStream) return TFlxFormulaErrorValue.ErrRef;
+                    if (crArg1[i].Defaulto != crArg2[i].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
-                    int cx = System.Math.Abs(crArg1[i].SupportedFlags - crArg2[i].SupportedFlags) + 1;
+                    int cx = System.Math.Abs(crArg1[i].Scrollable - crArg2[i].Scrollable) + 1;
                     if (cx > resultWidth) resultWidth = cx;
 
                     int cy = System.Math.Abs(crArg1[i].SendAsync - crArg2[i].SendAsync) + 1;
                     // A 3D range contributes its height once for each sheet. For example, 4 rows
                     // over sheets 2..4 add 12 rows.
-                    if (crArg1[i].Mapped2 != crArg2[i].Mapped2) cy = checked (cy * (System.Math.Abs(crArg1[i].Mapped2 - crArg2[i].Mapped2) + 1));
+                    if (crArg1[i].FireMethod != crArg2[i].FireMethod) cy = checked (cy * (System.Math.Abs(crArg1[i].FireMethod - crArg2[i].FireMethod) + 1));
 
                     resultHeight = checked(resultHeight + cy);
                 }
@@ -212,13 +212,13 @@ namespace FlexCel.Core
                 }
                 else if (crArg1[i] != null)
                 {
-                    int currSheet1 = System.Math.Min(crArg1[i].Mapped2, crArg2[i].Mapped2);
-                    int currSheet2 = System.Math.Max(crArg1[i].Mapped2, crArg2[i].Mapped2);
+                    int currSheet1 = System.Math.Min(crArg1[i].FireMethod, crArg2[i].FireMethod);
+                    int currSheet2 = System.Math.Max(crArg1[i].FireMethod, crArg2[i].FireMethod);
 
                     for (int currSheet = currSheet1; currSheet <= currSheet2; currSheet = checked(currSheet + 1))
                     {
-                        int startRow = System.Math.Min(crArg1[i].SupportedFlags, crArg2[i].SupportedFlags);
-                        int endRow = System.Math.Max(crArg1[i].SupportedFlags, crArg2[i].SupportedFlags);
+                        int startRow = System.Math.Min(crArg1[i].Scrollable, crArg2[i].Scrollable);
+                        int endRow = System.Math.Max(crArg1[i].Scrollable, crArg2[i].Scrollable);
 
                         int startCol = System.Math.Min(crArg1[i].SendAsync, crArg2[i].SendAsync);
                         int endCol = System.Math.Max(crArg1[i].SendAsync, crArg2[i].SendAsync);
@@ -231,7 +231,7 @@ namespace FlexCel.Core
                                 // SupportedFlags and "col" over SendAsync, and the output is
                                 // indexed to match. Keep these in step with the row and column
                                 // sizing above when changing either part.
-                                finalArg[checked(finalArgPos + col - startCol), checked(row - startRow)] = crArg1[i].WriteToStream.CStyleComment(currSheet, col, row, -1, data, oc);
+                                finalArg[checked(finalArgPos + col - startCol), checked(row - startRow)] = crArg1[i].Defaulto.Adjust(currSheet, col, row, -1, data, oc);
                             }
                             for (int j = checked(endRow - startRow + 1); j < resultWidth; j++)
                             {
@@ -255,7 +255,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ArgReader : ServiceAdded
     {
-        internal ArgReader(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustMatch):
+        internal ArgReader(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustMatch):
             base(minArgs, maxArgs, parameterCountMustMatch)
         {
         }
@@ -275,7 +275,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Keystore : ServiceAdded
     {
-        internal Keystore(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeEven):
+        internal Keystore(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeEven):
             base(minArgs, maxArgs, parameterCountMustBeEven)
         {
         }
@@ -296,17 +296,17 @@ namespace FlexCel.Core
     /// an optional column count, a row count and the source. A negative count takes from the end,
     /// and GetLuisResult lets a subclass turn its count into the count to keep.
     /// </summary>
-    internal abstract class IotHubMonitor : BinderTarget
+    internal abstract class IotHubMonitor : SpecialMessage
     {
         protected abstract int GetLuisResult(int dx, int width);
 
-        internal IotHubMonitor(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2) :
+        internal IotHubMonitor(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2) :
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
 
-        internal override object PrimitiveType(TimerData sheet, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile os)
+        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher os)
         {
             bool arg0Async = false;
             int arg0Val = 0;
@@ -318,38 +318,38 @@ namespace FlexCel.Core
             // arguments) comes off before the row count and the source.
             if (Selector > 2)
             {
-                object cur1 = sheet.AllTriggers(ctx, data, os);
+                object cur1 = sheet.OffsetPolygons(ctx, data, os);
                 if (cur1 is TFlxFormulaErrorValue) return cur1;
                 // An empty argument leaves that dimension whole.
                 if (!(cur1 is BarCommand))
                 {
                     TFlxFormulaErrorValue res;
-                    if (!ConvCast.IllegalAsync(cur1, out arg0Val, out res)) return res;
+                    if (!IsTypeFunction.SpecTestSub(cur1, out arg0Val, out res)) return res;
                     arg0Async = true;
                 }
             }
 
 
-            object arg1 = sheet.AllTriggers(ctx, data, os);
+            object arg1 = sheet.OffsetPolygons(ctx, data, os);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             if (!(arg1 is BarCommand))
             {
                 TFlxFormulaErrorValue res;
-                if (!ConvCast.IllegalAsync(arg1, out arg1Val, out res)) return res;
+                if (!IsTypeFunction.SpecTestSub(arg1, out arg1Val, out res)) return res;
                 arg1Async = true;
             }
 
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = ConvCast.InflateMember(sheet, ctx, data, os, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, os, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             int width;
             int height;
             object result;
-            if (!ConvCast.PrepareJsonp(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
 
             // An empty source has nothing to take from, so it gives #VALUE!.
@@ -381,12 +381,12 @@ namespace FlexCel.Core
                 // A negative row count anchors at the bottom. For example, if rows end at 10 and 3
                 // are kept, reading starts at row 8.
                 int startRow = arg1Val >= 0 ? cr1.SendAsync : checked(cr2.SendAsync - toHeight + 1);
-                int startCol = arg0Val >= 0 ? cr1.SupportedFlags : checked(cr2.SupportedFlags - toWidth + 1);
+                int startCol = arg0Val >= 0 ? cr1.Scrollable : checked(cr2.Scrollable - toWidth + 1);
                 for (int k = 0; k < toHeight; k = checked(k + 1))
                 {
                     for (int j = 0; j < toWidth; j = checked(j + 1))
                     {
-                        object val = checked(cr1.WriteToStream.CStyleComment(cr1.Mapped2, startRow + k, startCol + j, -1, data, os));
+                        object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, startRow + k, startCol + j, -1, data, os));
                         finalArg[k, j] = val;
                     }
                 }
@@ -418,7 +418,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class StringHeap : IotHubMonitor
     {
-        internal StringHeap(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2): 
+        internal StringHeap(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2): 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -439,7 +439,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class SectionSym : IotHubMonitor
     {
-        internal SectionSym(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2):
+        internal SectionSym(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -462,7 +462,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TreeSet : OperationBase
     {
-        internal TreeSet(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast1) : 
+        internal TreeSet(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast1) : 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast1)
         {
         }
@@ -472,8 +472,8 @@ namespace FlexCel.Core
             return new object[rowOffset, colOffset];
         }
 
-        protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, Product ctx, CV_SourceFile os,
-            SettingsModule data, SystemHeaders cr1, SystemHeaders cr2)
+        protected override TFlxFormulaErrorValue OpenFile(int arg0Val, int colOffset, object[,] ret, OrderLine ctx, SparkleWatcher os,
+            ProxyBase data, ConversionType cr1, ConversionType cr2)
         {
             //Check total offset
             if (colOffset == 0 || Math.Abs(colOffset) > 
@@ -485,9 +485,9 @@ namespace FlexCel.Core
                     checked(cr1.SendAsync + colOffset - 1) :
                     checked(cr2.SendAsync + colOffset + 1); //Negative
 
-            for (int i = 0; i < checked(cr2.SupportedFlags - cr1.SupportedFlags + 1); i = checked(i + 1))
+            for (int i = 0; i < checked(cr2.Scrollable - cr1.Scrollable + 1); i = checked(i + 1))
             {
-                ret[arg0Val, i] = cr1.WriteToStream.CStyleComment(cr1.Mapped2, yPos, checked(cr1.SupportedFlags + i), -1, data, os);
+                ret[arg0Val, i] = cr1.Defaulto.Adjust(cr1.FireMethod, yPos, checked(cr1.Scrollable + i), -1, data, os);
             }
             return TFlxFormulaErrorValue.ok;
         }
@@ -514,20 +514,20 @@ namespace FlexCel.Core
     /// Expands a range or array to a larger size. New cells are filled with the optional pad value,
     /// which is #N/A by default.
     /// </summary>
-    internal sealed class ManyTypRef: BinderTarget
+    internal sealed class ManyTypRef: SpecialMessage
     {
-        internal ManyTypRef(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2): 
+        internal ManyTypRef(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2): 
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
 
-        internal override object PrimitiveType(TimerData sheet, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile oc)
+        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher oc)
         {
             object colNAValue = TFlxFormulaErrorValue.ErrNA;
             // The pad value is popped first because it is the last argument. It is stored as
             // given, even if it is an error value.
-            if (Selector > 3) colNAValue = sheet.AllTriggers(ctx, data, oc); 
+            if (Selector > 3) colNAValue = sheet.OffsetPolygons(ctx, data, oc); 
 
             bool arg0Async = false;
             int arg0Val = 0;
@@ -537,38 +537,38 @@ namespace FlexCel.Core
 
             if (Selector > 2)
             {
-                object cur1 = sheet.AllTriggers(ctx, data, oc);
+                object cur1 = sheet.OffsetPolygons(ctx, data, oc);
                 if (cur1 is TFlxFormulaErrorValue) return cur1;
                 if (!(cur1 is BarCommand))
                 {
                     TFlxFormulaErrorValue res;
-                    if (!ConvCast.IllegalAsync(cur1, out arg0Val, out res)) return res;
+                    if (!IsTypeFunction.SpecTestSub(cur1, out arg0Val, out res)) return res;
                     arg0Async = true;
                 }
             }
 
 
-            object arg1 = sheet.AllTriggers(ctx, data, oc);
+            object arg1 = sheet.OffsetPolygons(ctx, data, oc);
             if (arg1 is TFlxFormulaErrorValue) return arg1;
             if (!(arg1 is BarCommand))
             {
                 TFlxFormulaErrorValue res;
-                if (!ConvCast.IllegalAsync(arg1, out arg1Val, out res)) return res;
+                if (!IsTypeFunction.SpecTestSub(arg1, out arg1Val, out res)) return res;
                 arg1Async = true;
             }
 
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = ConvCast.InflateMember(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             int height;
             int width;
             object result;
 
-            if (!ConvCast.AcceptTypedRef(cr1, cr2, ret, out height, out width, out result, TFlxFormulaErrorValue.ErrRef)) return result;
+            if (!IsTypeFunction.AcceptTypedRef(cr1, cr2, ret, out height, out width, out result, TFlxFormulaErrorValue.ErrRef)) return result;
 
             if (width <= 0 || height <= 0) return TFlxFormulaErrorValue.ErrValue;
             // A missing target size keeps the source size in that dimension.
@@ -588,7 +588,7 @@ namespace FlexCel.Core
             if (cr1 != null)
             {
                 int startRow = cr1.SendAsync;
-                int startCol = cr1.SupportedFlags;
+                int startCol = cr1.Scrollable;
                 for (int rr = 0; rr < toHeight; rr = checked(rr + 1))
                 {
                     for (int cc = 0; cc < toWidth; cc = checked(cc + 1))
@@ -597,7 +597,7 @@ namespace FlexCel.Core
                         // pad value.
                         if (rr < height && cc < width)
                         {
-                            object val = checked(cr1.WriteToStream.CStyleComment(cr1.Mapped2, startRow + rr, startCol + cc, -1, data, oc));
+                            object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, startRow + rr, startCol + cc, -1, data, oc));
                             finalArg[rr, cc] = val;
                         }
                         else
@@ -636,7 +636,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LeafDimArray : GridFileInfo
     {
-        internal LeafDimArray(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2):
+        internal LeafDimArray(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -646,8 +646,8 @@ namespace FlexCel.Core
             return new object[1, dy];
         }
 
-         protected override object ArrayFor(Product ctx, SettingsModule data, CV_SourceFile oc,
-                    SystemHeaders cr1, SystemHeaders cr2, object[,] ret, int dx)
+         protected override object ArrayFor(OrderLine ctx, ProxyBase data, SparkleWatcher oc,
+                    ConversionType cr1, ConversionType cr2, object[,] ret, int dx)
         {
             if (ret != null)
             {
@@ -664,7 +664,7 @@ namespace FlexCel.Core
             object[,] ret1 = new object[checked(cr2.SendAsync - cr1.SendAsync + 1), 1];
             for (int i = 0; i < ret1.GetLength(0); i = checked (i + 1))
             {
-                object val = checked(cr1.WriteToStream.CStyleComment(cr1.Mapped2, cr1.SendAsync + i, cr1.SupportedFlags + dx, -1, data, oc));
+                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync + i, cr1.Scrollable + dx, -1, data, oc));
                 ret1[i, 0] = val;
             }
             return ret1;
@@ -682,7 +682,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DropPlace : GridFileInfo
     {
-        internal DropPlace(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2):
+        internal DropPlace(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
@@ -692,8 +692,8 @@ namespace FlexCel.Core
             return new object[dy, 1];
         }
 
-          protected override object ArrayFor(Product ctx, SettingsModule data, CV_SourceFile oc,
-                    SystemHeaders cr1, SystemHeaders cr2, object[,] ret, int dy)
+          protected override object ArrayFor(OrderLine ctx, ProxyBase data, SparkleWatcher oc,
+                    ConversionType cr1, ConversionType cr2, object[,] ret, int dy)
         {
             if (ret != null)
             {
@@ -706,10 +706,10 @@ namespace FlexCel.Core
                 return finalArg;
             }
 
-            object[,] ret1 = new object[1, checked(cr2.SupportedFlags - cr1.SupportedFlags + 1)];
+            object[,] ret1 = new object[1, checked(cr2.Scrollable - cr1.Scrollable + 1)];
             for (int i = 0; i < ret1.GetLength(1); i = checked (i + 1))
             {
-                object val = checked(cr1.WriteToStream.CStyleComment(cr1.Mapped2, cr1.SendAsync + dy, cr1.SupportedFlags + i, -1, data, oc));
+                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync + dy, cr1.Scrollable + i, -1, data, oc));
                 ret1[0, i] = val;
             }
             return ret1;
@@ -725,34 +725,34 @@ namespace FlexCel.Core
     /// Folds every cell into one accumulator with the user function. Cells are visited row by row,
     /// and the final accumulator is returned.
     /// </summary>
-    internal sealed class SurfaceDiff : BinderTarget
+    internal sealed class SurfaceDiff : SpecialMessage
     {
-        internal SurfaceDiff(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2):
+        internal SurfaceDiff(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
 
-        internal override object PrimitiveType(TimerData sheet, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile oc)
+        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher oc)
         {
-            CachedRequest zv = sheet.AllTriggers(ctx, data, oc) as CachedRequest;
+            CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
             // The first argument has to be a callable function value; anything else gives #VALUE!.
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;
 
 
             object[,] ret;
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
 
-            TFlxFormulaErrorValue cre = ConvCast.InflateMember(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
-            object arg = sheet.AllTriggers(ctx, data, oc);
+            object arg = sheet.OffsetPolygons(ctx, data, oc);
 
             int height;
             int width;
             object result;
-            if (!ConvCast.PrepareJsonp(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
             for (int row = 0; row < height; row = checked(row + 1))
             {
@@ -762,26 +762,26 @@ namespace FlexCel.Core
                     // passed to the function.
                     if (arg is BarCommand && row == 0 && col == 0)
                     {
-                        arg = OddModTwoPow(data, oc, ret, cr1, cr2, row, col);
+                        arg = IsUpperCase(data, oc, ret, cr1, cr2, row, col);
                     }
                     else
                     {
                         //We need the row and col to create the reference arguments, but we need to return a single value from Function class.
                         DtoSubObject[] dtoa = new DtoSubObject[2];
                         dtoa[0] = new DtoSubObject(null, arg);
-                        dtoa[1] = new DtoSubObject(null, OddModTwoPow(data, oc, ret, cr1, cr2, row, col));
+                        dtoa[1] = new DtoSubObject(null, IsUpperCase(data, oc, ret, cr1, cr2, row, col));
 
                         // The accumulator and the current cell are bound as the function's two
                         // parameters. They must be removed in the finally block even if the call
                         // throws, or later evaluations would see stale bindings.
-                        data.Subscriptions.NestedAwait(dtoa);
+                        data.Subscriptions.NullSafeTrim(dtoa);
                         try
                         {
-                            arg = ConvCast.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
+                            arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {
-                            data.Subscriptions.GetPoints5();
+                            data.Subscriptions.GetSessionID();
                         }
                     }
                 }
@@ -795,32 +795,32 @@ namespace FlexCel.Core
     /// Works like the fold, but it also records the accumulator after each cell, so the result has
     /// the source's shape and holds the running values.
     /// </summary>
-    internal sealed class PowerProfiles : BinderTarget
+    internal sealed class PowerProfiles : SpecialMessage
     {
-        internal PowerProfiles(int minArgs, Hresult maxArgs, SchemaHelper parameterCountMustBeAtLeast2):
+        internal PowerProfiles(int minArgs, TracedNode maxArgs, AuthorityFake parameterCountMustBeAtLeast2):
             base(minArgs, maxArgs, parameterCountMustBeAtLeast2)
         {
         }
 
-        internal override object PrimitiveType(TimerData sheet, Product ctx, GetQuery formulaHost,
-            SettingsModule data, CV_SourceFile oc)
+        internal override object PrimitiveType(JpegFormat sheet, OrderLine ctx, BoxedCast formulaHost,
+            ProxyBase data, SparkleWatcher oc)
         {
-            CachedRequest zv = sheet.AllTriggers(ctx, data, oc) as CachedRequest;
+            CachedRequest zv = sheet.OffsetPolygons(ctx, data, oc) as CachedRequest;
             if (zv == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ret;
-            SystemHeaders cr1;
-            SystemHeaders cr2;
+            ConversionType cr1;
+            ConversionType cr2;
 
-            TFlxFormulaErrorValue cre = ConvCast.InflateMember(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue cre = IsTypeFunction.GetStackValue(sheet, ctx, data, oc, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
-            object arg = sheet.AllTriggers(ctx, data, oc);
+            object arg = sheet.OffsetPolygons(ctx, data, oc);
 
             int height;
             int width;
             object result;
-            if (!ConvCast.PrepareJsonp(cr1, cr2, ret, out height, out width, out result)) return result;
+            if (!IsTypeFunction.IsInReplace2(cr1, cr2, ret, out height, out width, out result)) return result;
 
             object[,] finalArg = new object[height, width];
 
@@ -830,23 +830,23 @@ namespace FlexCel.Core
                 {
                     if (arg is BarCommand && row == 0 && col == 0)
                     {
-                        arg = OddModTwoPow(data, oc, ret, cr1, cr2, row, col);
+                        arg = IsUpperCase(data, oc, ret, cr1, cr2, row, col);
                     }
                     else
                     {
                         //We need the row and col to create the reference arguments, but we need to return a single value from Function class.
                         DtoSubObject[] dtoa = new DtoSubObject[2];
                         dtoa[0] = new DtoSubObject(null, arg);
-                        dtoa[1] = new DtoSubObject(null, OddModTwoPow(data, oc, ret, cr1, cr2, row, col));
+                        dtoa[1] = new DtoSubObject(null, IsUpperCase(data, oc, ret, cr1, cr2, row, col));
 
-                        data.Subscriptions.NestedAwait(dtoa);
+                        data.Subscriptions.NullSafeTrim(dtoa);
                         try
                         {
-                            arg = ConvCast.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
+                            arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {
-                            data.Subscriptions.GetPoints5();
+                            data.Subscriptions.GetSessionID();
                         }
                     }
 

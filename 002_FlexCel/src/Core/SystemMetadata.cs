@@ -1,18 +1,18 @@
 namespace FlexCel.Core
 {
-    internal sealed class SystemMetadata: BinderTarget
+    internal sealed class SystemMetadata: SpecialMessage
     {
-        internal SystemMetadata(int Browser, Hresult Referer, SchemaHelper ShouldValidate): base(Browser, Referer, ShouldValidate)
+        internal SystemMetadata(int Browser, TracedNode Referer, AuthorityFake ShouldValidate): base(Browser, Referer, ShouldValidate)
         {
         }
 
-		internal override object PrimitiveType(TimerData Select, Product FnMode, GetQuery HasConstraints, SettingsModule Dialogs, CV_SourceFile RuntimeValue)
+		internal override object AddSubscriber(JpegFormat Select, OrderLine FnMode, BoxedCast HasConstraints, ProxyBase Dialogs, SparkleWatcher RuntimeValue)
         {
-            return ExecuteFind(ModelChildren, Select, FnMode, Dialogs, RuntimeValue);
+            return ExecuteFind(Unmanaged, Select, FnMode, Dialogs, RuntimeValue);
         }
 
 
-        internal static object ExecuteFind(int IsAbstract, TimerData LocationsBag, Product SecondaryMail, SettingsModule MethodHandle, CV_SourceFile PageCount)
+        internal static object ExecuteFind(int IsAbstract, JpegFormat LocationsBag, OrderLine SecondaryMail, ProxyBase MethodHandle, SparkleWatcher PageCount)
         {
             object rankArrayObj = MethodAction.AssertLog(LocationsBag, SecondaryMail, MethodHandle, PageCount, IsAbstract);
             if (rankArrayObj is TFlxFormulaErrorValue) return rankArrayObj;

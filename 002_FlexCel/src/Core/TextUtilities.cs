@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// the formula it points to is read instead, by a recursive call that is treated as an
         /// array formula.
         /// </summary>
-        public static TTokenList GetClassID(ExcelFile AXFormats, TimerData Dashes, bool Reject, Func<int, int, TimerData> OnLabel, Func<TFormulaSpan> DocumentLine)
+        public static TTokenList GetClassID(ExcelFile AXFormats, JpegFormat Dashes, bool Reject, Func<int, int, JpegFormat> OnLabel, Func<TFormulaSpan> DocumentLine)
         {
             TTokenList Result = new TTokenList(Dashes.CurrentExtents);
             Result.IsArrayFormula = Reject;
@@ -43,8 +43,8 @@ namespace FlexCel.Core
             Dashes.Indenting();
             while (!Dashes.GetUrls())
             {
-                ConvCast C = Dashes.IsValueType();
-                TToken Token = ForceSync(AXFormats, C, Names[Dashes.ItemStar3()]);
+                IsTypeFunction C = Dashes.IsValueType();
+                TToken Token = ForceSync(AXFormats, C, Names[Dashes.AssignTest()]);
                 if (Token != null) Result.Add(Token);
             }
 
@@ -55,22 +55,22 @@ namespace FlexCel.Core
         /// Fills a name for each position whose custom-function token has a name token before it.
         /// Both positions get the name. A name that does not need escaping is marked "$LAMBDA".
         /// </summary>
-        static string[] RawUrl(ExcelFile UnixEpoch, TimerData FloatProperty)
+        static string[] RawUrl(ExcelFile UnixEpoch, JpegFormat FloatProperty)
         {
             string[] Names = new string[FloatProperty.CurrentExtents];
 
             FloatProperty.Test2793();
             while (!FloatProperty.Tokenize())
             {
-                ConvCast C = (ConvCast)FloatProperty.AddFolder();
-                if (C.AssemblyList == Hresult.ResourceName && C is LoggedEndpoint)
+                IsTypeFunction C = (IsTypeFunction)FloatProperty.AddFolder();
+                if (C.CacheManager == TracedNode.ResourceName && C is LoggedEndpoint)
                 {
-                    int LtrId = FloatProperty.ItemStar3();
+                    int LtrId = FloatProperty.AssignTest();
                     try
                     {
                         // Steps back over the function's arguments to reach the name token that
                         // comes before them.
-                        for (int i = 0; i < C.Selector - 1; i++)
+                        for (int i = 0; i < C.SelectedFont - 1; i++)
                         {
                             FloatProperty.WaitForResult();
                         }
@@ -106,7 +106,7 @@ namespace FlexCel.Core
                             // The name is stored at the name token's position too. When ForceSync
                             // meets a name token with a non-null name, it returns null, so that
                             // token is left out.
-                            Names[FloatProperty.ItemStar3()] = NameLong;
+                            Names[FloatProperty.AssignTest()] = NameLong;
                             Names[LtrId] = NameLong;
                             continue;
                         }
@@ -116,7 +116,7 @@ namespace FlexCel.Core
                     {
                         // Moves the cursor back to the function's position whatever happened, so
                         // the outer loop carries on from there.
-                        FloatProperty.Remove2(LtrId);
+                        FloatProperty.FillProperties(LtrId);
                     }
                 }
             }
@@ -132,73 +132,73 @@ namespace FlexCel.Core
         /// Turns one parsed token into a list token. Returning null leaves the token out of the
         /// list.
         /// </summary>
-        private static TToken ForceSync(ExcelFile Dependency, ConvCast CursorPosition, string StreamsToSend)
+        private static TToken ForceSync(ExcelFile Dependency, IsTypeFunction CursorPosition, string StreamsToSend)
 		{
 			
-            switch(CursorPosition.AssemblyList)
+            switch(CursorPosition.CacheManager)
             { 
-                case Hresult.CtorInfo:
+                case TracedNode.CtorInfo:
                     return new TTokenUnsupported();
-				case Hresult.ModifierTable:
+				case TracedNode.ModifierTable:
 					return new TTokenOperator(TOperator.Add);
-				case Hresult.DoWhilePattern:
+				case TracedNode.DoWhilePattern:
 					return new TTokenOperator(TOperator.Sub);
-				case Hresult.ZoomFactor:
+				case TracedNode.ZoomFactor:
 					return new TTokenOperator(TOperator.Mul);
-				case Hresult.Category:
+				case TracedNode.Category:
 					return new TTokenOperator(TOperator.Div);
-				case Hresult.Locals:
+				case TracedNode.Locals:
 					return new TTokenOperator(TOperator.Power);
-				case Hresult.Arglist:
+				case TracedNode.Arglist:
 					return new TTokenOperator(TOperator.Concat);
-				case Hresult.TextResource:
+				case TracedNode.TextResource:
 					return new TTokenOperator(TOperator.LT);
-				case Hresult.Allocations:
+				case TracedNode.Allocations:
 					return new TTokenOperator(TOperator.LE);
-				case Hresult.DwReserved1:
+				case TracedNode.DwReserved1:
 					return new TTokenOperator(TOperator.EQ);
-				case Hresult.LogPosition:
+				case TracedNode.LogPosition:
 					return new TTokenOperator(TOperator.GE);
-				case Hresult.StreamId:
+				case TracedNode.StreamId:
 					return new TTokenOperator(TOperator.GT);
-				case Hresult.NAMESPACE:
+				case TracedNode.NAMESPACE:
 					return new TTokenOperator(TOperator.NE);
-				case Hresult.NullableRoleId:
+				case TracedNode.NullableRoleId:
 					return new TTokenRangeOp(TRangeOp.Intersection);
-				case Hresult.ScrollTarget:
+				case TracedNode.ScrollTarget:
 					return new TTokenRangeOp(TRangeOp.Union);
-				case Hresult.Undefined:
+				case TracedNode.Undefined:
 					return new TTokenRangeOp(TRangeOp.Range);
-                case Hresult.TheTuple:
+                case TracedNode.TheTuple:
                     return new TTokenOperator(TOperator.UPlus);
-                case Hresult.Exprs:
+                case TracedNode.Exprs:
                     return new TTokenOperator(TOperator.Neg);
-                case Hresult.LicenseFile:
+                case TracedNode.LicenseFile:
                     return new TTokenOperator(TOperator.Percent);
-                case Hresult.LayoutEnglish:
+                case TracedNode.LayoutEnglish:
                     return new TTokenParenthesis();
-                case Hresult.GetByOid:
+                case TracedNode.GetByOid:
                     return new TTokenMissingArgument();
-                case Hresult.FileIsDirty:
+                case TracedNode.FileIsDirty:
                     return new TTokenData(((PauseSession)CursorPosition).TestInt32());
-				case Hresult.RootType:
+				case TracedNode.RootType:
 					return DoEscapeTest(CursorPosition);
-				case Hresult.TakeWhile:
+				case TracedNode.TakeWhile:
 					return new TTokenUnsupported();
-				case Hresult.IdLength:
+				case TracedNode.IdLength:
 					return new TTokenUnsupported();
-				case Hresult.NodeSize:
+				case TracedNode.NodeSize:
 					return new TTokenData(((BindingMixins)CursorPosition).AddToLookup());
-				case Hresult.IsCompleted:
+				case TracedNode.IsCompleted:
 					return new TTokenData(((LevelsDialog)CursorPosition).AllowedRoles());
-				case Hresult.LineKey:
+				case TracedNode.LineKey:
 					return new TTokenData(((HasUnits)CursorPosition).TestSetTwice());
-				case Hresult.CompleteOnEOF:
+				case TracedNode.CompleteOnEOF:
 					return new TTokenData(((ParserContext)CursorPosition).EnqueueTask());
-				case Hresult.Simple:
+				case TracedNode.Simple:
 					return new TTokenDataArray(((TFChunkWriter)CursorPosition).InitialType);
-				case Hresult.Func:
-				case Hresult.ResourceName:
+				case TracedNode.Func:
+				case TracedNode.ResourceName:
 					int R;
 					bool IsCustomFunc;
 					string Name = UpdateFont(CursorPosition as BinderTarget, out R, false, out IsCustomFunc);
@@ -210,7 +210,7 @@ namespace FlexCel.Core
 						return new TTokenFunction(StreamsToSend, R, true);
 					}
 					return new TTokenFunction(Name, R, IsCustomFunc);
-				case Hresult.TextPos:
+				case TracedNode.TextPos:
 					if (StreamsToSend != null) return null;
                     Contributor F = (Contributor)CursorPosition;
 					TXlsNamedRange NamedRange = Dependency.GetNamedRange(F.QueueDisabled);
@@ -220,37 +220,37 @@ namespace FlexCel.Core
 					}
 					string Sheet = NamedRange.NameSheetIndex <= 0 ? "" : Dependency.GetSheetName(NamedRange.NameSheetIndex);
 					return new TTokenName(NamedRange.Name, null, Sheet);
-				case Hresult.RequestFormat:
+				case TracedNode.RequestFormat:
 					ConnectionData P = (ConnectionData)CursorPosition;
 					// Rows and columns are stored from 0 and tokens count from 1, so 1 is added to
 					// each. checked turns an overflow into an exception.
 					return new TTokenCellAddress("", checked(new TCellAddress(P.FieldValue+1, P.NumLoBounds+1, P.FlipHorizontal, P.QueryBuilder)));
-                case Hresult.CommandBusMock:
+                case TracedNode.CommandBusMock:
                     SimpleRecord Q = (SimpleRecord)CursorPosition;
 					return new TTokenRelativeCellAddress("", "", checked(Q.FieldValue+1), checked(Q.NumLoBounds+1));
-                case Hresult.First32Mask:
-                    ActionQueue MV = (ActionQueue)CursorPosition;
-					return checked(new TTokenCellRange("", "", "", MV.NewAlias+1, MV.GridFile+1, MV.CommonStates+1, MV.LastMouseClick+1, MV.InputStates, MV.Captures, MV.KnownTypeTable, MV.WindDelta));
-                case Hresult.FirstChild:
+                case TracedNode.First32Mask:
+                    JsonSerializer MV = (JsonSerializer)CursorPosition;
+					return checked(new TTokenCellRange("", "", "", MV.NewAlias+1, MV.GridFile+1, MV.CommonStates+1, MV.LastMouseClick+1, MV.CodeTypeMask, MV.AllLower, MV.KnownTypeTable, MV.WindDelta));
+                case TracedNode.FirstChild:
                     MoneyFormatter RQ = (MoneyFormatter)CursorPosition;
 					return checked(new TTokenRelativeCellRange("", "", "", RQ.NewAlias+1, RQ.GridFile+1, RQ.CommonStates+1, RQ.LastMouseClick+1));
-                case Hresult.DllImport:
+                case TracedNode.DllImport:
 					return new TTokenReferenceError(false, false, false);
-                case Hresult.PortStart:
+                case TracedNode.PortStart:
 					return new TTokenReferenceError(true, false, false);
-                case Hresult.TypeToLog:
+                case TracedNode.TypeToLog:
 					// A name token already picked up as a function name in RawUrl is dropped here.
 					if (StreamsToSend != null) return null;
 					return EchoMessage(Dependency, CursorPosition);
-                case Hresult.OrdersRepo:
+                case TracedNode.OrdersRepo:
 					return VisitUnary(Dependency, CursorPosition);
-                case Hresult.AppSettings:
+                case TracedNode.AppSettings:
 					return OpenReadAsync(Dependency, CursorPosition);
-                case Hresult.Boundary:
+                case TracedNode.Boundary:
 					return new TTokenReferenceError(false, true, false);
-                case Hresult.ElementStart:
+                case TracedNode.ElementStart:
 					return new TTokenReferenceError(true, true, false);
-                case Hresult.FixedSysString:
+                case TracedNode.FixedSysString:
                     MethodExpr t = (MethodExpr)CursorPosition;
                     
 					string Sheet1 = "";
@@ -264,10 +264,10 @@ namespace FlexCel.Core
 					}
 
 					return new TTokenStructuredReference(Sheet1, t.DataSource, t.HasBeenFlushed.Nearest, t.HasBeenFlushed.RestorePending, t.HasBeenFlushed.Accessor, t.HasBeenFlushed.StackDepth, t.HasBeenFlushed.SignRequest);
-                case Hresult.BlockIdPrefix:
-                case Hresult.Aborted:
+                case TracedNode.BlockIdPrefix:
+                case TracedNode.Aborted:
                     return new TTokenLambdaParameterReference(((Invert)CursorPosition).GetIdAsync(false));
-                case Hresult.Constrained:
+                case TracedNode.Constrained:
                     MediumNode O = (MediumNode)CursorPosition;
                     return new TTokenLambdaParameterDefinition(O.CreateHost(false, false), O.ControllerType);
 
@@ -277,7 +277,7 @@ namespace FlexCel.Core
             }
 		}
 
-		private static TToken EchoMessage(ExcelFile Quantity, ConvCast StopOnEof)
+		private static TToken EchoMessage(ExcelFile Quantity, IsTypeFunction StopOnEof)
 		{
             ImageActions P = StopOnEof as ImageActions;
 			string Ext;
@@ -290,7 +290,7 @@ namespace FlexCel.Core
 			return new TTokenName(Ext, Sheet1, "SheetIndexInOtherFile");
 		}
 
-		private static TToken VisitUnary(ExcelFile AuthorCountry, ConvCast NameCache)
+		private static TToken VisitUnary(ExcelFile AuthorCountry, IsTypeFunction NameCache)
 		{
             CodeException F = NameCache as GreenFoo;
 			if (F != null)
@@ -322,7 +322,7 @@ namespace FlexCel.Core
 			return new TTokenUnsupported();
 		}
 
-		private static TToken OpenReadAsync(ExcelFile DetailColumn, ConvCast BytesCopied)
+		private static TToken OpenReadAsync(ExcelFile DetailColumn, IsTypeFunction BytesCopied)
 		{
             Scheduler Result = BytesCopied as Scheduler;
 			if (Result != null)
@@ -347,7 +347,7 @@ namespace FlexCel.Core
 
                 DetailColumn.WhenEqualTest(C.PasswordFormat, out Need, out Sheet1, out Ext, out Book);
 
-                return checked(new TTokenCellRange(Sheet1, Ext, Book, C.NewAlias+1, C.GridFile+1, C.CommonStates+1, C.LastMouseClick+1, C.InputStates, C.Captures, C.KnownTypeTable, C.WindDelta));
+                return checked(new TTokenCellRange(Sheet1, Ext, Book, C.NewAlias+1, C.GridFile+1, C.CommonStates+1, C.LastMouseClick+1, C.CodeTypeMask, C.AllLower, C.KnownTypeTable, C.WindDelta));
 			}
 
 			return new TTokenUnsupported();
@@ -357,7 +357,7 @@ namespace FlexCel.Core
 		/// Turns a whitespace token into a whitespace token of the matching character and position.
 		/// A ChunkedSeq becomes a function with one argument.
 		/// </summary>
-		private static TToken DoEscapeTest(ConvCast Alignment)
+		private static TToken DoEscapeTest(IsTypeFunction Alignment)
 		{
             Memento MDI = Alignment as Memento;
             if (MDI != null)
@@ -406,11 +406,11 @@ namespace FlexCel.Core
             SecureTcpPort = ErrorImagePath is LoggedEndpoint;
             if (SecureTcpPort)
             {
-                R = checked(ErrorImagePath.Selector -1);
+                R = checked(ErrorImagePath.SelectedFont -1);
                 return string.Empty;
             }
 
-            R = ErrorImagePath.Selector;
+            R = ErrorImagePath.SelectedFont;
 			if (ItemsAdded && Definition.Direction) return Definition.MoveTimeSpan;
             return Result;
         }

@@ -8,18 +8,18 @@ namespace FlexCel.Core
 	using TFormulaValue = System.Object;
 
 
-	internal class TopologyClient : BinderTarget
+	internal class TopologyClient : SpecialMessage
 	{
-		internal TopologyClient(int paramCount, Hresult token, SchemaHelper helper): 			base(paramCount, token, helper)
+		internal TopologyClient(int paramCount, TracedNode token, AuthorityFake helper): 			base(paramCount, token, helper)
 		{
 		}
 		private static object ConvertTo(
-			ExcelFile xls, int sheet, int row, int col1, int col2, SettingsModule settings, CV_SourceFile source, int index)
+			ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase settings, SparkleWatcher source, int index)
 		{
-			if (col1 == col2) return xls.CStyleComment(sheet, row, col1, -1, settings, source);
+			if (col1 == col2) return xls.Adjust(sheet, row, col1, -1, settings, source);
 			var result = new TFormulaValue[1, col2-col1+1];
 			for (int c = col1; c <= col2; c++)
-				result[0, c-col1] = xls.CStyleComment(sheet, row, c, -1, settings, source);
+				result[0, c-col1] = xls.Adjust(sheet, row, c, -1, settings, source);
 			return result;
 		}
 		private static object ToUTCTime(TFormulaValue[,] array, int row)
@@ -31,12 +31,12 @@ namespace FlexCel.Core
 				result[0, c] = array[row, c];
 			return result;
 		}
-		private static object MatchString(ExcelFile xls, int sheet, int row1, int row2, int col, SettingsModule settings, CV_SourceFile source, int index)
+		private static object MatchString(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase settings, SparkleWatcher source, int index)
 		{
-			if (row1 == row2) return xls.CStyleComment(sheet, row1, col, -1, settings, source);
+			if (row1 == row2) return xls.Adjust(sheet, row1, col, -1, settings, source);
 			var result = new TFormulaValue[row2-row1+1, 1];
 			for (int r = row1; r <= row2; r++)
-				result[r-row1, 0] = xls.CStyleComment(sheet, r, col, -1, settings, source);
+				result[r-row1, 0] = xls.Adjust(sheet, r, col, -1, settings, source);
 			return result;
 		}
 		private static object TestTwoEs(TFormulaValue[,] array, int col)
@@ -48,19 +48,19 @@ namespace FlexCel.Core
 				result[r, 0] = array[r, col];
 			return result;
 		}
-		private static object StartRPC(ExcelFile xls, int sheet, int row, int col1, int col2, SettingsModule settings, CV_SourceFile source, int index)
+		private static object StartRPC(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase settings, SparkleWatcher source, int index)
 		{
-			if (col1 == col2) return new SystemHeaders(xls, sheet, row, col1);
-			return new []{new SystemHeaders(xls, sheet, row, col1), new SystemHeaders(xls, sheet, row, col2)};
+			if (col1 == col2) return new ConversionType(xls, sheet, row, col1);
+			return new []{new ConversionType(xls, sheet, row, col1), new ConversionType(xls, sheet, row, col2)};
 		}
 		private static object GetTypedList(TFormulaValue[,] array, int index)
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
-		private static object LoadSession(ExcelFile xls, int sheet, int row1, int row2, int col, SettingsModule settings, CV_SourceFile source, int index)
+		private static object LoadSession(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase settings, SparkleWatcher source, int index)
 		{
-			if (row1 == row2) return new SystemHeaders(xls, sheet, row1, col);
-			return new []{new SystemHeaders(xls, sheet, row1, col), new SystemHeaders(xls, sheet, row2, col)};
+			if (row1 == row2) return new ConversionType(xls, sheet, row1, col);
+			return new []{new ConversionType(xls, sheet, row1, col), new ConversionType(xls, sheet, row2, col)};
 		}
 		private static object OnHelp(TFormulaValue[,] array, int index)
 		{
@@ -68,9 +68,9 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		public static TFormulaValue MergeDoc(int paramCount, TimerData parameters, Product state, SettingsModule settings, CV_SourceFile source, bool isMatch,
-			Func<ExcelFile, int, int, int, int, SettingsModule, CV_SourceFile, int, TFormulaValue> readRangeColumn,
-			Func<ExcelFile, int, int, int, int, SettingsModule, CV_SourceFile, int, TFormulaValue> readRangeRow,
+		public static TFormulaValue MergeDoc(int paramCount, JpegFormat parameters, OrderLine state, ProxyBase settings, SparkleWatcher source, bool isMatch,
+			Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, TFormulaValue> readRangeColumn,
+			Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, TFormulaValue> readRangeRow,
 			ExcelErrorArray readArrayColumn, ExcelErrorArray readArrayRow)
 		{
 			int searchMode = 1;
@@ -86,12 +86,12 @@ namespace FlexCel.Core
 			// match mode, not-found, the return range, the lookup range and the lookup value.
 			if (paramCount > 5 - skipped)
 			{
-				TFormulaValue searchModeParam = parameters.AllTriggers(state, settings, source);
+				TFormulaValue searchModeParam = parameters.OffsetPolygons(state, settings, source);
 				if (searchModeParam is TFlxFormulaErrorValue) return searchModeParam;
 				if (!(searchModeParam is BarCommand))
 				{
 					TFlxFormulaErrorValue searchModeError;
-					if (!ConvCast.IllegalAsync(searchModeParam, out searchMode, out searchModeError)) return searchModeError;
+					if (!IsTypeFunction.SpecTestSub(searchModeParam, out searchMode, out searchModeError)) return searchModeError;
 					// Search mode must be -2, -1, 1 or 2; zero and anything outside that range
 					// give #VALUE!.
 					if (searchMode is > 2 or < (-2)) return TFlxFormulaErrorValue.ErrValue;
@@ -105,12 +105,12 @@ namespace FlexCel.Core
 			TFormulaValue matchModeParam = null;
 			if (paramCount > 4 - skipped)
 			{
-				matchModeParam = parameters.AllTriggers(state, settings, source);
+				matchModeParam = parameters.OffsetPolygons(state, settings, source);
 				if (matchModeParam is TFlxFormulaErrorValue) return matchModeParam;
 				if (!(matchModeParam is BarCommand))
 				{
 					TFlxFormulaErrorValue matchModeError;
-					if (!ConvCast.IllegalAsync(matchModeParam, out matchMode, out matchModeError)) return matchModeError;
+					if (!IsTypeFunction.SpecTestSub(matchModeParam, out matchMode, out matchModeError)) return matchModeError;
 					// Match mode is only accepted from -1 to 2 and is then cast directly to the
 					// match type enum.
 					if (matchMode is > 2 or < (-1)) 
@@ -124,7 +124,7 @@ namespace FlexCel.Core
 			{
 				if (!isMatch)
 				{
-					notFound = parameters.AllTriggers(state, settings, source);
+					notFound = parameters.OffsetPolygons(state, settings, source);
 					if (notFound is TFlxFormulaErrorValue) return notFound;
 					// An empty not-found argument behaves as if it had been omitted, so a miss
 					// still yields #N/A.
@@ -132,31 +132,31 @@ namespace FlexCel.Core
 				}
 			}
 
-			notFound = ConvCast.LastOrDefault(notFound, state.Eventbox);
+			notFound = IsTypeFunction.ReadFile(notFound, state.Html4Colors);
 
-			SystemHeaders retAddr1 = null;
-			SystemHeaders retAddr2 = null;
+			ConversionType retAddr1 = null;
+			ConversionType retAddr2 = null;
 			TFormulaValue[,] retArray = null;
 			
 			if (!isMatch)
 			{
 				TFlxFormulaErrorValue retError;
-				retError = ConvCast.InflateMember(parameters, state, settings, source, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				retError = IsTypeFunction.GetStackValue(parameters, state, settings, source, out retAddr1, out retAddr2, out retArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (retError != TFlxFormulaErrorValue.ErrNoError) return retError;
 				// A return range must lie on a single sheet of one workbook; a range spanning
 				// sheets gives #VALUE!.
 				if (retAddr1 != null)
-					if (!ReferenceEquals(retAddr1.WriteToStream, retAddr2.WriteToStream) || retAddr1.Mapped2 != retAddr2.Mapped2) return TFlxFormulaErrorValue.ErrValue;
+					if (!ReferenceEquals(retAddr1.Defaulto, retAddr2.Defaulto) || retAddr1.FireMethod != retAddr2.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 
 			}
 
-			SystemHeaders lookupAddr1;
-			SystemHeaders lookupAddr2 = null;
+			ConversionType lookupAddr1;
+			ConversionType lookupAddr2 = null;
 			TFormulaValue[,] lookupArray = null;
-			var lookupError = ConvCast.InflateMember(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			var lookupError = IsTypeFunction.GetStackValue(parameters, state, settings, source, out lookupAddr1, out lookupAddr2, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupError != TFlxFormulaErrorValue.ErrNoError) return lookupError;
 			if (lookupAddr1 != null && lookupAddr2 != null)
-				if (!ReferenceEquals(lookupAddr1.WriteToStream, lookupAddr2.WriteToStream) || lookupAddr1.Mapped2 != lookupAddr2.Mapped2) 
+				if (!ReferenceEquals(lookupAddr1.Defaulto, lookupAddr2.Defaulto) || lookupAddr1.FireMethod != lookupAddr2.FireMethod) 
 					return TFlxFormulaErrorValue.ErrValue;
 				
 			// In the match variant the lookup range doubles as the return range, so both are
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 				retArray = lookupArray;
 			}
 
-			lookupValue = parameters.AllTriggers(state, settings, source);
+			lookupValue = parameters.OffsetPolygons(state, settings, source);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			bool isVertical;
@@ -188,19 +188,19 @@ namespace FlexCel.Core
 						case -1:
 						case 1:
 							if (retArray != null)
-								return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Eventbox, searchMode < 0, matchType, notFound,
+								return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
 									(int k) => readArrayRow(retArray, k));
 							// For a vertical lookup, index k selects row k of the return range,
 							// which may itself span several columns.
-							return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Eventbox, searchMode < 0, matchType, notFound,
-								(int k) => readRangeRow(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync + k, retAddr1.SupportedFlags, retAddr2.SupportedFlags, settings, source, k));
+							return TracePage.ToTimeStamp(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+								(int k) => readRangeRow(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						case -2:
 						case 2:
 							if (retArray != null)
-								return TracePage.ReceiveNull(lookupArray, lookupValue, state.Eventbox, searchMode < 0, false, matchType, notFound,
+								return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
 									(int k) => readArrayRow(retArray, k));
-							return TracePage.ReceiveNull(lookupArray, lookupValue, state.Eventbox, searchMode < 0, false, matchType, notFound,
-								(int k) => readRangeRow(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync + k, retAddr1.SupportedFlags, retAddr2.SupportedFlags, settings, source, k));
+							return TracePage.ReceiveNull(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+								(int k) => readRangeRow(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole + k, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k));
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
 					}
@@ -210,19 +210,19 @@ namespace FlexCel.Core
 					case -1:
 					case 1:
 						if (retArray != null)
-							return MetaReader.ReverseMap(lookupArray, lookupValue, state.Eventbox, searchMode < 0, matchType, notFound,
+							return MetaReader.ReverseMap(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
 								(int k) => readArrayColumn(retArray, k));
 						// For a horizontal lookup, index k selects column k of the return range,
 						// spanning all of its rows.
-						return MetaReader.ReverseMap(lookupArray, lookupValue, state.Eventbox, searchMode < 0, matchType, notFound,
-							(int k) => readRangeColumn(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync, retAddr2.SendAsync, retAddr1.SupportedFlags + k, settings, source, k));
+						return MetaReader.ReverseMap(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, matchType, notFound,
+							(int k) => readRangeColumn(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					case -2:
 					case 2:
 						if (retArray != null)
-							return MetaReader.GetPart(lookupArray, lookupValue, state.Eventbox, searchMode < 0, false, matchType, notFound,
+							return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
 								(int k) => readArrayColumn(retArray, k));
-						return MetaReader.GetPart(lookupArray, lookupValue, state.Eventbox, searchMode < 0, false, matchType, notFound,
-							(int k) => readRangeColumn(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync, retAddr2.SendAsync, retAddr1.SupportedFlags + k, settings, source, k));
+						return MetaReader.GetPart(lookupArray, lookupValue, state.Html4Colors, searchMode < 0, false, matchType, notFound,
+							(int k) => readRangeColumn(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k, settings, source, k));
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -230,12 +230,12 @@ namespace FlexCel.Core
 
 			// From here on the lookup is a cell reference, not an array, so both corners must
 			// share the same sheet.
-			if (lookupAddr1.Mapped2 != lookupAddr2.Mapped2) 
+			if (lookupAddr1.FireMethod != lookupAddr2.FireMethod) 
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// Inclusive sizes, so a range from row 3 to row 7 gives 7 - 3 + 1 = 5 rows.
-			int rowCount = lookupAddr2.SendAsync - lookupAddr1.SendAsync + 1;
-			int colCount = lookupAddr2.SupportedFlags - lookupAddr1.SupportedFlags + 1;
+			int rowCount = lookupAddr2.GetterRole - lookupAddr1.GetterRole + 1;
+			int colCount = lookupAddr2.Scrollable - lookupAddr1.Scrollable + 1;
 
 			if (!UpdateOne(rowCount, colCount, out isVertical)) return TFlxFormulaErrorValue.ErrValue;
 			int cellCount = isVertical ? rowCount : colCount;
@@ -243,7 +243,7 @@ namespace FlexCel.Core
 
 			// Normalizes the corners so the loops below see the top-left first; counts were taken
 			// before, so they stay correct either way.
-			ConvCast.AsStream(ref lookupAddr1, ref lookupAddr2);
+			IsTypeFunction.AsStream(ref lookupAddr1, ref lookupAddr2);
 
 			if (isVertical)
 			{
@@ -253,20 +253,20 @@ namespace FlexCel.Core
 					case 1:
 						if (retArray != null)
 							return TracePage.TestAmbiguous(
-								state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-								searchMode < 0, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.SendAsync));
+								state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+								searchMode < 0, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.GetterRole));
 						return TracePage.TestAmbiguous(
-							state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-							searchMode < 0, matchType, notFound, (int k) => readRangeRow(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync + k - lookupAddr1.SendAsync, retAddr1.SupportedFlags, retAddr2.SupportedFlags, settings, source, k - lookupAddr1.SendAsync));
+							state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, matchType, notFound, (int k) => readRangeRow(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
 					case -2:
 					case 2:
 						if (retArray != null)
 							return TracePage.AddObject(
-								state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-								searchMode < 0, false, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.SendAsync));
+								state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+								searchMode < 0, false, matchType, notFound, (int k) => readArrayRow(retArray, k - lookupAddr1.GetterRole));
 						return TracePage.AddObject(
-							state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-							searchMode < 0, false, matchType, notFound, (int k) => readRangeRow(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync + k - lookupAddr1.SendAsync, retAddr1.SupportedFlags, retAddr2.SupportedFlags, settings, source, k - lookupAddr1.SendAsync));
+							state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, false, matchType, notFound, (int k) => readRangeRow(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole + k - lookupAddr1.GetterRole, retAddr1.Scrollable, retAddr2.Scrollable, settings, source, k - lookupAddr1.GetterRole));
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
 				}
@@ -278,27 +278,27 @@ namespace FlexCel.Core
 				case 1:
 					if (retArray != null)
 						return MetaReader.MixinsArgs(
-							state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-							searchMode < 0, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.SupportedFlags));
+							state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.Scrollable));
 					return MetaReader.MixinsArgs(
-						state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-						searchMode < 0, matchType, notFound, (int k) => readRangeColumn(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync, retAddr2.SendAsync, retAddr1.SupportedFlags + k - lookupAddr1.SupportedFlags, settings, source, k - lookupAddr1.SupportedFlags));
+						state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+						searchMode < 0, matchType, notFound, (int k) => readRangeColumn(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
 				case -2:
 				case 2:
 					if (retArray != null)
 						return MetaReader.ComputeCtor(
-							state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-							searchMode < 0, false, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.SupportedFlags));
+							state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+							searchMode < 0, false, matchType, notFound, (int k) => readArrayColumn(retArray, k - lookupAddr1.Scrollable));
 					return MetaReader.ComputeCtor(
-						state.Broken, lookupAddr1.Mapped2, lookupAddr1.SendAsync, lookupAddr1.SupportedFlags, lookupAddr2.SendAsync, lookupAddr2.SupportedFlags, lookupValue, settings, source, 
-						searchMode < 0, false, matchType, notFound, (int k) => readRangeColumn(state.Broken, retAddr1.Mapped2, retAddr1.SendAsync, retAddr2.SendAsync, retAddr1.SupportedFlags + k - lookupAddr1.SupportedFlags, settings, source, k - lookupAddr1.SupportedFlags));
+						state.Broken, lookupAddr1.FireMethod, lookupAddr1.GetterRole, lookupAddr1.Scrollable, lookupAddr2.GetterRole, lookupAddr2.Scrollable, lookupValue, settings, source, 
+						searchMode < 0, false, matchType, notFound, (int k) => readRangeColumn(state.Broken, retAddr1.FireMethod, retAddr1.GetterRole, retAddr2.GetterRole, retAddr1.Scrollable + k - lookupAddr1.Scrollable, settings, source, k - lookupAddr1.Scrollable));
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 		}
 
 		//returns bool
-		private static bool NthFrom(bool isVertical, int count, SystemHeaders first, SystemHeaders last, TFormulaValue[,] array)
+		private static bool NthFrom(bool isVertical, int count, ConversionType first, ConversionType last, TFormulaValue[,] array)
 		{
 			if (isVertical)
 			{
@@ -308,8 +308,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					if (!Equals(first.Mapped2, last.Mapped2)) return false;
-					if (last.SendAsync - first.SendAsync + 1 != count) return false;
+					if (!Equals(first.FireMethod, last.FireMethod)) return false;
+					if (last.GetterRole - first.GetterRole + 1 != count) return false;
 				}
 			}
 			else
@@ -320,8 +320,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					if (!Equals(first.Mapped2, last.Mapped2)) return false;
-					if (last.SupportedFlags - first.SupportedFlags + 1 != count) return false;
+					if (!Equals(first.FireMethod, last.FireMethod)) return false;
+					if (last.Scrollable - first.Scrollable + 1 != count) return false;
 				}
 			}
 			return true;
@@ -344,17 +344,17 @@ namespace FlexCel.Core
 		}
 
 		//returns TFormulaValue
-		internal override TFormulaValue PrimitiveType(TimerData parameters, Product state, GetQuery query, SettingsModule settings, CV_SourceFile source)
+		internal override TFormulaValue AddSubscriber(JpegFormat parameters, OrderLine state, BoxedCast query, ProxyBase settings, SparkleWatcher source)
 		{
 			// Value evaluation returns cell contents as scalars, or as 1xN or Nx1 arrays when a
 			// match spans several cells.
-			return MergeDoc(ModelChildren, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
+			return MergeDoc(Unmanaged, parameters, state, settings, source, false, MatchString, ConvertTo, TestTwoEs, ToUTCTime);
 		}
-		internal override TFormulaValue ProcessRPC(TimerData parameters, Product state, SettingsModule settings, CV_SourceFile source)
+		internal override TFormulaValue ReadResolution(JpegFormat parameters, OrderLine state, ProxyBase settings, SparkleWatcher source)
 		{
 			// Reference evaluation returns a single reference, or a two-element array of corner
 			// references; array inputs give #VALUE! because an array has no reference.
-			return MergeDoc(ModelChildren, parameters, state, settings, source, false, LoadSession, StartRPC, OnHelp, GetTypedList);
+			return MergeDoc(Unmanaged, parameters, state, settings, source, false, LoadSession, StartRPC, OnHelp, GetTypedList);
 
 		}
 	}

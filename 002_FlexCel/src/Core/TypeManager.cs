@@ -3,16 +3,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Like the other IsMapped wrappers, but constructed with the first flag set to true.
 	/// </summary>
-	internal class TypeManager : JsonReader
+	internal class TypeManager : PropertyKey
 	{
-		internal TypeManager(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+		internal TypeManager(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, true, false)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+		internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
 		{
-			return IsMapped(editLine, lParams, HostArg.InputDocument, appDir, PageContext, true);
+			return WriteEnd(editLine, lParams, HostArg.InputDocument, appDir, PageContext, true);
 		}
 	}
 }

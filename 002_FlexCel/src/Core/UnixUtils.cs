@@ -3,15 +3,15 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Minimum: the first value is always taken, and after that only smaller ones replace it.
 	/// </summary>
-	internal sealed class UnixUtils : JsonReader
+	internal sealed class UnixUtils : PropertyKey
 	{
 
-		internal UnixUtils(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+		internal UnixUtils(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
 			: base(theCount, guidbytes, ftpsite, 0, false, false)
 		{
 		}
 
-		internal override void StartAttaching(double d, ref double res, bool first, GetQuery culture)
+		internal override void Start4(double d, ref double res, bool first, BoxedCast culture)
 		{
 			// The first flag matters because res can start out smaller than any real value, such
 			// as 0.
@@ -21,9 +21,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+		internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
 		{
-			return base.PrimitiveType(editLine, lParams, (GetQuery)SaveAssembly.ExpiresToken, appDir, PageContext);
+			return base.AddSubscriber(editLine, lParams, (BoxedCast)SaveAssembly.ExpiresToken, appDir, PageContext);
 		}
 	}
 }

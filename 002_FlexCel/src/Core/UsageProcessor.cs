@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
-    internal sealed class UsageProcessor : BinderTarget
+    internal sealed class UsageProcessor : SpecialMessage
     {
-        internal UsageProcessor(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal UsageProcessor(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {
         }
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object AddSubscriber(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             return ParseOptions(editLine, lParams, targetParent, appDir, PageContext, false);
         }
@@ -16,28 +16,28 @@ namespace FlexCel.Core
         /// IFS/SWITCH-style selection: the last recorded argument is compared against each earlier
         /// condition argument, working backwards in pairs.
         /// </summary>
-        private object ParseOptions(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext, bool noFollow)
+        private object ParseOptions(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext, bool noFollow)
         {
             int[] indexes = StopEditing(editLine, out bool hasError);
-            int stackPoint = editLine.ItemStar3();
+            int stackPoint = editLine.AssignTest();
             // The finally block always restores the reader position, including on early returns.
             try
             {
                 if (hasError) return TFlxFormulaErrorValue.ErrNA;
 
                 int last = indexes.Length - 1;
-                editLine.Remove2(indexes[last]);
-                object lastCond = editLine.AllTriggers(lParams, appDir, PageContext);
+                editLine.FillProperties(indexes[last]);
+                object lastCond = editLine.OffsetPolygons(lParams, appDir, PageContext);
                 if (lastCond is TFlxFormulaErrorValue) return lastCond;
                 // A missing value compares as false.
                 if (lastCond == null) lastCond = false;
 
-                if (ConvCast.GetCurFile(lastCond, out var lastcondArray)) return ParseBlockItem(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, ref lastcondArray, noFollow);
+                if (IsTypeFunction.GetCurFile(lastCond, out var lastcondArray)) return ParseBlockItem(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, ref lastcondArray, noFollow);
                 return AsDelete(editLine, lParams, targetParent, appDir, PageContext, indexes, last, ref lastCond, noFollow);
             }
             finally
             {
-                editLine.Remove2(stackPoint);
+                editLine.FillProperties(stackPoint);
             }
         }
 
@@ -45,31 +45,31 @@ namespace FlexCel.Core
         /// Scalar case. i walks the condition slots downward in steps of 2, and the value slot sits
         /// at i-1.
         /// </summary>
-        private static object AsDelete(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext, int[] indexes, int saveCount, ref object lastCond, bool noFollow)
+        private static object AsDelete(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext, int[] indexes, int saveCount, ref object lastCond, bool noFollow)
         {
             for (int i = saveCount - 1; i >= 0; i -= 2)
             {
-                editLine.Remove2(indexes[i]);
-                object cond = editLine.AllTriggers(lParams, appDir, PageContext);
+                editLine.FillProperties(indexes[i]);
+                object cond = editLine.OffsetPolygons(lParams, appDir, PageContext);
                 // Index 0 is an odd trailing default argument, and its value is returned as it is.
                 if (i == 0) return cond;
                 if (cond is TFlxFormulaErrorValue) return cond;
 
                 // An element counts as a match when the two compare equal, meaning TestLocal
                 // returns res == 0.
-                object condr = UserCast.TestEnumName(TestLocal(lastCond, cond));
+                object condr = CV_prop.ShowLineMargin(TestLocal(lastCond, cond));
                 if (condr is not bool b) return condr;
 
                 if (b)
                 {
-                    editLine.Remove2(indexes[i - 1]);
+                    editLine.FillProperties(indexes[i - 1]);
                     object ret = noFollow ?
-                        editLine.Lines1(lParams, appDir, PageContext) :
-                        editLine.AddToken(lParams, targetParent, appDir, PageContext);
+                        editLine.TestMonthShift(lParams, appDir, PageContext) :
+                        editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
 
                     // After a match the reader jumps to the start so the caller's position stays
                     // consistent.
-                    editLine.Remove2(indexes[0]);
+                    editLine.FillProperties(indexes[0]);
                     return ret;
                 }
             }
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
         private static object TestLocal(object a, object b)
         {
-            int res = ConvCast.GenerateId(a, b, out TFlxFormulaErrorValue err);
+            int res = IsTypeFunction.GenerateId(a, b, out TFlxFormulaErrorValue err);
             // 255 is the "no error" marker from GenerateId.
             if (err != (TFlxFormulaErrorValue) 255) return err;
             return res == 0;
@@ -89,7 +89,7 @@ namespace FlexCel.Core
         /// Array case. Each cell takes the first matching branch, and cells that are never resolved
         /// stay #N/A.
         /// </summary>
-        private static object ParseBlockItem(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext, int[] indexes, int saveCount, ref object lastCond, ref object[,] lastCondArray, bool noFollow)
+        private static object ParseBlockItem(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext, int[] indexes, int saveCount, ref object lastCond, ref object[,] lastCondArray, bool noFollow)
         {
             object[,] ares = new object[lastCondArray.GetLength(0), lastCondArray.GetLength(1)];
             bool[,] resolved = new bool[lastCondArray.GetLength(0), lastCondArray.GetLength(1)];
@@ -100,13 +100,13 @@ namespace FlexCel.Core
 
             for (int i = saveCount - 1; i >= 0; i -= 2)
             {
-                editLine.Remove2(indexes[i]);
+                editLine.FillProperties(indexes[i]);
                 object[,] cond;
                 if (i > 0)
                 {
-                    lastCond = editLine.AllTriggers(lParams, appDir, PageContext);
+                    lastCond = editLine.OffsetPolygons(lParams, appDir, PageContext);
                     if (lastCond is TFlxFormulaErrorValue) return lastCond;
-                    editLine.Remove2(indexes[i - 1]);
+                    editLine.FillProperties(indexes[i - 1]);
                     cond = ToThisAssembly(lastCond);
 
                 }
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[ai, aj])
                         {
-                            object tempres = UserCast.TestEnumName(TestLocal(ConvCast.AppendMethod(lastCondArray, ai, aj), ConvCast.AppendMethod(cond, ai, aj)));
+                            object tempres = CV_prop.ShowLineMargin(TestLocal(IsTypeFunction.EnumDiff(lastCondArray, ai, aj), IsTypeFunction.EnumDiff(cond, ai, aj)));
                             if (tempres is bool b)
                             {
                                 if (b)
@@ -130,45 +130,45 @@ namespace FlexCel.Core
                                     if (!add)
                                     {
                                         add = true;
-                                        if (noFollow) res = editLine.Lines1(lParams, appDir, PageContext);
-                                        else res = editLine.AddToken(lParams, targetParent, appDir, PageContext);
+                                        if (noFollow) res = editLine.TestMonthShift(lParams, appDir, PageContext);
+                                        else res = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
                                     }
                                     // An array result is indexed per cell, while a scalar result
                                     // fills every matching cell.
                                     object[,] gtarres = res as object[,];
                                     if (gtarres != null)
-                                        ares[ai, aj] = ConvCast.AppendMethod(gtarres, ai, aj);
+                                        ares[ai, aj] = IsTypeFunction.EnumDiff(gtarres, ai, aj);
                                     else
                                         ares[ai, aj] = res;
                                     resolved[ai, aj] = true;
                                     // It returns early once every cell is resolved, which skips
                                     // the remaining pairs.
-                                    if (--remainingToResolve <= 0) return ConvCast.HasBodyData(ares);
+                                    if (--remainingToResolve <= 0) return IsTypeFunction.SetFullName(ares);
                                 }
                             }
                             else
                             {
                                 // A comparison that fails resolves the cell, and it keeps #N/A.
                                 resolved[ai, aj] = true;
-                                if (--remainingToResolve <= 0) return ConvCast.HasBodyData(ares);
+                                if (--remainingToResolve <= 0) return IsTypeFunction.SetFullName(ares);
                             }
                         }
                     }
                 }
             }
-            return ConvCast.HasBodyData(ares);
+            return IsTypeFunction.SetFullName(ares);
         }
 
         private static object[,] ToThisAssembly(object condition)
         {
             object[,] lastcondarray = condition as object[,];
-            ConvCast.ReDraw(ref lastcondarray, condition);
+            IsTypeFunction.SetName(ref lastcondarray, condition);
             return lastcondarray;
         }
 
-        internal override object ProcessRPC(TimerData editLine, Product lParams, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object ReadResolution(JpegFormat editLine, OrderLine lParams, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            return ParseOptions(editLine, lParams, OutlineData.Bipart, appDir, PageContext, true);
+            return ParseOptions(editLine, lParams, ContinueType.NextPos, appDir, PageContext, true);
         }
     }
 }

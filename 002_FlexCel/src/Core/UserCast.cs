@@ -4,29 +4,29 @@ namespace FlexCel.Core
     /// IF: it evaluates the condition, then only the branch that was chosen, or both branches per
     /// element when the condition is an array.
     /// </summary>
-    internal sealed class UserCast : BinderTarget
+    internal sealed class UserCast : SpecialMessage
     {
-        internal UserCast(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal UserCast(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite)
         {}
 
-        internal override object PrimitiveType(TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object PrimitiveType(JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
             // stackPoint marks the false branch. The code skips it only when a third argument
             // exists.
-            int stackPoint = editLine.ItemStar3();           
-            if (ModelChildren > 2 && !editLine.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
+            int stackPoint = editLine.AssignTest();           
+            if (Unmanaged > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             // saveresCount2 marks the true branch. Skipping it moves the reader onto the
             // condition.
-            int saveresCount2 = editLine.ItemStar3();
-            if (!editLine.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
+            int saveresCount2 = editLine.AssignTest();
+            if (!editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             
-            object r = editLine.AllTriggers(lParams, appDir, PageContext);
+            object r = editLine.OffsetPolygons(lParams, appDir, PageContext);
             if (r is TFlxFormulaErrorValue) return r;
             // An empty condition counts as false.
             if (r == null) r = false;
 
-            if (ConvCast.GetCurFile(r, out var gtarray))
+            if (IsTypeFunction.GetCurFile(r, out var gtarray))
             {
                 // With an array condition both branches are needed, because each element can
                 // choose differently.
@@ -35,27 +35,27 @@ namespace FlexCel.Core
                 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                ConvCast.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                IsTypeFunction.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = TestEnumName(ConvCast.AppendMethod(gtarray, i, j));
+                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(gtarray, i, j));
                         // A condition element that is not boolean is left as its error value in
                         // that cell.
                         if (res[i,j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = ConvCast.AppendMethod(cond1arr, i, j);
-                            else res[i, j] = ConvCast.AppendMethod(cond2arr, i, j);
+                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(cond1arr, i, j);
+                            else res[i, j] = IsTypeFunction.EnumDiff(cond2arr, i, j);
                         }
                     }
                 }
-                return ConvCast.HasBodyData(res);
+                return IsTypeFunction.SetFullName(res);
             }
             else
             {
-                object vr = TestEnumName(r);
+                object vr = ShowLineMargin(r);
                 if (vr is not bool b) return vr;
                 return OrOperator(b, saveresCount2, stackPoint, editLine, lParams, targetParent, appDir, PageContext);
             }
@@ -64,43 +64,43 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as PrimitiveType, but the branches are evaluated through Lines1 with no target.
         /// </summary>
-        internal override object ProcessRPC(TimerData editLine, Product lParams, SettingsModule appDir, CV_SourceFile PageContext)
+        internal override object ReadResolution(JpegFormat editLine, OrderLine lParams, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            int stackPoint = editLine.ItemStar3();
-            if (ModelChildren > 2 && !editLine.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
-            int savesCount2 = editLine.ItemStar3();
-            if (!editLine.NDCTest2()) return TFlxFormulaErrorValue.ErrNA;
+            int stackPoint = editLine.AssignTest();
+            if (Unmanaged > 2 && !editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            int savesCount2 = editLine.AssignTest();
+            if (!editLine.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            object r = editLine.AllTriggers(lParams, appDir, PageContext);
+            object r = editLine.OffsetPolygons(lParams, appDir, PageContext);
             if (r is TFlxFormulaErrorValue) return r;
             if (r == null) r = false;
 
-            if (ConvCast.GetCurFile(r, out var gtarray))
+            if (IsTypeFunction.GetCurFile(r, out var gtarray))
             {
                 object cond1 = VisitColor(true, savesCount2, stackPoint, editLine, lParams, appDir, PageContext);
                 object cond2 = VisitColor(false, savesCount2, stackPoint, editLine, lParams, appDir, PageContext);
 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                ConvCast.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                IsTypeFunction.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = TestEnumName(ConvCast.AppendMethod(gtarray, i, j));
+                        res[i, j] = ShowLineMargin(IsTypeFunction.EnumDiff(gtarray, i, j));
                         if (res[i,j] is bool)
                         {
-                            if ((bool)res[i, j]) res[i, j] = ConvCast.AppendMethod(cond1arr, i, j);
-                            else res[i, j] = ConvCast.AppendMethod(cond2arr, i, j);
+                            if ((bool)res[i, j]) res[i, j] = IsTypeFunction.EnumDiff(cond1arr, i, j);
+                            else res[i, j] = IsTypeFunction.EnumDiff(cond2arr, i, j);
                         }
                     }
                 }
-                return ConvCast.HasBodyData(res);
+                return IsTypeFunction.SetFullName(res);
             }
             else
             {
-                object vr = TestEnumName(r);
+                object vr = ShowLineMargin(r);
                 if (vr is not bool b) return vr;
                 return VisitColor(b, savesCount2, stackPoint, editLine, lParams, appDir, PageContext);
             }
@@ -110,10 +110,10 @@ namespace FlexCel.Core
         /// Turns a value into a bool, lets an error pass through unchanged, and gives #VALUE when
         /// no conversion is possible.
         /// </summary>
-        internal static object TestEnumName(object isChecked)
+        internal static object ShowLineMargin(object isChecked)
         {
             if (isChecked is TFlxFormulaErrorValue) return isChecked;
-            if (!ConvCast.UndoLast(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UndoLast(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
             return res;
         }
 
@@ -121,42 +121,42 @@ namespace FlexCel.Core
         /// Moves to the chosen branch, evaluates it, then puts the reader back where it was on
         /// entry. This leaves the caller's position unchanged.
         /// </summary>
-        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, TimerData editLine, Product lParams, GetQuery targetParent, SettingsModule appDir, CV_SourceFile PageContext)
+        private object OrOperator(bool useFirst, int saveresCount, int stackPoint, JpegFormat editLine, OrderLine lParams, BoxedCast targetParent, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            int stackPoint2 = editLine.ItemStar3();
+            int stackPoint2 = editLine.AssignTest();
             if (useFirst)
             {
-                editLine.Remove2(saveresCount);
-                object r1 = editLine.AddToken(lParams, targetParent, appDir, PageContext);
-                editLine.Remove2(stackPoint2);
+                editLine.FillProperties(saveresCount);
+                object r1 = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+                editLine.FillProperties(stackPoint2);
                 return r1;
             }
 
             // With only two arguments, a false condition gives FALSE.
-            if (ModelChildren < 3) return false;
+            if (Unmanaged < 3) return false;
 
-            editLine.Remove2(stackPoint);
-            object r2 = editLine.AddToken(lParams, targetParent, appDir, PageContext);
-            editLine.Remove2(stackPoint2);
+            editLine.FillProperties(stackPoint);
+            object r2 = editLine.ReleaseReader(lParams, targetParent, appDir, PageContext);
+            editLine.FillProperties(stackPoint2);
             return r2;
         }
 
-        private object VisitColor(bool useFirst, int saveresCount, int stackPoint, TimerData editLine, Product lParams, SettingsModule appDir, CV_SourceFile PageContext)
+        private object VisitColor(bool useFirst, int saveresCount, int stackPoint, JpegFormat editLine, OrderLine lParams, ProxyBase appDir, SparkleWatcher PageContext)
         {
-            int stackPoint2 = editLine.ItemStar3();
+            int stackPoint2 = editLine.AssignTest();
             if (useFirst)
             {
-                editLine.Remove2(saveresCount);
-                object r1 = editLine.Lines1(lParams, appDir, PageContext);
-                editLine.Remove2(stackPoint2);
+                editLine.FillProperties(saveresCount);
+                object r1 = editLine.TestMonthShift(lParams, appDir, PageContext);
+                editLine.FillProperties(stackPoint2);
                 return r1;
             }
 
-            if (ModelChildren < 3) return false;
+            if (Unmanaged < 3) return false;
 
-            editLine.Remove2(stackPoint);
-            object r2 = editLine.Lines1(lParams, appDir, PageContext);
-            editLine.Remove2(stackPoint2);
+            editLine.FillProperties(stackPoint);
+            object r2 = editLine.TestMonthShift(lParams, appDir, PageContext);
+            editLine.FillProperties(stackPoint2);
             return r2;
         }
 

@@ -5,25 +5,25 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the number of days between two dates based on a 360-day year.
 	/// </summary>
-	internal sealed class UsingScope: BinderTarget
+	internal sealed class UsingScope: SpecialMessage
 	{
 		/// <summary>
 		/// The optional method flag is read first, before the two date arguments.
 		/// </summary>
-		internal UsingScope(int CatchToken, Hresult IntendedFiles, SchemaHelper ArgExpr)
+		internal UsingScope(int CatchToken, TracedNode IntendedFiles, AuthorityFake ArgExpr)
 			: base (CatchToken, IntendedFiles, ArgExpr)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData LastIndexSize, Product Translation, GetQuery CacheDecorator, SettingsModule IsRoot, CV_SourceFile PreField)
+		internal override object AddSubscriber(JpegFormat LastIndexSize, OrderLine Translation, BoxedCast CacheDecorator, ProxyBase IsRoot, SparkleWatcher PreField)
 		{
 			bool useEuroMethod = false;
-			if (ModelChildren > 2) 
+			if (Unmanaged > 2) 
 			{
-				object methodObj = LastIndexSize.AllTriggers(Translation, IsRoot, PreField);
+				object methodObj = LastIndexSize.OffsetPolygons(Translation, IsRoot, PreField);
 				if (methodObj is TFlxFormulaErrorValue) return methodObj;
 
-				if (!ConvCast.UndoLast(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UndoLast(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			object o = FindBaseEvents(LastIndexSize, Translation, IsRoot, PreField);
 			if (o is TFlxFormulaErrorValue) return o;
@@ -66,9 +66,9 @@ namespace FlexCel.Core
 		/// Text is read as a date string and anything else as a serial number; failures give a
 		/// value error.
 		/// </summary>
-		private static object FindBaseEvents(TimerData Question, Product AdoOptions, SettingsModule DirectionToken, CV_SourceFile IsOnlyOneWord)
+		private static object FindBaseEvents(JpegFormat Question, OrderLine AdoOptions, ProxyBase DirectionToken, SparkleWatcher IsOnlyOneWord)
 		{
-			object s = Question.AllTriggers(AdoOptions, DirectionToken, IsOnlyOneWord);
+			object s = Question.OffsetPolygons(AdoOptions, DirectionToken, IsOnlyOneWord);
 			if (s is TFlxFormulaErrorValue) return s;
 
 			DateTime res;
@@ -76,14 +76,14 @@ namespace FlexCel.Core
 			string sArg = s as string;
 			if (sArg != null)
 			{
-				if (!Address.TestGrayscale(sArg, AdoOptions.Eventbox, out res)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.DoKeyRelease(sArg, AdoOptions.Html4Colors, out res)) return TFlxFormulaErrorValue.ErrValue;
 				return res;
 			}
 
 			double dt;
-			if (!ConvCast.CreateMessage(s, out dt, AdoOptions.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(s, out dt, AdoOptions.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			return FlxDateTime.FromOADate(dt, AdoOptions.Eventbox);
+			return FlxDateTime.FromOADate(dt, AdoOptions.Html4Colors);
 		}
 
 

@@ -5,19 +5,19 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the current date and time
 	/// </summary>
-	internal sealed class WhereClass: BinderTarget
+	internal sealed class WhereClass: SpecialMessage
 	{
 		/// <summary>
 		/// Takes no arguments and reads the local clock, so the result changes on each evaluation.
 		/// </summary>
-		internal WhereClass(Hresult IsMetaData, SchemaHelper ReduceFunction)
+		internal WhereClass(TracedNode IsMetaData, AuthorityFake ReduceFunction)
 			: base (0, IsMetaData, ReduceFunction)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData Responses, Product VisualLength, GetQuery ErrorCode, SettingsModule EndDate, CV_SourceFile ValueString)
+		internal override object AddSubscriber(JpegFormat Responses, OrderLine VisualLength, BoxedCast ErrorCode, ProxyBase EndDate, SparkleWatcher ValueString)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, VisualLength.Eventbox);
+			return FlxDateTime.ToOADate(DateTime.Now, VisualLength.Html4Colors);
 		}
 
 	}

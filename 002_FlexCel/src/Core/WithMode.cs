@@ -1,21 +1,21 @@
 namespace FlexCel.Core
 {
-    internal sealed class WithMode: BinderTarget
+    internal sealed class WithMode: SpecialMessage
     {
-        internal WithMode(Hresult StringB, SchemaHelper ZipFileName): base(2, StringB, ZipFileName)
+        internal WithMode(TracedNode StringB, AuthorityFake ZipFileName): base(2, StringB, ZipFileName)
         {
         }
 
-        internal override object PrimitiveType(TimerData SkillEvents, Product Salary, GetQuery WhatsNearby, SettingsModule PrefixText, CV_SourceFile StrictMode)
+        internal override object AddSubscriber(JpegFormat SkillEvents, OrderLine Salary, BoxedCast WhatsNearby, ProxyBase PrefixText, SparkleWatcher StrictMode)
         {
-            object[,] transArg = SkillEvents.AddToken(Salary, MongoSymbol.ActiveActive, PrefixText, StrictMode) as object[,];
+            object[,] transArg = SkillEvents.ReleaseReader(Salary, PositionMode.TheDescription, PrefixText, StrictMode) as object[,];
             // A non-array argument is wrapped as an empty 1x1 array so the transpose input can
             // still be built.
             if (transArg == null) transArg = new object[1, 1];
             Input2 trInput = Input2.BuildPath(transArg);
             if (trInput == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object res = SkillEvents.AddToken(Salary, trInput, PrefixText, StrictMode);
+            object res = SkillEvents.ReleaseReader(Salary, trInput, PrefixText, StrictMode);
             if (res is TFlxFormulaErrorValue) return res;
             object[,] resArr = res as object[,];
             if (resArr == null) return TFlxFormulaErrorValue.ErrNA;

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Workspace: Action3
     {
-        internal Workspace(Hresult Formats, SchemaHelper HasCoordinates): base(2, Formats, HasCoordinates, true)
+        internal Workspace(TracedNode Formats, AuthorityFake HasCoordinates): base(2, Formats, HasCoordinates, true)
         {
         }
 
@@ -19,7 +19,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override object PrimitiveType(TimerData MoveLayerUp, Product CorStepper, GetQuery NewMember, SettingsModule AllocSize, CV_SourceFile NodeView)
+        internal override object AddSubscriber(JpegFormat MoveLayerUp, OrderLine CorStepper, BoxedCast NewMember, ProxyBase AllocSize, SparkleWatcher NodeView)
         {
 
             double[,] ExpectedReport = null;

@@ -4,24 +4,24 @@ using System.Data.Common;
 #nullable disable
 namespace FlexCel.Core;
 
-internal sealed class XmlIdentifier(Hresult ExamplePrefix, SchemaHelper CacheHits) : MongoCursor(ExamplePrefix, CacheHits)
+internal sealed class XmlIdentifier(TracedNode ExamplePrefix, AuthorityFake CacheHits) : CStringId(ExamplePrefix, CacheHits)
 {
     /// <summary>
     /// Counts non-null field values and always returns null, so every matching row is visited.
     /// </summary>
-    protected override object PlusEq(object TileWidth, Int64Enum LocalInstance)
+    protected override object GetFieldSig(object TileWidth, BaseAuto LocalInstance)
     {
 
 		if (TileWidth != null) LocalInstance.EmptyBuffer = checked(LocalInstance.EmptyBuffer + 1);
 		return null;
 	}
 
-    internal override object PrimitiveType(TimerData ProviderName, Product Int32Value, GetQuery ArgTypes, SettingsModule OriginalPath, CV_SourceFile RotateZoom)
+    internal override object AddSubscriber(JpegFormat ProviderName, OrderLine Int32Value, BoxedCast ArgTypes, ProxyBase OriginalPath, SparkleWatcher RotateZoom)
     {
-		Int64Enum BoundSignatures = new();
+		BaseAuto BoundSignatures = new();
 
         // An error from the arguments is returned first; otherwise the count is the result.
-        object ret = ValidateSecret(ProviderName, BoundSignatures, Int32Value, OriginalPath, RotateZoom);
+        object ret = CalcNewSizes(ProviderName, BoundSignatures, Int32Value, OriginalPath, RotateZoom);
 		if (ret != null) return ret;
 		return BoundSignatures.EmptyBuffer;
 	} 

@@ -5,12 +5,12 @@ namespace FlexCel.Core
 
 	internal sealed class XrdsPublisher: CMODType 
 	{
-		internal XrdsPublisher(Hresult IntProperty3, SchemaHelper FooValue)
+		internal XrdsPublisher(TracedNode IntProperty3, AuthorityFake FooValue)
             : base(IntProperty3, FooValue)
 		{
 		}
 
-		internal override object PrimitiveType(TimerData Writer, Product YieldToken, GetQuery FSyncTrue, SettingsModule AsBsonNull, CV_SourceFile Descrption)
+		internal override object AddSubscriber(JpegFormat Writer, OrderLine YieldToken, BoxedCast FSyncTrue, ProxyBase AsBsonNull, SparkleWatcher Descrption)
 		{
             double n;
             double sumX;

@@ -5,23 +5,23 @@ namespace FlexCel.Core
 {
 #region Classes
 
-    internal sealed class ReleasesSample: FormatChunk
+    internal sealed class ReleasesSample: SpecialMessage
     {
         #region Methods
-        internal ReleasesSample(int CollectionType, ProxyDetector Manifest, JsonFormatter LifetimeEvent)
+        internal ReleasesSample(int CollectionType, TracedNode Manifest, AuthorityFake LifetimeEvent)
             :base(CollectionType, Manifest, LifetimeEvent)
         {}
 
-		internal override object SendPhone(SetChannel Created, Selector DefaultCursor, BecomeMaster DocumentLength, SQLiteCommand IsShadowing, SimpleObject AsOfUtc)
+		internal override object AddSubscriber(JpegFormat Created, OrderLine DefaultCursor, BoxedCast DocumentLength, ProxyBase IsShadowing, SparkleWatcher AsOfUtc)
        {
 			bool PendingChanges = false;
 
             // All arguments are evaluated in sequence. The first error found, either as a scalar
             // or inside an array, is returned immediately. When there are no arguments, the result
             // is false.
-            for (int I = 0; I < BindingParser; I++)
+            for (int I = 0; I < Unmanaged; I++)
             {
-                object V = Created.TypeToString(DefaultCursor, ReadIndex.GotIndexes, IsShadowing, AsOfUtc);
+                object V = Created.ReleaseReader(DefaultCursor, ReadIndex.GotIndexes, IsShadowing, AsOfUtc);
                 if (V is TFlxFormulaErrorValue)
                 {
                     return V;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
                             bool b;
                             // Any element that cannot be read as a boolean makes the whole result
                             // #VALUE!, even when an earlier element was already true.
-                            if (!CountComparer.IncludeMethods(rs[i, j], out b))
+                            if (!IsTypeFunction.UpdateSeats(rs[i, j], out b))
                             {
                                 return TFlxFormulaErrorValue.ErrValue;
                             }
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                 else
                 {
                     bool isTrue;
-                    if (!CountComparer.IncludeMethods(V, out isTrue))
+                    if (!IsTypeFunction.UpdateSeats(V, out isTrue))
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
@@ -69,14 +69,14 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class Wrapper3 : FormatChunk
+    internal sealed class Wrapper3 : SpecialMessage
     {
         #region Methods
-        internal Wrapper3(ProxyDetector LongValue, JsonFormatter HmacProvider)
+        internal Wrapper3(TracedNode LongValue, AuthorityFake HmacProvider)
             :base(0, LongValue, HmacProvider)
         {}
 
-        internal override object SendPhone(SetChannel RemoteTrim, Selector RatingCount, BecomeMaster CurrentPath, SQLiteCommand EncodeMessage, SimpleObject GeneratedCss)
+        internal override object AddSubscriber(JpegFormat RemoteTrim, OrderLine RatingCount, BoxedCast CurrentPath, ProxyBase EncodeMessage, SparkleWatcher GeneratedCss)
         {
             return true;
         }
@@ -84,14 +84,14 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class LeafList : FormatChunk
+    internal sealed class LeafList : SpecialMessage
     {
         #region Methods
-        internal LeafList(ProxyDetector SomeValue, JsonFormatter ShowNext)
+        internal LeafList(TracedNode SomeValue, AuthorityFake ShowNext)
             :base(0, SomeValue, ShowNext)
         {}
 
-        internal override object SendPhone(SetChannel ExpectedUser, Selector SwitchToken, BecomeMaster CancelAdjust, SQLiteCommand LogWriter, SimpleObject AccountKey)
+        internal override object AddSubscriber(JpegFormat ExpectedUser, OrderLine SwitchToken, BoxedCast CancelAdjust, ProxyBase LogWriter, SparkleWatcher AccountKey)
         {
             return false;
         }
@@ -99,23 +99,23 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class DiagObject : FormatChunk
+    internal sealed class DiagObject : SpecialMessage
     {
         #region Methods
-        internal DiagObject(ProxyDetector JobInstance, JsonFormatter Deletetrigger)
+        internal DiagObject(TracedNode JobInstance, AuthorityFake Deletetrigger)
             :base(2, JobInstance, Deletetrigger)
         {}
 
-		internal override object SendPhone(SetChannel TiltFactor, Selector TableName, BecomeMaster VersionMinor, SQLiteCommand LinkedId, SimpleObject ItemIdPrompt)
+		internal override object AddSubscriber(JpegFormat TiltFactor, OrderLine TableName, BoxedCast VersionMinor, ProxyBase LinkedId, SparkleWatcher ItemIdPrompt)
         {
             // Both operands are evaluated before either one is inspected. The position read
             // between the two evaluations is restored afterward, then CloseInput runs.
-            object ret = TiltFactor.FullLine(TableName, LinkedId, ItemIdPrompt);
-            int checkpoint = TiltFactor.GetStreamHead();
-			object ret2 = TiltFactor.FullLine(TableName, LinkedId,  ItemIdPrompt);
-            TiltFactor.SetFontFamily(checkpoint);
+            object ret = TiltFactor.OffsetPolygons(TableName, LinkedId, ItemIdPrompt);
+            int checkpoint = TiltFactor.AssignTest();
+			object ret2 = TiltFactor.OffsetPolygons(TableName, LinkedId,  ItemIdPrompt);
+            TiltFactor.FillProperties(checkpoint);
 
-            TiltFactor.CloseInput();
+            TiltFactor.Retrieve();
 
             object[,] ret2o = ret2 as object[,];
              object[,] reto = ret as object[,];
@@ -132,7 +132,7 @@ namespace FlexCel.Core
                         {   
                             if (reto != null)
                             {
-                                ret2o[i, j] = CountComparer.ResetNotebook(reto, i, j);
+                                ret2o[i, j] = IsTypeFunction.EnumDiff(reto, i, j);
                             }
                             else
                             {
@@ -151,18 +151,18 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class PushOperation : FormatChunk
+    internal sealed class PushOperation : SpecialMessage
     {
         #region Methods
-        internal PushOperation(int DebugMessages, ProxyDetector KeysAsRegexs, JsonFormatter TokenId)
+        internal PushOperation(int DebugMessages, TracedNode KeysAsRegexs, AuthorityFake TokenId)
             :base(DebugMessages, KeysAsRegexs, TokenId)
         {}
 
-		internal override object SendPhone(SetChannel CreateDirs, Selector Mirror, BecomeMaster AuthorizeLabel, SQLiteCommand Select, SimpleObject ModuleCompiled)
+		internal override object AddSubscriber(JpegFormat CreateDirs, OrderLine Mirror, BoxedCast AuthorizeLabel, ProxyBase Select, SparkleWatcher ModuleCompiled)
         {
             // With no arguments, the position comes from the Selector. For example, Indentation 4
             // with offset 0 gives row 5. A count of 0 or 1 yields a scalar, not an array.
-            if (BindingParser == 0)
+            if (Unmanaged == 0)
             {
                 int rows = 1;
                 int cols = Mirror.Cnested;
@@ -178,46 +178,46 @@ namespace FlexCel.Core
                 return retv;
             }
 
-            TreeNode left = null;
-            TreeNode right = null;
+            ConversionType left = null;
+            ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = CountComparer.GetTop(CreateDirs, Mirror, Select, ModuleCompiled, out left, out right, out rangeArg, false);
+            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(CreateDirs, Mirror, Select, ModuleCompiled, out left, out right, out rangeArg, false);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // When EventAction is set, a reference spanning several rows yields one number per
             // row, from top to bottom. Otherwise only the first row number is returned.
-            if (Mirror.EventAction)
+            if (Mirror.CurrentSearch)
             {
-                object[,] retv = new object[right.WriteThrough - left.WriteThrough + 1, 1];
-                for (int i = left.WriteThrough; i <= right.WriteThrough; i++)
+                object[,] retv = new object[right.GetterRole - left.GetterRole + 1, 1];
+                for (int i = left.GetterRole; i <= right.GetterRole; i++)
                 {
-                    retv[i - left.WriteThrough, 0] = (double)i;
+                    retv[i - left.GetterRole, 0] = (double)i;
                 }
 
-                return CountComparer.ToMont(retv);
+                return IsTypeFunction.SetFullName(retv);
             }
             else
             {
-                return (double)left.WriteThrough;
+                return (double)left.GetterRole;
             }
         }
 
         #endregion //Methods
     }
 
-    internal sealed class OAuthChannel: FormatChunk
+    internal sealed class OAuthChannel: SpecialMessage
     {
         #region Methods
-        internal OAuthChannel(int VariableName, ProxyDetector OnKeyword, JsonFormatter LineItems)
+        internal OAuthChannel(int VariableName, TracedNode OnKeyword, AuthorityFake LineItems)
             :base(VariableName, OnKeyword, LineItems)
         {}
 
-		internal override object SendPhone(SetChannel IsAssembly, Selector IsDebugEnabled, BecomeMaster LeafChildren, SQLiteCommand Secret, SimpleObject ReadEncoding)
+		internal override object AddSubscriber(JpegFormat IsAssembly, OrderLine IsDebugEnabled, BoxedCast LeafChildren, ProxyBase Secret, SparkleWatcher ReadEncoding)
         {
             // With no arguments, the column number comes from the Selector. Multiple columns are
             // laid out as a single row of consecutive numbers.
-            if (BindingParser == 0)
+            if (Unmanaged == 0)
             {
                 int rows = 1;
                 int cols = IsDebugEnabled.CorAppDomain;
@@ -233,45 +233,45 @@ namespace FlexCel.Core
                 return retv;
             }
 
-            TreeNode left = null;
-            TreeNode right = null;
+            ConversionType left = null;
+            ConversionType right = null;
             object[,] rangeArg = null;
-            TFlxFormulaErrorValue ret = CountComparer.GetTop(IsAssembly, IsDebugEnabled, Secret, ReadEncoding, out left, out right, out rangeArg, false);
+            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(IsAssembly, IsDebugEnabled, Secret, ReadEncoding, out left, out right, out rangeArg, false);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // When EventAction is set, each column of the reference gets its own entry. Otherwise
             // only the leftmost column is returned.
-            if (IsDebugEnabled.EventAction)
+            if (IsDebugEnabled.CurrentSearch)
             {
-                object[,] retv = new object[right.WTimeout- left.WTimeout+ 1, 1];
-                for (int i = left.WTimeout; i <= right.WTimeout; i++)
+                object[,] retv = new object[right.Scrollable- left.Scrollable+ 1, 1];
+                for (int i = left.Scrollable; i <= right.Scrollable; i++)
                 {
-                    retv[i - left.WTimeout, 0] = (double)i;
+                    retv[i - left.Scrollable, 0] = (double)i;
                 }
 
-                return CountComparer.ToMont(retv);
+                return IsTypeFunction.SetFullName(retv);
             }
             else
             {
-                return (double)left.WTimeout;
+                return (double)left.Scrollable;
             }
         }
 
         #endregion //Methods
     }
 
-    internal sealed class LineCurveTool : FormatChunk
+    internal sealed class LineCurveTool : SpecialMessage
     {
         #region Methods
-        internal LineCurveTool(int MaxMessageSize, ProxyDetector OffLabel, JsonFormatter IsPublished)
+        internal LineCurveTool(int MaxMessageSize, TracedNode OffLabel, AuthorityFake IsPublished)
             :base(MaxMessageSize, OffLabel, IsPublished)
         {}
 
-		internal override object SendPhone(SetChannel Friend, Selector NotMapped2, BecomeMaster TrimWhiteSpace, SQLiteCommand RemoteUsername, SimpleObject SelectLambda)
+		internal override object AddSubscriber(JpegFormat Friend, OrderLine NotMapped2, BoxedCast TrimWhiteSpace, ProxyBase RemoteUsername, SparkleWatcher SelectLambda)
         {
-            FlashTarget fixedRng;
+            ScriptResult fixedRng;
             object[,] rangeArg = null;
-			TFlxFormulaErrorValue err = CountComparer.SetFaulted(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.SetFaulted(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
             if (err != TFlxFormulaErrorValue.Unknown) return err;
 
             // A missing range, or one reporting zero areas, gives #NULL! rather than 0.
@@ -282,28 +282,28 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class JTokenWriter: FormatChunk
+	internal sealed class JTokenWriter: SpecialMessage
     {
         #region Methods
-        internal JTokenWriter(ProxyDetector RecreateState, JsonFormatter BestFriend)
+        internal JTokenWriter(TracedNode RecreateState, AuthorityFake BestFriend)
             :base(1, RecreateState, BestFriend)
         {}
 
-		internal override object SendPhone(SetChannel DispatchIntent, Selector LockOnInsert, BecomeMaster AccessTokenUrl, SQLiteCommand IsMacro, SimpleObject BuiltInClient)
+		internal override object AddSubscriber(JpegFormat DispatchIntent, OrderLine LockOnInsert, BoxedCast AccessTokenUrl, ProxyBase IsMacro, SparkleWatcher BuiltInClient)
         {
-            TreeNode left = null;
-            TreeNode right = null;
+            ConversionType left = null;
+            ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = CountComparer.GetTop(DispatchIntent, LockOnInsert, IsMacro, BuiltInClient, out left, out right, out rangeArg, true);
+            TFlxFormulaErrorValue ret = IsTypeFunction.Listen(DispatchIntent, LockOnInsert, IsMacro, BuiltInClient, out left, out right, out rangeArg, true);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             // A reference whose two corners lie on different sheets gives #REF!. Math.Abs allows
             // the corners to come in either order, so rows 3 through 7 count as 5.
             if (left != null && right != null)
             {
-                if (left.TagWrap != right.TagWrap || left.MarginControl != right.MarginControl) return TFlxFormulaErrorValue.ErrRef;
-                return Math.Abs(right.WriteThrough - left.WriteThrough) + 1;
+                if (left.Defaulto != right.Defaulto || left.FireMethod != right.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+                return Math.Abs(right.GetterRole - left.GetterRole) + 1;
             }
 
             // An array argument counts its first dimension as rows.
@@ -318,43 +318,43 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class MonoSymbolFile: FormatChunk
+	internal sealed class MonoSymbolFile: SpecialMessage
     {
         #region Methods
-        internal MonoSymbolFile(ProxyDetector CornerRadius, JsonFormatter CustomerÆøå)
+        internal MonoSymbolFile(TracedNode CornerRadius, AuthorityFake CustomerÆøå)
             :base(1, CornerRadius, CustomerÆøå)
         {}
 
-		internal override object SendPhone(SetChannel Contrast, Selector StrictMode, BecomeMaster PrimaryMail, SQLiteCommand TextMarkers, SimpleObject IsAcquired)
+		internal override object AddSubscriber(JpegFormat Contrast, OrderLine StrictMode, BoxedCast PrimaryMail, ProxyBase TextMarkers, SparkleWatcher IsAcquired)
         {
-            TreeNode left = null;
-            TreeNode right = null;
+            ConversionType left = null;
+            ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = CountComparer.RepeatForever(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
+            TFlxFormulaErrorValue ret = IsTypeFunction.RepeatForever(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             if (left != null && right != null)
             {
-				if (left.TagWrap != right.TagWrap || left.MarginControl != right.MarginControl) return TFlxFormulaErrorValue.ErrRef;
+				if (left.Defaulto != right.Defaulto || left.FireMethod != right.FireMethod) return TFlxFormulaErrorValue.ErrRef;
                 // A reference is only transposed when EventAction is set; otherwise the result is
                 // #VALUE!.
-                if (!StrictMode.EventAction) return TFlxFormulaErrorValue.ErrValue;
+                if (!StrictMode.CurrentSearch) return TFlxFormulaErrorValue.ErrValue;
 
                 // The output swaps dimensions: each source column becomes an output row.
-                object[,] val = new object[right.WTimeout - left.WTimeout + 1, right.WriteThrough - left.WriteThrough + 1];
+                object[,] val = new object[right.Scrollable - left.Scrollable + 1, right.GetterRole - left.GetterRole + 1];
 
-                for (int c = left.WriteThrough; c <= right.WriteThrough; c++)                
+                for (int c = left.GetterRole; c <= right.GetterRole; c++)                
                 {
-                    for (int r = left.WTimeout; r <= right.WTimeout; r++)
+                    for (int r = left.Scrollable; r <= right.Scrollable; r++)
                     {
-                        val[r - left.WTimeout, c-left.WriteThrough] = left.TagWrap.AllLogs(left.MarginControl, c, r, -1, TextMarkers, IsAcquired);
+                        val[r - left.Scrollable, c-left.GetterRole] = left.Defaulto.Adjust(left.FireMethod, c, r, -1, TextMarkers, IsAcquired);
                         // Reading stops with #N/A as soon as DesiredXPos is set by a cell read.
-                        if (TextMarkers.DesiredXPos) return TFlxFormulaErrorValue.ErrNA;
+                        if (TextMarkers.StateDef) return TFlxFormulaErrorValue.ErrNA;
                     }
                 }
 					
-				return CountComparer.ToMont(val);
+				return IsTypeFunction.SetFullName(val);
 			}
 
 			if (rangeArg != null)
@@ -371,7 +371,7 @@ namespace FlexCel.Core
                     }
                 }
 
-				return CountComparer.ToMont(val);				
+				return IsTypeFunction.SetFullName(val);				
 			}
 
 			return TFlxFormulaErrorValue.ErrRef;
@@ -383,7 +383,7 @@ namespace FlexCel.Core
 	internal sealed class PowerSetting: AdoAdapter
     {
         #region Methods
-        internal PowerSetting(ProxyDetector IsInUpdate, JsonFormatter NLogDir)
+        internal PowerSetting(TracedNode IsInUpdate, AuthorityFake NLogDir)
             :base(2, IsInUpdate, NLogDir)
         {}
 
@@ -400,7 +400,7 @@ namespace FlexCel.Core
 	internal abstract class ColType: AdoAdapter
     {
         #region Constructors (1)
-        internal ColType(int DeleteLayer, ProxyDetector KeyToken, JsonFormatter MinHistory)
+        internal ColType(int DeleteLayer, TracedNode KeyToken, AuthorityFake MinHistory)
             :base(DeleteLayer, KeyToken, MinHistory)
         {}
         #endregion //Constructors
@@ -423,7 +423,7 @@ namespace FlexCel.Core
 	internal sealed class IndexEventArgs: AdoAdapter
     {
         #region Methods
-        internal IndexEventArgs(ProxyDetector TokenLength, JsonFormatter DebugMode)
+        internal IndexEventArgs(TracedNode TokenLength, AuthorityFake DebugMode)
             :base(2, TokenLength, DebugMode)
         {}
 
@@ -479,7 +479,7 @@ namespace FlexCel.Core
 
         #region Methods
 
-        internal MongoQuery(int Bundles, ProxyDetector IsEmptyElement, JsonFormatter IsAuthorized, bool FauxResultPath)
+        internal MongoQuery(int Bundles, TracedNode IsEmptyElement, AuthorityFake IsAuthorized, bool FauxResultPath)
             :base(Bundles, IsEmptyElement, IsAuthorized)
         {
             RouteResolver = FauxResultPath;
@@ -515,7 +515,7 @@ namespace FlexCel.Core
 	internal sealed class ViewRenderer: AdoAdapter
     {
         #region Methods
-        internal ViewRenderer(ProxyDetector BaseAddTask, JsonFormatter JobName)
+        internal ViewRenderer(TracedNode BaseAddTask, AuthorityFake JobName)
             :base(2, BaseAddTask, JobName)
         {}
 
@@ -559,7 +559,7 @@ namespace FlexCel.Core
 	internal sealed class UserDatabase: ColType
     {
         #region Methods
-        internal UserDatabase(int LabelWidth, ProxyDetector LockToken, JsonFormatter CursorID)
+        internal UserDatabase(int LabelWidth, TracedNode LockToken, AuthorityFake CursorID)
             :base(LabelWidth, LockToken, CursorID)
         {}
 
@@ -601,7 +601,7 @@ namespace FlexCel.Core
 	internal abstract class WebParameter: AdoAdapter
     {
         #region Methods
-        internal WebParameter(ProxyDetector InnerRoot, JsonFormatter SetupState)
+        internal WebParameter(TracedNode InnerRoot, AuthorityFake SetupState)
             :base(2, InnerRoot, SetupState)
         {}
 
@@ -611,7 +611,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue err;
             // Element 0 is the digit count and element 1 is the value. When the digit count cannot
             // be converted, the error from that conversion is returned as is.
-            if (!CountComparer.StatusMessage4(DailyToken[0], out digits, out err)) return err;
+            if (!IsTypeFunction.SpecTestSub(DailyToken[0], out digits, out err)) return err;
             double val = DailyToken[1];
             double toDo = val;
             double mulDiv = 1;
@@ -654,28 +654,28 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal class ThunkSym32: FormatChunk
+	internal class ThunkSym32: SpecialMessage
     {
         #region Methods
-        internal ThunkSym32(int MaxAge, ProxyDetector ServiceName, JsonFormatter TravelMode)
+        internal ThunkSym32(int MaxAge, TracedNode ServiceName, AuthorityFake TravelMode)
             :base(MaxAge, ServiceName, TravelMode)
         {}
 
-        internal override object SendPhone(SetChannel Sessions, Selector BrushWidth, BecomeMaster NormalizedUri, SQLiteCommand AnotherInt, SimpleObject ReadLocalTime)
+        internal override object AddSubscriber(JpegFormat Sessions, OrderLine BrushWidth, BoxedCast NormalizedUri, ProxyBase AnotherInt, SparkleWatcher ReadLocalTime)
         {
             double logbase = 10;
             // With two arguments, the first value evaluated is taken as the base. Otherwise the
             // base stays at 10.
-            if (BindingParser > 1)
+            if (Unmanaged > 1)
             {
-                object val = Sessions.FullLine(BrushWidth, AnotherInt, ReadLocalTime);   
+                object val = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);   
                 if (val is TFlxFormulaErrorValue) return val;
-                if (!CountComparer.GetNextElement(val, out logbase, BrushWidth.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(val, out logbase, BrushWidth.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object temp = Sessions.FullLine(BrushWidth, AnotherInt, ReadLocalTime);
+            object temp = Sessions.OffsetPolygons(BrushWidth, AnotherInt, ReadLocalTime);
             if (temp is TFlxFormulaErrorValue) return temp;
-            if (!CountComparer.GetNextElement(temp, out double textY, BrushWidth.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(temp, out double textY, BrushWidth.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             // Negative inputs give #NUM!. Zero is not rejected here, so Math.Log returns negative
             // infinity for it.
@@ -686,14 +686,14 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class NodeEndPoints: FormatChunk
+	internal sealed class NodeEndPoints: SpecialMessage
     {
         #region Methods
-        internal NodeEndPoints(ProxyDetector PostComments, JsonFormatter HashBitLength)
+        internal NodeEndPoints(TracedNode PostComments, AuthorityFake HashBitLength)
             :base(0, PostComments, HashBitLength)
         {}
 
-		internal override object SendPhone(SetChannel TextBox, Selector LastContact, BecomeMaster RetrieveRowKey, SQLiteCommand Template, SimpleObject ResourceFiles)
+		internal override object AddSubscriber(JpegFormat TextBox, OrderLine LastContact, BoxedCast RetrieveRowKey, ProxyBase Template, SparkleWatcher ResourceFiles)
         {
             return Math.PI;
         }
@@ -701,7 +701,7 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-    internal sealed class Consumer: FormatChunk
+    internal sealed class Consumer: SpecialMessage
     {
         #region Fields (1)
 
@@ -715,11 +715,11 @@ namespace FlexCel.Core
 
         #region Methods
 
-        internal Consumer(ProxyDetector ShowEmails, JsonFormatter NodeData)
+        internal Consumer(TracedNode ShowEmails, AuthorityFake NodeData)
             :base(0, ShowEmails, NodeData)
         {}
 
-		internal override object SendPhone(SetChannel FontHeight, Selector FieldsToSend, BecomeMaster BtmRightPoint, SQLiteCommand NumPages, SimpleObject ParentControl)
+		internal override object AddSubscriber(JpegFormat FontHeight, OrderLine FieldsToSend, BoxedCast BtmRightPoint, ProxyBase NumPages, SparkleWatcher ParentControl)
         {
 			// Math.PI and NextDouble follow the .NET rules: the random value is at least 0 and
 			// below 1.
@@ -729,30 +729,30 @@ namespace FlexCel.Core
         #endregion //Methods
     }
 
-	internal sealed class ToolEventArgs: FormatChunk
+	internal sealed class ToolEventArgs: SpecialMessage
     {
         #region Methods
-        internal ToolEventArgs(int BeepCount, ProxyDetector IsChecked, JsonFormatter ExplicitWidth)
+        internal ToolEventArgs(int BeepCount, TracedNode IsChecked, AuthorityFake ExplicitWidth)
             :base(BeepCount, IsChecked, ExplicitWidth)
         {}
 
-		internal override object SendPhone(SetChannel ZoomIn, Selector Counter8, BecomeMaster SelectNone, SQLiteCommand AnythingElse, SimpleObject GridFS)
+		internal override object AddSubscriber(JpegFormat ZoomIn, OrderLine Counter8, BoxedCast SelectNone, ProxyBase AnythingElse, SparkleWatcher GridFS)
         {
 			double toTrunc = 0;
 			// With two arguments, the first value evaluated is the digit setting. With one
 			// argument, it stays 0 and the number is cut to a whole number.
-			if (BindingParser > 1)
+			if (Unmanaged > 1)
 			{
-				object val = ZoomIn.FullLine(Counter8, AnythingElse, GridFS);   
+				object val = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);   
 				if (val is TFlxFormulaErrorValue) return val;
-				if (!CountComparer.GetNextElement(val, out toTrunc, Counter8.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(val, out toTrunc, Counter8.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object temp = ZoomIn.FullLine(Counter8, AnythingElse, GridFS);
+			object temp = ZoomIn.OffsetPolygons(Counter8, AnythingElse, GridFS);
 			if (temp is TFlxFormulaErrorValue) return temp;
-			if (!CountComparer.GetNextElement(temp, out double number, Counter8.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(temp, out double number, Counter8.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			decimal mul = CountComparer.GetUnchecked(toTrunc);
+			decimal mul = IsTypeFunction.GetUnchecked(toTrunc);
 			if (mul == 0)
 			{
 				return Math.Floor(Math.Abs(number)) * Math.Sign(number);

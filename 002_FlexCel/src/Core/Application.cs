@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
 	#region Application
-	internal sealed class Application: GatesSample
+	internal sealed class Application: CStringId
 	{
-		internal Application(ProxyDetector CAXArgs, JsonFormatter CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal Application(TracedNode CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 
-		protected override object OnChanging(object v, AXUtilities Total)
+		protected override object GetFieldSig(object v, AXUtilities Total)
 		{
 			if (v is TFlxFormulaErrorValue)
 				return v;
@@ -26,10 +26,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object SendPhone(SetChannel AXArgs, Selector AXColorOut, BecomeMaster AXDefault, SQLiteCommand AXFuncName, SimpleObject AXResult)
+		internal override object AddSubscriber(JpegFormat AXArgs, OrderLine AXColorOut, BoxedCast AXDefault, ProxyBase AXFuncName, SparkleWatcher AXResult)
 		{
 			AXUtilities Total = new AXUtilities();
-			object Result = VariadicArgs2(AXArgs, Total, AXColorOut, AXFuncName, AXResult);
+			object Result = CalcNewSizes(AXArgs, Total, AXColorOut, AXFuncName, AXResult);
 			if (Result != null)
 				return Result;
 

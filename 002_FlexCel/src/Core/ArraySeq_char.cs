@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the concatenate function
     /// </summary>
-    internal sealed class ArraySeq_char : FormatChunk
+    internal sealed class ArraySeq_char : SpecialMessage
     {
         /// <summary>
         /// When true the function behaves as plain concatenation, with no separator or range
@@ -12,12 +12,12 @@ namespace FlexCel.Core
         /// </summary>
         private readonly bool SingleWrite;
 
-        internal ArraySeq_char(int realArgCount, ProxyDetector args, JsonFormatter function, bool ignoreEmptys): base(realArgCount, args, function)
+        internal ArraySeq_char(int realArgCount, TracedNode args, AuthorityFake function, bool ignoreEmptys): base(realArgCount, args, function)
         {
             this.SingleWrite = ignoreEmptys;
         }
 
-        internal override object  SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        internal override object  AddSubscriber(JpegFormat calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, SparkleWatcher key)
         {
             #region Prepare and check arguments
             string[] fnResults = Tracer.PhaseOne<string>();
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrNA;
 
             // Saved so the parser position can be put back after ToFunc moves it to each argument.
-            int oldAddress = calcInfo.GetStreamHead();
+            int oldAddress = calcInfo.AssignTest();
             #endregion
 
             if (!SingleWrite)
@@ -42,17 +42,17 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrNA;
 
                 //Setting parser to backup address for defaultParameters.
-                calcInfo.SetFontFamily(argAddress[argAddress.Length - 2]);
+                calcInfo.FillProperties(argAddress[argAddress.Length - 2]);
 
                 isFinal = true;
                 // The flag that decides whether empties are skipped may be an array, in which case
                 // each element gives its own result.
-                object errVal = CountComparer.CreateAssetUrl(calcInfo, cell,  cellText, key, ref isFinal, out retsFinal);
+                object errVal = IsTypeFunction.CreateAssetUrl(calcInfo, cell,  cellText, key, ref isFinal, out retsFinal);
                 if (errVal != null) return errVal;
 
-                TreeNode topLeft1, bottomRight1;
+                ConversionType topLeft1, bottomRight1;
                 object[,] vals1;
-                TFlxFormulaErrorValue error1 = CountComparer.ShiftLeftTest(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true, true, false);
+                TFlxFormulaErrorValue error1 = IsTypeFunction.GetStackValue(calcInfo, cell, cellText, key, out topLeft1, out bottomRight1, out vals1, TFlxFormulaErrorValue.ErrValue, true, true, false);
                 if (error1 != TFlxFormulaErrorValue.Ignore) return error1;
 
 
@@ -65,7 +65,7 @@ namespace FlexCel.Core
                 else
                 {
                     if (topLeft1 == null || bottomRight1 == null) return TFlxFormulaErrorValue.ErrNA;
-                    if (topLeft1.TagWrap != bottomRight1.TagWrap)
+                    if (topLeft1.Defaulto != bottomRight1.Defaulto)
                         return TFlxFormulaErrorValue.ErrRef;
 
                     fnResults = this.Test3655(topLeft1, bottomRight1, cellText, key);
@@ -88,7 +88,7 @@ namespace FlexCel.Core
                         bool localIsFinal;
                         // A flag element that cannot be read as a boolean gives #VALUE! only in
                         // its own result cell.
-                        if (!CountComparer.IncludeMethods(retsFinal[r, c], out localIsFinal))
+                        if (!IsTypeFunction.UpdateSeats(retsFinal[r, c], out localIsFinal))
                             ret[r, c] = TFlxFormulaErrorValue.ErrValue;
                         else
                             ret[r, c] = ToFunc(calcInfo, cell, cellText, key, fnResults, localIsFinal, argAddress, oldAddress);
@@ -102,7 +102,7 @@ namespace FlexCel.Core
         /// Joins the arguments from pstart on; arguments are addressed backwards because argAddress
         /// lists them last-first.
         /// </summary>
-        private object ToFunc(SetChannel calcInfo, Selector cell, SQLiteCommand cellText, SimpleObject key, string[] results, bool isFinal, int[] argAddress, int oldAddress)
+        private object ToFunc(JpegFormat calcInfo, OrderLine cell, ProxyBase cellText, SparkleWatcher key, string[] results, bool isFinal, int[] argAddress, int oldAddress)
         {
             ProjectionMode pars = new ProjectionMode(results, isFinal);
             int pstart = this.SingleWrite ? 0 : 2;
@@ -111,7 +111,7 @@ namespace FlexCel.Core
             int lastSepLen = 0;
             unchecked
             {
-                for (int k = pstart; k < this.BindingParser; k++) 
+                for (int k = pstart; k < this.Unmanaged; k++) 
                 {
                     // A new separator is taken only after text was actually appended, so a skipped
                     // empty value does not use up one.
@@ -120,14 +120,14 @@ namespace FlexCel.Core
 						lastSep = pars.ValidateIndex();
                         lastSepLen = sb.Length;
                     }
-					calcInfo.SetFontFamily(argAddress[this.BindingParser - 1 -k]); 
-					object oArgVal = calcInfo.TypeToString(cell, pars, cellText, key);
+					calcInfo.FillProperties(argAddress[this.Unmanaged - 1 -k]); 
+					object oArgVal = calcInfo.ReleaseReader(cell, pars, cellText, key);
 
                     object[,] oArgVals = oArgVal as object[,];
-                    if (oArgVals != null) oArgVal = pars.AsAttachment(oArgVals);
+                    if (oArgVals != null) oArgVal = pars.Test1747Case2(oArgVals);
 
                     if (oArgVal is TFlxFormulaErrorValue) return oArgVal;
-                    string argVal = JsonException.IdentityTest1(oArgVal);
+                    string argVal = ReactiveList.AuthCodePrompt(oArgVal);
 
                     // When empties are kept, a separator goes in even around empty values, but
                     // never before the first argument.
@@ -146,7 +146,7 @@ namespace FlexCel.Core
             }
 
             // Puts the parser back where it was so later reads of the formula stay in step.
-            calcInfo.SetFontFamily(oldAddress);
+            calcInfo.FillProperties(oldAddress);
             if (sb.Length > 32767)
                 return TFlxFormulaErrorValue.ErrValue;
 
@@ -154,17 +154,17 @@ namespace FlexCel.Core
         }
 
         #region Tests
-        private string[] Test3655(TreeNode topLeft, TreeNode bottomRight, SQLiteCommand env, SimpleObject errors)
+        private string[] Test3655(ConversionType topLeft, ConversionType bottomRight, ProxyBase env, SparkleWatcher errors)
         {
             // Holds one slot per cell of a 3D block: columns times rows times sheets.
-            string[] ret = new string[(bottomRight.WTimeout - topLeft.WTimeout + 1) * (bottomRight.WriteThrough - topLeft.WriteThrough + 1) * (bottomRight.MarginControl - topLeft.MarginControl + 1)];
+            string[] ret = new string[(bottomRight.Scrollable - topLeft.Scrollable + 1) * (bottomRight.GetterRole - topLeft.GetterRole + 1) * (bottomRight.FireMethod - topLeft.FireMethod + 1)];
             int k  = 0;
 
-            for (int i = topLeft.MarginControl; i <= bottomRight.MarginControl; i++)
-                for (int j = topLeft.WriteThrough; j <= bottomRight.WriteThrough; j++)
-                    for (int l = topLeft.WTimeout; l <= bottomRight.WTimeout; l++)
+            for (int i = topLeft.FireMethod; i <= bottomRight.FireMethod; i++)
+                for (int j = topLeft.GetterRole; j <= bottomRight.GetterRole; j++)
+                    for (int l = topLeft.Scrollable; l <= bottomRight.Scrollable; l++)
                     {
-                        ret[k] = JsonException.IdentityTest1(topLeft.TagWrap.AllLogs(i, j, l, -1, env, errors));
+                        ret[k] = ReactiveList.AuthCodePrompt(topLeft.Defaulto.Adjust(i, j, l, -1, env, errors));
                         k++;
                     }
 
@@ -179,7 +179,7 @@ namespace FlexCel.Core
             for (int i = 0; i < vals1.GetLength(0); i++)
                 for (int j = 0; j < vals1.GetLength(1); j++)
                 {
-                    ret[k] = JsonException.IdentityTest1(vals1[i, j]);
+                    ret[k] = ReactiveList.AuthCodePrompt(vals1[i, j]);
                     k++;
                 }
 

@@ -8,25 +8,25 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class BadDest : FormatChunk
+    internal sealed class BadDest : SpecialMessage
     {
 
-        internal BadDest(ProxyDetector responseWriter, JsonFormatter bookmarks)
+        internal BadDest(TracedNode responseWriter, AuthorityFake bookmarks)
             : base(2, responseWriter, bookmarks)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             // A non-array value is treated as an empty 1x1 table.
-            object[,] lookupArray = computedValues.TypeToString(iCrackers, CryptoKey.String1, RI, vCellRef) as object[,];
+            object[,] lookupArray = computedValues.ReleaseReader(iCrackers, PositionMode.TheDescription, RI, vCellRef) as object[,];
             if (lookupArray == null) lookupArray = new object[1, 1];
 
             SeatCreated state = SeatCreated.VerifyCallback(lookupArray);
             // If no lookup state can be built from the table, the result is #N/A.
             if (state == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object result = computedValues.TypeToString(iCrackers, state, RI, vCellRef);
+            object result = computedValues.ReleaseReader(iCrackers, state, RI, vCellRef);
             if (result is TFlxFormulaErrorValue) return result;
 
             object[,] resultArray = result as object[,];

@@ -1,19 +1,19 @@
 namespace FlexCel.Core
 {
-	internal class BarDto:CountComparer
+	internal class BarDto:IsTypeFunction
 	{
 		#region Variables
         private readonly object[,]  Poly2Idx;
-        private readonly ProxyDetector HttpPortJson;
+        private readonly TracedNode HttpPortJson;
 		#endregion
 
-		internal BarDto(ProxyDetector UrlReferrer, object[,] Increment):base(0)
+		internal BarDto(TracedNode UrlReferrer, object[,] Increment):base(0)
 		{
 			this.HttpPortJson = UrlReferrer;
 			this.Poly2Idx  = Increment;
 		}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
 			get 
 			{
@@ -25,23 +25,23 @@ namespace FlexCel.Core
 		/// Returns the same instance when the type already matches; otherwise a new token sharing
 		/// the same array.
 		/// </summary>
-		internal override CountComparer GetShadedAreas(ProxyDetector DrawChart, TypePair AdjustLocation)
+		internal override IsTypeFunction GetShadedAreas(TracedNode DrawChart, TypePair AdjustLocation)
 		{
 			if (this.HttpPortJson == DrawChart) return this;
 			return new BarDto(DrawChart, Poly2Idx);
 		}
 
-		internal override object SendPhone(
-			SetChannel NullObject,
-            Selector IsUndecided,
-			BecomeMaster Jobname,
-            SQLiteCommand TextWrapping,
-			SimpleObject People)
+		internal override object AddSubscriber(
+			JpegFormat NullObject,
+            OrderLine IsUndecided,
+			BoxedCast Jobname,
+            ProxyBase TextWrapping,
+			SparkleWatcher People)
 		{
 			// A null or empty array constant evaluates to a value error.
 			if (Poly2Idx == null || Poly2Idx.Length == 0) return TFlxFormulaErrorValue.ErrValue;
 
-			return Jobname.AsAttachment((object[,])Poly2Idx.Clone());  //needs to clone, or the forumula would change every time it is calculated.
+			return Jobname.Test1747Case2((object[,])Poly2Idx.Clone());  //needs to clone, or the forumula would change every time it is calculated.
 		}
 
 		internal object[,] HashAlgorithm
@@ -52,9 +52,9 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal override bool WriteUInt64(CountComparer UpdateMillis)
+        internal override bool GetCursorPos(IsTypeFunction UpdateMillis)
         {
-            if (!base.WriteUInt64(UpdateMillis)) return false;
+            if (!base.GetCursorPos(UpdateMillis)) return false;
             if (!(UpdateMillis is BarDto ac)) return false;
 
             // Arrays of different shape are never equal.
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Returns the same instance, which is why evaluation clones the array.
         /// </summary>
-        internal override CountComparer EmitOperation()
+        internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}

@@ -16,38 +16,38 @@ namespace FlexCel.Core
 		/// Names already in Details, and empty names, are not substituted. Only names that
 		/// FieldSpec resolves become a PowFunction with the bound value.
 		/// </summary>
-		internal CountComparer ConfigureProxy(System.Collections.Generic.HashSet<string> Details, FieldSpec SomeCoolValues)
+		internal IsTypeFunction ConfigureProxy(System.Collections.Generic.HashSet<string> Details, FieldSpec SomeCoolValues)
 		{
 			if (Details.Contains(BacAdjustment) || String.IsNullOrEmpty(BacAdjustment))
-				return EmitOperation();
+				return TestNoLock();
 
 			object o;
-			return SomeCoolValues.JobsResumed(BacAdjustment, out o)? new PowFunction(BacAdjustment, o): EmitOperation();
+			return SomeCoolValues.JobsResumed(BacAdjustment, out o)? new PowFunction(BacAdjustment, o): TestNoLock();
 		}
 
-		internal override object SendPhone(SetChannel SysInfo, Selector MessageList, BecomeMaster Dispatched, SQLiteCommand Authenticator, SimpleObject PauseSession)
+		internal override object AddSubscriber(JpegFormat SysInfo, OrderLine MessageList, BoxedCast Dispatched, ProxyBase Authenticator, SparkleWatcher PauseSession)
 		{
 			object FirstPatchId;
 			// The lookup result is ignored. If the name is not bound, the value passed on is
 			// whatever JobsResumed leaves in its out parameter.
-			Authenticator.EventStream.JobsResumed(BacAdjustment, out FirstPatchId);
+			Authenticator.VersionField.JobsResumed(BacAdjustment, out FirstPatchId);
 			return TextDocument.DwordDivMod(MessageList, Dispatched, Authenticator, PauseSession, FirstPatchId);
 		}
 
-		internal override object PassThruArray(SetChannel IsLocked, Selector PingWindow, SQLiteCommand CommandRunner, SimpleObject ILOffset)
+		internal override object ReadResolution(JpegFormat IsLocked, OrderLine PingWindow, ProxyBase CommandRunner, SparkleWatcher ILOffset)
 		{
 			object FirstEnumerableSource;
-			CommandRunner.EventStream.JobsResumed(BacAdjustment, out FirstEnumerableSource);
+			CommandRunner.VersionField.JobsResumed(BacAdjustment, out FirstEnumerableSource);
 			return TextDocument.ThenHasOne(PingWindow, FirstEnumerableSource);
 		}
 
-		internal override ProxyDetector CallConcierge{get{return ProxyDetector.StartTime;}}
-		internal override ProxyDetector ClassName{get{return ProxyDetector.StartTime;}}
+		internal override TracedNode CommandNames{get{return TracedNode.StartTime;}}
+		internal override TracedNode CacheManager{get{return TracedNode.StartTime;}}
 
 		/// <summary>
 		/// Returns a fresh copy that holds only the name.
 		/// </summary>
-		internal override CountComparer EmitOperation()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new BlobRequest(BacAdjustment);
 		}

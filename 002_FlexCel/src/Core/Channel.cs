@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Channel: FakeChrome
+	internal sealed class Channel: PropertyKey
     {
         #region Constructors
 
-        internal Channel(int bufferLen, ProxyDetector expect, JsonFormatter attributes)
+        internal Channel(int bufferLen, TracedNode expect, AuthorityFake attributes)
             : base(bufferLen, expect, attributes)
         {
         }
@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// Keeps the smallest value seen; the first value always replaces the seed, whatever the
         /// seed holds.
         /// </summary>
-        internal override void EatWhitespace(double currentKey, ref double logValues, bool isFirst, BecomeMaster set)
+        internal override void Start4(double currentKey, ref double logValues, bool isFirst, BoxedCast set)
         { 
 
             // Strict comparison, so an equal later value leaves the stored minimum as it is.
@@ -27,9 +27,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            return base.SendPhone(channel, selector, (BecomeMaster)SomeInput.IndexSizes, command, state);
+            return base.AddSubscriber(channel, selector, (BoxedCast)SomeInput.IndexSizes, command, state);
         }
         #endregion
     }

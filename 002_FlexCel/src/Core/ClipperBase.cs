@@ -7,41 +7,41 @@ namespace FlexCel.Core
 	/// Filters a range or array, dropping blanks, errors or both, and returns the survivors as a
 	/// flat array.
 	/// </summary>
-	internal abstract class ClipperBase: FormatChunk
+	internal abstract class ClipperBase: SpecialMessage
 	{
 		#region Sum
-		internal override object SendPhone(SetChannel PreviousPath, Selector SpaPackage2, BecomeMaster ZOrder, SQLiteCommand TimeMinutes, SimpleObject MetaWriteRole)
+		internal override object AddSubscriber(JpegFormat PreviousPath, OrderLine SpaPackage2, BoxedCast ZOrder, ProxyBase TimeMinutes, SparkleWatcher MetaWriteRole)
 		{
 			bool IsLog = false;
 			// Arguments are read from last to first, so the optional ones come off the stream
 			// before the range.
-			if (HomePath > 2) //Log,..
+			if (SelectedFont > 2) //Log,..
 			{
-				object text = PreviousPath.FullLine(SpaPackage2, TimeMinutes, MetaWriteRole);
+				object text = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (text is TFlxFormulaErrorValue) return text;
-				if (text != null && !(text is ValueParser) && !CountComparer.IncludeMethods(text, out IsLog)) return TFlxFormulaErrorValue.ErrValue;
+				if (text != null && !(text is ValueParser) && !IsTypeFunction.UpdateSeats(text, out IsLog)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int Level = 0;
-			if (HomePath > 1) //n,...
+			if (SelectedFont > 1) //n,...
 			{
-				object lo = PreviousPath.FullLine(SpaPackage2, TimeMinutes, MetaWriteRole);
+				object lo = PreviousPath.OffsetPolygons(SpaPackage2, TimeMinutes, MetaWriteRole);
 				if (lo is TFlxFormulaErrorValue) return lo;
 				TFlxFormulaErrorValue oe;
-				if (!CountComparer.StatusMessage4(lo, out Level, out oe)) return oe;
+				if (!IsTypeFunction.SpecTestSub(lo, out Level, out oe)) return oe;
 			}
 
-			TreeNode R1;
-			TreeNode C1;
+			ConversionType R1;
+			ConversionType C1;
 			object[,] ResultsDouble;
-			TFlxFormulaErrorValue c1 = CountComparer.ShiftLeftTest(PreviousPath, SpaPackage2, TimeMinutes, MetaWriteRole, out R1, out C1, out ResultsDouble, TFlxFormulaErrorValue.ErrRef, true, true, false);
+			TFlxFormulaErrorValue c1 = IsTypeFunction.GetStackValue(PreviousPath, SpaPackage2, TimeMinutes, MetaWriteRole, out R1, out C1, out ResultsDouble, TFlxFormulaErrorValue.ErrRef, true, true, false);
 			// The value 255 means no error.
 			if (c1 != (TFlxFormulaErrorValue)255) return c1;
 			int NodeContent = -1;
 			if (R1 != null)
 			{
 				// A range that spans sheets gives #REF!.
-				if (R1.TagWrap != C1.TagWrap) return TFlxFormulaErrorValue.ErrRef;
+				if (R1.Defaulto != C1.Defaulto) return TFlxFormulaErrorValue.ErrRef;
 				// The first pass only counts the result size. A second pass with an allocated
 				// array fills it.
 				SkipIf(TimeMinutes, MetaWriteRole, null, R1, C1, Level, IsLog, out NodeContent);
@@ -115,20 +115,20 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void SkipIf(SQLiteCommand DownloadPath, SimpleObject History, object[,] Members, TreeNode AllEvents1, TreeNode NotRequired, int Values4, bool MessageCount, out int CallZone)
+		private void SkipIf(ProxyBase DownloadPath, SparkleWatcher History, object[,] Members, ConversionType AllEvents1, ConversionType NotRequired, int Values4, bool MessageCount, out int CallZone)
 		{
 			CallZone = 0;
 			// The corners may be given in any order, so each dimension is normalized with Min and
 			// Max.
-			int HighTimestamp = Math.Min(AllEvents1.MarginControl, NotRequired.MarginControl);
-			int MinutesOut = Math.Max(AllEvents1.MarginControl, NotRequired.MarginControl);
+			int HighTimestamp = Math.Min(AllEvents1.FireMethod, NotRequired.FireMethod);
+			int MinutesOut = Math.Max(AllEvents1.FireMethod, NotRequired.FireMethod);
 			
 			for (int values3 = HighTimestamp; values3 <= MinutesOut; values3++)
 			{
-				int IsCallMode = Math.Min(AllEvents1.WTimeout, NotRequired.WTimeout);
-				int IncludeIn = Math.Max(AllEvents1.WTimeout, NotRequired.WTimeout);
-				int IncomingWords = Math.Min(AllEvents1.WriteThrough, NotRequired.WriteThrough);
-				int ItVars = Math.Max(AllEvents1.WriteThrough, NotRequired.WriteThrough);
+				int IsCallMode = Math.Min(AllEvents1.Scrollable, NotRequired.Scrollable);
+				int IncludeIn = Math.Max(AllEvents1.Scrollable, NotRequired.Scrollable);
+				int IncomingWords = Math.Min(AllEvents1.GetterRole, NotRequired.GetterRole);
+				int ItVars = Math.Max(AllEvents1.GetterRole, NotRequired.GetterRole);
 
 				if (!MessageCount)
 				{
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 						for (int BudgetLine = IsCallMode; BudgetLine <= IncludeIn; BudgetLine++)
 						{
 							object ProFileTextType;
-							if (!TestMovePoint(AllEvents1.TagWrap, DownloadPath, History, values3, BabyName, BudgetLine, out ProFileTextType, Values4, Members != null))
+							if (!TestMovePoint(AllEvents1.Defaulto, DownloadPath, History, values3, BabyName, BudgetLine, out ProFileTextType, Values4, Members != null))
 							{
 								if (Members != null) GetInsideThing(Members, CallZone, ProFileTextType);
 								CallZone++;
@@ -152,7 +152,7 @@ namespace FlexCel.Core
 						for (int Personas = IncomingWords; Personas <= ItVars; Personas++)
 						{
 							object text2;
-							if (!TestMovePoint(AllEvents1.TagWrap, DownloadPath, History, values3, Personas, ModificationCache, out text2, Values4, Members != null))
+							if (!TestMovePoint(AllEvents1.Defaulto, DownloadPath, History, values3, Personas, ModificationCache, out text2, Values4, Members != null))
 							{
 								if (Members != null) GetInsideThing(Members, CallZone, text2);
 								CallZone++;
@@ -184,12 +184,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		private bool TestMovePoint(ExcelFile ShouldRefresh, SQLiteCommand MemberName, SimpleObject PreviousPage, int ParentAssembly, int CastTypeToken, int Values1, out object ResetPeriod, int MinLength, bool DoubleN)
+		private bool TestMovePoint(ExcelFile ShouldRefresh, ProxyBase MemberName, SparkleWatcher PreviousPage, int ParentAssembly, int CastTypeToken, int Values1, out object ResetPeriod, int MinLength, bool DoubleN)
 		{
 			// In a counting pass with a mode outside 1..3 every cell passes, so the cell value is
 			// not read.
 			if (DoubleN || MinLength >= 1 && MinLength <= 3)
-				ResetPeriod = ShouldRefresh.AllLogs(ParentAssembly, CastTypeToken, Values1, -1, MemberName, PreviousPage);
+				ResetPeriod = ShouldRefresh.Adjust(ParentAssembly, CastTypeToken, Values1, -1, MemberName, PreviousPage);
 			else 
 				ResetPeriod = null;
 
@@ -197,7 +197,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 		#region Constructors
-		internal ClipperBase(int NextLine, ProxyDetector Language, JsonFormatter RootUrl):base(NextLine, Language, RootUrl){}
+		internal ClipperBase(int NextLine, TracedNode Language, AuthorityFake RootUrl):base(NextLine, Language, RootUrl){}
 		#endregion
 	}
 }

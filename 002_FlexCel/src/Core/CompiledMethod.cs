@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class CompiledMethod: FakeChrome
+	internal sealed class CompiledMethod: PropertyKey
     {
         #region Constructors
 
-        internal CompiledMethod(int offset, ProxyDetector autoSearchKey, JsonFormatter matchString)
+        internal CompiledMethod(int offset, TracedNode autoSearchKey, AuthorityFake matchString)
             : base(offset, autoSearchKey, matchString)
         {
         }
@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Keeps the largest value seen; the first value always replaces the seed.
         /// </summary>
-        internal override void EatWhitespace(double confidence, ref double average, bool direct, BecomeMaster get)
+        internal override void Start4(double confidence, ref double average, bool direct, BoxedCast get)
         {
 
             // Strict comparison, so ties keep the value already stored.
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 average = confidence;
             }
         }
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            return base.SendPhone(channel, selector, (BecomeMaster)ConstSpec.WholeLine, command, state);
+            return base.AddSubscriber(channel, selector, (BoxedCast)ConstSpec.WholeLine, command, state);
         }
         #endregion
     }

@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class ConfirmOrder : FakeChrome
+    internal class ConfirmOrder : PropertyKey
     {
         #region Constructors
 
-        internal ConfirmOrder(int startingLine, ProxyDetector page, JsonFormatter id)
+        internal ConfirmOrder(int startingLine, TracedNode page, AuthorityFake id)
             : base(startingLine, page, id)
         {
         }
@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public Methods
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
             // Passes true as the final flag to the shared evaluation routine.
             return AddWhitespace(channel, selector, StringCrypto.BytesReceived, command, state, true);

@@ -6,7 +6,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class ConstSpec : BecomeMaster
+	internal class ConstSpec : BoxedCast
 	{
 		internal static readonly ConstSpec WholeLine = new ConstSpec(false);
 		internal static readonly ConstSpec Undostack = new ConstSpec(true);
@@ -16,12 +16,12 @@ namespace FlexCel.Core
 			DevFabric = ScopeCompleted;
 		}
 
-		internal override object AsHandled(Selector InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, SQLiteCommand ListName, SimpleObject IntoVariable)
+		internal override object AsHandled(OrderLine InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, ProxyBase ListName, SparkleWatcher IntoVariable)
 		{
-			GetViewEngine(ref CurrentVersion, ref MaxForwards, ref Children, ref ItemBox, ref LessSource, ref Members);
+			SendRunnerPage(ref CurrentVersion, ref MaxForwards, ref Children, ref ItemBox, ref LessSource, ref Members);
 			double result;
 			bool first = true;
-			ReaderNode r = new ReaderNode(CurrentVersion, MaxForwards, Children, ItemBox, LessSource, Members, ListName);
+			StopRunner r = new StopRunner(CurrentVersion, MaxForwards, Children, ItemBox, LessSource, Members, ListName);
 			// The two instances store their results under different keys, so one mode never reads
 			// the other's stored value.
 			MvxGeoLocation zSaveCell = DevFabric ? MvxGeoLocation.ShortVibrate : MvxGeoLocation.Medium;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 							if (col < ItemBox) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value2 = InsertBanner.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
+							double Value2 = InsertBanner.DefinesJson.Adjust(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
 							if (err != NoError)
 							{
 								if (ListName.ImportSym) continue;
@@ -96,19 +96,19 @@ namespace FlexCel.Core
 			// A null argument yields the other argument unconverted, so Max(null, x) is x as it
 			// was passed.
 			if (Dialogs == null) return CanonicalID;
-			if (!CountComparer.DefineProxy(Dialogs, out number1, RequiredInput))
+			if (!IsTypeFunction.DefineProxy(Dialogs, out number1, RequiredInput))
 				return ErrValue;
 
 			double number2 = 0;
 			if (CanonicalID == null) return Dialogs;
 
-			if (!CountComparer.DefineProxy(CanonicalID, out number2, RequiredInput))
+			if (!IsTypeFunction.DefineProxy(CanonicalID, out number2, RequiredInput))
 				return ErrValue;
 
 			return Max(number1, number2);
 		}
 
-		internal override object AsAttachment(object[,] ExitToken)
+		internal override object Test1747Case2(object[,] ExitToken)
 		{
 			object result = null;
 

@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class CorDebug: FakeChrome
+	internal sealed class CorDebug: PropertyKey
     {
         #region Constructors
 
-        internal CorDebug(int nestedLevel, ProxyDetector iis, JsonFormatter cur)
+        internal CorDebug(int nestedLevel, TracedNode iis, AuthorityFake cur)
             : base(nestedLevel, iis, cur)
         {
         }
@@ -15,10 +15,10 @@ namespace FlexCel.Core
 
         #region Public Methods
 
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
             // The last argument is false here, unlike the similar classes that pass true.
-            return AddWhitespace(channel, selector, ThisVariable.Expires, command, state, false);
+            return AddWhitespace(channel, selector, Evaluator.ReadingMode, command, state, false);
         }
 
         #endregion

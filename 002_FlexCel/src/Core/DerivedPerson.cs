@@ -8,15 +8,15 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class DerivedPerson: VNodeState
 	{
-		internal DerivedPerson(ProxyDetector MsDateUtc, JsonFormatter Placement):
+		internal DerivedPerson(TracedNode MsDateUtc, AuthorityFake Placement):
 			base(2, MsDateUtc, Placement)
 		{
 		}
 
-		internal override object SendPhone(SetChannel HasEvents, Selector RunProjections, BecomeMaster ShowModuleName, SQLiteCommand Dependency, SimpleObject SelectedNodes)
+		internal override object AddSubscriber(JpegFormat HasEvents, OrderLine RunProjections, BoxedCast ShowModuleName, ProxyBase Dependency, SparkleWatcher SelectedNodes)
 		{
-			object[,] QbA = HasEvents.TypeToString(RunProjections, CryptoKey.String1, Dependency, SelectedNodes) as object[,];
-			object[,] QbC = HasEvents.TypeToString(RunProjections, CryptoKey.String1, Dependency, SelectedNodes) as object[,];
+			object[,] QbA = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
+			object[,] QbC = HasEvents.ReleaseReader(RunProjections, PositionMode.TheDescription, Dependency, SelectedNodes) as object[,];
 
 			// Anything other than arrays, including single values, gives #DIV/0!.
 			if (QbA == null || QbC == null) return TFlxFormulaErrorValue.ErrDiv0;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 To = VNodeState.AddMethodName(QbA, QbC, out S3, out S1, out S2, 0, 1, 1, 0);
 				if (To != null) return To;
 
-                To = VNodeState.EnumSamples(QbA, QbC, S1, S2, out S4, out S5, 0, 1, 1, 0);
+                To = VNodeState.SplitAndTrim(QbA, QbC, S1, S2, out S4, out S5, 0, 1, 1, 0);
 				if (To != null) return To;
 
                 Lo = VNodeState.FileModified(QbA, QbC, S1, S2, 0, 1, 1, 0);
@@ -52,7 +52,7 @@ namespace FlexCel.Core
                 To = VNodeState.AddMethodName(QbA, QbC, out S3, out S1, out S2, 0, 0, 1, 1);
 				if (To != null) return To;
 
-                To = VNodeState.EnumSamples(QbA, QbC, S1, S2, out S4, out S5, 0, 0, 1, 1);
+                To = VNodeState.SplitAndTrim(QbA, QbC, S1, S2, out S4, out S5, 0, 0, 1, 1);
 				if (To != null) return To;
 
                 Lo = VNodeState.FileModified(QbA, QbC, S1, S2, 0, 0, 1, 1);

@@ -8,12 +8,12 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class DropTarget
 	{
-		private readonly SetChannel channel;
+		private readonly JpegFormat channel;
 
 		/// <summary>
 		/// Creates a new range (can be used for structured references).
 		/// </summary>
-		public DropTarget(SetChannel source, int stackPos, FieldSpec parameters)
+		public DropTarget(JpegFormat source, int stackPos, FieldSpec parameters)
 		{
 			this.channel = ReadNull(source, parameters, stackPos);
 		}
@@ -23,35 +23,35 @@ namespace FlexCel.Core
 		/// <summary>
 		/// A null or RetryPolicy source yields an empty channel.
 		/// </summary>
-		private SetChannel ReadNull(SetChannel source, FieldSpec parameters, int stackPos)
+		private JpegFormat ReadNull(JpegFormat source, FieldSpec parameters, int stackPos)
 		{
 			if (source == null || source.RetryPolicy )
-				return new SetChannel(Tracer.PhaseOne<CountComparer>());
+				return new JpegFormat(Tracer.PhaseOne<IsTypeFunction>());
 
 			// Saves the stack head so the finally block can restore it even when the lookup
 			// throws.
-			int codeActivePeek = source.GetStreamHead();
+			int codeActivePeek = source.AssignTest();
 			try
 			{
-				source.SetFontFamily(stackPos);
+				source.FillProperties(stackPos);
 				CsvLayout t = source.GetShared() as CsvLayout;
-				if (t == null) return new SetChannel(Tracer.PhaseOne<CountComparer>());
-				return new SetChannel(t.AddMenuItem(source, parameters));
+				if (t == null) return new JpegFormat(Tracer.PhaseOne<IsTypeFunction>());
+				return new JpegFormat(t.AddMenuItem(source, parameters));
 			}
 			finally
 			{
-				source.SetFontFamily(codeActivePeek);	//restore the stack for this etoken.
+				source.FillProperties(codeActivePeek);	//restore the stack for this etoken.
 			}
 		}
 		
 		/// <summary>
 		/// Calculates the value of this range.
 		/// </summary>
-		public object SetKeyColumns(Selector info, BecomeMaster master, SQLiteCommand command, SimpleObject simple)
+		public object ResolvePrefix(OrderLine info, BoxedCast master, ProxyBase command, SparkleWatcher simple)
 		{
 			// The same save-and-restore is done here so evaluation leaves the channel stack
 			// unchanged.
-			int codeActivePeek = this.channel.GetStreamHead();
+			int codeActivePeek = this.channel.AssignTest();
 			try
 			{
 				// An empty channel evaluates to #N/A.
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				this.channel.SetFontFamily(codeActivePeek);	//restore the stack for this etoken.
+				this.channel.FillProperties(codeActivePeek);	//restore the stack for this etoken.
 			}
 		}
         #endregion

@@ -17,20 +17,20 @@ namespace FlexCel.Core
     internal sealed class ErrorDialog : MyBitVector
     {
 
-        internal ErrorDialog(int min, ProxyDetector envMode, JsonFormatter etc)
+        internal ErrorDialog(int min, TracedNode envMode, AuthorityFake etc)
             : base(min, envMode, etc)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             // The factor defaults to 2 when the optional fifth argument is absent.
             double bp = 2;
-            if (BindingParser > 4)
+            if (Unmanaged > 4)
             {
-                object o1 = computedValues.FullLine(iCrackers, RI, vCellRef);
+                object o1 = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (o1 is TFlxFormulaErrorValue) return o1;
-                if (!CountComparer.GetNextElement(o1, out bp, iCrackers.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(o1, out bp, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (bp <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
             double n, step, salvage, cost;

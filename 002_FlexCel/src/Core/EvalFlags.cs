@@ -11,34 +11,34 @@ namespace FlexCel.Core
 
 		private EvalFlags():base(2){}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
 			get 
 			{
-				return ProxyDetector.ImportedTypes;
+				return TracedNode.ImportedTypes;
 			}
 		}
 
-		internal override object SendPhone(
-			SetChannel IsConstrained,
-			Selector IncludeNdc,
-			BecomeMaster   Comparison,
-			SQLiteCommand IsRecording,
-			SimpleObject FlushTimeout)
+		internal override object AddSubscriber(
+			JpegFormat IsConstrained,
+			OrderLine IncludeNdc,
+			BoxedCast   Comparison,
+			ProxyBase IsRecording,
+			SparkleWatcher FlushTimeout)
 		{
 			// Both operands start as empty text, and each is converted to text before joining.
 			object[] Args = new object[]{string.Empty, string.Empty};
-			return PromptToHandle(IsConstrained, IncludeNdc, 
+			return DeployElevated(IsConstrained, IncludeNdc, 
 				IsRecording, FlushTimeout, 2, ref Args, new ConsoleSpinner[]{ConsoleSpinner.ServerName,ConsoleSpinner.ServerName}, false);
 		}
 
 
-		protected override object CaptureCookies(
-			Selector MetricsLevel,
+		protected override object SetPinvokeMap(
+			OrderLine MetricsLevel,
 			object[] Formatters)
 		{
 			// Joins the text of the first argument and then the second.
-			return JsonException.IdentityTest1(Formatters[0]) + JsonException.IdentityTest1(Formatters[1]);
+			return ReactiveList.AuthCodePrompt(Formatters[0]) + ReactiveList.AuthCodePrompt(Formatters[1]);
 		}
 	}
 }

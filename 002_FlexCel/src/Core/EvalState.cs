@@ -6,7 +6,7 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class EvalState : BecomeMaster
+	internal class EvalState : BoxedCast
 	{
 		/// <summary>
 		/// k: the number of leading values kept in sorted order; the k-th one is the answer.
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			ShopContent = false;
 		}
 
-		internal override object AsHandled(Selector Multiline, string DefaultAccents, int JobType, int BinaryData, int CredentialData, int ExitKind, int ListenPort, int ToolbarOrder, SQLiteCommand TagSets, SimpleObject Descriptor)
+		internal override object AsHandled(OrderLine Multiline, string DefaultAccents, int JobType, int BinaryData, int CredentialData, int ExitKind, int ListenPort, int ToolbarOrder, ProxyBase TagSets, SparkleWatcher Descriptor)
 		{
 			// The flag is set on every call, including ones that return an error.
 			ShopContent = true;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 			double[] maxValues = new double[MBoxAttachments];
 			int n = 0;
-			GetViewEngine(ref JobType, ref BinaryData, ref CredentialData, ref ExitKind, ref ListenPort, ref ToolbarOrder);
+			SendRunnerPage(ref JobType, ref BinaryData, ref CredentialData, ref ExitKind, ref ListenPort, ref ToolbarOrder);
 
 			for (int sheetIndex = JobType; sheetIndex <= BinaryData; sheetIndex++)
 			{
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 							if (col < ExitKind) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = Multiline.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, TagSets, Descriptor, out cellType, out err);
+							double value1 = Multiline.DefinesJson.Adjust(sheetIndex, row, col, iCell, TagSets, Descriptor, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TagSets.ImportSym) continue;
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 			else HasVariables = HasVariables + 1;
 		}
 
-		internal override object AsAttachment(object[,] IsDecrement)
+		internal override object Test1747Case2(object[,] IsDecrement)
 		{
 			ShopContent = true;
 			if (MBoxAttachments <= 0) return ErrNum;

@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	#region ExpandCssUrls
 	internal sealed class ExpandCssUrls: SeatUnassigned
 	{
-		internal ExpandCssUrls(ProxyDetector AParameterList, JsonFormatter AFunction): base(AParameterList, AFunction)
+		internal ExpandCssUrls(TracedNode AParameterList, AuthorityFake AFunction): base(AParameterList, AFunction)
 		{
 
 		}
 
-		internal override object SendPhone(SetChannel AXArgs, Selector AXColorOut, BecomeMaster AXDefault, SQLiteCommand AXFuncName, SimpleObject AXResult)
+		internal override object AddSubscriber(JpegFormat AXArgs, OrderLine AXColorOut, BoxedCast AXDefault, ProxyBase AXFuncName, SparkleWatcher AXResult)
 		{
 			double FirstNum;
 			double LastNum;

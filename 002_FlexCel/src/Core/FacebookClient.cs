@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Constant token holding a double that evaluation returns unchanged.
 	/// </summary>
-	internal sealed class FacebookClient: ScriptExecutor
+	internal sealed class FacebookClient: LeafCmplx32
 	{
 		private readonly double FileNames;
 
@@ -12,12 +12,12 @@ namespace FlexCel.Core
             this.FileNames = SUCCEEDED;
         }
 
-		internal override object SendPhone(
-			SetChannel XrdElements,
-            Selector RetryText,
-			BecomeMaster TextContent,
-            SQLiteCommand Operand,
-			SimpleObject UrlPrefix)
+		internal override object AddSubscriber(
+			JpegFormat XrdElements,
+            OrderLine RetryText,
+			BoxedCast TextContent,
+            ProxyBase Operand,
+			SparkleWatcher UrlPrefix)
 		{
 			return FileNames;
 		}
@@ -26,18 +26,18 @@ namespace FlexCel.Core
 		/// Equal only when the base check passes, the other token is of this type and the doubles
 		/// are equal.
 		/// </summary>
-		internal override bool WriteUInt64(CountComparer ShowModifiers)
+		internal override bool GetCursorPos(IsTypeFunction ShowModifiers)
 		{
-			if (!base.WriteUInt64(ShowModifiers)) return false;
+			if (!base.GetCursorPos(ShowModifiers)) return false;
 			if (!(ShowModifiers is FacebookClient ad)) return false;
 			return ad.FileNames == this.FileNames;
 		}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ProxyDetector.Metadata;
+				return TracedNode.Metadata;
 			}
 		}
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the value into a new token.
 		/// </summary>
-		internal override CountComparer EmitOperation()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new FacebookClient(this.FileNames);
 		}

@@ -2,26 +2,26 @@ using FlexCel.Core;
 using System;
 namespace FlexCel.Core
 {
-	internal sealed class DestType : MatchMode
+	internal sealed class DestType : PowerManagment
 	{
-		internal DestType(ProxyDetector A_0, JsonFormatter A_1)
+		internal DestType(TracedNode A_0, AuthorityFake A_1)
 			: base(A_0, A_1)
 		{
 		}
 
-		protected override object SwitchMode3(double A_0, bool A_1)
+		protected override object MinusKey1(double A_0, bool A_1)
 		{
-			return RouterNode.OnDragOver(A_0);
+			return Article.OnDragOver(A_0);
 		}
 	}
-	internal sealed class StringBuffer : MatchMode
+	internal sealed class StringBuffer : PowerManagment
 	{
-		internal StringBuffer(ProxyDetector A_0, JsonFormatter A_1)
+		internal StringBuffer(TracedNode A_0, AuthorityFake A_1)
 			: base(A_0, A_1)
 		{
 		}
 
-		protected override object SwitchMode3(double A_0, bool A_1)
+		protected override object MinusKey1(double A_0, bool A_1)
 		{
 			double num = A_0;
 			// Only the open interval (0, 1) is accepted, so 0 and 1 themselves return #NUM.
@@ -29,17 +29,17 @@ namespace FlexCel.Core
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
-			return RouterNode.WriteReadWrite(num);
+			return Article.WriteReadWrite(num);
 		}
 	}
 	internal sealed class InvalidLogger : PropertyNode
 	{
-		internal InvalidLogger(ProxyDetector A_0, JsonFormatter A_1)
+		internal InvalidLogger(TracedNode A_0, AuthorityFake A_1)
 			: base(A_0, A_1)
 		{
 		}
 
-		internal override object SendPhone(SetChannel A_0, Selector A_1, BecomeMaster A_2, SQLiteCommand A_3, SimpleObject A_4)
+		internal override object AddSubscriber(JpegFormat A_0, OrderLine A_1, BoxedCast A_2, ProxyBase A_3, SparkleWatcher A_4)
 		{
 			double Number;
 			double Syy;
@@ -78,12 +78,12 @@ namespace FlexCel.Core
 	}
 	internal sealed class CalendarSkill : PropertyNode
 	{
-		internal CalendarSkill(ProxyDetector A_0, JsonFormatter A_1)
+		internal CalendarSkill(TracedNode A_0, AuthorityFake A_1)
 			: base(A_0, A_1)
 		{
 		}
 
-		internal override object SendPhone(SetChannel A_0, Selector A_1, BecomeMaster A_2, SQLiteCommand A_3, SimpleObject A_4)
+		internal override object AddSubscriber(JpegFormat A_0, OrderLine A_1, BoxedCast A_2, ProxyBase A_3, SparkleWatcher A_4)
 		{
 			double Number;
 			double Syy;
@@ -109,14 +109,14 @@ namespace FlexCel.Core
 			return B - A * num;
 		}
 	}
-	internal sealed class MimeTypes : MatchMode
+	internal sealed class MimeTypes : PowerManagment
 	{
-		internal MimeTypes(ProxyDetector A_0, JsonFormatter A_1)
+		internal MimeTypes(TracedNode A_0, AuthorityFake A_1)
 			: base(A_0, A_1)
 		{
 		}
 
-		protected override object SwitchMode3(double A_0, bool A_1)
+		protected override object MinusKey1(double A_0, bool A_1)
 		{
 			// For A_0 above about 355, Math.Exp overflows to infinity and the quotient becomes
 			// NaN. For A_0 = 0 it gives 0 / 2 = 0.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 #pragma warning disable 1591
 	internal sealed class HoganPipeline : MockDbFactory
 	{
-		internal HoganPipeline(int Extrainfo, ProxyDetector AboutMe, JsonFormatter MyName): base(Extrainfo, AboutMe, MyName)
+		internal HoganPipeline(int Extrainfo, TracedNode AboutMe, AuthorityFake MyName): base(Extrainfo, AboutMe, MyName)
 		{
 		}
 
@@ -19,36 +19,36 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MARGINS: FormatChunk
+	internal sealed class MARGINS: SpecialMessage
 	{
-		internal MARGINS(ProxyDetector WordWrap, JsonFormatter Layout): base(1, WordWrap, Layout)
+		internal MARGINS(TracedNode WordWrap, AuthorityFake Layout): base(1, WordWrap, Layout)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel ValueProvider, Selector Rating, BecomeMaster Active, SQLiteCommand EventDate, SimpleObject GuidValue)
+		internal override object AddSubscriber(JpegFormat ValueProvider, OrderLine Rating, BoxedCast Active, ProxyBase EventDate, SparkleWatcher GuidValue)
 		{
 			// The flag is set only while the argument is read and restored in finally, so an error
 			// or exception still leaves the caller state as it was.
-			bool WasExpected = EventDate.GENERICINST;
+			bool WasExpected = EventDate.BusEvents;
 			object Value;
-			EventDate.GENERICINST = true;
+			EventDate.BusEvents = true;
 			try
 			{
 				EventDate.PftEvenOdd = false;
-				Value = ValueProvider.FullLine(Rating, EventDate, GuidValue);
+				Value = ValueProvider.OffsetPolygons(Rating, EventDate, GuidValue);
 				if (Value is TFlxFormulaErrorValue) return Value;
 			}
 			finally
 			{
-				EventDate.GENERICINST = WasExpected;
+				EventDate.BusEvents = WasExpected;
 			}
 
 			object[,] Multiple = Value as object[,];
 			// Element-wise conversion runs only when evaluation set PftEvenOdd and CountComparer
 			// accepts the array; otherwise the whole value goes through Height once.
-			if (Multiple != null && EventDate.PftEvenOdd && CountComparer.RunQueries(Multiple))
+			if (Multiple != null && EventDate.PftEvenOdd && IsTypeFunction.RunQueries(Multiple))
 			{
 				object[,] Result = new object[Multiple.GetLength(0), Multiple.GetLength(1)];
 				for (int i = 0; i < Multiple.GetLength(0); i++)
@@ -68,16 +68,16 @@ namespace FlexCel.Core
 		/// True becomes 1, false 0, dates become serial numbers, and anything else that is not a
 		/// double becomes 0 rather than an error.
 		/// </summary>
-		static private object Height(Selector RestCMD, object CanSet)
+		static private object Height(OrderLine RestCMD, object CanSet)
 		{
-			object Converted = CountComparer.GetInt16(CanSet, RestCMD.Localloc);
+			object Converted = IsTypeFunction.ReadFile(CanSet, RestCMD.Html4Colors);
 			if (Converted is bool)
 			{
 				if ((bool)Converted) return 1; else return 0;
 			}
 			if (Converted is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime)Converted, RestCMD.Localloc);
+				return FlxDateTime.ToOADate((DateTime)Converted, RestCMD.Html4Colors);
 			}
 
 			if (Converted is double) return Converted;
@@ -90,32 +90,32 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Nominator: FormatChunk
+	internal sealed class Nominator: SpecialMessage
 	{
-		internal Nominator(ProxyDetector NoCallback, JsonFormatter ResultString): base(1, NoCallback, ResultString)
+		internal Nominator(TracedNode NoCallback, AuthorityFake ResultString): base(1, NoCallback, ResultString)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel Translation, Selector Deletions, BecomeMaster StartCalled, SQLiteCommand NamespaceCount, SimpleObject AddressLine)
+		internal override object AddSubscriber(JpegFormat Translation, OrderLine Deletions, BoxedCast StartCalled, ProxyBase NamespaceCount, SparkleWatcher AddressLine)
 		{
-			object Value = Translation.FullLine(Deletions, NamespaceCount, AddressLine);
+			object Value = Translation.OffsetPolygons(Deletions, NamespaceCount, AddressLine);
 			if (Value is TFlxFormulaErrorValue) return Value;
 			object[,] Multiple, RetIds;
-			if (CountComparer.ExitSilent(Value, out Multiple, out RetIds))
+			if (IsTypeFunction.ExitSilent(Value, out Multiple, out RetIds))
 			{
 				for (int i = 0; i < Multiple.GetLength(0); i++)
 				{
 					for (int j = 0; j < Multiple.GetLength(1); j++)
 					{
-						Multiple[i,j] = TraceMessage(RetIds[i,j], Deletions.Localloc);
+						Multiple[i,j] = TraceMessage(RetIds[i,j], Deletions.Html4Colors);
 					}
 				}
-				return CountComparer.ToMont(Multiple);
+				return IsTypeFunction.SetFullName(Multiple);
 			}
 
-			return TraceMessage(Value, Deletions.Localloc);
+			return TraceMessage(Value, Deletions.Html4Colors);
 		}
 
 		/// <summary>
@@ -147,22 +147,22 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0;
-			if (CountComparer.DefineProxy(WrittenEvents, out Converted, UsingScope)) return Converted;
+			if (IsTypeFunction.DefineProxy(WrittenEvents, out Converted, UsingScope)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
 		#endregion
 	}
 
-	internal sealed class UserEx: FormatChunk
+	internal sealed class UserEx: SpecialMessage
 	{
-		internal UserEx(int LastChangeDate, ProxyDetector LChevronToken, JsonFormatter WatermarkText): base(LastChangeDate, LChevronToken, WatermarkText)
+		internal UserEx(int LastChangeDate, TracedNode LChevronToken, AuthorityFake WatermarkText): base(LastChangeDate, LChevronToken, WatermarkText)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel BytesSent, Selector Latitude, BecomeMaster ServiceType, SQLiteCommand Confidence, SimpleObject BaseDate)
+		internal override object AddSubscriber(JpegFormat BytesSent, OrderLine Latitude, BoxedCast ServiceType, ProxyBase Confidence, SparkleWatcher BaseDate)
 		{
 			char DecSep, tSep;
 			char[,] Grouping = null;
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 
 			// The group separator is the third argument and the decimal separator the second; a
 			// missing argument falls back to the current culture.
-			if (BindingParser > 2)
+			if (Unmanaged > 2)
 			{
 				if (!TestHashed(BytesSent, Latitude, Confidence, BaseDate, out tSep, out Grouping, out GetGroupingError))
 				{
@@ -188,7 +188,7 @@ namespace FlexCel.Core
 				DefaultChars = true;
 			}
 
-			if (BindingParser > 1)
+			if (Unmanaged > 1)
 			{
 				if (!TestHashed(BytesSent, Latitude, Confidence, BaseDate, out DecSep, out Decimals, out GetDecError))
 				{
@@ -201,7 +201,7 @@ namespace FlexCel.Core
 				DecSep = GetFormat(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 			}
 
-			object Value = BytesSent.FullLine(Latitude, Confidence, BaseDate);
+			object Value = BytesSent.OffsetPolygons(Latitude, Confidence, BaseDate);
 			if (Value is TFlxFormulaErrorValue) return Value;
 
 			// The separator errors are checked only after the main value, so an error in the value
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 			object[,] Multiple, RetIds;
 			// Array handling runs when the value or either separator is an array; the result takes
 			// the largest rows and columns among them.
-			if (CountComparer.TryMoveToAnyOf(Value, out RetIds) || Decimals != null || Grouping != null)
+			if (IsTypeFunction.TryMoveToAnyOf(Value, out RetIds) || Decimals != null || Grouping != null)
 			{
 				LessThan(ref RetIds, ref Decimals, ref Grouping, Value, DecSep, tSep, out Multiple);
 				for (int i = 0; i < Multiple.GetLength(0); i++)
@@ -221,17 +221,17 @@ namespace FlexCel.Core
 					{
 						object Text;
 						char td, ts;
-						if (!CountComparer.SendIntroCard(ref Multiple, ref RetIds, i, j, out Text)) continue;
-						if (!CountComparer.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
-						if (!CountComparer.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
+						if (!IsTypeFunction.SendIntroCard(ref Multiple, ref RetIds, i, j, out Text)) continue;
+						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
+						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
 
-						Multiple[i, j] = GetScore(Text, td, ts, Latitude.Localloc, DefaultChars);
+						Multiple[i, j] = GetScore(Text, td, ts, Latitude.Html4Colors, DefaultChars);
 					}
 				}
-				return CountComparer.ToMont(Multiple);
+				return IsTypeFunction.SetFullName(Multiple);
 			}
 
-			return GetScore(Value, DecSep, tSep, Latitude.Localloc, DefaultChars);
+			return GetScore(Value, DecSep, tSep, Latitude.Html4Colors, DefaultChars);
 		}
 
 		/// <summary>
@@ -248,13 +248,13 @@ namespace FlexCel.Core
 
 		private void LessThan(ref object[,] Strict, ref char[,] HasConstraints, ref char[,] Context, object Session, char Duration, char AstNodes, out object[,] IsConfirmed)
 		{
-			CountComparer.Unregister(ref Strict, Session);
+			IsTypeFunction.Unregister(ref Strict, Session);
 			EndUpdate(ref HasConstraints, Duration);
 			EndUpdate(ref Context, AstNodes);
 
 			int Columns = 1;
 			int Rows = 1;
-			CountComparer.FromUnixTime(Strict, ref Rows, ref Columns);
+			IsTypeFunction.FromUnixTime(Strict, ref Rows, ref Columns);
 
 			ExecuteHandler(HasConstraints, ref Rows, ref Columns);
 			ExecuteHandler(Context, ref Rows, ref Columns);
@@ -262,12 +262,12 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		private bool TestHashed(SetChannel Touched, Selector TypeMaps, SQLiteCommand LParToken, SimpleObject TheInt1, out char DateProperty, out char[,] IDontWork, out object AcceptUrl)
+		private bool TestHashed(JpegFormat Touched, OrderLine TypeMaps, ProxyBase LParToken, SparkleWatcher TheInt1, out char DateProperty, out char[,] IDontWork, out object AcceptUrl)
 		{
 			AcceptUrl = null;
 			IDontWork = null;
 			DateProperty = '\0';
-			object GetValue = Touched.FullLine(TypeMaps, LParToken, TheInt1);
+			object GetValue = Touched.OffsetPolygons(TypeMaps, LParToken, TheInt1);
 			if (GetValue is TFlxFormulaErrorValue)
 			{
 				AcceptUrl = GetValue;
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 		{
 			if (RouteLength is ValueParser) return '\0';
 
-			string s = JsonException.IdentityTest1(RouteLength);
+			string s = ReactiveList.AuthCodePrompt(RouteLength);
 			if (String.IsNullOrEmpty(s)) return '\0';
 
 			return s[0];
@@ -432,7 +432,7 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0.0;
-			if (CountComparer.DefineProxy(MaximumAge, out Converted, GenericType)) return Converted;
+			if (IsTypeFunction.DefineProxy(MaximumAge, out Converted, GenericType)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 
 		}
@@ -485,21 +485,21 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class JsonMessage : FormatChunk
+	internal sealed class JsonMessage : SpecialMessage
 	{
-		internal JsonMessage(ProxyDetector ReaderType, JsonFormatter Dependencies): base(0, ReaderType, Dependencies)
+		internal JsonMessage(TracedNode ReaderType, AuthorityFake Dependencies): base(0, ReaderType, Dependencies)
 		{
 		}
 
-		internal override object SendPhone(SetChannel IsDeclared, Selector NamespaceID, BecomeMaster KeyToken, SQLiteCommand Buttons, SimpleObject Prototype)
+		internal override object AddSubscriber(JpegFormat IsDeclared, OrderLine NamespaceID, BoxedCast KeyToken, ProxyBase Buttons, SparkleWatcher Prototype)
 		{
-			return FlxDateTime.ToOADate(DateTime.Now, NamespaceID.Localloc);
+			return FlxDateTime.ToOADate(DateTime.Now, NamespaceID.Html4Colors);
 		}
 	}
 
 	internal sealed class APMWithTimeout : AdoAdapter
 	{
-		internal APMWithTimeout(int OnFailure, ProxyDetector NewLine, JsonFormatter Available):
+		internal APMWithTimeout(int OnFailure, TracedNode NewLine, AuthorityFake Available):
 			base(OnFailure, NewLine, Available)
 		{
 		}
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 
 	internal sealed class DefExpr: AdoAdapter
 	{
-		internal DefExpr(ProxyDetector JobName, JsonFormatter IsByRef): base(2, JobName, IsByRef)
+		internal DefExpr(TracedNode JobName, AuthorityFake IsByRef): base(2, JobName, IsByRef)
 		{
 
 		}
@@ -554,22 +554,22 @@ namespace FlexCel.Core
 
 	}
 
-	internal abstract class Contact: FormatChunk
+	internal abstract class Contact: SpecialMessage
 	{
 		protected abstract object BreakLeaseImpl(object BirthdayDT);
 
-		protected Contact(ProxyDetector IsDead, JsonFormatter RequestGender): base(1, IsDead, RequestGender)
+		protected Contact(TracedNode IsDead, AuthorityFake RequestGender): base(1, IsDead, RequestGender)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel IsLaunchingNew, Selector PictureUrl, BecomeMaster CounterType, SQLiteCommand IsInternalCall, SimpleObject AsDouble)
+		internal override object AddSubscriber(JpegFormat IsLaunchingNew, OrderLine PictureUrl, BoxedCast CounterType, ProxyBase IsInternalCall, SparkleWatcher AsDouble)
 		{
-			object Value = IsLaunchingNew.FullLine(PictureUrl, IsInternalCall, AsDouble);
+			object Value = IsLaunchingNew.OffsetPolygons(PictureUrl, IsInternalCall, AsDouble);
 
 			object[,] Multiple, RetIds;
-			if (CountComparer.ExitSilent(Value, out Multiple, out RetIds))
+			if (IsTypeFunction.ExitSilent(Value, out Multiple, out RetIds))
 			{
 				for (int i = 0; i < Multiple.GetLength(0); i++)
 				{
@@ -578,7 +578,7 @@ namespace FlexCel.Core
 						Multiple[i,j] = BreakLeaseImpl(RetIds[i,j]);
 					}
 				}
-				return CountComparer.ToMont(Multiple);
+				return IsTypeFunction.SetFullName(Multiple);
 			}
 
 			return BreakLeaseImpl(Value);
@@ -587,15 +587,15 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class DelayedEvents: FormatChunk
+	internal sealed class DelayedEvents: SpecialMessage
 	{
-		internal DelayedEvents(ProxyDetector Buffers, JsonFormatter ServiceName): base(0, Buffers, ServiceName)
+		internal DelayedEvents(TracedNode Buffers, AuthorityFake ServiceName): base(0, Buffers, ServiceName)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel Statements, Selector TabCount, BecomeMaster WaitQueueSize, SQLiteCommand VimData, SimpleObject InMemory)
+		internal override object AddSubscriber(JpegFormat Statements, OrderLine TabCount, BoxedCast WaitQueueSize, ProxyBase VimData, SparkleWatcher InMemory)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -603,38 +603,38 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class VariableSlot: FormatChunk
+	internal sealed class VariableSlot: SpecialMessage
 	{
 		/// <summary>
 		/// Value 255 is used as the marker for no error from GetTop.
 		/// </summary>
 		private const TFlxFormulaErrorValue NoErrorValue = (TFlxFormulaErrorValue)255;
 
-		internal VariableSlot(int ConferenceCode, ProxyDetector StreamRevision, JsonFormatter UtcInstance): base(ConferenceCode, StreamRevision, UtcInstance)
+		internal VariableSlot(int ConferenceCode, TracedNode StreamRevision, AuthorityFake UtcInstance): base(ConferenceCode, StreamRevision, UtcInstance)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel MaxDepth, Selector ContainerPath, BecomeMaster MetaObject, SQLiteCommand ModulePath, SimpleObject OnlyFor)
+		internal override object AddSubscriber(JpegFormat MaxDepth, OrderLine ContainerPath, BoxedCast MetaObject, ProxyBase ModulePath, SparkleWatcher OnlyFor)
 		{
-			if (BindingParser < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			TreeNode FirstCell = null;
 			TreeNode LastCell = null;
 			object[,] ReplacedReference = null;
-			TFlxFormulaErrorValue Result = CountComparer.GetTop(MaxDepth, ContainerPath, ModulePath, OnlyFor, out FirstCell, out LastCell, out ReplacedReference, false);
+			TFlxFormulaErrorValue Result = IsTypeFunction.Listen(MaxDepth, ContainerPath, ModulePath, OnlyFor, out FirstCell, out LastCell, out ReplacedReference, false);
 			if (Result != NoErrorValue) return Result;
 
 			if (FirstCell == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference has to lie on a single sheet; a range spread across sheets is a value
 			// error.
-			if (!object.ReferenceEquals(FirstCell.TagWrap, LastCell.TagWrap) || FirstCell.MarginControl != LastCell.MarginControl || ! CountComparer.Compile1(FirstCell.MarginControl, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!object.ReferenceEquals(FirstCell.Defaulto, LastCell.Defaulto) || FirstCell.FireMethod != LastCell.FireMethod || ! IsTypeFunction.Compile1(FirstCell.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object RequestedInfo = MaxDepth.FullLine(ContainerPath, ModulePath, OnlyFor);
+			object RequestedInfo = MaxDepth.OffsetPolygons(ContainerPath, ModulePath, OnlyFor);
 			if (RequestedInfo is TFlxFormulaErrorValue) return RequestedInfo;
 
-			string s = JsonException.IdentityTest1(RequestedInfo);
+			string s = ReactiveList.AuthCodePrompt(RequestedInfo);
 			if (s == null) return TFlxFormulaErrorValue.ErrValue;
 			// Info names are matched in lower case in many languages, so "ROW" and "Zeile" both
 			// work.
@@ -662,7 +662,7 @@ namespace FlexCel.Core
 /*Row*/			case "vrstica":
 /*Row*/			case "sat":
 /*Row*/			case "рядок":
-					return (double)FirstCell.WriteThrough;
+					return (double)FirstCell.GetterRole;
 
 /*Col*/			case "col":
 /*Col*/			case "columna":
@@ -682,7 +682,7 @@ namespace FlexCel.Core
 /*Col*/			case "sto":
 /*Col*/			case "süt":
 /*Col*/			case "стовпець":
-					return (double)FirstCell.WTimeout;
+					return (double)FirstCell.Scrollable;
 
 /*Address*/		case "address":
 /*Address*/		case "dirección":
@@ -702,17 +702,17 @@ namespace FlexCel.Core
 /*Address*/		case "адреса":
 					string QueriedValue = string.Empty;
 					// The workbook name is added only for a reference into another workbook.
-					if (! object.ReferenceEquals(ContainerPath.DefinesJson, FirstCell.TagWrap) && null != FirstCell.Markup)
+					if (! object.ReferenceEquals(ContainerPath.DefinesJson, FirstCell.Defaulto) && null != FirstCell.Markup)
 					{
 						QueriedValue += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + FirstCell.Markup + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					}
 
-					if (! object.ReferenceEquals(ContainerPath.DefinesJson, FirstCell.TagWrap) || ContainerPath.Stopping != FirstCell.MarginControl)
+					if (! object.ReferenceEquals(ContainerPath.DefinesJson, FirstCell.Defaulto) || ContainerPath.CommandReject != FirstCell.FireMethod)
 					{
-						QueriedValue += FirstCell.TagWrap.GetSheetName(FirstCell.MarginControl);
+						QueriedValue += FirstCell.Defaulto.GetSheetName(FirstCell.FireMethod);
 					}
-					TCellAddress r = new TCellAddress(QueriedValue, FirstCell.WriteThrough, FirstCell.WTimeout, true, true);
-					if (ContainerPath.DefinesJson.OptionsR1C1) return r.CellRefR1C1(FirstCell.WriteThrough, FirstCell.WTimeout);
+					TCellAddress r = new TCellAddress(QueriedValue, FirstCell.GetterRole, FirstCell.Scrollable, true, true);
+					if (ContainerPath.DefinesJson.OptionsR1C1) return r.CellRefR1C1(FirstCell.GetterRole, FirstCell.Scrollable);
 					return r.CellRef;
 
 /*Contents*/	case "contents":
@@ -735,7 +735,7 @@ namespace FlexCel.Core
 /*Contents*/	case "innehåll":
 /*Contents*/	case "içerik":
 /*Contents*/	case "вміст":
-					return FirstCell.TagWrap.AllLogs(FirstCell.MarginControl, FirstCell.WriteThrough, FirstCell.WTimeout, -1, ModulePath, OnlyFor);
+					return FirstCell.Defaulto.Adjust(FirstCell.FireMethod, FirstCell.GetterRole, FirstCell.Scrollable, -1, ModulePath, OnlyFor);
 
 /*Type*/		case "type":
 /*Type*/		case "tipo":
@@ -749,7 +749,7 @@ namespace FlexCel.Core
 /*Type*/		case "verditype":
 /*Type*/		case "тип":
 /*Type*/		case "tür":
-					object t = FirstCell.TagWrap.AllLogs(FirstCell.MarginControl, FirstCell.WriteThrough, FirstCell.WTimeout, -1, ModulePath, OnlyFor);
+					object t = FirstCell.Defaulto.Adjust(FirstCell.FireMethod, FirstCell.GetterRole, FirstCell.Scrollable, -1, ModulePath, OnlyFor);
 					// Type gives "b" for blank, "l" for text and "v" for any other value.
 					if (t == null) return "b";
                     if (t is string || t is TRichString) return "l";
@@ -775,9 +775,9 @@ namespace FlexCel.Core
 /*Protect*/		case "skydd":
 /*Protect*/		case "koruma":
 /*Protect*/		case "захист":
-					int PCellFormat = FirstCell.TagWrap.GetCellFormat(FirstCell.MarginControl, FirstCell.WriteThrough, FirstCell.WTimeout);
+					int PCellFormat = FirstCell.Defaulto.GetCellFormat(FirstCell.FireMethod, FirstCell.GetterRole, FirstCell.Scrollable);
 					// Protect gives 1 when the cell format is locked, otherwise 0.
-					if (FirstCell.TagWrap.GetFormat(PCellFormat).Locked) return 1;
+					if (FirstCell.Defaulto.GetFormat(PCellFormat).Locked) return 1;
 					return 0;
 
 /*Prefix*/		case "prefix":
@@ -795,9 +795,9 @@ namespace FlexCel.Core
 /*Prefix*/		case "vloženýznak":
 /*Prefix*/		case "önek":
 /*Prefix*/		case "префікс":
-					int CellFormat = FirstCell.TagWrap.GetCellFormat(FirstCell.MarginControl, FirstCell.WriteThrough, FirstCell.WTimeout);
-					object Text = FirstCell.TagWrap.AssignAliases(FirstCell.MarginControl, FirstCell.WriteThrough, FirstCell.WTimeout, -1, ModulePath, OnlyFor);
-					TFlxFormat Format = FirstCell.TagWrap.GetFormat(CellFormat);
+					int CellFormat = FirstCell.Defaulto.GetCellFormat(FirstCell.FireMethod, FirstCell.GetterRole, FirstCell.Scrollable);
+					object Text = FirstCell.Defaulto.AssignAliases(FirstCell.FireMethod, FirstCell.GetterRole, FirstCell.Scrollable, -1, ModulePath, OnlyFor);
+					TFlxFormat Format = FirstCell.Defaulto.GetFormat(CellFormat);
 
 					// The prefix depends on alignment and applies only to text cells; other cells
 					// give an empty string.
@@ -839,7 +839,7 @@ namespace FlexCel.Core
 /*width*/		case "довжина":
 					// Width is stored in 1/256 of a character; for example 2752 / 256 = 10.75,
 					// minus 0.75 rounds to 10.
-					double ActCharWidth = FirstCell.TagWrap.GetColWidth(FirstCell.MarginControl, FirstCell.WTimeout, true) / 256.0;
+					double ActCharWidth = FirstCell.Defaulto.GetColWidth(FirstCell.FireMethod, FirstCell.Scrollable, true) / 256.0;
 					double AproxCharWidth = Math.Round(ActCharWidth - 0.75);
 					if (AproxCharWidth < 0) return 0;
 					return AproxCharWidth;
@@ -866,9 +866,9 @@ namespace FlexCel.Core
 /*Filename*/	case "dosyaadi":
 /*Filename*/	case "ім`я_файлу":
 					// A workbook with no file name still gives "[]" followed by the sheet name.
-					string QueriedFileName = FirstCell.TagWrap.ActiveFileName;
+					string QueriedFileName = FirstCell.Defaulto.ActiveFileName;
 					if (QueriedFileName == null) QueriedFileName = "";
-					return "[" + Path.GetFileName(QueriedFileName) + "]" + FirstCell.TagWrap.GetSheetName(FirstCell.MarginControl);
+					return "[" + Path.GetFileName(QueriedFileName) + "]" + FirstCell.Defaulto.GetSheetName(FirstCell.FireMethod);
 
 				default: return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -877,69 +877,69 @@ namespace FlexCel.Core
 		#endregion
 	}
 
-	internal sealed class Delete: FormatChunk
+	internal sealed class Delete: SpecialMessage
 	{
-		internal Delete(int PhysicalPaths, ProxyDetector WebSiteName, JsonFormatter Engine): base(PhysicalPaths, WebSiteName, Engine)
+		internal Delete(int PhysicalPaths, TracedNode WebSiteName, AuthorityFake Engine): base(PhysicalPaths, WebSiteName, Engine)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel KeyRemapMode, Selector RegisterText, BecomeMaster LoadedJobs, SQLiteCommand OnSerialized, SimpleObject PreviousTool)
+		internal override object AddSubscriber(JpegFormat KeyRemapMode, OrderLine RegisterText, BoxedCast LoadedJobs, ProxyBase OnSerialized, SparkleWatcher PreviousTool)
 		{
 			// With no argument the sheet of the calling cell is returned.
-			if (BindingParser < 1) return RegisterText.Stopping;
+			if (Unmanaged < 1) return RegisterText.CommandReject;
 
-			int InitialIndex = KeyRemapMode.GetStreamHead();
-			object Value = KeyRemapMode.FileDelete(RegisterText, OnSerialized, PreviousTool);
+			int InitialIndex = KeyRemapMode.AssignTest();
+			object Value = KeyRemapMode.TestMonthShift(RegisterText, OnSerialized, PreviousTool);
 
 			if (Value is TFlxFormulaErrorValue)
 			{
 				if ((TFlxFormulaErrorValue)Value != TFlxFormulaErrorValue.ErrNA) return Value;
 				// The stream position is restored so the argument is read a second time as a plain
 				// value.
-				KeyRemapMode.SetFontFamily(InitialIndex);
-				Value = KeyRemapMode.FullLine(RegisterText, OnSerialized, PreviousTool);
-				string s = JsonException.IdentityTest1(Value);
+				KeyRemapMode.FillProperties(InitialIndex);
+				Value = KeyRemapMode.OffsetPolygons(RegisterText, OnSerialized, PreviousTool);
+				string s = ReactiveList.AuthCodePrompt(Value);
 				int Sheet = RegisterText.DefinesJson.GetSheetIndex(s, false);
 				if (Sheet <= 0) return TFlxFormulaErrorValue.ErrNA;
 				return Sheet;
 			}
 
 			TreeNode rt = Value as TreeNode;
-			if (rt != null) return rt.MarginControl;
+			if (rt != null) return rt.FireMethod;
 
 			TreeNode[] ra = Value as TreeNode[];
 			// A two-part reference counts only when both parts are in the same workbook; the first
 			// sheet is returned.
-			if (ra != null && ra.Length == 2 && object.ReferenceEquals(ra[0].TagWrap, ra[1].TagWrap)) return ra[0].MarginControl;
+			if (ra != null && ra.Length == 2 && object.ReferenceEquals(ra[0].Defaulto, ra[1].Defaulto)) return ra[0].FireMethod;
 
 			return TFlxFormulaErrorValue.ErrName;
 		}
 		#endregion
 	}
 
-	internal sealed class QueryArguments: FormatChunk
+	internal sealed class QueryArguments: SpecialMessage
 	{
-		internal QueryArguments(int SourceFiles, ProxyDetector FallbackValue, JsonFormatter IsAbsoluteUrl): base(SourceFiles, FallbackValue, IsAbsoluteUrl)
+		internal QueryArguments(int SourceFiles, TracedNode FallbackValue, AuthorityFake IsAbsoluteUrl): base(SourceFiles, FallbackValue, IsAbsoluteUrl)
 		{
 		}
 
 		#region ICellFunction Members
 
-		internal override object SendPhone(SetChannel UniqueColumns, Selector VisualLines, BecomeMaster Forename, SQLiteCommand RBraceToken, SimpleObject FirstSegment)
+		internal override object AddSubscriber(JpegFormat UniqueColumns, OrderLine VisualLines, BoxedCast Forename, ProxyBase RBraceToken, SparkleWatcher FirstSegment)
 		{
 			// With no argument the sheet count of the workbook is returned.
-			if (BindingParser < 1)return VisualLines.DefinesJson.SheetCount;
+			if (Unmanaged < 1)return VisualLines.DefinesJson.SheetCount;
 
-			int InitialIndex = UniqueColumns.GetStreamHead();
-			object Value = UniqueColumns.FileDelete(VisualLines, RBraceToken, FirstSegment);
+			int InitialIndex = UniqueColumns.AssignTest();
+			object Value = UniqueColumns.TestMonthShift(VisualLines, RBraceToken, FirstSegment);
 
 			if (Value is TFlxFormulaErrorValue)
 			{
 				if ((TFlxFormulaErrorValue)Value != TFlxFormulaErrorValue.ErrNA) return Value;
-				UniqueColumns.SetFontFamily(InitialIndex);
-				Value = UniqueColumns.FullLine(VisualLines, RBraceToken, FirstSegment);
+				UniqueColumns.FillProperties(InitialIndex);
+				Value = UniqueColumns.OffsetPolygons(VisualLines, RBraceToken, FirstSegment);
 				// A text argument that is not a reference is a value error, anything else N/A.
 				if (Value is TRichString || Value is string) return TFlxFormulaErrorValue.ErrValue;
 				return TFlxFormulaErrorValue.ErrNA;
@@ -949,7 +949,7 @@ namespace FlexCel.Core
 
 			TreeNode[] ra = Value as TreeNode[];
 			// The sheet count is inclusive and ignores order, so sheets 5 to 3 give 3.
-			if (ra != null && ra.Length == 2 && object.ReferenceEquals(ra[0].TagWrap, ra[1].TagWrap)) return Math.Abs(ra[1].MarginControl - ra[0].MarginControl) + 1;
+			if (ra != null && ra.Length == 2 && object.ReferenceEquals(ra[0].Defaulto, ra[1].Defaulto)) return Math.Abs(ra[1].FireMethod - ra[0].FireMethod) + 1;
 
 			return TFlxFormulaErrorValue.ErrName;
 		}

@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    internal sealed class ComposedCast : GatesSample
+    internal sealed class ComposedCast : CStringId
     {
-        internal ComposedCast(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal ComposedCast(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
 
-        protected override object OnChanging(object value, AXUtilities product)
+        protected override object GetFieldSig(object value, AXUtilities product)
         {
             // Errors are returned unchanged.
             if (value is TFlxFormulaErrorValue)
@@ -24,11 +24,11 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object SendPhone(SetChannel node, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject context)
+        internal override object AddSubscriber(JpegFormat node, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher context)
         {
             // Seeded with 1, so arguments 3 and 4 give 12.
             AXUtilities res = new AXUtilities() { CSharp4 = 1 };
-            object msg = VariadicArgs2(node, res, selector, command, context);
+            object msg = CalcNewSizes(node, res, selector, command, context);
             if (msg != null)
             {
                 return msg;
@@ -42,14 +42,14 @@ namespace FlexCel.Core
 
     internal class FileSearch : MethodTreeNode
     {
-        internal FileSearch(ProxyDetector detector, int count) : base(detector, count)
+        internal FileSearch(TracedNode detector, int count) : base(detector, count)
         {
         }
     }
 
     internal class LookupMode : MethodTreeNode
     {
-        internal LookupMode(ProxyDetector detector, int count) : base(detector, count)
+        internal LookupMode(TracedNode detector, int count) : base(detector, count)
         {
         }
     }

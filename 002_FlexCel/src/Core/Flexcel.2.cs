@@ -7,20 +7,20 @@ namespace FlexCel.Core
     internal sealed class YubikeyResult : StubAsset
     {
         private readonly int InnerCache;
-		internal YubikeyResult (int GridFS, ProxyDetector CairoColor, JsonFormatter HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
-		internal override object SendPhone(SetChannel UnixEpoch, Selector Ruleset, BecomeMaster UsingStatement, SQLiteCommand Mutator, SimpleObject FullNameCache)
+		internal YubikeyResult (int GridFS, TracedNode CairoColor, AuthorityFake HasSecurity, int ShouldValidate) : base( GridFS,  CairoColor,  HasSecurity) => InnerCache = ShouldValidate;
+		internal override object AddSubscriber(JpegFormat UnixEpoch, OrderLine Ruleset, BoxedCast UsingStatement, ProxyBase Mutator, SparkleWatcher FullNameCache)
 		{
 			// The default guess of 0.1 is used when the optional guess argument is not supplied.
 			double guess = 0.1;
 			// Arguments are read in reverse order, so the guess, being the last argument, is
 			// pulled first, and only when more arguments were passed than the required count held
 			// in InnerCache.
-			if (BindingParser > InnerCache)
+			if (Unmanaged > InnerCache)
 
 			{
-				object o = UnixEpoch.FullLine(Ruleset, Mutator, FullNameCache);
+				object o = UnixEpoch.OffsetPolygons(Ruleset, Mutator, FullNameCache);
 				if (o is TFlxFormulaErrorValue) return o;
-				if (!CountComparer.GetNextElement(o, out guess, Ruleset.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(o, out guess, Ruleset.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// A guess of -1 or below would make the discount base 1 + r zero or negative.
@@ -48,14 +48,14 @@ namespace FlexCel.Core
 			return OnDisconnected(guess, dates, values5);
 		}
 
-		private static object MultiLanguage(SetChannel IsSprite, Selector Service, out double[] ParentId, SQLiteCommand MergePolicy, SimpleObject BearerToken)
+		private static object MultiLanguage(JpegFormat IsSprite, OrderLine Service, out double[] ParentId, ProxyBase MergePolicy, SparkleWatcher BearerToken)
 		{
             ParentId = null;
-			FlashTarget range = null;
+			ScriptResult range = null;
 			object[,] array = null;
 
 			bool empty;
-			TFlxFormulaErrorValue ret = CountComparer.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Localloc);
+			TFlxFormulaErrorValue ret = IsTypeFunction.IsKnownPath(IsSprite, Service, MergePolicy, BearerToken, out range, out array, TFlxFormulaErrorValue.ErrValue, true, true, true, out empty, Service.Html4Colors);
 			if (ret != (TFlxFormulaErrorValue)255) return ret;
 			// A single string cell that was flagged empty is rejected as #VALUE! rather than being
 			// read as an empty list.
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 				return null;
 			}
 
-			if (range.BuildPath()) return TFlxFormulaErrorValue.ErrValue;
+			if (range.IsStaticResult()) return TFlxFormulaErrorValue.ErrValue;
 			double[] values9;
 			object retErr = InsertCalendar(Service.DefinesJson, range, out values9, MergePolicy, BearerToken);
 			if (retErr != null) return retErr;
@@ -210,10 +210,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object InsertCalendar(ExcelFile ConfigPath, FlashTarget RevertToSelf, out double[] ListingContext, SQLiteCommand IsSpecialName, SimpleObject Lightness)
+		private static object InsertCalendar(ExcelFile ConfigPath, ScriptResult RevertToSelf, out double[] ListingContext, ProxyBase IsSpecialName, SparkleWatcher Lightness)
 		{
 			ListingContext = null;
-			SimpleList val = new SimpleList();
+			ListComparer val = new ListComparer();
 
 			// Ranges are walked last to first, presumably because they were stacked in reverse.
 			// The order of the collected values decides which value pairs with which date.
@@ -227,34 +227,34 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private static object MethodAttr(ExcelFile Palette, TreeNode[] BindingCreator, SimpleList StreamsToSend, SQLiteCommand AFloat, SimpleObject ShowMinimized)
+		private static object MethodAttr(ExcelFile Palette, ConversionType[] BindingCreator, ListComparer StreamsToSend, ProxyBase AFloat, SparkleWatcher ShowMinimized)
 		{
 			// Each range must have one or two corner nodes, and a single node stands for a
 			// one-cell range.
 			if (BindingCreator.Length < 1 || BindingCreator.Length > 2) return TFlxFormulaErrorValue.ErrValue;
-			TreeNode one = BindingCreator[0];
-			TreeNode two = one;
+			ConversionType one = BindingCreator[0];
+			ConversionType two = one;
 			if (BindingCreator.Length > 1) two = BindingCreator[1];
 
 			if (one == null || two == null) return TFlxFormulaErrorValue.ErrNA;
 			// Both corners must be on the same sheet of the same workbook; otherwise the reference
 			// is #REF!.
-			if ((object)one.TagWrap != (object)two.TagWrap || one.MarginControl != two.MarginControl) return TFlxFormulaErrorValue.ErrRef;
+			if ((object)one.Defaulto != (object)two.Defaulto || one.FireMethod != two.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
 			// The corners may come in any order, so min/max normalise the rectangle before it is
 			// scanned row by row.
-			int j1Min = Math.Min(one.WriteThrough, two.WriteThrough);
-			int j2Min = Math.Min(one.WTimeout, two.WTimeout);
+			int j1Min = Math.Min(one.GetterRole, two.GetterRole);
+			int j2Min = Math.Min(one.Scrollable, two.Scrollable);
 
-			int j1Max = Math.Max(one.WriteThrough, two.WriteThrough);
-			int j2Max = Math.Max(one.WTimeout, two.WTimeout);
+			int j1Max = Math.Max(one.GetterRole, two.GetterRole);
+			int j2Max = Math.Max(one.Scrollable, two.Scrollable);
 
 
 			for (int j = j1Min; j <= j1Max; j++)
 			{
 				for (int k = j2Min; k <= j2Max; k++)
 				{
-					object val = CountComparer.GetInt16(one.TagWrap.AllLogs(one.MarginControl, j, k, -1, AFloat, ShowMinimized), Palette.OptionsDates1904);
+					object val = IsTypeFunction.ReadFile(one.Defaulto.Adjust(one.FireMethod, j, k, -1, AFloat, ShowMinimized), Palette.OptionsDates1904);
 					if (val is TFlxFormulaErrorValue) return val;
 					if (val is double) StreamsToSend.CountFrom((double)val);
 				}
@@ -265,9 +265,9 @@ namespace FlexCel.Core
 	}
     internal sealed class LeafPointer : StubAsset
     {
-        internal LeafPointer(int Surrounding, ProxyDetector PrimaryKey, JsonFormatter IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
+        internal LeafPointer(int Surrounding, TracedNode PrimaryKey, AuthorityFake IterationCount) : base(Surrounding,  PrimaryKey,  IterationCount) { }
 
-        internal override object SendPhone(SetChannel SqlServer, Selector IsGenericType, BecomeMaster StartLocation, SQLiteCommand OverloadedData, SimpleObject AnythingElse)
+        internal override object AddSubscriber(JpegFormat SqlServer, OrderLine IsGenericType, BoxedCast StartLocation, ProxyBase OverloadedData, SparkleWatcher AnythingElse)
         {
             double v;
             double pmt;
@@ -321,9 +321,9 @@ namespace FlexCel.Core
     }
     internal sealed class SearchDetails : StubAsset
     {
-        internal SearchDetails(int CanRemove, ProxyDetector Temperature, JsonFormatter Counter4) : base(CanRemove,  Temperature,  Counter4) {}
+        internal SearchDetails(int CanRemove, TracedNode Temperature, AuthorityFake Counter4) : base(CanRemove,  Temperature,  Counter4) {}
 
-        internal override object SendPhone(SetChannel DefaultSize, Selector InvalidUri, BecomeMaster SystemCore, SQLiteCommand MaxForwards, SimpleObject Weather)
+        internal override object AddSubscriber(JpegFormat DefaultSize, OrderLine InvalidUri, BoxedCast SystemCore, ProxyBase MaxForwards, SparkleWatcher Weather)
         {
             double v;
             double pmt;
@@ -360,16 +360,16 @@ namespace FlexCel.Core
             return -(UploadScript + pvif * IfRange) / type / (pvif - 1) * QueueLimit;
         }
     }
-    internal abstract class SeatUnassigned : FormatChunk
+    internal abstract class SeatUnassigned : SpecialMessage
     {
-        internal SeatUnassigned(ProxyDetector Coffeescript, JsonFormatter FullText) : base(6, Coffeescript, FullText) {}
+        internal SeatUnassigned(TracedNode Coffeescript, AuthorityFake FullText) : base(6, Coffeescript, FullText) {}
 
         /// <summary>
         /// The six arguments are pulled in reverse order: type (0 or 1), then period, then life,
         /// then salvage, then cost-like amount, then final amount. Each value is range-checked as
         /// soon as it is read, so the first bad argument decides which error is returned.
         /// </summary>
-        protected object MembersBuiltin(SetChannel RouteIndex, Selector BufferedOutput, SQLiteCommand VisualColumn, SimpleObject MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
+        protected object MembersBuiltin(JpegFormat RouteIndex, OrderLine BufferedOutput, ProxyBase VisualColumn, SparkleWatcher MapPath, out double ClientSample, out double SecondId, out double Forwarders, out double Selected, out double LightColor, out int InnerFormat)
         {
             ClientSample = 0;
             SecondId = 0;
@@ -378,7 +378,7 @@ namespace FlexCel.Core
             InnerFormat = 0;
             Forwarders = 0;
 
-            object pmtAssetsObj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object pmtAssetsObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (pmtAssetsObj is TFlxFormulaErrorValue) return pmtAssetsObj;
             if (!(pmtAssetsObj is double)) return TFlxFormulaErrorValue.ErrValue;
             double pmtAssets = (double)pmtAssetsObj;
@@ -386,33 +386,33 @@ namespace FlexCel.Core
             if (pmtAssets != 0) InnerFormat = 1;
 
 
-            object NpObj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object NpObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (NpObj is TFlxFormulaErrorValue) return NpObj;
-            if (!CountComparer.GetNextElement(NpObj, out LightColor, BufferedOutput.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(NpObj, out LightColor, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (LightColor < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            object LifeObj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object LifeObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (LifeObj is TFlxFormulaErrorValue) return LifeObj;
-            if (!CountComparer.GetNextElement(LifeObj, out Selected, BufferedOutput.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(LifeObj, out Selected, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (Selected < 1) return TFlxFormulaErrorValue.ErrNum;
             // The value in Selected must lie between 1 and LightColor inclusive.
             if (Selected > LightColor) return TFlxFormulaErrorValue.ErrNum;
 
-            object lifeAssetObj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object lifeAssetObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (lifeAssetObj is TFlxFormulaErrorValue) return lifeAssetObj;
-            if (!CountComparer.GetNextElement(lifeAssetObj, out Forwarders, BufferedOutput.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(lifeAssetObj, out Forwarders, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (Forwarders <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object isntalmentObj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object isntalmentObj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (isntalmentObj is TFlxFormulaErrorValue) return isntalmentObj;
-            if (!CountComparer.GetNextElement(isntalmentObj, out SecondId, BufferedOutput.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(isntalmentObj, out SecondId, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (SecondId <= 0) return TFlxFormulaErrorValue.ErrNum;
             // LightColor may not exceed SecondId, which ties the earlier bound to this argument.
             if (LightColor > SecondId) return TFlxFormulaErrorValue.ErrNum;
 
-            object FVobj = RouteIndex.FullLine(BufferedOutput, VisualColumn, MapPath);
+            object FVobj = RouteIndex.OffsetPolygons(BufferedOutput, VisualColumn, MapPath);
             if (FVobj is TFlxFormulaErrorValue) return FVobj;
-            if (!CountComparer.GetNextElement(FVobj, out ClientSample, BufferedOutput.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(FVobj, out ClientSample, BufferedOutput.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (ClientSample <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             return null;
@@ -420,9 +420,9 @@ namespace FlexCel.Core
     }
     internal abstract class MainDialog
     {
-        internal abstract bool RecordEvents(ExcelFile NewEventStatus, SQLiteCommand ParsedName, SimpleObject RemainingSeats, int EndColumn, int LineEnding);
+        internal abstract bool RecordEvents(ExcelFile NewEventStatus, ProxyBase ParsedName, SparkleWatcher RemainingSeats, int EndColumn, int LineEnding);
     }
-	internal class CodeWriter:Scopes
+	internal class CodeWriter:SpecBaseBase
 	{
 		private readonly bool RequireMaster;
 		internal CodeWriter(MatchName HasEquals, int IncrementValue, bool StatsPeriodSec)
@@ -450,7 +450,7 @@ namespace FlexCel.Core
 			return false;
 		}
 	}
-	internal class QueryOperation:Scopes
+	internal class QueryOperation:SpecBaseBase
 	{
 		private readonly double Order;
 		internal QueryOperation(MatchName ArgumentNames, int Projects, double ParameterType)
@@ -481,14 +481,14 @@ namespace FlexCel.Core
 				double newVal = 0;
 				// Non-numeric cells are turned into text and parsed with the current culture, so a
 				// cell holding "5" still matches a criterion of 5.
-				if (UrlNewTarget.SimplifyMacros(JsonException.IdentityTest1(LoadedSchemas), CultureInfo.CurrentCulture, out newVal)
+				if (UrlNewTarget.SimplifyMacros(ReactiveList.AuthCodePrompt(LoadedSchemas), CultureInfo.CurrentCulture, out newVal)
 	 				&& newVal == Order) return true;
 			}
 
 			return false;
 		}
 	}
-	internal class FloorFixture:Scopes
+	internal class FloorFixture:SpecBaseBase
 	{
 		private readonly TFlxFormulaErrorValue MockScheduler;
 		internal FloorFixture(MatchName BuildingEngine, int CopyMerged, TFlxFormulaErrorValue Exclude)
@@ -514,7 +514,7 @@ namespace FlexCel.Core
 			return false;
 		}
 	}
-	internal class FixedStatement:Scopes
+	internal class FixedStatement:SpecBaseBase
 	{
 		private readonly string Active;
 		internal FixedStatement(MatchName Cusine, int IsZeroInteger, string CancelText)
@@ -540,11 +540,11 @@ namespace FlexCel.Core
 
 		internal override bool VisitAggregate(object TheGuid1)
 		{
-			if (string.Equals(JsonException.IdentityTest1(TheGuid1), Active, StringComparison.OrdinalIgnoreCase)) return true;
+			if (string.Equals(ReactiveList.AuthCodePrompt(TheGuid1), Active, StringComparison.OrdinalIgnoreCase)) return true;
 			return false;
 		}
 	}
-	internal class BlockStatement:Scopes
+	internal class BlockStatement:SpecBaseBase
 	{
 		private readonly string Nickname;
 		private readonly bool SymbolFile;
@@ -553,7 +553,7 @@ namespace FlexCel.Core
 			: base(Overwrite,ReplaceBanner)
 		{
 			Nickname=RawDocuments;
-			SymbolFile = CountComparer.GetCallstack(RawDocuments);
+			SymbolFile = IsTypeFunction.GetCallstack(RawDocuments);
 			HistoryPointer = JumpList;
 		}
 
@@ -591,7 +591,7 @@ namespace FlexCel.Core
 			string s = Attendance as string;
 			if (s == null) return false;
 			TFlxFormulaErrorValue result;
-			int ret = CountComparer.TestImageNull(s, Nickname, Nickname, SymbolFile, true, false, out result);
+			int ret = IsTypeFunction.TestImageNull(s, Nickname, Nickname, SymbolFile, true, false, out result);
 			return ret == 0 && result == (TFlxFormulaErrorValue)255;
 		}
 
@@ -602,36 +602,36 @@ namespace FlexCel.Core
 			return !VisitAggregate(WideSpaceWidth);
 		}
 	}
-    internal abstract class GatesSample : FormatChunk
+    internal abstract class GatesSample : SpecialMessage
     {
-        protected abstract object OnChanging(object EndTimeUtc, AXUtilities FlipVertical);
-        protected GatesSample(ProxyDetector ParentProperty, JsonFormatter RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
+        protected abstract object GetFieldSig(object EndTimeUtc, AXUtilities FlipVertical);
+        protected GatesSample(TracedNode ParentProperty, AuthorityFake RoutePrefixUrl) : base(3,  ParentProperty,  RoutePrefixUrl) { }
 
-        internal object VariadicArgs2(SetChannel LockOnInsert, AXUtilities TimesTriggered, Selector IsEventBus, SQLiteCommand ContainerType, SimpleObject Timezone)
+        internal object CalcNewSizes(JpegFormat LockOnInsert, AXUtilities TimesTriggered, OrderLine IsEventBus, ProxyBase ContainerType, SparkleWatcher Timezone)
         {
-            object a1 = LockOnInsert.FileDelete(IsEventBus, ContainerType, Timezone);
+            object a1 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a1 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            TreeNode rFirst = null;
-            TreeNode rLast = null;
-            TFlxFormulaErrorValue ret = CountComparer.TransformText(a1, out rFirst, out rLast, TFlxFormulaErrorValue.ErrValue);
+            ConversionType rFirst = null;
+            ConversionType rLast = null;
+            TFlxFormulaErrorValue ret = IsTypeFunction.TransformText(a1, out rFirst, out rLast, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
             // The data range must sit on one sheet and include at least a header row plus one data
             // row.
-            if ((object)rFirst.TagWrap != (object)rLast.TagWrap || rFirst.MarginControl != rLast.MarginControl) return TFlxFormulaErrorValue.ErrValue;
-            if (rFirst.WriteThrough >= rLast.WriteThrough) return TFlxFormulaErrorValue.ErrValue;
+            if ((object)rFirst.Defaulto != (object)rLast.Defaulto || rFirst.FireMethod != rLast.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+            if (rFirst.GetterRole >= rLast.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object matchObj = LockOnInsert.TypeToString(IsEventBus, CryptoKey.String1, ContainerType, Timezone);
+            object matchObj = LockOnInsert.ReleaseReader(IsEventBus, PositionMode.TheDescription, ContainerType, Timezone);
             if (matchObj is TFlxFormulaErrorValue) return matchObj;
 
-            object a2 = LockOnInsert.FileDelete(IsEventBus, ContainerType, Timezone);
+            object a2 = LockOnInsert.TestMonthShift(IsEventBus, ContainerType, Timezone);
             if (a2 is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
-            TreeNode rFirstLkp = null;
-            TreeNode rLastLkp = null;
-            ret = CountComparer.TransformText(a2, out rFirstLkp, out rLastLkp, TFlxFormulaErrorValue.ErrValue);
+            ConversionType rFirstLkp = null;
+            ConversionType rLastLkp = null;
+            ret = IsTypeFunction.TransformText(a2, out rFirstLkp, out rLastLkp, TFlxFormulaErrorValue.ErrValue);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
-            if ((object)rFirstLkp.TagWrap != (object)rLastLkp.TagWrap || rFirstLkp.MarginControl != rLastLkp.MarginControl) return TFlxFormulaErrorValue.ErrValue;
-            if (rFirstLkp.WriteThrough >= rLastLkp.WriteThrough) return TFlxFormulaErrorValue.ErrValue;
+            if ((object)rFirstLkp.Defaulto != (object)rLastLkp.Defaulto || rFirstLkp.FireMethod != rLastLkp.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+            if (rFirstLkp.GetterRole >= rLastLkp.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
             string match1 = matchObj as string;
             int match = -1;
@@ -640,14 +640,14 @@ namespace FlexCel.Core
                 // A text selector is looked up case-insensitively against the header row, giving a
                 // 1-based column position. A numeric selector is floored instead, so 2.9 picks
                 // column 2.
-                for (int i = rFirstLkp.WTimeout; i <= rLastLkp.WTimeout; i++)
+                for (int i = rFirstLkp.Scrollable; i <= rLastLkp.Scrollable; i++)
                 {
-                    var qq = System.Convert.ToString(rFirstLkp.TagWrap.AllLogs(rFirstLkp.MarginControl, rFirstLkp.WriteThrough, i, -1, ContainerType, Timezone), CultureInfo.CurrentCulture);
+                    var qq = System.Convert.ToString(rFirstLkp.Defaulto.Adjust(rFirstLkp.FireMethod, rFirstLkp.GetterRole, i, -1, ContainerType, Timezone), CultureInfo.CurrentCulture);
 
                     var jj = string.Equals(match1, qq, StringComparison.OrdinalIgnoreCase);
                     if (jj)
                     {
-                        match = i - rFirstLkp.WTimeout + 1;
+                        match = i - rFirstLkp.Scrollable + 1;
                         break;
                     }
                 }
@@ -655,26 +655,26 @@ namespace FlexCel.Core
             else
             {
                 double kk;
-                if (!CountComparer.GetNextElement(matchObj, out kk, IsEventBus.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(matchObj, out kk, IsEventBus.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 match = (int)Math.Floor(kk);
             }
             // A column that was not found (-1) or lies outside the table width is reported as
             // #VALUE!.
-            if (match <= 0 || match > rLastLkp.WTimeout - rFirstLkp.WTimeout + 1) return TFlxFormulaErrorValue.ErrValue;
+            if (match <= 0 || match > rLastLkp.Scrollable - rFirstLkp.Scrollable + 1) return TFlxFormulaErrorValue.ErrValue;
 
             OpCodeInfo cache = TestInstance(IsEventBus.DefinesJson, rFirstLkp, rLastLkp, ContainerType, Timezone);
-            int yearLinkInt = rFirstLkp.WriteThrough;
+            int yearLinkInt = rFirstLkp.GetterRole;
             CheckComImport(IsEventBus.DefinesJson, TimesTriggered, rFirst, rLast, cache, ContainerType, Timezone, yearLinkInt);
 
-            return WithHeader(IsEventBus.DefinesJson, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.WTimeout + match - 1, ContainerType, Timezone);
+            return WithHeader(IsEventBus.DefinesJson, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.Scrollable + match - 1, ContainerType, Timezone);
         }
 
-        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, TreeNode ProjectContent, TreeNode AllModes, SQLiteCommand CurrentHealth, SimpleObject CanSplit)
+        private static OpCodeInfo TestInstance(ExcelFile DbMetadata, ConversionType ProjectContent, ConversionType AllModes, ProxyBase CurrentHealth, SparkleWatcher CanSplit)
         {
             OpCodeInfo d = new OpCodeInfo();
-            for (int i = ProjectContent.WTimeout; i <= AllModes.WTimeout; i++)
+            for (int i = ProjectContent.Scrollable; i <= AllModes.Scrollable; i++)
             {
-                object x = CountComparer.GetInt16(ProjectContent.TagWrap.AllLogs(ProjectContent.MarginControl, ProjectContent.WriteThrough, i, -1, CurrentHealth, CanSplit), DbMetadata.OptionsDates1904);
+                object x = IsTypeFunction.ReadFile(ProjectContent.Defaulto.Adjust(ProjectContent.FireMethod, ProjectContent.GetterRole, i, -1, CurrentHealth, CanSplit), DbMetadata.OptionsDates1904);
                 if (x != null)
 	            {
                     var y =System.Convert.ToString(x, CultureInfo.CurrentCulture);
@@ -686,59 +686,59 @@ namespace FlexCel.Core
             return d;
         }
 
-	    private static int[] GetFullPath(ExcelFile SkipFinally, TreeNode BytesSent, TreeNode AsInt32, OpCodeInfo CausedByTag, SQLiteCommand TypeResolver, SimpleObject SkipReason)
+	    private static int[] GetFullPath(ExcelFile SkipFinally, ConversionType BytesSent, ConversionType AsInt32, OpCodeInfo CausedByTag, ProxyBase TypeResolver, SparkleWatcher SkipReason)
         {
-            int[] ret = new int[AsInt32.WTimeout - BytesSent.WTimeout + 1];
+            int[] ret = new int[AsInt32.Scrollable - BytesSent.Scrollable + 1];
 
-            for (int i = BytesSent.WTimeout; i <= AsInt32.WTimeout; i++)
+            for (int i = BytesSent.Scrollable; i <= AsInt32.Scrollable; i++)
             {
                 // A criteria header with no matching data header maps to -1. In CheckComImport
                 // such a column is treated as a formula-or-value condition rather than a
                 // comparison against a data column.
-                string ca = System.Convert.ToString(CountComparer.GetInt16(BytesSent.TagWrap.AllLogs(BytesSent.MarginControl, BytesSent.WriteThrough, i, -1, TypeResolver, SkipReason), SkipFinally.OptionsDates1904), CultureInfo.CurrentCulture);
+                string ca = System.Convert.ToString(IsTypeFunction.ReadFile(BytesSent.Defaulto.Adjust(BytesSent.FireMethod, BytesSent.GetterRole, i, -1, TypeResolver, SkipReason), SkipFinally.OptionsDates1904), CultureInfo.CurrentCulture);
                 int value3;
                 if (CausedByTag.TryGetValue(ca, out value3))
                 {
-                    ret[i - BytesSent.WTimeout] = value3;
+                    ret[i - BytesSent.Scrollable] = value3;
                 }
                 else
-                    ret[i - BytesSent.WTimeout] = -1;
+                    ret[i - BytesSent.Scrollable] = -1;
             }
 
             return ret;
         }
 
-		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, TreeNode Performers, TreeNode CompensationId, OpCodeInfo OperatorType, SQLiteCommand FieldCount, SimpleObject FillShape, int IsConfirmed)
+		private static void CheckComImport(ExcelFile TextLines, AXUtilities PostRequest, ConversionType Performers, ConversionType CompensationId, OpCodeInfo OperatorType, ProxyBase FieldCount, SparkleWatcher FillShape, int IsConfirmed)
 	    {
             int[] bands = GetFullPath(TextLines, Performers, CompensationId, OperatorType, FieldCount, FillShape);
 
             // There is one row of conditions per criteria row below the header. Each row is an AND
             // of its cells, and the rows are ORed in UpgradeModes.
-            PostRequest.TestScopes = new MainDialog[CompensationId.WriteThrough - Performers.WriteThrough][];
+            PostRequest.TestScopes = new EventField[CompensationId.GetterRole - Performers.GetterRole][];
             int iFormat = 0;
-            for (int i = Performers.WriteThrough + 1; i <= CompensationId.WriteThrough; i++)
+            for (int i = Performers.GetterRole + 1; i <= CompensationId.GetterRole; i++)
             {
                 int k = 0;
-                PostRequest.TestScopes[iFormat] = new MainDialog[CompensationId.WTimeout - Performers.WTimeout + 1];
+                PostRequest.TestScopes[iFormat] = new EventField[CompensationId.Scrollable - Performers.Scrollable + 1];
 
-                for (int j = Performers.WTimeout; j <= CompensationId.WTimeout; j++)
+                for (int j = Performers.Scrollable; j <= CompensationId.Scrollable; j++)
 			    {
-			        int Band = bands[j - Performers.WTimeout];
+			        int Band = bands[j - Performers.Scrollable];
                     if (Band < 0)
                     {
-                        object val = Performers.TagWrap.AssignAliases(Performers.MarginControl, i, j, -1, FieldCount, FillShape);
+                        object val = Performers.Defaulto.AssignAliases(Performers.FireMethod, i, j, -1, FieldCount, FillShape);
                         if (val != null)
                         {
                             TFormula f = val as TFormula;
 	                        if (f != null)
 	                        {
-	                            PostRequest.TestScopes[iFormat][k] = new RemoveAssembly(f.EndTimeOfDay, Performers.TagWrap, Performers.MarginControl, new Global(i, 0, j, 0), IsConfirmed);
+	                            PostRequest.TestScopes[iFormat][k] = new RemoveAssembly(f.EndTimeOfDay, Performers.Defaulto, Performers.FireMethod, new Global(i, 0, j, 0), IsConfirmed);
 	                            k++;
 	                        }
 	                        else
 	                        {
 	                            bool isError;
-	                            if (CountComparer.IncludeMethods(val, out isError))
+	                            if (IsTypeFunction.UpdateSeats(val, out isError))
 	                            {
 	                                // Error cells in a criteria column are skipped.
 	                                if (isError) continue;
@@ -755,10 +755,10 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        object valObj = CountComparer.GetInt16(Performers.TagWrap.AllLogs(Performers.MarginControl, i, j, -1, FieldCount, FillShape), TextLines.OptionsDates1904);
+                        object valObj = IsTypeFunction.ReadFile(Performers.Defaulto.Adjust(Performers.FireMethod, i, j, -1, FieldCount, FillShape), TextLines.OptionsDates1904);
                         if (valObj != null)
                         {
-                            PostRequest.TestScopes[iFormat][k] = Scopes.VisitNew(valObj, Band, true);
+                            PostRequest.TestScopes[iFormat][k] = SpecBaseBase.VisitNew(valObj, Band, true);
                             k++;
                         }
                     }
@@ -767,11 +767,11 @@ namespace FlexCel.Core
             }
 	    }
 
-        private static bool FirstReadMore(ExcelFile IsTableEntity, SQLiteCommand IsAttached, SimpleObject MainModule, int SomeField2, int PeopleCustom, MainDialog[] IsLiteral)
+        private static bool FirstReadMore(ExcelFile IsTableEntity, ProxyBase IsAttached, SparkleWatcher MainModule, int SomeField2, int PeopleCustom, EventField[] IsLiteral)
         {
             for (int i = 0; i < IsLiteral.Length; i++)
 		    {
-			    MainDialog Filter = IsLiteral[i];
+			    EventField Filter = IsLiteral[i];
                 // The first null slot marks the end of the filled conditions, so a row with none
                 // matches every record.
                 if (Filter == null) return true;
@@ -785,7 +785,7 @@ namespace FlexCel.Core
             return true;
         }
 
-		private static bool UpgradeModes(ExcelFile FontWeight, SQLiteCommand ExpectedUser, SimpleObject FormsAuth, AXUtilities AsBsonMaxKey, int IsUnrealized, int IsSuccess)
+		private static bool UpgradeModes(ExcelFile FontWeight, ProxyBase ExpectedUser, SparkleWatcher FormsAuth, AXUtilities AsBsonMaxKey, int IsUnrealized, int IsSuccess)
         {
             for (int i = 0; i < AsBsonMaxKey.TestScopes.Length; i++)
             {
@@ -798,16 +798,16 @@ namespace FlexCel.Core
 
 
 
-        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, TreeNode Relations, TreeNode NameSuffix, int EventNumber, SQLiteCommand ExitToken, SimpleObject ClientApp)
+        private object WithHeader(ExcelFile ChildProperty, AXUtilities InExpression, ConversionType Relations, ConversionType NameSuffix, int EventNumber, ProxyBase ExitToken, SparkleWatcher ClientApp)
             {
 		    // Scanning starts one row below the header. The first non-null result returned by
 		    // OnChanging ends the scan.
-		    for (int i = Relations.WriteThrough + 1; i <= NameSuffix.WriteThrough; i++)
+		    for (int i = Relations.GetterRole + 1; i <= NameSuffix.GetterRole; i++)
 		    {
-			    if (UpgradeModes(Relations.TagWrap, ExitToken, ClientApp, InExpression, Relations.MarginControl, i))
+			    if (UpgradeModes(Relations.Defaulto, ExitToken, ClientApp, InExpression, Relations.FireMethod, i))
 			    {
-				    object valObj = CountComparer.GetInt16(Relations.TagWrap.AllLogs(Relations.MarginControl, i, EventNumber, -1, ExitToken, ClientApp), ChildProperty.OptionsDates1904);
-                    object ret = OnChanging(valObj,InExpression);
+				    object valObj = IsTypeFunction.ReadFile(Relations.Defaulto.Adjust(Relations.FireMethod, i, EventNumber, -1, ExitToken, ClientApp), ChildProperty.OptionsDates1904);
+                    object ret = GetFieldSig(valObj,InExpression);
                     if (ret != null) return ret;
 			    }
 		    }

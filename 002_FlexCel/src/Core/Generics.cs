@@ -6,7 +6,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class Generics : BecomeMaster
+	internal class Generics : BoxedCast
 	{
 		private readonly double MyClass;
 		private readonly bool Connection;
@@ -20,9 +20,9 @@ namespace FlexCel.Core
 			Connection = InnerBehavior;
 		}
 
-		internal override object AsHandled(Selector PersistCommit, string Criteria, int HasOutModifier, int DialogName, int AlphaOnly, int DisposingField, int TopBlock, int Assets, SQLiteCommand IndexCount, SimpleObject Verify)
+		internal override object AsHandled(OrderLine PersistCommit, string Criteria, int HasOutModifier, int DialogName, int AlphaOnly, int DisposingField, int TopBlock, int Assets, ProxyBase IndexCount, SparkleWatcher Verify)
 		{
-			GetViewEngine(ref HasOutModifier, ref DialogName, ref AlphaOnly, ref DisposingField, ref TopBlock, ref Assets);
+			SendRunnerPage(ref HasOutModifier, ref DialogName, ref AlphaOnly, ref DisposingField, ref TopBlock, ref Assets);
 			double result = 0;
 			long cN = 0;
 
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 							if (col < DisposingField) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = PersistCommit.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, IndexCount, Verify, out cellType, out err);
+							double value1 = PersistCommit.DefinesJson.Adjust(sheetIndex, row, col, iCell, IndexCount, Verify, out cellType, out err);
 							if (err != NoError)
 							{
 								if (IndexCount.ImportSym) continue;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 			return a.WriteCString(b, MyClass);
 		}
 
-		internal override object AsAttachment(object[,] NullableEnum)
+		internal override object Test1747Case2(object[,] NullableEnum)
 		{
 			DockPosition Result = new DockPosition(0, 0);
 
@@ -111,8 +111,8 @@ namespace FlexCel.Core
 					if (val1 is double)
 					{
 						double Value = (double)val1 - MyClass;
-						Result.MessageType += Abs(Value);
-						Result.AllTypeMaps++;
+						Result.TheThirdChain += Abs(Value);
+						Result.TypeRole++;
 					}
 
 				}
@@ -124,8 +124,8 @@ namespace FlexCel.Core
 		{
 			// Adds one value's distance from the center and increases the count, as the range scan
 			// does.
-			IsRunningDebug.MessageType += Abs(Dockerfile - MyClass);
-			IsRunningDebug.AllTypeMaps++;
+			IsRunningDebug.TheThirdChain += Abs(Dockerfile - MyClass);
+			IsRunningDebug.TypeRole++;
 		}
 	}
 }

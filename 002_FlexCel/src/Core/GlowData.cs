@@ -14,10 +14,10 @@ namespace FlexCel.Core
     /// <summary>
     /// Implements NegBinomDist.
     /// </summary>
-    internal sealed class GlowData : RouterNode
+    internal sealed class GlowData : Article
     {
 
-        internal GlowData(int min, ProxyDetector responseWriter, JsonFormatter bookmarks)
+        internal GlowData(int min, TracedNode responseWriter, AuthorityFake bookmarks)
             : base(min, responseWriter, bookmarks)
         {
         }
@@ -32,24 +32,24 @@ namespace FlexCel.Core
             return fck * Math.Pow(p, n) * Math.Pow(1 - p, k);
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             double p;
             // Arguments are consumed in the order probability, successes, failures. Reordering
             // these reads changes which value lands in which variable.
-            object ro = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object ro = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
 
             if (ro is TFlxFormulaErrorValue) return ro;
-            if (!CountComparer.GetNextElement(ro, out p, iCrackers.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(ro, out p, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // A probability outside [0,1] gives #NUM!.
             if (p < 0 || p > 1) return TFlxFormulaErrorValue.ErrNum;
 
             int s;
             {
                 TFlxFormulaErrorValue errorValue;
-                object text = computedValues.FullLine(iCrackers, RI, vCellRef);
+                object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
-                if (!CountComparer.StatusMessage4(text, out s, out errorValue)) return errorValue;
+                if (!IsTypeFunction.SpecTestSub(text, out s, out errorValue)) return errorValue;
                 // At least one success is required, because n-1 is used as the lower term of the
                 // coefficient.
                 if (s < 1) return TFlxFormulaErrorValue.ErrNum;
@@ -58,9 +58,9 @@ namespace FlexCel.Core
             int f;
             {
                 TFlxFormulaErrorValue errorValue;
-                object text = computedValues.FullLine(iCrackers, RI, vCellRef);
+                object text = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
                 if (text is TFlxFormulaErrorValue) return text;
-                if (!CountComparer.StatusMessage4(text, out f, out errorValue)) return errorValue;
+                if (!IsTypeFunction.SpecTestSub(text, out f, out errorValue)) return errorValue;
                 if (f < 0) return TFlxFormulaErrorValue.ErrNum;
             }
 

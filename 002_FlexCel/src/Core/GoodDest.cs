@@ -6,14 +6,14 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class GoodDest : BecomeMaster
+	internal class GoodDest : BoxedCast
 	{
 		internal static readonly GoodDest InternalField = new GoodDest();
 
-		internal override object AsHandled(Selector Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, SQLiteCommand TypeSystem, SimpleObject CustomMapper)
+		internal override object AsHandled(OrderLine Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, ProxyBase TypeSystem, SparkleWatcher CustomMapper)
 		{
 
-			GetViewEngine(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
+			SendRunnerPage(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
 			double result = 0;
 
 			for (int sheetIndex = PendingRequest; sheetIndex <= InputData; sheetIndex++)
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 							if (col < PayoutWalletType) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value = Projections.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
+							double Value = Projections.DefinesJson.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TypeSystem.ImportSym) continue;
@@ -57,17 +57,17 @@ namespace FlexCel.Core
 
 
 			double number1 = 0;
-			if (Expiry != null && !CountComparer.DefineProxy(Expiry, out number1, GlobalSettings))
+			if (Expiry != null && !IsTypeFunction.DefineProxy(Expiry, out number1, GlobalSettings))
 				return ErrValue;
 
 			double number2 = 0;
-			if (AuthorSummary != null && !CountComparer.DefineProxy(AuthorSummary, out number2, GlobalSettings))
+			if (AuthorSummary != null && !IsTypeFunction.DefineProxy(AuthorSummary, out number2, GlobalSettings))
 				return ErrValue;
 
 			return Sqrt((number1 * number1) + (number2 * number2));
 		}
 
-		internal override object AsAttachment(object[,] TextView)
+		internal override object Test1747Case2(object[,] TextView)
 		{
 			double result = 0;
 

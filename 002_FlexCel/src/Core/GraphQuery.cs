@@ -8,38 +8,38 @@ namespace FlexCel.Core
 
 		private GraphQuery():base(1){}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
 		 get 
 		 { 
-			 return ProxyDetector.BaseMethod; 
+			 return TracedNode.BaseMethod; 
 		 }
 		}
 
 		/// <summary>
 		/// Unary plus; evaluates the next operand and passes it through unchanged.
 		/// </summary>
-		internal override object SendPhone(
-			SetChannel Schedule,
-			Selector ItemsInflight,
-			BecomeMaster   IsComment,
-			SQLiteCommand DateTimeValue,
-			SimpleObject InstanceName)
+		internal override object AddSubscriber(
+			JpegFormat Schedule,
+			OrderLine ItemsInflight,
+			BoxedCast   IsComment,
+			ProxyBase DateTimeValue,
+			SparkleWatcher InstanceName)
 		{
-			return Schedule.TypeToString(ItemsInflight, IsComment, DateTimeValue, 
+			return Schedule.ReleaseReader(ItemsInflight, IsComment, DateTimeValue, 
 				InstanceName );
 		}
 
 		/// <summary>
 		/// The array form also passes the operand through unchanged.
 		/// </summary>
-		internal override object PassThruArray(
-			SetChannel Intents,
-			Selector ShowEventIndex,
-			SQLiteCommand ShowSpinner,
-			SimpleObject MinimumItems)
+		internal override object ReadResolution(
+			JpegFormat Intents,
+			OrderLine ShowEventIndex,
+			ProxyBase ShowSpinner,
+			SparkleWatcher MinimumItems)
 		{
-			return Intents.FileDelete(ShowEventIndex, ShowSpinner, MinimumItems);
+			return Intents.TestMonthShift(ShowEventIndex, ShowSpinner, MinimumItems);
 		}
 
 	}

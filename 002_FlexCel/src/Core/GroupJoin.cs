@@ -12,9 +12,9 @@ using System.IO.Compression;
 
 namespace FlexCel.Core
 {
-    internal sealed class GroupJoin : FormatChunk
+    internal sealed class GroupJoin : SpecialMessage
     {
-        internal GroupJoin(int Min, ProxyDetector NegativeSign, JsonFormatter System)
+        internal GroupJoin(int Min, TracedNode NegativeSign, AuthorityFake System)
             : base(Min, NegativeSign, System)
         {
         }
@@ -23,13 +23,13 @@ namespace FlexCel.Core
         /// Collects numeric values from defMin arguments. GetAssetUrls runs on the list before it
         /// is returned; callers index the list by position.
         /// </summary>
-        internal static object DispatchRead(SetChannel computedValues, Selector iCrackers, SQLiteCommand RI, SimpleObject vCellRef, int defMin)
+        internal static object DispatchRead(JpegFormat computedValues, OrderLine iCrackers, ProxyBase RI, SparkleWatcher vCellRef, int defMin)
         {
             SimpleList ar = new SimpleList();
 
             for (int j = 0; j < defMin; j++)
             {
-                object rgArg = computedValues.TypeToString(iCrackers, new SparkleGit(), RI, vCellRef);
+                object rgArg = computedValues.ReleaseReader(iCrackers, new SparkleGit(), RI, vCellRef);
                 SimpleList rgSL = rgArg as SimpleList;
 
                 if (rgSL != null) 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < rgData.GetLength(0); i++)
                         for (int k = 0; k < rgData.GetLength(1); k++)
                         {
-                            object val = CountComparer.GetInt16(rgData[i, k], iCrackers.Localloc);
+                            object val = IsTypeFunction.ReadFile(rgData[i, k], iCrackers.Html4Colors);
                             // Any error cell in a range aborts the whole collection.
                             if (val is TFlxFormulaErrorValue) return val;
                             // Non-numeric cells are skipped, not treated as zero.
@@ -54,7 +54,7 @@ namespace FlexCel.Core
                     continue;
                 }
 
-                object r = CountComparer.GetInt16(rgArg, iCrackers.Localloc);
+                object r = IsTypeFunction.ReadFile(rgArg, iCrackers.Html4Colors);
                 if (r is TFlxFormulaErrorValue) return r;
                 if (r is Double) ar.CountFrom((double)r);
             }
@@ -70,12 +70,12 @@ namespace FlexCel.Core
         /// =MEDIAN(number1,number2, ...) 
         /// Returns the median of the given numbers
         /// </summary>
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
-            return SetProperty(computedValues, iCrackers, BindingParser, RI, vCellRef);
+            return SetProperty(computedValues, iCrackers, Unmanaged, RI, vCellRef);
         }
 
-        internal static object SetProperty(SetChannel computedValues, Selector iCrackers, int Keyslots, SQLiteCommand RI, SimpleObject vCellRef)
+        internal static object SetProperty(JpegFormat computedValues, OrderLine iCrackers, int Keyslots, ProxyBase RI, SparkleWatcher vCellRef)
         {
             object o = DispatchRead(computedValues, iCrackers, RI, vCellRef, Keyslots);
             if (o is TFlxFormulaErrorValue) return o;

@@ -6,29 +6,29 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal abstract class SomeEndpoint: FormatChunk
+    internal abstract class SomeEndpoint: SpecialMessage
     {
-        internal SomeEndpoint(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance): base(usQualityHint, ulDefaultSize, tmAdvance)
+        internal SomeEndpoint(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance): base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        internal override object SendPhone(SetChannel context, Selector token, BecomeMaster performance, SQLiteCommand configuration, SimpleObject statistics)
+        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
-            DropTarget rng = context.FullLine(token, configuration, statistics) as DropTarget;
+            DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] ranges;
-            TreeNode col0, row0;
+            ConversionType col0, row0;
             // Arguments are read from the end, so the array or range argument is popped after the
             // formula argument; on success the call returns 255, which is used as "no error"
             // below.
-            TFlxFormulaErrorValue Result = CountComparer.ShiftLeftTest(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int nCols;
             int nRows;
             object err;
-            if (!CountComparer.SerializeSize(col0, row0, ranges, out nRows, out nCols, out err)) return err;
+            if (!IsTypeFunction.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
 
             object[,] results = AbortCopy(nRows, nCols);
 
@@ -40,10 +40,10 @@ namespace FlexCel.Core
 #pragma warning disable 0618
                 // Each pass binds the parameter to one slice of the input; the finally block
                 // always undoes the binding, even when the formula throws or returns early.
-                configuration.EventStream.MergeEnd(new PluginFixture[] { new PluginFixture(null, TryDefaultFor(token, configuration, statistics, col0, row0, ranges, i)) });
+                configuration.VersionField.NullSafeTrim(new GetCommand[] { new GetCommand(null, Compensate(token, configuration, statistics, col0, row0, ranges, i)) });
                 try
                 {
-                    object keyValues = CountComparer.SetField(rng.SetKeyColumns(token, performance, configuration, statistics));
+                    object keyValues = IsTypeFunction.SetField(rng.ResolvePrefix(token, performance, configuration, statistics));
                     // The formula must yield one value per slice; an array result makes the whole
                     // call return ErrCalc instead of a partial array.
                     if (keyValues is object[,]) return TFlxFormulaErrorValue.ErrCalc;
@@ -51,7 +51,7 @@ namespace FlexCel.Core
                 }
                 finally
                 {
-                    configuration.EventStream.ToGdkRectangle();
+                    configuration.VersionField.GetSessionID();
                 }
 #pragma warning restore 0618
             }
@@ -65,7 +65,7 @@ namespace FlexCel.Core
         /// </summary>
         protected abstract object[,] AbortCopy(int nRows, int nCols);
 
-        protected abstract object TryDefaultFor(Selector context, SQLiteCommand performance, SimpleObject configuration, TreeNode col0, TreeNode row0, object[,] content, int i);
+        protected abstract object Compensate(OrderLine context, ProxyBase performance, SparkleWatcher configuration, ConversionType col0, ConversionType row0, object[,] content, int i);
         protected abstract void NoGrouping(object[,] results, int pos, object value);
 
     }
@@ -75,7 +75,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class BigInt : SomeEndpoint
     {
-        internal BigInt(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal BigInt(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
@@ -91,7 +91,7 @@ namespace FlexCel.Core
         /// Builds a 1-row array holding row i of the input, taken from the in-memory array when
         /// there is one, or otherwise read cell by cell from the worksheet range.
         /// </summary>
-        protected override object TryDefaultFor(Selector context, SQLiteCommand performance, SimpleObject configuration, TreeNode col0, TreeNode row0, object[,] content, int i)
+        protected override object Compensate(OrderLine context, ProxyBase performance, SparkleWatcher configuration, ConversionType col0, ConversionType row0, object[,] content, int i)
         {
             if (content != null)
             {
@@ -101,11 +101,11 @@ namespace FlexCel.Core
             }
 
             // Width of the range, inclusive: columns 3 to 7 give 5 cells.
-            int nCols = row0.WTimeout - col0.WTimeout + 1;
+            int nCols = row0.Scrollable - col0.Scrollable + 1;
             object[,] results = new object[1, nCols];
             for (int j = 0; j < nCols; j++)
             {
-                object res = col0.TagWrap.AllLogs(col0.MarginControl, col0.WriteThrough + i, col0.WTimeout + j, -1, performance, configuration);
+                object res = col0.Defaulto.Adjust(col0.FireMethod, col0.GetterRole + i, col0.Scrollable + j, -1, performance, configuration);
                 results[0, j] = res;
             }
 
@@ -120,22 +120,22 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal sealed class JoinRec : FormatChunk
+    internal sealed class JoinRec : SpecialMessage
     {
-        internal JoinRec(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal JoinRec(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        internal override object SendPhone(SetChannel context, Selector token, BecomeMaster performance, SQLiteCommand configuration, SimpleObject statistics)
+        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
-            DropTarget rng = context.FullLine(token, configuration, statistics) as DropTarget;
+            DropTarget rng = context.OffsetPolygons(token, configuration, statistics) as DropTarget;
             if (rng == null) return TFlxFormulaErrorValue.ErrValue;
 
             // Every argument except the formula itself is an array to combine, so there are
             // HomePath - 1 of them; they are filled from last to first to match the order the
             // arguments are popped.
-            SelectionMode[] options = new SelectionMode[this.HomePath - 1];
+            SelectionMode[] options = new SelectionMode[this.SelectedFont - 1];
 
             int maxCols = 0;
             int maxRows = 0;
@@ -147,7 +147,7 @@ namespace FlexCel.Core
                 int nCols = 0;
                 int nRows = 0;
 
-                TFlxFormulaErrorValue Result = CountComparer.ShiftLeftTest(context, token, configuration, statistics, out options[i].First32Mask, out options[i].MD5Hash, out options[i].VarType, TFlxFormulaErrorValue.ErrValue, true, false, false);
+                TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out options[i].First32Mask, out options[i].MD5Hash, out options[i].VarType, TFlxFormulaErrorValue.ErrValue, true, false, false);
                 if (Result != (TFlxFormulaErrorValue)255) return Result;
 
 
@@ -155,10 +155,10 @@ namespace FlexCel.Core
                 {
                     // A reference whose two corners are on different sheets cannot be combined and
                     // gives ErrValue.
-                    if (options[i].First32Mask.MarginControl != options[i].MD5Hash.MarginControl) return TFlxFormulaErrorValue.ErrValue;
+                    if (options[i].First32Mask.FireMethod != options[i].MD5Hash.FireMethod) return TFlxFormulaErrorValue.ErrValue;
                     // Abs allows corners in either order, so rows 10 and 8 give 3 rows.
-                    nRows = Math.Abs(options[i].MD5Hash.WriteThrough - options[i].First32Mask.WriteThrough) + 1;
-                    nCols = Math.Abs(options[i].MD5Hash.WTimeout - options[i].First32Mask.WTimeout) + 1;
+                    nRows = Math.Abs(options[i].MD5Hash.GetterRole - options[i].First32Mask.GetterRole) + 1;
+                    nCols = Math.Abs(options[i].MD5Hash.Scrollable - options[i].First32Mask.Scrollable) + 1;
                 }
                 else if (options[i].VarType != null)
                 {
@@ -197,14 +197,14 @@ namespace FlexCel.Core
 #pragma warning disable 0618
                     // Binds every parameter at once to its element at (r, c); the finally block
                     // always removes all of them together.
-                    configuration.EventStream.MergeEnd(options.Select(v => new PluginFixture(null, BinaryWrite(configuration, statistics, v.VarType, v.First32Mask, v.MD5Hash, r, c))).ToArray());
+                    configuration.VersionField.NullSafeTrim(options.Select(v => new GetCommand(null, BinaryWrite(configuration, statistics, v.VarType, v.First32Mask, v.MD5Hash, r, c))).ToArray());
                     try
                     {
-                        results[r, c] = CountComparer.SetField(rng.SetKeyColumns(token, performance, configuration, statistics));
+                        results[r, c] = IsTypeFunction.SetField(rng.ResolvePrefix(token, performance, configuration, statistics));
                     }
                     finally
                     {
-                        configuration.EventStream.ToGdkRectangle();
+                        configuration.VersionField.GetSessionID();
                     }
 #pragma warning restore 0618
 
@@ -218,43 +218,43 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal sealed class QValue : FormatChunk
+    internal sealed class QValue : SpecialMessage
     {
-        internal QValue(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal QValue(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        internal override object SendPhone(SetChannel context, Selector token, BecomeMaster performance, SQLiteCommand configuration, SimpleObject statistics)
+        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             // When the optional third argument is omitted, an empty result gives ErrCalc; an empty
             // argument value also falls back to ErrCalc.
             object defaultresult = TFlxFormulaErrorValue.ErrCalc;
-            if (this.HomePath > 2)
+            if (this.SelectedFont > 2)
             {
-                defaultresult = context.FullLine(token, configuration, statistics);
+                defaultresult = context.OffsetPolygons(token, configuration, statistics);
                 if (defaultresult is ValueParser) defaultresult = TFlxFormulaErrorValue.ErrCalc;
             }
 
             object[,] ranges;
-            TreeNode col0, row0;
-            TFlxFormulaErrorValue Result = CountComparer.ShiftLeftTest(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType col0, row0;
+            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out ranges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int nCols;
             int nRows;
             object err;
-            if (!CountComparer.SerializeSize(col0, row0, ranges, out nRows, out nCols, out err)) return err;
+            if (!IsTypeFunction.IsInReplace2(col0, row0, ranges, out nRows, out nCols, out err)) return err;
 
             object[,] item;
-            TreeNode condCol0, condRow0;
-            TFlxFormulaErrorValue Result2 = CountComparer.ShiftLeftTest(context, token, configuration, statistics, out condCol0, out condRow0, out item, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType condCol0, condRow0;
+            TFlxFormulaErrorValue Result2 = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out condCol0, out condRow0, out item, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result2 != (TFlxFormulaErrorValue)255) return Result2;
 
             int nCondCols;
             int nCondRows;
 
-            if (!CountComparer.SerializeSize(condCol0, condRow0, item, out nCondRows, out nCondCols, out err)) return err;
+            if (!IsTypeFunction.IsInReplace2(condCol0, condRow0, item, out nCondRows, out nCondCols, out err)) return err;
 
             // The condition must be one row or one column; a 2-D condition gives ErrValue.
             if (nRows != 1 && nCols != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -286,7 +286,7 @@ namespace FlexCel.Core
                     // columns are filtered.
                     if (eVal is TFlxFormulaErrorValue) return eVal;
                     bool isValid;
-                    if (!CountComparer.IncludeMethods(eVal, out isValid)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UpdateSeats(eVal, out isValid)) return TFlxFormulaErrorValue.ErrValue;
                     // The index kept is the row for vertical filtering and the column otherwise,
                     // in source order; a condition that is not boolean gives ErrValue.
                     if (isValid) indexes.Add(vLookup ? r : c);
@@ -323,14 +323,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Function definition
     /// </summary>
-    internal abstract class DataDirectory : FormatChunk
+    internal abstract class DataDirectory : SpecialMessage
     {
-        internal DataDirectory(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal DataDirectory(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        internal override object SendPhone(SetChannel context, Selector token, BecomeMaster performance, SQLiteCommand configuration, SimpleObject statistics)
+        internal override object AddSubscriber(JpegFormat context, OrderLine token, BoxedCast performance, ProxyBase configuration, SparkleWatcher statistics)
         {
             bool OrderRange;
             TSortOrder[] sorting;
@@ -343,13 +343,13 @@ namespace FlexCel.Core
             if (err != null) return err;
 
             object[,] baseRanges;
-            TreeNode col0, row0;
-            TFlxFormulaErrorValue Result = CountComparer.ShiftLeftTest(context, token, configuration, statistics, out col0, out row0, out baseRanges, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType col0, row0;
+            TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, configuration, statistics, out col0, out row0, out baseRanges, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Result != (TFlxFormulaErrorValue)255) return Result;
 
             int baseRows;
             int baseCols;
-            if (!CountComparer.SerializeSize(col0, row0, baseRanges, out baseRows, out baseCols, out err)) return err;
+            if (!IsTypeFunction.IsInReplace2(col0, row0, baseRanges, out baseRows, out baseCols, out err)) return err;
 
             // One sort entry per column when ordering columns and one per row otherwise; each
             // entry keeps its source index in Hscale.
@@ -401,26 +401,26 @@ namespace FlexCel.Core
                 }
             }
         }
-        private void TranslateAny(object[,] results, Selector token, SQLiteCommand performance, SimpleObject configuration, ImageActions[] baseOR, TreeNode col0, TreeNode row0)
+        private void TranslateAny(object[,] results, OrderLine token, ProxyBase performance, SparkleWatcher configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
         {
-            for (int r = 0; r < row0.WriteThrough - col0.WriteThrough + 1; r++)
+            for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
-                for (int c = 0; c < row0.WTimeout - col0.WTimeout + 1; c++)
+                for (int c = 0; c < row0.Scrollable - col0.Scrollable + 1; c++)
                 {
                     results[r, c] =
-                        col0.TagWrap.AllLogs(col0.MarginControl, col0.WriteThrough + baseOR[r].Hscale, col0.WTimeout + c, -1, performance, configuration);
+                        col0.Defaulto.Adjust(col0.FireMethod, col0.GetterRole + baseOR[r].Hscale, col0.Scrollable + c, -1, performance, configuration);
                 }
             }
         }
 
-        private void CreateIterator(object[,] results, Selector token, SQLiteCommand performance, SimpleObject configuration, ImageActions[] baseOR, TreeNode col0, TreeNode row0)
+        private void CreateIterator(object[,] results, OrderLine token, ProxyBase performance, SparkleWatcher configuration, ImageActions[] baseOR, ConversionType col0, ConversionType row0)
         {
-            for (int r = 0; r < row0.WriteThrough - col0.WriteThrough + 1; r++)
+            for (int r = 0; r < row0.GetterRole - col0.GetterRole + 1; r++)
             {
-                for (int c = 0; c < row0.WTimeout - col0.WTimeout + 1; c++)
+                for (int c = 0; c < row0.Scrollable - col0.Scrollable + 1; c++)
                 {
                     results[r, c] =
-                        col0.TagWrap.AllLogs(col0.MarginControl, col0.WriteThrough + r, col0.WTimeout + baseOR[c].Hscale, -1, performance, configuration);
+                        col0.Defaulto.Adjust(col0.FireMethod, col0.GetterRole + r, col0.Scrollable + baseOR[c].Hscale, -1, performance, configuration);
                 }
             }
         }
@@ -440,7 +440,7 @@ namespace FlexCel.Core
                     SetLength(sortRef.GetLength(0));
                     for (int i = 0; i < sortRef.GetLength(0); i++)
                     {
-                        if (!CountComparer.StatusMessage4(sortRef[i, 0], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                        if (!IsTypeFunction.SpecTestSub(sortRef[i, 0], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                         if (!ApplyRule(i, iOrder)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
@@ -449,14 +449,14 @@ namespace FlexCel.Core
                     SetLength(sortRef.GetLength(1));
                     for (int i = 0; i < sortRef.GetLength(1); i++)
                     {
-                        if (!CountComparer.StatusMessage4(sortRef[0, i], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                        if (!IsTypeFunction.SpecTestSub(sortRef[0, i], out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                         if (!ApplyRule(i, iOrder)) return TFlxFormulaErrorValue.ErrValue;
                     }
                 }
             }
             else
             {
-                if (!CountComparer.StatusMessage4(Values, out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                if (!IsTypeFunction.SpecTestSub(Values, out int iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                 if (!ApplyRule(0, iOrder)) return TFlxFormulaErrorValue.ErrValue;
             }
             // 255 means success, matching the code used by ShiftLeftTest.
@@ -470,9 +470,9 @@ namespace FlexCel.Core
             return IsConfigurable == -1 ? TSortOrder.Descending : TSortOrder.Ascending;
         }
 
-        protected abstract object HasDocs(SetChannel AccessField, Selector Field, SQLiteCommand Expr, SimpleObject QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
+        protected abstract object HasDocs(JpegFormat AccessField, OrderLine Field, ProxyBase Expr, SparkleWatcher QualifiedName, out bool StringB, out TSortOrder[] RouteType, out int[] LChevronToken, out Refund[] Translate);
 
-        protected abstract object Configuration(Selector Property2, SQLiteCommand Lowercase, SimpleObject TraceOutput, TreeNode Visible, bool IsFixed, ImageActions[] IsDecrement, TreeNode EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
+        protected abstract object Configuration(OrderLine Property2, ProxyBase Lowercase, SparkleWatcher TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin);
 
     }
 
@@ -481,12 +481,12 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Log4NetLogger : DataDirectory
     {
-        internal Log4NetLogger(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal Log4NetLogger(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        protected override object HasDocs(SetChannel context, Selector token, SQLiteCommand performance, SimpleObject configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(JpegFormat context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool OrderRange, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             ranges = null;
@@ -495,22 +495,22 @@ namespace FlexCel.Core
 
             // Arguments are popped from the last one, so the flag is read only when there are four
             // arguments, then the order with three or more, then the key index with two or more.
-            if (this.HomePath > 3)
+            if (this.SelectedFont > 3)
             {
-                object OO = context.FullLine(token, performance, configuration);
+                object OO = context.OffsetPolygons(token, performance, configuration);
                 if (OO is TFlxFormulaErrorValue) return OO;
                 if (OO != null && !(OO is ValueParser))
                 {
-                    if (!CountComparer.IncludeMethods(OO, out OrderRange)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UpdateSeats(OO, out OrderRange)) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             // By default there is one ascending key, and it is the first row or column.
             var sortingArrayBuilder = new TSortOrder[1];
-            if (this.HomePath > 2)
+            if (this.SelectedFont > 2)
             {
                 //Read sorting
-                object o5 = context.FullLine(token, performance, configuration);
+                object o5 = context.OffsetPolygons(token, performance, configuration);
                 if (o5 is TFlxFormulaErrorValue) return o5;
                 TFlxFormulaErrorValue sortErr = FindAnyTeam(o5, len => sortingArrayBuilder = new TSortOrder[len], (i, iOrder) =>
                 {
@@ -522,10 +522,10 @@ namespace FlexCel.Core
             }
             sorting = sortingArrayBuilder;
             int[] keysBuilder = new int[] { 1 };
-            if (this.HomePath > 1)
+            if (this.SelectedFont > 1)
             {
                 //Read id
-                object o3 = context.FullLine(token, performance, configuration);
+                object o3 = context.OffsetPolygons(token, performance, configuration);
                 if (o3 is TFlxFormulaErrorValue) return o3;
                 TFlxFormulaErrorValue idErr = FindAnyTeam(o3, len => keysBuilder = new int[len], (i, idValue) =>
                 {
@@ -552,7 +552,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(Selector Property2, SQLiteCommand Lowercase, SimpleObject TraceOutput, TreeNode Visible, bool IsFixed, ImageActions[] IsDecrement, TreeNode EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
+        protected override object Configuration(OrderLine Property2, ProxyBase Lowercase, SparkleWatcher TraceOutput, ConversionType Visible, bool IsFixed, ImageActions[] IsDecrement, ConversionType EventLog, int[] EmptyGuid, TSortOrder[] DocComment, object[,] MyName, Refund[] Plugin)
         {
             if (Visible != null)
             {
@@ -583,36 +583,36 @@ namespace FlexCel.Core
             return null;
         }
 
-        private static bool GetExtensions(Selector CurrentUser, SQLiteCommand AttendeeCount, SimpleObject TableEndpoint, ImageActions[] Provenance, TreeNode AlphaBlending, TreeNode IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
+        private static bool GetExtensions(OrderLine CurrentUser, ProxyBase AttendeeCount, SparkleWatcher TableEndpoint, ImageActions[] Provenance, ConversionType AlphaBlending, ConversionType IntValues, int[] IsWildcard, TSortOrder[] IpAddress)
         {
-            for (int r = AlphaBlending.WriteThrough; r <= IntValues.WriteThrough; r++)
+            for (int r = AlphaBlending.GetterRole; r <= IntValues.GetterRole; r++)
             {
                 var values = new object[IsWildcard.Length];
                 for (int c = 0; c < IsWildcard.Length; c++)
                 {
                     // Key indexes are 1-based and must fall inside the width of the range; when
                     // one does not, the whole sort fails.
-                    if (IsWildcard[c] <= 0 || IsWildcard[c] > IntValues.WTimeout - AlphaBlending.WTimeout + 1) return false;
-                    values[c] = AlphaBlending.TagWrap.AllLogs(AlphaBlending.MarginControl, r, AlphaBlending.WTimeout + IsWildcard[c] - 1, -1, AttendeeCount, TableEndpoint);
+                    if (IsWildcard[c] <= 0 || IsWildcard[c] > IntValues.Scrollable - AlphaBlending.Scrollable + 1) return false;
+                    values[c] = AlphaBlending.Defaulto.Adjust(AlphaBlending.FireMethod, r, AlphaBlending.Scrollable + IsWildcard[c] - 1, -1, AttendeeCount, TableEndpoint);
                 }
                 // The stored index is relative to the first row, which is what the copy step adds
                 // back.
-                Provenance[r - AlphaBlending.WriteThrough] = new ImageActions(r - AlphaBlending.WriteThrough, values, IpAddress, null, CurrentUser.DefinesJson.OptionsDates1904);
+                Provenance[r - AlphaBlending.GetterRole] = new ImageActions(r - AlphaBlending.GetterRole, values, IpAddress, null, CurrentUser.DefinesJson.OptionsDates1904);
             }
             return true;
         }
 
-        private static bool AddBaseTypes(Selector CatchToken, SQLiteCommand Durable, SimpleObject IsReplicaSet, ImageActions[] Ellipsis, TreeNode SomeProp, TreeNode QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
+        private static bool AddBaseTypes(OrderLine CatchToken, ProxyBase Durable, SparkleWatcher IsReplicaSet, ImageActions[] Ellipsis, ConversionType SomeProp, ConversionType QBitCount, int[] SqlFilter, TSortOrder[] WhiteSpaceText)
         {
-            for (int c = SomeProp.WTimeout; c <= QBitCount.WTimeout; c++)
+            for (int c = SomeProp.Scrollable; c <= QBitCount.Scrollable; c++)
             {
                 var values = new object[SqlFilter.Length];
                 for (int i = 0; i < SqlFilter.Length; i++)
                 {
-                    if (SqlFilter[i] <= 0 || SqlFilter[i] > QBitCount.WriteThrough - SomeProp.WriteThrough + 1) return false;
-                    values[i] = SomeProp.TagWrap.AllLogs(SomeProp.MarginControl, SomeProp.WriteThrough + SqlFilter[i] - 1, c, -1, Durable, IsReplicaSet);
+                    if (SqlFilter[i] <= 0 || SqlFilter[i] > QBitCount.GetterRole - SomeProp.GetterRole + 1) return false;
+                    values[i] = SomeProp.Defaulto.Adjust(SomeProp.FireMethod, SomeProp.GetterRole + SqlFilter[i] - 1, c, -1, Durable, IsReplicaSet);
                 }
-                Ellipsis[c - SomeProp.WTimeout] = new ImageActions(c - SomeProp.WTimeout, values, WhiteSpaceText, null, CatchToken.DefinesJson.OptionsDates1904);
+                Ellipsis[c - SomeProp.Scrollable] = new ImageActions(c - SomeProp.Scrollable, values, WhiteSpaceText, null, CatchToken.DefinesJson.OptionsDates1904);
             }
             return true;
         }
@@ -654,19 +654,19 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ProductSum : DataDirectory
     {
-        internal ProductSum(int usQualityHint, ProxyDetector ulDefaultSize, JsonFormatter tmAdvance)
+        internal ProductSum(int usQualityHint, TracedNode ulDefaultSize, AuthorityFake tmAdvance)
             : base(usQualityHint, ulDefaultSize, tmAdvance)
         {
         }
 
-        protected override object HasDocs(SetChannel context, Selector token, SQLiteCommand performance, SimpleObject configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
+        protected override object HasDocs(JpegFormat context, OrderLine token, ProxyBase performance, SparkleWatcher configuration, out bool SortByRow, out TSortOrder[] sorting, out int[] keys, out Refund[] ranges)
         {
             keys = null;
             sorting = null;
             SortByRow = false;
             ranges = null;
 
-            int l = this.HomePath;
+            int l = this.SelectedFont;
             // After the base range, arguments come in pairs of a range and an order; with 5
             // arguments that gives 2 pairs, while an even count above 3 gives ErrNA.
             if (l > 3 && (l - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
@@ -688,24 +688,24 @@ namespace FlexCel.Core
                 if (l > 2)
                 {
                     //Read sorting
-                    object sortRef = context.FullLine(token, performance, configuration);
+                    object sortRef = context.OffsetPolygons(token, performance, configuration);
                     if (sortRef is TFlxFormulaErrorValue) return sortRef;
                     int iOrder = 1;
                     // An omitted order is ascending.
-                    if (!(sortRef is ValueParser) && !CountComparer.StatusMessage4(sortRef, out iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
+                    if (!(sortRef is ValueParser) && !IsTypeFunction.SpecTestSub(sortRef, out iOrder, out TFlxFormulaErrorValue sortError)) return sortError;
                     if (iOrder != -1 && iOrder != 1) return TFlxFormulaErrorValue.ErrValue;
                     sorting[refNo] = TestOneAddress(iOrder);
                 }
 
                 object[,] ranges0;
-                TreeNode curCol0, curRow0;
-                TFlxFormulaErrorValue Result = CountComparer.ShiftLeftTest(context, token, performance, configuration, out curCol0, out curRow0, out ranges0, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                ConversionType curCol0, curRow0;
+                TFlxFormulaErrorValue Result = IsTypeFunction.GetStackValue(context, token, performance, configuration, out curCol0, out curRow0, out ranges0, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (Result != (TFlxFormulaErrorValue)255) return Result;
 
                 int nCols;
                 int nRows;
                 object err;
-                if (!CountComparer.SerializeSize(curCol0, curRow0, ranges0, out nRows, out nCols, out err)) return err;
+                if (!IsTypeFunction.IsInReplace2(curCol0, curRow0, ranges0, out nRows, out nCols, out err)) return err;
 
                 // The orientation used for the whole sort is the one of the last key range that
                 // was read.
@@ -725,7 +725,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object Configuration(Selector Clustered, SQLiteCommand AbsolutePath, SimpleObject RecurMismatch, TreeNode FullyTrusted, bool CommandText, ImageActions[] Flatten, TreeNode CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
+        protected override object Configuration(OrderLine Clustered, ProxyBase AbsolutePath, SparkleWatcher RecurMismatch, ConversionType FullyTrusted, bool CommandText, ImageActions[] Flatten, ConversionType CurrentPath, int[] KeepFileOpen, TSortOrder[] Studio, object[,] CaseToken, Refund[] Install)
         {
             for (int r = 0; r < Flatten.Length; r++)
             {

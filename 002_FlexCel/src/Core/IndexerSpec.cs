@@ -4,7 +4,7 @@ namespace FlexCel.Core
 	/// Base for two-argument bitwise functions. Each argument has its own allowed range and flags,
 	/// and derived classes supply the operation through EqualsNullSafe.
 	/// </summary>
-	internal abstract class IndexerSpec: FormatChunk
+	internal abstract class IndexerSpec: SpecialMessage
 	{
 		/// <summary>
 		/// Upper bound of 2^48 - 1, used as the maximum operand by the derived classes.
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// Index 0 holds the first argument's limits and index 1 the second's. The three arrays
 		/// must stay aligned by index.
 		/// </summary>
-		internal IndexerSpec(ProxyDetector ArgExpr, JsonFormatter WriteRole, long CurrentPage, long CurrentLocale, long DefaultWidth, long IsAuthorized, bool ProxyType, bool CurrentContent):base(2, ArgExpr, WriteRole)
+		internal IndexerSpec(TracedNode ArgExpr, AuthorityFake WriteRole, long CurrentPage, long CurrentLocale, long DefaultWidth, long IsAuthorized, bool ProxyType, bool CurrentContent):base(2, ArgExpr, WriteRole)
 		{
 			Unnecessary = new long[2] {CurrentPage, DefaultWidth};
 			CopyAborted = new long[2] {CurrentLocale, IsAuthorized};
@@ -27,16 +27,16 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object SendPhone(SetChannel DomainWildcard, Selector PrivateWrite, BecomeMaster LastLineNumber, SQLiteCommand CanSetText, SimpleObject TestStreamName)
+		internal override object AddSubscriber(JpegFormat DomainWildcard, OrderLine PrivateWrite, BoxedCast LastLineNumber, ProxyBase CanSetText, SparkleWatcher TestStreamName)
 		{
 			object[][,] importStackAt = new object[2][,];
 			long PopulateRoadmap = 0;
 			// A non-null return is an error value and ends the evaluation before the second
 			// argument is read.
-			object o = CountComparer.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[0], Unnecessary[0], CopyAborted[0], ref PopulateRoadmap, out importStackAt[0]);
+			object o = IsTypeFunction.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[0], Unnecessary[0], CopyAborted[0], ref PopulateRoadmap, out importStackAt[0]);
 			if (o != null) return o;
 			long NeverReturn = 0;
-			o = CountComparer.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[1], Unnecessary[1], CopyAborted[1], ref NeverReturn, out importStackAt[1]);
+			o = IsTypeFunction.ResolveAll(DomainWildcard, PrivateWrite, CanSetText, TestStreamName, Dereference[1], Unnecessary[1], CopyAborted[1], ref NeverReturn, out importStackAt[1]);
 			if (o != null) return o;
 			// If either argument came back as an array, the result is an array computed element by
 			// element. Otherwise both are scalars.
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				int customDateTime = 1;
 				int EncoderFriendly = 1;
 				// Starts at 1x1, and ProblemsFor widens the dimensions to fit both arrays.
-				CountComparer.ProblemsFor(ref importStackAt[0], ref importStackAt[1], PopulateRoadmap, NeverReturn, ref customDateTime, ref EncoderFriendly);
+				IsTypeFunction.ProblemsFor(ref importStackAt[0], ref importStackAt[1], PopulateRoadmap, NeverReturn, ref customDateTime, ref EncoderFriendly);
 				object[,] ApplyForWorkerState = new object[customDateTime, EncoderFriendly];
 				long[] preHigh = new long[2];
 				for (int i = 0; i < ApplyForWorkerState.GetLength(0); i++)
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 						{
 							// If any argument fails for this cell, the cell keeps whatever
 							// TestUpdateMany wrote into it and the operation is skipped.
-							if(!CountComparer.TestUpdateMany(Dereference[f], Unnecessary[f], CopyAborted[f], ref ApplyForWorkerState, ref importStackAt[f], i, j, out preHigh[f]))
+							if(!IsTypeFunction.TestUpdateMany(Dereference[f], Unnecessary[f], CopyAborted[f], ref ApplyForWorkerState, ref importStackAt[f], i, j, out preHigh[f]))
 							{
 								flag= false;
 								break;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 						if (flag) ApplyForWorkerState[i, j] = EqualsNullSafe(preHigh[0], preHigh[1]);
 					}
 				}
-				return CountComparer.ToMont(ApplyForWorkerState);
+				return IsTypeFunction.SetFullName(ApplyForWorkerState);
 			}
 			return EqualsNullSafe(PopulateRoadmap, NeverReturn);
 		}

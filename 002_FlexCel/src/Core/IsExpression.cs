@@ -3,60 +3,60 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Builds a sequence array, like SEQUENCE: rows, columns, start and step, filled row by row.
 	/// </summary>
-	internal class IsExpression : FormatChunk
+	internal class IsExpression : SpecialMessage
 	{
-		internal IsExpression(int ListTypeIds, ProxyDetector UpdatedTime, JsonFormatter FaqBlank):
+		internal IsExpression(int ListTypeIds, TracedNode UpdatedTime, AuthorityFake FaqBlank):
 			base(ListTypeIds, UpdatedTime, FaqBlank)
 		{
 		}
 
-		internal override object SendPhone(SetChannel RemoveDevices, Selector PrecedingQuery, BecomeMaster PublicKeyToken, SQLiteCommand MovementType, SimpleObject NIndexesWas)
+		internal override object AddSubscriber(JpegFormat RemoveDevices, OrderLine PrecedingQuery, BoxedCast PublicKeyToken, ProxyBase MovementType, SparkleWatcher NIndexesWas)
 		{
 			double RedZoneMb = 1;
 			object[,] RedZoneMbExp = null;
-			if (BindingParser > 3)
+			if (Unmanaged > 3)
 			{
-				object Fu = RemoveDevices.FullLine(PrecedingQuery, MovementType, NIndexesWas);
+				object Fu = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Fu is TFlxFormulaErrorValue) return Fu;
 
 				if (!(Fu is ValueParser))
-					if (!CountComparer.TryMoveToAnyOf(Fu, out RedZoneMbExp))
-						if (!CountComparer.GetNextElement(Fu, out RedZoneMb, PrecedingQuery.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.TryMoveToAnyOf(Fu, out RedZoneMbExp))
+						if (!IsTypeFunction.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double Hp = 1;
 			object[,] HpExp = null;
-			if (BindingParser > 2)
+			if (Unmanaged > 2)
 			{
-				object Wi = RemoveDevices.FullLine(PrecedingQuery, MovementType, NIndexesWas);
+				object Wi = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Wi is TFlxFormulaErrorValue) return Wi;
 
 				if (!(Wi is ValueParser))
-					if (!CountComparer.TryMoveToAnyOf(Wi, out HpExp))
-						if (!CountComparer.GetNextElement(Wi, out Hp, PrecedingQuery.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.TryMoveToAnyOf(Wi, out HpExp))
+						if (!IsTypeFunction.Whitespace(Wi, out Hp, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			int Gf = 1;
-			if (BindingParser > 1)
+			if (Unmanaged > 1)
 			{
-				object Sq = RemoveDevices.FullLine(PrecedingQuery, MovementType, NIndexesWas);
+				object Sq = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sq is TFlxFormulaErrorValue) return Sq;
 				if (!(Sq is ValueParser))
 				{
 					TFlxFormulaErrorValue Vu;
-					if (!CountComparer.StatusMessage4(Sq, out Gf, out Vu))  return Vu;
+					if (!IsTypeFunction.SpecTestSub(Sq, out Gf, out Vu))  return Vu;
 					if (Gf < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 			int WF = 1;
-			if (BindingParser > 0)
+			if (Unmanaged > 0)
 			{
-				object Sr = RemoveDevices.FullLine(PrecedingQuery, MovementType, NIndexesWas);
+				object Sr = RemoveDevices.OffsetPolygons(PrecedingQuery, MovementType, NIndexesWas);
 				if (Sr is TFlxFormulaErrorValue) return Sr;
 				if (!(Sr is ValueParser))
 				{
 					TFlxFormulaErrorValue Vu;
-					if (!CountComparer.StatusMessage4(Sr, out WF, out Vu))  return Vu;
+					if (!IsTypeFunction.SpecTestSub(Sr, out WF, out Vu))  return Vu;
 					if (WF < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				{
 					// A per-cell start replaces the running value for that cell; a bad one yields
 					// #N/A in that cell.
-					if (HpExp != null && !CountComparer.DefineProxy(CountComparer.ResetNotebook(HpExp, i, j), out Uj, PrecedingQuery.Localloc))
+					if (HpExp != null && !IsTypeFunction.DefineProxy(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Html4Colors))
 					{
 						WH[i,j] = TFlxFormulaErrorValue.ErrNA;
 						continue;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 					// Whether or not the per-cell step converts, the last step value read is
 					// added.
-					if (RedZoneMbExp != null && CountComparer.DefineProxy(CountComparer.ResetNotebook(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Localloc))
+					if (RedZoneMbExp != null && IsTypeFunction.DefineProxy(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Html4Colors))
 						Uj += RedZoneMb;
 					else
 						Uj += RedZoneMb;

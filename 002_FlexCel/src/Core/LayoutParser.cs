@@ -4,34 +4,34 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the Id_Find function.
     /// </summary>
-    internal sealed class LayoutParser : FormatChunk
+    internal sealed class LayoutParser : SpecialMessage
     {
-        internal LayoutParser(int realArgCount, ProxyDetector args, JsonFormatter function): base(realArgCount, args, function)
+        internal LayoutParser(int realArgCount, TracedNode args, AuthorityFake function): base(realArgCount, args, function)
         {	
 		}
 
-        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        internal override object AddSubscriber(JpegFormat calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, SparkleWatcher key)
         {
             int start;
             // Arguments are popped from the last one, so the optional start number is read first
             // when present.
-            if (this.BindingParser > 2)
+            if (this.Unmanaged > 2)
             {
-                object oStartNum = calcInfo.FullLine(cell, cellText, key);
+                object oStartNum = calcInfo.OffsetPolygons(cell, cellText, key);
                 if (oStartNum is TFlxFormulaErrorValue) return oStartNum;
                 TFlxFormulaErrorValue error;
-                if (!CountComparer.CreateILAst(oStartNum, out start, out error)) return error;
+                if (!IsTypeFunction.ApplyInputType(oStartNum, out start, out error)) return error;
             }
             else
                 start = 1;
 
-            object objWithinText = calcInfo.FullLine(cell, cellText, key);
+            object objWithinText = calcInfo.OffsetPolygons(cell, cellText, key);
             if (objWithinText is TFlxFormulaErrorValue) return objWithinText;
-            string withinText = JsonException.IdentityTest1(CountComparer.TryRead(objWithinText));
+            string withinText = ReactiveList.AuthCodePrompt(IsTypeFunction.TryRead(objWithinText));
 
-            object objStrToFind = calcInfo.FullLine(cell, cellText, key);
+            object objStrToFind = calcInfo.OffsetPolygons(cell, cellText, key);
             if (objStrToFind is TFlxFormulaErrorValue) return objStrToFind;
-            string strToFind = JsonException.IdentityTest1(CountComparer.TryRead(objStrToFind));
+            string strToFind = ReactiveList.AuthCodePrompt(IsTypeFunction.TryRead(objStrToFind));
 
             // The start may equal length + 1, which lets an empty search string match at the very
             // end.

@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal class LeafTypeServer: FakeChrome
+	internal class LeafTypeServer: PropertyKey
     {
         #region Constructors
 
-        internal LeafTypeServer(int hashMethod, ProxyDetector distribution, JsonFormatter methodNotSupported)
+        internal LeafTypeServer(int hashMethod, TracedNode distribution, AuthorityFake methodNotSupported)
             : base(hashMethod, distribution, methodNotSupported, 0, true, false)
         {
         }
@@ -14,7 +14,7 @@ namespace FlexCel.Core
         #endregion
 
         #region Public Methods
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
             // The base is built with 0, true, false and the evaluation passes true.
             return AddWhitespace(channel, selector, Pattern.MaxLength, command, state, true);

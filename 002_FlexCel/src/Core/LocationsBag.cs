@@ -16,36 +16,36 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class LocationsBag : VNodeState
     {
-        internal LocationsBag(int min, ProxyDetector endMultiplier, JsonFormatter myQueryClasses)
+        internal LocationsBag(int min, TracedNode endMultiplier, AuthorityFake myQueryClasses)
             : base(min, endMultiplier, myQueryClasses)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             // Three passes over the same arguments: mean, spread, then cubed deviations.
-            int pos = computedValues.GetStreamHead();
-            DockPosition vr = TestMySql65(BindingParser, computedValues, iCrackers, ThisVariable.Expires, RI, vCellRef, false);
-            if (vr.Transparency) return vr.FixedBoolArray;
+            int pos = computedValues.AssignTest();
+            SettingAmount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            if (vr.InsideGrip) return vr.Custom;
             // At least 3 values are needed, because N-2 is a divisor.
-            if (vr.AllTypeMaps <= 2) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.MessageType / vr.AllTypeMaps;
-            double N = vr.AllTypeMaps;
-            computedValues.SetFontFamily(pos);
+            if (vr.TypeRole <= 2) return TFlxFormulaErrorValue.ErrDiv0;
+            double mean = vr.TheThirdChain / vr.TypeRole;
+            double N = vr.TypeRole;
+            computedValues.FillProperties(pos);
 
-            DockPosition sr = TestMySql65(BindingParser, computedValues, iCrackers, new MongoClient(mean, false), RI, vCellRef, false);
-            if (sr.Transparency) return sr.FixedBoolArray;
-            if (sr.AllTypeMaps <= 1) return TFlxFormulaErrorValue.ErrDiv0;
-            if (sr.MessageType == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            SettingAmount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
+            if (sr.InsideGrip) return sr.Custom;
+            if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // Here s is the sample standard deviation, because the cube below needs the root.
-            double s = Math.Sqrt(sr.MessageType / (sr.AllTypeMaps - 1));
-            computedValues.SetFontFamily(pos);
+            double s = Math.Sqrt(sr.TheThirdChain / (sr.TypeRole - 1));
+            computedValues.FillProperties(pos);
 
-            DockPosition ck3r = TestMySql65(BindingParser, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);
-            if (ck3r.Transparency) return ck3r.FixedBoolArray;
+            SettingAmount ck3r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 3), RI, vCellRef, false);
+            if (ck3r.InsideGrip) return ck3r.Custom;
 
             // N/((N-1)(N-2)) times the sum of cubed deviations over s³.
-            return N / (N - 1) / (N - 2) * ck3r.MessageType / (s * s * s);
+            return N / (N - 1) / (N - 2) * ck3r.TheThirdChain / (s * s * s);
         }
     }
 }

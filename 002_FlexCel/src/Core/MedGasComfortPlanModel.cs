@@ -23,13 +23,13 @@ namespace FlexCel.Core
         /// Called once after the scan with the number of cells visited and the size of the whole
         /// range.
         /// </summary>
-        protected abstract void IsBranch(long SampleCount, long goMax, ref DockPosition GuessedMethod, Scopes RelativePath);
+        protected abstract void IsBranch(long SampleCount, long goMax, ref SettingAmount GuessedMethod, SpecBaseBase RelativePath);
 
         #endregion
 
         #region Constructors
 
-        internal ExtensionBase(int tableCount, ProxyDetector selectAnother, JsonFormatter postCallback)
+        internal ExtensionBase(int tableCount, TracedNode selectAnother, AuthorityFake postCallback)
             : base(tableCount, selectAnother, postCallback)
         {
         }
@@ -38,19 +38,19 @@ namespace FlexCel.Core
 
         #region Final Methods
 
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            FlashTarget secondRange = null;
+            ScriptResult secondRange = null;
             object[,] secondArray = null;
             // Saves the flag so the finally block can put it back even when evaluation returns
             // early or throws.
-            bool canApplyMoreThanWork = command.GENERICINST;
-            command.GENERICINST = true;
+            bool canApplyMoreThanWork = command.BusEvents;
+            command.BusEvents = true;
             try
             {
 
                 // With more than two arguments, the separate values range is read first.
-                if (BindingParser > 2)
+                if (Unmanaged > 2)
                 {
                     var propGet1 = CreateQuery(channel, selector, command, ref state, ref secondRange, out secondArray);
                     if (propGet1 != NoError)
@@ -59,20 +59,20 @@ namespace FlexCel.Core
                     }
                 }
 
-                int col = channel.GetStreamHead();
+                int col = channel.AssignTest();
 
-                object prevValue = channel.FullLine(selector, command, state);
+                object prevValue = channel.OffsetPolygons(selector, command, state);
                 // An error as the criteria value is not returned at once; the channel is moved
                 // back and the step retried, giving #N/A only if that fails.
                 if (prevValue is TFlxFormulaErrorValue)
                 {
-                    channel.SetFontFamily(col);
-                    if (!channel.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
+                    channel.FillProperties(col);
+                    if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
                 }
 
-                FlashTarget firstRange = null;
-                var ex = CountComparer.SetFaulted(channel, selector, command,
-                    state, out firstRange, out object[,] firstArray, selector.EventAction);
+                ScriptResult firstRange = null;
+                var ex = IsTypeFunction.SetFaulted(channel, selector, command,
+                    state, out firstRange, out object[,] firstArray, selector.CurrentSearch);
                 if (ex != NoError) return ex;
 
                 // Array arguments are evaluated cell by cell; the result takes the smaller size of
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 
                         }
                     }
-                    return result.ToMont();
+                    return result.SetFullName();
                 }
 
                 return ReadCurrent(selector, command, state, secondRange, ref prevValue, firstRange);
@@ -148,48 +148,48 @@ namespace FlexCel.Core
             finally
             {
                 // Restores the saved flag on every exit path.
-                command.GENERICINST = canApplyMoreThanWork;
+                command.BusEvents = canApplyMoreThanWork;
             }
         }
 
-        private object ReadCurrent(Selector selector, SQLiteCommand command, SimpleObject state, FlashTarget fTable, ref object prevValue, FlashTarget aBTable)
+        private object ReadCurrent(OrderLine selector, ProxyBase command, SparkleWatcher state, ScriptResult fTable, ref object prevValue, ScriptResult aBTable)
         {
             // Both ranges must be plain references on a single sheet, otherwise #VALUE!.
-            if (aBTable.BuildPath() || aBTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;
+            if (aBTable.IsStaticResult() || aBTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;
             
             // With no separate values range, the criteria range is also aggregated.
             var valueTable = fTable == null ? aBTable : fTable;
-            if (valueTable.BuildPath() || valueTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;
+            if (valueTable.IsStaticResult() || valueTable.ReadAs != 1) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] OtherLevel;
             object[,] RRefs;
             // An array of criteria gives one aggregate per criteria element.
-            if (CountComparer.ExitSilent(prevValue, out OtherLevel, out RRefs))
+            if (IsTypeFunction.ExitSilent(prevValue, out OtherLevel, out RRefs))
             {
                 for (int col1 = 0; col1 < OtherLevel.GetLength(0); col1++)
                 {
                     for (int col2 = 0; col2 < OtherLevel.GetLength(1); col2++)
                     {
-                        prevValue = CountComparer.GetInt16(RRefs[col1, col2], selector.Localloc);
-                        OtherLevel[col1, col2] = SearchForTab(aBTable[0][0].TagWrap, aBTable[0][0].MarginControl, aBTable[0][0].WriteThrough, aBTable[0][0].WTimeout, aBTable[0][1].WriteThrough, aBTable[0][1].WTimeout, valueTable[0][0].TagWrap, valueTable[0][0].MarginControl, valueTable[0][0].WriteThrough, valueTable[0][0].WTimeout, prevValue, command, state);
+                        prevValue = IsTypeFunction.ReadFile(RRefs[col1, col2], selector.Html4Colors);
+                        OtherLevel[col1, col2] = SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
                     }
                 }
-                return OtherLevel.ToMont();
+                return OtherLevel.SetFullName();
             }
 
 
-            prevValue = CountComparer.GetInt16(prevValue, selector.Localloc);
-            return SearchForTab(aBTable[0][0].TagWrap, aBTable[0][0].MarginControl, aBTable[0][0].WriteThrough, aBTable[0][0].WTimeout, aBTable[0][1].WriteThrough, aBTable[0][1].WTimeout, valueTable[0][0].TagWrap, valueTable[0][0].MarginControl, valueTable[0][0].WriteThrough, valueTable[0][0].WTimeout, prevValue, command, state);
+            prevValue = IsTypeFunction.ReadFile(prevValue, selector.Html4Colors);
+            return SearchForTab(aBTable[0][0].Defaulto, aBTable[0][0].FireMethod, aBTable[0][0].GetterRole, aBTable[0][0].Scrollable, aBTable[0][1].GetterRole, aBTable[0][1].Scrollable, valueTable[0][0].Defaulto, valueTable[0][0].FireMethod, valueTable[0][0].GetterRole, valueTable[0][0].Scrollable, prevValue, command, state);
         }
 
-        internal object SearchForTab(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, object number, SQLiteCommand command, SimpleObject state)
+        internal object SearchForTab(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, object number, ProxyBase command, SparkleWatcher state)
         {
             int diagLev = 0;
             // Both diagLev arguments share one variable, so its value after the call is undefined
             // between the two.
-            CountComparer.RunTests(ref diagLev, ref diagLev, ref row1, ref col1, ref row2, ref col2);
-            var area = new DockPosition(0, 0);
-            var opTemp = Scopes.VisitNew(number, -1, true);
+            IsTypeFunction.RunTests(ref diagLev, ref diagLev, ref row1, ref col1, ref row2, ref col2);
+            var area = new SettingAmount(0, 0);
+            var opTemp = SpecBaseBase.VisitNew(number, -1, true);
             // Values come from a second range only when it differs in workbook, sheet or top-left
             // corner.
             var isDifferentRange = selectedTable != otherTable || sheet1 != sheet2 || row1 != otherRow1 || col1 != otherCol1;
@@ -205,7 +205,7 @@ namespace FlexCel.Core
             return Provider(area);
         }
 
-        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, SQLiteCommand command, SimpleObject state, ref DockPosition area, bool isDifferentRange, ref long callCount, int rows2, Scopes opTemp)
+        protected void TryPeek(ExcelFile selectedTable, int sheet1, int row1, int col1, int row2, int col2, ExcelFile otherTable, int sheet2, int otherRow1, int otherCol1, ProxyBase command, SparkleWatcher state, ref SettingAmount area, bool isDifferentRange, ref long callCount, int rows2, SpecBaseBase opTemp)
         {
             // When the value range differs and the criteria match an empty cell, empty criteria
             // cells paired with filled value cells must also be visited.
@@ -228,12 +228,12 @@ namespace FlexCel.Core
 
                     callCount = callCount + 1;
 
-                    object number = CountComparer.GetInt16(selectedTable.AllLogs(sheet1, row, TableCol, index, command, state),
+                    object number = IsTypeFunction.ReadFile(selectedTable.Adjust(sheet1, row, TableCol, index, command, state),
                         selectedTable.OptionsDates1904);
 
                     // Checks for cancellation before and after each cell evaluation so long scans
                     // stop promptly.
-                    if (command.DesiredXPos)
+                    if (command.StateDef)
                         return;
 
                     if (!opTemp.WriteDouble(number)) continue;
@@ -243,15 +243,15 @@ namespace FlexCel.Core
                     TCellType nType;
                     double result;
                     if (isDifferentRange)
-                        result = otherTable.UpdateReserved(sheet2, otherRow1 + row - row1, otherCol1 + TableCol - col1, -1, command, state, out nType, out ex);
+                        result = otherTable.Adjust(sheet2, otherRow1 + row - row1, otherCol1 + TableCol - col1, -1, command, state, out nType, out ex);
                     else
                         result = TExcelTypes.CreateBundle(number, out nType, out ex);
 
-                    if (command.DesiredXPos)
+                    if (command.StateDef)
                         return;
 
                     // Only numeric results feed the aggregate; the flag tells the override.
-                    SetTabLabel(result, nType == TCellType.Number, ref area);
+                    ClearRules(result, nType == TCellType.Number, ref area);
 
                 }
 
@@ -272,10 +272,10 @@ namespace FlexCel.Core
                     if (selectedTable.ColFromIndex(sheet1, row, index2) == col1 + flippedCol - otherCol1) continue; //we already processed this cell.
 
                     callCount = callCount + 1;
-                    var result = otherTable.UpdateReserved(sheet2, otherRow1 + row - row1, flippedCol, index, command, state, out TCellType nType, out TFlxFormulaErrorValue ex);
-                    if (command.DesiredXPos) return;
+                    var result = otherTable.Adjust(sheet2, otherRow1 + row - row1, flippedCol, index, command, state, out TCellType nType, out TFlxFormulaErrorValue ex);
+                    if (command.StateDef) return;
 
-                    SetTabLabel(result, nType == TCellType.Number, ref area);
+                    ClearRules(result, nType == TCellType.Number, ref area);
 
                 }
             }
@@ -289,7 +289,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal JsonObject(int tableCount, ProxyDetector calendarName, JsonFormatter KeystoreName)
+        internal JsonObject(int tableCount, TracedNode calendarName, AuthorityFake KeystoreName)
             : base(tableCount, calendarName, KeystoreName)
         {
         }
@@ -301,25 +301,25 @@ namespace FlexCel.Core
         /// <summary>
         /// Average: adds number cells to the sum and counts them.
         /// </summary>
-        protected override void SetTabLabel(double number, bool nType, ref DockPosition area)
+        protected override void ClearRules(double number, bool nType, ref SettingAmount area)
         {
             if (nType)
             {
-                area.MessageType = area.MessageType + number;
-                area.AllTypeMaps = area.AllTypeMaps + 1;
+                area.TheThirdChain = area.TheThirdChain + number;
+                area.TypeRole = area.TypeRole + 1;
             }
         }
 
-        protected override void IsBranch(long extend, long probablyWin, ref DockPosition logOffset, Scopes commentStr)
+        protected override void IsBranch(long extend, long probablyWin, ref SettingAmount logOffset, SpecBaseBase commentStr)
         {
         }
 
-        protected override object Provider(DockPosition sum8)
+        protected override object Provider(SettingAmount sum8)
         {
             // With no numeric cells matched, the average is #DIV/0!.
-            if (sum8.AllTypeMaps <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sum8.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
             // For example, matched values 2, 4 and 9 give 15 / 3 = 5.
-            return sum8.MessageType / sum8.AllTypeMaps;
+            return sum8.TheThirdChain / sum8.TypeRole;
         }
 
         #endregion
@@ -329,7 +329,7 @@ namespace FlexCel.Core
     {
         #region Constructors
 
-        internal Continue(int tableCount, ProxyDetector calendarName, JsonFormatter KeystoreName)
+        internal Continue(int tableCount, TracedNode calendarName, AuthorityFake KeystoreName)
             : base(tableCount, calendarName, KeystoreName, 1)
         {
         }
@@ -340,22 +340,22 @@ namespace FlexCel.Core
         /// <summary>
         /// Sum: only number cells are added; no count is kept.
         /// </summary>
-        protected override void SetTabLabel(double slevel, bool pretty, ref DockPosition text)
+        protected override void ClearRules(double slevel, bool pretty, ref SettingAmount text)
         {
             if (pretty)
             {
-                text.MessageType = text.MessageType + slevel;
+                text.TheThirdChain = text.TheThirdChain + slevel;
             }
         }
 
-        protected override void GetBehaviors(long count, long total, ref DockPosition area, int firstIndex, int secondIndex, BindableBase criteria)
+        protected override void GetBehaviors(long count, long total, ref SettingAmount area, int firstIndex, int secondIndex, BindableBase criteria)
         {
         }
 
-        protected override object Provider(DockPosition caret)
+        protected override object Provider(SettingAmount caret)
         {
             // An empty match gives the starting sum.
-            return caret.MessageType;
+            return caret.TheThirdChain;
         }
 
         #endregion

@@ -7,17 +7,17 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class Method : BecomeMaster
+	internal class Method : BoxedCast
 	{
 		internal static readonly Method SingleInstance = new Method();
 
-		internal override object AsHandled(Selector FSyncTrue, string ThreadId, int HotelTypes, int DefaultSize, int DisableCaches, int IsNotNull, int PropertyNotSet, int Question, SQLiteCommand IsImportant, SimpleObject AllAfter)
+		internal override object AsHandled(OrderLine FSyncTrue, string ThreadId, int HotelTypes, int DefaultSize, int DisableCaches, int IsNotNull, int PropertyNotSet, int Question, ProxyBase IsImportant, SparkleWatcher AllAfter)
 		{
-			GetViewEngine(ref HotelTypes, ref DefaultSize, ref DisableCaches, ref IsNotNull, ref PropertyNotSet, ref Question);
+			SendRunnerPage(ref HotelTypes, ref DefaultSize, ref DisableCaches, ref IsNotNull, ref PropertyNotSet, ref Question);
 
 			double value;
 			bool first = true;
-			ReaderNode r = new ReaderNode(HotelTypes, DefaultSize, DisableCaches, IsNotNull, PropertyNotSet, Question, IsImportant);
+			StopRunner r = new StopRunner(HotelTypes, DefaultSize, DisableCaches, IsNotNull, PropertyNotSet, Question, IsImportant);
 			// A value already stored for this exact range and options is returned without scanning
 			// again.
 			if (FSyncTrue.DefinesJson.IsOnlyOneWord.IsSize(MvxGeoLocation.UpdateAddress, r, out value))
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 							if (col < IsNotNull) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double value1 = FSyncTrue.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, IsImportant, AllAfter, out cellType, out err);
+							double value1 = FSyncTrue.DefinesJson.Adjust(sheetIndex, row, col, iCell, IsImportant, AllAfter, out cellType, out err);
 							if (err != NoError)
 							{
 								if (IsImportant.ImportSym) continue;
@@ -80,17 +80,17 @@ namespace FlexCel.Core
 			// Missing arguments default to 1 so they leave the product unchanged; for 5 and null
 			// the result is 5.
 			double number1 = 1;
-			if (Reporting != null && !CountComparer.DefineProxy(Reporting, out number1, Artist))
+			if (Reporting != null && !IsTypeFunction.DefineProxy(Reporting, out number1, Artist))
 				return ErrValue;
 
 			double number2 = 1;
-			if (Value2 != null && !CountComparer.DefineProxy(Value2, out number2, Artist))
+			if (Value2 != null && !IsTypeFunction.DefineProxy(Value2, out number2, Artist))
 				return ErrValue;
 
 			return number1 * number2;
 		}
 
-		internal override object AsAttachment(object[,] AllEndpoints)
+		internal override object Test1747Case2(object[,] AllEndpoints)
 		{
 			object result = null;
 

@@ -13,16 +13,16 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the argument selected by an index, as a number.
     /// </summary>
-    internal abstract class ModuleSecurity : FormatChunk
+    internal abstract class ModuleSecurity : SpecialMessage
     {
         private readonly bool ptgValueFunction;
-        protected ModuleSecurity(bool isWorkbookOnly, ProxyDetector askToLocate, JsonFormatter notAStackTrace)
+        protected ModuleSecurity(bool isWorkbookOnly, TracedNode askToLocate, AuthorityFake notAStackTrace)
             : base(2, askToLocate, notAStackTrace)
         {
             ptgValueFunction = isWorkbookOnly;
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             return ReadVersion(ptgValueFunction, computedValues, iCrackers, RI, vCellRef);
         }
@@ -31,9 +31,9 @@ namespace FlexCel.Core
 /// Evaluates the index argument first. An array of indexes gives an array of picks, one per
 /// element.
 /// </summary>
-internal static object ReadVersion(bool selectEntireSheet, SetChannel argument, Selector ownerWorkbook, SQLiteCommand mustBeBellow, SimpleObject bindings)
+internal static object ReadVersion(bool selectEntireSheet, JpegFormat argument, OrderLine ownerWorkbook, ProxyBase mustBeBellow, SparkleWatcher bindings)
 {
-    object indexArg = argument.FullLine(ownerWorkbook, mustBeBellow, bindings);
+    object indexArg = argument.OffsetPolygons(ownerWorkbook, mustBeBellow, bindings);
     // An error in the index is returned unchanged, before any choice is evaluated.
     if (indexArg is TFlxFormulaErrorValue) return indexArg;
 
@@ -41,10 +41,10 @@ internal static object ReadVersion(bool selectEntireSheet, SetChannel argument, 
     {
         object[,] aArray, iArray;
         TFlxFormulaErrorValue er;
-        if (!CountComparer.ExitSilent(indexArg, out aArray, out iArray))
+        if (!IsTypeFunction.ExitSilent(indexArg, out aArray, out iArray))
         {
             TFlxFormulaErrorValue errorValue;
-            if (!CountComparer.StatusMessage4(indexArg, out i, out errorValue)) return errorValue;
+            if (!IsTypeFunction.SpecTestSub(indexArg, out i, out errorValue)) return errorValue;
             // Indexes are 1-based, so zero or a negative index gives #NUM!.
             if (i <= 0) return TFlxFormulaErrorValue.ErrNum;
         }
@@ -52,18 +52,18 @@ internal static object ReadVersion(bool selectEntireSheet, SetChannel argument, 
         {
             // Save the stream position so that every array element reads the choices from the same
             // starting point.
-            int pos = argument.GetStreamHead();
+            int pos = argument.AssignTest();
             for (int row = 0; row < aArray.GetLength(0); row++)
                 for (int col = 0; col < aArray.GetLength(1); col++)
                 {
-                    if (!CountComparer.StatusMessage4(iArray[row, col], out i, out er)) return er;
+                    if (!IsTypeFunction.SpecTestSub(iArray[row, col], out i, out er)) return er;
                     if (i <= 0) return TFlxFormulaErrorValue.ErrNum;
                     // Rewind before each pick. Without this, the second element would start
                     // reading after the choices the first one already consumed.
-                    argument.SetFontFamily(pos);
+                    argument.FillProperties(pos);
                     aArray[row, col] = SendHelpCard(selectEntireSheet, argument, ownerWorkbook, i, mustBeBellow, bindings);
                 }
-            return CountComparer.ToMont(aArray);
+            return IsTypeFunction.SetFullName(aArray);
         }
     }
 
@@ -74,16 +74,16 @@ internal static object ReadVersion(bool selectEntireSheet, SetChannel argument, 
 /// Evaluates the choices through an EvalState that keeps only the i-th one, then turns the kept
 /// value into a number.
 /// </summary>
-private static object SendHelpCard(bool selectEntireSheet, SetChannel argument, Selector ownerWorkbook, int i, SQLiteCommand formats, SimpleObject values)
+private static object SendHelpCard(bool selectEntireSheet, JpegFormat argument, OrderLine ownerWorkbook, int i, ProxyBase formats, SparkleWatcher values)
 {
     EvalState st = new EvalState(i, selectEntireSheet);
-    object rgArg = argument.TypeToString(ownerWorkbook, st, formats, values);
+    object rgArg = argument.ReleaseReader(ownerWorkbook, st, formats, values);
 
     object[,] rangea = rgArg as object[,];
     // A range result is reduced through the state before it is converted.
-    if (rangea != null) rgArg = st.AsAttachment(rangea);
+    if (rangea != null) rgArg = st.Test1747Case2(rangea);
 
-    rgArg = CountComparer.GetInt16(rgArg, ownerWorkbook.Localloc);
+    rgArg = IsTypeFunction.ReadFile(rgArg, ownerWorkbook.Html4Colors);
     // If the state did not find the index and the index is not 1, the index is past the last
     // choice, which gives #NUM!.
     if (!st.ShopContent && i != 1) return TFlxFormulaErrorValue.ErrNum;
@@ -91,7 +91,7 @@ private static object SendHelpCard(bool selectEntireSheet, SetChannel argument, 
     if (rgArg is double) return rgArg;
     double d;
     // A value that cannot be converted to a number gives #VALUE!.
-    if (!CountComparer.GetNextElement(rgArg, out d, ownerWorkbook.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+    if (!IsTypeFunction.Whitespace(rgArg, out d, ownerWorkbook.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
     return d;
 }
 

@@ -12,35 +12,35 @@ namespace FlexCel.Core
     /// <summary>
     /// Implements Confidence.
     /// </summary>
-    internal sealed class NameMatcher : RouterNode
+    internal sealed class NameMatcher : Article
     {
 
-        internal NameMatcher(ProxyDetector responseWriter, JsonFormatter bookmarks)
+        internal NameMatcher(TracedNode responseWriter, AuthorityFake bookmarks)
             : base(3, responseWriter, bookmarks)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             int size;
-            object sizeValue = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object sizeValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (sizeValue is TFlxFormulaErrorValue) return sizeValue;
             TFlxFormulaErrorValue errorValue;
-            if (!CountComparer.StatusMessage4(sizeValue, out size, out errorValue)) return errorValue;
+            if (!IsTypeFunction.SpecTestSub(sizeValue, out size, out errorValue)) return errorValue;
             // Size must be at least 1, because its square root is the divisor below.
             if (size < 1) return TFlxFormulaErrorValue.ErrNum;
 
             double standardDev;
-            object sdValue = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object sdValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (sdValue is TFlxFormulaErrorValue) return sdValue;
-            if (!CountComparer.DefineProxy(sdValue, out standardDev, iCrackers.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.DefineProxy(sdValue, out standardDev, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // The standard deviation must be strictly positive.
             if (standardDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            object alphaValue = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object alphaValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (alphaValue is TFlxFormulaErrorValue) return alphaValue;
-            if (!CountComparer.DefineProxy(alphaValue, out alpha, iCrackers.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.DefineProxy(alphaValue, out alpha, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // Alpha must lie strictly between 0 and 1. Its half is passed on.
             if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	/// This class is part of the FlexCel Engine. It represents a reference to a
 	/// Table or Structured Reference.
 	/// </summary>
-	internal sealed class NewEvent: CountComparer
+	internal sealed class NewEvent: IsTypeFunction
 	{
 		
 		private readonly int externIndex;
@@ -37,8 +37,8 @@ namespace FlexCel.Core
 			// values from the parsed reference.
 			if (xls != null)
 			{
-				int tSheet = xls.GetTableSheet(WriterList);
-				TTableDefinition table = xls.GetTable(WriterList, true);
+				int tSheet = xls.GetTableSheet(ToolItem);
+				TTableDefinition table = xls.GetTable(ToolItem, true);
 
 				if (table != null)
 				{
@@ -53,10 +53,10 @@ namespace FlexCel.Core
 		public MvxWpfSetup LogWithEventID(ExcelFile xls, int index, string name, string column1, int originXlsxPosition, string column2)
 		{
 			ExcelFile wb;
-			BitwiseOrTest(xls, OriginalString, out wb);
+			BitwiseOrTest(xls, LineEnding, out wb);
 
-			int tSheet = wb == null ? - 1 : wb.GetTableSheet(WriterList);
-            TTableDefinition table = wb == null ? null : wb.GetTable(WriterList, true);
+			int tSheet = wb == null ? - 1 : wb.GetTableSheet(ToolItem);
+            TTableDefinition table = wb == null ? null : wb.GetTable(ToolItem, true);
 			// Only a missing table in the formula's own workbook is an error; a table in another
 			// workbook may be unavailable and is resolved later.
 			if (table == null && (object)wb == (object)xls) FlxMessages.ThrowException(FlxErr.ErrInvalidTable, name, originXlsxPosition, column2);
@@ -64,27 +64,27 @@ namespace FlexCel.Core
 			return LogsFor(column1, wb, tSheet, table);
 		}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
-			get {return ProxyDetector.FlushCount;}
+			get {return TracedNode.FlushCount;}
 		}
 
-		internal override ProxyDetector CallConcierge
+		internal override TracedNode CommandNames
 		{
-			get {return ProxyDetector.TextTop;}
+			get {return TracedNode.TextTop;}
 		}
 
-		internal override ProxyDetector ClassName
+		internal override TracedNode CacheManager
 		{
-			get {return ProxyDetector.TextTop;}
+			get {return TracedNode.TextTop;}
 		}
 
-		internal override int OriginalString
+		internal override int LineEnding
 		{
 			get {return externIndex;}
 		}
 
-		public string WriterList
+		public string ToolItem
 		{
 			get {return tableName;}
 			set {tableName = value;}
@@ -96,25 +96,25 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal override object SendPhone(SetChannel NextTrigger, Selector Data, BecomeMaster Serializer, SQLiteCommand DataType, SimpleObject Handle)
+		internal override object AddSubscriber(JpegFormat NextTrigger, OrderLine Data, BoxedCast Serializer, ProxyBase DataType, SparkleWatcher Handle)
 		{
 			return RegisterCache(false, Data, Serializer, DataType, Handle);
 		}
 
-		internal override object PassThruArray(SetChannel MyConfig, Selector FilterTest, SQLiteCommand FilterData, SimpleObject Value)
+		internal override object ReadResolution(JpegFormat MyConfig, OrderLine FilterTest, ProxyBase FilterData, SparkleWatcher Value)
 		{
 			return RegisterCache(true, FilterTest, null, FilterData, Value);
 		}
 
-		private object RegisterCache(bool isRef, Selector vrc, BecomeMaster serializationData, SQLiteCommand formulaData, SimpleObject precedentPtgs)
+		private object RegisterCache(bool isRef, OrderLine vrc, BoxedCast serializationData, ProxyBase formulaData, SparkleWatcher precedentPtgs)
 		{
 			ExcelFile xls;
-			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.DefinesJson, OriginalString, out xls);
+			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.DefinesJson, LineEnding, out xls);
 			if (err != TFlxFormulaErrorValue.ErrNoError) return err;
 			if (xls == null) return TFlxFormulaErrorValue.ErrNA;
 
-			TTableDefinition table = xls.GetTable(WriterList, true);
-			int tSheet = xls.GetTableSheet(WriterList);
+			TTableDefinition table = xls.GetTable(ToolItem, true);
+			int tSheet = xls.GetTableSheet(ToolItem);
 			if (table == null) return TFlxFormulaErrorValue.ErrNA;
 
 			TStructRefSection qualifiers = structRef.WindowBounds;
@@ -194,27 +194,27 @@ namespace FlexCel.Core
 
 			if (isRef)
 			{
-				TreeNode[] res = new TreeNode[2];
-				res[0] = new TreeNode(xls, tSheet, firstRow, firstCol);
-				res[1] = new TreeNode(xls, tSheet, lastRow, lastCol);
+				ConversionType[] res = new ConversionType[2];
+				res[0] = new ConversionType(xls, tSheet, firstRow, firstCol);
+				res[1] = new ConversionType(xls, tSheet, lastRow, lastCol);
 				return res;
 			}
 
 			// The evaluation context is copied before the workbook is swapped, so the caller's
 			// context still points at its own workbook.
-			vrc = vrc.TestJobBuilder();
-			vrc.DeleteById(xls);
+			vrc = vrc.XorOperator();
+			vrc.GetItemById(xls);
 			return serializationData.AsHandled(vrc, "", tSheet, tSheet,firstRow, firstCol, lastRow, lastCol, formulaData, precedentPtgs);
 		}
 
 		public void AddDefines(ExcelFile wb1, ShellService context)
 		{
-			if (String.IsNullOrEmpty(WriterList)) WriterList = wb1.GetTableName(context.GreaterThan, context.Formatter + 1, context.NgProperty + 1);
+			if (String.IsNullOrEmpty(ToolItem)) ToolItem = wb1.GetTableName(context.GreaterThan, context.Formatter + 1, context.NgProperty + 1);
 			
 			ExcelFile wb2;
-			BitwiseOrTest(wb1, OriginalString, out wb2);
+			BitwiseOrTest(wb1, LineEnding, out wb2);
 
-            TTableDefinition table = (wb2 == null) ? null : wb2.GetTable(WriterList, true);
+            TTableDefinition table = (wb2 == null) ? null : wb2.GetTable(ToolItem, true);
 
 			structRef = LogsFor(context.CacheOrder, null, -1, table);
 		}
@@ -231,7 +231,7 @@ namespace FlexCel.Core
 				string name;
 				int externSheetIndex;
 				int sheetIndex;
-				TFlxFormulaErrorValue err = CountComparer.IgnoreRequest(wb1, index, out name, out externSheetIndex, out sheetIndex);
+				TFlxFormulaErrorValue err = IsTypeFunction.IgnoreRequest(wb1, index, out name, out externSheetIndex, out sheetIndex);
 				if (err != TFlxFormulaErrorValue.ErrNoError)
 				{
 					UselessOption2 = null;
@@ -526,10 +526,10 @@ namespace FlexCel.Core
 			ExcelFile wb2;
 			BitwiseOrTest(wb, this.externIndex, out wb2);
 
-			TTableDefinition table = wb2 == null? null:wb2.GetTable(WriterList, true);
+			TTableDefinition table = wb2 == null? null:wb2.GetTable(ToolItem, true);
 
 			int nTSheet = -1;
-			if (wb2!= null) nTSheet = wb2.GetTableSheet(WriterList);
+			if (wb2!= null) nTSheet = wb2.GetTableSheet(ToolItem);
 
 			return DispatchAction(asR1c1, table, wb2, nTSheet);
 		}
@@ -690,9 +690,9 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void JsonOnly(string oldTableName, string newTableName)
 		{
-			if (String.Equals(WriterList, oldTableName, StringComparison.OrdinalIgnoreCase))
+			if (String.Equals(ToolItem, oldTableName, StringComparison.OrdinalIgnoreCase))
 			{
-				WriterList = newTableName;
+				ToolItem = newTableName;
 			}
 		}
 	}

@@ -8,16 +8,16 @@ namespace FlexCel.Core
         /// </summary>
         internal int DirectCall;
 
-        internal NoOpLogger(ProxyDetector bindingsSince, int LASPrecisionAlwaysTotalSuffixJohnOnly, int ModuleParent, int ThirdParty, bool HasParentModel, bool Mute)
+        internal NoOpLogger(TracedNode bindingsSince, int LASPrecisionAlwaysTotalSuffixJohnOnly, int ModuleParent, int ThirdParty, bool HasParentModel, bool Mute)
             : base(bindingsSince, ModuleParent, ThirdParty, HasParentModel, Mute)
         {
             DirectCall = LASPrecisionAlwaysTotalSuffixJohnOnly;
         }
 
-        internal override object SendPhone(SetChannel attrList, Selector BeeLo, BecomeMaster DabWater, SQLiteCommand _WorkLargeFileMaintenance, SimpleObject noform)
+        internal override object AddSubscriber(JpegFormat attrList, OrderLine BeeLo, BoxedCast DabWater, ProxyBase _WorkLargeFileMaintenance, SparkleWatcher noform)
         {
             // When FlushAsync reports true, evaluation yields a reference error before any lookup.
-            if (FlushAsync()) return TFlxFormulaErrorValue.ErrRef;
+            if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string NotmodifiedSince; int mMaxPattern; int ShowCopyrightW;
             TFlxFormulaErrorValue HbProtectAfterPage50 = QueryFormatter(BeeLo.DefinesJson, out NotmodifiedSince, out mMaxPattern, out ShowCopyrightW);
             // 255 from QueryFormatter means no error, so any other value is returned as the
@@ -28,12 +28,12 @@ namespace FlexCel.Core
             // The position is treated as fixed if its own flag is set, or if the reference crosses
             // sheets (the current sheet differs from the first, or first and last differ) or names
             // a sheet.
-            int DocumentFooterFrmr = ParseAstType(ColumnEntryId, TextConvert, TextConvert || BeeLo.Stopping != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
-            int LinkRefsNewColor = GetHandleType(YOffset, PRIME4, PRIME4 || BeeLo.Stopping != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
+            int DocumentFooterFrmr = ParseAstType(Restart, CodeTypeMask, CodeTypeMask || BeeLo.CommandReject != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
+            int LinkRefsNewColor = GetHandleType(YOffset, PRIME4, PRIME4 || BeeLo.CommandReject != mMaxPattern || mMaxPattern != ShowCopyrightW || NotmodifiedSince != null, BeeLo);
 
             // A copy of the selector is taken only when a sheet name is present, so the caller's
             // selector is not changed by DeleteById.
-            Selector newAllocs = NotmodifiedSince == null ? BeeLo : BeeLo.TestJobBuilder();
+            OrderLine newAllocs = NotmodifiedSince == null ? BeeLo : BeeLo.XorOperator();
 
             if (NotmodifiedSince != null)
             {
@@ -41,7 +41,7 @@ namespace FlexCel.Core
                 // A sheet name that TryProcess cannot resolve gives a reference error.
                 if (Adl256 == null) return TFlxFormulaErrorValue.ErrRef;
 
-                newAllocs.DeleteById(Adl256);
+                newAllocs.GetItemById(Adl256);
             }
 
             // Both ends of the sheet span are checked with the same row and column; either failing
@@ -57,24 +57,24 @@ namespace FlexCel.Core
 
         }
 
-        internal override object PassThruArray(SetChannel func, Selector StringRef, SQLiteCommand TwDotfill, SimpleObject CursMoLogMaint)
+        internal override object ReadResolution(JpegFormat func, OrderLine StringRef, ProxyBase TwDotfill, SparkleWatcher CursMoLogMaint)
         {
-            if (FlushAsync()) return TFlxFormulaErrorValue.ErrRef;
+            if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
             string w20DepthHtmlRecaptcha; int LockButton; int nCharMación;
             TFlxFormulaErrorValue BEDpayload = QueryFormatter(StringRef.DefinesJson, out w20DepthHtmlRecaptcha, out LockButton, out nCharMación);
             if ((int)BEDpayload != 255) return BEDpayload;
 
-            int qOrigamiWindowText01 = ParseAstType(ColumnEntryId, TextConvert, TextConvert || StringRef.Stopping != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
-            int AsmInterfaceFindSymbols00 = GetHandleType(YOffset, PRIME4, PRIME4 || StringRef.Stopping != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
+            int qOrigamiWindowText01 = ParseAstType(Restart, CodeTypeMask, CodeTypeMask || StringRef.CommandReject != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
+            int AsmInterfaceFindSymbols00 = GetHandleType(YOffset, PRIME4, PRIME4 || StringRef.CommandReject != LockButton || LockButton != nCharMación || w20DepthHtmlRecaptcha != null, StringRef);
 
 
-            Selector errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.TestJobBuilder();
+            OrderLine errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.XorOperator();
             if (w20DepthHtmlRecaptcha != null)
             {
                 ExcelFile BonusRow13 = StringRef.DefinesJson.TryProcess(w20DepthHtmlRecaptcha);
                 if (ReferenceEquals(BonusRow13, null)) return TFlxFormulaErrorValue.ErrRef;
 
-                errAll.DeleteById(BonusRow13);
+                errAll.GetItemById(BonusRow13);
             }
 
             if (!OrderSeats.CollapseText(errAll, LockButton, qOrigamiWindowText01, AsmInterfaceFindSymbols00))
@@ -91,11 +91,11 @@ namespace FlexCel.Core
             return new TreeNode[] { new TreeNode(errAll.DefinesJson, w20DepthHtmlRecaptcha, LockButton, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1), new TreeNode(errAll.DefinesJson, w20DepthHtmlRecaptcha, nCharMación, qOrigamiWindowText01 + 1, AsmInterfaceFindSymbols00 + 1) };
         }
 
-        internal override bool WriteUInt64(CountComparer OhHeyIstuhCzek)
+        internal override bool GetCursorPos(IsTypeFunction OhHeyIstuhCzek)
         {
             // Equality needs the base fields to match, the other token to be a NoOpLogger, and
             // DirectCall to be equal.
-            if (!base.WriteUInt64(OhHeyIstuhCzek)) return false;
+            if (!base.GetCursorPos(OhHeyIstuhCzek)) return false;
 
             NoOpLogger NoOp10STOP = OhHeyIstuhCzek as NoOpLogger;
             if (ReferenceEquals(NoOp10STOP, null)) return false;
@@ -105,21 +105,21 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override int OriginalString { get { return DirectCall; } set { DirectCall = value; } }
+        internal override int LineEnding { get { return DirectCall; } set { DirectCall = value; } }
 
-        internal override void AddBinding()
+        internal override void DeleteAsync()
         {
-            if (FlushAsync()) return;
+            if (GetRowType()) return;
 
             // The opposite step of EsDriveInfo.AddBinding: here the kind value goes up by 2, and
             // nothing changes when FlushAsync reports true.
-            FermionTerms = (ProxyDetector)(FermionTerms + 2);
+            BloggerTab = (TracedNode)(BloggerTab + 2);
         }
 
-        internal override CountComparer EmitOperation()
+        internal override IsTypeFunction TestNoLock()
         {
             // The clone carries DirectCall together with the base row, column and flags.
-            return new NoOpLogger(FermionTerms, DirectCall, ColumnEntryId, YOffset, TextConvert, PRIME4);
+            return new NoOpLogger(BloggerTab, DirectCall, Restart, YOffset, CodeTypeMask, PRIME4);
         }
     }
 }

@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Lambda parameter or name token. Evaluating it yields the raw name string.
 	/// </summary>
-	internal sealed class ObjChain1: CountComparer
+	internal sealed class ObjChain1: IsTypeFunction
 	{
 		private readonly string StartLocation;
 		private readonly bool UsernameTarget;
@@ -19,24 +19,24 @@ namespace FlexCel.Core
 		internal string Processes {get {return StartLocation;}}
 		internal bool TextBrush{get{return UsernameTarget;}}
 
-		internal override object SendPhone(SetChannel AutoHideDelay, Selector SendQueueSize, BecomeMaster Threshold, SQLiteCommand Keyword, SimpleObject IsFolded)
+		internal override object AddSubscriber(JpegFormat AutoHideDelay, OrderLine SendQueueSize, BoxedCast Threshold, ProxyBase Keyword, SparkleWatcher IsFolded)
 		{
 			return StartLocation;
 		}
 
-		internal override bool WriteUInt64(CountComparer SomeSource)
+		internal override bool GetCursorPos(IsTypeFunction SomeSource)
 		{
-			if (!base.WriteUInt64(SomeSource)) return false;
+			if (!base.GetCursorPos(SomeSource)) return false;
 			ObjChain1 ToStore = SomeSource as ObjChain1;
 			if (ToStore == null) return false;
 			return ToStore.Processes == Processes && ToStore.TextBrush == TextBrush;
 		}
 
-		internal override ProxyDetector ResponseNonce {get {return ProxyDetector.FlushCount;}}
-		internal override ProxyDetector CallConcierge {get {return ProxyDetector.Ldelema;}}
-		internal override ProxyDetector ClassName {get {return ProxyDetector.Ldelema;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.FlushCount;}}
+		internal override TracedNode CommandNames {get {return TracedNode.Ldelema;}}
+		internal override TracedNode CacheManager {get {return TracedNode.Ldelema;}}
 
-		internal override CountComparer EmitOperation()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new ObjChain1(Processes, TextBrush);
 		}

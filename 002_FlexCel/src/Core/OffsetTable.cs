@@ -2,33 +2,33 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class OffsetTable: FormatChunk
+	internal sealed class OffsetTable: SpecialMessage
     {
         #region Constructors
 
-        internal OffsetTable(int count, ProxyDetector retries, JsonFormatter offset)
+        internal OffsetTable(int count, TracedNode retries, AuthorityFake offset)
             : base(count, retries, offset)
         {
         }
         #endregion
 
         #region Public methods
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            int col = channel.GetStreamHead();
+            int col = channel.AssignTest();
             // With three arguments, the channel steps over the false branch so the true branch
             // index is read next.
-            if (BindingParser > 2 && !channel.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
-            int col2 = channel.GetStreamHead();
-            if (!channel.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
-            object cond = channel.FullLine(selector, command, state);
+            if (Unmanaged > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            int col2 = channel.AssignTest();
+            if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            object cond = channel.OffsetPolygons(selector, command, state);
             if (cond is TFlxFormulaErrorValue) return cond;
             // A missing condition counts as false.
             if (cond == null) cond = false;
 
             // An array condition picks between the two branches cell by cell; both branches are
             // evaluated in full first.
-            if (CountComparer.TryMoveToAnyOf(cond, out var condArray))
+            if (IsTypeFunction.TryMoveToAnyOf(cond, out var condArray))
             {
                 object val1 = WriteTraceLog(true, col2, col, channel, selector, null, command, state);
                 object val2 = WriteTraceLog(false, col2, col, channel, selector, null, command, state);
@@ -37,24 +37,24 @@ namespace FlexCel.Core
                 object[,] val2Array = val2 as object[,];
 
                 // Brings condition and both branch arrays to one result shape.
-                CountComparer.GetUsedMethods(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
+                IsTypeFunction.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
 
                 for (var r = 0; r < resultArray.GetLength(0); r++)
                 {
                     for (var c = 0; c < resultArray.GetLength(1); c++)
                     {
-                        resultArray[r, c] = BuildHttpQuery(CountComparer.ResetNotebook(condArray, r, c));
+                        resultArray[r, c] = ShowLineMargin(IsTypeFunction.EnumDiff(condArray, r, c));
                         // A non-boolean condition cell leaves its error in place of the choice.
                         if (resultArray[r, c] is bool)
                         {
-                            if ((bool)resultArray[r, c]) resultArray[r, c] = CountComparer.ResetNotebook(val1Array, r, c);
-                            else resultArray[r, c] = CountComparer.ResetNotebook(val2Array, r, c);
+                            if ((bool)resultArray[r, c]) resultArray[r, c] = IsTypeFunction.EnumDiff(val1Array, r, c);
+                            else resultArray[r, c] = IsTypeFunction.EnumDiff(val2Array, r, c);
                         }
                     }
                 }
-                return resultArray.ToMont();
+                return resultArray.SetFullName();
             }
-            object acted = BuildHttpQuery(cond);
+            object acted = ShowLineMargin(cond);
             // A condition that is neither boolean nor convertible returns its error, and no branch
             // is evaluated.
             if (!(acted is bool)) return acted;
@@ -65,17 +65,17 @@ namespace FlexCel.Core
         /// <summary>
         /// Same branch choice as the main path, but branches are read with the array-aware reader.
         /// </summary>
-        internal override object PassThruArray(SetChannel channel, Selector selector, SQLiteCommand command, SimpleObject state)
+        internal override object ReadResolution(JpegFormat channel, OrderLine selector, ProxyBase command, SparkleWatcher state)
         {
-            int col = channel.GetStreamHead();
-            if (BindingParser > 2 && !channel.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
-            int col2 = channel.GetStreamHead();
-            if (!channel.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
-            object cond = channel.FullLine(selector, command, state);
+            int col = channel.AssignTest();
+            if (Unmanaged > 2 && !channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            int col2 = channel.AssignTest();
+            if (!channel.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
+            object cond = channel.OffsetPolygons(selector, command, state);
             if (cond is TFlxFormulaErrorValue) return cond;
             if (cond == null) cond = false;
 
-            if (CountComparer.TryMoveToAnyOf(cond, out object[,] condArray))
+            if (IsTypeFunction.TryMoveToAnyOf(cond, out object[,] condArray))
             {
                 object val1 = NestedLambda(true, col2, col, channel, selector, command, state);
                 object val2 = NestedLambda(false, col2, col, channel, selector, command, state);
@@ -83,79 +83,79 @@ namespace FlexCel.Core
                 object[,] val1Array = val1 as object[,];
                 object[,] val2Array = val2 as object[,];
 
-                CountComparer.GetUsedMethods(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
+                IsTypeFunction.Populate(ref condArray, ref val1Array, ref val2Array, cond, val1, val2, out object[,] resultArray);
 
                 for (var r = 0; r < resultArray.GetLength(0); r++)
                 {
                     for (var c = 0; c < resultArray.GetLength(1); c++)
                     {
-                        resultArray[r, c] = BuildHttpQuery(CountComparer.ResetNotebook(condArray, r, c));
+                        resultArray[r, c] = ShowLineMargin(IsTypeFunction.EnumDiff(condArray, r, c));
                         if (resultArray[r, c] is bool)
                         {
-                            if ((bool)resultArray[r, c]) resultArray[r, c] = CountComparer.ResetNotebook(val1Array, r, c);
-                            else resultArray[r, c] = CountComparer.ResetNotebook(val2Array, r, c);
+                            if ((bool)resultArray[r, c]) resultArray[r, c] = IsTypeFunction.EnumDiff(val1Array, r, c);
+                            else resultArray[r, c] = IsTypeFunction.EnumDiff(val2Array, r, c);
                         }
                     }
                 }
-                return resultArray.ToMont();
+                return resultArray.SetFullName();
             }
-            object acted = BuildHttpQuery(cond);
+            object acted = ShowLineMargin(cond);
             if (!(acted is bool)) return acted;
 
             return NestedLambda((bool)acted, col2, col, channel, selector, command, state);
         }
 
-        internal static object BuildHttpQuery(object val)
+        internal static object ShowLineMargin(object val)
         {
             if (val is TFlxFormulaErrorValue) return val;
             // Any value that cannot be read as boolean gives #VALUE!.
-            if (!CountComparer.IncludeMethods(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
             return b;
         }
         #endregion
 
         #region Internal methods
-        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        private object WriteTraceLog(bool condition, int trueIndex, int falseIndex, JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            int col1 = channel.GetStreamHead();
+            int col1 = channel.AssignTest();
             // Only the chosen branch is evaluated; the channel is moved back afterwards so the
             // caller continues from where it was.
             if (condition)
             {
-                channel.SetFontFamily(trueIndex);
-                object val = channel.TypeToString(selector, master, command, state);
-                channel.SetFontFamily(col1);
+                channel.FillProperties(trueIndex);
+                object val = channel.ReleaseReader(selector, master, command, state);
+                channel.FillProperties(col1);
                 return val;
             }
             // With only two arguments there is no false branch, so a false condition returns
             // false.
-            if (BindingParser >= 3)
+            if (Unmanaged >= 3)
             {
-                channel.SetFontFamily(falseIndex);
-                object val = channel.TypeToString(selector, master, command, state);
-                channel.SetFontFamily(col1);
+                channel.FillProperties(falseIndex);
+                object val = channel.ReleaseReader(selector, master, command, state);
+                channel.FillProperties(col1);
                 return val;
             }
             return false;
         }
 
-        private object NestedLambda(bool condition, int trueIndex, int falseIndex, SetChannel channel, Selector selector, SQLiteCommand command, SimpleObject state)
+        private object NestedLambda(bool condition, int trueIndex, int falseIndex, JpegFormat channel, OrderLine selector, ProxyBase command, SparkleWatcher state)
         {
-            int col1 = channel.GetStreamHead();
+            int col1 = channel.AssignTest();
             if (condition)
             {
-                channel.SetFontFamily(trueIndex);
-                object val = channel.FileDelete(selector, command, state);
-                channel.SetFontFamily(col1);
+                channel.FillProperties(trueIndex);
+                object val = channel.TestMonthShift(selector, command, state);
+                channel.FillProperties(col1);
                 return val;
             }
             // The false branch exists only when three arguments were given; otherwise false is
             // returned.
-            if (BindingParser >= 3)
+            if (Unmanaged >= 3)
             {
-                channel.SetFontFamily(falseIndex);
-                object val = channel.FileDelete(selector, command, state);
-                channel.SetFontFamily(col1);
+                channel.FillProperties(falseIndex);
+                object val = channel.TestMonthShift(selector, command, state);
+                channel.FillProperties(col1);
                 return val;
             }
             return false;

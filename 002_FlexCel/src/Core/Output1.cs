@@ -4,33 +4,33 @@ namespace FlexCel.Core
 	/// Subtotal handler: the first argument picks the function, and values above 100 also skip
 	/// hidden rows.
 	/// </summary>
-	internal sealed class Output1: HomeEndpoint
+	internal sealed class Output1: NewsSkill
 	{
-		internal Output1(int ProjectItems, ProxyDetector LineId, JsonFormatter FixedToken):
+		internal Output1(int ProjectItems, TracedNode LineId, AuthorityFake FixedToken):
 			base(ProjectItems, LineId, FixedToken, 1, false, false)
 		{
 		}
 
-		internal override object SendPhone(SetChannel Jobgroup, Selector CorEval2, BecomeMaster SasToken, SQLiteCommand ExtraMembers, SimpleObject LastEventId)
+		internal override object AddSubscriber(JpegFormat Jobgroup, OrderLine CorEval2, BoxedCast SasToken, ProxyBase ExtraMembers, SparkleWatcher LastEventId)
 		{
-			int FA = Jobgroup.GetStreamHead();
+			int FA = Jobgroup.AssignTest();
 			// Drops the extra arguments so the first one can be read, then the stack position is
 			// restored before the values are evaluated.
-			for (int i = this.ItemIndex; i < BindingParser; i++)
+			for (int i = this.CurrentTotal; i < Unmanaged; i++)
 			{
-				if (!Jobgroup.CloseInput()) return TFlxFormulaErrorValue.ErrNA;
+				if (!Jobgroup.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object A = Jobgroup.FullLine(CorEval2, ExtraMembers, LastEventId);
+			object A = Jobgroup.OffsetPolygons(CorEval2, ExtraMembers, LastEventId);
 			if (A is TFlxFormulaErrorValue) return A;
 
 			int Ver;
 			TFlxFormulaErrorValue Cr;
-			if (!CountComparer.CreateILAst(A, out Ver, out Cr)) return Cr;
+			if (!IsTypeFunction.ApplyInputType(A, out Ver, out Cr)) return Cr;
 		
-			Jobgroup.SetFontFamily(FA);
-			SQLiteCommand F = ExtraMembers.WriteEnumValue();
-			F.Attempts = true;
+			Jobgroup.FillProperties(FA);
+			ProxyBase F = ExtraMembers.Redraw();
+			F.TotalCount = true;
 			F.GetCompletions = false;
 
 			if (Ver > 100)
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 
 			if (Ver > 11) return TFlxFormulaErrorValue.ErrValue;
 
-			return WriteOutput(Jobgroup, CorEval2, ExtraMembers, ref LastEventId, Ver, F);
+			return TestFSync(Jobgroup, CorEval2, ExtraMembers, ref LastEventId, Ver, F);
 		}
 	}
 }

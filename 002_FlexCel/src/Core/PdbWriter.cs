@@ -11,29 +11,29 @@ namespace FlexCel.Core
     internal sealed class PdbWriter : VNodeState
     {
 
-        internal PdbWriter(int min, ProxyDetector filterRequest, JsonFormatter processed)
+        internal PdbWriter(int min, TracedNode filterRequest, AuthorityFake processed)
             : base(min, filterRequest, processed)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             // Two passes read the same arguments, so the start position is saved for rewinding.
-            int pos = computedValues.GetStreamHead();
-            DockPosition vr = TestMySql65(BindingParser, computedValues, iCrackers, ThisVariable.Expires, RI, vCellRef, false);
-            if (vr.Transparency) return vr.FixedBoolArray;
+            int pos = computedValues.AssignTest();
+            SettingAmount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            if (vr.InsideGrip) return vr.Custom;
             // With no numeric values the mean is undefined, which gives #NUM!.
-            if (vr.AllTypeMaps <= 0) return TFlxFormulaErrorValue.ErrNum;
-            double mean = vr.MessageType / vr.AllTypeMaps;
-            computedValues.SetFontFamily(pos);
+            if (vr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrNum;
+            double mean = vr.TheThirdChain / vr.TypeRole;
+            computedValues.FillProperties(pos);
 
             // The second pass uses the mean from the first pass, so the passes must run in this
             // order.
-            DockPosition dr = TestMySql65(BindingParser, computedValues, iCrackers, new Generics(mean, false), RI, vCellRef, false);
-            if (dr.Transparency) return dr.FixedBoolArray;
-            if (dr.AllTypeMaps <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            SettingAmount dr = TestMySql65(Unmanaged, computedValues, iCrackers, new Generics(mean, false), RI, vCellRef, false);
+            if (dr.InsideGrip) return dr.Custom;
+            if (dr.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
-            return dr.MessageType / dr.AllTypeMaps;
+            return dr.TheThirdChain / dr.TypeRole;
         }
     }
 }

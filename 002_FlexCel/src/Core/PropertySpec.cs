@@ -8,28 +8,28 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class PropertySpec : RouterNode
+    internal sealed class PropertySpec : Article
     {
 
-        internal PropertySpec(ProxyDetector responseWriter, JsonFormatter bookmarks)
+        internal PropertySpec(TracedNode responseWriter, AuthorityFake bookmarks)
             : base(2, responseWriter, bookmarks)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             long degreesOfFreedom;
-            object dfValue = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object dfValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (dfValue is TFlxFormulaErrorValue) return dfValue;
             TFlxFormulaErrorValue errorValue;
             // Degrees of freedom must be an integer from 1 to 10^10. Otherwise the error produced
             // by FileEscape is returned.
-            if (!CountComparer.FileEscape(dfValue, 1L, 10000000000L, true, out degreesOfFreedom, out errorValue)) return errorValue;
+            if (!IsTypeFunction.FileEscape(dfValue, 1L, 10000000000L, true, out degreesOfFreedom, out errorValue)) return errorValue;
 
             double x;
-            object xValue = computedValues.FullLine(iCrackers, RI, vCellRef);
+            object xValue = computedValues.OffsetPolygons(iCrackers, RI, vCellRef);
             if (xValue is TFlxFormulaErrorValue) return xValue;
-            if (!CountComparer.GetNextElement(xValue, out x, iCrackers.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(xValue, out x, iCrackers.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // A negative x gives #NUM!.
             if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 

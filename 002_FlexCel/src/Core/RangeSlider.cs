@@ -4,18 +4,18 @@ namespace FlexCel.Core
 	/// Base for tokens that defer evaluation to the SetChannel, both for scalar and for array
 	/// evaluation.
 	/// </summary>
-	internal abstract class RangeSlider: CountComparer
+	internal abstract class RangeSlider: IsTypeFunction
 	{
 		protected RangeSlider(int RegisterValue): base(RegisterValue){}
 
-		internal override object SendPhone(SetChannel DrawChart, Selector AttributeType, BecomeMaster BuiltInClient, SQLiteCommand ValueUser, SimpleObject OtherMethods)
+		internal override object AddSubscriber(SetChannel DrawChart, OrderLine AttributeType, BoxedCast BuiltInClient, ProxyBase ValueUser, SparkleWatcher OtherMethods)
 		{
-			return DrawChart.TypeToString(AttributeType, BuiltInClient, ValueUser, OtherMethods);
+			return DrawChart.ReleaseReader(AttributeType, BuiltInClient, ValueUser, OtherMethods);
 		}
 
-		internal override object PassThruArray(SetChannel Javascript, Selector LogEvent, SQLiteCommand Cached, SimpleObject FSNormalize)
+		internal override object ReadResolution(SetChannel Javascript, OrderLine LogEvent, ProxyBase Cached, SparkleWatcher FSNormalize)
 		{
-			return Javascript.FileDelete(LogEvent, Cached, FSNormalize);
+			return Javascript.TestMonthShift(LogEvent, Cached, FSNormalize);
 		}
 
 		internal override bool GetUrlHelper(SetChannel StartTags)

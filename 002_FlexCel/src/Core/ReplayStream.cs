@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
 	#region ReplayStream
-	internal sealed class ReplayStream: GatesSample
+	internal sealed class ReplayStream: CStringId
 	{
-		internal ReplayStream(ProxyDetector CAXArgs, JsonFormatter CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal ReplayStream(TracedNode CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 
-		protected override object OnChanging(object v, AXUtilities vTotal)
+		protected override object GetFieldSig(object v, AXUtilities vTotal)
 		{
 			// An error value is handed back instead of null. Anything that is neither an error nor
 			// a number is skipped without touching the sum.
@@ -20,10 +20,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object SendPhone(SetChannel AXArgs, Selector AXColorOut, BecomeMaster AXDefault, SQLiteCommand AXFuncName, SimpleObject AXResult)
+		internal override object AddSubscriber(JpegFormat AXArgs, OrderLine AXColorOut, BoxedCast AXDefault, ProxyBase AXFuncName, SparkleWatcher AXResult)
 		{
 			AXUtilities vTotal = new AXUtilities();
-			object Result = VariadicArgs2(AXArgs, vTotal, AXColorOut, AXFuncName, AXResult);
+			object Result = CalcNewSizes(AXArgs, vTotal, AXColorOut, AXFuncName, AXResult);
 			if (Result != null)
 				return Result;
 

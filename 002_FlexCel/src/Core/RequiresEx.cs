@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
 	#region RequiresEx
-	internal sealed class RequiresEx: GatesSample
+	internal sealed class RequiresEx: CStringId
 	{
-		internal RequiresEx(ProxyDetector CAXArgs, JsonFormatter CAXFuncs): base(CAXArgs, CAXFuncs)
+		internal RequiresEx(TracedNode CAXArgs, AuthorityFake CAXFuncs): base(CAXArgs, CAXFuncs)
 		{
 		}
 
-		protected override object OnChanging(object v, AXUtilities OutputNull)
+		protected override object GetFieldSig(object v, AXUtilities OutputNull)
 		{
 			if (v is TFlxFormulaErrorValue)
 				return v;
@@ -20,10 +20,10 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object SendPhone(SetChannel MAXArgs, Selector MAXColorOut, BecomeMaster MAXDefault, SQLiteCommand MAXFuncNam, SimpleObject MAXResult)
+		internal override object AddSubscriber(JpegFormat MAXArgs, OrderLine MAXColorOut, BoxedCast MAXDefault, ProxyBase MAXFuncNam, SparkleWatcher MAXResult)
 		{
 			AXUtilities OutputNull = new AXUtilities();
-			object Result = VariadicArgs2(MAXArgs, OutputNull, MAXColorOut, MAXFuncNam, MAXResult);
+			object Result = CalcNewSizes(MAXArgs, OutputNull, MAXColorOut, MAXFuncNam, MAXResult);
 			if (Result != null)
 				return Result;
 

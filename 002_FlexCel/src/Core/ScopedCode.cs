@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Fills an array of random numbers, like RANDARRAY. Any bound or the integer flag may be an
 	/// array, giving a per-cell value.
 	/// </summary>
-	internal class ScopedCode : FormatChunk
+	internal class ScopedCode : SpecialMessage
 	{
 		/// <summary>
 		/// One generator per instance, so repeated calls continue the same sequence instead of
@@ -14,49 +14,49 @@ namespace FlexCel.Core
 		/// </summary>
 		private readonly System.Random JoinInner = new System.Random();
 		
-		internal ScopedCode(int KeyboardId, ProxyDetector OptionSet, JsonFormatter Culture):
+		internal ScopedCode(int KeyboardId, TracedNode OptionSet, AuthorityFake Culture):
 			base(KeyboardId, OptionSet, Culture)
 		{
 		}
 
-		internal override object SendPhone(SetChannel AsyncAwait, Selector NumberToSkip, BecomeMaster StaticProperty, SQLiteCommand TextEditor, SimpleObject InvalidXri)
+		internal override object AddSubscriber(JpegFormat AsyncAwait, OrderLine NumberToSkip, BoxedCast StaticProperty, ProxyBase TextEditor, SparkleWatcher InvalidXri)
 		{
 			bool IsInteger = false;
 			object[,] IsIntegerExp = null;
 			double TopVal = 1;
 			object[,] TopValExp = null;
-			if (BindingParser > 4)
+			if (Unmanaged > 4)
 			{
-				object Soy = AsyncAwait.FullLine(NumberToSkip, TextEditor, InvalidXri);
+				object Soy = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Soy is TFlxFormulaErrorValue) return Soy;
 
 				if (!(Soy is ValueParser))
-					if (!CountComparer.TryMoveToAnyOf(Soy, out IsIntegerExp))
-						if (!CountComparer.IncludeMethods(Soy, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.TryMoveToAnyOf(Soy, out IsIntegerExp))
+						if (!IsTypeFunction.UpdateSeats(Soy, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double BottomVal = 0;
 			object[,] BottomValExp = null;
 			// Arguments are popped last to first, so the first value read here is the upper bound
 			// and the next is the lower bound.
-			if (BindingParser > 3)
+			if (Unmanaged > 3)
 			{
-				object Af = AsyncAwait.FullLine(NumberToSkip, TextEditor, InvalidXri);
+				object Af = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Af is TFlxFormulaErrorValue) return Af;
 
 				if (!(Af is ValueParser))
-					if (!CountComparer.TryMoveToAnyOf(Af, out TopValExp))
-						if (!CountComparer.GetNextElement(Af, out TopVal, NumberToSkip.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.TryMoveToAnyOf(Af, out TopValExp))
+						if (!IsTypeFunction.Whitespace(Af, out TopVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			if (BindingParser > 2)
+			if (Unmanaged > 2)
 			{
-				object ZZ = AsyncAwait.FullLine(NumberToSkip, TextEditor, InvalidXri);
+				object ZZ = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (ZZ is TFlxFormulaErrorValue) return ZZ;
 
 				if (!(ZZ is ValueParser))
-					if (!CountComparer.TryMoveToAnyOf(ZZ, out BottomValExp))
-						if (!CountComparer.GetNextElement(ZZ, out BottomVal, NumberToSkip.Localloc)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.TryMoveToAnyOf(ZZ, out BottomValExp))
+						if (!IsTypeFunction.Whitespace(ZZ, out BottomVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// Scalar bounds are checked once up front; array bounds are checked per cell below.
@@ -69,27 +69,27 @@ namespace FlexCel.Core
 			}
 
 			int Cfz = 1;
-			if (BindingParser > 1)
+			if (Unmanaged > 1)
 			{
-				object Je = AsyncAwait.FullLine(NumberToSkip, TextEditor, InvalidXri);
+				object Je = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (Je is TFlxFormulaErrorValue) return Je;
 				if (!(Je is ValueParser))
 				{
 					TFlxFormulaErrorValue Cr;
-					if (!CountComparer.StatusMessage4(Je, out Cfz, out Cr))  return Cr;
+					if (!IsTypeFunction.SpecTestSub(Je, out Cfz, out Cr))  return Cr;
 					if (Cfz < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			int Boo = 1;
-			if (BindingParser > 0)
+			if (Unmanaged > 0)
 			{
-				object PT = AsyncAwait.FullLine(NumberToSkip, TextEditor, InvalidXri);
+				object PT = AsyncAwait.OffsetPolygons(NumberToSkip, TextEditor, InvalidXri);
 				if (PT is TFlxFormulaErrorValue) return PT;
 				if (!(PT is ValueParser))
 				{
 					TFlxFormulaErrorValue Cr;
-					if (!CountComparer.StatusMessage4(PT, out Boo, out Cr))  return Cr;
+					if (!IsTypeFunction.SpecTestSub(PT, out Boo, out Cr))  return Cr;
 					if (Boo < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -103,15 +103,15 @@ namespace FlexCel.Core
 				{
                     // A per-cell value that can't be converted yields #N/A only in that cell, not
                     // for the whole result.
-                    if (IsIntegerExp != null && !CountComparer.IncludeMethods(CountComparer.ResetNotebook(IsIntegerExp, i, j), out IsInteger))
+                    if (IsIntegerExp != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(IsIntegerExp, i, j), out IsInteger))
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-                    else if (BottomValExp != null && !CountComparer.GetNextElement(CountComparer.ResetNotebook(BottomValExp, i, j), out BottomVal, NumberToSkip.Localloc))
+                    else if (BottomValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(BottomValExp, i, j), out BottomVal, NumberToSkip.Html4Colors))
                     {
                         Cj[i, j] = TFlxFormulaErrorValue.ErrNA;
                     }
-					else if (TopValExp != null && !CountComparer.GetNextElement(CountComparer.ResetNotebook(TopValExp, i, j), out TopVal, NumberToSkip.Localloc))
+					else if (TopValExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(TopValExp, i, j), out TopVal, NumberToSkip.Html4Colors))
 					{
 						Cj[i,j] = TFlxFormulaErrorValue.ErrNA;
 					}

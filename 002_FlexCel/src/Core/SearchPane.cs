@@ -4,53 +4,53 @@ namespace FlexCel.Core
 	/// Variance-style aggregate; the number subtracted from the count is 1 for sample variance and
 	/// 0 for population variance.
 	/// </summary>
-	internal sealed class SearchPane: FakeChrome
+	internal sealed class SearchPane: PropertyKey
 	{
 		private readonly int QueueHash;
-		internal SearchPane(int IsResolved, ProxyDetector Clients, JsonFormatter MainWindow, int ControlWorkQ, bool MappedType):
+		internal SearchPane(int IsResolved, TracedNode Clients, AuthorityFake MainWindow, int ControlWorkQ, bool MappedType):
 			base(IsResolved, Clients, MainWindow, 0, MappedType, false)
 		{
 			QueueHash = ControlWorkQ;
 		}
 
-		internal override object SendPhone(SetChannel Unread, Selector PaintBrushes, BecomeMaster SpaRoom14, SQLiteCommand OldState, SimpleObject IsUnhandled)
+		internal override object AddSubscriber(JpegFormat Unread, OrderLine PaintBrushes, BoxedCast SpaRoom14, ProxyBase OldState, SparkleWatcher IsUnhandled)
 		{
-			return WriteObjectId(BindingParser, ItemIndex, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
+			return WriteObjectId(Unmanaged, CurrentTotal, Broadcast, NextInAEL, QueueHash, Unread, PaintBrushes, OldState, IsUnhandled);
 		}
 
-        internal static object WriteObjectId(int RecreateState, int JumpOrigins, bool ExceptionInfo, bool TimeExecution, int GrantType, SetChannel CountChanging, Selector CurrentVal, SQLiteCommand MobileUrl, SimpleObject Assistant)
+        internal static object WriteObjectId(int RecreateState, int JumpOrigins, bool ExceptionInfo, bool TimeExecution, int GrantType, JpegFormat CountChanging, OrderLine CurrentVal, ProxyBase MobileUrl, SparkleWatcher Assistant)
 		{
             // Decides whether text and logical values take part in both passes.
-            ThisVariable No = TimeExecution ? ThisVariable.DontCare : ThisVariable.Expires;
+            Evaluator No = TimeExecution ? Evaluator.DontCare : Evaluator.ReadingMode;
 
 			// Two passes are made: the first finds the mean, then the stack is rewound to read the
 			// arguments again.
-			int GQ = CountChanging.GetStreamHead();
-			object IL = FakeChrome.RemoveFlag(RecreateState, JumpOrigins, ExceptionInfo, TimeExecution, CountChanging, CurrentVal, No, MobileUrl, Assistant, false, false);
+			int GQ = CountChanging.AssignTest();
+			object IL = PropertyKey.RemoveFlag(RecreateState, JumpOrigins, ExceptionInfo, TimeExecution, CountChanging, CurrentVal, No, MobileUrl, Assistant, false, false);
 			if (IL is TFlxFormulaErrorValue) return IL;
 
 			DockPosition Pae = IL as DockPosition;
 			if (Pae == null) return TFlxFormulaErrorValue.ErrNA;
 
-			if (Pae.AllTypeMaps <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			CountChanging.SetFontFamily(GQ);
+			if (Pae.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			CountChanging.FillProperties(GQ);
 			// Mean of the first pass; for example 2, 4 and 6 give 4.
-			double PoA = Pae.MessageType / Pae.AllTypeMaps;
+			double PoA = Pae.TheThirdChain / Pae.TypeRole;
 
-            MongoClient Nj = new MongoClient(PoA, TimeExecution);
+            BoolParser Nj = new BoolParser(PoA, TimeExecution);
 			double SEA = 0;
 			long AQ = 0;
 
             for (int i = JumpOrigins; i < RecreateState; i++)
 			{
-				object NQq = CountChanging.TypeToString(CurrentVal, Nj, MobileUrl, Assistant);
+				object NQq = CountChanging.ReleaseReader(CurrentVal, Nj, MobileUrl, Assistant);
 				if (NQq is TFlxFormulaErrorValue) return NQq;
 
 				DockPosition Bgs = NQq as DockPosition;
 				if (Bgs == null)
 				{
 					double LS;
-					if (!CountComparer.DefineProxy(NQq, out LS, CurrentVal.Localloc))
+					if (!IsTypeFunction.DefineProxy(NQq, out LS, CurrentVal.Html4Colors))
 						return TFlxFormulaErrorValue.ErrValue;
 
 					SEA += (LS - PoA)*(LS - PoA);
@@ -58,10 +58,10 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					if (Bgs.Transparency) return Bgs.FixedBoolArray;
+					if (Bgs.InsideGrip) return Bgs.Custom;
 
-					SEA += Bgs.MessageType;
-					AQ += Bgs.AllTypeMaps;
+					SEA += Bgs.TheThirdChain;
+					AQ += Bgs.TypeRole;
 				}
 			}
 

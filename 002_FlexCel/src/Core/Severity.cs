@@ -7,14 +7,14 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class Severity : BecomeMaster
+	internal class Severity : BoxedCast
 	{
 		internal static readonly Severity HttpFactory = new Severity();
 		private Severity() { }
 
-		internal override object AsHandled(Selector Projections, string Int64Property, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, SQLiteCommand TypeSystem, SimpleObject CustomMapper)
+		internal override object AsHandled(OrderLine Projections, string Int64Property, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, ProxyBase TypeSystem, SparkleWatcher CustomMapper)
 		{
-			GetViewEngine(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
+			SendRunnerPage(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
 			double result = 0;
 			long cN = 0;
 
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 							if (col < PayoutWalletType) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value = Projections.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
+							double Value = Projections.DefinesJson.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TypeSystem.ImportSym) continue;
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 			return a.TestDate(b);
 		}
 
-		internal override object AsAttachment(object[,] Capped)
+		internal override object Test1747Case2(object[,] Capped)
 		{
 			DockPosition Result = new DockPosition(0, 0);
 
@@ -110,9 +110,9 @@ namespace FlexCel.Core
 						// Array values go through the same positivity rule as range cells, but
 						// overflow is not checked here.
 						if ((double)val1 <= 0) return ErrNum;
-						if (Result.AllTypeMaps == 0) Result.MessageType = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
-						else Result.MessageType *= (double)val1;
-						Result.AllTypeMaps++;
+						if (Result.TypeRole == 0) Result.TheThirdChain = (double)val1; //to avoid multiplying NaN and adding an extra minus sign.
+						else Result.TheThirdChain *= (double)val1;
+						Result.TypeRole++;
 					}
 				}
 
@@ -125,10 +125,10 @@ namespace FlexCel.Core
 		/// </summary>
 		internal override void CopyToEvents(DockPosition SizeOnDisk, double Aliases)
 		{
-			if (SizeOnDisk.AllTypeMaps == 0) SizeOnDisk.MessageType = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
-			else SizeOnDisk.MessageType *= Aliases;
+			if (SizeOnDisk.TypeRole == 0) SizeOnDisk.TheThirdChain = Aliases; //to avoid multiplying NaN and adding an extra minus sign.
+			else SizeOnDisk.TheThirdChain *= Aliases;
 
-			SizeOnDisk.AllTypeMaps++;
+			SizeOnDisk.TypeRole++;
 		}
 	}
 }

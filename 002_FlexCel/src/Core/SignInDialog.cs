@@ -3,13 +3,13 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the MID function.
     /// </summary>
-    internal sealed class SignInDialog : FormatChunk
+    internal sealed class SignInDialog : SpecialMessage
     {
-        public SignInDialog(ProxyDetector args, JsonFormatter function): base(3, args, function)
+        public SignInDialog(TracedNode args, AuthorityFake function): base(3, args, function)
         {	
         }
 
-        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        internal override object AddSubscriber(JpegFormat calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, SparkleWatcher key)
         {
             object[,] numchars = null;
             object[,] startAts = null;
@@ -17,15 +17,15 @@ namespace FlexCel.Core
             int numChar = 0;
             // Arguments are popped in reverse order, so the length comes first, then the start,
             // then the text.
-            object errVal = CountComparer.StaticField(calcInfo, cell,  cellText, key, ref numChar, out numchars);
+            object errVal = IsTypeFunction.Commands2(calcInfo, cell,  cellText, key, ref numChar, out numchars);
             if (errVal != null) return errVal;
 
             int startAt = 0;
-            errVal = CountComparer.StaticField(calcInfo, cell,  cellText, key, ref startAt, out startAts);
+            errVal = IsTypeFunction.Commands2(calcInfo, cell,  cellText, key, ref startAt, out startAts);
             if (errVal != null) return errVal;
 
             string strVal = string.Empty;
-            errVal = CountComparer.ForceSync(calcInfo, cell,  cellText, key, ref strVal, out strings);
+            errVal = IsTypeFunction.ForceSync(calcInfo, cell,  cellText, key, ref strVal, out strings);
             if (errVal != null) return errVal;
 
             // If any argument is an array, the result is an array that broadcasts the scalar
@@ -33,13 +33,13 @@ namespace FlexCel.Core
             if (numchars != null || strings != null || startAts != null)
             {
                 object[,] ret;
-                CountComparer.GetUsedMethods(ref numchars, ref strings, ref startAts, numChar, strVal, startAt, out ret);
+                IsTypeFunction.Populate(ref numchars, ref strings, ref startAts, numChar, strVal, startAt, out ret);
                 for (int r = 0; r < ret.GetLength(0); r++)
                     for (int c = 0; c < ret.GetLength(1); c++)
-                        if (CountComparer.DoEvents(ref ret, ref numchars, r, c, out numChar) && CountComparer.DoEvents(ref ret, ref startAts, r, c, out startAt) && CountComparer.Validate(ref ret, ref strings, r, c, out strVal))
+                        if (IsTypeFunction.DoEvents(ref ret, ref numchars, r, c, out numChar) && IsTypeFunction.DoEvents(ref ret, ref startAts, r, c, out startAt) && IsTypeFunction.Validate(ref ret, ref strings, r, c, out strVal))
                             ret[r, c] = IsDotNet(strVal, startAt, numChar);
 
-                return CountComparer.ToMont(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
 
             return IsDotNet(strVal, startAt, numChar);

@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class TableOperators : FakeChrome 
+    internal sealed class TableOperators : PropertyKey 
     {
         #region Constructors
 
-        internal TableOperators(int missesCount, ProxyDetector configVisibility, JsonFormatter metaChanges)
+        internal TableOperators(int missesCount, TracedNode configVisibility, AuthorityFake metaChanges)
             : base(missesCount, configVisibility, metaChanges, 0, true, false)
         {
         }
@@ -16,7 +16,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same running maximum, but this class passes 0, true, false to the base constructor.
         /// </summary>
-        internal override void EatWhitespace(double eventType, ref double random, bool areEqualObjects, BecomeMaster master)
+        internal override void Start4(double eventType, ref double random, bool areEqualObjects, BoxedCast master)
         { 
 
             // The first value replaces the seed; later ones only when strictly greater.
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 random = eventType;
             }
         }
-        internal override object SendPhone(SetChannel channel, Selector selector, BecomeMaster master, SQLiteCommand command, SimpleObject state)
+        internal override object AddSubscriber(JpegFormat channel, OrderLine selector, BoxedCast master, ProxyBase command, SparkleWatcher state)
         {
-            return base.SendPhone(channel, selector, (BecomeMaster)ConstSpec.Undostack, command, state);
+            return base.AddSubscriber(channel, selector, (BoxedCast)ConstSpec.Undostack, command, state);
         }
           
         #endregion

@@ -6,9 +6,9 @@ namespace FlexCel.Core
 	/// Computes a shifted cell range from a reference plus row and column offsets and an optional
 	/// height and width, like OFFSET.
 	/// </summary>
-	internal class TargetRuntime : FormatChunk
+	internal class TargetRuntime : SpecialMessage
 	{
-		internal TargetRuntime(int MoreOptions, ProxyDetector InsertBanner, JsonFormatter IsCLSCompliant):
+		internal TargetRuntime(int MoreOptions, TracedNode InsertBanner, AuthorityFake IsCLSCompliant):
 			base(MoreOptions, InsertBanner, IsCLSCompliant)
 		{
 
@@ -19,7 +19,7 @@ namespace FlexCel.Core
 		/// reference. On success returns null and fills the new sheet pair, sheet indexes and
 		/// 1-based bounds; otherwise returns the error value to hand back.
 		/// </summary>
-		private object GetVarNames(SetChannel Option, Selector LineEnd, SQLiteCommand CodeValue2, SimpleObject SourceFooValue, out ExcelFile IsTypeBuilder, out ExcelFile FooterView, ref int ShowRequestId, ref int Saturation, ref int SizeLimit, ref int BeforeRequest, ref int SpaRoom5, ref int LastSendTime)
+		private object GetVarNames(JpegFormat Option, OrderLine LineEnd, ProxyBase CodeValue2, SparkleWatcher SourceFooValue, out ExcelFile IsTypeBuilder, out ExcelFile FooterView, ref int ShowRequestId, ref int Saturation, ref int SizeLimit, ref int BeforeRequest, ref int SpaRoom5, ref int LastSendTime)
 		{
 			IsTypeBuilder = null;
 			FooterView = null;
@@ -29,45 +29,45 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue OrderBox;
 			int HIT2;
 
-			if (BindingParser>4)
+			if (Unmanaged>4)
 			{
-				object Pg = Option.FullLine(LineEnd, CodeValue2, SourceFooValue);
+				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;
 
 				if (!(Pg is ValueParser))
 				{
 					// A given width of zero is a reference error; a missing or skipped one stays
 					// zero, meaning "keep the source width".
-					if (!CountComparer.StatusMessage4(Pg, out ImportModes, out OrderBox)) return OrderBox;
+					if (!IsTypeFunction.SpecTestSub(Pg, out ImportModes, out OrderBox)) return OrderBox;
 					if (ImportModes == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
 
 			IsExpander = 0;
-			if (BindingParser>3)
+			if (Unmanaged>3)
 			{
-				object Pg = Option.FullLine(LineEnd, CodeValue2, SourceFooValue);
+				object Pg = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 				if (Pg is TFlxFormulaErrorValue) return Pg;
 
 				if (!(Pg is ValueParser))
 				{
-					if (!CountComparer.StatusMessage4(Pg, out IsExpander, out OrderBox)) return OrderBox;
+					if (!IsTypeFunction.SpecTestSub(Pg, out IsExpander, out OrderBox)) return OrderBox;
 					if (IsExpander == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
 
 			// When an offset comes in as an array, only its top-left element is used.
-			object Rm = Option.FullLine(LineEnd, CodeValue2, SourceFooValue);
+			object Rm = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 			if (Rm is TFlxFormulaErrorValue) return Rm;
 			object[,] RmA = Rm as object[,];
 			if (RmA != null && RmA.GetLength(0) > 0 && RmA.GetLength(1) > 0) Rm = RmA[0, 0];
-			if (!CountComparer.StatusMessage4(Rm, out JITtimeUsg, out OrderBox)) return OrderBox;
+			if (!IsTypeFunction.SpecTestSub(Rm, out JITtimeUsg, out OrderBox)) return OrderBox;
 
-			object D3 = Option.FullLine(LineEnd, CodeValue2, SourceFooValue);
+			object D3 = Option.OffsetPolygons(LineEnd, CodeValue2, SourceFooValue);
 			if (D3 is TFlxFormulaErrorValue) return D3;
 			object[,] D3A = D3 as object[,];
 			if (D3A != null && D3A.GetLength(0) > 0 && D3A.GetLength(1) > 0) D3 = D3A[0, 0];
-			if (!CountComparer.StatusMessage4(D3, out HIT2, out OrderBox)) return OrderBox;
+			if (!IsTypeFunction.SpecTestSub(D3, out HIT2, out OrderBox)) return OrderBox;
 
 			// A negative width grows the range leftwards: a width of -3 with a column offset of 5
 			// moves the start to 5 - 3 + 1 = 3 and uses a width of 3.
@@ -83,40 +83,40 @@ namespace FlexCel.Core
 				IsExpander = Math.Abs(IsExpander);
 			}
 
-            TreeNode Tr;
-            TreeNode Bt;
+            ConversionType Tr;
+            ConversionType Bt;
             object[,] Bx;
-			TFlxFormulaErrorValue Rp = CountComparer.GetTop(Option, LineEnd, CodeValue2, SourceFooValue, out Tr, out Bt, out Bx, false);
+			TFlxFormulaErrorValue Rp = IsTypeFunction.Listen(Option, LineEnd, CodeValue2, SourceFooValue, out Tr, out Bt, out Bx, false);
 			// 255 is the "no error" marker from GetTop.
 			if (Rp != (TFlxFormulaErrorValue) 255) return Rp;
 
-			SizeLimit = Tr.WriteThrough + HIT2;
+			SizeLimit = Tr.GetterRole + HIT2;
 			// Each bound is checked on its own, so a shift that pushes any edge off the sheet
 			// gives a reference error.
 			if (SizeLimit < 1 || SizeLimit > FlxConsts.Max_Rows + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			BeforeRequest = Tr.WTimeout + JITtimeUsg;
+			BeforeRequest = Tr.Scrollable + JITtimeUsg;
 			if (BeforeRequest < 1 || BeforeRequest > FlxConsts.Max_Columns + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			SpaRoom5 = Bt.WriteThrough + HIT2;
+			SpaRoom5 = Bt.GetterRole + HIT2;
 			// A given height sizes the range from its new top row; without one the bottom row is
 			// shifted by the same offset as the top.
 			if (IsExpander != 0) SpaRoom5 = SizeLimit + IsExpander - 1;
 			if (SpaRoom5 < 1 || SpaRoom5 > FlxConsts.Max_Rows + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			LastSendTime = Bt.WTimeout + JITtimeUsg;
+			LastSendTime = Bt.Scrollable + JITtimeUsg;
 			if (ImportModes != 0) LastSendTime = BeforeRequest + ImportModes - 1;
 			if (LastSendTime < 1 || LastSendTime > FlxConsts.Max_Columns + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			IsTypeBuilder = Tr.TagWrap;
-			FooterView = Bt.TagWrap;
-			ShowRequestId = Tr.MarginControl;
-			Saturation = Bt.MarginControl;
+			IsTypeBuilder = Tr.Defaulto;
+			FooterView = Bt.Defaulto;
+			ShowRequestId = Tr.FireMethod;
+			Saturation = Bt.FireMethod;
 
 			return null;
 		}
 
-		internal override object SendPhone(SetChannel DayData, Selector OnDeserialized, BecomeMaster SearchMode, SQLiteCommand UtcIssued, SimpleObject SkipDbVerify)
+		internal override object AddSubscriber(JpegFormat DayData, OrderLine OnDeserialized, BoxedCast SearchMode, ProxyBase UtcIssued, SparkleWatcher SkipDbVerify)
 		{
 			ExcelFile Ef;
 			ExcelFile Et;
@@ -138,28 +138,28 @@ namespace FlexCel.Core
 
 			// In value mode with no aggregate, the range is read into an array; otherwise the
 			// range reference is handed to the aggregator.
-			if (OnDeserialized.EventAction && !(SearchMode is CryptoKey))
+			if (OnDeserialized.CurrentSearch && !(SearchMode is CryptoKey))
 			{
 				// Value mode only reads a single sheet.
 				if (ProxyHost != JITtimeCycles) return TFlxFormulaErrorValue.ErrValue;
-				CountComparer.RunTests(ref ProxyHost, ref JITtimeCycles, ref JITtimeUsg, ref EnableSql, ref IsExpander, ref ImportModes);
+				IsTypeFunction.RunTests(ref ProxyHost, ref JITtimeCycles, ref JITtimeUsg, ref EnableSql, ref IsExpander, ref ImportModes);
 				object[,] R = new object[IsExpander - JITtimeUsg + 1, ImportModes - EnableSql + 1];
 				for (int i = 0; i < R.GetLength(0); i ++)
 				{
 					for (int j=0; j<R.GetLength(1); j++)
 					{
-						R[i,j] = Ef.AllLogs(ProxyHost, JITtimeUsg + i, EnableSql + j, -1, UtcIssued, SkipDbVerify);
+						R[i,j] = Ef.Adjust(ProxyHost, JITtimeUsg + i, EnableSql + j, -1, UtcIssued, SkipDbVerify);
 						// Stops as soon as reading a cell flags the calculation as failed.
-						if (UtcIssued.DesiredXPos) return TFlxFormulaErrorValue.ErrNA;
+						if (UtcIssued.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return CountComparer.ToMont(R);
+				return IsTypeFunction.SetFullName(R);
 			}
 			else
 			{
-				Selector P = OnDeserialized.TestJobBuilder();
-				P.Stopping = ProxyHost;
-				P.DeleteById(Ef);
+				OrderLine P = OnDeserialized.XorOperator();
+				P.CommandReject = ProxyHost;
+				P.GetItemById(Ef);
 
 				return SearchMode.AsHandled(P, "", ProxyHost, JITtimeCycles, JITtimeUsg, EnableSql, IsExpander, ImportModes, UtcIssued, SkipDbVerify);
 			}
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 		/// Returns the shifted range as a reference: a single node when it covers one cell,
 		/// otherwise a start and end pair.
 		/// </summary>
-		internal override object PassThruArray(SetChannel HasOutModifier, Selector LogPath, SQLiteCommand NullableEnum, SimpleObject IsCheckable)
+		internal override object ReadResolution(JpegFormat HasOutModifier, OrderLine LogPath, ProxyBase NullableEnum, SparkleWatcher IsCheckable)
 		{
 			ExcelFile Ef;
 			ExcelFile Et;
@@ -185,12 +185,12 @@ namespace FlexCel.Core
 			if (Cr != null) return Cr;
 
 			if (Ef == Et && ProxyHost == JITtimeCycles && JITtimeUsg == IsExpander && EnableSql == ImportModes)
-				return new TreeNode(Ef, ProxyHost, JITtimeUsg, EnableSql);
+				return new ConversionType(Ef, ProxyHost, JITtimeUsg, EnableSql);
 			else
-				return new TreeNode[]
+				return new ConversionType[]
 			{
-				new TreeNode(Ef, ProxyHost, JITtimeUsg, EnableSql),
-				new TreeNode(Et, JITtimeCycles, IsExpander, ImportModes)
+				new ConversionType(Ef, ProxyHost, JITtimeUsg, EnableSql),
+				new ConversionType(Et, JITtimeCycles, IsExpander, ImportModes)
 			};
 		}
 	}

@@ -7,11 +7,11 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class TextCodec:ComLogger
 	{
-		internal TextCodec(ProxyDetector KeyMaker, JsonFormatter ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
+		internal TextCodec(TracedNode KeyMaker, AuthorityFake ExtraParam, int Identifiers):base(KeyMaker, ExtraParam, Identifiers){}
 
-		internal override object SendPhone(SetChannel AllTypes, Selector DelayStatus, BecomeMaster IntoIdentifier, SQLiteCommand ReceiveCalls, SimpleObject UnexpectedType)
+		internal override object AddSubscriber(JpegFormat AllTypes, OrderLine DelayStatus, BoxedCast IntoIdentifier, ProxyBase ReceiveCalls, SparkleWatcher UnexpectedType)
 		{
-			object o =  base.SendPhone(AllTypes, DelayStatus, IntoIdentifier, ReceiveCalls, UnexpectedType);
+			object o =  base.AddSubscriber(AllTypes, DelayStatus, IntoIdentifier, ReceiveCalls, UnexpectedType);
 			// Only doubles are rooted. Errors and other values pass through unchanged, and a
 			// negative double gives NaN from Math.Sqrt.
 			if (o is double) return Math.Sqrt((double)o);

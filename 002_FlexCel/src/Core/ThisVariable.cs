@@ -3,10 +3,10 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Represents an Average function.
 	/// </summary>
-	internal class ThisVariable: BecomeMaster
+	internal class ThisVariable: BoxedCast
 	{
-		internal static readonly ThisVariable Expires = new ThisVariable(false);   //average
-		internal static readonly ThisVariable DontCare = new ThisVariable(true);   //averageA
+		internal static readonly Evaluator Expires = new Evaluator(false);   //average
+		internal static readonly Evaluator DontCare = new Evaluator(true);   //averageA
 
 		private readonly bool YyGindex;
 		private ThisVariable(bool ItemChanged)
@@ -17,12 +17,12 @@ namespace FlexCel.Core
 
 		#region Abstract
 
-		internal override object AsHandled(Selector fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, SQLiteCommand IsValueType, SimpleObject ReferenceList)
+		internal override object AsHandled(OrderLine fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, ProxyBase IsValueType, SparkleWatcher ReferenceList)
 		{ 
-			GetViewEngine(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
+			SendRunnerPage(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
 
 			DockPosition CacheValue;
-			ReaderNode sa = new ReaderNode(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
+			StopRunner sa = new StopRunner(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
 			MongoFixture CacheKey = (YyGindex? MongoFixture.DictionarySchema : MongoFixture.Peaks);
 
 			if (fs.DefinesJson.IsOnlyOneWord.GetChunkFor(CacheKey, sa, out CacheValue)) return CacheValue;
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 						 
 						TCellType CellType;
 						TFlxFormulaErrorValue ErrorValue;
-						double TotalChain = fs.DefinesJson.UpdateReserved(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
+						double TotalChain = fs.DefinesJson.Adjust(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
 						if (ErrorValue != TFlxFormulaErrorValue.ErrNA) 
 						{
 							if (!IsValueType.ImportSym) return ErrorValue;
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 			return Avg1.AtomHexDigit(Avg2);
 		}
 
-		internal override object AsAttachment(object[,] ShowLogo)
+		internal override object Test1747Case2(object[,] ShowLogo)
 		{
 			DockPosition Avg = new DockPosition(0,0);
 			for (int i = 0; i < ShowLogo.GetLength(0); i++)
@@ -104,8 +104,8 @@ namespace FlexCel.Core
 					if (v is TFlxFormulaErrorValue) return v;
 					if (v is double)
 					{
-						Avg.MessageType += (double)v;
-						Avg.AllTypeMaps ++;
+						Avg.TheThirdChain += (double)v;
+						Avg.TypeRole ++;
 					}
 
 				}
@@ -114,8 +114,8 @@ namespace FlexCel.Core
 
 		internal override void CopyToEvents(DockPosition Surface, double DarkColor)
 		{
-			Surface.MessageType += DarkColor;
-			Surface.AllTypeMaps ++ ;
+			Surface.TheThirdChain += DarkColor;
+			Surface.TypeRole ++ ;
 		}
 
 		#endregion

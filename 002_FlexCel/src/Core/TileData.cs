@@ -6,18 +6,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Represents a Sum function.
 	/// </summary>
-	internal class TileData: BecomeMaster
+	internal class TileData: BoxedCast
 	{
 		internal static readonly TileData Gen1ItemsCount = new TileData();
 
 		#region Abstract
 
-		internal override object AsHandled(Selector fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, SQLiteCommand IsValueType, SimpleObject ReferenceList)
+		internal override object AsHandled(OrderLine fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, ProxyBase IsValueType, SparkleWatcher ReferenceList)
 		{
-			GetViewEngine(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
+			SendRunnerPage(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
 
 			double CacheValue;
-			ReaderNode sa = new ReaderNode(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
+			StopRunner sa = new StopRunner(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
 			if (fs.DefinesJson.IsOnlyOneWord.IsSize(MvxGeoLocation.AssetElement, sa, out CacheValue)) return CacheValue;
 
 			CacheValue = 0;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 						
 						TCellType CellType;
 						TFlxFormulaErrorValue ErrorValue;
-						double TotalChain = fs.DefinesJson.UpdateReserved(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
+						double TotalChain = fs.DefinesJson.Adjust(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
 						if (ErrorValue != TFlxFormulaErrorValue.ErrNA) 
 						{
 							if (!IsValueType.ImportSym) return ErrorValue;
@@ -59,16 +59,16 @@ namespace FlexCel.Core
 
 			double v2 = 0;
 			if (Effects != null)
-				if (!CountComparer.DefineProxy(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.DefineProxy(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			double v3 = 0;
 			if (Headers != null)
-				if (!CountComparer.DefineProxy(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.DefineProxy(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v2 + v3;
 		}
 
-		internal override object AsAttachment(object[,] BaseTypes)
+		internal override object Test1747Case2(object[,] BaseTypes)
 		{
 			double Sum = 0;
 			for (int i = 0; i < BaseTypes.GetLength(0); i++)

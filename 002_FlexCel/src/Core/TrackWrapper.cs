@@ -4,26 +4,26 @@ namespace FlexCel.Core
     /// <summary>
     /// This is a instance for the Id_Rept function
     /// </summary>
-    internal sealed class TrackWrapper : FormatChunk
+    internal sealed class TrackWrapper : SpecialMessage
     {
-        internal TrackWrapper(ProxyDetector args, JsonFormatter function): base(2, args, function)
+        internal TrackWrapper(TracedNode args, AuthorityFake function): base(2, args, function)
         {	
         }
 
-        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        internal override object AddSubscriber(JpegFormat calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, SparkleWatcher key)
         {
-            object orepeatNumber = calcInfo.FullLine(cell, cellText, key);
+            object orepeatNumber = calcInfo.OffsetPolygons(cell, cellText, key);
             if (orepeatNumber is TFlxFormulaErrorValue) return orepeatNumber;
 
             TFlxFormulaErrorValue error;
             int repeatNumber;
-            if (!CountComparer.CreateILAst(orepeatNumber, out repeatNumber, out error)) return error;
+            if (!IsTypeFunction.ApplyInputType(orepeatNumber, out repeatNumber, out error)) return error;
             // A zero count is allowed and gives empty text.
             if (repeatNumber < 0) return TFlxFormulaErrorValue.ErrValue;
 
-            object oText = calcInfo.FullLine(cell, cellText, key);
+            object oText = calcInfo.OffsetPolygons(cell, cellText, key);
             if (oText is TFlxFormulaErrorValue) return oText;
-            string txt = JsonException.IdentityTest1(oText);
+            string txt = ReactiveList.AuthCodePrompt(oText);
 
             // The product is taken in long so a large count cannot overflow before the 32767 limit
             // is checked.

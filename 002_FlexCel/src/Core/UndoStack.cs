@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// What-if table lookup. It stores the offsets of the table's input cells relative to the
 	/// formula cell.
 	/// </summary>
-	internal class UndoStack: CountComparer
+	internal class UndoStack: IsTypeFunction
 	{
 		#region Constructors
 		internal UndoStack(int Models, int VisualLength):base(0)
@@ -19,13 +19,13 @@ namespace FlexCel.Core
 		#region Tokens
 		internal int RealNameOffset;
 		internal int TrueBlock;
-		internal override ProxyDetector ResponseNonce {get {return ProxyDetector.CharsAll;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.CharsAll;}}
 		#endregion
 
 		#region Comparer
-		internal override bool WriteUInt64(CountComparer ExampleUrl)
+		internal override bool GetCursorPos(IsTypeFunction ExampleUrl)
 		{
-			if (!base.WriteUInt64(ExampleUrl)) return false;
+			if (!base.GetCursorPos(ExampleUrl)) return false;
 			UndoStack OldLocaleOnFree = ExampleUrl as UndoStack;
 			if (OldLocaleOnFree == null) return false;
 
@@ -35,25 +35,25 @@ namespace FlexCel.Core
 			return true;
 		}
 		#endregion
-		internal override object SendPhone(SetChannel IsWin32, Selector TypeUnderTest, BecomeMaster IsDisabled, SQLiteCommand TriggerFlags, SimpleObject GuidValue)
+		internal override object AddSubscriber(JpegFormat IsWin32, OrderLine TypeUnderTest, BoxedCast IsDisabled, ProxyBase TriggerFlags, SparkleWatcher GuidValue)
 		{
 			// Works on a copy of the evaluation context, so redirecting the input cells does not
 			// alter the caller's state.
-			SQLiteCommand sb1 = TriggerFlags.WriteEnumValue();
+			ProxyBase sb1 = TriggerFlags.Redraw();
 			sb1.Lighten = TypeUnderTest.Indentation + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
-			sb1.InterfaceType = TypeUnderTest.Stopping;
+			sb1.InterfaceType = TypeUnderTest.CommandReject;
 			if (TypeUnderTest.DefinesJson == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress EmptyKeys, OnAuthenticate;
 			// Offsets are stored zero-based and passed one-based.
-			TXlsCellRange LateFrom = TypeUnderTest.DefinesJson.GetWhatIfTable(TypeUnderTest.Stopping, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
+			TXlsCellRange LateFrom = TypeUnderTest.DefinesJson.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
 			if (LateFrom == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// When there is no row or column input cell, its reference is zeroed so RegisterCore
 			// can treat it as absent.
 			if (EmptyKeys != null)
 			{
-				sb1.Definition.XmlModeStack = TypeUnderTest.Stopping;
+				sb1.Definition.XmlModeStack = TypeUnderTest.CommandReject;
 				sb1.Definition.MyNullableInt = EmptyKeys.Row;
 				sb1.Definition.WhiteList = EmptyKeys.Col;
 			} 
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			
 			if (OnAuthenticate != null)
 			{
-				sb1.IsHealthy.XmlModeStack = TypeUnderTest.Stopping;
+				sb1.IsHealthy.XmlModeStack = TypeUnderTest.CommandReject;
 				sb1.IsHealthy.MyNullableInt = OnAuthenticate.Row;
 				sb1.IsHealthy.WhiteList = OnAuthenticate.Col;
 			}
@@ -96,7 +96,7 @@ namespace FlexCel.Core
 			{
 				topLeftCol = right;
 
-				sb1.Interrupted = TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
+				sb1.Interrupted = TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
 			if (sb1.IsHealthy.RegisterCore()) {topLeftRow = TypeUnderTest.Indentation + 1; sb1.GuardFail = null;}
@@ -104,10 +104,10 @@ namespace FlexCel.Core
 			{
 				topLeftRow = left;
 
-				sb1.GuardFail = TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, TypeUnderTest.Indentation + 1, right, -1, TriggerFlags, GuidValue);
+				sb1.GuardFail = TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Indentation + 1, right, -1, TriggerFlags, GuidValue);
 			} 
 
-			return TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, topLeftRow, topLeftCol, -1, sb1, GuidValue);
+			return TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
 		}
 	}
 }

@@ -12,19 +12,19 @@ namespace FlexCel.Core
     /// <summary>
     /// Implements Percentile and Quartile.
     /// </summary>
-    internal sealed class UpdateFinished : FormatChunk
+    internal sealed class UpdateFinished : SpecialMessage
     {
         internal bool ResourceName;
         internal bool FnDo12;
 
-        internal UpdateFinished(ProxyDetector max, JsonFormatter min, bool shouldBeInclusive, bool returnRank)
+        internal UpdateFinished(TracedNode max, AuthorityFake min, bool shouldBeInclusive, bool returnRank)
             : base(2, max, min)
         {
             ResourceName = shouldBeInclusive;
             FnDo12 = returnRank;
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             return HwndHook(ResourceName, FnDo12, computedValues, iCrackers, RI, vCellRef);
         }
@@ -33,12 +33,12 @@ namespace FlexCel.Core
         /// k is read first and may be an array, giving one result per element. The data comes from
         /// one argument.
         /// </summary>
-        internal static object HwndHook(bool percentile, bool minQuartile, SetChannel computedValues, Selector iCrackers, SQLiteCommand RI, SimpleObject vCellRef)
+        internal static object HwndHook(bool percentile, bool minQuartile, JpegFormat computedValues, OrderLine iCrackers, ProxyBase RI, SparkleWatcher vCellRef)
         {
             double k = 0;
             object[,] aArray;
             {
-                object err = CountComparer.OnProjections(computedValues, iCrackers, RI, vCellRef, ref k, out aArray);
+                object err = IsTypeFunction.OnProjections(computedValues, iCrackers, RI, vCellRef, ref k, out aArray);
                 if (err != null) return err;
             }
 
@@ -57,12 +57,12 @@ namespace FlexCel.Core
                     {
                         // Elements whose k cannot be converted keep whatever ReadAsBytes left in
                         // res.
-                        if (CountComparer.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Localloc))
+                        if (IsTypeFunction.ReadAsBytes(ref res, ref aArray, i, j, out k, iCrackers.Html4Colors))
                         {
                             res[i, j] = FindValueIndex(percentile, minQuartile, ar, k);
                         }
                     }
-                return CountComparer.ToMont(res);
+                return IsTypeFunction.SetFullName(res);
             }
 
             return FindValueIndex(percentile, minQuartile, ar, k);
@@ -79,7 +79,7 @@ namespace FlexCel.Core
                 TFlxFormulaErrorValue er;
                 // A quartile must be an integer from 0 to 4. It is mapped to the fraction 0, 0.25,
                 // 0.5, 0.75 or 1.
-                if (!CountComparer.CreateILAst(k, out q, out er)) return TFlxFormulaErrorValue.ErrNum;
+                if (!IsTypeFunction.ApplyInputType(k, out q, out er)) return TFlxFormulaErrorValue.ErrNum;
                 switch (q)
                 {
                     case 0:

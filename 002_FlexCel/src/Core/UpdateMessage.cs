@@ -16,36 +16,36 @@ namespace FlexCel.Core
     internal sealed class UpdateMessage : VNodeState
     {
 
-        internal UpdateMessage(int min, ProxyDetector filterRequest, JsonFormatter processed)
+        internal UpdateMessage(int min, TracedNode filterRequest, AuthorityFake processed)
             : base(min, filterRequest, processed)
         {
         }
 
-        internal override object SendPhone(SetChannel computedValues, Selector iCrackers, BecomeMaster operation, SQLiteCommand RI, SimpleObject vCellRef)
+        internal override object AddSubscriber(JpegFormat computedValues, OrderLine iCrackers, BoxedCast operation, ProxyBase RI, SparkleWatcher vCellRef)
         {
             // Three passes read the same arguments. Each pass rewinds to this position.
-            int pos = computedValues.GetStreamHead();
-            DockPosition vr = TestMySql65(BindingParser, computedValues, iCrackers, ThisVariable.Expires, RI, vCellRef, false);
-            if (vr.Transparency) return vr.FixedBoolArray;
+            int pos = computedValues.AssignTest();
+            SettingAmount vr = TestMySql65(Unmanaged, computedValues, iCrackers, Evaluator.ReadingMode, RI, vCellRef, false);
+            if (vr.InsideGrip) return vr.Custom;
             // At least 4 values are needed, because N-3 appears as a divisor.
-            if (vr.AllTypeMaps <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-            double mean = vr.MessageType / vr.AllTypeMaps;
-            double N = vr.AllTypeMaps;
-            computedValues.SetFontFamily(pos);
+            if (vr.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+            double mean = vr.TheThirdChain / vr.TypeRole;
+            double N = vr.TypeRole;
+            computedValues.FillProperties(pos);
 
-            DockPosition sr = TestMySql65(BindingParser, computedValues, iCrackers, new MongoClient(mean, false), RI, vCellRef, false);
-            if (sr.Transparency) return sr.FixedBoolArray;
-            if (sr.AllTypeMaps <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+            SettingAmount sr = TestMySql65(Unmanaged, computedValues, iCrackers, new BoolParser(mean, false), RI, vCellRef, false);
+            if (sr.InsideGrip) return sr.Custom;
+            if (sr.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
             // Zero spread would divide by zero.
-            if (sr.MessageType == 0) return TFlxFormulaErrorValue.ErrDiv0;
+            if (sr.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
             // s is the sample variance, not its root, so s*s is the fourth power of the standard
             // deviation.
-            double s = sr.MessageType / (sr.AllTypeMaps - 1);
-            computedValues.SetFontFamily(pos);
+            double s = sr.TheThirdChain / (sr.TypeRole - 1);
+            computedValues.FillProperties(pos);
 
-            DockPosition k4r = TestMySql65(BindingParser, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);
-            if (k4r.Transparency) return k4r.FixedBoolArray;
-            double k4= k4r.MessageType;
+            SettingAmount k4r = TestMySql65(Unmanaged, computedValues, iCrackers, new LessWeb(mean, false, 4), RI, vCellRef, false);
+            if (k4r.InsideGrip) return k4r.Custom;
+            double k4= k4r.TheThirdChain;
 
             // N(N+1)/((N-1)(N-2)(N-3))·Σ(x-mean)^4/s² minus the bias term 3(N-1)²/((N-2)(N-3)).
             return N * (N + 1) / (N - 1) / (N - 2) / (N - 3) * k4 / (s * s) - 3*(N-1)*(N-1)/(N-2)/(N-3);

@@ -4,9 +4,9 @@ namespace FlexCel.Core
 	/// Base for the two-array statistics helpers. Arrays are paired by position, in reverse order,
 	/// and the second one is walked flat.
 	/// </summary>
-	internal abstract class VNodeState : FormatChunk
+	internal abstract class VNodeState : SpecialMessage
 	{
-		internal VNodeState(int ExtentHeight, ProxyDetector Author, JsonFormatter Breakpoint):
+		internal VNodeState(int ExtentHeight, TracedNode Author, AuthorityFake Breakpoint):
 			base(ExtentHeight, Author, Breakpoint)
 		{
 		}
@@ -15,31 +15,31 @@ namespace FlexCel.Core
         /// Sums the values and counts of the given number of arguments; the first error stops the
         /// loop and is recorded in the result.
         /// </summary>
-        internal static DockPosition TestMySql65(int BehaviorId, SetChannel RootUsingScope, Selector Duration, BecomeMaster TypeProperty, SQLiteCommand TimedOut, SimpleObject MarkerColor, bool AllPlans)
+        internal static DockPosition TestMySql65(int BehaviorId, JpegFormat RootUsingScope, OrderLine Duration, BoxedCast TypeProperty, ProxyBase TimedOut, SparkleWatcher MarkerColor, bool AllPlans)
 		{
 			DockPosition Ea = new DockPosition(0, 0);
 			for (int i=0; i<BehaviorId; i++)
 			{
-				object A = RootUsingScope.TypeToString(Duration, TypeProperty, TimedOut, MarkerColor);
+				object A = RootUsingScope.ReleaseReader(Duration, TypeProperty, TimedOut, MarkerColor);
 				if (A is TFlxFormulaErrorValue)
 				{
-					Ea.Transparency = true;
-					Ea.FixedBoolArray = (TFlxFormulaErrorValue)A;
+					Ea.InsideGrip = true;
+					Ea.Custom = (TFlxFormulaErrorValue)A;
 					return Ea;
 				}
 
 				object[,] A2D = A as object[,];
-				if (A2D != null) A = TypeProperty.AsAttachment(A2D);
+				if (A2D != null) A = TypeProperty.Test1747Case2(A2D);
 
 				DockPosition R = A as DockPosition;
 				if (R != null)
 				{
-					Ea.MessageType += R.MessageType;
-					Ea.AllTypeMaps += R.AllTypeMaps;
+					Ea.TheThirdChain += R.TheThirdChain;
+					Ea.TypeRole += R.TypeRole;
 				}
 				else
 				{
-					A = CountComparer.GetInt16(A, Duration.Localloc);
+					A = IsTypeFunction.ReadFile(A, Duration.Html4Colors);
 					// Logical values count as 1 or 0.
 					if (A is bool) A = ((bool)A) ? 1d : 0d;
 					if (A is double)
@@ -48,8 +48,8 @@ namespace FlexCel.Core
 					}
 					else
 					{
-						Ea.Transparency = true;
-						Ea.FixedBoolArray = TFlxFormulaErrorValue.ErrValue;
+						Ea.InsideGrip = true;
+						Ea.Custom = TFlxFormulaErrorValue.ErrValue;
 						return Ea;
 					}
 				}
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Sums of squared deviations of each array from its given mean, over numeric pairs only.
 		/// </summary>
-		internal static object EnumSamples(object[,] MeetingInfo, object[,] ScanInterval, double Checklist, double InnerStream, out double CurrentState, out double KbQuestion, int CanExecute, int JobInstance, int TypeElements, int InvokeAccessor)
+		internal static object SplitAndTrim(object[,] MeetingInfo, object[,] ScanInterval, double Checklist, double InnerStream, out double CurrentState, out double KbQuestion, int CanExecute, int JobInstance, int TypeElements, int InvokeAccessor)
 		{
 			CurrentState = KbQuestion = 0;
 

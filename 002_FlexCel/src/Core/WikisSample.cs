@@ -3,9 +3,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This class is part of the FlexCel Engine. It represents an unknown function. It generates an error.
 	/// </summary>
-	internal sealed class WikisSample : FormatChunk
+	internal sealed class WikisSample : SpecialMessage
 	{
-        internal WikisSample(int numberArguments, ProxyDetector tp, JsonFormatter opClass) : base(numberArguments, tp, opClass)
+        internal WikisSample(int numberArguments, TracedNode tp, AuthorityFake opClass) : base(numberArguments, tp, opClass)
 		{
 		}
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Always reports the function as unsupported on the context, using a default name when
 		/// none is known, and evaluates to #N/A.
 		/// </summary>
-		internal override object SendPhone(SetChannel Replacement, Selector RequiredList, BecomeMaster NotLike, SQLiteCommand Checksum, SimpleObject ControlWorkQ)
+		internal override object AddSubscriber(JpegFormat Replacement, OrderLine RequiredList, BoxedCast NotLike, ProxyBase Checksum, SparkleWatcher ControlWorkQ)
 		{
 			string fName = TextLayer.MyAmbrosia != null ? TextLayer.MyAmbrosia : "Unknown Function";
 			RequiredList.SetSchema(TUnsupportedFormulaErrorType.MissingFunction, fName);

@@ -4,36 +4,36 @@ namespace FlexCel.Core
 	/// Builds an array by calling the lambda once per cell, with the 1-based row and column as
 	/// arguments.
 	/// </summary>
-	internal sealed class YieldReturn: FormatChunk
+	internal sealed class YieldReturn: SpecialMessage
 	{
 		#region Constructors
-		internal YieldReturn(int PeopleList, ProxyDetector Personal, JsonFormatter Interfaces):base(PeopleList, Personal, Interfaces){}
+		internal YieldReturn(int PeopleList, TracedNode Personal, AuthorityFake Interfaces):base(PeopleList, Personal, Interfaces){}
 		#endregion
 
-		internal override object SendPhone(SetChannel SessionMode, Selector DownVotes, BecomeMaster SuperClassMap, SQLiteCommand RemovedItems, SimpleObject RoomType)
+		internal override object AddSubscriber(JpegFormat SessionMode, OrderLine DownVotes, BoxedCast SuperClassMap, ProxyBase RemovedItems, SparkleWatcher RoomType)
 		{
-			DropTarget wsA1 = SessionMode.FullLine(DownVotes, RemovedItems, RoomType) as DropTarget;
+			DropTarget wsA1 = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType) as DropTarget;
 			if (wsA1 == null) return TFlxFormulaErrorValue.ErrValue;
 
 			int ncols = 1;
-			object omax = SessionMode.FullLine(DownVotes, RemovedItems, RoomType);
+			object omax = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType);
 			if (omax is TFlxFormulaErrorValue) return omax;
 			if (!(omax is ValueParser)) 
 			{
 				TFlxFormulaErrorValue current;
-				if (!CountComparer.StatusMessage4(omax, out ncols, out current)) return current;
+				if (!IsTypeFunction.SpecTestSub(omax, out ncols, out current)) return current;
 			}
 
 			// Both dimensions default to 1, and a value of zero or less gives #VALUE!.
 			if (ncols <= 0) return TFlxFormulaErrorValue.ErrValue;
 
 			int nrows = 1;
-			object oMax = SessionMode.FullLine(DownVotes, RemovedItems, RoomType);
+			object oMax = SessionMode.OffsetPolygons(DownVotes, RemovedItems, RoomType);
 			if (oMax is TFlxFormulaErrorValue) return oMax;
 			if (!(oMax is ValueParser)) 
 			{
 				TFlxFormulaErrorValue ou;
-				if (!CountComparer.StatusMessage4(oMax, out nrows, out ou)) return ou;
+				if (!IsTypeFunction.SpecTestSub(oMax, out nrows, out ou)) return ou;
 			}
 
 			if (nrows <= 0) return TFlxFormulaErrorValue.ErrValue;
@@ -42,19 +42,19 @@ namespace FlexCel.Core
 			for (int i = 0; i < nrows; i++)
 				for (int j = 0; j < ncols; j++)
 				{
-					PluginFixture[] body1 = new PluginFixture[2];
-					body1[0] = new PluginFixture(null, i + 1);
-					body1[1] = new PluginFixture(null, j + 1);
+					GetCommand[] body1 = new GetCommand[2];
+					body1[0] = new GetCommand(null, i + 1);
+					body1[1] = new GetCommand(null, j + 1);
 					// A fresh binding frame is used per cell. The finally block pops it even if
 					// the call throws.
-					RemovedItems.EventStream.MergeEnd(body1);
+					RemovedItems.VersionField.NullSafeTrim(body1);
 					try
 					{
-						result[i, j] = wsA1.SetKeyColumns(DownVotes, SuperClassMap, RemovedItems, RoomType);
+						result[i, j] = wsA1.ResolvePrefix(DownVotes, SuperClassMap, RemovedItems, RoomType);
 					}
 					finally
 					{
-						RemovedItems.EventStream.ToGdkRectangle();
+						RemovedItems.VersionField.GetSessionID();
 					}
 				}
 

@@ -4,28 +4,28 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This is an instance for the VALUETOTEXT function.
 	/// </summary>
-	internal sealed class _FILETIME: FormatChunk
+	internal sealed class _FILETIME: SpecialMessage
 	{
-		internal _FILETIME(int realArgCount, ProxyDetector args, JsonFormatter function): base(realArgCount, args, function)
+		internal _FILETIME(int realArgCount, TracedNode args, AuthorityFake function): base(realArgCount, args, function)
 		{	
 		}
 
-        internal override object SendPhone(SetChannel calcInfo, Selector cell, BecomeMaster info, SQLiteCommand cellText, SimpleObject key)
+        internal override object AddSubscriber(JpegFormat calcInfo, OrderLine cell, BoxedCast info, ProxyBase cellText, SparkleWatcher key)
 		{
 			double useDecSep = 0;
 			// The optional format flag is read first, and only 0 or 1 is accepted.
-			if (this.HomePath > 1)
+			if (this.SelectedFont > 1)
 			{
-				object oUseDecPoint = calcInfo.FullLine(cell, cellText, key);
+				object oUseDecPoint = calcInfo.OffsetPolygons(cell, cellText, key);
 				if (oUseDecPoint is TFlxFormulaErrorValue) return oUseDecPoint;
-				if (!CountComparer.DefineProxy(oUseDecPoint, out useDecSep, cell.Localloc))
+				if (!IsTypeFunction.DefineProxy(oUseDecPoint, out useDecSep, cell.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 
 				if (useDecSep != 0 && useDecSep !=1)
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object arg = calcInfo.FullLine(cell, cellText, key);
+			object arg = calcInfo.OffsetPolygons(cell, cellText, key);
 			object[,] arrArg = arg as object[,];
 			// Array elements are converted in place, so the array that was read is returned.
 			if (arrArg != null) // this is an array, and if it is, must fill all cells in the array.
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			return CreateEventA(cell, arg, useDecSep);
 		}
 
-		public static string CreateEventA(Selector cell, object arg, double useDecSep)
+		public static string CreateEventA(OrderLine cell, object arg, double useDecSep)
 		{
 			TUIColor c = TUIColor.Empty;
 

@@ -1,13 +1,13 @@
 namespace FlexCel.Core
 {
-	internal abstract class ScriptExecutor: CountComparer
+	internal abstract class ScriptExecutor: IsTypeFunction
 	{
 		internal ScriptExecutor():base(0)
 		{
 		}
 	}
 
-	internal sealed class ProcessState: ScriptExecutor
+	internal sealed class ProcessState: LeafCmplx32
 	{
 		private readonly object IndentChars;
 
@@ -24,12 +24,12 @@ namespace FlexCel.Core
 			this.IndentChars = (double)IsUnicodeClass;
 		}
 
-		internal override object SendPhone(
-			SetChannel FinalValue,
-            Selector ExceptionRef,
-			BecomeMaster IntRange,
-            SQLiteCommand UseInlinePath,
-			SimpleObject NewNode)
+		internal override object AddSubscriber(
+			JpegFormat FinalValue,
+            OrderLine ExceptionRef,
+			BoxedCast IntRange,
+            ProxyBase UseInlinePath,
+			SparkleWatcher NewNode)
 		{
 			return IndentChars;
 		}
@@ -38,18 +38,18 @@ namespace FlexCel.Core
 		/// Equal only when the base check passes, the other token is of this type and the values
 		/// are the same.
 		/// </summary>
-		internal override bool WriteUInt64(CountComparer ChildNodes)
+		internal override bool GetCursorPos(IsTypeFunction ChildNodes)
 		{
-			if (!base.WriteUInt64(ChildNodes)) return false;
+			if (!base.GetCursorPos(ChildNodes)) return false;
 			if (!(ChildNodes is ProcessState ac)) return false;
 			return ((double)ac.IndentChars) == ((double)this.IndentChars);
 		}
 
-		internal override ProxyDetector ResponseNonce
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ProxyDetector.Graph2;
+				return TracedNode.Graph2;
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Copies the value into a new token.
 		/// </summary>
-		internal override CountComparer EmitOperation()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new ProcessState(this.IndentChars);
 		}

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 		}
     }
 
-	internal class SeatCreated : BecomeMaster
+	internal class SeatCreated : BoxedCast
 	{
 		private readonly List<ExecuteMethod> LogsJson;
 
@@ -84,11 +84,11 @@ namespace FlexCel.Core
 			return lst;
 		}
 
-		internal override object  AsHandled(Selector ExpandedIcon, string ImageSize, int HasStackTrace, int KbQuestion, int CurrentSchemas, int FullSystemPath, int ParentNode, int TraceOutput,  SQLiteCommand AsByteArray,  SimpleObject  VarCallsites)
+		internal override object  AsHandled(OrderLine ExpandedIcon, string ImageSize, int HasStackTrace, int KbQuestion, int CurrentSchemas, int FullSystemPath, int ParentNode, int TraceOutput,  ProxyBase AsByteArray,  SparkleWatcher  VarCallsites)
 		{
 		    // One slot per limit plus a final slot for values above the largest limit.
 		    double[] Counts = new double[LogsJson.Count + 1];
-			GetViewEngine(ref HasStackTrace, ref KbQuestion, ref CurrentSchemas, ref FullSystemPath, ref ParentNode, ref TraceOutput);
+			SendRunnerPage(ref HasStackTrace, ref KbQuestion, ref CurrentSchemas, ref FullSystemPath, ref ParentNode, ref TraceOutput);
 
 			for (int r = HasStackTrace; r <= KbQuestion; r++)
 			{
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 						if (j < FullSystemPath) break;
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-                        double d = (double)ExpandedIcon.DefinesJson.UpdateReserved(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Empty) Described(Counts, d);
+                        double d = (double)ExpandedIcon.DefinesJson.Adjust(r, c, j, g, AsByteArray, VarCallsites, out ct, out err ); if (err != TFlxFormulaErrorValue.RemoteBodyName) { if (AsByteArray.ImportSym ==false) return err; } else if (ct == TCellType.Empty) Described(Counts, d);
 					}
 				}
 			}
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override object AsAttachment(
+		internal override object Test1747Case2(
 			object[,] AInteger)
 		{
 			double[] rv = new double[LogsJson.Count + 1];

@@ -3,23 +3,23 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class AddFilesTo7Zip : StringSegment
+	internal sealed class AddFilesTo7Zip : SpecialMessage
 	{
-		internal AddFilesTo7Zip(int DownloadedPath, Connection IsReadonly, TheConstructor ConferenceCode)
+		internal AddFilesTo7Zip(int DownloadedPath, TracedNode IsReadonly, AuthorityFake ConferenceCode)
 			: base(DownloadedPath, IsReadonly, ConferenceCode)
 		{
 		}
 
-		internal override object HasView(BookSearchItem SafePaths, CaseLabel Binding, AfterMapAction SpaPackage1, CompileTask RemoteUrl, ToDoCommonUtil SessionMode)
+		internal override object AddSubscriber(JpegFormat SafePaths, OrderLine Binding, BoxedCast SpaPackage1, ProxyBase RemoteUrl, SparkleWatcher SessionMode)
 		{
 			bool bRelative = false;
 
 			// The third argument switches the day-adjustment method.
-			if (Endfilter > 2)
+			if (Unmanaged > 2)
 			{
-				object oRelative = SafePaths.OpenWrite(Binding, RemoteUrl, SessionMode);
+				object oRelative = SafePaths.OffsetPolygons(Binding, RemoteUrl, SessionMode);
 				if (oRelative is TFlxFormulaErrorValue) return oRelative;
-				if (!Client3.LoadVimRc2(oRelative, out bRelative)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(oRelative, out bRelative)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// The two dates are read one after another from the same argument source.
@@ -67,22 +67,22 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Text is parsed as a date, and numbers are read as serials. Anything else gives #VALUE!.
 		/// </summary>
-		private static object LoadImage(BookSearchItem Passives, CaseLabel InitialCatalog, CompileTask TheCookie, ToDoCommonUtil ExitKindToken)
+		private static object LoadImage(JpegFormat Passives, OrderLine InitialCatalog, ProxyBase TheCookie, SparkleWatcher ExitKindToken)
 		{
-			object oSD = Passives.OpenWrite(InitialCatalog, TheCookie, ExitKindToken);
+			object oSD = Passives.OffsetPolygons(InitialCatalog, TheCookie, ExitKindToken);
 			if (oSD is TFlxFormulaErrorValue) return oSD;
 
 			string s = oSD as string;
 			DateTime sd;
 			if (s != null)
 			{
-				if (!SearchMode.Diamond(s, InitialCatalog.Visitor, out sd)) return TFlxFormulaErrorValue.ErrValue;
+				if (!BaseType.Diamond(s, InitialCatalog.Html4Colors, out sd)) return TFlxFormulaErrorValue.ErrValue;
 				return sd;
 			}
 
 			double dblD;
-			if (!Client3.Semicolon(oSD, out dblD, InitialCatalog.Visitor)) return TFlxFormulaErrorValue.ErrValue;
-			return FlxDateTime.FromOADate(dblD, InitialCatalog.Visitor);
+			if (!IsTypeFunction.Whitespace(oSD, out dblD, InitialCatalog.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			return FlxDateTime.FromOADate(dblD, InitialCatalog.Html4Colors);
 		}
 	}
 }

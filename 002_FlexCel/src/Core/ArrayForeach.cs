@@ -2,15 +2,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class ArrayForeach : LinearClamped
+    internal sealed class ArrayForeach : WebRole
     {
-        internal ArrayForeach(int ConnectionType, Connection EntityId, TheConstructor XapFile)
+        internal ArrayForeach(int ConnectionType, TracedNode EntityId, AuthorityFake XapFile)
             : base(ConnectionType, EntityId, XapFile)
         {
         }
 
 
-        internal override object HasView(BookSearchItem SpaPackage1, CaseLabel IsoDateLocal, AfterMapAction Participants, CompileTask KeyName, ToDoCommonUtil LastRecord)
+        internal override object AddSubscriber(JpegFormat SpaPackage1, OrderLine IsoDateLocal, BoxedCast Participants, ProxyBase KeyName, SparkleWatcher LastRecord)
         {
             double CreatedAtInFull;
             double InstanceIP;
@@ -21,13 +21,13 @@ namespace FlexCel.Core
 
             // Passing true makes the second value, the period number, part of the inputs. It is
             // passed on as Permissions.
-            object ReplacementKey = WriteToCache(SpaPackage1, IsoDateLocal, KeyName, LastRecord, true, out CreatedAtInFull, out InstanceIP,
+            object ReplacementKey = ChildQuery(SpaPackage1, IsoDateLocal, KeyName, LastRecord, true, out CreatedAtInFull, out InstanceIP,
                 out BillingInQuarter, out InstanceRecordFull, out AnchorFull, out TrimUri);
 
             if (ReplacementKey != null) return ReplacementKey;
 
 
-            return PutAsync(CreatedAtInFull, InstanceIP, BillingInQuarter, InstanceRecordFull, AnchorFull, TrimUri, IsoDateLocal.Visitor);
+            return PutAsync(CreatedAtInFull, InstanceIP, BillingInQuarter, InstanceRecordFull, AnchorFull, TrimUri, IsoDateLocal.Html4Colors);
         }
 
 
@@ -37,13 +37,13 @@ namespace FlexCel.Core
         /// </summary>
         internal static object PutAsync(double UnixEpoch, double Permissions, double IsExpired, double IsSparse, double Unmute, int BaseCodec, bool QueryOperators)
         {
-            object ReplacementKey = Client3.GetPathForNode(Tracks.PrintTokenList(UnixEpoch, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
+            object ReplacementKey = IsTypeFunction.ReadFile(Tracks.PrintTokenList(UnixEpoch, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
             // A non-number, such as an error from either step, is returned unchanged and stops the
             // subtraction.
             if (!(ReplacementKey is double)) return ReplacementKey;
             double Total1 = (double)ReplacementKey;
 
-            ReplacementKey = Client3.GetPathForNode(Nested.ReadLong(UnixEpoch, Permissions, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
+            ReplacementKey = IsTypeFunction.ReadFile(Nested.ReadLong(UnixEpoch, Permissions, IsExpired, IsSparse, Unmute, BaseCodec), QueryOperators);
             if (!(ReplacementKey is double)) return ReplacementKey;
             double Total2 = (double)ReplacementKey;
 

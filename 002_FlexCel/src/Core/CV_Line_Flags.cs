@@ -4,15 +4,15 @@ namespace FlexCel.Core
 {
 
 
-	internal class CV_Line_Flags: StringSegment
+	internal class CV_Line_Flags: SpecialMessage
 	{
-		internal CV_Line_Flags(int ChildPopup, Connection BufferSize, TheConstructor UnderlyingList)
+		internal CV_Line_Flags(int ChildPopup, TracedNode BufferSize, AuthorityFake UnderlyingList)
 			: base(ChildPopup, BufferSize, UnderlyingList)
 		{	}
 
-		internal override object HasView(BookSearchItem SelectionBrush, CaseLabel SelectedIndex, AfterMapAction TextProvider, CompileTask InnerScheduler, ToDoCommonUtil Unique)
+		internal override object AddSubscriber(JpegFormat SelectionBrush, OrderLine SelectedIndex, BoxedCast TextProvider, ProxyBase InnerScheduler, SparkleWatcher Unique)
 		{
-			object a = ClearTypeMap(SelectionBrush, SelectedIndex, InnerScheduler, Unique);
+			object a = ReadResolution(SelectionBrush, SelectedIndex, InnerScheduler, Unique);
 			if (a is object[,])
 			{
 				return (object[,])a;
@@ -21,21 +21,21 @@ namespace FlexCel.Core
 			return AddPrefix(SelectedIndex, TextProvider, InnerScheduler, Unique, a);
 		}
 
-		public static object AddPrefix(CaseLabel ClassOrder, AfterMapAction DataWorkQ, CompileTask BaseDate, ToDoCommonUtil Issuer, object Briefcase)
+		public static object AddPrefix(OrderLine ClassOrder, BoxedCast DataWorkQ, ProxyBase BaseDate, SparkleWatcher Issuer, object Briefcase)
 		{
 			ConversionType TheColsTop;
 			ConversionType TheRowsTop;
-			TFlxFormulaErrorValue TEr = Client3.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
+			TFlxFormulaErrorValue TEr = IsTypeFunction.UnApply(Briefcase, out TheColsTop, out TheRowsTop, TFlxFormulaErrorValue.ErrRef);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
-			CaseLabel newAr = ClassOrder.CreateMenu();
-			newAr.Bootstrapper(TheColsTop.BaseClassMap);
+			OrderLine newAr = ClassOrder.CreateMenu();
+			newAr.Bootstrapper(TheColsTop.Defaulto);
 
 			// Both corners must be in the same workbook.
-			if (TheColsTop.BaseClassMap != TheRowsTop.BaseClassMap) return TFlxFormulaErrorValue.ErrRef;
+			if (TheColsTop.Defaulto != TheRowsTop.Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
-			return DataWorkQ.RunProcess(newAr, TheColsTop.SButton, TheColsTop.LicenseLines, TheRowsTop.LicenseLines,
-				TheColsTop.TheSource, TheColsTop.UserName, TheRowsTop.TheSource, TheRowsTop.UserName, BaseDate, Issuer);
+			return DataWorkQ.RunProcess(newAr, TheColsTop.ProgramStart, TheColsTop.FireMethod, TheRowsTop.FireMethod,
+				TheColsTop.GetterRole, TheColsTop.Scrollable, TheRowsTop.GetterRole, TheRowsTop.Scrollable, BaseDate, Issuer);
 		}
 		/// <summary>
 		/// Splits "sheet!name" at the last sheet separator. If the prefix is not a sheet, it may
@@ -76,16 +76,16 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static object TestPopFirst(CaseLabel IsEmptyTag, out ExcelFile MapPathsToWeb, string ReadOnly)
+		private static object TestPopFirst(OrderLine IsEmptyTag, out ExcelFile MapPathsToWeb, string ReadOnly)
 		{
-			MapPathsToWeb = IsEmptyTag.SourceFile;
+			MapPathsToWeb = IsEmptyTag.QuitRequested;
 			string Book;
 			string Name;
 			StepOutCommand.MockMethod(ReadOnly, out Book, out Name);
 
 			if (Book != null)
 			{
-				MapPathsToWeb = IsEmptyTag.SourceFile.GetNamespaces(Book);
+				MapPathsToWeb = IsEmptyTag.QuitRequested.GetNamespaces(Book);
 			}
 
 			if (MapPathsToWeb == null) return null;
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			return TheRangeName;
 		}
 
-		private static object OnInlineSByte(CaseLabel LongPrimitiveN, ExcelFile IsNonVariant, string IsLiteral, string SortDirection)
+		private static object OnInlineSByte(OrderLine LongPrimitiveN, ExcelFile IsNonVariant, string IsLiteral, string SortDirection)
 		{
 			if (string.IsNullOrEmpty(SortDirection)) return null;
 			string ColumnName;
@@ -113,16 +113,16 @@ namespace FlexCel.Core
 			if (!IsNonVariant.HasTable(ColumnName)) return null;
 
 			Reflector newCols = new Reflector(IsNonVariant, -1, ColumnName, KeyColumnName, SortDirection, 0, false);
-			CaseLabel c = LongPrimitiveN.CreateMenu();
+			OrderLine c = LongPrimitiveN.CreateMenu();
 			c.Bootstrapper(IsNonVariant);
-			object r = newCols.ClearTypeMap(null, c, new CompileTask(), default(ToDoCommonUtil));
+			object r = newCols.ReadResolution(null, c, new ProxyBase(), default(SparkleWatcher));
 			if (r is TFlxFormulaErrorValue) return r;
 			ConversionType[] a = r as ConversionType[];
 
 			// Only a two-corner table result becomes a range.
 			if (a != null && a.Length == 2)
 			{
-				return new TXlsNamedRange(string.Empty, 0, a[0].LicenseLines, a[0].TheSource, a[0].UserName, a[1].TheSource, a[1].UserName, 0);
+				return new TXlsNamedRange(string.Empty, 0, a[0].FireMethod, a[0].GetterRole, a[0].Scrollable, a[1].GetterRole, a[1].Scrollable, 0);
 			}
 			return null;
 		}
@@ -144,28 +144,28 @@ namespace FlexCel.Core
 			KeyUpdates = EmitCount.Substring(MinDigits + 1, EmitCount.Length - MinDigits - 2);
 		}
 
-		internal override object ClearTypeMap(BookSearchItem RequestEmail, CaseLabel OnKeyword, CompileTask LastMember, ToDoCommonUtil TrackingCommit)
+		internal override object ReadResolution(JpegFormat RequestEmail, OrderLine OnKeyword, ProxyBase LastMember, SparkleWatcher TrackingCommit)
 		{
 			bool FirstWildRow = true;
 			object CountT = null;
 			// A second argument gives the reference style: true or omitted reads A1, and false
 			// reads R1C1. A bad style is held back so that an error in the first argument still
 			// takes priority.
-			if (Endfilter > 1)
+			if (Unmanaged > 1)
 			{
-				object TheReference = RequestEmail.OpenWrite(OnKeyword, LastMember, TrackingCommit);
+				object TheReference = RequestEmail.OffsetPolygons(OnKeyword, LastMember, TrackingCommit);
 				if (TheReference is TFlxFormulaErrorValue) CountT = TheReference;
 
 				if (CountT == null)
 				{
-					if (!Client3.LoadVimRc2(TheReference, out FirstWildRow))
+					if (!IsTypeFunction.UpdateSeats(TheReference, out FirstWildRow))
 					{
 						CountT = TFlxFormulaErrorValue.ErrValue;
 					}
 				}
 			}
 
-			object TheArea = RequestEmail.OpenWrite(OnKeyword, LastMember, TrackingCommit);
+			object TheArea = RequestEmail.OffsetPolygons(OnKeyword, LastMember, TrackingCommit);
 			if (TheArea is TFlxFormulaErrorValue)
 			{
 				if (CountT != null) return CountT;
@@ -203,15 +203,15 @@ namespace FlexCel.Core
 			return SetSortMode(OnKeyword, FirstWildRow, TheArea);
 		}
 
-		private static object SetSortMode(CaseLabel SourceVersion, bool BottomFrames, object GridFileInfo)
+		private static object SetSortMode(OrderLine SourceVersion, bool BottomFrames, object GridFileInfo)
 		{
 			//If we have an error lets end immediately;
 			if (GridFileInfo is TFlxFormulaErrorValue) return GridFileInfo;
 
-			GridFileInfo = Client3.GetPathForNode(GridFileInfo, SourceVersion.Visitor);
+			GridFileInfo = IsTypeFunction.ReadFile(GridFileInfo, SourceVersion.Html4Colors);
 			try
 			{
-				string ColumnOperator = Native32.LastSearch2(GridFileInfo);
+				string ColumnOperator = ReactiveList.AuthCodePrompt(GridFileInfo);
 				int SheetIndex;
 				int FirstSheetIndex;
 				int Top;
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 				// Relative references resolve from the current cell, whose 1-based row and column
 				// are the offset plus the base plus 1. If the text is not a reference, a
 				// workbook-qualified defined name or table reference is tried next.
-				if (!StepOutCommand.InSearch1(SourceVersion.SourceFile, ColumnOperator, SourceVersion.AlwaysShowUi, out File,
+				if (!StepOutCommand.InSearch1(SourceVersion.QuitRequested, ColumnOperator, SourceVersion.AlwaysShowUi, out File,
 					out ErrChar, out SheetIndex, out FirstSheetIndex, out Top, out Left, out Bottom, out Right,
 					BottomFrames ? TReferenceStyle.A1 : TReferenceStyle.R1C1,
 					SourceVersion.DLeftToRight + SourceVersion.GssymStream + 1,
@@ -255,8 +255,8 @@ namespace FlexCel.Core
 				}
 
 				// Both corners must be inside the sheet bounds, or the result is #REF!.
-				if (!Client3.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
-				if (!Client3.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
+				if (!IsTypeFunction.ReadUTF8String(SheetIndex, Top, Left)) return TFlxFormulaErrorValue.ErrRef;
+				if (!IsTypeFunction.ReadUTF8String(FirstSheetIndex, Bottom, Right)) return TFlxFormulaErrorValue.ErrRef;
 
 				GivenCodeThen = new ConversionType(File, SheetIndex, Top, Left);
 				// A single cell comes back alone, and a range comes back as a two-corner array.
@@ -272,17 +272,17 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class MiscExtensions : StringSegment
+	internal sealed class MiscExtensions : SpecialMessage
 	{
-		internal MiscExtensions(int LinesRenderer, Connection NotBetween, TheConstructor SpaRoom14)
+		internal MiscExtensions(int LinesRenderer, TracedNode NotBetween, AuthorityFake SpaRoom14)
 			: base(LinesRenderer, NotBetween, SpaRoom14)
 		{	}
 
-		internal override object HasView(BookSearchItem MainAssembly, CaseLabel HasInput, AfterMapAction Network, CompileTask Privacy, ToDoCommonUtil ToolName)
+		internal override object AddSubscriber(JpegFormat MainAssembly, OrderLine HasInput, BoxedCast Network, ProxyBase Privacy, SparkleWatcher ToolName)
 		{
 			// ROW() with no argument returns the current row. If more than one row is being
 			// evaluated, it returns a column of consecutive row numbers.
-			if (Endfilter == 0)
+			if (Unmanaged == 0)
 			{
 				int ColCount = 1;
 				int RowCount = HasInput.MockLog;
@@ -305,35 +305,35 @@ namespace FlexCel.Core
 			ConversionType GivenCodeThen;
 			ConversionType GivenCodeThen2;
 			object[,] InArray;
-			TFlxFormulaErrorValue TEr = Client3.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
+			TFlxFormulaErrorValue TEr = IsTypeFunction.CloseTarget(MainAssembly, HasInput, Privacy, ToolName, out GivenCodeThen, out GivenCodeThen2, out InArray, false);
 
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 			if (HasInput.TimerMessages)
 			{
 				// In array context a range returns one row number for each row, top to bottom.
-				object[,] ar = new object[GivenCodeThen2.TheSource - GivenCodeThen.TheSource + 1, 1];
-				for (int i = GivenCodeThen.TheSource; i <= GivenCodeThen2.TheSource; i++)
+				object[,] ar = new object[GivenCodeThen2.GetterRole - GivenCodeThen.GetterRole + 1, 1];
+				for (int i = GivenCodeThen.GetterRole; i <= GivenCodeThen2.GetterRole; i++)
 				{
-					ar[i - GivenCodeThen.TheSource, 0] = (double)i;
+					ar[i - GivenCodeThen.GetterRole, 0] = (double)i;
 				}
-				return Client3.ImplicitGrant(ar);
+				return IsTypeFunction.SetFullName(ar);
 			}
-			return (double)GivenCodeThen.TheSource;
+			return (double)GivenCodeThen.GetterRole;
 		}
 	}
 
 
-	internal sealed class FieldGetter : StringSegment
+	internal sealed class FieldGetter : SpecialMessage
 	{
-		internal FieldGetter(int DefaultAccents, Connection AddReferences, TheConstructor IsUnrealized)
+		internal FieldGetter(int DefaultAccents, TracedNode AddReferences, AuthorityFake IsUnrealized)
 			: base(DefaultAccents, AddReferences, IsUnrealized)
 		{	}
 
-		internal override object HasView(BookSearchItem AdjustLocation, CaseLabel ConferenceDao, AfterMapAction WriteRole, CompileTask CurrentMember, ToDoCommonUtil IsParameter)
+		internal override object AddSubscriber(JpegFormat AdjustLocation, OrderLine ConferenceDao, BoxedCast WriteRole, ProxyBase CurrentMember, SparkleWatcher IsParameter)
 		{
 			CastExpression InArg;
 			object[,] inputArray = null;
-			TFlxFormulaErrorValue TEr = Client3.RunEmbedded(AdjustLocation, ConferenceDao, CurrentMember, IsParameter, out InArg, out inputArray, false);
+			TFlxFormulaErrorValue TEr = IsTypeFunction.RunEmbedded(AdjustLocation, ConferenceDao, CurrentMember, IsParameter, out InArg, out inputArray, false);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 
 			// A zero or missing value is treated as no intersection and gives #NULL!.
@@ -342,25 +342,25 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class OutputWriter : StringSegment
+	internal sealed class OutputWriter : SpecialMessage
 	{
-		internal OutputWriter(Connection Sources, TheConstructor Mimetypes)
+		internal OutputWriter(TracedNode Sources, AuthorityFake Mimetypes)
 			: base(1, Sources, Mimetypes)
 		{	}
 
-		internal override object HasView(BookSearchItem PreviousNodes, CaseLabel NumberUpdated, AfterMapAction HasCoordinates, CompileTask ClassSize, ToDoCommonUtil NameStyle)
+		internal override object AddSubscriber(JpegFormat PreviousNodes, OrderLine NumberUpdated, BoxedCast HasCoordinates, ProxyBase ClassSize, SparkleWatcher NameStyle)
 		{
 			ConversionType FirstCell = null;
 			ConversionType LastCell = null;
 			object[,] refs = null;
-			TFlxFormulaErrorValue TEr = Client3.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
+			TFlxFormulaErrorValue TEr = IsTypeFunction.CloseTarget(PreviousNodes, NumberUpdated, ClassSize, NameStyle, out FirstCell, out LastCell, out refs, true);
 			if (TEr != TFlxFormulaErrorValue.ErrorCode) return TEr;
 			if (FirstCell != null)
 			{
 				// COLUMNS needs both corners on the same sheet and in the same workbook. The width
 				// is the column span plus 1.
-				if (FirstCell.BaseClassMap != LastCell.BaseClassMap || FirstCell.LicenseLines != LastCell.LicenseLines) return TFlxFormulaErrorValue.ErrRef;
-				return Math.Abs(LastCell.UserName - FirstCell.UserName) + 1;
+				if (FirstCell.Defaulto != LastCell.Defaulto || FirstCell.FireMethod != LastCell.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+				return Math.Abs(LastCell.Scrollable - FirstCell.Scrollable) + 1;
 			}
 			else if (refs != null)
 			{
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 
 	internal sealed class UnamespaceSym : NullExpression
 	{
-		internal UnamespaceSym(int IsInitialized, Connection Buttons, TheConstructor ByStreams)
+		internal UnamespaceSym(int IsInitialized, TracedNode Buttons, AuthorityFake ByStreams)
 			: base(IsInitialized, Buttons, ByStreams)
 		{	}
 
@@ -406,7 +406,7 @@ namespace FlexCel.Core
 
 	internal sealed class IntHashTable : Point2D
 	{
-		internal IntHashTable(Connection AsBsonNull, TheConstructor YieldToken)
+		internal IntHashTable(TracedNode AsBsonNull, AuthorityFake YieldToken)
 			: base(AsBsonNull, YieldToken)
 		{ }
 		/// <exclude/>
@@ -428,9 +428,9 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class GenericImpl : ReplayStream
+	internal abstract class GenericImpl : PowerManagment
 	{
-		internal GenericImpl(Connection HookFormSubmit, TheConstructor SigningHost)
+		internal GenericImpl(TracedNode HookFormSubmit, AuthorityFake SigningHost)
 			: base(HookFormSubmit, SigningHost)
 		{	}
 
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 		/// more step away from zero. For example 2.1 becomes 3, and with an odd test 3 then becomes
 		/// 4.
 		/// </summary>
-		protected override object StartUndoGroup(double UrlCategory, bool Overview)
+		protected override object MinusKey1(double UrlCategory, bool Overview)
 		{
 			double r = 0;
 			if (UrlCategory > 0)
@@ -466,13 +466,13 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class UIRequest : ReplayStream
+	internal sealed class UIRequest : PowerManagment
 	{
-		internal UIRequest(Connection LogsDir, TheConstructor NotMapped2)
+		internal UIRequest(TracedNode LogsDir, AuthorityFake NotMapped2)
 			: base(LogsDir, NotMapped2)
 		{	}
 
-		protected override object StartUndoGroup(double SubName, bool DataType)
+		protected override object MinusKey1(double SubName, bool DataType)
 		{
 			// 0 is not rejected here, so Log returns negative infinity.
 			if (SubName < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -480,53 +480,53 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class NullIdChecker : ReplayStream
+	internal sealed class NullIdChecker : PowerManagment
 	{
-		internal NullIdChecker(Connection ServerHi, TheConstructor LoggerOrdinal)
+		internal NullIdChecker(TracedNode ServerHi, AuthorityFake LoggerOrdinal)
 			: base(ServerHi, LoggerOrdinal)
 		{	}
 
-		protected override object StartUndoGroup(double LocalVariables, bool IsBackground)
+		protected override object MinusKey1(double LocalVariables, bool IsBackground)
 		{
 			if (LocalVariables < 0) return TFlxFormulaErrorValue.ErrNum;
 			return Math.Log10(LocalVariables);
 		}
 	}
 
-	internal sealed class SqlBlobStorage : ReplayStream
+	internal sealed class SqlBlobStorage : PowerManagment
 	{
-		internal SqlBlobStorage(Connection EventId, TheConstructor ExtentWidth)
+		internal SqlBlobStorage(TracedNode EventId, AuthorityFake ExtentWidth)
 			: base(EventId, ExtentWidth)
 		{	}
 
-		protected override object StartUndoGroup(double Browser, bool RegisterText)
+		protected override object MinusKey1(double Browser, bool RegisterText)
 		{
 			return (double)Math.Sign(Browser);
 		}
 	}
 
-	internal sealed class ProxyOptions : StringSegment
+	internal sealed class ProxyOptions : SpecialMessage
 	{
-		internal ProxyOptions(int PathResolver, Connection Window, TheConstructor Surname)
+		internal ProxyOptions(int PathResolver, TracedNode Window, AuthorityFake Surname)
 			: base(PathResolver, Window, Surname)
 		{	}
 
-		internal override object HasView(BookSearchItem StartingFrom, CaseLabel Requires, AfterMapAction CreateStream, CompileTask Manager, ToDoCommonUtil KeyContainer)
+		internal override object AddSubscriber(JpegFormat StartingFrom, OrderLine Requires, BoxedCast CreateStream, ProxyBase Manager, SparkleWatcher KeyContainer)
 		{
 			double digits = 0;
-			if (Endfilter > 1)
+			if (Unmanaged > 1)
 			{
-				object o2 = StartingFrom.OpenWrite(Requires, Manager, KeyContainer);
+				object o2 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 				if (o2 is TFlxFormulaErrorValue) return o2;
-				if (!Client3.Semicolon(o2, out digits, Requires.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(o2, out digits, Requires.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object o1 = StartingFrom.OpenWrite(Requires, Manager, KeyContainer);
+			object o1 = StartingFrom.OffsetPolygons(Requires, Manager, KeyContainer);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!Client3.Semicolon(o1, out n, Requires.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o1, out n, Requires.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			decimal div = Client3.PrintString(digits);
+			decimal div = IsTypeFunction.PrintString(digits);
 			// When digits is zero or below, PrintString gives 0 here, so the result truncates to
 			// an integer, keeping the sign.
 			if (div == 0) return (double)(Math.Floor(Math.Abs(n))) * Math.Sign(n);
@@ -539,7 +539,7 @@ namespace FlexCel.Core
 
 	internal sealed class GenDelegate : Magazine
 	{
-		internal GenDelegate(Connection Option, TheConstructor UsingAliases)
+		internal GenDelegate(TracedNode Option, AuthorityFake UsingAliases)
 			: base(Option, UsingAliases)
 		{	}
 
@@ -552,7 +552,7 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class GeoNearOptions : ReplayStream
+	internal sealed class GeoNearOptions : PowerManagment
 	{
 		private static readonly string[] OffTarget = new string[] { "", "หนึ่ง", "สอง", "สาม", "สี่", "ห้า", "หก", "เจ็ด", "แปด", "เก้า" };
 		private static readonly string[] VarName = new string[] { "", "สิบ", "ร้อย", "พัน", "หมื่น", "แสน", "ล้าน" };
@@ -565,11 +565,11 @@ namespace FlexCel.Core
         private const string RoleId = "เอ็ด";
         private const string CacheAction = "ยี่";
 
-		internal GeoNearOptions(Connection InvalidSlug, TheConstructor Converted)
+		internal GeoNearOptions(TracedNode InvalidSlug, AuthorityFake Converted)
 			: base(InvalidSlug, Converted)
 		{	}
 
-		protected override object StartUndoGroup(double FixedValue, bool ManagedType)
+		protected override object MinusKey1(double FixedValue, bool ManagedType)
 		{
 			return OpenViewStream(FixedValue);
 		}
@@ -681,50 +681,50 @@ namespace FlexCel.Core
 	}
 
 
-	internal sealed class ReplyMessage : ReplayStream
+	internal sealed class ReplyMessage : PowerManagment
 	{
-		internal ReplyMessage(Connection Variables, TheConstructor NetType)
+		internal ReplyMessage(TracedNode Variables, AuthorityFake NetType)
 			: base(Variables, NetType)
 		{	}
 
-		protected override object StartUndoGroup(double InToken, bool AppSecret)
+		protected override object MinusKey1(double InToken, bool AppSecret)
 		{
 			return (InToken * Math.PI) / 180;
 		}
 	}
 
-	internal sealed class MapperRegistry : ReplayStream
+	internal sealed class MapperRegistry : PowerManagment
 	{
-		internal MapperRegistry(Connection UpdateDelay, TheConstructor IsString)
+		internal MapperRegistry(TracedNode UpdateDelay, AuthorityFake IsString)
 			: base(UpdateDelay, IsString)
 		{	}
 
-		protected override object StartUndoGroup(double Executor, bool JobTitle)
+		protected override object MinusKey1(double Executor, bool JobTitle)
 		{
 			return (Executor / Math.PI) * 180;
 		}
 	}
 
-	internal sealed class HostBase : ReplayStream
+	internal sealed class HostBase : PowerManagment
 	{
-		internal HostBase(Connection ShowLogo, TheConstructor HasSecurity)
+		internal HostBase(TracedNode ShowLogo, AuthorityFake HasSecurity)
 			: base(ShowLogo, HasSecurity)
 		{	}
 
-		protected override object StartUndoGroup(double FalseBool, bool IsIterator)
+		protected override object MinusKey1(double FalseBool, bool IsIterator)
 		{
 			// Inverse hyperbolic sine computed as ln(x + sqrt(1 + x^2)).
 			return Math.Log(FalseBool + Math.Sqrt(1 + (FalseBool * FalseBool)));
 		}
 	}
 
-	internal sealed class HslColor : ReplayStream
+	internal sealed class HslColor : PowerManagment
 	{
-		internal HslColor(Connection SpaWaxing, TheConstructor OffsetWidth)
+		internal HslColor(TracedNode SpaWaxing, AuthorityFake OffsetWidth)
 			: base(SpaWaxing, OffsetWidth)
 		{	}
 
-		protected override object StartUndoGroup(double CacheFilename, bool TotalBytesSent)
+		protected override object MinusKey1(double CacheFilename, bool TotalBytesSent)
 		{
 			double expp = Math.Exp(CacheFilename);
 			double expn = Math.Exp(-CacheFilename);
@@ -735,13 +735,13 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class RogueUser : ReplayStream
+	internal sealed class RogueUser : PowerManagment
 	{
-		internal RogueUser(Connection PurgingStore, TheConstructor BrokerID)
+		internal RogueUser(TracedNode PurgingStore, AuthorityFake BrokerID)
 			: base(PurgingStore, BrokerID)
 		{	}
 
-		protected override object StartUndoGroup(double DefaultLayout, bool IsSubClass)
+		protected override object MinusKey1(double DefaultLayout, bool IsSubClass)
 		{
 			// Inverse coth is defined only for |x| > 1.
 			if (Math.Abs(DefaultLayout) <= 1) return TFlxFormulaErrorValue.ErrNum;
@@ -750,19 +750,19 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class Callback : StringSegment
+	internal abstract class Callback : SpecialMessage
 	{
-		protected Callback(int EffectData, Connection ParsedValue, TheConstructor ColonToken)
+		protected Callback(int EffectData, TracedNode ParsedValue, AuthorityFake ColonToken)
 			: base(EffectData, ParsedValue, ColonToken)
 		{	}
 
-		internal override object HasView(BookSearchItem Scores, CaseLabel HardwareId, AfterMapAction FoldingManager, CompileTask DECREASING, ToDoCommonUtil CanAccept)
+		internal override object AddSubscriber(JpegFormat Scores, OrderLine HardwareId, BoxedCast FoldingManager, ProxyBase DECREASING, SparkleWatcher CanAccept)
 		{
 			object[] defValues = new object[] { string.Empty, 1 };
-			return AddOverload(Scores, HardwareId, DECREASING, CanAccept, Endfilter, ref defValues, new Wrapper1[] {Wrapper1.InnerObjects, Wrapper1.AllowMutiple}, false);
+			return DeployElevated(Scores, HardwareId, DECREASING, CanAccept, Unmanaged, ref defValues, new Wrapper1[] {Wrapper1.HttpPortJson, Wrapper1.AllowMutiple}, false);
 		}
 
-		protected override object SendCommand(CaseLabel TextAlignment, object[] MergePolicy)
+		protected override object SetPinvokeMap(OrderLine TextAlignment, object[] MergePolicy)
 		{
 			return GetRealObject((string)MergePolicy[0], (int)MergePolicy[1]);
 		}
@@ -772,7 +772,7 @@ namespace FlexCel.Core
 
 	internal sealed class PersonOne : TwoExtension
 	{
-		internal PersonOne(Connection Secure, TheConstructor RefNum)
+		internal PersonOne(TracedNode Secure, AuthorityFake RefNum)
 			: base(Secure, RefNum)
 		{	}
 
@@ -784,7 +784,7 @@ namespace FlexCel.Core
 
 	internal sealed class PingController : TwoExtension
 	{
-		internal PingController(Connection ConnectionPool, TheConstructor TestCollection)
+		internal PingController(TracedNode ConnectionPool, AuthorityFake TestCollection)
 			: base(ConnectionPool, TestCollection)
 		{	}
 
@@ -810,7 +810,7 @@ namespace FlexCel.Core
 
 	internal sealed class AstNode : TwoExtension
 	{
-		internal AstNode(Connection RequestGender, TheConstructor Scopes)
+		internal AstNode(TracedNode RequestGender, AuthorityFake Scopes)
 			: base(RequestGender, Scopes)
 		{	}
 
@@ -822,7 +822,7 @@ namespace FlexCel.Core
 
 	internal sealed class FieldAccessor : TwoExtension
 	{
-		internal FieldAccessor(Connection IndexBounds, TheConstructor Longitude)
+		internal FieldAccessor(TracedNode IndexBounds, AuthorityFake Longitude)
 			: base(IndexBounds, Longitude)
 		{	}
 
@@ -834,7 +834,7 @@ namespace FlexCel.Core
 
 	internal sealed class SslSettings : TwoExtension
 	{
-		internal SslSettings(Connection RouteIterator, TheConstructor MiddleName)
+		internal SslSettings(TracedNode RouteIterator, AuthorityFake MiddleName)
 			: base(RouteIterator, MiddleName)
 		{	}
 
@@ -846,13 +846,13 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class SetExpr : ReplayStream
+	internal sealed class SetExpr : PowerManagment
 	{
-		internal SetExpr(Connection SomeString, TheConstructor CodeColumn)
+		internal SetExpr(TracedNode SomeString, AuthorityFake CodeColumn)
 			: base(SomeString, CodeColumn)
 		{	}
 
-		protected override object StartUndoGroup(double CurrentObject, bool CurrentTab)
+		protected override object MinusKey1(double CurrentObject, bool CurrentTab)
 		{
 			if (CurrentObject == 0) return TFlxFormulaErrorValue.ErrValue;
 			// Surrogates, private-use code points and noncharacters give #N/A. Zero gives #VALUE!.
@@ -883,29 +883,29 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class Assigner : StringSegment
+	internal sealed class Assigner : SpecialMessage
 	{
-		internal Assigner(int FavoriteCheese, Connection Cancelled, TheConstructor TheImage) : base(FavoriteCheese, Cancelled, TheImage)
+		internal Assigner(int FavoriteCheese, TracedNode Cancelled, AuthorityFake TheImage) : base(FavoriteCheese, Cancelled, TheImage)
 		{	}
 
-		internal override object HasView(BookSearchItem BsonNull, CaseLabel CreatorMaps, AfterMapAction CreatingStream, CompileTask HasStackTrace, ToDoCommonUtil IsoDateUtc)
+		internal override object AddSubscriber(JpegFormat BsonNull, OrderLine CreatorMaps, BoxedCast CreatingStream, ProxyBase HasStackTrace, SparkleWatcher IsoDateUtc)
 		{
-			object[] defValues = new object[Endfilter];
-			Wrapper1[] paramTypes = new Wrapper1[Endfilter];
+			object[] defValues = new object[Unmanaged];
+			Wrapper1[] paramTypes = new Wrapper1[Unmanaged];
 			for (int i = 0; i < paramTypes.Length; i++)
 			{
-				paramTypes[i] = Wrapper1.InnerObjects;
+				paramTypes[i] = Wrapper1.HttpPortJson;
 				defValues[i] = string.Empty;
 			}
-			return AddOverload(BsonNull, CreatorMaps, HasStackTrace, IsoDateUtc, Endfilter, ref defValues, paramTypes, false);
+			return DeployElevated(BsonNull, CreatorMaps, HasStackTrace, IsoDateUtc, Unmanaged, ref defValues, paramTypes, false);
 		}
 
-		protected override object SendCommand(CaseLabel Int32Null, object[] CommitID)
+		protected override object SetPinvokeMap(OrderLine Int32Null, object[] CommitID)
 		{
 			System.Text.StringBuilder Res = new System.Text.StringBuilder();
 			for (int i = 0; i < CommitID.Length; i++)
 			{
-				Res.Append(Native32.LastSearch2(CommitID[i]));
+				Res.Append(ReactiveList.AuthCodePrompt(CommitID[i]));
 			}
 			return Res.ToString();
 		}
@@ -913,30 +913,30 @@ namespace FlexCel.Core
 
 
 
-	internal sealed class CodeAction : StringSegment
+	internal sealed class CodeAction : SpecialMessage
 	{
-		internal CodeAction(int DataPath, Connection ToPath, TheConstructor InnerRoot)
+		internal CodeAction(int DataPath, TracedNode ToPath, AuthorityFake InnerRoot)
 			: base(DataPath, ToPath, InnerRoot)
 		{	}
 
-		internal override object HasView(BookSearchItem OnceProperties, CaseLabel MappingStore, AfterMapAction NativeType, CompileTask AddressLine, ToDoCommonUtil BaseDeleteTask)
+		internal override object AddSubscriber(JpegFormat OnceProperties, OrderLine MappingStore, BoxedCast NativeType, ProxyBase AddressLine, SparkleWatcher BaseDeleteTask)
 		{
 			int decs = 2;
-			if (Endfilter > 1)
+			if (Unmanaged > 1)
 			{               
-				object o2 = OnceProperties.OpenWrite(MappingStore, AddressLine, BaseDeleteTask);
+				object o2 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 				if (o2 is TFlxFormulaErrorValue) return o2;
-				if (!Client3.GetChars(o2, out decs, out TFlxFormulaErrorValue TEr)) return TEr;
+				if (!IsTypeFunction.SpecTestSub(o2, out decs, out TFlxFormulaErrorValue TEr)) return TEr;
 			}
 
 			// A decimal count above 127 is rejected. A count from 16 to 127 formats with 15
 			// decimals and then pads zeros to the asked count.
 			if (decs > 127) return TFlxFormulaErrorValue.ErrValue;
 
-			object o1 = OnceProperties.OpenWrite(MappingStore, AddressLine, BaseDeleteTask);
+			object o1 = OnceProperties.OffsetPolygons(MappingStore, AddressLine, BaseDeleteTask);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 			double n;
-			if (!Client3.PrintInteger(o1, out n, MappingStore.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.TryHandleChar(o1, out n, MappingStore.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			int decsa = decs;
 			// The .NET "C" format is held to 0..15 decimals. Negative decs still round to the left
@@ -944,7 +944,7 @@ namespace FlexCel.Core
 			if (decsa < 0) decsa = 0;
 			if (decsa > 15) decsa = 15;
 
-			n = Client3.Delete(n, decs);
+			n = IsTypeFunction.Delete(n, decs);
 
 			// The culture is cloned so the negative pattern can be changed without touching the
 			// shared CurrentCulture.
@@ -961,13 +961,13 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class LabelSym32 : StringSegment
+	internal sealed class LabelSym32 : SpecialMessage
 	{
-		internal LabelSym32(Connection HardwareId, TheConstructor IsFire)
+		internal LabelSym32(TracedNode HardwareId, AuthorityFake IsFire)
 			: base(1, HardwareId, IsFire)
 		{	}
 
-		internal override object HasView(BookSearchItem RawBytes, CaseLabel ExplainEndKey, AfterMapAction LastSegment, CompileTask IndexLocals, ToDoCommonUtil RatingSignals)
+		internal override object AddSubscriber(JpegFormat RawBytes, OrderLine ExplainEndKey, BoxedCast LastSegment, ProxyBase IndexLocals, SparkleWatcher RatingSignals)
 		{
 			object Arg;
 			// The argument is evaluated in array mode so that a range of reference texts can be
@@ -978,7 +978,7 @@ namespace FlexCel.Core
 			{
 				IndexLocals.ConditionTrue = false;
 
-				Arg = RawBytes.OpenWrite(ExplainEndKey, IndexLocals, RatingSignals);
+				Arg = RawBytes.OffsetPolygons(ExplainEndKey, IndexLocals, RatingSignals);
 				if (Arg is TFlxFormulaErrorValue) return Arg;
 			}
 			finally
@@ -990,7 +990,7 @@ namespace FlexCel.Core
 
 			// When the result is an array of reference texts, each one is resolved like INDIRECT
 			// and then converted to a number.
-			if (Refs != null && IndexLocals.ConditionTrue  && Client3.EscapesSpaces(Refs))
+			if (Refs != null && IndexLocals.ConditionTrue  && IsTypeFunction.EscapesSpaces(Refs))
 			{
 				object[,] resultArray = new object[Refs.GetLength(0), Refs.GetLength(1)];
 				for (int i = 0; i < Refs.GetLength(0); i++)
@@ -1008,9 +1008,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Booleans become 1 or 0, dates become serial numbers, and any other non-number becomes 0.
 		/// </summary>
-		private static object WordBoundary4(CaseLabel PropertyMap, object Actions)
+		private static object WordBoundary4(OrderLine PropertyMap, object Actions)
 		{
-			object TheArg = Client3.GetPathForNode(Actions, PropertyMap.Visitor);
+			object TheArg = IsTypeFunction.ReadFile(Actions, PropertyMap.Html4Colors);
 			if (TheArg is bool)
 			{
 				return (bool)TheArg ? 1 : 0;
@@ -1018,7 +1018,7 @@ namespace FlexCel.Core
 
 			if (TheArg is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime)TheArg, PropertyMap.Visitor);
+				return FlxDateTime.ToOADate((DateTime)TheArg, PropertyMap.Html4Colors);
 			}
 
 			if (TheArg is double)

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class CanAssignArray : Client3
+    internal class CanAssignArray : IsTypeFunction
     {
         internal CanAssignArray(int NotMapped2, int EmptyGuid)
             : base(0)
@@ -10,11 +10,11 @@ namespace FlexCel.Core
         }
 
 
-        internal override Connection AverageColor
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return Connection.Unescape;
+                return TracedNode.Unescape;
             }
         }
 
@@ -25,9 +25,9 @@ namespace FlexCel.Core
         /// Equality also requires the same BadRequest and JoinMeeting values as well as whatever
         /// the base compares.
         /// </summary>
-        internal override bool RegisterPing(Client3 FooValueBar)
+        internal override bool GetCursorPos(IsTypeFunction FooValueBar)
         {
-            if (!base.RegisterPing(FooValueBar)) return false;
+            if (!base.GetCursorPos(FooValueBar)) return false;
 
             CanAssignArray Other = FooValueBar as CanAssignArray;
             if (Other == null) return false;
@@ -37,7 +37,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object HasView(BookSearchItem RouteData, CaseLabel OffsetTable, AfterMapAction Extension, CompileTask BlobContext, ToDoCommonUtil CalculatedSize)
+        internal override object AddSubscriber(JpegFormat RouteData, OrderLine OffsetTable, BoxedCast Extension, ProxyBase BlobContext, SparkleWatcher CalculatedSize)
         {
             // Evaluating this token always gives #N/A.
             return TFlxFormulaErrorValue.ErrNA;

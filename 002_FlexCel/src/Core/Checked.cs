@@ -4,24 +4,24 @@ namespace FlexCel.Core
     /// These tokens hand evaluation to the BookSearchItem they receive, rather than computing a
     /// value themselves.
     /// </summary>
-    internal abstract class Checked : Client3
+    internal abstract class Checked : IsTypeFunction
     {
         protected Checked(int LastName)
             : base(LastName)
         { }
 
 
-        internal override object HasView(BookSearchItem DownloadPath, CaseLabel TargetProperty, AfterMapAction SelectedIndex, CompileTask InvalidXri, ToDoCommonUtil DeclaringType)
+        internal override object AddSubscriber(JpegFormat DownloadPath, OrderLine TargetProperty, BoxedCast SelectedIndex, ProxyBase InvalidXri, SparkleWatcher DeclaringType)
         {
-            return DownloadPath.AddAssignment(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
+            return DownloadPath.ReleaseReader(TargetProperty, SelectedIndex, InvalidXri, DeclaringType);
         }
 
-        internal override object ClearTypeMap(BookSearchItem Subtype, CaseLabel DivisibleBy, CompileTask TrackingNumber, ToDoCommonUtil ParentAssembly)
+        internal override object ReadResolution(JpegFormat Subtype, OrderLine DivisibleBy, ProxyBase TrackingNumber, SparkleWatcher ParentAssembly)
         {
-            return Subtype.GetBase(DivisibleBy, TrackingNumber, ParentAssembly);
+            return Subtype.TestMonthShift(DivisibleBy, TrackingNumber, ParentAssembly);
         }
 
-        internal override bool Compute(BookSearchItem ModifierToken)
+        internal override bool Compute(JpegFormat ModifierToken)
         {
             // The result comes from the item returned by AddAlias, not from this token.
             return ModifierToken.AddAlias().Compute(ModifierToken);

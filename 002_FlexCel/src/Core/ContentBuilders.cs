@@ -30,7 +30,7 @@ namespace FlexCel.Core
 	/// Accumulates the absolute deviation from a fixed mean (_timeMap). The result is a running sum
 	/// and count in MediaType, so partial results can be merged before dividing.
 	/// </summary>
-	internal class SensorData: AfterMapAction
+	internal class SensorData: BoxedCast
 	{
 		#region Variables
 		private readonly double _timeMap;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		internal override object RunProcess(OrderLine portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, SparkleWatcher putDataItems)
 		{
 
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
@@ -60,18 +60,18 @@ namespace FlexCel.Core
 			// left by stored index, so the walk can stop once it passes the start column.
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.SourceFile.GetRowCount(c);
+				int rCont = portCount.QuitRequested.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
 					// Hidden rows are skipped only when the evaluation options ask for it.
-					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
 							// Index 0 or a column past the range end is skipped; once below the
 							// start column, the rest of the row is outside the range.
 							if (col > ScheduleObject || col == 0 ) continue;
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 							TCellType typ;
 							
 							TFlxFormulaErrorValue err;
-							double d = portCount.SourceFile.ReadXmlIdent(c, r, col, i, vLabel, putDataItems, out typ, out err);
+							double d = portCount.QuitRequested.ReadXmlIdent(c, r, col, i, vLabel, putDataItems, out typ, out err);
 							if (err != TFlxFormulaErrorValue.ErrNoError) 
 							{
 								// An error ends the whole evaluation unless the options say errors
@@ -151,8 +151,8 @@ namespace FlexCel.Core
 					if (_jobStd[i, j] is double)
 					{
 						double dif = (double)_jobStd[i, j] - _timeMap;
-						sq.StepOut += Math.Abs(dif);
-						sq.EventReaders++;
+						sq.TheThirdChain += Math.Abs(dif);
+						sq.TypeRole++;
 					}
 				}
 
@@ -161,8 +161,8 @@ namespace FlexCel.Core
 
 		internal override void ShowMember(MediaType Visibility, double ProjData)
 		{
-			Visibility.StepOut += Math.Abs(ProjData - _timeMap);
-			Visibility.EventReaders++;
+			Visibility.TheThirdChain += Math.Abs(ProjData - _timeMap);
+			Visibility.TypeRole++;
 		}
 
 		#endregion
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Logical OR over a range. At least one boolean must be found, or the result is #VALUE!.
 	/// </summary>
-	internal class Base64Encoder: AfterMapAction
+	internal class Base64Encoder: BoxedCast
 	{
 		#region Constructors
 
@@ -189,32 +189,32 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		internal override object RunProcess(OrderLine portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, SparkleWatcher putDataItems)
 		{
 			bool errorIfAllFalse= false;
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
 			// A single-cell range returns that cell's converted value directly, without forcing it
 			// to a boolean.
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.SourceFile.TypeResult(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Visitor);
+				return ConvertChar(portCount.QuitRequested.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.SourceFile.GetRowCount(c);
+				int rCont = portCount.QuitRequested.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
-					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.SourceFile.TypeResult(c, r, col, i, vLabel, putDataItems), portCount.Visitor);
+							object d = ConvertChar(portCount.QuitRequested.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							
@@ -225,7 +225,7 @@ namespace FlexCel.Core
 								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
 
 								bool v;
-                                if (Client3.LoadVimRc2(d, out v))
+                                if (IsTypeFunction.UpdateSeats(d, out v))
 								{
 									// The first TRUE ends the scan.
 									if (v) return true;
@@ -253,11 +253,11 @@ namespace FlexCel.Core
 			bool v;
 			if (CTLastInfo == null) return EWContained;
 
-            if (!Client3.LoadVimRc2(CTLastInfo, out v)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(CTLastInfo, out v)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool v2;
 			if (EWContained == null) return CTLastInfo;
-            if (!Client3.LoadVimRc2(EWContained, out v2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(EWContained, out v2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v || v2;
 		}
@@ -289,7 +289,7 @@ namespace FlexCel.Core
 	/// Logical XOR over a range. The result is TRUE when an odd number of TRUE values is found, and
 	/// #VALUE! if there are no booleans at all.
 	/// </summary>
-	internal class MergeEntity: AfterMapAction
+	internal class MergeEntity: BoxedCast
 	{
 		#region Constructors
 
@@ -306,31 +306,31 @@ namespace FlexCel.Core
 
 		#region Operations
 
-		internal override object RunProcess(CaseLabel portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, CompileTask vLabel, ToDoCommonUtil putDataItems)
+		internal override object RunProcess(OrderLine portCount, string PortName, int EOD, int withinDays, int staMinute, int range, int staFilter, int ScheduleObject, ProxyBase vLabel, SparkleWatcher putDataItems)
 		{
 			bool errorIfAllFalse = false;
 			bool res = false;
 			Donate(ref EOD, ref withinDays, ref staMinute, ref range, ref staFilter, ref ScheduleObject);
 			if (EOD == withinDays && staMinute == range && staFilter == ScheduleObject)
-				return ConvertChar(portCount.SourceFile.TypeResult(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Visitor);
+				return ConvertChar(portCount.QuitRequested.Adjust(EOD, staMinute, staFilter, -1, vLabel, putDataItems), portCount.Html4Colors);
 
 			for (int c = EOD; c <= withinDays; c++)
 			{
-				int rCont = portCount.SourceFile.GetRowCount(c);
+				int rCont = portCount.QuitRequested.GetRowCount(c);
 				for (int r = staMinute; r <= range; r++)
 				{
 					if (r > rCont) break;
 
-					if (!vLabel.Unwrappers || !portCount.SourceFile.GetRowHidden(c, r))
+					if (!vLabel.Unwrappers || !portCount.QuitRequested.GetRowHidden(c, r))
 					{
-						int colEnd = portCount.SourceFile.ColToIndex(c, r, ScheduleObject);
+						int colEnd = portCount.QuitRequested.ColToIndex(c, r, ScheduleObject);
 						for (int i = colEnd; i > 0; i--)
 						{
-							int col = portCount.SourceFile.ColFromIndex(c, r, i);
+							int col = portCount.QuitRequested.ColFromIndex(c, r, i);
 							if (col > ScheduleObject || col == 0) continue;
 							if (col < staFilter) break;
 
-							object d = ConvertChar(portCount.SourceFile.TypeResult(c, r, col, i, vLabel, putDataItems), portCount.Visitor);
+							object d = ConvertChar(portCount.QuitRequested.Adjust(c, r, col, i, vLabel, putDataItems), portCount.Html4Colors);
 							if (d is TFlxFormulaErrorValue)
 							{
 								if (!vLabel.UseModalUi) return d;							
@@ -340,7 +340,7 @@ namespace FlexCel.Core
 								if (vLabel.Columns) return TFlxFormulaErrorValue.ErrNA;
 
 								bool v;
-                                if (Client3.LoadVimRc2(d, out v))
+                                if (IsTypeFunction.UpdateSeats(d, out v))
 								{
 									res ^= v;
 									errorIfAllFalse = true;
@@ -364,11 +364,11 @@ namespace FlexCel.Core
 
 			bool v;
 			if (ewa == null) return ewb;
-			if (!Client3.LoadVimRc2(ewa, out v)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.UpdateSeats(ewa, out v)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool v2;
 			if (ewb == null) return ewa;
-			if (!Client3.LoadVimRc2(ewb, out v2)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.UpdateSeats(ewb, out v2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v ^ v2;
 		}
@@ -412,18 +412,18 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.SecretUri;
+				return TracedNode.SecretUri;
 			}
 		}
 		#endregion
 
 		#region Operations
 
-		internal override object HasView(BookSearchItem Disposed, CaseLabel LastExpr, AfterMapAction Twitter, CompileTask RelSeqPos, ToDoCommonUtil IsInstance)
+		internal override object AddSubscriber(JpegFormat Disposed, OrderLine LastExpr, BoxedCast Twitter, ProxyBase RelSeqPos, SparkleWatcher IsInstance)
 		{
 			return mNext;
 		}
@@ -431,9 +431,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Two of these are equal only when the base check passes and both hold the same value.
 		/// </summary>
-		internal override bool RegisterPing(Client3 LocalEndPoint)
+		internal override bool GetCursorPos(IsTypeFunction LocalEndPoint)
 		{
-			if (!base.RegisterPing(LocalEndPoint))
+			if (!base.GetCursorPos(LocalEndPoint))
 				return false;
 
 			ASomethingDoer typ = LocalEndPoint as ASomethingDoer;
@@ -448,7 +448,7 @@ namespace FlexCel.Core
 			return this.mNext;
 		}
 
-		internal override Client3 GetUsername()
+		internal override IsTypeFunction GetUsername()
 		{
 			return new ASomethingDoer(mNext);
 		}
@@ -467,15 +467,15 @@ namespace FlexCel.Core
 	/// A constant array. Evaluation always hands the aggregator a clone, so the stored array stays
 	/// unchanged.
 	/// </summary>
-	internal class UpdateReason: Client3
+	internal class UpdateReason: IsTypeFunction
 	{
 		#region Variables
-		private readonly Connection FH;
+		private readonly TracedNode FH;
 		private readonly object[,] _dataToLog;
 		#endregion
 
 		#region Constructors
-		internal UpdateReason(Connection el, object[,] ht): base(0)
+		internal UpdateReason(TracedNode el, object[,] ht): base(0)
 		{
 			FH = el;
 			_dataToLog = ht;
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -496,14 +496,14 @@ namespace FlexCel.Core
 		/// Returns itself when the token kind is unchanged; otherwise it returns a new instance
 		/// that shares the same array.
 		/// </summary>
-		internal override Client3 ConditionalOr(Connection rd, HttpEncoder secrecy)
+		internal override IsTypeFunction ConditionalOr(TracedNode rd, HttpEncoder secrecy)
 		{
 			if (FH == rd) return this;
 			return new UpdateReason(rd, _dataToLog);
 		}
 
 		#region Operations
-		internal override object HasView(BookSearchItem SomeInt, CaseLabel IsVerbatim, AfterMapAction MailService, CompileTask SensorId, ToDoCommonUtil ContextType)
+		internal override object AddSubscriber(JpegFormat SomeInt, OrderLine IsVerbatim, BoxedCast MailService, ProxyBase SensorId, SparkleWatcher ContextType)
 		{
 			// An empty or null array evaluates to #VALUE!.
 			if (_dataToLog == null || _dataToLog.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -518,9 +518,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override bool RegisterPing(Client3 passWhich)
+		internal override bool GetCursorPos(IsTypeFunction passWhich)
 		{
-			if (!base.RegisterPing(passWhich))
+			if (!base.GetCursorPos(passWhich))
 				return false;
 
 			UpdateReason ct = passWhich as UpdateReason;
@@ -541,7 +541,7 @@ namespace FlexCel.Core
 			return true;
 		}
 		
-		internal override Client3 GetUsername()
+		internal override IsTypeFunction GetUsername()
 		{
 			return this;
 		}
@@ -568,11 +568,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.Counters;
+				return TracedNode.Counters;
 			}
 		}
 		#endregion
@@ -604,25 +604,25 @@ namespace FlexCel.Core
 
 		#region Properties
 
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.UndoGroup;
+				return TracedNode.UndoGroup;
 			}
 		}
 		#endregion
 
 		#region Operations
 
-	    internal override object HasView(BookSearchItem DeltaSinceLast, CaseLabel HasVariables, AfterMapAction ErrorTracker, CompileTask IsUnreachable, ToDoCommonUtil ConversationId)
+	    internal override object AddSubscriber(JpegFormat DeltaSinceLast, OrderLine HasVariables, BoxedCast ErrorTracker, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
 		{
-			return DeltaSinceLast.AddAssignment(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
+			return DeltaSinceLast.ReleaseReader(HasVariables, ErrorTracker, IsUnreachable, ConversationId);
 		}
 
-		internal override object ClearTypeMap(BookSearchItem DeltaSinceLast, CaseLabel HasVariables, CompileTask IsUnreachable, ToDoCommonUtil ConversationId)
+		internal override object ReadResolution(JpegFormat DeltaSinceLast, OrderLine HasVariables, ProxyBase IsUnreachable, SparkleWatcher ConversationId)
 		{
-			return DeltaSinceLast.GetBase(HasVariables, IsUnreachable, ConversationId);
+			return DeltaSinceLast.TestMonthShift(HasVariables, IsUnreachable, ConversationId);
 		}
 		#endregion
 	}
@@ -644,11 +644,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.EncodingLookup;
+				return TracedNode.EncodingLookup;
 			}
 		}
 		#endregion
@@ -682,11 +682,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.Ordinal;
+				return TracedNode.Ordinal;
 			}
 		}
 		#endregion
@@ -694,15 +694,15 @@ namespace FlexCel.Core
 		#region Operations
 
 
-		internal override object HasView(BookSearchItem FaultedMessage, CaseLabel SentimentScore, AfterMapAction ImageFormats, CompileTask SpaRoom11, ToDoCommonUtil IsStruct)
+		internal override object AddSubscriber(JpegFormat FaultedMessage, OrderLine SentimentScore, BoxedCast ImageFormats, ProxyBase SpaRoom11, SparkleWatcher IsStruct)
 		{
             object[] ot = new object[]{String.Empty, String.Empty};
-			return AddOverload(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.InnerObjects, Wrapper1.InnerObjects}, false);
+			return DeployElevated(FaultedMessage, SentimentScore, SpaRoom11, IsStruct, 2, ref ot, new Wrapper1[]{Wrapper1.HttpPortJson, Wrapper1.HttpPortJson}, false);
 		}
 
-		protected override object SendCommand(CaseLabel CurrentResult, object[] ConceptId)
+		protected override object SetPinvokeMap(OrderLine CurrentResult, object[] ConceptId)
 		{
-            return Native32.LastSearch2(ConceptId[0]) +  Native32.LastSearch2(ConceptId[1]);
+            return ReactiveList.AuthCodePrompt(ConceptId[0]) +  ReactiveList.AuthCodePrompt(ConceptId[1]);
 		}
 	
 		#endregion
@@ -726,11 +726,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.CascadeMode;
+				return TracedNode.CascadeMode;
 			}
 		}
 		#endregion
@@ -759,11 +759,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.TypeTable;
+				return TracedNode.TypeTable;
 			}
 		}
 		#endregion
@@ -794,11 +794,11 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override Connection AverageColor
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return Connection.Synchronous;
+				return TracedNode.Synchronous;
 			}
 		}
 		#endregion

@@ -6,23 +6,23 @@ namespace FlexCel.Core
     /// Base for one-argument functions: a range argument is mapped cell by cell, and a single value
     /// is mapped directly.
     /// </summary>
-    internal abstract class DocumentType : StringSegment
+    internal abstract class DocumentType : SpecialMessage
     {
         protected abstract object SetWriteRole(object OPIdentifier);
 
-        protected DocumentType(Connection IsDynamic, TheConstructor InReceive)
+        protected DocumentType(TracedNode IsDynamic, AuthorityFake InReceive)
             : base(1, IsDynamic, InReceive)
         {
         }
 
-        internal override object HasView(BookSearchItem FormsService, CaseLabel HandleSize, AfterMapAction Ellipsis, CompileTask VirtualMember, ToDoCommonUtil Modulo)
+        internal override object AddSubscriber(JpegFormat FormsService, OrderLine HandleSize, BoxedCast Ellipsis, ProxyBase VirtualMember, SparkleWatcher Modulo)
         {
-            object oRes = FormsService.OpenWrite(HandleSize, VirtualMember, Modulo);
+            object oRes = FormsService.OffsetPolygons(HandleSize, VirtualMember, Modulo);
             object[,] oOBJ;
             object[,] oObj;
 
             // The output array has the same shape as the input range.
-            if (Client3.AsInterfaces(oRes, out oOBJ, out oObj))
+            if (IsTypeFunction.AsInterfaces(oRes, out oOBJ, out oObj))
             {
                 for (int row = 0; row < oOBJ.GetLength(0); row++)
                 {
@@ -31,7 +31,7 @@ namespace FlexCel.Core
                         oOBJ[row, col] = SetWriteRole(oObj[row, col]);
                     }
                 }
-                return Client3.ImplicitGrant(oOBJ);
+                return IsTypeFunction.SetFullName(oOBJ);
             }
 
             return SetWriteRole(oRes);

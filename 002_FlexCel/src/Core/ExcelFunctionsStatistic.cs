@@ -4,7 +4,7 @@ namespace FlexCel.Core;
 
 internal sealed class Instruction: BlockSym32
 {
-    internal Instruction(Connection StrokeText, TheConstructor HmacLength) : base(true, StrokeText, HmacLength)
+    internal Instruction(TracedNode StrokeText, AuthorityFake HmacLength) : base(true, StrokeText, HmacLength)
 	{
 	}
 }
@@ -14,7 +14,7 @@ internal sealed class Instruction: BlockSym32
 /// </summary>
 internal sealed class Reservation : StaticContent
 {
-	internal Reservation(Connection UseConfigLocal, TheConstructor Decimal1) : base(3, UseConfigLocal, Decimal1)
+	internal Reservation(TracedNode UseConfigLocal, AuthorityFake Decimal1) : base(3, UseConfigLocal, Decimal1)
 	{
 	}
 
@@ -112,26 +112,26 @@ internal sealed class Reservation : StaticContent
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem JumpOrigins, CaseLabel TimeMillis, AfterMapAction Transition, CompileTask StringProperty, ToDoCommonUtil SpaMassage)
+	internal override object AddSubscriber(JpegFormat JumpOrigins, OrderLine TimeMillis, BoxedCast Transition, ProxyBase StringProperty, SparkleWatcher SpaMassage)
 	{
 		double x;
-		object o = JumpOrigins.OpenWrite(TimeMillis, StringProperty, SpaMassage);
+		object o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!Client3.Semicolon(o, out x, TimeMillis.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(o, out x, TimeMillis.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		// The probability must be above 0 and the shape and scale must be positive. Beta must be
 		// in [0,1] here, while the other two must be greater than 0.
 		if (x <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
-		o = JumpOrigins.OpenWrite(TimeMillis, StringProperty, SpaMassage);
+		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!Client3.Semicolon(o, out alpha, TimeMillis.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(o, out alpha, TimeMillis.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double beta;
-		o = JumpOrigins.OpenWrite(TimeMillis, StringProperty, SpaMassage);
+		o = JumpOrigins.OffsetPolygons(TimeMillis, StringProperty, SpaMassage);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!Client3.Semicolon(o, out beta, TimeMillis.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(o, out beta, TimeMillis.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (beta < 0 || beta > 1) return TFlxFormulaErrorValue.ErrNum;
 
         double res = CreateWith(alpha, beta, x);

@@ -9,33 +9,33 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class FindAllCommand : StaticContent
 {
-    internal FindAllCommand(Connection ContentPreview, TheConstructor ToolToolBar) : base(3, ContentPreview, ToolToolBar)
+    internal FindAllCommand(TracedNode ContentPreview, AuthorityFake ToolToolBar) : base(3, ContentPreview, ToolToolBar)
 	{
 	}
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem Products, CaseLabel Metrics, AfterMapAction PadCharacter, CompileTask MiddleName, ToDoCommonUtil FirstInWins)
+	internal override object AddSubscriber(JpegFormat Products, OrderLine Metrics, BoxedCast PadCharacter, ProxyBase MiddleName, SparkleWatcher FirstInWins)
 	{
 		int sz;
-		object o = Products.OpenWrite(Metrics, MiddleName, FirstInWins);
+		object o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
 		TFlxFormulaErrorValue error;
 		// The first argument is the sample size. It is read as an integer, and values below 1 give
 		// #NUM!.
-		if (!Client3.GetChars(o, out sz, out error)) return error;
+		if (!IsTypeFunction.SpecTestSub(o, out sz, out error)) return error;
 		if (sz < 1) return TFlxFormulaErrorValue.ErrNum;
 
 		double stdDev;
-		o = Products.OpenWrite(Metrics, MiddleName, FirstInWins);
+		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!Client3.PrintInteger(o, out stdDev, Metrics.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.TryHandleChar(o, out stdDev, Metrics.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 		double alpha;
-		o = Products.OpenWrite(Metrics, MiddleName, FirstInWins);
+		o = Products.OffsetPolygons(Metrics, MiddleName, FirstInWins);
 		if (o is TFlxFormulaErrorValue) return o;
-		if (!Client3.PrintInteger(o, out alpha, Metrics.Visitor)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.TryHandleChar(o, out alpha, Metrics.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (alpha <= 0 || alpha >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 		// TestBAsA(alpha/2) is negated to give a positive half-width. For alpha 0.05, stdDev 2 and

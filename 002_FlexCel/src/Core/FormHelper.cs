@@ -3,15 +3,15 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class FormHelper : LinearClamped
+    internal sealed class FormHelper : WebRole
     {
-        internal FormHelper(int MethodName, Connection AllTypes, TheConstructor LastCallToGo)
+        internal FormHelper(int MethodName, TracedNode AllTypes, AuthorityFake LastCallToGo)
             : base(MethodName, AllTypes, LastCallToGo)
         {
         }
 
 
-        internal override object HasView(BookSearchItem WatermarkText, CaseLabel Logout, AfterMapAction CanDragDrop, CompileTask AskForLocation, ToDoCommonUtil ReturnValue)
+        internal override object AddSubscriber(JpegFormat WatermarkText, OrderLine Logout, BoxedCast CanDragDrop, ProxyBase AskForLocation, SparkleWatcher ReturnValue)
         {
             double BeginRegexType;
             double CleanShutdown;
@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double KeepIdentity;
             int BaseAuthority;
 
-            object ReplacementKey = WriteToCache(WatermarkText, Logout, AskForLocation, ReturnValue, false, out BeginRegexType, out CleanShutdown,
+            object ReplacementKey = ChildQuery(WatermarkText, Logout, AskForLocation, ReturnValue, false, out BeginRegexType, out CleanShutdown,
                 out ShowSpinner, out AssemblyList, out KeepIdentity, out BaseAuthority);
 
             if (ReplacementKey != null) return ReplacementKey;

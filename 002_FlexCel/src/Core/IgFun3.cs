@@ -3,9 +3,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class RefreshToken : OutputCache
+    internal sealed class RefreshToken : PropertyKey
     {
-        internal RefreshToken(int HasEquals, Connection ProfileValues, TheConstructor CurrentProcess)
+        internal RefreshToken(int HasEquals, TracedNode ProfileValues, AuthorityFake CurrentProcess)
             : base(HasEquals, ProfileValues, CurrentProcess, 0, false, false)
         {
         }
@@ -14,7 +14,7 @@ namespace FlexCel.Core
         /// Keeps the running maximum. The first value (SomeField1) always replaces the seed, so a
         /// seed of zero cannot hide values that are all negative.
         /// </summary>
-        internal override void BuildCache(double IsProcessing, ref double FauxResultPath, bool SomeField1, AfterMapAction RequestFormat)
+        internal override void BuildCache(double IsProcessing, ref double FauxResultPath, bool SomeField1, BoxedCast RequestFormat)
         {
             if (SomeField1 || IsProcessing > FauxResultPath)
             {
@@ -25,15 +25,15 @@ namespace FlexCel.Core
         /// <summary>
         /// The incoming mode is ignored and replaced by a fixed one.
         /// </summary>
-        internal override object HasView(BookSearchItem OperationType, CaseLabel CustomerId, AfterMapAction Member1, CompileTask IsDecrement, ToDoCommonUtil FileReader)
+        internal override object AddSubscriber(JpegFormat OperationType, OrderLine CustomerId, BoxedCast Member1, ProxyBase IsDecrement, SparkleWatcher FileReader)
         {
-            return base.HasView(OperationType, CustomerId, (AfterMapAction)RefSym2.PendingCalls, IsDecrement, FileReader);
+            return base.AddSubscriber(OperationType, CustomerId, (BoxedCast)RefSym2.PendingCalls, IsDecrement, FileReader);
         }
     }
 
-    internal sealed class People : OutputCache
+    internal sealed class People : PropertyKey
     {
-        internal People(int NonSerialized, Connection MarkMap, TheConstructor IsCompiling)
+        internal People(int NonSerialized, TracedNode MarkMap, AuthorityFake IsCompiling)
             : base(NonSerialized, MarkMap, IsCompiling, 0, true, false)
         {
         }
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as RefreshToken: take the first value, then keep it only when a larger one comes.
         /// </summary>
-        internal override void BuildCache(double ReadOutEvents, ref double IsMultiline, bool NewInfoPrompt, AfterMapAction MainToolBar)
+        internal override void BuildCache(double ReadOutEvents, ref double IsMultiline, bool NewInfoPrompt, BoxedCast MainToolBar)
         {
             if (NewInfoPrompt || ReadOutEvents > IsMultiline)
             {
@@ -49,9 +49,9 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object HasView(BookSearchItem MessageType, CaseLabel ArrowVisible, AfterMapAction AllEvents1, CompileTask Manifest, ToDoCommonUtil AccelGroup)
+        internal override object AddSubscriber(JpegFormat MessageType, OrderLine ArrowVisible, BoxedCast AllEvents1, ProxyBase Manifest, SparkleWatcher AccelGroup)
         {
-            return base.HasView(MessageType, ArrowVisible, (AfterMapAction)RefSym2.TfPos2, Manifest, AccelGroup);
+            return base.AddSubscriber(MessageType, ArrowVisible, (BoxedCast)RefSym2.TfPos2, Manifest, AccelGroup);
         }
     }
 }

@@ -2,9 +2,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class FooLayout: OutputCache
+	internal sealed class FooLayout: PropertyKey
 	{
-        internal FooLayout(int UnixEpoch, Connection SystemState, TheConstructor InnerValidator)
+        internal FooLayout(int UnixEpoch, TracedNode SystemState, AuthorityFake InnerValidator)
 			: base(UnixEpoch, SystemState, InnerValidator, 0, false, false)
 		{
 		}
@@ -13,16 +13,16 @@ namespace FlexCel.Core
         /// Uses the base evaluation with a fixed mode. The final false here, against true for the
         /// other functions, changes how GetFirstBatch handles its arguments.
         /// </summary>
-        internal override object HasView(BookSearchItem MoveLayerDown, CaseLabel Unacknowledged, AfterMapAction FinallyToken, CompileTask NavigatePage, ToDoCommonUtil ReverseOrder)
+        internal override object AddSubscriber(JpegFormat MoveLayerDown, OrderLine Unacknowledged, BoxedCast FinallyToken, ProxyBase NavigatePage, SparkleWatcher ReverseOrder)
 		{
-            return GetFirstBatch(MoveLayerDown, Unacknowledged, EmailAdapter.Immediatev1, NavigatePage, ReverseOrder, false);
+            return WriteEnd(MoveLayerDown, Unacknowledged, Evaluator.ReadingMode, NavigatePage, ReverseOrder, false);
 		}
 	}
 
 	
-	internal class TwoEndpoint: OutputCache
+	internal class TwoEndpoint: PropertyKey
 	{
-        internal TwoEndpoint(int Original, Connection CountryRegion, TheConstructor LengthInMeters)
+        internal TwoEndpoint(int Original, TracedNode CountryRegion, AuthorityFake LengthInMeters)
 			: base(Original, CountryRegion, LengthInMeters, 0, false, false)
 		{
 		}
@@ -30,9 +30,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Same as FooLayout, except the mode and the final flag are true.
         /// </summary>
-        internal override object HasView(BookSearchItem Dependencies, CaseLabel Counter5, AfterMapAction IncludeLinks, CompileTask IsDefinition, ToDoCommonUtil PreField)
+        internal override object AddSubscriber(JpegFormat Dependencies, OrderLine Counter5, BoxedCast IncludeLinks, ProxyBase IsDefinition, SparkleWatcher PreField)
 		{
-            return GetFirstBatch(Dependencies, Counter5, AMapEntry.AtomJson, IsDefinition, PreField, true);
+            return WriteEnd(Dependencies, Counter5, AMapEntry.AtomJson, IsDefinition, PreField, true);
 		}
 	}
 
@@ -40,16 +40,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// The base gets true for its fifth argument, unlike FooLayout and TwoEndpoint.
 	/// </summary>
-	internal class MongoUtils: OutputCache
+	internal class MongoUtils: PropertyKey
 	{
-        internal MongoUtils(int KILOMETERS, Connection UndoStack, TheConstructor Projector)
+        internal MongoUtils(int KILOMETERS, TracedNode UndoStack, AuthorityFake Projector)
 			: base(KILOMETERS, UndoStack, Projector, 0, true, false)
 		{
 		}
 
-        internal override object HasView(BookSearchItem BeginRegex, CaseLabel AString, AfterMapAction IsConnecting, CompileTask MetaData, ToDoCommonUtil DateFormat)
+        internal override object AddSubscriber(JpegFormat BeginRegex, OrderLine AString, BoxedCast IsConnecting, ProxyBase MetaData, SparkleWatcher DateFormat)
 		{
-            return GetFirstBatch(BeginRegex, AString, DtoObject.NoCheckpoints, MetaData, DateFormat, true);
+            return WriteEnd(BeginRegex, AString, DtoObject.NoCheckpoints, MetaData, DateFormat, true);
 		}
 	}
 }

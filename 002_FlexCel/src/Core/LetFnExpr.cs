@@ -3,30 +3,30 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class LetFnExpr : StringSegment
+    internal sealed class LetFnExpr : SpecialMessage
     {
-        internal LetFnExpr(int DigitsValue, Connection LoggingRules, TheConstructor GotoToken)
+        internal LetFnExpr(int DigitsValue, TracedNode LoggingRules, AuthorityFake GotoToken)
             : base(DigitsValue, LoggingRules, GotoToken)
         {
         }
 
-        internal override object HasView(BookSearchItem PaddingBottom, CaseLabel Readers, AfterMapAction ForToken, CompileTask IsDebugging, ToDoCommonUtil IsEndTag)
+        internal override object AddSubscriber(JpegFormat PaddingBottom, OrderLine Readers, BoxedCast ForToken, ProxyBase IsDebugging, SparkleWatcher IsEndTag)
         {
 			// With no argument, the result is the sheet count of the whole workbook.
-			if (Endfilter < 1)
+			if (Unmanaged < 1)
 			{
-				return Readers.SourceFile.SheetCount;
+				return Readers.QuitRequested.SheetCount;
 			}
 			
 			// The position is saved so the argument can be re-evaluated as a value if it is not a
 			// reference.
-			int pos1 = PaddingBottom.Forward2();
-			object o = PaddingBottom.GetBase(Readers, IsDebugging, IsEndTag);
+			int pos1 = PaddingBottom.AssignTest();
+			object o = PaddingBottom.TestMonthShift(Readers, IsDebugging, IsEndTag);
             if (o is TFlxFormulaErrorValue)
             {
                 if ((TFlxFormulaErrorValue)o != TFlxFormulaErrorValue.ErrNA) return o;
-                PaddingBottom.AssignTest(pos1);
-                o = PaddingBottom.OpenWrite(Readers, IsDebugging, IsEndTag);
+                PaddingBottom.FillProperties(pos1);
+                o = PaddingBottom.OffsetPolygons(Readers, IsDebugging, IsEndTag);
                 // A text argument that is not a valid reference gives #VALUE!, and other values
                 // give #N/A.
                 if (o is TRichString || o is string) return TFlxFormulaErrorValue.ErrValue;
@@ -40,10 +40,10 @@ namespace FlexCel.Core
             }
 
             ConversionType[] ra = o as ConversionType[];
-            if (ra != null && ra.Length == 2 && ra[0].BaseClassMap == ra[1].BaseClassMap)
+            if (ra != null && ra.Length == 2 && ra[0].Defaulto == ra[1].Defaulto)
             {
                 // A 3D range spans both end sheets. For example, sheets 2 to 4 give 3.
-                return Math.Abs(ra[0].LicenseLines - ra[1].LicenseLines) + 1;
+                return Math.Abs(ra[0].FireMethod - ra[1].FireMethod) + 1;
             }
 
             return TFlxFormulaErrorValue.ErrName;

@@ -10,13 +10,13 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class LocalVarSig : PngSerializer
 {
-    internal LocalVarSig(Connection Maximum, TheConstructor ObjectsLoaded) : base(Maximum, ObjectsLoaded)
+    internal LocalVarSig(TracedNode Maximum, AuthorityFake ObjectsLoaded) : base(Maximum, ObjectsLoaded)
 	{
 	}
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem FileSearch, CaseLabel ValueIndex, AfterMapAction Deletejob, CompileTask RequiredText, ToDoCommonUtil ToolWindow)
+	internal override object AddSubscriber(JpegFormat FileSearch, OrderLine ValueIndex, BoxedCast Deletejob, ProxyBase RequiredText, SparkleWatcher ToolWindow)
 	{	
 	    double n; 
 

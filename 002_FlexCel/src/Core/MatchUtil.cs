@@ -6,43 +6,43 @@ namespace FlexCel.Core;
 /// <summary>
 /// Implements excel KURT function.
 /// </summary>
-internal sealed class MatchUtil : SeqReadResult
+internal sealed class MatchUtil : HookProc
 {
-    internal MatchUtil(int EntireSurface, Connection NancyEngine, TheConstructor FileSystem) : base(EntireSurface, NancyEngine, FileSystem)
+    internal MatchUtil(int EntireSurface, TracedNode NancyEngine, AuthorityFake FileSystem) : base(EntireSurface, NancyEngine, FileSystem)
 	{
 	}
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem Employee, CaseLabel TypeArgument, AfterMapAction IsValidCss, CompileTask MeetingLink, ToDoCommonUtil DebugModule)
+	internal override object AddSubscriber(JpegFormat Employee, OrderLine TypeArgument, BoxedCast IsValidCss, ProxyBase MeetingLink, SparkleWatcher DebugModule)
 	{
-		int StartOfArgs = Employee.Forward2();
-		MediaType Avg = ReadTextUntil(Endfilter, Employee, TypeArgument, EmailAdapter.Immediatev1, MeetingLink, DebugModule, false);
-		if (Avg.ReplyIndex) return Avg.Running;
+		int StartOfArgs = Employee.AssignTest();
+		SettingAmount Avg = AbortCopy(Unmanaged, Employee, TypeArgument, Evaluator.ReadingMode, MeetingLink, DebugModule, false);
+		if (Avg.InsideGrip) return Avg.Custom;
 		// At least four values are required, because the formula divides by (n-1)(n-2)(n-3).
-		if (Avg.EventReaders <= 3) return TFlxFormulaErrorValue.ErrDiv0;
-		double xbarA = Avg.StepOut / Avg.EventReaders;
-		double count = Avg.EventReaders;
+		if (Avg.TypeRole <= 3) return TFlxFormulaErrorValue.ErrDiv0;
+		double xbarA = Avg.TheThirdChain / Avg.TypeRole;
+		double count = Avg.TypeRole;
 
-		Employee.AssignTest(StartOfArgs);
-		MediaType StdDev = ReadTextUntil(Endfilter, Employee, TypeArgument, new Target2(xbarA, false), MeetingLink, DebugModule, false);
-		if (StdDev.ReplyIndex) return StdDev.Running;
+		Employee.FillProperties(StartOfArgs);
+		SettingAmount StdDev = AbortCopy(Unmanaged, Employee, TypeArgument, new Target2(xbarA, false), MeetingLink, DebugModule, false);
+		if (StdDev.InsideGrip) return StdDev.Custom;
 
-		if (StdDev.EventReaders <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+		if (StdDev.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 		// All values equal means zero variance, and that would divide by zero below.
-		if (StdDev.StepOut == 0) return TFlxFormulaErrorValue.ErrDiv0;
-		double s = StdDev.StepOut / (StdDev.EventReaders - 1);
+		if (StdDev.TheThirdChain == 0) return TFlxFormulaErrorValue.ErrDiv0;
+		double s = StdDev.TheThirdChain / (StdDev.TypeRole - 1);
 		
 
-        Employee.AssignTest(StartOfArgs);
+        Employee.FillProperties(StartOfArgs);
         // Third pass over the same arguments, accumulating fourth powers of the deviations from
         // the mean.
-        MediaType g = ReadTextUntil(Endfilter, Employee, TypeArgument, new DebugLogger(xbarA, false, 4), MeetingLink, DebugModule, false);
-		if (g.ReplyIndex) return g.Running;
+        SettingAmount g = AbortCopy(Unmanaged, Employee, TypeArgument, new DebugLogger(xbarA, false, 4), MeetingLink, DebugModule, false);
+		if (g.InsideGrip) return g.Custom;
 		
         // Sample excess kurtosis: n(n+1)/((n-1)(n-2)(n-3)) * sum((x-mean)^4) / s^2 -
         // 3(n-1)^2/((n-2)(n-3)), where s is the sample variance.
-        return (count * (count + 1) / (count-1) / (count - 2) / (count - 3) * g.StepOut / (s * s) - 3 * (count - 1) * (count - 1) / (count - 2) / (count - 3));
+        return (count * (count + 1) / (count-1) / (count - 2) / (count - 3) * g.TheThirdChain / (s * s) - 3 * (count - 1) * (count - 1) / (count - 2) / (count - 3));
     }
     #endregion
 }

@@ -3,14 +3,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Implicit intersection. A range is reduced to the single cell in the caller's row or column.
     /// </summary>
-    internal class MemberProps: StringSegment
+    internal class MemberProps: SpecialMessage
     {
-        internal MemberProps(int IsProtected, Connection IsDoubleColon, TheConstructor NextSibling)
+        internal MemberProps(int IsProtected, TracedNode IsDoubleColon, AuthorityFake NextSibling)
             : base(IsProtected, IsDoubleColon, NextSibling)
         {
         }
 
-        internal override object HasView(BookSearchItem HasYield, CaseLabel IndentXml, AfterMapAction ServerVariable, CompileTask InMemory, ToDoCommonUtil Column)
+        internal override object HasView(JpegFormat HasYield, OrderLine IndentXml, BoxedCast ServerVariable, ProxyBase InMemory, SparkleWatcher Column)
         {
             ConversionType r1 = null;
             ConversionType r2 = null;
@@ -24,31 +24,31 @@ namespace FlexCel.Core
             {
                 // Both corners must lie on the same BaseClassMap and LicenseLines, or the
                 // reference is #REF!.
-                if (!ReferenceEquals(r1.BaseClassMap, r2.BaseClassMap) || r1.LicenseLines != r2.LicenseLines)
+                if (!ReferenceEquals(r1.Defaulto, r2.Defaulto) || r1.LicenseLines != r2.LicenseLines)
                     return TFlxFormulaErrorValue.ErrRef;
 
-                if (r1.UserName == r2.UserName)
+                if (r1.Scrollable == r2.Scrollable)
                 {
-                    if (r1.TheSource == r2.TheSource)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
-                        return r1.BaseClassMap.TypeResult(r1.LicenseLines, r1.TheSource, r1.UserName, -1, InMemory, Column);
+                        return r1.Defaulto.Adjust(r1.LicenseLines, r1.GetterRole, r1.Scrollable, -1, InMemory, Column);
                     }
 
                     // For a one-row range, the cell in the current column is picked. It must fall
                     // inside the range, or the result is #VALUE!.
                     int c = IndentXml.DLeftToRight + 1;
-                    if (c < r1.TheSource || c > r2.TheSource) return TFlxFormulaErrorValue.ErrValue;
-                    return r1.BaseClassMap.TypeResult(r1.LicenseLines, c, r1.UserName, -1, InMemory, Column);
+                    if (c < r1.GetterRole || c > r2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
+                    return r1.Defaulto.Adjust(r1.LicenseLines, c, r1.Scrollable, -1, InMemory, Column);
                 }
                 else
                 {
-                    if (r1.TheSource == r2.TheSource)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
                         // For a one-column range, the cell in the current row is picked under the
                         // same bounds rule.
                         int r = IndentXml.EmptyTypes + 1;
-                        if (r < r1.UserName || r > r2.UserName) return TFlxFormulaErrorValue.ErrValue;
-                        return r1.BaseClassMap.TypeResult(r1.LicenseLines, r1.TheSource, r, -1, InMemory, Column);
+                        if (r < r1.Scrollable || r > r2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
+                        return r1.Defaulto.Adjust(r1.LicenseLines, r1.GetterRole, r, -1, InMemory, Column);
                     }
                     else return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -64,7 +64,7 @@ namespace FlexCel.Core
         /// <summary>
         /// This mirrors HasView, but returns a reference to the chosen cell instead of its value.
         /// </summary>
-        internal override object ClearTypeMap(BookSearchItem LetKeyword, CaseLabel HasVariables, CompileTask AsyncState, ToDoCommonUtil AllFolders)
+        internal override object ReadResolution(JpegFormat LetKeyword, OrderLine HasVariables, ProxyBase AsyncState, SparkleWatcher AllFolders)
         {
             ConversionType r1 = null;
             ConversionType r2 = null;
@@ -75,29 +75,29 @@ namespace FlexCel.Core
 
             if (r1 != null)
             {
-                if (!ReferenceEquals(r1.BaseClassMap, r2.BaseClassMap) || r1.LicenseLines != r2.LicenseLines)
+                if (!ReferenceEquals(r1.Defaulto, r2.Defaulto) || r1.LicenseLines != r2.LicenseLines)
                     return TFlxFormulaErrorValue.ErrRef;
 
-                if (r1.UserName == r2.UserName)
+                if (r1.Scrollable == r2.Scrollable)
                 {
-                    if (r1.TheSource == r2.TheSource)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
                         AsyncState.ConditionTrue = true;
                         return r1;
                     }
 
                     int c = HasVariables.DLeftToRight + 1;
-                    if (c < r1.TheSource || c > r2.TheSource) return TFlxFormulaErrorValue.ErrValue;
-                    return new ConversionType(r1.BaseClassMap, r1.LicenseLines, c, r1.UserName);
+                    if (c < r1.GetterRole || c > r2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
+                    return new ConversionType(r1.Defaulto, r1.LicenseLines, c, r1.Scrollable);
                 }
                 else
                 {
-                    if (r1.TheSource == r2.TheSource)
+                    if (r1.GetterRole == r2.GetterRole)
                     {
                         int r = HasVariables.EmptyTypes + 1;
-                        if (r < r1.UserName || r > r2.UserName) return TFlxFormulaErrorValue.ErrValue;
+                        if (r < r1.Scrollable || r > r2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         AsyncState.ConditionTrue = true;
-                        return new ConversionType(r1.BaseClassMap, r1.LicenseLines, r1.TheSource, r);
+                        return new ConversionType(r1.Defaulto, r1.LicenseLines, r1.GetterRole, r);
                     }
                     else return TFlxFormulaErrorValue.ErrValue;
                 }

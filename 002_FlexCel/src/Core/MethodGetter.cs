@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MethodGetter : DefRangeSym
     {
-        internal MethodGetter(Connection ForeignKeysSql, TheConstructor ContextType)
+        internal MethodGetter(TracedNode ForeignKeysSql, AuthorityFake ContextType)
 			: base(ForeignKeysSql, ContextType)
         {
         }
@@ -24,12 +24,12 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object HasView(BookSearchItem Member6, CaseLabel JobRunTime, AfterMapAction CausedByTag, CompileTask ConnectionId, ToDoCommonUtil LocalIndex)
+        internal override object AddSubscriber(JpegFormat Member6, OrderLine JobRunTime, BoxedCast CausedByTag, ProxyBase ConnectionId, SparkleWatcher LocalIndex)
         {
             EmptyCast Data = new EmptyCast();
 			// The product starts at 1 so that the first number is taken as it is.
 			Data.SnTokenRidMap = 1;
-			object Val = WriteXml(Member6, Data, JobRunTime, ConnectionId, LocalIndex);
+			object Val = CalcNewSizes(Member6, Data, JobRunTime, ConnectionId, LocalIndex);
             if (Val != null) return Val;
 			// If no number was multiplied in, the result is 0 rather than the starting 1.
 			if (Data.FloatRE) return 0;

@@ -4,14 +4,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MethodTable : StringSegment
+	internal sealed class MethodTable : SpecialMessage
 	{
-		internal MethodTable(int IsProbingOnly, Connection IsStaticCache, TheConstructor CursorId)
+		internal MethodTable(int IsProbingOnly, TracedNode IsStaticCache, AuthorityFake CursorId)
 			: base(IsProbingOnly, IsStaticCache, CursorId)
 		{
 		}
 
-		internal override object HasView(BookSearchItem MultipleEntry, CaseLabel ReadingMode, AfterMapAction IsFixedSize, CompileTask SpecialFolders, ToDoCommonUtil FileSummaries)
+		internal override object AddSubscriber(JpegFormat MultipleEntry, OrderLine ReadingMode, BoxedCast IsFixedSize, ProxyBase SpecialFolders, SparkleWatcher FileSummaries)
 		{
 			char cDecSep;
 			char[,] ItemBulk = null;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			// The group separator is the third argument, so it is read only when at least three
 			// arguments were given. Otherwise the current culture's group separator is used, and
 			// the flag marks it as a default that may be swapped later.
-			if (Endfilter > 2)
+			if (Unmanaged > 2)
 			{
 				// If the separator argument cannot be read, it becomes '\0' so that ExtractOrderBy
 				// returns #VALUE!. Any error value is kept in oGroupSep and returned after the
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 
 			// The decimal separator is the second argument. Without it, the current culture's
 			// decimal separator is used.
-			if (Endfilter > 1)
+			if (Unmanaged > 1)
 			{
 				if (!ParentChain(MultipleEntry, ReadingMode, SpecialFolders, FileSummaries, out cDecSep, out ItemBulk, out oDecSep))
 				{
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 			// The text argument is evaluated only after both separators, so an error in the text
 			// takes precedence over a separator error.
-			object obj = MultipleEntry.OpenWrite(ReadingMode, SpecialFolders, FileSummaries);
+			object obj = MultipleEntry.OffsetPolygons(ReadingMode, SpecialFolders, FileSummaries);
 			if (obj is TFlxFormulaErrorValue) return obj;
             if (oDecSep != null) return oDecSep;
             if (oGroupSep != null) return oGroupSep;
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 
 			// The result is an array when the text or either separator is an array. Each cell then
 			// pairs its own text, decimal separator and group separator.
-			if (Client3.TestPrimary(obj, out oObj) || ItemBulk != null || DeviceScale != null)
+			if (IsTypeFunction.TestPrimary(obj, out oObj) || ItemBulk != null || DeviceScale != null)
 			{
 				ReadFieldType(ref oObj, ref ItemBulk, ref DeviceScale, obj, cDecSep, cGroupSep, out Result);
 
@@ -81,19 +81,19 @@ namespace FlexCel.Core
 						object o;
 						char cThisDecSep;
 						char cThisGroupSep;
-						if (Client3.ReturnNode(ref Result, ref oObj, row, col, out o) && 
-							Client3.MapCreator(ref Result, ref ItemBulk, row, col, out cThisDecSep) &&
-							Client3.MapCreator(ref Result, ref DeviceScale, row, col, out cThisGroupSep))
+						if (IsTypeFunction.ReturnNode(ref Result, ref oObj, row, col, out o) && 
+							IsTypeFunction.MapCreator(ref Result, ref ItemBulk, row, col, out cThisDecSep) &&
+							IsTypeFunction.MapCreator(ref Result, ref DeviceScale, row, col, out cThisGroupSep))
 						{
-							Result[row, col] = ExtractOrderBy(o, cThisDecSep, cThisGroupSep, ReadingMode.Visitor, bNameArgumentAnywhere);
+							Result[row, col] = ExtractOrderBy(o, cThisDecSep, cThisGroupSep, ReadingMode.Html4Colors, bNameArgumentAnywhere);
 						}
 					}
 				}
 
-				return Client3.ImplicitGrant(Result);
+				return IsTypeFunction.SetFullName(Result);
 			}
 
-			return ExtractOrderBy(obj, cDecSep, cGroupSep, ReadingMode.Visitor, bNameArgumentAnywhere);
+			return ExtractOrderBy(obj, cDecSep, cGroupSep, ReadingMode.Html4Colors, bNameArgumentAnywhere);
 		}
 
 		/// <summary>
@@ -118,13 +118,13 @@ namespace FlexCel.Core
 		private void ReadFieldType(ref object[,] DonorFlag, ref char[,] HasFields0, ref char[,] HasFields1, object ConvCode, char cDecSep, char cGroupSep,
 			out object[,] Result)
 		{
-			Client3.CheckPoint(ref DonorFlag, ConvCode);
+			IsTypeFunction.SetName(ref DonorFlag, ConvCode);
 			ReadCol(ref HasFields0, cDecSep);
 			ReadCol(ref HasFields1, cGroupSep);
 
 			int nRows = 1;
 			int nCols = 1;
-			Client3.GetMethod(DonorFlag, ref nRows, ref nCols);
+			IsTypeFunction.GetMethod(DonorFlag, ref nRows, ref nCols);
 			ChangeData(HasFields0, ref nRows, ref nCols);
 			ChangeData(HasFields1, ref nRows, ref nCols);
 
@@ -136,13 +136,13 @@ namespace FlexCel.Core
 		/// range fills CloseInput with the first character of each cell; a single value fills
 		/// Issued.
 		/// </summary>
-		private bool ParentChain(BookSearchItem AppliesTo, CaseLabel ExpandedIcon, CompileTask Decimal2, ToDoCommonUtil Plugin, out char Issued, out char[,] CloseInput, out object CompletionTime)
+		private bool ParentChain(JpegFormat AppliesTo, OrderLine ExpandedIcon, ProxyBase Decimal2, SparkleWatcher Plugin, out char Issued, out char[,] CloseInput, out object CompletionTime)
 		{
 			CompletionTime = null;
 			CloseInput = null;
 			Issued = '\0';
 
-			object oSep = AppliesTo.OpenWrite(ExpandedIcon, Decimal2, Plugin);
+			object oSep = AppliesTo.OffsetPolygons(ExpandedIcon, Decimal2, Plugin);
 			if (oSep is TFlxFormulaErrorValue)
 			{
 				CompletionTime = oSep;
@@ -187,7 +187,7 @@ namespace FlexCel.Core
 		private static char AsObservable(object JoinExpression)
 		{
 			if (JoinExpression is DatabaseOpener) return '\0';
-			string s = Native32.LastSearch2(JoinExpression);
+			string s = ReactiveList.AuthCodePrompt(JoinExpression);
 			if (string.IsNullOrEmpty(s)) return '\0';
 
 			return s[0];
@@ -277,12 +277,12 @@ namespace FlexCel.Core
                 ci.NumberFormat.CurrencyGroupSeparator = CellEditor.ToString();
                 ci.NumberFormat.PercentGroupSeparator = CellEditor.ToString();
 
-                if (SearchMode.RestartProcess(s, ci, out d))
+                if (BaseType.RestartProcess(s, ci, out d))
                     return d * Percent;
 
                 // Text that does not parse as a number is tried as a date and returned as a serial
                 // number.
-                if (SearchMode.Diamond(s, TheBool1, out DateTime dt))
+                if (BaseType.Diamond(s, TheBool1, out DateTime dt))
                     return FlxDateTime.ToOADate(dt, TheBool1);
                 return TFlxFormulaErrorValue.ErrValue;
 			}
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 			}
 			
 			double dObj = 0;
-			if (Client3.PrintInteger(MyLookup, out dObj, TheBool1)) return dObj;
+			if (IsTypeFunction.TryHandleChar(MyLookup, out dObj, TheBool1)) return dObj;
 			
 			return TFlxFormulaErrorValue.ErrValue;
 		}

@@ -2,14 +2,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class OpenType : StringSegment
+	internal sealed class OpenType : SpecialMessage
 	{
-		internal OpenType(Connection Defines, TheConstructor FauxResultPath)
+		internal OpenType(TracedNode Defines, AuthorityFake FauxResultPath)
 			: base(0, Defines, FauxResultPath)
 		{
 		}
 
-		internal override object HasView(BookSearchItem BookMeeting, CaseLabel CheckSum, AfterMapAction TimeFormatDays, CompileTask Street2, ToDoCommonUtil SetIsSpecified)
+		internal override object AddSubscriber(JpegFormat BookMeeting, OrderLine CheckSum, BoxedCast TimeFormatDays, ProxyBase Street2, SparkleWatcher SetIsSpecified)
 		{
 			// This function always returns #N/A, whatever its arguments.
 			return TFlxFormulaErrorValue.ErrNA;

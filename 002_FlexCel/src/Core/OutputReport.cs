@@ -4,12 +4,12 @@ namespace FlexCel.Core
 {
 	internal sealed class OutputReport: Entity
     {
-		internal OutputReport(Connection EmailLink, TheConstructor Oridinal)
+		internal OutputReport(TracedNode EmailLink, AuthorityFake Oridinal)
 			:base(EmailLink, Oridinal)
         {
         }
 
-		internal override object HasView(BookSearchItem BlacklistHosts, CaseLabel ExpectedType, AfterMapAction CustomerName, CompileTask Criteria, ToDoCommonUtil Flags64)
+		internal override object AddSubscriber(JpegFormat BlacklistHosts, OrderLine ExpectedType, BoxedCast CustomerName, ProxyBase Criteria, SparkleWatcher Flags64)
         {
 
 			double ServerPager;

@@ -9,12 +9,12 @@ namespace FlexCel.Core
     /// </summary>
     internal abstract class RequestBase
     {
-        internal abstract bool GetStackRange(ExcelFile TaskIndexes, CompileTask Postcode, ToDoCommonUtil Accuracy, int Cancel, int ErrorException);
+        internal abstract bool GetStackRange(ExcelFile TaskIndexes, ProxyBase Postcode, SparkleWatcher Accuracy, int Cancel, int ErrorException);
     }
 
     internal abstract class JoinInfo : RequestBase
     {
-        internal JoinInfo(MvxWpfSetup TokenAccessKey, int StartYear)
+        internal JoinInfo(HoganSettings TokenAccessKey, int StartYear)
         {
             AcquireResult = TokenAccessKey;
             BackButton = StartYear;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         /// </summary>
         internal static JoinInfo GetAllServers(object MemberNames, int PrivateSetter, bool InnerSelector)
         {
-            MvxWpfSetup LocalOperator = MvxWpfSetup.EventMessage;
+            HoganSettings LocalOperator = HoganSettings.EventMessage;
             string ServerVar;
             if ((ServerVar = MemberNames as string) != null)
             {
@@ -42,9 +42,9 @@ namespace FlexCel.Core
         /// The cell value is converted with the workbook's date system before matching, so dates
         /// compare as numbers.
         /// </summary>
-        internal override bool GetStackRange(ExcelFile TimeToLive, CompileTask Posted, ToDoCommonUtil Deleted, int IsConstructor, int FlushTimeout)
+        internal override bool GetStackRange(ExcelFile TimeToLive, ProxyBase Posted, SparkleWatcher Deleted, int IsConstructor, int FlushTimeout)
         {
-            object Value = TExcelTypes.ConvertToAllowedObject(TimeToLive.TypeResult(IsConstructor, FlushTimeout, BackButton, -1, Posted, Deleted), TimeToLive.OptionsDates1904);
+            object Value = TExcelTypes.ConvertToAllowedObject(TimeToLive.Adjust(IsConstructor, FlushTimeout, BackButton, -1, Posted, Deleted), TimeToLive.OptionsDates1904);
             return TestDropIndex(Value);
         }
 
@@ -52,17 +52,17 @@ namespace FlexCel.Core
         /// The order of tests matters. Text that parses as a number becomes a numeric criterion
         /// before the TRUE and FALSE checks.
         /// </summary>
-        internal static JoinInfo TestElement(MvxWpfSetup NamespaceName, int DefaultOffset, object AccessorAdd, bool RealObject)
+        internal static JoinInfo TestElement(HoganSettings NamespaceName, int DefaultOffset, object AccessorAdd, bool RealObject)
         {
             // A missing criterion gets its own kind, LogReader.
             if (AccessorAdd == null) return new LogReader(NamespaceName, DefaultOffset);
 
-            string S = Native32.LastSearch2(AccessorAdd);
+            string S = ReactiveList.AuthCodePrompt(AccessorAdd);
             double d = 0;
 
             if (AccessorAdd is double) return new SspiPackage(NamespaceName, DefaultOffset, (double)AccessorAdd);
             // Text is trimmed and parsed with the current culture, so " 5 " matches the number 5.
-            if (SearchMode.RestartProcess(S.Trim(), CultureInfo.CurrentCulture, out d)) return new SspiPackage(NamespaceName, DefaultOffset, d);
+            if (BaseType.RestartProcess(S.Trim(), CultureInfo.CurrentCulture, out d)) return new SspiPackage(NamespaceName, DefaultOffset, d);
 
             if (AccessorAdd is bool) return new RadialBlurData(NamespaceName, DefaultOffset, (bool)AccessorAdd);
             // TRUE and FALSE text matches regardless of case.
@@ -79,9 +79,9 @@ namespace FlexCel.Core
         /// The two-character operators "&lt;&gt;", "&lt;=" and "&gt;=" are tested before the
         /// one-character ones. Otherwise "&lt;=5" would read as "&lt;" with the text "=5".
         /// </summary>
-        internal static void PrintDateTime(ref string Polygons, out MvxWpfSetup IsLastPage)
+        internal static void PrintDateTime(ref string Polygons, out HoganSettings IsLastPage)
         {
-            IsLastPage = MvxWpfSetup.EventMessage;
+            IsLastPage = HoganSettings.EventMessage;
 
             string s = Polygons;
 
@@ -92,7 +92,7 @@ namespace FlexCel.Core
             // alike.
             if (s[0] == TFormulaMessages.TokenChar(TFormulaToken.fmEQ))
             {
-                IsLastPage = MvxWpfSetup.EventMessage;
+                IsLastPage = HoganSettings.EventMessage;
                 Polygons = s.Substring(1);
                 return;
             }
@@ -103,20 +103,20 @@ namespace FlexCel.Core
                 {
                     if (s[1] == TFormulaMessages.TokenChar(TFormulaToken.fmGT))
                     {
-                        IsLastPage = MvxWpfSetup.SpeechRegion;
+                        IsLastPage = HoganSettings.SpeechRegion;
                         Polygons = s.Substring(2);
                         return;
                     }
 
                     if (s[1] == TFormulaMessages.TokenChar(TFormulaToken.fmEQ))
                     {
-                        IsLastPage = MvxWpfSetup.VimDataImpl;
+                        IsLastPage = HoganSettings.VimDataImpl;
                         Polygons = s.Substring(2);
                         return;
                     }
                 }
 
-                IsLastPage = MvxWpfSetup.Filename;
+                IsLastPage = HoganSettings.Filename;
                 Polygons = s.Substring(1);
                 return;
             }
@@ -125,13 +125,13 @@ namespace FlexCel.Core
             {
                 if (s.Length > 1 && s[1] == TFormulaMessages.TokenChar(TFormulaToken.fmEQ))
                 {
-                    IsLastPage = MvxWpfSetup.CommentRegEx;
+                    IsLastPage = HoganSettings.CommentRegEx;
                     Polygons = s.Substring(2);
                     return;
                 }
                 else
                 {
-                    IsLastPage = MvxWpfSetup.Regex;
+                    IsLastPage = HoganSettings.Regex;
                     Polygons = s.Substring(1);
                     return;
 
@@ -159,26 +159,26 @@ namespace FlexCel.Core
             int cmp = 0;
             switch (AcquireResult)
             {
-                case MvxWpfSetup.EventMessage:
+                case HoganSettings.EventMessage:
                     return SplitAndTrim(GroupKeyword);
 
-                case MvxWpfSetup.SpeechRegion:
+                case HoganSettings.SpeechRegion:
                     return ObjectEquals(GroupKeyword);
 
-                case MvxWpfSetup.Regex:	//>
+                case HoganSettings.Regex:	//>
                     // For ordered operators, values that cannot be compared never match.
                     if (EmbedResources(GroupKeyword, ref cmp) && cmp < 0) return true;
                     break;
 
-                case MvxWpfSetup.CommentRegEx:	//>=
+                case HoganSettings.CommentRegEx:	//>=
                     if (EmbedResources(GroupKeyword, ref cmp) && cmp <= 0) return true;
                     break;
 
-                case MvxWpfSetup.Filename:	//<
+                case HoganSettings.Filename:	//<
                     if (EmbedResources(GroupKeyword, ref cmp) && cmp > 0) return true;
                     break;
 
-                case MvxWpfSetup.VimDataImpl:	//<=
+                case HoganSettings.VimDataImpl:	//<=
                     if (EmbedResources(GroupKeyword, ref cmp) && cmp >= 0) return true;
                     break;
             }
@@ -187,7 +187,7 @@ namespace FlexCel.Core
             return false;
         }
 
-        private readonly MvxWpfSetup AcquireResult;
+        private readonly HoganSettings AcquireResult;
         private readonly int BackButton;
 
         internal abstract bool EmbedResources(object ReturnTo, ref int MemberFinder);

@@ -13,7 +13,7 @@ internal sealed class RouteFixture : SomeResult
     /// Actual and expected ranges may differ in shape as long as they hold the same number of
     /// cells.
     /// </summary>
-    internal RouteFixture(Connection Unfold, TheConstructor UserSetupUrl) : base(2, Unfold, UserSetupUrl, true)
+    internal RouteFixture(TracedNode Unfold, AuthorityFake UserSetupUrl) : base(2, Unfold, UserSetupUrl, true)
 	{
 	}
 
@@ -33,7 +33,7 @@ internal sealed class RouteFixture : SomeResult
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem RoleName, CaseLabel MyCollection, AfterMapAction OffLabel, CompileTask LibraryVersion, ToDoCommonUtil Tagger)
+	internal override object AddSubscriber(JpegFormat RoleName, OrderLine MyCollection, BoxedCast OffLabel, ProxyBase LibraryVersion, SparkleWatcher Tagger)
 	{
 		double[,] tempAr = null;
 		bool[,] allow = null;

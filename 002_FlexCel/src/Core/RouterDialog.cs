@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// <summary>
 /// Base for the standard deviation functions.
 /// </summary>
-internal abstract class RouterDialog : SeqReadResult
+internal abstract class RouterDialog : HookProc
 {
     private readonly int DelegateInvoke;
     protected bool Endregion;
@@ -14,7 +14,7 @@ internal abstract class RouterDialog : SeqReadResult
     /// Manager is subtracted from the count in the divisor. 1 gives the sample form and 0 gives the
     /// population form.
     /// </summary>
-    internal RouterDialog(int FciEnergy, Connection Deletetrigger, TheConstructor CausesDirty, int Manager, bool RequiresAmount)
+    internal RouterDialog(int FciEnergy, TracedNode Deletetrigger, AuthorityFake CausesDirty, int Manager, bool RequiresAmount)
         : base(FciEnergy, Deletetrigger, CausesDirty)
     {
         DelegateInvoke = Manager;
@@ -23,9 +23,9 @@ internal abstract class RouterDialog : SeqReadResult
 
 	#region IExcelFunction Members
 
-    internal override object HasView(BookSearchItem ChildNode, CaseLabel CanWrite, AfterMapAction TryEnd, CompileTask SymbolFile, ToDoCommonUtil DoubleProperty)
+    internal override object AddSubscriber(JpegFormat ChildNode, OrderLine CanWrite, BoxedCast TryEnd, ProxyBase SymbolFile, SparkleWatcher DoubleProperty)
     {
-        return BuildSections(Endfilter, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
+        return BuildSections(Unmanaged, Endregion, DelegateInvoke, ChildNode, CanWrite, SymbolFile, DoubleProperty);
     }
 	#endregion
 
@@ -33,23 +33,23 @@ internal abstract class RouterDialog : SeqReadResult
     /// Two passes over the same arguments: first the mean, then the squared deviations. The reader
     /// is rewound between them.
     /// </summary>
-    internal static object BuildSections(int Int64Null, bool IsWildcard, int DepartureTime, BookSearchItem UseDBLocks, CaseLabel RuleSet, CompileTask Trigger, ToDoCommonUtil Int32Value)
+    internal static object BuildSections(int Int64Null, bool IsWildcard, int DepartureTime, JpegFormat UseDBLocks, OrderLine RuleSet, ProxyBase Trigger, SparkleWatcher Int32Value)
     {
-        EmailAdapter averager = IsWildcard ? EmailAdapter.Resource1 : EmailAdapter.Immediatev1;
-        int StartOfArgs = UseDBLocks.Forward2();
-        MediaType Avg = ReadTextUntil(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
-        if (Avg.ReplyIndex) return Avg.Running;
-        if (Avg.EventReaders <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-        double xbar = Avg.StepOut / Avg.EventReaders;
+        Evaluator averager = IsWildcard ? Evaluator.Resource1 : Evaluator.ReadingMode;
+        int StartOfArgs = UseDBLocks.AssignTest();
+        SettingAmount Avg = AbortCopy(Int64Null, UseDBLocks, RuleSet, averager, Trigger, Int32Value, IsWildcard);
+        if (Avg.InsideGrip) return Avg.Custom;
+        if (Avg.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+        double xbar = Avg.TheThirdChain / Avg.TypeRole;
 
         // Rewinding to StartOfArgs makes the second pass reread exactly the same arguments.
-        UseDBLocks.AssignTest(StartOfArgs);
-        MediaType DevSq = ReadTextUntil(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
-        if (DevSq.ReplyIndex) return DevSq.Running;
+        UseDBLocks.FillProperties(StartOfArgs);
+        SettingAmount DevSq = AbortCopy(Int64Null, UseDBLocks, RuleSet, new Target2(xbar, IsWildcard), Trigger, Int32Value, IsWildcard);
+        if (DevSq.InsideGrip) return DevSq.Custom;
         // At least two values are required even when the population divisor is used.
-        if (DevSq.EventReaders <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+        if (DevSq.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
         // For example, values 2, 4, 6 have mean 4 and DevSq 8. The sample result is sqrt(8/2) = 2.
-        return Math.Sqrt(DevSq.StepOut / (DevSq.EventReaders - DepartureTime));
+        return Math.Sqrt(DevSq.TheThirdChain / (DevSq.TypeRole - DepartureTime));
     }
 }

@@ -9,13 +9,13 @@ namespace FlexCel.Core;
 /// </summary>
 internal sealed class SavedOrigin : PngSerializer
 {
-    internal SavedOrigin(Connection Tenant, TheConstructor CommandType) : base(Tenant, CommandType)
+    internal SavedOrigin(TracedNode Tenant, AuthorityFake CommandType) : base(Tenant, CommandType)
 	{
 	}
 
 	#region IExcelFunction Members
 
-	internal override object HasView(BookSearchItem RawDocument, CaseLabel RemoveMethod, AfterMapAction OwnerType, CompileTask DefaultCursor, ToDoCommonUtil FontSize)
+	internal override object AddSubscriber(JpegFormat RawDocument, OrderLine RemoveMethod, BoxedCast OwnerType, ProxyBase DefaultCursor, SparkleWatcher FontSize)
 	{
 		double n;
 

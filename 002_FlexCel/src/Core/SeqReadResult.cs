@@ -7,9 +7,9 @@ namespace FlexCel.Core;
 /// Shared helpers for statistical functions. They accumulate sums and counts over the arguments and
 /// compute paired deviations of two arrays.
 /// </summary>
-internal abstract class SeqReadResult : StringSegment
+internal abstract class SeqReadResult : SpecialMessage
 {
-    internal SeqReadResult(int TestMethod, Connection TrimTo, TheConstructor Language)
+    internal SeqReadResult(int TestMethod, TracedNode TrimTo, AuthorityFake Language)
         : base(TestMethod, TrimTo, Language)
     {
     }
@@ -19,16 +19,16 @@ internal abstract class SeqReadResult : StringSegment
 	/// non-numeric scalar stops it, with ReplyIndex set and Running holding the error. Nested
 	/// partial results are merged by adding StepOut and EventReaders.
 	/// </summary>
-	internal static MediaType ReadTextUntil(int LogPath, BookSearchItem ReadSymbols, CaseLabel ChildNodes, AfterMapAction ImageUrl, CompileTask Deselect, ToDoCommonUtil MapReduce, bool BuildLogger)
+	internal static MediaType AbortCopy(int LogPath, JpegFormat ReadSymbols, OrderLine ChildNodes, BoxedCast ImageUrl, ProxyBase Deselect, SparkleWatcher MapReduce, bool BuildLogger)
 	{
 	    MediaType ret = new MediaType(0, 0);
 		for (int k = 0; k < LogPath; k++)
 		{
-			object o = ReadSymbols.AddAssignment(ChildNodes, ImageUrl, Deselect, MapReduce);
+			object o = ReadSymbols.ReleaseReader(ChildNodes, ImageUrl, Deselect, MapReduce);
 			if (o is TFlxFormulaErrorValue)
 			{
-				ret.ReplyIndex = true;
-				ret.Running = (TFlxFormulaErrorValue) o;
+				ret.InsideGrip = true;
+				ret.Custom = (TFlxFormulaErrorValue) o;
 				return ret;
 			}
 
@@ -37,7 +37,7 @@ internal abstract class SeqReadResult : StringSegment
 			MediaType wsum = o as MediaType;
 			if (wsum == null)
 			{
-				o = Client3.GetPathForNode(o, ChildNodes.Visitor);
+				o = IsTypeFunction.ReadFile(o, ChildNodes.Html4Colors);
 				
 				// A direct boolean argument counts as 1 or 0 before it is accumulated.
 				if (o is bool) o = (((bool)o) ? 1.0 : 0.0);
@@ -45,15 +45,15 @@ internal abstract class SeqReadResult : StringSegment
 				if (o is double) ImageUrl.ShowMember(ret, (double) o);
 				else
 				{
-                    ret.ReplyIndex = true;
-                    ret.Running = TFlxFormulaErrorValue.ErrValue;
+                    ret.InsideGrip = true;
+                    ret.Custom = TFlxFormulaErrorValue.ErrValue;
                     return ret;
                 }
 			}
 			else
 			{
-                ret.StepOut += wsum.StepOut;
-                ret.EventReaders += wsum.EventReaders;
+                ret.TheThirdChain += wsum.TheThirdChain;
+                ret.TypeRole += wsum.TypeRole;
             }
 		}
 	    return ret;

@@ -2,14 +2,14 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class ShapeTool : LinearClamped
+    internal sealed class ShapeTool : WebRole
     {
-        internal ShapeTool(int NewReference, Connection IntValue, TheConstructor IsTraceEnabled)
+        internal ShapeTool(int NewReference, TracedNode IntValue, AuthorityFake IsTraceEnabled)
             : base(NewReference, IntValue, IsTraceEnabled)
         {
         }
 
-        internal override object HasView(BookSearchItem UserInfo, CaseLabel ObjectIdType, AfterMapAction Value5, CompileTask ExplainEndKey, ToDoCommonUtil TabsToSpaces)
+        internal override object AddSubscriber(JpegFormat UserInfo, OrderLine ObjectIdType, BoxedCast Value5, ProxyBase ExplainEndKey, SparkleWatcher TabsToSpaces)
         {
             double VariableType;
             double MovedItems;
@@ -18,7 +18,7 @@ namespace FlexCel.Core
             double PanelGroup;
             int Ident1;
 
-            object ReplacementKey = WriteToCache(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out MovedItems,
+            object ReplacementKey = ChildQuery(UserInfo, ObjectIdType, ExplainEndKey, TabsToSpaces, false, out VariableType, out MovedItems,
                 out IsAsync, out OptionalValue, out PanelGroup, out Ident1);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -7,7 +7,7 @@ namespace FlexCel.Core;
 /// grid and then sum it. Subclasses give the first-argument transform and the per-cell combine
 /// step.
 /// </summary>
-internal abstract class SomeResult: StringSegment
+internal abstract class SomeResult: SpecialMessage
 {
     /// <summary>
     /// Sentinel meaning "no error" from ShowInternal. It is outside the range of real error values.
@@ -19,7 +19,7 @@ internal abstract class SomeResult: StringSegment
     protected abstract double ResetsDefaults(double IsExtracted);
     protected abstract double CustomIndex(double IsGeneral, double ParentId);
 
-    internal SomeResult(int IsOriginalFile, Connection LoadedScripts, TheConstructor TypeLoadHelper, bool ExpiresColumn)
+    internal SomeResult(int IsOriginalFile, TracedNode LoadedScripts, AuthorityFake TypeLoadHelper, bool ExpiresColumn)
         : base(IsOriginalFile, LoadedScripts, TypeLoadHelper)
     {
         CacheMRUList = ExpiresColumn;
@@ -45,7 +45,7 @@ internal abstract class SomeResult: StringSegment
 			{
 				for (int j = 0; j < MetaReadRole.GetLength(1); j++)
 				{
-					object o = Client3.GetPathForNode(SourceCodeLine[i,j], IsNull);
+					object o = IsTypeFunction.ReadFile(SourceCodeLine[i,j], IsNull);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
@@ -81,7 +81,7 @@ internal abstract class SomeResult: StringSegment
 			{
 				for (int j = 0; j < MetaReadRole.GetLength(1); j++)
 				{
-					object o = Client3.GetPathForNode(SourceCodeLine[rowArg, colArg], IsNull);
+					object o = IsTypeFunction.ReadFile(SourceCodeLine[rowArg, colArg], IsNull);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double) MetaReadRole[i, j] = CustomIndex(MetaReadRole[i, j], (double) o);
 					else {EndTimeOfDay[i, j] = true; MetaReadRole[i, j] = 0;}
@@ -103,7 +103,7 @@ internal abstract class SomeResult: StringSegment
     /// Sums every grid cell that never saw a non-numeric value. MyAmbrosia is incremented for the
     /// call and is restored in finally, even when an error value is returned early.
     /// </summary>
-    internal override object HasView(BookSearchItem GetProtocol, CaseLabel HasRequests, AfterMapAction AllowDeletes, CompileTask BaseConstructor, ToDoCommonUtil ProfileRequests)
+    internal override object AddSubscriber(JpegFormat GetProtocol, OrderLine HasRequests, BoxedCast AllowDeletes, ProxyBase BaseConstructor, SparkleWatcher ProfileRequests)
     {
         double[,] KeyToUse = null;
         bool[,] Allow = null;
@@ -135,31 +135,31 @@ internal abstract class SomeResult: StringSegment
 	/// Runs all arguments without the separate first-argument grid, so the first argument's
 	/// transformed values land directly in UploadStreamTimeout.
 	/// </summary>
-	protected object LessOrEqual(BookSearchItem GetProtocol, CaseLabel HasRequests, CompileTask BaseConstructor, ToDoCommonUtil ProfileRequests, ref bool[,] UploadStream, ref double[,] UploadStreamTimeout)
+	protected object LessOrEqual(JpegFormat GetProtocol, OrderLine HasRequests, ProxyBase BaseConstructor, SparkleWatcher ProfileRequests, ref bool[,] UploadStream, ref double[,] UploadStreamTimeout)
 	{
 		double[,] KeyToTest = null;
 		return PerformDown(GetProtocol, HasRequests, BaseConstructor, ProfileRequests, ref UploadStream, ref UploadStreamTimeout, ref KeyToTest, false);
     }
 
-	protected object PerformDown(BookSearchItem BaseReader, CaseLabel RelativePath, CompileTask IsAlive, ToDoCommonUtil Iterators, ref bool[,] InvalidScheme, ref double[,] IsOver9000, ref double[,] KeyContainer, bool HttpConflict)
+	protected object PerformDown(JpegFormat BaseReader, OrderLine RelativePath, ProxyBase IsAlive, SparkleWatcher Iterators, ref bool[,] InvalidScheme, ref double[,] IsOver9000, ref double[,] KeyContainer, bool HttpConflict)
 	{
 		// Each argument is either an inline array (values) or a cell reference (range). The first
 		// error stops the whole evaluation.
-		for (int k = 0; k < Endfilter; k++)
+		for (int k = 0; k < Unmanaged; k++)
 		{
 			CastExpression range = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue error = Client3.ShowInternal(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue error = IsTypeFunction.ShowInternal(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (error != NoError) return error;
 
 			if (values != null)
 			{
-				object o = IsEnabled(ref IsOver9000, ref KeyContainer, ref InvalidScheme, values, HttpConflict, RelativePath.Visitor);
+				object o = IsEnabled(ref IsOver9000, ref KeyContainer, ref InvalidScheme, values, HttpConflict, RelativePath.Html4Colors);
 				if (o != null) return o;
 			}
 			else
 			{
-				object o = GetStart(RelativePath.SourceFile, ref IsOver9000, ref KeyContainer, ref InvalidScheme, range, IsAlive, Iterators, HttpConflict);
+				object o = GetStart(RelativePath.QuitRequested, ref IsOver9000, ref KeyContainer, ref InvalidScheme, range, IsAlive, Iterators, HttpConflict);
 				if (o != null) return o;
 			}
 		}
@@ -173,7 +173,7 @@ internal abstract class SomeResult: StringSegment
     /// Range counterpart of IsEnabled. It reads the cells of a single-area reference instead of an
     /// array, and follows the same first/later-argument and shape rules.
     /// </summary>
-    private object GetStart(ExcelFile ColumnNames1, ref double[,] HTMLAttributeProperties, ref double[,] KeySize, ref bool[,] Tags2, CastExpression InstancesProperty, CompileTask ProjectPath, ToDoCommonUtil KeyForInstance, bool Countryiso)
+    private object GetStart(ExcelFile ColumnNames1, ref double[,] HTMLAttributeProperties, ref double[,] KeySize, ref bool[,] Tags2, CastExpression InstancesProperty, ProxyBase ProjectPath, SparkleWatcher KeyForInstance, bool Countryiso)
 	{
 		// Only a single area is accepted. A union of several areas gives #VALUE!.
 		if (InstancesProperty.Master != 1) return TFlxFormulaErrorValue.ErrValue; //#Value!
@@ -183,25 +183,25 @@ internal abstract class SomeResult: StringSegment
 		if (InstancesProperty[0].Length > 1) bottomRight = InstancesProperty[0][1]; //Otherwise both are the same.
 		if (topLeft == null || bottomRight == null) return TFlxFormulaErrorValue.ErrNA;
 		// Both corners must be on the same sheet, or the result is #REF!.
-		if (topLeft.BaseClassMap != bottomRight.BaseClassMap || topLeft.LicenseLines != bottomRight.LicenseLines)
+		if (topLeft.Defaulto != bottomRight.Defaulto || topLeft.FireMethod != bottomRight.FireMethod)
 			return TFlxFormulaErrorValue.ErrRef;
-		Client3.ToEditSpan(ref topLeft, ref bottomRight);
+		IsTypeFunction.ToEditSpan(ref topLeft, ref bottomRight);
 
-		int RowTop = Math.Min(topLeft.TheSource, bottomRight.TheSource);
-		int ColLeft = Math.Min(topLeft.UserName, bottomRight.UserName);
-		int ColRight = Math.Max(topLeft.UserName, bottomRight.UserName);
+		int RowTop = Math.Min(topLeft.GetterRole, bottomRight.GetterRole);
+		int ColLeft = Math.Min(topLeft.Scrollable, bottomRight.Scrollable);
+		int ColRight = Math.Max(topLeft.Scrollable, bottomRight.Scrollable);
 
 		if (HTMLAttributeProperties == null)
 		{
 			// Size is the inclusive span. For example, rows 3..7 and columns 2..4 give a 5x3 grid.
-			HTMLAttributeProperties = new double[Math.Abs(topLeft.TheSource - bottomRight.TheSource) + 1, Math.Abs(topLeft.UserName - bottomRight.UserName) + 1];
-			if (Countryiso) KeySize = new double[Math.Abs(topLeft.TheSource - bottomRight.TheSource) + 1, Math.Abs(topLeft.UserName - bottomRight.UserName) + 1];
-			Tags2 = new bool[Math.Abs(topLeft.TheSource - bottomRight.TheSource) + 1, Math.Abs(topLeft.UserName - bottomRight.UserName) + 1];
+			HTMLAttributeProperties = new double[Math.Abs(topLeft.GetterRole - bottomRight.GetterRole) + 1, Math.Abs(topLeft.Scrollable - bottomRight.Scrollable) + 1];
+			if (Countryiso) KeySize = new double[Math.Abs(topLeft.GetterRole - bottomRight.GetterRole) + 1, Math.Abs(topLeft.Scrollable - bottomRight.Scrollable) + 1];
+			Tags2 = new bool[Math.Abs(topLeft.GetterRole - bottomRight.GetterRole) + 1, Math.Abs(topLeft.Scrollable - bottomRight.Scrollable) + 1];
 			for (int j = 0; j < HTMLAttributeProperties.GetLength(0); j++)
 			{
 				for (int k = 0; k < HTMLAttributeProperties.GetLength(1); k++)
 				{
-					object o = Client3.GetPathForNode(topLeft.BaseClassMap.TypeResult(topLeft.LicenseLines, j + RowTop, k + ColLeft, -1, ProjectPath, KeyForInstance),ColumnNames1.OptionsDates1904);
+					object o = IsTypeFunction.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, j + RowTop, k + ColLeft, -1, ProjectPath, KeyForInstance),ColumnNames1.OptionsDates1904);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double)
 					{
@@ -217,12 +217,12 @@ internal abstract class SomeResult: StringSegment
 		{
 			if (CacheMRUList)
 			{
-				if (HTMLAttributeProperties.GetLength(0) * HTMLAttributeProperties.GetLength(1) != (Math.Abs(topLeft.TheSource - bottomRight.TheSource) + 1) * (Math.Abs(topLeft.UserName - bottomRight.UserName) + 1))
+				if (HTMLAttributeProperties.GetLength(0) * HTMLAttributeProperties.GetLength(1) != (Math.Abs(topLeft.GetterRole - bottomRight.GetterRole) + 1) * (Math.Abs(topLeft.Scrollable - bottomRight.Scrollable) + 1))
 					return TFlxFormulaErrorValue.ErrNA;
 			}
 			else
 			{
-				if (HTMLAttributeProperties.GetLength(0) != Math.Abs(topLeft.TheSource - bottomRight.TheSource) + 1 || HTMLAttributeProperties.GetLength(1) != Math.Abs(topLeft.UserName - bottomRight.UserName) + 1)
+				if (HTMLAttributeProperties.GetLength(0) != Math.Abs(topLeft.GetterRole - bottomRight.GetterRole) + 1 || HTMLAttributeProperties.GetLength(1) != Math.Abs(topLeft.Scrollable - bottomRight.Scrollable) + 1)
 					return TFlxFormulaErrorValue.ErrValue; //The range has a different shape to the running total.
 			}
 			// Despite their names, RowArgCol tracks the row and RowArgRow tracks the column. The
@@ -234,7 +234,7 @@ internal abstract class SomeResult: StringSegment
 			{
 				for (int k = 0; k < HTMLAttributeProperties.GetLength(1); k++)
 				{
-					object o = Client3.GetPathForNode(topLeft.BaseClassMap.TypeResult(topLeft.LicenseLines, RowArgCol, RowArgRow, -1, ProjectPath, KeyForInstance), ColumnNames1.OptionsDates1904);
+					object o = IsTypeFunction.ReadFile(topLeft.Defaulto.Adjust(topLeft.FireMethod, RowArgCol, RowArgRow, -1, ProjectPath, KeyForInstance), ColumnNames1.OptionsDates1904);
 					if (o is TFlxFormulaErrorValue) return o;
 					if (o is double) HTMLAttributeProperties[j, k] = CustomIndex(HTMLAttributeProperties[j, k], (double) o);
 					else

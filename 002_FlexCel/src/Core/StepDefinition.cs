@@ -5,16 +5,16 @@ namespace FlexCel.Core
     /// <summary>
     /// Follows the pattern of MongoUtils, with its own mode passed to GetFirstBatch.
     /// </summary>
-    internal class StepDefinition : OutputCache
+    internal class StepDefinition : PropertyKey
     {
-        internal StepDefinition(int JobStore, Connection IsToken, TheConstructor Localities)
+        internal StepDefinition(int JobStore, TracedNode IsToken, AuthorityFake Localities)
             : base(JobStore, IsToken, Localities, 0, true, false)
         {
         }
 
-        internal override object HasView(BookSearchItem Yesterday, CaseLabel Pipeline, AfterMapAction Cancelled, CompileTask LessThan, ToDoCommonUtil SASToken)
+        internal override object AddSubscriber(JpegFormat Yesterday, OrderLine Pipeline, BoxedCast Cancelled, ProxyBase LessThan, SparkleWatcher SASToken)
         {
-            return GetFirstBatch(Yesterday, Pipeline, DtoObject.NoTasksInList, LessThan, SASToken, true);
+            return WriteEnd(Yesterday, Pipeline, DtoObject.NoTasksInList, LessThan, SASToken, true);
         }
     }
 }

@@ -5,9 +5,9 @@ namespace FlexCel.Core
     /// 0 to 4 instead of a fraction. Checkbox selects the exclusive ranking, which rejects the end
     /// points.
     /// </summary>
-    internal sealed class TcpConnection : StringSegment
+    internal sealed class TcpConnection : SpecialMessage
     {
-        internal TcpConnection(Connection NameStyle, TheConstructor ErrorsCount, bool PropInt, bool Collections)
+        internal TcpConnection(TracedNode NameStyle, AuthorityFake ErrorsCount, bool PropInt, bool Collections)
             : base(2, NameStyle, ErrorsCount)
         {
             Require = PropInt;
@@ -17,12 +17,12 @@ namespace FlexCel.Core
         internal bool Require;
         internal bool Checkbox;
 
-        internal override object HasView(BookSearchItem Manifest, CaseLabel Replacement, AfterMapAction TrimWhiteSpace, CompileTask OtherGuid, ToDoCommonUtil StepOver)
+        internal override object AddSubscriber(JpegFormat Manifest, OrderLine Replacement, BoxedCast TrimWhiteSpace, ProxyBase OtherGuid, SparkleWatcher StepOver)
         {
             return GetStartOffset(Require, Checkbox, Manifest, Replacement, OtherGuid, StepOver);
         }
 
-        internal static object GetStartOffset(bool RemoteTrim, bool InnerContent, BookSearchItem PostComments, CaseLabel TraceOutput, CompileTask RotatorParent, ToDoCommonUtil MetaData)
+        internal static object GetStartOffset(bool RemoteTrim, bool InnerContent, JpegFormat PostComments, OrderLine TraceOutput, ProxyBase RotatorParent, SparkleWatcher MetaData)
         {
             double PossesiveParentKeep = 0;
             object[,] ParentKeepRulePossesive;
@@ -50,10 +50,10 @@ namespace FlexCel.Core
                     {
                         // Cells where InitVars returns false keep whatever InitVars stored in
                         // them.
-                        if (InitVars(ref LastInDynArr, ref ParentKeepRulePossesive, LinereferencesorCr, OldParentPortraitCr, out PossesiveParentKeep, TraceOutput.Visitor))
+                        if (InitVars(ref LastInDynArr, ref ParentKeepRulePossesive, LinereferencesorCr, OldParentPortraitCr, out PossesiveParentKeep, TraceOutput.Html4Colors))
                             LastInDynArr[LinereferencesorCr, OldParentPortraitCr] = TrySettingId(RemoteTrim, InnerContent, K, PossesiveParentKeep);
                     }
-                return ImplicitGrant(LastInDynArr);
+                return SetFullName(LastInDynArr);
             }
 
             return TrySettingId(RemoteTrim, InnerContent, K, PossesiveParentKeep);

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TheGetMethod : DefRangeSym
     {
-        internal TheGetMethod(Connection Resource, TheConstructor JobDataMap)
+        internal TheGetMethod(TracedNode Resource, AuthorityFake JobDataMap)
 			: base(Resource, JobDataMap)
         {
         }
@@ -29,10 +29,10 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object HasView(BookSearchItem Percent, CaseLabel DesiredXPos, AfterMapAction SitePrecedence, CompileTask CommandName, ToDoCommonUtil IsCool)
+        internal override object AddSubscriber(JpegFormat Percent, OrderLine DesiredXPos, BoxedCast SitePrecedence, ProxyBase CommandName, SparkleWatcher IsCool)
         {
             EmptyCast Data = new EmptyCast();
-            object Val = WriteXml(Percent, Data, DesiredXPos, CommandName, IsCool);
+            object Val = CalcNewSizes(Percent, Data, DesiredXPos, CommandName, IsCool);
             if (Val != null) return Val;
             return Data.SnTokenRidMap;
         }

@@ -3,15 +3,15 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class Tracks : LinearClamped
+    internal sealed class Tracks : WebRole
     {
-        internal Tracks(int IsolationLevel, Connection AddNewLayer, TheConstructor NextRowKey)
+        internal Tracks(int IsolationLevel, TracedNode AddNewLayer, AuthorityFake NextRowKey)
             : base(IsolationLevel, AddNewLayer, NextRowKey)
         {
         }
 
 
-        internal override object HasView(BookSearchItem CurrentFrame, CaseLabel Callstack, AfterMapAction IsTypeBuilder, CompileTask CachedChunks, ToDoCommonUtil Applies)
+        internal override object AddSubscriber(JpegFormat CurrentFrame, OrderLine Callstack, BoxedCast IsTypeBuilder, ProxyBase CachedChunks, SparkleWatcher Applies)
         {
             double DefaultCharSet;
             double MessageDeadline;
@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double CopyTraces;
             int GivenDefaultValue;
 
-            object ReplacementKey = WriteToCache(CurrentFrame, Callstack, CachedChunks, Applies, false, out DefaultCharSet, out MessageDeadline,
+            object ReplacementKey = ChildQuery(CurrentFrame, Callstack, CachedChunks, Applies, false, out DefaultCharSet, out MessageDeadline,
                 out ConnectTime, out HeadQueryTime, out CopyTraces, out GivenDefaultValue);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -3,15 +3,15 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class UnCheckedExpr : LinearClamped
+    internal sealed class UnCheckedExpr : WebRole
     {
-        internal UnCheckedExpr(int KeyRemapMode, Connection Calendarname, TheConstructor Conversation)
+        internal UnCheckedExpr(int KeyRemapMode, TracedNode Calendarname, AuthorityFake Conversation)
             : base(KeyRemapMode, Calendarname, Conversation)
         {
         }
 
 
-        internal override object HasView(BookSearchItem BottomFrames, CaseLabel Expiration, AfterMapAction Altitude, CompileTask NamespaceURI, ToDoCommonUtil RequestTraces)
+        internal override object AddSubscriber(JpegFormat BottomFrames, OrderLine Expiration, BoxedCast Altitude, ProxyBase NamespaceURI, SparkleWatcher RequestTraces)
         {
             double InternetAddress;
             double OpenCommand;
@@ -20,7 +20,7 @@ namespace FlexCel.Core
             double ServerName;
             int Routername;
 
-            object ReplacementKey = WriteToCache(BottomFrames, Expiration, NamespaceURI, RequestTraces, false, out InternetAddress, out OpenCommand,
+            object ReplacementKey = ChildQuery(BottomFrames, Expiration, NamespaceURI, RequestTraces, false, out InternetAddress, out OpenCommand,
                 out ServerVar, out ServerPager, out ServerName, out Routername);
 
             if (ReplacementKey != null) return ReplacementKey;

@@ -3,26 +3,26 @@ using System.Text;
 
 namespace FlexCel.Core
 {
-	internal class SelectorButton: StringSegment
+	internal class SelectorButton: SpecialMessage
 	{
-		internal SelectorButton(int argCount, Connection funcData, TheConstructor tokenInfo): base(argCount, funcData, tokenInfo) {}
+		internal SelectorButton(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 
 		/// <summary>
 		/// For one cell this returns a scalar; otherwise it returns a 1xN array of evaluated values
 		/// covering col1..col2 inclusive.
 		/// </summary>
-		private static object GetRowValues(ExcelFile xls, int sheet, int row, int col1, int col2, CompileTask ctx, ToDoCommonUtil cache, int index)
+		private static object GetRowValues(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase ctx, SparkleWatcher cache, int index)
 		{
 			if (col1 == col2)
 			{
-				return xls.TypeResult(sheet, row, col1, -1, ctx, cache);
+				return xls.Adjust(sheet, row, col1, -1, ctx, cache);
 			}
 
 			object[,] values = new object[1, col2 - col1 + 1];
 
 			for (int col = col1; col <= col2; col++)
 			{
-				values[0, col - col1] = xls.TypeResult(sheet, row, col, -1, ctx, cache);
+				values[0, col - col1] = xls.Adjust(sheet, row, col, -1, ctx, cache);
 			}
 			return values;
 		}
@@ -50,18 +50,18 @@ namespace FlexCel.Core
 		/// <summary>
 		/// This is the column counterpart of GetRowValues: an Nx1 array, or a scalar for one cell.
 		/// </summary>
-		private static object GetColumnValues(ExcelFile xls, int sheet, int row1, int row2, int col, CompileTask ctx, ToDoCommonUtil cache, int index)
+		private static object GetColumnValues(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase ctx, SparkleWatcher cache, int index)
 		{
 			if (row1 == row2)
 			{
-				return xls.TypeResult(sheet, row1, col, -1, ctx, cache);
+				return xls.Adjust(sheet, row1, col, -1, ctx, cache);
 			}
 
 			object[,] values = new object[row2 - row1 + 1, 1];
 
 			for (int row = row1; row <= row2; row++)
 			{
-				values[row - row1, 0] = xls.TypeResult(sheet, row, col, -1, ctx, cache);
+				values[row - row1, 0] = xls.Adjust(sheet, row, col, -1, ctx, cache);
 			}
 			return values;
 		}
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 		/// Reference form: returns a single cell reference, or a two-element array holding the
 		/// corners of the row segment, without evaluating it.
 		/// </summary>
-		private static object GetRowReference(ExcelFile xls, int sheet, int row, int col1, int col2, CompileTask ctx, ToDoCommonUtil cache, int index)
+		private static object GetRowReference(ExcelFile xls, int sheet, int row, int col1, int col2, ProxyBase ctx, SparkleWatcher cache, int index)
 		{
 			if (col1 == col2)
 			{
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		private static object GetColumnReference(ExcelFile xls, int sheet, int row1, int row2, int col, CompileTask ctx, ToDoCommonUtil cache, int index)
+		private static object GetColumnReference(ExcelFile xls, int sheet, int row1, int row2, int col, ProxyBase ctx, SparkleWatcher cache, int index)
 		{
 			if (row1 == row2)
 			{
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
-		public static object AddTarget(int argCount, BookSearchItem args, CaseLabel funcData, CompileTask ctx, ToDoCommonUtil cache, bool isMatch, Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object> getColumn, Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
+		public static object AddTarget(int argCount, JpegFormat args, OrderLine funcData, ProxyBase ctx, SparkleWatcher cache, bool isMatch, Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> getColumn, Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object> getRow, Func<object[,], int, object> getArrayColumn, Func<object[,], int, object> getArrayRow)
 		{
 			int searchMode = 1;
 			int matchMode = 0;
@@ -130,14 +130,14 @@ namespace FlexCel.Core
 			// so a four-argument call already carries a search mode.
 			if (argCount > 5 - offset)
 			{
-				object searchModeArg = args.OpenWrite(funcData, ctx, cache);
+				object searchModeArg = args.OffsetPolygons(funcData, ctx, cache);
 				if (searchModeArg is TFlxFormulaErrorValue) {return searchModeArg;}
 
 				// A DatabaseOpener argument is not converted, so the default search mode of 1
 				// stays in effect.
 				if (!(searchModeArg is DatabaseOpener))
 				{
-					if (!Client3.GetChars(searchModeArg, out searchMode, out TFlxFormulaErrorValue searchModeErr)) {return searchModeErr;}
+					if (!IsTypeFunction.SpecTestSub(searchModeArg, out searchMode, out TFlxFormulaErrorValue searchModeErr)) {return searchModeErr;}
 					// Only -2, -1, 1 and 2 pass these checks. The sign picks the direction
 					// (negative searches from the end) and magnitude 2 picks the other search
 					// family in the switches below.
@@ -148,12 +148,12 @@ namespace FlexCel.Core
 
 			if (argCount > 4 - offset)
 			{
-				object matchModeArg = args.OpenWrite(funcData, ctx, cache);
+				object matchModeArg = args.OffsetPolygons(funcData, ctx, cache);
 				if (matchModeArg is TFlxFormulaErrorValue) {return matchModeArg;}
 
 				if (!(matchModeArg is DatabaseOpener))
 				{
-					if (!Client3.GetChars(matchModeArg, out matchMode, out TFlxFormulaErrorValue matchModeErr)) {return matchModeErr;}
+					if (!IsTypeFunction.SpecTestSub(matchModeArg, out matchMode, out TFlxFormulaErrorValue matchModeErr)) {return matchModeErr;}
 					// Match modes from -1 to 2 are accepted and then cast directly to LogOnModel,
 					// so their numeric values must stay in line with that enum.
 					if (matchMode > 2 || matchMode < -1) {return TFlxFormulaErrorValue.ErrValue;}
@@ -166,12 +166,12 @@ namespace FlexCel.Core
 			// back to #N/A, the same as when the argument is absent.
 			if (argCount > 3 && !isMatch)
 			{
-				notFound = args.OpenWrite(funcData, ctx, cache);
+				notFound = args.OffsetPolygons(funcData, ctx, cache);
 				if (notFound is TFlxFormulaErrorValue) {return notFound;}
 				if (notFound is DatabaseOpener) {notFound = TFlxFormulaErrorValue.ErrNA;}
 			}
 
-			notFound = Client3.GetPathForNode(notFound, funcData.Visitor);
+			notFound = IsTypeFunction.ReadFile(notFound, funcData.Html4Colors);
 
 			ConversionType returnFirst = null;
 			ConversionType returnLast = null;
@@ -181,14 +181,14 @@ namespace FlexCel.Core
 			{
 				// The return range is read before the lookup range because arguments come off
 				// last-first. The value 255 means no error.
-				TFlxFormulaErrorValue returnErr = Client3.FirstReadMore(args, funcData, ctx, cache, out returnFirst, out returnLast, out returnArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+				TFlxFormulaErrorValue returnErr = IsTypeFunction.FirstReadMore(args, funcData, ctx, cache, out returnFirst, out returnLast, out returnArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 				if (returnErr != (TFlxFormulaErrorValue)255) {return returnErr;}
 
 				if (returnFirst != null)
 				{
 					// Both corners must share the same ExcelFile and sheet; a range spanning
 					// sheets gives #VALUE!.
-					if (!ReferenceEquals(returnFirst.BaseClassMap, returnLast.BaseClassMap) || returnFirst.LicenseLines != returnLast.LicenseLines) {return TFlxFormulaErrorValue.ErrValue;}
+					if (!ReferenceEquals(returnFirst.Defaulto, returnLast.Defaulto) || returnFirst.FireMethod != returnLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
 				}
 			}
 
@@ -196,12 +196,12 @@ namespace FlexCel.Core
 			ConversionType lookupLast = null;
 			object[,] lookupArray = null;
 
-			TFlxFormulaErrorValue lookupErr = Client3.FirstReadMore(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue lookupErr = IsTypeFunction.FirstReadMore(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (lookupErr != (TFlxFormulaErrorValue)255) {return lookupErr;}
 
 			if (lookupFirst != null)
 			{
-				if (!ReferenceEquals(lookupFirst.BaseClassMap, lookupLast.BaseClassMap) || lookupFirst.LicenseLines != lookupLast.LicenseLines) {return TFlxFormulaErrorValue.ErrValue;}
+				if (!ReferenceEquals(lookupFirst.Defaulto, lookupLast.Defaulto) || lookupFirst.FireMethod != lookupLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
 			}
 
 			// For the match form the lookup range doubles as the return range, so the result
@@ -213,7 +213,7 @@ namespace FlexCel.Core
 				returnArray = lookupArray;
 			}
 
-			object lookupValue = args.OpenWrite(funcData, ctx, cache);
+			object lookupValue = args.OffsetPolygons(funcData, ctx, cache);
 			if (lookupValue is TFlxFormulaErrorValue) {return lookupValue;}
 
 			bool vertical;
@@ -237,17 +237,17 @@ namespace FlexCel.Core
 						case 1:
 							if (returnArray != null)
 							{
-								return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
+								return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource + i, returnFirst.UserName, returnLast.UserName, ctx, cache, i));
+							return TreeNode.AbsoluteUrls(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						case -2:
 						case 2:
 							if (returnArray != null)
 							{
-								return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, false, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
+								return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayRow(returnArray, i));
 							}
-							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource + i, returnFirst.UserName, returnLast.UserName, ctx, cache, i));
+							return TreeNode.TimeInsert(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + i, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, i));
 
 						default:
 							return TFlxFormulaErrorValue.ErrValue;
@@ -260,17 +260,17 @@ namespace FlexCel.Core
 					case 1:
 						if (returnArray != null)
 						{
-							return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
+							return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource, returnLast.TheSource, returnFirst.UserName + i, ctx, cache, i));
+						return TrieNode.RoundtripCode(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, matchKind, notFound, (int i) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					case -2:
 					case 2:
 						if (returnArray != null)
 						{
-							return TrieNode.TextResource(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, false, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
+							return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getArrayColumn(returnArray, i));
 						}
-						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Visitor, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource, returnLast.TheSource, returnFirst.UserName + i, ctx, cache, i));
+						return TrieNode.TextResource(lookupArray, lookupValue, funcData.Html4Colors, searchMode < 0, false, matchKind, notFound, (int i) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + i, ctx, cache, i));
 
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
@@ -279,12 +279,12 @@ namespace FlexCel.Core
 
 			// This is the range path, so lookupFirst is non-null here whenever lookupArray was
 			// null.
-			if (lookupFirst.LicenseLines != lookupLast.LicenseLines) {return TFlxFormulaErrorValue.ErrValue;}
+			if (lookupFirst.FireMethod != lookupLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
 
 			// For example, a lookup range from row 3 to row 7 in one column gives rowCount 5,
 			// colCount 1, and is treated as vertical.
-			int rowCount = lookupLast.TheSource - lookupFirst.TheSource + 1;
-			int colCount = lookupLast.UserName - lookupFirst.UserName + 1;
+			int rowCount = lookupLast.GetterRole - lookupFirst.GetterRole + 1;
+			int colCount = lookupLast.Scrollable - lookupFirst.Scrollable + 1;
 			if (!GetOrientation(rowCount, colCount, out vertical)) {return TFlxFormulaErrorValue.ErrValue;}
 
 			int rangeCount = vertical ? rowCount : colCount;
@@ -292,7 +292,7 @@ namespace FlexCel.Core
 
 			// The range path passes the normalized corners to the search. The callbacks turn
 			// absolute rows or columns back into offsets by subtracting lookupFirst.
-			Client3.ToEditSpan(ref lookupFirst, ref lookupLast);
+			IsTypeFunction.ToEditSpan(ref lookupFirst, ref lookupLast);
 
 			if (vertical)
 			{
@@ -302,19 +302,19 @@ namespace FlexCel.Core
 					case 1:
 						if (returnArray != null)
 						{
-							return TreeNode.FindFieldProps(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.TheSource));
+							return TreeNode.FindFieldProps(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
 						}
 						// The returned row is the one at the same offset in the return range:
 						// match row minus lookupFirst row, added to returnFirst row.
-						return TreeNode.FindFieldProps(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getRow(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource + row - lookupFirst.TheSource, returnFirst.UserName, returnLast.UserName, ctx, cache, row - lookupFirst.TheSource));
+						return TreeNode.FindFieldProps(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int row) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
 
 					case -2:
 					case 2:
 						if (returnArray != null)
 						{
-							return TreeNode.Matching(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.TheSource));
+							return TreeNode.Matching(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getArrayRow(returnArray, row - lookupFirst.GetterRole));
 						}
-						return TreeNode.Matching(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getRow(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource + row - lookupFirst.TheSource, returnFirst.UserName, returnLast.UserName, ctx, cache, row - lookupFirst.TheSource));
+						return TreeNode.Matching(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int row) => getRow(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole + row - lookupFirst.GetterRole, returnFirst.Scrollable, returnLast.Scrollable, ctx, cache, row - lookupFirst.GetterRole));
 
 					default:
 						return TFlxFormulaErrorValue.ErrValue;
@@ -327,17 +327,17 @@ namespace FlexCel.Core
 				case 1:
 					if (returnArray != null)
 					{
-						return TrieNode.Adjust(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.UserName));
+						return TrieNode.Adjust(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
 					}
-					return TrieNode.Adjust(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getColumn(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource, returnLast.TheSource, returnFirst.UserName + col - lookupFirst.UserName, ctx, cache, col - lookupFirst.UserName));
+					return TrieNode.Adjust(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, matchKind, notFound, (int col) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
 
 				case -2:
 				case 2:
 					if (returnArray != null)
 					{
-						return TrieNode.GetScale(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.UserName));
+						return TrieNode.GetScale(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getArrayColumn(returnArray, col - lookupFirst.Scrollable));
 					}
-					return TrieNode.GetScale(funcData.SourceFile, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getColumn(funcData.SourceFile, returnFirst.LicenseLines, returnFirst.TheSource, returnLast.TheSource, returnFirst.UserName + col - lookupFirst.UserName, ctx, cache, col - lookupFirst.UserName));
+					return TrieNode.GetScale(funcData.QuitRequested, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, ctx, cache, searchMode < 0, false, matchKind, notFound, (int col) => getColumn(funcData.QuitRequested, returnFirst.FireMethod, returnFirst.GetterRole, returnLast.GetterRole, returnFirst.Scrollable + col - lookupFirst.Scrollable, ctx, cache, col - lookupFirst.Scrollable));
 
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
@@ -358,8 +358,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					if (first.LicenseLines != last.LicenseLines) {return false;}
-					if (last.TheSource - first.TheSource + 1 != count) {return false;}
+					if (first.FireMethod != last.FireMethod) {return false;}
+					if (last.GetterRole - first.GetterRole + 1 != count) {return false;}
 				}
 			}
 			else if (values != null)
@@ -368,8 +368,8 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				if (first.LicenseLines != last.LicenseLines) {return false;}
-				if (last.UserName - first.UserName + 1 != count) {return false;}
+				if (first.FireMethod != last.FireMethod) {return false;}
+				if (last.Scrollable - first.Scrollable + 1 != count) {return false;}
 			}
 			return true;
 		}
@@ -395,25 +395,25 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Value form: the search result is evaluated cells.
 		/// </summary>
-		internal override object HasView(BookSearchItem args, CaseLabel funcData, AfterMapAction action, CompileTask ctx, ToDoCommonUtil cache)
+		internal override object AddSubscriber(JpegFormat args, OrderLine funcData, BoxedCast action, ProxyBase ctx, SparkleWatcher cache)
 		{
-			return AddTarget(Endfilter, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
+			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(GetColumnValues), new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(GetRowValues), new Func<object[,], int, object>(GetArrayColumn), new Func<object[,], int, object>(GetArrayRow));
 		}
 
 		/// <summary>
 		/// Reference form: the search result is cell references, and array sources give #VALUE!.
 		/// </summary>
-		internal override object ClearTypeMap(BookSearchItem args, CaseLabel funcData, CompileTask ctx, ToDoCommonUtil cache)
+		internal override object ReadResolution(JpegFormat args, OrderLine funcData, ProxyBase ctx, SparkleWatcher cache)
 		{
-			return AddTarget(Endfilter, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, CompileTask, ToDoCommonUtil, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
+			return AddTarget(Unmanaged, args, funcData, ctx, cache, false, new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(GetColumnReference), new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(GetRowReference), new Func<object[,], int, object>(NoArrayColumnReference), new Func<object[,], int, object>(NoArrayRowReference));
 		}
 	}
 
-	internal class MessageHandler: StringSegment
+	internal class MessageHandler: SpecialMessage
 	{
-		internal MessageHandler(int argCount, Connection funcData, TheConstructor tokenInfo): base(argCount, funcData, tokenInfo) {}
+		internal MessageHandler(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo) {}
 
-		internal override object HasView(BookSearchItem args, CaseLabel funcData, AfterMapAction action, CompileTask ctx, ToDoCommonUtil cache)
+		internal override object AddSubscriber(JpegFormat args, OrderLine funcData, BoxedCast action, ProxyBase ctx, SparkleWatcher cache)
 		{
 			ConversionType resultFirst = null;
 			ConversionType resultLast = null;
@@ -421,14 +421,14 @@ namespace FlexCel.Core
 
 			// With three arguments the result vector is the last argument, so it is read first.
 			// With two, the result comes from splitting the lookup area itself.
-			if (Endfilter > 2)
+			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue resultErr = Client3.LoggedCatch(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue resultErr = IsTypeFunction.LoggedCatch(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
 				if (resultErr != (TFlxFormulaErrorValue)255) {return resultErr;}
 
 				if (resultFirst != null)
 				{
-					if (!ReferenceEquals(resultFirst.BaseClassMap, resultLast.BaseClassMap) || resultFirst.LicenseLines != resultLast.LicenseLines) {return TFlxFormulaErrorValue.ErrValue;}
+					if (!ReferenceEquals(resultFirst.Defaulto, resultLast.Defaulto) || resultFirst.FireMethod != resultLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
 				}
 			}
 
@@ -436,33 +436,33 @@ namespace FlexCel.Core
 			ConversionType lookupLast = null;
 			object[,] lookupArray = null;
 
-			TFlxFormulaErrorValue lookupErr = Client3.LoggedCatch(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue lookupErr = IsTypeFunction.LoggedCatch(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
 			if (lookupErr != (TFlxFormulaErrorValue)255) {return lookupErr;}
 
 			if (lookupFirst != null)
 			{
-				if (!ReferenceEquals(lookupFirst.BaseClassMap, lookupLast.BaseClassMap) || lookupFirst.LicenseLines != lookupLast.LicenseLines) {return TFlxFormulaErrorValue.ErrValue;}
+				if (!ReferenceEquals(lookupFirst.Defaulto, lookupLast.Defaulto) || lookupFirst.FireMethod != lookupLast.FireMethod) {return TFlxFormulaErrorValue.ErrValue;}
 			}
 
 			// In the two-argument form the first row or column is searched and the last row or
 			// column supplies the results.
-			if (Endfilter <= 2)
+			if (Unmanaged <= 2)
 			{
 				SplitLookupArray(ref lookupArray, ref resultArray);
 				SplitLookupRange(ref lookupFirst, ref lookupLast, ref resultFirst, ref resultLast);
 			}
 
-			object lookupValue = args.OpenWrite(funcData, ctx, cache);
+			object lookupValue = args.OffsetPolygons(funcData, ctx, cache);
 			if (lookupValue is TFlxFormulaErrorValue) {return lookupValue;}
 
 			object position = null;
 			if (lookupArray != null)
 			{
-				position = TagController.Disconnected(lookupArray, lookupValue, 1, funcData.Visitor);
+				position = TagController.Disconnected(lookupArray, lookupValue, 1, funcData.Html4Colors);
 			}
 			else
 			{
-				position = TagController.DownloadBytes(lookupFirst.BaseClassMap, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupFirst.UserName, lookupLast.TheSource, lookupLast.UserName, lookupValue, 1, ctx, cache, true);
+				position = TagController.DownloadBytes(lookupFirst.Defaulto, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupFirst.Scrollable, lookupLast.GetterRole, lookupLast.Scrollable, lookupValue, 1, ctx, cache, true);
 			}
 
 			if (position is TFlxFormulaErrorValue) {return position;}
@@ -495,13 +495,13 @@ namespace FlexCel.Core
 
 			// A range result is addressed by moving the index along whichever axis is constant.
 			// With one row it moves across columns; with one column it moves down rows.
-			int row = resultFirst.TheSource;
-			int col = resultFirst.UserName;
-			if (resultFirst.TheSource == resultLast.TheSource)
+			int row = resultFirst.GetterRole;
+			int col = resultFirst.Scrollable;
+			if (resultFirst.GetterRole == resultLast.GetterRole)
 			{
 				col += index;
 			}
-			else if (resultFirst.UserName == resultLast.UserName)
+			else if (resultFirst.Scrollable == resultLast.Scrollable)
 			{
 				row += index;
 			}
@@ -510,7 +510,7 @@ namespace FlexCel.Core
 				return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			return resultFirst.BaseClassMap.TypeResult(resultFirst.LicenseLines, row, col, -1, ctx, cache);
+			return resultFirst.Defaulto.Adjust(resultFirst.FireMethod, row, col, -1, ctx, cache);
 		}
 
 		/// <summary>
@@ -558,48 +558,48 @@ namespace FlexCel.Core
 
 			// A range with at least as many rows as columns is split by columns. Results come from
 			// the last column, and the lookup range shrinks to its first column.
-			if (Math.Abs(lookupLast.TheSource - lookupFirst.TheSource) >= Math.Abs(lookupLast.UserName - lookupFirst.UserName))
+			if (Math.Abs(lookupLast.GetterRole - lookupFirst.GetterRole) >= Math.Abs(lookupLast.Scrollable - lookupFirst.Scrollable))
 			{
-				resultFirst = new ConversionType(lookupFirst.BaseClassMap, lookupFirst.SButton, lookupFirst.LicenseLines, lookupFirst.TheSource, lookupLast.UserName);
-				resultLast = new ConversionType(lookupFirst.BaseClassMap, lookupFirst.SButton, lookupFirst.LicenseLines, lookupLast.TheSource, lookupLast.UserName);
+				resultFirst = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupFirst.GetterRole, lookupLast.Scrollable);
+				resultLast = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
 				// This changes the caller's lookupLast object in place rather than a copy.
-				lookupLast.UserName = lookupFirst.UserName;
+				lookupLast.Scrollable = lookupFirst.Scrollable;
 				return;
 			}
 
 			// A wider range returns from its last row, and the lookup range keeps only its first
 			// row.
-			resultFirst = new ConversionType(lookupFirst.BaseClassMap, lookupFirst.SButton, lookupFirst.LicenseLines, lookupLast.TheSource, lookupFirst.UserName);
-			resultLast = new ConversionType(lookupFirst.BaseClassMap, lookupFirst.SButton, lookupFirst.LicenseLines, lookupLast.TheSource, lookupLast.UserName);
-			lookupLast.TheSource = lookupFirst.TheSource;
+			resultFirst = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupFirst.Scrollable);
+			resultLast = new ConversionType(lookupFirst.Defaulto, lookupFirst.ProgramStart, lookupFirst.FireMethod, lookupLast.GetterRole, lookupLast.Scrollable);
+			lookupLast.GetterRole = lookupFirst.GetterRole;
 		}
 	}
 
 	internal sealed class NullStatement: OneController
 	{
-		internal NullStatement(int argCount, Connection funcData, TheConstructor tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
+		internal NullStatement(int argCount, TracedNode funcData, AuthorityFake tokenInfo): base(argCount, funcData, tokenInfo, 1, false, false) {}
 
-		internal override object HasView(BookSearchItem args, CaseLabel funcData, AfterMapAction action, CompileTask ctx, ToDoCommonUtil cache)
+		internal override object AddSubscriber(JpegFormat args, OrderLine funcData, BoxedCast action, ProxyBase ctx, SparkleWatcher cache)
 		{
 			// The cursor position is saved so the arguments can be skipped to reach the function
 			// code, then rewound before the aggregate reads them.
-			int startPosition = args.Forward2();
+			int startPosition = args.AssignTest();
 
-			for (int i = ProtectionNone; i < Endfilter; i++)
+			for (int i = ProtectionNone; i < Unmanaged; i++)
 			{
 				if (!args.SetRequest()) {return TFlxFormulaErrorValue.ErrNA;}
 			}
 
-			object functionArg = args.OpenWrite(funcData, ctx, cache);
+			object functionArg = args.OffsetPolygons(funcData, ctx, cache);
 			if (functionArg is TFlxFormulaErrorValue) {return functionArg;}
 
-			if (!Client3.WriteZero(functionArg, out int functionNumber, out TFlxFormulaErrorValue functionErr)) {return functionErr;}
+			if (!IsTypeFunction.WriteZero(functionArg, out int functionNumber, out TFlxFormulaErrorValue functionErr)) {return functionErr;}
 
-			args.AssignTest(startPosition);
+			args.FillProperties(startPosition);
 
 			// The aggregate runs in a derived context, so the flag changes stay out of the
 			// caller's context.
-			CompileTask subtotalCtx = ctx.ApplyBinding();
+			ProxyBase subtotalCtx = ctx.ApplyBinding();
 			subtotalCtx.UriTemplate = true;
 			subtotalCtx.Unwrappers = false;
 

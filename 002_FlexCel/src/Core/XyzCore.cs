@@ -2,9 +2,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class DailyCalendar : StringSegment
+    internal sealed class DailyCalendar : SpecialMessage
     {
-        internal DailyCalendar(int NewToken, Connection JumpOrigins, TheConstructor LoadedSchemas)
+        internal DailyCalendar(int NewToken, TracedNode JumpOrigins, AuthorityFake LoadedSchemas)
             : base(NewToken, JumpOrigins, LoadedSchemas)
         {
         }
@@ -14,20 +14,20 @@ namespace FlexCel.Core
         /// reader position is restored afterwards. When the condition is an array, both branches
         /// are evaluated and each element is chosen on its own.
         /// </summary>
-        internal override object HasView(BookSearchItem IsLocalHoliday, CaseLabel BsonArray, AfterMapAction CityType, CompileTask CustomErrors, ToDoCommonUtil DoToken)
+        internal override object AddSubscriber(JpegFormat IsLocalHoliday, OrderLine BsonArray, BoxedCast CityType, ProxyBase CustomErrors, SparkleWatcher DoToken)
         {
             // The first position is saved before any skip, because GetLinePoints uses it as the
             // false-branch start. The next Forward2 gives the true-branch start.
-            int ColumnOffset = IsLocalHoliday.Forward2();
-            if (Endfilter > 2)
+            int ColumnOffset = IsLocalHoliday.AssignTest();
+            if (Unmanaged > 2)
             {
                 if (!IsLocalHoliday.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
             }
-            int PreParsed = IsLocalHoliday.Forward2();
+            int PreParsed = IsLocalHoliday.AssignTest();
 
             if (!IsLocalHoliday.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
 
-            object flag = IsLocalHoliday.OpenWrite(BsonArray, CustomErrors, DoToken);
+            object flag = IsLocalHoliday.OffsetPolygons(BsonArray, CustomErrors, DoToken);
             if (flag is TFlxFormulaErrorValue) return flag;
             // An empty condition counts as false.
             if (flag == null) flag = false;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < res.GetLength(0); i++)
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = GetDoubleSign(AssertSingle(flags, i, j));
+                        res[i, j] = ShowLineMargin(AssertSingle(flags, i, j));
                         if (res[i, j] is bool)
                         {
                             if ((bool)res[i, j])
@@ -58,10 +58,10 @@ namespace FlexCel.Core
                                 res[i, j] = AssertSingle(crf, i, j);
                         }
                     }
-                return ImplicitGrant(res);
+                return SetFullName(res);
             }
 
-            object sgn = GetDoubleSign(flag);
+            object sgn = ShowLineMargin(flag);
             if (!(sgn is bool)) return sgn;
 
             return GetLinePoints((bool)sgn, PreParsed, ColumnOffset, IsLocalHoliday, BsonArray, CityType, CustomErrors, DoToken);
@@ -71,18 +71,18 @@ namespace FlexCel.Core
         /// Like HasView but evaluates branches through GetBase, for the reference form of the
         /// function.
         /// </summary>
-        internal override object ClearTypeMap(BookSearchItem PropertyFunc, CaseLabel WrappedMap, CompileTask WordWrap, ToDoCommonUtil IsMacro)
+        internal override object ReadResolution(JpegFormat PropertyFunc, OrderLine WrappedMap, ProxyBase WordWrap, SparkleWatcher IsMacro)
         {
-            int ColumnOffset = PropertyFunc.Forward2();
-            if (Endfilter > 2)
+            int ColumnOffset = PropertyFunc.AssignTest();
+            if (Unmanaged > 2)
             {
                 if (!PropertyFunc.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
             }
-            int PreParsed = PropertyFunc.Forward2();
+            int PreParsed = PropertyFunc.AssignTest();
 
             if (!PropertyFunc.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
 
-            object flag = PropertyFunc.OpenWrite(WrappedMap, WordWrap, IsMacro);
+            object flag = PropertyFunc.OffsetPolygons(WrappedMap, WordWrap, IsMacro);
             if (flag is TFlxFormulaErrorValue) return flag;
             if (flag == null) flag = false;
 
@@ -101,7 +101,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < res.GetLength(0); i++)
                     for (int j = 0; j < res.GetLength(1); j++)
                     {
-                        res[i, j] = GetDoubleSign(AssertSingle(flags, i, j));
+                        res[i, j] = ShowLineMargin(AssertSingle(flags, i, j));
                         if (res[i, j] is bool)
                         {
                             if ((bool)res[i, j])
@@ -110,10 +110,10 @@ namespace FlexCel.Core
                                 res[i, j] = AssertSingle(crf, i, j);
                         }
                     }
-                return ImplicitGrant(res);
+                return SetFullName(res);
             }
 
-            object sgn = GetDoubleSign(flag);
+            object sgn = ShowLineMargin(flag);
             if (!(sgn is bool)) return sgn;
 
             return ShowNode((bool)sgn, PreParsed, ColumnOffset, PropertyFunc, WrappedMap, WordWrap, IsMacro);
@@ -122,25 +122,25 @@ namespace FlexCel.Core
         /// <summary>
         /// Errors pass through unchanged. Values that cannot become a boolean give ErrValue.
         /// </summary>
-        internal static object GetDoubleSign(object Detector)
+        internal static object ShowLineMargin(object Detector)
         {
             if (Detector is TFlxFormulaErrorValue) return Detector;
 
             bool b;
-            if (!LoadVimRc2(Detector, out b)) return TFlxFormulaErrorValue.ErrValue;
+            if (!UpdateSeats(Detector, out b)) return TFlxFormulaErrorValue.ErrValue;
             return b;
         }
 
-        private object GetLinePoints(bool MisfireTime, int Component1, int BsonType, BookSearchItem NumberOfFiles, CaseLabel PrefSize, AfterMapAction LastName, CompileTask IsUnknownBang, ToDoCommonUtil History)
+        private object GetLinePoints(bool MisfireTime, int Component1, int BsonType, JpegFormat NumberOfFiles, OrderLine PrefSize, BoxedCast LastName, ProxyBase IsUnknownBang, SparkleWatcher History)
         {
-            int ColumnOffset = NumberOfFiles.Forward2();
+            int ColumnOffset = NumberOfFiles.AssignTest();
             if (MisfireTime)
             {
-                NumberOfFiles.AssignTest(Component1);
-                object i = NumberOfFiles.AddAssignment(PrefSize, LastName, IsUnknownBang, History);
+                NumberOfFiles.FillProperties(Component1);
+                object i = NumberOfFiles.ReleaseReader(PrefSize, LastName, IsUnknownBang, History);
                 // The reader position is restored after evaluating the branch, so the caller
                 // continues from where it was.
-                NumberOfFiles.AssignTest(ColumnOffset);
+                NumberOfFiles.FillProperties(ColumnOffset);
 
                 return i;
             }
@@ -148,32 +148,32 @@ namespace FlexCel.Core
             {
                 // With only two arguments, a false condition gives false and no third argument is
                 // read.
-                if (this.Endfilter < 3) return false;
-                NumberOfFiles.AssignTest(BsonType);
-                object i = NumberOfFiles.AddAssignment(PrefSize, LastName, IsUnknownBang, History);
-                NumberOfFiles.AssignTest(ColumnOffset);
+                if (this.Unmanaged < 3) return false;
+                NumberOfFiles.FillProperties(BsonType);
+                object i = NumberOfFiles.ReleaseReader(PrefSize, LastName, IsUnknownBang, History);
+                NumberOfFiles.FillProperties(ColumnOffset);
 
                 return i;
             }
         }
 
-        private object ShowNode(bool BodyExpression, int AddressLine1, int Firstname, BookSearchItem XmlNamespace, CaseLabel ProgressSpeed, CompileTask FriendlyDate, ToDoCommonUtil Selectors)
+        private object ShowNode(bool BodyExpression, int AddressLine1, int Firstname, JpegFormat XmlNamespace, OrderLine ProgressSpeed, ProxyBase FriendlyDate, SparkleWatcher Selectors)
         {
-            int ColumnOffset = XmlNamespace.Forward2();
+            int ColumnOffset = XmlNamespace.AssignTest();
             if (BodyExpression)
             {
-                XmlNamespace.AssignTest(AddressLine1);
+                XmlNamespace.FillProperties(AddressLine1);
                 object dVal = XmlNamespace.GetBase(ProgressSpeed, FriendlyDate, Selectors);
-                XmlNamespace.AssignTest(ColumnOffset);
+                XmlNamespace.FillProperties(ColumnOffset);
 
                 return dVal;
             }
             else
             {
-                if (this.Endfilter < 3) return false;
-                XmlNamespace.AssignTest(Firstname);
+                if (this.Unmanaged < 3) return false;
+                XmlNamespace.FillProperties(Firstname);
                 object dVal = XmlNamespace.GetBase(ProgressSpeed, FriendlyDate, Selectors);
-                XmlNamespace.AssignTest(ColumnOffset);
+                XmlNamespace.FillProperties(ColumnOffset);
 
                 return dVal;
             }
@@ -181,14 +181,14 @@ namespace FlexCel.Core
 
     }
 
-    internal sealed class JoinConfig : StringSegment
+    internal sealed class JoinConfig : SpecialMessage
     {
-        internal JoinConfig(int Smiley, Connection SubType, TheConstructor DirectionToken)
+        internal JoinConfig(int Smiley, TracedNode SubType, AuthorityFake DirectionToken)
             : base(Smiley, SubType, DirectionToken)
         {
         }
 
-        internal override object HasView(BookSearchItem LoggerFactory, CaseLabel HasFixedSize, AfterMapAction StartTag, CompileTask RawContent, ToDoCommonUtil MessagesSent)
+        internal override object AddSubscriber(JpegFormat LoggerFactory, OrderLine HasFixedSize, BoxedCast StartTag, ProxyBase RawContent, SparkleWatcher MessagesSent)
         {
             return PutLCID(LoggerFactory, HasFixedSize, StartTag, RawContent, MessagesSent, false);
         }
@@ -197,7 +197,7 @@ namespace FlexCel.Core
         /// Choice of condition/value pairs. The params come in reverse order, so index j is the
         /// first condition and params_[0] is the end position the reader returns to.
         /// </summary>
-        private object PutLCID(BookSearchItem ADouble, CaseLabel AmountChanged, AfterMapAction ZipCodePrompt, CompileTask JobGroup, ToDoCommonUtil Int64N, bool DelegateType)
+        private object PutLCID(JpegFormat ADouble, OrderLine AmountChanged, BoxedCast ZipCodePrompt, ProxyBase JobGroup, SparkleWatcher Int64N, bool DelegateType)
         {
             bool IsOff;
             int[] params_ = IdForType(ADouble, out IsOff);
@@ -205,8 +205,8 @@ namespace FlexCel.Core
 
             int j = params_.Length - 1;
 
-            ADouble.AssignTest(params_[j]);
-            object flag = ADouble.OpenWrite(AmountChanged, JobGroup, Int64N);
+            ADouble.FillProperties(params_[j]);
+            object flag = ADouble.OffsetPolygons(AmountChanged, JobGroup, Int64N);
             if (flag is TFlxFormulaErrorValue) return flag;
             if (flag == null) flag = false;
 
@@ -225,26 +225,26 @@ namespace FlexCel.Core
         /// already evaluated, so it is only read again for later pairs. Returns ErrNA when no
         /// condition is true.
         /// </summary>
-        private static object MoveViewRight(BookSearchItem AllowNullItems, CaseLabel IsUnique, AfterMapAction EndRegexType, CompileTask NoEncryption, ToDoCommonUtil LOGOUT, int[] FinallyBlock, int DBUserName, ref object AllowEmpty, bool ServiceCtor)
+        private static object MoveViewRight(JpegFormat AllowNullItems, OrderLine IsUnique, BoxedCast EndRegexType, ProxyBase NoEncryption, SparkleWatcher LOGOUT, int[] FinallyBlock, int DBUserName, ref object AllowEmpty, bool ServiceCtor)
         {
             for (int i = DBUserName; i > 0; i -= 2)
             {
-                AllowNullItems.AssignTest(FinallyBlock[i]);
+                AllowNullItems.FillProperties(FinallyBlock[i]);
                 if (i != DBUserName)
                 {
-                    AllowEmpty = AllowNullItems.OpenWrite(IsUnique, NoEncryption, LOGOUT);
+                    AllowEmpty = AllowNullItems.OffsetPolygons(IsUnique, NoEncryption, LOGOUT);
                     if (AllowEmpty is TFlxFormulaErrorValue) return AllowEmpty;
                     if (AllowEmpty == null) AllowEmpty = false;
                 }
 
-                object sgn = DailyCalendar.GetDoubleSign(AllowEmpty);
+                object sgn = DailyCalendar.ShowLineMargin(AllowEmpty);
                 if (!(sgn is bool)) return sgn;
                 if ((bool)sgn)
                 {
-                    AllowNullItems.AssignTest(FinallyBlock[i - 1]);
+                    AllowNullItems.FillProperties(FinallyBlock[i - 1]);
 
-                    object t = ServiceCtor ? AllowNullItems.GetBase(IsUnique, NoEncryption, LOGOUT) : AllowNullItems.AddAssignment(IsUnique, EndRegexType, NoEncryption, LOGOUT);
-                    AllowNullItems.AssignTest(FinallyBlock[0]);
+                    object t = ServiceCtor ? AllowNullItems.GetBase(IsUnique, NoEncryption, LOGOUT) : AllowNullItems.ReleaseReader(IsUnique, EndRegexType, NoEncryption, LOGOUT);
+                    AllowNullItems.FillProperties(FinallyBlock[0]);
                     return t;
                 }
             }
@@ -258,7 +258,7 @@ namespace FlexCel.Core
         /// value expression is evaluated at most once per pair, lazily, and the walk stops early
         /// once every element is settled.
         /// </summary>
-        private static object LoggerTest(BookSearchItem OpenCount, CaseLabel HasUsers, AfterMapAction ColorInHigh, CompileTask OrderId, ToDoCommonUtil BaseTimeUtc, int[] PreferTable, int ShowEndOfLine, ref object TypeAttr, ref object[,] ActualUri, bool PostRequest)
+        private static object LoggerTest(JpegFormat OpenCount, OrderLine HasUsers, BoxedCast ColorInHigh, ProxyBase OrderId, SparkleWatcher BaseTimeUtc, int[] PreferTable, int ShowEndOfLine, ref object TypeAttr, ref object[,] ActualUri, bool PostRequest)
         {
             object[,] res = new object[ActualUri.GetLength(0), ActualUri.GetLength(1)];
             bool[,] resolved = new bool[ActualUri.GetLength(0), ActualUri.GetLength(1)];
@@ -272,17 +272,17 @@ namespace FlexCel.Core
 
             for (int i = ShowEndOfLine; i > 0; i -= 2)
             {
-                OpenCount.AssignTest(PreferTable[i]);
+                OpenCount.FillProperties(PreferTable[i]);
                 if (i != ShowEndOfLine)
                 {
-                    TypeAttr = OpenCount.OpenWrite(HasUsers, OrderId, BaseTimeUtc);
+                    TypeAttr = OpenCount.OffsetPolygons(HasUsers, OrderId, BaseTimeUtc);
                     if (TypeAttr is TFlxFormulaErrorValue) return TypeAttr;
                     if (TypeAttr == null) TypeAttr = false;
 
                     flags = GetPrimaryKey(TypeAttr);
                 }
 
-                OpenCount.AssignTest(PreferTable[i - 1]);
+                OpenCount.FillProperties(PreferTable[i - 1]);
                 object rt = null;
                 bool rtFetched = false;
                 for (int ri = 0; ri < res.GetLength(0); ri++)
@@ -290,7 +290,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[ri, rj])
                         {
-                            object cval = DailyCalendar.GetDoubleSign(AssertSingle(flags, ri, rj));
+                            object cval = DailyCalendar.ShowLineMargin(AssertSingle(flags, ri, rj));
                             if (cval is bool)
                             {
                                 if ((bool)cval)
@@ -301,7 +301,7 @@ namespace FlexCel.Core
                                         if (PostRequest)
                                             rt = OpenCount.GetBase(HasUsers, OrderId, BaseTimeUtc);
                                         else
-                                            rt = OpenCount.AddAssignment(HasUsers, ColorInHigh, OrderId, BaseTimeUtc);
+                                            rt = OpenCount.ReleaseReader(HasUsers, ColorInHigh, OrderId, BaseTimeUtc);
                                     }
                                     // An array value is indexed per element; a single value is
                                     // used for every element.
@@ -314,7 +314,7 @@ namespace FlexCel.Core
                                     resolved[ri, rj] = true;
                                     unresolved--;
                                     if (unresolved <= 0)
-                                        return ImplicitGrant(res);
+                                        return SetFullName(res);
                                 }
                             }
                             else
@@ -322,7 +322,7 @@ namespace FlexCel.Core
                                 resolved[ri, rj] = true;
                                 unresolved--;
                                 if (unresolved <= 0)
-                                    return ImplicitGrant(res);
+                                    return SetFullName(res);
                             }
 
                         }
@@ -330,26 +330,26 @@ namespace FlexCel.Core
             }
 
 
-            return ImplicitGrant(res);
+            return SetFullName(res);
         }
 
         private static object[,] GetPrimaryKey(object HotelTypes)
         {
             object[,] cflags = HotelTypes as object[,];
-            CheckPoint(ref cflags, HotelTypes);
+            SetName(ref cflags, HotelTypes);
             return cflags;
         }
 
-        internal override object ClearTypeMap(BookSearchItem DatabaseReset, CaseLabel SendEmails, CompileTask Normalize, ToDoCommonUtil SubTenantName)
+        internal override object ReadResolution(JpegFormat DatabaseReset, OrderLine SendEmails, ProxyBase Normalize, SparkleWatcher SubTenantName)
         {
             return PutLCID(DatabaseReset, SendEmails, ExecuteQuery.Iso8601Format, Normalize, SubTenantName, true);
         }
 
     }
 
-    internal sealed class CommandBinder : StringSegment
+    internal sealed class CommandBinder : SpecialMessage
     {
-        internal CommandBinder(Connection GlobalReadLock, TheConstructor Supported)
+        internal CommandBinder(TracedNode GlobalReadLock, AuthorityFake Supported)
             : base(1, GlobalReadLock, Supported)
         {
         }
@@ -358,10 +358,10 @@ namespace FlexCel.Core
         /// Logical negation. Arrays are negated element by element, and elements that cannot become
         /// a boolean are left as OnCancel produced them.
         /// </summary>
-        internal override object HasView(BookSearchItem SmartInterior, CaseLabel Authenticate, AfterMapAction IsBoundary, CompileTask StatusBarText, ToDoCommonUtil TimedOut)
+        internal override object AddSubscriber(JpegFormat SmartInterior, OrderLine Authenticate, BoxedCast IsBoundary, ProxyBase StatusBarText, SparkleWatcher TimedOut)
         {
             object[,] res, flags;
-            object f = SmartInterior.OpenWrite(Authenticate, StatusBarText, TimedOut);
+            object f = SmartInterior.OffsetPolygons(Authenticate, StatusBarText, TimedOut);
             if (f is TFlxFormulaErrorValue) return f;
             bool b;
 
@@ -375,17 +375,17 @@ namespace FlexCel.Core
                             res[i, j] = !val;
                     }
 
-                return ImplicitGrant(res);
+                return SetFullName(res);
             }
 
-            if (!LoadVimRc2(f, out b)) return TFlxFormulaErrorValue.ErrValue;
+            if (!UpdateSeats(f, out b)) return TFlxFormulaErrorValue.ErrValue;
             return !b;
         }
     }
 
-    internal sealed class MvxVisibility : StringSegment
+    internal sealed class MvxVisibility : SpecialMessage
     {
-        internal MvxVisibility(Connection ArgTypes, TheConstructor CartSuppliers)
+        internal MvxVisibility(TracedNode ArgTypes, AuthorityFake CartSuppliers)
             : base(2, ArgTypes, CartSuppliers)
         {
         }
@@ -395,13 +395,13 @@ namespace FlexCel.Core
         /// between them. Array elements that are errors are replaced with the matching element of
         /// the value, or with the whole value when it is a single one.
         /// </summary>
-        internal override object HasView(BookSearchItem ProactiveState, CaseLabel IsComImport, AfterMapAction ParamTypes, CompileTask Accuracy, ToDoCommonUtil Literal)
+        internal override object AddSubscriber(JpegFormat ProactiveState, OrderLine IsComImport, BoxedCast ParamTypes, ProxyBase Accuracy, SparkleWatcher Literal)
         {
-            object val = ProactiveState.OpenWrite(IsComImport, Accuracy, Literal);
+            object val = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
 
-            int ColumnOffset = ProactiveState.Forward2();
-            object c = ProactiveState.OpenWrite(IsComImport, Accuracy, Literal);
-            ProactiveState.AssignTest(ColumnOffset);
+            int ColumnOffset = ProactiveState.AssignTest();
+            object c = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
+            ProactiveState.FillProperties(ColumnOffset);
             ProactiveState.SetRequest();
 
             object[,] r = c as object[,];

@@ -7,17 +7,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Mode. It returns the value with the longest run of equal values in the sorted vector.
 	/// </summary>
-	internal sealed class AppRoutes: DemandLevel
+	internal sealed class AppRoutes: SpecialMessage
 	{
-		internal AppRoutes(int arity, ConditionType op, EventReaderEof children): base(arity, op, children) {}
+		internal AppRoutes(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
 
 
-		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
 		{
-			return WithVariables(FIsParam, context, args, culture, xArgs);
+			return WithVariables(Unmanaged, context, args, culture, xArgs);
 		}
 
-		internal static object WithVariables(int MessagesReceived, CodeMappings context, Purchase args, CaseLabel culture, TheConstructor xArgs)
+		internal static object WithVariables(int MessagesReceived, JpegFormat context, OrderLine args, ProxyBase culture, SparkleWatcher xArgs)
 		{
 			object result = ThingTwo.CancelOrder(context, args, culture, xArgs, MessagesReceived);
 			if (result is TFlxFormulaErrorValue) return result;

@@ -39,42 +39,42 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class Applications : DemandLevel
+    internal sealed class Applications : SpecialMessage
     {
-        internal Applications(int argType, ConditionType cType, EventReaderEof toks)
+        internal Applications(int argType, TracedNode cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
 
         }
 
-        internal override object GetConsumerKey(CodeMappings id, Purchase inList, InNamespaceFn outNamespace, CaseLabel inCondition, TheConstructor constrName)
+        internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
         {
             object computeFormula = TFlxFormulaErrorValue.ErrCalc;
-            if (EmployeeId > 2) {
-                computeFormula = id.AddConsumer(inList, inCondition, constrName);
+            if (SelectedFont > 2) {
+                computeFormula = id.OffsetPolygons(inList, inCondition, constrName);
                 if (computeFormula is MdbReader) computeFormula = TFlxFormulaErrorValue.ErrCalc;
             }
 
             object[,] Value1Array;
-            ThreadIDHelper Element1See;
-            ThreadIDHelper Element2See;
+            ConversionType Element1See;
+            ConversionType Element2See;
             
-            var computingError = HistoryPad.CreateEventA(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            var computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             int Size, VarList;
             object ArgError;
-            if (!HistoryPad.DeleteFiles(Element1See, Element2See, Value1Array, out Size, out VarList, out ArgError)) return ArgError;
+            if (!IsTypeFunction.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out ArgError)) return ArgError;
             
             object[,] ResultArray;
-            ThreadIDHelper ResultStart;
-            ThreadIDHelper ResultEnd;
-            var resultError = HistoryPad.CreateEventA(id, inList, inCondition, constrName, out ResultStart, out ResultEnd, out ResultArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            ConversionType ResultStart;
+            ConversionType ResultEnd;
+            var resultError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out ResultStart, out ResultEnd, out ResultArray, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (resultError != TFlxFormulaErrorValue.Unset) return resultError;
 
             int yCount, xCount;
             object ResultArgError;
-            if (!HistoryPad.DeleteFiles(ResultStart, ResultEnd, ResultArray, out yCount, out xCount, out ResultArgError)) return ResultArgError;
+            if (!IsTypeFunction.IsInReplace2(ResultStart, ResultEnd, ResultArray, out yCount, out xCount, out ResultArgError)) return ResultArgError;
 
             if (Size != 1 && VarList != 1) return TFlxFormulaErrorValue.ErrValue;
 
@@ -106,11 +106,11 @@ namespace FlexCel.Core
             {
                 for (int col = 0; col < VarList; col = checked(col + 1))
                 {
-                    object MyBool = CompileLayout(inCondition, constrName, Value1Array, Element1See, Element2See, row, col);
+                    object MyBool = IsUpperCase(inCondition, constrName, Value1Array, Element1See, Element2See, row, col);
                     if (MyBool is TFlxFormulaErrorValue) return MyBool;
 
                     bool Cond;
-                    if (!HistoryPad.MouseUp(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.MouseUp(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
                     if (Cond) validArgs.Add(VarBool1 ? row : col);
                 }
 
@@ -123,7 +123,7 @@ namespace FlexCel.Core
                 {
                     for (int col = 0; col < xCount; col = checked(col + 1))
                     {
-                        object MyBool = CompileLayout(inCondition, constrName, ResultArray, ResultStart, ResultEnd, validArgs[i], col);
+                        object MyBool = IsUpperCase(inCondition, constrName, ResultArray, ResultStart, ResultEnd, validArgs[i], col);
                         valuesToSum[i, col] = MyBool;
                     }
                 }
@@ -131,7 +131,7 @@ namespace FlexCel.Core
                 {
                     for (int row = 0; row < yCount; row = checked(row + 1))
                     {
-                        object MyBool = CompileLayout(inCondition, constrName, ResultArray, ResultStart, ResultEnd, row, validArgs[i]);
+                        object MyBool = IsUpperCase(inCondition, constrName, ResultArray, ResultStart, ResultEnd, row, validArgs[i]);
                         valuesToSum[row, i] = MyBool;
                     }
                 }

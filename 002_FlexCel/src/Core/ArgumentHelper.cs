@@ -2,11 +2,11 @@ namespace FlexCel.Core
 {
     internal class ArgumentHelper
     {
-        private readonly CodeMappings smp;    
+        private readonly JpegFormat smp;    
         /// <summary>
         /// Initializes a new instance of the ArgumentHelper class.
         /// </summary>
-        public ArgumentHelper(CodeMappings sheetParentSheet, int day, InstanceOption d)
+        public ArgumentHelper(JpegFormat sheetParentSheet, int day, InstanceOption d)
         {
             smp = FormatValue(sheetParentSheet, d, day);
         }
@@ -15,23 +15,23 @@ namespace FlexCel.Core
         /// Runs with the sheet switched to endDay and always restores the previous buffer in
         /// finally, even when returning early or throwing.
         /// </summary>
-        private CodeMappings FormatValue(CodeMappings sheetParentSheet, InstanceOption info, int endDay)
+        private JpegFormat FormatValue(JpegFormat sheetParentSheet, InstanceOption info, int endDay)
         {
             // A null sheet or one being updated yields an empty mapping rather than failing.
-            if (sheetParentSheet == null || sheetParentSheet.IsInUpdate) return new CodeMappings(ArraySeq.AddDeclarator<HistoryPad>());
-            int t = sheetParentSheet.PutBuffer();
+            if (sheetParentSheet == null || sheetParentSheet.IsBsonDateTime) return new JpegFormat(ArraySeq.AddDeclarator<IsTypeFunction>());
+            int t = sheetParentSheet.AssignTest();
             try
             {
-                sheetParentSheet.GetBlobRequest(endDay);
+                sheetParentSheet.FillProperties(endDay);
 
                 StackFieldExpr transpose = sheetParentSheet.XmlInputIs() as StackFieldExpr;
-                if (transpose == null) return new CodeMappings(ArraySeq.AddDeclarator<HistoryPad>());
+                if (transpose == null) return new JpegFormat(ArraySeq.AddDeclarator<IsTypeFunction>());
 
-                return new CodeMappings(transpose.TheFirstRoute(sheetParentSheet, info));
+                return new JpegFormat(transpose.TheFirstRoute(sheetParentSheet, info));
             } 
             finally
             {
-                sheetParentSheet.GetBlobRequest(t);
+                sheetParentSheet.FillProperties(t);
             }
         }
 
@@ -39,9 +39,9 @@ namespace FlexCel.Core
         /// Evaluates with the cached mappings; the buffer is put back in finally so callers see no
         /// state change.
         /// </summary>
-        public object Iterate(Purchase wbName, InNamespaceFn function, CaseLabel ss, TheConstructor flags)
+        public object ResolvePrefix(OrderLine wbName, BoxedCast function, ProxyBase ss, SparkleWatcher flags)
         {
-            int st = smp.PutBuffer();
+            int st = smp.AssignTest();
             try
             {
                 // With nothing finished to evaluate, the result is #N/A.
@@ -55,7 +55,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                smp.GetBlobRequest(st);
+                smp.FillProperties(st);
             }
         }
     }

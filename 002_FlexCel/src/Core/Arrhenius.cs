@@ -14,15 +14,15 @@ namespace FlexCel.Core
 		internal static readonly NegativeEnum NewBodyPos = new NegativeEnum();
 		#endregion 
 
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.BulkInsertTask;
+				return TracedNode.BulkInsertTask;
 			}
 		}
 
-		internal override object GetConsumerKey(CodeMappings TypeKeyword, Purchase ParameterCount, InNamespaceFn AlwaysVisible, CaseLabel Master, TheConstructor EmitEnabled)
+		internal override object AddSubscriber(JpegFormat TypeKeyword, OrderLine ParameterCount, BoxedCast AlwaysVisible, ProxyBase Master, SparkleWatcher EmitEnabled)
 		{
 			// Both slots start as empty strings so an operand OrderBy does not fill stays as empty
 			// text.
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			return OrderBy(TypeKeyword, ParameterCount, Master, EmitEnabled, 2, ref Param, new InputTarget[]{InputTarget.INTERFACE, InputTarget.INTERFACE}, false);
 		}
 
-		protected override object IsMapped(Purchase Acknowledged, object[] ReplyEmails)
+		protected override object SetPinvokeMap(OrderLine Acknowledged, object[] ReplyEmails)
 		{
 			// Both operands are converted through TestOneTwo before joining, so numbers and
 			// booleans are joined as text.
@@ -65,7 +65,7 @@ namespace FlexCel.Core
 			{
 				TFlxFormulaErrorValue Err;
 
-				int r = HistoryPad.AppendFormat(HistoryPad.WriteKeyword(BlargMinus2, IsOther), HistoryPad.WriteKeyword(Exhaust, IsOther), QueueEndpoint, out Err);
+				int r = IsTypeFunction.AppendFormat(IsTypeFunction.ReadFile(BlargMinus2, IsOther), IsTypeFunction.ReadFile(Exhaust, IsOther), QueueEndpoint, out Err);
 				// ErrUnknownState is the no-error signal; any other value is returned as the
 				// result instead of a boolean.
 				if (Err != TFlxFormulaErrorValue.ErrUnknownState) return Err;
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					if (Arr2.GetLength(1) > 1) j2 = j;
 
 					TFlxFormulaErrorValue Err;
-					int r = HistoryPad.AppendFormat(HistoryPad.WriteKeyword(Arr1[i1, j1], IsOther), HistoryPad.WriteKeyword(Arr2[i2, j2], IsOther), QueueEndpoint, out Err);
+					int r = IsTypeFunction.AppendFormat(IsTypeFunction.ReadFile(Arr1[i1, j1], IsOther), IsTypeFunction.ReadFile(Arr2[i2, j2], IsOther), QueueEndpoint, out Err);
 
 					// An error from comparing one pair lands in that cell only; the other cells
 					// are still compared.
@@ -124,22 +124,22 @@ namespace FlexCel.Core
 
 		#region Overrides
 		#region BiOp
-		internal override object GetConsumerKey(CodeMappings DepartureTime, Purchase HasContent, InNamespaceFn DeclaredKeys, CaseLabel CloseInput, TheConstructor String2)
+		internal override object AddSubscriber(JpegFormat DepartureTime, OrderLine HasContent, BoxedCast DeclaredKeys, ProxyBase CloseInput, SparkleWatcher String2)
 		{
-			InNamespaceFn Context = DeclaredKeys.BrokerID ? DeclaredKeys : DarkenBlendOp.ParamDef;
+			BoxedCast Context = DeclaredKeys.BrokerID ? DeclaredKeys : ContinueType.NextPos;
 			
-			if (HasContent.ProductFormula) Context = CallStackPanel.AssemblyLinked;
+			if (HasContent.CurrentSearch) Context = CallStackPanel.AssemblyLinked;
 
 			// Operands are taken in stack order, so the first call yields the first operand and
 			// the second call the second.
-			object Op1 = DepartureTime.ConnectSslTo(HasContent, Context, CloseInput, String2);
+			object Op1 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
 			// When Thens is false, an error in either operand ends evaluation before any
 			// comparison; when it is true, errors pass into the comparison.
 			if (!HasContent.Thens && Op1 is TFlxFormulaErrorValue) return Op1;
-			object Op2 = DepartureTime.ConnectSslTo(HasContent, Context, CloseInput, String2);
+			object Op2 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
 			if (!HasContent.Thens && Op2 is TFlxFormulaErrorValue) return Op2;
 			
-			return GeneratedSqlIs(Op1, Op2, HasContent.Poly2Idx, HasContent.Thens);
+			return GeneratedSqlIs(Op1, Op2, HasContent.Html4Colors, HasContent.Thens);
 
 		}
 		#endregion 
@@ -157,11 +157,11 @@ namespace FlexCel.Core
 		private CancelStrings() : base(2) {}
 		#endregion 
 
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.ReadAsDateTime;
+				return TracedNode.ReadAsDateTime;
 			}
 		}
 
@@ -183,11 +183,11 @@ namespace FlexCel.Core
 		#endregion 
 
 		#region Overrides
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.MiddleName;
+				return TracedNode.MiddleName;
 			}
 		}
 
@@ -212,11 +212,11 @@ namespace FlexCel.Core
 		
 		#endregion
 
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.OuterIndent;
+				return TracedNode.OuterIndent;
 			}
 		}
 
@@ -240,7 +240,7 @@ namespace FlexCel.Core
 		internal bool IsKeywordRole;
 		internal bool Gender;
 
-		internal HueFixture(ConditionType DbProvider, int Venues, int WriteWindow, bool Deletions, bool ImageSource): base(0, DbProvider)
+		internal HueFixture(TracedNode DbProvider, int Venues, int WriteWindow, bool Deletions, bool ImageSource): base(0, DbProvider)
 		{
 			SizeFactor = Venues;
 			JobsByGroup = (short) WriteWindow;
@@ -249,9 +249,9 @@ namespace FlexCel.Core
 		}
 
 		#region Overrides
-		internal override object GetConsumerKey(CodeMappings KeyFile, Purchase TheImage, InNamespaceFn InternalId, CaseLabel NOrbitals, TheConstructor WebRootUrl)
+		internal override object AddSubscriber(JpegFormat KeyFile, OrderLine TheImage, BoxedCast InternalId, ProxyBase NOrbitals, SparkleWatcher WebRootUrl)
 		{
-			if (GetMeanColor()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			int Level1;
 			int Level2;
@@ -262,16 +262,16 @@ namespace FlexCel.Core
 			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TheImage);
 			
 			// Out-of-sheet positions give #REF! rather than a reference to a clamped cell.
-			if (!UpdateTreeFrom(TheImage, TheImage.StatusUtil, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!UpdateTreeFrom(TheImage, TheImage.CommandReject, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
 
 			// Level1 and Level2 are zero-based; the reference takes one-based positions, so 0,0
 			// becomes 1,1. checked makes an overflow at the sheet edge throw instead of wrapping.
-			return checked(InternalId.Attach(TheImage, "", TheImage.StatusUtil, TheImage.StatusUtil, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
+			return checked(InternalId.OnFailed(TheImage, "", TheImage.CommandReject, TheImage.CommandReject, Level1 + 1, Level2 + 1, Level1 + 1, Level2 + 1, NOrbitals, WebRootUrl));
 		}
 
-		internal override object GetEncodedPath(CodeMappings IgnoreProxy, Purchase TraceOutput, CaseLabel ValueString, TheConstructor FlipHorizontal)
+		internal override object ReadResolution(JpegFormat IgnoreProxy, OrderLine TraceOutput, ProxyBase ValueString, SparkleWatcher FlipHorizontal)
 		{
-			if (GetMeanColor()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			int Level1;
 			int Level2;
@@ -279,16 +279,16 @@ namespace FlexCel.Core
 			Level1 = AsWriteAll(SizeFactor, IsKeywordRole, IsKeywordRole, TraceOutput);
 			Level2 = TestTwoSymbols(JobsByGroup, Gender, Gender, TraceOutput);
 			
-			if (!UpdateTreeFrom(TraceOutput, TraceOutput.StatusUtil, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!UpdateTreeFrom(TraceOutput, TraceOutput.CommandReject, Level1, Level2)) return TFlxFormulaErrorValue.ErrRef;
 			
 			// The result holds a single cell, with both corners at the same one-based row and
 			// column.
-			return checked(new ThreadIDHelper(TraceOutput.Thickness, TraceOutput.StatusUtil, Level1 + 1, Level2 + 1));
+			return checked(new ConversionType(TraceOutput.Thickness, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
 		}
 
-		internal override bool PutDefault(HistoryPad MemberFinder)
+		internal override bool GetCursorPos(IsTypeFunction MemberFinder)
 		{
-			if (!base.PutDefault(MemberFinder)) return false;
+			if (!base.GetCursorPos(MemberFinder)) return false;
             HueFixture T = MemberFinder as HueFixture;
 			if (T == null) return false;
 			// Two references are the same only if row, column and both relative flags all match;
@@ -313,7 +313,7 @@ namespace FlexCel.Core
 		#endregion 
 		internal override void AddAfterStart()
 		{
-			if (GetMeanColor()) return;
+			if (GetRowType()) return;
 			// IsInterface is shifted by 6, moving this reference into another token class;
 			// references already flagged by GetMeanColor stay unchanged.
 			IsInterface = IsInterface + 6;
@@ -333,7 +333,7 @@ namespace FlexCel.Core
 			JobsByGroup = (short)I; 
 		}
 
-		internal override  HistoryPad AddParameter()
+		internal override  IsTypeFunction TestNoLock()
 		{
 			return new HueFixture(IsInterface, SizeFactor, JobsByGroup, IsKeywordRole, Gender);
 		}
@@ -348,20 +348,20 @@ namespace FlexCel.Core
 
 		#region Overrides
 		protected abstract object RecordEvents(IntRect Quoting, IntRect AfterRequest);
-		internal override object GetConsumerKey(CodeMappings NewInfoPrompt, Purchase ServerVariable, InNamespaceFn TokensList, CaseLabel ByteBuffer, TheConstructor RemovedItems)
+		internal override object AddSubscriber(JpegFormat NewInfoPrompt, OrderLine ServerVariable, BoxedCast TokensList, ProxyBase ByteBuffer, SparkleWatcher RemovedItems)
 		{
 
-			object R1 = GetEncodedPath(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
+			object R1 = ReadResolution(NewInfoPrompt, ServerVariable, ByteBuffer, RemovedItems);
 			if (R1 is TFlxFormulaErrorValue) return R1;
 
-			ThreadIDHelper[] arr1 = R1 as ThreadIDHelper[];
+			ConversionType[] arr1 = R1 as ConversionType[];
 			if (arr1 != null)
 			{
 				// Both corners must sit on the current sheet (Thickness) and on the same sheet as
 				// each other; any mismatch gives #REF!.
-				if (ServerVariable.Thickness != arr1[0].Resouces || arr1[0].Resouces != arr1[1].Resouces) return TFlxFormulaErrorValue.ErrRef;
-				return TokensList.Attach(ServerVariable, arr1[0].InputStream, arr1[0].WholeDocument, arr1[0].WholeDocument, arr1[0].ReplayFromByte, arr1[0].ServiceLogPath, 
-					arr1[1].ReplayFromByte, arr1[1].ServiceLogPath, ByteBuffer, RemovedItems);
+				if (ServerVariable.Thickness != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				return TokensList.OnFailed(ServerVariable, arr1[0].InputStream, arr1[0].FireMethod, arr1[0].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
+					arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems);
 			}
 
 			IntRect arr2 = R1 as IntRect;
@@ -375,10 +375,10 @@ namespace FlexCel.Core
 				{
 					if (Res is TFlxFormulaErrorValue) return Res;
 					arr1 = arr2[i];
-					if (ServerVariable.Thickness != arr1[0].Resouces || arr1[0].Resouces != arr1[1].Resouces) return TFlxFormulaErrorValue.ErrRef;
-					Res = TokensList.AdditionalDots(Res, TokensList.Attach(ServerVariable, arr1[0].InputStream, 
-					arr1[0].WholeDocument, arr1[1].WholeDocument, arr1[0].ReplayFromByte, arr1[0].ServiceLogPath, 
-						arr1[1].ReplayFromByte, arr1[1].ServiceLogPath, ByteBuffer, RemovedItems), ServerVariable.Poly2Idx);		
+					if (ServerVariable.Thickness != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+					Res = TokensList.AdditionalDots(Res, TokensList.OnFailed(ServerVariable, arr1[0].InputStream, 
+					arr1[0].FireMethod, arr1[1].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
+						arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems), ServerVariable.Html4Colors);		
 				}
 				return Res;
 			}
@@ -388,17 +388,17 @@ namespace FlexCel.Core
 				
 		}
 
-		internal override object GetEncodedPath(CodeMappings VolumeInfo, Purchase OAuthTokens, CaseLabel Readers, TheConstructor GuidId)
+		internal override object ReadResolution(JpegFormat VolumeInfo, OrderLine OAuthTokens, ProxyBase Readers, SparkleWatcher GuidId)
 		{
 			IntRect Arr1 = null;
 			object[,] Res1 = null;
 			// Each operand must be a reference; a non-reference gives #VALUE!. The first call
 			// reads the first operand.
-			TFlxFormulaErrorValue Err1 = HistoryPad.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr1, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue Err1 = IsTypeFunction.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr1, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
 
 			IntRect Arr2 = null;
-			Err1 = HistoryPad.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr2, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			Err1 = IsTypeFunction.GetTsiToken(VolumeInfo, OAuthTokens, Readers, GuidId, out Arr2, out Res1, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (Err1 != TFlxFormulaErrorValue.ErrUnknownState) return Err1;
 
 			return RecordEvents(Arr1, Arr2);
@@ -413,17 +413,17 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Overrides
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.Pascal;
+				return TracedNode.Pascal;
 			}
 		}
 
 		protected override object RecordEvents(IntRect FontHeight, IntRect Minimize)
 		{
-			ThreadIDHelper[] Res = FontHeight[0];
+			ConversionType[] Res = FontHeight[0];
 			// Folds every area of both operands into one bounding area, starting from the first
 			// area of the left operand.
 			for (int i = 1; i < FontHeight.Friends; i++)
@@ -442,50 +442,50 @@ namespace FlexCel.Core
 		internal static readonly ComponentDTO HorizJoins = new ComponentDTO();
 
 
-		protected static ThreadIDHelper[] GetShadedAreas(ThreadIDHelper[] SymbolFile, ThreadIDHelper[] FixedLength)
+		protected static ConversionType[] GetShadedAreas(ConversionType[] SymbolFile, ConversionType[] FixedLength)
 		{
 			// A null from any earlier step carries through, so one mismatched area makes the whole
 			// range null.
 			if (SymbolFile == null || FixedLength == null) return null;
 			// Every corner must share the same sheet (WholeDocument) and InputStream; areas spread
 			// across sheets give null.
-			if (SymbolFile[0].WholeDocument != SymbolFile[1].WholeDocument) return null;
-			if (FixedLength[0].WholeDocument != SymbolFile[1].WholeDocument) return null;
-			if (SymbolFile[0].WholeDocument != FixedLength[0].WholeDocument) return null;
+			if (SymbolFile[0].FireMethod != SymbolFile[1].FireMethod) return null;
+			if (FixedLength[0].FireMethod != SymbolFile[1].FireMethod) return null;
+			if (SymbolFile[0].FireMethod != FixedLength[0].FireMethod) return null;
 			if (SymbolFile[0].InputStream != SymbolFile[1].InputStream) return null;
 			if (FixedLength[0].InputStream != SymbolFile[1].InputStream) return null;
 			if (SymbolFile[0].InputStream != FixedLength[0].InputStream) return null;
 
 			// The bounding box takes the smallest row and column over all four corners and the
 			// largest of each; A1:B2 with D4 gives A1:D4.
-			ThreadIDHelper[] Ret = new ThreadIDHelper[]{
-				new ThreadIDHelper(SymbolFile[0].Resouces, 
+			ConversionType[] Ret = new ConversionType[]{
+				new ConversionType(SymbolFile[0].Defaulto, 
 				SymbolFile[0].InputStream, 
-				SymbolFile[0].WholeDocument, 
-				Math.Min(Math.Min(SymbolFile[0].ReplayFromByte, SymbolFile[1].ReplayFromByte), 
-				Math.Min(FixedLength[0].ReplayFromByte, FixedLength[1].ReplayFromByte)), 
-				Math.Min(Math.Min(SymbolFile[0].ServiceLogPath, SymbolFile[1].ServiceLogPath), 
-				Math.Min(FixedLength[0].ServiceLogPath, FixedLength[1].ServiceLogPath))), 										  
-				new ThreadIDHelper(SymbolFile[0].Resouces, 
+				SymbolFile[0].FireMethod, 
+				Math.Min(Math.Min(SymbolFile[0].GetterRole, SymbolFile[1].GetterRole), 
+				Math.Min(FixedLength[0].GetterRole, FixedLength[1].GetterRole)), 
+				Math.Min(Math.Min(SymbolFile[0].Scrollable, SymbolFile[1].Scrollable), 
+				Math.Min(FixedLength[0].Scrollable, FixedLength[1].Scrollable))), 										  
+				new ConversionType(SymbolFile[0].Defaulto, 
 				SymbolFile[0].InputStream, 
-				SymbolFile[0].WholeDocument, 
-				Math.Max(Math.Max(SymbolFile[0].ReplayFromByte, SymbolFile[1].ReplayFromByte), 
-				Math.Max(FixedLength[0].ReplayFromByte, FixedLength[1].ReplayFromByte)), 
-				Math.Max(Math.Max(SymbolFile[0].ServiceLogPath, SymbolFile[1].ServiceLogPath), 
-				Math.Max(FixedLength[0].ServiceLogPath, FixedLength[1].ServiceLogPath)))};
+				SymbolFile[0].FireMethod, 
+				Math.Max(Math.Max(SymbolFile[0].GetterRole, SymbolFile[1].GetterRole), 
+				Math.Max(FixedLength[0].GetterRole, FixedLength[1].GetterRole)), 
+				Math.Max(Math.Max(SymbolFile[0].Scrollable, SymbolFile[1].Scrollable), 
+				Math.Max(FixedLength[0].Scrollable, FixedLength[1].Scrollable)))};
 
 			// An inverted box gives null.
-			if (Ret[0].ServiceLogPath > Ret[1].ServiceLogPath || Ret[0].ReplayFromByte > Ret[1].ReplayFromByte) return null;
+			if (Ret[0].Scrollable > Ret[1].Scrollable || Ret[0].GetterRole > Ret[1].GetterRole) return null;
 
 			return Ret;			
 		}
 	}
 	#endregion 
 	#region Quop
-	internal abstract class AuthDialog: DemandLevel 
+	internal abstract class AuthDialog: SpecialMessage 
 	{
 		#region Constructors
-		protected AuthDialog(ConditionType PageLocation, EventReaderEof ContentMD5): base(1, PageLocation, ContentMD5){}
+		protected AuthDialog(TracedNode PageLocation, AuthorityFake ContentMD5): base(1, PageLocation, ContentMD5){}
 
 		protected abstract object IsFixed(double MaxForwards, bool SpaMassage);
         #endregion 
@@ -494,13 +494,13 @@ namespace FlexCel.Core
 
 		
 
-		internal override object GetConsumerKey(CodeMappings SectionType, Purchase HttpMethods, InNamespaceFn BookingPlace, CaseLabel ScopeOption, TheConstructor CategoryName)
+		internal override object AddSubscriber(JpegFormat SectionType, OrderLine HttpMethods, BoxedCast BookingPlace, ProxyBase ScopeOption, SparkleWatcher CategoryName)
 		{
 			double d1 = 0;
 			object[,] Arr1;
 			// A non-null R1 already holds the final result, such as an error, and is returned
 			// unchanged.
-			object R1 = HistoryPad.GetLightness(SectionType, HttpMethods, ScopeOption, CategoryName, ref d1, out Arr1);
+			object R1 = IsTypeFunction.GetLightness(SectionType, HttpMethods, ScopeOption, CategoryName, ref d1, out Arr1);
 			if (R1 != null) return R1;
 
 			if (Arr1 != null)
@@ -512,7 +512,7 @@ namespace FlexCel.Core
 				{
 					// LoadChildren fills a cell directly and returns false when the element cannot
 					// be read as a number; only cells that return true go to IsFixed.
-					if (HistoryPad.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Poly2Idx))
+					if (IsTypeFunction.LoadChildren(ref res1, ref Arr1, i, j, out d1, HttpMethods.Html4Colors))
 					{
 						try
 						{
@@ -520,7 +520,7 @@ namespace FlexCel.Core
 							// out-of-range become #NUM!, format and other arithmetic errors become
 							// #VALUE!, and FlexCelException becomes #N/A. OverflowException is
 							// caught before ArithmeticException, its base, so it keeps #NUM!.
-							res1[i, j] = IsFixed(d1, HttpMethods.Poly2Idx);
+							res1[i, j] = IsFixed(d1, HttpMethods.Html4Colors);
 						}
 							#region catches
 						catch(FlexCelException)
@@ -546,29 +546,29 @@ namespace FlexCel.Core
 						#endregion
 					}
 				}
-				return HistoryPad.ApplyNavigator(res1);
+				return IsTypeFunction.SetFullName(res1);
 			}
 			// A scalar argument goes straight to IsFixed, so its exceptions are not mapped here
 			// and propagate to the caller.
-			return IsFixed(d1, HttpMethods.Poly2Idx);
+			return IsFixed(d1, HttpMethods.Html4Colors);
 		}
 		#endregion
 	}
 
-	internal abstract class LineManager : DemandLevel 
+	internal abstract class LineManager : SpecialMessage 
 	{
 		#region Constructors
-		protected LineManager(ConditionType MaximumValue, EventReaderEof OldReference) : base(1, MaximumValue, OldReference) {}
+		protected LineManager(TracedNode MaximumValue, AuthorityFake OldReference) : base(1, MaximumValue, OldReference) {}
 		protected abstract object Substitute14(string SqlServer, bool SelectNone);
 		#endregion 
 
 		#region Overrides
 		
-		internal override object GetConsumerKey(CodeMappings IsDefined, Purchase SyntaxErrors, InNamespaceFn CacheKey, CaseLabel ContentType, TheConstructor ItemsRemoved)
+		internal override object AddSubscriber(JpegFormat IsDefined, OrderLine SyntaxErrors, BoxedCast CacheKey, ProxyBase ContentType, SparkleWatcher ItemsRemoved)
 		{
 			string d1 = string.Empty;
 			object[,] Arr1;
-			object R1 = HistoryPad.RenderScripts(IsDefined, SyntaxErrors, ContentType, ItemsRemoved, ref d1, out Arr1);
+			object R1 = IsTypeFunction.RenderScripts(IsDefined, SyntaxErrors, ContentType, ItemsRemoved, ref d1, out Arr1);
 			if (R1 != null) return R1;
 
 			if (Arr1 != null)
@@ -580,12 +580,12 @@ namespace FlexCel.Core
 					{
 						// Works like the numeric version but reads each element as text; elements
 						// that cannot be read keep the value ReadDate put in res1.
-						if (HistoryPad.ReadDate(ref res1, ref Arr1, i, j, out d1))
+						if (IsTypeFunction.ReadDate(ref res1, ref Arr1, i, j, out d1))
 						{
 							try
 							{
 
-								res1[i, j] = Substitute14(d1, SyntaxErrors.Poly2Idx);
+								res1[i, j] = Substitute14(d1, SyntaxErrors.Html4Colors);
 							}
 								#region catches
 							catch(FlexCelException)
@@ -611,12 +611,12 @@ namespace FlexCel.Core
 							#endregion
 						}
 					}
-				return HistoryPad.ApplyNavigator(res1);
+				return IsTypeFunction.SetFullName(res1);
 			}
 
 			// As with the numeric version, exceptions from a scalar argument are not turned into
 			// error values here.
-			return Substitute14(d1, SyntaxErrors.Poly2Idx);
+			return Substitute14(d1, SyntaxErrors.Html4Colors);
 		}
 		#endregion
 	}

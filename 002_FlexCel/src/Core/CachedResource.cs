@@ -11,21 +11,21 @@ namespace FlexCel.Core
 	/// Splits one text into a 2D grid: the first delimiter set ends a field and the second set
 	/// starts a new row.
 	/// </summary>
-	internal sealed class CachedResource: DemandLevel
+	internal sealed class CachedResource: SpecialMessage
 	{
-		internal CachedResource(int MinHistory, ConditionType WhitelistHosts, EventReaderEof OrderDetails)
+		internal CachedResource(int MinHistory, TracedNode WhitelistHosts, AuthorityFake OrderDetails)
 			:base(MinHistory, WhitelistHosts, OrderDetails)
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings TheGuid1, Purchase Parents, InNamespaceFn ChildObject, CaseLabel Network, TheConstructor NewLineChars)
+		internal override object AddSubscriber(JpegFormat TheGuid1, OrderLine Parents, BoxedCast ChildObject, ProxyBase Network, SparkleWatcher NewLineChars)
 		{
 			object[] Parameters =new object[] {string.Empty, null, null, false, 0, 0};
-			return OrderBy(TheGuid1, Parents, Network, NewLineChars, EmployeeId,
+			return OrderBy(TheGuid1, Parents, Network, NewLineChars, SelectedFont,
 				ref Parameters, new InputTarget[] {InputTarget.INTERFACE, InputTarget.BeginColumn, InputTarget.BeginColumn, InputTarget.Redirect, InputTarget.ArrayElements, InputTarget.PackagesFile}, false);
 		}
 
-		protected override object IsMapped(Purchase FauxHomePath, object[] RegexValidator)
+		protected override object SetPinvokeMap(OrderLine FauxHomePath, object[] RegexValidator)
 		{
 			string Text = (string)RegexValidator[0];
 			if (string.IsNullOrEmpty(Text)) return TFlxFormulaErrorValue.ErrValue;
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			object CustomStyle = RegexValidator[5];
 			// An EmployeeId below 6 pads empty cells with #N/A, otherwise with the caller's pad
 			// value from parameter six.
-			object Na = EmployeeId < 6? TFlxFormulaErrorValue.ErrNA: CustomStyle;
+			object Na = SelectedFont < 6? TFlxFormulaErrorValue.ErrNA: CustomStyle;
 
 			ArrayDimension Delimiter1 = new ArrayDimension(Valid8208, ColMajor, false);
 			ArrayDimension Delimiter2 = new ArrayDimension(Valid8211, ColMajor, false);

@@ -8,30 +8,30 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Exponential distribution. The first value read is the cumulative flag, then lambda, then x.
 	/// </summary>
-	internal sealed class CecilMdbAddin: NLogEvent
+	internal sealed class CecilMdbAddin: Article
 	{
-		internal CecilMdbAddin(ConditionType op, EventReaderEof children): base(3, op, children)
+		internal CecilMdbAddin(TracedNode op, AuthorityFake children): base(3, op, children)
 		{
 			
 		}
 
-		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
 		{
 			bool accumulate;
-			object cumulativeArg = context.AddConsumer(args, culture, xArgs);
+			object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
 			if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-			if (!HistoryPad.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			double n;
-			object o = context.AddConsumer(args, culture, xArgs);
+			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!HistoryPad.CreateQuery(o, out n, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o, out n, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
-			object q = context.AddConsumer(args, culture, xArgs);
+			object q = context.OffsetPolygons(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
-			if (!HistoryPad.CreateQuery(q, out p, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(q, out p, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			// A zero x is allowed and gives density lambda or cumulative 0.
 			if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -6,14 +6,14 @@ namespace FlexCel.Core
 	/// Present value: the amount that, with the given rate, payments and future value, balances to
 	/// zero over the periods.
 	/// </summary>
-	internal sealed class CorpubPublish: NancyFxSection
+	internal sealed class CorpubPublish: WebRole
 	{
 		#region FlxFormulaFunction
-		internal CorpubPublish(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id):base(minNumArgs, maxNumArgs, id)
+		internal CorpubPublish(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 
-        internal override object GetConsumerKey(CodeMappings processor, Purchase stack, InNamespaceFn argumentCount, CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat processor, OrderLine stack, BoxedCast argumentCount, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
 		{
 		    double r;
 			double pv;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			double pmt;
 			double fv;
 			int type;
-			object ret = OutputType(processor, stack, flxModelHelper, flxConvertOptions, false, out r, out pv, out nPer, out pmt, out fv, out type);
+			object ret = ChildQuery(processor, stack, flxModelHelper, flxConvertOptions, false, out r, out pv, out nPer, out pmt, out fv, out type);
 			if (ret != null) return ret;
 
 		    return HasClaim(r, nPer, pmt, fv, type);

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-    internal class DesiredData : InNamespaceFn
+    internal class DesiredData : BoxedCast
     {
 
         internal readonly static DesiredData WorkStream = new DesiredData();
@@ -8,9 +8,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Multiplies every number in the range; a cached result skips the scan.
         /// </summary>
-        internal override object Attach(Purchase Yaxis, string sheet, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, CaseLabel s, TheConstructor flags)
+        internal override object OnFailed(OrderLine Yaxis, string sheet, int Sheet1, int Sheet2, int Row1, int Col1, int Row2, int Col2, ProxyBase s, SparkleWatcher flags)
         {
-            RequestNull(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
+            SendRunnerPage(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
             double result;
             bool firstIsEmpty = true;
@@ -78,13 +78,13 @@ namespace FlexCel.Core
 			double ad = 1;
 			if (a != null)
 			{
-				if (!HistoryPad.InvokeDispose(a, out ad, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.InvokeDispose(a, out ad, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double bd = 1;
 			if (b != null)
 			{
-				if (!HistoryPad.InvokeDispose(b, out bd, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.InvokeDispose(b, out bd, raiseErrors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			return ad * bd;

@@ -6,9 +6,9 @@ namespace FlexCel.Core
 {
 	#region trees
 
-	internal abstract class NLogEvent: DemandLevel
+	internal abstract class NLogEvent: SpecialMessage
 	{
-		public NLogEvent(int c, ConditionType arrayElNo, EventReaderEof election)
+		public NLogEvent(int c, TracedNode arrayElNo, AuthorityFake election)
 			:base(c, arrayElNo, election)
 		{
 		}
@@ -308,9 +308,9 @@ namespace FlexCel.Core
 	#region Relational Operators
 
 
-	internal class SearchMode: AMB_Settings
+	internal class SearchMode: PropertyKey
 	{
-		public SearchMode(int c, ConditionType arrayElNo, EventReaderEof election, int floatPropertyNo, bool roundingMode, bool weatherType)
+		public SearchMode(int c, TracedNode arrayElNo, AuthorityFake election, int floatPropertyNo, bool roundingMode, bool weatherType)
 			:base(c, arrayElNo, election, floatPropertyNo, roundingMode, weatherType)
 		{
 		}
@@ -320,109 +320,109 @@ namespace FlexCel.Core
 		/// a value returns #N/A if HasFlags fails afterwards. Ids 14 to 19 need exactly two
 		/// arguments and return #VALUE! otherwise.
 		/// </summary>
-		protected object DoubleNegation(CodeMappings cachedPages, Purchase pc, CaseLabel states, ref TheConstructor p, int i, CaseLabel ns_emptyns_elements)
+		protected object DoubleNegation(JpegFormat cachedPages, OrderLine pc, ProxyBase states, ref SparkleWatcher p, int i, ProxyBase ns_emptyns_elements)
 		{
 			object r = null;
 
 			switch (i)
 			{
 				case 1:
-					r = ScavengeChunks(cachedPages, pc, LeafRefSym.MinValue, ns_emptyns_elements, p, false);
+					r = WriteEnd(cachedPages, pc, Evaluator.ReadingMode, ns_emptyns_elements, p, false);
 
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 				case 2:
-					r = ScavengeChunks(cachedPages, pc, GraphQuery.TripleDot, ns_emptyns_elements, p, true);
+					r = WriteEnd(cachedPages, pc, GraphQuery.TripleDot, ns_emptyns_elements, p, true);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 3:
-					r = ScavengeChunks(cachedPages, pc, ColorPair.VersionStacks, ns_emptyns_elements, p, true);
+					r = WriteEnd(cachedPages, pc, ColorPair.VersionStacks, ns_emptyns_elements, p, true);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 4:
-					r = GetConsumerKey(cachedPages, pc, QueryBlock.LastDateTime, ns_emptyns_elements, p);
+					r = AddSubscriber(cachedPages, pc, QueryBlock.LastDateTime, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 5:
-					r = GetConsumerKey(cachedPages, pc, AlphaFunction.ShowToDo, ns_emptyns_elements, p);
+					r = AddSubscriber(cachedPages, pc, ZoomTool.DecimalCtorInt, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 6:
-					r = GetConsumerKey(cachedPages, pc, DesiredData.WorkStream, ns_emptyns_elements, p);
+					r = AddSubscriber(cachedPages, pc, DesiredData.WorkStream, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 7:
-					r = NewsSkillState.CreateRoot(FIsParam - FromTime, false, 1, cachedPages, pc, ns_emptyns_elements, p);
+					r = NewsSkillState.CreateRoot(Unmanaged - CurrentTotal, false, 1, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 8:
-					r = NewsSkillState.CreateRoot(FIsParam - FromTime, false, 0, cachedPages, pc, ns_emptyns_elements, p);
+					r = NewsSkillState.CreateRoot(Unmanaged - CurrentTotal, false, 0, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 9:
-					r = GetConsumerKey(cachedPages, pc, ProcessRunner.IsExpandedForm, ns_emptyns_elements, p);
+					r = AddSubscriber(cachedPages, pc, ProcessRunner.IsExpandedForm, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 10:
-					r = BSomethingDoer.OnOrderUpdated(FIsParam, FromTime, false, false, 1, cachedPages, pc, ns_emptyns_elements, p);
+					r = BSomethingDoer.OnOrderUpdated(Unmanaged, CurrentTotal, false, false, 1, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 11:
-					r = BSomethingDoer.OnOrderUpdated(FIsParam, FromTime, false, false, 0, cachedPages, pc, ns_emptyns_elements, p);
+					r = BSomethingDoer.OnOrderUpdated(Unmanaged, CurrentTotal, false, false, 0, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 12:
-					r = ThingTwo.CanProcess4(cachedPages, pc, FIsParam - FromTime, ns_emptyns_elements, p);
+					r = ThingTwo.CanProcess4(cachedPages, pc, Unmanaged - CurrentTotal, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 13:
-					r = AppRoutes.WithVariables(FIsParam - FromTime, cachedPages, pc, ns_emptyns_elements, p);
+					r = AppRoutes.WithVariables(Unmanaged - CurrentTotal, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 14:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = AttachCommand.GetChunkFor(true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 15:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = AttachCommand.GetChunkFor(false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 16:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(false, false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 17:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(true, false, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 18:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(false, true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
 
 				case 19:
-					if (FIsParam - FromTime != 2) return TFlxFormulaErrorValue.ErrValue;
+					if (Unmanaged - CurrentTotal != 2) return TFlxFormulaErrorValue.ErrValue;
 					r = Keystore.SetEndLocation(true, true, cachedPages, pc, ns_emptyns_elements, p);
 					if (!HasFlags(cachedPages)) return TFlxFormulaErrorValue.ErrNA;
 					return r;
@@ -439,9 +439,9 @@ namespace FlexCel.Core
 		/// Calls ProcessAllFor once per leading argument (FromTime times) and stops at the first
 		/// false.
 		/// </summary>
-		private bool HasFlags(CodeMappings IsStaticCall)
+		private bool HasFlags(JpegFormat IsStaticCall)
 		{
-			for (int i = 0; i < FromTime; i++)
+			for (int i = 0; i < CurrentTotal; i++)
 			{
 				if (!IsStaticCall.ProcessAllFor()) return false;
 			}
@@ -452,7 +452,7 @@ namespace FlexCel.Core
 		/// storyWasFound marks the first value. It overwrites the running value for the max, min
 		/// and product modes, so the seed does not matter. The sum mode just adds.
 		/// </summary>
-		internal override void IsJobStateful(double d, ref double currentContext, bool storyWasFound, InNamespaceFn filterShells_SLN)
+		internal override void Start4(double d, ref double currentContext, bool storyWasFound, BoxedCast filterShells_SLN)
 		{
 			{
 				if (filterShells_SLN == QueryBlock.LastDateTime)
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 					if (storyWasFound || d > currentContext) currentContext = d;
 					return;
 				}
-				if (filterShells_SLN == AlphaFunction.ShowToDo)
+				if (filterShells_SLN == ZoomTool.DecimalCtorInt)
 				{
 					if (storyWasFound || d < currentContext) currentContext = d;
 					return;
@@ -488,11 +488,11 @@ namespace FlexCel.Core
 
 	#region External Reference
 
-	internal abstract class VaryByResource: DemandLevel
+	internal abstract class VaryByResource: SpecialMessage
 	{
 		private readonly bool metadataName;
 
-		public VaryByResource(int c, ConditionType arrayElNo, EventReaderEof election, bool IsSingle)
+		public VaryByResource(int c, TracedNode arrayElNo, AuthorityFake election, bool IsSingle)
 			:base(c, arrayElNo, election)
 		{
 			metadataName = IsSingle;
@@ -517,7 +517,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < Segments.GetLength(1); j++)
 					{
-						object o = HistoryPad.WriteKeyword(oArray[i, j], softwareLinkType);
+						object o = IsTypeFunction.ReadFile(oArray[i, j], softwareLinkType);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) 
@@ -562,7 +562,7 @@ namespace FlexCel.Core
 				{
 					for (int j2 = 0; j2 < Segments.GetLength(1); j2++)
 					{
-						object o = HistoryPad.WriteKeyword(oArray[i1, j1], softwareLinkType);
+						object o = IsTypeFunction.ReadFile(oArray[i1, j1], softwareLinkType);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) Segments[i2, j2] = EndService(Segments[i2, j2], (double)o);
@@ -586,41 +586,41 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private object ToModifiers(ExcelFile xls, ref double[,] fileContents, ref double[,] newline, ref bool[,] x, IntRect srv, CaseLabel pk, TheConstructor shell_name, bool ErrorHandling)
+		private object ToModifiers(ExcelFile xls, ref double[,] fileContents, ref double[,] newline, ref bool[,] x, IntRect srv, ProxyBase pk, SparkleWatcher shell_name, bool ErrorHandling)
 		{
 			// Only a single area with one or two corners is accepted. A single corner means a
 			// one-cell range.
 			if (srv.Friends != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (srv[0].Length < 1 || srv[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-			ThreadIDHelper a1 = srv[0][0];
-			ThreadIDHelper a2 = a1;
+			ConversionType a1 = srv[0][0];
+			ConversionType a2 = a1;
 			if (srv[0].Length > 1) a2 = srv[0][1];
 
 			if (a1 == null || a2 == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// Both corners must be on the same sheet of the same workbook, otherwise the result is
 			// #REF!.
-			if (a1.Resouces != a2.Resouces || a1.WholeDocument != a2.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
+			if (a1.Defaulto != a2.Defaulto || a1.FireMethod != a2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-			HistoryPad.CookieCulture(ref a1, ref a2);
+			IsTypeFunction.CookieCulture(ref a1, ref a2);
 
-			int minRow = Math.Min(a1.ReplayFromByte, a2.ReplayFromByte);
-			int minCol = Math.Min(a1.ServiceLogPath, a2.ServiceLogPath);
-			int maxCol = Math.Max(a1.ServiceLogPath, a2.ServiceLogPath);
+			int minRow = Math.Min(a1.GetterRole, a2.GetterRole);
+			int minCol = Math.Min(a1.Scrollable, a2.Scrollable);
+			int maxCol = Math.Max(a1.Scrollable, a2.Scrollable);
 
 			if (fileContents == null)
 			{
 				//Gets here only the first time.
 
-				fileContents = new double[Math.Abs(a1.ReplayFromByte - a2.ReplayFromByte) + 1, Math.Abs(a1.ServiceLogPath - a2.ServiceLogPath) + 1];
-				if (ErrorHandling) newline = new double[Math.Abs(a1.ReplayFromByte - a2.ReplayFromByte) + 1, Math.Abs(a1.ServiceLogPath - a2.ServiceLogPath) + 1];
-				x = new bool[Math.Abs(a1.ReplayFromByte - a2.ReplayFromByte) + 1, Math.Abs(a1.ServiceLogPath - a2.ServiceLogPath) + 1];
+				fileContents = new double[Math.Abs(a1.GetterRole - a2.GetterRole) + 1, Math.Abs(a1.Scrollable - a2.Scrollable) + 1];
+				if (ErrorHandling) newline = new double[Math.Abs(a1.GetterRole - a2.GetterRole) + 1, Math.Abs(a1.Scrollable - a2.Scrollable) + 1];
+				x = new bool[Math.Abs(a1.GetterRole - a2.GetterRole) + 1, Math.Abs(a1.Scrollable - a2.Scrollable) + 1];
 				for (int i = 0; i < fileContents.GetLength(0); i++)
 				{
 					for (int j = 0; j < fileContents.GetLength(1); j++)
 					{
-						object o = HistoryPad.WriteKeyword(a1.Resouces.ParseUndefined(a1.WholeDocument, i + minRow, j + minCol, -1, pk, shell_name), xls.OptionsDates1904);
+						object o = IsTypeFunction.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i + minRow, j + minCol, -1, pk, shell_name), xls.OptionsDates1904);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) 
@@ -641,10 +641,10 @@ namespace FlexCel.Core
 				{
 					//When we evaluate a nameRef can multiply the 
 					//number of elements. In a reference it can't though.
-					if (fileContents.GetLength(0)*fileContents.GetLength(1) != (Math.Abs(a1.ReplayFromByte - a2.ReplayFromByte) + 1) * (Math.Abs(a1.ServiceLogPath - a2.ServiceLogPath) + 1)) return TFlxFormulaErrorValue.ErrNA;
+					if (fileContents.GetLength(0)*fileContents.GetLength(1) != (Math.Abs(a1.GetterRole - a2.GetterRole) + 1) * (Math.Abs(a1.Scrollable - a2.Scrollable) + 1)) return TFlxFormulaErrorValue.ErrNA;
 				}
 				else if (
-					fileContents.GetLength(0) != Math.Abs(a1.ReplayFromByte - a2.ReplayFromByte) + 1 || fileContents.GetLength(1) != Math.Abs(a1.ServiceLogPath - a2.ServiceLogPath) + 1)
+					fileContents.GetLength(0) != Math.Abs(a1.GetterRole - a2.GetterRole) + 1 || fileContents.GetLength(1) != Math.Abs(a1.Scrollable - a2.Scrollable) + 1)
 					return TFlxFormulaErrorValue.ErrValue;
 
 				int i1 = minRow;
@@ -654,7 +654,7 @@ namespace FlexCel.Core
 				{
 					for (int j2 = 0; j2 < fileContents.GetLength(1); j2++)
 					{
-						object o = HistoryPad.WriteKeyword(a1.Resouces.ParseUndefined(a1.WholeDocument, i1, j1, -1, pk, shell_name), xls.OptionsDates1904);
+						object o = IsTypeFunction.ReadFile(a1.Defaulto.Adjust(a1.FireMethod, i1, j1, -1, pk, shell_name), xls.OptionsDates1904);
 						if (o is TFlxFormulaErrorValue) return o;
 
 						if (o is double) fileContents[i2, j2] = EndService(fileContents[i2, j2], (double)o);
@@ -680,7 +680,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object GetConsumerKey(CodeMappings c, Purchase p, InNamespaceFn checkForRepetition, CaseLabel prefixes, TheConstructor oprtr)
+		internal override object AddSubscriber(JpegFormat c, OrderLine p, BoxedCast checkForRepetition, ProxyBase prefixes, SparkleWatcher oprtr)
 		{
 			double[,] ds = null;
             bool[,] tm = null;
@@ -712,26 +712,26 @@ namespace FlexCel.Core
 			}
 		}
 
-		protected object TestOfTypeC(CodeMappings p, Purchase pc, CaseLabel nsm, TheConstructor p_2, ref bool[,] x, ref double[,] rv)
+		protected object TestOfTypeC(JpegFormat p, OrderLine pc, ProxyBase nsm, SparkleWatcher p_2, ref bool[,] x, ref double[,] rv)
 		{
 			 double[,] ev = null;
-			return TestCapacity(p, pc, nsm, p_2, ref x, ref rv, ref ev, false);
+			return Process32First(p, pc, nsm, p_2, ref x, ref rv, ref ev, false);
 		}
 
-		protected object TestCapacity(CodeMappings p, Purchase pc, CaseLabel nsm, TheConstructor p_2, ref bool[,] x, ref double[,] rv, ref double[,] ev, bool Probability)
+		protected object Process32First(JpegFormat p, OrderLine pc, ProxyBase nsm, SparkleWatcher p_2, ref bool[,] x, ref double[,] rv, ref double[,] ev, bool Probability)
 		{
-			for (int i = 0; i < FIsParam; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
 				IntRect cfs;
 				object[,] VaryByArray;
-				TFlxFormulaErrorValue ee2 = HistoryPad.GetTsiToken(p, pc, nsm, p_2, out cfs, out VaryByArray,  TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue ee2 = IsTypeFunction.GetTsiToken(p, pc, nsm, p_2, out cfs, out VaryByArray,  TFlxFormulaErrorValue.ErrRef, true, true, true);
 				// 255 acts as the no-error marker. Any other value is returned at once as the
 				// error.
 				if (ee2 !=  (TFlxFormulaErrorValue)255) return ee2;
 
 				if (VaryByArray != null)
 				{
-					object ret = IsNegated(ref rv, ref ev, ref x, VaryByArray, Probability, pc.Poly2Idx);
+					object ret = IsNegated(ref rv, ref ev, ref x, VaryByArray, Probability, pc.Html4Colors);
 					if (ret != null) return ret;
 				}
 				else
@@ -757,7 +757,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SimpleThunk: VaryByResource
 	{
-		public SimpleThunk(int c, ConditionType arrayElNo, EventReaderEof election)
+		public SimpleThunk(int c, TracedNode arrayElNo, AuthorityFake election)
 			:base(c, arrayElNo, election, false)
 		{
 		}
@@ -783,7 +783,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class SortByBuilder: VaryByResource
 	{
-		public SortByBuilder(ConditionType arrayElNo, EventReaderEof election)
+		public SortByBuilder(TracedNode arrayElNo, AuthorityFake election)
 			:base(2, arrayElNo, election, true)
 		{
 		}
@@ -808,7 +808,7 @@ namespace FlexCel.Core
 
 	internal sealed class QueryFlags: NewsSkillState
 	{
-		public QueryFlags(int c, ConditionType arrayElNo, EventReaderEof election)
+		public QueryFlags(int c, TracedNode arrayElNo, AuthorityFake election)
 			:base(c, arrayElNo, election, 1, false)
 		{
 
@@ -821,7 +821,7 @@ namespace FlexCel.Core
 
 	internal sealed class CrazyEncoder: NewsSkillState
 	{
-		public CrazyEncoder(int c, ConditionType arrayElNo, EventReaderEof election)
+		public CrazyEncoder(int c, TracedNode arrayElNo, AuthorityFake election)
 			:base(c, arrayElNo, election, 0, false)
 		{
 
@@ -834,7 +834,7 @@ namespace FlexCel.Core
 
 	internal sealed class PdbHelper : NewsSkillState
 	{
-		public PdbHelper(int c, ConditionType arrayElNo, EventReaderEof election)
+		public PdbHelper(int c, TracedNode arrayElNo, AuthorityFake election)
 			: base(c, arrayElNo, election, 0, true)
 		{
 
@@ -849,20 +849,20 @@ namespace FlexCel.Core
 
 	#region AVERAGEIF
 
-	internal sealed class UserInfo : HslFixture
+	internal sealed class UserInfo : HookProc
 	{
-		public UserInfo(ConditionType arrayElNo, EventReaderEof election)
+		public UserInfo(TracedNode arrayElNo, AuthorityFake election)
 			:base(2, arrayElNo, election)
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings p, Purchase p_2, InNamespaceFn cacheStateType, CaseLabel SourceCert, TheConstructor FsecureTimestamp)
+		internal override object AddSubscriber(JpegFormat p, OrderLine p_2, BoxedCast cacheStateType, ProxyBase SourceCert, SparkleWatcher FsecureTimestamp)
 		{
-			object o0 = p.ConnectSslTo(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
+			object o0 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o0Top = o0 as object[,];
 
 	
-			object o1 = p.ConnectSslTo(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
+			object o1 = p.ReleaseReader(p_2, CallStackPanel.AssemblyLinked, SourceCert, FsecureTimestamp);
 			object[,] o1Top = o1 as object[,];
 
 
@@ -919,25 +919,25 @@ namespace FlexCel.Core
 
 	#region AVERAGE & QUOTIENT
 
-	internal sealed class BSomethingDoer : AMB_Settings
+	internal sealed class BSomethingDoer : PropertyKey
 	{
 		private readonly int d1;
 
-		public BSomethingDoer(int c, ConditionType arrayElNo, EventReaderEof election, int d1, bool e2)
+		public BSomethingDoer(int c, TracedNode arrayElNo, AuthorityFake election, int d1, bool e2)
 			:base(c, arrayElNo, election, 0, e2, false)
 		{
 		this.d1 = d1;
 		}
 
-			internal override object GetConsumerKey(CodeMappings c, Purchase d, InNamespaceFn e, CaseLabel svp, TheConstructor p)
+			internal override object AddSubscriber(JpegFormat c, OrderLine d, BoxedCast e, ProxyBase svp, SparkleWatcher p)
 		{
-				return OnOrderUpdated(FIsParam, FromTime, StartMouseXY, PftNonZero, d1, c, d, svp, p);
+				return OnOrderUpdated(Unmanaged, CurrentTotal, StartMouseXY, PftNonZero, d1, c, d, svp, p);
 		}
 
-		internal static object OnOrderUpdated(int MaxEntries, int FromDate, bool SkipStringType, bool DeactivateWithErrors, int WindowsApp, CodeMappings Argument_7, Purchase TS3_ENA, CaseLabel Version2, TheConstructor Credit)
+		internal static object OnOrderUpdated(int MaxEntries, int FromDate, bool SkipStringType, bool DeactivateWithErrors, int WindowsApp, JpegFormat Argument_7, OrderLine TS3_ENA, ProxyBase Version2, SparkleWatcher Credit)
 		{
 			// The first pass gathers the sum and count needed for the mean.
-			LeafRefSym objnm = DeactivateWithErrors ? LeafRefSym.FieldReadOnly : LeafRefSym.MinValue;
+			Evaluator objnm = DeactivateWithErrors ? Evaluator.FieldReadOnly : Evaluator.ReadingMode;
 
 			int cellRef = Argument_7.PutBuffer();
 
@@ -946,18 +946,18 @@ namespace FlexCel.Core
 
 			ProjectsSample lsum = ExcelErrorValue as ProjectsSample;
 			if (lsum == null) return TFlxFormulaErrorValue.ErrNA;
-			if (lsum.Handler <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (lsum.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			// Restores the argument cursor saved by PutBuffer, so the second pass reads the same
 			// arguments again.
-			Argument_7.GetBlobRequest(cellRef);
+			Argument_7.FillProperties(cellRef);
 
-			double Avg1 = lsum.InSendBytes/lsum.Handler;
+			double Avg1 = lsum.TheThirdChain/lsum.TypeRole;
 			AddWriter Obj = new AddWriter(Avg1, DeactivateWithErrors);
 			double d = 0;
 			long dataCount =0;
 			for (int i = FromDate; i < MaxEntries; i++)
 			{
-				ExcelErrorValue = Argument_7.ConnectSslTo(TS3_ENA, Obj, Version2, Credit);
+				ExcelErrorValue = Argument_7.ReleaseReader(TS3_ENA, Obj, Version2, Credit);
 			
 				if (ExcelErrorValue is TFlxFormulaErrorValue) return ExcelErrorValue;
 
@@ -965,7 +965,7 @@ namespace FlexCel.Core
 				if (l == null) 
 				{
 					double d2;
-					if (HistoryPad.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Poly2Idx))
+					if (IsTypeFunction.InvokeDispose(ExcelErrorValue, out d2, TS3_ENA.Html4Colors))
 					{
 						// Single values add their squared deviation from the mean. Partial results
 						// from ranges add their own totals and counts.
@@ -976,9 +976,9 @@ namespace FlexCel.Core
 				}
 				else
 				{
-                    if (l.Inaccessible) return l.EngineWrapper;
-					d+= l.InSendBytes;
-					dataCount+= l.Handler;
+                    if (l.InsideGrip) return l.Custom;
+					d+= l.TheThirdChain;
+					dataCount+= l.TypeRole;
 				}
 			}
 
@@ -998,7 +998,7 @@ namespace FlexCel.Core
 
 	internal sealed class HiResTimer: AttachCommand
 	{
-		public HiResTimer(ConditionType arrayElNo, EventReaderEof election)
+		public HiResTimer(TracedNode arrayElNo, AuthorityFake election)
 			:base(true, arrayElNo, election)
 		{
 		}
@@ -1010,7 +1010,7 @@ namespace FlexCel.Core
 
 	internal sealed class Shopper: AttachCommand
 	{
-		public Shopper(ConditionType arrayElNo, EventReaderEof election)
+		public Shopper(TracedNode arrayElNo, AuthorityFake election)
 			:base(false, arrayElNo, election)
 		{
 		}

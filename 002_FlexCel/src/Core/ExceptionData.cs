@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal abstract class ExceptionData: VaryByResource
 	{
-		protected ExceptionData(ConditionType op, EventReaderEof children): base(2, op, children, true) {}
+		protected ExceptionData(TracedNode op, AuthorityFake children): base(2, op, children, true) {}
 
 		protected override double ShowMailList(double XList)
 		{
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 		//Performs the shared calculation of both correl and pearson, then each class
 		//using it's own scalar will have it's own output. 
 		//This way we can share the same logic.
-		internal object CurrentSearch1(CodeMappings context, Purchase args, CaseLabel culture, TheConstructor xArgs, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
+		internal object CurrentSearch1(JpegFormat context, OrderLine args, ProxyBase culture, SparkleWatcher xArgs, out double count, out double sumSqY, out double sumSqX, out double sumXY, out double meanY, out double meanX)
 		{
 			count = 0;
 			sumSqY = 0;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 
 			// Pairs where either side is an error or missing are flagged in errors and skipped in
 			// both passes.
-			object err = TestCapacity(context, args, culture, xArgs, ref errors, ref yValues, ref xValues, true);
+			object err = Process32First(context, args, culture, xArgs, ref errors, ref yValues, ref xValues, true);
 			if (err != null) return err;
 
 			int rows = yValues.GetLength(0);

@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// <param name="minNumArgs">The minNumArgs.</param>
         /// <param name="maxNumArgs">The maxNumArgs.</param>
         /// <param name="id">The id.</param>
-        internal FilterResult(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id)
+        internal FilterResult(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id)
             : base(minNumArgs, maxNumArgs, id)
         {
         }
@@ -25,18 +25,18 @@ namespace FlexCel.Core
 
         #region XlsCompiler Members
 
-        internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             // Month count defaults to 12 when the fifth argument is absent; it must then lie in
             // 1..12.
             int per = 12;
-            if (FIsParam > 4)
+            if (Unmanaged > 4)
             {
-                object retPer = flxFormulaCompilationManager.AddConsumer(position, flxModelHelper, flxConvertOptions);
+                object retPer = flxFormulaCompilationManager.OffsetPolygons(position, flxModelHelper, flxConvertOptions);
                 if (retPer is TFlxFormulaErrorValue) return retPer;
                 TFlxFormulaErrorValue valErrCode;
-                if (!HistoryPad.GetJMCStatus(retPer, out per, out valErrCode)) return valErrCode;
+                if (!IsTypeFunction.SpecTestSub(retPer, out per, out valErrCode)) return valErrCode;
                 if (per < 1 || per > 12) return TFlxFormulaErrorValue.ErrNum;
             }
 

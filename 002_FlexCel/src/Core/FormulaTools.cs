@@ -3,44 +3,44 @@ using System;
 namespace FlexCel.Core
 {
     #region Aggregate Math Base
-	internal abstract class AMB_Settings: DemandLevel
+	internal abstract class AMB_Settings: SpecialMessage
 	{
         protected int FromTime;
         protected bool PftNonZero;
         protected bool StartMouseXY;
 
-        internal AMB_Settings(int NumArgs, ConditionType SortDirection, EventReaderEof Cancel, int FirstArgument, bool NumbersOnly, bool SkipSpecialValues) :base(NumArgs, SortDirection, Cancel)
+        internal AMB_Settings(int NumArgs, TracedNode SortDirection, AuthorityFake Cancel, int FirstArgument, bool NumbersOnly, bool SkipSpecialValues) :base(NumArgs, SortDirection, Cancel)
         {
             FromTime = FirstArgument;
             PftNonZero = NumbersOnly;
             StartMouseXY = SkipSpecialValues;
         }
 
-		internal override object  GetConsumerKey(CodeMappings reader, Purchase context, InNamespaceFn GetCellValueFromRange, CaseLabel isRange, TheConstructor SourceProgramSystem)
+		internal override object  AddSubscriber(JpegFormat reader, OrderLine context, BoxedCast GetCellValueFromRange, ProxyBase isRange, SparkleWatcher SourceProgramSystem)
 		{
             bool first = true;
             double ret = 0;
 			object[,] matrixAggregate = null;
             bool[,] treatAsDate = null;
 			
-			bool oldRange = isRange.PopupHeight;
+			bool oldRange = isRange.BusEvents;
 			// PopupHeight is forced on for the argument loop, and the finally block restores the
 			// caller's value even when an error returns early.
-			isRange.PopupHeight = true;
+			isRange.BusEvents = true;
 
 			try
 			{
-				for (int i = FromTime; i < FIsParam; i++)
+				for (int i = FromTime; i < Unmanaged; i++)
 				{
 					// Reserved is cleared before each argument, so afterwards it tells only
 					// whether this argument came from a range.
-					isRange.Reserved = false; //Here we dont want error checks to happen, but we need to know if its within a range.
-					object v = reader.ConnectSslTo(context, GetCellValueFromRange, isRange, SourceProgramSystem); //This gets values without validating; But without FormulaErrors
+					isRange.MapDefined = false; //Here we dont want error checks to happen, but we need to know if its within a range.
+					object v = reader.ReleaseReader(context, GetCellValueFromRange, isRange, SourceProgramSystem); //This gets values without validating; But without FormulaErrors
 					object[,] r = v as object[,];
 					if (r != null)
 					{
 						//checking range here.
-						if (isRange.Reserved && HistoryPad.WriteMaxKey(r))
+						if (isRange.MapDefined && IsTypeFunction.WriteMaxKey(r))
 						{
 							// A range-backed array switches the whole call to per-cell
 							// aggregation. After this, later scalars are merged into every cell by
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				isRange.PopupHeight = oldRange;
+				isRange.BusEvents = oldRange;
 			}
 
 			if (matrixAggregate != null)
@@ -81,7 +81,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private void DestroyCore(Purchase context, InNamespaceFn ToFormat, CaseLabel IsEnabled, TheConstructor LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
+		private void DestroyCore(OrderLine context, BoxedCast ToFormat, ProxyBase IsEnabled, SparkleWatcher LastIndexSize, bool NewState, double ShowRequestId, ref object[,] XmlNamespace, ref bool[,] NumberTwo, object CuisinesGerman, object[,] NameFullPath)
 		{
             object[,] linearValues;
 
@@ -176,7 +176,7 @@ namespace FlexCel.Core
             return BarValue2;
         }
 
-        private void AddFault(Purchase Sequence, InNamespaceFn ChildPopup, object[,] AlsoInPath, bool[,] BoolProperty, object LinePosition, object[,] ReadLocalTime)
+        private void AddFault(OrderLine Sequence, BoxedCast ChildPopup, object[,] AlsoInPath, bool[,] BoolProperty, object LinePosition, object[,] ReadLocalTime)
         {
             for (int i = 0; i < AlsoInPath.GetLength(0); i++)
             {
@@ -224,7 +224,7 @@ namespace FlexCel.Core
 
 
 
-        private TFlxFormulaErrorValue FindSeatTypes(object IsCount, Purchase ServiceClient, InNamespaceFn NSDiag, ref double ConversationId, ref bool TypeMap)
+        private TFlxFormulaErrorValue FindSeatTypes(object IsCount, OrderLine ServiceClient, BoxedCast NSDiag, ref double ConversationId, ref bool TypeMap)
         {
             if (IsCount is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)IsCount;
 
@@ -236,9 +236,9 @@ namespace FlexCel.Core
                 {
                     double n;
                     // Anything that cannot be converted to a number makes the whole value #VALUE!.
-                    if (HistoryPad.CreateQuery(IsCount, out n, ServiceClient.Poly2Idx))//Convert any types to the correct number.
+                    if (IsTypeFunction.Whitespace(IsCount, out n, ServiceClient.Html4Colors))//Convert any types to the correct number.
                     {
-                        IsJobStateful(n, ref ConversationId, TypeMap, NSDiag);
+                        Start4(n, ref ConversationId, TypeMap, NSDiag);
                         // Cleared only after a number has been applied, so the subclass sees true
                         // exactly once, for the value that seeds the result.
                         TypeMap = false;
@@ -249,7 +249,7 @@ namespace FlexCel.Core
             return ProjectionTask.NoError;
         }
 
-        internal object ScavengeChunks(CodeMappings CurrentPC, Purchase IsConstrained, InNamespaceFn AsGuid, CaseLabel Standalone, TheConstructor RunTrotterStep, bool Journal)
+        internal object WriteEnd(JpegFormat CurrentPC, OrderLine IsConstrained, BoxedCast AsGuid, ProxyBase Standalone, SparkleWatcher RunTrotterStep, bool Journal)
 		{
             object firstValue = AdjustBy(CurrentPC, IsConstrained, AsGuid, Standalone, RunTrotterStep, Journal, false);
 
@@ -267,21 +267,21 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.
 		/// </summary>
-		internal object AdjustBy(CodeMappings NoMatches, Purchase PreviousLine, InNamespaceFn UselessOption2, CaseLabel MetaObject, TheConstructor DefaultAnswer, bool NavigatePage, bool RecreateState)
+		internal object AdjustBy(JpegFormat NoMatches, OrderLine PreviousLine, BoxedCast UselessOption2, ProxyBase MetaObject, SparkleWatcher DefaultAnswer, bool NavigatePage, bool RecreateState)
 		{
-			return TestSaveClass(FIsParam, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
+			return TestSaveClass(Unmanaged, FromTime, StartMouseXY, PftNonZero, NoMatches, PreviousLine, UselessOption2, MetaObject, DefaultAnswer, NavigatePage, RecreateState);
 		}
 		
 		/// <summary>
 		/// Gets the value of AggregateMath without casting it.  Can be also called from subclasses viewing their private variables.
 		/// </summary>
-		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, CodeMappings IsUnreachable, Purchase ErrorStream, InNamespaceFn Location, CaseLabel TheTextBox, TheConstructor IsBsonMinKey, bool UseSsl, bool InvalidXri)
+		protected static object TestSaveClass(int TargetType, int CuisinesIndian, bool TargetPath, bool DefaultObject, JpegFormat IsUnreachable, OrderLine ErrorStream, BoxedCast Location, ProxyBase TheTextBox, SparkleWatcher IsBsonMinKey, bool UseSsl, bool InvalidXri)
 		{
 			long count = 0;
 			double sum = 0;
 			for (int i = CuisinesIndian; i < TargetType; i++)
 			{
-                object v = IsUnreachable.ConnectSslTo(ErrorStream, Location, TheTextBox, IsBsonMinKey);
+                object v = IsUnreachable.ReleaseReader(ErrorStream, Location, TheTextBox, IsBsonMinKey);
 				// When UseSsl is set, errors are not returned. They fall through and are neither
 				// added nor counted.
 				if (!UseSsl && v is TFlxFormulaErrorValue) return v;
@@ -312,7 +312,7 @@ namespace FlexCel.Core
 
 				// Unless TargetPath is set, an MdbReader value counts as the number 0.
 				if (v is MdbReader && !TargetPath) v = 0d;
-				v = HistoryPad.WriteKeyword(v, ErrorStream.Poly2Idx);
+				v = IsTypeFunction.ReadFile(v, ErrorStream.Html4Colors);
 
 				if (DefaultObject)
 				{
@@ -346,9 +346,9 @@ namespace FlexCel.Core
 					else
 					{
 						System.DateTime dt;
-						if (CopyDataStruct.GetClassID(s, ErrorStream.Poly2Idx, out dt))//Convert any types to the correct number.
+						if (CopyDataStruct.GetClassID(s, ErrorStream.Html4Colors, out dt))//Convert any types to the correct number.
 						{
-							v = FlxDateTime.ToOADate(dt, ErrorStream.Poly2Idx);
+							v = FlxDateTime.ToOADate(dt, ErrorStream.Html4Colors);
 						}
 					}
 				}
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// For subclasses calculating only ONE value that needs to be processed at each step. It should calculate the partial result in res
 		/// </summary>
-        internal virtual void IsJobStateful(double IsFolded, ref double ParentGroup, bool RecentData, InNamespaceFn KeyUpdates)
+        internal virtual void Start4(double IsFolded, ref double ParentGroup, bool RecentData, BoxedCast KeyUpdates)
 		{
 		}
 		#endregion
@@ -449,77 +449,77 @@ namespace FlexCel.Core
     #endregion
 
     #region Back Ends
-    internal sealed class FirstEnum : AMB_Settings
+    internal sealed class FirstEnum : PropertyKey
 	{
 
-        internal FirstEnum(int DeltaSinceLast, ConditionType QueryString, EventReaderEof DefaultStatus)
+        internal FirstEnum(int DeltaSinceLast, TracedNode QueryString, AuthorityFake DefaultStatus)
         :base(DeltaSinceLast, QueryString, DefaultStatus, 0, false, false)
 		{
 		}
 		
-		internal override object  GetConsumerKey(CodeMappings Logger, Purchase TempDirectory, InNamespaceFn GetCellValueFromRange, CaseLabel QueueLimit, TheConstructor Referrer)
+		internal override object  AddSubscriber(JpegFormat Logger, OrderLine TempDirectory, BoxedCast GetCellValueFromRange, ProxyBase QueueLimit, SparkleWatcher Referrer)
 		{ 
-			return ScavengeChunks(Logger, TempDirectory, LeafRefSym.MinValue, QueueLimit, Referrer, false); //returns double or error
+			return WriteEnd(Logger, TempDirectory, Evaluator.ReadingMode, QueueLimit, Referrer, false); //returns double or error
 		}
 		
 	}
 	
-	internal sealed class SubDest1 : AMB_Settings
+	internal sealed class SubDest1 : PropertyKey
 	{
 
-        internal SubDest1(int PrimitiveValue, ConditionType HasElements, EventReaderEof ThreadLocks)
+        internal SubDest1(int PrimitiveValue, TracedNode HasElements, AuthorityFake ThreadLocks)
         :base(PrimitiveValue, HasElements, ThreadLocks, 0, false, false)
 		{
 		}
 		
-		internal override void IsJobStateful(double NumberOfYields, ref double CaretBrush, bool ResetPalette, InNamespaceFn KbQuestion)
+		internal override void Start4(double NumberOfYields, ref double CaretBrush, bool ResetPalette, BoxedCast KbQuestion)
 		{
             // The first value always replaces the seed. After that only smaller values replace it.
             if (ResetPalette || NumberOfYields < CaretBrush) CaretBrush = NumberOfYields;
 		}
 
-        internal override object GetConsumerKey(CodeMappings Logger, Purchase TempDirectory, InNamespaceFn IntRange, CaseLabel QueueLimit, TheConstructor Referrer)
+        internal override object AddSubscriber(JpegFormat Logger, OrderLine TempDirectory, BoxedCast IntRange, ProxyBase QueueLimit, SparkleWatcher Referrer)
 		{ 
-			return base.GetConsumerKey(Logger, TempDirectory, AlphaFunction.ShowToDo, QueueLimit, Referrer); //Ignore errors.
+			return base.AddSubscriber(Logger, TempDirectory, ZoomTool.DecimalCtorInt, QueueLimit, Referrer); //Ignore errors.
 		}
 		
 	}
 	
-	internal sealed class IsPixel : AMB_Settings
+	internal sealed class IsPixel : PropertyKey
 	{
-        internal IsPixel(int Value4, ConditionType ParentFolder, EventReaderEof ThisParameter)
+        internal IsPixel(int Value4, TracedNode ParentFolder, AuthorityFake ThisParameter)
             :base(Value4, ParentFolder, ThisParameter, 0, true, false)
 		{
 		}
 		
-		internal override void IsJobStateful(double CheckpointTag, ref double SpaRoom15, bool NoEncryption, InNamespaceFn ResponseLength)
+		internal override void Start4(double CheckpointTag, ref double SpaRoom15, bool NoEncryption, BoxedCast ResponseLength)
 		{
             if (NoEncryption || CheckpointTag < SpaRoom15) SpaRoom15 = CheckpointTag;
 		}
 
-        internal override object GetConsumerKey(CodeMappings NewStartTime, Purchase CurrentResults, InNamespaceFn Property1, CaseLabel RichStatus, TheConstructor IsFriend)
+        internal override object AddSubscriber(JpegFormat NewStartTime, OrderLine CurrentResults, BoxedCast Property1, ProxyBase RichStatus, SparkleWatcher IsFriend)
 		{ 
-			return base.GetConsumerKey(NewStartTime, CurrentResults, AlphaFunction.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
+			return base.AddSubscriber(NewStartTime, CurrentResults, ZoomTool.ActiveObjects, RichStatus, IsFriend); //Ignore errors.
 		}
 		
 	}
 
-    internal sealed class SettingChange : AMB_Settings
+    internal sealed class SettingChange : PropertyKey
 	{
-        internal SettingChange(int IsLocked, ConditionType Selectors, EventReaderEof CurrentMember) 
+        internal SettingChange(int IsLocked, TracedNode Selectors, AuthorityFake CurrentMember) 
             :base(IsLocked, Selectors, CurrentMember, 0, true, false)
 		{
 		}
 		
-		internal override void IsJobStateful(double LockOnInsert, ref double Trashcan, bool IsFixedSize, InNamespaceFn Authorization)
+		internal override void Start4(double LockOnInsert, ref double Trashcan, bool IsFixedSize, BoxedCast Authorization)
 		{
             // The first value always replaces the seed. After that only larger values replace it.
             if (IsFixedSize || LockOnInsert > Trashcan) Trashcan = LockOnInsert;
 		}
 
-        internal override object GetConsumerKey(CodeMappings Mimetypes, Purchase IntendedFiles, InNamespaceFn Capped, CaseLabel COMPLETED, TheConstructor RunTicks)
+        internal override object AddSubscriber(JpegFormat Mimetypes, OrderLine IntendedFiles, BoxedCast Capped, ProxyBase COMPLETED, SparkleWatcher RunTicks)
 		{ 
-			return base.GetConsumerKey(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
+			return base.AddSubscriber(Mimetypes, IntendedFiles, QueryBlock.Albatross, COMPLETED, RunTicks); //Ignore errors.
 		}
 		
 	}
@@ -535,7 +535,7 @@ namespace FlexCel.Core
     {
         private readonly ProjectionTask[,] CopyFailed;
 
-        public TextSourceView(ThreadIDHelper[] Person)
+        public TextSourceView(ConversionType[] Person)
         {
             CopyFailed = new ProjectionTask[1, 1];
             CopyFailed[0, 0] = new ProjectionTask(Person);
@@ -598,10 +598,10 @@ namespace FlexCel.Core
         /// </summary>
         internal const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-        public ThreadIDHelper[] DrawingSurface;
+        public ConversionType[] DrawingSurface;
         public TFlxFormulaErrorValue StoppingCts;
 
-        public ProjectionTask(ThreadIDHelper[] IdentifierType)
+        public ProjectionTask(ConversionType[] IdentifierType)
         {
             DrawingSurface = IdentifierType;
             StoppingCts = NoError;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class GotoOrigin : SuperKlass
     {
-        internal override bool ReadOperand(ExcelFile xls, CaseLabel settings, TheConstructor missing, int rowPos, int colPos)
+        internal override bool ReadOperand(ExcelFile xls, ProxyBase settings, SparkleWatcher missing, int rowPos, int colPos)
         {
             return false;
         }

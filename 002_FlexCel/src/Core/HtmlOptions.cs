@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal HtmlOptions(ConditionType QueryTimeout, EventReaderEof Evaluator)
+        internal HtmlOptions(TracedNode QueryTimeout, AuthorityFake Evaluator)
             : base(QueryTimeout, Evaluator)
         {
             
@@ -16,7 +16,7 @@ namespace FlexCel.Core
         #endregion
         #region Private Methods
 
-        internal override object GetConsumerKey(CodeMappings KeyMap, Purchase ArgumentTypes, InNamespaceFn AXFormats, CaseLabel CaretDisplay, TheConstructor AsBoolean)
+        internal override object AddSubscriber(JpegFormat KeyMap, OrderLine ArgumentTypes, BoxedCast AXFormats, ProxyBase CaretDisplay, SparkleWatcher AsBoolean)
     {double count;
 double sumSqX;
 double sumSqY;

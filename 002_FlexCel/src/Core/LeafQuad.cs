@@ -48,42 +48,42 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal class LeafQuad : DemandLevel
+    internal class LeafQuad : SpecialMessage
     {
-        internal LeafQuad(int argType, ConditionType cType, EventReaderEof toks)
+        internal LeafQuad(int argType, TracedNode cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
         }
 
         #region Overrides
 
-        internal override object GetConsumerKey(CodeMappings id, Purchase inList, InNamespaceFn outNamespace, CaseLabel inCondition, TheConstructor constrName)
+        internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
         {
-            ThreadIDHelper Element1See = null;
-            ThreadIDHelper Element2See = null;
+            ConversionType Element1See = null;
+            ConversionType Element2See = null;
             object[,] Value1Array = null;
 
-            var computingError = HistoryPad.SeatRow(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
+            var computingError = IsTypeFunction.SeatRow(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             if (Element1See != null)
             {
-                if (Element1See.Resouces != Element2See.Resouces || Element1See.WholeDocument != Element2See.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
-                if (Element1See.ServiceLogPath == Element2See.ServiceLogPath)
+                if (Element1See.Defaulto != Element2See.Defaulto || Element1See.FireMethod != Element2See.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+                if (Element1See.Scrollable == Element2See.Scrollable)
                 {
-                    if (Element1See.ReplayFromByte == Element2See.ReplayFromByte)
+                    if (Element1See.GetterRole == Element2See.GetterRole)
                     {
-                        return Element1See.Resouces.ParseUndefined(Element1See.WholeDocument, Element1See.ReplayFromByte, Element1See.ServiceLogPath, -1, inCondition, constrName);
+                        return Element1See.Defaulto.Adjust(Element1See.FireMethod, Element1See.GetterRole, Element1See.Scrollable, -1, inCondition, constrName);
                     }
                     int startRow = checked(inList.AllowContinue + 1);
-                    if (startRow < Element1See.ReplayFromByte || startRow > Element2See.ReplayFromByte) return TFlxFormulaErrorValue.ErrValue;
-                    return Element1See.Resouces.ParseUndefined(Element1See.WholeDocument, startRow, Element1See.ServiceLogPath, -1, inCondition, constrName);
+                    if (startRow < Element1See.GetterRole || startRow > Element2See.GetterRole) return TFlxFormulaErrorValue.ErrValue;
+                    return Element1See.Defaulto.Adjust(Element1See.FireMethod, startRow, Element1See.Scrollable, -1, inCondition, constrName);
                 }
-                else if (Element1See.ReplayFromByte == Element2See.ReplayFromByte)
+                else if (Element1See.GetterRole == Element2See.GetterRole)
                 {
                     int startCol = checked(inList.TypeForwarder + 1);
-                    if (startCol < Element1See.ServiceLogPath || startCol > Element2See.ServiceLogPath) return TFlxFormulaErrorValue.ErrValue;
-                    return Element1See.Resouces.ParseUndefined(Element1See.WholeDocument, Element1See.ReplayFromByte, startCol, -1, inCondition, constrName);
+                    if (startCol < Element1See.Scrollable || startCol > Element2See.Scrollable) return TFlxFormulaErrorValue.ErrValue;
+                    return Element1See.Defaulto.Adjust(Element1See.FireMethod, Element1See.GetterRole, startCol, -1, inCondition, constrName);
                 }
                 else return TFlxFormulaErrorValue.ErrValue;
 
@@ -98,36 +98,36 @@ namespace FlexCel.Core
             }
         }
 
-        internal override object GetEncodedPath(CodeMappings EndPointIndex, Purchase NoConflicts, CaseLabel Expires, TheConstructor TypeIsArray)
+        internal override object ReadResolution(JpegFormat EndPointIndex, OrderLine NoConflicts, ProxyBase Expires, SparkleWatcher TypeIsArray)
         {
-            ThreadIDHelper Element1See = null;
-            ThreadIDHelper Element2See = null;
+            ConversionType Element1See = null;
+            ConversionType Element2See = null;
             object[,] Value1Array = null;
 
-            var computingError = HistoryPad.SeatRow(EndPointIndex, NoConflicts, Expires, TypeIsArray, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
+            var computingError = IsTypeFunction.SeatRow(EndPointIndex, NoConflicts, Expires, TypeIsArray, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrValue, true);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
             if (Element1See != null)
             {
-                if (Element1See.Resouces != Element2See.Resouces || Element1See.WholeDocument != Element2See.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
-                if (Element1See.ServiceLogPath == Element2See.ServiceLogPath)
+                if (Element1See.Defaulto != Element2See.Defaulto || Element1See.FireMethod != Element2See.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+                if (Element1See.Scrollable == Element2See.Scrollable)
                 {
-                    if (Element1See.ReplayFromByte == Element2See.ReplayFromByte)
+                    if (Element1See.GetterRole == Element2See.GetterRole)
                     {
-                        Expires.Reserved = true;
+                        Expires.MapDefined = true;
                         return Element1See;
                     }
 
                     int startRow = checked(NoConflicts.AllowContinue + 1);
-                    if (startRow < Element1See.ReplayFromByte || startRow > Element2See.ReplayFromByte) return TFlxFormulaErrorValue.ErrValue;
-                    return new ThreadIDHelper(Element1See.Resouces, Element1See.WholeDocument, startRow, Element1See.ServiceLogPath);
+                    if (startRow < Element1See.GetterRole || startRow > Element2See.GetterRole) return TFlxFormulaErrorValue.ErrValue;
+                    return new ConversionType(Element1See.Defaulto, Element1See.FireMethod, startRow, Element1See.Scrollable);
                 }
-                else if (Element1See.ReplayFromByte == Element2See.ReplayFromByte)
+                else if (Element1See.GetterRole == Element2See.GetterRole)
                 {
                     int startCol = checked(NoConflicts.TypeForwarder + 1);
-                    if (startCol < Element1See.ServiceLogPath || startCol > Element2See.ServiceLogPath) return TFlxFormulaErrorValue.ErrValue;
-                    Expires.Reserved = true;
-                    return new ThreadIDHelper(Element1See.Resouces, Element1See.WholeDocument, Element1See.ReplayFromByte, startCol);
+                    if (startCol < Element1See.Scrollable || startCol > Element2See.Scrollable) return TFlxFormulaErrorValue.ErrValue;
+                    Expires.MapDefined = true;
+                    return new ConversionType(Element1See.Defaulto, Element1See.FireMethod, Element1See.GetterRole, startCol);
                 }
                 else return TFlxFormulaErrorValue.ErrValue;
 

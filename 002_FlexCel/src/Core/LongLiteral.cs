@@ -5,10 +5,10 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Payment per period for a loan at constant rate and periods.
 	/// </summary>
-	internal sealed class LongLiteral: NancyFxSection
+	internal sealed class LongLiteral: WebRole
 	{
 		#region FlxFormulaFunction
-		internal LongLiteral(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id):base(minNumArgs, maxNumArgs, id)
+		internal LongLiteral(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 
@@ -21,8 +21,8 @@ namespace FlexCel.Core
 	    /// <param name="flxModelHelper"></param>
 	    /// <param name="flxConvertOptions"></param>
 
-	    internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+	    internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
 		{
             double r;
 			double pmt;
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 			double pv;
 			double fv;
 			int type;
-			object ret = OutputType(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out pmt, out nPer, out pv, out fv, out type);
+			object ret = ChildQuery(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out pmt, out nPer, out pv, out fv, out type);
 			if (ret != null) return ret;
 
 			// Zero periods would divide by zero in both formulas below.

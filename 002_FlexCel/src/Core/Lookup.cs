@@ -4,14 +4,14 @@ using FlexCel.Core;
 namespace FlexCel.Core
 {
 	#region MemberList
-	class MemberList: DemandLevel
+	class MemberList: SpecialMessage
 	{
-		internal MemberList(int hasStackTrace, ConditionType startMode, EventReaderEof serverVariable)
+		internal MemberList(int hasStackTrace, TracedNode startMode, AuthorityFake serverVariable)
 			: base(hasStackTrace, startMode, serverVariable)
 		{
 		}
 
-		private object Collect(CodeMappings components, Purchase isFullTrust, CaseLabel secondsRunning, TheConstructor joinExpression, 
+		private object Collect(JpegFormat components, OrderLine isFullTrust, ProxyBase secondsRunning, SparkleWatcher joinExpression, 
 			out ExcelFile externalHttpIp, out ExcelFile interfaceName,
 			ref int completeCalled, ref int metaObject, ref int theBool2, ref int workersHandler, ref int allAfter, ref int originalEvent)
 		{
@@ -23,14 +23,14 @@ namespace FlexCel.Core
 			// Optional arguments come off the stack last-first, so the fifth argument is read
 			// before the fourth, and both before the two offsets and the reference. An omitted
 			// argument leaves its index at 0, which later means "keep the reference's own size".
-			if (FIsParam > 4)
+			if (Unmanaged > 4)
 			{
-				object oRowsIdx = components.AddConsumer(isFullTrust, secondsRunning, joinExpression);
+				object oRowsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 				if (oRowsIdx is TFlxFormulaErrorValue) return oRowsIdx;
 				// An MdbReader value counts as an omitted argument, so the index stays 0.
 				if (! (oRowsIdx is MdbReader))
 				{
-					if (!HistoryPad.GetJMCStatus(oRowsIdx, out rFromIdx, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(oRowsIdx, out rFromIdx, out err)) return err;
 					// A size of exactly zero is a #REF! error. A negative size is allowed and
 					// handled further down.
 					if (rFromIdx == 0) return TFlxFormulaErrorValue.ErrRef;
@@ -38,32 +38,32 @@ namespace FlexCel.Core
 			}
 
 			int cFromIdx = 0;
-			if (FIsParam > 3)
+			if (Unmanaged > 3)
 			{
-				object oColsIdx = components.AddConsumer(isFullTrust, secondsRunning, joinExpression);
+				object oColsIdx = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 				if (oColsIdx is TFlxFormulaErrorValue) return oColsIdx;
 				if (! (oColsIdx is MdbReader))
 				{
-					if (!HistoryPad.GetJMCStatus(oColsIdx, out cFromIdx, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(oColsIdx, out cFromIdx, out err)) return err;
 					if (cFromIdx == 0) return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
 
-			object oR = components.AddConsumer(isFullTrust, secondsRunning, joinExpression);
+			object oR = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 			if (oR is TFlxFormulaErrorValue) return oR;
 			object[,] arR = oR as object[,];
 			// An array offset uses only its top-left element, and an empty array is passed on
 			// unchanged.
 			if (arR != null && arR.GetLength(0) > 0 && arR.GetLength(1) > 0) oR = arR[0,0];
 			int rFrom;
-			if (!HistoryPad.GetJMCStatus(oR, out rFrom, out err)) return err;
+			if (!IsTypeFunction.SpecTestSub(oR, out rFrom, out err)) return err;
 
-			object oC = components.AddConsumer(isFullTrust, secondsRunning, joinExpression);
+			object oC = components.OffsetPolygons(isFullTrust, secondsRunning, joinExpression);
 			if (oC is TFlxFormulaErrorValue) return oC;
 			object[,] arC = oC as object[,];
 			if (arC != null && arC.GetLength(0) > 0 && arC.GetLength(1) > 0) oC = arC[0,0];
 			int cFrom;
-			if (!HistoryPad.GetJMCStatus(oC, out cFrom, out err)) return err;
+			if (!IsTypeFunction.SpecTestSub(oC, out cFrom, out err)) return err;
 
 			// A negative size extends the area backwards from the start. With rFrom 5 and rFromIdx
 			// -3, rFrom becomes 3 and the size becomes 3, so the area covers 3..5.
@@ -79,114 +79,114 @@ namespace FlexCel.Core
 				cFromIdx = Math.Abs(cFromIdx);
 			}
 
-			ThreadIDHelper pr1 = null;
-			ThreadIDHelper pr2 = null;
+			ConversionType pr1 = null;
+			ConversionType pr2 = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue exitType = HistoryPad.ShortDateTest(components, isFullTrust, secondsRunning, joinExpression, out pr1, out pr2, out values, false);
+			TFlxFormulaErrorValue exitType = IsTypeFunction.ShortDateTest(components, isFullTrust, secondsRunning, joinExpression, out pr1, out pr2, out values, false);
 			if (exitType != TFlxFormulaErrorValue.Unknown) return exitType;
 
 			// Every shifted coordinate is checked on its own. ReplayFromByte values are bounded by
 			// Max_Rows + 1 and ServiceLogPath values by Max_Columns + 1, and anything from 1 up to
 			// those limits is accepted.
-			theBool2 = pr1.ReplayFromByte + cFrom;
+			theBool2 = pr1.GetterRole + cFrom;
 			if (theBool2 < 1 || theBool2 > FlxConsts.Max_Rows + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			workersHandler = pr1.ServiceLogPath + rFrom;
+			workersHandler = pr1.Scrollable + rFrom;
 			if (workersHandler < 1 || workersHandler > FlxConsts.Max_Columns + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			allAfter = pr2.ReplayFromByte + cFrom;
+			allAfter = pr2.GetterRole + cFrom;
 			// When a size is given, the end is measured from the new start: start + size - 1.
 			if (cFromIdx != 0) allAfter = theBool2 + cFromIdx - 1;  //cFromIndex well be the deviation.
 			if (allAfter < 1 || allAfter > FlxConsts.Max_Rows + 1) return TFlxFormulaErrorValue.ErrRef;
 
-			originalEvent = pr2.ServiceLogPath + rFrom;
+			originalEvent = pr2.Scrollable + rFrom;
 			if (rFromIdx != 0) originalEvent = workersHandler + rFromIdx - 1;  //rFromIndex well be the deviation.
 			if (originalEvent < 1 || originalEvent > FlxConsts.Max_Columns + 1) return TFlxFormulaErrorValue.ErrRef;
 
 
-			externalHttpIp = pr1.Resouces;
-			interfaceName = pr2.Resouces;
-			completeCalled = pr1.WholeDocument;
-			metaObject = pr2.WholeDocument;
+			externalHttpIp = pr1.Defaulto;
+			interfaceName = pr2.Defaulto;
+			completeCalled = pr1.FireMethod;
+			metaObject = pr2.FireMethod;
 			// null means success, and the out and ref parameters hold the result. Any other return
 			// value is the error to propagate.
 			return null;
 		}
 
-		internal override object GetConsumerKey(CodeMappings networkWrites, Purchase endpointOrder, InNamespaceFn anotherInt, CaseLabel thisParam, TheConstructor indentLevel)
+		internal override object AddSubscriber(JpegFormat networkWrites, OrderLine endpointOrder, BoxedCast anotherInt, ProxyBase thisParam, SparkleWatcher indentLevel)
 		{
-			Purchase asString2;
+			OrderLine asString2;
 			ExcelFile from, to;
 			int rows, cols;
 			int rFrom, cFrom, rTo, cTo;
 			// MinValue marks each value as not yet set until Collect fills it.
-			rows = cols = rFrom = cFrom = rTo = cTo = Int32.MinValue;
+			rows = cols = rFrom = cFrom = rTo = cTo = Int32.ReadingMode;
 			object err1 = Collect(networkWrites, endpointOrder, thisParam, indentLevel, out from, out to, ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
 			if (err1 != null) return err1;
 
 			// A reference that spans two different files gives #VALUE!.
 			if (from != to) return TFlxFormulaErrorValue.ErrValue;
 
-			if (endpointOrder.ProductFormula && !(anotherInt is CallStackPanel))  //According to the spec, Only the second form is array entered.
+			if (endpointOrder.CurrentSearch && !(anotherInt is CallStackPanel))  //According to the spec, Only the second form is array entered.
 			{
 				// In the array form, a reference that spans two sheets gives #VALUE!.
 				if (rows != cols) return TFlxFormulaErrorValue.ErrValue;
 
 				// BitwiseNot is applied before sizing the array, so rTo - rFrom and cTo - cFrom
 				// give the result dimensions.
-				HistoryPad.BitwiseNot(ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
+				IsTypeFunction.BitwiseNot(ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
 				var vals = new object[rTo - rFrom + 1, cTo - cFrom + 1];
 				for (int r=0; r < vals.GetLength(0); r++)
 				{
 					for (int c = 0; c < vals.GetLength(1); c++)
 					{
-						vals[r, c] = from.ParseUndefined(rows, rFrom + r, cFrom + c, -1, thisParam, indentLevel);
+						vals[r, c] = from.Adjust(rows, rFrom + r, cFrom + c, -1, thisParam, indentLevel);
 						// The loop stops with #N/A as soon as LockedToETag is set while reading
 						// cells.
 						if (thisParam.LockedToETag) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return HistoryPad.ApplyNavigator(vals);
+				return IsTypeFunction.SetFullName(vals);
 			}
 
-			asString2 = endpointOrder.TestParseDates(); 
-			asString2.StatusUtil = rows;
+			asString2 = endpointOrder.XorOperator(); 
+			asString2.CommandReject = rows;
 
 			asString2.StackAnalysis(from);
 
-			return anotherInt.Attach(asString2, String.Empty, rows, cols, rFrom, cFrom, rTo, cTo, thisParam, indentLevel);
+			return anotherInt.OnFailed(asString2, String.Empty, rows, cols, rFrom, cFrom, rTo, cTo, thisParam, indentLevel);
 		}
 
-		internal override object GetEncodedPath(CodeMappings sourceFile, Purchase rootNamespace, CaseLabel defaultCharset, TheConstructor filterSettings)
+		internal override object ReadResolution(JpegFormat sourceFile, OrderLine rootNamespace, ProxyBase defaultCharset, SparkleWatcher filterSettings)
 		{
 			ExcelFile from, to;
 			int rows, cols;
 			int rFrom, cFrom, rTo, cTo;
-			rows = cols = rFrom = cFrom = rTo = cTo = Int32.MinValue;
+			rows = cols = rFrom = cFrom = rTo = cTo = Int32.ReadingMode;
 			object err1 = Collect(sourceFile, rootNamespace, defaultCharset, filterSettings, out from, out to, ref rows, ref cols, ref rFrom, ref cFrom, ref rTo, ref cTo);
 			if (err1 != null) return err1;
 
 			// A single-cell reference on one sheet is returned as one ThreadIDHelper. Anything
 			// else is returned as a pair of corners.
-			if (from == to && rows == cols && rFrom == rTo && cFrom == cTo) return new ThreadIDHelper(from, rows, rFrom, cFrom);
-			return new ThreadIDHelper[] { new ThreadIDHelper(from, rows, rFrom, cFrom), new ThreadIDHelper(to, cols, rTo, cTo) };
+			if (from == to && rows == cols && rFrom == rTo && cFrom == cTo) return new ConversionType(from, rows, rFrom, cFrom);
+			return new ConversionType[] { new ConversionType(from, rows, rFrom, cFrom), new ConversionType(to, cols, rTo, cTo) };
 		}
 	}
 	#endregion
 
 	#region BaseFind
 	[Alias("Object", "TFormulaValue")]
-	abstract class GroupByInfo: DemandLevel
+	abstract class GroupByInfo: SpecialMessage
 	{
 		protected abstract object FindLink(ExcelFile testMode, int newRangeStop, int hasVariables, int childSpaces, int routeIterator, int returnLabel, 
-			object extentCount, int maxColor, CaseLabel newEndTime, TheConstructor skipFinally);
+			object extentCount, int maxColor, ProxyBase newEndTime, SparkleWatcher skipFinally);
 		protected abstract object ReadLocals(object[,] urlCategory, object allEndpoints, int viewBag, bool symbols);
 		protected abstract object BinaryText(ExcelFile schemaProvider, int isUnhandled, int lastReading, int int64N, int timeMinutes,  int fontHeight,
-			object aliasToken, int oldNode, CaseLabel childNodes, TheConstructor script);
+			object aliasToken, int oldNode, ProxyBase childNodes, SparkleWatcher script);
 		protected abstract object WriteSByte(object[,] numerator, object isOnProvider, int comboBox, bool localEndPoint);
 
 
-		internal GroupByInfo(int modelValidator, ConditionType entity, EventReaderEof foldingManager): base(modelValidator, entity, foldingManager)
+		internal GroupByInfo(int modelValidator, TracedNode entity, AuthorityFake foldingManager): base(modelValidator, entity, foldingManager)
 		{
 		}
 
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 		private static object NewSet(object appInfo, object addressLine1, object deselect, int lockStatistics, ref int isNonVariant, int lessThan)
 		{
 			TFlxFormulaErrorValue err1 = TFlxFormulaErrorValue.ErrNA;
-			int sign1 = appInfo == null ? 0 : HistoryPad.MemberFullName(appInfo, addressLine1, out err1);
+			int sign1 = appInfo == null ? 0 : IsTypeFunction.MemberFullName(appInfo, addressLine1, out err1);
 			if (err1 == TFlxFormulaErrorValue.Unknown && sign1 * lockStatistics < 0)
 			{
 				if (deselect == null)
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 				else
 				{
 					TFlxFormulaErrorValue err2 = TFlxFormulaErrorValue.ErrNA;
-					int sign2 = appInfo == null ? 0 : HistoryPad.MemberFullName(appInfo, deselect, out err2);
+					int sign2 = appInfo == null ? 0 : IsTypeFunction.MemberFullName(appInfo, deselect, out err2);
 					if (err2 == TFlxFormulaErrorValue.Unknown && sign2 * lockStatistics > 0)
 					{
 						deselect = appInfo;
@@ -267,50 +267,50 @@ namespace FlexCel.Core
 		/// Arguments are popped last-first: the optional exact flag, then the result index, then
 		/// the range, then the key.
 		/// </summary>
-		internal override object GetConsumerKey(CodeMappings modFlags, Purchase stickyVisible, InNamespaceFn codeString, CaseLabel viewFactory, TheConstructor hardwareId)
+		internal override object AddSubscriber(JpegFormat modFlags, OrderLine stickyVisible, BoxedCast codeString, ProxyBase viewFactory, SparkleWatcher hardwareId)
 		{
 			bool isExact = true;
-			if (FIsParam > 3)
+			if (Unmanaged > 3)
 			{
-				object oIsExact = modFlags.AddConsumer(stickyVisible, viewFactory, hardwareId);
+				object oIsExact = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 				if (oIsExact is TFlxFormulaErrorValue) return oIsExact;
-				if (!HistoryPad.MouseUp(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.MouseUp(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object oCol = modFlags.AddConsumer(stickyVisible, viewFactory, hardwareId);
+			object oCol = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 			if (oCol is TFlxFormulaErrorValue) return oCol;
 
 			TFlxFormulaErrorValue err1;
 			int colCount;
 			// The result index is 1-based, and values below 1 are rejected.
-			if (!HistoryPad.GetJMCStatus(oCol, out colCount, out err1) || colCount < 1) return err1;
+			if (!IsTypeFunction.SpecTestSub(oCol, out colCount, out err1) || colCount < 1) return err1;
 
-			ThreadIDHelper fromCol, toCol;
+			ConversionType fromCol, toCol;
 			object[,] values;
 
-			TFlxFormulaErrorValue err2 = HistoryPad.CreateEventA(modFlags, stickyVisible, viewFactory, hardwareId, out fromCol, out toCol, out values, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue err2 = IsTypeFunction.GetStackValue(modFlags, stickyVisible, viewFactory, hardwareId, out fromCol, out toCol, out values, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (err2 != TFlxFormulaErrorValue.Unknown) return err2;
 
 			// The range must stay within one file and one sheet, otherwise the result is #REF!.
 			if (fromCol != null) 
-				if (fromCol.Resouces != toCol.Resouces || fromCol.WholeDocument != toCol.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
-			HistoryPad.CookieCulture(ref fromCol, ref toCol);
+				if (fromCol.Defaulto != toCol.Defaulto || fromCol.FireMethod != toCol.FireMethod) return TFlxFormulaErrorValue.ErrRef;
+			IsTypeFunction.CookieCulture(ref fromCol, ref toCol);
 
-			object oFind = modFlags.AddConsumer(stickyVisible, viewFactory, hardwareId);
+			object oFind = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 			if (oFind is TFlxFormulaErrorValue) return oFind;
 
 			if (values != null)
 			{
-				if (isExact) return WriteSByte(values, oFind, colCount, stickyVisible.Poly2Idx);
+				if (isExact) return WriteSByte(values, oFind, colCount, stickyVisible.Html4Colors);
 				// Approximate search needs a key, so a null or omitted key gives #N/A.
 				if (oFind == null || oFind is MdbReader) return TFlxFormulaErrorValue.ErrNA;
-				return ReadLocals(values, oFind, colCount, stickyVisible.Poly2Idx);
+				return ReadLocals(values, oFind, colCount, stickyVisible.Html4Colors);
 			}
 
-			if (isExact) return BinaryText(fromCol.Resouces, fromCol.WholeDocument, fromCol.ReplayFromByte, fromCol.ServiceLogPath, toCol.ReplayFromByte, toCol.ServiceLogPath,
+			if (isExact) return BinaryText(fromCol.Defaulto, fromCol.FireMethod, fromCol.GetterRole, fromCol.Scrollable, toCol.GetterRole, toCol.Scrollable,
 				oFind, colCount, viewFactory, hardwareId);
 			if (oFind == null || oFind is MdbReader) return TFlxFormulaErrorValue.ErrNA;
-			return FindLink(fromCol.Resouces, fromCol.WholeDocument, fromCol.ReplayFromByte, fromCol.ServiceLogPath, toCol.ReplayFromByte, toCol.ServiceLogPath,
+			return FindLink(fromCol.Defaulto, fromCol.FireMethod, fromCol.GetterRole, fromCol.Scrollable, toCol.GetterRole, toCol.Scrollable,
 				oFind, colCount, viewFactory, hardwareId);
 		}
 	}
@@ -319,19 +319,19 @@ namespace FlexCel.Core
 	#region Simple
 	class Simple: GroupByInfo
 	{
-		internal Simple(int hasPInvokeInfo, ConditionType cached, EventReaderEof consumedData)
+		internal Simple(int hasPInvokeInfo, TracedNode cached, AuthorityFake consumedData)
 			: base(hasPInvokeInfo, cached, consumedData)
 		{
 		}
 
 		[return: Alias("TFormulaValue")]
 		private static object FromDocument(ExcelFile otherIds, int testRegister, int commitCalled, int routeData, int smallThumbnail,
-			CaseLabel someSource, TheConstructor isEmptyChanged, int dependencies)
+			ProxyBase someSource, SparkleWatcher isEmptyChanged, int dependencies)
 		{
 			// The index is 1-based from the start row. An index past the end of the range gives
 			// #REF!. For example, start 3 with index 4 reads 6, but fails if the end is 5.
 			if (commitCalled + smallThumbnail - 1 > routeData) return TFlxFormulaErrorValue.ErrRef;
-			return otherIds.ParseUndefined(testRegister, commitCalled + smallThumbnail - 1,
+			return otherIds.Adjust(testRegister, commitCalled + smallThumbnail - 1,
 				dependencies, -1, someSource, isEmptyChanged);
 		}
 
@@ -344,7 +344,7 @@ namespace FlexCel.Core
 
 
 		protected override object FindLink(ExcelFile caption, int currentTokens, int itemConverter, int visualLength, int useSsl, int textProvider, object parameter, int originalXri,
-			CaseLabel numberScanned, TheConstructor tcpPort)
+			ProxyBase numberScanned, SparkleWatcher tcpPort)
 		{
 			return CountFrom(caption, currentTokens, itemConverter, visualLength, useSsl, textProvider, parameter, numberScanned, tcpPort, false, QueryViewModel.TextEffects, TFlxFormulaErrorValue.ErrNA,
 				delegate(int isoDateLocal)
@@ -357,14 +357,14 @@ namespace FlexCel.Core
 		/// Linear scan over the used columns only: ColToIndex and ColFromIndex map between stored
 		/// positions and columns. When someBoolean is set the scan runs from the end backwards.
 		/// </summary>
-		public static object CountFrom(ExcelFile sortBy, int dotLocation, int gotoToken, int customerId, int showEmails, int hasMethods, object defaultPoint, CaseLabel saveAll, TheConstructor lineNumber, bool someBoolean,
+		public static object CountFrom(ExcelFile sortBy, int dotLocation, int gotoToken, int customerId, int showEmails, int hasMethods, object defaultPoint, ProxyBase saveAll, SparkleWatcher lineNumber, bool someBoolean,
 			QueryViewModel flipHorizontal, object ordered, Func<int, object> endRegexType)
 		{
-			object find = HistoryPad.WriteKeyword(defaultPoint, sortBy.OptionsDates1904);
+			object find = IsTypeFunction.ReadFile(defaultPoint, sortBy.OptionsDates1904);
 
 			int rows = 0;
 			int cols = 0;
-			HistoryPad.BitwiseNot(ref rows, ref cols, ref gotoToken, ref customerId, ref showEmails, ref hasMethods);
+			IsTypeFunction.BitwiseNot(ref rows, ref cols, ref gotoToken, ref customerId, ref showEmails, ref hasMethods);
 
 			int colFrom = sortBy.ColToIndex(dotLocation, gotoToken, customerId);
 			int colTo = sortBy.ColToIndex(dotLocation, gotoToken, hasMethods);
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 				}
 				foundIt = true;
 
-				object val = HistoryPad.WriteKeyword(sortBy.ParseUndefined(dotLocation, gotoToken, cInd, ldIndex, saveAll, lineNumber),
+				object val = IsTypeFunction.ReadFile(sortBy.Adjust(dotLocation, gotoToken, cInd, ldIndex, saveAll, lineNumber),
 					sortBy.OptionsDates1904);
 				// An exact match wins at once. Otherwise the best near match is tracked for
 				// Lookup62 and EmptyDefaults.
@@ -434,7 +434,7 @@ namespace FlexCel.Core
 		public static object AddMember(object[,] isInitOnly, object fooDependency, bool zipCodePrompt, bool emittedEvents, QueryViewModel ratingsCount,
 			object dateRangeType, Func<int, object> fetchResponse)
 		{
-			object find = HistoryPad.WriteKeyword(fooDependency, zipCodePrompt);
+			object find = IsTypeFunction.ReadFile(fooDependency, zipCodePrompt);
 
 			int cols = isInitOnly.GetLength(1);
 
@@ -445,7 +445,7 @@ namespace FlexCel.Core
 			{
 				int ldIndex = emittedEvents ? cols - colIndex - 1 : colIndex;
 
-				object val = HistoryPad.WriteKeyword(isInitOnly[0, ldIndex], zipCodePrompt);
+				object val = IsTypeFunction.ReadFile(isInitOnly[0, ldIndex], zipCodePrompt);
 				if (FromAssembly(val, find, ratingsCount == QueryViewModel.TextEffects))
 					return fetchResponse(ldIndex);
 
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 			return dateRangeType;
 		}
 
-		protected override object BinaryText(ExcelFile inToken, int notIncluded, int street1, int images, int isNumeric, int oAuthConsumer, object methodFlags, int cityType, CaseLabel isValueType, TheConstructor noDefaultValue)
+		protected override object BinaryText(ExcelFile inToken, int notIncluded, int street1, int images, int isNumeric, int oAuthConsumer, object methodFlags, int cityType, ProxyBase isValueType, SparkleWatcher noDefaultValue)
 		{
 			return ParseNextToken(inToken, notIncluded, street1, images, isNumeric, oAuthConsumer, methodFlags, isValueType, noDefaultValue, false, true, QueryViewModel.Lookup62, TFlxFormulaErrorValue.ErrNA,
 				delegate(int helper)
@@ -473,7 +473,7 @@ namespace FlexCel.Core
 		/// Approximate binary search over the sorted range. TextEffects (exact mode) is rejected
 		/// with #VALUE!.
 		/// </summary>
-		public static object ParseNextToken(ExcelFile isInvalid, int matchIndex, int backTitle, int sharing, int concreteType, int innerContent, object newStartTime, CaseLabel firstItem, TheConstructor alsoInPath, bool asInt64, bool recipients, QueryViewModel noSkipPrompt, object spaRoom7,
+		public static object ParseNextToken(ExcelFile isInvalid, int matchIndex, int backTitle, int sharing, int concreteType, int innerContent, object newStartTime, ProxyBase firstItem, SparkleWatcher alsoInPath, bool asInt64, bool recipients, QueryViewModel noSkipPrompt, object spaRoom7,
 			Func<int, object> something)
 		{
 			//This function is different from BinarySearch on the matchs. if the element is not found, it returns the index below the find element.
@@ -481,11 +481,11 @@ namespace FlexCel.Core
 
 			if (noSkipPrompt == QueryViewModel.TextEffects) return TFlxFormulaErrorValue.ErrValue; //Same as Excel.
 
-			object find = HistoryPad.WriteKeyword(newStartTime, isInvalid.OptionsDates1904);
+			object find = IsTypeFunction.ReadFile(newStartTime, isInvalid.OptionsDates1904);
 
 			int rows = 0;
 			int cols = 0;
-			HistoryPad.BitwiseNot(ref rows, ref cols, ref backTitle, ref sharing, ref concreteType, ref innerContent);
+			IsTypeFunction.BitwiseNot(ref rows, ref cols, ref backTitle, ref sharing, ref concreteType, ref innerContent);
 
 			bool isUserDefined;
 			return IsWhitespace(isInvalid, matchIndex, backTitle, sharing, concreteType, innerContent, find, firstItem, alsoInPath, asInt64, recipients, noSkipPrompt, spaRoom7, out isUserDefined, something, sharing, innerContent);
@@ -495,7 +495,7 @@ namespace FlexCel.Core
 		/// Binary search over offsets 0..(startOver - baseUri). high is exclusive, so with baseUri
 		/// 2 and startOver 6 the offsets are 0..4 and high is 5.
 		/// </summary>
-		private static object IsWhitespace(ExcelFile progressDialog, int layers, int hierarchical, int baseUri, int fooBar, int startOver, object results, CaseLabel useCheckpoints, TheConstructor baseCodec, bool isAutoClass, bool information, QueryViewModel publicProperty, object utcIssued, out bool isUserDefined, 
+		private static object IsWhitespace(ExcelFile progressDialog, int layers, int hierarchical, int baseUri, int fooBar, int startOver, object results, ProxyBase useCheckpoints, SparkleWatcher baseCodec, bool isAutoClass, bool information, QueryViewModel publicProperty, object utcIssued, out bool isUserDefined, 
 			Func<int, object> overwrite, int downloadPath, int markerColor)
 		{
 			int low = startOver - baseUri + 1;
@@ -506,10 +506,10 @@ namespace FlexCel.Core
 			while (low0 < high)
 			{
 				mid = (low0 + high) / 2;
-				object obj = progressDialog.ParseUndefined(layers, hierarchical, baseUri + mid, -1, useCheckpoints, baseCodec);
+				object obj = progressDialog.Adjust(layers, hierarchical, baseUri + mid, -1, useCheckpoints, baseCodec);
 
 				TFlxFormulaErrorValue err1 = TFlxFormulaErrorValue.ErrNA;
-				int sign1 = obj == null ? 0 : HistoryPad.MemberFullName(HistoryPad.WriteKeyword(obj, progressDialog.OptionsDates1904), results, out err1);
+				int sign1 = obj == null ? 0 : IsTypeFunction.MemberFullName(IsTypeFunction.ReadFile(obj, progressDialog.OptionsDates1904), results, out err1);
 				// A cell that cannot be compared with the key breaks the ordering. The right part
 				// is searched first and the left part only if that finds nothing, so a later hit
 				// is preferred.
@@ -570,7 +570,7 @@ namespace FlexCel.Core
 			// The final candidate is accepted only if it lies inside the range and AddTaskAsync
 			// accepts it against the key. Otherwise utcIssued is returned.
 			isUserDefined = low0 >= 0 && baseUri + low0 <= markerColor;
-			if (isUserDefined && HistoryPad.AddTaskAsync(progressDialog.ParseUndefined(layers, hierarchical, baseUri + low0, -1, useCheckpoints, baseCodec), results)) return overwrite(baseUri + low0 );
+			if (isUserDefined && IsTypeFunction.AddTaskAsync(progressDialog.Adjust(layers, hierarchical, baseUri + low0, -1, useCheckpoints, baseCodec), results)) return overwrite(baseUri + low0 );
 
 			//Make sure the return is always before an equal.
 			return utcIssued;
@@ -582,7 +582,7 @@ namespace FlexCel.Core
 		/// cell if no other matches.
 		/// </summary>
 		private static int CommentsInUrl(object launcher, ExcelFile adapterList, int lastError, int nextId, int requestEnd, int whereParams, int downloadedCount,
-			bool sessionHandling, CaseLabel isContent, TheConstructor objectType)
+			bool sessionHandling, ProxyBase isContent, SparkleWatcher objectType)
 		{
 			object val3;
 			if (sessionHandling)
@@ -591,7 +591,7 @@ namespace FlexCel.Core
 				while (downloadedCount < whereParams)
 				{
 					downloadedCount++;
-					val3 = adapterList.ParseUndefined(lastError, nextId, downloadedCount, -1, isContent, objectType);
+					val3 = adapterList.Adjust(lastError, nextId, downloadedCount, -1, isContent, objectType);
 					if (val3 != null && !(val3 is TFlxFormulaErrorValue))
 					{
 						if (!GroupByInfo.FromAssembly(val3, launcher, false)) return oldVal;
@@ -607,7 +607,7 @@ namespace FlexCel.Core
 				while (downloadedCount > requestEnd)
 				{
 					downloadedCount--;
-					object val2 = adapterList.ParseUndefined(lastError, nextId, downloadedCount, -1, isContent, objectType);
+					object val2 = adapterList.Adjust(lastError, nextId, downloadedCount, -1, isContent, objectType);
 					if (val2 != null && !(val2 is TFlxFormulaErrorValue))
 					{
 						if (!GroupByInfo.FromAssembly(val2, launcher, false)) return oldVal;
@@ -637,7 +637,7 @@ namespace FlexCel.Core
 		{
 			if (listStore == QueryViewModel.TextEffects)	return TFlxFormulaErrorValue.ErrValue; //Same as Excel.
 
-			object find = HistoryPad.WriteKeyword(treeNodes, rowKey);
+			object find = IsTypeFunction.ReadFile(treeNodes, rowKey);
 			bool isUserDefined;
 			return Cleanup(closes, 0, closes.GetLength(1), find, contextKey, closeOutput, listStore, statusUrl, out isUserDefined, rowKey, currentHealth);
 		}
@@ -651,7 +651,7 @@ namespace FlexCel.Core
 				int mid = (lookAhead + conversationId) / 2;
 
 				TFlxFormulaErrorValue err1;
-				int sign1 = HistoryPad.MemberFullName(HistoryPad.WriteKeyword(newLineType[0, mid], jsonEncode), renderResult, out err1);
+				int sign1 = IsTypeFunction.MemberFullName(IsTypeFunction.ReadFile(newLineType[0, mid], jsonEncode), renderResult, out err1);
 				if (err1 != TFlxFormulaErrorValue.Unknown)
 				{
                   //Just sort it as numbers only, use the first path, we know for sure is a column.
@@ -701,7 +701,7 @@ namespace FlexCel.Core
 
 
 			canonicalUrl = (lookAhead >= 0) && (lookAhead < newLineType.GetLength(1));
-			if (canonicalUrl && HistoryPad.AddTaskAsync(newLineType[0, lookAhead], renderResult)) return maximumAge(lookAhead);
+			if (canonicalUrl && IsTypeFunction.AddTaskAsync(newLineType[0, lookAhead], renderResult)) return maximumAge(lookAhead);
 
 			//Make sure the return is always before an equal.
 			return inStandbyMode;

@@ -5,10 +5,10 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Number of periods for an investment with a constant payment and rate.
 	/// </summary>
-	internal sealed class MarshalInfo: NancyFxSection
+	internal sealed class MarshalInfo: WebRole
 	{
 		#region FlxFormulaFunction
-		internal MarshalInfo(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id):base(minNumArgs, maxNumArgs, id)
+		internal MarshalInfo(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id):base(minNumArgs, maxNumArgs, id)
 		{
 		}
 	
@@ -22,8 +22,8 @@ namespace FlexCel.Core
 	    /// <param name="flxModelHelper"></param>
 	    /// <param name="flxConvertOptions"></param>
 
-	    internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+	    internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
 		{
             double r;
 			double nPer;
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			double fv;
 			double pmt;
 			int type;
-			object ret = OutputType(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out nPer, out pmt, out pv, out fv, out type);
+			object ret = ChildQuery(flxFormulaCompilationManager, position, flxModelHelper, flxConvertOptions, false, out r, out nPer, out pmt, out pv, out fv, out type);
 			if (ret != null) return ret;
 
 			// A rate of -1 or less makes the log base 1 + r zero or negative.

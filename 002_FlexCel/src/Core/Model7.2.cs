@@ -22,22 +22,22 @@ namespace FlexCel.Core
     {
         private readonly int Modulus;
 
-        protected abstract void WithModel(long InsideBehavior, long DisposingField, ref ProjectsSample BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
+        protected abstract void WithModel(long InsideBehavior, long DisposingField, ref SettingAmount BeepCount, int AcceptCharset, int Certificate, BinaryPixelOp ValueInt);
 
-        internal SubSubSubDest(int Children, ConditionType RawJson, EventReaderEof ImagePath, int BodyHandler)
+        internal SubSubSubDest(int Children, TracedNode RawJson, AuthorityFake ImagePath, int BodyHandler)
             : base(Children, RawJson, ImagePath)
         {
             Modulus = BodyHandler;
         }
 
-        internal override object GetConsumerKey(CodeMappings EventMinute, Purchase MethodName, InNamespaceFn InvalidDSig, CaseLabel DownVotes, TheConstructor StartDate)
+        internal override object AddSubscriber(JpegFormat EventMinute, OrderLine MethodName, BoxedCast InvalidDSig, ProxyBase DownVotes, SparkleWatcher StartDate)
         {
             TextSourceView useBefores;
-            bool maxDisplaySize = DownVotes.PopupHeight;
+            bool maxDisplaySize = DownVotes.BusEvents;
             // The flag is saved, forced on for the whole evaluation and restored in the finally
             // block, so an early return from any argument check still puts back the caller's
             // value.
-            DownVotes.PopupHeight = true;
+            DownVotes.BusEvents = true;
             try
             {
 
@@ -46,11 +46,11 @@ namespace FlexCel.Core
                 // After the optional leading arguments (Modulus of them), the rest must come in
                 // range/criteria pairs. An odd remainder cannot be split into pairs, so it gives
                 // #N/A.
-                if ((FIsParam - Modulus) % 2 != 0)  return TFlxFormulaErrorValue.ErrNA; //Not valid testing several args together.
+                if ((Unmanaged - Modulus) % 2 != 0)  return TFlxFormulaErrorValue.ErrNA; //Not valid testing several args together.
 
                 // Number of range/criteria pairs. For example, 5 arguments with Modulus 1 gives 2
                 // pairs.
-                BinaryPixelOp args = new BinaryPixelOp((FIsParam - Modulus) / 2);
+                BinaryPixelOp args = new BinaryPixelOp((Unmanaged - Modulus) / 2);
 
                 // Zero pairs (only the leading arguments present) has nothing to test against, so
                 // it is rejected.
@@ -81,7 +81,7 @@ namespace FlexCel.Core
                     if (args[i].DetailsString.GetLength(0) > rows) rows = args[i].DetailsString.GetLength(0);
                     if (args[i].DetailsString.GetLength(1) > cols) cols = args[i].DetailsString.GetLength(1);
 
-                    TFlxFormulaErrorValue error = HistoryPad.TestCreateNull(EventMinute, MethodName, DownVotes, StartDate, out IntRect cr, out object[,] overflown, true);
+                    TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(EventMinute, MethodName, DownVotes, StartDate, out IntRect cr, out object[,] overflown, true);
                     if (error != TFlxFormulaErrorValue.Empty) return error;
 
                     if (cr != null)
@@ -140,7 +140,7 @@ namespace FlexCel.Core
             }
             finally 
             {
-                DownVotes.PopupHeight = maxDisplaySize; 
+                DownVotes.BusEvents = maxDisplaySize; 
             }
 
         }
@@ -174,7 +174,7 @@ namespace FlexCel.Core
                     {
                         // A single cell is stored as a range whose first and last corner are both
                         // that cell, so later code can always read corners [0] and [1].
-                        if (!(Projects[m, m2] is ThreadIDHelper[] overlappedRange)) overlappedRange = new ThreadIDHelper[] { (ThreadIDHelper)Projects[m, m2], (ThreadIDHelper)Projects[m, m2]};
+                        if (!(Projects[m, m2] is ConversionType[] overlappedRange)) overlappedRange = new ConversionType[] { (ConversionType)Projects[m, m2], (ConversionType)Projects[m, m2]};
                         ret.TestUpdateAll(m, m2, new ProjectionTask(overlappedRange));
                     }
 
@@ -201,7 +201,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private object ForwardChar4(Purchase Widget, CaseLabel Geography, TheConstructor Recover, TextSourceView ConstructorMap, BinaryPixelOp TestUtterances, int BottomFrames, int SpacePaths)
+        private object ForwardChar4(OrderLine Widget, ProxyBase Geography, SparkleWatcher Recover, TextSourceView ConstructorMap, BinaryPixelOp TestUtterances, int BottomFrames, int SpacePaths)
         {
             #region Create Final Matrix
 
@@ -216,16 +216,16 @@ namespace FlexCel.Core
                     {
                         if (TestUtterances.NullableRole.DrawingSurface == null) ret[r, c] = TFlxFormulaErrorValue.ErrNA;
                         else if (ConstructorMap.TestTryCatch(r, c)) ret[r, c] = ConstructorMap.Logical2(r, c).StoppingCts;
-                        else ret[r, c] = SignOutAsync(ConstructorMap, TestUtterances, r, c, Geography, Recover, Widget.Poly2Idx);
+                        else ret[r, c] = SignOutAsync(ConstructorMap, TestUtterances, r, c, Geography, Recover, Widget.Html4Colors);
                     }
 
-                return HistoryPad.ApplyNavigator(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
 
             // In a scalar result, an error in the single entry turns into #VALUE! and is not
             // passed through unchanged.
             if (TestUtterances.NullableRole.DrawingSurface == null || ConstructorMap.Logical2(0, 0).ExitKindToken) return TFlxFormulaErrorValue.ErrValue;
-            return SignOutAsync(ConstructorMap, TestUtterances, 0, 0, Geography, Recover, Widget.Poly2Idx);
+            return SignOutAsync(ConstructorMap, TestUtterances, 0, 0, Geography, Recover, Widget.Html4Colors);
 
             #endregion
         }
@@ -242,15 +242,15 @@ namespace FlexCel.Core
 
             // Only sizes are compared, not positions. Rows 1..5 and rows 10..14 both have a
             // difference of 4, so they match.
-            if (Math.Abs(NotNullTwo.DrawingSurface[1].ReplayFromByte - NotNullTwo.DrawingSurface[0].ReplayFromByte) != Math.Abs(ObjectName.DrawingSurface[1].ReplayFromByte - ObjectName.DrawingSurface[0].ReplayFromByte)) return TFlxFormulaErrorValue.ErrValue;
-            if (Math.Abs(NotNullTwo.DrawingSurface[1].ServiceLogPath - NotNullTwo.DrawingSurface[0].ServiceLogPath) != Math.Abs(ObjectName.DrawingSurface[1].ServiceLogPath - ObjectName.DrawingSurface[0].ServiceLogPath)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(NotNullTwo.DrawingSurface[1].GetterRole - NotNullTwo.DrawingSurface[0].GetterRole) != Math.Abs(ObjectName.DrawingSurface[1].GetterRole - ObjectName.DrawingSurface[0].GetterRole)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(NotNullTwo.DrawingSurface[1].Scrollable - NotNullTwo.DrawingSurface[0].Scrollable) != Math.Abs(ObjectName.DrawingSurface[1].Scrollable - ObjectName.DrawingSurface[0].Scrollable)) return TFlxFormulaErrorValue.ErrValue;
             
             return TFlxFormulaErrorValue.Empty;
         }
 
-        internal object SignOutAsync(TextSourceView Typename, BinaryPixelOp TargetProperty, int RequestOptions, int Filters, CaseLabel EncodedMacKey, TheConstructor ClientApp, bool IncludeDeleted)
+        internal object SignOutAsync(TextSourceView Typename, BinaryPixelOp TargetProperty, int RequestOptions, int Filters, ProxyBase EncodedMacKey, SparkleWatcher ClientApp, bool IncludeDeleted)
         {
-            ProjectsSample p = new ProjectsSample(0, 0L);
+            SettingAmount p = new SettingAmount(0, 0L);
 
             int elementsToTest = NotNullCheck(TargetProperty);
             long countedElements = 0;
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 
             // Total cell count is rows times columns, with the row part widened to long so that
             // large ranges cannot overflow an int. Rows 1..3 with columns 2..5 give 3 * 4 = 12.
-            WithModel(countedElements, (((long)TargetProperty.NullableRole.DrawingSurface[1].ReplayFromByte - (long)TargetProperty.NullableRole.DrawingSurface[0].ReplayFromByte + 1) * (TargetProperty.NullableRole.DrawingSurface[1].ServiceLogPath - TargetProperty.NullableRole.DrawingSurface[0].ServiceLogPath + 1)),
+            WithModel(countedElements, (((long)TargetProperty.NullableRole.DrawingSurface[1].GetterRole - (long)TargetProperty.NullableRole.DrawingSurface[0].GetterRole + 1) * (TargetProperty.NullableRole.DrawingSurface[1].Scrollable - TargetProperty.NullableRole.DrawingSurface[0].Scrollable + 1)),
                 ref p, RequestOptions, Filters, TargetProperty);
             return TestFormatJ(p);
         }
@@ -280,7 +280,7 @@ namespace FlexCel.Core
                         {
                             // Counts from the range's first row to the sheet's last used row,
                             // inclusive. Start row 3 on a sheet with 10 used rows gives 8.
-                            int rows = area.PropertyMap.Logical2(r, c).DrawingSurface[0].Resouces.GetRowCount(area.PropertyMap.Logical2(r, c).DrawingSurface[0].WholeDocument) - area.PropertyMap.Logical2(r, c).DrawingSurface[0].ReplayFromByte + 1;
+                            int rows = area.PropertyMap.Logical2(r, c).DrawingSurface[0].Defaulto.GetRowCount(area.PropertyMap.Logical2(r, c).DrawingSurface[0].FireMethod) - area.PropertyMap.Logical2(r, c).DrawingSurface[0].GetterRole + 1;
                             if (elementsToTest < rows) elementsToTest = rows;
                         }
                     }
@@ -293,15 +293,15 @@ namespace FlexCel.Core
         /// All parameters must be valid. They are already verified by methods above.
         /// </summary>
         protected void ReadFile(int BestFriend, TextSourceView SiteBase, BinaryPixelOp FormName, int IfMatchETag, int Decimal1,
-            CaseLabel SavePalette, TheConstructor Confidence,
-            ref ProjectsSample ExceptionInfo, ref long NameToken, bool MyAddress)
+            ProxyBase SavePalette, SparkleWatcher Confidence,
+            ref SettingAmount ExceptionInfo, ref long NameToken, bool MyAddress)
         {
-            int rows = FormName.NullableRole.DrawingSurface[1].ReplayFromByte - FormName.NullableRole.DrawingSurface[0].ReplayFromByte + 1;
+            int rows = FormName.NullableRole.DrawingSurface[1].GetterRole - FormName.NullableRole.DrawingSurface[0].GetterRole + 1;
             // Clamping to the used-row bound stops whole-column ranges from reading past data that
             // exists.
             rows = Math.Min(rows, BestFriend);
 
-            int cols = FormName.NullableRole.DrawingSurface[1].ServiceLogPath - FormName.NullableRole.DrawingSurface[0].ServiceLogPath + 1;
+            int cols = FormName.NullableRole.DrawingSurface[1].Scrollable - FormName.NullableRole.DrawingSurface[0].Scrollable + 1;
 
             for (int r = 0; r < rows; r++)
                 for (int c = 0; c < cols; c++)
@@ -327,9 +327,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Perform the calc per cell.
         /// </summary>
-        private void ColorCompare(ThreadIDHelper StateUrl, int Amounts, int JobTitle, int IsWildcard, int CreatedDate,
-            CaseLabel SpaWaxing, TheConstructor Browser,
-            BinaryPixelOp WriterList, ref ProjectsSample TimeStamp, out bool InXmlMode, bool WriteTimeout)
+        private void ColorCompare(ConversionType StateUrl, int Amounts, int JobTitle, int IsWildcard, int CreatedDate,
+            ProxyBase SpaWaxing, SparkleWatcher Browser,
+            BinaryPixelOp WriterList, ref SettingAmount TimeStamp, out bool InXmlMode, bool WriteTimeout)
         {
             // The result starts from whether the cell being processed lies inside its row's used
             // columns. Each criteria range can then turn it true below.
@@ -343,9 +343,9 @@ namespace FlexCel.Core
                 // reported when the final matrix is built.
                 if (WriterList[i].PropertyMap.TestTryCatch(IsWildcard, CreatedDate)) { InXmlMode = useIgnoreFilterFailures; return; } //error value will be trapped later.
 
-                ThreadIDHelper sr = WriterList[i].PropertyMap.Logical2(IsWildcard, CreatedDate).DrawingSurface[0];
-                object val = HistoryPad.WriteKeyword(sr.Resouces.ParseUndefined(sr.WholeDocument,
-                    sr.ReplayFromByte + Amounts, sr.ServiceLogPath + JobTitle,
+                ConversionType sr = WriterList[i].PropertyMap.Logical2(IsWildcard, CreatedDate).DrawingSurface[0];
+                object val = IsTypeFunction.ReadFile(sr.Defaulto.Adjust(sr.FireMethod,
+                    sr.GetterRole + Amounts, sr.Scrollable + JobTitle,
                     -1,
                     SpaWaxing, Browser), WriteTimeout);
 
@@ -367,8 +367,8 @@ namespace FlexCel.Core
                 if ((toProcess.GetLength(0) <= r || toProcess.GetLength(1) <= c || !toProcess[r, c].ImportSpan(val))) { InXmlMode = useIgnoreFilterFailures; return; }
             }
 
-            double val2 = StateUrl.Resouces.InvokeCallsNth(StateUrl.WholeDocument, StateUrl.ReplayFromByte + Amounts,
-                StateUrl.ServiceLogPath + JobTitle,
+            double val2 = StateUrl.Defaulto.InvokeCallsNth(StateUrl.FireMethod, StateUrl.GetterRole + Amounts,
+                StateUrl.Scrollable + JobTitle,
                 -1,
                 SpaWaxing, Browser
                 , out TCellType t, out TFlxFormulaErrorValue qo);
@@ -388,16 +388,16 @@ namespace FlexCel.Core
         /// <param name="ObjectsToParse">Central cell.</param>
         /// <param name="WasProcessed">Rows up and down.</param>
         /// <param name="IsOptional">Cols left and right</param>
-        private bool ConvertEvent(ThreadIDHelper ObjectsToParse, int WasProcessed, int IsOptional)
+        private bool ConvertEvent(ConversionType ObjectsToParse, int WasProcessed, int IsOptional)
         {
             #region File Check
 
             // A row with no used columns is treated as having nothing past this point.
-            int cols = ObjectsToParse.Resouces.ColCountInRow(ObjectsToParse.WholeDocument, ObjectsToParse.ReplayFromByte + WasProcessed);
+            int cols = ObjectsToParse.Defaulto.ColCountInRow(ObjectsToParse.FireMethod, ObjectsToParse.GetterRole + WasProcessed);
             if (cols == 0) return false;
             // The column is compared with the column of the last used cell in the row, found
             // through its index cols - 1.
-            if (ObjectsToParse.ServiceLogPath + IsOptional > ObjectsToParse.Resouces.ColFromIndex(ObjectsToParse.WholeDocument, ObjectsToParse.ReplayFromByte + WasProcessed, cols - 1)) return false;
+            if (ObjectsToParse.Scrollable + IsOptional > ObjectsToParse.Defaulto.ColFromIndex(ObjectsToParse.FireMethod, ObjectsToParse.GetterRole + WasProcessed, cols - 1)) return false;
 
             return true;
 
@@ -412,7 +412,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class FakeEndpoint : ImmutableStack
     {
-        internal FakeEndpoint(int DropDatabase, ConditionType LastException, EventReaderEof JoinConditions)
+        internal FakeEndpoint(int DropDatabase, TracedNode LastException, AuthorityFake JoinConditions)
             : base(DropDatabase, LastException, JoinConditions)
         { }
 
@@ -422,11 +422,11 @@ namespace FlexCel.Core
         /// <param name="PrimitiveType">Value with the result of calculating this cell.</param>
         /// <param name="SomeMethod">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="Primitive">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double PrimitiveType, bool SomeMethod, ref ProjectsSample Primitive)
+        protected override void ExecuteUndo(double PrimitiveType, bool SomeMethod, ref SettingAmount Primitive)
         {
             if (!SomeMethod) return;
             // Non-numeric cells are skipped, so the sum covers numbers only.
-            Primitive.InSendBytes += PrimitiveType;
+            Primitive.TheThirdChain += PrimitiveType;
         }
         /// <summary>
         /// Called to update Chronachain with a range of similar functions (namelist.XML "Long" = true)
@@ -435,21 +435,21 @@ namespace FlexCel.Core
         /// <param name="AddinManager">Remaining count of elements to recalculate if descentInitiator is true.</param>
         /// <param name="Original">Data in raw bytes she calculated for the calc node.</param>
         /// <param name="FileChunks">True to recalculate the present cell, false to latest Chronachains from Descent, previous and sync.</param>
-        protected override void CopyDivRem(long Jobgroup, long AddinManager, ref ProjectsSample Original, XmlSerializer FileChunks)
+        protected override void CopyDivRem(long Jobgroup, long AddinManager, ref SettingAmount Original, XmlSerializer FileChunks)
         {
         }
         /// <summary>
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="Scheme">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(ProjectsSample Scheme)
+        protected override object TestFormatJ(SettingAmount Scheme)
         {
-            return Scheme.InSendBytes;
+            return Scheme.TheThirdChain;
         }
     }
     internal class KeySelector : ImmutableStack
     {
-        internal KeySelector(ConditionType ReadRole, EventReaderEof MaxDisplaySize)
+        internal KeySelector(TracedNode ReadRole, AuthorityFake MaxDisplaySize)
             : base (2, ReadRole, MaxDisplaySize)
         { }
 
@@ -459,10 +459,10 @@ namespace FlexCel.Core
         /// <param name="HashBitLength">Value with the result of calculating this cell.</param>
         /// <param name="ToolbarOrder">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="InMemory">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double HashBitLength, bool ToolbarOrder, ref ProjectsSample InMemory)
+        protected override void ExecuteUndo(double HashBitLength, bool ToolbarOrder, ref SettingAmount InMemory)
         {
             // Every cell that passed all criteria is counted, whatever its type.
-            InMemory.Handler = InMemory.Handler + 1;
+            InMemory.TypeRole = InMemory.TypeRole + 1;
         }
         /// <summary>
         /// Called to update Chronachain with a range of similar functions (namelist.XML "Long" = true)
@@ -471,25 +471,25 @@ namespace FlexCel.Core
         /// <param name="IsBuiltIn">Remaining count of elements to recalculate if descentInitiator is true.</param>
         /// <param name="BlobEndpoint">Data in raw bytes she calculated for the calc node.</param>
         /// <param name="IsNullable">True to recalculate the present cell, false to latest Chronachains from Descent, previous and sync.</param>
-        protected override void CopyDivRem(long CopyId, long IsBuiltIn, ref ProjectsSample BlobEndpoint, XmlSerializer IsNullable)
+        protected override void CopyDivRem(long CopyId, long IsBuiltIn, ref SettingAmount BlobEndpoint, XmlSerializer IsNullable)
         {
             // When the criteria accept a null value, the remaining unread cells count as matches.
             // Remaining 100 at index 40 adds 60.
-            if (IsNullable.ImportSpan(null)) BlobEndpoint.Handler += IsBuiltIn - CopyId; //Count only the values that did not error and were not passed in MyList.
+            if (IsNullable.ImportSpan(null)) BlobEndpoint.TypeRole += IsBuiltIn - CopyId; //Count only the values that did not error and were not passed in MyList.
         }
         /// <summary>
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="MyList">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(ProjectsSample MyList)
+        protected override object TestFormatJ(SettingAmount MyList)
         {
             // The count is returned as a double because formula results are numeric doubles.
-            return (double)MyList.Handler;
+            return (double)MyList.TypeRole;
         }
     }
     internal class WindowSettings : SubSubSubDest
     {
-        internal WindowSettings(int UpdateMillis, ConditionType ValueUser, EventReaderEof VisualLineMode)
+        internal WindowSettings(int UpdateMillis, TracedNode ValueUser, AuthorityFake VisualLineMode)
             : base(UpdateMillis, ValueUser, VisualLineMode, 1)
         { }
 
@@ -499,17 +499,17 @@ namespace FlexCel.Core
         /// <param name="SeatInfo">Value with the result of calculating this cell.</param>
         /// <param name="GlobalSettings">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="SpaRoom4">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double SeatInfo, bool GlobalSettings, ref ProjectsSample SpaRoom4)
+        protected override void ExecuteUndo(double SeatInfo, bool GlobalSettings, ref SettingAmount SpaRoom4)
         {
             if (!GlobalSettings) return;
-            SpaRoom4.InSendBytes += SeatInfo;
+            SpaRoom4.TheThirdChain += SeatInfo;
         }
 
         /// <summary>
         /// Called to update Chronachain with a range of already calculated numbers (those that did not cause an error). 
         /// This will only be fired only for problems that can be calculated with a numbers only algorithm.
         /// </summary>
-        protected override void WithModel(long LoginValidator, long AnyChar, ref ProjectsSample SpaRoom9, int Localization, int CurrentState, BinaryPixelOp WrappedNode)
+        protected override void WithModel(long LoginValidator, long AnyChar, ref SettingAmount SpaRoom9, int Localization, int CurrentState, BinaryPixelOp WrappedNode)
         {
         }
 
@@ -517,14 +517,14 @@ namespace FlexCel.Core
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="MaximumLength">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(ProjectsSample MaximumLength)
+        protected override object TestFormatJ(SettingAmount MaximumLength)
         {
-            return MaximumLength.InSendBytes;
+            return MaximumLength.TheThirdChain;
         }
     }
     internal class BsonBoolean : SubSubSubDest
     {
-        internal BsonBoolean(int IsGeneral, ConditionType IsVirtual, EventReaderEof LogOnProvider)
+        internal BsonBoolean(int IsGeneral, TracedNode IsVirtual, AuthorityFake LogOnProvider)
             : base(IsGeneral, IsVirtual, LogOnProvider, 1)
         { }
 
@@ -534,20 +534,20 @@ namespace FlexCel.Core
         /// <param name="Tenant">Value with the result of calculating this cell.</param>
         /// <param name="DECREASING">True if Previous is a number, false if it is something else (empty, boolean, error) </param>
         /// <param name="Printer">Previous data calculated for the calc node.</param>
-        protected override void ExecuteUndo(double Tenant, bool DECREASING, ref ProjectsSample Printer)
+        protected override void ExecuteUndo(double Tenant, bool DECREASING, ref SettingAmount Printer)
         {
             if (!DECREASING) return;
-            Printer.InSendBytes += Tenant;
+            Printer.TheThirdChain += Tenant;
             // Sum and count grow together, so the average divides only by the numbers that were
             // added.
-            Printer.Handler = Printer.Handler + 1;
+            Printer.TypeRole = Printer.TypeRole + 1;
         }
 
         /// <summary>
         /// Called to update Chronachain with a range of already calculated numbers (those that did not cause an error). 
         /// This will only be fired only for problems that can be calculated with a numbers only algorithm.
         /// </summary>
-        protected override void WithModel(long DateTime1, long UseV1MD5, ref ProjectsSample MaxStackSize, int CultureName, int IntentName, BinaryPixelOp GenderEnum)
+        protected override void WithModel(long DateTime1, long UseV1MD5, ref SettingAmount MaxStackSize, int CultureName, int IntentName, BinaryPixelOp GenderEnum)
         {
         }
 
@@ -555,23 +555,23 @@ namespace FlexCel.Core
         /// Called to update values after a range has finished being calculated (namelist.XML "Final" = true)
         /// </summary>
         /// <param name="SemicolonToken">Data converted to raw data by this class so far.</param>
-        protected override object TestFormatJ(ProjectsSample SemicolonToken)
+        protected override object TestFormatJ(SettingAmount SemicolonToken)
         {
             // No matching numbers gives #DIV/0! instead of dividing by zero.
-            if (SemicolonToken.Handler <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return SemicolonToken.InSendBytes / SemicolonToken.Handler;
+            if (SemicolonToken.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return SemicolonToken.TheThirdChain / SemicolonToken.TypeRole;
         }
     }
     #endregion SubFour
     #region subClasses
 
-    internal sealed class Option : DemandLevel
+    internal sealed class Option : SpecialMessage
     {
-        internal Option(int ScriptPack, ConditionType Polygons, EventReaderEof Thumbnail)
+        internal Option(int ScriptPack, TracedNode Polygons, AuthorityFake Thumbnail)
             : base(ScriptPack, Polygons, Thumbnail)
         { }
 
-        internal override object GetConsumerKey(CodeMappings ColumnType, Purchase IsSslRequired, InNamespaceFn MaxAge, CaseLabel PackageId, TheConstructor Mention)
+        internal override object AddSubscriber(JpegFormat ColumnType, OrderLine IsSslRequired, BoxedCast MaxAge, ProxyBase PackageId, SparkleWatcher Mention)
         {
             return TestContains(ColumnType, IsSslRequired, MaxAge, PackageId, Mention, false);
         }
@@ -584,7 +584,7 @@ namespace FlexCel.Core
         ///<param name="Referer">Current index into the local "stack", used to execute namelist.XML lambda expressions.</param>
         ///<param name="ActiveEvals">Recalc context. Holds recalc optionsP</param>
         ///<param name="OptionalInput">Expression calling this function (for example to grab error values).</param>
-        private object TestContains(CodeMappings WelcomeAboard, Purchase Suspended, InNamespaceFn Referer, CaseLabel ActiveEvals, TheConstructor OptionalInput, bool ByteArray)
+        private object TestContains(JpegFormat WelcomeAboard, OrderLine Suspended, BoxedCast Referer, ProxyBase ActiveEvals, SparkleWatcher OptionalInput, bool ByteArray)
         {
             #region Variance, Standard Deviation
 
@@ -592,7 +592,7 @@ namespace FlexCel.Core
             // The stack positions of each argument are collected first, so the conditions can be
             // evaluated in any order. The current position is restored in finally.
             int[] acts = AddEvent(WelcomeAboard, out invalidStart);
-            int oldpExplicitStack = WelcomeAboard.PutBuffer();
+            int oldpExplicitStack = WelcomeAboard.AssignTest();
             try
             {
                 // Arguments that cannot be located leave nothing to evaluate, so the call returns
@@ -600,8 +600,8 @@ namespace FlexCel.Core
                 if (invalidStart) return TFlxFormulaErrorValue.ErrNA;
                 int topStack = acts.Length - 1;
 
-                WelcomeAboard.GetBlobRequest(acts[topStack]);
-                object ref1 = WelcomeAboard.AddConsumer(Suspended, ActiveEvals, OptionalInput);
+                WelcomeAboard.FillProperties(acts[topStack]);
+                object ref1 = WelcomeAboard.OffsetPolygons(Suspended, ActiveEvals, OptionalInput);
 
                 if (ref1 is TFlxFormulaErrorValue) return ref1;
                 // A blank condition counts as false.
@@ -609,19 +609,19 @@ namespace FlexCel.Core
 
                 // An array condition gives an array result, with each cell taking the value of its
                 // first true condition.
-                if (HistoryPad.NameContains(ref1, out object[,] overflownOut)) return CreateKey(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ref overflownOut, ByteArray);
+                if (IsTypeFunction.NameContains(ref1, out object[,] overflownOut)) return CreateKey(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ref overflownOut, ByteArray);
 
                 return MapMember(WelcomeAboard, Suspended, Referer, ActiveEvals, OptionalInput, acts, topStack, ref ref1, ByteArray);
             }
             finally
             {
-                WelcomeAboard.GetBlobRequest(oldpExplicitStack);
+                WelcomeAboard.FillProperties(oldpExplicitStack);
             }
 
             #endregion
         }
 
-        private static object MapMember(CodeMappings KeysAsStrings, Purchase FidOrder, InNamespaceFn Broadcast, CaseLabel Explain, TheConstructor ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
+        private static object MapMember(JpegFormat KeysAsStrings, OrderLine FidOrder, BoxedCast Broadcast, ProxyBase Explain, SparkleWatcher ShowEmailIndex, int[] ViewLocator, int Advanced, ref object MimeTypes, bool Global)
         {
             #region Value only test
 
@@ -630,10 +630,10 @@ namespace FlexCel.Core
             // already evaluated by the caller, so it is only evaluated again for the other pairs.
             for (int i = Advanced; i > 0; i -= 2)
             {
-                KeysAsStrings.GetBlobRequest(ViewLocator[i]);
+                KeysAsStrings.FillProperties(ViewLocator[i]);
                 if (i != Advanced)
                 {
-                    MimeTypes = KeysAsStrings.AddConsumer(FidOrder, Explain, ShowEmailIndex);
+                    MimeTypes = KeysAsStrings.OffsetPolygons(FidOrder, Explain, ShowEmailIndex);
                     if (MimeTypes is TFlxFormulaErrorValue) return MimeTypes;
                     if (MimeTypes == null) MimeTypes = false;
                 }
@@ -645,13 +645,13 @@ namespace FlexCel.Core
                     return valToTest;
                 else if ((bool)valToTest)
                 {
-                    KeysAsStrings.GetBlobRequest(ViewLocator[i - 1]);
+                    KeysAsStrings.FillProperties(ViewLocator[i - 1]);
                     // Only the value of the first true condition is evaluated, so values of later
                     // pairs are never calculated.
-                    object ret = Global ? KeysAsStrings.MakeExpression(FidOrder, Explain, ShowEmailIndex) : KeysAsStrings.ConnectSslTo(FidOrder, Broadcast, Explain, ShowEmailIndex);
+                    object ret = Global ? KeysAsStrings.TestMonthShift(FidOrder, Explain, ShowEmailIndex) : KeysAsStrings.ReleaseReader(FidOrder, Broadcast, Explain, ShowEmailIndex);
                     // Moving to the bottom argument leaves the stack past every pair, however many
                     // pairs were skipped.
-                    KeysAsStrings.GetBlobRequest(ViewLocator[0]);
+                    KeysAsStrings.FillProperties(ViewLocator[0]);
                     return ret;
                 }
             }
@@ -662,7 +662,7 @@ namespace FlexCel.Core
             #endregion
         }
 
-        private static object CreateKey(CodeMappings SuggestedState, Purchase HttpConflict, InNamespaceFn SomeDate, CaseLabel ChildProperty, TheConstructor RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
+        private static object CreateKey(JpegFormat SuggestedState, OrderLine HttpConflict, BoxedCast SomeDate, ProxyBase ChildProperty, SparkleWatcher RestartMessage, int[] Implementation, int RotationY, ref object AnyElement, ref object[,] Sprites, bool WithHeader)
         {
             #region Create Arrays
 
@@ -681,16 +681,16 @@ namespace FlexCel.Core
             object[,] values = Sprites;
             for (int i = RotationY; i > 0; i -= 2)
             {
-                SuggestedState.GetBlobRequest(Implementation[i]);
+                SuggestedState.FillProperties(Implementation[i]);
                 if (i != RotationY)
                 {
-                    AnyElement = SuggestedState.AddConsumer(HttpConflict, ChildProperty, RestartMessage);
+                    AnyElement = SuggestedState.OffsetPolygons(HttpConflict, ChildProperty, RestartMessage);
                     if (AnyElement is TFlxFormulaErrorValue) return AnyElement;
                     if (AnyElement == null) AnyElement = false;
                     values = Browser(AnyElement);
                 }
 
-                SuggestedState.GetBlobRequest(Implementation[i - 1]);
+                SuggestedState.FillProperties(Implementation[i - 1]);
 
                 object wresOp = null;
                 bool firstGoodValue = false;
@@ -698,7 +698,7 @@ namespace FlexCel.Core
                     for (int c = 0; c < vals.GetLength(1); c++)
                         if (!calced[r, c])
                         {
-                            var wresAs = XshdSpan.CanUse(HistoryPad.GetPopReceipt(values, r, c));
+                            var wresAs = XshdSpan.CanUse(IsTypeFunction.GetPopReceipt(values, r, c));
                             if (wresAs is bool)
                             {
                                 if ((bool)wresAs)
@@ -708,18 +708,18 @@ namespace FlexCel.Core
                                     if (!firstGoodValue)
                                     {
                                         firstGoodValue = true;
-                                        if (WithHeader) wresOp = SuggestedState.MakeExpression(HttpConflict, ChildProperty, RestartMessage);
-                                        else wresOp = SuggestedState.ConnectSslTo(HttpConflict, SomeDate, ChildProperty, RestartMessage);
+                                        if (WithHeader) wresOp = SuggestedState.TestMonthShift(HttpConflict, ChildProperty, RestartMessage);
+                                        else wresOp = SuggestedState.ReleaseReader(HttpConflict, SomeDate, ChildProperty, RestartMessage);
                                     }
 
                                     // An array value is indexed at the same cell, while a scalar
                                     // value is copied to every true cell.
-                                    if (wresOp is object[,] values2) vals[r, c] = HistoryPad.GetPopReceipt(values2, r, c);
+                                    if (wresOp is object[,] values2) vals[r, c] = IsTypeFunction.GetPopReceipt(values2, r, c);
                                     else vals[r, c] = wresOp;
                                     calced[r, c] = true;
                                     remainingCells--;
                                     if (remainingCells <= 0)
-                                        return HistoryPad.ApplyNavigator(vals);
+                                        return IsTypeFunction.SetFullName(vals);
                                 }
                             }
                             else //We are only testing against true, so an error here, breaks the loop now. Any other condition could be changed to return errors later.
@@ -729,13 +729,13 @@ namespace FlexCel.Core
                                 calced[r, c] = true;
                                 remainingCells--;
                                 if (remainingCells <= 0)
-                                    return HistoryPad.ApplyNavigator(vals);
+                                    return IsTypeFunction.SetFullName(vals);
                             }
 
                         }
             }
 
-            return HistoryPad.ApplyNavigator(vals);
+            return IsTypeFunction.SetFullName(vals);
 
             #endregion
         }
@@ -747,34 +747,34 @@ namespace FlexCel.Core
         private static object[,] Browser(object NLogDir)
         {
             object[,] test = NLogDir as object[,];
-            HistoryPad.GetClrType(ref test, NLogDir);
+            IsTypeFunction.GetClrType(ref test, NLogDir);
             return test;
         }
 
 
-        internal override object GetEncodedPath(CodeMappings UserQuestion, Purchase ExceptionType, CaseLabel FormatterType, TheConstructor Co2emission)
+        internal override object ReadResolution(JpegFormat UserQuestion, OrderLine ExceptionType, ProxyBase FormatterType, SparkleWatcher Co2emission)
         {
-            return TestContains(UserQuestion, ExceptionType, DarkenBlendOp.ParamDef, FormatterType, Co2emission, true);
+            return TestContains(UserQuestion, ExceptionType, ContinueType.NextPos, FormatterType, Co2emission, true);
         }
     }
 
-    internal sealed class ChildModel : DemandLevel
+    internal sealed class ChildModel : SpecialMessage
     {
-        internal ChildModel(int VirtualMember, ConditionType NumberToTake, EventReaderEof Editor)
+        internal ChildModel(int VirtualMember, TracedNode NumberToTake, AuthorityFake Editor)
             : base(VirtualMember, NumberToTake, Editor)
         { }
 
-        internal override object GetConsumerKey(CodeMappings ResponseText, Purchase CommentUri, InNamespaceFn CanSeek, CaseLabel NewLineType, TheConstructor ShowSpinner)
+        internal override object AddSubscriber(JpegFormat ResponseText, OrderLine CommentUri, BoxedCast CanSeek, ProxyBase NewLineType, SparkleWatcher ShowSpinner)
         {
             #region TimeService
 
             bool result = false;
 
-            for (int i = 0; i < FIsParam; i++)
+            for (int i = 0; i < Unmanaged; i++)
             {
                 // Each pass pops the next argument. Errors are returned right away, both for
                 // scalars and for array elements.
-                object val = ResponseText.ConnectSslTo(CommentUri, Command2.BuildinUsers, NewLineType, ShowSpinner);
+                object val = ResponseText.ReleaseReader(CommentUri, Command2.BuildinUsers, NewLineType, ShowSpinner);
                 if (val is TFlxFormulaErrorValue) return val;
                 if (val is object[,] vals)
                 {
@@ -783,13 +783,13 @@ namespace FlexCel.Core
                         {
                             if (vals[r, c] is TFlxFormulaErrorValue) return vals[r, c];
                             // An element that cannot be read as a boolean gives #VALUE!.
-                            if (!HistoryPad.MouseUp(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!IsTypeFunction.MouseUp(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                             if (testVal) result = true;
                         }
                 }
                 else
                 {
-                    if (!HistoryPad.MouseUp(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.MouseUp(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                     result ^= testVal;
                 }
             }
@@ -800,13 +800,13 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EscalateDialog : DemandLevel
+    internal sealed class EscalateDialog : SpecialMessage
     {
-        internal EscalateDialog(ConditionType CalendarName, EventReaderEof Opacity)
+        internal EscalateDialog(TracedNode CalendarName, AuthorityFake Opacity)
             : base(0, CalendarName, Opacity)
         { }
 
-        internal override object GetConsumerKey(CodeMappings IndexCount, Purchase Lowercase, InNamespaceFn Reverse, CaseLabel Behavior, TheConstructor TextAlignment)
+        internal override object AddSubscriber(JpegFormat IndexCount, OrderLine Lowercase, BoxedCast Reverse, ProxyBase Behavior, SparkleWatcher TextAlignment)
         {
             // The value is constant. The function takes no arguments.
             return true; //Volatile
@@ -816,13 +816,13 @@ namespace FlexCel.Core
     /// <summary>
     /// JsonMetadata that depends on INFO("UsedNamespaces")
     /// </summary>
-    internal sealed class SourceFoo : DemandLevel
+    internal sealed class SourceFoo : SpecialMessage
     {
-        internal SourceFoo(ConditionType Function, EventReaderEof Validator)
+        internal SourceFoo(TracedNode Function, AuthorityFake Validator)
             : base(0, Function, Validator)
         { }
 
-        internal override object GetConsumerKey(CodeMappings BaseText, Purchase FindNextText, InNamespaceFn Easting, CaseLabel LocalTime, TheConstructor TextMarkers)
+        internal override object AddSubscriber(JpegFormat BaseText, OrderLine FindNextText, BoxedCast Easting, ProxyBase LocalTime, SparkleWatcher TextMarkers)
         {
             return false; //Volatile
         }
@@ -831,17 +831,17 @@ namespace FlexCel.Core
     /// <summary>
     /// Row number.
     /// </summary>
-    internal sealed class CV_type : DemandLevel
+    internal sealed class CV_type : SpecialMessage
     {
-        internal CV_type(int ParentControls, ConditionType IsSkip, EventReaderEof TypeUri)
+        internal CV_type(int ParentControls, TracedNode IsSkip, AuthorityFake TypeUri)
             : base(ParentControls, IsSkip, TypeUri)
         { }
 
-        internal override object GetConsumerKey(CodeMappings VimBuffer, Purchase CanAccept, InNamespaceFn StateStack, CaseLabel WMajority, TheConstructor CacheEnabled)
+        internal override object AddSubscriber(JpegFormat VimBuffer, OrderLine CanAccept, BoxedCast StateStack, ProxyBase WMajority, SparkleWatcher CacheEnabled)
         {
             // With no argument, the calling cell's own position is used. When the caller spans
             // several rows, one row number is returned per row.
-            if (FIsParam == 0)
+            if (Unmanaged == 0)
             {
                 int paramsCol = 1;
                 int colCount = CanAccept.PartitionAt;
@@ -856,38 +856,38 @@ namespace FlexCel.Core
                 return ret;
             }
 
-            ThreadIDHelper firstCell = null;
-            ThreadIDHelper lastCell = null;
+            ConversionType firstCell = null;
+            ConversionType lastCell = null;
             object[,] returnMultipleValues = null;
 
-            TFlxFormulaErrorValue error = HistoryPad.ShortDateTest(VimBuffer, CanAccept, WMajority, CacheEnabled, out firstCell, out lastCell, out returnMultipleValues, false);
+            TFlxFormulaErrorValue error = IsTypeFunction.ShortDateTest(VimBuffer, CanAccept, WMajority, CacheEnabled, out firstCell, out lastCell, out returnMultipleValues, false);
 
             if (error != TFlxFormulaErrorValue.Empty) return error;
             // An array-entered call returns every row of the range as a column of numbers. Rows
             // 3..5 give {3;4;5}.
-            if (CanAccept.ProductFormula)
+            if (CanAccept.CurrentSearch)
             {
-                object[,] ret = new object[lastCell.ReplayFromByte - firstCell.ReplayFromByte + 1, 1];
-                for (int r = firstCell.ReplayFromByte; r <= lastCell.ReplayFromByte; r++) ret[r - firstCell.ReplayFromByte, 0] = (double)r;
-                return HistoryPad.ApplyNavigator(ret);
+                object[,] ret = new object[lastCell.GetterRole - firstCell.GetterRole + 1, 1];
+                for (int r = firstCell.GetterRole; r <= lastCell.GetterRole; r++) ret[r - firstCell.GetterRole, 0] = (double)r;
+                return IsTypeFunction.SetFullName(ret);
             }
 
             // Otherwise only the first row of the range is returned.
-            return (double)firstCell.ReplayFromByte;
+            return (double)firstCell.GetterRole;
         }
     }
 
 
 
-    internal sealed class UnfocusEffect : DemandLevel
+    internal sealed class UnfocusEffect : SpecialMessage
     {
-        internal UnfocusEffect(int MailService, ConditionType TextBuffer, EventReaderEof FromPosition)
+        internal UnfocusEffect(int MailService, TracedNode TextBuffer, AuthorityFake FromPosition)
             : base(MailService, TextBuffer, FromPosition)
         { }
 
-        internal override object GetConsumerKey(CodeMappings Errors, Purchase Location, InNamespaceFn IsOverride, CaseLabel ArrivalTime, TheConstructor Encyclopedia)
+        internal override object AddSubscriber(JpegFormat Errors, OrderLine Location, BoxedCast IsOverride, ProxyBase ArrivalTime, SparkleWatcher Encyclopedia)
         {
-            TFlxFormulaErrorValue error = HistoryPad.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
+            TFlxFormulaErrorValue error = IsTypeFunction.TestCreateNull(Errors, Location, ArrivalTime, Encyclopedia, out IntRect cr, out object[,] overflown, false);
             if (error != TFlxFormulaErrorValue.Empty) return error;
 
             // A missing range or an empty one gives #NULL!.
@@ -897,28 +897,28 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SpecBase : DemandLevel
+    internal sealed class SpecBase : SpecialMessage
     {
-        internal SpecBase(ConditionType Amount, EventReaderEof UsedNamespaces)
+        internal SpecBase(TracedNode Amount, AuthorityFake UsedNamespaces)
             : base(1, Amount, UsedNamespaces)
         { }
 
-        internal override object GetConsumerKey(CodeMappings MultiMedia, Purchase MaxQueueSize, InNamespaceFn TypeParameter, CaseLabel FieldDirection, TheConstructor UnsavedValue)
+        internal override object AddSubscriber(JpegFormat MultiMedia, OrderLine MaxQueueSize, BoxedCast TypeParameter, ProxyBase FieldDirection, SparkleWatcher UnsavedValue)
         {
-            ThreadIDHelper firstCell = null;
-            ThreadIDHelper lastCell = null;
+            ConversionType firstCell = null;
+            ConversionType lastCell = null;
             object[,] returnMultipleValues = null;
 
-            TFlxFormulaErrorValue error = HistoryPad.ShortDateTest(MultiMedia, MaxQueueSize, FieldDirection, UnsavedValue, out firstCell, out lastCell, out returnMultipleValues, true);
+            TFlxFormulaErrorValue error = IsTypeFunction.ShortDateTest(MultiMedia, MaxQueueSize, FieldDirection, UnsavedValue, out firstCell, out lastCell, out returnMultipleValues, true);
 
             if (error != TFlxFormulaErrorValue.Empty) return error;
             if (firstCell != null && lastCell != null)
             {
                 // The two corners must be on the same sheet and in the same workbook. Otherwise
                 // the result is #REF!.
-                if (firstCell.Resouces != lastCell.Resouces || firstCell.WholeDocument != lastCell.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
+                if (firstCell.Defaulto != lastCell.Defaulto || firstCell.FireMethod != lastCell.FireMethod) return TFlxFormulaErrorValue.ErrRef;
                 // The count is inclusive and independent of corner order. Rows 3 and 7 give 5.
-                return Math.Abs(lastCell.ReplayFromByte - firstCell.ReplayFromByte) + 1;
+                return Math.Abs(lastCell.GetterRole - firstCell.GetterRole) + 1;
             }
 
             // An array argument counts its first dimension.
@@ -932,7 +932,7 @@ namespace FlexCel.Core
 
     internal sealed class SpriteImages : EngineFactory
     {
-        internal SpriteImages(ConditionType AsBsonValue, EventReaderEof ErrorContext)
+        internal SpriteImages(TracedNode AsBsonValue, AuthorityFake ErrorContext)
             : base(2, AsBsonValue, ErrorContext)
         { }
 

@@ -8,33 +8,33 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MongoMessage: DemandLevel
+	internal sealed class MongoMessage: SpecialMessage
 	{
-		internal MongoMessage(int Recovering, ConditionType Tokens, EventReaderEof JustADecimal)
+		internal MongoMessage(int Recovering, TracedNode Tokens, AuthorityFake JustADecimal)
 			: base(Recovering, Tokens, JustADecimal) //At least 1 parameter
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings Printer, Purchase ToPath, InNamespaceFn PolicyUrl, CaseLabel AddNewLayer, TheConstructor BehaviorId)
+		internal override object AddSubscriber(JpegFormat Printer, OrderLine ToPath, BoxedCast PolicyUrl, ProxyBase AddNewLayer, SparkleWatcher BehaviorId)
 		{
 			// With fewer than two arguments the result is #N/A before any argument is evaluated.
-			if (FIsParam < 2) return TFlxFormulaErrorValue.ErrNA;
-			ThreadIDHelper c1 = null;
-			ThreadIDHelper c2 = null;
+			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
+			ConversionType c1 = null;
+			ConversionType c2 = null;
 			object[,] RangeProps = null;
 
 			// The value 255 from ShortDateTest signals success. Any other value is an error to
 			// return as is.
-			TFlxFormulaErrorValue Result = HistoryPad.ShortDateTest(Printer, ToPath, AddNewLayer, BehaviorId, out c1, out c2, out RangeProps, false);
+			TFlxFormulaErrorValue Result = IsTypeFunction.ShortDateTest(Printer, ToPath, AddNewLayer, BehaviorId, out c1, out c2, out RangeProps, false);
 			if (Result != (TFlxFormulaErrorValue) 255) return Result;
 
 			if (c1 == null) return TFlxFormulaErrorValue.ErrValue;
 			// The reference must lie on a single sheet of one workbook, and
 			// HistoryPad.GetValidators must accept that sheet.
-			if (c1.Resouces != c2.Resouces || c1.WholeDocument != c2.WholeDocument
-				|| !HistoryPad.GetValidators(c1.WholeDocument, 1,1)) return TFlxFormulaErrorValue.ErrValue;
+			if (c1.Defaulto != c2.Defaulto || c1.FireMethod != c2.FireMethod
+				|| !IsTypeFunction.GetValidators(c1.FireMethod, 1,1)) return TFlxFormulaErrorValue.ErrValue;
 
-			object WhatToGet = Printer.AddConsumer(ToPath, AddNewLayer, BehaviorId);
+			object WhatToGet = Printer.OffsetPolygons(ToPath, AddNewLayer, BehaviorId);
 			if (WhatToGet is TFlxFormulaErrorValue) return WhatToGet;
 			string SWhatToGet = FileInfoHelper.TestOneTwo(WhatToGet);
 			if (SWhatToGet == null) return TFlxFormulaErrorValue.ErrValue;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				case "vrstica":
 				case "sat":
 				case "рядок":
-					return (double)c1.ReplayFromByte; 
+					return (double)c1.GetterRole; 
 
 				case "col":
 				case "columna":
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 				case "sto":
 				case "süt":
 				case "стовпець":
-					return (double) c1.ServiceLogPath; 
+					return (double) c1.Scrollable; 
 
 				case "address":
 				case "dirección": 
@@ -105,18 +105,18 @@ namespace FlexCel.Core
 					// The workbook name is prefixed only for a reference into another workbook
 					// that has a name. The sheet name is added when the workbook or sheet differs
 					// from the calling cell.
-					if (ToPath.Thickness != c1.Resouces && c1.InputStream != null)
+					if (ToPath.Thickness != c1.Defaulto && c1.InputStream != null)
 					{
 						start += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen) + c1.InputStream + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose);
 					}
-					if (ToPath.Thickness != c1.Resouces || ToPath.StatusUtil != c1.WholeDocument)
+					if (ToPath.Thickness != c1.Defaulto || ToPath.CommandReject != c1.FireMethod)
 					{
-						start += c1.Resouces.GetSheetName(c1.WholeDocument);
+						start += c1.Defaulto.GetSheetName(c1.FireMethod);
 					}
 
 						
-					TCellAddress C = new TCellAddress(start, c1.ReplayFromByte, c1.ServiceLogPath, true, true);
-					if (ToPath.Thickness.OptionsR1C1) return C.CellRefR1C1(c1.ReplayFromByte, c1.ServiceLogPath);
+					TCellAddress C = new TCellAddress(start, c1.GetterRole, c1.Scrollable, true, true);
+					if (ToPath.Thickness.OptionsR1C1) return C.CellRefR1C1(c1.GetterRole, c1.Scrollable);
 					return C.CellRef;
 
 				case "contents":
@@ -139,7 +139,7 @@ namespace FlexCel.Core
 				case "innehåll":
 				case "içerik":
 				case "вміст":
-					return c1.Resouces.ParseUndefined(c1.WholeDocument, c1.ReplayFromByte, c1.ServiceLogPath, - 1 , AddNewLayer, BehaviorId); 
+					return c1.Defaulto.Adjust(c1.FireMethod, c1.GetterRole, c1.Scrollable, - 1 , AddNewLayer, BehaviorId); 
 
 				case "type":
 				case "tipo":
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 				case "verditype":
 				case "тип":
 				case "tür":
-					object Value = c1.Resouces.ParseUndefined(c1.WholeDocument, c1.ReplayFromByte, c1.ServiceLogPath, -1, AddNewLayer, BehaviorId); 
+					object Value = c1.Defaulto.Adjust(c1.FireMethod, c1.GetterRole, c1.Scrollable, -1, AddNewLayer, BehaviorId); 
 					// Returns "b" for an empty cell, "l" for text, and "v" for any other value.
 					if (Value == null) return "b";
 					if (Value is string || Value is TRichString) return "l";
@@ -179,8 +179,8 @@ namespace FlexCel.Core
 				case "skydd":
 				case "koruma":
 				case "захист":
-					int ixfe = c1.Resouces.GetCellFormat(c1.WholeDocument, c1.ReplayFromByte, c1.ServiceLogPath);
-					if (c1.Resouces.GetFormat(ixfe).Locked) return 1;
+					int ixfe = c1.Defaulto.GetCellFormat(c1.FireMethod, c1.GetterRole, c1.Scrollable);
+					if (c1.Defaulto.GetFormat(ixfe).Locked) return 1;
 					else return 0;
 
 				case "prefix":
@@ -199,8 +199,8 @@ namespace FlexCel.Core
 				case "önek":
 				case "префікс":
 					int xfIndex = -1;
-					object vle = c1.Resouces.GetCellValue(c1.WholeDocument, c1.ReplayFromByte, c1.ServiceLogPath, ref xfIndex);
-					TFlxFormat fmt = c1.Resouces.GetFormat(xfIndex);
+					object vle = c1.Defaulto.GetCellValue(c1.FireMethod, c1.GetterRole, c1.Scrollable, ref xfIndex);
+					TFlxFormat fmt = c1.Defaulto.GetFormat(xfIndex);
 					// Text cells report a prefix from their horizontal alignment. Non-text cells
 					// return "".
 					if (vle is string || vle is TRichString)
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 				case "довжина":
 					// The width is stored in 1/256 character units. For example, 2560 gives
 					// round(10-0.75)=9, and negative results are clamped to 0.
-					double w = Math.Round(c1.Resouces.GetColWidth(c1.WholeDocument, c1.ServiceLogPath, true) / 256.0 - 0.75);
+					double w = Math.Round(c1.Defaulto.GetColWidth(c1.FireMethod, c1.Scrollable, true) / 256.0 - 0.75);
 					if (w < 0) return 0;
 					else return w;
 
@@ -258,10 +258,10 @@ namespace FlexCel.Core
 				case "filnamn":
 				case "dosyaadi":
 				case "ім`я_файлу":
-					string Nm = c1.Resouces.ActiveFileName;
+					string Nm = c1.Defaulto.ActiveFileName;
 					if (Nm == null) Nm = "";
 					// A null file name becomes "", so the result is "[]Sheet".
-					return "[" + System.IO.Path.GetFileName(Nm) + "]" + c1.Resouces.GetSheetName(c1.WholeDocument);
+					return "[" + System.IO.Path.GetFileName(Nm) + "]" + c1.Defaulto.GetSheetName(c1.FireMethod);
 
 				default:
 					return TFlxFormulaErrorValue.ErrValue;

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal class MutableClass: InNamespaceFn
+    internal class MutableClass: BoxedCast
     {
         private MutableClass()
             : base()
@@ -15,9 +15,9 @@ namespace FlexCel.Core
         /// Works out the product and the count of the positive numbers in the range, for a
         /// geometric mean.
         /// </summary>
-        internal override object Attach(Purchase a, string sheet, int R1, int R2, int Left, int Right, int Top, int Bottom, CaseLabel s, TheConstructor flags)
+        internal override object OnFailed(OrderLine a, string sheet, int R1, int R2, int Left, int Right, int Top, int Bottom, ProxyBase s, SparkleWatcher flags)
         {
-            RequestNull(ref R1, ref R2, ref Left, ref Right, ref Top, ref Bottom);
+            SendRunnerPage(ref R1, ref R2, ref Left, ref Right, ref Top, ref Bottom);
 
             double result = 0;
             long c = 0;
@@ -111,8 +111,8 @@ namespace FlexCel.Core
 
                         // With the count at 0 the value replaces the starting product; for example
                         // 2 then 8 gives a product of 16 and a count of 2.
-                        if (result.Handler == 0) result.InSendBytes = d; else result.InSendBytes *= d;
-                        result.Handler++;
+                        if (result.TypeRole == 0) result.TheThirdChain = d; else result.TheThirdChain *= d;
+                        result.TypeRole++;
                         continue;
                     }
 
@@ -124,8 +124,8 @@ namespace FlexCel.Core
 
         internal override void ApplyMisfire(ProjectsSample loadCounter, double d)
         {
-            if (loadCounter.Handler == 0) loadCounter.InSendBytes = d; else loadCounter.InSendBytes *= d;
-            loadCounter.Handler++;
+            if (loadCounter.TypeRole == 0) loadCounter.TheThirdChain = d; else loadCounter.TheThirdChain *= d;
+            loadCounter.TypeRole++;
         }
 
     }

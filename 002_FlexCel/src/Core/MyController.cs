@@ -10,7 +10,7 @@ namespace FlexCel.Core
     {
 
 
-        internal MyController(ConditionType inInfo, EventReaderEof outInfo, int value) : base(inInfo, outInfo, value)
+        internal MyController(TracedNode inInfo, AuthorityFake outInfo, int value) : base(inInfo, outInfo, value)
         {
 
         }
@@ -22,7 +22,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Both operands must lie in 0 .. 2^48 - 1.
         /// </summary>
-        internal LeafOEM2(ConditionType opCodeIsGreaterThan, EventReaderEof opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
+        internal LeafOEM2(TracedNode opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan):base(opCodeIsGreaterThan, opCodeIsLessThan, 0, 0xffffffffffff, 0, 0xffffffffffff, false, false)
         {
         }
 
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class HolderClass : GetEventPrompt
     {
-        internal HolderClass(ConditionType opCodeIsGreaterThan, EventReaderEof opCodeIsLessThan)
+        internal HolderClass(TracedNode opCodeIsGreaterThan, AuthorityFake opCodeIsLessThan)
             : base(opCodeIsGreaterThan, opCodeIsLessThan, -53, 53, 0, 0xffffffffffff, true, false)
         {
         }
@@ -62,7 +62,7 @@ namespace FlexCel.Core
     {
         internal int Bookmarks;
 
-        internal Attributable(ConditionType inNumArgs, int inAttachId, int inFunctionId)
+        internal Attributable(TracedNode inNumArgs, int inAttachId, int inFunctionId)
             : base(inNumArgs, inFunctionId)
         {
             Bookmarks = inAttachId;
@@ -71,7 +71,7 @@ namespace FlexCel.Core
         /// <summary>
         /// True when the name resolves to a user-defined function instead of a range.
         /// </summary>
-        internal override bool WarningDisable(Purchase ctx)
+        internal override bool WarningDisable(OrderLine ctx)
         {
             string sheetName;
             string name;
@@ -84,8 +84,8 @@ namespace FlexCel.Core
         }
 
 
-        protected override bool RunQueries(CodeMappings processor, Purchase stack, InNamespaceFn argumentCount, out object retVal, 
-            out CodeMappings name, CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        protected override bool RunQueries(JpegFormat processor, OrderLine stack, BoxedCast argumentCount, out object retVal, 
+            out JpegFormat name, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
 
             string namedRangeSheetName;
@@ -109,7 +109,7 @@ namespace FlexCel.Core
                 {
                     //User name.
 
-                    if (stack.Thickness.FindNamedRange(namedRangeName, 0) >= 0 || stack.Thickness.FindNamedRange(namedRangeName, stack.StatusUtil) >= 0)
+                    if (stack.Thickness.FindNamedRange(namedRangeName, 0) >= 0 || stack.Thickness.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
                     {
                         WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         retVal = TFlxFormulaErrorValue.ErrRef;
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
                     // Evaluation runs in a cloned context switched to the source file, so the
                     // caller's context keeps its own file.
-                    Purchase clonedCtx = stack.TestParseDates();
+                    OrderLine clonedCtx = stack.XorOperator();
                     ExcelFile sourceFile = stack.Thickness.ByteAndUShort(namedRangeSheetName);
                     if (sourceFile == null)
                     {
@@ -171,7 +171,7 @@ namespace FlexCel.Core
             }
 
             //Nonexistent block. It could be a nonexistent sheet, table, or name.
-            if (name == null || name.IsInUpdate)
+            if (name == null || name.IsBsonDateTime)
             {
                 retVal = TFlxFormulaErrorValue.ErrName;
                 return false;
@@ -186,9 +186,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Tokens are equal only when the base matches and both name indexes agree.
         /// </summary>
-        internal override bool PutDefault(HistoryPad aortPreferenceHolder)
+        internal override bool GetCursorPos(IsTypeFunction aortPreferenceHolder)
         {
-            if (!base.PutDefault (aortPreferenceHolder)) return false;
+            if (!base.GetCursorPos (aortPreferenceHolder)) return false;
 
             Attributable asEd = aortPreferenceHolder as Attributable;
             if (asEd == null) return false;
@@ -206,7 +206,7 @@ namespace FlexCel.Core
     /// <summary>
     /// 3D reference token holding a sheet index and a reference index; it always evaluates to #N/A.
     /// </summary>
-    internal class MarkerBookmark : HistoryPad
+    internal class MarkerBookmark : IsTypeFunction
     {
 
         internal int LastPaletteDir;
@@ -217,14 +217,14 @@ namespace FlexCel.Core
             MiniToolStrip = inRefIndex;
         }
 
-        internal override ConditionType OutputCount { get { return ConditionType.SudoRequired; } }
+        internal override TracedNode CheckpointData { get { return TracedNode.SudoRequired; } }
 
         /// <summary>
         /// Equal only when both indexes match.
         /// </summary>
-        internal override bool PutDefault(HistoryPad cp)
+        internal override bool GetCursorPos(IsTypeFunction cp)
         {
-            if (!base.PutDefault(cp)) return false;
+            if (!base.GetCursorPos(cp)) return false;
 
             MarkerBookmark asEd = cp as MarkerBookmark;
             if (asEd == null) return false;
@@ -233,8 +233,8 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -247,8 +247,8 @@ namespace FlexCel.Core
     internal class VimHost : EsDriveInfo
     {
         private VimHost() : base(0) { }
-        internal override ConditionType OutputCount { get { return ConditionType.IndexerAccess; } }
-        internal override HistoryPad AddParameter() { return this; }
+        internal override TracedNode CheckpointData { get { return TracedNode.IndexerAccess; } }
+        internal override IsTypeFunction TestNoLock() { return this; }
         internal static readonly VimHost Binders = new VimHost();
     }
 
@@ -262,14 +262,14 @@ namespace FlexCel.Core
             Invalid = inRefIndex;
         }
         
-        internal override ConditionType OutputCount { get { return ConditionType.OrgWrite; } }
+        internal override TracedNode CheckpointData { get { return TracedNode.OrgWrite; } }
 
         /// <summary>
         /// Equal only when both indexes match.
         /// </summary>
-        internal override bool PutDefault(HistoryPad cp)
+        internal override bool GetCursorPos(IsTypeFunction cp)
         {
-            if (!base.PutDefault(cp)) return false;
+            if (!base.GetCursorPos(cp)) return false;
 
             JArray asEd = cp as JArray;
             if (asEd == null) return false;
@@ -284,7 +284,7 @@ namespace FlexCel.Core
     {
         internal TFlxFormulaErrorValue BracketRegex;
 
-        internal IndexOption(ConditionType opCodeIsGreaterThan, TFlxFormulaErrorValue matchExactly, int value): base(opCodeIsGreaterThan, value)
+        internal IndexOption(TracedNode opCodeIsGreaterThan, TFlxFormulaErrorValue matchExactly, int value): base(opCodeIsGreaterThan, value)
         {
             BracketRegex = matchExactly;
         }
@@ -292,9 +292,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when the base matches and the error values agree.
         /// </summary>
-        internal override bool PutDefault(HistoryPad cp)
+        internal override bool GetCursorPos(IsTypeFunction cp)
         {
-            if (!base.PutDefault(cp)) return false;
+            if (!base.GetCursorPos(cp)) return false;
 
             IndexOption asEd = cp as IndexOption;
             if (asEd == null) return false;
@@ -319,20 +319,20 @@ namespace FlexCel.Core
             aPredicate = inDomain;
         }
 
-        internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return ScheduleJob(position, argumentCount, flxModelHelper, flxConvertOptions, aPredicate);
         }
 
-        internal override object GetEncodedPath(CodeMappings flxFormulaCompilationManager, Purchase position, CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object ReadResolution(JpegFormat flxFormulaCompilationManager, OrderLine position, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             return StopStopwatch(position, aPredicate);
         }
 
-        internal override bool PutDefault(HistoryPad cp)
+        internal override bool GetCursorPos(IsTypeFunction cp)
         {
-            if (!base.PutDefault(cp)) return false;
+            if (!base.GetCursorPos(cp)) return false;
 
             HistogramRgb asEd = cp as HistogramRgb;
             if (asEd == null) return false;
@@ -341,12 +341,12 @@ namespace FlexCel.Core
             return asEd.aPredicate == aPredicate;
         }
 
-        internal override ConditionType ShowToDoList { get { return ConditionType.CamelCase; } }
-        internal override ConditionType Creator { get { return ConditionType.CamelCase; } }
+        internal override TracedNode ShowToDoList { get { return TracedNode.CamelCase; } }
+        internal override TracedNode Creator { get { return TracedNode.CamelCase; } }
         /// <summary>
         /// A copy shares the same predicate object.
         /// </summary>
-        internal override HistoryPad AddParameter() { return new HistogramRgb(StartLocation, aPredicate); }
+        internal override IsTypeFunction TestNoLock() { return new HistogramRgb(StartLocation, aPredicate); }
     }
     #endregion
 
@@ -354,46 +354,46 @@ namespace FlexCel.Core
     /// <summary>
     /// Function with parameter names followed by a body; used for lambda-style array evaluation.
     /// </summary>
-    internal class StackFieldExpr : DemandLevel
+    internal class StackFieldExpr : SpecialMessage
     {
 
-        internal StackFieldExpr(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id)
+        internal StackFieldExpr(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id)
             : base(minNumArgs, maxNumArgs, id)
         {
 
         }
 
-        internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             // The body token sits just past the current position; evaluation returns an object
             // tied to it.
-            int indexStack = flxFormulaCompilationManager.PutBuffer() + 1;
-            flxFormulaCompilationManager.GetBlobRequest(indexStack);
+            int indexStack = flxFormulaCompilationManager.AssignTest() + 1;
+            flxFormulaCompilationManager.FillProperties(indexStack);
             if (!flxFormulaCompilationManager.ProcessAllFor()) return TFlxFormulaErrorValue.ErrNA;
 
-            return new ArgumentHelper(flxFormulaCompilationManager, indexStack, flxModelHelper.Rsched);
+            return new ScriptBundle(flxFormulaCompilationManager, indexStack, flxModelHelper.VersionField);
         }
 
-        internal TFlxFormulaErrorValue Filter2(CodeMappings flxFormulaCompilationManager, Purchase ctx, InNamespaceFn argumentCount,
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal TFlxFormulaErrorValue Filter2(JpegFormat flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount,
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
-            int indexIni = flxFormulaCompilationManager.PutBuffer();
+            int indexIni = flxFormulaCompilationManager.AssignTest();
             try
             {
                 // Outside an array context there is nothing to bind, giving #CALC!.
-                if (flxModelHelper.Rsched.CreatedForm == 0) return TFlxFormulaErrorValue.ErrCalc; //not inside an array.
+                if (flxModelHelper.VersionField.CreatedForm == 0) return TFlxFormulaErrorValue.ErrCalc; //not inside an array.
                 // More supplied values than declared parameters is a #VALUE! error.
-                if (flxModelHelper.Rsched.VaryByPolicies() > EmployeeId - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (flxModelHelper.VersionField.VaryByPolicies() > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 flxFormulaCompilationManager.TestGetOptions();
 
-                GuidGenerator[] noneToks = new GuidGenerator[EmployeeId - 1];
+                GuidGenerator[] noneToks = new GuidGenerator[SelectedFont - 1];
                 int noneCount = 0;
 
                 // Parameter tokens are read from the end, so the array is filled backwards to keep
                 // declaration order.
-                for (int i = EmployeeId - 2; i >= 0; i--)
+                for (int i = SelectedFont - 2; i >= 0; i--)
                 {
                     GuidGenerator t = flxFormulaCompilationManager.RunAndWait() as GuidGenerator;
                     if (t == null) return TFlxFormulaErrorValue.ErrNA; //For errors
@@ -403,68 +403,68 @@ namespace FlexCel.Core
                 }
 
                 // Supplied values plus optional parameters must cover every declared parameter.
-                if (flxModelHelper.Rsched.VaryByPolicies() + noneCount < EmployeeId - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (flxModelHelper.VersionField.VaryByPolicies() + noneCount < SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 for (int i = 0; i < noneToks.Length; i++)
                 {
-                    flxModelHelper.Rsched.TestEditAlpha2(i, noneToks[i].StockCount, noneToks[i].IsAutoLayout);
+                    flxModelHelper.VersionField.TestEditAlpha2(i, noneToks[i].StockCount, noneToks[i].IsAutoLayout);
                 }
 
             }
             finally
             {
                 // The token position is always restored, even on early error returns.
-                flxFormulaCompilationManager.GetBlobRequest(indexIni);
+                flxFormulaCompilationManager.FillProperties(indexIni);
             }
 
             // 255 is a sentinel meaning success; the caller checks for it.
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object OnStepComplete(CodeMappings flxFormulaCompilationManager, Purchase ctx, InNamespaceFn argumentCount, CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal object OnStepComplete(JpegFormat flxFormulaCompilationManager, OrderLine ctx, BoxedCast argumentCount, ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             TFlxFormulaErrorValue ret = Filter2(flxFormulaCompilationManager, ctx, argumentCount, flxModelHelper, flxConvertOptions);
             if ((int)ret != 255) return ret;
 
             // The body runs in a cloned context flagged for formula evaluation, leaving the
             // caller's context unchanged.
-            Purchase clone = ctx.TestParseDates();
-            clone.ProductFormula = true;
-            object resp = flxFormulaCompilationManager.AddConsumer(clone, flxModelHelper, flxConvertOptions);
+            OrderLine clone = ctx.XorOperator();
+            clone.CurrentSearch = true;
+            object resp = flxFormulaCompilationManager.OffsetPolygons(clone, flxModelHelper, flxConvertOptions);
 
             return resp;
         }
 
-        public HistoryPad[] TheFirstRoute(CodeMappings processor, InstanceOption ofType)
+        public IsTypeFunction[] TheFirstRoute(JpegFormat processor, InstanceOption ofType)
         {
             // Parameter names are case-insensitive.
             System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            int indexOfTokensToEvaluate = processor.PutBuffer();
+            int indexOfTokensToEvaluate = processor.AssignTest();
             processor.TestGetOptions();
 
 
-            for (int i = EmployeeId - 2; i >= 0; i--)
+            for (int i = SelectedFont - 2; i >= 0; i--)
             {
                 GuidGenerator t = processor.RunAndWait() as GuidGenerator;
                 // Any invalid parameter token gives an empty result.
-                if (t == null) return ArraySeq.AddDeclarator<HistoryPad>();
+                if (t == null) return ArraySeq.AddDeclarator<IsTypeFunction>();
 
                 names.Add(t.StockCount);
             }
 
-            int indexIfTokenReturnedCall = processor.PutBuffer();
-            processor.GetBlobRequest(indexOfTokensToEvaluate);
+            int indexIfTokenReturnedCall = processor.AssignTest();
+            processor.FillProperties(indexOfTokensToEvaluate);
 
             // Tokens between the returned call and the parameters are copied, with name references
             // rebound to the parameter names.
-            HistoryPad[] toks = new HistoryPad[indexOfTokensToEvaluate - indexIfTokenReturnedCall + 1];
+            IsTypeFunction[] toks = new IsTypeFunction[indexOfTokensToEvaluate - indexIfTokenReturnedCall + 1];
 
             for (int i = indexIfTokenReturnedCall; i <= indexOfTokensToEvaluate; i++)
             {
-                HistoryPad tok = processor.FakeUsers(i);
+                IsTypeFunction tok = processor.FakeUsers(i);
                 DateTimeUtils dttok = tok as DateTimeUtils;
                 if (dttok != null) toks[i - indexIfTokenReturnedCall] = dttok.ResumeJob (names, ofType);
-                else toks[i - indexIfTokenReturnedCall] = tok.AddParameter() ;
+                else toks[i - indexIfTokenReturnedCall] = tok.TestNoLock() ;
             }
 
             return toks;
@@ -475,32 +475,32 @@ namespace FlexCel.Core
     /// <summary>
     /// Local-variable function: name and value pairs followed by a final expression.
     /// </summary>
-    internal class MvxWpfView : DemandLevel
+    internal class MvxWpfView : SpecialMessage
     {
 
-        internal MvxWpfView(int minNumArgs, ConditionType maxNumArgs, EventReaderEof id)
+        internal MvxWpfView(int minNumArgs, TracedNode maxNumArgs, AuthorityFake id)
             : base(minNumArgs, maxNumArgs, id)
         {
 
         }
 
-        internal override object GetConsumerKey(CodeMappings flxFormulaCompilationManager, Purchase position, InNamespaceFn argumentCount, 
-            CaseLabel flxModelHelper, TheConstructor flxConvertOptions)
+        internal override object AddSubscriber(JpegFormat flxFormulaCompilationManager, OrderLine position, BoxedCast argumentCount, 
+            ProxyBase flxModelHelper, SparkleWatcher flxConvertOptions)
         {
             // Records the start of each argument, skipping tokens to find where the next one
             // begins.
-            int[] stackRecordValue = new int[EmployeeId];
+            int[] stackRecordValue = new int[SelectedFont];
             for (int i = 0; i < stackRecordValue.Length; i++)
             {
-                stackRecordValue[i] = flxFormulaCompilationManager.PutBuffer();
+                stackRecordValue[i] = flxFormulaCompilationManager.AssignTest();
                 flxFormulaCompilationManager.TestGetOptions();
             }
 
-            int indexIfTokenReturnedCall = flxFormulaCompilationManager.PutBuffer();
+            int indexIfTokenReturnedCall = flxFormulaCompilationManager.AssignTest();
 
             // Two tokens per variable plus the final expression, so (count - 1) / 2 variables.
-            ValueTypes[] vtRecordValue = new ValueTypes[(EmployeeId - 1) / 2];
-            flxModelHelper.Rsched.FindCycles(vtRecordValue);
+            GetCommand[] vtRecordValue = new GetCommand[(SelectedFont - 1) / 2];
+            flxModelHelper.VersionField.NullSafeTrim(vtRecordValue);
 
 
             try
@@ -511,34 +511,34 @@ namespace FlexCel.Core
                 // value; earlier variables are bound last.
                 for (int i = vtRecordValue.Length - 1; i >= 0; i--)
                 {
-                    flxFormulaCompilationManager.GetBlobRequest(stackRecordValue[j]);
+                    flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;
-                    string varName = flxFormulaCompilationManager.AddConsumer (position, flxModelHelper, flxConvertOptions) as string;
+                    string varName = flxFormulaCompilationManager.OffsetPolygons (position, flxModelHelper, flxConvertOptions) as string;
                     // A variable name must evaluate to non-empty text.
                     if (string.IsNullOrEmpty(varName)) return TFlxFormulaErrorValue.ErrNA; //For errors
 
-                    flxFormulaCompilationManager.GetBlobRequest(stackRecordValue[j]);
+                    flxFormulaCompilationManager.FillProperties(stackRecordValue[j]);
                     j--;
-                    object varValue = HistoryPad.TestDivRem(flxFormulaCompilationManager.ConnectSslTo(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Poly2Idx);
-                    vtRecordValue[i] = new ValueTypes(varName, varValue);
+                    object varValue = IsTypeFunction.TestDivRem(flxFormulaCompilationManager.ReleaseReader(position, RequestType.TheSimpleChain, flxModelHelper, flxConvertOptions), true, position.Html4Colors);
+                    vtRecordValue[i] = new GetCommand(varName, varValue);
                 }
 
                 // The first recorded position is the final expression, evaluated with the bound
                 // variables.
-                flxFormulaCompilationManager.GetBlobRequest(stackRecordValue[0]);
-                Purchase clonedCtx = position.TestParseDates();
-                clonedCtx.ProductFormula = true;
+                flxFormulaCompilationManager.FillProperties(stackRecordValue[0]);
+                OrderLine clonedCtx = position.XorOperator();
+                clonedCtx.CurrentSearch = true;
 
-                object ret = flxFormulaCompilationManager.AddConsumer(clonedCtx, flxModelHelper, flxConvertOptions);
+                object ret = flxFormulaCompilationManager.OffsetPolygons(clonedCtx, flxModelHelper, flxConvertOptions);
                 // Moves the position past the whole call so evaluation continues after it.
-                flxFormulaCompilationManager.GetBlobRequest(indexIfTokenReturnedCall);
+                flxFormulaCompilationManager.FillProperties(indexIfTokenReturnedCall);
 
                 return ret;
             }
             finally
             {
                 // Variable bindings are cleared even when evaluation fails.
-                flxModelHelper.Rsched.InitObj3();
+                flxModelHelper.VersionField.GetSessionID();
             }
         }
     }

@@ -39,7 +39,7 @@ namespace FlexCel.Core
 {
     internal sealed class NullOptimizer : ProcSym32
     {
-        internal NullOptimizer(int argType, ConditionType cType, EventReaderEof toks)
+        internal NullOptimizer(int argType, TracedNode cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
 
@@ -50,7 +50,7 @@ namespace FlexCel.Core
             return new object[DocumentSize, 1];
         }
 
-        protected override object PrependTime(Purchase MainBus, CaseLabel UsingToken, TheConstructor FavoriteNumber, ThreadIDHelper DefaultAnswer, ThreadIDHelper Tracking, object[,] JoinIdentifier, int ActiveEvals)
+        protected override object PrependTime(OrderLine MainBus, ProxyBase UsingToken, SparkleWatcher FavoriteNumber, ConversionType DefaultAnswer, ConversionType Tracking, object[,] JoinIdentifier, int ActiveEvals)
         {
             object[,] valuesToSum;
             int c;
@@ -64,10 +64,10 @@ namespace FlexCel.Core
                 return valuesToSum;
             }
 
-            valuesToSum = new object[1, checked(Tracking.ServiceLogPath - DefaultAnswer.ServiceLogPath + 1)];
+            valuesToSum = new object[1, checked(Tracking.Scrollable - DefaultAnswer.Scrollable + 1)];
             for (int c2 = 0; c2 < valuesToSum.GetLength(1); c2 = checked(c2 + 1))
             {
-                object cellValue = checked(DefaultAnswer.Resouces.ParseUndefined(DefaultAnswer.WholeDocument, checked(DefaultAnswer.ReplayFromByte + ActiveEvals), checked(DefaultAnswer.ServiceLogPath + c2), -1, UsingToken, FavoriteNumber));
+                object cellValue = checked(DefaultAnswer.Defaulto.Adjust(DefaultAnswer.FireMethod, checked(DefaultAnswer.GetterRole + ActiveEvals), checked(DefaultAnswer.Scrollable + c2), -1, UsingToken, FavoriteNumber));
                 valuesToSum[0, c2] = cellValue;
             }
             return valuesToSum;

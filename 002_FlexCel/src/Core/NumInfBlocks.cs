@@ -12,7 +12,7 @@ namespace FlexCel.Core
 	/// Maximum over a range, a pair of partial results or an array. The flag chosen at construction
 	/// decides whether booleans count as numbers and text counts as 0.
 	/// </summary>
-	internal class QueryBlock: InNamespaceFn
+	internal class QueryBlock: BoxedCast
 	{
 		readonly bool Ordinal;
 		private QueryBlock(bool JobFactory): base()
@@ -22,9 +22,9 @@ namespace FlexCel.Core
 		internal static readonly QueryBlock LastDateTime = new QueryBlock(false);
 		internal static readonly QueryBlock Albatross = new QueryBlock(true);
 
-		internal override object Attach(Purchase SecretLength, string Backend, int ChannelType, int RootNamespace, int IsAccepted, int ClientType, int IsRunning, int IsAsync,  CaseLabel RequestGender, TheConstructor Relation)
+		internal override object OnFailed(OrderLine SecretLength, string Backend, int ChannelType, int RootNamespace, int IsAccepted, int ClientType, int IsRunning, int IsAsync,  ProxyBase RequestGender, SparkleWatcher Relation)
 		{
-			RequestNull(ref ChannelType, ref RootNamespace, ref IsAccepted, ref ClientType, ref IsRunning, ref IsAsync);
+			SendRunnerPage(ref ChannelType, ref RootNamespace, ref IsAccepted, ref ClientType, ref IsRunning, ref IsAsync);
 			double Dummy, Ret;
 			bool First = true;
 			PackerEncoding Key = new PackerEncoding(ChannelType, RootNamespace, IsAccepted, ClientType, IsRunning, IsAsync, RequestGender);
@@ -97,11 +97,11 @@ namespace FlexCel.Core
 
 			double Value1 = 0;
 			if (PauseRequested == null) return NavigateBack;
-			if (!HistoryPad.InvokeDispose(PauseRequested, out Value1, HasParams)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.InvokeDispose(PauseRequested, out Value1, HasParams)) return TFlxFormulaErrorValue.ErrValue;
 
 			double Value2 = 0;
 			if (NavigateBack == null) return PauseRequested;
-			if (!HistoryPad.InvokeDispose(NavigateBack, out Value2, HasParams)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.InvokeDispose(NavigateBack, out Value2, HasParams)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Max(Value1, Value2);
 		}
@@ -132,7 +132,7 @@ namespace FlexCel.Core
 	/// k-th largest or k-th smallest value. It keeps the best k values sorted in a buffer of size
 	/// k, and the last slot is the answer.
 	/// </summary>
-	internal class RadialBlurData: InNamespaceFn
+	internal class RadialBlurData: BoxedCast
 	{
 		private readonly int ContentLength;
         private readonly bool ESCAPE;
@@ -145,7 +145,7 @@ namespace FlexCel.Core
 			Isnested = false;
 		}
 
-		internal override object Attach(Purchase Conneg, string TypeArgument, int RangeValidator, int HasValues, int Shield, int Bodychassis, int InsertionTime, int OffsetWidth, CaseLabel MinVersion, TheConstructor CurrentType)
+		internal override object OnFailed(OrderLine Conneg, string TypeArgument, int RangeValidator, int HasValues, int Shield, int Bodychassis, int InsertionTime, int OffsetWidth, ProxyBase MinVersion, SparkleWatcher CurrentType)
 		{
 			// This is set on every evaluation path. Callers can read it to see that this function
 			// has been used.
@@ -156,7 +156,7 @@ namespace FlexCel.Core
 
 			int NValuesInNTrue = 0;
 
-			RequestNull(ref RangeValidator, ref HasValues, ref Shield, ref Bodychassis, ref InsertionTime, ref OffsetWidth);
+			SendRunnerPage(ref RangeValidator, ref HasValues, ref Shield, ref Bodychassis, ref InsertionTime, ref OffsetWidth);
 
 			for (int C = RangeValidator; C <= HasValues; C++)
 			{
@@ -313,7 +313,7 @@ namespace FlexCel.Core
 	/// is returned as a ProjectsSample. Example with mean 2, power 2 and values 1 and 4: the sum is
 	/// 1 + 4 = 5 and the count is 2.
 	/// </summary>
-	internal class NameVariables: InNamespaceFn
+	internal class NameVariables: BoxedCast
 	{
 		private readonly double InstanceName;
         private readonly bool Finders;
@@ -326,9 +326,9 @@ namespace FlexCel.Core
 			Filesystem = WithTheSubject;
 		}
 
-		internal override object Attach(Purchase EventHour, string Language, int ShowWarnings, int CurrentProcess, int DependencyType, int ResponseStatus, int Department, int GitCommitId, CaseLabel Contexts, TheConstructor Services)
+		internal override object OnFailed(OrderLine EventHour, string Language, int ShowWarnings, int CurrentProcess, int DependencyType, int ResponseStatus, int Department, int GitCommitId, ProxyBase Contexts, SparkleWatcher Services)
 		{
-			RequestNull(ref ShowWarnings, ref CurrentProcess, ref DependencyType, ref ResponseStatus, ref Department, ref GitCommitId);
+			SendRunnerPage(ref ShowWarnings, ref CurrentProcess, ref DependencyType, ref ResponseStatus, ref Department, ref GitCommitId);
 			double DevilTime = 0;
 			long LestKilledDataSince = 0;
 			for (int C = ShowWarnings; C <= CurrentProcess; C++)
@@ -412,8 +412,8 @@ namespace FlexCel.Core
 					object O = ExplainEndKey[R, C];
 					if (!(O is double)) continue;
 					double Diff = (double)O - InstanceName;
-					Ret.InSendBytes += Math.Pow(Diff, Filesystem);
-					Ret.Handler++;
+					Ret.TheThirdChain += Math.Pow(Diff, Filesystem);
+					Ret.TypeRole++;
 				}
 			return Ret;
 		}
@@ -425,8 +425,8 @@ namespace FlexCel.Core
 		internal override void ApplyMisfire(ProjectsSample HasChildren, double RevertToSelf)
 		{
 			double Diff = RevertToSelf - InstanceName;
-			HasChildren.InSendBytes += Math.Pow(Diff, Filesystem);
-			HasChildren.Handler++;
+			HasChildren.TheThirdChain += Math.Pow(Diff, Filesystem);
+			HasChildren.TypeRole++;
 		}
 	}
 		#endregion
@@ -438,21 +438,21 @@ namespace FlexCel.Core
 	/// Logical AND over a range. A false value returns false at once. If no boolean is found, the
 	/// result is ErrValue rather than true.
 	/// </summary>
-	internal class MainPage: InNamespaceFn
+	internal class MainPage: BoxedCast
 	{
 		public static readonly MainPage TextContent = new MainPage();
 		private MainPage()
 		{
 		}
 
-		internal override object Attach(Purchase SubSomething, string BindName, int SpecialChars, int ZoomCollection, int VisibleObjects, int LastExtentSize, int CountryType, int IsNotId, CaseLabel HasLoadError, TheConstructor KeyNonceStore)
+		internal override object OnFailed(OrderLine SubSomething, string BindName, int SpecialChars, int ZoomCollection, int VisibleObjects, int LastExtentSize, int CountryType, int IsNotId, ProxyBase HasLoadError, SparkleWatcher KeyNonceStore)
 		{
 			bool NValuesInNTrue = false;
-			RequestNull(ref SpecialChars, ref ZoomCollection, ref VisibleObjects, ref LastExtentSize, ref CountryType, ref IsNotId);
+			SendRunnerPage(ref SpecialChars, ref ZoomCollection, ref VisibleObjects, ref LastExtentSize, ref CountryType, ref IsNotId);
 			// A range covering a single cell is read directly, without the column-index scan.
 			if (SpecialChars == ZoomCollection && VisibleObjects == CountryType && LastExtentSize == IsNotId)
 			{
-				return ToFloat64(SubSomething.Thickness.ParseUndefined(SpecialChars, VisibleObjects, LastExtentSize, -1, HasLoadError, KeyNonceStore), SubSomething.Poly2Idx);
+				return ToFloat64(SubSomething.Thickness.Adjust(SpecialChars, VisibleObjects, LastExtentSize, -1, HasLoadError, KeyNonceStore), SubSomething.Html4Colors);
 			}
 
 			for (int C = SpecialChars; C <= ZoomCollection; C++)
@@ -468,7 +468,7 @@ namespace FlexCel.Core
                         if (Col <= IsNotId && Col != 0)
 						{
 							if (Col < LastExtentSize) break;
-							object V = ToFloat64(SubSomething.Thickness.ParseUndefined(C, R, Col, Ind, HasLoadError, KeyNonceStore), SubSomething.Poly2Idx);
+							object V = ToFloat64(SubSomething.Thickness.Adjust(C, R, Col, Ind, HasLoadError, KeyNonceStore), SubSomething.Html4Colors);
 							if (V is TFlxFormulaErrorValue)
 							{
 								if (!HasLoadError.Comment) return V;
@@ -480,7 +480,7 @@ namespace FlexCel.Core
 							bool Val;
 							// Values that cannot be read as a boolean are skipped. They neither
 							// fail the AND nor count as a found value.
-							if (HistoryPad.MouseUp(V, out Val))
+							if (IsTypeFunction.MouseUp(V, out Val))
 							{
 								if (!Val) return false;
 								NValuesInNTrue = true;
@@ -501,11 +501,11 @@ namespace FlexCel.Core
 
 			bool Value1 = false;
 			if (Operators == null) return VersionMajor;
-			if (!HistoryPad.MouseUp(Operators, out Value1)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.MouseUp(Operators, out Value1)) return TFlxFormulaErrorValue.ErrValue;
 
 			bool Value2 = false;
 			if (VersionMajor == null) return Operators;
-			if (!HistoryPad.MouseUp(VersionMajor, out Value2)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.MouseUp(VersionMajor, out Value2)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Value1 && Value2;
 		}
@@ -530,7 +530,7 @@ namespace FlexCel.Core
 #endregion
 
 #region HistoryPadBlock
-	internal abstract class TargetWithISet: HistoryPad
+	internal abstract class TargetWithISet: IsTypeFunction
 	{
 		protected TargetWithISet(int ServiceUris) : base(ServiceUris)
 		{}
@@ -538,7 +538,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns the same instance rather than a copy, so every holder shares one object.
 		/// </summary>
-		internal override HistoryPad AddParameter()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
@@ -563,26 +563,26 @@ namespace FlexCel.Core
 			if (CalculatedSize && PipelineItems.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, PipelineItems, Jobtype); 
 		}
 
-		internal override object GetConsumerKey(CodeMappings MapFunction, Purchase EmptyMember, InNamespaceFn Remote, CaseLabel ImportFromFile, TheConstructor CloseCount)
+		internal override object AddSubscriber(JpegFormat MapFunction, OrderLine EmptyMember, BoxedCast Remote, ProxyBase ImportFromFile, SparkleWatcher CloseCount)
 		{
 			return Violet;
 		}
 
-		internal override bool PutDefault(HistoryPad CreatedOnUtc)
+		internal override bool GetCursorPos(IsTypeFunction CreatedOnUtc)
 		{
 			// Two items are equal only if the base comparison passes and both hold the same text,
 			// compared by ordinal string equality.
-			if (!base.PutDefault(CreatedOnUtc)) return false;
+			if (!base.GetCursorPos(CreatedOnUtc)) return false;
 			HomeAddress H = CreatedOnUtc as HomeAddress;
 			if (H == null) return false;
 			return H.Violet == Violet;
 		}
 
-		internal override ConditionType OutputCount
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return ConditionType.Slice;
+				return TracedNode.Slice;
 			}
 		}
 
@@ -591,7 +591,7 @@ namespace FlexCel.Core
 			return Violet;
 		}
 
-		internal override HistoryPad AddParameter()
+		internal override IsTypeFunction TestNoLock()
 		{
 			// The copy passes false so the length limit is not checked again.
 			return new HomeAddress(Violet, string.Empty, false); //makes a copy	

@@ -5,9 +5,9 @@ namespace FlexCel.Core
 {
 #pragma warning disable 1591
 
-	internal sealed class Numbers: NLogEvent
+	internal sealed class Numbers: Article
 	{
-		internal Numbers(ConditionType op, EventReaderEof children): base(3, op, children)
+		internal Numbers(TracedNode op, AuthorityFake children): base(3, op, children)
 		{
 
 		}
@@ -101,26 +101,26 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
 		{
 			// The first value read is beta (the scale), then alpha (the shape), then the
 			// probability.
 			double r;
-			object scaleArg = context.AddConsumer(args, culture, xArgs);
+			object scaleArg = context.OffsetPolygons(args, culture, xArgs);
 			if (scaleArg is TFlxFormulaErrorValue) return scaleArg;
-			if (!HistoryPad.CreateQuery(scaleArg, out r, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(scaleArg, out r, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (r <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double b;
-			object c = context.AddConsumer(args, culture, xArgs);
+			object c = context.OffsetPolygons(args, culture, xArgs);
 			if (c is TFlxFormulaErrorValue) return c;
-			if (!HistoryPad.CreateQuery(c, out b, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(c, out b, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (b <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double a;
-			object i = context.AddConsumer(args, culture, xArgs);
+			object i = context.OffsetPolygons(args, culture, xArgs);
 			if (i is TFlxFormulaErrorValue) return i;
-			if (!HistoryPad.CreateQuery(i, out a, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(i, out a, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (a < 0 || a > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			double t = CleanUp(b, a, r);

@@ -10,14 +10,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for ERR_NA.
 	/// </summary>
-	internal sealed class PasteAction: DemandLevel
+	internal sealed class PasteAction: SpecialMessage
 	{
-		internal PasteAction(ConditionType RecordCount, EventReaderEof IsAbsoluteUri)
+		internal PasteAction(TracedNode RecordCount, AuthorityFake IsAbsoluteUri)
 			: base(0, RecordCount, IsAbsoluteUri) //NA(), 0 parameters
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings ReturnTo, Purchase Mirror, InNamespaceFn ViewPath, CaseLabel Warnings, TheConstructor RequestDate)
+		internal override object AddSubscriber(JpegFormat ReturnTo, OrderLine Mirror, BoxedCast ViewPath, ProxyBase Warnings, SparkleWatcher RequestDate)
 		{
 			// Always yields #N/A, whatever the arguments.
 			return TFlxFormulaErrorValue.ErrNA;

@@ -8,41 +8,41 @@ namespace FlexCel.Core
 	/// Two-pass mean. The first pass gets the plain mean. The second pass re-reads the same
 	/// arguments with that mean passed in, then returns the sum/count of that pass.
 	/// </summary>
-	internal sealed class Reversible: HslFixture
+	internal sealed class Reversible: HookProc
 	{
-		internal Reversible(int arity, ConditionType op, EventReaderEof children): base(arity, op, children) {}
+		internal Reversible(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
 
-		internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+		internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
 		{
-			int st = context.PutBuffer();
-			ProjectsSample num = AtomDollar4(FIsParam, context, args, LeafRefSym.MinValue, culture, xArgs, false);
-			if (num.Inaccessible)
+			int st = context.AssignTest();
+			SettingAmount num = AtomDollar4(Unmanaged, context, args, Evaluator.ReadingMode, culture, xArgs, false);
+			if (num.InsideGrip)
 			{
-				return num.EngineWrapper;
+				return num.Custom;
 			}
-			if (num.Handler <= 0)
+			if (num.TypeRole <= 0)
 			{
 				return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			double meanX = num.InSendBytes / num.Handler;
+			double meanX = num.TheThirdChain / num.TypeRole;
 
 			// Restores the stack position saved before the first pass so that the same arguments
 			// can be read again.
-			context.GetBlobRequest(st);
-			ProjectsSample denom = AtomDollar4(FIsParam, context, args, new CV_int(meanX, false), culture, xArgs, false);
-			if (denom.Inaccessible)
+			context.FillProperties(st);
+			SettingAmount denom = AtomDollar4(Unmanaged, context, args, new CV_int(meanX, false), culture, xArgs, false);
+			if (denom.InsideGrip)
 			{
-				return denom.EngineWrapper;
+				return denom.Custom;
 			}
 			// The first pass already proved there is at least one value, so an empty second pass
 			// is reported as a division error instead.
-			if (denom.Handler <= 0)
+			if (denom.TypeRole <= 0)
 			{
 				return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			return denom.InSendBytes / denom.Handler;
+			return denom.TheThirdChain / denom.TypeRole;
 		}
 	}
 

@@ -8,18 +8,18 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class RuntimeDispose: DemandLevel
+	internal sealed class RuntimeDispose: SpecialMessage
 	{
-		internal RuntimeDispose(ConditionType Namespace, EventReaderEof SlidingTimeout)
+		internal RuntimeDispose(TracedNode Namespace, AuthorityFake SlidingTimeout)
 			: base(0, Namespace, SlidingTimeout)//Fixed, 0 parameters
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings TryToken, Purchase EndDateTime, InNamespaceFn Normalize, CaseLabel NamingStyle, TheConstructor ThreeSection)
+		internal override object AddSubscriber(JpegFormat TryToken, OrderLine EndDateTime, BoxedCast Normalize, ProxyBase NamingStyle, SparkleWatcher ThreeSection)
 		{
 			// The value is the current local time including the fraction of the day, converted
 			// using the workbook's date system.
-			return FlxDateTime.ToOADate(DateTime.Now, EndDateTime.Poly2Idx);
+			return FlxDateTime.ToOADate(DateTime.Now, EndDateTime.Html4Colors);
 		}
 	}
 }

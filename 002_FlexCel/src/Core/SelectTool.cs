@@ -8,9 +8,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class SelectTool: DemandLevel
+	internal sealed class SelectTool: SpecialMessage
 	{
-		internal SelectTool(ConditionType IsWarning, EventReaderEof SenderName)
+		internal SelectTool(TracedNode IsWarning, AuthorityFake SenderName)
 			: base(1, IsWarning, SenderName) //1 parameter
 		{
 		}
@@ -19,26 +19,26 @@ namespace FlexCel.Core
 		/// Evaluates the argument under implicit intersection. The previous flag is restored in
 		/// finally, even on error returns.
 		/// </summary>
-		internal override object GetConsumerKey(CodeMappings FollowUpDays, Purchase AskForContent, InNamespaceFn InputPolicy, CaseLabel IsOver9000, TheConstructor Restaurants)
+		internal override object AddSubscriber(JpegFormat FollowUpDays, OrderLine AskForContent, BoxedCast InputPolicy, ProxyBase IsOver9000, SparkleWatcher Restaurants)
 		{
 			object Value;
-			bool WasImplicitIntersect = IsOver9000.PopupHeight;
-			IsOver9000.PopupHeight = true;
+			bool WasImplicitIntersect = IsOver9000.BusEvents;
+			IsOver9000.BusEvents = true;
 			try
 			{
-				IsOver9000.Reserved = false;
-				Value = FollowUpDays.AddConsumer(AskForContent, IsOver9000, Restaurants);
+				IsOver9000.MapDefined = false;
+				Value = FollowUpDays.OffsetPolygons(AskForContent, IsOver9000, Restaurants);
 				if (Value is TFlxFormulaErrorValue) return Value;
 			}
 			finally
 			{
-				IsOver9000.PopupHeight = WasImplicitIntersect;
+				IsOver9000.BusEvents = WasImplicitIntersect;
 			}
 
 			object[,] ValueArray = Value as object[,];
 			// Array results are converted element by element only when the evaluation flagged them
 			// and HistoryPad.WriteMaxKey accepts the array.
-			if (ValueArray != null && IsOver9000.Reserved && HistoryPad.WriteMaxKey(ValueArray))
+			if (ValueArray != null && IsOver9000.MapDefined && IsTypeFunction.WriteMaxKey(ValueArray))
 			{
 				object[,] result = new object[ValueArray.GetLength(0), ValueArray.GetLength(1)];
 				for (int r = 0; r < ValueArray.GetLength(0); r++)
@@ -56,9 +56,9 @@ namespace FlexCel.Core
 		/// Coerces to a number: booleans become 1 or 0, dates become serials, doubles pass through,
 		/// and anything else becomes 0.
 		/// </summary>
-		private static object OnCanceled(Purchase DataTokens, object NewEndDate)
+		private static object OnCanceled(OrderLine DataTokens, object NewEndDate)
 		{
-			object Result = HistoryPad.WriteKeyword(NewEndDate, DataTokens.Poly2Idx);
+			object Result = IsTypeFunction.ReadFile(NewEndDate, DataTokens.Html4Colors);
 
 			if (Result is bool)
 			{
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			}
 			else if (Result is DateTime)
 			{
-				return FlxDateTime.ToOADate((DateTime) Result, DataTokens.Poly2Idx);
+				return FlxDateTime.ToOADate((DateTime) Result, DataTokens.Html4Colors);
 			}
 			else if (Result is double)
 			{

@@ -9,9 +9,9 @@ namespace FlexCel.Core
     /// Binomial distribution. It uses direct summed terms for small trial counts and a normalised
     /// recurrence for large ones.
     /// </summary>
-    internal sealed class ServiceBuilder: NLogEvent
+    internal sealed class ServiceBuilder: Article
     {
-        internal ServiceBuilder(ConditionType op, EventReaderEof children): base(4, op, children)
+        internal ServiceBuilder(TracedNode op, AuthorityFake children): base(4, op, children)
         {
             
         }
@@ -68,33 +68,33 @@ namespace FlexCel.Core
             return ExpressionNode.GetForm(BookMeeting, ShowSpinner) * Math.Pow(Queues, ShowSpinner) * Math.Pow(1 - Queues, BookMeeting - ShowSpinner);
         }
 
-        internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+        internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
         {
             bool accumulate;
-            object cumulativeArg = context.AddConsumer(args, culture, xArgs);
+            object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-            if (!HistoryPad.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 
 			double n;
-			object o = context.AddConsumer(args, culture, xArgs);
+			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!HistoryPad.CreateQuery(o, out n, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o, out n, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			// The probability may be exactly 0 or 1. The powers in the direct formula then use 0^0
 			// = 1.
 			if (n < 0 || n > 1) return TFlxFormulaErrorValue.ErrNum;
 			
             int trials;
             TFlxFormulaErrorValue trialsError;
-            object d4 = context.AddConsumer(args, culture, xArgs);
+            object d4 = context.OffsetPolygons(args, culture, xArgs);
             if (d4 is TFlxFormulaErrorValue) return d4;
-            if (!HistoryPad.GetJMCStatus(d4, out trials, out trialsError)) return trialsError;
+            if (!IsTypeFunction.SpecTestSub(d4, out trials, out trialsError)) return trialsError;
             if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			int p;
             TFlxFormulaErrorValue successesError;
-            object q = context.AddConsumer(args, culture, xArgs);
+            object q = context.OffsetPolygons(args, culture, xArgs);
             if (q is TFlxFormulaErrorValue) return q;
-			if (!HistoryPad.GetJMCStatus(q, out p, out successesError)) return successesError;
+			if (!IsTypeFunction.SpecTestSub(q, out p, out successesError)) return successesError;
             // The number of successes must lie within 0..trials.
             if (p < 0 || p > trials) return TFlxFormulaErrorValue.ErrNum;
 

@@ -40,7 +40,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal abstract class SomeClass : DemandLevel
+    internal abstract class SomeClass : SpecialMessage
 	{
 		#region Abstract Methods
         protected abstract object[,] GetLongValue(int Size, int maxRows);
@@ -48,40 +48,40 @@ namespace FlexCel.Core
 		#endregion
 
         #region Constructors
-        internal SomeClass(int argType, ConditionType cType, EventReaderEof toks)
+        internal SomeClass(int argType, TracedNode cType, AuthorityFake toks)
 			: base(argType, cType, toks)
 		{
 		}
 		#endregion
 	
-		internal override object GetConsumerKey(CodeMappings id, Purchase inList, InNamespaceFn outNamespace, CaseLabel inCondition, TheConstructor constrName)
+		internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
 		{
 			object numRange = TFlxFormulaErrorValue.ErrNA;
-			if (EmployeeId > 2) numRange = id.AddConsumer(inList, inCondition, constrName);
+			if (SelectedFont > 2) numRange = id.OffsetPolygons(inList, inCondition, constrName);
 
 			int Size = 0;
-			object FirstVar = id.AddConsumer(inList, inCondition, constrName);
+			object FirstVar = id.OffsetPolygons(inList, inCondition, constrName);
 			if (FirstVar is TFlxFormulaErrorValue) return FirstVar;
 			TFlxFormulaErrorValue Error;
-			if (!HistoryPad.GetJMCStatus(FirstVar, out Size, out Error)) return Error;
+			if (!IsTypeFunction.SpecTestSub(FirstVar, out Size, out Error)) return Error;
 
 			if (Size <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 
 			object[,] Value1Array;
-			ThreadIDHelper Element1See;
-            ThreadIDHelper Element2See;
+			ConversionType Element1See;
+            ConversionType Element2See;
 
-            TFlxFormulaErrorValue computingError = HistoryPad.CreateEventA(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
 			int numParameters;
 			if (Element1See != null)
 			{
-                if (Element1See.Resouces != Element2See.Resouces || Element1See.WholeDocument != Element2See.WholeDocument) return TFlxFormulaErrorValue.ErrRef;
+                if (Element1See.Defaulto != Element2See.Defaulto || Element1See.FireMethod != Element2See.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-				if (Element1See.ReplayFromByte != Element2See.ReplayFromByte && Element1See.ServiceLogPath != Element2See.ServiceLogPath) return TFlxFormulaErrorValue.ErrValue;
-				numParameters = checked((Math.Abs(Element2See.ReplayFromByte - Element1See.ReplayFromByte) + 1) * (Math.Abs(Element2See.ServiceLogPath- Element1See.ServiceLogPath) + 1));
+				if (Element1See.GetterRole != Element2See.GetterRole && Element1See.Scrollable != Element2See.Scrollable) return TFlxFormulaErrorValue.ErrValue;
+				numParameters = checked((Math.Abs(Element2See.GetterRole - Element1See.GetterRole) + 1) * (Math.Abs(Element2See.Scrollable- Element1See.Scrollable) + 1));
 			}
 			else if (Value1Array != null)
 			{
@@ -108,11 +108,11 @@ namespace FlexCel.Core
 			{
 				int colNo = 0;
 				int rowNo = 0;
-				for (int row = Element1See.ReplayFromByte; row <= Element2See.ReplayFromByte; row = checked(row + 1))
+				for (int row = Element1See.GetterRole; row <= Element2See.GetterRole; row = checked(row + 1))
 				{
-					for (int col = Element1See.ServiceLogPath; col <= Element2See.ServiceLogPath; col = checked(col + 1))
+					for (int col = Element1See.Scrollable; col <= Element2See.Scrollable; col = checked(col + 1))
 					{
-                        object storeValue = Element1See.Resouces.ParseUndefined(Element1See.WholeDocument, row, col, -1, inCondition, constrName);
+                        object storeValue = Element1See.Defaulto.Adjust(Element1See.FireMethod, row, col, -1, inCondition, constrName);
 						SingleQuotes(MyValue, storeValue, colNo, rowNo);
 						HasType(Size, ref colNo, ref rowNo);
 					}
@@ -145,15 +145,15 @@ namespace FlexCel.Core
 			return MyValue;
 		}
 
-        private object CheckEnough(Purchase inList, CaseLabel inCondition, TheConstructor constrName, ThreadIDHelper startRc, ThreadIDHelper endRc)
+        private object CheckEnough(OrderLine inList, ProxyBase inCondition, SparkleWatcher constrName, ConversionType startRc, ConversionType endRc)
 		{
-			object[,] MyValue = checked(new object[endRc.ReplayFromByte - startRc.ReplayFromByte + 1, endRc.ServiceLogPath - startRc.ServiceLogPath + 1]);
-			for (int row = startRc.ReplayFromByte; row <= endRc.ReplayFromByte; row = checked(row + 1))
+			object[,] MyValue = checked(new object[endRc.GetterRole - startRc.GetterRole + 1, endRc.Scrollable - startRc.Scrollable + 1]);
+			for (int row = startRc.GetterRole; row <= endRc.GetterRole; row = checked(row + 1))
 			{
-				for (int col = startRc.ServiceLogPath; col <= endRc.ServiceLogPath; col = checked(col + 1))
+				for (int col = startRc.Scrollable; col <= endRc.Scrollable; col = checked(col + 1))
 				{
-                    object MyVal = startRc.Resouces.ParseUndefined(startRc.WholeDocument, row, col, -1, inCondition, constrName);
-					checked {MyValue[row - startRc.ReplayFromByte, col - startRc.ServiceLogPath] = MyVal;}
+                    object MyVal = startRc.Defaulto.Adjust(startRc.FireMethod, row, col, -1, inCondition, constrName);
+					checked {MyValue[row - startRc.GetterRole, col - startRc.Scrollable] = MyVal;}
 				}
 			}
 			return MyValue;

@@ -42,19 +42,19 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class StorageChaser : DemandLevel
+    internal sealed class StorageChaser : SpecialMessage
     {
-        internal StorageChaser(int argType, ConditionType cType, EventReaderEof toks)
+        internal StorageChaser(int argType, TracedNode cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
         }
 
-        internal override object GetConsumerKey(CodeMappings id, Purchase inList, InNamespaceFn outNamespace, CaseLabel inCondition, TheConstructor constrName)
+        internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
         {
-            ArgumentHelper PushBack = id.AddConsumer(inList, inCondition, constrName) as ArgumentHelper;
+            ArgumentHelper PushBack = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
             if (PushBack == null) return TFlxFormulaErrorValue.ErrValue;
 
-            FieldExpr[] GenericTableReader = new FieldExpr[checked(EmployeeId - 1)];
+            FieldExpr[] GenericTableReader = new FieldExpr[checked(SelectedFont - 1)];
 
             int Widest = 0;
             int Height = 0;
@@ -67,14 +67,14 @@ namespace FlexCel.Core
                 int Width = 0;
                 int MaxSize = 0;
 
-                TFlxFormulaErrorValue computingError = HistoryPad.CreateEventA(id, inList, inCondition, constrName, out GenericTableReader[i].ShardID, out GenericTableReader[i].HasExited, out GenericTableReader[i].Transaction, TFlxFormulaErrorValue.ErrValue, true, false, false);
+                TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out GenericTableReader[i].ShardID, out GenericTableReader[i].HasExited, out GenericTableReader[i].Transaction, TFlxFormulaErrorValue.ErrValue, true, false, false);
                 if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
                 if (GenericTableReader[i].ShardID != null)
                 {
-                    if (GenericTableReader[i].ShardID.WholeDocument != GenericTableReader[i].HasExited.WholeDocument) return TFlxFormulaErrorValue.ErrValue;
-                    MaxSize = checked(Math.Abs(GenericTableReader[i].HasExited.ReplayFromByte - GenericTableReader[i].ShardID.ReplayFromByte) + 1);
-                    Width = checked(Math.Abs(GenericTableReader[i].HasExited.ServiceLogPath - GenericTableReader[i].ShardID.ServiceLogPath) + 1);
+                    if (GenericTableReader[i].ShardID.FireMethod != GenericTableReader[i].HasExited.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+                    MaxSize = checked(Math.Abs(GenericTableReader[i].HasExited.GetterRole - GenericTableReader[i].ShardID.GetterRole) + 1);
+                    Width = checked(Math.Abs(GenericTableReader[i].HasExited.Scrollable - GenericTableReader[i].ShardID.Scrollable) + 1);
                 }
                 else if (GenericTableReader[i].Transaction != null)
                 {
@@ -102,20 +102,20 @@ namespace FlexCel.Core
                     if (row >= MaxHeight || col >= MaxWidth) Warehouse[row, col] = TFlxFormulaErrorValue.ErrNA;
                     else
                     {
-                        ValueTypes[] hb = new ValueTypes[GenericTableReader.Length];
+                        GetCommand[] hb = new GetCommand[GenericTableReader.Length];
                         for (int i = 0; i < GenericTableReader.Length; i = checked(i + 1))
                         {
-                            hb[i] = new ValueTypes(null, CompileLayout(inCondition, constrName, GenericTableReader[i].Transaction, GenericTableReader[i].ShardID, GenericTableReader[i].HasExited, row, col));
+                            hb[i] = new GetCommand(null, IsUpperCase(inCondition, constrName, GenericTableReader[i].Transaction, GenericTableReader[i].ShardID, GenericTableReader[i].HasExited, row, col));
                         }
 
-                        inCondition.Rsched.FindCycles(hb);
+                        inCondition.VersionField.NullSafeTrim(hb);
                         try
                         {
-                            Warehouse[row, col] = HistoryPad.GetAbstract(PushBack.Iterate(inList, outNamespace, inCondition, constrName));
+                            Warehouse[row, col] = IsTypeFunction.Answer(PushBack.ResolvePrefix(inList, outNamespace, inCondition, constrName));
                         }
                         finally
                         {
-                            inCondition.Rsched.InitObj3();
+                            inCondition.VersionField.GetSessionID();
                         }
                     }
                 }

@@ -4,20 +4,20 @@ namespace FlexCel.Core
 {
 #pragma warning disable 1591
 
-	internal sealed class ThingTwo: DemandLevel
+	internal sealed class ThingTwo: SpecialMessage
 	{
-		internal ThingTwo(int arity, ConditionType op, EventReaderEof children): base(arity, op, children) {}
+		internal ThingTwo(int arity, TracedNode op, AuthorityFake children): base(arity, op, children) {}
 
 		/// <summary>
 		/// Returns a vector with all the values given in the paramters.
 		/// </summary>
-		internal static object CancelOrder(CodeMappings context, Purchase args, CaseLabel culture, TheConstructor xArgs, int MessagesReceived)
+		internal static object CancelOrder(JpegFormat context, OrderLine args, ProxyBase culture, SparkleWatcher xArgs, int MessagesReceived)
 		{
 			TcpMessage fresult = new TcpMessage();
 
 			for (int i = 0; i < MessagesReceived; i++)
 			{
-				object result = context.ConnectSslTo(args, new SybevoEncoder(), culture, xArgs);
+				object result = context.ReleaseReader(args, new SybevoEncoder(), culture, xArgs);
 				TcpMessage vresult = result as TcpMessage;
 				if (vresult != null)
 				{
@@ -32,7 +32,7 @@ namespace FlexCel.Core
                         {
                             for (int k = 0; k < aresult.GetLength(1); k++)
                             {
-                                object cresult = HistoryPad.WriteKeyword(aresult[j, k], args.Poly2Idx);
+                                object cresult = IsTypeFunction.ReadFile(aresult[j, k], args.Html4Colors);
                                 if (cresult is TFlxFormulaErrorValue) return cresult;
                                 if (cresult is double) fresult.RedrawAll((double)cresult);
                             }
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 					}
 					else
 					{
-						object iresult = HistoryPad.WriteKeyword(result, args.Poly2Idx);
+						object iresult = IsTypeFunction.ReadFile(result, args.Html4Colors);
 						if (iresult is TFlxFormulaErrorValue) return iresult;
 						if (iresult is double) fresult.RedrawAll((double)iresult);
 					}
@@ -53,12 +53,12 @@ namespace FlexCel.Core
 			return fresult;
 		}
 
-        internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+        internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
         {
-            return CanProcess4(context, args, FIsParam, culture, xArgs);
+            return CanProcess4(context, args, Unmanaged, culture, xArgs);
         }
 
-		internal static object CanProcess4(CodeMappings context, Purchase args, int MessagesReceived, CaseLabel culture, TheConstructor xArgs)
+		internal static object CanProcess4(JpegFormat context, OrderLine args, int MessagesReceived, ProxyBase culture, SparkleWatcher xArgs)
 		{
 			object result = CancelOrder(context, args, culture, xArgs, MessagesReceived);
 			if (result is TFlxFormulaErrorValue) return result;

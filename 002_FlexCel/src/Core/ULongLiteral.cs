@@ -9,9 +9,9 @@ namespace FlexCel.Core
 	/// Gamma distribution. It also holds the gamma function, its logarithm and the regularised
 	/// incomplete gamma pair used by the gamma inverse.
 	/// </summary>
-	internal sealed class ULongLiteral: NLogEvent
+	internal sealed class ULongLiteral: Article
 	{
-		internal ULongLiteral(ConditionType op, EventReaderEof children): base(4, op, children)
+		internal ULongLiteral(TracedNode op, AuthorityFake children): base(4, op, children)
 		{
 			
 		}
@@ -328,31 +328,31 @@ namespace FlexCel.Core
         }
 
 
-        internal override object GetConsumerKey(CodeMappings context, Purchase args, InNamespaceFn stack, CaseLabel culture, TheConstructor xArgs)
+        internal override object AddSubscriber(JpegFormat context, OrderLine args, BoxedCast stack, ProxyBase culture, SparkleWatcher xArgs)
         {
             bool accumulate;
-            object cumulativeArg = context.AddConsumer(args, culture, xArgs);
+            object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-            if (!HistoryPad.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			// The first value read after the flag is beta (the scale), then alpha (the shape),
 			// then x.
 			double n;
-			object o = context.AddConsumer(args, culture, xArgs);
+			object o = context.OffsetPolygons(args, culture, xArgs);
 			if (o is TFlxFormulaErrorValue) return o;
-			if (!HistoryPad.CreateQuery(o, out n, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(o, out n, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double p;
-			object q = context.AddConsumer(args, culture, xArgs);
+			object q = context.OffsetPolygons(args, culture, xArgs);
 			if (q is TFlxFormulaErrorValue) return q;
-			if (!HistoryPad.CreateQuery(q, out p, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(q, out p, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double r;
-			object s = context.AddConsumer(args, culture, xArgs);
+			object s = context.OffsetPolygons(args, culture, xArgs);
 			if (s is TFlxFormulaErrorValue) return s;
-			if (!HistoryPad.CreateQuery(s, out r, args.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(s, out r, args.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (r < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 			double result;

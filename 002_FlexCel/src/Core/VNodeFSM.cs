@@ -38,52 +38,52 @@ using FlexCel.Render;
 
 namespace FlexCel.Core
 {
-    internal sealed class VNodeFSM : DemandLevel
+    internal sealed class VNodeFSM : SpecialMessage
     {
-        internal VNodeFSM(int argType, ConditionType cType, EventReaderEof toks)
+        internal VNodeFSM(int argType, TracedNode cType, AuthorityFake toks)
             : base(argType, cType, toks)
         {
 
         }
 
-        internal override object GetConsumerKey(CodeMappings id, Purchase inList, InNamespaceFn outNamespace, CaseLabel inCondition, TheConstructor constrName)
+        internal override object AddSubscriber(JpegFormat id, OrderLine inList, BoxedCast outNamespace, ProxyBase inCondition, SparkleWatcher constrName)
         {
-            ArgumentHelper INode = id.AddConsumer(inList, inCondition, constrName) as ArgumentHelper;
+            ArgumentHelper INode = id.OffsetPolygons(inList, inCondition, constrName) as ArgumentHelper;
             if (INode == null) return TFlxFormulaErrorValue.ErrValue;
 
             object[,] Value1Array;
-            ThreadIDHelper Element1See, Element2See;
+            ConversionType Element1See, Element2See;
 
-            TFlxFormulaErrorValue computingError = HistoryPad.CreateEventA(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+            TFlxFormulaErrorValue computingError = IsTypeFunction.GetStackValue(id, inList, inCondition, constrName, out Element1See, out Element2See, out Value1Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (computingError != TFlxFormulaErrorValue.Unset) return computingError;
 
-            object MyValue = id.AddConsumer(inList, inCondition, constrName);
+            object MyValue = id.OffsetPolygons(inList, inCondition, constrName);
             int Size, VarList;
             object MyError;
-            if (!HistoryPad.DeleteFiles(Element1See, Element2See, Value1Array, out Size, out VarList, out MyError)) return MyError;
+            if (!IsTypeFunction.IsInReplace2(Element1See, Element2See, Value1Array, out Size, out VarList, out MyError)) return MyError;
 
             for (int row = 0; row < Size; row = checked(row+1))
             {
                 for (int col = 0; col < VarList; col = checked(col + 1))
                 {
-                    if (MyValue is MdbReader && row == 0 && col == 0)
+                    if (MyValue is BlobContext && row == 0 && col == 0)
                     {
-                        MyValue = CompileLayout(inCondition, constrName, Value1Array, Element1See, Element2See, row, col);
+                        MyValue = IsUpperCase(inCondition, constrName, Value1Array, Element1See, Element2See, row, col);
                     }
                     else
                     {
-                        ValueTypes[] hb = new ValueTypes[2];
-                        hb[0] = new ValueTypes(null, MyValue);
-                        hb[1] = new ValueTypes(null, CompileLayout(inCondition, constrName, Value1Array, Element1See, Element2See, row, col));
-                        inCondition.Rsched.FindCycles(hb);
+                        GetCommand[] hb = new GetCommand[2];
+                        hb[0] = new GetCommand(null, MyValue);
+                        hb[1] = new GetCommand(null, IsUpperCase(inCondition, constrName, Value1Array, Element1See, Element2See, row, col));
+                        inCondition.VersionField.NullSafeTrim(hb);
 
                         try
                         {
-                            MyValue = HistoryPad.GetAbstract(INode.Iterate(inList, outNamespace, inCondition, constrName));
+                            MyValue = IsTypeFunction.Answer(INode.ResolvePrefix(inList, outNamespace, inCondition, constrName));
                         }
                         finally
                         {
-                            inCondition.Rsched.InitObj3();
+                            inCondition.VersionField.GetSessionID();
                         }
                     }
                 }

@@ -8,23 +8,23 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class ValueFormatter: DemandLevel
+	internal sealed class ValueFormatter: SpecialMessage
 	{
-		internal ValueFormatter(int IsSuccess, ConditionType LastYYValue, EventReaderEof TabIndex)
+		internal ValueFormatter(int IsSuccess, TracedNode LastYYValue, AuthorityFake TabIndex)
 			: base(IsSuccess, LastYYValue, TabIndex) //2,3 parameters.
 		{
 		}
 
-		internal override object GetConsumerKey(CodeMappings ObjectName, Purchase Counter4, InNamespaceFn IsOrganizer, CaseLabel LastCallToGo, TheConstructor ScrollOffset)
+		internal override object AddSubscriber(JpegFormat ObjectName, OrderLine Counter4, BoxedCast IsOrganizer, ProxyBase LastCallToGo, SparkleWatcher ScrollOffset)
 		{
 			bool BasisBs = false;
 			// A third argument, the method flag, is read before the two dates. True selects the
 			// plain rule where days 31 become 30.
-			if (FIsParam > 2)
+			if (Unmanaged > 2)
 			{
-				object Basis = ObjectName.AddConsumer(Counter4, LastCallToGo, ScrollOffset);
+				object Basis = ObjectName.OffsetPolygons(Counter4, LastCallToGo, ScrollOffset);
 				if (Basis is TFlxFormulaErrorValue) return Basis;
-				if (!HistoryPad.MouseUp(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.MouseUp(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object Data1 = AsAddSetting(ObjectName, Counter4, LastCallToGo, ScrollOffset);
@@ -65,9 +65,9 @@ namespace FlexCel.Core
 		/// Text arguments are parsed as dates. Other values must convert to a number, which is then
 		/// read as a serial in the workbook's date system.
 		/// </summary>
-		private static object AsAddSetting(CodeMappings ModuleType, Purchase Expiration, CaseLabel ActiveDocument, TheConstructor IsListCreated)
+		private static object AsAddSetting(JpegFormat ModuleType, OrderLine Expiration, ProxyBase ActiveDocument, SparkleWatcher IsListCreated)
 		{
-			object Data = ModuleType.AddConsumer(Expiration, ActiveDocument, IsListCreated);
+			object Data = ModuleType.OffsetPolygons(Expiration, ActiveDocument, IsListCreated);
 			if (Data is TFlxFormulaErrorValue) return Data;
 
 			string Text = Data as string;
@@ -75,14 +75,14 @@ namespace FlexCel.Core
 			{
 				DateTime CProject;
 
-				if (!CopyDataStruct.GetClassID(Text, Expiration.Poly2Idx, out CProject)) return TFlxFormulaErrorValue.ErrValue;
+				if (!CopyDataStruct.GetClassID(Text, Expiration.Html4Colors, out CProject)) return TFlxFormulaErrorValue.ErrValue;
 				return CProject;
 			}
 			
 			double LowQuota;
-			if (!HistoryPad.CreateQuery(Data, out LowQuota, Expiration.Poly2Idx)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(Data, out LowQuota, Expiration.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			
-			return FlxDateTime.FromOADate(LowQuota, Expiration.Poly2Idx);
+			return FlxDateTime.FromOADate(LowQuota, Expiration.Html4Colors);
 		}
     }
 }

@@ -3,9 +3,9 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-  internal abstract class ActionFilter : BooksService
+  internal abstract class ActionFilter : SpecialMessage
     {
-        protected ActionFilter(int Id, MouseLLHook env, ThreadScope options)
+        protected ActionFilter(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }
@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// order is type, fv, the second value, the first value, optional per, and rate. Unsupplied
         /// optional arguments stay 0.
         /// </summary>
-        protected object Filtered(BsonTypeMapper mapper, SimpleList sheet, ModelDto3 parent, Migration stack, bool hasPer,
+        protected object ChildQuery(JpegFormat mapper, OrderLine sheet, ProxyBase parent, SparkleWatcher stack, bool hasPer,
             out double rate, out double per, out double value1, out double value2, out double value3,
             out int paymentType)
         {
@@ -32,42 +32,42 @@ namespace FlexCel.Core
 
             // The type argument exists only when all arguments are supplied. Any non-zero value
             // means payments at the start of the period.
-            if (FakeControl >= 5 + typeNum)
+            if (Unmanaged >= 5 + typeNum)
             {
-                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
                 double typeValue;
-                if (!StatusCode.OAuthPrompt(result, out typeValue, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.OAuthPrompt(result, out typeValue, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) paymentType = 1;
             }
 
-            if (FakeControl >= 4 + typeNum)
+            if (Unmanaged >= 4 + typeNum)
             {
-                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
-                if (!StatusCode.CompoundTest(result, out value3, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(result, out value3, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
             }
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out value2, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out value2, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out value1, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out value1, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
 
             if (hasPer)
             {
-                result = mapper.OnKeyInputEnd(sheet, parent, stack);
+                result = mapper.OffsetPolygons(sheet, parent, stack);
                 if (result is TFlxFormulaErrorValue) return result;
-                if (!StatusCode.CompoundTest(result, out per, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(result, out per, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
                 // The period must lie in 1..nper, where value1 holds nper.
                 if (per <= 0 || per >= value1 + 1) return FlxFormulaErrorValue.ErrNum;
             }
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out rate, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out rate, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
 
             return null;
         }

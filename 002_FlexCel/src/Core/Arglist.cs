@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Arglist : JsonTextReader
     {
-        internal Arglist(int Id, MouseLLHook env2, ThreadScope options2)
+        internal Arglist(int Id, TracedNode env2, AuthorityFake options2)
             : base(Id, env2, options2)
         {
         }
@@ -15,35 +15,35 @@ namespace FlexCel.Core
         /// Sample skewness: three passes over the same arguments, for the mean, then the squared
         /// deviations, then the cubed deviations.
         /// </summary>
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
-            int oldRef = mapper.ParseOptions();
+            int oldRef = mapper.AssignTest();
 
-            CodedIndex cum = RoundTrip(FakeControl, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
-            if (cum.CoreService) return cum.FireAndForget;
+            SettingAmount cum = RoundTrip(Unmanaged, mapper, sheet, TaskStrings.DisposeMe, parent, stack, false);
+            if (cum.InsideGrip) return cum.Custom;
             // The formula divides by (n - 1)(n - 2), so three or more values are required.
-            if (cum.ValidTypes <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
-            double mean = cum.STRINGTABLE / cum.ValidTypes;
-            double sampleSize = cum.ValidTypes;
+            if (cum.TypeRole <= 2 ) return FlxFormulaErrorValue.ErrDiv0;
+            double mean = cum.TheThirdChain / cum.TypeRole;
+            double sampleSize = cum.TypeRole;
 
             // Rewinds before each later pass so the arguments are read again from the start.
-            mapper.WithOptions(oldRef);
-            cum = RoundTrip(FakeControl, mapper, sheet, new ConsoleSpinner(mean, false), parent, stack, false);
-            if (cum.CoreService) return cum.FireAndForget;
-            if (cum.ValidTypes <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
+            mapper.FillProperties(oldRef);
+            cum = RoundTrip(Unmanaged, mapper, sheet, new BoolParser(mean, false), parent, stack, false);
+            if (cum.InsideGrip) return cum.Custom;
+            if (cum.TypeRole <= 1 ) return FlxFormulaErrorValue.ErrDiv0;
             // All values equal means zero standard deviation, which would be a division by zero in
             // the final step.
-            if (cum.STRINGTABLE == 0) return FlxFormulaErrorValue.ErrDiv0;
-            double var = cum.STRINGTABLE / (cum.ValidTypes - 1);
+            if (cum.TheThirdChain == 0) return FlxFormulaErrorValue.ErrDiv0;
+            double var = cum.TheThirdChain / (cum.TypeRole - 1);
             double sd = Math.Sqrt(var);
 
-            mapper.WithOptions(oldRef);
-            cum = RoundTrip(FakeControl, mapper, sheet, new AdapterBase(mean, false, 3), parent, stack, false);
-            if (cum.CoreService) return cum.FireAndForget;
+            mapper.FillProperties(oldRef);
+            cum = RoundTrip(Unmanaged, mapper, sheet, new AdapterBase(mean, false, 3), parent, stack, false);
+            if (cum.InsideGrip) return cum.Custom;
 
             // n / ((n-1)(n-2)) * Σ(x-mean)³ / s³.
-            return sampleSize/ (sampleSize - 1) / (sampleSize - 2) * cum.STRINGTABLE / (sd*sd * sd);
+            return sampleSize/ (sampleSize - 1) / (sampleSize - 2) * cum.TheThirdChain / (sd*sd * sd);
         }
     }
 }

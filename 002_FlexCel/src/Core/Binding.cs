@@ -5,12 +5,12 @@ namespace FlexCel.Core
 {
     internal sealed class Binding: HtmlParser
     {
-        internal Binding(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+        internal Binding(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
-        internal override object ConsoleOutTest(BsonTypeMapper PersistentClass, SimpleList Parser, TypeConverter GameState, ModelDto3 BindingParser, Migration ToCell)
+        internal override object AddSubscriber(JpegFormat PersistentClass, OrderLine Parser, BoxedCast GameState, ProxyBase BindingParser, SparkleWatcher ToCell)
         {
             WebHost Param1 = new WebHost();
-            object Result = SwitchMode4(PersistentClass, Param1, Parser, BindingParser, ToCell);
+            object Result = CalcNewSizes(PersistentClass, Param1, Parser, BindingParser, ToCell);
             if (Result != null) return Result;
 
             // With no numeric values counted, dividing would be by zero, so the spreadsheet

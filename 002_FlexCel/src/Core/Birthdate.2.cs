@@ -27,7 +27,7 @@ namespace FlexCel.Core
 
 			// When ToggleBookmark accepts the pair, the result is written back into the first
 			// array, so its contents are overwritten and it is the returned object.
-			if (StatusCode.ToggleBookmark(SomeOtherValue, FacebookName))
+			if (IsTypeFunction.ToggleBookmark(SomeOtherValue, FacebookName))
 			{
 				for (int i = 0; i < DynamicImplementationValue1Lin; i++) 
 				{
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 						}
 
 						double Val2;
-						if (!StatusCode.CompoundTest(FacebookName[i, j], out Val2, Exclude))
+						if (!IsTypeFunction.Whitespace(FacebookName[i, j], out Val2, Exclude))
 						{
 							SomeOtherValue[i, j] = TFlxFormulaErrorValue.ErrValue;
 							continue;
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 						}
                         
 						double Val1;
-						if (!StatusCode.CompoundTest(SomeOtherValue[i, j], out Val1, Exclude))
+						if (!IsTypeFunction.Whitespace(SomeOtherValue[i, j], out Val1, Exclude))
 						{
 							SomeOtherValue[i, j] = TFlxFormulaErrorValue.ErrValue;
 							continue;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 					}
 
 					double Val2;
-					if (!StatusCode.CompoundTest(FacebookName[DynamicImplementationValue2RowPos, DynamicImplementationValue2ColPos], out Val2, Exclude))
+					if (!IsTypeFunction.Whitespace(FacebookName[DynamicImplementationValue2RowPos, DynamicImplementationValue2ColPos], out Val2, Exclude))
 					{
 						ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 						continue;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 					}
 
 					double Val1;
-					if (!StatusCode.CompoundTest(SomeOtherValue[DynamicImplementationValue1RowPos, DynamicImplementationValue1ColPos], out Val1, Exclude))
+					if (!IsTypeFunction.Whitespace(SomeOtherValue[DynamicImplementationValue1RowPos, DynamicImplementationValue1ColPos], out Val1, Exclude))
 					{
 						ret[i, j] = TFlxFormulaErrorValue.ErrValue;
 						continue;
@@ -129,10 +129,10 @@ namespace FlexCel.Core
 		/// When FakeControl is below 2 the single evaluated value is used as both operands. An
 		/// error in the second operand is returned before the first operand is checked.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper ListTypeIds, SimpleList WriteLineImpl, TypeConverter Property3, ModelDto3 FrameIndex, Migration StoreColor)
+		internal override object AddSubscriber(JpegFormat ListTypeIds, OrderLine WriteLineImpl, BoxedCast Property3, ProxyBase FrameIndex, SparkleWatcher StoreColor)
 		{
-			object GeoDocument = ListTypeIds.OnKeyInputEnd(WriteLineImpl, FrameIndex, StoreColor);
-			object IdentString = FakeControl < 2 ? GeoDocument : ListTypeIds.OnKeyInputEnd(WriteLineImpl, FrameIndex, StoreColor);
+			object GeoDocument = ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
+			object IdentString = Unmanaged < 2 ? GeoDocument : ListTypeIds.OffsetPolygons(WriteLineImpl, FrameIndex, StoreColor);
 			if (IdentString is TFlxFormulaErrorValue) return IdentString;
 
 			// Fast path when both operands are plain numbers, with no array work.
@@ -156,46 +156,46 @@ namespace FlexCel.Core
 				if (Vals2 == null)
 				{
 					double Val2;
-					if (!StatusCode.CompoundTest(IdentString, out Val2, WriteLineImpl.CurrentName)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.Whitespace(IdentString, out Val2, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 					Vals2 = new object[,]
 					{
 						{Val2}
 					};
 				}
-				return EndBlock(Vals1, Vals2, WriteLineImpl.CurrentName);
+				return EndBlock(Vals1, Vals2, WriteLineImpl.Html4Colors);
 			}
 
 			if (Vals2 != null)
 			{
 				double Val1;
-				if (!StatusCode.CompoundTest(GeoDocument, out Val1, WriteLineImpl.CurrentName)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(GeoDocument, out Val1, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 				Vals1 = new object[,]
 				{
 					{Val1}
 				};
 
-				return EndBlock(Vals1, Vals2, WriteLineImpl.CurrentName);
+				return EndBlock(Vals1, Vals2, WriteLineImpl.Html4Colors);
 			}
 
 			// Neither operand is an array, so both are converted to numbers and any failure gives
 			// #VALUE!.
 			double ValA, ValB;
-			if (!StatusCode.CompoundTest(GeoDocument, out ValA, WriteLineImpl.CurrentName)) return TFlxFormulaErrorValue.ErrValue;
-			if (!StatusCode.CompoundTest(IdentString, out ValB, WriteLineImpl.CurrentName)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(GeoDocument, out ValA, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(IdentString, out ValB, WriteLineImpl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			return EnsureCapacity(ValA, ValB);
 		}
 	}
 
-	internal sealed class NodeLocation: Birthdate
+	internal sealed class NodeLocation: GotoStatement
 	{
 		private NodeLocation(): base(2){}
 
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
-			get {return MouseLLHook.SecParent;}
+			get {return TracedNode.SecParent;}
         }
 
 		protected override object EnsureCapacity(double Int64Property, double CurrentVal)
@@ -206,14 +206,14 @@ namespace FlexCel.Core
         internal static readonly NodeLocation Right = new NodeLocation();
     }
 
-	internal sealed class Operator: Birthdate
+	internal sealed class Operator: GotoStatement
 	{
 		private Operator(): base(2){}
 
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
-			get {return MouseLLHook.OkButton;}
+			get {return TracedNode.OkButton;}
         }
 
 		protected override object EnsureCapacity(double IsWarning, double County)
@@ -224,14 +224,14 @@ namespace FlexCel.Core
         internal static readonly Operator HaveEmail = new Operator();
     }
 
-	internal sealed class CInt64Id: Birthdate
+	internal sealed class CInt64Id: GotoStatement
 	{
 		private CInt64Id(): base(2){}
 
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
-			get {return MouseLLHook.Primary;}
+			get {return TracedNode.Primary;}
         }
 
 		/// <summary>

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// cell through CheckFrozen, each later operand folds in through CutToSecond, and the cells are
 	/// then summed.
 	/// </summary>
-	internal abstract class BsonDefaults: BooksService
+	internal abstract class BsonDefaults: SpecialMessage
 	{
 		private readonly bool matchByCount;
 
@@ -21,14 +21,14 @@ namespace FlexCel.Core
 		#endregion
 
 	
-		internal BsonDefaults(int lastIdx, MouseLLHook typeIndices, ThreadScope s, bool matchByCount)
+		internal BsonDefaults(int lastIdx, TracedNode typeIndices, AuthorityFake s, bool matchByCount)
 			:base(lastIdx, typeIndices, s)
 		{
 			this.matchByCount = matchByCount;
 		}
 
-		#region ConsoleOutTest
-		internal override object ConsoleOutTest(BsonTypeMapper data, SimpleList currentarg, TypeConverter key, ModelDto3 col, Migration delegateArgs)
+		#region AddSubscriber
+		internal override object AddSubscriber(JpegFormat data, OrderLine currentarg, BoxedCast key, ProxyBase col, SparkleWatcher delegateArgs)
 		{
 			double[,] values = null;
 			bool[,] skipped = null;
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 		}
 
-		protected object PeekMessages(BsonTypeMapper data, SimpleList currentarg, ModelDto3 col, Migration delegateArgs, ref bool[,] skipped, ref double[,] values)
+		protected object PeekMessages(JpegFormat data, OrderLine currentarg, ProxyBase col, SparkleWatcher delegateArgs, ref bool[,] skipped, ref double[,] values)
 		{
 			double[,] secondValues = null;
 			return PossibleNames(data, currentarg, col, delegateArgs, ref skipped, ref values, ref secondValues, false);
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = StatusCode.IsValidTests(arr[i, j], dates1904);
+						object v = IsTypeFunction.ReadFile(arr[i, j], dates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = StatusCode.IsValidTests(arr[k, l], dates1904);
+						object v = IsTypeFunction.ReadFile(arr[k, l], dates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -158,22 +158,22 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		protected object PossibleNames(BsonTypeMapper data, SimpleList currentarg, ModelDto3 col, Migration delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
+		protected object PossibleNames(JpegFormat data, OrderLine currentarg, ProxyBase col, SparkleWatcher delegateArgs, ref bool[,] skipped, ref double[,] values, ref double[,] secondValues, bool second)
 		{
-			for (int i = 0; i < FakeControl; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
 				AzureADGraph range = null;
 				object[,] arr = null;
-				TFlxFormulaErrorValue tfev = StatusCode.TestDistinctDZ(data, currentarg, col, delegateArgs, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue tfev = IsTypeFunction.TestDistinctDZ(data, currentarg, col, delegateArgs, out range, out arr, TFlxFormulaErrorValue.ErrRef, true, true, true);
 				if (tfev != (TFlxFormulaErrorValue)255) return tfev;
 				if (arr != null)
 				{
-					object cmp = AddArrayValues(ref values, ref secondValues, ref skipped, arr, second, currentarg.CurrentName);
+					object cmp = AddArrayValues(ref values, ref secondValues, ref skipped, arr, second, currentarg.Html4Colors);
 					if (cmp != null) return cmp;
 				}
 				else
 				{
-					object cmp = AddRangeValues(currentarg.HttpPortJson, ref values, ref secondValues, ref skipped, range, col, delegateArgs, second);
+					object cmp = AddRangeValues(currentarg.QuitRequested, ref values, ref secondValues, ref skipped, range, col, delegateArgs, second);
 					if (cmp != null) return cmp;
 				}
 			}
@@ -183,7 +183,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		private object AddRangeValues(ExcelFile excel, ref double[,] values, ref double[,] secondValues, ref bool[,] skipped, AzureADGraph range, ModelDto3 col, Migration delegateArgs, bool second)
+		private object AddRangeValues(ExcelFile excel, ref double[,] values, ref double[,] secondValues, ref bool[,] skipped, AzureADGraph range, ProxyBase col, SparkleWatcher delegateArgs, bool second)
 		{
 			// Only a single area made of one cell or a two-corner range is accepted.
 			if (range.EndCharacters != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -195,26 +195,26 @@ namespace FlexCel.Core
 			if (range[0].Length > 1) cr2 = range[0][1];
 			if (cr1 == null || cr2 == null) return TFlxFormulaErrorValue.ErrNA;
 
-			if (!ReferenceEquals(cr1.OneNote, cr2.OneNote) || cr1.Verbatim != cr2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+			if (!ReferenceEquals(cr1.Defaulto, cr2.Defaulto) || cr1.FireMethod != cr2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			// Corner ordering happens before the bounds below. The bounds also take min and max,
 			// so reversed corners give the same size.
-			StatusCode.TestArrayEmpty(ref cr1, ref cr2);
+			IsTypeFunction.TestArrayEmpty(ref cr1, ref cr2);
 
-			int r1 = Math.Min(cr1.ScrollOffset, cr2.ScrollOffset);
-			int c1 = Math.Min(cr1.MisfireHandler, cr2.MisfireHandler);
-			int cf = Math.Max(cr1.MisfireHandler, cr2.MisfireHandler);
+			int r1 = Math.Min(cr1.GetterRole, cr2.GetterRole);
+			int c1 = Math.Min(cr1.Scrollable, cr2.Scrollable);
+			int cf = Math.Max(cr1.Scrollable, cr2.Scrollable);
 
 			if (values == null)
 			{
-				values = new double[Math.Abs(cr1.ScrollOffset - cr2.ScrollOffset) + 1, Math.Abs(cr1.MisfireHandler - cr2.MisfireHandler) + 1];
-				if (second) secondValues = new double[Math.Abs(cr1.ScrollOffset - cr2.ScrollOffset) + 1, Math.Abs(cr1.MisfireHandler - cr2.MisfireHandler) + 1];
-				skipped = new bool[Math.Abs(cr1.ScrollOffset - cr2.ScrollOffset) + 1, Math.Abs(cr1.MisfireHandler - cr2.MisfireHandler) + 1];
+				values = new double[Math.Abs(cr1.GetterRole - cr2.GetterRole) + 1, Math.Abs(cr1.Scrollable - cr2.Scrollable) + 1];
+				if (second) secondValues = new double[Math.Abs(cr1.GetterRole - cr2.GetterRole) + 1, Math.Abs(cr1.Scrollable - cr2.Scrollable) + 1];
+				skipped = new bool[Math.Abs(cr1.GetterRole - cr2.GetterRole) + 1, Math.Abs(cr1.Scrollable - cr2.Scrollable) + 1];
 
 				for (int i = 0; i < values.GetLength(0); i++)
 				{
 					for (int j = 0; j < values.GetLength(1); j++)
 					{
-						object v = StatusCode.IsValidTests(cr1.OneNote.DirectoryCopy(cr1.Verbatim, i + r1, j + c1, -1, col, delegateArgs), excel.OptionsDates1904);
+						object v = IsTypeFunction.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i + r1, j + c1, -1, col, delegateArgs), excel.OptionsDates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{
@@ -238,12 +238,12 @@ namespace FlexCel.Core
 			{
 				if (matchByCount)
 				{
-					if (values.GetLength(0) * values.GetLength(1) != (Math.Abs(cr1.ScrollOffset - cr2.ScrollOffset) + 1) * (Math.Abs(cr1.MisfireHandler - cr2.MisfireHandler) + 1)) return TFlxFormulaErrorValue.ErrNA;
+					if (values.GetLength(0) * values.GetLength(1) != (Math.Abs(cr1.GetterRole - cr2.GetterRole) + 1) * (Math.Abs(cr1.Scrollable - cr2.Scrollable) + 1)) return TFlxFormulaErrorValue.ErrNA;
 				}
 				else
 				{
-					if (values.GetLength(0) != Math.Abs(cr1.ScrollOffset - cr2.ScrollOffset) + 1) return TFlxFormulaErrorValue.ErrValue;
-					if (values.GetLength(1) != Math.Abs(cr1.MisfireHandler - cr2.MisfireHandler) + 1) return TFlxFormulaErrorValue.ErrValue;
+					if (values.GetLength(0) != Math.Abs(cr1.GetterRole - cr2.GetterRole) + 1) return TFlxFormulaErrorValue.ErrValue;
+					if (values.GetLength(1) != Math.Abs(cr1.Scrollable - cr2.Scrollable) + 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 
 				int i = r1;
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 				{
 					for (int l = 0; l < values.GetLength(1); l++)
 					{
-						object v = StatusCode.IsValidTests(cr1.OneNote.DirectoryCopy(cr1.Verbatim, i, j, -1, col, delegateArgs), excel.OptionsDates1904);
+						object v = IsTypeFunction.ReadFile(cr1.Defaulto.Adjust(cr1.FireMethod, i, j, -1, col, delegateArgs), excel.OptionsDates1904);
 						if (v is TFlxFormulaErrorValue) return v;
 						if (v is double)
 						{

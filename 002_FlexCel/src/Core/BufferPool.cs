@@ -12,14 +12,14 @@ namespace FlexCel.Core
 	/// Converts text to a number, trying culture number parsing first and then date parsing. Arrays
 	/// are converted cell by cell.
 	/// </summary>
-	internal sealed class BufferPool: BooksService
+	internal sealed class BufferPool: SpecialMessage
 	{		
-		internal BufferPool(MouseLLHook RouteData, ThreadScope ArrayProperty)
+		internal BufferPool(TracedNode RouteData, AuthorityFake ArrayProperty)
 			: base(1, RouteData, ArrayProperty)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper Stacktrace, SimpleList StartIndex, TypeConverter BundleState, ModelDto3 TriggerFlags, Migration TheTextBox)
+		internal override object AddSubscriber(JpegFormat Stacktrace, OrderLine StartIndex, BoxedCast BundleState, ProxyBase TriggerFlags, SparkleWatcher TheTextBox)
 		{
 
 			//To be faster, each argument is evaluated as we read it.
@@ -27,7 +27,7 @@ namespace FlexCel.Core
 			//if we want better performance, this way is better.
 
 
-			object Combination = Stacktrace.OnKeyInputEnd(StartIndex, TriggerFlags, TheTextBox);
+			object Combination = Stacktrace.OffsetPolygons(StartIndex, TriggerFlags, TheTextBox);
 			if (Combination is TFlxFormulaErrorValue) 
 				return Combination;
 
@@ -36,17 +36,17 @@ namespace FlexCel.Core
 			object[,] Dates;
 
 			//Arrays.
-			if (StatusCode.VisitArrayType(Combination, out Url1, out Dates)) 
+			if (IsTypeFunction.VisitArrayType(Combination, out Url1, out Dates)) 
 			{
 				for (int Chips = 0; Chips < Url1.GetLength(0); Chips++)
 				for (int EvaluateLess = 0; EvaluateLess < Url1.GetLength(1); EvaluateLess++)
 				{
-					Url1[Chips, EvaluateLess] = ShouldBeTrue(Dates[Chips, EvaluateLess], StartIndex.CurrentName);
+					Url1[Chips, EvaluateLess] = ShouldBeTrue(Dates[Chips, EvaluateLess], StartIndex.Html4Colors);
 				}
-				return StatusCode.AddProfile(Url1);
+				return IsTypeFunction.SetFullName(Url1);
 			}
 
-			return ShouldBeTrue(Combination, StartIndex.CurrentName);
+			return ShouldBeTrue(Combination, StartIndex.Html4Colors);
 		}
 
 		private static object ShouldBeTrue(object ConverterType, bool IsWriteable)
@@ -74,7 +74,7 @@ namespace FlexCel.Core
 			if (ConverterType is System.DateTime) return FlxDateTime.ToOADate((System.DateTime)ConverterType, IsWriteable);
 			
 			double ShowHideLabel = 0.0;
-			if (StatusCode.OAuthPrompt(ConverterType, out ShowHideLabel, IsWriteable)) return ShowHideLabel;
+			if (IsTypeFunction.OAuthPrompt(ConverterType, out ShowHideLabel, IsWriteable)) return ShowHideLabel;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 	}

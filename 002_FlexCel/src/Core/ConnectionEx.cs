@@ -1,15 +1,15 @@
 namespace FlexCel.Core
 {
-    internal sealed class ConnectionEx : LeafCmplx80
+    internal sealed class ConnectionEx : RootAuto
 	{
 
-        internal ConnectionEx(MouseLLHook InProc, ThreadScope DontFragment)
+        internal ConnectionEx(TracedNode InProc, AuthorityFake DontFragment)
             : base(InProc, DontFragment)
         {
         }
 
 
-		internal override object ConsoleOutTest(BsonTypeMapper Annotations, SimpleList Method, TypeConverter Native, ModelDto3 CtrlFlag, Migration TargetOpCode)
+		internal override object AddSubscriber(JpegFormat Annotations, OrderLine Method, BoxedCast Native, ProxyBase CtrlFlag, SparkleWatcher TargetOpCode)
 		{
 			double firstPart;
 			double secondPart;
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			double dividend;
 			double fifthPart;
 			double sixthPart;
-			object errorResult = this.ReadMinKey(Annotations, Method, CtrlFlag, TargetOpCode, out firstPart, out secondPart, out divisor, out dividend, out fifthPart, out sixthPart);
+			object errorResult = this.SetModifiers(Annotations, Method, CtrlFlag, TargetOpCode, out firstPart, out secondPart, out divisor, out dividend, out fifthPart, out sixthPart);
 			if (errorResult != null)
 			{
 				return errorResult;

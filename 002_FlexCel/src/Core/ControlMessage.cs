@@ -6,23 +6,23 @@ namespace FlexCel.Core
 {
     internal sealed class ControlMessage : AccountStrings
     {
-        internal ControlMessage(int Id, MouseLLHook env, ThreadScope options)
+        internal ControlMessage(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             // Months in the first year. The default is a full year of 12.
             int e = 12;
 
-            if (FakeControl >= 5)
+            if (Unmanaged >= 5)
             {
-                object eResult = mapper.OnKeyInputEnd(sheet, parent, stack);
+                object eResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (eResult is TFlxFormulaErrorValue) return eResult;
                 TFlxFormulaErrorValue er;
-                if (!StatusCode.SetOnlyIndexer(eResult, out e, out er)) return er;
+                if (!IsTypeFunction.SpecTestSub(eResult, out e, out er)) return er;
 
                 if (e < 1 || e > 12) return FlxFormulaErrorValue.ErrNum;
             }

@@ -13,14 +13,14 @@ namespace FlexCel.Core
     /// </summary>
     internal class LogReader
     {
-        private readonly List<StatusCode> ChatWrite;
+        private readonly List<IsTypeFunction> ChatWrite;
 
         internal LogReader()
         {
-            ChatWrite = new List<StatusCode>();
+            ChatWrite = new List<IsTypeFunction>();
         }
 
-        internal StatusCode this[int Ellipsis]
+        internal IsTypeFunction this[int Ellipsis]
         {
             get { return ChatWrite[Ellipsis]; }
             set { ChatWrite[Ellipsis] = value; }
@@ -32,7 +32,7 @@ namespace FlexCel.Core
         /// </summary>
         internal int RequiredArity { get { return ChatWrite.Count; } }
 
-        internal void UploadFields(StatusCode BindingMode)
+        internal void UploadFields(IsTypeFunction BindingMode)
         {
             ChatWrite.Add(BindingMode);
         }
@@ -41,7 +41,7 @@ namespace FlexCel.Core
         /// Operand may equal RequiredArity, which appends the token at the end; any larger value
         /// throws.
         /// </summary>
-        internal void DoMiter(int Operand, StatusCode ShowRequestId)
+        internal void DoMiter(int Operand, IsTypeFunction ShowRequestId)
         {
             ChatWrite.Insert(Operand, ShowRequestId);
         }
@@ -58,7 +58,7 @@ namespace FlexCel.Core
         /// </summary>
         internal void OtherMethod(BsonTypeMapper CurrentMember)
         {
-            foreach (StatusCode item in CurrentMember) ChatWrite.Add(item);
+            foreach (IsTypeFunction item in CurrentMember) ChatWrite.Add(item);
         }
 
         internal void SingleWrite()
@@ -82,7 +82,7 @@ namespace FlexCel.Core
         /// a new SubItemDto on each call, built from the operator's numeric value cast to a byte; a
         /// value above 255 keeps only its low eight bits.
         /// </summary>
-        public static StatusCode Output(TOperator ErrorStream) =>
+        public static IsTypeFunction Output(TOperator ErrorStream) =>
             ErrorStream switch
             {
                 TOperator.Neg => IntRect.TheContent,
@@ -100,15 +100,15 @@ namespace FlexCel.Core
                 TOperator.EQ => ArrayShape.UnaryMinus,
                 TOperator.LT => ChainsawTarget.LogPath,
                 TOperator.GT => TypeAndMethods.PixAutoHide,
-                _ => new SubItemDto(2, (MouseLLHook)(byte)((int)ErrorStream))
+                _ => new SubItemDto(2, (TracedNode)(byte)((int)ErrorStream))
             };
         /// <summary>
         /// Builds the function-call token for a built-in function. AttemptedValue, Func and
         /// Streamable are passed through unchanged to whichever path produces the result.
         /// </summary>
-        public static BooksService AddSetting(MouseLLHook AttemptedValue, OPWrapper2 Func, byte Streamable, OperationType ControlWorkQ)
+        public static SpecialMessage AddSetting(TracedNode AttemptedValue, OPWrapper2 Func, byte Streamable, CustomNonce ControlWorkQ)
         {
-            BooksService result;
+            SpecialMessage result;
 
             // Ask the lookup first; when GetBits succeeds its out value is returned as is and no
             // new token is built, so a cached or preset token for this id, arity and data byte
@@ -117,7 +117,7 @@ namespace FlexCel.Core
             // ThreadScope is filled field by field here. If it is a struct, both fields must be
             // assigned before it is passed on, or the compiler rejects the read of an unassigned
             // local.
-            ThreadScope MsgSource;
+            AuthorityFake MsgSource;
             MsgSource.Assignment = Func;
             MsgSource.NamedArguments = ControlWorkQ;
             // Reached only when GetBits returned false. The token built here is not stored back
@@ -133,7 +133,7 @@ namespace FlexCel.Core
         /// rather than throwing. Some classes take FindAppData and some do not; for those that do
         /// not, the byte is dropped.
         /// </summary>
-        private static BooksService ModelDirective(MouseLLHook ShouldBeMapped, ThreadScope Func, byte FindAppData) =>
+        private static SpecialMessage ModelDirective(TracedNode ShouldBeMapped, AuthorityFake Func, byte FindAppData) =>
             Func.Assignment.ThreeSection switch
             {
                 0 => new Sorted(FindAppData, ShouldBeMapped, Func),
@@ -472,7 +472,7 @@ namespace FlexCel.Core
     /// Base for constant tokens that need no extra data; the value passed to the base constructor
     /// is always zero.
     /// </summary>
-    internal abstract class NameSnippet : StatusCode
+    internal abstract class NameSnippet : IsTypeFunction
     {
         internal NameSnippet()
             : base(0)
@@ -496,18 +496,18 @@ namespace FlexCel.Core
         /// <summary>
         /// The token kind is the same for both true and false; only NewState tells them apart.
         /// </summary>
-        internal override MouseLLHook OptionIndex
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return MouseLLHook.Subject;
+                return TracedNode.Subject;
             }
         }
 
         /// <summary>
         /// Evaluation ignores every argument and returns the stored bool, boxed as an object.
         /// </summary>
-        internal override object ConsoleOutTest(BsonTypeMapper UtcIssued, SimpleList IsRemoveOn, TypeConverter Platform, ModelDto3 BlargMinus2, Migration PositionTagger)
+        internal override object AddSubscriber(BsonTypeMapper UtcIssued, OrderLine IsRemoveOn, BoxedCast Platform, ProxyBase BlargMinus2, SparkleWatcher PositionTagger)
         {
             return NewState;
         }
@@ -517,9 +517,9 @@ namespace FlexCel.Core
         /// TextResponse, and both hold the same value. A null or a token of a different type gives
         /// false.
         /// </summary>
-        internal override bool InvocableRule2(StatusCode DateEntered)
+        internal override bool GetCursorPos(IsTypeFunction DateEntered)
         {
-            if (!base.InvocableRule2(DateEntered)) return false;
+            if (!base.GetCursorPos(DateEntered)) return false;
             TextResponse other = DateEntered as TextResponse;
             if (other == null) return false;
 
@@ -535,7 +535,7 @@ namespace FlexCel.Core
         /// Copying builds a new instance with the same value, so the copy compares equal to the
         /// original under InvocableRule2 while being a separate object.
         /// </summary>
-        internal override StatusCode HighlightUpTo()
+        internal override IsTypeFunction TestNoLock()
         {
             return new TextResponse(NewState);
         }

@@ -4,33 +4,33 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Core
 {
-    internal sealed class DynamicSchema : BooksService
+    internal sealed class DynamicSchema : SpecialMessage
     {
-        internal DynamicSchema(int VisibleFlag, MouseLLHook Anonymous, ThreadScope CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
+        internal DynamicSchema(int VisibleFlag, TracedNode Anonymous, AuthorityFake CustomErrors) : base(VisibleFlag, Anonymous, CustomErrors) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper IsDelegate, SimpleList ObjectName, TypeConverter OutStream, ModelDto3 CodeEditor,
-            Migration Customers)
+        internal override object AddSubscriber(JpegFormat IsDelegate, OrderLine ObjectName, BoxedCast OutStream, ProxyBase CodeEditor,
+            SparkleWatcher Customers)
         {
             // Needs both the info keyword and a reference; with fewer arguments it returns #N/A.
-            if (FakeControl < 2) return TFlxFormulaErrorValue.ErrNA;
+            if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
             //1 validate second parameter only contains a reference
             ConversionType TheRef = null;
             ConversionType TheRef2 = null;
             object[,] Data;
             // 255 is used as the "no error" marker.
-            TFlxFormulaErrorValue err = StatusCode.TestElement(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.TestElement(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (TheRef == null) return TFlxFormulaErrorValue.ErrValue;
             // The reference must cover a single cell on one sheet. TheRef2 is used here without a
             // null check, so TestElement must set it whenever it sets TheRef.
-            if (TheRef.OneNote != TheRef2.OneNote || TheRef.Verbatim != TheRef2.Verbatim || !StatusCode.GivenCommands(TheRef.Verbatim, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+            if (TheRef.Defaulto != TheRef2.Defaulto || TheRef.FireMethod != TheRef2.FireMethod || !IsTypeFunction.GivenCommands(TheRef.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 
             // 2 get information to return
-            object Param1 = IsDelegate.OnKeyInputEnd(ObjectName, CodeEditor, Customers);
+            object Param1 = IsDelegate.OffsetPolygons(ObjectName, CodeEditor, Customers);
             if (Param1 is TFlxFormulaErrorValue) return Param1;
-            string option = PartitionKind.FileHandler(Param1);
+            string option = ReactiveList.AuthCodePrompt(Param1);
             if (option == null) return TFlxFormulaErrorValue.ErrValue;
 
             // Keywords are accepted in many languages and matched case-insensitively. Each group
@@ -59,7 +59,7 @@ namespace FlexCel.Core
                 case "vrstica":
                 case "sat":
                 case "рядок":
-                    return (double)TheRef.ScrollOffset;
+                    return (double)TheRef.GetterRole;
 
                 //column
                 case "col":
@@ -80,7 +80,7 @@ namespace FlexCel.Core
                 case "sto":
                 case "süt":
                 case "стовпець":
-                    return (double)TheRef.MisfireHandler;
+                    return (double)TheRef.Scrollable;
 
                 //address
                 case "address":
@@ -103,13 +103,13 @@ namespace FlexCel.Core
                     // The workbook prefix is added only for a reference into another workbook. The
                     // sheet name is added when the workbook or the sheet differs from the calling
                     // cell.
-                    if (ObjectName.HttpPortJson != TheRef.OneNote && TheRef.WorkProfile != null) 
-						wb = TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + TheRef.WorkProfile + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
-                    if (ObjectName.HttpPortJson != TheRef.OneNote || ObjectName.RunAs != TheRef.Verbatim) wb += TheRef.OneNote.GetSheetName(TheRef.Verbatim);
+                    if (ObjectName.QuitRequested != TheRef.Defaulto && TheRef.ProgramStart != null) 
+						wb = TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + TheRef.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
+                    if (ObjectName.QuitRequested != TheRef.Defaulto || ObjectName.CommandReject != TheRef.FireMethod) wb += TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
                     // Builds an absolute address, using R1C1 style when the calling workbook uses
                     // R1C1.
-                    TCellAddress Addr = new TCellAddress(wb, TheRef.ScrollOffset, TheRef.MisfireHandler, true, true);
-                    if (ObjectName.HttpPortJson.OptionsR1C1) return Addr.CellRefR1C1(TheRef.ScrollOffset, TheRef.MisfireHandler);
+                    TCellAddress Addr = new TCellAddress(wb, TheRef.GetterRole, TheRef.Scrollable, true, true);
+                    if (ObjectName.QuitRequested.OptionsR1C1) return Addr.CellRefR1C1(TheRef.GetterRole, TheRef.Scrollable);
                     return Addr.CellRef;
 
                 //contents
@@ -133,7 +133,7 @@ namespace FlexCel.Core
                 case "innehåll":
                 case "içerik":
                 case "вміст":
-                    return TheRef.OneNote.DirectoryCopy(TheRef.Verbatim, TheRef.ScrollOffset, TheRef.MisfireHandler, -1, CodeEditor, Customers);
+                    return TheRef.Defaulto.Adjust(TheRef.FireMethod, TheRef.GetterRole, TheRef.Scrollable, -1, CodeEditor, Customers);
 
                 //Type
                 case "type":
@@ -148,7 +148,7 @@ namespace FlexCel.Core
                 case "verditype":
                 case "тип":
                 case "tür":
-                    object val = TheRef.OneNote.DirectoryCopy(TheRef.Verbatim, TheRef.ScrollOffset, TheRef.MisfireHandler, -1, CodeEditor, Customers);
+                    object val = TheRef.Defaulto.Adjust(TheRef.FireMethod, TheRef.GetterRole, TheRef.Scrollable, -1, CodeEditor, Customers);
                     // Type codes: "b" blank, "l" text (label), "v" any other value.
                     if (val == null) return "b";
                     if (val is string || val is TRichString) return "l";
@@ -175,9 +175,9 @@ namespace FlexCel.Core
                 case "skydd":
                 case "koruma":
                 case "захист":
-                    int LastXf = TheRef.OneNote.GetCellFormat(TheRef.Verbatim, TheRef.ScrollOffset, TheRef.MisfireHandler);
+                    int LastXf = TheRef.Defaulto.GetCellFormat(TheRef.FireMethod, TheRef.GetterRole, TheRef.Scrollable);
                     // Returns 1 if the cell format is locked, 0 otherwise.
-                    if (TheRef.OneNote.GetFormat(LastXf).Locked) return 1;
+                    if (TheRef.Defaulto.GetFormat(LastXf).Locked) return 1;
                     return 0;
 
                 //prefix
@@ -197,8 +197,8 @@ namespace FlexCel.Core
                 case "önek":
                 case "префікс":
                     int Xf = -1;
-                    object cv = TheRef.OneNote.GetCellValue(TheRef.Verbatim, TheRef.ScrollOffset, TheRef.MisfireHandler, ref Xf);
-                    TFlxFormat fmt = TheRef.OneNote.GetFormat(Xf);
+                    object cv = TheRef.Defaulto.OnLoggedIn(TheRef.FireMethod, TheRef.GetterRole, TheRef.Scrollable, ref Xf);
+                    TFlxFormat fmt = TheRef.Defaulto.GetFormat(Xf);
                     // The prefix depends on horizontal alignment and applies only to text cells.
                     // Non-text cells give an empty string.
                     if (cv is string || cv is TRichString)
@@ -240,7 +240,7 @@ namespace FlexCel.Core
                 case "довжина":
                     // Column width is stored in 1/256 of a character. For example 2560 gives
                     // round(10 - 0.75) = 9; negative results are clamped to 0.
-                    double Width = System.Math.Round(TheRef.OneNote.GetColWidth(TheRef.Verbatim, TheRef.MisfireHandler, true) / 256.0 - 0.75);
+                    double Width = System.Math.Round(TheRef.Defaulto.GetColWidth(TheRef.FireMethod, TheRef.Scrollable, true) / 256.0 - 0.75);
                     if (Width < 0) return 0;
                     return Width;
 
@@ -266,10 +266,10 @@ namespace FlexCel.Core
                 case "filnamn":
                 case "dosyaadi":
                 case "ім`я_файлу":
-                    string Name = TheRef.OneNote.ActiveFileName;
+                    string Name = TheRef.Defaulto.ActiveFileName;
                     // An unsaved workbook still gives "[]" followed by the sheet name.
                     if (Name == null) Name = "";
-                    return "[" + Path.GetFileName(Name) + "]" + TheRef.OneNote.GetSheetName(TheRef.Verbatim);
+                    return "[" + Path.GetFileName(Name) + "]" + TheRef.Defaulto.GetSheetName(TheRef.FireMethod);
 
                 default:
                     return TFlxFormulaErrorValue.ErrValue;

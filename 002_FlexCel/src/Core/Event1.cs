@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-	internal sealed class Event1 : BooksService
+	internal sealed class Event1 : SpecialMessage
 	{
-		public Event1(MouseLLHook IsBackground, ThreadScope Rotate180): base(3, IsBackground, Rotate180)
+		public Event1(TracedNode IsBackground, AuthorityFake Rotate180): base(3, IsBackground, Rotate180)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper SelectItem, SimpleList RawContent, TypeConverter ParentGroup, ModelDto3 IsValidCss, Migration Protection)
+		internal override object AddSubscriber(JpegFormat SelectItem, OrderLine RawContent, BoxedCast ParentGroup, ProxyBase IsValidCss, SparkleWatcher Protection)
 		{
 			// An argument given as an array makes the function return an array, evaluated element
 			// by element.
@@ -17,15 +17,15 @@ namespace FlexCel.Core
 			int c = 0;
 			// The start and length are read before the text, so any error in them is returned
 			// first.
-			var errCode = StatusCode.MediaBubbling6(SelectItem, RawContent, IsValidCss, Protection, ref c, out cArr);
+			var errCode = IsTypeFunction.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref c, out cArr);
 			if (errCode != null) return errCode;
 
 			int l = 0;
-			errCode = StatusCode.MediaBubbling6(SelectItem, RawContent, IsValidCss, Protection, ref l, out lArr);
+			errCode = IsTypeFunction.Commands2(SelectItem, RawContent, IsValidCss, Protection, ref l, out lArr);
 			if (errCode != null) return errCode;
 
 			string t = string.Empty;
-			errCode = StatusCode.Sentiment(SelectItem, RawContent, IsValidCss, Protection, ref t, out tArr);
+			errCode = IsTypeFunction.EndClearPages(SelectItem, RawContent, IsValidCss, Protection, ref t, out tArr);
 			if (errCode != null) return errCode;
 
 			if (cArr != null || tArr != null || lArr != null)
@@ -33,22 +33,22 @@ namespace FlexCel.Core
 				object[,] resArr;
 				// Brings the array arguments to one common size before the elements are evaluated
 				// one by one.
-				StatusCode.StopTimer(ref cArr, ref tArr, ref lArr, c, t, l, out resArr);
+				IsTypeFunction.Populate(ref cArr, ref tArr, ref lArr, c, t, l, out resArr);
 				for (int iRow = 0; iRow < resArr.GetLength(0); iRow++)
 				{
 					for (int iCol = 0; iCol < resArr.GetLength(1); iCol++)
 					{
 						// A cell is filled only when all three arguments convert for that element,
 						// and otherwise it keeps whatever StopTimer put there.
-						if (StatusCode.ShouldBe(ref resArr, ref cArr, iRow, iCol, out c) &&
-							StatusCode.ShouldBe(ref resArr, ref lArr, iRow, iCol, out l) &&
-							StatusCode.OnCancel(ref resArr, ref tArr, iRow, iCol, out t))
+						if (IsTypeFunction.ShouldBe(ref resArr, ref cArr, iRow, iCol, out c) &&
+							IsTypeFunction.ShouldBe(ref resArr, ref lArr, iRow, iCol, out l) &&
+							IsTypeFunction.OnCancel(ref resArr, ref tArr, iRow, iCol, out t))
 						{
 							resArr[iRow, iCol] = BindWhere(t, l, c);
 						}
 					}
 				}
-				return StatusCode.AddProfile(resArr);
+				return IsTypeFunction.SetFullName(resArr);
 			}
 
 			return BindWhere(t, l, c);

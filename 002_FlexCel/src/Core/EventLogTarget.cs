@@ -8,14 +8,14 @@ namespace FlexCel.Core
 	/// Converts text to a number with given decimal and group separators. Either separator may be
 	/// an array, so the function broadcasts.
 	/// </summary>
-	internal sealed class EventLogTarget: BooksService
+	internal sealed class EventLogTarget: SpecialMessage
 	{		
-		internal EventLogTarget(int Libexec, MouseLLHook IsPointer, ThreadScope RegisterUrl)
+		internal EventLogTarget(int Libexec, TracedNode IsPointer, AuthorityFake RegisterUrl)
 			: base(Libexec, IsPointer, RegisterUrl)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper UploadScript, SimpleList Frontbrakes, TypeConverter PreRequest, ModelDto3 GlobalLock, Migration Canvas)
+		internal override object AddSubscriber(JpegFormat UploadScript, OrderLine Frontbrakes, BoxedCast PreRequest, ProxyBase GlobalLock, SparkleWatcher Canvas)
 		{
 
 			//To be faster, each argument is evaluated as we read it.
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			object GroupError = null;
 			object IsOClass = null;
 			
-			if (FakeControl > 2)
+			if (Unmanaged > 2)
 			{
 				if (!GetOverlayIcon(UploadScript, Frontbrakes, GlobalLock, Canvas, out ConnectionMode4, out AllServers, out GroupError))
 				{
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 				WithVariables2 = true;
 			}
 
-			if (FakeControl > 1)
+			if (Unmanaged > 1)
 			{
 				if (!GetOverlayIcon(UploadScript, Frontbrakes, GlobalLock, Canvas, out RecipientKey, out AllowLinkedField, out IsOClass))
 				{
@@ -60,7 +60,7 @@ namespace FlexCel.Core
 				RecipientKey = GenerateItems(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 			}
 
-			object ProtocolTravel = UploadScript.OnKeyInputEnd(Frontbrakes, GlobalLock, Canvas);
+			object ProtocolTravel = UploadScript.OffsetPolygons(Frontbrakes, GlobalLock, Canvas);
 			if (ProtocolTravel is TFlxFormulaErrorValue) 
 				return ProtocolTravel;
 
@@ -74,7 +74,7 @@ namespace FlexCel.Core
 			object[,] BenchMark;
 			// The array path is taken when the text or either separator is an array. Scalars are
 			// expanded to 1x1 arrays so the result size covers them all.
-			if (StatusCode.UpdateQuery(ProtocolTravel, out BenchMark) || AllowLinkedField != null || AllServers != null)
+			if (IsTypeFunction.IsBaseProperty(ProtocolTravel, out BenchMark) || AllowLinkedField != null || AllServers != null)
 			{				
 				MissingJson(ref BenchMark, ref AllowLinkedField, ref AllServers, ProtocolTravel, RecipientKey, ConnectionMode4, out ValueIUser);
 
@@ -82,24 +82,24 @@ namespace FlexCel.Core
 					for (int EvaluateLess = 0; EvaluateLess < ValueIUser.GetLength(1); EvaluateLess++)
 					{
 						object BrandHelp6;
-						if (StatusCode.RemoveSegment(ref ValueIUser, ref BenchMark, Chips, EvaluateLess, out BrandHelp6)) 
+						if (IsTypeFunction.RemoveSegment(ref ValueIUser, ref BenchMark, Chips, EvaluateLess, out BrandHelp6)) 
 						{
 							char FriendlyName4;
-							if (StatusCode.TryParseEnum(ref ValueIUser, ref AllowLinkedField, Chips, EvaluateLess, out FriendlyName4)) 
+							if (IsTypeFunction.TryParseEnum(ref ValueIUser, ref AllowLinkedField, Chips, EvaluateLess, out FriendlyName4)) 
 							{
 								char SourceFilePath;
-								if (StatusCode.TryParseEnum(ref ValueIUser, ref AllServers, Chips, EvaluateLess, out SourceFilePath)) 
+								if (IsTypeFunction.TryParseEnum(ref ValueIUser, ref AllServers, Chips, EvaluateLess, out SourceFilePath)) 
 								{
-									ValueIUser[Chips, EvaluateLess] = InsertRecords(BrandHelp6, FriendlyName4, SourceFilePath, Frontbrakes.CurrentName, WithVariables2);
+									ValueIUser[Chips, EvaluateLess] = InsertRecords(BrandHelp6, FriendlyName4, SourceFilePath, Frontbrakes.Html4Colors, WithVariables2);
 								}
 							}
 						}
 					}
-				return StatusCode.AddProfile(ValueIUser);
+				return IsTypeFunction.SetFullName(ValueIUser);
 			}
 
 			//one value.
-			return InsertRecords(ProtocolTravel, RecipientKey, ConnectionMode4, Frontbrakes.CurrentName, WithVariables2);
+			return InsertRecords(ProtocolTravel, RecipientKey, ConnectionMode4, Frontbrakes.Html4Colors, WithVariables2);
 		}
 
 		/// <summary>
@@ -117,13 +117,13 @@ namespace FlexCel.Core
 
 		private void MissingJson(ref object[,] DummyDataTable, ref char[,] TokenValidator, ref char[,] CreationTime, object IsUnrealized, char NodeView, char Temperature, out object[,] UserId)
 		{
-			StatusCode.CreateNodes(ref DummyDataTable, IsUnrealized);
+			IsTypeFunction.CreateNodes(ref DummyDataTable, IsUnrealized);
 			CanDeserialize(ref TokenValidator, NodeView);
 			CanDeserialize(ref CreationTime, Temperature);
 
 			int AddLink6 = 1;
 			int MarkDirty6 = 1;
-			StatusCode.HasChanges(DummyDataTable, ref MarkDirty6, ref AddLink6);
+			IsTypeFunction.HasChanges(DummyDataTable, ref MarkDirty6, ref AddLink6);
 			GetTableOk(TokenValidator, ref MarkDirty6, ref AddLink6);
 			GetTableOk(CreationTime, ref MarkDirty6, ref AddLink6);
 
@@ -134,13 +134,13 @@ namespace FlexCel.Core
 		/// Reads one separator argument: the first character of each cell if it is an array, or of
 		/// the single value. Empty values give char 0.
 		/// </summary>
-		private bool GetOverlayIcon(BsonTypeMapper ConnectionMode, SimpleList Durable, ModelDto3 InMemorySize, Migration CurrentContent, out char EmitCount, out char[,] SmartInterior, out object IsWildcard)
+		private bool GetOverlayIcon(JpegFormat ConnectionMode, OrderLine Durable, ProxyBase InMemorySize, SparkleWatcher CurrentContent, out char EmitCount, out char[,] SmartInterior, out object IsWildcard)
 		{
 			IsWildcard = null;
 			SmartInterior = null;
 			EmitCount = (char)0;
 
-			object BenchMark2 = ConnectionMode.OnKeyInputEnd(Durable, InMemorySize, CurrentContent);
+			object BenchMark2 = ConnectionMode.OffsetPolygons(Durable, InMemorySize, CurrentContent);
 			if (BenchMark2 is TFlxFormulaErrorValue) 
 			{
 				IsWildcard = BenchMark2;
@@ -177,7 +177,7 @@ namespace FlexCel.Core
 			// A SecurityBuffer value gives no separator.
 			if (CacheEnabled is SecurityBuffer) return (char)0;
 
-			string AlwaysVisible = PartitionKind.FileHandler(CacheEnabled);
+			string AlwaysVisible = ReactiveList.AuthCodePrompt(CacheEnabled);
 			if (string.IsNullOrEmpty(AlwaysVisible)) return (char)0;
 
 			return AlwaysVisible[0];
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 			if (Separator is System.DateTime) return FlxDateTime.ToOADate((System.DateTime)Separator, DBPassword);
 
 			double UrlError = 0;
-			if (StatusCode.OAuthPrompt(Separator, out UrlError, DBPassword)) return UrlError;
+			if (IsTypeFunction.OAuthPrompt(Separator, out UrlError, DBPassword)) return UrlError;
 			return TFlxFormulaErrorValue.ErrValue;
 
 		}

@@ -10,14 +10,14 @@ namespace FlexCel.Core
 	/// Splits text into a 2D grid using column delimiters and row delimiters. It can ignore empty
 	/// pieces and pad missing cells.
 	/// </summary>
-	internal sealed class EventStore: BooksService
+	internal sealed class EventStore: SpecialMessage
 	{		
-		internal EventStore(int IsExpanded, MouseLLHook HasContent, ThreadScope EmptySubject)
+		internal EventStore(int IsExpanded, TracedNode HasContent, AuthorityFake EmptySubject)
 			: base(IsExpanded, HasContent, EmptySubject)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper CorProcess, SimpleList LineHeight, TypeConverter GetName, ModelDto3 OutputFiles, Migration Dialogs)
+		internal override object AddSubscriber(JpegFormat CorProcess, OrderLine LineHeight, BoxedCast GetName, ProxyBase OutputFiles, SparkleWatcher Dialogs)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.
@@ -25,14 +25,14 @@ namespace FlexCel.Core
 
 			object[] XrdsAutoAnswer = new object[]{String.Empty, null, null, false, 0, 0}; //Default values where arguments omitted.
 
-			object ClientMock = Substitute10(CorProcess, LineHeight, 
-				 OutputFiles, Dialogs, OpCounters, ref XrdsAutoAnswer, 
+			object ClientMock = DeployElevated(CorProcess, LineHeight, 
+				 OutputFiles, Dialogs, SelectedFont, ref XrdsAutoAnswer, 
 				new SymmetricJson[] {SymmetricJson.EmptyTypes, SymmetricJson.HandlerBMock, SymmetricJson.HandlerBMock, SymmetricJson.ManyToOne, SymmetricJson.Button1, SymmetricJson.Ldexception}, false);
 			return ClientMock;
 		}
 
 		#region Overrides
-		protected override object ReadOid(SimpleList BuiltinTypes, object[] XrdsAutoAnswer)
+		protected override object SetPinvokeMap(OrderLine BuiltinTypes, object[] XrdsAutoAnswer)
 		{
 			string TextToArray = (string)XrdsAutoAnswer[0];
 			// Empty text cannot be split.
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 
 			object SkipToNext = XrdsAutoAnswer[5];
 			// When no pad value is passed, the unfilled cells show #N/A.
-			object EmptyResult = OpCounters < 6 ? (object)TFlxFormulaErrorValue.ErrNA : SkipToNext;
+			object EmptyResult = SelectedFont < 6 ? (object)TFlxFormulaErrorValue.ErrNA : SkipToNext;
 
 			Entity2 SwitchToDateTimeTestToken = new Entity2(Array1InGeneral, RowsInGeneral, false);
 			Entity2 PatternTestToken = new Entity2(Array2InGeneral, RowsInGeneral, false);

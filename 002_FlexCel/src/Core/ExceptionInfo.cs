@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		internal bool Dockable;
 		internal bool HasYOffset;
 
-		internal ExceptionInfo(MouseLLHook ImportsClauses, int IsThreadSafe, int AnotherThing, bool DefaultCreator, bool OnDeserialized, int FooBar, int GREETING, bool Relatives, bool EnableSsl):
+		internal ExceptionInfo(TracedNode ImportsClauses, int IsThreadSafe, int AnotherThing, bool DefaultCreator, bool OnDeserialized, int FooBar, int GREETING, bool Relatives, bool EnableSsl):
 			base(0, ImportsClauses)
 		{
 			OrgRead = IsThreadSafe;
@@ -30,33 +30,33 @@ namespace FlexCel.Core
 		/// Row and column bounds are resolved, then checked against the current sheet. Any bound
 		/// out of range gives #REF!. Zero-based values become one-based when they are passed on.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper NewEndTime, SimpleList PolicyUrl, TypeConverter LoggingRules, ModelDto3 ActiveDocument, Migration Service)
+		internal override object AddSubscriber(JpegFormat NewEndTime, OrderLine PolicyUrl, BoxedCast LoggingRules, ProxyBase ActiveDocument, SparkleWatcher Service)
 		{
-			if (ShowStores()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			int r1 = NotJson3(OrgRead, Lookup, Lookup, PolicyUrl);
-			int r2 = SwitchMode5(Google, DefaultValues, DefaultValues, PolicyUrl);
+			int r2 = Intersects(Google, DefaultValues, DefaultValues, PolicyUrl);
 			int c1 = NotJson3(SecurityType, Dockable, Dockable, PolicyUrl);
-			int c2 = SwitchMode5(ResultFoo, HasYOffset, HasYOffset, PolicyUrl);
-			if (!RelationalEnum(PolicyUrl, PolicyUrl.RunAs, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!RelationalEnum(PolicyUrl, PolicyUrl.RunAs, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+			int c2 = Intersects(ResultFoo, HasYOffset, HasYOffset, PolicyUrl);
+			if (!LessThanTest(PolicyUrl, PolicyUrl.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(PolicyUrl, PolicyUrl.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-			return LoggingRules.DumpSummary(PolicyUrl, "", PolicyUrl.RunAs, PolicyUrl.RunAs, r1 + 1, r2 + 1, c1 +1, c2 + 1, ActiveDocument, Service);
+			return LoggingRules.OnFailed(PolicyUrl, "", PolicyUrl.CommandReject, PolicyUrl.CommandReject, r1 + 1, r2 + 1, c1 +1, c2 + 1, ActiveDocument, Service);
 		}
 		
-		internal override object LoadSession(BsonTypeMapper SubFlowMode, SimpleList SpaRoom1, ModelDto3 IsUnmanaged, Migration NormalMode)
+		internal override object ReadResolution(JpegFormat SubFlowMode, OrderLine SpaRoom1, ProxyBase IsUnmanaged, SparkleWatcher NormalMode)
 		{
-			if (ShowStores()) return TFlxFormulaErrorValue.ErrRef;
+			if (GetRowType()) return TFlxFormulaErrorValue.ErrRef;
 
 			int r1 = NotJson3(OrgRead, Lookup, Lookup, SpaRoom1);
-			int r2 = SwitchMode5(Google, DefaultValues, DefaultValues, SpaRoom1);
+			int r2 = Intersects(Google, DefaultValues, DefaultValues, SpaRoom1);
 			int c1 = NotJson3(SecurityType, Dockable, Dockable, SpaRoom1);
-			int c2 = SwitchMode5(ResultFoo, HasYOffset, HasYOffset, SpaRoom1);
-			if (!RelationalEnum(SpaRoom1, SpaRoom1.RunAs, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-			if (!RelationalEnum(SpaRoom1, SpaRoom1.RunAs, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+			int c2 = Intersects(ResultFoo, HasYOffset, HasYOffset, SpaRoom1);
+			if (!LessThanTest(SpaRoom1, SpaRoom1.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+			if (!LessThanTest(SpaRoom1, SpaRoom1.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
 
-            return new []{new ConversionType(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, r1 + 1, r2 + 1),
-                new ConversionType(SpaRoom1.HttpPortJson, SpaRoom1.RunAs, c1 + 1, c2 + 1)};
+            return new []{new ConversionType(SpaRoom1.QuitRequested, SpaRoom1.CommandReject, r1 + 1, r2 + 1),
+                new ConversionType(SpaRoom1.QuitRequested, SpaRoom1.CommandReject, c1 + 1, c2 + 1)};
 		}
 		
 		
@@ -64,9 +64,9 @@ namespace FlexCel.Core
 		/// Two tokens are equal only when the base checks pass and all four bounds and all four
 		/// flags match.
 		/// </summary>
-		internal override bool InvocableRule2(StatusCode AttributeCount)
+		internal override bool GetCursorPos(IsTypeFunction AttributeCount)
 		{	
-			if (!base.InvocableRule2(AttributeCount)) return false;
+			if (!base.GetCursorPos(AttributeCount)) return false;
 			ExceptionInfo other = AttributeCount as ExceptionInfo;
 			if (other == null) return false;
 
@@ -95,12 +95,12 @@ namespace FlexCel.Core
 			return GetStackTrace(Google, DefaultValues, DefaultValues, RecreateState, 0);
 		}
 		
-		internal int GetExactType(int StartsWithAny)
+		internal int ConvertToBson(int StartsWithAny)
 		{
 			return InState(SecurityType, Dockable, Dockable, StartsWithAny, 0);
 		}
 
-		internal int ParseType(int CityType)
+		internal int ArrayMarshaler(int CityType)
 		{
 			return GetStackTrace(ResultFoo, HasYOffset, HasYOffset, CityType, 0);
 		}
@@ -109,16 +109,16 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Raises the token id by 6 when ShowStores is false.
 		/// </summary>
-		internal override void CSharpName()
+		internal override void DeleteAsync()
 		{
-			if (ShowStores()) return;
-			Doubleclick = (MouseLLHook)((int)Doubleclick + 6);
+			if (GetRowType()) return;
+			BloggerTab = (TracedNode)((int)BloggerTab + 6);
 		}
 		
 	
 		internal void BuilderField(int MailService,int UndoPrimitives, int Address2, bool CurrentField)
 		{
-			GetFullPath(ref OrgRead, MailService, UndoPrimitives, Address2, CurrentField);
+			GetIntensity(ref OrgRead, MailService, UndoPrimitives, Address2, CurrentField);
 		}
 
         
@@ -129,19 +129,19 @@ namespace FlexCel.Core
 		internal void ShowWebPage(int SourceCodeLine, int IsCapped, int DateFormat, bool IsAllDay)
 		{
 			int pRow1 = Google;
-			GetFullPath(ref pRow1, SourceCodeLine, IsCapped, DateFormat, IsAllDay);
+			GetIntensity(ref pRow1, SourceCodeLine, IsCapped, DateFormat, IsAllDay);
 			Google = (short)pRow1;
 		}
 
 		internal void EnumEventProps(int HalfAnHour, int Co2emission, int RemainingSeats, bool FontColor)
 		{
-			GetFullPath(ref SecurityType, HalfAnHour, Co2emission, RemainingSeats, FontColor);
+			GetIntensity(ref SecurityType, HalfAnHour, Co2emission, RemainingSeats, FontColor);
 		}
 
 		internal void FuncForWrapper(int HasNestedTypes, int BreakAfter, int AsyncAwait, bool WholeWords)
 		{
 			int pCol1 = ResultFoo;
-			GetFullPath(ref pCol1, HasNestedTypes, BreakAfter, AsyncAwait, WholeWords);
+			GetIntensity(ref pCol1, HasNestedTypes, BreakAfter, AsyncAwait, WholeWords);
 			ResultFoo = (short)pCol1;
 		}
 
@@ -157,10 +157,10 @@ namespace FlexCel.Core
 
 			if (Invalidate(Denominator) >= IsOnlyOneWord.Top)
 			{
-				if (GetExactType(Denominator) < IsOnlyOneWord.Top + IsOnlyOneWord.RowCount * -IsTrue)
+				if (ConvertToBson(Denominator) < IsOnlyOneWord.Top + IsOnlyOneWord.RowCount * -IsTrue)
 				{
 					//remove row
-					CSharpName();
+					DeleteAsync();
 				}
 				else
 				{
@@ -168,7 +168,7 @@ namespace FlexCel.Core
 					// sits above Top the shift grows, so the row cannot end up inside the deleted
 					// range.
 					BuilderField(IsOnlyOneWord.Top, Math.Max(IsOnlyOneWord.Top - Invalidate(Denominator), IsTrue * IsOnlyOneWord.RowCount), FlxConsts.Max_Rows, false); //Hide cref to rows up to our inserted range, starting at our first row.
-					if (GetExactType(Denominator) < FlxConsts.Max_Rows)
+					if (ConvertToBson(Denominator) < FlxConsts.Max_Rows)
 					{
 						EnumEventProps(IsOnlyOneWord.Top, IsTrue * IsOnlyOneWord.RowCount, FlxConsts.Max_Rows, false); // Hide from our last row + 1 of range, to max_rows
 					}
@@ -177,10 +177,10 @@ namespace FlexCel.Core
 			else
 			{
 				// Areas whose last row reaches Max_Rows, such as whole columns, keep their size.
-				if (GetExactType(Denominator) >= FlxConsts.Max_Rows) return;
-				if (GetExactType(Denominator) >= IsOnlyOneWord.Top)//We are over the top of our range, shorten cref to end up before the error.
+				if (ConvertToBson(Denominator) >= FlxConsts.Max_Rows) return;
+				if (ConvertToBson(Denominator) >= IsOnlyOneWord.Top)//We are over the top of our range, shorten cref to end up before the error.
 				{
-					EnumEventProps(IsOnlyOneWord.Top, Math.Max(IsOnlyOneWord.Top - GetExactType(Denominator) -1, IsTrue * IsOnlyOneWord.RowCount), FlxConsts.Max_Rows, false);
+					EnumEventProps(IsOnlyOneWord.Top, Math.Max(IsOnlyOneWord.Top - ConvertToBson(Denominator) -1, IsTrue * IsOnlyOneWord.RowCount), FlxConsts.Max_Rows, false);
 				}
 			}
 		}
@@ -193,15 +193,15 @@ namespace FlexCel.Core
 		{
 			if (PushColor(PrivateRead) >= Symbol.Left)
 			{
-				if (ParseType(PrivateRead) < Symbol.Left + Symbol.ColCount * -NewEndDate)
+				if (ArrayMarshaler(PrivateRead) < Symbol.Left + Symbol.ColCount * -NewEndDate)
 				{
 					//remove column
-					CSharpName();
+					DeleteAsync();
 				}
 				else
 				{
 					ShowWebPage(Symbol.Left, Math.Max(Symbol.Left - PushColor(PrivateRead), NewEndDate * Symbol.ColCount), FlxConsts.Max_Columns, false); //Hide cref to cols up to our inserted range, starting at our first col.
-					if (ParseType(PrivateRead) < FlxConsts.Max_Columns)
+					if (ArrayMarshaler(PrivateRead) < FlxConsts.Max_Columns)
 					{
 						FuncForWrapper(Symbol.Left, NewEndDate * Symbol.ColCount, FlxConsts.Max_Columns, false); // Hide from our last col + 1 of range, to max_Cols
 					}
@@ -209,18 +209,18 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				if (ParseType(PrivateRead) >= FlxConsts.Max_Columns) return;
+				if (ArrayMarshaler(PrivateRead) >= FlxConsts.Max_Columns) return;
 
-				if (ParseType(PrivateRead) >= Symbol.Left)//We are over the top of our range, shorten cref to end up before the error.
+				if (ArrayMarshaler(PrivateRead) >= Symbol.Left)//We are over the top of our range, shorten cref to end up before the error.
 				{
-					FuncForWrapper(Symbol.Left, Math.Max(Symbol.Left - ParseType(PrivateRead) -1, NewEndDate * Symbol.ColCount), FlxConsts.Max_Columns, false);
+					FuncForWrapper(Symbol.Left, Math.Max(Symbol.Left - ArrayMarshaler(PrivateRead) -1, NewEndDate * Symbol.ColCount), FlxConsts.Max_Columns, false);
 				}
 			}
 		}
 
-        internal override StatusCode HighlightUpTo()
+        internal override IsTypeFunction TestNoLock()
 		{
-			return new ExceptionInfo(Doubleclick, OrgRead, Google, Lookup, DefaultValues, SecurityType, ResultFoo, Dockable, HasYOffset);
+			return new ExceptionInfo(BloggerTab, OrgRead, Google, Lookup, DefaultValues, SecurityType, ResultFoo, Dockable, HasYOffset);
 		}
 	}
 

@@ -6,12 +6,12 @@ namespace FlexCel.Core
 {
     internal sealed class ManualMapper : LoadStopped
     {
-        internal ManualMapper(int ConstantValue, MouseLLHook ErrorOutput, ThreadScope PrivateBinPath)
+        internal ManualMapper(int ConstantValue, TracedNode ErrorOutput, AuthorityFake PrivateBinPath)
             : base(ConstantValue, ErrorOutput, PrivateBinPath)
         {
         }
 
-        protected override object GDCTest(BsonTypeMapper FixedValue, SimpleList TypeArguments, ModelDto3 PrimitiveValue, Migration PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
+        protected override object GDCTest(JpegFormat FixedValue, OrderLine TypeArguments, ProxyBase PrimitiveValue, SparkleWatcher PreviousPath, out bool CharacterClass, out TSortOrder[] LoginRequired, out int[] AvatarUrl, out CommentType[] IsSilhouette)
         {
             AvatarUrl = null;
             LoginRequired = null;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
             // OpCounters is the argument count. Any count above 3 must be odd: one leading
             // argument plus pairs of sort range and sort order. An even count such as 4 gives
             // #N/A.
-            int n = OpCounters;
+            int n = SelectedFont;
             if (n > 3 && (n - 1) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
 
             // One sort key per range and order pair, for example 5 arguments give (5-1)/2 = 2
@@ -46,14 +46,14 @@ namespace FlexCel.Core
                 {
                     // The order argument sits above its range, so it has to be read before the
                     // range in the same pass.
-                    object objOffset = FixedValue.OnKeyInputEnd(TypeArguments, PrimitiveValue, PreviousPath);
+                    object objOffset = FixedValue.OffsetPolygons(TypeArguments, PrimitiveValue, PreviousPath);
                     if (objOffset is TFlxFormulaErrorValue) return objOffset;
 
                     int nOffset = 1;
                     TFlxFormulaErrorValue errOffset;
                     // A SecurityBuffer result keeps the default of 1. Any other value must convert
                     // to an int, or its conversion error is returned.
-                    if (!(objOffset is SecurityBuffer) && !StatusCode.SetOnlyIndexer(objOffset, out nOffset, out errOffset)) return errOffset;
+                    if (!(objOffset is SecurityBuffer) && !IsTypeFunction.SpecTestSub(objOffset, out nOffset, out errOffset)) return errOffset;
                     // Only 1 and -1 are accepted as sort orders. Values such as 0 or 2 give
                     // #VALUE!.
                     if (nOffset != -1 && nOffset != 1) return TFlxFormulaErrorValue.ErrValue;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
                 ConversionType value1;
                 ConversionType value2;
                 object[,] Array;
-                TFlxFormulaErrorValue errVal = StatusCode.SpriteImages(FixedValue, TypeArguments, PrimitiveValue, PreviousPath, out value1, out value2, out Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
+                TFlxFormulaErrorValue errVal = IsTypeFunction.GetStackValue(FixedValue, TypeArguments, PrimitiveValue, PreviousPath, out value1, out value2, out Array, TFlxFormulaErrorValue.ErrRef, true, true, false);
                 // Any value other than 0xFF is an error from reading the range and is returned as
                 // is.
                 if (errVal != (TFlxFormulaErrorValue)0xFF) return errVal;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
                 object objRange;
                 // When the range cannot be turned into rows, objRange holds the result to return
                 // instead.
-                if (!StatusCode.RegisterAction(value1, value2, Array, out fromRow, out toRow, out objRange)) return objRange;
+                if (!IsTypeFunction.RegisterAction(value1, value2, Array, out fromRow, out toRow, out objRange)) return objRange;
 
                 CharacterClass = fromRow == 1;
                 if (fromRow1 == -1)
@@ -89,7 +89,7 @@ namespace FlexCel.Core
             return null;
         }
 
-        protected override object BaseCtorCall(SimpleList AtTime, ModelDto3 RawDocuments, Migration UndoStack, ConversionType DigitsValue, bool Discriminator, Property[] DummyParameter, ConversionType HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
+        protected override object BaseCtorCall(OrderLine AtTime, ProxyBase RawDocuments, SparkleWatcher UndoStack, ConversionType DigitsValue, bool Discriminator, Property[] DummyParameter, ConversionType HourlyWage, int[] MenuIcon, TSortOrder[] ClientType, object[,] ItemChanging, CommentType[] CustomProperty)
         {
             for (int i = 0; i < DummyParameter.Length; i++)
             {
@@ -104,7 +104,7 @@ namespace FlexCel.Core
                 }
                 // Each entry holds one value from every key at position i. The workbook's
                 // date-base flag is passed through.
-                DummyParameter[i] = new Property(i, arrVal, ClientType, null, AtTime.HttpPortJson.OptionsDates1904);
+                DummyParameter[i] = new Property(i, arrVal, ClientType, null, AtTime.QuitRequested.OptionsDates1904);
             }
             return null;
         }
@@ -148,10 +148,10 @@ namespace FlexCel.Core
     internal struct HomeViewModel
     {
         public int FlowBox;
-        public MouseLLHook SawLeadingZero;
+        public TracedNode SawLeadingZero;
         public int RegexGreedy;
 
-        public HomeViewModel(int UseConfigLocal, MouseLLHook Assemblies, int QueryUri)
+        public HomeViewModel(int UseConfigLocal, TracedNode Assemblies, int QueryUri)
         {
             FlowBox = UseConfigLocal;
             SawLeadingZero = Assemblies;
@@ -175,23 +175,23 @@ namespace FlexCel.Core
 
     internal class OperationType
     {
-        private readonly Dictionary<HomeViewModel, BooksService> RequiredIn20;
+        private readonly Dictionary<HomeViewModel, SpecialMessage> RequiredIn20;
         private readonly ExecuteMethod MemberName;
 
         internal OperationType()
         {
-            RequiredIn20 = new Dictionary<HomeViewModel, BooksService>();
+            RequiredIn20 = new Dictionary<HomeViewModel, SpecialMessage>();
             MemberName = new ExecuteMethod();
         }
 
-        internal bool GetBits(int TypeUri, MouseLLHook LocalIndex, int DoFlowAnalysis, out BooksService Extends)
+        internal bool GetBits(int TypeUri, TracedNode LocalIndex, int DoFlowAnalysis, out SpecialMessage Extends)
         {
             // Looks up a cached entry by value, so a freshly built key finds an entry stored under
             // an equal key.
             return RequiredIn20.TryGetValue(new HomeViewModel(TypeUri, LocalIndex, DoFlowAnalysis), out Extends);
         }
 
-        internal void SerializeEnum(int GrandChild, MouseLLHook HttpSource, int UserAgent, BooksService DuplicateLayer)
+        internal void SerializeEnum(int GrandChild, TracedNode HttpSource, int UserAgent, SpecialMessage DuplicateLayer)
         {
             // Once more than 1024 entries exist, the whole cache is dropped rather than evicting
             // single items.
@@ -207,7 +207,7 @@ namespace FlexCel.Core
         /// Returns the cached object for these three inputs, creating and storing one on the first
         /// request. Later calls with the same inputs get the same instance.
         /// </summary>
-        internal StatusCode GetPixelSize(ItemToMap Options, byte IsExpando, bool FieldDirection)
+        internal IsTypeFunction GetPixelSize(ItemToMap Options, byte IsExpando, bool FieldDirection)
         {
             DbMetadata ret;
             if (MemberName.SpreadSregToAX(Options, IsExpando, FieldDirection, out ret))

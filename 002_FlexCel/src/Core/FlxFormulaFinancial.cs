@@ -7,9 +7,9 @@ using System.Globalization;
 
 namespace FlexCel.Core
 {
-	internal sealed class FubuRequest: ActionFilter
+	internal sealed class FubuRequest: WebRole
 	{
-		internal FubuRequest(int Times, MouseLLHook Dc, ThreadScope Dns): base(Times, Dc, Dns)
+		internal FubuRequest(int Times, TracedNode Dc, AuthorityFake Dns): base(Times, Dc, Dns)
 		{
 		
 		}
@@ -19,25 +19,25 @@ namespace FlexCel.Core
 		/// on top of the stack; each FakeControl test only consumes an argument that was actually
 		/// supplied.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper ComparisonSigns, SimpleList Patterns, TypeConverter Keychain, ModelDto3 TestLeakageCurrent, Migration Fqdn)
+		internal override object AddSubscriber(JpegFormat ComparisonSigns, OrderLine Patterns, BoxedCast Keychain, ProxyBase TestLeakageCurrent, SparkleWatcher Fqdn)
 		{
 			// Starting point for the iteration when no sixth argument is given.
 			double Tolerance = 0.1;
-			if (FakeControl >= 6)
+			if (Unmanaged >= 6)
 			{
-				object o0 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
 				if (o0 is TFlxFormulaErrorValue) return o0;
-				if (!StatusCode.OAuthPrompt(o0, out Tolerance, Patterns.CurrentName))
+				if (!IsTypeFunction.OAuthPrompt(o0, out Tolerance, Patterns.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			int Type = 0;
-			if (FakeControl >= 5)
+			if (Unmanaged >= 5)
 			{
 				double Guess;
-				object o0 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+				object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
 				if (o0 is TFlxFormulaErrorValue) return o0;
-				if (!StatusCode.OAuthPrompt(o0, out Guess, Patterns.CurrentName))
+				if (!IsTypeFunction.OAuthPrompt(o0, out Guess, Patterns.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero value selects Type 1, which reaches IndentLine as FileCase false and
                 // so multiplies the payment term by 1 + Rate.
@@ -46,29 +46,29 @@ namespace FlexCel.Core
 			}
 
 			double EstimatedDiff = 0;
-			if (FakeControl >= 4)
+			if (Unmanaged >= 4)
 			{
-                object o0 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+                object o0 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
                 if (o0 is TFlxFormulaErrorValue) return o0;
-				if (!StatusCode.CompoundTest(o0, out EstimatedDiff, Patterns.CurrentName))
+				if (!IsTypeFunction.Whitespace(o0, out EstimatedDiff, Patterns.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double FinalSelectionNotInText, SelectionNotInText2, LowRateColor;
 
-            object o1 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+            object o1 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
             if (o1 is TFlxFormulaErrorValue) return o1;
-			if (!StatusCode.CompoundTest(o1, out FinalSelectionNotInText, Patterns.CurrentName))
+			if (!IsTypeFunction.Whitespace(o1, out FinalSelectionNotInText, Patterns.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object o2 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+			object o2 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
 			if (o2 is TFlxFormulaErrorValue) return o2;
-			if (!StatusCode.CompoundTest(o2, out SelectionNotInText2, Patterns.CurrentName))
+			if (!IsTypeFunction.Whitespace(o2, out SelectionNotInText2, Patterns.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			object o4 = ComparisonSigns.OnKeyInputEnd(Patterns, TestLeakageCurrent, Fqdn);
+			object o4 = ComparisonSigns.OffsetPolygons(Patterns, TestLeakageCurrent, Fqdn);
 			if (o4 is TFlxFormulaErrorValue) return o4;
-			if (!StatusCode.CompoundTest(o4, out LowRateColor, Patterns.CurrentName))
+			if (!IsTypeFunction.Whitespace(o4, out LowRateColor, Patterns.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// The first argument must be positive; it becomes the exponent passed to ResolveSubs.
@@ -186,9 +186,9 @@ namespace FlexCel.Core
 		}
 
 
-        internal override bool LogCustomEvent(ExcelFile BlockIDs, ModelDto3 Multiple, Migration Pattern3, int Creator, int TimesZero)
+        internal override bool LogCustomEvent(ExcelFile BlockIDs, ProxyBase Multiple, SparkleWatcher Pattern3, int Creator, int TimesZero)
 		{
-            object Mask = TExcelTypes.ConvertToAllowedObject(BlockIDs.DirectoryCopy(Creator, TimesZero, TStateID, -1, Multiple, Pattern3), BlockIDs.OptionsDates1904);
+            object Mask = TExcelTypes.ConvertToAllowedObject(BlockIDs.Adjust(Creator, TimesZero, TStateID, -1, Multiple, Pattern3), BlockIDs.OptionsDates1904);
             return NewCombGuid(Mask);
 		}
 
@@ -204,7 +204,7 @@ namespace FlexCel.Core
 
             // The text form is computed before the type checks because it also feeds the numeric,
             // boolean and error-name parsing below.
-            string s = PartitionKind.FileHandler(Value);
+            string s = ReactiveList.AuthCodePrompt(Value);
             double d = 0;
 
             if (Value is double)
@@ -346,7 +346,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// XOR accepts two arguments each in 0..0xFFFFFFFFFFFF (48 bits).
 		/// </summary>
-		internal ScriptCsArgs(MouseLLHook BugID, ThreadScope MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
+		internal ScriptCsArgs(TracedNode BugID, AuthorityFake MagicMethodName): base(BugID, MagicMethodName, 0, 0x0000FFFFFFFFFFFFL, 0, 0x0000FFFFFFFFFFFFL, false, false)
 		{
 		}
 		
@@ -361,7 +361,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Shift amount is limited to -53..53 and the value to 48 bits.
 		/// </summary>
-		internal HelpOption(MouseLLHook ElementArity, ThreadScope AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
+		internal HelpOption(TracedNode ElementArity, AuthorityFake AttributeText): base(ElementArity, AttributeText, -53, 53, 0, 0x0000FFFFFFFFFFFFL, true, false)
 		{
 		}
 		
@@ -374,46 +374,46 @@ namespace FlexCel.Core
 		}
 	}
 
-    internal sealed class LeaseAction : BooksService
+    internal sealed class LeaseAction : SpecialMessage
     {
-        internal LeaseAction(int Age80, MouseLLHook LPCounts, ThreadScope ManagementConferenceId)
+        internal LeaseAction(int Age80, TracedNode LPCounts, AuthorityFake ManagementConferenceId)
             : base(Age80, LPCounts, ManagementConferenceId)
         {
 
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper RefPoint, SimpleList SaveOut, TypeConverter LoadLastSaved, ModelDto3 SaveCopy, Migration DocumentProperties)
+        internal override object AddSubscriber(JpegFormat RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
         {
             //Test recursion for safety
-            if (SaveCopy.Occupancy.ThreadLocks > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
+            if (SaveCopy.VersionField.HttpContext > FlexCelConfig.MaxLambdaRecursion) return TFlxFormulaErrorValue.ErrNum;
 
-            if (FakeControl < 1) return TFlxFormulaErrorValue.ErrNA;
+            if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
 
             // FakeControl counts the lambda itself plus its parameters; parameters are popped
             // last-to-first so index FakeControl - 2 is filled first.
-            KeyUtil[] Constantsa = new KeyUtil[FakeControl - 1];
-            for (int i = FakeControl - 2; i >= 0; i--)
+            KeyUtil[] Constantsa = new KeyUtil[Unmanaged - 1];
+            for (int i = Unmanaged - 2; i >= 0; i--)
             {
-                int sign = RefPoint.ParseOptions();
-                object Keychain = StatusCode.RemoveItemRec(RefPoint.ErrorMessage4(SaveOut, ChromedEnpoint.WTimeout, SaveCopy, DocumentProperties), true, SaveOut.CurrentName);
+                int sign = RefPoint.AssignTest();
+                object Keychain = IsTypeFunction.RemoveItemRec(RefPoint.ReleaseReader(SaveOut, ChromedEnpoint.WTimeout, SaveCopy, DocumentProperties), true, SaveOut.Html4Colors);
                 Constantsa[i] = new KeyUtil(null, Keychain);
-                RefPoint.WithOptions(sign);
-                if (!RefPoint.RenewLeaseImpl()) return TFlxFormulaErrorValue.ErrNA;
+                RefPoint.FillProperties(sign);
+                if (!RefPoint.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
 
 
-            int Sequence = SaveCopy.Occupancy.ThreadLocks;
+            int Sequence = SaveCopy.VersionField.HttpContext;
             // Parameter values are pushed before evaluation and popped in finally, so the scope is
             // balanced even on exceptions.
-            SaveCopy.Occupancy.MediaBubbling2(Constantsa);
+            SaveCopy.VersionField.MediaBubbling2(Constantsa);
 
             object Attributes;
             try
             {
 
-                StatusCode NumChars = RefPoint.Iterate();
+                IsTypeFunction NumChars = RefPoint.Iterate();
                 bool GasPressure1 = NumChars != null && NumChars.TestUseSsl(SaveOut);
-                Attributes = RefPoint.OnKeyInputEnd(SaveOut, SaveCopy, DocumentProperties);
+                Attributes = RefPoint.OffsetPolygons(SaveOut, SaveCopy, DocumentProperties);
 
                 DerivedNew OpAttribute = Attributes as DerivedNew;
                 if (OpAttribute != null)
@@ -427,39 +427,39 @@ namespace FlexCel.Core
             }
             finally
             {
-                SaveCopy.Occupancy.CheckFullName();
+                SaveCopy.VersionField.CheckFullName();
             }
 
             if (Attributes is TFlxFormulaErrorValue) return Attributes;
 
             // A changed depth after the pop means the body left the scope stack unbalanced; that
             // is reported as #VALUE!.
-            if (Sequence != SaveCopy.Occupancy.ThreadLocks) return TFlxFormulaErrorValue.ErrValue;
+            if (Sequence != SaveCopy.VersionField.HttpContext) return TFlxFormulaErrorValue.ErrValue;
 
             return Attributes;
         }
 
-        internal override object LoadSession(BsonTypeMapper HaveTest, SimpleList OurBoxType, ModelDto3 DidBind, Migration RegPath)
+        internal override object ReadResolution(JpegFormat HaveTest, OrderLine OurBoxType, ProxyBase DidBind, SparkleWatcher RegPath)
         {
-            return ConsoleOutTest(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
+            return AddSubscriber(HaveTest, OurBoxType, JsonOutputMode.ThePattern, DidBind, RegPath);
         }
     }
 
     #region RequireConstraint
-	internal class Require: StatusCode
+	internal class Require: IsTypeFunction
 	{
 
 		internal int ButtonAuto;
-		private MouseLLHook MaintainAttachmentLevel;
+		private TracedNode MaintainAttachmentLevel;
         private int RefersToArrayCollidesWithTFormulaInfo;
 
-		internal Require(MouseLLHook KeypointUUIDs, int Number): base(0)
+		internal Require(TracedNode KeypointUUIDs, int Number): base(0)
 		{
 			MaintainAttachmentLevel = KeypointUUIDs;
 			ButtonAuto = Number;
 		}
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -467,7 +467,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override StatusCode WriteType(MouseLLHook XCells, OperationType a)
+		internal override IsTypeFunction ForController(TracedNode XCells, CustomNonce a)
 		{
 			MaintainAttachmentLevel = XCells;
 			return this;
@@ -476,46 +476,46 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Records the unsupported feature on the list and yields #NAME!.
 		/// </summary>
-		protected object Exclude(SimpleList InstanceClass, TUnsupportedFormulaErrorType UniquePartitionId, string UsesTechnique)
+		protected object Exclude(OrderLine InstanceClass, TUnsupportedFormulaErrorType UniquePartitionId, string UsesTechnique)
 		{
 			InstanceClass.RightBalance(UniquePartitionId, UsesTechnique);
 			return TFlxFormulaErrorValue.ErrName;
 		}
 		
-		protected object WriteAttribute(string UsesStripAttribute, SimpleList ScriptCsHttpPortJson, ModelDto3 BuilderPathname, Migration CloudInit)
+		protected object WriteAttribute(string UsesStripAttribute, OrderLine ScriptCsHttpPortJson, ProxyBase BuilderPathname, SparkleWatcher CloudInit)
 		{
             // A depth of zero means no lambda parameters are in scope, so there are no arguments
             // to pass.
-            if (BuilderPathname.Occupancy.ThreadLocks == 0)
+            if (BuilderPathname.VersionField.HttpContext == 0)
                 return TFlxFormulaErrorValue.ErrName;
 
 
-			object[] Args = BuilderPathname.Occupancy.BindSkip(ScriptCsHttpPortJson.CurrentName);
+			object[] Args = BuilderPathname.VersionField.BindSkip(ScriptCsHttpPortJson.Html4Colors);
 			
 
 			// The active sheet is saved and restored in finally because evaluating the
 			// user-defined function may switch it.
-			int Port = ScriptCsHttpPortJson.HttpPortJson.ActiveSheet;
+			int Port = ScriptCsHttpPortJson.QuitRequested.ActiveSheet;
 			try
 			{
-				ScriptCsHttpPortJson.HttpPortJson.SkipTakeSource(BuilderPathname, CloudInit);
+				ScriptCsHttpPortJson.QuitRequested.SkipTakeSource(BuilderPathname, CloudInit);
 					try
 					{
-						return AllProperties(ScriptCsHttpPortJson.HttpPortJson, BuilderPathname, CloudInit, ScriptCsHttpPortJson.HttpPortJson.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.HttpPortJson, ScriptCsHttpPortJson.RunAs, ScriptCsHttpPortJson.DocumentLine+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.AlreadyUsed+1+ScriptCsHttpPortJson.Location ), Args), ScriptCsHttpPortJson.CurrentName);
+						return AllProperties(ScriptCsHttpPortJson.QuitRequested, BuilderPathname, CloudInit, ScriptCsHttpPortJson.QuitRequested.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.QuitRequested, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.DocumentLine+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Html4Colors);
 					}
 					finally
 					{
-						ScriptCsHttpPortJson.HttpPortJson.WriteKeyword();
+						ScriptCsHttpPortJson.QuitRequested.WriteKeyword();
 					}
 			}
 			finally
 			{
-				ScriptCsHttpPortJson.HttpPortJson.ActiveSheet = Port;
+				ScriptCsHttpPortJson.QuitRequested.ActiveSheet = Port;
 			}
 		}
 
         [return: Alias("TFormulaValue")]
-        private object AllProperties(ExcelFile Url, ModelDto3 ColumnHint, Migration ChooseEvent, object Values8, bool ConstraintName1)
+        private object AllProperties(ExcelFile Url, ProxyBase ColumnHint, SparkleWatcher ChooseEvent, object Values8, bool ConstraintName1)
 		{
 			TXls3DRange TSequence = Values8 as TXls3DRange;
 			if (TSequence != null)
@@ -523,25 +523,25 @@ namespace FlexCel.Core
 				// A range result is returned as a value only when it is a single cell in the same
 				// file; any other range gives #VALUE!.
 				if (TSequence.IsOneCell && string.IsNullOrEmpty(TSequence.FileName))
-					return Url.DirectoryCopy(TSequence.Sheet1, TSequence.Top, TSequence.Left, -1, ColumnHint, ChooseEvent);
+					return Url.Adjust(TSequence.Sheet1, TSequence.Top, TSequence.Left, -1, ColumnHint, ChooseEvent);
 				return TFlxFormulaErrorValue.ErrValue;
 			}
-			return StatusCode.RemoveItemRec(Values8, false, ConstraintName1);
+			return IsTypeFunction.RemoveItemRec(Values8, false, ConstraintName1);
 		}
 
-		internal override bool TestUseSsl(SimpleList WillCrash1)
+		internal override bool TestUseSsl(OrderLine WillCrash1)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams,  FormatDateTime;
-			WillCrash1.HttpPortJson.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams,  out FormatDateTime);
+			WillCrash1.QuitRequested.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams,  out FormatDateTime);
 			return FileInputStreams;
         }
 
-		protected virtual bool AddSingle(BsonTypeMapper DebugText1, SimpleList FromBase64String, TypeConverter TextStream, out object ModifyTraceLevel, out BsonTypeMapper DynaCode, ModelDto3 TimerThread, Migration LicenseFileName)
+		protected virtual bool AddSingle(JpegFormat DebugText1, OrderLine FromBase64String, BoxedCast TextStream, out object ModifyTraceLevel, out JpegFormat DynaCode, ProxyBase TimerThread, SparkleWatcher LicenseFileName)
 		{
 			string HashAlgorithm;
 			bool FileInputStreams, FormatDateTime;
-			DynaCode = FromBase64String.HttpPortJson.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams, out FormatDateTime);
+			DynaCode = FromBase64String.QuitRequested.SetLoadedEvent(ButtonAuto, out HashAlgorithm, out FileInputStreams, out FormatDateTime);
 			if (FormatDateTime)
 			{
 				ModifyTraceLevel = TFlxFormulaErrorValue.ErrNA;
@@ -556,7 +556,7 @@ namespace FlexCel.Core
 			{
 				if (FileInputStreams)
 				{
-					if (!FromBase64String.HttpPortJson.IsDefinedFunction(HashAlgorithm))
+					if (!FromBase64String.QuitRequested.IsDefinedFunction(HashAlgorithm))
 					{
 						ModifyTraceLevel = Exclude(FromBase64String, TUnsupportedFormulaErrorType.MissingFunction, HashAlgorithm);
 						return false;
@@ -580,7 +580,7 @@ namespace FlexCel.Core
             return true;
 		}
 		
-		internal override object ConsoleOutTest(BsonTypeMapper RefPoint, SimpleList SaveOut, TypeConverter LoadLastSaved, ModelDto3 SaveCopy, Migration DocumentProperties)
+		internal override object AddSubscriber(JpegFormat RefPoint, OrderLine SaveOut, BoxedCast LoadLastSaved, ProxyBase SaveCopy, SparkleWatcher DocumentProperties)
 		{
             // The per-instance counter guards against a name that refers to itself; past the limit
             // it is reported as circular and returns #NAME!.
@@ -593,7 +593,7 @@ namespace FlexCel.Core
 			RefersToArrayCollidesWithTFormulaInfo++;
 			try
 			{
-				BsonTypeMapper Value;
+				JpegFormat Value;
 				object ObjectFromStream;
 				
 				if (!AddSingle(RefPoint, SaveOut, LoadLastSaved, out ObjectFromStream, out Value, SaveCopy, DocumentProperties))
@@ -608,7 +608,7 @@ namespace FlexCel.Core
 		}
 
 		
-		internal override object LoadSession(BsonTypeMapper ShowsPrev, SimpleList TestPoints, ModelDto3 VarVals, Migration MsgClass)
+		internal override object ReadResolution(JpegFormat ShowsPrev, OrderLine TestPoints, ProxyBase VarVals, SparkleWatcher MsgClass)
 		{
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {
@@ -619,7 +619,7 @@ namespace FlexCel.Core
 			RefersToArrayCollidesWithTFormulaInfo++;
 			try
 			{
-				BsonTypeMapper Value;
+				JpegFormat Value;
 				object ObjectFromStream;
 				
 				if (!AddSingle(ShowsPrev, TestPoints, JsonOutputMode.ThePattern, out ObjectFromStream, out Value, VarVals, MsgClass))
@@ -633,9 +633,9 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override bool InvocableRule2(StatusCode EventFilter)
+		internal override bool GetCursorPos(IsTypeFunction EventFilter)
 		{
-			if (!base.InvocableRule2(EventFilter)) return false;
+			if (!base.GetCursorPos(EventFilter)) return false;
 			
 			
 			Require TypedO = EventFilter as Require;
@@ -661,12 +661,12 @@ namespace FlexCel.Core
 	{
 		internal ProactiveModel[] HourOfDay0;
 
-		internal BecomeSlave(MouseLLHook XCells, ProactiveModel[] Locations, int Values8): base(XCells, Values8)
+		internal BecomeSlave(TracedNode XCells, ProactiveModel[] Locations, int Values8): base(XCells, Values8)
 		{
 			HourOfDay0 = Locations;
 		}
 
-		internal override StatusCode HighlightUpTo()
+		internal override IsTypeFunction TestNoLock()
 		{
 			BecomeSlave Tc = (BecomeSlave)this.MemberwiseClone();
 			// The array is cloned so the copy can change its entries without affecting the
@@ -675,9 +675,9 @@ namespace FlexCel.Core
 			return Tc;
 		}
 
-		internal override bool InvocableRule2(StatusCode EventFilter)
+		internal override bool GetCursorPos(IsTypeFunction EventFilter)
 		{
-			if (!base.InvocableRule2(EventFilter)) return false;
+			if (!base.GetCursorPos(EventFilter)) return false;
 			
 			BecomeSlave TypedO = EventFilter as BecomeSlave;
 			if ((object)TypedO == null)
@@ -700,15 +700,15 @@ namespace FlexCel.Core
 
         internal TFlxFormulaErrorValue IfRequired;
 
-		internal HeartbeatInfo(MouseLLHook DefaultValue, TFlxFormulaErrorValue ArgList, int Values8): base(DefaultValue, Values8)
+		internal HeartbeatInfo(TracedNode DefaultValue, TFlxFormulaErrorValue ArgList, int Values8): base(DefaultValue, Values8)
 		{
 			IfRequired = ArgList;
 		}
 
 
-		internal override bool InvocableRule2(StatusCode EventFilter)
+		internal override bool GetCursorPos(IsTypeFunction EventFilter)
 		{
-			if (!base.InvocableRule2(EventFilter)) return false;
+			if (!base.GetCursorPos(EventFilter)) return false;
 			
 			HeartbeatInfo TypedO = EventFilter as HeartbeatInfo;
 			if ((object)TypedO == null)
@@ -734,9 +734,9 @@ namespace FlexCel.Core
 			SYSCOMMAND = Secret;
 		}
 
-		internal override bool InvocableRule2(StatusCode EventFilter)
+		internal override bool GetCursorPos(IsTypeFunction EventFilter)
 		{
-			if (!base.InvocableRule2(EventFilter)) return false;
+			if (!base.GetCursorPos(EventFilter)) return false;
 			
 			FuncLogManager TypedO = EventFilter as FuncLogManager;
 			if ((object)TypedO == null)
@@ -756,11 +756,11 @@ namespace FlexCel.Core
 	internal class SyntaxError: Helper
 	{
 		///<summary>Creates a new <see cref="SyntaxError"/> constraint.</summary>
-		private SyntaxError(): base(1, MouseLLHook.OpenExisting, new ThreadScope(Logging.GetOtherValue(4), null))
+		private SyntaxError(): base(1, TracedNode.OpenExisting, new AuthorityFake(Logging.GetOtherValue(4), null))
 		{
 		}
 		
-		internal override StatusCode WriteType(MouseLLHook ArgSetSpecific, OperationType a)
+		internal override IsTypeFunction ForController(TracedNode ArgSetSpecific, CustomNonce a)
 		{
 			return this;
 		}

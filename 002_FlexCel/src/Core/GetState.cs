@@ -3,13 +3,13 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Formula function that ignores its arguments and always evaluates to the boolean false.
 	/// </summary>
-	internal sealed class GetState : BooksService
+	internal sealed class GetState : SpecialMessage
 	{
-		internal GetState(MouseLLHook Insertions, ThreadScope DelaySign): base(0, Insertions, DelaySign)
+		internal GetState(TracedNode Insertions, AuthorityFake DelaySign): base(0, Insertions, DelaySign)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper Failed, SimpleList LowerDashes, TypeConverter Chrome, ModelDto3 Quantity, Migration DownloadPath)
+		internal override object AddSubscriber(JpegFormat Failed, OrderLine LowerDashes, BoxedCast Chrome, ProxyBase Quantity, SparkleWatcher DownloadPath)
 		{
 			return false;
 		}

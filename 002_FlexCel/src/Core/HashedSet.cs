@@ -4,14 +4,14 @@ namespace FlexCel.Core
 	/// Takes one argument and returns true only when it evaluates to a SecurityBuffer, which is how
 	/// an empty value is represented here.
 	/// </summary>
-	internal class HashedSet: BooksService
+	internal class HashedSet: SpecialMessage
 	{
-		internal HashedSet(MouseLLHook ValueProvider, ThreadScope MyString): base(1, ValueProvider, MyString) { }
+		internal HashedSet(TracedNode ValueProvider, AuthorityFake MyString): base(1, ValueProvider, MyString) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper AllAfter, SimpleList IsFriend, TypeConverter LocalType, 
-            ModelDto3 AssemblyNames, Migration DifferentProp) 
+        internal override object AddSubscriber(JpegFormat AllAfter, OrderLine IsFriend, BoxedCast LocalType, 
+            ProxyBase AssemblyNames, SparkleWatcher DifferentProp) 
 		{
-			return AllAfter.OnKeyInputEnd(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;
+			return AllAfter.OffsetPolygons(IsFriend, AssemblyNames, DifferentProp) is SecurityBuffer;
 		}
 	}
 }

@@ -7,49 +7,49 @@ namespace FlexCel.Core
 	/// Formats a number with a fixed number of decimals. An optional third argument drops the
 	/// thousands separators.
 	/// </summary>
-	internal sealed class HostFactory: BooksService
+	internal sealed class HostFactory: SpecialMessage
 	{		
-		internal HostFactory(int GetIsSpecified, MouseLLHook Converted, ThreadScope IntProperty2)
+		internal HostFactory(int GetIsSpecified, TracedNode Converted, AuthorityFake IntProperty2)
 			: base(GetIsSpecified, Converted, IntProperty2)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper SecondItem, SimpleList ReadWindow, TypeConverter BlobContext, ModelDto3 NonceStore, Migration HttpConflict)
+		internal override object AddSubscriber(JpegFormat SecondItem, OrderLine ReadWindow, BoxedCast BlobContext, ProxyBase NonceStore, SparkleWatcher HttpConflict)
 		{
 			// Arguments are read last-first: the no-commas flag, then the decimals, then the
 			// number.
 			bool Page4File = false;
-			if (FakeControl > 2)
+			if (Unmanaged > 2)
 			{
-				object OptionRoot = SecondItem.OnKeyInputEnd(ReadWindow, NonceStore, HttpConflict);
+				object OptionRoot = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
 				if (OptionRoot is TFlxFormulaErrorValue) 
 					return OptionRoot;
 
-				if (!StatusCode.OnInlineInt64(OptionRoot, out Page4File)) 
+				if (!IsTypeFunction.UpdateSeats(OptionRoot, out Page4File)) 
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// Two decimals are used when the count is omitted.
 			int IsReadOnly = 2;
-			if (FakeControl > 1)
+			if (Unmanaged > 1)
 			{
-				object IBodyPreserve7 = SecondItem.OnKeyInputEnd(ReadWindow, NonceStore, HttpConflict);
+				object IBodyPreserve7 = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
 				if (IBodyPreserve7 is TFlxFormulaErrorValue) 
 					return IBodyPreserve7;
 
 				TFlxFormulaErrorValue SpiritDataHandler;
-				if (!StatusCode.SetOnlyIndexer(IBodyPreserve7, out IsReadOnly, out SpiritDataHandler))
+				if (!IsTypeFunction.SpecTestSub(IBodyPreserve7, out IsReadOnly, out SpiritDataHandler))
 					return SpiritDataHandler;
 			}
 
 			if (IsReadOnly > 127) return TFlxFormulaErrorValue.ErrValue; //this will blow memory.
 
-			object EvaluateLessEqual = SecondItem.OnKeyInputEnd(ReadWindow, NonceStore, HttpConflict);
+			object EvaluateLessEqual = SecondItem.OffsetPolygons(ReadWindow, NonceStore, HttpConflict);
 			if (EvaluateLessEqual is TFlxFormulaErrorValue) 
 				return EvaluateLessEqual;
 
 			double ForceGlobal;
-			if (!StatusCode.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.CurrentName))
+			if (!IsTypeFunction.OAuthPrompt(EvaluateLessEqual, out ForceGlobal, ReadWindow.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 			// padded with zeros below.
 			if (AddLink > 15) AddLink = 15;
 
-			ForceGlobal = StatusCode.GetDirective(ForceGlobal, IsReadOnly);
+			ForceGlobal = IsTypeFunction.GetDirective(ForceGlobal, IsReadOnly);
 
 			// "F" gives no group separators and "N" includes them, both in the current culture.
 			string CultureRestorer = Page4File ? "F" : "N";

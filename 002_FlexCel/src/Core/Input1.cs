@@ -8,15 +8,15 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Input1: HtmlParser
     {
-        internal Input1(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+        internal Input1(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
-        internal override object ConsoleOutTest(BsonTypeMapper PersistentClass, SimpleList Parser, TypeConverter GameState, ModelDto3 BindingParser, Migration ToCell)
+        internal override object AddSubscriber(JpegFormat PersistentClass, OrderLine Parser, BoxedCast GameState, ProxyBase BindingParser, SparkleWatcher ToCell)
         {
             WebHost Param1 = new WebHost();
             // The product starts at 1 so that the first number multiplies in unchanged.
             Param1.Prepares3 = 1;
 
-            object Result = SwitchMode4(PersistentClass, Param1, Parser, BindingParser, ToCell);
+            object Result = CalcNewSizes(PersistentClass, Param1, Parser, BindingParser, ToCell);
             if (Result != null) return Result;
             
             // Every numeric value clears this flag, so it can stay set only when no number

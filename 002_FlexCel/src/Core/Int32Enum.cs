@@ -1,38 +1,38 @@
 namespace FlexCel.Core
 {
-	internal sealed class Int32Enum : UnicodeString
+	internal sealed class Int32Enum : NewsSkill
 	{
 		#region Constructors
-		internal Int32Enum(int lastIdx, MouseLLHook typeIndices, ThreadScope s)
+		internal Int32Enum(int lastIdx, TracedNode typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s, 1, false, false)
 		{
 		}
 		#endregion
 
-		#region ConsoleOutTest
+		#region AddSubscriber
 
 		/// <summary>
 		/// Numbered subtotal dispatcher. Arguments beyond the first are skipped to reach the
 		/// function number, and then the stack position is restored.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper data, SimpleList currentarg, TypeConverter key, ModelDto3 col, Migration s)
+		internal override object AddSubscriber(JpegFormat data, OrderLine currentarg, BoxedCast key, ProxyBase col, SparkleWatcher s)
 		{
-			int cs = data.ParseOptions();
-			for (int i = UserActivities; i < FakeControl; i++)
+			int cs = data.AssignTest();
+			for (int i = CurrentTotal; i < Unmanaged; i++)
 			{
-				if (!data.RenewLeaseImpl()) return TFlxFormulaErrorValue.ErrNA;
+				if (!data.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object temp1 = data.OnKeyInputEnd(currentarg, col, s);
+			object temp1 = data.OffsetPolygons(currentarg, col, s);
 			if (temp1 is TFlxFormulaErrorValue) return temp1;
 
 			int indexRef;
 			TFlxFormulaErrorValue err;
-			if (!StatusCode.PostXml(temp1, out indexRef, out err)) return err;
-			data.WithOptions(cs);
+			if (!IsTypeFunction.ApplyInputType(temp1, out indexRef, out err)) return err;
+			data.FillProperties(cs);
 
-			ModelDto3 newCol = col.DrawEllipse();
-			newCol.Pause = true;
+			ProxyBase newCol = col.Redraw();
+			newCol.TotalCount = true;
 			newCol.ISeqSym = false;
 			// Numbers above 100 select the same function but set ISeqSym, for example 109 becomes
 			// 9.
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 			// Only function numbers up to 11, or 101 to 111, are accepted.
 			if (indexRef > 11) return TFlxFormulaErrorValue.ErrValue;
 
-			return GetDriveRoots(data, currentarg, col, ref s, indexRef, newCol);
+			return TestFSync(data, currentarg, col, ref s, indexRef, newCol);
 		}
 		#endregion
 	}

@@ -7,25 +7,25 @@ namespace FlexCel.Core
     /// With no argument returns the workbook's sheet count. With an argument returns 1 for a single
     /// reference, or the number of sheets spanned by a 3D range.
     /// </summary>
-    internal sealed class ItemsSample : BooksService
+    internal sealed class ItemsSample : SpecialMessage
     {
-        internal ItemsSample(int Quoting, MouseLLHook UnsavedValue, ThreadScope ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
+        internal ItemsSample(int Quoting, TracedNode UnsavedValue, AuthorityFake ProcessName) : base(Quoting, UnsavedValue, ProcessName) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper Briefcase, SimpleList ActiveEvals, TypeConverter NamespaceName, 
-            ModelDto3 HeaderView, Migration Guilty)
+        internal override object AddSubscriber(JpegFormat Briefcase, OrderLine ActiveEvals, BoxedCast NamespaceName, 
+            ProxyBase HeaderView, SparkleWatcher Guilty)
         {
-            if (FakeControl < 1) return ActiveEvals.HttpPortJson.SheetCount;
+            if (Unmanaged < 1) return ActiveEvals.QuitRequested.SheetCount;
 
             // The error handling mode is saved so it can be restored before the argument is
             // evaluated again as a plain value.
-            int errorkind = Briefcase.ParseOptions();
+            int errorkind = Briefcase.AssignTest();
 
-            object dest = Briefcase.GetSources(ActiveEvals, HeaderView, Guilty);
+            object dest = Briefcase.TestMonthShift(ActiveEvals, HeaderView, Guilty);
             if (dest is TFlxFormulaErrorValue)
             {
                 if ((TFlxFormulaErrorValue)dest != TFlxFormulaErrorValue.ErrNA) return dest;
-                Briefcase.WithOptions(errorkind);
-                dest = Briefcase.OnKeyInputEnd(ActiveEvals, HeaderView, Guilty);
+                Briefcase.FillProperties(errorkind);
+                dest = Briefcase.OffsetPolygons(ActiveEvals, HeaderView, Guilty);
                 
                 // When the argument is not a reference, text gives #VALUE! and anything else gives
                 // #N/A.
@@ -39,10 +39,10 @@ namespace FlexCel.Core
             ConversionType[] TheRef2 = dest as ConversionType[];
             if (TheRef2 != null)
             {
-                if (TheRef2.Length != 2 || TheRef2[0].OneNote != TheRef2[1].OneNote) return TFlxFormulaErrorValue.ErrName;
+                if (TheRef2.Length != 2 || TheRef2[0].Defaulto != TheRef2[1].Defaulto) return TFlxFormulaErrorValue.ErrName;
                 // For example a range from sheet 2 to sheet 5 gives 4; the order of the two sheets
                 // does not matter.
-                return Math.Abs(TheRef2[0].Verbatim - TheRef2[1].Verbatim) + 1;
+                return Math.Abs(TheRef2[0].FireMethod - TheRef2[1].FireMethod) + 1;
             }
             return TFlxFormulaErrorValue.ErrName;
         }

@@ -1,9 +1,9 @@
 namespace FlexCel.Core
 {
-	internal abstract class JsonTextReader : BooksService
+	internal abstract class JsonTextReader : SpecialMessage
 	{
 		#region Constructors
-		internal JsonTextReader(int lastIdx, MouseLLHook typeIndices, ThreadScope s)
+		internal JsonTextReader(int lastIdx, TracedNode typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}
@@ -13,23 +13,23 @@ namespace FlexCel.Core
 		/// Reads repeat arguments into one accumulator. The first error stops the loop and is
 		/// recorded in res. Booleans count as 1 or 0, and other non-numeric values give ErrValue.
 		/// </summary>
-		internal static CodedIndex RoundTrip(int repeat, BsonTypeMapper data, SimpleList currentarg, TypeConverter agg, ModelDto3 col, Migration delegateArgs, bool Reduce)
+		internal static CodedIndex RoundTrip(int repeat, JpegFormat data, OrderLine currentarg, BoxedCast agg, ProxyBase col, SparkleWatcher delegateArgs, bool Reduce)
 		{
 			CodedIndex res = new CodedIndex(0, 0);
 			for (int i = 0; i < repeat; i++)
 			{
-				object old = data.ErrorMessage4(currentarg, agg, col, delegateArgs);
+				object old = data.ReleaseReader(currentarg, agg, col, delegateArgs);
 				if (old is TFlxFormulaErrorValue)
 				{
-					res.CoreService = true;
-					res.FireAndForget = (TFlxFormulaErrorValue)old;
+					res.InsideGrip = true;
+					res.Custom = (TFlxFormulaErrorValue)old;
 					return res;
 				}
 
 				object[,] o = old as object[,];
 				if (o != null)
 				{
-					old = agg.TestCode(o);
+					old = agg.Test1747Case2(o);
 				}
 
 				// Partial results already aggregated are merged by adding their fields, not by
@@ -37,12 +37,12 @@ namespace FlexCel.Core
 				CodedIndex c = old as CodedIndex;
 				if (c != null)
 				{
-					res.STRINGTABLE += c.STRINGTABLE;
-					res.ValidTypes += c.ValidTypes;
+					res.TheThirdChain += c.TheThirdChain;
+					res.TypeRole += c.TypeRole;
 					continue;
 				}
 				
-				old = StatusCode.IsValidTests(old, currentarg.CurrentName);
+				old = IsTypeFunction.ReadFile(old, currentarg.Html4Colors);
 				if (old is bool)
 				{
 					if ((bool)old) old = 1d; else old = 0d;
@@ -53,8 +53,8 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					res.CoreService = true;
-					res.FireAndForget = TFlxFormulaErrorValue.ErrValue;
+					res.InsideGrip = true;
+					res.Custom = TFlxFormulaErrorValue.ErrValue;
 					return res;
 				}
 			}

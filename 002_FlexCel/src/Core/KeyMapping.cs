@@ -7,16 +7,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the current local date and time as a serial number. It takes no arguments.
 	/// </summary>
-	internal sealed class KeyMapping: BooksService
+	internal sealed class KeyMapping: SpecialMessage
 	{		
-		internal KeyMapping(MouseLLHook Priority, ThreadScope EmptyGuid)
+		internal KeyMapping(TracedNode Priority, AuthorityFake EmptyGuid)
 			: base(0, Priority, EmptyGuid)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper FriendlyName, SimpleList SourceFilePath, TypeConverter WriteTimeout, ModelDto3 AreaUrl, Migration TargetElement)
+		internal override object AddSubscriber(JpegFormat FriendlyName, OrderLine SourceFilePath, BoxedCast WriteTimeout, ProxyBase AreaUrl, SparkleWatcher TargetElement)
 		{
-			return FlxDateTime.ToOADate(System.DateTime.Now, SourceFilePath.CurrentName);
+			return FlxDateTime.ToOADate(System.DateTime.Now, SourceFilePath.Html4Colors);
 		}
 	}
 }

@@ -5,9 +5,9 @@ using System.Security.Cryptography;
 
 namespace FlexCel.Core
 {
-	internal abstract class LdTokenPattern:  BooksService
+	internal abstract class LdTokenPattern:  SpecialMessage
 	{
-		internal LdTokenPattern(MouseLLHook TraceLevel, ThreadScope ScanCount): base(6, TraceLevel, ScanCount)
+		internal LdTokenPattern(TracedNode TraceLevel, AuthorityFake ScanCount): base(6, TraceLevel, ScanCount)
 		{
 			
 		}
@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// a 0/1 flag first, then the three counts and the two positive values. The first failing
         /// check returns its error and leaves any remaining outs at zero.
         /// </summary>
-        protected object NestedParens(BsonTypeMapper ExcludedOption, SimpleList WillCrash, ModelDto3 BinaryString, Migration BooleanAttribute,
+        protected object NestedParens(JpegFormat ExcludedOption, OrderLine WillCrash, ProxyBase BinaryString, SparkleWatcher BooleanAttribute,
             out double Credit, out double CertWarningType, out double Nvarchar1030, out double Nvarchar4200, out double NvarcharValue, out int Nvarchar2061)
         {
             // All outs are zeroed up front so every early return leaves them assigned.
@@ -28,7 +28,7 @@ namespace FlexCel.Core
             Nvarchar2061 = 0;
             Nvarchar1030 = 0;
 
-            object o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            object o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
 
             if (!(o is double))
@@ -40,16 +40,16 @@ namespace FlexCel.Core
             if (BoolCellCheck != 0)
                 Nvarchar2061 = 1;
 
-            o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!StatusCode.CompoundTest(o, out NvarcharValue, WillCrash.CurrentName))
+            if (!IsTypeFunction.Whitespace(o, out NvarcharValue, WillCrash.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (NvarcharValue < 1) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!StatusCode.CompoundTest(o, out Nvarchar4200, WillCrash.CurrentName))
+            if (!IsTypeFunction.Whitespace(o, out Nvarchar4200, WillCrash.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (Nvarchar4200 < 1) return TFlxFormulaErrorValue.ErrNum;
@@ -57,23 +57,23 @@ namespace FlexCel.Core
             // fails.
             if (Nvarchar4200 > NvarcharValue) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!StatusCode.CompoundTest(o, out Nvarchar1030, WillCrash.CurrentName))
+            if (!IsTypeFunction.Whitespace(o, out Nvarchar1030, WillCrash.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (Nvarchar1030 <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!StatusCode.CompoundTest(o, out CertWarningType, WillCrash.CurrentName))
+            if (!IsTypeFunction.Whitespace(o, out CertWarningType, WillCrash.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CertWarningType <= 0) return TFlxFormulaErrorValue.ErrNum;
             // NvarcharValue may not exceed CertWarningType, so CertWarningType is at least 1 here.
             if (NvarcharValue > CertWarningType) return TFlxFormulaErrorValue.ErrNum;
 
-            o = ExcludedOption.OnKeyInputEnd(WillCrash, BinaryString, BooleanAttribute);
+            o = ExcludedOption.OffsetPolygons(WillCrash, BinaryString, BooleanAttribute);
             if (o is TFlxFormulaErrorValue) return o;
-            if (!StatusCode.CompoundTest(o, out Credit, WillCrash.CurrentName))
+            if (!IsTypeFunction.Whitespace(o, out Credit, WillCrash.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (Credit <= 0) return TFlxFormulaErrorValue.ErrNum;
 

@@ -6,22 +6,22 @@ namespace FlexCel.Core
     /// <summary>
     /// Returns the type of a value.
     /// </summary>
-    internal sealed class MakeRefExpr : BooksService
+    internal sealed class MakeRefExpr : SpecialMessage
     {
-        internal MakeRefExpr(MouseLLHook Serializer, ThreadScope Layout) : base(1, Serializer, Layout) { }
+        internal MakeRefExpr(TracedNode Serializer, AuthorityFake Layout) : base(1, Serializer, Layout) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper Annotations, SimpleList ServerHi, TypeConverter DefaultObject, ModelDto3 ReplaceWith,
-            Migration TheGuid2)
+        internal override object AddSubscriber(JpegFormat Annotations, OrderLine ServerHi, BoxedCast DefaultObject, ProxyBase ReplaceWith,
+            SparkleWatcher TheGuid2)
         {
             object val;
             try
             {
-                val = Annotations.OnKeyInputEnd(ServerHi, ReplaceWith, TheGuid2);
+                val = Annotations.OffsetPolygons(ServerHi, ReplaceWith, TheGuid2);
                 // These are tested before IsValidTests because that call could turn an array or a
                 // DerivedNew into a plain value.
                 if (val is DerivedNew) return 128;
                 if (val is Array) return 64;
-                val = StatusCode.IsValidTests(val, false);
+                val = IsTypeFunction.ReadFile(val, false);
             }
             catch (Exception)
             {

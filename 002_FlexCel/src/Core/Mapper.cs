@@ -7,14 +7,14 @@ namespace FlexCel.Core
 	/// Case-insensitive text search that returns the 1-based position. Any argument may be an
 	/// array, and then the search runs per cell.
 	/// </summary>
-	internal sealed class Mapper: BooksService
+	internal sealed class Mapper: SpecialMessage
 	{		
-		internal Mapper(int MemberMaps, MouseLLHook TextMarkers, ThreadScope RemoveMethod)
+		internal Mapper(int MemberMaps, TracedNode TextMarkers, AuthorityFake RemoveMethod)
 			: base(MemberMaps, TextMarkers, RemoveMethod)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper IdProperty, SimpleList BeginCount, TypeConverter SecondsRunning, ModelDto3 FirstRecord, Migration IsVirtualCall)
+		internal override object AddSubscriber(JpegFormat IdProperty, OrderLine BeginCount, BoxedCast SecondsRunning, ProxyBase FirstRecord, SparkleWatcher IsVirtualCall)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.
@@ -27,39 +27,39 @@ namespace FlexCel.Core
 			int StartPos = 0;
 
 			// Arguments are read last-first. The optional start position defaults to 1.
-			if (FakeControl > 2)
+			if (Unmanaged > 2)
 			{
-				object SecondSuper = StatusCode.MediaBubbling6(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref StartPos, out ResultArray);
+				object SecondSuper = IsTypeFunction.Commands2(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref StartPos, out ResultArray);
 				if (SecondSuper != null) return SecondSuper;
 			}
 			else 
 				StartPos = 1;
 
 			string InputWindow = string.Empty;
-			object IncludeHeaders = StatusCode.Sentiment(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref InputWindow, out IteratorNode);
+			object IncludeHeaders = IsTypeFunction.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref InputWindow, out IteratorNode);
 			if (IncludeHeaders != null) return IncludeHeaders;
 
 			string CheckOut = string.Empty;
-			IncludeHeaders = StatusCode.Sentiment(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref CheckOut, out AllServers);
+			IncludeHeaders = IsTypeFunction.EndClearPages(IdProperty, BeginCount, FirstRecord, IsVirtualCall, ref CheckOut, out AllServers);
 			if (IncludeHeaders != null) return IncludeHeaders;
 
 			if (ResultArray != null || IteratorNode != null || AllServers != null)
 			{
 				object[,] Result2;
 
-				StatusCode.StopTimer(ref ResultArray, ref IteratorNode, ref AllServers, StartPos, InputWindow, CheckOut, out Result2);
+				IsTypeFunction.Populate(ref ResultArray, ref IteratorNode, ref AllServers, StartPos, InputWindow, CheckOut, out Result2);
 
 				for (int Chips = 0; Chips < Result2.GetLength(0); Chips++)
 					for (int EvaluateLess = 0; EvaluateLess < Result2.GetLength(1); EvaluateLess++)
 					{
 						int PythonUtils7 =StartPos;
-						if (StatusCode.ShouldBe(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
+						if (IsTypeFunction.ShouldBe(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
 						{
 							string ScrollOffset2 = InputWindow;
-							if (StatusCode.OnCancel(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
+							if (IsTypeFunction.OnCancel(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
 							{
 								string Release = CheckOut;
-								if (StatusCode.OnCancel(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
+								if (IsTypeFunction.OnCancel(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
 								{
 									Result2[Chips, EvaluateLess] = CreateJObject(Release, ScrollOffset2, PythonUtils7);
 								}
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 					}
 
 				// Each cell keeps its own error when one of the inputs at that cell failed.
-				return StatusCode.AddProfile(Result2);
+				return IsTypeFunction.SetFullName(Result2);
 			}
 			
 

@@ -7,10 +7,10 @@ namespace FlexCel.Core
 {
     internal sealed class MathReference: LdTokenPattern
     {
-        internal MathReference(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+        internal MathReference(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
-        internal override object ConsoleOutTest(BsonTypeMapper RequestCountry, SimpleList ServicesInfo, TypeConverter ConfigManager, ModelDto3 Relation, Migration IsExtension)
+        internal override object AddSubscriber(JpegFormat RequestCountry, OrderLine ServicesInfo, BoxedCast ConfigManager, ProxyBase Relation, SparkleWatcher IsExtension)
         {
             double pMean;
             double pVolatility;

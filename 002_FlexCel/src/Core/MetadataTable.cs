@@ -2,21 +2,21 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class MetadataTable : BooksService
+	internal sealed class MetadataTable : SpecialMessage
 	{
-		internal MetadataTable(MouseLLHook LocationEvent, ThreadScope History): base(2, LocationEvent, History)
+		internal MetadataTable(TracedNode LocationEvent, AuthorityFake History): base(2, LocationEvent, History)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper StaticName, SimpleList LogsDirectory, TypeConverter ExpiredMessage, ModelDto3 HmacLength, Migration JobStore)
+		internal override object AddSubscriber(JpegFormat StaticName, OrderLine LogsDirectory, BoxedCast ExpiredMessage, ProxyBase HmacLength, SparkleWatcher JobStore)
 		{
 			// The text argument defaults to an empty string and the base defaults to 1.
 			object[] cargs = {string.Empty, 1}; //default value is a blank string.
-			return Substitute10(StaticName, LogsDirectory, HmacLength, JobStore, FakeControl, ref cargs, 
+			return DeployElevated(StaticName, LogsDirectory, HmacLength, JobStore, Unmanaged, ref cargs, 
 				new []{SymmetricJson.EmptyTypes, SymmetricJson.CtDifference}, false);
 		}
 
-		protected override object ReadOid(SimpleList AutoHideDelay, object[] GroupHeight)
+		protected override object SetPinvokeMap(OrderLine AutoHideDelay, object[] GroupHeight)
 		{
 			return BottomCard((string) GroupHeight[0], (int) GroupHeight[1]);
 		}

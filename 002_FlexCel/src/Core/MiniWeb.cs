@@ -4,22 +4,22 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-    internal sealed class MiniWeb : ActionFilter
+    internal sealed class MiniWeb : WebRole
     {
-        internal MiniWeb(int Id, MouseLLHook env, ThreadScope options)
+        internal MiniWeb(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             double rate;
             double per;
             double nper;
             double pmt;
             double fv;
-            object f = Filtered(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pmt, out fv, out int dt);
+            object f = ChildQuery(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pmt, out fv, out int dt);
             if (f != null) return f;
 
             return CreateNew(rate, nper, pmt, fv, dt);

@@ -5,13 +5,13 @@ namespace FlexCel.Core
 {
     internal sealed class ModelValidator : AccountStrings
     {
-        internal ModelValidator(MouseLLHook env, ThreadScope options)
+        internal ModelValidator(TracedNode env, AuthorityFake options)
             : base(4, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             double min;
             double max;

@@ -4,12 +4,12 @@ namespace FlexCel.Core
 {
     internal sealed class MotionBlurData : HtmlParser
     {
-        internal MotionBlurData(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+        internal MotionBlurData(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
-        internal override object ConsoleOutTest(BsonTypeMapper RequestCountry, SimpleList ProxyEntity, TypeConverter ConfigManager, ModelDto3 Relation, Migration IsExtension)
+        internal override object AddSubscriber(JpegFormat RequestCountry, OrderLine ProxyEntity, BoxedCast ConfigManager, ProxyBase Relation, SparkleWatcher IsExtension)
         {
             WebHost Param1 = new WebHost();
-            object Result = SwitchMode4(RequestCountry, Param1, ProxyEntity, Relation, IsExtension);
+            object Result = CalcNewSizes(RequestCountry, Param1, ProxyEntity, Relation, IsExtension);
             if (Result != null) return Result;
 
             // Exactly one value must arrive. An empty input leaves the count at 0 and gives a

@@ -1,16 +1,16 @@
 namespace FlexCel.Core
 {
-	internal sealed class MyClass : BooksService
+	internal sealed class MyClass : SpecialMessage
 	{
-		internal MyClass(int Int64Value, MouseLLHook Accept, ThreadScope ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
+		internal MyClass(int Int64Value, TracedNode Accept, AuthorityFake ReqTimedOut): base(Int64Value, Accept, ReqTimedOut)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper IsMandatory, SimpleList SenderFactory, TypeConverter HasClrType, ModelDto3 ArrayItemCount, Migration EventDate)
+		internal override object AddSubscriber(JpegFormat IsMandatory, OrderLine SenderFactory, BoxedCast HasClrType, ProxyBase ArrayItemCount, SparkleWatcher EventDate)
 		{
 			// With no arguments the result depends on the calling cell's position, returning one
 			// number per column when the formula covers several columns.
-			if (FakeControl == 0)
+			if (Unmanaged == 0)
 			{
 				//In this case create an array.
 				int rows = 1;
@@ -19,13 +19,13 @@ namespace FlexCel.Core
 				{
 					// Adds one because the stored position is zero based, so a position of 4 gives
 					// 5.
-					return (double)(SenderFactory.AlreadyUsed + 1 + SenderFactory.Location);
+					return (double)(SenderFactory.TestRead + 1 + SenderFactory.PendingSend);
 				}
 
 				object[,] result = new object[rows, cols];
 				for (int i = 0; i < rows; i++)
 					for (int j = 0; j < cols; j++)
-						result[i, j] = (double)(SenderFactory.AlreadyUsed + 1 + j + SenderFactory.Location);
+						result[i, j] = (double)(SenderFactory.TestRead + 1 + j + SenderFactory.PendingSend);
 				return result;
 			}
 
@@ -33,22 +33,22 @@ namespace FlexCel.Core
 			ConversionType a2;
 			object[,] ra;
 
-			var res = StatusCode.TestElement(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
+			var res = IsTypeFunction.TestElement(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
 			// The value 0xFF means no error was found, and any other value is returned as the
 			// formula's error.
 			if (res != (TFlxFormulaErrorValue)0xFF) return res;
 
-			if (SenderFactory.QuickEdit)
+			if (SenderFactory.CurrentSearch)
 			{
 				// For a range reference, returns a column of every row number, so rows 3 to 5 give
 				// {3;4;5}.
-				object[,] result = new object[a2.MisfireHandler - a1.MisfireHandler + 1, 1];
-				for (int row = a1.MisfireHandler; row <= a2.MisfireHandler; row++)
-					result[row - a1.MisfireHandler, 0] = (double)row;
-				return StatusCode.AddProfile(result);
+				object[,] result = new object[a2.Scrollable - a1.Scrollable + 1, 1];
+				for (int row = a1.Scrollable; row <= a2.Scrollable; row++)
+					result[row - a1.Scrollable, 0] = (double)row;
+				return IsTypeFunction.SetFullName(result);
 			}
 
-			return (double)a1.MisfireHandler;
+			return (double)a1.Scrollable;
 		}
 	}
 }

@@ -5,12 +5,12 @@ namespace FlexCel.Core
     /// <summary>
     /// Takes no arguments and always returns #N/A.
     /// </summary>
-    internal sealed class MyObject : BooksService
+    internal sealed class MyObject : SpecialMessage
     {
-        internal MyObject(MouseLLHook InMainThread, ThreadScope IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
+        internal MyObject(TracedNode InMainThread, AuthorityFake IsCSSHack) : base(0, InMainThread, IsCSSHack) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper HasBeenSet, SimpleList CreateStream, TypeConverter CommandSuffix, 
-            ModelDto3 SelectedFolder, Migration Value2fff)
+        internal override object AddSubscriber(JpegFormat HasBeenSet, OrderLine CreateStream, BoxedCast CommandSuffix, 
+            ProxyBase SelectedFolder, SparkleWatcher Value2fff)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }

@@ -9,15 +9,15 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	internal sealed class SubItemDto: StatusCode
+	internal sealed class SubItemDto: IsTypeFunction
 	{
-		MouseLLHook CartIdReprompt;
-		internal SubItemDto(int ClosingBracket, MouseLLHook IsFreeOfCharge): base (ClosingBracket)
+		TracedNode CartIdReprompt;
+		internal SubItemDto(int ClosingBracket, TracedNode IsFreeOfCharge): base (ClosingBracket)
 		{
 			CartIdReprompt = IsFreeOfCharge;
 		}
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -25,24 +25,24 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal override StatusCode WriteType(MouseLLHook MessageCount, OperationType Constraint)
+		internal override IsTypeFunction ForController(TracedNode MessageCount, CustomNonce Constraint)
 		{
 			CartIdReprompt = MessageCount;
 			return this;
 		}
 
-        internal override object ConsoleOutTest(BsonTypeMapper IsRoot, SimpleList DBHost, TypeConverter AFloat, ModelDto3 EpochNumber, Migration Greeting)
+        internal override object AddSubscriber(JpegFormat IsRoot, OrderLine DBHost, BoxedCast AFloat, ProxyBase EpochNumber, SparkleWatcher Greeting)
         {
             DBHost.RightBalance(TUnsupportedFormulaErrorType.FormulaTooComplex, String.Empty);
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override bool InvocableRule2(StatusCode DnsSafeHost)
+        internal override bool GetCursorPos(IsTypeFunction DnsSafeHost)
 		{
-			if (!base.InvocableRule2(DnsSafeHost)) return false;
+			if (!base.GetCursorPos(DnsSafeHost)) return false;
 
 			SubItemDto O = this;
-			return O.FakeControl == FakeControl
+			return O.Unmanaged == Unmanaged
 				&& O.CartIdReprompt == CartIdReprompt;
 		}
 

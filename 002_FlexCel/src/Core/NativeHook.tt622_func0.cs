@@ -22,11 +22,11 @@ namespace FlexCel.Core
 		private SimpleProperty() {  }
 
 
-        internal override MouseLLHook OptionIndex
+        internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return MouseLLHook.BorderColour;
+				return TracedNode.BorderColour;
 			}
 		}
 
@@ -50,21 +50,21 @@ namespace FlexCel.Core
 
         protected static ConversionType[] ResolveIndexer(ConversionType[] Range1, ConversionType[] Range2)
 		{
-			if (Range1[0].Verbatim != Range1[1].Verbatim) return null;
-			if (Range2[0].Verbatim != Range1[1].Verbatim) return null;
-			if (Range1[0].Verbatim != Range2[0].Verbatim) return null;
+			if (Range1[0].FireMethod != Range1[1].FireMethod) return null;
+			if (Range2[0].FireMethod != Range1[1].FireMethod) return null;
+			if (Range1[0].FireMethod != Range2[0].FireMethod) return null;
 
-			if (Range1[0].WorkProfile != Range1[1].WorkProfile) return null;
-			if (Range2[0].WorkProfile != Range1[1].WorkProfile) return null;
-			if (Range1[0].WorkProfile != Range2[0].WorkProfile) return null;
+			if (Range1[0].ProgramStart != Range1[1].ProgramStart) return null;
+			if (Range2[0].ProgramStart != Range1[1].ProgramStart) return null;
+			if (Range1[0].ProgramStart != Range2[0].ProgramStart) return null;
 
             ConversionType[] Crossing = new ConversionType[2]
             {
-                new ConversionType(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Max(Math.Min(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Min(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Max(Math.Min(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Min(Range2[0].MisfireHandler, Range2[1].MisfireHandler))),
-				new ConversionType(Range1[0].OneNote, Range1[0].WorkProfile, Range1[0].Verbatim, Math.Min(Math.Max(Range1[0].ScrollOffset, Range1[1].ScrollOffset), Math.Max(Range2[0].ScrollOffset, Range2[1].ScrollOffset)), Math.Min(Math.Max(Range1[0].MisfireHandler, Range1[1].MisfireHandler), Math.Max(Range2[0].MisfireHandler, Range2[1].MisfireHandler)))
+                new ConversionType(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Max(Math.Min(Range1[0].GetterRole, Range1[1].GetterRole), Math.Min(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Max(Math.Min(Range1[0].Scrollable, Range1[1].Scrollable), Math.Min(Range2[0].Scrollable, Range2[1].Scrollable))),
+				new ConversionType(Range1[0].Defaulto, Range1[0].ProgramStart, Range1[0].FireMethod, Math.Min(Math.Max(Range1[0].GetterRole, Range1[1].GetterRole), Math.Max(Range2[0].GetterRole, Range2[1].GetterRole)), Math.Min(Math.Max(Range1[0].Scrollable, Range1[1].Scrollable), Math.Max(Range2[0].Scrollable, Range2[1].Scrollable)))
 			};
 
-			if (Crossing[0].MisfireHandler > Crossing[1].MisfireHandler || Crossing[0].ScrollOffset > Crossing[1].ScrollOffset) return null;
+			if (Crossing[0].Scrollable > Crossing[1].Scrollable || Crossing[0].GetterRole > Crossing[1].GetterRole) return null;
 
 			return Crossing;
 		}
@@ -79,37 +79,37 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
-				return MouseLLHook.DocumentPane;
+				return TracedNode.DocumentPane;
 			}
 		}
 
 
         [SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Safe inside FlexCel namespace")]
-        internal override object ConsoleOutTest(BsonTypeMapper InputFile, SimpleList DefaultToken, TypeConverter ReqStream, ModelDto3 Schema, Migration TrimWhiteSpace)
+        internal override object AddSubscriber(JpegFormat InputFile, OrderLine DefaultToken, BoxedCast ReqStream, ProxyBase Schema, SparkleWatcher TrimWhiteSpace)
 		{
-			object a1 = InputFile.ErrorMessage4(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
+			object a1 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a1 is TFlxFormulaErrorValue) return a1;
 
-            object a2 = InputFile.ErrorMessage4(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
+            object a2 = InputFile.ReleaseReader(DefaultToken, ReqStream, Schema, TrimWhiteSpace);
 			if (a2 is TFlxFormulaErrorValue) return a2;
 
-			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.CurrentName);
+			return ReqStream.AwaitWithStack(a1, a2, DefaultToken.Html4Colors);
 		}
 
-		internal override object LoadSession(BsonTypeMapper Unsafe, SimpleList BusinessPhones, ModelDto3 SetType, Migration CalculatedSize)
+		internal override object ReadResolution(JpegFormat Unsafe, OrderLine BusinessPhones, ProxyBase SetType, SparkleWatcher CalculatedSize)
 		{
             AzureADGraph Rng = null;
             object[,] Val = null;
 
-            TFlxFormulaErrorValue Err = StatusCode.AsSubstitute(Unsafe, BusinessPhones, SetType, CalculatedSize, out Rng, out Val, false);
+            TFlxFormulaErrorValue Err = IsTypeFunction.AsSubstitute(Unsafe, BusinessPhones, SetType, CalculatedSize, out Rng, out Val, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
             AzureADGraph Ofs = null;
-            Err = StatusCode.AsSubstitute(Unsafe, BusinessPhones, SetType, CalculatedSize, out Ofs, out Val, false);
+            Err = IsTypeFunction.AsSubstitute(Unsafe, BusinessPhones, SetType, CalculatedSize, out Ofs, out Val, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
             Rng.BuildPool(Ofs);

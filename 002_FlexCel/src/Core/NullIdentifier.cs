@@ -5,13 +5,13 @@ namespace FlexCel.Core
 {
     internal sealed class NullIdentifier : AccountStrings
     {
-        internal NullIdentifier(MouseLLHook env, ThreadScope options)
+        internal NullIdentifier(TracedNode env, AuthorityFake options)
             : base(3, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             double mean;
             double stdev;

@@ -4,22 +4,22 @@ using FlxFormulaErrorValue = FlexCel.Core.TFlxFormulaErrorValue;
 
 namespace FlexCel.Core
 {
-    internal sealed class OrderBy : ActionFilter
+    internal sealed class OrderBy : WebRole
     {
-        internal OrderBy(int Id, MouseLLHook env, ThreadScope options)
+        internal OrderBy(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             double rate;
             double per;
             double nper;
             double pv;
             double fv;
-            object f = Filtered(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pv, out fv, out int dt);
+            object f = ChildQuery(mapper, sheet, parent, stack, false, out rate, out per, out nper, out pv, out fv, out int dt);
             if (f != null) return f;
 
             if (nper == 0) return FlxFormulaErrorValue.ErrDiv0;

@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	/// set, every argument is a value to join. Otherwise the first two are the delimiter and the
 	/// ignore-empty switch.
 	/// </summary>
-	internal sealed class PatternMatcher: BooksService
+	internal sealed class PatternMatcher: SpecialMessage
 	{		
 		private readonly bool ToolbarBottom;
 
@@ -19,15 +19,15 @@ namespace FlexCel.Core
 		/// ReflectedType picks the mode: true joins all arguments, false reads a delimiter and an
 		/// ignore-empty flag first.
 		/// </summary>
-		internal PatternMatcher(int AfterMap, MouseLLHook InstanceId, ThreadScope IsBoolean, bool ReflectedType)
+		internal PatternMatcher(int AfterMap, TracedNode InstanceId, AuthorityFake IsBoolean, bool ReflectedType)
 			: base(AfterMap, InstanceId, IsBoolean)
 		{
 			ToolbarBottom = ReflectedType;
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper ValueIUser, SimpleList Participant, TypeConverter Fronttrack, ModelDto3 Quotes, Migration ConnectTimeout)
+		internal override object AddSubscriber(JpegFormat ValueIUser, OrderLine Participant, BoxedCast Fronttrack, ProxyBase Quotes, SparkleWatcher ConnectTimeout)
 		{
-			string[] Background = BusyLock.ExecuteQuery<string>();
+			string[] Background = ValidateResult.ExecuteQuery<string>();
 			bool HasOperators = true;
 
 			object[,] Array1 = null;
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			int[] SomeBoolean = ArrayEnum(ValueIUser, out CheckArr2Error);
 			if (CheckArr2Error) return TFlxFormulaErrorValue.ErrNA;
 
-			int ServerVariable = ValueIUser.ParseOptions();
+			int ServerVariable = ValueIUser.AssignTest();
 
 			// In delimiter mode the delimiter and flag must be read before the values, so they are
 			// evaluated out of order here.
@@ -47,17 +47,17 @@ namespace FlexCel.Core
 
 				// Moves the argument cursor to the second-to-last slot, where the delimiter and
 				// flag are read. RedirectTo then walks the values from there.
-				ValueIUser.WithOptions(SomeBoolean[SomeBoolean.Length - 2]); //1 dim strings.
+				ValueIUser.FillProperties(SomeBoolean[SomeBoolean.Length - 2]); //1 dim strings.
 				HasOperators = true;
 
-				object OStartPoint = StatusCode.GetStartPoint(ValueIUser, Participant, Quotes, ConnectTimeout, ref HasOperators, out Array1);
+				object OStartPoint = IsTypeFunction.GetStartPoint(ValueIUser, Participant, Quotes, ConnectTimeout, ref HasOperators, out Array1);
 				if (OStartPoint != null) return OStartPoint;
 
 
 				ConversionType Count2 = null;
 				ConversionType AtChuncks = null;
 				object[,] Model2 = null;
-				TFlxFormulaErrorValue B = StatusCode.SpriteImages(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
+				TFlxFormulaErrorValue B = IsTypeFunction.SpriteImages(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
 				// 255 is the "no error" marker returned by SpriteImages, so any other value is
 				// passed back as the result.
 				if (B != (TFlxFormulaErrorValue)255) return B;
@@ -68,7 +68,7 @@ namespace FlexCel.Core
 					if (Count2 == null || AtChuncks == null) return TFlxFormulaErrorValue.ErrNA;
 					// Both range ends must be on the same sheet holder, or the span cannot be
 					// enumerated.
-					if (Count2.OneNote != AtChuncks.OneNote) return TFlxFormulaErrorValue.ErrRef;
+					if (Count2.Defaulto != AtChuncks.Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
 					Background = RepeatNoMagic(Count2, AtChuncks, Quotes, ConnectTimeout);
 				}
@@ -89,7 +89,7 @@ namespace FlexCel.Core
 					else 
 					{
 						bool SecondCall;
-						if (!StatusCode.OnInlineInt64(Array1[Playlist, Errors], out SecondCall)) 
+						if (!IsTypeFunction.UpdateSeats(Array1[Playlist, Errors], out SecondCall)) 
 							Result2[Playlist, Errors] = (object)TFlxFormulaErrorValue.ErrValue;
 						else 
 							Result2[Playlist, Errors] =  RedirectTo(ValueIUser, Participant, Quotes, ConnectTimeout, Background, SecondCall, SomeBoolean, ServerVariable);
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 		/// when they are present. The result is capped at 32767 characters, and anything longer
 		/// gives #VALUE!.
 		/// </summary>
-		private object RedirectTo(BsonTypeMapper CookieCacheValue, SimpleList IsAnsiClass, ModelDto3 GenreAsString, Migration Content99, string[] BeginCount, bool LockOwners, 
+		private object RedirectTo(JpegFormat CookieCacheValue, OrderLine IsAnsiClass, ProxyBase GenreAsString, SparkleWatcher Content99, string[] BeginCount, bool LockOwners, 
 			int[] OpenCount, int FastModInsert)
 		{
 			NullAstType List1 = new NullAstType(BeginCount, LockOwners);
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			StringBuilder NumberMoved = new StringBuilder();
 			string HasContent = "";
 			int HttpConflict = 0;
-			for (int EmptyCharCheck = FirstRecord; EmptyCharCheck < FakeControl; EmptyCharCheck++)
+			for (int EmptyCharCheck = FirstRecord; EmptyCharCheck < Unmanaged; EmptyCharCheck++)
 			{
 				// Reads the next delimiter only after the output has grown. A delimiter list
 				// cycles one step per value actually appended, not per argument.
@@ -122,13 +122,13 @@ namespace FlexCel.Core
 					HttpConflict = NumberMoved.Length;
 				}
 				// Arguments are stored in reverse order, so the index counts back from the end.
-				CookieCacheValue.WithOptions(OpenCount[FakeControl - 1 - EmptyCharCheck]);
-				object RouterConfig = CookieCacheValue.ErrorMessage4(IsAnsiClass, List1, GenreAsString, Content99);
+				CookieCacheValue.FillProperties(OpenCount[Unmanaged - 1 - EmptyCharCheck]);
+				object RouterConfig = CookieCacheValue.ReleaseReader(IsAnsiClass, List1, GenreAsString, Content99);
 				object[,] GetErrors2 = RouterConfig as object[,];
-				if (GetErrors2 != null) RouterConfig = List1.TestCode(GetErrors2);
+				if (GetErrors2 != null) RouterConfig = List1.Test1747Case2(GetErrors2);
 				if (RouterConfig is TFlxFormulaErrorValue) return RouterConfig;
 
-				string EmptyCode = PartitionKind.FileHandler(RouterConfig);
+				string EmptyCode = ReactiveList.AuthCodePrompt(RouterConfig);
 
 				// When ignoring empties, a delimiter is added only between two non-empty pieces.
 				// Otherwise it always goes before every piece except the first.
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 
 			// Restores the argument cursor so later evaluation reads from where the caller
 			// expects.
-			CookieCacheValue.WithOptions(FastModInsert);
+			CookieCacheValue.FillProperties(FastModInsert);
 			if (NumberMoved.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
 
 			return NumberMoved.ToString();
@@ -158,18 +158,18 @@ namespace FlexCel.Core
 		/// Flattens a 3D cell range into strings: sheet outermost, then row, then column. Each
 		/// dimension counts both ends, so the span 1..3 has 3 entries.
 		/// </summary>
-		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, ModelDto3 SecondMock, Migration ForceGlobal2)
+		private string[] RepeatNoMagic(ConversionType FirstIsa, ConversionType SecondIsa, ProxyBase SecondMock, SparkleWatcher ForceGlobal2)
 		{
-			string[] XorTest = new string[(SecondIsa.MisfireHandler - FirstIsa.MisfireHandler + 1) * (SecondIsa.ScrollOffset - FirstIsa.ScrollOffset + 1) * (SecondIsa.Verbatim - FirstIsa.Verbatim + 1)];
+			string[] XorTest = new string[(SecondIsa.Scrollable - FirstIsa.Scrollable + 1) * (SecondIsa.GetterRole - FirstIsa.GetterRole + 1) * (SecondIsa.FireMethod - FirstIsa.FireMethod + 1)];
 
 			int ReplacementWord = 0;
-			for (int PartitionsIndex = FirstIsa.Verbatim; PartitionsIndex <= SecondIsa.Verbatim; PartitionsIndex++)
+			for (int PartitionsIndex = FirstIsa.FireMethod; PartitionsIndex <= SecondIsa.FireMethod; PartitionsIndex++)
 			{
-				for (int TestManager = FirstIsa.ScrollOffset; TestManager <= SecondIsa.ScrollOffset; TestManager++)
+				for (int TestManager = FirstIsa.GetterRole; TestManager <= SecondIsa.GetterRole; TestManager++)
 				{
-					for (int ContentLength = FirstIsa.MisfireHandler; ContentLength <= SecondIsa.MisfireHandler; ContentLength++)
+					for (int ContentLength = FirstIsa.Scrollable; ContentLength <= SecondIsa.Scrollable; ContentLength++)
 					{						
-						XorTest[ReplacementWord] = PartitionKind.FileHandler(FirstIsa.OneNote.DirectoryCopy(PartitionsIndex, TestManager, ContentLength, - 1, SecondMock, ForceGlobal2));
+						XorTest[ReplacementWord] = ReactiveList.AuthCodePrompt(FirstIsa.Defaulto.Adjust(PartitionsIndex, TestManager, ContentLength, - 1, SecondMock, ForceGlobal2));
 						ReplacementWord++;
 					}
 				}
@@ -190,7 +190,7 @@ namespace FlexCel.Core
 			for (int MarkDirty6 = 0; MarkDirty6 < SourceValues.GetLength(0); MarkDirty6++)
 				for (int AddLink6 = 0; AddLink6< SourceValues.GetLength(1); AddLink6++)
 				{
-					IndexOfMock2[EvaluateGreaterEqual] = PartitionKind.FileHandler(SourceValues[MarkDirty6, AddLink6]);
+					IndexOfMock2[EvaluateGreaterEqual] = ReactiveList.AuthCodePrompt(SourceValues[MarkDirty6, AddLink6]);
 					EvaluateGreaterEqual++;
 				}
 			return IndexOfMock2;

@@ -2,32 +2,32 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class PdbException : BooksService
+	internal sealed class PdbException : SpecialMessage
 	{
-		internal PdbException(int IsReadonly, MouseLLHook AuthorCountry, ThreadScope Patterns): base(IsReadonly, AuthorCountry, Patterns)
+		internal PdbException(int IsReadonly, TracedNode AuthorCountry, AuthorityFake Patterns): base(IsReadonly, AuthorCountry, Patterns)
 		{
 		}
 
 		/// <summary>
 		/// Truncates x toward zero, where b defaults to 0.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper CancelDelegate, SimpleList ScanInterval, TypeConverter IncludeNdc, ModelDto3 DirectionToken, Migration RootElement)
+		internal override object AddSubscriber(JpegFormat CancelDelegate, OrderLine ScanInterval, BoxedCast IncludeNdc, ProxyBase DirectionToken, SparkleWatcher RootElement)
 		{
 			double b = 0;
-			if (FakeControl > 1)
+			if (Unmanaged > 1)
 			{
-				var ao = CancelDelegate.OnKeyInputEnd(ScanInterval, DirectionToken, RootElement);
+				var ao = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 				if (ao is TFlxFormulaErrorValue) return ao;
-				if (!StatusCode.CompoundTest(ao, out b, ScanInterval.CurrentName))
+				if (!IsTypeFunction.Whitespace(ao, out b, ScanInterval.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
-			var ax = CancelDelegate.OnKeyInputEnd(ScanInterval, DirectionToken, RootElement);
+			var ax = CancelDelegate.OffsetPolygons(ScanInterval, DirectionToken, RootElement);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
-			if (!StatusCode.CompoundTest(ax, out x, ScanInterval.CurrentName))
+			if (!IsTypeFunction.Whitespace(ax, out x, ScanInterval.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
-			decimal digits = StatusCode.Select(b);
+			decimal digits = IsTypeFunction.Select(b);
 
 			// With a zero factor this drops the fraction, so -2.7 gives -2.
 			if (digits == 0) return Math.Floor(Math.Abs(x))*Math.Sign(x);

@@ -6,23 +6,23 @@ namespace FlexCel.Core
 {
     internal sealed class Position : AccountStrings
     {
-        internal Position(int Id, MouseLLHook env, ThreadScope options)
+        internal Position(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             // Default declining factor of 2, which gives double-declining balance.
             double deviations = 2;
 
-            if (FakeControl >= 5)
+            if (Unmanaged >= 5)
             {
-                object dResult = mapper.OnKeyInputEnd(sheet, parent, stack);
+                object dResult = mapper.OffsetPolygons(sheet, parent, stack);
                 if (dResult is TFlxFormulaErrorValue) return dResult;
         
-                if (!StatusCode.CompoundTest(dResult, out deviations, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(dResult, out deviations, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
                 if (deviations <= 0) return FlxFormulaErrorValue.ErrNum;
             }
 

@@ -2,30 +2,30 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class Promise : BooksService
+	internal class Promise : SpecialMessage
 	{
-		internal Promise(int DownVotes, MouseLLHook CustomMapper, ThreadScope IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
+		internal Promise(int DownVotes, TracedNode CustomMapper, AuthorityFake IsPartialPart): base(DownVotes, CustomMapper, IsPartialPart)
 		{
 		}
 
 		/// <summary>
 		/// Logarithm of x to base b, where b defaults to 10 when no second argument is given.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper KeepTemp, SimpleList UrlPathSegment, TypeConverter Upsert, ModelDto3 IsFullTrust, Migration TimeReporter)
+		internal override object AddSubscriber(JpegFormat KeepTemp, OrderLine UrlPathSegment, BoxedCast Upsert, ProxyBase IsFullTrust, SparkleWatcher TimeReporter)
 		{
 			double b = 10;
 			// The second argument is read first, so it is evaluated before x.
-			if (FakeControl > 1)
+			if (Unmanaged > 1)
 			{
-				var ao = KeepTemp.OnKeyInputEnd(UrlPathSegment, IsFullTrust, TimeReporter);
+				var ao = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
 				if (ao is TFlxFormulaErrorValue) return ao;
-				if (!StatusCode.CompoundTest(ao, out b, UrlPathSegment.CurrentName))
+				if (!IsTypeFunction.Whitespace(ao, out b, UrlPathSegment.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
-			var ax = KeepTemp.OnKeyInputEnd(UrlPathSegment, IsFullTrust, TimeReporter);
+			var ax = KeepTemp.OffsetPolygons(UrlPathSegment, IsFullTrust, TimeReporter);
 			if (ax is TFlxFormulaErrorValue) return ax;
 			double x;
-			if (!StatusCode.CompoundTest(ax, out x, UrlPathSegment.CurrentName))
+			if (!IsTypeFunction.Whitespace(ax, out x, UrlPathSegment.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			// Only negative x is rejected, while zero falls through to Math.Log.

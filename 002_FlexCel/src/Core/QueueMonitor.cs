@@ -2,18 +2,18 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class QueueMonitor : BooksService
+    internal sealed class QueueMonitor : SpecialMessage
     {
-        internal QueueMonitor(MouseLLHook ResponseCodec, ThreadScope DataSubtype): base(1, ResponseCodec, DataSubtype)
+        internal QueueMonitor(TracedNode ResponseCodec, AuthorityFake DataSubtype): base(1, ResponseCodec, DataSubtype)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper UseV1MD5, SimpleList MatchCaseText, TypeConverter ImageName, ModelDto3 DeletedSize, Migration RequestedSeats)
+        internal override object AddSubscriber(JpegFormat UseV1MD5, OrderLine MatchCaseText, BoxedCast ImageName, ProxyBase DeletedSize, SparkleWatcher RequestedSeats)
         {
             ConversionType a1 = null;
             ConversionType a2 = null;
             object[,] ra = null;
-            var res = StatusCode.TestElement(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
+            var res = IsTypeFunction.TestElement(UseV1MD5, MatchCaseText, DeletedSize, RequestedSeats, out a1, out a2, out ra, true);
             // Only 0xFF means the reference was read without an error.
             if (res != (TFlxFormulaErrorValue)0xFF) return res;
 
@@ -21,9 +21,9 @@ namespace FlexCel.Core
             {
                 // Both ends must lie on the same sheet and share the same Verbatim flag, otherwise
                 // the count is a reference error.
-                if (!ReferenceEquals(a1.OneNote, a2.OneNote) || a1.Verbatim != a2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+                if (!ReferenceEquals(a1.Defaulto, a2.Defaulto) || a1.FireMethod != a2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
                 // Counts both ends inclusively, so 7 to 3 gives 5 whatever the order of the ends.
-                return 1 + Math.Abs(a2.ScrollOffset - a1.ScrollOffset);
+                return 1 + Math.Abs(a2.GetterRole - a1.GetterRole);
             }
             {
                 if (ra == null) return TFlxFormulaErrorValue.ErrRef;

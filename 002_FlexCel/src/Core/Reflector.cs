@@ -7,12 +7,12 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class Reflector : HtmlParser
     {
-        internal Reflector(MouseLLHook AFunc, ThreadScope AScope): base(AFunc, AScope){}
+        internal Reflector(TracedNode AFunc, AuthorityFake AScope): base(AFunc, AScope){}
 
-        internal override object ConsoleOutTest(BsonTypeMapper MethodRef, SimpleList ProxyEntity, TypeConverter ConfigManager, ModelDto3 Relation, Migration IsExtension)
+        internal override object AddSubscriber(JpegFormat MethodRef, OrderLine ProxyEntity, BoxedCast ConfigManager, ProxyBase Relation, SparkleWatcher IsExtension)
         {
             WebHost Param1 = new WebHost();
-            object Result = SwitchMode4(MethodRef, Param1, ProxyEntity, Relation, IsExtension);
+            object Result = CalcNewSizes(MethodRef, Param1, ProxyEntity, Relation, IsExtension);
             if (Result != null) return Result;
 
             // A non-null result from the scan, such as an error, has already been returned.

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class SelectQuery : StringExpr
     {
-        internal SelectQuery(MouseLLHook env, ThreadScope options)
+        internal SelectQuery(TracedNode env, AuthorityFake options)
             : base(3, env, options)
         {
         }
@@ -15,25 +15,25 @@ namespace FlexCel.Core
         /// Arguments are popped in reverse order: the last argument (sigma) first, then the mean,
         /// then the probability. Result is exp(mean + sigma * inverse normal(probability)).
         /// </summary>
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             object result;
             double x, seed, lambda;
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out x, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out x, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
             // Sigma must be strictly positive.
             if (x <= 0f) return FlxFormulaErrorValue.ErrNum;
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out seed, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out seed, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
 
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out lambda, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out lambda, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
 
             // The inverse normal is only finite on the open interval (0, 1).
             if (lambda <= 0 || lambda >= 1) return FlxFormulaErrorValue.ErrNum;

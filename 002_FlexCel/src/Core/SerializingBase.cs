@@ -31,9 +31,9 @@ namespace FlexCel.Core
 	#region Serializing
 	internal class DerivedNew
 	{
-		private readonly BsonTypeMapper fp;
+		private readonly JpegFormat fp;
 
-		public DerivedNew(BsonTypeMapper dummy, int options, SiblingType ce)
+		public DerivedNew(JpegFormat dummy, int options, SiblingType ce)
 		{
 			this.fp = SetupInput(dummy, ce, options);
 		}
@@ -42,23 +42,23 @@ namespace FlexCel.Core
 		/// Returns a fresh mapper whenever there is no input or no usable token. The input's
 		/// position is restored in the finally block, even when an exception is thrown.
 		/// </summary>
-		private BsonTypeMapper SetupInput(BsonTypeMapper options, SiblingType controlEnum, int modelColumn)
+		private JpegFormat SetupInput(JpegFormat options, SiblingType controlEnum, int modelColumn)
 		{
 			if (options == null || options.Manufacture) 
-				return new BsonTypeMapper(BusyLock.ExecuteQuery<StatusCode>());
+				return new JpegFormat(ValidateResult.ExecuteQuery<IsTypeFunction>());
 
-            int flx = options.ParseOptions();
+            int flx = options.AssignTest();
             try
 			{
-				options.WithOptions(modelColumn);
+				options.FillProperties(modelColumn);
 				if (options.SetArguments() is not ToolControl cptg)
-				    return new BsonTypeMapper(BusyLock.ExecuteQuery<StatusCode>());
+				    return new JpegFormat(ValidateResult.ExecuteQuery<IsTypeFunction>());
 
-                return new BsonTypeMapper(cptg.DoExecuteAsGet(options, controlEnum));
+                return new JpegFormat(cptg.DoExecuteAsGet(options, controlEnum));
 			}
 			finally
 			{
-				options.WithOptions(flx);
+				options.FillProperties(flx);
 			}
 
 		}
@@ -67,9 +67,9 @@ namespace FlexCel.Core
 		/// The shared mapper's position is saved and restored around evaluation, so repeated calls
 		/// always start from the same state.
 		/// </summary>
-		public object FindTypeNode(SimpleList ctx, TypeConverter gtr, ModelDto3 useCalcStack, Migration ml)
+		public object FindTypeNode(OrderLine ctx, BoxedCast gtr, ProxyBase useCalcStack, SparkleWatcher ml)
 		{
-			int flx = fp.ParseOptions();
+			int flx = fp.AssignTest();
 			try
 			{
 				if (fp.IsMultiline == 0)
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				fp.WithOptions(flx);
+				fp.FillProperties(flx);
 			}
 		}
 	}
@@ -182,14 +182,14 @@ namespace FlexCel.Core
 		private const int SetOnly = 2000;
 
 		Dictionary<IndexMap, double>[] WordRight;
-        Dictionary<IndexMap, CodedIndex>[] DefSym;
+        Dictionary<IndexMap, SettingAmount>[] DefSym;
 
 		internal void EscapeTest()
 		{
 			// The array sizes must cover every value of the enums used as indexes, or indexing
 			// throws.
 			WordRight = new Dictionary<IndexMap, double>[6];
-			DefSym = new Dictionary<IndexMap, CodedIndex>[7];
+			DefSym = new Dictionary<IndexMap, SettingAmount>[7];
 		}
 
 		internal void ObjectEquals()
@@ -209,7 +209,7 @@ namespace FlexCel.Core
 			return false;
 		}
 
-		internal bool DetectOperator(ErrorMsgProc eS, IndexMap MoreBlarg, out CodedIndex IgnoreAreaUrl)
+		internal bool DetectOperator(ErrorMsgProc eS, IndexMap MoreBlarg, out SettingAmount IgnoreAreaUrl)
 		{
 			if (!MoreBlarg.WhereClause && DefSym != null && DefSym[(int)eS] != null)
 				return DefSym[(int)eS].TryGetValue(MoreBlarg, out IgnoreAreaUrl);
@@ -231,12 +231,12 @@ namespace FlexCel.Core
 
 		}
 
-		internal void PutUser(ErrorMsgProc eS, IndexMap ILStart, CodedIndex EmptyContent)
+		internal void PutUser(ErrorMsgProc eS, IndexMap ILStart, SettingAmount EmptyContent)
 		{
 			if (!ILStart.WhereClause && DefSym != null)
 			{
 				if (DefSym[(int)eS] == null)
-					DefSym[(int)eS] = new Dictionary<IndexMap, CodedIndex>();
+					DefSym[(int)eS] = new Dictionary<IndexMap, SettingAmount>();
 
 				if (DefSym[(int)eS].Count < SetOnly)
 					DefSym[(int)eS][ILStart] = EmptyContent;

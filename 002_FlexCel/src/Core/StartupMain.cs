@@ -13,7 +13,7 @@ using C = System;
 
 	#region ADDRESS (TFlxDesignVector)
 	[Alias("Object", "TFormulaValue")]
-	internal class AddressOp: TypeConverter
+	internal class AddressOp: BoxedCast
 	{
 		 internal static readonly AddressOp Router = new AddressOp(true);
 
@@ -39,12 +39,12 @@ using C = System;
 			return TExcelTypes.ConvertToAllowedObject(WebsiteUrl, Contexts);
 		}
 
-		internal override object DumpSummary (SimpleList SpaMassage, string StartTags,  int ReferenceCount,  int CodeMappings,  int PersistIfNull,  int JustAInt32,  int AreSame,  int AutoCrop, ModelDto3 BindingCreator, Migration CallCount)
+		internal override object OnFailed (OrderLine SpaMassage, string StartTags,  int ReferenceCount,  int CodeMappings,  int PersistIfNull,  int JustAInt32,  int AreSame,  int AutoCrop, ProxyBase BindingCreator, SparkleWatcher CallCount)
 		{
 			if (ReferenceCount == CodeMappings)
 			{
 				if (PersistIfNull == AreSame && JustAInt32 == AutoCrop)
-					return HashPublicKey(SpaMassage.HttpPortJson.DirectoryCopy(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.CurrentName);
+					return HashPublicKey(SpaMassage.QuitRequested.Adjust(ReferenceCount, PersistIfNull, JustAInt32, -1, BindingCreator, CallCount),  SpaMassage.Html4Colors);
 
 				GetQueryAsync(ref ReferenceCount, ref CodeMappings, ref PersistIfNull, ref JustAInt32, ref AreSame, ref AutoCrop);
 				int AutoBindTo = 0;
@@ -55,7 +55,7 @@ using C = System;
 					NotSerialized = new Dictionary<int, int>();
 					for (int Outer = JustAInt32; Outer <= AutoCrop; Outer++)
 					{
-						if (SpaMassage.HttpPortJson.GetColWidth(ReferenceCount, Outer, true) == 0)
+						if (SpaMassage.QuitRequested.GetColWidth(ReferenceCount, Outer, true) == 0)
 						{
 							NotSerialized[Outer - JustAInt32] = AutoBindTo;
 							AutoBindTo--;
@@ -65,20 +65,20 @@ using C = System;
 				}
 
 				object[,] Event = new object[AreSame-PersistIfNull+1, AutoCrop-JustAInt32+1+AutoBindTo];
-				int RowCount = SpaMassage.HttpPortJson.GetRowCount(ReferenceCount);
+				int RowCount = SpaMassage.QuitRequested.GetRowCount(ReferenceCount);
 				for (int LocalName = PersistIfNull; LocalName <= AreSame; LocalName++)
 				{
 					if (LocalName > RowCount) break;
-					if (!CantClose && SpaMassage.HttpPortJson.GetRowHeight(ReferenceCount, LocalName, true) == 0)
+					if (!CantClose && SpaMassage.QuitRequested.GetRowHeight(ReferenceCount, LocalName, true) == 0)
 					{
 						AutoLoggerType--;
 						continue;
 					}
  
 					int Converters = AutoBindTo;
-					for (int Idx = SpaMassage.HttpPortJson.ColToIndex(ReferenceCount, LocalName, AutoCrop); Idx > 0; Idx--)
+					for (int Idx = SpaMassage.QuitRequested.ColToIndex(ReferenceCount, LocalName, AutoCrop); Idx > 0; Idx--)
 					{
-						int Private = SpaMassage.HttpPortJson.ColFromIndex(ReferenceCount, LocalName, Idx);
+						int Private = SpaMassage.QuitRequested.ColFromIndex(ReferenceCount, LocalName, Idx);
 						if (Private > AutoCrop || Private == 0) continue;
 						if (Private < JustAInt32) break;
 
@@ -89,7 +89,7 @@ using C = System;
 							continue;
 						}
 
-						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.HttpPortJson.DirectoryCopy(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.CurrentName);
+						Event[LocalName-PersistIfNull+AutoLoggerType, Private-JustAInt32+Converters] = HashPublicKey(SpaMassage.QuitRequested.Adjust(ReferenceCount, LocalName, Private, Idx, BindingCreator, CallCount),  SpaMassage.Html4Colors);
 					}
 				}
 
@@ -224,7 +224,7 @@ using C = System;
 
 		#region Implementación de TFlxSingleSpecificOverride
 
-		internal override object TestCode(object[,] RunningSince)
+		internal override object Test1747Case2(object[,] RunningSince)
 		{
 			return RunningSince;
 		}
@@ -235,7 +235,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS2 (TFlxDesignCollect)
-	internal class SignInStrings: TypeConverter
+	internal class SignInStrings: BoxedCast
 	{
 		 internal static readonly SignInStrings Invalid = new SignInStrings();
 
@@ -243,7 +243,7 @@ using C = System;
 		{
 		}
 
-		internal override object DumpSummary (SimpleList AutoLoggerName, string ContentType,  int MethodInfos,  int MoreOptions,  int TypeParameter,  int JumpList,  int CloseInput,  int BlogDate, ModelDto3 OldProxy, Migration MappingStore)
+		internal override object OnFailed (OrderLine AutoLoggerName, string ContentType,  int MethodInfos,  int MoreOptions,  int TypeParameter,  int JumpList,  int CloseInput,  int BlogDate, ProxyBase OldProxy, SparkleWatcher MappingStore)
 		{
 			GetQueryAsync(ref MethodInfos, ref MoreOptions, ref TypeParameter, ref JumpList, ref CloseInput, ref BlogDate);
 			double Literal = 0;
@@ -251,21 +251,21 @@ using C = System;
 
 			for (int MaxLength = MethodInfos; MaxLength <= MoreOptions; MaxLength++)
 			{
-				int Source = AutoLoggerName.HttpPortJson.GetRowCount(MaxLength);
+				int Source = AutoLoggerName.QuitRequested.GetRowCount(MaxLength);
 				for (int StateNames = TypeParameter; StateNames <= CloseInput; StateNames++)
 				{
 					if (StateNames > Source) break;
-					if (OldProxy.ISeqSym && AutoLoggerName.HttpPortJson.GetRowHidden(MaxLength, StateNames)) continue;
+					if (OldProxy.ISeqSym && AutoLoggerName.QuitRequested.GetRowHidden(MaxLength, StateNames)) continue;
 
-					for (int HttpMethod = AutoLoggerName.HttpPortJson.ColToIndex(MaxLength, StateNames, BlogDate); HttpMethod > 0; HttpMethod--)
+					for (int HttpMethod = AutoLoggerName.QuitRequested.ColToIndex(MaxLength, StateNames, BlogDate); HttpMethod > 0; HttpMethod--)
 					{
-						int Unified = AutoLoggerName.HttpPortJson.ColFromIndex(MaxLength, StateNames, HttpMethod);
+						int Unified = AutoLoggerName.QuitRequested.ColFromIndex(MaxLength, StateNames, HttpMethod);
 						if (Unified > BlogDate || Unified == 0) continue;
 						if (Unified < JumpList) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = AutoLoggerName.HttpPortJson.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, OldProxy, MappingStore, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = AutoLoggerName.QuitRequested.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, OldProxy, MappingStore, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (OldProxy.Bytes) continue;
@@ -315,7 +315,7 @@ using C = System;
 
 		#region Implementación de TFlxDoubleSpecificOverride
 
-		internal override object TestCode(object[,] Settings)
+		internal override object Test1747Case2(object[,] Settings)
 		{			
 			CodedIndex RetVal = new CodedIndex(0.0, 0);
 			for (int i = 0; i < Settings.GetLength(0); i++)
@@ -324,8 +324,8 @@ using C = System;
 					object CellValue = Settings[i, j];
 					if (!(CellValue is double)) continue;
 					if ((double)CellValue <= 0.0) return TFlxFormulaErrorValue.ErrNum;
-					RetVal.STRINGTABLE += 1.0/(double)CellValue;
-					RetVal.ValidTypes++;
+					RetVal.TheThirdChain += 1.0/(double)CellValue;
+					RetVal.TypeRole++;
 				}
 			return RetVal;
 		}
@@ -333,8 +333,8 @@ using C = System;
 
 		internal override void ClearMessages(CodedIndex DummyProp,  double IsCollapsed)
 		{
-			DummyProp.STRINGTABLE += 1.0/IsCollapsed;
-			DummyProp.ValidTypes++;
+			DummyProp.TheThirdChain += 1.0/IsCollapsed;
+			DummyProp.TypeRole++;
 		}
 
 		#endregion
@@ -342,7 +342,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS3 (TFlxDesignKeys)
-	internal class AjaxExtensions: TypeConverter
+	internal class AjaxExtensions: BoxedCast
 	{
 		 internal static readonly AjaxExtensions LpCommand = new AjaxExtensions(false);
 
@@ -354,7 +354,7 @@ using C = System;
 			this.DefaultWidth = RawString;
 		}
 
-		internal override object DumpSummary (SimpleList Multiline, string MINUTE,  int TestServer,  int AutoIndexId,  int Rollovers,  int DelegateToken,  int ReadPreference,  int ContentVisible, ModelDto3 ThirdOne, Migration TopIntentScore)
+		internal override object OnFailed (OrderLine Multiline, string MINUTE,  int TestServer,  int AutoIndexId,  int Rollovers,  int DelegateToken,  int ReadPreference,  int ContentVisible, ProxyBase ThirdOne, SparkleWatcher TopIntentScore)
 		{
 			GetQueryAsync(ref TestServer, ref AutoIndexId, ref Rollovers, ref DelegateToken, ref ReadPreference, ref ContentVisible);
 			
@@ -362,27 +362,27 @@ using C = System;
 			bool LastColNo = true;
 			IndexMap BlockOffset = new IndexMap(TestServer, AutoIndexId, Rollovers, DelegateToken, ReadPreference, ContentVisible, ThirdOne);
 			ConfigLog type = (DefaultWidth ? ConfigLog.sceNumericMin : ConfigLog.sceNumericMax);
-			if (Multiline.HttpPortJson.ZoneNumeric.IsIndexValid(type, BlockOffset, out ProvisionalColNo)) 
+			if (Multiline.QuitRequested.ZoneNumeric.IsIndexValid(type, BlockOffset, out ProvisionalColNo)) 
 				return ProvisionalColNo;
 
 			ProvisionalColNo = 0;
 			for (int RowIndex = TestServer; RowIndex <= AutoIndexId; RowIndex++)
 			{
-				int Source = Multiline.HttpPortJson.GetRowCount(RowIndex);
+				int Source = Multiline.QuitRequested.GetRowCount(RowIndex);
 				for (int IData = Rollovers; IData <= ReadPreference; IData++)
 				{
 					if (IData > Source) break;
-					if (ThirdOne.ISeqSym && Multiline.HttpPortJson.GetRowHidden(RowIndex, IData)) continue;
+					if (ThirdOne.ISeqSym && Multiline.QuitRequested.GetRowHidden(RowIndex, IData)) continue;
 
-					for (int Idx = Multiline.HttpPortJson.ColToIndex(RowIndex, IData, ContentVisible); Idx > 0; Idx--)
+					for (int Idx = Multiline.QuitRequested.ColToIndex(RowIndex, IData, ContentVisible); Idx > 0; Idx--)
 					{
-						int Unified = Multiline.HttpPortJson.ColFromIndex(RowIndex, IData, Idx);
+						int Unified = Multiline.QuitRequested.ColFromIndex(RowIndex, IData, Idx);
 						if (Unified > ContentVisible || Unified == 0) continue;
 						if (Unified < DelegateToken) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = Multiline.HttpPortJson.ToDigitalTwins(RowIndex, IData, Unified, Idx, ThirdOne, TopIntentScore, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = Multiline.QuitRequested.ToDigitalTwins(RowIndex, IData, Unified, Idx, ThirdOne, TopIntentScore, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (ThirdOne.Bytes) continue;
@@ -408,7 +408,7 @@ using C = System;
 			{
 				return null;
 			}
-			Multiline.HttpPortJson.ZoneNumeric.Copy4b(type, BlockOffset, ProvisionalColNo);
+			Multiline.QuitRequested.ZoneNumeric.Copy4b(type, BlockOffset, ProvisionalColNo);
 			return ProvisionalColNo;
 		}
 
@@ -421,9 +421,9 @@ using C = System;
 			double E1;
 			double E2 = 0;
 			if (TokenNotFound == null) return CountryRegion;
-			if (!StatusCode.OAuthPrompt(TokenNotFound, out E1, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OAuthPrompt(TokenNotFound, out E1, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
 			if (CountryRegion == null) return TokenNotFound;
-			if (!StatusCode.OAuthPrompt(CountryRegion, out E2, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OAuthPrompt(CountryRegion, out E2, MaxMessageSize)) return TFlxFormulaErrorValue.ErrValue;
 
 			return Math.Min(E1, E2);
 		}
@@ -431,7 +431,7 @@ using C = System;
 
 		#region Implementación de TFlxDoubleSpecificOverride
 
-		internal override object TestCode(object[,] TaskIndexes)
+		internal override object Test1747Case2(object[,] TaskIndexes)
 		{
 			object RetVal = null;
 			for (int i = 0; i < TaskIndexes.GetLength(0); i++)
@@ -452,7 +452,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS4 (TFlxDesignMarqueeLimit)
-	internal class CommandA: TypeConverter
+	internal class CommandA: BoxedCast
 	{
 		private readonly int HandlerType;
 		private readonly bool JoinInfo;
@@ -463,7 +463,7 @@ using C = System;
 			this.JoinInfo = IsComplete;
 			this.EmailPrompt = false;
 		}
-		internal override object DumpSummary (SimpleList SQLite, string EventHubName,  int ByStreams,  int HomePath,  int IsoDateUtc,  int Association,  int DefaultValue,  int CurrentLayer, ModelDto3 SensorReading, Migration ExtraElements)
+		internal override object OnFailed (OrderLine SQLite, string EventHubName,  int ByStreams,  int HomePath,  int IsoDateUtc,  int Association,  int DefaultValue,  int CurrentLayer, ProxyBase SensorReading, SparkleWatcher ExtraElements)
 		{
 			EmailPrompt = true;
 			if (this.HandlerType <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -472,21 +472,21 @@ using C = System;
 			GetQueryAsync(ref ByStreams, ref HomePath, ref IsoDateUtc, ref Association, ref DefaultValue, ref CurrentLayer);
 			for (int i = ByStreams; i <= HomePath; i++)
 			{
-				int Source = SQLite.HttpPortJson.GetRowCount(i);
+				int Source = SQLite.QuitRequested.GetRowCount(i);
 				for (int j = IsoDateUtc; j <= DefaultValue; j++)
 				{
 					if (j > Source) break;
-					if (SensorReading.ISeqSym && SQLite.HttpPortJson.GetRowHidden(i, j)) continue;
+					if (SensorReading.ISeqSym && SQLite.QuitRequested.GetRowHidden(i, j)) continue;
 
-					for (int Idx = SQLite.HttpPortJson.ColToIndex(i, j, CurrentLayer); Idx > 0; Idx--)
+					for (int Idx = SQLite.QuitRequested.ColToIndex(i, j, CurrentLayer); Idx > 0; Idx--)
 					{
-						int Unified = SQLite.HttpPortJson.ColFromIndex(i, j, Idx);
+						int Unified = SQLite.QuitRequested.ColFromIndex(i, j, Idx);
 						if (Unified > CurrentLayer || Unified == 0) continue;
 						if (Unified < Association) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = SQLite.HttpPortJson.ToDigitalTwins(i, j, Unified, Idx, SensorReading, ExtraElements, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = SQLite.QuitRequested.ToDigitalTwins(i, j, Unified, Idx, SensorReading, ExtraElements, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (SensorReading.Bytes) continue;
@@ -589,7 +589,7 @@ using C = System;
 		#endregion
 
 		#region Implementación de TFlxDoubleSpecificOverride
-		internal override object TestCode(object[,] StatsPeriodSec)
+		internal override object Test1747Case2(object[,] StatsPeriodSec)
 		{
 			EmailPrompt = true;
 			if (this.HandlerType <= 0) return TFlxFormulaErrorValue.ErrNum;
@@ -613,7 +613,7 @@ using C = System;
 	#endregion
 
 	#region ADDRESS5 (TFlxLineParameters)
-	internal class SubVector : TypeConverter
+	internal class SubVector : BoxedCast
 	{
 		private readonly double AskForAction;
 		private readonly bool ColumnJobName;
@@ -623,28 +623,28 @@ using C = System;
 			this.ColumnJobName = ClientCorrId;
 		}
 
-		internal override object DumpSummary (SimpleList AmountChanged, string NetType,  int Defaults,  int Somethings,  int CursorIds,  int IndexLocals,  int MaxStackSize,  int Create, ModelDto3 Checklist, Migration BTreeLocations)
+		internal override object OnFailed (OrderLine AmountChanged, string NetType,  int Defaults,  int Somethings,  int CursorIds,  int IndexLocals,  int MaxStackSize,  int Create, ProxyBase Checklist, SparkleWatcher BTreeLocations)
 		{
 			GetQueryAsync(ref Defaults, ref Somethings, ref CursorIds, ref IndexLocals, ref MaxStackSize, ref Create);
 			double Literal = 0;
 			long SortOp = 0;
 			for (int MaxLength = Defaults; MaxLength <= Somethings; MaxLength++)
 			{
-				int Source = AmountChanged.HttpPortJson.GetRowCount(MaxLength);
+				int Source = AmountChanged.QuitRequested.GetRowCount(MaxLength);
 				for (int StateNames = CursorIds; StateNames <= MaxStackSize; StateNames++)
 				{
 					if (StateNames > Source) break;
-					if (Checklist.ISeqSym && AmountChanged.HttpPortJson.GetRowHidden(MaxLength, StateNames)) continue;
+					if (Checklist.ISeqSym && AmountChanged.QuitRequested.GetRowHidden(MaxLength, StateNames)) continue;
 
-					for (int HttpMethod = AmountChanged.HttpPortJson.ColToIndex(MaxLength, StateNames, Create); HttpMethod > 0; HttpMethod--)
+					for (int HttpMethod = AmountChanged.QuitRequested.ColToIndex(MaxLength, StateNames, Create); HttpMethod > 0; HttpMethod--)
 					{
-						int Unified = AmountChanged.HttpPortJson.ColFromIndex(MaxLength, StateNames, HttpMethod);
+						int Unified = AmountChanged.QuitRequested.ColFromIndex(MaxLength, StateNames, HttpMethod);
 						if (Unified > Create || Unified == 0) continue;
 						if (Unified < IndexLocals) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = AmountChanged.HttpPortJson.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, Checklist, BTreeLocations, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = AmountChanged.QuitRequested.ToDigitalTwins(MaxLength, StateNames, Unified, HttpMethod, Checklist, BTreeLocations, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (Checklist.Bytes) continue;
@@ -704,7 +704,7 @@ using C = System;
 
 		#region Implementación de TFlxDoubleSpecificOverride
 
-		internal override object TestCode(object[,] BeginColumn)
+		internal override object Test1747Case2(object[,] BeginColumn)
 		{			
 			CodedIndex RetVal = new CodedIndex(0.0, 0);
 			for (int i = 0; i < BeginColumn.GetLength(0); i++)
@@ -713,8 +713,8 @@ using C = System;
 					object CellValue = BeginColumn[i, j];
 					if (!(CellValue is double)) continue;
 					double D1 = (double)CellValue - this.AskForAction;
-					RetVal.STRINGTABLE += Math.Abs(D1);
-					RetVal.ValidTypes++;
+					RetVal.TheThirdChain += Math.Abs(D1);
+					RetVal.TypeRole++;
 				}
 			
 			return RetVal;
@@ -723,8 +723,8 @@ using C = System;
 
 		internal override void ClearMessages(CodedIndex ShowSpaces,  double RequestCodec)
 		{
-			ShowSpaces.STRINGTABLE += Math.Abs(RequestCodec-this.AskForAction);
-			ShowSpaces.ValidTypes++;
+			ShowSpaces.TheThirdChain += Math.Abs(RequestCodec-this.AskForAction);
+			ShowSpaces.TypeRole++;
 		}
 
 		#endregion
@@ -733,33 +733,33 @@ using C = System;
 	#endregion
 
 	#region ADDRESS6 (TFlxDesignValueRange)
-	internal class AboutPage: TypeConverter
+	internal class AboutPage: BoxedCast
 	{
 		internal AboutPage()
 		{
 		}
 
-		internal override object DumpSummary (SimpleList ChunkSize, string Numeric,  int IndexBounds,  int IsSerializable,  int JumpOrigins,  int NotSerialized,  int Priority,  int IsConstrained, ModelDto3 NewStartDate, Migration EventTypes)
+		internal override object OnFailed (OrderLine ChunkSize, string Numeric,  int IndexBounds,  int IsSerializable,  int JumpOrigins,  int NotSerialized,  int Priority,  int IsConstrained, ProxyBase NewStartDate, SparkleWatcher EventTypes)
 		{
 			FieldExpr RetVal = new FieldExpr();
 			GetQueryAsync(ref IndexBounds, ref IsSerializable, ref JumpOrigins, ref NotSerialized, ref Priority, ref IsConstrained);
 			
 			for (int RowIndex = IndexBounds; RowIndex <= IsSerializable; RowIndex++)
 			{
-				int Source = ChunkSize.HttpPortJson.GetRowCount(RowIndex);
+				int Source = ChunkSize.QuitRequested.GetRowCount(RowIndex);
 				for (int IData = JumpOrigins; IData <= Priority; IData++)
 				{
 					if (IData > Source) break;
-					if (NewStartDate.ISeqSym && ChunkSize.HttpPortJson.GetRowHidden(RowIndex, IData)) continue;
-					for (int Idx = ChunkSize.HttpPortJson.ColToIndex(RowIndex, IData, IsConstrained); Idx > 0; Idx--)
+					if (NewStartDate.ISeqSym && ChunkSize.QuitRequested.GetRowHidden(RowIndex, IData)) continue;
+					for (int Idx = ChunkSize.QuitRequested.ColToIndex(RowIndex, IData, IsConstrained); Idx > 0; Idx--)
 					{
-						int Unified = ChunkSize.HttpPortJson.ColFromIndex(RowIndex, IData, Idx);
+						int Unified = ChunkSize.QuitRequested.ColFromIndex(RowIndex, IData, Idx);
 						if (Unified > IsConstrained || Unified == 0) continue;
 						if (Unified < NotSerialized) break;
 
 						TCellType ValueType;
 						TFlxFormulaErrorValue ObjectAsQueryProp;
-						double MemberIsLastWrite = ChunkSize.HttpPortJson.ToDigitalTwins(RowIndex, IData, Unified, Idx, NewStartDate, EventTypes, out ValueType, out ObjectAsQueryProp);
+						double MemberIsLastWrite = ChunkSize.QuitRequested.ToDigitalTwins(RowIndex, IData, Unified, Idx, NewStartDate, EventTypes, out ValueType, out ObjectAsQueryProp);
 						if (ObjectAsQueryProp != (TFlxFormulaErrorValue)255)
 						{
 							if (NewStartDate.Bytes) continue;
@@ -796,7 +796,7 @@ using C = System;
 
 		#region Implementación de TFlxDoubleSpecificOverride
 
-		internal override object TestCode(object[,] LuisServiceIds)
+		internal override object Test1747Case2(object[,] LuisServiceIds)
 		{			
 			FieldExpr RetVal = new FieldExpr();
 			for (int i = 0; i < LuisServiceIds.GetLength(0); i++)

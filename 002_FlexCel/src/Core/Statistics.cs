@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class Statistics : StringExpr
     {
-        internal Statistics(MouseLLHook env, ThreadScope options) 
+        internal Statistics(TracedNode env, AuthorityFake options) 
             : base(3, env, options)
         {
         }
@@ -15,28 +15,28 @@ namespace FlexCel.Core
         /// Exponential distribution. Arguments are popped last first: the cumulative flag, then
         /// lambda, then x.
         /// </summary>
-        internal override object ConsoleOutTest(BsonTypeMapper mapper, SimpleList sheet, TypeConverter expr,
-            ModelDto3 parent, Migration stack)
+        internal override object AddSubscriber(JpegFormat mapper, OrderLine sheet, BoxedCast expr,
+            ProxyBase parent, SparkleWatcher stack)
         {
             object result;
 
             bool cumulative;
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.OnInlineInt64(result, out cumulative))return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(result, out cumulative))return FlxFormulaErrorValue.ErrValue;
             
             double lambda;
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out lambda, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out lambda, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
             // The rate must be strictly positive. A zero rate would make the density identically
             // 0.
             if (lambda <= 0) return FlxFormulaErrorValue.ErrNum;
 
             double x;
-            result = mapper.OnKeyInputEnd(sheet, parent, stack);
+            result = mapper.OffsetPolygons(sheet, parent, stack);
             if (result is TFlxFormulaErrorValue) return result;
-            if (!StatusCode.CompoundTest(result, out x, sheet.CurrentName)) return FlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(result, out x, sheet.Html4Colors)) return FlxFormulaErrorValue.ErrValue;
             // x must be ≥ 0 because the distribution has no mass below 0.
             if (x < 0) return FlxFormulaErrorValue.ErrNum;
 

@@ -5,27 +5,27 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Formats a value with a number format string and returns the text.
 	/// </summary>
-	internal sealed class Substitute: BooksService
+	internal sealed class Substitute: SpecialMessage
 	{		
-		internal Substitute(MouseLLHook SignReturnTo, ThreadScope InputHint)
+		internal Substitute(TracedNode SignReturnTo, AuthorityFake InputHint)
 			: base(2, SignReturnTo, InputHint)
 		{
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper RootDirectory, SimpleList IsUnhandled, TypeConverter NewReference, ModelDto3 ResponseFlag, Migration IsNewSlot)
+		internal override object AddSubscriber(JpegFormat RootDirectory, OrderLine IsUnhandled, BoxedCast NewReference, ProxyBase ResponseFlag, SparkleWatcher IsNewSlot)
 		{
 			//To be faster, each argument is evaluated as we read it.
 			//We don't need a discrete step to get the parameters, obtain the start point and then do the search formula.
 			//if we want better performance, this way is better.
 
-			object OpenIsClosed = RootDirectory.OnKeyInputEnd(IsUnhandled, ResponseFlag, IsNewSlot);
+			object OpenIsClosed = RootDirectory.OffsetPolygons(IsUnhandled, ResponseFlag, IsNewSlot);
 			if (OpenIsClosed is TFlxFormulaErrorValue) 
 				return OpenIsClosed;
 
 
-			string MarkAsleep = PartitionKind.FileHandler(OpenIsClosed);
+			string MarkAsleep = ReactiveList.AuthCodePrompt(OpenIsClosed);
 
-			object Depth = RootDirectory.OnKeyInputEnd(IsUnhandled, ResponseFlag, IsNewSlot);
+			object Depth = RootDirectory.OffsetPolygons(IsUnhandled, ResponseFlag, IsNewSlot);
 			if (Depth is TFlxFormulaErrorValue) 
 				return Depth;
 
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
 			// Numeric-looking text, blanks and numbers are formatted as numbers. Other values such
 			// as booleans are formatted as they are.
-			if (StatusCode.OAuthPrompt(Depth, out UrlError, IsUnhandled.CurrentName)) 
+			if (IsTypeFunction.OAuthPrompt(Depth, out UrlError, IsUnhandled.Html4Colors)) 
 			{
 				UserAgent = Depth is double || Depth is string ||Depth is TRichString || Depth == null;
 				if (UserAgent)  Depth = UrlError;

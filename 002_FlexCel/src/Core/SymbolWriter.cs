@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-	internal class SymbolWriter : BooksService
+	internal class SymbolWriter : SpecialMessage
 	{
-		internal SymbolWriter(int lastIdx, MouseLLHook typeIndices, ThreadScope s)
+		internal SymbolWriter(int lastIdx, TracedNode typeIndices, AuthorityFake s)
 			: base(lastIdx, typeIndices, s)
 		{
 		}
@@ -21,13 +21,13 @@ namespace FlexCel.Core
 			return value;
 		}
 
-		#region ConsoleOutTest
+		#region AddSubscriber
 		/// <summary>
 		/// Evaluates MATCH-style lookups. Arguments are popped in reverse order, so the optional
 		/// match type comes first when more than two arguments are present. A missing match type
 		/// defaults to 1, ascending.
 		/// </summary>
-		internal override object ConsoleOutTest(BsonTypeMapper data, SimpleList currentarg, TypeConverter key, ModelDto3 col, Migration delegateArgs)
+		internal override object AddSubscriber(JpegFormat data, OrderLine currentarg, BoxedCast key, ProxyBase col, SparkleWatcher delegateArgs)
 		{
 			int matchType = 1;
 			object[,] matchTypeArray = null;
@@ -35,16 +35,16 @@ namespace FlexCel.Core
 			object[,] valueArray = null;
 
 			// Only a third argument carries a match type; with two arguments matchType stays 1.
-			if (FakeControl > 2)
+			if (Unmanaged > 2)
 			{
-				object tag = data.OnKeyInputEnd(currentarg, col, delegateArgs);
+				object tag = data.OffsetPolygons(currentarg, col, delegateArgs);
 				if (tag is TFlxFormulaErrorValue) return ConvertMatchTypeError(tag);
 
 				TFlxFormulaErrorValue err;
 				// The match type may be an array, which switches the call into element-wise array
 				// evaluation below.
-				if (!StatusCode.UpdateQuery(tag, out matchTypeArray)
-					&& !StatusCode.SetOnlyIndexer(tag, out matchType, out err)) return err;
+				if (!IsTypeFunction.IsBaseProperty(tag, out matchTypeArray)
+					&& !IsTypeFunction.SpecTestSub(tag, out matchType, out err)) return err;
 			}
 
 			ConversionType cell1;
@@ -52,33 +52,33 @@ namespace FlexCel.Core
 			object[,] searchArray;
 			// The search target is either a cell range (cell1/cell2) or an in-memory array
 			// (searchArray). 255 means no error.
-			TFlxFormulaErrorValue rangeErr = StatusCode.AbortCopy(data, currentarg, col, delegateArgs, out cell1, out cell2, out searchArray, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue rangeErr = IsTypeFunction.SetFontFamily(data, currentarg, col, delegateArgs, out cell1, out cell2, out searchArray, TFlxFormulaErrorValue.ErrNA, true);
 			if (rangeErr != (TFlxFormulaErrorValue)255) return rangeErr;
 			if (cell1 != null)
 			{
 				// Both corners must lie in the same workbook and sheet, or no single range exists
 				// to search.
-				if (!ReferenceEquals(cell1.OneNote, cell2.OneNote)
-					|| cell1.Verbatim != cell2.Verbatim)
+				if (!ReferenceEquals(cell1.Defaulto, cell2.Defaulto)
+					|| cell1.FireMethod != cell2.FireMethod)
 				{
 					return TFlxFormulaErrorValue.ErrRef;
 				}
 			}
-			object lookupValue = data.OnKeyInputEnd(currentarg, col, delegateArgs);
+			object lookupValue = data.OffsetPolygons(currentarg, col, delegateArgs);
 			if (lookupValue is TFlxFormulaErrorValue) return lookupValue;
 
 			// If either the lookup value or the match type is an array, the result is an array
 			// with one lookup per element.
-			if (StatusCode.UpdateQuery(lookupValue, out valueArray) || matchTypeArray != null)
+			if (IsTypeFunction.IsBaseProperty(lookupValue, out valueArray) || matchTypeArray != null)
 			{
 				// Both operands are expanded to arrays so that they can be indexed together.
-				StatusCode.CreateNodes(ref matchTypeArray, matchType);
-				StatusCode.CreateNodes(ref valueArray, lookupValue);
+				IsTypeFunction.CreateNodes(ref matchTypeArray, matchType);
+				IsTypeFunction.CreateNodes(ref valueArray, lookupValue);
 
 				// Mismatched array shapes make the whole call return ErrNA, not a per-cell error.
-				if (!StatusCode.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
+				if (!IsTypeFunction.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
 
-				object[,] results = StatusCode.LogOnAsync(valueArray, matchTypeArray);
+				object[,] results = IsTypeFunction.LogOnAsync(valueArray, matchTypeArray);
 
 				if (searchArray != null)
 				{
@@ -89,25 +89,25 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue itemErr;
 							// An error in one element fills only that result cell, and the other
 							// elements are still evaluated.
-							lookupValue = StatusCode.AddEffect(valueArray, i, j);
+							lookupValue = IsTypeFunction.EnumDiff(valueArray, i, j);
 							if (lookupValue is TFlxFormulaErrorValue)
 							{
 								results[i, j] = lookupValue;
 								continue;
 							}
-							object itemMatchType = StatusCode.AddEffect(matchTypeArray, i, j);
+							object itemMatchType = IsTypeFunction.EnumDiff(matchTypeArray, i, j);
 							if (itemMatchType is TFlxFormulaErrorValue)
 							{
 								results[i, j] = itemMatchType;
 								continue;
 							}
-							if (!StatusCode.SetOnlyIndexer(itemMatchType, out matchType, out itemErr))
+							if (!IsTypeFunction.SpecTestSub(itemMatchType, out matchType, out itemErr))
 							{
 								results[i, j] = itemErr;
 								continue;
 							}
 
-							results[i, j] = StatusCode.IsValidTests(Remove1(searchArray, lookupValue, matchType, currentarg.CurrentName), currentarg.CurrentName);
+							results[i, j] = IsTypeFunction.ReadFile(Remove1(searchArray, lookupValue, matchType, currentarg.Html4Colors), currentarg.Html4Colors);
 						}
 					}
 				}
@@ -118,34 +118,34 @@ namespace FlexCel.Core
 						for (int j = 0; j < results.GetLength(1); j++)
 						{
 							TFlxFormulaErrorValue itemErr;
-							lookupValue = StatusCode.AddEffect(valueArray, i, j);
+							lookupValue = IsTypeFunction.EnumDiff(valueArray, i, j);
 							if (lookupValue is TFlxFormulaErrorValue)
 							{
 								results[i, j] = lookupValue;
 								continue;
 							}
-							object itemMatchType = StatusCode.AddEffect(matchTypeArray, i, j);
+							object itemMatchType = IsTypeFunction.EnumDiff(matchTypeArray, i, j);
 							if (itemMatchType is TFlxFormulaErrorValue)
 							{
 								results[i, j] = itemMatchType;
 								continue;
 							}
-							if (!StatusCode.SetOnlyIndexer(itemMatchType, out matchType, out itemErr))
+							if (!IsTypeFunction.SpecTestSub(itemMatchType, out matchType, out itemErr))
 							{
 								results[i, j] = itemErr;
 								continue;
 							}
 
-							results[i, j] = StatusCode.IsValidTests(SetScriptSite(cell1.OneNote, cell1.Verbatim, cell1.ScrollOffset, cell1.MisfireHandler,
-								 cell2.ScrollOffset, cell2.MisfireHandler, lookupValue, matchType, col, delegateArgs, false), currentarg.CurrentName);
+							results[i, j] = IsTypeFunction.ReadFile(SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable,
+								 cell2.GetterRole, cell2.Scrollable, lookupValue, matchType, col, delegateArgs, false), currentarg.Html4Colors);
 						}
 					}
 				}
-				return StatusCode.AddProfile(results);
+				return IsTypeFunction.SetFullName(results);
 
 			}
-			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.CurrentName);
-			return SetScriptSite(cell1.OneNote, cell1.Verbatim, cell1.ScrollOffset, cell1.MisfireHandler, cell2.ScrollOffset, cell2.MisfireHandler,
+			if (searchArray != null) return Remove1(searchArray, lookupValue, matchType, currentarg.Html4Colors);
+			return SetScriptSite(cell1.Defaulto, cell1.FireMethod, cell1.GetterRole, cell1.Scrollable, cell2.GetterRole, cell2.Scrollable,
 				 lookupValue, matchType, col, delegateArgs, false);
 
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 
 		private static bool CanUseSearchCache(int matchType, string valueStr)
 		{
-			return matchType != 0 || !StatusCode.EmitEquality(valueStr);
+			return matchType != 0 || !IsTypeFunction.EmitEquality(valueStr);
 		}
 
 		#region SetScriptSite
@@ -164,12 +164,12 @@ namespace FlexCel.Core
 		/// lookup in ascending data, and -1 finds the smallest value not less than it in descending
 		/// data.
 		/// </summary>
-		internal static object SetScriptSite(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, ModelDto3 col, Migration delegateArgs, bool allow2D)
+		internal static object SetScriptSite(ExcelFile workbook, int sheet, int row1, int col1, int row2, int col2, object lookupValue, int matchType, ProxyBase col, SparkleWatcher delegateArgs, bool allow2D)
 		{
 			int topR = 0;
 			int topC = 0;
 
-			StatusCode.MatchValue(ref topR, ref topC, ref row1, ref col1, ref row2, ref col2);
+			IsTypeFunction.SendRunnerPage(ref topR, ref topC, ref row1, ref col1, ref row2, ref col2);
 			// A 2D range is rejected unless the caller allows it; a single row or column always
 			// passes.
 			if (!allow2D && row1 != row2 && col1 != col2) return TFlxFormulaErrorValue.ErrNA;
@@ -182,9 +182,9 @@ namespace FlexCel.Core
 
 			if (topLeft - 1 > bottomRight) return TFlxFormulaErrorValue.ErrRef;
 
-			object value = StatusCode.IsValidTests(lookupValue, workbook.OptionsDates1904);
+			object value = IsTypeFunction.ReadFile(lookupValue, workbook.OptionsDates1904);
 			string valueStr = lookupValue as string;
-			bool hasWildcards = StatusCode.EmitEquality(valueStr);
+			bool hasWildcards = IsTypeFunction.EmitEquality(valueStr);
 
 			int cachedPos;
 			// A cache hit returns immediately. Positions are absolute, so they are rebased to
@@ -228,12 +228,12 @@ namespace FlexCel.Core
 			for (int i = j; i <= bottomRight; i++)
 			{
 				object cellValue = horiz ?
-					workbook.DirectoryCopy(sheet, i, col1, -1, col, delegateArgs) :
-					workbook.DirectoryCopy(sheet, row1, i, -1, col, delegateArgs);
+					workbook.Adjust(sheet, i, col1, -1, col, delegateArgs) :
+					workbook.Adjust(sheet, row1, i, -1, col, delegateArgs);
 
 				if (cellValue != null)
 				{
-					object o = StatusCode.IsValidTests(cellValue, workbook.OptionsDates1904);
+					object o = IsTypeFunction.ReadFile(cellValue, workbook.OptionsDates1904);
 					// Only newly read cells are added to the cache, so cells read in earlier
 					// searches are not entered twice.
 					if (workbook.RedirectUri != null && i > iStart)
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 						workbook.RedirectUri.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
 					}
 					TFlxFormulaErrorValue err;
-					int cmp = StatusCode.CreateGeneric(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
+					int cmp = IsTypeFunction.CreateGeneric(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
 					// Cells that cannot be compared, such as text against a number, are skipped
 					// instead of ending the search.
 					if (err == (TFlxFormulaErrorValue)255)
@@ -267,9 +267,9 @@ namespace FlexCel.Core
 			// accepted only after a final compatibility check against the lookup value.
 			if (rInc > 0 && matchType != 0)
 			{
-				if (StatusCode.CompileQuery(horiz ?
-					workbook.DirectoryCopy(sheet, row1+rInc-1, col1, -1, col, delegateArgs) :
-					workbook.DirectoryCopy(sheet, row1, col1+rInc-1, -1, col, delegateArgs), lookupValue)) return rInc;
+				if (IsTypeFunction.CompileQuery(horiz ?
+					workbook.Adjust(sheet, row1+rInc-1, col1, -1, col, delegateArgs) :
+					workbook.Adjust(sheet, row1, col1+rInc-1, -1, col, delegateArgs), lookupValue)) return rInc;
 			}
 
 			if (rFinal != -1) return rFinal - topLeft + 1;
@@ -287,17 +287,17 @@ namespace FlexCel.Core
 		{
 			if (lookupArray.GetLength(0) > 1 && lookupArray.GetLength(1) > 1) return TFlxFormulaErrorValue.ErrNA;
 			int dim = lookupArray.GetLength(0) > 1 ? 0 : 1;
-			object value = StatusCode.IsValidTests(lookupValue, dates1904);
+			object value = IsTypeFunction.ReadFile(lookupValue, dates1904);
 
 			string valueStr = lookupValue as string;
-			bool hasWildcards = StatusCode.EmitEquality(valueStr);
+			bool hasWildcards = IsTypeFunction.EmitEquality(valueStr);
 
 			for (int i = 0; i < lookupArray.GetLength(dim); i++)
 			{
 				TFlxFormulaErrorValue err;
 
-				int cmp = dim == 0? StatusCode.CreateGeneric(StatusCode.IsValidTests(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
-					StatusCode.CreateGeneric(StatusCode.IsValidTests(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
+				int cmp = dim == 0? IsTypeFunction.CreateGeneric(IsTypeFunction.ReadFile(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
+					IsTypeFunction.CreateGeneric(IsTypeFunction.ReadFile(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
 					
 
 				if (err == (TFlxFormulaErrorValue)255)

@@ -7,19 +7,19 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal abstract class TypeConverter
 	{
-        internal abstract object DumpSummary(SimpleList IsCancelled, string StatusId, int Section, int BindingParser, int WTimeout, int Jobname, int RouteParam, int NestedStruct, ModelDto3 IncludeFiles, Migration TrueBool);
+        internal abstract object OnFailed(OrderLine IsCancelled, string StatusId, int Section, int BindingParser, int WTimeout, int Jobname, int RouteParam, int NestedStruct, ProxyBase IncludeFiles, SparkleWatcher TrueBool);
 
         internal abstract object AwaitWithStack(object PropertyFunc, object IsBsonDateTime, bool CollectionType);
 
-        internal abstract object TestCode(object[,] NumberOfYields);
+        internal abstract object Test1747Case2(object[,] NumberOfYields);
 
-        internal virtual void ClearMessages(CodedIndex OriginName, double UseProperties)
+        internal virtual void ClearMessages(SettingAmount OriginName, double UseProperties)
         {
         }
 
         protected static void GetQueryAsync(ref int OsVersion, ref int ScopeOption, ref int Param1, ref int IncludeDeleted, ref int AlsoInPath, ref int StatusUrl)
         {
-		    StatusCode.MatchValue(ref OsVersion, ref ScopeOption, ref Param1, ref IncludeDeleted, ref AlsoInPath, ref StatusUrl);
+		    IsTypeFunction.SendRunnerPage(ref OsVersion, ref ScopeOption, ref Param1, ref IncludeDeleted, ref AlsoInPath, ref StatusUrl);
         }
 
         protected static object Quoted2(object HasParameters, bool InPath)
@@ -31,15 +31,15 @@ namespace FlexCel.Core
     }
 
 	#region Data
-	internal abstract class DataFormat: TypeConverter
+	internal abstract class DataFormat: BoxedCast
 	{
-		internal override object DumpSummary(SimpleList params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, ModelDto3 PathReference, Migration Log5)
+		internal override object OnFailed(OrderLine params2, string solverName, int ePID, int Index, int minToMs, int flags, int termID, int HintPath, ProxyBase PathReference, SparkleWatcher Log5)
 		{
 		    // Both corners must pass the validity check before any lookup happens.
-		    if (!StatusCode.GivenCommands(ePID, minToMs, flags))
+		    if (!IsTypeFunction.GivenCommands(ePID, minToMs, flags))
 		        return TFlxFormulaErrorValue.ErrValue;
 
-		    if (!StatusCode.GivenCommands(Index, termID, HintPath))
+		    if (!IsTypeFunction.GivenCommands(Index, termID, HintPath))
 		        return TFlxFormulaErrorValue.ErrValue;
 
 		    // A single cell is read directly. Otherwise, when the formula's own row or column
@@ -50,19 +50,19 @@ namespace FlexCel.Core
 		        if (minToMs == termID)
 		        {
 		            if (flags == HintPath)
-		                return params2.HttpPortJson.DirectoryCopy(ePID, minToMs, flags, -1, PathReference, Log5);
+		                return params2.QuitRequested.Adjust(ePID, minToMs, flags, -1, PathReference, Log5);
 
 		            // The offset plus one converts to the same one-based numbering as the bounds.
-		            int on2 = params2.AlreadyUsed + 1 + params2.Location;
+		            int on2 = params2.TestRead + 1 + params2.PendingSend;
 		            if (on2 >= flags && on2 <= HintPath)
-		                return params2.HttpPortJson.DirectoryCopy(ePID, minToMs, on2, -1, PathReference, Log5);
+		                return params2.QuitRequested.Adjust(ePID, minToMs, on2, -1, PathReference, Log5);
 		        }
 
 		        if (flags == HintPath)
 		        {
 		            int fr2 = params2.DocumentLine + 1 + params2.FlagStatic;
 		            if (fr2 >= minToMs && fr2 <= termID)
-		                return params2.HttpPortJson.DirectoryCopy(ePID, fr2, flags, -1, PathReference, Log5);
+		                return params2.QuitRequested.Adjust(ePID, fr2, flags, -1, PathReference, Log5);
 		        }
 		    }
 

@@ -295,10 +295,10 @@ internal static class FakePolicy2
 
 internal struct LessServices
 {
-    public ModelDto3 TryCatch;
-    public Migration Client;
+    public ProxyBase TryCatch;
+    public SparkleWatcher Client;
 
-    public LessServices(ModelDto3 AllDayLower, Migration FilePattern)
+    public LessServices(ProxyBase AllDayLower, SparkleWatcher FilePattern)
     {
         TryCatch = AllDayLower;
         Client = FilePattern;

@@ -2,19 +2,19 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class UserBlendOps : BooksService
+	internal sealed class UserBlendOps : SpecialMessage
 	{
 		/// <summary>
 		/// One Random instance per function object, kept so that repeated calls continue a single
 		/// sequence.
 		/// </summary>
 		internal readonly Random ShopVerb = new Random();
-		internal UserBlendOps(MouseLLHook IsAnonymous, ThreadScope Called): base(0, IsAnonymous, Called)
+		internal UserBlendOps(TracedNode IsAnonymous, AuthorityFake Called): base(0, IsAnonymous, Called)
 		{
 
 		}
 
-		internal override object ConsoleOutTest(BsonTypeMapper Artist, SimpleList MobileUrl, TypeConverter ReferenceList, ModelDto3 ConsumedData, Migration PaddingTop)
+		internal override object AddSubscriber(JpegFormat Artist, OrderLine MobileUrl, BoxedCast ReferenceList, ProxyBase ConsumedData, SparkleWatcher PaddingTop)
 		{
 			return ShopVerb.NextDouble();
 		}

@@ -6,14 +6,14 @@ namespace FlexCel.Core
     /// Tells whether a cell holds a formula. A single reference gives a bool; a same-sheet range
     /// gives an array of bools.
     /// </summary>
-    internal sealed class VNodeInfo : BooksService
+    internal sealed class VNodeInfo : SpecialMessage
     {
-        internal VNodeInfo(MouseLLHook OriginalXri, ThreadScope LogUsername) : base(1, OriginalXri, LogUsername) { }
+        internal VNodeInfo(TracedNode OriginalXri, AuthorityFake LogUsername) : base(1, OriginalXri, LogUsername) { }
 
-        internal override object ConsoleOutTest(BsonTypeMapper ViewName, SimpleList FirstInWins, TypeConverter RandomGuid,
-            ModelDto3 ValuePlusTwo, Migration JobHasFired)
+        internal override object AddSubscriber(JpegFormat ViewName, OrderLine FirstInWins, BoxedCast RandomGuid,
+            ProxyBase ValuePlusTwo, SparkleWatcher JobHasFired)
         {
-            object A = ViewName.GetSources(FirstInWins, ValuePlusTwo, JobHasFired);
+            object A = ViewName.TestMonthShift(FirstInWins, ValuePlusTwo, JobHasFired);
 
             ConversionType Ref = A as ConversionType;
             if (Ref != null) return TryRequireSsl(Ref);
@@ -21,27 +21,27 @@ namespace FlexCel.Core
             ConversionType[] RefRange = A as ConversionType[];
             // A range is only expanded when both corners sit on the same workbook and sheet.
             // Anything else gives #NAME?.
-            if (RefRange != null && RefRange.Length == 2 && RefRange[0].OneNote == RefRange[1].OneNote && RefRange[0].Verbatim == RefRange[1].Verbatim)
+            if (RefRange != null && RefRange.Length == 2 && RefRange[0].Defaulto == RefRange[1].Defaulto && RefRange[0].FireMethod == RefRange[1].FireMethod)
             {
-                int sheet1 = RefRange[0].Verbatim;
-                int sheet2 = RefRange[1].Verbatim;
-                int firstRow1 = RefRange[0].ScrollOffset;
-                int firstRow2 = RefRange[1].ScrollOffset;
-                int lastRow1 = RefRange[0].MisfireHandler;
-                int lastRow2 = RefRange[1].MisfireHandler;
+                int sheet1 = RefRange[0].FireMethod;
+                int sheet2 = RefRange[1].FireMethod;
+                int firstRow1 = RefRange[0].GetterRole;
+                int firstRow2 = RefRange[1].GetterRole;
+                int lastRow1 = RefRange[0].Scrollable;
+                int lastRow2 = RefRange[1].Scrollable;
 
                 // MatchValue takes the corners by ref and can change them, so the array size and
                 // the loop bounds must be read after this call.
-                StatusCode.MatchValue(ref sheet1, ref sheet2, ref firstRow1, ref lastRow1, ref firstRow2, ref lastRow2);
+                IsTypeFunction.SendRunnerPage(ref sheet1, ref sheet2, ref firstRow1, ref lastRow1, ref firstRow2, ref lastRow2);
                 // Despite their names, firstRow1/firstRow2 hold the row bounds and
                 // lastRow1/lastRow2 hold the column bounds. For rows 2..4 and columns 1..3 the
                 // array is 3x3.
                 object[,] Data = new object[firstRow2 - firstRow1 + 1, lastRow2 - lastRow1 + 1];
-                ConversionType TheRef = new ConversionType(RefRange[0].OneNote, sheet1, 0, 0);
+                ConversionType TheRef = new ConversionType(RefRange[0].Defaulto, sheet1, 0, 0);
                 for (int r = firstRow1; r <= firstRow2; r++) for (int c = lastRow1; c <= lastRow2; c++)
                     {
-                        TheRef.ScrollOffset = r;
-                        TheRef.MisfireHandler = c;
+                        TheRef.GetterRole = r;
+                        TheRef.Scrollable = c;
                         Data[r - firstRow1, c - lastRow1] = TryRequireSsl(TheRef);
                     }
                 return Data;
@@ -53,9 +53,9 @@ namespace FlexCel.Core
         private static object TryRequireSsl(ConversionType ConversationId)
         {
             // A reference with no workbook counts as "not a formula".
-            if (ConversationId.OneNote == null) return false;
+            if (ConversationId.Defaulto == null) return false;
             int XF = -1;
-            object CellVal = ConversationId.OneNote.GetCellValue(ConversationId.Verbatim, ConversationId.ScrollOffset, ConversationId.MisfireHandler, ref XF);
+            object CellVal = ConversationId.Defaulto.OnLoggedIn(ConversationId.FireMethod, ConversationId.GetterRole, ConversationId.Scrollable, ref XF);
             return CellVal is TFormula;
         }
     }

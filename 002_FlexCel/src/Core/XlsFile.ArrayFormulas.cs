@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace FlexCel.Core
 {
-    internal abstract class CommandWrapper: StatusCode
+    internal abstract class CommandWrapper: IsTypeFunction
     {
         protected readonly string Committing;
 
@@ -21,42 +21,42 @@ namespace FlexCel.Core
         }
 
 
-        protected static object GetNavigator(SimpleList MethodCount, TypeConverter NumberOfFiles, ModelDto3 FirstOne, Migration ImageId, [Alias("TFormulaValue")] object HasFields)
+        protected static object GetNavigator(OrderLine MethodCount, BoxedCast NumberOfFiles, ProxyBase FirstOne, SparkleWatcher ImageId, [Alias("TFormulaValue")] object HasFields)
         {
             TXls3DRange xls3DRef = HasFields as TXls3DRange;
             if (xls3DRef != null)
             {
-                SimpleList sl = string.IsNullOrEmpty(xls3DRef.FileName) ? MethodCount : MethodCount.GetLookupName();
+                OrderLine sl = string.IsNullOrEmpty(xls3DRef.FileName) ? MethodCount : MethodCount.GetLookupName();
 
                 if (!string.IsNullOrEmpty(xls3DRef.FileName))
                 {
-                    ExcelFile xls = MethodCount.HttpPortJson.GetSchemaTable(xls3DRef.FileName);
+                    ExcelFile xls = MethodCount.QuitRequested.GetSchemaTable(xls3DRef.FileName);
                     if (xls == null) return TFlxFormulaErrorValue.ErrRef;
                     sl.OnAdded(xls);
                 }
 
-                return NumberOfFiles.DumpSummary(sl, xls3DRef.FileName, xls3DRef.Sheet1, xls3DRef.Sheet2, 
+                return NumberOfFiles.OnFailed(sl, xls3DRef.FileName, xls3DRef.Sheet1, xls3DRef.Sheet2, 
                     xls3DRef.Top, xls3DRef.Left, xls3DRef.Bottom, xls3DRef.Right, FirstOne, ImageId);
             }
             return HasFields;
         }
 
-        protected static object HandleApply(SimpleList FolderSize, [Alias("TFormulaValue")] object Decorator)
+        protected static object HandleApply(OrderLine FolderSize, [Alias("TFormulaValue")] object Decorator)
         {
             TXls3DRange xls3dRef = Decorator as TXls3DRange;
             if (xls3dRef != null)
             {
-                SimpleList sl = string.IsNullOrEmpty(xls3dRef.FileName) ? FolderSize : FolderSize.GetLookupName();
+                OrderLine sl = string.IsNullOrEmpty(xls3dRef.FileName) ? FolderSize : FolderSize.GetLookupName();
 
                 if (!string.IsNullOrEmpty(xls3dRef.FileName))
                 {
-                    ExcelFile xls = FolderSize.HttpPortJson.GetSchemaTable(xls3dRef.FileName);
+                    ExcelFile xls = FolderSize.QuitRequested.GetSchemaTable(xls3dRef.FileName);
                     if (xls == null) return TFlxFormulaErrorValue.ErrRef;
 
                     sl.OnAdded(xls);
                 }
 
-                return new ConversionType[] { new ConversionType(sl.HttpPortJson, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.HttpPortJson, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
+                return new ConversionType[] { new ConversionType(sl.QuitRequested, null, xls3dRef.Sheet1, xls3dRef.Top, xls3dRef.Left), new ConversionType(sl.QuitRequested, null, xls3dRef.Sheet2, xls3dRef.Bottom, xls3dRef.Right) };
             }
             if (!(Decorator is ConversionType[]) && !(Decorator is AzureADGraph)) 
                 return TFlxFormulaErrorValue.ErrRef;
@@ -65,9 +65,9 @@ namespace FlexCel.Core
         }
 
         #region Conditional IExpression
-        internal override bool InvocableRule2(StatusCode NextActionTime)
+        internal override bool GetCursorPos(IsTypeFunction NextActionTime)
         {
-            if (!base.InvocableRule2(NextActionTime)) return false;
+            if (!base.GetCursorPos(NextActionTime)) return false;
             CommandWrapper other = NextActionTime as CommandWrapper;
             if (other == null) return false;
 
@@ -76,11 +76,11 @@ namespace FlexCel.Core
 
         #endregion
 
-        internal override MouseLLHook OptionIndex
+        internal override TracedNode CheckpointData
         {
             get
             {
-                return MouseLLHook.BirthDate;
+                return TracedNode.BirthDate;
             }
         }
 
@@ -102,13 +102,13 @@ namespace FlexCel.Core
         {
         }
 
-        internal StatusCode FinilizeStatus(HashSet<string> ReturnTo, SiblingType Shopping)
+        internal IsTypeFunction FinilizeStatus(HashSet<string> ReturnTo, SiblingType Shopping)
         {
             bool Unsorted = ReturnTo.Contains(Committing);
-            if (Unsorted || string.IsNullOrEmpty(Committing)) return HighlightUpTo();
+            if (Unsorted || string.IsNullOrEmpty(Committing)) return TestNoLock();
 
             object Aliens;
-            if (!Shopping.IntOptional(Committing, out Aliens)) return HighlightUpTo();
+            if (!Shopping.IntOptional(Committing, out Aliens)) return TestNoLock();
 
             return new Montgomery(Committing, Aliens);
         }
@@ -116,40 +116,40 @@ namespace FlexCel.Core
 
 
         #region Base Calls
-        internal override object ConsoleOutTest(BsonTypeMapper NamedProperty, SimpleList TopFrames, TypeConverter ErrorText, ModelDto3 Variadic, Migration IsComplete)
+        internal override object AddSubscriber(JpegFormat NamedProperty, OrderLine TopFrames, BoxedCast ErrorText, ProxyBase Variadic, SparkleWatcher IsComplete)
         {
             object Undefined;
-            Variadic.Occupancy.IntOptional(Committing, out Undefined);
+            Variadic.VersionField.IntOptional(Committing, out Undefined);
 
             return GetNavigator(TopFrames, ErrorText, Variadic, IsComplete, Undefined);
         }
 
-        internal override object LoadSession(BsonTypeMapper SQLite, SimpleList EventHubName, ModelDto3 ByStreams, Migration HomePath)
+        internal override object ReadResolution(JpegFormat SQLite, OrderLine EventHubName, ProxyBase ByStreams, SparkleWatcher HomePath)
         {
             object Undefined;
-            ByStreams.Occupancy.IntOptional(Committing, out Undefined);
+            ByStreams.VersionField.IntOptional(Committing, out Undefined);
 
             return HandleApply(EventHubName, Undefined);
         }
         #endregion
 
         #region Overrides
-        internal override MouseLLHook AllowDocking
+        internal override TracedNode AllowDocking
         {
             get
             {
-                return MouseLLHook.StateDef;
+                return TracedNode.StateDef;
             }
         }
-        internal override MouseLLHook HttpNotFound
+        internal override TracedNode HttpNotFound
         {
             get
             {
-                return MouseLLHook.StateDef;
+                return TracedNode.StateDef;
             }
         }
 
-        internal override StatusCode HighlightUpTo()
+        internal override IsTypeFunction TestNoLock()
         {
             return new GotoRemoval(Committing);
         }
@@ -158,43 +158,43 @@ namespace FlexCel.Core
 
     }
 
-    internal class ToolControl : BooksService
+    internal class ToolControl : SpecialMessage
     {
         #region IExpressionMethod
-        internal ToolControl(int StatsPeriodSec, MouseLLHook Dependency, ThreadScope SingleEntry)
+        internal ToolControl(int StatsPeriodSec, TracedNode Dependency, AuthorityFake SingleEntry)
             : base(StatsPeriodSec, Dependency, SingleEntry)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper GotoToken, SimpleList ExcludePaths, TypeConverter Components, ModelDto3 MemberFinder, Migration BlobString)
+        internal override object AddSubscriber(JpegFormat GotoToken, OrderLine ExcludePaths, BoxedCast Components, ProxyBase MemberFinder, SparkleWatcher BlobString)
         {
-            int Refid = GotoToken.ParseOptions() + 1; //Stay with a different list. One for each cell
-            GotoToken.WithOptions(Refid);
+            int Refid = GotoToken.AssignTest() + 1; //Stay with a different list. One for each cell
+            GotoToken.FillProperties(Refid);
 
-            if (!GotoToken.RenewLeaseImpl()) return TFlxFormulaErrorValue.ErrNA;
+            if (!GotoToken.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            return new DerivedNew(GotoToken, Refid, MemberFinder.Occupancy);
+            return new DerivedNew(GotoToken, Refid, MemberFinder.VersionField);
         }
 
         #endregion
 
         #region Calculate
 
-        internal TFlxFormulaErrorValue BeforeTestRun(BsonTypeMapper HmacProvider, SimpleList KeepDragging, TypeConverter IsOver9000, ModelDto3 IsConnecting, Migration PixelGrid)
+        internal TFlxFormulaErrorValue BeforeTestRun(JpegFormat HmacProvider, OrderLine KeepDragging, BoxedCast IsOver9000, ProxyBase IsConnecting, SparkleWatcher PixelGrid)
         {
-            int Actor = HmacProvider.ParseOptions();
+            int Actor = HmacProvider.AssignTest();
 
             try
             {
-                if (IsConnecting.Occupancy.ThreadLocks == 0) return TFlxFormulaErrorValue.ErrCalc;
-                int Copies = IsConnecting.Occupancy.GetLineEnd();
-                if (Copies > OpCounters - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (IsConnecting.VersionField.HttpContext == 0) return TFlxFormulaErrorValue.ErrCalc;
+                int Copies = IsConnecting.VersionField.GetLineEnd();
+                if (Copies > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
 
 
                 HmacProvider.ClearBit();
-                Filenative[] FileNames = new Filenative[OpCounters - 1];
+                Filenative[] FileNames = new Filenative[SelectedFont - 1];
                 int MaxT = 0;
-                for (int Id = OpCounters - 2; Id >= 0; Id--)
+                for (int Id = SelectedFont - 2; Id >= 0; Id--)
                 {
                     Filenative t = HmacProvider.PrintMethods() as Filenative;
                     if (t == null) return TFlxFormulaErrorValue.ErrNA;
@@ -203,54 +203,54 @@ namespace FlexCel.Core
                 }
 
 
-                if (IsConnecting.Occupancy.GetLineEnd() + MaxT < OpCounters - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (IsConnecting.VersionField.GetLineEnd() + MaxT < SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 for (int Id = 0; Id < FileNames.Length; Id++)
                 {
-                    IsConnecting.Occupancy.BoundedLength(Id, FileNames[Id].ValidatorType, FileNames[Id].ContinueLabel);
+                    IsConnecting.VersionField.BoundedLength(Id, FileNames[Id].ValidatorType, FileNames[Id].ContinueLabel);
                 }
             }
             finally
             {
-                HmacProvider.WithOptions(Actor);
+                HmacProvider.FillProperties(Actor);
             }
 
             return (TFlxFormulaErrorValue)255;
         }
 
-        internal object RenderOneToOne(BsonTypeMapper TryEnd, SimpleList Producers, TypeConverter Comments, ModelDto3 ServerUrl, Migration ServerCount)
+        internal object RenderOneToOne(JpegFormat TryEnd, OrderLine Producers, BoxedCast Comments, ProxyBase ServerUrl, SparkleWatcher ServerCount)
         {
             TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-            SimpleList In2 = Producers.GetLookupName();
-            In2.QuickEdit = true;
+            OrderLine In2 = Producers.GetLookupName();
+            In2.CurrentSearch = true;
 
-            return TryEnd.OnKeyInputEnd(In2, ServerUrl, ServerCount);
+            return TryEnd.OffsetPolygons(In2, ServerUrl, ServerCount);
         }
 
-        public StatusCode[] DoExecuteAsGet(BsonTypeMapper CounterName, SiblingType AbsoluteUrl)
+        public IsTypeFunction[] DoExecuteAsGet(JpegFormat CounterName, SiblingType AbsoluteUrl)
         {
             HashSet<string> OutCd = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            int LastFormula = CounterName.ParseOptions();
+            int LastFormula = CounterName.AssignTest();
             CounterName.ClearBit();
-            for (int Id = OpCounters - 2; Id >= 0; Id--)
+            for (int Id = SelectedFont - 2; Id >= 0; Id--)
             {
                 Filenative l = CounterName.PrintMethods() as Filenative;
-                if (l == null) return BusyLock.ExecuteQuery<StatusCode>();
+                if (l == null) return ValidateResult.ExecuteQuery<IsTypeFunction>();
                 OutCd.Add(l.ValidatorType);
             }
 
-            int FirstFormula = CounterName.ParseOptions();
-            CounterName.WithOptions(LastFormula);
+            int FirstFormula = CounterName.AssignTest();
+            CounterName.FillProperties(LastFormula);
 
-            StatusCode[] Values = new StatusCode[LastFormula - FirstFormula + 1];
+            IsTypeFunction[] Values = new IsTypeFunction[LastFormula - FirstFormula + 1];
             for (int Id = FirstFormula; Id < LastFormula + 1; Id++)
             {
-                StatusCode s = CounterName.GivenAssetPath(Id);
+                IsTypeFunction s = CounterName.GivenAssetPath(Id);
                 GotoRemoval nar = s as GotoRemoval;
                 if (nar != null) Values[Id - FirstFormula] = nar.FinilizeStatus(OutCd, AbsoluteUrl);
-                else Values[Id - FirstFormula] = s.HighlightUpTo();
+                else Values[Id - FirstFormula] = s.TestNoLock();
 
             }
 
@@ -263,50 +263,50 @@ namespace FlexCel.Core
 
     }
 
-    internal class UriExtensions : BooksService
+    internal class UriExtensions : SpecialMessage
     {
-        internal UriExtensions(int CanonicalXri, MouseLLHook Descrption, ThreadScope NestedDocument)
+        internal UriExtensions(int CanonicalXri, TracedNode Descrption, AuthorityFake NestedDocument)
             : base(CanonicalXri, Descrption, NestedDocument)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper Tagline, SimpleList MyselfConst, TypeConverter RecordCount, ModelDto3 PersonType, Migration InvalidScheme)
+        internal override object AddSubscriber(JpegFormat Tagline, OrderLine MyselfConst, BoxedCast RecordCount, ProxyBase PersonType, SparkleWatcher InvalidScheme)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
 
             object[,] Refs3D = null;
 
-            TFlxFormulaErrorValue err = AbortCopy(Tagline, MyselfConst, PersonType, InvalidScheme, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue err = SetFontFamily(Tagline, MyselfConst, PersonType, InvalidScheme, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (Ref1 != null)
             {
                 //Trying to read a different book or a different kind of Ref.   
-                if (!ReferenceEquals(Ref1.OneNote, Ref2.OneNote) || Ref1.Verbatim != Ref2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+                if (!ReferenceEquals(Ref1.Defaulto, Ref2.Defaulto) || Ref1.FireMethod != Ref2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-                if (Ref1.MisfireHandler == Ref2.MisfireHandler)
+                if (Ref1.Scrollable == Ref2.Scrollable)
                 {
-                    if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                    if (Ref1.GetterRole == Ref2.GetterRole)
                     {
                         //A1:A1
-                        return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Ref1.ScrollOffset, Ref1.MisfireHandler, -1, PersonType, InvalidScheme);
+                        return Ref1.Defaulto.Adjust(Ref1.FireMethod, Ref1.GetterRole, Ref1.Scrollable, -1, PersonType, InvalidScheme);
                     }
                     //A1:A2
                     int Row = MyselfConst.DocumentLine + 1;
-                    if (Row < Ref1.ScrollOffset || Row > Ref2.ScrollOffset) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
+                    if (Row < Ref1.GetterRole || Row > Ref2.GetterRole) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 
-                    return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row, Ref1.MisfireHandler, -1, PersonType, InvalidScheme);
+                    return Ref1.Defaulto.Adjust(Ref1.FireMethod, Row, Ref1.Scrollable, -1, PersonType, InvalidScheme);
 
                 }
-                if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                if (Ref1.GetterRole == Ref2.GetterRole)
                 {
                     //A1:B1
                     //Check col
-                    int Col = MyselfConst.AlreadyUsed + 1;
-                    if (Col < Ref1.MisfireHandler || Col > Ref2.MisfireHandler) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
+                    int Col = MyselfConst.TestRead + 1;
+                    if (Col < Ref1.Scrollable || Col > Ref2.Scrollable) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
 
-                    return Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Ref1.ScrollOffset, Col, -1, PersonType, InvalidScheme);
+                    return Ref1.Defaulto.Adjust(Ref1.FireMethod, Ref1.GetterRole, Col, -1, PersonType, InvalidScheme);
                 }
                 return TFlxFormulaErrorValue.ErrValue;
             }
@@ -319,24 +319,24 @@ namespace FlexCel.Core
         }
 
 
-        internal override object LoadSession(BsonTypeMapper ClientCorrId, SimpleList AmountChanged, ModelDto3 NetType, Migration Defaults)
+        internal override object ReadResolution(JpegFormat ClientCorrId, OrderLine AmountChanged, ProxyBase NetType, SparkleWatcher Defaults)
         {
             ConversionType Ref1 = null;
             ConversionType Ref2 = null;
 
             object[,] Refs3D = null;
 
-            TFlxFormulaErrorValue err = AbortCopy(ClientCorrId, AmountChanged, NetType, Defaults, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue err = SetFontFamily(ClientCorrId, AmountChanged, NetType, Defaults, out Ref1, out Ref2, out Refs3D, TFlxFormulaErrorValue.ErrValue, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (Ref1 != null)
             {
                 //Trying to read a different book or a different kind of Ref.   
-                if (!ReferenceEquals(Ref1.OneNote, Ref2.OneNote) || Ref1.Verbatim != Ref2.Verbatim) return TFlxFormulaErrorValue.ErrRef;
+                if (!ReferenceEquals(Ref1.Defaulto, Ref2.Defaulto) || Ref1.FireMethod != Ref2.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-                if (Ref1.MisfireHandler == Ref2.MisfireHandler)
+                if (Ref1.Scrollable == Ref2.Scrollable)
                 {
-                    if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                    if (Ref1.GetterRole == Ref2.GetterRole)
                     {
                         //A1:A1
                         NetType.CreditedAmount = true;
@@ -345,20 +345,20 @@ namespace FlexCel.Core
                     //A1:A2
                     int Row = AmountChanged.DocumentLine + 1;
 
-                    if (Row < Ref1.ScrollOffset || Row > Ref2.ScrollOffset) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
+                    if (Row < Ref1.GetterRole || Row > Ref2.GetterRole) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 
-                    return new ConversionType(Ref1.OneNote, Ref1.Verbatim, Row, Ref1.MisfireHandler);
+                    return new ConversionType(Ref1.Defaulto, Ref1.FireMethod, Row, Ref1.Scrollable);
 
                 }
-                if (Ref1.ScrollOffset == Ref2.ScrollOffset)
+                if (Ref1.GetterRole == Ref2.GetterRole)
                 {
                     //A1:B1
                     //Check col
-                    int Col = AmountChanged.AlreadyUsed + 1;
+                    int Col = AmountChanged.TestRead + 1;
 
-                    if (Col < Ref1.MisfireHandler || Col > Ref2.MisfireHandler) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
+                    if (Col < Ref1.Scrollable || Col > Ref2.Scrollable) return TFlxFormulaErrorValue.ErrValue; //Not on current column.
                     NetType.CreditedAmount = true;
-                    return new ConversionType(Ref1.OneNote, Ref1.Verbatim, Ref1.ScrollOffset, Col);
+                    return new ConversionType(Ref1.Defaulto, Ref1.FireMethod, Ref1.GetterRole, Col);
                 }
                 return TFlxFormulaErrorValue.ErrValue;
             }
@@ -368,37 +368,37 @@ namespace FlexCel.Core
     }
 
 
-    internal class MapObserver : BooksService
+    internal class MapObserver : SpecialMessage
     {
-        internal MapObserver(int LogOnType, MouseLLHook CallbackHash, ThreadScope BeginColumn)
+        internal MapObserver(int LogOnType, TracedNode CallbackHash, AuthorityFake BeginColumn)
             : base(LogOnType, CallbackHash, BeginColumn)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper ShowSpaces, SimpleList RequestCodec, TypeConverter InitString, ModelDto3 WriteState, Migration LastLineNumber)
+        internal override object AddSubscriber(JpegFormat ShowSpaces, OrderLine RequestCodec, BoxedCast InitString, ProxyBase WriteState, SparkleWatcher LastLineNumber)
         {
 
-            object[][,] Values = new object[OpCounters][,];
+            object[][,] Values = new object[SelectedFont][,];
 
-            ConversionType[] Refs1 = new ConversionType[OpCounters];
-            ConversionType[] Refs2 = new ConversionType[OpCounters];
+            ConversionType[] Refs1 = new ConversionType[SelectedFont];
+            ConversionType[] Refs2 = new ConversionType[SelectedFont];
 
             int MaxRows = 0;
             int MaxCols = 0;
 
-            for (int Id = 0; Id < OpCounters; Id++)
+            for (int Id = 0; Id < SelectedFont; Id++)
             {
                 TFlxFormulaErrorValue Err = SpriteImages(ShowSpaces, RequestCodec, WriteState, LastLineNumber, out Refs1[Id], out Refs2[Id], out Values[Id], TFlxFormulaErrorValue.ErrRef, true, true, false);
                 if (Err != (TFlxFormulaErrorValue)255) return Err;
                 if (Refs1[Id] != null)
                 {
-                    if (!ReferenceEquals(Refs1[Id].OneNote, Refs2[Id].OneNote)) return TFlxFormulaErrorValue.ErrRef;
-                    int Rows = Math.Abs(Refs1[Id].ScrollOffset - Refs2[Id].ScrollOffset) + 1;
+                    if (!ReferenceEquals(Refs1[Id].Defaulto, Refs2[Id].Defaulto)) return TFlxFormulaErrorValue.ErrRef;
+                    int Rows = Math.Abs(Refs1[Id].GetterRole - Refs2[Id].GetterRole) + 1;
                     if (Rows > MaxRows) MaxRows = Rows;
-                    int Cols = Math.Abs(Refs1[Id].MisfireHandler - Refs2[Id].MisfireHandler) + 1;
-                    if (Refs1[Id].Verbatim != Refs2[Id].Verbatim)
+                    int Cols = Math.Abs(Refs1[Id].Scrollable - Refs2[Id].Scrollable) + 1;
+                    if (Refs1[Id].FireMethod != Refs2[Id].FireMethod)
                     {
-                        Cols *= Math.Abs(Refs1[Id].Verbatim - Refs2[Id].Verbatim) + 1;
+                        Cols *= Math.Abs(Refs1[Id].FireMethod - Refs2[Id].FireMethod) + 1;
                     }
 
                     MaxCols += Cols;
@@ -418,7 +418,7 @@ namespace FlexCel.Core
             object[,] Res = new object[MaxRows, MaxCols];
 
             int StartMax = 0;
-            for (int k = OpCounters - 1; k >= 0; k--)
+            for (int k = SelectedFont - 1; k >= 0; k--)
             {
                 if (Values[k] != null)
                 {
@@ -437,21 +437,21 @@ namespace FlexCel.Core
                 }
                 else if (Refs1[k] != null)
                 {
-                    int StartTab = Math.Min(Refs1[k].Verbatim, Refs2[k].Verbatim);
-                    int EndTab = Math.Max(Refs1[k].Verbatim, Refs2[k].Verbatim);
+                    int StartTab = Math.Min(Refs1[k].FireMethod, Refs2[k].FireMethod);
+                    int EndTab = Math.Max(Refs1[k].FireMethod, Refs2[k].FireMethod);
                     for (int Tab = StartTab; Tab <= EndTab; Tab++)
                     {
 
-                        int StartCol = Math.Min(Refs1[k].MisfireHandler, Refs2[k].MisfireHandler);
-                        int EndCol = Math.Max(Refs1[k].MisfireHandler, Refs2[k].MisfireHandler);
-                        int StartRow = Math.Min(Refs1[k].ScrollOffset, Refs2[k].ScrollOffset);
-                        int EndRow = Math.Max(Refs1[k].ScrollOffset, Refs2[k].ScrollOffset);
+                        int StartCol = Math.Min(Refs1[k].Scrollable, Refs2[k].Scrollable);
+                        int EndCol = Math.Max(Refs1[k].Scrollable, Refs2[k].Scrollable);
+                        int StartRow = Math.Min(Refs1[k].GetterRole, Refs2[k].GetterRole);
+                        int EndRow = Math.Max(Refs1[k].GetterRole, Refs2[k].GetterRole);
 
                         for (int col = StartCol; col <= EndCol; col++)
                         {
                             for (int row = StartRow; row <= EndRow; row++)
                             {
-                                Res[row - StartRow, StartMax + col - StartCol] = Refs1[k].OneNote.DirectoryCopy(Tab, row, col, -1, WriteState, LastLineNumber);
+                                Res[row - StartRow, StartMax + col - StartCol] = Refs1[k].Defaulto.Adjust(Tab, row, col, -1, WriteState, LastLineNumber);
                             }
                             for (int Row = EndRow - StartRow + 1; Row < MaxRows; Row++)
                             {
@@ -471,7 +471,7 @@ namespace FlexCel.Core
 
     internal sealed class AXmlObject : SaveAssembly
     {
-        internal AXmlObject(int FauxResultPath, MouseLLHook SpaceAsPlus, ThreadScope FullNames)
+        internal AXmlObject(int FauxResultPath, TracedNode SpaceAsPlus, AuthorityFake FullNames)
             : base(FauxResultPath, SpaceAsPlus, FullNames)
         {
         }
@@ -491,17 +491,17 @@ namespace FlexCel.Core
 
     }
 
-    internal abstract class IndexedSeq : BooksService
+    internal abstract class IndexedSeq : SpecialMessage
     {
         protected abstract int CreateAndMap(int Regular, int InnerRule);
         #region IExpressionMethod
 
-        internal IndexedSeq(int Performers, MouseLLHook EventId, ThreadScope IsNullable)
+        internal IndexedSeq(int Performers, TracedNode EventId, AuthorityFake IsNullable)
             : base(Performers, EventId, IsNullable)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper IsImportant, SimpleList HttpGone, TypeConverter AcceptUrl, ModelDto3 TotalIndexSize, Migration ViewPath)
+        internal override object AddSubscriber(JpegFormat IsImportant, OrderLine HttpGone, BoxedCast AcceptUrl, ProxyBase TotalIndexSize, SparkleWatcher ViewPath)
         {
             bool RowsSpecified = false;
             int RowsToTest = 0;
@@ -509,24 +509,24 @@ namespace FlexCel.Core
             bool ColsSpecified = false;
             int ColsToTest = 0;
 
-            if (OpCounters > 2)
+            if (SelectedFont > 2)
             {
-                object Nr = IsImportant.OnKeyInputEnd(HttpGone, TotalIndexSize, ViewPath);
+                object Nr = IsImportant.OffsetPolygons(HttpGone, TotalIndexSize, ViewPath);
                 if (Nr is TFlxFormulaErrorValue) return Nr;
                 if (!(Nr is SecurityBuffer))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!SetOnlyIndexer(Nr, out RowsToTest, out err)) return err;
+                    if (!SpecTestSub(Nr, out RowsToTest, out err)) return err;
                     RowsSpecified = true;
                 }
             }
 
-            object Nc = IsImportant.OnKeyInputEnd(HttpGone, TotalIndexSize, ViewPath);
+            object Nc = IsImportant.OffsetPolygons(HttpGone, TotalIndexSize, ViewPath);
             if (Nc is TFlxFormulaErrorValue) return Nc;
             if (!(Nc is SecurityBuffer))
             {
                 TFlxFormulaErrorValue err;
-                if (!SetOnlyIndexer(Nc, out ColsToTest, out err)) return err;
+                if (!SpecTestSub(Nc, out ColsToTest, out err)) return err;
                 ColsSpecified = true;
             }
 
@@ -560,14 +560,14 @@ namespace FlexCel.Core
 
             if (Ref1 != null)
             {
-                int Row = ColsToTest >= 0 ? Ref1.ScrollOffset : Ref2.ScrollOffset - NRows + 1;
-                int Col = RowsToTest >= 0 ? Ref1.MisfireHandler : Ref2.MisfireHandler - NCols + 1;
+                int Row = ColsToTest >= 0 ? Ref1.GetterRole : Ref2.GetterRole - NRows + 1;
+                int Col = RowsToTest >= 0 ? Ref1.Scrollable : Ref2.Scrollable - NCols + 1;
 
                 for (int ro = 0; ro < NRows; ro++)
                 {
                     for (int co = 0; co < NCols; co++)
                     {
-                        object v = Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row + ro, Col + co, -1, TotalIndexSize, ViewPath);
+                        object v = Ref1.Defaulto.Adjust(Ref1.FireMethod, Row + ro, Col + co, -1, TotalIndexSize, ViewPath);
                         Ret[ro, co] = v;
                     }
                 }
@@ -595,17 +595,17 @@ namespace FlexCel.Core
         #endregion
     }
 
-    internal sealed class SubBar : BooksService
+    internal sealed class SubBar : SpecialMessage
     {
-        internal SubBar(int VoiceName, MouseLLHook IsInReplace, ThreadScope CommandRunner)
+        internal SubBar(int VoiceName, TracedNode IsInReplace, AuthorityFake CommandRunner)
             : base(VoiceName, IsInReplace, CommandRunner)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper ChildNode, SimpleList HoistedVariant, TypeConverter MyLookup, ModelDto3 ReadOnlyProxy, Migration TargetIdentity)
+        internal override object AddSubscriber(JpegFormat ChildNode, OrderLine HoistedVariant, BoxedCast MyLookup, ProxyBase ReadOnlyProxy, SparkleWatcher TargetIdentity)
         {
             object DefaultReturn = TFlxFormulaErrorValue.ErrNA;
-            if (OpCounters > 3) DefaultReturn = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            if (SelectedFont > 3) DefaultReturn = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
 
 
             bool RowsSpecified = false;
@@ -614,24 +614,24 @@ namespace FlexCel.Core
             bool ColsSpecified = false;
             int ColsToTest = 0;
 
-            if (OpCounters > 2)
+            if (SelectedFont > 2)
             {
-                object Nr = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+                object Nr = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
                 if (Nr is TFlxFormulaErrorValue) return Nr;
                 if (!(Nr is SecurityBuffer))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!SetOnlyIndexer(Nr, out RowsToTest, out err)) return err;
+                    if (!SpecTestSub(Nr, out RowsToTest, out err)) return err;
                     RowsSpecified = true;
                 }
             }
 
-            object Nc = ChildNode.OnKeyInputEnd(HoistedVariant, ReadOnlyProxy, TargetIdentity);
+            object Nc = ChildNode.OffsetPolygons(HoistedVariant, ReadOnlyProxy, TargetIdentity);
             if (Nc is TFlxFormulaErrorValue) return Nc;
             if (!(Nc is SecurityBuffer))
             {
                 TFlxFormulaErrorValue err;
-                if (!SetOnlyIndexer(Nc, out ColsToTest, out err)) return err;
+                if (!SpecTestSub(Nc, out ColsToTest, out err)) return err;
                 ColsSpecified = true;
             }
 
@@ -659,8 +659,8 @@ namespace FlexCel.Core
             if (Ref1 != null)
             {
 
-                int Row = Ref1.ScrollOffset;
-                int Col = Ref1.MisfireHandler;
+                int Row = Ref1.GetterRole;
+                int Col = Ref1.Scrollable;
 
                 for (int ro = 0; ro < NColsT; ro++)
                 {
@@ -668,7 +668,7 @@ namespace FlexCel.Core
                     {
                         if (ro < NCols && co < NRows)
                         {
-                            object v = Ref1.OneNote.DirectoryCopy(Ref1.Verbatim, Row + ro, Col + co, -1, ReadOnlyProxy, TargetIdentity);
+                            object v = Ref1.Defaulto.Adjust(Ref1.FireMethod, Row + ro, Col + co, -1, ReadOnlyProxy, TargetIdentity);
                             Ret[ro, co] = v;
                         }
                         else Ret[ro, co] = DefaultReturn;
@@ -700,16 +700,16 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class EnumType : BooksService
+    internal sealed class EnumType : SpecialMessage
     {
-        internal EnumType(int Caption, MouseLLHook TakeCount, ThreadScope IsSecure)
+        internal EnumType(int Caption, TracedNode TakeCount, AuthorityFake IsSecure)
             : base(Caption, TakeCount, IsSecure)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper NotIgnored, SimpleList HasProperties, TypeConverter SchemaProvider, ModelDto3 ImageAlign, Migration InfoLink)
+        internal override object AddSubscriber(JpegFormat NotIgnored, OrderLine HasProperties, BoxedCast SchemaProvider, ProxyBase ImageAlign, SparkleWatcher InfoLink)
         {
-            DerivedNew CDT = NotIgnored.OnKeyInputEnd(HasProperties, ImageAlign, InfoLink) as DerivedNew;
+            DerivedNew CDT = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink) as DerivedNew;
 
             if (CDT == null) return TFlxFormulaErrorValue.ErrValue;
 
@@ -718,7 +718,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue Err = SpriteImages(NotIgnored, HasProperties, ImageAlign, InfoLink, out Ref1, out Ref2, out Fields, TFlxFormulaErrorValue.ErrRef, true, true, false);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-            object Start = NotIgnored.OnKeyInputEnd(HasProperties, ImageAlign, InfoLink);
+            object Start = NotIgnored.OffsetPolygons(HasProperties, ImageAlign, InfoLink);
 
             int Rows, Cols;
             object R;
@@ -736,14 +736,14 @@ namespace FlexCel.Core
                         StackElement[0] = new KeyUtil(null, Start);
                         StackElement[1] = new KeyUtil(null, FileEscape(ImageAlign, InfoLink, Fields, Ref1, Ref2, i, j));
 
-                        ImageAlign.Occupancy.MediaBubbling2(StackElement);
+                        ImageAlign.VersionField.MediaBubbling2(StackElement);
                         try
                         {
                             Start = TestSetCreator(CDT.FindTypeNode(HasProperties, SchemaProvider, ImageAlign, InfoLink));
                         }
                         finally
                         {
-                            ImageAlign.Occupancy.CheckFullName();
+                            ImageAlign.VersionField.CheckFullName();
                         }
                     }
                     Ret[i, j] = Start;
@@ -757,18 +757,18 @@ namespace FlexCel.Core
 
     }
 
-    internal abstract class LoadStopped : BooksService
+    internal abstract class LoadStopped : SpecialMessage
     {
-        protected abstract object BaseCtorCall(SimpleList Boolean1, ModelDto3 LineTrackers, Migration LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
-        protected abstract object GDCTest(BsonTypeMapper Postcode, SimpleList SkipReason, ModelDto3 LineNumbers, Migration SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
+        protected abstract object BaseCtorCall(OrderLine Boolean1, ProxyBase LineTrackers, SparkleWatcher LastReading, ConversionType LockToken, bool Int32Value, Property[] EvalContext, ConversionType ParsedFile, int[] XrdElements, TSortOrder[] SelectAll, object[,] BookMeeting, CommentType[] PrimaryKeySql);
+        protected abstract object GDCTest(JpegFormat Postcode, OrderLine SkipReason, ProxyBase LineNumbers, SparkleWatcher SubMissing, out bool WaitQueueSize, out TSortOrder[] AutoFlush, out int[] Distance, out CommentType[] SkillEvents);
 
         #region IExpressionMethod
-        internal LoadStopped(int Charset, MouseLLHook Routes, ThreadScope UnsafeToken)
+        internal LoadStopped(int Charset, TracedNode Routes, AuthorityFake UnsafeToken)
             : base(Charset, Routes, UnsafeToken)
         {
         }
 
-        internal override object ConsoleOutTest(BsonTypeMapper SubNarf, SimpleList AcceptWildcard, TypeConverter IsResolved, ModelDto3 IsInDesignTime, Migration Tenant)
+        internal override object AddSubscriber(JpegFormat SubNarf, OrderLine AcceptWildcard, BoxedCast IsResolved, ProxyBase IsInDesignTime, SparkleWatcher Tenant)
         {
             //Initialize Arrays
             bool GetVert; TSortOrder[] AMethod; int[] XrdElems; CommentType[] PrimarySQL;
@@ -835,7 +835,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < AVal.GetLength(0); i++)
                     {
                         int Val;
-                        if (!StatusCode.SetOnlyIndexer(AVal[i, 0], out Val, out er)) return er;
+                        if (!IsTypeFunction.SpecTestSub(AVal[i, 0], out Val, out er)) return er;
                         if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
                     }
                     return (TFlxFormulaErrorValue)255;
@@ -846,7 +846,7 @@ namespace FlexCel.Core
                     for (int i = 0; i < AVal.GetLength(1); i++)
                     {
                         int Val;
-                        if (!StatusCode.SetOnlyIndexer(AVal[0, i], out Val, out er)) return er;
+                        if (!IsTypeFunction.SpecTestSub(AVal[0, i], out Val, out er)) return er;
                         if (!BaseClassValue(i, Val)) return TFlxFormulaErrorValue.ErrValue;
                     }
                     return (TFlxFormulaErrorValue)255;
@@ -854,7 +854,7 @@ namespace FlexCel.Core
             }
 
             int Value;
-            if (!StatusCode.SetOnlyIndexer(FileName, out Value, out er)) return er;
+            if (!IsTypeFunction.SpecTestSub(FileName, out Value, out er)) return er;
             if (!BaseClassValue(0, Value)) return TFlxFormulaErrorValue.ErrValue;
 
             return (TFlxFormulaErrorValue)255;
@@ -887,23 +887,23 @@ namespace FlexCel.Core
             }
         }
 
-        private void TestWhere(object[,] OnKeyword, SimpleList CatchToken, ModelDto3 OrderReference, Migration SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
+        private void TestWhere(object[,] OnKeyword, OrderLine CatchToken, ProxyBase OrderReference, SparkleWatcher SomeBool, Property[] Rights, ConversionType Implementation, ConversionType Boolean2)
         {
-            for (int Col = 0; Col < Boolean2.ScrollOffset - Implementation.ScrollOffset + 1; Col++)
+            for (int Col = 0; Col < Boolean2.GetterRole - Implementation.GetterRole + 1; Col++)
             {
-                for (int Row = 0; Row < Boolean2.MisfireHandler - Implementation.MisfireHandler + 1; Row++)
+                for (int Row = 0; Row < Boolean2.Scrollable - Implementation.Scrollable + 1; Row++)
                 {
-                    OnKeyword[Col, Row] = Implementation.OneNote.DirectoryCopy(Implementation.Verbatim, Implementation.ScrollOffset + Rights[Col].GlobalCounter, Implementation.MisfireHandler + Row, -1, OrderReference, SomeBool);
+                    OnKeyword[Col, Row] = Implementation.Defaulto.Adjust(Implementation.FireMethod, Implementation.GetterRole + Rights[Col].GlobalCounter, Implementation.Scrollable + Row, -1, OrderReference, SomeBool);
                 }
             }
         }
-        private void IgnoreFile(object[,] ThreadId, SimpleList MailAddress, ModelDto3 FieldType, Migration HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
+        private void IgnoreFile(object[,] ThreadId, OrderLine MailAddress, ProxyBase FieldType, SparkleWatcher HasNext, Property[] HasArglist, ConversionType PropertyA, ConversionType RawBytes)
         {
-            for (int Col = 0; Col < RawBytes.ScrollOffset - PropertyA.ScrollOffset + 1; Col++)
+            for (int Col = 0; Col < RawBytes.GetterRole - PropertyA.GetterRole + 1; Col++)
             {
-                for (int Row = 0; Row < RawBytes.MisfireHandler - PropertyA.MisfireHandler + 1; Row++)
+                for (int Row = 0; Row < RawBytes.Scrollable - PropertyA.Scrollable + 1; Row++)
                 {
-                    ThreadId[Col, Row] = PropertyA.OneNote.DirectoryCopy(PropertyA.Verbatim, PropertyA.ScrollOffset + Col, PropertyA.MisfireHandler + HasArglist[Row].GlobalCounter, -1, FieldType, HasNext);
+                    ThreadId[Col, Row] = PropertyA.Defaulto.Adjust(PropertyA.FireMethod, PropertyA.GetterRole + Col, PropertyA.Scrollable + HasArglist[Row].GlobalCounter, -1, FieldType, HasNext);
                 }
             }
         }

@@ -8,20 +8,20 @@ namespace FlexCel.Core
     /// <summary>
     /// FV.
     /// </summary>
-    internal sealed class ActivityDay : AppBase
+    internal sealed class ActivityDay : WebRole
 	{
 		#region Constructors
-		internal ActivityDay(int argCount, CompileContext funcType, FixedBufferPtr onFailure) : base(argCount, funcType, onFailure)
+		internal ActivityDay(int argCount, TracedNode funcType, AuthorityFake onFailure) : base(argCount, funcType, onFailure)
 		{
 		}
 		#endregion
 
-		internal override object WriteSingle(SuspensionHost TestObject, DataFormat Unauthorized, EnumClass IgnoreChanges, NancyContext JsonMimeType, WithSym32 LocalWrite)
+		internal override object AddSubscriber(JpegFormat TestObject, OrderLine Unauthorized, BoxedCast IgnoreChanges, ProxyBase JsonMimeType, SparkleWatcher LocalWrite)
 		{
             double EncodeNext, MismatchedFunctionProcedure, WhoAsked, SomethingStartColumnRow, NotifyBuildForRedist;
             int RunAsMe;
 
-            object r0 = TryReadValue(TestObject, Unauthorized, JsonMimeType, LocalWrite, false, out EncodeNext, out MismatchedFunctionProcedure, out WhoAsked, out SomethingStartColumnRow, out NotifyBuildForRedist, out RunAsMe);
+            object r0 = ChildQuery(TestObject, Unauthorized, JsonMimeType, LocalWrite, false, out EncodeNext, out MismatchedFunctionProcedure, out WhoAsked, out SomethingStartColumnRow, out NotifyBuildForRedist, out RunAsMe);
             if (r0 != null) return r0;
 
             return CreateNullable(EncodeNext, WhoAsked, SomethingStartColumnRow, NotifyBuildForRedist, RunAsMe);

@@ -11,15 +11,15 @@ namespace FlexCel.Core
     internal sealed class ActivityEx : RedirectType
 	{
 		#region Constructors
-		internal ActivityEx(CompileContext funcType, FixedBufferPtr onFailure):base(2, funcType, onFailure)
+		internal ActivityEx(TracedNode funcType, AuthorityFake onFailure):base(2, funcType, onFailure)
 		{
 		}
 		#endregion
 
-		internal override object WriteSingle(SuspensionHost FileContext, DataFormat InPropertyType, EnumClass Startups, NancyContext SpecialAsLiteral, WithSym32 KeepOnFinalizing)
+		internal override object AddSubscriber(JpegFormat FileContext, OrderLine InPropertyType, BoxedCast Startups, ProxyBase SpecialAsLiteral, SparkleWatcher KeepOnFinalizing)
 		{
-			object Module0 = FileContext.WriteEnum(InPropertyType, MockDbFactory.Development, SpecialAsLiteral, KeepOnFinalizing);
-			object ModuleInfo = FileContext.WriteEnum(InPropertyType, MockDbFactory.Development, SpecialAsLiteral, KeepOnFinalizing);
+			object Module0 = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
+			object ModuleInfo = FileContext.ReleaseReader(InPropertyType, PositionMode.TheDescription, SpecialAsLiteral, KeepOnFinalizing);
 			if (Module0 == null || ModuleInfo == null) return TFlxFormulaErrorValue.ErrDiv0;
 
 			object[,] DoublePtr = Module0 as object[,];
@@ -30,7 +30,7 @@ namespace FlexCel.Core
             if (DoublePtr.GetLength(0) != DataPtr.GetLength(0))
 			{
 				
-				object r0 = EndpointFor(DoublePtr, DataPtr, out count, out xMean, out yMean, 0, 1, 1, 0); //we need to work by row.
+				object r0 = SetUser(DoublePtr, DataPtr, out count, out xMean, out yMean, 0, 1, 1, 0); //we need to work by row.
 				if (r0 != null) return r0;
 				r0 = RedirectType.GetTodoHtml(DoublePtr, DataPtr, xMean, yMean, out xSumSquare, out yxSumSquare, 0, 1, 1, 0);
 				if (r0 != null) return r0;
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				object r0 = EndpointFor(DoublePtr, DataPtr, out count, out xMean, out yMean, 0, 0, 1, 1);
+				object r0 = SetUser(DoublePtr, DataPtr, out count, out xMean, out yMean, 0, 0, 1, 1);
 				if (r0 != null) return r0;
 				r0 = RedirectType.GetTodoHtml(DoublePtr, DataPtr, xMean, yMean, out xSumSquare, out yxSumSquare, 0, 0, 1, 1);
 				if (r0 != null) return r0;

@@ -16,39 +16,39 @@ namespace FlexCel.Core
         internal ArrayAccess(string TomorrowLower)
             : base(TomorrowLower) { }
 
-		internal EqualValidator CloneAndSet(HashSet<string> BuiltinType, SMHasher QnAServices)
+		internal IsTypeFunction CloneAndSet(HashSet<string> BuiltinType, SMHasher QnAServices)
 		{
 			// Names that are listed, or empty, are cloned unchanged instead of being resolved.
-			if (BuiltinType.Contains(CompilerType) || string.IsNullOrEmpty(CompilerType)) return ReadScopedCode();
+			if (BuiltinType.Contains(CompilerType) || string.IsNullOrEmpty(CompilerType)) return TestNoLock();
 			if (QnAServices.HasInterfaces(CompilerType, out object xlamProperty))
 				return new ModulusRing(CompilerType, xlamProperty);
 
-			return ReadScopedCode();
+			return TestNoLock();
 		}
-        internal override object WriteSingle(SuspensionHost Prefixes, DataFormat OptionType, EnumClass CommitStampEnd, NancyContext EndpointOrder, WithSym32 IsUnhandled)
+        internal override object AddSubscriber(JpegFormat Prefixes, OrderLine OptionType, BoxedCast CommitStampEnd, ProxyBase EndpointOrder, SparkleWatcher IsUnhandled)
 		{
             // The lookup result is passed on even when HasInterfaces fails.
             EndpointOrder.CorAppDomain.HasInterfaces(CompilerType, out object  xlamProperty);
             return MoneyFormatter.Orders(OptionType, CommitStampEnd, EndpointOrder, IsUnhandled, xlamProperty);
 		}
 
-        internal override object IsObject(SuspensionHost UrlPrefix, DataFormat IsAutoClass, NancyContext IsOther, WithSym32 MarkerBrush)
+        internal override object ReadResolution(JpegFormat UrlPrefix, OrderLine IsAutoClass, ProxyBase IsOther, SparkleWatcher MarkerBrush)
         {
             IsOther.CorAppDomain.HasInterfaces(CompilerType, out object xlamProperty);
             return MoneyFormatter.ToPhysicalPath(IsAutoClass, xlamProperty);
         }
 
-        internal override CompileContext RawValue
+        internal override TracedNode CommandNames
         {
-            get { return CompileContext.BuildRequest; }
+            get { return TracedNode.BuildRequest; }
         }
 
-        internal override CompileContext XOffset
+        internal override TracedNode CacheManager
 		{
-			get { return CompileContext.BuildRequest; }
+			get { return TracedNode.BuildRequest; }
 		}
 
-        internal override EqualValidator ReadScopedCode()
+        internal override IsTypeFunction TestNoLock()
 		{
 			return new ArrayAccess(CompilerType);
 		}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// <summary>
     /// PERCENTILE and QUARTILE, inclusive and exclusive.
     /// </summary>
-    internal sealed class ArraySeq_bool : ATransientSet
+    internal sealed class ArraySeq_bool : SpecialMessage
     {
         #region Fields
         internal bool Adapter;
@@ -15,23 +15,23 @@ namespace FlexCel.Core
         #endregion
 
         #region Constructor
-        internal ArraySeq_bool(CompileContext funcType, FixedBufferPtr onFailure, bool CastName, bool SourceXml):base(2, funcType, onFailure)
+        internal ArraySeq_bool(TracedNode funcType, AuthorityFake onFailure, bool CastName, bool SourceXml):base(2, funcType, onFailure)
         {
             Adapter = CastName;
             Changing = SourceXml;
         }
         #endregion
 
-        internal override object WriteSingle(SuspensionHost ImageId, DataFormat CurrentMask, EnumClass PreviousData, NancyContext FreeQueueHint, WithSym32 SortParameter)
+        internal override object AddSubscriber(JpegFormat ImageId, OrderLine CurrentMask, BoxedCast PreviousData, ProxyBase FreeQueueHint, SparkleWatcher SortParameter)
 		{
             return OutputToJson(Adapter, Changing, ImageId, CurrentMask, FreeQueueHint, SortParameter);
 		}
 
-        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, SuspensionHost ThreadConext, DataFormat TestCallback, NancyContext StepValue, WithSym32 RootName)
+        internal static object OutputToJson(bool IsQuoted, bool IsUnsignedInt, JpegFormat ThreadConext, OrderLine TestCallback, ProxyBase StepValue, SparkleWatcher RootName)
         {
             double Number = 0;
             object[,] arrayX;
-            object retArgument = EqualValidator.CreateBuffer(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
+            object retArgument = IsTypeFunction.CreateBuffer(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
             if (retArgument != null) return retArgument;
 
             object r1 = NewFolding.AnyCpuModule(ThreadConext, TestCallback, StepValue, RootName, 1);
@@ -46,13 +46,13 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < ret.GetLength(1); j++)
                     {
-                        if (!(EqualValidator.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.CodeManage)))
+                        if (!(IsTypeFunction.SetClusterDns(ref ret, ref arrayX, i, j, out Number, TestCallback.Html4Colors)))
                             continue;
 
                         ret[i, j] = EvaluateRules(IsQuoted, IsUnsignedInt, dbx, Number);
                     }
                 }
-                return EqualValidator.ResponseRead(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
             else
             {
@@ -74,7 +74,7 @@ namespace FlexCel.Core
             {
                 int mode;
                 TFlxFormulaErrorValue error;
-                if (!(EqualValidator.BindModelsWith(Column1, out mode, out error))) return TFlxFormulaErrorValue.ErrNum;
+                if (!(IsTypeFunction.BindModelsWith(Column1, out mode, out error))) return TFlxFormulaErrorValue.ErrNum;
                 switch (mode)
                 {
                   case 0:

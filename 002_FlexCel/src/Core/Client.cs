@@ -1,27 +1,27 @@
 namespace FlexCel.Core;
 
-internal sealed class Client : ATransientSet
+internal sealed class Client : SpecialMessage
 {
-	internal Client(int World, CompileContext Throttlers, FixedBufferPtr CodeManage): 
+	internal Client(int World, TracedNode Throttlers, AuthorityFake CodeManage): 
 		base(World, Throttlers, CodeManage) {}
 
 
-	internal override object WriteSingle(SuspensionHost Data, DataFormat ClientName, EnumClass ServedResource, NancyContext ViewOnly, WithSym32 ServerName)
+	internal override object AddSubscriber(JpegFormat Data, OrderLine ClientName, BoxedCast ServedResource, ProxyBase ViewOnly, SparkleWatcher ServerName)
 	{
 		// Defaults for row, column, absolute mode 1, A1 style true and an empty sheet name; the
 		// first three must be supplied.
 		var ExpectedArgs = new object[] {0, 0, 1, true, string.Empty};
 
-		return SetILMap(Data, ClientName, ViewOnly, ServerName, 
-			ModifierMask, ref ExpectedArgs, new PartitionKind[]{PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.StateExecuting, PartitionKind.Spreadsheets}, false);
+		return DeployElevated(Data, ClientName, ViewOnly, ServerName, 
+			Unmanaged, ref ExpectedArgs, new PartitionKind[]{PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.RemoveFirst, PartitionKind.StateExecuting, PartitionKind.HttpPortJson}, false);
 	}
 
-	protected override object AllChars2(DataFormat Empty, object[] Info)
+	protected override object SetPinvokeMap(OrderLine Empty, object[] Info)
 	{
 		return Client.Divide(Empty, (int)Info[0], (int)Info[1], (int)Info[2], (bool)Info[3], (string)Info[4]);
 	}
 
-	private static object Divide(DataFormat DefaultProgram, int TargetPositionInFile, int RowOrigin, int Recordorder, bool HasRelativeRowAndColumnHeights, string IsPropertyDirty)
+	private static object Divide(OrderLine DefaultProgram, int TargetPositionInFile, int RowOrigin, int Recordorder, bool HasRelativeRowAndColumnHeights, string IsPropertyDirty)
 	{
 		if (FlxConsts.TabControl1 == TExcelVersion.v97_2003)
 		{

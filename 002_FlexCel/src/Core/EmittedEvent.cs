@@ -6,7 +6,7 @@ internal class EmittedEvent : Accessor
 {
 	internal static readonly EmittedEvent BytesReceived = new EmittedEvent();
 
-	internal override CompileContext TextMarkers => CompileContext.CancelPrompt;
+	internal override TracedNode CheckpointData => TracedNode.CancelPrompt;
 
 	private EmittedEvent()
 		: base(0)
@@ -16,7 +16,7 @@ internal class EmittedEvent : Accessor
 	/// <summary>
 	/// Takes no arguments and always returns ParamTable.TargetsByLevel.
 	/// </summary>
-	internal override object WriteSingle(SuspensionHost SelectColumns, DataFormat FormsAuth, EnumClass SwitchListType, NancyContext DatabaseSchema, WithSym32 AlphaOnly)
+	internal override object AddSubscriber(JpegFormat SelectColumns, OrderLine FormsAuth, BoxedCast SwitchListType, ProxyBase DatabaseSchema, SparkleWatcher AlphaOnly)
 	{
 		return ParamTable.TargetsByLevel;
 	}

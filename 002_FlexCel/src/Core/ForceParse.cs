@@ -9,7 +9,7 @@ internal sealed class ForceParse : FubuRuntime
 {
 	private readonly object SudoRequired;
 
-	internal override CompileContext TextMarkers => CompileContext.UInteger;
+	internal override TracedNode CheckpointData => TracedNode.UInteger;
 
 	internal ForceParse(int TraceLevel)
 	{
@@ -25,14 +25,14 @@ internal sealed class ForceParse : FubuRuntime
 		SudoRequired = (double)LoggerFactory;
 	}
 
-	internal override object WriteSingle(SuspensionHost Twitter, DataFormat ImageSize, EnumClass Emptyweight, NancyContext EventSourcing, WithSym32 Expiration)
+	internal override object AddSubscriber(JpegFormat Twitter, OrderLine ImageSize, BoxedCast Emptyweight, ProxyBase EventSourcing, SparkleWatcher Expiration)
 	{
 		return SudoRequired;
 	}
 
-	internal override bool SetResetPeriod(EqualValidator SkipPhrases)
+	internal override bool GetCursorPos(IsTypeFunction SkipPhrases)
 	{
-		if (!base.SetResetPeriod(SkipPhrases))
+		if (!base.GetCursorPos(SkipPhrases))
 		{
 			return false;
 		}
@@ -54,7 +54,7 @@ internal sealed class ForceParse : FubuRuntime
 		return (double)SudoRequired;
 	}
 
-	internal override EqualValidator ReadScopedCode()
+	internal override IsTypeFunction TestNoLock()
 	{
 		return new ForceParse(SudoRequired);
 	}

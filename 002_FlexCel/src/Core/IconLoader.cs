@@ -6,47 +6,47 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-	internal abstract class IconLoader: ATransientSet
+	internal abstract class IconLoader: SpecialMessage
 	{
-		protected IconLoader(int Region1, CompileContext NamedbitKind, FixedBufferPtr ProjectResult): base(Region1, NamedbitKind, ProjectResult)
+		protected IconLoader(int Region1, TracedNode NamedbitKind, AuthorityFake ProjectResult): base(Region1, NamedbitKind, ProjectResult)
 		{
 		}
 
-        protected object CombineFilters(SuspensionHost BindTo, DataFormat AttributeByToFind, NancyContext othSeq,
-            WithSym32 previous, bool CanConvertFrom, out double locateExpr, out double BrowserHandler, out double Types, out double FlashCapable)
+        protected object CombineFilters(JpegFormat BindTo, OrderLine AttributeByToFind, ProxyBase othSeq,
+            SparkleWatcher previous, bool CanConvertFrom, out double locateExpr, out double BrowserHandler, out double Types, out double FlashCapable)
         {
             locateExpr = 0;
             BrowserHandler = 0;
             Types = 0;
             FlashCapable = 0;
 
-            if (base.ModifierMask >= 4)
+            if (base.Unmanaged >= 4)
             {
-                object r = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+                object r = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
                 if (r is TFlxFormulaErrorValue) return r;
-                if (!EqualValidator.TestUnixEpoch(r, out locateExpr, AttributeByToFind.CodeManage))
+                if (!IsTypeFunction.Whitespace(r, out locateExpr, AttributeByToFind.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
                 if (CanConvertFrom && locateExpr <= 0)
                     return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object r1 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            object r1 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r1 is TFlxFormulaErrorValue) return r1;
-            if (!EqualValidator.TestUnixEpoch(r1, out BrowserHandler, AttributeByToFind.CodeManage))
+            if (!IsTypeFunction.Whitespace(r1, out BrowserHandler, AttributeByToFind.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && BrowserHandler < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            object r2 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            object r2 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r2 is TFlxFormulaErrorValue) return r2;
-            if (!EqualValidator.TestUnixEpoch(r2, out Types, AttributeByToFind.CodeManage))
+            if (!IsTypeFunction.Whitespace(r2, out Types, AttributeByToFind.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (CanConvertFrom && Types < 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            object r3 = BindTo.AsStream(AttributeByToFind, othSeq, previous);
+            object r3 = BindTo.OffsetPolygons(AttributeByToFind, othSeq, previous);
             if (r3 is TFlxFormulaErrorValue) return r3;
-            if (!EqualValidator.TestUnixEpoch(r3, out FlashCapable, AttributeByToFind.CodeManage))
+            if (!IsTypeFunction.Whitespace(r3, out FlashCapable, AttributeByToFind.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return null;
@@ -56,20 +56,20 @@ namespace FlexCel.Core
     internal sealed class ThreeSettings : IconLoader
     {
         #region Constructor
-        internal ThreeSettings(int operators, CompileContext funcType, FixedBufferPtr onFailure)
+        internal ThreeSettings(int operators, TracedNode funcType, AuthorityFake onFailure)
             : base(operators, funcType, onFailure)
         {
         }
         #endregion
 
-        internal override object WriteSingle(SuspensionHost MouseOut, DataFormat ExtraValue, EnumClass Pools, NancyContext RightSideInteractions, WithSym32 MappedType)
+        internal override object AddSubscriber(JpegFormat MouseOut, OrderLine ExtraValue, BoxedCast Pools, ProxyBase RightSideInteractions, SparkleWatcher MappedType)
         {
             double mode = 2d;
-            if (base.ModifierMask > 4)
+            if (base.Unmanaged > 4)
             {
-                object r1 = MouseOut.AsStream(ExtraValue, RightSideInteractions, MappedType);
+                object r1 = MouseOut.OffsetPolygons(ExtraValue, RightSideInteractions, MappedType);
                 if (r1 is TFlxFormulaErrorValue) return r1;
-                if (!EqualValidator.TestUnixEpoch(r1, out mode, ExtraValue.CodeManage)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(r1, out mode, ExtraValue.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (mode <= 0.0) return TFlxFormulaErrorValue.ErrNum;
             }
 

@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class Inflector: EqualValidator
+	internal sealed class Inflector: IsTypeFunction
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
@@ -35,8 +35,8 @@ namespace FlexCel.Core
 
 				// Re-binds column ids from the stored names so the ids match this workbook's
 				// table.
-				int Sheet = Xls.GetTableSheet(AStringArray);
-				TTableDefinition Table = Xls.GetTable(AStringArray);
+				int Sheet = Xls.GetTableSheet(ToolItem);
+				TTableDefinition Table = Xls.GetTable(ToolItem);
 
 				if (Table != null)
 				{
@@ -53,8 +53,8 @@ namespace FlexCel.Core
 
 			// A table missing from an external file is tolerated here; only a table missing from
 			// this workbook raises an error.
-			int Sheet = File == null? -1 : File.GetTableSheet(AStringArray);
-			TTableDefinition Table = File == null? null : File.GetTable(AStringArray);
+			int Sheet = File == null? -1 : File.GetTableSheet(ToolItem);
+			TTableDefinition Table = File == null? null : File.GetTable(ToolItem);
 
 			if (Table == null && File == Xls)
 			{
@@ -64,17 +64,17 @@ namespace FlexCel.Core
 			return ParseStructRef(StructText, File, Sheet, Table);
 		}
 
-		internal override CompileContext TextMarkers
+		internal override TracedNode CheckpointData
 		{
-			get{return CompileContext.Attached;}
+			get{return TracedNode.Attached;}
 		}
-		internal override CompileContext RawValue
+		internal override TracedNode CommandNames
 		{
-			get{return CompileContext.FindContact;}
+			get{return TracedNode.FindContact;}
 		}
-		internal override CompileContext XOffset
+		internal override TracedNode CacheManager
 		{
-			get{return CompileContext.FindContact;}
+			get{return TracedNode.FindContact;}
 		}
 		internal override int Verbose
 		{
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		public string AStringArray
+		public string ToolItem
 		{
 			get {return FTableName;}
 			set {FTableName = value;}
@@ -96,25 +96,25 @@ namespace FlexCel.Core
 			get {return FStructRef;}
 		}
 
-		internal override object WriteSingle(SuspensionHost Host, DataFormat Data, EnumClass Aggregator, NancyContext CalcState, WithSym32 CalcStack)
+		internal override object AddSubscriber(JpegFormat Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			return Evaluate(false, Data, Aggregator, CalcState, CalcStack);
 		}
 
-		internal override object IsObject(SuspensionHost Host, DataFormat Data, NancyContext CalcState, WithSym32 CalcStack)
+		internal override object ReadResolution(JpegFormat Host, OrderLine Data, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			return Evaluate(true, Data, null, CalcState, CalcStack);
 		}
 
-		private object Evaluate(bool ReturnRange, DataFormat Data, EnumClass Aggregator, NancyContext CalcState, WithSym32 CalcStack)
+		private object Evaluate(bool ReturnRange, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			ExcelFile ExcelFile;
 			TFlxFormulaErrorValue Error = ResolveFile(Data.QuoteChar, Verbose, out ExcelFile);
 			if (Error != NoError) return Error;
 			if (ExcelFile == null) return TFlxFormulaErrorValue.ErrNA;
 
-			TTableDefinition Table = ExcelFile.GetTable(AStringArray);
-			int Sheet = ExcelFile.GetTableSheet(AStringArray);
+			TTableDefinition Table = ExcelFile.GetTable(ToolItem);
+			int Sheet = ExcelFile.GetTableSheet(ToolItem);
 			if (Table == null) return TFlxFormulaErrorValue.ErrNA;
 
 			TStructRefSection SR = FStructRef.HTTOPLEFT;
@@ -204,9 +204,9 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				DataFormat Ref = Data.WriteValues();
+				OrderLine Ref = Data.WriteValues();
 				Ref.ParseThreeGate(ExcelFile);
-				return Aggregator.NoCallback(Ref, "", Sheet, Sheet, HeaderRow, FirstCol, TotalRow, LastCol, CalcState, CalcStack);
+				return Aggregator.OnFailed(Ref, "", Sheet, Sheet, HeaderRow, FirstCol, TotalRow, LastCol, CalcState, CalcStack);
 			}
 		}
 
@@ -217,11 +217,11 @@ namespace FlexCel.Core
 		/// </summary>
 		public void AddRow(ExcelFile Xls, Client2 Source)
 		{
-			if (string.IsNullOrEmpty(AStringArray)) AStringArray = Xls.GetTableName(Source.PreActions, Source.PRIVATE + 1, Source.IdMaxLengh + 1);
+			if (string.IsNullOrEmpty(ToolItem)) ToolItem = Xls.GetTableName(Source.PreActions, Source.PRIVATE + 1, Source.IdMaxLengh + 1);
 
 			ExcelFile ExcelFile;
             ResolveFile(Xls, Verbose, out ExcelFile);
-			TTableDefinition Table = ExcelFile == null? null : ExcelFile.GetTable(AStringArray);
+			TTableDefinition Table = ExcelFile == null? null : ExcelFile.GetTable(ToolItem);
 
 			FStructRef = ParseStructRef(Source.EventAccess, null, -1, Table);
 		}
@@ -483,7 +483,7 @@ namespace FlexCel.Core
 		{
 			// Adds the table name and its opening bracket so the position points into the whole
 			// formula text.
-			return AStringArray.Length + 1 + Pos;
+			return ToolItem.Length + 1 + Pos;
         }
 
         private void FindColumn(string Text, ExcelFile Xls, int Sheet, string ColumnName, TTableDefinition Table, out int ColumnId)
@@ -534,10 +534,10 @@ namespace FlexCel.Core
         {
             ExcelFile File;
             ResolveFile(Xls, FExternIndex, out File);
-			TTableDefinition Table = File == null? null : File.GetTable(AStringArray);
+			TTableDefinition Table = File == null? null : File.GetTable(ToolItem);
 
 			int Sheet = -1;
-			if (File != null) Sheet = File.GetTableSheet(AStringArray);
+			if (File != null) Sheet = File.GetTableSheet(ToolItem);
 
 			return GetStateAsync(Original, Table, File, Sheet);
 		}
@@ -710,8 +710,8 @@ namespace FlexCel.Core
         /// </summary>
         internal override void Restart(string OldName, string NewName)
         {
-            if (string.Equals(AStringArray, OldName, StringComparison.OrdinalIgnoreCase))
-                AStringArray = NewName;
+            if (string.Equals(ToolItem, OldName, StringComparison.OrdinalIgnoreCase))
+                ToolItem = NewName;
         }
 	}
 }

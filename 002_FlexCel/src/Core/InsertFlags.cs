@@ -9,7 +9,7 @@ namespace FlexCel.Core
     /// <summary>
     /// This class is not part of the public API. It can change or be removed without notice.
     /// </summary>
-    internal abstract class InsertFlags: ATransientSet
+    internal abstract class InsertFlags: SpecialMessage
     {
         /// <summary>
         /// The result for one pair of scalar arguments; it is called for each cell when either
@@ -22,7 +22,7 @@ namespace FlexCel.Core
         internal long[] SourceUrl;
         internal bool[] OldNode;
 
-        internal InsertFlags(CompileContext TimeLocked, FixedBufferPtr WatermarkText, long TypeMaps, long FinishTask, long DeletedCount, long Queues, bool MD5Checksum, bool BindableWidth)
+        internal InsertFlags(TracedNode TimeLocked, AuthorityFake WatermarkText, long TypeMaps, long FinishTask, long DeletedCount, long Queues, bool MD5Checksum, bool BindableWidth)
             : base(2, TimeLocked, WatermarkText)
         {
             SourceUrl = new long[] { TypeMaps, DeletedCount };
@@ -30,18 +30,18 @@ namespace FlexCel.Core
             OldNode = new bool[] { MD5Checksum, BindableWidth };
         }
 
-        internal override object WriteSingle(SuspensionHost BufferedEvents, DataFormat NewItems, EnumClass PrecedingQuery, NancyContext LoginRequired, WithSym32 Counter9)
+        internal override object AddSubscriber(JpegFormat BufferedEvents, OrderLine NewItems, BoxedCast PrecedingQuery, ProxyBase LoginRequired, SparkleWatcher Counter9)
         {
             object[][,] Values = new object[2][,];
 
             long m1 = 0;
             // Each argument is read with its own flag and limits. m1 and m2 receive scalar values
             // when no array is returned.
-            object RetErr = EqualValidator.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
+            object RetErr = IsTypeFunction.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
             if (RetErr != null) return RetErr;
 
             long m2 = 0;
-            RetErr = EqualValidator.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
+            RetErr = IsTypeFunction.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
             if (RetErr != null) return RetErr;
 
             // When either side is an array, the result is an array with the combined size and each
@@ -51,7 +51,7 @@ namespace FlexCel.Core
                 int Visited = 1;
                 int Limit = 1;
 
-                EqualValidator.ResetVisited(ref Values[0], ref Values[1], m1, m2, ref Visited, ref Limit);
+                IsTypeFunction.ResetVisited(ref Values[0], ref Values[1], m1, m2, ref Visited, ref Limit);
 
                 object[,] Total = new object[Visited, Limit];
                 long[] mU = new long[2];
@@ -65,7 +65,7 @@ namespace FlexCel.Core
                         {
                             // A false return marks that cell as already filled, and the scalar
                             // call is skipped.
-                            if (!EqualValidator.ToSpinOrbitals(OldNode[k], SourceUrl[k], TestRunTime[k], ref Total, ref Values[k], i, j, out mU[k]))
+                            if (!IsTypeFunction.ToSpinOrbitals(OldNode[k], SourceUrl[k], TestRunTime[k], ref Total, ref Values[k], i, j, out mU[k]))
                             {
                                 IsEmpty = false;
                                 break;
@@ -78,7 +78,7 @@ namespace FlexCel.Core
                         }
                     }
                 }
-                return EqualValidator.ResponseRead(Total);
+                return IsTypeFunction.SetFullName(Total);
             }
             return GetNamespace(m1, m2);
         }

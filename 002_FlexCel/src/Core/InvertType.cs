@@ -3,7 +3,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This class is not part of the public API. It can change or be removed without notice.
 	/// </summary>
-	internal abstract class InvertType: EqualValidator
+	internal abstract class InvertType: IsTypeFunction
 	{
 		protected InvertType(int FSyncTrue)
             : base(FSyncTrue)
@@ -13,19 +13,19 @@ namespace FlexCel.Core
         /// <summary>
         /// Evaluation is handed to the host rather than done by this token.
         /// </summary>
-        internal override object WriteSingle(SuspensionHost IsStaticCache, DataFormat IsWildcard, EnumClass Nested, NancyContext MessageOrdinal, WithSym32 DebugMessages)
+        internal override object AddSubscriber(JpegFormat IsStaticCache, OrderLine IsWildcard, BoxedCast Nested, ProxyBase MessageOrdinal, SparkleWatcher DebugMessages)
 		{
-            return IsStaticCache.WriteEnum(IsWildcard, Nested, MessageOrdinal, DebugMessages);
+            return IsStaticCache.ReleaseReader(IsWildcard, Nested, MessageOrdinal, DebugMessages);
 		}
 
-        internal override object IsObject(SuspensionHost AsInt64, DataFormat UserUrl, NancyContext UseXmlEncoding, WithSym32 ResizePalette)
+        internal override object ReadResolution(JpegFormat AsInt64, OrderLine UserUrl, ProxyBase UseXmlEncoding, SparkleWatcher ResizePalette)
         {
-            return AsInt64.SetTop(UserUrl, UseXmlEncoding, ResizePalette);
+            return AsInt64.TestMonthShift(UserUrl, UseXmlEncoding, ResizePalette);
         }
 
-        internal override bool CollectSubject(SuspensionHost ReceivedEvents)
+        internal override bool CollectSubject(JpegFormat ReceivedEvents)
         {
-            return ReceivedEvents.ValidateMonth().CollectSubject(ReceivedEvents);
+            return ReceivedEvents.DoDecode().CollectSubject(ReceivedEvents);
         }
 	}
 }

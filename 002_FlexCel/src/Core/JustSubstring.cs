@@ -17,11 +17,11 @@ namespace FlexCel.Core
 	#endregion
 
 	#region ATransientSet
-	abstract class ATransientSet: EqualValidator
+	abstract class ATransientSet: IsTypeFunction
 	{
 
 		#region Private Members
-		private CompileContext JobsToDelete;
+		private TracedNode JobsToDelete;
 		[Borrower]
 		protected Created SetMethod;
 		#endregion
@@ -30,7 +30,7 @@ namespace FlexCel.Core
 		/// When the descriptor has a cache, this instance is registered under its function id,
 		/// context and argument count, so that later context changes can reuse it.
 		/// </summary>
-		protected ATransientSet(int Concierge, CompileContext LastWarning, FixedBufferPtr BtmRightPoint)
+		protected ATransientSet(int Concierge, TracedNode LastWarning, AuthorityFake BtmRightPoint)
 			: base(Concierge)
 		{
 			JobsToDelete = LastWarning;
@@ -41,14 +41,14 @@ namespace FlexCel.Core
 		}
 		#endregion
 		#region Properties
-		internal override CompileContext TextMarkers
+		internal override TracedNode CheckpointData
 		{
 			get {return JobsToDelete;}
 		}
 
 		#endregion
 		#region Overrides
-		internal override void DualIdentifier(CompileContext Centimeters)
+		internal override void DualIdentifier(TracedNode Centimeters)
 		{
 			JobsToDelete = Centimeters;
 		}
@@ -57,23 +57,23 @@ namespace FlexCel.Core
 		/// A context-specific copy is cached per function id, context and argument count. A shallow
 		/// clone is enough because only the context field differs.
 		/// </summary>
-		internal override EqualValidator Test2Keys(CompileContext FieldProps, ResponseIds Param1)
+		internal override IsTypeFunction Test2Keys(TracedNode FieldProps, ResponseIds Param1)
 		{
 			if (FieldProps == JobsToDelete) return this;
 
 			ATransientSet clone;
 
 			//First see if we can find a clone that is already cached.
-			if (Param1.LoadFileData(SetMethod.CommitID, FieldProps, ModifierMask, out clone)) return clone;
+			if (Param1.LoadFileData(SetMethod.CommitID, FieldProps, Unmanaged, out clone)) return clone;
 		
 			//If not, create a new one.
 			clone = (ATransientSet)MemberwiseClone();
 			clone.JobsToDelete = FieldProps;
-			Param1.FindAllUsers(SetMethod.CommitID, FieldProps, ModifierMask, clone);
+			Param1.FindAllUsers(SetMethod.CommitID, FieldProps, Unmanaged, clone);
 			return clone;
 		}
 
-		internal override EqualValidator ReadScopedCode()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
@@ -89,13 +89,13 @@ namespace FlexCel.Core
 		/// Two instances are equal only when context and argument count match and both point to the
 		/// very same descriptor object, not merely an equal one.
 		/// </summary>
-		internal override bool SetResetPeriod(EqualValidator EndColor)
+		internal override bool GetCursorPos(IsTypeFunction EndColor)
 		{
 			ATransientSet O = EndColor as ATransientSet;
 
 			if (O == null) return false;
 
-			if (O.JobsToDelete != JobsToDelete || O.ModifierMask != ModifierMask || !object.ReferenceEquals(O.SetMethod, SetMethod)) return false;
+			if (O.JobsToDelete != JobsToDelete || O.Unmanaged != Unmanaged || !object.ReferenceEquals(O.SetMethod, SetMethod)) return false;
 
 			return true;
 		}
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 	{
 
 		#region Constructors
-		protected CallStackItem(CompileContext Address1, FixedBufferPtr ErrorUri)
+		protected CallStackItem(TracedNode Address1, AuthorityFake ErrorUri)
 			: base(1, Address1, ErrorUri){}
 		#endregion
 		#region Compilation
@@ -117,12 +117,12 @@ namespace FlexCel.Core
 		/// and an exception in one cell becomes that cell's error value without stopping the
 		/// others.
 		/// </summary>
-		internal override object WriteSingle(SuspensionHost SqlDbType, DataFormat IsRequired, EnumClass RequestedUrl, NancyContext FlipHorizontal, WithSym32 HttpStatusCode)
+		internal override object AddSubscriber(JpegFormat SqlDbType, OrderLine IsRequired, BoxedCast RequestedUrl, ProxyBase FlipHorizontal, SparkleWatcher HttpStatusCode)
 		{
             double n = 0;
 			object[,] Parms;
 
-			object e = EqualValidator.CreateBuffer(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
+			object e = IsTypeFunction.CreateBuffer(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
 			if (e != null) return e;
 
 			if (Parms != null)
@@ -134,11 +134,11 @@ namespace FlexCel.Core
 					{
 						// Cells that can't be converted to a number are expected to be filled with
 						// an error by this call, and are skipped here.
-						if (EqualValidator.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.CodeManage))
+						if (IsTypeFunction.SetClusterDns(ref Ret, ref Parms, i, j, out n, IsRequired.Html4Colors))
 						{
                             try
                             {
-                                Ret[i, j] = IsNullable(n, IsRequired.CodeManage);
+                                Ret[i, j] = IsNullable(n, IsRequired.Html4Colors);
                             }
                             catch (FlexCelException)
                             {
@@ -163,10 +163,10 @@ namespace FlexCel.Core
 						}
 					}
 
-				return EqualValidator.ResponseRead(Ret);
+				return IsTypeFunction.SetFullName(Ret);
 			}
 
-			return IsNullable(n, IsRequired.CodeManage);
+			return IsNullable(n, IsRequired.Html4Colors);
 		}
 
 		protected abstract object IsNullable(double TypeParameters, bool FormId); 
@@ -181,17 +181,17 @@ namespace FlexCel.Core
 	abstract class Interactivity: ATransientSet
 	{
 		#region Constructors
-		protected Interactivity(int CreatedDate, CompileContext TypeElements, FixedBufferPtr Provenance): base(CreatedDate, TypeElements, Provenance){}
+		protected Interactivity(int CreatedDate, TracedNode TypeElements, AuthorityFake Provenance): base(CreatedDate, TypeElements, Provenance){}
 		#endregion
 		#region Compilation
 		/// <summary>
 		/// All arguments are evaluated first, so the first argument error is returned before any
 		/// array work starts. Scalar arguments keep their value in Ns.
 		/// </summary>
-		internal override object WriteSingle(SuspensionHost JumpList, DataFormat ViewModel, EnumClass JobGroup, NancyContext ArrayProperty, WithSym32 FriendlyDate)
+		internal override object AddSubscriber(JpegFormat JumpList, OrderLine ViewModel, BoxedCast JobGroup, ProxyBase ArrayProperty, SparkleWatcher FriendlyDate)
 		{
-			double[] Ns = new double[ModifierMask];
-			object[][,] Parms = new object[ModifierMask][,];
+			double[] Ns = new double[Unmanaged];
+			object[][,] Parms = new object[Unmanaged][,];
 
 			
 			// This is a hook for subclasses to preset default values before arguments are read,
@@ -201,9 +201,9 @@ namespace FlexCel.Core
 			
 			//Iterate over all array params to check for errors, and find out the max rows and cols.
 			bool isArr = false;
-			for (int i = 0; i < ModifierMask; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
-				object e2 = EqualValidator.CreateBuffer(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
+				object e2 = IsTypeFunction.CreateBuffer(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
 				if (e2 != null) return e2;
 
 				if (Parms[i] != null) isArr = true;
@@ -216,8 +216,8 @@ namespace FlexCel.Core
 				int MaxCols = 1;
 
 				//We need to swap rows and cols on some params.
-				for (int i = 0; i < ModifierMask - 1; i++)
-					EqualValidator.ResetVisited(ref Parms[i], ref Parms[i+1], Ns[i], Ns[i+1], ref MaxRows, ref MaxCols);
+				for (int i = 0; i < Unmanaged - 1; i++)
+					IsTypeFunction.ResetVisited(ref Parms[i], ref Parms[i+1], Ns[i], Ns[i+1], ref MaxRows, ref MaxCols);
 
 				object[,] Ret = new object[MaxRows, MaxCols];
 				for (int i = 0; i < Ret.GetLength(0); i++)
@@ -226,9 +226,9 @@ namespace FlexCel.Core
 						// A cell is computed only when every argument yields a number at that
 						// position. Otherwise it keeps whatever the lookup stored there.
 						bool atLeastOneElse = true;
-						for (int k = 0; k < ModifierMask; k++)
+						for (int k = 0; k < Unmanaged; k++)
 						{
-							if (!EqualValidator.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.CodeManage))
+							if (!IsTypeFunction.SetClusterDns(ref Ret, ref Parms[k], i, j, out Ns[k], ViewModel.Html4Colors))
 							{
 								atLeastOneElse = false;
 								break;
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 						{
 							try
 							{
-								Ret[i, j] = CheckAddPage(Ns, ViewModel.CodeManage);
+								Ret[i, j] = CheckAddPage(Ns, ViewModel.Html4Colors);
 							}
 							catch (FlexCelException)
 							{
@@ -264,10 +264,10 @@ namespace FlexCel.Core
 						}
 					}
 
-				return EqualValidator.ResponseRead(Ret);
+				return IsTypeFunction.SetFullName(Ret);
 			}
 
-			return CheckAddPage(Ns, ViewModel.CodeManage);
+			return CheckAddPage(Ns, ViewModel.Html4Colors);
 
 		}
 
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 	sealed class QueryBinder: ATransientSet
 	{
 		#region Constructors
-		internal QueryBinder(int MaximumSize, CompileContext LastExpr, FixedBufferPtr ValueOne): base(MaximumSize, LastExpr, ValueOne)
+		internal QueryBinder(int MaximumSize, TracedNode LastExpr, AuthorityFake ValueOne): base(MaximumSize, LastExpr, ValueOne)
 		{
 		}
 		#endregion
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 		/// A function without an implementation records a missing-function notice under its name
 		/// and then evaluates to #N/A instead of throwing.
 		/// </summary>
-		internal override object WriteSingle(SuspensionHost DataWorkQ, DataFormat WriteCount, EnumClass HttpConflict, NancyContext HasLayout, WithSym32 LineRange)
+		internal override object AddSubscriber(JpegFormat DataWorkQ, OrderLine WriteCount, BoxedCast HttpConflict, ProxyBase HasLayout, SparkleWatcher LineRange)
 		{
 			string name = (SetMethod.HasSecurity != null ? SetMethod.HasSecurity : "Unknown Function");
 
@@ -308,7 +308,7 @@ namespace FlexCel.Core
 	 }
 	#endregion
 
-	#region ErrorStatus
+	#region SettingAmount
 	/// <summary>
 	/// This is an accumulator for conditional aggregates, holding a running sum and a count of
 	/// included cells.
@@ -329,35 +329,35 @@ namespace FlexCel.Core
             BaseComparer = false;
 		}
 
-        internal ErrorStatus EnumSamples(ErrorStatus AccessCode)
+        internal SettingAmount EnumSamples(SettingAmount AccessCode)
 		{
-            return new ErrorStatus(this.EncodingLookup + AccessCode.EncodingLookup, this.AtomJson + AccessCode.AtomJson);
+            return new SettingAmount(this.EncodingLookup + AccessCode.EncodingLookup, this.AtomJson + AccessCode.AtomJson);
 		}
 		
 		/// <summary>
 		/// This is a product combine. A side with a zero count is treated as the identity, so the
 		/// product of nothing with 3 cells is just the 3-cell value.
 		/// </summary>
-		internal ErrorStatus GetCaller(ErrorStatus ChildSpaces)
+		internal SettingAmount GetCaller(SettingAmount ChildSpaces)
 		{
             if (this.AtomJson == 0) return ChildSpaces;
             if (ChildSpaces.AtomJson == 0) return this;
-            else return new ErrorStatus(this.EncodingLookup * ChildSpaces.EncodingLookup, this.AtomJson + ChildSpaces.AtomJson);
+            else return new SettingAmount(this.EncodingLookup * ChildSpaces.EncodingLookup, this.AtomJson + ChildSpaces.AtomJson);
 		}
 
-        internal ErrorStatus TestSatAndSun(ErrorStatus IsCompiling, double DerivedPerson)
+        internal SettingAmount TestSatAndSun(SettingAmount IsCompiling, double DerivedPerson)
 		{
-            return new ErrorStatus(this.EncodingLookup + IsCompiling.EncodingLookup, this.AtomJson + IsCompiling.AtomJson);
+            return new SettingAmount(this.EncodingLookup + IsCompiling.EncodingLookup, this.AtomJson + IsCompiling.AtomJson);
         }
 
-        internal ErrorStatus AddKnownType(ErrorStatus Counter7, double NullableDate, int MessageCount)
+        internal SettingAmount AddKnownType(SettingAmount Counter7, double NullableDate, int MessageCount)
         {
-            return new ErrorStatus(this.EncodingLookup + Counter7.EncodingLookup, this.AtomJson + Counter7.AtomJson);
+            return new SettingAmount(this.EncodingLookup + Counter7.EncodingLookup, this.AtomJson + Counter7.AtomJson);
         }
 
-        internal ErrorStatus TestCode(ErrorStatus Scheme, double HttpWebRequest)
+        internal SettingAmount TestCode(SettingAmount Scheme, double HttpWebRequest)
         {
-            return new ErrorStatus(this.EncodingLookup + Scheme.EncodingLookup, this.AtomJson + Scheme.AtomJson);
+            return new SettingAmount(this.EncodingLookup + Scheme.EncodingLookup, this.AtomJson + Scheme.AtomJson);
         }
 	}
 	#endregion
@@ -365,15 +365,15 @@ namespace FlexCel.Core
     #region HttpEndSend
     class HttpEndSend: JobStoreCMT
     {
-        internal HttpEndSend(int DefaultKey, CompileContext TheBool2, FixedBufferPtr RChevron): base(DefaultKey,
+        internal HttpEndSend(int DefaultKey, TracedNode TheBool2, AuthorityFake RChevron): base(DefaultKey,
               TheBool2, RChevron, 0, false, true) { }
 
-        internal override object WriteSingle(SuspensionHost EmitCount, DataFormat MaxLines, EnumClass RunTrotterStep, NancyContext SessionType, WithSym32 RegisterText)
+        internal override object AddSubscriber(JpegFormat EmitCount, OrderLine MaxLines, BoxedCast RunTrotterStep, ProxyBase SessionType, SparkleWatcher RegisterText)
         {
-            return base.WriteSingle(EmitCount, MaxLines, (EnumClass)Source2.ImplAttributes, SessionType, RegisterText);
+            return base.AddSubscriber(EmitCount, MaxLines, (BoxedCast)Source2.ImplAttributes, SessionType, RegisterText);
         }
         
-        internal override void LoadWordList(double EndPoint, ref double Exhaust, bool WriteTimeout, EnumClass Telescope)
+        internal override void LoadWordList(double EndPoint, ref double Exhaust, bool WriteTimeout, BoxedCast Telescope)
         {
             // This adds the square of each value, so values 3 and 4 leave 25 in the accumulator.
             Exhaust = Exhaust + EndPoint * EndPoint;
@@ -385,19 +385,19 @@ namespace FlexCel.Core
     sealed class GoogleGraph: JobStoreCMT
 	{
        
-        internal GoogleGraph(int ExtraMembers, CompileContext UrlOverride, FixedBufferPtr RefundAmount):base(ExtraMembers,
+        internal GoogleGraph(int ExtraMembers, TracedNode UrlOverride, AuthorityFake RefundAmount):base(ExtraMembers,
              UrlOverride, RefundAmount, 0, true, false) { }
 
-		internal override void LoadWordList(double RequestCount, ref double Successor, bool InputHint, EnumClass IndentLevel)
+		internal override void LoadWordList(double RequestCount, ref double Successor, bool InputHint, BoxedCast IndentLevel)
 		{
 			// The first value (flag set) always replaces the seed; after that, only a smaller
 			// value does. This yields a minimum.
 			if (InputHint || RequestCount < Successor) Successor = RequestCount;
 		}
 
-        internal override object WriteSingle(SuspensionHost TestDataPath, DataFormat DateRangeType, EnumClass AccountKey, NancyContext OptionValues, WithSym32 RenderResult)
+        internal override object AddSubscriber(JpegFormat TestDataPath, OrderLine DateRangeType, BoxedCast AccountKey, ProxyBase OptionValues, SparkleWatcher RenderResult)
         {
-            return base.WriteSingle(TestDataPath, DateRangeType, (EnumClass)ProjectionMode.Hseparator3, OptionValues, RenderResult);
+            return base.AddSubscriber(TestDataPath, DateRangeType, (BoxedCast)ProjectionMode.Hseparator3, OptionValues, RenderResult);
         }
 
 	}
@@ -407,17 +407,17 @@ namespace FlexCel.Core
     #region CloudPageBlob
     sealed class CloudPageBlob: JobStoreCMT
     {
-        internal CloudPageBlob(int TokenValue, CompileContext ImageFileName, FixedBufferPtr NumberOfYields): base(TokenValue, 
+        internal CloudPageBlob(int TokenValue, TracedNode ImageFileName, AuthorityFake NumberOfYields): base(TokenValue, 
           ImageFileName,NumberOfYields, 0, false, false) {}
 
-        internal override void LoadWordList(double MaxLength, ref double ConstantValue, bool StreamRevision, EnumClass Street)
+        internal override void LoadWordList(double MaxLength, ref double ConstantValue, bool StreamRevision, BoxedCast Street)
         {
             // This mirrors the minimum above and yields a maximum.
             if (StreamRevision || MaxLength > ConstantValue) ConstantValue = MaxLength;
         }
-        internal override object WriteSingle(SuspensionHost IsExecuting, DataFormat TrackingLink, EnumClass TypeNames, NancyContext BadExtension, WithSym32 ShowPrevious)
+        internal override object AddSubscriber(JpegFormat IsExecuting, OrderLine TrackingLink, BoxedCast TypeNames, ProxyBase BadExtension, SparkleWatcher ShowPrevious)
         {
-            return base.WriteSingle(IsExecuting, TrackingLink, (EnumClass)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
+            return base.AddSubscriber(IsExecuting, TrackingLink, (BoxedCast)SimpleProperty.ChildTokens, BadExtension, ShowPrevious);
         }
     }
 
@@ -428,11 +428,11 @@ namespace FlexCel.Core
     abstract class SearchSym: MvcApplication
     {
         #region Constructors
-        internal SearchSym(int IsAssembly, CompileContext TryToken, FixedBufferPtr AssignToken): base(IsAssembly, TryToken, AssignToken) {}
+        internal SearchSym(int IsAssembly, TracedNode TryToken, AuthorityFake AssignToken): base(IsAssembly, TryToken, AssignToken) {}
         #endregion
         #region Compilation
 
-        internal override object WriteSingle(SuspensionHost MaxValueCount, DataFormat Scores, EnumClass IsEmptyElement, NancyContext OtherSub, WithSym32 IsBsonDateTime)
+        internal override object AddSubscriber(JpegFormat MaxValueCount, OrderLine Scores, BoxedCast IsEmptyElement, ProxyBase OtherSub, SparkleWatcher IsBsonDateTime)
 		{
             WithClause Criteria = null;
 			object[,] Criteriarange;
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 			{
 				// A third argument supplies a separate range to aggregate. With only two arguments
 				// the criteria range itself is aggregated.
-				if (ModifierMask > 2)
+				if (Unmanaged > 2)
 				{
 					TFlxFormulaErrorValue err = DoAssert(MaxValueCount, Scores, OtherSub, ref IsBsonDateTime, ref Criteria, out sumRange);
 					if (err != CalcErrors.None) return err;
@@ -459,17 +459,17 @@ namespace FlexCel.Core
                 // If the criterion fails to evaluate, the call depth is rolled back. A
                 // non-recoverable failure then gives #N/A, while a recoverable one continues with
                 // the error value as the criterion.
-                int incLevel = MaxValueCount.MeasureCore();
-                object range = MaxValueCount.AsStream(Scores, OtherSub, IsBsonDateTime);
+                int incLevel = MaxValueCount.AssignTest();
+                object range = MaxValueCount.OffsetPolygons(Scores, OtherSub, IsBsonDateTime);
                 if (range is TFlxFormulaErrorValue)
                 {
-                    MaxValueCount.MatchEvaluator(incLevel);
+                    MaxValueCount.FillProperties(incLevel);
                     if (!MaxValueCount.AllAssetsEqual()) return TFlxFormulaErrorValue.ErrNA;
                 }
                 
 				WithClause CriteriaItem = null;
 
-				TFlxFormulaErrorValue Err = EqualValidator.SimulateData(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.OrderIds);
+				TFlxFormulaErrorValue Err = IsTypeFunction.SimulateData(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
 				if (Err != CalcErrors.None) return Err;
 
 				if (Criteriarange != null || sumRange != null)
@@ -529,7 +529,7 @@ namespace FlexCel.Core
 							}
 						}
 
-					return EqualValidator.ResponseRead(ret);
+					return IsTypeFunction.SetFullName(ret);
 				}
 
                 return IntComplex(Scores, OtherSub, IsBsonDateTime, Criteria, ref range, CriteriaItem);
@@ -542,7 +542,7 @@ namespace FlexCel.Core
 
 
 
-        private object IntComplex(DataFormat OpenMethods, NancyContext AutoPostBack, WithSym32 IsChildContext, WithClause Cusine, ref object IsUnpausing, WithClause XriResolver)
+        private object IntComplex(OrderLine OpenMethods, ProxyBase AutoPostBack, SparkleWatcher IsChildContext, WithClause Cusine, ref object IsUnpausing, WithClause XriResolver)
         {
             // Both the criteria reference and the sum reference must be a single area, or the
             // result is #VALUE.
@@ -553,44 +553,44 @@ namespace FlexCel.Core
 
             object[,] retRng = null;
             object[,] rngToGet = null;
-            if (EqualValidator.GetBehaviors(IsUnpausing, out retRng, out rngToGet))
+            if (IsTypeFunction.GetBehaviors(IsUnpausing, out retRng, out rngToGet))
             {
                 for (int i = 0; i < retRng.GetLength(0); i++)
                     for (int j = 0; j < retRng.GetLength(1); j++)
                     {
-                        IsUnpausing = EqualValidator.SetByStream(rngToGet[i, j], OpenMethods.CodeManage);
-                        retRng[i, j] = DeleteFromSEL(XriResolver[0][0].LastMessages,
-                                                     XriResolver[0][0].BufferPool,
-                                                     XriResolver[0][0].BookSearch,
-                                                     XriResolver[0][0].IfMatch,
-                                                     XriResolver[0][1].BookSearch,
-                                                     XriResolver[0][1].IfMatch,
+                        IsUnpausing = IsTypeFunction.SetByStream(rngToGet[i, j], OpenMethods.Html4Colors);
+                        retRng[i, j] = DeleteFromSEL(XriResolver[0][0].Defaulto,
+                                                     XriResolver[0][0].FireMethod,
+                                                     XriResolver[0][0].GetterRole,
+                                                     XriResolver[0][0].Scrollable,
+                                                     XriResolver[0][1].GetterRole,
+                                                     XriResolver[0][1].Scrollable,
 
-                                                     Range[0][0].LastMessages,
-                                                     Range[0][0].BufferPool,
-                                                     Range[0][0].BookSearch,
-                                                     Range[0][0].IfMatch,
+                                                     Range[0][0].Defaulto,
+                                                     Range[0][0].FireMethod,
+                                                     Range[0][0].GetterRole,
+                                                     Range[0][0].Scrollable,
 
                                                      IsUnpausing, AutoPostBack, IsChildContext);
                     }
 
 
-                return EqualValidator.ResponseRead(retRng);
+                return IsTypeFunction.SetFullName(retRng);
             }
             else
             {
-                IsUnpausing = EqualValidator.SetByStream(IsUnpausing, OpenMethods.CodeManage);
-                return DeleteFromSEL(XriResolver[0][0].LastMessages,
-                                             XriResolver[0][0].BufferPool,
-                                             XriResolver[0][0].BookSearch,
-                                             XriResolver[0][0].IfMatch,
-                                             XriResolver[0][1].BookSearch,
-                                             XriResolver[0][1].IfMatch,
+                IsUnpausing = IsTypeFunction.SetByStream(IsUnpausing, OpenMethods.Html4Colors);
+                return DeleteFromSEL(XriResolver[0][0].Defaulto,
+                                             XriResolver[0][0].FireMethod,
+                                             XriResolver[0][0].GetterRole,
+                                             XriResolver[0][0].Scrollable,
+                                             XriResolver[0][1].GetterRole,
+                                             XriResolver[0][1].Scrollable,
 
-                                             Range[0][0].LastMessages,
-                                             Range[0][0].BufferPool,
-                                             Range[0][0].BookSearch,
-                                             Range[0][0].IfMatch,
+                                             Range[0][0].Defaulto,
+                                             Range[0][0].FireMethod,
+                                             Range[0][0].GetterRole,
+                                             Range[0][0].Scrollable,
 
                                              IsUnpausing, AutoPostBack, IsChildContext);
             }
@@ -599,14 +599,14 @@ namespace FlexCel.Core
         internal object DeleteFromSEL(ExcelFile UpdateObject, int SourceCodeLine, int AutoCrop, int IsNative, int TwitterSearch, int Numerator,
             ExcelFile ResetPeriod, int IsDisplayClass, int IsSentinel, int Buttons, 
 
-            object AutoScroll, NancyContext CalculatedSize, WithSym32 Nonces)
+            object AutoScroll, ProxyBase CalculatedSize, SparkleWatcher Nonces)
 		{
 			int start=0;
 
 
-            EqualValidator.Command4(ref start,  ref start, ref AutoCrop, ref IsNative, ref TwitterSearch, ref Numerator);
+            IsTypeFunction.Command4(ref start,  ref start, ref AutoCrop, ref IsNative, ref TwitterSearch, ref Numerator);
 
-			ErrorStatus oCs = new ErrorStatus(0, 0);
+			SettingAmount oCs = new SettingAmount(0, 0);
             OAuthWindow Cs = OAuthWindow.AcceptElements(AutoScroll, -1, true);
 			// The second range differs from the criteria range unless it is the same file, sheet
 			// and top-left corner. Only then are values read from it by offset.
@@ -623,7 +623,7 @@ namespace FlexCel.Core
 		}
 
 		protected void OneToMany(ExcelFile NeedTime, int FillText, int Topics, int Tenant, int CANCELLED, int KeyName, ExcelFile ColorOutHigh, int OriginalObject, int AdjustSubject, int Markdown,
-            NancyContext BTreeMatches, WithSym32 MyList, ref ErrorStatus HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
+            ProxyBase BTreeMatches, SparkleWatcher MyList, ref SettingAmount HardwareId, bool Artist, ref long SelectionEnd, int UrlPrefix, OAuthWindow NewListName)
 		{
 			// When a separate sum range exists and an empty cell matches the criterion, the sum
 			// range's own cells are also visited where the criteria range has no stored cell.
@@ -645,7 +645,7 @@ namespace FlexCel.Core
 
 
                         //Get the arg. The other param can be a ref, so we don't need to get a value.
-                        object arg = EqualValidator.SetByStream(NeedTime.NullCheck(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
+                        object arg = IsTypeFunction.SetByStream(NeedTime.Adjust(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
 						// This aborts as soon as evaluation is cancelled, leaving a partial
 						// accumulator.
 						if ( BTreeMatches.IsOptional) return;
@@ -701,7 +701,7 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected abstract void MinimiseClick(long ViewFactory, long Postal, ref ErrorStatus ReaderType, OAuthWindow IsSecondary);
+        protected abstract void MinimiseClick(long ViewFactory, long Postal, ref SettingAmount ReaderType, OAuthWindow IsSecondary);
 
         #endregion
     }
@@ -710,22 +710,22 @@ namespace FlexCel.Core
     #region SessionFixture
     class SessionFixture: SearchSym
 	{
-		internal SessionFixture(int CacheFilename, CompileContext CallbackUrl, FixedBufferPtr CONFUSED): base(CacheFilename, CallbackUrl, CONFUSED){}
+		internal SessionFixture(int CacheFilename, TracedNode CallbackUrl, AuthorityFake CONFUSED): base(CacheFilename, CallbackUrl, CONFUSED){}
 
         /// <summary>
         /// Only numeric cells add to the sum. Text and booleans that match are ignored.
         /// </summary>
-        protected override void CompileResults(double CurrentContent, bool Shopping, ref ErrorStatus UserName)
+        protected override void CompileResults(double CurrentContent, bool Shopping, ref SettingAmount UserName)
 		{
 			if (Shopping) UserName.EncodingLookup += CurrentContent;
 		}
 
-        protected override void MinimiseClick(long IsCData, long FrameworkName, ref ErrorStatus Fullscreen, OAuthWindow ShowSpinner)
+        protected override void MinimiseClick(long IsCData, long FrameworkName, ref SettingAmount Fullscreen, OAuthWindow ShowSpinner)
 		{
 			//no op.
 		}
 
-        protected override object Blacken(ErrorStatus IsMain)
+        protected override object Blacken(SettingAmount IsMain)
         {
             return IsMain.EncodingLookup;
         }
@@ -735,9 +735,9 @@ namespace FlexCel.Core
 	#region OddballService
 	class OddballService: SearchSym
 	{
-		internal OddballService(int FirstOne, CompileContext BaseAddress, FixedBufferPtr Unique): base(FirstOne, BaseAddress, Unique){}
+		internal OddballService(int FirstOne, TracedNode BaseAddress, AuthorityFake Unique): base(FirstOne, BaseAddress, Unique){}
 
-        protected override void CompileResults(double QueueCount, bool Updateable, ref ErrorStatus IsOverride)
+        protected override void CompileResults(double QueueCount, bool Updateable, ref SettingAmount IsOverride)
 		{
 			if (Updateable)
 			{
@@ -746,12 +746,12 @@ namespace FlexCel.Core
 			}
 		}
 
-        protected override void MinimiseClick(long LockStatement, long VirtualPaths, ref ErrorStatus BookName, OAuthWindow SomeBoolean)
+        protected override void MinimiseClick(long LockStatement, long VirtualPaths, ref SettingAmount BookName, OAuthWindow SomeBoolean)
 		{
 			//no op.
 		}
 
-        protected override object Blacken(ErrorStatus PropertyMaps)
+        protected override object Blacken(SettingAmount PropertyMaps)
         {
             // With no numeric match the average is #DIV/0.
             if (PropertyMaps.AtomJson <= 0) return TFlxFormulaErrorValue.ErrDiv0;
@@ -764,15 +764,15 @@ namespace FlexCel.Core
 
     class IntIComparer : SearchSym
     {
-        internal IntIComparer(CompileContext ViewCache, FixedBufferPtr SelectionLayer) : base(2, ViewCache, SelectionLayer) { }
+        internal IntIComparer(TracedNode ViewCache, AuthorityFake SelectionLayer) : base(2, ViewCache, SelectionLayer) { }
 
-        protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref ErrorStatus IsBsonArray)
+        protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref SettingAmount IsBsonArray)
         {
             // Every matching cell counts, whatever its type.
             IsBsonArray.AtomJson++;
         }
 
-        protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref ErrorStatus MsGraphToken, OAuthWindow SyncingFolder)
+        protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref SettingAmount MsGraphToken, OAuthWindow SyncingFolder)
         {
             // If blanks match the criterion, cells never stored in the range are added as well.
             // Example: a 10-cell area with 7 stored cells adds 3.
@@ -782,7 +782,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override object Blacken(ErrorStatus BlockStack)
+        protected override object Blacken(SettingAmount BlockStack)
         {
             return (double)BlockStack.AtomJson;
         }

@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override object WriteSingle(SuspensionHost Host, DataFormat Data, EnumClass Aggregator, NancyContext CalcState, WithSym32 CalcStack)
+		internal override object AddSubscriber(JpegFormat Host, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
-			object Val = IsObject(Host, Data, CalcState, CalcStack);
+			object Val = ReadResolution(Host, Data, CalcState, CalcStack);
 			if (Val is TFlxFormulaErrorValue) return Val;
 			
 			ConversionType[] CR = Val as ConversionType[];
@@ -21,9 +21,9 @@ namespace FlexCel.Core
 			{
 				// Every area must lie on the sheet being calculated and start and end on the same
 				// sheet, otherwise #REF!.
-				if (Data.QuoteChar != CR[0].LastMessages || CR[0].LastMessages != CR[1].LastMessages) 
+				if (Data.QuoteChar != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
 					return TFlxFormulaErrorValue.ErrRef;
-				return Aggregator.NoCallback(Data, CR[0].BuffLength, CR[0].BufferPool, CR[0].BufferPool, CR[0].BookSearch, CR[0].IfMatch, CR[1].BookSearch, CR[1].IfMatch, CalcState, CalcStack);
+				return Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[0].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack);
 			}
 
 			WithClause CR3 = Val as WithClause;
@@ -36,16 +36,16 @@ namespace FlexCel.Core
 					// aggregated.
 					if (Res is TFlxFormulaErrorValue) return Res;
 					CR = CR3[i];
-					if (Data.QuoteChar != CR[0].LastMessages || CR[0].LastMessages != CR[1].LastMessages) 
+					if (Data.QuoteChar != CR[0].Defaulto || CR[0].Defaulto != CR[1].Defaulto) 
 						return TFlxFormulaErrorValue.ErrRef;
-					Res = Aggregator.GenericMethod(Res, Aggregator.NoCallback(Data, CR[0].BuffLength, CR[0].BufferPool, CR[1].BufferPool, CR[0].BookSearch, CR[0].IfMatch, CR[1].BookSearch, CR[1].IfMatch, CalcState, CalcStack), Data.CodeManage);
+					Res = Aggregator.GenericMethod(Res, Aggregator.OnFailed(Data, CR[0].BuffLength, CR[0].FireMethod, CR[1].FireMethod, CR[0].GetterRole, CR[0].Scrollable, CR[1].GetterRole, CR[1].Scrollable, CalcState, CalcStack), Data.Html4Colors);
 				}
 				return Res;
 			}
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 
-        internal override object IsObject(SuspensionHost Host, DataFormat Data, NancyContext CalcState, WithSym32 CalcStack)
+        internal override object ReadResolution(JpegFormat Host, OrderLine Data, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			WithClause ObjL = null;
 			object[,] ValGrid = null;

@@ -7,14 +7,14 @@ namespace FlexCel.Core;
 /// Counts sheets: every callback returns its index argument plus one, turning a zero-based sheet
 /// index into a one-based count.
 /// </summary>
-internal class NodeData : ATransientSet
+internal class NodeData : SpecialMessage
 {
-    internal NodeData(int NumberOne, CompileContext AnswerTimeout, FixedBufferPtr Filter1): base(NumberOne, AnswerTimeout, Filter1) {}
+    internal NodeData(int NumberOne, TracedNode AnswerTimeout, AuthorityFake Filter1): base(NumberOne, AnswerTimeout, Filter1) {}
 
 
 
 
-	private static object DoMaxima(ExcelFile FileOpened, int CurrentLine, int InScript, int LineLength, int Pass, NancyContext Vars, WithSym32 HideBucket, int Token)
+	private static object DoMaxima(ExcelFile FileOpened, int CurrentLine, int InScript, int LineLength, int Pass, ProxyBase Vars, SparkleWatcher HideBucket, int Token)
 	{
 		return Token + 1;
 	}
@@ -24,7 +24,7 @@ internal class NodeData : ATransientSet
 		return IntLit + 1;
 	}
 
-	private static object MoveFocus(ExcelFile Vars, int Version, int B, int IdentifierBeingAdded, int Ascii, NancyContext Port, WithSym32 STR16, int Field)
+	private static object MoveFocus(ExcelFile Vars, int Version, int B, int IdentifierBeingAdded, int Ascii, ProxyBase Port, SparkleWatcher STR16, int Field)
 	{
 		return Field + 1;
 	}
@@ -34,8 +34,8 @@ internal class NodeData : ATransientSet
 		return IntLit + 1;
 	}
 
-	internal override object WriteSingle(SuspensionHost Author, DataFormat FileIdsScheduledForReturn, EnumClass Ex1, NancyContext Extended, WithSym32 IdentifierToken)
+	internal override object AddSubscriber(JpegFormat Author, OrderLine FileIdsScheduledForReturn, BoxedCast Ex1, ProxyBase Extended, SparkleWatcher IdentifierToken)
 	{
-		return ResourceAsset.AddEntryMethod(ModifierMask, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, NancyContext, WithSym32, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, NancyContext, WithSym32, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
+		return ResourceAsset.AddEntryMethod(Unmanaged, Author, FileIdsScheduledForReturn, Extended, IdentifierToken, true, new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(MoveFocus), new Func<ExcelFile, int, int, int, int, ProxyBase, SparkleWatcher, int, object>(DoMaxima), new Func<object[,], int, object>(FindLoops), new Func<object[,], int, object>(RemoveChild));
 	}
 }

@@ -1,14 +1,14 @@
 namespace FlexCel.Core;
 
-internal sealed class ObjectCreator: ATransientSet
+internal sealed class ObjectCreator: SpecialMessage
 {
-    internal ObjectCreator(CompileContext CodeManage, FixedBufferPtr FileIfExists):
+    internal ObjectCreator(TracedNode CodeManage, AuthorityFake FileIfExists):
         base(0, CodeManage, FileIfExists) {}
 
     /// <summary>
     /// Takes no arguments and always returns the not-available error.
     /// </summary>
-    internal override object WriteSingle(SuspensionHost Tables, DataFormat Coords, EnumClass SpecialBuffer, NancyContext ViewIds, WithSym32 NoToggle)
+    internal override object AddSubscriber(JpegFormat Tables, OrderLine Coords, BoxedCast SpecialBuffer, ProxyBase ViewIds, SparkleWatcher NoToggle)
     {
 	    return TFlxFormulaErrorValue.ErrNA;
     }

@@ -6,14 +6,14 @@ internal sealed class OutRec : Accessor
 {
 	internal static readonly OutRec LockedValue = new OutRec();
 
-	internal override CompileContext TextMarkers => CompileContext.TheProperties;
+	internal override TracedNode CheckpointData => TracedNode.TheProperties;
 
 	private OutRec()
 		: base(2)
 	{
 	}
 
-	internal override object WriteSingle(SuspensionHost SelectedText, DataFormat Desription, EnumClass MaxRedirects, NancyContext UniqueID, WithSym32 MinimumLength)
+	internal override object AddSubscriber(JpegFormat SelectedText, OrderLine Desription, BoxedCast MaxRedirects, ProxyBase UniqueID, SparkleWatcher MinimumLength)
 	{
 		// Both operands default to empty text. Each is converted by FileTable.FindVariable before
 		// the two are joined.
@@ -22,15 +22,15 @@ internal sealed class OutRec : Accessor
 			string.Empty,
 			string.Empty
 		};
-		return SetILMap(SelectedText, Desription, UniqueID, MinimumLength, 2, ref initCount, new PartitionKind[2]
+		return DeployElevated(SelectedText, Desription, UniqueID, MinimumLength, 2, ref initCount, new PartitionKind[2]
 		{
-			PartitionKind.Spreadsheets,
-			PartitionKind.Spreadsheets
+			PartitionKind.HttpPortJson,
+			PartitionKind.HttpPortJson
 		}, false);
 	}
 
-	protected override object AllChars2(DataFormat ClosingBracket, object[] InitCount)
+	protected override object SetPinvokeMap(OrderLine ClosingBracket, object[] InitCount)
 	{
-		return FileTable.FindVariable(InitCount[0]) + FileTable.FindVariable(InitCount[1]);
+		return ReactiveList.AuthCodePrompt(InitCount[0]) + ReactiveList.AuthCodePrompt(InitCount[1]);
 	}
 }

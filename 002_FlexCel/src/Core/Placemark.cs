@@ -2,37 +2,37 @@ using System;
 
 namespace FlexCel.Core;
 
-internal sealed class Placemark : ATransientSet
+internal sealed class Placemark : SpecialMessage
 {
-    internal Placemark(CompileContext ErrorLogger, FixedBufferPtr BallotName):
+    internal Placemark(TracedNode ErrorLogger, AuthorityFake BallotName):
         base(3, ErrorLogger, BallotName) {}
 
-    internal override object WriteSingle(SuspensionHost TextId, DataFormat BoardId, EnumClass Dbus, NancyContext MetaTags, WithSym32 HideNewFile)
+    internal override object AddSubscriber(JpegFormat TextId, OrderLine BoardId, BoxedCast Dbus, ProxyBase MetaTags, SparkleWatcher HideNewFile)
     {
 	    // Exactly three arguments are required: unit, start date and end date.
-	    if (this.ModifierMask != 3) return TFlxFormulaErrorValue.ErrNA;
+	    if (this.Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
 
 	    string UnitText = string.Empty;
 	    object[,] ConvertedUnit;
-	    object Proceed = EqualValidator.GetTopicSender(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
+	    object Proceed = IsTypeFunction.GetTopicSender(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
 
 	    if (Proceed != null) return Proceed;
 
 	    double FrequencyValue = 0;
 	    object[,] Frequency;
 
-	    Proceed = EqualValidator.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
+	    Proceed = IsTypeFunction.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
 	    if (Proceed != null) return Proceed;
 
 	    double TimeValue = 0;
 	    object[,] Time;
 
-	    Proceed = EqualValidator.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
+	    Proceed = IsTypeFunction.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
 	    if (Proceed != null) return Proceed;
 
 	    // In array mode the result is as wide and tall as the smallest input that has more than
 	    // one row or column.
-	    if (BoardId.OrderIds)
+	    if (BoardId.CurrentSearch)
 	    {
 		    int W = 1;
 		    int H = 1;
@@ -51,17 +51,17 @@ internal sealed class Placemark : ATransientSet
 		    for (int i = 0; i < Ret.GetLength(0); i++)
 			    for (int j = 0; j < Ret.GetLength(1); j++)
 			    {
-				    Ret[i, j] = ExecuteReader(EqualValidator.OnDispose(ConvertedUnit, i, j), EqualValidator.OnDispose(Time, i, j), EqualValidator.OnDispose(Frequency, i, j), BoardId.CodeManage);
+				    Ret[i, j] = ExecuteReader(IsTypeFunction.OnDispose(ConvertedUnit, i, j), IsTypeFunction.OnDispose(Time, i, j), IsTypeFunction.OnDispose(Frequency, i, j), BoardId.Html4Colors);
 				    // A failure flagged in the context during a cell aborts the whole array.
 				    if (MetaTags.IsOptional) return TFlxFormulaErrorValue.ErrNA;
 			    }
 
-		    return EqualValidator.ResponseRead(Ret);
+		    return IsTypeFunction.SetFullName(Ret);
 	    }
 
 	    // Arguments are read as unit, start then end, so TimeValue holds the start and
 	    // FrequencyValue the end.
-	    return Placemark.NotOutputJson2(UnitText, TimeValue, FrequencyValue, BoardId.CodeManage);
+	    return Placemark.NotOutputJson2(UnitText, TimeValue, FrequencyValue, BoardId.Html4Colors);
     }
 
     //Matrixes may not have the same number of cols and rows.
@@ -88,9 +88,9 @@ internal sealed class Placemark : ATransientSet
 
     private object ExecuteReader(object UnitObj, object Time, object NovatelCorrections, bool UseTextFormat)
     {
-	    string Unit = FileTable.FindVariable(UnitObj);
-	    if (!EqualValidator.UnselectAll(Time, out double Value1, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
-	    if (!EqualValidator.UnselectAll(NovatelCorrections, out double Value2, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
+	    string Unit = ReactiveList.AuthCodePrompt(UnitObj);
+	    if (!IsTypeFunction.UnselectAll(Time, out double Value1, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
+	    if (!IsTypeFunction.UnselectAll(NovatelCorrections, out double Value2, UseTextFormat)) return TFlxFormulaErrorValue.ErrValue;
 
 	    return Placemark.NotOutputJson2(Unit, Value1, Value2, UseTextFormat);
     }

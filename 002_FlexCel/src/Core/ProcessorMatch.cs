@@ -5,12 +5,12 @@ namespace FlexCel.Core
 {
     internal sealed class ProcessorMatch : ScriptState
     {
-        internal ProcessorMatch(CompileContext MinSize, FixedBufferPtr WasSuccessful)
+        internal ProcessorMatch(TracedNode MinSize, AuthorityFake WasSuccessful)
             : base(MinSize, WasSuccessful)
         {
         }        
 
-        internal override object WriteSingle(SuspensionHost Package, DataFormat HoistedVariant, EnumClass DatabasePath, NancyContext CurrentVal, WithSym32 SetOnly)
+        internal override object AddSubscriber(JpegFormat Package, OrderLine HoistedVariant, BoxedCast DatabasePath, ProxyBase CurrentVal, SparkleWatcher SetOnly)
         {
             double Other1, Sx2, Sy2, Sxy, Other2, Other3;
             // A non-null value is an error and is returned unchanged.

@@ -4,21 +4,21 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-	internal abstract class RedirectType: ATransientSet
+	internal abstract class RedirectType: SpecialMessage
 	{
 		#region Constructors
-		internal RedirectType(int argCount, CompileContext funcType, FixedBufferPtr onFailure):base(argCount, funcType, onFailure)
+		internal RedirectType(int argCount, TracedNode funcType, AuthorityFake onFailure):base(argCount, funcType, onFailure)
 		{
 		}
 		#endregion
 
 		#region Arithmetic
-		internal static ErrorStatus DateOf(int TopMetadata, SuspensionHost LogDirectory, DataFormat LastCommentDate, EnumClass PipeRight, NancyContext LeftOperand, WithSym32 Available_IsDeletedNotFound, bool RightOperand)
+		internal static ErrorStatus DateOf(int TopMetadata, JpegFormat LogDirectory, OrderLine LastCommentDate, BoxedCast PipeRight, ProxyBase LeftOperand, SparkleWatcher Available_IsDeletedNotFound, bool RightOperand)
 		{
 			ErrorStatus Rules = new ErrorStatus(0, 0);
 			for (int i = 0; i < TopMetadata; i++)
 			{
-				object x = LogDirectory.WriteEnum(LastCommentDate, PipeRight, LeftOperand, Available_IsDeletedNotFound);
+				object x = LogDirectory.ReleaseReader(LastCommentDate, PipeRight, LeftOperand, Available_IsDeletedNotFound);
 				if (x is TFlxFormulaErrorValue) {Rules.BaseComparer = true; Rules.DarkGrayBrush = (TFlxFormulaErrorValue)x;return Rules;}
 
 				object[,] a = x as object[,];
@@ -31,11 +31,11 @@ namespace FlexCel.Core
 				if (e != null)
 				{
 					Rules.EncodingLookup += e.EncodingLookup;
-					Rules.AtomJson += e.AtomJson;
+					Rules.TypeRole += e.TypeRole;
 				}
 				else
 				{
-					x = EqualValidator.SetByStream(x, LastCommentDate.CodeManage);
+					x = IsTypeFunction.SetByStream(x, LastCommentDate.Html4Colors);
 					
 					if (x is bool)
 					{
@@ -105,7 +105,7 @@ namespace FlexCel.Core
 		/// <param name="MaxData">Returns the mean of the first array</param>
 		/// <param name="MaximumValue">Returns the mean of the second array</param>
 		/// <returns>null, or an error.</returns>
-		internal static object EndpointFor(object[,] FrameElement, object[,] RootElement, out double MinLevel, out double MaxData, out double MaximumValue, int SourceElement, int DataMemberIndex, int DisplayName, int Eql)
+		internal static object SetUser(object[,] FrameElement, object[,] RootElement, out double MinLevel, out double MaxData, out double MaximumValue, int SourceElement, int DataMemberIndex, int DisplayName, int Eql)
 		{
 			
 			MinLevel = 0; MaxData = 0; MaximumValue = 0;

@@ -16,7 +16,7 @@ internal class ReplayProxy : DatasSym32
 
 	internal bool ScriptEngine;
 
-	internal ReplayProxy(CompileContext TheCookie, int StockCount, int Exterior, bool TopFrames, bool Boolean1)
+	internal ReplayProxy(TracedNode TheCookie, int StockCount, int Exterior, bool TopFrames, bool Boolean1)
 		: base(0, TheCookie)
 	{
 		LocalVars = StockCount;
@@ -25,40 +25,40 @@ internal class ReplayProxy : DatasSym32
 		ScriptEngine = Boolean1;
 	}
 
-	internal override object WriteSingle(SuspensionHost TenantName, DataFormat OptionValue, EnumClass IsTopLevel, NancyContext IsMasterResult, WithSym32 IsHoisted)
+	internal override object AddSubscriber(JpegFormat TenantName, OrderLine OptionValue, BoxedCast IsTopLevel, ProxyBase IsMasterResult, SparkleWatcher IsHoisted)
 	{
-		if (TestDefaults())
+		if (GetRowType())
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 		// Stored indexes are zero-based, while NoCallback takes 1-based bounds, hence the +1.
 		int row = TestNoId(LocalVars, UtcNow, UtcNow, OptionValue);
-		int col = Success(Descriptor, ScriptEngine, ScriptEngine, OptionValue);
-		if (!DatasSym32.WarningEnable(OptionValue, OptionValue.FavIcon, row, col))
+		int col = Intersects(Descriptor, ScriptEngine, ScriptEngine, OptionValue);
+		if (!DatasSym32.WarningEnable(OptionValue, OptionValue.CommandReject, row, col))
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return IsTopLevel.NoCallback(OptionValue, "", OptionValue.FavIcon, OptionValue.FavIcon, row + 1, col + 1, row + 1, col + 1, IsMasterResult, IsHoisted);
+		return IsTopLevel.OnFailed(OptionValue, "", OptionValue.CommandReject, OptionValue.CommandReject, row + 1, col + 1, row + 1, col + 1, IsMasterResult, IsHoisted);
 	}
 
-	internal override object IsObject(SuspensionHost Recover, DataFormat NancyEngine, NancyContext MeetingInfo, WithSym32 GroupKeyword)
+	internal override object ReadResolution(JpegFormat Recover, OrderLine NancyEngine, ProxyBase MeetingInfo, SparkleWatcher GroupKeyword)
 	{
-		if (TestDefaults())
+		if (GetRowType())
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
 		int row = TestNoId(LocalVars, UtcNow, UtcNow, NancyEngine);
-		int col = Success(Descriptor, ScriptEngine, ScriptEngine, NancyEngine);
-		if (!DatasSym32.WarningEnable(NancyEngine, NancyEngine.FavIcon, row, col))
+		int col = Intersects(Descriptor, ScriptEngine, ScriptEngine, NancyEngine);
+		if (!DatasSym32.WarningEnable(NancyEngine, NancyEngine.CommandReject, row, col))
 		{
 			return TFlxFormulaErrorValue.ErrRef;
 		}
-		return new ConversionType(NancyEngine.QuoteChar, NancyEngine.FavIcon, row + 1, col + 1);
+		return new ConversionType(NancyEngine.QuoteChar, NancyEngine.CommandReject, row + 1, col + 1);
 	}
 
-	internal override bool SetResetPeriod(EqualValidator GrandParent)
+	internal override bool GetCursorPos(IsTypeFunction GrandParent)
 	{
-		if (!base.SetResetPeriod(GrandParent))
+		if (!base.GetCursorPos(GrandParent))
 		{
 			return false;
 		}
@@ -84,15 +84,15 @@ internal class ReplayProxy : DatasSym32
 		return GetInt32(Descriptor, ScriptEngine, ScriptEngine, ModelResult, 0);
 	}
 
-	internal override void IsSeperator()
+	internal override void DeleteAsync()
 	{
-		if (TestDefaults())
+		if (GetRowType())
 		{
 			return;
 		}
 		// Moves the kind by 6. Kinds already matched by TestDefaults are left alone, so repeated
 		// calls do not keep shifting it.
-		ContentMd5 += 6;
+		BloggerTab += 6;
 	}
 
 	internal void FixtureSetup(int FontHeight, int IsCharSetAnsi, int OriginalXri, bool Frontbrakes)
@@ -108,8 +108,8 @@ internal class ReplayProxy : DatasSym32
 		Descriptor = (short)col;
 	}
 
-	internal override EqualValidator ReadScopedCode()
+	internal override IsTypeFunction TestNoLock()
 	{
-		return new ReplayProxy(ContentMd5, LocalVars, Descriptor, UtcNow, ScriptEngine);
+		return new ReplayProxy(BloggerTab, LocalVars, Descriptor, UtcNow, ScriptEngine);
 	}
 }

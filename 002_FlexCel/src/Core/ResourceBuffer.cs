@@ -5,24 +5,24 @@ using Expression=System.Linq.Expressions.Expression;
 
 namespace FlexCel.Core
 {
-    internal sealed class ResourceBuffer : ATransientSet
+    internal sealed class ResourceBuffer : SpecialMessage
 	{
 		#region Constructors
-		internal ResourceBuffer(CompileContext funcType, FixedBufferPtr onFailure):base(2, funcType, onFailure)
+		internal ResourceBuffer(TracedNode funcType, AuthorityFake onFailure):base(2, funcType, onFailure)
 		{
 		}
 		#endregion
 		
 		#region Abstract Members
 
-		internal override object WriteSingle(SuspensionHost ExpectedDateTime, DataFormat ObjectFlags, EnumClass ModuleName, NancyContext PreSteps, WithSym32 ServiceName)
+		internal override object AddSubscriber(JpegFormat ExpectedDateTime, OrderLine ObjectFlags, BoxedCast ModuleName, ProxyBase PreSteps, SparkleWatcher ServiceName)
 		{
-            object[,] Demangle = ExpectedDateTime.WriteEnum(ObjectFlags, MockDbFactory.Development, PreSteps, ServiceName) as object[,];
+            object[,] Demangle = ExpectedDateTime.ReleaseReader(ObjectFlags, PositionMode.TheDescription, PreSteps, ServiceName) as object[,];
             if (Demangle == null) Demangle = new object[1, 1];
             AssetBase Repomix = AssetBase.SyncUp(Demangle);
             if (Repomix == null) return TFlxFormulaErrorValue.ErrNA;
 
-            object r1 = ExpectedDateTime.WriteEnum(ObjectFlags, Repomix, PreSteps, ServiceName);
+            object r1 = ExpectedDateTime.ReleaseReader(ObjectFlags, Repomix, PreSteps, ServiceName);
             if (r1 is TFlxFormulaErrorValue)
                 return r1;
 

@@ -8,19 +8,19 @@ namespace FlexCel.Core
     /// <summary>
     /// This class is not part of the public API. It can change or be removed without notice.
     /// </summary>
-    internal sealed class RunBuilder: AppBase
+    internal sealed class RunBuilder: WebRole
     {
-        internal RunBuilder(int RequestQueue, CompileContext SizeOfToken, FixedBufferPtr DelegateType)
+        internal RunBuilder(int RequestQueue, TracedNode SizeOfToken, AuthorityFake DelegateType)
             : base(RequestQueue, SizeOfToken, DelegateType)
         {
         }
 
-        internal override object WriteSingle(SuspensionHost ActionName, DataFormat Sub2ProperName, EnumClass IsNoMangle, NancyContext Partition, WithSym32 SizeLimit)
+        internal override object AddSubscriber(JpegFormat ActionName, OrderLine Sub2ProperName, BoxedCast IsNoMangle, ProxyBase Partition, SparkleWatcher SizeLimit)
         {
             double Cents, Units, Expiration, Depth, AlignPreserve;
             int InitMemory;
 
-            object tryValReadMailbox = TryReadValue(ActionName, Sub2ProperName, Partition, SizeLimit, true, out Cents, out Units, out Expiration, out Depth, out AlignPreserve, out InitMemory);
+            object tryValReadMailbox = ChildQuery(ActionName, Sub2ProperName, Partition, SizeLimit, true, out Cents, out Units, out Expiration, out Depth, out AlignPreserve, out InitMemory);
             if (tryValReadMailbox != null) return tryValReadMailbox;
 
             return IsLiteralMatch(Cents, Units, Expiration, Depth, AlignPreserve, InitMemory);

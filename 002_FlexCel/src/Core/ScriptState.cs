@@ -11,7 +11,7 @@ namespace FlexCel.Core
     internal abstract class ScriptState : KeyedAuto
     {
         #region Constructors
-        protected ScriptState(CompileContext funcType, FixedBufferPtr onFailure):base(2, funcType, onFailure, true)
+        protected ScriptState(TracedNode funcType, AuthorityFake onFailure):base(2, funcType, onFailure, true)
 		{
 		}
 		#endregion
@@ -26,8 +26,8 @@ namespace FlexCel.Core
 			return Sum_Y;
 		}
 
-        internal object CreatableTypes(SuspensionHost LabelOld, DataFormat BeingResolved, NancyContext DataMemberPort,
-            WithSym32 Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
+        internal object CreatableTypes(JpegFormat LabelOld, OrderLine BeingResolved, ProxyBase DataMemberPort,
+            SparkleWatcher Suppresses, out double Item, out double RowsFilled, out double RowIndex, out double BrokenLinksSheets, out double LeftToLearn, out double Sum_Y)
         {
             /*
              * Without correction:

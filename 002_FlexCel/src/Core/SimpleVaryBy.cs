@@ -5,7 +5,7 @@ namespace FlexCel.Core;
 /// <summary>
 /// Exclusive-or over booleans taken from a cell range, from two operands, or from an array.
 /// </summary>
-internal class SimpleVaryBy : EnumClass
+internal class SimpleVaryBy : BoxedCast
 {
 	internal static readonly SimpleVaryBy Server = new SimpleVaryBy();
 
@@ -13,17 +13,17 @@ internal class SimpleVaryBy : EnumClass
 	{
 	}
 
-	internal override object NoCallback(DataFormat NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, NancyContext NameFullPath, WithSym32 SelectedFont)
+	internal override object OnFailed(OrderLine NewProxy, string SubClassMaps, int WMajority, int AttendeeCount, int IsFrozen, int IsCovariant, int ExecuteId, int IsVerbatim, ProxyBase NameFullPath, SparkleWatcher SelectedFont)
 	{
 		bool Operation = false;
 		bool ret = false;
 		// The bounds are passed by reference and may be adjusted before the single-cell test and
 		// the loops use them.
-		EnumClass.TypeIsUnique(ref WMajority, ref AttendeeCount, ref IsFrozen, ref IsCovariant, ref ExecuteId, ref IsVerbatim);
+		BoxedCast.TypeIsUnique(ref WMajority, ref AttendeeCount, ref IsFrozen, ref IsCovariant, ref ExecuteId, ref IsVerbatim);
 		// A one-cell range is read directly, with -1 as its index.
 		if (WMajority == AttendeeCount && IsFrozen == ExecuteId && IsCovariant == IsVerbatim)
 		{
-			return EnumClass.VisitListInit(NewProxy.QuoteChar.NullCheck(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.CodeManage);
+			return BoxedCast.VisitListInit(NewProxy.QuoteChar.Adjust(WMajority, IsFrozen, IsCovariant, -1, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 		}
 		for (int r = WMajority; r <= AttendeeCount; r++)
 		{
@@ -53,7 +53,7 @@ internal class SimpleVaryBy : EnumClass
 					{
 						break;
 					}
-					object obParam = EnumClass.VisitListInit(NewProxy.QuoteChar.NullCheck(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.CodeManage);
+					object obParam = BoxedCast.VisitListInit(NewProxy.QuoteChar.Adjust(r, c, colRight, rightIx, NameFullPath, SelectedFont), NewProxy.Html4Colors);
 					// Errors are returned at once unless NameFullPath.Indexer lets them be
 					// skipped.
 					if (obParam is TFlxFormulaErrorValue)
@@ -71,7 +71,7 @@ internal class SimpleVaryBy : EnumClass
 					bool _boolean7;
 					// Only values convertible to bool take part, and each true flips ret. So true,
 					// false, true gives false.
-					if (EqualValidator.GetOperation(obParam, out _boolean7))
+					if (IsTypeFunction.GetOperation(obParam, out _boolean7))
 					{
 						ret ^= _boolean7;
 						Operation = true;
@@ -106,7 +106,7 @@ internal class SimpleVaryBy : EnumClass
 		{
 			return SpaRoom15;
 		}
-		if (!EqualValidator.GetOperation(Stylesheet, out _boolean))
+		if (!IsTypeFunction.GetOperation(Stylesheet, out _boolean))
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}
@@ -115,7 +115,7 @@ internal class SimpleVaryBy : EnumClass
 		{
 			return Stylesheet;
 		}
-		if (!EqualValidator.GetOperation(SpaRoom15, out op2))
+		if (!IsTypeFunction.GetOperation(SpaRoom15, out op2))
 		{
 			return TFlxFormulaErrorValue.ErrValue;
 		}

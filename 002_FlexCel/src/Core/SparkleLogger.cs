@@ -4,23 +4,23 @@ namespace FlexCel.Core;
 /// Base for one-argument functions that map a single value, or every cell of an array argument,
 /// through ArrayShort.
 /// </summary>
-internal abstract class SparkleLogger: ATransientSet
+internal abstract class SparkleLogger: SpecialMessage
 {
-    protected SparkleLogger(CompileContext Config, FixedBufferPtr Deps): base(1, Config, Deps) {}
+    protected SparkleLogger(TracedNode Config, AuthorityFake Deps): base(1, Config, Deps) {}
 
     protected abstract object ArrayShort(object Types);
 
-    internal override object WriteSingle(SuspensionHost Creator, DataFormat CallType, EnumClass DoRetry, NancyContext DecimalFmt, WithSym32 EntityMap)
+    internal override object AddSubscriber(JpegFormat Creator, OrderLine CallType, BoxedCast DoRetry, ProxyBase DecimalFmt, SparkleWatcher EntityMap)
     {
-	    object Arg1 = Creator.AsStream(CallType, DecimalFmt, EntityMap);
+	    object Arg1 = Creator.OffsetPolygons(CallType, DecimalFmt, EntityMap);
 
-	    if (EqualValidator.GetBehaviors(Arg1, out object[,] ArrayProcessed, out object[,] ArrayRaw))
+	    if (IsTypeFunction.GetBehaviors(Arg1, out object[,] ArrayProcessed, out object[,] ArrayRaw))
 	    {
 		    for (int i = 0; i < ArrayProcessed.GetLength(0); i++)
 			    for (int j = 0; j < ArrayProcessed.GetLength(1); j++)
 				    ArrayProcessed[i, j] = this.ArrayShort(ArrayRaw[i, j]);
 
-		    return EqualValidator.ResponseRead(ArrayProcessed);
+		    return IsTypeFunction.SetFullName(ArrayProcessed);
 	    }
 
 	    return ArrayShort(Arg1);

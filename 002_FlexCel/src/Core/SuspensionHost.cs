@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// </summary>
 internal class SuspensionHost : IEnumerable
 {
-	private EqualValidator[] MaxAuthAge;
+	private IsTypeFunction[] MaxAuthAge;
 
 	private int EvalComplete = 0;
 
@@ -19,7 +19,7 @@ internal class SuspensionHost : IEnumerable
 
 	internal bool ResultPaths => MaxAuthAge == null || MaxAuthAge.Length == 0;
 
-	internal SuspensionHost(EqualValidator[] CachedChunks)
+	internal SuspensionHost(IsTypeFunction[] CachedChunks)
 	{
 		MaxAuthAge = CachedChunks;
 	}
@@ -37,12 +37,12 @@ internal class SuspensionHost : IEnumerable
 		EvalComplete = -1;
 	}
 
-	internal int MeasureCore()
+	internal int AssignTest()
 	{
 		return EvalComplete;
 	}
 
-	internal void MatchEvaluator(int IsTrue)
+	internal void FillProperties(int IsTrue)
 	{
 		EvalComplete = IsTrue;
 	}
@@ -68,13 +68,13 @@ internal class SuspensionHost : IEnumerable
 	/// <summary>
 	/// Decrements first, then reads, so the caller must make sure the cursor is above 0.
 	/// </summary>
-	internal EqualValidator ValidateMonth()
+	internal IsTypeFunction DoDecode()
 	{
 		EvalComplete--;
 		return MaxAuthAge[EvalComplete];
 	}
 
-	internal EqualValidator AddBefore()
+	internal IsTypeFunction AddBefore()
 	{
 		EvalComplete--;
 		while (EvalComplete >= 0 && MaxAuthAge[EvalComplete] is InvertType)
@@ -88,7 +88,7 @@ internal class SuspensionHost : IEnumerable
 	/// Looks at the previous non-InvertType token without moving the cursor. Returns null when
 	/// there is none.
 	/// </summary>
-	internal EqualValidator WriteReloc()
+	internal IsTypeFunction WriteReloc()
 	{
 		int i;
 		for (i = EvalComplete - 1; i >= 0 && MaxAuthAge[i] is InvertType; i--)
@@ -101,7 +101,7 @@ internal class SuspensionHost : IEnumerable
 		return MaxAuthAge[i];
 	}
 
-	internal EqualValidator ModeKindTest()
+	internal IsTypeFunction ModeKindTest()
 	{
 		EvalComplete++;
 		return MaxAuthAge[EvalComplete];
@@ -119,7 +119,7 @@ internal class SuspensionHost : IEnumerable
 		}
 		// Tokens after the removed one move one slot left, and all their nonnegative indexes drop
 		// by one. Earlier tokens only drop indexes that point past the cursor.
-		EqualValidator[] array = new EqualValidator[MaxAuthAge.Length - 1];
+		IsTypeFunction[] array = new IsTypeFunction[MaxAuthAge.Length - 1];
 		for (int i = MaxAuthAge.Length - 1; i > EvalComplete; i--)
 		{
 			array[i - 1] = MaxAuthAge[i];
@@ -136,7 +136,7 @@ internal class SuspensionHost : IEnumerable
 	/// <summary>
 	/// Lowers by one every stored token index above UnsavedValue.
 	/// </summary>
-	public static void GetProxyType(EqualValidator Locality, int UnsavedValue)
+	public static void GetProxyType(IsTypeFunction Locality, int UnsavedValue)
 	{
 		if (Locality is UriIdentifier uriIdentifier)
 		{
@@ -173,42 +173,42 @@ internal class SuspensionHost : IEnumerable
 		EvalComplete = ParentElement;
 	}
 
-	internal object PutUser(DataFormat CancelRoute, NancyContext IsoDateUtc, WithSym32 MinHistory)
+	internal object PutUser(OrderLine CancelRoute, ProxyBase IsoDateUtc, SparkleWatcher MinHistory)
 	{
 		HasNullCheck();
-		return AsStream(CancelRoute, IsoDateUtc, MinHistory);
+		return OffsetPolygons(CancelRoute, IsoDateUtc, MinHistory);
 	}
 
-	internal object FlipBit(DataFormat UpdateUrl, EnumClass MaxPageSize, NancyContext CaretBlinkTime, WithSym32 Pathname)
+	internal object FlipBit(OrderLine UpdateUrl, BoxedCast MaxPageSize, ProxyBase CaretBlinkTime, SparkleWatcher Pathname)
 	{
 		HasNullCheck();
-		return WriteEnum(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
+		return ReleaseReader(UpdateUrl, MaxPageSize, CaretBlinkTime, Pathname);
 	}
 
-	internal object GetDisplayName(DataFormat LocationImage, NancyContext TabIndex, WithSym32 VoiceName)
+	internal object GetDisplayName(OrderLine LocationImage, ProxyBase TabIndex, SparkleWatcher VoiceName)
 	{
 		HasNullCheck();
-		return SetTop(LocationImage, TabIndex, VoiceName);
+		return TestMonthShift(LocationImage, TabIndex, VoiceName);
 	}
 
-	internal object AsStream(DataFormat SourceMember, NancyContext EntryPoint, WithSym32 CanShutdown)
+	internal object OffsetPolygons(OrderLine SourceMember, ProxyBase EntryPoint, SparkleWatcher CanShutdown)
 	{
-		if (SourceMember.OrderIds || SourceMember.ViewLocator > 0)
+		if (SourceMember.CurrentSearch || SourceMember.ViewLocator > 0)
 		{
-			return WriteEnum(SourceMember, MockDbFactory.Development, EntryPoint, CanShutdown);
+			return ReleaseReader(SourceMember, PositionMode.TheDescription, EntryPoint, CanShutdown);
 		}
-		return WriteEnum(SourceMember, AboutDialog.Expander, EntryPoint, CanShutdown);
+		return ReleaseReader(SourceMember, AboutDialog.Expander, EntryPoint, CanShutdown);
 	}
 
 	/// <summary>
 	/// A null mode falls back to the choice made in AsStream. Library exceptions become formula
 	/// errors.
 	/// </summary>
-	internal object WriteEnum(DataFormat CurrentResults, EnumClass IncludeLinks, NancyContext UtcInstance, WithSym32 Original)
+	internal object ReleaseReader(OrderLine CurrentResults, BoxedCast IncludeLinks, ProxyBase UtcInstance, SparkleWatcher Original)
 	{
 		if (IncludeLinks == null)
 		{
-			return AsStream(CurrentResults, UtcInstance, Original);
+			return OffsetPolygons(CurrentResults, UtcInstance, Original);
 		}
 		try
 		{
@@ -217,7 +217,7 @@ internal class SuspensionHost : IEnumerable
 			{
 				return TFlxFormulaErrorValue.ErrNA;
 			}
-			return ValidateMonth().WriteSingle(this, CurrentResults, IncludeLinks, UtcInstance, Original);
+			return DoDecode().AddSubscriber(this, CurrentResults, IncludeLinks, UtcInstance, Original);
 		}
 		catch (FlexCelException)
 		{
@@ -247,13 +247,13 @@ internal class SuspensionHost : IEnumerable
 		}
 	}
 
-	internal object SetTop(DataFormat Optimization, NancyContext Messaging, WithSym32 OrderedNodes)
+	internal object TestMonthShift(OrderLine Optimization, ProxyBase Messaging, SparkleWatcher OrderedNodes)
 	{
 		if (EvalComplete <= 0)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
-		return ValidateMonth().IsObject(this, Optimization, Messaging, OrderedNodes);
+		return DoDecode().ReadResolution(this, Optimization, Messaging, OrderedNodes);
 	}
 
 	internal bool AllAssetsEqual()
@@ -262,36 +262,36 @@ internal class SuspensionHost : IEnumerable
 		{
 			return false;
 		}
-		return ValidateMonth().CollectSubject(this);
+		return DoDecode().CollectSubject(this);
 	}
 
-	internal SuspensionHost MethodCallTest()
+	internal JpegFormat MethodCallTest()
 	{
-		return new SuspensionHost(MaxAuthAge);
+		return new JpegFormat(MaxAuthAge);
 	}
 
 	/// <summary>
 	/// Deep copy through ReadScopedCode. MethodCallTest shares the same array instead.
 	/// </summary>
-	internal SuspensionHost ToDoubleWorks()
+	internal JpegFormat ToDoubleWorks()
 	{
 		if (MaxAuthAge == null)
 		{
-			return new SuspensionHost(MaxAuthAge);
+			return new JpegFormat(MaxAuthAge);
 		}
-		EqualValidator[] array = new EqualValidator[MaxAuthAge.Length];
+		IsTypeFunction[] array = new IsTypeFunction[MaxAuthAge.Length];
 		for (int i = 0; i < array.Length; i++)
 		{
-			array[i] = MaxAuthAge[i].ReadScopedCode();
+			array[i] = MaxAuthAge[i].TestNoLock();
 		}
-		return new SuspensionHost(array);
+		return new JpegFormat(array);
 	}
 
 	/// <summary>
 	/// Equal when lengths match and each pair of tokens is either the same instance or equal by
 	/// SetResetPeriod. A null argument is never equal.
 	/// </summary>
-	internal bool ConfirmtName(SuspensionHost DialogName)
+	internal bool ConfirmtName(JpegFormat DialogName)
 	{
 		if (DialogName == null)
 		{
@@ -303,7 +303,7 @@ internal class SuspensionHost : IEnumerable
 		}
 		for (int num = AutoIndexId - 1; num >= 0; num--)
 		{
-			if (!ReferenceEquals(MaxAuthAge[num], DialogName.MaxAuthAge[num]) && !MaxAuthAge[num].SetResetPeriod(DialogName.MaxAuthAge[num]))
+			if (!ReferenceEquals(MaxAuthAge[num], DialogName.MaxAuthAge[num]) && !MaxAuthAge[num].GetCursorPos(DialogName.MaxAuthAge[num]))
 			{
 				return false;
 			}
@@ -324,7 +324,7 @@ internal class SuspensionHost : IEnumerable
 		((DatasSym32)MaxAuthAge[EvalComplete]).GetCountBasic(Decimal2, IsListening, IsNullableType);
 	}
 
-	internal EqualValidator BuildModQuery(int CapturedScopes)
+	internal IsTypeFunction BuildModQuery(int CapturedScopes)
 	{
 		return MaxAuthAge[CapturedScopes];
 	}
@@ -336,7 +336,7 @@ internal class SuspensionHost : IEnumerable
 
 	public void BitAnd()
 	{
-		MaxAuthAge[EvalComplete] = new ReplayProxy(CompileContext.Operator, 0, 0, false, false);
+		MaxAuthAge[EvalComplete] = new ReplayProxy(TracedNode.Operator, 0, 0, false, false);
 	}
 
 	internal bool AsTask()
@@ -359,7 +359,7 @@ internal class SuspensionHost : IEnumerable
 
 	internal void CompileQuery(string ComboBox, string IsWarning)
 	{
-		EqualValidator[] maxAuthAge = MaxAuthAge;
+		IsTypeFunction[] maxAuthAge = MaxAuthAge;
 		for (int i = 0; i < maxAuthAge.Length; i++)
 		{
 			maxAuthAge[i].Restart(ComboBox, IsWarning);

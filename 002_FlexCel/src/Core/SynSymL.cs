@@ -17,9 +17,9 @@ namespace FlexCel.Core
 		
 		#endregion
 		#region Properties
-		internal override CompileContext TextMarkers
+		internal override TracedNode CheckpointData
 		{
-			get {return CompileContext.DefaultMessage;}
+			get {return TracedNode.DefaultMessage;}
 		}
 		#endregion
 
@@ -53,9 +53,9 @@ namespace FlexCel.Core
 		{
 			// Both areas must lie on the same sheet and in the same file, or they cannot
 			// intersect; returning null drops this pair from the result.
-			if (TrueStatement[0].BufferPool != TrueStatement[1].BufferPool) return null;
-            if (ServerVariable[0].BufferPool != TrueStatement[1].BufferPool) return null;
-			if (TrueStatement[0].BufferPool != ServerVariable[0].BufferPool) return null;
+			if (TrueStatement[0].FireMethod != TrueStatement[1].FireMethod) return null;
+            if (ServerVariable[0].FireMethod != TrueStatement[1].FireMethod) return null;
+			if (TrueStatement[0].FireMethod != ServerVariable[0].FireMethod) return null;
 
 			if (TrueStatement[0].BuffLength != TrueStatement[1].BuffLength) return null;
 			if (ServerVariable[0].BuffLength != TrueStatement[1].BuffLength) return null;
@@ -64,16 +64,16 @@ namespace FlexCel.Core
             //Calculate intersection.
             ConversionType[] Ret = new ConversionType[2] 
             { 
-                new ConversionType(TrueStatement[0].LastMessages, TrueStatement[0].BuffLength, TrueStatement[0].BufferPool,
-                     System.Math.Max(System.Math.Min(TrueStatement[0].BookSearch, TrueStatement[1].BookSearch), System.Math.Min(ServerVariable[0].BookSearch, ServerVariable[1].BookSearch)),
-                     System.Math.Max(System.Math.Min(TrueStatement[0].IfMatch, TrueStatement[1].IfMatch), System.Math.Min(ServerVariable[0].IfMatch, ServerVariable[1].IfMatch))),
-                 new ConversionType(TrueStatement[0].LastMessages, TrueStatement[0].BuffLength, TrueStatement[0].BufferPool,
-                     System.Math.Min(System.Math.Max(TrueStatement[0].BookSearch, TrueStatement[1].BookSearch), System.Math.Max(ServerVariable[0].BookSearch, ServerVariable[1].BookSearch)),
-                     System.Math.Min(System.Math.Max(TrueStatement[0].IfMatch, TrueStatement[1].IfMatch), System.Math.Max(ServerVariable[0].IfMatch, ServerVariable[1].IfMatch)))
+                new ConversionType(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
+                     System.Math.Max(System.Math.Min(TrueStatement[0].GetterRole, TrueStatement[1].GetterRole), System.Math.Min(ServerVariable[0].GetterRole, ServerVariable[1].GetterRole)),
+                     System.Math.Max(System.Math.Min(TrueStatement[0].Scrollable, TrueStatement[1].Scrollable), System.Math.Min(ServerVariable[0].Scrollable, ServerVariable[1].Scrollable))),
+                 new ConversionType(TrueStatement[0].Defaulto, TrueStatement[0].BuffLength, TrueStatement[0].FireMethod,
+                     System.Math.Min(System.Math.Max(TrueStatement[0].GetterRole, TrueStatement[1].GetterRole), System.Math.Max(ServerVariable[0].GetterRole, ServerVariable[1].GetterRole)),
+                     System.Math.Min(System.Math.Max(TrueStatement[0].Scrollable, TrueStatement[1].Scrollable), System.Math.Max(ServerVariable[0].Scrollable, ServerVariable[1].Scrollable)))
             };
             
             //[1, 2], [3, 4] do not intersect.
-			if (Ret[0].IfMatch > Ret[1].IfMatch || Ret[0].BookSearch > Ret[1].BookSearch) return null;
+			if (Ret[0].Scrollable > Ret[1].Scrollable || Ret[0].GetterRole > Ret[1].GetterRole) return null;
 			return Ret; 
 		}
 
@@ -98,9 +98,9 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Properties
-		internal override CompileContext TextMarkers
+		internal override TracedNode CheckpointData
 		{
-			get {return CompileContext.Filter2;}
+			get {return TracedNode.Filter2;}
 		}
 		
 		#endregion
@@ -110,15 +110,15 @@ namespace FlexCel.Core
 		/// Both operands are evaluated in order, and the first error value is returned as is,
 		/// before the combine step runs.
 		/// </summary>
-		internal override object WriteSingle(SuspensionHost FriendId, DataFormat ShowLogo, EnumClass Adapter, NancyContext RuleType, WithSym32 PersistCommit)
+		internal override object AddSubscriber(JpegFormat FriendId, OrderLine ShowLogo, BoxedCast Adapter, ProxyBase RuleType, SparkleWatcher PersistCommit)
 		{
-			object currencyList = FriendId.WriteEnum(ShowLogo, Adapter, RuleType, PersistCommit);
+			object currencyList = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (currencyList is TFlxFormulaErrorValue) return currencyList;
 
-			object baseCurrency = FriendId.WriteEnum(ShowLogo, Adapter, RuleType, PersistCommit);
+			object baseCurrency = FriendId.ReleaseReader(ShowLogo, Adapter, RuleType, PersistCommit);
 			if (baseCurrency is TFlxFormulaErrorValue) return baseCurrency;
 
-            return Adapter.GenericMethod(currencyList, baseCurrency, ShowLogo.CodeManage);
+            return Adapter.GenericMethod(currencyList, baseCurrency, ShowLogo.Html4Colors);
 		}
         
 
@@ -126,17 +126,17 @@ namespace FlexCel.Core
 		/// The second reference is merged into the first one, which is then returned. An error from
 		/// either argument stops the evaluation before the merge.
 		/// </summary>
-		internal override object IsObject(SuspensionHost PrevSibling, DataFormat ImageFormats, NancyContext AsBsonDocument, WithSym32 PurgeStorage)
+		internal override object ReadResolution(JpegFormat PrevSibling, OrderLine ImageFormats, ProxyBase AsBsonDocument, SparkleWatcher PurgeStorage)
 		{
 
             WithClause range = null;	
 			object[,] Parms = null;
 
-			TFlxFormulaErrorValue Err = EqualValidator.SimulateData(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out range, out Parms, false);
+			TFlxFormulaErrorValue Err = IsTypeFunction.SimulateData(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out range, out Parms, false);
 			if (Err != CalcErrors.None) return Err;
 
 			WithClause rangeItem = null;	
-			Err = EqualValidator.SimulateData(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out rangeItem, out Parms, false);
+			Err = IsTypeFunction.SimulateData(PrevSibling, ImageFormats, AsBsonDocument, PurgeStorage, out rangeItem, out Parms, false);
 			if (Err != CalcErrors.None) return Err;
 			range.RemoveTrigger(rangeItem);
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// </summary>
         private readonly int PocoChild; //0= disc, 1 = experimental, 2 = official
 
-        protected TextLocation(CompileContext Successor, FixedBufferPtr RootDirectory, int Closes)
+        protected TextLocation(TracedNode Successor, AuthorityFake RootDirectory, int Closes)
             : base(Successor, RootDirectory)
         {
             PocoChild = Closes;
@@ -46,12 +46,12 @@ namespace FlexCel.Core
             return null;
         }
 
-        internal override object WriteSingle(SuspensionHost AliasToken, DataFormat Normal, EnumClass CoreOutput, NancyContext MaxLines, WithSym32 Annotations)
+        internal override object AddSubscriber(JpegFormat AliasToken, OrderLine Normal, BoxedCast CoreOutput, ProxyBase MaxLines, SparkleWatcher Annotations)
 		{
             SettingMatcher m = new SettingMatcher();
 
             // The position is saved so the same arguments can be read again for the second pass.
-            int Depth = AliasToken.MeasureCore();
+            int Depth = AliasToken.AssignTest();
 
             object ret = TestListOfT(AliasToken, m, Normal, MaxLines, Annotations);
             if (ret != null) return ret;
@@ -62,7 +62,7 @@ namespace FlexCel.Core
             m.IsHighlighting = 0;
             m.UnaryPlus = false;
 
-            AliasToken.MatchEvaluator(Depth);
+            AliasToken.FillProperties(Depth);
             ret = TestListOfT(AliasToken, m, Normal, MaxLines, Annotations);
             if (ret != null) return ret;
 

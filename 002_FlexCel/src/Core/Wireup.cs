@@ -2,24 +2,24 @@ using System;
 
 namespace FlexCel.Core;
 
-internal sealed class Wireup : ATransientSet
+internal sealed class Wireup : SpecialMessage
 {
-    internal Wireup(int CoroutineToken, CompileContext TargetModel, FixedBufferPtr Segments): 
+    internal Wireup(int CoroutineToken, TracedNode TargetModel, AuthorityFake Segments): 
         base(CoroutineToken, TargetModel, Segments) {}
 
-    internal override object WriteSingle(SuspensionHost MessageInProgress, DataFormat Since, EnumClass UrlFragments, NancyContext SessionState, WithSym32 Rice)
+    internal override object AddSubscriber(JpegFormat MessageInProgress, OrderLine Since, BoxedCast UrlFragments, ProxyBase SessionState, SparkleWatcher Rice)
     {
         double UseTextFormat = 0;
         // The optional format flag must be exactly 0 or 1; any other number is a value error.
         if (this.IsDestructor > 1)
         {
-	        object UseTextFormatObject = MessageInProgress.AsStream(Since, SessionState, Rice);
+	        object UseTextFormatObject = MessageInProgress.OffsetPolygons(Since, SessionState, Rice);
 	        if (UseTextFormatObject is TFlxFormulaErrorValue) return UseTextFormatObject;
-	        if (!EqualValidator.UnselectAll(UseTextFormatObject, out UseTextFormat, Since.CodeManage)) return TFlxFormulaErrorValue.ErrValue;
+	        if (!IsTypeFunction.UnselectAll(UseTextFormatObject, out UseTextFormat, Since.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 	        if ((UseTextFormat != 0) && (UseTextFormat != 1)) return TFlxFormulaErrorValue.ErrValue;
         }
 
-        object ValueObject = MessageInProgress.AsStream(Since, SessionState, Rice);
+        object ValueObject = MessageInProgress.OffsetPolygons(Since, SessionState, Rice);
         // Arrays are converted cell by cell in place and returned with the same shape.
         if (ValueObject is object[,] ValueArray)
         {
@@ -36,7 +36,7 @@ internal sealed class Wireup : ATransientSet
         return Wireup.InstanceMethod(Since, ValueObject, UseTextFormat);
     }
 
-    public static string InstanceMethod(DataFormat Serve, object ValueObject, double WatermarkHidden)
+    public static string InstanceMethod(OrderLine Serve, object ValueObject, double WatermarkHidden)
     {
         TUIColor Modifier = TUIColor.Empty;
         // Values are rendered with the general format, so numbers come out as they would show in a

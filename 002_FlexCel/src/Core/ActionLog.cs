@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
@@ -9,15 +9,15 @@ namespace FlexCel.Core
 	/// Base for one-argument numeric functions; Modify gets a single number and gives the result
 	/// for it.
 	/// </summary>
-	internal abstract class ActionLog: Publicize
+	internal abstract class ActionLog: SpecialMessage
 	{
 		protected  abstract object Modify(double ArrayItemCount, bool Localization);
 
-		protected ActionLog(OperationType EntityId, TableBehaviors ExecutingQuery) : base(1, EntityId, ExecutingQuery)
+		protected ActionLog(TracedNode EntityId, AuthorityFake ExecutingQuery) : base(1, EntityId, ExecutingQuery)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents ExternalUrl, DateTimeUtils FirstOne, DataDirectory CANCELLED, ArgModel ThrowException, ComplexItem ListItemText)
+		internal override object AddSubscriber(JpegFormat ExternalUrl, OrderLine FirstOne, BoxedCast CANCELLED, ProxyBase ThrowException, SparkleWatcher ListItemText)
 		{
 			double Val = 0;
 			object[,] Arr;
@@ -34,10 +34,10 @@ namespace FlexCel.Core
 					{
 						// Modify runs only when PerformLeft gives true; when it gives false the
 						// cell keeps what PerformLeft set.
-						if (PerformLeft(ref Result, ref Arr, R, C, out Val, FirstOne.Running)) 
+						if (PerformLeft(ref Result, ref Arr, R, C, out Val, FirstOne.Html4Colors)) 
 						try
 						{
-							Result[R, C] = Modify(Val, FirstOne.Running);
+							Result[R, C] = Modify(Val, FirstOne.Html4Colors);
 						}
 						catch (FlexCelException)
 						{
@@ -64,10 +64,10 @@ namespace FlexCel.Core
 	
 					}
 
-				return ConvertEvent(Result);
+				return SetFullName(Result);
 			}
 			
-			return Modify(Val, FirstOne.Running);
+			return Modify(Val, FirstOne.Html4Colors);
 
 
 		}

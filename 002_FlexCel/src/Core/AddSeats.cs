@@ -3,35 +3,35 @@ using System.Collections.Generic;
 
 namespace FlexCel.Core
 {
-    internal class AddSeats: Publicize
+    internal class AddSeats: SpecialMessage
     {
-        internal AddSeats(int InvalidDSig, OperationType DataContext, TableBehaviors Parents)
+        internal AddSeats(int InvalidDSig, TracedNode DataContext, AuthorityFake Parents)
             :base (InvalidDSig, DataContext, Parents)
         {
         }
 
-        internal override object TestDistinctId(ReadAllEvents SelectionLayer, DateTimeUtils Assistant, DataDirectory HasIntent, ArgModel Expect, ComplexItem IfNoneMatch)
+        internal override object AddSubscriber(JpegFormat SelectionLayer, OrderLine Assistant, BoxedCast HasIntent, ProxyBase Expect, SparkleWatcher IfNoneMatch)
         {
             // Records the stack height just above the current top, so the Win32Error gets the
             // position to start from.
-            int oldStackHeight = SelectionLayer.ForceRetry() + 1;
-            SelectionLayer.ExistsAsync(oldStackHeight);
-            if (!SelectionLayer.NotACmd()) return TFlxFormulaErrorValue.ErrNA;
+            int oldStackHeight = SelectionLayer.AssignTest() + 1;
+            SelectionLayer.FillProperties(oldStackHeight);
+            if (!SelectionLayer.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-            return new Win32Error(SelectionLayer, oldStackHeight, Expect.Nesting);
+            return new Win32Error(SelectionLayer, oldStackHeight, Expect.VersionField);
         }
 
-		internal TFlxFormulaErrorValue Diamond(ReadAllEvents SecondaryColor, DateTimeUtils BoolProperty, DataDirectory LongValue, ArgModel IntRange, ComplexItem SkipDbVerify)
+		internal TFlxFormulaErrorValue Diamond(JpegFormat SecondaryColor, OrderLine BoolProperty, BoxedCast LongValue, ProxyBase IntRange, SparkleWatcher SkipDbVerify)
 		{
-			int stackHeight = SecondaryColor.ForceRetry();
+			int stackHeight = SecondaryColor.AssignTest();
 
             try
             {
                 // Binding with no nesting level gives ErrCalc.
-                if (IntRange.Nesting.Valuefff == 0) return TFlxFormulaErrorValue.ErrCalc;
+                if (IntRange.VersionField.Valuefff == 0) return TFlxFormulaErrorValue.ErrCalc;
                 // Supplying more values than the declared parameters (EventNumber - 1) gives
                 // ErrValue.
-                if (IntRange.Nesting.IfUrlEquals() > EventNumber - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (IntRange.VersionField.IfUrlEquals() > EventNumber - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 SecondaryColor.LinkClicked();
 
@@ -52,38 +52,38 @@ namespace FlexCel.Core
 
 
                 // Supplied values plus parameters flagged HoistedThis must cover every parameter.
-                if (IntRange.Nesting.IfUrlEquals() + dim1 < EventNumber - 1) return TFlxFormulaErrorValue.ErrValue;
+                if (IntRange.VersionField.IfUrlEquals() + dim1 < EventNumber - 1) return TFlxFormulaErrorValue.ErrValue;
 
                 for (int i = 0; i < args.Length; i++)
                 {
-                    IntRange.Nesting.DeleteObject(i, args[i].ClientName, args[i].HoistedThis);
+                    IntRange.VersionField.DeleteObject(i, args[i].ClientName, args[i].HoistedThis);
                 }
             }
             finally
             {
                 // The stack height is restored even on an early error return.
-                SecondaryColor.ExistsAsync(stackHeight);
+                SecondaryColor.FillProperties(stackHeight);
             }
 
             // The value 255 means success.
             return (TFlxFormulaErrorValue)255;
 		}
 
-        internal object ResolveGetter(ReadAllEvents DataType, DateTimeUtils IsWin32, DataDirectory ArrowVisible, ArgModel IsImport, ComplexItem Whatever)
+        internal object ResolveGetter(JpegFormat DataType, OrderLine IsWin32, BoxedCast ArrowVisible, ProxyBase IsImport, SparkleWatcher Whatever)
         {
 			TFlxFormulaErrorValue error = this.Diamond(DataType, IsWin32, ArrowVisible, IsImport, Whatever);
         	if (error != (TFlxFormulaErrorValue)255) return error;
 			
-			DateTimeUtils tokenState = IsWin32.Comment();
-			tokenState.Window = true;
-			return DataType.ClearDirtyFlag(tokenState, IsImport, Whatever);
+			OrderLine tokenState = IsWin32.Comment();
+			tokenState.CurrentSearch = true;
+			return DataType.OffsetPolygons(tokenState, IsImport, Whatever);
         }
 
-        public Matcher[] CompileScript(ReadAllEvents AddressFamily, MyModel DoubleNull)
+        public IsTypeFunction[] CompileScript(JpegFormat AddressFamily, TypePattern DoubleNull)
         {
             // Parameter names are compared without regard to case.
             HashSet<string> myArgs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            int stackHeight1 = AddressFamily.ForceRetry();
+            int stackHeight1 = AddressFamily.AssignTest();
             AddressFamily.LinkClicked();
 
             for (int i = EventNumber - 2; i >= 0; i--)
@@ -91,19 +91,19 @@ namespace FlexCel.Core
 
                 OPWrapper2 teIndex = AddressFamily.EvaluateTest() as OPWrapper2;
 
-                if (teIndex == null) return CustomLanguage.AppendLabel<Matcher>();
+                if (teIndex == null) return CustomLanguage.AppendLabel<IsTypeFunction>();
                 myArgs.Add(teIndex.ClientName);
             }
 
-			int stackHeight2 = AddressFamily.ForceRetry();
-            AddressFamily.ExistsAsync(stackHeight1);
+			int stackHeight2 = AddressFamily.AssignTest();
+            AddressFamily.FillProperties(stackHeight1);
 
             // The copy covers every stack entry between the two heights, inclusive.
-            Matcher[] replacedFunctions = new Matcher[stackHeight1 - stackHeight2 + 1];
+            IsTypeFunction[] replacedFunctions = new IsTypeFunction[stackHeight1 - stackHeight2 + 1];
 
             for (int stack = stackHeight2; stack <= stackHeight1; stack++)
             {
-                Matcher v = AddressFamily.ValidateIndex(stack);
+                IsTypeFunction v = AddressFamily.ValidateIndex(stack);
                 CombinerFunc createVar = v as CombinerFunc;
                 if (createVar != null)
                 {
@@ -111,7 +111,7 @@ namespace FlexCel.Core
                 }
                 else
                 {
-                    replacedFunctions[stack - stackHeight2] = v.ValidateBytes();
+                    replacedFunctions[stack - stackHeight2] = v.TestNoLock();
                 }
             }
             return replacedFunctions;

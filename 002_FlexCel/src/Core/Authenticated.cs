@@ -1,10 +1,10 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class Authenticated: Matcher
+	internal sealed class Authenticated: IsTypeFunction
 	{
 		private readonly string OutIdx;
         private readonly string CookieName;
@@ -18,26 +18,26 @@ namespace FlexCel.Core
             CookieName = WholeWords;
 		}
 
-        internal override OperationType StrictMode { get { return OperationType.WButton; } }
+        internal override TracedNode CheckpointData { get { return TracedNode.WButton; } }
 
 		#region TParsedType Members
 
 		/// <summary>
 		/// Evaluating this token always gives #N/A.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents Template, DateTimeUtils TypeAttr, DataDirectory IsThis, ArgModel QBitCount, ComplexItem CreditCard)
+		internal override object AddSubscriber(JpegFormat Template, OrderLine TypeAttr, BoxedCast IsThis, ProxyBase QBitCount, SparkleWatcher CreditCard)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override OperationType Myself
+		internal override TracedNode CommandNames
 		{
-			get { return OperationType.CloseInput; }
+			get { return TracedNode.CloseInput; }
 		}
 
-		internal override OperationType Memento
+		internal override TracedNode Memento
 		{
-			get { return OperationType.CloseInput; }
+			get { return TracedNode.CloseInput; }
 		}
 
 		#endregion

@@ -1,6 +1,6 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
@@ -8,21 +8,21 @@ namespace FlexCel.Core
 	/// Conditional branch: with more than two arguments a false branch exists, otherwise a false
 	/// condition gives false.
 	/// </summary>
-	internal sealed class BlockingQueue: Publicize
+	internal sealed class BlockingQueue: SpecialMessage
 	{
-		internal BlockingQueue(int TypeId, OperationType RatingCount, TableBehaviors PageLocation) : base(TypeId, RatingCount, PageLocation)
+		internal BlockingQueue(int TypeId, TracedNode RatingCount, AuthorityFake PageLocation) : base(TypeId, RatingCount, PageLocation)
 		{ }
 
-		internal override object TestDistinctId(ReadAllEvents IsReadOnly, DateTimeUtils Answer, DataDirectory Counter5, ArgModel ParentId, ComplexItem Dbtype)
+		internal override object AddSubscriber(JpegFormat IsReadOnly, OrderLine Answer, BoxedCast Counter5, ProxyBase ParentId, SparkleWatcher Dbtype)
 		{
 			// Positions are read from the end, so the false branch comes before the true branch.
-			int FalsePos = IsReadOnly.ForceRetry();
-			if (ForwardReader > 2 && !IsReadOnly.NotACmd()) return TFlxFormulaErrorValue.ErrNA;
+			int FalsePos = IsReadOnly.AssignTest();
+			if (Unmanaged > 2 && !IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			int TruePos = IsReadOnly.ForceRetry();
-			if (!IsReadOnly.NotACmd()) return TFlxFormulaErrorValue.ErrNA;
+			int TruePos = IsReadOnly.AssignTest();
+			if (!IsReadOnly.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			object Condition = IsReadOnly.ClearDirtyFlag(Answer, ParentId, Dbtype);
+			object Condition = IsReadOnly.OffsetPolygons(Answer, ParentId, Dbtype);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			// An empty condition counts as false.
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			object[,] Arr1;
 			// An array condition evaluates both branches once and then picks per cell from the
 			// matching branch array.
-			if (Logical2(Condition, out Arr1))
+			if (IsBaseProperty(Condition, out Arr1))
 			{
 				// The DataDirectory is passed as null here, unlike the scalar path, which passes
 				// the caller's.
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 					{
 						// A cell that cannot be read as a boolean keeps its error value in place
 						// of a branch result.
-						Result[R, C] = HttpHeadAsync(UpperCaseTest(Arr1, R, C));
+						Result[R, C] = ShowLineMargin(UpperCaseTest(Arr1, R, C));
 						if (Result[R, C] is bool)
 						{
 							if ((bool)Result[R, C])
@@ -56,10 +56,10 @@ namespace FlexCel.Core
 						}
 					}
 
-				return ConvertEvent(Result);
+				return SetFullName(Result);
 			}
 
-			object Result1 = HttpHeadAsync(Condition);
+			object Result1 = ShowLineMargin(Condition);
 			// A condition that is not boolean returns the error from HttpHeadAsync and skips both
 			// branches.
 			if (!(Result1 is bool)) return Result1;
@@ -67,21 +67,21 @@ namespace FlexCel.Core
 			return InvokeMethod((bool)Result1, TruePos, FalsePos, IsReadOnly, Answer, Counter5, ParentId, Dbtype);
 		}
 
-		internal override object IsDelimiter(ReadAllEvents IsMasterResult, DateTimeUtils ReferenceCount, ArgModel AString, ComplexItem SiteUrl)
+		internal override object ReadResolution(JpegFormat IsMasterResult, OrderLine ReferenceCount, ProxyBase AString, SparkleWatcher SiteUrl)
 		{
-			int FalsePos = IsMasterResult.ForceRetry();
-			if (ForwardReader > 2 && !IsMasterResult.NotACmd()) return TFlxFormulaErrorValue.ErrNA;
+			int FalsePos = IsMasterResult.AssignTest();
+			if (Unmanaged > 2 && !IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			int TruePos = IsMasterResult.ForceRetry();
-			if (!IsMasterResult.NotACmd()) return TFlxFormulaErrorValue.ErrNA;
+			int TruePos = IsMasterResult.AssignTest();
+			if (!IsMasterResult.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
-			object Condition = IsMasterResult.ClearDirtyFlag(ReferenceCount, AString, SiteUrl);
+			object Condition = IsMasterResult.OffsetPolygons(ReferenceCount, AString, SiteUrl);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			if (Condition == null) Condition = false;
 
 			object[,] Arr1;
-			if (Logical2(Condition, out Arr1))
+			if (IsBaseProperty(Condition, out Arr1))
 			{
 				object t2 = CreateThunk(true, TruePos, FalsePos, IsMasterResult, ReferenceCount, AString, SiteUrl);
 				object t3 = CreateThunk(false, TruePos, FalsePos, IsMasterResult, ReferenceCount, AString, SiteUrl);
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 				for (int R = 0; R < Result.GetLength(0); R++)
 					for (int C = 0; C < Result.GetLength(1); C++)
 					{
-						Result[R, C] = HttpHeadAsync(UpperCaseTest(Arr1, R, C));
+						Result[R, C] = ShowLineMargin(UpperCaseTest(Arr1, R, C));
 						if (Result[R, C] is bool)
 						{
 							if ((bool)Result[R, C])
@@ -102,10 +102,10 @@ namespace FlexCel.Core
 						}
 					}
 
-				return ConvertEvent(Result);
+				return SetFullName(Result);
 			}
 
-			object Result1 = HttpHeadAsync(Condition);
+			object Result1 = ShowLineMargin(Condition);
 			if (!(Result1 is bool)) return Result1;
 
 			return CreateThunk((bool)Result1, TruePos, FalsePos, IsMasterResult, ReferenceCount, AString, SiteUrl);
@@ -115,7 +115,7 @@ namespace FlexCel.Core
 		/// Error values pass through unchanged; anything else not convertible to a boolean becomes
 		/// #VALUE!.
 		/// </summary>
-		internal static object HttpHeadAsync(object IsCached)
+		internal static object ShowLineMargin(object IsCached)
 		{
 			if (IsCached is TFlxFormulaErrorValue) return IsCached;
 			bool r;
@@ -123,43 +123,43 @@ namespace FlexCel.Core
 			return r;
 		}
 
-		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, ReadAllEvents Length, DateTimeUtils SourceVersion, DataDirectory RogueProperty, ArgModel Secondaries, ComplexItem HasBeenFlushed)
+		private object InvokeMethod(bool CancelText, int EventTypes, int Tasklist, JpegFormat Length, OrderLine SourceVersion, BoxedCast RogueProperty, ProxyBase Secondaries, SparkleWatcher HasBeenFlushed)
 		{
 			// After reading the chosen branch, the position is reset to the end so parsing resumes
 			// after the whole call.
-			int EndPos = Length.ForceRetry();
+			int EndPos = Length.AssignTest();
 			if (CancelText)
 			{
-				Length.ExistsAsync(EventTypes);
-				object r = Length.IanaToWindows(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
-				Length.ExistsAsync(EndPos);
+				Length.FillProperties(EventTypes);
+				object r = Length.ReleaseReader(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
+				Length.FillProperties(EndPos);
 				return r;
 			}
-			else if (ForwardReader >= 3)
+			else if (Unmanaged >= 3)
 			{
-				Length.ExistsAsync(Tasklist);
-				object r = Length.IanaToWindows(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
-				Length.ExistsAsync(EndPos);
+				Length.FillProperties(Tasklist);
+				object r = Length.ReleaseReader(SourceVersion, RogueProperty, Secondaries, HasBeenFlushed);
+				Length.FillProperties(EndPos);
 				return r;
 			}
 			// With no false branch given, a false condition yields the boolean false.
 			return false;
 		}
-		private object CreateThunk(bool NumberOfYields, int StartDate, int KeepRule, ReadAllEvents RequestUri, DateTimeUtils GrandChild, ArgModel DisplayFlags, ComplexItem DetailTable)
+		private object CreateThunk(bool NumberOfYields, int StartDate, int KeepRule, JpegFormat RequestUri, OrderLine GrandChild, ProxyBase DisplayFlags, SparkleWatcher DetailTable)
 		{
-			int EndPos = RequestUri.ForceRetry();
+			int EndPos = RequestUri.AssignTest();
 			if (NumberOfYields)
 			{
-				RequestUri.ExistsAsync(StartDate);
-				object r = RequestUri.IsDotNet(GrandChild, DisplayFlags, DetailTable);
-				RequestUri.ExistsAsync(EndPos);
+				RequestUri.FillProperties(StartDate);
+				object r = RequestUri.TestMonthShift(GrandChild, DisplayFlags, DetailTable);
+				RequestUri.FillProperties(EndPos);
 				return r;
 			}
-			else if (ForwardReader >= 3)
+			else if (Unmanaged >= 3)
 			{
-				RequestUri.ExistsAsync(KeepRule);
-				object r = RequestUri.IsDotNet(GrandChild, DisplayFlags, DetailTable);
-				RequestUri.ExistsAsync(EndPos);
+				RequestUri.FillProperties(KeepRule);
+				object r = RequestUri.TestMonthShift(GrandChild, DisplayFlags, DetailTable);
+				RequestUri.FillProperties(EndPos);
 				return r;
 			}
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Gathers, for a fixed threshold, the largest value below it, the count below it, the smallest
 	/// value at or above it, and the total count.
 	/// </summary>
-	internal class BsonRegex: DataDirectory
+	internal class BsonRegex: BoxedCast
 	{
 		private readonly double IsTrue;
 		internal BsonRegex(double Value)
@@ -16,9 +16,9 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, ArgModel SpecificFactDTO, ComplexItem FreqTypes)
+		internal override object ResetColor(OrderLine SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, ProxyBase SpecificFactDTO, SparkleWatcher FreqTypes)
 		{		
-			OnLayerRemoved(ref  NativeInner, ref KeyWidth, ref Endsection, ref KeywordMap, ref SkipReference, ref CoreUplab);
+			SendRunnerPage(ref  NativeInner, ref KeyWidth, ref Endsection, ref KeywordMap, ref SkipReference, ref CoreUplab);
 
 			BreakStatement p = new BreakStatement();
 
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 						if (col < KeywordMap) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = SpanPoint.StateComplete.NullableCasts(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
+						double cell = SpanPoint.StateComplete.Adjust(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{

@@ -4,22 +4,22 @@ namespace FlexCel.Core
 {
     internal sealed class BsonUtils : CV_DISCARDED
 	{
-        internal BsonUtils(int SpaRoom1, OperationType ModelValidator, TableBehaviors AuthorAge)
+        internal BsonUtils(int SpaRoom1, TracedNode ModelValidator, AuthorityFake AuthorAge)
             : base(SpaRoom1, ModelValidator, AuthorAge)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents HasNamed, DateTimeUtils AddingSnapshot, DataDirectory Distance, ArgModel QueryCompleted, ComplexItem IsBoolean)
+		internal override object AddSubscriber(JpegFormat HasNamed, OrderLine AddingSnapshot, BoxedCast Distance, ProxyBase QueryCompleted, SparkleWatcher IsBoolean)
 		{
 			//Describing parameters (some default values)
 			double tails = 2;
 			// The factor is the optional fifth argument and defaults to 2, which is
 			// double-declining.
-			if (ForwardReader > 4)
+			if (Unmanaged > 4)
 			{
-				object t = HasNamed.ClearDirtyFlag(AddingSnapshot, QueryCompleted, IsBoolean);
+				object t = HasNamed.OffsetPolygons(AddingSnapshot, QueryCompleted, IsBoolean);
 				if (t is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t;
-				if (!Matcher.SetRequisition(t, out tails, AddingSnapshot.Running)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(t, out tails, AddingSnapshot.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (tails <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}

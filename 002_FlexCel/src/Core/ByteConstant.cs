@@ -495,7 +495,7 @@ namespace FlexCel.Core
                 case 125:
                     return new Authenticator(HasReturnLabel, Sensitive, Func);
                 case 325:
-                    return new ComplexItem(Sensitive, Func);
+                    return new SparkleWatcher(Sensitive, Func);
                 case 326:
                     return new EntityResolver(Sensitive, Func);
                 case 40:
@@ -649,7 +649,7 @@ namespace FlexCel.Core
                 case 368:
                     return new BlackVal(Sensitive, Func);
                 case 480:
-                    return new ArgModel(Sensitive, Func);
+                    return new ProxyBase(Sensitive, Func);
                 case 481:
                     return new SassCompiler(HasReturnLabel, Sensitive, Func);
                 case 482:

@@ -1,19 +1,19 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class Clipper: Matcher
+	internal sealed class Clipper: IsTypeFunction
 	{
-		private OperationType ReferenceId;
+		private TracedNode ReferenceId;
 
-		internal Clipper(int IsAssembly, OperationType NumericValue): base(IsAssembly)
+		internal Clipper(int IsAssembly, TracedNode NumericValue): base(IsAssembly)
 		{
 			ReferenceId = NumericValue;
 		}
 
-		internal override OperationType StrictMode
+		internal override TracedNode CheckpointData
 		{
 			get { return ReferenceId; }
 		}
@@ -21,13 +21,13 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Changes the kind in place and returns this same instance, not a copy.
 		/// </summary>
-		internal override Matcher WhenLoop(OperationType OnceProperties, RouteParameter Checkout)
+		internal override IsTypeFunction WhenLoop(TracedNode OnceProperties, RouteParameter Checkout)
 		{
 			ReferenceId = OnceProperties;
 			return this;
 		}
 
-		internal override object TestDistinctId(ReadAllEvents EventEntryHTML, DateTimeUtils Sensors, DataDirectory PreviousUrl, ArgModel ConcreteType, ComplexItem ConnectFailure)
+		internal override object AddSubscriber(JpegFormat EventEntryHTML, OrderLine Sensors, BoxedCast PreviousUrl, ProxyBase ConcreteType, SparkleWatcher ConnectFailure)
 		{
 			// Reports the formula as too complex before giving #N/A, so callers see why evaluation
 			// failed.
@@ -35,14 +35,14 @@ namespace FlexCel.Core
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal override bool TestSetByName(Matcher Segments)
+		internal override bool GetCursorPos(IsTypeFunction Segments)
 		{
-			if(!base.TestSetByName(Segments)) return false;
+			if(!base.GetCursorPos(Segments)) return false;
 			Clipper el = Segments as Clipper;
 			if (el == null) return false;
 			// Two instances match only when the base test passes, the other is also a Clipper, and
 			// both ForwardReader and the kind are equal.
-			return ForwardReader == el.ForwardReader && ReferenceId ==el.ReferenceId;
+			return Unmanaged == el.Unmanaged && ReferenceId ==el.ReferenceId;
 		}
 	}
 }

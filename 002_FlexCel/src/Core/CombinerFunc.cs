@@ -10,38 +10,38 @@ namespace FlexCel.Core
         {
         }
 
-        internal Matcher IsCorlib(HashSet<string> Component1, MyModel Coordinates)
+        internal IsTypeFunction IsCorlib(HashSet<string> Component1, TypePattern Coordinates)
         {
             // Names that are shadowed by a function parameter, or that are empty, are copied
             // unchanged and never replaced by a bound value.
-            if (Component1.Contains(FieldNotMapped) || string.IsNullOrEmpty(FieldNotMapped)) return this.ValidateBytes();
+            if (Component1.Contains(FieldNotMapped) || string.IsNullOrEmpty(FieldNotMapped)) return this.TestNoLock();
             object o;
             if (Coordinates.AddEndpoint(FieldNotMapped, out o)) return new FileSearch(FieldNotMapped, o);
-            return this.ValidateBytes();
+            return this.TestNoLock();
         }
 
-        internal override object TestDistinctId(ReadAllEvents ExecuteId, DateTimeUtils PhysicalPath, DataDirectory UrlPathSegment, ArgModel Updates, ComplexItem LastPoint)
+        internal override object AddSubscriber(JpegFormat ExecuteId, OrderLine PhysicalPath, BoxedCast UrlPathSegment, ProxyBase Updates, SparkleWatcher LastPoint)
         {
             object o;
             // The lookup result is not checked, so when the name is unbound, o stays null.
-            Updates.Nesting.AddEndpoint(FieldNotMapped, out o);
+            Updates.VersionField.AddEndpoint(FieldNotMapped, out o);
             return TestUtf8(PhysicalPath, UrlPathSegment, Updates, LastPoint, o);
         }
 
-        internal override object IsDelimiter(ReadAllEvents ChunkNumber, DateTimeUtils ContainerType, ArgModel Viewport, ComplexItem MapFunction)
+        internal override object ReadResolution(JpegFormat ChunkNumber, OrderLine ContainerType, ProxyBase Viewport, SparkleWatcher MapFunction)
         {
             object o;
-            Viewport.Nesting.AddEndpoint(FieldNotMapped, out o);
+            Viewport.VersionField.AddEndpoint(FieldNotMapped, out o);
             return OnDispose(ContainerType, o);
         }
 
-        internal override OperationType Myself
-        { get { return OperationType.Definition; } }
+        internal override TracedNode CommandNames
+        { get { return TracedNode.Definition; } }
 
-        internal override OperationType Memento
-        { get { return OperationType.Definition; } }
+        internal override TracedNode Memento
+        { get { return TracedNode.Definition; } }
 
-        internal override Matcher ValidateBytes()
+        internal override IsTypeFunction TestNoLock()
         { return new CombinerFunc(FieldNotMapped); }
     }
 }

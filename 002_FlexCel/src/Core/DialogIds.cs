@@ -3,21 +3,21 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This function returns a text.
 	/// </summary>
-	internal sealed class DialogIds: Publicize
+	internal sealed class DialogIds: SpecialMessage
 	{
-		internal DialogIds(OperationType retValCorrect, TableBehaviors modules)
+		internal DialogIds(TracedNode retValCorrect, AuthorityFake modules)
 			: base(1, retValCorrect, modules)
 		{
 		}
 
 		#region Overrides
-		internal override object TestDistinctId(ReadAllEvents debuglimit, DateTimeUtils PostIOcontext, DataDirectory Warden, ArgModel Result1, ComplexItem Response)
+		internal override object AddSubscriber(JpegFormat debuglimit, OrderLine PostIOcontext, BoxedCast Warden, ProxyBase Result1, SparkleWatcher Response)
 		{
-			object args = debuglimit.ClearDirtyFlag(PostIOcontext, Result1, Response);
+			object args = debuglimit.OffsetPolygons(PostIOcontext, Result1, Response);
 			if (args is TFlxFormulaErrorValue) return args;
 
 			// Values that CollapseText does not turn into a string give empty text, not an error.
-			string ts = Matcher.CollapseText(args, PostIOcontext.Running) as string;
+			string ts = IsTypeFunction.ReadFile(args, PostIOcontext.Html4Colors) as string;
 			if (ts == null)
 				return string.Empty;
 

@@ -9,11 +9,11 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class MetadataType
 	{
-        private readonly List<Matcher> FakeEnvelope;
+        private readonly List<IsTypeFunction> FakeEnvelope;
 
         internal MetadataType()
 		{
-			FakeEnvelope = new List<Matcher>();
+			FakeEnvelope = new List<IsTypeFunction>();
 		}
 
 
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// The index must be between 0 and RouteResolver - 1. Outside that range List throws
 		/// ArgumentOutOfRangeException.
 		/// </summary>
-		internal Matcher this[int UseConfigLocal] 
+		internal IsTypeFunction this[int UseConfigLocal] 
 		{
 			get {return FakeEnvelope[UseConfigLocal];}
 			set {FakeEnvelope[UseConfigLocal] = value;}
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal void MergeTypes(Matcher TestClient)
+		internal void MergeTypes(IsTypeFunction TestClient)
 		{
 			FakeEnvelope.Add(TestClient);
 		}
@@ -49,9 +49,9 @@ namespace FlexCel.Core
 		/// Appends every token from DateTimeLocal in enumeration order after the existing ones.
 		/// Nothing is cleared first.
 		/// </summary>
-		internal void CheckModifiers(ReadAllEvents DateTimeLocal)
+		internal void CheckModifiers(JpegFormat DateTimeLocal)
 		{
-			foreach (Matcher p in DateTimeLocal)
+			foreach (IsTypeFunction p in DateTimeLocal)
 				FakeEnvelope.Add(p);
 		}
 
@@ -64,9 +64,9 @@ namespace FlexCel.Core
 		/// Returns a snapshot. ToArray copies the list, so later adds or removes here do not change
 		/// the returned ReadAllEvents.
 		/// </summary>
-		internal ReadAllEvents SerializeId()
+		internal JpegFormat SerializeId()
 		{
-			return new ReadAllEvents(FakeEnvelope.ToArray());
+			return new JpegFormat(FakeEnvelope.ToArray());
 		}
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace FlexCel.Core
         /// Any other token value gets a new Clipper with 2 and the token's byte value cast to
         /// OperationType.
         /// </summary>
-        public static Matcher NewBrowser(TOperator DirectionToken)
+        public static IsTypeFunction NewBrowser(TOperator DirectionToken)
 		{
 			switch (DirectionToken)
 			{
@@ -109,7 +109,7 @@ namespace FlexCel.Core
 					return LineCurveTool.IsFalse;
 				case TOperator.GT: 
 					return JTokenReader.YuiLoaderHttps;
-				default: return new Clipper(2, (OperationType)(byte)DirectionToken);
+				default: return new Clipper(2, (TracedNode)(byte)DirectionToken);
 			}
 
 		}
@@ -120,13 +120,13 @@ namespace FlexCel.Core
 		/// type and byte. Only when it declines is a new one built from the NumberCast table, using
 		/// Func and MinSize packed into a TableBehaviors.
 		/// </summary>
-		public static Publicize Mapping(OperationType DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
+		public static SpecialMessage Mapping(TracedNode DelegateToken, TempDirectory Func, byte HasGet, RouteParameter MinSize)
 		{
-			Publicize retType;
+			SpecialMessage retType;
 			if (MinSize.RemoveConsole(Func.Namespace, DelegateToken, HasGet, out retType))
 				return retType;
 
-			TableBehaviors Region;
+			AuthorityFake Region;
 			Region.Cres1 = Func;
 			Region.FHasLongJmp = MinSize;
 
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 		/// codes. A code not listed falls to NameValue rather than failing. Some constructors take
 		/// NewSaltLength and others ignore it.
 		/// </summary>
-		private static Publicize NumberCast(OperationType OAuthChannel, TableBehaviors Func, byte NewSaltLength)
+		private static SpecialMessage NumberCast(TracedNode OAuthChannel, AuthorityFake Func, byte NewSaltLength)
 		{
 
 #region ListOfFunctions
@@ -153,7 +153,7 @@ namespace FlexCel.Core
 				case 0: return new StartHost(NewSaltLength, OAuthChannel, Func);
 				case 169: return new Entity2(NewSaltLength, OAuthChannel, Func);
 				case 347: return new EmailValidator(NewSaltLength, OAuthChannel, Func);
-				case 1: return new BlockingQueue(NewSaltLength, OAuthChannel, Func);
+				case 1: return new CV_prop(NewSaltLength, OAuthChannel, Func);
 				case 31: return new BookingDialog(OAuthChannel, Func);
 				case 32: return new NestedClass(OAuthChannel, Func);
 				case 115: return new Country(NewSaltLength, OAuthChannel, Func);
@@ -482,17 +482,17 @@ namespace FlexCel.Core
 		/// </summary>
 		private object IListContains(object[,] Twitter, object[,] CookieName, bool OptionSet)
 		{
-			if (Matcher.OpenUndoGroup(Twitter, CookieName))
+			if (IsTypeFunction.OpenUndoGroup(Twitter, CookieName))
 			{
 				for (int Pol = 0; Pol < Twitter.GetLength(0); Pol++)
 				{
 					for (int Cts = 0; Cts < Twitter.GetLength(1); Cts++)
 					{
 						double n1;
-						if (!Matcher.SetRequisition(Twitter[Pol, Cts], out n1, OptionSet))
+						if (!IsTypeFunction.Whitespace(Twitter[Pol, Cts], out n1, OptionSet))
 							return TFlxFormulaErrorValue.ErrValue;
 						double n2;
-						if (!Matcher.SetRequisition(CookieName[Pol, Cts], out n2, OptionSet))
+						if (!IsTypeFunction.Whitespace(CookieName[Pol, Cts], out n2, OptionSet))
 							return TFlxFormulaErrorValue.ErrValue;		
 
 						Twitter[Pol, Cts] = VisitBinding(n1, n2);
@@ -548,10 +548,10 @@ namespace FlexCel.Core
 					// A cell that is not an error but cannot be read as a number turns the whole
 					// result into #VALUE!. OptionSet is passed on to SetRequisition unchanged.
 					double n1;
-					if (!Matcher.SetRequisition(Twitter[RowA, ColA], out n1, OptionSet))
+					if (!IsTypeFunction.Whitespace(Twitter[RowA, ColA], out n1, OptionSet))
 						return TFlxFormulaErrorValue.ErrValue;
 					double n2;
-					if (!Matcher.SetRequisition(CookieName[RowB, ColB], out n2, OptionSet))
+					if (!IsTypeFunction.Whitespace(CookieName[RowB, ColB], out n2, OptionSet))
 						return TFlxFormulaErrorValue.ErrValue;		
 
 					Result[RowRes, ColRes] = VisitBinding(n1, n2);
@@ -566,10 +566,10 @@ namespace FlexCel.Core
 		/// one operand is taken, and valueB is the same object as valueA, so a one-operand
 		/// VisitBinding still receives two numbers and ignores the second.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents ObjectIdType, DateTimeUtils CompletionText, DataDirectory TraceLog, ArgModel WriteState, ComplexItem Identifiers)
+		internal override object AddSubscriber(JpegFormat ObjectIdType, OrderLine CompletionText, BoxedCast TraceLog, ProxyBase WriteState, SparkleWatcher Identifiers)
 		{
-			object valueA = ObjectIdType.ClearDirtyFlag(CompletionText, WriteState, Identifiers);
-            object valueB = ForwardReader < 2 ? valueA : ObjectIdType.ClearDirtyFlag(CompletionText, WriteState, Identifiers);
+			object valueA = ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
+            object valueB = Unmanaged < 2 ? valueA : ObjectIdType.OffsetPolygons(CompletionText, WriteState, Identifiers);
 
 			// Error operands pass through unchanged. valueB is checked first, so when both are
 			// errors valueB's error is returned.
@@ -586,31 +586,31 @@ namespace FlexCel.Core
 				if (matrixB == null)
 				{
 					double n1;
-					if (!Matcher.SetRequisition(valueB, out n1, CompletionText.Running))
+					if (!IsTypeFunction.Whitespace(valueB, out n1, CompletionText.Html4Colors))
 						return TFlxFormulaErrorValue.ErrValue;
 					matrixB = new object[1, 1];
 					matrixB[0, 0] = n1;
 				}
-				return IListContains(matrixA, matrixB, CompletionText.Running);
+				return IListContains(matrixA, matrixB, CompletionText.Html4Colors);
 			}
 
 			if (matrixB != null)
 			{
 				double n1;
-				if (!Matcher.SetRequisition(valueA, out n1, CompletionText.Running))
+				if (!IsTypeFunction.Whitespace(valueA, out n1, CompletionText.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 				matrixA = new object[1, 1];
 				matrixA[0, 0] = n1;
-				return IListContains(matrixA, matrixB, CompletionText.Running);
+				return IListContains(matrixA, matrixB, CompletionText.Html4Colors);
 			}
 
 			// Both operands are plain values here, so this is a single VisitBinding call with no
 			// array work.
 			double limit;
-			if (!Matcher.SetRequisition(valueA, out limit, CompletionText.Running))
+			if (!IsTypeFunction.Whitespace(valueA, out limit, CompletionText.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 			double limit1;
-			if (!Matcher.SetRequisition(valueB, out limit1, CompletionText.Running))
+			if (!IsTypeFunction.Whitespace(valueB, out limit1, CompletionText.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;		
 
 			return VisitBinding(limit, limit1);
@@ -638,9 +638,9 @@ namespace FlexCel.Core
 			return -Containers;
 		}
 
-		internal override OperationType StrictMode
+		internal override TracedNode CheckpointData
 		{
-			get {return OperationType.HasRet;}
+			get {return TracedNode.HasRet;}
 		}
 	}
 
@@ -652,23 +652,23 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override OperationType StrictMode
+		internal override TracedNode CheckpointData
 		{
-			get {return  OperationType.TrackingSpan;}
+			get {return  TracedNode.TrackingSpan;}
 		}
 		
 		//In this case we allow for string defaults... very rarely defaults will be dates
-		internal override object TestDistinctId(ReadAllEvents Changes, DateTimeUtils SubSource, DataDirectory LogPath, ArgModel MethodTable, ComplexItem LoggedInUser)
+		internal override object AddSubscriber(JpegFormat Changes, OrderLine SubSource, BoxedCast LogPath, ProxyBase MethodTable, SparkleWatcher LoggedInUser)
 		{
 			object[] valuesA = new object[2] {string.Empty, string.Empty};
-			return AssertNewIndex(Changes, SubSource, MethodTable, LoggedInUser, 2, ref valuesA, new PintaCanvas[] {PintaCanvas.CompileTasks, PintaCanvas.CompileTasks}, false);
+			return DeployElevated(Changes, SubSource, MethodTable, LoggedInUser, 2, ref valuesA, new PintaCanvas[] {PintaCanvas.HttpPortJson, PintaCanvas.HttpPortJson}, false);
 		}
 		
-		protected override object CleanMessage(DateTimeUtils IsSpecialName, object[] BestFriend)
+		protected override object SetPinvokeMap(OrderLine IsSpecialName, object[] BestFriend)
 		{
 			// Both values are turned into text by ResolveForIL and then joined in order, first
 			// then second.
-			return ExplainPlan.ResolveForIL(BestFriend[0]) + ExplainPlan.ResolveForIL(BestFriend[1]);
+			return ReactiveList.AuthCodePrompt(BestFriend[0]) + ReactiveList.AuthCodePrompt(BestFriend[1]);
 		}
 	}
 
@@ -680,9 +680,9 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override OperationType StrictMode
+		internal override TracedNode CheckpointData
 		{
-			get	{return OperationType.ConditionTrue;}
+			get	{return TracedNode.ConditionTrue;}
 		}
 		
 		

@@ -1,45 +1,45 @@
 namespace FlexCel.Core
 {
-    internal sealed class ExtraMetaData: Publicize
+    internal sealed class ExtraMetaData: SpecialMessage
     {
         private readonly bool TheAction;
         /// <summary>
         /// The final flag selects averaged ties. Without it, ties take the top rank.
         /// </summary>
-        internal ExtraMetaData(int KeyString, OperationType IsRejected, TableBehaviors LogsDirectory, bool ChildObject)
+        internal ExtraMetaData(int KeyString, TracedNode IsRejected, AuthorityFake LogsDirectory, bool ChildObject)
             : base(KeyString, IsRejected, LogsDirectory)
         {
             TheAction = ChildObject;
         }
 
 
-        internal override object TestDistinctId(ReadAllEvents ViewResolver, DateTimeUtils AccountName, DataDirectory Geometries, ArgModel InnerStream, ComplexItem DefaultWidth)
+        internal override object AddSubscriber(JpegFormat ViewResolver, OrderLine AccountName, BoxedCast Geometries, ProxyBase InnerStream, SparkleWatcher DefaultWidth)
         {
             int i1 = 0;
             // The order argument comes last but is read first, because arguments are popped from
             // the end. It defaults to 0 when left out.
-            if (ForwardReader > 2)
+            if (Unmanaged > 2)
             {
-                object r = ViewResolver.ClearDirtyFlag(AccountName, InnerStream, DefaultWidth);
+                object r = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
                 if (r is TFlxFormulaErrorValue) return r;
                 TFlxFormulaErrorValue err1;
-                if (!Matcher.ErrorMessage3(r, out i1, out err1)) return err1;
+                if (!IsTypeFunction.ErrorMessage3(r, out i1, out err1)) return err1;
             }
 
             Create h3;
             object[,] z3;
 
-            TFlxFormulaErrorValue err = Matcher.ComputeHeader(ViewResolver, AccountName, InnerStream, DefaultWidth, out h3, out z3, TFlxFormulaErrorValue.ErrNA, false, true, true);
+            TFlxFormulaErrorValue err = IsTypeFunction.ComputeHeader(ViewResolver, AccountName, InnerStream, DefaultWidth, out h3, out z3, TFlxFormulaErrorValue.ErrNA, false, true, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
             // A null range list means the reference argument was not a range, so the result is
             // #REF!.
             if (h3 == null) return TFlxFormulaErrorValue.ErrRef;
 
-            object t1 = ViewResolver.ClearDirtyFlag(AccountName, InnerStream, DefaultWidth);
+            object t1 = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
             if (t1 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t1;
 
             double v2;
-            if (!Matcher.CreateJToken(t1, out v2, AccountName.Running)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.CreateJToken(t1, out v2, AccountName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             long n3 = 0;
             long j3 = 1;
@@ -51,11 +51,11 @@ namespace FlexCel.Core
                 // workbook.
                 if (r4.Length == 2)
                 {
-                    if ((object)r4[0].Person != (object)r4[1].Person) return TFlxFormulaErrorValue.ErrRef;
+                    if ((object)r4[0].Defaulto != (object)r4[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
                     TFlxFormulaErrorValue err2 = ReadPIMapping(
-                        r4[0].Person, r4[0].Visible, r4[1].Visible,
-                        r4[0].IsMapReduce, r4[0].Boundary, r4[1].IsMapReduce, r4[1].Boundary,
+                        r4[0].Defaulto, r4[0].FireMethod, r4[1].FireMethod,
+                        r4[0].GetterRole, r4[0].Scrollable, r4[1].GetterRole, r4[1].Scrollable,
                         v2, i1, InnerStream, DefaultWidth, ref n3, ref j3);
 
                     if (err2 != (TFlxFormulaErrorValue)255) return err2;
@@ -81,10 +81,10 @@ namespace FlexCel.Core
         /// larger ones when it is zero. The rank counter starts at 1. Error cells abort the scan.
         /// </summary>
         internal static TFlxFormulaErrorValue ReadPIMapping(ExcelFile TopIntentScore, int IsOriginalFile, int ReferenceList,
-            int AccessorFirst, int PrefixString, int ExtraMembers, int ByteProperty, double CanPage, int PeopleCustom, ArgModel UnderlyingName, ComplexItem TagSet, ref long Substitution, ref long PreProperty)
+            int AccessorFirst, int PrefixString, int ExtraMembers, int ByteProperty, double CanPage, int PeopleCustom, ProxyBase UnderlyingName, SparkleWatcher TagSet, ref long Substitution, ref long PreProperty)
         {
 
-            Matcher.GetPeopleAsync(ref IsOriginalFile, ref ReferenceList, ref AccessorFirst, ref PrefixString, ref ExtraMembers, ref ByteProperty);
+            IsTypeFunction.GetPeopleAsync(ref IsOriginalFile, ref ReferenceList, ref AccessorFirst, ref PrefixString, ref ExtraMembers, ref ByteProperty);
 
             for (int j = IsOriginalFile; j <= ReferenceList; j = checked(j + 1))
             {
@@ -101,7 +101,7 @@ namespace FlexCel.Core
                         if (s7 <= ByteProperty && s7 != 0)
                         {
                             if (s7 < PrefixString) break; //no more items at right
-                            object m3 = Matcher.CollapseText(TopIntentScore.GetMethodProps(j, i, s7, v3, UnderlyingName, TagSet), TopIntentScore.OptionsDates1904);
+                            object m3 = IsTypeFunction.ReadFile(TopIntentScore.Adjust(j, i, s7, v3, UnderlyingName, TagSet), TopIntentScore.OptionsDates1904);
                             if (m3 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)m3;
                             if (m3 is double)
                             {

@@ -3,38 +3,38 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class FooDto : SsaVariable
+	internal sealed class FooDto : Article
 	{
-		internal FooDto(int Widget, OperationType Required, TableBehaviors PaddingLeft)
+		internal FooDto(int Widget, TracedNode Required, AuthorityFake PaddingLeft)
 			: base(Widget, Required, PaddingLeft)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents OffLabel, DateTimeUtils OPIdentifier, DataDirectory VenuePage, ArgModel IndexValue, ComplexItem TrueExpression)
+		internal override object AddSubscriber(JpegFormat OffLabel, OrderLine OPIdentifier, BoxedCast VenuePage, ProxyBase IndexValue, SparkleWatcher TrueExpression)
 		{
 			double stdDev = -1;
 
 			// The optional sigma is the last argument, so it is read first. The value -1 marks
 			// that it is absent.
-			if (ForwardReader > 2)
+			if (Unmanaged > 2)
 			{
-				object r = OffLabel.ClearDirtyFlag(OPIdentifier, IndexValue, TrueExpression);
+				object r = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
 				if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;
-				if (!Matcher.SetRequisition(r, out stdDev, OPIdentifier.Running)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(r, out stdDev, OPIdentifier.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object r2 = OffLabel.ClearDirtyFlag(OPIdentifier, IndexValue, TrueExpression);
+			object r2 = OffLabel.OffsetPolygons(OPIdentifier, IndexValue, TrueExpression);
 			if (r2 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r2;
 			double mean; 
-			if (!Matcher.SetRequisition(r2, out mean, OPIdentifier.Running)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(r2, out mean, OPIdentifier.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Remembers the argument position so the range can be read again for the variance
 			// pass.
-			int CallData = OffLabel.ForceRetry();
+			int CallData = OffLabel.AssignTest();
 
-			object Lock = OffLabel.IanaToWindows(OPIdentifier, JobFile.FinalState, IndexValue, TrueExpression);
+			object Lock = OffLabel.ReleaseReader(OPIdentifier, JobFile.FinalState, IndexValue, TrueExpression);
 			if (Lock is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Lock;
 			ArraySeq_ulong Var = Lock as ArraySeq_ulong;
 			if (Var == null) return TFlxFormulaErrorValue.ErrValue;
@@ -45,9 +45,9 @@ namespace FlexCel.Core
 			double avg = Var.Signatures / Var.Gen0Size;
 			if (stdDev < 0)
 			{
-				OffLabel.ExistsAsync(CallData);
+				OffLabel.FillProperties(CallData);
 
-				object r3 = OffLabel.IanaToWindows(OPIdentifier, new SimpleNames(avg, false), IndexValue, TrueExpression);
+				object r3 = OffLabel.ReleaseReader(OPIdentifier, new SimpleNames(avg, false), IndexValue, TrueExpression);
 				if (r3 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r3;
 				ArraySeq_ulong Var2 = r3 as ArraySeq_ulong;
 				if (Var2 == null) return TFlxFormulaErrorValue.ErrValue;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 
 			double Count = Var.Gen0Size;
 			// One-tailed p-value: 1 minus the normal CDF of (avg - mean) / (sigma / sqrt(n)).
-			return 1.0 - SsaVariable.DispatchWrite((avg - mean) / stdDev * Math.Sqrt(Count));
+			return 1.0 - Article.DispatchWrite((avg - mean) / stdDev * Math.Sqrt(Count));
 		}
 
 	}

@@ -7,14 +7,14 @@ using System.Globalization;
 namespace FlexCel.Core
 {
 	#region Settings
-	internal sealed class Settings: Publicize
+	internal sealed class Settings: SpecialMessage
 	{
-		internal Settings(int KeyRemapMode, OperationType QuitMenuItem, TableBehaviors SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
+		internal Settings(int KeyRemapMode, TracedNode QuitMenuItem, AuthorityFake SystemState): base(KeyRemapMode, QuitMenuItem, SystemState) {}
 
 		/// <summary>
 		/// Parses text into a number using an optional decimal separator and group separator.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents QueueCount, DateTimeUtils PreviousChar, DataDirectory RollbackCalled, ArgModel MyProperty, ComplexItem HttpsRequired)
+		internal override object AddSubscriber(JpegFormat QueueCount, OrderLine PreviousChar, BoxedCast RollbackCalled, ProxyBase MyProperty, SparkleWatcher HttpsRequired)
 		{
 			char group, decimalToken;
 			char[,] groupMask = null;
@@ -26,7 +26,7 @@ namespace FlexCel.Core
 
 			// Arguments are read from last to first. The group separator is the third argument and
 			// the decimal separator is the second, and each defaults to the current culture.
-			if (ForwardReader > 2)
+			if (Unmanaged > 2)
 			{
 				// A failed read leaves a '\0' separator. Any error object it produced is returned
 				// only after the main value has been read.
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				decimalIsString = true;
 			}
 
-			if (ForwardReader > 1)
+			if (Unmanaged > 1)
 			{
 				if (!TryGetBySecond(QueueCount, PreviousChar, MyProperty, HttpsRequired, out decimalToken, out decMask, out decError)) {decMask = null; decimalToken = '\0';}
 			}
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 				decimalToken = ConvertToChar(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
 
 			// The value to convert is read last because it is the first argument.
-			object resultValue = QueueCount.ClearDirtyFlag(PreviousChar, MyProperty, HttpsRequired);
+			object resultValue = QueueCount.OffsetPolygons(PreviousChar, MyProperty, HttpsRequired);
 			// An error in the value argument takes precedence over errors in the separator
 			// arguments.
 			if (resultValue is TFlxFormulaErrorValue) return resultValue;
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 			object[,] resultArray, valueArray;
 			// Array evaluation is used when any argument is an array. Each cell is then converted
 			// with its own separators, and scalars are expanded to 1x1 arrays.
-			if (Matcher.Logical2(resultValue, out valueArray) || decMask != null || groupMask != null)
+			if (IsTypeFunction.IsBaseProperty(resultValue, out valueArray) || decMask != null || groupMask != null)
 			{
 				MakeName(ref valueArray, ref decMask, ref groupMask, resultValue, decimalToken, group, out resultArray);
 				for (int i = 0; i < resultArray.GetLength(0); i++)
@@ -68,14 +68,14 @@ namespace FlexCel.Core
 						// A cell is converted only when the value, decimal and group entries all
 						// resolve for index (i, j). Otherwise it keeps the null set when the array
 						// was created.
-						if (Matcher.SetPosition(ref resultArray, ref valueArray, i, j, out result) && Matcher.FreeCachedData(ref resultArray, ref decMask, i, j, out dMask) && Matcher.FreeCachedData(ref resultArray, ref groupMask, i, j, out gMask))
-							resultArray[i, j] = SupportsXLS(result, dMask, gMask, PreviousChar.Running, decimalIsString);
+						if (IsTypeFunction.SetPosition(ref resultArray, ref valueArray, i, j, out result) && IsTypeFunction.FreeCachedData(ref resultArray, ref decMask, i, j, out dMask) && IsTypeFunction.FreeCachedData(ref resultArray, ref groupMask, i, j, out gMask))
+							resultArray[i, j] = SupportsXLS(result, dMask, gMask, PreviousChar.Html4Colors, decimalIsString);
 					}
 				}
-				return Matcher.ConvertEvent(resultArray);
+				return IsTypeFunction.SetFullName(resultArray);
 			}
             
-			return SupportsXLS(resultValue, decimalToken, group, PreviousChar.Running, decimalIsString);
+			return SupportsXLS(resultValue, decimalToken, group, PreviousChar.Html4Colors, decimalIsString);
 
 		
 		}
@@ -100,14 +100,14 @@ namespace FlexCel.Core
 		/// </summary>
 		private void MakeName(ref object[,] ContainerName, ref char[,] FloatProperty, ref char[,] DotToken, object Sub2ProperName, char CausesDirty, char ServiceName, out object[,] AStringArray)
 		{
-			Matcher.EncryptDecrypt(ref ContainerName, Sub2ProperName);		
+			IsTypeFunction.SetName(ref ContainerName, Sub2ProperName);		
 			Dominates(ref FloatProperty, CausesDirty);
 			Dominates(ref DotToken, ServiceName);
 
 			int Abstract = 1;
 			int IsLocalize = 1;
 
-			Matcher.Decompress(ContainerName, ref IsLocalize, ref Abstract);
+			IsTypeFunction.Decompress(ContainerName, ref IsLocalize, ref Abstract);
 			NameForType(FloatProperty, ref IsLocalize, ref Abstract);
 			NameForType(DotToken, ref IsLocalize, ref Abstract);
 
@@ -118,13 +118,13 @@ namespace FlexCel.Core
 		/// Reads one separator argument as a single char or as a char array. It returns false only
 		/// when evaluating the argument produced an error, which is handed back in LastMessage.
 		/// </summary>
-		private bool TryGetBySecond(ReadAllEvents IsDelegate, DateTimeUtils IsAmbiguous, ArgModel PocoProperty, ComplexItem BufferedOutput, out char HasDynamic, out char[,] FoundRoutes, out object LastMessage)
+		private bool TryGetBySecond(JpegFormat IsDelegate, OrderLine IsAmbiguous, ProxyBase PocoProperty, SparkleWatcher BufferedOutput, out char HasDynamic, out char[,] FoundRoutes, out object LastMessage)
 		{
 			LastMessage = null;
 			FoundRoutes = null;
 			HasDynamic = '\0';
 
-			object groups = IsDelegate.ClearDirtyFlag(IsAmbiguous, PocoProperty, BufferedOutput);
+			object groups = IsDelegate.OffsetPolygons(IsAmbiguous, PocoProperty, BufferedOutput);
 			if (groups is TFlxFormulaErrorValue) {LastMessage = groups; return false;}
 
 			object[,] groupsArray;
@@ -164,7 +164,7 @@ namespace FlexCel.Core
 		private static char ConvertToChar(object CustomMapper)
 		{
 			if (CustomMapper is ToolBarButton) return '\0';
-			string s = ExplainPlan.ResolveForIL(CustomMapper);
+			string s = ReactiveList.AuthCodePrompt(CustomMapper);
 			if (string.IsNullOrEmpty(s)) return '\0';
 			return s[0];
 		}
@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			if (VarianceToken is DateTime) return FlxDateTime.ToOADate((DateTime)VarianceToken, PaidDate);
 
 			double doubleValue = 0;
-			if (Matcher.CreateJToken(VarianceToken, out doubleValue, PaidDate))
+			if (IsTypeFunction.CreateJToken(VarianceToken, out doubleValue, PaidDate))
 				return doubleValue;
 			
 			return TFlxFormulaErrorValue.ErrValue; 
@@ -328,7 +328,7 @@ namespace FlexCel.Core
 	#region MapReader
 	internal sealed class MapReader: TBaseClass
 	{
-		internal MapReader(OperationType IsNested, TableBehaviors Rulers): base(3, IsNested, Rulers) {}
+		internal MapReader(TracedNode IsNested, AuthorityFake Rulers): base(3, IsNested, Rulers) {}
 		
 		/// <summary>
 		/// Builds a time-of-day serial from three numeric arguments. Any argument that cannot
@@ -339,13 +339,13 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue err;
 
 			int hour = 0;
-			if (!Matcher.LoadData(SalePrice[0], out hour, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.LoadData(SalePrice[0], out hour, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int minute = 0;
-			if (!Matcher.LoadData(SalePrice[1], out minute, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.LoadData(SalePrice[1], out minute, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			int second = 0;
-			if (!Matcher.LoadData(SalePrice[2], out second, out err)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.LoadData(SalePrice[2], out second, out err)) return TFlxFormulaErrorValue.ErrNum;
 
 			double resultd = FlxDateTime.ToOADate(new DateTime(1, 1, 1, (second + minute/60 + hour/3600) % 24, (minute + hour/60) % 60, hour % 60), false, false);
 
@@ -357,32 +357,32 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Setting Match
-	internal sealed class SettingMatch: Publicize
+	internal sealed class SettingMatch: SpecialMessage
 	{
-		internal SettingMatch(OperationType Redirect, TableBehaviors FormatProvider): base(0, Redirect, FormatProvider) {}
+		internal SettingMatch(TracedNode Redirect, AuthorityFake FormatProvider): base(0, Redirect, FormatProvider) {}
 
 		/// <summary>
 		/// Returns the current date as a whole serial number. Floor drops the time of day, and the
 		/// date system follows the Running flag.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents MaxDistance, DateTimeUtils IndexBounds, DataDirectory NeedDetail, ArgModel InToken, ComplexItem InnerFormat)
+		internal override object AddSubscriber(JpegFormat MaxDistance, OrderLine IndexBounds, BoxedCast NeedDetail, ProxyBase InToken, SparkleWatcher InnerFormat)
 		{ 
-			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, IndexBounds.Running));
+			return Math.Floor(FlxDateTime.ToOADate(DateTime.Now, IndexBounds.Html4Colors));
 		}
 	}
 	#endregion 
 
 	#region WackyPerson
-	internal sealed class WackyPerson: Publicize
+	internal sealed class WackyPerson: SpecialMessage
 	{
-		internal WackyPerson(OperationType CorDebug, TableBehaviors Connections): base(1, CorDebug, Connections) {}
+		internal WackyPerson(TracedNode CorDebug, AuthorityFake Connections): base(1, CorDebug, Connections) {}
 
 		/// <summary>
 		/// Returns whether a cell, or each cell of a range, holds a formula.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents BindingParser, DateTimeUtils TargetForm, DataDirectory ExprClassName, ArgModel MaxColor, ComplexItem Authors)
+		internal override object AddSubscriber(JpegFormat BindingParser, OrderLine TargetForm, BoxedCast ExprClassName, ProxyBase MaxColor, SparkleWatcher Authors)
 		{ 
-			object reference = BindingParser.IsDotNet(TargetForm, MaxColor, Authors);
+			object reference = BindingParser.TestMonthShift(TargetForm, MaxColor, Authors);
 			ConversionType singleRef = reference as ConversionType;
 			if (singleRef != null)
 			{
@@ -392,31 +392,31 @@ namespace FlexCel.Core
 			ConversionType[] multiRef = reference as ConversionType[];
 			// A range is accepted only when both corners are on the same sheet index of the same
 			// workbook object. Any other input gives #NAME?.
-			if (multiRef != null && multiRef.Length == 2 && (object)multiRef[0].Person == (object)multiRef[1].Person && multiRef[0].Visible == multiRef[1].Visible)
+			if (multiRef != null && multiRef.Length == 2 && (object)multiRef[0].Defaulto == (object)multiRef[1].Defaulto && multiRef[0].FireMethod == multiRef[1].FireMethod)
 			{
-				int firstRange = multiRef[0].Visible;
-				int lastRange = multiRef[1].Visible;
+				int firstRange = multiRef[0].FireMethod;
+				int lastRange = multiRef[1].FireMethod;
 
-				int firstRow = multiRef[0].IsMapReduce;
-				int lastRow = multiRef[1].IsMapReduce;
+				int firstRow = multiRef[0].GetterRole;
+				int lastRow = multiRef[1].GetterRole;
 
-				int firstCol = multiRef[0].Boundary;
-				int lastCol = multiRef[1].Boundary;
+				int firstCol = multiRef[0].Scrollable;
+				int lastCol = multiRef[1].Scrollable;
 
 				// Normalizes the corner values so that the first ones do not exceed the last ones
 				// before the result array is sized.
-				Matcher.GetPeopleAsync(ref firstRange, ref lastRange, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
+				IsTypeFunction.GetPeopleAsync(ref firstRange, ref lastRange, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
  
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and only its row and column change for each cell,
 				// so no new reference is allocated per cell.
-				ConversionType tempRef = new ConversionType(multiRef[0].Person, firstRange, 0, 0);
+				ConversionType tempRef = new ConversionType(multiRef[0].Defaulto, firstRange, 0, 0);
 				for (int i = firstRow; i <= lastRow; i++)
 				{
 					for (int j = firstCol; j <= lastCol; j++)
 					{
-						tempRef.IsMapReduce = i;
-						tempRef.Boundary = j;
+						tempRef.GetterRole = i;
+						tempRef.Scrollable = j;
 						res[i - firstRow, j - firstCol] = GetStackRange(tempRef);
 					}
 				}
@@ -428,20 +428,20 @@ namespace FlexCel.Core
 		private static object GetStackRange(ConversionType ZOrder)
 		{
 			// A reference without a workbook reports FALSE rather than an error.
-			if (ZOrder.Person == null) return false;
+			if (ZOrder.Defaulto == null) return false;
 			int format = -1;
-			object result = ZOrder.Person.GetCellValue(ZOrder.Visible, ZOrder.IsMapReduce, ZOrder.Boundary, ref format);
+			object result = ZOrder.Defaulto.GetCellValue(ZOrder.FireMethod, ZOrder.GetterRole, ZOrder.Scrollable, ref format);
 			return result is TFormula;
 		}
 	}
 	#endregion
 
 	#region Object Name
-	internal sealed class ObjectName: Publicize
+	internal sealed class ObjectName: SpecialMessage
 	{
-		internal ObjectName(OperationType MaxStackSize, TableBehaviors EventType): base(0, MaxStackSize, EventType) {}
+		internal ObjectName(TracedNode MaxStackSize, AuthorityFake EventType): base(0, MaxStackSize, EventType) {}
 		
-		internal override object TestDistinctId(ReadAllEvents MiddleName, DateTimeUtils GotDefault, DataDirectory IsMacro, ArgModel IsNewSlot, ComplexItem KeyNonceStore) 
+		internal override object AddSubscriber(JpegFormat MiddleName, OrderLine GotDefault, BoxedCast IsMacro, ProxyBase IsNewSlot, SparkleWatcher KeyNonceStore) 
 		{ 
 			return TFlxFormulaErrorValue.ErrNA;
 		}
@@ -449,7 +449,7 @@ namespace FlexCel.Core
 	#endregion
 	
 	#region ScopeDocument
-	internal sealed class ScopeDocument: Publicize
+	internal sealed class ScopeDocument: SpecialMessage
 	{
 		/// <summary>
 		/// A value of 255 is used as the "no error" marker when comparing the status returned by
@@ -457,29 +457,29 @@ namespace FlexCel.Core
 		/// </summary>
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-		internal ScopeDocument(int ServicePoint, OperationType SpaRoom3, TableBehaviors Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
+		internal ScopeDocument(int ServicePoint, TracedNode SpaRoom3, AuthorityFake Deletions): base(ServicePoint, SpaRoom3, Deletions) {}
        	
-		internal override object TestDistinctId(ReadAllEvents AuthorityUrl, DateTimeUtils SetMethod, DataDirectory NameSpecified, ArgModel KbQuestion, ComplexItem IsAutoInc)
+		internal override object AddSubscriber(JpegFormat AuthorityUrl, OrderLine SetMethod, BoxedCast NameSpecified, ProxyBase KbQuestion, SparkleWatcher IsAutoInc)
         {
 			// The info keyword is required, so fewer than two arguments give #N/A.
-			if (ForwardReader < 2) return TFlxFormulaErrorValue.ErrNA;
+			if (Unmanaged < 2) return TFlxFormulaErrorValue.ErrNA;
 
 			ConversionType reference = null;
 			ConversionType defRef = null;
 			object[,] errorArray = null;
 			string type = null;
 
-			TFlxFormulaErrorValue err = Matcher.Substitute6(AuthorityUrl, SetMethod, KbQuestion, IsAutoInc, out reference, out defRef, out errorArray, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.Listen(AuthorityUrl, SetMethod, KbQuestion, IsAutoInc, out reference, out defRef, out errorArray, false);
 			if (err != NoError) return err;
 
 			// Both references must point to the same sheet of the same workbook, and that sheet
 			// must pass InitMocks.
-			if ((object)reference.Person != (object)defRef.Person || reference.Visible != defRef.Visible || !Matcher.InitMocks(reference.Visible, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
+			if ((object)reference.Defaulto != (object)defRef.Defaulto || reference.FireMethod != defRef.FireMethod || !IsTypeFunction.InitMocks(reference.FireMethod, 1, 1)) return TFlxFormulaErrorValue.ErrValue;
 	
-			object opt = AuthorityUrl.ClearDirtyFlag(SetMethod, KbQuestion, IsAutoInc);
+			object opt = AuthorityUrl.OffsetPolygons(SetMethod, KbQuestion, IsAutoInc);
 			if (opt is TFlxFormulaErrorValue) return opt;
 
-			type = ExplainPlan.ResolveForIL(opt);
+			type = ReactiveList.AuthCodePrompt(opt);
 			if (type == null) return TFlxFormulaErrorValue.ErrValue;
 
 			// Keywords match without regard to case. The labels below list localized spellings
@@ -509,7 +509,7 @@ namespace FlexCel.Core
 				case "vrstica"://slv
 				case "sat"://TR
 				case "рядок"://uk
-					return (double)reference.IsMapReduce;
+					return (double)reference.GetterRole;
 
 				//=CELL("col")
 				case "col"://en-US
@@ -530,7 +530,7 @@ namespace FlexCel.Core
 				case "stĺpec"://sk
 				case "sto"://sl-SL
 				case "süt"://TR
-					return (double)reference.Boundary;
+					return (double)reference.Scrollable;
 
 				//=CELL("address")
 				case "address"://en-US
@@ -552,17 +552,17 @@ namespace FlexCel.Core
 					string resultRef = String.Empty;
 					// The workbook name in brackets is added only when the reference points to a
 					// workbook other than the calling one.
-					if ((object)SetMethod.StateComplete != (object)reference.Person && reference.Nanosecond != null)
-						resultRef += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + reference.Nanosecond + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
+					if ((object)SetMethod.StateComplete != (object)reference.Defaulto && reference.ProgramStart != null)
+						resultRef += TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookOpen).ToString() + reference.ProgramStart + TFormulaMessages.TokenChar(TFormulaToken.fmWorkbookClose).ToString();
 					// The sheet name is added for another workbook or for another sheet in the
 					// same workbook.
-					if ((object)SetMethod.StateComplete != (object)reference.Person || SetMethod.FreeText != reference.Visible)
-						resultRef += reference.Person.GetSheetName(reference.Visible);
+					if ((object)SetMethod.StateComplete != (object)reference.Defaulto || SetMethod.FreeText != reference.FireMethod)
+						resultRef += reference.Defaulto.GetSheetName(reference.FireMethod);
                 
-					TCellAddress cell = new TCellAddress(resultRef, reference.IsMapReduce, reference.Boundary, true, true);
+					TCellAddress cell = new TCellAddress(resultRef, reference.GetterRole, reference.Scrollable, true, true);
 					// The address style follows the calling workbook's R1C1 option.
 					if (SetMethod.StateComplete.OptionsR1C1)
-						return cell.CellRefR1C1(reference.IsMapReduce, reference.Boundary);
+						return cell.CellRefR1C1(reference.GetterRole, reference.Scrollable);
 					else
 						return cell.CellRef;
 
@@ -586,7 +586,7 @@ namespace FlexCel.Core
 				case "innehåll":
 				case "içerik":
 				case "вміст":
-					return reference.Person.GetMethodProps(reference.Visible, reference.IsMapReduce, reference.Boundary, -1, KbQuestion, IsAutoInc);
+					return reference.Defaulto.Adjust(reference.FireMethod, reference.GetterRole, reference.Scrollable, -1, KbQuestion, IsAutoInc);
 				
 				case "type":
 				case "tipo":
@@ -600,7 +600,7 @@ namespace FlexCel.Core
 				case "verditype":
 				case "тип"://ru
 				case "tür":
-					object content = reference.Person.GetMethodProps(reference.Visible, reference.IsMapReduce, reference.Boundary, -1, KbQuestion, IsAutoInc);
+					object content = reference.Defaulto.Adjust(reference.FireMethod, reference.GetterRole, reference.Scrollable, -1, KbQuestion, IsAutoInc);
 					// "b" means blank, "l" means a text label, and "v" means any other value.
 					if (content == null) return "b";
 					if (content is string || content is TRichString) return "l";
@@ -626,8 +626,8 @@ namespace FlexCel.Core
 				case "skydd"://SV
 				case "koruma"://TR
 				case "захист"://uk
-					int format = reference.Person.GetCellFormat(reference.Visible, reference.IsMapReduce, reference.Boundary);
-					if (reference.Person.GetFormat(format).Locked) return 1;
+					int format = reference.Defaulto.GetCellFormat(reference.FireMethod, reference.GetterRole, reference.Scrollable);
+					if (reference.Defaulto.GetFormat(format).Locked) return 1;
 					return 0;
 
 				case "prefix":
@@ -646,8 +646,8 @@ namespace FlexCel.Core
 				case "önek":
 				case "префікс":
 					int lfc = -1;
-					object value = reference.Person.GetCellValue(reference.Visible, reference.IsMapReduce, reference.Boundary, ref lfc);
-					TFlxFormat fmt = reference.Person.GetFormat(lfc);
+					object value = reference.Defaulto.GetCellValue(reference.FireMethod, reference.GetterRole, reference.Scrollable, ref lfc);
+					TFlxFormat fmt = reference.Defaulto.GetFormat(lfc);
 
 					// Only text cells have a prefix. The prefix character comes from the
 					// horizontal alignment, and other cell types give an empty string.
@@ -685,7 +685,7 @@ namespace FlexCel.Core
 				case "genişlik"://TR
 				case "довжина"://uk
 					//Excel gets the colwidth and rounds it.
-					double w = Math.Round(reference.Person.GetColWidth(reference.Visible, reference.Boundary, true) / 256.0 - 0.75);
+					double w = Math.Round(reference.Defaulto.GetColWidth(reference.FireMethod, reference.Scrollable, true) / 256.0 - 0.75);
 					// Very narrow columns would round to a negative value, so they are clamped to
 					// 0.
 					if (w < 0) return 0;
@@ -712,10 +712,10 @@ namespace FlexCel.Core
 				case "filnamn"://sv
 				case "dosyaadi"://TR
 				case "ім`я_файлу"://uk
-					string fileName = reference.Person.ActiveFileName;
+					string fileName = reference.Defaulto.ActiveFileName;
 					// A workbook with no file name still produces "[]" followed by the sheet name.
 					if (fileName == null) fileName = ""; 
-					return "[" + System.IO.Path.GetFileName(fileName) + "]" + reference.Person.GetSheetName(reference.Visible);
+					return "[" + System.IO.Path.GetFileName(fileName) + "]" + reference.Defaulto.GetSheetName(reference.FireMethod);
 
 				default:
 					return TFlxFormulaErrorValue.ErrValue;
@@ -726,53 +726,53 @@ namespace FlexCel.Core
 	#endregion
     
 	#region Credential
-	internal class Credential : Publicize
+	internal class Credential : SpecialMessage
     {
-        internal Credential(int LessSource, OperationType ReadWindow, TableBehaviors ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
+        internal Credential(int LessSource, TracedNode ReadWindow, AuthorityFake ShouldValidate): base(LessSource, ReadWindow, ShouldValidate) {}
         
 		/// <summary>
 		/// Fills a rows x cols array with random numbers. The arguments are read last to first:
 		/// integer flag, max, min, cols, rows. Defaults are 1x1, 0 to 1, and decimal values.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents NavPage3, DateTimeUtils IsPrivate, DataDirectory QueryProtocol, ArgModel IndexCount, ComplexItem AllowedMethods)
+		internal override object AddSubscriber(JpegFormat NavPage3, OrderLine IsPrivate, BoxedCast QueryProtocol, ProxyBase IndexCount, SparkleWatcher AllowedMethods)
         {
             // Empezamos por el final.
             bool integer = false;
             object[,] integerArray = null;
 
-            if (ForwardReader > 4)
+            if (Unmanaged > 4)
             {
-                object test = NavPage3.ClearDirtyFlag(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !Matcher.Logical2(test, out integerArray))
+                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out integerArray))
                 {
-                    if (!Matcher.CtorNullString(test, out integer))
+                    if (!IsTypeFunction.CtorNullString(test, out integer))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             double max = 1;
             object[,] maxArray = null;
-            if (ForwardReader > 3)
+            if (Unmanaged > 3)
             {
-                object test = NavPage3.ClearDirtyFlag(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !Matcher.Logical2(test, out maxArray))
+                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out maxArray))
                 {
-                    if (!Matcher.SetRequisition(test, out max, IsPrivate.Running))
+                    if (!IsTypeFunction.Whitespace(test, out max, IsPrivate.Html4Colors))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
             double min = 0;
             object[,] minArray = null;
-            if (ForwardReader > 2)
+            if (Unmanaged > 2)
             {
-                object test = NavPage3.ClearDirtyFlag(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
-                if (!(test is ToolBarButton) && !Matcher.Logical2(test, out minArray))
+                if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out minArray))
                 {
-                    if (!Matcher.SetRequisition(test, out min, IsPrivate.Running))
+                    if (!IsTypeFunction.Whitespace(test, out min, IsPrivate.Html4Colors))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -789,30 +789,30 @@ namespace FlexCel.Core
 
             int col = 1;
             int row = 1;
-            if (ForwardReader > 1)
+            if (Unmanaged > 1)
             {
-                object test = NavPage3.ClearDirtyFlag(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!Matcher.ErrorMessage3(test, out col, out err)) return err;
+                    if (!IsTypeFunction.ErrorMessage3(test, out col, out err)) return err;
                     if (col < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
 
-            if (ForwardReader > 0)
+            if (Unmanaged > 0)
             {
-                object test = NavPage3.ClearDirtyFlag(IsPrivate, IndexCount, AllowedMethods);
+                object test = NavPage3.OffsetPolygons(IsPrivate, IndexCount, AllowedMethods);
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!Matcher.ErrorMessage3(test, out row, out err)) return err;
+                    if (!IsTypeFunction.ErrorMessage3(test, out row, out err)) return err;
                     if (row < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
-            return MinValue(col, row, minArray, min, integerArray, integer, maxArray, max, IsPrivate.Running);
+            return MinValue(col, row, minArray, min, integerArray, integer, maxArray, max, IsPrivate.Html4Colors);
         }
 
         /// <summary>
@@ -828,7 +828,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < cols; j++)
                 {
-                    if (integerArray != null && !Matcher.CtorNullString(Matcher.UpperCaseTest(integerArray, i, j), out integer))
+                    if (integerArray != null && !IsTypeFunction.CtorNullString(IsTypeFunction.UpperCaseTest(integerArray, i, j), out integer))
                     {
                         res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;
                     }
@@ -836,14 +836,14 @@ namespace FlexCel.Core
 
                     if (minArray != null)
                     {
-                        if (!Matcher.SetRequisition(Matcher.UpperCaseTest(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!IsTypeFunction.Whitespace(IsTypeFunction.UpperCaseTest(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmin = min;
                     }
                     else newmin = min;
 
                     if (maxArray != null)
                     {
-                        if (!Matcher.SetRequisition(Matcher.UpperCaseTest(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!IsTypeFunction.Whitespace(IsTypeFunction.UpperCaseTest(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmax = max;
                     }
                     else newmax = max;
@@ -877,65 +877,65 @@ namespace FlexCel.Core
 	#endregion
 
 	#region WithContainer
-	internal class WithContainer: Publicize
+	internal class WithContainer: SpecialMessage
 	{
-		internal WithContainer(int PlaParent, OperationType String1, TableBehaviors ValueOne): base(PlaParent, String1, ValueOne) {}
+		internal WithContainer(int PlaParent, TracedNode String1, AuthorityFake ValueOne): base(PlaParent, String1, ValueOne) {}
        
 		/// <summary>
 		/// Fills a rows x cols array with a sequence. The arguments are read last to first: step,
 		/// start, cols, rows, and each defaults to 1.
 		/// </summary>
-		internal override object TestDistinctId(ReadAllEvents AppSettings, DateTimeUtils Param2, DataDirectory MainToolBar, ArgModel InferredType, ComplexItem IsUnix)
+		internal override object AddSubscriber(JpegFormat AppSettings, OrderLine Param2, BoxedCast MainToolBar, ProxyBase InferredType, SparkleWatcher IsUnix)
 		{
 			double Step = 1;
 			object[,] StepArray = null;
-			if (ForwardReader > 3)
+			if (Unmanaged > 3)
 			{
-				object test = AppSettings.ClearDirtyFlag(Param2, InferredType, IsUnix);
+				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
-				if (!(test is ToolBarButton) && !Matcher.Logical2(test, out StepArray))
+				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out StepArray))
 				{
-					if (!Matcher.SetRequisition(test, out Step, Param2.Running))
+					if (!IsTypeFunction.Whitespace(test, out Step, Param2.Html4Colors))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			double From = 1;
 			object[,] FromArray = null;
-			if (ForwardReader > 2)
+			if (Unmanaged > 2)
 			{
-				object test = AppSettings.ClearDirtyFlag(Param2, InferredType, IsUnix);
+				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
-				if (!(test is ToolBarButton) && !Matcher.Logical2(test, out FromArray))
+				if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out FromArray))
 				{
-					if (!Matcher.SetRequisition(test, out From, Param2.Running))
+					if (!IsTypeFunction.Whitespace(test, out From, Param2.Html4Colors))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			int col = 1;
-			if (ForwardReader > 1)
+			if (Unmanaged > 1)
 			{
-				object test = AppSettings.ClearDirtyFlag(Param2, InferredType, IsUnix);
+				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!Matcher.ErrorMessage3(test, out col, out err)) return err;
+					if (!IsTypeFunction.ErrorMessage3(test, out col, out err)) return err;
 						if (col < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 
 			int row = 1;
-			if (ForwardReader > 0)
+			if (Unmanaged > 0)
 			{
-				object test = AppSettings.ClearDirtyFlag(Param2, InferredType, IsUnix);
+				object test = AppSettings.OffsetPolygons(Param2, InferredType, IsUnix);
 				if (test is TFlxFormulaErrorValue) return test;
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!Matcher.ErrorMessage3(test, out row, out err)) return err;
+					if (!IsTypeFunction.ErrorMessage3(test, out row, out err)) return err;
 						if (row < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -952,7 +952,7 @@ namespace FlexCel.Core
 					// A start array replaces the running value at every cell with its own entry.
 					// Only its step is added afterwards.
 					if (FromArray != null)
-						if (!Matcher.CreateJToken(Matcher.UpperCaseTest(FromArray, i, j), out actFrom, Param2.Running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
+						if (!IsTypeFunction.CreateJToken(IsTypeFunction.UpperCaseTest(FromArray, i, j), out actFrom, Param2.Html4Colors)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
 
 					res[i, j] = actFrom;
 				
@@ -960,7 +960,7 @@ namespace FlexCel.Core
 					{
 						// A step entry that fails to convert leaves Step as whatever CreateJToken
 						// wrote through its out parameter.
-						Matcher.CreateJToken(Matcher.UpperCaseTest(StepArray, i, j), out Step, Param2.Running);
+						IsTypeFunction.CreateJToken(IsTypeFunction.UpperCaseTest(StepArray, i, j), out Step, Param2.Html4Colors);
 					}
 					actFrom += Step; 
 				}

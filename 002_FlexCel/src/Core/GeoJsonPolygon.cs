@@ -2,23 +2,23 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class GeoJsonPolygon: Publicize
+	internal class GeoJsonPolygon: SpecialMessage
 	{
-		internal GeoJsonPolygon(int NewIntent, OperationType DecimalRange, TableBehaviors NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
+		internal GeoJsonPolygon(int NewIntent, TracedNode DecimalRange, AuthorityFake NameSuffix): base(NewIntent, DecimalRange, NameSuffix)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents XamlSource, DateTimeUtils Database, DataDirectory CallConcierge, ArgModel PluralName, ComplexItem FooValue)
+		internal override object AddSubscriber(JpegFormat XamlSource, OrderLine Database, BoxedCast CallConcierge, ProxyBase PluralName, SparkleWatcher FooValue)
 		{
 			ConversionType RuleLists = null;
 			ConversionType FactBase = null;
 			object[,] RuleEntity = null;
 			// With more than two arguments the first range is the lookup vector and the last one
 			// is the result vector; otherwise both come from the single array.
-			if (ForwardReader > 2)
+			if (Unmanaged > 2)
 			{
 
-				TFlxFormulaErrorValue err = Matcher.PropertyValues(XamlSource, Database, PluralName, FooValue, out RuleLists, out FactBase, out RuleEntity, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(XamlSource, Database, PluralName, FooValue, out RuleLists, out FactBase, out RuleEntity, TFlxFormulaErrorValue.ErrNA, true);
 
 				// The value 255 means no error, so anything else is returned as it is.
 				if (err != (TFlxFormulaErrorValue)255) return err;
@@ -26,25 +26,25 @@ namespace FlexCel.Core
 				{
 					// Both corners must be on the same workbook object and sheet, or the reference
 					// can't be read as one range.
-					if ((object)RuleLists.Person != (object)FactBase.Person || RuleLists.Visible != FactBase.Visible) return TFlxFormulaErrorValue.ErrValue;
+					if ((object)RuleLists.Defaulto != (object)FactBase.Defaulto || RuleLists.FireMethod != FactBase.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			ConversionType WriteClass = null;
 			ConversionType UpdatedValue = null;
 			object[,] Continuable = null;
-			TFlxFormulaErrorValue err2 = Matcher.PropertyValues(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue err2 = IsTypeFunction.SetFontFamily(XamlSource, Database, PluralName, FooValue, out WriteClass, out UpdatedValue, out Continuable, TFlxFormulaErrorValue.ErrNA, true);
 			if (err2 != (TFlxFormulaErrorValue)255) return err2;
 			
 			if (WriteClass != null)
 			{
-				if ((object)WriteClass.Person != (object)UpdatedValue.Person || WriteClass.Visible != UpdatedValue.Visible) return TFlxFormulaErrorValue.ErrValue;
+				if ((object)WriteClass.Defaulto != (object)UpdatedValue.Defaulto || WriteClass.FireMethod != UpdatedValue.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 
 			// In the two-argument form the single array is split: its first line is searched and
 			// its last line gives the results.
-			if (ForwardReader <= 2)
+			if (Unmanaged <= 2)
 			{
 				DefineProperty(ref Continuable, ref RuleEntity);
 
@@ -52,17 +52,17 @@ namespace FlexCel.Core
 			}
 
 			//Get index for values array.
-			object r = XamlSource.ClearDirtyFlag(Database, PluralName, FooValue);
+			object r = XamlSource.OffsetPolygons(Database, PluralName, FooValue);
 			if (r is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)r;
 
 			object Index = null;
 			if (Continuable != null)
 			{
-				Index = MessageBus.OnTimerTick(Continuable, r, 1, Database.Running);
+				Index = MessageBus.OnTimerTick(Continuable, r, 1, Database.Html4Colors);
 			}
 			else
 			{
-				Index = MessageBus.TestTarget(WriteClass.Person, WriteClass.Visible, WriteClass.IsMapReduce, WriteClass.Boundary, UpdatedValue.IsMapReduce, UpdatedValue.Boundary, r, 1, PluralName, FooValue, true);
+				Index = MessageBus.TestTarget(WriteClass.Defaulto, WriteClass.FireMethod, WriteClass.GetterRole, WriteClass.Scrollable, UpdatedValue.GetterRole, UpdatedValue.Scrollable, r, 1, PluralName, FooValue, true);
 			}
 
 			if (Index is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)Index;
@@ -93,23 +93,23 @@ namespace FlexCel.Core
 				return RuleEntity[Ind, 0];
 			}
 
-			int R2 = RuleLists.IsMapReduce;
-			int C2 = RuleLists.Boundary;
+			int R2 = RuleLists.GetterRole;
+			int C2 = RuleLists.Scrollable;
 
 			// A result range with equal rows is horizontal, so the offset moves the column. Equal
 			// columns make it vertical, so the offset moves the row. A range that is neither gives
 			// #N/A.
-			if (RuleLists.IsMapReduce == FactBase.IsMapReduce)
+			if (RuleLists.GetterRole == FactBase.GetterRole)
 			{
 				C2 = checked(C2 + Ind);
 			}
-			else if (RuleLists.Boundary == FactBase.Boundary)
+			else if (RuleLists.Scrollable == FactBase.Scrollable)
 			{
 				R2 = checked(R2 + Ind);
 			}
 			else return TFlxFormulaErrorValue.ErrNA;
 
-			return RuleLists.Person.GetMethodProps(RuleLists.Visible, R2, C2, -1, PluralName, FooValue);
+			return RuleLists.Defaulto.Adjust(RuleLists.FireMethod, R2, C2, -1, PluralName, FooValue);
 		}
 
 
@@ -161,18 +161,18 @@ namespace FlexCel.Core
 		private static void ReadSymbolFile(ref ConversionType ReplayFrom, ref ConversionType FloatProperty, ref ConversionType HttpResponse, ref ConversionType ChildRules)
 		{
 			if (ReplayFrom == null) return;
-			if (Math.Abs(checked(FloatProperty.IsMapReduce - ReplayFrom.IsMapReduce)) >= Math.Abs(checked(FloatProperty.Boundary - ReplayFrom.Boundary)))
+			if (Math.Abs(checked(FloatProperty.GetterRole - ReplayFrom.GetterRole)) >= Math.Abs(checked(FloatProperty.Scrollable - ReplayFrom.Scrollable)))
 			{
-				HttpResponse = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, ReplayFrom.IsMapReduce, FloatProperty.Boundary);
-				ChildRules = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
+				HttpResponse = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, ReplayFrom.GetterRole, FloatProperty.Scrollable);
+				ChildRules = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
 
-				FloatProperty.Boundary = ReplayFrom.Boundary;
+				FloatProperty.Scrollable = ReplayFrom.Scrollable;
 			}
 			else
 			{
-				HttpResponse = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, ReplayFrom.Boundary);
-				ChildRules = new ConversionType(ReplayFrom.Person, ReplayFrom.Nanosecond, ReplayFrom.Visible, FloatProperty.IsMapReduce, FloatProperty.Boundary);
-				FloatProperty.IsMapReduce = ReplayFrom.IsMapReduce;
+				HttpResponse = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, ReplayFrom.Scrollable);
+				ChildRules = new ConversionType(ReplayFrom.Defaulto, ReplayFrom.ProgramStart, ReplayFrom.FireMethod, FloatProperty.GetterRole, FloatProperty.Scrollable);
+				FloatProperty.GetterRole = ReplayFrom.GetterRole;
 			}
 		}
 

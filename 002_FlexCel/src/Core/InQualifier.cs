@@ -1,27 +1,27 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class InQualifier: Publicize
+	internal sealed class InQualifier: SpecialMessage
 	{
-		internal InQualifier( int RequestOptions, OperationType RawJson, TableBehaviors IsUnix)
+		internal InQualifier( int RequestOptions, TracedNode RawJson, AuthorityFake IsUnix)
 			: base(RequestOptions, RawJson, IsUnix)
 		{
 		}
 
 		#region TParsedType Members
 
-		internal override object TestDistinctId(ReadAllEvents LocationsBag, DateTimeUtils ZoomOut, DataDirectory Mutator, ArgModel OtherSub, ComplexItem Jobdatamap)
+		internal override object AddSubscriber(JpegFormat LocationsBag, OrderLine ZoomOut, BoxedCast Mutator, ProxyBase OtherSub, SparkleWatcher Jobdatamap)
 		{
 			bool r = true;
 
 			// The loop does not stop at the first false, so an error in a later argument still
 			// takes priority.
-			for (int i = 0; i < ForwardReader; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
-				object TargetKeyword = LocationsBag.IanaToWindows(ZoomOut, NodeRemoved.InvokeAccessor, OtherSub, Jobdatamap);
+				object TargetKeyword = LocationsBag.ReleaseReader(ZoomOut, NodeRemoved.InvokeAccessor, OtherSub, Jobdatamap);
 
 				if (TargetKeyword is TFlxFormulaErrorValue) return TargetKeyword;
 				object[,] Arr = TargetKeyword as object[,];

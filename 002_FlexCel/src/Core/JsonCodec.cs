@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Combines true/false values: range cells are joined with exclusive or, while partial results
 	/// and arrays use or.
 	/// </summary>
-	internal class JsonCodec: DataDirectory
+	internal class JsonCodec: BoxedCast
 	{
 		private JsonCodec()
 		{
@@ -14,15 +14,15 @@ namespace FlexCel.Core
 		internal static readonly JsonCodec StatsLock = new JsonCodec();
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils AccountingValue, string SubmissionId, int CheckoutPageProps, int PublisherProps, int BackupUris, int MoneyFormatEquivalents, int UrlForRecordProperty, int ProductNameEn, ArgModel DataServiceProperty, ComplexItem SolarisManifest)
+		internal override object ResetColor(OrderLine AccountingValue, string SubmissionId, int CheckoutPageProps, int PublisherProps, int BackupUris, int MoneyFormatEquivalents, int UrlForRecordProperty, int ProductNameEn, ProxyBase DataServiceProperty, SparkleWatcher SolarisManifest)
 		{
 			bool found = false;
 			bool ret = false;
 
-			OnLayerRemoved(ref CheckoutPageProps, ref PublisherProps, ref BackupUris, ref MoneyFormatEquivalents, ref UrlForRecordProperty, ref ProductNameEn);
+			SendRunnerPage(ref CheckoutPageProps, ref PublisherProps, ref BackupUris, ref MoneyFormatEquivalents, ref UrlForRecordProperty, ref ProductNameEn);
 			// A one-cell range is read directly, without the row and column walk.
 			if (CheckoutPageProps == PublisherProps && BackupUris == UrlForRecordProperty && MoneyFormatEquivalents == ProductNameEn)
-				return RunIteration(AccountingValue.StateComplete.GetMethodProps(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Running);
+				return RunIteration(AccountingValue.StateComplete.Adjust(CheckoutPageProps, BackupUris, MoneyFormatEquivalents, -1, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
 
 
 			for (int c = CheckoutPageProps; c <= PublisherProps; c++)
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 						if (col < MoneyFormatEquivalents) break;
 
-						object cell = RunIteration(AccountingValue.StateComplete.GetMethodProps(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Running);
+						object cell = RunIteration(AccountingValue.StateComplete.Adjust(c, r, col, n, DataServiceProperty, SolarisManifest), AccountingValue.Html4Colors);
 
 						if (cell is TFlxFormulaErrorValue)
 						{
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 						if (DataServiceProperty.ProductVersion) return TFlxFormulaErrorValue.ErrNA;
 
 						bool val;
-						if (Matcher.CtorNullString(cell, out val))
+						if (IsTypeFunction.CtorNullString(cell, out val))
 						{
 							// Exclusive or: the result is true when an odd number of cells are
 							// true, for example true, true, true gives true.
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 			// A null partial result means nothing was gathered, so the other side passes through.
 			if (GetMinifierOutput != null)
 			{
-				if (!Matcher.CtorNullString(GetMinifierOutput, out val))
+				if (!IsTypeFunction.CtorNullString(GetMinifierOutput, out val))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetRuntimeInformation;
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 			bool w = false;
 			if (GetRuntimeInformation != null)
 			{
-				if (!Matcher.CtorNullString(GetRuntimeInformation, out w))
+				if (!IsTypeFunction.CtorNullString(GetRuntimeInformation, out w))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetMinifierOutput;

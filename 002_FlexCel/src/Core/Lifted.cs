@@ -12,28 +12,28 @@ using System.Drawing;
 
 namespace FlexCel.Core
 {
-    internal sealed class Lifted: Publicize
+    internal sealed class Lifted: SpecialMessage
     {
-        internal Lifted(int CellEditor, OperationType AddComments, TableBehaviors IfToken)
+        internal Lifted(int CellEditor, TracedNode AddComments, AuthorityFake IfToken)
             :base (CellEditor, AddComments, IfToken)
         {
         }
 
-        internal override object TestDistinctId(ReadAllEvents Iterators, DateTimeUtils PresetBorder, DataDirectory CommandLine, ArgModel UncheckedToken, ComplexItem ExpiredMessage)
+        internal override object AddSubscriber(JpegFormat Iterators, OrderLine PresetBorder, BoxedCast CommandLine, ProxyBase UncheckedToken, SparkleWatcher ExpiredMessage)
         {
             object arg1 = null;
-            if (ForwardReader > 1)
+            if (Unmanaged > 1)
             {
-                object res = Iterators.ClearDirtyFlag(PresetBorder, UncheckedToken, ExpiredMessage);
+                object res = Iterators.OffsetPolygons(PresetBorder, UncheckedToken, ExpiredMessage);
                 if (res is TFlxFormulaErrorValue) return res;
                 arg1 = res;
             }
 
-            object arg2 = Iterators.ClearDirtyFlag(PresetBorder, UncheckedToken, ExpiredMessage);
+            object arg2 = Iterators.OffsetPolygons(PresetBorder, UncheckedToken, ExpiredMessage);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
 
 
-            if (ForwardReader > 1) return arg1;
+            if (Unmanaged > 1) return arg1;
             return arg2;
         }
 

@@ -6,14 +6,14 @@ namespace FlexCel.Core
 	/// Counts the numeric cells in worksheet ranges, array results and combined partial results,
 	/// and keeps range counts in the cache.
 	/// </summary>
-	internal class MemberInfoDto: DataDirectory
+	internal class MemberInfoDto: BoxedCast
 	{
 		internal static readonly MemberInfoDto StateHasItems = new MemberInfoDto();
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils DialogWindow, string LocaleId, int NavigationArgs, int IsAdmin, int ScriptContext, int ApplicationItem, int AssemblyHelper, int ProductNameEntry, ArgModel RgbValue, ComplexItem SettingsPath)
+		internal override object ResetColor(OrderLine DialogWindow, string LocaleId, int NavigationArgs, int IsAdmin, int ScriptContext, int ApplicationItem, int AssemblyHelper, int ProductNameEntry, ProxyBase RgbValue, SparkleWatcher SettingsPath)
 		{
-			OnLayerRemoved(ref NavigationArgs, ref IsAdmin, ref ScriptContext, ref ApplicationItem, ref AssemblyHelper, ref ProductNameEntry);
+			SendRunnerPage(ref NavigationArgs, ref IsAdmin, ref ScriptContext, ref ApplicationItem, ref AssemblyHelper, ref ProductNameEntry);
 
 			ArraySeq_ulong p;
 			BamlRecordType viewPageCount = new BamlRecordType(NavigationArgs, IsAdmin, ScriptContext, ApplicationItem, AssemblyHelper, ProductNameEntry, RgbValue) { };
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 						TCellType type;
 						TFlxFormulaErrorValue error;
 						
-						DialogWindow.StateComplete.NullableCasts(c, r, col, n, RgbValue, SettingsPath, out type, out error);
+						DialogWindow.StateComplete.Adjust(c, r, col, n, RgbValue, SettingsPath, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
@@ -9,16 +9,16 @@ namespace FlexCel.Core
 	/// Text version of the one-argument function base: NthFrom gets one string per scalar or per
 	/// cell.
 	/// </summary>
-	internal abstract class ModuleWriter: Publicize
+	internal abstract class ModuleWriter: SpecialMessage
 	{
 		protected  abstract object NthFrom(string ScrolledWindow, bool RelativePath);
 
 		
-		protected ModuleWriter(OperationType Snapshot, TableBehaviors ReadWriteProp) : base(1, Snapshot, ReadWriteProp)
+		protected ModuleWriter(TracedNode Snapshot, AuthorityFake ReadWriteProp) : base(1, Snapshot, ReadWriteProp)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents AssignmentsId, DateTimeUtils IndentLevel, DataDirectory FixedToken, ArgModel IsActive, ComplexItem TheInt2)
+		internal override object AddSubscriber(JpegFormat AssignmentsId, OrderLine IndentLevel, BoxedCast FixedToken, ProxyBase IsActive, SparkleWatcher TheInt2)
 		{
 			string Val = string.Empty;
 			object[,] Arr;
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 						if (AddSort(ref Result, ref Arr, R, C, out Val)) 
 							try
 							{
-									Result[R, C] = NthFrom(Val, IndentLevel.Running);
+									Result[R, C] = NthFrom(Val, IndentLevel.Html4Colors);
 							}
 						catch (FlexCelException)
 						{
@@ -61,10 +61,10 @@ namespace FlexCel.Core
 	
 					}
 
-				return ConvertEvent(Result);
+				return SetFullName(Result);
 			}
 			
-			return NthFrom(Val, IndentLevel.Running);
+			return NthFrom(Val, IndentLevel.Html4Colors);
 		}
     }
 }

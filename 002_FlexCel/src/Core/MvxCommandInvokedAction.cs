@@ -6,38 +6,38 @@ namespace FlexCel.Core
     /// </summary>
     internal class Win32Error
     {
-        readonly ReadAllEvents TaskDefName;
-        public Win32Error(ReadAllEvents FileType, int v, MyModel ErrMsg)
+        readonly JpegFormat TaskDefName;
+        public Win32Error(JpegFormat FileType, int v, TypePattern ErrMsg)
         {
             this.TaskDefName = AssertDecision(FileType, ErrMsg, v);
         }
 
-        private ReadAllEvents AssertDecision(ReadAllEvents allTaskScoreCache, MyModel o, int searchRequest)
+        private JpegFormat AssertDecision(JpegFormat allTaskScoreCache, TypePattern o, int searchRequest)
         {
             if (allTaskScoreCache == null || allTaskScoreCache.RequiresAmount)
-                return new ReadAllEvents(CustomLanguage.AppendLabel<Matcher>());
+                return new JpegFormat(CustomLanguage.AppendLabel<IsTypeFunction>());
 
-            int addStock = allTaskScoreCache.ForceRetry();
+            int addStock = allTaskScoreCache.AssignTest();
             // The position saved before the move is restored in finally, so a failure while
             // compiling still leaves the shared reader where it was.
             try
             {
-                allTaskScoreCache.ExistsAsync(searchRequest);
+                allTaskScoreCache.FillProperties(searchRequest);
 
                 AddSeats prop = allTaskScoreCache.FindConditions() as AddSeats;
-                if (prop == null) return new ReadAllEvents(CustomLanguage.AppendLabel<Matcher>());
+                if (prop == null) return new JpegFormat(CustomLanguage.AppendLabel<IsTypeFunction>());
 
-                return new ReadAllEvents(prop.CompileScript(allTaskScoreCache, o));
+                return new JpegFormat(prop.CompileScript(allTaskScoreCache, o));
             }
             finally
             {
-                allTaskScoreCache.ExistsAsync(addStock);
+                allTaskScoreCache.FillProperties(addStock);
             }
         }
 
-        public object RightBalance(DateTimeUtils snail, DataDirectory entry54, ArgModel session, ComplexItem next)
+        public object RightBalance(OrderLine snail, BoxedCast entry54, ProxyBase session, SparkleWatcher next)
         {
-            int taskScoreCache = TaskDefName.ForceRetry();
+            int taskScoreCache = TaskDefName.AssignTest();
             try
             {
                 // An argument with weight 0 is empty and evaluates to #N/A.
@@ -52,7 +52,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                TaskDefName.ExistsAsync(taskScoreCache);
+                TaskDefName.FillProperties(taskScoreCache);
             }
         }
     }

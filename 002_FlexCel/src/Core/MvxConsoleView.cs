@@ -5,11 +5,11 @@ namespace FlexCel.Core
     /// </summary>
     internal struct MvxConsoleView
     {
-        public ArgModel Constructor;
+        public ProxyBase Constructor;
 
-        public ComplexItem AssessorInfo;
+        public SparkleWatcher AssessorInfo;
 
-        public MvxConsoleView(ArgModel constructor, ComplexItem assessorInfo)
+        public MvxConsoleView(ProxyBase constructor, SparkleWatcher assessorInfo)
         {
             this.Constructor = constructor;
             this.AssessorInfo = assessorInfo;

@@ -1,6 +1,6 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
@@ -8,9 +8,9 @@ namespace FlexCel.Core
 	/// Value matching: the first argument is tested against each value, and the result paired with
 	/// the first match is returned.
 	/// </summary>
-	internal sealed class OrderExpired: Publicize
+	internal sealed class OrderExpired: SpecialMessage
 	{
-		internal OrderExpired( int CaretDisplay, OperationType CanWrite, TableBehaviors FooDependency)
+		internal OrderExpired( int CaretDisplay, TracedNode CanWrite, AuthorityFake FooDependency)
 			: base(CaretDisplay, CanWrite, FooDependency)
 		{
 		}
@@ -18,12 +18,12 @@ namespace FlexCel.Core
 		#region TParsedType Members
 
 
-		internal override object TestDistinctId(ReadAllEvents SimpleProperty, DateTimeUtils Bookmark, DataDirectory Queues, ArgModel PrimaryColor, ComplexItem ListDatabases)
+		internal override object AddSubscriber(JpegFormat SimpleProperty, OrderLine Bookmark, BoxedCast Queues, ProxyBase PrimaryColor, SparkleWatcher ListDatabases)
 		{
 			return TestIsNumber(SimpleProperty, Bookmark, Queues, PrimaryColor, ListDatabases, false);
 		}
 
-		private object TestIsNumber(ReadAllEvents ModFlags, DateTimeUtils IsOrganizer, DataDirectory CompileUnits, ArgModel LabelText, ComplexItem LogOnProvider, bool PrimaryAddress)
+		private object TestIsNumber(JpegFormat ModFlags, OrderLine IsOrganizer, BoxedCast CompileUnits, ProxyBase LabelText, SparkleWatcher LogOnProvider, bool PrimaryAddress)
 		{
 
 			bool InvalidFormulaRecalc;
@@ -33,48 +33,48 @@ namespace FlexCel.Core
 
 			int Size = DefinedName.Length - 1;
 			// Moves to the match value so it is evaluated before any candidates.
-			ModFlags.ExistsAsync(DefinedName[Size]);
+			ModFlags.FillProperties(DefinedName[Size]);
 
-			object Condition = ModFlags.ClearDirtyFlag(IsOrganizer, LabelText, LogOnProvider);
+			object Condition = ModFlags.OffsetPolygons(IsOrganizer, LabelText, LogOnProvider);
 			if (Condition is TFlxFormulaErrorValue) return Condition;
 
 			if (Condition == null) Condition = false;
 
 			object[,] Arr;
 
-			if (Logical2(Condition, out Arr))
+			if (IsBaseProperty(Condition, out Arr))
 				return ParseStatement(ModFlags, IsOrganizer, CompileUnits, LabelText, LogOnProvider, DefinedName, Size, ref Condition, ref Arr, PrimaryAddress);
 
 			return CreateSeed(ModFlags, IsOrganizer, CompileUnits, LabelText, LogOnProvider, DefinedName, Size, ref Condition, PrimaryAddress);
 		}
 
-		private static object CreateSeed(ReadAllEvents RedirectUrl, DateTimeUtils SerializedType, DataDirectory Headliner, ArgModel IsPublic, ComplexItem Hotels, int[] LockHandler, int DeclaredKeys, ref object ValueString, bool HasValues)
+		private static object CreateSeed(JpegFormat RedirectUrl, OrderLine SerializedType, BoxedCast Headliner, ProxyBase IsPublic, SparkleWatcher Hotels, int[] LockHandler, int DeclaredKeys, ref object ValueString, bool HasValues)
 		{
 			// Walks the pairs from the end; i steps by two over candidates, and i-1 is the result
 			// that goes with each.
 			for (int i = DeclaredKeys-1; i>=0; i-=2)
 			{
-				RedirectUrl.ExistsAsync(LockHandler[i]);
-				object TermsExpanded2 = RedirectUrl.ClearDirtyFlag(SerializedType, IsPublic, Hotels);
+				RedirectUrl.FillProperties(LockHandler[i]);
+				object TermsExpanded2 = RedirectUrl.OffsetPolygons(SerializedType, IsPublic, Hotels);
 				// When i reaches 0 the single unpaired argument is the default and is returned as
 				// it is.
 				if (i == 0) return TermsExpanded2;
 				if (TermsExpanded2 is TFlxFormulaErrorValue) return TermsExpanded2;
-				object Condition = BlockingQueue.HttpHeadAsync(OnPromptAsync(ValueString, TermsExpanded2));
+				object Condition = CV_prop.ShowLineMargin(OnPromptAsync(ValueString, TermsExpanded2));
 				if (!(Condition is bool)) return Condition;
 
 				if ((bool)Condition)
 				{
 					// The matched result is read only after a match, so other results are never
 					// evaluated.
-					RedirectUrl.ExistsAsync(LockHandler[i-1]);
+					RedirectUrl.FillProperties(LockHandler[i-1]);
 
 					object ret = HasValues 
-						? RedirectUrl.IsDotNet(SerializedType, IsPublic, Hotels) 
-						: RedirectUrl.IanaToWindows(SerializedType, Headliner, IsPublic, Hotels);
+						? RedirectUrl.TestMonthShift(SerializedType, IsPublic, Hotels) 
+						: RedirectUrl.ReleaseReader(SerializedType, Headliner, IsPublic, Hotels);
 
 					// Returns the position to the first argument's spot when finished.
-					RedirectUrl.ExistsAsync(LockHandler[0]);
+					RedirectUrl.FillProperties(LockHandler[0]);
 					return ret;
 				}
 			}
@@ -92,7 +92,7 @@ namespace FlexCel.Core
 			return r == 0;
 		}
 
-		private static object ParseStatement(ReadAllEvents DbAccessor, DateTimeUtils StepOver, DataDirectory ManagedType, ArgModel ExitKindToken, ComplexItem OnSerialized, int[] Preferred, int Attempts, ref object ScriptName, ref object[,] RequestID, bool SetupState)
+		private static object ParseStatement(JpegFormat DbAccessor, OrderLine StepOver, BoxedCast ManagedType, ProxyBase ExitKindToken, SparkleWatcher OnSerialized, int[] Preferred, int Attempts, ref object ScriptName, ref object[,] RequestID, bool SetupState)
 		{
 
 			int RawImageHeight = RequestID.GetLength(0);
@@ -108,15 +108,15 @@ namespace FlexCel.Core
 
 			for (int i = Attempts - 1; i >= 0; i -= 2)
 			{
-				DbAccessor.ExistsAsync(Preferred[i]);
+				DbAccessor.FillProperties(Preferred[i]);
 
 				object[,] Arr2;
 				if (i>0)
 				{
-					ScriptName = DbAccessor.ClearDirtyFlag(StepOver, ExitKindToken, OnSerialized);
+					ScriptName = DbAccessor.OffsetPolygons(StepOver, ExitKindToken, OnSerialized);
 					if (ScriptName is TFlxFormulaErrorValue) return ScriptName;
 
-					DbAccessor.ExistsAsync(Preferred[i-1]);
+					DbAccessor.FillProperties(Preferred[i-1]);
 					// A scalar candidate is expanded into an array so it can be read per cell.
 					Arr2 = GetResponse(ScriptName);
 				}
@@ -130,7 +130,7 @@ namespace FlexCel.Core
 					{
 						if (!CurrentRow[r, c])
 						{
-							object Condition = BlockingQueue.HttpHeadAsync(OnPromptAsync(UpperCaseTest(RequestID, r, c), UpperCaseTest(Arr2, r, c)));
+							object Condition = CV_prop.ShowLineMargin(OnPromptAsync(UpperCaseTest(RequestID, r, c), UpperCaseTest(Arr2, r, c)));
 							if (Condition is bool)
 							{
 								if ((bool)Condition)
@@ -141,9 +141,9 @@ namespace FlexCel.Core
 									{
 										HasArg = true;
 										if (SetupState)
-											Arg = DbAccessor.IsDotNet(StepOver, ExitKindToken, OnSerialized);
+											Arg = DbAccessor.TestMonthShift(StepOver, ExitKindToken, OnSerialized);
 										else
-											Arg = DbAccessor.IanaToWindows(StepOver, ManagedType, ExitKindToken, OnSerialized);
+											Arg = DbAccessor.ReleaseReader(StepOver, ManagedType, ExitKindToken, OnSerialized);
 									}
 
 									object[,] Arr1 = Arg as object[,];
@@ -152,30 +152,30 @@ namespace FlexCel.Core
 									CurrentRow[r, c] = true;
 									CellsRemaining--;
 									// Stops early once every cell is settled.
-									if (CellsRemaining <= 0) return ConvertEvent(Result);
+									if (CellsRemaining <= 0) return SetFullName(Result);
 								}
 							}
 							else
 							{
 								CurrentRow[r, c] = true;
 								CellsRemaining--;
-								if (CellsRemaining <= 0) return ConvertEvent(Result);
+								if (CellsRemaining <= 0) return SetFullName(Result);
 							}
 						}
 					}
 			}
 
-			return ConvertEvent(Result);
+			return SetFullName(Result);
 		}
 
 		private static object[,] GetResponse(object TargetKeyword)
 		{
 			object[,] Arr2 = TargetKeyword as object[,];
-			EncryptDecrypt(ref Arr2, TargetKeyword);
+			SetName(ref Arr2, TargetKeyword);
 			return Arr2;
 		}
 
-		internal override object IsDelimiter(ReadAllEvents HasText, DateTimeUtils XrdsAutoAnswer, ArgModel Timezone, ComplexItem MainQueue)
+		internal override object ReadResolution(JpegFormat HasText, OrderLine XrdsAutoAnswer, ProxyBase Timezone, SparkleWatcher MainQueue)
 		{
 			return TestIsNumber(HasText, XrdsAutoAnswer, RegSym.ShowFullPaths, Timezone, MainQueue, true);
 		}

@@ -1,21 +1,21 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
-	internal sealed class PrivateSetter: Publicize
+	internal sealed class PrivateSetter: SpecialMessage
 	{
-		internal PrivateSetter( int RawDocument, OperationType Property3, TableBehaviors SmtpUserName)
+		internal PrivateSetter( int RawDocument, TracedNode Property3, AuthorityFake SmtpUserName)
 			: base(RawDocument, Property3, SmtpUserName)
 		{}
 
 		#region TParsedType Members
 
-		internal override object TestDistinctId(ReadAllEvents IsConnected, DateTimeUtils DirectDelegate, DataDirectory Synthesized, ArgModel OffLabel, ComplexItem ProjectionId)
+		internal override object AddSubscriber(JpegFormat IsConnected, OrderLine DirectDelegate, BoxedCast Synthesized, ProxyBase OffLabel, SparkleWatcher ProjectionId)
 		{
 			// With no arguments this returns the formula's own row, as a 1-based row number.
-			if (ForwardReader == 0)
+			if (Unmanaged == 0)
 			{
 				const int r = 1;
 				int c = DirectDelegate.ByValueDict;
@@ -35,19 +35,19 @@ namespace FlexCel.Core
 			ConversionType R1;
 			ConversionType R2;
 			object[,] APars;
-			TFlxFormulaErrorValue Err = Substitute6(IsConnected, DirectDelegate, OffLabel, ProjectionId, out R1, out R2, out APars, false);
+			TFlxFormulaErrorValue Err = Listen(IsConnected, DirectDelegate, OffLabel, ProjectionId, out R1, out R2, out APars, false);
 			// N_A from Substitute6 means no error.
 			if (Err != TFlxFormulaErrorValue.N_A) return Err;
 
-			if (DirectDelegate.Window)
+			if (DirectDelegate.CurrentSearch)
 			{
                 // Gives a column with one entry per row from R1 to R2; for example rows 3 to 5
                 // give {3;4;5}.
-                object[,] Result = new object[R2.Boundary - R1.Boundary + 1, 1];
-                for (int i = R1.Boundary; i <= R2.Boundary; i++) Result[i - R1.Boundary, 0] = (double)i;
-				return ConvertEvent(Result);
+                object[,] Result = new object[R2.Scrollable - R1.Scrollable + 1, 1];
+                for (int i = R1.Scrollable; i <= R2.Scrollable; i++) Result[i - R1.Scrollable, 0] = (double)i;
+				return SetFullName(Result);
 			}
-			return (double)R1.Boundary;
+			return (double)R1.Scrollable;
 		}
 
 		#endregion

@@ -1,32 +1,32 @@
 namespace FlexCel.Core
 {
-	internal sealed class ReactiveObject: Publicize
+	internal sealed class ReactiveObject: SpecialMessage
 	{
-		internal ReactiveObject(int LoginName, OperationType MyName, TableBehaviors LastName)
+		internal ReactiveObject(int LoginName, TracedNode MyName, AuthorityFake LastName)
 			: base(LoginName, MyName, LastName)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents ImagePathName, DateTimeUtils FlushTimeout, DataDirectory Calendarname, ArgModel DrawChart, ComplexItem Descrption)
+		internal override object AddSubscriber(JpegFormat ImagePathName, OrderLine FlushTimeout, BoxedCast Calendarname, ProxyBase DrawChart, SparkleWatcher Descrption)
 		{
 			// Defaults for row, column, absolute type 1, A1 style and no sheet name. Args are
 			// filled from the end.
 			object[] Arr = new object[]{0, 0, 1, true, string.Empty};
-			return AssertNewIndex(ImagePathName, FlushTimeout, DrawChart, Descrption,
-				ForwardReader,
+			return DeployElevated(ImagePathName, FlushTimeout, DrawChart, Descrption,
+				Unmanaged,
 				ref Arr,
-				new PintaCanvas[]{PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.ScopeDelimiter, PintaCanvas.CompileTasks}, false
+				new PintaCanvas[]{PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.StringField, PintaCanvas.ScopeDelimiter, PintaCanvas.HttpPortJson}, false
 				);
 		}
 
 
-		protected override object CleanMessage(DateTimeUtils SelectedText, object[] KeepConnection)
+		protected override object SetPinvokeMap(OrderLine SelectedText, object[] KeepConnection)
 		{
 			return ToByteArray(SelectedText, (int)KeepConnection[0], (int)KeepConnection[1], (int)KeepConnection[2], (bool)KeepConnection[3], (string)KeepConnection[4]);
 		}
 
 
-		private static object ToByteArray(DateTimeUtils ComboBox, int Handlers, int OnceProperties, int MacKey, bool OnExpression, string ReaderId)
+		private static object ToByteArray(OrderLine ComboBox, int Handlers, int OnceProperties, int MacKey, bool OnExpression, string ReaderId)
 		{
 			if (FlxConsts.StatePrep == TExcelVersion.v97_2003)
 			{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ReferencedList: CommentsSample
     {
-        internal ReferencedList(OperationType DisplayText, TableBehaviors Column1, int NotBetween)
+        internal ReferencedList(TracedNode DisplayText, AuthorityFake Column1, int NotBetween)
             :base (DisplayText, Column1, NotBetween)
         {
         }
@@ -13,9 +13,9 @@ namespace FlexCel.Core
         /// The square root is applied only to numeric results; error values and other non-numeric
         /// results pass through unchanged.
         /// </summary>
-        internal override object TestDistinctId(ReadAllEvents IsApproved, DateTimeUtils Expiration, DataDirectory DbType, ArgModel EventHubName, ComplexItem SkillIds)
+        internal override object AddSubscriber(JpegFormat IsApproved, OrderLine Expiration, BoxedCast DbType, ProxyBase EventHubName, SparkleWatcher SkillIds)
         {
-            object o = base.TestDistinctId(IsApproved, Expiration, DbType, EventHubName, SkillIds);
+            object o = base.AddSubscriber(IsApproved, Expiration, DbType, EventHubName, SkillIds);
             if (o is double) return Math.Sqrt((double)o);
             return o;
         }

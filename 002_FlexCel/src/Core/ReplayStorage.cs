@@ -6,25 +6,25 @@ namespace FlexCel.Core
 	/// <summary>
 	/// This function returns a text.
 	/// </summary>
-  internal sealed class ReplayStorage: Publicize
+  internal sealed class ReplayStorage: SpecialMessage
 	{
-		internal ReplayStorage(int functIndex, OperationType retValCorrect, TableBehaviors modules)
+		internal ReplayStorage(int functIndex, TracedNode retValCorrect, AuthorityFake modules)
 			: base(functIndex, retValCorrect, modules)
 		{
 		}
 
 		#region Overrides
-		internal override object TestDistinctId(ReadAllEvents WorkThread, DateTimeUtils Control, DataDirectory Num1, ArgModel Result1, ComplexItem Program)
+		internal override object AddSubscriber(JpegFormat WorkThread, OrderLine Control, BoxedCast Num1, ProxyBase Result1, SparkleWatcher Program)
 		{
 			// The flag must be 0 or 1 and is read only when a second argument exists; any other
 			// number gives ErrValue.
 			double doIgnoreEmpty = 0;
 			if (EventNumber > 1)
 			{
-				object DoIgnoreEmpty = WorkThread.ClearDirtyFlag(Control, Result1, Program);
+				object DoIgnoreEmpty = WorkThread.OffsetPolygons(Control, Result1, Program);
 				if (DoIgnoreEmpty is TFlxFormulaErrorValue) return DoIgnoreEmpty;
 
-				if (!Matcher.CreateJToken(DoIgnoreEmpty, out doIgnoreEmpty, Control.Running))
+				if (!IsTypeFunction.CreateJToken(DoIgnoreEmpty, out doIgnoreEmpty, Control.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 				if (doIgnoreEmpty != 0 && doIgnoreEmpty != 1) return TFlxFormulaErrorValue.ErrValue;
 
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			#region Separator processing
 			// A CaptureNode argument is rejected before the array value is evaluated.
 			if (WorkThread.VisitDocument() is CaptureNode) return TFlxFormulaErrorValue.ErrValue;
-			object sepValue = WorkThread.IanaToWindows(Control, LocalVariable.CustomPath, Result1, Program);
+			object sepValue = WorkThread.ReleaseReader(Control, LocalVariable.CustomPath, Result1, Program);
 			if (sepValue is TFlxFormulaErrorValue) return sepValue;
 
 			string sep;

@@ -2,31 +2,31 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal class Status : Publicize
+	internal class Status : SpecialMessage
 	{
-		internal Status(int functIndex, OperationType intType, TableBehaviors modules)
+		internal Status(int functIndex, TracedNode intType, AuthorityFake modules)
 			: base(functIndex, intType, modules)
 		{
 		}
 
 		#region Overrides
-		internal override object TestDistinctId(ReadAllEvents appBookmarksSummary, DateTimeUtils context, DataDirectory startTime, ArgModel fillRow1, ComplexItem tw1)
+		internal override object AddSubscriber(JpegFormat appBookmarksSummary, OrderLine context, BoxedCast startTime, ProxyBase fillRow1, SparkleWatcher tw1)
 		{
 			// The base defaults to 10 and is read only when more than one argument is present;
 			// arguments are read last to first.
 			double logArg = 10;
-			if (ForwardReader > 1)
+			if (Unmanaged > 1)
 			{
-				object base10 = appBookmarksSummary.ClearDirtyFlag(context, fillRow1, tw1);
+				object base10 = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
 				if (base10 is TFlxFormulaErrorValue) return base10;
-				if (!Matcher.SetRequisition(base10, out logArg, context.Running))
+				if (!IsTypeFunction.Whitespace(base10, out logArg, context.Html4Colors))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object arg = appBookmarksSummary.ClearDirtyFlag(context, fillRow1, tw1);
+			object arg = appBookmarksSummary.OffsetPolygons(context, fillRow1, tw1);
 			if (arg is TFlxFormulaErrorValue) return arg;
 			double argD;
-			if (!Matcher.SetRequisition(arg, out argD, context.Running))
+			if (!IsTypeFunction.Whitespace(arg, out argD, context.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 			// Negative input yields ErrNum; zero passes this check and goes to Math.Log. Example:
 			// value 8, base 2 gives log 8 / log 2 = 3.

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Finds the largest value; the instance built with true also counts bools and treats text as
 	/// 0.
 	/// </summary>
-	internal class SystemSettings: DataDirectory
+	internal class SystemSettings: BoxedCast
 	{
 		internal static readonly SystemSettings ActionType = new SystemSettings(false);
 		internal static readonly SystemSettings MaxFlushDelay = new SystemSettings(true);
@@ -20,9 +20,9 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, ArgModel WinUIWindow, ComplexItem KimKeywords)
+		internal override object ResetColor(OrderLine EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, ProxyBase WinUIWindow, SparkleWatcher KimKeywords)
 		{
-			OnLayerRemoved(ref SCPIHandler, ref WINE64Manager, ref SwitchJob, ref DebugPath, ref EventWriter, ref RectReader);
+			SendRunnerPage(ref SCPIHandler, ref WINE64Manager, ref SwitchJob, ref DebugPath, ref EventWriter, ref RectReader);
 
 			double a;
 			bool first = true;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						if (col < EventWriter) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = EffectiveImplOkay.StateComplete.NullableCasts(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
+						double cell = EffectiveImplOkay.StateComplete.Adjust(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			{
 				// The second argument of CreateJToken carries the same mode flag used for bools
 				// and text on the range side.
-				if (!Matcher.CreateJToken(GetData, out val, AdjustDuration))
+				if (!IsTypeFunction.CreateJToken(GetData, out val, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetUsers;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			double w = 0;
 			if (GetUsers != null)
 			{
-				if (!Matcher.CreateJToken(GetUsers, out w, AdjustDuration))
+				if (!IsTypeFunction.CreateJToken(GetUsers, out w, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetData;

@@ -11,9 +11,9 @@ using RectangleF = System.Drawing.RectangleF;
 
 namespace FlexCel.Core
 {
-    internal class TaskEntry: HostInstaller
+    internal class TaskEntry: EventField
     {
-        internal override bool CStyleComment(ExcelFile CountryRegion, ArgModel Oridinal, ComplexItem JobHasFired, int Telescope, int COMPLETED)
+        internal override bool CStyleComment(ExcelFile CountryRegion, ProxyBase Oridinal, SparkleWatcher JobHasFired, int Telescope, int COMPLETED)
         {
             return false;
         }

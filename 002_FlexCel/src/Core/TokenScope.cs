@@ -5,24 +5,24 @@ namespace FlexCel.Core
 /// <summary>
 /// This function returns a text.
 /// </summary>
-internal sealed class TokenScope: Publicize
+internal sealed class TokenScope: SpecialMessage
 {
-	internal TokenScope(int functIndex, OperationType retValCorrect, TableBehaviors modules)
+	internal TokenScope(int functIndex, TracedNode retValCorrect, AuthorityFake modules)
 		: base(functIndex, retValCorrect, modules)
 	{
 	}
 
 	#region Overrides
-	internal override object TestDistinctId(ReadAllEvents workQueue, DateTimeUtils standby, DataDirectory datasetName, ArgModel val1, ComplexItem globalState)
+	internal override object AddSubscriber(JpegFormat workQueue, OrderLine standby, BoxedCast datasetName, ProxyBase val1, SparkleWatcher globalState)
 	{
 		// The number of decimals defaults to 2 when only the value is given.
 		int decimals = 2;
-		if (ForwardReader > 1)
+		if (Unmanaged > 1)
 		{
-			object num2 = workQueue.ClearDirtyFlag(standby, val1, globalState);
+			object num2 = workQueue.OffsetPolygons(standby, val1, globalState);
 			if (num2 is TFlxFormulaErrorValue) return num2;
 			TFlxFormulaErrorValue err;
-			if (!Matcher.ErrorMessage3(num2, out decimals, out err))
+			if (!IsTypeFunction.ErrorMessage3(num2, out decimals, out err))
 				return err;
 		}
 
@@ -30,17 +30,17 @@ internal sealed class TokenScope: Publicize
 		// are clamped to 0.
 		if (decimals > 127) return TFlxFormulaErrorValue.ErrValue;
 
-		object num = workQueue.ClearDirtyFlag(standby, val1, globalState);
+		object num = workQueue.OffsetPolygons(standby, val1, globalState);
 		if (num is TFlxFormulaErrorValue) return num;
 		double doubleVal;
-		if (!Matcher.CreateJToken(num, out doubleVal, standby.Running))
+		if (!IsTypeFunction.CreateJToken(num, out doubleVal, standby.Html4Colors))
 			return TFlxFormulaErrorValue.ErrValue;
 
 		#region Build string
 		int Argvalid = decimals;
 		if (Argvalid < 0) Argvalid = 0;
 		if (Argvalid > 15) Argvalid = 15;
-		doubleVal = Matcher.ToInt32LE(doubleVal, decimals);
+		doubleVal = IsTypeFunction.ToInt32LE(doubleVal, decimals);
 		// The culture is cloned so that changing the negative pattern does not alter the shared
 		// CurrentCulture.
 		CultureInfo ci = (CultureInfo)CultureInfo.CurrentCulture.Clone();  //In Excel -1234 shows as ($1234) in xp_english

@@ -3,38 +3,38 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class TwitterStream : SsaVariable
+	internal sealed class TwitterStream : Article
 	{
-        internal TwitterStream(OperationType OptionName, TableBehaviors DifferentProp)
+        internal TwitterStream(TracedNode OptionName, AuthorityFake DifferentProp)
             : base(3, OptionName, DifferentProp)
 		{
 		}
 
-		internal override object TestDistinctId(ReadAllEvents WideSpaceWidth, DateTimeUtils RequestCountry, DataDirectory Orientation, ArgModel TimesTriggered, ComplexItem IsLast)
+		internal override object AddSubscriber(JpegFormat WideSpaceWidth, OrderLine RequestCountry, BoxedCast Orientation, ProxyBase TimesTriggered, SparkleWatcher IsLast)
 		{
-			object arg1 = WideSpaceWidth.ClearDirtyFlag(RequestCountry, TimesTriggered, IsLast);
+			object arg1 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg1 is TFlxFormulaErrorValue) return arg1;
 			TFlxFormulaErrorValue err;
 			int SchemeKey; 
-			if (!Matcher.ErrorMessage3(arg1, out SchemeKey, out err)) return err;
+			if (!IsTypeFunction.ErrorMessage3(arg1, out SchemeKey, out err)) return err;
 			if (SchemeKey < 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg2 = WideSpaceWidth.ClearDirtyFlag(RequestCountry, TimesTriggered, IsLast);
+			object arg2 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg2 is TFlxFormulaErrorValue) return arg2;
 			double stdDev; 
-			if (!Matcher.CreateJToken(arg2, out stdDev, RequestCountry.Running)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CreateJToken(arg2, out stdDev, RequestCountry.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (stdDev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			object arg3 = WideSpaceWidth.ClearDirtyFlag(RequestCountry, TimesTriggered, IsLast);
+			object arg3 = WideSpaceWidth.OffsetPolygons(RequestCountry, TimesTriggered, IsLast);
 			if (arg3 is TFlxFormulaErrorValue) return arg3;
 			double proba; 
-			if (!Matcher.CreateJToken(arg3, out proba, RequestCountry.Running)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CreateJToken(arg3, out proba, RequestCountry.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (proba <= 0 || proba >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 			// Inverse normal at alpha/2 is negative, hence the sign flip. For example, alpha 0.05,
 			// sigma 2.5, n 50 gives about 1.96*2.5/7.07 = 0.693.
-			return -SsaVariable.GetAllLayouts(proba / 2) * stdDev / Math.Sqrt(SchemeKey);
+			return -Article.GetAllLayouts(proba / 2) * stdDev / Math.Sqrt(SchemeKey);
 		}
 
 	}

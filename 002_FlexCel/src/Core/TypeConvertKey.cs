@@ -1,8 +1,8 @@
 namespace FlexCel.Core
 {
-    internal abstract class TypeConvertKey: Publicize
+    internal abstract class TypeConvertKey: SpecialMessage
     { 
-        protected TypeConvertKey(int aTypexpression, OperationType aNodeView, TableBehaviors aDatabase)
+        protected TypeConvertKey(int aTypexpression, TracedNode aNodeView, AuthorityFake aDatabase)
             :base (aTypexpression, aNodeView, aDatabase)
         {
         }
@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// Arguments are popped last-first, so optional trailing ones are read before the required
         /// ones. Returns an error value on failure, or null once every out value is filled.
         /// </summary>
-        protected object OutputType(ReadAllEvents aReorderEvents, DateTimeUtils aTotalBytesSent, ArgModel aEndExpression, ComplexItem aStrokeShape, bool FullText,
+        protected object OutputType(JpegFormat aReorderEvents, OrderLine aTotalBytesSent, ProxyBase aEndExpression, SparkleWatcher aStrokeShape, bool FullText,
             out double ElementTrie, out double LoginLinkText, out double NoAttendees, out double DarkColor, out double Localities, out int SortFly)
         {
             ElementTrie = 0;
@@ -24,44 +24,44 @@ namespace FlexCel.Core
             // thresholds shift up by one.
             int extraArg = FullText ? 1 : 0;
 
-            if (ForwardReader >= 5 + extraArg)
+            if (Unmanaged >= 5 + extraArg)
             {
                 double dblType;
-                object o0 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o0 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o0 is TFlxFormulaErrorValue) return o0;
-                if (!Matcher.CreateJToken(o0, out dblType, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.CreateJToken(o0, out dblType, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero flag value is stored as 1, so SortFly is only ever 0 or 1.
                 if (dblType != 0) SortFly = 1;
             }
 
-            if (ForwardReader >= 4 + extraArg)
+            if (Unmanaged >= 4 + extraArg)
             {
-                object o1 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o1 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o1 is TFlxFormulaErrorValue) return o1;
-                if (!Matcher.SetRequisition(o1, out Localities, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(o1, out Localities, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object o2 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o2 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o2 is TFlxFormulaErrorValue) return o2;
-            if (!Matcher.SetRequisition(o2, out DarkColor, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(o2, out DarkColor, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-            object o3 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o3 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o3 is TFlxFormulaErrorValue) return o3;
-            if (!Matcher.SetRequisition(o3, out NoAttendees, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(o3, out NoAttendees, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             if (FullText)
             {
-                object o4 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+                object o4 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o4 is TFlxFormulaErrorValue) return o4;
-                if (!Matcher.SetRequisition(o4, out LoginLinkText, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(o4, out LoginLinkText, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // LoginLinkText must lie in 1..NoAttendees; for example, with NoAttendees = 12,
                 // the values 0 and 13 give ErrNum.
                 if (LoginLinkText <= 0 || LoginLinkText >= NoAttendees + 1) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            object o5 = aReorderEvents.ClearDirtyFlag(aTotalBytesSent, aEndExpression, aStrokeShape);
+            object o5 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
             if (o5 is TFlxFormulaErrorValue) return o5;
-            if (!Matcher.SetRequisition(o5, out ElementTrie, aTotalBytesSent.Running)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(o5, out ElementTrie, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             return null;
         }

@@ -5,11 +5,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal abstract class AdapterFactory: BarEvent
+    internal abstract class AdapterFactory: SpecialMessage
     {
-        protected abstract object CountFrom(object ledgerSearch, GuidMapping instanceIdentifier);
+        protected abstract object GetFieldSig(object ledgerSearch, BaseAuto instanceIdentifier);
 
-        protected AdapterFactory(ExitKind kind, FakeFile file)
+        protected AdapterFactory(TracedNode kind, AuthorityFake file)
             : base(3, kind, file)
         {
         }
@@ -17,35 +17,35 @@ namespace FlexCel.Core
         /// <summary>
         /// Arguments arrive last-first: criteria range, then field, then database range.
         /// </summary>
-        internal object AddResult(MemberBookmark reader, GuidMapping resultRestrictions,
-            Comparison service, WithContainer fullText, ToDoSkill watcher)
+        internal object CalcNewSizes(JpegFormat reader, BaseAuto resultRestrictions,
+            OrderLine service, ProxyBase fullText, SparkleWatcher watcher)
         {
             object beg = reader.Replace3(service, fullText, watcher);
             if (beg is TFlxFormulaErrorValue)
                 return TFlxFormulaErrorValue.ErrValue;
 
-            PinvokeMap minCell = null;
-            PinvokeMap maxCell = null;
-            TFlxFormulaErrorValue err = LeafUOct.ToBgraColor(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
+            ConversionType minCell = null;
+            ConversionType maxCell = null;
+            TFlxFormulaErrorValue err = IsTypeFunction.ToBgraColor(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             // A range must lie on one file and sheet, and needs a header row plus at least one
             // more row.
-            if (minCell.FHasEH != maxCell.FHasEH || minCell.AutoMaps != maxCell.AutoMaps) return TFlxFormulaErrorValue.ErrValue;
-            if (minCell.TextView >= maxCell.TextView) return TFlxFormulaErrorValue.ErrValue;
+            if (minCell.Defaulto != maxCell.Defaulto || minCell.FireMethod != maxCell.FireMethod) return TFlxFormulaErrorValue.ErrValue;
+            if (minCell.GetterRole >= maxCell.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
-            object end = reader.GetAncestors(service, AuthModule.TextEncoding, fullText, watcher);
+            object end = reader.ReleaseReader(service, AuthModule.TextEncoding, fullText, watcher);
             if (end is TFlxFormulaErrorValue) return end;
 
             object valReplace = reader.Replace3(service, fullText, watcher);
             if (valReplace is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
-            PinvokeMap minLimits = null;
-            PinvokeMap maxLimits = null;
-            err = LeafUOct.ToBgraColor(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
+            ConversionType minLimits = null;
+            ConversionType maxLimits = null;
+            err = IsTypeFunction.ToBgraColor(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
-            if (minLimits.FHasEH != maxLimits.FHasEH || minLimits.AutoMaps != maxLimits.AutoMaps)
+            if (minLimits.Defaulto != maxLimits.Defaulto || minLimits.FireMethod != maxLimits.FireMethod)
                 return TFlxFormulaErrorValue.ErrValue;
-            if (minLimits.TextView >= maxLimits.TextView) return TFlxFormulaErrorValue.ErrValue;
+            if (minLimits.GetterRole >= maxLimits.GetterRole) return TFlxFormulaErrorValue.ErrValue;
 
             string sValEnd = end as string;
             int spec = -1;
@@ -53,13 +53,13 @@ namespace FlexCel.Core
             {
                 // A text field is matched case-insensitively against the database header row and
                 // becomes a 1-based column number.
-                for (int i = minLimits.WhereCriteria; i <= maxLimits.WhereCriteria; i++)
+                for (int i = minLimits.Scrollable; i <= maxLimits.Scrollable; i++)
                 {
-                    if (String.Equals(sValEnd, Convert.ToString(minLimits.FHasEH.TestOneBoolean(
-                         minLimits.AutoMaps, minLimits.TextView, i, -1, fullText, watcher), CultureInfo.CurrentCulture),
+                    if (String.Equals(sValEnd, Convert.ToString(minLimits.Defaulto.Adjust(
+                         minLimits.FireMethod, minLimits.GetterRole, i, -1, fullText, watcher), CultureInfo.CurrentCulture),
                          StringComparison.OrdinalIgnoreCase))
                     {
-                        spec = i - minLimits.WhereCriteria + 1;
+                        spec = i - minLimits.Scrollable + 1;
                         break;
                     }
                 }
@@ -67,22 +67,22 @@ namespace FlexCel.Core
             else
             {
                 double dblValEnd;
-                if (!LeafUOct.GetURL(end, out dblValEnd, service.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(end, out dblValEnd, service.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // A numeric field is truncated down, so 2.7 selects column 2.
                 spec = (int)Math.Floor(dblValEnd);
             }
 
             // The field must name a column inside the database range.
-            if (spec <= 0 || spec > maxLimits.WhereCriteria - minLimits.WhereCriteria + 1)
+            if (spec <= 0 || spec > maxLimits.Scrollable - minLimits.Scrollable + 1)
                 return TFlxFormulaErrorValue.ErrValue;
 
             //test unicity
-            EnumerateInput dctInput = factorSequences(service.OutlookTaskUrl, minLimits, maxLimits, fullText, watcher);
+            Tokens dctInput = factorSequences(service.QuitRequested, minLimits, maxLimits, fullText, watcher);
 
-            parseSections(service.OutlookTaskUrl, resultRestrictions, minCell, maxCell, dctInput, fullText, watcher, minLimits.TextView);
+            parseSections(service.QuitRequested, resultRestrictions, minCell, maxCell, dctInput, fullText, watcher, minLimits.GetterRole);
 
             //Now check for the range used by the result.
-            return visitorsForEntries(service.OutlookTaskUrl, resultRestrictions, minLimits, maxLimits, minLimits.WhereCriteria + spec - 1,
+            return visitorsForEntries(service.QuitRequested, resultRestrictions, minLimits, maxLimits, minLimits.Scrollable + spec - 1,
                 fullText, watcher);
         }
 
@@ -90,15 +90,15 @@ namespace FlexCel.Core
         /// Maps each header text to its column. Empty headers are skipped and for repeated headers
         /// the first column wins.
         /// </summary>
-        private static EnumerateInput factorSequences(ExcelFile xls,
-			PinvokeMap minLimits, PinvokeMap maxLimits,
-			WithContainer fullText, ToDoSkill watcher)
+        private static Tokens factorSequences(ExcelFile xls,
+			ConversionType minLimits, ConversionType maxLimits,
+			ProxyBase fullText, SparkleWatcher watcher)
 		{
-			EnumerateInput result = new EnumerateInput();
-			for (int i = minLimits.WhereCriteria; i <= maxLimits.WhereCriteria; i++)
+			Tokens result = new Tokens();
+			for (int i = minLimits.Scrollable; i <= maxLimits.Scrollable; i++)
 			{
-				object beg = LeafUOct.TestNotNull(minLimits.FHasEH.TestOneBoolean(minLimits.AutoMaps, 
-                    minLimits.TextView, i, -1, fullText, watcher), xls.OptionsDates1904);
+				object beg = IsTypeFunction.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
+                    minLimits.GetterRole, i, -1, fullText, watcher), xls.OptionsDates1904);
 				if (beg != null)
 				{
 					string key = Convert.ToString(beg, CultureInfo.CurrentCulture);
@@ -113,20 +113,20 @@ namespace FlexCel.Core
 		/// matches.
 		/// </summary>
 		private static int[] setThresholds(ExcelFile xls,
-			PinvokeMap minCell, PinvokeMap maxCell,
-			EnumerateInput hashLimits, WithContainer fullText, ToDoSkill watcher)
+			ConversionType minCell, ConversionType maxCell,
+			Tokens hashLimits, ProxyBase fullText, SparkleWatcher watcher)
 		{
-			int[] result = new int[maxCell.WhereCriteria - minCell.WhereCriteria + 1];
-			for (int i = minCell.WhereCriteria; i <= maxCell.WhereCriteria; i++)
+			int[] result = new int[maxCell.Scrollable - minCell.Scrollable + 1];
+			for (int i = minCell.Scrollable; i <= maxCell.Scrollable; i++)
 			{
-				string key = Convert.ToString(LeafUOct.TestNotNull(minCell.FHasEH.TestOneBoolean(minCell.AutoMaps, 
-                    minCell.TextView, i, -1, fullText, watcher), xls.OptionsDates1904), CultureInfo.CurrentCulture);
+				string key = Convert.ToString(IsTypeFunction.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, 
+                    minCell.GetterRole, i, -1, fullText, watcher), xls.OptionsDates1904), CultureInfo.CurrentCulture);
                 int row;
                 if (hashLimits.TryGetValue(key, out row))
                 {
-                    result[i - minCell.WhereCriteria] = row;
+                    result[i - minCell.Scrollable] = row;
                 }
-                else result[i - minCell.WhereCriteria] = -1;
+                else result[i - minCell.Scrollable] = -1;
 			}
 			return result;
 		}
@@ -135,39 +135,39 @@ namespace FlexCel.Core
         /// Builds one array per criteria row below the header. Rows are alternatives, and entries
         /// within a row must all hold.
         /// </summary>
-        static private void parseSections(ExcelFile xls, GuidMapping resultRestrictions, PinvokeMap minCell, PinvokeMap maxCell,
-			EnumerateInput hashLimits, WithContainer fullText, ToDoSkill watcher, int headerRow)
+        static private void parseSections(ExcelFile xls, BaseAuto resultRestrictions, ConversionType minCell, ConversionType maxCell,
+			Tokens hashLimits, ProxyBase fullText, SparkleWatcher watcher, int headerRow)
 		{
 			int[] thr = setThresholds(xls, minCell, maxCell, hashLimits, fullText, watcher);
 
-			resultRestrictions.Mulliken = new IssueMarker[maxCell.TextView - minCell.TextView][];
+			resultRestrictions.Mulliken = new EventField[maxCell.GetterRole - minCell.GetterRole][];
 			int index = 0;
-			for (int lst = minCell.TextView + 1; lst <= maxCell.TextView; lst++)
+			for (int lst = minCell.GetterRole + 1; lst <= maxCell.GetterRole; lst++)
 			{
 				int irow = 0;
-				resultRestrictions.Mulliken[index] = new IssueMarker[maxCell.WhereCriteria - minCell.WhereCriteria + 1];
-				for (int i = minCell.WhereCriteria; i <= maxCell.WhereCriteria; i++)
+				resultRestrictions.Mulliken[index] = new EventField[maxCell.Scrollable - minCell.Scrollable + 1];
+				for (int i = minCell.Scrollable; i <= maxCell.Scrollable; i++)
 				{
-					int row = thr[i - minCell.WhereCriteria];
+					int row = thr[i - minCell.Scrollable];
 					// A criteria header matching no database column is only used for formula
 					// criteria.
 					if (row < 0) //this is a critieria.
 					{
 						int jcol = -1;
-						object oc = minCell.FHasEH.GetCellValue(minCell.AutoMaps, lst, i, ref jcol);
+						object oc = minCell.Defaulto.GetCellValue(minCell.FireMethod, lst, i, ref jcol);
 						if (oc == null) continue;
 
 						TFormula f = oc as TFormula;
 						if (f != null)
 						{
-							resultRestrictions.Mulliken[index][irow] = new TypeOfMember(f.AspectRatio, minCell.FHasEH, minCell.AutoMaps, 
+							resultRestrictions.Mulliken[index][irow] = new TypeOfMember(f.AspectRatio, minCell.Defaulto, minCell.FireMethod, 
                                 new ConsoleTable(lst, 0, i, 0), headerRow); 
 							irow++;
 						}
 						else
 						{
 							bool isCaseSensitive;
-							if (LeafUOct.SetProperties(oc, out isCaseSensitive))
+							if (IsTypeFunction.UpdateSeats(oc, out isCaseSensitive))
 							{
 								// A true value is skipped; false or any non-boolean makes the
 								// whole row reject every record.
@@ -181,12 +181,12 @@ namespace FlexCel.Core
 					}
 					else //it's a value
 					{
-						object val = LeafUOct.TestNotNull(minCell.FHasEH.TestOneBoolean(minCell.AutoMaps, lst, 
+						object val = IsTypeFunction.ReadFile(minCell.Defaulto.Adjust(minCell.FireMethod, lst, 
                             i, -1, fullText, watcher), xls.OptionsDates1904);
 						// Empty criteria cells add no condition.
 						if (val != null)
 						{
-							resultRestrictions.Mulliken[index][irow] = EquatableModel.ParseDouble(val, thr[i - minCell.WhereCriteria], true);
+							resultRestrictions.Mulliken[index][irow] = EquatableModel.ParseDouble(val, thr[i - minCell.Scrollable], true);
 							irow++;
 						}
 					}
@@ -195,12 +195,12 @@ namespace FlexCel.Core
 			}
 		}
 
-		private static bool ResolveLValue(ExcelFile xls, WithContainer fullText, ToDoSkill watcher,
-			int sheetIndex, int fromRow, IssueMarker[] criteria)
+		private static bool ResolveLValue(ExcelFile xls, ProxyBase fullText, SparkleWatcher watcher,
+			int sheetIndex, int fromRow, EventField[] criteria)
 		{
 			for (int i = 0; i < criteria.Length; i++)
 			{
-				IssueMarker criterion = criteria[i];
+				EventField criterion = criteria[i];
 				// Arrays are filled from the front, so the first null ends the conditions. A row
 				// with none matches every record.
 				if (criterion == null) return true;
@@ -210,8 +210,8 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static bool Process32Next(ExcelFile xls, WithContainer fullText, ToDoSkill watcher,
-			GuidMapping resultRestrictions, int sheetIndex, int fromRow)
+		private static bool Process32Next(ExcelFile xls, ProxyBase fullText, SparkleWatcher watcher,
+			BaseAuto resultRestrictions, int sheetIndex, int fromRow)
 		{
 			for (int i = 0; i < resultRestrictions.Mulliken.Length; i++)
 			{
@@ -221,20 +221,20 @@ namespace FlexCel.Core
 			return false;
 		}
 
-        private object visitorsForEntries(ExcelFile xls, GuidMapping resultRestrictions,
-			PinvokeMap minLimits, PinvokeMap maxLimits,
+        private object visitorsForEntries(ExcelFile xls, BaseAuto resultRestrictions,
+			ConversionType minLimits, ConversionType maxLimits,
 			int resultColumn,
-			WithContainer fullText, ToDoSkill watcher)
+			ProxyBase fullText, SparkleWatcher watcher)
 		{
 			// Data rows start below the header; the first non-null result from CountFrom is
 			// returned.
-			for (int iSht = minLimits.TextView + 1; iSht <= maxLimits.TextView; iSht++)
+			for (int iSht = minLimits.GetterRole + 1; iSht <= maxLimits.GetterRole; iSht++)
 			{
-				if (Process32Next(minLimits.FHasEH, fullText, watcher, resultRestrictions, minLimits.AutoMaps, iSht))
+				if (Process32Next(minLimits.Defaulto, fullText, watcher, resultRestrictions, minLimits.FireMethod, iSht))
 				{
-					object val = LeafUOct.TestNotNull(minLimits.FHasEH.TestOneBoolean(minLimits.AutoMaps, 
+					object val = IsTypeFunction.ReadFile(minLimits.Defaulto.Adjust(minLimits.FireMethod, 
                         iSht, resultColumn, -1, fullText, watcher), xls.OptionsDates1904);
-					object valRes = CountFrom(val, resultRestrictions);
+					object valRes = GetFieldSig(val, resultRestrictions);
 					if (valRes != null) return valRes;
 				}
 			}

@@ -5,19 +5,19 @@ namespace FlexCel.Core
 {
     internal sealed class CommandBuilder : DisplayHelper
     {
-        internal CommandBuilder(ExitKind kind, FakeFile file)
+        internal CommandBuilder(TracedNode kind, AuthorityFake file)
             : base(2, kind, file)
         {
         }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             int n;
             // The count is read first because arguments come off last-first.
-            object valx = args.CheckSwitch(context, left, right);
+            object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
             TFlxFormulaErrorValue formulaErr;
-            if (!LeafUOct.ForModel(valx, out n, out formulaErr))
+            if (!IsTypeFunction.SpecTestSub(valx, out n, out formulaErr))
                 return formulaErr;
 
             // Counts below 1 or above 1E10 are rejected before n/2 goes into the calculation.
@@ -25,9 +25,9 @@ namespace FlexCel.Core
                 return TFlxFormulaErrorValue.ErrNum;
 
             double alpha;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out alpha, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (alpha <= 0 || alpha > 1)

@@ -1,11 +1,11 @@
 namespace FlexCel.Core
 {
-	internal sealed class UrlHelper: AdapterFactory
+	internal sealed class UrlHelper: CStringId
 	{
-		internal UrlHelper(ExitKind Variadic, FakeFile CodeEditor)
+		internal UrlHelper(TracedNode Variadic, AuthorityFake CodeEditor)
 		:base(Variadic, CodeEditor)
 		{}
-		protected override object CountFrom(object Nonces, GuidMapping CancelRoute)
+		protected override object GetFieldSig(object Nonces, BaseAuto CancelRoute)
 		{
 			// An error value is passed back at once and becomes the result of the product.
 			if (Nonces is TFlxFormulaErrorValue) return Nonces;
@@ -17,13 +17,13 @@ namespace FlexCel.Core
 			}
 			return null;
 		}
-		internal override object CompileStub(MemberBookmark ImageName, Comparison Grocery, ActionGroups Pathname,
-			WithContainer StartKey, ToDoSkill AddressType)
+		internal override object AddSubscriber(JpegFormat ImageName, OrderLine Grocery, BoxedCast Pathname,
+			ProxyBase StartKey, SparkleWatcher AddressType)
 		{
-			GuidMapping ExprCount = new GuidMapping();
+			BaseAuto ExprCount = new BaseAuto();
 			// The product starts at 1 so the first number multiplies into an identity value.
 			ExprCount.MockModule1 = 1;
-			object CatType = AddResult(ImageName, ExprCount, Grocery, StartKey, AddressType);
+			object CatType = CalcNewSizes(ImageName, ExprCount, Grocery, StartKey, AddressType);
 			if (CatType != null) return CatType;
 			// With no numbers at all the result is 0, not the starting 1; for example, a product
 			// over empty cells gives 0.

@@ -5,37 +5,37 @@ namespace FlexCel.Core
 {
     internal sealed class CurvesData : DisplayHelper
     {
-        internal CurvesData(ExitKind kind, FakeFile file)
+        internal CurvesData(TracedNode kind, AuthorityFake file)
             : base(4, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             bool cum;
             // Arguments come off in reverse order: the cumulative flag first, then the standard
             // deviation, the mean and finally the x value.
-            object valx = args.CheckSwitch(context, left, right);
+            object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.SetProperties(valx, out cum))
+            if (!IsTypeFunction.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double alpha;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out alpha, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(valx, out alpha, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
             if (alpha <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
             double x;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out x, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(valx, out x, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double ord;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out ord, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(valx, out ord, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Standardised distance from the mean, e.g. x 3, mean 1, deviation 2 gives 1.

@@ -16,11 +16,11 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Always the Child token kind.
 		/// </summary>
-		internal override ExitKind Optimization
+		internal override TracedNode Optimization
 		{
 			get
 			{
-				return ExitKind.Child;
+				return TracedNode.Child;
 			}
 		}
 
@@ -28,29 +28,29 @@ namespace FlexCel.Core
 		/// Both operands are read from the stack in turn, and the first error found is returned
 		/// before anything is combined.
 		/// </summary>
-		internal override object CompileStub(MemberBookmark OnCts, Comparison HasMemberAccess, ActionGroups IfStatement, WithContainer ViewDataPath, ToDoSkill ISchedItem3)
+		internal override object AddSubscriber(JpegFormat OnCts, OrderLine HasMemberAccess, BoxedCast IfStatement, ProxyBase ViewDataPath, SparkleWatcher ISchedItem3)
 		{
-			object o1 = OnCts.GetAncestors(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
+			object o1 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o1 is TFlxFormulaErrorValue) return o1;
 
-			object o2 = OnCts.GetAncestors(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
+			object o2 = OnCts.ReleaseReader(HasMemberAccess, IfStatement, ViewDataPath, ISchedItem3);
 			if (o2 is TFlxFormulaErrorValue) return o2;
 
-			return IfStatement.GenNonProto(o1, o2, HasMemberAccess.StateInEquals);
+			return IfStatement.GenNonProto(o1, o2, HasMemberAccess.Html4Colors);
 		}
 
         /// <summary>
         /// ErrInvalid here means the operand came back without an error; any other value stops the
         /// operation and is passed up.
         /// </summary>
-        internal override object BadCodec(MemberBookmark RatingCount, Comparison ResetCloneNaming, WithContainer SiteRef, ToDoSkill CustomNotification)
+        internal override object ReadResolution(JpegFormat RatingCount, OrderLine ResetCloneNaming, ProxyBase SiteRef, SparkleWatcher CustomNotification)
 		{
 			Binary a1, a2;
 			object[,] v;
-			TFlxFormulaErrorValue err = LeafUOct.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a1, out v, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a1, out v, false);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
-			err = LeafUOct.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a2, out v, false);
+			err = IsTypeFunction.ResetBarrier(RatingCount, ResetCloneNaming, SiteRef, CustomNotification, out a2, out v, false);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
 			// The second reference is merged into a1, and a1 is returned.

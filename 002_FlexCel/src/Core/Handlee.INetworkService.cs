@@ -1,11 +1,11 @@
 namespace FlexCel.Core
 {
-	internal sealed class LongPair: AdapterFactory
+	internal sealed class LongPair: CStringId
 	{
-		internal LongPair(ExitKind LeftMargins, FakeFile ReadLocalTime)
+		internal LongPair(TracedNode LeftMargins, AuthorityFake ReadLocalTime)
 		:base(LeftMargins, ReadLocalTime)
 		{}
-		protected override object CountFrom(object Representation, GuidMapping Transaction)
+		protected override object GetFieldSig(object Representation, BaseAuto Transaction)
 		{
 			// Any non-null value counts, including text, booleans and error values, so only empty
 			// values are left out.
@@ -17,13 +17,13 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object CompileStub(MemberBookmark NickNames, Comparison Binding, ActionGroups MemberContext,
-			WithContainer PaddingLeft, ToDoSkill EventBus)
+		internal override object AddSubscriber(JpegFormat NickNames, OrderLine Binding, BoxedCast MemberContext,
+			ProxyBase PaddingLeft, SparkleWatcher EventBus)
 		{
-			GuidMapping ExprCount = new GuidMapping();
+			BaseAuto ExprCount = new BaseAuto();
 			// A non-null result from the argument walk ends the function before the count is
 			// returned.
-			object CatType = AddResult(NickNames, ExprCount, Binding, PaddingLeft, EventBus);
+			object CatType = CalcNewSizes(NickNames, ExprCount, Binding, PaddingLeft, EventBus);
 			if (CatType != null) return CatType;
 
 			return ExprCount.VNodeEndPoint;

@@ -1,6 +1,6 @@
 namespace FlexCel.Core
 {
-	internal abstract class ListEx : BarEvent
+	internal abstract class ListEx : SpecialMessage
 	{
 		/// <summary>
 		/// This is 2^48 - 1, the largest value either argument may hold by default.
@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// The two arguments each get a lower bound, an upper bound and a flag; array index 0 is
 		/// the first argument and 1 is the second.
 		/// </summary>
-		internal ListEx(ExitKind OriginalAssets, FakeFile Unchecked, long IsBsonMaxKey, long RememberMe, long Chunks, long TargetName, bool UseRegexText, bool NewState)
+		internal ListEx(TracedNode OriginalAssets, AuthorityFake Unchecked, long IsBsonMaxKey, long RememberMe, long Chunks, long TargetName, bool UseRegexText, bool NewState)
 			: base(2, OriginalAssets, Unchecked)
 		{
 			UsersStream = new long[] { IsBsonMaxKey, Chunks };
@@ -29,19 +29,19 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object CompileStub(MemberBookmark DataPath, Comparison LocalTime, ActionGroups ElementNames,
-			WithContainer Managed, ToDoSkill Adapter)
+		internal override object AddSubscriber(JpegFormat DataPath, OrderLine LocalTime, BoxedCast ElementNames,
+			ProxyBase Managed, SparkleWatcher Adapter)
 		{
 			object[][,] AllBranches = new object[2][,];
 
 			long CounterForFirst = 0;
 			// Each argument is read in turn; any error from the first stops before the second is
 			// read.
-			object DoRes = LeafUOct.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[0], UsersStream[0], Global[0], ref CounterForFirst, out AllBranches[0]);
+			object DoRes = IsTypeFunction.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[0], UsersStream[0], Global[0], ref CounterForFirst, out AllBranches[0]);
 			if (DoRes != null) return DoRes;
 
 			long CounterForSecond = 0;
-			DoRes = LeafUOct.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[1], UsersStream[1], Global[1], ref CounterForSecond, out AllBranches[1]);
+			DoRes = IsTypeFunction.OpenQueryScope(DataPath, LocalTime, Managed, Adapter, FinalSprites[1], UsersStream[1], Global[1], ref CounterForSecond, out AllBranches[1]);
 			if (DoRes != null) return DoRes;
 
 
@@ -51,7 +51,7 @@ namespace FlexCel.Core
 			{
 				int MaxRowCount = 1;
 				int MaxColCount = 1;
-				LeafUOct.OnMouseUp(ref AllBranches[0], ref AllBranches[1], CounterForFirst, CounterForSecond, ref MaxRowCount, ref MaxColCount);
+				IsTypeFunction.OnMouseUp(ref AllBranches[0], ref AllBranches[1], CounterForFirst, CounterForSecond, ref MaxRowCount, ref MaxColCount);
 				object[,] Ret = new object[MaxRowCount, MaxColCount];
 				long[] Values = new long[2];
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 						{
 							// When an element fails to convert, the loop stops and the cell keeps
 							// whatever BeginLoad stored in Ret, so GetLine is skipped for it.
-							if (!LeafUOct.BeginLoad(FinalSprites[k], UsersStream[k], Global[k], ref Ret, ref AllBranches[k], i, j, out Values[k]))
+							if (!IsTypeFunction.BeginLoad(FinalSprites[k], UsersStream[k], Global[k], ref Ret, ref AllBranches[k], i, j, out Values[k]))
 							{
 								Done = false;
 								break;
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 						if (Done) Ret[i, j] = GetLine(Values[0], Values[1]);
 					}
 
-				return LeafUOct.SetStatus(Ret);
+				return IsTypeFunction.SetStatus(Ret);
 			}
 			// Both arguments are single values here, so a single result is returned.
 			return GetLine(CounterForFirst, CounterForSecond);

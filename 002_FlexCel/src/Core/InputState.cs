@@ -16,17 +16,17 @@ namespace FlexCel.Core
 			LogicalOr = StartCalled;
 		}
 
-		internal override ExitKind Optimization
+		internal override TracedNode Optimization
 		{
 			get
 			{
-				return ExitKind.ArrayType;
+				return TracedNode.ArrayType;
 
 			}
 
 		}
 
-		internal override Object CompileStub(MemberBookmark AlphaOnly, Comparison ScrollOffset, ActionGroups NextSibling, WithContainer Server, ToDoSkill Complex)
+		internal override Object AddSubscriber(JpegFormat AlphaOnly, OrderLine ScrollOffset, BoxedCast NextSibling, ProxyBase Server, SparkleWatcher Complex)
 		{
 			return LogicalOr;
 		}
@@ -35,9 +35,9 @@ namespace FlexCel.Core
 		/// Two tokens are equal only if the base check passes, both are InputState, and they hold
 		/// the same boolean.
 		/// </summary>
-		internal override bool AddHorzJoin(LeafUOct Reference)
+		internal override bool GetCursorPos(IsTypeFunction Reference)
 		{
-			if (!base.AddHorzJoin(Reference)) return false;
+			if (!base.GetCursorPos(Reference)) return false;
 
 			InputState castObj = Reference as InputState;
 			if (castObj == null) return false;
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a new token with the same boolean rather than this instance.
 		/// </summary>
-		internal override LeafUOct IsLiteralMatch()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new InputState(LogicalOr);
 		}

@@ -5,36 +5,36 @@ namespace FlexCel.Core
 {
     internal sealed class IsPercentage : DisplayHelper
     {
-        internal IsPercentage(ExitKind kind, FakeFile file)
+        internal IsPercentage(TracedNode kind, AuthorityFake file)
             : base(4, kind, file)
         {
         }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             bool cum;
             // Arguments arrive last-first: cumulative flag, scale, shape, then x.
-            object valx = args.CheckSwitch(context, left, right);
+            object valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.SetProperties(valx, out cum))
+            if (!IsTypeFunction.UpdateSeats(valx, out cum))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double theta;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out theta, context.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(valx, out theta, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double gamma;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out gamma, context.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(valx, out gamma, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (gamma <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             double val;
-            valx = args.CheckSwitch(context, left, right);
+            valx = args.OffsetPolygons(context, left, right);
             if (valx is TFlxFormulaErrorValue) return valx;
-            if (!LeafUOct.GetURL(valx, out val, context.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(valx, out val, context.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // x of 0 is allowed; only negative x is rejected.
             if (val < 0) return TFlxFormulaErrorValue.ErrNum;
 

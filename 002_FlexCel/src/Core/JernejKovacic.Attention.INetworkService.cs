@@ -1,15 +1,15 @@
 namespace FlexCel.Core
 {
-	internal sealed class CompileLess : AdapterFactory
+	internal sealed class CompileLess : CStringId
 	{
-		internal CompileLess(ExitKind ForwardMessage, FakeFile OnErrorHook)
+		internal CompileLess(TracedNode ForwardMessage, AuthorityFake OnErrorHook)
 		:base(ForwardMessage, OnErrorHook)
 		{}
 		/// <summary>
 		/// Only double values add to the count; text, booleans, errors and empty values are
 		/// skipped, so an error does not stop the count.
 		/// </summary>
-		protected override object CountFrom(object Plugins, GuidMapping BirthDate)
+		protected override object GetFieldSig(object Plugins, BaseAuto BirthDate)
 		{
 			if (Plugins is double)
 			{
@@ -18,13 +18,13 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object CompileStub(MemberBookmark UserId, Comparison OnlyInB, ActionGroups Amounts,
-			WithContainer EndColor, ToDoSkill Successor)
+		internal override object AddSubscriber(JpegFormat UserId, OrderLine OnlyInB, BoxedCast Amounts,
+			ProxyBase EndColor, SparkleWatcher Successor)
 		{
-			GuidMapping ExprCount = new GuidMapping();
+			BaseAuto ExprCount = new BaseAuto();
 			// A non-null result is an error or early result from the argument walk and is returned
 			// in place of the count.
-			object CatType = AddResult(UserId, ExprCount, OnlyInB, EndColor, Successor);
+			object CatType = CalcNewSizes(UserId, ExprCount, OnlyInB, EndColor, Successor);
 			if (CatType != null) return CatType;
 
 			return ExprCount.VNodeEndPoint;

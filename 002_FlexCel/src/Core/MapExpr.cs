@@ -3,31 +3,31 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class MapExpr : ThingService
+    internal sealed class MapExpr : WebRole
     {
-        internal MapExpr(int argCount, ExitKind kind, FakeFile file)
+        internal MapExpr(int argCount, TracedNode kind, AuthorityFake file)
             : base(argCount, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             // Optional arguments come off last-first, so guess, type and future value are read
             // before the required ones, each only when that many arguments were given.
             double guess = 0.1;
-            if (this.ToDoTask >= 6)
+            if (this.Unmanaged >= 6)
             {
-                object valx = args.CheckSwitch(context, left, right);
+                object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
-                if (!LeafUOct.EnumFieldProps(valx, out guess, context.StateInEquals))
+                if (!IsTypeFunction.EnumFieldProps(valx, out guess, context.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
             int type = 0;
-            if (this.ToDoTask >= 5)
+            if (this.Unmanaged >= 5)
             {
-                object valx = args.CheckSwitch(context, left, right);
+                object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 double fv;
-                if (!LeafUOct.EnumFieldProps(valx, out fv, context.StateInEquals))
+                if (!IsTypeFunction.EnumFieldProps(valx, out fv, context.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero type counts as payment at the start of the period.
                 if (fv != 0)
@@ -35,33 +35,33 @@ namespace FlexCel.Core
             }
 
             double val1 = 0;
-            if (this.ToDoTask >= 4)
+            if (this.Unmanaged >= 4)
             {
-                object valx = args.CheckSwitch(context, left, right);
+                object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
-                if (!LeafUOct.GetURL(valx, out val1, context.StateInEquals))
+                if (!IsTypeFunction.Whitespace(valx, out val1, context.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
             double val2;
             // Reads the present value.
-            object val2v = args.CheckSwitch(context, left, right);
+            object val2v = args.OffsetPolygons(context, left, right);
             if (val2v is TFlxFormulaErrorValue) return val2v;
-            if (!LeafUOct.GetURL(val2v, out val2, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(val2v, out val2, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double rate;
             // Despite its name this holds the payment.
-            object ratev = args.CheckSwitch(context, left, right);
+            object ratev = args.OffsetPolygons(context, left, right);
             if (ratev is TFlxFormulaErrorValue) return ratev;
-            if (!LeafUOct.GetURL(ratev, out rate, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(ratev, out rate, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double pmt;
             // Despite its name this holds the number of periods, which must be positive.
-            object pmtv = args.CheckSwitch(context, left, right);
+            object pmtv = args.OffsetPolygons(context, left, right);
             if (pmtv is TFlxFormulaErrorValue) return pmtv;
-            if (!LeafUOct.GetURL(pmtv, out pmt, context.StateInEquals))
+            if (!IsTypeFunction.Whitespace(pmtv, out pmt, context.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             if (pmt <= 0)

@@ -6,19 +6,19 @@ namespace FlexCel.Core
     /// <summary>
     /// A call to the RAND function.
     /// </summary>
-    internal sealed class MockDataRecord : BarEvent
+    internal sealed class MockDataRecord : SpecialMessage
     {
         /// <summary>
         /// Each token owns its own generator, created when the token is created.
         /// </summary>
         internal readonly Random CoreQueues = new Random();
 
-        internal MockDataRecord(ExitKind CurrentBlock, FakeFile MenuBar)
+        internal MockDataRecord(TracedNode CurrentBlock, AuthorityFake MenuBar)
             : base(0, CurrentBlock, MenuBar)
         {
         }
 
-        internal override object CompileStub(MemberBookmark ResetPalette, Comparison BaseCodec, ActionGroups AsString, WithContainer SimpleValue, ToDoSkill Oridinal)
+        internal override object AddSubscriber(JpegFormat ResetPalette, OrderLine BaseCodec, BoxedCast AsString, ProxyBase SimpleValue, SparkleWatcher Oridinal)
         {
             // Gives a value in [0,1) and is evaluated again each time.
             return CoreQueues.NextDouble();

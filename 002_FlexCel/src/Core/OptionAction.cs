@@ -5,19 +5,19 @@ namespace FlexCel.Core
 {
     internal sealed class OptionAction : TcpMessage
     {
-        internal OptionAction(int argCount, ExitKind kind, FakeFile file)
+        internal OptionAction(int argCount, TracedNode kind, AuthorityFake file)
             : base(argCount, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             // Without the optional month argument a full first year of 12 months is assumed.
             int z = 12;
-            if (this.ToDoTask > 4)
+            if (this.Unmanaged > 4)
             {
-                object valx = args.CheckSwitch(context, left, right);
+                object valx = args.OffsetPolygons(context, left, right);
                 if (valx is TFlxFormulaErrorValue) return valx;
                 TFlxFormulaErrorValue formulaErr;
-                if (!LeafUOct.ForModel(valx, out z, out formulaErr))
+                if (!IsTypeFunction.SpecTestSub(valx, out z, out formulaErr))
                     return formulaErr;
 
                 if (z < 1 || z > 12)

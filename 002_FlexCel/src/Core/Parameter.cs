@@ -15,12 +15,12 @@ namespace FlexCel.Core
 			VariantBool = SmallThumbnail;
         }
 
-		internal override Object CompileStub(MemberBookmark CurrentPC, Comparison Replies, ActionGroups Features, WithContainer ShowBaseTypes, ToDoSkill NameSpecified)
+		internal override Object AddSubscriber(JpegFormat CurrentPC, OrderLine Replies, BoxedCast Features, ProxyBase ShowBaseTypes, SparkleWatcher NameSpecified)
 		{
 			return VariantBool;
 		}
 
-		internal override Object BadCodec(MemberBookmark KeyUpdates, Comparison IsListCreated, WithContainer Nonces, ToDoSkill INCREASING)
+		internal override Object ReadResolution(JpegFormat KeyUpdates, OrderLine IsListCreated, ProxyBase Nonces, SparkleWatcher INCREASING)
 		{
 			return VariantBool;
 		}
@@ -29,9 +29,9 @@ namespace FlexCel.Core
 		/// Equal only if the base check passes, both are Parameter, and they hold the same error
 		/// value.
 		/// </summary>
-		internal override bool AddHorzJoin(LeafUOct RequiredArity)
+		internal override bool GetCursorPos(IsTypeFunction RequiredArity)
 		{
-			if (!base.AddHorzJoin(RequiredArity)) return false;
+			if (!base.GetCursorPos(RequiredArity)) return false;
 
 			Parameter castObj = RequiredArity as Parameter;
 			if (castObj == null) return false;
@@ -39,11 +39,11 @@ namespace FlexCel.Core
 			return (castObj.VariantBool == VariantBool);
 		}
 
-		internal override ExitKind Optimization
+		internal override TracedNode Optimization
 		{
 			get
 			{
-				return ExitKind.SystemStats;
+				return TracedNode.SystemStats;
 
 			}
 
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Returns a new token carrying the same error value.
 		/// </summary>
-		internal override LeafUOct IsLiteralMatch()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new Parameter(VariantBool);
 		}

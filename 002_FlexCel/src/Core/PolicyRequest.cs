@@ -3,12 +3,12 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class PolicyRequest : ThingService
+    internal sealed class PolicyRequest : WebRole
     {
-        internal PolicyRequest(int argCount, ExitKind kind, FakeFile file)
+        internal PolicyRequest(int argCount, TracedNode kind, AuthorityFake file)
             : base(argCount, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             double rate;
             double per;
@@ -17,7 +17,7 @@ namespace FlexCel.Core
             double fv;
             int type;
 
-            object res = HasInterfaces(args, context, left, right, false,
+            object res = ChildQuery(args, context, left, right, false,
                 out rate, out per, out nper, out pmt, out fv, out type);
             if (res != null) return res;
 

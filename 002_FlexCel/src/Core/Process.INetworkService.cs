@@ -1,11 +1,11 @@
 namespace FlexCel.Core
 {
-	internal sealed class OcticonPaths: AdapterFactory
+	internal sealed class OcticonPaths: CStringId
 	{
-		internal OcticonPaths(ExitKind SomeDate, FakeFile ShowError)
+		internal OcticonPaths(TracedNode SomeDate, AuthorityFake ShowError)
 		:base(SomeDate, ShowError)
 		{}
-		protected override object CountFrom(object SendCallbacks, GuidMapping ValuePlusOne)
+		protected override object GetFieldSig(object SendCallbacks, BaseAuto ValuePlusOne)
 		{
 			// An error value is returned at once, which makes the whole minimum that error.
 			if (SendCallbacks is TFlxFormulaErrorValue) return SendCallbacks;
@@ -23,11 +23,11 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object CompileStub(MemberBookmark DataType, Comparison Int32Property, ActionGroups UpdateUrl,
-			WithContainer UrlPrefix, ToDoSkill HttpResponse)
+		internal override object AddSubscriber(JpegFormat DataType, OrderLine Int32Property, BoxedCast UpdateUrl,
+			ProxyBase UrlPrefix, SparkleWatcher HttpResponse)
 		{
-			GuidMapping ExprCount = new GuidMapping();
-			object CatType = AddResult(DataType, ExprCount, Int32Property, UrlPrefix, HttpResponse);
+			BaseAuto ExprCount = new BaseAuto();
+			object CatType = CalcNewSizes(DataType, ExprCount, Int32Property, UrlPrefix, HttpResponse);
 			if (CatType != null) return CatType;
 			// When no number was found, the starting value of MockModule1 is returned unchanged.
 			return ExprCount.MockModule1;

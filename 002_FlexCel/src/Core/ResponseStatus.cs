@@ -3,12 +3,12 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class ResponseStatus : ThingService
+    internal sealed class ResponseStatus : WebRole
     {
-        internal ResponseStatus(int argCount, ExitKind kind, FakeFile file)
+        internal ResponseStatus(int argCount, TracedNode kind, AuthorityFake file)
             : base(argCount, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
             double rate;
             double per;
@@ -17,11 +17,11 @@ namespace FlexCel.Core
             double fv;
             int type;
 
-            object res = HasInterfaces(args, context, left, right, true,
+            object res = ChildQuery(args, context, left, right, true,
                 out rate, out per, out nper, out pv, out fv, out type);
             if (res != null) return res;
 
-            return AppendCount(rate, per, nper, pv, fv, type, context.StateInEquals);
+            return AppendCount(rate, per, nper, pv, fv, type, context.Html4Colors);
         }
 
         internal static object AppendCount(double rate,
@@ -29,13 +29,13 @@ namespace FlexCel.Core
         {
             // Each partial result may be an error value and is passed back unchanged if it is not
             // a number.
-            object beg = LeafUOct.TestNotNull(DestType.RenderChildren(rate, nper, pv, fv, type), _fRollback);
+            object beg = IsTypeFunction.ReadFile(DestType.RenderChildren(rate, nper, pv, fv, type), _fRollback);
             if (!(beg is double))
                 return beg;
 
             double begv = (double)beg;
 
-            object end = LeafUOct.TestNotNull(OAuthControl.OffsetToString(rate, per, nper, pv, fv, type), _fRollback);
+            object end = IsTypeFunction.ReadFile(OAuthControl.OffsetToString(rate, per, nper, pv, fv, type), _fRollback);
             if (!(end is double))
                 return end;
 

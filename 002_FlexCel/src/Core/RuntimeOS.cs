@@ -25,7 +25,7 @@ namespace FlexCel.Core
         /// Rows are kept as int and columns as short; the two bool pairs are passed through
         /// unchanged into the stored fields.
         /// </summary>
-        internal RuntimeOS(ExitKind CryptoKey, int IsWildcard, int NotBetween, bool ResponseLength, bool OpCounters, int LoadedTriggers, int ConnectFailure, bool AbsoluteUrl, bool SslSettings)
+        internal RuntimeOS(TracedNode CryptoKey, int IsWildcard, int NotBetween, bool ResponseLength, bool OpCounters, int LoadedTriggers, int ConnectFailure, bool AbsoluteUrl, bool SslSettings)
             : base(0, CryptoKey)
         {
             ParameterTypes = IsWildcard;
@@ -38,24 +38,24 @@ namespace FlexCel.Core
             Prepend = SslSettings;
         }
 
-        internal override object CompileStub(MemberBookmark OnCts, Comparison HasMemberAccess, ActionGroups IfStatement, WithContainer ViewDataPath, ToDoSkill ISchedItem3)
+        internal override object AddSubscriber(JpegFormat OnCts, OrderLine HasMemberAccess, BoxedCast IfStatement, ProxyBase ViewDataPath, SparkleWatcher ISchedItem3)
         {
             // When GetStatistics reports true the reference no longer points anywhere, so it
             // evaluates to #REF!.
             if (GetStatistics()) return TFlxFormulaErrorValue.ErrRef;
 
-            int r1 = MoveFocus(ParameterTypes, ThreadRand, ThreadRand, HasMemberAccess);
-            int r2 = Intern(MetaData, WcfAccessToken, WcfAccessToken, HasMemberAccess);
-            int c1 = MoveFocus(InitialStart, DebugMode, DebugMode, HasMemberAccess);
-            int c2 = Intern(Salary, Prepend, Prepend, HasMemberAccess);
+            int r1 = GoAfter(ParameterTypes, ThreadRand, ThreadRand, HasMemberAccess);
+            int r2 = Intersects(MetaData, WcfAccessToken, WcfAccessToken, HasMemberAccess);
+            int c1 = GoAfter(InitialStart, DebugMode, DebugMode, HasMemberAccess);
+            int c2 = Intersects(Salary, Prepend, Prepend, HasMemberAccess);
 
             // Both the row pair and the column pair have to pass the range check before any value
             // is read.
-            if (!UpdateFolders(HasMemberAccess, HasMemberAccess.OrigPos, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-            if (!UpdateFolders(HasMemberAccess, HasMemberAccess.OrigPos, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(HasMemberAccess, HasMemberAccess.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(HasMemberAccess, HasMemberAccess.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
             // The resolved indexes are zero based, while GetSecretKey takes one based rows and
             // columns, so each gets 1 added.
-            return IfStatement.GetSecretKey(HasMemberAccess, HasMemberAccess.OrigPos, HasMemberAccess.OrigPos, r1 + 1, r2 + 1, c1 + 1, c2 + 1, ViewDataPath, ISchedItem3);
+            return IfStatement.GetSecretKey(HasMemberAccess, HasMemberAccess.CommandReject, HasMemberAccess.CommandReject, r1 + 1, r2 + 1, c1 + 1, c2 + 1, ViewDataPath, ISchedItem3);
         }
 
 
@@ -63,23 +63,23 @@ namespace FlexCel.Core
         /// This returns the area itself, as two corner maps in the formula's own workbook and
         /// sheet, instead of its values.
         /// </summary>
-        internal override object BadCodec(MemberBookmark RatingCount, Comparison ResetCloneNaming, WithContainer SiteRef, ToDoSkill CustomNotification)
+        internal override object ReadResolution(JpegFormat RatingCount, OrderLine ResetCloneNaming, ProxyBase SiteRef, SparkleWatcher CustomNotification)
         {
             if (GetStatistics()) return TFlxFormulaErrorValue.ErrRef;
 
-            int r1 = MoveFocus(ParameterTypes, ThreadRand, ThreadRand, ResetCloneNaming);
-            int r2 = Intern(MetaData, WcfAccessToken, WcfAccessToken, ResetCloneNaming);
-            int c1 = MoveFocus(InitialStart, DebugMode, DebugMode, ResetCloneNaming);
-            int c2 = Intern(Salary, Prepend, Prepend, ResetCloneNaming);
+            int r1 = GoAfter(ParameterTypes, ThreadRand, ThreadRand, ResetCloneNaming);
+            int r2 = Intersects(MetaData, WcfAccessToken, WcfAccessToken, ResetCloneNaming);
+            int c1 = GoAfter(InitialStart, DebugMode, DebugMode, ResetCloneNaming);
+            int c2 = Intersects(Salary, Prepend, Prepend, ResetCloneNaming);
 
-            if (!UpdateFolders(ResetCloneNaming, ResetCloneNaming.OrigPos, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
-            if (!UpdateFolders(ResetCloneNaming, ResetCloneNaming.OrigPos, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.CommandReject, r1, r2)) return TFlxFormulaErrorValue.ErrRef;
+            if (!LessThanTest(ResetCloneNaming, ResetCloneNaming.CommandReject, c1, c2)) return TFlxFormulaErrorValue.ErrRef;
             // First corner is (r1+1, r2+1) and second is (c1+1, c2+1), matching the order of the
             // resolved fields.
-            return new PinvokeMap[]
+            return new ConversionType[]
             {
-                new PinvokeMap(ResetCloneNaming.OutlookTaskUrl, ResetCloneNaming.OrigPos, r1 + 1, r2 + 1),
-                new PinvokeMap(ResetCloneNaming.OutlookTaskUrl, ResetCloneNaming.OrigPos, c1 + 1, c2 + 1)
+                new ConversionType(ResetCloneNaming.QuitRequested, ResetCloneNaming.CommandReject, r1 + 1, r2 + 1),
+                new ConversionType(ResetCloneNaming.QuitRequested, ResetCloneNaming.CommandReject, c1 + 1, c2 + 1)
             };
 
         }
@@ -88,9 +88,9 @@ namespace FlexCel.Core
         /// Two tokens match only when the base comparison agrees and all eight bounds and flags are
         /// equal.
         /// </summary>
-        internal override bool AddHorzJoin(LeafUOct TableToAdd)
+        internal override bool GetCursorPos(IsTypeFunction TableToAdd)
         {
-            if (!base.AddHorzJoin(TableToAdd)) return false;
+            if (!base.GetCursorPos(TableToAdd)) return false;
             RuntimeOS a = TableToAdd as RuntimeOS;
             if (a == null) return false;
             if (a.ParameterTypes != ParameterTypes || a.MetaData != MetaData || a.ThreadRand != ThreadRand || a.WcfAccessToken != WcfAccessToken) return false;
@@ -123,7 +123,7 @@ namespace FlexCel.Core
         /// Once the reference is invalid it stays that way; otherwise the token kind is moved on by
         /// 6.
         /// </summary>
-        internal override void CreateProcess()
+        internal override void DeleteAsync()
         {
             if (GetStatistics()) return;
             Watcher += 6;
@@ -132,7 +132,7 @@ namespace FlexCel.Core
         internal void StartUndoGroup(int TileHeight, int ErrorImagePath, int Succeeded, bool EnableRunAs)
         {
             // Only the first row bound changes here.
-            TestDayOfMonth(ref ParameterTypes,  TileHeight, ErrorImagePath, Succeeded, EnableRunAs);
+            GetIntensity(ref ParameterTypes,  TileHeight, ErrorImagePath, Succeeded, EnableRunAs);
         }
 
         internal void FullLine(int DBPassword, int MinimumLength, int IsSuccess, bool BookMeeting)
@@ -140,19 +140,19 @@ namespace FlexCel.Core
             // The short field is widened to int for the ref call and then narrowed again, so
             // values beyond short range get truncated.
             var tmp = (int)MetaData;
-            TestDayOfMonth(ref tmp, DBPassword, MinimumLength, IsSuccess, BookMeeting);
+            GetIntensity(ref tmp, DBPassword, MinimumLength, IsSuccess, BookMeeting);
             MetaData = (short)tmp;
         }
 
         internal void ColumnType(int ShadowSize, int RequiredText, int Schedule, bool Bounds)
         {
-            TestDayOfMonth(ref InitialStart, ShadowSize, RequiredText, Schedule, Bounds);
+            GetIntensity(ref InitialStart, ShadowSize, RequiredText, Schedule, Bounds);
         }
 
         internal void HasAny(int MemoSaveFail, int HoldItemPrompt, int IsNoMangle, bool ButtonToolTip)
         {
             var tmp = (int)Salary;
-            TestDayOfMonth(ref tmp, MemoSaveFail, HoldItemPrompt, IsNoMangle, ButtonToolTip);
+            GetIntensity(ref tmp, MemoSaveFail, HoldItemPrompt, IsNoMangle, ButtonToolTip);
             Salary = (short)tmp;
         }
 
@@ -174,7 +174,7 @@ namespace FlexCel.Core
                 // first row after the removed block.
                 if (GetReturnType(SerializedType) <  CloseOutput.Top + CloseOutput.RowCount * -Exporter)
                 {
-                    CreateProcess();
+                    DeleteAsync();
                 }
                 else
                 {
@@ -209,7 +209,7 @@ namespace FlexCel.Core
             {
                 if (ReadEmail(AllTasks) < IsDestructor.Left + IsDestructor.ColCount * -Boolean1)
                 {
-                    CreateProcess();
+                    DeleteAsync();
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace FlexCel.Core
         /// <summary>
         /// A copy carrying the same token kind, bounds and flags.
         /// </summary>
-        internal override LeafUOct IsLiteralMatch()
+        internal override IsTypeFunction TestNoLock()
         {
             return new RuntimeOS(Watcher, ParameterTypes, MetaData, ThreadRand, WcfAccessToken, InitialStart, Salary, DebugMode, Prepend);
         }

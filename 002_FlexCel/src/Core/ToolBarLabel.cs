@@ -1,11 +1,11 @@
 namespace FlexCel.Core
 {
-	internal class ToolBarLabel: IssueMarker
+	internal class ToolBarLabel: EventField
 	{
 		/// <summary>
 		/// Never matches, so a criteria row holding this rejects every row.
 		/// </summary>
-		internal override bool HasColumn(ExcelFile xls, WithContainer thisWorkbook, ToDoSkill replaceWorkbookInUdfs, int sheetIndex, int fromRow)
+		internal override bool HasColumn(ExcelFile xls, ProxyBase thisWorkbook, SparkleWatcher replaceWorkbookInUdfs, int sheetIndex, int fromRow)
 		{
 			return false;
 		}

@@ -18,14 +18,14 @@ namespace FlexCel.Core
     /// <summary>
     /// The result/argument of a function we haven't implemented.
     /// </summary>
-    internal sealed class TryCatch: BarEvent
+    internal sealed class TryCatch: SpecialMessage
 	{
-        internal TryCatch(int Forward, ExitKind OnlyInB, FakeFile Hamiltonian)
+        internal TryCatch(int Forward, TracedNode OnlyInB, AuthorityFake Hamiltonian)
             : base(Forward, OnlyInB, Hamiltonian)
 		{
 		}
 
-		internal override object CompileStub(MemberBookmark OnCts, Comparison HasMemberAccess, ActionGroups IfStatement, WithContainer ViewDataPath, ToDoSkill ISchedItem3)
+		internal override object AddSubscriber(JpegFormat OnCts, OrderLine HasMemberAccess, BoxedCast IfStatement, ProxyBase ViewDataPath, SparkleWatcher ISchedItem3)
 		{
 			// A fixed placeholder name is reported when the token has no function name.
 			string s = LastFlushed.StartTags == null ? "Unknown Function" : LastFlushed.StartTags;

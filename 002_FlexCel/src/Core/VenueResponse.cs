@@ -17,7 +17,7 @@ namespace FlexCel.Core
 #region VenueResponse
 	internal sealed class VenueResponse: UpdateFlags
 	{
-		internal VenueResponse (ExitKind SystemState, FakeFile NullOne): base (SystemState, NullOne)
+		internal VenueResponse (TracedNode SystemState, AuthorityFake NullOne): base (SystemState, NullOne)
 		{
 		}
 
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 #region StuffView
 sealed class StuffView: UpdateFlags
 {
-	internal StuffView (ExitKind ExpectedType, FakeFile CurrentHeader): base (ExpectedType, CurrentHeader)
+	internal StuffView (TracedNode ExpectedType, AuthorityFake CurrentHeader): base (ExpectedType, CurrentHeader)
 	{
 	}
 
@@ -57,7 +57,7 @@ sealed class StuffView: UpdateFlags
 #region QueryScript
 internal sealed class QueryScript: SpritedCss
 {
-	internal QueryScript (int Asserts, ExitKind SequentialId, FakeFile SourceTypeID): base(Asserts, SequentialId, SourceTypeID)
+	internal QueryScript (int Asserts, TracedNode SequentialId, AuthorityFake SourceTypeID): base(Asserts, SequentialId, SourceTypeID)
 	{
 	}
 
@@ -74,16 +74,16 @@ internal sealed class QueryScript: SpritedCss
 #endregion
 
 #region CustomLock
-	internal sealed class CustomLock: BarEvent
+	internal sealed class CustomLock: SpecialMessage
 	{
 		readonly bool InputLength;
 
-		internal CustomLock(int JobStore, ExitKind DerivedPerson, FakeFile BestPhoto, bool AssetFilenames): base (JobStore, DerivedPerson, BestPhoto)
+		internal CustomLock(int JobStore, TracedNode DerivedPerson, AuthorityFake BestPhoto, bool AssetFilenames): base (JobStore, DerivedPerson, BestPhoto)
 		{
 			InputLength = AssetFilenames;
 		}
 
-		internal override object CompileStub(MemberBookmark ShowMinButton, Comparison Jobtype, ActionGroups Sessions, WithContainer PreviousPath, ToDoSkill PropertyMap)
+		internal override object AddSubscriber(JpegFormat ShowMinButton, OrderLine Jobtype, BoxedCast Sessions, ProxyBase PreviousPath, SparkleWatcher PropertyMap)
 		{
 			string[] CurValues = new string[0];
 			bool built_there = true;
@@ -94,7 +94,7 @@ internal sealed class QueryScript: SpritedCss
 			if (IsBuiltins)
 				return TFlxFormulaErrorValue.ErrNA;
 
-			int BootstrapPath = ShowMinButton.Test1x2x0();
+			int BootstrapPath = ShowMinButton.AssignTest();
 
 			//Checking if second param is a scalar, in that case we don't need to convert it to string.
 			if (!InputLength)
@@ -103,17 +103,17 @@ internal sealed class QueryScript: SpritedCss
 				if (BadTrust.Length < 3)
 					return TFlxFormulaErrorValue.ErrNA;
 
-				ShowMinButton.TryHandlePaste(BadTrust[BadTrust.Length - 2]);
+				ShowMinButton.FillProperties(BadTrust[BadTrust.Length - 2]);
 				built_there = true;
 
-				object DZ0 = LeafUOct.OutputType(ShowMinButton, Jobtype, PreviousPath, PropertyMap, ref built_there, out UrlBounds);
+				object DZ0 = IsTypeFunction.OutputType(ShowMinButton, Jobtype, PreviousPath, PropertyMap, ref built_there, out UrlBounds);
 				if (DZ0 != null) return DZ0;
 			
-				PinvokeMap MapLibraries1 = null; 
-				PinvokeMap MapLibraries2 = null;
+				ConversionType MapLibraries1 = null; 
+				ConversionType MapLibraries2 = null;
 				object[,] E77 = null;
 
-				TFlxFormulaErrorValue BulkErrorMessage = LeafUOct.DeleteNode(ShowMinButton, Jobtype, PreviousPath, PropertyMap, out MapLibraries1, out MapLibraries2, out E77, TFlxFormulaErrorValue.ErrValue, true, true, false);				
+				TFlxFormulaErrorValue BulkErrorMessage = IsTypeFunction.DeleteNode(ShowMinButton, Jobtype, PreviousPath, PropertyMap, out MapLibraries1, out MapLibraries2, out E77, TFlxFormulaErrorValue.ErrValue, true, true, false);				
 				if (BulkErrorMessage != FormulaErrorMarker.NoError) return BulkErrorMessage;
 				
 				if (E77 != null)
@@ -123,7 +123,7 @@ internal sealed class QueryScript: SpritedCss
 				else
 				{
 					if (MapLibraries1 == null || MapLibraries2 == null) return TFlxFormulaErrorValue.ErrNA;
-					if (!ReferenceEquals(MapLibraries1.FHasEH, MapLibraries2.FHasEH)) return TFlxFormulaErrorValue.ErrRef;
+					if (!ReferenceEquals(MapLibraries1.Defaulto, MapLibraries2.Defaulto)) return TFlxFormulaErrorValue.ErrRef;
 
 					CurValues = CtorBlank(MapLibraries1, MapLibraries2, PreviousPath, PropertyMap);
 				}
@@ -144,7 +144,7 @@ internal sealed class QueryScript: SpritedCss
 					else
 					{
 						bool Suffixes;
-						if (!LeafUOct.SetProperties(UrlBounds[k,j], out Suffixes)) 
+						if (!IsTypeFunction.UpdateSeats(UrlBounds[k,j], out Suffixes)) 
 						{
 							ReturningValue[k, j] = TFlxFormulaErrorValue.ErrValue;
 						}
@@ -159,7 +159,7 @@ internal sealed class QueryScript: SpritedCss
 			return ReturningValue;
 		}
 
-		private object MembersBuiltin(MemberBookmark TypeCount, Comparison RemoteUsername, WithContainer JobType, ToDoSkill RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
+		private object MembersBuiltin(JpegFormat TypeCount, OrderLine RemoteUsername, ProxyBase JobType, SparkleWatcher RefreshToken, string[] MaxSideLength, bool StartColumn, int[] PreviousTool, int RuntimeVersion)
 		{
 			Bootstrapper Item = new Bootstrapper(MaxSideLength, StartColumn);
 
@@ -170,7 +170,7 @@ internal sealed class QueryScript: SpritedCss
 			string separator = "";
 			int CurLength = 0;
 			//Build the result string
-			for (int i = start; i < ToDoTask; i++)
+			for (int i = start; i < Unmanaged; i++)
 			{
 				//We have to check with this method and not with the length of text to avoid
 				//cases in which the text is still the same, but the separator will change.
@@ -182,8 +182,8 @@ internal sealed class QueryScript: SpritedCss
 
 				// Arguments are read by stored position in reverse, so PreviousTool must hold one
 				// position per argument.
-				TypeCount.TryHandlePaste(PreviousTool[ToDoTask - 1 - i]);
-				object DZ = TypeCount.GetAncestors(RemoteUsername, Item, JobType, RefreshToken);
+				TypeCount.FillProperties(PreviousTool[Unmanaged - 1 - i]);
+				object DZ = TypeCount.ReleaseReader(RemoteUsername, Item, JobType, RefreshToken);
 
 				object[,] oAtRef = DZ as object[,];
 				if (oAtRef != null)
@@ -192,7 +192,7 @@ internal sealed class QueryScript: SpritedCss
 				if (DZ is TFlxFormulaErrorValue)
 					return DZ;
 
-				string next = ReturnSym.SendPlotPoints(DZ);
+				string next = ReactiveList.AuthCodePrompt(DZ);
 				//Do not append separator if one of the cells is empty, but the rest are not empty
 				
 				if ((Text.Length > 0 && next.Length > 0) || !StartColumn)
@@ -206,27 +206,27 @@ internal sealed class QueryScript: SpritedCss
 			}
 
 			//Formula result
-			TypeCount.TryHandlePaste(RuntimeVersion);
+			TypeCount.FillProperties(RuntimeVersion);
 			if  (Text.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
 
 			return Text.ToString();
 		}
 
 
-		private string[] CtorBlank(PinvokeMap CurrentContext, PinvokeMap HasThis, WithContainer IndentChars, ToDoSkill MapPathsToWeb)
+		private string[] CtorBlank(ConversionType CurrentContext, ConversionType HasThis, ProxyBase IndentChars, SparkleWatcher MapPathsToWeb)
 		{
 			// One slot per cell across sheets, rows and columns. Example: 2 sheets x 3 rows x 4
 			// columns gives 24 strings.
-			string[] Values = new string[(HasThis.WhereCriteria - CurrentContext.WhereCriteria + 1) * (HasThis.TextView - CurrentContext.TextView + 1) * (HasThis.AutoMaps - CurrentContext.AutoMaps + 1)];
+			string[] Values = new string[(HasThis.Scrollable - CurrentContext.Scrollable + 1) * (HasThis.GetterRole - CurrentContext.GetterRole + 1) * (HasThis.FireMethod - CurrentContext.FireMethod + 1)];
 
 			int count = 0;
 			// The order is sheet, then row, then column, so separators follow row-major order
 			// within each sheet.
-			for(int k = CurrentContext.AutoMaps; k <= HasThis.AutoMaps; k++)
-				for (int j = CurrentContext.TextView; j <= HasThis.TextView; j++)
-					for (int i = CurrentContext.WhereCriteria; i <= HasThis.WhereCriteria; i++)
+			for(int k = CurrentContext.FireMethod; k <= HasThis.FireMethod; k++)
+				for (int j = CurrentContext.GetterRole; j <= HasThis.GetterRole; j++)
+					for (int i = CurrentContext.Scrollable; i <= HasThis.Scrollable; i++)
 					{
-						Values[count] = ReturnSym.SendPlotPoints(CurrentContext.FHasEH.TestOneBoolean(k, j, i, -1, IndentChars, MapPathsToWeb));
+						Values[count] = ReactiveList.AuthCodePrompt(CurrentContext.Defaulto.Adjust(k, j, i, -1, IndentChars, MapPathsToWeb));
 						count++;
 					}
 			return Values;
@@ -240,7 +240,7 @@ internal sealed class QueryScript: SpritedCss
 			for (int j = 0; j < WriteCount.GetLength(0); j++)
 				for (int i = 0; i < WriteCount.GetLength(1); i++)
 				{
-					Values[count] = ReturnSym.SendPlotPoints(WriteCount[j, i]);
+					Values[count] = ReactiveList.AuthCodePrompt(WriteCount[j, i]);
 					count++;
 				}
 			return Values;
@@ -250,27 +250,27 @@ internal sealed class QueryScript: SpritedCss
 #endregion
 
 #region DtoBase
-	internal sealed class DtoBase: BarEvent
+	internal sealed class DtoBase: SpecialMessage
 	{
 
-		internal DtoBase (ExitKind StartingFrom, FakeFile Streamable): base (2, StartingFrom, Streamable)
+		internal DtoBase (TracedNode StartingFrom, AuthorityFake Streamable): base (2, StartingFrom, Streamable)
 		{
 		}
 
-		internal override object CompileStub(MemberBookmark ForeignKeysSql, Comparison HandlerName, ActionGroups Actions, WithContainer Backend, ToDoSkill Channels)
+		internal override object AddSubscriber(JpegFormat ForeignKeysSql, OrderLine HandlerName, BoxedCast Actions, ProxyBase Backend, SparkleWatcher Channels)
 		{
 			object V1;
 			object V2;
 			
-			V1 = ForeignKeysSql.CheckSwitch(HandlerName, Backend, Channels);
+			V1 = ForeignKeysSql.OffsetPolygons(HandlerName, Backend, Channels);
 			if (V1 is TFlxFormulaErrorValue) return V1;
 
 			// Arguments are popped last first, so V1 is the second argument; the order does not
 			// matter for equality.
-			V2 = ForeignKeysSql.CheckSwitch(HandlerName, Backend, Channels);
+			V2 = ForeignKeysSql.OffsetPolygons(HandlerName, Backend, Channels);
 			if (V2 is TFlxFormulaErrorValue) return V2;
 
-			string StrV1 = ReturnSym.SendPlotPoints(V1);
+			string StrV1 = ReactiveList.AuthCodePrompt(V1);
 			// Booleans are compared through their formula token text, so TRUE matches the text
 			// "TRUE" and exact case is kept by ordinal comparison.
 			if (V1 is bool)
@@ -281,7 +281,7 @@ internal sealed class QueryScript: SpritedCss
 					StrV1 = TFormulaMessages.TokenString(TFormulaToken.fmFalse);			
 			}
 			
-			string StrV2 = ReturnSym.SendPlotPoints(V2);
+			string StrV2 = ReactiveList.AuthCodePrompt(V2);
 			
 			if (V2 is bool)
 			{
@@ -299,7 +299,7 @@ internal sealed class QueryScript: SpritedCss
 #region AmbrosiaInput
 sealed class AmbrosiaInput: UpdateFlags
 {
-	internal AmbrosiaInput (ExitKind CodeSize, FakeFile Shutdown): base (CodeSize, Shutdown)
+	internal AmbrosiaInput (TracedNode CodeSize, AuthorityFake Shutdown): base (CodeSize, Shutdown)
 	{
 	}
 
@@ -311,16 +311,16 @@ sealed class AmbrosiaInput: UpdateFlags
 #endregion
 
 #region ConnegMessage
-internal sealed class ConnegMessage: BarEvent
+internal sealed class ConnegMessage: SpecialMessage
 {
-	internal ConnegMessage (ExitKind ManagedType, FakeFile ReplaceMode): base (0, ManagedType, ReplaceMode)
+	internal ConnegMessage (TracedNode ManagedType, AuthorityFake ReplaceMode): base (0, ManagedType, ReplaceMode)
 	{
 	}
 
-	internal override object CompileStub(MemberBookmark HasReturnLabel, Comparison StaticName, ActionGroups Tooltip, WithContainer DocComment, ToDoSkill WriteWindow)
+	internal override object AddSubscriber(JpegFormat HasReturnLabel, OrderLine StaticName, BoxedCast Tooltip, ProxyBase DocComment, SparkleWatcher WriteWindow)
 	{
 		// Uses the workbook's date system so the serial matches its 1900 or 1904 base.
-		return FlxDateTime.ToOADate(DateTime.Now, StaticName.StateInEquals);
+		return FlxDateTime.ToOADate(DateTime.Now, StaticName.Html4Colors);
 	}
 }
 #endregion
@@ -328,7 +328,7 @@ internal sealed class ConnegMessage: BarEvent
 #region GetImage
 sealed class GetImage: UpdateFlags
 {
-	internal GetImage (ExitKind TypeUnderTest, FakeFile TrueExpression): base (TypeUnderTest, TrueExpression)
+	internal GetImage (TracedNode TypeUnderTest, AuthorityFake TrueExpression): base (TypeUnderTest, TrueExpression)
 	{
 	}
 
@@ -377,21 +377,21 @@ sealed class GetImage: UpdateFlags
 #endregion
 
 #region VaryByAdded
-abstract class VaryByAdded: BarEvent
+abstract class VaryByAdded: SpecialMessage
 {
-	protected VaryByAdded (ExitKind IsVirtual, FakeFile CaseLabels): base (1, IsVirtual, CaseLabels)
+	protected VaryByAdded (TracedNode IsVirtual, AuthorityFake CaseLabels): base (1, IsVirtual, CaseLabels)
 	{
 	}
 
-	internal override object CompileStub(MemberBookmark ClientSample, Comparison Successor, ActionGroups BirthMonth, WithContainer Selected, ToDoSkill LibraryVersion)
+	internal override object AddSubscriber(JpegFormat ClientSample, OrderLine Successor, BoxedCast BirthMonth, ProxyBase Selected, SparkleWatcher LibraryVersion)
 	{
-		object Arg0 = ClientSample.CheckSwitch(Successor, Selected, LibraryVersion);
+		object Arg0 = ClientSample.OffsetPolygons(Successor, Selected, LibraryVersion);
 			
 		object[,] Ref1;
 		object[,] Ref2;
 
 		//Check if it an array
-		if (LeafUOct.InvokeGcm(Arg0, out Ref1, out Ref2))
+		if (IsTypeFunction.InvokeGcm(Arg0, out Ref1, out Ref2))
 		{
 			// Each element is replaced in place with its computed result, and the array is rebuilt
 			// for output.
@@ -401,7 +401,7 @@ abstract class VaryByAdded: BarEvent
 					Ref1[i, j] = WasObserved(Ref2[i, j]);
 				}
 			
-			return LeafUOct.SetStatus(Ref1);
+			return IsTypeFunction.SetStatus(Ref1);
 		}
 
 		return WasObserved(Arg0);
@@ -414,44 +414,44 @@ abstract class VaryByAdded: BarEvent
 #endregion
 
 #region SkillRouter
-	internal class SkillRouter: BarEvent
+	internal class SkillRouter: SpecialMessage
 	{
-		internal SkillRouter (int AllModes, ExitKind Subdomain, FakeFile DataType): base (AllModes, Subdomain, DataType)
+		internal SkillRouter (int AllModes, TracedNode Subdomain, AuthorityFake DataType): base (AllModes, Subdomain, DataType)
 		{
 		}
 
-		internal override object CompileStub(MemberBookmark SymbolWriter, Comparison Ancestors, ActionGroups IsUnsafe, WithContainer EncodedValue, ToDoSkill HasWidget)
+		internal override object AddSubscriber(JpegFormat SymbolWriter, OrderLine Ancestors, BoxedCast IsUnsafe, ProxyBase EncodedValue, SparkleWatcher HasWidget)
 		{
 			bool IsInteger = false;
 			object[,] ToIntegers = null;
 			// Arguments are popped in reverse order, so the highest-numbered optional argument is
 			// read first and each check depends on how many arguments were passed.
-			if (ToDoTask > 4)
+			if (Unmanaged > 4)
 			{
-				object IsTriStateRange = SymbolWriter.CheckSwitch(Ancestors, EncodedValue, HasWidget);
+				object IsTriStateRange = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTriStateRange is TFlxFormulaErrorValue) return IsTriStateRange;
 				
-				if (!(IsTriStateRange is PayBillDialog) && !LeafUOct.MergeSiblings(IsTriStateRange, out ToIntegers) && !LeafUOct.SetProperties(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTriStateRange is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTriStateRange, out ToIntegers) && !IsTypeFunction.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			double LUpperList = 1;
 			object[,] ToUppers = null;
-			if (ToDoTask > 3)
+			if (Unmanaged > 3)
 			{
-				object IsTypedArray = SymbolWriter.CheckSwitch(Ancestors, EncodedValue, HasWidget);
+				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
 				
-				if (!(IsTypedArray is PayBillDialog) && !LeafUOct.MergeSiblings(IsTypedArray, out ToUppers) && !LeafUOct.GetURL(IsTypedArray, out LUpperList, Ancestors.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double LowerList = 0;
 			object[,] ToLowers = null;
-			if (ToDoTask > 2)
+			if (Unmanaged > 2)
 			{
-				object IsTypedRef = SymbolWriter.CheckSwitch(Ancestors, EncodedValue, HasWidget);
+				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
 				
-				if (!(IsTypedRef is PayBillDialog) && !LeafUOct.MergeSiblings(IsTypedRef, out ToLowers) && !LeafUOct.GetURL(IsTypedRef, out LowerList, Ancestors.StateInEquals)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This compares only the scalar bounds; array bounds are compared again per cell
@@ -464,29 +464,29 @@ abstract class VaryByAdded: BarEvent
 			}
 
 			int RowCount = 1;
-			if (ToDoTask > 1)
+			if (Unmanaged > 1)
 			{
-				object IsTypedDateTime = SymbolWriter.CheckSwitch(Ancestors, EncodedValue, HasWidget);
+				object IsTypedDateTime = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedDateTime is TFlxFormulaErrorValue) return IsTypedDateTime;
 				
 				if (!(IsTypedDateTime is PayBillDialog))
 				{
 					TFlxFormulaErrorValue DZ0;
-					if (!LeafUOct.ForModel(IsTypedDateTime, out RowCount, out DZ0)) return DZ0;
+					if (!IsTypeFunction.SpecTestSub(IsTypedDateTime, out RowCount, out DZ0)) return DZ0;
 					if (RowCount < 1) return TFlxFormulaErrorValue.ErrValue;
 
 				}
 			}
 
 			int ColCount = 1;
-			if (ToDoTask > 0)
+			if (Unmanaged > 0)
 			{
-				object ShowIsoFormat = SymbolWriter.CheckSwitch(Ancestors, EncodedValue, HasWidget);
+				object ShowIsoFormat = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (ShowIsoFormat is TFlxFormulaErrorValue) return ShowIsoFormat;
 				if (!(ShowIsoFormat is PayBillDialog))
 				{
 					TFlxFormulaErrorValue DZ0;
-					if (!LeafUOct.ForModel(ShowIsoFormat, out ColCount, out DZ0)) return DZ0;
+					if (!IsTypeFunction.SpecTestSub(ShowIsoFormat, out ColCount, out DZ0)) return DZ0;
 					if (ColCount < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -502,13 +502,13 @@ abstract class VaryByAdded: BarEvent
 				{	
 					// Per-cell array arguments replace the scalar bounds read earlier; a cell that
 					// cannot be converted yields ErrNA for that cell only.
-					if (ToIntegers != null && !LeafUOct.SetProperties(LeafUOct.OnSizeChanged(ToIntegers, j, i), out IsInteger))
+					if (ToIntegers != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.OnSizeChanged(ToIntegers, j, i), out IsInteger))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
-					else if (ToLowers != null && !LeafUOct.GetURL(LeafUOct.OnSizeChanged(ToLowers, j, i), out LowerList, Ancestors.StateInEquals))
+					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.OnSizeChanged(ToLowers, j, i), out LowerList, Ancestors.Html4Colors))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 					
-					else if (ToUppers != null && !LeafUOct.GetURL(LeafUOct.OnSizeChanged(ToUppers, j, i), out LUpperList, Ancestors.StateInEquals))
+					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.OnSizeChanged(ToUppers, j, i), out LUpperList, Ancestors.Html4Colors))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
 					else if (LowerList > LUpperList)
@@ -546,56 +546,56 @@ abstract class VaryByAdded: BarEvent
 
 
 #region IconState
-	internal sealed class IconState: BarEvent
+	internal sealed class IconState: SpecialMessage
 	{
 
 		private readonly bool UseCredentials;
-		internal IconState (int LetKeyword, ExitKind Mimetypes, FakeFile FloatGlobalId, bool IsRunningDebug): base (LetKeyword, Mimetypes, FloatGlobalId)
+		internal IconState (int LetKeyword, TracedNode Mimetypes, AuthorityFake FloatGlobalId, bool IsRunningDebug): base (LetKeyword, Mimetypes, FloatGlobalId)
 		{
 			UseCredentials = IsRunningDebug;
 		}
 
-		internal override object CompileStub(MemberBookmark ThisParam, Comparison ContainerType, ActionGroups EncryptedKey, WithContainer ActionMethod, ToDoSkill MaxResults)
+		internal override object AddSubscriber(JpegFormat ThisParam, OrderLine ContainerType, BoxedCast EncryptedKey, ProxyBase ActionMethod, SparkleWatcher MaxResults)
 		{
 			int numType = 0;
-			if (ToDoTask > 2)
+			if (Unmanaged > 2)
 			{
-				object oNumType = ThisParam.CheckSwitch(ContainerType, ActionMethod, MaxResults);
+				object oNumType = ThisParam.OffsetPolygons(ContainerType, ActionMethod, MaxResults);
 				if (oNumType is TFlxFormulaErrorValue) return oNumType;
 				
 				TFlxFormulaErrorValue DZ0;
-				if (!LeafUOct.ForModel(oNumType, out numType, out DZ0)) return DZ0;
+				if (!IsTypeFunction.SpecTestSub(oNumType, out numType, out DZ0)) return DZ0;
 			}
 			
 			//Check param 0, we need a reference
 			Binary Xxx0 = null;
 			object[,] ConfigOfvErrorResultNa = null;
-			TFlxFormulaErrorValue DZ = LeafUOct.StartNewTask(ThisParam, ContainerType, ActionMethod, MaxResults, out Xxx0, out ConfigOfvErrorResultNa, TFlxFormulaErrorValue.ErrNA, false, true, true);
+			TFlxFormulaErrorValue DZ = IsTypeFunction.StartNewTask(ThisParam, ContainerType, ActionMethod, MaxResults, out Xxx0, out ConfigOfvErrorResultNa, TFlxFormulaErrorValue.ErrNA, false, true, true);
 			if (DZ != FormulaErrorMarker.NoError) return DZ;
 
 			if (Xxx0 == null) return TFlxFormulaErrorValue.ErrRef;
 			
 			//check param 1, we need a scalar
-			object oiVal = ThisParam.CheckSwitch(ContainerType, ActionMethod, MaxResults);
+			object oiVal = ThisParam.OffsetPolygons(ContainerType, ActionMethod, MaxResults);
 			if (oiVal is TFlxFormulaErrorValue) return oiVal;
 			
 			double iVal;
-			if (!LeafUOct.EnumFieldProps(oiVal, out iVal, ContainerType.StateInEquals))
+			if (!IsTypeFunction.EnumFieldProps(oiVal, out iVal, ContainerType.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			long result = 0;
 			long OldResult = 1;
 			for (int i = 0; i < Xxx0.NewToken; i++)
 			{
-				PinvokeMap[] Xxx1 = Xxx0[i];
+				ConversionType[] Xxx1 = Xxx0[i];
 				// Only two-corner areas are ranked; other entries of the reference are skipped.
 				if (Xxx1.Length == 2)
 				{
-					if (!ReferenceEquals(Xxx1[0].FHasEH, Xxx1[1].FHasEH))
+					if (!ReferenceEquals(Xxx1[0].Defaulto, Xxx1[1].Defaulto))
 						return TFlxFormulaErrorValue.ErrRef;
 
-					TFlxFormulaErrorValue DZ1 =  DoSwitch(Xxx1[0].FHasEH, Xxx1[0].AutoMaps, Xxx1[1].AutoMaps, Xxx1[0].TextView, Xxx1[0].WhereCriteria, Xxx1[1].TextView, 
-						Xxx1[1].WhereCriteria, iVal, numType, ActionMethod, MaxResults, ref result, ref OldResult);
+					TFlxFormulaErrorValue DZ1 =  DoSwitch(Xxx1[0].Defaulto, Xxx1[0].FireMethod, Xxx1[1].FireMethod, Xxx1[0].GetterRole, Xxx1[0].Scrollable, Xxx1[1].GetterRole, 
+						Xxx1[1].Scrollable, iVal, numType, ActionMethod, MaxResults, ref result, ref OldResult);
 
 					if (DZ1 != FormulaErrorMarker.NoError) return DZ1;
 				}
@@ -616,11 +616,11 @@ abstract class VaryByAdded: BarEvent
 		}
 
 
-		internal static TFlxFormulaErrorValue DoSwitch(ExcelFile RatingSignals, int Compilation, int Languages, int HRefType, int MetricsLevel, int OperationId, int JsonConvert, double SendCalls, int Creates, WithContainer SmtpPassword, ToDoSkill Reverse, ref long CurrentNode, ref long BuiltinType)
+		internal static TFlxFormulaErrorValue DoSwitch(ExcelFile RatingSignals, int Compilation, int Languages, int HRefType, int MetricsLevel, int OperationId, int JsonConvert, double SendCalls, int Creates, ProxyBase SmtpPassword, SparkleWatcher Reverse, ref long CurrentNode, ref long BuiltinType)
 		{
 			// Normalizes the sheet, row and column bounds before iterating, so the loops below run
 			// from low to high.
-			LeafUOct.ArrayULong(ref Compilation, ref Languages, ref HRefType, ref MetricsLevel, ref OperationId, ref JsonConvert); 
+			IsTypeFunction.ArrayULong(ref Compilation, ref Languages, ref HRefType, ref MetricsLevel, ref OperationId, ref JsonConvert); 
 			for (int iSheet = Compilation; iSheet <= Languages; iSheet++)
 			{
 				int maxRow = RatingSignals.GetRowCount(iSheet);
@@ -644,7 +644,7 @@ abstract class VaryByAdded: BarEvent
 						if (curCol < MetricsLevel)
 							break;
 
-						object ObjValue1 = LeafUOct.TestNotNull(RatingSignals.TestOneBoolean(iSheet, iRow, curCol, i, SmtpPassword, Reverse), RatingSignals.OptionsDates1904);
+						object ObjValue1 = IsTypeFunction.ReadFile(RatingSignals.Adjust(iSheet, iRow, curCol, i, SmtpPassword, Reverse), RatingSignals.OptionsDates1904);
 				
 						if (ObjValue1 is TFlxFormulaErrorValue) 
 							return (TFlxFormulaErrorValue)ObjValue1;
@@ -683,11 +683,11 @@ abstract class VaryByAdded: BarEvent
 #endregion
 
 #region UrlGenerator
-	internal abstract class UrlGenerator: BarEvent
+	internal abstract class UrlGenerator: SpecialMessage
 	{
 		private readonly bool UnitTest;
 
-		internal UrlGenerator (int ReleaseDate, ExitKind CurrentField, FakeFile ScopeOption, bool WriteWindow): base (ReleaseDate, CurrentField, ScopeOption)
+		internal UrlGenerator (int ReleaseDate, TracedNode CurrentField, AuthorityFake ScopeOption, bool WriteWindow): base (ReleaseDate, CurrentField, ScopeOption)
 		{
 			UnitTest = WriteWindow;
 		}
@@ -707,7 +707,7 @@ abstract class VaryByAdded: BarEvent
 				for (int i = 0; i < RouteParam.GetLength(0); i++)
 					for (int j = 0; j < RouteParam.GetLength(1); j++)
 					{
-						object DZ0 = LeafUOct.TestNotNull(UseProperties[i, j], Bipart);
+						object DZ0 = IsTypeFunction.ReadFile(UseProperties[i, j], Bipart);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -747,7 +747,7 @@ abstract class VaryByAdded: BarEvent
 				for (int i = 0; i < RouteParam.GetLength(0); i++)
 					for (int j = 0; j < RouteParam.GetLength(1); j++)
 					{
-						object DZ0 = LeafUOct.TestNotNull(UseProperties[row, col], Bipart);
+						object DZ0 = IsTypeFunction.ReadFile(UseProperties[row, col], Bipart);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -776,37 +776,37 @@ abstract class VaryByAdded: BarEvent
 			return null;
 		}
 
-		private object ItemEqual2(ExcelFile NameKey, ref double[,] Member1, ref double[,] NuSpec, ref bool[,] BusinessPhones, Binary ShortcutKey, WithContainer NavigateToData, ToDoSkill CloseOutput, bool LiteralValue)
+		private object ItemEqual2(ExcelFile NameKey, ref double[,] Member1, ref double[,] NuSpec, ref bool[,] BusinessPhones, Binary ShortcutKey, ProxyBase NavigateToData, SparkleWatcher CloseOutput, bool LiteralValue)
 		{
 			// Only a single area is accepted; multi-area references give ErrValue.
 			if (ShortcutKey.NewToken != 1) return TFlxFormulaErrorValue.ErrValue;
 			if (ShortcutKey[0].Length < 1 || ShortcutKey[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
 
-			PinvokeMap Loc1 = ShortcutKey[0][0];
-			PinvokeMap Loc2 = Loc1;
+			ConversionType Loc1 = ShortcutKey[0][0];
+			ConversionType Loc2 = Loc1;
 			if (ShortcutKey[0].Length > 1) Loc2 = ShortcutKey[0][1];
 
 			if (Loc1 == null || Loc2 == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// Both corners must be on the same sheet and the same workbook.
-			if (!ReferenceEquals(Loc1.FHasEH, Loc2.FHasEH) || Loc1.AutoMaps != Loc2.AutoMaps) 
+			if (!ReferenceEquals(Loc1.Defaulto, Loc2.Defaulto) || Loc1.FireMethod != Loc2.FireMethod) 
 				return TFlxFormulaErrorValue.ErrRef;
 
-			LeafUOct.GetLabel(ref Loc1, ref Loc2);
-			int minRow =  Math.Min(Loc1.TextView, Loc2.TextView);
-			int minCol =  Math.Min(Loc1.WhereCriteria, Loc2.WhereCriteria);
-			int maxCol =  Math.Max(Loc1.WhereCriteria, Loc2.WhereCriteria);
+			IsTypeFunction.GetLabel(ref Loc1, ref Loc2);
+			int minRow =  Math.Min(Loc1.GetterRole, Loc2.GetterRole);
+			int minCol =  Math.Min(Loc1.Scrollable, Loc2.Scrollable);
+			int maxCol =  Math.Max(Loc1.Scrollable, Loc2.Scrollable);
 
 			if (Member1 == null)
 			{
-				Member1 = new double[Math.Abs(Loc1.TextView - Loc2.TextView) + 1, Math.Abs(Loc1.WhereCriteria - Loc2.WhereCriteria) + 1];
-				if (LiteralValue) NuSpec = new double[Math.Abs(Loc1.TextView - Loc2.TextView) + 1, Math.Abs(Loc1.WhereCriteria - Loc2.WhereCriteria) + 1];
-				BusinessPhones = new bool[Math.Abs(Loc1.TextView - Loc2.TextView) + 1, Math.Abs(Loc1.WhereCriteria - Loc2.WhereCriteria) + 1];
+				Member1 = new double[Math.Abs(Loc1.GetterRole - Loc2.GetterRole) + 1, Math.Abs(Loc1.Scrollable - Loc2.Scrollable) + 1];
+				if (LiteralValue) NuSpec = new double[Math.Abs(Loc1.GetterRole - Loc2.GetterRole) + 1, Math.Abs(Loc1.Scrollable - Loc2.Scrollable) + 1];
+				BusinessPhones = new bool[Math.Abs(Loc1.GetterRole - Loc2.GetterRole) + 1, Math.Abs(Loc1.Scrollable - Loc2.Scrollable) + 1];
 
 				for (int i = 0; i < Member1.GetLength(0); i++)
 					for (int j = 0; j < Member1.GetLength(1); j++)
 					{
-						object DZ0 = LeafUOct.TestNotNull(Loc1.FHasEH.TestOneBoolean(Loc1.AutoMaps, i + minRow, j + minCol, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
+						object DZ0 = IsTypeFunction.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, i + minRow, j + minCol, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -828,12 +828,12 @@ abstract class VaryByAdded: BarEvent
 			{
 				if (UnitTest)
 				{
-					if (!(Member1.GetLength(0) * Member1.GetLength(1) == (Math.Abs(Loc1.TextView - Loc2.TextView) + 1) * (Math.Abs(Loc1.WhereCriteria - Loc2.WhereCriteria) + 1)))
+					if (!(Member1.GetLength(0) * Member1.GetLength(1) == (Math.Abs(Loc1.GetterRole - Loc2.GetterRole) + 1) * (Math.Abs(Loc1.Scrollable - Loc2.Scrollable) + 1)))
 						return TFlxFormulaErrorValue.ErrNA;
 				}
 				else
 				{
-					if (!(Member1.GetLength(0) == Math.Abs(Loc1.TextView - Loc2.TextView) + 1 && Member1.GetLength(1) == Math.Abs(Loc1.WhereCriteria - Loc2.WhereCriteria) + 1))
+					if (!(Member1.GetLength(0) == Math.Abs(Loc1.GetterRole - Loc2.GetterRole) + 1 && Member1.GetLength(1) == Math.Abs(Loc1.Scrollable - Loc2.Scrollable) + 1))
 						return TFlxFormulaErrorValue.ErrValue;
 				}
 
@@ -842,7 +842,7 @@ abstract class VaryByAdded: BarEvent
 				for (int i = 0; i < Member1.GetLength(0); i++)
 					for (int j = 0; j < Member1.GetLength(1); j++)
 					{
-						object DZ0 = LeafUOct.TestNotNull(Loc1.FHasEH.TestOneBoolean(Loc1.AutoMaps, row, col, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
+						object DZ0 = IsTypeFunction.ReadFile(Loc1.Defaulto.Adjust(Loc1.FireMethod, row, col, -1, NavigateToData, CloseOutput), NameKey.OptionsDates1904);
 						if (DZ0 is TFlxFormulaErrorValue)
 							return DZ0;
 
@@ -870,7 +870,7 @@ abstract class VaryByAdded: BarEvent
 		protected abstract double GetForm(double SeatInfoId);
 		protected abstract double EnterReadLock(double AsLocalTime, double MsDateUtc);
 
-		internal override object CompileStub(MemberBookmark People, Comparison ThreadId, ActionGroups TagCacheData, WithContainer InheritsType, ToDoSkill SelectedIndex)
+		internal override object AddSubscriber(JpegFormat People, OrderLine ThreadId, BoxedCast TagCacheData, ProxyBase InheritsType, SparkleWatcher SelectedIndex)
 		{
 
 			double[,] Result = null;
@@ -897,31 +897,31 @@ abstract class VaryByAdded: BarEvent
 			}
 		}
 
-		protected object SameSign(MemberBookmark HttpMethods, Comparison Permissions, WithContainer RemovedItems, ToDoSkill IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
+		protected object SameSign(JpegFormat HttpMethods, OrderLine Permissions, ProxyBase RemovedItems, SparkleWatcher IsJson, ref bool[,] HasIntent, ref double[,] SubtypeId)
 		{
 			double[,] SelRef = null;
 
 			return RemoveTask(HttpMethods, Permissions, RemovedItems, IsJson, ref HasIntent, ref SubtypeId, ref SelRef, false);
 		}
 
-		protected object RemoveTask(MemberBookmark TextResource, Comparison CreationDate, WithContainer ProcessedItems, ToDoSkill TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
+		protected object RemoveTask(JpegFormat TextResource, OrderLine CreationDate, ProxyBase ProcessedItems, SparkleWatcher TopMessage, ref bool[,] IsMapReduce, ref double[,] ItemsMoved, ref double[,] IsByteArray, bool GotoToken)
 		{
-			for (int i = 0; i < ToDoTask; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
 				Binary Er2 = null; 
 				object[,] Ref1 = null;
 
-				TFlxFormulaErrorValue DZ = LeafUOct.StartNewTask(TextResource, CreationDate, ProcessedItems, TopMessage, out Er2, out Ref1, TFlxFormulaErrorValue.ErrRef, true, true, true);
+				TFlxFormulaErrorValue DZ = IsTypeFunction.StartNewTask(TextResource, CreationDate, ProcessedItems, TopMessage, out Er2, out Ref1, TFlxFormulaErrorValue.ErrRef, true, true, true);
 				if (DZ != FormulaErrorMarker.NoError) return DZ;
 
 				if (Ref1 != null)
 				{
-					object DZ0 = WriteVersion(ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Ref1, GotoToken, CreationDate.StateInEquals);
+					object DZ0 = WriteVersion(ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Ref1, GotoToken, CreationDate.Html4Colors);
 					if (DZ0 != null) return DZ0;
 				}
 				else
 				{
-					object DZ0 = ItemEqual2(CreationDate.OutlookTaskUrl, ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Er2, ProcessedItems, TopMessage, GotoToken);
+					object DZ0 = ItemEqual2(CreationDate.QuitRequested, ref ItemsMoved, ref IsByteArray, ref IsMapReduce, Er2, ProcessedItems, TopMessage, GotoToken);
 					if (DZ0 != null) return DZ0;
 				}
 			}
@@ -939,7 +939,7 @@ abstract class VaryByAdded: BarEvent
 #region OneNoteService
 	internal sealed class OneNoteService: UrlGenerator
 	{
-		internal OneNoteService (ExitKind ExpirationDate, FakeFile AnotherThing): base (2, ExpirationDate, AnotherThing, true)
+		internal OneNoteService (TracedNode ExpirationDate, AuthorityFake AnotherThing): base (2, ExpirationDate, AnotherThing, true)
 		{
 		}
 
@@ -960,7 +960,7 @@ abstract class VaryByAdded: BarEvent
 #region Localization
 sealed class Localization: UrlGenerator
 {
-	internal Localization (ExitKind IsEndOfStream, FakeFile DelaySign): base (2, IsEndOfStream, DelaySign, true)
+	internal Localization (TracedNode IsEndOfStream, AuthorityFake DelaySign): base (2, IsEndOfStream, DelaySign, true)
 	{
 	}
 

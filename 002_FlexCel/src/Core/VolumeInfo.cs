@@ -3,34 +3,34 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class VolumeInfo : ConfigLog
+    internal sealed class VolumeInfo : HookProc
     {
-        internal VolumeInfo(int argCount, ExitKind kind, FakeFile file)
+        internal VolumeInfo(int argCount, TracedNode kind, AuthorityFake file)
             : base(argCount, kind, file) { }
 
-        internal override object CompileStub(MemberBookmark args, Comparison context, ActionGroups parent, WithContainer left, ToDoSkill right)
+        internal override object AddSubscriber(JpegFormat args, OrderLine context, BoxedCast parent, ProxyBase left, SparkleWatcher right)
         {
-            int rowCount = args.Test1x2x0();
+            int rowCount = args.AssignTest();
 
             // First pass finds the count and sum so the mean is known before deviations are taken.
-            CtorReader res = ConfigLog.RuleFor(this.ToDoTask, args, context, KnownTypeCache.InputQueue, left, right, false);
-            if (res.QnaInfo)
+            SettingAmount res = HookProc.AbortCopy(this.Unmanaged, args, context, Evaluator.ReadingMode, left, right, false);
+            if (res.InsideGrip)
                 return res.MethodCache;
             // With no values there is no mean, so the result is #NUM!.
-            if (res.CallCancelled <= 0)
+            if (res.TypeRole <= 0)
                 return TFlxFormulaErrorValue.ErrNum;
 
-            double mean1 = res.SectThunk / res.CallCancelled;
+            double mean1 = res.TheThirdChain / res.TypeRole;
 
             // Rewinds the arguments so the second pass reads the same values again.
-            args.TryHandlePaste(rowCount);
+            args.FillProperties(rowCount);
 
-            res = ConfigLog.RuleFor(this.ToDoTask, args, context, new ClassOverrides(mean1, false), left, right, false);
-            if (res.QnaInfo)
+            res = HookProc.AbortCopy(this.Unmanaged, args, context, new BoolParser(mean1, false), left, right, false);
+            if (res.InsideGrip)
                 return res.MethodCache;
 
             // The second pass total, accumulated against the mean, is returned as is.
-            return res.SectThunk;
+            return res.TheThirdChain;
         }
     }
 }

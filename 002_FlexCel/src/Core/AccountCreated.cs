@@ -3,19 +3,19 @@ namespace FlexCel.Core
   /// <summary>
   /// Replaces a number of characters from a 1-based start with new text.
   /// </summary>
-  internal sealed class AccountCreated : PricedOrder
+  internal sealed class AccountCreated : SpecialMessage
   {
-    internal AccountCreated(MyController Placement, TwoEndpoint ResetPeriod)
+    internal AccountCreated(TracedNode Placement, AuthorityFake ResetPeriod)
       : base(4, Placement, ResetPeriod)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction NoSpellCheck,
-      Operator ThreadCount,
-      HeadResponse ChildSpaces,
-      SpecialsBag Author,
-      GreenFoo LineHeight)
+    internal override object AddSubscriber(
+      JpegFormat NoSpellCheck,
+      OrderLine ThreadCount,
+      BoxedCast ChildSpaces,
+      ProxyBase Author,
+      SparkleWatcher LineHeight)
     {
       object[] ObjectCount = new object[4]
       {
@@ -24,16 +24,16 @@ namespace FlexCel.Core
         (object) 0,
         (object) string.Empty
       };
-      return this.GetColumn(NoSpellCheck, ThreadCount, Author, LineHeight, this.IsDecrement, ref ObjectCount, new SparkleGitBin[4]
+      return this.DeployElevated(NoSpellCheck, ThreadCount, Author, LineHeight, this.Unmanaged, ref ObjectCount, new SparkleGitBin[4]
       {
-        SparkleGitBin.TableClient,
+        SparkleGitBin.HttpPortJson,
         SparkleGitBin.PartialContent,
         SparkleGitBin.PartialContent,
-        SparkleGitBin.TableClient
+        SparkleGitBin.HttpPortJson
       }, false);
     }
 
-    protected override object Hashed(Operator Restart, object[] ObjectCount)
+    protected override object SetPinvokeMap(OrderLine Restart, object[] ObjectCount)
     {
       string a = (string) ObjectCount[0];
       int num1 = (int) ObjectCount[1];

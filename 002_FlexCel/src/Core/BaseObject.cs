@@ -7,16 +7,16 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Base for one-argument numeric functions; an array argument is evaluated element by element.
 	/// </summary>
-	internal abstract class BaseObject: PricedOrder
+	internal abstract class BaseObject: SpecialMessage
 	{
-		protected BaseObject(MyController Reg, TwoEndpoint Reg2): base(1, Reg, Reg2){}
+		protected BaseObject(TracedNode Reg, AuthorityFake Reg2): base(1, Reg, Reg2){}
 
-		internal override object FindFieldProps(BlueFunction UrlPath, Operator SystemGraphics, HeadResponse FromSelection, SpecialsBag GuidId, GreenFoo Range)
+		internal override object AddSubscriber(JpegFormat UrlPath, OrderLine SystemGraphics, BoxedCast FromSelection, ProxyBase GuidId, SparkleWatcher Range)
 		{
 			double d = 0;
 			object[,] av;
 
-			object e = ResourceLoader.FromBgr(UrlPath, SystemGraphics, GuidId, Range, ref d, out av);
+			object e = IsTypeFunction.FromBgr(UrlPath, SystemGraphics, GuidId, Range, ref d, out av);
 			if (e != null) return e;
 				
 			if (av != null)
@@ -26,13 +26,13 @@ namespace FlexCel.Core
 				{
 					for(int j = 0; j < op.GetLength(1); j++)
 					{
-						if (ResourceLoader.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.DirectCall))
+						if (IsTypeFunction.TestMapDouble(ref op, ref av, i, j, out d, SystemGraphics.Html4Colors))
 						{
 							// An exception on one element turns into an error value for that cell
 							// only, so the other cells still get results.
 							try
 							{
-								op[i, j] = InvokeCommand(d, SystemGraphics.DirectCall);
+								op[i, j] = InvokeCommand(d, SystemGraphics.Html4Colors);
 							}
 							catch (FlexCelException) {op[i,j] = TFlxFormulaErrorValue.ErrNA;}
 							catch (FormatException) {op[i,j] = TFlxFormulaErrorValue.ErrValue;}
@@ -42,10 +42,10 @@ namespace FlexCel.Core
 						}
 					}
 				}
-				return ResourceLoader.FileSearch(op);
+				return IsTypeFunction.SetFullName(op);
 			}
 			// A scalar argument goes straight through, and any exception is not caught here.
-			return InvokeCommand(d, SystemGraphics.DirectCall);
+			return InvokeCommand(d, SystemGraphics.Html4Colors);
 		}
 
 		protected abstract object InvokeCommand(double d, bool Normal);

@@ -85,7 +85,7 @@ namespace FlexCel.Core
                 case TOperator.Percent: return TypePool.ToolbarLeft;
                 case TOperator.Power: return CFLAGSYM_FLAGS.StateClient;
                 case TOperator.Mul: return DockContainer.CurrentSection;
-                case TOperator.Div: return ProfilingLevel.RecoveryMode;
+                case TOperator.Div: return PropertyKey.RecoveryMode;
                 case TOperator.Add: return EnumerableShim.PageSize;
                 case TOperator.Sub: return BlobBehaviors.NewProxy;
                 case TOperator.Concat: return ArrayNode.Viewport3D;
@@ -204,7 +204,7 @@ namespace FlexCel.Core
 				case 197: return new ResourcePath(AdjustContent, Dimensions, Func);
 				case 184: return new UriElement(Dimensions, Func);
 				case 276: return new RotateZoomData(Dimensions, Func);
-				case 299: return new GreenFoo(Dimensions, Func);
+				case 299: return new SparkleWatcher(Dimensions, Func);
 				case 344: return new Animal(AdjustContent, Dimensions, Func);
 				case 148: return new TypeRefTable(AdjustContent, Dimensions, Func);
 				case 342: return new SetMethod(Dimensions, Func);
@@ -217,7 +217,7 @@ namespace FlexCel.Core
 				case 97: return new LeafDimArray(Dimensions, Func);
 				case 98: return new CsvLayout(Dimensions, Func);
 				case 99: return new LocationsBag(Dimensions, Func);
-				case 229: return new UnaryMutator(Dimensions, Func);
+				case 229: return new SettingAmount(Dimensions, Func);
 				case 230: return new ChildSource(Dimensions, Func);
 				case 231: return new ExistingArrays(Dimensions, Func);
 				case 232: return new TfBased(Dimensions, Func);
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 				// 512 and 514 build the same class and differ only in the final flag.
 				case 512: return new Workspace(AdjustContent, Dimensions, Func, false);
 				case 514: return new Workspace(AdjustContent, Dimensions, Func, true);
-				case 513: return new HeadResponse(AdjustContent, Dimensions, Func);
+				case 513: return new BoxedCast(AdjustContent, Dimensions, Func);
 				case 604: return new RunOption(AdjustContent, Dimensions, Func);
 				case 605: return new PersonOne(AdjustContent, Dimensions, Func);
 				case 515: return new Class1(AdjustContent, Dimensions, Func);

@@ -3,24 +3,24 @@ namespace FlexCel.Core
   /// <summary>
   /// Returns the value when it is text, otherwise empty text; errors are passed on.
   /// </summary>
-  internal sealed class BusyManager : PricedOrder
+  internal sealed class BusyManager : SpecialMessage
   {
-    internal BusyManager(MyController HostScreen, TwoEndpoint MapPathsToWeb)
+    internal BusyManager(TracedNode HostScreen, AuthorityFake MapPathsToWeb)
       : base(1, HostScreen, MapPathsToWeb)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction CurrentVersion,
-      Operator Constraints,
-      HeadResponse TimeFormatDay,
-      SpecialsBag DifferentProp,
-      GreenFoo IdeTokenCache)
+    internal override object AddSubscriber(
+      JpegFormat CurrentVersion,
+      OrderLine Constraints,
+      BoxedCast TimeFormatDay,
+      ProxyBase DifferentProp,
+      SparkleWatcher IdeTokenCache)
     {
-      object o = CurrentVersion.ReadFromStream(Constraints, DifferentProp, IdeTokenCache);
+      object o = CurrentVersion.OffsetPolygons(Constraints, DifferentProp, IdeTokenCache);
       if (o is TFlxFormulaErrorValue)
         return o;
-      return ResourceLoader.Inequality(o, Constraints.DirectCall) is string str ? (object) str : (object) string.Empty;
+      return IsTypeFunction.ReadFile(o, Constraints.Html4Colors) is string str ? (object) str : (object) string.Empty;
     }
   }
 }

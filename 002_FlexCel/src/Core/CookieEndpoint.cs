@@ -4,34 +4,34 @@ namespace FlexCel.Core
 	/// Call to a user-defined function. The last operand is the function name, and the ones before
 	/// it are the arguments.
 	/// </summary>
-	internal sealed class CookieEndpoint: PricedOrder
+	internal sealed class CookieEndpoint: SpecialMessage
 	{
-        internal CookieEndpoint(int IsCount, MyController IsByRef, TwoEndpoint IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
+        internal CookieEndpoint(int IsCount, TracedNode IsByRef, AuthorityFake IsFatalEnabled) : base(IsCount, IsByRef, IsFatalEnabled)
 		{
 		}
 
-        internal override object FindFieldProps(BlueFunction Highlight, Operator EnumValue, HeadResponse SubProp, SpecialsBag VolumeInfo, GreenFoo ClientType)
+        internal override object AddSubscriber(JpegFormat Highlight, OrderLine EnumValue, BoxedCast SubProp, ProxyBase VolumeInfo, SparkleWatcher ClientType)
 		{
 			// With no operands there is no name, so the result is #N/A.
-			if (IsDecrement < 1) return TFlxFormulaErrorValue.ErrNA;
-			object[] args = new object[IsDecrement - 1];
-			for (int i = IsDecrement - 2; i >= 0; i--)
+			if (Unmanaged < 1) return TFlxFormulaErrorValue.ErrNA;
+			object[] args = new object[Unmanaged - 1];
+			for (int i = Unmanaged - 2; i >= 0; i--)
 			{
                 // The stack depth is saved and restored around each argument, so an argument that
                 // leaves extra entries does not unbalance the rest.
-                int macroNameStackSize = Highlight.CompilePrelude();
-                args[i] = ResourceLoader.TestOkZero(Highlight.GetByLocalName(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.DirectCall);
-                Highlight.ReadCss(macroNameStackSize);
-				if (!Highlight.SetOrder()) return TFlxFormulaErrorValue.ErrNA;
+                int macroNameStackSize = Highlight.AssignTest();
+                args[i] = IsTypeFunction.TestOkZero(Highlight.ReleaseReader(EnumValue, ErrorViewModel.KeepCursor, VolumeInfo, ClientType), EnumValue.Html4Colors);
+                Highlight.FillProperties(macroNameStackSize);
+				if (!Highlight.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
 			// Tolerance is turned on only while the name operand is read.
 			VolumeInfo.Tolerance = true;
-			object v = Highlight.ReadFromStream(EnumValue, VolumeInfo, ClientType);
+			object v = Highlight.OffsetPolygons(EnumValue, VolumeInfo, ClientType);
 			VolumeInfo.Tolerance = false;
 			if (v is TFlxFormulaErrorValue) return v;
 			
-            string fName = DtoChildObject.DetachDragDrop(v);
+            string fName = ReactiveList.AuthCodePrompt(v);
 			// The user function may switch the active sheet. The finally block restores it, even
 			// when an exception is thrown.
 			int oldActiveSheet = EnumValue.ErrorList.ActiveSheet;
@@ -44,7 +44,7 @@ namespace FlexCel.Core
                 {
                     // The row and column passed to the function are 1-based.
                     ret = ParseLong(EnumValue.ErrorList, VolumeInfo, ClientType, EnumValue.ErrorList.EvaluateUserDefinedFunction(fName,
-                     new TUdfEventArgs(EnumValue.ErrorList, EnumValue.ProperName, EnumValue.XmlModeStack + 1 + EnumValue.BlockWriter, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.DirectCall);
+                     new TUdfEventArgs(EnumValue.ErrorList, EnumValue.ProperName, EnumValue.Emails + 1 + EnumValue.MissingType, EnumValue.Bucket + 1 + EnumValue.Builders), args), EnumValue.Html4Colors);
                 }
                 finally
                 {
@@ -59,22 +59,22 @@ namespace FlexCel.Core
             return ret;
 		}
 
-        private object ParseLong(ExcelFile SourceMember, SpecialsBag Conferences, GreenFoo Corlib, object Properties, bool OperationId)
+        private object ParseLong(ExcelFile SourceMember, ProxyBase Conferences, SparkleWatcher Corlib, object Properties, bool OperationId)
 		{
 			// A range result collapses to its single cell's value. A range with more than one cell
 			// gives #VALUE!.
 			TXls3DRange r = Properties as TXls3DRange;
 			if (r != null)
 			{
-				if (r.IsOneCell) return SourceMember.NullCoalescing(r.Sheet1, r.Top, r.Left, -1, Conferences, Corlib);
+				if (r.IsOneCell) return SourceMember.Adjust(r.Sheet1, r.Top, r.Left, -1, Conferences, Corlib);
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			return ResourceLoader.TestOkZero(Properties, OperationId);
+			return IsTypeFunction.TestOkZero(Properties, OperationId);
 		}
-        internal override object GetValues(BlueFunction DependencyType, Operator NancyEngine, SpecialsBag RandomBytes, GreenFoo Surname)
+        internal override object GetValues(JpegFormat DependencyType, OrderLine NancyEngine, ProxyBase RandomBytes, SparkleWatcher Surname)
         {
-            return FindFieldProps(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
+            return AddSubscriber(DependencyType, NancyEngine, AbstractParser.Ascending, RandomBytes, Surname);
         }
 	}
 }

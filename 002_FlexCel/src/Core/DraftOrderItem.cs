@@ -1,20 +1,20 @@
 namespace FlexCel.Core
 {
-	internal sealed class DraftOrderItem: PricedOrder
+	internal sealed class DraftOrderItem: SpecialMessage
 	{
-		internal DraftOrderItem(MyController NoConflicts, TwoEndpoint AsBsonSymbol): base(2, NoConflicts, AsBsonSymbol)
+		internal DraftOrderItem(TracedNode NoConflicts, AuthorityFake AsBsonSymbol): base(2, NoConflicts, AsBsonSymbol)
 		{
 		}
 
-		internal override object FindFieldProps(BlueFunction IsSilhouette, Operator ChunkNumber, HeadResponse MinHistory, SpecialsBag AXFormats, GreenFoo ServerTimeout)
+		internal override object AddSubscriber(JpegFormat IsSilhouette, OrderLine ChunkNumber, BoxedCast MinHistory, ProxyBase AXFormats, SparkleWatcher ServerTimeout)
 		{
 			// A non-array result is replaced by a 1x1 array so SchemaChanged always gets an array.
-			object[,] v = IsSilhouette.GetByLocalName(ChunkNumber, CurvesEffect.Accessibility, AXFormats, ServerTimeout) as object[,] ?? new object[1,1];
+			object[,] v = IsSilhouette.ReleaseReader(ChunkNumber, CurvesEffect.Accessibility, AXFormats, ServerTimeout) as object[,] ?? new object[1,1];
 
 			ToolBarLabel r = ToolBarLabel.SchemaChanged(v);
 			if (r == null) return TFlxFormulaErrorValue.ErrNA;
 
-			object f = IsSilhouette.GetByLocalName(ChunkNumber, r, AXFormats, ServerTimeout);
+			object f = IsSilhouette.ReleaseReader(ChunkNumber, r, AXFormats, ServerTimeout);
 			if (f is TFlxFormulaErrorValue) return f;
 			object[,] o = f as object[,];
 			if (o == null) return TFlxFormulaErrorValue.ErrNA;

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// Sums squared deviations from a fixed mean and counts the values used. Example: mean 2 over
 	/// 1, 2, 4 gives 1 + 0 + 4 = 5 with a count of 3.
 	/// </summary>
-	internal class EndpointToken: HeadResponse
+	internal class EndpointToken: BoxedCast
 	{
 		private readonly double startList;
 		private readonly bool IsSafe;
@@ -19,14 +19,14 @@ namespace FlexCel.Core
 			IsSafe = safe;
 		}
 
-		internal override object MakeCodedRID(Operator breakdownState, int JPEG, int ProcessInput, int SessionID, int Payload, int SnapYourKnowledge, int UserID, SpecialsBag WaitForAcks, GreenFoo NeedsSerial)
+		internal override object MakeCodedRID(OrderLine breakdownState, int JPEG, int ProcessInput, int SessionID, int Payload, int SnapYourKnowledge, int UserID, ProxyBase WaitForAcks, SparkleWatcher NeedsSerial)
 		{
 			IsString(ref JPEG, ref ProcessInput, ref SessionID, ref Payload, ref SnapYourKnowledge, ref UserID);
 
 			InputBehavior odR = null;
 			// The mean is part of the cache key, so a sum cached for one mean is never reused for
 			// another.
-			CV_CFL_CODE id = new CV_CFL_CODE(JPEG, ProcessInput, SessionID, Payload, SnapYourKnowledge, UserID, startList, WaitForAcks);
+			MemberAccess id = new MemberAccess(JPEG, ProcessInput, SessionID, Payload, SnapYourKnowledge, UserID, startList, WaitForAcks);
 			// The two text and boolean modes cache under separate tables.
 			_Child ft = IsSafe ? _Child.DoNotAddNonFormattedCharacters : _Child.RestrictedActions;
 			if (breakdownState.ErrorList.Factory.GetIListCount(ft, id, out odR))
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						double val = breakdownState.ErrorList.BuildAllRoutes(i, j, c, index, WaitForAcks, NeedsSerial, out ct, out err);
+						double val = breakdownState.ErrorList.Adjust(i, j, c, index, WaitForAcks, NeedsSerial, out ct, out err);
 						if (err != TFlxFormulaErrorValue.ErrPending)
 						{
 							if (WaitForAcks.NotJoinMeeting) continue;
@@ -123,7 +123,7 @@ namespace FlexCel.Core
 					{
 						double c = (double)relativeValue[i,j] - startList;
 						odR.TextBox += c * c;
-						odR.ToDelete++;
+						odR.TypeRole++;
 					}
 				}
 			}
@@ -137,7 +137,7 @@ namespace FlexCel.Core
 		{
 			double c = val - startList;
 			res.TextBox += c * c;
-			res.ToDelete++;
+			res.TypeRole++;
 		}
 	}
 	#endregion

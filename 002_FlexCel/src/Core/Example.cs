@@ -1,18 +1,18 @@
 namespace FlexCel.Core
 {
 	#region Conditional
-	internal class Example: ProfilingLevel
+	internal class Example: PropertyKey
 	{
-		internal Example(int GetRequestUrl, MyController GetRequest, TwoEndpoint Response):
+		internal Example(int GetRequestUrl, TracedNode GetRequest, AuthorityFake Response):
 			base(GetRequestUrl, GetRequest, Response, 0, true, false)
 		{}
 
 		/// <summary>
 		/// Evaluates through the equality operator, with the last flag true.
 		/// </summary>
-		internal override object FindFieldProps(BlueFunction FROM_PATH, Operator UserRoles, HeadResponse AssertSame, SpecialsBag WayString, GreenFoo MacPath)
+		internal override object AddSubscriber(JpegFormat FROM_PATH, OrderLine UserRoles, BoxedCast AssertSame, ProxyBase WayString, SparkleWatcher MacPath)
 		{
-			return Parses(FROM_PATH, UserRoles, StaticVisitor.EqualsFunc, WayString, MacPath, true);
+			return WriteEnd(FROM_PATH, UserRoles, StaticVisitor.EqualsFunc, WayString, MacPath, true);
 		}
 	}
 	#endregion

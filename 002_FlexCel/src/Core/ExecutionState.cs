@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Minimum over ranges; one instance counts booleans as numbers and text as zero, the other
 	/// uses only numeric cells.
 	/// </summary>
-	internal class ExecutionState: HeadResponse
+	internal class ExecutionState: BoxedCast
 	{
 		private readonly bool IsSafe;
 
@@ -18,13 +18,13 @@ namespace FlexCel.Core
 			IsSafe= isSafe;
 		}
 
-		internal override object MakeCodedRID(Operator launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, SpecialsBag IsSystemSbeMsg, GreenFoo ValueFlags)
+		internal override object MakeCodedRID(OrderLine launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, ProxyBase IsSystemSbeMsg, SparkleWatcher ValueFlags)
 		{
 			IsString(ref Body, ref JPEG, ref Submembers, ref SeenConstructor, ref Links, ref MethodName);
 
 			double z = 0;
 			bool zNull = true;
-			CV_CFL_CODE id = new CV_CFL_CODE(Body, JPEG, Submembers, SeenConstructor, Links, MethodName, IsSystemSbeMsg);
+			MemberAccess id = new MemberAccess(Body, JPEG, Submembers, SeenConstructor, Links, MethodName, IsSystemSbeMsg);
 
 			// Each mode caches under its own table, so one mode never reads a minimum the other
 			// stored.
@@ -52,7 +52,7 @@ namespace FlexCel.Core
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						double val = launchInfo.ErrorList.BuildAllRoutes(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
+						double val = launchInfo.ErrorList.Adjust(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
 						// An error cell ends the whole call with that error unless the flag says
 						// to skip it.
 						if (err != TFlxFormulaErrorValue.ErrPending)
@@ -102,14 +102,14 @@ namespace FlexCel.Core
 			double a = 0;
 			// A null side is a range with no numbers, so the other value is returned as it is.
 			if (dst == null) return Sae;
-			if(!ResourceLoader.DoMaxima(dst, out a, ReferenceHandling))
+			if(!IsTypeFunction.TryHandleChar(dst, out a, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double b = 0;
 			if (Sae == null) return dst;
-			if(!ResourceLoader.DoMaxima(Sae, out b, ReferenceHandling))
+			if(!IsTypeFunction.TryHandleChar(Sae, out b, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}

@@ -1,41 +1,41 @@
 namespace FlexCel.Core
 {
-internal sealed class FindHelper:  ProfilingLevel
+internal sealed class FindHelper:  PropertyKey
 {
 	private readonly int Registries;
     /// <summary>
     /// Details is the divisor offset: the sum of squared deviations is divided by n minus this
     /// value.
     /// </summary>
-    internal FindHelper(int TrimTo, MyController WelcomeAboard, TwoEndpoint IsConstrained, int Details, bool Bootstrapper):
+    internal FindHelper(int TrimTo, TracedNode WelcomeAboard, AuthorityFake IsConstrained, int Details, bool Bootstrapper):
 		base(TrimTo, WelcomeAboard, IsConstrained, 0, Bootstrapper, false)
     {
 		Registries = Details;
 	}
 
-	internal override object FindFieldProps(BlueFunction IsRunningDebug, Operator ErrorContext, HeadResponse CurrentQueue, SpecialsBag AsDouble, GreenFoo RunTrotterStep)
+	internal override object AddSubscriber(JpegFormat IsRunningDebug, OrderLine ErrorContext, BoxedCast CurrentQueue, ProxyBase AsDouble, SparkleWatcher RunTrotterStep)
 	{
-		return TestOrderBy(IsDecrement, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
+		return TestOrderBy(Unmanaged, BlogUrlBox, Interfaces, SomeLocalTime, Registries, IsRunningDebug, ErrorContext, AsDouble, RunTrotterStep);
 	}
 
-	internal static object TestOrderBy(int RParToken, int JoinConditions, bool FooterView, bool XmlEncode, int LayoutNames, BlueFunction ToolWindow, Operator DirectionToken, SpecialsBag Unsafe, GreenFoo Binary)
+	internal static object TestOrderBy(int RParToken, int JoinConditions, bool FooterView, bool XmlEncode, int LayoutNames, JpegFormat ToolWindow, OrderLine DirectionToken, ProxyBase Unsafe, SparkleWatcher Binary)
 	{
 
 		// XmlEncode picks how the argument values are gathered for both passes.
-		Always AtW = XmlEncode? Always.CenterThumb: Always.SetKW;
-		int SegmentId = ToolWindow.CompilePrelude();
+		Evaluator AtW = XmlEncode? Evaluator.CenterThumb: Evaluator.SetKW;
+		int SegmentId = ToolWindow.AssignTest();
 		// First pass collects the total and count to get the mean; the second pass below sums
 		// squared deviations from it.
-		object Error4 = ProfilingLevel.AddButton(RParToken, JoinConditions, FooterView, XmlEncode, ToolWindow, DirectionToken, AtW, Unsafe, Binary, false, false);
+		object Error4 = PropertyKey.AddButton(RParToken, JoinConditions, FooterView, XmlEncode, ToolWindow, DirectionToken, AtW, Unsafe, Binary, false, false);
 		if (Error4 is TFlxFormulaErrorValue) return Error4;
 		InputBehavior IDataRecordFixer = Error4 as InputBehavior;
 		if (IDataRecordFixer == null) return TFlxFormulaErrorValue.ErrNA;
-		if (IDataRecordFixer.ToDelete <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+		if (IDataRecordFixer.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 		// Rewinds the argument stream to the saved position so the arguments are read again.
-		ToolWindow.ReadCss(SegmentId);
+		ToolWindow.FillProperties(SegmentId);
 
-		double Mean = IDataRecordFixer.TextBox / IDataRecordFixer.ToDelete;
+		double Mean = IDataRecordFixer.TextBox / IDataRecordFixer.TypeRole;
 		double Result = 0;
 		EndpointToken g = new EndpointToken(Mean, XmlEncode);
 		double DD = 0;
@@ -43,14 +43,14 @@ internal sealed class FindHelper:  ProfilingLevel
 
 		for (int i = JoinConditions; i < RParToken; i++)
 		{
-			object o = ToolWindow.GetByLocalName(DirectionToken, g, Unsafe, Binary);
+			object o = ToolWindow.ReleaseReader(DirectionToken, g, Unsafe, Binary);
 
 			if (o is TFlxFormulaErrorValue) return o;
 
 			InputBehavior MoreBytes = o as InputBehavior;
 			if (MoreBytes == null)
 			{
-				if (ResourceLoader.DoMaxima(o, out double This, DirectionToken.DirectCall))
+				if (IsTypeFunction.TryHandleChar(o, out double This, DirectionToken.Html4Colors))
 				{
 					// Example: values 2, 4, 6 give mean 4 and DD = 4+0+4 = 8; with an offset of 1
 					// the result is 8/2 = 4.
@@ -66,7 +66,7 @@ internal sealed class FindHelper:  ProfilingLevel
 				// Block results already hold a sum of squared deviations and a count, so they are
 				// added directly.
 				DD += MoreBytes.TextBox;
-				n += MoreBytes.ToDelete;
+				n += MoreBytes.TypeRole;
 			}
 		}
 

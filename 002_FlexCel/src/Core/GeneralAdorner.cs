@@ -1,9 +1,9 @@
 namespace FlexCel.Core
 {
 	#region Conditional
-	internal sealed class GeneralAdorner : ProfilingLevel
+	internal sealed class GeneralAdorner : PropertyKey
 	{
-		internal GeneralAdorner(int a, MyController b, TwoEndpoint c):
+		internal GeneralAdorner(int a, TracedNode b, AuthorityFake c):
 			base(a, b, c, 0, true, false)
 		{
 		}
@@ -11,9 +11,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Evaluates using the shared operator object, with the last flag false.
 		/// </summary>
-		internal override object FindFieldProps(BlueFunction rdLink, Operator RequestEventStreamId, HeadResponse AngularJs, SpecialsBag DontNotify, GreenFoo JFieldType)
+		internal override object AddSubscriber(JpegFormat rdLink, OrderLine RequestEventStreamId, BoxedCast AngularJs, ProxyBase DontNotify, SparkleWatcher JFieldType)
 		{
-			return Parses(rdLink, RequestEventStreamId, Always.CenterThumb, DontNotify, JFieldType, false);
+			return WriteEnd(rdLink, RequestEventStreamId, Evaluator.CenterThumb, DontNotify, JFieldType, false);
 		}
 	}
 	#endregion

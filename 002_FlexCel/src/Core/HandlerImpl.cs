@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// given by the two bounds arrays, and a flag. Array arguments are evaluated element by
 	/// element.
 	/// </summary>
-	internal abstract class HandlerImpl: PricedOrder
+	internal abstract class HandlerImpl: SpecialMessage
 	{
 		/// <summary>
 		/// Upper limit of 48 bits.
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
         protected abstract object NormalIf2(long TwoFactorSms, long PrivateGetter);
 
-        internal HandlerImpl(MyController ArrayOfArrays, TwoEndpoint RequireSsl, long WasDisposed, long TestDataFile, long FinishTask, long CurrentVersion, bool UniversalTime, bool Frontbrakes) : base(2, ArrayOfArrays, RequireSsl)
+        internal HandlerImpl(TracedNode ArrayOfArrays, AuthorityFake RequireSsl, long WasDisposed, long TestDataFile, long FinishTask, long CurrentVersion, bool UniversalTime, bool Frontbrakes) : base(2, ArrayOfArrays, RequireSsl)
 		{
 			FIsAggregated = new long[] {WasDisposed, FinishTask};
 			UnknownBang = new long[] {TestDataFile, CurrentVersion};
@@ -26,18 +26,18 @@ namespace FlexCel.Core
 		}
 
 		
-        internal override object FindFieldProps(BlueFunction TileWidth, Operator IsCompiling, HeadResponse DefaultTag, SpecialsBag IsMandatory, GreenFoo SchemaProvider)
+        internal override object AddSubscriber(JpegFormat TileWidth, OrderLine IsCompiling, BoxedCast DefaultTag, ProxyBase IsMandatory, SparkleWatcher SchemaProvider)
 		{
 			object[][,] dependantValues = new object[2][,];
 
 			long c = 0;
 			object v;
 
-            v = ResourceLoader.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[0], FIsAggregated[0], UnknownBang[0], ref c, out dependantValues[0]);
+            v = IsTypeFunction.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[0], FIsAggregated[0], UnknownBang[0], ref c, out dependantValues[0]);
             if (v != null) return v;
 
 			long y = 0;
-            v = ResourceLoader.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[1], FIsAggregated[1], UnknownBang[1], ref y, out dependantValues[1]);
+            v = IsTypeFunction.LiftExpression(TileWidth, IsCompiling, IsMandatory, SchemaProvider, Ldexceptions[1], FIsAggregated[1], UnknownBang[1], ref y, out dependantValues[1]);
             if (v != null) return v;
 
 			// If either argument came as an array, both are brought to a common size and the
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 			{
 				int rows = 1;
 				int cols = 1;
-				ResourceLoader.PreOrder(ref dependantValues[0], ref dependantValues[1], c, y, ref rows, ref cols);
+				IsTypeFunction.PreOrder(ref dependantValues[0], ref dependantValues[1], c, y, ref rows, ref cols);
 
 				object[,] ret = new object[rows, cols];
 				long[] nums = new long[2];
@@ -57,7 +57,7 @@ namespace FlexCel.Core
 						bool err = false;
 						for (int k = 0; k < dependantValues.Length; k++)
 						{
-							if (!ResourceLoader.AddHorzJoin(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
+							if (!IsTypeFunction.AddHorzJoin(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
 							{
 								err = true;
 								break;
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 						ret[i, j] = NormalIf2(nums[0], nums[1]);
 					}
 				}
-				return ResourceLoader.FileSearch(ret);
+				return IsTypeFunction.SetFullName(ret);
 			}
 			return NormalIf2(c, y);
 		}
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class TextEventArgs: HandlerImpl
 	{
-		internal TextEventArgs(MyController NextPage, TwoEndpoint IsProbingOnly): base(NextPage, IsProbingOnly, -53, 53, 0, 0xFFFFFFFFFFFF, true, false){}
+		internal TextEventArgs(TracedNode NextPage, AuthorityFake IsProbingOnly): base(NextPage, IsProbingOnly, -53, 53, 0, 0xFFFFFFFFFFFF, true, false){}
         protected override object NormalIf2(long Initializers, long FormattingMode)
         {
             // A negative amount shifts right. For example, amount -2 and value 12 give 3, and

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 		/// <param name="ANumArgs">Number of arguments of the function.</param>
 		/// <param name="aData">The data to evaluate.</param>
 		/// <param name="ParseInfo">Context for recursive calls.</param>
-		internal ImageLinks(int ANumArgs, MyController aData, TwoEndpoint ParseInfo):
+		internal ImageLinks(int ANumArgs, TracedNode aData, AuthorityFake ParseInfo):
 			base(ANumArgs, aData, ParseInfo)
 		{
 		}
@@ -41,7 +41,7 @@ namespace FlexCel.Core
 		/// <param name="ReservationIndex">Object containing data block reference and other environment settings.</param>
 		/// <param name="ReservationType">The object containing the current block and test.</param>
 		/// <returns>The result of the function, an array of results, or an error value.</returns>
-		internal override object FindFieldProps(BlueFunction ParserContext, Operator RouteController, HeadResponse ColIndex, SpecialsBag ReservationIndex, GreenFoo ReservationType)
+		internal override object AddSubscriber(JpegFormat ParserContext, OrderLine RouteController, BoxedCast ColIndex, ProxyBase ReservationIndex, SparkleWatcher ReservationType)
 		{
 			CsvColumn srcH = null;
 			object[,] srcAlt;
@@ -50,13 +50,13 @@ namespace FlexCel.Core
 			// The previous flag is saved and restored in the finally block, so a return or
 			// exception leaves the caller's setting unchanged. The flag is forced on while the
 			// function runs.
-			bool oldVolatile = ReservationIndex.CompareTo;
-			ReservationIndex.CompareTo = true;
+			bool oldVolatile = ReservationIndex.BusEvents;
+			ReservationIndex.BusEvents = true;
 			try 
 			{
 				// A third argument exists only when there are more than two arguments; only then
 				// are the value range and its table read.
-				if (IsDecrement > 2)
+				if (Unmanaged > 2)
 				{
 					TFlxFormulaErrorValue retErr = ProcSym32.UpdateAll(ParserContext, RouteController, ReservationIndex, ref ReservationType, ref srcH, out srcFillTable);
 					// The error value 255 means "no error", so any other value ends evaluation and
@@ -67,21 +67,21 @@ namespace FlexCel.Core
 					}
 				}
 
-				int acopyValue = ParserContext.CompilePrelude();
-				object block = ParserContext.ReadFromStream (RouteController, ReservationIndex, ReservationType);
+				int acopyValue = ParserContext.AssignTest();
+				object block = ParserContext.OffsetPolygons (RouteController, ReservationIndex, ReservationType);
 				if (block is TFlxFormulaErrorValue)
 				{
 					// When the criteria evaluates to an error, the evaluator state is restored to
 					// the saved position. The function returns NA only when that restore reports
 					// failure.
-					ParserContext.ReadCss (acopyValue);
-					if (!ParserContext.SetOrder())
+					ParserContext.FillProperties (acopyValue);
+					if (!ParserContext.Retrieve())
                         return TFlxFormulaErrorValue.ErrNA;
 					
 				}
 
                 CsvColumn acopy = null;
-				TFlxFormulaErrorValue retErr1 = ResourceLoader.IsRequired(ParserContext, RouteController, ReservationIndex, ReservationType, out acopy, out srcAlt, RouteController.BadUri);
+				TFlxFormulaErrorValue retErr1 = IsTypeFunction.IsRequired(ParserContext, RouteController, ReservationIndex, ReservationType, out acopy, out srcAlt, RouteController.CurrentSearch);
 				if (retErr1 != (TFlxFormulaErrorValue) 255)
 				{
 					return retErr1;
@@ -119,7 +119,7 @@ namespace FlexCel.Core
 							bool blockOption;
 							// A cell that the helper already filled sets blockOption, and that
 							// cell is skipped.
-							CsvColumn sourcePath = SimpleTest(srcAlt, acopy, ret, i, j, out blockOption);					
+							ScriptResult sourcePath = SimpleTest(srcAlt, acopy, ret, i, j, out blockOption);					
 							if (!blockOption)
 							{
 								CsvColumn sourcePath1 = ProcSym32.SimpleTest(srcFillTable, srcH, ret, i, j, out blockOption);										
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 							}
 						}
 					}
-					return ResourceLoader.FileSearch(ret);
+					return IsTypeFunction.SetFullName(ret);
 				}
 				else
 				#endregion Guard conditions
@@ -171,27 +171,27 @@ namespace FlexCel.Core
 			} 
 			finally
 			{
-				ReservationIndex.CompareTo = oldVolatile;
+				ReservationIndex.BusEvents = oldVolatile;
 			}
 		}
 
-		private object AskUser(Operator RouteEndpoint, SpecialsBag msg, GreenFoo log, CsvColumn consumerRoute, ref object block, CsvColumn route)
+		private object AskUser(OrderLine RouteEndpoint, ProxyBase msg, SparkleWatcher log, CsvColumn consumerRoute, ref object block, CsvColumn route)
 		{
 			// Only a range on a single area is accepted. Anything else gives a value error.
-			if (route.CreateHardLink() || route.ReadPreference != 1)
+			if (route.IsStaticResult() || route.ReadPreference != 1)
 				return TFlxFormulaErrorValue.ErrValue; 
 
 			// Without a separate value range, the values are read from the criteria range itself.
-			CsvColumn rgn = consumerRoute;
+			ScriptResult rgn = consumerRoute;
 			if (rgn == null)
 				rgn  = route;
 
-			if (rgn.CreateHardLink() || rgn.ReadPreference != 1)
+			if (rgn.IsStaticResult() || rgn.ReadPreference != 1)
 				return TFlxFormulaErrorValue.ErrValue; 
 
 # region Types
 			object[,] blocks, types;
-			if (ResourceLoader.FindInnerType(block, out blocks, out types))
+			if (IsTypeFunction.FindInnerType(block, out blocks, out types))
 			{
 				#region Loop
 				for (int i = 0; i < blocks.GetLength(0); i++)
@@ -200,37 +200,37 @@ namespace FlexCel.Core
 					{
 						// Each criteria item is converted on its own before the condition is
 						// built, so an array criteria gives one result per item.
-						block = ResourceLoader.Inequality(types[i, j], RouteEndpoint.DirectCall);
-                        blocks[i, j] = this.SetForeignKeys(route[0][0].PointerType, route[0][0].SynErr, route[0][0].GetHttpContext, route[0][0].Applicables,
-							route[0][1].GetHttpContext, route[0][1].Applicables, 
-							rgn[0][0].PointerType, rgn[0][0].SynErr, rgn[0][0].GetHttpContext, rgn[0][0].Applicables,
+						block = IsTypeFunction.ReadFile(types[i, j], RouteEndpoint.Html4Colors);
+                        blocks[i, j] = this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
+							route[0][1].GetterRole, route[0][1].Scrollable, 
+							rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,
 							block, msg, log);
 					}
 				}
 				#endregion
 
-				return ResourceLoader.FileSearch(blocks);
+				return IsTypeFunction.SetFullName(blocks);
 			}
 			else
 			#endregion Types
 			{
-				block = ResourceLoader.Inequality(block, RouteEndpoint.DirectCall);
-                return this.SetForeignKeys(route[0][0].PointerType, route[0][0].SynErr, route[0][0].GetHttpContext, route[0][0].Applicables,
-					route[0][1].GetHttpContext, route[0][1].Applicables,
-					rgn[0][0].PointerType, rgn[0][0].SynErr, rgn[0][0].GetHttpContext, rgn[0][0].Applicables,
+				block = IsTypeFunction.ReadFile(block, RouteEndpoint.Html4Colors);
+                return this.SetForeignKeys(route[0][0].Defaulto, route[0][0].FireMethod, route[0][0].GetterRole, route[0][0].Scrollable,
+					route[0][1].GetterRole, route[0][1].Scrollable,
+					rgn[0][0].Defaulto, rgn[0][0].FireMethod, rgn[0][0].GetterRole, rgn[0][0].Scrollable,
 					block, msg, log);
 			}
 		}
 
         internal object SetForeignKeys(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2,
             ExcelFile sumXls, int sumSheet, int sumRow, int sumCol,
-			object criteria, SpecialsBag msg, GreenFoo log)
+			object criteria, ProxyBase msg, SparkleWatcher log)
         {
             int wsIndex = 0;
             // The range corners are normalized in place, and wsIndex is a dummy for the sheet
             // arguments. After this, row1 and col1 are the top-left corner, and the row2 - row1 +
             // 1 arithmetic below depends on that order.
-            ResourceLoader.GetAddress(ref wsIndex, ref wsIndex, ref row1, ref col1, ref row2, ref col2);
+            IsTypeFunction.GetAddress(ref wsIndex, ref wsIndex, ref row1, ref col1, ref row2, ref col2);
 
             InputBehavior value = new InputBehavior(0, 0);
 
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 		/// <param name="blockCount">Number of cells that were evaluated.</param>
 		/// <param name="source">Last row with data in the criteria sheet.</param>
 		/// <param name="action">The condition the cells must meet.</param>
-		protected void FixUpOldFormat(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, ExcelFile sumXls, int sumSheet, int sumRow, int sumCol, SpecialsBag msg, GreenFoo log, ref InputBehavior value, bool predicate, ref long blockCount, int source, WhenFooFilter action)
+		protected void FixUpOldFormat(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, ExcelFile sumXls, int sumSheet, int sumRow, int sumCol, ProxyBase msg, SparkleWatcher log, ref InputBehavior value, bool predicate, ref long blockCount, int source, WhenFooFilter action)
 		{
 			// When empty cells meet the condition, the value-range cells next to empty criteria
 			// cells must be visited too. The second loop below does this.
@@ -294,7 +294,7 @@ namespace FlexCel.Core
 							break;
 						blockCount++;
 	
-						object alt = ResourceLoader.Inequality(xls.NullCoalescing(sheet, j, rH, i, msg, log), xls.OptionsDates1904);
+						object alt = IsTypeFunction.ReadFile(xls.Adjust(sheet, j, rH, i, msg, log), xls.OptionsDates1904);
 					
 						if (msg.AutoHideDelay) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 							return;
@@ -306,7 +306,7 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue err;
 
 							if (predicate)
-                                val = sumXls.BuildAllRoutes(sumSheet, sumRow + j - row1, sumCol + rH - col1, -1, msg, log, out typ, out err);
+                                val = sumXls.Adjust(sumSheet, sumRow + j - row1, sumCol + rH - col1, -1, msg, log, out typ, out err);
 							else
 								val = TExcelTypes.UrlPathEncode(alt, out typ, out err);
 
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 
 								TCellType typ;
 								TFlxFormulaErrorValue err;
-                                double val = sumXls.BuildAllRoutes(sumSheet, sumRow + j - row1, r, i, msg, log, out typ, out err);
+                                double val = sumXls.Adjust(sumSheet, sumRow + j - row1, r, i, msg, log, out typ, out err);
 
 								if (msg.AutoHideDelay) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 									return;

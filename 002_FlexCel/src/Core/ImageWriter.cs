@@ -2,11 +2,11 @@ using System;
 
 namespace FlexCel.Core
 {
-internal sealed class ImageWriter: AjaxController
+internal sealed class ImageWriter: Article
 {
 
 
-	internal ImageWriter(MyController SomeCoolValue, TwoEndpoint ILOffset): base(3, SomeCoolValue, ILOffset)
+	internal ImageWriter(TracedNode SomeCoolValue, AuthorityFake ILOffset): base(3, SomeCoolValue, ILOffset)
 	{
 	}
 
@@ -82,20 +82,20 @@ internal sealed class ImageWriter: AjaxController
 
 	#endregion
 
-	internal override object FindFieldProps(BlueFunction LastIndexSize, Operator BoundType, HeadResponse HoistedVariant, SpecialsBag FillColor, GreenFoo ReflectionName)
+	internal override object AddSubscriber(JpegFormat LastIndexSize, OrderLine BoundType, BoxedCast HoistedVariant, ProxyBase FillColor, SparkleWatcher ReflectionName)
 	{
-		object u1i = LastIndexSize.ReadFromStream(BoundType, FillColor, ReflectionName);
+		object u1i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u1i is TFlxFormulaErrorValue) return u1i;
-		if (!ResourceLoader.AtomDollar4(u1i, out bool u1b)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.UpdateSeats(u1i, out bool u1b)) return TFlxFormulaErrorValue.ErrValue;
 
-		object u2i = LastIndexSize.ReadFromStream(BoundType, FillColor, ReflectionName);
+		object u2i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (u2i is TFlxFormulaErrorValue) return u2i;
-		if (!ResourceLoader.LoadScript(u2i, out double u2d, BoundType.DirectCall)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(u2i, out double u2d, BoundType.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (u2d < 0) return TFlxFormulaErrorValue.ErrNum;
 
-		object i = LastIndexSize.ReadFromStream(BoundType, FillColor, ReflectionName);
+		object i = LastIndexSize.OffsetPolygons(BoundType, FillColor, ReflectionName);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!ResourceLoader.SetILMap(i, out int p, out TFlxFormulaErrorValue Error4)) return Error4;
+		if (!IsTypeFunction.SpecTestSub(i, out int p, out TFlxFormulaErrorValue Error4)) return Error4;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 
         // Switches to the ratio form when λ^p would come near double overflow (about 1e290) or

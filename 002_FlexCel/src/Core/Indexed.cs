@@ -1,17 +1,17 @@
 namespace FlexCel.Core
 {
-	internal sealed class Indexed: PricedOrder
+	internal sealed class Indexed: SpecialMessage
 	{
-		internal Indexed(int StartMode, MyController Defaults, TwoEndpoint County) :base(StartMode, Defaults, County)
+		internal Indexed(int StartMode, TracedNode Defaults, AuthorityFake County) :base(StartMode, Defaults, County)
 		{
 		}
 
-		internal override object FindFieldProps(BlueFunction Maximum, Operator Actual, HeadResponse NoDefaultValue, SpecialsBag MsDateLocal, GreenFoo ElementTrie)
+		internal override object AddSubscriber(JpegFormat Maximum, OrderLine Actual, BoxedCast NoDefaultValue, ProxyBase MsDateLocal, SparkleWatcher ElementTrie)
 		{
-			return WarnException(IsDecrement, Maximum, Actual, MsDateLocal, ElementTrie);
+			return WarnException(Unmanaged, Maximum, Actual, MsDateLocal, ElementTrie);
 		}
 
-		internal static object WarnException(int IsGeneric, BlueFunction Durable, Operator EmptyContent, SpecialsBag Cookie, GreenFoo IsSingleton)
+		internal static object WarnException(int IsGeneric, JpegFormat Durable, OrderLine EmptyContent, ProxyBase Cookie, SparkleWatcher IsSingleton)
 		{
 			object Error4 = Changing.GetGcStats(Durable, EmptyContent, Cookie, IsSingleton, IsGeneric);
 			if (Error4 is TFlxFormulaErrorValue) return Error4;

@@ -3,19 +3,19 @@ namespace FlexCel.Core
   /// <summary>
   /// Builds cell address text from row, column, kind, style flag and sheet name.
   /// </summary>
-  internal sealed class LeafVFuncTab : PricedOrder
+  internal sealed class LeafVFuncTab : SpecialMessage
   {
-    internal LeafVFuncTab(int RollbackCalled, MyController HasEquals, TwoEndpoint JoinIdentifier)
+    internal LeafVFuncTab(int RollbackCalled, TracedNode HasEquals, AuthorityFake JoinIdentifier)
       : base(RollbackCalled, HasEquals, JoinIdentifier)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction IsDefinition,
-      Operator DetailKey,
-      HeadResponse AutoLoggerName,
-      SpecialsBag IsBinary,
-      GreenFoo HasFiles)
+    internal override object AddSubscriber(
+      JpegFormat IsDefinition,
+      OrderLine DetailKey,
+      BoxedCast AutoLoggerName,
+      ProxyBase IsBinary,
+      SparkleWatcher HasFiles)
     {
       object[] ObjectCount = new object[5]
       {
@@ -25,20 +25,20 @@ namespace FlexCel.Core
         (object) true,
         (object) string.Empty
       };
-      return this.GetColumn(IsDefinition, DetailKey, IsBinary, HasFiles, this.IsDecrement, ref ObjectCount, new SparkleGitBin[5]
+      return this.DeployElevated(IsDefinition, DetailKey, IsBinary, HasFiles, this.Unmanaged, ref ObjectCount, new SparkleGitBin[5]
       {
         SparkleGitBin.MessageText,
         SparkleGitBin.MessageText,
         SparkleGitBin.MessageText,
         SparkleGitBin.BodyBlock,
-        SparkleGitBin.TableClient
+        SparkleGitBin.HttpPortJson
       }, false);
     }
 
-    protected override object Hashed(Operator BestCandidate, object[] CurrentDomain) => LeafVFuncTab.OnCopy(BestCandidate, (int) CurrentDomain[0], (int) CurrentDomain[1], (int) CurrentDomain[2], (bool) CurrentDomain[3], (string) CurrentDomain[4]);
+    protected override object SetPinvokeMap(OrderLine BestCandidate, object[] CurrentDomain) => LeafVFuncTab.OnCopy(BestCandidate, (int) CurrentDomain[0], (int) CurrentDomain[1], (int) CurrentDomain[2], (bool) CurrentDomain[3], (string) CurrentDomain[4]);
 
     private static object OnCopy(
-      Operator InsertBanner,
+      OrderLine InsertBanner,
       int CacheKey,
       int Dimensions,
       int ArgTypes,

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class ListDependency : PTableHeader
     {
-        internal ListDependency(MyController ValueIUser, TwoEndpoint Immediate): base(2, ValueIUser, Immediate, true)
+        internal ListDependency(TracedNode ValueIUser, AuthorityFake Immediate): base(2, ValueIUser, Immediate, true)
         {
         }
 
@@ -21,11 +21,11 @@ namespace FlexCel.Core
 			return (IsLoaded - LocalSettings) * (IsLoaded - LocalSettings) / LocalSettings;
 		}
 
-		internal override object FindFieldProps(BlueFunction Param2, Operator FooBar, HeadResponse ContentToShow, SpecialsBag MsDateUtc, GreenFoo ReservationId)
+		internal override object AddSubscriber(JpegFormat Param2, OrderLine FooBar, BoxedCast ContentToShow, ProxyBase MsDateUtc, SparkleWatcher ReservationId)
 		{
 			double[,] foo = null;
 			bool[,] foo1 = null;
-			object Error4 = OpenProcess(Param2, FooBar, MsDateUtc, ReservationId, ref foo1, ref foo);
+			object Error4 = SetOffset(Param2, FooBar, MsDateUtc, ReservationId, ref foo1, ref foo);
 			if (Error4 != null) return Error4;
 
 			double Sum = 0;

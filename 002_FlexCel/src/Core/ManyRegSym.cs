@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the Rand formula function.
 	/// </summary>
-	internal sealed class ManyRegSym: PricedOrder
+	internal sealed class ManyRegSym: SpecialMessage
 	{
 		#region Fields
 		/// <summary>
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="config">The data to evaluate.</param>
 		/// <param name="err">Context for recursive calls.</param>
-		internal ManyRegSym(MyController config, TwoEndpoint err):
+		internal ManyRegSym(TracedNode config, AuthorityFake err):
 			base(0, config, err)
 		{
 		}
@@ -37,7 +37,7 @@ namespace FlexCel.Core
 		/// <param name="fb">Object containing data block reference and other environment settings.</param>
 		/// <param name="iteratorAllowWhitespace">The object containing the current block and test.</param>
 		/// <returns>A random number between 0 and 1.</returns>
-		internal override object FindFieldProps(BlueFunction g, Operator anEndpoint, HeadResponse st, SpecialsBag fb, GreenFoo iteratorAllowWhitespace)
+		internal override object AddSubscriber(JpegFormat g, OrderLine anEndpoint, BoxedCast st, ProxyBase fb, SparkleWatcher iteratorAllowWhitespace)
 		{
 			// The result is in the range 0 inclusive to 1 exclusive. A new value is produced on
 			// every evaluation.

@@ -6,47 +6,47 @@ namespace FlexCel.Core
   /// Substitutes text; with four arguments only the given occurrence is replaced, otherwise every
   /// one.
   /// </summary>
-  internal sealed class MetadataSystem : PricedOrder
+  internal sealed class MetadataSystem : SpecialMessage
   {
-    internal MetadataSystem(int ReadWindow, MyController BuiltinType, TwoEndpoint PostalCode)
+    internal MetadataSystem(int ReadWindow, TracedNode BuiltinType, AuthorityFake PostalCode)
       : base(ReadWindow, BuiltinType, PostalCode)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction OnceProperties,
-      Operator AreChanged,
-      HeadResponse Binary,
-      SpecialsBag RichStatus,
-      GreenFoo Tomorrow)
+    internal override object AddSubscriber(
+      JpegFormat OnceProperties,
+      OrderLine AreChanged,
+      BoxedCast Binary,
+      ProxyBase RichStatus,
+      SparkleWatcher Tomorrow)
     {
       int Destinations = 0;
       // The occurrence number comes first in argument order and must be at least 1.
-      if (this.IsDecrement > 3)
+      if (this.Unmanaged > 3)
       {
-        object obj = OnceProperties.ReadFromStream(AreChanged, RichStatus, Tomorrow);
+        object obj = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!ResourceLoader.PreProcess(obj, out Destinations, out out_error))
+        if (!IsTypeFunction.PreProcess(obj, out Destinations, out out_error))
           return (object) out_error;
         if (Destinations <= 0)
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
-      object obj1 = OnceProperties.ReadFromStream(AreChanged, RichStatus, Tomorrow);
+      object obj1 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
       if (obj1 is TFlxFormulaErrorValue)
         return obj1;
-      string str1 = DtoChildObject.DetachDragDrop(obj1);
-      object obj2 = OnceProperties.ReadFromStream(AreChanged, RichStatus, Tomorrow);
+      string str1 = ReactiveList.AuthCodePrompt(obj1);
+      object obj2 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
       if (obj2 is TFlxFormulaErrorValue)
         return obj2;
-      string Name = DtoChildObject.DetachDragDrop(obj2);
-      object obj3 = OnceProperties.ReadFromStream(AreChanged, RichStatus, Tomorrow);
+      string Name = ReactiveList.AuthCodePrompt(obj2);
+      object obj3 = OnceProperties.OffsetPolygons(AreChanged, RichStatus, Tomorrow);
       if (obj3 is TFlxFormulaErrorValue)
         return obj3;
-      string str2 = DtoChildObject.DetachDragDrop(obj3);
+      string str2 = ReactiveList.AuthCodePrompt(obj3);
       // With three arguments every match is replaced.
-      if (this.IsDecrement <= 3)
+      if (this.Unmanaged <= 3)
         return (object) str2.Replace(Name, str1);
       int ContextCell = -1;
       for (int index = 0; index < Destinations; ++index)

@@ -2,23 +2,23 @@ using System;
 
 namespace FlexCel.Core
 {
-internal sealed class NullableGuid: AjaxController
+internal sealed class NullableGuid: Article
 {
-	internal NullableGuid(MyController ProcessId, TwoEndpoint CanAccept): base(2, ProcessId, CanAccept)
+	internal NullableGuid(TracedNode ProcessId, AuthorityFake CanAccept): base(2, ProcessId, CanAccept)
 	{
 	}
 
-	internal override object FindFieldProps(BlueFunction EmployerIds, Operator DeviceId, HeadResponse FSyncTrue, SpecialsBag IsDisabled, GreenFoo MetaWriteRole)
+	internal override object AddSubscriber(JpegFormat EmployerIds, OrderLine DeviceId, BoxedCast FSyncTrue, ProxyBase IsDisabled, SparkleWatcher MetaWriteRole)
 	{
-		object n1i = EmployerIds.ReadFromStream(DeviceId, IsDisabled, MetaWriteRole);
+		object n1i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (n1i is TFlxFormulaErrorValue) return n1i;
-		if (!ResourceLoader.SetILMap(n1i, out int n1d, out TFlxFormulaErrorValue Error4)) return Error4;
+		if (!IsTypeFunction.SpecTestSub(n1i, out int n1d, out TFlxFormulaErrorValue Error4)) return Error4;
 		// n1d must be between 1 and 1e10.
 		if (n1d < 1 || n1d > 1e10) return TFlxFormulaErrorValue.ErrNum;
 
-		object i = EmployerIds.ReadFromStream(DeviceId, IsDisabled, MetaWriteRole);
+		object i = EmployerIds.OffsetPolygons(DeviceId, IsDisabled, MetaWriteRole);
 		if (i is TFlxFormulaErrorValue) return i;
-		if (!ResourceLoader.LoadScript(i, out double p, DeviceId.DirectCall)) return TFlxFormulaErrorValue.ErrValue;
+		if (!IsTypeFunction.Whitespace(i, out double p, DeviceId.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 		if (p < 0) return TFlxFormulaErrorValue.ErrNum;
 
 		// Evaluated with n1d/2 and p/2; for example 4 and 3 become 2 and 1.5.

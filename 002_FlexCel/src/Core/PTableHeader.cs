@@ -7,7 +7,7 @@ namespace FlexCel.Core
 /// mapped through PrepareMessage, every later one is combined into the running value with
 /// ExecuteCount, and the per-cell results are then reduced.
 /// </summary>
-internal abstract class PTableHeader: PricedOrder
+internal abstract class PTableHeader: SpecialMessage
 {
 	/// <summary>
 	/// When true, a later range only has to hold the same number of cells as the first and is read
@@ -18,7 +18,7 @@ internal abstract class PTableHeader: PricedOrder
 	protected abstract double PrepareMessage(double FavIcon);
 	protected abstract double ExecuteCount(double BarValue2, double NameList);
 
-    internal PTableHeader(int ParameterCount, MyController InnerException, TwoEndpoint Endtime, bool Library): base(ParameterCount, InnerException, Endtime)
+    internal PTableHeader(int ParameterCount, TracedNode InnerException, AuthorityFake Endtime, bool Library): base(ParameterCount, InnerException, Endtime)
     {
 		Refanytype = Library;
     }
@@ -40,7 +40,7 @@ internal abstract class PTableHeader: PricedOrder
 			for (int i = 0; i < RelevantFormat.GetLength(0); i++)
 				for (int j = 0; j < RelevantFormat.GetLength(1); j++)
 				{
-					object ov = ResourceLoader.Inequality(ErrorSubcode[i,j], LongPrimitiveN);
+					object ov = IsTypeFunction.ReadFile(ErrorSubcode[i,j], LongPrimitiveN);
 					// Any error cell aborts the whole evaluation, so one bad cell makes the
 					// function return that error.
 					if (ov is TFlxFormulaErrorValue) return ov;
@@ -69,7 +69,7 @@ internal abstract class PTableHeader: PricedOrder
 			for (int i = 0; i < RelevantFormat.GetLength(0); i++)
 				for (int j = 0; j < RelevantFormat.GetLength(1); j++)
 				{
-					object ov = ResourceLoader.Inequality(ErrorSubcode[k,l], LongPrimitiveN);
+					object ov = IsTypeFunction.ReadFile(ErrorSubcode[k,l], LongPrimitiveN);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) RelevantFormat[i, j] = ExecuteCount(RelevantFormat[i, j], (double)ov);
 					else 
@@ -94,41 +94,41 @@ internal abstract class PTableHeader: PricedOrder
 	/// Same folding as SyncDownBase, but it reads cells through a worksheet reference of one or two
 	/// corners instead of from an array.
 	/// </summary>
-	private object WriteOutImages(ExcelFile ClassType, ref double[,] HasTypes, ref double[,] DisplayText, ref bool[,] AllowEmpty, CsvColumn SourceFooValue, SpecialsBag NumParams, GreenFoo MasterName, bool IsAssembly)
+	private object WriteOutImages(ExcelFile ClassType, ref double[,] HasTypes, ref double[,] DisplayText, ref bool[,] AllowEmpty, CsvColumn SourceFooValue, ProxyBase NumParams, SparkleWatcher MasterName, bool IsAssembly)
 	{
 		if (SourceFooValue.ReadPreference != 1) return TFlxFormulaErrorValue.ErrValue;
 
 		if (SourceFooValue[0].Length < 1 || SourceFooValue[0].Length > 2) return TFlxFormulaErrorValue.ErrValue;
-		Google a = SourceFooValue[0][0];
-		Google b = a;
+		ConversionType a = SourceFooValue[0][0];
+		ConversionType b = a;
 		if (SourceFooValue[0].Length > 1) b = SourceFooValue[0][1];
 
 		if (a == null || b == null) return TFlxFormulaErrorValue.ErrNA;
 
 		// Both corners must be on the same sheet source and the same sheet; a 3D or mixed
 		// reference gives #REF!.
-		if (!ReferenceEquals(a.PointerType, b.PointerType) || a.SynErr != b.SynErr) return TFlxFormulaErrorValue.ErrRef;
+		if (!ReferenceEquals(a.Defaulto, b.Defaulto) || a.FireMethod != b.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
-		ResourceLoader.DrawShadow(ref a, ref b);
+		IsTypeFunction.DrawShadow(ref a, ref b);
 
-		int MinR = Math.Min(a.GetHttpContext, b.GetHttpContext);
-		int MinC = Math.Min(a.Applicables, b.Applicables);
+		int MinR = Math.Min(a.GetterRole, b.GetterRole);
+		int MinC = Math.Min(a.Scrollable, b.Scrollable);
 		// This is the larger column, not a row, and it is used as the wrap limit for FooC further
 		// down.
-		int MaxR = Math.Max(a.Applicables, b.Applicables);
+		int MaxR = Math.Max(a.Scrollable, b.Scrollable);
 
 		if (HasTypes == null)
 		{
 			// Sized from the corner distance, so A1:C2 gives a 2x3 array whatever order the
 			// corners come in.
-			HasTypes = new double[Math.Abs(a.GetHttpContext - b.GetHttpContext) + 1, Math.Abs(a.Applicables - b.Applicables) + 1];
-			if (IsAssembly) DisplayText = new double[Math.Abs(a.GetHttpContext - b.GetHttpContext) + 1, Math.Abs(a.Applicables - b.Applicables) + 1];
-			AllowEmpty = new bool[Math.Abs(a.GetHttpContext - b.GetHttpContext) + 1, Math.Abs(a.Applicables - b.Applicables) + 1];
+			HasTypes = new double[Math.Abs(a.GetterRole - b.GetterRole) + 1, Math.Abs(a.Scrollable - b.Scrollable) + 1];
+			if (IsAssembly) DisplayText = new double[Math.Abs(a.GetterRole - b.GetterRole) + 1, Math.Abs(a.Scrollable - b.Scrollable) + 1];
+			AllowEmpty = new bool[Math.Abs(a.GetterRole - b.GetterRole) + 1, Math.Abs(a.Scrollable - b.Scrollable) + 1];
 
 			for (int i = 0; i < HasTypes.GetLength(0); i++)
 				for (int j = 0; j < HasTypes.GetLength(1); j++)
 				{
-					object ov = ResourceLoader.Inequality(a.PointerType.NullCoalescing(a.SynErr, i + MinR, j + MinC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
+					object ov = IsTypeFunction.ReadFile(a.Defaulto.Adjust(a.FireMethod, i + MinR, j + MinC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) 
 					{
@@ -143,17 +143,17 @@ internal abstract class PTableHeader: PricedOrder
 		{
 			if (Refanytype) 
 			{
-				if (HasTypes.GetLength(0)*HasTypes.GetLength(1) != (Math.Abs(a.GetHttpContext - b.GetHttpContext) + 1)*(Math.Abs(a.Applicables - b.Applicables) + 1)) return TFlxFormulaErrorValue.ErrNA;
+				if (HasTypes.GetLength(0)*HasTypes.GetLength(1) != (Math.Abs(a.GetterRole - b.GetterRole) + 1)*(Math.Abs(a.Scrollable - b.Scrollable) + 1)) return TFlxFormulaErrorValue.ErrNA;
 			}
-			else if (HasTypes.GetLength(0) != Math.Abs(a.GetHttpContext - b.GetHttpContext) + 1 
-				  || HasTypes.GetLength(1) != Math.Abs(a.Applicables - b.Applicables) + 1) return TFlxFormulaErrorValue.ErrValue;
+			else if (HasTypes.GetLength(0) != Math.Abs(a.GetterRole - b.GetterRole) + 1 
+				  || HasTypes.GetLength(1) != Math.Abs(a.Scrollable - b.Scrollable) + 1) return TFlxFormulaErrorValue.ErrValue;
 
 			int FooR = MinR;
 			int FooC = MinC;
 			for (int i = 0; i < HasTypes.GetLength(0); i++)
 				for (int j = 0; j < HasTypes.GetLength(1); j++)
 				{
-					object ov = ResourceLoader.Inequality(a.PointerType.NullCoalescing(a.SynErr, FooR, FooC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
+					object ov = IsTypeFunction.ReadFile(a.Defaulto.Adjust(a.FireMethod, FooR, FooC, -1, NumParams, MasterName), ClassType.OptionsDates1904);
 					if (ov is TFlxFormulaErrorValue) return ov;
 					if (ov is double) HasTypes[i,j] = ExecuteCount(HasTypes[i,j], (double)ov);
 					else 
@@ -179,7 +179,7 @@ internal abstract class PTableHeader: PricedOrder
 	/// <summary>
 	/// Sums the per-cell results, leaving out cells flagged as non-numeric.
 	/// </summary>
-	internal override object FindFieldProps(BlueFunction StreamRevision, Operator PackageId, HeadResponse HasVariables, SpecialsBag TimeLocked, GreenFoo PageSize) 
+	internal override object AddSubscriber(JpegFormat StreamRevision, OrderLine PackageId, BoxedCast HasVariables, ProxyBase TimeLocked, SparkleWatcher PageSize) 
 	{
 		double[,] a = null;
 		bool[,] ac = null;
@@ -188,7 +188,7 @@ internal abstract class PTableHeader: PricedOrder
         PackageId.ParentVisitor++;
         try
         {
-            object Error4 = OpenProcess(StreamRevision, PackageId, TimeLocked, PageSize, ref ac, ref a);
+            object Error4 = SetOffset(StreamRevision, PackageId, TimeLocked, PageSize, ref ac, ref a);
             if (Error4 != null) return Error4;
 
             double Result = 0;
@@ -206,7 +206,7 @@ internal abstract class PTableHeader: PricedOrder
         }
 	}
 
-    protected object OpenProcess(BlueFunction IsCharSetAuto, Operator AuthorSummary, SpecialsBag ClientState, GreenFoo Dashes, ref bool[,] ElementType, ref double[,] ZoomToWindow)
+    protected object SetOffset(JpegFormat IsCharSetAuto, OrderLine AuthorSummary, ProxyBase ClientState, SparkleWatcher Dashes, ref bool[,] ElementType, ref double[,] ZoomToWindow)
     {
         double[,] foox = null;
         return TestLength1(IsCharSetAuto, AuthorSummary, ClientState, Dashes, ref ElementType, ref ZoomToWindow, ref foox, false);
@@ -216,19 +216,19 @@ internal abstract class PTableHeader: PricedOrder
     /// Reads IsDecrement arguments in order, each either an array or a reference, and folds them
     /// into the shared accumulators.
     /// </summary>
-    protected object TestLength1(BlueFunction TargetPort, Operator IndentBlocks, SpecialsBag EndExpression, GreenFoo SelectAny, ref bool[,] LeafChildren, ref double[,] CorEval2, ref double[,] Actions, bool TheProperty)
+    protected object TestLength1(JpegFormat TargetPort, OrderLine IndentBlocks, ProxyBase EndExpression, SparkleWatcher SelectAny, ref bool[,] LeafChildren, ref double[,] CorEval2, ref double[,] Actions, bool TheProperty)
     {
-        for (int i = 0; i < IsDecrement; i++)
+        for (int i = 0; i < Unmanaged; i++)
         {
             CsvColumn Values = null;
             object[,] foo = null;
-            TFlxFormulaErrorValue Error4 = ResourceLoader.PossibleNames(TargetPort, IndentBlocks, EndExpression, SelectAny, out Values, out foo, TFlxFormulaErrorValue.ErrRef, true, true, true);
+            TFlxFormulaErrorValue Error4 = IsTypeFunction.PossibleNames(TargetPort, IndentBlocks, EndExpression, SelectAny, out Values, out foo, TFlxFormulaErrorValue.ErrRef, true, true, true);
             // 255 stands for "no error" from PossibleNames; anything else is returned as is.
             if (Error4 != (TFlxFormulaErrorValue)255) return Error4;
 
             if (foo != null)
             {
-                object Error4s = SyncDownBase(ref CorEval2, ref Actions, ref LeafChildren, foo, TheProperty, IndentBlocks.DirectCall);
+                object Error4s = SyncDownBase(ref CorEval2, ref Actions, ref LeafChildren, foo, TheProperty, IndentBlocks.Html4Colors);
                 if (Error4s != null) return Error4s;
             }
             else

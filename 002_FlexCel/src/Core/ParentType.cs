@@ -5,21 +5,21 @@ namespace FlexCel.Core
 	{
 		private ParentType(): base(2){}
 
-		internal override MyController WindowIsOpen { get { return MyController.NextLine; } }
+		internal override TracedNode WindowIsOpen { get { return TracedNode.NextLine; } }
 
 		/// <summary>
 		/// Both arguments default to empty text and are read as the given argument kind.
 		/// </summary>
-		internal override object FindFieldProps(BlueFunction AdminName, Operator visibleChannels, HeadResponse Gujarati, SpecialsBag Disabled, GreenFoo StyledTable)
+		internal override object AddSubscriber(JpegFormat AdminName, OrderLine visibleChannels, BoxedCast Gujarati, ProxyBase Disabled, SparkleWatcher StyledTable)
 		{
 			object[] aa = new object[]{string.Empty, string.Empty};
-			return GetColumn(AdminName, visibleChannels, Disabled, StyledTable, 2, ref aa, new SparkleGitBin[] {SparkleGitBin.TableClient, SparkleGitBin.TableClient}, false);
+			return DeployElevated(AdminName, visibleChannels, Disabled, StyledTable, 2, ref aa, new SparkleGitBin[] {SparkleGitBin.HttpPortJson, SparkleGitBin.HttpPortJson}, false);
 		}
 
-		protected override object Hashed(Operator PostUpdateFreeze, object[] args)
+		protected override object SetPinvokeMap(OrderLine PostUpdateFreeze, object[] args)
 		{
 			// Joins the two arguments as text, first then second.
-			return DtoChildObject.DetachDragDrop(args[0]) + DtoChildObject.DetachDragDrop(args[1]);
+			return ReactiveList.AuthCodePrompt(args[0]) + ReactiveList.AuthCodePrompt(args[1]);
 		}
 
 		static internal readonly ParentType MasterTable = new ParentType();

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Implements the And formula function.
 	/// </summary>
-	internal sealed class PngOptimizer: PricedOrder
+	internal sealed class PngOptimizer: SpecialMessage
 	{
 		#region Constructors
 		/// <summary>
@@ -14,7 +14,7 @@ namespace FlexCel.Core
 		/// <param name="ANumArgs">Must be a nonnegative number indicating the number of formulas to evaluate.</param>
 		/// <param name="aData">The data to evaluate.</param>
 		/// <param name="ParseInfo">Context for recursive calls.</param>
-		internal PngOptimizer(int ANumArgs, MyController aData, TwoEndpoint ParseInfo):
+		internal PngOptimizer(int ANumArgs, TracedNode aData, AuthorityFake ParseInfo):
 			base(ANumArgs, aData, ParseInfo)
 		{
 		}
@@ -31,14 +31,14 @@ namespace FlexCel.Core
 		/// <param name="fb">Object containing data block reference and other environment settings.</param>
 		/// <param name="iteratorAllowWhitespace">The object containing the current block and test.</param>
 		/// <returns>A boolean, or an error value if an error has been found.</returns>
-		internal override object FindFieldProps(BlueFunction g, Operator anEndpoint, HeadResponse st, SpecialsBag fb, GreenFoo iteratorAllowWhitespace)
+		internal override object AddSubscriber(JpegFormat g, OrderLine anEndpoint, BoxedCast st, ProxyBase fb, SparkleWatcher iteratorAllowWhitespace)
 		{
 			bool res = true;
 			// Every argument is evaluated even after a false one is found, so a later error still
 			// becomes the result.
-			for (int i = 0; i < this.IsDecrement; i++)
+			for (int i = 0; i < this.Unmanaged; i++)
 			{
-				object testData = g.GetByLocalName(anEndpoint, MyService.SYNCHRONIZE, fb, iteratorAllowWhitespace);
+				object testData = g.ReleaseReader(anEndpoint, MyService.SYNCHRONIZE, fb, iteratorAllowWhitespace);
 				if (testData is TFlxFormulaErrorValue) return testData;
 				object[,] resArray = testData as object[,];
 				if (resArray != null)
@@ -54,7 +54,7 @@ namespace FlexCel.Core
 							bool resVal;
 							// An item that cannot be read as a boolean makes the whole result a
 							// value error.
-							if (!ResourceLoader.AtomDollar4(resArray[m,n], out resVal)) return TFlxFormulaErrorValue.ErrValue;
+							if (!IsTypeFunction.UpdateSeats(resArray[m,n], out resVal)) return TFlxFormulaErrorValue.ErrValue;
 							if (resVal == false) res = false;
 						}
 					}
@@ -62,7 +62,7 @@ namespace FlexCel.Core
 				else
 				{
                     bool resVal;
-					if (!ResourceLoader.AtomDollar4(testData, out resVal)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.UpdateSeats(testData, out resVal)) return TFlxFormulaErrorValue.ErrValue;
 					res &= resVal;
 				}
 			}

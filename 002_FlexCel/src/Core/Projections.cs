@@ -2,13 +2,13 @@ using System;
 
 namespace FlexCel.Core
 {
-	internal sealed class Projections: SeatDifference
+	internal sealed class Projections: WebRole
 	{
-		internal Projections(int PreviewLink, MyController Images, TwoEndpoint KeysAsRegexs): base(PreviewLink, Images, KeysAsRegexs)
+		internal Projections(int PreviewLink, TracedNode Images, AuthorityFake KeysAsRegexs): base(PreviewLink, Images, KeysAsRegexs)
 		{
 		}
 
-		internal override object FindFieldProps(BlueFunction LoadedTriggers, Operator UpVotes, HeadResponse Ordinal, SpecialsBag FirstName, GreenFoo Passwd)
+		internal override object AddSubscriber(JpegFormat LoadedTriggers, OrderLine UpVotes, BoxedCast Ordinal, ProxyBase FirstName, SparkleWatcher Passwd)
 		{
 			object Error4 = PasswordPrompt(LoadedTriggers, UpVotes, FirstName, Passwd, false, out double isNumber, out double NamespaceURI, out double IsVirtualCall, out double ULength, out double RNExpirationTime, out int NoShow);
 			if (Error4 != null) return Error4;

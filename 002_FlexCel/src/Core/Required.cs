@@ -7,47 +7,47 @@ namespace FlexCel.Core
   /// Formats a rounded number as text with a given number of decimals, with thousands separators
   /// unless told not to.
   /// </summary>
-  internal sealed class Required : PricedOrder
+  internal sealed class Required : SpecialMessage
   {
-    internal Required(int LocationsBag, MyController Magenta, TwoEndpoint Libexec)
+    internal Required(int LocationsBag, TracedNode Magenta, AuthorityFake Libexec)
       : base(LocationsBag, Magenta, Libexec)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction IsAuthorized,
-      Operator RatingCount,
-      HeadResponse PersistIfNull,
-      SpecialsBag ImportFromFile,
-      GreenFoo Optimisation)
+    internal override object AddSubscriber(
+      JpegFormat IsAuthorized,
+      OrderLine RatingCount,
+      BoxedCast PersistIfNull,
+      ProxyBase ImportFromFile,
+      SparkleWatcher Optimisation)
     {
       bool a = false;
-      if (this.IsDecrement > 2)
+      if (this.Unmanaged > 2)
       {
-        object obj = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+        object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
           return obj;
-        if (!ResourceLoader.AtomDollar4(obj, out a))
+        if (!IsTypeFunction.UpdateSeats(obj, out a))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree = 2;
-      if (this.IsDecrement > 1)
+      if (this.Unmanaged > 1)
       {
-        object obj = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+        object obj = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!ResourceLoader.SetILMap(obj, out Degree, out out_error))
+        if (!IsTypeFunction.SpecTestSub(obj, out Degree, out out_error))
           return (object) out_error;
       }
       // More than 127 decimals gives #VALUE!.
       if (Degree > 127)
         return (object) TFlxFormulaErrorValue.ErrValue;
-      object o = IsAuthorized.ReadFromStream(RatingCount, ImportFromFile, Optimisation);
+      object o = IsAuthorized.OffsetPolygons(RatingCount, ImportFromFile, Optimisation);
       if (o is TFlxFormulaErrorValue)
         return o;
       double Within;
-      if (!ResourceLoader.DoMaxima(o, out Within, RatingCount.DirectCall))
+      if (!IsTypeFunction.TryHandleChar(o, out Within, RatingCount.Html4Colors))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // .NET format specifiers here are clamped to 0..15 digits; a negative count rounds left of
       // the point and shows no decimals.
@@ -57,7 +57,7 @@ namespace FlexCel.Core
       if (n > 15)
         n = 15;
       // Rounding uses the unclamped count, so a negative count rounds to tens, hundreds and so on.
-      double NumberToRound = ResourceLoader.FindOrderPage(Within, Degree);
+      double NumberToRound = IsTypeFunction.FindOrderPage(Within, Degree);
       string format = a ? "F" : "N";
       // The current culture gives the separators, so the output depends on locale.
       string s = NumberToRound.ToString(format + n.ToString((IFormatProvider) CultureInfo.InvariantCulture), (IFormatProvider) CultureInfo.CurrentCulture);

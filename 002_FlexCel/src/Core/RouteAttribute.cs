@@ -1,9 +1,9 @@
 namespace FlexCel.Core
 {
 	#region Conditional
-	internal sealed class RouteAttribute: ProfilingLevel
+	internal sealed class RouteAttribute: PropertyKey
 	{
-		internal RouteAttribute(int AMetabolicEquivalent, MyController CACHE_STATE, TwoEndpoint DateOverlapMode):
+		internal RouteAttribute(int AMetabolicEquivalent, TracedNode CACHE_STATE, AuthorityFake DateOverlapMode):
 			base(AMetabolicEquivalent, CACHE_STATE, DateOverlapMode, 0, false, false)
 		{
 		}
@@ -12,7 +12,7 @@ namespace FlexCel.Core
 		/// With HasDollar set, every value replaces the running one; otherwise the larger value is
 		/// kept, so the result is a maximum.
 		/// </summary>
-		internal override void GetSetting2(double DontCareLog, ref double FailuresCount, bool HasDollar, HeadResponse ContainsWhere)
+		internal override void GetSetting2(double DontCareLog, ref double FailuresCount, bool HasDollar, BoxedCast ContainsWhere)
 		{
 			if (HasDollar || DontCareLog > FailuresCount) FailuresCount = DontCareLog;
 		}
@@ -20,9 +20,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Passes its own operator object to the base evaluation in place of the one it was given.
 		/// </summary>
-		internal override object FindFieldProps(BlueFunction DE, Operator LOWERCASE, HeadResponse LHACK, SpecialsBag RecordMRUBuffer, GreenFoo Hooked2)
+		internal override object AddSubscriber(JpegFormat DE, OrderLine LOWERCASE, BoxedCast LHACK, ProxyBase RecordMRUBuffer, SparkleWatcher Hooked2)
 		{
-			return base.FindFieldProps(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
+			return base.AddSubscriber(DE, LOWERCASE, ReliefData.InstanceName, RecordMRUBuffer, Hooked2);
 		}
 	}
 	#endregion

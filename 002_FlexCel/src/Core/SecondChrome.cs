@@ -4,37 +4,37 @@ namespace FlexCel.Core
   /// Evaluates a range lookup against a number with a mode defaulting to 3; modes below 1 give
   /// #NUM!.
   /// </summary>
-  internal sealed class SecondChrome : PricedOrder
+  internal sealed class SecondChrome : SpecialMessage
   {
-    internal SecondChrome(int OrderDetails, MyController MessageLog, TwoEndpoint AdminDistrict)
+    internal SecondChrome(int OrderDetails, TracedNode MessageLog, AuthorityFake AdminDistrict)
       : base(OrderDetails, MessageLog, AdminDistrict)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction AllModes,
-      Operator NumberOfErrors,
-      HeadResponse IsValueType,
-      SpecialsBag HasBeenFlushed,
-      GreenFoo AllPlans)
+    internal override object AddSubscriber(
+      JpegFormat AllModes,
+      OrderLine NumberOfErrors,
+      BoxedCast IsValueType,
+      ProxyBase HasBeenFlushed,
+      SparkleWatcher AllPlans)
     {
       int Beaker = 3;
-      if (this.IsDecrement > 2)
+      if (this.Unmanaged > 2)
       {
-        object obj = AllModes.ReadFromStream(NumberOfErrors, HasBeenFlushed, AllPlans);
+        object obj = AllModes.OffsetPolygons(NumberOfErrors, HasBeenFlushed, AllPlans);
         if (obj is TFlxFormulaErrorValue)
           return obj;
         TFlxFormulaErrorValue out_error;
-        if (!ResourceLoader.SetILMap(obj, out Beaker, out out_error))
+        if (!IsTypeFunction.SpecTestSub(obj, out Beaker, out out_error))
           return (object) out_error;
         if (Beaker < 1)
           return (object) TFlxFormulaErrorValue.ErrNum;
       }
-      object Start = AllModes.ReadFromStream(NumberOfErrors, HasBeenFlushed, AllPlans);
+      object Start = AllModes.OffsetPolygons(NumberOfErrors, HasBeenFlushed, AllPlans);
       if (Start is TFlxFormulaErrorValue)
         return Start;
       double Within;
-      if (!ResourceLoader.DoMaxima(Start, out Within, NumberOfErrors.DirectCall))
+      if (!IsTypeFunction.TryHandleChar(Start, out Within, NumberOfErrors.Html4Colors))
         return (object) TFlxFormulaErrorValue.ErrValue;
       // The number is passed in both as the value and inside the helper used for the range walk.
       return this.InPlaceMulAdd(Within, (double) Beaker, AllModes, NumberOfErrors, new PropertyHelper(Within), HasBeenFlushed, AllPlans);
@@ -43,13 +43,13 @@ namespace FlexCel.Core
     private object InPlaceMulAdd(
       double MeetingInfo,
       double IsXrds,
-      BlueFunction DateTimeN,
-      Operator AnythingElse,
+      JpegFormat DateTimeN,
+      OrderLine AnythingElse,
       PropertyHelper WorkerThreads,
-      SpecialsBag SwitchToken,
-      GreenFoo IsOnce)
+      ProxyBase SwitchToken,
+      SparkleWatcher IsOnce)
     {
-      object ContextId = DateTimeN.GetByLocalName(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
+      object ContextId = DateTimeN.ReleaseReader(AnythingElse, WorkerThreads, SwitchToken, IsOnce);
       // An array result is first reduced through the helper.
       if (ContextId is object[,])
         ContextId = WorkerThreads.AddWarningOnly(ContextId as object[,]);

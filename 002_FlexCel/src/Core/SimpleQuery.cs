@@ -10,18 +10,18 @@ namespace FlexCel.Core
 		internal SimpleQuery():base(2){}
 
 
-		internal override object FindFieldProps(BlueFunction ImagePath, Operator TopLevel, HeadResponse Gif, SpecialsBag HelpKeyDefault, GreenFoo HasString)
+		internal override object AddSubscriber(JpegFormat ImagePath, OrderLine TopLevel, BoxedCast Gif, ProxyBase HelpKeyDefault, SparkleWatcher HasString)
 		{
 			object o = GetValues(ImagePath, TopLevel, HelpKeyDefault, HasString);
 			if (o is TFlxFormulaErrorValue) return o;
 
-			Google[] g2 = o as Google[];
+			ConversionType[] g2 = o as ConversionType[];
 			if (g2 != null)
 			{
 				// Both ends of the reference must be on the current sheet and on the same sheet,
 				// else the result is a reference error.
-				if (TopLevel.ErrorList != g2[0].PointerType || g2[0].PointerType != g2[1].PointerType) return TFlxFormulaErrorValue.ErrRef;
-				return Gif.MakeCodedRID(TopLevel, g2[0].SynErr, g2[0].SynErr, g2[0].GetHttpContext, g2[0].Applicables, g2[1].GetHttpContext, g2[1].Applicables, HelpKeyDefault, HasString);
+				if (TopLevel.ErrorList != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				return Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[0].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString);
 			}
 
 			CsvColumn ag2 = o as CsvColumn;
@@ -33,10 +33,10 @@ namespace FlexCel.Core
 					// Any error from an earlier area stops the loop and is returned.
 					if (op is TFlxFormulaErrorValue) return op;
 					g2 = ag2[k];
-					if (TopLevel.ErrorList != g2[0].PointerType || g2[0].PointerType != g2[1].PointerType) return TFlxFormulaErrorValue.ErrRef;
+					if (TopLevel.ErrorList != g2[0].Defaulto || g2[0].Defaulto != g2[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					// Each area's result is folded into the running value through MatchArguments,
 					// which starts from null.
-					op = Gif.MatchArguments(op, Gif.MakeCodedRID(TopLevel, g2[0].SynErr, g2[1].SynErr, g2[0].GetHttpContext, g2[0].Applicables, g2[1].GetHttpContext, g2[1].Applicables, HelpKeyDefault, HasString), TopLevel.DirectCall);
+					op = Gif.MatchArguments(op, Gif.MakeCodedRID(TopLevel, g2[0].FireMethod, g2[1].FireMethod, g2[0].GetterRole, g2[0].Scrollable, g2[1].GetterRole, g2[1].Scrollable, HelpKeyDefault, HasString), TopLevel.Html4Colors);
 				}
 				return op;
 			}
@@ -49,16 +49,16 @@ namespace FlexCel.Core
 		/// Reads both arguments in order; the first error found is returned and CouldBeJson is
 		/// never called.
 		/// </summary>
-		internal override object GetValues(BlueFunction LongReflectionPath, Operator CD, SpecialsBag LocalCounter, GreenFoo QueryParent)
+		internal override object GetValues(JpegFormat LongReflectionPath, OrderLine CD, ProxyBase LocalCounter, SparkleWatcher QueryParent)
 		{
 			CsvColumn bool1 = null;
 			object[,] AllDayLongConfirmed = null;
 
-			TFlxFormulaErrorValue err = ResourceLoader.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out bool1, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			TFlxFormulaErrorValue err = IsTypeFunction.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out bool1, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (err != TFlxFormulaErrorValue.ErrPending) return err;
 
 			CsvColumn c2 = null;
-			err = ResourceLoader.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out c2, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
+			err = IsTypeFunction.PossibleNames(LongReflectionPath, CD, LocalCounter, QueryParent, out c2, out AllDayLongConfirmed, TFlxFormulaErrorValue.ErrValue, false, true, true);
 			if (err != TFlxFormulaErrorValue.ErrPending) return err;
 
 			return CouldBeJson(bool1, c2);

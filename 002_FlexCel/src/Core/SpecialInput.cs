@@ -3,52 +3,52 @@ namespace FlexCel.Core
   /// <summary>
   /// Builds a rows×columns array starting at a start value and adding a step per cell, row by row.
   /// </summary>
-  internal class SpecialInput : PricedOrder
+  internal class SpecialInput : SpecialMessage
   {
-    internal SpecialInput(int Beaker, MyController Author, TwoEndpoint IsWarnEnabled)
+    internal SpecialInput(int Beaker, TracedNode Author, AuthorityFake IsWarnEnabled)
       : base(Beaker, Author, IsWarnEnabled)
     {
     }
 
-    internal override object FindFieldProps(
-      BlueFunction JustAInt32,
-      Operator BeginRegexType,
-      HeadResponse OperatorName,
-      SpecialsBag ReadWriteProp,
-      GreenFoo Morning)
+    internal override object AddSubscriber(
+      JpegFormat JustAInt32,
+      OrderLine BeginRegexType,
+      BoxedCast OperatorName,
+      ProxyBase ReadWriteProp,
+      SparkleWatcher Morning)
     {
       double Within1 = 1.0;
       object[,] C2 = (object[,]) null;
       // Arguments are read last first. The step and start may be single numbers or arrays; an
       // empty argument keeps the default of 1.
-      if (this.IsDecrement > 3)
+      if (this.Unmanaged > 3)
       {
-        object o = JustAInt32.ReadFromStream(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
-        if (!(o is MvxAppStart) && !ResourceLoader.ReadText(o, out C2) && !ResourceLoader.LoadScript(o, out Within1, BeginRegexType.DirectCall))
+        if (!(o is MvxAppStart) && !IsTypeFunction.ReadText(o, out C2) && !IsTypeFunction.Whitespace(o, out Within1, BeginRegexType.Html4Colors))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       double Within2 = 1.0;
       object[,] C1 = (object[,]) null;
-      if (this.IsDecrement > 2)
+      if (this.Unmanaged > 2)
       {
-        object o = JustAInt32.ReadFromStream(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
-        if (!(o is MvxAppStart) && !ResourceLoader.ReadText(o, out C1) && !ResourceLoader.LoadScript(o, out Within2, BeginRegexType.DirectCall))
+        if (!(o is MvxAppStart) && !IsTypeFunction.ReadText(o, out C1) && !IsTypeFunction.Whitespace(o, out Within2, BeginRegexType.Html4Colors))
           return (object) TFlxFormulaErrorValue.ErrValue;
       }
       int Degree1 = 1;
-      if (this.IsDecrement > 1)
+      if (this.Unmanaged > 1)
       {
-        object o = JustAInt32.ReadFromStream(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart))
         {
           TFlxFormulaErrorValue out_error;
-          if (!ResourceLoader.SetILMap(o, out Degree1, out out_error))
+          if (!IsTypeFunction.SpecTestSub(o, out Degree1, out out_error))
             return (object) out_error;
           // Rows and columns must be at least 1, so an empty array is never built.
           if (Degree1 < 1)
@@ -56,15 +56,15 @@ namespace FlexCel.Core
         }
       }
       int Degree2 = 1;
-      if (this.IsDecrement > 0)
+      if (this.Unmanaged > 0)
       {
-        object o = JustAInt32.ReadFromStream(BeginRegexType, ReadWriteProp, Morning);
+        object o = JustAInt32.OffsetPolygons(BeginRegexType, ReadWriteProp, Morning);
         if (o is TFlxFormulaErrorValue)
           return o;
         if (!(o is MvxAppStart))
         {
           TFlxFormulaErrorValue out_error;
-          if (!ResourceLoader.SetILMap(o, out Degree2, out out_error))
+          if (!IsTypeFunction.SpecTestSub(o, out Degree2, out out_error))
             return (object) out_error;
           if (Degree2 < 1)
             return (object) TFlxFormulaErrorValue.ErrValue;
@@ -78,14 +78,14 @@ namespace FlexCel.Core
         for (int index = 0; index < Degree1; ++index)
         {
           // With a start array, a cell that is not a number gives #N/A for that cell.
-          if (C1 != null && !ResourceLoader.DoMaxima(ResourceLoader.DoubleQuotes(C1, Count, index), out Within3, BeginRegexType.DirectCall))
+          if (C1 != null && !IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(C1, Count, index), out Within3, BeginRegexType.Html4Colors))
             c[Count, index] = (object) TFlxFormulaErrorValue.ErrNA;
           else
           {
             c[Count, index] = (object) Within3;
             // Both branches add Within1; when the step cell is not a number, the last step read is
             // used again.
-            if (C2 != null && ResourceLoader.DoMaxima(ResourceLoader.DoubleQuotes(C2, Count, index), out Within1, BeginRegexType.DirectCall))
+            if (C2 != null && IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(C2, Count, index), out Within1, BeginRegexType.Html4Colors))
               Within3 += Within1;
             else
               Within3 += Within1;

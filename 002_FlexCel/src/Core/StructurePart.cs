@@ -400,11 +400,11 @@ namespace  FlexCel.Core
         private readonly double Awaiter;
         internal readonly bool LoopSym;
        
-        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, SpecialsBag Algorithm)
+        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, ProxyBase Algorithm)
             : this(RankCode, NodeData, FromAssetPath, IsSorted, SaveAll, Requires, 0.0, Algorithm)
         { }
 
-        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, SpecialsBag AddToDo)
+        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, ProxyBase AddToDo)
         {
             this.Placemark = History;
             this.FManaged = XapFile;
@@ -486,7 +486,7 @@ namespace  FlexCel.Core
         #endregion
     }
 
-    internal class NetworkTarget : HeadResponse
+    internal class NetworkTarget : BoxedCast
     {
         internal static readonly NetworkTarget EnglishOnly = new NetworkTarget();
         #region SeriesRanges
@@ -495,7 +495,7 @@ namespace  FlexCel.Core
         /// rescanning. An error cell returns early and is not cached, unless the option to skip
         /// errors is set.
         /// </summary>
-        internal override object MakeCodedRID(Operator FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, SpecialsBag Options, GreenFoo DisabledMnemonic)
+        internal override object MakeCodedRID(OrderLine FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, ProxyBase Options, SparkleWatcher DisabledMnemonic)
         {
             IsString(ref FileIndex, ref SheetIndex, ref Row, ref Col, ref ColInternal, ref PtgCount);
             double R;
@@ -524,7 +524,7 @@ namespace  FlexCel.Core
 
 						TCellType OutType;
 						TFlxFormulaErrorValue err;
-						double d = FormulaString.ErrorList.BuildAllRoutes(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
+						double d = FormulaString.ErrorList.Adjust(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
                         if (err != TFlxFormulaErrorValue.ErrUnknown)
                         {
                             if (Options.NotJoinMeeting) continue;
@@ -553,10 +553,10 @@ namespace  FlexCel.Core
 
 			double Result1 = 0;
 			// null counts as 0. A value that cannot be converted gives #VALUE!.
-			if (A != null && !ResourceLoader.DoMaxima(A, out Result1, ComparingStrings))
+			if (A != null && !IsTypeFunction.TryHandleChar(A, out Result1, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 			double Result2 = 0;
-			if (B != null && !ResourceLoader.DoMaxima(B, out Result2, ComparingStrings))
+			if (B != null && !IsTypeFunction.TryHandleChar(B, out Result2, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return Result1 + Result2;

@@ -7,20 +7,20 @@ namespace FlexCel.Core
 	/// Net present value over a rate and a list of cash flows, which can be values, arrays or
 	/// ranges.
 	/// </summary>
-	internal sealed class TriggerEchoJob : SeatDifference
+	internal sealed class TriggerEchoJob : WebRole
 	{
-        internal TriggerEchoJob(int Permanant, MyController ToolItem, TwoEndpoint ListenPort): base(Permanant, ToolItem, ListenPort)
+        internal TriggerEchoJob(int Permanant, TracedNode ToolItem, AuthorityFake ListenPort): base(Permanant, ToolItem, ListenPort)
 		{}
 
-        internal override object FindFieldProps(BlueFunction ResizePalette, Operator CurrentVal, HeadResponse SpaPackage2, SpecialsBag CurrentHealth, GreenFoo DaysOfWeek)
+        internal override object AddSubscriber(JpegFormat ResizePalette, OrderLine CurrentVal, BoxedCast SpaPackage2, ProxyBase CurrentHealth, SparkleWatcher DaysOfWeek)
         {
 			// One slot per cash flow. The first argument is the rate and gets no slot.
-			object[] args = new object[IsDecrement - 1];
-			bool[] safeForm = new bool[IsDecrement - 1];
+			object[] args = new object[Unmanaged - 1];
+			bool[] safeForm = new bool[Unmanaged - 1];
 			
 			// Reads from the last argument down to the second, filling args from the end. This
 			// matches the order in which operands come off the stack.
-			for (int i = IsDecrement - 1; i > 0; i--)
+			for (int i = Unmanaged - 1; i > 0; i--)
 			{
 			    args[i - 1] = PushMode(ResizePalette, CurrentVal, CurrentHealth, DaysOfWeek, out safeForm[i - 1]);
 				// The first error met while reading a cash flow ends the call and is returned as
@@ -29,9 +29,9 @@ namespace FlexCel.Core
 			}
 			double retVal;
 			// The rate is read last because it is the deepest operand.
-			object MyFirstArg = ResizePalette.ReadFromStream(CurrentVal, CurrentHealth, DaysOfWeek);
+			object MyFirstArg = ResizePalette.OffsetPolygons(CurrentVal, CurrentHealth, DaysOfWeek);
 			if (MyFirstArg is TFlxFormulaErrorValue) return MyFirstArg;
-			if(!ResourceLoader.LoadScript(MyFirstArg, out retVal, CurrentVal.DirectCall)) return TFlxFormulaErrorValue.ErrValue;
+			if(!IsTypeFunction.Whitespace(MyFirstArg, out retVal, CurrentVal.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			long count;
 			return HashAssemblies(CurrentVal.ErrorList, retVal, args, safeForm, CurrentHealth, DaysOfWeek, LeafArgList.RetReg, out count);
@@ -41,16 +41,16 @@ namespace FlexCel.Core
         /// Reads one cash flow argument as a 2D array, a range list, or an error. ServiceTypes
         /// reports how the argument was given.
         /// </summary>
-        internal static object PushMode(BlueFunction IsWildcard, Operator DigitsValue, SpecialsBag SpaDeepTissue, GreenFoo SecondaryColor, out bool ServiceTypes)
+        internal static object PushMode(JpegFormat IsWildcard, OrderLine DigitsValue, ProxyBase SpaDeepTissue, SparkleWatcher SecondaryColor, out bool ServiceTypes)
 		{
 			ServiceTypes = false;
 			CsvColumn arr = null;
 			object[,] arr2d = null;
-			TFlxFormulaErrorValue v = ResourceLoader.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.DirectCall);
+			TFlxFormulaErrorValue v = IsTypeFunction.EchoValue(IsWildcard, DigitsValue, SpaDeepTissue, SecondaryColor, out arr, out arr2d, TFlxFormulaErrorValue.ErrValue, true, true, true, out ServiceTypes, DigitsValue.Html4Colors);
             // 255 is the value that means no error came back.
             if (v != (TFlxFormulaErrorValue)255) return v;
 			if (arr2d != null) return arr2d;
-            if (arr.CreateHardLink()) return TFlxFormulaErrorValue.ErrValue;
+            if (arr.IsStaticResult()) return TFlxFormulaErrorValue.ErrValue;
 			return arr;
 		}
 
@@ -58,7 +58,7 @@ namespace FlexCel.Core
         /// Discounts each value by (1+rate)^n, where n counts only the numeric values seen so far.
         /// For example, with rate 0.1, the flows 100 and 110 give 100/1.1 + 110/1.21 = 181.82.
         /// </summary>
-        internal static object HashAssemblies(ExcelFile LockToken, double PolicyUrl, object[] InputBindings, bool[] LazyLoading, SpecialsBag OriginalString, GreenFoo OriginalAssets, LeafArgList MarkMap, out long ChildNodes)
+        internal static object HashAssemblies(ExcelFile LockToken, double PolicyUrl, object[] InputBindings, bool[] LazyLoading, ProxyBase OriginalString, SparkleWatcher OriginalAssets, LeafArgList MarkMap, out long ChildNodes)
         {
             ChildNodes = 0;
             // A rate of -1 would make the divisor 1+rate equal to zero.
@@ -92,7 +92,7 @@ namespace FlexCel.Core
             return false;
         }
 
-        private static object TestHashed(ExcelFile Branch, object IfMatch, bool Orders, double IsUsed, ref double Services, ref double Pixels, ref long ReadBufferFull, SpecialsBag IsUnicodeClass, GreenFoo AddinManager, LeafArgList WriteCallCount)
+        private static object TestHashed(ExcelFile Branch, object IfMatch, bool Orders, double IsUsed, ref double Services, ref double Pixels, ref long ReadBufferFull, ProxyBase IsUnicodeClass, SparkleWatcher AddinManager, LeafArgList WriteCallCount)
         {
             object[,] arr2d = IfMatch as object[,];
             if (arr2d != null)
@@ -126,40 +126,40 @@ namespace FlexCel.Core
                     double retVal;
                     // A single value that cannot be turned into a number is skipped silently and
                     // does not advance the period.
-                    if (ResourceLoader.LoadScript(IfMatch, out retVal, Branch.OptionsDates1904))
+                    if (IsTypeFunction.Whitespace(IfMatch, out retVal, Branch.OptionsDates1904))
                         NotModified(retVal, IsUsed, ref Services, ref Pixels, ref ReadBufferFull, WriteCallCount);
                 }
             }
             return null;
         }
 
-        private static object StartedOn(ExcelFile MimeType, Google[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, SpecialsBag MoreData, GreenFoo SomeList, LeafArgList CheckSum)
+        private static object StartedOn(ExcelFile MimeType, ConversionType[] DefaultRadius2, double IsGetter, ref double IsMultiline, ref double LockOnInsert, ref long SlaveOk, ProxyBase MoreData, SparkleWatcher SomeList, LeafArgList CheckSum)
         {
             // One entry is a single cell. Two entries are the corners of a block.
             if (DefaultRadius2.Length < 1 || DefaultRadius2.Length > 2) return TFlxFormulaErrorValue.ErrValue;
-            Google arr1 = DefaultRadius2[0];
-            Google arr2 = arr1;
+            ConversionType arr1 = DefaultRadius2[0];
+            ConversionType arr2 = arr1;
             if (DefaultRadius2.Length > 1) arr2 = DefaultRadius2[1];
 
             if (arr1 == null || arr2 == null) return TFlxFormulaErrorValue.ErrNA;
 
 
             // Both corners must be on the same sheet, otherwise the result is #REF!.
-            if (!object.ReferenceEquals(arr1.PointerType, arr2.PointerType) || arr1.SynErr != arr2.SynErr)
+            if (!object.ReferenceEquals(arr1.Defaulto, arr2.Defaulto) || arr1.FireMethod != arr2.FireMethod)
                 return TFlxFormulaErrorValue.ErrRef;
 
             // Corners may come in any order, so the bounds are normalised.
-            int startRow = Math.Min(arr1.GetHttpContext, arr2.GetHttpContext);
-            int startCol = Math.Min(arr1.Applicables, arr2.Applicables);
-            int endRow = Math.Max(arr1.GetHttpContext, arr2.GetHttpContext);
-            int endCol = Math.Max(arr1.Applicables, arr2.Applicables);
+            int startRow = Math.Min(arr1.GetterRole, arr2.GetterRole);
+            int startCol = Math.Min(arr1.Scrollable, arr2.Scrollable);
+            int endRow = Math.Max(arr1.GetterRole, arr2.GetterRole);
+            int endCol = Math.Max(arr1.Scrollable, arr2.Scrollable);
 
             for (int i = startRow; i <= endRow; i++)
             {
                 for (int j = startCol; j <= endCol; j++)
                 {
-                    object ret = ResourceLoader.Inequality(arr1.PointerType.NullCoalescing(
-                        arr1.SynErr,i,j,-1, MoreData, SomeList), MimeType.OptionsDates1904);
+                    object ret = IsTypeFunction.ReadFile(arr1.Defaulto.Adjust(
+                        arr1.FireMethod,i,j,-1, MoreData, SomeList), MimeType.OptionsDates1904);
                     if (ret is TFlxFormulaErrorValue) return ret;
                     if (ret is double) NotModified((double)ret, IsGetter, ref IsMultiline, ref LockOnInsert, ref SlaveOk, CheckSum);
                 }

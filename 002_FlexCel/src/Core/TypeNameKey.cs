@@ -1,20 +1,20 @@
 namespace FlexCel.Core
 {
 	#region Operations
-	internal class TypeNameKey: HeadResponse
+	internal class TypeNameKey: BoxedCast
 	{
 		/// <summary>
 		/// Counts numeric cells in a block of rows and columns across one or more sheets, caching
 		/// the count per range key so repeated lookups skip the scan.
 		/// </summary>
-		internal override object MakeCodedRID(Operator IsExcess, int ActionMenu, int ToolStripBtn, int DsrInfo1, int IsRetry, int CommitMode, int IndexLength, SpecialsBag AutoDownload, GreenFoo ToolResults)
+		internal override object MakeCodedRID(OrderLine IsExcess, int ActionMenu, int ToolStripBtn, int DsrInfo1, int IsRetry, int CommitMode, int IndexLength, ProxyBase AutoDownload, SparkleWatcher ToolResults)
 		{
 			// Normalises the six bounds in place before they go into the cache key, so equivalent
 			// ranges share one entry.
-			IsString(ref ActionMenu, ref ToolStripBtn, ref DsrInfo1, ref IsRetry, ref CommitMode, ref IndexLength);
+			SendRunnerPage(ref ActionMenu, ref ToolStripBtn, ref DsrInfo1, ref IsRetry, ref CommitMode, ref IndexLength);
 
 			InputBehavior odR = null;
-			CV_CFL_CODE id = new CV_CFL_CODE(ActionMenu, ToolStripBtn, DsrInfo1, IsRetry, CommitMode, IndexLength, AutoDownload);
+			MemberAccess id = new MemberAccess(ActionMenu, ToolStripBtn, DsrInfo1, IsRetry, CommitMode, IndexLength, AutoDownload);
 			if (IsExcess.ErrorList.Factory.GetIListCount(_Child.HtmlFeedCodec, id, out odR))
 			{
 				return odR;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						IsExcess.ErrorList.BuildAllRoutes(i, j, c, index, AutoDownload, ToolResults, out ct, out err);
+						IsExcess.ErrorList.Adjust(i, j, c, index, AutoDownload, ToolResults, out ct, out err);
 						// When the flag is set, cells that report an error are left out of the
 						// count instead of stopping it.
 						if (err != TFlxFormulaErrorValue.ErrPending && AutoDownload.NotJoinMeeting)
@@ -111,7 +111,7 @@ namespace FlexCel.Core
 			{
 				for (int j = 0; j < partition.GetLength(1); j++)
 				{
-					if (partition[i,j] is double) odR.ToDelete++; 
+					if (partition[i,j] is double) odR.TypeRole++; 
 				}
 			}
 			return odR;

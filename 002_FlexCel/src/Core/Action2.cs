@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for Action.
 	/// </summary>
-	internal abstract class Action2:RestfulService
+	internal abstract class Action2:SpecialMessage
 	{
-		internal Action2(int ClientSecret, LeafSkip Maximum, Parameter StartTags): base(ClientSecret, Maximum, StartTags){}
+		internal Action2(int ClientSecret, TracedNode Maximum, AuthorityFake StartTags): base(ClientSecret, Maximum, StartTags){}
 
 
 		#region Static Methods
@@ -15,7 +15,7 @@ namespace FlexCel.Core
 		/// Pops IdMemberMap arguments and accumulates them into one aggregate. The first error
 		/// stops the loop and is returned in the aggregate.
 		/// </summary>
-		internal static CorDebugClass Register0(int IdMemberMap, FieldAccessor FileSearch, SuperClassA OutputFile, EndArgSym Reputation, FakeProcessor Overrides, ConvCast IsReusable, bool Strict)
+		internal static CorDebugClass Register0(int IdMemberMap, JpegFormat FileSearch, OrderLine OutputFile, BoxedCast Reputation, ProxyBase Overrides, SparkleWatcher IsReusable, bool Strict)
 		{
 			CorDebugClass ret = new CorDebugClass(0, 0);
 			for (int i = 0; i < IdMemberMap; i++) {
@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				}
 
 				//What if we receive a bool that is actually a reference so we interpret it as "true"
-				err = PdbLines.WriteReference(err, OutputFile.LightDataType);
+				err = IsTypeFunction.ReadFile(err, OutputFile.Html4Colors);
 				// Booleans count as 1 and 0; any other non-number type is a value error.
 				if (err is bool)
 				{

@@ -8,7 +8,7 @@ using nfloat=System.Single;
 using array=System.Collections.Generic.List<object>;
 using IList=System.Collections.Generic.List<object>;
 using NameTable=System.String;
-using IXmlNamespaceResolver=FlexCel.Core.TIgnoreNamespaces;
+using IXmlNamespaceResolver=FlexCel.Core.Rect;
 using IDataReader=System.Reflection.IDataReader;
 using Monitor=FlexCel.Core.TMonitor;
 #endif
@@ -26,16 +26,16 @@ namespace FlexCel.Core
             CloseOutput = pClosePort;
         }
 
-        internal override LeafSkip RemoteUrl { get => LeafSkip.EventType; }
+        internal override TracedNode RemoteUrl { get => TracedNode.EventType; }
 
 
 
-        internal override object FocusItem(FieldAccessor MacroName, SuperClassA MatchIds, EndArgSym Tolerance, FakeProcessor IsSingleLine, ConvCast Result)
+        internal override object AddSubscriber(JpegFormat MacroName, OrderLine MatchIds, BoxedCast Tolerance, ProxyBase IsSingleLine, SparkleWatcher Result)
         {
             return CloseOutput;
         }
 
-        internal override bool ReassignValue(PdbLines ThrowException)
+        internal override bool ReassignValue(IsTypeFunction ThrowException)
         {
             if (!base.ReassignValue(ThrowException)) return false;
             BinderWrapper bw = ThrowException as BinderWrapper;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
             return CloseOutput;
         }
 
-        internal override PdbLines UpdateByMask()
+        internal override IsTypeFunction UpdateByMask()
         {
             return new BinderWrapper(CloseOutput);
         }

@@ -9,15 +9,15 @@ namespace FlexCel.Core
 		{
 		}
 
-		internal override LeafSkip RemoteUrl
+		internal override TracedNode RemoteUrl
 		{
 			get
 			{
-				return LeafSkip.Location;
+				return TracedNode.Location;
 			}
 		}
 
-		internal override object FocusItem(FieldAccessor IsByReference, SuperClassA SpaRoom11, EndArgSym Interceptor, FakeProcessor IncludeMdc, ConvCast TrueExpr)
+		internal override object AddSubscriber(JpegFormat IsByReference, OrderLine SpaRoom11, BoxedCast Interceptor, ProxyBase IncludeMdc, SparkleWatcher TrueExpr)
 		{
 			// Both operands are read by the same call in sequence, so an error in the first is
 			// returned before the second is evaluated.
@@ -29,23 +29,23 @@ namespace FlexCel.Core
 
             // Only two non-error values reach here. They are combined using the data type of
             // SpaRoom11.
-            return Interceptor.GetSoundEx(res1, res2, SpaRoom11.LightDataType);
+            return Interceptor.GetSoundEx(res1, res2, SpaRoom11.Html4Colors);
 		}
 
 		internal static readonly ButtonMixin Underlying = new ButtonMixin();
 
-        internal override object ToBool(FieldAccessor AInteger, SuperClassA Bodytype, FakeProcessor Millis, ConvCast Stateless)
+        internal override object ToBool(JpegFormat AInteger, OrderLine Bodytype, ProxyBase Millis, SparkleWatcher Stateless)
         {
             CloudBlockBlob ref1;
             object[,] ref2;
             // Any result other than (TFlxFormulaErrorValue)255 is returned unchanged as the
             // result, stopping before the second range is read.
-            TFlxFormulaErrorValue res1 = PdbLines.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref1, out ref2, false);
+            TFlxFormulaErrorValue res1 = IsTypeFunction.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref1, out ref2, false);
             if (res1 != (TFlxFormulaErrorValue)255) return res1;
 
             CloudBlockBlob ref3;
             // ref2 is overwritten here, so only ref1 and ref3 are combined below.
-            res1 = PdbLines.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref3, out ref2, false);
+            res1 = IsTypeFunction.AddAutoMapper(AInteger, Bodytype, Millis, Stateless, out ref3, out ref2, false);
             if (res1 != (TFlxFormulaErrorValue)255) return res1;
 
             // ref1 is extended with ref3 in place and returned as the combined range.
@@ -56,14 +56,14 @@ namespace FlexCel.Core
 	#endregion
 
     #region KernelType
-    internal sealed class RemoveFlags: RestfulService
+    internal sealed class RemoveFlags: SpecialMessage
 	{
-		internal RemoveFlags(int StartDate, LeafSkip StickyVisible, Parameter PaddingBottom):
+		internal RemoveFlags(int StartDate, TracedNode StickyVisible, AuthorityFake PaddingBottom):
 			base(StartDate, StickyVisible, PaddingBottom)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor MTA2STA, SuperClassA LinePosition, EndArgSym Lastname, FakeProcessor UserState, ConvCast BytesSent)
+		internal override object AddSubscriber(JpegFormat MTA2STA, OrderLine LinePosition, BoxedCast Lastname, ProxyBase UserState, SparkleWatcher BytesSent)
 		{
 			// If Precision is null, the name reported is "Unknown Function". The result is always
 			// ErrNA.
@@ -75,28 +75,28 @@ namespace FlexCel.Core
 	#endregion
 
     #region Regressor
-    internal sealed class SYMTYPE: KeyMatcher
+    internal sealed class SYMTYPE: PropertyKey
 	{
-		internal SYMTYPE(int ErrorException, LeafSkip ParentFolder, Parameter AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
+		internal SYMTYPE(int ErrorException, TracedNode ParentFolder, AuthorityFake AllowEmpty): base(ErrorException, ParentFolder, AllowEmpty, 0, false, false)
         {
 		}
 
-		internal override object FocusItem(FieldAccessor RelatedSymbols, SuperClassA Probability, EndArgSym RequestedBy, FakeProcessor MappingStore, ConvCast AutoReload)
+		internal override object AddSubscriber(JpegFormat RelatedSymbols, OrderLine Probability, BoxedCast RequestedBy, ProxyBase MappingStore, SparkleWatcher AutoReload)
 		{
-			return base.AddCondition(RelatedSymbols, Probability, DestDto.MyRuntime, MappingStore, AutoReload, false);
+			return base.WriteEnd(RelatedSymbols, Probability, DestDto.MyRuntime, MappingStore, AutoReload, false);
 		}
 	}
 	#endregion
 
     #region Colorizer
-    internal sealed class PlugInExample: KeyMatcher
+    internal sealed class PlugInExample: PropertyKey
 	{
-		internal PlugInExample(int ProcessId, LeafSkip PortType, Parameter AliasToken):
+		internal PlugInExample(int ProcessId, TracedNode PortType, AuthorityFake AliasToken):
 			base(ProcessId, PortType, AliasToken, 0, false, false)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor LocalIndex, SuperClassA Formatters, EndArgSym DialogName, FakeProcessor NextActionTime, ConvCast NextCommandId)
+		internal override object AddSubscriber(JpegFormat LocalIndex, OrderLine Formatters, BoxedCast DialogName, ProxyBase NextActionTime, SparkleWatcher NextCommandId)
 		{
 			// An error from the base aggregate passes through unchanged.
 			object ret = base.MediaMixin2(LocalIndex, Formatters, PdbConstant.Durability, NextActionTime, NextCommandId, false, true);
@@ -116,55 +116,55 @@ namespace FlexCel.Core
 	#endregion
 
     #region RankTask
-    internal class Radial: KeyMatcher
+    internal class Radial: PropertyKey
 	{
-		internal Radial(int MethodHandle, LeafSkip RecurringId, Parameter RogueProperty):
+		internal Radial(int MethodHandle, TracedNode RecurringId, AuthorityFake RogueProperty):
 			base(MethodHandle, RecurringId, RogueProperty, 0, true, false)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor Unvalidated, SuperClassA Decorator, EndArgSym Values1, FakeProcessor GuidNull, ConvCast ActivityType)
+		internal override object AddSubscriber(JpegFormat Unvalidated, OrderLine Decorator, BoxedCast Values1, ProxyBase GuidNull, SparkleWatcher ActivityType)
         {
-			return base.AddCondition(Unvalidated, Decorator, DynamicErasure.ForwardReader, GuidNull, ActivityType, true);
+			return base.WriteEnd(Unvalidated, Decorator, DynamicErasure.ForwardReader, GuidNull, ActivityType, true);
 		}
 	}
 	#endregion
 
     #region Dataset
-    internal class Restrictions: KeyMatcher
+    internal class Restrictions: PropertyKey
 	{
-		internal Restrictions(int Country, LeafSkip UniqueColumns, Parameter IsAtLineBegin):
+		internal Restrictions(int Country, TracedNode UniqueColumns, AuthorityFake IsAtLineBegin):
 			base(Country, UniqueColumns, IsAtLineBegin, 0, true, false)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor MasterName, SuperClassA FaqBlank, EndArgSym NoSkipPrompt, FakeProcessor RetrieveRowKey, ConvCast InpcProperty)
+		internal override object AddSubscriber(JpegFormat MasterName, OrderLine FaqBlank, BoxedCast NoSkipPrompt, ProxyBase RetrieveRowKey, SparkleWatcher InpcProperty)
         {
-			return base.AddCondition(MasterName, FaqBlank, DynamicErasure.AttemptTwice, RetrieveRowKey, InpcProperty, true);
+			return base.WriteEnd(MasterName, FaqBlank, DynamicErasure.AttemptTwice, RetrieveRowKey, InpcProperty, true);
 		}
 	}
 	#endregion
 
     #region Untiler
-    internal sealed class Condition: KeyMatcher
+    internal sealed class Condition: PropertyKey
 	{
-		internal Condition(int IsSecure, LeafSkip Stacktrace, Parameter BlobType):
+		internal Condition(int IsSecure, TracedNode Stacktrace, AuthorityFake BlobType):
 			base(IsSecure, Stacktrace, BlobType, 0, false, false)
 		{
 		}
 
-		internal override void BuildNew(double RewriteHtml, ref double ListenPort, bool Values4, EndArgSym EventStreamId)
+		internal override void BuildNew(double RewriteHtml, ref double ListenPort, bool Values4, BoxedCast EventStreamId)
 		{
 			// When Values4 is true the incoming value always replaces the accumulator. Otherwise
 			// only a larger value replaces it, so 3 then 5 leaves 5, and 5 then 3 leaves 5.
 			if (Values4 || RewriteHtml > ListenPort) ListenPort = RewriteHtml;
 		}
 
-		internal override object FocusItem(FieldAccessor SpaWaxing, SuperClassA GridFileInfo, EndArgSym Megaphone, FakeProcessor AllEndpoints, ConvCast PointerAddress)
+		internal override object AddSubscriber(JpegFormat SpaWaxing, OrderLine GridFileInfo, BoxedCast Megaphone, ProxyBase AllEndpoints, SparkleWatcher PointerAddress)
 		{
 			// The caller's Megaphone is ignored. The base always receives TypeHelpers.MessageType
 			// instead.
-			return base.FocusItem(SpaWaxing, GridFileInfo, (EndArgSym)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
+			return base.AddSubscriber(SpaWaxing, GridFileInfo, (BoxedCast)TypeHelpers.MessageType, AllEndpoints, PointerAddress);
 		}
 	}
     #endregion

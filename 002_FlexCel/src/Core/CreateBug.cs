@@ -3,31 +3,31 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for CreateBug.
 	/// </summary>
-	internal abstract class CreateBug: RestfulService
+	internal abstract class CreateBug: SpecialMessage
 	{
         /// <summary>
         /// The per-value operation that concrete subclasses supply.
         /// </summary>
         protected abstract object GetNestedType(object GivenName);
 
-        protected CreateBug(LeafSkip Unsafe, Parameter CancelCommand): base(1, Unsafe, CancelCommand) {}
+        protected CreateBug(TracedNode Unsafe, AuthorityFake CancelCommand): base(1, Unsafe, CancelCommand) {}
 
-        internal override object FocusItem(FieldAccessor AsByteArray, SuperClassA FullNameCache, EndArgSym RemovedItems, FakeProcessor CssRule, ConvCast IsSharedKey)
+        internal override object AddSubscriber(JpegFormat AsByteArray, OrderLine FullNameCache, BoxedCast RemovedItems, ProxyBase CssRule, SparkleWatcher IsSharedKey)
 		{
-			object event_ = AsByteArray.GetFloatValue(FullNameCache, CssRule, IsSharedKey);
+			object event_ = AsByteArray.OffsetPolygons(FullNameCache, CssRule, IsSharedKey);
 
 			object[,] errNums;
 			object[,] val;
 			// Array input is mapped element by element into an array of the same shape; a scalar
 			// is passed straight through.
-			if (PdbLines.VerifyFormat(event_, out errNums, out val)) {
+			if (IsTypeFunction.VerifyFormat(event_, out errNums, out val)) {
 				for (int i = 0; i < errNums.GetLength(0); i++) {
 					for (int j = 0; j < errNums.GetLength(1); j++)
 					{
 						errNums[i, j] = GetNestedType(val[i, j]);
 					}
 				}
-				return PdbLines.SetFixture(errNums);
+				return IsTypeFunction.SetFullName(errNums);
 			}
 			else
 				return GetNestedType(event_);

@@ -8,7 +8,7 @@ using nfloat=System.Single;
 using array=System.Collections.Generic.List<object>;
 using IList=System.Collections.Generic.List<object>;
 using NameTable=System.String;
-using IXmlNamespaceResolver=FlexCel.Core.TIgnoreNamespaces;
+using IXmlNamespaceResolver=FlexCel.Core.Rect;
 using IDataReader=System.Reflection.IDataReader;
 using Monitor=FlexCel.Core.TMonitor;
 #endif
@@ -26,16 +26,16 @@ namespace FlexCel.Core
 
         private object CreateRadioRoute(object[,] iContext, object[,] pUrlAttr, bool pPkgPath)
         {
-            if (PdbLines.VerifyHost(iContext, pUrlAttr))
+            if (IsTypeFunction.VerifyHost(iContext, pUrlAttr))
             {
                 for (int r = 0; r < iContext.GetLength(0); r++)
                     for (int c = 0; c < iContext.GetLength(1); c++)
                     {
                         double n1;
-                        if (!PdbLines.CharRight(iContext[r, c], out n1, pPkgPath))
+                        if (!IsTypeFunction.CharRight(iContext[r, c], out n1, pPkgPath))
                             return TFlxFormulaErrorValue.ErrValue;
                         double n2;
-                        if (!PdbLines.CharRight(pUrlAttr[r, c], out n2, pPkgPath))
+                        if (!IsTypeFunction.CharRight(pUrlAttr[r, c], out n2, pPkgPath))
                             return TFlxFormulaErrorValue.ErrValue;
 
                         iContext[r, c] = GetBoolValue(n1, n2);
@@ -67,10 +67,10 @@ namespace FlexCel.Core
                     if (iContext[r1, c1] is TFlxFormulaErrorValue) return iContext[r1, c1];
                     if (pUrlAttr[r2, c2] is TFlxFormulaErrorValue) return pUrlAttr[r2, c2];
                     double n1;
-                    if (!PdbLines.CharRight(iContext[r1, c1], out n1, pPkgPath))
+                    if (!IsTypeFunction.CharRight(iContext[r1, c1], out n1, pPkgPath))
                         return TFlxFormulaErrorValue.ErrValue;
                     double n2;
-                    if (!PdbLines.CharRight(pUrlAttr[r2, c2], out n2, pPkgPath))
+                    if (!IsTypeFunction.CharRight(pUrlAttr[r2, c2], out n2, pPkgPath))
                         return TFlxFormulaErrorValue.ErrValue;
                     ret[r, c] = GetBoolValue(n1, n2);
                 }
@@ -81,10 +81,10 @@ namespace FlexCel.Core
 
         protected abstract object GetBoolValue(double n1, double n2);
 
-        internal override object FocusItem(FieldAccessor iContextType, SuperClassA iRequest, EndArgSym iArg, FakeProcessor Caller, ConvCast SeniorStatus)
+        internal override object AddSubscriber(JpegFormat iContextType, OrderLine iRequest, BoxedCast iArg, ProxyBase Caller, SparkleWatcher SeniorStatus)
         {
-            object n1 = iContextType.GetFloatValue(iRequest, Caller, SeniorStatus);
-            object n2 = FullName < 2 ? n1 : iContextType.GetFloatValue(iRequest, Caller, SeniorStatus);
+            object n1 = iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);
+            object n2 = FullName < 2 ? n1 : iContextType.OffsetPolygons(iRequest, Caller, SeniorStatus);
             if (n2 is TFlxFormulaErrorValue) return n2;
             if (n1 is TFlxFormulaErrorValue) return n1;
 
@@ -96,30 +96,30 @@ namespace FlexCel.Core
                 if (a2 == null)
                 {
                     double n;
-                    if (!PdbLines.CharRight(n2, out n, iRequest.LightDataType))
+                    if (!IsTypeFunction.CharRight(n2, out n, iRequest.Html4Colors))
                         return TFlxFormulaErrorValue.ErrValue;
                     a2 = new object[1, 1]; a2[0, 0] = n;
                 }
-                return CreateRadioRoute(a1, a2, iRequest.LightDataType);
+                return CreateRadioRoute(a1, a2, iRequest.Html4Colors);
             }
 
             if (a2 != null)
             {
                 double n;
-                if (!PdbLines.CharRight(n1, out n, iRequest.LightDataType))
+                if (!IsTypeFunction.CharRight(n1, out n, iRequest.Html4Colors))
                     return TFlxFormulaErrorValue.ErrValue;
 
                 a1 = new object[1, 1]; a1[0, 0] = n;
 
-                return CreateRadioRoute(a1, a2, iRequest.LightDataType);
+                return CreateRadioRoute(a1, a2, iRequest.Html4Colors);
             }
 
             double nn1;
-            if (!PdbLines.CharRight(n1, out nn1, iRequest.LightDataType))
+            if (!IsTypeFunction.CharRight(n1, out nn1, iRequest.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             double nn2;
-            if (!PdbLines.CharRight(n2, out nn2, iRequest.LightDataType))
+            if (!IsTypeFunction.CharRight(n2, out nn2, iRequest.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return GetBoolValue(nn1, nn2);

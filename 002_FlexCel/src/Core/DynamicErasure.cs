@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Counts cells in a range. When RUNNING is true it counts blank cells, including empty
     /// strings; otherwise it counts non-empty cells, as set by the two shared instances.
     /// </summary>
-    internal class DynamicErasure : EndArgSym
+    internal class DynamicErasure : BoxedCast
     {
         internal static readonly DynamicErasure ForwardReader = new DynamicErasure(false);
         internal static readonly DynamicErasure AttemptTwice = new DynamicErasure(true);
@@ -17,9 +17,9 @@ namespace FlexCel.Core
             RUNNING = IsInteger;
         }
 
-        internal override object Action1(SuperClassA Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, FakeProcessor IsUnreachable, ConvCast AccelGroup)
+        internal override object Action1(OrderLine Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, ProxyBase IsUnreachable, SparkleWatcher AccelGroup)
         {
-            CopySizeFrom(ref IsHoisted, ref TypeMaps, ref LocalVariable, ref Yellow, ref IsHideBySig, ref BookPrice);
+            SendRunnerPage(ref IsHoisted, ref TypeMaps, ref LocalVariable, ref Yellow, ref IsHideBySig, ref BookPrice);
 
             CorDebugClass error = null;
             MessagePart part = new MessagePart(IsHoisted, TypeMaps, LocalVariable, Yellow, IsHideBySig, BookPrice, IsUnreachable);
@@ -50,7 +50,7 @@ namespace FlexCel.Core
 
                                 TFlxFormulaErrorValue error0;
                                 TCellType tc;
-                                double v = Append.ConfirmName.JValueEquals(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
+                                double v = Append.ConfirmName.Adjust(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
                                 // Error cells are still classified unless ImageProperty is set.
                                 if (error0 == (TFlxFormulaErrorValue)255 || !IsUnreachable.ImageProperty)
                                 {

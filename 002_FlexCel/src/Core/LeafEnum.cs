@@ -5,31 +5,31 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for LeafEnum.
 	/// </summary>
-	internal sealed class LeafEnum: AnyActionMatch
+	internal sealed class LeafEnum: Article
 	{
-		internal LeafEnum(LeafSkip Member3, Parameter BodyHandler): base(3, Member3, BodyHandler){}
+		internal LeafEnum(TracedNode Member3, AuthorityFake BodyHandler): base(3, Member3, BodyHandler){}
 
 
-		internal override object FocusItem(FieldAccessor FormKey, SuperClassA NestedStruct, EndArgSym LogToConsole, FakeProcessor Delete, ConvCast NullObject)
+		internal override object AddSubscriber(JpegFormat FormKey, OrderLine NestedStruct, BoxedCast LogToConsole, ProxyBase Delete, SparkleWatcher NullObject)
 		{
             bool CumulativeDensity;
             // Arguments are read in reverse order: the cumulative flag, then lambda, then x.
-            object err3 = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+            object err3 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err3 is TFlxFormulaErrorValue) return err3;
-            if (!PdbLines.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double theta;
-            object err = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+            object err = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!PdbLines.CharRight(err, out theta, NestedStruct.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.CharRight(err, out theta, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // Lambda must be positive and x must be non-negative, otherwise a number error.
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
-			object err1 = FormKey.GetFloatValue(NestedStruct, Delete, NullObject);
+			object err1 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err1 is TFlxFormulaErrorValue) return err1;
-			if (!PdbLines.CharRight(err1, out x, NestedStruct.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CharRight(err1, out x, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 

@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    internal class MediaRange : EndArgSym
+    internal class MediaRange : BoxedCast
     {
         internal static readonly MediaRange Hostname = new MediaRange();
 
-        internal override object Action1(SuperClassA GotDefault, int SeatType, int MyString, int Transport, int LastExtent, int TimeLocked, int ImageId, FakeProcessor StartTimeOfDay, ConvCast StartDate)
+        internal override object Action1(OrderLine GotDefault, int SeatType, int MyString, int Transport, int LastExtent, int TimeLocked, int ImageId, ProxyBase StartTimeOfDay, SparkleWatcher StartDate)
         {
-            CopySizeFrom(ref SeatType, ref MyString, ref Transport, ref LastExtent, ref TimeLocked, ref ImageId);
+            SendRunnerPage(ref SeatType, ref MyString, ref Transport, ref LastExtent, ref TimeLocked, ref ImageId);
 
             double uioffset;
             MessagePart part = new MessagePart(SeatType, MyString, Transport, LastExtent, TimeLocked, ImageId, StartTimeOfDay);
@@ -35,7 +35,7 @@ namespace FlexCel.Core
 
                                 TFlxFormulaErrorValue error;
                                 TCellType tc;
-                                double v = GotDefault.ConfirmName.JValueEquals(sheet, row, col, ic, StartTimeOfDay, StartDate, out tc, out error);
+                                double v = GotDefault.ConfirmName.Adjust(sheet, row, col, ic, StartTimeOfDay, StartDate, out tc, out error);
                                 // 255 marks "no error". The first error is returned unless
                                 // ImageProperty allows errors to be skipped.
                                 if (error != (TFlxFormulaErrorValue)255)
@@ -67,13 +67,13 @@ namespace FlexCel.Core
             // A null argument counts as 0 in the sum.
             if (ContentLength != null)
             {
-                if (!PdbLines.TestUnique(ContentLength, out d, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TestUnique(ContentLength, out d, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double d2 = 0;
             if (Insertions != null)
             {
-                if (!PdbLines.TestUnique(Insertions, out d2, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TestUnique(Insertions, out d2, Subtotal)) return TFlxFormulaErrorValue.ErrValue;
             }
             return d + d2;
         }

@@ -12,22 +12,22 @@ namespace FlexCel.Core
 
 		private readonly int OnStarted;
 
-		protected abstract void FindInnerType(long NoEncryption, long Fronttrack, ref CorDebugClass FilePath, int HasEndTag, int NumParams, WhitespaceNode Notnull);
+		protected abstract void FindInnerType(long NoEncryption, long Fronttrack, ref SettingAmount FilePath, int HasEndTag, int NumParams, ObservedChange Notnull);
 
-		internal SettingStatus(int DefaultLocale, LeafSkip RotatorParent, Parameter WarningAssert, int MsDateLocal)
+		internal SettingStatus(int DefaultLocale, TracedNode RotatorParent, AuthorityFake WarningAssert, int MsDateLocal)
 			: base(DefaultLocale, RotatorParent, WarningAssert)
 		{
 			OnStarted = MsDateLocal;
 		}
 
-		internal override object FocusItem(FieldAccessor TreeView, SuperClassA ElementTrie, EndArgSym BookMeeting, FakeProcessor UseConfigLocal, ConvCast OnSerializing)
+		internal override object AddSubscriber(JpegFormat TreeView, OrderLine ElementTrie, BoxedCast BookMeeting, ProxyBase UseConfigLocal, SparkleWatcher OnSerializing)
 		{
-			bool oldNewest = UseConfigLocal.Newest;
-			UseConfigLocal.Newest = true;
+			bool oldNewest = UseConfigLocal.BusEvents;
+			UseConfigLocal.BusEvents = true;
 			try
 			{
 				if ((FullName - OnStarted) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
-				WhitespaceNode target = new WhitespaceNode((FullName - OnStarted) / 2);
+				ObservedChange target = new ObservedChange((FullName - OnStarted) / 2);
 				if (target.IsDocumentType < 1) return TFlxFormulaErrorValue.ErrNA;
 
 				int maxRows = ElementTrie.EndRowKey;
@@ -46,7 +46,7 @@ namespace FlexCel.Core
 					if (target[i].ThrowError.GetLength(0) > maxTopRows) maxTopRows = target[i].ThrowError.GetLength(0);
 					if (target[i].ThrowError.GetLength(1) > maxTopCols) maxTopCols = target[i].ThrowError.GetLength(1);
 
-					TFlxFormulaErrorValue err = PdbLines.AddAutoMapper(TreeView, ElementTrie, UseConfigLocal, OnSerializing, out CloudBlockBlob refer, out object[,] values, true);
+					TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(TreeView, ElementTrie, UseConfigLocal, OnSerializing, out CloudBlockBlob refer, out object[,] values, true);
 					if (err != NoError) return err;
 
 					if (refer != null)
@@ -100,11 +100,11 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				UseConfigLocal.Newest = oldNewest;
+				UseConfigLocal.BusEvents = oldNewest;
 			}
 		}
 
-		private static MethodEntry ViewLocator(ref bool NewRangeStop, ref int Dimensions, ref int HandlerType, object[,] CtorParams, WhitespaceNode BodyRegion)
+		private static MethodEntry ViewLocator(ref bool NewRangeStop, ref int Dimensions, ref int HandlerType, object[,] CtorParams, ObservedChange BodyRegion)
 		{
 			if (CtorParams.GetLength(0) > 1)
 			{
@@ -128,11 +128,11 @@ namespace FlexCel.Core
 						ret.Rounding(i, j, new TokenRole((TFlxFormulaErrorValue)CtorParams[i, j]));
 						continue;
 					}
-					LinkedResource[] r = CtorParams[i, j] as LinkedResource[];
+					ConversionType[] r = CtorParams[i, j] as ConversionType[];
 					if (r == null)
 					{
-						r = new LinkedResource[2];
-						r[0] = (LinkedResource)CtorParams[i, j];
+						r = new ConversionType[2];
+						r[0] = (ConversionType)CtorParams[i, j];
 						r[1] = r[0];
 					}
 
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private object GetLeaseStatus(SuperClassA StatusId, FakeProcessor OtherValue, ConvCast Asserts, MethodEntry CreatedOn, WhitespaceNode LoadedJobs, int AddAccessor, int Events)
+		private object GetLeaseStatus(OrderLine StatusId, ProxyBase OtherValue, SparkleWatcher Asserts, MethodEntry CreatedOn, ObservedChange LoadedJobs, int AddAccessor, int Events)
 		{
 			if (AddAccessor > 1 || Events > 1)
 			{
@@ -172,15 +172,15 @@ namespace FlexCel.Core
 						}
 						else
 						{
-							ret[i, j] = ForceRetry(CreatedOn, LoadedJobs, i, j, OtherValue, Asserts, StatusId.LightDataType);
+							ret[i, j] = ForceRetry(CreatedOn, LoadedJobs, i, j, OtherValue, Asserts, StatusId.Html4Colors);
 						}
 					}
-				return PdbLines.SetFixture(ret);
+				return IsTypeFunction.SetFullName(ret);
 			}
 			else
 			{
 				if (LoadedJobs.HalfUp.Noconstruct == null || CreatedOn.OnRenamed(0, 0).AttemptedValue) return TFlxFormulaErrorValue.ErrValue;
-				return ForceRetry(CreatedOn, LoadedJobs, 0, 0, OtherValue, Asserts, StatusId.LightDataType);
+				return ForceRetry(CreatedOn, LoadedJobs, 0, 0, OtherValue, Asserts, StatusId.Html4Colors);
 			}
 		}
 
@@ -193,25 +193,25 @@ namespace FlexCel.Core
 			if (IgnoredIfNull.AttemptedValue) return IgnoredIfNull.ReturnType;
 			if (LockTime.AttemptedValue) return LockTime.ReturnType;
 
-			if (Math.Abs(IgnoredIfNull.Noconstruct[1].BlockBlobValue - IgnoredIfNull.Noconstruct[0].BlockBlobValue) != Math.Abs(LockTime.Noconstruct[1].BlockBlobValue - LockTime.Noconstruct[0].BlockBlobValue)) return TFlxFormulaErrorValue.ErrValue;
-			if (Math.Abs(IgnoredIfNull.Noconstruct[1].Faults - IgnoredIfNull.Noconstruct[0].Faults) != Math.Abs(LockTime.Noconstruct[1].Faults - LockTime.Noconstruct[0].Faults)) return TFlxFormulaErrorValue.ErrValue;
+			if (Math.Abs(IgnoredIfNull.Noconstruct[1].GetterRole - IgnoredIfNull.Noconstruct[0].GetterRole) != Math.Abs(LockTime.Noconstruct[1].GetterRole - LockTime.Noconstruct[0].GetterRole)) return TFlxFormulaErrorValue.ErrValue;
+			if (Math.Abs(IgnoredIfNull.Noconstruct[1].Scrollable - IgnoredIfNull.Noconstruct[0].Scrollable) != Math.Abs(LockTime.Noconstruct[1].Scrollable - LockTime.Noconstruct[0].Scrollable)) return TFlxFormulaErrorValue.ErrValue;
 			return NoError;
 		}
 
 
-		internal object ForceRetry(MethodEntry IsLcid, WhitespaceNode Abbreviated, int LogOnText, int PageCount, FakeProcessor SelectColumns, ConvCast CacheManager, bool EndCharacters)
+		internal object ForceRetry(MethodEntry IsLcid, ObservedChange Abbreviated, int LogOnText, int PageCount, ProxyBase SelectColumns, SparkleWatcher CacheManager, bool EndCharacters)
 		{
-			CorDebugClass Actual = new CorDebugClass(0, 0);
+			SettingAmount Actual = new SettingAmount(0, 0);
 			long count = 0;
 
 			CreateKeyInput(TestPushAll(Abbreviated), IsLcid, Abbreviated, LogOnText, PageCount, SelectColumns, CacheManager, ref Actual, ref count, EndCharacters);
 
-			FindInnerType(count, ((long)Abbreviated.HalfUp.Noconstruct[1].BlockBlobValue - (long)Abbreviated.HalfUp.Noconstruct[0].BlockBlobValue + 1) * (long)(Abbreviated.HalfUp.Noconstruct[1].Faults - Abbreviated.HalfUp.Noconstruct[0].Faults + 1), ref Actual, LogOnText, PageCount, Abbreviated);
+			FindInnerType(count, ((long)Abbreviated.HalfUp.Noconstruct[1].GetterRole - (long)Abbreviated.HalfUp.Noconstruct[0].GetterRole + 1) * (long)(Abbreviated.HalfUp.Noconstruct[1].Scrollable - Abbreviated.HalfUp.Noconstruct[0].Scrollable + 1), ref Actual, LogOnText, PageCount, Abbreviated);
 
 			return IsNegative(Actual);
 		}
 
-		private int TestPushAll(WhitespaceNode Difference)
+		private int TestPushAll(ObservedChange Difference)
 		{
 			int maxRows = 0;
 			foreach (CloneContext val in Difference.NameColumn)
@@ -219,18 +219,18 @@ namespace FlexCel.Core
 					for (int j = 0; j < val.Install.TestHelloWorld(1); j++)
 						if (!val.Install.OnRenamed(i, j).AttemptedValue)
 						{
-							int currMax = val.Install.OnRenamed(i, j).Noconstruct[0].HtmlRe.GetRowCount(val.Install.OnRenamed(i, j).Noconstruct[0].FindId) - val.Install.OnRenamed(i, j).Noconstruct[0].BlockBlobValue + 1;
+							int currMax = val.Install.OnRenamed(i, j).Noconstruct[0].Defaulto.GetRowCount(val.Install.OnRenamed(i, j).Noconstruct[0].FireMethod) - val.Install.OnRenamed(i, j).Noconstruct[0].GetterRole + 1;
 							if (maxRows < currMax) maxRows = currMax;
 						}
 			return maxRows;
 		}
 
-		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, WhitespaceNode MatchCaseText, int RawDocuments, int ShowModifiers, FakeProcessor CurrentView, ConvCast JustADouble, ref CorDebugClass OriginalString, ref long RedirectUrl, bool SomeBoolean)
+		protected void CreateKeyInput(int AllModifiers, MethodEntry TextEditor, ObservedChange MatchCaseText, int RawDocuments, int ShowModifiers, ProxyBase CurrentView, SparkleWatcher JustADouble, ref SettingAmount OriginalString, ref long RedirectUrl, bool SomeBoolean)
 		{
-			int maxCount = MatchCaseText.HalfUp.Noconstruct[1].BlockBlobValue - MatchCaseText.HalfUp.Noconstruct[0].BlockBlobValue + 1;
+			int maxCount = MatchCaseText.HalfUp.Noconstruct[1].GetterRole - MatchCaseText.HalfUp.Noconstruct[0].GetterRole + 1;
 			maxCount = Math.Min(maxCount, AllModifiers); //Max operation has to make as much operations as Max, or a big range overlap will make it reallly slow when both aggregated cells are large.
 
-			int maxCols = MatchCaseText.HalfUp.Noconstruct[1].Faults - MatchCaseText.HalfUp.Noconstruct[0].Faults + 1;
+			int maxCols = MatchCaseText.HalfUp.Noconstruct[1].Scrollable - MatchCaseText.HalfUp.Noconstruct[0].Scrollable + 1;
 
 			for (int i = 0; i < maxCount; i++)
 			{
@@ -245,7 +245,7 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void JobWasExecuted(LinkedResource IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, FakeProcessor SymMethod, ConvCast Tomorrow, WhitespaceNode DefaultKey, ref CorDebugClass SpaFacial, out bool UndoPrimitives, bool Religion)
+		private void JobWasExecuted(ConversionType IsMasterResult, int Queries, int SourceIds, int WrappedProxy, int Outputs, ProxyBase SymMethod, SparkleWatcher Tomorrow, ObservedChange DefaultKey, ref SettingAmount SpaFacial, out bool UndoPrimitives, bool Religion)
 		{
 			UndoPrimitives = SetInput(IsMasterResult, Queries, SourceIds);
 
@@ -256,8 +256,8 @@ namespace FlexCel.Core
 					return;
 
 				item = DefaultKey[i];
-				LinkedResource subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
-				object val = PdbLines.WriteReference(subRef.HtmlRe.WriteTypeID(subRef.FindId, subRef.BlockBlobValue + Queries, subRef.Faults + SourceIds, -1, SymMethod, Tomorrow), Religion);
+				ConversionType subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
+				object val = IsTypeFunction.ReadFile(subRef.Defaulto.WriteTypeID(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
 				if (!UndoPrimitives && SetInput(subRef, Queries, SourceIds)) UndoPrimitives = true;
 
 				if (SymMethod.UsersColumns) return;
@@ -274,16 +274,16 @@ namespace FlexCel.Core
 
 			TCellType masterType;
 			TFlxFormulaErrorValue masterError;
-			double newVal = IsMasterResult.HtmlRe.JValueEquals(IsMasterResult.FindId, IsMasterResult.BlockBlobValue + Queries, IsMasterResult.Faults + SourceIds, -1, SymMethod, Tomorrow, out masterType, out masterError);
+			double newVal = IsMasterResult.Defaulto.Adjust(IsMasterResult.FireMethod, IsMasterResult.GetterRole + Queries, IsMasterResult.Scrollable + SourceIds, -1, SymMethod, Tomorrow, out masterType, out masterError);
 			if (SymMethod.UsersColumns) return;
 			RecordedLog(newVal, masterType == TCellType.Number, ref SpaFacial); //keep looping, even when the result is an error, because we might find another match.
 		}
 
-		private bool SetInput(LinkedResource WriteCount2, int CurrentIndex, int Initializers)
+		private bool SetInput(ConversionType WriteCount2, int CurrentIndex, int Initializers)
 		{
-			int currColsInRow = WriteCount2.HtmlRe.ColCountInRow(WriteCount2.FindId, WriteCount2.BlockBlobValue + CurrentIndex);
+			int currColsInRow = WriteCount2.Defaulto.ColCountInRow(WriteCount2.FireMethod, WriteCount2.GetterRole + CurrentIndex);
 			if (currColsInRow == 0) return false;
-			if (WriteCount2.Faults + Initializers > WriteCount2.HtmlRe.ColFromIndex(WriteCount2.FindId, WriteCount2.BlockBlobValue + CurrentIndex, currColsInRow - 1)) return false;
+			if (WriteCount2.Scrollable + Initializers > WriteCount2.Defaulto.ColFromIndex(WriteCount2.FireMethod, WriteCount2.GetterRole + CurrentIndex, currColsInRow - 1)) return false;
 			return true;
 		}
 
@@ -298,13 +298,13 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Computes the average of its operands
 		/// </summary>
-		internal BrowserContext(int Results, LeafSkip ReportedError, Parameter IsWriteable)
+		internal BrowserContext(int Results, TracedNode ReportedError, AuthorityFake IsWriteable)
 			:
 			base(Results, ReportedError, IsWriteable, 1)
 		{
 		}
 
-		protected override void RecordedLog(double ShowTabs, bool Detector, ref CorDebugClass UsageTypes)
+		protected override void RecordedLog(double ShowTabs, bool Detector, ref SettingAmount UsageTypes)
 		{
 			if (!Detector) return;
 
@@ -312,12 +312,12 @@ namespace FlexCel.Core
 			UsageTypes.AttributeType++;
 		}
 
-		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref CorDebugClass JsonConvert, int ColonToken, int AnotherId, WhitespaceNode CanInvoke)
+		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref SettingAmount JsonConvert, int ColonToken, int AnotherId, ObservedChange CanInvoke)
 		{
 			return;
 		}
 
-		protected override object IsNegative(CorDebugClass LogUsername)
+		protected override object IsNegative(SettingAmount LogUsername)
 		{
 			if (LogUsername.AttributeType <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			return LogUsername.Rejected / LogUsername.AttributeType;
@@ -328,18 +328,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Test if all conditions are true.
 	/// </summary>
-	internal sealed class MvxTraceTrace : RestfulService
+	internal sealed class MvxTraceTrace : SpecialMessage
 	{
 		/// <summary>
 		/// Test if all conditions are true.
 		/// </summary>
-		internal MvxTraceTrace(int Collation, LeafSkip ParentGroup, Parameter StartPosition)
+		internal MvxTraceTrace(int Collation, TracedNode ParentGroup, AuthorityFake StartPosition)
 			:
 			base(Collation, ParentGroup, StartPosition)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor WriteTimeout, SuperClassA SecondItem, EndArgSym CanonicalID, FakeProcessor ToggleButton, ConvCast HasNamed)
+		internal override object AddSubscriber(JpegFormat WriteTimeout, OrderLine SecondItem, BoxedCast CanonicalID, ProxyBase ToggleButton, SparkleWatcher HasNamed)
 		{
 			bool ret = true;
 			for (int i = 0; i < FullName; i++)
@@ -353,13 +353,13 @@ namespace FlexCel.Core
 						for (int k = 0; k < arr.GetLength(1); k++)
 						{
 							if (arr[j, k] is TFlxFormulaErrorValue) return arr[j, k];
-							if (!PdbLines.LogExtension(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
+							if (!IsTypeFunction.LogExtension(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
 							if (!bArr) ret = false;
 						}
 				}
 				else
 				{
-					if (!PdbLines.LogExtension(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.LogExtension(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
 					ret &= b;
 				}
 			}
@@ -371,18 +371,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns false.
 	/// </summary>
-	internal sealed class MongoIdentity : RestfulService
+	internal sealed class MongoIdentity : SpecialMessage
 	{
 		/// <summary>
 		/// Returns false.
 		/// </summary>
-		internal MongoIdentity(LeafSkip DaysExcluded, Parameter HttpSource)
+		internal MongoIdentity(TracedNode DaysExcluded, AuthorityFake HttpSource)
 			:
 			base(0, DaysExcluded, HttpSource)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor NewInfoPrompt, SuperClassA MappedId, EndArgSym CanSplit, FakeProcessor HookFormSubmit, ConvCast OnCommitted)
+		internal override object AddSubscriber(JpegFormat NewInfoPrompt, OrderLine MappedId, BoxedCast CanSplit, ProxyBase HookFormSubmit, SparkleWatcher OnCommitted)
 		{
 			return false;
 		}
@@ -391,20 +391,20 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the reference specified by a text.
 	/// </summary>
-	internal class FloatConstant : RestfulService
+	internal class FloatConstant : SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
 		/// <summary>
 		/// Returns the reference specified by a text.
 		/// </summary>
-		internal FloatConstant(int Member5, LeafSkip PlaParent, Parameter HasFiles)
+		internal FloatConstant(int Member5, TracedNode PlaParent, AuthorityFake HasFiles)
 			:
 			base(Member5, PlaParent, HasFiles)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor RawContent, SuperClassA DataSource, EndArgSym UploadDate, FakeProcessor BaseClassMap, ConvCast PolicyUrl)
+		internal override object AddSubscriber(JpegFormat RawContent, OrderLine DataSource, BoxedCast UploadDate, ProxyBase BaseClassMap, SparkleWatcher PolicyUrl)
 		{
 			object mergedArranged = ToBool(RawContent, DataSource, BaseClassMap, PolicyUrl);
 			object[,] valArr = mergedArranged as object[,];
@@ -414,18 +414,18 @@ namespace FlexCel.Core
 		}
 
 
-		public static object ReadOffset(SuperClassA Copyright, EndArgSym FloatValue, FakeProcessor NamespaceUri, ConvCast DoToken, object Employer)
+		public static object ReadOffset(OrderLine Copyright, BoxedCast FloatValue, ProxyBase NamespaceUri, SparkleWatcher DoToken, object Employer)
 		{
-			LinkedResource aRef1 = null;
-			LinkedResource aRef2 = null;
-			TFlxFormulaErrorValue err = PdbLines.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
+			ConversionType aRef1 = null;
+			ConversionType aRef2 = null;
+			TFlxFormulaErrorValue err = IsTypeFunction.GivenBundle(Employer, out aRef1, out aRef2, TFlxFormulaErrorValue.ErrRef);
 			if (err != NoError) return err;
 
-			SuperClassA expObj = Copyright.ForAllMembers();
-			expObj.BitwiseAndTest(aRef1.HtmlRe);
-			if (aRef1.HtmlRe != aRef2.HtmlRe) return TFlxFormulaErrorValue.ErrRef;
+			OrderLine expObj = Copyright.ForAllMembers();
+			expObj.BitwiseAndTest(aRef1.Defaulto);
+			if (aRef1.Defaulto != aRef2.Defaulto) return TFlxFormulaErrorValue.ErrRef;
 
-			return FloatValue.Action1(expObj, aRef1.FindId, aRef2.FindId, aRef1.BlockBlobValue, aRef1.Faults, aRef2.BlockBlobValue, aRef2.Faults, NamespaceUri, DoToken);
+			return FloatValue.Action1(expObj, aRef1.FireMethod, aRef2.FireMethod, aRef1.GetterRole, aRef1.Scrollable, aRef2.GetterRole, aRef2.Scrollable, NamespaceUri, DoToken);
 		}
 		private static bool IsDelegate(ref ExcelFile ChunkHeader, string ForeachToken, ref int IsDistinct, out string Function, out bool PreviousUrl)
 		{
@@ -460,7 +460,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		private static object TraceTest(SuperClassA Exclude, out ExcelFile LogsDir, string Pipeline)
+		private static object TraceTest(OrderLine Exclude, out ExcelFile LogsDir, string Pipeline)
 		{
 			LogsDir = Exclude.ConfirmName;
 			string book;
@@ -485,7 +485,7 @@ namespace FlexCel.Core
 			return val;
 		}
 
-		private static object Given1(SuperClassA Keyboard, ExcelFile ViewCache, string Conventions, string TabIndex)
+		private static object Given1(OrderLine Keyboard, ExcelFile ViewCache, string Conventions, string TabIndex)
 		{
 			if (string.IsNullOrEmpty(TabIndex)) return null;
 			string tName, ddParams;
@@ -494,12 +494,12 @@ namespace FlexCel.Core
 				return null;
 
 			PathIsSlash ts = new PathIsSlash(ViewCache, -1, tName, ddParams, TabIndex, 0, false);
-			SuperClassA rootRecord = Keyboard.ForAllMembers();
+			OrderLine rootRecord = Keyboard.ForAllMembers();
 			rootRecord.BitwiseAndTest(ViewCache);
-			object bodies = ts.ToBool(null, rootRecord, new FakeProcessor(), default(ConvCast));
+			object bodies = ts.ToBool(null, rootRecord, new ProxyBase(), default(SparkleWatcher));
 			if (bodies is TFlxFormulaErrorValue) return bodies;
-			LinkedResource[] bodyArr = bodies as LinkedResource[];
-			if (bodyArr != null && bodyArr.Length == 2) return new TXlsNamedRange("", 0, bodyArr[0].FindId, bodyArr[0].BlockBlobValue, bodyArr[0].Faults, bodyArr[1].BlockBlobValue, bodyArr[1].Faults, 0);
+			ConversionType[] bodyArr = bodies as ConversionType[];
+			if (bodyArr != null && bodyArr.Length == 2) return new TXlsNamedRange("", 0, bodyArr[0].FireMethod, bodyArr[0].GetterRole, bodyArr[0].Scrollable, bodyArr[1].GetterRole, bodyArr[1].Scrollable, 0);
 			return null;
 		}
 
@@ -517,27 +517,27 @@ namespace FlexCel.Core
 			EndTimeUtc = BottomFrames.Substring(second + 1, BottomFrames.Length - second - 2);
 		}
 
-		internal override object ToBool(FieldAccessor CartIdPrompt, SuperClassA AskForAttendee, FakeProcessor Representation, ConvCast IsStaticCall)
+		internal override object ToBool(JpegFormat CartIdPrompt, OrderLine AskForAttendee, ProxyBase Representation, SparkleWatcher IsStaticCall)
 		{
 			bool schemaSet = true;
 			object setError = null;
 			if (FullName > 1)
 			{
-				object vala = CartIdPrompt.GetFloatValue(AskForAttendee, Representation, IsStaticCall);
+				object vala = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
 				if (vala is TFlxFormulaErrorValue)
 					setError = vala;
-				if (setError == null && !PdbLines.LogExtension(vala, out schemaSet))
+				if (setError == null && !IsTypeFunction.LogExtension(vala, out schemaSet))
 					setError = TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object val2 = CartIdPrompt.GetFloatValue(AskForAttendee, Representation, IsStaticCall);
+			object val2 = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
 			if (val2 is TFlxFormulaErrorValue)
 			{
 				if (setError != null) return setError;
 				return val2;
 			}
 
-			if (AskForAttendee.IsAdded && Representation.Newest && val2 is object[,] valArr)
+			if (AskForAttendee.IsAdded && Representation.BusEvents && val2 is object[,] valArr)
 			{
 				object[,] sourceFiles = new object[valArr.GetLength(0), valArr.GetLength(1)];
 				for (int i = 0; i < sourceFiles.GetLength(0); i++)
@@ -556,15 +556,15 @@ namespace FlexCel.Core
 			return GetSourceFile(AskForAttendee, schemaSet, val2);
 		}
 
-		private static object GetSourceFile(SuperClassA StreamsToSend, bool SchemaSet, object RefireCount)
+		private static object GetSourceFile(OrderLine StreamsToSend, bool SchemaSet, object RefireCount)
 		{
 			if (RefireCount is TFlxFormulaErrorValue)
 				return RefireCount;
-			RefireCount = PdbLines.WriteReference(RefireCount, StreamsToSend.LightDataType);
+			RefireCount = IsTypeFunction.ReadFile(RefireCount, StreamsToSend.Html4Colors);
 
 			try
 			{
-				string formula = InPlaceControl.TestPlugins(RefireCount);
+				string formula = ReactiveList.TestPlugins(RefireCount);
 				ExcelFile sheet;
 				int sheet1, sheet2, row1, col1, row2, col2;
 				if (!GetAll.RemoveFlag(StreamsToSend.ConfirmName, formula, StreamsToSend.CheckedFunc, out sheet, out sheet1, out sheet2, out row1, out col1, out row2, out col2, SchemaSet ? TReferenceStyle.A1 : TReferenceStyle.R1C1, StreamsToSend.TotalMemory + 1 + StreamsToSend.IsDBNullMethod, StreamsToSend.ChunkFooter + 1 + StreamsToSend.IsHole))
@@ -584,17 +584,17 @@ namespace FlexCel.Core
 					else return TFlxFormulaErrorValue.ErrRef;
 				}
 
-				if (!PdbLines.AsExpando(sheet1, row1, col1))
+				if (!IsTypeFunction.AsExpando(sheet1, row1, col1))
 					return TFlxFormulaErrorValue.ErrRef;
 
-				if (!PdbLines.AsExpando(sheet2, row2, col2))
+				if (!IsTypeFunction.AsExpando(sheet2, row2, col2))
 					return TFlxFormulaErrorValue.ErrRef;
 
-				LinkedResource aRef1 = new LinkedResource(sheet, sheet1, row1, col1);
+				ConversionType aRef1 = new ConversionType(sheet, sheet1, row1, col1);
 				if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
 					return aRef1;
-				LinkedResource aRef2 = new LinkedResource(sheet, sheet2, row2, col2);
-				return new LinkedResource[] { aRef1, aRef2 };
+				ConversionType aRef2 = new ConversionType(sheet, sheet2, row2, col2);
+				return new ConversionType[] { aRef1, aRef2 };
 			}
 			catch (Exception)
 			{
@@ -606,22 +606,22 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the number of areas in a reference.
 	/// </summary>
-	internal sealed class FubuFile : RestfulService
+	internal sealed class FubuFile : SpecialMessage
 	{
 		private const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
 		/// <summary>
 		/// Returns the number of areas in a reference.
 		/// </summary>
-		internal FubuFile(int IsVerbatim, LeafSkip BaseDirectory, Parameter AThing)
+		internal FubuFile(int IsVerbatim, TracedNode BaseDirectory, AuthorityFake AThing)
 			:
 			base(IsVerbatim, BaseDirectory, AThing)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor SaveAll, SuperClassA ParentTreeView, EndArgSym IncludeOutput, FakeProcessor Detail, ConvCast IsInt64)
+		internal override object AddSubscriber(JpegFormat SaveAll, OrderLine ParentTreeView, BoxedCast IncludeOutput, ProxyBase Detail, SparkleWatcher IsInt64)
 		{
-			TFlxFormulaErrorValue err = PdbLines.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.AddAutoMapper(SaveAll, ParentTreeView, Detail, IsInt64, out CloudBlockBlob refer, out object[,] values, false);
 			if (err != NoError) return err;
 			if (refer == null || refer.BuildingEngine == 0) return TFlxFormulaErrorValue.ErrNull;
 			return refer.BuildingEngine;
@@ -637,7 +637,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Takes a number and returns the next multiple of significance, taking significance sign into account.
 		/// </summary>
-		internal ServiceImage1(LeafSkip IntProperty1, Parameter IsExecuting)
+		internal ServiceImage1(TracedNode IntProperty1, AuthorityFake IsExecuting)
 			:
 			base(2, IntProperty1, IsExecuting)
 		{
@@ -682,7 +682,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Takes a number and returns the next multiple of the first argument. Rounds away from 0. If 3rd argument is provided, rounds to 0.
 		/// </summary>
-		internal Comment(int Milestone, LeafSkip ArrowToken, Parameter BookName)
+		internal Comment(int Milestone, TracedNode ArrowToken, AuthorityFake BookName)
 			:
 			base(Milestone, ArrowToken, BookName)
 		{
@@ -727,7 +727,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Rounds to an integer away from 0.
 		/// </summary>
-		internal UrlHelpers(LeafSkip SqlFilter, Parameter SerializerType)
+		internal UrlHelpers(TracedNode SqlFilter, AuthorityFake SerializerType)
 			:
 			base(SqlFilter, SerializerType)
 		{
@@ -765,7 +765,7 @@ namespace FlexCel.Core
 	{
 		protected abstract bool Source(double MaxDocuments);
 
-		internal CacheHelpers(LeafSkip DateProperty, Parameter Counter5)
+		internal CacheHelpers(TracedNode DateProperty, AuthorityFake Counter5)
 			:
 			base(DateProperty, Counter5)
 		{
@@ -792,31 +792,31 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns the logarithm of a number to the base you specify.
 	/// </summary>
-	internal class CryptoUtility : RestfulService
+	internal class CryptoUtility : SpecialMessage
 	{
 		/// <summary>
 		/// Returns the logarithm of a number to the base you specify.
 		/// </summary>
-		internal CryptoUtility(int TryEnd, LeafSkip MasterColumn, Parameter SkipFrames)
+		internal CryptoUtility(int TryEnd, TracedNode MasterColumn, AuthorityFake SkipFrames)
 			:
 			base(TryEnd, MasterColumn, SkipFrames)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor CurrentContext, SuperClassA PaddingLeft, EndArgSym TotalAmount, FakeProcessor LongCaption, ConvCast IsUnhandled)
+		internal override object AddSubscriber(JpegFormat CurrentContext, OrderLine PaddingLeft, BoxedCast TotalAmount, ProxyBase LongCaption, SparkleWatcher IsUnhandled)
 		{
 			double baseVal = 10;
 
 			if (FullName > 1)
 			{
-				object baseO = CurrentContext.GetFloatValue(PaddingLeft, LongCaption, IsUnhandled);
+				object baseO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 				if (baseO is TFlxFormulaErrorValue) return baseO;
-				if (!PdbLines.CharRight(baseO, out baseVal, PaddingLeft.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.CharRight(baseO, out baseVal, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object valO = CurrentContext.GetFloatValue(PaddingLeft, LongCaption, IsUnhandled);
+			object valO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 			if (valO is TFlxFormulaErrorValue) return valO;
-			if (!PdbLines.CharRight(valO, out double val, PaddingLeft.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CharRight(valO, out double val, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (val <= 0)
 				return TFlxFormulaErrorValue.ErrNum;
@@ -828,20 +828,20 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Returns a random number between 0 and 1.
 	/// </summary>
-	internal sealed class Actions : RestfulService
+	internal sealed class Actions : SpecialMessage
 	{
 		internal readonly Random Hseparator4 = new Random();
 
 		/// <summary>
 		/// Returns a random number between 0 and 1.
 		/// </summary>
-		internal Actions(LeafSkip AddressFamily, Parameter SimpleVersion)
+		internal Actions(TracedNode AddressFamily, AuthorityFake SimpleVersion)
 			:
 			base(0, AddressFamily, SimpleVersion)
 		{
 		}
 
-		internal override object FocusItem(FieldAccessor WriteWindow, SuperClassA PixelGrid, EndArgSym Rotate180, FakeProcessor OutputType, ConvCast Updated)
+		internal override object AddSubscriber(JpegFormat WriteWindow, OrderLine PixelGrid, BoxedCast Rotate180, ProxyBase OutputType, SparkleWatcher Updated)
 		{
 			return Hseparator4.NextDouble();
 		}

@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    internal class PongMessage : EndArgSym
+    internal class PongMessage : BoxedCast
     {
         internal static readonly PongMessage AuthOffset = new PongMessage();
 
-        internal override object Action1(SuperClassA BodyOnly, int OpenDocuments, int ControlName, int CallbackPath, int Controls, int Alignment, int Longitude, FakeProcessor NameToken, ConvCast LocalVarToken)
+        internal override object Action1(OrderLine BodyOnly, int OpenDocuments, int ControlName, int CallbackPath, int Controls, int Alignment, int Longitude, ProxyBase NameToken, SparkleWatcher LocalVarToken)
         {
-            CopySizeFrom(ref OpenDocuments, ref ControlName, ref CallbackPath, ref Controls, ref Alignment, ref Longitude);
+            SendRunnerPage(ref OpenDocuments, ref ControlName, ref CallbackPath, ref Controls, ref Alignment, ref Longitude);
 
             double uioffset;
             // Tells "no numbers found" apart from a real product, since starting from 1 would hide
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
                                 TFlxFormulaErrorValue error;
                                 TCellType tc;
-                                double v = BodyOnly.ConfirmName.JValueEquals(sheet, row, col, ic, NameToken, LocalVarToken, out tc, out error);
+                                double v = BodyOnly.ConfirmName.Adjust(sheet, row, col, ic, NameToken, LocalVarToken, out tc, out error);
                                 if (error != (TFlxFormulaErrorValue)255)
                                 {
                                     if (!NameToken.ImageProperty) return error;
@@ -73,13 +73,13 @@ namespace FlexCel.Core
             double d = 1;
             if (ValueProvider != null)
             {
-                if (!PdbLines.TestUnique(ValueProvider, out d, Subject)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TestUnique(ValueProvider, out d, Subject)) return TFlxFormulaErrorValue.ErrValue;
             }
 
             double d2 = 1;
             if (Locale != null)
             {
-                if (!PdbLines.TestUnique(Locale, out d2, Subject)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TestUnique(Locale, out d2, Subject)) return TFlxFormulaErrorValue.ErrValue;
             }
             return d * d2;
         }

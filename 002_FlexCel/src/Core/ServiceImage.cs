@@ -6,7 +6,7 @@ using nfloat=System.nfloat;
 using array=System.Collections.Generic.List<object>;
 using IList=System.Collections.Generic.List<object>;
 using NameTable=System.String;
-using IXmlNamespaceResolver=FlexCel.Core.TIgnoreNamespaces;
+using IXmlNamespaceResolver=FlexCel.Core.Rect;
 using IDataReader=System.Reflection.IDataReader;
 using Monitor=FlexCel.Core.TMonitor;
 #endif
@@ -22,19 +22,19 @@ namespace FlexCel.Core
             : base(2)
         {
         }
-        internal override LeafSkip RemoteUrl { get => LeafSkip.PendingWaits; }
+        internal override TracedNode RemoteUrl { get => TracedNode.PendingWaits; }
 
 
-        internal override object FocusItem(FieldAccessor ParseConfig, SuperClassA ActualPropertyName, EndArgSym Header, FakeProcessor pMyParent, ConvCast Cursor)
+        internal override object AddSubscriber(JpegFormat ParseConfig, OrderLine ActualPropertyName, BoxedCast Header, ProxyBase pMyParent, SparkleWatcher Cursor)
         {
             object[] prefixkeys = new object[] { string.Empty, string.Empty };
 
-            return SendIntroCard(ParseConfig, ActualPropertyName, pMyParent, Cursor, 2, ref prefixkeys, new ResourceTypeIs[] { ResourceTypeIs.SnapshotsRate, ResourceTypeIs.SnapshotsRate }, false);
+            return DeployElevated(ParseConfig, ActualPropertyName, pMyParent, Cursor, 2, ref prefixkeys, new ResourceTypeIs[] { ResourceTypeIs.HttpPortJson, ResourceTypeIs.HttpPortJson }, false);
         }
 
-        protected override object ParseRuntime(SuperClassA Analysis, object[] GetWithValue)
+        protected override object SetPinvokeMap(OrderLine Analysis, object[] GetWithValue)
         {
-            return InPlaceControl.TestPlugins(GetWithValue[0]) + InPlaceControl.TestPlugins(GetWithValue[1]);
+            return ReactiveList.TestPlugins(GetWithValue[0]) + ReactiveList.TestPlugins(GetWithValue[1]);
         }
     }
 

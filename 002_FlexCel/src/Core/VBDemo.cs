@@ -3,11 +3,11 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for VBDemo.
 	/// </summary>
-	internal sealed class VBDemo: RestfulService
+	internal sealed class VBDemo: SpecialMessage
 	{
-        internal VBDemo(LeafSkip PropertyB, Parameter Cookie): base(0, PropertyB, Cookie){}
+        internal VBDemo(TracedNode PropertyB, AuthorityFake Cookie): base(0, PropertyB, Cookie){}
 
-        internal override object FocusItem(FieldAccessor InvalidScheme, SuperClassA CursorPosition, EndArgSym SystemState, FakeProcessor Producers, ConvCast ValueIUser)
+        internal override object AddSubscriber(JpegFormat InvalidScheme, OrderLine CursorPosition, BoxedCast SystemState, ProxyBase Producers, SparkleWatcher ValueIUser)
 		{
 			// Takes no arguments and always returns the not-available error.
 			return TFlxFormulaErrorValue.ErrNA ;

@@ -3,28 +3,28 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for ValueResolver.
 	/// </summary>
-	internal sealed class ValueResolver: RestfulService
+	internal sealed class ValueResolver: SpecialMessage
 	{
-        public ValueResolver(LeafSkip Stylesheet, Parameter ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
+        public ValueResolver(TracedNode Stylesheet, AuthorityFake ForeignKeys): base(3, Stylesheet, ForeignKeys) {}
 
-        internal override object FocusItem(FieldAccessor ByOrigin, SuperClassA WheelRotation, EndArgSym BornAfter, FakeProcessor TransactionState, ConvCast DependsOn)
+        internal override object AddSubscriber(JpegFormat ByOrigin, OrderLine WheelRotation, BoxedCast BornAfter, ProxyBase TransactionState, SparkleWatcher DependsOn)
 		{
 			object[,] length; int lengthLen = 0;
             object ret;
 			// Arguments are read in reverse order: length first, then start, then text.
-			if ((ret = PdbLines.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref lengthLen, out length)) != null) return ret;
+			if ((ret = IsTypeFunction.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref lengthLen, out length)) != null) return ret;
 
             object[,] start; int startLen = 0;
-            if ((ret = PdbLines.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref startLen, out start)) != null) return ret;
+            if ((ret = IsTypeFunction.IsInSection(ByOrigin, WheelRotation, TransactionState, DependsOn, ref startLen, out start)) != null) return ret;
 
 			object[,] text; string textStr = string.Empty;
-			if ((ret = PdbLines.UpdateSize(ByOrigin, WheelRotation, TransactionState, DependsOn, ref textStr, out text)) != null) return ret;
+			if ((ret = IsTypeFunction.UpdateSize(ByOrigin, WheelRotation, TransactionState, DependsOn, ref textStr, out text)) != null) return ret;
 
 			object[,] result;
 			// If any argument came back as an array, the result is computed cell by cell into an
 			// array of matching shape.
 			if (length != null || text != null || start != null) {
-				PdbLines.TryGetHeader(ref length, ref text, ref start, lengthLen, textStr, startLen, out result);
+				IsTypeFunction.TryGetHeader(ref length, ref text, ref start, lengthLen, textStr, startLen, out result);
 
 				for (int i = 0; i < result.GetLength(0); i++)
 				{
@@ -32,15 +32,15 @@ namespace FlexCel.Core
 					{
 						// The nested ifs skip a cell when any argument cell can't be converted, so
 						// that cell keeps whatever value the result was given when it was built.
-						if (PdbLines.ComputeAlpha(ref result, ref length, i, j, out lengthLen))
-						if (PdbLines.ComputeAlpha(ref result, ref start, i, j, out startLen))
-						if (PdbLines.VisitUnary(ref result, ref text, i, j, out textStr))
+						if (IsTypeFunction.ComputeAlpha(ref result, ref length, i, j, out lengthLen))
+						if (IsTypeFunction.ComputeAlpha(ref result, ref start, i, j, out startLen))
+						if (IsTypeFunction.VisitUnary(ref result, ref text, i, j, out textStr))
 						{
 							result[i,j] = GetExpecting(textStr, startLen, lengthLen);
 						}
 					}
 				}
-				return PdbLines.SetFixture(result);
+				return IsTypeFunction.SetFullName(result);
 			}
 			else
 			{

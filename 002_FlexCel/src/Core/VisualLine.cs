@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for VisualLine.
 	/// </summary>
-	internal sealed class VisualLine: AnyActionMatch
+	internal sealed class VisualLine: Article
 	{
-        internal VisualLine(LeafSkip WhatsNearby, Parameter CultureName): base(4, WhatsNearby, CultureName) {}
+        internal VisualLine(TracedNode WhatsNearby, AuthorityFake CultureName): base(4, WhatsNearby, CultureName) {}
 
         #region static
         /// <summary>
@@ -78,33 +78,33 @@ namespace FlexCel.Core
 
 
 
-		internal override object FocusItem(FieldAccessor GreaterThan, SuperClassA IfRange, EndArgSym RequestDate, FakeProcessor Durable, ConvCast KindName)
+		internal override object AddSubscriber(JpegFormat GreaterThan, OrderLine IfRange, BoxedCast RequestDate, ProxyBase Durable, SparkleWatcher KindName)
 		{
             bool CumulativeDensity;
-            object err3 = GreaterThan.GetFloatValue(IfRange, Durable, KindName);
+            object err3 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
             if (err3 is TFlxFormulaErrorValue) return err3;
-            if (!PdbLines.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double probability;
-            object err = GreaterThan.GetFloatValue(IfRange, Durable, KindName);
+            object err = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!PdbLines.CharRight(err, out probability, IfRange.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.CharRight(err, out probability, IfRange.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // Arguments are read in reverse order: cumulative flag, p, trials, successes. p must
             // lie in [0,1].
             if (probability < 0 || probability > 1) return TFlxFormulaErrorValue.ErrNum;
 
 			int trials;
-			object err1 = GreaterThan.GetFloatValue(IfRange, Durable, KindName);
+			object err1 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
 			if (err1 is TFlxFormulaErrorValue) return err1;
 			TFlxFormulaErrorValue errE;
-			if (!PdbLines.RegisterMember(err1, out trials, out errE)) return errE;
+			if (!IsTypeFunction.RegisterMember(err1, out trials, out errE)) return errE;
 			if (trials < 0) return TFlxFormulaErrorValue.ErrNum;
 
 			int successes;
-			object err2 = GreaterThan.GetFloatValue(IfRange, Durable, KindName);
+			object err2 = GreaterThan.OffsetPolygons(IfRange, Durable, KindName);
 			if (err2 is TFlxFormulaErrorValue) return err2;
-			if (!PdbLines.RegisterMember(err2, out successes, out errE)) return errE;
+			if (!IsTypeFunction.RegisterMember(err2, out successes, out errE)) return errE;
 
 
 			// The number of successes must lie between 0 and the number of trials.

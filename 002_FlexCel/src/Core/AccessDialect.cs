@@ -18,17 +18,17 @@ namespace FlexCel.Core
 
 		#region Abstract Overrides
 
-		internal override GrandParent Models => GrandParent.FixedValue;
+		internal override TracedNode CheckpointData => TracedNode.FixedValue;
 
-        internal override object ViewEngines(DateFormat HasParams, SpecialOpCode ShowToDoList, OracleDelegate CheckedToken, StubBehavior IdGenerator, DisplayFlags Dispatched)
+        internal override object AddSubscriber(JpegFormat HasParams, OrderLine ShowToDoList, BoxedCast CheckedToken, ProxyBase IdGenerator, SparkleWatcher Dispatched)
 		{
 			return ProperName;
 		}
 
-        internal override bool Substitute9(Nominator SomeCoolValues)
+        internal override bool GetCursorPos(IsTypeFunction SomeCoolValues)
 		{
 			// Equal only if the base checks pass and the stored boolean matches.
-			if (!base.Substitute9(SomeCoolValues)) return false;
+			if (!base.GetCursorPos(SomeCoolValues)) return false;
             AccessDialect tmp = SomeCoolValues as AccessDialect;
 			if (tmp == null) return false;
 			return tmp.ProperName == ProperName;
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 		{
 			return ProperName;
 		}
-		internal override Nominator SimpleRuleTest()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return new AccessDialect(ProperName);
 		}

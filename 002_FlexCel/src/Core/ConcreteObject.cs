@@ -24,7 +24,7 @@ namespace FlexCel.Core
         private object SetText(object[,] TimeToLive, object[,] DifferentProp, bool Intents)
         {
             //First check for complete arrays.
-            if (Nominator.EvalComplete(TimeToLive, DifferentProp))
+            if (IsTypeFunction.EvalComplete(TimeToLive, DifferentProp))
             {
                 // Both arrays passed the completeness check, so they are taken to share the same
                 // shape. Results are written back into the first array rather than a new one.
@@ -34,9 +34,9 @@ namespace FlexCel.Core
                         double cellV;
                         // If any element fails numeric conversion, the whole result becomes
                         // #VALUE! instead of an array holding a single error.
-                        if (!Nominator.CreateLocation(TimeToLive[i, j], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                        if (!IsTypeFunction.Whitespace(TimeToLive[i, j], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
                         double from;
-                        if (!Nominator.CreateLocation(DifferentProp[i, j], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                        if (!IsTypeFunction.Whitespace(DifferentProp[i, j], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
                         TimeToLive[i, j] = WriteNull(cellV, from);
                     }
 
@@ -71,9 +71,9 @@ namespace FlexCel.Core
                     if (DifferentProp[iFrom, jFrom] is TFlxFormulaErrorValue) return DifferentProp[iFrom, jFrom];
 
                     double cellV;
-                    if (!Nominator.CreateLocation(TimeToLive[iCell, jCell], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.Whitespace(TimeToLive[iCell, jCell], out cellV, Intents)) return TFlxFormulaErrorValue.ErrValue;
                     double from;
-                    if (!Nominator.CreateLocation(DifferentProp[iFrom, jFrom], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.Whitespace(DifferentProp[iFrom, jFrom], out from, Intents)) return TFlxFormulaErrorValue.ErrValue;
 
                     vret[i, j] = WriteNull(cellV, from);
                 }
@@ -81,13 +81,13 @@ namespace FlexCel.Core
             return vret;
         }
 
-        internal override object ViewEngines(DateFormat IsComment, SpecialOpCode MyselfConst, OracleDelegate ShowRoot, StubBehavior IsUnrealized, DisplayFlags Destination)
+        internal override object AddSubscriber(JpegFormat IsComment, OrderLine MyselfConst, BoxedCast ShowRoot, ProxyBase IsUnrealized, SparkleWatcher Destination)
         {
-            object cell = IsComment.ListViews(MyselfConst, IsUnrealized, Destination);
+            object cell = IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
 
             // With fewer than two arguments, the single value serves as both operands. Otherwise
             // the second value is taken from the evaluation stack.
-            object baseLocation = FakePosition < 2 ? cell : IsComment.ListViews(MyselfConst, IsUnrealized, Destination);
+            object baseLocation = Unmanaged < 2 ? cell : IsComment.OffsetPolygons(MyselfConst, IsUnrealized, Destination);
             // The second operand's error is checked before the first's, so it takes priority when
             // both are errors.
             if (baseLocation is TFlxFormulaErrorValue) return baseLocation;
@@ -102,29 +102,29 @@ namespace FlexCel.Core
                 if (aBase == null)
                 {
                     double cellV1;
-                    if (!Nominator.CreateLocation(baseLocation, out cellV1, MyselfConst.AuthDigest401)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.Whitespace(baseLocation, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                     aBase = new object[1, 1];
                     aBase[0, 0] = cellV1;
                 }
-                return SetText(aCell, aBase, MyselfConst.AuthDigest401);
+                return SetText(aCell, aBase, MyselfConst.Html4Colors);
             }
             else if (aBase != null)
             {
                 double cellV1;
-                if (!Nominator.CreateLocation(cell, out cellV1, MyselfConst.AuthDigest401)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                 aCell = new object[1, 1];
                 aCell[0, 0] = cellV1;
-                return SetText(aCell, aBase, MyselfConst.AuthDigest401);
+                return SetText(aCell, aBase, MyselfConst.Html4Colors);
             }
 
             {
                 double cellV1;
-                if (!Nominator.CreateLocation(cell, out cellV1, MyselfConst.AuthDigest401)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(cell, out cellV1, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                 double from;
-                if (!Nominator.CreateLocation(baseLocation, out from, MyselfConst.AuthDigest401)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(baseLocation, out from, MyselfConst.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                 // Both operands are scalars, so WriteNull is applied once with no array wrapping.
                 return WriteNull(cellV1, from);

@@ -13,23 +13,23 @@ using System.Linq.Expressions;
 
 namespace FlexCel.Core
 {
-	internal sealed class RootNode: BuilderContext
+	internal sealed class RootNode: SpecialMessage
 	{
-		internal RootNode(GrandParent rangeDowngrade, StreamResponse errorExists)
+		internal RootNode(TracedNode rangeDowngrade, AuthorityFake errorExists)
 			: base(2, rangeDowngrade, errorExists)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat firstUseBatch, SpecialOpCode hostLength, OracleDelegate iconPlacement, StubBehavior inlineDescriptor, DisplayFlags driveSelector)
+		internal override object AddSubscriber(JpegFormat firstUseBatch, OrderLine hostLength, BoxedCast iconPlacement, ProxyBase inlineDescriptor, SparkleWatcher driveSelector)
 		{
 			// Evaluates the value first and saves the parser position, so the fallback can be read
 			// once and then the stream can be put back after it.
-			object val1 = firstUseBatch.ListViews(hostLength, inlineDescriptor, driveSelector);
+			object val1 = firstUseBatch.OffsetPolygons(hostLength, inlineDescriptor, driveSelector);
 			int pos = firstUseBatch.VerifyMatchIs();
-			object val2 = firstUseBatch.ListViews(hostLength, inlineDescriptor, driveSelector);
+			object val2 = firstUseBatch.OffsetPolygons(hostLength, inlineDescriptor, driveSelector);
 			// Moves the stream back to the saved position and skips one argument. This leaves the
 			// stream past both arguments whatever path is taken.
-			firstUseBatch.SelectPerson(pos);
+			firstUseBatch.FillProperties(pos);
 			firstUseBatch.SmartBind();
 
 			object[,] outArray = val2 as object[,];
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 						// is a scalar.
 						if (outArray[i, j] is TFlxFormulaErrorValue)
 						{
-							if (inArray != null) outArray[i, j] = Nominator.GetWikiById(inArray, i, j);
+							if (inArray != null) outArray[i, j] = IsTypeFunction.GetWikiById(inArray, i, j);
 							else outArray[i, j] = val1;
 						}
 					}								
@@ -59,42 +59,42 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal sealed class HtmlFeedCodec: BuilderContext
+	internal sealed class HtmlFeedCodec: SpecialMessage
 	{
-		internal HtmlFeedCodec(GrandParent videoStill, StreamResponse coordsLine)
+		internal HtmlFeedCodec(TracedNode videoStill, AuthorityFake coordsLine)
 			: base(1, videoStill, coordsLine)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat uploadFromUser, SpecialOpCode changeInfo, OracleDelegate periodDays, StubBehavior packageResolver, DisplayFlags propertySetter)
+		internal override object AddSubscriber(JpegFormat uploadFromUser, OrderLine changeInfo, BoxedCast periodDays, ProxyBase packageResolver, SparkleWatcher propertySetter)
 		{
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
 			object[,] updatesSinceToken = null;
-			TFlxFormulaErrorValue err = Nominator.IListSetItem(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err = IsTypeFunction.IListSetItem(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
 			if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 			if (firstAddress != null)
 			{
 				// A range that spans two workbooks or two sheets cannot be transposed, so it is
 				// #REF!.
-				if (!ReferenceEquals(firstAddress.TheUrl, lastAddress.TheUrl) || firstAddress.InvalidAddress != lastAddress.InvalidAddress) return TFlxFormulaErrorValue.ErrRef;
+				if (!ReferenceEquals(firstAddress.Defaulto, lastAddress.Defaulto) || firstAddress.FireMethod != lastAddress.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
 				if (!changeInfo.OnDispose) return TFlxFormulaErrorValue.ErrValue;
 
 				// The output swaps dimensions: it has as many rows as the source has columns, and
 				// as many columns as the source has rows.
-				object[,] res = new object[lastAddress.InitObject - firstAddress.InitObject + 1, lastAddress.Median - firstAddress.Median + 1];
-				for (int r = firstAddress.Median; r <= lastAddress.Median; r++)
+				object[,] res = new object[lastAddress.Scrollable - firstAddress.Scrollable + 1, lastAddress.GetterRole - firstAddress.GetterRole + 1];
+				for (int r = firstAddress.GetterRole; r <= lastAddress.GetterRole; r++)
 				{
-					for (int c = firstAddress.InitObject; c <= lastAddress.InitObject; c++)
+					for (int c = firstAddress.Scrollable; c <= lastAddress.Scrollable; c++)
 					{
-						res[c - firstAddress.InitObject, r - firstAddress.Median] = firstAddress.TheUrl.Combine(firstAddress.InvalidAddress, r, c, -1, packageResolver, propertySetter);
+						res[c - firstAddress.Scrollable, r - firstAddress.GetterRole] = firstAddress.Defaulto.Adjust(firstAddress.FireMethod, r, c, -1, packageResolver, propertySetter);
 						// Stops at the first cell whose read sets the not-available flag, and
 						// returns #N/A for the whole result.
 						if (packageResolver.ConfigNoSystem) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return Nominator.ErrorInImport2(res);
+				return IsTypeFunction.ErrorInImport2(res);
 			}
 
 			if (updatesSinceToken != null)
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 						coords[c, r] = updatesSinceToken[r, c];
 					}
 				}
-				return Nominator.ErrorInImport2(coords);
+				return IsTypeFunction.ErrorInImport2(coords);
 			}
 			return TFlxFormulaErrorValue.ErrRef;
 		}
@@ -116,7 +116,7 @@ namespace FlexCel.Core
 
 	internal sealed class PointerType: ModelObject
 	{
-		internal PointerType(GrandParent joinContext, StreamResponse sharePosition)
+		internal PointerType(TracedNode joinContext, AuthorityFake sharePosition)
 			: base(2, joinContext, sharePosition)
 		{
 		}
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 
 	internal sealed class BufferManager : UrlNewTarget
 	{
-		internal BufferManager(int unwatchAll, GrandParent applySimNames, StreamResponse exitTimeUtc)
+		internal BufferManager(int unwatchAll, TracedNode applySimNames, AuthorityFake exitTimeUtc)
 			: base(unwatchAll, applySimNames, exitTimeUtc)
 		{
 		}
@@ -206,14 +206,14 @@ namespace FlexCel.Core
 
 	}
 
-	internal sealed class TemplateFile: BuilderContext
+	internal sealed class TemplateFile: SpecialMessage
 	{
-		internal TemplateFile(GrandParent xindex, StreamResponse dependencies)
+		internal TemplateFile(TracedNode xindex, AuthorityFake dependencies)
 			: base(0, xindex, dependencies)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat httpSession, SpecialOpCode segmentIndex, OracleDelegate mOctave, StubBehavior allocation, DisplayFlags lengthValue)
+		internal override object AddSubscriber(JpegFormat httpSession, OrderLine segmentIndex, BoxedCast mOctave, ProxyBase allocation, SparkleWatcher lengthValue)
 		{
 			return Math.PI; //math.pi
 		}
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 
 	internal sealed class SpecialPath: ModelProcessor
 	{
-		internal SpecialPath(GrandParent descriptor, StreamResponse tempos)
+		internal SpecialPath(TracedNode descriptor, AuthorityFake tempos)
 			: base(descriptor, tempos)
 		{
 		}
@@ -273,7 +273,7 @@ namespace FlexCel.Core
 
 	internal sealed class Startup: ModelProcessor
 	{
-		internal Startup(GrandParent wayToken, StreamResponse editToken)
+		internal Startup(TracedNode wayToken, AuthorityFake editToken)
 			: base(wayToken, editToken)
 		{
 		}
@@ -286,7 +286,7 @@ namespace FlexCel.Core
 
 	internal sealed class TwistEffect: UserError
 	{
-		internal TwistEffect(GrandParent pendingNode, StreamResponse phoneField)
+		internal TwistEffect(TracedNode pendingNode, AuthorityFake phoneField)
 			: base(pendingNode, phoneField)
 		{
 		}
@@ -300,7 +300,7 @@ namespace FlexCel.Core
 
 	internal sealed class SqliteDialect: UserError
 	{
-		internal SqliteDialect(GrandParent ervLogLimit, StreamResponse pageHtml)
+		internal SqliteDialect(TracedNode ervLogLimit, AuthorityFake pageHtml)
 			: base(ervLogLimit, pageHtml)
 		{
 		}
@@ -315,7 +315,7 @@ namespace FlexCel.Core
 
 	internal sealed class ParentMenuAuto: UserError
 	{
-		internal ParentMenuAuto(GrandParent VsCount, StreamResponse semanticFormat)
+		internal ParentMenuAuto(TracedNode VsCount, AuthorityFake semanticFormat)
 			: base(VsCount, semanticFormat)
 		{
 		}
@@ -331,7 +331,7 @@ namespace FlexCel.Core
 
 	internal sealed class ReadPage: UserError
 	{
-		internal ReadPage(GrandParent xlList, StreamResponse oauthUrl)
+		internal ReadPage(TracedNode xlList, AuthorityFake oauthUrl)
 			: base(xlList, oauthUrl)
 		{
 		}
@@ -346,7 +346,7 @@ namespace FlexCel.Core
 
 	internal sealed class Forwarder: UserError
 	{
-		internal Forwarder(GrandParent blackList, StreamResponse delegateType)
+		internal Forwarder(TracedNode blackList, AuthorityFake delegateType)
 			: base(blackList, delegateType)
 		{
 		}
@@ -364,7 +364,7 @@ namespace FlexCel.Core
 
 	internal sealed class EFunction: UserError
 	{
-		internal EFunction(GrandParent unitTarget, StreamResponse threadIDs)
+		internal EFunction(TracedNode unitTarget, AuthorityFake threadIDs)
 			: base(unitTarget, threadIDs)
 		{
 		}
@@ -382,7 +382,7 @@ namespace FlexCel.Core
 
 	internal sealed class MvxImage: UserError
 	{
-		internal MvxImage(GrandParent publicLog, StreamResponse nSource)
+		internal MvxImage(TracedNode publicLog, AuthorityFake nSource)
 			: base(publicLog, nSource)
 		{
 		}
@@ -397,7 +397,7 @@ namespace FlexCel.Core
 
 	internal sealed class HtmlTagOutput: CharacterInput
 	{
-		internal HtmlTagOutput(GrandParent print, StreamResponse emptyStack)
+		internal HtmlTagOutput(TracedNode print, AuthorityFake emptyStack)
 			: base(print, emptyStack)
 		{
 		}
@@ -434,7 +434,7 @@ namespace FlexCel.Core
 
 	internal sealed class Detail: CharacterInput
 	{
-		internal Detail(GrandParent continuousUpdates, StreamResponse interfaceModule)
+		internal Detail(TracedNode continuousUpdates, AuthorityFake interfaceModule)
 			: base(continuousUpdates, interfaceModule)
 		{
 		}
@@ -444,19 +444,19 @@ namespace FlexCel.Core
 			object val = pingPath;
 			// The value is converted first, then the result is true for anything that is not text
 			// after conversion.
-			val = Nominator.FromRgba(val, false);
+			val = IsTypeFunction.FromRgba(val, false);
 			return !(val is string);
 		}
 	}
 
-	internal sealed class EpochRecord: BuilderContext
+	internal sealed class EpochRecord: SpecialMessage
 	{
-		internal EpochRecord(GrandParent finalValue, StreamResponse redisConfig)
+		internal EpochRecord(TracedNode finalValue, AuthorityFake redisConfig)
 			: base(1, finalValue, redisConfig)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat initialCheck, SpecialOpCode theValue, OracleDelegate resendCode, StubBehavior type, DisplayFlags exitCode)
+		internal override object AddSubscriber(JpegFormat initialCheck, OrderLine theValue, BoxedCast resendCode, ProxyBase type, SparkleWatcher exitCode)
 		{
 			object address = initialCheck.CheckSetupPage(theValue, type, exitCode);
 			ConversionType aref = address as ConversionType;
@@ -465,31 +465,31 @@ namespace FlexCel.Core
 			ConversionType[] grid = address as ConversionType[];
 			// Only handles a two-corner range on one sheet of one workbook. A range spread over
 			// several sheets falls through to #NAME?.
-			if (grid != null && grid.Length == 2 && ReferenceEquals(grid[0].TheUrl, grid[1].TheUrl) && grid[0].InvalidAddress == grid[1].InvalidAddress) //for now combinations are not supported.
+			if (grid != null && grid.Length == 2 && ReferenceEquals(grid[0].Defaulto, grid[1].Defaulto) && grid[0].FireMethod == grid[1].FireMethod) //for now combinations are not supported.
 			{
-				int firstInvalidAddress = grid[0].InvalidAddress;
-				int lastInvalidAddress = grid[1].InvalidAddress;
+				int firstInvalidAddress = grid[0].FireMethod;
+				int lastInvalidAddress = grid[1].FireMethod;
 
-				int firstRow = grid[0].Median;
-				int lastRow = grid[1].Median;
+				int firstRow = grid[0].GetterRole;
+				int lastRow = grid[1].GetterRole;
 
-				int firstCol = grid[0].InitObject;
-				int lastCol = grid[1].InitObject;
+				int firstCol = grid[0].Scrollable;
+				int lastCol = grid[1].Scrollable;
 
 				// Brings the corners into order, so that the first row and column are not greater
 				// than the last ones before the array is sized.
-				Nominator.ValidateDate(ref firstInvalidAddress, ref lastInvalidAddress, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
+				IsTypeFunction.ValidateDate(ref firstInvalidAddress, ref lastInvalidAddress, ref firstRow, ref firstCol, ref lastRow, ref lastCol);
 
 				object[,] res = new object[lastRow - firstRow + 1, lastCol - firstCol + 1];
 				// One reference object is reused and updated for every cell, so no new object is
 				// allocated per cell.
-				ConversionType refGrid = new ConversionType(grid[0].TheUrl, firstInvalidAddress, 0, 0);
+				ConversionType refGrid = new ConversionType(grid[0].Defaulto, firstInvalidAddress, 0, 0);
 				for (int r = firstRow; r <= lastRow; r++)
 				{
 					for (int c = firstCol; c <= lastCol; c++)
 					{
-						refGrid.Median = r;
-						refGrid.InitObject = c;
+						refGrid.GetterRole = r;
+						refGrid.Scrollable = c;
 						res[r - firstRow, c - firstCol] = NotFinalComma(refGrid);
 					}
 				}
@@ -503,58 +503,58 @@ namespace FlexCel.Core
 		private static object NotFinalComma(ConversionType bFile)
 		{
 			// A reference with no workbook is never a formula.
-			if (bFile.TheUrl == null) return false;
+			if (bFile.Defaulto == null) return false;
 			int xf = -1;
-			return bFile.TheUrl.GetCellValue(bFile.InvalidAddress, bFile.Median, bFile.InitObject, ref xf) is TFormula;
+			return bFile.Defaulto.GetCellValue(bFile.FireMethod, bFile.GetterRole, bFile.Scrollable, ref xf) is TFormula;
 		}
 	}
 
-	internal class DestinationBar: BuilderContext //range
+	internal class DestinationBar: SpecialMessage //range
 	{
-		internal DestinationBar(int noValidate, GrandParent partNumber, StreamResponse mMessage)
+		internal DestinationBar(int noValidate, TracedNode partNumber, AuthorityFake mMessage)
 			: base(noValidate, partNumber, mMessage)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat immediate, SpecialOpCode golden, OracleDelegate datagram, StubBehavior callProtection, DisplayFlags notSeries)
+		internal override object AddSubscriber(JpegFormat immediate, OrderLine golden, BoxedCast datagram, ProxyBase callProtection, SparkleWatcher notSeries)
 		{
 			return IsCommandFor(immediate, golden, datagram, callProtection, ref notSeries, false);
 		}
 
-		internal override object ToBgraColor(DateFormat leafName, SpecialOpCode paidKey, StubBehavior systemObject, DisplayFlags handledAt)
+		internal override object ReadResolution(JpegFormat leafName, OrderLine paidKey, ProxyBase systemObject, SparkleWatcher handledAt)
 		{
-			return IsCommandFor(leafName, paidKey, OPWrapper3.ThenBy, systemObject, ref handledAt, true);
+			return IsCommandFor(leafName, paidKey, ContinueType.NextPos, systemObject, ref handledAt, true);
 		}
 
-		private object IsCommandFor(DateFormat providerCls, SpecialOpCode modelRoot, OracleDelegate parentContextId, StubBehavior httpMessage, ref DisplayFlags bodyBuilder, bool validDate)
+		private object IsCommandFor(JpegFormat providerCls, OrderLine modelRoot, BoxedCast parentContextId, ProxyBase httpMessage, ref SparkleWatcher bodyBuilder, bool validDate)
 		{
 			int rowOffset = 1;
 			// Arguments are read from the last one to the first, so the optional trailing argument
 			// is consumed before the ones in front of it.
-			if (FakePosition > 3)
+			if (Unmanaged > 3)
 			{
-				object type1 = providerCls.ListViews(modelRoot, httpMessage, bodyBuilder);
+				object type1 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type1 is TFlxFormulaErrorValue) return type1;
 				TFlxFormulaErrorValue err;
-				if (!Nominator.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
+				if (!IsTypeFunction.TryHandleCut(type1, out rowOffset, out err)) return err; //error.
 			}
 			int rowSize = -1;
-			if (FakePosition > 2)
+			if (Unmanaged > 2)
 			{
-				object type2 = providerCls.ListViews(modelRoot, httpMessage, bodyBuilder);
+				object type2 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 				if (type2 is TFlxFormulaErrorValue) return type2;
 				TFlxFormulaErrorValue err;
-				if (!Nominator.TryHandleCut(type2, out rowSize, out err)) return err; //error.
+				if (!IsTypeFunction.TryHandleCut(type2, out rowSize, out err)) return err; //error.
 			}
 			int colOffset = -1;
-			object type3 = providerCls.ListViews(modelRoot, httpMessage, bodyBuilder);
+			object type3 = providerCls.OffsetPolygons(modelRoot, httpMessage, bodyBuilder);
 			if (type3 is TFlxFormulaErrorValue) return type3;
 			TFlxFormulaErrorValue err2;
-			if (!(type3 is MongoUrl) && !Nominator.TryHandleCut(type3, out colOffset, out err2)) return err2; //error.
+			if (!(type3 is MongoUrl) && !IsTypeFunction.TryHandleCut(type3, out colOffset, out err2)) return err2; //error.
 
 			SimpleObjectC bcrr = null;
 			object[,] updateAfter = null;
-			TFlxFormulaErrorValue rangeErr = Nominator.OnKeyUp(providerCls, modelRoot, httpMessage, bodyBuilder, out bcrr, out updateAfter, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue rangeErr = IsTypeFunction.OnKeyUp(providerCls, modelRoot, httpMessage, bodyBuilder, out bcrr, out updateAfter, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (rangeErr != (TFlxFormulaErrorValue)(0xff)) return rangeErr;
 
 			if (updateAfter != null)
@@ -581,15 +581,15 @@ namespace FlexCel.Core
 			rowOffset = bcrr.Subtract - rowOffset;
 			ConversionType firstAddress = bcrr[rowOffset][0];
 			ConversionType lastAddress = bcrr[rowOffset][1];
-			if (!ReferenceEquals(firstAddress.TheUrl, lastAddress.TheUrl) || firstAddress.InvalidAddress != lastAddress.InvalidAddress) return TFlxFormulaErrorValue.ErrRef;
+			if (!ReferenceEquals(firstAddress.Defaulto, lastAddress.Defaulto) || firstAddress.FireMethod != lastAddress.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 
 			if (rowSize < 0)
 			{
-				if (firstAddress.InitObject != lastAddress.InitObject)
+				if (firstAddress.Scrollable != lastAddress.Scrollable)
 				{
 					// A one-row range that is given only a single index uses that index as the
 					// column. A range that is 2-D or has a negative index gives #REF!.
-					if (firstAddress.Median != lastAddress.Median || colOffset < 0) return TFlxFormulaErrorValue.ErrRef;
+					if (firstAddress.GetterRole != lastAddress.GetterRole || colOffset < 0) return TFlxFormulaErrorValue.ErrRef;
 					rowSize = colOffset;
 					colOffset = 1;
 				}
@@ -599,33 +599,33 @@ namespace FlexCel.Core
 
 			// Indexes past the end of the area are #REF!. A zero index means the whole row or the
 			// whole column.
-			if (colOffset > lastAddress.Median - firstAddress.Median + 1) return TFlxFormulaErrorValue.ErrRef;
-			if (rowSize > lastAddress.InitObject - firstAddress.InitObject + 1) return TFlxFormulaErrorValue.ErrRef;
+			if (colOffset > lastAddress.GetterRole - firstAddress.GetterRole + 1) return TFlxFormulaErrorValue.ErrRef;
+			if (rowSize > lastAddress.Scrollable - firstAddress.Scrollable + 1) return TFlxFormulaErrorValue.ErrRef;
 
 			if (colOffset > 0 && rowSize > 0)
 			{
-				int r = firstAddress.Median + colOffset - 1;
-				int c = firstAddress.InitObject + rowSize - 1;
+				int r = firstAddress.GetterRole + colOffset - 1;
+				int c = firstAddress.Scrollable + rowSize - 1;
 
-				if (validDate) return new ConversionType(firstAddress.TheUrl, firstAddress.InvalidAddress, r, c);
-				return firstAddress.TheUrl.Combine(firstAddress.InvalidAddress, r, c, -1, httpMessage, bodyBuilder);
+				if (validDate) return new ConversionType(firstAddress.Defaulto, firstAddress.FireMethod, r, c);
+				return firstAddress.Defaulto.Adjust(firstAddress.FireMethod, r, c, -1, httpMessage, bodyBuilder);
 			}
 			// Narrows the area to a single row and/or column in place, and the result is returned
 			// as a range.
 			if (colOffset > 0)
 			{
-				int r = firstAddress.Median + colOffset - 1;
-				firstAddress.Median = r;
-				lastAddress.Median = r;
+				int r = firstAddress.GetterRole + colOffset - 1;
+				firstAddress.GetterRole = r;
+				lastAddress.GetterRole = r;
 			}
 			if (rowSize > 0)
 			{
-				int c = firstAddress.InitObject + rowSize - 1;
-				firstAddress.InitObject = c;
-				lastAddress.InitObject = c;
+				int c = firstAddress.Scrollable + rowSize - 1;
+				firstAddress.Scrollable = c;
+				lastAddress.Scrollable = c;
 			}
 			if (validDate) return new ConversionType[] { firstAddress, lastAddress };
-			return parentContextId.AddCookie(modelRoot, firstAddress.InvalidAddress, lastAddress.InvalidAddress, firstAddress.Median, firstAddress.InitObject, lastAddress.Median, lastAddress.InitObject, httpMessage, bodyBuilder);
+			return parentContextId.AddCookie(modelRoot, firstAddress.FireMethod, lastAddress.FireMethod, firstAddress.GetterRole, firstAddress.Scrollable, lastAddress.GetterRole, lastAddress.Scrollable, httpMessage, bodyBuilder);
 		}
 
 
@@ -649,14 +649,14 @@ namespace FlexCel.Core
 
 	}
 
-	internal class OptionalAssign: BuilderContext
+	internal class OptionalAssign: SpecialMessage
 	{
-		internal OptionalAssign(int Keys, GrandParent Executing, StreamResponse pxyIn)
+		internal OptionalAssign(int Keys, TracedNode Executing, AuthorityFake pxyIn)
 			: base(Keys, Executing, pxyIn)
 		{
 		}
 
-		internal override object ViewEngines(DateFormat generateMap, SpecialOpCode sizeRange, OracleDelegate startHandling, StubBehavior timeoutValue, DisplayFlags argsModel)
+		internal override object AddSubscriber(JpegFormat generateMap, OrderLine sizeRange, BoxedCast startHandling, ProxyBase timeoutValue, SparkleWatcher argsModel)
 		{
 
 			ConversionType firstAddress = null;
@@ -664,28 +664,28 @@ namespace FlexCel.Core
 			object[,] offsetRef = null;
 			// When three arguments are given, the result vector is parsed first, because the
 			// arguments come off the stack in reverse order.
-			if (FakePosition > 2)
+			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue err = Nominator.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue err = IsTypeFunction.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
 				if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 
 				if (firstAddress != null)
 				{
-					if (!ReferenceEquals(firstAddress.TheUrl, lastAddress.TheUrl) || firstAddress.InvalidAddress != lastAddress.InvalidAddress) return TFlxFormulaErrorValue.ErrValue;
+					if (!ReferenceEquals(firstAddress.Defaulto, lastAddress.Defaulto) || firstAddress.FireMethod != lastAddress.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
 
 			ConversionType origFirstAddress = null;
 			ConversionType origLastAddress = null;
 			object[,] origOffsetRef = null;
-			TFlxFormulaErrorValue origErr = Nominator.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue origErr = IsTypeFunction.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
 			if (origErr != (TFlxFormulaErrorValue)(0xff)) return origErr;
 
 			if (origFirstAddress != null)
 			{
-				if (!ReferenceEquals(origFirstAddress.TheUrl, origLastAddress.TheUrl) || origFirstAddress.InvalidAddress != origLastAddress.InvalidAddress) return TFlxFormulaErrorValue.ErrValue;
+				if (!ReferenceEquals(origFirstAddress.Defaulto, origLastAddress.Defaulto) || origFirstAddress.FireMethod != origLastAddress.FireMethod) return TFlxFormulaErrorValue.ErrValue;
 			}
-			if (FakePosition <= 2)
+			if (Unmanaged <= 2)
 			{
 				// With only two arguments, the lookup array is split. Its first row or column
 				// becomes the search vector and its last one becomes the result vector, whichever
@@ -694,17 +694,17 @@ namespace FlexCel.Core
 				EmitAddressOf(ref origFirstAddress, ref origLastAddress, ref firstAddress, ref lastAddress);	
 			}
 
-			object subOrd = generateMap.ListViews(sizeRange, timeoutValue, argsModel);
+			object subOrd = generateMap.OffsetPolygons(sizeRange, timeoutValue, argsModel);
 			if (subOrd is TFlxFormulaErrorValue) return subOrd;
 
 			object val = null;
 			if (origOffsetRef != null)
 			{ 
-				val = AsyncSemaphore.CopyTo(origOffsetRef, subOrd, 1, sizeRange.AuthDigest401);
+				val = AsyncSemaphore.CopyTo(origOffsetRef, subOrd, 1, sizeRange.Html4Colors);
 			}
 			else
 			{ 
-				val = AsyncSemaphore.SetEllipsize(origFirstAddress.TheUrl, origFirstAddress.InvalidAddress, origFirstAddress.Median, origFirstAddress.InitObject, origLastAddress.Median, origLastAddress.InitObject, subOrd, 1, timeoutValue, argsModel, true);
+				val = AsyncSemaphore.SetEllipsize(origFirstAddress.Defaulto, origFirstAddress.FireMethod, origFirstAddress.GetterRole, origFirstAddress.Scrollable, origLastAddress.GetterRole, origLastAddress.Scrollable, subOrd, 1, timeoutValue, argsModel, true);
 			}
 
 			if (val is TFlxFormulaErrorValue) return val;
@@ -733,15 +733,15 @@ namespace FlexCel.Core
 				return offsetRef[pos, 0];
 			}
 
-			int r = firstAddress.Median;
-			int c = firstAddress.InitObject;
+			int r = firstAddress.GetterRole;
+			int c = firstAddress.Scrollable;
 			// A row range steps across columns and a column range steps down rows. A 2-D range is
 			// #N/A.
-			if (firstAddress.Median == lastAddress.Median) c += pos;
-			else if (firstAddress.InitObject == lastAddress.InitObject) r += pos;
+			if (firstAddress.GetterRole == lastAddress.GetterRole) c += pos;
+			else if (firstAddress.Scrollable == lastAddress.Scrollable) r += pos;
 			else return TFlxFormulaErrorValue.ErrNA;
 
-			return firstAddress.TheUrl.Combine(firstAddress.InvalidAddress, r, c, -1, timeoutValue, argsModel);
+			return firstAddress.Defaulto.Adjust(firstAddress.FireMethod, r, c, -1, timeoutValue, argsModel);
 		}
 
 		private static void AllTriggers(ref object[,] pxyIn, ref object[,] theme)
@@ -786,55 +786,55 @@ namespace FlexCel.Core
 			// A range that is taller than it is wide becomes: search = its first column, result =
 			// its last column. Otherwise: search = its first row, result = its last row. The
 			// original range is narrowed in place.
-			if (Math.Abs(origLastAddress.Median - origFirstAddress.Median) >= Math.Abs(origLastAddress.InitObject - origFirstAddress.InitObject))
+			if (Math.Abs(origLastAddress.GetterRole - origFirstAddress.GetterRole) >= Math.Abs(origLastAddress.Scrollable - origFirstAddress.Scrollable))
 			{
-				firstAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origFirstAddress.Median, origLastAddress.InitObject);
-				lastAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
-				origLastAddress.InitObject = origFirstAddress.InitObject;
+				firstAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origFirstAddress.GetterRole, origLastAddress.Scrollable);
+				lastAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
+				origLastAddress.Scrollable = origFirstAddress.Scrollable;
 			}
 			else
 			{
-				firstAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origFirstAddress.InitObject);
-				lastAddress = new ConversionType(origFirstAddress.TheUrl, origFirstAddress.Qubitization, origFirstAddress.InvalidAddress, origLastAddress.Median, origLastAddress.InitObject);
-				origLastAddress.Median = origFirstAddress.Median;
+				firstAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origFirstAddress.Scrollable);
+				lastAddress = new ConversionType(origFirstAddress.Defaulto, origFirstAddress.Qubitization, origFirstAddress.FireMethod, origLastAddress.GetterRole, origLastAddress.Scrollable);
+				origLastAddress.GetterRole = origFirstAddress.GetterRole;
 			}
 		}
 	}
 
 	internal sealed class MoveInfo: DestChild
 	{
-		internal MoveInfo(int selectObject, GrandParent delimiter, StreamResponse transformCode)
+		internal MoveInfo(int selectObject, TracedNode delimiter, AuthorityFake transformCode)
 			: base(selectObject, delimiter, transformCode, 2, false, false)
 		{
 		}
 
 
-		internal override object ViewEngines(DateFormat reference, SpecialOpCode parseUrl, OracleDelegate objectArgument, StubBehavior visitEmbed, DisplayFlags originalForm)
+		internal override object AddSubscriber(JpegFormat reference, OrderLine parseUrl, BoxedCast objectArgument, ProxyBase visitEmbed, SparkleWatcher originalForm)
 		{
 			int pos = reference.VerifyMatchIs();
 
-			for (int i = ReadIndex; i < FakePosition; i++)
+			for (int i = ReadIndex; i < Unmanaged; i++)
 			{
 				if (!reference.SmartBind()) return TFlxFormulaErrorValue.ErrNA;
 			}
 
-			object yearType = reference.ListViews(parseUrl, visitEmbed, originalForm);
+			object yearType = reference.OffsetPolygons(parseUrl, visitEmbed, originalForm);
 			if (yearType is TFlxFormulaErrorValue) return yearType;
 			TFlxFormulaErrorValue err;
 			int intVal;
-			if (!Nominator.TryHandleCut(yearType, out intVal, out err)) return err; //error.
+			if (!IsTypeFunction.TryHandleCut(yearType, out intVal, out err)) return err; //error.
 			// The option must be between 0 and 7. Its bits choose which kinds of cell to skip.
 			if (intVal < 0 || intVal > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object valueType = reference.ListViews(parseUrl, visitEmbed, originalForm);
+			object valueType = reference.OffsetPolygons(parseUrl, visitEmbed, originalForm);
 			if (valueType is TFlxFormulaErrorValue) return valueType;
 			int dayVal;
-			if (!Nominator.TryHandleCut(valueType, out dayVal, out err)) return err; //error.
+			if (!IsTypeFunction.TryHandleCut(valueType, out dayVal, out err)) return err; //error.
 
 			// Moves the stream back to the start of the argument list, so the aggregate reads the
 			// arguments again with the new skip settings.
-			reference.SelectPerson(pos);
-			StubBehavior morePhoneNumbers = visitEmbed.OnInit();
+			reference.FillProperties(pos);
+			ProxyBase morePhoneNumbers = visitEmbed.OnInit();
 			morePhoneNumbers.Filenames = intVal <= 3;
 			morePhoneNumbers.PackSize = intVal == 1 || intVal == 3 || intVal == 5 || intVal == 7;
 			morePhoneNumbers.UnsafeScope = intVal == 2 || intVal == 3 || intVal == 6 || intVal == 7;
@@ -847,6 +847,6 @@ namespace FlexCel.Core
 
 	internal sealed class WorkerThread: ShimExpression
 	{
-		internal WorkerThread(GrandParent configMapping, StreamResponse annStruct): base(true, configMapping, annStruct) {}
+		internal WorkerThread(TracedNode configMapping, AuthorityFake annStruct): base(true, configMapping, annStruct) {}
 	}
 }

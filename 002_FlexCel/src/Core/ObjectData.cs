@@ -4,7 +4,7 @@ namespace FlexCel.Core
     /// Processes an array containing every argument, treating each cell the same way as if it had an unknown value.
     /// This class is used for eg COUNTBLANK, as it replaces cells with error values by a non-blank value, so they won't be counted as blanks.
     /// </summary>
-	internal abstract class ObjectData : OracleDelegate
+	internal abstract class ObjectData : BoxedCast
 	{
 		#region Abstract
 
@@ -12,27 +12,27 @@ namespace FlexCel.Core
 		/// Uses implicit intersection: a single cell is used directly, and a one-column or one-row
 		/// range uses the entry at the current row or column. Anything else gives #VALUE!.
 		/// </summary>
-		internal override object AddCookie(SpecialOpCode ToolWindow, int FunctionToken, int Utilities, int BodyExpression, int Unvalidated, int Jobgroup, int IntRange, StubBehavior ConfigLock, DisplayFlags Stacktrace)
+		internal override object AddCookie(OrderLine ToolWindow, int FunctionToken, int Utilities, int BodyExpression, int Unvalidated, int Jobgroup, int IntRange, ProxyBase ConfigLock, SparkleWatcher Stacktrace)
 		{
-			if (!Nominator.EnableAsync(FunctionToken, BodyExpression, Unvalidated)) return TFlxFormulaErrorValue.ErrValue;
-			if (!Nominator.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.EnableAsync(FunctionToken, BodyExpression, Unvalidated)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.EnableAsync(Utilities, Jobgroup, IntRange)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (FunctionToken == Utilities && BodyExpression == Jobgroup && Unvalidated == IntRange) //scalar;
-				return ToolWindow.Deactivated.Combine(FunctionToken, BodyExpression, Unvalidated, -1, ConfigLock, Stacktrace);
+				return ToolWindow.Deactivated.Adjust(FunctionToken, BodyExpression, Unvalidated, -1, ConfigLock, Stacktrace);
 			else if (FunctionToken == Utilities && BodyExpression == Jobgroup)
 			{
 				// The current row is 0-based, so +1 makes it comparable with the range bounds, and
 				// the offset shifts it.
 				int row = ToolWindow.MemberList + 1 + ToolWindow.EqualsFunc;
                 if (row >= Unvalidated && row <= IntRange) 
-                    return ToolWindow.Deactivated.Combine(FunctionToken, BodyExpression, row, -1, ConfigLock, Stacktrace);
+                    return ToolWindow.Deactivated.Adjust(FunctionToken, BodyExpression, row, -1, ConfigLock, Stacktrace);
 			}
 			else if (FunctionToken == Utilities && Unvalidated == IntRange)
 			{
                 int col = ToolWindow.Log4netLogger + 1 + ToolWindow.RelationalMask;
 
                 if (col >= BodyExpression && col <= Jobgroup) 
-                    return ToolWindow.Deactivated.Combine(FunctionToken, col, Unvalidated, -1, ConfigLock, Stacktrace);
+                    return ToolWindow.Deactivated.Adjust(FunctionToken, col, Unvalidated, -1, ConfigLock, Stacktrace);
 			}
 
 			return TFlxFormulaErrorValue.ErrValue;

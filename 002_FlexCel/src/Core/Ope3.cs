@@ -8,27 +8,27 @@ namespace FlexCel.Core
     /// Base for numeric functions with a fixed number of arguments, FakePosition. Scalar arguments
     /// are computed once. If any argument is an array, the result is computed cell by cell.
     /// </summary>
-    internal abstract class ModelObject : BuilderContext
+    internal abstract class ModelObject : SpecialMessage
 	{
 		#region Constructors
-		protected ModelObject(int OAuthTokens, GrandParent BTreeLocations, StreamResponse FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
+		protected ModelObject(int OAuthTokens, TracedNode BTreeLocations, AuthorityFake FindBy) : base(OAuthTokens, BTreeLocations, FindBy){}
 		#endregion
 
-		internal override object ViewEngines(DateFormat ImportPaths, SpecialOpCode DatabasePath, OracleDelegate LabelIndent, StubBehavior Cached, DisplayFlags BaseURI)
+		internal override object AddSubscriber(JpegFormat ImportPaths, OrderLine DatabasePath, BoxedCast LabelIndent, ProxyBase Cached, SparkleWatcher BaseURI)
 		{
 			// n holds the scalar value of each argument, and Empty holds its array form, or null
 			// when the argument is scalar.
-			double[] n = new double[FakePosition];
-			object[][,] Empty = new object[FakePosition][,];
+			double[] n = new double[Unmanaged];
+			object[][,] Empty = new object[Unmanaged][,];
 
             // Hook that lets derived classes preset the defaults in n before the arguments are
             // read.
             ReplyStatus(ref n);
 
             bool IsBool = false;
-			for (int i = 0; i < FakePosition; i++)
+			for (int i = 0; i < Unmanaged; i++)
 			{
-				object Ret = Nominator.AddDefinition(ImportPaths, DatabasePath, Cached, BaseURI, ref n[i], out Empty[i]);
+				object Ret = IsTypeFunction.AddDefinition(ImportPaths, DatabasePath, Cached, BaseURI, ref n[i], out Empty[i]);
                 // A non-null result from AddDefinition is an argument error and ends the
                 // evaluation.
                 if (Ret != null) return Ret;
@@ -41,9 +41,9 @@ namespace FlexCel.Core
 				// arrays is reconciled.
 				int m = 1;
 				int n1 = 1;
-				for (int i = 0; i < FakePosition -1; i++)
+				for (int i = 0; i < Unmanaged -1; i++)
 				{
-					Nominator.SingleModule(ref Empty[i], ref Empty[i + 1], n[i], n[i+1], ref m, ref n1);
+					IsTypeFunction.SingleModule(ref Empty[i], ref Empty[i + 1], n[i], n[i+1], ref m, ref n1);
 				}
 
 				object[,] ret = new object[m, n1];
@@ -53,12 +53,12 @@ namespace FlexCel.Core
 					for (int j = 0; j < ret.GetLength(1); j++)
 					{
 						bool blank = true;
-						for (int z = 0; z < FakePosition; z++)
+						for (int z = 0; z < Unmanaged; z++)
 						{
                             // Reads cell (i, j) of every argument into n. If any argument yields
                             // no number there, the cell keeps what HexToBinary leaves in ret and
                             // GetExpression is not called.
-                            if (!Nominator.HexToBinary(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.AuthDigest401))
+                            if (!IsTypeFunction.HexToBinary(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Html4Colors))
 							{
 								blank = false;
 								break;
@@ -73,7 +73,7 @@ namespace FlexCel.Core
 							// ErrValue.
 							try
 							{
-                                ret[i, j] = GetExpression(n, DatabasePath.AuthDigest401);
+                                ret[i, j] = GetExpression(n, DatabasePath.Html4Colors);
 							}
 							catch (FlexCelException)
 							{
@@ -100,10 +100,10 @@ namespace FlexCel.Core
 
 				}
 				// The finished array is passed through ErrorInImport2 before it is returned.
-				return Nominator.ErrorInImport2(ret);
+				return IsTypeFunction.ErrorInImport2(ret);
 			}
 
-			return GetExpression(n, DatabasePath.AuthDigest401);
+			return GetExpression(n, DatabasePath.Html4Colors);
 		}
 
 		protected abstract object GetExpression(double[] Personal, bool LongPrimitiveN);
@@ -120,15 +120,15 @@ namespace FlexCel.Core
 	internal class Platform : TypeAndMethods
 	{
 		#region Constructors
-		internal Platform(int TokenManager, GrandParent ScheduledAt, StreamResponse MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
+		internal Platform(int TokenManager, TracedNode ScheduledAt, AuthorityFake MyCollection): base(TokenManager, ScheduledAt, MyCollection, 0, false, true){}
 		#endregion
 
-		internal override object ViewEngines(DateFormat AdoOptions, SpecialOpCode MobileUrl, OracleDelegate CanRemove, StubBehavior Mutator, DisplayFlags Editing)
+		internal override object AddSubscriber(JpegFormat AdoOptions, OrderLine MobileUrl, BoxedCast CanRemove, ProxyBase Mutator, SparkleWatcher Editing)
 		{
-            return base.ViewEngines(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
+            return base.AddSubscriber(AdoOptions, MobileUrl, DesiredData.MemberContext, Mutator, Editing);
 		}
 
-		internal override void SetFilePointer(double Asserted, ref double Payload, bool UnderlyingType, OracleDelegate IsNestedPublic)
+		internal override void SetFilePointer(double Asserted, ref double Payload, bool UnderlyingType, BoxedCast IsNestedPublic)
 		{
 		    // The first-value flag is ignored, so the base's starting accumulator is part of the
 		    // sum.
@@ -141,15 +141,15 @@ namespace FlexCel.Core
 	internal class ReturnStrings: TypeAndMethods
 	{
 		#region Constructors
-		internal ReturnStrings(int SendCalls, GrandParent IsResuming, StreamResponse ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
+		internal ReturnStrings(int SendCalls, TracedNode IsResuming, AuthorityFake ConferenceName) : base(SendCalls, IsResuming, ConferenceName, 0, false, true){}
 		#endregion
 
-		internal override object ViewEngines(DateFormat Versions,  SpecialOpCode UpdateDelay, OracleDelegate CurrentKey, StubBehavior MyCookie, DisplayFlags VisualLines)
+		internal override object AddSubscriber(JpegFormat Versions,  OrderLine UpdateDelay, BoxedCast CurrentKey, ProxyBase MyCookie, SparkleWatcher VisualLines)
 		{
-			return base.ViewEngines(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
+			return base.AddSubscriber(Versions, UpdateDelay, CompoundAssign.BitNot, MyCookie, VisualLines);
 		}
 
-        internal override void SetFilePointer(double ParsedOperator, ref double Operators, bool Previous, OracleDelegate AsGuid)
+        internal override void SetFilePointer(double ParsedOperator, ref double Operators, bool Previous, BoxedCast AsGuid)
         {
             // Running product: the first value replaces the accumulator instead of multiplying it.
             // Without that, a starting accumulator of 0 would make every product 0.
@@ -162,38 +162,38 @@ namespace FlexCel.Core
 	internal sealed class DecimalLiteral: TypeAndMethods
 	{
 		#region Constructors
-		internal DecimalLiteral(int Expires, GrandParent InnerRoot, StreamResponse PrimaryKey) : base(Expires, InnerRoot, PrimaryKey, 0, false, false){}
+		internal DecimalLiteral(int Expires, TracedNode InnerRoot, AuthorityFake PrimaryKey) : base(Expires, InnerRoot, PrimaryKey, 0, false, false){}
 		#endregion
 
-	    internal override void SetFilePointer(double NoCallback, ref double IsConnecting, bool Extends, OracleDelegate BaseUrl)
+	    internal override void SetFilePointer(double NoCallback, ref double IsConnecting, bool Extends, BoxedCast BaseUrl)
 	    {
 	        // Running minimum: the first value always sets the accumulator. After that only a
 	        // smaller value replaces it. Example: 4, 2, 7 gives 2.
 	        if (Extends || NoCallback < IsConnecting) IsConnecting = NoCallback;
 	    }
 
-	    internal override object ViewEngines( DateFormat IsSslRequired, SpecialOpCode NotRequired, OracleDelegate NumberToSkip, StubBehavior IsOver9000, DisplayFlags HasResources)
+	    internal override object AddSubscriber( JpegFormat IsSslRequired, OrderLine NotRequired, BoxedCast NumberToSkip, ProxyBase IsOver9000, SparkleWatcher HasResources)
 		{
-			return base.ViewEngines(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
+			return base.AddSubscriber(IsSslRequired, NotRequired, CompletionData.ClearAllData, IsOver9000, HasResources);
 		}
 	}
 
 	internal sealed class InstanceCache: TypeAndMethods
 	{
 		#region Constructors
-		internal InstanceCache(int NumberOfErrors, GrandParent IsTypeBuilder, StreamResponse EntryPoint) : base(NumberOfErrors, IsTypeBuilder, EntryPoint, 0, true, false){}
+		internal InstanceCache(int NumberOfErrors, TracedNode IsTypeBuilder, AuthorityFake EntryPoint) : base(NumberOfErrors, IsTypeBuilder, EntryPoint, 0, true, false){}
 		#endregion
 
-		internal override void SetFilePointer(double Values3, ref double Parents, bool CacheControl, OracleDelegate MacKey)
+		internal override void SetFilePointer(double Values3, ref double Parents, bool CacheControl, BoxedCast MacKey)
 		{
             // Running maximum: the first value always sets the accumulator, so all-negative inputs
             // still give their largest value, not a starting 0.
             if (CacheControl || Values3 > Parents) Parents = Values3;
 		}
 
-		internal override object ViewEngines(DateFormat BookPrice,  SpecialOpCode InnerValidator, OracleDelegate SpecialVersion, StubBehavior Contacts, DisplayFlags PurgeStorage)
+		internal override object AddSubscriber(JpegFormat BookPrice,  OrderLine InnerValidator, BoxedCast SpecialVersion, ProxyBase Contacts, SparkleWatcher PurgeStorage)
 		{
-			return base.ViewEngines(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
+			return base.AddSubscriber(BookPrice, InnerValidator, Company.RecoveryAction, Contacts, PurgeStorage);
 		}
 
 	}
@@ -206,16 +206,16 @@ namespace FlexCel.Core
     internal abstract class ConventionBase : BsonDateTime
     {
         #region Constructors
-        internal ConventionBase(int TestMode, GrandParent RequireSsl, StreamResponse OperationState, int INCREASING) : base(TestMode, RequireSsl, OperationState)
+        internal ConventionBase(int TestMode, TracedNode RequireSsl, AuthorityFake OperationState, int INCREASING) : base(TestMode, RequireSsl, OperationState)
         {
             HalfDown = INCREASING;
         }
         #endregion
         private readonly int HalfDown;
 
-        protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref _FILETIME Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
+        protected abstract void AreEqual(long IndentBlocks, long RequiredArity, ref SettingAmount Counter3, int IsRuntime, int MapFunction, MouseHover OldPlan);
 
-        internal override object ViewEngines(DateFormat ImageSize,  SpecialOpCode LoadPalette, OracleDelegate StartIndex, StubBehavior LongValue, DisplayFlags IsAutoClass)
+        internal override object AddSubscriber(JpegFormat ImageSize,  OrderLine LoadPalette, BoxedCast StartIndex, ProxyBase LongValue, SparkleWatcher IsAutoClass)
         {
             // ThisBinding is forced on for the duration of the call. The finally block restores
             // the caller's value even when an early return happens.
@@ -225,9 +225,9 @@ namespace FlexCel.Core
             {
                 // The arguments left after the HalfDown leading ones must form complete
                 // range/criteria pairs. An odd count returns ErrNA.
-                if ((FakePosition - HalfDown) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
+                if ((Unmanaged - HalfDown) % 2 != 0) return TFlxFormulaErrorValue.ErrNA;
 
-                MouseHover mhw = new MouseHover((FakePosition - HalfDown) / 2);
+                MouseHover mhw = new MouseHover((Unmanaged - HalfDown) / 2);
                 if (mhw.IsReadonly < 1) return TFlxFormulaErrorValue.ErrNA;
 
                 int MainThreadId = LoadPalette.MovableWidth;
@@ -253,7 +253,7 @@ namespace FlexCel.Core
                     
                     SimpleObjectC SelectUpdate;
                     Object[,] momAlias;
-                    TFlxFormulaErrorValue err = Nominator.AppRelative(ImageSize, LoadPalette, LongValue, IsAutoClass, out SelectUpdate, out momAlias, true);
+                    TFlxFormulaErrorValue err = IsTypeFunction.AppRelative(ImageSize, LoadPalette, LongValue, IsAutoClass, out SelectUpdate, out momAlias, true);
 
                     if (err != TFlxFormulaErrorValue.BsonTypeInvalidBsonType) return err;
                     if (SelectUpdate != null)
@@ -381,7 +381,7 @@ namespace FlexCel.Core
             }
         }
 
-        private object AllDynamic(SpecialOpCode Variable, StubBehavior TabIndex, DisplayFlags ShadowSize, TheVarExpr RefNum, MouseHover SwitchSections, int Cronexpression, int NodeType)
+        private object AllDynamic(OrderLine Variable, ProxyBase TabIndex, SparkleWatcher ShadowSize, TheVarExpr RefNum, MouseHover SwitchSections, int Cronexpression, int NodeType)
         {
             // An array result is produced when either dimension exceeds 1. Each cell keeps its own
             // error, or it is computed independently.
@@ -396,17 +396,17 @@ namespace FlexCel.Core
                         else if (RefNum.ValidateCache(i, j))
                             ret[i, j] = RefNum.TestMapSByte(i, j).ChannelType;
                         else ret[i, j] = ObtainLock(RefNum, SwitchSections, i, j, TabIndex,
-                                                                            ShadowSize, Variable.AuthDigest401);
+                                                                            ShadowSize, Variable.Html4Colors);
                     }
 
                 }
-                return Nominator.ErrorInImport2(ret);
+                return IsTypeFunction.ErrorInImport2(ret);
             }
 
             // A scalar result with a missing reference area or an error in the first cell gives
             // ErrValue.
             if (SwitchSections.Compare.InternalStore == null || RefNum.TestMapSByte(0,0).SubscriptionId) return TFlxFormulaErrorValue.ErrValue;
-            return ObtainLock(RefNum, SwitchSections, 0, 0, TabIndex, ShadowSize, Variable.AuthDigest401);
+            return ObtainLock(RefNum, SwitchSections, 0, 0, TabIndex, ShadowSize, Variable.Html4Colors);
         }
 
         /// <summary>
@@ -420,8 +420,8 @@ namespace FlexCel.Core
 
             // Only the extents are compared, not the positions. Rows 1..3 and 10..12 both span 2
             // and so match.
-            if (Math.Abs(SUCCEEDED.InternalStore[1].Median - SUCCEEDED.InternalStore[0].Median) != Math.Abs(Deletetrigger.InternalStore[1].Median - Deletetrigger.InternalStore[0].Median)) return TFlxFormulaErrorValue.ErrValue;
-            if (Math.Abs(SUCCEEDED.InternalStore[1].InitObject - SUCCEEDED.InternalStore[0].InitObject) != Math.Abs(Deletetrigger.InternalStore[1].InitObject - Deletetrigger.InternalStore[0].InitObject)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(SUCCEEDED.InternalStore[1].GetterRole - SUCCEEDED.InternalStore[0].GetterRole) != Math.Abs(Deletetrigger.InternalStore[1].GetterRole - Deletetrigger.InternalStore[0].GetterRole)) return TFlxFormulaErrorValue.ErrValue;
+            if (Math.Abs(SUCCEEDED.InternalStore[1].Scrollable - SUCCEEDED.InternalStore[0].Scrollable) != Math.Abs(Deletetrigger.InternalStore[1].Scrollable - Deletetrigger.InternalStore[0].Scrollable)) return TFlxFormulaErrorValue.ErrValue;
 
             return TFlxFormulaErrorValue.BsonTypeInvalidBsonType;
         }
@@ -431,16 +431,16 @@ namespace FlexCel.Core
         /// the number of cells visited and the full area size, rows times columns of the reference
         /// range, so derived classes can account for unvisited cells.
         /// </summary>
-        internal object ObtainLock(TheVarExpr AddNewLayer, MouseHover Dashboard, int Boolean1, int YesterdayLower, StubBehavior TotalAmount, DisplayFlags TodayLower, bool IsTrue)
+        internal object ObtainLock(TheVarExpr AddNewLayer, MouseHover Dashboard, int Boolean1, int YesterdayLower, ProxyBase TotalAmount, SparkleWatcher TodayLower, bool IsTrue)
         {
-            _FILETIME ft = new _FILETIME(0, 0);
+            SettingAmount ft = new SettingAmount(0, 0);
 
             long count = 0;
 
             SetAssign(FormatDocument(Dashboard), AddNewLayer, Dashboard, Boolean1, YesterdayLower, TotalAmount, TodayLower, ref ft, ref count, IsTrue);
             // The multiplication is done in long so a large area cannot overflow int. Example:
             // rows 1..1048576 by 16384 columns gives about 1.7e10.
-            AreEqual(count, ((long)Dashboard.Compare.InternalStore[1].Median - (long)Dashboard.Compare.InternalStore[0].Median + 1) * (Dashboard.Compare.InternalStore[1].InitObject - Dashboard.Compare.InternalStore[0].InitObject + 1), ref ft, Boolean1, YesterdayLower, Dashboard);
+            AreEqual(count, ((long)Dashboard.Compare.InternalStore[1].GetterRole - (long)Dashboard.Compare.InternalStore[0].GetterRole + 1) * (Dashboard.Compare.InternalStore[1].Scrollable - Dashboard.Compare.InternalStore[0].Scrollable + 1), ref ft, Boolean1, YesterdayLower, Dashboard);
 
             return MockMethod(ft);
         }
@@ -460,7 +460,7 @@ namespace FlexCel.Core
                     {
                         if (!mv.MaxForwards.TestMapSByte(i, j).SubscriptionId)
                         {
-                            int rows = mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].TheUrl.GetRowCount(mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].InvalidAddress) - mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].Median + 1;
+                            int rows = mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].Defaulto.GetRowCount(mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].FireMethod) - mv.MaxForwards.TestMapSByte(i, j).InternalStore[0].GetterRole + 1;
                             if (h < rows) h = rows;
                         }
                     }
@@ -469,13 +469,13 @@ namespace FlexCel.Core
             return h;
         }
 
-        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, StubBehavior NumberOne, DisplayFlags WebMethod, ref _FILETIME AssetLinks, ref long Members, bool Exponent)
+        protected void SetAssign(int NameFullPath, TheVarExpr SpaceId, MouseHover LessThan, int IsNoMangle, int Router, ProxyBase NumberOne, SparkleWatcher WebMethod, ref SettingAmount AssetLinks, ref long Members, bool Exponent)
         {
-            int maxR = LessThan.Compare.InternalStore[1].Median - LessThan.Compare.InternalStore[0].Median + 1;
+            int maxR = LessThan.Compare.InternalStore[1].GetterRole - LessThan.Compare.InternalStore[0].GetterRole + 1;
             // Rows past the last used row are skipped.
             maxR = Math.Min(maxR, NameFullPath); // We have to statisfy this condition, so we consider it mandatory.
 
-            int maxC = LessThan.Compare.InternalStore[1].InitObject - LessThan.Compare.InternalStore[0].InitObject + 1;
+            int maxC = LessThan.Compare.InternalStore[1].Scrollable - LessThan.Compare.InternalStore[0].Scrollable + 1;
 
             // c steps over rows and r over columns. The names are swapped relative to their use in
             // ParsePaths.
@@ -497,7 +497,7 @@ namespace FlexCel.Core
             }
         }
 
-        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, StubBehavior ConnectFailure, DisplayFlags ResponseText, MouseHover IdMemberMap, ref _FILETIME StartTimeOfDay, out bool Layers, bool IsCustom)
+        private void ParsePaths(ConversionType CardText, int Partition, int RightMost, int ParentFolder, int AssistantLogo, ProxyBase ConnectFailure, SparkleWatcher ResponseText, MouseHover IdMemberMap, ref SettingAmount StartTimeOfDay, out bool Layers, bool IsCustom)
         {
             // Layers starts true when the target row still has cells at or past this column. Any
             // criteria range having such cells also sets it, and it tells the caller whether to
@@ -510,8 +510,8 @@ namespace FlexCel.Core
                 if (IdMemberMap[i].MaxForwards.ValidateCache(ParentFolder, AssistantLogo)) return;
 
                 ConversionType k = IdMemberMap[i].MaxForwards.TestMapSByte(ParentFolder, AssistantLogo).InternalStore[0];
-                object ob = Nominator.FromRgba(
-                    k.TheUrl.Combine(k.InvalidAddress, k.Median + Partition, k.InitObject + RightMost, -1, ConnectFailure, ResponseText),
+                object ob = IsTypeFunction.FromRgba(
+                    k.Defaulto.Adjust(k.FireMethod, k.GetterRole + Partition, k.Scrollable + RightMost, -1, ConnectFailure, ResponseText),
                     IsCustom);
 
                 if (!Layers && GetSymbols(k, Partition, RightMost)) Layers = true;
@@ -531,7 +531,7 @@ namespace FlexCel.Core
 
             TCellType cellType;
             TFlxFormulaErrorValue cellError;
-            double d = CardText.TheUrl.OnMouseMove(CardText.InvalidAddress, CardText.Median + Partition, CardText.InitObject + RightMost, -1, ConnectFailure, ResponseText, out cellType, out cellError);
+            double d = CardText.Defaulto.OnMouseMove(CardText.FireMethod, CardText.GetterRole + Partition, CardText.Scrollable + RightMost, -1, ConnectFailure, ResponseText, out cellType, out cellError);
             if (ConnectFailure.ConfigNoSystem) return;
 
             TriggersPaused(d, cellType == TCellType.Number, ref StartTimeOfDay);
@@ -543,10 +543,10 @@ namespace FlexCel.Core
         private bool GetSymbols(ConversionType IsMain, int Background, int Routes)
         {
             int ColCount =
-                IsMain.TheUrl.ColCountInRow(IsMain.InvalidAddress, IsMain.Median + Background);
+                IsMain.Defaulto.ColCountInRow(IsMain.FireMethod, IsMain.GetterRole + Background);
             if (ColCount == 0) return false;
 
-            return IsMain.InitObject + Routes <= IsMain.TheUrl.ColFromIndex(IsMain.InvalidAddress, IsMain.Median + Background, ColCount - 1);
+            return IsMain.Scrollable + Routes <= IsMain.Defaulto.ColFromIndex(IsMain.FireMethod, IsMain.GetterRole + Background, ColCount - 1);
         }
     }
 
@@ -555,18 +555,18 @@ namespace FlexCel.Core
     /// Lookup that returns the value paired with the first matching condition. The argument slots
     /// are read from the end, two at a time.
     /// </summary>
-    internal sealed class BinarySubtype : BuilderContext
+    internal sealed class BinarySubtype : SpecialMessage
     {
         #region Constructors
-        internal BinarySubtype(int NoSpellCheck, GrandParent ReflectionName, StreamResponse VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
+        internal BinarySubtype(int NoSpellCheck, TracedNode ReflectionName, AuthorityFake VariableInfo) : base(NoSpellCheck, ReflectionName, VariableInfo) { }
         #endregion
       
-        internal override object ViewEngines( DateFormat DefaultModel,  SpecialOpCode ShowAsPopup, OracleDelegate EndCount, StubBehavior QuotedName, DisplayFlags Library)
+        internal override object AddSubscriber( JpegFormat DefaultModel,  OrderLine ShowAsPopup, BoxedCast EndCount, ProxyBase QuotedName, SparkleWatcher Library)
         {
             return CreatePopup(DefaultModel, ShowAsPopup, EndCount, QuotedName, Library, false);
         }
 
-        private object CreatePopup(DateFormat Immortal, SpecialOpCode SpaRoom12, OracleDelegate IsBsonArray, StubBehavior DbAccessor, DisplayFlags CodeValue1, bool XmlEncode)
+        private object CreatePopup(JpegFormat Immortal, OrderLine SpaRoom12, BoxedCast IsBsonArray, ProxyBase DbAccessor, SparkleWatcher CodeValue1, bool XmlEncode)
         {
             bool badEvaluator = false;
             int[] u = FakeContacts(Immortal, out badEvaluator);
@@ -574,29 +574,29 @@ namespace FlexCel.Core
 
             // The last argument is the value that is compared against each candidate.
             int L = u.Length - 1;
-            Immortal.SelectPerson(u[L]);
-            object isBinary = Immortal.ListViews(SpaRoom12, DbAccessor, CodeValue1);
+            Immortal.FillProperties(u[L]);
+            object isBinary = Immortal.OffsetPolygons(SpaRoom12, DbAccessor, CodeValue1);
             if (isBinary is TFlxFormulaErrorValue) return isBinary;
 
             // A blank value is compared as false.
             if (isBinary == null) isBinary = false;
             object[,] dateDataMemo;
 
-            if (Nominator.Test2Keys(isBinary, out dateDataMemo))
+            if (IsTypeFunction.Test2Keys(isBinary, out dateDataMemo))
             {
                 return CreateMap(Immortal, SpaRoom12, IsBsonArray, DbAccessor, CodeValue1, u, L, ref isBinary, ref dateDataMemo, XmlEncode);
             }
             return SetPadding(Immortal, SpaRoom12, IsBsonArray, DbAccessor, CodeValue1, u, L, ref isBinary, XmlEncode);
         }
 
-        private static object SetPadding(DateFormat AnotherThing, SpecialOpCode LeafChildren, OracleDelegate Called, StubBehavior Thumbnail, DisplayFlags Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
+        private static object SetPadding(JpegFormat AnotherThing, OrderLine LeafChildren, BoxedCast Called, ProxyBase Thumbnail, SparkleWatcher Pathname, int[] EventTimestamp, int Counter5, ref object IsBinary, bool Magenta)
         {
             // Walks the value/result pairs from the end toward the front. When i reaches 0, the
             // front element is returned as the default.
             for (int i = Counter5 - 1; i >= 0; i -= 2)
             {
-                AnotherThing.SelectPerson(EventTimestamp[i]);
-                object value1 = AnotherThing.ListViews(LeafChildren, Thumbnail, Pathname);
+                AnotherThing.FillProperties(EventTimestamp[i]);
+                object value1 = AnotherThing.OffsetPolygons(LeafChildren, Thumbnail, Pathname);
                 if (i == 0) return value1;
                 if (value1 is TFlxFormulaErrorValue) return value1;
 
@@ -606,9 +606,9 @@ namespace FlexCel.Core
                 // left in its starting position.
                 if ((bool)p)
                 {
-                    AnotherThing.SelectPerson(EventTimestamp[i - 1]);
-                    object ret = Magenta ? AnotherThing.CheckSetupPage(LeafChildren, Thumbnail, Pathname) : AnotherThing.SetTagCache(LeafChildren, Called, Thumbnail, Pathname);
-                    AnotherThing.SelectPerson(EventTimestamp[0]);
+                    AnotherThing.FillProperties(EventTimestamp[i - 1]);
+                    object ret = Magenta ? AnotherThing.CheckSetupPage(LeafChildren, Thumbnail, Pathname) : AnotherThing.ReleaseReader(LeafChildren, Called, Thumbnail, Pathname);
+                    AnotherThing.FillProperties(EventTimestamp[0]);
                     return ret;
                 }
 
@@ -618,7 +618,7 @@ namespace FlexCel.Core
 
         private static object RequestDone(object IsAnonymous, object Fragment)
         {
-            object cmp = Nominator.ReplaceItem(IsAnonymous, Fragment);
+            object cmp = IsTypeFunction.ReplaceItem(IsAnonymous, Fragment);
             if (!(cmp is int)) return cmp;
             return (int)cmp == 0;
         }
@@ -627,7 +627,7 @@ namespace FlexCel.Core
         /// Array form: each cell is resolved by the first pair that matches it. Cells are filled in
         /// once, and the function returns early as soon as every cell is settled.
         /// </summary>
-        private static object CreateMap(DateFormat LineNumber, SpecialOpCode LocationEvent, OracleDelegate XrdElements, StubBehavior IsAbstract, DisplayFlags RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
+        private static object CreateMap(JpegFormat LineNumber, OrderLine LocationEvent, BoxedCast XrdElements, ProxyBase IsAbstract, SparkleWatcher RequiresAmount, int[] Street1, int OneTimeMode, ref object SignUpCommand, ref object[,] AskForAttendee, bool SimpleValue)
         {
             object[,] r = new object[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];
             bool[,] done = new bool[AskForAttendee.GetLength(0), AskForAttendee.GetLength(1)];
@@ -644,14 +644,14 @@ namespace FlexCel.Core
 
             for (int l = OneTimeMode - 1; l >= 0; l -= 2)
             {
-                LineNumber.SelectPerson(Street1[l]);
+                LineNumber.FillProperties(Street1[l]);
 
                 object[,] dv2;
                 if (l > 0)
                 {
-                    SignUpCommand = LineNumber.ListViews(LocationEvent, IsAbstract, RequiresAmount);
+                    SignUpCommand = LineNumber.OffsetPolygons(LocationEvent, IsAbstract, RequiresAmount);
                     if (SignUpCommand is TFlxFormulaErrorValue) return SignUpCommand;
-                    LineNumber.SelectPerson(Street1[l - 1]);
+                    LineNumber.FillProperties(Street1[l - 1]);
                     dv2 = MartAsReadTest(SignUpCommand);
                 }
                 else dv2 = AskForAttendee;
@@ -665,7 +665,7 @@ namespace FlexCel.Core
                     {
                         if (!done[i, j])
                         {
-                            object p = HostInstaller.SetWeights(RequestDone(Nominator.GetWikiById(AskForAttendee, i, j), Nominator.GetWikiById(dv2, i, j)));
+                            object p = HostInstaller.SetWeights(RequestDone(IsTypeFunction.GetWikiById(AskForAttendee, i, j), IsTypeFunction.GetWikiById(dv2, i, j)));
 
                             if (p is bool)
                             {
@@ -679,16 +679,16 @@ namespace FlexCel.Core
                                         if (SimpleValue)
                                             o = LineNumber.CheckSetupPage(LocationEvent, IsAbstract, RequiresAmount);
                                         else
-                                            o = LineNumber.SetTagCache(LocationEvent, XrdElements, IsAbstract, RequiresAmount);
+                                            o = LineNumber.ReleaseReader(LocationEvent, XrdElements, IsAbstract, RequiresAmount);
                                     }
 
                                     object[,] dv = o as object[,];
-                                    if (dv != null) r[i, j] = Nominator.GetWikiById(dv, i, j);
+                                    if (dv != null) r[i, j] = IsTypeFunction.GetWikiById(dv, i, j);
                                     else r[i, j] = o;
 
                                     done[i, j] = true;
 
-                                    if (--missing <= 0) return Nominator.ErrorInImport2(r);
+                                    if (--missing <= 0) return IsTypeFunction.ErrorInImport2(r);
                                 }
                             }
                             else
@@ -696,7 +696,7 @@ namespace FlexCel.Core
                                 // A comparison that does not yield a bool marks the cell done. The
                                 // cell keeps its ErrNA, and later pairs are not tried for it.
                                 done[i, j] = true;
-                                if (--missing <= 0) return Nominator.ErrorInImport2(r);
+                                if (--missing <= 0) return IsTypeFunction.ErrorInImport2(r);
                             }
                         }
                     }
@@ -705,19 +705,19 @@ namespace FlexCel.Core
             }
 
 
-            return Nominator.ErrorInImport2(r);
+            return IsTypeFunction.ErrorInImport2(r);
         }
 
         private static object[,] MartAsReadTest(object InputBuilders)
         {
             object[,] dv2 = InputBuilders as object[,];
-            Nominator.TestBitmap(ref dv2, InputBuilders);
+            IsTypeFunction.TestBitmap(ref dv2, InputBuilders);
             return dv2;
         }
 
-        internal override object ToBgraColor(DateFormat KeystoreName, SpecialOpCode ButtonWidget, StubBehavior CreatedOnUtc, DisplayFlags TagSet)
+        internal override object ReadResolution(JpegFormat KeystoreName, OrderLine ButtonWidget, ProxyBase CreatedOnUtc, SparkleWatcher TagSet)
         {
-            return CreatePopup(KeystoreName, ButtonWidget, OPWrapper3.ThenBy, CreatedOnUtc, TagSet, true);
+            return CreatePopup(KeystoreName, ButtonWidget, ContinueType.NextPos, CreatedOnUtc, TagSet, true);
         }
     }
 }

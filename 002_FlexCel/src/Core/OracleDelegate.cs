@@ -14,14 +14,14 @@ namespace FlexCel.Core
 		/// Evaluates over a 3D block, sheets and rows and columns, and returns either a partial
 		/// result or an error value.
 		/// </summary>
-		internal abstract object AddCookie(SpecialOpCode IsGetter, int IsDisposed, int CapturedScopes, int IsPrivate, int SpaRoom7, int IsMandatory, int HttpPrefixes, StubBehavior TheCookie, DisplayFlags IndexName);
+		internal abstract object AddCookie(OrderLine IsGetter, int IsDisposed, int CapturedScopes, int IsPrivate, int SpaRoom7, int IsMandatory, int HttpPrefixes, ProxyBase TheCookie, SparkleWatcher IndexName);
 
         /// <summary>
         /// Merges two partial results. It is used when an argument list holds several ranges.
         /// </summary>
         internal abstract object IsBranch(object IsBsonSymbol, object AppGuid, bool OtherIds);
         internal abstract object StubCompiler(object[,] Fulltrack);
-		internal virtual void GetJsonPadding(_FILETIME IsCheckable, double FirstInWins)
+		internal virtual void GetJsonPadding(SettingAmount IsCheckable, double FirstInWins)
 		{}
 		#endregion
 
@@ -29,9 +29,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Puts the bounds into a standard order before they are iterated.
 		/// </summary>
-		protected static void TestHsla(ref int Sensitive, ref int ShellVersion, ref int Browser, ref int Checkout, ref int EmailLink, ref int ClassOrder)
+		protected static void SendRunnerPage(ref int Sensitive, ref int ShellVersion, ref int Browser, ref int Checkout, ref int EmailLink, ref int ClassOrder)
 		{
-			Nominator.ValidateDate(ref Sensitive, ref ShellVersion, ref Browser, ref Checkout, ref EmailLink, ref ClassOrder);
+			IsTypeFunction.ValidateDate(ref Sensitive, ref ShellVersion, ref Browser, ref Checkout, ref EmailLink, ref ClassOrder);
 		}
 
 		protected static object AsPost(object EntityId, bool OptionType)

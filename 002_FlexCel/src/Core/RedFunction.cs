@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Represents a Sum of squares. You can use to calculate deviation. 
 	/// Used to implement functions like DEVSQ.
 	/// </summary>
-	internal class RedFunction : OracleDelegate
+	internal class RedFunction : BoxedCast
 	{
 		#region Variables
 		/// <summary>
@@ -29,9 +29,9 @@ namespace FlexCel.Core
 		#endregion
 
 		#region Abstract Overrides		
-		internal override object AddCookie(SpecialOpCode AddressTaken, int PathInfo, int RestartMessage, int Conversation, int ImagePath, int FullyTrusted, int InvalidScheme, StubBehavior SerializedType, DisplayFlags BinaryValue)
+		internal override object AddCookie(OrderLine AddressTaken, int PathInfo, int RestartMessage, int Conversation, int ImagePath, int FullyTrusted, int InvalidScheme, ProxyBase SerializedType, SparkleWatcher BinaryValue)
 		{
-			TestHsla(ref PathInfo, ref RestartMessage, ref Conversation, ref ImagePath, ref FullyTrusted, ref InvalidScheme);
+			SendRunnerPage(ref PathInfo, ref RestartMessage, ref Conversation, ref ImagePath, ref FullyTrusted, ref InvalidScheme);
 			_FILETIME res = null;
 
 			// Results for the same block are cached by id, so the A-style and plain variants never

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Processes an array containing every argument, combining their boolean values.
 	/// </summary>
-	internal class SimpleJob1 : OracleDelegate
+	internal class SimpleJob1 : BoxedCast
 	{
 		/// <summary>
 		/// Stateless, so the single shared instance is used everywhere.
@@ -13,15 +13,15 @@ namespace FlexCel.Core
 		internal static readonly SimpleJob1 VisualColors = new SimpleJob1();
 
 		private SimpleJob1(){}
-		internal override object AddCookie(SpecialOpCode CurrentField, int IsEditable, int ObjectsToParse, int Buffers, int NamespaceURI, int Substitution, int RichStatus, StubBehavior UnknownSender, DisplayFlags Dispatcher)
+		internal override object AddCookie(OrderLine CurrentField, int IsEditable, int ObjectsToParse, int Buffers, int NamespaceURI, int Substitution, int RichStatus, ProxyBase UnknownSender, SparkleWatcher Dispatcher)
 		{
 			bool resFound = false;
 			bool trueFound = false;
 
-			TestHsla(ref IsEditable, ref ObjectsToParse, ref Buffers, ref NamespaceURI, ref Substitution, ref RichStatus);
+			SendRunnerPage(ref IsEditable, ref ObjectsToParse, ref Buffers, ref NamespaceURI, ref Substitution, ref RichStatus);
 			if (IsEditable == ObjectsToParse && Buffers == Substitution && NamespaceURI == RichStatus) //scalar
 			{
-				return AsPost(CurrentField.Deactivated.Combine(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.AuthDigest401);
+				return AsPost(CurrentField.Deactivated.Adjust(IsEditable, Buffers, NamespaceURI, -1, UnknownSender, Dispatcher), CurrentField.Html4Colors);
 			}
 
 
@@ -42,7 +42,7 @@ namespace FlexCel.Core
 						if (col > RichStatus || col == 0) continue;
 						if (col < NamespaceURI) break;
 
-						object tempRes = AsPost(CurrentField.Deactivated.Combine(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.AuthDigest401);
+						object tempRes = AsPost(CurrentField.Deactivated.Adjust(sheet, row, col, ptgIndex, UnknownSender, Dispatcher), CurrentField.Html4Colors);
 
 						if (tempRes is TFlxFormulaErrorValue) 
 						{
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						else
 						{
 							bool nonBlank;
-							if (Nominator.MakeText(tempRes, out nonBlank))
+							if (IsTypeFunction.MakeText(tempRes, out nonBlank))
 							{
 								// XOR means an odd number of true cells gives true. For example,
 								// TRUE, TRUE, FALSE gives false.
@@ -79,10 +79,10 @@ namespace FlexCel.Core
 			//just checks for booleans
 			bool b = false;
 			if (Bundle == null) return SortBy;
-			if (!Nominator.MakeText(Bundle, out b)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.MakeText(Bundle, out b)) return TFlxFormulaErrorValue.ErrValue;
 			bool resB = false;
 			if (SortBy == null) return Bundle;
-			if (!Nominator.MakeText(SortBy, out resB)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.MakeText(SortBy, out resB)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Merging across arguments uses OR, not the XOR used within a range.
 			return b || resB;

@@ -10,11 +10,11 @@ namespace FlexCel.Core
     /// table name, Executed the external workbook index, and IsolationLevel the parsed sections and
     /// columns.
     /// </summary>
-    internal sealed class SkillEvent: Nominator
+    internal sealed class SkillEvent: IsTypeFunction
     {
         private readonly int Executed;
         private string Corrupt;
-        private Manifest IsolationLevel;
+        private TracePage IsolationLevel;
 
 	    internal SkillEvent(ExcelFile QueueEndpoint, int EndLine, string IsDefault, string ChildProperty, string NeedDetail, int IsPreserveSig, bool Quotes)
             : base(0)
@@ -26,7 +26,7 @@ namespace FlexCel.Core
             if (!Quotes) IsolationLevel = FindWith(QueueEndpoint, EndLine, IsDefault, ChildProperty, IsPreserveSig, NeedDetail);
         }
 
-        internal SkillEvent(ExcelFile UtcInstance, int SomeProp, string Lightness, Manifest FooValueBar)
+        internal SkillEvent(ExcelFile UtcInstance, int SomeProp, string Lightness, TracePage FooValueBar)
             : base(0)
         {
             Executed = SomeProp;
@@ -35,8 +35,8 @@ namespace FlexCel.Core
 
             if (UtcInstance != null)
             {
-                int sheetPos = UtcInstance.GetTableSheet(DBDatabase);
-                TTableDefinition td = UtcInstance.GetTable(DBDatabase);
+                int sheetPos = UtcInstance.GetTableSheet(ToolItem);
+                TTableDefinition td = UtcInstance.GetTable(ToolItem);
                 if (td != null)
                 {
                     // Column ids are looked up again from the stored names so that they match the
@@ -48,13 +48,13 @@ namespace FlexCel.Core
         }
 
 
-	    public Manifest FindWith(ExcelFile CheckpointData, int Combinator, string RelativeUrl, string Bindings, int BsonType, string MethodFlags)
+	    public TracePage FindWith(ExcelFile CheckpointData, int Combinator, string RelativeUrl, string Bindings, int BsonType, string MethodFlags)
         {
             ExcelFile workbook;
             GetLocalIp(CheckpointData, Advanced, out workbook);
 
-            int sheetPos = workbook == null ? - 1 : workbook.GetTableSheet(DBDatabase);
-            TTableDefinition td = workbook == null ? null : workbook.GetTable(DBDatabase);
+            int sheetPos = workbook == null ? - 1 : workbook.GetTableSheet(ToolItem);
+            TTableDefinition td = workbook == null ? null : workbook.GetTable(ToolItem);
 
             // An unknown table is an error only when it was looked up in the calling workbook.
             // Tables in external workbooks may be missing without an exception.
@@ -64,29 +64,29 @@ namespace FlexCel.Core
         }
 
         #region Overrides
-        internal override GrandParent Models { get { return GrandParent.CharacterSet; } }
-        internal override GrandParent Arbiters { get { return GrandParent.Creators; } }
-        internal override GrandParent Participants { get { return GrandParent.Creators; } }
+        internal override TracedNode CheckpointData { get { return TracedNode.CharacterSet; } }
+        internal override TracedNode Arbiters { get { return TracedNode.Creators; } }
+        internal override TracedNode Participants { get { return TracedNode.Creators; } }
 
         internal override int Advanced { get { return Executed; } }
 
-        public string DBDatabase
+        public string ToolItem
         {
             get { return Corrupt; }
             set { Corrupt = value; }
         }
 
-        public Manifest WhitelistHosts
+        public TracePage WhitelistHosts
         {
             get { return IsolationLevel; }
         }
 
-	    internal override object ViewEngines(DateFormat SchedulerType, SpecialOpCode Encyclopedia, OracleDelegate PrecedingQuery, StubBehavior ShowLines, DisplayFlags Rollovers)
+	    internal override object AddSubscriber(JpegFormat SchedulerType, OrderLine Encyclopedia, BoxedCast PrecedingQuery, ProxyBase ShowLines, SparkleWatcher Rollovers)
         {
             return TestLockStateVisitor(false, Encyclopedia, PrecedingQuery, ShowLines, Rollovers);
         }
 
-	    internal override object ToBgraColor(DateFormat IndentLengths, SpecialOpCode InToken, StubBehavior HasStackTrace, DisplayFlags PropInt)
+	    internal override object ReadResolution(JpegFormat IndentLengths, OrderLine InToken, ProxyBase HasStackTrace, SparkleWatcher PropInt)
         {
             return TestLockStateVisitor(true, InToken, null, HasStackTrace, PropInt);
         }
@@ -95,15 +95,15 @@ namespace FlexCel.Core
 	    /// VisualLength set returns two corner references. Otherwise the rectangle goes to
 	    /// DoubleValue for evaluation.
 	    /// </summary>
-	    private object TestLockStateVisitor(bool VisualLength, SpecialOpCode SpaRoom1, OracleDelegate DoubleValue, StubBehavior BindByName, DisplayFlags AutoIndexId)
+	    private object TestLockStateVisitor(bool VisualLength, OrderLine SpaRoom1, BoxedCast DoubleValue, ProxyBase BindByName, SparkleWatcher AutoIndexId)
         {
             ExcelFile workbook;
             TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.Deactivated, Advanced, out workbook);
             if (res != TFlxFormulaErrorValue.ValueOk) return res;
             if (workbook == null) return TFlxFormulaErrorValue.ErrNA;
 
-            TTableDefinition td = workbook.GetTable(DBDatabase);
-            int sheetPos = workbook.GetTableSheet(DBDatabase);
+            TTableDefinition td = workbook.GetTable(ToolItem);
+            int sheetPos = workbook.GetTableSheet(ToolItem);
             if (td == null) return TFlxFormulaErrorValue.ErrNA;
 
 
@@ -178,7 +178,7 @@ namespace FlexCel.Core
 
 
             if (VisualLength) return new ConversionType[] {new ConversionType(workbook, sheetPos, rowBegin, colBegin), new ConversionType(workbook, sheetPos, rowEnd, colEnd)};
-            SpecialOpCode son = SpaRoom1.SetForeground();
+            OrderLine son = SpaRoom1.SetForeground();
             son.IsPointerImpl(workbook);
             return DoubleValue.AddCookie(son, sheetPos, sheetPos, rowBegin, colBegin, rowEnd, colEnd, BindByName, AutoIndexId);
         }
@@ -190,10 +190,10 @@ namespace FlexCel.Core
         {
             // An empty table name is filled from the table at the token's cell position, with
             // indices converted to one-based.
-            if (string.IsNullOrEmpty(DBDatabase)) DBDatabase = Oridinal.GetTableName(SkipFrames.ConstantsVar, SkipFrames.OldPosition + 1, SkipFrames.MD5NotPossible + 1);
+            if (string.IsNullOrEmpty(ToolItem)) ToolItem = Oridinal.GetTableName(SkipFrames.ConstantsVar, SkipFrames.OldPosition + 1, SkipFrames.MD5NotPossible + 1);
             ExcelFile workbook;
             GetLocalIp(Oridinal, Advanced, out workbook);
-            TTableDefinition td = workbook == null ? null : workbook.GetTable(DBDatabase);
+            TTableDefinition td = workbook == null ? null : workbook.GetTable(ToolItem);
 
             IsolationLevel = TestOutReduce(SkipFrames.Loader, null, -1, td);
         }
@@ -229,9 +229,9 @@ namespace FlexCel.Core
 	    /// Parses the text inside the outer brackets. Leading or trailing whitespace sets
 	    /// Development so that the spaces are written back.
 	    /// </summary>
-	    private Manifest TestOutReduce(string Containers, ExcelFile Positions, int DotToken, TTableDefinition Heading)
+	    private TracePage TestOutReduce(string Containers, ExcelFile Positions, int DotToken, TTableDefinition Heading)
         {
-            Manifest ret = new Manifest();
+            TracePage ret = new TracePage();
 
 
             if (Heading == null)
@@ -321,7 +321,7 @@ namespace FlexCel.Core
         /// Reads a list of bracketed items separated by ',' or ':'. After ':' any further column
         /// goes to the end column, and a second ':' throws an exception.
         /// </summary>
-        private void FocusNode(string MethodHandle, ExcelFile OnlyInB, int IsAllDay, ref int ActiveDocument, TTableDefinition TokenUri, ref Manifest PressAnyKey)
+        private void FocusNode(string MethodHandle, ExcelFile OnlyInB, int IsAllDay, ref int ActiveDocument, TTableDefinition TokenUri, ref TracePage PressAnyKey)
         {
             bool columnReferences = true;
             int lastChar = -1;
@@ -359,7 +359,7 @@ namespace FlexCel.Core
         /// Section keywords are matched without case and only set flags. Any other text is resolved
         /// as a column name.
         /// </summary>
-        private void TryHandleChar(string ValueInt, ExcelFile Signatures, int MinimumItems, TTableDefinition ByteCount, ref Manifest ServiceCtor,
+        private void TryHandleChar(string ValueInt, ExcelFile Signatures, int MinimumItems, TTableDefinition ByteCount, ref TracePage ServiceCtor,
             bool IsNullableType, bool TypeCount, string CatchBlocks)
         {
             switch (CatchBlocks.ToLower())
@@ -521,9 +521,9 @@ namespace FlexCel.Core
             ExcelFile workbook;
             GetLocalIp(StartTime, Executed, out workbook);
 
-            TTableDefinition td = workbook == null ? null : workbook.GetTable(DBDatabase);
+            TTableDefinition td = workbook == null ? null : workbook.GetTable(ToolItem);
             int sheetPos = -1;
-            if (workbook != null) sheetPos = workbook.GetTableSheet(DBDatabase);
+            if (workbook != null) sheetPos = workbook.GetTableSheet(ToolItem);
 
             return TestAggregate(NegativeOne, td, workbook, sheetPos);
         }
@@ -674,9 +674,9 @@ namespace FlexCel.Core
         /// </summary>
         internal override void ReadStringInfo(string Int32Null, string BeginRegexType)
         {
-            if (string.Equals(DBDatabase,Int32Null,StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(ToolItem,Int32Null,StringComparison.OrdinalIgnoreCase))
             {
-                DBDatabase = BeginRegexType;
+                ToolItem = BeginRegexType;
             }
         }
     }

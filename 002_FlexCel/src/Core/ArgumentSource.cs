@@ -7,9 +7,9 @@ namespace FlexCel.Core
 
     #endregion
 
-    internal abstract class ArgumentSource: FileActions
+    internal abstract class ArgumentSource: SpecialMessage
     {
-        protected ArgumentSource(int IsExpired, Sentinel IsDebugging, MiniObject HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
+        protected ArgumentSource(int IsExpired, TracedNode IsDebugging, AuthorityFake HttpPrefixes) : base(IsExpired, IsDebugging, HttpPrefixes)
         {
         }
         /// <summary>
@@ -17,7 +17,7 @@ namespace FlexCel.Core
         /// supplied. Outputs start at zero, so an omitted first argument stays 0. Returns null on
         /// success, or the first error value met.
         /// </summary>
-        protected object NestedLambda2(Resume IsInDesignTool, PrepareAck EolMarker, HttpSendPart Guilty, XshdRegexType Utilities, bool CalendarBase, out double StopOnEof, out double BlobEndpoint, out double MailAddress, out double ScriptEngine)
+        protected object NestedLambda2(JpegFormat IsInDesignTool, OrderLine EolMarker, ProxyBase Guilty, SparkleWatcher Utilities, bool CalendarBase, out double StopOnEof, out double BlobEndpoint, out double MailAddress, out double ScriptEngine)
         {
             StopOnEof = 0;
             BlobEndpoint = 0;
@@ -28,33 +28,33 @@ namespace FlexCel.Core
 
             // Arguments come off the evaluation stack in a fixed order, so the optional one must
             // be taken first when present.
-            if (LargerSize >= 4)
+            if (Unmanaged >= 4)
             {
-                object Plus = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+                object Plus = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
                 if (Plus is TFlxFormulaErrorValue) return Plus;
-                if (!UrlStatus.GetActions(Plus, out StopOnEof, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.Whitespace(Plus, out StopOnEof, EolMarker.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
                 // With the range check on, the first value must be strictly positive while the
                 // next two may be zero.
                 if (CalendarBase && StopOnEof <= 0) return TFlxFormulaErrorValue.ErrNum;
             }
 
-            CPC = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            CPC = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (CPC is TFlxFormulaErrorValue) return CPC;
-            if (!UrlStatus.GetActions(CPC, out BlobEndpoint, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(CPC, out BlobEndpoint, EolMarker.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && BlobEndpoint < 0) return TFlxFormulaErrorValue.ErrNum;
 
-            object Price = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            object Price = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (Price is TFlxFormulaErrorValue) return Price;
-            if (!UrlStatus.GetActions(Price, out MailAddress, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(Price, out MailAddress, EolMarker.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             if (CalendarBase && MailAddress < 0) return TFlxFormulaErrorValue.ErrNum;
 
             // The fourth value has no range check even when checking is on.
-            object Count = IsInDesignTool.TestIncInt(EolMarker, Guilty, Utilities);
+            object Count = IsInDesignTool.OffsetPolygons(EolMarker, Guilty, Utilities);
             if (Count is TFlxFormulaErrorValue) return Count;
-            if (!UrlStatus.GetActions(Count, out ScriptEngine, EolMarker.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(Count, out ScriptEngine, EolMarker.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             return null;
         }

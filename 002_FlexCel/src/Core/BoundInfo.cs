@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [SuppressMessage("Design", "CA1034:DoNotNestTypes", Scope = "type", Target = "FlexCel.Core.BoundInfo")]
-    class BoundInfo: EventsStream
+    class BoundInfo: BoxedCast
     {
         private BoundInfo() : base() {}
 
@@ -16,12 +16,12 @@ namespace FlexCel.Core
         /// Multiplies every number greater than zero across the range and returns the product
         /// together with the count of numbers.
         /// </summary>
-        internal override object HasModifierKey(PrepareAck BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, HttpSendPart FastModInsert, XshdRegexType SecondOne)
+        internal override object HasModifierKey(OrderLine BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, ProxyBase FastModInsert, SparkleWatcher SecondOne)
         {
             // 255 is used here as the "no error" value for err.
             const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-            OutlineParams(ref ImExplicit, ref OnSerializing, ref ServiceCfg, ref RotationY, ref IndentChars, ref IsProcessed);
+            SendRunnerPage(ref ImExplicit, ref OnSerializing, ref ServiceCfg, ref RotationY, ref IndentChars, ref IsProcessed);
             double fSum = 0;
             long lCnt = 0;
             for (int r = ImExplicit; r <= OnSerializing; r++)
@@ -127,16 +127,16 @@ namespace FlexCel.Core
                     {
                         if ((double)IsFreeOfCharge[i, j] <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-                        if (r.HasCurrent == 0)
+                        if (r.TypeRole == 0)
                         {
-                            r.CreatedAt = (double)IsFreeOfCharge[i, j];
+                            r.TheThirdChain = (double)IsFreeOfCharge[i, j];
                         }
                         else
                         {
-                            r.CreatedAt *= (double)IsFreeOfCharge[i, j];
+                            r.TheThirdChain *= (double)IsFreeOfCharge[i, j];
                         }
 
-                        r.HasCurrent++;
+                        r.TypeRole++;
                     }
                 }
             }
@@ -149,16 +149,16 @@ namespace FlexCel.Core
         /// </summary>
         internal override void OpenAsync(SomeRegistry LockStatistics, double SelectionEnd)
         {
-            if (LockStatistics.HasCurrent == 0)
+            if (LockStatistics.TypeRole == 0)
             {
-                LockStatistics.CreatedAt = SelectionEnd;
+                LockStatistics.TheThirdChain = SelectionEnd;
             }
             else
             {
-                LockStatistics.CreatedAt *= SelectionEnd;
+                LockStatistics.TheThirdChain *= SelectionEnd;
             }
 
-            LockStatistics.HasCurrent++;
+            LockStatistics.TypeRole++;
         }
     }
 }

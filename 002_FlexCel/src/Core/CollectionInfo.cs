@@ -3,22 +3,22 @@ namespace FlexCel.Core
     /// <summary>
     /// Error fallback. If the checked value is an error, the fallback value is returned instead.
     /// </summary>
-    internal sealed class CollectionInfo : FileActions
+    internal sealed class CollectionInfo : SpecialMessage
     {
-        internal CollectionInfo(Sentinel TheItems, MiniObject ProcessName)
+        internal CollectionInfo(TracedNode TheItems, AuthorityFake ProcessName)
             : base(2, TheItems, ProcessName)
         {
         }
 
-        internal override object PasswordPrompt(Resume DefaultKey, PrepareAck Member5, EventsStream Squirrel, HttpSendPart IsSerializable, XshdRegexType IsEventBus)
+        internal override object AddSubscriber(JpegFormat DefaultKey, OrderLine Member5, BoxedCast Squirrel, ProxyBase IsSerializable, SparkleWatcher IsEventBus)
         {
             // Both values are read in order, the position is restored to the saved point, and then
             // BlobSizeHeader is called.
-            object result= DefaultKey.TestIncInt(Member5, IsSerializable, IsEventBus);
-            int ans = DefaultKey.AllTaskGroups();
-            object defValue= DefaultKey.TestIncInt(Member5, IsSerializable, IsEventBus);
-            DefaultKey.Prefers(ans);
-            DefaultKey.BlobSizeHeader();
+            object result= DefaultKey.OffsetPolygons(Member5, IsSerializable, IsEventBus);
+            int ans = DefaultKey.AssignTest();
+            object defValue= DefaultKey.OffsetPolygons(Member5, IsSerializable, IsEventBus);
+            DefaultKey.FillProperties(ans);
+            DefaultKey.Retrieve();
 
             object[,] real_newDefValue =  defValue as object[,];
             object[,] real_result = result as object[,];
@@ -34,7 +34,7 @@ namespace FlexCel.Core
                         {
                             if (real_result != null)
                             {
-                                real_newDefValue[i, j] = UrlStatus.UrlFor(real_result, i, j);
+                                real_newDefValue[i, j] = IsTypeFunction.EnumDiff(real_result, i, j);
                             }
                             else
                             {

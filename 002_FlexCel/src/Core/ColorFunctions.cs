@@ -14,11 +14,11 @@ namespace FlexCel.Core
 	internal sealed class Customer : SymWriter
 	{
 	
-		internal Customer(Sentinel TestContext, MiniObject Bootstrapper):
+		internal Customer(TracedNode TestContext, AuthorityFake Bootstrapper):
 			base(TestContext, Bootstrapper)
 		{}
 		
-		internal override object PasswordPrompt(Resume BindByName, PrepareAck IndentEnumBody, EventsStream OAuthTokens, HttpSendPart CairoColor, XshdRegexType Adjustments)
+		internal override object AddSubscriber(JpegFormat BindByName, OrderLine IndentEnumBody, BoxedCast OAuthTokens, ProxyBase CairoColor, SparkleWatcher Adjustments)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;
 			object ret = RemoveItemAt(BindByName, IndentEnumBody, CairoColor, Adjustments, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);
@@ -38,12 +38,12 @@ namespace FlexCel.Core
 	internal sealed class ObjectDef : SymWriter
 	{
 
-				internal ObjectDef(Sentinel StartDate, MiniObject ButtonText):
+				internal ObjectDef(TracedNode StartDate, AuthorityFake ButtonText):
 			base(StartDate, ButtonText)
 		{}
 
-		internal override object PasswordPrompt(Resume IconFile, PrepareAck CompileUnits, EventsStream SomeString, HttpSendPart AllNames,
-            XshdRegexType UtcInstance)
+		internal override object AddSubscriber(JpegFormat IconFile, OrderLine CompileUnits, BoxedCast SomeString, ProxyBase AllNames,
+            SparkleWatcher UtcInstance)
 		{
 			double n, sumx, sumy, sumxy, sumxSq, sumySq;
 			object ret = RemoveItemAt(IconFile, CompileUnits, AllNames, UtcInstance, out n, out sumx, out sumy,out sumxy, out sumxSq, out sumySq);

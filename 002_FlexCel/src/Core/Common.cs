@@ -12,46 +12,46 @@ namespace FlexCel.Core
 
 	#endregion Uses directives
 
-	internal sealed class Common: FileActions
+	internal sealed class Common: SpecialMessage
 	{
 		#region Common
 
-		internal Common(Sentinel MessageVersion, MiniObject DummyParameter)
+		internal Common(TracedNode MessageVersion, AuthorityFake DummyParameter)
 			: base(1, MessageVersion, DummyParameter)
 		{}
 
 		#endregion
 
-		internal override object PasswordPrompt(Resume BotServices, PrepareAck Points, EventsStream TextView, HttpSendPart ParentProperty, XshdRegexType UpVotes)
+		internal override object AddSubscriber(JpegFormat BotServices, OrderLine Points, BoxedCast TextView, ProxyBase ParentProperty, SparkleWatcher UpVotes)
 		{
-			object res = BotServices.Shutdown(Points, ParentProperty, UpVotes);
+			object res = BotServices.TestMonthShift(Points, ParentProperty, UpVotes);
 
 		    switch (res)
 			{
-			    case ProxyMode offsets: return InvokeGcm(offsets);
+			    case ConversionType offsets: return InvokeGcm(offsets);
 
-			    case ProxyMode[] offsetsAr when offsetsAr.Length == 2 && offsetsAr[0].NewCredentials == offsetsAr[1].NewCredentials && (offsetsAr[0].OnMethod == offsetsAr[1].OnMethod):
+			    case ConversionType[] offsetsAr when offsetsAr.Length == 2 && offsetsAr[0].Defaulto == offsetsAr[1].Defaulto && (offsetsAr[0].FireMethod == offsetsAr[1].FireMethod):
 				{
-				    int sheetIndex1 = offsetsAr[0].OnMethod;
-				    int sheetIndex2 = offsetsAr[1].OnMethod;
-				    int row1 = offsetsAr[0].Dissoc;
-				    int row2 = offsetsAr[1].Dissoc;
-				    int col1 = offsetsAr[0].TheUrlResolver;
-				    int col2 = offsetsAr[1].TheUrlResolver;
+				    int sheetIndex1 = offsetsAr[0].FireMethod;
+				    int sheetIndex2 = offsetsAr[1].FireMethod;
+				    int row1 = offsetsAr[0].GetterRole;
+				    int row2 = offsetsAr[1].GetterRole;
+				    int col1 = offsetsAr[0].Scrollable;
+				    int col2 = offsetsAr[1].Scrollable;
 
 
-				    UrlStatus.ToTuplePairs(ref sheetIndex1, ref sheetIndex2, ref row1, ref col1, ref row2, ref col2);
+				    IsTypeFunction.ToTuplePairs(ref sheetIndex1, ref sheetIndex2, ref row1, ref col1, ref row2, ref col2);
 
 				    object?[,] ret = new object?[row2 - row1 + 1, col2 - col1 + 1];
 
 
-				    ProxyMode offsets = new ProxyMode(offsetsAr[0].NewCredentials, sheetIndex1, 0, 0);
+				    ConversionType offsets = new ConversionType(offsetsAr[0].Defaulto, sheetIndex1, 0, 0);
 				    for (int j = row1; j <= row2; j++)
 				    {
 				        for (int k = col1; k <= col2; k++)
 				        {
-				            offsets.Dissoc = j;
-				            offsets.TheUrlResolver = k;
+				            offsets.GetterRole = j;
+				            offsets.Scrollable = k;
 				            ret[j - row1, k - col1] = InvokeGcm(offsets);
 				        }
 				    }
@@ -65,12 +65,12 @@ namespace FlexCel.Core
 		}
 
 
-		static private object InvokeGcm(ProxyMode SizeLimit)
+		static private object InvokeGcm(ConversionType SizeLimit)
 		{
-			if (SizeLimit.NewCredentials == null) return false;
+			if (SizeLimit.Defaulto == null) return false;
 
 			int Ray = -1;
-			return SizeLimit.NewCredentials.GetCellValue(SizeLimit.OnMethod, SizeLimit.Dissoc, SizeLimit.TheUrlResolver, ref Ray) is TFormula;
+			return SizeLimit.Defaulto.GetCellValue(SizeLimit.FireMethod, SizeLimit.GetterRole, SizeLimit.Scrollable, ref Ray) is TFormula;
 		}
 	}
 }

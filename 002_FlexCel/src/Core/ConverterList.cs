@@ -11,7 +11,7 @@ namespace FlexCel.Core
 
     internal sealed class ConverterList: Wireup
     {
-        internal ConverterList(int FormatMessage, Sentinel RootUsingScope, MiniObject EndColor) : base(FormatMessage, RootUsingScope, EndColor)
+        internal ConverterList(int FormatMessage, TracedNode RootUsingScope, AuthorityFake EndColor) : base(FormatMessage, RootUsingScope, EndColor)
         {
         }
 
@@ -20,17 +20,17 @@ namespace FlexCel.Core
         /// The two scalars are read before the remaining argument because they sit in that order on
         /// the stack.
         /// </summary>
-        internal override object PasswordPrompt(Resume EqualsSign, PrepareAck Connection, EventsStream Started, HttpSendPart PhysicalPath, XshdRegexType StaticName)
+        internal override object AddSubscriber(JpegFormat EqualsSign, OrderLine Connection, BoxedCast Started, ProxyBase PhysicalPath, SparkleWatcher StaticName)
         {
             double Yield;
-            object CPC = EqualsSign.TestIncInt(Connection, PhysicalPath, StaticName);
+            object CPC = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (CPC is TFlxFormulaErrorValue) return CPC;
-            if(!UrlStatus.GetActions(CPC, out Yield, Connection.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+            if(!IsTypeFunction.Whitespace(CPC, out Yield, Connection.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             double Pmt;
-            object Price = EqualsSign.TestIncInt(Connection, PhysicalPath, StaticName);
+            object Price = EqualsSign.OffsetPolygons(Connection, PhysicalPath, StaticName);
             if (Price is TFlxFormulaErrorValue) return Price;
-            if(!UrlStatus.GetActions(Price, out Pmt, Connection.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+            if(!IsTypeFunction.Whitespace(Price, out Pmt, Connection.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             //Get the rest
             object[] Somethings = new object[1];
@@ -47,7 +47,7 @@ namespace FlexCel.Core
         /// Solves the rate as (num/den)^(1/(n-1)) - 1, where n is the count from the first value
         /// series. Example: n=3, num/den=1.21 gives 1.1 - 1 = 0.1.
         /// </summary>
-        internal static object ResolveUsing(ExcelFile WhatsNearby, double HoistedVariant, double MetadataType, object[] Somethings, bool[] CodeEditor, HttpSendPart Frames, XshdRegexType MinHistory)
+        internal static object ResolveUsing(ExcelFile WhatsNearby, double HoistedVariant, double MetadataType, object[] Somethings, bool[] CodeEditor, ProxyBase Frames, SparkleWatcher MinHistory)
         {
             long mPv;
             object mv = XmlContentType.DoFindOne(WhatsNearby, HoistedVariant, Somethings, CodeEditor, Frames, MinHistory, XmlDocLoader.InsertOrMerge, out mPv);

@@ -8,24 +8,24 @@ using System.Windows;
 
 namespace FlexCel.Core
 {
-    internal sealed class DataElement : FileActions
+    internal sealed class DataElement : SpecialMessage
     {
-                internal DataElement(int ShortName, Sentinel TargetKeyword, MiniObject Layouts):
+                internal DataElement(int ShortName, TracedNode TargetKeyword, AuthorityFake Layouts):
             base(ShortName, TargetKeyword, Layouts)
         {}
 
-        internal override object PasswordPrompt(Resume IsFailed, PrepareAck IsFire, EventsStream Iteration, HttpSendPart HasCoordinates,
-            XshdRegexType Repeatinterval)
+        internal override object AddSubscriber(JpegFormat IsFailed, OrderLine IsFire, BoxedCast Iteration, ProxyBase HasCoordinates,
+            SparkleWatcher Repeatinterval)
         {
             int row = 3;
-            if (LargerSize > 2)
+            if (Unmanaged > 2)
             {
-                object RowObj = IsFailed.TestIncInt(IsFire, HasCoordinates, Repeatinterval);
+                object RowObj = IsFailed.OffsetPolygons(IsFire, HasCoordinates, Repeatinterval);
 
                 if (RowObj is TFlxFormulaErrorValue) return RowObj;
                 TFlxFormulaErrorValue ret;
 
-                if (!UrlStatus.SetFieldValue(RowObj, out row, out ret))
+                if (!IsTypeFunction.SetFieldValue(RowObj, out row, out ret))
                 {
                     return ret;
                 }
@@ -34,19 +34,19 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrNum;
                 }
             }
-            object ColObj = IsFailed.TestIncInt(IsFire, HasCoordinates, Repeatinterval);
+            object ColObj = IsFailed.OffsetPolygons(IsFire, HasCoordinates, Repeatinterval);
 
             double Col;
             if (ColObj is TFlxFormulaErrorValue) return ColObj;
-            if (!UrlStatus.WithMany(ColObj, out Col, IsFire.HueDelta))
+            if (!IsTypeFunction.WithMany(ColObj, out Col, IsFire.Html4Colors))
                 return TFlxFormulaErrorValue.ErrValue;
 
             return HandleWhere(Col, row, IsFailed, IsFire, new Checked(Col), HasCoordinates, Repeatinterval);
         }
 
-        private object HandleWhere(double StartsLine, double NoOptimization, Resume IsDefault, PrepareAck TopBlock, Checked ReadingMode, HttpSendPart IsFromFile, XshdRegexType ResolutionUsec)
+        private object HandleWhere(double StartsLine, double NoOptimization, JpegFormat IsDefault, OrderLine TopBlock, Checked ReadingMode, ProxyBase IsFromFile, SparkleWatcher ResolutionUsec)
         {
-            object End = IsDefault.FinalizeType(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
+            object End = IsDefault.ReleaseReader(TopBlock, ReadingMode, IsFromFile, ResolutionUsec);
             object[,] EndArray = End as object[,];
 
             if (EndArray != null)

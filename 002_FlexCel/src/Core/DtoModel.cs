@@ -10,58 +10,58 @@ using System.Windows;
 
 namespace FlexCel.Core
 {
-    internal class DtoModel : FileActions
+    internal class DtoModel : SpecialMessage
     {
-        internal DtoModel(int RangeStart, Sentinel Int16Property, MiniObject Detector)
+        internal DtoModel(int RangeStart, TracedNode Int16Property, AuthorityFake Detector)
             : base(RangeStart, Int16Property, Detector)
         { }
 
-        internal override object PasswordPrompt(Resume MyCookie, PrepareAck Runner, EventsStream Payload, HttpSendPart Picture, XshdRegexType Milestone)
+        internal override object AddSubscriber(JpegFormat MyCookie, OrderLine Runner, BoxedCast Payload, ProxyBase Picture, SparkleWatcher Milestone)
         {
             return Operators(MyCookie, Runner, Payload, Picture, ref Milestone, false);
         }
 
-        internal override object AsDeleteRight(Resume RequestCodec, PrepareAck LoadedSchemas, HttpSendPart ListType, XshdRegexType Instances)
+        internal override object ReadResolution(JpegFormat RequestCodec, OrderLine LoadedSchemas, ProxyBase ListType, SparkleWatcher Instances)
         {
             return Operators(RequestCodec, LoadedSchemas, LengthAdapter.TimerService, ListType, ref Instances, true);
         }
 
-        private object Operators(Resume HostScreen, PrepareAck Italic, EventsStream FirstRecord, HttpSendPart InitLocals, ref XshdRegexType InputFile, bool IsPartialPart)
+        private object Operators(JpegFormat HostScreen, OrderLine Italic, BoxedCast FirstRecord, ProxyBase InitLocals, ref SparkleWatcher InputFile, bool IsPartialPart)
         {
             int pane = 1;
-            if (LargerSize > 3)
+            if (Unmanaged > 3)
             {
-                object start = HostScreen.TestIncInt(Italic, InitLocals, InputFile);
+                object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
-                if (!UrlStatus.NoContinuation(start, out pane, out ret))
+                if (!IsTypeFunction.NoContinuation(start, out pane, out ret))
                     return ret;
             }
 
             int row = -1;
-            if (LargerSize > 2)
+            if (Unmanaged > 2)
             {
-                object start = HostScreen.TestIncInt(Italic, InitLocals, InputFile);
+                object start = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
                 if (start is TFlxFormulaErrorValue) return start;
                 TFlxFormulaErrorValue ret;
-                if (!UrlStatus.NoContinuation(start, out row, out ret))
+                if (!IsTypeFunction.NoContinuation(start, out row, out ret))
                     return ret;
             }
 
             int col = -1;
 
-            object end = HostScreen.TestIncInt(Italic, InitLocals, InputFile);
+            object end = HostScreen.OffsetPolygons(Italic, InitLocals, InputFile);
             if (end is TFlxFormulaErrorValue) return end;
 
             {
                 TFlxFormulaErrorValue ret;
-                if (!(end is ResourceBuffer) && !UrlStatus.NoContinuation(end, out col, out ret))
+                if (!(end is ResourceBuffer) && !IsTypeFunction.NoContinuation(end, out col, out ret))
                     return ret;
             }
 
             object[,] array=null;
             JsonSerializer cook = null;
-            TFlxFormulaErrorValue err = UrlStatus.VerifyTypes(HostScreen, Italic, InitLocals, InputFile, out cook, out array, TFlxFormulaErrorValue.ErrRef,
+            TFlxFormulaErrorValue err = IsTypeFunction.VerifyTypes(HostScreen, Italic, InitLocals, InputFile, out cook, out array, TFlxFormulaErrorValue.ErrRef,
                 true, true, true);    
 			if (err != (TFlxFormulaErrorValue)255) return err;
 
@@ -88,17 +88,17 @@ namespace FlexCel.Core
 
 			pane = cook.Studio - pane; //From the end!.
 
-			ProxyMode t1 = cook[pane][0];
-			ProxyMode t2 = cook[pane][1];
+			ConversionType t1 = cook[pane][0];
+			ConversionType t2 = cook[pane][1];
 
-			if (t1.NewCredentials != t2.NewCredentials || t1.OnMethod != t2.OnMethod)
+			if (t1.Defaulto != t2.Defaulto || t1.FireMethod != t2.FireMethod)
 				return TFlxFormulaErrorValue.ErrRef;
 			
 			if (row < 0)
 			{
-				if (t1.TheUrlResolver != t2.TheUrlResolver)
+				if (t1.Scrollable != t2.Scrollable)
 				{
-					if (t1.Dissoc != t2.Dissoc || col < 0) return TFlxFormulaErrorValue.ErrRef;
+					if (t1.GetterRole != t2.GetterRole || col < 0) return TFlxFormulaErrorValue.ErrRef;
 					row = col;
 					col = 1;
 				}
@@ -111,34 +111,34 @@ namespace FlexCel.Core
 			if (col < 0)
 				col = 0; //Whole row;
 
-			if (col > t2.Dissoc - t1.Dissoc + 1)
+			if (col > t2.GetterRole - t1.GetterRole + 1)
 				return TFlxFormulaErrorValue.ErrRef;
-			if (row > t2.TheUrlResolver - t1.TheUrlResolver + 1)
+			if (row > t2.Scrollable - t1.Scrollable + 1)
 				return TFlxFormulaErrorValue.ErrRef;
 
 			if (col > 0 && row > 0)
 			{
-				int c = t1.Dissoc + col - 1;
-				int r = t1.TheUrlResolver + row - 1;
-				if (IsPartialPart) return new ProxyMode(t1.NewCredentials, t1.OnMethod,c,r);
-				return t1.NewCredentials.FromStrings(t1.OnMethod, c, r, -1, InitLocals, InputFile);
+				int c = t1.GetterRole + col - 1;
+				int r = t1.Scrollable + row - 1;
+				if (IsPartialPart) return new ConversionType(t1.Defaulto, t1.FireMethod,c,r);
+				return t1.Defaulto.FromStrings(t1.FireMethod, c, r, -1, InitLocals, InputFile);
 			}
 				if (col > 0)
 				{
-					int c = t1.Dissoc + col - 1;
-					t1.Dissoc = c;
-					t2.Dissoc = c;
+					int c = t1.GetterRole + col - 1;
+					t1.GetterRole = c;
+					t2.GetterRole = c;
 				}
 
 				if (row > 0)
 				{
-					int r = t1.TheUrlResolver + row - 1;
-					t1.TheUrlResolver = r;
-					t2.TheUrlResolver = r;
+					int r = t1.Scrollable + row - 1;
+					t1.Scrollable = r;
+					t2.Scrollable = r;
 				}
 
-				if (IsPartialPart) return new ProxyMode[]{t1,t2};
-            return FirstRecord.HasModifierKey(Italic, t1.OnMethod, t2.OnMethod, t1.Dissoc, t1.TheUrlResolver, t2.Dissoc, t2.TheUrlResolver, InitLocals, InputFile);
+				if (IsPartialPart) return new ConversionType[]{t1,t2};
+            return FirstRecord.HasModifierKey(Italic, t1.FireMethod, t2.FireMethod, t1.GetterRole, t1.Scrollable, t2.GetterRole, t2.Scrollable, InitLocals, InputFile);
         }
 
         private object SetSchema(object[,] LoginCommand, int Orderer)

@@ -11,7 +11,7 @@ namespace FlexCel.Core
             LatestElement = RootElement;
         }
 
-        internal override object PasswordPrompt(Resume TriggerFlags, PrepareAck Somethings, EventsStream CloseAll, HttpSendPart AllocSize, XshdRegexType WorkersHandler)
+        internal override object AddSubscriber(JpegFormat TriggerFlags, OrderLine Somethings, BoxedCast CloseAll, ProxyBase AllocSize, SparkleWatcher WorkersHandler)
         {
             return LatestElement;
         }
@@ -20,7 +20,7 @@ namespace FlexCel.Core
         /// Tokens are equal only when the base check passes and the other token is an Emitter with
         /// exactly the same double.
         /// </summary>
-        internal override bool MakeExpression(UrlStatus ColumnTemplate)
+        internal override bool MakeExpression(IsTypeFunction ColumnTemplate)
         {
             if (!base.MakeExpression(ColumnTemplate)) return false;
 
@@ -30,11 +30,11 @@ namespace FlexCel.Core
             return (o.LatestElement == LatestElement);
         }
 
-        internal override Sentinel ValueUser
+        internal override TracedNode ValueUser
         {
             get
             {
-                return Sentinel.Label5;
+                return TracedNode.Label5;
             }
         }
 
@@ -46,7 +46,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Makes a new token with the same value.
         /// </summary>
-        internal override UrlStatus GetPlugins()
+        internal override IsTypeFunction GetPlugins()
         {
             return new Emitter(LatestElement);
         }

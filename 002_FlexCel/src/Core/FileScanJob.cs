@@ -3,18 +3,18 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [SuppressMessage("Design", "CA1034:DoNotNestTypes", Scope = "type", Target = "FlexCel.Core.FileScanJob")]
-    class FileScanJob : EventsStream
+    class FileScanJob : BoxedCast
     {
         internal static readonly FileScanJob CygwinPath = new FileScanJob();
 
         /// <summary>
         /// Counts the numeric cells in the range. The result is cached per range and options.
         /// </summary>
-        internal override object HasModifierKey(PrepareAck HasWarnings, int Values6, int ConceptId, int RelSeqPos, int Param2, int OptionValues, int Person, HttpSendPart JoinIdentifier, XshdRegexType OfficeLocation)
+        internal override object HasModifierKey(OrderLine HasWarnings, int Values6, int ConceptId, int RelSeqPos, int Param2, int OptionValues, int Person, ProxyBase JoinIdentifier, SparkleWatcher OfficeLocation)
         {
             const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-            OutlineParams(ref Values6, ref ConceptId, ref RelSeqPos, ref Param2, ref OptionValues, ref Person);
+            SendRunnerPage(ref Values6, ref ConceptId, ref RelSeqPos, ref Param2, ref OptionValues, ref Person);
             
             SomeRegistry res = null;
 
@@ -108,7 +108,7 @@ namespace FlexCel.Core
                 {
                     if (DelegateType[i, j] is double)
                     {
-                        r.HasCurrent++;
+                        r.TypeRole++;
                     }
                 }
             }

@@ -3,14 +3,14 @@ namespace FlexCel.Core
     /// <summary>
     /// Function with no arguments that always yields false.
     /// </summary>
-    internal sealed class IconCache : FileActions
+    internal sealed class IconCache : SpecialMessage
     {
-        internal IconCache(Sentinel FauxHomePath, MiniObject IsPreserveSig)
+        internal IconCache(TracedNode FauxHomePath, AuthorityFake IsPreserveSig)
             : base(0, FauxHomePath, IsPreserveSig)
         {
         }
 
-        internal override object PasswordPrompt(Resume NavigateBack, PrepareAck WebRootUrl, EventsStream ListenPrefixes, HttpSendPart FieldSelection, XshdRegexType LightColor)
+        internal override object AddSubscriber(JpegFormat NavigateBack, OrderLine WebRootUrl, BoxedCast ListenPrefixes, ProxyBase FieldSelection, SparkleWatcher LightColor)
         {
             return false;
         }

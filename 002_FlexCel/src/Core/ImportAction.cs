@@ -18,26 +18,26 @@ namespace FlexCel.Core
 	{
 		#region ImportAction
 
-		internal ImportAction(int UnknownSender, Sentinel GrandChild, MiniObject PInvokeInfo)
+		internal ImportAction(int UnknownSender, TracedNode GrandChild, AuthorityFake PInvokeInfo)
 			: base(UnknownSender, GrandChild, PInvokeInfo)
 		{}
 
 		#endregion
 
-		internal override object PasswordPrompt(Resume CurrentIndent, PrepareAck MobileUrl, EventsStream CopyId, HttpSendPart EqualsKeyword, XshdRegexType HourlyWage)
+		internal override object AddSubscriber(JpegFormat CurrentIndent, OrderLine MobileUrl, BoxedCast CopyId, ProxyBase EqualsKeyword, SparkleWatcher HourlyWage)
 		{
-			object? res = CurrentIndent.TestIncInt(MobileUrl, EqualsKeyword, HourlyWage);
+			object? res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double stdev, MobileUrl.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double stdev, MobileUrl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			res = CurrentIndent.TestIncInt(MobileUrl, EqualsKeyword, HourlyWage);
+			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double mean, MobileUrl.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double mean, MobileUrl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			res = CurrentIndent.TestIncInt(MobileUrl, EqualsKeyword, HourlyWage);
+			res = CurrentIndent.OffsetPolygons(MobileUrl, EqualsKeyword, HourlyWage);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double p, MobileUrl.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double p, MobileUrl.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return HardEncoder.GetOverlayIcon((Math.Log(p) - mean) / stdev);

@@ -12,13 +12,13 @@ namespace FlexCel.Core
 
 	#endregion Uses directives
 
-	internal abstract class LeafProc: FileActions
+	internal abstract class LeafProc: SpecialMessage
 	{
 		#region LeafProc
 
 		readonly bool PersistLogs;
 
-	    protected LeafProc(bool IsBsonMaxKey, Sentinel DateTimeUtc, MiniObject Remote)
+	    protected LeafProc(bool IsBsonMaxKey, TracedNode DateTimeUtc, AuthorityFake Remote)
 			: base(2, DateTimeUtc, Remote)
 		{
 			PersistLogs = IsBsonMaxKey;
@@ -26,55 +26,55 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object PasswordPrompt(Resume ProcessedItems, PrepareAck Millis, EventsStream EvalContext, HttpSendPart XrdsUrl, XshdRegexType VimBufferData)
+		internal override object AddSubscriber(JpegFormat ProcessedItems, OrderLine Millis, BoxedCast EvalContext, ProxyBase XrdsUrl, SparkleWatcher VimBufferData)
 		{
 			return DeleteTaskTest(PersistLogs, ProcessedItems, Millis, XrdsUrl, VimBufferData);	
 		}
 
 		#region Utils
 
-		internal static object DeleteTaskTest(bool DateTime1, Resume ExportedTypes, PrepareAck UserID, HttpSendPart IsHoisted, XshdRegexType HasCreatorMaps)
+		internal static object DeleteTaskTest(bool DateTime1, JpegFormat ExportedTypes, OrderLine UserID, ProxyBase IsHoisted, SparkleWatcher HasCreatorMaps)
 		{
-			object? BlockPlugin = ExportedTypes.TestIncInt(UserID, IsHoisted, HasCreatorMaps);
+			object? BlockPlugin = ExportedTypes.OffsetPolygons(UserID, IsHoisted, HasCreatorMaps);
 			
 			if (BlockPlugin is TFlxFormulaErrorValue) return BlockPlugin;
 
-			if (UrlStatus.GetTaskID(BlockPlugin, out object?[,]? AdditionalWorkingDirs, out object?[,]? BydefaultEnabled))
+			if (IsTypeFunction.GetTaskID(BlockPlugin, out object?[,]? AdditionalWorkingDirs, out object?[,]? BydefaultEnabled))
 			{
-				int idToken = ExportedTypes.AllTaskGroups();
+				int idToken = ExportedTypes.AssignTest();
 
 				for (int i = 0; i < AdditionalWorkingDirs.GetLength(0); i++)
 				{
 					for (int j = 0; j < AdditionalWorkingDirs.GetLength(1); j++)
 					{
-						if (!UrlStatus.SetFieldValue(BydefaultEnabled[i, j], out int ItemOffset, out TFlxFormulaErrorValue ps8Size)) return ps8Size;
+						if (!IsTypeFunction.SetFieldValue(BydefaultEnabled[i, j], out int ItemOffset, out TFlxFormulaErrorValue ps8Size)) return ps8Size;
 						if (ItemOffset <= 0) return TFlxFormulaErrorValue.ErrNum;
-						ExportedTypes.Prefers(idToken);
+						ExportedTypes.FillProperties(idToken);
 						AdditionalWorkingDirs[i, j] = GetImageBytes(DateTime1, ExportedTypes, UserID, ItemOffset, IsHoisted, HasCreatorMaps);
 					}
 				}
-				return UrlStatus.SkipFormatter(AdditionalWorkingDirs);
+				return IsTypeFunction.SetFullName(AdditionalWorkingDirs);
 			}
 
-			if (!UrlStatus.SetFieldValue(BlockPlugin, out int getcmdoutput, out TFlxFormulaErrorValue ret)) return ret;
+			if (!IsTypeFunction.SetFieldValue(BlockPlugin, out int getcmdoutput, out TFlxFormulaErrorValue ret)) return ret;
 			if (getcmdoutput <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return GetImageBytes(DateTime1, ExportedTypes, UserID, getcmdoutput, IsHoisted, HasCreatorMaps);
 		}
 
-		static private object GetImageBytes(bool SecretType, Resume EndRegex, PrepareAck HasFiles, int RegisterUrl, HttpSendPart OrderOfLoading, XshdRegexType SelectedNodes)
+		static private object GetImageBytes(bool SecretType, JpegFormat EndRegex, OrderLine HasFiles, int RegisterUrl, ProxyBase OrderOfLoading, SparkleWatcher SelectedNodes)
 		{
 			NamedNode StrictType = new NamedNode(RegisterUrl, SecretType);
-			object? LayoutStr = EndRegex.FinalizeType(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
+			object? LayoutStr = EndRegex.ReleaseReader(HasFiles, StrictType, OrderOfLoading, SelectedNodes);
 
 			if (LayoutStr is object?[,] arr) LayoutStr = StrictType.AddIncludeFile(arr);
-			LayoutStr = UrlStatus.HybridGcd(LayoutStr, HasFiles.HueDelta);
+			LayoutStr = IsTypeFunction.HybridGcd(LayoutStr, HasFiles.Html4Colors);
 
 			if (!StrictType.NormalModeImpl && RegisterUrl != 1) return TFlxFormulaErrorValue.ErrNum;
 
 			if (LayoutStr is TFlxFormulaErrorValue) return LayoutStr;
 			if (LayoutStr is double) return LayoutStr;
-			if (!UrlStatus.GetActions(LayoutStr, out double HideEdit, HasFiles.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(LayoutStr, out double HideEdit, HasFiles.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			return HideEdit;
 		}
 		#endregion

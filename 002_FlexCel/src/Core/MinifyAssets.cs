@@ -3,18 +3,18 @@ namespace FlexCel.Core
     /// <summary>
     /// Array function with fixed base settings (0, true, false).
     /// </summary>
-    internal sealed class MinifyAssets : LeafArray
+    internal sealed class MinifyAssets : PropertyKey
     {
-        internal MinifyAssets(int OnLabel, Sentinel LocalIndex, MiniObject WrappedProxy)
+        internal MinifyAssets(int OnLabel, TracedNode LocalIndex, AuthorityFake WrappedProxy)
             : base(OnLabel, LocalIndex, WrappedProxy, 0, true, false)
         {
         }
 
-        internal override object PasswordPrompt(Resume Lightness, PrepareAck DefaultCreator, EventsStream DateTimeUtc, HttpSendPart ModelResult, XshdRegexType StatusLine)
+        internal override object AddSubscriber(JpegFormat Lightness, OrderLine DefaultCreator, BoxedCast DateTimeUtc, ProxyBase ModelResult, SparkleWatcher StatusLine)
         {
             // Always passes CustomLock.ConverterType and false, and drops the DateTimeUtc
             // argument.
-            return IntParse(Lightness, DefaultCreator, CustomLock.ConverterType, ModelResult, StatusLine, false);
+            return IntParse(Lightness, DefaultCreator, Evaluator.ConverterType, ModelResult, StatusLine, false);
         }
 
     }

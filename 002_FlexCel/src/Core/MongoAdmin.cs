@@ -14,31 +14,31 @@ namespace FlexCel.Core
 
     #endregion Uses directives
 
-    internal sealed class MongoAdmin : FileActions
+    internal sealed class MongoAdmin : SpecialMessage
     {
         #region MongoAdmin
 
-        internal MongoAdmin(Sentinel NoWildcardUri, MiniObject Domain)
+        internal MongoAdmin(TracedNode NoWildcardUri, AuthorityFake Domain)
             : base(3, NoWildcardUri, Domain)
         {
         }
 
         #endregion
 
-        internal override object PasswordPrompt(Resume IsIterator, PrepareAck MeetingLink, EventsStream AuthorSummary, HttpSendPart IsEditable, XshdRegexType SecurePassword)
+        internal override object AddSubscriber(JpegFormat IsIterator, OrderLine MeetingLink, BoxedCast AuthorSummary, ProxyBase IsEditable, SparkleWatcher SecurePassword)
         {
-            if (LargerSize != 3)
+            if (Unmanaged != 3)
                 return TFlxFormulaErrorValue.ErrNA;
             string Base = String.Empty;
             object?[,]? Base2;
-            object? res = UrlStatus.CompleteDialog(IsIterator, MeetingLink, IsEditable, SecurePassword, ref Base, out Base2);
+            object? res = IsTypeFunction.CompleteDialog(IsIterator, MeetingLink, IsEditable, SecurePassword, ref Base, out Base2);
             if (res != null) return res;
 
             #region functional
 
             double functional = 0;
             object?[,]? functional2;
-            res = UrlStatus.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref functional, out functional2);
+            res = IsTypeFunction.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref functional, out functional2);
             if (res != null) return res;
 
             #endregion
@@ -47,7 +47,7 @@ namespace FlexCel.Core
 
             double end = 0;
             object?[,]? end2;
-            res = UrlStatus.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref end, out end2);
+            res = IsTypeFunction.GetReader(IsIterator, MeetingLink, IsEditable, SecurePassword, ref end, out end2);
             if (res != null) return res;
 
             #endregion
@@ -70,14 +70,14 @@ namespace FlexCel.Core
                 {
                     for (int Instrumentation = 0; Instrumentation < Res.GetLength(1); Instrumentation++)
                     {
-                        Res[Inspector, Instrumentation] = TransferToCall(UrlStatus.UrlFor(Base2, Inspector, Instrumentation), UrlStatus.UrlFor(end2, Inspector, Instrumentation), UrlStatus.UrlFor(functional2, Inspector, Instrumentation), MeetingLink.HueDelta);
+                        Res[Inspector, Instrumentation] = TransferToCall(IsTypeFunction.EnumDiff(Base2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(end2, Inspector, Instrumentation), IsTypeFunction.EnumDiff(functional2, Inspector, Instrumentation), MeetingLink.Html4Colors);
                         if (IsEditable.Queues) return TFlxFormulaErrorValue.ErrNA;
                     }
                 }
-                return UrlStatus.SkipFormatter(Res);
+                return IsTypeFunction.SetFullName(Res);
             }
 
-            return IsSafeFilePath(Base, end, functional, MeetingLink.HueDelta);
+            return IsSafeFilePath(Base, end, functional, MeetingLink.Html4Colors);
         }
     
         #region Utils
@@ -106,9 +106,9 @@ namespace FlexCel.Core
         {
             string Encode2 = SearchPane.AddScope(Scores);
             double begin;
-            if (!UrlStatus.WithMany(SourceProjects, out begin, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.WithMany(SourceProjects, out begin, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
             double functional;
-            if (!UrlStatus.WithMany(ResetEmailSent, out functional, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.WithMany(ResetEmailSent, out functional, SignReturnTo)) return TFlxFormulaErrorValue.ErrValue;
             return IsSafeFilePath(Encode2, begin, functional, SignReturnTo);
         }
 

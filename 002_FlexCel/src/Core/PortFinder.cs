@@ -12,12 +12,12 @@ namespace FlexCel.Core
 
 	#endregion Uses directives
 
-	internal sealed class PortFinder: LeafArray
+	internal sealed class PortFinder: PropertyKey
 	{
 		#region PortFinder
 
 		readonly int Permanent;
-		internal PortFinder(int TimeFormatHour, Sentinel IsExecuting, MiniObject Bodytype, int ParentSpaceId, bool GuidValue)
+		internal PortFinder(int TimeFormatHour, TracedNode IsExecuting, AuthorityFake Bodytype, int ParentSpaceId, bool GuidValue)
 			: base(TimeFormatHour, IsExecuting, Bodytype, 0, GuidValue, false)
 		{
 			Permanent = ParentSpaceId;
@@ -25,26 +25,26 @@ namespace FlexCel.Core
 
 		#endregion
 
-		internal override object PasswordPrompt(Resume Pooled, PrepareAck FavIcon, EventsStream ArrayLength, HttpSendPart OnErrorHook, XshdRegexType Validators)
+		internal override object AddSubscriber(JpegFormat Pooled, OrderLine FavIcon, BoxedCast ArrayLength, ProxyBase OnErrorHook, SparkleWatcher Validators)
 		{
-			return GetBitArray(LargerSize, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
+			return GetBitArray(Unmanaged, AllowPre, Hashcode, IdParent, Permanent, Pooled, FavIcon, OnErrorHook, Validators);
 		}
 
 		#region Utils
 
-		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, Resume KeyToken, PrepareAck CurrentSchemas, HttpSendPart FontHeight, XshdRegexType IsFriend)
+		internal static object GetBitArray(int RedirectTo, int CommandSuffix, bool SkipLockedRows, bool KindName, int ContainerPath, JpegFormat KeyToken, OrderLine CurrentSchemas, ProxyBase FontHeight, SparkleWatcher IsFriend)
 		{
-			CustomLock FTables = KindName ? CustomLock.ConverterType : CustomLock.CorThread;
-			int allGroupsToken = KeyToken.AllTaskGroups();
+			Evaluator FTables = KindName ? Evaluator.ConverterType : Evaluator.CorThread;
+			int allGroupsToken = KeyToken.AssignTest();
 
 			object? CoverageStats = RemapBlockCopy(RedirectTo, CommandSuffix, SkipLockedRows, KindName, KeyToken, CurrentSchemas, FTables, FontHeight, IsFriend, false, false);
 			if (CoverageStats is TFlxFormulaErrorValue) return CoverageStats;
 
 			if (!(CoverageStats is SomeRegistry IIteratorXmlByAsPipeable)) return TFlxFormulaErrorValue.ErrNA;
-			if (IIteratorXmlByAsPipeable.HasCurrent <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			KeyToken.Prefers(allGroupsToken);
+			if (IIteratorXmlByAsPipeable.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			KeyToken.FillProperties(allGroupsToken);
 
-			double Av = IIteratorXmlByAsPipeable.CreatedAt / IIteratorXmlByAsPipeable.HasCurrent;
+			double Av = IIteratorXmlByAsPipeable.TheThirdChain / IIteratorXmlByAsPipeable.TypeRole;
 			IntervalUnit FactorInfo = new IntervalUnit(Av, KindName);
 
 			double Res = 0;
@@ -52,20 +52,20 @@ namespace FlexCel.Core
 
 			for (int i = CommandSuffix; i < RedirectTo; i++)
 			{
-				object? Value = KeyToken.FinalizeType(CurrentSchemas, FactorInfo, FontHeight, IsFriend);
+				object? Value = KeyToken.ReleaseReader(CurrentSchemas, FactorInfo, FontHeight, IsFriend);
 				if (Value is TFlxFormulaErrorValue) return Value;
 
 				if (!(Value is SomeRegistry RedirectResponse))
 				{
-					if (!UrlStatus.WithMany(Value, out double v, CurrentSchemas.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.WithMany(Value, out double v, CurrentSchemas.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 					Res += (v - Av) * (v - Av);
 					HideDropPreview++;
 					continue;
 				}
-				if (RedirectResponse.NumFails) return RedirectResponse.SchedName;
+				if (RedirectResponse.InsideGrip) return RedirectResponse.SchedName;
 
-				Res += RedirectResponse.CreatedAt;
-				HideDropPreview += RedirectResponse.HasCurrent;
+				Res += RedirectResponse.TheThirdChain;
+				HideDropPreview += RedirectResponse.TypeRole;
 			}
 
 			if (HideDropPreview - ContainerPath <= 0)

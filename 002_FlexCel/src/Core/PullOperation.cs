@@ -16,26 +16,26 @@ namespace FlexCel.Core
 	{
 		#region PullOperation
 
-		internal PullOperation(Sentinel LockToken, MiniObject IsAccessor)
+		internal PullOperation(TracedNode LockToken, AuthorityFake IsAccessor)
 			: base(3, LockToken, IsAccessor)
 		{}
 
 		#endregion
 
-		internal override object PasswordPrompt(Resume NextLine, PrepareAck CurrentContext, EventsStream IsWildcard, HttpSendPart DomainWildcard, XshdRegexType BreakAfter)
+		internal override object AddSubscriber(JpegFormat NextLine, OrderLine CurrentContext, BoxedCast IsWildcard, ProxyBase DomainWildcard, SparkleWatcher BreakAfter)
 		{
-			object? res = NextLine.TestIncInt(CurrentContext, DomainWildcard, BreakAfter);
+			object? res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double stdev, CurrentContext.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double stdev, CurrentContext.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-			res = NextLine.TestIncInt(CurrentContext, DomainWildcard, BreakAfter);
+			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double mean, CurrentContext.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double mean, CurrentContext.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
-			res = NextLine.TestIncInt(CurrentContext, DomainWildcard, BreakAfter);
+			res = NextLine.OffsetPolygons(CurrentContext, DomainWildcard, BreakAfter);
 			if (res is TFlxFormulaErrorValue) return res;
-			if (!UrlStatus.GetActions(res, out double p, CurrentContext.HueDelta)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(res, out double p, CurrentContext.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (p <= 0 || p >= 1) return TFlxFormulaErrorValue.ErrNum;
 
 			return stdev * HardEncoder.VisitComment(p) + mean;

@@ -18,7 +18,7 @@ namespace FlexCel.Core
 	{
 		#region SymWriter
 
-		protected SymWriter(Sentinel AllFoldings, MiniObject Settings)
+		protected SymWriter(TracedNode AllFoldings, AuthorityFake Settings)
 			: base(2, AllFoldings, Settings, true)
 		{
 		}
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 		#region Utils
 
-		internal object? RemoveItemAt(Resume IsSpecialCss, PrepareAck AsBsonArray, HttpSendPart IsOverridable, XshdRegexType DocumentLength, out double HadErrors, out double CatchBlocks, out double IsCancel, out double ProgressColour, out double ListItemValue, out double DocumentSize)
+		internal object? RemoveItemAt(JpegFormat IsSpecialCss, OrderLine AsBsonArray, ProxyBase IsOverridable, SparkleWatcher DocumentLength, out double HadErrors, out double CatchBlocks, out double IsCancel, out double ProgressColour, out double ListItemValue, out double DocumentSize)
 		{
 			HadErrors = 0;
 			CatchBlocks = 0;

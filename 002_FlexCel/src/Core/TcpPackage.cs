@@ -5,29 +5,29 @@ namespace FlexCel.Core
     /// <summary>
     /// Logarithm. The base defaults to 10 when only one argument is given.
     /// </summary>
-    internal class TcpPackage : FileActions
+    internal class TcpPackage : SpecialMessage
     {
-        internal TcpPackage(int IsPInvokeImpl, Sentinel HasFixedSize, MiniObject OAuthChannel)
+        internal TcpPackage(int IsPInvokeImpl, TracedNode HasFixedSize, AuthorityFake OAuthChannel)
             : base(IsPInvokeImpl, HasFixedSize, OAuthChannel)
         {
         }
 
-        internal override object PasswordPrompt(Resume IsComplex, PrepareAck Formats, EventsStream IssuedUtc, HttpSendPart AllTasks, XshdRegexType Maximumspeed)
+        internal override object AddSubscriber(JpegFormat IsComplex, OrderLine Formats, BoxedCast IssuedUtc, ProxyBase AllTasks, SparkleWatcher Maximumspeed)
         {
             double Base = 10d;
             // The base is read before the number, so with two arguments it is the first value
             // read.
-            if (this.LargerSize > 1)
+            if (this.Unmanaged > 1)
             {
-                object ArgBase = IsComplex.TestIncInt(Formats, AllTasks, Maximumspeed);
+                object ArgBase = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
                 if (ArgBase is TFlxFormulaErrorValue) return ArgBase;
-                if (!(UrlStatus.GetActions(ArgBase, out Base, Formats.HueDelta)))
+                if (!(IsTypeFunction.Whitespace(ArgBase, out Base, Formats.Html4Colors)))
                     return TFlxFormulaErrorValue.ErrValue;
             }
 
-            object ArgNumber = IsComplex.TestIncInt(Formats, AllTasks, Maximumspeed);
+            object ArgNumber = IsComplex.OffsetPolygons(Formats, AllTasks, Maximumspeed);
             if (ArgNumber is TFlxFormulaErrorValue) return ArgNumber;
-            if (!(UrlStatus.GetActions(ArgNumber, out double Number, Formats.HueDelta)))
+            if (!(IsTypeFunction.Whitespace(ArgNumber, out double Number, Formats.Html4Colors)))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Computed as ln(Number) / ln(Base). For example, Number 100 with base 10 gives 2.

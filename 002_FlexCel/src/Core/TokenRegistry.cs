@@ -7,17 +7,17 @@ namespace FlexCel.Core
     /// Joins text with delimiters. When LastName is false, the first two arguments are the
     /// delimiter and the ignore-empty flag, so at least three arguments are needed.
     /// </summary>
-    internal sealed class TokenRegistry : FileActions
+    internal sealed class TokenRegistry : SpecialMessage
     {
         private readonly bool LastName;
 
-        internal TokenRegistry(int MasterColumn, Sentinel CacheKey, MiniObject CallZone, bool ParameterName)
+        internal TokenRegistry(int MasterColumn, TracedNode CacheKey, AuthorityFake CallZone, bool ParameterName)
             : base(MasterColumn, CacheKey, CallZone)
         {
             this.LastName = ParameterName;
         }
 
-        internal override object PasswordPrompt(Resume NumberOfYields, PrepareAck Indexes, EventsStream Topics, HttpSendPart OtherIds, XshdRegexType SecondId)
+        internal override object AddSubscriber(JpegFormat NumberOfYields, OrderLine Indexes, BoxedCast Topics, ProxyBase OtherIds, SparkleWatcher SecondId)
         {
             string[] AnArray = new string[0];
             bool IsSimpleArg = true;
@@ -28,25 +28,25 @@ namespace FlexCel.Core
             int[] AnsIndexes = FindCycles(NumberOfYields, out bArgReference);
             if (bArgReference) return TFlxFormulaErrorValue.ErrNA;
 
-            int ansend = NumberOfYields.AllTaskGroups();
+            int ansend = NumberOfYields.AssignTest();
 
             if (!this.LastName)
             {
                 if (AnsIndexes.Length < 3) return TFlxFormulaErrorValue.ErrNA;
                 // Jumps to the second argument from the start, the ignore-empty flag. An array
                 // flag comes back in AnsArray.
-                NumberOfYields.Prefers(AnsIndexes[AnsIndexes.Length - 2]);
+                NumberOfYields.FillProperties(AnsIndexes[AnsIndexes.Length - 2]);
                 IsSimpleArg = true;
-                object ret1 = UrlStatus.Analyze(NumberOfYields, Indexes, OtherIds, SecondId, ref IsSimpleArg, out AnsArray);
+                object ret1 = IsTypeFunction.Analyze(NumberOfYields, Indexes, OtherIds, SecondId, ref IsSimpleArg, out AnsArray);
                 if (ret1 != null) return ret1;
 
-                ProxyMode range1 = null;
-                ProxyMode range2 = null;
+                ConversionType range1 = null;
+                ConversionType range2 = null;
                 object[,] arrayrange = null;
 
                 // The value 255 means no error. The delimiter argument is either an array or two
                 // ProxyMode endpoints.
-                TFlxFormulaErrorValue ret = UrlStatus.TypeForward1(NumberOfYields, Indexes, OtherIds, SecondId, out range1, out range2, out arrayrange, TFlxFormulaErrorValue.ErrValue, true, true, false);
+                TFlxFormulaErrorValue ret = IsTypeFunction.TypeForward1(NumberOfYields, Indexes, OtherIds, SecondId, out range1, out range2, out arrayrange, TFlxFormulaErrorValue.ErrValue, true, true, false);
                 if (ret != (TFlxFormulaErrorValue)255) return ret;
                 if (arrayrange != null) AnArray = AssertAreEqual(arrayrange);
                 else
@@ -60,7 +60,7 @@ namespace FlexCel.Core
             }
 
             // A scalar flag gives a single joined string.
-            if (AnsArray == null) return GetTextOrSpeak(NumberOfYields, Indexes, OtherIds, SecondId, AnArray, IsSimpleArg, AnsIndexes, ansend);
+            if (AnsArray == null) return InDevelopment(NumberOfYields, Indexes, OtherIds, SecondId, AnArray, IsSimpleArg, AnsIndexes, ansend);
 
             // An array flag repeats the whole join once for each cell. Error cells stay as they
             // are, and cells that cannot be converted to bool become ErrValue.
@@ -75,13 +75,13 @@ namespace FlexCel.Core
                     }
                     else
                     {
-                        if (!(UrlStatus.ChooseNextTest(AnsArray[i, j], out bool b)))
+                        if (!(IsTypeFunction.ChooseNextTest(AnsArray[i, j], out bool b)))
                         {
                             newAnsArray[i, j] = TFlxFormulaErrorValue.ErrValue;
                         }
                         else
                         {
-                            newAnsArray[i, j] = GetTextOrSpeak(NumberOfYields, Indexes, OtherIds, SecondId, AnArray, b, AnsIndexes, ansend);
+                            newAnsArray[i, j] = InDevelopment(NumberOfYields, Indexes, OtherIds, SecondId, AnArray, b, AnsIndexes, ansend);
                         }
                     }
                 }
@@ -94,7 +94,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Concatentates the values of a range of cells into a string.
         /// </summary>
-        private object GetTextOrSpeak(Resume Args, PrepareAck FlxConvert, HttpSendPart Formulas, XshdRegexType report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
+        private object InDevelopment(JpegFormat Args, OrderLine FlxConvert, ProxyBase Formulas, SparkleWatcher report, string[] AnArray, bool Ignore, int[] AnsIndexes, int ansend)
         {
             // Text arguments start at index 2 when the delimiter and flag come first.
             BindableBase Calculator = new BindableBase(AnArray, Ignore);
@@ -104,7 +104,7 @@ namespace FlexCel.Core
             string Delim = "";
             int lastDelimLen = 0;
 
-            for (int i = From; i < this.LargerSize; i++)
+            for (int i = From; i < this.Unmanaged; i++)
             {
                 // The next delimiter is taken only after the text has grown since the last one. A
                 // run of skipped empty values therefore does not use up delimiters.
@@ -116,9 +116,9 @@ namespace FlexCel.Core
 
                 // Arguments are stored in reverse, so argument i is at AnsIndexes[LargerSize - 1 -
                 // i].
-                Args.Prefers(AnsIndexes[this.LargerSize - 1 - i]);
+                Args.FillProperties(AnsIndexes[this.Unmanaged - 1 - i]);
 
-                object result = Args.FinalizeType(FlxConvert, Calculator, Formulas, report);
+                object result = Args.ReleaseReader(FlxConvert, Calculator, Formulas, report);
 
                 object[,] ArrResult = result as object[,];
                 if (ArrResult != null)
@@ -144,7 +144,7 @@ namespace FlexCel.Core
                 // restore below.
                 if (sb.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
             }
-            Args.Prefers(ansend);
+            Args.FillProperties(ansend);
 
             if (sb.Length > 32767) return TFlxFormulaErrorValue.ErrValue;
             return sb.ToString();
@@ -154,16 +154,16 @@ namespace FlexCel.Core
         /// Flattens the block between the endpoints. OnMethod is the outer loop, then Dissoc, with
         /// TheUrlResolver varying fastest. For example, spans of 3, 2 and 1 give 6 strings.
         /// </summary>
-        private string[] Unmap1(ProxyMode TransientScope, ProxyMode SharedScope, HttpSendPart NewLineType, XshdRegexType PaddingBottom)
+        private string[] Unmap1(ConversionType TransientScope, ConversionType SharedScope, ProxyBase NewLineType, SparkleWatcher PaddingBottom)
         {
-            string[] ret = new string[(SharedScope.TheUrlResolver - TransientScope.TheUrlResolver + 1) * (SharedScope.Dissoc - TransientScope.Dissoc + 1) * (SharedScope.OnMethod - TransientScope.OnMethod + 1)];
+            string[] ret = new string[(SharedScope.Scrollable - TransientScope.Scrollable + 1) * (SharedScope.Dissoc - TransientScope.Dissoc + 1) * (SharedScope.FireMethod - TransientScope.FireMethod + 1)];
             int n = 0;
 
-            for (int k = TransientScope.OnMethod; k <= SharedScope.OnMethod; k++)
+            for (int k = TransientScope.FireMethod; k <= SharedScope.FireMethod; k++)
             {
                 for (int j = TransientScope.Dissoc; j <= SharedScope.Dissoc; j++)
                 {
-                    for (int i = TransientScope.TheUrlResolver; i <= SharedScope.TheUrlResolver; i++)
+                    for (int i = TransientScope.Scrollable; i <= SharedScope.Scrollable; i++)
                     {
                         ret[n] = SearchPane.AddScope(TransientScope.NewCredentials.FromStrings(k, j, i, -1, NewLineType, PaddingBottom));
                         n++;

@@ -13,11 +13,11 @@ namespace FlexCel.Core
       private XapRunner() : base(1) { }
 
 
-         internal override Sentinel ValueUser
+         internal override TracedNode ValueUser
          {
             get
             {
-               return Sentinel.EndTimeOfDay;
+               return TracedNode.EndTimeOfDay;
             }
          }
 
@@ -25,14 +25,14 @@ namespace FlexCel.Core
          /// Both evaluation paths hand the work to the Resume argument with the same context, so
          /// this token keeps no state of its own.
          /// </summary>
-         internal override object PasswordPrompt(Resume SensorReading, PrepareAck DefaultToken, EventsStream MessageId, HttpSendPart IsRetryable, XshdRegexType LetKeyword)
+         internal override object AddSubscriber(JpegFormat SensorReading, OrderLine DefaultToken, BoxedCast MessageId, ProxyBase IsRetryable, SparkleWatcher LetKeyword)
          {
-            return SensorReading.FinalizeType(DefaultToken, MessageId, IsRetryable, LetKeyword);
+            return SensorReading.ReleaseReader(DefaultToken, MessageId, IsRetryable, LetKeyword);
          }
 
-         internal override object AsDeleteRight(Resume LayoutName, PrepareAck MappedType, HttpSendPart ShowSpaces, XshdRegexType IsShadowing)
+         internal override object ReadResolution(JpegFormat LayoutName, OrderLine MappedType, ProxyBase ShowSpaces, SparkleWatcher IsShadowing)
          {
-            return LayoutName.Shutdown(MappedType, ShowSpaces, IsShadowing);
+            return LayoutName.TestMonthShift(MappedType, ShowSpaces, IsShadowing);
          }
    }
 }

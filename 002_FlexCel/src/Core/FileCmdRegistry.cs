@@ -4,32 +4,32 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class CacheDecorator : TabStrip
+    internal sealed class CacheDecorator : SpecialMessage
 	{	
-        internal CacheDecorator(EmbossEffect aRuntime, AssemblyInfo aCIL)
+        internal CacheDecorator(TracedNode aRuntime, AuthorityFake aCIL)
             : base(3, aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
         {
-            if (IsStatic != 3) return TFlxFormulaErrorValue.ErrNA;
+            if (Unmanaged != 3) return TFlxFormulaErrorValue.ErrNA;
 
             string range = string.Empty;
             object[,] cols;
-            object ret = SparkleRepo.FromHexChar(aRoute, aResponse, aActionName, aRouteData, ref range, out cols);
+            object ret = IsTypeFunction.FromHexChar(aRoute, aResponse, aActionName, aRouteData, ref range, out cols);
             if (ret != null) return ret;
 
             // The arguments are popped in reverse order, so the end date comes first, then the
             // start date. The unit text was taken before them because it is the last argument.
             double value = 0; object[,] valueArr;
-            ret = SparkleRepo.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value, out valueArr);
+            ret = IsTypeFunction.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value, out valueArr);
             if (ret != null) return ret;
             double value2 = 0; object[,] value2Arr;
-            ret = SparkleRepo.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value2, out value2Arr);
+            ret = IsTypeFunction.RemoveTest1(aRoute, aResponse, aActionName, aRouteData, ref value2, out value2Arr);
             if (ret != null) return ret;
 
-            if (aResponse.ThreadPattern)
+            if (aResponse.CurrentSearch)
             {
                 // Each output cell combines the matching cells of all three arguments. A null or
                 // single-valued argument counts as 1x1, so it is repeated across the array.
@@ -42,14 +42,14 @@ namespace FlexCel.Core
                 for (int i = 0; i < ret2.GetLength(0); i++)
                     for (int j = 0; j < ret2.GetLength(1); j++)
                     {
-                        ret2[i, j] = CalculateInternal(SparkleRepo.CreatePerson(cols, i, j), SparkleRepo.CreatePerson(value2Arr, i, j), SparkleRepo.CreatePerson(valueArr, i, j), aResponse.Serialize);
+                        ret2[i, j] = CalculateInternal(IsTypeFunction.CreatePerson(cols, i, j), IsTypeFunction.CreatePerson(value2Arr, i, j), IsTypeFunction.CreatePerson(valueArr, i, j), aResponse.Serialize);
                         // The evaluation is aborted inside the loop as soon as the cancel flag is
                         // set, instead of filling the remaining cells.
                         if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
                     }
 
 
-                return SparkleRepo.VerifyMatchIs(ret2);
+                return IsTypeFunction.VerifyMatchIs(ret2);
 
             }
             else
@@ -87,10 +87,10 @@ namespace FlexCel.Core
             string range = CascadeMode.GetBase(aAddress);
 
             double input;
-            if (!SparkleRepo.ToScalarList(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.ToScalarList(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 
             double output;
-            if (!SparkleRepo.ToScalarList(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.ToScalarList(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 		
 			return FinishCalculation(range, input, output, aUseV1Md5);
 		}
@@ -169,7 +169,7 @@ namespace FlexCel.Core
 
 	internal sealed class SimpleUri: ParseMode
 	{
-		internal SimpleUri(EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal SimpleUri(TracedNode aRuntime, AuthorityFake aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 	
 	internal sealed class AdhocOutliner : MultiPointData
 	{
-        internal AdhocOutliner(EmbossEffect aRuntime, AssemblyInfo aCIL) 
+        internal AdhocOutliner(TracedNode aRuntime, AuthorityFake aCIL) 
 			: base(aRuntime, aCIL) 
 		{
 		}
@@ -224,9 +224,9 @@ namespace FlexCel.Core
 		}
 	}
 		
-	internal class FixedTextChunk: TabStrip
+	internal class FixedTextChunk: SpecialMessage
 	{	
-		internal FixedTextChunk(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal FixedTextChunk(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -236,7 +236,7 @@ namespace FlexCel.Core
         /// offset, then the reference. A width or height of 0 gives #REF!. A negative height or
         /// width extends the area upward or to the left, starting from the offset cell.
         /// </summary>
-        private object SmartBind(NancyViewFile aRoute, CloneStampTool aResponse, ReadPage aActionName, ParamTable aRouteData, out ExcelFile aRes, out ExcelFile aRes2,
+        private object SmartBind(JpegFormat aRoute, OrderLine aResponse, ProxyBase aActionName, SparkleWatcher aRouteData, out ExcelFile aRes, out ExcelFile aRes2,
             ref int aIsMacro, ref int aIsString,
             ref int aFirstRow, ref int aFirstCol,
             ref int aLastRow, ref int aLastCol)
@@ -246,38 +246,38 @@ namespace FlexCel.Core
 		
 			int rowShift = 0;
 			int colShift = 0;
-			if (IsStatic > 4)
+			if (Unmanaged > 4)
 			{
-				object oColShift = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oColShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oColShift is TFlxFormulaErrorValue) return oColShift;
 				if (!(oColShift is ImportExpr))
 				{
-					TFlxFormulaErrorValue toReturn2; if (!SparkleRepo.MakeJsonPost(oColShift, out colShift, out toReturn2)) return toReturn2;
+					TFlxFormulaErrorValue toReturn2; if (!IsTypeFunction.SpecTestSub(oColShift, out colShift, out toReturn2)) return toReturn2;
 					if (colShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
-			if (IsStatic > 3)
+			if (Unmanaged > 3)
 			{
-				object oRowShift = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oRowShift = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oRowShift is TFlxFormulaErrorValue) return oRowShift;
 				if (!(oRowShift is ImportExpr))
 				{
-					TFlxFormulaErrorValue toReturn2; if (!SparkleRepo.MakeJsonPost(oRowShift, out rowShift, out toReturn2)) return toReturn2;
+					TFlxFormulaErrorValue toReturn2; if (!IsTypeFunction.SpecTestSub(oRowShift, out rowShift, out toReturn2)) return toReturn2;
 					if (rowShift == 0) return TFlxFormulaErrorValue.ErrRef;}
 			}
 			
-			object oCol = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oCol = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oCol is TFlxFormulaErrorValue) return oCol;
 			// A range given as an offset uses only its top-left value. An empty array is left as
 			// it is.
 			object[,] oCol2Arr = oCol as object[,]; if (oCol2Arr != null && oCol2Arr.GetLength(0) > 0 && oCol2Arr.GetLength(1) > 0) oCol = oCol2Arr[0, 0];
 			TFlxFormulaErrorValue retCode; int col1;
-			if (!SparkleRepo.MakeJsonPost(oCol, out col1, out retCode)) return retCode;
+			if (!IsTypeFunction.SpecTestSub(oCol, out col1, out retCode)) return retCode;
 			
-			object oRow = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oRow = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oRow is TFlxFormulaErrorValue) return oRow;
 			object[,] oRow2Arr = oRow as object[,]; if (oRow2Arr != null && oRow2Arr.GetLength(0) > 0 && oRow2Arr.GetLength(1) > 0) oRow = oRow2Arr[0, 0];
 			int row1;
-			if (!SparkleRepo.MakeJsonPost(oRow, out row1, out retCode)) return retCode;
+			if (!IsTypeFunction.SpecTestSub(oRow, out row1, out retCode)) return retCode;
 
 			if (rowShift < 0) {
 				// With height -3 and row offset 5, the top row moves to 5 - 3 + 1 = 3 and the
@@ -291,7 +291,7 @@ namespace FlexCel.Core
 			}
 
             LineStringData area1, area2; object[,] whole;
-			TFlxFormulaErrorValue ret = SparkleRepo.HttpMethod(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out whole, false);
+			TFlxFormulaErrorValue ret = IsTypeFunction.HttpMethod(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out whole, false);
 			if (ret != (TFlxFormulaErrorValue) 255 ) return ret;
 			
 			aFirstRow = area1.BtnClose + row1;
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			ExcelFile area1, area2;
             int isMacro = 0, isString = 0, row1 = 0, col1 = 0, row2 = 0, col2 = 0;
@@ -331,12 +331,12 @@ namespace FlexCel.Core
 			// Both corners must lie in the same workbook, otherwise the result is #VALUE!.
 			if (area1 != area2) return TFlxFormulaErrorValue.ErrValue;
 
-			if (aResponse.ThreadPattern)
+			if (aResponse.CurrentSearch)
 			{
 				// When an array is returned, the area must be on a single sheet. The corners are
 				// then sorted so the sizes of the loop below are positive.
 				if (isMacro != isString) return TFlxFormulaErrorValue.ErrValue;
-				SparkleRepo.SetSortOrder(ref isMacro, ref isString, ref row1, ref col1, ref row2, ref col2);
+				IsTypeFunction.SetSortOrder(ref isMacro, ref isString, ref row1, ref col1, ref row2, ref col2);
 
 				object[,] retVal = new object[row2 - row1 + 1, col2 - col1 + 1]; 
 				for (int i = 0; i < retVal.GetLength(0); i++)
@@ -345,11 +345,11 @@ namespace FlexCel.Core
 						retVal[i, j] = area1.DrawTab(isMacro, row1 + i, col1 + j, -1, aActionName, aRouteData);
 						if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
 					}
-				return SparkleRepo.VerifyMatchIs(retVal);
+				return IsTypeFunction.VerifyMatchIs(retVal);
 			}
 			else
 			{
-				CloneStampTool aToken = aResponse.Receive();
+				OrderLine aToken = aResponse.Receive();
 				aToken.DockBarLeft = isMacro;
 				aToken.BeforeMethod(area1);
 
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 		}
 
 
-        internal override object DeleteStreams(NancyViewFile aRoute, CloneStampTool aResponse, ReadPage aActionName, ParamTable aRouteData)
+        internal override object DeleteStreams(JpegFormat aRoute, OrderLine aResponse, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			ExcelFile area1, area2;
             int isMacro = 0, isString = 0, row1 = 0, col1 = 0, row2 = 0, col2 = 0;
@@ -374,15 +374,15 @@ namespace FlexCel.Core
 		}
 	}
 	
-	internal abstract class TypeMapFactory: TabStrip
+	internal abstract class TypeMapFactory: SpecialMessage
 	{
 
-		protected abstract object AutoMapClass(ExcelFile aRes, int IsMacro, int RowGap, int AmountDataReturned, int LineDash, int PageCount, object PlotBand1, int HasTransparency, ReadPage NodeType, ParamTable RouteData);
+		protected abstract object AutoMapClass(ExcelFile aRes, int IsMacro, int RowGap, int AmountDataReturned, int LineDash, int PageCount, object PlotBand1, int HasTransparency, ProxyBase NodeType, SparkleWatcher RouteData);
         protected abstract object StoreKey(object[,] AdapterSerializer, object SignedId, int IsSecurityToken, bool UseV1Md5);
-        protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, ReadPage aActionName, ParamTable aRouteData);
+        protected abstract object ToScalar(ExcelFile aRes, int aIsMacro, int aRowGap, int aAmountReturned, int aLineDash, int aPageCount, object aPlotBand1, int aHasTransparency, ProxyBase aActionName, SparkleWatcher aRouteData);
 		protected abstract object ImportRegex(object[,] aPlotBand1, object SignedId, int aWidth, bool UseV1Md5);
 		
-		internal TypeMapFactory(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal TypeMapFactory(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
@@ -408,29 +408,29 @@ namespace FlexCel.Core
 		}
 
 
-		internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+		internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			// The match mode defaults to approximate when the fourth argument is absent. In exact
 			// mode an empty or missing lookup value gives #N/A before any search is made.
 			bool aUseV1Md5 = true;
 			
-			if (IsStatic > 3)
+			if (Unmanaged > 3)
 			{
-				object oUseV1Md5 = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oUseV1Md5 = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oUseV1Md5 is TFlxFormulaErrorValue) return oUseV1Md5;
-				if (!SparkleRepo.AfterMap(oUseV1Md5, out aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.AfterMap(oUseV1Md5, out aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
-			object oLine = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oLine = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oLine is TFlxFormulaErrorValue) return oLine;
 			TFlxFormulaErrorValue retCode;
 			int aLine;
 			// An index below 1 returns retCode as left by the conversion, which may not be an
 			// error for a valid integer.
-			if (!SparkleRepo.MakeJsonPost(oLine, out aLine, out retCode) || aLine < 1) return retCode;
+			if (!IsTypeFunction.SpecTestSub(oLine, out aLine, out retCode) || aLine < 1) return retCode;
 
 			LineStringData area1, area2; object[,] valueIn;
-			TFlxFormulaErrorValue ret = SparkleRepo.GetSession(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out valueIn, TFlxFormulaErrorValue.ErrValue, true, false, true);
+			TFlxFormulaErrorValue ret = IsTypeFunction.GetSession(aRoute, aResponse, aActionName, aRouteData, out area1, out area2, out valueIn, TFlxFormulaErrorValue.ErrValue, true, false, true);
 			if (ret != (TFlxFormulaErrorValue) 255 ) return ret;
 			
 			if (area1 != null)
@@ -440,9 +440,9 @@ namespace FlexCel.Core
 				if (area1.LambdaStart != area2.LambdaStart || area1.InitProvided != area2.InitProvided) return TFlxFormulaErrorValue.ErrRef;
 			}
 
-			SparkleRepo.DetokenizeUrl(ref area1, ref area2);
+			IsTypeFunction.DetokenizeUrl(ref area1, ref area2);
 
-			object theData = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object theData = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (theData is TFlxFormulaErrorValue) return theData;
 
 			if (valueIn != null)
@@ -467,38 +467,38 @@ namespace FlexCel.Core
 	}
 	
 	
-	internal sealed class EnumSpec : TabStrip
+	internal sealed class EnumSpec : SpecialMessage
 	{
-		internal EnumSpec(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal EnumSpec(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			// The default is 3 digits. An explicit value below 1 gives #NUM!.
 			int maxDigits = 3;
 
-			if (IsStatic > 2)
+			if (Unmanaged > 2)
 			{
-				object oMaxDigits = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oMaxDigits = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
                 if (oMaxDigits is TFlxFormulaErrorValue) return oMaxDigits;
 				TFlxFormulaErrorValue retCode;
-				if (!SparkleRepo.MakeJsonPost(oMaxDigits, out maxDigits, out retCode)) return retCode;
+				if (!IsTypeFunction.SpecTestSub(oMaxDigits, out maxDigits, out retCode)) return retCode;
 					
 				if (maxDigits < 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-            object oValue = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+            object oValue = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oValue is TFlxFormulaErrorValue) return oValue;
 
 			double dVal;
-            if (!SparkleRepo.ToScalarList(oValue, out dVal, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.ToScalarList(oValue, out dVal, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 
 			return NumberTest(dVal, maxDigits, aRoute, aResponse, new RectangleTool(dVal), aActionName, aRouteData);
 		}
-		private object NumberTest(double aVal, double aMaxDigits, NancyViewFile aFormula, CloneStampTool aPart, RectangleTool aNumFormatState, ReadPage aActionName, ParamTable aRouteData)
+		private object NumberTest(double aVal, double aMaxDigits, JpegFormat aFormula, OrderLine aPart, RectangleTool aNumFormatState, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
             object retForm = aFormula.ChangeDatabase(aPart, aNumFormatState, aActionName, aRouteData);
 			object[,] retFormArr = retForm as object[,]; if (retFormArr != null) retForm = aNumFormatState.BeginReply(retFormArr);
@@ -518,12 +518,12 @@ namespace FlexCel.Core
 	
 	internal sealed class LeafCmplx64: MockPipelines
 	{
-        internal LeafCmplx64(EmbossEffect aRuntime, AssemblyInfo aCIL)
+        internal LeafCmplx64(TracedNode aRuntime, AuthorityFake aCIL)
 			: base(2, aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
             object[,] y = aRoute.ChangeDatabase(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
             object[,] y2 = aRoute.ChangeDatabase(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
@@ -565,7 +565,7 @@ namespace FlexCel.Core
 	
 	internal sealed class ReturnOrigin : ParseMode
 	{
-		internal ReturnOrigin(EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal ReturnOrigin(TracedNode aRuntime, AuthorityFake aCIL)
 			: base(3, aRuntime, aCIL) 
 		{
 		}
@@ -588,22 +588,22 @@ namespace FlexCel.Core
 	
 	internal sealed class AddressType : LessCompiler
 	{
-		internal AddressType(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+		internal AddressType(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			// The months in the first year default to 12. An explicit value must be between 1 and
 			// 12.
 			int month = 12;
-			if (IsStatic > 4)
+			if (Unmanaged > 4)
 			{
-				object oMonth = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oMonth = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oMonth is TFlxFormulaErrorValue) return oMonth;
 				TFlxFormulaErrorValue retCode;
-				if (!SparkleRepo.MakeJsonPost(oMonth, out month, out retCode)) return retCode;
+				if (!IsTypeFunction.SpecTestSub(oMonth, out month, out retCode)) return retCode;
 					
 				if (month < 1 || month > 12) return TFlxFormulaErrorValue.ErrNum;
 			}
@@ -649,58 +649,58 @@ namespace FlexCel.Core
 		}
 	}
 
-	internal abstract class ModelWithGuid: TabStrip
+	internal abstract class ModelWithGuid: SpecialMessage
 	{
-		protected ModelWithGuid(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+		protected ModelWithGuid(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
-		protected object Freeze(NancyViewFile aRoute, CloneStampTool aResponse, ReadPage aActionName, ParamTable aRouteData, bool askedForBEG, out double aRate, out double aNper, out double aPmt, out double aFv, out double aType, out int aBegArg)
+		protected object Freeze(JpegFormat aRoute, OrderLine aResponse, ProxyBase aActionName, SparkleWatcher aRouteData, bool askedForBEG, out double aRate, out double aNper, out double aPmt, out double aFv, out double aType, out int aBegArg)
 		{
 			aRate = 0;	aPmt = 0;	aFv = 0;	aType = 0;	aBegArg = 0; aNper = 0;
 
 			int begArg2 = askedForBEG ? 1 : 0;
 			// The argument counts are offset by one when a period argument is expected. The values
 			// are popped from last to first.
-			if (IsStatic >= 5 + begArg2)
+			if (Unmanaged >= 5 + begArg2)
 			{
 				double intBegArg;
-				object oIntBegArg = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oIntBegArg is TFlxFormulaErrorValue) return oIntBegArg;
-				if (!SparkleRepo.ToScalarList(oIntBegArg, out intBegArg, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.ToScalarList(oIntBegArg, out intBegArg, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (intBegArg != 0) aBegArg = 1;
 			}
 
-			if (IsStatic >= 4 + begArg2)
+			if (Unmanaged >= 4 + begArg2)
 			{
-				object oType = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oType = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oType is TFlxFormulaErrorValue) return oType;
-				if (!SparkleRepo.OnScopeChanged(oType, out aType, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.OnScopeChanged(oType, out aType, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
-			object oFv = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oFv = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oFv is TFlxFormulaErrorValue) return oFv;
-			if (!SparkleRepo.OnScopeChanged(oFv, out aFv, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oFv, out aFv, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
-			object oPmt = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oPmt = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oPmt is TFlxFormulaErrorValue) return oPmt;
-			if (!SparkleRepo.OnScopeChanged(oPmt, out aPmt, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oPmt, out aPmt, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (askedForBEG)
 			{
-				object oper = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+				object oper = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oper is TFlxFormulaErrorValue) return oper;
-				if (!SparkleRepo.OnScopeChanged(oper, out aNper, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.OnScopeChanged(oper, out aNper, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 				
 				// The period must be above 0 and at most the number of periods, which is held in
 				// aPmt at this point because of the pop order.
 				if (aNper <= 0 || aNper >= aPmt + 1) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object oRate = aRoute.TestOrNull(aResponse, aActionName, aRouteData);
+			object oRate = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 			if (oRate is TFlxFormulaErrorValue) return oRate;
-			if (!SparkleRepo.OnScopeChanged(oRate, out aRate, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.OnScopeChanged(oRate, out aRate, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 			return null;
 		}
@@ -709,12 +709,12 @@ namespace FlexCel.Core
 	
 	internal sealed class MvxBindingMode: ModelWithGuid
 	{
-        internal MvxBindingMode(int aParameterCount, EmbossEffect aRuntime, AssemblyInfo aCIL)
+        internal MvxBindingMode(int aParameterCount, TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aParameterCount, aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			double rate, nper, pmt, fv, type; int AskedForBegArg;
             object err = Freeze(aRoute, aResponse, aActionName, aRouteData, true, out rate, out nper, out pmt, out fv, out type, out AskedForBegArg);
@@ -729,11 +729,11 @@ namespace FlexCel.Core
 		/// </summary>
 		internal static object RequestStart(double aRate, double aNper, double aPmt, double aFv, double aType, int aBegArg, bool aUseV1Md5)
 		{
-			object partA = SparkleRepo.GetRedirect(VBDemo.WaitForDestroy(aRate, aPmt, aFv, aType, aBegArg), aUseV1Md5);
+			object partA = IsTypeFunction.GetRedirect(VBDemo.WaitForDestroy(aRate, aPmt, aFv, aType, aBegArg), aUseV1Md5);
 			if (!(partA is double)) return partA;
 			double pA = (double) partA;
 
-			object partB = SparkleRepo.GetRedirect(ClassB.CreateComment(aRate, aNper, aPmt, aFv, aType, aBegArg), aUseV1Md5);
+			object partB = IsTypeFunction.GetRedirect(ClassB.CreateComment(aRate, aNper, aPmt, aFv, aType, aBegArg), aUseV1Md5);
 			if (!(partB is double)) return partB;
 			double pB = (double) partB;
 			
@@ -743,12 +743,12 @@ namespace FlexCel.Core
 	
 	internal sealed class Scanline: HashSetList
 	{
-        internal Scanline(EmbossEffect aRuntime, AssemblyInfo aCIL)
+        internal Scanline(TracedNode aRuntime, AuthorityFake aCIL)
 			: base(aRuntime, aCIL) 
 		{
 		}
 
-        internal override object MergeInto(NancyViewFile aRoute, CloneStampTool aResponse, BundlePipeline aControllerContext, ReadPage aActionName, ParamTable aRouteData)
+        internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
 			double rate, per, pmt, s, e;  int AskedForBegArg;
             object err = WriteConstant(aRoute, aResponse, aActionName, aRouteData, out rate, out per, out pmt, out s, out e, out AskedForBegArg);

@@ -14,9 +14,9 @@ namespace FlexCel.Core
         /// Token array walked as a stack; LiteralContent indexes the current top and counts down as
         /// tokens are popped.
         /// </summary>
-        private SparkleRepo[] FiltersGoHere;
+        private IsTypeFunction[] FiltersGoHere;
 
-        internal NancyViewFile(SparkleRepo[] FilterBit)
+        internal NancyViewFile(IsTypeFunction[] FilterBit)
         {
             FiltersGoHere = FilterBit;
         }
@@ -57,7 +57,7 @@ namespace FlexCel.Core
             return FiltersGoHere == null || LiteralContent >= FiltersGoHere.Length - 1;
         }
 
-        internal SparkleRepo GenTypedArgs()
+        internal IsTypeFunction GenTypedArgs()
         {
             // Pre-decrement: the cursor moves first, then the element at the new position is
             // returned.
@@ -65,13 +65,13 @@ namespace FlexCel.Core
             return FiltersGoHere[LiteralContent];
         }
 
-        internal SparkleRepo RenderZoomIn()
+        internal IsTypeFunction RenderZoomIn()
         {
             LiteralContent++;
             return FiltersGoHere[LiteralContent];
         }
 
-        internal int StrictMode { get { return FiltersGoHere == null ? 0 : FiltersGoHere.Length; } }
+        internal int MovedItems { get { return FiltersGoHere == null ? 0 : FiltersGoHere.Length; } }
         internal bool CallLocation { get { return FiltersGoHere == null || FiltersGoHere.Length == 0; } }
 
         /// <summary>
@@ -82,9 +82,9 @@ namespace FlexCel.Core
         {
             // The cursor must point at an existing token, or the removal is refused as an internal
             // error.
-            if (LiteralContent < 0 || LiteralContent >= StrictMode)
+            if (LiteralContent < 0 || LiteralContent >= MovedItems)
                 FlxMessages.ThrowException(FlxErr.ErrInternal);
-            var resp = new SparkleRepo[FiltersGoHere.Length - 1];
+            var resp = new IsTypeFunction[FiltersGoHere.Length - 1];
             for (int i = FiltersGoHere.Length - 1; i > LiteralContent; i--)
             {
                 resp[i - 1] = FiltersGoHere[i];
@@ -107,7 +107,7 @@ namespace FlexCel.Core
         /// Lowers by one every stored token index above ShiftedIndex, for each of the three token
         /// kinds that keep such indexes.
         /// </summary>
-        public static void Start4(SparkleRepo Storey, int ShiftedIndex)
+        public static void Start4(IsTypeFunction Storey, int ShiftedIndex)
         {
             var name = Storey as OperatorType;
             if (name != null)
@@ -139,35 +139,35 @@ namespace FlexCel.Core
             LiteralContent = Column;
         }
 
-        internal object ProcessPackage(CloneStampTool TokenPosition, ReadPage FilledRecipients, ParamTable RecipientCount)
+        internal object ProcessPackage(CloneStampTool TokenPosition, ProxyBase FilledRecipients, SparkleWatcher RecipientCount)
         {
             IntLength();
-            return TestOrNull(TokenPosition, FilledRecipients, RecipientCount);
+            return OffsetPolygons(TokenPosition, FilledRecipients, RecipientCount);
         }
 
-        internal object ReadByName(CloneStampTool ClearMethodImpl, BundlePipeline Execution, ReadPage RecipientAddress, ParamTable FullName)
+        internal object ReadByName(CloneStampTool ClearMethodImpl, BoxedCast Execution, ProxyBase RecipientAddress, SparkleWatcher FullName)
         {
             IntLength();
             return ChangeDatabase(ClearMethodImpl, Execution, RecipientAddress, FullName);
         }
 
-        internal object ParseNextToken(CloneStampTool SetOverflowElts, ReadPage SetSize, ParamTable CapacityIncrement)
+        internal object ParseNextToken(CloneStampTool SetOverflowElts, ProxyBase SetSize, SparkleWatcher CapacityIncrement)
         {
             IntLength();
             return CreateMe(SetOverflowElts, SetSize, CapacityIncrement);
         }
 
-        internal object TestOrNull(CloneStampTool Variables, ReadPage VariableData, ParamTable Values)
+        internal object OffsetPolygons(CloneStampTool Variables, ProxyBase VariableData, SparkleWatcher Values)
         {
             // Chooses which evaluation mode the next argument is read with.
-            if (Variables.ThreadPattern || Variables.Aspect11 > 0) return ChangeDatabase(Variables, CShellLink.TheFactory, VariableData, Values);
+            if (Variables.CurrentSearch || Variables.Aspect11 > 0) return ChangeDatabase(Variables, CShellLink.TheFactory, VariableData, Values);
             return ChangeDatabase(Variables, Yammer.FullPathName, VariableData, Values);
         }
 
-        internal object ChangeDatabase(CloneStampTool CloneStampTool, BundlePipeline FileStatus, ReadPage Sheets, ParamTable RowOrder)
+        internal object ChangeDatabase(CloneStampTool CloneStampTool, BoxedCast FileStatus, ProxyBase Sheets, SparkleWatcher RowOrder)
         {
             // With no mode given, the caller's state decides the mode.
-            if (FileStatus == null) return TestOrNull(CloneStampTool, Sheets, RowOrder);
+            if (FileStatus == null) return OffsetPolygons(CloneStampTool, Sheets, RowOrder);
 
             try
             {
@@ -175,7 +175,7 @@ namespace FlexCel.Core
                 if (LiteralContent <= 0) return TFlxFormulaErrorValue.ErrNA;
                 var lastToken = GenTypedArgs();
 
-                return lastToken.MergeInto(this, CloneStampTool, FileStatus, Sheets, RowOrder);
+                return lastToken.AddSubscriber(this, CloneStampTool, FileStatus, Sheets, RowOrder);
             }
             catch (FlexCelException)
             {
@@ -203,7 +203,7 @@ namespace FlexCel.Core
             }
         }
 
-        internal object CreateMe(CloneStampTool CloneStampTool, ReadPage Sheets, ParamTable RowOrder)
+        internal object CreateMe(CloneStampTool CloneStampTool, ProxyBase Sheets, SparkleWatcher RowOrder)
         {
             if (LiteralContent <= 0) return TFlxFormulaErrorValue.ErrNA;
             var LastToken = GenTypedArgs();
@@ -219,16 +219,16 @@ namespace FlexCel.Core
             return LastToken.Increment(this);
         }
 
-        internal NancyViewFile RegisterRef()
+        internal JpegFormat RegisterRef()
         {
             // Each token is cloned through ClearOptions, so the copy holds its own token objects.
-            if (FiltersGoHere == null) return new NancyViewFile(FiltersGoHere);
+            if (FiltersGoHere == null) return new JpegFormat(FiltersGoHere);
 
-            var resp = new SparkleRepo[FiltersGoHere.Length];
+            var resp = new IsTypeFunction[FiltersGoHere.Length];
             for (int i = 0; i < resp.Length; i++)
                 resp[i] = FiltersGoHere[i].ClearOptions();
 
-            return new NancyViewFile(resp);
+            return new JpegFormat(resp);
         }
 
 
@@ -236,30 +236,30 @@ namespace FlexCel.Core
         /// Two collections are equal when their lengths match and every token is either the same
         /// object or compares equal.
         /// </summary>
-        internal bool GetUrls(NancyViewFile OtherCollection)
+        internal bool GetUrls(JpegFormat OtherCollection)
         {
             if (OtherCollection == null) return false;
-            if (OtherCollection.StrictMode != StrictMode) return false;
-            for (int i = StrictMode - 1; i >= 0; i--)
+            if (OtherCollection.MovedItems != MovedItems) return false;
+            for (int i = MovedItems - 1; i >= 0; i--)
             {
                 if (!ReferenceEquals(FiltersGoHere[i], OtherCollection.FiltersGoHere[i]))
-                    if (!FiltersGoHere[i].SetMargins(OtherCollection.FiltersGoHere[i]))
+                    if (!FiltersGoHere[i].GetCursorPos(OtherCollection.FiltersGoHere[i]))
                         return false;
             }
             return true;
         }
 
-        internal void PseudoClass(int Count, int StartAt, JobBuilder Version)
+        internal void PseudoClass(int Count, int StartAt, AtomController Version)
         {
-            FiltersGoHere[LiteralContent] = ((XrdsDocument)FiltersGoHere[LiteralContent]).GetBrush(Count, StartAt, Version);
+            FiltersGoHere[LiteralContent] = ((CastExpression)FiltersGoHere[LiteralContent]).GetBrush(Count, StartAt, Version);
         }
 
-        internal void MyTestCleanup(int Elements, int StartAt, JobBuilder Version)
+        internal void MyTestCleanup(int Elements, int StartAt, AtomController Version)
         {
-            ((XrdsDocument)FiltersGoHere[LiteralContent]).AddJobListener(Elements, StartAt, Version);
+            ((CastExpression)FiltersGoHere[LiteralContent]).AddJobListener(Elements, StartAt, Version);
         }
 
-        internal SparkleRepo StopFetcher(int index)
+        internal IsTypeFunction StopFetcher(int index)
         {
             return FiltersGoHere[index];
         }
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 
         public void FileUrl()
         {
-            FiltersGoHere[LiteralContent] = new DbResult(EmbossEffect.TryBlockRole, 0, 0, false, false);
+            FiltersGoHere[LiteralContent] = new DbResult(TracedNode.TryBlockRole, 0, 0, false, false);
         }
 
         internal bool AtomDollar3()

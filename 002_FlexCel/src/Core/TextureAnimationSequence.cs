@@ -14,9 +14,9 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override EmbossEffect DefaultRadius2
+        internal override TracedNode DefaultRadius2
         {
-            get { return EmbossEffect.StatusUtil; }
+            get { return TracedNode.StatusUtil; }
         }
         #endregion Properties
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
             return (bool)LastdayOfWeek;
         }
         
-        internal override SparkleRepo ClearOptions()
+        internal override IsTypeFunction TestNoLock()
         {
             return new Resource((bool)LastdayOfWeek);
         }
@@ -44,9 +44,9 @@ namespace FlexCel.Core
 
         #region Properties
 
-        internal override EmbossEffect DefaultRadius2
+        internal override TracedNode DefaultRadius2
         {
-            get { return EmbossEffect.FnDo10; }
+            get { return TracedNode.FnDo10; }
         }
 
         protected override object NextToken(double IsComputableCharset, double ActionResult)
@@ -61,21 +61,21 @@ namespace FlexCel.Core
 
     internal sealed class FileParameter : DbResult
     {
-        internal FileParameter(EmbossEffect Designer, int JobName, int Delimiter, bool MaximumAge, bool RandomGuid, JobBuilder AreEqual)
-            :base(Designer, XrdsDocument.IntComplex(JobName,MaximumAge, AreEqual), XrdsDocument.AlterUrl(Delimiter, RandomGuid, AreEqual), MaximumAge, RandomGuid)
+        internal FileParameter(TracedNode Designer, int JobName, int Delimiter, bool MaximumAge, bool RandomGuid, AtomController AreEqual)
+            :base(Designer, CastExpression.IntComplex(JobName,MaximumAge, AreEqual), CastExpression.AlterUrl(Delimiter, RandomGuid, AreEqual), MaximumAge, RandomGuid)
         {
 
         }
         internal override int TestBadUpdate(int JobCode, bool Primitive, bool CurrentValue, int InnerPosition, int AppItem)
         {
             if (Primitive) return base.TestBadUpdate(JobCode, Primitive, CurrentValue, InnerPosition, AppItem);
-            return XrdsDocument.ArrayUShort(JobCode + InnerPosition + AppItem, JobBuilder.MaxDaysInMonth);
+            return CastExpression.ArrayUShort(JobCode + InnerPosition + AppItem, AtomController.MaxDaysInMonth);
         }
 
         internal override int NewCommand(int Data, bool Assignment, bool SaveName, int ActiveElts, int ArrayUpperBound)
         {
             if (Assignment) return base.NewCommand(Data, Assignment, SaveName, ActiveElts, ArrayUpperBound);
-            return XrdsDocument.GetBaseMethod(Data + ActiveElts + ArrayUpperBound, JobBuilder.MaxDaysInMonth);
+            return CastExpression.GetBaseMethod(Data + ActiveElts + ArrayUpperBound, AtomController.MaxDaysInMonth);
         }
 
         internal override bool TargetElement
@@ -86,74 +86,74 @@ namespace FlexCel.Core
         internal override void SetToZero()
         {
             if (CreateTextMap()) return;
-            Converters = (EmbossEffect) ((int) Converters - 2);
+            Converters = (TracedNode) ((int) Converters - 2);
         }
 
-        internal override XrdsDocument GetBrush (int ConstructorMap, int ActiveElements, JobBuilder AggregateOperators)
+        internal override CastExpression GetBrush (int ConstructorMap, int ActiveElements, AtomController AggregateOperators)
         {
             // Maps this token's code to a related code by a fixed offset of -8.
             int op = (byte) DefaultRadius2 - 44 + 36;
-            int jobSecNeg = Primitive ? Referer : XrdsDocument.ArrayUShort(Referer + ConstructorMap, AggregateOperators);
-            int jobSecNegAssert = UlOffset ? ResultsBox: XrdsDocument.GetBaseMethod(ResultsBox+ActiveElements, AggregateOperators);
-            return new DbResult((EmbossEffect) op, jobSecNeg, jobSecNegAssert, Primitive, UlOffset);
+            int jobSecNeg = Primitive ? Referer : CastExpression.ArrayUShort(Referer + ConstructorMap, AggregateOperators);
+            int jobSecNegAssert = UlOffset ? ResultsBox: CastExpression.GetBaseMethod(ResultsBox+ActiveElements, AggregateOperators);
+            return new DbResult((TracedNode) op, jobSecNeg, jobSecNegAssert, Primitive, UlOffset);
         }
 
-        internal override void AddJobListener(int AccessCode1, int PathInfo, JobBuilder PasswordCase)
+        internal override void AddJobListener(int AccessCode1, int PathInfo, AtomController PasswordCase)
         {
-            if (!Primitive) Referer = XrdsDocument.IntComplex(Referer + AccessCode1, Primitive, PasswordCase);
-            if (!UlOffset) ResultsBox = XrdsDocument.AlterUrl(ResultsBox + PathInfo, UlOffset, PasswordCase);
+            if (!Primitive) Referer = CastExpression.IntComplex(Referer + AccessCode1, Primitive, PasswordCase);
+            if (!UlOffset) ResultsBox = CastExpression.AlterUrl(ResultsBox + PathInfo, UlOffset, PasswordCase);
         }
 
-        internal override SparkleRepo ClearOptions()
+        internal override IsTypeFunction TestNoLock()
         {
-            return new FileParameter(Converters, Referer, ResultsBox, Primitive, UlOffset, JobBuilder.MaxDaysInMonth);
+            return new FileParameter(Converters, Referer, ResultsBox, Primitive, UlOffset, AtomController.MaxDaysInMonth);
         }
     }
 
-    internal sealed class BsonSerializer: SparkleRepo
+    internal sealed class BsonSerializer: IsTypeFunction
     {
-        private EmbossEffect StateEquals;
+        private TracedNode StateEquals;
 
-        internal BsonSerializer(int Code, EmbossEffect Token): base(Code)
+        internal BsonSerializer(int Code, TracedNode Token): base(Code)
         {
             StateEquals = Token;
         }
 
-        internal override EmbossEffect DefaultRadius2 { get { return StateEquals; } }
-        internal override SparkleRepo GetCursorPos(EmbossEffect TokenId, NullType Last)
+        internal override TracedNode DefaultRadius2 { get { return StateEquals; } }
+        internal override IsTypeFunction GetCursorPos(TracedNode TokenId, NullType Last)
         {
             StateEquals = TokenId;
             return this;
         }
 
-        internal override object MergeInto(NancyViewFile Things, CloneStampTool SomeName, BundlePipeline ControlName, ReadPage ControlSet, ParamTable SetStart)
+        internal override object AddSubscriber(JpegFormat Things, OrderLine SomeName, BoxedCast ControlName, ProxyBase ControlSet, SparkleWatcher SetStart)
         {
             // Evaluating this token reports the formula as too complex and yields #N/A.
             SomeName.TDivEx(TUnsupportedFormulaErrorType.FormulaTooComplex, "");
             return TFlxFormulaErrorValue.ErrNA;
         }
 
-        internal override bool SetMargins(SparkleRepo obj)
+        internal override bool GetCursorPos(IsTypeFunction obj)
         {
-            if (!base.SetMargins(obj)) return false;
+            if (!base.GetCursorPos(obj)) return false;
 
             var coll = this;
-            return coll.IsStatic == IsStatic  && coll.StateEquals == StateEquals;
+            return coll.Unmanaged == Unmanaged  && coll.StateEquals == StateEquals;
         }
     }
 
     internal class DockItem: SeatTypeName
     {
-        internal DockItem(int SimpleDepth, EmbossEffect TextType, AssemblyInfo AdditionalType)
+        internal DockItem(int SimpleDepth, TracedNode TextType, AuthorityFake AdditionalType)
             : base(SimpleDepth, TextType, AdditionalType, 0, false, true)
         {
         }
-        internal override object MergeInto(NancyViewFile FilteredQuery, CloneStampTool DebtName, BundlePipeline DebtName2, ReadPage DebtSet, ParamTable DebtStart)
+        internal override object AddSubscriber(JpegFormat FilteredQuery, OrderLine DebtName, BoxedCast DebtName2, ProxyBase DebtSet, SparkleWatcher DebtStart)
         {
-            return base.MergeInto(FilteredQuery, DebtName, SparkleLink.EagerMapTypes, DebtSet, DebtStart);
+            return base.AddSubscriber(FilteredQuery, DebtName, SparkleLink.EagerMapTypes, DebtSet, DebtStart);
         }
 
-        internal override void AsRange(double Promo, ref double ResultBox, bool Tenancy, BundlePipeline Tenancy1)
+        internal override void AsRange(double Promo, ref double ResultBox, bool Tenancy, BoxedCast Tenancy1)
         {
             // Adds the square of each value, for example 2 and 3 give 4 + 9 = 13.
             ResultBox += Promo*Promo;
@@ -162,11 +162,11 @@ namespace FlexCel.Core
 
     internal class FindCommand: SeatTypeName
     {
-        internal FindCommand(int Token, EmbossEffect Token2, AssemblyInfo Token3)
+        internal FindCommand(int Token, TracedNode Token2, AuthorityFake Token3)
             : base(Token, Token2, Token3, 0, true, false)
         {
         }
-        internal override object MergeInto(NancyViewFile Token, CloneStampTool TokenName, BundlePipeline TokenName2,  ReadPage TokenName3, ParamTable TokenName4)
+        internal override object AddSubscriber(JpegFormat Token, OrderLine TokenName, BoxedCast TokenName2,  ProxyBase TokenName3, SparkleWatcher TokenName4)
         {
             return SingleQuotes(Token, TokenName, ScrollUtils.TheAction, TokenName3, TokenName4, true);
         }
@@ -174,26 +174,26 @@ namespace FlexCel.Core
 
     internal sealed class ParseException: SeatTypeName
     {
-        internal ParseException(int DateDepth, EmbossEffect MetadataName, AssemblyInfo Dates)
+        internal ParseException(int DateDepth, TracedNode MetadataName, AuthorityFake Dates)
             : base(DateDepth, MetadataName, Dates, 0, true, false)
         {
         }
-        internal override void AsRange(double Current, ref double IsString1, bool SerializeData, BundlePipeline Limit)
+        internal override void AsRange(double Current, ref double IsString1, bool SerializeData, BoxedCast Limit)
         {
             // Keeps the largest value; the first value always replaces the start value.
             if (SerializeData || Current > IsString1)
                 IsString1 = Current;
         }
 
-        internal override object MergeInto(NancyViewFile DateServe, CloneStampTool DateServe1, BundlePipeline DateServe2, ReadPage DateServe3, ParamTable DateServe4)
+        internal override object AddSubscriber(JpegFormat DateServe, OrderLine DateServe1, BoxedCast DateServe2, ProxyBase DateServe3, SparkleWatcher DateServe4)
         {
-            return base.MergeInto(DateServe, DateServe1, Kernel32.IsValid, DateServe3, DateServe4);
+            return base.AddSubscriber(DateServe, DateServe1, Kernel32.IsValid, DateServe3, DateServe4);
         }
     }
 
     internal sealed class CookieState: RedEyeRemove
     {
-        internal CookieState (EmbossEffect TokenSeq, AssemblyInfo TokenSeq1): base(TokenSeq, TokenSeq1)
+        internal CookieState (TracedNode TokenSeq, AuthorityFake TokenSeq1): base(TokenSeq, TokenSeq1)
         {
 
         }
@@ -206,7 +206,7 @@ namespace FlexCel.Core
 
     internal sealed class ReadOperation : RedEyeRemove
     {
-        internal ReadOperation(EmbossEffect TokenString, AssemblyInfo LineGroup)
+        internal ReadOperation(TracedNode TokenString, AuthorityFake LineGroup)
             : base(TokenString, LineGroup)
         {
 
@@ -224,18 +224,18 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class IdMap3: TabStrip
+    internal sealed class IdMap3: SpecialMessage
     {
-        internal IdMap3(EmbossEffect Last, AssemblyInfo Name)
+        internal IdMap3(TracedNode Last, AuthorityFake Name)
             : base(2, Last, Name)
         {
         }
-        internal override object MergeInto(NancyViewFile NodeName, CloneStampTool Lastname, BundlePipeline SetToken, ReadPage Op, ParamTable Op2)
+        internal override object AddSubscriber(JpegFormat NodeName, OrderLine Lastname, BoxedCast SetToken, ProxyBase Op, SparkleWatcher Op2)
         {
             // Arguments come off the stack in reverse order; any error value is returned as it is.
-            object left = NodeName.TestOrNull(Lastname, Op, Op2);
+            object left = NodeName.OffsetPolygons(Lastname, Op, Op2);
             if (left is TFlxFormulaErrorValue) return left;
-            object right = NodeName.TestOrNull(Lastname, Op, Op2);
+            object right = NodeName.OffsetPolygons(Lastname, Op, Op2);
             if (right is TFlxFormulaErrorValue) return right;
 
             string leftStr = CascadeMode.GetBase(left);
@@ -250,33 +250,33 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class EvalStarter : TabStrip
+    internal sealed class EvalStarter : SpecialMessage
     {
-        internal EvalStarter(int TokenIndex, EmbossEffect JobConverters, AssemblyInfo JobState)
+        internal EvalStarter(int TokenIndex, TracedNode JobConverters, AuthorityFake JobState)
             : base(TokenIndex, JobConverters, JobState)
         {
         }
-        internal override object MergeInto(NancyViewFile Owner, CloneStampTool OwnerType, BundlePipeline WriteWait, ReadPage LastStrIndex, ParamTable ElementCount)
+        internal override object AddSubscriber(JpegFormat Owner, OrderLine OwnerType, BoxedCast WriteWait, ProxyBase LastStrIndex, SparkleWatcher ElementCount)
         {
             // Defaults to 2 decimals when only one argument is given.
             int intDigits = 2;
-            if (IsStatic > 1)
+            if (Unmanaged > 1)
             {
-                object intDigitsDb = Owner.TestOrNull(OwnerType, LastStrIndex, ElementCount);
+                object intDigitsDb = Owner.OffsetPolygons(OwnerType, LastStrIndex, ElementCount);
                 if (intDigitsDb is TFlxFormulaErrorValue) return intDigitsDb;
 
                 TFlxFormulaErrorValue errRes;
-                if (!SparkleRepo.MakeJsonPost(intDigitsDb, out intDigits, out errRes)) return errRes;
+                if (!IsTypeFunction.SpecTestSub(intDigitsDb, out intDigits, out errRes)) return errRes;
             }
 
             // More than 127 decimals is rejected with #VALUE!.
             if (intDigits > 127) return TFlxFormulaErrorValue.ErrValue;
 
-            object dbRes = Owner.TestOrNull(OwnerType, LastStrIndex, ElementCount);
+            object dbRes = Owner.OffsetPolygons(OwnerType, LastStrIndex, ElementCount);
             if (dbRes is TFlxFormulaErrorValue) return dbRes;
 
             double convRes;
-            if (!SparkleRepo.ToScalarList(dbRes, out convRes, OwnerType.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.ToScalarList(dbRes, out convRes, OwnerType.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
             // The format string allows only 0 to 15 decimals; any extra requested digits are
             // padded with zeros after formatting.
@@ -285,7 +285,7 @@ namespace FlexCel.Core
             if (dec > 15) dec = 15;
             // Rounding uses the requested digit count, which may be negative to round left of the
             // decimal point.
-            convRes = SparkleRepo.GetTuple(convRes, intDigits);
+            convRes = IsTypeFunction.GetTuple(convRes, intDigits);
 
             // Works on a cloned culture so changing the negative pattern leaves the current
             // culture untouched.
@@ -297,13 +297,13 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class DestObject : TabStrip
+    internal sealed class DestObject : SpecialMessage
     {
-        internal DestObject(EmbossEffect DateGroups, AssemblyInfo DateSource)
+        internal DestObject(TracedNode DateGroups, AuthorityFake DateSource)
             : base(0, DateGroups, DateSource)
         {
         }
-        internal override object MergeInto(NancyViewFile DateToken, CloneStampTool DateName, BundlePipeline DateFile, ReadPage DateName2, ParamTable DateProvider)
+        internal override object AddSubscriber(JpegFormat DateToken, OrderLine DateName, BoxedCast DateFile, ProxyBase DateName2, SparkleWatcher DateProvider)
         {
 			// Gives the current local time as a serial date number in the workbook's date system.
 			return FlxDateTime.ToOADate(DateTime.Now, DateName.Serialize);

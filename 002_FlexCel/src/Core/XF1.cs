@@ -8,7 +8,7 @@ namespace FlexCel.Core
 #region BaskKlashs
 	internal sealed class SubKlass: QueryFlags
 	{
-		internal SubKlass(EmbossEffect HttpStatusCode, AssemblyInfo ElementNames): base(HttpStatusCode, ElementNames)
+		internal SubKlass(TracedNode HttpStatusCode, AuthorityFake ElementNames): base(HttpStatusCode, ElementNames)
 		{
 		}
 
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		internal override object MergeInto(NancyViewFile QueryResult, CloneStampTool OperatorName, BundlePipeline NewImageWidth, ReadPage AThing, ParamTable Param2)
+		internal override object AddSubscriber(JpegFormat QueryResult, OrderLine OperatorName, BoxedCast NewImageWidth, ProxyBase AThing, SparkleWatcher Param2)
 		{
 			SkipClause SC = new SkipClause();
 			object Res = RemoveKey(QueryResult, SC, OperatorName, AThing, Param2);
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 	{
 		private int Blocked;
 
-		protected PatternHelper(EmbossEffect ParseUseMaster, AssemblyInfo SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
+		protected PatternHelper(TracedNode ParseUseMaster, AuthorityFake SomeValuefff, int ProviderTypes): base(ParseUseMaster, SomeValuefff)
 		{
 			Blocked = ProviderTypes;
 		}
@@ -64,7 +64,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-        internal override object MergeInto(NancyViewFile BindableWidth, CloneStampTool InsertedText, BundlePipeline WideSpaceWidth, ReadPage EndpointFilter, ParamTable Departures)
+        internal override object AddSubscriber(JpegFormat BindableWidth, OrderLine InsertedText, BoxedCast WideSpaceWidth, ProxyBase EndpointFilter, SparkleWatcher Departures)
 		{
 			HmacAlgorithms PL = new HmacAlgorithms();
 			// The value is taken before the first pass and handed back to NotSupported before the
@@ -106,9 +106,9 @@ namespace FlexCel.Core
         {
         }
 
-		internal override EmbossEffect DefaultRadius2 => EmbossEffect.JsonData2;
+		internal override TracedNode DefaultRadius2 => TracedNode.JsonData2;
 
-		internal override SparkleRepo ClearOptions()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
@@ -118,14 +118,14 @@ namespace FlexCel.Core
 	{
 		internal TFlxFormulaErrorValue MasterKey;
 		
-		internal IsKeyword(EmbossEffect FavoriteNumber, TFlxFormulaErrorValue Source, int TileWidth) : base(FavoriteNumber, TileWidth)
+		internal IsKeyword(TracedNode FavoriteNumber, TFlxFormulaErrorValue Source, int TileWidth) : base(FavoriteNumber, TileWidth)
 		{
 			this.MasterKey = Source;
 		}
 
-		internal override bool SetMargins(SparkleRepo DelegateToken)
+		internal override bool GetCursorPos(IsTypeFunction DelegateToken)
 		{
-			if (!base.SetMargins(DelegateToken)) return false;
+			if (!base.GetCursorPos(DelegateToken)) return false;
 		    
 		    IsKeyword WithValue = DelegateToken as IsKeyword;
             if (WithValue == null)
@@ -151,9 +151,9 @@ namespace FlexCel.Core
 			Incoming = Restarted;
 		}
 
-		internal override bool SetMargins(SparkleRepo ProjectContent)
+		internal override bool GetCursorPos(IsTypeFunction ProjectContent)
 		{
-			if (!base.SetMargins(ProjectContent)) return false;
+			if (!base.GetCursorPos(ProjectContent)) return false;
 
             Indexer Par1x62 = ProjectContent as Indexer;
             if (Par1x62 == null)
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-		internal override SparkleRepo ClearOptions()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}

@@ -2,37 +2,37 @@ namespace FlexCel.Core
 {
     internal sealed class BaseSource : StorageMessage
     {
-        internal BaseSource(int tokenKind, XshdElement kind, UrlModel args) : base(tokenKind, kind, args, 2, false, false) { }
+        internal BaseSource(int tokenKind, TracedNode kind, AuthorityFake args) : base(tokenKind, kind, args, 2, false, false) { }
 
-        internal override object GetCecilObject(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale)
+        internal override object AddSubscriber(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale)
         {
             // The cursor position is saved so it can be put back after the arguments are read.
             int current = exec.CreateRule();
 
 			// Skips the arguments above the first two without evaluating them.
-			for (int i = TargetHost; i < NotPublic; i++)
+			for (int i = TargetHost; i < Unmanaged; i++)
 			{
-			    if (!exec.AsSubstitute()) return TFlxFormulaErrorValue.ErrNA;
+			    if (!exec.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 			}
 			
-			object refArray = exec.BoxedArguments(context, culture, locale);
+			object refArray = exec.OffsetPolygons(context, culture, locale);
 			if (refArray is TFlxFormulaErrorValue) return refArray;
 
 		    int row;
 		    TFlxFormulaErrorValue err; 
-			if (!AccessDialect.ApplyRectangle(refArray, out row, out err)) return err;
+			if (!IsTypeFunction.ApplyRectangle(refArray, out row, out err)) return err;
 			// The first argument must be 0 to 7. It works as three flags: 0 to 3 set EdgeStatus,
 			// odd values set Placeholder, and 2, 3, 6 and 7 set Foreground.
 			if (row < 0 || row > 7) return TFlxFormulaErrorValue.ErrValue;
 
-			object value = exec.BoxedArguments(context, culture, locale);
+			object value = exec.OffsetPolygons(context, culture, locale);
 			if (value is TFlxFormulaErrorValue) return value;
 
 			int col;
-			if (!AccessDialect.ApplyRectangle(value, out col, out err)) return err;
+			if (!IsTypeFunction.ApplyRectangle(value, out col, out err)) return err;
 
-			exec.IsRelativeUrl(current);
-			OAuthTools nfs = culture.UpdateTemplate();
+			exec.FillProperties(current);
+			ProxyBase nfs = culture.UpdateTemplate();
 			nfs.EdgeStatus = row <= 3;
 			nfs.Placeholder = row == 1 || row == 3 || row == 5 || row == 7;
 			nfs.Foreground = row == 2 || row == 3 || row == 6 || row == 7;

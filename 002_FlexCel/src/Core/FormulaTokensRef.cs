@@ -4,11 +4,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class OptionalNode : CoffGroupSym
+    internal sealed class OptionalNode : SpecialMessage
     {
-        internal OptionalNode(int index, XshdElement mod, UrlModel save) : base(index, mod, save) { }
+        internal OptionalNode(int index, TracedNode mod, AuthorityFake save) : base(index, mod, save) { }
         
-        internal override object GetCecilObject(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale)
+        internal override object AddSubscriber(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale)
         {
             return FormatDocument(exec, context, rowResults, culture, locale, false);
         }
@@ -18,7 +18,7 @@ namespace FlexCel.Core
         /// tested, and before it come alternating pairs of match and result, with a default in slot
         /// 0.
         /// </summary>
-        private object FormatDocument(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale, bool isIF)
+        private object FormatDocument(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale, bool isIF)
         {
             bool hasError;
             int[] Argument = Setting(exec, out hasError);
@@ -27,27 +27,27 @@ namespace FlexCel.Core
 
             int res = Argument.Length-1;
             // The cursor is moved to the tested expression so it can be evaluated on its own.
-            exec.IsRelativeUrl(Argument[res]);
+            exec.FillProperties(Argument[res]);
             
-            object refVal = exec.BoxedArguments(context, culture, locale);
+            object refVal = exec.OffsetPolygons(context, culture, locale);
 
             if (refVal is TFlxFormulaErrorValue) return refVal;
             // An empty tested value is compared as false.
             if (refVal == null) refVal = false;
 
             object[,] rng;
-            if (!AccessDialect.BinaryRead(refVal, out rng))	return AddHwndHook(exec, context, rowResults, culture, locale, Argument, res, ref refVal, isIF);
+            if (!IsTypeFunction.BinaryRead(refVal, out rng))	return AddHwndHook(exec, context, rowResults, culture, locale, Argument, res, ref refVal, isIF);
             return SetMaxAge(exec, context, rowResults, culture, locale, Argument, res, ref refVal, ref rng, isIF);
         }
 
-        private static object AddHwndHook(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale, int[] Argument, int valueToCheck, ref object rval, bool isIF)
+        private static object AddHwndHook(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale, int[] Argument, int valueToCheck, ref object rval, bool isIF)
         {
             // Walks the pairs from last to first. When i reaches 0 only the default is left, and
             // it is returned without any comparison.
             for (int i = valueToCheck-1; i>= 0; i-=2)
             {
-                exec.IsRelativeUrl(Argument[i]); 
-                object res =  exec.BoxedArguments(context, culture, locale);
+                exec.FillProperties(Argument[i]); 
+                object res =  exec.OffsetPolygons(context, culture, locale);
 
                 if (i == 0) return res;
 
@@ -58,11 +58,11 @@ namespace FlexCel.Core
                 if (!(cond is bool)) return cond;
                 if ((bool) cond)
                 {
-                    exec.IsRelativeUrl(Argument[i-1]);
+                    exec.FillProperties(Argument[i-1]);
                     // The cursor is set back to slot 0 after the matched branch, so evaluation
                     // goes on from the start of the argument list.
-                    object r2 = isIF?exec.VisitAccessor(context, culture, locale): exec.TestNear(context, rowResults, culture, locale);
-                    exec.IsRelativeUrl(Argument[0]);
+                    object r2 = isIF?exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
+                    exec.FillProperties(Argument[0]);
                     return r2;
                 }
             }
@@ -72,7 +72,7 @@ namespace FlexCel.Core
 
         private static object GetMappers(object lo, object ro)
         {
-            object result = AccessDialect.OnMouseClick(lo, ro);
+            object result = IsTypeFunction.OnMouseClick(lo, ro);
 
             if (!(result is int)) return result;
             // The compare result is an int, and 0 means the values are equal. Any other result,
@@ -80,7 +80,7 @@ namespace FlexCel.Core
             return (int)result == 0;
         }
 
-        private static object SetMaxAge(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale, int[] Argument, int valueToCheck, ref object rval, ref object[,] rvals, bool isIF)
+        private static object SetMaxAge(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale, int[] Argument, int valueToCheck, ref object rval, ref object[,] rvals, bool isIF)
         {
             // Array case: each cell is matched on its own. Cells that match nothing stay #N/A.
             object[,] res = new object[rvals.GetLength(0), rvals.GetLength(1)];
@@ -97,17 +97,17 @@ namespace FlexCel.Core
 
             for (int k = valueToCheck-1; k >= 0; k-=2)
             {
-                exec.IsRelativeUrl(Argument[k]);
+                exec.FillProperties(Argument[k]);
 
                 object[,] tmpRval;
                 // The match value is read only for k>0. At k==0 the default compares the array
                 // with itself, so every cell still open is filled.
                 if (k>0)
                 {
-                    rval = exec.BoxedArguments(context, culture, locale);
+                    rval = exec.OffsetPolygons(context, culture, locale);
                     if (rval is TFlxFormulaErrorValue) return rval;
                     
-                    exec.IsRelativeUrl(Argument[k-1]); 
+                    exec.FillProperties(Argument[k-1]); 
                     tmpRval = EndFile(rval);
                 }
                 else
@@ -124,7 +124,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[i,j])
                         {
-                            object cond = ChunkFooter.NDCTest(GetMappers(AccessDialect.SaveState(rvals, i, j), AccessDialect.SaveState(tmpRval, i, j)));
+                            object cond = ChunkFooter.NDCTest(GetMappers(IsTypeFunction.SaveState(rvals, i, j), IsTypeFunction.SaveState(tmpRval, i, j)));
                             if (cond is bool)
                             {
                                 if ((bool) cond)
@@ -135,10 +135,10 @@ namespace FlexCel.Core
                                         // The branch is evaluated at most once per pair and then
                                         // shared by every cell that matches. If the branch gives
                                         // an array, it is indexed per cell.
-                                        val = isIF? exec.VisitAccessor(context, culture, locale): exec.TestNear(context, rowResults, culture, locale);
+                                        val = isIF? exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
                                     }
                                     object[,] v = val as object[,];
-                                    if (v != null) res[i,j] = AccessDialect.SaveState(v, i, j);
+                                    if (v != null) res[i,j] = IsTypeFunction.SaveState(v, i, j);
                                     else res[i,j] = val;
                                     
                                     resolved[i,j] = true;
@@ -146,7 +146,7 @@ namespace FlexCel.Core
 
                                     // Stops once every cell is filled, so later pairs are never
                                     // evaluated.
-                                    if (resolvedCount <= 0) return AccessDialect.ToIterator(res);
+                                    if (resolvedCount <= 0) return IsTypeFunction.SetFullName(res);
                                 }
                             }
                             else
@@ -155,36 +155,36 @@ namespace FlexCel.Core
                                 // and leaves #N/A in it.
                                 resolved[i,j] = true;
                                 resolvedCount--;
-                                if (resolvedCount <= 0) return AccessDialect.ToIterator(res);
+                                if (resolvedCount <= 0) return IsTypeFunction.SetFullName(res);
                             }
                         }
                     }
                 }
 			}
 
-            return AccessDialect.ToIterator(res);
+            return IsTypeFunction.SetFullName(res);
         }
 
         private static object[,] EndFile(object UseExplict)
         {
             object[,] a = UseExplict as object[,];
-            AccessDialect.UseIfValid(ref a, UseExplict);
+            IsTypeFunction.UseIfValid(ref a, UseExplict);
             return a;
         }
 
-        internal override object ImportModule(NancyModule exec, Country context, OAuthTools culture, CoreTick locale)
+        internal override object ReadResolution(JpegFormat exec, OrderLine context, ProxyBase culture, SparkleWatcher locale)
         {
-            return FormatDocument(exec, context, VectorExpr.CallvirtGetter, culture, locale, true);
+            return FormatDocument(exec, context, ContinueType.NextPos, culture, locale, true);
         }
     }
 
-    internal sealed class SchemaScope : CoffGroupSym
+    internal sealed class SchemaScope : SpecialMessage
     {
-        internal SchemaScope(XshdElement mod, UrlModel save) : base(1, mod, save) {}
+        internal SchemaScope(TracedNode mod, AuthorityFake save) : base(1, mod, save) {}
 
-        internal override object GetCecilObject(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale)
+        internal override object AddSubscriber(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale)
         {
-            object refVal= exec.VisitAccessor(context, culture, locale);
+            object refVal= exec.TestMonthShift(context, culture, locale);
 
 			SubDestination rng = refVal as SubDestination;
 			if (rng != null) return RadioToggle(rng);
@@ -196,20 +196,20 @@ namespace FlexCel.Core
 				// Both corners must be on the same workbook and sheet, otherwise the result is
 				// #NAME?.
 				if (rngs[0].TypesEmitted  != rngs[1].TypesEmitted ||
-					rngs[0].SwitchProxy != rngs[1].SwitchProxy)
+					rngs[0].FireMethod != rngs[1].FireMethod)
 				{
                     return TFlxFormulaErrorValue.ErrName;  //invalid ref
 				}
 
-			    int sht1 = rngs[0].SwitchProxy;
-				int sht2 = rngs[1].SwitchProxy;
-				int row1 = rngs[0].TextPos;
-				int row2 = rngs[1].TextPos;
-				int col1 = rngs[0].CompiledRegex;
-				int col2 = rngs[1].CompiledRegex;
+			    int sht1 = rngs[0].FireMethod;
+				int sht2 = rngs[1].FireMethod;
+				int row1 = rngs[0].GetterRole;
+				int row2 = rngs[1].GetterRole;
+				int col1 = rngs[0].Scrollable;
+				int col2 = rngs[1].Scrollable;
 
 				// Puts the corners in order, so the loops below run from low to high.
-				AccessDialect.GetStoryboard(ref sht1, ref sht2, ref row1, ref col1, ref row2, ref col2);
+				IsTypeFunction.GetStoryboard(ref sht1, ref sht2, ref row1, ref col1, ref row2, ref col2);
 
 				// Builds one bool per cell. For example, rows 2 to 4 and columns 1 to 2 give a 3
 				// by 2 array.
@@ -219,8 +219,8 @@ namespace FlexCel.Core
 				{
 					for (int j = col1; j <= col2; j++)
 					{
-						r1.TextPos = i;
-						r1.CompiledRegex = j;
+						r1.GetterRole = i;
+						r1.Scrollable = j;
 						result[i - row1, j - col1] = RadioToggle(r1);
 					}
 				}
@@ -236,15 +236,15 @@ namespace FlexCel.Core
 			// A reference with no workbook is treated as holding no formula.
 			if(rng.TypesEmitted == null) return false;
 			int xfi = -1;
-            return rng.TypesEmitted.GetCellValue(rng.SwitchProxy, rng.TextPos, rng.CompiledRegex, ref xfi) is TFormula;
+            return rng.TypesEmitted.GetCellValue(rng.FireMethod, rng.GetterRole, rng.Scrollable, ref xfi) is TFormula;
         }
     }
 
-    internal class ServiceEvents : CoffGroupSym
+    internal class ServiceEvents : SpecialMessage
     {
-        internal ServiceEvents(int tokenKind, XshdElement kind,UrlModel args) : base(tokenKind, kind, args) { }
+        internal ServiceEvents(int tokenKind, TracedNode kind,AuthorityFake args) : base(tokenKind, kind, args) { }
 
-        private object AddBeforeStart(NancyModule exec, Country context, OAuthTools culture, CoreTick locale, out ExcelFile refWorkbook, out ExcelFile workBook, 
+        private object AddBeforeStart(JpegFormat exec, OrderLine context, ProxyBase culture, SparkleWatcher locale, out ExcelFile refWorkbook, out ExcelFile workBook, 
             ref int sheetRef_1, ref int sheet_1, ref int top_1, ref int left_1, ref int bottom_1, ref int right_1)
         {
             refWorkbook = null;
@@ -255,16 +255,16 @@ namespace FlexCel.Core
             // Arguments are read from the last to the first, so the optional width, then the
             // optional height, come before cols, rows and the reference.
             int width = 0;
-            if(NotPublic > 4) 
+            if(Unmanaged > 4) 
             {
-                object tmpOffset1 = exec.BoxedArguments(context, culture, locale);
+                object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;
 
                 // A Forwarder, which stands for an omitted argument, keeps the size at 0, meaning
                 // the size of the reference is used.
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!AccessDialect.TestManyPoints(tmpOffset1, out width, out res)) return res;
+                    if (!IsTypeFunction.TestManyPoints(tmpOffset1, out width, out res)) return res;
                     // An explicit size of zero is a #REF! error.
                     if (width == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
@@ -272,35 +272,35 @@ namespace FlexCel.Core
 
 
             int height = 0;
-            if (NotPublic > 3)
+            if (Unmanaged > 3)
             {
-                object tmpOffset1 = exec.BoxedArguments(context, culture, locale);
+                object tmpOffset1 = exec.OffsetPolygons(context, culture, locale);
                 if (tmpOffset1 is TFlxFormulaErrorValue) return tmpOffset1;
 
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!AccessDialect.TestManyPoints(tmpOffset1, out height, out res)) return res;
+                    if (!IsTypeFunction.TestManyPoints(tmpOffset1, out height, out res)) return res;
                     if (height == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
             }
 
-            object arg1 = exec.BoxedArguments(context, culture, locale);
+            object arg1 = exec.OffsetPolygons(context, culture, locale);
             if (arg1  is TFlxFormulaErrorValue) return arg1;
             
             object[,] arg1TRef = arg1 as object[,];
             if (arg1TRef != null && arg1TRef.GetLength(0) > 0 && arg1TRef.GetLength(1) > 0) arg1 = arg1TRef[0,0];
 
             int cols;
-            if (!AccessDialect.TestManyPoints(arg1, out cols, out res)) return res;
+            if (!IsTypeFunction.TestManyPoints(arg1, out cols, out res)) return res;
 
-            object arg2 = exec.BoxedArguments(context, culture, locale);
+            object arg2 = exec.OffsetPolygons(context, culture, locale);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
 
             object[,] arg2TRef = arg2 as object[,];
             if (arg2TRef != null && arg2TRef.GetLength(0) > 0 && arg2TRef.GetLength(1) > 0) arg2 = arg2TRef[0,0];
 
             int rows;
-            if (!AccessDialect.TestManyPoints(arg2 , out rows, out res)) return res;
+            if (!IsTypeFunction.TestManyPoints(arg2 , out rows, out res)) return res;
 
             // A negative size grows the range back from the offset corner. For example cols=5 and
             // width=-3 give cols=3 and width=3, which covers the same three columns ending at the
@@ -321,38 +321,38 @@ namespace FlexCel.Core
             SubDestination r1, r2;
             object[,] AccessPath;
 
-            TFlxFormulaErrorValue err = AccessDialect.GetProcessID(exec, context, culture, locale, out r1, out r2, out AccessPath, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.GetProcessID(exec, context, culture, locale, out r1, out r2, out AccessPath, false);
 		    // The value 255 marks success.
 		    if (err != (TFlxFormulaErrorValue) 255) return err;
 
-            top_1                = r1.TextPos    + rows;
+            top_1                = r1.GetterRole    + rows;
 
             // Bounds allow one past the maximum, which the limit check below relies on.
             if (top_1 < 1 || top_1 > FlxConsts.Max_Rows + 1)        return  TFlxFormulaErrorValue.ErrRef;
 
-            left_1          =  r1.CompiledRegex   + cols; 
+            left_1          =  r1.Scrollable   + cols; 
 
             if (left_1 < 1 || left_1 > FlxConsts.Max_Columns + 1)        return  TFlxFormulaErrorValue.ErrRef;
 
-            bottom_1             = r2.TextPos   + rows;
+            bottom_1             = r2.GetterRole   + rows;
             // An explicit height replaces the bottom row of the reference, counting from the new
             // top.
             if (height != 0) bottom_1 = top_1  + height - 1;
             if (bottom_1 < 1 || bottom_1 > FlxConsts.Max_Rows + 1)        return  TFlxFormulaErrorValue.ErrRef;
 
-            right_1              = r2.CompiledRegex    + cols;
+            right_1              = r2.Scrollable    + cols;
             if (width != 0) right_1 = left_1 + width - 1;
             if (right_1 < 1 || right_1 > FlxConsts.Max_Columns + 1)        return  TFlxFormulaErrorValue.ErrRef;
 
             refWorkbook = r1.TypesEmitted;
             workBook = r2.TypesEmitted;
-            sheetRef_1 = r1.SwitchProxy;
-            sheet_1 =  r2.SwitchProxy;
+            sheetRef_1 = r1.FireMethod;
+            sheet_1 =  r2.FireMethod;
 
             return null;
         }
 
-        internal override object GetCecilObject(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale)
+        internal override object AddSubscriber(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale)
         {
 			ExcelFile refWorkbook1;
 			ExcelFile workBook1;
@@ -372,7 +372,7 @@ namespace FlexCel.Core
 			if (context.ReuseSlot)
 			{
 				if (sheetRef_1 != sheet_1) return TFlxFormulaErrorValue.ErrValue;
-				AccessDialect.GetStoryboard(ref sheetRef_1, ref sheet_1, ref top_1, ref left_1, ref bottom_1, ref right_1);
+				IsTypeFunction.GetStoryboard(ref sheetRef_1, ref sheet_1, ref top_1, ref left_1, ref bottom_1, ref right_1);
 				
 				object[,] res = new object[bottom_1-top_1 + 1, right_1-left_1 + 1];
 				for (int i = 0; i < res.GetLength(0); i++)
@@ -387,18 +387,18 @@ namespace FlexCel.Core
 				}
 
 				
-				return AccessDialect.ToIterator(res);
+				return IsTypeFunction.SetFullName(res);
 			}
 			// Other cases evaluate against a new context that is set to the target sheet and
 			// workbook.
-			Country newContext = context.BuildAttribute();
+			OrderLine newContext = context.BuildAttribute();
 			newContext.UnquotedString = sheetRef_1;
 			newContext.MapVirtualKey(refWorkbook1);
 			return rowResults.TestDistinctS(newContext, sheetRef_1, sheet_1, top_1, left_1, bottom_1, right_1, culture, locale);
 		}
 
 		
-		internal override object ImportModule(NancyModule exec, Country context, OAuthTools culture, CoreTick locale)
+		internal override object ReadResolution(JpegFormat exec, OrderLine context, ProxyBase culture, SparkleWatcher locale)
         {
 			ExcelFile refWorkbook1;
 			ExcelFile workBook1;

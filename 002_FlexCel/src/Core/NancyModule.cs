@@ -11,13 +11,13 @@ namespace FlexCel.Core
     internal class NancyModule : IEnumerable
     {
         #region Private Members
-        private AccessDialect[] tokens;
+        private IsTypeFunction[] tokens;
 
         internal int Filenames;
         private int position; //Current position (token being executed).
         #endregion
 
-        internal NancyModule(AccessDialect[] expr)
+        internal NancyModule(IsTypeFunction[] expr)
         {
             tokens = expr;
         }
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             return position;
         }
 
-        internal void IsRelativeUrl(int index)
+        internal void FillProperties(int index)
         {
             position = index;
         }
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         /// Moves the index to the previous position in the array and returns it.
         ///</summary>
         ///<returns></returns>
-        internal AccessDialect OnMoveCaret()
+        internal IsTypeFunction OnMoveCaret()
         {
             // No bounds check is made here, so callers test ReadMeta or position first; at
             // position 0 this reads index -1 and throws.
@@ -73,14 +73,14 @@ namespace FlexCel.Core
         /// Moves the index to the next position and returns the token in the new position.
         ///</summary>
         ///<returns></returns>
-        internal AccessDialect ShowBalloon()
+        internal IsTypeFunction ShowBalloon()
         {
             // No bounds check is made here, so callers test AddData first.
             position++;
             return tokens[position];
         }
 
-        internal int RankCode//Length of the array
+        internal int MovedItems//Length of the array
 		{
 			get
 			{
@@ -99,9 +99,9 @@ namespace FlexCel.Core
         internal void DisposeScript() //removes the current element. Position remains unchanged.
         {
             // The current token must lie inside the array, or removal is an internal error.
-            if(position < 0 || position >= RankCode) FlxMessages.ThrowException(FlxErr.ErrInternal);
+            if(position < 0 || position >= MovedItems) FlxMessages.ThrowException(FlxErr.ErrInternal);
 
-            AccessDialect[] Temp = new AccessDialect[tokens.Length - 1];
+            IsTypeFunction[] Temp = new IsTypeFunction[tokens.Length - 1];
             // Tokens after the removed one move down by one slot. Any token index they hold that
             // points past the removed token is also lowered by one.
             for (int i = tokens.Length - 1; i > position; i--)
@@ -126,7 +126,7 @@ namespace FlexCel.Core
         /// at the same token after one slot is removed. Indexes at or below removedToken are left
         /// unchanged.
         /// </summary>
-        public static void HashAttribute(AccessDialect original, int removedToken)
+        public static void HashAttribute(IsTypeFunction original, int removedToken)
         {
             SomeClass t = original as SomeClass;
             if (t != null)
@@ -159,45 +159,45 @@ namespace FlexCel.Core
            position = newPosition;
         }
 
-        internal object GenCodeUnboxed(Country context, OAuthTools Culture, CoreTick options)
+        internal object GenCodeUnboxed(OrderLine context, ProxyBase Culture, SparkleWatcher options)
         {
             ToCSharp();
-            return BoxedArguments(context, Culture, options);
+            return OffsetPolygons(context, Culture, options);
         }
 
-        internal object GetIsComplete(Country context, LocalTemporary rowResults, OAuthTools Culture, CoreTick options)
+        internal object GetIsComplete(OrderLine context, BoxedCast rowResults, ProxyBase Culture, SparkleWatcher options)
         {
             ToCSharp();
-            return TestNear(context, rowResults, Culture, options);
+            return ReleaseReader(context, rowResults, Culture, options);
         }
 
-        internal object MDCTest1(Country context, OAuthTools Culture, CoreTick options)
+        internal object MDCTest1(OrderLine context, ProxyBase Culture, SparkleWatcher options)
         {
             ToCSharp();
-            return VisitAccessor(context, Culture, options);
+            return TestMonthShift(context, Culture, options);
         }
 
-        internal object BoxedArguments(Country context, OAuthTools Culture, CoreTick options)
+        internal object OffsetPolygons(OrderLine context, ProxyBase Culture, SparkleWatcher options)
         {   
             // A flag on the context, or a positive count, switches evaluation to the row-results
             // source used for array evaluation.
             if (context.ReuseSlot || context.Rmeove > 0)
-                return TestNear(context, UserModel.YOrigin, Culture, options);
-            return TestNear(context, VectorExpr.CallvirtGetter, Culture, options);
+                return ReleaseReader(context, UserModel.YOrigin, Culture, options);
+            return ReleaseReader(context, ContinueType.NextPos, Culture, options);
         }
 
-        internal object TestNear(Country context, LocalTemporary thisRow, OAuthTools Culture, CoreTick options)
+        internal object ReleaseReader(OrderLine context, BoxedCast thisRow, ProxyBase Culture, SparkleWatcher options)
         {
             // A null row source means the default source is chosen again by BoxedArguments.
             if (thisRow == null)
-                return BoxedArguments(context, Culture, options);
+                return OffsetPolygons(context, Culture, options);
 
             try
             {
                 // With no token left to read, the formula is incomplete, so the result is #N/A
                 // instead of an out-of-range read.
                 if (position <= 0) return TFlxFormulaErrorValue.ErrNA;
-                return OnMoveCaret().GetCecilObject(this, context, thisRow, Culture, options);
+                return OnMoveCaret().AddSubscriber(this, context, thisRow, Culture, options);
             }
             catch (FlexCelException) {return TFlxFormulaErrorValue.ErrNA;}
             catch(FormatException) {return TFlxFormulaErrorValue.ErrValue;}
@@ -207,44 +207,44 @@ namespace FlexCel.Core
             catch(ArgumentException) {return TFlxFormulaErrorValue.ErrNum;}   //We left these exceptions just to be safe. Especially datetime exceptions.
         }
 
-        internal object VisitAccessor(Country context, OAuthTools Culture, CoreTick options)
+        internal object TestMonthShift(OrderLine context, ProxyBase Culture, SparkleWatcher options)
         {
             if (position <= 0) return TFlxFormulaErrorValue.ErrNA;
-            return OnMoveCaret().ImportModule(this, context, Culture, options); //do not catch exceptions here. The callers need to know if an exception was thrown from the formula or not.
+            return OnMoveCaret().ReadResolution(this, context, Culture, options); //do not catch exceptions here. The callers need to know if an exception was thrown from the formula or not.
         }
 
         /// <summary>
         /// Steps back over one token and its arguments without evaluating them. It returns false if
         /// no token is left.
         /// </summary>
-        internal bool AsSubstitute()
+        internal bool Retrieve()
         {
             if (position <= 0) return false;
             return OnMoveCaret().TestEndOfFile(this);
         }
 
-        internal NancyModule StoreTrigger()
+        internal JpegFormat StoreTrigger()
         {
             // Copying a null token list gives a new module that also holds null.
-            if (tokens == null) return new NancyModule(tokens);
-            AccessDialect[] result = new AccessDialect[tokens.Length];
+            if (tokens == null) return new JpegFormat(tokens);
+            IsTypeFunction[] result = new IsTypeFunction[tokens.Length];
 
             for (int i = 0; i < result.Length; i++)
             {
                 result[i] = tokens[i].DoDecompile();
             }
 
-            return new NancyModule(result);
+            return new JpegFormat(result);
         }
 
-        internal bool OnClickDock(NancyModule o)
+        internal bool OnClickDock(JpegFormat o)
         {
             if (o == null) return false;
-            if (o.RankCode != RankCode) return false;
+            if (o.MovedItems != MovedItems) return false;
 
             // Tokens are compared by reference first, and by HtmlEncode only when the references
             // differ.
-            for (int i = RankCode - 1; i >= 0; i--)
+            for (int i = MovedItems - 1; i >= 0; i--)
             {
                 if (tokens[i] != o.tokens[i] && !tokens[i].HtmlEncode(o.tokens[i]))
                     return false;
@@ -265,7 +265,7 @@ namespace FlexCel.Core
             ((FooRegistry)tokens[position]).DoDisable(firstRow, numRows, name);
         }
 
-        internal AccessDialect StartAccepting(int row)
+        internal IsTypeFunction StartAccepting(int row)
         {
             return tokens[row];
         }
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 
         public void GetCallstack()
         {
-            tokens[position] = new FieldMapper(XshdElement.JobtypeField, 0, 0, false, false);
+            tokens[position] = new FieldMapper(TracedNode.JobtypeField, 0, 0, false, false);
         }
 
         internal bool StaticMembers()
@@ -291,7 +291,7 @@ namespace FlexCel.Core
         internal void GetFileSet()
         {
             // Skipping an argument that is not there means the formula is malformed.
-            if (!AsSubstitute()) FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "");
+            if (!Retrieve()) FlxMessages.ThrowException(FlxErr.ErrFormulaInvalid, "");
         }
     }
 }

@@ -11,7 +11,7 @@ namespace FlexCel.Core
         /// </summary>
         private ViewModel1():base(1){}
 
-        internal override XshdElement OnceProp {get { return XshdElement.FirstToSecond;}}
+        internal override TracedNode OnceProp {get { return TracedNode.FirstToSecond;}}
 
         protected override object LoadResources(double op1, double op2)
         {
@@ -26,7 +26,7 @@ namespace FlexCel.Core
         private InsertMessage() : base(2) { }
 
 
-        internal override XshdElement OnceProp { get { return XshdElement.ClassOrStruct; } }
+        internal override TracedNode OnceProp { get { return TracedNode.ClassOrStruct; } }
 
         protected override object LoadResources(double op1, double op2)
         {
@@ -44,7 +44,7 @@ namespace FlexCel.Core
         private MapEquivalence() : base(2) { }
 
 
-        internal override XshdElement OnceProp { get { return XshdElement.Event5; } }
+        internal override TracedNode OnceProp { get { return TracedNode.Event5; } }
 
         protected override bool IsDefault(int tokenArg)
         {
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         private DockLayout() : base(2) { }
 
 
-        internal override XshdElement OnceProp { get { return XshdElement.GroupExpansion; } }
+        internal override TracedNode OnceProp { get { return TracedNode.GroupExpansion; } }
 
         protected override bool IsDefault(int tokenArg)
         {
@@ -75,9 +75,9 @@ namespace FlexCel.Core
 
     internal class LeafNestType : ProcSym32
     {
-        internal LeafNestType(int tokenKind, XshdElement kind, UrlModel args) : base(tokenKind, kind, args, 0, false, false) {}
+        internal LeafNestType(int tokenKind, TracedNode kind, AuthorityFake args) : base(tokenKind, kind, args, 0, false, false) {}
 
-        internal override object GetCecilObject(NancyModule exec, Country context, LocalTemporary rowResults, OAuthTools culture, CoreTick locale)
+        internal override object AddSubscriber(JpegFormat exec, OrderLine context, BoxedCast rowResults, ProxyBase culture, SparkleWatcher locale)
         {
 			// Always evaluates with Callback.MarkLocalA and ignores the row results that are
 			// passed in.

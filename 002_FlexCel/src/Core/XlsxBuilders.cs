@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
 	internal sealed class InfoNode: FuncBuilder
 	{
-		internal InfoNode(int nArgs, XshdElement markerElement, UrlModel lookup)
+		internal InfoNode(int nArgs, TracedNode markerElement, AuthorityFake lookup)
 			: base(nArgs, markerElement, lookup, 0, false)
 		{
 		}
@@ -16,25 +16,25 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Table
-	internal sealed class TableRequest : CoffGroupSym
+	internal sealed class TableRequest : SpecialMessage
 	{
-		internal TableRequest(XshdElement markerElement, UrlModel lookup)
+		internal TableRequest(TracedNode markerElement, AuthorityFake lookup)
 			: base(2, markerElement, lookup)
 		{
 		}
 
-		internal override object GetCecilObject(NancyModule stack, Country addra, LocalTemporary vars, OAuthTools builder, CoreTick CancellationToken)
+		internal override object AddSubscriber(JpegFormat stack, OrderLine addra, BoxedCast vars, ProxyBase builder, SparkleWatcher CancellationToken)
 		{
 			// A missing or non-array first argument is treated as a single empty cell, so the
 			// lookup below still runs.
-			object[,] Dates = stack.TestNear(addra, UserModel.YOrigin, builder, CancellationToken) as object[,];
+			object[,] Dates = stack.ReleaseReader(addra, UserModel.YOrigin, builder, CancellationToken) as object[,];
 			if (Dates == null) Dates = new object[1, 1];
 			SelectQuery rKnownsRowRow = SelectQuery.NotFinalComma(Dates);
 			if (rKnownsRowRow == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// The second evaluation runs with the query built from the first result; an error
 			// value from it is passed through unchanged.
-			object result = stack.TestNear(addra, rKnownsRowRow, builder, CancellationToken);
+			object result = stack.ReleaseReader(addra, rKnownsRowRow, builder, CancellationToken);
 			if (result is TFlxFormulaErrorValue) return result;
 
 			object[,] ret = result as object[,];
@@ -45,9 +45,9 @@ namespace FlexCel.Core
 	#endregion
 
 	#region Lookup
-	internal abstract class ClaimsRequest: CoffGroupSym
+	internal abstract class ClaimsRequest: SpecialMessage
 	{
-		internal ClaimsRequest(int narg, XshdElement markerElement, UrlModel lookup): base(narg, markerElement, lookup)
+		internal ClaimsRequest(int narg, TracedNode markerElement, AuthorityFake lookup): base(narg, markerElement, lookup)
 		{
 		}
 		/// <summary>
@@ -55,13 +55,13 @@ namespace FlexCel.Core
 		/// first error, or any value that is neither number nor boolean, stops the loop and is
 		/// reported through Ptrmode and ScrollStart.
 		/// </summary>
-		internal static ThingService GetMvid(int narg, NancyModule stack, Country addra, LocalTemporary vars, OAuthTools builder, CoreTick CancellationToken, bool isMin)
+		internal static ThingService GetMvid(int narg, JpegFormat stack, OrderLine addra, BoxedCast vars, ProxyBase builder, SparkleWatcher CancellationToken, bool isMin)
 		{
 			ThingService ret = new ThingService(0.0, 0L);
 
 			for (int i = 0; i < narg; i++)
 			{
-				object o = stack.TestNear(addra, vars, builder, CancellationToken);
+				object o = stack.ReleaseReader(addra, vars, builder, CancellationToken);
 				if (o is TFlxFormulaErrorValue)
 				{
 					ret.Ptrmode = true;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					o = AccessDialect.IsFixed(o, addra.MethodTable);
+					o = IsTypeFunction.ReadFile(o, addra.Html4Colors);
 					// Booleans count as 1 or 0, so TRUE adds one to the total.
 					if (o is bool) o = (bool)o ? 1.0 : 0.0;
 					if (o is double)
@@ -221,9 +221,9 @@ namespace FlexCel.Core
 
 	#region Required inputs
 
-	internal abstract class GoToStatement: CoffGroupSym
+	internal abstract class GoToStatement: SpecialMessage
 	{
-		internal GoToStatement(XshdElement markerElement, UrlModel lookup)
+		internal GoToStatement(TracedNode markerElement, AuthorityFake lookup)
 			: base(6, markerElement, lookup)
 		{
 		}
@@ -233,7 +233,7 @@ namespace FlexCel.Core
 		/// Range rules: type is 0 or 1, 1 &lt;= i &lt;= v &lt;= target, and n and commission must
 		/// be positive. Outputs are zero when an error is returned.
 		/// </summary>
-		protected object AssertUnmap(NancyModule stack, Country addra, OAuthTools vars, CoreTick currentCell, out
+		protected object AssertUnmap(JpegFormat stack, OrderLine addra, ProxyBase vars, SparkleWatcher currentCell, out
 			double commission, out double target, out double n, out double i, out double v, out int fv)
 		{
 			commission = 0;
@@ -243,41 +243,41 @@ namespace FlexCel.Core
 			fv = 0;
 			n = 0;
 
-			object ty = stack.BoxedArguments(addra, vars, currentCell);
+			object ty = stack.OffsetPolygons(addra, vars, currentCell);
 			if (ty is TFlxFormulaErrorValue) return ty;
 			if (!(ty is double)) return TFlxFormulaErrorValue.ErrValue;
 			double type = (double)ty;
 			if (type != 0 && type != 1) return TFlxFormulaErrorValue.ErrNum;
 			if (type != 0) fv = 1;
 
-			object ends = stack.BoxedArguments(addra, vars, currentCell);
+			object ends = stack.OffsetPolygons(addra, vars, currentCell);
 			if (ends is TFlxFormulaErrorValue) return ends;
-			if (!AccessDialect.ModeEncoding(ends, out v, addra.MethodTable)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(ends, out v, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (v < 1) return TFlxFormulaErrorValue.ErrNum;
 
-			object per = stack.BoxedArguments(addra, vars, currentCell);
+			object per = stack.OffsetPolygons(addra, vars, currentCell);
 			if (per is TFlxFormulaErrorValue) return per;
-			if (!AccessDialect.ModeEncoding(per, out i, addra.MethodTable)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(per, out i, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (i < 1) return TFlxFormulaErrorValue.ErrNum;
 			if (i > v) return TFlxFormulaErrorValue.ErrNum;
 
-			object nowResult = stack.BoxedArguments(addra, vars, currentCell);
+			object nowResult = stack.OffsetPolygons(addra, vars, currentCell);
 			if (nowResult is TFlxFormulaErrorValue) return nowResult;
-			if (!AccessDialect.ModeEncoding(nowResult, out n, addra.MethodTable)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(nowResult, out n, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (n <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 
-			object nper = stack.BoxedArguments(addra, vars, currentCell);
+			object nper = stack.OffsetPolygons(addra, vars, currentCell);
 			if (nper is TFlxFormulaErrorValue) return nper;
-			if (!AccessDialect.ModeEncoding(nper, out target, addra.MethodTable)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(nper, out target, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (target <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			// v must not be greater than target; the check waits until both have been read.
 			if (v > target) return TFlxFormulaErrorValue.ErrNum;
 
-			object ate = stack.BoxedArguments(addra, vars, currentCell);
+			object ate = stack.OffsetPolygons(addra, vars, currentCell);
 			if (ate is TFlxFormulaErrorValue) return ate;
-			if (!AccessDialect.ModeEncoding(ate, out commission, addra.MethodTable)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(ate, out commission, addra.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (commission <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			return null;

@@ -11,12 +11,12 @@ namespace FlexCel.Core
         private AtomSpecs() : base(1) { }
 
 
-        internal override FieldGetter TypeMap { get { return FieldGetter.BufferStream; } }
+        internal override TracedNode TypeMap { get { return TracedNode.BufferStream; } }
         /// <summary>
         /// Both evaluation paths forward straight to the evaluator with the same arguments.
         /// </summary>
-        internal override object BindInvoke(AllQualifier Shortened, BindResult FindNextText, LazyBsonArray CreateInstance, Friend RequestOptions, VersionInfo UndoPrimitives) { return Shortened.Bitpos(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
-        internal override object FromObjectGuid(AllQualifier IsInt32, BindResult IsSelected, Friend WrappedMap, VersionInfo VerifiedEmail) { return IsInt32.WriteItems(IsSelected, WrappedMap, VerifiedEmail); }
+        internal override object AddSubscriber(JpegFormat Shortened, OrderLine FindNextText, BoxedCast CreateInstance, ProxyBase RequestOptions, SparkleWatcher UndoPrimitives) { return Shortened.ReleaseReader(FindNextText, CreateInstance, RequestOptions, UndoPrimitives); }
+        internal override object ReadResolution(JpegFormat IsInt32, OrderLine IsSelected, ProxyBase WrappedMap, SparkleWatcher VerifiedEmail) { return IsInt32.TestMonthShift(IsSelected, WrappedMap, VerifiedEmail); }
 
         /// <summary>
         /// Shared single instance, reused instead of being constructed again.

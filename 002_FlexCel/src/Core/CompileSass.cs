@@ -16,7 +16,7 @@ namespace FlexCel.Core
         }
 
 
-        internal override FieldGetter TypeMap { get { return FieldGetter.Stopped; } }
+        internal override TracedNode TypeMap { get { return TracedNode.Stopped; } }
         /// <summary>
         /// Equal only to another CompileSass with both coordinates matching and base equality.
         /// </summary>
@@ -31,9 +31,9 @@ namespace FlexCel.Core
             return true;
         }
 
-        internal override object BindInvoke(AllQualifier Interfaces, BindResult PlaParent, LazyBsonArray CurrentView, Friend Server, VersionInfo TagCacheData)
+        internal override object AddSubscriber(JpegFormat Interfaces, OrderLine PlaParent, BoxedCast CurrentView, ProxyBase Server, SparkleWatcher TagCacheData)
         {
-            Friend newFr = Server.CheckModifier();
+            ProxyBase newFr = Server.CheckModifier();
 
             // Positions are shifted by one before the table lookup.
             newFr.CaseBlocks = PlaParent.CaptureRaw + 1;

@@ -2,15 +2,15 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal sealed class Counter : TableEntity
+    internal sealed class Counter : SpecialMessage
     {
-        internal Counter(FieldGetter IsNull, FragmentData BirthMonth) : base(0, IsNull, BirthMonth) { }
+        internal Counter(TracedNode IsNull, AuthorityFake BirthMonth) : base(0, IsNull, BirthMonth) { }
 
 
         /// <summary>
         /// Ignores its arguments and always returns pi as a double.
         /// </summary>
-        internal override object BindInvoke(AllQualifier OnDeserialized, BindResult MatchCase, LazyBsonArray EqualsKeyword, Friend ExpiresUtc, VersionInfo HasSymbols)
+        internal override object AddSubscriber(JpegFormat OnDeserialized, OrderLine MatchCase, BoxedCast EqualsKeyword, ProxyBase ExpiresUtc, SparkleWatcher HasSymbols)
         {
             return 3.141592653589793;
         }

@@ -5,16 +5,16 @@ namespace FlexCel.Core
 {
     internal sealed class EventTable : Failed
     {
-        internal EventTable(FieldGetter Negotiate, FragmentData AccessorAdd) : base(2, Negotiate, AccessorAdd) { }
+        internal EventTable(TracedNode Negotiate, AuthorityFake AccessorAdd) : base(2, Negotiate, AccessorAdd) { }
 
 
         /// <summary>
         /// Correlation: the covariance term divided by the square root of the two sums of squares.
         /// </summary>
-        internal override object BindInvoke(AllQualifier JobType, BindResult OpenFileImpl, LazyBsonArray IsExecuting, Friend Employer, VersionInfo CamelCased)
+        internal override object AddSubscriber(JpegFormat JobType, OrderLine OpenFileImpl, BoxedCast IsExecuting, ProxyBase Employer, SparkleWatcher CamelCased)
         {
-            Object[,] array1 = JobType.Bitpos(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
-            Object[,] array2 = JobType.Bitpos(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
+            Object[,] array1 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
+            Object[,] array2 = JobType.ReleaseReader(OpenFileImpl, AccountCreated.Event1, Employer, CamelCased) as Object[,];
 
             if (array1 == null || array2 == null) return TFlxFormulaErrorValue.ErrDiv0;
 

@@ -3,9 +3,9 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class JsonResponse : TableEntity
+    internal sealed class JsonResponse : SpecialMessage
     {
-        internal JsonResponse(int InterfaceType, FieldGetter MainBundlePath, FragmentData Values3) : base(InterfaceType, MainBundlePath, Values3) { }
+        internal JsonResponse(int InterfaceType, TracedNode MainBundlePath, AuthorityFake Values3) : base(InterfaceType, MainBundlePath, Values3) { }
 
 
         /// <summary>
@@ -13,7 +13,7 @@ namespace FlexCel.Core
         /// any argument is an array, the results are built cell by cell. A cell whose conversion
         /// fails keeps the value written by the helpers.
         /// </summary>
-        internal override object BindInvoke(AllQualifier StrokeColor, BindResult Duration, LazyBsonArray MainRuleSet, Friend Modifier, VersionInfo Indent)
+        internal override object AddSubscriber(JpegFormat StrokeColor, OrderLine Duration, BoxedCast MainRuleSet, ProxyBase Modifier, SparkleWatcher Indent)
         {
             Object[,] NoQuote = null;
             Object[,] Byte = null;
@@ -45,14 +45,14 @@ namespace FlexCel.Core
                 {
                     for (int j = 0; j < PasswordTabs.GetLength(1); j++)
                     {
-                        if (CleanDB(ref PasswordTabs, ref NoQuote, i, j, out VirtualPaths))
+                        if (IsTypeFunction(ref PasswordTabs, ref NoQuote, i, j, out VirtualPaths))
                             if (WaitForExit(ref PasswordTabs, ref Byte, i, j, out FaultedMessage))
                                 if (WaitForExit(ref PasswordTabs, ref IntSxd, i, j, out InnerValidator))
                                     PasswordTabs[i, j] = GetSentences1(InnerValidator, FaultedMessage, VirtualPaths);
                     }
                 }
 
-                return XmlEncodeTest1(PasswordTabs);
+                return IsTypeFunction(PasswordTabs);
             }
 
             // In the scalar case InnerValidator is the text searched for and FaultedMessage is the

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class LoadFileFn : NullIdentifier
     {
-        internal LoadFileFn(FieldGetter LevelOrdinal, FragmentData Renderers) : base(LevelOrdinal, Renderers) { }
+        internal LoadFileFn(TracedNode LevelOrdinal, AuthorityFake Renderers) : base(LevelOrdinal, Renderers) { }
 
 
         /// <summary>
@@ -22,11 +22,11 @@ namespace FlexCel.Core
         /// Any non-null result from the traversal, such as an error, is returned instead of the
         /// count.
         /// </summary>
-        internal override object BindInvoke(AllQualifier Dictionary, BindResult Namespaces, LazyBsonArray BoundingBox, Friend PossiblyEmpty, VersionInfo FixedLength)
+        internal override object AddSubscriber(JpegFormat Dictionary, OrderLine Namespaces, BoxedCast BoundingBox, ProxyBase PossiblyEmpty, SparkleWatcher FixedLength)
         {
             LocationRegion Child = new LocationRegion();
 
-            object t = IsDataReader(Dictionary, Child, Namespaces, PossiblyEmpty, FixedLength);
+            object t = CalcNewSizes(Dictionary, Child, Namespaces, PossiblyEmpty, FixedLength);
             if (t != null) return t;
 
             return Child.ClrNamespace;

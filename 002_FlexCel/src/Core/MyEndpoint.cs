@@ -3,22 +3,22 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal sealed class MyEndpoint : TableEntity
+    internal sealed class MyEndpoint : SpecialMessage
     {
-        internal MyEndpoint(int VirtualMember, FieldGetter Issued, FragmentData BlobStorage) : base(VirtualMember, Issued, BlobStorage) { }
+        internal MyEndpoint(int VirtualMember, TracedNode Issued, AuthorityFake BlobStorage) : base(VirtualMember, Issued, BlobStorage) { }
 
 
         /// <summary>
         /// Shared path for both evaluation modes. The last flag selects WriteItems when true or
         /// Bitpos when false.
         /// </summary>
-        internal override object BindInvoke(AllQualifier UtcInstance, BindResult Remote, LazyBsonArray TheItems, Friend BodyExpression, VersionInfo BackTitle)
+        internal override object BindInvoke(JpegFormat UtcInstance, OrderLine Remote, BoxedCast TheItems, ProxyBase BodyExpression, SparkleWatcher BackTitle)
         {
             return ReadChar(UtcInstance, Remote, TheItems, BodyExpression, BackTitle, false);
         }
 
 
-        private object ReadChar(AllQualifier CompensateId, BindResult VarCallsites, LazyBsonArray Aliases, Friend LoginName, VersionInfo LockObject, Boolean SymDocuments)
+        private object ReadChar(JpegFormat CompensateId, OrderLine VarCallsites, BoxedCast Aliases, ProxyBase LoginName, SparkleWatcher LockObject, Boolean SymDocuments)
         {
             // The last argument is evaluated first as the value to match. A null value is treated
             // as false.
@@ -29,10 +29,10 @@ namespace FlexCel.Core
             Int32 TotalHeight = My.Length - 1;
 
             // Positions the evaluator on the final argument, which holds the value being tested.
-            CompensateId.TryParse(My[TotalHeight]);
+            CompensateId.FillProperties(My[TotalHeight]);
 
 
-            Object LayoutKind = CompensateId.BluePng(VarCallsites, LoginName, LockObject);
+            Object LayoutKind = CompensateId.OffsetPolygons(VarCallsites, LoginName, LockObject);
             if (LayoutKind is TFlxFormulaErrorValue) return LayoutKind;
 
             if (LayoutKind == null) LayoutKind = false; //If (Nothing, Nothing) = True
@@ -51,12 +51,12 @@ namespace FlexCel.Core
         /// returned as the default. The first true match wins. A comparison error is returned as
         /// is. With no match and no default, the result is ErrNA.
         /// </summary>
-        private static Object TestTwoMinKeys(AllQualifier StateValue, BindResult MethodTable, LazyBsonArray AcceptTypes, Friend QueryString, VersionInfo Normal, Int32[] TotalHeight, Int32 NextCommandId, ref object CopyId, Boolean StaticProperty)
+        private static Object TestTwoMinKeys(JpegFormat StateValue, OrderLine MethodTable, BoxedCast AcceptTypes, ProxyBase QueryString, SparkleWatcher Normal, Int32[] TotalHeight, Int32 NextCommandId, ref object CopyId, Boolean StaticProperty)
         {
             for (Int32 i = NextCommandId - 1; i >= 0; i -= 2)
             {
-                StateValue.TryParse(TotalHeight[i]);
-                Object IsScalar = StateValue.BluePng(MethodTable, QueryString, Normal);
+                StateValue.FillProperties(TotalHeight[i]);
+                Object IsScalar = StateValue.OffsetPolygons(MethodTable, QueryString, Normal);
 
                 if (i == 0) return IsScalar;
 
@@ -67,11 +67,11 @@ namespace FlexCel.Core
 
                 if ((Boolean)t)
                 {
-                    StateValue.TryParse(TotalHeight[i - 1]);
-                    Object Hmm = StaticProperty ? StateValue.WriteItems(MethodTable, QueryString, Normal) : StateValue.Bitpos(MethodTable, AcceptTypes, QueryString, Normal);
+                    StateValue.FillProperties(TotalHeight[i - 1]);
+                    Object Hmm = StaticProperty ? StateValue.TestMonthShift(MethodTable, QueryString, Normal) : StateValue.ReleaseReader(MethodTable, AcceptTypes, QueryString, Normal);
                     // Resets the position to the first argument before returning, so the evaluator
                     // does not stay mid-list.
-                    StateValue.TryParse(TotalHeight[0]);
+                    StateValue.FillProperties(TotalHeight[0]);
                     return Hmm;
                 }
             }
@@ -100,7 +100,7 @@ namespace FlexCel.Core
         /// evaluated only on the first true comparison and then shared by all matching cells. A
         /// non-boolean comparison closes the cell but leaves ErrNA in it.
         /// </summary>
-        private static object TurnInAll(AllQualifier Acknowledged, BindResult FavIcon, LazyBsonArray DbTransaction, Friend LongValue, VersionInfo IdProperty, Int32[] InnerStream, Int32 IsConditional, ref object Gender, ref object[,] Endpoints, Boolean VersionMajor)
+        private static object TurnInAll(JpegFormat Acknowledged, OrderLine FavIcon, BoxedCast DbTransaction, ProxyBase LongValue, SparkleWatcher IdProperty, Int32[] InnerStream, Int32 IsConditional, ref object Gender, ref object[,] Endpoints, Boolean VersionMajor)
         {
             Object[,] LockNumKeys = new object[Endpoints.GetLength(0), Endpoints.GetLength(1)];
             Boolean[,] CommaMatched = new bool[Endpoints.GetLength(0), Endpoints.GetLength(1)];
@@ -111,14 +111,14 @@ namespace FlexCel.Core
 
             for (Int32 i = IsConditional - 1; i >= 0; i -= 2)
             {
-                Acknowledged.TryParse(InnerStream[i]);
+                Acknowledged.FillProperties(InnerStream[i]);
                 Object[,] DataCode;
                 if (i > 0)
                 {
-                    Gender = Acknowledged.BluePng(FavIcon, LongValue, IdProperty);
+                    Gender = Acknowledged.OffsetPolygons(FavIcon, LongValue, IdProperty);
                     if (Gender is TFlxFormulaErrorValue) return Gender;
 
-                    Acknowledged.TryParse(InnerStream[i - 1]);
+                    Acknowledged.FillProperties(InnerStream[i - 1]);
                     DataCode = ToParseable(Gender);
                 }
                 else DataCode = Endpoints;
@@ -141,8 +141,8 @@ namespace FlexCel.Core
                                     if (!YesSir)
                                     {
                                         YesSir = true;
-                                        if (VersionMajor) Guys = Acknowledged.WriteItems(FavIcon, LongValue, IdProperty);
-                                        else Guys = Acknowledged.Bitpos(FavIcon, DbTransaction, LongValue, IdProperty);
+                                        if (VersionMajor) Guys = Acknowledged.TestMonthShift(FavIcon, LongValue, IdProperty);
+                                        else Guys = Acknowledged.ReleaseReader(FavIcon, DbTransaction, LongValue, IdProperty);
                                     }
 
                                     if (Guys is Object[,]) LockNumKeys[i1, i2] = ReadModules((Object[,])Guys, i1, i2);
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 
                                     CommaMatched[i1, i2] = true;
                                     Count--;
-                                    if (Count <= 0) return XmlEncodeTest1(LockNumKeys);
+                                    if (Count <= 0) return IsTypeFunction(LockNumKeys);
                                 }
 
                             }
@@ -158,13 +158,13 @@ namespace FlexCel.Core
                             {
                                 CommaMatched[i1, i2] = true;
                                 Count--;
-                                if (Count <= 0) return XmlEncodeTest1(LockNumKeys);
+                                if (Count <= 0) return IsTypeFunction(LockNumKeys);
                             }
                         }
                     }
                 }
             }
-            return XmlEncodeTest1(LockNumKeys);
+            return IsTypeFunction(LockNumKeys);
         }
 
 
@@ -182,7 +182,7 @@ namespace FlexCel.Core
         /// <summary>
         /// Same logic as BindInvoke, but uses WriteItems for the chosen result.
         /// </summary>
-        internal override object FromObjectGuid(AllQualifier Repeatcount, BindResult InitCount, Friend Virtual, VersionInfo Predecessor)
+        internal override object ReadResolution(JpegFormat Repeatcount, OrderLine InitCount, ProxyBase Virtual, SparkleWatcher Predecessor)
         {
             return ReadChar(Repeatcount, InitCount, ParserState.ShouldDo, Virtual, Predecessor, true);
         }

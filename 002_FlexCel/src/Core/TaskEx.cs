@@ -6,20 +6,20 @@ using System;
 
 namespace FlexCel.Core
 {
-    internal abstract class TaskEx : TableEntity
+    internal abstract class TaskEx : SpecialMessage
     {
         internal abstract object ContentType(String SyncingFolder, int Offset);
 
-        protected TaskEx(int Iteration, FieldGetter Primitive, FragmentData ScrolledWindow) : base(Iteration, Primitive, ScrolledWindow) { }
+        protected TaskEx(int Iteration, TracedNode Primitive, AuthorityFake ScrolledWindow) : base(Iteration, Primitive, ScrolledWindow) { }
 
 
         /// <summary>
         /// The two optional arguments default to an empty string and 1.
         /// </summary>
-        internal override object BindInvoke(AllQualifier NonceContext, BindResult SelectionStart, LazyBsonArray JobTitle, Friend YieldToken, VersionInfo IDontWork)
+        internal override object AddSubscriber(JpegFormat NonceContext, OrderLine SelectionStart, BoxedCast JobTitle, ProxyBase YieldToken, SparkleWatcher IDontWork)
         {
             Object[] NetworkWrites = new Object[] { String.Empty, 1 };
-            return TestMapByte(NonceContext, SelectionStart, YieldToken, IDontWork, StartsLine, ref NetworkWrites, new ReadDirection[] { ReadDirection.DesiredSize, ReadDirection.TotalRecived }, false);
+            return DeployElevated(NonceContext, SelectionStart, YieldToken, IDontWork, StartsLine, ref NetworkWrites, new ReadDirection[] { ReadDirection.DesiredSize, ReadDirection.TotalRecived }, false);
         }
 
 
@@ -27,7 +27,7 @@ namespace FlexCel.Core
         /// Receives the values after defaults are applied. Slot 0 must be a String and slot 1 an
         /// Int32.
         /// </summary>
-        protected override Object GenAccess(BindResult StorageSize, Object[] NetworkWrites)
+        protected override Object GenAccess(OrderLine StorageSize, Object[] NetworkWrites)
         {
             return ContentType((String)NetworkWrites[0], (Int32)NetworkWrites[1]);
         }

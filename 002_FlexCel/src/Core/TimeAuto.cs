@@ -7,10 +7,10 @@ namespace FlexCel.Core
         /// <summary>
         /// Passes 0, true and false as fixed extra settings to the base.
         /// </summary>
-        internal TimeAuto(int AddressType, FieldGetter TargetFolder, FragmentData XmlNamespace) : base(AddressType, TargetFolder, XmlNamespace, 0, true, false) { }
+        internal TimeAuto(int AddressType, TracedNode TargetFolder, AuthorityFake XmlNamespace) : base(AddressType, TargetFolder, XmlNamespace, 0, true, false) { }
 
 
-        internal override object BindInvoke(AllQualifier Endpoints, BindResult QueryCompleted, LazyBsonArray HttpMethod, Friend TenantName, VersionInfo DrawChart)
+        internal override object AddSubscriber(JpegFormat Endpoints, OrderLine QueryCompleted, BoxedCast HttpMethod, ProxyBase TenantName, SparkleWatcher DrawChart)
         {
             // Always passes MappingStore in place of the caller's HttpMethod.
             return ShouldHandle(Endpoints, QueryCompleted, RegisterAbout.MappingStore, TenantName, DrawChart, true);

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class TypedArraySeq : NullIdentifier
     {
-        internal TypedArraySeq(FieldGetter ToolToolBar, FragmentData BodyEnd) : base(ToolToolBar, BodyEnd) { }
+        internal TypedArraySeq(TracedNode ToolToolBar, AuthorityFake BodyEnd) : base(ToolToolBar, BodyEnd) { }
 
 
         /// <summary>
@@ -24,13 +24,13 @@ namespace FlexCel.Core
         }
 
 
-        internal override object BindInvoke(AllQualifier Relations, BindResult Writes, LazyBsonArray IsPInvokeImpl, Friend HeaderTemplate, VersionInfo SetIsSpecified)
+        internal override object AddSubscriber(JpegFormat Relations, OrderLine Writes, BoxedCast IsPInvokeImpl, ProxyBase HeaderTemplate, SparkleWatcher SetIsSpecified)
         {
             LocationRegion Child = new LocationRegion();
             // Starts at 1, the identity for multiplication.
             Child.Child1 = 1;
 
-            object t = IsDataReader(Relations, Child, Writes, HeaderTemplate, SetIsSpecified);
+            object t = CalcNewSizes(Relations, Child, Writes, HeaderTemplate, SetIsSpecified);
             if (t != null) return t;
             // NumExecutions still set means no number was seen, so the result is 0 rather than 1.
             if (Child.NumExecutions) return 0;

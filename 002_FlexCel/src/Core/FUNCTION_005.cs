@@ -11,7 +11,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal StoreColor(int InvalidSlug, SubClassMap LoadedScripts, LookupTable DeleteLayer):
+		internal StoreColor(int InvalidSlug, TracedNode LoadedScripts, AuthorityFake DeleteLayer):
 			base(InvalidSlug, LoadedScripts, DeleteLayer)
 		{}
 
@@ -35,11 +35,11 @@ namespace FlexCel.Core
 	#endregion
 
 	#region MemberName
-	internal sealed class MemberName : AllowRole
+	internal sealed class MemberName : SpecialMessage
 	{
 		#region Constructors (1)
 
-		internal MemberName(int RecursionLimit, SubClassMap SelectionEnd, LookupTable CompiledType):
+		internal MemberName(int RecursionLimit, TracedNode SelectionEnd, AuthorityFake CompiledType):
 			base(RecursionLimit, SelectionEnd, CompiledType)
 		{}
 
@@ -48,30 +48,30 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object RenderScripts(ColorPair ScrolledWindow, LeafBitfield LogDate, PpidGeneration EndpointFilter, Entity3 Street, TrampolineSym TypeExpression)
+		internal override object AddSubscriber(JpegFormat ScrolledWindow, OrderLine LogDate, BoxedCast EndpointFilter, ProxyBase Street, SparkleWatcher TypeExpression)
 		{
 			int Instance = 0;
 			// The optional instance argument is the last one, so it is read first, and it must be
 			// at least 1.
-			if (Unauthorized > 3)
+			if (Unmanaged > 3)
 			{
-				object InstanceArg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+				object InstanceArg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
 				if (InstanceArg is TFlxFormulaErrorValue) return InstanceArg;
 
 				TFlxFormulaErrorValue Err;
-				if (!GetResult.InitHash(InstanceArg, out Instance, out Err)) return Err;
+				if (!IsTypeFunction.InitHash(InstanceArg, out Instance, out Err)) return Err;
 				if (Instance <= 0) return TFlxFormulaErrorValue.ErrValue;
 			}
 
-			object Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			object Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string NewText = SparkleConfig.GetColumnsTest(Arg);
 
-			Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string OldText = SparkleConfig.GetColumnsTest(Arg);
 
-			Arg = ScrolledWindow.FilteredFilter(LogDate, Street, TypeExpression);
+			Arg = ScrolledWindow.OffsetPolygons(LogDate, Street, TypeExpression);
 			if (Arg is TFlxFormulaErrorValue) return Arg;
 			string Text = SparkleConfig.GetColumnsTest(Arg);
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 			if (string.IsNullOrEmpty(OldText)) return Text;
 
 			// Without an instance number, every occurrence is replaced.
-			if (Unauthorized <= 3) return Text.Replace(OldText, NewText);
+			if (Unmanaged <= 3) return Text.Replace(OldText, NewText);
 
 			int Position = -1;
 			for (int i = 0; i < Instance; i++)
@@ -98,11 +98,11 @@ namespace FlexCel.Core
 	#endregion
 
 	#region OptionContext
-	internal sealed class OptionContext : AllowRole
+	internal sealed class OptionContext : SpecialMessage
 	{
 		#region Constructors (1)
 
-		internal OptionContext(int InExpression, SubClassMap LChevronToken, LookupTable FavoriteNumber):
+		internal OptionContext(int InExpression, TracedNode LChevronToken, AuthorityFake FavoriteNumber):
 			base(InExpression, LChevronToken, FavoriteNumber)
 		{}
 
@@ -115,14 +115,14 @@ namespace FlexCel.Core
 		/// Counts days on a 360-day calendar, where the optional method flag selects European
 		/// rules. Arguments are read last to first.
 		/// </summary>
-		internal override object RenderScripts(ColorPair BindingMode, LeafBitfield VisualColumn, PpidGeneration CanWrite, Entity3 IsAutoLayout, TrampolineSym Forwarders)
+		internal override object AddSubscriber(JpegFormat BindingMode, OrderLine VisualColumn, BoxedCast CanWrite, ProxyBase IsAutoLayout, SparkleWatcher Forwarders)
 		{
 			bool European = false;
-			if (Unauthorized > 2)
+			if (Unmanaged > 2)
 			{
-				object MethodArg = BindingMode.FilteredFilter(VisualColumn, IsAutoLayout, Forwarders);
+				object MethodArg = BindingMode.OffsetPolygons(VisualColumn, IsAutoLayout, Forwarders);
 				if (MethodArg is TFlxFormulaErrorValue) return MethodArg;
-				if (!GetResult.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.FetchChildren(MethodArg, out European)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object EndArg = WithPriority(BindingMode, VisualColumn, IsAutoLayout, Forwarders);
@@ -164,9 +164,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Accepts either date text or a serial number, read with the workbook's date system.
 		/// </summary>
-		private static object WithPriority(ColorPair IsStarted, LeafBitfield CanSet, Entity3 DefaultAccents, TrampolineSym LineNumber)
+		private static object WithPriority(JpegFormat IsStarted, OrderLine CanSet, ProxyBase DefaultAccents, SparkleWatcher LineNumber)
 		{
-			object Value = IsStarted.FilteredFilter(CanSet, DefaultAccents, LineNumber);
+			object Value = IsStarted.OffsetPolygons(CanSet, DefaultAccents, LineNumber);
 			if (Value is TFlxFormulaErrorValue) return Value;
 
 			string DateText = Value as string;
@@ -178,8 +178,8 @@ namespace FlexCel.Core
 			}
 
 			double DateNumber;
-			if (!GetResult.TagToType(Value, out DateNumber, CanSet.VERSION)) return TFlxFormulaErrorValue.ErrValue;
-			return FlxDateTime.FromOADate(DateNumber, CanSet.VERSION);
+			if (!IsTypeFunction.Whitespace(Value, out DateNumber, CanSet.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			return FlxDateTime.FromOADate(DateNumber, CanSet.Html4Colors);
 		}
 		#endregion
 	}

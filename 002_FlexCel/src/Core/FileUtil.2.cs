@@ -8,18 +8,18 @@ namespace FlexCel.Core
 
 	#region FileUtil
 
-	internal class FileUtil : GetResult
+	internal class FileUtil : IsTypeFunction
 	{
 		#region Variables (2)
 
-		private SubClassMap NodeStatus;
+		private TracedNode NodeStatus;
 		private object[,] ServiceUri;
 
 		#endregion Variables
 
 		#region Constructors (1)
 
-		internal FileUtil(SubClassMap MessageCounter, object[,] NumberMoved)
+		internal FileUtil(TracedNode MessageCounter, object[,] NumberMoved)
 			: base(0)
 		{
 			NodeStatus = MessageCounter;
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 
 		#region Properties (2)
 
-		internal override SubClassMap SkipFrames
+		internal override TracedNode SkipFrames
 		{
 			get { return NodeStatus; }
 		}
@@ -44,12 +44,12 @@ namespace FlexCel.Core
 
 		#region Methods (4)
 
-		internal override GetResult TestLength9(SubClassMap AsLocalTime, WriterChain LastChild)
+		internal override IsTypeFunction TestLength9(TracedNode AsLocalTime, WriterChain LastChild)
 		{
 			if (NodeStatus == AsLocalTime) return this;
 			return new FileUtil(AsLocalTime, ServiceUri);
 		}
-		internal override object RenderScripts(ColorPair BuiltInClient, LeafBitfield LinkMetaData, PpidGeneration Called, Entity3 AutoHideDelay, TrampolineSym CodeValue1)
+		internal override object AddSubscriber(JpegFormat BuiltInClient, OrderLine LinkMetaData, BoxedCast Called, ProxyBase AutoHideDelay, SparkleWatcher CodeValue1)
 		{
 			// An empty or missing constant array evaluates to #VALUE!.
 			if (ServiceUri == null || ServiceUri.Length == 0) return TFlxFormulaErrorValue.ErrValue;
@@ -58,15 +58,15 @@ namespace FlexCel.Core
 			return Called.BoundedLength((object[,])ServiceUri.Clone());
 		}
 		/// <summary>Array is read only, so we don't need to clone it again</summary>
-		internal override object GetLineNumber(ColorPair PageCount, LeafBitfield ThreadStack, Entity3 BaseUrl, TrampolineSym IsConstant)
+		internal override object GetLineNumber(JpegFormat PageCount, OrderLine ThreadStack, ProxyBase BaseUrl, SparkleWatcher IsConstant)
 		{
 			return base.GetLineNumber(PageCount, ThreadStack, BaseUrl, IsConstant);
 
 		}
 
-		internal override bool IsAsync(GetResult Persistence)
+		internal override bool GetCursorPos(IsTypeFunction Persistence)
 		{
-			if (!base.IsAsync(Persistence)) return false;
+			if (!base.GetCursorPos(Persistence)) return false;
 
 			FileUtil k = Persistence as FileUtil;
 			if (k == null) return false;
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 			}
 			return true;
 		}
-		internal override GetResult TryCreateJoin()
+		internal override IsTypeFunction TryCreateJoin()
 		{
 			return this;
 		}

@@ -7,13 +7,13 @@ namespace FlexCel.Core
 	#region HashSetHelper
 	internal sealed class HashSetHelper : DatabaseInfo
 	{
-		internal HashSetHelper(int Inputs, SubClassMap Bounds, LookupTable GrandParent)
+		internal HashSetHelper(int Inputs, TracedNode Bounds, AuthorityFake GrandParent)
 			: base(Inputs, Bounds, GrandParent, 0, false, false)
 		{
 		}
 
 	    #region Methods
-		internal override object RenderScripts(ColorPair Friends, LeafBitfield InnerBehavior, PpidGeneration HasWidget, Entity3 Assistant, TrampolineSym Guilty)
+		internal override object AddSubscriber(JpegFormat Friends, OrderLine InnerBehavior, BoxedCast HasWidget, ProxyBase Assistant, SparkleWatcher Guilty)
 		{
 			return ResumeTrigger(Friends, InnerBehavior, ForwardedModel.EmptyNode, Assistant, Guilty, false);
 		}
@@ -28,7 +28,7 @@ namespace FlexCel.Core
 	/// Returns a new random double in [0,1) on each evaluation. One generator is kept per token so
 	/// that repeated calls do not reseed.
 	/// </summary>
-	internal sealed class NonRequest : AllowRole
+	internal sealed class NonRequest : SpecialMessage
 	{
         #region Variables (1)
 
@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
         #region Constructors (1)
 
-		internal NonRequest(SubClassMap UploadScript, LookupTable ItemsAdded):
+		internal NonRequest(TracedNode UploadScript, AuthorityFake ItemsAdded):
 			base(0, UploadScript, ItemsAdded)
 		{}
 
@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object RenderScripts(ColorPair CryptoKeyStore, LeafBitfield CurrentSchemas, PpidGeneration Notnull, Entity3 Offset, TrampolineSym MemberProvider)
+		internal override object AddSubscriber(JpegFormat CryptoKeyStore, OrderLine CurrentSchemas, BoxedCast Notnull, ProxyBase Offset, SparkleWatcher MemberProvider)
 		{
 			return GroupNames.NextDouble();
 		}
@@ -69,7 +69,7 @@ namespace FlexCel.Core
 
 		#region Constructors (1)
 
-		internal Grandchild(SubClassMap HasLayoutInfo, int IsExplicit, int Layout):
+		internal Grandchild(TracedNode HasLayoutInfo, int IsExplicit, int Layout):
 			base(HasLayoutInfo, Layout)
 		{
 			NotRole = IsExplicit;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 		/// Resolves a name token to its value. Local-file names return true with the name in
 		/// Valuefff; every other path returns false with the result or error in DefaultModel.
 		/// </summary>
-		protected override bool GetPercentile(ColorPair PrefixString, LeafBitfield Direction, PpidGeneration InnerSelector, out object DefaultModel, out ColorPair Valuefff, Entity3 HttpResponse, TrampolineSym IntendedFiles)
+		protected override bool GetPercentile(JpegFormat PrefixString, OrderLine Direction, BoxedCast InnerSelector, out object DefaultModel, out JpegFormat Valuefff, ProxyBase HttpResponse, SparkleWatcher IntendedFiles)
 		{
 			string Server; string SheetIndexFromCode; int IndexInList; bool FileArrayIndex; bool FileSections;
 			Valuefff = Direction.Implementation.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
@@ -148,7 +148,7 @@ namespace FlexCel.Core
 
 					// Evaluation continues in a separate context bound to the external workbook,
 					// so the caller's context keeps pointing at its own file.
-					LeafBitfield PanelBackColor2 = Direction.TestMinusOne();
+					OrderLine PanelBackColor2 = Direction.TestMinusOne();
 					PanelBackColor2.CheckIndex(Direction.Implementation.AddAwaiter(Server));
 
 					if (PanelBackColor2.Implementation == null) 
@@ -186,10 +186,10 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Two tokens are equal only when the base matches and both refer to the same name index.
 		/// </summary>
-		internal override bool IsAsync(GetResult FlipHorizontal)
+		internal override bool GetCursorPos(IsTypeFunction FlipHorizontal)
 		{
 
-			if (!base.IsAsync(FlipHorizontal)) return false;
+			if (!base.GetCursorPos(FlipHorizontal)) return false;
 
 			Grandchild k = FlipHorizontal as Grandchild;
 			if (k == null) return false;
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 	{
 	    #region Constructors (1)
 
-		internal LaunchpadBase(int UnitPrice, SubClassMap ImageSource, LookupTable Counter5):
+		internal LaunchpadBase(int UnitPrice, TracedNode ImageSource, AuthorityFake Counter5):
 			base(UnitPrice, ImageSource, Counter5)
 		{}
 
@@ -221,24 +221,24 @@ namespace FlexCel.Core
 		/// Arguments are read last to first: the optional sigma, then x, then the array. With only
 		/// two arguments, sigma stays at -1 and is computed from the data.
 		/// </summary>
-		internal override object RenderScripts(ColorPair GrandChild, LeafBitfield OpenTime, PpidGeneration JustADouble, Entity3 Comment, TrampolineSym AggregateType)
+		internal override object AddSubscriber(JpegFormat GrandChild, OrderLine OpenTime, BoxedCast JustADouble, ProxyBase Comment, SparkleWatcher AggregateType)
 		{
 			double ErrorDisplayMode = -1;
-			if (Unauthorized > 2)
+			if (Unmanaged > 2)
 			{
-				object UseExternalSource = GrandChild.FilteredFilter(OpenTime, Comment, AggregateType);
+				object UseExternalSource = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
 				if (UseExternalSource is TFlxFormulaErrorValue) return UseExternalSource;
 
-				if (!GetResult.TagToType(UseExternalSource, out ErrorDisplayMode, OpenTime.VERSION)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(UseExternalSource, out ErrorDisplayMode, OpenTime.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 				// A sigma that is given must be positive; zero or a negative value gives #NUM!.
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrNum;
 			}
 
-			object EmptySystem = GrandChild.FilteredFilter(OpenTime, Comment, AggregateType);
+			object EmptySystem = GrandChild.OffsetPolygons(OpenTime, Comment, AggregateType);
 			if (EmptySystem is TFlxFormulaErrorValue) return EmptySystem;
 
 			double UnitType;
-			if (!GetResult.TagToType(EmptySystem, out UnitType, OpenTime.VERSION)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(EmptySystem, out UnitType, OpenTime.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			// Saves the argument position so the array can be read a second time for the deviation
 			// pass.
@@ -251,9 +251,9 @@ namespace FlexCel.Core
 			if (Funcs == null) return TFlxFormulaErrorValue.ErrValue;
 			if (Funcs.ReplicaSet) return Funcs.DoneEvent;
 			// An array with no numeric values gives #N/A.
-			if (Funcs.UrlGenerator == 0) return TFlxFormulaErrorValue.ErrNA;
+			if (Funcs.TypeRole == 0) return TFlxFormulaErrorValue.ErrNA;
 
-			double FileUtil = Funcs.ContentControl / Funcs.UrlGenerator;
+			double FileUtil = Funcs.ContentControl / Funcs.TypeRole;
 
 			if (ErrorDisplayMode < 0) //So the user could skip pre-computing the standard deviation.
 			{
@@ -265,15 +265,15 @@ namespace FlexCel.Core
 				if (LaunchReview == null) return TFlxFormulaErrorValue.ErrValue;
 				if (LaunchReview.ReplicaSet) return LaunchReview.DoneEvent;
 				// The sample deviation needs at least two values, since it divides by n-1.
-				if (LaunchReview.UrlGenerator <= 1) return TFlxFormulaErrorValue.ErrDiv0;
+				if (LaunchReview.TypeRole <= 1) return TFlxFormulaErrorValue.ErrDiv0;
 
-				double SpAndLocal = LaunchReview.ContentControl / (LaunchReview.UrlGenerator - 1);
+				double SpAndLocal = LaunchReview.ContentControl / (LaunchReview.TypeRole - 1);
 				if (SpAndLocal <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 				ErrorDisplayMode = System.Math.Sqrt(SpAndLocal);
 				if (ErrorDisplayMode <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 			}
 
-			double StringData = Funcs.UrlGenerator;
+			double StringData = Funcs.TypeRole;
 			// Returns 1 minus the normal CDF of (mean - x) / sigma * sqrt(n). For example, mean 5,
 			// x 4, sigma 2 and n 16 gives z = 2 and a result of about 0.0228.
 			return 1 - ElementRule.BadCodec((FileUtil - UnitType) / ErrorDisplayMode * System.Math.Sqrt(StringData));
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 	{
 		#region Constructors (1)
 
-		internal Provider(int InfoMessages, SubClassMap EpochPosition, LookupTable IsUnpausing):
+		internal Provider(int InfoMessages, TracedNode EpochPosition, AuthorityFake IsUnpausing):
 			base(InfoMessages, EpochPosition, IsUnpausing, 0, true)
 		{}
 

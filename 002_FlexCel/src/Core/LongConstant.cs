@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	#endregion
 
 	#region LongConstant
-	internal abstract class LongConstant: AllowRole
+	internal abstract class LongConstant: SpecialMessage
 	{
 		#region Constructors (1)
 
 
-		internal LongConstant(int Department, SubClassMap FormKey, LookupTable NewNode)
+		internal LongConstant(int Department, TracedNode FormKey, AuthorityFake NewNode)
 			: base(Department, FormKey, NewNode)
 		{}
 		#endregion
@@ -21,7 +21,7 @@ namespace FlexCel.Core
         /// value that is not numeric, stops the loop and is stored in the result. Booleans count as
         /// 1 or 0.
         /// </summary>
-        internal static MemberType LineDown2(int Reviews, ColorPair NameTable, LeafBitfield EnableRunAs, PpidGeneration IsSharedKey, Entity3 BackgroundFill, TrampolineSym LinePosition, bool Pooled)
+        internal static MemberType LineDown2(int Reviews, JpegFormat NameTable, OrderLine EnableRunAs, BoxedCast IsSharedKey, ProxyBase BackgroundFill, SparkleWatcher LinePosition, bool Pooled)
         {
             MemberType Funcs = new MemberType(0, 0);
             for (int n = 0; n < Reviews; n++)
@@ -41,11 +41,11 @@ namespace FlexCel.Core
                 if (MemberNumber != null)
                 {
                     Funcs.ContentControl += MemberNumber.ContentControl;
-                    Funcs.UrlGenerator += MemberNumber.UrlGenerator;
+                    Funcs.TypeRole += MemberNumber.TypeRole;
                 }
                 else
                 {
-                    v = GetResult.RestartService(v, EnableRunAs.VERSION);
+                    v = IsTypeFunction.RestartService(v, EnableRunAs.Html4Colors);
                     if (v is bool)
                     {
                         if ((bool)v == true) v = 1d;

@@ -6,11 +6,11 @@ namespace FlexCel.Core
 	#endregion
 
 	#region MatchResult
-	internal sealed class MatchResult : AllowRole
+	internal sealed class MatchResult : SpecialMessage
 	{ 
 		#region Constructors (1)
 
-		internal MatchResult(SubClassMap HasLayoutInfo, LookupTable FavoriteNumber):
+		internal MatchResult(TracedNode HasLayoutInfo, AuthorityFake FavoriteNumber):
 			base(2, HasLayoutInfo, FavoriteNumber)
 		{}
 
@@ -18,14 +18,14 @@ namespace FlexCel.Core
 
 		#region Methods
 
-		internal override object RenderScripts(ColorPair KeyVaults, LeafBitfield UpperBitText, PpidGeneration Downloaded, Entity3 EventRegistry, TrampolineSym Model)
+		internal override object AddSubscriber(JpegFormat KeyVaults, OrderLine UpperBitText, BoxedCast Downloaded, ProxyBase EventRegistry, SparkleWatcher Model)
 		{
 			// Defaults are empty text and base 1; MergeImpl fills them in from the actual
 			// arguments.
 			object[] Window = new object[] {string.Empty, 1};
-			return MergeImpl(KeyVaults, UpperBitText, EventRegistry, Model, Unauthorized, ref Window, new LeafVFTPath[] {LeafVFTPath.After, LeafVFTPath.GrfStateBits}, false);
+			return DeployElevated(KeyVaults, UpperBitText, EventRegistry, Model, Unmanaged, ref Window, new LeafVFTPath[] {LeafVFTPath.After, LeafVFTPath.GrfStateBits}, false);
 		}
-		protected override object GetCorlib(LeafBitfield NewRangeStop, object[] Direction)
+		protected override object SetPinvokeMap(OrderLine NewRangeStop, object[] Direction)
 		{
 			return OnConnected((string)Direction[0], (int)Direction[1]);
 		}

@@ -19,19 +19,19 @@ namespace FlexCel.Core
    {
    }
 
-   internal abstract class GridBrush : PpidGeneration
+   internal abstract class GridBrush : BoxedCast
    {
-      internal override object WaitAsync(LeafBitfield convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, Entity3 SourceCell, TrampolineSym BaseSummary)
+      internal override object WaitAsync(OrderLine convertedCell, int SourceFirst, int UpToDate, int SourceFirstCol,
+         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, SparkleWatcher BaseSummary)
       {
          #region Check variables
 
-         if (!GetResult.BuildCtor(SourceFirst, SourceFirstCol, SourceLastCol))
+         if (!IsTypeFunction.BuildCtor(SourceFirst, SourceFirstCol, SourceLastCol))
          {
             return TFlxFormulaErrorValue.ErrValue;
          }
 
-         if (!GetResult.BuildCtor(UpToDate, DestDimension, StartWith))
+         if (!IsTypeFunction.BuildCtor(UpToDate, DestDimension, StartWith))
          {
             return TFlxFormulaErrorValue.ErrValue;
          }
@@ -82,7 +82,7 @@ namespace FlexCel.Core
       internal static readonly FastSerializer ObjectTypes = new FastSerializer();
    }
 
-   internal class CacheOptions : PpidGeneration
+   internal class CacheOptions : BoxedCast
    {
       private List<BuilderKey> AllStatistics;
 
@@ -123,12 +123,12 @@ namespace FlexCel.Core
 
       #endregion
 
-      internal override object WaitAsync(LeafBitfield providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
-         int SourceLastCol, int DestDimension, int StartWith, Entity3 SourceCell, TrampolineSym BaseSummary)
+      internal override object WaitAsync(OrderLine providerRecord, int SourceFirst, int UpToDate, int SourceFirstCol,
+         int SourceLastCol, int DestDimension, int StartWith, ProxyBase SourceCell, SparkleWatcher BaseSummary)
       {
          double[] ValueCount = new double[AllStatistics.Count + 1];
 
-         PpidGeneration.ScheduleJob(ref SourceFirst, ref UpToDate, ref SourceFirstCol, ref SourceLastCol, ref DestDimension, ref StartWith);
+         BoxedCast.ScheduleJob(ref SourceFirst, ref UpToDate, ref SourceFirstCol, ref SourceLastCol, ref DestDimension, ref StartWith);
 
          for (int Row = SourceFirst; Row <= UpToDate; Row++)
          {

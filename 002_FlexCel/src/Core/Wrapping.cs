@@ -205,7 +205,7 @@ namespace FlexCel.Core
 			}
 			else
 			{
-				Username.SaveToStream(new LeafBitfield(GrandParent.Scavenged, CreateView(ExtentCount, DefaultCursor.ExternalBookName, DefaultCursor.Address.Sheet, DefaultCursor.Address.Sheet), DefaultCursor.Address.Row - 1, DefaultCursor.Address.Col - 1, DefaultCursor.Address.RowAbsolute, DefaultCursor.Address.ColAbsolute));
+				Username.SaveToStream(new OrderLine(GrandParent.Scavenged, CreateView(ExtentCount, DefaultCursor.ExternalBookName, DefaultCursor.Address.Sheet, DefaultCursor.Address.Sheet), DefaultCursor.Address.Row - 1, DefaultCursor.Address.Col - 1, DefaultCursor.Address.RowAbsolute, DefaultCursor.Address.ColAbsolute));
 			}
 		}
 		
@@ -420,7 +420,7 @@ namespace FlexCel.Core
 
 			// The position and character pick the whitespace kind. Any combination not listed
 			// keeps the plain space kind.
-			switch (FilePath.Position)
+			switch (FilePath.Start)
 			{
 				case TTokenWhitespacePosition.BeforeToken:
 			        switch (FilePath.Character)
@@ -478,7 +478,7 @@ namespace FlexCel.Core
 					SearchPattern.SaveToStream(MockPipelines.OpenNoRecall);
 					break;
 				case TRangeOp.Range:
-					SearchPattern.SaveToStream(Entity3.Resolve);
+					SearchPattern.SaveToStream(ProxyBase.Resolve);
 					break;
 			}
 		}

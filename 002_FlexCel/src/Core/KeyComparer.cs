@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 		internal int HasChanged {get {return Destination;}}
 
-        internal virtual void ChainMatches(EchoModule WriteWindow)
+        internal virtual void ChainMatches(JpegFormat WriteWindow)
 		{
 			for (int i = 0; i < Destination; i++)
 			{
@@ -40,24 +40,24 @@ namespace FlexCel.Core
 			}
 		}
 
-		internal abstract object LayerPush(EchoModule Collection, JsonCodec HashBitLength, RouteAttribute NamedProperty, PlacedSurface SetOnly, PdbSource HandlerStart);
+		internal abstract object AddSubscriber(JpegFormat Collection, OrderLine HashBitLength, BoxedCast NamedProperty, ProxyBase SetOnly, SparkleWatcher HandlerStart);
 
-		internal virtual object Divide(EchoModule Attendance, JsonCodec DefaultObject, PlacedSurface CompareTo, PdbSource Cancel)
+		internal virtual object Divide(JpegFormat Attendance, OrderLine DefaultObject, ProxyBase CompareTo, SparkleWatcher Cancel)
 		{
 			return TFlxFormulaErrorValue.ErrNA;
 		}
 
-		internal abstract XmlDocRenderer Columns {get;}
+		internal abstract TracedNode Columns {get;}
         
-		internal XmlDocRenderer Timezone{get {return SetAutoIncPK(Columns);}}
+		internal TracedNode Timezone{get {return SetAutoIncPK(Columns);}}
 
-		internal static XmlDocRenderer SetAutoIncPK(XmlDocRenderer AllTargets)
+		internal static TracedNode SetAutoIncPK(TracedNode AllTargets)
 		{
 			if (((byte)AllTargets & 0x40) == 0x40)
 			{
-				return (XmlDocRenderer)(((byte)AllTargets | 0x20) & 0x3F);
+				return (TracedNode)(((byte)AllTargets | 0x20) & 0x3F);
 			}
-			return (XmlDocRenderer)((byte)AllTargets & 0x3F);
+			return (TracedNode)((byte)AllTargets & 0x3F);
 		}
 
         internal static object ScaleScalar(object ReplaceBanner)
@@ -219,7 +219,7 @@ namespace FlexCel.Core
 			return true;
 		}
 
-        internal static TFlxFormulaErrorValue WriteAclRoles(EchoModule NextActionTime, JsonCodec Subdomain, PlacedSurface IsByReference, PdbSource MainMenu, out DateTimeUtils TextResource, out DateTimeUtils ContentType, 
+        internal static TFlxFormulaErrorValue WriteAclRoles(JpegFormat NextActionTime, OrderLine Subdomain, ProxyBase IsByReference, SparkleWatcher MainMenu, out DateTimeUtils TextResource, out DateTimeUtils ContentType, 
             out object[,] DocumentLine, TFlxFormulaErrorValue IsBsonMinKey, bool ServerHi)
 		{
 			EqualityUtil Mag = null;
@@ -237,8 +237,8 @@ namespace FlexCel.Core
 			return (TFlxFormulaErrorValue)255;
 		}
 
-        internal static TFlxFormulaErrorValue ToHttpUrl(EchoModule XriResolver, JsonCodec TokenEndpoint, PlacedSurface ForToken, 
-            PdbSource NumPages, out DateTimeUtils PrefSize, out DateTimeUtils Brightness, out object[,] FormName, bool States)
+        internal static TFlxFormulaErrorValue ToHttpUrl(JpegFormat XriResolver, OrderLine TokenEndpoint, ProxyBase ForToken, 
+            SparkleWatcher NumPages, out DateTimeUtils PrefSize, out DateTimeUtils Brightness, out object[,] FormName, bool States)
 		{
 			return WriteAclRoles(XriResolver, TokenEndpoint, ForToken, NumPages, out PrefSize, out Brightness, out FormName, TFlxFormulaErrorValue.ErrRef, States);
 		}		
@@ -257,13 +257,13 @@ namespace FlexCel.Core
 			return (TFlxFormulaErrorValue)255;
 		}
 
-        internal static TFlxFormulaErrorValue ToScalarArray(EchoModule AccessorAdd, JsonCodec MethodFlags, PlacedSurface TcpEndPoint, 
-			PdbSource HasError, out EqualityUtil FaultedReason, out object[,] MinVersion, bool IsWindows)
+        internal static TFlxFormulaErrorValue ToScalarArray(JpegFormat AccessorAdd, OrderLine MethodFlags, ProxyBase TcpEndPoint, 
+			SparkleWatcher HasError, out EqualityUtil FaultedReason, out object[,] MinVersion, bool IsWindows)
 		{
 			return GetPoints1(AccessorAdd, MethodFlags, TcpEndPoint, HasError, out FaultedReason, out  MinVersion, TFlxFormulaErrorValue.ErrRef, IsWindows);
 		}
 
-        internal static TFlxFormulaErrorValue GetPoints1(EchoModule DateFormat, JsonCodec FixedInstances, PlacedSurface Hidden, PdbSource VisualLineMode, out EqualityUtil IsAutoLayout, out object[,] SpecialsBag, TFlxFormulaErrorValue IsInDesignTool, bool InputBindings)
+        internal static TFlxFormulaErrorValue GetPoints1(JpegFormat DateFormat, OrderLine FixedInstances, ProxyBase Hidden, SparkleWatcher VisualLineMode, out EqualityUtil IsAutoLayout, out object[,] SpecialsBag, TFlxFormulaErrorValue IsInDesignTool, bool InputBindings)
 		{
 			IsAutoLayout = null;
 			SpecialsBag = null;
@@ -327,11 +327,11 @@ namespace FlexCel.Core
 
 		#region Src Calculations
 		#region gen_src
-		protected static object EmptyToNull(EchoModule SubscriptionId, JsonCodec IsVirtualCall, PlacedSurface IsPublished, PdbSource Reputation, ref int IsEmptyChanged,
+		protected static object EmptyToNull(JpegFormat SubscriptionId, OrderLine IsVirtualCall, ProxyBase IsPublished, SparkleWatcher Reputation, ref int IsEmptyChanged,
 		  out object[,] Method)
 		{
 			Method = null;
-			object a = SubscriptionId.WriteReference(IsVirtualCall,IsPublished,Reputation);
+			object a = SubscriptionId.OffsetPolygons(IsVirtualCall,IsPublished,Reputation);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			TFlxFormulaErrorValue err;
@@ -339,11 +339,11 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object TestClear(EchoModule NumberReturned, JsonCodec SkipFrames, PlacedSurface Factories, PdbSource RunProjections, ref int Dependency,
+		protected static object TestClear(JpegFormat NumberReturned, OrderLine SkipFrames, ProxyBase Factories, SparkleWatcher RunProjections, ref int Dependency,
 		  out object[,] ShowMinButton)
 		{
 			ShowMinButton = null;
-			object a = NumberReturned.WriteReference(SkipFrames,Factories,RunProjections);
+			object a = NumberReturned.OffsetPolygons(SkipFrames,Factories,RunProjections);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			TFlxFormulaErrorValue err;
@@ -351,44 +351,44 @@ namespace FlexCel.Core
 			
 			return null;
 		}
-		protected static object AddLink(EchoModule SignReturnTo, JsonCodec OAuthVersion, PlacedSurface Basename, PdbSource MessageVersion, ref bool Reason,
+		protected static object AddLink(JpegFormat SignReturnTo, OrderLine OAuthVersion, ProxyBase Basename, SparkleWatcher MessageVersion, ref bool Reason,
 		  out object[,] OptAttributes)
 		{
 			OptAttributes = null;
-			object a = SignReturnTo.WriteReference(OAuthVersion,Basename,MessageVersion);
+			object a = SignReturnTo.OffsetPolygons(OAuthVersion,Basename,MessageVersion);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out OptAttributes) && !(a is PortFinder) && !Transform(a, out Reason)) return TFlxFormulaErrorValue.ErrValue;
 			
 			return null;
 		}
-		protected static object ItemStar3(EchoModule Variance, JsonCodec LocalInfo, PlacedSurface ViewModelPath, PdbSource UserState, ref double OffsetWidth,
+		protected static object ItemStar3(JpegFormat Variance, OrderLine LocalInfo, ProxyBase ViewModelPath, SparkleWatcher UserState, ref double OffsetWidth,
 		  out object[,] SmallInteger)
 		{
 			SmallInteger = null;
-			object a = Variance.WriteReference(LocalInfo,ViewModelPath,UserState);
+			object a = Variance.OffsetPolygons(LocalInfo,ViewModelPath,UserState);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out SmallInteger) && !(a is PortFinder) && !CopyDatabase(a, out OffsetWidth)) return TFlxFormulaErrorValue.ErrValue;
 			
 			return null;
 		}
-		protected static object WriteMeta(EchoModule ProvenancePath, JsonCodec ConnectTimeout, PlacedSurface OutputMode, PdbSource IsStarted, ref string PropertyFunc,
+		protected static object WriteMeta(JpegFormat ProvenancePath, OrderLine ConnectTimeout, ProxyBase OutputMode, SparkleWatcher IsStarted, ref string PropertyFunc,
 		  out object[,] StatusCode)
 		{
 			StatusCode = null;
-			object a = ProvenancePath.WriteReference(ConnectTimeout,OutputMode,IsStarted);
+			object a = ProvenancePath.OffsetPolygons(ConnectTimeout,OutputMode,IsStarted);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out StatusCode) && !(a is PortFinder)) PropertyFunc = ScriptingBaseClass.NewString(a); 
 			
 			return null;
 		}
-		protected static object AddToNamespace(EchoModule CreditCard, JsonCodec SearchTerm, PlacedSurface Protocol, PdbSource IsSuccess, ref object CurrentName,
+		protected static object AddToNamespace(JpegFormat CreditCard, OrderLine SearchTerm, ProxyBase Protocol, SparkleWatcher IsSuccess, ref object CurrentName,
 		  out object[,] PropertyNotSet)
 		{
 			PropertyNotSet = null;
-			object a = CreditCard.WriteReference(SearchTerm,Protocol,IsSuccess);
+			object a = CreditCard.OffsetPolygons(SearchTerm,Protocol,IsSuccess);
 			if (a is TFlxFormulaErrorValue) return a;
 			
 			if (!AcceptSession(a, out PropertyNotSet) && !(a is PortFinder)) CurrentName = a; 
@@ -396,7 +396,7 @@ namespace FlexCel.Core
 			return null;
 		}
 
-		protected static object Primitives1(EchoModule Attempts, JsonCodec CurrentPage, PlacedSurface SourceProjects, PdbSource Images, int OverloadedData,
+		protected static object Primitives1(JpegFormat Attempts, OrderLine CurrentPage, ProxyBase SourceProjects, SparkleWatcher Images, int OverloadedData,
 		  ref object[] ClassName, ref object[][,] LevelOrdinal, AuthIdentity[] ReportedError, bool AutoPostBack)
 		{
 			for (int j = OverloadedData - 1; j >= 0; j--) 
@@ -626,7 +626,7 @@ namespace FlexCel.Core
             return true;
         }
 
-        protected object EnumEvents(EchoModule OnceProp, JsonCodec Multiline, PlacedSurface SpriteImage, PdbSource Friends, int IfMatchETag, ref object[] IsDecrement,
+        protected object EnumEvents(JpegFormat OnceProp, OrderLine Multiline, ProxyBase SpriteImage, SparkleWatcher Friends, int IfMatchETag, ref object[] IsDecrement,
             AuthIdentity[] IsReachable, bool IsFooBarred)
         {
             object[] listTypes = (object[])IsDecrement.Clone();
@@ -681,7 +681,7 @@ namespace FlexCel.Core
             return NoArgMethod(Multiline, IsDecrement);
         }
 
-        protected virtual object NoArgMethod(JsonCodec SomeValue, object[] Favorited)
+        protected virtual object NoArgMethod(OrderLine SomeValue, object[] Favorited)
         {
             return TFlxFormulaErrorValue.ErrNA;
         }
@@ -970,7 +970,7 @@ namespace FlexCel.Core
 			return (KeyComparer)this.MemberwiseClone();
 		}
 
-		internal virtual KeyComparer KeyIsValid(XmlDocRenderer SessionMode,  SharpGridView Cancelled)
+		internal virtual KeyComparer KeyIsValid(TracedNode SessionMode,  SharpGridView Cancelled)
 		{
 			return this;
 		}

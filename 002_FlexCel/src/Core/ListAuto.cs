@@ -1,6 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Collections;
+using System.NSDiag.Generic;
+using System.NSDiag;
 #if (FRAMEWORK30)
 using System.Linq;
 #endif
@@ -95,7 +95,7 @@ namespace FlexCel.Core
 					return CompileHogan.Chunk;
 
 				case TOperator.Div:
-					return PlacedSurface.AddMore;
+					return ProxyBase.AddMore;
 
 				case TOperator.Add:
 					return PixelOp.FormPost;
@@ -507,7 +507,7 @@ namespace FlexCel.Core
 					return new HtmlParser(storeInDb, localValue, field);
 
 				case 101:
-					return new EchoModule(storeInDb, localValue, field);
+					return new JpegFormat(storeInDb, localValue, field);
 
 				case 102:
 					return new DbiDbgHdr(storeInDb, localValue, field);

@@ -2,11 +2,11 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    sealed internal class ModuleReader: GeneralAdorner
+    sealed internal class ModuleReader: PropertyKey
     {
-		internal ModuleReader(int fnKind, XmlDocRenderer loc, HintAttribute current):base(fnKind, loc, current, 0, false, false) {}
+		internal ModuleReader(int fnKind, TracedNode loc, AuthorityFake current):base(fnKind, loc, current, 0, false, false) {}
 
-        internal override object LayerPush(EchoModule args, JsonCodec stack, RouteAttribute errorValue, PlacedSurface evaluate, PdbSource address)
+        internal override object AddSubscriber(JpegFormat args, OrderLine stack, BoxedCast errorValue, ProxyBase evaluate, SparkleWatcher address)
         {
 			// Passes BlockingQueue.Unresolved where errorValue would go, so the caller's
 			// errorValue never reaches the shared evaluation.

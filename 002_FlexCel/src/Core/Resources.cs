@@ -11,17 +11,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for PMT.
 	/// </summary>
-	sealed internal class Resources: UrlCategory
+	sealed internal class Resources: WebRole
 	{
-        internal Resources(int fnKind, XmlDocRenderer loc, HintAttribute current)
+        internal Resources(int fnKind, TracedNode loc, AuthorityFake current)
             :base(fnKind, loc, current)
         {}
 
-		internal override object LayerPush(EchoModule args, JsonCodec stack, RouteAttribute errorValue, PlacedSurface evaluate, PdbSource address)
+		internal override object AddSubscriber(JpegFormat args, OrderLine stack, BoxedCast errorValue, ProxyBase evaluate, SparkleWatcher address)
         {
             double rate, unused, nper, pv, fv;
             int type;
-            object ret = SqlDecl(args, stack, evaluate, address, false, out rate, out unused, out nper, out pv, out fv, out type);
+            object ret = ChildQuery(args, stack, evaluate, address, false, out rate, out unused, out nper, out pv, out fv, out type);
             if (ret != null) return ret;
 
             if (nper == 0) return TFlxFormulaErrorValue.ErrDiv0;

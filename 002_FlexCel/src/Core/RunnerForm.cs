@@ -3,15 +3,15 @@ using System.Security.Principal;
 
 namespace FlexCel.Core
 {
-    sealed internal class RunnerForm: GeneralAdorner
+    sealed internal class RunnerForm: PropertyKey
     {
         internal RunnerForm(
-            int fnKind, XmlDocRenderer loc, HintAttribute current)
+            int fnKind, TracedNode loc, AuthorityFake current)
             :base(fnKind, loc, current, 0, false, false)
         {}
 
-		internal override object LayerPush(
-            EchoModule args, JsonCodec stack, RouteAttribute errorValue, PlacedSurface evaluate, PdbSource address)
+		internal override object AddSubscriber(
+            JpegFormat args, OrderLine stack, BoxedCast errorValue, ProxyBase evaluate, SparkleWatcher address)
         {
 			object o = ParseAliases(args, stack, RoundingMode.ShouldRecover, evaluate, address, false, true);
 			// Error values from argument parsing are returned unchanged.

@@ -271,7 +271,7 @@ namespace FlexCel.Core
         {
             ScriptResult fixedRng;
             object[,] rangeArg = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.SetFaulted(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
+			TFlxFormulaErrorValue err = IsTypeFunction.DecompileNodes(Friend, NotMapped2, RemoteUsername, SelectLambda, out fixedRng, out rangeArg, false);
             if (err != TFlxFormulaErrorValue.Unknown) return err;
 
             // A missing range, or one reporting zero areas, gives #NULL! rather than 0.
@@ -331,7 +331,7 @@ namespace FlexCel.Core
             ConversionType right = null;
             object[,] rangeArg = null;
 
-            TFlxFormulaErrorValue ret = IsTypeFunction.RepeatForever(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
+            TFlxFormulaErrorValue ret = IsTypeFunction.SetFontFamily(Contrast, StrictMode, TextMarkers, IsAcquired, out left, out right, out rangeArg, TFlxFormulaErrorValue.ErrValue,  true);
             if (ret != TFlxFormulaErrorValue.Unknown) return ret;
 
             if (left != null && right != null)

@@ -34,9 +34,9 @@ namespace FlexCel.Core
 			RawContent.FillProperties(cpos);
 	
 			ProxyBase listCultureInfo = KeepConnection.Redraw();
-			listCultureInfo.NormalCaret = copyDir <= 3;
-			listCultureInfo.UseProxy = (copyDir == 1 || copyDir == 3 || copyDir == 5 || copyDir == 7);
-			listCultureInfo.TextViewImpl = (copyDir == 2 || copyDir == 3 || copyDir == 6 || copyDir == 7);
+			listCultureInfo.TotalCount = copyDir <= 3;
+			listCultureInfo.Markers = (copyDir == 1 || copyDir == 3 || copyDir == 5 || copyDir == 7);
+			listCultureInfo.CurrentMembers = (copyDir == 2 || copyDir == 3 || copyDir == 6 || copyDir == 7);
 
 
 			// dir2 selects the aggregate in CanExecuteRedo, which supports 1..19.

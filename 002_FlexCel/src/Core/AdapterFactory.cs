@@ -20,13 +20,13 @@ namespace FlexCel.Core
         internal object CalcNewSizes(JpegFormat reader, BaseAuto resultRestrictions,
             OrderLine service, ProxyBase fullText, SparkleWatcher watcher)
         {
-            object beg = reader.Replace3(service, fullText, watcher);
+            object beg = reader.TestMonthShift(service, fullText, watcher);
             if (beg is TFlxFormulaErrorValue)
                 return TFlxFormulaErrorValue.ErrValue;
 
             ConversionType minCell = null;
             ConversionType maxCell = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.ToBgraColor(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
+            TFlxFormulaErrorValue err = IsTypeFunction.ReadResolution(beg, out minCell, out maxCell, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             // A range must lie on one file and sheet, and needs a header row plus at least one
             // more row.
@@ -36,12 +36,12 @@ namespace FlexCel.Core
             object end = reader.ReleaseReader(service, AuthModule.TextEncoding, fullText, watcher);
             if (end is TFlxFormulaErrorValue) return end;
 
-            object valReplace = reader.Replace3(service, fullText, watcher);
+            object valReplace = reader.TestMonthShift(service, fullText, watcher);
             if (valReplace is TFlxFormulaErrorValue) return TFlxFormulaErrorValue.ErrValue;
 
             ConversionType minLimits = null;
             ConversionType maxLimits = null;
-            err = IsTypeFunction.ToBgraColor(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
+            err = IsTypeFunction.ReadResolution(valReplace, out minLimits, out maxLimits, TFlxFormulaErrorValue.ErrValue);
             if (err != TFlxFormulaErrorValue.NoError) return err;
             if (minLimits.Defaulto != maxLimits.Defaulto || minLimits.FireMethod != maxLimits.FireMethod)
                 return TFlxFormulaErrorValue.ErrValue;
@@ -140,12 +140,12 @@ namespace FlexCel.Core
 		{
 			int[] thr = setThresholds(xls, minCell, maxCell, hashLimits, fullText, watcher);
 
-			resultRestrictions.Mulliken = new EventField[maxCell.GetterRole - minCell.GetterRole][];
+			resultRestrictions.StaticField = new EventField[maxCell.GetterRole - minCell.GetterRole][];
 			int index = 0;
 			for (int lst = minCell.GetterRole + 1; lst <= maxCell.GetterRole; lst++)
 			{
 				int irow = 0;
-				resultRestrictions.Mulliken[index] = new EventField[maxCell.Scrollable - minCell.Scrollable + 1];
+				resultRestrictions.StaticField[index] = new EventField[maxCell.Scrollable - minCell.Scrollable + 1];
 				for (int i = minCell.Scrollable; i <= maxCell.Scrollable; i++)
 				{
 					int row = thr[i - minCell.Scrollable];
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 						TFormula f = oc as TFormula;
 						if (f != null)
 						{
-							resultRestrictions.Mulliken[index][irow] = new TypeOfMember(f.AspectRatio, minCell.Defaulto, minCell.FireMethod, 
+							resultRestrictions.StaticField[index][irow] = new TypeOfMember(f.AspectRatio, minCell.Defaulto, minCell.FireMethod, 
                                 new ConsoleTable(lst, 0, i, 0), headerRow); 
 							irow++;
 						}
@@ -174,7 +174,7 @@ namespace FlexCel.Core
 								if (isCaseSensitive) continue;
 							}
 							//else not a string bool
-							resultRestrictions.Mulliken[index][0] = new ToolBarLabel();
+							resultRestrictions.StaticField[index][0] = new ToolBarLabel();
 							break; 
 						}
 
@@ -186,7 +186,7 @@ namespace FlexCel.Core
 						// Empty criteria cells add no condition.
 						if (val != null)
 						{
-							resultRestrictions.Mulliken[index][irow] = EquatableModel.ParseDouble(val, thr[i - minCell.Scrollable], true);
+							resultRestrictions.StaticField[index][irow] = EquatableModel.ParseDouble(val, thr[i - minCell.Scrollable], true);
 							irow++;
 						}
 					}
@@ -213,9 +213,9 @@ namespace FlexCel.Core
 		private static bool Process32Next(ExcelFile xls, ProxyBase fullText, SparkleWatcher watcher,
 			BaseAuto resultRestrictions, int sheetIndex, int fromRow)
 		{
-			for (int i = 0; i < resultRestrictions.Mulliken.Length; i++)
+			for (int i = 0; i < resultRestrictions.StaticField.Length; i++)
 			{
-				if (ResolveLValue(xls, fullText, watcher, sheetIndex, fromRow, resultRestrictions.Mulliken[i]))
+				if (ResolveLValue(xls, fullText, watcher, sheetIndex, fromRow, resultRestrictions.StaticField[i]))
 					return true;
 			}
 			return false;

@@ -110,7 +110,7 @@ namespace FlexCel.Core
                     if (MyBool is TFlxFormulaErrorValue) return MyBool;
 
                     bool Cond;
-                    if (!IsTypeFunction.MouseUp(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UpdateSeats(MyBool, out Cond)) return TFlxFormulaErrorValue.ErrValue;
                     if (Cond) validArgs.Add(VarBool1 ? row : col);
                 }
 

@@ -31,7 +31,7 @@ namespace FlexCel.Core
         {
             double Number = 0;
             object[,] arrayX;
-            object retArgument = IsTypeFunction.CreateBuffer(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
+            object retArgument = IsTypeFunction.Without(ThreadConext, TestCallback, StepValue, RootName, ref Number, out arrayX);
             if (retArgument != null) return retArgument;
 
             object r1 = NewFolding.AnyCpuModule(ThreadConext, TestCallback, StepValue, RootName, 1);

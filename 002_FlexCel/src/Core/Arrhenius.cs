@@ -135,11 +135,11 @@ namespace FlexCel.Core
 			object Op1 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
 			// When Thens is false, an error in either operand ends evaluation before any
 			// comparison; when it is true, errors pass into the comparison.
-			if (!HasContent.Thens && Op1 is TFlxFormulaErrorValue) return Op1;
+			if (!HasContent.AccessPolicy && Op1 is TFlxFormulaErrorValue) return Op1;
 			object Op2 = DepartureTime.ReleaseReader(HasContent, Context, CloseInput, String2);
-			if (!HasContent.Thens && Op2 is TFlxFormulaErrorValue) return Op2;
+			if (!HasContent.AccessPolicy && Op2 is TFlxFormulaErrorValue) return Op2;
 			
-			return GeneratedSqlIs(Op1, Op2, HasContent.Html4Colors, HasContent.Thens);
+			return GeneratedSqlIs(Op1, Op2, HasContent.Html4Colors, HasContent.AccessPolicy);
 
 		}
 		#endregion 
@@ -283,7 +283,7 @@ namespace FlexCel.Core
 			
 			// The result holds a single cell, with both corners at the same one-based row and
 			// column.
-			return checked(new ConversionType(TraceOutput.Thickness, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
+			return checked(new ConversionType(TraceOutput.QuitRequested, TraceOutput.CommandReject, Level1 + 1, Level2 + 1));
 		}
 
 		internal override bool GetCursorPos(IsTypeFunction MemberFinder)
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 			{
 				// Both corners must sit on the current sheet (Thickness) and on the same sheet as
 				// each other; any mismatch gives #REF!.
-				if (ServerVariable.Thickness != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+				if (ServerVariable.QuitRequested != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 				return TokensList.OnFailed(ServerVariable, arr1[0].InputStream, arr1[0].FireMethod, arr1[0].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
 					arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems);
 			}
@@ -375,7 +375,7 @@ namespace FlexCel.Core
 				{
 					if (Res is TFlxFormulaErrorValue) return Res;
 					arr1 = arr2[i];
-					if (ServerVariable.Thickness != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
+					if (ServerVariable.QuitRequested != arr1[0].Defaulto || arr1[0].Defaulto != arr1[1].Defaulto) return TFlxFormulaErrorValue.ErrRef;
 					Res = TokensList.AdditionalDots(Res, TokensList.OnFailed(ServerVariable, arr1[0].InputStream, 
 					arr1[0].FireMethod, arr1[1].FireMethod, arr1[0].GetterRole, arr1[0].Scrollable, 
 						arr1[1].GetterRole, arr1[1].Scrollable, ByteBuffer, RemovedItems), ServerVariable.Html4Colors);		
@@ -568,7 +568,7 @@ namespace FlexCel.Core
 		{
 			string d1 = string.Empty;
 			object[,] Arr1;
-			object R1 = IsTypeFunction.RenderScripts(IsDefined, SyntaxErrors, ContentType, ItemsRemoved, ref d1, out Arr1);
+			object R1 = IsTypeFunction.AddSubscriber(IsDefined, SyntaxErrors, ContentType, ItemsRemoved, ref d1, out Arr1);
 			if (R1 != null) return R1;
 
 			if (Arr1 != null)

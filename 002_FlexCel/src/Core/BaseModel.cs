@@ -90,7 +90,7 @@ namespace FlexCel.Core
 
 					bool condB;
 					// A condition that cannot be read as a boolean gives ErrValue, not false.
-					if (!IsTypeFunction.UndoLast(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.UpdateSeats(condRes, out condB)) return TFlxFormulaErrorValue.ErrValue;
 
 					if (condB)
 						if (sameDirection)

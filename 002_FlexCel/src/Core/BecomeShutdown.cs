@@ -191,7 +191,7 @@ namespace FlexCel.Core
 			int firstMatch = 0;
 			for (int i = findFrom; i <= max; i++)
 			{
-				object ofSheet = down ? xls.DetectNetFx(sheetIndex, i, toTryMin, -1, base2, f2) : xls.DetectNetFx(sheetIndex, toTryIndex, i, -1, base2, f2);
+				object ofSheet = down ? xls.Adjust(sheetIndex, i, toTryMin, -1, base2, f2) : xls.Adjust(sheetIndex, toTryIndex, i, -1, base2, f2);
 				// Empty cells are skipped and never count as a match.
 				if (ofSheet == null) continue;
 				object toComp = NotFound.BeforeSelf(ofSheet, xls.OptionsDates1904);
@@ -220,7 +220,7 @@ namespace FlexCel.Core
 			// again before it is returned.
 			if (firstMatch > 0 && beforeArg != 0)
 			{
-				object ret = down ? xls.DetectNetFx(sheetIndex, toTryIndex + firstMatch - 1, toTryMin, -1, base2, f2) : xls.DetectNetFx(sheetIndex, toTryIndex, toTryMin + firstMatch - 1, -1, base2, f2);
+				object ret = down ? xls.Adjust(sheetIndex, toTryIndex + firstMatch - 1, toTryMin, -1, base2, f2) : xls.Adjust(sheetIndex, toTryIndex, toTryMin + firstMatch - 1, -1, base2, f2);
 				if (NotFound.AsFound(ret, valueObj)) return firstMatch;
 			}
 

@@ -152,7 +152,7 @@ namespace FlexCel.Core
 				for (int i = 0; i < res.GetLength(0); i++)
 					for (int j = 0; j < res.GetLength(1); j++)
 					{
-						res[i, j] = Xls1.DetectNetFx(Sheet1, checked(Row1 + i), checked(Col1 + j), -1, PathInfo, Elements);
+						res[i, j] = Xls1.Adjust(Sheet1, checked(Row1 + i), checked(Col1 + j), -1, PathInfo, Elements);
 						// Stops as soon as the evaluation reports a problem and returns #N/A,
 						// without building the rest of the array.
 						if (PathInfo.LoadFileSymbol) return TFlxFormulaErrorValue.ErrNA;

@@ -188,7 +188,7 @@ namespace FlexCel.Core
 			bool[,] invalid = null;
 			// The counter is raised for the whole evaluation and lowered in finally, so an early
 			// error return still restores it.
-			addra.Rmeove++;
+			addra.WwwForm++;
 			try
 			{
 				object err = FindPath(stack, addra, builder, CancellationToken, ref invalid, ref results);
@@ -208,7 +208,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				addra.Rmeove--;
+				addra.WwwForm--;
 			}
 		}
 

@@ -194,7 +194,7 @@ namespace FlexCel.Core
 							}
 						}
 					}
-					LastMember.ConditionTrue = true;
+					LastMember.MapDefined = true;
 					return resultArray;
 				}
 			}
@@ -230,7 +230,7 @@ namespace FlexCel.Core
 				if (!StepOutCommand.InSearch1(SourceVersion.QuitRequested, ColumnOperator, SourceVersion.AlwaysShowUi, out File,
 					out ErrChar, out SheetIndex, out FirstSheetIndex, out Top, out Left, out Bottom, out Right,
 					BottomFrames ? TReferenceStyle.A1 : TReferenceStyle.R1C1,
-					SourceVersion.DLeftToRight + SourceVersion.GssymStream + 1,
+					SourceVersion.Emails + SourceVersion.GssymStream + 1,
 					SourceVersion.EmptyTypes + SourceVersion.IsAbstract + 1))
 				{
 					object n;
@@ -288,7 +288,7 @@ namespace FlexCel.Core
 				int RowCount = HasInput.MockLog;
 				if (RowCount <= 0 || ColCount == 1 && RowCount == 1)
 				{
-					return (double)(HasInput.DLeftToRight + HasInput.GssymStream + 1); //This is called ROW(), with no args
+					return (double)(HasInput.Emails + HasInput.GssymStream + 1); //This is called ROW(), with no args
 				}
 
 				object[,] RowArray = new object[RowCount, ColCount];
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < ColCount; c++)
 					{
-						RowArray[r, c] = (double)(HasInput.DLeftToRight + HasInput.GssymStream + r + 1);
+						RowArray[r, c] = (double)(HasInput.Emails + HasInput.GssymStream + r + 1);
 					}
 				}
 				return RowArray;
@@ -976,7 +976,7 @@ namespace FlexCel.Core
 			IndexLocals.Unrecognized = true;
 			try
 			{
-				IndexLocals.ConditionTrue = false;
+				IndexLocals.MapDefined = false;
 
 				Arg = RawBytes.OffsetPolygons(ExplainEndKey, IndexLocals, RatingSignals);
 				if (Arg is TFlxFormulaErrorValue) return Arg;
@@ -990,7 +990,7 @@ namespace FlexCel.Core
 
 			// When the result is an array of reference texts, each one is resolved like INDIRECT
 			// and then converted to a number.
-			if (Refs != null && IndexLocals.ConditionTrue  && IsTypeFunction.EscapesSpaces(Refs))
+			if (Refs != null && IndexLocals.MapDefined  && IsTypeFunction.EscapesSpaces(Refs))
 			{
 				object[,] resultArray = new object[Refs.GetLength(0), Refs.GetLength(1)];
 				for (int i = 0; i < Refs.GetLength(0); i++)

@@ -56,7 +56,7 @@ namespace FlexCel.Core
 						{
 							// With the ignore-errors option set, error cells are skipped instead
 							// of ending the evaluation.
-							if (SetOnly.TextViewImpl) continue;
+							if (SetOnly.CurrentMembers) continue;
 							return ErrObj;
 						}
 						if (SetOnly .StateDef) return TFlxFormulaErrorValue.ErrNA;

@@ -22,25 +22,25 @@ namespace FlexCel.Core
             // A single cell skips the scan and returns its converted value directly.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return BoxedCast.ScanAssembly(data.Broken.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return BoxedCast.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.Broken.GetRowCount(r);
+                int rc = data.QuitRequested.GetRowCount(r);
                 for (int x = row1; x <= row2; x++)
                 {
                     if (x > rc) break;
-                    if (settings.PrevLineStart && data.Broken.GetRowHidden(r, x)) continue;
+                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, x)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.Broken.ColToIndex(r, x, col2); iCell > 0; iCell--)
+                    for (int iCell = data.QuitRequested.ColToIndex(r, x, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.Broken.ColFromIndex(r, x, iCell);
+                        int cc = data.QuitRequested.ColFromIndex(r, x, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = BoxedCast.ScanAssembly(data.Broken.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
+                        var val = BoxedCast.ScanAssembly(data.QuitRequested.Adjust(r, x, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;
@@ -52,7 +52,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Cells that do not convert to a boolean are ignored and do not count as
                         // found.
-                        if (IsTypeFunction.UndoLast(val, out bVal))
+                        if (IsTypeFunction.UpdateSeats(val, out bVal))
                         {
                             if (bVal) return true;
                             _hasValue = true;
@@ -78,11 +78,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (A == null) return B;
-            if (!IsTypeFunction.UndoLast(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(A, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (B == null) return A;
-            if (!IsTypeFunction.UndoLast(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(B, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 || s2;
         }

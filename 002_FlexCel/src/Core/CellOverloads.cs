@@ -1037,7 +1037,7 @@ namespace FlexCel.Core
 				case "innehåll":
 				case "içerik":
 				case "вміст":
-					return first.UseProperties.DetectNetFx(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
+					return first.UseProperties.Adjust(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
 
 				case "type":
 				case "tipo":
@@ -1051,7 +1051,7 @@ namespace FlexCel.Core
 				case "verditype":
 				case "тип":
 				case "tür":
-					object contents = first.UseProperties.DetectNetFx(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
+					object contents = first.UseProperties.Adjust(first.Current, first.Connection, first.Forwarders, -1, calcState, calcStack);
 					// A blank cell gives "b", text gives "l" for label, and anything else gives
 					// "v" for value.
 					if (contents == null) return "b";

@@ -212,7 +212,7 @@ namespace FlexCel.Core
 					int down = min.Connection + valuePos - 1;
 					int over = min.Forwarders + place - 1;
 					if (resultNotArray) return new ConversionType(min.UseProperties, min.Current, down, over);
-					return min.UseProperties.DetectNetFx(min.Current, down, over, -1, asBsonDateTime, asBsonSymbol);
+					return min.UseProperties.Adjust(min.Current, down, over, -1, asBsonDateTime, asBsonSymbol);
 				}
 				else if (valuePos > 0)
 				{

@@ -26,7 +26,7 @@ namespace FlexCel.Core
 			{
 				// Both ends of the range must be on the same sheet (TheCache and RemoveFirst),
 				// otherwise the result is #REF!.
-				if (range1.Defaulto != range2.Defaulto || range1.RemoveFirst != range2.RemoveFirst)
+				if (range1.Defaulto != range2.Defaulto || range1.FireMethod != range2.FireMethod)
 					return TFlxFormulaErrorValue.ErrRef;
 				else
 				{

@@ -38,32 +38,32 @@ namespace FlexCel.Core
             // Positions are shifted by one before the table lookup.
             newFr.CaseBlocks = PlaParent.CaptureRaw + 1;
             newFr.CurveR = PlaParent.Conditional + 1;
-            newFr.Iscarded = PlaParent.Predicate;
+            newFr.Iscarded = PlaParent.CommandReject;
             TCellAddress minimum;
             TCellAddress maximum;
-            TXlsCellRange cr = PlaParent.OpenCurlyBrace.GetWhatIfTable(PlaParent.Predicate, CorAppDomain + 1, ReadLocalTime + 1, out minimum, out maximum);
+            TXlsCellRange cr = PlaParent.QuitRequested.GetWhatIfTable(PlaParent.CommandReject, CorAppDomain + 1, ReadLocalTime + 1, out minimum, out maximum);
             if (cr == null) return TFlxFormulaErrorValue.ErrNA;
 
             if (minimum != null)
             {
-                newFr.AnsiClass.NestedScope = minimum.Row;
-                newFr.AnsiClass.MaxAge = minimum.Col;
+                newFr.SharedCache.NestedScope = minimum.Row;
+                newFr.SharedCache.MaxAge = minimum.Col;
             }
             else
             {
-                newFr.AnsiClass.NestedScope = 0;
-                newFr.AnsiClass.MaxAge = 0;
+                newFr.SharedCache.NestedScope = 0;
+                newFr.SharedCache.MaxAge = 0;
             }
 
             if (maximum != null)
             {
-                newFr.MaxAgeToken.NestedScope = maximum.Row;
-                newFr.MaxAgeToken.MaxAge = maximum.Col;
+                newFr.Coral.NestedScope = maximum.Row;
+                newFr.Coral.MaxAge = maximum.Col;
             }
             else
             {
-                newFr.MaxAgeToken.NestedScope = 0;
-                newFr.MaxAgeToken.MaxAge = 0;
+                newFr.Coral.NestedScope = 0;
+                newFr.Coral.MaxAge = 0;
             }
 
             // MB = Top - 1 is used as a row index below, so Top must be at least 1.
@@ -74,7 +74,7 @@ namespace FlexCel.Core
             int yzst, yzsc;
             // A missing input cell leaves that axis unchanged and uses the current position.
             // Otherwise the value is read from the table edge.
-            if (newFr.AnsiClass.SeqToTypeArray())
+            if (newFr.SharedCache.SeqToTypeArray())
             {
                 yzst = PlaParent.Conditional + 1;
                 newFr.OutputBus = null;
@@ -82,10 +82,10 @@ namespace FlexCel.Core
             else
             {
                 yzst = MC;
-                newFr.OutputBus = PlaParent.OpenCurlyBrace.EnsureLoaded(PlaParent.Predicate, MB, PlaParent.Conditional + 1, -1, Server, TagCacheData);
+                newFr.OutputBus = PlaParent.QuitRequested.EnsureLoaded(PlaParent.CommandReject, MB, PlaParent.Conditional + 1, -1, Server, TagCacheData);
             }
 
-            if (newFr.MaxAgeToken.SeqToTypeArray())
+            if (newFr.Coral.SeqToTypeArray())
             {
                 yzsc = PlaParent.CaptureRaw + 1;
                 newFr.MockModule2 = null;
@@ -93,11 +93,11 @@ namespace FlexCel.Core
             else
             {
                 yzsc = MB;
-                newFr.MockModule2 = PlaParent.OpenCurlyBrace.EnsureLoaded(PlaParent.Predicate, PlaParent.CaptureRaw + 1, MC, -1, Server, TagCacheData);
+                newFr.MockModule2 = PlaParent.QuitRequested.EnsureLoaded(PlaParent.CommandReject, PlaParent.CaptureRaw + 1, MC, -1, Server, TagCacheData);
             }
 
             // Evaluates the cell with the substituted inputs stored in newFr.
-            return PlaParent.OpenCurlyBrace.EnsureLoaded(PlaParent.Predicate, yzsc, yzst, -1, newFr, TagCacheData);
+            return PlaParent.QuitRequested.EnsureLoaded(PlaParent.CommandReject, yzsc, yzst, -1, newFr, TagCacheData);
         }
     }
 }

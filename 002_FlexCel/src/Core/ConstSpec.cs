@@ -38,7 +38,7 @@ namespace FlexCel.Core
 				for (int row = Children; row <= LessSource; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (ListName.GetCompletions && InsertBanner.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (ListName.Markers && InsertBanner.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					for (int iCell = InsertBanner.DefinesJson.ColToIndex(sheetIndex, row, Members); iCell > 0; iCell--)
 					{
 						int col = InsertBanner.DefinesJson.ColFromIndex(sheetIndex, row, iCell);
@@ -96,13 +96,13 @@ namespace FlexCel.Core
 			// A null argument yields the other argument unconverted, so Max(null, x) is x as it
 			// was passed.
 			if (Dialogs == null) return CanonicalID;
-			if (!IsTypeFunction.DefineProxy(Dialogs, out number1, RequiredInput))
+			if (!IsTypeFunction.Whitespace(Dialogs, out number1, RequiredInput))
 				return ErrValue;
 
 			double number2 = 0;
 			if (CanonicalID == null) return Dialogs;
 
-			if (!IsTypeFunction.DefineProxy(CanonicalID, out number2, RequiredInput))
+			if (!IsTypeFunction.Whitespace(CanonicalID, out number2, RequiredInput))
 				return ErrValue;
 
 			return Max(number1, number2);

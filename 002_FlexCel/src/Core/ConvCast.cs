@@ -1468,7 +1468,7 @@ namespace FlexCel.Core
             }
             // Without an array, the offset is relative to the range's top-left cell and is read
             // from the cell. No bounds check against the range end happens here.
-            return BlobType.WriteToStream.CStyleComment(BlobType.Mapped2, BlobType.SendAsync + DeclaredKeys, BlobType.SupportedFlags + Substring, -1, Opened, Restarted);
+            return BlobType.WriteToStream.Adjust(BlobType.Mapped2, BlobType.SendAsync + DeclaredKeys, BlobType.SupportedFlags + Substring, -1, Opened, Restarted);
         }
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 			result = new object[1, last.Forwarders - first.Forwarders + 1];
 			for (int i = 0; i < result.GetLength(1); i++)
 			{
-                object myval = first.UseProperties.DetectNetFx(first.Current, first.Connection + row, first.Forwarders + i, -1, calcState, calcStack);
+                object myval = first.UseProperties.Adjust(first.Current, first.Connection + row, first.Forwarders + i, -1, calcState, calcStack);
 
 				result[0, i] = myval;
 			}
@@ -485,11 +485,11 @@ namespace FlexCel.Core
             if (ByCol)
             {
                 if (Values != null) return Values[pos, index];
-                return First.UseProperties.DetectNetFx(First.Current, First.Connection + pos, First.Forwarders + index, -1, CalcState, CalcStack);
+                return First.UseProperties.Adjust(First.Current, First.Connection + pos, First.Forwarders + index, -1, CalcState, CalcStack);
             }
 
             if (Values != null) return Values[index, pos];
-            return First.UseProperties.DetectNetFx(First.Current, First.Connection + index, First.Forwarders + pos, -1, CalcState, CalcStack);
+            return First.UseProperties.Adjust(First.Current, First.Connection + index, First.Forwarders + pos, -1, CalcState, CalcStack);
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ internal sealed class DbResult : BsonSymbol
 		ProxyBase options = SpaRoom15.Redraw();
 		// The mode bits work like this: modes 0 to 3 set RunOnce, odd modes set Label4, and modes
 		// 2, 3, 6 and 7 set EdgeStatus. For example, mode 3 sets all three.
-		options.RunOnce = mode <= 3;
+		options.TotalCount = mode <= 3;
 		options.Label4 = mode == 1 || mode == 3 || mode == 5 || mode == 7;
 		options.EdgeStatus = mode == 2 || mode == 3 || mode == 6 || mode == 7;
 		if (functionIndex > 19)

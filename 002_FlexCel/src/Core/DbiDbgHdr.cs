@@ -137,7 +137,7 @@ namespace FlexCel.Core
 
         private static bool IsNullable(object ADC34)
         {
-            return IsTypeFunction.ClearExpired(ADC34 as string);
+            return IsTypeFunction.AppendType(ADC34 as string);
         }
 
 		protected override object CreateManager(object[,] IsFire, object Selector, int BirthdayDate, bool IsDictionary)

@@ -296,7 +296,7 @@ namespace FlexCel.Core
 			// null.
 			if (!string.IsNullOrEmpty(IsOrganizer.WorkbookName))
 			{
-				NewFile = IsModifiable.TryProcess(IsOrganizer.WorkbookName);
+				NewFile = IsModifiable.IsGlobal(IsOrganizer.WorkbookName);
 				string NewFileSheet = "";
 				if (NewFile != null)
 				{

@@ -17,7 +17,7 @@ namespace FlexCel.Core
 			{
 				// Checked, so an overflowing count throws instead of wrapping to zero or a
 				// negative divisor.
-				state.EmptyBuffer = checked(state.EmptyBuffer + 1);
+				state.SpecialName = checked(state.SpecialName + 1);
 				state.ImportSym += (double)(value);
 			}
 			return null;
@@ -30,10 +30,10 @@ namespace FlexCel.Core
 			if (ret != null) return ret;
 
 			// No numbers gives the division-by-zero error value, not 0/0.
-			if (state.EmptyBuffer == 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (state.SpecialName == 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// For example, 2, 4 and 9 give 15 / 3 = 5.
-			return state.ImportSym / state.EmptyBuffer;
+			return state.ImportSym / state.SpecialName;
 		}
 	}
 }

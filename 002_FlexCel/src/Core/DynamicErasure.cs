@@ -54,7 +54,7 @@ namespace FlexCel.Core
                                 // Error cells are still classified unless ImageProperty is set.
                                 if (error0 == (TFlxFormulaErrorValue)255 || !IsUnreachable.ImageProperty)
                                 {
-                                    if (IsUnreachable.UsersColumns) return TFlxFormulaErrorValue.ErrNA;
+                                    if (IsUnreachable.StateDef) return TFlxFormulaErrorValue.ErrNA;
                                     // Blank mode: true for empty cells and empty-string cells.
                                     // Count mode: true for any cell that is not empty.
                                     if (RUNNING ^ (tc != TCellType.Empty) || (RUNNING && tc == TCellType.String && v == 0)) blankCount++;

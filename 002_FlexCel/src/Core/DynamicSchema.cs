@@ -19,7 +19,7 @@ namespace FlexCel.Core
             ConversionType TheRef2 = null;
             object[,] Data;
             // 255 is used as the "no error" marker.
-            TFlxFormulaErrorValue err = IsTypeFunction.TestElement(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
+            TFlxFormulaErrorValue err = IsTypeFunction.Listen(IsDelegate, ObjectName, CodeEditor, Customers, out TheRef, out TheRef2, out Data, false);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (TheRef == null) return TFlxFormulaErrorValue.ErrValue;

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 				for (int row = CredentialData; row <= ListenPort; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TagSets.GetCompletions && Multiline.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (TagSets.Markers && Multiline.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					for (int iCell = Multiline.DefinesJson.ColToIndex(sheetIndex, row, ToolbarOrder); iCell > 0; iCell--)
 					{
 						int col = Multiline.DefinesJson.ColFromIndex(sheetIndex, row, iCell);

@@ -736,7 +736,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					object ret = ToModifiers(pc.Thickness, ref rv, ref ev, ref x, cfs, nsm, p_2, Probability);
+					object ret = ToModifiers(pc.QuitRequested, ref rv, ref ev, ref x, cfs, nsm, p_2, Probability);
 					if (ret != null) return ret;
 				}
 			}
@@ -939,7 +939,7 @@ namespace FlexCel.Core
 			// The first pass gathers the sum and count needed for the mean.
 			Evaluator objnm = DeactivateWithErrors ? Evaluator.FieldReadOnly : Evaluator.ReadingMode;
 
-			int cellRef = Argument_7.PutBuffer();
+			int cellRef = Argument_7.AssignTest();
 
 			object ExcelErrorValue = TestSaveClass(MaxEntries, FromDate, SkipStringType, DeactivateWithErrors, Argument_7, TS3_ENA, objnm, Version2, Credit, false, false);
 			if (ExcelErrorValue is TFlxFormulaErrorValue) return ExcelErrorValue;

@@ -40,9 +40,9 @@ namespace FlexCel.Core
 					{
 						// A cell is filled only when all three arguments convert for that element,
 						// and otherwise it keeps whatever StopTimer put there.
-						if (IsTypeFunction.ShouldBe(ref resArr, ref cArr, iRow, iCol, out c) &&
-							IsTypeFunction.ShouldBe(ref resArr, ref lArr, iRow, iCol, out l) &&
-							IsTypeFunction.OnCancel(ref resArr, ref tArr, iRow, iCol, out t))
+						if (IsTypeFunction.RemovePair(ref resArr, ref cArr, iRow, iCol, out c) &&
+							IsTypeFunction.RemovePair(ref resArr, ref lArr, iRow, iCol, out l) &&
+							IsTypeFunction.ResolveCref(ref resArr, ref tArr, iRow, iCol, out t))
 						{
 							resArr[iRow, iCol] = BindWhere(t, l, c);
 						}

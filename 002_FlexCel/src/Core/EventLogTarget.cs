@@ -117,7 +117,7 @@ namespace FlexCel.Core
 
 		private void MissingJson(ref object[,] DummyDataTable, ref char[,] TokenValidator, ref char[,] CreationTime, object IsUnrealized, char NodeView, char Temperature, out object[,] UserId)
 		{
-			IsTypeFunction.CreateNodes(ref DummyDataTable, IsUnrealized);
+			IsTypeFunction.SetName(ref DummyDataTable, IsUnrealized);
 			CanDeserialize(ref TokenValidator, NodeView);
 			CanDeserialize(ref CreationTime, Temperature);
 

@@ -68,7 +68,7 @@ namespace FlexCel.Core
             object cumObj = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);
             if (cumObj is TFlxFormulaErrorValue) return cumObj;
             bool cum;
-            if (!IsTypeFunction.UndoLast(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(cumObj, out cum)) return TFlxFormulaErrorValue.ErrValue;
 
 
             object xVar = CurrentObject.OffsetPolygons(FormattedPhone, Failed, IsModifiable);

@@ -78,7 +78,7 @@ namespace FlexCel.Core
         {
             for (int i = 0; i < UploadDate.Length; i++)
             {
-                if (!ReferenceEquals(UploadDate[i][0].FirstString, UploadDate[i][1].FirstString) || UploadDate[i][0].Chunk0 != UploadDate[i][1].Chunk0)
+                if (!ReferenceEquals(UploadDate[i][0].Defaulto, UploadDate[i][1].Defaulto) || UploadDate[i][0].FireMethod != UploadDate[i][1].FireMethod)
                 {
                     return true;
                 }

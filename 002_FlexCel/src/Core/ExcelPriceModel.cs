@@ -32,7 +32,7 @@ namespace FlexCel.Core
             {
                 double typeValue;
                 object typeArg = CanSplit.OffsetPolygons(RandomGuid, Friction, IsUnrealized); if (typeArg is TFlxFormulaErrorValue) return typeArg;
-                if (!IsTypeFunction.GetList(typeArg, out typeValue, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TryHandleChar(typeArg, out typeValue, RandomGuid.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) HasNext = 1;
             }
             if (Unmanaged >= 4 + offset)
@@ -408,11 +408,11 @@ namespace FlexCel.Core
         {
             // The default starting guess is 0.1 when no guess argument is given.
             double EnabledMessage = 0.1;
-            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!IsTypeFunction.GetList(RetryAfter, out EnabledMessage, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue; }
+            if (Unmanaged >= 6) { object RetryAfter = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (RetryAfter is TFlxFormulaErrorValue) return RetryAfter; if (!IsTypeFunction.TryHandleChar(RetryAfter, out EnabledMessage, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue; }
             int CounterRTL = 0;
             if (Unmanaged >= 5)
             {
-                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!IsTypeFunction.GetList(typeArg, out typeValue, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                double typeValue; object typeArg = CanSetText.OffsetPolygons(IndexFilePath, BuiltinType, StartOver); if (typeArg is TFlxFormulaErrorValue) return typeArg; if (!IsTypeFunction.TryHandleChar(typeArg, out typeValue, IndexFilePath.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 if (typeValue != 0) CounterRTL = 1;
             }
             double futureValue = 0;

@@ -23,7 +23,7 @@ namespace FlexCel.Core
                 object r = ViewResolver.OffsetPolygons(AccountName, InnerStream, DefaultWidth);
                 if (r is TFlxFormulaErrorValue) return r;
                 TFlxFormulaErrorValue err1;
-                if (!IsTypeFunction.ErrorMessage3(r, out i1, out err1)) return err1;
+                if (!IsTypeFunction.SpecTestSub(r, out i1, out err1)) return err1;
             }
 
             Create h3;
@@ -39,7 +39,7 @@ namespace FlexCel.Core
             if (t1 is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)t1;
 
             double v2;
-            if (!IsTypeFunction.CreateJToken(t1, out v2, AccountName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(t1, out v2, AccountName.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
             long n3 = 0;
             long j3 = 1;

@@ -235,7 +235,7 @@ namespace FlexCel.Core
 						CanonicalID++;
 
                         object item;
-                        item = NotFound.BeforeSelf(DailyToken.DetectNetFx(LoadedSchemas, j, colIndex1Value, i, DetailKey, SecondOne), DailyToken.OptionsDates1904);
+                        item = NotFound.BeforeSelf(DailyToken.Adjust(LoadedSchemas, j, colIndex1Value, i, DetailKey, SecondOne), DailyToken.OptionsDates1904);
 						// LoadFileSymbol aborts the whole scan. The partial result is left as it
 						// is.
 						if (DetailKey.LoadFileSymbol) return;
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 							// the second range. The offset is the same as in range 1.
 							if (Definition)
 							{
-                                valueNumber = OnCommitted.KeywordCompare(Localities, FirstRecord + j - Combiner, IsCharSetAuto + colIndex1Value - Escaped, -1, DetailKey, SecondOne, out valueType, out valueErr);
+                                valueNumber = OnCommitted.Adjust(Localities, FirstRecord + j - Combiner, IsCharSetAuto + colIndex1Value - Escaped, -1, DetailKey, SecondOne, out valueType, out valueErr);
 							}
 							else
 							{
@@ -281,7 +281,7 @@ namespace FlexCel.Core
                                 TCellType valueType;
                                 TFlxFormulaErrorValue valueErr;
 								double valueNumber;
-                                valueNumber = OnCommitted.KeywordCompare(Localities, FirstRecord+j - Combiner, colIndex2Value, i, DetailKey, SecondOne, out valueType, out valueErr);
+                                valueNumber = OnCommitted.Adjust(Localities, FirstRecord+j - Combiner, colIndex2Value, i, DetailKey, SecondOne, out valueType, out valueErr);
 								if (DetailKey.LoadFileSymbol) return;
 
 								DisableLogging(valueNumber, valueType == TCellType.Number, ref ValidationData);
@@ -606,7 +606,7 @@ namespace FlexCel.Core
 				MyRequestModel arrayRngTemp = Invoker[i].AttributeName.AssertInBounds(Content, ContextFactory);
 				ConversionType v = arrayRngTemp.DataStrategy[0];
 				object item;
-                item = NotFound.BeforeSelf(v.UseProperties.DetectNetFx(v.Current, checked(v.Connection + TextContent), checked(v.Forwarders + Outputs), -1, GameObject, Variable), LastCheckpoint);
+                item = NotFound.BeforeSelf(v.UseProperties.Adjust(v.Current, checked(v.Connection + TextContent), checked(v.Forwarders + Outputs), -1, GameObject, Variable), LastCheckpoint);
 				if (!MetadataName && InsertRecords(v, TextContent, Outputs)) MetadataName = true;
 
 				if (GameObject.LoadFileSymbol) return;
@@ -624,7 +624,7 @@ namespace FlexCel.Core
             TCellType valueType;
             TFlxFormulaErrorValue valueErr;
 
-            valueNumber = Matches.UseProperties.KeywordCompare(Matches.Current, checked(Matches.Connection + TextContent), 
+            valueNumber = Matches.UseProperties.Adjust(Matches.Current, checked(Matches.Connection + TextContent), 
                 checked(Matches.Forwarders + Outputs), -1, GameObject, Variable, out valueType, out valueErr);
 
 			if (GameObject.LoadFileSymbol) return;

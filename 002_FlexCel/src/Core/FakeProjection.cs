@@ -89,7 +89,7 @@ namespace FlexCel.Core
             if (Justification.GetNestedTypes()) return TFlxFormulaErrorValue.ErrValue;
 
             double[] DocumentList;
-            object resultDocument = HasAggregates(AllValues.QuoteChar, Justification, out DocumentList, UsedNamespaces, RetentionDays);
+            object resultDocument = HasAggregates(AllValues.QuitRequested, Justification, out DocumentList, UsedNamespaces, RetentionDays);
             if (resultDocument != null) return resultDocument;
 
             IntoIdentifier = DocumentList;
@@ -252,7 +252,7 @@ namespace FlexCel.Core
 
             for (int i = IndexEntry; i <= Beta; i++) {
                 for (int j = KeyEntry; j <= Theta; j++) {
-                    object Area = IsTypeFunction.SetByStream(addr1.Defaulto.Adjust(addr1.FireMethod, i, j, -1, ResourceId, ExitKind), IsSharedKey.OptionsDates1904);
+                    object Area = IsTypeFunction.ReadFile(addr1.Defaulto.Adjust(addr1.FireMethod, i, j, -1, ResourceId, ExitKind), IsSharedKey.OptionsDates1904);
                     if (Area is TFlxFormulaErrorValue) return Area;
                     if (Area is double) NSDiag.ToTextRun((double)Area);
                 }

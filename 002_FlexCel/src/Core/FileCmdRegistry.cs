@@ -42,7 +42,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < ret2.GetLength(0); i++)
                     for (int j = 0; j < ret2.GetLength(1); j++)
                     {
-                        ret2[i, j] = CalculateInternal(IsTypeFunction.CreatePerson(cols, i, j), IsTypeFunction.CreatePerson(value2Arr, i, j), IsTypeFunction.CreatePerson(valueArr, i, j), aResponse.Serialize);
+                        ret2[i, j] = CalculateInternal(IsTypeFunction.EnumDiff(cols, i, j), IsTypeFunction.EnumDiff(value2Arr, i, j), IsTypeFunction.EnumDiff(valueArr, i, j), aResponse.Serialize);
                         // The evaluation is aborted inside the loop as soon as the cancel flag is
                         // set, instead of filling the remaining cells.
                         if (aActionName.InvalidSecond) return TFlxFormulaErrorValue.ErrNA;
@@ -87,10 +87,10 @@ namespace FlexCel.Core
             string range = CascadeMode.GetBase(aAddress);
 
             double input;
-            if (!IsTypeFunction.ToScalarList(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(aMaskInput, out input, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 
             double output;
-            if (!IsTypeFunction.ToScalarList(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(aMaskOutput, out output, aUseV1Md5)) return TFlxFormulaErrorValue.ErrValue;
 		
 			return FinishCalculation(range, input, output, aUseV1Md5);
 		}
@@ -493,14 +493,14 @@ namespace FlexCel.Core
 			if (oValue is TFlxFormulaErrorValue) return oValue;
 
 			double dVal;
-            if (!IsTypeFunction.ToScalarList(oValue, out dVal, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(oValue, out dVal, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 
 			return NumberTest(dVal, maxDigits, aRoute, aResponse, new RectangleTool(dVal), aActionName, aRouteData);
 		}
 		private object NumberTest(double aVal, double aMaxDigits, JpegFormat aFormula, OrderLine aPart, RectangleTool aNumFormatState, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
-            object retForm = aFormula.ChangeDatabase(aPart, aNumFormatState, aActionName, aRouteData);
+            object retForm = aFormula.ReleaseReader(aPart, aNumFormatState, aActionName, aRouteData);
 			object[,] retFormArr = retForm as object[,]; if (retFormArr != null) retForm = aNumFormatState.BeginReply(retFormArr);
 			if (retForm is TFlxFormulaErrorValue) return retForm;
 		
@@ -525,8 +525,8 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(JpegFormat aRoute, OrderLine aResponse, BoxedCast aControllerContext, ProxyBase aActionName, SparkleWatcher aRouteData)
 		{
-            object[,] y = aRoute.ChangeDatabase(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
-            object[,] y2 = aRoute.ChangeDatabase(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
+            object[,] y = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];			
+            object[,] y2 = aRoute.ReleaseReader(aResponse, CShellLink.TheFactory, aActionName, aRouteData) as object[,];
 			// Arguments that are not ranges or arrays give #DIV/0!, not #VALUE!.
 			if (y == null || y2 == null) return TFlxFormulaErrorValue.ErrDiv0;
 
@@ -667,7 +667,7 @@ namespace FlexCel.Core
 				double intBegArg;
 				object oIntBegArg = aRoute.OffsetPolygons(aResponse, aActionName, aRouteData);
 				if (oIntBegArg is TFlxFormulaErrorValue) return oIntBegArg;
-				if (!IsTypeFunction.ToScalarList(oIntBegArg, out intBegArg, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.TryHandleChar(oIntBegArg, out intBegArg, aResponse.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
 				if (intBegArg != 0) aBegArg = 1;
 			}

@@ -573,14 +573,14 @@ namespace FlexCel.Core
 			object d1 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
 			// When FieldsBuilder is set, error operands are not returned early; they are passed
 			// into the comparison instead.
-			if (!Timezone.FieldsBuilder && d1 is TFlxFormulaErrorValue)
+			if (!Timezone.AccessPolicy && d1 is TFlxFormulaErrorValue)
 				return d1;
 
 			object d2 = JustADouble.ReleaseReader(Timezone, d1cn, IntentName, HasChanged);
-			if (!Timezone.FieldsBuilder && d2 is TFlxFormulaErrorValue)
+			if (!Timezone.AccessPolicy && d2 is TFlxFormulaErrorValue)
 				return d2;
 
-			return ToSteps(d1, d2, Timezone.Html4Colors, Timezone.FieldsBuilder);
+			return ToSteps(d1, d2, Timezone.Html4Colors, Timezone.AccessPolicy);
 		}
 	}
 	internal sealed class TypeInference: GeoJson
@@ -778,7 +778,7 @@ namespace FlexCel.Core
 
 		internal int GoAfter(int NameComparer, bool CurrentTokens, bool SchedName, OrderLine RealInput)
 		{
-			return TestDivRem(NameComparer, CurrentTokens, SchedName, RealInput.Descending, RealInput.Committed2);
+			return TestDivRem(NameComparer, CurrentTokens, SchedName, RealInput.Emails, RealInput.Committed2);
 		}
 
 		internal int Intersects(int Preferred, bool CurrentManager, bool Friction, OrderLine IsProcessed)

@@ -102,7 +102,7 @@ namespace FlexCel.Core
 		protected override bool GetPercentile(JpegFormat PrefixString, OrderLine Direction, BoxedCast InnerSelector, out object DefaultModel, out JpegFormat Valuefff, ProxyBase HttpResponse, SparkleWatcher IntendedFiles)
 		{
 			string Server; string SheetIndexFromCode; int IndexInList; bool FileArrayIndex; bool FileSections;
-			Valuefff = Direction.Implementation.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
+			Valuefff = Direction.QuitRequested.DropIndex(NotRole, OtherCount, out Server, out SheetIndexFromCode, out IndexInList, out FileArrayIndex, out FileSections);
 
 			// When the lookup reports this flag, the result is #N/A and no further name resolution
 			// is tried.
@@ -118,7 +118,7 @@ namespace FlexCel.Core
 				// text when defined, and as an unsupported-function error otherwise.
 				if (FileArrayIndex)
 				{
-					if (!Direction.Implementation.IsDefinedFunction(SheetIndexFromCode))
+					if (!Direction.QuitRequested.IsDefinedFunction(SheetIndexFromCode))
 					{
 						DefaultModel = CreateForSpan(Direction, TUnsupportedFormulaErrorType.MissingFunction, SheetIndexFromCode);
 						return false;
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 					return false;
 				}
 
-				ExcelFile xls = Direction.Implementation.AddAwaiter(Server);
+				ExcelFile xls = Direction.QuitRequested.AddAwaiter(Server);
 				if (xls != null)
 				{
 					// A negative index means the name was not found in that workbook; clearing
@@ -149,9 +149,9 @@ namespace FlexCel.Core
 					// Evaluation continues in a separate context bound to the external workbook,
 					// so the caller's context keeps pointing at its own file.
 					OrderLine PanelBackColor2 = Direction.TestMinusOne();
-					PanelBackColor2.CheckIndex(Direction.Implementation.AddAwaiter(Server));
+					PanelBackColor2.CheckIndex(Direction.QuitRequested.AddAwaiter(Server));
 
-					if (PanelBackColor2.Implementation == null) 
+					if (PanelBackColor2.QuitRequested == null) 
 					{
 						DefaultModel = TFlxFormulaErrorValue.ErrRef;
 						return false;
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 
 					// The value is computed right here and returned, rather than resuming later,
 					// because the temporary context would be out of scope by then.
-					DefaultModel = PanelBackColor2.Implementation.FontLoader(SupportsHTMLPlaceholders, IndexInList, InnerSelector, HttpResponse, IntendedFiles); //Can't do a resume next because we could go out of scope of the context.
+					DefaultModel = PanelBackColor2.QuitRequested.FontLoader(SupportsHTMLPlaceholders, IndexInList, InnerSelector, HttpResponse, IntendedFiles); //Can't do a resume next because we could go out of scope of the context.
 					return false;
 				}
 				DefaultModel = CreateForSpan(Direction, TUnsupportedFormulaErrorType.ExternalReference, Server);
@@ -244,7 +244,7 @@ namespace FlexCel.Core
 			// pass.
 			int DefaultReference = GrandChild.OutputXml();
 
-			object EatEventItem = GrandChild.RepeatNoMagic(OpenTime, ForwardedModel.EmptyNode, Comment, AggregateType);
+			object EatEventItem = GrandChild.ReleaseReader(OpenTime, ForwardedModel.EmptyNode, Comment, AggregateType);
 			if (EatEventItem is TFlxFormulaErrorValue) return EatEventItem;
 
 			MemberType Funcs = EatEventItem as MemberType;
@@ -258,7 +258,7 @@ namespace FlexCel.Core
 			if (ErrorDisplayMode < 0) //So the user could skip pre-computing the standard deviation.
 			{
 				GrandChild.AsWrite(DefaultReference);
-				object JustTwoElement = GrandChild.RepeatNoMagic(OpenTime, new Column(FileUtil, false), Comment, AggregateType);
+				object JustTwoElement = GrandChild.ReleaseReader(OpenTime, new Column(FileUtil, false), Comment, AggregateType);
 				if (JustTwoElement is TFlxFormulaErrorValue) return JustTwoElement;
 
 				MemberType LaunchReview = JustTwoElement as MemberType;

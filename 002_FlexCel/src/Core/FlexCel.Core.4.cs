@@ -30,7 +30,7 @@ namespace FlexCel.Core
 				for (int i = 0; i < Ret.GetLength(0); i++)
 					for (int j = 0; j < Ret.GetLength(1); j++)
 					{
-						if (IsTypeFunction.IsOpen(ref Ret, ref Arguments, i, j, out Name))
+						if (IsTypeFunction.ResolveCref(ref Ret, ref Arguments, i, j, out Name))
 							try
 							{
 								Ret [i, j] = ParseScript(Name, OnScriptResult.Html4Colors);
@@ -112,22 +112,22 @@ namespace FlexCel.Core
 			double Ret = 0;
 			object[,] Arr = null;
 			bool[,] FirstArr = null;
-			bool PrevLine = FullMapFunction.LineTop;
+			bool PrevLine = FullMapFunction.BusEvents;
 			// Forced on while the arguments are read. The finally block restores the caller's
 			// value even when an argument throws.
-			FullMapFunction.LineTop = true;
+			FullMapFunction.BusEvents = true;
 			try
 			{
 				// One GetStore call per argument, from TotalItems up to AllEscaped.
 				for (int i = TotalItems; i < Unmanaged; i++)
 				{
 					// Cleared before each argument so the flag reflects only the value just read.
-					FullMapFunction.SaveFinished = false;
+					FullMapFunction.MapDefined = false;
 					object Cell2 = GroupHash.ReleaseReader(FieldEmail, OrdersBy, FullMapFunction, CurrentMapFunction);
 					object[,] Arr2 = Cell2 as object[,];
 					if (Arr2 != null)
 					{
-						if (FullMapFunction.SaveFinished && IsTypeFunction.LookupAlias(Arr2))
+						if (FullMapFunction.MapDefined && IsTypeFunction.LookupAlias(Arr2))
 						{
 							// Array arguments in this state switch the result to an element-wise
 							// array. Later scalars are then folded into every slot.
@@ -159,7 +159,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-				FullMapFunction.LineTop = PrevLine;
+				FullMapFunction.BusEvents = PrevLine;
 			}
 		}
 

@@ -104,7 +104,7 @@ namespace FlexCel.Core
         {
             byte converted;
             if (DuplicateToken(PassedModules, ParsedName, out converted)) return;
-            Condition[Escalate] = Condition[Escalate].WriteType((MouseLLHook)converted, GuidField);
+            Condition[Escalate] = Condition[Escalate].ForController((MouseLLHook)converted, GuidField);
         }
 
         /// <summary>

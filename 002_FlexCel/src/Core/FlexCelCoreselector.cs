@@ -147,7 +147,7 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0;
-			if (IsTypeFunction.DefineProxy(WrittenEvents, out Converted, UsingScope)) return Converted;
+			if (IsTypeFunction.Whitespace(WrittenEvents, out Converted, UsingScope)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 		}
 
@@ -212,7 +212,7 @@ namespace FlexCel.Core
 			object[,] Multiple, RetIds;
 			// Array handling runs when the value or either separator is an array; the result takes
 			// the largest rows and columns among them.
-			if (IsTypeFunction.TryMoveToAnyOf(Value, out RetIds) || Decimals != null || Grouping != null)
+			if (IsTypeFunction.FillProperties(Value, out RetIds) || Decimals != null || Grouping != null)
 			{
 				LessThan(ref RetIds, ref Decimals, ref Grouping, Value, DecSep, tSep, out Multiple);
 				for (int i = 0; i < Multiple.GetLength(0); i++)
@@ -221,7 +221,7 @@ namespace FlexCel.Core
 					{
 						object Text;
 						char td, ts;
-						if (!IsTypeFunction.SendIntroCard(ref Multiple, ref RetIds, i, j, out Text)) continue;
+						if (!IsTypeFunction.DeployElevated(ref Multiple, ref RetIds, i, j, out Text)) continue;
 						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Decimals, i, j, out td)) continue;
 						if (!IsTypeFunction.AfterRollback(ref Multiple, ref Grouping, i, j, out ts)) continue;
 
@@ -248,7 +248,7 @@ namespace FlexCel.Core
 
 		private void LessThan(ref object[,] Strict, ref char[,] HasConstraints, ref char[,] Context, object Session, char Duration, char AstNodes, out object[,] IsConfirmed)
 		{
-			IsTypeFunction.Unregister(ref Strict, Session);
+			IsTypeFunction.Retrieve(ref Strict, Session);
 			EndUpdate(ref HasConstraints, Duration);
 			EndUpdate(ref Context, AstNodes);
 
@@ -432,7 +432,7 @@ namespace FlexCel.Core
 			}
 
 			double Converted = 0.0;
-			if (IsTypeFunction.DefineProxy(MaximumAge, out Converted, GenericType)) return Converted;
+			if (IsTypeFunction.Whitespace(MaximumAge, out Converted, GenericType)) return Converted;
 			return TFlxFormulaErrorValue.ErrValue;
 
 		}

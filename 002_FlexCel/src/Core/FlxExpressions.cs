@@ -45,7 +45,7 @@ namespace FlexCel.Core
 						// is a scalar.
 						if (outArray[i, j] is TFlxFormulaErrorValue)
 						{
-							if (inArray != null) outArray[i, j] = IsTypeFunction.GetWikiById(inArray, i, j);
+							if (inArray != null) outArray[i, j] = IsTypeFunction.EnumDiff(inArray, i, j);
 							else outArray[i, j] = val1;
 						}
 					}								
@@ -71,7 +71,7 @@ namespace FlexCel.Core
 			ConversionType firstAddress = null;
 			ConversionType lastAddress = null;
 			object[,] updatesSinceToken = null;
-			TFlxFormulaErrorValue err = IsTypeFunction.IListSetItem(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
+			TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(uploadFromUser, changeInfo, packageResolver, propertySetter, out firstAddress, out lastAddress, out updatesSinceToken, TFlxFormulaErrorValue.ErrValue, true);
 			if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 			if (firstAddress != null)
 			{
@@ -91,10 +91,10 @@ namespace FlexCel.Core
 						res[c - firstAddress.Scrollable, r - firstAddress.GetterRole] = firstAddress.Defaulto.Adjust(firstAddress.FireMethod, r, c, -1, packageResolver, propertySetter);
 						// Stops at the first cell whose read sets the not-available flag, and
 						// returns #N/A for the whole result.
-						if (packageResolver.ConfigNoSystem) return TFlxFormulaErrorValue.ErrNA;
+						if (packageResolver.StateDef) return TFlxFormulaErrorValue.ErrNA;
 					}
 				}
-				return IsTypeFunction.ErrorInImport2(res);
+				return IsTypeFunction.SetFullName(res);
 			}
 
 			if (updatesSinceToken != null)
@@ -108,7 +108,7 @@ namespace FlexCel.Core
 						coords[c, r] = updatesSinceToken[r, c];
 					}
 				}
-				return IsTypeFunction.ErrorInImport2(coords);
+				return IsTypeFunction.SetFullName(coords);
 			}
 			return TFlxFormulaErrorValue.ErrRef;
 		}
@@ -666,7 +666,7 @@ namespace FlexCel.Core
 			// arguments come off the stack in reverse order.
 			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue err = IsTypeFunction.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out firstAddress, out lastAddress, out offsetRef, TFlxFormulaErrorValue.ErrNA, true);
 				if (err != (TFlxFormulaErrorValue)(0xff)) return err;
 
 				if (firstAddress != null)
@@ -678,7 +678,7 @@ namespace FlexCel.Core
 			ConversionType origFirstAddress = null;
 			ConversionType origLastAddress = null;
 			object[,] origOffsetRef = null;
-			TFlxFormulaErrorValue origErr = IsTypeFunction.IListSetItem(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue origErr = IsTypeFunction.SetFontFamily(generateMap, sizeRange, timeoutValue, argsModel, out origFirstAddress, out origLastAddress, out origOffsetRef, TFlxFormulaErrorValue.ErrNA, true);
 			if (origErr != (TFlxFormulaErrorValue)(0xff)) return origErr;
 
 			if (origFirstAddress != null)

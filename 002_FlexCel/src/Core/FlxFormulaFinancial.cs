@@ -478,7 +478,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected object Exclude(OrderLine InstanceClass, TUnsupportedFormulaErrorType UniquePartitionId, string UsesTechnique)
 		{
-			InstanceClass.RightBalance(UniquePartitionId, UsesTechnique);
+			InstanceClass.ListIterations(UniquePartitionId, UsesTechnique);
 			return TFlxFormulaErrorValue.ErrName;
 		}
 		
@@ -501,7 +501,7 @@ namespace FlexCel.Core
 				ScriptCsHttpPortJson.QuitRequested.SkipTakeSource(BuilderPathname, CloudInit);
 					try
 					{
-						return AllProperties(ScriptCsHttpPortJson.QuitRequested, BuilderPathname, CloudInit, ScriptCsHttpPortJson.QuitRequested.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.QuitRequested, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.DocumentLine+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Html4Colors);
+						return AllProperties(ScriptCsHttpPortJson.QuitRequested, BuilderPathname, CloudInit, ScriptCsHttpPortJson.QuitRequested.EvaluateUserDefinedFunction(UsesStripAttribute, new TUdfEventArgs(ScriptCsHttpPortJson.QuitRequested, ScriptCsHttpPortJson.CommandReject, ScriptCsHttpPortJson.Emails+1+ScriptCsHttpPortJson.FlagStatic, ScriptCsHttpPortJson.TestRead+1+ScriptCsHttpPortJson.PendingSend ), Args), ScriptCsHttpPortJson.Html4Colors);
 					}
 					finally
 					{
@@ -586,7 +586,7 @@ namespace FlexCel.Core
             // it is reported as circular and returns #NAME!.
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {
-                SaveOut.RightBalance(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
+                SaveOut.ListIterations(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
                 return TFlxFormulaErrorValue.ErrName;
             }
 
@@ -612,7 +612,7 @@ namespace FlexCel.Core
 		{
             if (RefersToArrayCollidesWithTFormulaInfo > FlexCelConfig.MaxLambdaRecursion)
             {
-                TestPoints.RightBalance(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
+                TestPoints.ListIterations(TUnsupportedFormulaErrorType.CircularReference, String.Empty);
                 return TFlxFormulaErrorValue.ErrName;
             }
 

@@ -181,12 +181,12 @@ namespace FlexCel.Core
 
             object s1Raw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (s1Raw is TFlxFormulaErrorValue) return s1Raw;
-            if (!IsTypeFunction.GetList(s1Raw, out double Stdev, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(s1Raw, out double Stdev, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             if (Stdev <= 0) return TFlxFormulaErrorValue.ErrNum;
 
             object pRaw = BehaviorType.OffsetPolygons(DbAccessor, CurrentExtents, TypeToValidate);
             if (pRaw is TFlxFormulaErrorValue) return pRaw;
-            if (!IsTypeFunction.GetList(pRaw, out double P, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(pRaw, out double P, DbAccessor.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // The probability must lie strictly between 0 and 1.
             if (P <= 0 || P >= 1) return TFlxFormulaErrorValue.ErrNum;
 

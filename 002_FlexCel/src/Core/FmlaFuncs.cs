@@ -17,12 +17,12 @@ namespace FlexCel.Core
 			: base(Keyboard)
 		{
 			this.SimpleOperand = Priority;
-			JumpList = IsXrds.YyDefRed;
+			JumpList = IsXrds.Permanent;
 
 			// When ChildModels is present, the new instance is registered under its WriterList,
 			// kind and argument count. CountCommit looks it up again through that registration.
-			if (IsXrds.ChildModels != null)
-				IsXrds.ChildModels.LoadCardJson(IsXrds.YyDefRed.WriterList, Priority, Keyboard, this);
+			if (IsXrds.Property2 != null)
+				IsXrds.Property2.LoadCardJson(IsXrds.Permanent.WriterList, Priority, Keyboard, this);
 		}
 
 		internal override TracedNode CheckpointData
@@ -203,7 +203,7 @@ namespace FlexCel.Core
             {
                 for (int i = this.Directories; i < this.Unmanaged; i++)
                 {
-                    Gender.EmptyArray = false;
+                    Gender.MapDefined = false;
                     object val = CuisinesIndian.ReleaseReader(HandlerEnd, UsageTypes, Gender, ForceLogLevel);
 
                     object[,] oa = val as object[,];
@@ -212,7 +212,7 @@ namespace FlexCel.Core
                         // When an argument is an array flagged by EmptyArray, the aggregate
                         // switches to an element-by-element result. From then on every later
                         // argument updates every cell.
-                        if (Gender.EmptyArray && StartDragDrop(oa))
+                        if (Gender.MapDefined && StartDragDrop(oa))
                         {
                             MaybeInit(HandlerEnd, UsageTypes, Gender, ForceLogLevel, isStart, res, ref nullArray, ref countArray, val, oa);
                             continue;

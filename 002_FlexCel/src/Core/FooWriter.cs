@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			{
 				object num3 = run.OffsetPolygons(thread, versions, expr1);
 				if (num3 is TFlxFormulaErrorValue) return num3;
-				if (!IsTypeFunction.CtorNullString(num3, out noSeparator))
+				if (!IsTypeFunction.UpdateSeats(num3, out noSeparator))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				object num2 = run.OffsetPolygons(thread, versions, expr1);
 				if (num2 is TFlxFormulaErrorValue) return num2;
 				TFlxFormulaErrorValue err;
-				if (!IsTypeFunction.ErrorMessage3(num2, out decimals, out err))
+				if (!IsTypeFunction.SpecTestSub(num2, out decimals, out err))
 					return err;
 			}
 
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 			object num = run.OffsetPolygons(thread, versions, expr1);
 			if (num is TFlxFormulaErrorValue) return num;
 			double doubleVal;
-			if (!IsTypeFunction.CreateJToken(num, out doubleVal, thread.Html4Colors))
+			if (!IsTypeFunction.TryHandleChar(num, out doubleVal, thread.Html4Colors))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			#region Build string

@@ -272,7 +272,7 @@ namespace FlexCel.Core
 			if (VarianceToken is DateTime) return FlxDateTime.ToOADate((DateTime)VarianceToken, PaidDate);
 
 			double doubleValue = 0;
-			if (IsTypeFunction.CreateJToken(VarianceToken, out doubleValue, PaidDate))
+			if (IsTypeFunction.TryHandleChar(VarianceToken, out doubleValue, PaidDate))
 				return doubleValue;
 			
 			return TFlxFormulaErrorValue.ErrValue; 
@@ -746,7 +746,7 @@ namespace FlexCel.Core
                 if (test is TFlxFormulaErrorValue) return test;
                 if (!(test is ToolBarButton) && !IsTypeFunction.IsBaseProperty(test, out integerArray))
                 {
-                    if (!IsTypeFunction.CtorNullString(test, out integer))
+                    if (!IsTypeFunction.UpdateSeats(test, out integer))
                         return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -796,7 +796,7 @@ namespace FlexCel.Core
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.ErrorMessage3(test, out col, out err)) return err;
+                    if (!IsTypeFunction.SpecTestSub(test, out col, out err)) return err;
                     if (col < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -808,7 +808,7 @@ namespace FlexCel.Core
                 if (!(test is ToolBarButton))
                 {
                     TFlxFormulaErrorValue err;
-                    if (!IsTypeFunction.ErrorMessage3(test, out row, out err)) return err;
+                    if (!IsTypeFunction.SpecTestSub(test, out row, out err)) return err;
                     if (row < 1) return TFlxFormulaErrorValue.ErrValue;
                 }
             }
@@ -828,7 +828,7 @@ namespace FlexCel.Core
             {
                 for (int j = 0; j < cols; j++)
                 {
-                    if (integerArray != null && !IsTypeFunction.CtorNullString(IsTypeFunction.UpperCaseTest(integerArray, i, j), out integer))
+                    if (integerArray != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.EnumDiff(integerArray, i, j), out integer))
                     {
                         res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;
                     }
@@ -836,14 +836,14 @@ namespace FlexCel.Core
 
                     if (minArray != null)
                     {
-                        if (!IsTypeFunction.Whitespace(IsTypeFunction.UpperCaseTest(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(minArray, i, j), out min, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmin = min;
                     }
                     else newmin = min;
 
                     if (maxArray != null)
                     {
-                        if (!IsTypeFunction.Whitespace(IsTypeFunction.UpperCaseTest(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
+                        if (!IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(maxArray, i, j), out max, running)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue; }
                         newmax = max;
                     }
                     else newmax = max;
@@ -921,7 +921,7 @@ namespace FlexCel.Core
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!IsTypeFunction.ErrorMessage3(test, out col, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(test, out col, out err)) return err;
 						if (col < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -935,7 +935,7 @@ namespace FlexCel.Core
 				if (!(test is ToolBarButton))
 				{
 					TFlxFormulaErrorValue err;
-					if (!IsTypeFunction.ErrorMessage3(test, out row, out err)) return err;
+					if (!IsTypeFunction.SpecTestSub(test, out row, out err)) return err;
 						if (row < 1) return TFlxFormulaErrorValue.ErrValue;
 				}
 			}
@@ -952,7 +952,7 @@ namespace FlexCel.Core
 					// A start array replaces the running value at every cell with its own entry.
 					// Only its step is added afterwards.
 					if (FromArray != null)
-						if (!IsTypeFunction.CreateJToken(IsTypeFunction.UpperCaseTest(FromArray, i, j), out actFrom, Param2.Html4Colors)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
+						if (!IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(FromArray, i, j), out actFrom, Param2.Html4Colors)) { res[i, j] = TFlxFormulaErrorValue.ErrNA; continue;}
 
 					res[i, j] = actFrom;
 				
@@ -960,7 +960,7 @@ namespace FlexCel.Core
 					{
 						// A step entry that fails to convert leaves Step as whatever CreateJToken
 						// wrote through its out parameter.
-						IsTypeFunction.CreateJToken(IsTypeFunction.UpperCaseTest(StepArray, i, j), out Step, Param2.Html4Colors);
+						IsTypeFunction.TryHandleChar(IsTypeFunction.EnumDiff(StepArray, i, j), out Step, Param2.Html4Colors);
 					}
 					actFrom += Step; 
 				}

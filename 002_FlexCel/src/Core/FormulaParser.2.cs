@@ -38,7 +38,7 @@ namespace FlexCel.Core
             for (int i = checked(Unmanaged - 2); i >= 0; i = checked(i - 1))
             {
                 int readToken = OutputFiles.AssignTest();
-                object lm = IsTypeFunction.ClearPageImpl(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Html4Colors);
+                object lm = IsTypeFunction.GetValidators(OutputFiles.ReleaseReader(CommandScript, KeyFrame.GetterRole, JustADecimal, Checkin), true, CommandScript.Html4Colors);
                 toks[i] = new GetCommand(null, lm);
                 OutputFiles.FillProperties(readToken);
 
@@ -151,41 +151,41 @@ namespace FlexCel.Core
 			// so the caller's state is not changed.
 			ProxyBase s = Int64Value.GetCheckSum();
 			s.Option = checked(CommandText.Emails + 1);
-			s.Sealed = checked(CommandText.PostActions + 1);
+			s.Sealed = checked(CommandText.TestRead + 1);
 			s.MinRevision = CommandText.CommandReject;
 
-			if (CommandText.Broken == null) return TFlxFormulaErrorValue.ErrNA;
+			if (CommandText.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
 
 			TCellAddress setFormula, actRangeCache;
 			// The offsets are passed 1-based, for example SourceCount 0 asks for row 1.
-			TXlsCellRange r = checked(CommandText.Broken.GetWhatIfTable(CommandText.CommandReject, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
+			TXlsCellRange r = checked(CommandText.QuitRequested.GetWhatIfTable(CommandText.CommandReject, SourceCount + 1, SparseKey + 1, out setFormula, out actRangeCache));
 			if (r == null) return TFlxFormulaErrorValue.ErrNA;
 
 			if (setFormula != null)
 			{
 				// An absent input cell is stored as an all-zero address.
-				s.Poly1Idx.NameField = CommandText.CommandReject;
-				s.Poly1Idx.TypeOperand = setFormula.Restart;
-				s.Poly1Idx.VerFEMinor =  setFormula.TextViewList;
+				s.SharedCache.NameField = CommandText.CommandReject;
+				s.SharedCache.TypeOperand = setFormula.Restart;
+				s.SharedCache.VerFEMinor =  setFormula.TextViewList;
 			}
 			else
 			{
-				s.Poly1Idx.NameField = 0;
-				s.Poly1Idx.TypeOperand = 0;
-				s.Poly1Idx.VerFEMinor = 0;
+				s.SharedCache.NameField = 0;
+				s.SharedCache.TypeOperand = 0;
+				s.SharedCache.VerFEMinor = 0;
 			}
 
 			if (actRangeCache != null)
 			{
-				s.Facility.NameField = CommandText.CommandReject;
-				s.Facility.TypeOperand = actRangeCache.Restart;
-				s.Facility.VerFEMinor = actRangeCache.TextViewList;
+				s.Coral.NameField = CommandText.CommandReject;
+				s.Coral.TypeOperand = actRangeCache.Restart;
+				s.Coral.VerFEMinor = actRangeCache.TextViewList;
 			}
 			else
 			{
-				s.Facility.NameField = 0;
-				s.Facility.TypeOperand = 0;
-				s.Facility.VerFEMinor = 0;
+				s.Coral.NameField = 0;
+				s.Coral.TypeOperand = 0;
+				s.Coral.VerFEMinor = 0;
 			}
 
 			// The table needs a row above it to hold the input cells, so a table starting at the
@@ -199,30 +199,30 @@ namespace FlexCel.Core
 			int z;
 			// When the row input is absent, the current column is used and no substitute value is
 			// computed.
-			if (s.Poly1Idx.Rebase())
+			if (s.SharedCache.Rebase())
 			{
-				z = checked(CommandText.PostActions + 1);
-				s.AllMemberMaps = null;
+				z = checked(CommandText.TestRead + 1);
+				s.AttemptResolve = null;
 			}
 			else
 			{
 				z = newCol;
-				s.AllMemberMaps = CommandText.Broken.Adjust(CommandText.CommandReject, newRow, checked(CommandText.PostActions + 1), -1, Int64Value, RelativeUrl);
+				s.AttemptResolve = CommandText.QuitRequested.Adjust(CommandText.CommandReject, newRow, checked(CommandText.TestRead + 1), -1, Int64Value, RelativeUrl);
 			}
 
-			if (s.Facility.Rebase())
+			if (s.Coral.Rebase())
 			{
 				w = checked(CommandText.Emails + 1);
-				s.LoopLocals = null;
+				s.Textview = null;
 			}
 			else
 			{
 				w = newRow;
-				s.LoopLocals = CommandText.Broken.Adjust(CommandText.CommandReject, checked(CommandText.Emails + 1), newCol, -1, Int64Value, RelativeUrl);
+				s.Textview = CommandText.QuitRequested.Adjust(CommandText.CommandReject, checked(CommandText.Emails + 1), newCol, -1, Int64Value, RelativeUrl);
 			}
 
 			// The result cell is evaluated with the substituted inputs held in the copied context.
-			return CommandText.Broken.Adjust(CommandText.CommandReject, w, z, -1, s, RelativeUrl);
+			return CommandText.QuitRequested.Adjust(CommandText.CommandReject, w, z, -1, s, RelativeUrl);
         }
         #endregion
 
@@ -720,7 +720,7 @@ namespace FlexCel.Core
 					return TFlxFormulaErrorValue.ErrValue;
 				}
 
-				TextVersion.WaitForResult();
+				TextVersion.TestOneInt64();
 
 				MediumNode[] fall = new MediumNode[checked(Selector - 1)];
 				int totalReal = 0;
@@ -728,7 +728,7 @@ namespace FlexCel.Core
 				// Parameters are read last to first, matching the order in which they were pushed.
 				for (int i = checked(Selector - 2); i >= 0; i = checked(i - 1))
 				{
-					MediumNode fi = TextVersion.TestIPv4() as MediumNode;
+					MediumNode fi = TextVersion.DispatchRead() as MediumNode;
 					if (fi == null)
 					{
 						return TFlxFormulaErrorValue.ErrNA;
@@ -762,7 +762,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue fev = PostEvents(MisfireTime, SpaRoom15, EqualsSign, ViewFactory, NegativeOne);
             if (fev != NoError) return fev;
 
-            OrderLine nhnc = SpaRoom15.CreateString();
+            OrderLine nhnc = SpaRoom15.XorOperator();
             nhnc.CurrentSearch = true;
 
             return MisfireTime.OffsetPolygons(nhnc, ViewFactory, NegativeOne);
@@ -774,11 +774,11 @@ namespace FlexCel.Core
 			// Parameter names are compared ignoring case.
 			HashSet<string> missingNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int tok = Address2.AssignTest();
-			Address2.WaitForResult();
+			Address2.TestOneInt64();
 
             for (int i = checked(Selector - 2); i >= 0; i = checked(i - 1))
             {
-                MediumNode ssa = Address2.TestIPv4() as MediumNode;
+                MediumNode ssa = Address2.DispatchRead() as MediumNode;
                 if (ssa == null)
                 {
                     return Combinator.SetItemsSource<IsTypeFunction>();
@@ -836,7 +836,7 @@ namespace FlexCel.Core
             for (int i = 0; i < tokens.Length; i = checked(i + 1))
             {
                 tokens[i] = Reduce.AssignTest();
-                Reduce.WaitForResult();
+                Reduce.TestOneInt64();
             }
 
             int lm = Reduce.AssignTest();
@@ -860,12 +860,12 @@ namespace FlexCel.Core
 
                     Reduce.FillProperties(tokens[tok2]);
                     tok2 = checked(tok2 - 1);
-                    object lm2 = IsTypeFunction.ClearPageImpl(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Html4Colors);
+                    object lm2 = IsTypeFunction.GetValidators(Reduce.ReleaseReader(BeginRegexType, KeyFrame.GetterRole, IsUserDefined, MaxServerCount), true, BeginRegexType.Html4Colors);
                     toks[i] = new GetCommand(ch2, lm2);
                 }
 
                 Reduce.FillProperties(tokens[0]);
-                OrderLine nhnc = BeginRegexType.CreateString();
+                OrderLine nhnc = BeginRegexType.XorOperator();
                 nhnc.CurrentSearch = true;
 
                 object o = Reduce.OffsetPolygons(nhnc, IsUserDefined, MaxServerCount);

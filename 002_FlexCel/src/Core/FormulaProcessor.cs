@@ -127,7 +127,7 @@ namespace FlexCel.Core
                             for (int k = rec; k < newRec; k++) GetItemInfo(sb);
                         }
                         rec = newRec;
-                        object formula = GetByte(h.SocketTimeout.DetectNetFx(row, col, newRec, j, opCodes, result), h.TableName);
+                        object formula = GetByte(h.SocketTimeout.Adjust(row, col, newRec, j, opCodes, result), h.TableName);
                         if (formula is TFlxFormulaErrorValue)
                         {
                             // When ExecuteSubject is set, an error value is dropped and the walk

@@ -124,7 +124,7 @@ namespace FlexCel.Core
                     {
                         if (!resolved[i,j])
                         {
-                            object cond = ChunkFooter.NDCTest(GetMappers(IsTypeFunction.SaveState(rvals, i, j), IsTypeFunction.SaveState(tmpRval, i, j)));
+                            object cond = ChunkFooter.NDCTest(GetMappers(IsTypeFunction.EnumDiff(rvals, i, j), IsTypeFunction.EnumDiff(tmpRval, i, j)));
                             if (cond is bool)
                             {
                                 if ((bool) cond)
@@ -138,7 +138,7 @@ namespace FlexCel.Core
                                         val = isIF? exec.TestMonthShift(context, culture, locale): exec.ReleaseReader(context, rowResults, culture, locale);
                                     }
                                     object[,] v = val as object[,];
-                                    if (v != null) res[i,j] = IsTypeFunction.SaveState(v, i, j);
+                                    if (v != null) res[i,j] = IsTypeFunction.EnumDiff(v, i, j);
                                     else res[i,j] = val;
                                     
                                     resolved[i,j] = true;
@@ -264,7 +264,7 @@ namespace FlexCel.Core
                 // the size of the reference is used.
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!IsTypeFunction.TestManyPoints(tmpOffset1, out width, out res)) return res;
+                    if (!IsTypeFunction.SpecTestSub(tmpOffset1, out width, out res)) return res;
                     // An explicit size of zero is a #REF! error.
                     if (width == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 
                 if (!(tmpOffset1 is Forwarder))
                 {
-                    if (!IsTypeFunction.TestManyPoints(tmpOffset1, out height, out res)) return res;
+                    if (!IsTypeFunction.SpecTestSub(tmpOffset1, out height, out res)) return res;
                     if (height == 0) return TFlxFormulaErrorValue.ErrRef;
                 }
             }
@@ -291,7 +291,7 @@ namespace FlexCel.Core
             if (arg1TRef != null && arg1TRef.GetLength(0) > 0 && arg1TRef.GetLength(1) > 0) arg1 = arg1TRef[0,0];
 
             int cols;
-            if (!IsTypeFunction.TestManyPoints(arg1, out cols, out res)) return res;
+            if (!IsTypeFunction.SpecTestSub(arg1, out cols, out res)) return res;
 
             object arg2 = exec.OffsetPolygons(context, culture, locale);
             if (arg2 is TFlxFormulaErrorValue) return arg2;
@@ -300,7 +300,7 @@ namespace FlexCel.Core
             if (arg2TRef != null && arg2TRef.GetLength(0) > 0 && arg2TRef.GetLength(1) > 0) arg2 = arg2TRef[0,0];
 
             int rows;
-            if (!IsTypeFunction.TestManyPoints(arg2 , out rows, out res)) return res;
+            if (!IsTypeFunction.SpecTestSub(arg2 , out rows, out res)) return res;
 
             // A negative size grows the range back from the offset corner. For example cols=5 and
             // width=-3 give cols=3 and width=3, which covers the same three columns ending at the
@@ -379,7 +379,7 @@ namespace FlexCel.Core
 				{
 					for (int j = 0; j < res.GetLength(1); j++)
 					{
-						res[i,j] = refWorkbook1.ResolveValue(sheetRef_1, top_1 + i, left_1 + j, -1, culture, locale);
+						res[i,j] = refWorkbook1.Adjust(sheetRef_1, top_1 + i, left_1 + j, -1, culture, locale);
                         // Stops as soon as the culture flag is raised while values are read, and
                         // returns #N/A.
                         if (culture.BufferWriter) return TFlxFormulaErrorValue.ErrNA;

@@ -22,13 +22,13 @@ namespace FlexCel.Core
                 {
                     if (Col1 == Col2)
                     {
-                        return ops.SocketTimeout.DetectNetFx(Sheet1, Row1, Col1, -1, Options, CalcState);
+                        return ops.SocketTimeout.Adjust(Sheet1, Row1, Col1, -1, Options, CalcState);
                     }
 
                     int column = checked(ops.ConstantField + 1 + ops.Whitespace);
                     if (column >= Col1 && column <= Col2)
                     {
-                        return ops.SocketTimeout.DetectNetFx(Sheet1, Row1, column, -1, Options, CalcState);
+                        return ops.SocketTimeout.Adjust(Sheet1, Row1, column, -1, Options, CalcState);
                     }
                 }
 
@@ -37,7 +37,7 @@ namespace FlexCel.Core
                     int row = checked(ops.Answer + 1 + ops.CodeWrite);
                     if (row >= Row1 && row <= Row2)
                     {
-                        return ops.SocketTimeout.DetectNetFx(Sheet1, row, Col1, -1, Options, CalcState);
+                        return ops.SocketTimeout.Adjust(Sheet1, row, Col1, -1, Options, CalcState);
                     }
                 }
             }
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
                         TCellType cell;
                         TFlxFormulaErrorValue error;
-                        double val = ops.SocketTimeout.KeywordCompare(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
+                        double val = ops.SocketTimeout.Adjust(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
                         if (error != NoError)
                         {
                             if (!Options.ExecuteSubject) return error;
@@ -197,7 +197,7 @@ namespace FlexCel.Core
 
                         TCellType cell;
                         TFlxFormulaErrorValue error;
-                        double val = ops.SocketTimeout.KeywordCompare(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
+                        double val = ops.SocketTimeout.Adjust(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
                         if (error != NoError)
                         {
                             if (!Options.ExecuteSubject) return error;

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 			// The result column is valOffset columns into the range, counted from 1. If that lands
 			// past lookRow, the reference falls outside the range and ErrRef is returned.
 			if (valOffset + col1 - 1 > lookRow) return TFlxFormulaErrorValue.ErrRef;
-			return xls.DetectNetFx(row1, valOffset + col1 - 1, index, -1, BranchesSample, CodeTimer);
+			return xls.Adjust(row1, valOffset + col1 - 1, index, -1, BranchesSample, CodeTimer);
 		}
 
 		public static object LeftShift(object[,] lookupRange, int rowOffset, int colOffset)
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 					//All empty cells have the same value, so one of them is enough.
 					if (!exactMatchDone)
 					{
-						object res = NotFound.BeforeSelf(xls.DetectNetFx(SheetIndex, RowOrigin, nextIndex, -1, BranchesSample, CodeTimer), xls.OptionsDates1904);
+						object res = NotFound.BeforeSelf(xls.Adjust(SheetIndex, RowOrigin, nextIndex, -1, BranchesSample, CodeTimer), xls.OptionsDates1904);
 						if (TestBsonArray(res, firstValue, SearchType == ChannelID.IsInitialized)) return GetRowColOffset(nextIndex);
 						exactMatch = NewCombGuid(SearchType, exactMatch, res, firstValue, ref exactMatchNum, nextIndex);
 
@@ -128,7 +128,7 @@ namespace FlexCel.Core
 				}
 
 
-				object val = NotFound.BeforeSelf(xls.DetectNetFx(SheetIndex, RowOrigin, rangeCol, seek, BranchesSample, CodeTimer), xls.OptionsDates1904);
+				object val = NotFound.BeforeSelf(xls.Adjust(SheetIndex, RowOrigin, rangeCol, seek, BranchesSample, CodeTimer), xls.OptionsDates1904);
 				if (TestBsonArray(val, firstValue, SearchType == ChannelID.IsInitialized)) return GetRowColOffset(rangeCol);
 
 				exactMatch = NewCombGuid(SearchType, exactMatch, val, firstValue, ref exactMatchNum, rangeCol);
@@ -207,7 +207,7 @@ namespace FlexCel.Core
 			{
 				int pos = (rangeStart + rangeEnd) / 2;
 
-				object val = xls.DetectNetFx(SheetIndex, RowOrigin, col1 + pos, -1, BranchesSample, CodeTimer);
+				object val = xls.Adjust(SheetIndex, RowOrigin, col1 + pos, -1, BranchesSample, CodeTimer);
 
 				TFlxFormulaErrorValue error = TFlxFormulaErrorValue.ErrNA;
 				// An empty cell compares as equal (num 0) without calling ReplaceNumber, and error
@@ -260,7 +260,7 @@ namespace FlexCel.Core
 
 			if (foundInRange)
 			{
-				object val = xls.DetectNetFx(SheetIndex, RowOrigin, col1 + rangeStart, -1, BranchesSample, CodeTimer);
+				object val = xls.Adjust(SheetIndex, RowOrigin, col1 + rangeStart, -1, BranchesSample, CodeTimer);
 				// A candidate is accepted only if it compares as found. An empty cell is accepted
 				// only for a non-approximate TextContent search.
 				if (NotFound.AsFound(val, searchValue) || (val == null && !approximate && SearchType == ChannelID.TextContent)) 
@@ -283,7 +283,7 @@ namespace FlexCel.Core
 				while (col < colMax)
 				{
 					col++;
-					object val = xls.DetectNetFx(SheetIndex, RowOrigin, col, -1, BranchesSample, CodeTimer);
+					object val = xls.Adjust(SheetIndex, RowOrigin, col, -1, BranchesSample, CodeTimer);
 					if (val == null || val is TFlxFormulaErrorValue) continue;
 					if (!TestBsonArray(val, searchValue, false)) return ret;
 					ret = col;
@@ -296,7 +296,7 @@ namespace FlexCel.Core
 				while (col > colMin)
 				{
 					col--;
-					object val = xls.DetectNetFx(SheetIndex, RowOrigin, col, -1, BranchesSample, CodeTimer);
+					object val = xls.Adjust(SheetIndex, RowOrigin, col, -1, BranchesSample, CodeTimer);
 					if (val == null || val is TFlxFormulaErrorValue) continue;
 					if (!TestBsonArray(val, searchValue, false)) return ret;
 					ret = col;

@@ -119,7 +119,7 @@ namespace FlexCel.Core
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
 
-				if (!IsTypeFunction.UndoLast(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(os, out comma)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			if (Unmanaged > 1)
@@ -140,7 +140,7 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Html4Colors))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -196,7 +196,7 @@ namespace FlexCel.Core
 
 
 			double n;
-			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Eventbox))  return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.CheckIdle(on, out n, EndPage.Html4Colors))  return TFlxFormulaErrorValue.ErrValue;
 
 			int iround = decimals;
 			if (iround < 0) iround = 0;
@@ -263,7 +263,7 @@ namespace FlexCel.Core
 
 
 				object[,] all;
-				IsTypeFunction.CompleteRaw(ref o, ref t, ref s, start, text, sep, out all);
+				IsTypeFunction.Populate(ref o, ref t, ref s, start, text, sep, out all);
 				for (int i = 0; i < all.GetLength(0); i++)
 					for (int j = 0; j < all.GetLength(1); j++ )
 					{
@@ -271,8 +271,8 @@ namespace FlexCel.Core
 						// keeps the value CompleteRaw placed there.
 						if (
 							IsTypeFunction.GetProcessName(ref all, ref o, i, j, out int thisStart) &&
-							IsTypeFunction.SendPlotPoints(ref all, ref t, i, j, out string thisText) && 
-							IsTypeFunction.SendPlotPoints(ref all, ref s, i, j, out string thisSep)
+							IsTypeFunction.AuthCodePrompt(ref all, ref t, i, j, out string thisText) && 
+							IsTypeFunction.AuthCodePrompt(ref all, ref s, i, j, out string thisSep)
 							)
 								all[i,j] = OnAnnouncement(thisSep, thisText, thisStart);
 							
@@ -321,7 +321,7 @@ namespace FlexCel.Core
 			{
 				object os = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 				if (os is TFlxFormulaErrorValue) return os;
-				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Eventbox)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.CheckIdle(os, out isColumn, EndPage.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 				if (isColumn != 0 && isColumn != 1) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -443,7 +443,7 @@ namespace FlexCel.Core
 			object oValues = AndNotClause.OffsetPolygons(EndPage, UsesDns, GlobalParams);
 			if (oValues is TFlxFormulaErrorValue) return oValues;
 
-			string s = IsTypeFunction.ReadFile(oValues, EndPage.Eventbox) as string;
+			string s = IsTypeFunction.ReadFile(oValues, EndPage.Html4Colors) as string;
 			// Values that do not convert to text give an empty string, not an error.
 			if (s == null) return string.Empty;
 
@@ -494,7 +494,7 @@ namespace FlexCel.Core
 
 		private static object AsyncStepInto(OrderLine EventBox, object oValues)
 		{
-			object o = IsTypeFunction.ReadFile(oValues, EventBox.Eventbox);
+			object o = IsTypeFunction.ReadFile(oValues, EventBox.Html4Colors);
 			// TRUE becomes 1 and FALSE becomes 0. Dates become serial numbers, numbers pass
 			// through, and anything else becomes 0.
 			if (o is bool) 
@@ -503,7 +503,7 @@ namespace FlexCel.Core
 				return 0;
 			}
 			
-			if (o is DateTime) return FlxDateTime.ToOADate((DateTime)o, EventBox.Eventbox);
+			if (o is DateTime) return FlxDateTime.ToOADate((DateTime)o, EventBox.Html4Colors);
 
 			if (o is double) return o;
 

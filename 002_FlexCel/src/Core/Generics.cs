@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				for (int row = AlphaOnly; row <= TopBlock; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (IndexCount.GetCompletions && PersistCommit.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (IndexCount.Markers && PersistCommit.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					for (int iCell = PersistCommit.DefinesJson.ColToIndex(sheetIndex, row, Assets); iCell > 0; iCell--)
 					{
 						int col = PersistCommit.DefinesJson.ColFromIndex(sheetIndex, row, iCell);

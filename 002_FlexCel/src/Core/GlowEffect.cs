@@ -40,7 +40,7 @@ namespace FlexCel.Core
 			// Options 0 to 3 set the first flag; odd options set the second; options 2, 3, 6 and 7
 			// set the third, so each bit of the option maps to one flag.
 			R.TotalCount = Action <= 3;
-			R.GetCompletions = Action == 1 || Action == 3 || Action == 5 || Action == 7;
+			R.Markers = Action == 1 || Action == 3 || Action == 5 || Action == 7;
 			R.ImportSym = Action == 2 || Action == 3 || Action == 6 || Action == 7;
 
 			// Function numbers above 19 are rejected.

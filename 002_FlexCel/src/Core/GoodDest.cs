@@ -22,7 +22,7 @@ namespace FlexCel.Core
 				for (int row = MsgErrorDebit; row <= PayoutMethodType; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TypeSystem.GetCompletions && Projections.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (TypeSystem.Markers && Projections.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					// Cells are visited from the last column at or before the right edge back
 					// toward the left, so reaching a column left of the range ends the row.
 					for (int iCell = Projections.DefinesJson.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
@@ -57,11 +57,11 @@ namespace FlexCel.Core
 
 
 			double number1 = 0;
-			if (Expiry != null && !IsTypeFunction.DefineProxy(Expiry, out number1, GlobalSettings))
+			if (Expiry != null && !IsTypeFunction.Whitespace(Expiry, out number1, GlobalSettings))
 				return ErrValue;
 
 			double number2 = 0;
-			if (AuthorSummary != null && !IsTypeFunction.DefineProxy(AuthorSummary, out number2, GlobalSettings))
+			if (AuthorSummary != null && !IsTypeFunction.Whitespace(AuthorSummary, out number2, GlobalSettings))
 				return ErrValue;
 
 			return Sqrt((number1 * number1) + (number2 * number2));

@@ -26,7 +26,7 @@ namespace FlexCel.Core
                 // match at row 5 with offset 3 reads row 7. If that passes the last row of the
                 // range, the result is ErrRef instead of a read outside the range.
                 if (OldReference + IncludeMdc - 1 > ServiceTypes) return TFlxFormulaErrorValue.ErrRef;
-                return ActiveElements.DetectNetFx(RoutePrefixUrl, PersistNull, OldReference + IncludeMdc - 1, -1, InKeyword, GitRepoRoot);
+                return ActiveElements.Adjust(RoutePrefixUrl, PersistNull, OldReference + IncludeMdc - 1, -1, InKeyword, GitRepoRoot);
             }
         }
 
@@ -121,7 +121,7 @@ namespace FlexCel.Core
                     // row 2 -> 6 and row 3 -> 5.
                     int RealRow = Uppercase? TypeExpression + LastRow - Row : Row;
 
-                    object curVal = NotFound.BeforeSelf(TrackingCommit.DetectNetFx(ItemLayouts, RealRow, HasWidget, -1, NumberOfFiles, Create), TrackingCommit.OptionsDates1904);
+                    object curVal = NotFound.BeforeSelf(TrackingCommit.Adjust(ItemLayouts, RealRow, HasWidget, -1, NumberOfFiles, Create), TrackingCommit.OptionsDates1904);
                     // Only rows not indexed yet are added to the cache, so rows are not entered
                     // twice.
                     if (TrackingCommit.CoreOutput != null && Row > MaxDifficulty)
@@ -254,7 +254,7 @@ namespace FlexCel.Core
 				while (low < num)
 				{
 					int Middle = (low + num) / 2;
-					object curVal = IsInt32.DetectNetFx(ReadEmailIndex, TargetFolder + Middle, InnerBehavior, -1, DeviceType, CursorIds);
+					object curVal = IsInt32.Adjust(ReadEmailIndex, TargetFolder + Middle, InnerBehavior, -1, DeviceType, CursorIds);
 
 					TFlxFormulaErrorValue error = TFlxFormulaErrorValue.ErrNA;
 					// An empty cell compares as equal, without going through ReplaceNumber.
@@ -305,7 +305,7 @@ namespace FlexCel.Core
 				Parameters = low >= 0 && TargetFolder + low <= EndRegexType;
                 if (Parameters)
                 {
-                    object curVal = IsInt32.DetectNetFx(ReadEmailIndex, TargetFolder + low, InnerBehavior, -1, DeviceType, CursorIds);
+                    object curVal = IsInt32.Adjust(ReadEmailIndex, TargetFolder + low, InnerBehavior, -1, DeviceType, CursorIds);
                     if (NotFound.AsFound(curVal, AutoFlush)) return DownloadPath(TargetFolder + low);
                     // An empty cell at the candidate position is accepted only in non-flagged
                     // TextContent mode.
@@ -331,7 +331,7 @@ namespace FlexCel.Core
                     while (MailService < NestedSource)
                     {
                         MailService++;
-                        object curVal = PublicProperty.DetectNetFx(VisualLines, MailService, MessageVersion, -1, Concierge, AllSchedulers);
+                        object curVal = PublicProperty.Adjust(VisualLines, MailService, MessageVersion, -1, Concierge, AllSchedulers);
                         if (curVal == null || curVal is TFlxFormulaErrorValue) continue;
                         // The first value that differs ends the run, and the last equal row is
                         // kept.
@@ -346,7 +346,7 @@ namespace FlexCel.Core
                     while (MailService > NumberToReturn)
                     {
                         MailService--;
-                        object curVal = PublicProperty.DetectNetFx(VisualLines, MailService, MessageVersion, -1, Concierge, AllSchedulers);
+                        object curVal = PublicProperty.Adjust(VisualLines, MailService, MessageVersion, -1, Concierge, AllSchedulers);
                         if (curVal == null || curVal is TFlxFormulaErrorValue) continue;
                         if (!TestBsonArray(curVal, Placement, false)) return Temp;
                         Temp = MailService;

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 						bool err = false;
 						for (int k = 0; k < dependantValues.Length; k++)
 						{
-							if (!IsTypeFunction.AddHorzJoin(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
+							if (!IsTypeFunction.GetCursorPos(Ldexceptions[k], FIsAggregated[k], UnknownBang[k], ref ret, ref dependantValues[k], i, j, out nums[k]))
 							{
 								err = true;
 								break;

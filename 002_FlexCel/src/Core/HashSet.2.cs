@@ -43,7 +43,7 @@ namespace FlexCel.Core
                 configuration.VersionField.NullSafeTrim(new GetCommand[] { new GetCommand(null, Compensate(token, configuration, statistics, col0, row0, ranges, i)) });
                 try
                 {
-                    object keyValues = IsTypeFunction.SetField(rng.ResolvePrefix(token, performance, configuration, statistics));
+                    object keyValues = IsTypeFunction.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
                     // The formula must yield one value per slice; an array result makes the whole
                     // call return ErrCalc instead of a partial array.
                     if (keyValues is object[,]) return TFlxFormulaErrorValue.ErrCalc;
@@ -200,7 +200,7 @@ namespace FlexCel.Core
                     configuration.VersionField.NullSafeTrim(options.Select(v => new GetCommand(null, BinaryWrite(configuration, statistics, v.VarType, v.First32Mask, v.MD5Hash, r, c))).ToArray());
                     try
                     {
-                        results[r, c] = IsTypeFunction.SetField(rng.ResolvePrefix(token, performance, configuration, statistics));
+                        results[r, c] = IsTypeFunction.Answer(rng.ResolvePrefix(token, performance, configuration, statistics));
                     }
                     finally
                     {

@@ -21,7 +21,7 @@ namespace FlexCel.Core
             string SheetName;
             int ColumnA;
             int ColumnB;
-            TFlxFormulaErrorValue ret = Typical(MarkerColor.Broken, out SheetName, out ColumnA, out ColumnB);
+            TFlxFormulaErrorValue ret = Typical(MarkerColor.QuitRequested, out SheetName, out ColumnA, out ColumnB);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
 
             // A coordinate counts as relative when its own flag says so, or when the reference is
@@ -34,11 +34,11 @@ namespace FlexCel.Core
 
             // A cross-sheet reference works on a copy so that switching the workbook does not
             // change the caller's context.
-            OrderLine ret2 = ((SheetName == null)? MarkerColor : MarkerColor.CreateString()); 
+            OrderLine ret2 = ((SheetName == null)? MarkerColor : MarkerColor.XorOperator()); 
 
             if (SheetName != null)
             {
-                ExcelFile xls2 = MarkerColor.Broken.GetLines2(SheetName);
+                ExcelFile xls2 = MarkerColor.QuitRequested.GetLines2(SheetName);
                 // An unknown sheet name resolves to #REF!.
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
@@ -62,7 +62,7 @@ namespace FlexCel.Core
             string SheetName;
             int ColumnA;
             int ColumnB;
-            TFlxFormulaErrorValue ret = Typical(IsAnonymous.Broken, out SheetName, out ColumnA, out ColumnB);
+            TFlxFormulaErrorValue ret = Typical(IsAnonymous.QuitRequested, out SheetName, out ColumnA, out ColumnB);
             if (ret != (TFlxFormulaErrorValue)255) return ret;
 
             int startRow = GoAfter(this.NewAlias, CodeTypeMask, (CodeTypeMask || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
@@ -70,10 +70,10 @@ namespace FlexCel.Core
             int endRow = GoAfter(this.CommonStates, KnownTypeTable, (KnownTypeTable || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
             int endCol = Intersects(this.LastMouseClick, this.WindDelta, (WindDelta || IsAnonymous.CommandReject != ColumnA || ColumnA != ColumnB || SheetName != null), IsAnonymous);
 
-            OrderLine ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.CreateString());
+            OrderLine ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
             if (SheetName != null)
             {
-                ExcelFile xls2 = IsAnonymous.Broken.GetLines2(SheetName);
+                ExcelFile xls2 = IsAnonymous.QuitRequested.GetLines2(SheetName);
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
             }
@@ -82,7 +82,7 @@ namespace FlexCel.Core
             if (!RenderStatus.LessThanTest(ret2, ColumnB, endRow, endCol)) return TFlxFormulaErrorValue.ErrRef;
 
             // Returns the two corners as a pair instead of values, for callers that combine areas.
-            return checked(new ConversionType[] {new ConversionType(ret2.Broken, SheetName, ColumnA, startRow + 1, startCol + 1), new ConversionType(ret2.Broken, SheetName, ColumnB, endRow + 1, endCol + 1)});
+            return checked(new ConversionType[] {new ConversionType(ret2.QuitRequested, SheetName, ColumnA, startRow + 1, startCol + 1), new ConversionType(ret2.QuitRequested, SheetName, ColumnB, endRow + 1, endCol + 1)});
         }
         #endregion Formulas 
 

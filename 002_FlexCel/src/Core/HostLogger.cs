@@ -159,7 +159,7 @@ namespace FlexCel.Core
 						}
 
 						bool isBlankOrEmptyText;
-						if (IsTypeFunction.CtorNullString(errorCell, out isBlankOrEmptyText))
+						if (IsTypeFunction.UpdateSeats(errorCell, out isBlankOrEmptyText))
 						{
 							if (isBlankOrEmptyText) continue;
 						}

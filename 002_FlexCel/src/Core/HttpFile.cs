@@ -20,7 +20,7 @@ namespace FlexCel.Core
 		/// </summary>
 		protected static TFlxFormulaErrorValue GetViewType(JpegFormat hours, OrderLine behaviorSeconds, ProxyBase outputPeak, ref SparkleWatcher commandOutcome, ref DocumentLine ti, out object[,] AErrorHandling)
 		{
-			TFlxFormulaErrorValue error = IsTypeFunction.GetMimeMapping(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
+			TFlxFormulaErrorValue error = IsTypeFunction.DecompileNodes(hours, behaviorSeconds, outputPeak, commandOutcome, out ti, out AErrorHandling, behaviorSeconds.CurrentSearch);
 			if (error != TFlxFormulaErrorValue.Unknown) return error;
 
 			return TFlxFormulaErrorValue.Unknown;

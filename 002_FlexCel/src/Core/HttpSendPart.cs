@@ -41,9 +41,9 @@ namespace FlexCel.Core
 					{
 						// A cell is computed only when all three of its inputs resolve. Otherwise
 						// the value already set in Ret is kept.
-						if (IsTypeFunction.DrawRectangle(ref Ret, ref Arr1, r, c, out Length)
-							&& IsTypeFunction.DrawRectangle(ref Ret, ref Arr2, r, c, out StartPos)
-							&& IsTypeFunction.IsOpen(ref Ret, ref Arr3, r, c, out Text)
+						if (IsTypeFunction.RemovePair(ref Ret, ref Arr1, r, c, out Length)
+							&& IsTypeFunction.RemovePair(ref Ret, ref Arr2, r, c, out StartPos)
+							&& IsTypeFunction.ResolveCref(ref Ret, ref Arr3, r, c, out Text)
 							)
 							Ret[r,c] = Mid(Text, StartPos, Length);			
 					}				

@@ -134,7 +134,7 @@ namespace FlexCel.Core
 		{
 			// Without an array, the value is read from the sheet, offset from the range's top-left
 			// cell.
-			if (RegisterUrl == null) return SecondsRunning.DetectNetFx(TrackingLink, PropertyKeys + Base64Encoder, GenerationId + RightMost, -1, EmailPrompt, KeyRemapMode);
+			if (RegisterUrl == null) return SecondsRunning.Adjust(TrackingLink, PropertyKeys + Base64Encoder, GenerationId + RightMost, -1, EmailPrompt, KeyRemapMode);
 			return RegisterUrl[Base64Encoder, RightMost];
 		}
 

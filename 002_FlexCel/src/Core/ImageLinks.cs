@@ -296,7 +296,7 @@ namespace FlexCel.Core
 	
 						object alt = IsTypeFunction.ReadFile(xls.Adjust(sheet, j, rH, i, msg, log), xls.OptionsDates1904);
 					
-						if (msg.AutoHideDelay) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
+						if (msg.StateDef) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 							return;
 
 						if (action.Invoke(alt))
@@ -310,7 +310,7 @@ namespace FlexCel.Core
 							else
 								val = TExcelTypes.UrlPathEncode(alt, out typ, out err);
 
-							if (msg.AutoHideDelay) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
+							if (msg.StateDef) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 								return;
 
                              this.PostAsync(val, typ == TCellType.Number, ref value);
@@ -341,7 +341,7 @@ namespace FlexCel.Core
 								TFlxFormulaErrorValue err;
                                 double val = sumXls.Adjust(sumSheet, sumRow + j - row1, r, i, msg, log, out typ, out err);
 
-								if (msg.AutoHideDelay) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
+								if (msg.StateDef) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 									return;
 
                                  this.PostAsync(val, typ == TCellType.Number, ref value);

@@ -109,7 +109,7 @@ namespace FlexCel.Core
 		private object Evaluate(bool ReturnRange, OrderLine Data, BoxedCast Aggregator, ProxyBase CalcState, SparkleWatcher CalcStack)
 		{
 			ExcelFile ExcelFile;
-			TFlxFormulaErrorValue Error = ResolveFile(Data.QuoteChar, Verbose, out ExcelFile);
+			TFlxFormulaErrorValue Error = ResolveFile(Data.QuitRequested, Verbose, out ExcelFile);
 			if (Error != NoError) return Error;
 			if (ExcelFile == null) return TFlxFormulaErrorValue.ErrNA;
 

@@ -37,11 +37,11 @@ namespace FlexCel.Core
             long m1 = 0;
             // Each argument is read with its own flag and limits. m1 and m2 receive scalar values
             // when no array is returned.
-            object RetErr = IsTypeFunction.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
+            object RetErr = IsTypeFunction.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[0], SourceUrl[0], TestRunTime[0], ref m1, out Values[0]);
             if (RetErr != null) return RetErr;
 
             long m2 = 0;
-            RetErr = IsTypeFunction.Hashed(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
+            RetErr = IsTypeFunction.SetPinvokeMap(BufferedEvents, NewItems, LoginRequired, Counter9, OldNode[1], SourceUrl[1], TestRunTime[1], ref m2, out Values[1]);
             if (RetErr != null) return RetErr;
 
             // When either side is an array, the result is an array with the combined size and each

@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
         internal override bool CollectSubject(JpegFormat ReceivedEvents)
         {
-            return ReceivedEvents.DoDecode().CollectSubject(ReceivedEvents);
+            return ReceivedEvents.DoDecode().BIDivide(ReceivedEvents);
         }
 	}
 }

@@ -20,7 +20,7 @@ namespace FlexCel.Core
 				if (Fu is TFlxFormulaErrorValue) return Fu;
 
 				if (!(Fu is ValueParser))
-					if (!IsTypeFunction.TryMoveToAnyOf(Fu, out RedZoneMbExp))
+					if (!IsTypeFunction.FillProperties(Fu, out RedZoneMbExp))
 						if (!IsTypeFunction.Whitespace(Fu, out RedZoneMb, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				if (Wi is TFlxFormulaErrorValue) return Wi;
 
 				if (!(Wi is ValueParser))
-					if (!IsTypeFunction.TryMoveToAnyOf(Wi, out HpExp))
+					if (!IsTypeFunction.FillProperties(Wi, out HpExp))
 						if (!IsTypeFunction.Whitespace(Wi, out Hp, PrecedingQuery.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 				{
 					// A per-cell start replaces the running value for that cell; a bad one yields
 					// #N/A in that cell.
-					if (HpExp != null && !IsTypeFunction.DefineProxy(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Html4Colors))
+					if (HpExp != null && !IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(HpExp, i, j), out Uj, PrecedingQuery.Html4Colors))
 					{
 						WH[i,j] = TFlxFormulaErrorValue.ErrNA;
 						continue;
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 
 					// Whether or not the per-cell step converts, the last step value read is
 					// added.
-					if (RedZoneMbExp != null && IsTypeFunction.DefineProxy(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Html4Colors))
+					if (RedZoneMbExp != null && IsTypeFunction.Whitespace(IsTypeFunction.EnumDiff(RedZoneMbExp, i, j), out RedZoneMb, PrecedingQuery.Html4Colors))
 						Uj += RedZoneMb;
 					else
 						Uj += RedZoneMb;

@@ -46,7 +46,7 @@ namespace FlexCel.Core
 
 			bool res;
 			// A result that cannot be read as a bool counts as no match.
-			if (!IsTypeFunction.UndoLast(MyBase.SanitizeValue(TableClient, HostScreen, ReferenceList), out res)) return false;
+			if (!IsTypeFunction.UpdateSeats(MyBase.SanitizeValue(TableClient, HostScreen, ReferenceList), out res)) return false;
 			return res;
 		}
 	}

@@ -122,7 +122,7 @@ namespace FlexCel.Core
             double n = 0;
 			object[,] Parms;
 
-			object e = IsTypeFunction.CreateBuffer(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
+			object e = IsTypeFunction.Without(SqlDbType, IsRequired, FlipHorizontal, HttpStatusCode, ref n, out Parms);
 			if (e != null) return e;
 
 			if (Parms != null)
@@ -203,7 +203,7 @@ namespace FlexCel.Core
 			bool isArr = false;
 			for (int i = 0; i < Unmanaged; i++)
 			{
-				object e2 = IsTypeFunction.CreateBuffer(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
+				object e2 = IsTypeFunction.Without(JumpList, ViewModel, ArrayProperty, FriendlyDate, ref Ns[i], out Parms[i]);
 				if (e2 != null) return e2;
 
 				if (Parms[i] != null) isArr = true;
@@ -331,7 +331,7 @@ namespace FlexCel.Core
 
         internal SettingAmount EnumSamples(SettingAmount AccessCode)
 		{
-            return new SettingAmount(this.EncodingLookup + AccessCode.EncodingLookup, this.AtomJson + AccessCode.AtomJson);
+            return new SettingAmount(this.TheThirdChain + AccessCode.TheThirdChain, this.TypeRole + AccessCode.TypeRole);
 		}
 		
 		/// <summary>
@@ -340,24 +340,24 @@ namespace FlexCel.Core
 		/// </summary>
 		internal SettingAmount GetCaller(SettingAmount ChildSpaces)
 		{
-            if (this.AtomJson == 0) return ChildSpaces;
-            if (ChildSpaces.AtomJson == 0) return this;
-            else return new SettingAmount(this.EncodingLookup * ChildSpaces.EncodingLookup, this.AtomJson + ChildSpaces.AtomJson);
+            if (this.TypeRole == 0) return ChildSpaces;
+            if (ChildSpaces.TypeRole == 0) return this;
+            else return new SettingAmount(this.TheThirdChain * ChildSpaces.TheThirdChain, this.TypeRole + ChildSpaces.TypeRole);
 		}
 
         internal SettingAmount TestSatAndSun(SettingAmount IsCompiling, double DerivedPerson)
 		{
-            return new SettingAmount(this.EncodingLookup + IsCompiling.EncodingLookup, this.AtomJson + IsCompiling.AtomJson);
+            return new SettingAmount(this.TheThirdChain + IsCompiling.TheThirdChain, this.TypeRole + IsCompiling.TypeRole);
         }
 
         internal SettingAmount AddKnownType(SettingAmount Counter7, double NullableDate, int MessageCount)
         {
-            return new SettingAmount(this.EncodingLookup + Counter7.EncodingLookup, this.AtomJson + Counter7.AtomJson);
+            return new SettingAmount(this.TheThirdChain + Counter7.TheThirdChain, this.TypeRole + Counter7.TypeRole);
         }
 
         internal SettingAmount TestCode(SettingAmount Scheme, double HttpWebRequest)
         {
-            return new SettingAmount(this.EncodingLookup + Scheme.EncodingLookup, this.AtomJson + Scheme.AtomJson);
+            return new SettingAmount(this.TheThirdChain + Scheme.TheThirdChain, this.TypeRole + Scheme.TypeRole);
         }
 	}
 	#endregion
@@ -441,8 +441,8 @@ namespace FlexCel.Core
             // Empty cells are temporarily read as zero, so that a non-numeric reference does not
             // raise an error. The finally block restores the caller's setting even on an early
             // return.
-            bool wasEmptyAsZero = OtherSub.AlphaNumeric;
-            OtherSub.AlphaNumeric = true; //Don't need to err if ref is not numeric.
+            bool wasEmptyAsZero = OtherSub.BusEvents;
+            OtherSub.BusEvents = true; //Don't need to err if ref is not numeric.
 
             //Run in a try finally block to be sure that the preceding line is always restored no matter what happens.
 			try
@@ -464,12 +464,12 @@ namespace FlexCel.Core
                 if (range is TFlxFormulaErrorValue)
                 {
                     MaxValueCount.FillProperties(incLevel);
-                    if (!MaxValueCount.AllAssetsEqual()) return TFlxFormulaErrorValue.ErrNA;
+                    if (!MaxValueCount.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
                 }
                 
 				WithClause CriteriaItem = null;
 
-				TFlxFormulaErrorValue Err = IsTypeFunction.SimulateData(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
+				TFlxFormulaErrorValue Err = IsTypeFunction.DecompileNodes(MaxValueCount, Scores, OtherSub, IsBsonDateTime, out CriteriaItem, out Criteriarange, Scores.CurrentSearch);
 				if (Err != CalcErrors.None) return Err;
 
 				if (Criteriarange != null || sumRange != null)
@@ -536,7 +536,7 @@ namespace FlexCel.Core
 			}
 			finally
 			{
-                OtherSub.AlphaNumeric = wasEmptyAsZero;
+                OtherSub.BusEvents = wasEmptyAsZero;
 			}
 		}
 
@@ -558,7 +558,7 @@ namespace FlexCel.Core
                 for (int i = 0; i < retRng.GetLength(0); i++)
                     for (int j = 0; j < retRng.GetLength(1); j++)
                     {
-                        IsUnpausing = IsTypeFunction.SetByStream(rngToGet[i, j], OpenMethods.Html4Colors);
+                        IsUnpausing = IsTypeFunction.ReadFile(rngToGet[i, j], OpenMethods.Html4Colors);
                         retRng[i, j] = DeleteFromSEL(XriResolver[0][0].Defaulto,
                                                      XriResolver[0][0].FireMethod,
                                                      XriResolver[0][0].GetterRole,
@@ -579,7 +579,7 @@ namespace FlexCel.Core
             }
             else
             {
-                IsUnpausing = IsTypeFunction.SetByStream(IsUnpausing, OpenMethods.Html4Colors);
+                IsUnpausing = IsTypeFunction.ReadFile(IsUnpausing, OpenMethods.Html4Colors);
                 return DeleteFromSEL(XriResolver[0][0].Defaulto,
                                              XriResolver[0][0].FireMethod,
                                              XriResolver[0][0].GetterRole,
@@ -645,10 +645,10 @@ namespace FlexCel.Core
 
 
                         //Get the arg. The other param can be a ref, so we don't need to get a value.
-                        object arg = IsTypeFunction.SetByStream(NeedTime.Adjust(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
+                        object arg = IsTypeFunction.ReadFile(NeedTime.Adjust(FillText, c, r, i, BTreeMatches, MyList), NeedTime.OptionsDates1904);
 						// This aborts as soon as evaluation is cancelled, leaving a partial
 						// accumulator.
-						if ( BTreeMatches.IsOptional) return;
+						if ( BTreeMatches.StateDef) return;
 						
                         if (NewListName.BindOrderBy(arg))
 						{
@@ -664,7 +664,7 @@ namespace FlexCel.Core
 							else
 							    currentVal = TExcelTypes.SetJMC(arg, out celltype, out errValue);
 							
-							if ( BTreeMatches.IsOptional) return;
+							if ( BTreeMatches.StateDef) return;
 
 							CompileResults(currentVal, celltype == TCellType.Number, ref HardwareId);
 						}
@@ -691,7 +691,7 @@ namespace FlexCel.Core
 								TCellType celltype;
 								TFlxFormulaErrorValue errValue;
                                 var currentVal = ColorOutHigh.AddHeader(OriginalObject, AdjustSubject + c - Topics, rRow, j, BTreeMatches, MyList, out celltype, out errValue);
-								if ( BTreeMatches.IsOptional) return;
+								if ( BTreeMatches.StateDef) return;
                                 CompileResults(currentVal, celltype == TCellType.Number, ref HardwareId);
 							}
 						}
@@ -717,7 +717,7 @@ namespace FlexCel.Core
         /// </summary>
         protected override void CompileResults(double CurrentContent, bool Shopping, ref SettingAmount UserName)
 		{
-			if (Shopping) UserName.EncodingLookup += CurrentContent;
+			if (Shopping) UserName.TheThirdChain += CurrentContent;
 		}
 
         protected override void MinimiseClick(long IsCData, long FrameworkName, ref SettingAmount Fullscreen, OAuthWindow ShowSpinner)
@@ -727,7 +727,7 @@ namespace FlexCel.Core
 
         protected override object Blacken(SettingAmount IsMain)
         {
-            return IsMain.EncodingLookup;
+            return IsMain.TheThirdChain;
         }
 	}
 	#endregion
@@ -741,8 +741,8 @@ namespace FlexCel.Core
 		{
 			if (Updateable)
 			{
-                IsOverride.EncodingLookup += QueueCount;
-                IsOverride.AtomJson++;
+                IsOverride.TheThirdChain += QueueCount;
+                IsOverride.TypeRole++;
 			}
 		}
 
@@ -754,8 +754,8 @@ namespace FlexCel.Core
         protected override object Blacken(SettingAmount PropertyMaps)
         {
             // With no numeric match the average is #DIV/0.
-            if (PropertyMaps.AtomJson <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-            return PropertyMaps.EncodingLookup / PropertyMaps.AtomJson;
+            if (PropertyMaps.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+            return PropertyMaps.TheThirdChain / PropertyMaps.TypeRole;
         }
 	}
 	#endregion
@@ -769,7 +769,7 @@ namespace FlexCel.Core
         protected override void CompileResults(double AlwaysVisible, bool BytesCopied, ref SettingAmount IsBsonArray)
         {
             // Every matching cell counts, whatever its type.
-            IsBsonArray.AtomJson++;
+            IsBsonArray.TypeRole++;
         }
 
         protected override void MinimiseClick(long CompareToValue, long JobStoreClass, ref SettingAmount MsGraphToken, OAuthWindow SyncingFolder)
@@ -778,13 +778,13 @@ namespace FlexCel.Core
             // Example: a 10-cell area with 7 stored cells adds 3.
             if (SyncingFolder.BindOrderBy(null))
             {
-                MsGraphToken.AtomJson += JobStoreClass - CompareToValue;
+                MsGraphToken.TypeRole += JobStoreClass - CompareToValue;
             }
         }
 
         protected override object Blacken(SettingAmount BlockStack)
         {
-            return (double)BlockStack.AtomJson;
+            return (double)BlockStack.TypeRole;
         }
     }
 

@@ -34,7 +34,7 @@ namespace FlexCel.Core
 
 			for (int row = 0; row < MessageFactory.Connection - WriterList.Connection + 1; row++)
 			{
-				WhenExpression[row, Hidden] = WriterList.UseProperties.DetectNetFx(WriterList.Current, WriterList.Connection + row, column, -1, Boolean2, HttpOnly);
+				WhenExpression[row, Hidden] = WriterList.UseProperties.Adjust(WriterList.Current, WriterList.Connection + row, column, -1, Boolean2, HttpOnly);
 			}
 			// The value 255 is used as the no-error result.
 			return (TFlxFormulaErrorValue)255;

@@ -16,20 +16,20 @@ namespace FlexCel.Core
             // Arguments are read in reverse order: the cumulative flag, then lambda, then x.
             object err3 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err3 is TFlxFormulaErrorValue) return err3;
-            if (!IsTypeFunction.LogExtension(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(err3, out CumulativeDensity)) return TFlxFormulaErrorValue.ErrValue;
 
 
             double theta;
             object err = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err is TFlxFormulaErrorValue) return err;
-            if (!IsTypeFunction.CharRight(err, out theta, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.Whitespace(err, out theta, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             // Lambda must be positive and x must be non-negative, otherwise a number error.
             if (theta <= 0) return TFlxFormulaErrorValue.ErrNum;
 
 			double x;
 			object err1 = FormKey.OffsetPolygons(NestedStruct, Delete, NullObject);
             if (err1 is TFlxFormulaErrorValue) return err1;
-			if (!IsTypeFunction.CharRight(err1, out x, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(err1, out x, NestedStruct.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			if (x < 0) return TFlxFormulaErrorValue.ErrNum;
 			
 

@@ -44,10 +44,10 @@ namespace FlexCel.Core
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = CaretBrush.QuitRequested.SmartBind(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
+						double d = CaretBrush.QuitRequested.Adjust(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
-							if (MarkMap.TextViewImpl) continue;
+							if (MarkMap.CurrentMembers) continue;
 							return Error;
 						}
 

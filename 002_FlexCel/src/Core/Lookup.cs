@@ -274,7 +274,7 @@ namespace FlexCel.Core
 			{
 				object oIsExact = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);
 				if (oIsExact is TFlxFormulaErrorValue) return oIsExact;
-				if (!IsTypeFunction.MouseUp(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(oIsExact, out isExact)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object oCol = modFlags.OffsetPolygons(stickyVisible, viewFactory, hardwareId);

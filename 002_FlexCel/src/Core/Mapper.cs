@@ -53,13 +53,13 @@ namespace FlexCel.Core
 					for (int EvaluateLess = 0; EvaluateLess < Result2.GetLength(1); EvaluateLess++)
 					{
 						int PythonUtils7 =StartPos;
-						if (IsTypeFunction.ShouldBe(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
+						if (IsTypeFunction.RemovePair(ref Result2, ref ResultArray, Chips, EvaluateLess, out PythonUtils7)) 
 						{
 							string ScrollOffset2 = InputWindow;
-							if (IsTypeFunction.OnCancel(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
+							if (IsTypeFunction.ResolveCref(ref Result2, ref IteratorNode, Chips, EvaluateLess, out ScrollOffset2)) 
 							{
 								string Release = CheckOut;
-								if (IsTypeFunction.OnCancel(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
+								if (IsTypeFunction.ResolveCref(ref Result2, ref AllServers, Chips, EvaluateLess, out Release)) 
 								{
 									Result2[Chips, EvaluateLess] = CreateJObject(Release, ScrollOffset2, PythonUtils7);
 								}

@@ -120,16 +120,16 @@ namespace FlexCel.Core
 			object first = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
 			// Without FormData an error operand short-circuits, and the second operand is not
 			// evaluated.
-			if (!context.FormData && (first is TFlxFormulaErrorValue))
+			if (!context.AccessPolicy && (first is TFlxFormulaErrorValue))
 			{
 				return first;
 			}
 			object second = evaluator.ReleaseReader(context, operandMode, calcState, calcStack);
-			if (!context.FormData && (second is TFlxFormulaErrorValue))
+			if (!context.AccessPolicy && (second is TFlxFormulaErrorValue))
 			{
 				return second;
 			}
-			return this.ParseNumberNaN(first, second, context.Html4Colors, context.FormData);
+			return this.ParseNumberNaN(first, second, context.Html4Colors, context.AccessPolicy);
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace FlexCel.Core
                 }
 
                 ScriptResult firstRange = null;
-                var ex = IsTypeFunction.SetFaulted(channel, selector, command,
+                var ex = IsTypeFunction.DecompileNodes(channel, selector, command,
                     state, out firstRange, out object[,] firstArray, selector.CurrentSearch);
                 if (ex != NoError) return ex;
 

@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
                     // For a one-row range, the cell in the current column is picked. It must fall
                     // inside the range, or the result is #VALUE!.
-                    int c = IndentXml.DLeftToRight + 1;
+                    int c = IndentXml.Emails + 1;
                     if (c < r1.GetterRole || c > r2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
                     return r1.Defaulto.Adjust(r1.LicenseLines, c, r1.Scrollable, -1, InMemory, Column);
                 }
@@ -82,11 +82,11 @@ namespace FlexCel.Core
                 {
                     if (r1.GetterRole == r2.GetterRole)
                     {
-                        AsyncState.ConditionTrue = true;
+                        AsyncState.MapDefined = true;
                         return r1;
                     }
 
-                    int c = HasVariables.DLeftToRight + 1;
+                    int c = HasVariables.Emails + 1;
                     if (c < r1.GetterRole || c > r2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
                     return new ConversionType(r1.Defaulto, r1.LicenseLines, c, r1.Scrollable);
                 }
@@ -96,7 +96,7 @@ namespace FlexCel.Core
                     {
                         int r = HasVariables.EmptyTypes + 1;
                         if (r < r1.Scrollable || r > r2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
-                        AsyncState.ConditionTrue = true;
+                        AsyncState.MapDefined = true;
                         return new ConversionType(r1.Defaulto, r1.LicenseLines, r1.GetterRole, r);
                     }
                     else return TFlxFormulaErrorValue.ErrValue;

@@ -22,7 +22,7 @@ namespace FlexCel.Core
             if (!IsTypeFunction.ExecuteView(r, out data1, out flgs1))
             {
                 bool b;
-                if (!IsTypeFunction.UndoLast(r, out b)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.UpdateSeats(r, out b)) return TFlxFormulaErrorValue.ErrValue;
                 return !b;
             }
 

@@ -32,7 +32,7 @@ namespace FlexCel.Core
 				for (int row = DisableCaches; row <= PropertyNotSet; row++)
 				{
 					if (row > lSelMax1) break;  //Do not exit loop, as this might be an array.
-					if (IsImportant.GetCompletions && FSyncTrue.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (IsImportant.Markers && FSyncTrue.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					for (int iCell = FSyncTrue.DefinesJson.ColToIndex(sheetIndex, row, Question); iCell > 0; iCell--)
 					{
 						int col = FSyncTrue.DefinesJson.ColFromIndex(sheetIndex, row, iCell);
@@ -80,11 +80,11 @@ namespace FlexCel.Core
 			// Missing arguments default to 1 so they leave the product unchanged; for 5 and null
 			// the result is 5.
 			double number1 = 1;
-			if (Reporting != null && !IsTypeFunction.DefineProxy(Reporting, out number1, Artist))
+			if (Reporting != null && !IsTypeFunction.Whitespace(Reporting, out number1, Artist))
 				return ErrValue;
 
 			double number2 = 1;
-			if (Value2 != null && !IsTypeFunction.DefineProxy(Value2, out number2, Artist))
+			if (Value2 != null && !IsTypeFunction.Whitespace(Value2, out number2, Artist))
 				return ErrValue;
 
 			return number1 * number2;

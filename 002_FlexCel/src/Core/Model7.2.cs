@@ -698,7 +698,7 @@ namespace FlexCel.Core
                     for (int c = 0; c < vals.GetLength(1); c++)
                         if (!calced[r, c])
                         {
-                            var wresAs = XshdSpan.CanUse(IsTypeFunction.GetPopReceipt(values, r, c));
+                            var wresAs = XshdSpan.CanUse(IsTypeFunction.EnumDiff(values, r, c));
                             if (wresAs is bool)
                             {
                                 if ((bool)wresAs)
@@ -714,7 +714,7 @@ namespace FlexCel.Core
 
                                     // An array value is indexed at the same cell, while a scalar
                                     // value is copied to every true cell.
-                                    if (wresOp is object[,] values2) vals[r, c] = IsTypeFunction.GetPopReceipt(values2, r, c);
+                                    if (wresOp is object[,] values2) vals[r, c] = IsTypeFunction.EnumDiff(values2, r, c);
                                     else vals[r, c] = wresOp;
                                     calced[r, c] = true;
                                     remainingCells--;
@@ -783,13 +783,13 @@ namespace FlexCel.Core
                         {
                             if (vals[r, c] is TFlxFormulaErrorValue) return vals[r, c];
                             // An element that cannot be read as a boolean gives #VALUE!.
-                            if (!IsTypeFunction.MouseUp(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                            if (!IsTypeFunction.UpdateSeats(vals[r, c], out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                             if (testVal) result = true;
                         }
                 }
                 else
                 {
-                    if (!IsTypeFunction.MouseUp(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
+                    if (!IsTypeFunction.UpdateSeats(val, out bool testVal)) return TFlxFormulaErrorValue.ErrValue;
                     result ^= testVal;
                 }
             }

@@ -78,11 +78,11 @@ namespace FlexCel.Core
             // header text not found gives ErrValue.
             if (startCol <= 0 || startCol > checked(toHelper.Scrollable - fromHelper.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;
 
-            Tokens cellValue2Col = TestParse(IsInfoEnabled.Broken, fromHelper, toHelper, AsObjectId, JobRunTime);
-            CompileResults(IsInfoEnabled.Broken, EmployeeId, firstHelper, lastHelper, cellValue2Col, AsObjectId, JobRunTime, fromHelper.GetterRole);
+            Tokens cellValue2Col = TestParse(IsInfoEnabled.QuitRequested, fromHelper, toHelper, AsObjectId, JobRunTime);
+            CompileResults(IsInfoEnabled.QuitRequested, EmployeeId, firstHelper, lastHelper, cellValue2Col, AsObjectId, JobRunTime, fromHelper.GetterRole);
             // This turns the 1-based field into a sheet column: from column 3, field 2 reads
             // column 4.
-            return GetMetaInfo(IsInfoEnabled.Broken, EmployeeId, fromHelper, toHelper, checked(fromHelper.Scrollable + startCol - 1), AsObjectId, JobRunTime);
+            return GetMetaInfo(IsInfoEnabled.QuitRequested, EmployeeId, fromHelper, toHelper, checked(fromHelper.Scrollable + startCol - 1), AsObjectId, JobRunTime);
         }
 
         /// <summary>
@@ -130,12 +130,12 @@ namespace FlexCel.Core
         private static void CompileResults(ExcelFile InKeyword, BaseAuto AddingSnapshot, ConversionType ViewState, ConversionType TriggerFlags, Tokens String2, ProxyBase OpenTime, SparkleWatcher ContentToShow, int ImageFormats)
         {
             int[] colMap = Unprotect(InKeyword, ViewState, TriggerFlags, String2, OpenTime, ContentToShow);
-            AddingSnapshot.LastChange = new EventField[checked(TriggerFlags.GetterRole - ViewState.GetterRole)][];
+            AddingSnapshot.StaticField = new EventField[checked(TriggerFlags.GetterRole - ViewState.GetterRole)][];
             int rx = 0;
             for (int r = checked(ViewState.GetterRole + 1); r <= TriggerFlags.GetterRole; r = checked(r + 1))
             {
                 int cx = 0;
-                AddingSnapshot.LastChange[rx] = new EventField[checked(TriggerFlags.Scrollable - ViewState.Scrollable + 1)];
+                AddingSnapshot.StaticField[rx] = new EventField[checked(TriggerFlags.Scrollable - ViewState.Scrollable + 1)];
                 for (int c = ViewState.Scrollable; c <= TriggerFlags.Scrollable; c = checked(c + 1))
                 {
                     int col2 = colMap[checked(c - ViewState.Scrollable)];
@@ -148,18 +148,18 @@ namespace FlexCel.Core
                         {
                             if (value is TFormula f)
                             {
-                                AddingSnapshot.LastChange[rx][cx] = new GreenFunction(f.ReverseOrder, ViewState.Defaulto, ViewState.FireMethod, new TypeTuple(r, 0, c, 0), ImageFormats);
+                                AddingSnapshot.StaticField[rx][cx] = new GreenFunction(f.ReverseOrder, ViewState.Defaulto, ViewState.FireMethod, new TypeTuple(r, 0, c, 0), ImageFormats);
                                 cx = checked(cx + 1);
                             }
                             else
                             {
                                 // Empty cells are skipped. Any other constant puts a
                                 // GsaslException in slot 0 and stops reading this row.
-                                if (IsTypeFunction.UndoLast(value, out bool isEmpty))
+                                if (IsTypeFunction.UpdateSeats(value, out bool isEmpty))
                                 {
                                     if (isEmpty) continue;
                                 }
-                                AddingSnapshot.LastChange[rx][0] = new GsaslException();
+                                AddingSnapshot.StaticField[rx][0] = new GsaslException();
                                 break;
                             }
                         }
@@ -171,7 +171,7 @@ namespace FlexCel.Core
                         {
                             // A non-null value under a matched header becomes a condition on data
                             // column col2.
-                            AddingSnapshot.LastChange[rx][cx] = SpecBaseBase.RemoveChain(cellVal1, col2, true); cx = checked(cx + 1);
+                            AddingSnapshot.StaticField[rx][cx] = SpecBaseBase.RemoveChain(cellVal1, col2, true); cx = checked(cx + 1);
                         }
                     }
                 }
@@ -202,9 +202,9 @@ namespace FlexCel.Core
         /// </summary>
         private static bool MembersDefault(ExcelFile CurrentPalette, ProxyBase SignUpLinkText, SparkleWatcher Height, BaseAuto History, int SourceBarValue, int BoolPrimitive)
         {
-            for (int i = 0; i < History.LastChange.Length; i = checked(i + 1))
+            for (int i = 0; i < History.StaticField.Length; i = checked(i + 1))
             {
-                if (GoSomewhere(CurrentPalette, SignUpLinkText, Height, SourceBarValue, BoolPrimitive, History.LastChange[i])) return true;
+                if (GoSomewhere(CurrentPalette, SignUpLinkText, Height, SourceBarValue, BoolPrimitive, History.StaticField[i])) return true;
             }
 
             return false;

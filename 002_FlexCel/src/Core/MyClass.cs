@@ -33,7 +33,7 @@ namespace FlexCel.Core
 			ConversionType a2;
 			object[,] ra;
 
-			var res = IsTypeFunction.TestElement(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
+			var res = IsTypeFunction.Listen(IsMandatory, SenderFactory, ArrayItemCount, EventDate, out a1, out a2, out ra, false);
 			// The value 0xFF means no error was found, and any other value is returned as the
 			// formula's error.
 			if (res != (TFlxFormulaErrorValue)0xFF) return res;

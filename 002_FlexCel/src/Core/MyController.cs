@@ -79,7 +79,7 @@ namespace FlexCel.Core
             bool isDefiningName;
             bool isNeedRecalc;
 
-            ctx.Thickness.AddGlobalValue(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
+            ctx.QuitRequested.AddGlobalValue(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
             return isDefiningName;
         }
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             int namedRangeNameIndex;
             bool namedRangeIsDefiningName;
             bool namedRangeIsNeedRecalc;
-            name = stack.Thickness.AddGlobalValue(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
+            name = stack.QuitRequested.AddGlobalValue(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
                 out namedRangeIsDefiningName, out namedRangeIsNeedRecalc);
 
             // A name that still needs recalculation gives #N/A instead of a stale value.
@@ -109,7 +109,7 @@ namespace FlexCel.Core
                 {
                     //User name.
 
-                    if (stack.Thickness.FindNamedRange(namedRangeName, 0) >= 0 || stack.Thickness.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
+                    if (stack.QuitRequested.FindNamedRange(namedRangeName, 0) >= 0 || stack.QuitRequested.FindNamedRange(namedRangeName, stack.CommandReject) >= 0)
                     {
                         WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         retVal = TFlxFormulaErrorValue.ErrRef;
@@ -117,7 +117,7 @@ namespace FlexCel.Core
                     }
 
                     // A name that is not a defined function is reported as missing.
-                    if (!stack.Thickness.IsDefinedFunction(namedRangeName))
+                    if (!stack.QuitRequested.IsDefinedFunction(namedRangeName))
                     {
                         retVal = WriteModuleTo(stack, TUnsupportedFormulaErrorType.MissingFunction, namedRangeName);
                         return false;
@@ -129,7 +129,7 @@ namespace FlexCel.Core
                 }
 
                 // Names in other files resolve only when that file is open.
-                ExcelFile existingFile = stack.Thickness.ByteAndUShort(namedRangeSheetName);
+                ExcelFile existingFile = stack.QuitRequested.ByteAndUShort(namedRangeSheetName);
                 if (existingFile != null)
                 {
                     int nameIndex = existingFile.FindNamedRange(namedRangeName, namedRangeNameIndex);
@@ -151,7 +151,7 @@ namespace FlexCel.Core
                     // Evaluation runs in a cloned context switched to the source file, so the
                     // caller's context keeps its own file.
                     OrderLine clonedCtx = stack.XorOperator();
-                    ExcelFile sourceFile = stack.Thickness.ByteAndUShort(namedRangeSheetName);
+                    ExcelFile sourceFile = stack.QuitRequested.ByteAndUShort(namedRangeSheetName);
                     if (sourceFile == null)
                     {
                         retVal = TFlxFormulaErrorValue.ErrRef;
@@ -160,7 +160,7 @@ namespace FlexCel.Core
 
                     clonedCtx.StackAnalysis(sourceFile);
 
-                    retVal = clonedCtx.Thickness.LogMessages(nameIndex, namedRangeNameIndex, argumentCount, flxModelHelper, flxConvertOptions);
+                    retVal = clonedCtx.QuitRequested.LogMessages(nameIndex, namedRangeNameIndex, argumentCount, flxModelHelper, flxConvertOptions);
                     return false;
 
                 }
@@ -386,7 +386,7 @@ namespace FlexCel.Core
                 // More supplied values than declared parameters is a #VALUE! error.
                 if (flxModelHelper.VersionField.VaryByPolicies() > SelectedFont - 1) return TFlxFormulaErrorValue.ErrValue;
 
-                flxFormulaCompilationManager.TestGetOptions();
+                flxFormulaCompilationManager.TestOneInt64();
 
                 GuidGenerator[] noneToks = new GuidGenerator[SelectedFont - 1];
                 int noneCount = 0;
@@ -440,7 +440,7 @@ namespace FlexCel.Core
             // Parameter names are case-insensitive.
             System.Collections.Generic.HashSet<string> names = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
             int indexOfTokensToEvaluate = processor.AssignTest();
-            processor.TestGetOptions();
+            processor.TestOneInt64();
 
 
             for (int i = SelectedFont - 2; i >= 0; i--)
@@ -493,7 +493,7 @@ namespace FlexCel.Core
             for (int i = 0; i < stackRecordValue.Length; i++)
             {
                 stackRecordValue[i] = flxFormulaCompilationManager.AssignTest();
-                flxFormulaCompilationManager.TestGetOptions();
+                flxFormulaCompilationManager.TestOneInt64();
             }
 
             int indexIfTokenReturnedCall = flxFormulaCompilationManager.AssignTest();

@@ -841,7 +841,7 @@ namespace FlexCel.Core
                     // Each value is evaluated in the caller's cell context before the body runs. A
                     // later name therefore never sees an earlier binding while its value is being
                     // computed.
-                    object o = IsTypeFunction.AtMinute(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Html4Colors);
+                    object o = IsTypeFunction.GetValidators(scalar.ReleaseReader(Visits, EventC.Deleted, AddIns, Serializer), true, Visits.Html4Colors);
 
                     ls[i] = new GetCommand(name, o);
                 }
@@ -892,22 +892,22 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrRef;
                 }
 
-                if (r1.Thumbsup == r2.Thumbsup)
+                if (r1.Scrollable == r2.Scrollable)
                 {
                     if (r1.GetterRole == r2.GetterRole)
                     {
-                        return r1.Defaulto.Adjust(r1.FireMethod, r1.GetterRole, r1.Thumbsup, -1, order, TaxCode);
+                        return r1.Defaulto.Adjust(r1.FireMethod, r1.GetterRole, r1.Scrollable, -1, order, TaxCode);
                     }
 
                     // A single row is indexed by the formula cell's own column. Descending is
                     // zero-based, so one is added to compare it against the range bounds.
-                    int col = formulaCell.Descending + 1;
+                    int col = formulaCell.Emails + 1;
                     if (col < r1.GetterRole || col > r2.GetterRole)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    return r1.Defaulto.Adjust(r1.FireMethod, col, r1.Thumbsup, -1, order, TaxCode);
+                    return r1.Defaulto.Adjust(r1.FireMethod, col, r1.Scrollable, -1, order, TaxCode);
                 }
 
                 if (r1.GetterRole == r2.GetterRole)
@@ -915,7 +915,7 @@ namespace FlexCel.Core
                     // A single column is indexed by the formula cell's own row, converted the same
                     // way from a zero-based value.
                     int row = formulaCell.Serializer + 1;
-                    if (row < r1.Thumbsup || row > r2.Thumbsup)
+                    if (row < r1.Scrollable || row > r2.Scrollable)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
@@ -960,32 +960,32 @@ namespace FlexCel.Core
                     return TFlxFormulaErrorValue.ErrRef;
                 }
 
-                if (r1.Thumbsup == r2.Thumbsup)
+                if (r1.Scrollable == r2.Scrollable)
                 {
                     if (r1.GetterRole == r2.GetterRole)
                     {
-                        order.SaveFinished = true;
+                        order.MapDefined = true;
                         return r1;
                     }
 
-                    int col = formulaCell.Descending + 1;
+                    int col = formulaCell.Emails + 1;
                     if (col < r1.GetterRole || col > r2.GetterRole)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    return new ConversionType(r1.Defaulto, r1.FireMethod, col, r1.Thumbsup);
+                    return new ConversionType(r1.Defaulto, r1.FireMethod, col, r1.Scrollable);
                 }
 
                 if (r1.GetterRole == r2.GetterRole)
                 {
                     int row = formulaCell.Serializer + 1;
-                    if (row < r1.Thumbsup || row > r2.Thumbsup)
+                    if (row < r1.Scrollable || row > r2.Scrollable)
                     {
                         return TFlxFormulaErrorValue.ErrValue;
                     }
 
-                    order.SaveFinished = true;
+                    order.MapDefined = true;
                     return new ConversionType(r1.Defaulto, r1.FireMethod, r1.GetterRole, row);
                 }
 
@@ -1033,7 +1033,7 @@ namespace FlexCel.Core
 
                     // Abs plus one is used so that a reversed start and end still give a positive
                     // width. Example: 7 and 3 give 5.
-                    int newCols1 = System.Math.Abs(stays[i].Thumbsup - ends[i].Thumbsup) + 1;
+                    int newCols1 = System.Math.Abs(stays[i].Scrollable - ends[i].Scrollable) + 1;
 
                     if (newCols1 > cols)
                     {
@@ -1104,8 +1104,8 @@ namespace FlexCel.Core
                     int maxChunk = Math.Max(stays[i].FireMethod, ends[i].FireMethod);
                     for (int cnk = minChunk; cnk <= maxChunk; cnk++)
                     {
-                        int minu = Math.Min(stays[i].Thumbsup, ends[i].Thumbsup);
-                        int maxu = Math.Max(stays[i].Thumbsup, ends[i].Thumbsup);
+                        int minu = Math.Min(stays[i].Scrollable, ends[i].Scrollable);
+                        int maxu = Math.Max(stays[i].Scrollable, ends[i].Scrollable);
                         int minu2 = Math.Min(stays[i].GetterRole, ends[i].GetterRole);
                         int maxu2 = Math.Max(stays[i].GetterRole, ends[i].GetterRole);
                         for (int u = minu2; u <= maxu2; u++)

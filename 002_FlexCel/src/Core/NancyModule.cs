@@ -181,7 +181,7 @@ namespace FlexCel.Core
         {   
             // A flag on the context, or a positive count, switches evaluation to the row-results
             // source used for array evaluation.
-            if (context.ReuseSlot || context.Rmeove > 0)
+            if (context.ReuseSlot || context.WwwForm > 0)
                 return ReleaseReader(context, UserModel.YOrigin, Culture, options);
             return ReleaseReader(context, ContinueType.NextPos, Culture, options);
         }
@@ -246,7 +246,7 @@ namespace FlexCel.Core
             // differ.
             for (int i = MovedItems - 1; i >= 0; i--)
             {
-                if (tokens[i] != o.tokens[i] && !tokens[i].HtmlEncode(o.tokens[i]))
+                if (tokens[i] != o.FailFace[i] && !tokens[i].HtmlEncode(o.FailFace[i]))
                     return false;
             }
 

@@ -226,7 +226,7 @@ namespace FlexCel.Core
 
             var resp = new IsTypeFunction[FiltersGoHere.Length];
             for (int i = 0; i < resp.Length; i++)
-                resp[i] = FiltersGoHere[i].ClearOptions();
+                resp[i] = FiltersGoHere[i].TestNoLock();
 
             return new JpegFormat(resp);
         }
@@ -242,8 +242,8 @@ namespace FlexCel.Core
             if (OtherCollection.MovedItems != MovedItems) return false;
             for (int i = MovedItems - 1; i >= 0; i--)
             {
-                if (!ReferenceEquals(FiltersGoHere[i], OtherCollection.FiltersGoHere[i]))
-                    if (!FiltersGoHere[i].GetCursorPos(OtherCollection.FiltersGoHere[i]))
+                if (!ReferenceEquals(FiltersGoHere[i], OtherCollection.FailFace[i]))
+                    if (!FiltersGoHere[i].GetCursorPos(OtherCollection.FailFace[i]))
                         return false;
             }
             return true;

@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(JpegFormat IsRoot, OrderLine DBHost, BoxedCast AFloat, ProxyBase EpochNumber, SparkleWatcher Greeting)
         {
-            DBHost.RightBalance(TUnsupportedFormulaErrorType.FormulaTooComplex, String.Empty);
+            DBHost.ListIterations(TUnsupportedFormulaErrorType.FormulaTooComplex, String.Empty);
             return TFlxFormulaErrorValue.ErrNA;
         }
 

@@ -237,7 +237,7 @@ namespace FlexCel.Core
 					UselessOption2 = null;
 					return err;
 				}
-				if (name != null) UselessOption2 = wb1.TryProcess(name);
+				if (name != null) UselessOption2 = wb1.IsGlobal(name);
 			}
 			return TFlxFormulaErrorValue.ErrNoError;
 		}

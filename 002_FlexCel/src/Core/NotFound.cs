@@ -1602,7 +1602,7 @@ namespace FlexCel.Core
                 return RefNum[ModifierToken, FileSuffix];
             }
 
-            return NetworkWrites.UseProperties.DetectNetFx(NetworkWrites.Current, NetworkWrites.Connection + ModifierToken, NetworkWrites.Forwarders + FileSuffix, -1, Summary, IsDocumentType);
+            return NetworkWrites.UseProperties.Adjust(NetworkWrites.Current, NetworkWrites.Connection + ModifierToken, NetworkWrites.Forwarders + FileSuffix, -1, Summary, IsDocumentType);
         }
 
         internal static bool IsLockOwner(object[,] NaughtyStuff, object[,] YesterdayLower)

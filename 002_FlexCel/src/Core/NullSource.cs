@@ -93,7 +93,7 @@ namespace FlexCel.Core
 			else if (orMax.Forwarders == orMax2.Forwarders) fr += dif;
 			else return TFlxFormulaErrorValue.ErrNA;
 
-			return orMax.UseProperties.DetectNetFx(orMax.Current, fr, fc, -1, asBsonDateTime, asBsonSymbol);
+			return orMax.UseProperties.Adjust(orMax.Current, fr, fc, -1, asBsonDateTime, asBsonSymbol);
 		}
 
 		/// <summary>

@@ -114,7 +114,7 @@ namespace FlexCel.Core
 				{
 					for (int c = existingReference.Forwarders; c <= existingReference2.Forwarders; c++)
 					{
-						object obj = existingReference.UseProperties.DetectNetFx(existingReference.Current, r, c, -1, Bookmarks, CommandText);
+						object obj = existingReference.UseProperties.Adjust(existingReference.Current, r, c, -1, Bookmarks, CommandText);
 						GetPrecedence(lineMatches, obj, col, row);
 						TestNow(rowIndex, ref col, ref row);
 					}
@@ -149,7 +149,7 @@ namespace FlexCel.Core
 			{
 				for (int column = LabeledLatLngs.Forwarders; column <= FileChunks.Forwarders; column++)
 				{
-					object val = LabeledLatLngs.UseProperties.DetectNetFx(LabeledLatLngs.Current, row, column, -1, SymbolFile, SubNarf);
+					object val = LabeledLatLngs.UseProperties.Adjust(LabeledLatLngs.Current, row, column, -1, SymbolFile, SubNarf);
 					matrix[row - LabeledLatLngs.Connection, column - LabeledLatLngs.Forwarders] = val;
 				}
 			}

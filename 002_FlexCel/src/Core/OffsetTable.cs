@@ -28,7 +28,7 @@ namespace FlexCel.Core
 
             // An array condition picks between the two branches cell by cell; both branches are
             // evaluated in full first.
-            if (IsTypeFunction.TryMoveToAnyOf(cond, out var condArray))
+            if (IsTypeFunction.FillProperties(cond, out var condArray))
             {
                 object val1 = WriteTraceLog(true, col2, col, channel, selector, null, command, state);
                 object val2 = WriteTraceLog(false, col2, col, channel, selector, null, command, state);
@@ -75,7 +75,7 @@ namespace FlexCel.Core
             if (cond is TFlxFormulaErrorValue) return cond;
             if (cond == null) cond = false;
 
-            if (IsTypeFunction.TryMoveToAnyOf(cond, out object[,] condArray))
+            if (IsTypeFunction.FillProperties(cond, out object[,] condArray))
             {
                 object val1 = NestedLambda(true, col2, col, channel, selector, command, state);
                 object val2 = NestedLambda(false, col2, col, channel, selector, command, state);

@@ -58,7 +58,7 @@ namespace FlexCel.Core
                             // Reads cell (i, j) of every argument into n. If any argument yields
                             // no number there, the cell keeps what HexToBinary leaves in ret and
                             // GetExpression is not called.
-                            if (!IsTypeFunction.HexToBinary(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Html4Colors))
+                            if (!IsTypeFunction.DeployElevated(ref ret, ref Empty[z], i, j, out n[z], DatabasePath.Html4Colors))
 							{
 								blank = false;
 								break;
@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
 				}
 				// The finished array is passed through ErrorInImport2 before it is returned.
-				return IsTypeFunction.ErrorInImport2(ret);
+				return IsTypeFunction.SetFullName(ret);
 			}
 
 			return GetExpression(n, DatabasePath.Html4Colors);
@@ -219,8 +219,8 @@ namespace FlexCel.Core
         {
             // ThisBinding is forced on for the duration of the call. The finally block restores
             // the caller's value even when an early return happens.
-            bool oldB = LongValue.ThisBinding;
-            LongValue.ThisBinding = true;
+            bool oldB = LongValue.BusEvents;
+            LongValue.BusEvents = true;
             try
             {
                 // The arguments left after the HalfDown leading ones must form complete
@@ -318,7 +318,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                LongValue.ThisBinding = oldB;
+                LongValue.BusEvents = oldB;
             }
         }
         
@@ -400,7 +400,7 @@ namespace FlexCel.Core
                     }
 
                 }
-                return IsTypeFunction.ErrorInImport2(ret);
+                return IsTypeFunction.SetFullName(ret);
             }
 
             // A scalar result with a missing reference area or an error in the first cell gives
@@ -492,7 +492,7 @@ namespace FlexCel.Core
                     if (!success) break;
                     // ConfigNoSystem stops the whole scan at once, without calling AreEqual on
                     // partial data from this row.
-                    if (NumberOne.ConfigNoSystem) return;
+                    if (NumberOne.StateDef) return;
                 }
             }
         }
@@ -516,7 +516,7 @@ namespace FlexCel.Core
 
                 if (!Layers && GetSymbols(k, Partition, RightMost)) Layers = true;
 
-                if (ConnectFailure.ConfigNoSystem) return;
+                if (ConnectFailure.StateDef) return;
 
                 EFCollections[,] MommventFilter = IdMemberMap[i].EventKind;
                 // A criteria array of size 1 in a dimension is broadcast along that dimension.
@@ -532,7 +532,7 @@ namespace FlexCel.Core
             TCellType cellType;
             TFlxFormulaErrorValue cellError;
             double d = CardText.Defaulto.OnMouseMove(CardText.FireMethod, CardText.GetterRole + Partition, CardText.Scrollable + RightMost, -1, ConnectFailure, ResponseText, out cellType, out cellError);
-            if (ConnectFailure.ConfigNoSystem) return;
+            if (ConnectFailure.StateDef) return;
 
             TriggersPaused(d, cellType == TCellType.Number, ref StartTimeOfDay);
         }
@@ -665,7 +665,7 @@ namespace FlexCel.Core
                     {
                         if (!done[i, j])
                         {
-                            object p = HostInstaller.SetWeights(RequestDone(IsTypeFunction.GetWikiById(AskForAttendee, i, j), IsTypeFunction.GetWikiById(dv2, i, j)));
+                            object p = HostInstaller.SetWeights(RequestDone(IsTypeFunction.EnumDiff(AskForAttendee, i, j), IsTypeFunction.EnumDiff(dv2, i, j)));
 
                             if (p is bool)
                             {
@@ -683,12 +683,12 @@ namespace FlexCel.Core
                                     }
 
                                     object[,] dv = o as object[,];
-                                    if (dv != null) r[i, j] = IsTypeFunction.GetWikiById(dv, i, j);
+                                    if (dv != null) r[i, j] = IsTypeFunction.EnumDiff(dv, i, j);
                                     else r[i, j] = o;
 
                                     done[i, j] = true;
 
-                                    if (--missing <= 0) return IsTypeFunction.ErrorInImport2(r);
+                                    if (--missing <= 0) return IsTypeFunction.SetFullName(r);
                                 }
                             }
                             else
@@ -696,7 +696,7 @@ namespace FlexCel.Core
                                 // A comparison that does not yield a bool marks the cell done. The
                                 // cell keeps its ErrNA, and later pairs are not tried for it.
                                 done[i, j] = true;
-                                if (--missing <= 0) return IsTypeFunction.ErrorInImport2(r);
+                                if (--missing <= 0) return IsTypeFunction.SetFullName(r);
                             }
                         }
                     }
@@ -705,7 +705,7 @@ namespace FlexCel.Core
             }
 
 
-            return IsTypeFunction.ErrorInImport2(r);
+            return IsTypeFunction.SetFullName(r);
         }
 
         private static object[,] MartAsReadTest(object InputBuilders)

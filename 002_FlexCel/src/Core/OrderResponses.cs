@@ -55,7 +55,7 @@ namespace FlexCel.Core
 			if (TypeSystem is DateTime) return FlxDateTime.ToOADate((DateTime)TypeSystem, OldPassword);
 
 			double TypeScriptFile8 = 0;
-			if (IsTypeFunction.GetList(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
+			if (IsTypeFunction.TryHandleChar(TypeSystem, out TypeScriptFile8, OldPassword)) return TypeScriptFile8;
 
 			return TFlxFormulaErrorValue.ErrValue;
 		}	

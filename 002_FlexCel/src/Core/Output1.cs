@@ -31,14 +31,14 @@ namespace FlexCel.Core
 			Jobgroup.FillProperties(FA);
 			ProxyBase F = ExtraMembers.Redraw();
 			F.TotalCount = true;
-			F.GetCompletions = false;
+			F.Markers = false;
 
 			if (Ver > 100)
 			{
 				// 101 becomes 1 with the skip-hidden flag set; codes above 11 after this are
 				// invalid.
 				Ver -= 100;
-				F.GetCompletions = true;
+				F.Markers = true;
 			}
 
 			if (Ver > 11) return TFlxFormulaErrorValue.ErrValue;

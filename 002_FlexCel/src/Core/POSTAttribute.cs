@@ -117,7 +117,7 @@ namespace FlexCel.Core
 							{
 								// Row and column offsets are measured from the range's minimum
 								// corner, so reversed corners still land at index 0.
-								ret[startRow + r - startRow2, c - startColumn] = references1[i].UseProperties.DetectNetFx(cursheet, r, c, -1, TotalInMinutes, AddHours);
+								ret[startRow + r - startRow2, c - startColumn] = references1[i].UseProperties.Adjust(cursheet, r, c, -1, TotalInMinutes, AddHours);
 							}
 							for (int c = endColumn - startColumn + 1; c < maxColumns; c++)
 							{

@@ -169,7 +169,7 @@ namespace FlexCel.Core
 			}
 			// Works on a LeafMethodList from RunSingle, pointed at the resolved sheet and
 			// workbook, and passes it to RecordedLog.
-			OrderLine ad = WindowIsOpen.RunSingle();
+			OrderLine ad = WindowIsOpen.XorOperator();
 			ad.CommandReject = IndexLower;
 			ad.GetItemById(OnlyCacheId);
 			return MarkerType.OnFailed(ad, "", IndexLower, IndexHigher, ColFirst, RowFirst, RowLast, ColLast, CursorId, JustAInt32);

@@ -54,7 +54,7 @@ internal sealed class Pattern : PropertyKey
 			AllUsersReader partial = value as AllUsersReader;
 			if (partial == null)
 			{
-				if (!IsTypeFunction.GetList(value, out var number, Goodbye.Html4Colors))
+				if (!IsTypeFunction.TryHandleChar(value, out var number, Goodbye.Html4Colors))
 				{
 					return TFlxFormulaErrorValue.ErrValue;
 				}

@@ -57,7 +57,7 @@ namespace FlexCel.Core
 				ConversionType Count2 = null;
 				ConversionType AtChuncks = null;
 				object[,] Model2 = null;
-				TFlxFormulaErrorValue B = IsTypeFunction.SpriteImages(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
+				TFlxFormulaErrorValue B = IsTypeFunction.GetStackValue(ValueIUser, Participant, Quotes, ConnectTimeout, out Count2, out AtChuncks, out Model2, TFlxFormulaErrorValue.ErrValue, true, true, false);
 				// 255 is the "no error" marker returned by SpriteImages, so any other value is
 				// passed back as the result.
 				if (B != (TFlxFormulaErrorValue)255) return B;

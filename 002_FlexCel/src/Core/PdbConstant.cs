@@ -100,7 +100,7 @@ namespace FlexCel.Core
 				{
 					for (int c = 0; c < totalRows; c++)
 					{
-						object val = checked(existingReference1.UseProperties.DetectNetFx(existingReference1.Current, startCol + r, startRow + c, -1, AllowsAmount, BirthDate));
+						object val = checked(existingReference1.UseProperties.Adjust(existingReference1.Current, startCol + r, startRow + c, -1, AllowsAmount, BirthDate));
 						ret[r, c] = val;
 					}
 				}

@@ -292,7 +292,7 @@ namespace FlexCel.Core
 
         protected static TFlxFormulaErrorValue SetDeleteRole(JpegFormat ExceptionInfo, OrderLine IsFixed, ProxyBase ByStream, ConvCast HasIntent, out CloudBlockBlob TargetPath, out object[,] Artists, TFlxFormulaErrorValue TestMethod, bool AskForDetail, bool SubFlowMode, bool ConnectTimeout)
         {
-            bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.LightDataType);
+            bool endTag; return DoRegistration(ExceptionInfo, IsFixed, ByStream, HasIntent, out TargetPath, out Artists, TestMethod, AskForDetail, SubFlowMode, ConnectTimeout, out endTag, IsFixed.Html4Colors);
         }
 
         /// <summary>
@@ -330,15 +330,15 @@ namespace FlexCel.Core
             if ((SendEmail && TestMin(V)) || hasUserDefReferences)
             {
                 HasWidget.Reserved0(column);
-                bool oldVal = Ancestors.IsAdded;
-                Ancestors.IsAdded = true;
+                bool oldVal = Ancestors.CurrentSearch;
+                Ancestors.CurrentSearch = true;
                 try
                 {
                     V = HasWidget.ToSnapshot(Ancestors, DeleteMessage.Committed2, HasContent, FastModInsert);
                 }
                 finally
                 {
-                    Ancestors.IsAdded = oldVal;
+                    Ancestors.CurrentSearch = oldVal;
                 }
 
                 if (V is TFlxFormulaErrorValue) return (TFlxFormulaErrorValue)V;
@@ -507,7 +507,7 @@ namespace FlexCel.Core
         {
             AString = null;
             object V = StartYear.OffsetPolygons(OldState, CompareTo, SASToken); if (V is TFlxFormulaErrorValue) return V;
-            if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.LightDataType)) return TFlxFormulaErrorValue.ErrValue;
+            if (!WithTimeout(V, out AString) && !(V is ChildPrivate) && !TestUnique(V, out CryptoKey, OldState.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
             return null;
         }
 
@@ -868,7 +868,7 @@ namespace FlexCel.Core
                         for (int w = 0; w < us.Length; w++)
                         {
                             object mo;
-                            if (!AssertMapping(ref FullResult, ref us[w], Row, Col, DebugValues[w], out mo, FireTimestamp[w], Deletions.LightDataType))
+                            if (!AssertMapping(ref FullResult, ref us[w], Row, Col, DebugValues[w], out mo, FireTimestamp[w], Deletions.Html4Colors))
                             {
                                 Ok = false;
                                 break;

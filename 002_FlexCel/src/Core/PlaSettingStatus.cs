@@ -240,7 +240,7 @@ namespace FlexCel.Core
 					JobWasExecuted(TextEditor.OnRenamed(RawDocuments, ShowModifiers).Noconstruct[0], i, j, RawDocuments, ShowModifiers, CurrentView, JustADouble, MatchCaseText, ref OriginalString, out shouldContinue, SomeBoolean);
 					RedirectUrl++;
 					if (!shouldContinue) break;
-					if (CurrentView.UsersColumns) return;
+					if (CurrentView.StateDef) return;
 				}
 			}
 		}
@@ -260,7 +260,7 @@ namespace FlexCel.Core
 				object val = IsTypeFunction.ReadFile(subRef.Defaulto.WriteTypeID(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
 				if (!UndoPrimitives && SetInput(subRef, Queries, SourceIds)) UndoPrimitives = true;
 
-				if (SymMethod.UsersColumns) return;
+				if (SymMethod.StateDef) return;
 
 				EditingMode[,] masterValue = DefaultKey[i].ThrowError;
 				int row = masterValue.GetLength(0) == 1 ? 0 : WrappedProxy;
@@ -275,7 +275,7 @@ namespace FlexCel.Core
 			TCellType masterType;
 			TFlxFormulaErrorValue masterError;
 			double newVal = IsMasterResult.Defaulto.Adjust(IsMasterResult.FireMethod, IsMasterResult.GetterRole + Queries, IsMasterResult.Scrollable + SourceIds, -1, SymMethod, Tomorrow, out masterType, out masterError);
-			if (SymMethod.UsersColumns) return;
+			if (SymMethod.StateDef) return;
 			RecordedLog(newVal, masterType == TCellType.Number, ref SpaFacial); //keep looping, even when the result is an error, because we might find another match.
 		}
 
@@ -309,7 +309,7 @@ namespace FlexCel.Core
 			if (!Detector) return;
 
 			UsageTypes.Rejected += ShowTabs;
-			UsageTypes.AttributeType++;
+			UsageTypes.TypeRole++;
 		}
 
 		protected override void FindInnerType(long Rollovers, long RequestedUrl, ref SettingAmount JsonConvert, int ColonToken, int AnotherId, ObservedChange CanInvoke)
@@ -319,8 +319,8 @@ namespace FlexCel.Core
 
 		protected override object IsNegative(SettingAmount LogUsername)
 		{
-			if (LogUsername.AttributeType <= 0) return TFlxFormulaErrorValue.ErrDiv0;
-			return LogUsername.Rejected / LogUsername.AttributeType;
+			if (LogUsername.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			return LogUsername.Rejected / LogUsername.TypeRole;
 		}
 
 	}
@@ -353,13 +353,13 @@ namespace FlexCel.Core
 						for (int k = 0; k < arr.GetLength(1); k++)
 						{
 							if (arr[j, k] is TFlxFormulaErrorValue) return arr[j, k];
-							if (!IsTypeFunction.LogExtension(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
+							if (!IsTypeFunction.UpdateSeats(arr[j, k], out bool bArr)) return TFlxFormulaErrorValue.ErrValue;
 							if (!bArr) ret = false;
 						}
 				}
 				else
 				{
-					if (!IsTypeFunction.LogExtension(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
+					if (!IsTypeFunction.UpdateSeats(val, out bool b)) return TFlxFormulaErrorValue.ErrValue;
 					ret &= b;
 				}
 			}
@@ -526,7 +526,7 @@ namespace FlexCel.Core
 				object vala = CartIdPrompt.OffsetPolygons(AskForAttendee, Representation, IsStaticCall);
 				if (vala is TFlxFormulaErrorValue)
 					setError = vala;
-				if (setError == null && !IsTypeFunction.LogExtension(vala, out schemaSet))
+				if (setError == null && !IsTypeFunction.UpdateSeats(vala, out schemaSet))
 					setError = TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -537,7 +537,7 @@ namespace FlexCel.Core
 				return val2;
 			}
 
-			if (AskForAttendee.IsAdded && Representation.BusEvents && val2 is object[,] valArr)
+			if (AskForAttendee.CurrentSearch && Representation.BusEvents && val2 is object[,] valArr)
 			{
 				object[,] sourceFiles = new object[valArr.GetLength(0), valArr.GetLength(1)];
 				for (int i = 0; i < sourceFiles.GetLength(0); i++)
@@ -584,10 +584,10 @@ namespace FlexCel.Core
 					else return TFlxFormulaErrorValue.ErrRef;
 				}
 
-				if (!IsTypeFunction.AsExpando(sheet1, row1, col1))
+				if (!IsTypeFunction.Serializer(sheet1, row1, col1))
 					return TFlxFormulaErrorValue.ErrRef;
 
-				if (!IsTypeFunction.AsExpando(sheet2, row2, col2))
+				if (!IsTypeFunction.Serializer(sheet2, row2, col2))
 					return TFlxFormulaErrorValue.ErrRef;
 
 				ConversionType aRef1 = new ConversionType(sheet, sheet1, row1, col1);
@@ -811,12 +811,12 @@ namespace FlexCel.Core
 			{
 				object baseO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 				if (baseO is TFlxFormulaErrorValue) return baseO;
-				if (!IsTypeFunction.CharRight(baseO, out baseVal, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(baseO, out baseVal, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object valO = CurrentContext.OffsetPolygons(PaddingLeft, LongCaption, IsUnhandled);
 			if (valO is TFlxFormulaErrorValue) return valO;
-			if (!IsTypeFunction.CharRight(valO, out double val, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+			if (!IsTypeFunction.Whitespace(valO, out double val, PaddingLeft.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 
 			if (val <= 0)
 				return TFlxFormulaErrorValue.ErrNum;

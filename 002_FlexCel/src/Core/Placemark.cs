@@ -14,20 +14,20 @@ internal sealed class Placemark : SpecialMessage
 
 	    string UnitText = string.Empty;
 	    object[,] ConvertedUnit;
-	    object Proceed = IsTypeFunction.GetTopicSender(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
+	    object Proceed = IsTypeFunction.Serializer(TextId, BoardId, MetaTags, HideNewFile, ref UnitText, out ConvertedUnit);
 
 	    if (Proceed != null) return Proceed;
 
 	    double FrequencyValue = 0;
 	    object[,] Frequency;
 
-	    Proceed = IsTypeFunction.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
+	    Proceed = IsTypeFunction.Without(TextId, BoardId, MetaTags, HideNewFile, ref FrequencyValue, out Frequency);
 	    if (Proceed != null) return Proceed;
 
 	    double TimeValue = 0;
 	    object[,] Time;
 
-	    Proceed = IsTypeFunction.CreateBuffer(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
+	    Proceed = IsTypeFunction.Without(TextId, BoardId, MetaTags, HideNewFile, ref TimeValue, out Time);
 	    if (Proceed != null) return Proceed;
 
 	    // In array mode the result is as wide and tall as the smallest input that has more than
@@ -51,9 +51,9 @@ internal sealed class Placemark : SpecialMessage
 		    for (int i = 0; i < Ret.GetLength(0); i++)
 			    for (int j = 0; j < Ret.GetLength(1); j++)
 			    {
-				    Ret[i, j] = ExecuteReader(IsTypeFunction.OnDispose(ConvertedUnit, i, j), IsTypeFunction.OnDispose(Time, i, j), IsTypeFunction.OnDispose(Frequency, i, j), BoardId.Html4Colors);
+				    Ret[i, j] = ExecuteReader(IsTypeFunction.EnumDiff(ConvertedUnit, i, j), IsTypeFunction.EnumDiff(Time, i, j), IsTypeFunction.EnumDiff(Frequency, i, j), BoardId.Html4Colors);
 				    // A failure flagged in the context during a cell aborts the whole array.
-				    if (MetaTags.IsOptional) return TFlxFormulaErrorValue.ErrNA;
+				    if (MetaTags.StateDef) return TFlxFormulaErrorValue.ErrNA;
 			    }
 
 		    return IsTypeFunction.SetFullName(Ret);

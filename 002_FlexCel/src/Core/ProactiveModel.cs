@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				}
 
 				DocumentLine c;
-				TFlxFormulaErrorValue error1 = IsTypeFunction.GetMimeMapping(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.CurrentSearch);
+				TFlxFormulaErrorValue error1 = IsTypeFunction.DecompileNodes(at_first_push, supportsUnder, useOldTimes, workersOfficial, out c, out vArrayResults, supportsUnder.CurrentSearch);
 				if (error1 != TFlxFormulaErrorValue.Unknown) return error1;
 
 				// If either range argument came back as an array, the result is an array. Its size
@@ -227,7 +227,7 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue error;
 							if (cachedType)
 							{
-								CandidateValue = otherX.SmartBind(writerName, otherConst + readTask - firstSortRow, localAddresses + columnToBeUpdated - reversed4, -1, hello1, largerThanList, out cellType, out error);
+								CandidateValue = otherX.Adjust(writerName, otherConst + readTask - firstSortRow, localAddresses + columnToBeUpdated - reversed4, -1, hello1, largerThanList, out cellType, out error);
 							}
 							else
 							{
@@ -259,7 +259,7 @@ namespace FlexCel.Core
 								cachedCloud++;
 								TCellType cellType;
 								TFlxFormulaErrorValue error;
-								double CandidateValue = otherX.SmartBind(writerName, otherConst + readTask - firstSortRow, mapBitOfSetColumn, secondSortColumn, hello1, largerThanList, out cellType, out error);
+								double CandidateValue = otherX.Adjust(writerName, otherConst + readTask - firstSortRow, mapBitOfSetColumn, secondSortColumn, hello1, largerThanList, out cellType, out error);
 								if (hello1.StateDef) return;
 
 								ClearRules(CandidateValue, cellType == TCellType.Number, ref nthResult);

@@ -103,13 +103,13 @@ namespace FlexCel.Core
 		protected override TFlxFormulaErrorValue DestroyIcon(int StyleJustification, int IncomingTCProtocol, object[,] SchemaApi, OrderLine IsValidOrgName, SparkleWatcher CheckoutCount, ProxyBase ClearState, ConversionType OnlyDisplayIfValueIs, ConversionType MinProtocolToEncrypt)
 		{
 			// An index of 0 or one larger than the width gives #VALUE!.
-			if (IncomingTCProtocol == 0 || Math.Abs(IncomingTCProtocol) > checked(MinProtocolToEncrypt.SignRequest - OnlyDisplayIfValueIs.SignRequest + 1)) return TFlxFormulaErrorValue.ErrValue;
+			if (IncomingTCProtocol == 0 || Math.Abs(IncomingTCProtocol) > checked(MinProtocolToEncrypt.Scrollable - OnlyDisplayIfValueIs.Scrollable + 1)) return TFlxFormulaErrorValue.ErrValue;
 
 			// e.g. -1 maps to the last column of the range and 2 maps to its second column.
-			int Column = IncomingTCProtocol > 0? checked(OnlyDisplayIfValueIs.SignRequest + IncomingTCProtocol - 1) : checked(MinProtocolToEncrypt.SignRequest + IncomingTCProtocol + 1);
+			int Column = IncomingTCProtocol > 0? checked(OnlyDisplayIfValueIs.Scrollable + IncomingTCProtocol - 1) : checked(MinProtocolToEncrypt.Scrollable + IncomingTCProtocol + 1);
 
-			for (int j = 0; j < checked(MinProtocolToEncrypt.Constants - OnlyDisplayIfValueIs.Constants + 1); j++)
-				SchemaApi[j, StyleJustification] = OnlyDisplayIfValueIs.TheCache.Adjust(OnlyDisplayIfValueIs.RemoveFirst, checked(OnlyDisplayIfValueIs.Constants + j), Column, -1, ClearState, CheckoutCount);
+			for (int j = 0; j < checked(MinProtocolToEncrypt.GetterRole - OnlyDisplayIfValueIs.GetterRole + 1); j++)
+				SchemaApi[j, StyleJustification] = OnlyDisplayIfValueIs.Defaulto.Adjust(OnlyDisplayIfValueIs.FireMethod, checked(OnlyDisplayIfValueIs.GetterRole + j), Column, -1, ClearState, CheckoutCount);
 
 			return TFlxFormulaErrorValue.ValueRef;
 		}

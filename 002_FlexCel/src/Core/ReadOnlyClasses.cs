@@ -108,7 +108,7 @@ namespace FlexCel.Core
 						return false;
 					}
 					externalContext.GetItemById(externalBook);
-					result = externalContext.QuitRequested.AllChars2(nameIndex, sheetIndex, stack, ranges, watcher);
+					result = externalContext.QuitRequested.SetPinvokeMap(nameIndex, sheetIndex, stack, ranges, watcher);
 					return false;
 				}
 			}

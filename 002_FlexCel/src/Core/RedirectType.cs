@@ -35,7 +35,7 @@ namespace FlexCel.Core
 				}
 				else
 				{
-					x = IsTypeFunction.SetByStream(x, LastCommentDate.Html4Colors);
+					x = IsTypeFunction.ReadFile(x, LastCommentDate.Html4Colors);
 					
 					if (x is bool)
 					{

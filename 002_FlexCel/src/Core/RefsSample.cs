@@ -163,7 +163,7 @@ namespace FlexCel.Core
             for (int r = startRow; r <= endRow; r++)
                 for (int c = startCol; c <= endCol; c++)
                 {
-                    object direct = NotFound.BeforeSelf(p1.UseProperties.DetectNetFx(p1.Current, r, c, -1, sampleProject, workers), isReadonly.OptionsDates1904);
+                    object direct = NotFound.BeforeSelf(p1.UseProperties.Adjust(p1.Current, r, c, -1, sampleProject, workers), isReadonly.OptionsDates1904);
                     if (direct is TFlxFormulaErrorValue)
                         return (TFlxFormulaErrorValue)direct;
                     if (direct is double)

@@ -31,7 +31,7 @@ namespace FlexCel.Core
                 for (int rw = range1.Connection; rw <= range2.Connection; rw++)
                     for (int cl = range1.Forwarders; cl <= range2.Forwarders; cl++)
                     {
-						retArr[cl - range1.Forwarders, rw - range1.Connection] = range1.UseProperties.DetectNetFx(range1.Current, rw, cl, -1, NewRangeStart, CanGet);
+						retArr[cl - range1.Forwarders, rw - range1.Connection] = range1.UseProperties.Adjust(range1.Current, rw, cl, -1, NewRangeStart, CanGet);
                         // The flag is checked after each cell is read, so evaluation stops at the
                         // first cell that sets it and returns #N/A.
                         if (NewRangeStart.LoadFileSymbol) return TFlxFormulaErrorValue.ErrNA;

@@ -15,7 +15,7 @@ namespace FlexCel.Core
             ConversionType ordinal2 = null;
 
             object[,] iotaRef = null;
-            TFlxFormulaErrorValue err = IsTypeFunction.CalcLevels(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue err = IsTypeFunction.SetFontFamily(Palette, QueryPath, OnMono, MediaType, out ordinal1, out ordinal2, out iotaRef, TFlxFormulaErrorValue.ErrValue, true);
             if (err != (TFlxFormulaErrorValue)255) return err;
 
             if (ordinal1!= null && ordinal2!= null)

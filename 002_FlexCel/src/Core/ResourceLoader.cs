@@ -217,7 +217,7 @@ namespace FlexCel.Core
             {
                 for (int j = revJOffset; j <= maxRevJOffset; j++)
                 {
-                    object address = NotFound.BeforeSelf(amUdFunc.UseProperties.DetectNetFx(amUdFunc.Current, i , j, -1, PillarItem, IsDeferUpdate), CtHelper.OptionsDates1904);
+                    object address = NotFound.BeforeSelf(amUdFunc.UseProperties.Adjust(amUdFunc.Current, i , j, -1, PillarItem, IsDeferUpdate), CtHelper.OptionsDates1904);
                     if (address is TFlxFormulaErrorValue) return address;
                     if (address is double)
                     {
@@ -646,7 +646,7 @@ namespace FlexCel.Core
 
         internal override bool Unindent(ExcelFile LogFile2, ProxyBase CO2Record2, CodeTimer textarea, int ikeySym, int ignore_AllZero_Rows)
 		{
-            object rightObj = TExcelTypes.ConvertToAllowedObject(LogFile2.DetectNetFx(ikeySym, ignore_AllZero_Rows, RowIter, -1, CO2Record2, textarea), LogFile2.OptionsDates1904);
+            object rightObj = TExcelTypes.ConvertToAllowedObject(LogFile2.Adjust(ikeySym, ignore_AllZero_Rows, RowIter, -1, CO2Record2, textarea), LogFile2.OptionsDates1904);
 			return UnloadClass(rightObj);
         }
 

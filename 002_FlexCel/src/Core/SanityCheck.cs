@@ -219,7 +219,7 @@ namespace FlexCel.Core
 		{
 			if (ByKeyword || (RuleType >= 1 && RuleType <= 3))
 			{
-				TheBool1 = DeltaSinceLast.DetectNetFx(Rulers, VolumeInfo, IndexValue, -1, ExitKind, IsClosed);
+				TheBool1 = DeltaSinceLast.Adjust(Rulers, VolumeInfo, IndexValue, -1, ExitKind, IsClosed);
 			}
 			else
 			{

@@ -31,7 +31,7 @@ namespace FlexCel.Core
 				if (Soy is TFlxFormulaErrorValue) return Soy;
 
 				if (!(Soy is ValueParser))
-					if (!IsTypeFunction.TryMoveToAnyOf(Soy, out IsIntegerExp))
+					if (!IsTypeFunction.FillProperties(Soy, out IsIntegerExp))
 						if (!IsTypeFunction.UpdateSeats(Soy, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -45,7 +45,7 @@ namespace FlexCel.Core
 				if (Af is TFlxFormulaErrorValue) return Af;
 
 				if (!(Af is ValueParser))
-					if (!IsTypeFunction.TryMoveToAnyOf(Af, out TopValExp))
+					if (!IsTypeFunction.FillProperties(Af, out TopValExp))
 						if (!IsTypeFunction.Whitespace(Af, out TopVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 				if (ZZ is TFlxFormulaErrorValue) return ZZ;
 
 				if (!(ZZ is ValueParser))
-					if (!IsTypeFunction.TryMoveToAnyOf(ZZ, out BottomValExp))
+					if (!IsTypeFunction.FillProperties(ZZ, out BottomValExp))
 						if (!IsTypeFunction.Whitespace(ZZ, out BottomVal, NumberToSkip.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 

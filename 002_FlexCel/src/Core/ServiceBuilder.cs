@@ -73,7 +73,7 @@ namespace FlexCel.Core
             bool accumulate;
             object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-            if (!IsTypeFunction.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 
 			double n;
 			object o = context.OffsetPolygons(args, culture, xArgs);

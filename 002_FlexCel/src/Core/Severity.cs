@@ -26,7 +26,7 @@ namespace FlexCel.Core
 					// Rows past the sheet's used row count hold no cells, so the row loop ends
 					// here while the outer sheet loop goes on.
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TypeSystem.GetCompletions && Projections.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (TypeSystem.Markers && Projections.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
 					for (int iCell = Projections.DefinesJson.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
 					{
 						int col = Projections.DefinesJson.ColFromIndex(sheetIndex, row, iCell);

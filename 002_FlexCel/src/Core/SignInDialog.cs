@@ -36,7 +36,7 @@ namespace FlexCel.Core
                 IsTypeFunction.Populate(ref numchars, ref strings, ref startAts, numChar, strVal, startAt, out ret);
                 for (int r = 0; r < ret.GetLength(0); r++)
                     for (int c = 0; c < ret.GetLength(1); c++)
-                        if (IsTypeFunction.DoEvents(ref ret, ref numchars, r, c, out numChar) && IsTypeFunction.DoEvents(ref ret, ref startAts, r, c, out startAt) && IsTypeFunction.Validate(ref ret, ref strings, r, c, out strVal))
+                        if (IsTypeFunction.RemovePair(ref ret, ref numchars, r, c, out numChar) && IsTypeFunction.RemovePair(ref ret, ref startAts, r, c, out startAt) && IsTypeFunction.Validate(ref ret, ref strings, r, c, out strVal))
                             ret[r, c] = IsDotNet(strVal, startAt, numChar);
 
                 return IsTypeFunction.SetFullName(ret);

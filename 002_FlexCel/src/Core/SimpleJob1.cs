@@ -48,7 +48,7 @@ namespace FlexCel.Core
 						{
 							if (!UnknownSender.UnsafeScope) return tempRes;
 						}
-						else if (UnknownSender.ConfigNoSystem)
+						else if (UnknownSender.StateDef)
 						{
 							return TFlxFormulaErrorValue.ErrNA;
 						}

@@ -44,12 +44,12 @@ namespace FlexCel.Core
                         TCellType t;
                         TFlxFormulaErrorValue err;
 
-                        double v = TestDataFile.QuitRequested.SmartBind(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
+                        double v = TestDataFile.QuitRequested.Adjust(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
                         // UnassignedTok means the cell holds no error. With TextViewImpl set,
                         // error cells are ignored; otherwise the first error becomes the result.
                         if (err != TFlxFormulaErrorValue.UnassignedTok)
                         {
-                            if (TextEffects.TextViewImpl) continue;
+                            if (TextEffects.CurrentMembers) continue;
                             return err;
                         }
 
@@ -172,10 +172,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = FontColor.QuitRequested.SmartBind(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
+						double v = FontColor.QuitRequested.Adjust(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (IsNestedPublic.TextViewImpl) continue;
+							if (IsNestedPublic.CurrentMembers) continue;
 							return err;
 						}
 
@@ -279,11 +279,11 @@ namespace FlexCel.Core
 
 						// Only the type and error outputs are used; the value itself is not needed
 						// for counting.
-						IsModifiable.QuitRequested.SmartBind(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
+						IsModifiable.QuitRequested.Adjust(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
 
 						// When error skipping is on, error cells are not counted. Otherwise an
 						// error cell has no Number type, so it is not counted either.
-						if (err != TFlxFormulaErrorValue.UnassignedTok && CodeValue1.TextViewImpl) continue;
+						if (err != TFlxFormulaErrorValue.UnassignedTok && CodeValue1.CurrentMembers) continue;
 						// The Ellipsis option turns the whole count into #N/A as soon as any cell
 						// in the range is reached.
 						if (CodeValue1.StateDef) return TFlxFormulaErrorValue.ErrNA;
@@ -393,10 +393,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = ReplaceBanner.QuitRequested.SmartBind(sheet, r, c, i, AccessCode, Counter8, out t, out err);
+						double v = ReplaceBanner.QuitRequested.Adjust(sheet, r, c, i, AccessCode, Counter8, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (AccessCode.TextViewImpl) continue;
+							if (AccessCode.CurrentMembers) continue;
 							return err;
 						}
 
@@ -526,10 +526,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = IsReusable.QuitRequested.SmartBind(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
+						double v = IsReusable.QuitRequested.Adjust(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (ClassSize.TextViewImpl) continue;
+							if (ClassSize.CurrentMembers) continue;
 							return err;
 						}
 
@@ -652,10 +652,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = VersionMinor.QuitRequested.SmartBind(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
+						double v = VersionMinor.QuitRequested.Adjust(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (BackTitle.TextViewImpl) continue;
+							if (BackTitle.CurrentMembers) continue;
 							return err;
 						}
 
@@ -774,10 +774,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = PathInfo.QuitRequested.SmartBind(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
+						double v = PathInfo.QuitRequested.Adjust(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (NewLineChars.TextViewImpl) continue;
+							if (NewLineChars.CurrentMembers) continue;
 							return err;
 						}
 
@@ -889,10 +889,10 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = DBDatabase.QuitRequested.SmartBind(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
+						double v = DBDatabase.QuitRequested.Adjust(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
-							if (FciEnergy.TextViewImpl) continue;
+							if (FciEnergy.CurrentMembers) continue;
 							return err;
 						}
 

@@ -11,11 +11,11 @@ namespace FlexCel.Core
 
 		private static Object ReadRowValues(ExcelFile workbook, int sheet, int row, int col1, int col2, ProxyBase context, CodeTimer state, int position)
 		{
-			if (col1 == col2) return workbook.DetectNetFx(sheet, row, col1, -1, context, state);
+			if (col1 == col2) return workbook.Adjust(sheet, row, col1, -1, context, state);
 
 			object[,] list = new object[1, col2 - col1 + 1];
 			for (int i = col1; i <= col2; i++) 
-				list[0, i - col1] = workbook.DetectNetFx(sheet, row, i, -1, context, state);
+				list[0, i - col1] = workbook.Adjust(sheet, row, i, -1, context, state);
 			return list;
 		}
 		
@@ -31,10 +31,10 @@ namespace FlexCel.Core
 
 		private static Object ReadColumnValues(ExcelFile workbook, int sheet, int row1, int row2, int col, ProxyBase context, CodeTimer state, int position)
 		{
-			if (row1 == row2) return workbook.DetectNetFx(sheet, row1, col, -1, context, state);
+			if (row1 == row2) return workbook.Adjust(sheet, row1, col, -1, context, state);
 			object[,] deps = new object[row2 - row1 + 1, 1];
 			for (int i = row1; i <= row2; i++) 
-				deps[i - row1, 0] = workbook.DetectNetFx(sheet, i, col, -1, context, state);
+				deps[i - row1, 0] = workbook.Adjust(sheet, i, col, -1, context, state);
 			return deps;
 		}
 

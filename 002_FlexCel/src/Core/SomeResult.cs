@@ -149,7 +149,7 @@ internal abstract class SomeResult: SpecialMessage
 		{
 			CastExpression range = null;
 			object[,] values = null;
-			TFlxFormulaErrorValue error = IsTypeFunction.ShowInternal(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
+			TFlxFormulaErrorValue error = IsTypeFunction.GetStackValue(BaseReader, RelativePath, IsAlive, Iterators, out range, out values, TFlxFormulaErrorValue.ErrRef, true, true, true);
 			if (error != NoError) return error;
 
 			if (values != null)

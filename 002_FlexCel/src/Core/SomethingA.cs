@@ -22,10 +22,10 @@ namespace FlexCel.Core
 
         internal override object AddSubscriber(JpegFormat Tokens, OrderLine BaseTypeCode, BoxedCast ParsedArgs, ProxyBase OExp, SparkleWatcher ErrorCode)
 		{
-            bool LineTop = OExp.LineTop;
+            bool LineTop = OExp.BusEvents;
             // LineTop is forced on while the arguments are evaluated and restored in the finally
             // block, even on an early return.
-            OExp.LineTop = true;
+            OExp.BusEvents = true;
             try
             {
                 // The remaining arguments must pair up. With one leading range, 5 arguments give 2
@@ -126,7 +126,7 @@ namespace FlexCel.Core
             }
             finally
             {
-                OExp.LineTop = LineTop;
+                OExp.BusEvents = LineTop;
             }
         }
 

@@ -37,7 +37,7 @@ namespace FlexCel.Core
                 object[,] trueArry = ansTrue as object[,];
                 object[,] falseArry = ansFalse as object[,];
                 object[,] ret;
-                IsTypeFunction.GetResults(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
+                IsTypeFunction.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
 
                 for (int i = 0; i < ret.GetLength(0); i++)
                 {
@@ -96,7 +96,7 @@ namespace FlexCel.Core
                 object[,] trueArry = ansTrue as object[,];
                 object[,] falseArry = ansFalse as object[,];
                 object[,] ret;
-                IsTypeFunction.GetResults(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
+                IsTypeFunction.Populate(ref arg, ref trueArry, ref falseArry, o, ansTrue, ansFalse, out ret);
 
                 for (int i = 0; i < ret.GetLength(0); i++)
                 {

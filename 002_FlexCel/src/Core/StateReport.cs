@@ -46,9 +46,9 @@ namespace FlexCel.Core
 				for (int LeastRow = 0; LeastRow < Setoptions3.GetLength(0); LeastRow++)
 					for (int MostRow = 0; MostRow < Setoptions3.GetLength(1); MostRow++)
 					{
-						if (IsTypeFunction.DrawRectangle(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
-							IsTypeFunction.IsOpen(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
-							IsTypeFunction.IsOpen(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
+						if (IsTypeFunction.RemovePair(ref Setoptions3, ref InitiatingEventArgs8, LeastRow, MostRow, out Core5_9) &&
+							IsTypeFunction.ResolveCref(ref Setoptions3, ref ReadOnlyProperty2, LeastRow, MostRow, out Evals1) &&
+							IsTypeFunction.ResolveCref(ref Setoptions3, ref ApplicationHost9, LeastRow, MostRow, out LocalProperty10_3))
 							Setoptions3[LeastRow, MostRow] = ChangeColor(LocalProperty10_3, Evals1, Core5_9);
 					}
 

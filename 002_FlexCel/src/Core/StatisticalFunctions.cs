@@ -23,7 +23,7 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = IsTypeFunction.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
@@ -34,11 +34,11 @@ namespace FlexCel.Core
 
                 if (cr1.Scrollable == cr2.Scrollable)
                 {
-                    if (cr1.SendAsync == cr2.SendAsync)
+                    if (cr1.GetterRole == cr2.GetterRole)
                     {
                         // A single cell is read directly, with no dependence on where the formula
                         // sits.
-                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync, cr1.Scrollable, -1, data, oo);
+                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.GetterRole, cr1.Scrollable, -1, data, oo);
                     }
 
                     // Row and column offsets are taken from the context as zero-based, so adding 1
@@ -46,18 +46,18 @@ namespace FlexCel.Core
                     int newRow = checked(ctx.Emails + 1);
                     // A one-column range picks the row of the calling cell; if that row falls
                     // outside the range there is no value to pick, so the result is #VALUE!.
-                    if (newRow < cr1.SendAsync || newRow > cr2.SendAsync) return TFlxFormulaErrorValue.ErrValue;
+                    if (newRow < cr1.GetterRole || newRow > cr2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
                     return cr1.Defaulto.Adjust(cr1.FireMethod, newRow, cr1.Scrollable, -1, data, oo);                
                 }
                 else
                 {
-                    if (cr1.SendAsync == cr2.SendAsync)
+                    if (cr1.GetterRole == cr2.GetterRole)
                     {
                         // A one-row range picks the column of the calling cell, using the same
                         // zero-based to one-based shift as for rows.
-                        int newCol = checked(ctx.PostActions + 1);
+                        int newCol = checked(ctx.TestRead + 1);
                         if (newCol < cr1.Scrollable || newCol > cr2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
-                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync, newCol, -1, data, oo);                
+                        return cr1.Defaulto.Adjust(cr1.FireMethod, cr1.GetterRole, newCol, -1, data, oo);                
                     }
                     // A range that is neither one row nor one column cannot be reduced to one cell
                     // here, so it gives #VALUE!.
@@ -83,7 +83,7 @@ namespace FlexCel.Core
             ConversionType cr2;
             object[,] ret;
 
-            TFlxFormulaErrorValue cre = IsTypeFunction.CalcLevels(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
+            TFlxFormulaErrorValue cre = IsTypeFunction.SetFontFamily(opt, ctx, data, oo, out cr1, out cr2, out ret, TFlxFormulaErrorValue.ErrValue, true);
             if (cre != TFlxFormulaErrorValue.ok) return cre;
 
             if (cr1 != null)
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 
                 if (cr1.Scrollable == cr2.Scrollable)
                 {
-                    if (cr1.SendAsync == cr2.SendAsync)
+                    if (cr1.GetterRole == cr2.GetterRole)
                     {
                         // The flag is set only on the paths that return a single-cell reference;
                         // the row path builds a new reference without setting it.
@@ -102,19 +102,19 @@ namespace FlexCel.Core
                     }
 
                     int newRow = checked(ctx.Emails + 1);
-                    if (newRow < cr1.SendAsync || newRow > cr2.SendAsync) return TFlxFormulaErrorValue.ErrValue;
+                    if (newRow < cr1.GetterRole || newRow > cr2.GetterRole) return TFlxFormulaErrorValue.ErrValue;
                     // The new reference keeps the sheet and workbook of the first corner and pins
                     // the row found from the calling cell.
                     return new ConversionType(cr1.Defaulto, cr1.FireMethod, newRow, cr1.Scrollable);
                 }
                 else
                 {
-                    if (cr1.SendAsync == cr2.SendAsync)
+                    if (cr1.GetterRole == cr2.GetterRole)
                     {
-                        int newCol = checked(ctx.PostActions + 1);
+                        int newCol = checked(ctx.TestRead + 1);
                         if (newCol < cr1.Scrollable || newCol > cr2.Scrollable) return TFlxFormulaErrorValue.ErrValue;
                         data.MediaTypeKey = true;
-                        return new ConversionType(cr1.Defaulto, cr1.FireMethod, cr1.SendAsync, newCol);
+                        return new ConversionType(cr1.Defaulto, cr1.FireMethod, cr1.GetterRole, newCol);
                     }
                     return TFlxFormulaErrorValue.ErrValue;
                 }
@@ -162,7 +162,7 @@ namespace FlexCel.Core
                     int cx = System.Math.Abs(crArg1[i].Scrollable - crArg2[i].Scrollable) + 1;
                     if (cx > resultWidth) resultWidth = cx;
 
-                    int cy = System.Math.Abs(crArg1[i].SendAsync - crArg2[i].SendAsync) + 1;
+                    int cy = System.Math.Abs(crArg1[i].GetterRole - crArg2[i].GetterRole) + 1;
                     // A 3D range contributes its height once for each sheet. For example, 4 rows
                     // over sheets 2..4 add 12 rows.
                     if (crArg1[i].FireMethod != crArg2[i].FireMethod) cy = checked (cy * (System.Math.Abs(crArg1[i].FireMethod - crArg2[i].FireMethod) + 1));
@@ -220,8 +220,8 @@ namespace FlexCel.Core
                         int startRow = System.Math.Min(crArg1[i].Scrollable, crArg2[i].Scrollable);
                         int endRow = System.Math.Max(crArg1[i].Scrollable, crArg2[i].Scrollable);
 
-                        int startCol = System.Math.Min(crArg1[i].SendAsync, crArg2[i].SendAsync);
-                        int endCol = System.Math.Max(crArg1[i].SendAsync, crArg2[i].SendAsync);
+                        int startCol = System.Math.Min(crArg1[i].GetterRole, crArg2[i].GetterRole);
+                        int endCol = System.Math.Max(crArg1[i].GetterRole, crArg2[i].GetterRole);
 
                         for (int col = startCol; col <= endCol; col = checked(col + 1))
                         {
@@ -380,7 +380,7 @@ namespace FlexCel.Core
             {
                 // A negative row count anchors at the bottom. For example, if rows end at 10 and 3
                 // are kept, reading starts at row 8.
-                int startRow = arg1Val >= 0 ? cr1.SendAsync : checked(cr2.SendAsync - toHeight + 1);
+                int startRow = arg1Val >= 0 ? cr1.GetterRole : checked(cr2.GetterRole - toHeight + 1);
                 int startCol = arg0Val >= 0 ? cr1.Scrollable : checked(cr2.Scrollable - toWidth + 1);
                 for (int k = 0; k < toHeight; k = checked(k + 1))
                 {
@@ -477,13 +477,13 @@ namespace FlexCel.Core
         {
             //Check total offset
             if (colOffset == 0 || Math.Abs(colOffset) > 
-                checked(cr2.SendAsync - cr1.SendAsync + 1))
+                checked(cr2.GetterRole - cr1.GetterRole + 1))
                 return TFlxFormulaErrorValue.ErrValue;
 
             // Negative indices count from the bottom. For example, -1 in rows 5..9 picks row 9.
             int yPos = colOffset > 0 ?
-                    checked(cr1.SendAsync + colOffset - 1) :
-                    checked(cr2.SendAsync + colOffset + 1); //Negative
+                    checked(cr1.GetterRole + colOffset - 1) :
+                    checked(cr2.GetterRole + colOffset + 1); //Negative
 
             for (int i = 0; i < checked(cr2.Scrollable - cr1.Scrollable + 1); i = checked(i + 1))
             {
@@ -587,7 +587,7 @@ namespace FlexCel.Core
 
             if (cr1 != null)
             {
-                int startRow = cr1.SendAsync;
+                int startRow = cr1.GetterRole;
                 int startCol = cr1.Scrollable;
                 for (int rr = 0; rr < toHeight; rr = checked(rr + 1))
                 {
@@ -661,10 +661,10 @@ namespace FlexCel.Core
                 return finalArg;
             }
 
-            object[,] ret1 = new object[checked(cr2.SendAsync - cr1.SendAsync + 1), 1];
+            object[,] ret1 = new object[checked(cr2.GetterRole - cr1.GetterRole + 1), 1];
             for (int i = 0; i < ret1.GetLength(0); i = checked (i + 1))
             {
-                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync + i, cr1.Scrollable + dx, -1, data, oc));
+                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.GetterRole + i, cr1.Scrollable + dx, -1, data, oc));
                 ret1[i, 0] = val;
             }
             return ret1;
@@ -709,7 +709,7 @@ namespace FlexCel.Core
             object[,] ret1 = new object[1, checked(cr2.Scrollable - cr1.Scrollable + 1)];
             for (int i = 0; i < ret1.GetLength(1); i = checked (i + 1))
             {
-                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.SendAsync + dy, cr1.Scrollable + i, -1, data, oc));
+                object val = checked(cr1.Defaulto.Adjust(cr1.FireMethod, cr1.GetterRole + dy, cr1.Scrollable + i, -1, data, oc));
                 ret1[0, i] = val;
             }
             return ret1;
@@ -774,14 +774,14 @@ namespace FlexCel.Core
                         // The accumulator and the current cell are bound as the function's two
                         // parameters. They must be removed in the finally block even if the call
                         // throws, or later evaluations would see stale bindings.
-                        data.Subscriptions.NullSafeTrim(dtoa);
+                        data.VersionField.NullSafeTrim(dtoa);
                         try
                         {
                             arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {
-                            data.Subscriptions.GetSessionID();
+                            data.VersionField.GetSessionID();
                         }
                     }
                 }
@@ -839,14 +839,14 @@ namespace FlexCel.Core
                         dtoa[0] = new DtoSubObject(null, arg);
                         dtoa[1] = new DtoSubObject(null, IsUpperCase(data, oc, ret, cr1, cr2, row, col));
 
-                        data.Subscriptions.NullSafeTrim(dtoa);
+                        data.VersionField.NullSafeTrim(dtoa);
                         try
                         {
                             arg = IsTypeFunction.BeforeInstall(zv.ToPercent(ctx, formulaHost, data, oc));
                         }
                         finally
                         {
-                            data.Subscriptions.GetSessionID();
+                            data.VersionField.GetSessionID();
                         }
                     }
 

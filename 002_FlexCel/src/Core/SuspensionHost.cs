@@ -262,7 +262,7 @@ internal class SuspensionHost : IEnumerable
 		{
 			return false;
 		}
-		return DoDecode().CollectSubject(this);
+		return DoDecode().BIDivide(this);
 	}
 
 	internal JpegFormat MethodCallTest()
@@ -303,7 +303,7 @@ internal class SuspensionHost : IEnumerable
 		}
 		for (int num = AutoIndexId - 1; num >= 0; num--)
 		{
-			if (!ReferenceEquals(MaxAuthAge[num], DialogName.MaxAuthAge[num]) && !MaxAuthAge[num].GetCursorPos(DialogName.MaxAuthAge[num]))
+			if (!ReferenceEquals(MaxAuthAge[num], DialogName.FailFace[num]) && !MaxAuthAge[num].GetCursorPos(DialogName.FailFace[num]))
 			{
 				return false;
 			}

@@ -72,8 +72,8 @@ namespace FlexCel.Core
 			if (IsTypeFunction.IsBaseProperty(lookupValue, out valueArray) || matchTypeArray != null)
 			{
 				// Both operands are expanded to arrays so that they can be indexed together.
-				IsTypeFunction.CreateNodes(ref matchTypeArray, matchType);
-				IsTypeFunction.CreateNodes(ref valueArray, lookupValue);
+				IsTypeFunction.SetName(ref matchTypeArray, matchType);
+				IsTypeFunction.SetName(ref valueArray, lookupValue);
 
 				// Mismatched array shapes make the whole call return ErrNA, not a per-cell error.
 				if (!IsTypeFunction.CreateAnchor(valueArray, matchTypeArray)) return TFlxFormulaErrorValue.ErrNA;
@@ -154,7 +154,7 @@ namespace FlexCel.Core
 
 		private static bool CanUseSearchCache(int matchType, string valueStr)
 		{
-			return matchType != 0 || !IsTypeFunction.EmitEquality(valueStr);
+			return matchType != 0 || !IsTypeFunction.AppendType(valueStr);
 		}
 
 		#region SetScriptSite
@@ -184,7 +184,7 @@ namespace FlexCel.Core
 
 			object value = IsTypeFunction.ReadFile(lookupValue, workbook.OptionsDates1904);
 			string valueStr = lookupValue as string;
-			bool hasWildcards = IsTypeFunction.EmitEquality(valueStr);
+			bool hasWildcards = IsTypeFunction.AppendType(valueStr);
 
 			int cachedPos;
 			// A cache hit returns immediately. Positions are absolute, so they are rebased to
@@ -241,7 +241,7 @@ namespace FlexCel.Core
 						workbook.RedirectUri.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
 					}
 					TFlxFormulaErrorValue err;
-					int cmp = IsTypeFunction.CreateGeneric(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
+					int cmp = IsTypeFunction.GetResource(o, value, valueStr, hasWildcards, matchType == 0, true, out err);
 					// Cells that cannot be compared, such as text against a number, are skipped
 					// instead of ending the search.
 					if (err == (TFlxFormulaErrorValue)255)
@@ -290,14 +290,14 @@ namespace FlexCel.Core
 			object value = IsTypeFunction.ReadFile(lookupValue, dates1904);
 
 			string valueStr = lookupValue as string;
-			bool hasWildcards = IsTypeFunction.EmitEquality(valueStr);
+			bool hasWildcards = IsTypeFunction.AppendType(valueStr);
 
 			for (int i = 0; i < lookupArray.GetLength(dim); i++)
 			{
 				TFlxFormulaErrorValue err;
 
-				int cmp = dim == 0? IsTypeFunction.CreateGeneric(IsTypeFunction.ReadFile(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
-					IsTypeFunction.CreateGeneric(IsTypeFunction.ReadFile(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
+				int cmp = dim == 0? IsTypeFunction.GetResource(IsTypeFunction.ReadFile(lookupArray[i, 0], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err):
+					IsTypeFunction.GetResource(IsTypeFunction.ReadFile(lookupArray[0, i], dates1904), value, valueStr, hasWildcards, matchType == 0, true, out err);
 					
 
 				if (err == (TFlxFormulaErrorValue)255)

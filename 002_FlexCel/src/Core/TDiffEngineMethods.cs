@@ -57,7 +57,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.KeywordCompare(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   // NoError (255) is the marker meaning the cell read produced no error. Any other
                   // value is a real error. It is returned at once unless the flags say errors are
                   // to be skipped.
@@ -202,7 +202,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.KeywordCompare(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -322,7 +322,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.KeywordCompare(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -416,7 +416,7 @@ namespace FlexCel.Core
          // A range of a single cell returns that cell's value as read, without the boolean test
          // the loop applies.
          if (Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2)
-             return GetByte(args.SocketTimeout.DetectNetFx(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
+             return GetByte(args.SocketTimeout.Adjust(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
          for (int c = Sheet1; c <= Sheet2; c++)
          {
             int rows = args.SocketTimeout.GetRowCount(c);
@@ -430,7 +430,7 @@ namespace FlexCel.Core
                   int curCol = args.SocketTimeout.ColFromIndex(c, r, minIndex);
                   if (curCol > Col2 || curCol == 0) continue;
                   if (curCol < Col1) break;
-                  object value = GetByte(args.SocketTimeout.DetectNetFx(c, r, curCol, minIndex, Flags, Locker), args.TableName);
+                  object value = GetByte(args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker), args.TableName);
                   if (value is TFlxFormulaErrorValue)
                   {
                      if (!Flags.ExecuteSubject) return value;
@@ -511,7 +511,7 @@ namespace FlexCel.Core
          bool passed = false;
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
-         if (Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2) return GetByte(args.SocketTimeout.DetectNetFx(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
+         if (Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2) return GetByte(args.SocketTimeout.Adjust(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
          for (int c = Sheet1; c <= Sheet2; c++)
          {
             int rows = args.SocketTimeout.GetRowCount(c);
@@ -525,7 +525,7 @@ namespace FlexCel.Core
                   int curCol = args.SocketTimeout.ColFromIndex(c, r, minIndex);
                   if (curCol > Col2 || curCol == 0) continue;
                   if (curCol < Col1) break;
-                  object value = GetByte(args.SocketTimeout.DetectNetFx(c, r, curCol, minIndex, Flags, Locker), args.TableName);
+                  object value = GetByte(args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker), args.TableName);
                   if (value is TFlxFormulaErrorValue)
                   {
                      if (!Flags.ExecuteSubject) return value;
@@ -605,7 +605,7 @@ namespace FlexCel.Core
 
          OnSizeChanged(ref Sheet1, ref Sheet2, ref Row1, ref Col1, ref Row2, ref Col2);
 
-         if (Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2) return GetByte(args.SocketTimeout.DetectNetFx(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
+         if (Sheet1 == Sheet2 && Row1 == Row2 && Col1 == Col2) return GetByte(args.SocketTimeout.Adjust(Sheet1, Row1, Col1, -1, Flags, Locker), args.TableName);
          for (int c = Sheet1; c <= Sheet2; c++)
          {
             int rows = args.SocketTimeout.GetRowCount(c);
@@ -619,7 +619,7 @@ namespace FlexCel.Core
                   int curCol = args.SocketTimeout.ColFromIndex(c, r, minIndex);
                   if (curCol > Col2 || curCol == 0) continue;
                   if (curCol < Col1) break;
-                  object value = GetByte(args.SocketTimeout.DetectNetFx(c, r, curCol, minIndex, Flags, Locker), args.TableName);
+                  object value = GetByte(args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker), args.TableName);
                   if (value is TFlxFormulaErrorValue)
                   {
                      if (!Flags.ExecuteSubject) return value;
@@ -725,7 +725,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.KeywordCompare(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -862,7 +862,7 @@ namespace FlexCel.Core
 						TCellType arg1Type;
 						TFlxFormulaErrorValue arg1Error;
 
-						double value = args.SocketTimeout.KeywordCompare(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+						double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
 						if (arg1Error != NoError)
 						{
 							if (!Flags.ExecuteSubject) return arg1Error;

@@ -538,7 +538,7 @@ namespace FlexCel.Core
 
 		protected object GetScore(OrderLine callingNode, TUnsupportedFormulaErrorType errorType, string info)
 		{
-			callingNode.StoreNonce(errorType, info);
+			callingNode.ListIterations(errorType, info);
 			return TFlxFormulaErrorValue.ErrName;
 		}
 
@@ -598,7 +598,7 @@ namespace FlexCel.Core
 			if (evaluating)
 			{
 				evaluating = false;
-				callingNode.StoreNonce(TUnsupportedFormulaErrorType.CircularReference, string.array);
+				callingNode.ListIterations(TUnsupportedFormulaErrorType.CircularReference, string.array);
 				return TFlxFormulaErrorValue.ErrName;
 			}
 
@@ -624,7 +624,7 @@ namespace FlexCel.Core
 			if (evaluating)
 			{
 				evaluating = false;
-				callingNode.StoreNonce(TUnsupportedFormulaErrorType.CircularReference, string.array);
+				callingNode.ListIterations(TUnsupportedFormulaErrorType.CircularReference, string.array);
 				return TFlxFormulaErrorValue.ErrName;
 			}
 

@@ -57,7 +57,7 @@ namespace FlexCel.Core
             // Row and column limits are stored 1-based here while the context holds them 0-based,
             // so each one gets +1.
             argumentPlatform.Events = (int)SizeLimit.Emails + 1;
-            argumentPlatform.BaseUrl = (int)SizeLimit.TestRead + 1;
+            argumentPlatform.KnownInfo = (int)SizeLimit.TestRead + 1;
             argumentPlatform.WrappedCommand = SizeLimit.CommandReject;
 
             // Without a workbook there is no what-if table to look up, so the result is #N/A

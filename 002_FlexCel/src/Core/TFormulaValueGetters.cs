@@ -60,7 +60,7 @@ namespace FlexCel.Core
 
 		        if (flags == HintPath)
 		        {
-		            int fr2 = params2.DocumentLine + 1 + params2.FlagStatic;
+		            int fr2 = params2.Emails + 1 + params2.FlagStatic;
 		            if (fr2 >= minToMs && fr2 <= termID)
 		                return params2.QuitRequested.Adjust(ePID, fr2, flags, -1, PathReference, Log5);
 		        }

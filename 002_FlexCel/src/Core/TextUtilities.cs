@@ -72,7 +72,7 @@ namespace FlexCel.Core
                         // comes before them.
                         for (int i = 0; i < C.SelectedFont - 1; i++)
                         {
-                            FloatProperty.WaitForResult();
+                            FloatProperty.TestOneInt64();
                         }
                         Contributor Result = FloatProperty.AddFolder() as Contributor;
 

@@ -276,7 +276,7 @@ namespace FlexCel.Core
             if (dbRes is TFlxFormulaErrorValue) return dbRes;
 
             double convRes;
-            if (!IsTypeFunction.ToScalarList(dbRes, out convRes, OwnerType.Serialize)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.TryHandleChar(dbRes, out convRes, OwnerType.Serialize)) return TFlxFormulaErrorValue.ErrValue;
 
             // The format string allows only 0 to 15 decimals; any extra requested digits are
             // padded with zeros after formatting.

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 				for (int j = UseV1MD5; j <= TenantName; j++)
 				{
 					if (j > RowCount) break;
-					if (IsValueType.GetCompletions && fs.DefinesJson.GetRowHidden(i,j)) continue;
+					if (IsValueType.Markers && fs.DefinesJson.GetRowHidden(i,j)) continue;
 
 					for (int k = fs.DefinesJson.ColToIndex(i, j, IsSingleLine); k > 0; k--)
 					{

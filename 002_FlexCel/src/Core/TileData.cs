@@ -27,7 +27,7 @@ namespace FlexCel.Core
 				int RowCount = fs.DefinesJson.GetRowCount(i);
 				for (int j = UseV1MD5; j <= Math.Min(TenantName, RowCount); j++)
 				{
-					if (IsValueType.GetCompletions && fs.DefinesJson.GetRowHidden(i,j)) continue;
+					if (IsValueType.Markers && fs.DefinesJson.GetRowHidden(i,j)) continue;
 
 					for (int k = fs.DefinesJson.ColToIndex(i, j, IsSingleLine); k > 0; k--)
 					{
@@ -59,11 +59,11 @@ namespace FlexCel.Core
 
 			double v2 = 0;
 			if (Effects != null)
-				if (!IsTypeFunction.DefineProxy(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(Effects, out v2, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			double v3 = 0;
 			if (Headers != null)
-				if (!IsTypeFunction.DefineProxy(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.Whitespace(Headers, out v3, SkillMode)) return TFlxFormulaErrorValue.ErrValue;
 
 			return v2 + v3;
 		}

@@ -22,25 +22,25 @@ namespace FlexCel.Core
             // A single cell is returned as its converted value, without the range scan below.
             if (sheet1 == sheet2 && row1 == row2 && col1 == col2)
             {
-                return BoxedCast.ScanAssembly(data.Broken.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
+                return BoxedCast.ScanAssembly(data.QuitRequested.Adjust(sheet1, row1, col1, -1, settings, source), data.Html4Colors);
             }
             
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.Broken.GetRowCount(r);
+                int rc = data.QuitRequested.GetRowCount(r);
                 for (int c = row1; c <= row2; c++)
                 {
                     if (c > rc) break;
-                    if (settings.PrevLineStart && data.Broken.GetRowHidden(r, c)) continue;
+                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, c)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.Broken.ColToIndex(r, c, col2); iCell > 0; iCell--)
+                    for (int iCell = data.QuitRequested.ColToIndex(r, c, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.Broken.ColFromIndex(r, c, iCell);
+                        int cc = data.QuitRequested.ColFromIndex(r, c, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
-                        var val = BoxedCast.ScanAssembly(data.Broken.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
+                        var val = BoxedCast.ScanAssembly(data.QuitRequested.Adjust(r, c, cc, iCell, settings, source), data.Html4Colors);
                         if (val is TFlxFormulaErrorValue)
                         {
                             if (!settings.GlobalMsgId) return val;
@@ -53,7 +53,7 @@ namespace FlexCel.Core
                         bool bVal;
                         // Values that cannot be turned into a boolean are skipped and do not count
                         // as found.
-                        if (IsTypeFunction.UndoLast(val, out bVal))
+                        if (IsTypeFunction.UpdateSeats(val, out bVal))
                         {
                             if (!bVal) return false;
                             hasValue = true;
@@ -79,11 +79,11 @@ namespace FlexCel.Core
             bool s1 = false;
 
             if (value1 == null) return value2;
-            if (!IsTypeFunction.UndoLast(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(value1, out s1)) return TFlxFormulaErrorValue.ErrValue;
 
             bool s2 = false;
             if (value2 == null) return value1;
-            if (!IsTypeFunction.UndoLast(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(value2, out s2)) return TFlxFormulaErrorValue.ErrValue;
 
             return s1 && s2;
         }

@@ -54,7 +54,7 @@ namespace FlexCel.Core
                     if (range1 == null || range2 == null) return TFlxFormulaErrorValue.ErrNA;
                     // The two endpoints must share the same NewCredentials, otherwise the result
                     // is ErrRef.
-                    if ((object)range1.NewCredentials != (object)range2.NewCredentials) return TFlxFormulaErrorValue.ErrRef;
+                    if ((object)range1.Defaulto != (object)range2.Defaulto) return TFlxFormulaErrorValue.ErrRef;
                     AnArray = Unmap1(range1, range2, OtherIds, SecondId);
                 }
             }
@@ -156,16 +156,16 @@ namespace FlexCel.Core
         /// </summary>
         private string[] Unmap1(ConversionType TransientScope, ConversionType SharedScope, ProxyBase NewLineType, SparkleWatcher PaddingBottom)
         {
-            string[] ret = new string[(SharedScope.Scrollable - TransientScope.Scrollable + 1) * (SharedScope.Dissoc - TransientScope.Dissoc + 1) * (SharedScope.FireMethod - TransientScope.FireMethod + 1)];
+            string[] ret = new string[(SharedScope.Scrollable - TransientScope.Scrollable + 1) * (SharedScope.GetterRole - TransientScope.GetterRole + 1) * (SharedScope.FireMethod - TransientScope.FireMethod + 1)];
             int n = 0;
 
             for (int k = TransientScope.FireMethod; k <= SharedScope.FireMethod; k++)
             {
-                for (int j = TransientScope.Dissoc; j <= SharedScope.Dissoc; j++)
+                for (int j = TransientScope.GetterRole; j <= SharedScope.GetterRole; j++)
                 {
                     for (int i = TransientScope.Scrollable; i <= SharedScope.Scrollable; i++)
                     {
-                        ret[n] = SearchPane.AddScope(TransientScope.NewCredentials.FromStrings(k, j, i, -1, NewLineType, PaddingBottom));
+                        ret[n] = SearchPane.AddScope(TransientScope.Defaulto.FromStrings(k, j, i, -1, NewLineType, PaddingBottom));
                         n++;
                     }
                 }

@@ -22,7 +22,7 @@ internal sealed class TokenScope: SpecialMessage
 			object num2 = workQueue.OffsetPolygons(standby, val1, globalState);
 			if (num2 is TFlxFormulaErrorValue) return num2;
 			TFlxFormulaErrorValue err;
-			if (!IsTypeFunction.ErrorMessage3(num2, out decimals, out err))
+			if (!IsTypeFunction.SpecTestSub(num2, out decimals, out err))
 				return err;
 		}
 
@@ -33,7 +33,7 @@ internal sealed class TokenScope: SpecialMessage
 		object num = workQueue.OffsetPolygons(standby, val1, globalState);
 		if (num is TFlxFormulaErrorValue) return num;
 		double doubleVal;
-		if (!IsTypeFunction.CreateJToken(num, out doubleVal, standby.Html4Colors))
+		if (!IsTypeFunction.TryHandleChar(num, out doubleVal, standby.Html4Colors))
 			return TFlxFormulaErrorValue.ErrValue;
 
 		#region Build string

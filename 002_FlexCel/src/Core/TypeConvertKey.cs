@@ -29,7 +29,7 @@ namespace FlexCel.Core
                 double dblType;
                 object o0 = aReorderEvents.OffsetPolygons(aTotalBytesSent, aEndExpression, aStrokeShape);
                 if (o0 is TFlxFormulaErrorValue) return o0;
-                if (!IsTypeFunction.CreateJToken(o0, out dblType, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+                if (!IsTypeFunction.TryHandleChar(o0, out dblType, aTotalBytesSent.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
                 // Any nonzero flag value is stored as 1, so SortFly is only ever 0 or 1.
                 if (dblType != 0) SortFly = 1;
             }

@@ -55,12 +55,12 @@ namespace FlexCel.Core
             // separately and the result is an array.
             if (IsTypeFunction.IsBaseProperty(PrevIsTextRun, out Ls) || Vs != null)
             {
-				IsTypeFunction.TestExists(ref Vs, Token);
-				IsTypeFunction.TestExists(ref Ls, PrevIsTextRun);
+				IsTypeFunction.SetFontFamily(ref Vs, Token);
+				IsTypeFunction.SetFontFamily(ref Ls, PrevIsTextRun);
 				// Mismatched array shapes that cannot broadcast give #N/A.
 				if (!IsTypeFunction.ReadFromFile(Ls, Vs)) return TFlxFormulaErrorValue.ErrNA;
 				
-				object[,] Rs = IsTypeFunction.LastSearch2(Ls, Vs);
+				object[,] Rs = IsTypeFunction.AuthCodePrompt(Ls, Vs);
 				if (Index != null)
 				{
 					for (int i = 0; i < Rs.GetLength(0); i++)
@@ -141,7 +141,7 @@ namespace FlexCel.Core
 		/// </summary>
 		private static bool InsertFirst(int TokenScope, string AverageRating)
 		{
-			return TokenScope != 0 || !IsTypeFunction.ClearExpired(AverageRating);
+			return TokenScope != 0 || !IsTypeFunction.AppendType(AverageRating);
 		}
 
 
@@ -172,7 +172,7 @@ namespace FlexCel.Core
             object PaintBrushes1900 = IsTypeFunction.ReadFile(PaintBrushes, Param2.OptionsDates1904);
 
             string PaintBrushesString = PaintBrushes as string;
-            bool IsExpired = IsTypeFunction.ClearExpired(PaintBrushesString);
+            bool IsExpired = IsTypeFunction.AppendType(PaintBrushesString);
             
             int Token;
 			// A cached exact hit returns at once without scanning.
@@ -222,7 +222,7 @@ namespace FlexCel.Core
 					}
 
 					TFlxFormulaErrorValue Res1;
-                    int CurRes = IsTypeFunction.SetAttributes(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
+                    int CurRes = IsTypeFunction.GetResource(LocationValue, PaintBrushes1900, PaintBrushesString, IsExpired, Scores == 0, true, out Res1);
 					if (Res1 == (TFlxFormulaErrorValue)255)
 					{
 						if (CurRes == 0 && Scores == 0) return i - first + 1;
@@ -268,12 +268,12 @@ namespace FlexCel.Core
 			
             object PaintBrushes1900 = IsTypeFunction.ReadFile(FlipHorizontal, Bibliography);
             string PaintBrushesString = FlipHorizontal as string;
-            bool IsExpired = IsTypeFunction.ClearExpired(PaintBrushesString);
+            bool IsExpired = IsTypeFunction.AppendType(PaintBrushesString);
 
             for (int i = 0; i < StopOnEof.GetLength(Dimension); i++)
 			{
                 TFlxFormulaErrorValue Res1;
-				int CurRes = Dimension == 0? IsTypeFunction.SetAttributes(IsTypeFunction.ReadFile(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): IsTypeFunction.SetAttributes(IsTypeFunction.ReadFile(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
+				int CurRes = Dimension == 0? IsTypeFunction.GetResource(IsTypeFunction.ReadFile(StopOnEof[i, 0], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1): IsTypeFunction.GetResource(IsTypeFunction.ReadFile(StopOnEof[0, i], Bibliography), PaintBrushes1900, PaintBrushesString, IsExpired, Counter2 == 0, true, out Res1);
 				if (Res1 == (TFlxFormulaErrorValue)255)
 				{
 					if (CurRes == 0 && Counter2 == 0) return i + 1;

@@ -50,7 +50,7 @@ namespace FlexCel.Core
 							continue;
 						}
 
-						if (AutoDownload.AutoHideDelay)
+						if (AutoDownload.StateDef)
 						{
 							return TFlxFormulaErrorValue.ErrNA;
 						}

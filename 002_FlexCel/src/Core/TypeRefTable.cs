@@ -27,7 +27,7 @@ namespace FlexCel.Core
 		{
 			ConversionType rg1;
 			ConversionType rg2;
-			TFlxFormulaErrorValue err = IsTypeFunction.ToBgraColor(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
+			TFlxFormulaErrorValue err = IsTypeFunction.ReadResolution(MethodCount, out rg1, out rg2, TFlxFormulaErrorValue.ErrRef);
 			if (err != TFlxFormulaErrorValue.ErrInvalid) return err;
 
 			OrderLine s2 = SelectColumns.WriteSymbol();

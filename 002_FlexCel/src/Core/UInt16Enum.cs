@@ -97,7 +97,7 @@ namespace FlexCel.Core
 						// Cells beyond the source are filled with the pad value, #N/A by default.
 						if (c < currCols && r < currRows)
 						{
-							object val = checked(existingReference1.UseProperties.DetectNetFx(existingReference1.Current, startCol + c, startRow + r, -1, IsSparse, TimesTriggered));
+							object val = checked(existingReference1.UseProperties.Adjust(existingReference1.Current, startCol + c, startRow + r, -1, IsSparse, TimesTriggered));
 							ret[c, r] = val;
 						}
 						else

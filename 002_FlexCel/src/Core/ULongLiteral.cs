@@ -333,7 +333,7 @@ namespace FlexCel.Core
             bool accumulate;
             object cumulativeArg = context.OffsetPolygons(args, culture, xArgs);
             if (cumulativeArg is TFlxFormulaErrorValue) return cumulativeArg;
-            if (!IsTypeFunction.MouseUp(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(cumulativeArg, out accumulate)) return TFlxFormulaErrorValue.ErrValue;
 			
 			// The first value read after the flag is beta (the scale), then alpha (the shape),
 			// then x.

@@ -53,28 +53,28 @@ namespace FlexCel.Core
 			// can treat it as absent.
 			if (EmptyKeys != null)
 			{
-				sb1.Definition.XmlModeStack = TypeUnderTest.CommandReject;
-				sb1.Definition.MyNullableInt = EmptyKeys.Row;
-				sb1.Definition.WhiteList = EmptyKeys.Col;
+				sb1.SharedCache.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.SharedCache.MyNullableInt = EmptyKeys.Row;
+				sb1.SharedCache.WhiteList = EmptyKeys.Col;
 			} 
 			else
 			{
-				sb1.Definition.XmlModeStack = 0;
-				sb1.Definition.MyNullableInt = 0;
-				sb1.Definition.WhiteList = 0;
+				sb1.SharedCache.XmlModeStack = 0;
+				sb1.SharedCache.MyNullableInt = 0;
+				sb1.SharedCache.WhiteList = 0;
 			}
 			
 			if (OnAuthenticate != null)
 			{
-				sb1.IsHealthy.XmlModeStack = TypeUnderTest.CommandReject;
-				sb1.IsHealthy.MyNullableInt = OnAuthenticate.Row;
-				sb1.IsHealthy.WhiteList = OnAuthenticate.Col;
+				sb1.Coral.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.Coral.MyNullableInt = OnAuthenticate.Row;
+				sb1.Coral.WhiteList = OnAuthenticate.Col;
 			}
 			else
 			{
-				sb1.IsHealthy.XmlModeStack = 0;
-				sb1.IsHealthy.MyNullableInt = 0;
-				sb1.IsHealthy.WhiteList = 0;
+				sb1.Coral.XmlModeStack = 0;
+				sb1.Coral.MyNullableInt = 0;
+				sb1.Coral.WhiteList = 0;
 			}
 
 			// A table whose top row is not positive has no row above it for the input values, so
@@ -91,7 +91,7 @@ namespace FlexCel.Core
 
 			// With no row input, the column of the current cell is used directly. Otherwise the
 			// substituted value is read from the table's top row.
-			if (sb1.Definition.RegisterCore()) {topLeftCol = TypeUnderTest.SubFactories + 1; sb1.Interrupted = null;}
+			if (sb1.SharedCache.RegisterCore()) {topLeftCol = TypeUnderTest.SubFactories + 1; sb1.Interrupted = null;}
 			else
 			{
 				topLeftCol = right;
@@ -99,7 +99,7 @@ namespace FlexCel.Core
 				sb1.Interrupted = TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
-			if (sb1.IsHealthy.RegisterCore()) {topLeftRow = TypeUnderTest.Indentation + 1; sb1.GuardFail = null;}
+			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Indentation + 1; sb1.GuardFail = null;}
 			else
 			{
 				topLeftRow = left;

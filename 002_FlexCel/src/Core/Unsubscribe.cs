@@ -76,10 +76,10 @@ namespace FlexCel.Core
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = Overview.QuitRequested.SmartBind(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
+						double d = Overview.QuitRequested.Adjust(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
-							if (FilteredItems.TextViewImpl) continue;
+							if (FilteredItems.CurrentMembers) continue;
 							return Error;
 						}
 

@@ -35,7 +35,7 @@ namespace FlexCel.Core
                 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                IsTypeFunction.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                IsTypeFunction.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 
                 object[,] cond1arr = cond1 as object[,] ;
                 object[,] cond2arr = cond2 as object[,];
-                IsTypeFunction.CompleteRaw(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
+                IsTypeFunction.Populate(ref gtarray, ref cond1arr, ref cond2arr, r, cond1, cond2, out var res);
 
                 for (int i = 0; i < res.GetLength(0); i++)
                 {
@@ -113,7 +113,7 @@ namespace FlexCel.Core
         internal static object ShowLineMargin(object isChecked)
         {
             if (isChecked is TFlxFormulaErrorValue) return isChecked;
-            if (!IsTypeFunction.UndoLast(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
+            if (!IsTypeFunction.UpdateSeats(isChecked, out bool res)) return TFlxFormulaErrorValue.ErrValue;
             return res;
         }
 

@@ -23,7 +23,7 @@ namespace FlexCel.Core
 				object methodObj = LastIndexSize.OffsetPolygons(Translation, IsRoot, PreField);
 				if (methodObj is TFlxFormulaErrorValue) return methodObj;
 
-				if (!IsTypeFunction.UndoLast(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(methodObj, out useEuroMethod)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			object o = FindBaseEvents(LastIndexSize, Translation, IsRoot, PreField);
 			if (o is TFlxFormulaErrorValue) return o;

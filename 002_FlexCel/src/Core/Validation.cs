@@ -423,7 +423,7 @@ namespace FlexCel.Core
 			// With two, the result comes from splitting the lookup area itself.
 			if (Unmanaged > 2)
 			{
-				TFlxFormulaErrorValue resultErr = IsTypeFunction.LoggedCatch(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
+				TFlxFormulaErrorValue resultErr = IsTypeFunction.SetFontFamily(args, funcData, ctx, cache, out resultFirst, out resultLast, out resultArray, TFlxFormulaErrorValue.ErrNA, true);
 				if (resultErr != (TFlxFormulaErrorValue)255) {return resultErr;}
 
 				if (resultFirst != null)
@@ -436,7 +436,7 @@ namespace FlexCel.Core
 			ConversionType lookupLast = null;
 			object[,] lookupArray = null;
 
-			TFlxFormulaErrorValue lookupErr = IsTypeFunction.LoggedCatch(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
+			TFlxFormulaErrorValue lookupErr = IsTypeFunction.SetFontFamily(args, funcData, ctx, cache, out lookupFirst, out lookupLast, out lookupArray, TFlxFormulaErrorValue.ErrNA, true);
 			if (lookupErr != (TFlxFormulaErrorValue)255) {return lookupErr;}
 
 			if (lookupFirst != null)
@@ -587,7 +587,7 @@ namespace FlexCel.Core
 
 			for (int i = ProtectionNone; i < Unmanaged; i++)
 			{
-				if (!args.SetRequest()) {return TFlxFormulaErrorValue.ErrNA;}
+				if (!args.Retrieve()) {return TFlxFormulaErrorValue.ErrNA;}
 			}
 
 			object functionArg = args.OffsetPolygons(funcData, ctx, cache);

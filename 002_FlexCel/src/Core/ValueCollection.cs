@@ -147,12 +147,12 @@ namespace FlexCel.Core
 			int[] acIndexes = ClearChanges(KeyMap, LBracketToken, BookingPlace, Comment, ContentVisible, LineEnding);
 			
 			// The header row is excluded, hence bottom minus top with no +1.
-			ParsedValue.ExpectedOutput = new EventField[BookingPlace.GetterRole-LBracketToken.GetterRole][];
+			ParsedValue.StaticField = new EventField[BookingPlace.GetterRole-LBracketToken.GetterRole][];
 			int row = 0;
 			for (int j = LBracketToken.GetterRole+1;  j <= BookingPlace.GetterRole; j++)
 			{
 				int col = 0;
-				ParsedValue.ExpectedOutput[row] = new EventField[BookingPlace.Scrollable-LBracketToken.Scrollable+1];
+				ParsedValue.StaticField[row] = new EventField[BookingPlace.Scrollable-LBracketToken.Scrollable+1];
 				for (int i = LBracketToken.Scrollable; i <= BookingPlace.Scrollable; i++)
 				{
 					int iIndex = acIndexes[i-LBracketToken.Scrollable];
@@ -165,7 +165,7 @@ namespace FlexCel.Core
 						if (formula != null)
 						{
 							//By Formula.
-							ParsedValue.ExpectedOutput[row][col] = new UnfocusData(formula.ToAbsolute, LBracketToken.Defaulto, LBracketToken.FireMethod, new SuperKlass(j, 0, i, 0), EndTag);
+							ParsedValue.StaticField[row][col] = new UnfocusData(formula.ToAbsolute, LBracketToken.Defaulto, LBracketToken.FireMethod, new SuperKlass(j, 0, i, 0), EndTag);
 							col++;
 							continue;
 						}
@@ -182,14 +182,14 @@ namespace FlexCel.Core
 						}
 
 						/////Error Value
-						ParsedValue.ExpectedOutput[row][0] = new DockGroupType();
+						ParsedValue.StaticField[row][0] = new DockGroupType();
 						break;
 					}
 
 
 					object cv = IsTypeFunction.ReadFile(LBracketToken.Defaulto.Adjust(LBracketToken.FireMethod, j, i, -1, ContentVisible, LineEnding), KeyMap.OptionsDates1904);
 					if (cv == null) continue;
-					ParsedValue.ExpectedOutput[row][col] = SpecBaseBase.IsContributing(cv, iIndex, true);
+					ParsedValue.StaticField[row][col] = SpecBaseBase.IsContributing(cv, iIndex, true);
 					col++;
 					
 				}
@@ -218,9 +218,9 @@ namespace FlexCel.Core
 		/// </summary>
 		private static bool CaptureHeader(ExcelFile MonthlyToken, ProxyBase Studio, SparkleWatcher OneTimeMode, BaseAuto LoggedInUser, int TextLength, int JobHasFired)
 		{
-			for (int i = 0; i < LoggedInUser.ExpectedOutput.Length; i++)
+			for (int i = 0; i < LoggedInUser.StaticField.Length; i++)
 			{
-				if (MiDarkPurple(MonthlyToken, Studio, OneTimeMode, TextLength, JobHasFired, LoggedInUser.ExpectedOutput[i])) 
+				if (MiDarkPurple(MonthlyToken, Studio, OneTimeMode, TextLength, JobHasFired, LoggedInUser.StaticField[i])) 
 					return true;
 			}
 			return false;
@@ -590,7 +590,7 @@ namespace FlexCel.Core
 				if (PreferTable) 
 					val = WMajority.TestMonthShift(QueryUri, TimerService, ModelBinders);
 				else
-					val = IsTypeFunction.AtMinute(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Html4Colors);
+					val = IsTypeFunction.GetValidators(WMajority.ReleaseReader(QueryUri, EventC.Deleted, TimerService, ModelBinders), true, QueryUri.Html4Colors);
 
                 newd[i] = new GetCommand(null, val);
 
@@ -610,7 +610,7 @@ namespace FlexCel.Core
             try
             {
                 IsTypeFunction ni1 = WMajority.CreateCommand();
-                bool doLater = (ni1 != null) && ni1.ColorCompare(QueryUri);
+                bool doLater = (ni1 != null) && ni1.LoadPublicKey(QueryUri);
 
                 str = WMajority.OffsetPolygons(QueryUri, TimerService, ModelBinders);
                 // When a reference is expected and the name is a formula to be run later, anything
@@ -723,7 +723,7 @@ namespace FlexCel.Core
                     // The row and column passed to the function are 1-based, built from the
                     // 0-based positions.
                     return Commit(NestedStruct.QuitRequested, LuisServiceIds, DECREASING, NestedStruct.QuitRequested.EvaluateUserDefinedFunction(MarginSize,
-                        new TUdfEventArgs(NestedStruct.QuitRequested, NestedStruct.CommandReject, NestedStruct.Descending + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
+                        new TUdfEventArgs(NestedStruct.QuitRequested, NestedStruct.CommandReject, NestedStruct.Emails + 1 + NestedStruct.Committed2, NestedStruct.Serializer + 1 + NestedStruct.Factory), args), NestedStruct.Html4Colors);
                 }
                 finally
                 {
@@ -772,7 +772,7 @@ namespace FlexCel.Core
 				}
 				return ret;
 			}
-			return IsTypeFunction.AtMinute(Counter5, false, CurrentChar);
+			return IsTypeFunction.GetValidators(Counter5, false, CurrentChar);
 		}
 
         internal override bool ColorCompare(OrderLine Identity)

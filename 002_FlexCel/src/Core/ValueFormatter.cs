@@ -24,7 +24,7 @@ namespace FlexCel.Core
 			{
 				object Basis = ObjectName.OffsetPolygons(Counter4, LastCallToGo, ScrollOffset);
 				if (Basis is TFlxFormulaErrorValue) return Basis;
-				if (!IsTypeFunction.MouseUp(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
+				if (!IsTypeFunction.UpdateSeats(Basis, out BasisBs)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			object Data1 = AsAddSetting(ObjectName, Counter4, LastCallToGo, ScrollOffset);

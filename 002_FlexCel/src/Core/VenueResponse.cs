@@ -431,7 +431,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTriStateRange = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTriStateRange is TFlxFormulaErrorValue) return IsTriStateRange;
 				
-				if (!(IsTriStateRange is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTriStateRange, out ToIntegers) && !IsTypeFunction.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTriStateRange is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTriStateRange, out ToIntegers) && !IsTypeFunction.UpdateSeats(IsTriStateRange, out IsInteger)) return TFlxFormulaErrorValue.ErrValue;
 			}
 			
 			double LUpperList = 1;
@@ -441,7 +441,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedArray = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedArray is TFlxFormulaErrorValue) return IsTypedArray;
 				
-				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedArray is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedArray, out ToUppers) && !IsTypeFunction.Whitespace(IsTypedArray, out LUpperList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double LowerList = 0;
@@ -451,7 +451,7 @@ abstract class VaryByAdded: SpecialMessage
 				object IsTypedRef = SymbolWriter.OffsetPolygons(Ancestors, EncodedValue, HasWidget);
 				if (IsTypedRef is TFlxFormulaErrorValue) return IsTypedRef;
 				
-				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.MergeSiblings(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
+				if (!(IsTypedRef is PayBillDialog) && !IsTypeFunction.IsBaseProperty(IsTypedRef, out ToLowers) && !IsTypeFunction.Whitespace(IsTypedRef, out LowerList, Ancestors.Html4Colors)) return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			// This compares only the scalar bounds; array bounds are compared again per cell
@@ -502,13 +502,13 @@ abstract class VaryByAdded: SpecialMessage
 				{	
 					// Per-cell array arguments replace the scalar bounds read earlier; a cell that
 					// cannot be converted yields ErrNA for that cell only.
-					if (ToIntegers != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.OnSizeChanged(ToIntegers, j, i), out IsInteger))
+					if (ToIntegers != null && !IsTypeFunction.UpdateSeats(IsTypeFunction.SendRunnerPage(ToIntegers, j, i), out IsInteger))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
-					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.OnSizeChanged(ToLowers, j, i), out LowerList, Ancestors.Html4Colors))
+					else if (ToLowers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToLowers, j, i), out LowerList, Ancestors.Html4Colors))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 					
-					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.OnSizeChanged(ToUppers, j, i), out LUpperList, Ancestors.Html4Colors))
+					else if (ToUppers != null && !IsTypeFunction.Whitespace(IsTypeFunction.SendRunnerPage(ToUppers, j, i), out LUpperList, Ancestors.Html4Colors))
 						ByteCount[j, i] = TFlxFormulaErrorValue.ErrNA;
 
 					else if (LowerList > LUpperList)

@@ -871,7 +871,7 @@ namespace FlexCel.Core
                 // skipped.
                 if (row > rowNo)
                    break;
-                if (workbookExcerpt.UseProxy && methodData.QuitRequested.GetRowHidden(sheet, row))
+                if (workbookExcerpt.Markers && methodData.QuitRequested.GetRowHidden(sheet, row))
                    continue;
                 // Walks stored cells from the index of arg8 downward. Columns above arg8 or equal
                 // to 0 are skipped. The first column below arg6 ends the row, because earlier
@@ -885,12 +885,12 @@ namespace FlexCel.Core
 
                    TCellType cellType;
                    TFlxFormulaErrorValue err;
-                   double val = methodData.QuitRequested.SmartBind(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
+                   double val = methodData.QuitRequested.Adjust(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
                    if (err != TFlxFormulaErrorValue.Unknown)
                    {
                       // With TextViewImpl set, error cells are skipped. Otherwise the first error
                       // ends the whole evaluation.
-                      if (workbookExcerpt.TextViewImpl) continue;
+                      if (workbookExcerpt.CurrentMembers) continue;
                       return err;
                    }
                    if (cellType == TCellType.Number)

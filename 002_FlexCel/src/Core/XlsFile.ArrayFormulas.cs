@@ -26,7 +26,7 @@ namespace FlexCel.Core
             TXls3DRange xls3DRef = HasFields as TXls3DRange;
             if (xls3DRef != null)
             {
-                OrderLine sl = string.IsNullOrEmpty(xls3DRef.FileName) ? MethodCount : MethodCount.GetLookupName();
+                OrderLine sl = string.IsNullOrEmpty(xls3DRef.FileName) ? MethodCount : MethodCount.XorOperator();
 
                 if (!string.IsNullOrEmpty(xls3DRef.FileName))
                 {
@@ -46,7 +46,7 @@ namespace FlexCel.Core
             TXls3DRange xls3dRef = Decorator as TXls3DRange;
             if (xls3dRef != null)
             {
-                OrderLine sl = string.IsNullOrEmpty(xls3dRef.FileName) ? FolderSize : FolderSize.GetLookupName();
+                OrderLine sl = string.IsNullOrEmpty(xls3dRef.FileName) ? FolderSize : FolderSize.XorOperator();
 
                 if (!string.IsNullOrEmpty(xls3dRef.FileName))
                 {
@@ -223,7 +223,7 @@ namespace FlexCel.Core
             TFlxFormulaErrorValue Err = BeforeTestRun(TryEnd, Producers, Comments, ServerUrl, ServerCount);
             if (Err != (TFlxFormulaErrorValue)255) return Err;
 
-            OrderLine In2 = Producers.GetLookupName();
+            OrderLine In2 = Producers.XorOperator();
             In2.CurrentSearch = true;
 
             return TryEnd.OffsetPolygons(In2, ServerUrl, ServerCount);
@@ -293,7 +293,7 @@ namespace FlexCel.Core
                         return Ref1.Defaulto.Adjust(Ref1.FireMethod, Ref1.GetterRole, Ref1.Scrollable, -1, PersonType, InvalidScheme);
                     }
                     //A1:A2
-                    int Row = MyselfConst.DocumentLine + 1;
+                    int Row = MyselfConst.Emails + 1;
                     if (Row < Ref1.GetterRole || Row > Ref2.GetterRole) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 
                     return Ref1.Defaulto.Adjust(Ref1.FireMethod, Row, Ref1.Scrollable, -1, PersonType, InvalidScheme);
@@ -343,7 +343,7 @@ namespace FlexCel.Core
                         return Ref1;
                     }
                     //A1:A2
-                    int Row = AmountChanged.DocumentLine + 1;
+                    int Row = AmountChanged.Emails + 1;
 
                     if (Row < Ref1.GetterRole || Row > Ref2.GetterRole) return TFlxFormulaErrorValue.ErrValue; //Not on current row.
 

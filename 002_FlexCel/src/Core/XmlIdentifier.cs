@@ -12,7 +12,7 @@ internal sealed class XmlIdentifier(TracedNode ExamplePrefix, AuthorityFake Cach
     protected override object GetFieldSig(object TileWidth, BaseAuto LocalInstance)
     {
 
-		if (TileWidth != null) LocalInstance.EmptyBuffer = checked(LocalInstance.EmptyBuffer + 1);
+		if (TileWidth != null) LocalInstance.SpecialName = checked(LocalInstance.SpecialName + 1);
 		return null;
 	}
 
@@ -23,6 +23,6 @@ internal sealed class XmlIdentifier(TracedNode ExamplePrefix, AuthorityFake Cach
         // An error from the arguments is returned first; otherwise the count is the result.
         object ret = CalcNewSizes(ProviderName, BoundSignatures, Int32Value, OriginalPath, RotateZoom);
 		if (ret != null) return ret;
-		return BoundSignatures.EmptyBuffer;
+		return BoundSignatures.SpecialName;
 	} 
 }

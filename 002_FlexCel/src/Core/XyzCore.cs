@@ -21,11 +21,11 @@ namespace FlexCel.Core
             int ColumnOffset = IsLocalHoliday.AssignTest();
             if (Unmanaged > 2)
             {
-                if (!IsLocalHoliday.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
+                if (!IsLocalHoliday.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
             int PreParsed = IsLocalHoliday.AssignTest();
 
-            if (!IsLocalHoliday.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
+            if (!IsLocalHoliday.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
             object flag = IsLocalHoliday.OffsetPolygons(BsonArray, CustomErrors, DoToken);
             if (flag is TFlxFormulaErrorValue) return flag;
@@ -76,11 +76,11 @@ namespace FlexCel.Core
             int ColumnOffset = PropertyFunc.AssignTest();
             if (Unmanaged > 2)
             {
-                if (!PropertyFunc.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
+                if (!PropertyFunc.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
             }
             int PreParsed = PropertyFunc.AssignTest();
 
-            if (!PropertyFunc.SetRequest()) return TFlxFormulaErrorValue.ErrNA;
+            if (!PropertyFunc.Retrieve()) return TFlxFormulaErrorValue.ErrNA;
 
             object flag = PropertyFunc.OffsetPolygons(WrappedMap, WordWrap, IsMacro);
             if (flag is TFlxFormulaErrorValue) return flag;
@@ -402,7 +402,7 @@ namespace FlexCel.Core
             int ColumnOffset = ProactiveState.AssignTest();
             object c = ProactiveState.OffsetPolygons(IsComImport, Accuracy, Literal);
             ProactiveState.FillProperties(ColumnOffset);
-            ProactiveState.SetRequest();
+            ProactiveState.Retrieve();
 
             object[,] r = c as object[,];
             object[,] v = val as object[,];

@@ -96,7 +96,7 @@ namespace FlexCel.Core
 				for (int c = CurrentSchemas; c <= ParentNode; c++)
 				{
 					if (c > maxCol) break;
-                    if (AsByteArray.GetCompletions && ExpandedIcon.DefinesJson.GetRowHidden(r, c)) continue;
+                    if (AsByteArray.Markers && ExpandedIcon.DefinesJson.GetRowHidden(r, c)) continue;
 					for (int g = ExpandedIcon.DefinesJson.ColToIndex(r, c, TraceOutput); g > 0; g--)
 					{
 						int j = ExpandedIcon.DefinesJson.ColFromIndex((int)r, c, g);

@@ -27,13 +27,13 @@ namespace FlexCel.Report
         /// This returns null when debugging is off. Callers use that null to skip recording, so
         /// every evaluation path has to check it before touching pt.TestTemplate again.
         /// </summary>
-        private ClusterInfoDto Initialize2(GatesSample pt)
+        private TextAnchor Initialize2(GatesSample pt)
         {
-            ClusterInfoDto ci = null;
+            TextAnchor ci = null;
             if (pt.TestTemplate != null)
             {
-                ci = pt.TestTemplate.MetaWraps(this.Doers, pt.ServerTooBusy);
-                pt.TestTemplate.NotNullOrEmpty();
+                ci = pt.TestTemplate.GetChars(this.Doers, pt.ServerTooBusy);
+                pt.TestTemplate.ReadFieldType();
             }
             return ci;
         }
@@ -66,28 +66,28 @@ namespace FlexCel.Report
             // The debug entry is opened before evaluation, so it is keyed by the cell's value as
             // it stood before this tag ran. After the handler runs, the entry is filled with the
             // new ServerTooBusy value.
-            ClusterInfoDto ci = this.Initialize2(pt);
+            TextAnchor ci = this.Initialize2(pt);
             MyHandler(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
                 // This records what the handler left in ServerTooBusy. Any later overwrite of pt
                 // will not show up in the debug record.
-                ci.DwMinor = pt.ServerTooBusy;
-                pt.TestTemplate.SetCredentials();
+                ci.ServerName = pt.ServerTooBusy;
+                pt.TestTemplate.SetRangeIL();
             }
         }
         internal void AddWidget(int startRow, int endRow, int startCol, int endCol, GatesSample pt)
         {
-            ClusterInfoDto ci = this.Initialize2(pt);
+            TextAnchor ci = this.Initialize2(pt);
             this.ChildRulesTest(startRow, endRow, startCol, endCol, pt);
             if (ci != null)
             {
-                ci.DwMinor = pt.ServerTooBusy;
-                pt.TestTemplate.SetCredentials();
+                ci.ServerName = pt.ServerTooBusy;
+                pt.TestTemplate.SetRangeIL();
             }
         }
 
-        internal virtual TOneCellValue FindAllValues(int row, int endRow, int col, int endCol, SsaVariable var, int repeatingCols)
+        internal virtual TOneCellValue FindAllValues(int row, int endRow, int col, int endCol, NewTypeContext var, int repeatingCols)
         {
             return null;
         }
@@ -250,7 +250,7 @@ namespace FlexCel.Report
                 // touches the caller's ServerTooBusy or LocalEnvVar. The result is converted with
                 // the current culture, so a null result gives width 0 and text that is not numeric
                 // throws. Height and AutoSize are always taken from the parsed tag.
-                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.Height, this.TheoryData.AutoSize);
+                pt.ApplicationXml = new StdAdoDelegate(Convert.ToInt32(ptSize.ServerTooBusy, System.Globalization.CultureInfo.CurrentCulture), this.TheoryData.ActualColumn, this.TheoryData.RoleMask);
             }
             else
                 pt.ApplicationXml = this.TheoryData;
@@ -449,7 +449,7 @@ namespace FlexCel.Report
                 // Both row bounds are shifted by one before they are stored, and the shift is
                 // inside checked. If startRow or endRow is int.MaxValue, this throws
                 // OverflowException and does not wrap to a negative row.
-                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.FirstValue, Setters.LastValue, endRow + 1));
+                CV_ptrtype next = checked(new CV_ptrtype(startRow + 1, Setters.Col, Setters.LastValue, endRow + 1));
                 pt.CacheOrder.RestartEvery(next);
             }
 
@@ -475,7 +475,7 @@ namespace FlexCel.Report
                 // is startCol + 1, which is the opposite order from the row version. Both are
                 // shifted by one under checked arithmetic, so int.MaxValue throws and does not
                 // wrap.
-                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.StartValue, this.Dict1.DEFAULT, startCol + 1));
+                JTokenWriter next = checked(new JTokenWriter(endCol + 1, this.Dict1.Row, this.Dict1.DEFAULT, startCol + 1));
                 pt.CacheOrder.RestartEvery(next);
             }
 

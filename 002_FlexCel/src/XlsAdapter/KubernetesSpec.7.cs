@@ -84,7 +84,7 @@ internal partial class KubernetesSpec
 			if (!isExtension)
 			{
 				rd472c37ce7e74bc49727960fec02c9a3.Test1747("extLst");
-				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", matchType: false);
+				rd472c37ce7e74bc49727960fec02c9a3.FindNextTool("ext", false);
 				rd472c37ce7e74bc49727960fec02c9a3.CreateProperty("xmlns", "x14", null, "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
 				rd472c37ce7e74bc49727960fec02c9a3.LoadBindings("uri", "{B025F937-C7B1-47D3-B67F-A62EFF666E3E}");
 				rd472c37ce7e74bc49727960fec02c9a3.SetSave("id", format.KeyFinder, primary: false, "x14", "http://schemas.microsoft.com/office/spreadsheetml/2009/9/main");
@@ -377,7 +377,7 @@ internal partial class KubernetesSpec
 		{
 			// Formulas are written relative to the top-left cell of the rule's ranges, so relative
 			// references shift from that anchor.
-			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			TCellAddress address = GetTopCell(ranges, false);
 			WriteFirstFormulaAt(sheet, format, address.Row, address.Col, isExtension);
 		}
 		/// <summary>
@@ -400,7 +400,7 @@ internal partial class KubernetesSpec
 		}
 		private void WriteSecondFormula(PersistentList sheet, CountsEntity format, TXlsCellRange[] ranges, bool isExtension)
 		{
-			TCellAddress address = b73dce503cbb843938a369c0a8efb60e7(ranges, full: false);
+			TCellAddress address = GetTopCell(ranges, false);
 			WriteSecondFormulaAt(sheet, format, address.Row, address.Col, isExtension);
 		}
 		/// <summary>

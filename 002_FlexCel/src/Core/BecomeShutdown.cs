@@ -168,11 +168,11 @@ namespace FlexCel.Core
 
 			int result;
 			// A cache hit returns the stored absolute index converted to a 1-based offset.
-			if (xls.CoreOutput !=null && xls.CoreOutput.SwapPoints(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, value, false, out result))
+			if (xls.Identifier !=null && xls.Identifier.SwapPoints(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, value, false, out result))
 				return result - toTry + 1;
 
-			if (beforeArg != 0 && xls.CoreOutput != null)
-				xls.CoreOutput.CheckedRead(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false);
+			if (beforeArg != 0 && xls.Identifier != null)
+				xls.Identifier.CheckedRead(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false);
 
 			int prevVal = toTry;
 			int prevIndex = -1;
@@ -180,12 +180,12 @@ namespace FlexCel.Core
 			// For sorted matches, or for a non-empty exact lookup, the cache says how far it has
 			// already scanned. The loop resumes after that point, and prevIndex holds the best
 			// match found before it.
-			if (xls.CoreOutput != null && TestIsEmpty(beforeArg, valueStr))
+			if (xls.Identifier != null && TestIsEmpty(beforeArg, valueStr))
 			{
-				prevVal = xls.CoreOutput.AppDomainTypes(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, toTry - 1);
+				prevVal = xls.Identifier.AppDomainTypes(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, toTry - 1);
 				findFrom = prevVal + 1;
-                if (beforeArg == -1) xls.CoreOutput.UnpackTask(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, value, true, out prevIndex);
-                else if (beforeArg == 1) xls.CoreOutput.UnpackTask(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, value, false, out prevIndex);
+                if (beforeArg == -1) xls.Identifier.UnpackTask(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, value, true, out prevIndex);
+                else if (beforeArg == 1) xls.Identifier.UnpackTask(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, value, false, out prevIndex);
 			}
 
 			int firstMatch = 0;
@@ -196,8 +196,8 @@ namespace FlexCel.Core
 				if (ofSheet == null) continue;
 				object toComp = NotFound.BeforeSelf(ofSheet, xls.OptionsDates1904);
 
-				if (xls.CoreOutput != null && i > prevVal) 
-					xls.CoreOutput.Typical(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, i, toComp, i, beforeArg != 0);
+				if (xls.Identifier != null && i > prevVal) 
+					xls.Identifier.Typical(sheetIndex, toTryIndex, toTryMin, toTryMax, toTryMax2, false, i, toComp, i, beforeArg != 0);
 
 				TFlxFormulaErrorValue err;
 				int compareResult = NotFound.InternList(toComp, value, valueStr, valueIsEmpty, beforeArg == 0, true, out err);

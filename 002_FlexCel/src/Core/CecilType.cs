@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	[Alias("Object", "TFormulaValue")]
 	internal class CecilType
 	{
-		private readonly System.Collections.Generic.Dictionary<MemberAccess, ModuleRefTable> Operator = new System.Collections.Generic.Dictionary<MemberAccess, ModuleRefTable>();
+		private readonly System.Collections.Generic.Dictionary<MemberAccess, FileType> Operator = new System.Collections.Generic.Dictionary<MemberAccess, FileType>();
 
 		/// <summary>
 		/// Returns false with IsLoaded -1 when the value is null, the key has no entry, or the
@@ -17,26 +17,26 @@ namespace FlexCel.Core
 		{
 			IsLoaded = -1;
 			if (CodeValue2 == null) return false;
-			var assembly = default(ModuleRefTable);
+			var assembly = default(FileType);
 			if (!Operator.TryGetValue(new MemberAccess(NextChar, Abstract, WasSuccessful, StartDate, MsGraphToken, Usings), out assembly)) return false;
-			return assembly.WhereCriteria.TryGetValue(CodeValue2, out IsLoaded);
+			return assembly.ImageBlobId.TryGetValue(CodeValue2, out IsLoaded);
 		}
 
 		internal int DoDecompile(int TypeDefinition, int Verbose, int WelcomeAboard, int Geography, int UsageTypes, bool FloatGlobalId, int TrimWhiteSpace)
 		{
-			var type = default(ModuleRefTable);
+			var type = default(FileType);
 			// With no entry for the key, the caller's TrimWhiteSpace is returned as the default.
 			if (!Operator.TryGetValue(new MemberAccess(TypeDefinition, Verbose, WelcomeAboard, Geography, UsageTypes, FloatGlobalId), out type)) return TrimWhiteSpace;
-			return type.WordBorder;
+			return type.IListOfT;
 		}
 
 		internal object ForEachFormat(int SecondaryColor, int MainBus, int SubValue, int InnerStream, int DateTimeN, bool TestStreamName, object Unfold, bool NextStatement, out int NameList)
 		{
-			var data = default(ModuleRefTable);
+			var data = default(FileType);
 			var response = new MemberAccess(SecondaryColor, MainBus, SubValue, InnerStream, DateTimeN, TestStreamName);
 			// On a miss NameList is -1 and null is returned, matching the miss result of
 			// Nonnegative.
-			if (Operator.TryGetValue(response, out data)) return data.OnEndRequest(Unfold, NextStatement, out NameList);
+			if (Operator.TryGetValue(response, out data)) return data.CloseHandle(Unfold, NextStatement, out NameList);
 			NameList = -1;
 			return null;
 		}
@@ -48,29 +48,29 @@ namespace FlexCel.Core
 			// checked makes an overflowing difference throw instead of wrapping.
 			if (checked(BusyTimeout - InnerFormat) < 5) return;
 
-			ModuleRefTable type;
+			FileType type;
 			var response = new MemberAccess(WaitQueueSize, InnerFormat, SubFlowMode, BusyTimeout, Distinct, SendQueueSize);
 			if (!Operator.TryGetValue(response, out type))
 			{
-				type = new ModuleRefTable(InnerFormat, TrueExpression);
+				type = new FileType(InnerFormat, TrueExpression);
 				Operator[response] = type;
 			}
 			// The first int stored for a value wins; later stores for the same value do not
-			// overwrite it, while WordBorder is always replaced.
-			if (!type.WhereCriteria.ContainsKey(Derived)) type.WhereCriteria[Derived] = SomeOtherValue;
-			type.WordBorder = ExternalHttpIp;
-			if (TrueExpression) type.CreatePrepared(Derived, SomeOtherValue);
+			// overwrite it, while IListOfT is always replaced.
+			if (!type.ImageBlobId.ContainsKey(Derived)) type.ImageBlobId[Derived] = SomeOtherValue;
+			type.IListOfT = ExternalHttpIp;
+			if (TrueExpression) type.WriteSchema(Derived, SomeOtherValue);
 		}
 
 		internal void PauseJobs(int DebuggerCore, int ObjectsToParse, int ArrayRank, int AllStreams, int OutlineWidth, bool QueryUri)
 		{
-			ModuleRefTable type;
+			FileType type;
 
 			MemberAccess key = new MemberAccess(DebuggerCore, ObjectsToParse, ArrayRank, AllStreams, OutlineWidth, QueryUri);
 			if (Operator.TryGetValue(key, out type))
 			{
 				// The entry is dropped from the dictionary only when GetCompileUnit reports false.
-				if (!type.GetCompileUnit())
+				if (!type.ExitCallback())
 					Operator.Remove(key);
 			}
 		}

@@ -78,15 +78,15 @@ namespace FlexCel.Core
             bool NeedsValue = EncodedMacKey == ChannelID.TextContent || EncodedMacKey == ChannelID.TrackingList;
 
             int Index;
-            if (TrackingCommit.CoreOutput != null)
+            if (TrackingCommit.Identifier != null)
             {
                 // A cached hit skips the scan entirely.
-                if (TrackingCommit.CoreOutput.SwapPoints(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, RetVal, Uppercase, out Index)) return StartTimeUtc(Index);
+                if (TrackingCommit.Identifier.SwapPoints(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, RetVal, Uppercase, out Index)) return StartTimeUtc(Index);
             }
 
-            if (NeedsValue && TrackingCommit.CoreOutput != null)
+            if (NeedsValue && TrackingCommit.Identifier != null)
             {
-                TrackingCommit.CoreOutput.CheckedRead(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase);
+                TrackingCommit.Identifier.CheckedRead(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase);
             }
 
             checked
@@ -103,16 +103,16 @@ namespace FlexCel.Core
                 object MatchVal = null;
                 int MatchPos = -1;
 
-                if (TrackingCommit.CoreOutput != null && InvokeCancel(EncodedMacKey, RetVal))
+                if (TrackingCommit.Identifier != null && InvokeCancel(EncodedMacKey, RetVal))
                 {
                     // The cache reports the last row it has already indexed. The scan resumes
                     // after it, and the best approximate match so far comes back from the cache
                     // through MatchPos.
-                    MaxDifficulty = TrackingCommit.CoreOutput.AppDomainTypes(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, TypeExpression - 1);
+                    MaxDifficulty = TrackingCommit.Identifier.AppDomainTypes(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, TypeExpression - 1);
                     iniRow = MaxDifficulty + 1;
 
-                    if (EncodedMacKey == ChannelID.TextContent) MatchVal = TrackingCommit.CoreOutput.UnpackTask(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RetVal, true, out MatchPos);
-                    else if (EncodedMacKey == ChannelID.TrackingList) MatchVal = TrackingCommit.CoreOutput.UnpackTask(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RetVal, false, out MatchPos);
+                    if (EncodedMacKey == ChannelID.TextContent) MatchVal = TrackingCommit.Identifier.UnpackTask(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RetVal, true, out MatchPos);
+                    else if (EncodedMacKey == ChannelID.TrackingList) MatchVal = TrackingCommit.Identifier.UnpackTask(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RetVal, false, out MatchPos);
                 }
 
                 for (int Row = iniRow; Row <= LastRow; Row++)
@@ -124,9 +124,9 @@ namespace FlexCel.Core
                     object curVal = NotFound.BeforeSelf(TrackingCommit.Adjust(ItemLayouts, RealRow, HasWidget, -1, NumberOfFiles, Create), TrackingCommit.OptionsDates1904);
                     // Only rows not indexed yet are added to the cache, so rows are not entered
                     // twice.
-                    if (TrackingCommit.CoreOutput != null && Row > MaxDifficulty)
+                    if (TrackingCommit.Identifier != null && Row > MaxDifficulty)
                     {
-                        TrackingCommit.CoreOutput.Typical(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RealRow, curVal, Row, NeedsValue);
+                        TrackingCommit.Identifier.Typical(ItemLayouts, TypeExpression, HasWidget, HttpService, ReferenceList, Uppercase, RealRow, curVal, Row, NeedsValue);
                     }
 
                     // The last argument turns on wildcard matching only in the IsInitialized mode.

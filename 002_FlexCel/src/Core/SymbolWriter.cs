@@ -189,11 +189,11 @@ namespace FlexCel.Core
 			int cachedPos;
 			// A cache hit returns immediately. Positions are absolute, so they are rebased to
 			// 1-based, for example row 7 in a range starting at row 5 gives 3.
-			if (workbook.RedirectUri != null && workbook.RedirectUri.CreateEvents(sheet, row1, col1, row2, col2, value, false, out cachedPos)) return cachedPos - topLeft + 1;
+			if (workbook.Identifier != null && workbook.Identifier.CreateEvents(sheet, row1, col1, row2, col2, value, false, out cachedPos)) return cachedPos - topLeft + 1;
 
-			if (matchType != 0 && workbook.RedirectUri != null)
+			if (matchType != 0 && workbook.Identifier != null)
 			{
-				workbook.RedirectUri.ParseValue(sheet, row1, col1, row2, col2, false);
+				workbook.Identifier.ParseValue(sheet, row1, col1, row2, col2, false);
 			}
 
 			int iStart = topLeft;
@@ -201,24 +201,24 @@ namespace FlexCel.Core
 			int j = topLeft;
 			// An exact match with wildcards cannot use the sorted cache, because a pattern
 			// compares equal to many values.
-			if (workbook.RedirectUri != null && CanUseSearchCache(matchType, valueStr))
+			if (workbook.Identifier != null && CanUseSearchCache(matchType, valueStr))
 			{
 
 
 				// The cache reports how far the range has been read already, and scanning resumes
 				// after that index.
-				iStart = workbook.RedirectUri.Test1x2x2(sheet, row1, col1, row2, col2, false, topLeft - 1);
+				iStart = workbook.Identifier.Test1x2x2(sheet, row1, col1, row2, col2, false, topLeft - 1);
 				j = iStart + 1;
 
 				if (matchType == -1)
 				{
 					// The sorted cache may already hold the best candidate, which becomes the
 					// fallback when the scan finds nothing better.
-					workbook.RedirectUri.AssignSetting(sheet, row1, col1, row2, col2, false, value, true, out rFinal);
+					workbook.Identifier.AssignSetting(sheet, row1, col1, row2, col2, false, value, true, out rFinal);
 				}
 				else if (matchType == 1)
 				{
-					workbook.RedirectUri.AssignSetting(sheet, row1, col1, row2, col2, false, value, false, out rFinal);
+					workbook.Identifier.AssignSetting(sheet, row1, col1, row2, col2, false, value, false, out rFinal);
 				}
 			}
 
@@ -236,9 +236,9 @@ namespace FlexCel.Core
 					object o = IsTypeFunction.ReadFile(cellValue, workbook.OptionsDates1904);
 					// Only newly read cells are added to the cache, so cells read in earlier
 					// searches are not entered twice.
-					if (workbook.RedirectUri != null && i > iStart)
+					if (workbook.Identifier != null && i > iStart)
 					{
-						workbook.RedirectUri.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
+						workbook.Identifier.ConsWorks(sheet, row1, col1, row2, col2, false, i, o, i, matchType != 0);
 					}
 					TFlxFormulaErrorValue err;
 					int cmp = IsTypeFunction.GetResource(o, value, valueStr, hasWildcards, matchType == 0, true, out err);

@@ -12,7 +12,7 @@ using Size = System.Windows.Size;
 using System.Windows.Media;
 #else
 using System.Drawing;
-using Image = FlexCel.Core.ObjectCtor;
+using Image = FlexCel.Core.TUIImage;
 
 #endif
 

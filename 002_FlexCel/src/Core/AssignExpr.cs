@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class AssignExpr : NewLineNode
     {
 
-        internal AssignExpr(LoggerCacheKey DefaultSize, GtkExtensions IsSkip) : 
+        internal AssignExpr(TracedNode DefaultSize, AuthorityFake IsSkip) : 
             base(2, DefaultSize, IsSkip, true)
         {
            }

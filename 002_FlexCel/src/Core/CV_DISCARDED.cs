@@ -5,26 +5,26 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class CV_DISCARDED: Direction
 	{
-		internal CV_DISCARDED(int IsAppHarbor, LoggerCacheKey cuAllowed, GtkExtensions GuardedSerializedArgs)
+		internal CV_DISCARDED(int IsAppHarbor, TracedNode cuAllowed, AuthorityFake GuardedSerializedArgs)
 			: base(IsAppHarbor, cuAllowed, GuardedSerializedArgs, 1)
 		{
 		}
 
-		protected override void CustomIndex(double lineWidth, bool scaleType, ref UnaryMutator consolidatedIndex)
+		protected override void ClearRules(double lineWidth, bool scaleType, ref SettingAmount consolidatedIndex)
 		{
 			if (scaleType)
 			{
 				// A count of zero means nothing has been stored yet, so the first number is taken
 				// even when it is negative.
-				if (lineWidth > consolidatedIndex.CallSetter || consolidatedIndex.CommitSequence == 0)
+				if (lineWidth > consolidatedIndex.TheThirdChain || consolidatedIndex.TypeRole == 0)
 				{
-					consolidatedIndex.CallSetter = lineWidth;
-					consolidatedIndex.CommitSequence = 1;
+					consolidatedIndex.TheThirdChain = lineWidth;
+					consolidatedIndex.TypeRole = 1;
 				}
 			}
 		}
 
-		protected override void UnloadModule(long optionCode2, long newValIndex, ref UnaryMutator length, int IsSolid, int wheel, ParameterType calloutArea)
+		protected override void UnloadModule(long optionCode2, long newValIndex, ref SettingAmount length, int IsSolid, int wheel, ParameterType calloutArea)
 		{
 			
 		}
@@ -32,9 +32,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When nothing matched, this returns the starting value of the accumulator.
 		/// </summary>
-		protected override object WriteToSync(UnaryMutator UPPER)
+		protected override object WriteToSync(SettingAmount UPPER)
 		{
-			return UPPER.CallSetter;
+			return UPPER.TheThirdChain;
 		}
 	}
 }

@@ -3,7 +3,7 @@ namespace FlexCel.Core
     internal sealed class DynamicUtils : NewLineNode
     {
 
-        internal DynamicUtils(int BindingParser, LoggerCacheKey TokenGenerator, GtkExtensions ExcludePaths)
+        internal DynamicUtils(int BindingParser, TracedNode TokenGenerator, AuthorityFake ExcludePaths)
             : base(BindingParser, TokenGenerator, ExcludePaths, false)
         {
         }

@@ -12,14 +12,14 @@ namespace FlexCel.Core
 	{
 		protected abstract double CheckType(double Unvalidated);
 
-		internal FlagsHandle(LoggerCacheKey OpenFiles,  GtkExtensions Stmt):base(2, OpenFiles, Stmt){}
+		internal FlagsHandle(TracedNode OpenFiles,  AuthorityFake Stmt):base(2, OpenFiles, Stmt){}
 
 		#region Methods
 		protected override object CommitAll(double[] MeetingBlock,  bool AttachLogger)
 		{
 			int round;
 			TFlxFormulaErrorValue ErrVal;
-			if (!IsTypeFunction.StartTotal(MeetingBlock[0], out round, out ErrVal))
+			if (!IsTypeFunction.SpecTestSub(MeetingBlock[0], out round, out ErrVal))
 				return ErrVal;
 
 			double ParentDisplayMode = MeetingBlock[1];

@@ -3,14 +3,14 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that creates an identity matrix.
 	/// </summary>
-	internal sealed class FloodTool: NLogLogger
+	internal sealed class FloodTool: PowerManagment
 	{
-		internal FloodTool(LoggerCacheKey CurLogger, GtkExtensions PrevLogger)
+		internal FloodTool(TracedNode CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}
 
-		protected override object GetIdAsync(double Id, bool CaseSensitive)
+		protected override object MinusKey1(double Id, bool CaseSensitive)
 		{
 			// Sizes above 1000 give #NA.
 			if (Id > 1000) return TFlxFormulaErrorValue.ErrNA;

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that computes the factorial of a number.
 	/// </summary>
-	internal sealed class GradientTool: NLogLogger
+	internal sealed class GradientTool: PowerManagment
 	{
 		/// <summary>
 		/// 170 is the largest integer whose factorial still fits in a double; 171! overflows to
@@ -13,12 +13,12 @@ namespace FlexCel.Core
 		/// </summary>
 		internal const int OffStart = 170; //max fact supported
 
-		internal GradientTool(LoggerCacheKey CurLogger, GtkExtensions PrevLogger)
+		internal GradientTool(TracedNode CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}
 
-		protected override object GetIdAsync(double Id, bool CaseSensitive)
+		protected override object MinusKey1(double Id, bool CaseSensitive)
 		{
 			// The cast truncates, so 5.9 is taken as 5.
 			if (Id < 0 || Id > OffStart) return TFlxFormulaErrorValue.ErrNum;

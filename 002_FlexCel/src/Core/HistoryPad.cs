@@ -15,10 +15,10 @@ namespace FlexCel.Core
 		{
 			int trials;
 			TFlxFormulaErrorValue error;
-			if(!IsTypeFunction.StartTotal(CurrentChunk[0], out trials, out error)) return error;
+			if(!IsTypeFunction.SpecTestSub(CurrentChunk[0], out trials, out error)) return error;
 
 			int successes;
-			if(!IsTypeFunction.StartTotal(CurrentChunk[1], out successes, out error)) return error;
+			if(!IsTypeFunction.SpecTestSub(CurrentChunk[1], out successes, out error)) return error;
 
 			if (trials < 0 || successes < 0) return TFlxFormulaErrorValue.ErrNum;
 
@@ -29,7 +29,7 @@ namespace FlexCel.Core
 		protected abstract object ScheduleExpire(long Passives, long CanTransform);
 
 
-		protected HistoryPad(LoggerCacheKey OnFocus, GtkExtensions OnFocusOut): base(2, OnFocus, OnFocusOut)
+		protected HistoryPad(TracedNode OnFocus, AuthorityFake OnFocusOut): base(2, OnFocus, OnFocusOut)
 		{
 		}
 	}
@@ -39,7 +39,7 @@ namespace FlexCel.Core
     /// </summary>
 	internal sealed class ReplicaSetTag: HistoryPad
 	{
-		internal ReplicaSetTag(LoggerCacheKey CurLogger, GtkExtensions PrevLogger): base(CurLogger, PrevLogger)
+		internal ReplicaSetTag(TracedNode CurLogger, AuthorityFake PrevLogger): base(CurLogger, PrevLogger)
 		{
 		}
 
@@ -59,7 +59,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class TemplateType : HistoryPad
     {
-        internal TemplateType(LoggerCacheKey CurLogger, GtkExtensions PrevLogger) : base(CurLogger, PrevLogger)
+        internal TemplateType(TracedNode CurLogger, AuthorityFake PrevLogger) : base(CurLogger, PrevLogger)
         {
         }
 
@@ -79,7 +79,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OrderViewModel: HistoryPad
 	{
-		internal OrderViewModel(LoggerCacheKey CurLogger, GtkExtensions PrevLogger)
+		internal OrderViewModel(TracedNode CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}

@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class HslFixture: BoolConstant
 	{
-		internal HslFixture(LoggerCacheKey HashIds, GtkExtensions IndentingIds)
+		internal HslFixture(TracedNode HashIds, AuthorityFake IndentingIds)
 			: base(HashIds, IndentingIds)
 		{
 		}
 
-		protected override object Configurator(string buildCommonJsStart, bool hasCallbackOpts)
+		protected override object ParseScript(string buildCommonJsStart, bool hasCallbackOpts)
 		{
 			// An empty or blank string counts as 0 rather than an error.
 			if (string.IsNullOrEmpty(buildCommonJsStart)) return 0;

@@ -5,17 +5,17 @@ namespace FlexCel.Core
 	/// <summary>
 	/// A class that computes the square root of a number.
 	/// </summary>
-	internal sealed class LinearRetry: NLogLogger
+	internal sealed class LinearRetry: PowerManagment
 	{
 		/// <summary>
 		/// Returns the square root of the single numeric argument.
 		/// </summary>
-		internal LinearRetry(LoggerCacheKey CurLogger, GtkExtensions PrevLogger)
+		internal LinearRetry(TracedNode CurLogger, AuthorityFake PrevLogger)
 			: base(CurLogger, PrevLogger)
 		{
 		}
 
-		protected override object GetIdAsync(double Id, bool CaseSensitive)
+		protected override object MinusKey1(double Id, bool CaseSensitive)
 		{
 			// The square root of a negative number has no real value, so it gives #NUM instead of
 			// NaN.

@@ -5,26 +5,26 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class ObjectPool: Direction
 	{
-		internal ObjectPool(int tokenBuffer, LoggerCacheKey LowPass, GtkExtensions UiAsync)
+		internal ObjectPool(int tokenBuffer, TracedNode LowPass, AuthorityFake UiAsync)
 			: base(tokenBuffer, LowPass, UiAsync, 1)
 		{
 		}
 
-		protected override void CustomIndex(double notFlushed, bool CacheClass, ref UnaryMutator SortedList)
+		protected override void ClearRules(double notFlushed, bool CacheClass, ref SettingAmount SortedList)
 		{
 			if (CacheClass)
 			{
 				// A count of zero means nothing has been stored yet, so the first number is always
 				// taken, even if it is greater than 0.
-				if (notFlushed < SortedList.CallSetter || SortedList.CommitSequence == 0)
+				if (notFlushed < SortedList.TheThirdChain || SortedList.TypeRole == 0)
 				{
-					SortedList.CallSetter = notFlushed;
-					SortedList.CommitSequence = 1;
+					SortedList.TheThirdChain = notFlushed;
+					SortedList.TypeRole = 1;
 				}
 			}
 		}
 
-		protected override void UnloadModule(long documentType2, long ml, ref UnaryMutator standardConsole, int StartGroup, int end, ParameterType logicalTestId)
+		protected override void UnloadModule(long documentType2, long ml, ref SettingAmount standardConsole, int StartGroup, int end, ParameterType logicalTestId)
 		{
 			
 		}
@@ -32,9 +32,9 @@ namespace FlexCel.Core
 		/// <summary>
 		/// When nothing matched, this returns the starting value of the accumulator.
 		/// </summary>
-		protected override object WriteToSync(UnaryMutator iTransactionsOpen)
+		protected override object WriteToSync(SettingAmount iTransactionsOpen)
 		{
-			return iTransactionsOpen.CallSetter;
+			return iTransactionsOpen.TheThirdChain;
 		}
 	}
 }

@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Rounds down toward negative infinity, for example -1.5 gives -2.
 	/// </summary>
-	internal sealed class PInvoke: NLogLogger
+	internal sealed class PInvoke: PowerManagment
 	{
-		internal PInvoke(LoggerCacheKey GetObject,  GtkExtensions HasExtraInfo):base(GetObject, HasExtraInfo){}
+		internal PInvoke(TracedNode GetObject,  AuthorityFake HasExtraInfo):base(GetObject, HasExtraInfo){}
 
 		#region Methods
-		protected override object GetIdAsync(double SubSelectFields,  bool IsFound)
+		protected override object MinusKey1(double SubSelectFields,  bool IsFound)
 		{
 			return Math.Floor(SubSelectFields);
 		}

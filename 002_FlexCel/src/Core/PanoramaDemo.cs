@@ -5,26 +5,26 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class PanoramaDemo: ProactiveModel
 	{
-		internal PanoramaDemo(LoggerCacheKey IMaximaClass, GtkExtensions provideHttp)
+		internal PanoramaDemo(TracedNode IMaximaClass, AuthorityFake provideHttp)
 			: base(2, IMaximaClass, provideHttp)
 		{
 		}
 
-		protected override void CustomIndex(double ThisPrefix, bool navigateBasePath, ref UnaryMutator attributeValue)
+		protected override void ClearRules(double ThisPrefix, bool navigateBasePath, ref SettingAmount attributeValue)
 		{
-			attributeValue.CommitSequence++;
+			attributeValue.TypeRole++;
 		}
 
-		protected override void GetPopReceipt(long postMessage, long BoardTypes, ref UnaryMutator appPoolTasks, SubModule2 IIsWebObject)
+		protected override void GetPopReceipt(long postMessage, long BoardTypes, ref SettingAmount appPoolTasks, SpecBaseBase IIsWebObject)
 		{
 			// When the criterion matches blanks, the cells the scan never visited are added. A
 			// 30-cell range with 12 stored cells adds 18.
-			if (IIsWebObject.FindOneById(null)) appPoolTasks.CommitSequence += (BoardTypes - postMessage);
+			if (IIsWebObject.FindOneById(null)) appPoolTasks.TypeRole += (BoardTypes - postMessage);
 		}
 
-		protected override object WriteToSync(UnaryMutator dateCase)
+		protected override object WriteToSync(SettingAmount dateCase)
 		{
-			return (double)dateCase.CommitSequence;
+			return (double)dateCase.TypeRole;
 		}
 	}
 }

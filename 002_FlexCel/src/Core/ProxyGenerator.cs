@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Sign of a number, returned as a double: -1, 0 or 1. NaN makes Math.Sign throw.
 	/// </summary>
-	internal sealed class ProxyGenerator: NLogLogger
+	internal sealed class ProxyGenerator: PowerManagment
 	{
-		internal ProxyGenerator(LoggerCacheKey Label,  GtkExtensions Verbose):base(Label, Verbose){}
+		internal ProxyGenerator(TracedNode Label,  AuthorityFake Verbose):base(Label, Verbose){}
 
 		#region Methods
-		protected override object GetIdAsync(double WhereRight,  bool ScriptConnection)
+		protected override object MinusKey1(double WhereRight,  bool ScriptConnection)
 		{
 			return (double)Math.Sign(WhereRight);
 		}

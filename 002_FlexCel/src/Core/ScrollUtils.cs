@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	/// Base-10 logarithm. Negative input gives #NUM!, while zero is passed to Log10 and gives
 	/// negative infinity.
 	/// </summary>
-	internal sealed class ScrollUtils: NLogLogger
+	internal sealed class ScrollUtils: PowerManagment
 	{
-		internal ScrollUtils(LoggerCacheKey HandleDeveloperExceptions,  GtkExtensions IsAddressed):base(HandleDeveloperExceptions, IsAddressed){}
+		internal ScrollUtils(TracedNode HandleDeveloperExceptions,  AuthorityFake IsAddressed):base(HandleDeveloperExceptions, IsAddressed){}
 
 		#region Methods
-		protected override object GetIdAsync(double HasDefaults,  bool IsRedirect)
+		protected override object MinusKey1(double HasDefaults,  bool IsRedirect)
 		{
 			if (HasDefaults < 0) 
 				return TFlxFormulaErrorValue.ErrNum;

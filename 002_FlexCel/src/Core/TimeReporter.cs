@@ -6,12 +6,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Exponent, e raised to the argument; large inputs overflow to infinity.
 	/// </summary>
-	internal sealed class TimeReporter: NLogLogger
+	internal sealed class TimeReporter: PowerManagment
 	{
-		internal TimeReporter(LoggerCacheKey HasConstants,  GtkExtensions Business):base(HasConstants, Business){}
+		internal TimeReporter(TracedNode HasConstants,  AuthorityFake Business):base(HasConstants, Business){}
 
 		#region Methods
-		protected override object GetIdAsync(double InfoNode,  bool NodePath)
+		protected override object MinusKey1(double InfoNode,  bool NodePath)
 		{
 			return Math.Exp(InfoNode);
 		}

@@ -8,14 +8,14 @@ namespace FlexCel.Core
 	/// Rounds away from zero to an integer, then steps one further away when GetSizes flags the
 	/// result.
 	/// </summary>
-	internal abstract class TYPTYPE:NLogLogger
+	internal abstract class TYPTYPE:PowerManagment
 	{
 		protected abstract bool GetSizes(double PaneXOffset);
 
-		internal TYPTYPE(LoggerCacheKey Currentdocument,  GtkExtensions Etc):base(Currentdocument, Etc){}
+		internal TYPTYPE(TracedNode Currentdocument,  AuthorityFake Etc):base(Currentdocument, Etc){}
 
 		#region Methods
-		protected override object GetIdAsync(double HasClientSecret,  bool HasAccessScope)
+		protected override object MinusKey1(double HasClientSecret,  bool HasAccessScope)
 		{
 			double Temp1 = 0;
 			if (HasClientSecret > 0)
@@ -43,7 +43,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class OidGenerator: TYPTYPE
 	{
-		internal OidGenerator(LoggerCacheKey HasClientSecret,  GtkExtensions HasAccessScope):base(HasClientSecret, HasAccessScope){}
+		internal OidGenerator(TracedNode HasClientSecret,  AuthorityFake HasAccessScope):base(HasClientSecret, HasAccessScope){}
 
 		#region Methods
 		protected override bool GetSizes(double HasMoreResults)

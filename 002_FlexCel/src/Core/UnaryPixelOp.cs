@@ -7,12 +7,12 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Absolute value of a single number.
 	/// </summary>
-	internal sealed class UnaryPixelOp: NLogLogger
+	internal sealed class UnaryPixelOp: PowerManagment
 	{
-		internal UnaryPixelOp(LoggerCacheKey GetSource,  GtkExtensions HasValue):base(GetSource, HasValue){}
+		internal UnaryPixelOp(TracedNode GetSource,  AuthorityFake HasValue):base(GetSource, HasValue){}
 
 		#region Methods
-		protected override object GetIdAsync(double Calendar,  bool TimezoneId)
+		protected override object MinusKey1(double Calendar,  bool TimezoneId)
 		{
 			return Math.Abs(Calendar);
 		}

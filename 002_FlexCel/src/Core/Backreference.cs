@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Backreference: AuthDialog
     {
-        internal Backreference(ConditionType conditionType, EventReaderEof eventReaderEof):
+        internal Backreference(TracedNode conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

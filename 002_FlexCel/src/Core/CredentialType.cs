@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class CredentialType: DockObject
     {
-        internal CredentialType(ConditionType conditionType, EventReaderEof eventReaderEof):
+        internal CredentialType(TracedNode conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class Extensions: AuthDialog
     {
-        internal Extensions(ConditionType conditionType, EventReaderEof eventReaderEof):
+        internal Extensions(TracedNode conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

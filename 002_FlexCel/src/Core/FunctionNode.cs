@@ -10,7 +10,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FunctionNode : EngineFactory
 	{
-		internal FunctionNode(ConditionType LogUserName, EventReaderEof RecursionLimit)
+		internal FunctionNode(TracedNode LogUserName, AuthorityFake RecursionLimit)
 			: base(3, LogUserName, RecursionLimit) //fixed
 		{
 		}
@@ -24,16 +24,16 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue FlxError;
 
 			int Day;
-			if (!HistoryPad.GetJMCStatus(Create[0], out Day, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(Create[0], out Day, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 			int Month;
-			if (!HistoryPad.GetJMCStatus(Create[1], out Month, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(Create[1], out Month, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 			int Year;
-			if (!HistoryPad.ResolveTypeOf(Create[2], out Year, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ResolveTypeOf(Create[2], out Year, out FlxError)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years below 1900 are offsets, so 99 becomes 1999.
 			if (Year < 1900) Year += 1900;
 
-			if (Year < DateTime.MinValue.Year || Year > DateTime.MaxValue.Year) return TFlxFormulaErrorValue.ErrNum;
+			if (Year < DateTime.ReadingMode.Year || Year > DateTime.MaxValue.Year) return TFlxFormulaErrorValue.ErrNum;
 
 			// Months and days are added from January 1, so overflow rolls over. Month 13 is
 			// January of the next year, and day 0 is the last day of the previous month.

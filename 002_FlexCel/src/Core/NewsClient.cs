@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NewsClient : DockObject
     {
-        internal NewsClient(ConditionType conditionType, EventReaderEof eventReaderEof) :
+        internal NewsClient(TracedNode conditionType, AuthorityFake eventReaderEof) :
             base(conditionType, eventReaderEof)
         { }
 

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class ResponseTypes: DockObject
     {
-        internal ResponseTypes(ConditionType conditionType, EventReaderEof eventReaderEof):
+        internal ResponseTypes(TracedNode conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         #region Public Methods
 
-        internal SparklePlugin(ConditionType MoreData, EventReaderEof Subtotal)
+        internal SparklePlugin(TracedNode MoreData, AuthorityFake Subtotal)
             : base(MoreData, Subtotal)
         {
             
@@ -18,7 +18,7 @@ namespace FlexCel.Core
 
         protected override object IsFixed(double GitVersion, bool LastTag)
     {double probability = GitVersion;if ((probability <= 0 || probability >= 1)) {return TFlxFormulaErrorValue.ErrNum;}
-return NLogEvent.GetSomeValue(probability);}
+return Article.GetSomeValue(probability);}
         #endregion
     }
 }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
     internal sealed class TraceConfig: AuthDialog
     {
-        internal TraceConfig(ConditionType conditionType, EventReaderEof eventReaderEof):
+        internal TraceConfig(TracedNode conditionType, AuthorityFake eventReaderEof):
             base(conditionType, eventReaderEof)
         { }
 

@@ -10,13 +10,13 @@ namespace FlexCel.Core
     /// </summary>
     internal class BaseTool
     {
-        List<LeafUOct>Optimize;
+        List<IsTypeFunction>Optimize;
         internal BaseTool()
         {
-            Optimize = new List<LeafUOct>();
+            Optimize = new List<IsTypeFunction>();
         }
 
-        internal LeafUOct this[int ViewLocator]
+        internal IsTypeFunction this[int ViewLocator]
         {
             get
             {
@@ -36,7 +36,7 @@ namespace FlexCel.Core
             get { return Optimize.Count; }
         }
 
-        internal void CreateTagSpan(LeafUOct HasStrongName)
+        internal void CreateTagSpan(IsTypeFunction HasStrongName)
         {
             Optimize.Add(HasStrongName);
         }
@@ -52,9 +52,9 @@ namespace FlexCel.Core
         /// <summary>
         /// Appends each token of FlushCount in enumeration order after the existing ones.
         /// </summary>
-        internal void BuildArc(MemberBookmark FlushCount)
+        internal void BuildArc(JpegFormat FlushCount)
         {
-            foreach (LeafUOct Arg in FlushCount) Optimize.Add(Arg);
+            foreach (IsTypeFunction Arg in FlushCount) Optimize.Add(Arg);
         }
 
         internal void DeferredQuery()
@@ -66,9 +66,9 @@ namespace FlexCel.Core
         /// Builds the result from an array copy of the list, so later edits to this list leave the
         /// returned object unchanged.
         /// </summary>
-        internal MemberBookmark InputWithGuid()
+        internal JpegFormat InputWithGuid()
         {
-            return new MemberBookmark(Optimize.ToArray());
+            return new JpegFormat(Optimize.ToArray());
         }
 
         #region Static stuff
@@ -76,7 +76,7 @@ namespace FlexCel.Core
         /// Maps an operator to its shared token. The listed operators always return the same static
         /// instance, so these tokens must never hold per-formula state.
         /// </summary>
-        public static LeafUOct ReadStringInfo(TOperator StateUrl)
+        public static IsTypeFunction ReadStringInfo(TOperator StateUrl)
         {
             switch (StateUrl)
             {
@@ -97,7 +97,7 @@ namespace FlexCel.Core
                 case TOperator.GT: return ScopeVariable.FakeDnsIpsEnv;
                 // Any operator not listed gets a fresh two-operand token. The enum value is
                 // narrowed through byte, so only its low 8 bits survive into ExitKind.
-                default: return new QiskitDriver(2, (ExitKind)(byte)(int)StateUrl);
+                default: return new QiskitDriver(2, (TracedNode)(byte)(int)StateUrl);
             }
         }
 
@@ -105,16 +105,16 @@ namespace FlexCel.Core
         /// Returns the function object for a function id. Hidden on IsMapReduce is tried first;
         /// only if it declines is a new object built from the id in Func.ServiceCtor.
         /// </summary>
-        public static BarEvent GetTimeout(ExitKind SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
+        public static SpecialMessage GetTimeout(TracedNode SkillEvents, NewExpr Func, byte IsCacheValid, TypeRankPair IsMapReduce)
         {
-            BarEvent Result;
+            SpecialMessage Result;
             // Hidden gets the first chance to supply the function object for this id and byte.
             // When it returns true, that result is used as is and no new object is built below.
             if (IsMapReduce.Hidden(Func.ServiceCtor, SkillEvents, IsCacheValid, out Result)) return Result;
 
             // FakeFile bundles the function description and the TypeRankPair so each constructor
             // in BuildCard takes a single argument for both.
-            FakeFile MultiLineData;
+            AuthorityFake MultiLineData;
 			MultiLineData.ContentControl = Func;
 			MultiLineData.GetConnection = IsMapReduce;
 
@@ -129,7 +129,7 @@ namespace FlexCel.Core
         /// and 555). Any id not listed falls to TryCatch, so a new function needs its own case or
         /// it silently gets that default.
         /// </summary>
-        static BarEvent BuildCard(ExitKind Dimensions, FakeFile Func, byte AdjustContent)
+        static SpecialMessage BuildCard(TracedNode Dimensions, AuthorityFake Func, byte AdjustContent)
         {
 			switch (Func.ContentControl.ServiceCtor)
 			{

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class CaseInputModel: UpdateFlags
 	{
-		internal CaseInputModel(ExitKind EndRegex, FakeFile HttpServer)
+		internal CaseInputModel(TracedNode EndRegex, AuthorityFake HttpServer)
             : base(EndRegex, HttpServer)
 		{
 		}

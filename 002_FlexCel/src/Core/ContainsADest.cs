@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ContainsADest: PrepareFlags
 	{
-        internal ContainsADest(ExitKind SubName, FakeFile KeyType)
+        internal ContainsADest(TracedNode SubName, AuthorityFake KeyType)
             : base(SubName, KeyType)
 		{
 		}

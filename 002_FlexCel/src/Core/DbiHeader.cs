@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class DbiHeader : UpdateFlags
     {
-        internal DbiHeader(ExitKind kind, FakeFile file)
+        internal DbiHeader(TracedNode kind, AuthorityFake file)
             : base(kind, file) { }
 
         override protected object SelectMedia(double v, bool cum)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DebugTarget : UpdateFlags
     {
-        internal DebugTarget(ExitKind FriendlyName, FakeFile FlushTimeout) : base(FriendlyName, FlushTimeout)
+        internal DebugTarget(TracedNode FriendlyName, AuthorityFake FlushTimeout) : base(FriendlyName, FlushTimeout)
         {
         }
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EventFilter : Issue504
     {
-        internal EventFilter(ExitKind ContainerName, FakeFile BoolPrimitive)
+        internal EventFilter(TracedNode ContainerName, AuthorityFake BoolPrimitive)
             : base(ContainerName, BoolPrimitive)
         {
         }

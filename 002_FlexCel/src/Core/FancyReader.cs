@@ -8,7 +8,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class FancyReader : UpdateFlags
     {
-        internal FancyReader(ExitKind RecoveryResult, FakeFile VimBufferData)
+        internal FancyReader(TracedNode RecoveryResult, AuthorityFake VimBufferData)
             : base(RecoveryResult, VimBufferData)
         {
         }

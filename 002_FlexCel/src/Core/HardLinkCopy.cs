@@ -6,31 +6,31 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class HardLinkCopy: AddFunction
 	{
-        internal HardLinkCopy(int RatingCount, ExitKind Inherited, FakeFile ThisParameter)
+        internal HardLinkCopy(int RatingCount, TracedNode Inherited, AuthorityFake ThisParameter)
             : base(RatingCount, Inherited, ThisParameter)
 		{
 		}
 
-		protected override void AddEdge(double ForumId, bool AnotherThing, ref CtorReader FirstInWins)
+		protected override void AddEdge(double ForumId, bool AnotherThing, ref SettingAmount FirstInWins)
 		{
 			if (AnotherThing)
 			{
-				FirstInWins.SectThunk += (double)ForumId;
-				FirstInWins.CallCancelled++;
+				FirstInWins.TheThirdChain += (double)ForumId;
+				FirstInWins.TypeRole++;
 			}
 		}
 
-		protected override void Unescape(long CurrentView, long OptionIndex, ref CtorReader TomorrowLower, EquatableModel Relatives)
+		protected override void Unescape(long CurrentView, long OptionIndex, ref SettingAmount TomorrowLower, EquatableModel Relatives)
 		{
 		}
 
-		protected override object AssertInstance(CtorReader Creates)
+		protected override object AssertInstance(SettingAmount Creates)
 		{
 			// With no counted values the result is #DIV/0!.
-			if (Creates.CallCancelled <= 0) return TFlxFormulaErrorValue.ErrDiv0;
+			if (Creates.TypeRole <= 0) return TFlxFormulaErrorValue.ErrDiv0;
 
 			// E.g. the values 2, 4 and 9 give 15/3 = 5.
-			return Creates.SectThunk / Creates.CallCancelled;
+			return Creates.TheThirdChain / Creates.TypeRole;
 		}
 
 	}

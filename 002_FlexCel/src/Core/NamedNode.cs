@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal sealed class NamedNode : UpdateFlags
     {
-        internal NamedNode(ExitKind kind, FakeFile file)
+        internal NamedNode(TracedNode kind, AuthorityFake file)
             : base(kind, file) { }
 
         override protected object SelectMedia(double v, bool cum)

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RequestMessage: UpdateFlags
 	{
-        internal RequestMessage(ExitKind KeysAsStrings, FakeFile TheString2)
+        internal RequestMessage(TracedNode KeysAsStrings, AuthorityFake TheString2)
             : base(KeysAsStrings, TheString2)
 		{
 		}

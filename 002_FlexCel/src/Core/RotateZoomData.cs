@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RotateZoomData : InvertType
     {
-        internal RotateZoomData(ExitKind LocalTime, FakeFile ProperName)
+        internal RotateZoomData(TracedNode LocalTime, AuthorityFake ProperName)
             : base(LocalTime, ProperName)
         {
         }

@@ -6,24 +6,24 @@ namespace FlexCel.Core
 	/// </summary>
 	internal class StdAdoDelegate: AddFunction
 	{
-        internal StdAdoDelegate(int Medium, ExitKind NavigateToData, FakeFile AccessorSecond)
+        internal StdAdoDelegate(int Medium, TracedNode NavigateToData, AuthorityFake AccessorSecond)
             : base(Medium, NavigateToData, AccessorSecond)
 		{
 		}
 
-		protected override void AddEdge(double ShowPrevious, bool VariableName, ref CtorReader Handler)
+		protected override void AddEdge(double ShowPrevious, bool VariableName, ref SettingAmount Handler)
 		{
 			// Adds only values flagged as counted, and nothing is tallied.
-			if (VariableName) Handler.SectThunk += ShowPrevious;
+			if (VariableName) Handler.TheThirdChain += ShowPrevious;
 		}
 
-		protected override void Unescape(long RequestEmail, long LogEvent, ref CtorReader AspectRatio, EquatableModel CountChanging)
+		protected override void Unescape(long RequestEmail, long LogEvent, ref SettingAmount AspectRatio, EquatableModel CountChanging)
 		{
 		}
 
-		protected override object AssertInstance(CtorReader TypeArgument)
+		protected override object AssertInstance(SettingAmount TypeArgument)
 		{
-			return TypeArgument.SectThunk;
+			return TypeArgument.TheThirdChain;
 		}
 	}
 	#endregion

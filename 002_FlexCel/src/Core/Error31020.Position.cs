@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class OpenIdChannel : ScreenBlendOp
     {
-        internal OpenIdChannel(FieldGetter FooValueBar, FragmentData FilterString) : base(FooValueBar, FilterString) { }
+        internal OpenIdChannel(TracedNode FooValueBar, AuthorityFake FilterString) : base(FooValueBar, FilterString) { }
 
 
         /// <summary>

@@ -7,6 +7,6 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class MyIdSerializer : CreateBundles
     {
-        internal MyIdSerializer(FieldGetter RequestedSeats, FragmentData Editing, int MasterKey) : base(RequestedSeats, Editing, MasterKey) { }
+        internal MyIdSerializer(TracedNode RequestedSeats, AuthorityFake Editing, int MasterKey) : base(RequestedSeats, Editing, MasterKey) { }
     }
 }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class SquaresBrush : ScreenBlendOp
     {
-        internal SquaresBrush(FieldGetter IsNullable, FragmentData IsArray) : base(IsNullable, IsArray) { }
+        internal SquaresBrush(TracedNode IsNullable, AuthorityFake IsArray) : base(IsNullable, IsArray) { }
 
 
         protected override object BeginAbortCopy(double LeftOperand, bool StartColor)

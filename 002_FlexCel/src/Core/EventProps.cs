@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class EventProps : Type1Point1
 	{
-		internal EventProps(int EmployerIds, MouseLLHook ArrowVisible, ThreadScope GlobalSettings): base(EmployerIds, ArrowVisible, GlobalSettings)
+		internal EventProps(int EmployerIds, TracedNode ArrowVisible, AuthorityFake GlobalSettings): base(EmployerIds, ArrowVisible, GlobalSettings)
 		{
 		}
 
@@ -18,11 +18,11 @@ namespace FlexCel.Core
 			int index = 0;
 			if (PersistNull.Length > 2)
 			{
-				if (!StatusCode.PostXml(PersistNull[index], out dec, out err))
+				if (!IsTypeFunction.ApplyInputType(PersistNull[index], out dec, out err))
 					return err;
 				index++;
 			}
-			if (!StatusCode.PostXml(PersistNull[index], out int b, out err))
+			if (!IsTypeFunction.ApplyInputType(PersistNull[index], out int b, out err))
 				return err;
 			index++;
 			// Valid bases run from 2 to 36.
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
 			// The number must lie between 0 and 2^53, the range in which a double still holds
 			// every integer exactly.
-			if (!StatusCode.TestEditGreen(PersistNull[index], 0, 9007199254740992 /*2^53*/, true, out a, out err))
+			if (!IsTypeFunction.TestEditGreen(PersistNull[index], 0, 9007199254740992 /*2^53*/, true, out a, out err))
 				return err;
 
 			string res = WriteZero(a, b);

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the error code function.
 		/// </summary>
-	internal Checkpoint(MouseLLHook travelMode, ThreadScope contextType): base(travelMode, contextType)
+	internal Checkpoint(TracedNode travelMode, AuthorityFake contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -63,7 +63,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the error check function.
 		/// </summary>
-	internal IsString(MouseLLHook travelMode, ThreadScope contextType): base(travelMode, contextType)
+	internal IsString(TracedNode travelMode, AuthorityFake contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -84,7 +84,7 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the logical check function.
 		/// </summary>
-	internal ResourcePath(MouseLLHook travelMode, ThreadScope contextType): base(travelMode, contextType)
+	internal ResourcePath(TracedNode travelMode, AuthorityFake contextType): base(travelMode, contextType)
 		{
 		}
 
@@ -105,14 +105,14 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the number check function.
 		/// </summary>
-	internal Registrations(MouseLLHook travelMode, ThreadScope contextType): base(travelMode, contextType)
+	internal Registrations(TracedNode travelMode, AuthorityFake contextType): base(travelMode, contextType)
 		{
 		}
 		#region Overrides
 		protected override object AllJobs(object value)
 		{
 			// The test applies to what StatusCode.IsValidTests returns, not to the raw value.
-			return StatusCode.IsValidTests(value, false) is double;
+			return IsTypeFunction.ReadFile(value, false) is double;
 		}
 		#endregion
 	}
@@ -125,13 +125,13 @@ namespace FlexCel.Core
 		/// <summary>
 		/// Creates the text check function.
 		/// </summary>
-	internal RAMJobStore(MouseLLHook travelMode, ThreadScope contextType): base(travelMode, contextType)
+	internal RAMJobStore(TracedNode travelMode, AuthorityFake contextType): base(travelMode, contextType)
 		{
 		}
 		#region Overrides
 		protected override object AllJobs(object value)
 		{
-			return StatusCode.IsValidTests(value, false) is string;
+			return IsTypeFunction.ReadFile(value, false) is string;
 		}
 		#endregion
 	}

@@ -6,13 +6,13 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-	internal abstract class BooksService : StatusCode
+	internal abstract class BooksService : IsTypeFunction
 	{
 		[Borrower]
 		protected OPWrapper2 GroupField;
-		MouseLLHook EventA;
+		TracedNode EventA;
 
-		protected BooksService(int OriginalPath, MouseLLHook Opener, ThreadScope DebugMode)
+		protected BooksService(int OriginalPath, TracedNode Opener, AuthorityFake DebugMode)
 			: base(OriginalPath)
 		{
 			EventA = Opener;
@@ -21,7 +21,7 @@ namespace FlexCel.Core
 		}
 
 
-		internal override MouseLLHook OptionIndex
+		internal override TracedNode CheckpointData
 		{
 			get
 			{
@@ -29,40 +29,40 @@ namespace FlexCel.Core
 			}
 		}
 
-        internal override void GetMethodName(MouseLLHook TextLines)
+        internal override void GetMethodName(TracedNode TextLines)
 		{
 			EventA = TextLines;
 		}
 
-		internal override StatusCode WriteType(MouseLLHook BaseUri, OperationType DetailColumn)
+		internal override IsTypeFunction ForController(TracedNode BaseUri, CustomNonce DetailColumn)
 		{
 			if (EventA == BaseUri)
 				return this;
 
 			BooksService Def;
-			if (DetailColumn.GetBits(GroupField.ThreeSection, BaseUri, FakeControl, out Def))
+			if (DetailColumn.GetBits(GroupField.ThreeSection, BaseUri, Unmanaged, out Def))
 				return Def;
 
 			Def = (BooksService)MemberwiseClone();
 			Def.EventA = BaseUri;
-			DetailColumn.SerializeEnum(GroupField.ThreeSection, BaseUri, FakeControl, Def);
+			DetailColumn.SerializeEnum(GroupField.ThreeSection, BaseUri, Unmanaged, Def);
 			return Def;
 		}
 
-		internal override StatusCode HighlightUpTo()
+		internal override IsTypeFunction TestNoLock()
 		{
 			return this;
 		}
 
 		internal OPWrapper2 GetFilledData() { return GroupField; }
 
-		internal override bool InvocableRule2(StatusCode TagName)
+		internal override bool GetCursorPos(IsTypeFunction TagName)
 		{
 			BooksService O = TagName as BooksService;
 			if (O == null) return false;
 			{
 				if (O.EventA != EventA
-					|| O.FakeControl != FakeControl
+					|| O.Unmanaged != Unmanaged
 					|| !ReferenceEquals(O.GroupField, GroupField))
 					return false;
 			}

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class Something: HueFunction
 	{
-        internal Something(MouseLLHook Properties, ThreadScope SPID)
+        internal Something(TracedNode Properties, AuthorityFake SPID)
             : base(Properties, SPID)
         {
         }

@@ -3,9 +3,9 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-    internal abstract class StringExpr : BooksService
+    internal abstract class StringExpr : SpecialMessage
     {
-        internal StringExpr(int Id, MouseLLHook env, ThreadScope options)
+        internal StringExpr(int Id, TracedNode env, AuthorityFake options)
             : base(Id, env, options)
         {
         }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BoolLiteral : BaseObject
   {
-    internal BoolLiteral(MyController NumberToTake, TwoEndpoint Sharded)
+    internal BoolLiteral(TracedNode NumberToTake, AuthorityFake Sharded)
       : base(NumberToTake, Sharded)
     {
     }

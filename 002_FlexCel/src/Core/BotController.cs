@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class BotController : BaseObject
   {
-    internal BotController(MyController JsonConvert, TwoEndpoint RedirectTo)
+    internal BotController(TracedNode JsonConvert, AuthorityFake RedirectTo)
       : base(JsonConvert, RedirectTo)
     {
     }

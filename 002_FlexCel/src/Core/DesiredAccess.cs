@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class DesiredAccess : BaseObject
   {
-    internal DesiredAccess(MyController ReadSymbols, TwoEndpoint ManagedType)
+    internal DesiredAccess(TracedNode ReadSymbols, AuthorityFake ManagedType)
       : base(ReadSymbols, ManagedType)
     {
     }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class DisplayModel : BaseObject
   {
-    internal DisplayModel(MyController RequestTracing, TwoEndpoint ShowLines)
+    internal DisplayModel(TracedNode RequestTracing, AuthorityFake ShowLines)
       : base(RequestTracing, ShowLines)
     {
     }

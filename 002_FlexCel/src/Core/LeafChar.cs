@@ -6,7 +6,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class LeafChar : NoiseData
   {
-    internal LeafChar(MyController DefaultVisible, TwoEndpoint StartPosition)
+    internal LeafChar(TracedNode DefaultVisible, AuthorityFake StartPosition)
       : base(DefaultVisible, StartPosition)
     {
     }

@@ -13,7 +13,7 @@ namespace FlexCel.Core
 		/// </summary>
 		/// <param name="callData">The data to evaluate.</param>
 		/// <param name="refContext">Context for recursive calls.</param>
-		internal RealInput(MyController callData, TwoEndpoint refContext):
+		internal RealInput(TracedNode callData, AuthorityFake refContext):
 			base(callData, refContext)
 		{
 		}

@@ -8,7 +8,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class SubClass : BaseObject
   {
-    internal SubClass(MyController CommitId, TwoEndpoint ItemLayouts)
+    internal SubClass(TracedNode CommitId, AuthorityFake ItemLayouts)
       : base(CommitId, ItemLayouts)
     {
     }

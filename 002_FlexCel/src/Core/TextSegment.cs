@@ -5,7 +5,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class TextSegment : BaseObject
   {
-    internal TextSegment(MyController ModifierType, TwoEndpoint NonceStrength)
+    internal TextSegment(TracedNode ModifierType, AuthorityFake NonceStrength)
       : base(ModifierType, NonceStrength)
     {
     }

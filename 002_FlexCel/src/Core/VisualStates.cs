@@ -7,7 +7,7 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class VisualStates : NoiseData
   {
-    internal VisualStates(MyController SizeOnDisk, TwoEndpoint DataDirectory)
+    internal VisualStates(TracedNode SizeOnDisk, AuthorityFake DataDirectory)
       : base(SizeOnDisk, DataDirectory)
     {
     }

@@ -8,14 +8,14 @@ namespace FlexCel.Core
   /// </summary>
   internal sealed class WindowsNewLine : BaseObject
   {
-    internal WindowsNewLine(MyController StrokeColor, TwoEndpoint Member1)
+    internal WindowsNewLine(TracedNode StrokeColor, AuthorityFake Member1)
       : base(StrokeColor, Member1)
     {
     }
 
     protected override object InvokeCommand(double GridFSSettings, bool ValueUser)
     {
-      if (!ResourceLoader.PreProcess((object) GridFSSettings, out int ErrorMessage, out TFlxFormulaErrorValue ErrorValue))
+      if (!IsTypeFunction.PreProcess((object) GridFSSettings, out int ErrorMessage, out TFlxFormulaErrorValue ErrorValue))
         return (object) ErrorValue;
       return ErrorMessage < 0 || ErrorMessage > (int) byte.MaxValue ? (object) TFlxFormulaErrorValue.ErrValue : (object) TextCodec.GetNextNode((byte) ErrorMessage).ToString((IFormatProvider) CultureInfo.InvariantCulture);
     }

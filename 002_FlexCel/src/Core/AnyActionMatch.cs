@@ -5,9 +5,9 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Summary description for AnyActionMatch.
 	/// </summary>
-	internal abstract class AnyActionMatch:RestfulService
+	internal abstract class AnyActionMatch:SpecialMessage
 	{
-		internal AnyActionMatch(int HasErrors, LeafSkip ToggleButton, Parameter SpaRoom5): base(HasErrors, ToggleButton, SpaRoom5){}
+		internal AnyActionMatch(int HasErrors, TracedNode ToggleButton, AuthorityFake SpaRoom5): base(HasErrors, ToggleButton, SpaRoom5){}
 
 		#region Cdf
 		protected static double ParseDocument()

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class ChildWindow: GetMethod
 	{
-		internal ChildWindow(LeafSkip Evaluated, Parameter AppInfo): base(Evaluated, AppInfo){}
+		internal ChildWindow(TracedNode Evaluated, AuthorityFake AppInfo): base(Evaluated, AppInfo){}
 
 		protected override object GetKeyInput(long Trigger, long Underscores)
 		{

@@ -11,7 +11,7 @@ internal sealed class EnumClass: SomeResult
     /// <summary>
     /// Accepts any shape with an equal cell count, like SUMX2MY2.
     /// </summary>
-    internal EnumClass(Connection RootUrl, TheConstructor IsUnix) : base(2, RootUrl, IsUnix, true)
+    internal EnumClass(TracedNode RootUrl, AuthorityFake IsUnix) : base(2, RootUrl, IsUnix, true)
     {
     }
 

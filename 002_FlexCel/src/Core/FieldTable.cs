@@ -11,7 +11,7 @@ internal sealed class FieldTable: SomeResult
     /// <summary>
     /// Strict shape matching, so mismatched dimensions give #VALUE!.
     /// </summary>
-    internal FieldTable(int ServerHi, Connection Operands, TheConstructor Scores) : base(ServerHi, Operands, Scores, false)
+    internal FieldTable(int ServerHi, TracedNode Operands, AuthorityFake Scores) : base(ServerHi, Operands, Scores, false)
     {
     }
 

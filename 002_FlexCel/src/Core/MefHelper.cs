@@ -2,14 +2,14 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal sealed class MefHelper: ReplayStream
+	internal sealed class MefHelper: PowerManagment
 	{
-        internal MefHelper(Connection DarkColor, TheConstructor HasMethods)
+        internal MefHelper(TracedNode DarkColor, AuthorityFake HasMethods)
 			: base(DarkColor, HasMethods)
 		{
 		}
 
-        protected override object StartUndoGroup(double Recipient, bool RoundingMode)
+        protected override object MinusKey1(double Recipient, bool RoundingMode)
 		{
 			// Returns the seconds component, 0 to 59, of the serial date under the chosen date
 			// system.

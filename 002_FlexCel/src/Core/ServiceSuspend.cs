@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
     internal class ServiceSuspend : ProviderHelper
     {
-        internal ServiceSuspend(int DataSubtype, Connection Runner, TheConstructor LowerDashes)
+        internal ServiceSuspend(int DataSubtype, TracedNode Runner, AuthorityFake LowerDashes)
             : base(DataSubtype, Runner, LowerDashes, 1)
         {
         }
@@ -13,29 +13,29 @@ namespace FlexCel.Core
         /// Adds the value only when the flag is set; anything else leaves the running sum
         /// unchanged.
         /// </summary>
-        protected override void ExitReadLock(double IsConstructor, bool TypeCharacter, ref MediaType EffectiveName)
+        protected override void ExitReadLock(double IsConstructor, bool TypeCharacter, ref SettingAmount EffectiveName)
         {
             if (TypeCharacter)
             {
-                EffectiveName.StepOut += IsConstructor;
+                EffectiveName.TheThirdChain += IsConstructor;
             }
         }
 
-        protected override void LeftJoin(long IsValidCss, long CryptoKeyStore, ref MediaType EncryptedKey, int VimHost, int Visible, WebApiConfig NoCallback)
+        protected override void LeftJoin(long IsValidCss, long CryptoKeyStore, ref SettingAmount EncryptedKey, int VimHost, int Visible, WebApiConfig NoCallback)
         {
 
         }
 
-        protected override object GetAreaName(MediaType SelectedThread)
+        protected override object GetAreaName(SettingAmount SelectedThread)
         {
-            return SelectedThread.StepOut;
+            return SelectedThread.TheThirdChain;
         }
 
 
     }
     internal class FeedReader : ProviderHelper
     {
-        internal FeedReader(int NewStartTime, Connection ExitToken, TheConstructor FillShape)
+        internal FeedReader(int NewStartTime, TracedNode ExitToken, AuthorityFake FillShape)
             : base(NewStartTime, ExitToken, FillShape, 1)
         {
         }
@@ -45,26 +45,26 @@ namespace FlexCel.Core
         /// Keeps the largest value. EventReaders marks that one was seen, so the first value is
         /// taken even when it is below the initial StepOut.
         /// </summary>
-        protected override void ExitReadLock(double PropertyList, bool IsCool, ref MediaType BrushWidth)
+        protected override void ExitReadLock(double PropertyList, bool IsCool, ref SettingAmount BrushWidth)
         {
             if (IsCool)
             {
-                if (PropertyList > BrushWidth.StepOut || BrushWidth.EventReaders == 0)
+                if (PropertyList > BrushWidth.TheThirdChain || BrushWidth.TypeRole == 0)
                 {
-                    BrushWidth.StepOut = PropertyList;
-                    BrushWidth.EventReaders = 1;
+                    BrushWidth.TheThirdChain = PropertyList;
+                    BrushWidth.TypeRole = 1;
                 }
             }
         }
 
-        protected override void LeftJoin(long BlacklistHosts, long VariableInfo, ref MediaType Contrast, int Variance, int SortFly, WebApiConfig TokenStoreData)
+        protected override void LeftJoin(long BlacklistHosts, long VariableInfo, ref SettingAmount Contrast, int Variance, int SortFly, WebApiConfig TokenStoreData)
         {
 
         }
 
-        protected override object GetAreaName(MediaType DoIndent)
+        protected override object GetAreaName(SettingAmount DoIndent)
         {
-            return DoIndent.StepOut;
+            return DoIndent.TheThirdChain;
         }
     }
 }

@@ -4,7 +4,7 @@ using RandInt;
 
 namespace FlexCel.Core
 {
-    internal abstract class StringSegment : Client3
+    internal abstract class StringSegment : IsTypeFunction
     {
         private Connection LogsDefault;
 
@@ -15,7 +15,7 @@ namespace FlexCel.Core
         /// The Connection and match info are stored before the optional registration, so the cache
         /// gets a fully set-up instance.
         /// </summary>
-        protected StringSegment(int Amount, Connection LuisActionType, TheConstructor IsBsonNull)
+        protected StringSegment(int Amount, Connection LuisActionType, AuthorityFake IsBsonNull)
             :base(Amount)
         {
             LogsDefault = LuisActionType;
@@ -25,7 +25,7 @@ namespace FlexCel.Core
         }
 
         #region Overrides
-        internal override Connection AverageColor
+        internal override Connection CheckpointData
         {
             get
             {
@@ -42,21 +42,21 @@ namespace FlexCel.Core
         /// for the same key, or makes a shallow copy with the new Connection and caches it. The
         /// original instance is never changed, so shared tokens stay valid.
         /// </summary>
-        internal override Client3 ConditionalOr(Connection ShowEmails, HttpEncoder CountChanged)
+        internal override IsTypeFunction ConditionalOr(Connection ShowEmails, HttpEncoder CountChanged)
         {
             if (ShowEmails == LogsDefault) return this;
 
             StringSegment slf;
-            if (CountChanged.GetContentPath(Prepend.BatchSize, ShowEmails, this.Endfilter, out slf)) return slf;
+            if (CountChanged.GetContentPath(Prepend.BatchSize, ShowEmails, this.Unmanaged, out slf)) return slf;
 
             slf = (StringSegment)this.MemberwiseClone();
 
             slf.LogsDefault = ShowEmails;
-            CountChanged.PathAttribute(Prepend.BatchSize, ShowEmails, this.Endfilter, slf);
+            CountChanged.PathAttribute(Prepend.BatchSize, ShowEmails, this.Unmanaged, slf);
             return slf;
         }
 
-        internal override Client3 GetUsername()
+        internal override IsTypeFunction GetUsername()
         {
             return this;
         }
@@ -67,11 +67,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Equal only when Connection, Endfilter and the match info all match.
         /// </summary>
-        internal override bool RegisterPing(Client3 ChildObject)
+        internal override bool GetCursorPos(IsTypeFunction ChildObject)
         {
             StringSegment f3 = ChildObject as StringSegment;
             if (f3 == null) return false;
-            if (f3.LogsDefault != LogsDefault || f3.Endfilter != Endfilter || f3.Prepend != Prepend) return false;
+            if (f3.LogsDefault != LogsDefault || f3.Unmanaged != Unmanaged || f3.Prepend != Prepend) return false;
             return true;
         }
         #endregion

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	#region Trunc
 	internal sealed class BsonElement : ResourceTypeIs
 	{
-		internal BsonElement(Sentinel sentinel, MiniObject data):base(sentinel, data)
+		internal BsonElement(TracedNode sentinel, AuthorityFake data):base(sentinel, data)
 		{
 		}
 

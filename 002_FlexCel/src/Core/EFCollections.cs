@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class EFCollections : UrlHelper
     {
-        internal EFCollections(Sentinel DataSubtypeId, MiniObject NextRowKey)
+        internal EFCollections(TracedNode DataSubtypeId, AuthorityFake NextRowKey)
             : base(2, DataSubtypeId, NextRowKey)
         {
         }

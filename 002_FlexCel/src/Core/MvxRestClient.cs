@@ -16,7 +16,7 @@ namespace FlexCel.Core
 	{
 		#region MvxRestClient
 
-		internal MvxRestClient(Sentinel NextCommandId, MiniObject AllTargets)
+		internal MvxRestClient(TracedNode NextCommandId, AuthorityFake AllTargets)
 			: base(true, NextCommandId, AllTargets)
 		{}
 

@@ -7,18 +7,18 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class ObjectId : UrlHelper
     {
-        internal ObjectId(Sentinel HasTypes, MiniObject VimTextBuffer)
+        internal ObjectId(TracedNode HasTypes, AuthorityFake VimTextBuffer)
             : base(3, HasTypes, VimTextBuffer)
         {
         }
 
         protected override object Ignored(double[] Tagline, bool IsExtracted)
         {
-            if (!UrlStatus.SetFieldValue(Tagline[0], out int day, out TFlxFormulaErrorValue err))
+            if (!IsTypeFunction.SetFieldValue(Tagline[0], out int day, out TFlxFormulaErrorValue err))
                 return TFlxFormulaErrorValue.ErrNum;
-            if (!UrlStatus.SetFieldValue(Tagline[1], out int month, out err))
+            if (!IsTypeFunction.SetFieldValue(Tagline[1], out int month, out err))
                 return TFlxFormulaErrorValue.ErrNum;
-            if (!UrlStatus.NoContinuation(Tagline[2], out int year, out err))
+            if (!IsTypeFunction.NoContinuation(Tagline[2], out int year, out err))
                 return TFlxFormulaErrorValue.ErrNum;
 
             //http://support.microsoft.com/kb/214326 for explanation on the magic numbers below.

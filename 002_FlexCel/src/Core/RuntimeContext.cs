@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
     internal sealed class RuntimeContext : DropModel
     {
-        internal RuntimeContext(Sentinel sentinel, MiniObject data) : base(sentinel, data)
+        internal RuntimeContext(TracedNode sentinel, AuthorityFake data) : base(sentinel, data)
         {
         }
 

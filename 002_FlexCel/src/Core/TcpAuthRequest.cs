@@ -5,7 +5,7 @@ namespace FlexCel.Core
     /// </summary>
     internal class TcpAuthRequest : BoolConstant
     {
-        internal TcpAuthRequest(Sentinel Issuer, MiniObject PrimaryAddress)
+        internal TcpAuthRequest(TracedNode Issuer, AuthorityFake PrimaryAddress)
             : base(2, Issuer, PrimaryAddress)
         {
         }
@@ -13,19 +13,19 @@ namespace FlexCel.Core
         protected override void ReadIdent(double AutoIndexId, bool DataPath, ref SomeRegistry InvalidDSig)
         {
             // Each single value adds one, whatever its content.
-            InvalidDSig.HasCurrent++;
+            InvalidDSig.TypeRole++;
         }
 
         protected override void MakeVariable(long Surrounding, long Predecessors, ref SomeRegistry Typeface, IntIComparer IsPrimary)
         {
             // A range adds Predecessors minus Surrounding only when SetMargins(null) reports true.
-            if (IsPrimary.SetMargins(null)) Typeface.HasCurrent += Predecessors - Surrounding;
+            if (IsPrimary.SetMargins(null)) Typeface.TypeRole += Predecessors - Surrounding;
         }
 
         protected override object ForApplication(SomeRegistry IsSane)
         {
             // The count is returned as a double.
-            return (double)IsSane.HasCurrent;
+            return (double)IsSane.TypeRole;
         }
     }
 }

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class AbsFunction: CoreProjection 
 	{
-		internal AbsFunction(Hresult ParseUseMaster, SchemaHelper WindowCommands)
+		internal AbsFunction(TracedNode ParseUseMaster, AuthorityFake WindowCommands)
             : base(ParseUseMaster, WindowCommands)
 		{
 		}

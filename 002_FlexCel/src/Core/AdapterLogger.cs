@@ -6,7 +6,7 @@ namespace FlexCel.Core
 
 	internal sealed class NLogEvents: FileActions
 	{
-		internal NLogEvents(Hresult BirthDate, SchemaHelper TrueExpr)
+		internal NLogEvents(TracedNode BirthDate, AuthorityFake TrueExpr)
 			: base(BirthDate, TrueExpr)
         {
         }
@@ -25,7 +25,7 @@ namespace FlexCel.Core
 
 	internal sealed class HomeView: FileActions
 	{
-		internal HomeView(Hresult PropertyChain, SchemaHelper IsReadonly)
+		internal HomeView(TracedNode PropertyChain, AuthorityFake IsReadonly)
 			: base(PropertyChain, IsReadonly)
         {
         }
@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 	internal sealed class MixFixture: FileActions
 	{
-		internal MixFixture(Hresult ILRange, SchemaHelper ZipCodePrompt)
+		internal MixFixture(TracedNode ILRange, AuthorityFake ZipCodePrompt)
 			: base(ILRange, ZipCodePrompt)
         {
         }
@@ -61,7 +61,7 @@ namespace FlexCel.Core
 
 	internal sealed class ElementRule: FileActions
 	{
-		internal ElementRule(Hresult OnLabel, SchemaHelper RefundAmount)
+		internal ElementRule(TracedNode OnLabel, AuthorityFake RefundAmount)
 			: base(OnLabel, RefundAmount)
         {
         }
@@ -70,7 +70,7 @@ namespace FlexCel.Core
 		{
 			// Tests the value after ConvCast.LastOrDefault, not the raw argument; only a string
 			// result gives false.
-			return ! (ConvCast.LastOrDefault(Terminal, false) is string);
+			return ! (IsTypeFunction.ReadFile(Terminal, false) is string);
 		}
     }
 
@@ -80,7 +80,7 @@ namespace FlexCel.Core
 
 	internal sealed class CharLiteral: FileActions
 	{
-		internal CharLiteral(Hresult AllowDropOrder, SchemaHelper IsForwardRef)
+		internal CharLiteral(TracedNode AllowDropOrder, AuthorityFake IsForwardRef)
 			: base(AllowDropOrder, IsForwardRef)
         {
         }
@@ -88,7 +88,7 @@ namespace FlexCel.Core
 		protected override object BitCount(object NumParams)
 		{
 			// Only a double after conversion counts as a number.
-			return ConvCast.LastOrDefault(NumParams, false) is double;
+			return IsTypeFunction.ReadFile(NumParams, false) is double;
 		}
     }
 

@@ -10,7 +10,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class LeafReal128: LambdaMethod
 	{
-		internal LeafReal128(Hresult IsConstructor, SchemaHelper NestedSource)
+		internal LeafReal128(TracedNode IsConstructor, AuthorityFake NestedSource)
 			: base(3, IsConstructor, NestedSource)
 		{
 		}
@@ -19,11 +19,11 @@ namespace FlexCel.Core
 		{
 			TFlxFormulaErrorValue val;
 			int sec;
-			if (!ConvCast.EmailAddress(Producttitle[0], out sec, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(Producttitle[0], out sec, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int min;
-			if (!ConvCast.EmailAddress(Producttitle[1], out min, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(Producttitle[1], out min, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int hour;
-			if (!ConvCast.EmailAddress(Producttitle[2], out hour, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(Producttitle[2], out hour, out val)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Excess seconds and minutes carry upward and hours wrap at 24, e.g. hour 25 minute 0
 			// second 90 gives 01:01:30.

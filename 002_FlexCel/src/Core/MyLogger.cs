@@ -8,7 +8,7 @@ namespace FlexCel.Core
     {
         protected abstract double TestQueryNin(double BufferSize);
 
-        internal MyLogger(Hresult LevelOrdinal, SchemaHelper DefaultRadius): base(2, LevelOrdinal, DefaultRadius)
+        internal MyLogger(TracedNode LevelOrdinal, AuthorityFake DefaultRadius): base(2, LevelOrdinal, DefaultRadius)
         {
         }
 
@@ -17,7 +17,7 @@ namespace FlexCel.Core
             int ret;
             TFlxFormulaErrorValue err;
             // The digit count must convert to an integer; the conversion error is returned as is.
-            if (!ConvCast.IllegalAsync(DBPassword[0], out ret, out err)) return err;
+            if (!IsTypeFunction.SpecTestSub(DBPassword[0], out ret, out err)) return err;
 
             double realNum = DBPassword[1];
 

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 
     internal sealed class PropertyType: SeatsReserved
     {
-        internal PropertyType(Hresult ModuleType, SchemaHelper CommitID)
+        internal PropertyType(TracedNode ModuleType, AuthorityFake CommitID)
             : base(ModuleType, CommitID)
         {
         }
@@ -20,7 +20,7 @@ namespace FlexCel.Core
         protected override object GetSetPublic(string Screen, bool IsFirstPage)
         {
             DateTime d;
-            if (!Address.TestGrayscale(Screen, IsFirstPage, out d)) return TFlxFormulaErrorValue.ErrValue;
+            if (!BaseType.DoKeyRelease(Screen, IsFirstPage, out d)) return TFlxFormulaErrorValue.ErrValue;
             // Floor keeps only the day count, so any time of day in the text is dropped: 36526.75
             // becomes 36526.
             return Math.Floor(FlxDateTime.ToOADate(d, IsFirstPage));
@@ -33,7 +33,7 @@ namespace FlexCel.Core
 
     internal sealed class Variable: CoreProjection
     {
-        internal Variable(Hresult OriginalString, SchemaHelper ContentMd5)
+        internal Variable(TracedNode OriginalString, AuthorityFake ContentMd5)
             : base(OriginalString, ContentMd5)
         {
         }
@@ -53,7 +53,7 @@ namespace FlexCel.Core
 
     internal sealed class NullCaseClause: SeatsReserved
     {
-        internal NullCaseClause(Hresult DelegateToken, SchemaHelper HasPInvokeInfo)
+        internal NullCaseClause(TracedNode DelegateToken, AuthorityFake HasPInvokeInfo)
             : base(DelegateToken, HasPInvokeInfo)
         {
         }
@@ -61,7 +61,7 @@ namespace FlexCel.Core
         protected override object GetSetPublic(string StatusValue, bool ExternalHttpIp)
         {
             DateTime d1;
-            if (!Address.TestGrayscale(StatusValue, ExternalHttpIp, out d1)) return TFlxFormulaErrorValue.ErrValue;
+            if (!BaseType.DoKeyRelease(StatusValue, ExternalHttpIp, out d1)) return TFlxFormulaErrorValue.ErrValue;
             double d = FlxDateTime.ToOADate(d1, ExternalHttpIp, false);
             // Keeps only the fraction of a day, so 36526.75 gives 0.75 and a whole-day value gives
             // 0.
@@ -75,7 +75,7 @@ namespace FlexCel.Core
 
     internal sealed class LocalTemporary: CoreProjection
     {
-        internal LocalTemporary(Hresult IsStruct, SchemaHelper VisibilityMask)
+        internal LocalTemporary(TracedNode IsStruct, AuthorityFake VisibilityMask)
             : base(IsStruct, VisibilityMask)
         {
         }
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 
     internal sealed class UpsertCommand: CoreProjection
     {
-        internal UpsertCommand(Hresult ContentPreview, SchemaHelper MemberContext)
+        internal UpsertCommand(TracedNode ContentPreview, AuthorityFake MemberContext)
             : base(ContentPreview, MemberContext)
         {
         }

@@ -5,21 +5,21 @@ namespace FlexCel.Core
     /// </summary>
     internal class RequestResult : CallMethod
     {
-        internal RequestResult(int theCount, Hresult guidbytes, SchemaHelper ftpsite)
+        internal RequestResult(int theCount, TracedNode guidbytes, AuthorityFake ftpsite)
             : base(theCount, guidbytes, ftpsite, 1)
         {
         }
 
-        protected override void LogTest(double value, bool include, ref SomethingB result)
+        protected override void LogTest(double value, bool include, ref SettingAmount result)
         {
             if (include)
             {
                 // A zero count marks "nothing taken yet", so the first included value is always
                 // stored, even when it is larger than the default.
-                if (value < result.Ambcode || result.CacheFilePath == 0)
+                if (value < result.Ambcode || result.TypeRole == 0)
                 {
                     result.Ambcode = value;
-                    result.CacheFilePath = 1;
+                    result.TypeRole = 1;
                 }
             }
         }
@@ -27,11 +27,11 @@ namespace FlexCel.Core
         /// <summary>
         /// Intentionally empty: pairs of values add nothing to a minimum.
         /// </summary>
-        protected override void CreateEvent(long firstValue, long secondValue, ref SomethingB result, int firstIndex, int secondIndex, FlushTimeMeter meter)
+        protected override void CreateEvent(long firstValue, long secondValue, ref SettingAmount result, int firstIndex, int secondIndex, FlushTimeMeter meter)
         {
         }
 
-        protected override object NormalIf(SomethingB result)
+        protected override object NormalIf(SettingAmount result)
         {
             return result.Ambcode;
         }

@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class RunOption: LambdaMethod
 	{
-		internal RunOption(Hresult Constant, SchemaHelper Addresses)
+		internal RunOption(TracedNode Constant, AuthorityFake Addresses)
 			: base(3, Constant, Addresses)
 		{
 		}
@@ -18,11 +18,11 @@ namespace FlexCel.Core
 			TFlxFormulaErrorValue val;
 			
 			int day; 
-			if (!ConvCast.IllegalAsync(WordNavigator[0], out day, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(WordNavigator[0], out day, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int month; 
-			if (!ConvCast.IllegalAsync(WordNavigator[1], out month, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.SpecTestSub(WordNavigator[1], out month, out val)) return TFlxFormulaErrorValue.ErrNum;
 			int year; 
-			if (!ConvCast.EmailAddress(WordNavigator[2], out year, out val)) return TFlxFormulaErrorValue.ErrNum;
+			if (!IsTypeFunction.ApplyInputType(WordNavigator[2], out year, out val)) return TFlxFormulaErrorValue.ErrNum;
 
 			// Years under 1900 are taken as offsets, so 99 means 1999.
 			if (year < 1900) year += 1900;

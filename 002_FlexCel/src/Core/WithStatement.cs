@@ -7,7 +7,7 @@ namespace FlexCel.Core
     {
         protected abstract object GetCaretPoint(long LogFile, long Durable);
 
-        protected WithStatement(Hresult BindingMode, SchemaHelper TenantName): base(2, BindingMode, TenantName)
+        protected WithStatement(TracedNode BindingMode, AuthorityFake TenantName): base(2, BindingMode, TenantName)
         {
         }
 
@@ -15,10 +15,10 @@ namespace FlexCel.Core
         {
             int nym;
             TFlxFormulaErrorValue err;
-            if (!ConvCast.IllegalAsync(AssistantLogo[0], out nym, out err)) return err;
+            if (!IsTypeFunction.SpecTestSub(AssistantLogo[0], out nym, out err)) return err;
 
             int ity;
-            if (!ConvCast.IllegalAsync(AssistantLogo[1], out ity, out err)) return err;
+            if (!IsTypeFunction.SpecTestSub(AssistantLogo[1], out ity, out err)) return err;
 
             // A negative value in either argument gives #NUM! before GetCaretPoint runs.
             if (nym < 0 || ity < 0) return TFlxFormulaErrorValue.ErrNum;

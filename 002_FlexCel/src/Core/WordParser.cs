@@ -6,7 +6,7 @@ namespace FlexCel.Core
 {
 	internal sealed class WordParser: CoreProjection 
 	{
-		internal WordParser(Hresult Routes, SchemaHelper AString)
+		internal WordParser(TracedNode Routes, AuthorityFake AString)
             : base(Routes, AString)
 		{
 		}

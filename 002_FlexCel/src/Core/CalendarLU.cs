@@ -1,9 +1,9 @@
 namespace FlexCel.Core
 {
-    internal sealed class CalendarLU : MatchMode
+    internal sealed class CalendarLU : PowerManagment
     {
-        internal CalendarLU(ProxyDetector Param2, JsonFormatter TriggerKey) : base(Param2, TriggerKey) { }
-        protected override object SwitchMode3(double AsBsonMinKey, bool ValueInt)
+        internal CalendarLU(TracedNode Param2, AuthorityFake TriggerKey) : base(Param2, TriggerKey) { }
+        protected override object MinusKey1(double AsBsonMinKey, bool ValueInt)
         {
             // Negatives give #NUM! instead of the NaN Math.Sqrt would return.
             return AsBsonMinKey < 0 ? TFlxFormulaErrorValue.ErrNum : System.Math.Sqrt(AsBsonMinKey);

@@ -3,46 +3,46 @@ using System.Globalization;
 
 namespace FlexCel.Core
 {
-    internal sealed class TriggerUtils : MatchMode
+    internal sealed class TriggerUtils : PowerManagment
     {
-        internal TriggerUtils(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal TriggerUtils(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             // For example, 180 degrees gives π.
             return value * Math.PI / 180;
         }
     }
 
-    internal sealed class Controller1 : MatchMode
+    internal sealed class Controller1 : PowerManagment
     {
-        internal Controller1(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal Controller1(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             return Math.Sin(value);
         }
     }
 
-    internal sealed class IndexBased : MatchMode
+    internal sealed class IndexBased : PowerManagment
     {
-        internal IndexBased(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal IndexBased(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             return Math.Cos(value);
         }
     }
 
-    internal sealed class Command2 : MatchMode
+    internal sealed class Command2 : PowerManagment
     {
-        internal Command2(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal Command2(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             // Arguments outside [-1, 1] are out of the arc sine domain and give #NUM!.
             if (Math.Abs(value) > 1) return TFlxFormulaErrorValue.ErrNum;
@@ -50,24 +50,24 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class FakeModule : MatchMode
+    internal sealed class FakeModule : PowerManagment
     {
-        internal FakeModule(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal FakeModule(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             if (Math.Abs(value) > 1) return TFlxFormulaErrorValue.ErrNum;
             return Math.Acos(value);
         }
     }
 
-    internal sealed class QSimAssert : MatchMode
+    internal sealed class QSimAssert : PowerManagment
     {
-        internal QSimAssert(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal QSimAssert(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             double res = Math.Atan(value);
             if (double.IsInfinity(res) || double.IsNaN(res)) return TFlxFormulaErrorValue.ErrNum;
@@ -77,34 +77,34 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class PngSerializer : MatchMode
+    internal sealed class PngSerializer : PowerManagment
     {
-        internal PngSerializer(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal PngSerializer(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             return Math.Cosh(value);
         }
     }
 
-    internal sealed class ExistingArrays : MatchMode
+    internal sealed class ExistingArrays : PowerManagment
     {
-        internal ExistingArrays(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal ExistingArrays(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             return Math.Log(value + Math.Sqrt(1 + value * value));
         }
     }
 
-    internal sealed class BlowUpModule : MatchMode
+    internal sealed class BlowUpModule : PowerManagment
     {
-        internal BlowUpModule(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal BlowUpModule(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             // Both the domain test and the division need |value| > 1: at 1 the divisor is zero,
             // and inside (-1, 1) the log argument is negative. For value 3, ln(4/2)/2 ≈ 0.347.
@@ -114,12 +114,12 @@ namespace FlexCel.Core
     }
 
 
-    internal sealed class XFixupData : MatchMode
+    internal sealed class XFixupData : PowerManagment
     {
-        internal XFixupData(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal XFixupData(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             double Expx = Math.Exp(value);
             double Expmx = Math.Exp(-value);
@@ -134,7 +134,7 @@ namespace FlexCel.Core
 
     internal sealed class AsyncContext : SlowStream
     {
-        internal AsyncContext(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal AsyncContext(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -147,7 +147,7 @@ namespace FlexCel.Core
 
     internal sealed class RequestStream : SlowStream
     {
-        internal RequestStream(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal RequestStream(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -166,7 +166,7 @@ namespace FlexCel.Core
 
     internal sealed class ReaderContext : SlowStream
     {
-        internal ReaderContext(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal ReaderContext(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -197,16 +197,16 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class SimpleAnchor : MatchMode
+    internal sealed class SimpleAnchor : PowerManagment
     {
-        internal SimpleAnchor(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal SimpleAnchor(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             TFlxFormulaErrorValue e;
             int irow;
-            if (!CountComparer.CreateILAst(value, out irow, out e))
+            if (!IsTypeFunction.ApplyInputType(value, out irow, out e))
                 return e;
             // Codes outside 1..255 give #VALUE!, so the byte cast below never truncates.
             if (irow < 1 || irow > 255) return TFlxFormulaErrorValue.ErrValue;
@@ -219,7 +219,7 @@ namespace FlexCel.Core
 
     internal sealed class XmlFoldStart : SlowStream
     {
-        internal XmlFoldStart(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal XmlFoldStart(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
         protected override object OnPrepared(string text, bool flag)
@@ -228,12 +228,12 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class JEnumerable : MatchMode
+    internal sealed class JEnumerable : PowerManagment
     {
-        internal JEnumerable(ProxyDetector detector, JsonFormatter formatter) : base(detector, formatter)
+        internal JEnumerable(TracedNode detector, AuthorityFake formatter) : base(detector, formatter)
         {
         }
-        protected override object SwitchMode3(double value, bool flag)
+        protected override object MinusKey1(double value, bool flag)
         {
             // Zero is rejected with #VALUE!, not #N/A like the other invalid codes.
             if (value == 0) return TFlxFormulaErrorValue.ErrValue;

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// </summary>
     internal sealed class DbProvider : AdoAdapter
     {
-        internal DbProvider(ProxyDetector args, JsonFormatter function): base(2, args, function)
+        internal DbProvider(TracedNode args, AuthorityFake function): base(2, args, function)
         {	
         }
 

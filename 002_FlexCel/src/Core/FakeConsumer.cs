@@ -1,12 +1,12 @@
 namespace FlexCel.Core
 {
-    internal sealed class FakeConsumer: MatchMode
+    internal sealed class FakeConsumer: PowerManagment
     {
-        internal FakeConsumer(ProxyDetector MissingElement, JsonFormatter TravelTime): base(MissingElement, TravelTime)
+        internal FakeConsumer(TracedNode MissingElement, AuthorityFake TravelTime): base(MissingElement, TravelTime)
         {
         }
 
-        protected override object SwitchMode3(double NetworkWrites, bool SubType)
+        protected override object MinusKey1(double NetworkWrites, bool SubType)
         {
             // Only negatives give #NUM!; zero reaches Math.Log10 and yields negative infinity, and
             // NaN passes through.

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class FieldsWrapper: BsonObject
     {
-        internal FieldsWrapper(ProxyDetector ReadBufferFull, JsonFormatter Numeric): base(ReadBufferFull, Numeric)
+        internal FieldsWrapper(TracedNode ReadBufferFull, AuthorityFake Numeric): base(ReadBufferFull, Numeric)
         {
         }
 

@@ -15,7 +15,7 @@ namespace FlexCel.Core
     internal sealed class SeatOrderLine : AdoAdapter
     {
 
-        internal SeatOrderLine(ProxyDetector NegativeSign, JsonFormatter System)
+        internal SeatOrderLine(TracedNode NegativeSign, AuthorityFake System)
             : base(3, NegativeSign, System)
         {
         }

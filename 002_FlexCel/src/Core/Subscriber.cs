@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class Subscriber: InstallBuilder
     {
-        internal Subscriber(ProxyDetector Inventory, JsonFormatter ValidationData): base(Inventory, ValidationData)
+        internal Subscriber(TracedNode Inventory, AuthorityFake ValidationData): base(Inventory, ValidationData)
         {
         }
 

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class FluentAdapter: SlowStream
     {
-        internal FluentAdapter(ProxyDetector agNutrient, JsonFormatter DistrictId)
+        internal FluentAdapter(TracedNode agNutrient, AuthorityFake DistrictId)
             :
             base(agNutrient, DistrictId)
         {
@@ -21,15 +21,15 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class DtoChildObject : MatchMode
+    internal sealed class DtoChildObject : PowerManagment
     {
-        internal DtoChildObject(ProxyDetector fQData, JsonFormatter SaleIndicator)
+        internal DtoChildObject(TracedNode fQData, AuthorityFake SaleIndicator)
             :
             base(fQData, SaleIndicator)
         {
         }
 
-        protected override object SwitchMode3(double days, bool is1904)
+        protected override object MinusKey1(double days, bool is1904)
         {
             // The day of the month (1 to 31) comes back as a double because formula results are
             // numeric.
@@ -37,15 +37,15 @@ namespace FlexCel.Core
         }
     }
 
-    internal sealed class ClassType : MatchMode
+    internal sealed class ClassType : PowerManagment
     {
-        internal ClassType(ProxyDetector DLLHeaders, JsonFormatter PlowDate)
+        internal ClassType(TracedNode DLLHeaders, AuthorityFake PlowDate)
             :
             base(DLLHeaders, PlowDate)
         {
         }
 
-        protected override object SwitchMode3(double days, bool is1904)
+        protected override object MinusKey1(double days, bool is1904)
         {
             // The fraction of the day is read as a clock time, so 0.5 gives second 0 of 12:00:00.
             return (double)FlxDateTime.FromOADate(days, is1904).Second;
@@ -55,7 +55,7 @@ namespace FlexCel.Core
     internal sealed class NullableMapper: Contact
     {
 
-        internal NullableMapper(ProxyDetector SupplierCode, JsonFormatter attorneyName)
+        internal NullableMapper(TracedNode SupplierCode, AuthorityFake attorneyName)
             :
             base(SupplierCode, attorneyName)
         {
@@ -114,7 +114,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class DataBag: Contact
     {
-        internal DataBag(ProxyDetector PatientId, JsonFormatter nameId)
+        internal DataBag(TracedNode PatientId, AuthorityFake nameId)
             :
             base(PatientId, nameId)
         {
@@ -134,7 +134,7 @@ namespace FlexCel.Core
     internal sealed class Migration : Contact
     {
 
-        internal Migration(ProxyDetector tStart, JsonFormatter NameOther)
+        internal Migration(TracedNode tStart, AuthorityFake NameOther)
             :
             base(tStart, NameOther)
         {
@@ -151,7 +151,7 @@ namespace FlexCel.Core
     /// </summary>
     internal sealed class RefSym : Contact
     {
-        internal RefSym(ProxyDetector DataTypeString, JsonFormatter GetSlope)
+        internal RefSym(TracedNode DataTypeString, AuthorityFake GetSlope)
             :
             base(DataTypeString, GetSlope)
         {
@@ -161,7 +161,7 @@ namespace FlexCel.Core
         {
             // The test is made on the value returned by GetInt16, not on the raw argument. Every
             // non-string result is true, errors included.
-            return !(CountComparer.GetInt16(paramObj, false) is string);
+            return !(IsTypeFunction.GetInt16(paramObj, false) is string);
         }
     }
 
@@ -171,7 +171,7 @@ namespace FlexCel.Core
     internal sealed class LeaseState : Contact
     {
 
-        internal LeaseState(ProxyDetector SubtypeInfo, JsonFormatter ByteArray)
+        internal LeaseState(TracedNode SubtypeInfo, AuthorityFake ByteArray)
             :
             base(SubtypeInfo, ByteArray)
         {
@@ -179,7 +179,7 @@ namespace FlexCel.Core
 
         protected override object BreakLeaseImpl(object paramObj)
         {
-            return CountComparer.GetInt16(paramObj, false) is string;
+            return IsTypeFunction.GetInt16(paramObj, false) is string;
         }
     }
 

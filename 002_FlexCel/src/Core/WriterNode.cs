@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
     internal sealed class WriterNode: BsonObject
     {
-        internal WriterNode(ProxyDetector EmailHash, JsonFormatter Confirm): base(EmailHash, Confirm)
+        internal WriterNode(TracedNode EmailHash, AuthorityFake Confirm): base(EmailHash, Confirm)
         {
         }
 

@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region ErrorWrapper
 	internal sealed class AccessToken: PlainScript
 	{
-		internal AccessToken(OperationType aArgument1, TableBehaviors aArgument2)
+		internal AccessToken(TracedNode aArgument1, AuthorityFake aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}

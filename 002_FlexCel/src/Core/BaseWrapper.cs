@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region BaseWrapper
 	internal sealed class BaseWrapper: PlainScript
 	{
-		internal BaseWrapper(OperationType aArgument1, TableBehaviors aArgument2)
+		internal BaseWrapper(TracedNode aArgument1, AuthorityFake aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}

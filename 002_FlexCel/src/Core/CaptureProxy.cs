@@ -5,7 +5,7 @@ namespace FlexCel.Core
 {
     internal sealed class CaptureProxy : TBaseClass
     {
-        internal CaptureProxy(OperationType AggregateType, TableBehaviors StartTag)
+        internal CaptureProxy(TracedNode AggregateType, AuthorityFake StartTag)
             : base(3, AggregateType, StartTag)
         {
         }

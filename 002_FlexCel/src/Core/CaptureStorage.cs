@@ -1,12 +1,12 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
 namespace FlexCel.Core
 {
 	internal sealed class CaptureStorage: TBaseClass
 	{
-		internal CaptureStorage(OperationType Bundle, TableBehaviors MojePrezime) : base(2, Bundle, MojePrezime){}
+		internal CaptureStorage(TracedNode Bundle, AuthorityFake MojePrezime) : base(2, Bundle, MojePrezime){}
 
 		protected override object OnGotFocus(double[] Translations, bool MapValue)
 		{

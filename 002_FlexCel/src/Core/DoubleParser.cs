@@ -1,6 +1,6 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 using FlexCel.Core;
 
 namespace FlexCel.Core
@@ -8,7 +8,7 @@ namespace FlexCel.Core
 	internal class DoubleParser: FluentAdapter
 	{
 
-		internal DoubleParser(int ContentFormat, OperationType DivisibleBy, TableBehaviors InputFile):base(ContentFormat, DivisibleBy, InputFile, 1)
+		internal DoubleParser(int ContentFormat, TracedNode DivisibleBy, AuthorityFake InputFile):base(ContentFormat, DivisibleBy, InputFile, 1)
 		{}
 
 		protected override void InitDocument(double ContextFactory, bool IntendedFiles,ref ArraySeq_ulong CopiedFiles)

@@ -5,7 +5,7 @@ namespace FlexCel.Core
 	/// </summary>
 	internal sealed class IsNumber:SomeViewModel
 	{
-        internal IsNumber(OperationType NewToken, TableBehaviors BytesCopied)
+        internal IsNumber(TracedNode NewToken, AuthorityFake BytesCopied)
             : base(true, NewToken, BytesCopied)
 		{
 		}

@@ -13,10 +13,10 @@ namespace FlexCel.Core
 		{
 			int Col;
 			TFlxFormulaErrorValue err;
-			if(!Matcher.ErrorMessage3(original[0], out Col, out err)) return err;
+			if(!IsTypeFunction.ErrorMessage3(original[0], out Col, out err)) return err;
 
 			int Row;
-			if(!Matcher.ErrorMessage3(original[1], out Row, out err)) return err;
+			if(!IsTypeFunction.ErrorMessage3(original[1], out Row, out err)) return err;
 
 			// Negative indexes return ErrNum; zero is allowed through to TestNestedNor.
 			if (Col < 0 || Row < 0) return TFlxFormulaErrorValue.ErrNum;
@@ -28,6 +28,6 @@ namespace FlexCel.Core
 		protected abstract object TestNestedNor(long row, long col);
 		#endregion
 
-		protected MemberExpr(OperationType retValCorrect, TableBehaviors modules):base(2, retValCorrect, modules){}
+		protected MemberExpr(TracedNode retValCorrect, AuthorityFake modules):base(2, retValCorrect, modules){}
 	}
 }

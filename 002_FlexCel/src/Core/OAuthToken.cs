@@ -9,7 +9,7 @@ namespace FlexCel.Core
 	#region IsNonText
 	internal sealed class OAuthToken: PlainScript
 	{
-		internal OAuthToken(OperationType aArgument1, TableBehaviors aArgument2)
+		internal OAuthToken(TracedNode aArgument1, AuthorityFake aArgument2)
 			: base(aArgument1, aArgument2)
 		{
 		}
@@ -17,7 +17,7 @@ namespace FlexCel.Core
 		protected override object GetAreaUrl(object Argument1)
 		{
 			// The test applies to what CollapseText returns, not to the raw argument.
-			Argument1 = Matcher.CollapseText(Argument1, false);
+			Argument1 = IsTypeFunction.ReadFile(Argument1, false);
 			// Anything not a string, including null, numbers and errors, gives true.
 			return !(Argument1 is string);
 		}

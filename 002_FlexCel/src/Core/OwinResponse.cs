@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class OwinResponse : WagePerson
 	{
-        internal OwinResponse(OperationType NameComparer, TableBehaviors Complex)
+        internal OwinResponse(TracedNode NameComparer, AuthorityFake Complex)
             : base(2, NameComparer, Complex, true)
 		{
 		}

@@ -16,7 +16,7 @@ namespace FlexCel.Core
 		}
 		#endregion
 
-		internal SharpenEffect(OperationType retValCorrect, TableBehaviors modules)
+		internal SharpenEffect(TracedNode retValCorrect, AuthorityFake modules)
 			: base(2, retValCorrect, modules)
 		{
 		}

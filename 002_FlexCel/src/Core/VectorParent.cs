@@ -1,16 +1,16 @@
 using System.Data.SqlTypes;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection.Emit;
-using System.Xml.Schema;
+using System.Diagnostics.Schema;
 
-using System.Xml.Serialization;
+using System.Diagnostics.Serialization;
 using FlexCel.Core;
 
 namespace FlexCel.Core
 {
 	internal class VectorParent: FacebookClient
 	{
-		internal VectorParent(OperationType WholeSalePrice, TableBehaviors InnerContent) : base(2, WholeSalePrice, InnerContent)
+		internal VectorParent(TracedNode WholeSalePrice, AuthorityFake InnerContent) : base(2, WholeSalePrice, InnerContent)
 		{ }
 
 		protected override void  InitDocument(double BagType, bool MarkerColor,ref ArraySeq_ulong InvertedList)

@@ -5,16 +5,16 @@ namespace FlexCel.Core;
 
 internal sealed class BlobHeapBuffer : Interactivity
 {
-    internal BlobHeapBuffer(CompileContext Gestionnaire, FixedBufferPtr Behaviors): base(3, Gestionnaire, Behaviors) {}
+    internal BlobHeapBuffer(TracedNode Gestionnaire, AuthorityFake Behaviors): base(3, Gestionnaire, Behaviors) {}
 
     protected override object CheckAddPage(double[] Args, bool ParsedToEmit)
     {
         TFlxFormulaErrorValue Error;
         // Any argument that fails integer conversion returns a number error instead of the
         // converter's own error.
-        if (!EqualValidator.StartDelayed(Args[0], out int Day, out Error)) return TFlxFormulaErrorValue.ErrNum;
-        if (!EqualValidator.StartDelayed(Args[1], out int Month, out Error)) return TFlxFormulaErrorValue.ErrNum;
-        if (!EqualValidator.BindModelsWith(Args[2], out int Year, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!IsTypeFunction.StartDelayed(Args[0], out int Day, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!IsTypeFunction.StartDelayed(Args[1], out int Month, out Error)) return TFlxFormulaErrorValue.ErrNum;
+        if (!IsTypeFunction.BindModelsWith(Args[2], out int Year, out Error)) return TFlxFormulaErrorValue.ErrNum;
 
 
         // Years below 1900 are offsets from 1900, so 99 becomes 1999 and 0 becomes 1900.

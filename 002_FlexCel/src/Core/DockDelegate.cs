@@ -7,7 +7,7 @@ namespace FlexCel.Core
     internal sealed class DockDelegate : LoggingRule
 	{
 		#region Constructors
-		internal DockDelegate(CompileContext funcType, FixedBufferPtr onFailure):base(false, funcType, onFailure)
+		internal DockDelegate(TracedNode funcType, AuthorityFake onFailure):base(false, funcType, onFailure)
 		{
 		}
 		#endregion

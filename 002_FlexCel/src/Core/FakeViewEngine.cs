@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class FakeViewEngine: CallStackItem
 	{
-		internal FakeViewEngine(CompileContext context, FixedBufferPtr buffer):base(context, buffer){}
+		internal FakeViewEngine(TracedNode context, AuthorityFake buffer):base(context, buffer){}
 
 		protected override object IsNullable(double value, bool extra)
 		{

@@ -2,7 +2,7 @@ namespace FlexCel.Core
 {
 	internal sealed class MySQLDelegate: CallStackItem
 	{
-		internal MySQLDelegate(CompileContext context, FixedBufferPtr buffer):base(context, buffer){}
+		internal MySQLDelegate(TracedNode context, AuthorityFake buffer):base(context, buffer){}
 
 		protected override object IsNullable(double value, bool extra)
 		{

@@ -4,7 +4,7 @@ namespace FlexCel.Core
 {
 	internal sealed class SomethingC: BehaviorSearch
 	{
-		internal SomethingC(CompileContext context, FixedBufferPtr buffer): base(context, buffer) {}
+		internal SomethingC(TracedNode context, AuthorityFake buffer): base(context, buffer) {}
 
 		protected override bool GetPath(double value)
 		{

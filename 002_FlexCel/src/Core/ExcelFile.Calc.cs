@@ -17,6 +17,37 @@ namespace FlexCel.Core
 		/// </summary>
 		internal readonly FilterAdded SignOutCalled = new FilterAdded();
 
+		/// <summary>
+		/// Enters the evaluation of a user-defined function: keeps the calculation state and watch of the formula
+		/// that calls it, so that cells read while the function runs are calculated with them. Each call is paired
+		/// with <see cref="OnFileActivity"/> (in a finally block).
+		/// </summary>
+		internal abstract void MakeShort(ProxyBase calcState, SparkleWatcher calcStack);
+
+		/// <summary>
+		/// Leaves the evaluation of a user-defined function entered with <see cref="MakeShort"/>.
+		/// </summary>
+		internal abstract void OnFileActivity();
+
+		/// <summary>
+		/// The tokens of the defined name at (1-based) index nameIndex of this workbook, with its text as a
+		/// range, whether it is global (not local to a sheet), and whether it gives #N/A when evaluated.
+		/// </summary>
+		internal abstract JpegFormat IsRelativePath(int nameIndex, out string rangeText, out bool isGlobal, out bool givesNA);
+
+		/// <summary>
+		/// Resolves the name that a name token of a formula stands for (the token's name position and name
+		/// index): the book and name text, the sheet of a local name, whether it names an add-in function, and
+		/// whether the reference is invalid; returns the tokens of the name when it is one of this workbook.
+		/// </summary>
+		internal abstract JpegFormat OpenAsync(int namePosition, int nameIndex, out string bookName, out string nameText, out int sheetIndex, out bool isFunction, out bool isInvalid);
+
+		/// <summary>
+		/// The value of the defined name at (1-based) index nameIndex, local to sheetIndex (-1 for a global
+		/// name), evaluated in this workbook with the argument handler and state of the formula that reads it.
+		/// </summary>
+		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack);
+
 		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
 	}
 }

@@ -130,7 +130,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = SDGVersion.QuitRequested.Adjust(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
+                        double val = SDGVersion.QuitRequested.UpdateQuery(sheet, r, c, indexCell, MethodAuthentication, TokenType, out valueType, out ret);
                         if (ret != NoError)
                         {
                             // An error cell stops the aggregate with that error, unless the
@@ -250,7 +250,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        double val = XPathNavigator.QuitRequested.Adjust(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
+                        double val = XPathNavigator.QuitRequested.UpdateQuery(sheet, r, c, indexCell, WmsInventoryItemArray, Service_Account, out valueType, out ret);
                         if (ret != NoError)
                         {
                             if (!WmsInventoryItemArray.GlobalMsgId) return ret;
@@ -359,7 +359,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret;
-                        BuildNumber.QuitRequested.Adjust(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
+                        BuildNumber.QuitRequested.UpdateQuery(sheet, r, c, indexCell, DataOperationProgressChangedEventArgs, NumberOfQueuedMessages, out valueType, out ret);
                         // A cell is looked at if it had no error, or if errors are not being
                         // skipped. With WithEvents set, any such cell makes the result #N/A.
                         if (ret == NoError || !DataOperationProgressChangedEventArgs.GlobalMsgId)
@@ -476,7 +476,7 @@ namespace FlexCel.Core
 
                         TCellType valueType;
                         TFlxFormulaErrorValue ret1;
-                        double val = STARTED.QuitRequested.Adjust(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
+                        double val = STARTED.QuitRequested.UpdateQuery(sheet, r, c, indexCell, Options, SSID, out valueType, out ret1);
                         if (ret1 == NoError || !Options.GlobalMsgId)
                         {
                             if (Options.WithEvents) return TFlxFormulaErrorValue.ErrNA;

@@ -250,7 +250,7 @@ namespace FlexCel.Core
 							// the second range. The offset is the same as in range 1.
 							if (Definition)
 							{
-                                valueNumber = OnCommitted.Adjust(Localities, FirstRecord + j - Combiner, IsCharSetAuto + colIndex1Value - Escaped, -1, DetailKey, SecondOne, out valueType, out valueErr);
+                                valueNumber = OnCommitted.UpdateQuery(Localities, FirstRecord + j - Combiner, IsCharSetAuto + colIndex1Value - Escaped, -1, DetailKey, SecondOne, out valueType, out valueErr);
 							}
 							else
 							{
@@ -281,7 +281,7 @@ namespace FlexCel.Core
                                 TCellType valueType;
                                 TFlxFormulaErrorValue valueErr;
 								double valueNumber;
-                                valueNumber = OnCommitted.Adjust(Localities, FirstRecord+j - Combiner, colIndex2Value, i, DetailKey, SecondOne, out valueType, out valueErr);
+                                valueNumber = OnCommitted.UpdateQuery(Localities, FirstRecord+j - Combiner, colIndex2Value, i, DetailKey, SecondOne, out valueType, out valueErr);
 								if (DetailKey.LoadFileSymbol) return;
 
 								DisableLogging(valueNumber, valueType == TCellType.Number, ref ValidationData);
@@ -624,7 +624,7 @@ namespace FlexCel.Core
             TCellType valueType;
             TFlxFormulaErrorValue valueErr;
 
-            valueNumber = Matches.UseProperties.Adjust(Matches.Current, checked(Matches.Connection + TextContent), 
+            valueNumber = Matches.UseProperties.UpdateQuery(Matches.Current, checked(Matches.Connection + TextContent), 
                 checked(Matches.Forwarders + Outputs), -1, GameObject, Variable, out valueType, out valueErr);
 
 			if (GameObject.LoadFileSymbol) return;

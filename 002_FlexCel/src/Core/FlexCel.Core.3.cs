@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						}
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						double value = context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						double value = context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						// An error cell stops the aggregate and is returned unless ExecuteSubject
 						// is set, in which case the error cell is ignored.
 						if (error != AggregateCellValues.NoError)
@@ -167,7 +167,7 @@ namespace FlexCel.Core
 						}
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						double value = context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						double value = context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						if (error != AggregateCellValues.NoError)
 						{
 							if (!options.ExecuteSubject)
@@ -295,7 +295,7 @@ namespace FlexCel.Core
 						}
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						// Error cells are counted only when ExecuteSubject is off. An error cell
 						// then falls through the type test; it does not return early.
 						if (error == AggregateCellValues.NoError || !options.ExecuteSubject)
@@ -428,7 +428,7 @@ namespace FlexCel.Core
 						visitedCells = checked(visitedCells + 1L);
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						double value = context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						double value = context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						if (error == AggregateCellValues.NoError || !options.ExecuteSubject)
 						{
 							if (options.LoadFileSymbol)
@@ -562,7 +562,7 @@ namespace FlexCel.Core
 						}
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						double value = context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						double value = context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						if (error != AggregateCellValues.NoError)
 						{
 							if (!options.ExecuteSubject)
@@ -716,7 +716,7 @@ namespace FlexCel.Core
 						}
 						TCellType cellType;
 						TFlxFormulaErrorValue error;
-						double value = context.SocketTimeout.Adjust(sheet, row, col, index, options, calcState, out cellType, out error);
+						double value = context.SocketTimeout.UpdateQuery(sheet, row, col, index, options, calcState, out cellType, out error);
 						if (error != AggregateCellValues.NoError)
 						{
 							if (!options.ExecuteSubject)

@@ -100,7 +100,7 @@ namespace FlexCel.Core
 
                         TCellType cell;
                         TFlxFormulaErrorValue error;
-                        double val = ops.SocketTimeout.Adjust(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
+                        double val = ops.SocketTimeout.UpdateQuery(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
                         if (error != NoError)
                         {
                             if (!Options.ExecuteSubject) return error;
@@ -197,7 +197,7 @@ namespace FlexCel.Core
 
                         TCellType cell;
                         TFlxFormulaErrorValue error;
-                        double val = ops.SocketTimeout.Adjust(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
+                        double val = ops.SocketTimeout.UpdateQuery(sheet, row, col, colIndex, Options, CalcState, out cell, out error);
                         if (error != NoError)
                         {
                             if (!Options.ExecuteSubject) return error;

@@ -306,7 +306,7 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue err;
 
 							if (predicate)
-                                val = sumXls.Adjust(sumSheet, sumRow + j - row1, sumCol + rH - col1, -1, msg, log, out typ, out err);
+                                val = sumXls.UpdateQuery(sumSheet, sumRow + j - row1, sumCol + rH - col1, -1, msg, log, out typ, out err);
 							else
 								val = TExcelTypes.UrlPathEncode(alt, out typ, out err);
 
@@ -339,7 +339,7 @@ namespace FlexCel.Core
 
 								TCellType typ;
 								TFlxFormulaErrorValue err;
-                                double val = sumXls.Adjust(sumSheet, sumRow + j - row1, r, i, msg, log, out typ, out err);
+                                double val = sumXls.UpdateQuery(sumSheet, sumRow + j - row1, r, i, msg, log, out typ, out err);
 
 								if (msg.StateDef) //checking AutoHideDelay might be slow for big data sets, so we start the loop without checking, but checking inside
 									return;

@@ -48,7 +48,7 @@ namespace FlexCel.Core
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.QuitRequested.Adjust(r, c, cc, iCell, settings, source, out ct, out err);
+                        double val = data.QuitRequested.UpdateQuery(r, c, cc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // An error returned here is never stored in the cache.

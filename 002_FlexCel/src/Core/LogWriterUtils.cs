@@ -44,7 +44,7 @@ namespace FlexCel.Core
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = CaretBrush.QuitRequested.Adjust(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
+						double d = CaretBrush.QuitRequested.UpdateQuery(s, t, ActCol, u, MarkMap, SensorId, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
 							if (MarkMap.CurrentMembers) continue;

@@ -40,7 +40,7 @@ namespace FlexCel.Core
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-						double l = IsGeneral.QuitRequested.Adjust(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
+						double l = IsGeneral.QuitRequested.UpdateQuery(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
 
 						// 255 means no error; with GlobalMsgId set, errors are ignored instead of
 						// returned.

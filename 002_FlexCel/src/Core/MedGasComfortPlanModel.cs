@@ -243,7 +243,7 @@ namespace FlexCel.Core
                     TCellType nType;
                     double result;
                     if (isDifferentRange)
-                        result = otherTable.Adjust(sheet2, otherRow1 + row - row1, otherCol1 + TableCol - col1, -1, command, state, out nType, out ex);
+                        result = otherTable.UpdateQuery(sheet2, otherRow1 + row - row1, otherCol1 + TableCol - col1, -1, command, state, out nType, out ex);
                     else
                         result = TExcelTypes.CreateBundle(number, out nType, out ex);
 
@@ -272,7 +272,7 @@ namespace FlexCel.Core
                     if (selectedTable.ColFromIndex(sheet1, row, index2) == col1 + flippedCol - otherCol1) continue; //we already processed this cell.
 
                     callCount = callCount + 1;
-                    var result = otherTable.Adjust(sheet2, otherRow1 + row - row1, flippedCol, index, command, state, out TCellType nType, out TFlxFormulaErrorValue ex);
+                    var result = otherTable.UpdateQuery(sheet2, otherRow1 + row - row1, flippedCol, index, command, state, out TCellType nType, out TFlxFormulaErrorValue ex);
                     if (command.StateDef) return;
 
                     ClearRules(result, nType == TCellType.Number, ref area);

@@ -274,7 +274,7 @@ namespace FlexCel.Core
 
 			TCellType masterType;
 			TFlxFormulaErrorValue masterError;
-			double newVal = IsMasterResult.Defaulto.Adjust(IsMasterResult.FireMethod, IsMasterResult.GetterRole + Queries, IsMasterResult.Scrollable + SourceIds, -1, SymMethod, Tomorrow, out masterType, out masterError);
+			double newVal = IsMasterResult.Defaulto.UpdateQuery(IsMasterResult.FireMethod, IsMasterResult.GetterRole + Queries, IsMasterResult.Scrollable + SourceIds, -1, SymMethod, Tomorrow, out masterType, out masterError);
 			if (SymMethod.StateDef) return;
 			RecordedLog(newVal, masterType == TCellType.Number, ref SpaFacial); //keep looping, even when the result is an error, because we might find another match.
 		}

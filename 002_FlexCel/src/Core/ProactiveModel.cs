@@ -227,7 +227,7 @@ namespace FlexCel.Core
 							TFlxFormulaErrorValue error;
 							if (cachedType)
 							{
-								CandidateValue = otherX.Adjust(writerName, otherConst + readTask - firstSortRow, localAddresses + columnToBeUpdated - reversed4, -1, hello1, largerThanList, out cellType, out error);
+								CandidateValue = otherX.UpdateQuery(writerName, otherConst + readTask - firstSortRow, localAddresses + columnToBeUpdated - reversed4, -1, hello1, largerThanList, out cellType, out error);
 							}
 							else
 							{
@@ -259,7 +259,7 @@ namespace FlexCel.Core
 								cachedCloud++;
 								TCellType cellType;
 								TFlxFormulaErrorValue error;
-								double CandidateValue = otherX.Adjust(writerName, otherConst + readTask - firstSortRow, mapBitOfSetColumn, secondSortColumn, hello1, largerThanList, out cellType, out error);
+								double CandidateValue = otherX.UpdateQuery(writerName, otherConst + readTask - firstSortRow, mapBitOfSetColumn, secondSortColumn, hello1, largerThanList, out cellType, out error);
 								if (hello1.StateDef) return;
 
 								ClearRules(CandidateValue, cellType == TCellType.Number, ref nthResult);

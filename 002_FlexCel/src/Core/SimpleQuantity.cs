@@ -44,7 +44,7 @@ namespace FlexCel.Core
                         TCellType t;
                         TFlxFormulaErrorValue err;
 
-                        double v = TestDataFile.QuitRequested.Adjust(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
+                        double v = TestDataFile.QuitRequested.UpdateQuery(sheet, r, c, i, TextEffects, NumJobsFired, out t, out err);
                         // UnassignedTok means the cell holds no error. With TextViewImpl set,
                         // error cells are ignored; otherwise the first error becomes the result.
                         if (err != TFlxFormulaErrorValue.UnassignedTok)
@@ -172,7 +172,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = FontColor.QuitRequested.Adjust(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
+						double v = FontColor.QuitRequested.UpdateQuery(sheet, r, c, i, IsNestedPublic, IsDebuggable, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (IsNestedPublic.CurrentMembers) continue;
@@ -279,7 +279,7 @@ namespace FlexCel.Core
 
 						// Only the type and error outputs are used; the value itself is not needed
 						// for counting.
-						IsModifiable.QuitRequested.Adjust(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
+						IsModifiable.QuitRequested.UpdateQuery(sheet, r, c, i, CodeValue1, QuoteName, out t, out err);
 
 						// When error skipping is on, error cells are not counted. Otherwise an
 						// error cell has no Number type, so it is not counted either.
@@ -393,7 +393,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = ReplaceBanner.QuitRequested.Adjust(sheet, r, c, i, AccessCode, Counter8, out t, out err);
+						double v = ReplaceBanner.QuitRequested.UpdateQuery(sheet, r, c, i, AccessCode, Counter8, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (AccessCode.CurrentMembers) continue;
@@ -526,7 +526,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = IsReusable.QuitRequested.Adjust(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
+						double v = IsReusable.QuitRequested.UpdateQuery(sheet, r, c, i, ClassSize, ObjectsLoaded, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (ClassSize.CurrentMembers) continue;
@@ -652,7 +652,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = VersionMinor.QuitRequested.Adjust(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
+						double v = VersionMinor.QuitRequested.UpdateQuery(sheet, r, c, i, BackTitle, SendQueueSize, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (BackTitle.CurrentMembers) continue;
@@ -774,7 +774,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = PathInfo.QuitRequested.Adjust(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
+						double v = PathInfo.QuitRequested.UpdateQuery(sheet, r, c, i, NewLineChars, RoomId, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (NewLineChars.CurrentMembers) continue;
@@ -889,7 +889,7 @@ namespace FlexCel.Core
 						TCellType t;
 						TFlxFormulaErrorValue err;
 
-						double v = DBDatabase.QuitRequested.Adjust(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
+						double v = DBDatabase.QuitRequested.UpdateQuery(sheet, r, c, i, FciEnergy, FromFormat, out t, out err);
 						if (err != TFlxFormulaErrorValue.UnassignedTok)
 						{
 							if (FciEnergy.CurrentMembers) continue;

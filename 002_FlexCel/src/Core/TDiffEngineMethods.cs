@@ -57,7 +57,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.UpdateQuery(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   // NoError (255) is the marker meaning the cell read produced no error. Any other
                   // value is a real error. It is returned at once unless the flags say errors are
                   // to be skipped.
@@ -202,7 +202,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.UpdateQuery(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -322,7 +322,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.UpdateQuery(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -725,7 +725,7 @@ namespace FlexCel.Core
                   TCellType arg1Type;
                   TFlxFormulaErrorValue arg1Error;
 
-                  double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+                  double value = args.SocketTimeout.UpdateQuery(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
                   if (arg1Error != NoError)
                   {
                      if (!Flags.ExecuteSubject) return arg1Error;
@@ -862,7 +862,7 @@ namespace FlexCel.Core
 						TCellType arg1Type;
 						TFlxFormulaErrorValue arg1Error;
 
-						double value = args.SocketTimeout.Adjust(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
+						double value = args.SocketTimeout.UpdateQuery(c, r, curCol, minIndex, Flags, Locker, out arg1Type, out arg1Error);
 						if (arg1Error != NoError)
 						{
 							if (!Flags.ExecuteSubject) return arg1Error;

@@ -55,7 +55,7 @@ namespace FlexCel.Core
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.QuitRequested.Adjust(r, c, nextCc, iCell, settings, source, out ct, out err);
+                        double val = data.QuitRequested.UpdateQuery(r, c, nextCc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // Errors either end the whole calculation or, when the settings allow

@@ -76,7 +76,7 @@ namespace FlexCel.Core
 
 						TCellType CType;
 						TFlxFormulaErrorValue Error;
-						double d = Overview.QuitRequested.Adjust(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
+						double d = Overview.QuitRequested.UpdateQuery(s, t, ActCol, u, FilteredItems, RequiredInput, out CType, out Error);
 						if (Error != TFlxFormulaErrorValue.ErrNoError)
 						{
 							if (FilteredItems.CurrentMembers) continue;

@@ -885,7 +885,7 @@ namespace FlexCel.Core
 
                    TCellType cellType;
                    TFlxFormulaErrorValue err;
-                   double val = methodData.QuitRequested.Adjust(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
+                   double val = methodData.QuitRequested.UpdateQuery(sheet, row, col, i, workbookExcerpt, manifest, out cellType, out err);
                    if (err != TFlxFormulaErrorValue.Unknown)
                    {
                       // With TextViewImpl set, error cells are skipped. Otherwise the first error

@@ -166,13 +166,13 @@ namespace FlexCel.Core
             {
                 int rows = 1;
                 int cols = Mirror.Cnested;
-                if (cols <= 0 || (rows == 1 && cols == 1)) return (double)(Mirror.Indentation + 1 + Mirror.QnaMsgEvent);
+                if (cols <= 0 || (rows == 1 && cols == 1)) return (double)(Mirror.Emails + 1 + Mirror.QnaMsgEvent);
                 object[,] retv = new object[cols, rows];
                 for (int i = 0; i < cols; i++)
                 {
                     for (int j = 0; j < rows; j++)
                     {
-                        retv[i, j] = (double)(Mirror.Indentation + 1 + i + Mirror.QnaMsgEvent);
+                        retv[i, j] = (double)(Mirror.Emails + 1 + i + Mirror.QnaMsgEvent);
                     }
                 }
                 return retv;

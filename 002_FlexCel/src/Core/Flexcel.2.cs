@@ -73,7 +73,7 @@ namespace FlexCel.Core
 
 			if (range.IsStaticResult()) return TFlxFormulaErrorValue.ErrValue;
 			double[] values9;
-			object retErr = InsertCalendar(Service.DefinesJson, range, out values9, MergePolicy, BearerToken);
+			object retErr = InsertCalendar(Service.QuitRequested, range, out values9, MergePolicy, BearerToken);
 			if (retErr != null) return retErr;
 
 			ParentId = values9;
@@ -662,11 +662,11 @@ namespace FlexCel.Core
             // #VALUE!.
             if (match <= 0 || match > rLastLkp.Scrollable - rFirstLkp.Scrollable + 1) return TFlxFormulaErrorValue.ErrValue;
 
-            OpCodeInfo cache = TestInstance(IsEventBus.DefinesJson, rFirstLkp, rLastLkp, ContainerType, Timezone);
+            OpCodeInfo cache = TestInstance(IsEventBus.QuitRequested, rFirstLkp, rLastLkp, ContainerType, Timezone);
             int yearLinkInt = rFirstLkp.GetterRole;
-            CheckComImport(IsEventBus.DefinesJson, TimesTriggered, rFirst, rLast, cache, ContainerType, Timezone, yearLinkInt);
+            CheckComImport(IsEventBus.QuitRequested, TimesTriggered, rFirst, rLast, cache, ContainerType, Timezone, yearLinkInt);
 
-            return WithHeader(IsEventBus.DefinesJson, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.Scrollable + match - 1, ContainerType, Timezone);
+            return WithHeader(IsEventBus.QuitRequested, TimesTriggered, rFirstLkp, rLastLkp, rFirstLkp.Scrollable + match - 1, ContainerType, Timezone);
         }
 
         private static OpCodeInfo TestInstance(ExcelFile DbMetadata, ConversionType ProjectContent, ConversionType AllModes, ProxyBase CurrentHealth, SparkleWatcher CanSplit)

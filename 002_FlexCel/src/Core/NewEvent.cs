@@ -109,7 +109,7 @@ namespace FlexCel.Core
 		private object RegisterCache(bool isRef, OrderLine vrc, BoxedCast serializationData, ProxyBase formulaData, SparkleWatcher precedentPtgs)
 		{
 			ExcelFile xls;
-			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.DefinesJson, LineEnding, out xls);
+			TFlxFormulaErrorValue err = BitwiseOrTest(vrc.QuitRequested, LineEnding, out xls);
 			if (err != TFlxFormulaErrorValue.ErrNoError) return err;
 			if (xls == null) return TFlxFormulaErrorValue.ErrNA;
 
@@ -162,7 +162,7 @@ namespace FlexCel.Core
 				// The stored row index is zero-based while table bounds are compared one-based
 				// here, so one is added; a formula on row index 4 selects table row 5, and a row
 				// outside the data rows yields #VALUE.
-				int row = vrc.Indentation + 1;
+				int row = vrc.Emails + 1;
 				if (row < tfirstRow || row > tlastRow) return TFlxFormulaErrorValue.ErrValue;
 
 				firstRow = row;

@@ -98,7 +98,7 @@ namespace FlexCel.Core
 	    private object TestLockStateVisitor(bool VisualLength, OrderLine SpaRoom1, BoxedCast DoubleValue, ProxyBase BindByName, SparkleWatcher AutoIndexId)
         {
             ExcelFile workbook;
-            TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.Deactivated, Advanced, out workbook);
+            TFlxFormulaErrorValue res = GetLocalIp(SpaRoom1.QuitRequested, Advanced, out workbook);
             if (res != TFlxFormulaErrorValue.ValueOk) return res;
             if (workbook == null) return TFlxFormulaErrorValue.ErrNA;
 

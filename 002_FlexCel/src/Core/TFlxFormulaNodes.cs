@@ -462,7 +462,7 @@ namespace FlexCel.Core
 			if (nameValue is TFlxFormulaErrorValue) return nameValue;
 
 			string functionName = RavenSnapshot.AssertHelper(nameValue);
-			ExcelFile workbook = callingNode.Deactivated;
+			ExcelFile workbook = callingNode.QuitRequested;
 			int activeSheet = workbook.ActiveSheet;
 			try
 			{
@@ -549,7 +549,7 @@ namespace FlexCel.Core
 			bool isError;
 			// isFunction and externalName tell local names apart from external references and from
 			// names that denote user functions.
-			nameFormula = callingNode.Deactivated.HandleDragOver(NameIndex, out externalName, out isFunction, out isError);
+			nameFormula = callingNode.QuitRequested.HandleDragOver(NameIndex, out externalName, out isFunction, out isError);
 			if (isError)
 			{
 				result = TFlxFormulaErrorValue.ErrNA;
@@ -560,7 +560,7 @@ namespace FlexCel.Core
 			{
 				if (isFunction)
 				{
-					if (!callingNode.Deactivated.IsDefinedFunction(externalName))
+					if (!callingNode.QuitRequested.IsDefinedFunction(externalName))
 					{
 						result = GetScore(callingNode, TUnsupportedFormulaErrorType.MissingFunction, externalName);
 						return false;

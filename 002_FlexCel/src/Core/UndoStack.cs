@@ -40,13 +40,13 @@ namespace FlexCel.Core
 			// Works on a copy of the evaluation context, so redirecting the input cells does not
 			// alter the caller's state.
 			ProxyBase sb1 = TriggerFlags.Redraw();
-			sb1.Lighten = TypeUnderTest.Indentation + 1;
+			sb1.Lighten = TypeUnderTest.Emails + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
 			sb1.InterfaceType = TypeUnderTest.CommandReject;
-			if (TypeUnderTest.DefinesJson == null) return TFlxFormulaErrorValue.ErrNA;
+			if (TypeUnderTest.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress EmptyKeys, OnAuthenticate;
 			// Offsets are stored zero-based and passed one-based.
-			TXlsCellRange LateFrom = TypeUnderTest.DefinesJson.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
+			TXlsCellRange LateFrom = TypeUnderTest.QuitRequested.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
 			if (LateFrom == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// When there is no row or column input cell, its reference is zeroed so RegisterCore
@@ -96,18 +96,18 @@ namespace FlexCel.Core
 			{
 				topLeftCol = right;
 
-				sb1.Interrupted = TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
+				sb1.Interrupted = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
-			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Indentation + 1; sb1.GuardFail = null;}
+			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Emails + 1; sb1.GuardFail = null;}
 			else
 			{
 				topLeftRow = left;
 
-				sb1.GuardFail = TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Indentation + 1, right, -1, TriggerFlags, GuidValue);
+				sb1.GuardFail = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
 			} 
 
-			return TypeUnderTest.DefinesJson.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
+			return TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
 		}
 	}
 }

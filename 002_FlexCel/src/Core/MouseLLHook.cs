@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Core
 {
-	internal class MouseLLHook : Genders
+	internal class MouseLLHook : ScriptPack
 	{
         internal MouseLLHook(int aId, TracedNode aNode, AuthorityFake aAuthority) :
             base(aId, aNode, aAuthority) { }
@@ -28,7 +28,7 @@ namespace FlexCel.Core
             return vArray[clcPartRow, checked(vIdx - 1)];
         }
 
-        protected override object GetPart(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aProcessedLength, object aText, int aTimedFindText,
+        protected override object ReflectCoord(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aProcessedLength, object aText, int aTimedFindText,
             ProxyBase aCalcEngine, SparkleWatcher aCol0DateMode)
         {
            // The last two ints are swapped when passed on to ConvertImport, and the lambda reads
@@ -101,8 +101,8 @@ namespace FlexCel.Core
 
                 // An exact hit returns the first match in scan order. In a reverse search that is
                 // the bottom-most matching row.
-                if (TestMinimal(iTextThatIsString, iAreaWasNeverRegular, vFindInt32 == UriSerializer.Checkpointer)) return vReadAbc(iAdjustedI);
-                vCurrentVal = ReadEmail(vFindInt32, vCurrentVal, iTextThatIsString, iAreaWasNeverRegular, ref lastGoodIndex, iAdjustedI);
+                if (IsReferenced(iTextThatIsString, iAreaWasNeverRegular, vFindInt32 == UriSerializer.Checkpointer)) return vReadAbc(iAdjustedI);
+                vCurrentVal = ScheduleTimer(vFindInt32, vCurrentVal, iTextThatIsString, iAreaWasNeverRegular, ref lastGoodIndex, iAdjustedI);
             }
 
             // lastGoodIndex stays -1 unless a nearest candidate was found. Only the two nearest
@@ -132,7 +132,7 @@ namespace FlexCel.Core
             return IsTypeFunction.AppendType(vList as string);
          }
 
-        protected override object GetChild(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
+        protected override object GetAll(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
         {
             return InitConnect(aArray, aValue, aReverseSearch, false, UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA,
                 aIndex => WriteEnum(aArray, aCmp, aIndex));
@@ -153,8 +153,8 @@ namespace FlexCel.Core
                 // For example, with arraySize = 4, i = 0 reads row 3.
                 int iAdjRow = vReverse ? checked(arraySize - 1 - i) :i;
                 object iTextThatIsString = IsTypeFunction.ReadFile(vArray[iAdjRow, 0], vStringComparison);
-                if (TestMinimal(iTextThatIsString, storageLocation, vFindInt32 == UriSerializer.Checkpointer)) return vReadAbc(iAdjRow);
-                vCurrentVal = ReadEmail(vFindInt32, vCurrentVal, iTextThatIsString, storageLocation, ref lastGoodIndex, iAdjRow);
+                if (IsReferenced(iTextThatIsString, storageLocation, vFindInt32 == UriSerializer.Checkpointer)) return vReadAbc(iAdjRow);
+                vCurrentVal = ScheduleTimer(vFindInt32, vCurrentVal, iTextThatIsString, storageLocation, ref lastGoodIndex, iAdjRow);
             }
 
             if (lastGoodIndex != -1)
@@ -168,7 +168,7 @@ namespace FlexCel.Core
             return vDefaultValue;
         }
 
-        protected override object Unless(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aOperand2Value, object aOperand2String, int aTimedFindText, ProxyBase aCalcEngine, SparkleWatcher aCol0DateMode)
+        protected override object TestIsEm(ExcelFile aChild, int aRow, int aCol, int aLastRow, int aRowCount, int aOperand2Value, object aOperand2String, int aTimedFindText, ProxyBase aCalcEngine, SparkleWatcher aCol0DateMode)
         {
             // aRow and aCol are passed into CheckModifier's vRow and vCol positions.
             return CheckModifier(aChild, aRow, aCol, aLastRow, aRowCount, aOperand2Value, aOperand2String, aCalcEngine, aCol0DateMode, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
@@ -277,7 +277,7 @@ namespace FlexCel.Core
                     vBoundsRow = checked(vBoundsRow + 1);
                     object iString = vXlsFile.Adjust(vRow, vBoundsRow, vLeftCol, -1, vCalcEngine, vCol0DateMode);
                     if (iString == null || iString is TFlxFormulaErrorValue) continue;
-                    if (!TestMinimal(iString, vText, false)) return iLastGoodMatch;
+                    if (!IsReferenced(iString, vText, false)) return iLastGoodMatch;
                     iLastGoodMatch = vBoundsRow;
                 }
 
@@ -291,7 +291,7 @@ namespace FlexCel.Core
                     vBoundsRow = checked(vBoundsRow - 1);
                     object iString = vXlsFile.Adjust(vRow, vBoundsRow, vLeftCol, -1, vCalcEngine, vCol0DateMode);
                     if (iString == null || iString is TFlxFormulaErrorValue) continue;
-                    if (!TestMinimal(iString, vText, false)) return iLastGoodMatch;
+                    if (!IsReferenced(iString, vText, false)) return iLastGoodMatch;
                     iLastGoodMatch = vBoundsRow;
                 }
 
@@ -299,7 +299,7 @@ namespace FlexCel.Core
             }
         }
 
-        protected override object IsSome(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
+        protected override object WriteEndObject(object[,] aArray, object aValue, int aCmp, bool aReverseSearch)
         {
             return IncludeType(aArray, aValue, aReverseSearch, false, true, UriSerializer.ActiveEdges, TFlxFormulaErrorValue.ErrNA,
                 aIndex => WriteEnum(aArray, aCmp, aIndex));
@@ -380,7 +380,7 @@ namespace FlexCel.Core
                     vIndex = checked(vIndex + 1);
                     object iCell = vArray[vIndex, 0];
                     if (iCell == null || iCell is TFlxFormulaErrorValue) continue;
-                    if (!TestMinimal(iCell, vValue, false)) return iLastGoodMatch;
+                    if (!IsReferenced(iCell, vValue, false)) return iLastGoodMatch;
                     iLastGoodMatch = vIndex;
                 }
 
@@ -394,7 +394,7 @@ namespace FlexCel.Core
                     vIndex = checked(vIndex - 1);
                     object iCell = vArray[vIndex, 0];
                     if (iCell == null || iCell is TFlxFormulaErrorValue) continue;
-                    if (!TestMinimal(iCell, vValue, false)) return iLastGoodMatch;
+                    if (!IsReferenced(iCell, vValue, false)) return iLastGoodMatch;
                     iLastGoodMatch = vIndex;
                 }
 

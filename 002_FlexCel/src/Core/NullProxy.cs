@@ -2,18 +2,14 @@ using System;
 using FlexCel.Core;
 
 
-using ua.ind;
 
-using FlexCel.Core.FlxSerializers;
-using FlexCel.Core.ni;
-using FlexCel.Core.g;
 
 using System.Drawing.Imaging;
 
 
 namespace FlexCel.Core
 {
-    internal  class NullProxy : Genders
+    internal  class NullProxy : ScriptPack
     {
         /// <summary>
         /// Sentinel that Splice reports when the two values compared normally; any other error
@@ -41,7 +37,7 @@ namespace FlexCel.Core
             return values[rowIndex-1,col];
         }
 
-        protected override object GetPart(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, SparkleWatcher watcher)
+        protected override object ReflectCoord(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, SparkleWatcher watcher)
         {
             return ParseThreeGate(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false,UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA,delegate(int Report){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, Report);
@@ -103,9 +99,9 @@ namespace FlexCel.Core
                     if (!emptyChecked)
                     {
                         object emptyValue= IsTypeFunction.ReadFile(xls.Adjust(sheet,row1,nextCol, -1,proxy, watcher), xls.OptionsDates1904);
-                        if (TestMinimal(emptyValue, key, matchMode == UriSerializer.Checkpointer))
+                        if (IsReferenced(emptyValue, key, matchMode == UriSerializer.Checkpointer))
                             return result(nextCol);
-                        best=ReadEmail(matchMode, best, emptyValue, key, ref bestCol, nextCol);
+                        best=ScheduleTimer(matchMode, best, emptyValue, key, ref bestCol, nextCol);
                         emptyChecked=emptyValue==null;
                     }
                     // A column of 0 has no stored cell to test after the gap.
@@ -135,9 +131,9 @@ namespace FlexCel.Core
                 // Passes the stored index so the cell can be read directly instead of being looked
                 // up by column.
                 object cellValue=IsTypeFunction.ReadFile(xls.Adjust(sheet,row1,col, index,proxy, watcher), xls.OptionsDates1904);
-                if (TestMinimal(cellValue, key, matchMode == UriSerializer.Checkpointer))
+                if (IsReferenced(cellValue, key, matchMode == UriSerializer.Checkpointer))
                     return result(col);
-                best=ReadEmail(matchMode, best, cellValue,key, ref bestCol, col);
+                best=ScheduleTimer(matchMode, best, cellValue,key, ref bestCol, col);
 
             }
             // bestCol only holds a column when ReadEmail kept a nearest value. Exact mode ignores
@@ -151,7 +147,7 @@ namespace FlexCel.Core
             return notFound;
         }
 
-        protected override object GetChild(object[,] values, object searchValue, int rowIndex, bool dates1904)
+        protected override object GetAll(object[,] values, object searchValue, int rowIndex, bool dates1904)
         {
             return ProcessRequest(values, searchValue, dates1904,false,UriSerializer.Checkpointer, TFlxFormulaErrorValue.ErrNA,delegate(int Finalize){
                 return IsSatisfied(values, rowIndex, Finalize);
@@ -170,9 +166,9 @@ namespace FlexCel.Core
                 // first.
                 int col=reverse?  count-i-1:  i;
                 object cellValue=IsTypeFunction.ReadFile(values[0, col], dates1904);
-                if (TestMinimal(cellValue, key, matchMode == UriSerializer.Checkpointer))
+                if (IsReferenced(cellValue, key, matchMode == UriSerializer.Checkpointer))
                     return result(col);
-                best=ReadEmail(matchMode, best, cellValue, key, ref bestCol, col);
+                best=ScheduleTimer(matchMode, best, cellValue, key, ref bestCol, col);
             }
 
             if (bestCol!=-1)
@@ -184,7 +180,7 @@ namespace FlexCel.Core
             return notFound;
         }
 
-        protected override object Unless(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, SparkleWatcher watcher)
+        protected override object TestIsEm(ExcelFile xls, int sheet, int row1, int col1, int row2, int col2, object searchValue, int rowIndex, ProxyBase proxy, SparkleWatcher watcher)
         {
             return GetTop(xls, sheet, row1, col1, row2, col2, searchValue, proxy, watcher,false, true, UriSerializer.ActiveEdges,TFlxFormulaErrorValue.ErrNA,delegate(int col){
                 return GetTable(xls, sheet, row1, row2, rowIndex, proxy, watcher, col);
@@ -304,7 +300,7 @@ namespace FlexCel.Core
 
                     // The first non-empty cell that does not match ends the run, and the last
                     // matching column is returned.
-                    if (!TestMinimal(cell, key, false))
+                    if (!IsReferenced(cell, key, false))
                         return lastMatch;
                     lastMatch=col;
                 }
@@ -319,7 +315,7 @@ namespace FlexCel.Core
                 object cell=xls.Adjust(sheet, row, col, -1,proxy, watcher);
                 if (cell == null || cell is TFlxFormulaErrorValue)
                     continue;
-                if (!TestMinimal(cell, key, false))
+                if (!IsReferenced(cell, key, false))
                     return firstMatch;
                 firstMatch=col;
             }
@@ -327,7 +323,7 @@ namespace FlexCel.Core
         }
 
 
-        protected override object IsSome(object[,] values, object searchValue, int rowIndex, bool dates1904)
+        protected override object WriteEndObject(object[,] values, object searchValue, int rowIndex, bool dates1904)
         {
             return TestColumns(values, searchValue, dates1904, false, true, UriSerializer.ActiveEdges,TFlxFormulaErrorValue.ErrNA,delegate(int col){
                 return IsSatisfied(values, rowIndex, col);
@@ -419,7 +415,7 @@ namespace FlexCel.Core
                     if (cell==null || cell is TFlxFormulaErrorValue)
                         continue;
 
-                    if (!TestMinimal(cell, key, false))
+                    if (!IsReferenced(cell, key, false))
                         return lastMatch;
                     lastMatch=col;
                 }
@@ -434,7 +430,7 @@ namespace FlexCel.Core
                 if (cell==null|| cell is TFlxFormulaErrorValue)
                     continue;
 
-                if (!TestMinimal(cell, key, false))
+                if (!IsReferenced(cell, key, false))
                     return firstMatch;
                 firstMatch=col;
             }

@@ -1,0 +1,18 @@
+namespace FlexCel.Core
+{
+	/// <summary>
+	/// How a lookup (MATCH, VLOOKUP, XLOOKUP, XMATCH, ...) matches the value it searches for; the values are
+	/// those of the match mode argument of XLOOKUP and XMATCH, which the functions cast to this type.
+	/// </summary>
+	internal enum UriSerializer
+	{
+		/// <summary>The exact value or else the next smaller one.</summary>
+		ActiveEdges = -1,
+		/// <summary>The exact value only, with no wildcards.</summary>
+		Certutil = 0,
+		/// <summary>The exact value or else the next larger one.</summary>
+		BuildClient = 1,
+		/// <summary>The exact value, where * ? and ~ in the text searched for act as wildcards.</summary>
+		Checkpointer = 2,
+	}
+}

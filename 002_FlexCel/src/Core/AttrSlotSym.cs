@@ -123,49 +123,49 @@ namespace FlexCel.Core
         /// counts exponents, and CompareWith means a sign is allowed next. For example "1.5E-3"
         /// stays numeric, while "1.2.3", "1E2E3" or "1-2" drop out at the offending char.
         /// </summary>
-        private static bool SimpleTest2(char c, ref Conical state)
+        private static bool SimpleTest2(char c, ref TypeClass state)
         {
             // Saved before this char updates the state, so the caller learns whether the whole
             // token up to the previous char was numeric.
-            state.ChunkLower = state.Declare;
+            state.HasSecurity = state.OverheadValid;
 
-            if (!state.Declare) return ReadSByte(c);
+            if (!state.OverheadValid) return ReadSByte(c);
 
             // A leading dot counts toward the single dot allowed, so ".5" is accepted but ".5.1"
             // is not.
-            if (state.AllPluginTypes && c == '.')
+            if (state.TextViewList && c == '.')
             {
-                state.AllPluginTypes = false;
-                checked {state.DisposedValue++;}
-                state.CompareWith = false;
+                state.TextViewList = false;
+                checked {state.Specials++;}
+                state.SkipCheck = false;
                 return true;
             }
 
             if (ReadSByte(c))
             {
-                state.AllPluginTypes = false;
-                state.CompareWith = false;
+                state.TextViewList = false;
+                state.SkipCheck = false;
                 return true;
             }
 
             // On the first char, anything other than a digit or a dot means this token is not a
             // number.
-            if (state.AllPluginTypes)
+            if (state.TextViewList)
             {
-                state.Declare = false;
+                state.OverheadValid = false;
                 return false;
             }
 
-            state.AllPluginTypes = false;
+            state.TextViewList = false;
             if (c == 'e' || c == 'E')
             {
-                checked { state.GlobalFactory++; }
-                state.CompareWith = true;
+                checked { state.ArgType++; }
+                state.SkipCheck = true;
 
                 // Only one exponent is allowed.
-                if (state.GlobalFactory > 1)
+                if (state.ArgType > 1)
                 {
-                    state.Declare = false;
+                    state.OverheadValid = false;
                     return false;
                 }
                 else
@@ -176,25 +176,25 @@ namespace FlexCel.Core
             {
                 // A sign is accepted only straight after the exponent letter, as in "1E+5".
                 // Anywhere else it ends the number.
-                if (state.CompareWith)
+                if (state.SkipCheck)
                 {
-                    state.CompareWith = false;
+                    state.SkipCheck = false;
 				    return true;
                 }
             }
 
             if (c == '.')
             {
-                checked {state.DisposedValue++;}
+                checked {state.Specials++;}
                 // A second dot ends the number.
-                if (state.DisposedValue < 2)
+                if (state.Specials < 2)
                 {
-                    state.CompareWith = false;
+                    state.SkipCheck = false;
                     return true;
                 }
             }
 
-            state.Declare = false;
+            state.OverheadValid = false;
             return false;
 
         }
@@ -352,7 +352,7 @@ namespace FlexCel.Core
             char c = ' ';
             int qualifiedNamePosition = -1;
 
-            Conical aState = Conical.BindDouble();
+            TypeClass aState = TypeClass.IsHexDigit();
 
             while (IsOnSurface(ref c) && LoadResources(c, qualifiedNamePosition, ref aState))
             {
@@ -395,7 +395,7 @@ namespace FlexCel.Core
             }
 
 			// Only a token that was numeric up to its end is tried as a number.
-			if (aState.ChunkLower && Delete6(tName))
+			if (aState.HasSecurity && Delete6(tName))
 				return;
 
             if (EmitToVariable(tName))
@@ -557,7 +557,7 @@ namespace FlexCel.Core
         /// 127 are always accepted, so non-ASCII names scan through. ':' is taken only once (while
         /// qualifiedNamePosition &lt; 0), which gives "Name:Qualifier" forms.
         /// </summary>
-        private static bool LoadResources(char code, int qualifiedNamePosition, ref Conical state)
+        private static bool LoadResources(char code, int qualifiedNamePosition, ref TypeClass state)
         {
             bool ret = SimpleTest2(code, ref state);
             if (code > 127) return true;
@@ -1318,7 +1318,7 @@ namespace FlexCel.Core
             int nameBegin = SettingMatcher;
             char c = ' ';
 
-            Conical state = Conical.BindDouble();
+            TypeClass state = TypeClass.IsHexDigit();
 
             while (IsOnSurface(ref c) && LoadResources(c, 0, ref state)) UnApply();
             return MetadataHeader.Substring(nameBegin, checked(SettingMatcher - nameBegin));

@@ -3,7 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace FlexCel.Core
 {
     [SuppressMessage("Design", "CA1034:DoNotNestTypes", Scope = "type", Target = "FlexCel.Core.BoundInfo")]
-    class BoundInfo: EventsStream
+    class BoundInfo: BoxedCast
     {
         private BoundInfo() : base() {}
 
@@ -16,31 +16,31 @@ namespace FlexCel.Core
         /// Multiplies every number greater than zero across the range and returns the product
         /// together with the count of numbers.
         /// </summary>
-        internal override object HasModifierKey(PrepareAck BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, HttpSendPart FastModInsert, XshdRegexType SecondOne)
+        internal override object HasModifierKey(OrderLine BlobStorage, int ImExplicit, int OnSerializing, int ServiceCfg, int RotationY, int IndentChars, int IsProcessed, ProxyBase FastModInsert, SparkleWatcher SecondOne)
         {
             // 255 is used here as the "no error" value for err.
             const TFlxFormulaErrorValue NoError = (TFlxFormulaErrorValue)255;
 
-            OutlineParams(ref ImExplicit, ref OnSerializing, ref ServiceCfg, ref RotationY, ref IndentChars, ref IsProcessed);
+            SendRunnerPage(ref ImExplicit, ref OnSerializing, ref ServiceCfg, ref RotationY, ref IndentChars, ref IsProcessed);
             double fSum = 0;
             long lCnt = 0;
             for (int r = ImExplicit; r <= OnSerializing; r++)
             {
-                int rCnt = BlobStorage.DoRTBootstrap.GetRowCount(r);
+                int rCnt = BlobStorage.QuitRequested.GetRowCount(r);
                 for (int row = ServiceCfg; row <= IndentChars; row++)
                 {
                     // Rows past the last used row of this sheet hold no cells, so the rest of the
                     // rows are skipped.
                     if (row > rCnt) break;
 
-                    if (FastModInsert.FirstUpper && BlobStorage.DoRTBootstrap.GetRowHidden(r, row)) 
+                    if (FastModInsert.FirstUpper && BlobStorage.QuitRequested.GetRowHidden(r, row)) 
                         continue;
 
                     // Walks the stored cells from the right, down to the first column of the
                     // range.
-                    for (int i = BlobStorage.DoRTBootstrap.ColToIndex(r, row, IsProcessed); i > 0; i--)
+                    for (int i = BlobStorage.QuitRequested.ColToIndex(r, row, IsProcessed); i > 0; i--)
                     {
-                        int col = BlobStorage.DoRTBootstrap.ColFromIndex(r, row, i);
+                        int col = BlobStorage.QuitRequested.ColFromIndex(r, row, i);
                         // A cell to the right of the range, or column 0, is skipped. A cell left
                         // of the range ends the row, since the walk only moves leftward.
                         if (col > IsProcessed || col == 0) continue;
@@ -49,7 +49,7 @@ namespace FlexCel.Core
 
                         TCellType cType;
                         TFlxFormulaErrorValue err;
-                        double d = BlobStorage.DoRTBootstrap.SimpleIntTest(r, row, col, i, FastModInsert, SecondOne, out cType, out err);
+                        double d = BlobStorage.QuitRequested.SimpleIntTest(r, row, col, i, FastModInsert, SecondOne, out cType, out err);
                         if (err != NoError)
                         {
                             // Errors are returned at once unless StartingTime says to ignore them.
@@ -127,16 +127,16 @@ namespace FlexCel.Core
                     {
                         if ((double)IsFreeOfCharge[i, j] <= 0) return TFlxFormulaErrorValue.ErrNum;
 
-                        if (r.HasCurrent == 0)
+                        if (r.TypeRole == 0)
                         {
-                            r.CreatedAt = (double)IsFreeOfCharge[i, j];
+                            r.TheThirdChain = (double)IsFreeOfCharge[i, j];
                         }
                         else
                         {
-                            r.CreatedAt *= (double)IsFreeOfCharge[i, j];
+                            r.TheThirdChain *= (double)IsFreeOfCharge[i, j];
                         }
 
-                        r.HasCurrent++;
+                        r.TypeRole++;
                     }
                 }
             }
@@ -149,16 +149,16 @@ namespace FlexCel.Core
         /// </summary>
         internal override void OpenAsync(SomeRegistry LockStatistics, double SelectionEnd)
         {
-            if (LockStatistics.HasCurrent == 0)
+            if (LockStatistics.TypeRole == 0)
             {
-                LockStatistics.CreatedAt = SelectionEnd;
+                LockStatistics.TheThirdChain = SelectionEnd;
             }
             else
             {
-                LockStatistics.CreatedAt *= SelectionEnd;
+                LockStatistics.TheThirdChain *= SelectionEnd;
             }
 
-            LockStatistics.HasCurrent++;
+            LockStatistics.TypeRole++;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Gathers, for a fixed threshold, the largest value below it, the count below it, the smallest
 	/// value at or above it, and the total count.
 	/// </summary>
-	internal class BsonRegex: DataDirectory
+	internal class BsonRegex: BoxedCast
 	{
 		private readonly double IsTrue;
 		internal BsonRegex(double Value)
@@ -16,29 +16,29 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, ArgModel SpecificFactDTO, ComplexItem FreqTypes)
+		internal override object ResetColor(OrderLine SpanPoint, string MonroeExPath, int NativeInner, int KeyWidth, int Endsection, int KeywordMap, int SkipReference, int CoreUplab, ProxyBase SpecificFactDTO, SparkleWatcher FreqTypes)
 		{		
-			OnLayerRemoved(ref  NativeInner, ref KeyWidth, ref Endsection, ref KeywordMap, ref SkipReference, ref CoreUplab);
+			SendRunnerPage(ref  NativeInner, ref KeyWidth, ref Endsection, ref KeywordMap, ref SkipReference, ref CoreUplab);
 
 			BreakStatement p = new BreakStatement();
 
 			for (int c = NativeInner; c <= KeyWidth; c++)
 			{
-				int rows = SpanPoint.StateComplete.GetRowCount(c);
+				int rows = SpanPoint.QuitRequested.GetRowCount(c);
 				for (int r = Endsection; r <= SkipReference; r++)
 				{
 					if (r > rows) break;
-					if (SpecificFactDTO.BracketRegex && SpanPoint.StateComplete.GetRowHidden(c, r)) continue; 
-					for (int n = SpanPoint.StateComplete.ColToIndex(c, r, CoreUplab); n > 0; n--)
+					if (SpecificFactDTO.BracketRegex && SpanPoint.QuitRequested.GetRowHidden(c, r)) continue; 
+					for (int n = SpanPoint.QuitRequested.ColToIndex(c, r, CoreUplab); n > 0; n--)
 					{
-						int col = SpanPoint.StateComplete.ColFromIndex(c, r, n);
+						int col = SpanPoint.QuitRequested.ColFromIndex(c, r, n);
 						if (col > CoreUplab) continue;
 						if (col == 0) continue;
 
 						if (col < KeywordMap) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = SpanPoint.StateComplete.NullableCasts(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
+						double cell = SpanPoint.QuitRequested.Adjust(c, r, col, n, SpecificFactDTO, FreqTypes, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{

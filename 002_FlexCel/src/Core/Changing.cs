@@ -6,18 +6,18 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Counts the areas in a reference.
 	/// </summary>
-	internal sealed class Changing: Asserts
+	internal sealed class Changing: SpecialMessage
 	{
 		private const TFlxFormulaErrorValue ErrUnknownState = (TFlxFormulaErrorValue)255;
 
-		internal Changing(int IOQueue,  LoggerCacheKey WaitForDebugger, GtkExtensions MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
+		internal Changing(int IOQueue,  TracedNode WaitForDebugger, AuthorityFake MaxHttpConnectionsPerServer):base(IOQueue, WaitForDebugger, MaxHttpConnectionsPerServer){}
 
 		#region Methods
-		internal override object ReadUInt16(CommandScript XmlString2, LeafMethodList AllowOd, DataReportBase GlobalData, PintaCore TimeToRun, Manifest InnerPort)
+		internal override object AddSubscriber(JpegFormat XmlString2, OrderLine AllowOd, BoxedCast GlobalData, ProxyBase TimeToRun, SparkleWatcher InnerPort)
 		{
 			DocumentLine range1;
 			object[,] Inner994 = null;
-			TFlxFormulaErrorValue ErrVal = IsTypeFunction.GetMimeMapping(XmlString2, AllowOd, TimeToRun, InnerPort, out range1, out Inner994, false);
+			TFlxFormulaErrorValue ErrVal = IsTypeFunction.DecompileNodes(XmlString2, AllowOd, TimeToRun, InnerPort, out range1, out Inner994, false);
 			if (ErrVal != ErrUnknownState) return ErrVal;
 
 			// A missing reference, or one with zero areas, yields #NULL! rather than 0.

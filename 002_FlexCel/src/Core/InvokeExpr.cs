@@ -7,7 +7,7 @@ namespace FlexCel.Core
     /// Adds the squared differences between the numbers in the arguments and a given mean, and counts them. <br />
     /// When text values are included, booleans count as numbers and strings count as 0.
     /// </summary>
-    internal class InvokeExpr: GetQuery
+    internal class InvokeExpr: BoxedCast
     {
         private readonly double _mean;
         private readonly bool _includeText;
@@ -17,9 +17,9 @@ namespace FlexCel.Core
             this._includeText = includeText;
         }
 
-        internal override object StartNode(Product data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, SettingsModule settings, CV_SourceFile source)
+        internal override object OnFailed(OrderLine data, string text, int sheet1, int sheet2, int row1, int col1, int row2, int col2, ProxyBase settings, SparkleWatcher source)
         {
-            GetQuery.AssignRenderer(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
+            BoxedCast.SendRunnerPage(ref sheet1, ref sheet2, ref row1, ref col1, ref row2, ref col2);
             SomethingB cached = null;
             // The key includes the mean and the settings, so a result is reused only for the same
             // area, mean and options.
@@ -27,28 +27,28 @@ namespace FlexCel.Core
             // Each text mode has its own cache kind, so results with and without text never mix.
             var cacheKind = (SqlCeDialect)(_includeText ? 5 : 6);
 
-            if (data.Broken.DisposeBuffer.GetOrSet(cacheKind, cacheKey, out cached)) return (cached);
+            if (data.QuitRequested.DisposeBuffer.GetOrSet(cacheKind, cacheKey, out cached)) return (cached);
             double sumSquares = 0.0;
             long count = 0;
 
             for (int r = sheet1; r <= sheet2; r++)
             {
-                int rc = data.Broken.GetRowCount(r);
+                int rc = data.QuitRequested.GetRowCount(r);
                 for (int c = row1; c <= row2; c++)
                 {
                     if (c > rc) break;
-                    if (settings.PrevLineStart && data.Broken.GetRowHidden(r, c)) continue;
+                    if (settings.PrevLineStart && data.QuitRequested.GetRowHidden(r, c)) continue;
 
                     //No need to sweep through all columns.
-                    for (int iCell = data.Broken.ColToIndex(r, c, col2); iCell > 0; iCell--)
+                    for (int iCell = data.QuitRequested.ColToIndex(r, c, col2); iCell > 0; iCell--)
                     {
-                        int cc = data.Broken.ColFromIndex(r, c, iCell);
+                        int cc = data.QuitRequested.ColFromIndex(r, c, iCell);
                         if (cc > col2 || cc == 0) continue;
                         if (cc < col1) break; // We already traversed from right to left, no need to keep searching.
 
                         TCellType ct;
                         TFlxFormulaErrorValue err;
-                        double val = data.Broken.SelectMany(r, c, cc, iCell, settings, source, out ct, out err);
+                        double val = data.QuitRequested.UpdateQuery(r, c, cc, iCell, settings, source, out ct, out err);
                         if (err != TFlxFormulaErrorValue.NoErr)
                         {
                             // An error returned here is never stored in the cache.
@@ -84,7 +84,7 @@ namespace FlexCel.Core
             cached = new SomethingB(sumSquares, count);
 
 
-            data.Broken.DisposeBuffer.LoadCodeFor(cacheKind, cacheKey, cached);
+            data.QuitRequested.DisposeBuffer.LoadCodeFor(cacheKind, cacheKey, cached);
             return cached;
         }
 
@@ -120,7 +120,7 @@ namespace FlexCel.Core
                     {
                         double diff = ((double)val) - _mean;
                         result.Ambcode += diff * diff;
-                        result.CacheFilePath++;
+                        result.TypeRole++;
                     }
                 }
             }
@@ -134,7 +134,7 @@ namespace FlexCel.Core
         internal override void ReadOffQueue(SomethingB target, double value)
         {
             target.Ambcode += (value - _mean) * (value - _mean);
-            target.CacheFilePath++;
+            target.TypeRole++;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// Aggregates numbers against a target: count below it, largest below it, smallest at or above
 	/// it, and total count; partial results from several ranges merge in BlobEquals.
 	/// </summary>
-	internal class LookupGroup: GetQuery
+	internal class LookupGroup: BoxedCast
 	{
 		private readonly double BytesToSkip;
 
@@ -15,32 +15,32 @@ namespace FlexCel.Core
 			BytesToSkip = OtherIds;
 		}
 
-		internal override object StartNode(Product IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, SettingsModule QueryTimeout, CV_SourceFile HasLayoutInfo)
+		internal override object OnFailed(OrderLine IsGeneral, string DisplayName, int DefaultTitle, int BundleState, int TomorrowLower, int Millisecond, int Claims, int EntireSurface, ProxyBase QueryTimeout, SparkleWatcher HasLayoutInfo)
 		{
-			AssignRenderer(ref DefaultTitle, ref BundleState, ref TomorrowLower, ref Millisecond, ref Claims, ref EntireSurface);
+			SendRunnerPage(ref DefaultTitle, ref BundleState, ref TomorrowLower, ref Millisecond, ref Claims, ref EntireSurface);
 
 			SlowStream Result = new SlowStream();
 
 			for (int col = DefaultTitle; col <= BundleState; col++)
 			{
-				int RowCount = IsGeneral.Broken.GetRowCount(col);
+				int RowCount = IsGeneral.QuitRequested.GetRowCount(col);
 				for (int r = TomorrowLower; r <= Claims; r++)
 				{
 					if (r > RowCount) break;
-					if (QueryTimeout.PrevLineStart && IsGeneral.Broken.GetRowHidden(col, r)) continue;
+					if (QueryTimeout.PrevLineStart && IsGeneral.QuitRequested.GetRowHidden(col, r)) continue;
 
 						// Walks existing cells from the rightmost index down, so columns past the
 						// right edge are skipped and the loop stops once it passes the left edge.
-						for (int ic = IsGeneral.Broken.ColToIndex(col, r, EntireSurface); ic > 0; ic--)
+						for (int ic = IsGeneral.QuitRequested.ColToIndex(col, r, EntireSurface); ic > 0; ic--)
 						{
-                            int c = IsGeneral.Broken.ColFromIndex(col, r, ic);
+                            int c = IsGeneral.QuitRequested.ColFromIndex(col, r, ic);
 							if (c > EntireSurface) continue;
 							if (c == 0) continue;
 							if (c < Millisecond) break;
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
-						double l = IsGeneral.Broken.SelectMany(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
+						double l = IsGeneral.QuitRequested.UpdateQuery(col, r, c, ic, QueryTimeout, HasLayoutInfo, out ct, out err);
 
 						// 255 means no error; with GlobalMsgId set, errors are ignored instead of
 						// returned.

@@ -9,7 +9,7 @@ namespace FlexCel.Core;
 /// A string with formatting runs. Each run says which font of the workbook the text uses from a character on.
 /// Rich strings compare by value.
 /// </summary>
-public sealed class TRichString : ICloneable, IComparable
+public sealed partial class TRichString : ICloneable, IComparable
 {
 	#region Fields
 	private string FValue;

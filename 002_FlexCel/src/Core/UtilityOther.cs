@@ -424,13 +424,4 @@ namespace FlexCel.Core
  
         void MediaDirective();
     }
-
-    internal struct CorSymVarFlag
-    {
-        public string DatabaseOpener;
-        public string LiteralInteger;
-        public string ThisAssembly;
-        public MockLayout Incoming;
-    }
-
 }

@@ -9,9 +9,9 @@ namespace FlexCel.XlsAdapter
 	/// call it from EndRemoval; record ids in the comments are those of the BIFF8 loader (BarCommand).
 	/// Where two methods take the same record (BuildTrie and CanBeEqual, for example), the flag that
 	/// EndRemoval gets picks the first of the pair when true and the second when false.
-	/// The same target exists under other names as TargetRuntime, fed by ResponseStatus (a copy of
-	/// BarCommand whose record switch matches BarCommand's case for case); each method names its
-	/// counterpart there, which routes the record to the sheet, its drawing or the globals.
+	/// TargetRuntime implements it: it routes each record to the sheet, its drawing or the globals.
+	/// Its methods took these names from the loaders; each comment names the method as it was called
+	/// by ResponseStatus (a copy of BarCommand whose record switch matches BarCommand's case for case).
 	/// </summary>
 	internal interface IBiffRecordTarget
 	{

@@ -4,7 +4,6 @@ using System.Text;
 using FlexCel.Core;
 using System.Diagnostics;
 using FlexCel.Render;
-using FlexCel.Pdf;
 using System.Drawing.Printing;
 using System.Diagnostics.CodeAnalysis;
 
@@ -15,24 +14,24 @@ namespace FlexCel.XlsAdapter
     /// workbook-level state. Nested objects are handled with stacks of targets and per-context
     /// state.
     /// </summary>
-    internal class TargetRuntime
+    internal class TargetRuntime : IBiffRecordTarget
     {
         [Borrower]
-        private NewImageDialog OrderedStage;
-        readonly Stack<NewImageDialog> ClassMeta = new Stack<NewImageDialog>();
+        private PersistentList OrderedStage;
+        readonly Stack<PersistentList> ClassMeta = new Stack<PersistentList>();
         private Configurator ChecksumSize;
         readonly Stack<Configurator> NewIn20 = new Stack<Configurator>();
 
         [Borrower]
-        private MasterWithList Facility;
+        private DtoType Facility;
         [Borrower]
-        private readonly IsNotPartial ActiveLambdas;
+        private readonly IndexOrder ActiveLambdas;
         [Borrower]
-        private readonly EnableAll FileContents;
+        private readonly FakeTableIndex FileContents;
         [Borrower]
         internal StreamResponse WasContentSet;
 
-        public TargetRuntime(NewImageDialog target, MasterWithList drawer, IsNotPartial partLocker, EnableAll driver, StreamResponse misc)
+        public TargetRuntime(PersistentList target, DtoType drawer, IndexOrder partLocker, FakeTableIndex driver, StreamResponse misc)
         {
             this.OrderedStage = target;
             this.Facility = drawer;
@@ -42,9 +41,9 @@ namespace FlexCel.XlsAdapter
             ChecksumSize = new Configurator();
         }
 
-        public void FileHandler(StagedTask ChartsTool)
+        public void ReplaceChar2(AddFilesTo7Zip ChartsTool)
         {
-            OrderedStage.Label4.CreateDataDto(FileContents, OrderedStage.Capacity, ChartsTool, OrderedStage.SpaRoom10 == TSheetType.Chart);
+            OrderedStage.EventUpdated.CreateDataDto(FileContents, OrderedStage.OpenId11, ChartsTool, OrderedStage.ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Chart);
         }
 
 		/// <summary>
@@ -52,33 +51,33 @@ namespace FlexCel.XlsAdapter
 		/// that object's view. Otherwise they go to the current sheet. The same rule holds for the
 		/// other Event0 checks below.
 		/// </summary>
-		internal void EndGetMessage(byte[] ADouble)
+		public void EmitCleanup(byte[] ADouble)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
             } else {
-                OrderedStage.Cnested.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
+                OrderedStage.RouteTries.Table1.SetAllHeaders(ArraySeq_byte.TestAddition(ADouble));
             }
 		}
 
-		internal void ShowErrorImage(byte[] SearchPattern)
+		public void ArrayToIList(byte[] SearchPattern)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
             } else {
-                OrderedStage.Cnested.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
+                OrderedStage.RouteTries.Table1.SetAllFooters(ArraySeq_byte.TestAddition(SearchPattern));
             }
 		}
 
 		/// <summary>
 		/// A null sheet from SpecAdd means the record belongs to no known sheet, and it is ignored.
 		/// </summary>
-		internal void XmlAndJson(byte[] TabIndex)
+		public void ResetSelection(byte[] TabIndex)
 		{
 			THeaderAndFooter hf;
-			BeforePipeline s;
+			VenueResponse s;
             LeafLabel.SpecAdd(TabIndex, OrderedStage, out hf, out s);
 
             if (s == null) return;
@@ -92,35 +91,35 @@ namespace FlexCel.XlsAdapter
             s.Table1.ScaleWithDoc = hf.ScaleWithDoc;
 		}
 
-		internal void ReadFlyweight(MouseHover Suspended)
+		public void RemoveLeft(ExitProcessor Suspended)
 		{
-			ExcelFile xls = ActiveLambdas.InitString;
-            ActiveLambdas.StringC.WriteTo(xls, FileContents, Suspended, false);
+			ExcelFile xls = ActiveLambdas.FileFormatVersion;
+            ActiveLambdas.HeaderDrawingGroup.WriteTo(xls, FileContents, Suspended, false);
 		}
 
-        internal void EmitWriteField()
+        public void ReadTypes()
         {
-            ActiveLambdas.Important = true;
+            ActiveLambdas._use1904Dates = true;
         }
 
-        internal void WriteImage(ConditionType IsNLogPresent, StopHost ErrorMessages)
+        public void BatchImpl(OptionsRoute IsNLogPresent, LayerActions ErrorMessages)
         {
-            Facility.PrimitiveTypes(new NancyContext(IsNLogPresent.AllUpper, IsNLogPresent.InitObj, ErrorMessages), IsNLogPresent.AbStreams, FileContents.GetMemberCall);
+            Facility.GetBit(new FooConnection(IsNLogPresent.Orbital, IsNLogPresent.Captures, ErrorMessages), IsNLogPresent.StatsPeriod, FileContents.LastPayload);
         }
 
-        internal void TryHandleCut(ConditionType IsRunning, BaseJob CorModule)
+        public void ContentsEqual(OptionsRoute IsRunning, Octicon CorModule)
         {
-            Facility.ReadUInt8(CorModule, IsRunning, FileContents.GetMemberCall);
+            Facility.AsMapped(CorModule, IsRunning, FileContents.LastPayload);
         }
 
         /// <summary>
         /// Starts a new drawing object. An earlier piece with a matching key gets re-applied before
         /// the object is placed.
         /// </summary>
-        internal void HasReaders(ConditionType LeaseId, TextEngine OpenWindows)
+        public void ParsePrototype(OptionsRoute LeaseId, CheckedExpr OpenWindows)
         {
             ChecksumSize.TypeOf = OpenWindows;
-            ChecksumSize.ClientFactory = LeaseId.AbStreams;
+            ChecksumSize.ClientFactory = LeaseId.StatsPeriod;
 
             ulong opCode;
             if (OpenWindows.ParseHundreds(out opCode))
@@ -133,7 +132,7 @@ namespace FlexCel.XlsAdapter
             }
 
             // For these three record codes, AsAlpha(false) is called before the object is placed.
-            switch (FileContents.EmptySelection.Combine)
+            switch (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1)
             {
                 case 0x00000021:
                 case 0x00000221:
@@ -143,7 +142,7 @@ namespace FlexCel.XlsAdapter
                 default:
                     break;
             }
-            WriteImage(LeaseId, OpenWindows);
+            BatchImpl(LeaseId, OpenWindows);
         }
 
         /// <summary>
@@ -151,7 +150,7 @@ namespace FlexCel.XlsAdapter
         /// file is invalid. The piece is stored under that key so that a later HasReaders with the
         /// same key can find it again.
         /// </summary>
-        internal void TestAddSet(ConditionType TheBool2, byte[] Counter1)
+        public void ToUInt(OptionsRoute TheBool2, byte[] Counter1)
         {
             if (ChecksumSize.TypeOf == null)
             {
@@ -165,74 +164,74 @@ namespace FlexCel.XlsAdapter
             }
             // The constants 10 and offset 8 match the layout of the piece buffer; changing them
             // changes how the stored data is read back.
-            ViewModel5 Info = new ViewModel5(FileContents.NumWritesBits, opCode, Counter1, 10, Counter1.InfoTest(8), OrderedStage.Capacity.HalfBlock);
+            ViewModel5 Info = new ViewModel5(FileContents.SetColor, opCode, Counter1, 10, Counter1.FindMethodInfo(8), OrderedStage.OpenId11.TimeSpanField);
             ChecksumSize.InnerValidator.SemErr(Info);
 
-            ChecksumSize.TypeOf.TestToJson(Info.Selecting, TheBool2.AbStreams, FileContents.IsOptional);
+            ChecksumSize.TypeOf.TestToJson(Info.Selecting, TheBool2.StatsPeriod, FileContents.IsOptional);
         }
 
 
-        internal void GetScheduler(BindResult TokenResponse)
+        public void QueryStructure(FakeObject TokenResponse)
         {
-            OrderedStage.EmptyParams.CreateDataDto(FileContents, OrderedStage.Capacity, TokenResponse, OrderedStage.SpaRoom10 == TSheetType.Chart);
+            OrderedStage.NonceLock.CreateDataDto(FileContents, OrderedStage.OpenId11, TokenResponse, OrderedStage.ybd5d52be74d44e0a9df1657eb8501f85 == TSheetType.Chart);
         }
 
-        internal void RedrawAll(SQLiteDelegate Artist)
+        public void CreatableTypes(Model3 Artist)
         {
-            ExcelFile xls = ActiveLambdas.InitString;
-            ActiveLambdas.UserAgent.WriteTo(xls, FileContents, Artist, false);
+            ExcelFile xls = ActiveLambdas.FileFormatVersion;
+            ActiveLambdas.DrawingGroup.WriteTo(xls, FileContents, Artist, false);
         }
 
-        internal void Extract(ConditionType Acknowledged, FilterInput ContainerType)
+        public void AddExpression(OptionsRoute Acknowledged, PopOperation ContainerType)
         {
-            OrderedStage.Journal.SetContent(new NancyContext(Acknowledged.AllUpper, 0, ContainerType), Acknowledged.AbStreams);
+            OrderedStage.PARAMS.JValueToString(new FooConnection(Acknowledged.Orbital, 0, ContainerType), Acknowledged.StatsPeriod);
         }
 
-        internal void DeclareLocal(IntPoint NoSkipPrompt)
+        public void WithConversion(CorSymVarFlag NoSkipPrompt)
         {
             OrderedStage.PreIncrement = NoSkipPrompt;
         }
 
-        internal void MiLightPurple(TaggerUtil IsAutoInc)
+        public void OnEventAsync(DateRequest IsAutoInc)
         {
-            FileContents.Iteration.ReadOverrides(IsAutoInc);
+            FileContents.RootKey.ReadOverrides(IsAutoInc);
         }
 
-        internal void LoadVimRc2(TypeIcon ThrowException)
+        public void ReadAttributes(Midpoint ThrowException)
         {
-            ActiveLambdas.MethodGroup.IsTestMethod(ThrowException);
+            ActiveLambdas.y20fb6cefc1e447b1ac9d2c6dff5049c1.IsNullOrEmpty(ThrowException);
         }
 
-        internal void SetChecksum(OpenInput GoBackToStart)
+        public void GetMaxPosition(FieldsSample GoBackToStart)
         {
             ActiveLambdas.StartIndex = GoBackToStart;
         }
 
-        internal void LogFormat(OpenInput IncludeLength)
+        public void GetBlobRequest(FieldsSample IncludeLength)
         {
             OrderedStage.TxtUsername = IncludeLength;
         }
 
-        internal void AssociateDH(WritePrepares ShouldIgnore)
+        public void WithState(ThreadScope ShouldIgnore)
         {
             ActiveLambdas.IsClosed = ShouldIgnore;
         }
 
-        internal void DerefWraps(OidExtensions Detector)
+        public void Test3x3(ParseMaster Detector)
         {
-            OrderedStage.NameTerminator = Detector;
+            OrderedStage.XmlOpenTag = Detector;
         }
 
-        internal void Expire(RequestStream AsNullableGuid)
+        public void GenTestForInts(DecimalLiteral AsNullableGuid)
         {
             if (ChecksumSize.TypeOf == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
-            ChecksumSize.TypeOf.IsConfirmed = AsNullableGuid;
+            ChecksumSize.TypeOf.id03f0af05382403e9b4d0325851df9a7 = AsNullableGuid;
         }
 
-        internal void ToGuid(ConditionType WriteLineImpl, GeneralItemDto NotOrdered)
+        public void BeforeMethod(OptionsRoute WriteLineImpl, FieldBase NotOrdered)
         {
             if (ChecksumSize.TypeOf == null)
             {
@@ -245,96 +244,96 @@ namespace FlexCel.XlsAdapter
         /// PostLiteral chooses the list: records that come between ToValue and BuildMap go to the
         /// LoginValidator mappings, and all others go to IsValidCss.
         /// </summary>
-        internal void TryGetByFirst(Shortie IsCompound)
+        public void CopyMetaData(XshdColor IsCompound)
         {
             if (ActiveLambdas.PostLiteral)
             {
-                ActiveLambdas.LoginValidator.Mappings.TestMapByte(IsCompound);
+                ActiveLambdas.ubf92da9c2a064f46a7c7ab52a460352f.Mappings.Teardown(IsCompound);
             } else {
-                ActiveLambdas.IsValidCss.TestMapByte(IsCompound);
+                ActiveLambdas.IsValidCss.Teardown(IsCompound);
             }
         }
 
         /// <summary>
         /// Sets the flag before routing, so this record and those after it go to the mappings list.
         /// </summary>
-        internal void ToValue(FileTarget Wanted)
+        public void SetTextEffects(HslColor Wanted)
         {            
             ActiveLambdas.PostLiteral = true;
-            TryGetByFirst(Wanted);
+            CopyMetaData(Wanted);
         }
 
         /// <summary>
         /// Routes this record first and clears the flag afterwards, so this closing record still
         /// joins the mappings list.
         /// </summary>
-        internal void BuildMap(CV_prmode AskForContent)
+        public void EnumModuleRefs(AnonymousType AskForContent)
         {
-            TryGetByFirst(AskForContent);
+            CopyMetaData(AskForContent);
             ActiveLambdas.PostLiteral = false;
         }
 
-        internal void PutPageImpl(EnumSpec Geolocation)
+        public void GetFullText(SimpleJson Geolocation)
         {
-            ActiveLambdas.LastChangeDate.GetFoldingsAt(Geolocation);
+            ActiveLambdas.HandleStale.GetFoldingsAt(Geolocation);
         }
 
-        internal void StylesheetData(OptionInfo PackageId)
+        public void TestReset(TableOperation PackageId)
         {
             WasContentSet.MainGrid.Add(PackageId);
         }
 
-        internal void WriteRaw(ETagRequest Component2)
+        public void ConnectTo(NullableInfo Component2)
 		{
             WasContentSet.Sizeof = Component2.DontCare;
             WasContentSet.DoMarkTask = Component2.TimeRemaining;
 		}
 
-        internal void GetReference(TypeInfoSpecs Sensitive)
+        public void SetIsRequired(LeafFieldList Sensitive)
         {
-            ActiveLambdas.ArgListAccess = Sensitive;
+            ActiveLambdas.ElementTypes = Sensitive;
         }
 
-        internal void OpenMethod(OsFlavor IsUnpausing)
+        public void DecodeBlob(StringUtils IsUnpausing)
         {
-            ActiveLambdas.ThreeSection.TestMapByte(IsUnpausing);
+            ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a.Teardown(IsUnpausing);
         }
 
-        internal void WriteReference(ValueResolver CellEditor)
+        public void CurrentSearch3(UnfocusEffect CellEditor)
         {
-            ActiveLambdas.Chrome.TestMapByte(CellEditor);
+            ActiveLambdas.StateBlocked.Teardown(CellEditor);
         }
 
-        internal void FindElement(FieldBase FauxPrefixPath)
+        public void BeginObject(EmailSkill FauxPrefixPath)
         {
-            ActiveLambdas.Chrome.TestMapByte(FauxPrefixPath);
+            ActiveLambdas.StateBlocked.Teardown(FauxPrefixPath);
         }
 
-        internal void TrueAndFalse(ModuleReader EmployeeId)
+        public void AppendPrintTo(BigInt EmployeeId)
         {
-            ActiveLambdas.Chrome.TestMapByte(EmployeeId);
+            ActiveLambdas.StateBlocked.Teardown(EmployeeId);
         }
 
-        internal void CtorFull(CommandBuilder SubString)
+        public void CheckGeneral(UniquePolicy SubString)
         {
-            ActiveLambdas.ExplicitThis.TestMapByte(SubString);
+            ActiveLambdas.x91e85804bfc34ef987f68cd61f21e99f.Teardown(SubString);
         }
 
-        internal void TestTwoSymbols(DataBuffer ImplAttributes)
+        public void TestMapGuid(MyBitVector ImplAttributes)
         {
-            ActiveLambdas.Initializers.MarshalParamTo(ImplAttributes);
+            ActiveLambdas.x553f851de2e0419b90221a7849eb66d3.MarshalParamTo(ImplAttributes);
         }
 
-        internal void DivMod(JobKey DateTime2)
+        public void StartDrag(SparkleGit DateTime2)
         {
-            ActiveLambdas.CopyAborted = DateTime2;
+            ActiveLambdas.PositionEvent = DateTime2;
         }
 
         /// <summary>
         /// A FakeRequest target keeps its own copy of the value. When WriteAsXml is true, the
         /// record is stored as a generic one; otherwise it goes to the sheet's Capacity.
         /// </summary>
-        internal void UpdateState(JobKey BaseText)
+        public void VerifyBsonType(SparkleGit BaseText)
         {
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -343,25 +342,25 @@ namespace FlexCel.XlsAdapter
             }
             else if (FileContents.WriteAsXml())
             {
-                ParseFontStyle(BaseText);
+                GetStateAsync(BaseText);
             }
             else
             {
-                OrderedStage.Capacity.CopyAborted = BaseText;
+                OrderedStage.OpenId11.PositionEvent = BaseText;
             }
         }
 
-        internal void ParseFontStyle(Shortie ElementName)
+        public void GetStateAsync(XshdColor ElementName)
         {
-            OrderedStage.CryptoKeyStore.TestMapByte(ElementName);
+            OrderedStage.PixClose.Teardown(ElementName);
         }
 
-        internal void PutTimeout(TcpType NodeView)
+        public void CreateSeats(BecomeShutdown NodeView)
         {
             ActiveLambdas.LastRealChar = NodeView;
         }
 
-        internal void DoCreate(TcpType JsonConvert)
+        public void GetTagsFull(BecomeShutdown JsonConvert)
         {
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -370,11 +369,11 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                ParseFontStyle(JsonConvert);
+                GetStateAsync(JsonConvert);
             }
         }
 
-        internal void OnSave(LeafVarString Favorited)
+        public void NtlmEmailTest(InnerDest Favorited)
         {
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -383,18 +382,18 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                ParseFontStyle(Favorited);
+                GetStateAsync(Favorited);
             }
         }
 
-        internal void HistCount(UsingNamespace CultureName)
+        public void EmitAddressOf(TextType CultureName)
 		{
-            ActiveLambdas.Scheduler.TestMapByte(CultureName);
+            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.Teardown(CultureName);
 		}
 
-        internal void EvalOrExpr(AddressType DataPath)
+        public void GetConventions(AccountDebited DataPath)
         {
-            ActiveLambdas.Scheduler.GetSubSystem(DataPath);
+            ActiveLambdas.m120d6e2bb2c249b8899a1f9957758b9c.GetSubSystem(DataPath);
         }
 
         /// <summary>
@@ -404,56 +403,56 @@ namespace FlexCel.XlsAdapter
         {
             if (ChecksumSize.LoginName1 != null)
             {
-                ChecksumSize.LoginName1.TestCStringId(ActiveLambdas.Initializers, ActiveLambdas.ThreeSection);
+                ChecksumSize.LoginName1.TestCStringId(ActiveLambdas.x553f851de2e0419b90221a7849eb66d3, ActiveLambdas.bbd9ee7515c1646ecb777d518a9f9a49a);
             }
         }
 
-        internal void ToCairoColor(ConditionType ThrowToken, LogOnModel SpaceAsPlus)
+        public void SetRawValue(OptionsRoute ThrowToken, BinarySubtype SpaceAsPlus)
 		{
-			LabelSym32 ss = FileContents.Iteration.DrawBackground(LogWriter.ChildRulesTest(SpaceAsPlus.ToDecimal(OrderedStage.AmbiguousMatch, ref ProductsModule.DefaultCodecs)), null);
-            Facility.PrimitiveTypes(new NancyContext(ThrowToken.AllUpper, ThrowToken.InitObj, ss), ThrowToken.AbStreams, FileContents.GetMemberCall);
+			DisplayModel ss = FileContents.RootKey.Serialize(LogWriter.ChildRulesTest(SpaceAsPlus.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint)), null);
+            Facility.GetBit(new FooConnection(ThrowToken.Orbital, ThrowToken.Captures, ss), ThrowToken.StatsPeriod, FileContents.LastPayload);
 		}
 
-        internal void TriggerPaused(ConditionType DoubleProperty, FileParameter CategoryName)
+        public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
         {
-            LabelSym32 ss = FileContents.Iteration.TakeShouldTake((TRichString)CategoryName.ToDecimal(OrderedStage.AmbiguousMatch, ref ProductsModule.DefaultCodecs), FileContents.CommandApprove);
-            Facility.PrimitiveTypes(new NancyContext(DoubleProperty.AllUpper, DoubleProperty.InitObj, ss), DoubleProperty.AbStreams, FileContents.GetMemberCall);
+            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint), FileContents.CommandApprove);
+            Facility.GetBit(new FooConnection(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
 
         }
 
 		/// <summary>
 		/// Skipped when GetMemberCall is set.
 		/// </summary>
-		internal void TryCommitAsync(ConditionType CommandText, StreamHelpers SingleEntry)
+		public void ReadOutPrompt(OptionsRoute CommandText, NoopConsumer SingleEntry)
 		{
-			if (FileContents.GetMemberCall != null) return;
-            OrderedStage.AmbiguousMatch.Substitute10(CommandText.AbStreams, SingleEntry);
+			if (FileContents.LastPayload != null) return;
+            OrderedStage.FindContact.CountChunks(CommandText.StatsPeriod, SingleEntry);
 		}
 
-        internal void WriteGuidHeap(FakeProducer BaseTimeUtc)
+        public void LanguageBind(ProcessState BaseTimeUtc)
         {
-            ActiveLambdas.VolumeInfo.TestMapByte(BaseTimeUtc);
+            ActiveLambdas.cb9de58909b4344b59871acec9239307c.Teardown(BaseTimeUtc);
         }
 
-        internal void ToClrType(PropertySpec ErrorImagePath)
+        public void CreateStub(StoreResponse ErrorImagePath)
         {
-            ActiveLambdas.VolumeInfo.BindProperty(ErrorImagePath);
+            ActiveLambdas.cb9de58909b4344b59871acec9239307c.BindProperty(ErrorImagePath);
         }
 
-        internal void ReadNDigits(NativeJob DeletedCount)
+        public void DrawChannel(LogWriterUtils DeletedCount)
         {
-            DeletedCount.ComputeHash(DeletedCount, OrderedStage.Maximize);
+            DeletedCount.ComputeHash(DeletedCount, OrderedStage.Executed);
         }
 
 		/// <summary>
 		/// The conditional-format holder is created on first use and reused by later records of the
 		/// same block.
 		/// </summary>
-		internal void InflateTypes(SurfaceDiff ExceptionCode)
+		public void FindToken(BlowUpModule ExceptionCode)
 		{
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.TheRights, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
             }
             ChecksumSize.LoginName1.GetTabArea(ExceptionCode);
 		}
@@ -462,7 +461,7 @@ namespace FlexCel.XlsAdapter
         /// These records extend a block that must already be open, so a missing holder counts as an
         /// invalid conditional format and is not created here.
         /// </summary>
-        internal void Install(BlackVal Dbtype, DateAuto Jersey, TextMap Jobgroup, BigDecimal IsSprite)
+        public void SetPoolSize(Startup Dbtype, PropertyCase Jersey, FlexCel.Core.CustomNonce Jobgroup, Router3 IsSprite)
         {
             if (ChecksumSize.LoginName1 == null)
             {
@@ -471,7 +470,7 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.LoginName1.IsDotNet(Dbtype, Jersey, Jobgroup, IsSprite);
         }
 
-        internal void FormatLocation(QualifiedType XrdsUrl, DateAuto IDoWork, TextMap IsAttribute, BigDecimal SpaPackage2)
+        public void ActiveFormTest(AnyNode XrdsUrl, PropertyCase IDoWork, FlexCel.Core.CustomNonce IsAttribute, Router3 SpaPackage2)
         {
             if (ChecksumSize.LoginName1 == null)
             {
@@ -480,142 +479,142 @@ namespace FlexCel.XlsAdapter
             ChecksumSize.LoginName1.ToCapiKeyBlob(XrdsUrl, IDoWork, IsAttribute, SpaPackage2);
         }
 
-        internal void TruncateDb(DiscardReader WhitelistHosts, BigDecimal SequentialId)
+        public void IgnoreOutput(GenInterface WhitelistHosts, Router3 SequentialId)
         {
             if (ChecksumSize.LoginName1 == null)
             {
-                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.TheRights, ActiveLambdas);
+                ChecksumSize.LoginName1 = new ConcreteObject(OrderedStage.ResetContent, ActiveLambdas);
             }
             ChecksumSize.LoginName1.DoDeactivated(WhitelistHosts, true, SequentialId);
         }
 
-		internal void FromRgba(QSimMeasure TheString1)
+		public void GetTheType(HostArg TheString1)
 		{
-            OrderedStage.LicenseLines.AddChange(TheString1);
+            OrderedStage.NoTitle.AddChange(TheString1);
 		}
 
-		internal void OnLoggingIn(MetadataReader SecondId)
+		public void ListOfNSSystem(MiscExtensions SecondId)
 		{
-            ManagedRegistry drv = OrderedStage.LicenseLines[OrderedStage.LicenseLines.ReadBson(new AttributeRoute())];
+            ManagedRegistry drv = OrderedStage.NoTitle[OrderedStage.NoTitle.ReadBson(new AttributeRoute())];
             drv.MoveCaret(FileContents, SecondId);
 		}
 
         /// <summary>
         /// Keeps the object so that a later SetElementName can attach its data to it.
         /// </summary>
-        internal void ExpandGitAcl(PackageObject RenewalDate)
+        public void SiteNameStatic(RelationType RenewalDate)
         {
             ChecksumSize.APIKEY = RenewalDate;
             OrderedStage.Annotations.EqualityTests(RenewalDate);
         }
         
-		internal void Asymmetric(byte[] ClosingBracket)
+		public void TestStructName(byte[] ClosingBracket)
 		{
-            OrderedStage.Paths.Salt2 = ClosingBracket.AddSupportedIn();
+            OrderedStage.DefaultUser.ValueOption = ClosingBracket.AddSupportedIn();
 		}
 
-		internal void MapToBsonValue(byte[] ReadEncoding)
+		public void TestGuidRefId(byte[] ReadEncoding)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.Secure = ReadEncoding.AbortCopy();
             } else {
-                OrderedStage.Cnested.Secure = ReadEncoding.AbortCopy();
+                OrderedStage.RouteTries.Secure = ReadEncoding.AbortCopy();
             }
 		}
 
-		internal void EnsurePositive(byte[] MaxBatchSize)
+		public void ParseNumberNaN(byte[] MaxBatchSize)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.TextTop = MaxBatchSize.AbortCopy();
             } else {
-                OrderedStage.Cnested.TextTop = MaxBatchSize.AbortCopy();
+                OrderedStage.RouteTries.TextTop = MaxBatchSize.AbortCopy();
             }
 		}
 
-		internal void ParsePaths(byte[] EnumBraceStyle)
+		public void JobPaused(byte[] EnumBraceStyle)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.BuiltInLibs = EnumBraceStyle.AbortCopy();
             } else {
-                OrderedStage.Cnested.BuiltInLibs = EnumBraceStyle.AbortCopy();
+                OrderedStage.RouteTries.BuiltInLibs = EnumBraceStyle.AbortCopy();
             }
 		}
 
-		internal void LastSearch1(byte[] JobInstance)
+		public void TestRgb(byte[] JobInstance)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.FinishButton = JobInstance.AbortCopy();
             } else {
-                OrderedStage.Cnested.FinishButton = JobInstance.AbortCopy();
+                OrderedStage.RouteTries.FinishButton = JobInstance.AbortCopy();
             }
 		}
 
-		internal void LookupIndexers(GenericContext ConceptId)
+		public void CreateTypeList(ResolveOptions ConceptId)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.CastConverters = ConceptId;
             } else {
-                OrderedStage.Cnested.CastConverters = ConceptId;
+                OrderedStage.RouteTries.CastConverters = ConceptId;
             }
 		}
 
-		internal void ETagHeader(Quoted ChunkNumber)
+		public void GetUnmanaged(WriteOperation ChunkNumber)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.MultiView.ButtonReset = ChunkNumber;
             } else {
-                OrderedStage.Cnested.ButtonReset = ChunkNumber;
+                OrderedStage.RouteTries.ButtonReset = ChunkNumber;
             }
 		}
 
-        internal void GetGraphAsync(byte[] TestLogger)
+        public void InitMembers(byte[] TestLogger)
         {
-            OrderedStage.Paths.WinExe = TestLogger.AddSupportedIn();
+            OrderedStage.DefaultUser.NoMutex = TestLogger.AddSupportedIn();
         }
 
-		internal void DefaultProfile(byte[] IsDisplayClass)
+		public void ToCode(byte[] IsDisplayClass)
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.MethodLists = IsDisplayClass.AddSupportedIn();
+                ChecksumSize.Event0.MultiView.MdFamORAssem = IsDisplayClass.AddSupportedIn();
             } else {
-                OrderedStage.Cnested.MethodLists = IsDisplayClass.AddSupportedIn();
+                OrderedStage.RouteTries.MdFamORAssem = IsDisplayClass.AddSupportedIn();
             }
 		}
 
-        internal void BlobSizeHeader(byte[] AnotherValue)
+        public void DoInit(byte[] AnotherValue)
         {
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.MultiView.TimedOut = AnotherValue.AddSupportedIn();
+                ChecksumSize.Event0.MultiView.SWITCH = AnotherValue.AddSupportedIn();
             }
             else
             {
-                OrderedStage.Cnested.TimedOut = AnotherValue.AddSupportedIn();
+                OrderedStage.RouteTries.SWITCH = AnotherValue.AddSupportedIn();
             }
         }
 
         /// <summary>
         /// When the loaded setting has IssueWrite set, both trigger flags are switched off.
         /// </summary>
-        internal void ForChild(byte[] DequeueCount)
+        public void DetectLoops(byte[] DequeueCount)
         {
-            SelectQuery C = DequeueCount.DeleteIfExists();
-            OrderedStage.Paths.Decision = C;
-            if (C.IssueWrite)
+            OrMatcher C = DequeueCount.DeleteIfExists();
+            OrderedStage.DefaultUser.MachineKeyImpl = C;
+            if (C.IncludesFilter)
             {
-                OrderedStage.LoadedTriggers.NodeStack = false;
-                OrderedStage.LoadedTriggers.CloseSource = false;
+                OrderedStage.LocalId.VisitedFile = false;
+                OrderedStage.LocalId.CloseSource = false;
             }
         }
 
-        internal void NormalizeUri(byte[] ADateTime)
+        public void ConfigureHttp(byte[] ADateTime)
         {
             if (ChecksumSize.Event0 != null)
             {
@@ -623,75 +622,75 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                OrderedStage.Attendees.RetryButton.XsrfCookieName = ADateTime.GenerateNewId();
+                OrderedStage.Cres3.StaticEvents.XsrfCookieName = ADateTime.GenerateNewId();
             }
         }
 
-		internal void DoReads(FocusHelper VisualElement)
+		public void DrawText(SubModule VisualElement)
 		{
             if (ChecksumSize.Event0 != null)
             {
-                ChecksumSize.Event0.Determiner.CommonStates.TestMapByte(VisualElement);
+                ChecksumSize.Event0.Determiner.CommonStates.Teardown(VisualElement);
             }
             else
             {
-                OrderedStage.Attendees.RetryButton.CommonStates.TestMapByte(VisualElement);
+                OrderedStage.Cres3.StaticEvents.CommonStates.Teardown(VisualElement);
             }
 		}
 
         /// <summary>
         /// A record that names a target is dropped when ExactInference finds nothing for it.
         /// </summary>
-        internal void GetFFuncType(RestfulService SkipDbVerify)
+        public void ArrayFloat(GeocodePoint SkipDbVerify)
         {
             if (SkipDbVerify.SmtpUserName)
             {
-                AwaitStatement Temp4 = OrderedStage.ExactInference(SkipDbVerify.TomorrowLower);
+                InputTypeModel Temp4 = OrderedStage.ExactInference(SkipDbVerify.TomorrowLower);
                 if (Temp4 == null) return;
-                Temp4.CommonStates.TestMapByte(SkipDbVerify);
+                Temp4.CommonStates.Teardown(SkipDbVerify);
             }
             else
             {
-                OrderedStage.Adaptor.TestMapByte(SkipDbVerify);
+                OrderedStage.Adaptor.Teardown(SkipDbVerify);
             }
         }
 
-        internal void SetKeyColumns(BsonDouble IdConvention)
+        public void SetRawPosition(PrepareInfo IdConvention)
         {
-            ActiveLambdas.LoadedSchemas.AskForEmail(IdConvention);
+            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.Int128Mul(IdConvention);
         }
 
-        internal void HomogenizeEol(MyService AdminDistrict)
+        public void ArrangeCore(CheckIdWindow AdminDistrict)
         {
-            ActiveLambdas.LoadedSchemas.PutPage(AdminDistrict);
+            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.PatchRawCode(AdminDistrict);
         }
 
-        internal void PrettyPrint(HelpActions TextSnapshot)
+        public void PointToPalette(ObjectData TextSnapshot)
         {
-            ActiveLambdas.LoadedSchemas.ProcessAllFor(TextSnapshot);
+            ActiveLambdas.yab93a6a3b97042f5b838c8f62ac18b6e.FinalizeResult(TextSnapshot);
         }
 
-        internal void TestTDelegate(HttpBootstrap PapePolicies)
+        public void InNamespace(MessageBase PapePolicies)
         {
             ActiveLambdas.Attempt2 = PapePolicies;
         }
 
-        internal void GetTimeBefore(NLogEvents IsLinkMetaData)
+        public void GetXmlRoot(Entity3 IsLinkMetaData)
         {
             ActiveLambdas.SizeElement = IsLinkMetaData;
         }
 
-        internal void AddText(MyAsyncTarget IgnoreFailures)
+        public void UpdateEvent(MongoIndex IgnoreFailures)
         {
             ActiveLambdas.HEADER = IgnoreFailures;
         }
 
-        internal void PauseTrigger(LeafBClass NickNames)
+        public void PutAll(OptionInfo NickNames)
         {
             ActiveLambdas.StdOutWriter = NickNames;
         }
 
-        internal void CommandMode1(ChildWindow ExcludePaths)
+        public void HoldItem(ThreeExtension ExcludePaths)
         {
             ActiveLambdas.BtnClose = ExcludePaths;
         }
@@ -699,77 +698,77 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// FromObjectGuid grows the array, and the new value goes into the last slot it added.
 		/// </summary>
-		internal void TestIndexOf(RuntimeOS Localities)
+		public void AddProperties(MemberGetter Localities)
 		{
             ActiveLambdas.FromObjectGuid();
-            ActiveLambdas.ColorOutLow[ActiveLambdas.ColorOutLow.Length - 1] = Localities;
+            ActiveLambdas.ClauseHandlers[ActiveLambdas.ClauseHandlers.Length - 1] = Localities;
 		}
 
         /// <summary>
         /// Skipped when WriteAsXml is true.
         /// </summary>
-        internal void ReleaseMessage(RuntimeOS ShowExpander)
+        public void EnterIdle(MemberGetter ShowExpander)
         {
             if (FileContents.WriteAsXml()) return;
             ActiveLambdas.FromObjectGuid();
-            ActiveLambdas.ColorOutLow[ActiveLambdas.ColorOutLow.Length - 1] = ShowExpander;
+            ActiveLambdas.ClauseHandlers[ActiveLambdas.ClauseHandlers.Length - 1] = ShowExpander;
         }
         
 		/// <summary>
 		/// A new slot is added when there is no array yet, or when slot 0 is already filled; the
 		/// value then goes into the last slot.
 		/// </summary>
-		internal void GetFileStream(Richstatus FamilyName)
+		public void GetTooltip(ServerUpgraded FamilyName)
 		{
-            if (OrderedStage.HttpClient == null || OrderedStage.HttpClient[0].PageSize != null)
+            if (OrderedStage.IntentProperty == null || OrderedStage.IntentProperty[0].NicknameRow != null)
             {
-                OrderedStage.EditAndSet();
+                OrderedStage.ParseBlobEntry();
             }
-            OrderedStage.HttpClient[OrderedStage.HttpClient.Length - 1].PageSize = FamilyName;
+            OrderedStage.IntentProperty[OrderedStage.IntentProperty.Length - 1].NicknameRow = FamilyName;
             FamilyName.Phrase = OrderedStage is FakeRequest;
 		}
 
-		internal void GetSymReader(AFnImpl HandlesClause)
+		public void SpecAdd(AdalConfig HandlesClause)
 		{
-            OrderedStage.SymMethod.DefaultVersion = HandlesClause;
+            OrderedStage.SymMethod.StatIndex = HandlesClause;
 		}
 
-		internal void GetSpans6(MvxSourceStep IsEndElement)
+		public void FindConference(SavedTreeNode IsEndElement)
 		{
             if (ChecksumSize.Event0 != null)
             {
                 ChecksumSize.Event0.StaticFields.StopWatching(IsEndElement);
             } else {
-                OrderedStage.SymMethod.MsgAddEvent.StopWatching(IsEndElement);
+                OrderedStage.SymMethod.OriginalColor.StopWatching(IsEndElement);
             }
 		}
 
-		internal void Compile1(DispatchReader Coffeescript)
+		public void GetIncrement(ActivityEx Coffeescript)
 		{
-            OrderedStage.SymMethod.HmacLength = Coffeescript;
+            OrderedStage.SymMethod.Alias = Coffeescript;
 		}
 
-		internal void WriteRegex(BooleanAuto LifetimeEvent)
+		public void VerifyMatches(ReplayAdal LifetimeEvent)
 		{
-            OrderedStage.Paths.StartLocations = LifetimeEvent;
+            OrderedStage.DefaultUser.Trials = LifetimeEvent;
 		}
 
-		internal void DoFind(NamespaceInfo Predicate)
+		public void WaitForResult(ExitStatement Predicate)
 		{
-            OrderedStage.BannerArt.RepoPublic.TestMapByte(Predicate);
+            OrderedStage.BannerArt.RepoPublic.Teardown(Predicate);
 		}
 
-		internal void Example2(LeafLong CaretOpacity)
+		public void TestInt64RefId(MvxException CaretOpacity)
 		{
-            ActiveLambdas.FormatVersion.TestMapByte(CaretOpacity);
+            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(CaretOpacity);
 		}
 
-		internal void GetSystemMenu(HsvColor TestString)
+		public void LocateView(VaryByResource TestString)
 		{
-            ActiveLambdas.FormatVersion.TestMapByte(TestString);
+            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(TestString);
 		}
 
-		internal void ConvertText(MemberMapping Postpend)
+		public void PrintNode(HostMetaProxy Postpend)
 		{
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -778,11 +777,11 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                DoFind(Postpend);
+                WaitForResult(Postpend);
             }
         }
 
-		internal void CreateFrom(HttpService PurgingStorage)
+		public void ObjectEquals(JoinClause PurgingStorage)
 		{
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -791,11 +790,11 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                DoFind(PurgingStorage);
+                WaitForResult(PurgingStorage);
             }
         }
 
-        internal void AddBinding(SpriteImages OmitRootObject)
+        public void TestAppendText(MyObject OmitRootObject)
 		{
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -804,19 +803,19 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                DoFind(OmitRootObject);
+                WaitForResult(OmitRootObject);
             }
         }
 
 		/// <summary>
 		/// The record bytes are not read; its presence alone sets the flag.
 		/// </summary>
-		internal void AddTagSet(byte[] InputPolicy)
+		public void ExtractHeaders(byte[] InputPolicy)
 		{
-            OrderedStage.FooValue = true;
+            OrderedStage.IsIgnoreable = true;
 		}
 
-		internal void ReadTypeName(ConfigB FavoriteNumber)
+		public void OnProjections(EngineFactory FavoriteNumber)
 		{
             if (ChecksumSize.Event0 != null)
             {
@@ -824,10 +823,10 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                OrderedStage.Paths.DefaultCharset.LogProc(FavoriteNumber);
+                OrderedStage.DefaultUser.Dialog.LogProc(FavoriteNumber);
             }
         }
-        internal void RemoveLink(CharacterInput TheInt2)
+        public void MixedUnits(QuartzThread TheInt2)
         {
             if (ChecksumSize.Event0 != null)
             {
@@ -835,49 +834,49 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                OrderedStage.Paths.JobBlockTime.RemoveRecord(TheInt2);
+                OrderedStage.DefaultUser.UserGuid.RemoveRecord(TheInt2);
             }
         }
-        internal void IdentityTest1(InMemoryBus2 ByteBuffer)
+        public void AddRenderer(RealTimer ByteBuffer)
         {
-            OrderedStage.LoadedTriggers.TestEmptyArray(ByteBuffer);
+            OrderedStage.LocalId.TestEmptyArray(ByteBuffer);
         }
 
-        internal void TestDate(byte[] MaxForwards)
+        public void ReadReference(byte[] MaxForwards)
         {
-            OrderedStage.LoadedTriggers.Adjustments = MaxForwards.GenerateNewId();
+            OrderedStage.LocalId.Adjustments = MaxForwards.GenerateNewId();
         }
 
-        internal void Explain(byte[] PromptText)
+        public void FromAssembly(byte[] PromptText)
         {
-            OrderedStage.LoadedTriggers.SuccessMode = PromptText.GenerateNewId();
+            OrderedStage.LocalId.SuccessMode = PromptText.GenerateNewId();
         }
 
-        internal void NextInternal(WriterNode SelectAny)
+        public void ShouldMatch(HasBytes SelectAny)
         {
-            OrderedStage.Paths.CommandRemove = SelectAny;
+            OrderedStage.DefaultUser.Owner = SelectAny;
         }
 
-        internal void InputTypes(MutableClass LocalVarToken)
+        public void AllSentence(LeafFriendCls LocalVarToken)
         {
-            ActiveLambdas.CommandText.TestMapByte(LocalVarToken);
+            ActiveLambdas.CommandText.Teardown(LocalVarToken);
         }
 
-        internal void AddPart(PropertySig CardText)
+        public void TestSlaveOk(NoRootModule CardText)
         {
-            ActiveLambdas.CommandText.TestMapByte(CardText);
+            ActiveLambdas.CommandText.Teardown(CardText);
         }
 
-        internal void Initialise(MetaReader RenderResult)
+        public void RequestStartup(MethodPattern RenderResult)
         {
-            ActiveLambdas.JobName.TestMapByte(RenderResult);
+            ActiveLambdas.JobName.Teardown(RenderResult);
         }
 
         /// <summary>
         /// Opens an embedded object. Until SelectCalendar clears Event0, the records that check
         /// Event0 write into it.
         /// </summary>
-        internal void Relocate(DissocFn Comparison)
+        public void IndexedCall(LambdaBase Comparison)
         {
             ConsoleLogger xTestApp = OrderedStage.SubtractRole.GoPartial(Comparison);
             ChecksumSize.Event0 = xTestApp;
@@ -886,12 +885,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Closes the embedded object; its record is not read.
         /// </summary>
-        internal void SelectCalendar(SomeInput ExampleText)
+        public void NotifyWatches(ModelObject3 ExampleText)
         {
             ChecksumSize.Event0 = null;
         }
 
-        internal void MakeByteBlob(byte[] GuidId)
+        public void AddJob(byte[] GuidId)
         {
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -900,329 +899,329 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal void ProcessMessage(UrlCategory SelectNone)
+        public void GenerateCall(GeoJsonPoint SelectNone)
         {
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
             {
-                xyz.InlineKeyword.TestMapByte(SelectNone);
+                xyz.InlineKeyword.Teardown(SelectNone);
             }
             else
             {
-                ParseFontStyle(SelectNone);
+                GetStateAsync(SelectNone);
             }
         }
 
-        internal void TestVersion(InNamespaceFn AssertUser)
+        public void HandleMore(MockQnAMaker AssertUser)
         {
-            ParseFontStyle(AssertUser);
+            GetStateAsync(AssertUser);
         }
 
-        internal void IsChangeIntent(ExplicitBlock Encyclopedia)
+        public void FindModelType(EmbossEffect Encyclopedia)
         {
-            OrderedStage.IpDescr.FinallyScope = Encyclopedia;
+            OrderedStage.AllToDoItems.FinallyScope = Encyclopedia;
         }
 
-        internal void ArrayByte(ExplicitBlock Channels)
+        public void RemoveTask(EmbossEffect Channels)
         {
-            ActiveLambdas.HardwareId.AcceptPoolSize = Channels;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.TileSize = Channels;
         }
 
-        internal void IsClsCompliant(UpdateResult MetadataName)
+        public void TestPassives(PropertySig MetadataName)
         {
-            ActiveLambdas.HardwareId.Trace = MetadataName;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.Atypes = MetadataName;
         }
 
         /// <summary>
         /// The target can be null inside a nested context, so these records are dropped when there
         /// is no sheet.
         /// </summary>
-        internal void StopTotal(CommandC HomePath)
+        public void ParseOnes(DataBuilder HomePath)
         {
             if (OrderedStage == null) return;
-            OrderedStage.IpDescr.Sha256Factory = HomePath;
+            OrderedStage.AllToDoItems.Sha256Factory = HomePath;
         }
 
-        internal void GetBySubject(BufferPage BadExtension)
+        public void DateHeader(CurvesData BadExtension)
         {
             if (OrderedStage == null) return;
-            OrderedStage.IpDescr.CommandDelete = BadExtension;
+            OrderedStage.AllToDoItems.CommandDelete = BadExtension;
         }
 
-        internal void SetRequest(ObjectScanner ToolWindow)
+        public void EvaluateTest(LookupTable ToolWindow)
         {
-            ActiveLambdas.HardwareId.KeyGenerator = ToolWindow;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.WaitTimeout = ToolWindow;
         }
 
-        internal void ByteArrays(ObjectScanner WrappedObject)
+        public void VisitNew(LookupTable WrappedObject)
         {
             if (OrderedStage == null) return;
-            OrderedStage.IpDescr.BindingModes = WrappedObject;
+            OrderedStage.AllToDoItems.AlreadyUsed = WrappedObject;
         }
 
         /// <summary>
         /// PdbException records are stored directly; all others go to the generic Watch list.
         /// </summary>
-        internal void TestQtz259(Shortie XOffset)
+        public void HasChanges(XshdColor XOffset)
         {
             PdbException Exp = XOffset as PdbException;
             if (Exp != null)
             {
-                OrderedStage.IpDescr.Rsclean = Exp;
+                OrderedStage.AllToDoItems.Rsclean = Exp;
             }
             else
             {
-                OrderedStage.Watch.TestMapByte(XOffset);
+                OrderedStage.Watch.Teardown(XOffset);
             }
         }
 
-        internal void QnATests(Shortie OwnerEmail)
+        public void CreateManifest(XshdColor OwnerEmail)
         {
-            ActiveLambdas.SpacePaths.TestMapByte(OwnerEmail);
+            ActiveLambdas.SpacePaths.Teardown(OwnerEmail);
         }
 
-        internal void EndBreakLease(RestClient RegisterMap)
+        public void LoWord(NonRequest RegisterMap)
         {
-            ActiveLambdas.LoginValidator.ReplyAction = RegisterMap;
+            ActiveLambdas.ubf92da9c2a064f46a7c7ab52a460352f.CommandStore = RegisterMap;
         }
 
-        internal void ToScalarList(HasBytes Recoverable)
+        public void SetupInsert(SeqReadResult Recoverable)
         {
-            ActiveLambdas.LoginValidator.HashVal = Recoverable;
+            ActiveLambdas.ubf92da9c2a064f46a7c7ab52a460352f.HashVal = Recoverable;
         }
 
-		internal void CastNegation(HasBytes NamedProperty)
+		public void GetBookmarks(SeqReadResult NamedProperty)
 		{
-            OrderedStage.Capacity.LoginValidator.HashVal = NamedProperty;
+            OrderedStage.OpenId11.ubf92da9c2a064f46a7c7ab52a460352f.HashVal = NamedProperty;
 		}
 
-        internal void ExpandCapacity(SomeEndpoint IsPublic)
+        public void GetPermissions(Interface IsPublic)
         {
-            ActiveLambdas.LoginValidator.DisposedPool = IsPublic;
+            ActiveLambdas.ubf92da9c2a064f46a7c7ab52a460352f.Impulse = IsPublic;
         }
 
-		internal void ParseAliasList(RawConnection Headers)
+		public void LoadTestModule(MethodAction Headers)
 		{
-            ActiveLambdas.HardwareId.CssSettings = Headers;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.YuiLoaderHttp = Headers;
 		}
 
-		internal void FormatLong(BaseTool EmailLink)
+		public void GetQueryOrForm(LockQueueInfo EmailLink)
 		{
-            ActiveLambdas.HardwareId.OrElse = EmailLink;
+            ActiveLambdas.d9f112f7b3848487fb23839572bb42e72.OrElse = EmailLink;
 		}
 
-		internal void MultipleItems(byte[] StartMode)
+		public void CreateTagCache(byte[] StartMode)
 		{
             ActiveLambdas.DesaturateOp = (THideObjects)(StartMode.GenerateNewId());
 		}
 
-		internal void Disassemble(byte[] CurrentDomain)
+		public void Route1(byte[] CurrentDomain)
 		{
-            ActiveLambdas.Route = CurrentDomain.AddSupportedIn();
+            ActiveLambdas.MarshalAs = CurrentDomain.AddSupportedIn();
 		}
 
-		internal void TestDouble(byte[] CorILFrame)
+		public void EndOfWord(byte[] CorILFrame)
 		{
-            ActiveLambdas.Digested = CorILFrame.AddSupportedIn();
+            ActiveLambdas.AnyOperand = CorILFrame.AddSupportedIn();
 		}
 
-		internal void GetBoolValue(byte[] BestFriend)
+		public void GetStructField(byte[] BestFriend)
 		{
-            ActiveLambdas.LastPunct = BestFriend.AddSupportedIn();
+            ActiveLambdas.Isinst = BestFriend.AddSupportedIn();
 		}
 
-		internal void MediaFeature(byte[] SendEmails)
+		public void GetPacks(byte[] SendEmails)
 		{
             ActiveLambdas.LogicalChild = !SendEmails.AddSupportedIn();
 		}
 
-		internal void ElementSizeOf(DerivedNew HostScreen)
+		public void TestMapSByte(_Instance HostScreen)
 		{
             ActiveLambdas.Changed = HostScreen;
 		}
 
-		internal void NoOtherStreams(HoganPipeline Drawable)
+		public void IntMinValue(JsonBuffer Drawable)
 		{
             ActiveLambdas.AllAccess = Drawable;
 		}
 
-		internal void GetJsonPadding(OpenListDialog SafePaths)
+		public void TestTarget(GetGateCount SafePaths)
 		{
             ActiveLambdas.ThreadExecutor = SafePaths;
 		}
 
-		internal void DockTarget(byte[] VarianceToken)
+		public void ProcessWrite(byte[] VarianceToken)
 		{
-            OrderedStage.Capacity.QuotedString.LogimelnoTrale = (TSheetCalcMode)VarianceToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.LogimelnoTrale = (TSheetCalcMode)VarianceToken.GenerateNewId();
 		}
 
-		internal void TestRedInfo(byte[] TildeToken)
+		public void ParseJSONArray(byte[] TildeToken)
 		{
-            OrderedStage.Capacity.QuotedString.ThreadRand = TildeToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.ThreadRand = TildeToken.GenerateNewId();
 		}
 
-		internal void FindNestedType(byte[] DataTypeId)
+		public void TestBackground(byte[] DataTypeId)
 		{
             ActiveLambdas.IdName = (int[])DataTypeId.AddSupportedIn();
 		}
 
-		internal void GetIdGenerator(NLogApiMerger TriggerFlags)
+		public void LogOutResponse(AboutPage TriggerFlags)
 		{
             ActiveLambdas.SearchMode = TriggerFlags;
 		}
 
-		internal void TestNameUnique(LeafOneMethod CompletionTime)
+		public void OnResumed(NotAService CompletionTime)
 		{
-            OrderedStage.Behavior.TestMapByte(CompletionTime);
+            OrderedStage.Behavior.Teardown(CompletionTime);
 		}
 
-		internal void CheckAll(LeafOneMethod Include)
+		public void ExtraMetaData(NotAService Include)
 		{
-            ActiveLambdas.BindingCreator.TestMapByte(Include);
+            ActiveLambdas.BindingCreator.Teardown(Include);
 		}
 
-		internal void NestedType(JContainer IsArbiterOnly)
+		public void ToCommit(ColorsFixture IsArbiterOnly)
 		{
             ActiveLambdas.DumpResponse2 = IsArbiterOnly;
 		}
 
-		internal void SkipWhitespace(LeafDimArray DateEntered)
+		public void GetRope(LiteralNode DateEntered)
 		{
-            ActiveLambdas.MediaTypeKey = DateEntered;
+            ActiveLambdas.Hierarchy = DateEntered;
 		}
 
-		internal void PerformTest(GenericArg Truncated)
+		public void LoadIcon(CoffGroupSym Truncated)
 		{
-            ActiveLambdas.ItemLayouts.TestMapByte(Truncated);
+            ActiveLambdas._sheetDictionary.Teardown(Truncated);
 		}
 
-		internal void ToBigInt(BoundedCache CONFUSED)
+		public void WriteNull(MapEntry CONFUSED)
 		{
-            ActiveLambdas.IsOneInteger.TestMapByte(CONFUSED);
+            ActiveLambdas.Validators.Teardown(CONFUSED);
 		}
 
-		internal void OnDragEnter(ScheduledTask Dependency)
+		public void TypeForwarder(ModelDto3 Dependency)
 		{
-            ActiveLambdas.CommitStampEnd.TestMapByte(Dependency);
+            ActiveLambdas.CommitStampEnd.Teardown(Dependency);
 		}
 
-		internal void StartDrag(InstanceOption ClientApp)
+		public void ResolveAsType(ParserState ClientApp)
 		{
-            ActiveLambdas.RoomType.TestMapByte(ClientApp);
+            ActiveLambdas.RoomType.Teardown(ClientApp);
 		}
 
-		internal void ForwardEmail(DestValue AppDomainID)
+		public void GetLastEpochs(Model4 AppDomainID)
 		{
-            ActiveLambdas.DefaultSchema.TestMapByte(AppDomainID);
+            ActiveLambdas.DefaultSchema.Teardown(AppDomainID);
 		}
 
-		internal void DeleteMin(Analytics Shield)
+		public void OnOrderUpdated(MainDialog Shield)
 		{
-            ActiveLambdas.MethodGroup.EndOfLine3(Shield);
+            ActiveLambdas.y20fb6cefc1e447b1ac9d2c6dff5049c1.EndOfLine3(Shield);
 		}
 
-		internal void BeginLoad(LeafArgList Queries)
+		public void AddRepository(NaiveUriRouter Queries)
 		{
             ActiveLambdas.LabelWidth = Queries;
 		}
 
-		internal void GenBoxReturn(APersistentSet CreatedForm)
+		public void ReadVariables(PersonOne CreatedForm)
 		{
             ActiveLambdas.Continuous = CreatedForm;
 		}
 
-		internal void GetElementKey(EquatableModel TypeFullName)
+		public void GetRandomBit(SqlDataContext TypeFullName)
 		{
             ActiveLambdas.GenericFailure = TypeFullName;
 		}
 
-		internal void ListContainers(byte[] IntoKeyword)
+		public void ArrayShort(byte[] IntoKeyword)
 		{
-            ActiveLambdas.QuotedString.JtSquare = (int[])IntoKeyword.AddSupportedIn();
+            ActiveLambdas.ForceJson.GuidField = (int[])IntoKeyword.AddSupportedIn();
 		}
 
-		internal void EndRemoval(byte[] IsNative)
+		public void TypesMatching(byte[] IsNative)
 		{
-            ActiveLambdas.QuotedString.CSharp4 = (int[])IsNative.AddSupportedIn();
+            ActiveLambdas.ForceJson.CSharp4 = (int[])IsNative.AddSupportedIn();
 		}
 
-		internal void TestInsert(byte[] Humidity)
+		public void FindIdProperty(byte[] Humidity)
 		{
-            ActiveLambdas.QuotedString.FooWaiter = Humidity.AbortCopy();
+            ActiveLambdas.ForceJson.FooWaiter = Humidity.AbortCopy();
 		}
 
-		internal void GetSafeModel(byte[] SitePrecedence)
+		public void DeleteCodeWiki(byte[] SitePrecedence)
 		{
-            ActiveLambdas.QuotedString.Loader = SitePrecedence.AddSupportedIn();
+            ActiveLambdas.ForceJson.Loader = SitePrecedence.AddSupportedIn();
 		}
 
-		internal void FontLoader(byte[] ThreadPoolType)
+		public void OnInit(byte[] ThreadPoolType)
 		{
-            OrderedStage.Paths.DarkColor = (int[])ThreadPoolType.AddSupportedIn();
+            OrderedStage.DefaultUser.MoveAllForward = (int[])ThreadPoolType.AddSupportedIn();
 		}
 
-        internal void QueueTask(MetadataTable EqualsKeyword)
+        public void GetCellBox(TimerType EqualsKeyword)
         {
-            OrderedStage.Paths.BinDirectory = EqualsKeyword;
+            OrderedStage.DefaultUser.ReplyIndex = EqualsKeyword;
         }
 
-		internal void SetDayExcluded(BsonToken Listeners)
+		public void SetHoleState(CookieValue Listeners)
 		{
-            OrderedStage.Paths.LoadFrom = Listeners;
+            OrderedStage.DefaultUser.ClientJoin = Listeners;
 		}
 
-		internal void DeleteFold1(HashSet Footer)
+		public void GetDoubleSign(FadeInFunction Footer)
 		{
-            OrderedStage.SymMethod.InlineObjects = Footer;
+            OrderedStage.SymMethod.Inclock = Footer;
 		}
 
-		internal void TestMapBoolean(ByteSerializer Participant)
+		public void Substitute8(AddressOp Participant)
 		{
-            OrderedStage.Navigation.TestMapByte(Participant);
+            OrderedStage.Navigation.Teardown(Participant);
 		}
 
-		internal void VisitTag(ArraySeq BookPrice)
+		public void IListSetItem(FakeEndpoint BookPrice)
 		{
             OrderedStage.GroupWatermark.InvalidGrant = BookPrice;
 		}
 
-		internal void AreAssignable(TransformToSsa AutoReload)
+		public void CreateField(CacheMiss AutoReload)
 		{
-            OrderedStage.GroupWatermark.Nearest.TestMapByte(AutoReload);
+            OrderedStage.GroupWatermark.Nearest.Teardown(AutoReload);
 		}
 
-		internal void UrlPolicy(HintAttribute ConsumedData)
+		public void UpdateName(ReplayNetwork ConsumedData)
 		{
-            OrderedStage.Attendees.EventType = ConsumedData;
+            OrderedStage.Cres3.EventType = ConsumedData;
 		}
 
 		/// <summary>
 		/// Routes the record by kind. Kind 2 goes to CallFilters only while that list is empty and
 		/// no embedded object is open; in every other case the record is dropped.
 		/// </summary>
-		internal void HasType(LuisEntities IsPinned)
+		public void PathCulture(SkillException IsPinned)
 		{
             switch (IsPinned.TestTwoInts())
             {
                 case 0:
-                    OrderedStage.Attendees.ServerTooBusy = IsPinned;
+                    OrderedStage.Cres3.ServerTooBusy = IsPinned;
                     return;
                 case 1:
-                    OrderedStage.Adaptor.TestMapByte(IsPinned);
+                    OrderedStage.Adaptor.Teardown(IsPinned);
                     return;
                 case 2:
-                    if (OrderedStage.Attendees.RetryButton.CallFilters.Changing == 0 && ChecksumSize.Event0 == null)
+                    if (OrderedStage.Cres3.StaticEvents.CallFilters.h3afd4e0c73584368a0ef42f3ce351f21 == 0 && ChecksumSize.Event0 == null)
                     {
-                        OrderedStage.Attendees.RetryButton.CallFilters.TestMapByte(IsPinned);
+                        OrderedStage.Cres3.StaticEvents.CallFilters.Teardown(IsPinned);
                         return;
                     }
                     break;
                 case 3:
-                    OrderedStage.Lpart.TypeIdentity.TestMapByte(IsPinned);
+                    OrderedStage.Lpart.TypeIdentity.Teardown(IsPinned);
                     return;
                 // Unknown kinds go to the generic CryptoKeyStore list instead of being lost.
                 default:
-                    OrderedStage.CryptoKeyStore.TestMapByte(IsPinned);
+                    OrderedStage.PixClose.Teardown(IsPinned);
                     break;
             }
 		}
@@ -1230,24 +1229,24 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Does work only when TwoFactorSms is null; any non-null value returns at once.
         /// </summary>
-        internal void CheckNotNull(byte[] EncryptedKey, OptionValue TwoFactorSms)
+        public void TestTwoInts(byte[] EncryptedKey, EnumClass TwoFactorSms)
         {
             if (TwoFactorSms != null) return;
 
-            OrderedStage.IpDescr.IsJson.GetSizes(EncryptedKey.NotOperator(TwoFactorSms));
+            OrderedStage.AllToDoItems.MaxFileAge.GetSizes(EncryptedKey.NotOperator(TwoFactorSms));
         }
 
-        internal void CanSetOptions(WCount AreChanged)
+        public void ReadAsXml(StopReader AreChanged)
         {
-            OrderedStage.Attendees.Prelude = AreChanged;
+            OrderedStage.Cres3.Prelude = AreChanged;
         }
 
-        internal void ReadTableHeap(ProcessHelper IsEmptyTag)
+        public void Asymmetric(TfBased IsEmptyTag)
         {
-            OrderedStage.Qubitization.TestMapByte(IsEmptyTag);
+            OrderedStage.Qubitization.Teardown(IsEmptyTag);
         }
 
-        internal void LogicalOrTest(ArrayRangeNode ShowIcon)
+        public void GetCORVersion(InvalidLogger ShowIcon)
         {
             OrderedStage.CommitAck = ShowIcon;
         }
@@ -1255,12 +1254,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// The record bytes are not read; its presence alone sets the flag.
         /// </summary>
-        internal void TestTake(byte[] MapBsonArrayTo)
+        public void PutValue(byte[] MapBsonArrayTo)
         {
-            OrderedStage.Attendees.UNQUOTE = true;
+            OrderedStage.Cres3.LastTop = true;
         }
 
-		internal void OnTabPress(byte[] OpenFileImpl)
+		public void DoReads(byte[] OpenFileImpl)
 		{
             if (ChecksumSize.Event0 != null)
             {
@@ -1268,48 +1267,48 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                OrderedStage.Cnested.Sharded = (GeoNearHits)OpenFileImpl.GenerateNewId();
+                OrderedStage.RouteTries.Sharded = (GeoNearHits)OpenFileImpl.GenerateNewId();
             }
 		}
 
-		internal void SendMail(MapEntry LogsDir)
+		public void StartReaders(KeywordExpr LogsDir)
 		{
             OrderedStage.OutAccess.HmacSha1 = LogsDir;
 		}
 
-		internal void ApplyWith(FileMatch SiteUrl)
+		public void VerifyHost(DictionaryKey SiteUrl)
 		{
-            OrderedStage.OutAccess.ReadDeferred.TestMapByte(SiteUrl);
+            OrderedStage.OutAccess.ReadDeferred.Teardown(SiteUrl);
 		}
 
-		internal void ReadCache(FileMatch CacheFilename)
+		public void AddCommand(DictionaryKey CacheFilename)
 		{
-            ActiveLambdas.FormatVersion.TestMapByte(CacheFilename);
+            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(CacheFilename);
 		}
 
-		internal void TestAllNulls(MemberProps IsTraceEnabled)
+		public void KillOperation(FluentAdapter IsTraceEnabled)
 		{
-            OrderedStage.OutAccess.ReadDeferred.TestMapByte(IsTraceEnabled);
+            OrderedStage.OutAccess.ReadDeferred.Teardown(IsTraceEnabled);
 		}
 
-        internal void IsNextToMargin(MemberProps LongValue)
+        public void GetShared(FluentAdapter LongValue)
         {
-            ActiveLambdas.FormatVersion.TestMapByte(LongValue);
+            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(LongValue);
         }
 
-		internal void TestTwoCs(SparkleFetcher IsLoaded)
+		public void NoData(ViewModel1 IsLoaded)
 		{
-            ActiveLambdas.FormatVersion.TestMapByte(IsLoaded);
+            ActiveLambdas.t3e1d0843a56e484faed8273c45e68680.Teardown(IsLoaded);
 		}
 
-        internal void EventProcessed(SparkleFetcher Frontbrakes)
+        public void IsMember(ViewModel1 Frontbrakes)
         {
-            OrderedStage.OutAccess.ReadDeferred.TestMapByte(Frontbrakes);
+            OrderedStage.OutAccess.ReadDeferred.Teardown(Frontbrakes);
         }
 
-        internal void GetOptions(SqlCeDialect WaitingForLock)
+        public void ConvertTo(JsonOutput WaitingForLock)
         {
-            OrderedStage.Lpart.TypeIdentity.TestMapByte(WaitingForLock);
+            OrderedStage.Lpart.TypeIdentity.Teardown(WaitingForLock);
             ChecksumSize.TopicPrompt = true;
         }
 
@@ -1319,50 +1318,50 @@ namespace FlexCel.XlsAdapter
         /// cleared, so later records no longer chain, and the record is cast to NamespaceInfo; the
         /// cast throws InvalidCastException if it is any other type.
         /// </summary>
-        internal void TriggersPaused(Shortie MovementType)
+        public void AutoFormatter(Performer MovementType)
         {
-            if (SqlCeDialect.TestOr(MovementType.Collation) && SqlCeDialect.TestOr(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
+            if (JsonOutput.TestOr(MovementType.k542bfec45a1343859f213b6c5a9a399b) && JsonOutput.TestOr(ChecksumSize.StateError) && ChecksumSize.TopicPrompt)
             {
-                OrderedStage.Lpart.TypeIdentity.TestMapByte(MovementType);
+                OrderedStage.Lpart.TypeIdentity.Teardown(MovementType);
             }
             else
             {
                 ChecksumSize.TopicPrompt = false;
-                DoFind((NamespaceInfo)MovementType);
+                WaitForResult((NamespaceInfo)MovementType);
             }
         }
 
-        internal void ToSByte(NamespaceInfo ForwardMessage)
+        public void ReadBinaryData(Performer ForwardMessage)
         {
-            DoFind(ForwardMessage);
+            WaitForResult(ForwardMessage);
         }
 
-		internal void PushWrapped(RouteParameter IsUnsafe)
+		public void TryHandleRedo(TaskCheckpoint IsUnsafe)
 		{
-            OrderedStage.MappingSource = IsUnsafe;
+            OrderedStage.BadPipe = IsUnsafe;
 		}
 
-		internal void ReadModules(BirthDate NotNullOne)
+		public void GetServer(ReaderChoice NotNullOne)
 		{
-            OrderedStage.Watch.TestMapByte(NotNullOne);
+            OrderedStage.Watch.Teardown(NotNullOne);
 		}
 
-		internal void ReadSignature(SessionMock CaretBlinkTime)
+		public void ParseThenBy(Foreach CaretBlinkTime)
 		{
-            OrderedStage.Adaptor.TestMapByte(CaretBlinkTime);
+            OrderedStage.Adaptor.Teardown(CaretBlinkTime);
 		}
 
-		internal void RemoveFolding(HttpEntity IntroSent)
+		public void RollbackTo(ThrowStatement IntroSent)
 		{
-            OrderedStage.Adaptor.TestMapByte(IntroSent);
+            OrderedStage.Adaptor.Teardown(IntroSent);
 		}
 
-		internal void Askpass(AnyNode ItemsInflight)
+		public void ArrayFields(FileInput ItemsInflight)
 		{
-            OrderedStage.Adaptor.TestMapByte(ItemsInflight);
+            OrderedStage.Adaptor.Teardown(ItemsInflight);
 		}
 		
-		internal void ShowMember(ConditionType RewriteHtml, RefSym2 WindowIsOpen)
+		public void ForAllSettings(OptionsRoute RewriteHtml, ClassWithArray WindowIsOpen)
 		{
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz != null)
@@ -1372,7 +1371,7 @@ namespace FlexCel.XlsAdapter
             }
             else
             {
-                ParseFontStyle(WindowIsOpen);
+                GetStateAsync(WindowIsOpen);
             }
 		}
 
@@ -1380,7 +1379,7 @@ namespace FlexCel.XlsAdapter
 		/// Applies per-item widths starting at index ParentElement; a value of zero or below leaves
 		/// that item untouched. For example ParentElement 4 with {0, 300} changes only item 5.
 		/// </summary>
-		internal void FakeMyMessages(int ParentElement, int[] Checklist)
+		public void TryHandleUndo(int ParentElement, int[] Checklist)
 		{
 			for (int i = 0; i < Checklist.Length; i++)
 			{
@@ -1399,22 +1398,22 @@ namespace FlexCel.XlsAdapter
 		/// depth 0 after the second 0A. The final FindDraftOrder reads the record past the closing
 		/// one.
 		/// </summary>
-		internal void UserSetupUrl(MvxApplicable Valufffff)
+		public void DisposeAll(MongoUser Valufffff)
 		{
             switch(Valufffff.WrapResult())
 			{
 				case TObjectType.Chart:
-                    if (FileContents.EmptySelection.Combine != 0x00000809) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);	
-					FileContents.SetPadding();
+                    if (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1 != 0x00000809) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);	
+					FileContents.HandlePatch();
 					int depth = 1;
 					while (depth > 0)
 					{
-						FileContents.FindDraftOrder();
-						FileContents.SetPadding();
-						if (FileContents.EmptySelection.Combine == 0x00000809) depth++;
-						if (FileContents.EmptySelection.Combine == 0x0000000A) depth--;
+						FileContents.SearchMulti();
+						FileContents.HandlePatch();
+						if (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1 == 0x00000809) depth++;
+						if (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1 == 0x0000000A) depth--;
 					}
-					FileContents.FindDraftOrder();					
+					FileContents.SearchMulti();					
 					break;
 				default:
 					// Any other object type reads nothing here.
@@ -1426,7 +1425,7 @@ namespace FlexCel.XlsAdapter
 		/// Only WMF and PNG pictures with a non-null UnitTest and non-null data are added; every
 		/// other type, or missing data, is dropped without error.
 		/// </summary>
-		internal void RShiftInteger(CFLAGSYM_FLAGS Declaration, System.Text.Encoding Combiner, int OAuthConsumers, TagController Capped, Wrapping InMemory)
+		public void ConvertInvoke(ExecuteMethod Declaration, System.Text.Encoding Combiner, int OAuthConsumers, CInt64Id Capped, GraphVizEdge InMemory)
 		{
             if (Declaration.UnitTest == null) return;
 			switch (Declaration.GetThisValue())
@@ -1441,11 +1440,11 @@ namespace FlexCel.XlsAdapter
             byte[] imgData = Declaration.UIHasLoaded();
 			if (imgData == null) return;
 
-            WithClause imgInfo = Declaration.UnitTest.ConstantName(Combiner, OAuthConsumers, ActiveLambdas.VolumeInfo, ActiveLambdas.HalfBlock, Capped, InMemory);
+            WithClause imgInfo = Declaration.UnitTest.ConstantName(Combiner, OAuthConsumers, ActiveLambdas.cb9de58909b4344b59871acec9239307c, ActiveLambdas.TimeSpanField, Capped, InMemory);
 
             // A null imgInfo is passed on as the false flag in AddConstraints, so the picture is
             // still added without the extra info.
-            OrderedStage.EmptyParams.AddIssue(Declaration.UnitTest.CornerRadius, imgData, Declaration.GetThisValue(), Declaration.AddConstraints(Declaration.UnitTest.Field3, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
+            OrderedStage.NonceLock.AddIssue(Declaration.UnitTest.CornerRadius, imgData, Declaration.GetThisValue(), Declaration.AddConstraints(Declaration.UnitTest.Field3, imgInfo != null, OAuthConsumers), false, null, OrderedStage, -1, null, false, imgInfo, TJpegOrientation.Normal, TSVGBlip.Empty);
 		}
 
 		/// <summary>
@@ -1453,14 +1452,14 @@ namespace FlexCel.XlsAdapter
 		/// at byte 2, so ids 0 to 0xFF use bytes 2 to 33 of a 34-byte range. An id of 240 or more
 		/// would index past the 32-byte array, so the upper bound is the only guard there.
 		/// </summary>
-		internal void SetGroups(byte[] OutputMode)
+		public void ExpandCapacity(byte[] OutputMode)
 		{
 			if (OutputMode.Length != 32) return;
 
-            for (int i = 0; i < OrderedStage.LoadedTriggers.MyString; i++)
+            for (int i = 0; i < OrderedStage.LocalId.m50db26dc5d8a4a94bba9adf8a383b504; i++)
 			{
-                SomeRegistry fmt = OrderedStage.LoadedTriggers.NotModified(i);
-                int cid = fmt.LastValue;
+                MyAsyncTarget fmt = OrderedStage.LocalId.GetArgs(i);
+                int cid = fmt.CommonShPaths;
 				if (cid >= 0 && cid <= 0xFF)
 				{
 					// Id 13 tests byte 2 + 13/8 = 3, bit 13 % 8 = 5. A set bit clears flag 0x02 on
@@ -1478,36 +1477,36 @@ namespace FlexCel.XlsAdapter
             OrderedStage.Graph = ToolbarOrder;                                    
         }
 
-		internal void WordBoundary3(AzureAdOptions BufferedOutput)
+		public void BuildTrie(CookieParser BufferedOutput)
 		{
-            ActiveLambdas.CanShutdown = BufferedOutput;
+            ActiveLambdas.secPathSegment = BufferedOutput;
 		}
 
-		internal void Comeback(AzureAdOptions Jobtype)
+		public void CanBeEqual(CookieParser Jobtype)
 		{
-            OrderedStage.CanShutdown = Jobtype;
+            OrderedStage.secPathSegment = Jobtype;
 		}
 
-		internal void DetachEvents(OuterDest IsExplicit)
+		public void IListInsert(NLogger IsExplicit)
 		{
             if (ChecksumSize.TypeOf == null)
             {
                 XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             }
-            ChecksumSize.TypeOf.RequestedBy = IsExplicit;
+            ChecksumSize.TypeOf.l09c8f38f4115436baa54236e13dc8bb7 = IsExplicit;
 		}
 
 		/// <summary>
 		/// Valid only while the last state code set by GetUserString is 440 and an object from
 		/// ExpandGitAcl is pending; in any other case the file is reported as invalid.
 		/// </summary>
-		internal void SetElementName(UshortParser RecordCount)
+		public void IsSize(LinearClamped RecordCount)
 		{
             if (ChecksumSize.StateError != 440) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-            PackageObject objPoint = ChecksumSize.APIKEY;
+            RelationType objPoint = ChecksumSize.APIKEY;
             if (objPoint != null)
             {
-                objPoint.Sequences = RecordCount;
+                objPoint.CatchExprs = RecordCount;
             }
             else
             {
@@ -1515,7 +1514,7 @@ namespace FlexCel.XlsAdapter
             }
 		}
 
-		internal void GetUserString(int IsWrapper)
+		public void FindTypeNode(int IsWrapper)
 		{
             ChecksumSize.StateError = IsWrapper;
 		}
@@ -1526,13 +1525,13 @@ namespace FlexCel.XlsAdapter
 		/// OnAgeChanging pops them. Each AutoHide must be matched by exactly one OnAgeChanging, or
 		/// the two stacks fall out of step and later records land in the wrong sheet.
 		/// </summary>
-		internal void AutoHide(NewImageDialog TimeExecution)
+		internal void AutoHide(PersistentList TimeExecution)
 		{
             ClassMeta.Push(OrderedStage);
             OrderedStage = TimeExecution;
             // Facility follows the target: a null target leaves it null, so handlers that use
             // Facility must not run until a real target is restored.
-            Facility = OrderedStage == null ? null : OrderedStage.AmbiguousMatch;
+            Facility = OrderedStage == null ? null : OrderedStage.FindContact;
 
             NewIn20.Push(ChecksumSize);
             // A fresh Configurator means nothing read for the outer sheet (open drawing,
@@ -1548,7 +1547,7 @@ namespace FlexCel.XlsAdapter
         internal void OnAgeChanging()
         {
             OrderedStage = ClassMeta.Pop();
-            Facility = OrderedStage == null ? null : OrderedStage.AmbiguousMatch;
+            Facility = OrderedStage == null ? null : OrderedStage.FindContact;
 
             ChecksumSize = NewIn20.Pop();
         }
@@ -1556,11 +1555,11 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Valid only on a FakeRequest target; any other sheet type makes the file invalid.
 		/// </summary>
-		internal void TryGetBySecond(JaggedArray IsSecure)
+		public void IsLoadAddress(EnumValues IsSecure)
 		{
             FakeRequest xyz = OrderedStage as FakeRequest;
             if (xyz == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
-            xyz.ColorDodge.SetHoleState(FileContents, IsSecure);
+            xyz.TokenMissing.SetHoleState(FileContents, IsSecure);
 		}
 	}
 }

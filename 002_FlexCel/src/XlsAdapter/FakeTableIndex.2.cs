@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		/// Names of the workbook, which formulas read while they are parsed.
 		/// </summary>
 		[Borrower]
-		protected readonly PropertyCase SetColor;
+		internal readonly PropertyCase SetColor;
 
 		/// <summary>
 		/// Context of the formulas being loaded.
@@ -76,7 +76,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Sheet references of the globals, which conditional format records read with their formulas.
 		/// </summary>
-		protected Router3 GcRequested { get { return Globals.yab93a6a3b97042f5b838c8f62ac18b6e; } }
+		internal Router3 GcRequested { get { return Globals.yab93a6a3b97042f5b838c8f62ac18b6e; } }
 
 		/// <summary>
 		/// Receives each record that the loader reads.
@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Checksum of the XF records read so far, which the XFCRC record is compared with.
 		/// </summary>
-		protected uint VerifierBox;
+		internal uint VerifierBox;
 		#endregion
 
 		#region Constructor

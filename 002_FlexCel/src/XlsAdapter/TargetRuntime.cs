@@ -127,7 +127,7 @@ namespace FlexCel.XlsAdapter
                 ViewModel5 Info;
                 if (ChecksumSize.InnerValidator.FindChain(opCode, out Info))
                 {
-                    OpenWindows.TestToJson(Info.Selecting, OpenWindows.VSTSResourceId, FileContents.IsOptional);
+                    OpenWindows.TestToJson(Info.Selecting, OpenWindows.VSTSResourceId, FileContents.GcRequested);
                 }
             }
 
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
                 case 0x00000021:
                 case 0x00000221:
                 case 0x00000236:
-                    FileContents.AsAlpha(false);
+                    FileContents.EndRemoval(null, false);
                     break;
                 default:
                     break;
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
             ViewModel5 Info = new ViewModel5(FileContents.SetColor, opCode, Counter1, 10, Counter1.FindMethodInfo(8), OrderedStage.OpenId11.TimeSpanField);
             ChecksumSize.InnerValidator.SemErr(Info);
 
-            ChecksumSize.TypeOf.TestToJson(Info.Selecting, TheBool2.StatsPeriod, FileContents.IsOptional);
+            ChecksumSize.TypeOf.TestToJson(Info.Selecting, TheBool2.StatsPeriod, FileContents.GcRequested);
         }
 
 
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
             {
                 xyz.Improved = BaseText;
             }
-            else if (FileContents.WriteAsXml())
+            else if (FileContents.GetCurFile())
             {
                 GetStateAsync(BaseText);
             }
@@ -415,7 +415,7 @@ namespace FlexCel.XlsAdapter
 
         public void TruncateAfter(OptionsRoute DoubleProperty, EmbedLevel CategoryName)
         {
-            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint), FileContents.CommandApprove);
+            DisplayModel ss = FileContents.RootKey.AssertEquality((TRichString)CategoryName.GetFakePeoples(OrderedStage.FindContact, ref FermionTerm.EntryPoint), FileContents.Resouces);
             Facility.GetBit(new FooConnection(DoubleProperty.Orbital, DoubleProperty.Captures, ss), DoubleProperty.StatsPeriod, FileContents.LastPayload);
 
         }
@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         public void EnterIdle(MemberGetter ShowExpander)
         {
-            if (FileContents.WriteAsXml()) return;
+            if (FileContents.GetCurFile()) return;
             ActiveLambdas.FromObjectGuid();
             ActiveLambdas.ClauseHandlers[ActiveLambdas.ClauseHandlers.Length - 1] = ShowExpander;
         }
@@ -1479,7 +1479,7 @@ namespace FlexCel.XlsAdapter
 
 		public void BuildTrie(CookieParser BufferedOutput)
 		{
-            ActiveLambdas.secPathSegment = BufferedOutput;
+            ActiveLambdas.CanShutdown = BufferedOutput;
 		}
 
 		public void CanBeEqual(CookieParser Jobtype)

@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 
         public void GetBlobRequest(FieldsSample IncludeLength)
         {
-            OrderedStage.TxtUsername = IncludeLength;
+            OrderedStage.CodeNameRecord = IncludeLength;
         }
 
         public void WithState(ThreadScope ShouldIgnore)
@@ -1012,7 +1012,7 @@ namespace FlexCel.XlsAdapter
 
 		public void CreateTagCache(byte[] StartMode)
 		{
-            ActiveLambdas.DesaturateOp = (THideObjects)(StartMode.GenerateNewId());
+            ActiveLambdas.TableNameRegex = (THideObjects)(StartMode.GenerateNewId());
 		}
 
 		public void Route1(byte[] CurrentDomain)
@@ -1067,7 +1067,7 @@ namespace FlexCel.XlsAdapter
 
 		public void LogOutResponse(AboutPage TriggerFlags)
 		{
-            ActiveLambdas.SearchMode = TriggerFlags;
+            ActiveLambdas.ClearOne = TriggerFlags;
 		}
 
 		public void OnResumed(NotAService CompletionTime)

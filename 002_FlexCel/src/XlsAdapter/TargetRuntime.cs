@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            // For these three record codes, AsAlpha(false) is called before the object is placed.
+            // For these three record codes, EndRemoval(null, false) is called before the object is placed.
             switch (FileContents.Digest.x48d8f661a6bd4c6493d6fb26a7a31ec1)
             {
                 case 0x00000021:
@@ -146,8 +146,8 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// A continuation piece needs an open object from HasReaders with a readable key, or the
-        /// file is invalid. The piece is stored under that key so that a later HasReaders with the
+        /// A continuation piece needs an open object from ParsePrototype with a readable key, or the
+        /// file is invalid. The piece is stored under that key so that a later ParsePrototype with the
         /// same key can find it again.
         /// </summary>
         public void ToUInt(OptionsRoute TheBool2, byte[] Counter1)
@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// PostLiteral chooses the list: records that come between ToValue and BuildMap go to the
+        /// PostLiteral chooses the list: records that come between SetTextEffects and EnumModuleRefs go to the
         /// LoginValidator mappings, and all others go to IsValidCss.
         /// </summary>
         public void CopyMetaData(XshdColor IsCompound)
@@ -330,7 +330,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// A FakeRequest target keeps its own copy of the value. When WriteAsXml is true, the
+        /// A FakeRequest target keeps its own copy of the value. When GetCurFile is true, the
         /// record is stored as a generic one; otherwise it goes to the sheet's Capacity.
         /// </summary>
         public void VerifyBsonType(SparkleGit BaseText)
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 		}
 
         /// <summary>
-        /// Keeps the object so that a later SetElementName can attach its data to it.
+        /// Keeps the object so that a later IsSize can attach its data to it.
         /// </summary>
         public void SiteNameStatic(RelationType RenewalDate)
         {
@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
 		}
 
         /// <summary>
-        /// Skipped when WriteAsXml is true.
+        /// Skipped when GetCurFile is true.
         /// </summary>
         public void EnterIdle(MemberGetter ShowExpander)
         {
@@ -873,7 +873,7 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Opens an embedded object. Until SelectCalendar clears Event0, the records that check
+        /// Opens an embedded object. Until NotifyWatches clears Event0, the records that check
         /// Event0 write into it.
         /// </summary>
         public void IndexedCall(LambdaBase Comparison)
@@ -1313,8 +1313,8 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// Follows on from GetOptions: the record stays with the TypeIdentity list only while both
-        /// codes pass TestOr and the flag set by GetOptions is still on. Otherwise the flag is
+        /// Follows on from ConvertTo: the record stays with the TypeIdentity list only while both
+        /// codes pass TestOr and the flag set by ConvertTo is still on. Otherwise the flag is
         /// cleared, so later records no longer chain, and the record is cast to NamespaceInfo; the
         /// cast throws InvalidCastException if it is any other type.
         /// </summary>
@@ -1497,8 +1497,8 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Valid only while the last state code set by GetUserString is 440 and an object from
-		/// ExpandGitAcl is pending; in any other case the file is reported as invalid.
+		/// Valid only while the last state code set by FindTypeNode is 440 and an object from
+		/// SiteNameStatic is pending; in any other case the file is reported as invalid.
 		/// </summary>
 		public void IsSize(LinearClamped RecordCount)
 		{

@@ -330,12 +330,12 @@ namespace FlexCel.XlsAdapter
         }
 
         /// <summary>
-        /// A FakeRequest target keeps its own copy of the value. When GetCurFile is true, the
+        /// A NewLineFinder target keeps its own copy of the value. When GetCurFile is true, the
         /// record is stored as a generic one; otherwise it goes to the sheet's Capacity.
         /// </summary>
         public void VerifyBsonType(SparkleGit BaseText)
         {
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.Improved = BaseText;
@@ -362,7 +362,7 @@ namespace FlexCel.XlsAdapter
 
         public void GetTagsFull(BecomeShutdown JsonConvert)
         {
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.UsedTypes = JsonConvert;
@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 
         public void NtlmEmailTest(InnerDest Favorited)
         {
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.LoopWhile = Favorited;
@@ -725,7 +725,7 @@ namespace FlexCel.XlsAdapter
                 OrderedStage.ParseBlobEntry();
             }
             OrderedStage.IntentProperty[OrderedStage.IntentProperty.Length - 1].NicknameRow = FamilyName;
-            FamilyName.Phrase = OrderedStage is FakeRequest;
+            FamilyName.Phrase = OrderedStage is NewLineFinder;
 		}
 
 		public void SpecAdd(AdalConfig HandlesClause)
@@ -770,7 +770,7 @@ namespace FlexCel.XlsAdapter
 
 		public void PrintNode(HostMetaProxy Postpend)
 		{
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.MonitoringBus = Postpend;
@@ -783,7 +783,7 @@ namespace FlexCel.XlsAdapter
 
 		public void ObjectEquals(JoinClause PurgingStorage)
 		{
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.PrefixElement = PurgingStorage;
@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
 
         public void TestAppendText(MyObject OmitRootObject)
 		{
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.Caret = OmitRootObject;
@@ -892,7 +892,7 @@ namespace FlexCel.XlsAdapter
 
         public void AddJob(byte[] GuidId)
         {
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.ReadDuration = GuidId.GenerateNewId();
@@ -901,7 +901,7 @@ namespace FlexCel.XlsAdapter
 
         public void GenerateCall(GeoJsonPoint SelectNone)
         {
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.InlineKeyword.Teardown(SelectNone);
@@ -1363,7 +1363,7 @@ namespace FlexCel.XlsAdapter
 		
 		public void ForAllSettings(OptionsRoute RewriteHtml, ClassWithArray WindowIsOpen)
 		{
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz != null)
             {
                 xyz.DeadLetter.TestFormatJ(WindowIsOpen);
@@ -1553,11 +1553,11 @@ namespace FlexCel.XlsAdapter
         }
 
 		/// <summary>
-		/// Valid only on a FakeRequest target; any other sheet type makes the file invalid.
+		/// Valid only on a NewLineFinder target; any other sheet type makes the file invalid.
 		/// </summary>
 		public void IsLoadAddress(EnumValues IsSecure)
 		{
-            FakeRequest xyz = OrderedStage as FakeRequest;
+            NewLineFinder xyz = OrderedStage as NewLineFinder;
             if (xyz == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
             xyz.TokenMissing.SetHoleState(FileContents, IsSecure);
 		}

@@ -6,7 +6,7 @@ namespace FlexCel.Core
 	/// What-if table lookup. It stores the offsets of the table's input cells relative to the
 	/// formula cell.
 	/// </summary>
-	internal class UndoStack: CountComparer
+	internal class UndoStack: IsTypeFunction
 	{
 		#region Constructors
 		internal UndoStack(int Models, int VisualLength):base(0)
@@ -19,13 +19,13 @@ namespace FlexCel.Core
 		#region Tokens
 		internal int RealNameOffset;
 		internal int TrueBlock;
-		internal override ProxyDetector ResponseNonce {get {return ProxyDetector.CharsAll;}}
+		internal override TracedNode CheckpointData {get {return TracedNode.CharsAll;}}
 		#endregion
 
 		#region Comparer
-		internal override bool WriteUInt64(CountComparer ExampleUrl)
+		internal override bool GetCursorPos(IsTypeFunction ExampleUrl)
 		{
-			if (!base.WriteUInt64(ExampleUrl)) return false;
+			if (!base.GetCursorPos(ExampleUrl)) return false;
 			UndoStack OldLocaleOnFree = ExampleUrl as UndoStack;
 			if (OldLocaleOnFree == null) return false;
 
@@ -35,46 +35,46 @@ namespace FlexCel.Core
 			return true;
 		}
 		#endregion
-		internal override object SendPhone(SetChannel IsWin32, Selector TypeUnderTest, BecomeMaster IsDisabled, SQLiteCommand TriggerFlags, SimpleObject GuidValue)
+		internal override object AddSubscriber(JpegFormat IsWin32, OrderLine TypeUnderTest, BoxedCast IsDisabled, ProxyBase TriggerFlags, SparkleWatcher GuidValue)
 		{
 			// Works on a copy of the evaluation context, so redirecting the input cells does not
 			// alter the caller's state.
-			SQLiteCommand sb1 = TriggerFlags.WriteEnumValue();
-			sb1.Lighten = TypeUnderTest.Indentation + 1;
+			ProxyBase sb1 = TriggerFlags.Redraw();
+			sb1.Lighten = TypeUnderTest.Emails + 1;
 			sb1.RegistryUrlKey = TypeUnderTest.SubFactories + 1;
-			sb1.InterfaceType = TypeUnderTest.Stopping;
-			if (TypeUnderTest.DefinesJson == null) return TFlxFormulaErrorValue.ErrNA;
+			sb1.InterfaceType = TypeUnderTest.CommandReject;
+			if (TypeUnderTest.QuitRequested == null) return TFlxFormulaErrorValue.ErrNA;
 			TCellAddress EmptyKeys, OnAuthenticate;
 			// Offsets are stored zero-based and passed one-based.
-			TXlsCellRange LateFrom = TypeUnderTest.DefinesJson.GetWhatIfTable(TypeUnderTest.Stopping, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
+			TXlsCellRange LateFrom = TypeUnderTest.QuitRequested.GetWhatIfTable(TypeUnderTest.CommandReject, RealNameOffset + 1, TrueBlock + 1, out EmptyKeys, out OnAuthenticate);
 			if (LateFrom == null) return TFlxFormulaErrorValue.ErrNA;
 
 			// When there is no row or column input cell, its reference is zeroed so RegisterCore
 			// can treat it as absent.
 			if (EmptyKeys != null)
 			{
-				sb1.Definition.XmlModeStack = TypeUnderTest.Stopping;
-				sb1.Definition.MyNullableInt = EmptyKeys.Row;
-				sb1.Definition.WhiteList = EmptyKeys.Col;
+				sb1.SharedCache.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.SharedCache.MyNullableInt = EmptyKeys.Row;
+				sb1.SharedCache.WhiteList = EmptyKeys.Col;
 			} 
 			else
 			{
-				sb1.Definition.XmlModeStack = 0;
-				sb1.Definition.MyNullableInt = 0;
-				sb1.Definition.WhiteList = 0;
+				sb1.SharedCache.XmlModeStack = 0;
+				sb1.SharedCache.MyNullableInt = 0;
+				sb1.SharedCache.WhiteList = 0;
 			}
 			
 			if (OnAuthenticate != null)
 			{
-				sb1.IsHealthy.XmlModeStack = TypeUnderTest.Stopping;
-				sb1.IsHealthy.MyNullableInt = OnAuthenticate.Row;
-				sb1.IsHealthy.WhiteList = OnAuthenticate.Col;
+				sb1.Coral.XmlModeStack = TypeUnderTest.CommandReject;
+				sb1.Coral.MyNullableInt = OnAuthenticate.Row;
+				sb1.Coral.WhiteList = OnAuthenticate.Col;
 			}
 			else
 			{
-				sb1.IsHealthy.XmlModeStack = 0;
-				sb1.IsHealthy.MyNullableInt = 0;
-				sb1.IsHealthy.WhiteList = 0;
+				sb1.Coral.XmlModeStack = 0;
+				sb1.Coral.MyNullableInt = 0;
+				sb1.Coral.WhiteList = 0;
 			}
 
 			// A table whose top row is not positive has no row above it for the input values, so
@@ -91,23 +91,23 @@ namespace FlexCel.Core
 
 			// With no row input, the column of the current cell is used directly. Otherwise the
 			// substituted value is read from the table's top row.
-			if (sb1.Definition.RegisterCore()) {topLeftCol = TypeUnderTest.SubFactories + 1; sb1.Interrupted = null;}
+			if (sb1.SharedCache.RegisterCore()) {topLeftCol = TypeUnderTest.SubFactories + 1; sb1.Interrupted = null;}
 			else
 			{
 				topLeftCol = right;
 
-				sb1.Interrupted = TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
+				sb1.Interrupted = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, left, TypeUnderTest.SubFactories + 1, -1, TriggerFlags, GuidValue);
 			} 
 
-			if (sb1.IsHealthy.RegisterCore()) {topLeftRow = TypeUnderTest.Indentation + 1; sb1.GuardFail = null;}
+			if (sb1.Coral.RegisterCore()) {topLeftRow = TypeUnderTest.Emails + 1; sb1.GuardFail = null;}
 			else
 			{
 				topLeftRow = left;
 
-				sb1.GuardFail = TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, TypeUnderTest.Indentation + 1, right, -1, TriggerFlags, GuidValue);
+				sb1.GuardFail = TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, TypeUnderTest.Emails + 1, right, -1, TriggerFlags, GuidValue);
 			} 
 
-			return TypeUnderTest.DefinesJson.AllLogs(TypeUnderTest.Stopping, topLeftRow, topLeftCol, -1, sb1, GuidValue);
+			return TypeUnderTest.QuitRequested.Adjust(TypeUnderTest.CommandReject, topLeftRow, topLeftCol, -1, sb1, GuidValue);
 		}
 	}
 }

@@ -19,6 +19,15 @@ namespace FlexCel.Core
 		/// <summary>Version number of the standard theme of Excel 2007 and 2010, as files store it (THEME record, defaultThemeVersion).</summary>
 		internal const int Version2007 = 124226;
 
+		/// <summary>Name of the theme.</summary>
+		public string Name { get; set; } = "Office Theme";
+
+		/// <summary>
+		/// The elements a theme may have after its theme elements (objectDefaults, extraClrSchemeLst, custClrLst,
+		/// extLst) as the XML read, one element each, written back unchanged after them; null for none.
+		/// </summary>
+		internal string[] ExtraXml;
+
 		/// <summary>Parts of the theme.</summary>
 		public TThemeElements Elements { get; set; }
 
@@ -50,12 +59,7 @@ namespace FlexCel.Core
 		public TTheme Clone()
 		{
 			TTheme result = (TTheme)MemberwiseClone();
-			TThemeFontScheme fs = Elements == null ? null : Elements.FontScheme;
-			result.Elements = new TThemeElements();
-			if (fs != null)
-			{
-				result.Elements.FontScheme = new TThemeFontScheme { Name = fs.Name, MajorFont = fs.MajorFont, MinorFont = fs.MinorFont };
-			}
+			result.Elements = Elements == null ? null : Elements.Clone();
 			return result;
 		}
 

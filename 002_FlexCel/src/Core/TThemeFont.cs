@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace FlexCel.Core
 {
 	/// <summary>
@@ -23,5 +25,11 @@ namespace FlexCel.Core
 
 		/// <summary>Font for complex scripts.</summary>
 		public TThemeTextFont ComplexScript { get; set; }
+
+		/// <summary>
+		/// The fonts for other scripts (the font elements of a theme file): each script name (Jpan, Hang, Arab, ...)
+		/// with its typeface, in the order of the file.
+		/// </summary>
+		internal readonly List<KeyValuePair<string, string>> ScriptFonts = new List<KeyValuePair<string, string>>();
 	}
 }

@@ -142,6 +142,39 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Theme
+		/// <summary>
+		/// Reads a theme part into the theme of a THEME record (its ForwardReader): name, colour scheme, font
+		/// scheme, format scheme and the elements after the theme elements. When fromPackage is true the theme part
+		/// is the one the main part of the package links to (the workbook of an xlsx file, the theme manager of the
+		/// package an xls THEME record holds), read with the part being read now kept aside; when it is false the
+		/// reader holds the theme document itself (the stock themes). A package with no theme part leaves the theme
+		/// as it was.
+		/// </summary>
+		internal void DeviceCodeADAL(LeafFieldList themeRecord, bool fromPackage)
+		{
+			if (themeRecord.ForwardReader == null) themeRecord.ForwardReader = new TTheme();
+			TTheme theme = themeRecord.ForwardReader;
+			if (!fromPackage)
+			{
+				ReadTheme(FReader, theme);
+				return;
+			}
+
+			FReader.CountIs2();
+			try
+			{
+				FReader.WriteKeyword();
+				ReadTheme(FReader, theme);
+			}
+			finally
+			{
+				FReader.DoAsPostAsync();
+			}
+		}
+
+		#endregion
+
 		#region Color map
 		/// <summary>
 		/// Theme color of a color map name (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.

@@ -217,6 +217,34 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Theme
+		/// <summary>
+		/// Writes the theme manager part, the main part of the package an xls THEME record holds (it links to the
+		/// theme part that UpdateContents(true) writes).
+		/// </summary>
+		internal void EmbedResources()
+		{
+			WriteThemeManager(FWriter, FNames);
+		}
+
+		/// <summary>
+		/// Writes the theme of the workbook as a theme part: linked from the theme manager when themePackage is true
+		/// (the package of an xls THEME record), from the workbook part otherwise (an xlsx file). A format scheme
+		/// that was never read (a theme made here) is the one of the standard theme.
+		/// </summary>
+		internal void UpdateContents(bool themePackage)
+		{
+			TTheme theme = FWorkbook._WorkbookData.ElementTypes.ForwardReader ?? new TTheme();
+			string standardFormatScheme = null;
+			LeafFieldList standard = null;
+			if (LeafFieldList.ReadUnicode(TTheme.Version2007, out standard) && standard.ForwardReader != null && standard.ForwardReader.Elements != null)
+			{
+				standardFormatScheme = standard.ForwardReader.Elements.FormatSchemeXml;
+			}
+			WriteTheme(FWriter, FNames, theme, standardFormatScheme, themePackage);
+		}
+		#endregion
+
 		#region Color map
 		/// <summary>
 		/// Name of a theme color in a color map (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.

@@ -1229,6 +1229,38 @@ namespace FlexCel.XlsAdapter
 			TTheme theme = GetThemeNoClone();
 			return theme == null ? null : theme.Clone();
 		}
+
+		/// <summary>
+		/// A color of the colour scheme of the workbook's theme.
+		/// </summary>
+		public override TDrawingColor GetColorTheme(TThemeColor themeColor)
+		{
+			TTheme theme = GetThemeNoClone();
+			TThemeColorScheme scheme = theme == null || theme.Elements == null ? null : theme.Elements.ColorScheme;
+			if (scheme == null) scheme = new TThemeColorScheme();
+			return scheme[themeColor];
+		}
+
+		/// <summary>
+		/// The color of the theme's colour scheme closest to a color (compared in the Lab space); distance gets the
+		/// square of how far they are.
+		/// </summary>
+		public override TThemeColor NearestColorTheme(TUIColor color, out double distance)
+		{
+			TLabColor target = color;
+			TThemeColor result = TThemeColor.None;
+			distance = double.MaxValue;
+			for (TThemeColor tc = TThemeColor.Background1; tc <= TThemeColor.FollowedHyperLink; tc++)
+			{
+				double d = target.DistanceSquared(GetColorTheme(tc).ToColor(this));
+				if (d < distance)
+				{
+					distance = d;
+					result = tc;
+				}
+			}
+			return result;
+		}
 		#endregion
 
 		#region User defined functions

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Minimum over ranges; one instance counts booleans as numbers and text as zero, the other
 	/// uses only numeric cells.
 	/// </summary>
-	internal class ExecutionState: HeadResponse
+	internal class ExecutionState: BoxedCast
 	{
 		private readonly bool IsSafe;
 
@@ -18,18 +18,18 @@ namespace FlexCel.Core
 			IsSafe= isSafe;
 		}
 
-		internal override object MakeCodedRID(Operator launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, SpecialsBag IsSystemSbeMsg, GreenFoo ValueFlags)
+		internal override object MakeCodedRID(OrderLine launchInfo, int Body, int JPEG, int Submembers, int SeenConstructor, int Links, int MethodName, ProxyBase IsSystemSbeMsg, SparkleWatcher ValueFlags)
 		{
 			IsString(ref Body, ref JPEG, ref Submembers, ref SeenConstructor, ref Links, ref MethodName);
 
 			double z = 0;
 			bool zNull = true;
-			CV_CFL_CODE id = new CV_CFL_CODE(Body, JPEG, Submembers, SeenConstructor, Links, MethodName, IsSystemSbeMsg);
+			MemberAccess id = new MemberAccess(Body, JPEG, Submembers, SeenConstructor, Links, MethodName, IsSystemSbeMsg);
 
 			// Each mode caches under its own table, so one mode never reads a minimum the other
 			// stored.
 			FieldRVATable ft = IsSafe ? FieldRVATable.Image : FieldRVATable.Sequence;
-			if (launchInfo.ErrorList.Factory.IsUriAllowable(ft, id, out z))
+			if (launchInfo.QuitRequested.Factory.IsUriAllowable(ft, id, out z))
 			{
 				return z;
 			}
@@ -38,21 +38,21 @@ namespace FlexCel.Core
 			z = 0;
 			for (int i = Body; i <= JPEG; i++)
 			{
-				int rC = launchInfo.ErrorList.GetRowCount(i);
+				int rC = launchInfo.QuitRequested.GetRowCount(i);
 				for (int j = Submembers; j <= Links; j++)
 				{
 					if (j > rC) break;
-					if (IsSystemSbeMsg.ExpectedTag && launchInfo.ErrorList.GetRowHidden(i, j)) continue;
-					for (int index = launchInfo.ErrorList.ColToIndex(i, j, MethodName); index > 0; index--)
+					if (IsSystemSbeMsg.ExpectedTag && launchInfo.QuitRequested.GetRowHidden(i, j)) continue;
+					for (int index = launchInfo.QuitRequested.ColToIndex(i, j, MethodName); index > 0; index--)
 					{
-						int c = launchInfo.ErrorList.ColFromIndex(i, j, index);
+						int c = launchInfo.QuitRequested.ColFromIndex(i, j, index);
 						if (c > MethodName || c == 0) continue;
 						if (c < SeenConstructor) break;
 
 						TCellType ct;
 						TFlxFormulaErrorValue err;
 
-						double val = launchInfo.ErrorList.BuildAllRoutes(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
+						double val = launchInfo.QuitRequested.Adjust(i, j, c, index, IsSystemSbeMsg, ValueFlags, out ct, out err);
 						// An error cell ends the whole call with that error unless the flag says
 						// to skip it.
 						if (err != TFlxFormulaErrorValue.ErrPending)
@@ -90,7 +90,7 @@ namespace FlexCel.Core
 			// from a real minimum of zero.
 			if (zNull) return null;
 
-			launchInfo.ErrorList.Factory.BindProperties(ft, id, z);
+			launchInfo.QuitRequested.Factory.BindProperties(ft, id, z);
 			return z;
 		}
 
@@ -102,14 +102,14 @@ namespace FlexCel.Core
 			double a = 0;
 			// A null side is a range with no numbers, so the other value is returned as it is.
 			if (dst == null) return Sae;
-			if(!ResourceLoader.DoMaxima(dst, out a, ReferenceHandling))
+			if(!IsTypeFunction.TryHandleChar(dst, out a, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}
 
 			double b = 0;
 			if (Sae == null) return dst;
-			if(!ResourceLoader.DoMaxima(Sae, out b, ReferenceHandling))
+			if(!IsTypeFunction.TryHandleChar(Sae, out b, ReferenceHandling))
 			{
 				return TFlxFormulaErrorValue.ErrValue;
 			}

@@ -6,34 +6,34 @@ using static FlexCel.Core.TFlxBuiltInFormulas;
 
 namespace FlexCel.Core
 {
-	internal class GoodDest : BecomeMaster
+	internal class GoodDest : BoxedCast
 	{
 		internal static readonly GoodDest InternalField = new GoodDest();
 
-		internal override object AsHandled(Selector Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, SQLiteCommand TypeSystem, SimpleObject CustomMapper)
+		internal override object AsHandled(OrderLine Projections, string IsReusable, int PendingRequest, int InputData, int MsgErrorDebit, int PayoutWalletType, int PayoutMethodType, int PayoutMethodId, ProxyBase TypeSystem, SparkleWatcher CustomMapper)
 		{
 
-			GetViewEngine(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
+			SendRunnerPage(ref PendingRequest, ref InputData, ref MsgErrorDebit, ref PayoutWalletType, ref PayoutMethodType, ref PayoutMethodId);
 			double result = 0;
 
 			for (int sheetIndex = PendingRequest; sheetIndex <= InputData; sheetIndex++)
 			{
-				int lSelMax1 = Projections.DefinesJson.GetRowCount(sheetIndex);
+				int lSelMax1 = Projections.QuitRequested.GetRowCount(sheetIndex);
 				for (int row = MsgErrorDebit; row <= PayoutMethodType; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (TypeSystem.GetCompletions && Projections.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
+					if (TypeSystem.Markers && Projections.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
 					// Cells are visited from the last column at or before the right edge back
 					// toward the left, so reaching a column left of the range ends the row.
-					for (int iCell = Projections.DefinesJson.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
+					for (int iCell = Projections.QuitRequested.ColToIndex(sheetIndex, row, PayoutMethodId); iCell > 0; iCell--)
 					{
-						int col = Projections.DefinesJson.ColFromIndex(sheetIndex, row, iCell);
+						int col = Projections.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= PayoutMethodId && col != 0)
 						{
 							if (col < PayoutWalletType) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value = Projections.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
+							double Value = Projections.QuitRequested.Adjust(sheetIndex, row, col, iCell, TypeSystem, CustomMapper, out cellType, out err);
 							if (err != NoError)
 							{
 								if (TypeSystem.ImportSym) continue;
@@ -57,17 +57,17 @@ namespace FlexCel.Core
 
 
 			double number1 = 0;
-			if (Expiry != null && !CountComparer.DefineProxy(Expiry, out number1, GlobalSettings))
+			if (Expiry != null && !IsTypeFunction.Whitespace(Expiry, out number1, GlobalSettings))
 				return ErrValue;
 
 			double number2 = 0;
-			if (AuthorSummary != null && !CountComparer.DefineProxy(AuthorSummary, out number2, GlobalSettings))
+			if (AuthorSummary != null && !IsTypeFunction.Whitespace(AuthorSummary, out number2, GlobalSettings))
 				return ErrValue;
 
 			return Sqrt((number1 * number1) + (number2 * number2));
 		}
 
-		internal override object AsAttachment(object[,] TextView)
+		internal override object Test1747Case2(object[,] TextView)
 		{
 			double result = 0;
 

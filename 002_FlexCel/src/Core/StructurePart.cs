@@ -400,11 +400,11 @@ namespace  FlexCel.Core
         private readonly double Awaiter;
         internal readonly bool LoopSym;
        
-        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, SpecialsBag Algorithm)
+        public CV_CFL_CODE(int RankCode, int NodeData, int FromAssetPath, int IsSorted, int SaveAll, int Requires, ProxyBase Algorithm)
             : this(RankCode, NodeData, FromAssetPath, IsSorted, SaveAll, Requires, 0.0, Algorithm)
         { }
 
-        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, SpecialsBag AddToDo)
+        public CV_CFL_CODE(int History, int XapFile, int NodeProvider, int Postcode, int ChildRules, int PersistNull, double ExpirationDate, ProxyBase AddToDo)
         {
             this.Placemark = History;
             this.FManaged = XapFile;
@@ -486,7 +486,7 @@ namespace  FlexCel.Core
         #endregion
     }
 
-    internal class NetworkTarget : HeadResponse
+    internal class NetworkTarget : BoxedCast
     {
         internal static readonly NetworkTarget EnglishOnly = new NetworkTarget();
         #region SeriesRanges
@@ -495,36 +495,36 @@ namespace  FlexCel.Core
         /// rescanning. An error cell returns early and is not cached, unless the option to skip
         /// errors is set.
         /// </summary>
-        internal override object MakeCodedRID(Operator FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, SpecialsBag Options, GreenFoo DisabledMnemonic)
+        internal override object MakeCodedRID(OrderLine FormulaString, int FileIndex, int SheetIndex, int Row, int Col, int ColInternal, int PtgCount, ProxyBase Options, SparkleWatcher DisabledMnemonic)
         {
             IsString(ref FileIndex, ref SheetIndex, ref Row, ref Col, ref ColInternal, ref PtgCount);
             double R;
 
             CV_CFL_CODE C = new CV_CFL_CODE(FileIndex, SheetIndex, Row, Col, ColInternal, PtgCount, Options);
-            if (FormulaString.ErrorList.Factory.IsUriAllowable(FieldRVATable.DeleteOnClose, C, out R)) 
+            if (FormulaString.QuitRequested.Factory.IsUriAllowable(FieldRVATable.DeleteOnClose, C, out R)) 
 				return R;
 
 			R = 0;
 			for (int CurrentSheet = FileIndex; CurrentSheet <= SheetIndex; CurrentSheet++)
 			{
-				int ColCount = FormulaString.ErrorList.GetRowCount(CurrentSheet);
+				int ColCount = FormulaString.QuitRequested.GetRowCount(CurrentSheet);
 				for (int CurrentRow = Row; CurrentRow <= ColInternal; CurrentRow++)
 				{
 					// Rows past the sheet's last used row have no cells, so scanning stops there.
 					if (CurrentRow > ColCount) break;
-                    if (Options.ExpectedTag && FormulaString.ErrorList.GetRowHidden(CurrentSheet, CurrentRow)) continue;
+                    if (Options.ExpectedTag && FormulaString.QuitRequested.GetRowHidden(CurrentSheet, CurrentRow)) continue;
 
 					// Walks the row's cells from the last column at or before PtgCount back toward
 					// Col, stopping once a column falls below Col.
-					for (int j = FormulaString.ErrorList.ColToIndex(CurrentSheet,CurrentRow, PtgCount); j > 0; j--)
+					for (int j = FormulaString.QuitRequested.ColToIndex(CurrentSheet,CurrentRow, PtgCount); j > 0; j--)
 					{
-						int col = FormulaString.ErrorList.ColFromIndex(CurrentSheet, CurrentRow, j);
+						int col = FormulaString.QuitRequested.ColFromIndex(CurrentSheet, CurrentRow, j);
 						if (col > PtgCount || col == 0) continue;
 						if (col < Col) break;
 
 						TCellType OutType;
 						TFlxFormulaErrorValue err;
-						double d = FormulaString.ErrorList.BuildAllRoutes(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
+						double d = FormulaString.QuitRequested.Adjust(CurrentSheet, CurrentRow, col, j, Options, DisabledMnemonic, out OutType, out err);
                         if (err != TFlxFormulaErrorValue.ErrUnknown)
                         {
                             if (Options.NotJoinMeeting) continue;
@@ -538,7 +538,7 @@ namespace  FlexCel.Core
 					}
 				}
 			}
-			FormulaString.ErrorList.Factory.BindProperties(FieldRVATable.DeleteOnClose, C, R);
+			FormulaString.QuitRequested.Factory.BindProperties(FieldRVATable.DeleteOnClose, C, R);
 	
 			return R;
 		}
@@ -553,10 +553,10 @@ namespace  FlexCel.Core
 
 			double Result1 = 0;
 			// null counts as 0. A value that cannot be converted gives #VALUE!.
-			if (A != null && !ResourceLoader.DoMaxima(A, out Result1, ComparingStrings))
+			if (A != null && !IsTypeFunction.TryHandleChar(A, out Result1, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 			double Result2 = 0;
-			if (B != null && !ResourceLoader.DoMaxima(B, out Result2, ComparingStrings))
+			if (B != null && !IsTypeFunction.TryHandleChar(B, out Result2, ComparingStrings))
 				return TFlxFormulaErrorValue.ErrValue;
 
 			return Result1 + Result2;

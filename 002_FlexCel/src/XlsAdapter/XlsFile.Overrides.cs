@@ -1242,23 +1242,24 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// The color of the theme's colour scheme closest to a color (compared in the Lab space); distance gets the
-		/// square of how far they are.
+		/// The color of the theme's colour scheme closest to a color (compared in the Lab space); distance gets how
+		/// far they are.
 		/// </summary>
 		public override TThemeColor NearestColorTheme(TUIColor color, out double distance)
 		{
 			TLabColor target = color;
 			TThemeColor result = TThemeColor.None;
-			distance = double.MaxValue;
+			double best = double.MaxValue;
 			for (TThemeColor tc = TThemeColor.Background1; tc <= TThemeColor.FollowedHyperLink; tc++)
 			{
 				double d = target.DistanceSquared(GetColorTheme(tc).ToColor(this));
-				if (d < distance)
+				if (d < best)
 				{
-					distance = d;
+					best = d;
 					result = tc;
 				}
 			}
+			distance = Math.Sqrt(best);
 			return result;
 		}
 		#endregion

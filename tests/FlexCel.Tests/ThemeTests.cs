@@ -9,8 +9,8 @@ namespace FlexCel.Tests
 {
 	/// <summary>
 	/// The theme part: the stock themes of EmptyThemes.zip read into a theme with its colour and font schemes, and a
-	/// theme written as the package of an xls THEME record and read back from it. The reader and writer are internal,
-	/// so they are called by name.
+	/// theme written as the package of an xls THEME record and read back from it, and the DrawingML fills and colours
+	/// the same writer gives shapes and charts. The reader and writer are internal, so they are called by name.
 	/// </summary>
 	public class ThemeTests
 	{
@@ -124,6 +124,36 @@ namespace FlexCel.Tests
 			TThemeColorScheme colors = new TTheme().Elements.ColorScheme;
 			Assert.Equal(0x4F81BD, colors[TThemeColor.Accent1].RGB);
 			Assert.ThrowsAny<FlexCelException>(() => colors[TThemeColor.None]);
+		}
+
+		[Fact]
+		public void FillsAreWrittenAsDrawingMLWithTheirColorTransforms()
+		{
+			TFillStyle solid = new TSolidFill(TDrawingColor.FromTheme(TThemeColor.Accent2, new[] { new TColorTransform(TColorTransformType.LumMod, 0.75) }));
+			TFillStyle gradient = new TGradientFill(null, true, TFlipMode.None,
+				new[] { new TDrawingGradientStop(0, TDrawingColor.FromRgb(0xFF0000)), new TDrawingGradientStop(1, TDrawingColor.FromSystem(TSystemColor.Window)) },
+				new TDrawingLinearGradient(90, false));
+			Assert.Equal("<a:spPr xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><a:solidFill><a:schemeClr val=\"accent2\"><a:lumMod val=\"75000\" /></a:schemeClr></a:solidFill></a:spPr>",
+				WriteFill(solid, true));
+			Assert.Equal("<a:spPr xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><a:gradFill rotWithShape=\"1\"><a:gsLst><a:gs pos=\"0\"><a:srgbClr val=\"FF0000\" /></a:gs>"
+				+ "<a:gs pos=\"100000\"><a:sysClr val=\"window\" lastClr=\"FFFFFF\" /></a:gs></a:gsLst><a:lin ang=\"5400000\" scaled=\"0\" /></a:gradFill></a:spPr>",
+				WriteFill(gradient, true));
+			Assert.Equal("<a:spPr xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\"><a:noFill /></a:spPr>", WriteFill(solid, false));
+		}
+
+		private static string WriteFill(TFillStyle fill, bool hasFill)
+		{
+			object names = Call(T("FlexCel.XlsAdapter.RtlPlugin"), "ThenOutputIs", null, false);
+			MemoryStream ms = new MemoryStream();
+			using (IDisposable writer = (IDisposable)Activator.CreateInstance(T("FlexCel.XlsAdapter.DiskIo"), null, true, false, names))
+			{
+				Call(writer.GetType(), "CompileModule", writer, ms, new UTF8Encoding(false));
+				writer.GetType().GetField("Distribution", Any).SetValue(writer, "a");
+				Call(writer.GetType(), "AsDirectInsert", writer, "spPr", "a", "http://schemas.openxmlformats.org/drawingml/2006/main");
+				Call(T("FlexCel.XlsAdapter.NullProcessor"), "WriteFill", null, writer, fill, hasFill, null);
+				Call(writer.GetType(), "GetLocals", writer);
+			}
+			return Encoding.UTF8.GetString(ms.ToArray());
 		}
 	}
 }

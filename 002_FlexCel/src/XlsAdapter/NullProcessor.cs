@@ -245,6 +245,63 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Fills
+		/// <summary>
+		/// Writes the fill of a shape or chart element (inside its spPr): noFill, solidFill, gradFill, pattFill,
+		/// grpFill or blipFill.
+		/// </summary>
+		internal void OnInlineString(TFillStyle fill, bool hasFill)
+		{
+			WriteFill(FWriter, fill, hasFill, WriteBlipFill);
+		}
+
+		private static readonly string[] RectAlignNames = { "tl", "t", "tr", "l", "ctr", "r", "bl", "b", "br" };
+
+		/// <summary>
+		/// A picture fill: the blip links to its image (an image of the workbook's store by its index, other image
+		/// bytes as a part of their own), then the part of the image used and how it is stretched or tiled.
+		/// </summary>
+		private void WriteBlipFill(TBlipFill fill)
+		{
+			FWriter.FindNextTool("blipFill", false);
+			FWriter.FormatList("dpi", fill.Dpi, 0);
+			FWriter.ClassStart("rotWithShape", fill.RotateWithShape);
+			FWriter.FindNextTool("blip", false);
+			TBlip blip = fill.Blip;
+			if (blip != null)
+			{
+				bool inStore = blip.BlipIndex > 0;
+				if (inStore || blip.PictureData != null)
+				{
+					IsHostInList(FWriter, blip.ContentType, blip.BlipIndex, inStore ? null : blip.PictureData, true);
+				}
+			}
+			FWriter.BothWays();
+			if (fill.SourceRect.HasValue) WriteRelativeRect(FWriter, "srcRect", fill.SourceRect.Value);
+
+			TBlipFillTile tile = fill.FillMode as TBlipFillTile;
+			TBlipFillStretch stretch = fill.FillMode as TBlipFillStretch;
+			if (tile != null)
+			{
+				FWriter.FindNextTool("tile", false);
+				FWriter.CreateForm("tx", tile.OffsetX.Emu);
+				FWriter.CreateForm("ty", tile.OffsetY.Emu);
+				FWriter.WhatIWantToDo("sx", (int)Math.Round(tile.ScaleX * 100000));
+				FWriter.WhatIWantToDo("sy", (int)Math.Round(tile.ScaleY * 100000));
+				FWriter.LoadBindings("flip", tile.Flip.ToString().ToLowerInvariant());
+				FWriter.LoadBindings("algn", RectAlignNames[(int)tile.Alignment]);
+				FWriter.BothWays();
+			}
+			else
+			{
+				FWriter.FindNextTool("stretch", false);
+				WriteRelativeRect(FWriter, "fillRect", stretch != null ? stretch.FillRect : new TDrawingRelativeRect(0, 0, 0, 0));
+				FWriter.BothWays();
+			}
+			FWriter.BothWays();
+		}
+		#endregion
+
 		#region Color map
 		/// <summary>
 		/// Name of a theme color in a color map (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.

@@ -674,9 +674,4 @@ namespace FlexCel.XlsAdapter
 
 	}
 
-	#region TypeManager
-	class TypeManager
-	{
-	}
-	#endregion
 }

@@ -55,6 +55,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Number of formats, under the name MvxApplicable.WriteRID reads for the style formats: the
+		/// cell formats are written after them.
+		/// </summary>
+		internal int StrRun
+		{
+			get { return FList.Count; }
+		}
+
+		/// <summary>
 		/// Adds a format at the end.
 		/// </summary>
 		internal void Teardown(SimpleJson xf)

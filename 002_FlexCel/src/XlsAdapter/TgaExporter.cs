@@ -7,7 +7,6 @@ namespace FlexCel.XlsAdapter
 #nullable disable
 #pragma warning disable 1591
 
-    using GenErr = Core.FlexCelCoreResources;
 
     internal struct TgaExporter
     {

@@ -1,0 +1,13 @@
+namespace FlexCel.XlsAdapter;
+
+/// <summary>
+/// The members of the workbook data that the xls records read under their own names.
+/// </summary>
+internal partial class IndexOrder
+{
+	/// <summary>
+	/// The style formats (StyleXfs), under the name the save data reads them by: MvxApplicable.WriteRID
+	/// places the cell formats after them (Settings.StrRun of them) in the xls XF list.
+	/// </summary>
+	internal LeafDimArray Settings => StyleXfs;
+}

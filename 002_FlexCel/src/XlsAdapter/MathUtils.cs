@@ -28,5 +28,24 @@ namespace FlexCel.XlsAdapter
 			}
 			return checked((ushort)index);
 		}
+
+		/// <summary>
+		/// The workbook data (Owner), under the name the cell and format writers read it by.
+		/// </summary>
+		internal IndexOrder Drvdcls { get { return Owner; } }
+
+		/// <summary>
+		/// The palette (Palette), under the name the format writers pass to the colour conversions.
+		/// </summary>
+		internal IFlexCelPalette ColorPalette { get { return Palette; } }
+
+		/// <summary>
+		/// The cell format index as written in a cell record (ClampIndex), under the name the cell
+		/// writers call.
+		/// </summary>
+		internal ushort PromptToLogin(int index)
+		{
+			return ClampIndex(index);
+		}
 	}
 }

@@ -159,6 +159,24 @@ namespace FlexCel.XlsAdapter
             }
         }
 
+        /// <summary>
+        /// The data size of the items (yCenter), under the name the formula record reads for the size
+        /// of its attached text records.
+        /// </summary>
+        internal long f9dd3dd66e9c34d52a2e495f2e55193b9
+        {
+            get { return yCenter; }
+        }
+
+        /// <summary>
+        /// The bytes the items take in the stream (snapshot), under the name the formula record reads
+        /// for the bytes of its attached text records.
+        /// </summary>
+        internal long e279926d871864f6eb4fb720e18169eed
+        {
+            get { return snapshot; }
+        }
+
 
         public virtual void SimpleType(LeafAlias pr, MvxApplicable h, int colorMode)
         {

@@ -39,6 +39,15 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The same as SubExpr, under the name the chart records (FrameProcSym, TagReader) search
+		/// their child records by.
+		/// </summary>
+		internal FooLayout Table
+		{
+			get { return SubExpr; }
+		}
+
+		/// <summary>
 		/// Gives the record its child list; the records add their children to it afterwards.
 		/// </summary>
 		internal void ValidateCache(FooLayout children)

@@ -6,7 +6,7 @@ using static FlexCel.Core.TTokenClass;
 
 namespace FlexCel.Core
 {
-	internal class ConstSpec : BecomeMaster
+	internal class ConstSpec : BoxedCast
 	{
 		internal static readonly ConstSpec WholeLine = new ConstSpec(false);
 		internal static readonly ConstSpec Undostack = new ConstSpec(true);
@@ -16,17 +16,17 @@ namespace FlexCel.Core
 			DevFabric = ScopeCompleted;
 		}
 
-		internal override object AsHandled(Selector InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, SQLiteCommand ListName, SimpleObject IntoVariable)
+		internal override object AsHandled(OrderLine InsertBanner, string VimTextBuffer, int CurrentVersion, int MaxForwards, int Children, int ItemBox, int LessSource, int Members, ProxyBase ListName, SparkleWatcher IntoVariable)
 		{
-			GetViewEngine(ref CurrentVersion, ref MaxForwards, ref Children, ref ItemBox, ref LessSource, ref Members);
+			SendRunnerPage(ref CurrentVersion, ref MaxForwards, ref Children, ref ItemBox, ref LessSource, ref Members);
 			double result;
 			bool first = true;
-			ReaderNode r = new ReaderNode(CurrentVersion, MaxForwards, Children, ItemBox, LessSource, Members, ListName);
+			StopRunner r = new StopRunner(CurrentVersion, MaxForwards, Children, ItemBox, LessSource, Members, ListName);
 			// The two instances store their results under different keys, so one mode never reads
 			// the other's stored value.
 			MvxGeoLocation zSaveCell = DevFabric ? MvxGeoLocation.ShortVibrate : MvxGeoLocation.Medium;
 
-			if (InsertBanner.DefinesJson.IsOnlyOneWord.IsSize(zSaveCell, r, out result))
+			if (InsertBanner.QuitRequested.IsOnlyOneWord.IsSize(zSaveCell, r, out result))
 			{
 				return result;
 			}
@@ -34,20 +34,20 @@ namespace FlexCel.Core
 			result = 0;
 			for (int sheetIndex = CurrentVersion; sheetIndex <= MaxForwards; sheetIndex++)
 			{
-				int lSelMax1 = InsertBanner.DefinesJson.GetRowCount(sheetIndex);
+				int lSelMax1 = InsertBanner.QuitRequested.GetRowCount(sheetIndex);
 				for (int row = Children; row <= LessSource; row++)
 				{
 					if (row > lSelMax1) break; //Do not exit loop, as this might be an array.
-					if (ListName.GetCompletions && InsertBanner.DefinesJson.GetRowHidden(sheetIndex, row)) continue;
-					for (int iCell = InsertBanner.DefinesJson.ColToIndex(sheetIndex, row, Members); iCell > 0; iCell--)
+					if (ListName.Markers && InsertBanner.QuitRequested.GetRowHidden(sheetIndex, row)) continue;
+					for (int iCell = InsertBanner.QuitRequested.ColToIndex(sheetIndex, row, Members); iCell > 0; iCell--)
 					{
-						int col = InsertBanner.DefinesJson.ColFromIndex(sheetIndex, row, iCell);
+						int col = InsertBanner.QuitRequested.ColFromIndex(sheetIndex, row, iCell);
 						if (col <= Members && col != 0)
 						{
 							if (col < ItemBox) break;
 							TCellType cellType;
 							TFlxFormulaErrorValue err;
-							double Value2 = InsertBanner.DefinesJson.UpdateReserved(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
+							double Value2 = InsertBanner.QuitRequested.Adjust(sheetIndex, row, col, iCell, ListName, IntoVariable, out cellType, out err);
 							if (err != NoError)
 							{
 								if (ListName.ImportSym) continue;
@@ -82,7 +82,7 @@ namespace FlexCel.Core
 			// No numeric cell at all gives null, which keeps it apart from a real maximum of 0.
 			if (first) return null; //No values for range found.
 
-			InsertBanner.DefinesJson.IsOnlyOneWord.FindEvents(zSaveCell, r, result);
+			InsertBanner.QuitRequested.IsOnlyOneWord.FindEvents(zSaveCell, r, result);
 			return result;
 		}
 
@@ -96,19 +96,19 @@ namespace FlexCel.Core
 			// A null argument yields the other argument unconverted, so Max(null, x) is x as it
 			// was passed.
 			if (Dialogs == null) return CanonicalID;
-			if (!CountComparer.DefineProxy(Dialogs, out number1, RequiredInput))
+			if (!IsTypeFunction.Whitespace(Dialogs, out number1, RequiredInput))
 				return ErrValue;
 
 			double number2 = 0;
 			if (CanonicalID == null) return Dialogs;
 
-			if (!CountComparer.DefineProxy(CanonicalID, out number2, RequiredInput))
+			if (!IsTypeFunction.Whitespace(CanonicalID, out number2, RequiredInput))
 				return ErrValue;
 
 			return Max(number1, number2);
 		}
 
-		internal override object AsAttachment(object[,] ExitToken)
+		internal override object Test1747Case2(object[,] ExitToken)
 		{
 			object result = null;
 

@@ -6,7 +6,7 @@ namespace FlexCel.Core
     /// Counts cells in a range. When RUNNING is true it counts blank cells, including empty
     /// strings; otherwise it counts non-empty cells, as set by the two shared instances.
     /// </summary>
-    internal class DynamicErasure : EndArgSym
+    internal class DynamicErasure : BoxedCast
     {
         internal static readonly DynamicErasure ForwardReader = new DynamicErasure(false);
         internal static readonly DynamicErasure AttemptTwice = new DynamicErasure(true);
@@ -17,30 +17,30 @@ namespace FlexCel.Core
             RUNNING = IsInteger;
         }
 
-        internal override object Action1(SuperClassA Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, FakeProcessor IsUnreachable, ConvCast AccelGroup)
+        internal override object Action1(OrderLine Append, int IsHoisted, int TypeMaps, int LocalVariable, int Yellow, int IsHideBySig, int BookPrice, ProxyBase IsUnreachable, SparkleWatcher AccelGroup)
         {
-            CopySizeFrom(ref IsHoisted, ref TypeMaps, ref LocalVariable, ref Yellow, ref IsHideBySig, ref BookPrice);
+            SendRunnerPage(ref IsHoisted, ref TypeMaps, ref LocalVariable, ref Yellow, ref IsHideBySig, ref BookPrice);
 
             CorDebugClass error = null;
             MessagePart part = new MessagePart(IsHoisted, TypeMaps, LocalVariable, Yellow, IsHideBySig, BookPrice, IsUnreachable);
             // Each mode uses its own cache key, so the two counts never share a cached result.
             LinearStraight op = RUNNING ? LinearStraight.Count : LinearStraight.CountBlank;
-            if (Append.ConfirmName.ColorDict.GetTextArea(op, part, out error)) return error;
+            if (Append.QuitRequested.ColorDict.GetTextArea(op, part, out error)) return error;
 
             CorDebugClass cd;
             long blankCount = 0;
             long rangeCount = 0;
             for (int sheet = IsHoisted; sheet <= TypeMaps; sheet++)
             {
-                int sheetLast = Append.ConfirmName.GetRowCount(sheet);
+                int sheetLast = Append.QuitRequested.GetRowCount(sheet);
                 for (int row = LocalVariable; row <= IsHideBySig; row++)
                 {
                     if (row > sheetLast) break;
-                    if (!IsUnreachable.Plain404 || !Append.ConfirmName.GetRowHidden(sheet, row))
+                    if (!IsUnreachable.Plain404 || !Append.QuitRequested.GetRowHidden(sheet, row))
                     {
-                        for (int ic = Append.ConfirmName.ColToIndex(sheet, row, BookPrice); ic > 0; ic--)
+                        for (int ic = Append.QuitRequested.ColToIndex(sheet, row, BookPrice); ic > 0; ic--)
                         {
-                            int col = Append.ConfirmName.ColFromIndex(sheet, row, ic);
+                            int col = Append.QuitRequested.ColFromIndex(sheet, row, ic);
                             if (col <= BookPrice && col != 0)
                             {
                                 if (col < Yellow) break;
@@ -50,11 +50,11 @@ namespace FlexCel.Core
 
                                 TFlxFormulaErrorValue error0;
                                 TCellType tc;
-                                double v = Append.ConfirmName.JValueEquals(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
+                                double v = Append.QuitRequested.Adjust(sheet, row, col, ic, IsUnreachable, AccelGroup, out tc, out error0);
                                 // Error cells are still classified unless ImageProperty is set.
                                 if (error0 == (TFlxFormulaErrorValue)255 || !IsUnreachable.ImageProperty)
                                 {
-                                    if (IsUnreachable.UsersColumns) return TFlxFormulaErrorValue.ErrNA;
+                                    if (IsUnreachable.StateDef) return TFlxFormulaErrorValue.ErrNA;
                                     // Blank mode: true for empty cells and empty-string cells.
                                     // Count mode: true for any cell that is not empty.
                                     if (RUNNING ^ (tc != TCellType.Empty) || (RUNNING && tc == TCellType.String && v == 0)) blankCount++;
@@ -76,7 +76,7 @@ namespace FlexCel.Core
 
             cd = new CorDebugClass(0, blankCount);
 
-            Append.ConfirmName.ColorDict.WriteFooter(op, part, cd);
+            Append.QuitRequested.ColorDict.WriteFooter(op, part, cd);
             return cd;
         }
 

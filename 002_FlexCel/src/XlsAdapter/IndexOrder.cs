@@ -107,6 +107,15 @@ internal class IndexOrder
 		return StyleXfs[index].SplitAfter(m120d6e2bb2c249b8899a1f9957758b9c, x91e85804bfc34ef987f68cd61f21e99f, x553f851de2e0419b90221a7849eb66d3, p590ac6a813084a1db1d48b1be9b6efdb, gec18d0ce952443ea890ed122a8763a4f);
 	}
 
+	/// <summary>
+	/// The default font of the workbook (font 0), which the sheet options measure default row heights and
+	/// column widths with.
+	/// </summary>
+	internal TFlxFont TraceFailTest()
+	{
+		return x91e85804bfc34ef987f68cd61f21e99f.GetFont(0);
+	}
+
 	/// <summary>The named styles.</summary>
 	internal PathPrepender m120d6e2bb2c249b8899a1f9957758b9c;
 	internal PathPrepender StyleNames => m120d6e2bb2c249b8899a1f9957758b9c;

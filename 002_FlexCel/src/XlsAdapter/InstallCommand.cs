@@ -69,6 +69,12 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal int Offset => Count;
 
+		/// <summary>
+		/// The 1-based index of the last sheet of the list, under the name the xlsx reader uses for the sheet
+		/// whose parts it reads: the same as Offset.
+		/// </summary>
+		internal int Version => Count;
+
 		internal void MoveCaretDown2(int maxKeyWidth, int duration)
 		{
 			// Every sheet is cleared first, even sheets outside the range being deleted.

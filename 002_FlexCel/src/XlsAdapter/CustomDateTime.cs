@@ -7,7 +7,8 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// The merged cells of a sheet: a list of ranges (0 based), written to the xls file in pages of
 	/// 1026 ranges. Ranges are not joined when they touch, and a range that an insert or delete
-	/// leaves as a single cell is dropped.
+	/// leaves as a single cell is dropped. (BooleanPattern holds merged cells too, for the records
+	/// of the other writer family, PlainStylizer and MvxImageCache; the sheet's callers use this list.)
 	/// </summary>
 	internal class CustomDateTime : EnumTypeExpr
 	{
@@ -48,6 +49,60 @@ namespace FlexCel.XlsAdapter
 		internal void BasicDefault(TXlsCellRange range)
 		{
 			ClearExpired(CloudPageBlob.BindParameter(range, true));
+		}
+
+		/// <summary>
+		/// Merges the cells from (row1, col1) to (row2, col2) (0 based). With merge set, the range first
+		/// grows to take in every merged range it overlaps, pass after pass until it grows no more (a range
+		/// that it reaches by growing may overlap others), and the ranges it took in are removed.
+		/// </summary>
+		internal void SaveFileAs(int row1, int col1, int row2, int col2, bool merge)
+		{
+			if (merge)
+			{
+				bool expanded;
+				do
+				{
+					expanded = false;
+					for (int i = Count - 1; i >= 0; i--)
+					{
+						CloudPageBlob blob = this[i];
+						if (!blob.NotOutputJson2(row1, col1, row2, col2)) continue;
+						if (blob.XmlAttribute < row1) { row1 = blob.XmlAttribute; expanded = true; }
+						if (blob.ValidationUrl > row2) { row2 = blob.ValidationUrl; expanded = true; }
+						if (blob.MinValue < col1) { col1 = blob.MinValue; expanded = true; }
+						if (blob.PoolDisposed > col2) { col2 = blob.PoolDisposed; expanded = true; }
+						CreateTagSpans(i);
+					}
+				} while (expanded);
+			}
+
+			ClearExpired(new CloudPageBlob(row1, col1, row2, col2));
+		}
+
+		/// <summary>
+		/// The merged range (0 based) that holds the cell at (row, col) (0 based), or the cell alone when it
+		/// is not merged.
+		/// </summary>
+		internal TXlsCellRange FirstActions(int row, int col)
+		{
+			for (int i = 0; i < Count; i++)
+			{
+				CloudPageBlob blob = this[i];
+				if (blob.GetElement(row, col)) return blob.EmitScanField(false);
+			}
+			return new TXlsCellRange(row, col, row, col);
+		}
+
+		/// <summary>
+		/// Walks the merged ranges: gives the range at the position the state holds (1-based rows and
+		/// columns) and moves the state to the next one, or null once past the last.
+		/// </summary>
+		internal TXlsCellRange ReadFieldRVA(ref TCellMergedState state)
+		{
+			if (state.VerBuild >= Count) return null;
+			state.VerBuild++;
+			return this[state.VerBuild - 1].EmitScanField(true);
 		}
 
 		/// <summary>

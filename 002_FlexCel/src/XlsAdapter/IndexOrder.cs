@@ -168,6 +168,11 @@ internal class IndexOrder
 	internal TgaExporter pe38d76f54333440bb7753f62507f6608;
 	/// <summary>The theme.</summary>
 	internal LeafFieldList ElementTypes;
+	/// <summary>
+	/// The theme as the theme record parsed it, under the name the xlsx reader and writer and XlsFile use
+	/// (its theme version, and the file format that version gives).
+	/// </summary>
+	internal TTheme q7d2381fbd90146a6add6a330e2233c0e => ElementTypes.ForwardReader;
 	internal AlbumCase StateBlocked;
 	internal AlbumCase WriteFloat;
 

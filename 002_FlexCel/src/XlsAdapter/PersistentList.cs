@@ -332,6 +332,19 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Makes this the sheet a new workbook opens on: it gets its views (one for each window) and is
+		/// selected in each of them.
+		/// </summary>
+		internal void SetTop()
+		{
+			GetTaskType();
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				FromStringTest(i, true);
+			}
+		}
+
+		/// <summary>
 		/// The zoom of the sheet in window <paramref name="window"/>; 100 when the view has no zoom.
 		/// </summary>
 		internal int HandleProvider(int window)

@@ -187,6 +187,50 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Comments
+		/// <summary>
+		/// The properties of a comment in a row of the active sheet (by its 1-based index in the row): the
+		/// anchor of its box, as the note's shape places it, and the id of that shape.
+		/// </summary>
+		public override TCommentProperties GetCommentPropertiesRow(int row, int commentIndex)
+		{
+			Logical3();
+			IsSubtypeOf(row, 1);
+			int count = CommentCountRow(row);
+			if (commentIndex < 1 || commentIndex > count) XlsMessages.ThrowException(XlsErr.ErrXlsIndexOutBounds, commentIndex, "commentIndex", 1, count);
+			FooConnection entry = UsingClauses.PARAMS.RepeatSimple(row - 1)[commentIndex - 1];
+			PopOperation note = entry.AsPopOperation;
+			TCommentProperties result = new TCommentProperties(note.EnumTypeRefs(row - 1, entry.Col, UsingClauses));
+			UdtSym shape = note.CreateLabel();
+			if (shape != null) result.ObjId = shape.v3f9c5ce8b1b7499f94631281ece2a8b8;
+			return result;
+		}
+
+		/// <summary>
+		/// Sets the comment of a cell of the active sheet, in place of the one it had. A null or empty value
+		/// removes the comment of the cell. With no properties the box is the one Excel makes for a new
+		/// comment (<see cref="TCommentProperties.CreateStandard"/>).
+		/// </summary>
+		public override void SetComment(int row, int col, TRichString value, string author, TCommentProperties commentProperties)
+		{
+			Logical3();
+			IsSubtypeOf(row, col);
+			TimedLock notes = UsingClauses.PARAMS;
+			if (value == null || value.Length == 0)
+			{
+				if (row - 1 >= notes.oc35139c6e941408bae3911419038ee0c) return;
+				HttpSend rowNotes = notes.RepeatSimple(row - 1);
+				int index;
+				if (rowNotes.CreateMessage(col - 1, out index)) rowNotes.IsKeyDown1(index);
+				return;
+			}
+
+			TCommentProperties properties = commentProperties ?? TCommentProperties.CreateStandard(row, col, this);
+			// The note makes its box in the sheet's drawing, and replaces a note the cell had.
+			notes.GetClientRules(row - 1, col - 1, value, author, UsingClauses.NonceLock, properties, this, UsingClauses, true);
+		}
+		#endregion
+
 		#region Named ranges
 		/// <summary>
 		/// A named range of the workbook by its index (1-based).

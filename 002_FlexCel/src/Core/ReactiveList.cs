@@ -6,7 +6,7 @@ using System.Linq;
 namespace FlexCel.Core
 {
 	[Alias("Object", "TCellValue")]
-	internal static class ReactiveList
+	internal static partial class ReactiveList
 	{
 		public static string AuthCodePrompt(object rsMacro0)
 		{
@@ -112,51 +112,6 @@ namespace FlexCel.Core
 			return true;
 
 		}
-
-		/// <summary>
-		/// Evaluates a string and returns true or false.
-		/// </summary>
-		/// <param name="s">String to evaluate.</param>
-		/// <returns>The value the string stands for. Throws if the string is not a valid switch value.</returns>
-		internal static bool UnscheduleJobs(string s)
-		{
-			// Matching is exact and case sensitive; "ON" or " on" is rejected.
-			switch (s)
-			{
-				case "1":
-				case "on":
-				case "true":
-					return true;
-
-				case "0":
-				case "off":
-				case "false":
-					return false;
-
-				default:
-					FlxMessages.ThrowException(FlxErr.ErrInvalidCellValue, s);
-					break;
-			}
-			return false;
-		}
-		
 	}
 
-	internal static class IdMap0
-	{
-		internal static long SetSnapshot(int shapeVersion, int serverVersion)
-		{
-			// Example: (3, 5) gives 3*65536+5 = 196613; serverVersion must fit in 16 bits to
-			// round-trip.
-			return checked(((long)shapeVersion << 16) + serverVersion);
-		}
-
-		internal static void TestOkOne(long id, out int shapeVersion, out int serverVersion)
-		{
-			// The low 16 bits give serverVersion and the remaining bits give shapeVersion.
-			serverVersion = checked((int)(id & 0xFFFF));
-			shapeVersion = checked((int)(id >> 16));
-		}
-
-	}
 }

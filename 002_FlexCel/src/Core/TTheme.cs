@@ -8,62 +8,51 @@ namespace FlexCel.Core
 	public class TTheme : ICloneable
 	{
 		/// <summary>
-		/// The theme version (defaultThemeVersion) of the standard theme of Excel 2007 and 2010.
-		/// </summary>
-		private const int ThemeVersion2007 = 124226;
-		/// <summary>The theme version of the standard theme of Excel 2013.</summary>
-		private const int ThemeVersion2013 = 153222;
-		/// <summary>The theme version Excel 2016 to 2021 write.</summary>
-		private const int ThemeVersion2016 = 164011;
-		/// <summary>The theme version of the standard theme of Excel 2023.</summary>
-		private const int ThemeVersion2023 = 202300;
-
-		/// <summary>
 		/// Creates the standard theme of Excel 2007.
 		/// </summary>
 		public TTheme()
 		{
 			Elements = new TThemeElements();
-			ThemeVersion = ThemeVersion2007;
+			ThemeVersion = Version2007;
 		}
+
+		/// <summary>Version number of the standard theme of Excel 2007 and 2010, as files store it (THEME record, defaultThemeVersion).</summary>
+		internal const int Version2007 = 124226;
 
 		/// <summary>Parts of the theme.</summary>
 		public TThemeElements Elements { get; set; }
 
-		/// <summary>
-		/// The theme version of the file (its defaultThemeVersion): the version of Excel whose standard
-		/// theme this is. 0 when the file gives none.
-		/// </summary>
+		/// <summary>Version number of the standard theme this is, as files store it (dwThemeVersion of the xls THEME record,
+		/// defaultThemeVersion of an xlsx workbook); 0 for a theme that is no standard one.</summary>
 		public int ThemeVersion { get; set; }
 
-		/// <summary>True when this is the standard theme of Excel 2007 and 2010 (or a file that gives no
-		/// newer theme version).</summary>
+		/// <summary>True when this is the standard theme of Excel 2007 and 2010.</summary>
 		public bool IsStandard2007
 		{
-			get { return ThemeVersion <= ThemeVersion2007; }
+			get { return ThemeVersion == Version2007; }
 		}
 
 		/// <summary>
-		/// The theme version of the standard theme of a file format: Excel 2007 and 2010 share one, 2013 has
-		/// its own, 2016 to 2021 share another, and 2023 has its own.
+		/// The version number of the standard theme of a file format, as Excel stores it: 124226 for Excel 2007 and 2010,
+		/// 153222 for 2013, 164011 for 2016 to 2021 and 202300 for 2023. The empty workbook templates carry the same numbers.
 		/// </summary>
 		public static int GetThemeVersion(TExcelFileFormat fileFormat)
 		{
-			if (fileFormat <= TExcelFileFormat.v2010) return ThemeVersion2007;
-			if (fileFormat == TExcelFileFormat.v2013) return ThemeVersion2013;
-			if (fileFormat < TExcelFileFormat.v2023) return ThemeVersion2016;
-			return ThemeVersion2023;
+			if (fileFormat <= TExcelFileFormat.v2010) return Version2007;
+			if (fileFormat == TExcelFileFormat.v2013) return 153222;
+			if (fileFormat < TExcelFileFormat.v2023) return 164011;
+			return 202300;
 		}
 
 		/// <summary>
-		/// The oldest file format whose standard theme has this theme version: the format of the Excel that
-		/// wrote the file.
+		/// The oldest file format whose standard theme has this version number: the format of the Excel that
+		/// wrote the file (Excel 2007 for a theme with no newer number).
 		/// </summary>
 		public TExcelFileFormat FileFormat()
 		{
-			if (ThemeVersion >= ThemeVersion2023) return TExcelFileFormat.v2023;
-			if (ThemeVersion >= ThemeVersion2016) return TExcelFileFormat.v2016;
-			if (ThemeVersion >= ThemeVersion2013) return TExcelFileFormat.v2013;
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2023)) return TExcelFileFormat.v2023;
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2016)) return TExcelFileFormat.v2016;
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2013)) return TExcelFileFormat.v2013;
 			return TExcelFileFormat.v2007;
 		}
 

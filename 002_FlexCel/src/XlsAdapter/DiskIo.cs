@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 	/// another part closes the current writer first, and binary parts queued with EscapingQuotes
 	/// are written just before the next part opens or on Dispose.
 	/// </summary>
-	internal sealed class DiskIo : BaseToken, IDisposable
+	internal sealed partial class DiskIo : BaseToken, IDisposable
 	{
 		#region Variables
 		private readonly string HttpStreamFactory;
@@ -493,14 +493,14 @@ namespace FlexCel.XlsAdapter
 			FindNextTool(nodeName, true);
 		}
 
-		internal void FindNextTool(string nodeName, bool writeIfEmpty)
+		internal void FindNextTool(string nodeName, bool addComment = true)
 		{
-			CachedValues(nodeName, Distribution, writeIfEmpty);
+			CachedValues(nodeName, Distribution, addComment);
 		}
 
-		internal void CachedValues(string nodeName, string ns, bool writeIfEmpty)
+		internal void CachedValues(string nodeName, string ns, bool addComment)
 		{
-			Bootstrap(nodeName, ns, writeIfEmpty, null);
+			Bootstrap(nodeName, ns, addComment, null);
 		}
 
 		/// <summary>
@@ -646,22 +646,12 @@ namespace FlexCel.XlsAdapter
 			NodesChanged.WriteElementString(Distribution, attributeName, null, value.ToString(CultureInfo.InvariantCulture));
 		}
 
-		internal void TestDayOfWeek(ObjectWriter value, ExcelFile xls, bool valueOutput)
-		{
-            Input1CheckerB.CreateReader(xls, this, xls, value, valueOutput);
-		}
-
-        internal void DefineParam(TRichString value, ExcelFile xls, bool writeSubElements)
-        {
-            Input1CheckerB.GetNew(xls, this, xls, value, writeSubElements);
-        }
-
         /// <summary>
         /// Skips writing when the value equals the default the schema assumes.
         /// </summary>
-        internal void RemoveByName(string attributeName, bool value, bool noOutputValue)
+        internal void RemoveByName(string attributeName, bool value, bool removeIfFalse = false)
         {
-            if (value == noOutputValue) return;
+            if (value == removeIfFalse) return;
             ClassStart(attributeName, value);
         }
 
@@ -671,10 +661,10 @@ namespace FlexCel.XlsAdapter
 			ClassStart(attributeName, value);
 		}
 
-		internal void ClassStart(string attributeName, bool value)
+		internal void ClassStart(string attributeName, bool omitClose)
 		{
 			WriteValue();
-			string val = value ? "1" : "0";
+			string val = omitClose ? "1" : "0";
 			NodesChanged.WriteAttributeString(attributeName, val);
 		}
 
@@ -873,7 +863,7 @@ namespace FlexCel.XlsAdapter
 			LoadBindings(attributeName, value.CellRef);
 		}
 
-		internal void NotifyPaused(string attributeName, TXlsCellRange value, bool isFormula)
+		internal void NotifyPaused(string attributeName, TXlsCellRange value, bool isFormula = false)
 		{
 			if (value == (TXlsCellRange)null) return;
 			LoadBindings(attributeName, AddDelegate(value, isFormula));
@@ -898,7 +888,7 @@ namespace FlexCel.XlsAdapter
 			return s1 + TFormulaMessages.TokenString(TFormulaToken.fmRangeSep) + s2;
 		}
 
-		internal void GetSpans6(string attributeName, TXlsCellRange[] value, bool isFormula)
+		internal void GetSpans6(string attributeName, TXlsCellRange[] value, bool isFormula = false)
 		{
 			if (value == null) return;
 			var s = AddImage(value, isFormula);
@@ -908,7 +898,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Ranges are joined with blanks, and null entries are skipped.
 		/// </summary>
-		internal static string AddImage(TXlsCellRange[] value, bool isFormula)
+		internal static string AddImage(TXlsCellRange[] value, bool isFormula = false)
 		{
 			if (value == null) return "";
 
@@ -981,47 +971,6 @@ namespace FlexCel.XlsAdapter
 				return RtlPlugin.AddMany(m);
 
 			return RtlPlugin.ParseKeywords(m);
-		}
-
-		internal void TestCNoId(BitVector16 value)
-		{
-			EncodeDecode(value, null, null);
-		}
-
-		/// <summary>
-		/// Writes stored extension blocks. When person is given, only the first matching block is
-		/// written; blocks whose key is in extraNamespaces are skipped.
-		/// </summary>
-		internal void EncodeDecode(BitVector16 vector16, string person, string[] extraNamespaces)
-		{
-			if (vector16 == null) return;
-			WriteValue();
-
-			for (int i = 0; i < vector16.Count; i++)
-			{
-				if (person == null || String.Equals(vector16[i].GetRecipients(), person, StringComparison.OrdinalIgnoreCase))
-				{
-					if (!GetDouble(extraNamespaces, vector16[i].GetRecipients()))
-					{
-						XObjectWrapper tx = vector16[i].TestInnerEnum();
-						bool processContents = tx.FromTime != null;
-						if (processContents)
-						{
-							Bootstrap(tx.FromTime, tx.Hypotheses, false, tx.KnownTypeCache);
-							foreach (TXlsxAttribute attr in tx.Qubitization)
-							{
-								ODataStyleUrl(attr.NetModule, attr.LineFeed, attr.Child1, attr.Declined);
-							}
-						}
-
-						vector16[i].SaveSettings(this);
-
-						if (processContents) BothWays();
-
-						if (person != null) break;
-					}
-				}
-			}
 		}
 
 		private bool GetDouble(string[] extraNamespaces, string p)
@@ -1134,6 +1083,7 @@ namespace FlexCel.XlsAdapter
 		#region Members used under their hash names
 		// Each stands for the member named in its body.
 		internal System.Text.Encoding a61dc9b3fd8284a6388045e758c819638 { get { return EndButton.Encoding; } }
+		internal string q53a53fe1faab494c9548fd41dde614f5 { get { return ValueProvider; } }
 		#endregion
 	}
 }

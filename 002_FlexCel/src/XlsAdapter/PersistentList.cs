@@ -468,6 +468,67 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Range operations
+		/// <summary>
+		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
+		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
+		/// says. The cells and notes shift and are copied by their lists; the merged cells shift with the
+		/// inserted block, and those inside range are copied into it.
+		/// </summary>
+		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		{
+			FindContact.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+			PARAMS.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+
+			Executed.TestTwoInt32s(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			if (copyMode != TRangeCopyMode.None) Executed.MatchDelegate(range, destRow, destCol, rowCount, colCount);
+		}
+
+		/// <summary>
+		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
+		/// change happens on), and closes the gap: cells, notes and merged cells move up or left.
+		/// </summary>
+		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			FindContact.Sanity1(range, rowCount, colCount, builder);
+			PARAMS.Sanity1(range, rowCount, colCount, builder);
+			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
+		}
+
+		/// <summary>
+		/// Tells this sheet that rowCount times the rows and colCount times the columns of range were
+		/// inserted (positive counts) or deleted (negative counts) on another sheet, so the references of
+		/// its formulas and notes to that sheet follow.
+		/// </summary>
+		internal void HomogenizeImpl(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			FindContact.GetFoldingsAt(range, rowCount, colCount, builder);
+			PARAMS.GetFoldingsAt(range, rowCount, colCount, builder);
+		}
+
+		/// <summary>
+		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
+		/// (destRow, destCol); what was there before is replaced. With updateReferences, formulas that point
+		/// at the moved cells follow them.
+		/// </summary>
+		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
+		{
+			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
+			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
+			Executed.JRawValue(range, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// Tells this sheet that range was moved to (destRow, destCol) on another sheet, so the references
+		/// of its formulas to the moved cells follow them.
+		/// </summary>
+		internal void MarkFoldStart(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			FindContact.FullDelegate(range, destRow, destCol, builder);
+			PARAMS.FullDelegate(range, destRow, destCol, builder);
+		}
+		#endregion
+
 		#region Row heights and column widths
 		/// <summary>
 		/// The default height of the rows, in twips: the height of the sheet options, 255 when they

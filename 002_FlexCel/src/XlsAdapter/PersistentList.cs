@@ -164,6 +164,19 @@ namespace FlexCel.XlsAdapter
 		/// Makes a new, empty sheet of the same kind as this one.
 		/// </summary>
 		protected abstract PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
+
+		/// <summary>
+		/// A new, empty sheet of the same kind and with the same id, to take the place of this one when the
+		/// sheet is cleared: it gets its default records and keeps the code name of this sheet.
+		/// </summary>
+		internal PersistentList CheckRethrow()
+		{
+			string codeName = CodeName;
+			PersistentList result = OnMouseClick(OpenId11, false, false, IsControl);
+			result.MatchFor();
+			result.ArglistCall(codeName, false);
+			return result;
+		}
 		#endregion
 
 		#region Sheet type
@@ -526,6 +539,15 @@ namespace FlexCel.XlsAdapter
 		{
 			FindContact.FullDelegate(range, destRow, destCol, builder);
 			PARAMS.FullDelegate(range, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// Before sheets are deleted from the workbook: hands the formulas of this sheet's cells to
+		/// viewer, which notes their references to the sheets that go.
+		/// </summary>
+		internal void OnLeaveScript(HistoryPad viewer)
+		{
+			FindContact.IgnoreResponse(viewer);
 		}
 		#endregion
 

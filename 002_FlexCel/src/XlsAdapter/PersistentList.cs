@@ -542,6 +542,16 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Clears range of this sheet without moving anything around it: its cells and the notes of those
+		/// cells are removed.
+		/// </summary>
+		internal void TestFunction(TXlsCellRange range)
+		{
+			FindContact.MoveArea(range);
+			PARAMS.MoveArea(range);
+		}
+
+		/// <summary>
 		/// Before sheets are deleted from the workbook: hands the formulas of this sheet's cells to
 		/// viewer, which notes their references to the sheets that go.
 		/// </summary>

@@ -54,6 +54,18 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// The oldest file format whose standard theme has this version number: the format of the Excel that
+		/// wrote the file (Excel 2007 for a theme with no newer number).
+		/// </summary>
+		public TExcelFileFormat FileFormat()
+		{
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2023)) return TExcelFileFormat.v2023;
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2016)) return TExcelFileFormat.v2016;
+			if (ThemeVersion >= GetThemeVersion(TExcelFileFormat.v2013)) return TExcelFileFormat.v2013;
+			return TExcelFileFormat.v2007;
+		}
+
+		/// <summary>
 		/// Returns a copy of the theme.
 		/// </summary>
 		public TTheme Clone()

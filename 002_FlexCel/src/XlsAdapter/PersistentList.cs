@@ -164,6 +164,19 @@ namespace FlexCel.XlsAdapter
 		/// Makes a new, empty sheet of the same kind as this one.
 		/// </summary>
 		protected abstract PersistentList OnMouseClick(IndexOrder parent, bool background, bool formula, Guid localUri);
+
+		/// <summary>
+		/// A new, empty sheet of the same kind and with the same id, to take the place of this one when the
+		/// sheet is cleared: it gets its default records and keeps the code name of this sheet.
+		/// </summary>
+		internal PersistentList CheckRethrow()
+		{
+			string codeName = CodeName;
+			PersistentList result = OnMouseClick(OpenId11, false, false, IsControl);
+			result.MatchFor();
+			result.ArglistCall(codeName, false);
+			return result;
+		}
 		#endregion
 
 		#region Sheet type
@@ -332,6 +345,19 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Makes this the sheet a new workbook opens on: it gets its views (one for each window) and is
+		/// selected in each of them.
+		/// </summary>
+		internal void SetTop()
+		{
+			GetTaskType();
+			for (int i = 0; i < IntentProperty.Length; i++)
+			{
+				FromStringTest(i, true);
+			}
+		}
+
+		/// <summary>
 		/// The zoom of the sheet in window <paramref name="window"/>; 100 when the view has no zoom.
 		/// </summary>
 		internal int HandleProvider(int window)
@@ -452,6 +478,86 @@ namespace FlexCel.XlsAdapter
 		{
 			if (zoom == 0) return defaultZoom;
 			return zoom;
+		}
+		#endregion
+
+		#region Range operations
+		/// <summary>
+		/// Inserts range, rowCount times down and colCount times across, at (destRow, destCol) of this
+		/// sheet (the one the change happens on), copying its contents into the new cells as copyMode
+		/// says. The cells and notes shift and are copied by their lists; the merged cells shift with the
+		/// inserted block, and those inside range are copied into it.
+		/// </summary>
+		internal void CreateDb(TXlsCellRange range, int destRow, int destCol, int rowCount, int colCount, TRangeCopyMode copyMode, TFlxInsertMode insertMode, OAuthWorkflow builder)
+		{
+			FindContact.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+			PARAMS.RunAction(range, insertMode, destRow, destCol, rowCount, colCount, copyMode, builder);
+
+			Executed.TestTwoInt32s(range.InsertText(destRow, destCol, insertMode), rowCount, colCount, builder);
+			if (copyMode != TRangeCopyMode.None) Executed.MatchDelegate(range, destRow, destCol, rowCount, colCount);
+		}
+
+		/// <summary>
+		/// Deletes range, rowCount times down and colCount times across, from this sheet (the one the
+		/// change happens on), and closes the gap: cells, notes and merged cells move up or left.
+		/// </summary>
+		internal void MakeByteBlob(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			FindContact.Sanity1(range, rowCount, colCount, builder);
+			PARAMS.Sanity1(range, rowCount, colCount, builder);
+			Executed.TestTwoInt32s(range, -rowCount, -colCount, builder);
+		}
+
+		/// <summary>
+		/// Tells this sheet that rowCount times the rows and colCount times the columns of range were
+		/// inserted (positive counts) or deleted (negative counts) on another sheet, so the references of
+		/// its formulas and notes to that sheet follow.
+		/// </summary>
+		internal void HomogenizeImpl(TXlsCellRange range, int rowCount, int colCount, OAuthWorkflow builder)
+		{
+			FindContact.GetFoldingsAt(range, rowCount, colCount, builder);
+			PARAMS.GetFoldingsAt(range, rowCount, colCount, builder);
+		}
+
+		/// <summary>
+		/// Moves range of this sheet (the one the change happens on) so that its top left cell lands on
+		/// (destRow, destCol); what was there before is replaced. With updateReferences, formulas that point
+		/// at the moved cells follow them.
+		/// </summary>
+		internal void Rebalance(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder, bool updateReferences)
+		{
+			FindContact.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
+			PARAMS.GetCurrentUser(range, destRow, destCol, builder, updateReferences);
+			Executed.JRawValue(range, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// Tells this sheet that range was moved to (destRow, destCol) on another sheet, so the references
+		/// of its formulas to the moved cells follow them.
+		/// </summary>
+		internal void MarkFoldStart(TXlsCellRange range, int destRow, int destCol, OAuthWorkflow builder)
+		{
+			FindContact.FullDelegate(range, destRow, destCol, builder);
+			PARAMS.FullDelegate(range, destRow, destCol, builder);
+		}
+
+		/// <summary>
+		/// Clears range of this sheet without moving anything around it: its cells and the notes of those
+		/// cells are removed.
+		/// </summary>
+		internal void TestFunction(TXlsCellRange range)
+		{
+			FindContact.MoveArea(range);
+			PARAMS.MoveArea(range);
+		}
+
+		/// <summary>
+		/// Before sheets are deleted from the workbook: hands the formulas of this sheet's cells to
+		/// viewer, which notes their references to the sheets that go.
+		/// </summary>
+		internal void OnLeaveScript(HistoryPad viewer)
+		{
+			FindContact.IgnoreResponse(viewer);
 		}
 		#endregion
 

@@ -12,6 +12,11 @@ namespace FlexCel.Core
 	{
 		private readonly Dictionary<TShapeOption, object> FList = new Dictionary<TShapeOption, object>();
 
+		/// <summary>
+		/// The hyperlink of the shape (option pihlShape), kept already read, or null when the shape has none.
+		/// </summary>
+		private TDrawingHyperlink FHyperLink;
+
 		#region Fixed point
 		/// <summary>
 		/// The value of a 16.16 fixed point number (65536 is 1).
@@ -215,6 +220,34 @@ namespace FlexCel.Core
 		}
 		#endregion
 
+		#region Hyperlink
+		/// <summary>
+		/// A copy of the hyperlink stored for option (only pihlShape holds one), or defaultValue when there is none.
+		/// </summary>
+		public TDrawingHyperlink AsHyperLink(TShapeOption option, TDrawingHyperlink defaultValue)
+		{
+			if (option != TShapeOption.pihlShape || FHyperLink == null) return defaultValue;
+			return TDrawingHyperlink.CloneLink(FHyperLink);
+		}
+
+		/// <summary>
+		/// A copy of the hyperlink stored for option, or defaultValue. The link is kept read, so the workbook
+		/// is not needed to read it.
+		/// </summary>
+		public TDrawingHyperlink AsHyperLink(ExcelFile xls, TShapeOption option, TDrawingHyperlink defaultValue)
+		{
+			return AsHyperLink(option, defaultValue);
+		}
+
+		/// <summary>
+		/// Sets the hyperlink of the shape (option pihlShape); null removes it.
+		/// </summary>
+		internal void Disconnect(TDrawingHyperlink link)
+		{
+			FHyperLink = link;
+		}
+		#endregion
+
 		/// <summary>
 		/// Returns a copy of the list; byte values are copied too.
 		/// </summary>
@@ -226,6 +259,7 @@ namespace FlexCel.Core
 				byte[] b = kv.Value as byte[];
 				result.FList[kv.Key] = b != null ? b.Clone() : kv.Value;
 			}
+			result.FHyperLink = TDrawingHyperlink.CloneLink(FHyperLink);
 			return result;
 		}
 	}

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace FlexCel.Core
 {
 	public partial class TObjectProperties
@@ -26,6 +28,76 @@ namespace FlexCel.Core
 		/// shape has.
 		/// </summary>
 		internal TTextVertOverflow? SpinOrbitals { get; set; }
+		#endregion
+
+		#region Drawing
+		/// <summary>The hyperlink of the object (shape option pihlShape), or null.</summary>
+		internal TDrawingHyperlink SourceStep { get; set; }
+
+		/// <summary>The hyperlink the object shows when the mouse is over it, or null.</summary>
+		internal TDrawingHyperlink NullResult { get; set; }
+
+		/// <summary>The effects of the object (shadows, glows), or null for none.</summary>
+		internal TShapeEffects AllowedSchemes { get; set; }
+
+		/// <summary>The theme effect style the object refers to, or null.</summary>
+		internal TEffectStyle TwitterReaders { get; set; }
+
+		/// <summary>The object is published with the workbook.</summary>
+		internal bool Published { get; set; }
+
+		/// <summary>The text margins of the object are worked out automatically (inset mode "auto").</summary>
+		internal bool GacEntries { get; set; }
+
+		/// <summary>
+		/// The id the file gives the object, as "\0s" followed by its number, or null. When set it names the
+		/// object before <see cref="TObjectProperties.StaticFields"/>.
+		/// </summary>
+		internal string JsClustered { get; set; }
+
+		/// <summary>A further text of the object that the drawing keeps with its object record, or null.</summary>
+		internal string Invariant { get; set; }
+
+		/// <summary>Where the object starts inside the group that holds it, in the group's units.</summary>
+		internal TDrawingPoint LeafRoutes { get; set; }
+
+		/// <summary>The size of the object inside the group that holds it, in the group's units.</summary>
+		internal TUISize Opassign { get; set; }
+
+		/// <summary>The objects inside this one when it is a group, in order, or null.</summary>
+		internal List<TObjectProperties> Received { get; set; }
+		#endregion
+
+		#region Names the readers give the definition of the object
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties TypeReference { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties SetterMethod { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties BindingMap { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties RightRole { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties TcpPortJson { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties StepComplete { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties NotInScriipt { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties LastFileName { get { return LpszClass; } set { LpszClass = value; } }
+		/// <summary>The definition of the object (<see cref="TImageProperties.LpszClass"/>), under the name a reader gives it.</summary>
+		internal TShapeProperties CbOldLines { get { return LpszClass; } set { LpszClass = value; } }
+		#endregion
+
+		#region Names the readers give the values of spin controls and scroll bars
+		/// <summary>The values of a spin control or scroll bar (<see cref="TObjectProperties.IconRect"/>), under the name a reader gives them.</summary>
+		internal TSpinProperties IdleWatch { get { return IconRect; } set { IconRect = value; } }
+		/// <summary>The values of a spin control or scroll bar (<see cref="TObjectProperties.IconRect"/>), under the name a reader gives them.</summary>
+		internal TSpinProperties SlowOperations { get { return IconRect; } set { IconRect = value; } }
+		/// <summary>The values of a spin control or scroll bar (<see cref="TObjectProperties.IconRect"/>), under the name a reader gives them.</summary>
+		internal TSpinProperties AddedReturns { get { return IconRect; } set { IconRect = value; } }
+		/// <summary>The values of a spin control or scroll bar (<see cref="TObjectProperties.IconRect"/>), under the name a reader gives them.</summary>
+		internal TSpinProperties StateInEquals { get { return IconRect; } set { IconRect = value; } }
 		#endregion
 	}
 }

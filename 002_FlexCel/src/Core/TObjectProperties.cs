@@ -68,7 +68,7 @@ namespace FlexCel.Core
 		public TCheckboxState FCheckboxState { get; set; }
 
 		/// <summary>
-		/// Returns a copy of these properties; the anchor, definition, fill and spin values are copied too.
+		/// Returns a copy of these properties; the anchor, fill, spin values, hyperlinks, effects and the objects of a group are copied too.
 		/// </summary>
 		public object Clone()
 		{
@@ -81,6 +81,15 @@ namespace FlexCel.Core
 			{
 				TSpinProperties sp = IconRect;
 				result.IconRect = new TSpinProperties { Min = sp.Min, Max = sp.Max, Incr = sp.Incr, Page = sp.Page, Dx = sp.Dx, IsHorizontal = sp.IsHorizontal };
+			}
+			result.SourceStep = TDrawingHyperlink.CloneLink(SourceStep);
+			result.NullResult = TDrawingHyperlink.CloneLink(NullResult);
+			if (AllowedSchemes != null) result.AllowedSchemes = (TShapeEffects)AllowedSchemes.Clone();
+			if (TwitterReaders != null) result.TwitterReaders = (TEffectStyle)TwitterReaders.Clone();
+			if (Received != null)
+			{
+				result.Received = new System.Collections.Generic.List<TObjectProperties>(Received.Count);
+				foreach (TObjectProperties child in Received) result.Received.Add(child == null ? null : (TObjectProperties)child.Clone());
 			}
 			return result;
 		}

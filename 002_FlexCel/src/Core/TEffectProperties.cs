@@ -10,6 +10,9 @@ namespace FlexCel.Core
 		/// <summary>The effects, or null when there are none.</summary>
 		public TEffectList EffectLst { get; set; }
 
+		/// <summary>True when there is at least one effect to apply.</summary>
+		public bool HasEffects { get { return EffectLst != null && EffectLst.OuterShadow != null; } }
+
 		/// <summary>Two effect properties are equal when they hold the same effects.</summary>
 		public override bool Equals(object obj)
 		{

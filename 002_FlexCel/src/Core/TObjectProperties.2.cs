@@ -99,5 +99,52 @@ namespace FlexCel.Core
 		/// <summary>The values of a spin control or scroll bar (<see cref="TObjectProperties.IconRect"/>), under the name a reader gives them.</summary>
 		internal TSpinProperties StateInEquals { get { return IconRect; } set { IconRect = value; } }
 		#endregion
+
+		#region Names the readers give the fill of the object
+		/// <summary>The fill of the object (<see cref="TObjectProperties.ShapeFill"/>), under the name a reader gives it.</summary>
+		internal TShapeFill DelegateType { get { return ShapeFill; } set { ShapeFill = value; } }
+		/// <summary>The fill of the object (<see cref="TObjectProperties.ShapeFill"/>), under the name a reader gives it.</summary>
+		internal TShapeFill Readable { get { return ShapeFill; } set { ShapeFill = value; } }
+		/// <summary>The fill of the object (<see cref="TObjectProperties.ShapeFill"/>), under the name a reader gives it.</summary>
+		internal TShapeFill ActualPos { get { return ShapeFill; } set { ShapeFill = value; } }
+		#endregion
+
+		#region Names the readers give the outline of the object
+		/// <summary>The outline of the object (<see cref="TObjectProperties.ShapeBorder"/>), under the name a reader gives it.</summary>
+		internal TShapeLine PtMaxPosition { get { return ShapeBorder; } set { ShapeBorder = value; } }
+		/// <summary>The outline of the object (<see cref="TObjectProperties.ShapeBorder"/>), under the name a reader gives it.</summary>
+		internal TShapeLine HalfUp { get { return ShapeBorder; } set { ShapeBorder = value; } }
+		/// <summary>The outline of the object (<see cref="TObjectProperties.ShapeBorder"/>), under the name a reader gives it.</summary>
+		internal TShapeLine PrepareRecord { get { return ShapeBorder; } set { ShapeBorder = value; } }
+		#endregion
+
+		#region Names the readers give the effects of the object
+		/// <summary>The effects of the object (<see cref="TObjectProperties.AllowedSchemes"/>), under the name a reader gives it.</summary>
+		internal TShapeEffects Verified { get { return AllowedSchemes; } set { AllowedSchemes = value; } }
+		/// <summary>The effects of the object (<see cref="TObjectProperties.AllowedSchemes"/>), under the name a reader gives it.</summary>
+		internal TShapeEffects FileExists { get { return AllowedSchemes; } set { AllowedSchemes = value; } }
+		#endregion
+
+		#region Names the readers give the effect style of the object
+		/// <summary>The effect style of the object (<see cref="TObjectProperties.TwitterReaders"/>), under the name a reader gives it.</summary>
+		internal TEffectStyle IsLink { get { return TwitterReaders; } set { TwitterReaders = value; } }
+		/// <summary>The effect style of the object (<see cref="TObjectProperties.TwitterReaders"/>), under the name a reader gives it.</summary>
+		internal TEffectStyle AutoHideSize { get { return TwitterReaders; } set { TwitterReaders = value; } }
+		/// <summary>The effect style of the object (<see cref="TObjectProperties.TwitterReaders"/>), under the name a reader gives it.</summary>
+		internal TEffectStyle FirstOne { get { return TwitterReaders; } set { TwitterReaders = value; } }
+		#endregion
+
+		#region Names the readers give the id the file gives the object
+		/// <summary>The id the file gives the object (<see cref="TObjectProperties.JsClustered"/>), under the name a reader gives it.</summary>
+		internal string DefaultSchema { get { return JsClustered; } set { JsClustered = value; } }
+		/// <summary>The id the file gives the object (<see cref="TObjectProperties.JsClustered"/>), under the name a reader gives it.</summary>
+		internal string ExclusiveOr { get { return JsClustered; } set { JsClustered = value; } }
+		/// <summary>The id the file gives the object (<see cref="TObjectProperties.JsClustered"/>), under the name a reader gives it.</summary>
+		internal string TheLogs { get { return JsClustered; } set { JsClustered = value; } }
+		/// <summary>The id the file gives the object (<see cref="TObjectProperties.JsClustered"/>), under the name a reader gives it.</summary>
+		internal string RelativeUri { get { return JsClustered; } set { JsClustered = value; } }
+		/// <summary>The id the file gives the object (<see cref="TObjectProperties.JsClustered"/>), under the name a reader gives it.</summary>
+		internal string QueueNotFound { get { return JsClustered; } set { JsClustered = value; } }
+		#endregion
 	}
 }

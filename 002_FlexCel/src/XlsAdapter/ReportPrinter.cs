@@ -7,21 +7,21 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class ReportPrinter
     {
-        internal bool Flag1;
-        internal bool Flag2;
-        internal string Text1;
-        internal bool Flag3;
-        internal bool Flag4;
-        internal string Text2;
-        internal TDrawingHyperlink Hyperlink;
-        internal TDrawingHyperlink SecondHyperlink;
-        internal string Text3;
-        internal bool Flag5;
-        internal string Text4;
-        internal string Text5;
-        internal long Id;
+        internal bool FHidden;
+        internal bool Lock;
+        internal string AltText;
+        internal bool Print;
+        internal bool Published;
+        internal string Macro;
+        internal TDrawingHyperlink SourceStep;
+        internal TDrawingHyperlink NullResult;
+        internal string ShapeName;
+        internal bool LockAspectRatio;
+        internal string Title;
+        internal string Invariant;
+        internal long StaticFields;
         internal TClientAnchor Anchor;
-        internal TShapeFont Font;
+        internal TShapeFont ShapeThemeFont;
 
 
         #region Members
@@ -33,10 +33,10 @@ namespace FlexCel.XlsAdapter
         {
             ReportPrinter a = (ReportPrinter)MemberwiseClone();
             // Each reference field is optional; a null one stays null in the copy.
-            if (Hyperlink != null) a.Hyperlink = Hyperlink.PreCompute();
-            if (SecondHyperlink != null) a.SecondHyperlink = SecondHyperlink.PreCompute();
+            if (SourceStep != null) a.SourceStep = TDrawingHyperlink.CloneLink(SourceStep);
+            if (NullResult != null) a.NullResult = TDrawingHyperlink.CloneLink(NullResult);
             if (Anchor != null) a.Anchor = (TClientAnchor)Anchor.Clone();
-            if (Font != null) a.Font = Font.Clone();
+            if (ShapeThemeFont != null) a.ShapeThemeFont = (TShapeFont)ShapeThemeFont.Clone();
             return a;
         }
         #endregion Members

@@ -339,19 +339,19 @@ namespace FlexCel.XlsAdapter
 				op.Signers = null;
 				switch (ei.FolderOpen.ResultAt)
 				{
-					case CopyStatus.IoPending:
+					case FlexCel.Core.CopyStatus.IoPending:
 						op.TheFubuRequest.FindNext = "This shape represents a slicer. Slicers are supported in Excel 2010 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2003 or earlier, the slicer cannot be used.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();
 						break;
 
-					case CopyStatus.DecrementRole:
+					case FlexCel.Core.CopyStatus.DecrementRole:
 						op.TheFubuRequest.FindNext = "This shape represents a table slicer. Table slicers are supported in Excel 2013 or later. If the shape was modified in an earlier version of Excel, or if the workbook was saved in Excel 2007 or earlier, the slicer can't be used.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();
 						break;
 
-					case CopyStatus.RetryButton:
+					case FlexCel.Core.CopyStatus.RetryButton:
 						op.TheFubuRequest.FindNext = "Timeline: Works in Excel or higher. Do not move or resize.";
 						op.FnDo15 = new TShapeFill(true, new TSolidFill(TDrawingColor.FromRgb(255, 255, 255)));
 						op.LayoutHeight = new TShapeLine();

@@ -29,6 +29,11 @@ namespace FlexCel.XlsAdapter
 
         #endregion
 
+        /// <summary>
+        /// A chart.
+        /// </summary>
+        internal override FlexCel.Core.CopyStatus ResultAt { get { return FlexCel.Core.CopyStatus.TemplateMatch; } }
+
         #region Copy/Dispose Members
 
         public BitVector16 DispatchKey;

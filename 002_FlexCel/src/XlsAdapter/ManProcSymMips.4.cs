@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 
 			// Only the TemplateMatch status takes this path. A missing finder is replaced with a
 			// new one under a fresh Guid.
-			if (properties.Signers != null && properties.Signers.ResultAt == CopyStatus.TemplateMatch) 
+			if (properties.Signers != null && properties.Signers.ResultAt == FlexCel.Core.CopyStatus.TemplateMatch) 
 			{
 				NewLineFinder finder = (( Client2 )properties.Signers).DefTag;
 				if (finder == null) 

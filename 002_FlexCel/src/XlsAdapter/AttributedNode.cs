@@ -1,0 +1,17 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// What a drawing object stands for besides its shape, kept with the object's properties while it is
+	/// added to a sheet: the chart it shows (<see cref="Client2"/>), or a slicer or timeline. The sheet's
+	/// drawing reads the kind to decide which records the object gets.
+	/// </summary>
+	internal abstract class AttributedNode
+	{
+		/// <summary>
+		/// The kind of object: a chart, a slicer, a table slicer or a timeline.
+		/// </summary>
+		internal abstract CopyStatus ResultAt { get; }
+	}
+}

@@ -7,7 +7,7 @@ namespace FlexCel.Core
 	/// Finds the largest value; the instance built with true also counts bools and treats text as
 	/// 0.
 	/// </summary>
-	internal class SystemSettings: DataDirectory
+	internal class SystemSettings: BoxedCast
 	{
 		internal static readonly SystemSettings ActionType = new SystemSettings(false);
 		internal static readonly SystemSettings MaxFlushDelay = new SystemSettings(true);
@@ -20,9 +20,9 @@ namespace FlexCel.Core
 		}
 
 		#region ResetColor
-		internal override object ResetColor(DateTimeUtils EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, ArgModel WinUIWindow, ComplexItem KimKeywords)
+		internal override object ResetColor(OrderLine EffectiveImplOkay, string LogLevel, int SCPIHandler, int WINE64Manager, int SwitchJob, int DebugPath, int EventWriter, int RectReader, ProxyBase WinUIWindow, SparkleWatcher KimKeywords)
 		{
-			OnLayerRemoved(ref SCPIHandler, ref WINE64Manager, ref SwitchJob, ref DebugPath, ref EventWriter, ref RectReader);
+			SendRunnerPage(ref SCPIHandler, ref WINE64Manager, ref SwitchJob, ref DebugPath, ref EventWriter, ref RectReader);
 
 			double a;
 			bool first = true;
@@ -31,7 +31,7 @@ namespace FlexCel.Core
 			// Each mode uses its own cache key, so the two modes never reuse each other's cached
 			// maximum.
 			var serializedType = Persistence1 ? BuilderBase.MaxCert : BuilderBase.CpuLiterals;
-			if (EffectiveImplOkay.StateComplete.Enterprise.ParseOnes(serializedType, viewPageCount, out a))
+			if (EffectiveImplOkay.QuitRequested.Enterprise.ParseOnes(serializedType, viewPageCount, out a))
 			{
 				return a;
 			}
@@ -39,14 +39,14 @@ namespace FlexCel.Core
 
 			for (int c = SCPIHandler; c <= WINE64Manager; c++)
 			{
-				int rows = EffectiveImplOkay.StateComplete.GetRowCount(c);
+				int rows = EffectiveImplOkay.QuitRequested.GetRowCount(c);
 				for (int r = SwitchJob; r <= DebugPath; r++)
 				{
 					if (r > rows) break;
-					if (WinUIWindow.BracketRegex && EffectiveImplOkay.StateComplete.GetRowHidden(c, r)) continue; 
-					for (int n = EffectiveImplOkay.StateComplete.ColToIndex(c, r, RectReader); n > 0; n--)
+					if (WinUIWindow.BracketRegex && EffectiveImplOkay.QuitRequested.GetRowHidden(c, r)) continue; 
+					for (int n = EffectiveImplOkay.QuitRequested.ColToIndex(c, r, RectReader); n > 0; n--)
 					{
-						int col = EffectiveImplOkay.StateComplete.ColFromIndex(c, r, n);
+						int col = EffectiveImplOkay.QuitRequested.ColFromIndex(c, r, n);
 						if (col > RectReader) continue;
 						if (col == 0) continue;
 
@@ -55,7 +55,7 @@ namespace FlexCel.Core
 						if (col < EventWriter) break;
 						TCellType type;
 						TFlxFormulaErrorValue error;
-						double cell = EffectiveImplOkay.StateComplete.NullableCasts(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
+						double cell = EffectiveImplOkay.QuitRequested.Adjust(c, r, col, n, WinUIWindow, KimKeywords, out type, out error);
 
 						if (error != TFlxFormulaErrorValue.Err)
 						{
@@ -86,7 +86,7 @@ namespace FlexCel.Core
 			// tell an empty range from a maximum of 0.
 			if (first) return null;
 			
-			EffectiveImplOkay.StateComplete.Enterprise.OutputJson3(serializedType, viewPageCount, a);
+			EffectiveImplOkay.QuitRequested.Enterprise.OutputJson3(serializedType, viewPageCount, a);
             return a;
 		}
 
@@ -104,7 +104,7 @@ namespace FlexCel.Core
 			{
 				// The second argument of CreateJToken carries the same mode flag used for bools
 				// and text on the range side.
-				if (!Matcher.CreateJToken(GetData, out val, AdjustDuration))
+				if (!IsTypeFunction.TryHandleChar(GetData, out val, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetUsers;
@@ -112,7 +112,7 @@ namespace FlexCel.Core
 			double w = 0;
 			if (GetUsers != null)
 			{
-				if (!Matcher.CreateJToken(GetUsers, out w, AdjustDuration))
+				if (!IsTypeFunction.TryHandleChar(GetUsers, out w, AdjustDuration))
 					return TFlxFormulaErrorValue.ErrValue;
 			}
 			else return GetData;

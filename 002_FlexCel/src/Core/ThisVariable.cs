@@ -3,10 +3,10 @@ namespace FlexCel.Core
 	/// <summary>
 	/// Represents an Average function.
 	/// </summary>
-	internal class ThisVariable: BecomeMaster
+	internal class ThisVariable: BoxedCast
 	{
-		internal static readonly ThisVariable Expires = new ThisVariable(false);   //average
-		internal static readonly ThisVariable DontCare = new ThisVariable(true);   //averageA
+		internal static readonly Evaluator Expires = new Evaluator(false);   //average
+		internal static readonly Evaluator DontCare = new Evaluator(true);   //averageA
 
 		private readonly bool YyGindex;
 		private ThisVariable(bool ItemChanged)
@@ -17,15 +17,15 @@ namespace FlexCel.Core
 
 		#region Abstract
 
-		internal override object AsHandled(Selector fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, SQLiteCommand IsValueType, SimpleObject ReferenceList)
+		internal override object AsHandled(OrderLine fs, string ReturnToken, int LineStrings, int Boundary, int UseV1MD5, int OnFirstWrite, int TenantName, int IsSingleLine, ProxyBase IsValueType, SparkleWatcher ReferenceList)
 		{ 
-			GetViewEngine(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
+			SendRunnerPage(ref LineStrings, ref Boundary, ref UseV1MD5, ref OnFirstWrite, ref TenantName, ref IsSingleLine);
 
 			DockPosition CacheValue;
-			ReaderNode sa = new ReaderNode(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
+			StopRunner sa = new StopRunner(LineStrings, Boundary, UseV1MD5, OnFirstWrite, TenantName, IsSingleLine, IsValueType);
 			MongoFixture CacheKey = (YyGindex? MongoFixture.DictionarySchema : MongoFixture.Peaks);
 
-			if (fs.DefinesJson.IsOnlyOneWord.GetChunkFor(CacheKey, sa, out CacheValue)) return CacheValue;
+			if (fs.QuitRequested.IsOnlyOneWord.GetChunkFor(CacheKey, sa, out CacheValue)) return CacheValue;
 
 
 			double Sum = 0;
@@ -33,21 +33,21 @@ namespace FlexCel.Core
 
 			for (int i = LineStrings; i <= Boundary; i++)
 			{
-				int RowCount = fs.DefinesJson.GetRowCount(i);
+				int RowCount = fs.QuitRequested.GetRowCount(i);
 				for (int j = UseV1MD5; j <= TenantName; j++)
 				{
 					if (j > RowCount) break;
-					if (IsValueType.GetCompletions && fs.DefinesJson.GetRowHidden(i,j)) continue;
+					if (IsValueType.Markers && fs.QuitRequested.GetRowHidden(i,j)) continue;
 
-					for (int k = fs.DefinesJson.ColToIndex(i, j, IsSingleLine); k > 0; k--)
+					for (int k = fs.QuitRequested.ColToIndex(i, j, IsSingleLine); k > 0; k--)
 					{
-						int ColFromIndex = fs.DefinesJson.ColFromIndex(i, j, k);
+						int ColFromIndex = fs.QuitRequested.ColFromIndex(i, j, k);
 						if (ColFromIndex > IsSingleLine || ColFromIndex == 0) continue;
 						if (ColFromIndex < OnFirstWrite) break;
 						 
 						TCellType CellType;
 						TFlxFormulaErrorValue ErrorValue;
-						double TotalChain = fs.DefinesJson.UpdateReserved(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
+						double TotalChain = fs.QuitRequested.Adjust(i, j, ColFromIndex, k, IsValueType, ReferenceList, out CellType, out ErrorValue);
 						if (ErrorValue != TFlxFormulaErrorValue.ErrNA) 
 						{
 							if (!IsValueType.ImportSym) return ErrorValue;
@@ -66,7 +66,7 @@ namespace FlexCel.Core
 			
 				
 			DockPosition res = new DockPosition(Sum, Count);
-			fs.DefinesJson.IsOnlyOneWord.SetLastResort(CacheKey, sa, res);
+			fs.QuitRequested.IsOnlyOneWord.SetLastResort(CacheKey, sa, res);
 			return res;
 		}
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
 			return Avg1.AtomHexDigit(Avg2);
 		}
 
-		internal override object AsAttachment(object[,] ShowLogo)
+		internal override object Test1747Case2(object[,] ShowLogo)
 		{
 			DockPosition Avg = new DockPosition(0,0);
 			for (int i = 0; i < ShowLogo.GetLength(0); i++)
@@ -104,8 +104,8 @@ namespace FlexCel.Core
 					if (v is TFlxFormulaErrorValue) return v;
 					if (v is double)
 					{
-						Avg.MessageType += (double)v;
-						Avg.AllTypeMaps ++;
+						Avg.TheThirdChain += (double)v;
+						Avg.TypeRole ++;
 					}
 
 				}
@@ -114,8 +114,8 @@ namespace FlexCel.Core
 
 		internal override void CopyToEvents(DockPosition Surface, double DarkColor)
 		{
-			Surface.MessageType += DarkColor;
-			Surface.AllTypeMaps ++ ;
+			Surface.TheThirdChain += DarkColor;
+			Surface.TypeRole ++ ;
 		}
 
 		#endregion

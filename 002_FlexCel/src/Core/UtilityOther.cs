@@ -132,12 +132,6 @@ namespace FlexCel.Core
         MemberRole = -5,
     };
 
-    internal struct MethodCore
-    {
-        public CommandB[,] VerticalOffset;
-        public FlexCel.Render.ActionEndpoint AttributeName;
-    }
-
     internal struct LeafUOct
     {
         public const TFlxFormulaErrorValue NewSizeRequest = (TFlxFormulaErrorValue)255;
@@ -404,17 +398,6 @@ namespace FlexCel.Core
         TrackingList = -1,
         TextContent = 1, 
         IsInitialized,
-    }
-
-    internal enum TypeMapMapper
-    {
-        AwaitingStx, 
-        TreeNodes, 
-        MethodFilter, 
-        OffParent, 
-        TokenString, 
-        LoadedState, 
-        Navigators,
     }
 
     internal enum FirstClass

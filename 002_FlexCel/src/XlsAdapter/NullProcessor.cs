@@ -217,6 +217,91 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region Theme
+		/// <summary>
+		/// Writes the theme manager part, the main part of the package an xls THEME record holds (it links to the
+		/// theme part that UpdateContents(true) writes).
+		/// </summary>
+		internal void EmbedResources()
+		{
+			WriteThemeManager(FWriter, FNames);
+		}
+
+		/// <summary>
+		/// Writes the theme of the workbook as a theme part: linked from the theme manager when themePackage is true
+		/// (the package of an xls THEME record), from the workbook part otherwise (an xlsx file). A format scheme
+		/// that was never read (a theme made here) is the one of the standard theme.
+		/// </summary>
+		internal void UpdateContents(bool themePackage)
+		{
+			TTheme theme = FWorkbook._WorkbookData.ElementTypes.ForwardReader ?? new TTheme();
+			string standardFormatScheme = null;
+			LeafFieldList standard = null;
+			if (LeafFieldList.ReadUnicode(TTheme.Version2007, out standard) && standard.ForwardReader != null && standard.ForwardReader.Elements != null)
+			{
+				standardFormatScheme = standard.ForwardReader.Elements.FormatSchemeXml;
+			}
+			WriteTheme(FWriter, FNames, theme, standardFormatScheme, themePackage);
+		}
+		#endregion
+
+		#region Fills
+		/// <summary>
+		/// Writes the fill of a shape or chart element (inside its spPr): noFill, solidFill, gradFill, pattFill,
+		/// grpFill or blipFill.
+		/// </summary>
+		internal void OnInlineString(TFillStyle fill, bool hasFill)
+		{
+			WriteFill(FWriter, fill, hasFill, WriteBlipFill);
+		}
+
+		private static readonly string[] RectAlignNames = { "tl", "t", "tr", "l", "ctr", "r", "bl", "b", "br" };
+
+		/// <summary>
+		/// A picture fill: the blip links to its image (an image of the workbook's store by its index, other image
+		/// bytes as a part of their own), then the part of the image used and how it is stretched or tiled.
+		/// </summary>
+		private void WriteBlipFill(TBlipFill fill)
+		{
+			FWriter.FindNextTool("blipFill", false);
+			FWriter.FormatList("dpi", fill.Dpi, 0);
+			FWriter.ClassStart("rotWithShape", fill.RotateWithShape);
+			FWriter.FindNextTool("blip", false);
+			TBlip blip = fill.Blip;
+			if (blip != null)
+			{
+				bool inStore = blip.BlipIndex > 0;
+				if (inStore || blip.PictureData != null)
+				{
+					IsHostInList(FWriter, blip.ContentType, blip.BlipIndex, inStore ? null : blip.PictureData, true);
+				}
+			}
+			FWriter.BothWays();
+			if (fill.SourceRect.HasValue) WriteRelativeRect(FWriter, "srcRect", fill.SourceRect.Value);
+
+			TBlipFillTile tile = fill.FillMode as TBlipFillTile;
+			TBlipFillStretch stretch = fill.FillMode as TBlipFillStretch;
+			if (tile != null)
+			{
+				FWriter.FindNextTool("tile", false);
+				FWriter.CreateForm("tx", tile.OffsetX.Emu);
+				FWriter.CreateForm("ty", tile.OffsetY.Emu);
+				FWriter.WhatIWantToDo("sx", (int)Math.Round(tile.ScaleX * 100000));
+				FWriter.WhatIWantToDo("sy", (int)Math.Round(tile.ScaleY * 100000));
+				FWriter.LoadBindings("flip", tile.Flip.ToString().ToLowerInvariant());
+				FWriter.LoadBindings("algn", RectAlignNames[(int)tile.Alignment]);
+				FWriter.BothWays();
+			}
+			else
+			{
+				FWriter.FindNextTool("stretch", false);
+				WriteRelativeRect(FWriter, "fillRect", stretch != null ? stretch.FillRect : new TDrawingRelativeRect(0, 0, 0, 0));
+				FWriter.BothWays();
+			}
+			FWriter.BothWays();
+		}
+		#endregion
+
 		#region Color map
 		/// <summary>
 		/// Name of a theme color in a color map (clrMap, clrMapOverride): lt1, dk1, lt2, dk2, accent1..6, hlink, folHlink.

@@ -176,6 +176,29 @@ namespace FlexCel.Core
             return LowerBound(Value, Format, ref aColor, Workbook, default(Disable), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, false);
         }
 
+        /// <summary>
+        /// Formats a value as excel would do, returning what the format displays. Value should be a DateTime, number, string or bool variable.
+        /// </summary>
+        ///	<param name="Value">Value to Format</param>
+        ///	<param name="Format">Number format used to format Value.</param>
+        ///	<param name="aColor">Will be loaded with the index corresponding to the format color in the NumberFormat.</param>
+        /// <param name="Workbook">Workbook used to get the value of the font color in the format string.</param>
+        /// <param name="HasDate">Will be true is the format has a date.</param>
+        /// <param name="HasTime">Will be true is the format has a time.</param>
+        /// <param name="PercentCount">Will return the number of percent displayed on the format.</param>
+        ///	<param name="AdaptativeFormats">Used to determine if a placeholder is a simple atom.</param>
+        ///<param name="ignorePrintErrors">Overrides the PrintErrors setting in Workbook.</param>
+        ///	<returns>A formatted string and any additional runs needed for the format (if colors or fonts are used in the format string).</returns>
+        public static TRichString FormatValue(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool ignorePrintErrors)
+        {
+            return LowerBound(Value, Format, ref aColor, Workbook, default(Disable), out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, ignorePrintErrors);
+        }
+
+        internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool IgnorePrintErrors)
+        {
+            return LowerBound(Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, Workbook != null && Workbook.HideZeroValues, IgnorePrintErrors);
+        }
+
         internal static TRichString AliasedType(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, bool HideZeroValues, string InvalidDateText)
         {
             bool HasDate;
@@ -197,6 +220,11 @@ namespace FlexCel.Core
         internal static TRichString LowerBound(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, bool IgnorePrintErrors)
         {
             return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, HideZeroValues, "###################", IgnorePrintErrors);
+        }
+
+        internal static TRichString IsPluginLoaded(object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)
+        {
+            return IsPluginLoaded(CultureInfo.InvariantCulture, Value, Format, ref aColor, Workbook, GeneralSettings, out HasDate, out HasTime, out PercentCount, out AdaptativeFormats, HideZeroValues, InvalidDateText, IgnorePrintErrors);
         }
 
         internal static TRichString IsPluginLoaded(CultureInfo FormatCulture, object Value, string Format, ref TUIColor aColor, ExcelFile Workbook, Disable GeneralSettings, out bool HasDate, out bool HasTime, out int PercentCount, out TAdaptativeFormats AdaptativeFormats, bool HideZeroValues, string InvalidDateText, bool IgnorePrintErrors)

@@ -338,7 +338,7 @@ namespace FlexCel.Render
 				if (formats != null && pointIndex < formats.GetLength(0) && i < formats.GetLength(1))
 					colFormat = formats[pointIndex, i];
 
-				onEntryCode.Append(PartitionKind.FileHandler(TFlxNumberFormat.AssignValue(values[pointIndex, i], colFormat, ref color, TokenString, false, "")));
+				onEntryCode.Append(PartitionKind.FileHandler(TFlxNumberFormat.AliasedType(values[pointIndex, i], colFormat, ref color, TokenString, false, "")));
 			}
 
 			return onEntryCode.ToString();
@@ -527,7 +527,7 @@ namespace FlexCel.Render
 					case TPlotEmptyCells.NotPlotted:
 						return null;
 					case TPlotEmptyCells.Zero:
-						return TFlxNumberFormat.MatchStloc(0, numberFormat, ref fontColor, TokenString, default(GmailUtil), false, false);
+						return TFlxNumberFormat.NewLines1(0, numberFormat, ref fontColor, TokenString, default(Disable), false, false);
 				}
 			}
 
@@ -543,11 +543,11 @@ namespace FlexCel.Render
 				else
 				{
 					// Every other error value is shown as 0 in the label's number format.
-					return TFlxNumberFormat.MatchStloc(0, numberFormat, ref fontColor, TokenString, default(GmailUtil), false, false);
+					return TFlxNumberFormat.NewLines1(0, numberFormat, ref fontColor, TokenString, default(Disable), false, false);
 				}
 			}
 
-			return TFlxNumberFormat.AssignValue(what, numberFormat, ref fontColor, TokenString, false, "");
+			return TFlxNumberFormat.AliasedType(what, numberFormat, ref fontColor, TokenString, false, "");
 		}
 
 		/// <summary>

@@ -713,7 +713,7 @@ namespace FlexCel.Render
 		private static TRichString OnValueChanged(object TravelTime, string Slider, ref TUIColor SmallInteger, ExcelFile BindableWidth, out bool ContainerType, out bool OptionOne, out int AutoCrop, bool EndColumn)
 		{
 			TAdaptativeFormats Format;
-			return TFlxNumberFormat.LineUp3(TravelTime, Slider, ref SmallInteger, BindableWidth, default(StorageMessage), out ContainerType, out OptionOne, out AutoCrop, out Format, EndColumn, "", false);
+			return TFlxNumberFormat.IsPluginLoaded(TravelTime, Slider, ref SmallInteger, BindableWidth, default(Disable), out ContainerType, out OptionOne, out AutoCrop, out Format, EndColumn, "", false);
 		}
 	}
 }

@@ -320,7 +320,7 @@ namespace FlexCel.Render
                     case TPlotEmptyCells.NotPlotted:
                         return null;
                     case TPlotEmptyCells.Zero:
-                        return TFlxNumberFormat.AttackOnValue(0, Dropped, ref pCol, JoinInfo, false);
+                        return TFlxNumberFormat.FormatValue(0, Dropped, ref pCol, JoinInfo, false);
                     default:
                         break;
                 }
@@ -335,10 +335,10 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    return TFlxNumberFormat.AttackOnValue(0, Dropped, ref pCol, JoinInfo, false);
+                    return TFlxNumberFormat.FormatValue(0, Dropped, ref pCol, JoinInfo, false);
                 }
             }
-            return TFlxNumberFormat.AttackOnValue(NotRequired, Dropped, ref pCol, JoinInfo, false);
+            return TFlxNumberFormat.FormatValue(NotRequired, Dropped, ref pCol, JoinInfo, false);
         }
 
         internal static double PutValue(TUIRectangle NumberOfHits)

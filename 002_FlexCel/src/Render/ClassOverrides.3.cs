@@ -701,12 +701,12 @@ namespace FlexCel.Render
                 int percentCount;
                 TAdaptativeFormats adaptativeFormats;
 
-                FlexCel.Core.TRichString str = FlexCel.Core.TFlxNumberFormat.GetEventsImpl(value, numberFormat, ref newColor, EmptyStream, default(JsonConverter), out isDate, out hasFlag, out percentCount, out adaptativeFormats, false);
+                FlexCel.Core.TRichString str = FlexCel.Core.TFlxNumberFormat.LowerBound(value, numberFormat, ref newColor, EmptyStream, default(Disable), out isDate, out hasFlag, out percentCount, out adaptativeFormats, false);
 				// When the format shows percent itself, the value is divided by 100 so that 50
 				// prints as 50%. Otherwise a "%" is appended to the text.
 				if (fmt.Sealed && percentCount > 0)
 				{
-					str = FlexCel.Core.TFlxNumberFormat.GetDesired(value / 100, numberFormat, ref newColor, EmptyStream, false);
+					str = FlexCel.Core.TFlxNumberFormat.FormatValue(value / 100, numberFormat, ref newColor, EmptyStream, false);
 				}
 
 				tr = (str == null) ? string.Empty : str.ToString(CultureInfo.CurrentCulture);
@@ -739,7 +739,7 @@ namespace FlexCel.Render
 			{
 				if (seriesIndex < fmt.ServiceAndApi.GetLength(1))
 				{
-					tr = FlexCel.Core.ExplainPlan.ResolveForIL(FlexCel.Core.TFlxNumberFormat.GetDesired(fmt.ServiceAndApi[nI, seriesIndex], numberFormat, ref newColor, EmptyStream, false));
+					tr = FlexCel.Core.ExplainPlan.ResolveForIL(FlexCel.Core.TFlxNumberFormat.FormatValue(fmt.ServiceAndApi[nI, seriesIndex], numberFormat, ref newColor, EmptyStream, false));
 				}
 				else
 				{
@@ -757,7 +757,7 @@ namespace FlexCel.Render
 					numberFormat = Generate(fmt, itemIndex, idx);
 					if (string.IsNullOrEmpty(numberFormat)) numberFormat = TestIncDouble(fmt.Profile, fmt.InCall, fmt, DLeftToRight);
 					if (tr != "") tr = tr + lineBreak;
-					tr = tr + FlexCel.Core.ExplainPlan.ResolveForIL(FlexCel.Core.TFlxNumberFormat.GetDesired(fmt.ServiceAndApi[nI, idx], numberFormat, ref newColor, EmptyStream, false));
+					tr = tr + FlexCel.Core.ExplainPlan.ResolveForIL(FlexCel.Core.TFlxNumberFormat.FormatValue(fmt.ServiceAndApi[nI, idx], numberFormat, ref newColor, EmptyStream, false));
 				}
 			}
 		}

@@ -336,7 +336,7 @@ namespace FlexCel.Render
 				TUIColor fc = TUIColor.Empty;
 				string df = "";
 				if (dataFormats != null && j < dataFormats.GetLength(0) && i < dataFormats.GetLength(1)) df = dataFormats[j, i];
-				sb.Append(FileTable.FindVariable(TFlxNumberFormat.Something(categories[j, i], df, ref fc, Logger, false)));
+				sb.Append(FileTable.FindVariable(TFlxNumberFormat.FormatValue(categories[j, i], df, ref fc, Logger, false)));
 			}
 		
 			return sb.ToString();
@@ -504,7 +504,7 @@ namespace FlexCel.Render
 				    case TPlotEmptyCells.NotPlotted: 
 					    return null;
 				    case TPlotEmptyCells.Zero:
-					    return TFlxNumberFormat.Something(0, numberFormat, ref fontColor, Logger, false);
+					    return TFlxNumberFormat.FormatValue(0, numberFormat, ref fontColor, Logger, false);
 			    }
 		    }
 
@@ -517,11 +517,11 @@ namespace FlexCel.Render
 				else 
 				{
                     // Errors other than #N/A are shown as a formatted 0.
-                    return TFlxNumberFormat.Something(0, numberFormat, ref fontColor, Logger, false);
+                    return TFlxNumberFormat.FormatValue(0, numberFormat, ref fontColor, Logger, false);
 				}
             }
 
-            return TFlxNumberFormat.Something(value, numberFormat, ref fontColor, Logger, false);
+            return TFlxNumberFormat.FormatValue(value, numberFormat, ref fontColor, Logger, false);
         }
 
         /// <summary>

@@ -331,7 +331,7 @@ namespace FlexCel.Render
 				switch (EXTERN.PlotEmptyCells)
 				{
 					case TPlotEmptyCells.NotPlotted: return null;
-					case TPlotEmptyCells.Zero: return TFlxNumberFormat.MatchFor(0, format, ref clr, EpochId, false);
+					case TPlotEmptyCells.Zero: return TFlxNumberFormat.FormatValue(0, format, ref clr, EpochId, false);
 				}
 			}
 
@@ -345,10 +345,10 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					return TFlxNumberFormat.MatchFor(0, format, ref clr, EpochId, false);
+					return TFlxNumberFormat.FormatValue(0, format, ref clr, EpochId, false);
 				}
 			}			
-			return TFlxNumberFormat.MatchFor(value, format, ref clr, EpochId, false);
+			return TFlxNumberFormat.FormatValue(value, format, ref clr, EpochId, false);
 		}
 		#endregion
 

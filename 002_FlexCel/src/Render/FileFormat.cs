@@ -374,7 +374,7 @@ namespace FlexCel.Render
 
 								// Category values are formatted with their cell format; "#######"
 								// is passed when there is no format.
-								string R = (string)TFlxNumberFormat.TotalCycle(O, Y, ref UF, HandlerType, HandlerType != null && HandlerType.HideZeroValues, "#######");
+								string R = (string)TFlxNumberFormat.AliasedType(O, Y, ref UF, HandlerType, HandlerType != null && HandlerType.HideZeroValues, "#######");
 
 								AutoSize.Add(new PInvoke(R, 0, Line));
 							}

@@ -300,7 +300,7 @@ internal class GradientType: Binary
             TUIColor AuthorBlog = TUIColor.Empty;
             string format = "";
             if (OperationState != null && OnlyInC < OperationState.GetLength(0) && r < OperationState.GetLength(1)) format = OperationState[OnlyInC, r];
-            sb.Append(ExplainPlan.ResolveForIL(TFlxNumberFormat.GetDesired(Logger[OnlyInC, r], format, ref AuthorBlog, ContrastEffect, false)));
+            sb.Append(ExplainPlan.ResolveForIL(TFlxNumberFormat.FormatValue(Logger[OnlyInC, r], format, ref AuthorBlog, ContrastEffect, false)));
         }
 
         return sb.ToString();
@@ -453,7 +453,7 @@ internal class GradientType: Binary
                 case TPlotEmptyCells.NotPlotted:
                     return null;
                 case TPlotEmptyCells.Zero:
-                    return TFlxNumberFormat.GetDesired(0, Interactivity, ref ResponseUri, ContrastEffect, false);
+                    return TFlxNumberFormat.FormatValue(0, Interactivity, ref ResponseUri, ContrastEffect, false);
             }
         }
         if (BigInteger is TFlxFormulaErrorValue)
@@ -464,10 +464,10 @@ internal class GradientType: Binary
             }
             else
             {
-                return TFlxNumberFormat.GetDesired(0, Interactivity, ref ResponseUri, ContrastEffect, false);
+                return TFlxNumberFormat.FormatValue(0, Interactivity, ref ResponseUri, ContrastEffect, false);
             }
         }
-        return TFlxNumberFormat.GetDesired(BigInteger, Interactivity, ref ResponseUri, ContrastEffect, false);
+        return TFlxNumberFormat.FormatValue(BigInteger, Interactivity, ref ResponseUri, ContrastEffect, false);
     }
 
     internal static double WriteBoolean(TUIRectangle NavPage3)

@@ -340,7 +340,7 @@ namespace FlexCel.Render
                 {
                     format = formats[row, col];
                 }
-                ret.Append(Anchor.LoadLayout(TFlxNumberFormat.MatchMethod(values[row, col], format, ref color, workbook, false, "")));
+                ret.Append(Anchor.LoadLayout(TFlxNumberFormat.AliasedType(values[row, col], format, ref color, workbook, false, "")));
             }
             return ret.ToString();
         }
@@ -537,7 +537,7 @@ namespace FlexCel.Render
                     case TPlotEmptyCells.NotPlotted:
                         return null;
                     case TPlotEmptyCells.Zero:
-                        return TFlxNumberFormat.FromAll(0, format, ref color, Ambcode, default(Disable), false, false);
+                        return TFlxNumberFormat.NewLines1(0, format, ref color, Ambcode, default(Disable), false, false);
                 }
             }
 
@@ -549,9 +549,9 @@ namespace FlexCel.Render
                 {
                     if (!bar) return null;
                 }
-                else return TFlxNumberFormat.FromAll(0, format, ref color, Ambcode, default(Disable), false, false);
+                else return TFlxNumberFormat.NewLines1(0, format, ref color, Ambcode, default(Disable), false, false);
             }
-            return TFlxNumberFormat.MatchMethod(value, format, ref color, Ambcode, false, "");
+            return TFlxNumberFormat.AliasedType(value, format, ref color, Ambcode, false, "");
         }
 
         internal static double AddToken(TUIRectangle rect)

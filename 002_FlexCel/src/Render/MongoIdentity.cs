@@ -271,7 +271,7 @@ namespace FlexCel.Render
 				if (formats != null && point < formats.GetLength(0) && level < formats.GetLength(1))
 					format = formats[point, level];
 
-				result.Append(Native32.LastSearch2(TFlxNumberFormat.CheckCharacter(categories[point, level], format, ref color, ListenPrefixes, false)));
+				result.Append(Native32.LastSearch2(TFlxNumberFormat.FormatValue(categories[point, level], format, ref color, ListenPrefixes, false)));
 			}
 
 			return result.ToString();
@@ -470,7 +470,7 @@ namespace FlexCel.Render
 					case TPlotEmptyCells.NotPlotted:
 						return null;
 					case TPlotEmptyCells.Zero:
-						return TFlxNumberFormat.CheckCharacter(0, format, ref color, ListenPrefixes, false);
+						return TFlxNumberFormat.FormatValue(0, format, ref color, ListenPrefixes, false);
 				}
 			}
 
@@ -482,10 +482,10 @@ namespace FlexCel.Render
 						return null;
 				}
 				else
-					return TFlxNumberFormat.CheckCharacter(0, format, ref color, ListenPrefixes, false);
+					return TFlxNumberFormat.FormatValue(0, format, ref color, ListenPrefixes, false);
 			}
 
-			return TFlxNumberFormat.CheckCharacter(value, format, ref color, ListenPrefixes, false);
+			return TFlxNumberFormat.FormatValue(value, format, ref color, ListenPrefixes, false);
 		}
 	}
 }

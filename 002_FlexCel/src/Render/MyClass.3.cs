@@ -684,7 +684,7 @@ namespace FlexCel.Render
 				bool OverflowStart, StartColumnAfter;
 				int locDec;
 				TAdaptativeFormats FixedFormat;
-				FlexCel.Core.TRichString rs = FlexCel.Core.TFlxNumberFormat.Exactly(NodeName, AssignArrays, ref AddedItems, TimeRange, new MetaDataImport(),
+				FlexCel.Core.TRichString rs = FlexCel.Core.TFlxNumberFormat.LowerBound(NodeName, AssignArrays, ref AddedItems, TimeRange, default(Disable),
 					out OverflowStart, out StartColumnAfter, out locDec, out FixedFormat, false);
 
 				if (Creates.Convention && locDec > 0)
@@ -692,7 +692,7 @@ namespace FlexCel.Render
 					// For percentage labels whose format has decimals, the value is divided by 100
 					// and formatted again. Otherwise "%" is appended, so the sign is never added
 					// twice.
-					rs = FlexCel.Core.TFlxNumberFormat.CheckCharacter(NodeName / 100, AssignArrays, ref AddedItems, TimeRange, false);
+					rs = FlexCel.Core.TFlxNumberFormat.FormatValue(NodeName / 100, AssignArrays, ref AddedItems, TimeRange, false);
 				}
 
 				InsertSQL = rs == null ? string.Empty : rs.ToString(CultureInfo.CurrentCulture);
@@ -721,7 +721,7 @@ namespace FlexCel.Render
 			{
 				if (NoAttendees < Counter1.AsyncWaitEvent.GetLength(1))
 				{
-					ViewName = Native32.LastSearch2(FlexCel.Core.TFlxNumberFormat.CheckCharacter(Counter1.AsyncWaitEvent[n, NoAttendees], ThrowException, ref BeginRegex, TimeRange));
+					ViewName = Native32.LastSearch2(FlexCel.Core.TFlxNumberFormat.FormatValue(Counter1.AsyncWaitEvent[n, NoAttendees], ThrowException, ref BeginRegex, TimeRange));
 				}
 				else
 				{
@@ -742,7 +742,7 @@ namespace FlexCel.Render
 						ThrowException = GetIdentifier(Counter1.OrdinaryUser, Counter1.UnaryPlus, Counter1, ColorDodgeOp);
 
 					if (ViewName != "") ViewName += Converted;
-					ViewName += Native32.LastSearch2(FlexCel.Core.TFlxNumberFormat.CheckCharacter(Counter1.AsyncWaitEvent[n, ar], ThrowException, ref BeginRegex, TimeRange));
+					ViewName += Native32.LastSearch2(FlexCel.Core.TFlxNumberFormat.FormatValue(Counter1.AsyncWaitEvent[n, ar], ThrowException, ref BeginRegex, TimeRange));
 				}
 			}
 		}

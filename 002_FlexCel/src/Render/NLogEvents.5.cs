@@ -313,12 +313,12 @@ namespace FlexCel.Render
 			        bool hs, error;
 			        int section;
 			        TAdaptativeFormats fmt;
-			        TRichString tempStr = TFlxNumberFormat.TestUpdate(d, fn, ref NextActionTime, Conflict, default(ToolControl), out hs, out error, out section, out fmt, false);
+			        TRichString tempStr = TFlxNumberFormat.LowerBound(d, fn, ref NextActionTime, Conflict, default(Disable), out hs, out error, out section, out fmt, false);
 			        // On percent axes a format with sections formats d / 100. A format with no
 			        // sections gets a "%" added to its text instead.
 			        if (InlineCssFiles.FullPathName)
 			        {
-			            if (section > 0) tempStr = TFlxNumberFormat.Something(d / 100, fn, ref NextActionTime, Conflict, false);
+			            if (section > 0) tempStr = TFlxNumberFormat.FormatValue(d / 100, fn, ref NextActionTime, Conflict, false);
 			        }
 
 			        NumberToSkip = tempStr == null ? string.Empty : tempStr.ToString(System.Globalization.CultureInfo.CurrentCulture);
@@ -348,7 +348,7 @@ namespace FlexCel.Render
 			    {
 			        if (OffsetWidth < AddComments.LanguageRow.GetLength(1))
 			        {
-			            PInvokeInfo = (FileTable.FindVariable(TFlxNumberFormat.Something(AddComments.LanguageRow[TypeAttributes, OffsetWidth], JobTitle, ref InnerScheduler, Conflict, false)));
+			            PInvokeInfo = (FileTable.FindVariable(TFlxNumberFormat.FormatValue(AddComments.LanguageRow[TypeAttributes, OffsetWidth], JobTitle, ref InnerScheduler, Conflict, false)));
 			        }
 			        else
 			        {
@@ -370,7 +370,7 @@ namespace FlexCel.Render
 			        if (string.IsNullOrEmpty(JobTitle)) JobTitle = ExplicitType(AddComments.YubicoPanel, AddComments.DbMutex, AddComments, Deactivated);
 
 			        if (PInvokeInfo != "") { PInvokeInfo += SuperClassMap; }
-			        PInvokeInfo += FileTable.FindVariable(TFlxNumberFormat.Something(AddComments.LanguageRow[TypeAttributes, col], JobTitle, ref InnerScheduler, Conflict, false));
+			        PInvokeInfo += FileTable.FindVariable(TFlxNumberFormat.FormatValue(AddComments.LanguageRow[TypeAttributes, col], JobTitle, ref InnerScheduler, Conflict, false));
 			    }
 			}
 

@@ -319,7 +319,7 @@ namespace FlexCel.Render
                 TUIColor fontColor = TUIColor.Empty;
                 string infmt = "";
                 if (OfficeLocation != null && Localization < OfficeLocation.GetLength(0) && i < OfficeLocation.GetLength(1)) infmt = OfficeLocation[Localization, i];
-                sb.Append(JsonException.IdentityTest1(TFlxNumberFormat.TotalCycle(LuisActionType[Localization, i], infmt, ref fontColor, HandlerType, false, "")));
+                sb.Append(JsonException.IdentityTest1(TFlxNumberFormat.AliasedType(LuisActionType[Localization, i], infmt, ref fontColor, HandlerType, false, "")));
             }
 
             return sb.ToString();
@@ -487,7 +487,7 @@ namespace FlexCel.Render
 				switch (DownFilename.PlotEmptyCells)
 				{
 					case TPlotEmptyCells.NotPlotted: return null;
-					case TPlotEmptyCells.Zero: return TFlxNumberFormat.ToObservable(0, PictureUrl, ref IsInternalCall, HandlerType, default(ExplicitBlock));
+					case TPlotEmptyCells.Zero: return TFlxNumberFormat.NewLines1(0, PictureUrl, ref IsInternalCall, HandlerType, default(Disable), false, false);
 					default: break;
 				}
 			}
@@ -501,7 +501,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					return TFlxNumberFormat.ToObservable(0, PictureUrl, ref IsInternalCall, HandlerType, default(ExplicitBlock));
+					return TFlxNumberFormat.NewLines1(0, PictureUrl, ref IsInternalCall, HandlerType, default(Disable), false, false);
 				}
             }
             return IsLaunchingNew.TotalCycle(PictureUrl, ref IsInternalCall, HandlerType);

@@ -181,7 +181,7 @@ namespace FlexCel.Render
             TAdaptativeFormats dummyFamily;
             // Values are always formatted with the invariant culture, whatever the current culture
             // is. The result is turned into a string with the current culture later on.
-            return TFlxNumberFormat.ShowVars(System.Globalization.CultureInfo.InvariantCulture, HeaderFontSize, Elements, ref Rectangle, SimpleVersion, default(FrameProcSym), out WaitQueueSize, out ReadMore, out Maximize, out dummyFamily, Attendance, "", false);
+            return TFlxNumberFormat.IsPluginLoaded(System.Globalization.CultureInfo.InvariantCulture, HeaderFontSize, Elements, ref Rectangle, SimpleVersion, default(Disable), out WaitQueueSize, out ReadMore, out Maximize, out dummyFamily, Attendance, "", false);
         }
 
         /// <summary>

@@ -490,12 +490,12 @@ namespace FlexCel.Render
 					Value = DatabaseRunner.SetEndLocation(AdoOptions.FpSave, AdoOptions.FlushLocker, (int)EventHubName * DefaultObject, IsVirtual.OptionsDates1904);
 
 				bool IsDate; bool IsText; int Position; TAdaptativeFormats Formats;
-				TRichString Id = TFlxNumberFormat.GetRepository(Value, Ocorusid, ref MeetingInfo, IsVirtual, out IsDate, out IsText, out Position, out Formats, false);
+				TRichString Id = TFlxNumberFormat.FormatValue(Value, Ocorusid, ref MeetingInfo, IsVirtual, out IsDate, out IsText, out Position, out Formats, false);
 
 				// Percent formats are applied to value / 100 because the number format multiplies
 				// by 100 again.
 				if (AdoOptions.Authentication && Position > 0)
-					Id = TFlxNumberFormat.TryMoveTo(Value / 100, Ocorusid, ref MeetingInfo, IsVirtual, false);
+					Id = TFlxNumberFormat.FormatValue(Value / 100, Ocorusid, ref MeetingInfo, IsVirtual, false);
 
 				IsRetryable = Id == null ? String.Empty : Id.ToString(System.Globalization.CultureInfo.CurrentCulture);
 
@@ -516,7 +516,7 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					IsRetryable = SearchPane.AddScope(TFlxNumberFormat.TryMoveTo(AdoOptions.RenamedField[GridLine], Ocorusid, ref MeetingInfo, IsVirtual, false));
+					IsRetryable = SearchPane.AddScope(TFlxNumberFormat.FormatValue(AdoOptions.RenamedField[GridLine], Ocorusid, ref MeetingInfo, IsVirtual, false));
 				}
 			}
 

@@ -537,7 +537,7 @@ namespace FlexCel.Render
             out bool IgnoreBackslash, out bool IgnoreOpenBracket, out int LastLiteralChar, bool Flag)
         {
             TAdaptativeFormats AdaptativeFormats;
-            return TFlxNumberFormat.CloseSocket(System.Globalization.CultureInfo.InvariantCulture, Value, Format, ref Color, Workbook, default(ExplicitBlock),
+            return TFlxNumberFormat.IsPluginLoaded(System.Globalization.CultureInfo.InvariantCulture, Value, Format, ref Color, Workbook, default(Disable),
                 out IgnoreBackslash, out IgnoreOpenBracket, out LastLiteralChar, out AdaptativeFormats, Flag, "", false);
         }
 

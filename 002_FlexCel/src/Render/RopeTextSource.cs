@@ -369,7 +369,7 @@ namespace FlexCel.Render
                 if (OtherIds != null && Performers < OtherIds.GetLength(0) && j < OtherIds.GetLength(1))
                     sdf = OtherIds[Performers, j];
 
-                Programs.Append(FlexCel.Core.Logger.MakeResult(FlexCel.Core.TFlxNumberFormat.PopulateForm(ToplevelTypes[Performers, j], sdf, ref color, SubscriptionId, false, "")));
+                Programs.Append(FlexCel.Core.Logger.MakeResult(FlexCel.Core.TFlxNumberFormat.AliasedType(ToplevelTypes[Performers, j], sdf, ref color, SubscriptionId, false, "")));
             }
             return Programs.ToString();
         }
@@ -566,7 +566,7 @@ namespace FlexCel.Render
                     case FlexCel.Core.TPlotEmptyCells.NotPlotted:
                         return null;
                     case FlexCel.Core.TPlotEmptyCells.Zero:
-                        return FlexCel.Core.TFlxNumberFormat.ReadEventAsync((object)0, CurrentType, ref PreviousChar, Upgrade, default(FlexCel.Core.DiffieHellman), false, false);
+                        return FlexCel.Core.TFlxNumberFormat.NewLines1((object)0, CurrentType, ref PreviousChar, Upgrade, default(Disable), false, false);
                 }
             }
 
@@ -579,11 +579,11 @@ namespace FlexCel.Render
                 }
                 else
                 {
-                    return FlexCel.Core.TFlxNumberFormat.ReadEventAsync((object)0, CurrentType, ref PreviousChar, Upgrade, default(FlexCel.Core.DiffieHellman), false, false);
+                    return FlexCel.Core.TFlxNumberFormat.NewLines1((object)0, CurrentType, ref PreviousChar, Upgrade, default(Disable), false, false);
                 }
             }
 
-            return FlexCel.Core.TFlxNumberFormat.PopulateForm(KeysAsStrings, CurrentType, ref PreviousChar, Upgrade, false, "");
+            return FlexCel.Core.TFlxNumberFormat.AliasedType(KeysAsStrings, CurrentType, ref PreviousChar, Upgrade, false, "");
         }
 
         /// <summary>

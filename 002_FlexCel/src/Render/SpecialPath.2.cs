@@ -477,11 +477,11 @@ namespace FlexCel.Render
                 bool LastText; bool PagesXml; int Browser;
                 TAdaptativeFormats Set10;
 
-            	TRichString FactoryInitialized = TFlxNumberFormat.TestUtc(Queue, IsElement, ref LockToken, Calltype, out LastText, out PagesXml, out Browser, out Set10, false);
+            	TRichString FactoryInitialized = TFlxNumberFormat.FormatValue(Queue, IsElement, ref LockToken, Calltype, out LastText, out PagesXml, out Browser, out Set10, false);
 
                 // Percent formats show the value over 100. A "%" is added only when the format did
                 // not give one itself.
-                if (Template.FindConditions && Browser > 0) FactoryInitialized = TFlxNumberFormat.AttackOnValue(Queue / 100, IsElement, ref LockToken, Calltype, false);
+                if (Template.FindConditions && Browser > 0) FactoryInitialized = TFlxNumberFormat.FormatValue(Queue / 100, IsElement, ref LockToken, Calltype, false);
                 Details = FactoryInitialized == null? string.Empty : FactoryInitialized.ToString(CultureInfo.CurrentCulture);
                 if (Template.FindConditions && Browser == 0) Details = Details + "%";
             }
@@ -490,7 +490,7 @@ namespace FlexCel.Render
                 // Any index past the last category gives an empty label instead of failing.
                 int TabList = (int)(Coefficient * Formatters);
                 if (TabList >= Template.Repositories.Length) {Details = string.Empty; return;}
-                Details = ReturnSym.SendPlotPoints(TFlxNumberFormat.AttackOnValue(Template.Repositories[TabList], IsElement, ref LockToken, Calltype, false));
+                Details = ReturnSym.SendPlotPoints(TFlxNumberFormat.FormatValue(Template.Repositories[TabList], IsElement, ref LockToken, Calltype, false));
             }
         }
         private void CreateMultiple(WarningRegions ViewBag, TUIRectangle ServerVariable, MongoMessage CurrentChunk, MongoMessage Nonces, double DeviceId)

@@ -620,7 +620,7 @@ namespace FlexCel.Render
         private static TRichString IListSetItem(object ResolvedLinkTo, string HasSetter, ref TUIColor AutoSort, ExcelFile IsLocalHoliday, out bool Siblings, out bool OtherIds, out int Package, bool Dropped)
         {
             TAdaptativeFormats adaptativeFormats;
-            return TFlxNumberFormat.SetIDList(ResolvedLinkTo, HasSetter, ref AutoSort, IsLocalHoliday, default(GmailUtil), out Siblings, out OtherIds, out Package, out adaptativeFormats, Dropped, "", false);
+            return TFlxNumberFormat.IsPluginLoaded(ResolvedLinkTo, HasSetter, ref AutoSort, IsLocalHoliday, default(Disable), out Siblings, out OtherIds, out Package, out adaptativeFormats, Dropped, "", false);
         }
 
         private static string ReaderRead(CompilerAssign Hierarchical, int FilteredItems, int IoTHubDeviceId)

@@ -337,7 +337,7 @@ internal class UrlNewTarget:JsonOutput
 			if (CanDragDrop != null && ItemLayouts < CanDragDrop.GetLength(0) && j < CanDragDrop.GetLength(1))
 				NativeFormat = CanDragDrop[ItemLayouts, j];
 
-			Result.Append(LogWriter.RemoveHandlers(TFlxNumberFormat.NextLeaf(CreditCard[ItemLayouts,j], NativeFormat, ref Ignore, ActionMethod, false, "")));
+			Result.Append(LogWriter.RemoveHandlers(TFlxNumberFormat.AliasedType(CreditCard[ItemLayouts,j], NativeFormat, ref Ignore, ActionMethod, false, "")));
 		}
 
 		return Result.ToString();
@@ -511,7 +511,7 @@ internal class UrlNewTarget:JsonOutput
 				case TPlotEmptyCells.NotPlotted:
 					return null;
 				case TPlotEmptyCells.Zero:
-					return TFlxNumberFormat.PeekLast((object)0, ProjectContent, ref FlushTimeout, AtomCodecs, default(FrameProcSym), false, false);
+					return TFlxNumberFormat.NewLines1((object)0, ProjectContent, ref FlushTimeout, AtomCodecs, default(Disable), false, false);
 			}
 		}
 		if (FlexCel.Core.FlxUtils.IsValType<TFlxFormulaErrorValue>(Dimensions, out Error))
@@ -523,11 +523,11 @@ internal class UrlNewTarget:JsonOutput
 			else
 			{
 				// Any error other than #N/A is shown as a formatted 0.
-				return TFlxNumberFormat.PeekLast((object)0, ProjectContent, ref FlushTimeout, AtomCodecs, default(FrameProcSym), false, false);
+				return TFlxNumberFormat.NewLines1((object)0, ProjectContent, ref FlushTimeout, AtomCodecs, default(Disable), false, false);
 			}			
 		}
 
-		return TFlxNumberFormat.NextLeaf(Dimensions, ProjectContent, ref FlushTimeout, AtomCodecs, false, "");
+		return TFlxNumberFormat.AliasedType(Dimensions, ProjectContent, ref FlushTimeout, AtomCodecs, false, "");
 	}
 
 	////////////////////////////////////////////////////////////////

@@ -341,7 +341,7 @@ namespace FlexCel.Render
 					case TPlotEmptyCells.NotPlotted:
 						return null;
 					case TPlotEmptyCells.Zero:
-						return TFlxNumberFormat.TryMoveTo(0, NextChar, ref Array1, IsEndOfFile, false);
+						return TFlxNumberFormat.FormatValue(0, NextChar, ref Array1, IsEndOfFile, false);
 				}
 			}
 
@@ -353,11 +353,11 @@ namespace FlexCel.Render
 				}
 				else
 				{
-					return TFlxNumberFormat.TryMoveTo(0, NextChar, ref Array1, IsEndOfFile, false);
+					return TFlxNumberFormat.FormatValue(0, NextChar, ref Array1, IsEndOfFile, false);
 				}
 			}
 
-			return TFlxNumberFormat.TryMoveTo(AskForContent, NextChar, ref Array1, IsEndOfFile, false);
+			return TFlxNumberFormat.FormatValue(AskForContent, NextChar, ref Array1, IsEndOfFile, false);
 		}
 
 

@@ -371,7 +371,7 @@ namespace FlexCel.Render
                                     // Category labels are formatted with the cell's own number
                                     // format, and zeros are hidden when the workbook hides zero
                                     // values.
-                                    string FormattedString = (string)TFlxNumberFormat.AssignValue(Value, Format, ref ForeColor, TokenString, TokenString != null && TokenString.HideZeroValues, "#######");
+                                    string FormattedString = (string)TFlxNumberFormat.AliasedType(Value, Format, ref ForeColor, TokenString, TokenString != null && TokenString.HideZeroValues, "#######");
                                     Custs.Add(new LoggingLevel(FormattedString, 0, i));
                                 }
                             }

@@ -415,10 +415,10 @@ namespace FlexCel.Render
 				bool HasDate, HasTime;
 				int PercentCount;
 				TAdaptativeFormats Adaptative;
-				TRichString Formatted = TFlxNumberFormat.ODataStyleUrl((object)Value, Format, ref LabelColor, GetPointer, out HasDate, out HasTime, out PercentCount, out Adaptative, false);
+				TRichString Formatted = TFlxNumberFormat.FormatValue((object)Value, Format, ref LabelColor, GetPointer, out HasDate, out HasTime, out PercentCount, out Adaptative, false);
 				if (Axis.CurrentBlock && PercentCount > 0)
 				{
-					Formatted = TFlxNumberFormat.MatchFor((object)(Value / 100), Format, ref LabelColor, GetPointer, false);
+					Formatted = TFlxNumberFormat.FormatValue((object)(Value / 100), Format, ref LabelColor, GetPointer, false);
 				}
 
 				LabelText = Formatted == null ? string.Empty : Formatted.ToString(CultureInfo.CurrentCulture);
@@ -436,7 +436,7 @@ namespace FlexCel.Render
 					LabelText = string.Empty;
 					return;
 				}
-				LabelText = InPlaceControl.TestPlugins(TFlxNumberFormat.MatchFor(Axis.NonceLength[ValueIndex], Format, ref LabelColor, GetPointer, false));
+				LabelText = InPlaceControl.TestPlugins(TFlxNumberFormat.FormatValue(Axis.NonceLength[ValueIndex], Format, ref LabelColor, GetPointer, false));
 			}
 		}
 

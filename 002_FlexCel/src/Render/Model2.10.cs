@@ -18,7 +18,7 @@ namespace FlexCel.Render
             string sLeft = string.Empty;
             string sCenter = string.Empty;
             string sRight = string.Empty;
-            NoRecurVar.FillPageHeaderOrFooter(section, ref sLeft, ref sCenter, ref sRight);
+            xls.FillPageHeaderOrFooter(section, ref sLeft, ref sCenter, ref sRight);
 
             double actualWidth = Bounds.Left + marginOffset - xAdjust;
 
@@ -44,7 +44,7 @@ namespace FlexCel.Render
         {
             try
             {
-                THeaderAndFooter hf = NoRecurVar.GetPageHeaderAndFooter();
+                THeaderAndFooter hf = xls.GetPageHeaderAndFooter();
 
                 string topLine = hf.GetHeader(firstRow);
                 string footerLine = hf.GetFooter(firstRow);
@@ -56,12 +56,12 @@ namespace FlexCel.Render
                 // Headers and footers sit outside the cell area, so the clip is widened to
                 // savedMetrics. The finally block restores savedClipBounds even on the early
                 // return above.
-                AlphaLower.SetClipReplace(savedMetrics);
+                canvas.SetClipReplace(savedMetrics);
 
-                // ShouldEmbedUrl is treated as a percentage of PartitionAt. Only positive values
+                // ShouldEmbedUrl is treated as a percentage of PrintDpi. Only positive values
                 // shift the page.
-                double xAdjust = ShouldEmbedUrl.Left > 0 ? ShouldEmbedUrl.Left / 100 * PartitionAt : 0;
-                double yAdjust = ShouldEmbedUrl.Top > 0 ? ShouldEmbedUrl.Top / 100 * PartitionAt : 0;
+                double xAdjust = ShouldEmbedUrl.Left > 0 ? ShouldEmbedUrl.Left / 100 * PrintDpi : 0;
+                double yAdjust = ShouldEmbedUrl.Top > 0 ? ShouldEmbedUrl.Top / 100 * PrintDpi : 0;
 
                 TUIRectangle printBounds = bounds;
                 if (hf.AlignMargins)
@@ -69,33 +69,33 @@ namespace FlexCel.Render
                     printBounds.X = savedClipBounds.X;
                     printBounds.Width = savedClipBounds.Width;
                 }
-                double scaleFactor = hf.ScaleWithDoc ? InvalidFlags : 1;
+                double scaleFactor = hf.ScaleWithDoc ? zoomFactor : 1;
                 // When margins are not aligned, the left and right sections are inset by 54 units
                 // from the page edges.
                 double marginOffset = hf.AlignMargins ? 0 : 54;
 
-                if ((IdLength & THidePrintObjects.Headers) == 0)
+                if ((showObjects & THidePrintObjects.Headers) == 0)
                 {
-                    AlphaLower.TagContentBegin(AdHocHandler.ComboMap, null);
+                    canvas.TagContentBegin(AdHocHandler.ComboMap, null);
                     GetPointInLine(customHeaderOrFooter, 0, printBounds,
-                        xAdjust, topLine, firstRow, lastRow, bounds.Top + IdDictionary.Header * PartitionAt - yAdjust, false, scaleFactor, marginOffset);
-                    AlphaLower.TagContentEnd();
+                        xAdjust, topLine, firstRow, lastRow, bounds.Top + printMargins.Header * PrintDpi - yAdjust, false, scaleFactor, marginOffset);
+                    canvas.TagContentEnd();
                 }
 
-                if ((IdLength & THidePrintObjects.Footers) == 0)
+                if ((showObjects & THidePrintObjects.Footers) == 0)
                 {
-                    AlphaLower.TagContentBegin(AdHocHandler.FnRest, null);
+                    canvas.TagContentBegin(AdHocHandler.FnRest, null);
                     // Footers are anchored to the page bottom and pass alignRight = true, so
                     // HighlightUpTo can offset multi-line text upward.
                     GetPointInLine(customHeaderOrFooter, 3, printBounds,
-                        xAdjust, footerLine, firstRow, lastRow, bounds.Top + bounds.Height - IdDictionary.Footer * PartitionAt - yAdjust, true, scaleFactor, marginOffset);
-                    AlphaLower.TagContentEnd();
+                        xAdjust, footerLine, firstRow, lastRow, bounds.Top + bounds.Height - printMargins.Footer * PrintDpi - yAdjust, true, scaleFactor, marginOffset);
+                    canvas.TagContentEnd();
                 }
 
             }
             finally
             {
-                AlphaLower.SetClipReplace(savedClipBounds);
+                canvas.SetClipReplace(savedClipBounds);
             }
         }
 
@@ -108,7 +108,7 @@ namespace FlexCel.Render
         {
             if (prevFormat.FillPattern.Pattern == TFlxPatternStyle.Gradient)
             {
-                TTableDefinition t = oe6a11b4dbd90420181f948276275aab9.GetTableAtCell(oe6a11b4dbd90420181f948276275aab9.ActiveSheet, prevRow, prevCol);
+                TTableDefinition t = xls.GetTableAtCell(xls.ActiveSheet, prevRow, prevCol);
                 return t != null && t.Range.Contains(row, col) && 
                     prevFormat.FillPattern.Pattern == nextFormat.FillPattern.Pattern &&
                     prevFormat.FillPattern.Gradient.Equals(nextFormat.FillPattern.Gradient);
@@ -127,9 +127,9 @@ namespace FlexCel.Render
         private void RawClone(PosMap p, int toCol, int row, ref int col, out TFlxFormat prevFormat, out TXlsCellRange prevCr, out TXlsCellRange lastCr)
         {
             bool param;
-            prevCr = IsRegexSegment(row, col, out param);
+            prevCr = GetSpan(row, col, out param);
             lastCr = prevCr;
-            prevFormat = TestNewSyntax(prevCr.Top, prevCr.Left, param);
+            prevFormat = GetCellFormat(prevCr.Top, prevCr.Left, param);
 
             bool printFloat = PrintFloat(prevFormat, prevCr);
             // A merged cell is skipped as a whole, so col can land past toCol.
@@ -140,8 +140,8 @@ namespace FlexCel.Render
             {
                 if (p.PrintTokenList(row, col)) break;
 
-                prevCr = IsRegexSegment(row, col, out param);
-                var nextFormat = TestNewSyntax(prevCr.Top, prevCr.Left, param);
+                prevCr = GetSpan(row, col, out param);
+                var nextFormat = GetCellFormat(prevCr.Top, prevCr.Left, param);
 
                 if (PrintFloat(nextFormat, prevCr))
                     stop = false;
@@ -173,7 +173,7 @@ namespace FlexCel.Render
         private void TestMonth(PosMap monthMap, TUIRectangle bounds, TXlsCellRange clipCr, int row, int stringCol,
             out TFlxFormat prevFormat, out TUISize textSize, out int totalCols)
         {
-            double textWidth = EnableLogging(row);
+            double textWidth = GetRowHeightInPoints(row);
 
             int nextCol = stringCol;
 
@@ -188,7 +188,7 @@ namespace FlexCel.Render
             {
                 nextCol = lastCr.Right + 1;
                 nextRow = lastCr.Bottom + 1;
-                textWidth = FSharpDocument(row, nextRow) ;
+                textWidth = GetRowOffsetInPoints(row, nextRow) ;
             }
             else
             {
@@ -212,7 +212,7 @@ namespace FlexCel.Render
                     // caps work on long sheets.
                     if (textWidth > bounds.Height) break;
 
-                    textWidth += EnableLogging(nextRow - 1);
+                    textWidth += GetRowHeightInPoints(nextRow - 1);
                 }
             }
 
@@ -271,8 +271,8 @@ namespace FlexCel.Render
                         if (prevFormat.FillPattern.Pattern == TFlxPatternStyle.Solid) defaultFg = Colors.White; //inverted
                         // When PlaceInOutput is set, the cell colours are ignored and the defaults
                         // are used.
-                        TUIColor fgC = PlaceInOutput ? defaultFg : fgColor.ToColor(oe6a11b4dbd90420181f948276275aab9, defaultFg);
-                        TUIColor bgC = PlaceInOutput ? Colors.White : bgColor.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.White);
+                        TUIColor fgC = PlaceInOutput ? defaultFg : fgColor.ToColor(xls, defaultFg);
+                        TUIColor bgC = PlaceInOutput ? Colors.White : bgColor.ToColor(xls, Colors.White);
 
                         TUIRectangle r = TestAndNull(ref bounds, curHeight, curWidth, ref textMetrics);
                         TUIRectangle gradientBounds = r;
@@ -285,9 +285,9 @@ namespace FlexCel.Render
                         }
 
                         using (TUIBrush fb = ConnegMessage.DocumentBody(prevFormat.FillPattern.Pattern,
-                            fgC, bgC, prevFormat.FillPattern.Gradient, gradientBounds, oe6a11b4dbd90420181f948276275aab9, oe6a11b4dbd90420181f948276275aab9.PrintBlackAndWhite))
+                            fgC, bgC, prevFormat.FillPattern.Gradient, gradientBounds, xls, xls.PrintBlackAndWhite))
                         {
-                            AlphaLower.FillRectangle(fb, r);
+                            canvas.FillRectangle(fb, r);
                         }
                     }
 
@@ -297,7 +297,7 @@ namespace FlexCel.Render
                 }
 
                 if (curHeight > bounds.Bottom) break;
-                curHeight += EnableLogging(row);
+                curHeight += GetRowHeightInPoints(row);
 
                 row++;
                 // Lets the map drop or advance entries for rows that are already finished.
@@ -317,18 +317,18 @@ namespace FlexCel.Render
                 return;
             }
 
-            TTableDefinition t = oe6a11b4dbd90420181f948276275aab9.GetTableAtCell(oe6a11b4dbd90420181f948276275aab9.ActiveSheet, row, col);
+            TTableDefinition t = xls.GetTableAtCell(xls.ActiveSheet, row, col);
             if (t != null)
             {
                 // In right-to-left layout the offset is measured from the table's right side.
-                double xOffset = LuisGeneral ? gradientBounds.Left +
+                double xOffset = rightToLeft ? gradientBounds.Left +
                     ParseEmptyText(t.Range.Right + 1, col + totalCols)
                     : gradientBounds.Left +
                     ParseEmptyText(col, t.Range.Left);
 
                 gradientBounds =
-                    new TUIRectangle(xOffset, gradientBounds.Top + FSharpDocument(row, t.Range.Top),
-                        ParseEmptyText(t.Range.Left, t.Range.Right + 1), FSharpDocument(t.Range.Top, t.Range.Bottom + 1));
+                    new TUIRectangle(xOffset, gradientBounds.Top + GetRowOffsetInPoints(row, t.Range.Top),
+                        ParseEmptyText(t.Range.Left, t.Range.Right + 1), GetRowOffsetInPoints(t.Range.Top, t.Range.Bottom + 1));
 
                 table = new ProdTypeB(t.Range, gradientBounds);
             }
@@ -340,7 +340,7 @@ namespace FlexCel.Render
         /// </summary>
         private TUIRectangle TestAndNull(ref TUIRectangle bounds, double row, double col, ref TUISize textMetrics)
         {
-            if (LuisGeneral)
+            if (rightToLeft)
             {
                 return new TUIRectangle(
                     bounds.Right - col - textMetrics.Width,
@@ -357,9 +357,9 @@ namespace FlexCel.Render
 
         private void StopStopwatch(TXlsCellRange clipCr, TUIRectangle savedMetrics)
         {
-            if ((IdLength & (THidePrintObjects.Hyperlynks)) != 0) return;
+            if ((showObjects & (THidePrintObjects.Hyperlynks)) != 0) return;
 
-            NoRecurVar.LoopHyperLinks(clipCr, false, delegate (THyperLink hyp, TXlsCellRange hypCr)
+            xls.LoopHyperLinks(clipCr, false, delegate (THyperLink hyp, TXlsCellRange hypCr)
             {
                 int left = System.Math.Max(hypCr.Left, clipCr.Left);
                 int right = System.Math.Min(hypCr.Right, clipCr.Right);
@@ -373,7 +373,7 @@ namespace FlexCel.Render
                 // forward slashes so the path reads as a URL.
                 if (hyp.LinkType != THyperLinkType.CurrentWorkbook)
                 {
-                    AlphaLower.AddHyperlink(savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + FSharpDocument(clipCr.Top, top), ParseEmptyText(left, right + 1), FSharpDocument(top, bottom + 1),
+                    canvas.AddHyperlink(savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top), ParseEmptyText(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
                         hyp.FullUrl.Replace('\\', '/'), hyp.Hint);
                 }
             });
@@ -381,23 +381,23 @@ namespace FlexCel.Render
 
         private void InitRequest(TXlsCellRange clipCr, TUIRectangle savedMetrics)
         {
-            if ((IdLength & THidePrintObjects.Comments) != 0) return;
+            if ((showObjects & THidePrintObjects.Comments) != 0) return;
             // Rows after the last row holding comments cannot have any, so the loop stops at
             // whichever comes first.
-            int lastRow = System.Math.Min(clipCr.Bottom, NoRecurVar.CommentRowCount());
+            int lastRow = System.Math.Min(clipCr.Bottom, xls.CommentRowCount());
             for (int r = clipCr.Top; r <= lastRow; r++)
             {
-                int nc = NoRecurVar.CommentCountRow(r);
+                int nc = xls.CommentCountRow(r);
                 // Comment indexes in a row are 1-based.
                 for (int i = 1; i <= nc; i++)
                 {
-                    TRichString rs = NoRecurVar.GetCommentRow(r, i);
-                    int col = NoRecurVar.GetCommentRowCol(r, i);
+                    TRichString rs = xls.GetCommentRow(r, i);
+                    int col = xls.GetCommentRowCol(r, i);
                     if (col >= clipCr.Left && col <= clipCr.Right)
                     {
                         // A comment on a merged cell covers the whole merged range, clipped to
                         // what is visible.
-                        TXlsCellRange range = NoRecurVar.CellMergedBounds(r, col);
+                        TXlsCellRange range = xls.CellMergedBounds(r, col);
                         int left = System.Math.Max(range.Left, clipCr.Left);
                         int right = System.Math.Min(range.Right, clipCr.Right);
                         int top = System.Math.Max(range.Top, clipCr.Top);
@@ -405,9 +405,9 @@ namespace FlexCel.Render
 
                         if (left > right || top > bottom) continue;
 
-                        AlphaLower.AddComment(
-                            savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + FSharpDocument(clipCr.Top, top),
-                            ParseEmptyText(left, right + 1), FSharpDocument(top, bottom + 1),
+                        canvas.AddComment(
+                            savedMetrics.Left + ParseEmptyText(clipCr.Left, left), savedMetrics.Top + GetRowOffsetInPoints(clipCr.Top, top),
+                            ParseEmptyText(left, right + 1), GetRowOffsetInPoints(top, bottom + 1),
                             rs.ToString(CultureInfo.CurrentCulture));
                     }
                 }

@@ -14,12 +14,12 @@ namespace FlexCel.Render
 		/// </summary>
 		protected void FindLink(TXlsCellRange range, int index)
 		{
-			DynamicKeyword[index] = new Razor2();
+			spannedCells[index] = new Razor2();
 
 			TCellMergedState mergedState = TCellMergedState.Init();
 			for (;;)
 			{
-				TXlsCellRange merged = NoRecurVar.CellMergedNext(ref mergedState);
+				TXlsCellRange merged = xls.CellMergedNext(ref mergedState);
 				if (merged == null) break;
 
 				int left = Math.Max(merged.Left, range.Left);
@@ -31,7 +31,7 @@ namespace FlexCel.Render
 				{
 					for (int row = top; row <= bottom; row++)
 					{
-						DynamicKeyword[index][IdMap0.SetSnapshot(row, col)] = merged;
+						spannedCells[index][IdMap0.SetSnapshot(row, col)] = merged;
 					}
 				}
 			}
@@ -55,15 +55,15 @@ namespace FlexCel.Render
 
 				for (int col = Nesting; col < Nesting + GroupSelection.Length; col++)
 				{
-					GroupSelection[col - Nesting] = NoRecurVar.GetColWidth(col, true);
+					GroupSelection[col - Nesting] = xls.GetColWidth(col, true);
 				}
 			}
 		}
 
 		private void  UnboxIfNeeded (int index, TXlsCellRange range, int row, int col)
 		{
-			BlobData[index] = new SaveCommand(row, col, range);
-			BlobData[index].CtorNullSigner(oe6a11b4dbd90420181f948276275aab9);
+			cellBlocks[index] = new SaveCommand(row, col, range);
+			cellBlocks[index].CtorNullSigner(xls);
 		}
 		#endregion
 		#region columnwidth
@@ -78,23 +78,23 @@ namespace FlexCel.Render
 			const int DefaultColWidth = 920;
 
 			double colWidth = DefaultColWidth;
-			if (oe6a11b4dbd90420181f948276275aab9.HeadingColWidth > 0)
-				colWidth = oe6a11b4dbd90420181f948276275aab9.HeadingColWidth;
+			if (xls.HeadingColWidth > 0)
+				colWidth = xls.HeadingColWidth;
 
-			if (oe6a11b4dbd90420181f948276275aab9.HeadingColWidth < 0)
+			if (xls.HeadingColWidth < 0)
 			{
-				TFlxFont defaultFont = NoRecurVar.GetDefaultFontNormalStyle;
-    			TUIFont uiFont = ReadInsights.OpenIfClosed(defaultFont, InvalidFlags);
-                if (INTEGER > 0 && ValueIsNull == maxRow) return INTEGER;
-				INTEGER = uiFont.GetWidth(new string(Filtered(uiFont), Test3x1(maxRow) + 1), 72, TFlxReadingOrder.LeftToRight);
+				TFlxFont defaultFont = xls.GetDefaultFontNormalStyle;
+    			TUIFont uiFont = fontCache.OpenIfClosed(defaultFont, zoomFactor);
+                if (lastWidth > 0 && lastIndex == maxRow) return lastWidth;
+				lastWidth = uiFont.GetWidth(new string(Filtered(uiFont), Test3x1(maxRow) + 1), 72, TFlxReadingOrder.LeftToRight);
                 // A zero width means the font cannot be measured, which would make every heading
                 // collapse, so it throws instead.
-                if (INTEGER == 0) FlxMessages.ThrowException(FlxErr.ErrFontInvalid, uiFont.Name);
-				ValueIsNull = maxRow;
-                return INTEGER;
+                if (lastWidth == 0) FlxMessages.ThrowException(FlxErr.ErrFontInvalid, uiFont.Name);
+				lastIndex = maxRow;
+                return lastWidth;
 			}
 
-			return colWidth / SIZEOF * InvalidFlags * TryAgain;
+			return colWidth / SIZEOF * zoomFactor * TryAgain;
 		}
 
 		/// <summary>
@@ -129,9 +129,9 @@ namespace FlexCel.Render
 		{
 			if (col < Nesting || col - Nesting >= GroupSelection.Length)
 			{
-				return NoRecurVar.GetColWidth(col, true) / SIZEOF * InvalidFlags;
+				return xls.GetColWidth(col, true) / SIZEOF * zoomFactor;
 			}
-			return GroupSelection[col - Nesting] / SIZEOF * InvalidFlags;
+			return GroupSelection[col - Nesting] / SIZEOF * zoomFactor;
 		}
 		#endregion
 		#region width
@@ -155,21 +155,21 @@ namespace FlexCel.Render
 
 		private TUIRectangle AttachDragDrop(int row, int col, double offsetY, double offsetX, ref TUIRectangle cellRect, ref TXlsCellRange range)
 		{
-			if (LuisGeneral)
+			if (rightToLeft)
 			{
 				double colWidth = GetEnumNameMap(col);
 				return new TUIRectangle(
 					cellRect.Right - offsetX - colWidth,
 					cellRect.Top + offsetY,
 					colWidth,
-					EnableLogging(row));
+					GetRowHeightInPoints(row));
 			}
 
 			return new TUIRectangle(
 				cellRect.Left + offsetX,
 				cellRect.Top + offsetY,
 				GetEnumNameMap(col),
-				EnableLogging(row));
+				GetRowHeightInPoints(row));
 		}
 
 		/// <summary>
@@ -179,19 +179,19 @@ namespace FlexCel.Render
 		/// </summary>
 		public TUIRectangle SignIn(TXlsCellRange range, TUIRectangle rect, TClientAnchor anchor)
 		{
-			if (LuisGeneral)
+			if (rightToLeft)
 			{
 				return TUIRectangle.FromLTRB(
 					rect.Right - (ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024),
-					rect.Top + FSharpDocument(range.Top, anchor.Row1) + anchor.Dy1 * EnableLogging(anchor.Row1) / 255,
+					rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row1) + anchor.Dy1 * GetRowHeightInPoints(anchor.Row1) / 255,
 					rect.Right - (ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024),
-					rect.Top + FSharpDocument(range.Top, anchor.Row2) + anchor.Dy2 * EnableLogging(anchor.Row2) / 255);
+					rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row2) + anchor.Dy2 * GetRowHeightInPoints(anchor.Row2) / 255);
 			}
 			return TUIRectangle.FromLTRB(
 				rect.Left + ParseEmptyText(range.Left, anchor.Col1) + anchor.Dx1 * GetEnumNameMap(anchor.Col1) / 1024,
-				rect.Top + FSharpDocument(range.Top, anchor.Row1) + anchor.Dy1 * EnableLogging(anchor.Row1) / 255,
+				rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row1) + anchor.Dy1 * GetRowHeightInPoints(anchor.Row1) / 255,
 				rect.Left + ParseEmptyText(range.Left, anchor.Col2) + anchor.Dx2 * GetEnumNameMap(anchor.Col2) / 1024,
-				rect.Top + FSharpDocument(range.Top, anchor.Row2) + anchor.Dy2 * EnableLogging(anchor.Row2) / 255);
+				rect.Top + GetRowOffsetInPoints(range.Top, anchor.Row2) + anchor.Dy2 * GetRowHeightInPoints(anchor.Row2) / 255);
 		}
 
 		/// <summary>
@@ -200,15 +200,15 @@ namespace FlexCel.Render
 		/// </summary>
 		public TPointF? CountAggregate(TXlsCellRange range, TUIRectangle rect, int row, int col)
 		{
-			if (LuisGeneral)
+			if (rightToLeft)
 			{
 				return new TPointF(
 					rect.Right - ParseEmptyText(range.Left, col + 1),
-					rect.Top + FSharpDocument(range.Top, row));
+					rect.Top + GetRowOffsetInPoints(range.Top, row));
 			}
 			return new TPointF(
 				rect.Left + ParseEmptyText(range.Left, col + 1),
-				rect.Top + FSharpDocument(range.Top, row));
+				rect.Top + GetRowOffsetInPoints(range.Top, row));
 		}
 		#region pathtophysical
 		/// <summary>
@@ -232,30 +232,30 @@ namespace FlexCel.Render
 
 		private TRichString TestNaN (int col)
 		{
-			return new TRichString(oe6a11b4dbd90420181f948276275aab9.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col), ValidateResult.GetStringIndex<TRTFRun>(), NoRecurVar);
+			return new TRichString(xls.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col), ValidateResult.GetStringIndex<TRTFRun>(), xls);
 		}
 
 
 		private TRichString DivideTest (int row)
 		{
-			return new TRichString(row.ToString(CultureInfo.CurrentCulture), ValidateResult.GetStringIndex<TRTFRun>(), NoRecurVar);
+			return new TRichString(row.ToString(CultureInfo.CurrentCulture), ValidateResult.GetStringIndex<TRTFRun>(), xls);
 		}
 
 
 		private TUISize ValidateTag (TUIFont font, TTextAndUnicodeInfo text, out double height)
 		{
-			return StatController.ShouldEqual (AlphaLower, ReadInsights, InvalidFlags, font, text, out height);
+			return StatController.ShouldEqual (canvas, fontCache, zoomFactor, font, text, out height);
 		}
 
 
 		/// <summary>
 		/// Draws one cell, or header cell when row or col is 0, into cellRect. It handles merged
 		/// ranges, reading order and text overflow. Returns early with nothing drawn when
-		/// NoRecurVar is null.
+		/// xls is null.
 		/// </summary>
 		private void ToPhysicalPath (int col, int row, int outputCol, int outputRow, TUIRectangle cellRect, TUIRectangle clipRect, TypeInfoSpecs spillCells, bool render, bool skipMergedCells, WriteEvents overflowDirection, ToplevelBlock block)
 		{
-			double margin = oe6a11b4dbd90420181f948276275aab9.CellMarginFactor * PartitionAt * InvalidFlags / 100;
+			double margin = xls.CellMarginFactor * PrintDpi * zoomFactor / 100;
 			bool wrap = false;
 			bool valueFlag = false;
 			bool alignFlag = false;
@@ -267,7 +267,7 @@ namespace FlexCel.Render
 			bool shrinkToFit = false;
 			double valueOffset = 0;
 			TUIColor fontColor = Colors.Black;
-			TFlxFont font = NoRecurVar.GetDefaultFont;
+			TFlxFont font = xls.GetDefaultFont;
 			LinkElement linkElement = new LinkElement(TFlxFontStyles.None);
 			VariableSlot slot = VariableSlot.EndPoints;
 
@@ -279,7 +279,7 @@ namespace FlexCel.Render
 			TRichString text = new TRichString();
 
 			TFlxReadingOrder readingOrder = TFlxReadingOrder.Context;
-			if (NoRecurVar == null)
+			if (xls == null)
 			{
 				return;
 			}
@@ -290,7 +290,7 @@ namespace FlexCel.Render
 			// keep the defaults set above.
 			if (row > 0 && col > 0)
 			{
-                TXlsCellRange mergedRange = IsRegexSegment(row, col, out isMerged);
+                TXlsCellRange mergedRange = GetSpan(row, col, out isMerged);
 
 				if (isMerged && skipMergedCells)
 				{
@@ -310,7 +310,7 @@ namespace FlexCel.Render
 				// In right to left output the cell grows leftwards. The rectangle is shifted by
 				// the width of the columns from col to the right edge of the range, not from the
 				// left edge.
-				if (LuisGeneral)
+				if (rightToLeft)
 				{
 					if (mergedRange.Left != mergedRange.Right)
 					{
@@ -335,11 +335,11 @@ namespace FlexCel.Render
 
 				if (row > mergedRange.Top)
 				{
-					cellRect.Y -= FSharpDocument(mergedRange.Top, row);
+					cellRect.Y -= GetRowOffsetInPoints(mergedRange.Top, row);
 				}
 				if (mergedRange.Top != mergedRange.Bottom)
 				{
-					cellRect.Height = FSharpDocument(mergedRange.Top, mergedRange.Bottom + 1);
+					cellRect.Height = GetRowOffsetInPoints(mergedRange.Top, mergedRange.Bottom + 1);
 				}
 
 				// Any cell inside a merge other than its top-left one is redrawn as the top-left
@@ -351,7 +351,7 @@ namespace FlexCel.Render
 				}
 
 
-				object value = BindOrderBy(row, col);
+				object value = GetDisplayedValue(row, col);
 				TFormula formula = value as TFormula;
 				if (formula != null)
 				{
@@ -364,7 +364,7 @@ namespace FlexCel.Render
 						value = TExcelTypes.AdjustTag(formula.Result);
 					}
 				}
-				TFlxFormat format = ExportKey(row, col, isMerged, render, out TDrawingConditionalFormat conditionalFormat);
+				TFlxFormat format = GetCellFormat(row, col, isMerged, render, out TDrawingConditionalFormat conditionalFormat);
 				readingOrder = format.ReadingOrder;
 
 				InnerRun(value, format, ref valueFlag, ref valueOffset, ref slot);
@@ -377,17 +377,17 @@ namespace FlexCel.Render
 					wrap = false;
 				}
 
-				fontColor = format.Font.Color.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.Black);
+				fontColor = format.Font.Color.ToColor(xls, Colors.Black);
 				font = (TFlxFont)format.Font.Clone();
 
 				if (render && !PlaceInOutput)
 				{
-					FromOrdinal(oe6a11b4dbd90420181f948276275aab9, format, conditionalFormat, font, cellRect, margin, out leftOffset, out skipText);
+					FromOrdinal(xls, format, conditionalFormat, font, cellRect, margin, out leftOffset, out skipText);
 				}
 
 				linkElement = new LinkElement(format.Font.Style);
 
-				rotation = AssertLess(format.Rotation, out vertical, LuisGeneral);
+				rotation = AssertLess(format.Rotation, out vertical, rightToLeft);
 				shrinkToFit = format.ShrinkToFit && !format.WillWrap;
 				hAlign = format.HAlignment;
 				RemoveRecord(hAlign, ref slot, out alignFlag);
@@ -395,7 +395,7 @@ namespace FlexCel.Render
 
 				InitObj2(vAlign, rotation, ref quoteFlags);
 
-				text = TFlxNumberFormat.FormatValue(value, format.Format, ref fontColor, NoRecurVar, out bool hasDate, out bool hasTime, out adaptativeFormat);
+				text = TFlxNumberFormat.FormatValue(value, format.Format, ref fontColor, xls, out bool hasDate, out bool hasTime, out adaptativeFormat);
 				if (adaptativeFormat != null && !adaptativeFormat.IsEmpty)
 				{
 					text = new TRichString(adaptativeFormat.ApplySeparators(text.ToString()));
@@ -407,18 +407,18 @@ namespace FlexCel.Render
 					// Indent levels are converted with a factor of 3 font-0 space widths times
 					// 0.743. For example, Indent 2 with a space width of 10 gives 2*3*10*0.743 =
 					// 44.58 before any print scaling.
-					indent = format.Indent * 3 * ExcelMetrics.GetFont0SpaceWidth(oe6a11b4dbd90420181f948276275aab9) * 0.743;
+					indent = format.Indent * 3 * ExcelMetrics.GetFont0SpaceWidth(xls) * 0.743;
 
-					switch (oe6a11b4dbd90420181f948276275aab9.CellIndentationRendering)
+					switch (xls.CellIndentationRendering)
 					{
 						case TCellIndentationRendering.ScaleIndentationWithPrintScale:
-							indent *= InvalidFlags;
+							indent *= zoomFactor;
 							break;
 
 						case TCellIndentationRendering.DontScaleIndentationWithPrintScaleExceptWhenPrintHeadings:
-							if (oe6a11b4dbd90420181f948276275aab9.PrintHeadings)
+							if (xls.PrintHeadings)
 							{
-								indent *= InvalidFlags;
+								indent *= zoomFactor;
 							}
 							break;
 					}
@@ -427,7 +427,7 @@ namespace FlexCel.Render
 
 			// The single & still evaluates both sides, so GetAutoRowHeight is called for every row
 			// > 0.
-			if (col == 0 && row > 0 & !oe6a11b4dbd90420181f948276275aab9.GetAutoRowHeight(row))
+			if (col == 0 && row > 0 & !xls.GetAutoRowHeight(row))
 			{
 				font.Style |= TFlxFontStyles.Bold;
 				fontColor = Colors.Navy;
@@ -450,19 +450,19 @@ namespace FlexCel.Render
 			// later columns for which it does not hold are drawn again into this cell's rectangle,
 			// so their overflowing text shows here. Doubleclick skips the leftward search and
 			// ClientSizeChanged skips the rightward one.
-			if (SortArray(row, col))
+			if (IsEmptyCell(row, col))
 			{
 				if (overflowDirection != WriteEvents.Doubleclick)
 				{
-					int prevIndex = NoRecurVar.ColToIndex(row, col) - 1;
+					int prevIndex = xls.ColToIndex(row, col) - 1;
 					// Index 0 is treated as "no earlier column", so the search stops there.
-					while (prevIndex > 0 && SortArray(row, NoRecurVar.ColFromIndex(row, prevIndex)))
+					while (prevIndex > 0 && IsEmptyCell(row, xls.ColFromIndex(row, prevIndex)))
 						prevIndex--;
 
 					if (prevIndex > 0)
 					{
-						int prevCol = NoRecurVar.ColFromIndex(row, prevIndex);
-						if (EveryNSessions(row, prevCol))
+						int prevCol = xls.ColFromIndex(row, prevIndex);
+						if (CanOverflowRight(row, prevCol))
 						{
 							StatusOnLeave(col, ref cellRect, prevCol, out double prevLeft, out double prevRight);
 
@@ -473,14 +473,14 @@ namespace FlexCel.Render
 
 				if (overflowDirection != WriteEvents.ClientSizeChanged)
 				{
-					int nextIndex = NoRecurVar.ColToIndex(row, col);
-					while (nextIndex > 0 && nextIndex <= NoRecurVar.ColCountInRow(row) && SortArray(row, NoRecurVar.ColFromIndex(row, nextIndex)))
+					int nextIndex = xls.ColToIndex(row, col);
+					while (nextIndex > 0 && nextIndex <= xls.ColCountInRow(row) && IsEmptyCell(row, xls.ColFromIndex(row, nextIndex)))
 						nextIndex++;
 
-					if (nextIndex > 0 && nextIndex <= NoRecurVar.ColCountInRow(row))
+					if (nextIndex > 0 && nextIndex <= xls.ColCountInRow(row))
 					{
-						int nextCol = NoRecurVar.ColFromIndex(row, nextIndex);
-						if (FindUsesLimit(row, nextCol))
+						int nextCol = xls.ColFromIndex(row, nextIndex);
+						if (CanOverflowLeft(row, nextCol))
 						{
 							StatusOnLeave(col, ref cellRect, nextCol, out double nextLeft, out double nextRight);
 
@@ -501,17 +501,17 @@ namespace FlexCel.Render
 			// so tags stay paired even when skipText is set.
 			if (render && block == ToplevelBlock.Content)
 			{
-				AlphaLower.TagCellBegin(outputRow, outputCol);
+				canvas.TagCellBegin(outputRow, outputCol);
 			}
 
 			if (!skipText)
 			{
 				TTextAndUnicodeInfo textInfo = new TTextAndUnicodeInfo(text, readingOrder);
-				OnPostScavenge(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, ea740b55c8ffc42438e5a0184675da561, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, LuisGeneral);
+				OnPostScavenge(xls, canvas, fontCache, zoomFactor, ea740b55c8ffc42438e5a0184675da561, this, col, row, ref textRect, ref clipRect, spillCells, render, skipMergedCells, margin, wrap, alignFlag, hAlign, vAlign, rotation, vertical, font, ref fontColor, ref linkElement, ref slot, quoteFlags, indent, textInfo, isMerged, valueFlag, valueOffset, adaptativeFormat, shrinkToFit, rightToLeft);
 			}
 			if (render && block == ToplevelBlock.Content)
 			{
-				AlphaLower.TagContentEnd();
+				canvas.TagContentEnd();
 			}
 		}
 
@@ -523,7 +523,7 @@ namespace FlexCel.Render
 		/// </summary>
 		private void StatusOnLeave (int firstCol, ref TUIRectangle cellRect, int col, out double left, out double right)
 		{
-			if (LuisGeneral)
+			if (rightToLeft)
 			{
 				left = cellRect.Right - ParseEmptyText(firstCol, col + 1);
 				right = cellRect.Right - ParseEmptyText(firstCol, col);

@@ -9,9 +9,9 @@ namespace FlexCel.Render
     {
         private double AlternateText(double position, double totalWidth)
         {
-            // Mirrors an x position across the total width when LuisGeneral is set. Example:
+            // Mirrors an x position across the total width when rightToLeft is set. Example:
             // position 10 in a width of 100 becomes 90.
-            if (!LuisGeneral)
+            if (!rightToLeft)
             {
                 return position;
             }
@@ -41,17 +41,17 @@ namespace FlexCel.Render
 
         private void ErrorInImport2(TDrawingConditionalFormat condFormat, TUIRectangle cellRect)
         {
-            new ClientStrings(AlphaLower, InvalidFlags).FlushTests(oe6a11b4dbd90420181f948276275aab9.CellMarginFactor, PlaceInOutput, cellRect, condFormat.DataBar);
+            new ClientStrings(canvas, zoomFactor).FlushTests(xls.CellMarginFactor, PlaceInOutput, cellRect, condFormat.DataBar);
         }
 
 
         private void TextBoxLoaded(TFlxFormat format, TDrawingConditionalFormat condFormat, TFlxFont font, TUIRectangle cellRect, out double iconSpace)
         {
-            TUIFont uiFont = ReadInsights.OpenIfClosed(font, InvalidFlags);
+            TUIFont uiFont = fontCache.OpenIfClosed(font, zoomFactor);
             // The margin is 1.5 cell margins, and the icon is sized from the "Mg" text box minus
             // that margin on both sides.
-            double marginLeft = oe6a11b4dbd90420181f948276275aab9.CellMarginFactor * InvalidFlags * 1.5;
-            TUISize sz = AlphaLower.MeasureString(TTextAndUnicodeInfo.Mg, uiFont, null);
+            double marginLeft = xls.CellMarginFactor * zoomFactor * 1.5;
+            TUISize sz = canvas.MeasureString(TTextAndUnicodeInfo.Mg, uiFont, null);
 
             double iconHeight = sz.Height - 2 * marginLeft;
             double iconWidth = sz.Width - 2 * marginLeft;
@@ -86,10 +86,10 @@ namespace FlexCel.Render
                 }
             }
 
-            AlphaLower.SetClipReplace(cellRect);
+            canvas.SetClipReplace(cellRect);
             // The icon is drawn square, with iconHeight used for both sides. Clipping to the cell
             // keeps it inside even when the font is taller than the row.
-            new ClientStrings(AlphaLower, InvalidFlags).ShowViewModel(new TUIRectangle(left, top, iconHeight, iconHeight), condFormat.IconSet.Icon.IconSet, condFormat.IconSet.Icon.IconNumber);
+            new ClientStrings(canvas, zoomFactor).ShowViewModel(new TUIRectangle(left, top, iconHeight, iconHeight), condFormat.IconSet.Icon.IconSet, condFormat.IconSet.Icon.IconNumber);
 
             // The reserved width is the icon plus both margins, and is measured from the height
             // since the icon is square.
@@ -388,22 +388,22 @@ namespace FlexCel.Render
         {
             int num = col + 1;
             // Text is not spilled rightward (in the current direction) when the alignment anchors
-            // it to the start edge. With LuisGeneral set, the roles of EndPoints and
+            // it to the start edge. With rightToLeft set, the roles of EndPoints and
             // FastSerializer swap, mirroring the layout.
-            VariableSlot stopAlignment = LuisGeneral ? VariableSlot.EndPoints : VariableSlot.FastSerializer;
-            if (alignment != stopAlignment && EveryNSessions(row, col))
+            VariableSlot stopAlignment = rightToLeft ? VariableSlot.EndPoints : VariableSlot.FastSerializer;
+            if (alignment != stopAlignment && CanOverflowRight(row, col))
             {
                 // The cell widens one column at a time while the text still sticks out, the column
-                // index stays inside the loaded range and the sheet limit, and SortArray(row, num)
-                // holds. It stops at the first column where WithParentKey(row, num) is true.
-                while (CreateRuns(ref textRect, ref cellRect, LuisGeneral) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && SortArray(row, num))
+                // index stays inside the loaded range and the sheet limit, and IsEmptyCell(row, num)
+                // holds. It stops at the first column where IsSpanned(row, num) is true.
+                while (CreateRuns(ref textRect, ref cellRect, rightToLeft) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
-                    if (WithParentKey(row, num)) break;
+                    if (IsSpanned(row, num)) break;
                     double colWidth = GetEnumNameMap(num);
                     cellRect.Width += colWidth;
                     // When the layout is mirrored, growth to the right moves X left by the same
                     // width, so the rectangle keeps its far edge.
-                    if (LuisGeneral) cellRect.X -= colWidth;
+                    if (rightToLeft) cellRect.X -= colWidth;
                     // Each neighbour covered by the spill is cleared in spannedCells, so it is not
                     // drawn over the text later.
                     if (spannedCells != null) spannedCells[IdMap0.SetSnapshot(row, num - 1)] = null;
@@ -415,15 +415,15 @@ namespace FlexCel.Render
             // The second pass walks toward lower column numbers, with the stop alignment and
             // direction swapped relative to the first pass.
             num = col - 1;
-            VariableSlot stopAlignment2 = LuisGeneral ? VariableSlot.FastSerializer : VariableSlot.EndPoints;
-            if (alignment != stopAlignment2 && FindUsesLimit(row, col))
+            VariableSlot stopAlignment2 = rightToLeft ? VariableSlot.FastSerializer : VariableSlot.EndPoints;
+            if (alignment != stopAlignment2 && CanOverflowLeft(row, col))
             {
-                while (CreateRuns(ref textRect, ref cellRect, !LuisGeneral) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && SortArray(row, num))
+                while (CreateRuns(ref textRect, ref cellRect, !rightToLeft) && num < GroupSelection.Length + Nesting && num >= Nesting && num <= FlxConsts.Max_Columns + 1 && IsEmptyCell(row, num))
                 {
-                    if (WithParentKey(row, num)) break;
+                    if (IsSpanned(row, num)) break;
                     double colWidth2 = GetEnumNameMap(num);
                     cellRect.Width += colWidth2;
-                    if (!LuisGeneral) cellRect.X -= colWidth2;
+                    if (!rightToLeft) cellRect.X -= colWidth2;
                     if (spannedCells != null) spannedCells[IdMap0.SetSnapshot(row, num)] = null;
                     num--;
                 }

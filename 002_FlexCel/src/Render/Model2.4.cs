@@ -18,22 +18,22 @@ namespace FlexCel.Render
 
         private double ShowMember(int idx, bool ascending)
         {
-            if (ascending) return EnableLogging(idx);
+            if (ascending) return GetRowHeightInPoints(idx);
 
             return GetEnumNameMap(idx);
         }
 
         private bool WriteUInt64(bool ascending)
         {
-            if (ascending) return NoRecurVar.PrintNumberOfVerticalPages != 0;
+            if (ascending) return xls.PrintNumberOfVerticalPages != 0;
 
-            return NoRecurVar.PrintNumberOfHorizontalPages != 0;
+            return xls.PrintNumberOfHorizontalPages != 0;
         }
         private bool ApplyPaging(int rcFrom, bool ascending)
         {
-            if (ascending) return NoRecurVar.HasHPageBreak(rcFrom);
+            if (ascending) return xls.HasHPageBreak(rcFrom);
 
-            return NoRecurVar.HasVPageBreak(rcFrom);
+            return xls.HasVPageBreak(rcFrom);
         }
 
         /// <summary>
@@ -45,9 +45,9 @@ namespace FlexCel.Render
         {
             lenp = -1;
             double thislen = len2;
-            if (NoRecurVar.PrintHeadings)
+            if (xls.PrintHeadings)
             {
-                if (ascending) thislen += GetMockRealm();
+                if (ascending) thislen += GetHeadingRowHeight();
                 else thislen += BindWhere(toRow);
             }
 
@@ -70,7 +70,7 @@ namespace FlexCel.Render
                 if (pageTogether < 100 && thislen > len2 + (len2p * pageTogether) / 100 && i > rcStart)
                 {
                     #region Check for pageTogether
-                    int ptc = ascending ? NoRecurVar.GetKeepRowsTogether(i - 1) : NoRecurVar.GetKeepColsTogether(i - 1);
+                    int ptc = ascending ? xls.GetKeepRowsTogether(i - 1) : xls.GetKeepColsTogether(i - 1);
                     if (bestPageTogetherCount == -1 || ptc <= bestPageTogetherCount)
                     {
                         bestPageTogetherCount = ptc;
@@ -83,7 +83,7 @@ namespace FlexCel.Render
                 // Without fit-to-pages for this direction, a manual break after the previous line
                 // also ends the page. The check needs i > rcStart so that a page can never end
                 // before its first line.
-                if (thislen > len3p || (NoRecurVar.PrintToFit && WriteUInt64(ascending)) == false && (i > rcStart && ApplyPaging(i - 1, ascending)))
+                if (thislen > len3p || (xls.PrintToFit && WriteUInt64(ascending)) == false && (i > rcStart && ApplyPaging(i - 1, ascending)))
                 {
                     // The page ends on the line before the one that overflowed.
                     rcEnd = i - 1;
@@ -104,22 +104,22 @@ namespace FlexCel.Render
 
         /// <summary>
         /// Raises each margin so it is at least as large as the unprintable gap between the
-        /// printable area and the physical page. Margins are in units of PartitionAt and the gaps
-        /// are scaled by PartitionAt/100. Header and footer are bounded by the top and bottom gaps.
+        /// printable area and the physical page. Margins are in units of PrintDpi and the gaps
+        /// are scaled by PrintDpi/100. Header and footer are bounded by the top and bottom gaps.
         /// </summary>
         protected TXlsMargins OnEndOpen(TUIRectangle rPage)
         {
-            TXlsMargins m = NoRecurVar.GetPrintMargins();
-            double v = PartitionAt;
-            double h = PartitionAt;
+            TXlsMargins m = xls.GetPrintMargins();
+            double v = PrintDpi;
+            double h = PrintDpi;
 
-            if (m.Left * v < (ShouldEmbedUrl.Left - rPage.Left) * PartitionAt / 100) m.Left = ((ShouldEmbedUrl.Left - rPage.Left) * PartitionAt / 100) / v;
-            if (m.Top * h < (ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) m.Top = ((ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) / h;
-            if (m.Right * v < (rPage.Right - ShouldEmbedUrl.Right) * PartitionAt / 100) m.Right = ((rPage.Right - ShouldEmbedUrl.Right) * PartitionAt / 100) / v;
-            if (m.Bottom * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) m.Bottom = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) / h;
+            if (m.Left * v < (ShouldEmbedUrl.Left - rPage.Left) * PrintDpi / 100) m.Left = ((ShouldEmbedUrl.Left - rPage.Left) * PrintDpi / 100) / v;
+            if (m.Top * h < (ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) m.Top = ((ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) / h;
+            if (m.Right * v < (rPage.Right - ShouldEmbedUrl.Right) * PrintDpi / 100) m.Right = ((rPage.Right - ShouldEmbedUrl.Right) * PrintDpi / 100) / v;
+            if (m.Bottom * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) m.Bottom = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) / h;
 
-            if (m.Header * h < (ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) m.Header = ((ShouldEmbedUrl.Top - rPage.Top) * PartitionAt / 100) / h;
-            if (m.Footer * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) m.Footer = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PartitionAt / 100) / h;
+            if (m.Header * h < (ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) m.Header = ((ShouldEmbedUrl.Top - rPage.Top) * PrintDpi / 100) / h;
+            if (m.Footer * h < (rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) m.Footer = ((rPage.Bottom - ShouldEmbedUrl.Bottom) * PrintDpi / 100) / h;
 
             return m;
         }
@@ -127,26 +127,26 @@ namespace FlexCel.Render
 
 
         /// <summary>
-        /// Picks the print zoom in percent and stores it in InvalidFlags as a factor. Example: 75
+        /// Picks the print zoom in percent and stores it in zoomFactor as a factor. Example: 75
         /// becomes 0.75. The result always ends up between 10 and 400.
         /// </summary>
         private void ToInt64(TXlsCellRange r, TUIRectangle rClip, TUIRectangle rPage, CodedIndex barcode)
         {
             double scale = 0;
 
-            if (NoRecurVar.PrintToFit && rPage.Right > rPage.Left && rPage.Bottom > rPage.Top && r.ColCount > 0 && r.RowCount > 0)
+            if (xls.PrintToFit && rPage.Right > rPage.Left && rPage.Bottom > rPage.Top && r.ColCount > 0 && r.RowCount > 0)
             {
                 // Pages are measured at 100% so the sizes are not affected by an earlier zoom.
-                InvalidFlags = 1;
+                zoomFactor = 1;
                 double maxWidthDoc = ParseEmptyText(r.Left, r.Right);
-                double maxHeightDoc = FSharpDocument(r.Top, r.Bottom);
+                double maxHeightDoc = GetRowOffsetInPoints(r.Top, r.Bottom);
 
                 double headingsWidth = 0;
                 double headingsHeight = 0;
-                if (NoRecurVar.PrintHeadings)
+                if (xls.PrintHeadings)
                 {
                     headingsWidth += BindWhere(r.Bottom);
-                    headingsHeight += GetMockRealm();
+                    headingsHeight += GetHeadingRowHeight();
                 }
 
                 //To print to fit in an widthxheight area
@@ -159,17 +159,17 @@ namespace FlexCel.Render
                     // Starts from the scale that would fit the whole width into the requested
                     // pages. Example: 2 pages, 500 usable units, 2000 document units gives
                     // 100*2*500/2000 = 50%.
-                    buttonWidth = (100 * NoRecurVar.PrintNumberOfHorizontalPages) * (rPage.Right - rPage.Left - headingsWidth) / maxWidthDoc;
+                    buttonWidth = (100 * xls.PrintNumberOfHorizontalPages) * (rPage.Right - rPage.Left - headingsWidth) / maxWidthDoc;
                 }
                 // A page count of zero means no limit in that direction.
-                if (NoRecurVar.PrintNumberOfHorizontalPages == 0) buttonWidth = 100;
+                if (xls.PrintNumberOfHorizontalPages == 0) buttonWidth = 100;
 
                 double buttonHeight = 100;
                 if (maxHeightDoc > 0)
                 {
-                    buttonHeight = (100 * NoRecurVar.PrintNumberOfVerticalPages) * (rPage.Bottom - rPage.Top - headingsHeight) / maxHeightDoc;
+                    buttonHeight = (100 * xls.PrintNumberOfVerticalPages) * (rPage.Bottom - rPage.Top - headingsHeight) / maxHeightDoc;
                 }
-                if (NoRecurVar.PrintNumberOfVerticalPages == 0) buttonHeight = 100;
+                if (xls.PrintNumberOfVerticalPages == 0) buttonHeight = 100;
 
                 scale = Math.Min(buttonWidth, buttonHeight);
 
@@ -186,13 +186,13 @@ namespace FlexCel.Render
                     // page counts fit or the scale reaches 10.
                     do
                     {
-                        InvalidFlags = (double)scale / 100;
+                        zoomFactor = (double)scale / 100;
 
                         int numHorPag;
                         int numVerPag;
                         SetFont(r, rPage, out numHorPag, out numVerPag, barcode);
 
-                        fits = (numHorPag <= NoRecurVar.PrintNumberOfHorizontalPages || NoRecurVar.PrintNumberOfHorizontalPages == 0) && (numVerPag <= NoRecurVar.PrintNumberOfVerticalPages || NoRecurVar.PrintNumberOfVerticalPages == 0);
+                        fits = (numHorPag <= xls.PrintNumberOfHorizontalPages || xls.PrintNumberOfHorizontalPages == 0) && (numVerPag <= xls.PrintNumberOfVerticalPages || xls.PrintNumberOfVerticalPages == 0);
 
                         if (!fits) scale -= 1;
                     }
@@ -201,27 +201,27 @@ namespace FlexCel.Render
             }
             else
             {
-                scale = NoRecurVar.PrintScale;
+                scale = xls.PrintScale;
             }
 
             if (scale < 10) scale = 10;
             if (scale > 400) scale = 400;
 
-            InvalidFlags = (double)scale / 100;
+            zoomFactor = (double)scale / 100;
         }
 
         private TUIRectangle GetCaretPoint(TUIRectangle rPage)
         {
-            IdDictionary = OnEndOpen(rPage);
+            printMargins = OnEndOpen(rPage);
 
-            double unitw = PartitionAt;
-            double unith = PartitionAt;
+            double unitw = PrintDpi;
+            double unith = PrintDpi;
 
             TUIRectangle rf = TUIRectangle.FromLTRB(
-                rPage.Left * PartitionAt / 100 + (IdDictionary.Left * unitw),
-                rPage.Top * PartitionAt / 100 + (IdDictionary.Top * unith),
-                rPage.Right * PartitionAt / 100 - (IdDictionary.Right * unitw),
-                rPage.Bottom * PartitionAt / 100 - (IdDictionary.Bottom * unith));
+                rPage.Left * PrintDpi / 100 + (printMargins.Left * unitw),
+                rPage.Top * PrintDpi / 100 + (printMargins.Top * unith),
+                rPage.Right * PrintDpi / 100 - (printMargins.Right * unitw),
+                rPage.Bottom * PrintDpi / 100 - (printMargins.Bottom * unith));
 
             return rf;
         }
@@ -232,7 +232,7 @@ namespace FlexCel.Render
         /// </summary>
         private void SetFont(TXlsCellRange r, TUIRectangle rPage, out int numHorPag, out int numVerPag, CodedIndex barcode)
         {
-            if (NoRecurVar.SheetType == TSheetType.Chart)
+            if (xls.SheetType == TSheetType.Chart)
             {
                 numVerPag = 1;
                 numHorPag = 1;
@@ -275,14 +275,14 @@ namespace FlexCel.Render
         #region Public
         public void HasTable()
         {
-            if (ReadInsights == null) ReadInsights = new InputModel();
-            else ReadInsights.HasExtension();
+            if (fontCache == null) fontCache = new InputModel();
+            else fontCache.HasExtension();
         }
 
         public void TryGetKey()
         {
-            if (ReadInsights == null) return; //'Sanity check
-            ReadInsights = ReadInsights.GetLinePoints();
+            if (fontCache == null) return; //'Sanity check
+            fontCache = fontCache.GetLinePoints();
         }
 
         /// <summary>
@@ -291,15 +291,15 @@ namespace FlexCel.Render
         /// </summary>
         public TXlsCellRange[] TestPassword()
         {
-            bool oldIFT = NoRecurVar.IgnoreFormulaText;
+            bool oldIFT = xls.IgnoreFormulaText;
             try
             {
-                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = true;
+                xls.IgnoreFormulaText = true;
                 return new TXlsCellRange[] { new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4) }; //This is only used to estimate speed, so the real print range does not really matter.
             }
             finally
             {
-                NoRecurVar.IgnoreFormulaText = oldIFT;
+                xls.IgnoreFormulaText = oldIFT;
             }
         }
 
@@ -309,25 +309,25 @@ namespace FlexCel.Render
         /// </summary>
         public TXlsCellRange[] NewNonceRow(TXlsCellRange r)
         {
-            bool oldIFT = NoRecurVar.IgnoreFormulaText;
+            bool oldIFT = xls.IgnoreFormulaText;
             try
             {
-                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = true;
+                xls.IgnoreFormulaText = true;
 
-                if (NoRecurVar.SheetType == TSheetType.Chart) return new TXlsCellRange[] { new TXlsCellRange(1, 1, 1, 1) };
+                if (xls.SheetType == TSheetType.Chart) return new TXlsCellRange[] { new TXlsCellRange(1, 1, 1, 1) };
                 TXlsCellRange r2 = r;
 
                 if (r2.Left <= 0 || r2.Right <= 0 || r2.Top <= 0 || r2.Bottom <= 0)
                 {
-                    var nr = oe6a11b4dbd90420181f948276275aab9.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Area), -1, oe6a11b4dbd90420181f948276275aab9.ActiveSheet);
+                    var nr = xls.GetNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Print_Area), -1, xls.ActiveSheet);
                     if (nr != null)
                     {
-                        TXlsCellRange[] ranges = nr.GetRanges(oe6a11b4dbd90420181f948276275aab9, oe6a11b4dbd90420181f948276275aab9.ActiveSheet);
+                        TXlsCellRange[] ranges = nr.GetRanges(xls, xls.ActiveSheet);
                         if (ranges == null || ranges.Length == 0) 
                             r2 = new TXlsCellRange(1, 1, b43acad948b28498e931b16d073ba8f80, edef5f0d943a84c588162e597089a6af4);
                         else
                         {
-                            bool leftToRight = (NoRecurVar.PrintOptions & TPrintOptions.LeftToRight) != 0;
+                            bool leftToRight = (xls.PrintOptions & TPrintOptions.LeftToRight) != 0;
                             // Ranges are sorted so the pages come out in the order chosen by
                             // LeftToRight.
                             if (ranges.Length > 0) 
@@ -351,26 +351,26 @@ namespace FlexCel.Render
             }
             finally
             {
-                NoRecurVar.IgnoreFormulaText = oldIFT;
+                xls.IgnoreFormulaText = oldIFT;
             }
         }
 
         private void AsToggleValue(TXlsCellRange r, int rfPage, int hoPage)
         {
-			SIZEOF = ExcelMetrics.ColMultDisplay(NoRecurVar) * 100 / PartitionAt;
-			Connector = ExcelMetrics.RowMultDisplay(NoRecurVar) * 100 / PartitionAt;
-			TryAgain = ExcelMetrics.FmlaMult(NoRecurVar);
+			SIZEOF = ExcelMetrics.ColMultDisplay(xls) * 100 / PrintDpi;
+			rowHeightScale = ExcelMetrics.RowMultDisplay(xls) * 100 / PrintDpi;
+			TryAgain = ExcelMetrics.FmlaMult(xls);
 
-            LuisGeneral = NoRecurVar.SheetIsRightToLeft;
+            rightToLeft = xls.SheetIsRightToLeft;
 
-			QuotedRegEx = rfPage;
+			spanIndex = rfPage;
             KeyStore.LastIndexOf();
 
 			// Per-range storage is created only for the first range, so later ranges add to the
 			// same arrays.
 			if (rfPage == 0)
 			{
-				DynamicKeyword = new Razor2[hoPage];
+				spannedCells = new Razor2[hoPage];
                 GroupSelection = ValidateResult.GetStringIndex<int>();
 				Nesting = r.Left;
 			}
@@ -379,12 +379,12 @@ namespace FlexCel.Render
 		
 		private bool ShowBubble()
 		{
-			return oe6a11b4dbd90420181f948276275aab9.HasKeepRowsTogether();
+			return xls.HasKeepRowsTogether();
         }
 		
 		private bool AddCheckpoint()
 		{
-			return oe6a11b4dbd90420181f948276275aab9.HasKeepColsTogether();
+			return xls.HasKeepColsTogether();
         }
 		
 		/// <summary>
@@ -394,10 +394,10 @@ namespace FlexCel.Render
 		/// </summary>
 		public void GetPoints5(int idxPage, TUIRectangle rClip, TUIRectangle rPage, int scale, TXlsCellRange r, int rfPage, int hoPage, double scaleDl)
 		{
-            InvalidFlags = scaleDl;
-			if (NoRecurVar.SheetType == TSheetType.Chart) return;
+            zoomFactor = scaleDl;
+			if (xls.SheetType == TSheetType.Chart) return;
 
-            CodedIndex barcode = ParseQRegTest(r);
+            CodedIndex barcode = GetPrintTitles(r);
 			ShouldEmbedUrl = rPage;
             AsToggleValue(r, rfPage, hoPage);
             FindLink(r, rfPage);
@@ -409,7 +409,7 @@ namespace FlexCel.Render
                 rf.Width *= scale / 100d;
             }
 
-            if (!NoRecurVar.PrintToFit || !WriteUInt64(true))
+            if (!xls.PrintToFit || !WriteUInt64(true))
             {
                 if (ShowBubble())
                 {
@@ -421,7 +421,7 @@ namespace FlexCel.Render
                         {
                             // A break after the last row would add an empty page, so none is added
                             // there.
-                            if (num < r.Bottom) NoRecurVar.InsertHPageBreak(num);
+                            if (num < r.Bottom) xls.InsertHPageBreak(num);
                             // The next page starts right after the inserted break instead of at
                             // the natural end.
                             q3 = num;
@@ -431,7 +431,7 @@ namespace FlexCel.Render
                 }
             }
 
-            if (!NoRecurVar.PrintToFit || !WriteUInt64(false))
+            if (!xls.PrintToFit || !WriteUInt64(false))
             {
                 if (AddCheckpoint())
                 {
@@ -441,7 +441,7 @@ namespace FlexCel.Render
                         AddInstance(q2, out int q3, r, rf, barcode, idxPage, out int num);
                         if (num >= 0)
                         {
-                            if (num < r.Right) NoRecurVar.InsertVPageBreak(num);
+                            if (num < r.Right) xls.InsertVPageBreak(num);
                             q3 = num;
                         }
                         q2 = q3 + 1;
@@ -468,10 +468,10 @@ namespace FlexCel.Render
             MainTeardown();
 
             rects = new TUIRectangle[ranges.Length];
-            DynamicKeyword = new Razor2[ranges.Length];
-            BlobData = new SaveCommand[ranges.Length];
+            spannedCells = new Razor2[ranges.Length];
+            cellBlocks = new SaveCommand[ranges.Length];
 
-            GoToStatement.ReadJavaScript(oe6a11b4dbd90420181f948276275aab9, OffExHdlr);
+            GoToStatement.ReadJavaScript(xls, OffExHdlr);
 
             int i = 0;
             minScale = -1;
@@ -484,8 +484,8 @@ namespace FlexCel.Render
                 // second pass does the real count.
                 StubFile(gOrPdf, rClip, rPage, out TUIRectangle rf, r, out int numPag, out TXlsCellRange firstRange, i, ranges.Length, -1, !forceSameScale);
 
-                if (minScale >= 0 && InvalidFlags != minScale) forceSameScale = true;
-                if (minScale < 0 || InvalidFlags < minScale) minScale = InvalidFlags; 
+                if (minScale >= 0 && zoomFactor != minScale) forceSameScale = true;
+                if (minScale < 0 || zoomFactor < minScale) minScale = zoomFactor; 
 
                 rows += numPag;
 
@@ -524,9 +524,9 @@ namespace FlexCel.Render
         #region Class Initialize
         private void MainTeardown()
         {
-			INTEGER = 0;
-			ValueIsNull = -1;
-			CompleteLast = 0;
+			lastWidth = 0;
+			lastIndex = -1;
+			cachedHeadingHeight = 0;
 		}
 		#endregion
 
@@ -537,16 +537,16 @@ namespace FlexCel.Render
 		/// </summary>
 		private void StubFile(IFlxGraphics gOrPdf, TUIRectangle rClip, TUIRectangle rPage, out TUIRectangle rPage2, TXlsCellRange range, out int numPages, out TXlsCellRange firstRange, int rangeIndex, int rangeCount, double scale, bool calcPages)
 		{
-            CodedIndex barcode = ParseQRegTest(range);
+            CodedIndex barcode = GetPrintTitles(range);
             ShouldEmbedUrl = rPage;
-            AlphaLower = gOrPdf;
+            canvas = gOrPdf;
             AsToggleValue(range, rangeIndex, rangeCount);
             FindLink(range, rangeIndex);
 
             rPage2 = GetCaretPoint(rClip);
 
             if (scale < 0) ToInt64(range, rClip, rPage2, barcode);
-            else InvalidFlags = scale;
+            else zoomFactor = scale;
 
             if (calcPages)
             {

@@ -28,45 +28,45 @@ namespace FlexCel.Render
         {
 			// With no sheet options nothing is drawn, and paintRange and rangeIndex are left as
 			// they came in.
-			if (NoRecurVar == null) return;
+			if (xls == null) return;
 
-            QuotedRegEx = rangeIndex;
+            spanIndex = rangeIndex;
 
             TXlsCellRange printRange = ranges[rangeIndex];
 
 			// The workbook's reference style and formula-text flag are changed for this page only.
 			// The outer finally always puts them back, even when drawing throws.
-			TReferenceStyle rrs = oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle;
-			bool ignoreText = oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText;
+			TReferenceStyle rrs = xls.FormulaReferenceStyle;
+			bool ignoreText = xls.IgnoreFormulaText;
             try
             {
-                if (oe6a11b4dbd90420181f948276275aab9.OptionsR1C1) oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = TReferenceStyle.R1C1;
-                 else oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = TReferenceStyle.A1;
+                if (xls.OptionsR1C1) xls.FormulaReferenceStyle = TReferenceStyle.R1C1;
+                 else xls.FormulaReferenceStyle = TReferenceStyle.A1;
 
-                oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = !NoRecurVar.ShowFormulaText;
+                xls.IgnoreFormulaText = !xls.ShowFormulaText;
 
-				CodedIndex MyDims = ParseQRegTest(printRange);
+				CodedIndex MyDims = GetPrintTitles(printRange);
 
-				AlphaLower = canvas;
-                AlphaLower.ResetCurrentTag();
-                DeleteStream = NoRecurVar.PrintGridLines;
-                PlaceInOutput = NoRecurVar.PrintBlackAndWhite;
-                RevealImage = NoRecurVar.ShowFormulaText;
-                SubstituteUser = NoRecurVar.GridLinesColor.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.LightGray);
-                LuisGeneral = NoRecurVar.SheetIsRightToLeft;
+				canvas = canvas;
+                canvas.ResetCurrentTag();
+                printGridLines = xls.PrintGridLines;
+                PlaceInOutput = xls.PrintBlackAndWhite;
+                RevealImage = xls.ShowFormulaText;
+                gridLineColor = xls.GridLinesColor.ToColor(xls, Colors.LightGray);
+                rightToLeft = xls.SheetIsRightToLeft;
 
                 // CreateSFormat is paired with DestroySFormat in the finally below. Keep any new
                 // work between them inside that try.
-                AlphaLower.CreateSFormat();
+                canvas.CreateSFormat();
                 try
                 {
                     // r is paintRect grown by Loadsize on every side. For example, Loadsize 1 and
                     // a rect spanning 10..100 gives 9..101, so edge lines are not clipped.
                     TUIRectangle r = TUIRectangle.FromLTRB(paintRect.Left - Loadsize, paintRect.Top - Loadsize, paintRect.Right + Loadsize, paintRect.Bottom + Loadsize);
-                    // Margins are held in hundredths and scaled by PartitionAt. For example, a
-                    // left margin of 50 with PartitionAt 72 gives 36.
-                    TUIRectangle mh = new TUIRectangle((double)margins.Left / 100 * PartitionAt, (double)margins.Top / 100 * PartitionAt,
-                        (double)margins.Width / 100 * PartitionAt, (double)margins.Height / 100 * PartitionAt);
+                    // Margins are held in hundredths and scaled by PrintDpi. For example, a
+                    // left margin of 50 with PrintDpi 72 gives 36.
+                    TUIRectangle mh = new TUIRectangle((double)margins.Left / 100 * PrintDpi, (double)margins.Top / 100 * PrintDpi,
+                        (double)margins.Width / 100 * PrintDpi, (double)margins.Height / 100 * PrintDpi);
                     bool hasData = printRange.ColCount > 0 && printRange.RowCount > 0;
 
                     // Fills in paintRange.Bottom and Right for this page from its Top and Left.
@@ -84,31 +84,31 @@ namespace FlexCel.Render
                             if (x8f2adf85ece4432389da7b2507857bc6) KeySet(paintRect);
                             SetAclImpl(mh, pageNumber, totalPages, r, mh);
 
-                            if (NoRecurVar.SheetType == TSheetType.Chart)
+                            if (xls.SheetType == TSheetType.Chart)
                             {
                                 TShapeProperties shp = new TShapeProperties();
                                 shp.ShapeOptions = new TShapeOptionList();
                                 // A chart sheet with no charts returns here. That skips the page
                                 // advance below, so paintRange and rangeIndex do not move.
-                                if (oe6a11b4dbd90420181f948276275aab9.ChartCount < 1) return;
-                                AlphaLower.TagContentBegin(AdHocHandler.IListGeneric, null);
+                                if (xls.ChartCount < 1) return;
+                                canvas.TagContentBegin(AdHocHandler.IListGeneric, null);
                                 TUIRectangle rr = paintRect;
                                 // The chart area is inflated by ten Loadsize on each side, more
                                 // than the sheet frame uses.
                                 rr.Inflate(Loadsize * 10, Loadsize * 10);
-                                NullableEnums hfs = new NullableEnums(AlphaLower, oe6a11b4dbd90420181f948276275aab9, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
+                                NullableEnums hfs = new NullableEnums(canvas, xls, shp, new CV_CFL_FPKG(RuntimeOS.Invariant, 0), paintRect, rr, 1, TClippingStyle.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, PlaceInOutput);
 
-                                GoToStatement he = new GoToStatement(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, IdLength, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, rr, OffExHdlr);
-                                he.MoveOffsetTo(hfs, 1, ReadInsights, false);
-                                AlphaLower.TagContentEnd();
+                                GoToStatement he = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, rr, OffExHdlr);
+                                he.MoveOffsetTo(hfs, 1, fontCache, false);
+                                canvas.TagContentEnd();
                             }
                             else
                             {
                                 double headingsHeight = 0;
                                 double headingsWidth = 0;
-                                if (NoRecurVar.PrintHeadings)
+                                if (xls.PrintHeadings)
                                 {
-                                    headingsHeight = GetMockRealm();
+                                    headingsHeight = GetHeadingRowHeight();
                                     headingsWidth = BindWhere(printRange.Bottom);
                                 }
 
@@ -119,7 +119,7 @@ namespace FlexCel.Render
                                 // area below is never pushed to a negative size.
                                 if (MyDims.RemoveConsole(paintRange.Top) > 0)
                                 {
-                                    tth = FSharpDocument(MyDims.InvalidPointer, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
+                                    tth = GetRowOffsetInPoints(MyDims.InvalidPointer, checked(MyDims.ForAccessToken(paintRange.Top) + 1));
 
                                     if (tth > paintRect.Height)
                                     {
@@ -142,21 +142,21 @@ namespace FlexCel.Render
                                 double verticalCentering = 0;
                                 // Centering offset is half the unused height. For example, a
                                 // 500-high page with 300 of headings, titles and rows gives 100.
-                                if (NoRecurVar.PrintVCentered)
+                                if (xls.PrintVCentered)
                                 {
                                     //Real Height
-                                    verticalCentering = headingsHeight + tth + FSharpDocument(paintRange.Top, checked(paintRange.Bottom + 1));
+                                    verticalCentering = headingsHeight + tth + GetRowOffsetInPoints(paintRange.Top, checked(paintRange.Bottom + 1));
 
                                     //Center Real Height remmining to the used height
                                     verticalCentering = (paintRect.Bottom - paintRect.Top - verticalCentering) / 2;
                                 }
 
                                 // The top offset in ShouldEmbedUrl, in hundredths scaled by
-                                // PartitionAt, is subtracted whether or not centering is on.
-                                if (ShouldEmbedUrl.Top > 0) verticalCentering -= ShouldEmbedUrl.Top / 100 * PartitionAt;
+                                // PrintDpi, is subtracted whether or not centering is on.
+                                if (ShouldEmbedUrl.Top > 0) verticalCentering -= ShouldEmbedUrl.Top / 100 * PrintDpi;
 
                                 double horizontalCentering = 0;
-                                if (NoRecurVar.PrintHCentered)
+                                if (xls.PrintHCentered)
                                 {
                                     //Real width
                                     horizontalCentering = headingsWidth + hstws + ParseEmptyText(paintRange.Left, checked(paintRange.Right + 1));
@@ -165,14 +165,14 @@ namespace FlexCel.Render
                                     horizontalCentering = (paintRect.Right - paintRect.Left - horizontalCentering) / 2;
                                 }
 
-                                if (ShouldEmbedUrl.Left > 0) horizontalCentering -= ShouldEmbedUrl.Left / 100 * PartitionAt;
+                                if (ShouldEmbedUrl.Left > 0) horizontalCentering -= ShouldEmbedUrl.Left / 100 * PrintDpi;
 
 								double topOffset = paintRect.Top + headingsHeight + verticalCentering;
 
                                 TUIRectangle rec1, rec2, rec3, rec4;
                                 // For right-to-left sheets the four areas are laid out from the
                                 // right edge, so the title columns sit at the right.
-                                if (LuisGeneral)
+                                if (rightToLeft)
                                 {
                                     double ssright = paintRect.Right - headingsWidth - horizontalCentering;
 
@@ -207,11 +207,11 @@ namespace FlexCel.Render
                                 TypeInfoSpecs aFont = new TypeInfoSpecs();
 
                                 double ww, bb;
-                                GetPrecedence(paintRect, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom, oe6a11b4dbd90420181f948276275aab9.PrintHeadings, null, null, out ww, out bb);
+                                GetPrecedence(paintRect, horizontalCentering, verticalCentering, paintRange, MyDims, printRange.Bottom, xls.PrintHeadings, null, null, out ww, out bb);
 
                                 TUIRectangle zz = TestBsonMaxKey(paintRect, odd, horizontalCentering, verticalCentering, ww, bb, hstws + headingsWidth, tth + headingsHeight);
 
-                                GoToStatement toStatement = new GoToStatement(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, IdLength, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, zz, OffExHdlr);
+                                GoToStatement toStatement = new GoToStatement(xls, canvas, fontCache, zoomFactor, showObjects, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, zz, OffExHdlr);
 
                                 // Each of the four areas is drawn twice, first with the flag true
                                 // and then with false. Every area finishes the first pass before
@@ -240,7 +240,7 @@ namespace FlexCel.Render
                     // Page order: LeftToRight goes across first and wraps to the next band of
                     // rows. Otherwise it goes down first and wraps to the next band of columns.
                     // The checked adds throw on overflow instead of wrapping around.
-                    if ((NoRecurVar.PrintOptions & TPrintOptions.LeftToRight) != 0)
+                    if ((xls.PrintOptions & TPrintOptions.LeftToRight) != 0)
                     {
                         paintRange.Left = checked(paintRange.Right + 1);
                         if (paintRange.Left > printRange.Right)
@@ -273,16 +273,16 @@ namespace FlexCel.Render
                     }
                     return;
                 }
-                finally {AlphaLower?.DestroySFormat();}
+                finally {canvas?.DestroySFormat();}
             }
-            finally {oe6a11b4dbd90420181f948276275aab9.IgnoreFormulaText = ignoreText; 
-            oe6a11b4dbd90420181f948276275aab9.FormulaReferenceStyle = rrs;}
+            finally {xls.IgnoreFormulaText = ignoreText; 
+            xls.FormulaReferenceStyle = rrs;}
         }
 
 		private void KeySet(TUIRectangle rect)
 		{
             TXlsImgType imgType;
-            byte[] bgImageBytes = oe6a11b4dbd90420181f948276275aab9.GetSheetBackground(out imgType);
+            byte[] bgImageBytes = xls.GetSheetBackground(out imgType);
             if (bgImageBytes != null && bgImageBytes.Length > 0)
             {
                 using (var ms = new System.IO.MemoryStream(bgImageBytes))
@@ -290,9 +290,9 @@ namespace FlexCel.Render
                 {
                     // A zero pixel width would divide by zero, so the scale falls back to 1.
                     double scale = (img.Width == 0) ? 1 : img.WidthInPoints / img.Width;
-                    using (TUITextureBrush br = TUITextureBrush.Create(img, MsfDirectory.WaitForFlush(TFillType.Background, ref rect, InvalidFlags*scale, img), AlphaLower.GetMatrix()))
+                    using (TUITextureBrush br = TUITextureBrush.Create(img, MsfDirectory.WaitForFlush(TFillType.Background, ref rect, zoomFactor*scale, img), canvas.GetMatrix()))
                     {
-                        AlphaLower.FillRectangle(br, rect);
+                        canvas.FillRectangle(br, rect);
                     }
                 }
             }
@@ -302,12 +302,12 @@ namespace FlexCel.Render
             TUIRectangle clipRect, double horizontalCentering, double verticalCentering, TXlsCellRange range, 
             CodedIndex dims, int lastRow)
 		{
-            bool printHeadings = NoRecurVar.PrintHeadings;
-            TFlxFont defaultFont = NoRecurVar.GetDefaultFontNormalStyle;
-            TUIFont Local_AFont = ReadInsights.OpenIfClosed(defaultFont, InvalidFlags);
+            bool printHeadings = xls.PrintHeadings;
+            TFlxFont defaultFont = xls.GetDefaultFontNormalStyle;
+            TUIFont Local_AFont = fontCache.OpenIfClosed(defaultFont, zoomFactor);
             TUITextDecoration Local_ATextDecoration = ExcelFont.ConvertTextDecoration(defaultFont);
 
-            using (TUIPen Local_APen = TUIPen.Create(Colors.Black, InvalidFlags))
+            using (TUIPen Local_APen = TUIPen.Create(Colors.Black, zoomFactor))
             {
                 Local_APen.Width = Loadsize;
 
@@ -320,9 +320,9 @@ namespace FlexCel.Render
                 
                 // Clipping to the margin rect is set only when headings or gridlines will be
                 // drawn.
-                if (printHeadings || NoRecurVar.PrintGridLines)
+                if (printHeadings || xls.PrintGridLines)
                 {
-                    AlphaLower.SetClipReplace(clipRect);
+                    canvas.SetClipReplace(clipRect);
                 }
 
                 if (printHeadings)
@@ -332,18 +332,18 @@ namespace FlexCel.Render
                     // plus Right.
                     double left = AlternateText(rect.Left + horizontalCentering, odd);
                     double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
-                    AlphaLower.DrawLine(Local_APen, right, rect.Top + verticalCentering,
+                    canvas.DrawLine(Local_APen, right, rect.Top + verticalCentering,
                         AlternateText(rect.Left + BindWhere(lastRow) + Loadsize + horizontalCentering, odd),
                          bottomY);
-					AlphaLower.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetMockRealm() + Loadsize,
+					canvas.DrawLine(Local_APen, left, rect.Top + verticalCentering + GetHeadingRowHeight() + Loadsize,
 						 AlternateText(rightX, odd),
-						     rect.Top + GetMockRealm() + Loadsize + verticalCentering);
+						     rect.Top + GetHeadingRowHeight() + Loadsize + verticalCentering);
                 }
 
-                if (printHeadings || NoRecurVar.PrintGridLines)
+                if (printHeadings || xls.PrintGridLines)
                 {
                     TUIRectangle r = TestBsonMaxKey(rect, odd, horizontalCentering, verticalCentering, rightX, bottomY, 0, 0);
-                    AlphaLower.DrawRectangle(Local_APen, r.Left, r.Top, r.Width, r.Height);
+                    canvas.DrawRectangle(Local_APen, r.Left, r.Top, r.Width, r.Height);
                 }
             }
 		}
@@ -376,14 +376,14 @@ namespace FlexCel.Render
 
             // Rows follow the same rule, using the heading height and the repeated title rows from
             // InvalidPointer.
-            bottomY = printHeadings ? GetMockRealm() : 0;
+            bottomY = printHeadings ? GetHeadingRowHeight() : 0;
             bottomY += (rect.Top + Loadsize + verticalCentering);
             for (int row = checked(range.Top - dims.RemoveConsole(range.Top)); row <= range.Bottom; row = checked(row + 1))
             {
                 int nrow = row;
                 if (row < range.Top) nrow = checked(dims.InvalidPointer + (row - range.Top + dims.RemoveConsole(range.Top)));
 
-                double nheight = bottomY + EnableLogging(nrow);
+                double nheight = bottomY + GetRowHeightInPoints(nrow);
 
                 if (printHeadings) onRow?.Invoke(bottomY, nheight, nrow);
                 
@@ -399,22 +399,22 @@ namespace FlexCel.Render
             double right = AlternateText(rect.Left + horizontalCentering + BindWhere(lastRow) + Loadsize, odd);
 			// The clip band is widened by Loadsize above and below so the separator line at y1 is
 			// not cut off.
-			AlphaLower.SetClipReplace(TranslateAny(left, y1 - Loadsize, right, y2 + Loadsize));
-			AlphaLower.DrawLine(pen, left, y1, right, y1);
+			canvas.SetClipReplace(TranslateAny(left, y1 - Loadsize, right, y2 + Loadsize));
+			canvas.DrawLine(pen, left, y1, right, y1);
 			
 			// Row numbers are drawn only in rows taller than 0.072. Thinner rows get just the
 			// separator line.
 			if (y2 - y1 > 0.072)
 			{
-				AlphaLower.SetClipReplace(TranslateAny(left, y1, right, y2));
+				canvas.SetClipReplace(TranslateAny(left, y1, right, y2));
 				TTextAndUnicodeInfo s = new TTextAndUnicodeInfo(row.ToString(CultureInfo.CurrentCulture), TFlxReadingOrder.Context);
-				double mw = AlphaLower.MeasureString(s, font, new TPointF(0, 0), null).Width;
+				double mw = canvas.MeasureString(s, font, new TPointF(0, 0), null).Width;
 				// In right-to-left the measured width is negated, so the centering offset moves
 				// the text the mirrored way.
-				double tw = LuisGeneral ? -mw: mw;
+				double tw = rightToLeft ? -mw: mw;
 
 				double tl = AlternateText(rect.Left + horizontalCentering + (BindWhere(lastRow) - tw) / 2, odd);
-				AlphaLower.DrawString(s, font, decoration, AlphaLower.BrushesBlack, ref tl, y2, false, mw, null);
+				canvas.DrawString(s, font, decoration, canvas.BrushesBlack, ref tl, y2, false, mw, null);
 			}
         }
     }

@@ -12,10 +12,10 @@ namespace FlexCel.Render
             double lineX = AlternateText(colLeft, originX);
             // The clip is widened by Loadsize on both sides so the full pen width of the separator
             // line at colLeft is not cut off.
-            AlphaLower.SetClipReplace(TranslateAny(AlternateText(colLeft - Loadsize, originX),
-                bounds.Top + headerTop, AlternateText(colRight + Loadsize, originX), bounds.Top + headerTop + GetMockRealm() + Loadsize));
-            AlphaLower.DrawLine(pen, lineX, bounds.Top + headerTop, lineX,
-               bounds.Top + headerTop + GetMockRealm() + Loadsize);
+            canvas.SetClipReplace(TranslateAny(AlternateText(colLeft - Loadsize, originX),
+                bounds.Top + headerTop, AlternateText(colRight + Loadsize, originX), bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize));
+            canvas.DrawLine(pen, lineX, bounds.Top + headerTop, lineX,
+               bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize);
 
             // Headings narrower than this threshold get only the separator line; the label is
             // skipped so it never overflows a sliver of a column.
@@ -23,20 +23,20 @@ namespace FlexCel.Render
             {
                 // Second clip starts at the separator line and ends at colRight, so a label wider
                 // than the column is cut at the column edge.
-                AlphaLower.SetClipReplace(TranslateAny(lineX, bounds.Top + headerTop, AlternateText(colRight, originX),
-                    bounds.Top + headerTop + GetMockRealm() + Loadsize));
+                canvas.SetClipReplace(TranslateAny(lineX, bounds.Top + headerTop, AlternateText(colRight, originX),
+                    bounds.Top + headerTop + GetHeadingRowHeight() + Loadsize));
                 // The label is the column number in R1C1 mode and the column letters otherwise.
-                TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)(oe6a11b4dbd90420181f948276275aab9.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col)), TFlxReadingOrder.Context);
-                double textWidth = AlphaLower.MeasureString(text, font,
+                TTextAndUnicodeInfo text = new TTextAndUnicodeInfo((TRichString)(xls.OptionsR1C1 ? col.ToString(CultureInfo.CurrentCulture) : TCellAddress.EncodeColumn(col)), TFlxReadingOrder.Context);
+                double textWidth = canvas.MeasureString(text, font,
                     new TPointF(0, 0), null).Width;
                 // In right-to-left layout the width is negated so the centering formula below
                 // still yields the start of the text once mirrored by AlternateText.
-                double signedWidth = LuisGeneral ? -textWidth : textWidth;
+                double signedWidth = rightToLeft ? -textWidth : textWidth;
                 // Centers the label: for a column from 10 to 30 with text width 8, the start is
                 // (10 + 30 - 8) / 2 = 16.
                 double textX = AlternateText((colLeft + colRight - signedWidth) / 2, originX);
-                AlphaLower.DrawString(text, font, decoration, AlphaLower.BrushesBlack, ref textX,
-                    bounds.Top + headerTop + GetMockRealm(), false, textWidth, null);
+                canvas.DrawString(text, font, decoration, canvas.BrushesBlack, ref textX,
+                    bounds.Top + headerTop + GetHeadingRowHeight(), false, textWidth, null);
             }
         }
 
@@ -47,7 +47,7 @@ namespace FlexCel.Render
             double width = right - bounds.Left - leftMargin;
             // In right-to-left layout the rectangle is shifted left by its own width minus the
             // indent, so it ends where a left-to-right one would start.
-            double shift = LuisGeneral ? width - indentX : 0;
+            double shift = rightToLeft ? width - indentX : 0;
             return new TUIRectangle(AlternateText(bounds.Left + leftMargin + indentX, originX) - shift,
                     bounds.Top + topMargin + indentY, width - indentX,
                     bottom - bounds.Top - topMargin - indentY);
@@ -66,21 +66,21 @@ namespace FlexCel.Render
         protected void Separator1(bool renderCells, TUIRectangle paintRect, TXlsCellRange range, bool drawCells, TypeInfoSpecs pageInfo,
             GoToStatement objectRenderer, bool headingFlag, ToplevelBlock tagMode)
         {
-            // The clip extends past the paint area on every side by InvalidFlags * PartitionAt /
+            // The clip extends past the paint area on every side by zoomFactor * PrintDpi /
             // 100.0, so content straddling the edge is still drawn.
-            TUIRectangle clipRect = TUIRectangle.FromLTRB(paintRect.Left - InvalidFlags * PartitionAt / 100.0, paintRect.Top - InvalidFlags * PartitionAt / 100.0,
-               paintRect.Right + InvalidFlags * PartitionAt / 100.0, paintRect.Bottom + InvalidFlags * PartitionAt / 100.0);
+            TUIRectangle clipRect = TUIRectangle.FromLTRB(paintRect.Left - zoomFactor * PrintDpi / 100.0, paintRect.Top - zoomFactor * PrintDpi / 100.0,
+               paintRect.Right + zoomFactor * PrintDpi / 100.0, paintRect.Bottom + zoomFactor * PrintDpi / 100.0);
             TUIRectangle cellsRect;
             // In right-to-left layout the cell area is anchored to the clip's right edge;
             // otherwise it starts at the left edge. Either way it is capped to the clip size.
-            if (LuisGeneral)
+            if (rightToLeft)
             {
                 double width = Math.Min(clipRect.Width, ParseEmptyText(range.Left, checked(range.Right + 1)));
-                cellsRect = new TUIRectangle(clipRect.Right - width, clipRect.Top, width, Math.Min(clipRect.Height, FSharpDocument(range.Top, checked(range.Bottom + 1))));
+                cellsRect = new TUIRectangle(clipRect.Right - width, clipRect.Top, width, Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, checked(range.Bottom + 1))));
             }
-            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, ParseEmptyText(range.Left, range.Right + 1)), Math.Min(clipRect.Height, FSharpDocument(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && WhenEqualTest());
+            else cellsRect = checked(new TUIRectangle(clipRect.Left, clipRect.Top, Math.Min(clipRect.Width, ParseEmptyText(range.Left, range.Right + 1)), Math.Min(clipRect.Height, GetRowOffsetInPoints(range.Top, range.Bottom + 1)))); bool skipDraw = !renderCells || (range.RowCount <= 1 && range.ColCount <= 1 && WhenEqualTest());
 
-            AlphaLower.SetClipReplace(clipRect); TUIRectangle objectsRect = paintRect;
+            canvas.SetClipReplace(clipRect); TUIRectangle objectsRect = paintRect;
             if (!skipDraw)
             {
                 if (drawCells)
@@ -89,22 +89,22 @@ namespace FlexCel.Render
                     // started, so every begin gets a matching end.
                     RotateImage180(range, paintRect); bool tagged = BaseDirTest(tagMode);
                     CloseClick(ref paintRect, range, pageInfo, ref cellsRect, tagMode);
-                    if (tagged) AlphaLower.TagContentEnd();
+                    if (tagged) canvas.TagContentEnd();
                 }
 
                 else
                 {
                     // The heading clip is inflated by DateOnlyString so heading borders on the
                     // clip edge stay visible.
-                    double headingHeight = 0; double headingWidth = 0; AlphaLower.SetClipReplace(TUIRectangle.Inflate(clipRect, DateOnlyString, DateOnlyString));
+                    double headingHeight = 0; double headingWidth = 0; canvas.SetClipReplace(TUIRectangle.Inflate(clipRect, DateOnlyString, DateOnlyString));
                     MakeSingular(range, paintRect, pageInfo, out headingHeight, out headingWidth,
                        headingFlag);
-                    if (DeleteStream || NoRecurVar.PrintHeadings)
+                    if (printGridLines || xls.PrintHeadings)
                     {
                         // Objects are confined to the heading area, anchored to the right edge in
                         // right-to-left layout.
-                        if (LuisGeneral) objectsRect = new TUIRectangle(paintRect.Right - headingWidth, paintRect.Top, headingWidth, headingHeight);
-                        else objectsRect = new TUIRectangle(paintRect.Left, paintRect.Top, headingWidth, headingHeight); AlphaLower.SetClipReplace(objectsRect);
+                        if (rightToLeft) objectsRect = new TUIRectangle(paintRect.Right - headingWidth, paintRect.Top, headingWidth, headingHeight);
+                        else objectsRect = new TUIRectangle(paintRect.Left, paintRect.Top, headingWidth, headingHeight); canvas.SetClipReplace(objectsRect);
                     }
                 }
             }
@@ -120,17 +120,17 @@ namespace FlexCel.Render
         }
 
         /// <summary>
-        /// True only when no row holds any cell and the format of row 1 fails IfUrlContains.
+        /// True only when no row holds any cell and the format of row 1 fails HasFillOrBorders.
         /// </summary>
         private bool WhenEqualTest()
         {
-            for (int rowCount = oe6a11b4dbd90420181f948276275aab9.RowCount, row = 1; row <= rowCount; row = checked(row + 1))
+            for (int rowCount = xls.RowCount, row = 1; row <= rowCount; row = checked(row + 1))
             {
-                if (oe6a11b4dbd90420181f948276275aab9.ColCountInRow(row) > 0)
+                if (xls.ColCountInRow(row) > 0)
                     return false;
             }
 
-            return !IfUrlContains(NoRecurVar.GetFormat(NoRecurVar.GetRowFormat(1)));
+            return !HasFillOrBorders(xls.GetFormat(xls.GetRowFormat(1)));
         }
 
         private bool BaseDirTest(ToplevelBlock tagMode)
@@ -138,11 +138,11 @@ namespace FlexCel.Render
             switch (tagMode)
             {
                 case ToplevelBlock.OverrideOnly:
-                    AlphaLower.TagContentBegin(AdHocHandler.Newval, "Header rows"); return true;
+                    canvas.TagContentBegin(AdHocHandler.Newval, "Header rows"); return true;
                 case ToplevelBlock.ViaWiFiNetwork:
-                    AlphaLower.TagContentBegin(AdHocHandler.CallGetter, "Header columns"); return true;
+                    canvas.TagContentBegin(AdHocHandler.CallGetter, "Header columns"); return true;
                 case ToplevelBlock.CbProlog:
-                    AlphaLower.TagContentBegin(AdHocHandler.IndexRebuild, "Header rows and columns"); return true;
+                    canvas.TagContentBegin(AdHocHandler.IndexRebuild, "Header rows and columns"); return true;
                 default:
                     return false;
             }
@@ -153,30 +153,30 @@ namespace FlexCel.Render
         {
             // Comments are drawn here only when printed as displayed; any other setting returns
             // early.
-            if (comments && oe6a11b4dbd90420181f948276275aab9.PrintComments != TPrintComments.AsDisplayed) return;
+            if (comments && xls.PrintComments != TPrintComments.AsDisplayed) return;
             // Adding one under checked arithmetic makes a count at int.MaxValue throw instead of
             // wrapping.
-            if ((checked(NoRecurVar.ObjectCount + 1)) > 1)
+            if ((checked(xls.ObjectCount + 1)) > 1)
             {
                 Updated objects = null;
-                // When BlobData is present, only objects overlapping the range are fetched;
+                // When cellBlocks is present, only objects overlapping the range are fetched;
                 // otherwise every object is collected, with its 1-based index stored in
                 // StringTable.
-                if (BlobData != null) objects = BlobData[QuotedRegEx].CollectEvents(range.Top, range.Left,
+                if (cellBlocks != null) objects = cellBlocks[spanIndex].CollectEvents(range.Top, range.Left,
                    range.Bottom, range.Right);
                 else
 
                 {
                     objects = new Updated();
 
-                    for (int i = 1; i <= NoRecurVar.ObjectCount; i = checked(i + 1))
+                    for (int i = 1; i <= xls.ObjectCount; i = checked(i + 1))
                     {
-                        TShapeProperties props = NoRecurVar.GetObjectProperties(i, true);
+                        TShapeProperties props = xls.GetObjectProperties(i, true);
                         props.StringTable = i;
                         objects.FindType(props);
                     }
                 }
-                objectRenderer.WriteEndObject(NoRecurVar, objects, range, rect, rect, false, comments);
+                objectRenderer.WriteEndObject(xls, objects, range, rect, rect, false, comments);
             }
         }
 
@@ -191,7 +191,7 @@ namespace FlexCel.Render
                                    double rowOffset, double colOffset, ref int lastCol, ToplevelBlock tagMode)
         {
             bool mergedFlag;
-            TXlsCellRange merged = IsRegexSegment(row, col, out mergedFlag);
+            TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
             // Handles a merged cell that starts above the first row of the range, so the part of
             // it falling inside this page is still drawn.
             if (merged != null && merged.Top < row)
@@ -200,7 +200,7 @@ namespace FlexCel.Render
                 {
                     // Height and width are the offsets from the range origin to the merge's
                     // top-left cell, and can be negative when that cell lies outside the range.
-                    double height = merged.Top == row ? rowOffset : FSharpDocument(range.Top, merged.Top);
+                    double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
                     double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
                     TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
                     ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, WriteEvents.MaskErrors,
@@ -217,14 +217,14 @@ namespace FlexCel.Render
                                       double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
             bool mergedFlag;
-            TXlsCellRange merged = IsRegexSegment(row, col, out mergedFlag);
+            TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
 
             // Draws a merge that starts before this row or column, as long as it starts inside the
             // range vertically or left of the range horizontally.
             if (merged != null && (merged.Top != merged.Bottom || merged.Left != merged.Right) && (merged.Left < col || merged.Top < row) &&
               (merged.Top >= range.Top || merged.Left < range.Left))
             {
-                double height = merged.Top == row ? rowOffset : FSharpDocument(range.Top, merged.Top);
+                double height = merged.Top == row ? rowOffset : GetRowOffsetInPoints(range.Top, merged.Top);
                 double width = merged.Left == col ? colOffset : ParseEmptyText(range.Left, merged.Left);
                 TUIRectangle mergedRect = AttachDragDrop(merged.Top, merged.Left, height, width, ref paintRect, ref range);
                 ToPhysicalPath(merged.Left, merged.Top, col, row, mergedRect, cellsRect, pageInfo, true, false, WriteEvents.WatchSlowMsg, tagMode);
@@ -238,7 +238,7 @@ namespace FlexCel.Render
             }
             else
             {
-                if (SortArray(row, col))
+                if (IsEmptyCell(row, col))
                 {
                     TUIRectangle cellRect = AttachDragDrop(row, col, rowOffset, colOffset, ref paintRect, ref range);
                     ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, WriteEvents.WatchSlowMsg, tagMode);
@@ -251,14 +251,14 @@ namespace FlexCel.Render
                                 double rowOffset, double colOffset, ref int lastRow, ToplevelBlock tagMode)
         {
             bool mergedFlag;
-            TXlsCellRange merged = IsRegexSegment(row, col, out mergedFlag);
+            TXlsCellRange merged = GetSpan(row, col, out mergedFlag);
             if (merged != null && (merged.Top != merged.Bottom || merged.Left != merged.Right))
             {
                 lastRow = merged.Bottom;
             }
             else
             {
-                if (SortArray(row, col))
+                if (IsEmptyCell(row, col))
                 {
                     TUIRectangle cellRect = AttachDragDrop(row, col, rowOffset, colOffset, ref paintRect, ref range);
                     ToPhysicalPath(col, row, col, row, cellRect, cellsRect, pageInfo, true, true, WriteEvents.Doubleclick, tagMode);
@@ -275,7 +275,7 @@ namespace FlexCel.Render
             double rangeWidth = ParseEmptyText(range.Left, range.Right);
             for (; row <= range.Bottom; row = checked(row + 1))
             {
-                double x = 0; int tagId = AlphaLower.CurrentTagId;
+                double x = 0; int tagId = canvas.CurrentTagId;
                 // The left edge is checked only when columns exist before range.Left, since a
                 // merge can only come in from that side then.
                 if (range.Left > 1 && row > lastLeftRow)
@@ -287,8 +287,8 @@ namespace FlexCel.Render
                 if (row > lastRightRow) { DoTiming(ref paintRect, ref range, pageInfo, ref cellsRect, row, range.Right, y - paintRect.Top, rangeWidth, ref lastRightRow, tagMode); }
                 // Rows stop once y passes the bottom of the paint area; the row that crosses the
                 // edge is still drawn, so partial rows get clipped rather than dropped.
-                if (tagMode == ToplevelBlock.STRUCT) AlphaLower.TagRow(checked(row - range.Top), tagId); if (y > paintRect.Bottom) break;
-                y = y + EnableLogging(row);
+                if (tagMode == ToplevelBlock.STRUCT) canvas.TagRow(checked(row - range.Top), tagId); if (y > paintRect.Bottom) break;
+                y = y + GetRowHeightInPoints(row);
             }
         }
 
@@ -296,11 +296,11 @@ namespace FlexCel.Render
                                  TypeInfoSpecs pageInfo, ref TUIRectangle cellsRect, int row,
                                   double y, ref double x, ToplevelBlock tagMode)
         {
-            int firstIndex = oe6a11b4dbd90420181f948276275aab9.ColToIndex(row, range.Left), lastIndex = oe6a11b4dbd90420181f948276275aab9.ColToIndex(row, range.Right);
+            int firstIndex = xls.ColToIndex(row, range.Left), lastIndex = xls.ColToIndex(row, range.Right);
             int nextCol = range.Left, lastMergedCol = -1;
             for (int index = firstIndex; index <= lastIndex; index = checked(index + 1))
             {
-                int col = oe6a11b4dbd90420181f948276275aab9.ColFromIndex(row, index);
+                int col = xls.ColFromIndex(row, index);
                 if (col <= range.Right && col >= range.Left)
                 {
                     // Widths of empty columns between stored cells are added to x so the next cell
@@ -314,15 +314,15 @@ namespace FlexCel.Render
                            ref cellsRect, row, col, y - paintRect.Top, x, ref lastMergedCol, tagMode);
                     }
                     nextCol = col;
-                    if (col >= range.Left && col <= range.Right && !SortArray(row, col))
+                    if (col >= range.Left && col <= range.Right && !IsEmptyCell(row, col))
                     {
                         TUIRectangle cellRect;
-                        if (LuisGeneral)
+                        if (rightToLeft)
                             cellRect = TUIRectangle.FromLTRB(paintRect.Right - (x + GetEnumNameMap(col)), y,
-                                           paintRect.Right - x, y + EnableLogging(row));
+                                           paintRect.Right - x, y + GetRowHeightInPoints(row));
                         else
                             cellRect = TUIRectangle.FromLTRB(paintRect.Left + x, y,
-                                           paintRect.Left + (x + GetEnumNameMap(col)), y + EnableLogging(row));
+                                           paintRect.Left + (x + GetEnumNameMap(col)), y + GetRowHeightInPoints(row));
 
                         ToPhysicalPath(col, row, col, row, cellRect, cellsRect,
                            pageInfo, true, false, WriteEvents.MaskErrors, tagMode);

@@ -62,7 +62,7 @@ namespace FlexCel.Render
 			{
 				if (nr < auxRange.Top || nr > auxRange.Bottom || nc < auxRange.Left || nc > auxRange.Right) return new TFlxOneBorder(TFlxBorderStyle.None, TExcelColor.Automatic); //setting the border from a different range.
 
-				xf = TestNewSyntax(nr, nc, false);
+				xf = GetCellFormat(nr, nc, false);
 
 				return GetBlobStorage(xf.Borders, sideOfPos);
 			}
@@ -72,7 +72,7 @@ namespace FlexCel.Render
 			if (nr < auxRange.Top || nr > auxRange.Bottom || nc < auxRange.Left || nc > auxRange.Right) //setting the border from a different range.
 			return b;
 
-			TFlxOneBorder lb = GetBlobStorage(TestNewSyntax(nr, nc, false).Borders, sideOfPos);
+			TFlxOneBorder lb = GetBlobStorage(GetCellFormat(nr, nc, false).Borders, sideOfPos);
 
 			// A strict comparison means that on a tie this cell's own border is kept.
 			if (DynamicMap(lb.Style) > DynamicMap(b.Style))  return lb;
@@ -96,7 +96,7 @@ namespace FlexCel.Render
 			TFlxBorders borders = new TFlxBorders();
 			// Cells outside the range get no format. Their edges can then come only from in-range
 			// neighbours.
-			TFlxFormat xf = (!(r < range.Top || r > range.Bottom || c < range.Left || c > range.Right)) ? this.TestNewSyntax(r, c, false) : null;
+			TFlxFormat xf = (!(r < range.Top || r > range.Bottom || c < range.Left || c > range.Right)) ? this.GetCellFormat(r, c, false) : null;
 
             // checked arithmetic turns an overflow at the int limits into an exception instead of
             // a wrapped index.
@@ -141,7 +141,7 @@ namespace FlexCel.Render
             // cleared.
             if (checked(r <= Max_Rows && c <= Max_Columns))
             {
-                BordRange = IsRegexSegment(r, c, out isMerged);
+                BordRange = GetSpan(r, c, out isMerged);
             }
 
             // Inside a merged block only the outer edges survive. For example, in a block spanning
@@ -157,7 +157,7 @@ namespace FlexCel.Render
         }
 
 		/// <summary>
-		/// Half-width offset of the line on one side, in the same units as InvalidFlags. None gives
+		/// Half-width offset of the line on one side, in the same units as zoomFactor. None gives
 		/// 0. Double is measured as Thin plus an extra k085f9ea94c2746568c8708b4e0dc8929, so there
 		/// is room for the second stroke.
 		/// </summary>
@@ -166,12 +166,12 @@ namespace FlexCel.Render
 			TFlxOneBorder br = GetBlobStorage(borders, side);
 			if (br.Style == TFlxBorderStyle.None) return 0;
 			if (br.Style == TFlxBorderStyle.Double)
-				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - CurrentScope * InvalidFlags + k085f9ea94c2746568c8708b4e0dc8929;
-			return EmbedFonts(br.Style) * 0.36 - CurrentScope * InvalidFlags;
+				return EmbedFonts(TFlxBorderStyle.Thin) * 0.36 - CurrentScope * zoomFactor + k085f9ea94c2746568c8708b4e0dc8929;
+			return EmbedFonts(br.Style) * 0.36 - CurrentScope * zoomFactor;
 		}
 
 		/// <summary>
-		/// Relative stroke weight scaled by InvalidFlags. Hair is 1/6, medium-weight and slanted
+		/// Relative stroke weight scaled by zoomFactor. Hair is 1/6, medium-weight and slanted
 		/// styles are 2, Thick is 3, and everything else including Double is 1.
 		/// </summary>
 		private double EmbedFonts(TFlxBorderStyle a)
@@ -179,16 +179,16 @@ namespace FlexCel.Render
 			switch (a)
 			{
 				case TFlxBorderStyle.None:
-				case TFlxBorderStyle.Hair: return 0.16666666666666666 * InvalidFlags;
+				case TFlxBorderStyle.Hair: return 0.16666666666666666 * zoomFactor;
 				case TFlxBorderStyle.Medium:
 				case TFlxBorderStyle.Medium_dashed:
 				case TFlxBorderStyle.Medium_dash_dot:
 				case TFlxBorderStyle.Medium_dash_dot_dot:
 				case TFlxBorderStyle.Slanted_dash_dot:
-					return 2.0 * InvalidFlags;
+					return 2.0 * zoomFactor;
 				case TFlxBorderStyle.Thick:
-					return 3 * InvalidFlags;
-				default: return 1.0 * InvalidFlags;
+					return 3 * zoomFactor;
+				default: return 1.0 * zoomFactor;
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace FlexCel.Render
 
 			double width = EmbedFonts(a);
 
-            // Width is scaled by PartitionAt as a percentage, so 100 keeps the weight from
+            // Width is scaled by PrintDpi as a percentage, so 100 keeps the weight from
             // EmbedFonts unchanged.
             pen.Width = width * Model2.PartitionAt / 100;
 		}
@@ -244,12 +244,12 @@ namespace FlexCel.Render
 
             maxWidth = Math.Max(otherWidth, width);
 
-            // Reversed lines mirror the offsets and shift them by one extra 0.36 * InvalidFlags.
+            // Reversed lines mirror the offsets and shift them by one extra 0.36 * zoomFactor.
             if (reverse)
             {
-                maxWidth = -maxWidth - 0.36 * InvalidFlags;
-                otherWidth = -otherWidth - 0.36 * InvalidFlags;
-                width = -width - 0.36 * InvalidFlags;
+                maxWidth = -maxWidth - 0.36 * zoomFactor;
+                otherWidth = -otherWidth - 0.36 * zoomFactor;
+                width = -width - 0.36 * zoomFactor;
             }
             else
             {
@@ -354,7 +354,7 @@ namespace FlexCel.Render
                 {
                     if (checked(r <= Max_Rows && c <= Max_Columns))
                     {
-                        mergedBorders = IsRegexSegment(r, c, out merged);
+                        mergedBorders = GetSpan(r, c, out merged);
                     }
 
                     if (mergedBorders != null && merged)

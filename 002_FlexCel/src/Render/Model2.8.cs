@@ -29,13 +29,13 @@ namespace FlexCel.Render {
 					// extensions (endA/endB for this one, startA/startB for the next), because the
 					// inner and outer strokes must stop at different points to join neatly with
 					// neighbouring double borders.
-					AlphaLower.DrawLine(pen, AlternateText(x1 - endA, clipValue), y1 + offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + endB, clipValue), y2 + offset * k085f9ea94c2746568c8708b4e0dc8929);
-					AlphaLower.DrawLine(pen, AlternateText(x1 - startA, clipValue), y1 - offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + startB, clipValue), y2 - offset * k085f9ea94c2746568c8708b4e0dc8929);
+					canvas.DrawLine(pen, AlternateText(x1 - endA, clipValue), y1 + offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + endB, clipValue), y2 + offset * k085f9ea94c2746568c8708b4e0dc8929);
+					canvas.DrawLine(pen, AlternateText(x1 - startA, clipValue), y1 - offset * k085f9ea94c2746568c8708b4e0dc8929, AlternateText(x2 + startB, clipValue), y2 - offset * k085f9ea94c2746568c8708b4e0dc8929);
 				}
 				else {
 					// A single line needs only one extension at each end: extentA before x1 and
 					// extentB after x2.
-					AlphaLower.DrawLine(pen, AlternateText(x1 - extentA, clipValue), y1, AlternateText(x2 + extentB, clipValue), y2);
+					canvas.DrawLine(pen, AlternateText(x1 - extentA, clipValue), y1, AlternateText(x2 + extentB, clipValue), y2);
 				}
 			}
 			else {
@@ -50,11 +50,11 @@ namespace FlexCel.Render {
 					GetCredentials(row2, col2, bordersB, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.Shadows, Common.LastPrimitive, ref startB);
 					GetCredentials(row1, checked(col2 - 1), prevBordersA, FlexCel.Core.TFlxDiagonalBorder.DiagUp, Common.AfterStart, Common.ActionType, ref endA);
 					GetCredentials(row2, checked(col2 - 1), prevBordersB, FlexCel.Core.TFlxDiagonalBorder.DiagDown, Common.Shadows, Common.ActionType, ref endB);
-					AlphaLower.DrawLine(pen, AlternateText(x1 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - startA, AlternateText(x2 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + startB);
-					AlphaLower.DrawLine(pen, AlternateText(x1 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - endA, AlternateText(x2 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + endB);
+					canvas.DrawLine(pen, AlternateText(x1 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - startA, AlternateText(x2 - offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + startB);
+					canvas.DrawLine(pen, AlternateText(x1 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y1 - endA, AlternateText(x2 + offset * k085f9ea94c2746568c8708b4e0dc8929, clipValue), y2 + endB);
 				}
 				else {
-					AlphaLower.DrawLine(pen, AlternateText(x1, clipValue), y1 - extentA, AlternateText(x2, clipValue), y2 + extentB);
+					canvas.DrawLine(pen, AlternateText(x1, clipValue), y1 - extentA, AlternateText(x2, clipValue), y2 + extentB);
 				}
 			}
 		}
@@ -111,8 +111,8 @@ namespace FlexCel.Render {
 			switch (diagonalStyle) {
 				case FlexCel.Core.TFlxDiagonalBorder.DiagDown:
 					HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double downLeft, out double downRight, out double downTop, out double downBottom);
-					AlphaLower.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + downLeft, top + downTop, right - downRight, bottom - e13aa00f3970e433593aecf92260f81ed - downBottom);
-					AlphaLower.DrawLine(pen, left + downLeft, top + e13aa00f3970e433593aecf92260f81ed + downTop, right - e13aa00f3970e433593aecf92260f81ed - downRight, bottom - downBottom);
+					canvas.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + downLeft, top + downTop, right - downRight, bottom - e13aa00f3970e433593aecf92260f81ed - downBottom);
+					canvas.DrawLine(pen, left + downLeft, top + e13aa00f3970e433593aecf92260f81ed + downTop, right - e13aa00f3970e433593aecf92260f81ed - downRight, bottom - downBottom);
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.Both: {
 						HexValue(range, cellRange.Top, cellRange.Left, cellRange.Bottom, cellRange.Right, false, out double leftA, out double rightA, out double topA, out double bottomA);
@@ -145,16 +145,16 @@ namespace FlexCel.Render {
 							dx = e13aa00f3970e433593aecf92260f81ed * (1 + 1 / slope) / 2;
 							dy = e13aa00f3970e433593aecf92260f81ed * (1 + slope) / 2;
 						}
-						AlphaLower.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart1, new FlexCel.Core.TPointF(center.X, center.Y - dy), upEnd2 });
-						AlphaLower.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart2, new FlexCel.Core.TPointF(center.X - dx, center.Y), upStart2 });
-						AlphaLower.DrawLines(pen, new FlexCel.Core.TPointF[] { upStart1, new FlexCel.Core.TPointF(center.X, center.Y + dy), downEnd2 });
-						AlphaLower.DrawLines(pen, new FlexCel.Core.TPointF[] { downEnd1, new FlexCel.Core.TPointF(center.X + dx, center.Y), upEnd1 });
+						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart1, new FlexCel.Core.TPointF(center.X, center.Y - dy), upEnd2 });
+						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { downStart2, new FlexCel.Core.TPointF(center.X - dx, center.Y), upStart2 });
+						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { upStart1, new FlexCel.Core.TPointF(center.X, center.Y + dy), downEnd2 });
+						canvas.DrawLines(pen, new FlexCel.Core.TPointF[] { downEnd1, new FlexCel.Core.TPointF(center.X + dx, center.Y), upEnd1 });
 					}
 					break;
 				case FlexCel.Core.TFlxDiagonalBorder.DiagUp:
 					HexValue(range, cellRange.Bottom, cellRange.Left, cellRange.Top, cellRange.Right, true, out double upLeft, out double upRight, out double upTop, out double upBottom);
-					AlphaLower.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + upLeft, bottom - upTop, right - upRight, top + e13aa00f3970e433593aecf92260f81ed + upBottom);
-					AlphaLower.DrawLine(pen, left + upLeft, bottom - e13aa00f3970e433593aecf92260f81ed - upTop, right - e13aa00f3970e433593aecf92260f81ed - upRight, top + upBottom);
+					canvas.DrawLine(pen, left + e13aa00f3970e433593aecf92260f81ed + upLeft, bottom - upTop, right - upRight, top + e13aa00f3970e433593aecf92260f81ed + upBottom);
+					canvas.DrawLine(pen, left + upLeft, bottom - e13aa00f3970e433593aecf92260f81ed - upTop, right - e13aa00f3970e433593aecf92260f81ed - upRight, top + upBottom);
 					break;
 			}
 		}
@@ -169,19 +169,19 @@ namespace FlexCel.Render {
 			}
 			// Right + 1 and Bottom + 1 make the span include the last column and row of the range.
 			double right = x + ParseEmptyText(cellRange.Left, checked(cellRange.Right + 1));
-			double bottom = y + FSharpDocument(cellRange.Top, checked(cellRange.Bottom + 1));
-			AsActionResult(pen, LogExtension(borders.Diagonal.Color), borders.Diagonal.Style);
+			double bottom = y + GetRowOffsetInPoints(cellRange.Top, checked(cellRange.Bottom + 1));
+			AsActionResult(pen, ToUIColor(borders.Diagonal.Color), borders.Diagonal.Style);
 			if (borders.Diagonal.Style != FlexCel.Core.TFlxBorderStyle.Double) {
 				switch (borders.DiagonalStyle) {
 					case FlexCel.Core.TFlxDiagonalBorder.DiagDown:
-						AlphaLower.DrawLine(pen, x, y, right, bottom);
+						canvas.DrawLine(pen, x, y, right, bottom);
 						break;
 					case FlexCel.Core.TFlxDiagonalBorder.Both:
-						AlphaLower.DrawLine(pen, x, y, right, bottom);
-						AlphaLower.DrawLine(pen, x, bottom, right, y);
+						canvas.DrawLine(pen, x, y, right, bottom);
+						canvas.DrawLine(pen, x, bottom, right, y);
 						break;
 					case FlexCel.Core.TFlxDiagonalBorder.DiagUp:
-						AlphaLower.DrawLine(pen, x, bottom, right, y);
+						canvas.DrawLine(pen, x, bottom, right, y);
 						break;
 				}
 			}
@@ -244,7 +244,7 @@ namespace FlexCel.Render {
 		internal void MakeSingular(FlexCel.Core.TXlsCellRange range, FlexCel.Core.TUIRectangle bounds, TypeInfoSpecs specs, out double height, out double width, bool flag) {
 			// The using block disposes the pen once the borders are drawn. height and width are
 			// measured from the top-left corner of bounds.
-			using (FlexCel.Core.TUIPen pen = FlexCel.Core.TUIPen.Create(FlexCel.Core.Colors.Black, InvalidFlags)) {
+			using (FlexCel.Core.TUIPen pen = FlexCel.Core.TUIPen.Create(FlexCel.Core.Colors.Black, zoomFactor)) {
 				IndexOf(range, bounds, pen, flag);
 				TestBitwiseNot(range, bounds, bounds.Right, pen, specs, flag, out double bottom, out double right);
 				height = bottom - bounds.Top;

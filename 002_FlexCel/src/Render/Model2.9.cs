@@ -47,10 +47,10 @@ namespace FlexCel.Render
 					bool rightBorderDontIntersectsHiddenColumn = false;
 					if (row <= FlxConsts.Max_Rows + 1 && col <= FlxConsts.Max_Columns + 1)
 					{
-						merged = IsRegexSegment(row, col, out rightBorderDontIntersectsHiddenColumn);
+						merged = GetSpan(row, col, out rightBorderDontIntersectsHiddenColumn);
 					}
 
-					TUIColor color = SubstituteUser;
+					TUIColor color = gridLineColor;
 					TFlxBorderStyle border = TFlxBorderStyle.Hair;
 					bool condition = false;
 					bool conditionNSI = false;
@@ -76,7 +76,7 @@ namespace FlexCel.Render
 
 						// A top border is drawn only when the row above is not excluded, and never
 						// when this cell or the cell above in the previous pass reported movingh.
-						bool shouldDrawTopBorder = DeleteStream && !KeyStore.LoadAssemblies(oe6a11b4dbd90420181f948276275aab9, row - 1, col);
+						bool shouldDrawTopBorder = printGridLines && !KeyStore.LoadAssemblies(xls, row - 1, col);
 						if (movingh || usedefault[col - range.Left])
 						{
 							shouldDrawTopBorder = false;
@@ -91,7 +91,7 @@ namespace FlexCel.Render
 						border = borders.Top.Style;
 						if (border != TFlxBorderStyle.None)
 						{
-							color = LogExtension(borders.Top.Color);
+							color = ToUIColor(borders.Top.Color);
 							condition = true;
 						}
 
@@ -144,7 +144,7 @@ namespace FlexCel.Render
 					break; //Oops, too tall already.
 
 				if (row <= range.Bottom)
-					top += EnableLogging(row);
+					top += GetRowHeightInPoints(row);
 			}
 		}
 
@@ -181,10 +181,10 @@ namespace FlexCel.Render
 					bool hiddenRow = false;
 					if (col <= FlxConsts.Max_Columns + 1 && row <= FlxConsts.Max_Rows + 1)
 					{
-						merged = IsRegexSegment(row, col, out hiddenRow);
+						merged = GetSpan(row, col, out hiddenRow);
 					}
 
-					TUIColor color = SubstituteUser;
+					TUIColor color = gridLineColor;
 					TFlxBorderStyle border = TFlxBorderStyle.Hair;
 					bool condition = false;
 					bool conditionNSI = false;
@@ -205,7 +205,7 @@ namespace FlexCel.Render
 
 						conditionNSI = Substitute14(borders, ref lastborders[actrow - 1], ref previous, true, ref firstflag, out nextcondition);
 
-						bool shouldDrawLeftBorder = DeleteStream && !KeyStore.DumpSummary(oe6a11b4dbd90420181f948276275aab9, row, col - 1);
+						bool shouldDrawLeftBorder = printGridLines && !KeyStore.DumpSummary(xls, row, col - 1);
 						if (movingv || usedefault[row - range.Top])
 						{
 							shouldDrawLeftBorder = false;
@@ -217,7 +217,7 @@ namespace FlexCel.Render
 						border = borders.Left.Style;
 						if (border != TFlxBorderStyle.None)
 						{
-							color = LogExtension(borders.Left.Color);
+							color = ToUIColor(borders.Left.Color);
 							condition = true;
 						}
 
@@ -266,7 +266,7 @@ namespace FlexCel.Render
 						break; //Oops, too tall already.
 
 					if (row <= range.Bottom)
-						top += EnableLogging(row);
+						top += GetRowHeightInPoints(row);
 				}
 
 				if (left > rect.Right)
@@ -288,10 +288,10 @@ namespace FlexCel.Render
 				THeaderOrFooterImageProperties prop = excelFile.GetHeaderOrFooterImageProperties(kind, pos);
 				if (prop == null || prop.Anchor == null) return;
 
-				// Anchor sizes are in units of 96 per inch and are scaled by PartitionAt and the
-				// header scale. A 192 wide anchor at scale 1 gives 2 * PartitionAt.
-				double headerWidth = prop.Anchor.Width / 96.0 * PartitionAt * headerImageScale;
-				double headerHeight = prop.Anchor.Height / 96.0 * PartitionAt * headerImageScale;
+				// Anchor sizes are in units of 96 per inch and are scaled by PrintDpi and the
+				// header scale. A 192 wide anchor at scale 1 gives 2 * PrintDpi.
+				double headerWidth = prop.Anchor.Width / 96.0 * PrintDpi * headerImageScale;
+				double headerHeight = prop.Anchor.Height / 96.0 * PrintDpi * headerImageScale;
 				// The image sits above the given top, with its bottom edge on that line, after the
 				// width already used on the line.
 				TUIRectangle imageRectangle = new TUIRectangle(startHeaderLeft + headerSmallX, startHeaderTop - headerHeight, headerWidth, headerHeight);
@@ -345,11 +345,11 @@ namespace FlexCel.Render
 			// The time is read once so that every date and time field in the same header shows the
 			// same moment.
 			DateTime t = DateTime.Now;
-			TFlxFont textFormat = NoRecurVar.GetDefaultFont;
+			TFlxFont textFormat = xls.GetDefaultFont;
 			string fontName = textFormat.Name;
 
 			TUITextDecoration         decoration = ExcelFont.ConvertTextDecoration(textFormat);
-			TUIFont cf = ReadInsights.OpenIfClosed(textFormat, scale);
+			TUIFont cf = fontCache.OpenIfClosed(textFormat, scale);
             TUIColor color = Colors.Black;
 
             // The trailing "&" closes the last run, so the search below always finds an end and
@@ -407,7 +407,7 @@ namespace FlexCel.Render
 
                 // A pending field value (sheet name, page, date and so on) is prefixed to the
                 // literal text that follows, so both are measured and drawn as one run.
-                TTextAndUnicodeInfo chars = new TTextAndUnicodeInfo(new TRichString(fld + header.Substring(currentStart, end - currentStart), ValidateResult.GetStringIndex<TRTFRun>(), NoRecurVar), TFlxReadingOrder.Context); 
+                TTextAndUnicodeInfo chars = new TTextAndUnicodeInfo(new TRichString(fld + header.Substring(currentStart, end - currentStart), ValidateResult.GetStringIndex<TRTFRun>(), xls), TFlxReadingOrder.Context); 
 
 				TFlxFont fformat = null;
 				double charwidth = 0;
@@ -418,7 +418,7 @@ namespace FlexCel.Render
 					// Superscript and subscript runs use a font two thirds of the current size: a
 					// Size20 of 240 (12 pt) becomes 160.
 					fformat.Size20 = (int)Math.Round(fformat.Size20/1.5);
-					fcf = ReadInsights.OpenIfClosed(fformat, scale);
+					fcf = fontCache.OpenIfClosed(fformat, scale);
 				}
 
                 TUISize s = ValidateTag(fcf, chars, out charwidth);
@@ -434,14 +434,14 @@ namespace FlexCel.Render
                     double locDocEndLeft;
                     if (refOdd)
                     {
-                        TUISize mgSize = this.AlphaLower.MeasureString(TTextAndUnicodeInfo.Mg, fcf, null);
+                        TUISize mgSize = this.canvas.MeasureString(TTextAndUnicodeInfo.Mg, fcf, null);
                         // Superscript raises the run by the "Mg" height divided by 2.5; subscript
                         // below lowers it by that height divided by 1.5.
                         baselineShift = (mgSize.Height) / 2.5;
                     }
                     if (refEven)
                     {
-                        TUISize mgSize = this.AlphaLower.MeasureString(TTextAndUnicodeInfo.Mg, fcf, null);
+                        TUISize mgSize = this.canvas.MeasureString(TTextAndUnicodeInfo.Mg, fcf, null);
                         baselineShift = -mgSize.Height / 1.5;
                     }
 
@@ -449,11 +449,11 @@ namespace FlexCel.Render
                     // difference so every run on the line lines up with the largest one.
                     double locDocEndAdjust = (thingsToBeDone[headernum] - charwidth);
 					locDocEndTop = documentEndTop + offsetY;
-					locDocEndLeft = documentEndLeftAdjusted + AlphaLower.IncX(currentwidth, chars.DefinedReadingOrder());
+					locDocEndLeft = documentEndLeftAdjusted + canvas.IncX(currentwidth, chars.DefinedReadingOrder());
 
-					SuperKlass.EndBlock(NoRecurVar, AlphaLower, ReadInsights, scale, fcf, decoration, color, locDocEndLeft,
+					SuperKlass.EndBlock(xls, canvas, fontCache, scale, fcf, decoration, color, locDocEndLeft,
                         cachedHeadersLength[headernum], locDocEndTop - locDocEndAdjust, baselineShift, SuperKlass.AllWord(chars, ea740b55c8ffc42438e5a0184675da561,
-                        oe6a11b4dbd90420181f948276275aab9, fcf, decoration, color, 1 / scale), 0, 0, null, 1.0);
+                        xls, fcf, decoration, color, 1 / scale), 0, 0, null, 1.0);
                 }
 				
 				fld = string.Empty;
@@ -478,7 +478,7 @@ namespace FlexCel.Render
 						// The next line is moved down by its own height from the measuring pass
 						// times the sheet line spacing; in the measuring pass those heights are
 						// still zero.
-						offsetY += hostAddress[headernum + 1] * oe6a11b4dbd90420181f948276275aab9.Linespacing;
+						offsetY += hostAddress[headernum + 1] * xls.Linespacing;
 					}
 					currentwidth = 0;
 					currentheight = 0;
@@ -569,7 +569,7 @@ namespace FlexCel.Render
 						{
 							textFormat.Style |= TFlxFontStyles.Bold;
 						}
-						cf = ReadInsights.OpenIfClosed(textFormat, scale);
+						cf = fontCache.OpenIfClosed(textFormat, scale);
 
 						isbold = !isbold;
 						currentStart++;
@@ -584,7 +584,7 @@ namespace FlexCel.Render
 						{
 							textFormat.Style |= TFlxFontStyles.Italic;
 						}
-						cf = ReadInsights.OpenIfClosed(textFormat, scale);
+						cf = fontCache.OpenIfClosed(textFormat, scale);
 						isitalic = !isitalic;
 
 						currentStart++;
@@ -609,7 +609,7 @@ namespace FlexCel.Render
 					{
                         // The image advances the current line width and may raise its height; in
                         // the measuring pass those grown values are stored for the line.
-                        AsInsert(NoRecurVar, AlphaLower, kind, pos, draw, documentEndLeftAdjusted, documentEndTop + offsetY, ref currentwidth, ref currentheight, scale);
+                        AsInsert(xls, canvas, kind, pos, draw, documentEndLeftAdjusted, documentEndTop + offsetY, ref currentwidth, ref currentheight, scale);
 						if (!draw)
 						{
 							cachedHeadersLength[headernum] = currentwidth;
@@ -668,7 +668,7 @@ namespace FlexCel.Render
 							}
 
 							textFormat.Name = name;
-							cf = ReadInsights.OpenIfClosed(textFormat, scale);
+							cf = fontCache.OpenIfClosed(textFormat, scale);
 
 							currentStart = end + 1;
 						}
@@ -686,7 +686,7 @@ namespace FlexCel.Render
 						
 
 						textFormat.Size20 = size*20;
-						cf = ReadInsights.OpenIfClosed(textFormat, scale);
+						cf = fontCache.OpenIfClosed(textFormat, scale);
 					}
 					else if (header[currentStart] == 'K')
 					{
@@ -696,7 +696,7 @@ namespace FlexCel.Render
 						// it was.
 						if (!PlaceInOutput)
 						{
-							color = textFormat.Color.ToColor(oe6a11b4dbd90420181f948276275aab9);
+							color = textFormat.Color.ToColor(xls);
 						}
 					}
 					else if (header[currentStart] == '&')
@@ -708,7 +708,7 @@ namespace FlexCel.Render
 					else if (header[currentStart] == 'A')
 					{
 						currentStart++;
-						fld = oe6a11b4dbd90420181f948276275aab9.SheetName;
+						fld = xls.SheetName;
 					}
 					else if (header[currentStart] == 'D')
 					{
@@ -726,7 +726,7 @@ namespace FlexCel.Render
 						// The page field adds the first page number minus one: with a first page
 						// number of 5, the first printed page shows 5. Without it, pages count
 						// from 1.
-						fld = ((NoRecurVar.PrintFirstPageNumber.HasValue? NoRecurVar.PrintFirstPageNumber.Value -1 : 0) + row).ToString(CultureInfo.CurrentCulture);
+						fld = ((xls.PrintFirstPageNumber.HasValue? xls.PrintFirstPageNumber.Value -1 : 0) + row).ToString(CultureInfo.CurrentCulture);
 					}
 					else if (header[currentStart] == 'N')
 					{
@@ -736,12 +736,12 @@ namespace FlexCel.Render
 					else if (header[currentStart] == 'F')
 					{
 						currentStart++;
-						fld = Path.GetFileName(NoRecurVar.ActiveFileName);
+						fld = Path.GetFileName(xls.ActiveFileName);
 					}
 					else if (header[currentStart] == 'Z')
 					{
 						currentStart++;
-						fld = Path.GetFullPath(NoRecurVar.ActiveFileName);
+						fld = Path.GetFullPath(xls.ActiveFileName);
 					}
 					else
 					{

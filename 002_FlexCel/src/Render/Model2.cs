@@ -31,6 +31,13 @@ namespace FlexCel.Render
 		[ValueBorrower] private Razor2[] spannedCells;
 		[ValueBorrower] private SaveCommand[] cellBlocks;
 		protected TXlsMargins printMargins;
+		protected bool PlaceInOutput; // print in black and white
+		protected bool RevealImage; // show formula text
+		protected double SIZEOF; // column width units per point, at 100% zoom
+		protected double TryAgain; // formula text width multiplier
+		private int Nesting; // first column of GroupSelection
+		private int[] GroupSelection; // column widths cached from column Nesting on
+		protected TUIRectangle ShouldEmbedUrl; // visible bounds of the page, in percent of an inch
 
 		internal const double PrintDpi = 72d;
 		internal const double CellMargin = 0.72;

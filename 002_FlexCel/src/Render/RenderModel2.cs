@@ -13,28 +13,28 @@ namespace FlexCel.Render
 #pragma warning disable CS0172
 		private TUIImage CheckCount(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, bool transparent, bool drawImages, ToplevelBlock block)
         {
-            oe6a11b4dbd90420181f948276275aab9 = xls;
+            xls = xls;
             TXlsCellRange range = new(firstRow, firstCol, lastRow, lastCol);
 			AsToggleValue(range, 0, 1);
 			FindLink(range, 0);
-			DeleteStream = xls.PrintGridLines;
-            PlaceInOutput = NoRecurVar.PrintBlackAndWhite;
-            LuisGeneral = NoRecurVar.SheetIsRightToLeft;
+			printGridLines = xls.PrintGridLines;
+            PlaceInOutput = xls.PrintBlackAndWhite;
+            rightToLeft = xls.SheetIsRightToLeft;
             RevealImage = xls.ShowFormulaText;
-            SubstituteUser = xls.GridLinesColor.ToColor(oe6a11b4dbd90420181f948276275aab9, Colors.LightGray);
+            gridLineColor = xls.GridLinesColor.ToColor(xls, Colors.LightGray);
             // Width spans columns firstCol up to lastCol+1, an exclusive end, and height spans
             // rows the same way. The checked add throws when lastCol or lastRow is int.MaxValue
             // instead of wrapping.
-            TUIRectangle bounds = (new TUIRectangle(0.0, 0.0, ParseEmptyText(firstCol, checked(lastCol + 1)), FSharpDocument(firstRow, checked(lastRow + 1))));
-			// Pixel size is the bounds scaled by resolution over PartitionAt and rounded. Checked
+            TUIRectangle bounds = (new TUIRectangle(0.0, 0.0, ParseEmptyText(firstCol, checked(lastCol + 1)), GetRowOffsetInPoints(firstRow, checked(lastRow + 1))));
+			// Pixel size is the bounds scaled by resolution over PrintDpi and rounded. Checked
 			// casts throw when the result does not fit in an int.
-			int imageWidth = checked((int)Math.Round(bounds.Width * resolution / PartitionAt));
-			int imageHeight = checked((int)Math.Round(bounds.Height * resolution / PartitionAt));
+			int imageWidth = checked((int)Math.Round(bounds.Width * resolution / PrintDpi));
+			int imageHeight = checked((int)Math.Round(bounds.Height * resolution / PrintDpi));
 			TUIColor backColor = drawBackground && !transparent ? Colors.White : TUIColor.Empty;
 			using(TUIGraphicsCreator creator = TUIGraphicsCreator.Create(resolution, smoothingMode, antiAliased, interpolationMode, backColor, imageWidth, imageHeight))
 			{
-				AlphaLower = creator.GetCanvas();
-				AlphaLower.CreateSFormat();
+				canvas = creator.GetCanvas();
+				canvas.CreateSFormat();
 				try
 				{
 					// The background rectangle is one unit wider and taller than bounds, so it
@@ -64,19 +64,19 @@ namespace FlexCel.Render
 						{
 							// Rows with zero height are skipped entirely, so cellRect.Y does not
 							// advance and later rows move up.
-							if(NoRecurVar.GetRowHeight(row, true) == 0)
+							if(xls.GetRowHeight(row, true) == 0)
 							{
 								continue;
 							}
 
-							cellRect.Height = EnableLogging(row);
+							cellRect.Height = GetRowHeightInPoints(row);
 							for(int col = firstCol; col <= lastCol; col = checked(col + 1))
 							{
 								cellRect.Width = GetEnumNameMap(col);
-								// When SortArray is true the cell is not drawn, but X still
+								// When IsEmptyCell is true the cell is not drawn, but X still
 								// advances by its width so the following columns keep their
 								// positions.
-								if(!SortArray(row, col))
+								if(!IsEmptyCell(row, col))
 								{
 									ToPhysicalPath(col, row, col, row, cellRect, bounds, spans, true, false, WriteEvents.MaskErrors, block);
 								}
@@ -94,9 +94,9 @@ namespace FlexCel.Render
 						{
 							// Clipping left over from cell drawing is cleared so images can extend
 							// over any cell in the range.
-							AlphaLower.ResetClip();
+							canvas.ResetClip();
 							MakeSingular(range, bounds, spans, out _, out _, false);
-							GoToStatement drawer = new(NoRecurVar, AlphaLower, ReadInsights, InvalidFlags, THidePrintObjects.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, bounds, OffExHdlr);
+							GoToStatement drawer = new(xls, canvas, fontCache, zoomFactor, THidePrintObjects.None, ea740b55c8ffc42438e5a0184675da561, fb1de832493084efea81c6c5be9e64b22, this, bounds, OffExHdlr);
 							// Both passes run, the false pass first, so what the true pass draws
 							// ends up on top.
 							VerifyState(range, bounds, drawer, false);
@@ -112,7 +112,7 @@ namespace FlexCel.Render
 				}
 				finally
 				{
-					AlphaLower.DestroySFormat();
+					canvas.DestroySFormat();
 				}
                 return creator.UnlockImage();
             }
@@ -127,7 +127,7 @@ namespace FlexCel.Render
         public static TUIImage NoHeadersTest(ExcelFile xls, int firstRow, int firstCol, int lastRow, int lastCol, bool drawBackground, double resolution, TUISmoothingMode smoothingMode, TUIInterpolationMode interpolationMode, bool antiAliased, double zoom, bool transparent, bool drawImages)
         {
             Model2 model = new();
-			model.InvalidFlags = zoom;
+			model.zoomFactor = zoom;
             model.HasTable();
 			try
 			{
@@ -146,7 +146,7 @@ namespace FlexCel.Render
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
 				model.HasImported(htmlConstants.Analysis);
-				model.oe6a11b4dbd90420181f948276275aab9 = xls;
+				model.xls = xls;
                 model.HasTable();
 				try
 				{
@@ -155,7 +155,7 @@ namespace FlexCel.Render
 					TXlsCellRange printRange = model.NewNonceRow(requested)[0];
 					model.AsToggleValue(printRange, 0, 1);
 					model.FindLink(printRange, 0);
-					CodedIndex pageIndex = model.ParseQRegTest(printRange);
+					CodedIndex pageIndex = model.GetPrintTitles(printRange);
 					TUIRectangle paper = SetTabLabel(xls);
 					TUIRectangle printArea = model.GetCaretPoint(paper);
 					model.ToInt64(printRange, paper, printArea, pageIndex);
@@ -165,12 +165,12 @@ namespace FlexCel.Render
 					{
 						TXlsMargins margins = xls.GetPrintMargins();
 						// Margins are converted into the same units as the cell sizes by
-						// multiplying by PartitionAt, just as the image size divides by it.
-						marginWidth = (margins.Left + margins.Right) * PartitionAt;
-						marginHeight = (margins.Top + margins.Bottom) * PartitionAt;
+						// multiplying by PrintDpi, just as the image size divides by it.
+						marginWidth = (margins.Left + margins.Right) * PrintDpi;
+						marginHeight = (margins.Top + margins.Bottom) * PrintDpi;
 					}
 
-					return checked(new TUIRectangle(0.0, 0.0, (marginWidth + model.ParseEmptyText(printRange.Left, (printRange.Right + 1))), (marginHeight + model.FSharpDocument(printRange.Top, (printRange.Bottom + 1)))));
+					return checked(new TUIRectangle(0.0, 0.0, (marginWidth + model.ParseEmptyText(printRange.Left, (printRange.Right + 1))), (marginHeight + model.GetRowOffsetInPoints(printRange.Top, (printRange.Bottom + 1)))));
 				}
 				finally
 				{
@@ -185,7 +185,7 @@ namespace FlexCel.Render
 			using(HtmlConstants htmlConstants = new HtmlConstants())
 			{
 				model.HasImported(htmlConstants.Analysis);
-                model.oe6a11b4dbd90420181f948276275aab9 = xls;
+                model.xls = xls;
                 model.HasTable();
 				try
 				{
@@ -206,7 +206,7 @@ namespace FlexCel.Render
 					double minScale = -1;
 					foreach(TXlsCellRange range in ranges)
 					{
-						CodedIndex pageIndex = model.ParseQRegTest(range);
+						CodedIndex pageIndex = model.GetPrintTitles(range);
 						model.ShouldEmbedUrl = visibleBounds;
 						model.AsToggleValue(range, index, ranges.Length);
 						model.FindLink(range, index);
@@ -215,9 +215,9 @@ namespace FlexCel.Render
 						model.ToInt64(range, paperBounds, printArea, pageIndex);
 						// This keeps the smallest scale over all ranges. The second loop draws
 						// every range with that one scale, so all ranges share it.
-						if(minScale < 0 || model.InvalidFlags < minScale)
+						if(minScale < 0 || model.zoomFactor < minScale)
 						{
-							minScale = model.InvalidFlags;
+							minScale = model.zoomFactor;
 						}
 
 						index = checked(index + 1);

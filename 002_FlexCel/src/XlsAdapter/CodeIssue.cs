@@ -122,17 +122,4 @@ namespace FlexCel.XlsAdapter
             GC.SuppressFinalize(this);
         }
     }
-
-
-    internal class StuffView
-    {
-        internal readonly TXlsCellRange Range;
-        internal readonly int Width;
-
-        internal StuffView(TXlsCellRange aRange, int aWidth)
-        {
-            Range = aRange;
-            Width = aWidth;
-        }
-    }
 }

@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 
 					if (row < oc35139c6e941408bae3911419038ee0c)
 					{
-						GoogleGraph line = ToBigInt(row);
+						QueueRequest line = ToBigInt(row);
 						int lineCount = line.Count;
 						for (int k = 0; k < lineCount; k++)
 						{
@@ -420,9 +420,9 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				ServiceFactory sh = merged[i];
+				StuffView sh = merged[i];
 				int baseHeight = 0;
-				for (int r = sh.ReadBuffer.Top; r <= sh.ReadBuffer.Bottom; r++)
+				for (int r = sh.Range.Top; r <= sh.Range.Bottom; r++)
 				{
 					// Hidden rows do not count towards the height the merged cell already has,
 					// unless they carry an outline level.
@@ -432,36 +432,36 @@ namespace FlexCel.XlsAdapter
 
 				// Rows are changed only when the merged text needs more than the visible rows
 				// already give; merged cells never shrink rows.
-				if (sh.TestModelXml > baseHeight)
+				if (sh.Width > baseHeight)
 				{
 					if (autofitMerged == TAutofitMerged.Balanced)
 					{
 						// The missing height is split evenly across the rows, and the last row
 						// takes the remainder from integer division. For example, 10 extra over 3
 						// rows gives 3, 3 and 4, so the total stays exact.
-						int heightDif = (sh.TestModelXml - baseHeight) / sh.ReadBuffer.RowCount;
-						for (int r = sh.ReadBuffer.Top; r <= sh.ReadBuffer.Bottom; r++)
+						int heightDif = (sh.Width - baseHeight) / sh.Range.RowCount;
+						for (int r = sh.Range.Top; r <= sh.Range.Bottom; r++)
 						{
-							int withHeight = (r == sh.ReadBuffer.Bottom) ? (sh.TestModelXml - baseHeight - heightDif * (sh.ReadBuffer.RowCount - 1)) : heightDif;
+							int withHeight = (r == sh.Range.Bottom) ? (sh.Width - baseHeight - heightDif * (sh.Range.RowCount - 1)) : heightDif;
 							GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, withHeight);
 						}
 					}
 					else
 					{
-						int r = WriteAclRoles(sh.ReadBuffer.Top, sh.ReadBuffer.Bottom, autofitMerged);
-						GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, sh.TestModelXml - baseHeight);
+						int r = WriteAclRoles(sh.Range.Top, sh.Range.Bottom, autofitMerged);
+						GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, sh.Width - baseHeight);
 					}
 				}
 			}
 		}
 
-		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, ServiceFactory sh, int toDistribute)
+		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, StuffView sh, int toDistribute)
 		{
 			// Both the merge's top row and the target row need a row record. The top row supplies
 			// the per-row autofit options, and the target row receives the height.
-			BuildInQuery(sh.ReadBuffer.Top - 1);
+			BuildInQuery(sh.Range.Top - 1);
 			BuildInQuery(row - 1);
-			NoopConsumer iqs1 = ToBigInt(sh.ReadBuffer.Top - 1).BusyWorkers;
+			NoopConsumer iqs1 = ToBigInt(sh.Range.Top - 1).BusyWorkers;
 			NoopConsumer iqs2 = ToBigInt(row - 1).BusyWorkers;
 
 			int newHeight = iqs2.ie044fb4841c54f178330fc10e07681e4 + toDistribute;
@@ -585,9 +585,9 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				ServiceFactory sh = merged[i];
+				StuffView sh = merged[i];
 				int baseWidth = 0;
-				for (int col = sh.ReadBuffer.Left; col <= sh.ReadBuffer.Right; col++)
+				for (int col = sh.Range.Left; col <= sh.Range.Right; col++)
 				{
 					// Hidden columns count towards the base width only when they have an outline
 					// level.
@@ -595,35 +595,35 @@ namespace FlexCel.XlsAdapter
 						baseWidth = baseWidth + xls.GetColWidth(col, false);
 				}
 
-				if (sh.TestModelXml > baseWidth)
+				if (sh.Width > baseWidth)
 				{
 					if (autofitMerged == TAutofitMerged.Balanced)
 					{
 						// The missing width is split the same way as the row heights: the last
 						// column takes the remainder of the division.
-						int widthDif = (sh.TestModelXml - baseWidth) / sh.ReadBuffer.ColCount;
-						for (int col = sh.ReadBuffer.Left; col <= sh.ReadBuffer.Right; col++)
+						int widthDif = (sh.Width - baseWidth) / sh.Range.ColCount;
+						for (int col = sh.Range.Left; col <= sh.Range.Right; col++)
 						{
-							int realWidth = (col == sh.ReadBuffer.Right) ? (sh.TestModelXml - baseWidth - widthDif * (sh.ReadBuffer.ColCount - 1)) : widthDif;
+							int realWidth = (col == sh.Range.Right) ? (sh.Width - baseWidth - widthDif * (sh.Range.ColCount - 1)) : widthDif;
 							GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, realWidth);
 						}
 					}
 					else
 					{
-						int col = WriteAclRoles(sh.ReadBuffer.Left, sh.ReadBuffer.Right, autofitMerged);
-						GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, sh.TestModelXml - baseWidth);
+						int col = WriteAclRoles(sh.Range.Left, sh.Range.Right, autofitMerged);
+						GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, sh.Width - baseWidth);
 					}
 				}
 			}
 		}
 
-		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, ServiceFactory sh, int toDistribute)
+		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, StuffView sh, int toDistribute)
 		{
 			int realWidth = xls.GetColWidth(col, false) + toDistribute;
 			if (realWidth < 0) realWidth = 0;
 			// The per-column options are read from the merge's left column, while the width is
 			// applied to `col`.
-			ReadFields(xls, sh.ReadBuffer.Left, col, realWidth, markedColumnsOnly, percent, addWidth, minWidth, maxWidth);
+			ReadFields(xls, sh.Range.Left, col, realWidth, markedColumnsOnly, percent, addWidth, minWidth, maxWidth);
 		}
 		#endregion
 
@@ -2311,7 +2311,7 @@ namespace FlexCel.XlsAdapter
 				int t = 0;
 				for (int i = oc35139c6e941408bae3911419038ee0c, j = 0; j < i; ++j)
 				{
-					GoogleGraph r = ToBigInt(j);
+					QueueRequest r = ToBigInt(j);
 					if (r != null && r.Count > 0)
 					{
 						if (r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1 > t) t = r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1;

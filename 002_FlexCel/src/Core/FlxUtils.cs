@@ -467,6 +467,12 @@ namespace FlexCel.Core
 			UT = uT;
 		}
 
+		/// <summary>The first value (A), under the name the cell list and FragmentData read it by.</summary>
+		internal int Accessibility { get { return A; } }
+
+		/// <summary>The second value (UT), under the name the cell list and FragmentData read it by.</summary>
+		internal int ReadSide { get { return UT; } }
+
 		public static bool operator == (DefaultMaker left, DefaultMaker right)
 		{
 			return left.A == right.A && left.UT == right.UT;

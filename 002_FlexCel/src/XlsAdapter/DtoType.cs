@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			if (!s.EndsWith(suffix, StringComparison.Ordinal))
 				return false;
 
-			string[] aux = s.Substring(prefix.Length, s.Length - prefix.Length - suffix.Length).Split(TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep), StringSplitOptions.None);
+			string[] aux = s.Substring(prefix.Length, s.Length - prefix.Length - suffix.Length).Split(new char[] { TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep) }, StringSplitOptions.None);
 
 			if (aux == null || aux.Length != 2) return false;
 
@@ -1086,7 +1086,7 @@ namespace FlexCel.XlsAdapter
 					pd = d.Redraw();
 					pd.TotalCount = false;
 				}
-				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.Lock);
 				// While d.TotalCount is set, a formula flagged by either of these fields yields
 				// null, or Empty in TestInitialize, instead of its value.
 				if (c.s254f2a39a1cb47a9b869b85c6179dde9 || c.q4acf4c31714d4358b6cd99939e5a579e)
@@ -1132,7 +1132,7 @@ namespace FlexCel.XlsAdapter
 					pd = d.Redraw();
 					pd.TotalCount = false;
 				}
-				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.Lock);
 
 				if (c.s254f2a39a1cb47a9b869b85c6179dde9 || c.q4acf4c31714d4358b6cd99939e5a579e)
 				{
@@ -1181,7 +1181,7 @@ namespace FlexCel.XlsAdapter
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
-			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
 			return cm.ta238c0736d8c43e9b291d121aed10d5c;
 		}
 
@@ -1209,7 +1209,7 @@ namespace FlexCel.XlsAdapter
 
 			if (range != null) return new TCellAddressRange[] { range };
 			
-			ScriptResult resultArr = result as ScriptResult;
+			FlexCel.Core.ScriptResult resultArr = result as FlexCel.Core.ScriptResult;
 			if (resultArr != null)
 			{
 				TCellAddressRange[] ret = new TCellAddressRange[resultArr.PaddingLeft];
@@ -1224,26 +1224,26 @@ namespace FlexCel.XlsAdapter
 
 		private static TCellAddressRange TestDistinct(ExcelFile xls, [Alias("TFormulaValue")] object result)
 		{
-			ConversionType cti = result as ConversionType;
+			FlexCel.Core.ConversionType cti = result as FlexCel.Core.ConversionType;
 			if (cti != null)
 			{
 				// A single reference becomes a range whose first and last cells are the same.
 				return new TCellAddressRange(UpdateFont(xls, cti), UpdateFont(xls, cti));
 			}
 
-			ConversionType[] ctiArr = result as ConversionType[];
+			FlexCel.Core.ConversionType[] ctiArr = result as FlexCel.Core.ConversionType[];
 			if (ctiArr != null && ctiArr.Length > 0)
 			{
-				ConversionType first = ctiArr[0];
+				FlexCel.Core.ConversionType first = ctiArr[0];
 				// In a reference array, only the first two entries are used. A single entry is
 				// used for both ends of the range.
-				ConversionType last = ctiArr.Length > 1 ? ctiArr[1] : first;
+				FlexCel.Core.ConversionType last = ctiArr.Length > 1 ? ctiArr[1] : first;
 				return new TCellAddressRange(UpdateFont(xls, first), UpdateFont(xls, last));
 			}
 			return null;
 		}
 
-		private static TCellAddress UpdateFont(ExcelFile xls, ConversionType cti)
+		private static TCellAddress UpdateFont(ExcelFile xls, FlexCel.Core.ConversionType cti)
 		{
 			return new TCellAddress(xls.GetSheetName(cti.FireMethod), cti.GetterRole, cti.Scrollable, false, false);
 		}
@@ -1740,7 +1740,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)
 		{
-			JpegFormat shared = new JpegFormat(new IsTypeFunction[] { new WeatherInfo(row, col) });
+			JpegFormat shared = new JpegFormat(new IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
 			// The block is filled from the bottom-right cell back. The first write to the bottom
 			// row grows the row list once, and every cell shares the same token that points at the
 			// top-left cell.
@@ -1759,7 +1759,7 @@ namespace FlexCel.XlsAdapter
 			if (realRange.Left > realRange.Right || realRange.Top > realRange.Bottom)
 				return;
 
-			TFormula fmla = new TFormula(null, null, new JpegFormat(new IsTypeFunction[] { new MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
+			TFormula fmla = new TFormula(null, null, new JpegFormat(new IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
 			for (int i = realRange.Bottom; i >= realRange.Top; i--)
 			{
 				for (int j = realRange.Right; j >= realRange.Left; j--)

@@ -75,5 +75,25 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
+
+		/// <summary>
+		/// RowOutlineLevel under the name the cell list (which sets it to the deepest row level) and
+		/// the xlsx sheet writer (which writes it less one as outlineLevelRow) use.
+		/// </summary>
+		internal int b1ae75feaf87b413b8fdea3d5693bc260
+		{
+			get { return RowOutlineLevel; }
+			set { RowOutlineLevel = value; }
+		}
+
+		/// <summary>
+		/// ColOutlineLevel under the name the column list and the xlsx sheet writer (outlineLevelCol)
+		/// use.
+		/// </summary>
+		internal int ka0a671d0ea424553b8acc0cd2c3371d4
+		{
+			get { return ColOutlineLevel; }
+			set { ColOutlineLevel = value; }
+		}
 	}
 }

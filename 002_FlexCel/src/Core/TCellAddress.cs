@@ -167,35 +167,6 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
-		/// Reads an address written in the given reference style into this object. In R1C1 style
-		/// ("R3C2", "R[1]C[-1]", "Sheet1!RC2") relative parts count from the cell at the 0-based
-		/// baseRow and baseCol, as <see cref="CellRefR1C1"/> writes them. When the text is not a valid
-		/// address the object is left unchanged and false is returned.
-		/// </summary>
-		public bool TrySetCellRef(string aCellRef, TReferenceStyle referenceStyle, int baseRow, int baseCol)
-		{
-			if (referenceStyle != TReferenceStyle.R1C1) return TrySetCellRef(aCellRef);
-
-			string aSheet;
-			string cell;
-			if (!TryParseSheet(aCellRef, out aSheet, out cell)) return false;
-
-			int pos = 0;
-			int aRow; bool rowAbs;
-			if (!TryReadR1C1Part(cell, ref pos, 'R', baseRow + 1, MaxRow, out aRow, out rowAbs)) return false;
-			int aCol; bool colAbs;
-			if (!TryReadR1C1Part(cell, ref pos, 'C', baseCol + 1, MaxColumn, out aCol, out colAbs)) return false;
-			if (pos != cell.Length) return false;
-
-			Sheet = aSheet;
-			Row = aRow;
-			Col = aCol;
-			RowAbsolute = rowAbs;
-			ColAbsolute = colAbs;
-			return true;
-		}
-
-		/// <summary>
 		/// Returns the column letters for a 1-based column: 1 is "A", 26 is "Z", 27 is "AA".
 		/// </summary>
 		public static string EncodeColumn(int col)
@@ -352,40 +323,6 @@ namespace FlexCel.Core
 			int delta = value - baseValue;
 			if (delta == 0) return string.Empty;
 			return "[" + delta.ToString(CultureInfo.InvariantCulture) + "]";
-		}
-
-		/// <summary>
-		/// Reads "R3", "R[-1]" or a bare "R" (the base itself) at pos; the inverse of R1C1Part.
-		/// </summary>
-		private static bool TryReadR1C1Part(string s, ref int pos, char letter, int baseValue, int maxValue, out int value, out bool isAbsolute)
-		{
-			value = 0;
-			isAbsolute = false;
-			if (pos >= s.Length || char.ToUpperInvariant(s[pos]) != letter) return false;
-			pos++;
-
-			if (pos < s.Length && s[pos] == '[')
-			{
-				int close = s.IndexOf(']', pos);
-				if (close < 0) return false;
-				int delta;
-				if (!int.TryParse(s.Substring(pos + 1, close - pos - 1), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out delta)) return false;
-				pos = close + 1;
-				value = baseValue + delta;
-			}
-			else
-			{
-				int start = pos;
-				while (pos < s.Length && s[pos] >= '0' && s[pos] <= '9') pos++;
-				if (pos == start) value = baseValue;
-				else
-				{
-					if (!int.TryParse(s.Substring(start, pos - start), NumberStyles.None, CultureInfo.InvariantCulture, out value)) return false;
-					isAbsolute = true;
-				}
-			}
-
-			return value > 0 && value <= maxValue;
 		}
 
 		private static bool IsLetter(char c)

@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
 					// cloned.
 					if (f.r24389a9b78434514a040ac211c245d4b == null || PixelateEffect.GetTranslation(f.r24389a9b78434514a040ac211c245d4b, true))
 					{
-						TriggerWrapper tw = new TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, SpriteManager.OperationState);
+						FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.SpriteManager.OperationState);
 						tw.FindCreatorOf(row, col);
 						tw.MakeRequest();
 						aux = tw.LogError();
@@ -1174,7 +1174,7 @@ namespace FlexCel.XlsAdapter
 			if (string.IsNullOrEmpty(value))
 				return null;
 
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, writable);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 
 			JpegFormat f = tw.LogError();
@@ -1189,7 +1189,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (value == null || value.Length == 0) return null;
 			
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, true);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			FermionTerm of = FermionTerm.EntryPoint;
@@ -1200,7 +1200,7 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange[] InternalCancel(ExcelFile xls, int sheet, int row, int col, int lastRow, int lastCol, string value, bool writable)
 		{
 			if (value == null || value.Length == 0) return null;
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, writable);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
@@ -1725,7 +1725,7 @@ namespace FlexCel.XlsAdapter
 		{
 			AddBlob(row, col, formula.Span, xf);
 			CheckedExpr ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
-			TriggerWrapper tw = new TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, SpriteManager.OperationState);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.SpriteManager.OperationState);
 			tw.FindCreatorOf(row, col);
 			tw.MakeRequest();
 			ce.id03f0af05382403e9b4d0325851df9a7 = new DecimalLiteral(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);

@@ -1740,7 +1740,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)
 		{
-			JpegFormat shared = new JpegFormat(new IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
+			JpegFormat shared = new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
 			// The block is filled from the bottom-right cell back. The first write to the bottom
 			// row grows the row list once, and every cell shares the same token that points at the
 			// top-left cell.
@@ -1759,7 +1759,7 @@ namespace FlexCel.XlsAdapter
 			if (realRange.Left > realRange.Right || realRange.Top > realRange.Bottom)
 				return;
 
-			TFormula fmla = new TFormula(null, null, new JpegFormat(new IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
+			TFormula fmla = new TFormula(null, null, new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
 			for (int i = realRange.Bottom; i >= realRange.Top; i--)
 			{
 				for (int j = realRange.Right; j >= realRange.Left; j--)

@@ -120,5 +120,10 @@ namespace FlexCel.XlsAdapter
         /// True once the host asked to stop or switched away from the current sheet.
         /// </summary>
         public bool Done => (StartButton || PolyType);
+
+        /// <summary>
+        /// Done under the name the loaders use when they check, after each row, whether to stop.
+        /// </summary>
+        internal bool q1e4222746ecf40db887dcfd05c46806d => Done;
     }
 }

@@ -204,6 +204,7 @@ namespace FlexCel.Pdf
     internal enum MockSocket : int
     {
         Responses = 0,
+        MyDelegate = Responses,
         ValidUsername = 1,
         SetMemberCall = 2,
         SetQuota = 4,

@@ -60,7 +60,7 @@ namespace FlexCel.Pdf
                 buf = FCVTCIL.GetBytes(CurrentToken);
             }
 
-            byte[] bytes = Joiner.IListRemoveAt(buf);
+            byte[] bytes = CanvasPad.SomeMethod(buf);
 
             Values2.SetMemberValue(bytes);
         }

@@ -25,6 +25,15 @@ namespace FlexCel.Pdf
 		Italic = 0x40,
 
 		/// <summary>Glyphs are drawn bold at small sizes.</summary>
-		ForceBold = 0x40000
+		ForceBold = 0x40000,
+
+		/// <summary>The bold bit under the name the style readers use (ForceBold).</summary>
+		Bold = ForceBold,
+
+		/// <summary>The bold bit under the name the font-collection reader uses (ForceBold).</summary>
+		FontBold = ForceBold,
+
+		/// <summary>The italic bit under the name the font-collection reader uses (Italic).</summary>
+		FontItalic = Italic
 	}
 }

@@ -19,7 +19,7 @@ namespace FlexCel.Pdf
 		/// <param name="parentId">Id of the parent element, or a negative number for the root of the structure tree.</param>
 		/// <param name="kids">Ids of the child elements.</param>
 		/// <param name="typeName">Structure type of the element, without the slash.</param>
-		/// <param name="altName">Alternate description of the element, or null.</param>
-		void AddStructTag(int objectId, int parentId, IEnumerable<int> kids, string typeName, string altName);
+		/// <param name="altName">Alternate description of the element, or null (the table writer leaves it out).</param>
+		void AddStructTag(int objectId, int parentId, IEnumerable<int> kids, string typeName, string altName = null);
 	}
 }

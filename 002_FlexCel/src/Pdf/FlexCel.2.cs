@@ -1067,10 +1067,6 @@ namespace FlexCel.Pdf
 	internal sealed class SelectClause: List<HsvColor>
 	{
 	}
-	internal sealed class Client2: Dictionary<uint, int>
-	{
-	}
-
 	internal struct StringOperator
 	{
 		internal int ContactsPhotos;

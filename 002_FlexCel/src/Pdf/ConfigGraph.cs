@@ -30,7 +30,7 @@ namespace FlexCel.Pdf
 		{
 			// A null InternalStore hashes as 0, so a reset value can still be hashed.
 			int nameHash = InternalStore == null ? 0 : InternalStore.GetHashCode();
-			return WorkAddress.CtorFull(new int[] { nameHash, ((int)StreamContents).GetHashCode(), CorEval.GetHashCode() });
+			return ReadDirection.DeleteCore(new int[] { nameHash, ((int)StreamContents).GetHashCode(), CorEval.GetHashCode() });
 		}
 
 		public static bool operator ==(ConfigGraph Personal, ConfigGraph Writers)

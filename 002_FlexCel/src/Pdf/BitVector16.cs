@@ -67,7 +67,7 @@ using FlexCel.Core;
 
         internal bool ReadJson(byte[] message)
         {
-            return DirtyFlagMap.GetMemberList(message, data[0], 0);
+            return FlxUtils.CompareMem(message, data[0], 0);
         }
 
         /// <summary>

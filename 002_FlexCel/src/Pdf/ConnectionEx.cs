@@ -61,7 +61,7 @@ namespace FlexCel.Pdf
 
 		internal bool EnsureValid(Byte[] Flatten)
 		{
-            return CloneStampTool.ExpectWeak(Flatten, Errors[0], 0);
+            return FlxUtils.CompareMem(Flatten, Errors[0], 0);
 		}
 
 		public string IsUnbound(int SourceProjects, int MemberContext)

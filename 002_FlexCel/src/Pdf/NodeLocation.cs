@@ -54,7 +54,7 @@ namespace FlexCel.Pdf
 
 		internal bool GetFieldSig(byte[] AdditionalKeys)
 		{
-			return BadJob1.DoCommute(AdditionalKeys, Velocity[0], 0);
+			return FlxUtils.CompareMem(AdditionalKeys, Velocity[0], 0);
 		}
 
 		private void TestBoolean(byte[] UncheckedToken, int ColumnTemplate, int MagicDate, int String1)

@@ -2,7 +2,6 @@ using System.Drawing.Design;
 using FlexCel.Core;
 using FlexCel.Render;
 using System.Security.Cryptography;
-using SunProcessControl;
 
 
 namespace FlexCel.Report

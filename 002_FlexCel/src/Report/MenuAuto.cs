@@ -1,7 +1,6 @@
 using FlexCel.Core;
 using FlexCel.Render;
 using System.Security.Cryptography;
-using SunProcessControl;
 
 namespace FlexCel.Report
 {

@@ -1,5 +1,4 @@
 using System.Data;
-using FlexCel.Report.FixTAExt;
 using FlexCel.Core;
 
 namespace FlexCel.Report

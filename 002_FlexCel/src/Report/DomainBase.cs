@@ -1,7 +1,6 @@
 using FlexCel.Core;
 using FlexCel.Pdf;
 using FlexCel.XlsAdapter;
-using FlexCel.Report.TemplateParser;
 
 namespace FlexCel.Report
 {

@@ -3,7 +3,6 @@ using System.Data.Common;
 using FlexCel.Core;
 using FlexCel.Pdf;
 using FlexCel.Render;
-using FlexCel.Report.TemplateParser;
 using FlexCel.XlsAdapter;
 
 #endregion

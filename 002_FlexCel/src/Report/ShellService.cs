@@ -4,7 +4,6 @@ using System.Data.Common;
 using FlexCel.Core;
 using FlexCel.Pdf;
 using FlexCel.Render;
-using FlexCel.Report.TemplateParser;
 using FlexCel.XlsAdapter;
 
 #endregion

@@ -1,5 +1,4 @@
 using System.Linq;
-using FlexCel.Report.FixTAExt;
 
 namespace FlexCel.Report
 {

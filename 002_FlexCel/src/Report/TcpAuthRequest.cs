@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using FlexCel.Report.FixTAExt;
 
 namespace FlexCel.Report
 {

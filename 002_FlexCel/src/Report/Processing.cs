@@ -1,11 +1,6 @@
 using FlexCel.Core;
 using FlexCel.XlsAdapter;
 using System.Linq.Expressions;
-using FlexCel.Report.Expressions;
-using FlexCel.Report.BiffTypes;
-using FlexCel.Report.ReportObjects;
-using FlexCel.Report.Styles;
-using FlexCel.Report.RankeableParser;
 namespace FlexCel.Report
 {
 	internal enum CommitsSample {HashCodeUpper, Window, MyBase}

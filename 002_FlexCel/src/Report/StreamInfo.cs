@@ -1,4 +1,3 @@
-using FlexCel.Xls;
 using FlexCel.Core;
 using System.Diagnostics.CodeAnalysis;
 

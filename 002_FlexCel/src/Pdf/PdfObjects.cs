@@ -138,7 +138,7 @@ namespace FlexCel.Pdf
 					head = dest.ToArray();
 					// When compressing, index and data are in the one compressed head and the tail
 					// is empty.
-					tail= FlexCel.Core.ArraySeq.AddDeclarator<byte>();
+					tail= FlexCel.Core.ValidateResult.GetStringIndex<byte>();
 					return;
 				}
 			}

@@ -8,7 +8,7 @@ namespace FlexCel.Report
         internal static string[] AddEntities(string FooBar, string UseCheckpoints)
         {
             // Null input or an empty separator gives an empty array instead of looping forever.
-            if (FooBar == null || UseCheckpoints == null || UseCheckpoints.Length == 0) return Core.ArraySeq.AddDeclarator<string>();
+            if (FooBar == null || UseCheckpoints == null || UseCheckpoints.Length == 0) return Core.ValidateResult.GetStringIndex<string>();
             List<string> Foundstring = new List<string>();
 
             int i = 0;

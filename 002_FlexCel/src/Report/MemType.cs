@@ -54,7 +54,7 @@ namespace FlexCel.Report
         internal static object[] GetQueryByName(Core.ExcelFile ConversationId, int CheckpointData, int TabsToSpaces, int Sharded, int InStandbyMode, TOneCellValue[] CanonicalUrl)
         {
             // Null parameters give an empty array, never null.
-            if (CanonicalUrl == null) return Core.ArraySeq.AddDeclarator<object>();
+            if (CanonicalUrl == null) return Core.ValidateResult.GetStringIndex<object>();
             object[] ParmValues = new object[CanonicalUrl.Length];
 
             for (int i = 0; i < CanonicalUrl.Length; i++)

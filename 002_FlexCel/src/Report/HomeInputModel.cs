@@ -537,7 +537,7 @@ namespace FlexCel.Report
 
 		private int[] GetColumnMap(VirtualDataTableState table)
 		{
-			if (table == null) return NamingRule.EndRenewLease<int>();
+			if (table == null) return FlexCel.Core.ValidateResult.GetStringIndex<int>();
 			int[] ret = new int[columns.Length];
 
 			for (int i = 0; i < ret.Length; i++)

@@ -10,7 +10,7 @@ namespace FlexCel.Report
 		{
 			// Null input or an empty separator yields an empty array; an empty separator would
 			// otherwise never advance.
-			if (str == null || separator == null || separator.Length == 0) return NamingRule.EndRenewLease<string>();
+			if (str == null || separator == null || separator.Length == 0) return FlexCel.Core.ValidateResult.GetStringIndex<string>();
 
 			List<string> l = new List<string>();
 

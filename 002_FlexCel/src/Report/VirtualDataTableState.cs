@@ -192,6 +192,57 @@ namespace FlexCel.Report
 		}
 		#endregion
 
+		#region The first/next calls under the names the decorating states use
+		// Each decorating state (a table that wraps another state) calls the first/next of its source
+		// under its own name; all of them are GetChangesTo and AddGotoOrigin.
+		internal void Accept() { GetChangesTo(); }
+		internal void AddUser() { GetChangesTo(); }
+		internal void ArglistAccess() { GetChangesTo(); }
+		internal void CheckChecksum() { GetChangesTo(); }
+		internal void CreateTable() { GetChangesTo(); }
+		internal void EscapeTest() { GetChangesTo(); }
+		internal void FillFrom() { GetChangesTo(); }
+		internal void GetBooksByISBN() { GetChangesTo(); }
+		internal void GetComment() { GetChangesTo(); }
+		internal void GetEnvVarName() { GetChangesTo(); }
+		internal void GetUsedFields() { GetChangesTo(); }
+		internal void IsInReplace1() { GetChangesTo(); }
+		internal void MoveCaretRight() { GetChangesTo(); }
+		internal void MovePosition() { GetChangesTo(); }
+		internal void OnScopeChanged() { GetChangesTo(); }
+		internal void SetException() { GetChangesTo(); }
+		internal void SetToolTip() { GetChangesTo(); }
+		internal void Setting() { GetChangesTo(); }
+		internal void TestPercentage() { GetChangesTo(); }
+		internal void TestUnmap() { GetChangesTo(); }
+		internal void TryReadPrev() { GetChangesTo(); }
+		internal void ValidateNull() { GetChangesTo(); }
+		internal void XmlInputIs() { GetChangesTo(); }
+		internal void ApplyModifiers() { AddGotoOrigin(); }
+		internal void BoolComplex() { AddGotoOrigin(); }
+		internal void ChannelGetter() { AddGotoOrigin(); }
+		internal void CombinedAsset() { AddGotoOrigin(); }
+		internal void Donate() { AddGotoOrigin(); }
+		internal void ErrorMessage1() { AddGotoOrigin(); }
+		internal void FindBigWord1() { AddGotoOrigin(); }
+		internal void GetHotkey() { AddGotoOrigin(); }
+		internal void GetScriptState() { AddGotoOrigin(); }
+		internal void HexToBinary() { AddGotoOrigin(); }
+		internal void InvokeCommand() { AddGotoOrigin(); }
+		internal void JTokenWriter() { AddGotoOrigin(); }
+		internal void MembersBuiltin() { AddGotoOrigin(); }
+		internal void NewArray() { AddGotoOrigin(); }
+		internal void Parens() { AddGotoOrigin(); }
+		internal void ParseGetAcl() { AddGotoOrigin(); }
+		internal void SaveToMemento() { AddGotoOrigin(); }
+		internal void SetAssigned() { AddGotoOrigin(); }
+		internal void SetSingle() { AddGotoOrigin(); }
+		internal void StartListening() { AddGotoOrigin(); }
+		internal void SwitchMode4() { AddGotoOrigin(); }
+		internal void ToJsonBytes() { AddGotoOrigin(); }
+		internal void WriteIndent() { AddGotoOrigin(); }
+		#endregion
+
 		#region IDisposable Members
 		/// <summary>
 		/// Frees the resources of the state.

@@ -218,6 +218,8 @@ namespace FlexCel.Report
 		internal void TryReadPrev() { GetChangesTo(); }
 		internal void ValidateNull() { GetChangesTo(); }
 		internal void XmlInputIs() { GetChangesTo(); }
+		internal void Copy4b() { GetChangesTo(); }
+		internal void MarkLabel() { GetChangesTo(); }
 		internal void ApplyModifiers() { AddGotoOrigin(); }
 		internal void BoolComplex() { AddGotoOrigin(); }
 		internal void ChannelGetter() { AddGotoOrigin(); }
@@ -241,6 +243,8 @@ namespace FlexCel.Report
 		internal void SwitchMode4() { AddGotoOrigin(); }
 		internal void ToJsonBytes() { AddGotoOrigin(); }
 		internal void WriteIndent() { AddGotoOrigin(); }
+		internal void IsEquals() { AddGotoOrigin(); }
+		internal void PointToPalette() { AddGotoOrigin(); }
 		#endregion
 
 		#region IDisposable Members

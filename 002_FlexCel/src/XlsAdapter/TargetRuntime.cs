@@ -1062,7 +1062,7 @@ namespace FlexCel.XlsAdapter
 
 		public void TestBackground(byte[] DataTypeId)
 		{
-            ActiveLambdas.IdName = (int[])DataTypeId.AddSupportedIn();
+            ActiveLambdas.IdName = DataTypeId.AddSupportedIn();
 		}
 
 		public void LogOutResponse(AboutPage TriggerFlags)
@@ -1137,12 +1137,12 @@ namespace FlexCel.XlsAdapter
 
 		public void ArrayShort(byte[] IntoKeyword)
 		{
-            ActiveLambdas.ForceJson.GuidField = (int[])IntoKeyword.AddSupportedIn();
+            ActiveLambdas.ForceJson.GuidField = IntoKeyword.AddSupportedIn();
 		}
 
 		public void TypesMatching(byte[] IsNative)
 		{
-            ActiveLambdas.ForceJson.CSharp4 = (int[])IsNative.AddSupportedIn();
+            ActiveLambdas.ForceJson.CSharp4 = IsNative.AddSupportedIn();
 		}
 
 		public void FindIdProperty(byte[] Humidity)
@@ -1157,7 +1157,7 @@ namespace FlexCel.XlsAdapter
 
 		public void OnInit(byte[] ThreadPoolType)
 		{
-            OrderedStage.DefaultUser.MoveAllForward = (int[])ThreadPoolType.AddSupportedIn();
+            OrderedStage.DefaultUser.MoveAllForward = ThreadPoolType.AddSupportedIn();
 		}
 
         public void GetCellBox(TimerType EqualsKeyword)

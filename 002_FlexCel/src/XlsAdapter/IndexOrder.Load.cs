@@ -1,0 +1,168 @@
+namespace FlexCel.XlsAdapter;
+
+using System;
+using FlexCel.Core;
+
+/// <summary>
+/// The global section of an xls file as this data reads it: the records of the workbook that are
+/// kept as they were read and written back, the flags read from their own records, and the loop
+/// that reads the section.
+/// </summary>
+internal partial class IndexOrder
+{
+	#region Records kept as read
+	/// <summary>The code name record of the workbook.</summary>
+	internal FieldsSample StartIndex;
+	/// <summary>The record that says the workbook has a macro project.</summary>
+	internal ThreadScope IsClosed;
+	internal BecomeShutdown LastRealChar;
+	internal MongoIndex HEADER;
+	internal OptionInfo StdOutWriter;
+	internal ThreeExtension BtnClose;
+	internal ColorsFixture DumpResponse2;
+	/// <summary>The record that ends the global section.</summary>
+	internal CookieParser CanShutdown;
+	#endregion
+
+	#region Record lists kept as read
+	internal readonly TextLayer CommandText = new TextLayer();
+	internal readonly TextLayer JobName = new TextLayer();
+	internal readonly TextLayer SpacePaths = new TextLayer();
+	internal readonly TextLayer BindingCreator = new TextLayer();
+	internal readonly TextLayer CommitStampEnd = new TextLayer();
+	internal readonly TextLayer RoomType = new TextLayer();
+	internal readonly TextLayer DefaultSchema = new TextLayer();
+	/// <summary>
+	/// Records of the global section that are kept as they are, other than those that come inside a
+	/// block of mappings (see <see cref="PostLiteral"/>).
+	/// </summary>
+	internal readonly TextLayer IsValidCss = new TextLayer();
+	#endregion
+
+	#region Flags
+	/// <summary>
+	/// True while the records read belong to a block of mappings, which goes to its own list.
+	/// </summary>
+	internal bool PostLiteral;
+	/// <summary>The inverse of the record that says whether values of external links are saved.</summary>
+	internal bool LogicalChild;
+	internal bool IdName;
+	#endregion
+
+	#region Load
+	/// <summary>
+	/// The id of the record that closes the global section (EOF).
+	/// </summary>
+	private const int EndOfGlobalsRecordId = 0x000A;
+
+	/// <summary>
+	/// Reads the records of the global section that follow its begin record, up to and including the
+	/// end record. Each record goes to a <see cref="TargetRuntime"/> on this data (the loader's flag is
+	/// true, as for the global section), which also collects the XFCRC and XFEXT records; the record
+	/// target the loader had before is given back afterwards. The format extensions are applied only
+	/// when the XFCRC record matches the XF records read and the file is not from Excel 2003. Then the
+	/// data gets what it lacks (the windows, the end record, a font), the heading styles that are
+	/// missing, and its formats point at single copies of equal borders and fills. The begin record
+	/// read is kept, so it is written back; without one a default begin record is made.
+	/// </summary>
+	internal void ShowErrorBox(FakeTableIndex loader, SQLite3 source)
+	{
+		StreamResponse formatChecks = new StreamResponse();
+		IBiffRecordTarget outerTarget = loader.ConstantField;
+		loader.ConstantField = new TargetRuntime(null, null, this, loader, formatChecks);
+
+		// The file gives its own windows: the one a new workbook starts with is dropped.
+		ClauseHandlers = null;
+
+		OptionsRoute route = new OptionsRoute();
+		int recordId;
+		do
+		{
+			recordId = loader.Digest.RecordId;
+			loader.EndRemoval(route, true);
+		} while (recordId != EndOfGlobalsRecordId);
+
+		if (formatChecks.DoMarkTask == loader.Count && formatChecks.Sizeof == loader.VerifierBox
+			&& formatChecks.MainGrid.Count > 0 && loader.BiffVersion != TXlsBiffVersion.Excel2003)
+		{
+			HandleStale.CompareField(formatChecks.MainGrid, this);
+		}
+
+		ReadStream(source == null);
+		m120d6e2bb2c249b8899a1f9957758b9c.GetKeys();
+		CtorBadXri();
+
+		loader.ConstantField = outerTarget;
+		if (source != null) k23234df6a00049d59619bdab6c99a5ba = source;
+	}
+
+	/// <summary>
+	/// Fills in what a workbook must have to be saved: the begin record when asked to make it and
+	/// there is none, the end record, a window, and a font when the font list is empty. Only what is
+	/// missing is added, so calling it twice changes nothing.
+	/// </summary>
+	internal void ReadStream(bool makeBeginRecord)
+	{
+		if (makeBeginRecord && k23234df6a00049d59619bdab6c99a5ba == null)
+			k23234df6a00049d59619bdab6c99a5ba = SQLite3.GetConverter(4, -1);
+
+		if (CanShutdown == null) CanShutdown = new CookieParser();
+		if (ClauseHandlers == null || ClauseHandlers.Length == 0)
+		{
+			ClauseHandlers = new MemberGetter[] { new MemberGetter() };
+		}
+
+		if (x91e85804bfc34ef987f68cd61f21e99f.Count == 0)
+		{
+			x91e85804bfc34ef987f68cd61f21e99f.Teardown(new UniquePolicy(new TFlxFont()));
+		}
+	}
+
+	/// <summary>
+	/// Makes the cell formats, then the style formats, point at the first of equal borders and
+	/// fills, once the lists have been read.
+	/// </summary>
+	internal void CtorBadXri()
+	{
+		MergeBordersAndFills(dc45fc9404ed840e7bb40a2f77f20f000);
+		MergeBordersAndFills(StyleXfs);
+	}
+
+	/// <summary>
+	/// A format is changed only when its border or its fill maps to another entry. A changed format
+	/// hashes again, and the list looks its formats up again.
+	/// </summary>
+	private void MergeBordersAndFills(LeafDimArray formats)
+	{
+		bool changed = false;
+		for (int i = 0; i < formats.Count; i++)
+		{
+			SimpleJson xf = formats[i];
+			int border = p590ac6a813084a1db1d48b1be9b6efdb.ApplyFilter(xf.BorderIndex);
+			int fill = gec18d0ce952443ea890ed122a8763a4f.IsCorlib(xf.FillPatternIndex);
+			if (border == xf.BorderIndex && fill == xf.FillPatternIndex) continue;
+
+			xf.BorderIndex = border;
+			xf.FillPatternIndex = fill;
+			xf.Comeback();
+			changed = true;
+		}
+
+		if (changed) formats.MoveCaretRight();
+	}
+
+	/// <summary>
+	/// Makes room for one more window at the end of the list and leaves it empty, for the window
+	/// record being read. The list is made when there is none.
+	/// </summary>
+	internal void FromObjectGuid()
+	{
+		if (ClauseHandlers == null)
+		{
+			ClauseHandlers = new MemberGetter[1];
+			return;
+		}
+		Array.Resize(ref ClauseHandlers, ClauseHandlers.Length + 1);
+	}
+	#endregion
+}

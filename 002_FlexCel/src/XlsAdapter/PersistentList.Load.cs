@@ -6,6 +6,22 @@ namespace FlexCel.XlsAdapter
 {
 	internal abstract partial class PersistentList
 	{
+		#region Records kept as read
+		/// <summary>
+		/// Records of the sheet that are kept as they are and written back after it; a sheet of kind
+		/// Other (ModuleReader) keeps all its records here.
+		/// </summary>
+		internal readonly TextLayer PixClose = new TextLayer();
+		internal readonly TextLayer Adaptor = new TextLayer();
+		internal readonly TextLayer Watch = new TextLayer();
+		internal readonly TextLayer Behavior = new TextLayer();
+		internal readonly TextLayer Navigation = new TextLayer();
+		internal readonly TextLayer Qubitization = new TextLayer();
+		internal CorSymVarFlag PreIncrement;
+		internal InvalidLogger CommitAck;
+		internal UdtSym Graph;
+		#endregion
+
 		#region Load
 		/// <summary>
 		/// The id of the record that closes a sheet (EOF).

@@ -22,6 +22,8 @@ internal partial class IndexOrder
 	internal ColorsFixture DumpResponse2;
 	/// <summary>The record that ends the global section.</summary>
 	internal CookieParser CanShutdown;
+	/// <summary>The write protection, file sharing, interface and write access records.</summary>
+	internal readonly FileAccessRecords ubf92da9c2a064f46a7c7ab52a460352f = new FileAccessRecords();
 	#endregion
 
 	#region Record lists kept as read

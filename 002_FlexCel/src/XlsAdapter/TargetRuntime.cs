@@ -1052,12 +1052,12 @@ namespace FlexCel.XlsAdapter
 
 		public void ProcessWrite(byte[] VarianceToken)
 		{
-            OrderedStage.OpenId11.ForceJson.LogimelnoTrale = (TSheetCalcMode)VarianceToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.DevOpsScope = (TSheetCalcMode)VarianceToken.GenerateNewId();
 		}
 
 		public void ParseJSONArray(byte[] TildeToken)
 		{
-            OrderedStage.OpenId11.ForceJson.ThreadRand = TildeToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.Aspect11 = TildeToken.GenerateNewId();
 		}
 
 		public void TestBackground(byte[] DataTypeId)
@@ -1142,17 +1142,17 @@ namespace FlexCel.XlsAdapter
 
 		public void TypesMatching(byte[] IsNative)
 		{
-            ActiveLambdas.ForceJson.CSharp4 = IsNative.AddSupportedIn();
+            ActiveLambdas.ForceJson.HtmlFeedCodec = IsNative.AddSupportedIn();
 		}
 
 		public void FindIdProperty(byte[] Humidity)
 		{
-            ActiveLambdas.ForceJson.FooWaiter = Humidity.AbortCopy();
+            ActiveLambdas.ForceJson.DataFormat = Humidity.AbortCopy();
 		}
 
 		public void DeleteCodeWiki(byte[] SitePrecedence)
 		{
-            ActiveLambdas.ForceJson.Loader = SitePrecedence.AddSupportedIn();
+            ActiveLambdas.ForceJson.GetByOid = SitePrecedence.AddSupportedIn();
 		}
 
 		public void OnInit(byte[] ThreadPoolType)

@@ -11,11 +11,25 @@ using FlexCel.Core;
 internal partial class IndexOrder
 {
 	#region Records kept as read
-	/// <summary>The code name record of the workbook.</summary>
+	/// <summary>The code name record (CODENAME) of the workbook.</summary>
 	internal FieldsSample StartIndex;
-	/// <summary>The record that says the workbook has a macro project.</summary>
+	/// <summary>The OBPROJ record: the workbook has a macro project.</summary>
 	internal ThreadScope IsClosed;
 	internal BecomeShutdown LastRealChar;
+	/// <summary>The COUNTRY record.</summary>
+	internal MessageBase Attempt2;
+	/// <summary>The CODEPAGE record.</summary>
+	internal Entity3 SizeElement;
+	/// <summary>The BOOKBOOL record.</summary>
+	internal _Instance Changed;
+	/// <summary>The MTRSETTINGS record.</summary>
+	internal JsonBuffer AllAccess;
+	/// <summary>The FORCEFULLCALC record.</summary>
+	internal GetGateCount ThreadExecutor;
+	/// <summary>The COMPRESSPICTURES record.</summary>
+	internal NaiveUriRouter LabelWidth;
+	/// <summary>The COMPAT12 record.</summary>
+	internal PersonOne Continuous;
 	internal MongoIndex HEADER;
 	internal OptionInfo StdOutWriter;
 	internal ThreeExtension BtnClose;
@@ -46,8 +60,7 @@ internal partial class IndexOrder
 	/// True while the records read belong to a block of mappings, which goes to its own list.
 	/// </summary>
 	internal bool PostLiteral;
-	/// <summary>The inverse of the record that says whether values of external links are saved.</summary>
-	internal bool LogicalChild;
+	/// <summary>The USESELFS record: the workbook uses natural language formulas.</summary>
 	internal bool IdName;
 	#endregion
 

@@ -1032,7 +1032,7 @@ namespace FlexCel.XlsAdapter
 
 		public void GetPacks(byte[] SendEmails)
 		{
-            ActiveLambdas.LogicalChild = !SendEmails.AddSupportedIn();
+            ActiveLambdas.ColumnStrProp1 = !SendEmails.AddSupportedIn();
 		}
 
 		public void TestMapSByte(_Instance HostScreen)

@@ -1,0 +1,14 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The COMPRESSPICTURES record (2203): whether the pictures of the workbook are compressed on save. It is kept as it was read and written back as it is.
+	/// </summary>
+	internal class NaiveUriRouter : LinearBase
+	{
+		internal NaiveUriRouter(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The BOOKBOOL record (218): options of the workbook about external links and mail envelopes. It is kept as it was read and written back as it is.
+	/// </summary>
+	internal class _Instance : LinearBase
+	{
+		internal _Instance(int recordId, byte[] data, EnumClass continuation) : base(recordId, data, continuation)
+		{
+		}
+	}
+}

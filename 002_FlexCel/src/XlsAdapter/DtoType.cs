@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 
 					if (row < oc35139c6e941408bae3911419038ee0c)
 					{
-						GoogleGraph line = ToBigInt(row);
+						QueueRequest line = ToBigInt(row);
 						int lineCount = line.Count;
 						for (int k = 0; k < lineCount; k++)
 						{
@@ -420,9 +420,9 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				ServiceFactory sh = merged[i];
+				StuffView sh = merged[i];
 				int baseHeight = 0;
-				for (int r = sh.ReadBuffer.Top; r <= sh.ReadBuffer.Bottom; r++)
+				for (int r = sh.Range.Top; r <= sh.Range.Bottom; r++)
 				{
 					// Hidden rows do not count towards the height the merged cell already has,
 					// unless they carry an outline level.
@@ -432,36 +432,36 @@ namespace FlexCel.XlsAdapter
 
 				// Rows are changed only when the merged text needs more than the visible rows
 				// already give; merged cells never shrink rows.
-				if (sh.TestModelXml > baseHeight)
+				if (sh.Width > baseHeight)
 				{
 					if (autofitMerged == TAutofitMerged.Balanced)
 					{
 						// The missing height is split evenly across the rows, and the last row
 						// takes the remainder from integer division. For example, 10 extra over 3
 						// rows gives 3, 3 and 4, so the total stays exact.
-						int heightDif = (sh.TestModelXml - baseHeight) / sh.ReadBuffer.RowCount;
-						for (int r = sh.ReadBuffer.Top; r <= sh.ReadBuffer.Bottom; r++)
+						int heightDif = (sh.Width - baseHeight) / sh.Range.RowCount;
+						for (int r = sh.Range.Top; r <= sh.Range.Bottom; r++)
 						{
-							int withHeight = (r == sh.ReadBuffer.Bottom) ? (sh.TestModelXml - baseHeight - heightDif * (sh.ReadBuffer.RowCount - 1)) : heightDif;
+							int withHeight = (r == sh.Range.Bottom) ? (sh.Width - baseHeight - heightDif * (sh.Range.RowCount - 1)) : heightDif;
 							GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, withHeight);
 						}
 					}
 					else
 					{
-						int r = WriteAclRoles(sh.ReadBuffer.Top, sh.ReadBuffer.Bottom, autofitMerged);
-						GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, sh.TestModelXml - baseHeight);
+						int r = WriteAclRoles(sh.Range.Top, sh.Range.Bottom, autofitMerged);
+						GetEventRecord(r, forMerging, keepAutofit, percent, addHeight, minHeight, maxHeight, sh, sh.Width - baseHeight);
 					}
 				}
 			}
 		}
 
-		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, ServiceFactory sh, int toDistribute)
+		private void GetEventRecord(int row, bool forMerging, bool keepAutofit, double percent, int addHeight, int minHeight, int maxHeight, StuffView sh, int toDistribute)
 		{
 			// Both the merge's top row and the target row need a row record. The top row supplies
 			// the per-row autofit options, and the target row receives the height.
-			BuildInQuery(sh.ReadBuffer.Top - 1);
+			BuildInQuery(sh.Range.Top - 1);
 			BuildInQuery(row - 1);
-			NoopConsumer iqs1 = ToBigInt(sh.ReadBuffer.Top - 1).BusyWorkers;
+			NoopConsumer iqs1 = ToBigInt(sh.Range.Top - 1).BusyWorkers;
 			NoopConsumer iqs2 = ToBigInt(row - 1).BusyWorkers;
 
 			int newHeight = iqs2.ie044fb4841c54f178330fc10e07681e4 + toDistribute;
@@ -585,9 +585,9 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = 0; i < merged.Count; i++)
 			{
-				ServiceFactory sh = merged[i];
+				StuffView sh = merged[i];
 				int baseWidth = 0;
-				for (int col = sh.ReadBuffer.Left; col <= sh.ReadBuffer.Right; col++)
+				for (int col = sh.Range.Left; col <= sh.Range.Right; col++)
 				{
 					// Hidden columns count towards the base width only when they have an outline
 					// level.
@@ -595,35 +595,35 @@ namespace FlexCel.XlsAdapter
 						baseWidth = baseWidth + xls.GetColWidth(col, false);
 				}
 
-				if (sh.TestModelXml > baseWidth)
+				if (sh.Width > baseWidth)
 				{
 					if (autofitMerged == TAutofitMerged.Balanced)
 					{
 						// The missing width is split the same way as the row heights: the last
 						// column takes the remainder of the division.
-						int widthDif = (sh.TestModelXml - baseWidth) / sh.ReadBuffer.ColCount;
-						for (int col = sh.ReadBuffer.Left; col <= sh.ReadBuffer.Right; col++)
+						int widthDif = (sh.Width - baseWidth) / sh.Range.ColCount;
+						for (int col = sh.Range.Left; col <= sh.Range.Right; col++)
 						{
-							int realWidth = (col == sh.ReadBuffer.Right) ? (sh.TestModelXml - baseWidth - widthDif * (sh.ReadBuffer.ColCount - 1)) : widthDif;
+							int realWidth = (col == sh.Range.Right) ? (sh.Width - baseWidth - widthDif * (sh.Range.ColCount - 1)) : widthDif;
 							GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, realWidth);
 						}
 					}
 					else
 					{
-						int col = WriteAclRoles(sh.ReadBuffer.Left, sh.ReadBuffer.Right, autofitMerged);
-						GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, sh.TestModelXml - baseWidth);
+						int col = WriteAclRoles(sh.Range.Left, sh.Range.Right, autofitMerged);
+						GetTypeToken(xls, col, markedColumnsOnly, percent, addWidth, minWidth, maxWidth, sh, sh.Width - baseWidth);
 					}
 				}
 			}
 		}
 
-		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, ServiceFactory sh, int toDistribute)
+		private void GetTypeToken(ExcelFile xls, int col, bool markedColumnsOnly, double percent, int addWidth, int minWidth, int maxWidth, StuffView sh, int toDistribute)
 		{
 			int realWidth = xls.GetColWidth(col, false) + toDistribute;
 			if (realWidth < 0) realWidth = 0;
 			// The per-column options are read from the merge's left column, while the width is
 			// applied to `col`.
-			ReadFields(xls, sh.ReadBuffer.Left, col, realWidth, markedColumnsOnly, percent, addWidth, minWidth, maxWidth);
+			ReadFields(xls, sh.Range.Left, col, realWidth, markedColumnsOnly, percent, addWidth, minWidth, maxWidth);
 		}
 		#endregion
 
@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			if (!s.EndsWith(suffix, StringComparison.Ordinal))
 				return false;
 
-			string[] aux = s.Substring(prefix.Length, s.Length - prefix.Length - suffix.Length).Split(TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep), StringSplitOptions.None);
+			string[] aux = s.Substring(prefix.Length, s.Length - prefix.Length - suffix.Length).Split(new char[] { TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep) }, StringSplitOptions.None);
 
 			if (aux == null || aux.Length != 2) return false;
 
@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
 					// cloned.
 					if (f.r24389a9b78434514a040ac211c245d4b == null || PixelateEffect.GetTranslation(f.r24389a9b78434514a040ac211c245d4b, true))
 					{
-						TriggerWrapper tw = new TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, SpriteManager.OperationState);
+						FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, f.Text, FlexCel.Core.SpriteManager.OperationState);
 						tw.FindCreatorOf(row, col);
 						tw.MakeRequest();
 						aux = tw.LogError();
@@ -1086,7 +1086,7 @@ namespace FlexCel.XlsAdapter
 					pd = d.Redraw();
 					pd.TotalCount = false;
 				}
-				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.Lock);
 				// While d.TotalCount is set, a formula flagged by either of these fields yields
 				// null, or Empty in TestInitialize, instead of its value.
 				if (c.s254f2a39a1cb47a9b869b85c6179dde9 || c.q4acf4c31714d4358b6cd99939e5a579e)
@@ -1132,7 +1132,7 @@ namespace FlexCel.XlsAdapter
 					pd = d.Redraw();
 					pd.TotalCount = false;
 				}
-				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+				c.IsSingular(this, xls, sheet + 1, pd, w, HandlePackage.Lock);
 
 				if (c.s254f2a39a1cb47a9b869b85c6179dde9 || c.q4acf4c31714d4358b6cd99939e5a579e)
 				{
@@ -1174,14 +1174,14 @@ namespace FlexCel.XlsAdapter
 			if (string.IsNullOrEmpty(value))
 				return null;
 
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, writable);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 
 			JpegFormat f = tw.LogError();
 			CheckedExpr cm = new CheckedExpr(row - 1, col - 1, null, f, null, null, 0, xls.OptionsDates1904, 0, false);
 			cm.BuildTextMap();
 			cm.AsWriteAll();
-			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.e06d8826f97044bb89bae2c104188b48c);
+			cm.IsSingular(this, xls, sheet, new ProxyBase(), default(SparkleWatcher), HandlePackage.Lock);
 			return cm.ta238c0736d8c43e9b291d121aed10d5c;
 		}
 
@@ -1189,7 +1189,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (value == null || value.Length == 0) return null;
 			
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, true);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, true);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			FermionTerm of = FermionTerm.EntryPoint;
@@ -1200,7 +1200,7 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange[] InternalCancel(ExcelFile xls, int sheet, int row, int col, int lastRow, int lastCol, string value, bool writable)
 		{
 			if (value == null || value.Length == 0) return null;
-			TriggerWrapper tw = new TriggerWrapper(xls, false, sheet, false, value, SpriteManager.OperationState, writable);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(xls, false, sheet, false, value, FlexCel.Core.SpriteManager.OperationState, writable);
 			tw.MakeRequest();
 			JpegFormat f = tw.LogError();
 			OrderLine of = new OrderLine(xls, sheet, row - 1, col - 1, 1, 1, lastRow, lastCol, false);
@@ -1209,7 +1209,7 @@ namespace FlexCel.XlsAdapter
 
 			if (range != null) return new TCellAddressRange[] { range };
 			
-			ScriptResult resultArr = result as ScriptResult;
+			FlexCel.Core.ScriptResult resultArr = result as FlexCel.Core.ScriptResult;
 			if (resultArr != null)
 			{
 				TCellAddressRange[] ret = new TCellAddressRange[resultArr.PaddingLeft];
@@ -1224,26 +1224,26 @@ namespace FlexCel.XlsAdapter
 
 		private static TCellAddressRange TestDistinct(ExcelFile xls, [Alias("TFormulaValue")] object result)
 		{
-			ConversionType cti = result as ConversionType;
+			FlexCel.Core.ConversionType cti = result as FlexCel.Core.ConversionType;
 			if (cti != null)
 			{
 				// A single reference becomes a range whose first and last cells are the same.
 				return new TCellAddressRange(UpdateFont(xls, cti), UpdateFont(xls, cti));
 			}
 
-			ConversionType[] ctiArr = result as ConversionType[];
+			FlexCel.Core.ConversionType[] ctiArr = result as FlexCel.Core.ConversionType[];
 			if (ctiArr != null && ctiArr.Length > 0)
 			{
-				ConversionType first = ctiArr[0];
+				FlexCel.Core.ConversionType first = ctiArr[0];
 				// In a reference array, only the first two entries are used. A single entry is
 				// used for both ends of the range.
-				ConversionType last = ctiArr.Length > 1 ? ctiArr[1] : first;
+				FlexCel.Core.ConversionType last = ctiArr.Length > 1 ? ctiArr[1] : first;
 				return new TCellAddressRange(UpdateFont(xls, first), UpdateFont(xls, last));
 			}
 			return null;
 		}
 
-		private static TCellAddress UpdateFont(ExcelFile xls, ConversionType cti)
+		private static TCellAddress UpdateFont(ExcelFile xls, FlexCel.Core.ConversionType cti)
 		{
 			return new TCellAddress(xls.GetSheetName(cti.FireMethod), cti.GetterRole, cti.Scrollable, false, false);
 		}
@@ -1725,7 +1725,7 @@ namespace FlexCel.XlsAdapter
 		{
 			AddBlob(row, col, formula.Span, xf);
 			CheckedExpr ce = SchedulePurge(row, col).pdb73925e2b3a4e9e85e0fe28933ba10d;
-			TriggerWrapper tw = new TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, SpriteManager.OperationState);
+			FlexCel.Core.TriggerWrapper tw = new FlexCel.Core.TriggerWrapper(ParentFile, false, ParentFile.ActiveSheet, true, formula.Text, FlexCel.Core.SpriteManager.OperationState);
 			tw.FindCreatorOf(row, col);
 			tw.MakeRequest();
 			ce.id03f0af05382403e9b4d0325851df9a7 = new DecimalLiteral(545, new TXlsCellRange(row, col, row + formula.Span.RowSpan - 1, col + formula.Span.ColSpan - 1), tw.LogError(), 0);
@@ -1740,7 +1740,7 @@ namespace FlexCel.XlsAdapter
 
 		private void AddBlob(int row, int col, TFormulaSpan span, int xf)
 		{
-			JpegFormat shared = new JpegFormat(new IsTypeFunction[] { new WeatherInfo(row, col) });
+			JpegFormat shared = new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.WeatherInfo(row, col) });
 			// The block is filled from the bottom-right cell back. The first write to the bottom
 			// row grows the row list once, and every cell shares the same token that points at the
 			// top-left cell.
@@ -1759,7 +1759,7 @@ namespace FlexCel.XlsAdapter
 			if (realRange.Left > realRange.Right || realRange.Top > realRange.Bottom)
 				return;
 
-			TFormula fmla = new TFormula(null, null, new JpegFormat(new IsTypeFunction[] { new MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
+			TFormula fmla = new TFormula(null, null, new JpegFormat(new FlexCel.Core.IsTypeFunction[] { new FlexCel.Core.MockDbFactory(realRange.Top, realRange.Left) }), null, true, new TFormulaSpan());
 			for (int i = realRange.Bottom; i >= realRange.Top; i--)
 			{
 				for (int j = realRange.Right; j >= realRange.Left; j--)
@@ -2311,7 +2311,7 @@ namespace FlexCel.XlsAdapter
 				int t = 0;
 				for (int i = oc35139c6e941408bae3911419038ee0c, j = 0; j < i; ++j)
 				{
-					GoogleGraph r = ToBigInt(j);
+					QueueRequest r = ToBigInt(j);
 					if (r != null && r.Count > 0)
 					{
 						if (r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1 > t) t = r[r.Count - 1].ecee690683b5e46d38415f6880e5920d4 + 1;

@@ -1,0 +1,813 @@
+using System;
+using System.Collections.Generic;
+using FlexCel.Core;
+
+namespace FlexCel.XlsAdapter
+{
+	/// <summary>
+	/// The object record (OBJ) of a shape or form control: the common object data (ftCmo: the
+	/// object type, its number in the sheet and its flags) and the sub-records that follow it
+	/// (clipboard format, picture flags, check box, option button, scroll bar, list box, macro and
+	/// linked-cell formulas), up to the end sub-record (ftEnd). Sub-records this class does not
+	/// read are kept as they were and written back unchanged.
+	/// </summary>
+	internal class MockDataReader : InputTarget
+	{
+		#region Sub-record kinds
+		private const int ObjRecordId = 0x5D;
+
+		private const int ftEnd = 0x00;
+		private const int ftMacro = 0x04;
+		private const int ftCf = 0x07;
+		private const int ftPioGrbit = 0x08;
+		private const int ftPictFmla = 0x09;
+		private const int ftRbo = 0x0B;
+		private const int ftSbs = 0x0C;
+		private const int ftSbsFmla = 0x0E;
+		private const int ftRboData = 0x11;
+		private const int ftCblsData = 0x12;
+		private const int ftLbsData = 0x13;
+		private const int ftCblsFmla = 0x14;
+		private const int ftCmo = 0x15;
+
+		private const int CmoSize = 0x12;
+		#endregion
+
+		#region Common object flags (ftCmo)
+		private const int fLocked = 0x0001;
+		private const int fDefaultSize = 0x0004;
+		private const int fPublished = 0x0008;
+		private const int fPrint = 0x0010;
+		private const int fDisabled = 0x0080;
+		private const int fUIObj = 0x0100;
+		private const int fRecalcObj = 0x0200;
+		private const int fAutoFill = 0x2000;
+		private const int fAutoLine = 0x4000;
+		#endregion
+
+		#region Picture flags (ftPioGrbit)
+		private const int fAutoPict = 0x0001;
+		private const int fDde = 0x0002;
+		private const int fCtl = 0x0010;
+		private const int fPrstm = 0x0020;
+		private const int fCamera = 0x0080;
+		#endregion
+
+		/// <summary>
+		/// One sub-record after ftCmo. Data holds the bytes after the 4-byte header (or, for the
+		/// sub-records with a formula, the bytes after the formula); Fmla is the formula of ftMacro,
+		/// ftSbsFmla, ftCblsFmla, ftPictFmla and ftLbsData, null for the others.
+		/// </summary>
+		private sealed class SubRecord
+		{
+			internal int Ft;
+			internal byte[] Data;
+			internal ResponseTypes Fmla;
+
+			internal SubRecord(int ft, byte[] data, ResponseTypes fmla)
+			{
+				Ft = ft;
+				Data = data;
+				Fmla = fmla;
+			}
+
+			internal SubRecord Clone()
+			{
+				return new SubRecord(Ft, TcpSendService.OnCaretEvent(Data), Fmla == null ? null : Fmla.ExampleWith());
+			}
+
+			/// <summary>
+			/// Bytes written for this sub-record, header included.
+			/// </summary>
+			internal int Size
+			{
+				get
+				{
+					int fmlaSize = Fmla == null ? 0 : Fmla.BlobSizeHeader();
+					int dataSize = Data == null ? 0 : Data.Length;
+					// ftPictFmla has its own size word before the formula; the other formula
+					// sub-records use the formula's size word as their header's second half.
+					if (Ft == ftPictFmla) return 4 + fmlaSize + dataSize;
+					if (Fmla != null) return 2 + fmlaSize + dataSize;
+					return 4 + dataSize;
+				}
+			}
+		}
+
+		#region Variables
+		private int ObjType;
+		private int FObjectId;
+		private int CmoFlags;
+		private byte[] CmoReserved = new byte[12];
+		private List<SubRecord> Parts = new List<SubRecord>();
+		#endregion
+
+		#region Constructors
+		internal MockDataReader()
+		{
+			CmoFlags = fLocked | fPrint | fAutoFill | fAutoLine;
+		}
+
+		internal MockDataReader(TObjectType objectType, int objectId)
+			: this()
+		{
+			ObjType = (int)objectType;
+			FObjectId = objectId;
+		}
+		#endregion
+
+		#region Read and write
+		internal override void UseSetting(FakeTableIndex globals, IndexOrder names, XshdColor record)
+		{
+			LinearBase rec = (LinearBase)record;
+			byte[] data = rec.StateField;
+			Parts.Clear();
+			VnodeProcess = rec.DoNotAllow;
+			rec.DoNotAllow = null;
+
+			int pos = 0;
+			while (pos + 4 <= data.Length)
+			{
+				int ft = LeafMFunc.FindMethodInfo(data, pos);
+				int cb = LeafMFunc.FindMethodInfo(data, pos + 2);
+				if (ft == ftEnd) break;
+
+				switch (ft)
+				{
+					case ftCmo:
+						ObjType = LeafMFunc.FindMethodInfo(data, pos + 4);
+						FObjectId = LeafMFunc.FindMethodInfo(data, pos + 6);
+						CmoFlags = LeafMFunc.FindMethodInfo(data, pos + 8);
+						Array.Copy(data, pos + 10, CmoReserved, 0, Math.Min(12, cb - 6));
+						pos += 4 + cb;
+						break;
+
+					case ftMacro:
+					case ftSbsFmla:
+					case ftCblsFmla:
+						{
+							// The size word of the header is the formula's own size word.
+							int i = pos + 2;
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							Parts.Add(new SubRecord(ft, ReadBytes(data, i, pos + 4 + cb), fmla));
+							pos += 4 + cb;
+							break;
+						}
+
+					case ftPictFmla:
+						{
+							int i = pos + 4;
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							Parts.Add(new SubRecord(ft, ReadBytes(data, i, pos + 4 + cb), fmla));
+							pos += 4 + cb;
+							break;
+						}
+
+					case ftLbsData:
+						{
+							// The header size of ftLbsData is not its length: the list data runs up to
+							// the end sub-record, which closes the record.
+							int i = pos + 2;
+							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
+							int end = data.Length;
+							if (end - 4 >= i && LeafMFunc.FindMethodInfo(data, end - 4) == ftEnd && LeafMFunc.FindMethodInfo(data, end - 2) == 0) end -= 4;
+							Parts.Add(new SubRecord(ft, ReadBytes(data, i, end), fmla));
+							pos = end;
+							break;
+						}
+
+					default:
+						Parts.Add(new SubRecord(ft, ReadBytes(data, pos + 4, pos + 4 + cb), null));
+						pos += 4 + cb;
+						break;
+				}
+			}
+		}
+
+		private static byte[] ReadBytes(byte[] data, int start, int end)
+		{
+			if (end > data.Length) end = data.Length;
+			int len = Math.Max(0, end - start);
+			byte[] result = new byte[len];
+			if (len > 0) Array.Copy(data, start, result, 0, len);
+			return result;
+		}
+
+		private int DataSize()
+		{
+			int result = 4 + CmoSize + 4; //ftCmo and ftEnd
+			foreach (SubRecord part in Parts)
+			{
+				result += part.Size;
+			}
+			return result;
+		}
+
+		internal override void Test2x2x1(LeafAlias writer, MvxApplicable saveData)
+		{
+			writer.MakeVariable(ObjRecordId, checked((ushort)DataSize()));
+			writer.ExpandNodes(ftCmo);
+			writer.ExpandNodes(CmoSize);
+			writer.ExpandNodes(checked((ushort)ObjType));
+			writer.ExpandNodes(checked((ushort)FObjectId));
+			writer.ExpandNodes(checked((ushort)CmoFlags));
+			writer.CreatePush(CmoReserved, CmoReserved.Length);
+
+			foreach (SubRecord part in Parts)
+			{
+				writer.ExpandNodes(checked((ushort)part.Ft));
+				if (part.Ft == ftPictFmla)
+				{
+					writer.ExpandNodes(checked((ushort)(part.Size - 4)));
+					part.Fmla.Quoted2(writer, saveData);
+				}
+				else if (part.Fmla != null)
+				{
+					part.Fmla.Quoted2(writer, saveData);
+				}
+				else
+				{
+					writer.ExpandNodes(checked((ushort)part.Data.Length));
+				}
+				if (part.Data.Length > 0) writer.CreatePush(part.Data, part.Data.Length);
+			}
+
+			writer.ExpandNodes(ftEnd);
+			writer.ExpandNodes(0);
+
+			for (LinearBase cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			{
+				int len = cont.StateField == null ? 0 : cont.StateField.Length;
+				writer.MakeVariable(checked((ushort)cont.OriginalAsset), checked((ushort)len));
+				if (len > 0) writer.CreatePush(cont.StateField, len);
+			}
+		}
+
+		internal override long IsCompatible(ExcelFile xls)
+		{
+			long result = 4 + DataSize();
+			for (LinearBase cont = VnodeProcess; cont != null; cont = cont.DoNotAllow)
+			{
+				result += 4 + (cont.StateField == null ? 0 : cont.StateField.Length);
+			}
+			return result;
+		}
+
+		internal override void Unlock()
+		{
+			ObjType = 0;
+			FObjectId = 0;
+			CmoFlags = fLocked | fPrint | fAutoFill | fAutoLine;
+			CmoReserved = new byte[12];
+			Parts.Clear();
+			VnodeProcess = null;
+		}
+
+		internal override FuncLogManager CanConvertTo()
+		{
+			return FuncLogManager.ObjectRecord;
+		}
+		#endregion
+
+		#region Copy
+		protected override InputTarget ReadRegex(OAuthWorkflow workbook)
+		{
+			MockDataReader result = new MockDataReader();
+			result.ObjType = ObjType;
+			result.FObjectId = FObjectId;
+			result.CmoFlags = CmoFlags;
+			result.CmoReserved = TcpSendService.OnCaretEvent(CmoReserved);
+			foreach (SubRecord part in Parts)
+			{
+				result.Parts.Add(part.Clone());
+			}
+			return result;
+		}
+		#endregion
+
+		#region Object identity
+		internal override int ObjectId
+		{
+			get { return FObjectId; }
+			set { FObjectId = value; }
+		}
+
+		/// <summary>
+		/// The kind of object the record describes.
+		/// </summary>
+		internal TObjectType of6dbfdf7e5f641c98426b87a702f2939
+		{
+			get { return (TObjectType)ObjType; }
+			set { ObjType = (int)value; }
+		}
+
+		/// <summary>The kind of object (of6dbfdf7e5f641c98426b87a702f2939).</summary>
+		internal TObjectType Ctor => of6dbfdf7e5f641c98426b87a702f2939;
+
+		/// <summary>The kind of object (of6dbfdf7e5f641c98426b87a702f2939).</summary>
+		internal TObjectType Object => of6dbfdf7e5f641c98426b87a702f2939;
+		#endregion
+
+		#region Flags
+		private bool GetCmo(int mask)
+		{
+			return (CmoFlags & mask) != 0;
+		}
+
+		private void SetCmo(int mask, bool value)
+		{
+			if (value) CmoFlags |= mask; else CmoFlags &= ~mask;
+		}
+
+		private SubRecord FindPart(int ft)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (part.Ft == ft) return part;
+			}
+			return null;
+		}
+
+		private bool GetPio(int mask)
+		{
+			SubRecord pio = FindPart(ftPioGrbit);
+			if (pio == null || pio.Data.Length < 2) return false;
+			return (LeafMFunc.FindMethodInfo(pio.Data, 0) & mask) != 0;
+		}
+
+		internal bool IsLocked => GetCmo(fLocked);
+		internal bool IsDefaultSize => GetCmo(fDefaultSize);
+		internal bool IsPublished => GetCmo(fPublished);
+		internal bool IsPrinted => GetCmo(fPrint);
+		internal bool IsDisabled => GetCmo(fDisabled);
+		internal bool IsUIObject => GetCmo(fUIObj);
+		internal bool IsRecalcObj => GetCmo(fRecalcObj);
+
+		/// <summary>Locked.</summary>
+		internal bool z6b16e86f88a3438da5456ee7936af629 => IsLocked;
+		/// <summary>Size chosen by the application.</summary>
+		internal bool p28e02a9b3ee1459ca6316273e0054afc => IsDefaultSize;
+		/// <summary>Printed with the sheet.</summary>
+		internal bool fa325322f668e4ac591a4dd1d4abcf377 => IsPrinted;
+		/// <summary>Published.</summary>
+		internal bool t821c361a0de24f0a807769b3a0289730 => IsPublished;
+		/// <summary>Disabled.</summary>
+		internal bool ud93f0be750194dcea826289061144a9a => IsDisabled;
+		/// <summary>Fill chosen by the application.</summary>
+		internal bool p5f3d42d47b5a45938070e8ad4870606f => GetCmo(fAutoFill);
+		/// <summary>Line chosen by the application.</summary>
+		internal bool l60d0d001a00c457580b9e7787b0284ee => GetCmo(fAutoLine);
+		/// <summary>Recalculated with the sheet.</summary>
+		internal bool j8f71c50890ac4838894aca119946d170 => IsRecalcObj;
+		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>
+		internal bool uec3aaed9527247c1b804040c766cad02 => IsUIObject;
+		/// <summary>An object the application makes itself (such as an autofilter arrow).</summary>
+		internal bool d5d79c7af514f44deb9a9951daadeb120 => IsUIObject;
+
+		/// <summary>The picture is drawn by the application (ftPioGrbit fAutoPict).</summary>
+		internal bool qbbf44abc3e1c48608fc9eac8d17687b3 => GetPio(fAutoPict);
+		/// <summary>The OLE object is linked by DDE (ftPioGrbit fDde).</summary>
+		internal bool oeed7ec996ca4400d9a43889788cd6e66 => GetPio(fDde);
+		/// <summary>An ActiveX control (ftPioGrbit fCtl).</summary>
+		internal bool c97799bc5ebe0439fb0944c1600442139 => GetPio(fCtl);
+		/// <summary>The control's data is kept in a storage of its own (ftPioGrbit fPrstm).</summary>
+		internal bool fc8be3cff96a145a590c017445e3888b2 => GetPio(fPrstm);
+		/// <summary>A camera picture of a range (ftPioGrbit fCamera).</summary>
+		internal bool ha74ae766e2bf4917b369fa644a939ce5 => GetPio(fCamera);
+		/// <summary>An embedded or linked OLE object: a picture formula that is no control.</summary>
+		internal bool x7b70e25e7c0c47e7bc4113c2cbcc5a7e => FindPart(ftPictFmla) != null && !GetPio(fCtl);
+
+		/// <summary>
+		/// True for the drop-down arrow of an autofilter, which the application makes and which is
+		/// not shown as a shape.
+		/// </summary>
+		internal bool CreateSnapshot()
+		{
+			return of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && IsUIObject;
+		}
+		#endregion
+
+		#region Formulas
+		/// <summary>
+		/// The sub-record that holds the cell the control is linked to.
+		/// </summary>
+		private SubRecord LinkPart()
+		{
+			switch (of6dbfdf7e5f641c98426b87a702f2939)
+			{
+				case TObjectType.CheckBox:
+				case TObjectType.OptionButton:
+					return FindPart(ftCblsFmla);
+				case TObjectType.Spinner:
+				case TObjectType.ScrollBar:
+				case TObjectType.ListBox:
+				case TObjectType.ComboBox:
+					return FindPart(ftSbsFmla);
+			}
+			return null;
+		}
+
+		private static bool HasTokens(SubRecord part)
+		{
+			return part != null && part.Fmla != null && part.Fmla.SweepContext != null && part.Fmla.SweepContext.MovedItems > 0;
+		}
+
+		private static string FormulaText(SubRecord part, ExceptionData cells)
+		{
+			if (!HasTokens(part)) return null;
+			return OptionalNode.DrawImageTop(part.Fmla.SweepContext, 1, 1, cells, null, true, true, false, false, true, default(FermionTerm));
+		}
+
+		/// <summary>
+		/// True when the control is linked to a cell.
+		/// </summary>
+		internal bool HasLinkedCell => HasTokens(LinkPart());
+
+		/// <summary>
+		/// True when the record already holds a linked-cell formula.
+		/// </summary>
+		internal bool ImplicitFormula => HasLinkedCell;
+
+		/// <summary>
+		/// The formula of the linked cell, or null when there is none.
+		/// </summary>
+		internal string TestRemoveAt(ExceptionData cells)
+		{
+			return FormulaText(LinkPart(), cells);
+		}
+
+		/// <summary>
+		/// The formula of the range that fills a list or combo box, or null when there is none.
+		/// </summary>
+		internal string FreeCachedData(ExceptionData cells)
+		{
+			return FormulaText(FindPart(ftLbsData), cells);
+		}
+
+		/// <summary>
+		/// The formula of the macro the object runs, or null when there is none.
+		/// </summary>
+		internal string ChangeType(ExceptionData cells)
+		{
+			return FormulaText(FindPart(ftMacro), cells);
+		}
+
+		/// <summary>
+		/// The range the formula of the sub-record kind refers to, or null.
+		/// </summary>
+		internal TCellAddressRange Directives(ExcelFile xls, RestfulService kind)
+		{
+			SubRecord part = FindPart((int)kind);
+			if (!HasTokens(part)) return null;
+			return part.Fmla.TestAddSet(xls);
+		}
+
+		/// <summary>
+		/// The cell the control is linked to, or null.
+		/// </summary>
+		internal TCellAddress EnumProperties(ExcelFile xls)
+		{
+			SubRecord part = LinkPart();
+			if (!HasTokens(part)) return null;
+			return part.Fmla.InsertRecords(xls);
+		}
+
+		/// <summary>
+		/// The range that fills a list or combo box, or null.
+		/// </summary>
+		internal TCellAddressRange SkipName(ExcelFile xls)
+		{
+			SubRecord part = FindPart(ftLbsData);
+			if (!HasTokens(part)) return null;
+			return part.Fmla.TestAddSet(xls);
+		}
+
+		/// <summary>
+		/// The formula of a reference written in A1 notation, or null for an empty text.
+		/// </summary>
+		private static JpegFormat ParseReference(ExcelFile xls, string text)
+		{
+			if (string.IsNullOrEmpty(text)) return null;
+			TriggerWrapper parser = new TriggerWrapper(xls, true, xls.ActiveSheet, false, text, SpriteManager.OperationState, false, false, null, TFmReturnType.Ref, false);
+			parser.CastValid(null);
+			parser.MakeRequest();
+			return parser.LogError();
+		}
+
+		/// <summary>
+		/// A range in A1 notation; the sheet is written once, in front of the first cell.
+		/// </summary>
+		private static string RangeText(TCellAddressRange range)
+		{
+			TCellAddress last = range.BottomRight;
+			return range.TopLeft.CellRef + ":" + new TCellAddress(last.Row, last.Col, last.RowAbsolute, last.ColAbsolute).CellRef;
+		}
+
+		private static JpegFormat EmptyFormula()
+		{
+			return new JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
+		}
+
+		/// <summary>
+		/// Links the control to a cell (formula when given, else the address); null for both
+		/// removes the link.
+		/// </summary>
+		internal void InitDocument(ExcelFile xls, TCellAddress cell, JpegFormat formula)
+		{
+			int ft;
+			switch (of6dbfdf7e5f641c98426b87a702f2939)
+			{
+				case TObjectType.CheckBox:
+				case TObjectType.OptionButton:
+					ft = ftCblsFmla;
+					break;
+				default:
+					ft = ftSbsFmla;
+					break;
+			}
+
+			JpegFormat tokens = formula;
+			if (tokens == null && cell != null) tokens = ParseReference(xls, cell.CellRef);
+			SubRecord part = FindPart(ft);
+			if (tokens == null)
+			{
+				if (part != null) part.Fmla = new ResponseTypes(EmptyFormula());
+				return;
+			}
+			if (part == null)
+			{
+				part = new SubRecord(ft, new byte[0], null);
+				InsertPart(part);
+			}
+			part.Fmla = new ResponseTypes(tokens);
+		}
+
+		/// <summary>
+		/// Sets the range that fills a list or combo box (formula when given, else the range).
+		/// </summary>
+		internal void Lines1(ExcelFile xls, TCellAddressRange range, JpegFormat formula, bool keep)
+		{
+			SubRecord part = FindPart(ftLbsData);
+			if (part == null) return;
+			JpegFormat tokens = formula;
+			if (tokens == null && range != null) tokens = ParseReference(xls, RangeText(range));
+			part.Fmla = new ResponseTypes(tokens ?? EmptyFormula());
+		}
+
+		/// <summary>
+		/// Adds a sub-record in the place the file format keeps it: the sub-records are sorted by
+		/// kind, except ftLbsData, which is always last.
+		/// </summary>
+		private void InsertPart(SubRecord part)
+		{
+			int i = 0;
+			while (i < Parts.Count && Parts[i].Ft != ftLbsData && Parts[i].Ft < part.Ft) i++;
+			Parts.Insert(i, part);
+		}
+		#endregion
+
+		#region Check boxes and option buttons
+		/// <summary>
+		/// Whether the check box or option button is checked.
+		/// </summary>
+		internal TCheckboxState GenProto()
+		{
+			SubRecord part = FindPart(ftCblsData);
+			if (part == null || part.Data.Length < 2) return TCheckboxState.Unchecked;
+			return (TCheckboxState)LeafMFunc.FindMethodInfo(part.Data, 0);
+		}
+
+		/// <summary>
+		/// Checks or unchecks the check box or option button.
+		/// </summary>
+		internal void BindGetMember(TCheckboxState state)
+		{
+			SubRecord part = FindPart(ftCblsData);
+			if (part == null)
+			{
+				part = new SubRecord(ftCblsData, new byte[8], null);
+				InsertPart(part);
+			}
+			LeafMFunc.CreateIdMap(part.Data, 0, (int)state);
+		}
+
+		/// <summary>
+		/// True for the first option button of a group.
+		/// </summary>
+		internal bool AtomDigits()
+		{
+			SubRecord part = FindPart(ftRboData);
+			if (part == null || part.Data.Length < 4) return false;
+			return LeafMFunc.FindMethodInfo(part.Data, 2) != 0;
+		}
+
+		/// <summary>
+		/// True when the control is drawn with 3-D shading (its fNo3d bit is off).
+		/// </summary>
+		internal bool AssertHelper()
+		{
+			SubRecord part = FindPart(ftCblsData);
+			if (part != null && part.Data.Length >= 8) return (LeafMFunc.FindMethodInfo(part.Data, 6) & 1) == 0;
+			part = FindPart(ftSbs);
+			if (part != null && part.Data.Length >= 20) return (LeafMFunc.FindMethodInfo(part.Data, 18) & 0x8) == 0;
+			part = FindPart(ftLbsData);
+			if (part != null && part.Data.Length >= 6) return (LeafMFunc.FindMethodInfo(part.Data, 4) & 0x8) == 0;
+			return true;
+		}
+		#endregion
+
+		#region Scroll bars and spinners
+		/// <summary>
+		/// True when the object has scroll settings (spinners, scroll bars, list and combo boxes).
+		/// </summary>
+		internal bool SiteName()
+		{
+			SubRecord part = FindPart(ftSbs);
+			return part != null && part.Data.Length >= 20;
+		}
+
+		private static int Int16At(byte[] data, int pos)
+		{
+			return (short)LeafMFunc.FindMethodInfo(data, pos);
+		}
+
+		/// <summary>
+		/// The scroll settings, or null when the object has none.
+		/// </summary>
+		internal TSpinProperties UpdateCurrent()
+		{
+			if (!SiteName()) return null;
+			byte[] d = FindPart(ftSbs).Data;
+			TSpinProperties result = new TSpinProperties();
+			result.Min = Int16At(d, 6);
+			result.Max = Int16At(d, 8);
+			result.Incr = Int16At(d, 10);
+			result.Page = Int16At(d, 12);
+			result.IsHorizontal = LeafMFunc.FindMethodInfo(d, 14) != 0;
+			result.Dx = Int16At(d, 16);
+			return result;
+		}
+
+		/// <summary>
+		/// Changes the scroll settings; the current value is kept inside the new limits.
+		/// </summary>
+		internal void SetSlaveOk(TSpinProperties spin)
+		{
+			if (spin == null) return;
+			SubRecord part = FindPart(ftSbs);
+			if (part == null || part.Data.Length < 20)
+			{
+				part = new SubRecord(ftSbs, new byte[20], null);
+				InsertPart(part);
+			}
+			byte[] d = part.Data;
+			int val = Int16At(d, 4);
+			int min = Math.Min(spin.Min, spin.Max);
+			int max = Math.Max(spin.Min, spin.Max);
+			if (val < min) val = min;
+			if (val > max) val = max;
+			LeafMFunc.CreateIdMap(d, 4, (ushort)(short)val);
+			LeafMFunc.CreateIdMap(d, 6, (ushort)(short)spin.Min);
+			LeafMFunc.CreateIdMap(d, 8, (ushort)(short)spin.Max);
+			LeafMFunc.CreateIdMap(d, 10, (ushort)(short)spin.Incr);
+			LeafMFunc.CreateIdMap(d, 12, (ushort)(short)spin.Page);
+			LeafMFunc.CreateIdMap(d, 14, spin.IsHorizontal ? 1 : 0);
+			LeafMFunc.CreateIdMap(d, 16, (ushort)(short)spin.Dx);
+		}
+		#endregion
+
+		#region List and combo boxes
+		private byte[] ListData()
+		{
+			SubRecord part = FindPart(ftLbsData);
+			if (part == null || part.Data.Length < 8) return null;
+			return part.Data;
+		}
+
+		/// <summary>
+		/// Sets how many items of a list box can be selected at once.
+		/// </summary>
+		internal TListBoxSelectionType bgColor
+		{
+			set
+			{
+				byte[] d = ListData();
+				if (d == null) return;
+				int flags = LeafMFunc.FindMethodInfo(d, 4);
+				flags = (flags & ~0x30) | (((int)value & 0x3) << 4);
+				LeafMFunc.CreateIdMap(d, 4, flags);
+			}
+		}
+
+		/// <summary>
+		/// The selected item of a list or combo box (1-based, 0 for none).
+		/// </summary>
+		internal int SwitchChunk()
+		{
+			byte[] d = ListData();
+			if (d == null) return 0;
+			return LeafMFunc.FindMethodInfo(d, 2);
+		}
+
+		/// <summary>
+		/// For each item of a multi-selection list box, whether it is selected; null when the
+		/// record keeps no selection.
+		/// </summary>
+		internal bool[] EditWikiPage()
+		{
+			byte[] d = ListData();
+			if (d == null) return null;
+			int lines = LeafMFunc.FindMethodInfo(d, 0);
+			int flags = LeafMFunc.FindMethodInfo(d, 4);
+			int selType = (flags >> 4) & 0x3;
+			if (selType == 0) return null;
+
+			int pos = 8;
+			if ((flags >> 8) == 0x03 || of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox) pos += 8; //dropData: a combo's style, lines, width and text
+			if ((flags & 0x2) != 0)
+			{
+				// rgLines: one length-prefixed string per item.
+				for (int i = 0; i < lines && pos + 3 <= d.Length; i++)
+				{
+					int cch = LeafMFunc.FindMethodInfo(d, pos);
+					bool wide = (d[pos + 2] & 1) != 0;
+					pos += 3 + (wide ? 2 * cch : cch);
+				}
+			}
+			if (pos + lines > d.Length) return null;
+			bool[] result = new bool[lines];
+			for (int i = 0; i < lines; i++)
+			{
+				result[i] = d[pos + i] != 0;
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// The settings of a list or combo box, or null for any other object.
+		/// </summary>
+		internal LeafPad NullCheck()
+		{
+			byte[] d = ListData();
+			if (d == null) return null;
+			int flags = LeafMFunc.FindMethodInfo(d, 4);
+			TListBoxSelectionType selType = (TListBoxSelectionType)((flags >> 4) & 0x3);
+			return new LeafPad(8, null, SwitchChunk(), EditWikiPage(), selType);
+		}
+		#endregion
+
+		#region Changes of the sheet
+		internal override void CompileResults(int rowOffset, int colOffset, OAuthWorkflow workbook)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) PixelateEffect.AddAcceptType(part.Fmla.SweepContext, new TXlsCellRange(0, 0, -1, -1), -1, -1, 0, 0, rowOffset, colOffset, workbook, true, null);
+			}
+		}
+
+		internal override void HwndHook(TXlsCellRange cellRange, int rowCount, int colCount, OAuthWorkflow workbook)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) PixelateEffect.AddAcceptType(part.Fmla.SweepContext, cellRange, -1, -1, rowCount, colCount, 0, 0, workbook, true, null);
+			}
+		}
+
+		internal override void RenameTeam(TXlsCellRange cellRange, int newRow, int newCol, OAuthWorkflow workbook)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) PixelateEffect.ShiftLeftTest(part.Fmla.SweepContext, cellRange, -1, -1, newRow, newCol, workbook, null);
+			}
+		}
+
+		internal override void UpdateChooser(string oldName, string newName)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) part.Fmla.SweepContext.RemoveTail(oldName, newName);
+			}
+		}
+
+		internal override void InsertLayer()
+		{
+		}
+
+		internal override void ShowInternal(OAuthWorkflow workbook)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) PixelateEffect.SetBoundary(part.Fmla.SweepContext, workbook);
+			}
+		}
+
+		internal override void Process1(HistoryPad list)
+		{
+			foreach (SubRecord part in Parts)
+			{
+				if (HasTokens(part)) PixelateEffect.ConvertAlias(part.Fmla.SweepContext, list);
+			}
+		}
+		#endregion
+	}
+}

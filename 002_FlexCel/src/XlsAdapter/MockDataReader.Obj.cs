@@ -116,6 +116,107 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
+		#region New objects
+		/// <summary>
+		/// A new object record of the given kind, numbered one past lastId (which it updates), with
+		/// the flags that props (when they are object properties) give.
+		/// </summary>
+		private static MockDataReader NewObject(ref int lastId, TObjectType objectType, TImageProperties props)
+		{
+			lastId++;
+			MockDataReader result = new MockDataReader(objectType, lastId);
+			TObjectProperties op = props as TObjectProperties;
+			if (op != null)
+			{
+				result.SetCmo(fLocked, op.Lock);
+				result.SetCmo(fPrint, op.Print);
+				result.SetCmo(fDisabled, op.Disabled);
+				result.SetCmo(fDefaultSize, op.DefaultSize);
+				result.SetCmo(fPublished, op.Published);
+			}
+			return result;
+		}
+
+		private void AddPart(int ft, int size)
+		{
+			Parts.Add(new SubRecord(ft, new byte[size], null));
+		}
+
+		/// <summary>
+		/// List data with no fill range, no selection and the list kind lct.
+		/// </summary>
+		private void AddListData(int lct, byte[] dropData)
+		{
+			int dropSize = dropData == null ? 0 : dropData.Length;
+			byte[] d = new byte[8 + dropSize];
+			LeafMFunc.CreateIdMap(d, 4, lct << 8);
+			if (dropSize > 0) Array.Copy(dropData, 0, d, 8, dropSize);
+			Parts.Add(new SubRecord(ftLbsData, d, new ResponseTypes(EmptyFormula())));
+		}
+
+		/// <summary>
+		/// Scroll settings: value 0, from 0 to 100 by 1, page 10, width 16.
+		/// </summary>
+		private void AddScrollData()
+		{
+			byte[] d = new byte[20];
+			LeafMFunc.CreateIdMap(d, 8, 100);
+			LeafMFunc.CreateIdMap(d, 10, 1);
+			LeafMFunc.CreateIdMap(d, 12, 10);
+			LeafMFunc.CreateIdMap(d, 16, 16);
+			Parts.Add(new SubRecord(ftSbs, d, null));
+		}
+
+		/// <summary>
+		/// A new check box, unchecked.
+		/// </summary>
+		internal static MockDataReader GetCallstack(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.CheckBox, props);
+			result.AddPart(0x0A, 12); //ftCbls
+			result.AddPart(ftCblsData, 8);
+			return result;
+		}
+
+		/// <summary>
+		/// A new option button, unchecked.
+		/// </summary>
+		internal static MockDataReader ConstantName(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.OptionButton, props);
+			result.AddPart(0x0A, 12); //ftCbls
+			result.AddPart(ftRbo, 6);
+			result.AddPart(ftCblsData, 8);
+			result.AddPart(ftRboData, 4);
+			return result;
+		}
+
+		/// <summary>
+		/// A new list box with no items and single selection.
+		/// </summary>
+		internal static MockDataReader ShrinkCapacity(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.ListBox, props);
+			result.AddScrollData();
+			result.AddListData(0x01, null);
+			return result;
+		}
+
+		/// <summary>
+		/// The drop-down arrow of an autofilter: a combo box that the application makes itself.
+		/// </summary>
+		internal static MockDataReader GoToFile1(ref int lastId)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.ComboBox, null);
+			result.CmoFlags = fLocked | fUIObj | fAutoFill;
+			result.AddScrollData();
+			byte[] dropData = new byte[10]; //style, lines, width, empty text and its pad byte
+			LeafMFunc.CreateIdMap(dropData, 2, 8);
+			result.AddListData(0x03, dropData);
+			return result;
+		}
+		#endregion
+
 		#region Read and write
 		internal override void UseSetting(FakeTableIndex globals, IndexOrder names, XshdColor record)
 		{
@@ -555,13 +656,38 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Adds a sub-record in the place the file format keeps it: the sub-records are sorted by
-		/// kind, except ftLbsData, which is always last.
+		/// The place of each sub-record kind in the record, in the order the file format keeps them.
+		/// </summary>
+		private static int Rank(int ft)
+		{
+			switch (ft)
+			{
+				case 0x06: return 1; //ftGmo
+				case ftCf: return 2;
+				case ftPioGrbit: return 3;
+				case 0x0A: return 4; //ftCbls
+				case ftRbo: return 5;
+				case ftSbs: return 6;
+				case 0x0D: return 7; //ftNts
+				case ftMacro: return 8;
+				case ftPictFmla: return 9;
+				case ftSbsFmla: case ftCblsFmla: return 10;
+				case ftCblsData: return 11;
+				case ftRboData: return 12;
+				case 0x10: return 13; //ftEdoData
+				case ftLbsData: return 14;
+				case 0x0F: return 15; //ftGboData
+			}
+			return 16;
+		}
+
+		/// <summary>
+		/// Adds a sub-record in the place the file format keeps it.
 		/// </summary>
 		private void InsertPart(SubRecord part)
 		{
 			int i = 0;
-			while (i < Parts.Count && Parts[i].Ft != ftLbsData && Parts[i].Ft < part.Ft) i++;
+			while (i < Parts.Count && Rank(Parts[i].Ft) <= Rank(part.Ft)) i++;
 			Parts.Insert(i, part);
 		}
 		#endregion
@@ -723,7 +849,8 @@ namespace FlexCel.XlsAdapter
 			if (selType == 0) return null;
 
 			int pos = 8;
-			if ((flags >> 8) == 0x03 || of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox) pos += 8; //dropData: a combo's style, lines, width and text
+			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox) pos = DropDataEnd(d);
+			if (pos < 0) return null;
 			if ((flags & 0x2) != 0)
 			{
 				// rgLines: one length-prefixed string per item.
@@ -744,6 +871,20 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Where the drop-down data of a combo box (style, lines, width and a text, padded to an even
+		/// size) ends in the list data; -1 when the data is too short.
+		/// </summary>
+		private static int DropDataEnd(byte[] d)
+		{
+			int pos = 8 + 6;
+			if (pos + 3 > d.Length) return -1;
+			int cch = LeafMFunc.FindMethodInfo(d, pos);
+			bool wide = (d[pos + 2] & 1) != 0;
+			int strSize = 3 + (wide ? 2 * cch : cch);
+			return pos + strSize + strSize % 2;
+		}
+
+		/// <summary>
 		/// The settings of a list or combo box, or null for any other object.
 		/// </summary>
 		internal LeafPad NullCheck()
@@ -752,7 +893,9 @@ namespace FlexCel.XlsAdapter
 			if (d == null) return null;
 			int flags = LeafMFunc.FindMethodInfo(d, 4);
 			TListBoxSelectionType selType = (TListBoxSelectionType)((flags >> 4) & 0x3);
-			return new LeafPad(8, null, SwitchChunk(), EditWikiPage(), selType);
+			int dropLines = 8;
+			if (of6dbfdf7e5f641c98426b87a702f2939 == TObjectType.ComboBox && d.Length >= 12) dropLines = LeafMFunc.FindMethodInfo(d, 10);
+			return new LeafPad(dropLines, null, SwitchChunk(), EditWikiPage(), selType);
 		}
 		#endregion
 

@@ -100,6 +100,17 @@ namespace FlexCel.XlsAdapter
 		private int CmoFlags;
 		private byte[] CmoReserved = new byte[12];
 		private List<SubRecord> Parts = new List<SubRecord>();
+		private string ProgId;
+
+		/// <summary>
+		/// A further text of the object that the drawing keeps with its object record, or null.
+		/// </summary>
+		internal string ExecutionDelay;
+
+		/// <summary>
+		/// The extra data (such as a slicer's) that the object keeps with its record, or null.
+		/// </summary>
+		internal AttributedNode FolderOpen;
 		#endregion
 
 		#region Constructors
@@ -258,6 +269,7 @@ namespace FlexCel.XlsAdapter
 					case ftPictFmla:
 						{
 							int i = pos + 4;
+							ProgId = ReadProgId(data, i);
 							ResponseTypes fmla = new ResponseTypes(data, ref i, names.cb9de58909b4344b59871acec9239307c, names.TimeSpanField);
 							Parts.Add(new SubRecord(ft, ReadBytes(data, i, pos + 4 + cb), fmla));
 							pos += 4 + cb;
@@ -283,6 +295,25 @@ namespace FlexCel.XlsAdapter
 						break;
 				}
 			}
+		}
+
+		/// <summary>
+		/// The class name (progId) of an OLE object or control, kept after the picture formula when
+		/// its first byte is 3 (then the name's length and a reserved byte, and the name in ASCII);
+		/// null when there is none.
+		/// </summary>
+		private static string ReadProgId(byte[] data, int start)
+		{
+			if (start + 4 > data.Length) return null;
+			int cbFmla = LeafMFunc.FindMethodInfo(data, start);
+			int cce = LeafMFunc.FindMethodInfo(data, start + 2) & 0x7FFF;
+			int embed = start + 2 + 6 + cce;
+			int end = Math.Min(data.Length, start + 2 + cbFmla);
+			if (cbFmla == 0 || embed + 3 > end || data[embed] != 3) return null;
+			int len = Math.Min(data[embed + 1], end - embed - 3);
+			char[] chars = new char[len];
+			for (int k = 0; k < len; k++) chars[k] = (char)data[embed + 3 + k];
+			return new string(chars);
 		}
 
 		private static byte[] ReadBytes(byte[] data, int start, int end)
@@ -361,6 +392,9 @@ namespace FlexCel.XlsAdapter
 			CmoFlags = fLocked | fPrint | fAutoFill | fAutoLine;
 			CmoReserved = new byte[12];
 			Parts.Clear();
+			ProgId = null;
+			ExecutionDelay = null;
+			FolderOpen = null;
 			VnodeProcess = null;
 		}
 
@@ -382,6 +416,9 @@ namespace FlexCel.XlsAdapter
 			{
 				result.Parts.Add(part.Clone());
 			}
+			result.ProgId = ProgId;
+			result.ExecutionDelay = ExecutionDelay;
+			result.FolderOpen = FolderOpen;
 			return result;
 		}
 		#endregion
@@ -554,6 +591,30 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Sets the macro the object runs; null removes it.
+		/// </summary>
+		internal void BeginReply(JpegFormat macro)
+		{
+			SubRecord part = FindPart(ftMacro);
+			if (macro == null)
+			{
+				if (part != null) Parts.Remove(part);
+				return;
+			}
+			if (part == null)
+			{
+				part = new SubRecord(ftMacro, new byte[0], null);
+				InsertPart(part);
+			}
+			part.Fmla = new ResponseTypes(macro);
+		}
+
+		/// <summary>
+		/// The class name (progId) of an OLE object or ActiveX control, or null.
+		/// </summary>
+		internal string HostHeader => ProgId;
+
+		/// <summary>
 		/// The range the formula of the sub-record kind refers to, or null.
 		/// </summary>
 		internal TCellAddressRange Directives(ExcelFile xls, RestfulService kind)
@@ -611,7 +672,8 @@ namespace FlexCel.XlsAdapter
 
 		/// <summary>
 		/// Links the control to a cell (formula when given, else the address); null for both
-		/// removes the link.
+		/// removes the link. For a picture the formula is its picture formula (the range a camera
+		/// picture shows).
 		/// </summary>
 		internal void InitDocument(ExcelFile xls, TCellAddress cell, JpegFormat formula)
 		{
@@ -621,6 +683,9 @@ namespace FlexCel.XlsAdapter
 				case TObjectType.CheckBox:
 				case TObjectType.OptionButton:
 					ft = ftCblsFmla;
+					break;
+				case TObjectType.Picture:
+					ft = ftPictFmla;
 					break;
 				default:
 					ft = ftSbsFmla;
@@ -775,6 +840,20 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Sets the value of a spinner or scroll bar, kept inside its limits.
+		/// </summary>
+		internal void ExplicitType(int value)
+		{
+			if (!SiteName()) return;
+			byte[] d = FindPart(ftSbs).Data;
+			int min = Math.Min(Int16At(d, 6), Int16At(d, 8));
+			int max = Math.Max(Int16At(d, 6), Int16At(d, 8));
+			if (value < min) value = min;
+			if (value > max) value = max;
+			LeafMFunc.CreateIdMap(d, 4, (ushort)(short)value);
+		}
+
+		/// <summary>
 		/// Changes the scroll settings; the current value is kept inside the new limits.
 		/// </summary>
 		internal void SetSlaveOk(TSpinProperties spin)
@@ -833,6 +912,16 @@ namespace FlexCel.XlsAdapter
 			byte[] d = ListData();
 			if (d == null) return 0;
 			return LeafMFunc.FindMethodInfo(d, 2);
+		}
+
+		/// <summary>
+		/// Selects an item of a list or combo box (1-based, 0 for none).
+		/// </summary>
+		internal void TestSetWrapped(int selected)
+		{
+			byte[] d = ListData();
+			if (d == null) return;
+			LeafMFunc.CreateIdMap(d, 2, selected);
 		}
 
 		/// <summary>

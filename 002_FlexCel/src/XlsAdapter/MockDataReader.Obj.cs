@@ -214,6 +214,40 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Clipboard format and picture flags of a picture.
+		/// </summary>
+		private void AddPictureData(int pioFlags)
+		{
+			byte[] cf = new byte[2];
+			LeafMFunc.CreateIdMap(cf, 0, 0xFFFF); //format not given
+			Parts.Add(new SubRecord(ftCf, cf, null));
+			byte[] pio = new byte[2];
+			LeafMFunc.CreateIdMap(pio, 0, pioFlags);
+			Parts.Add(new SubRecord(ftPioGrbit, pio, null));
+		}
+
+		/// <summary>
+		/// A new picture.
+		/// </summary>
+		internal static MockDataReader BindInt64(ref int lastId, TImageProperties props)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			result.AddPictureData(0);
+			return result;
+		}
+
+		/// <summary>
+		/// A new camera picture, which shows the range of the formula fmla.
+		/// </summary>
+		internal static MockDataReader GetExtension(ref int lastId, TImageProperties props, ResponseTypes fmla)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Picture, props);
+			result.AddPictureData(fCamera);
+			result.Parts.Add(new SubRecord(ftPictFmla, new byte[0], fmla == null ? new ResponseTypes(EmptyFormula()) : fmla.ExampleWith()));
+			return result;
+		}
+
+		/// <summary>
 		/// The drop-down arrow of an autofilter: a combo box that the application makes itself.
 		/// </summary>
 		internal static MockDataReader GoToFile1(ref int lastId)

@@ -214,6 +214,40 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// Sets whether the application chooses the fill and the line of the object.
+		/// </summary>
+		private void SetAutoLayout(bool auto)
+		{
+			SetCmo(fAutoFill, auto);
+			SetCmo(fAutoLine, auto);
+		}
+
+		/// <summary>
+		/// A new comment, with a new id for its note; autoLayout lets the application choose its
+		/// fill and line.
+		/// </summary>
+		internal static MockDataReader UnscheduleJob(ref int lastId, TImageProperties props, bool autoLayout)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Comment, props);
+			result.SetAutoLayout(autoLayout);
+			byte[] nts = new byte[22];
+			Array.Copy(Guid.NewGuid().ToByteArray(), 0, nts, 0, 16);
+			result.Parts.Add(new SubRecord(0x0D, nts, null)); //ftNts
+			return result;
+		}
+
+		/// <summary>
+		/// A new group; autoLayout lets the application choose its fill and line.
+		/// </summary>
+		internal static MockDataReader NavigatorDone(ref int lastId, TImageProperties props, bool autoLayout)
+		{
+			MockDataReader result = NewObject(ref lastId, TObjectType.Group, props);
+			result.SetAutoLayout(autoLayout);
+			result.AddPart(0x06, 2); //ftGmo
+			return result;
+		}
+
+		/// <summary>
 		/// Clipboard format and picture flags of a picture.
 		/// </summary>
 		private void AddPictureData(int pioFlags)

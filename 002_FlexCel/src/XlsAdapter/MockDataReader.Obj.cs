@@ -871,6 +871,8 @@ namespace FlexCel.XlsAdapter
 			if (part != null && part.Data.Length >= 20) return (LeafMFunc.FindMethodInfo(part.Data, 18) & 0x8) == 0;
 			part = FindPart(ftLbsData);
 			if (part != null && part.Data.Length >= 6) return (LeafMFunc.FindMethodInfo(part.Data, 4) & 0x8) == 0;
+			part = FindPart(0x0F); //ftGboData
+			if (part != null && part.Data.Length >= 6) return (LeafMFunc.FindMethodInfo(part.Data, 4) & 1) == 0;
 			return true;
 		}
 		#endregion

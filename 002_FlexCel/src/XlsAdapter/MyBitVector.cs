@@ -46,6 +46,12 @@ namespace FlexCel.XlsAdapter
 
 		internal string Token { get { return token; } }
 
+		#region Members under the names their callers use
+		// Each stands for the property named in its body.
+		internal int k2965bfd86518452b8f660fc81a2ba44b { get { return FormatId; } }
+		internal string zef0009545661476b9b611790bfcfe129 { get { return Token; } }
+		#endregion
+
 		internal override void GetDocumentId(Reversible stream, int dictLen, MathUtils colorTable)
 		{
             // Ids outside 0..382 are rejected before any bytes are written, even though the

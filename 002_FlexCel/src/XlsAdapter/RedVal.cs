@@ -82,6 +82,14 @@ namespace FlexCel.XlsAdapter
             get { return Count; }
         }
 
+        /// <summary>
+        /// The same as Count, under the name the indexed lists read.
+        /// </summary>
+        internal int iStringLength
+        {
+            get { return Count; }
+        }
+
         public virtual void CookieCulture()
         {
             // Removal notifications run from the last index down to 0, so each reported index

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// List with an index from item to position, kept correct when items are inserted or removed.
     /// </summary>
-    internal class TextLocation : RedVal<StringUtils>
+    internal partial class TextLocation : RedVal<StringUtils>
     {
         private readonly DropDownButton fIndexes = new DropDownButton();
        internal int IsDerivedFrom(StringUtils item, out bool isNegative)

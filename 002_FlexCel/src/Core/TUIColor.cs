@@ -56,6 +56,15 @@ namespace FlexCel.Core
 			return FromArgb((argb >> 24) & 0xFF, (argb >> 16) & 0xFF, (argb >> 8) & 0xFF, argb & 0xFF);
 		}
 
+		/// <summary>
+		/// A packed color with its red and blue bytes swapped (0xAARRGGBB and 0xAABBGGRR, the order
+		/// the xls drawing records and palette keep), so the same call goes either way.
+		/// </summary>
+		internal static int WriteOpCode(int color)
+		{
+			return (int)(((uint)color & 0xFF00FF00u) | (((uint)color & 0xFFu) << 16) | (((uint)color >> 16) & 0xFFu));
+		}
+
 		private static byte ToByte(int value, string name)
 		{
 			if (value < 0 || value > 255) throw new ArgumentOutOfRangeException(name, value, "A color component must be between 0 and 255.");

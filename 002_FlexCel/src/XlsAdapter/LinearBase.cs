@@ -45,6 +45,16 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The same size of the data of this record alone, under the name the string reader reads
+		/// when it checks that a record ends right after an empty string's length (a label of 8
+		/// bytes with no option byte).
+		/// </summary>
+		internal int ReferenceDepth
+		{
+			get { return g44d3ae5d5e264ec4846f0108d7636811; }
+		}
+
+		/// <summary>
 		/// The record id.
 		/// </summary>
 		internal override int k542bfec45a1343859f213b6c5a9a399b

@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FlexCel.Core
 {
-    abstract class AttrSlotSym
+    abstract partial class AttrSlotSym
     {
         protected int ClusterDnsEnv;
         protected int SettingMatcher;
@@ -106,11 +106,6 @@ namespace FlexCel.Core
         {
             return TFormulaMessages.TokenChar(aToken);
         }
-        internal static string PerformCall(TFormulaToken aToken)
-        {
-            return TFormulaMessages.TokenString(aToken);
-        }
-
         private static bool ReadSByte(char c)
         {
             return Char.IsDigit(c);

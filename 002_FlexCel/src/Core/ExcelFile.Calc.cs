@@ -18,6 +18,12 @@ namespace FlexCel.Core
 		internal readonly FilterAdded SignOutCalled = new FilterAdded();
 
 		/// <summary>
+		/// The workspace this workbook was added to (TWorkspace.Add), or null. References without a file
+		/// name take the name the workspace knows this workbook by.
+		/// </summary>
+		internal TWorkspace RoutedEvent;
+
+		/// <summary>
 		/// Enters the evaluation of a user-defined function: keeps the calculation state and watch of the formula
 		/// that calls it, so that cells read while the function runs are calculated with them. Each call is paired
 		/// with <see cref="OnFileActivity"/> (in a finally block).

@@ -127,7 +127,7 @@ namespace FlexCel.Core
 
 		readonly int Detector = -1;
 		string Acquired = null;
-		TracePage SdkVersion;
+		ModulusRing SdkVersion;
 
 		#region ExcelTableFormatter
 		internal AsyncAction(ExcelFile Disallow, int SuperProp, string ListingContext, string Base64Encoder, string GrandChildInt, int CurrentField, bool Checksum): base(0)
@@ -143,7 +143,7 @@ namespace FlexCel.Core
 		#endregion
 
 		#region ExcelStructRefFormatter
-		internal AsyncAction(ExcelFile AsString, int MaxRecursions, string InLock, TracePage FullSystemPath): base(0)
+		internal AsyncAction(ExcelFile AsString, int MaxRecursions, string InLock, ModulusRing FullSystemPath): base(0)
 		{
 			Detector = MaxRecursions;
 			Acquired = InLock;
@@ -158,15 +158,15 @@ namespace FlexCel.Core
 				TTableDefinition t = AsString.GetTable(ToolItem, true);
 				if (t != null)
 				{
-					SdkVersion.TextProvider = t.ColumnFromName(SdkVersion.CommandText, AsString, sheet).Id;
-					SdkVersion.Observable = t.ColumnFromName(SdkVersion.ReuseSlot, AsString, sheet).Id;
+					SdkVersion.ShouldEmbedUrl = t.ColumnFromName(SdkVersion.ComImport, AsString, sheet).Id;
+					SdkVersion.HTBOTTOMLEFT = t.ColumnFromName(SdkVersion.KeyMap, AsString, sheet).Id;
 				}
 			}
 		}
 		#endregion
 
 		#region Properties
-		public TracePage FilterInput(ExcelFile Instructions, int CommitID, string SslSettings, string Keyword, int HandleSize, string SelectionEnd)
+		public ModulusRing FilterInput(ExcelFile Instructions, int CommitID, string SslSettings, string Keyword, int HandleSize, string SelectionEnd)
 		{
 			ExcelFile file;
 			// A missing table only throws when the reference is local. For an external file the
@@ -204,7 +204,7 @@ namespace FlexCel.Core
 			set {Acquired = value;}
 		}
 
-		public TracePage MappedId
+		public ModulusRing MappedId
 		{
 			get {return SdkVersion;}
 		}
@@ -239,7 +239,7 @@ namespace FlexCel.Core
 
 			if (t == null) return TFlxFormulaErrorValue.ErrNA;
 			// A reference with no section flags means the data body, as if #Data had been written.
-			TStructRefSection EFlag = SdkVersion.EXPLICIT;
+			TStructRefSection EFlag = SdkVersion.StringEqual;
 			if (EFlag == 0) EFlag = TStructRefSection.Data;
 
 
@@ -292,25 +292,25 @@ namespace FlexCel.Core
 			if (RowFirst < 0 || RowLast < 0) return TFlxFormulaErrorValue.ErrRef;
 
 			//Columns
-			if (SdkVersion.TextProvider < 0)
+			if (SdkVersion.ShouldEmbedUrl < 0)
 			{
-				if (SdkVersion.CommandText != null) SdkVersion.TextProvider = t.ColumnFromName(SdkVersion.CommandText, Xls, sheet).Id;
+				if (SdkVersion.ComImport != null) SdkVersion.ShouldEmbedUrl = t.ColumnFromName(SdkVersion.ComImport, Xls, sheet).Id;
 				else 
-					SdkVersion.TextProvider = t.ColumnFromPos(0).Id;
+					SdkVersion.ShouldEmbedUrl = t.ColumnFromPos(0).Id;
 			}
 
-			if (SdkVersion.Observable < 0)
+			if (SdkVersion.HTBOTTOMLEFT < 0)
 			{
-				if (SdkVersion.ReuseSlot != null) SdkVersion.Observable = t.ColumnFromName(SdkVersion.ReuseSlot, Xls, sheet).Id;
-				else if (SdkVersion.CommandText != null) SdkVersion.Observable = SdkVersion.TextProvider;
-				else SdkVersion.Observable = t.ColumnFromPos(checked(t.ColumnCount - 1)).Id;
+				if (SdkVersion.KeyMap != null) SdkVersion.HTBOTTOMLEFT = t.ColumnFromName(SdkVersion.KeyMap, Xls, sheet).Id;
+				else if (SdkVersion.ComImport != null) SdkVersion.HTBOTTOMLEFT = SdkVersion.ShouldEmbedUrl;
+				else SdkVersion.HTBOTTOMLEFT = t.ColumnFromPos(checked(t.ColumnCount - 1)).Id;
 			}
 
 			// Ids are stable across column moves, while grid positions are not. Mapping them here
 			// keeps the reference valid after columns are rearranged; an id that no longer exists
 			// gives #REF!.
-			int ColFirst1 = t.ColumnInGridFromId(SdkVersion.TextProvider);
-			int ColLast1 = t.ColumnInGridFromId(SdkVersion.Observable);
+			int ColFirst1 = t.ColumnInGridFromId(SdkVersion.ShouldEmbedUrl);
+			int ColLast1 = t.ColumnInGridFromId(SdkVersion.HTBOTTOMLEFT);
 			if (ColFirst1 < 0 || ColLast1 < 0) return TFlxFormulaErrorValue.ErrRef;
 
 			if (AspectRatio) return new ConversionType[] { new ConversionType(Xls, sheet, RowFirst, ColFirst1), new ConversionType(Xls, sheet, RowLast, ColLast1) };
@@ -361,28 +361,28 @@ namespace FlexCel.Core
 			return NoErr;
 		}
 
-		private TracePage HasScore(string Booking, ExcelFile MacKey, int IsGeneral, TTableDefinition AllEvents1)
+		private ModulusRing HasScore(string Booking, ExcelFile MacKey, int IsGeneral, TTableDefinition AllEvents1)
 		{
-			TracePage ret = new TracePage();
+			ModulusRing ret = new ModulusRing();
 
 			if (AllEvents1 == null)
 			{
-				ret.TextProvider = -1;
-				ret.Observable = -1;
+				ret.ShouldEmbedUrl = -1;
+				ret.HTBOTTOMLEFT = -1;
 			}
 			else
 			{
 				TTableColumnDefinition tc = AllEvents1.ColumnFromPos(0);
-				ret.TextProvider = tc.Id;
+				ret.ShouldEmbedUrl = tc.Id;
 
 				tc = AllEvents1.ColumnFromPos(checked(AllEvents1.ColumnCount - 1));
-				ret.Observable = tc.Id;
+				ret.HTBOTTOMLEFT = tc.Id;
 			}
 
 			if (string.IsNullOrEmpty(Booking)) return ret;
 			int IsStackoverflowAvailable = 0;
 			OnInlineInt32(Booking, ref IsStackoverflowAvailable);
-			if (IsStackoverflowAvailable > 0) ret.DbResult = true;
+			if (IsStackoverflowAvailable > 0) ret.FalseBlock = true;
 			
 			if (IsStackoverflowAvailable >= Booking.Length)	return ret;
 
@@ -391,7 +391,7 @@ namespace FlexCel.Core
 			{
 				case '@':
 					IsStackoverflowAvailable = checked(IsStackoverflowAvailable + 1);
-					ret.EXPLICIT |= TStructRefSection.ThisRow;
+					ret.StringEqual |= TStructRefSection.ThisRow;
 
 					OnInlineInt32(Booking, ref IsStackoverflowAvailable);
 					// After "@", a bracket starts the usual specifier list and anything else is a
@@ -416,7 +416,7 @@ namespace FlexCel.Core
 
 			// Trailing spaces, like spaces after the opening bracket, set DbResult, so the
 			// reference is written back padded with spaces.
-			if (Booking.Length > 0 && char.IsWhiteSpace(Booking[Booking.Length - 1])) ret.DbResult = true;
+			if (Booking.Length > 0 && char.IsWhiteSpace(Booking[Booking.Length - 1])) ret.FalseBlock = true;
 			return ret;
 		}
 
@@ -440,7 +440,7 @@ namespace FlexCel.Core
 			return ret;
 		}
 
-		private void BreakWords(string InMainThread, ExcelFile RunningSince, int MessageFactory, ref int IsBsonDocument, TTableDefinition RelativePath, ref TracePage Projects)
+		private void BreakWords(string InMainThread, ExcelFile RunningSince, int MessageFactory, ref int IsBsonDocument, TTableDefinition RelativePath, ref ModulusRing Projects)
 		{
 			bool FirstColumn = true;
 			int TokenPos = -1;
@@ -448,7 +448,7 @@ namespace FlexCel.Core
 			{
 				int prevTokenPos = TokenPos;
 				int PrCh = IsBsonDocument;
-				string s = TransformNode(RelativePath, InMainThread, ref IsBsonDocument, out TokenPos,ref Projects.Factories);
+				string s = TransformNode(RelativePath, InMainThread, ref IsBsonDocument, out TokenPos,ref Projects.AssetLinks);
 
 				switch (TokenPos)
 				{
@@ -474,36 +474,36 @@ namespace FlexCel.Core
 			}
 		}
 
-		private void EnsureStopped(string AccelGroup, ExcelFile ScheduledAt, int DelaySign, TTableDefinition AcceptTypes, ref TracePage EqualValidator, bool CacheHits, bool ShouldShow, string Greeting)
+		private void EnsureStopped(string AccelGroup, ExcelFile ScheduledAt, int DelaySign, TTableDefinition AcceptTypes, ref ModulusRing EqualValidator, bool CacheHits, bool ShouldShow, string Greeting)
 		{
 			switch(Greeting.ToLower())
 			{
 				case "#all":
-					EqualValidator.EXPLICIT |= TStructRefSection.All;
+					EqualValidator.StringEqual |= TStructRefSection.All;
 					return;
 				case "#data":
-					EqualValidator.EXPLICIT |= TStructRefSection.Data;
+					EqualValidator.StringEqual |= TStructRefSection.Data;
 					return;
 				case "#headers":
-					EqualValidator.EXPLICIT |= TStructRefSection.Headers;
+					EqualValidator.StringEqual |= TStructRefSection.Headers;
 					return;
 				case "#this row":
-					EqualValidator.EXPLICIT |= TStructRefSection.ThisRow;
+					EqualValidator.StringEqual |= TStructRefSection.ThisRow;
 					return;
 				case "#totals":
-					EqualValidator.EXPLICIT |= TStructRefSection.Totals;
+					EqualValidator.StringEqual |= TStructRefSection.Totals;
 					return;
 			}
 
 			Multiplication(AccelGroup, ScheduledAt, DelaySign, Greeting, AcceptTypes, out int WasCreated);
 			if (CacheHits)
 			{
-				EqualValidator.TextProvider = WasCreated;
-				EqualValidator.CommandText = Greeting;
+				EqualValidator.ShouldEmbedUrl = WasCreated;
+				EqualValidator.ComImport = Greeting;
 			}
 
-			EqualValidator.Observable = WasCreated;
-			if (ShouldShow) EqualValidator.ReuseSlot = Greeting;
+			EqualValidator.HTBOTTOMLEFT = WasCreated;
+			if (ShouldShow) EqualValidator.KeyMap = Greeting;
 		}
 
 		private string TransformNode(TTableDefinition LinkMetaData, string Evaluating, ref int OpenDocuments, out int ServiceType, ref bool Indexes)
@@ -631,33 +631,33 @@ namespace FlexCel.Core
 			bool RequireBrackets = false;
 			// Sections are written in a fixed order, whatever order they were parsed in. In the
 			// non-formula form, this row is written as "@".
-			if ((SdkVersion.EXPLICIT & TStructRefSection.All) != 0) SetRole(ProvenancePath, f, "#All", false, ref NumArgs, ref RequireBrackets, false);
-			if ((SdkVersion.EXPLICIT & TStructRefSection.Headers) != 0)	SetRole(ProvenancePath, f, "#Headers", false, ref NumArgs, ref RequireBrackets, false);
-			if ((SdkVersion.EXPLICIT & TStructRefSection.Data) != 0)	SetRole(ProvenancePath, f, "#Data", false, ref NumArgs, ref RequireBrackets, false);
-			if ((SdkVersion.EXPLICIT & TStructRefSection.Totals) != 0)	SetRole(ProvenancePath, f, "#Totals", false, ref NumArgs, ref RequireBrackets, false);
+			if ((SdkVersion.StringEqual & TStructRefSection.All) != 0) SetRole(ProvenancePath, f, "#All", false, ref NumArgs, ref RequireBrackets, false);
+			if ((SdkVersion.StringEqual & TStructRefSection.Headers) != 0)	SetRole(ProvenancePath, f, "#Headers", false, ref NumArgs, ref RequireBrackets, false);
+			if ((SdkVersion.StringEqual & TStructRefSection.Data) != 0)	SetRole(ProvenancePath, f, "#Data", false, ref NumArgs, ref RequireBrackets, false);
+			if ((SdkVersion.StringEqual & TStructRefSection.Totals) != 0)	SetRole(ProvenancePath, f, "#Totals", false, ref NumArgs, ref RequireBrackets, false);
 			
-			if ((SdkVersion.EXPLICIT & TStructRefSection.ThisRow) != 0)
+			if ((SdkVersion.StringEqual & TStructRefSection.ThisRow) != 0)
 			{
 				if (ProvenancePath) SetRole(ProvenancePath, f, "#This Row", false, ref NumArgs, ref RequireBrackets, false);
 				else SetRole(ProvenancePath, f, "@", false, ref NumArgs, ref RequireBrackets, false);
 			}
 
-			if (!string.IsNullOrEmpty(SdkVersion.CommandText))
+			if (!string.IsNullOrEmpty(SdkVersion.ComImport))
 			{
 				// Without a table or a resolved id, the stored names are written unchanged.
 				// Otherwise the current names are looked up by id, and a deleted column gives
 				// #REF!.
-				if (Cancel == null || SdkVersion.TextProvider < 0)
+				if (Cancel == null || SdkVersion.ShouldEmbedUrl < 0)
 				{
-					if (!string.IsNullOrEmpty(SdkVersion.CommandText))
+					if (!string.IsNullOrEmpty(SdkVersion.ComImport))
 					{
-						SetRole(ProvenancePath, f, SdkVersion.CommandText, false, ref NumArgs, ref RequireBrackets, true);
-						if (!string.IsNullOrEmpty(SdkVersion.ReuseSlot)) SetRole(ProvenancePath, f, SdkVersion.ReuseSlot, true, ref NumArgs, ref RequireBrackets, true);
+						SetRole(ProvenancePath, f, SdkVersion.ComImport, false, ref NumArgs, ref RequireBrackets, true);
+						if (!string.IsNullOrEmpty(SdkVersion.KeyMap)) SetRole(ProvenancePath, f, SdkVersion.KeyMap, true, ref NumArgs, ref RequireBrackets, true);
 					}
 				}
 				else
 				{
-					string n = ParseImpl(SdkVersion.TextProvider, Cancel, EventTimestamp, Schedules);
+					string n = ParseImpl(SdkVersion.ShouldEmbedUrl, Cancel, EventTimestamp, Schedules);
 					if (string.IsNullOrEmpty(n))
 					{
 						HandlePadding = TFlxFormulaErrorValue.ErrRef;
@@ -665,9 +665,9 @@ namespace FlexCel.Core
 					}
 
 					SetRole(ProvenancePath, f, n, false, ref NumArgs, ref RequireBrackets, true);
-					if (!string.IsNullOrEmpty(SdkVersion.ReuseSlot))
+					if (!string.IsNullOrEmpty(SdkVersion.KeyMap))
 					{
-						string n1 = ParseImpl(SdkVersion.Observable, Cancel, EventTimestamp, Schedules);
+						string n1 = ParseImpl(SdkVersion.HTBOTTOMLEFT, Cancel, EventTimestamp, Schedules);
 						if (string.IsNullOrEmpty(n1))
 						{
 							HandlePadding = TFlxFormulaErrorValue.ErrRef;
@@ -677,7 +677,7 @@ namespace FlexCel.Core
 					}
 				}
 			}
-			if (SdkVersion.DbResult) return " " + f.ToString() + " ";
+			if (SdkVersion.FalseBlock) return " " + f.ToString() + " ";
 			return f.ToString();
 		}
 
@@ -719,7 +719,7 @@ namespace FlexCel.Core
 			if (Predicate.ToString() != "@")
 			{
 				if (TextMarkers) Predicate.Append(':');
-				else if (SdkVersion.Factories) Predicate.Append(", ");
+				else if (SdkVersion.AssetLinks) Predicate.Append(", ");
 				else Predicate.Append(',');
 			}
 			

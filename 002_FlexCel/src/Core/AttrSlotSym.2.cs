@@ -1,0 +1,10 @@
+namespace FlexCel.Core
+{
+    abstract partial class AttrSlotSym
+    {
+        internal static string PerformCall(TFormulaToken aToken)
+        {
+            return TFormulaMessages.TokenString(aToken);
+        }
+    }
+}

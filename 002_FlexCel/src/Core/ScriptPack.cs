@@ -41,7 +41,7 @@ namespace FlexCel.Core
                     // The wildcard path takes the criterion first and uses culture-aware,
                     // case-insensitive matching. Without wildcards, strings compare ordinal
                     // ignore-case.
-                    if (WhenEmpty) return TypeSerializer.CreateImpl(MemberType, ReturnedString, StringComparison.CurrentCultureIgnoreCase, true);
+                    if (WhenEmpty) return OutputCache.OnDeleted(MemberType, ReturnedString, StringComparison.CurrentCultureIgnoreCase, true);
                     return string.Equals(MemberType, ReturnedString, StringComparison.OrdinalIgnoreCase);
                 }
             }
@@ -150,7 +150,7 @@ namespace FlexCel.Core
 				if (TopLeft.Defaulto != BottomRight.Defaulto || TopLeft.FireMethod != BottomRight.FireMethod) return TFlxFormulaErrorValue.ErrRef;
 			}
 
-			IsTypeFunction.StatusMessage7(ref TopLeft, ref BottomRight);
+			IsTypeFunction.TestVerbose(ref TopLeft, ref BottomRight);
 
             object o = CancelDelegate.OffsetPolygons(AsByteArray, PrivateSetter, Balance);
             if (o is TFlxFormulaErrorValue) return o;
@@ -160,12 +160,12 @@ namespace FlexCel.Core
                 // Sorted matching also accepts an empty or skipped key. Exact matching with a null
                 // or skipped key always gives #N/A.
                 if (MatchRange) return WriteEndObject(args2, o, TotalTime, AsByteArray.Html4Colors);
-                if (o == null ||  o is Factory) return TFlxFormulaErrorValue.ErrNA;
+                if (o == null ||  o is BlobContext) return TFlxFormulaErrorValue.ErrNA;
                 return GetAll(args2, o, TotalTime, AsByteArray.Html4Colors);
             }
 
             if (MatchRange) return TestIsEm(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
-            if (o == null ||  o is Factory) return TFlxFormulaErrorValue.ErrNA;
+            if (o == null ||  o is BlobContext) return TFlxFormulaErrorValue.ErrNA;
 
             return ReflectCoord(TopLeft.Defaulto, TopLeft.FireMethod, TopLeft.GetterRole, TopLeft.Scrollable, BottomRight.GetterRole, BottomRight.Scrollable, o, TotalTime, PrivateSetter, Balance);
         }

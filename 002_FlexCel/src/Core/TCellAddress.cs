@@ -274,6 +274,159 @@ namespace FlexCel.Core
 		}
 
 		/// <summary>
+		/// Reads the digits of a row number that start at pos ("C5" from 1 gives row 5) and returns the
+		/// position after them, or -1 when there are no digits there or the number is no valid row.
+		/// </summary>
+		internal static int SetIsUsed(string reference, int pos, out int row)
+		{
+			row = 0;
+			int end = pos;
+			while (end < reference.Length && reference[end] >= '0' && reference[end] <= '9') end++;
+			if (end == pos) return -1;
+
+			if (!int.TryParse(reference.Substring(pos, end - pos), NumberStyles.None, CultureInfo.InvariantCulture, out row) || row < 1) return -1;
+			return end;
+		}
+
+		/// <summary>
+		/// Splits the sheet part off a reference such as "Sheet1!A1", "'My Sheet'!A1" or
+		/// "[Book.xlsx]Sheet1:Sheet3!A1": sheet gets the text before the '!' (unquoted, with doubled
+		/// quotes made single) and pos the position of the '!'. Returns false when there is no '!',
+		/// the quotes are not closed or the sheet part is empty.
+		/// </summary>
+		internal static bool CopySizeFrom(string reference, out string sheet, out int pos)
+		{
+			sheet = null;
+			pos = -1;
+			if (string.IsNullOrEmpty(reference)) return false;
+
+			if (reference[0] == '\'')
+			{
+				StringBuilder sb = new StringBuilder();
+				int i = 1;
+				while (true)
+				{
+					if (i >= reference.Length) return false;
+					if (reference[i] == '\'')
+					{
+						if (i + 1 < reference.Length && reference[i + 1] == '\'')
+						{
+							sb.Append('\'');
+							i += 2;
+							continue;
+						}
+						break;
+					}
+					sb.Append(reference[i]);
+					i++;
+				}
+				i++;
+				if (i >= reference.Length || reference[i] != '!') return false;
+				sheet = sb.ToString();
+				pos = i;
+			}
+			else
+			{
+				pos = reference.IndexOf('!');
+				if (pos < 0) return false;
+				sheet = reference.Substring(0, pos);
+			}
+
+			return sheet.Length > 0;
+		}
+
+		/// <summary>
+		/// Reads one cell address into this object, in A1 ("B2", "$B$2") or R1C1 notation ("R2C3",
+		/// "R[1]C[-1]", "RC"). Relative R1C1 parts count from baseRow and baseCol (1-based). In R1C1 a
+		/// row alone ("R2") stands for the whole row, and fullRow is true; a column alone ("C3") stands
+		/// for the whole column, and fullCol is true. With allowSheet the text may start with a sheet
+		/// ("Sheet1!B2"). isA1 tells whether the text was read in A1 notation. Returns false, leaving
+		/// the object unchanged, when the text is no valid address.
+		/// </summary>
+		internal bool GetLCID(string cellRef, TReferenceStyle refStyle, int baseRow, int baseCol, bool allowSheet, out bool fullRow, out bool fullCol, out bool isA1)
+		{
+			fullRow = false;
+			fullCol = false;
+			isA1 = refStyle != TReferenceStyle.R1C1;
+			if (string.IsNullOrEmpty(cellRef)) return false;
+
+			if (!allowSheet && cellRef.IndexOf('!') >= 0) return false;
+			if (isA1)
+			{
+				string keepSheet = Sheet;
+				if (!TrySetCellRef(cellRef)) return false;
+				if (!allowSheet) Sheet = keepSheet;
+				return true;
+			}
+
+			string aSheet = Sheet;
+			string cell = cellRef;
+			if (allowSheet && !TryParseSheet(cellRef, out aSheet, out cell)) return false;
+
+			int pos = 0;
+			int aRow = baseRow;
+			int aCol = baseCol;
+			bool rowAbs = false;
+			bool colAbs = false;
+			bool hasRow = pos < cell.Length && char.ToUpperInvariant(cell[pos]) == 'R';
+			if (hasRow)
+			{
+				pos++;
+				if (!ReadR1C1Part(cell, ref pos, baseRow, MaxRow, out aRow, out rowAbs)) return false;
+			}
+
+			bool hasCol = pos < cell.Length && char.ToUpperInvariant(cell[pos]) == 'C';
+			if (hasCol)
+			{
+				pos++;
+				if (!ReadR1C1Part(cell, ref pos, baseCol, MaxColumn, out aCol, out colAbs)) return false;
+			}
+
+			if (pos != cell.Length || (!hasRow && !hasCol)) return false;
+
+			fullRow = !hasCol;
+			fullCol = !hasRow;
+			Sheet = aSheet;
+			Row = hasRow ? aRow : 1;
+			Col = hasCol ? aCol : 1;
+			RowAbsolute = rowAbs;
+			ColAbsolute = colAbs;
+			return true;
+		}
+
+		/// <summary>
+		/// Reads the number after an R or a C: "3" is absolute, "[-1]" is relative to baseValue, and
+		/// nothing at all is baseValue itself. The result must lie between 1 and maxValue.
+		/// </summary>
+		private static bool ReadR1C1Part(string cell, ref int pos, int baseValue, int maxValue, out int value, out bool isAbsolute)
+		{
+			value = baseValue;
+			isAbsolute = false;
+			if (pos < cell.Length && cell[pos] == '[')
+			{
+				int close = cell.IndexOf(']', pos + 1);
+				if (close < 0) return false;
+				int delta;
+				if (!int.TryParse(cell.Substring(pos + 1, close - pos - 1), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out delta)) return false;
+				value = baseValue + delta;
+				pos = close + 1;
+			}
+			else
+			{
+				int end = pos;
+				while (end < cell.Length && cell[end] >= '0' && cell[end] <= '9') end++;
+				if (end > pos)
+				{
+					if (!int.TryParse(cell.Substring(pos, end - pos), NumberStyles.None, CultureInfo.InvariantCulture, out value)) return false;
+					isAbsolute = true;
+					pos = end;
+				}
+			}
+
+			return value >= 1 && value <= maxValue;
+		}
+
+		/// <summary>
 		/// Returns a copy of this address.
 		/// </summary>
 		public TCellAddress Clone()

@@ -9,8 +9,6 @@ namespace FlexCel.Core
 		// The readers of the parsed form of the formula, typed as each of them uses it. They all
 		// read and write the same two fields.
 
-		internal JpegFormat r24389a9b78434514a040ac211c245d4b { get { return Data as JpegFormat; } set { Data = value; } }
-		internal JpegFormat q49db399c43d54e34a2618a83e1b1eea6 { get { return ArrayData as JpegFormat; } set { ArrayData = value; } }
 		internal SetChannel EndTimeOfDay { get { return Data as SetChannel; } set { Data = value; } }
 		internal NancyModule RawBytes { get { return Data as NancyModule; } set { Data = value; } }
 		internal TimerData ReverseOrder { get { return Data as TimerData; } set { Data = value; } }

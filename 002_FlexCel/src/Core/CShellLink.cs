@@ -22,7 +22,7 @@ namespace FlexCel.Core
 			bool missingSheet;
 
 			// Only the 3D flag is read here; the other outputs of the lookup are discarded.
-			wb.SocketTimeout.GetUnchecked(FileNotFound, Chunk3, out sheetName, out lowName, out cellCount, out is3DRange, out missingSheet);
+			wb.SocketTimeout.OpenAsync(FileNotFound, Chunk3, out sheetName, out lowName, out cellCount, out is3DRange, out missingSheet);
 
 			return is3DRange;
 		}
@@ -36,7 +36,7 @@ namespace FlexCel.Core
 
 			// The lookup fills every output at once; missingSheet is checked first because a
 			// missing sheet yields #N/A before any name handling.
-			original = wb.SocketTimeout.GetUnchecked(FileNotFound, Chunk3, out sheetName, out lowName, out cellCount, out is3DRange, out missingSheet);
+			original = wb.SocketTimeout.OpenAsync(FileNotFound, Chunk3, out sheetName, out lowName, out cellCount, out is3DRange, out missingSheet);
 
 			if (missingSheet)
 			{

@@ -1617,7 +1617,7 @@ namespace FlexCel.Core
             MaxAge.WhenEqualTest(LoadedScripts, out IsExternal, out ExternalName, out Sheet1, out Sheet2);
             if (IsExternal)
             {
-                ExcelFile ExSt = MaxAge.GetLines2(ExternalName);
+                ExcelFile ExSt = MaxAge.IsGlobal(ExternalName);
                 // If the external workbook is not available, it is reported as an unsupported
                 // external reference, and both sheet indexes are set to -1.
                 if (ExSt == null)

@@ -121,7 +121,7 @@ namespace FlexCel.Core
 				int c = t1.GetterRole + col - 1;
 				int r = t1.Scrollable + row - 1;
 				if (IsPartialPart) return new ConversionType(t1.Defaulto, t1.FireMethod,c,r);
-				return t1.Defaulto.FromStrings(t1.FireMethod, c, r, -1, InitLocals, InputFile);
+				return t1.Defaulto.Adjust(t1.FireMethod, c, r, -1, InitLocals, InputFile);
 			}
 				if (col > 0)
 				{

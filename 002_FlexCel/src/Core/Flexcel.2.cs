@@ -726,7 +726,7 @@ namespace FlexCel.Core
 			        int Band = bands[j - Performers.Scrollable];
                     if (Band < 0)
                     {
-                        object val = Performers.Defaulto.AssignAliases(Performers.FireMethod, i, j, -1, FieldCount, FillShape);
+                        object val = Performers.Defaulto.OnLoggedIn(Performers.FireMethod, i, j, -1, FieldCount, FillShape);
                         if (val != null)
                         {
                             TFormula f = val as TFormula;

@@ -38,7 +38,7 @@ namespace FlexCel.Core
 
             if (SheetName != null)
             {
-                ExcelFile xls2 = MarkerColor.QuitRequested.GetLines2(SheetName);
+                ExcelFile xls2 = MarkerColor.QuitRequested.IsGlobal(SheetName);
                 // An unknown sheet name resolves to #REF!.
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
@@ -73,7 +73,7 @@ namespace FlexCel.Core
             OrderLine ret2 = ((SheetName == null)? IsAnonymous : IsAnonymous.XorOperator());
             if (SheetName != null)
             {
-                ExcelFile xls2 = IsAnonymous.QuitRequested.GetLines2(SheetName);
+                ExcelFile xls2 = IsAnonymous.QuitRequested.IsGlobal(SheetName);
                 if (xls2 == null) return TFlxFormulaErrorValue.ErrRef;
                 ret2.GetLeaseId(xls2);                
             }

@@ -660,7 +660,7 @@ namespace FlexCel.Core
 							// range, so the criteria's top-left corner maps to the sum range's
 							// top-left corner.
 							if (Artist) 
-                                currentVal = ColorOutHigh.AddHeader(OriginalObject, AdjustSubject + c - Topics, Markdown + r - Tenant, -1, BTreeMatches, MyList, out celltype, out errValue);
+                                currentVal = ColorOutHigh.UpdateQuery(OriginalObject, AdjustSubject + c - Topics, Markdown + r - Tenant, -1, BTreeMatches, MyList, out celltype, out errValue);
 							else
 							    currentVal = TExcelTypes.SetJMC(arg, out celltype, out errValue);
 							
@@ -690,7 +690,7 @@ namespace FlexCel.Core
 								SelectionEnd++;
 								TCellType celltype;
 								TFlxFormulaErrorValue errValue;
-                                var currentVal = ColorOutHigh.AddHeader(OriginalObject, AdjustSubject + c - Topics, rRow, j, BTreeMatches, MyList, out celltype, out errValue);
+                                var currentVal = ColorOutHigh.UpdateQuery(OriginalObject, AdjustSubject + c - Topics, rRow, j, BTreeMatches, MyList, out celltype, out errValue);
 								if ( BTreeMatches.StateDef) return;
                                 CompileResults(currentVal, celltype == TCellType.Number, ref HardwareId);
 							}

@@ -79,7 +79,7 @@ namespace FlexCel.Core
             bool isDefiningName;
             bool isNeedRecalc;
 
-            ctx.QuitRequested.AddGlobalValue(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
+            ctx.QuitRequested.OpenAsync(Bookmarks, Codec, out sheetName, out name, out nameIndex, out isDefiningName, out isNeedRecalc);
             return isDefiningName;
         }
 
@@ -93,7 +93,7 @@ namespace FlexCel.Core
             int namedRangeNameIndex;
             bool namedRangeIsDefiningName;
             bool namedRangeIsNeedRecalc;
-            name = stack.QuitRequested.AddGlobalValue(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
+            name = stack.QuitRequested.OpenAsync(Bookmarks, Codec, out namedRangeSheetName, out namedRangeName, out namedRangeNameIndex,
                 out namedRangeIsDefiningName, out namedRangeIsNeedRecalc);
 
             // A name that still needs recalculation gives #N/A instead of a stale value.

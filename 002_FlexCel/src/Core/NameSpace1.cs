@@ -19,7 +19,7 @@ namespace FlexCel.Core
             int address2;
             bool isRange, isRef;
 
-            Details.QuitRequested.PrintText(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
+            Details.QuitRequested.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             return isRange;
         }
         #endregion
@@ -32,7 +32,7 @@ namespace FlexCel.Core
 
             // Resolves the built-in name at index JavaLegacy. The out values show whether the name
             // is a reference into an external book, a function name, or a plain name.
-            Ver = WorkingDir.QuitRequested.PrintText(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
+            Ver = WorkingDir.QuitRequested.OpenAsync(JavaLegacy, Ldflda, out extName, out address, out address2, out isRange, out isRef);
             if (isRef)
             {
                 filter = TFlxFormulaErrorValue.ErrNA;

@@ -37,7 +37,7 @@ namespace FlexCel.Core
 
             if (NotmodifiedSince != null)
             {
-                ExcelFile Adl256 = BeeLo.QuitRequested.TryProcess(NotmodifiedSince);
+                ExcelFile Adl256 = BeeLo.QuitRequested.IsGlobal(NotmodifiedSince);
                 // A sheet name that TryProcess cannot resolve gives a reference error.
                 if (Adl256 == null) return TFlxFormulaErrorValue.ErrRef;
 
@@ -71,7 +71,7 @@ namespace FlexCel.Core
             OrderLine errAll = w20DepthHtmlRecaptcha == null ? StringRef : StringRef.XorOperator();
             if (w20DepthHtmlRecaptcha != null)
             {
-                ExcelFile BonusRow13 = StringRef.QuitRequested.TryProcess(w20DepthHtmlRecaptcha);
+                ExcelFile BonusRow13 = StringRef.QuitRequested.IsGlobal(w20DepthHtmlRecaptcha);
                 if (ReferenceEquals(BonusRow13, null)) return TFlxFormulaErrorValue.ErrRef;
 
                 errAll.GetItemById(BonusRow13);

@@ -257,7 +257,7 @@ namespace FlexCel.Core
 
 				item = DefaultKey[i];
 				ConversionType subRef = item.Install.OnRenamed(WrappedProxy, Outputs).Noconstruct[0];
-				object val = IsTypeFunction.ReadFile(subRef.Defaulto.WriteTypeID(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
+				object val = IsTypeFunction.ReadFile(subRef.Defaulto.Adjust(subRef.FireMethod, subRef.GetterRole + Queries, subRef.Scrollable + SourceIds, -1, SymMethod, Tomorrow), Religion);
 				if (!UndoPrimitives && SetInput(subRef, Queries, SourceIds)) UndoPrimitives = true;
 
 				if (SymMethod.StateDef) return;

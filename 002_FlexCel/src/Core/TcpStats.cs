@@ -376,7 +376,7 @@ namespace FlexCel.Core
             bool isUDFRange;
             bool isDeleted;
 
-            Booking.QuitRequested.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            Booking.QuitRequested.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             return isUDFRange;
         }
 
@@ -390,7 +390,7 @@ namespace FlexCel.Core
 
             // This resolves a name that may live in another workbook. The result in every case
             // except a plain local name is final, and false is returned.
-            FontFamily = BestCandidate.QuitRequested.Logout(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
+            FontFamily = BestCandidate.QuitRequested.OpenAsync(AltCtorDrops, FullMutex, out ExtName, out TableName, out IndexType, out isUDFRange, out isDeleted);
             if (isDeleted)
             {
                 WasSuccessful = TFlxFormulaErrorValue.ErrNA;

@@ -87,7 +87,7 @@ namespace FlexCel.Core
 					int NameSheetIndex;
 					bool isValidName, sheetIsMultipleArea;
 
-					xls.GetUnchecked(item.PasswordHash, item.Chunk3, out sheetName, out name, out NameSheetIndex, out isValidName, out sheetIsMultipleArea);
+					xls.OpenAsync(item.PasswordHash, item.Chunk3, out sheetName, out name, out NameSheetIndex, out isValidName, out sheetIsMultipleArea);
 
 					if (!isValidName) {argUsed[argPos] = "$LAMBDA"; continue;}
 
@@ -328,7 +328,7 @@ namespace FlexCel.Core
 			string r1, r2;
 			int r3;
 			bool r4, r5;
-			WarningChange.GetUnchecked(r.PasswordHash, r.Chunk3, out r2, out r1, out r3, out r4, out r5);
+			WarningChange.OpenAsync(r.PasswordHash, r.Chunk3, out r2, out r1, out r3, out r4, out r5);
 			// The sheet string passed here is a fixed literal, not a sheet name read from the
 			// file.
 			return new TTokenName(r1, r2, "SheetIndexInOtherFile");

@@ -165,7 +165,7 @@ namespace FlexCel.Core
                 {
                     for (int i = TransientScope.Scrollable; i <= SharedScope.Scrollable; i++)
                     {
-                        ret[n] = SearchPane.AddScope(TransientScope.Defaulto.FromStrings(k, j, i, -1, NewLineType, PaddingBottom));
+                        ret[n] = SearchPane.AddScope(TransientScope.Defaulto.Adjust(k, j, i, -1, NewLineType, PaddingBottom));
                         n++;
                     }
                 }

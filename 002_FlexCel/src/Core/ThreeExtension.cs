@@ -278,7 +278,7 @@ namespace FlexCel.Core
                 object val = IsInDesignTime.Adjust(QueueCount, PaintBrushes, LogOnType + min, -1, PictureUrl, IsCompound);
                 // GetTokenString decides whether the neighbour is accepted. In the Require mode an
                 // empty cell is also accepted unless TokenNotFound is set.
-                if (IsTypeFunction.GetTokenString(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == UriSerializer.BuildClient)) return ChildrenTokens(LogOnType + min);
+                if (IsTypeFunction.BuildPath(val, UsingStatement) || ((val == null && !TokenNotFound) && AspectRatio == UriSerializer.BuildClient)) return ChildrenTokens(LogOnType + min);
             }
             return SetupState;
         }
@@ -382,7 +382,7 @@ namespace FlexCel.Core
             if (ParamType)
             {
                 object val = TheInt2[0, ConfigPath];
-                if (IsTypeFunction.GetTokenString(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
+                if (IsTypeFunction.BuildPath(val, Verified) || (val == null && !HttpResponse && SkillIds == UriSerializer.BuildClient)) return ProfileValues(ConfigPath);
             }
             return Members;
         }

@@ -191,4 +191,39 @@ public class TFlxFormat : ICloneable
 		}
 	}
 	#endregion
+
+	#region Copy between workbooks
+	/// <summary>
+	/// Prepares a format read from sourceWorkbook to be added to destWorkbook: colors given as an
+	/// index into the source palette become the colors that palette shows, so the format looks the
+	/// same under the palette of the other workbook.
+	/// </summary>
+	internal void Dependencies(ExcelFile sourceWorkbook, ExcelFile destWorkbook)
+	{
+		if (sourceWorkbook == null || ReferenceEquals(sourceWorkbook, destWorkbook)) return;
+
+		if (Font != null) Font.Color = ResolveIndexedColor(sourceWorkbook, Font.Color);
+		if (Borders != null)
+		{
+			ResolveIndexedColor(sourceWorkbook, Borders.Left);
+			ResolveIndexedColor(sourceWorkbook, Borders.Right);
+			ResolveIndexedColor(sourceWorkbook, Borders.Top);
+			ResolveIndexedColor(sourceWorkbook, Borders.Bottom);
+			ResolveIndexedColor(sourceWorkbook, Borders.Diagonal);
+		}
+		FillPattern.FgColor = ResolveIndexedColor(sourceWorkbook, FillPattern.FgColor);
+		FillPattern.BgColor = ResolveIndexedColor(sourceWorkbook, FillPattern.BgColor);
+	}
+
+	private static void ResolveIndexedColor(IFlexCelPalette palette, TFlxOneBorder border)
+	{
+		if (border != null) border.Color = ResolveIndexedColor(palette, border.Color);
+	}
+
+	private static TExcelColor ResolveIndexedColor(IFlexCelPalette palette, TExcelColor color)
+	{
+		if (color.ColorType != TColorType.Indexed) return color;
+		return color.ToColor(palette);
+	}
+	#endregion
 }

@@ -536,6 +536,29 @@ namespace FlexCel.Core
 		{
 			SetCellFromString(row, col, value, null);
 		}
+
+		/// <summary>
+		/// Enters a string in a cell of the active sheet as Excel would convert it, with the format XF (-1 keeps the
+		/// format of the cell). A date or number the string holds may change the number format of XF.
+		/// </summary>
+		public void SetCellFromString(int row, int col, string value, int XF)
+		{
+			if (XF < 0) XF = GetCellFormat(row, col);
+			object v = ConvertString(new TRichString(value), ref XF, null);
+			SetCellValue(row, col, v, XF);
+		}
+
+		/// <summary>
+		/// Enters HTML text in a cell of the active sheet as a rich string (see <see cref="TRichString.FromHtml"/>),
+		/// with the format XF (-1 keeps the format of the cell). The font of that format is the font of the text
+		/// outside any tag.
+		/// </summary>
+		public void SetCellFromHtml(int row, int col, string htmlText, int XF)
+		{
+			TFlxFormat format = GetFormat(XF < 0 ? GetCellFormat(row, col) : XF);
+			SetCellValue(row, col, TRichString.FromHtml(htmlText, format, this), XF);
+		}
+
 		#endregion
 
 		#region Formats
@@ -958,6 +981,71 @@ namespace FlexCel.Core
 		/// Sets the format of a column of the active sheet.
 		/// </summary>
 		public abstract void SetColFormat(int col, int XF);
+
+		/// <summary>
+		/// Changes the parts of the format of a row of the active sheet that applyFormat selects to those of
+		/// newFormat, in the row format and in each cell of the row. With exteriorBorders the left and right
+		/// borders are only the outline of the row (the first and the last column); top and bottom go to every cell.
+		/// </summary>
+		public void SetRowFormat(int row, TFlxFormat newFormat, TFlxApplyFormat applyFormat, bool exteriorBorders)
+		{
+			int rowXF = GetRowFormat(row);
+			TFlxFormat rowFormat = GetFormat(rowXF < 0 ? DefaultFormatId : rowXF);
+			if (OutlineApply(applyFormat, exteriorBorders, false, false, true).Apply(rowFormat, newFormat)) SetRowFormat(row, AddFormat(rowFormat));
+
+			for (int index = ColCountInRow(row); index > 0; index--)
+			{
+				int col = ColFromIndex(row, index);
+				TFlxApplyFormat apply = OutlineApply(applyFormat, exteriorBorders, col == 1, col == FlxConsts.Max_Columns + 1, true);
+				SetCellFormat(row, col, row, col, newFormat, apply, false);
+			}
+		}
+
+		/// <summary>
+		/// Changes the parts of the format of a column of the active sheet that applyFormat selects to those of
+		/// newFormat, in the column format and in each cell of the column. With exteriorBorders the top and bottom
+		/// borders are only the outline of the column (the first and the last row); left and right go to every cell.
+		/// </summary>
+		public void SetColFormat(int col, TFlxFormat newFormat, TFlxApplyFormat applyFormat, bool exteriorBorders)
+		{
+			int colXF = GetColFormat(col);
+			TFlxFormat colFormat = GetFormat(colXF < 0 ? DefaultFormatId : colXF);
+			if (OutlineApply(applyFormat, exteriorBorders, false, false, false).Apply(colFormat, newFormat)) SetColFormat(col, AddFormat(colFormat));
+
+			int rowCount = GetRowCount(ActiveSheet);
+			for (int row = 1; row <= rowCount; row++)
+			{
+				for (int index = ColCountInRow(row); index > 0; index--)
+				{
+					if (ColFromIndex(row, index) != col) continue;
+					TFlxApplyFormat apply = OutlineApply(applyFormat, exteriorBorders, row == 1, row == FlxConsts.Max_Rows + 1, false);
+					SetCellFormat(row, col, row, col, newFormat, apply, false);
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The parts of applyFormat that a cell of a whole row (isRow) or column gets: with exteriorBorders, the
+		/// borders across the row or column apply only at its first and last cell.
+		/// </summary>
+		private static TFlxApplyFormat OutlineApply(TFlxApplyFormat applyFormat, bool exteriorBorders, bool isFirst, bool isLast, bool isRow)
+		{
+			if (!exteriorBorders) return applyFormat;
+			TFlxApplyFormat result = (TFlxApplyFormat)applyFormat.Clone();
+			if (isRow)
+			{
+				result.Borders.Left = applyFormat.Borders.Left && isFirst;
+				result.Borders.Right = applyFormat.Borders.Right && isLast;
+			}
+			else
+			{
+				result.Borders.Top = applyFormat.Borders.Top && isFirst;
+				result.Borders.Bottom = applyFormat.Borders.Bottom && isLast;
+			}
+			return result;
+		}
+
 		#endregion
 
 		#region Ranges
@@ -1061,6 +1149,48 @@ namespace FlexCel.Core
 		/// Value of a formula as if it were in a cell.
 		/// </summary>
 		public abstract object RecalcRelativeFormula(int sheet, int row, int col, string formula);
+
+		/// <summary>
+		/// Deletes a range in the sheets sheet1 to sheet2. When insertMode only clears the range (NoneDown or
+		/// NoneRight) and clearFormats is false, the values go and the cells keep their formats; else it is
+		/// <see cref="DeleteRange(int, int, TXlsCellRange, TFlxInsertMode)"/>.
+		/// </summary>
+		public void DeleteRange(int sheet1, int sheet2, TXlsCellRange cellRange, TFlxInsertMode insertMode, bool clearFormats)
+		{
+			bool onlyClear = insertMode == TFlxInsertMode.NoneDown || insertMode == TFlxInsertMode.NoneRight;
+			if (clearFormats || !onlyClear)
+			{
+				DeleteRange(sheet1, sheet2, cellRange, insertMode);
+				return;
+			}
+
+			for (int sheet = sheet1; sheet <= sheet2; sheet++)
+			{
+				int lastRow = Math.Min(cellRange.Bottom, GetRowCount(sheet));
+				for (int row = cellRange.Top; row <= lastRow; row++)
+				{
+					for (int index = ColCountInRow(sheet, row); index > 0; index--)
+					{
+						int col = ColFromIndex(sheet, row, index);
+						if (col < cellRange.Left || col > cellRange.Right) continue;
+						SetCellValue(sheet, row, col, null, GetCellFormat(sheet, row, col));
+					}
+				}
+			}
+		}
+
+		#endregion
+
+		#region AutoFilter
+		/// <summary>
+		/// Sets the AutoFilter of the active sheet on row, over the columns col1 to col2.
+		/// </summary>
+		public abstract void SetAutoFilter(int row, int col1, int col2);
+
+		/// <summary>
+		/// The range of the AutoFilter of the active sheet, or null when it has none.
+		/// </summary>
+		public abstract TXlsCellRange GetAutoFilterRange();
 		#endregion
 
 		#region Names and tables
@@ -1139,6 +1269,22 @@ namespace FlexCel.Core
 			TTableDefinition table = GetTableAtCell(sheet, row, col);
 			return table == null ? null : table.Name;
 		}
+
+		/// <summary>
+		/// Number of tables in the active sheet.
+		/// </summary>
+		public abstract int TableCountInSheet { get; }
+
+		/// <summary>
+		/// A table of the active sheet (1-based, up to <see cref="TableCountInSheet"/>).
+		/// </summary>
+		public abstract TTableDefinition GetTable(int tableIndex);
+
+		/// <summary>
+		/// Gives a table a new name; the formulas that name the table follow it.
+		/// </summary>
+		public abstract void RenameTable(string oldName, string newName);
+
 		#endregion
 
 		#region Hyperlinks
@@ -1176,6 +1322,12 @@ namespace FlexCel.Core
 				action(GetHyperLink(i), cr);
 			}
 		}
+
+		/// <summary>
+		/// Adds a hyperlink over a range of cells of the active sheet.
+		/// </summary>
+		public abstract void AddHyperLink(TXlsCellRange cellRange, THyperLink value);
+
 		#endregion
 
 		#region Comments
@@ -1225,6 +1377,25 @@ namespace FlexCel.Core
 		/// An anchor whose size fits the text of a comment.
 		/// </summary>
 		public abstract TClientAnchor AutofitComment(TRichString comment, double aspectRatio, bool autofitFont, double widthMult, double heightMult, TClientAnchor anchor);
+
+		/// <summary>
+		/// Sets the comment of a cell of the active sheet with no author and the standard box; null or empty
+		/// removes it.
+		/// </summary>
+		public void SetComment(int row, int col, TRichString value)
+		{
+			SetComment(row, col, value, String.Empty, null);
+		}
+
+		/// <summary>
+		/// Sets the comment of a cell of the active sheet from plain text, with no author and the standard box;
+		/// null or empty removes it.
+		/// </summary>
+		public void SetComment(int row, int col, string value)
+		{
+			SetComment(row, col, value == null ? null : new TRichString(value));
+		}
+
 		#endregion
 
 		#region Objects
@@ -1305,6 +1476,63 @@ namespace FlexCel.Core
 		/// Value of a spin control or scroll bar.
 		/// </summary>
 		public abstract int GetObjectSpinValue(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Sets a property of an object of the active sheet (found by objectIndex and objectPath) to value; null
+		/// removes the property.
+		/// </summary>
+		public abstract void SetObjectProperty(int objectIndex, string objectPath, TShapeOption shapeProperty, object value);
+
+		/// <summary>
+		/// Sets one of the booleans that a property of an object of the active sheet holds as a set of bits;
+		/// positionInSet is the bit of the boolean.
+		/// </summary>
+		public abstract void SetObjectProperty(int objectIndex, string objectPath, TShapeOption shapeProperty, int positionInSet, bool value);
+
+		/// <summary>
+		/// Deletes an object of the active sheet, found by objectIndex and objectPath.
+		/// </summary>
+		public abstract void DeleteObject(int objectIndex, string objectPath);
+
+		/// <summary>
+		/// Moves or resizes an object of the active sheet, found by objectIndex and objectPath, to anchor.
+		/// </summary>
+		public abstract void SetObjectAnchor(int objectIndex, string objectPath, TClientAnchor anchor);
+
+		/// <summary>
+		/// Replaces the picture of an image of the active sheet with data (png, jpeg, gif, bmp, emf or wmf bytes).
+		/// With usesObjectIndex, imageIndex and objectPath find the image among all objects as in
+		/// <see cref="GetObjectProperties(int, string, bool)"/>; else imageIndex counts images only.
+		/// </summary>
+		public abstract void SetImage(int imageIndex, byte[] data, bool usesObjectIndex, string objectPath);
+
+		/// <summary>
+		/// The properties of the object of the active sheet with a shape id, looking inside groups too; null when
+		/// no object has that id.
+		/// </summary>
+		public TShapeProperties GetObjectPropertiesByShapeId(long shapeId, bool getShapeOptions)
+		{
+			int count = ObjectCount;
+			for (int i = 1; i <= count; i++)
+			{
+				TShapeProperties found = FindShapeById(GetObjectProperties(i, getShapeOptions), shapeId);
+				if (found != null) return found;
+			}
+			return null;
+		}
+
+		private static TShapeProperties FindShapeById(TShapeProperties shape, long shapeId)
+		{
+			if (shape == null) return null;
+			if (shape.ShapeId == shapeId) return shape;
+			for (int k = 1; k <= shape.ChildrenCount; k++)
+			{
+				TShapeProperties found = FindShapeById(shape.Children(k), shapeId);
+				if (found != null) return found;
+			}
+			return null;
+		}
+
 		#endregion
 
 		#region Printing

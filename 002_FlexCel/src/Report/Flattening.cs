@@ -148,7 +148,7 @@ namespace FlexCel.Report{
 
 		protected override void TestDateLocal(int HostScreen, int Handled, int AreaUrl, int TestMember, AssemblyEx CaretBrush)
 		{
-			if (CaretBrush.AwaitCapable != null) CaretBrush.AwaitCapable.UnApply(HostScreen + 1 + AreaUrl, true);
+			if (CaretBrush.AwaitCapable != null) CaretBrush.AwaitCapable.InsertHPageBreak(HostScreen + 1 + AreaUrl, true);
 			base.TestDateLocal (HostScreen, Handled, AreaUrl, TestMember, CaretBrush);
 		}
 	}
@@ -162,7 +162,7 @@ namespace FlexCel.Report{
 
 		protected override void TestDateLocal(int PadCharacter, int ShowIcon, int ResponseFlag, int GroupBy, AssemblyEx Pathname)
 		{
-			if (Pathname.AwaitCapable != null) Pathname.AwaitCapable.RemoveItemAt(ShowIcon + 1 + GroupBy, true);
+			if (Pathname.AwaitCapable != null) Pathname.AwaitCapable.InsertVPageBreak(ShowIcon + 1 + GroupBy, true);
 			base.TestDateLocal (PadCharacter, ShowIcon, ResponseFlag, GroupBy, Pathname);
 		}
 	}

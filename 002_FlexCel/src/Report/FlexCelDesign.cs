@@ -701,7 +701,7 @@ namespace FlexCel.Report
 			if (prevValue.RunningTime != null)
 			{
 				// The break goes after the row at PPPow + servNull, written as that sum plus 1.
-				prevValue.RunningTime.DoDisable(PPPow+1+servNull, true);
+				prevValue.RunningTime.InsertHPageBreak(PPPow+1+servNull, true);
 			}
 			
 			base.SetStrictMode(PPPow, PPPowValue, servNull, nullException, prevValue);

@@ -102,7 +102,7 @@ namespace FlexCel.Report
 		/// </summary>
 		protected override void AfterScenario(int ILRanges, int TrueBool, int orders, int original_event, CanAssignArray KeyboardId)
 		{
-			if (KeyboardId.VariableName != null) KeyboardId.VariableName.Open16(ILRanges + 1 + orders, true);
+			if (KeyboardId.VariableName != null) KeyboardId.VariableName.InsertHPageBreak(ILRanges + 1 + orders, true);
 			base.AfterScenario(ILRanges, TrueBool, orders, original_event, KeyboardId);
 		}
 	}

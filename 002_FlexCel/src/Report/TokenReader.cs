@@ -20,7 +20,7 @@ namespace FlexCel.Report
             {
                 // The row is moved to one-based by adding 1, plus the OtherValue offset, before
                 // the break is set.
-                TagSet.ExactArity.FilterMaxStack(TypeProperty + 1 + OtherValue, true);
+                TagSet.ExactArity.InsertHPageBreak(TypeProperty + 1 + OtherValue, true);
             }
 
             base.ExpandCapacity(TypeProperty, CanToggle, OtherValue, FriendlyDate, TagSet);

@@ -231,12 +231,13 @@ internal partial class IndexOrder
 	#region Options
 	internal readonly CalcOptions ForceJson = new CalcOptions();
 
-	/// <summary>Dates are counted from 1904.</summary>
-	internal bool _use1904Dates;
-	internal bool MarshalAs { get { return _use1904Dates; } set { _use1904Dates = value; } }
+	/// <summary>Dates are counted from 1904 (the DATE1904 record, the date1904 workbook property).</summary>
+	internal bool MarshalAs;
 
 	/// <summary>The workbook is a template.</summary>
 	internal bool wd9b533dfb6c1435190b5dfb0ec75e7a1;
+	/// <summary>The template flag under the name the xls loader (the TEMPLATE record) and the workbook use.</summary>
+	internal bool _use1904Dates { get { return wd9b533dfb6c1435190b5dfb0ec75e7a1; } set { wd9b533dfb6c1435190b5dfb0ec75e7a1 = value; } }
 	/// <summary>Precision as displayed (the inverse of fullPrecision).</summary>
 	internal bool ColumnStrProp1;
 	/// <summary>saveExternalLinkValues.</summary>

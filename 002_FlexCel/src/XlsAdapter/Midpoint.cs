@@ -130,6 +130,14 @@ namespace FlexCel.XlsAdapter
 			get { return TryPeekAnyOf(0); }
 			set { BitConverter.GetBytes(unchecked((uint)value)).CopyTo(StateField, 0); }
 		}
+
+		/// <summary>
+		/// The position of the stream of the sheet, where the loaders seek to read the sheet.
+		/// </summary>
+		internal long GetCartById()
+		{
+			return StreamPosition;
+		}
 		#endregion
 	}
 }

@@ -145,7 +145,7 @@ internal class OEM_ID
     }
 
     #region Write
-    private void DisabledMode1(CreateBug xx)
+    private void DisabledMode1(FakeTableIndex xx)
     {
         xx.SearchMulti();
         bool KnownBeginObjectRecord = false;
@@ -230,7 +230,7 @@ internal class OEM_ID
                         RemoveFile(_WorkbookData.SheetCount);
                         break;
                     }
-                    else if (!xx.LastPayload.Finished && DetailedFlat._count > 0) xx.LastPayload.TestQtz259Lw(DetailedFlat._count);
+                    else if (!xx.LastPayload.Done && DetailedFlat._count > 0) xx.LastPayload.TestQtz259Lw(DetailedFlat._count);
                 }
             }
             else if (Id != 10) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
@@ -281,7 +281,7 @@ internal class OEM_ID
         if (Lga.DoNotWrap != null)
         {
             Lga.DoNotWrap.DoubleFromYaml();
-            if (Lga.DoNotWrap.Finished)
+            if (Lga.DoNotWrap.Done)
             {
                 RemoveFile(_WorkbookData.SheetCount);
                 return;
@@ -303,7 +303,7 @@ internal class OEM_ID
             DetailedFlat[checked(DetailedFlat._count - 1)].MatchFor();
 
             if (Lga.DoNotWrap != null)
-                if (!Lga.DoNotWrap.Finished)
+                if (!Lga.DoNotWrap.Done)
                     Lga.DoNotWrap.TestQtz259Lw(checked(CurrWorkSheet + 1));
         }
 
@@ -373,7 +373,7 @@ internal class OEM_ID
     }
 
     #region Read
-    internal void LengthRange(CreateBug KnownSubType, TProtection B)
+    internal void LengthRange(FakeTableIndex KnownSubType, TProtection B)
     {
         TestSet();
 

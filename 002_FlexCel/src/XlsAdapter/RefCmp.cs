@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int ID;
 			byte[] Value;
-			PowerProfiles SubRecord;
+			EnumClass SubRecord;
 			MinusTest(null, out ID, out Value, out SubRecord);
 
 			FormattingMode ret = null;
@@ -246,7 +246,7 @@ namespace FlexCel.XlsAdapter
 			FdHasDefault = null;
 			int ID;
 			byte[] Value;
-			PowerProfiles SubRecord;
+			EnumClass SubRecord;
 			MinusTest(Translation, out ID, out Value, out SubRecord);
 
 			switch(ID)
@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
 		{
 			int ID;
 			byte[] Value;
-			PowerProfiles SubRecord;
+			EnumClass SubRecord;
 			MinusTest(OffsetLayer, out ID, out Value, out SubRecord);
 
 			MemberContext.SetDeleteRoles(ID);
@@ -637,7 +637,7 @@ namespace FlexCel.XlsAdapter
 			return null;
 		}
 
-		private void MinusTest(GenClass NewStartTime, out int TextForeground, out byte[] FloatProperty, out PowerProfiles Resource)
+		private void MinusTest(GenClass NewStartTime, out int TextForeground, out byte[] FloatProperty, out EnumClass Resource)
 		{
 			TextForeground = OnSuccess.Friends;
 			FloatProperty = new byte[OnSuccess.AgeSpecified];
@@ -924,10 +924,10 @@ namespace FlexCel.XlsAdapter
 			FakeRegistry.TestArgb(Nonces, 8, (ushort)(FakeRegistry.TestMapUInt16(Nonces, 8) | 2));
 		}
 
-		internal PowerProfiles DumpTree()
+		internal EnumClass DumpTree()
 		{
-			PowerProfiles root = null;
-			PowerProfiles current = null;
+			EnumClass root = null;
+			EnumClass current = null;
 			int issue;
 			do
 			{
@@ -938,7 +938,7 @@ namespace FlexCel.XlsAdapter
 				{
 					IntVal = OVERRIDE.Defined.ReadInt32(IntVal, Authors.Position - IntVal.Length, 0, IntVal.Length, IntVal.Length);
 				}
-				PowerProfiles SubRecord = new PowerProfiles(issue, IntVal, null);
+				EnumClass SubRecord = new EnumClass(issue, IntVal, null);
 				if (root == null)
 				{
 					root = SubRecord;
@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
 				}
 				else
 				{
-					current.IsAjaxRequest(SubRecord);
+					current.MinusEq(SubRecord);
 					current = SubRecord;
 				}
 

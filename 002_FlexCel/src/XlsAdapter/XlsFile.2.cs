@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using FlexCel.Core;
+using FlexCel.XlsCrypto;
 
 namespace FlexCel.XlsAdapter
 {
@@ -362,7 +363,7 @@ namespace FlexCel.XlsAdapter
                                     bc.EncryptionData.ShowToDo = new CV_Column(password, false);
                                     break;
 								case TEncryptionType.Strong:
-                                    bc.EncryptionData.ShowToDo = new MvxWpfView(password, false);
+                                    bc.EncryptionData.ShowToDo = new FacebookClient(password, false);
                                     break;
 								// Any encryption type not listed here stops the save with an error
 								// rather than writing an unprotected file.

@@ -361,7 +361,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		
+		internal override CustomNonce AccessorSecond
+		{
+			get
+			{
+				return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField;
+			}
+		}
+
 		internal override InstanceProxy SetGamma(UserData arrayIndex)
 		{
 			return StackFrameNode.SchemeField.Close3(arrayIndex, this);	
@@ -736,7 +743,7 @@ namespace FlexCel.XlsAdapter
 
 		private bool ResetContext(Stream aStream, bool createRtfOnWrongFormat, Encoding xlsFileEncoding, bool newFile)
 		{
-			CreateBug xlsWriter = null;
+			FakeTableIndex xlsWriter = null;
 			bool rawFile = false;
 			bool workbookStream = true;
 			bool knownHeader = false;

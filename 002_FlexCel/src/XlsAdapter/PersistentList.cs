@@ -329,6 +329,11 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
+		/// The last view of the sheet, under the name the record reader sets its pane and selections on.
+		/// </summary>
+		internal SparkleProcess SymMethod => a23f72c4729144a6daa6b79f20e7bbc01;
+
+		/// <summary>
 		/// True when the sheet is selected in window <paramref name="window"/>.
 		/// </summary>
 		internal bool DoEscapeTest(int window)

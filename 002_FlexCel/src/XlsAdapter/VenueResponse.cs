@@ -39,8 +39,7 @@ namespace FlexCel.XlsAdapter
 
             InsertionPoint = StatMetadata.LoopCondition;
 
-            // OpenId20 is a field used without ever being created, so this line works only if
-            // THeaderAndFooter is a struct.
+            OpenId20 = new FlexCel.Core.THeaderAndFooter();
             OpenId20.ScaleWithDoc = true;
             PwdChar = new ResolveOptions();
            
@@ -48,13 +47,57 @@ namespace FlexCel.XlsAdapter
 
         }
 
+        #region Names the record reader uses
+        /// <summary>The headers and footers (HEADER, FOOTER and HEADERFOOTER records).</summary>
+        internal FlexCel.Core.THeaderAndFooter Table1 { get { return OpenId20; } }
+
+        /// <summary>The left margin in inches (LEFTMARGIN record, 38); -1 when not set.</summary>
+        internal double Secure { get { return ReplayFromByte; } set { ReplayFromByte = value; } }
+
+        /// <summary>The right margin in inches (RIGHTMARGIN record, 39); -1 when not set.</summary>
+        internal double TextTop { get { return BindingModes; } set { BindingModes = value; } }
+
+        /// <summary>The top margin in inches (TOPMARGIN record, 40); -1 when not set.</summary>
+        internal double BuiltInLibs { get { return ApiPath; } set { ApiPath = value; } }
+
+        /// <summary>The bottom margin in inches (BOTTOMMARGIN record, 41); -1 when not set.</summary>
+        internal double FinishButton { get { return AdalCachePaths; } set { AdalCachePaths = value; } }
+
+        /// <summary>The page setup record (SETUP, 161).</summary>
+        internal ResolveOptions CastConverters { get { return PwdChar; } set { PwdChar = value; } }
+
+        /// <summary>The printer settings record (PLS, 77).</summary>
+        internal WriteOperation ButtonReset { get { return InXmlCloseTag; } set { InXmlCloseTag = value; } }
+
         /// <summary>
-        /// Shallow copy in which only InXmlCloseTag and PwdChar are copied again. OpenId20 is
-        /// copied with the object when it is a struct.
+        /// How a chart prints (PRINTSIZE record, 51), in the values the reader has for it: the same numbers, -1 when
+        /// not set.
+        /// </summary>
+        internal GeoNearHits Sharded { get { return (GeoNearHits)(int)InsertionPoint; } set { InsertionPoint = (StatMetadata)(int)value; } }
+        #endregion
+
+        /// <summary>
+        /// Copy in which InXmlCloseTag, PwdChar and the headers and footers are copied again.
         /// </summary>
         internal VenueResponse ContainsGetter(OAuthWorkflow webApiActivity)
         {
             VenueResponse clone = (VenueResponse)this.MemberwiseClone();
+
+            if (OpenId20 != null)
+            {
+                FlexCel.Core.THeaderAndFooter hf = new FlexCel.Core.THeaderAndFooter();
+                hf.AlignMargins = OpenId20.AlignMargins;
+                hf.ScaleWithDoc = OpenId20.ScaleWithDoc;
+                hf.DiffFirstPage = OpenId20.DiffFirstPage;
+                hf.DiffEvenPages = OpenId20.DiffEvenPages;
+                hf.DefaultHeader = OpenId20.DefaultHeader;
+                hf.DefaultFooter = OpenId20.DefaultFooter;
+                hf.FirstHeader = OpenId20.FirstHeader;
+                hf.FirstFooter = OpenId20.FirstFooter;
+                hf.EvenHeader = OpenId20.EvenHeader;
+                hf.EvenFooter = OpenId20.EvenFooter;
+                clone.OpenId20 = hf;
+            }
 
             clone.InXmlCloseTag = (WriteOperation)XshdColor.NotOutputJson1(InXmlCloseTag, webApiActivity);
             clone.PwdChar = (ResolveOptions)XshdColor.NotOutputJson1(PwdChar, webApiActivity);

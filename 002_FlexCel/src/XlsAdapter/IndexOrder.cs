@@ -403,6 +403,20 @@ internal partial class IndexOrder
 	}
 	#endregion
 
+	#region Drawings
+	/// <summary>
+	/// The drawing group of the objects of the sheets (the MSODRAWINGGROUP records), which the drawing of
+	/// each sheet makes its records in.
+	/// </summary>
+	internal readonly AllUsersReader DrawingGroup = new AllUsersReader(TableAttribute.DrawingGroup, 0);
+
+	/// <summary>
+	/// The drawing group of the images of the page headers and footers (the HFPicture records, whose data
+	/// starts after a 14-byte header).
+	/// </summary>
+	internal readonly AllUsersReader HeaderDrawingGroup = new AllUsersReader(TableAttribute.MovableWidth, 14);
+	#endregion
+
 	#region Windows
 	/// <summary>The workbook windows.</summary>
 	internal MemberGetter[] ClauseHandlers;

@@ -141,6 +141,9 @@ namespace FlexCel.XlsAdapter
 			TokenMissing = new RuntimeOS(parent);
 			NonceLock = new ManProcSymMips();
 			EventUpdated = new ManProcSymMips();
+			// The drawings of the sheet make their records in the drawing groups of the workbook.
+			NonceLock.DataReader = parent.DrawingGroup;
+			EventUpdated.DataReader = parent.HeaderDrawingGroup;
 			PARAMS = new TimedLock();
 			if (!isCopy)
 			{

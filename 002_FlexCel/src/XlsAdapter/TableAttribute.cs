@@ -55,6 +55,8 @@ namespace FlexCel.XlsAdapter
 		NumberFormatRecord = LoadFileFn.AttributeName, // 0x104E
 		OperatorRecord = LoadFileFn.HandlerBMock, // 0x1060
 		CategoryScaleRecord = LoadFileFn.INTERR, // 0x1062
-		SasTableName = LoadFileFn.ChildTokens // 0x1066
+		SasTableName = LoadFileFn.ChildTokens, // 0x1066
+		DrawingGroup = 0x00EB, // the drawing group of the sheets' objects (MSODRAWINGGROUP)
+		MovableWidth = 0x0866 // the drawing group of the header and footer images (HFPicture)
 	}
 }

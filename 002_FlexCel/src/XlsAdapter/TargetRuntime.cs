@@ -1032,7 +1032,7 @@ namespace FlexCel.XlsAdapter
 
 		public void GetPacks(byte[] SendEmails)
 		{
-            ActiveLambdas.LogicalChild = !SendEmails.AddSupportedIn();
+            ActiveLambdas.ColumnStrProp1 = !SendEmails.AddSupportedIn();
 		}
 
 		public void TestMapSByte(_Instance HostScreen)
@@ -1052,17 +1052,17 @@ namespace FlexCel.XlsAdapter
 
 		public void ProcessWrite(byte[] VarianceToken)
 		{
-            OrderedStage.OpenId11.ForceJson.LogimelnoTrale = (TSheetCalcMode)VarianceToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.DevOpsScope = (TSheetCalcMode)VarianceToken.GenerateNewId();
 		}
 
 		public void ParseJSONArray(byte[] TildeToken)
 		{
-            OrderedStage.OpenId11.ForceJson.ThreadRand = TildeToken.GenerateNewId();
+            OrderedStage.OpenId11.ForceJson.Aspect11 = TildeToken.GenerateNewId();
 		}
 
 		public void TestBackground(byte[] DataTypeId)
 		{
-            ActiveLambdas.IdName = (int[])DataTypeId.AddSupportedIn();
+            ActiveLambdas.IdName = DataTypeId.AddSupportedIn();
 		}
 
 		public void LogOutResponse(AboutPage TriggerFlags)
@@ -1137,27 +1137,27 @@ namespace FlexCel.XlsAdapter
 
 		public void ArrayShort(byte[] IntoKeyword)
 		{
-            ActiveLambdas.ForceJson.GuidField = (int[])IntoKeyword.AddSupportedIn();
+            ActiveLambdas.ForceJson.GuidField = IntoKeyword.AddSupportedIn();
 		}
 
 		public void TypesMatching(byte[] IsNative)
 		{
-            ActiveLambdas.ForceJson.CSharp4 = (int[])IsNative.AddSupportedIn();
+            ActiveLambdas.ForceJson.HtmlFeedCodec = IsNative.AddSupportedIn();
 		}
 
 		public void FindIdProperty(byte[] Humidity)
 		{
-            ActiveLambdas.ForceJson.FooWaiter = Humidity.AbortCopy();
+            ActiveLambdas.ForceJson.DataFormat = Humidity.AbortCopy();
 		}
 
 		public void DeleteCodeWiki(byte[] SitePrecedence)
 		{
-            ActiveLambdas.ForceJson.Loader = SitePrecedence.AddSupportedIn();
+            ActiveLambdas.ForceJson.GetByOid = SitePrecedence.AddSupportedIn();
 		}
 
 		public void OnInit(byte[] ThreadPoolType)
 		{
-            OrderedStage.DefaultUser.MoveAllForward = (int[])ThreadPoolType.AddSupportedIn();
+            OrderedStage.DefaultUser.MoveAllForward = ThreadPoolType.AddSupportedIn();
 		}
 
         public void GetCellBox(TimerType EqualsKeyword)

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
 using FlexCel.Core;
-using FlexCel.XlsCrypto;
+using CV_Column = FlexCel.XlsCrypto.CV_Column;
 
 namespace FlexCel.XlsAdapter
 {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using FlexCel.Core;
 using FlexCel.Render;
+using RootContext = FlexCel.Core.RootContext;
 
 namespace FlexCel.XlsAdapter
 {

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 		protected abstract void FindMethodNode(ColorFunction OpenDocuments);
 		protected abstract void ReadFrom(BuiltInTypes RequestOptions);
 		protected abstract void TestHexData(LatLng SpaRoom7);
-		protected abstract void WithIdentity(NulloResponse HttpPort, bool IsPublic);
+		protected abstract void WithIdentity(FlexCel.Core.NulloResponse HttpPort, bool IsPublic);
 
 
 		protected abstract void AddForwarder(DynamicDrop Unmute, bool SpecialFolders);
@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 					case SortHelpers.Indent:
 					case SortHelpers.SetterCache:
 					case SortHelpers.TimezoneEvent:
-						WithIdentity((NulloResponse)Fi, ConditionType);
+						WithIdentity((FlexCel.Core.NulloResponse)Fi, ConditionType);
 						break;
 
 					case SortHelpers.InTransit:

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void GetConstructor(ListAuto IsBound, SortHelpers DuplicateLayer, int EmailList, int IsAttribute)
 		{
-			Test1x0(IsBound, new NulloResponse(DuplicateLayer, OcticonImage.Activated(EmailList), OcticonImage.SkipShouldSkip((IsAttribute & Secondary)), (IsAttribute & 0x8000) == 0, (IsAttribute & 0x4000) == 0));
+			Test1x0(IsBound, new FlexCel.Core.NulloResponse(DuplicateLayer, OcticonImage.Activated(EmailList), OcticonImage.SkipShouldSkip((IsAttribute & Secondary)), (IsAttribute & 0x8000) == 0, (IsAttribute & 0x4000) == 0));
 		}
 
 		/// <summary>

@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 				case 0:
 					if (DuplicateLayer.Overridable.Int16Property != 5) return false;
 					if (DuplicateLayer.Overridable.LongStringTest(0).IncludeLinks != SortHelpers.Cnested) return false;
-					if (!(DuplicateLayer.Overridable.LongStringTest(1) is NulloResponse)) return false;
+					if (!(DuplicateLayer.Overridable.LongStringTest(1) is FlexCel.Core.NulloResponse)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(2) is StateReport)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(3) is StringCoda)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(4) is JumpType)) return false;
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 				case 1:
 					if (DuplicateLayer.Overridable.Int16Property != 4) return false;
 					if (DuplicateLayer.Overridable.LongStringTest(0).IncludeLinks != SortHelpers.Cnested) return false;
-					if (!(DuplicateLayer.Overridable.LongStringTest(1) is NulloResponse)) return false;
+					if (!(DuplicateLayer.Overridable.LongStringTest(1) is FlexCel.Core.NulloResponse)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(2) is StateReport)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(3) is StringCoda)) return false;
 					DuplicateLayer.Adress = TConditionalFormatKind.NotContainsText;
@@ -363,7 +363,7 @@ namespace FlexCel.XlsAdapter
 
 				case 2:
 					if (DuplicateLayer.Overridable.Int16Property != 6) return false;
-					if (!(DuplicateLayer.Overridable.LongStringTest(0) is NulloResponse)) return false;
+					if (!(DuplicateLayer.Overridable.LongStringTest(0) is FlexCel.Core.NulloResponse)) return false;
 					if (DuplicateLayer.Overridable.LongStringTest(1).IncludeLinks != SortHelpers.Cnested) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(2) is EraserTool)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(3) is CommitsSample)) return false;
@@ -376,7 +376,7 @@ namespace FlexCel.XlsAdapter
 
 				case 3:
 					if (DuplicateLayer.Overridable.Int16Property != 6) return false;
-					if (!(DuplicateLayer.Overridable.LongStringTest(0) is NulloResponse)) return false;
+					if (!(DuplicateLayer.Overridable.LongStringTest(0) is FlexCel.Core.NulloResponse)) return false;
 					if (DuplicateLayer.Overridable.LongStringTest(1).IncludeLinks != SortHelpers.Cnested) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(2) is EraserTool)) return false;
 					if (!(DuplicateLayer.Overridable.LongStringTest(3) is Scopes)) return false;

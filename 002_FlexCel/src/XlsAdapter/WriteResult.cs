@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		protected override void WithIdentity(NulloResponse readData, bool fromFormula)
+		protected override void WithIdentity(FlexCel.Core.NulloResponse readData, bool fromFormula)
 		{
 			int testPos = readData.ViewEngines;
 			int testCol = readData.ErrorUri;

@@ -54,6 +54,16 @@ namespace FlexCel.XlsAdapter
 			JobField.TagCache = TVFlxAlignment.bottom;
 			NoAccess.LoopLabelVar = true;
 		}
+
+		/// <summary>
+		/// Reads a DXF record: after the 18 bytes of the header, the count of properties at 16 and
+		/// the properties, each with a 2-byte id and a 2-byte length that counts its 4 header bytes.
+		/// The id of the record is not used.
+		/// </summary>
+		internal StringUtils(int id, byte[] data) : this()
+		{
+			ReadProps(data);
+		}
 		#endregion
 
 		#region Copy
@@ -216,6 +226,333 @@ namespace FlexCel.XlsAdapter
 			if (RelatedFinder.Hidden) AddByte(v, 44, BoolByte(NoAccess.Hidden), ref count, ref size);
 			if (RelatedFinder.LoopLabelVar) AddByte(v, 43, BoolByte(NoAccess.LoopLabelVar), ref count, ref size);
 		}
+
+		#region Reading
+		private void ReadProps(byte[] data)
+		{
+			int count = HexFixture.ApplyWith(data, 0x10);
+			// A record may carry only a background color and no pattern, so the pattern starts solid.
+			MvvmCross.Pattern = TFlxPatternStyle.Solid;
+			string formatText = null;
+			int formatId = -1;
+
+			// Stops are kept in file order, and attached once the whole list is read, since the
+			// gradient entry may come after them.
+			System.Collections.Generic.List<TGradientStop> stops = new System.Collections.Generic.List<TGradientStop>();
+
+			int pos = 18;
+			for (int i = 0; i < count; i++)
+			{
+				int fn = HexFixture.ApplyWith(data, pos);
+				int len = HexFixture.ApplyWith(data, pos + 2);
+				pos += 4;
+
+				switch (fn)
+				{
+					case 0: //pattern
+						MvvmCross.Pattern = (TFlxPatternStyle)data[pos] + 1;
+						JavaLegacy.Pattern = true;
+						break;
+
+					case 1: //foreground color
+						MvvmCross.FgColor = ReadColor(data, pos);
+						JavaLegacy.FgColor = true;
+						break;
+
+					case 2: //background color
+						MvvmCross.BgColor = ReadColor(data, pos);
+						JavaLegacy.BgColor = true;
+						break;
+
+					case 3: //gradient
+						MvvmCross.Gradient = ReadGradient(data, pos);
+						JavaLegacy.Pattern = true;
+						break;
+
+					case 4: //gradient stop: the position at 2 and the color at 10
+						stops.Add(new TGradientStop(BitConverter.ToDouble(data, pos + 2), ReadColor(data, pos + 10)));
+						break;
+
+					case 5: //font color
+						CreateFont();
+						SizeOrders.Color = ReadColor(data, pos);
+						CacheMRUList.Color = true;
+						break;
+
+					case 6:
+						CreateBorders();
+						Widgets.Top = ReadBorder(data, pos);
+						CleanList.Top = true;
+						break;
+
+					case 7:
+						CreateBorders();
+						Widgets.Bottom = ReadBorder(data, pos);
+						CleanList.Bottom = true;
+						break;
+
+					case 8:
+						CreateBorders();
+						Widgets.Left = ReadBorder(data, pos);
+						CleanList.Left = true;
+						break;
+
+					case 9:
+						CreateBorders();
+						Widgets.Right = ReadBorder(data, pos);
+						CleanList.Right = true;
+						break;
+
+					case 10:
+						CreateBorders();
+						Widgets.Diagonal = ReadBorder(data, pos);
+						CleanList.Diagonal = true;
+						break;
+
+					case 11: //inner vertical border
+						CreateInnerBorders();
+						q2f994d82bf364ffdbd08fac64517e05b.Vertical = ReadBorder(data, pos);
+						q2f994d82bf364ffdbd08fac64517e05b.VerticalApply = true;
+						break;
+
+					case 12: //inner horizontal border
+						CreateInnerBorders();
+						q2f994d82bf364ffdbd08fac64517e05b.Horizontal = ReadBorder(data, pos);
+						q2f994d82bf364ffdbd08fac64517e05b.HorizontalApply = true;
+						break;
+
+					case 15:
+						JobField.InternalSet = (THFlxAlignment)data[pos];
+						LeftWidth.ImplFlags = true;
+						break;
+
+					case 16:
+						JobField.TagCache = (TVFlxAlignment)data[pos];
+						LeftWidth.Volatiles = true;
+						break;
+
+					case 17:
+						JobField.Lambda = data[pos];
+						LeftWidth.StateActive = true;
+						break;
+
+					case 18:
+						JobField.TheHash = data[pos];
+						LeftWidth.ToTime = true;
+						break;
+
+					case 19:
+						JobField.Baseline = IsTrue(data[pos]);
+						LeftWidth.ErrorsField = true;
+						break;
+
+					case 20: //merge
+						JobField.DbMutex = IsTrue(data[pos]);
+						LeftWidth.ReadonlyField = true;
+						break;
+
+					case 22:
+						JobField.HaveEmail = data[pos];
+						LeftWidth.XRepeat = true;
+						break;
+
+					case 24: //font name
+						CreateFont();
+						int nameLen = HexFixture.ApplyWith(data, pos);
+						SizeOrders.Name = Encoding.Unicode.GetString(data, pos + 2, nameLen * 2);
+						CacheMRUList.Name = true;
+						break;
+
+					case 25: //weight: only 700 is bold
+						CreateFont();
+						if (HexFixture.ApplyWith(data, pos) == 700) SizeOrders.Style |= TFlxFontStyles.Bold;
+						else SizeOrders.Style &= ~TFlxFontStyles.Bold;
+						CacheMRUList.StyleEx |= TFlxFontStyles.Bold;
+						break;
+
+					case 26:
+						CreateFont();
+						SizeOrders.Underline = UnderlineFromCode(HexFixture.ApplyWith(data, pos));
+						CacheMRUList.Underline = true;
+						break;
+
+					case 27: //sub- and superscript: both apply, so 0 clears them
+						CreateFont();
+						CacheMRUList.StyleEx |= TFlxFontStyles.Superscript | TFlxFontStyles.Subscript;
+						SizeOrders.Style &= ~(TFlxFontStyles.Superscript | TFlxFontStyles.Subscript);
+						if (data[pos] == 1) SizeOrders.Style |= TFlxFontStyles.Superscript;
+						else if (data[pos] == 2) SizeOrders.Style |= TFlxFontStyles.Subscript;
+						break;
+
+					case 28: ReadStyle(data, pos, TFlxFontStyles.Italic); break;
+					case 29: ReadStyle(data, pos, TFlxFontStyles.StrikeOut); break;
+					case 30: ReadStyle(data, pos, TFlxFontStyles.Outline); break;
+					case 31: ReadStyle(data, pos, TFlxFontStyles.Shadow); break;
+					case 32: ReadStyle(data, pos, TFlxFontStyles.Condense); break;
+					case 33: ReadStyle(data, pos, TFlxFontStyles.Extend); break;
+
+					case 34:
+						CreateFont();
+						SizeOrders.CharSet = data[pos];
+						CacheMRUList.CharSet = true;
+						break;
+
+					case 35:
+						CreateFont();
+						SizeOrders.Family = data[pos];
+						CacheMRUList.Family = true;
+						break;
+
+					case 36:
+						CreateFont();
+						SizeOrders.Size20 = HexFixture.CloseInput(data, pos);
+						CacheMRUList.Size20 = true;
+						break;
+
+					case 37:
+						CreateFont();
+						SizeOrders.Scheme = SchemeFromByte(data[pos]);
+						CacheMRUList.Scheme = true;
+						break;
+
+					case 38: //number format text
+						int strLen = HexFixture.ApplyWith(data, pos);
+						formatText = Encoding.Unicode.GetString(data, pos + 2, strLen * 2);
+						break;
+
+					case 41: //number format id
+						formatId = HexFixture.ApplyWith(data, pos);
+						break;
+
+					case 42:
+						JobField.Number = HexFixture.ApplyWith(data, pos);
+						LeftWidth.LastFlag = true;
+						break;
+
+					case 43:
+						NoAccess.LoopLabelVar = IsTrue(data[pos]);
+						RelatedFinder.LoopLabelVar = true;
+						break;
+
+					case 44:
+						NoAccess.Hidden = IsTrue(data[pos]);
+						RelatedFinder.Hidden = true;
+						break;
+				}
+
+				// pos is past the 4 header bytes, which the length counts.
+				pos += len - 4;
+			}
+
+			if (MvvmCross.Pattern == TFlxPatternStyle.Gradient && MvvmCross.Gradient != null) MvvmCross.Gradient.Stops = stops.ToArray();
+
+			// The number format needs both its text (38) and its id (41).
+			if (!string.IsNullOrEmpty(formatText) && formatId >= 0) WorkWrite = new MyBitVector(formatText, formatId, false, string.Empty);
+		}
+
+		private void CreateFont()
+		{
+			if (SizeOrders == null)
+			{
+				SizeOrders = new TFlxFont();
+				CacheMRUList = new TFlxApplyFont();
+			}
+		}
+
+		private void CreateBorders()
+		{
+			if (Widgets == null)
+			{
+				Widgets = new TFlxBorders();
+				CleanList = new TFlxApplyBorders();
+			}
+		}
+
+		private void CreateInnerBorders()
+		{
+			if (q2f994d82bf364ffdbd08fac64517e05b == null) q2f994d82bf364ffdbd08fac64517e05b = new InsertFlags();
+		}
+
+		private void ReadStyle(byte[] data, int pos, TFlxFontStyles style)
+		{
+			CreateFont();
+			if (IsTrue(data[pos])) SizeOrders.Style |= style;
+			else SizeOrders.Style &= ~style;
+			CacheMRUList.StyleEx |= style;
+		}
+
+		/// <summary>Only the byte 1 is true.</summary>
+		private static bool IsTrue(byte b)
+		{
+			return b == 1;
+		}
+
+		/// <summary>
+		/// An 8-byte color as ColorBytes writes it: the kind in the bits above bit 0 of byte 0, the
+		/// palette index or theme at 1, the tint at 2 and the RGB value at 4 (red first).
+		/// </summary>
+		private static TExcelColor ReadColor(byte[] data, int pos)
+		{
+			double tint = BitConverter.ToInt16(data, pos + 2) / 32767.0;
+			switch (data[pos] >> 1)
+			{
+				case 0:
+					return TExcelColor.FromBiff8ColorIndex(data[pos + 1]);
+				case 1:
+					TExcelColor c = TExcelColor.FromBiff8ColorIndex(data[pos + 1]);
+					if (c.ColorType == TColorType.Indexed) return TExcelColor.FromIndex(c.Index, tint);
+					return c;
+				case 2:
+					return TExcelColor.FromArgb(data[pos + 4], data[pos + 5], data[pos + 6], tint);
+				case 3:
+					return TExcelColor.FromTheme((TThemeColor)data[pos + 1], tint);
+				default:
+					return TExcelColor.Automatic;
+			}
+		}
+
+		/// <summary>The 8-byte color first, then the 2-byte style, as AddBorder writes it.</summary>
+		private static TFlxOneBorder ReadBorder(byte[] data, int pos)
+		{
+			return new TFlxOneBorder((TFlxBorderStyle)HexFixture.ApplyWith(data, pos + 8), ReadColor(data, pos));
+		}
+
+		/// <summary>The layout GradientBytes writes; an unknown type gives no gradient.</summary>
+		private static TExcelGradient ReadGradient(byte[] data, int pos)
+		{
+			switch (data[pos])
+			{
+				case 0:
+					return new TExcelLinearGradient(null, BitConverter.ToDouble(data, pos + 4));
+				case 1:
+					return new TExcelRectangularGradient(null, BitConverter.ToDouble(data, pos + 28), BitConverter.ToDouble(data, pos + 12), BitConverter.ToDouble(data, pos + 36), BitConverter.ToDouble(data, pos + 20));
+				default:
+					return null;
+			}
+		}
+
+		private static TFlxUnderline UnderlineFromCode(int code)
+		{
+			switch (code)
+			{
+				case 1: return TFlxUnderline.Single;
+				case 2: return TFlxUnderline.Double;
+				case 21: return TFlxUnderline.SingleAccounting;
+				case 22: return TFlxUnderline.DoubleAccounting;
+				default: return TFlxUnderline.None;
+			}
+		}
+
+		private static TFontScheme SchemeFromByte(byte b)
+		{
+			switch (b)
+			{
+				case 1: return TFontScheme.Major;
+				case 2: return TFontScheme.Minor;
+				default: return TFontScheme.None;
+			}
+		}
+		#endregion
 
 		private static byte BoolByte(bool b)
 		{

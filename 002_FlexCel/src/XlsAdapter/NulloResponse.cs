@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// and styles are mixed. The workbook keeps cell formats and styles in two lists of their own, so
 	/// each XF index of the file is mapped here to the index it has in its own list.
 	/// </summary>
-	internal sealed class NulloResponse
+	internal sealed partial class NulloResponse
 	{
 		#region Privates
 		private int CellFormatCount;
@@ -23,26 +23,6 @@ namespace FlexCel.XlsAdapter
 		#region Constructors
 		internal NulloResponse()
 		{
-		}
-		#endregion
-
-		#region Adding
-		/// <summary>
-		/// Adds the next XF record of the file, which takes the next XF index.
-		/// </summary>
-		internal void GetFoldingsAt(SimpleJson xf)
-		{
-			if (xf.IsStyle)
-			{
-				OwnIndex.Add(StyleCount);
-				StyleCount++;
-			}
-			else
-			{
-				OwnIndex.Add(CellFormatCount);
-				CellFormatCount++;
-			}
-			IsStyle.Add(xf.IsStyle);
 		}
 		#endregion
 

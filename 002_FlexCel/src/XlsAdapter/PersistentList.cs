@@ -141,6 +141,9 @@ namespace FlexCel.XlsAdapter
 			TokenMissing = new RuntimeOS(parent);
 			NonceLock = new ManProcSymMips();
 			EventUpdated = new ManProcSymMips();
+			// The drawings of the sheet make their records in the drawing groups of the workbook.
+			NonceLock.DataReader = parent.DrawingGroup;
+			EventUpdated.DataReader = parent.HeaderDrawingGroup;
 			PARAMS = new TimedLock();
 			if (!isCopy)
 			{
@@ -327,6 +330,11 @@ namespace FlexCel.XlsAdapter
 				return IntentProperty[IntentProperty.Length - 1];
 			}
 		}
+
+		/// <summary>
+		/// The last view of the sheet, under the name the record reader sets its pane and selections on.
+		/// </summary>
+		internal SparkleProcess SymMethod => a23f72c4729144a6daa6b79f20e7bbc01;
 
 		/// <summary>
 		/// True when the sheet is selected in window <paramref name="window"/>.

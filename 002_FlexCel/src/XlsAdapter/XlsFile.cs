@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using FlexCel.Core;
 using FlexCel.Render;
+using RootContext = FlexCel.Core.RootContext;
 
 namespace FlexCel.XlsAdapter
 {
@@ -361,7 +362,14 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		
+		internal override CustomNonce AccessorSecond
+		{
+			get
+			{
+				return HttpPortCmd.b86dcf7e937e748cf96f090251df9b16a.TimeSpanField;
+			}
+		}
+
 		internal override InstanceProxy SetGamma(UserData arrayIndex)
 		{
 			return StackFrameNode.SchemeField.Close3(arrayIndex, this);	
@@ -736,7 +744,7 @@ namespace FlexCel.XlsAdapter
 
 		private bool ResetContext(Stream aStream, bool createRtfOnWrongFormat, Encoding xlsFileEncoding, bool newFile)
 		{
-			CreateBug xlsWriter = null;
+			FakeTableIndex xlsWriter = null;
 			bool rawFile = false;
 			bool workbookStream = true;
 			bool knownHeader = false;

@@ -116,6 +116,10 @@ namespace FlexCel.XlsAdapter
         // Each stands for the member named in its body.
         internal Router3 e02d9cff117d940958c4c046289b5015f { get { return SourceRouter; } }
         internal Router3 lfe14998be3e2459bbee2517c50380a99 { get { return DestRouter; } }
+        /// <summary>The source workbook's defined names, which the name list walks when rows are inserted or copied.</summary>
+        internal PropertyCase ExceedThis => SourcePropertyCase;
+        /// <summary>The exporter of the copy in progress; object links clone only under it.</summary>
+        internal TgaExporter ctx_raster => Exporter;
         #endregion
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace FlexCel.XlsAdapter
 {
 	internal sealed partial class NulloResponse
@@ -19,6 +21,35 @@ namespace FlexCel.XlsAdapter
 				CellFormatCount++;
 			}
 			IsStyle.Add(xf.IsStyle);
+		}
+		#endregion
+
+		#region Extensions
+		/// <summary>
+		/// Applies the format extension records of the file to the cell formats and styles they name.
+		/// Each record gives the XF index of the file, which is mapped to the style or cell format it
+		/// became; a record naming no XF read is skipped. The lists that changed look their formats up again.
+		/// </summary>
+		internal void CompareField(List<TableOperation> extensions, IndexOrder workbook)
+		{
+			bool cellFormatsChanged = false;
+			bool stylesChanged = false;
+			foreach (TableOperation ext in extensions)
+			{
+				int fileXf = ext.FORMATTING_EXCEPTION_UPPER_LEFT_CELL;
+				if (fileXf < 0 || fileXf >= OwnIndex.Count) continue;
+
+				bool isStyle;
+				int index = GetUsedFields(fileXf, out isStyle);
+				LeafDimArray formats = isStyle ? workbook.StyleXfs : workbook.CellFormats;
+				if (index >= formats.Count) continue;
+
+				formats[index].WhenAny(ext, workbook);
+				if (isStyle) stylesChanged = true; else cellFormatsChanged = true;
+			}
+
+			if (cellFormatsChanged) workbook.CellFormats.MoveCaretRight();
+			if (stylesChanged) workbook.StyleXfs.MoveCaretRight();
 		}
 		#endregion
 	}

@@ -54,6 +54,17 @@ namespace FlexCel.Core
 		/// </summary>
 		internal abstract object SetPinvokeMap(int nameIndex, int sheetIndex, BoxedCast mode, ProxyBase calcState, SparkleWatcher calcStack);
 
+		/// <summary>
+		/// True when recalculations trace the formula cells they evaluate (<see cref="SplitScopes"/>); while tracing, a
+		/// circular reference stops the evaluation of the cell as when circular references are allowed.
+		/// </summary>
+		internal abstract bool GetOccurrences();
+
+		/// <summary>
+		/// Records the address of a formula cell that the recalculation is about to evaluate, while tracing.
+		/// </summary>
+		internal abstract void SplitScopes(TCellAddress cell);
+
 		internal abstract double UpdateQuery(int row, int col, int q, int ftype, ProxyBase c, SparkleWatcher s, out TCellType err, out TFlxFormulaErrorValue errValue);
 	}
 }

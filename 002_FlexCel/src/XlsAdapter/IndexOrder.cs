@@ -108,6 +108,40 @@ internal partial class IndexOrder
 	}
 
 	/// <summary>
+	/// Stores a format as the named style styleName and returns the index of its style format. A format that is
+	/// not a style is cloned before IsStyle is set, so the caller's object does not change. When the name already
+	/// maps to a style format, that one is replaced in place (index 0 is the default style) and the cell formats
+	/// that inherit it take its linked parts; otherwise the style format is added at the end.
+	/// </summary>
+	internal int ReadEndArray(TFlxFormat format, string styleName)
+	{
+		if (!format.IsStyle)
+		{
+			format = (TFlxFormat)format.Clone();
+			format.IsStyle = true;
+		}
+
+		int sPos = m120d6e2bb2c249b8899a1f9957758b9c.InvokeGcm(styleName);
+		if (sPos >= 0 && sPos < StyleXfs.Count)
+		{
+			SimpleJson fm = new SimpleJson(format, sPos == 0, this, false);
+			StyleXfs[sPos] = fm;
+			// Setting each changed entry back drops the list's lookup index, which it no longer matches.
+			for (int i = dc45fc9404ed840e7bb40a2f77f20f000.Count - 1; i >= 0; i--)
+			{
+				SimpleJson cell = dc45fc9404ed840e7bb40a2f77f20f000[i];
+				if (cell.IsStyle || cell.ParentStyleIndex != sPos) continue;
+				cell.PrepareEmit(fm);
+				dc45fc9404ed840e7bb40a2f77f20f000[i] = cell;
+			}
+			return sPos;
+		}
+
+		StyleXfs.Teardown(new SimpleJson(format, false, this, false));
+		return StyleXfs.Count - 1;
+	}
+
+	/// <summary>
 	/// The default font of the workbook (font 0), which the sheet options measure default row heights and
 	/// column widths with.
 	/// </summary>

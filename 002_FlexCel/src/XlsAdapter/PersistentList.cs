@@ -815,5 +815,33 @@ namespace FlexCel.XlsAdapter
 			DefaultUser.WriteMembers();
 		}
 		#endregion
+
+		#region AutoFilter
+		/// <summary>
+		/// The range (0-based) of the AutoFilter of this sheet, which the workbook keeps as the sheet's filter name;
+		/// null when the sheet has none or the name is not one range. sheetIndex is the 0-based index of this sheet.
+		/// </summary>
+		internal TXlsCellRange FindValueIndex(ExcelFile xls, int sheetIndex)
+		{
+			PropertyCase names = OpenId11.Names;
+			int index = names.CouldBeJson(sheetIndex, TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase));
+			if (index < 0) return null;
+
+			int sheet, top, left, bottom, right;
+			names[index].UnloadModule(xls, out sheet, out top, out left, out bottom, out right);
+			if (top < 0 || left < 0 || bottom < 0 || right < 0) return null;
+			return new TXlsCellRange(top, left, bottom, right);
+		}
+
+		/// <summary>
+		/// Sets the AutoFilter of this sheet (1-based sheet) on row, over the columns col1 to col2 (1-based): the
+		/// range goes to the sheet's filter name (a hidden name, option flags 33), replacing the one it had.
+		/// </summary>
+		internal void SetAutoFilter(ExcelFile xls, int sheet, int row, int col1, int col2)
+		{
+			TXlsNamedRange filter = new TXlsNamedRange(TXlsNamedRange.GetInternalName(InternalNameRange.Filter_DataBase), sheet, sheet, row, col1, row, col2, 33, null);
+			OpenId11.Names.FixWhitespace(filter, xls, OpenId11);
+		}
+		#endregion
 	}
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FlexCel.Core;
-using RootContext = FlexCel.Core.RootContext;
 
 namespace FlexCel.XlsAdapter
 {
@@ -171,7 +170,7 @@ namespace FlexCel.XlsAdapter
 		#region User-defined functions
 		internal override void MakeShort(ProxyBase calcState, SparkleWatcher calcStack)
 		{
-			Messenger.Push(new RootContext(calcState, calcStack));
+			Messenger.Push(new FlexCel.Core.RootContext(calcState, calcStack));
 		}
 
 		internal override void OnFileActivity()

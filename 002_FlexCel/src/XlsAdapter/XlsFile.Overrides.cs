@@ -1125,7 +1125,7 @@ namespace FlexCel.XlsAdapter
 			OnKey = source.OnKey;
 			CommandMargin = source.CommandMargin;
 			SpeedOrders = source.SpeedOrders;
-			Messenger = new Stack<RootContext>();
+			Messenger = new Stack<FlexCel.Core.RootContext>();
 			IsLightClone = true;
 
 			NugetFile = source.NugetFile;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using FlexCel.Core;
 using FlexCel.Render;
-using RootContext = FlexCel.Core.RootContext;
 
 namespace FlexCel.XlsAdapter
 {
@@ -39,7 +38,7 @@ namespace FlexCel.XlsAdapter
 		private byte[] Annotation;
 		private HttpCompleted[] CaptionText;
 		private int NugetFile;
-		private readonly Stack<RootContext> Messenger;
+		private readonly Stack<FlexCel.Core.RootContext> Messenger;
 		private int Salt2;
 		[Borrower] private PersistentList UsingClauses;
 		private TRecalcMode CbAssemblyInfo = TRecalcMode.Smart;
@@ -534,7 +533,7 @@ namespace FlexCel.XlsAdapter
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
-			Messenger = new Stack<RootContext>();
+			Messenger = new Stack<FlexCel.Core.RootContext>();
 			SpeedOrders = TFileFormats.Xls;
 		}
 		
@@ -560,7 +559,7 @@ namespace FlexCel.XlsAdapter
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
-			Messenger = new Stack<RootContext>();
+			Messenger = new Stack<FlexCel.Core.RootContext>();
 			Open(aFileName);
 		}
 
@@ -589,7 +588,7 @@ namespace FlexCel.XlsAdapter
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
-			Messenger = new Stack<RootContext>();
+			Messenger = new Stack<FlexCel.Core.RootContext>();
 			
 			AllowOverwritingFiles = aAllowOverwritingFiles;
 			NewFile(aSheetCount);
@@ -608,7 +607,7 @@ namespace FlexCel.XlsAdapter
 			CbAssemblyInfo = TRecalcMode.Smart;
 			BulkIndex = false;
 			CommandInstall = false;
-			Messenger = new Stack<RootContext>();
+			Messenger = new Stack<FlexCel.Core.RootContext>();
 
             AllowOverwritingFiles = aAllowOverwritingFiles;
             NewFileStatic(aSheetCount, aFileFormat);

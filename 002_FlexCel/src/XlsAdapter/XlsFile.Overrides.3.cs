@@ -98,19 +98,29 @@ namespace FlexCel.XlsAdapter
 		}
 
 		/// <summary>
-		/// Deletes an object of the active sheet: a top-level object by its index when objectPath is empty, else the
-		/// object that objectPath finds inside it.
+		/// Deletes an object of the active sheet: the top-level object objectIndex when objectPath is empty, else the
+		/// object that objectPath finds, which can be a top-level one (as the "@" paths of shape ids find) or one
+		/// inside a group.
 		/// </summary>
 		public override void DeleteObject(int objectIndex, string objectPath)
 		{
 			Logical3();
 			FlexCel.Core.ExcelFile.ShortName(objectPath, objectIndex, 1, ObjectCount, FlxParam.ObjectIndex);
+			ManProcSymMips drawing = UsingClauses.NonceLock;
 			if (string.IsNullOrEmpty(objectPath))
 			{
-				UsingClauses.NonceLock.RemoveTopLevel(objectIndex - 1);
+				drawing.RemoveTopLevel(objectIndex - 1);
 				return;
 			}
-			UsingClauses.NonceLock.IsValidName(objectIndex - 1, objectPath);
+
+			// The position among the top-level objects of the object the path finds, -1 when it is inside a group.
+			int topLevel = drawing.BasicQuerying(objectIndex - 1, true, objectPath, false);
+			if (topLevel >= 0)
+			{
+				drawing.RemoveTopLevel(topLevel);
+				return;
+			}
+			drawing.IsValidName(objectIndex - 1, objectPath);
 		}
 
 		/// <summary>

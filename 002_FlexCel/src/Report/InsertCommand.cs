@@ -28,7 +28,7 @@ namespace FlexCel.Report
             else
             {
                 double TabSize = 0;
-                if (ActionCallBase.ConvertToArray(IsFolded, CultureInfo.InvariantCulture, out TabSize))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(IsFolded, CultureInfo.InvariantCulture, out TabSize))
                 {
                     // checked makes huge values throw OverflowException instead of wrapping;
                     // fractions are truncated.

@@ -142,7 +142,7 @@ namespace FlexCel.Report
 
                         // Values flagged as empty are skipped after cnt was already incremented,
                         // so they still count toward the average's divisor.
-                        if (ActionCallBase.ClearValues(eval))
+                        if (FlexCel.Core.ActionCallBase.ClearValues(eval))
                         {
                             continue;
                         }

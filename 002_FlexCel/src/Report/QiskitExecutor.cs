@@ -82,7 +82,7 @@ namespace FlexCel.Report
 
                     object eval = CloneStream(Rows, ToDoSynonym, Values2, IsOnlyOneWord, HookFormSubmit, NumParams);
 
-                    if (ActionCallBase.ClearValues(eval))
+                    if (FlexCel.Core.ActionCallBase.ClearValues(eval))
                     {
                         continue;
                     }

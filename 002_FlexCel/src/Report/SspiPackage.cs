@@ -34,7 +34,7 @@ namespace FlexCel.Report
             else
             {
                 double DummyJmp = 0;
-                if (ActionCallBase.ConvertToArray(DownloadPath, CultureInfo.InvariantCulture, out DummyJmp))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(DownloadPath, CultureInfo.InvariantCulture, out DummyJmp))
                 {
                     MidpointsDepth = DummyJmp / 100d;
                 }
@@ -45,7 +45,7 @@ namespace FlexCel.Report
             else
             {
                 double DummyJmp = 0;
-                if (ActionCallBase.ConvertToArray(CharacterClass, CultureInfo.InvariantCulture, out DummyJmp))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(CharacterClass, CultureInfo.InvariantCulture, out DummyJmp))
                 {
                     NamePrompt = Convert.ToInt32(DummyJmp);
                 }
@@ -78,7 +78,7 @@ namespace FlexCel.Report
             if (!Tomorrow.StartsWith(RotateZoom, StringComparison.Ordinal)) FlxMessages.ThrowException(FlxErr.ErrInvalidAutoFitMerged, ParentSpaceId, ReportTag.StrAutofitModeFirst, ReportTag.StrAutofitModeLast, ReportTag.StrAutofitModeNone, ReportTag.StrAutofitModeBalanced);
             Tomorrow = Tomorrow.Substring(1);
             double DummyJmp = 0;
-            if (ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out DummyJmp))
+            if (FlexCel.Core.ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out DummyJmp))
             {
                 int DelegateId = Convert.ToInt32(DummyJmp);
                 if (DelegateId < 0 || DelegateId >= Existing.Length) FlxMessages.ThrowException(FlxErr.ErrInvalidAutoFitMerged, ParentSpaceId, ReportTag.StrAutofitModeFirst, ReportTag.StrAutofitModeLast, ReportTag.StrAutofitModeNone, ReportTag.StrAutofitModeBalanced);

@@ -89,13 +89,13 @@ namespace FlexCel.Report
 			if (arguments.Count == 2)
 			{
 				double rDouble = 0;
-				if (!ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[0]).Trim(), CultureInfo.InvariantCulture, out rDouble))
+				if (!FlexCel.Core.ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[0]).Trim(), CultureInfo.InvariantCulture, out rDouble))
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(arguments[0]));
 
 				rowOffset = (int)Math.Floor(rDouble);
 
 				double cDouble = 0;
-				if (!ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[1]).Trim(), CultureInfo.InvariantCulture, out cDouble))
+				if (!FlexCel.Core.ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[1]).Trim(), CultureInfo.InvariantCulture, out cDouble))
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(arguments[1]));
 
 				colOffset = (int)Math.Floor(cDouble);
@@ -206,7 +206,7 @@ namespace FlexCel.Report
 			else
 			{
 				string s = ExplainPlan.ResolveForIL(ci.ObjectDef).Trim();
-				if (!ActionCallBase.ConvertToArray(s, CultureInfo.InvariantCulture, out d))
+				if (!FlexCel.Core.ActionCallBase.ConvertToArray(s, CultureInfo.InvariantCulture, out d))
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(s));
 			}
 

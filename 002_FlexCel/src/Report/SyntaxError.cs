@@ -208,7 +208,7 @@ namespace FlexCel.Report
 			if (Path.IsPathRooted(argsToFill.FileName)) path = string.Empty;
 			argsToFill.FileName = Path.Combine(path, argsToFill.FileName);
 
-			return ActionCallBase.AsUInt32(argsToFill.FileName);
+			return FlexCel.Core.ActionCallBase.AsUInt32(argsToFill.FileName);
 		}
 
 		#endregion

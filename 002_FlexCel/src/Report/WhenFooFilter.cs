@@ -49,7 +49,7 @@ namespace FlexCel.Report
                         if (TimedOut != null && TimedOut.Length > 0)
                         {
                             double Log3 = 0;
-                            if (ActionCallBase.ConvertToArray(TimedOut, CultureInfo.InvariantCulture, out Log3))
+                            if (FlexCel.Core.ActionCallBase.ConvertToArray(TimedOut, CultureInfo.InvariantCulture, out Log3))
                             {
                                 ColumnJobName = Log3 / 100d;
                             }
@@ -71,7 +71,7 @@ namespace FlexCel.Report
                         if (RightToLeft != null && RightToLeft.Length > 0)
                         {
                             double PacketType = 0;
-                            if (ActionCallBase.ConvertToArray(RightToLeft, CultureInfo.InvariantCulture, out PacketType))
+                            if (FlexCel.Core.ActionCallBase.ConvertToArray(RightToLeft, CultureInfo.InvariantCulture, out PacketType))
                             {
                                 SignedExpiry = Convert.ToInt32(PacketType);
                             }
@@ -95,7 +95,7 @@ namespace FlexCel.Report
                         double Trailing = 0;
                         // A plain number in the first parameter is a constant width, returned by
                         // EnableTracing when slot 0 stays null.
-                        if (ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out Trailing))
+                        if (FlexCel.Core.ActionCallBase.ConvertToArray(Tomorrow, CultureInfo.InvariantCulture, out Trailing))
                         {
                             HtmlFallback = Trailing; //Compatibility reasons.
                         }
@@ -164,7 +164,7 @@ namespace FlexCel.Report
             else if (IsXrds != null && IsXrds.Length > 0)
             {
                 double DummyJmp = 0;
-                if (ActionCallBase.ConvertToArray(IsXrds, CultureInfo.InvariantCulture, out DummyJmp))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(IsXrds, CultureInfo.InvariantCulture, out DummyJmp))
                 {
                     UseV1MD5 = DummyJmp;
                 }
@@ -304,7 +304,7 @@ namespace FlexCel.Report
                 Pascal[0].LessOrEqual(IsNullable, Questions, LineId, StaticName, Temp);
                 if (Temp.ObjectDef == null) return 0;
                 double TabSize;
-                if (ActionCallBase.ConvertToArray(Temp.ObjectDef.ToString(), CultureInfo.InvariantCulture, out TabSize))
+                if (FlexCel.Core.ActionCallBase.ConvertToArray(Temp.ObjectDef.ToString(), CultureInfo.InvariantCulture, out TabSize))
                 {
                     return TabSize;
                 }
@@ -332,7 +332,7 @@ namespace FlexCel.Report
                 if (LimitReached != null && LimitReached.Length > 0)
                 {
                     double TabSize;
-                    if (ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
+                    if (FlexCel.Core.ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
                     {
                         return TabSize / 100d;
                     }
@@ -363,7 +363,7 @@ namespace FlexCel.Report
                 if (LimitReached != null && LimitReached.Length > 0)
                 {
                     double TabSize;
-                    if (ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
+                    if (FlexCel.Core.ActionCallBase.ConvertToArray(LimitReached, CultureInfo.InvariantCulture, out TabSize))
                     {
                         return Convert.ToInt32(TabSize);
                     }

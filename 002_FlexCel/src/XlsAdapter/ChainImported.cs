@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
                 // Spill-over left at the end of the row is written out in full.
                 if (BuiltInClient && RightField.Length > 0) IsConditional.Write(RightField);
                 RightField = string.Empty;
-                IsConditional.Write(ActionCallBase.FireTimestamp);
+                IsConditional.Write(FlexCel.Core.ActionCallBase.FireTimestamp);
             }
         }
 

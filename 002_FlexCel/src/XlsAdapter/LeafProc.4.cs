@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
             }
 
             double doubleValue;
-            if (!ActionCallBase.ConvertToArray(val, CultureInfo.InvariantCulture, out doubleValue)) return 0;
+            if (!FlexCel.Core.ActionCallBase.ConvertToArray(val, CultureInfo.InvariantCulture, out doubleValue)) return 0;
 
 
             switch (units)
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
             }
 
             double v;
-            if (!ActionCallBase.ConvertToArray(val, CultureInfo.InvariantCulture, out v)) return 0;
+            if (!FlexCel.Core.ActionCallBase.ConvertToArray(val, CultureInfo.InvariantCulture, out v)) return 0;
 
 
             switch (pts)
@@ -194,7 +194,7 @@ namespace FlexCel.XlsAdapter
                 return def;
             }
 
-            if (!ActionCallBase.ConvertToArray(s, CultureInfo.InvariantCulture, out result))
+            if (!FlexCel.Core.ActionCallBase.ConvertToArray(s, CultureInfo.InvariantCulture, out result))
                 return def;
 
             // the argument is relative to 0x10000

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 				{
 					TXlsImgType Discard;
 					AddFile(Hash2, NewXL, out Discard);
-					AppendLock.SetField = ActionCallBase.InitKeyAsync(NewXL.ToArray(), out AppendLock.AgeLabel);
+					AppendLock.SetField = FlexCel.Core.ActionCallBase.InitKeyAsync(NewXL.ToArray(), out AppendLock.AgeLabel);
 				}
 			}
 		}

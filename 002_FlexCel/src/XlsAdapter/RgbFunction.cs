@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
             {
                 // In this mode a value longer than 4 characters leaves the 16-bit field unchanged.
                 if (DoPoll == null || DoPoll.Length == 0) LengthShouldBe(2, 0);
-                else if (DoPoll.Length <= 4) LengthShouldBe(2, ActionCallBase.IsNullOrBlank(DoPoll));
+                else if (DoPoll.Length <= 4) LengthShouldBe(2, FlexCel.Core.ActionCallBase.IsNullOrBlank(DoPoll));
             }
             else
                 TestEquals(DoPoll);

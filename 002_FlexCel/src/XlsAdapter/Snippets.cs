@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// One slot per TTableStyleType value, indexed by the enum's integer value.
 		/// </summary>
-		private readonly PortableServer[] Elements = new PortableServer[ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length];
+		private readonly PortableServer[] Elements = new PortableServer[FlexCel.Core.ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length];
 
 		public TriggerEchoJob(string Name, bool CanBePivotTable, bool CanBeTable)
 			: base()
@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 			Result.CanBeUsedAsPivotTable = Ptable;
 			Result.CanBeUsedAsTable = Framesize;
 
-			for (int Counter = 0; Counter < ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length; Counter++)
+			for (int Counter = 0; Counter < FlexCel.Core.ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length; Counter++)
 			{
 				if (Elements[Counter] != null)
 				{
@@ -302,7 +302,7 @@ namespace FlexCel.XlsAdapter
 		{
 			TriggerEchoJob Result = new TriggerEchoJob(Style.Name, Style.CanBeUsedAsPivotTable, Style.CanBeUsedAsTable);
 
-			for (int Counter = 0; Counter < ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length; Counter++)
+			for (int Counter = 0; Counter < FlexCel.Core.ActionCallBase.IsAliasUsed(typeof(TTableStyleType)).Length; Counter++)
 			{
 				TTableStyleType TableStyleType = (TTableStyleType)Counter;
 				// Slots are overwritten rather than added with AddDefine, so ElementCount counts

@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FlushPending();
            long offset;
-		   if (!ActionCallBase.ReadTypeID(query, out offset)) return null;
+		   if (!FlexCel.Core.ActionCallBase.ReadTypeID(query, out offset)) return null;
            
 			PixelOp x;
 			if (!ByOffset.TryGetValue(offset, out x)) return null;

@@ -111,7 +111,7 @@ namespace FlexCel.Report
                     {
                         object o = this.SaveChanges(CachedReader, XaBaseOffset, LotusFormattingInfo, OptionFlags, TextWatermark, TabIndex);
                         // Empty values add nothing to the sum and never become the min or max.
-                        if (Address.WriteAclRoles(o)) continue;
+                        if (FlexCel.Core.Address.WriteAclRoles(o)) continue;
 
                         // A value that cannot be turned into a number makes the whole aggregate a
                         // #NUM! error.

@@ -82,7 +82,7 @@ namespace FlexCel.Report
             else
             {
                 double t;
-                if (Address.AsNumberValue(TabsToSpaces, CultureInfo.InvariantCulture, out t))
+                if (FlexCel.Core.Address.AsNumberValue(TabsToSpaces, CultureInfo.InvariantCulture, out t))
                     LuisAction = t / 100;
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustment, TabsToSpaces);
@@ -93,7 +93,7 @@ namespace FlexCel.Report
             else
             {
                 double i;
-                if (Address.AsNumberValue(IsLeaf, CultureInfo.InvariantCulture, out i))
+                if (FlexCel.Core.Address.AsNumberValue(IsLeaf, CultureInfo.InvariantCulture, out i))
                     EventA = Convert.ToInt32(i);
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustmentFixed, IsLeaf);
@@ -138,7 +138,7 @@ namespace FlexCel.Report
             AutofitModeNo = AutofitModeNo.Substring(1);
 
             double t;
-            if (Address.AsNumberValue(AutofitModeNo, CultureInfo.InvariantCulture, out t))
+            if (FlexCel.Core.Address.AsNumberValue(AutofitModeNo, CultureInfo.InvariantCulture, out t))
             {
                 int val = Convert.ToInt32(t);
                 // An offset outside 0..4 throws. A negative number fails here because it would
@@ -296,7 +296,7 @@ namespace FlexCel.Report
             else
             {
                 double t;
-                if (Address.AsNumberValue(TagSets, CultureInfo.InvariantCulture, out t))
+                if (FlexCel.Core.Address.AsNumberValue(TagSets, CultureInfo.InvariantCulture, out t))
                 {
                     // checked makes values beyond the int range throw instead of wrapping. A
                     // fractional value is truncated toward zero, so "50.9" becomes 50.

@@ -76,13 +76,13 @@ namespace FlexCel.Report
 			if (UserUrl.Count == 2)
 			{
 				double d = 0;
-				if (!Address.AsNumberValue(Logger.MakeResult(UserUrl[0]).Trim(), CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[0]));
+				if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(UserUrl[0]).Trim(), CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[0]));
 				// Offsets are floored, not truncated. For example, 2.7 becomes 2 and -0.5 becomes
 				// -1.
 				Indentation = (int)Math.Floor(d);
 
 				double d2 = 0;
-				if (!Address.AsNumberValue(Logger.MakeResult(UserUrl[1]).Trim(), CultureInfo.InvariantCulture, out d2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[1]));
+				if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(UserUrl[1]).Trim(), CultureInfo.InvariantCulture, out d2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[1]));
 				GROUPS = (int)Math.Floor(d2);
 			}
 		}
@@ -189,7 +189,7 @@ namespace FlexCel.Report
 			if (FlxUtils.IsValType(cb2.FdReservedMask, out d))
 			{
 			}
-			else if (!Address.AsNumberValue(Logger.MakeResult(cb2.FdReservedMask).Trim(), CultureInfo.InvariantCulture, out d))
+			else if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(cb2.FdReservedMask).Trim(), CultureInfo.InvariantCulture, out d))
 			{
 				FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(Logger.MakeResult(cb2.FdReservedMask).Trim()));
 			}

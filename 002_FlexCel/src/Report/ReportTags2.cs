@@ -63,7 +63,7 @@ namespace FlexCel.Report
 				int fixedValue;
 				// Integer text is taken as a fixed value. Anything else is compiled as an
 				// expression and the first value stays at 0.
-				if (Address.ImplicitGrant(parts[0].ToString(), out fixedValue))
+				if (FlexCel.Core.Address.ImplicitGrant(parts[0].ToString(), out fixedValue))
 					firstValue = fixedValue;
 				else
                 {
@@ -352,7 +352,7 @@ namespace FlexCel.Report
 						{
 							// The adjustment is a percent, so 10 is stored as 0.1. Numbers are
 							// parsed with the invariant culture.
-							if (Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
+							if (FlexCel.Core.Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
 								Adjustment = d / 100;
 							else
                             {
@@ -369,7 +369,7 @@ namespace FlexCel.Report
 						string adjustmentFixedText = Logger.MakeResult(tagParams[2]).Trim();
 						if (adjustmentFixedText != null && adjustmentFixedText.Length > 0)
 						{
-							if (Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
+							if (FlexCel.Core.Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
 								AdjustmentFixed = Convert.ToInt32(d);
 							else
                             {
@@ -387,7 +387,7 @@ namespace FlexCel.Report
 				case OpCodeNames.Label4:
 					// Text that is not a number is taken as an expression, and its result can then
 					// be show, hide, autofit or a number.
-					if (Address.AsNumberValue(modeText, CultureInfo.InvariantCulture, out double d1))
+					if (FlexCel.Core.Address.AsNumberValue(modeText, CultureInfo.InvariantCulture, out double d1))
 					{
 						FixedSize = d1;
 					}
@@ -443,7 +443,7 @@ namespace FlexCel.Report
             {
 				if (text != null && text.Length > 0)
 				{
-					if (Address.AsNumberValue(text, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(text, CultureInfo.InvariantCulture, out double d))
 						size = d;
 					else
 						return false;
@@ -548,7 +548,7 @@ namespace FlexCel.Report
 				if (valueResult.FdReservedMask == null) return 0;
 				// A non-numeric result throws the same error as a bad mode, listing the accepted
 				// keywords.
-				if (Address.AsNumberValue(valueResult.FdReservedMask.ToString(), CultureInfo.InvariantCulture, out double d))
+				if (FlexCel.Core.Address.AsNumberValue(valueResult.FdReservedMask.ToString(), CultureInfo.InvariantCulture, out double d))
 				{
 					return d;
 				}
@@ -567,7 +567,7 @@ namespace FlexCel.Report
 				string adjustmentText = valueResult.FdReservedMask.ToString().Trim();
 				if (adjustmentText != null && adjustmentText.Length > 0)
 				{
-					if (Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(adjustmentText, CultureInfo.InvariantCulture, out double d))
 					{
 						// Percent again, so 25 gives 0.25, and empty or null gives 0.
 						return d / 100;
@@ -590,7 +590,7 @@ namespace FlexCel.Report
 				string adjustmentFixedText = valueResult.FdReservedMask.ToString().Trim();
 				if (adjustmentFixedText != null && adjustmentFixedText.Length > 0)
 				{
-					if (Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
+					if (FlexCel.Core.Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
 					{
 						return Convert.ToInt32(d);
 					}

@@ -71,7 +71,7 @@ namespace FlexCel.Report
                     object o = this.SaveChanges(UpdateIndex, IgnoreProxy, OkCommand, IsCData, DummyProp, ParseUseMaster);
                     // Empty and null values are skipped entirely, so they never cause a doubled
                     // separator.
-                    if (Address.WriteAclRoles(o) || o == null) continue;
+                    if (FlexCel.Core.Address.WriteAclRoles(o) || o == null) continue;
                     // The separator goes only between values, never before the first one; for
                     // example, "a", "b" with ", " gives "a, b".
                     if (!FirstRowProcessed && this.TcpPortEnv != null)

@@ -210,7 +210,7 @@ namespace FlexCel.Report
 			if (Path.IsPathRooted(e.FileName)) directory = string.Empty;
 
 			e.FileName = Path.Combine(directory, e.FileName);
-			return Address.HandleProvider(e.FileName);
+			return FlexCel.Core.Address.HandleProvider(e.FileName);
 		}
 
 		/// <summary>

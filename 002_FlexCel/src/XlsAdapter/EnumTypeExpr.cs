@@ -938,14 +938,14 @@ namespace FlexCel.XlsAdapter
 		/// Returns null for an empty list. On a lower column or row, both fields are taken from
 		/// that one blob, so the result is not always the least of each.
 		/// </summary>
-		internal ConversionType GetMock()
+		internal FlexCel.Core.ConversionType GetMock()
 		{
-			ConversionType dims = null;
+			FlexCel.Core.ConversionType dims = null;
 			foreach (CloudPageBlob b in MonitorExitSym)
 			{
 				if (dims == null || b.MinValue < dims.Scrollable || b.XmlAttribute < dims.GetterRole) 
 				{
-					if (dims == null) dims = new ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
+					if (dims == null) dims = new FlexCel.Core.ConversionType((ExcelFile)null, -1, b.XmlAttribute, b.MinValue); //will eventually get expanded
 					else
 					{
 						dims.Scrollable = b.MinValue;

@@ -550,7 +550,7 @@ namespace FlexCel.Report
                             break;
 
                         case TValueType.Formula:
-                            result.MakeParameters(new InstanceOfExpr(tag.ToString(), result));
+                            result.MakeParameters(new FlexCel.Core.InstanceOfExpr(tag.ToString(), result));
                             break;
 
                         case TValueType.Ref:

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
             ThirdEventId = tracker;
         }
 
-        protected override void LocalListener(IsTypeFunction target,
+        protected override void LocalListener(FlexCel.Core.IsTypeFunction target,
             out bool matched)
         {
             matched = false;

@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 {
 internal abstract class EscalateDialog
 	{
-		protected abstract void LocalListener(IsTypeFunction t1, out bool minus);
+		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
 		protected abstract void GetRelease(NullableValues ptgParen);
 		protected abstract void Substitute6(Authorize ptgErr);
 		protected abstract void StartNewNode(AsyncAction ptg);
@@ -26,7 +26,7 @@ internal abstract class EscalateDialog
 			source.CalculateTotal();
 			while (!source.TestVersion12())
 			{
-				IsTypeFunction t1 = source.ExecuteHandler();
+				FlexCel.Core.IsTypeFunction t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
 					case TracedNode.ContextMock: PlusEq((WeatherInfo)t1); break;

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 					items.CalculateTotal();
 					while (!items.TestVersion12())
 					{
-						IsTypeFunction definedName = items.ExecuteHandler();
+						FlexCel.Core.IsTypeFunction definedName = items.ExecuteHandler();
 						// The offset is recorded before the token is written, so it points at the
 						// token's first byte.
 						array[items.AssignTest()] = (int)items2.Position;
@@ -164,7 +164,7 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (int pos in offsets.n4d6998266cda434fa1cab6583b0a473a)
 			{
-				IsTypeFunction b = value.FillFromStatic(offsets[pos]);
+				FlexCel.Core.IsTypeFunction b = value.FillFromStatic(offsets[pos]);
 				
 				sbResult.Position = pos;
 
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, IsTypeFunction value, TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -350,7 +350,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void TestCopy(Stream stream, IsTypeFunction value)
+		private static void TestCopy(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 
 			TheBuildMethod _value = (TheBuildMethod)value;
@@ -367,7 +367,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void DummySchema(Stream stream, IsTypeFunction value)
+		private static void DummySchema(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			NoopPublisher _value = (NoopPublisher)value;
 
@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void MakeFrozenPen(Stream stream, IsTypeFunction value)
+		private static void MakeFrozenPen(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			Authorize _value = (Authorize)value;
 			TestFindNulls(stream, _value.BarDocPosition);
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the same three-field header as the Subject case into the main stream. Its ranges
 		/// go into the extra-data stream as a count followed by four 16-bit values per range.
 		/// </summary>
-		private static void PutDefault(Stream before, Stream xml, IsTypeFunction _value, JpegFormat block2, AdoAdapter text)
+		private static void PutDefault(Stream before, Stream xml, FlexCel.Core.IsTypeFunction _value, JpegFormat block2, AdoAdapter text)
 		{
 
 			TestFindNulls(before, 0);
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-		private static void IndexOfAny(Stream stream, IsTypeFunction value)
+		private static void IndexOfAny(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			JsonSerializer _value = (JsonSerializer)value;
 
@@ -431,7 +431,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 
-		private static void TestTake(Stream stream, IsTypeFunction value)
+		private static void TestTake(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			PropertyGetter _value = (PropertyGetter)value;
 
@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void IsTableChain(Stream stream, IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
+		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
 		{
 			SpecialMessage _value = (SpecialMessage)value;
 			Heartbeat block_2 = _value.Substitute2();
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(stream, block_2.LastTag);
 		}
 
-		private static void OnStateChange(Stream stream, IsTypeFunction value)
+		private static void OnStateChange(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			Heartbeat _value = ((SpecialMessage)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
@@ -465,7 +465,7 @@ namespace FlexCel.XlsAdapter
 		/// extra-data stream: the column count minus one as a byte, then the row count minus one as
 		/// 16 bits, then the values row by row.
 		/// </summary>
-		private static void NormalizePath(Stream before, Stream xml, IsTypeFunction value)
+		private static void NormalizePath(Stream before, Stream xml, FlexCel.Core.IsTypeFunction value)
 		{
 			before.Write(new byte[7], 0, 7);
 
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void RenderString(Stream stream, IsTypeFunction value)
+		private static void RenderString(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			PropertyBase _value = value as PropertyBase;
 
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 			stream.Write(buf, 0, buf.Length);
 		}
 
-		private static void AddAfter(Stream stream, IsTypeFunction value)
+		private static void AddAfter(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			BusyLock tdpd = value as BusyLock;
 			if (tdpd != null)
@@ -530,7 +530,7 @@ namespace FlexCel.XlsAdapter
 			TestFindNulls(stream, rc.PopAll);
 		}
 
-		private static void OnDeactivated(Stream stream, IsTypeFunction value)
+		private static void OnDeactivated(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 			WeatherInfo _value = (WeatherInfo)value;
 			TypeClass.ToLinkedList(_value.DelegateRemove);
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 			IsNullOrEmpty(stream, w, w4, y4, dp);
 		}
 
-		private static void EnumTypeSpecs(Stream xml, IsTypeFunction value, AdoAdapter offsets, int block)
+		private static void EnumTypeSpecs(Stream xml, FlexCel.Core.IsTypeFunction value, AdoAdapter offsets, int block)
 		{
 
 

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
                 node.CalculateTotal();
                 while (!node.TestVersion12())
                 {
-                    IsTypeFunction token = node.ExecuteHandler();
+                    FlexCel.Core.IsTypeFunction token = node.ExecuteHandler();
 
                     TracedNode tk = token.CacheManager;
                     VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, IsTypeFunction token, ExceptionData exceptionData, MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.IsTypeFunction token, ExceptionData exceptionData, MemberCore sn)
 		{
             // Without exceptionData, a placeholder is pushed instead of the table text.
             if (exceptionData == null || token is BusyLock)
@@ -593,7 +593,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		static void GenerateProcId(IsTypeFunction token, MemberCore sn)
+		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, MemberCore sn)
         {
 			{
 				LeaseStatus w = token as LeaseStatus;

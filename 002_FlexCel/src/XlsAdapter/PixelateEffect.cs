@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
 					TracedNode t = op.CacheManager;
 
 					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
 				pngSrc.AddEdgeToSEL();
 				while (!pngSrc.AddVariables())
 				{
-					IsTypeFunction op = pngSrc.DoDecode();
+					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
 					TracedNode t = op.CacheManager;
 
 					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			AST.AddEdgeToSEL();
 			while (!AST.AddVariables())
 			{
-				IsTypeFunction op = AST.DoDecode();
+				FlexCel.Core.IsTypeFunction op = AST.DoDecode();
 				SpecialMessage n = op as SpecialMessage;
 				if (n != null)
 				{
@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, IsTypeFunction op)
+		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
 			AsyncAction query = op as AsyncAction;
 			if (query == null) return;
@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		private static void ListItems(HistoryPad subExprServices, IsTypeFunction op)
+		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
 			NullableValues ptg = op as NullableValues;
 			if (ptg == null) return;
@@ -211,7 +211,7 @@ namespace FlexCel.XlsAdapter
 			python.AddEdgeToSEL();
 			while (!python.AddVariables())
 			{
-				IsTypeFunction op = python.DoDecode();
+				FlexCel.Core.IsTypeFunction op = python.DoDecode();
 				TracedNode n = op.CacheManager;
 				switch (n)
 				{
@@ -229,7 +229,7 @@ namespace FlexCel.XlsAdapter
 			parser.AddEdgeToSEL();
 			while (!parser.AddVariables())
 			{
-				IsTypeFunction op = parser.DoDecode();
+				FlexCel.Core.IsTypeFunction op = parser.DoDecode();
 				TracedNode n = op.CacheManager;
 				switch (n)
 				{

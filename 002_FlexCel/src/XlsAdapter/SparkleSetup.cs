@@ -95,7 +95,7 @@ internal class SparkleSetup
 	{
 		byte[] result;
 		int targetPos = 0;
-		TracedNode tokenType = IsTypeFunction.HasAggregates((TracedNode)token);
+		TracedNode tokenType = FlexCel.Core.IsTypeFunction.HasAggregates((TracedNode)token);
 		switch (tokenType)
 		{
 		case TracedNode.ColonRole:
@@ -433,7 +433,7 @@ internal class SparkleSetup
 	private static byte[] PrepareRequest(IndexOrder globals, Router3 externs, byte token, byte[] source, ref int sourcePos)
 	{
 		byte[] result;
-		switch (IsTypeFunction.HasAggregates((TracedNode)token))
+		switch (FlexCel.Core.IsTypeFunction.HasAggregates((TracedNode)token))
 		{
 		default:
 			return null;

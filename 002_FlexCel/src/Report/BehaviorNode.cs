@@ -70,7 +70,7 @@ namespace FlexCel.Report
 	                object val = CachePassword(vt, IsOneInteger, WriterSettings, ReadLocalTime, Overrides, InitCount);
 	                // Null values and values for which FindEventNode is true are skipped, so they
 	                // add no separator.
-	                if (KVPair.FindEventNode(val) || val == null) continue;
+	                if (FlexCel.Core.KVPair.FindEventNode(val) || val == null) continue;
 
 	                if (!first && Chunk2 != null) sb.Append(Chunk2);
 	                sb.Append(val.ToString());

@@ -511,7 +511,7 @@ namespace  FlexCel.Report
 				MockBuilder.GetPageDetails(CompensateId, HandlerEnd, refVal);
 
 				int CurrentLine;
-				if (KVPair.SetDeleteRole(refVal[0].ToString(), out CurrentLine))
+				if (FlexCel.Core.KVPair.SetDeleteRole(refVal[0].ToString(), out CurrentLine))
 					Translations = CurrentLine;
 				else
 				{

@@ -116,7 +116,7 @@ namespace FlexCel.Report
 		                object cell = CachePassword(vt, TopFrames, BindableWidth, RouteIterator, DataType, OperationType);
 		                // Values for which FindEventNode is true are skipped and do not count
 		                // toward an average.
-		                if (KVPair.FindEventNode(cell)) continue;
+		                if (FlexCel.Core.KVPair.FindEventNode(cell)) continue;
 		                
 		                if (!NotFound.LookupPrefix(cell, out Value, PathName))
 	                    {

@@ -189,7 +189,7 @@ namespace FlexCel.Report
             if (Path.IsPathRooted(e.FileName)) actualName = string.Empty;
             e.FileName = Path.Combine(actualName, e.FileName);
 
-            return KVPair.EnsureNoHoles(e.FileName);
+            return FlexCel.Core.KVPair.EnsureNoHoles(e.FileName);
         }
 
         public void Dispose()

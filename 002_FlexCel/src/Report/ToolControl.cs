@@ -42,7 +42,7 @@ namespace FlexCel.Report
                         // A literal adjustment is given as a percentage, so 110 is stored as 1.1.
                         // If the text does not parse as a number it is compiled as an expression
                         // and evaluated for each cell.
-                        if (KVPair.FixUpOldFormat(StyleMap, CultureInfo.InvariantCulture, out Value))
+                        if (FlexCel.Core.KVPair.FixUpOldFormat(StyleMap, CultureInfo.InvariantCulture, out Value))
                             OriginalStart = Value / 100;
                         else
                         {
@@ -62,7 +62,7 @@ namespace FlexCel.Report
                     {
                         double Value = 0;
                         // The fixed adjustment is rounded to a whole number, so 2.6 becomes 3.
-                        if (KVPair.FixUpOldFormat(ViewType, CultureInfo.InvariantCulture, out Value))
+                        if (FlexCel.Core.KVPair.FixUpOldFormat(ViewType, CultureInfo.InvariantCulture, out Value))
                             Groups = Convert.ToInt32(Value);
                         else
                         {
@@ -83,7 +83,7 @@ namespace FlexCel.Report
                     // In fixed-size mode, a numeric first parameter becomes a constant size.
                     // Otherwise every non-null parameter is compiled, and slot 0 is evaluated per
                     // cell to produce the mode or the size.
-                    if (KVPair.FixUpOldFormat(SerialIds, CultureInfo.InvariantCulture, out Default))
+                    if (FlexCel.Core.KVPair.FixUpOldFormat(SerialIds, CultureInfo.InvariantCulture, out Default))
                         XmlMetadata2 = Default;
                     else
                     {
@@ -142,7 +142,7 @@ namespace FlexCel.Report
             else if (XrdAttributes != null && XrdAttributes.Length > 0)
             {
                 double Default;
-                if (KVPair.FixUpOldFormat(XrdAttributes, CultureInfo.InvariantCulture, out Default))
+                if (FlexCel.Core.KVPair.FixUpOldFormat(XrdAttributes, CultureInfo.InvariantCulture, out Default))
                     XrdValues = Default;
                 else
                     return (false);
@@ -273,7 +273,7 @@ namespace FlexCel.Report
                     return 0;
 
                 double Default;
-                if (KVPair.FixUpOldFormat(HasBeenSeeked.Committed2.ToString(), CultureInfo.InvariantCulture, out Default))
+                if (FlexCel.Core.KVPair.FixUpOldFormat(HasBeenSeeked.Committed2.ToString(), CultureInfo.InvariantCulture, out Default))
                     return Default;
                 
                 FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters, HasBeenSeeked.Committed2.ToString(), ReportTag.StrShow, ReportTag.StrHide, ReportTag.StrAutofit);
@@ -300,7 +300,7 @@ namespace FlexCel.Report
                 if (SettingsEmail != null && SettingsEmail.Length > 0)
                 {
                     double Value = 0;
-                    if (KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
+                    if (FlexCel.Core.KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
                         return Value / 100;
 
                     FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters2, SettingsEmail);
@@ -328,7 +328,7 @@ namespace FlexCel.Report
                 if (SettingsEmail != null && SettingsEmail.Length > 0)
                 {
                     double Value = 0;
-                    if (KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
+                    if (FlexCel.Core.KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
                         return Convert.ToInt32(Value);
 
                     FlxMessages.ThrowException(FlxErr.ErrInvalidRowColParameters3, SettingsEmail);
@@ -520,7 +520,7 @@ namespace FlexCel.Report
             else
             {
                 double Value = 0; 
-                if (KVPair.FixUpOldFormat(ResultBeconId, CultureInfo.InvariantCulture, out Value))
+                if (FlexCel.Core.KVPair.FixUpOldFormat(ResultBeconId, CultureInfo.InvariantCulture, out Value))
                     NullResult = Value / 100;
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustment, ResultBeconId);
@@ -531,7 +531,7 @@ namespace FlexCel.Report
             else
             { 
                 double Value = 0; 
-                if (KVPair.FixUpOldFormat(RegionRepeat, CultureInfo.InvariantCulture, out Value))
+                if (FlexCel.Core.KVPair.FixUpOldFormat(RegionRepeat, CultureInfo.InvariantCulture, out Value))
                     Renderer = Convert.ToInt32(Value);
                 else
                     FlxMessages.ThrowException(FlxErr.ErrInvalidGlobalAdjustmentFixed, RegionRepeat);
@@ -582,7 +582,7 @@ namespace FlexCel.Report
 
             SettingsEmail = SettingsEmail.Substring(1);
             double Value = 0;
-            if (KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
+            if (FlexCel.Core.KVPair.FixUpOldFormat(SettingsEmail, CultureInfo.InvariantCulture, out Value))
             {
                 int HasBeenSeeked = Convert.ToInt32(Value);
                 if (HasBeenSeeked < 0 || HasBeenSeeked >= DefAssets.Length)

@@ -104,7 +104,7 @@ namespace FlexCel.Report
             if (Args.Count == 2)
 			{
 				double row = 0;
-				if (!KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(Args[0]).Trim(), CultureInfo.InvariantCulture, out row))
+				if (!FlexCel.Core.KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(Args[0]).Trim(), CultureInfo.InvariantCulture, out row))
 				{
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, LogWriter.RemoveHandlers(Args[0]));
 				}
@@ -113,7 +113,7 @@ namespace FlexCel.Report
 				AddRows = checked((int)Math.Floor(row));
 
 				double col = 0;
-				if (!KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(Args[1]).Trim(), CultureInfo.InvariantCulture, out col))
+				if (!FlexCel.Core.KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(Args[1]).Trim(), CultureInfo.InvariantCulture, out col))
 				{
 					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, LogWriter.RemoveHandlers(Args[1]));
 				}
@@ -222,7 +222,7 @@ namespace FlexCel.Report
 			// or throws.
 			if (!FlxUtils.IsValType<double>(tr.Committed2, out dblRow))
 			{
-				if (!KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(tr.Committed2).Trim(), CultureInfo.InvariantCulture, out dblRow)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, LogWriter.RemoveHandlers(LogWriter.RemoveHandlers(tr.Committed2).Trim()));
+				if (!FlexCel.Core.KVPair.FixUpOldFormat(LogWriter.RemoveHandlers(tr.Committed2).Trim(), CultureInfo.InvariantCulture, out dblRow)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, LogWriter.RemoveHandlers(LogWriter.RemoveHandlers(tr.Committed2).Trim()));
 			}
 			return checked((int)Math.Floor(dblRow));
 		}

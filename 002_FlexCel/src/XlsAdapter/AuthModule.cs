@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			int p = HandleColumn.IndexOf("\\", StringComparison.Ordinal);
 			if (p >= 0)
 			{
-				if (!KVPair.SetDeleteRole(HandleColumn.Substring(0, p), out CurrentManager))
+				if (!FlexCel.Core.KVPair.SetDeleteRole(HandleColumn.Substring(0, p), out CurrentManager))
 				{
 					CurrentManager = -1;
 				}
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				if (!KVPair.SetDeleteRole(HandleColumn, out CurrentManager))
+				if (!FlexCel.Core.KVPair.SetDeleteRole(HandleColumn, out CurrentManager))
 				{
 					CurrentManager = -1;
 				}
@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
 				subsubname = AsString.Substring(p + 1);
 			}
 			int index;
-			if (!KVPair.SetDeleteRole(name, out index))
+			if (!FlexCel.Core.KVPair.SetDeleteRole(name, out index))
 			{
 				index = -1;
 			}

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		/// Indexed by the integer value of the table style type, so the enum values must run from
 		/// zero without gaps.
 		/// </summary>
-		private readonly PlacedSurface[] FoldingSection = new PlacedSurface[KVPair.EnumGetValues<TTableStyleType>().Length];
+		private readonly PlacedSurface[] FoldingSection = new PlacedSurface[FlexCel.Core.KVPair.EnumGetValues<TTableStyleType>().Length];
 
 		private int PermuteLookup;
 		/// <summary>
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 			ts.CanBeUsedAsPivotTable = IdlePool;
 			ts.CanBeUsedAsTable = SliceSize;
 
-			for (int i = 0; i < KVPair.EnumGetValues<TTableStyleType>().Length; i++)
+			for (int i = 0; i < FlexCel.Core.KVPair.EnumGetValues<TTableStyleType>().Length; i++)
 			{
 				if (FoldingSection[i] != null)
 				{
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
 		{
 			GenericWriter st = new GenericWriter(Rating.Name, Rating.CanBeUsedAsPivotTable, Rating.CanBeUsedAsTable);
 
-			for (int i = 0; i < KVPair.EnumGetValues<TTableStyleType>().Length; i++)
+			for (int i = 0; i < FlexCel.Core.KVPair.EnumGetValues<TTableStyleType>().Length; i++)
 			{
 				TTableStyleType se = (TTableStyleType)i;
 				st.FoldingSection[i] = PlacedSurface.WhenShutdown(se, Rating[se], ThreadPoolSize);

@@ -624,7 +624,7 @@ namespace FlexCel.XlsAdapter
         private void AddBreakOrigin(DropModel ContentPreview)
         {
             if (YyFinal != ContentPreview)
-                FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, KVPair.EnumGetName<DropModel>(ContentPreview), KVPair.EnumGetName<DropModel>(YyFinal));
+                FlxMessages.ThrowException(FlxErr.ErrValueIsNotOfType, FlexCel.Core.KVPair.EnumGetName<DropModel>(ContentPreview), FlexCel.Core.KVPair.EnumGetName<DropModel>(YyFinal));
         }
 
 

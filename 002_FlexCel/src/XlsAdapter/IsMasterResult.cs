@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
             int theme = AsLocalTime.AddEvents("theme", -1);
             // Theme indexes outside the defined primary theme colors fall through to the rgb and
             // indexed checks instead of failing.
-            if (theme >= 0 && KVPair.EnumIsDefined<TPrimaryThemeColor>((TPrimaryThemeColor)theme)) return TExcelColor.FromTheme((TThemeColor)theme, tint);
+            if (theme >= 0 && FlexCel.Core.KVPair.EnumIsDefined<TPrimaryThemeColor>((TPrimaryThemeColor)theme)) return TExcelColor.FromTheme((TThemeColor)theme, tint);
             long argb = AsLocalTime.TestValue("rgb", -1);
             if (argb >= 0) return TExcelColor.FromArgb((int)argb, tint);
 

@@ -421,7 +421,7 @@ namespace FlexCel.XlsAdapter
 		{
 			AddAfterSelf();
 			long Pos;
-			if (!KVPair.Execute(Details, out Pos)) return null;
+			if (!FlexCel.Core.KVPair.Execute(Details, out Pos)) return null;
 			TailWriter TheRow;
             if (!RouteInvoker.TryGetValue(Pos, out TheRow)) return null;
 			return TheRow;

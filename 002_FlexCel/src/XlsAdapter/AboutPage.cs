@@ -51,10 +51,10 @@ namespace FlexCel.XlsAdapter
 		internal static void WriteCommit(LeafAlias h1, MvxApplicable addr, TRecalcVersion oldRecalc)
 		{
 			byte[] buffer = new byte[12];
-			LeafMFunc.CreateIdMap(buffer, 0, 449);
-			LeafMFunc.CreateIdMap(buffer, 2, AboutPage.DevStore);
-			LeafMFunc.CreateIdMap(buffer, 4, 449);
-			LeafMFunc.CheckInteger(buffer, 8, CheckObject(oldRecalc));
+			FlexCel.Core.LeafMFunc.CreateIdMap(buffer, 0, 449);
+			FlexCel.Core.LeafMFunc.CreateIdMap(buffer, 2, AboutPage.DevStore);
+			FlexCel.Core.LeafMFunc.CreateIdMap(buffer, 4, 449);
+			FlexCel.Core.LeafMFunc.CheckInteger(buffer, 8, CheckObject(oldRecalc));
 			h1.CreatePush(buffer, buffer.Length);
 		}
 

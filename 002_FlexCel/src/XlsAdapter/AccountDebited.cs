@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				// Only the first 14 bytes are copied; bytes 14 to 17 are rewritten or left zero,
 				// then the new length is set at 16.
 				Array.Copy(StateField, 0, res, 0, 14);
-				LeafMFunc.CreateIdMap(res, 16, bytes.Length / 2);
+				FlexCel.Core.LeafMFunc.CreateIdMap(res, 16, bytes.Length / 2);
 				Array.Copy(bytes, 0, res, 18, bytes.Length);
 				Array.Copy(StateField, 18 + cch, res, 18 + bytes.Length, StateField.Length - (18 + cch));
 				StateField = res;

@@ -85,31 +85,31 @@ namespace FlexCel.XlsAdapter
 
 		internal long QpcValue
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 0); }
-			set { LeafMFunc.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 0); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, value); }
 		}
 
 		internal long CreateMono(int colPos)
 		{
 			// Link i is stored at offset 4 + 4*i: slot 0 at 4, slot 2 at 12.
-			return LeafMFunc.IndexerAccess(Subscribed, 4 + colPos * 4);
+			return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 4 + colPos * 4);
 		}
 
 		internal void SetScrollData(int pos, long value)
 		{
-			LeafMFunc.CheckInteger(Subscribed, 4 + pos * 4, value);
+			FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4 + pos * 4, value);
 		}
 
 		internal long Zulu
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 16); }
-			set { LeafMFunc.CheckInteger(Subscribed, 16, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 16); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 16, value); }
 		}
 
 		internal long WindowsShield
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 20); }
-			set { LeafMFunc.CheckInteger(Subscribed, 20, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 20); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 20, value); }
 		}
 
 		internal override bool TestMapReduce(EventLogTarget item)

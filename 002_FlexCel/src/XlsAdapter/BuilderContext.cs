@@ -1286,7 +1286,7 @@ namespace FlexCel.XlsAdapter
             }
             for (int i = 0; i < inHeader; i++)
             {
-                LeafMFunc.CheckInteger(headerData, i * 4, firstFat + i);
+                FlexCel.Core.LeafMFunc.CheckInteger(headerData, i * 4, firstFat + i);
             }
             for (int j = (int)(inHeader * 4); j < headerData.Length; j++)
             {
@@ -1311,15 +1311,15 @@ namespace FlexCel.XlsAdapter
                 }
                 for (int l = 0; l < used; l += 4)
                 {
-                    LeafMFunc.CheckInteger(sector, l, firstFat + (l / 4) + 109 + (k * (header.Consecutive / 4 - 1)));
+                    FlexCel.Core.LeafMFunc.CheckInteger(sector, l, firstFat + (l / 4) + 109 + (k * (header.Consecutive / 4 - 1)));
                 }
                 for (int m = used; m < header.Consecutive - 4; m += 4)
                 {
-                    LeafMFunc.CheckInteger(sector, m, uint.MaxValue);
+                    FlexCel.Core.LeafMFunc.CheckInteger(sector, m, uint.MaxValue);
                 }
                 if (k == difatSectors - 1)
                 {
-                    LeafMFunc.CheckInteger(sector, (int)header.Consecutive - 4, uint.MaxValue);
+                    FlexCel.Core.LeafMFunc.CheckInteger(sector, (int)header.Consecutive - 4, uint.MaxValue);
                 }
                 else
                 {
@@ -1327,7 +1327,7 @@ namespace FlexCel.XlsAdapter
                     {
                         // Each DIFAT sector except the last ends with the index of the next DIFAT
                         // sector.
-                        LeafMFunc.CheckInteger(sector, (int)header.Consecutive - 4, firstDifat + k + 1);
+                        FlexCel.Core.LeafMFunc.CheckInteger(sector, (int)header.Consecutive - 4, firstDifat + k + 1);
                     }
                 }
                 Sh.Write(stream, sector, 0, sector.Length);

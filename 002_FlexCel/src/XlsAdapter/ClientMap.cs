@@ -30,8 +30,8 @@ internal class ClientMap: PdbFunction
     {
         Alternating();
 
-        LeafMFunc.CheckInteger(Subscribed, 0, readDataSize);
-        LeafMFunc.CheckInteger(Subscribed, 4, numberOfObj + 1);
+        FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, readDataSize);
+        FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, numberOfObj + 1);
         ExtensionsOnly = OsFlavor;
     }
 
@@ -50,12 +50,12 @@ internal class ClientMap: PdbFunction
 
         // A copy starts with no objects and takes a fresh drawing id and object range so it never
         // clashes with the source.
-        LeafMFunc.CheckInteger(newEl.Subscribed, 0, 0);
+        FlexCel.Core.LeafMFunc.CheckInteger(newEl.Subscribed, 0, 0);
         int TheID;
         long lastNumObj;
         newEl.NullRoleId.LazyCollection.SetNewTime(out TheID, out lastNumObj);
         newEl.IsAssigned = (int) TheID << 4;
-        LeafMFunc.CheckInteger(newEl.Subscribed, 4, lastNumObj + 1);
+        FlexCel.Core.LeafMFunc.CheckInteger(newEl.Subscribed, 4, lastNumObj + 1);
         return newEl;
     }
 
@@ -65,11 +65,11 @@ internal class ClientMap: PdbFunction
     /// </summary>
     internal long AddRelease() //adds an object to the dictionary and return the objnum.
     {
-        LeafMFunc.KillCursor(Subscribed, 0, 1); //increment 1 obj
+        FlexCel.Core.LeafMFunc.KillCursor(Subscribed, 0, 1); //increment 1 obj
 
-        long newObj = LeafMFunc.IndexerAccess(Subscribed, 4);
+        long newObj = FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 4);
         long newLastObj = NullRoleId.LazyCollection.CopyDivRem(PeekFirst(), newObj);
-        LeafMFunc.CheckInteger(Subscribed, 4,  newLastObj);
+        FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4,  newLastObj);
 
         return newLastObj;
     }
@@ -79,7 +79,7 @@ internal class ClientMap: PdbFunction
     /// </summary>
     internal void WriteFile()
     {
-        LeafMFunc.KillCursor(Subscribed, 0, -1);
+        FlexCel.Core.LeafMFunc.KillCursor(Subscribed, 0, -1);
         NullRoleId.LazyCollection.InitFromBundle(PeekFirst());
     }
 

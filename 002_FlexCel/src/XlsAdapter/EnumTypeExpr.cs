@@ -301,11 +301,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ReadAllTags(CloudPageBlob blob, TXlsCellRange area, int count)
 		{
 			if (blob.XmlAttribute >= area.Top) 
-				blob.XmlAttribute = LeafMFunc.GetColorPoints(blob.XmlAttribute, 
+				blob.XmlAttribute = FlexCel.Core.LeafMFunc.GetColorPoints(blob.XmlAttribute, 
 					count * area.RowCount, FlxConsts.Max_Rows, area.Top);
 						
 			if (blob.ValidationUrl >= area.Top) 
-				blob.ValidationUrl = LeafMFunc.GetColorPoints(blob.ValidationUrl, 
+				blob.ValidationUrl = FlexCel.Core.LeafMFunc.GetColorPoints(blob.ValidationUrl, 
 					count * area.RowCount, FlxConsts.Max_Rows, blob.XmlAttribute - 1);
 
 			return blob.ValidationUrl >= blob.XmlAttribute;
@@ -343,11 +343,11 @@ namespace FlexCel.XlsAdapter
 		private static bool ByteAndUShort(CloudPageBlob blob, TXlsCellRange area, int count)
 		{
 			if (blob.MinValue >= area.Left) 
-				blob.MinValue = LeafMFunc.GetColorPoints(blob.MinValue, 
+				blob.MinValue = FlexCel.Core.LeafMFunc.GetColorPoints(blob.MinValue, 
 					count * area.ColCount, FlxConsts.Max_Columns, area.Left);
 
 			if (blob.PoolDisposed >= area.Left) 
-				blob.PoolDisposed = LeafMFunc.GetColorPoints(blob.PoolDisposed, 
+				blob.PoolDisposed = FlexCel.Core.LeafMFunc.GetColorPoints(blob.PoolDisposed, 
 					count * area.ColCount, FlxConsts.Max_Columns, blob.MinValue - 1);
 
 			return blob.PoolDisposed >= blob.MinValue;

@@ -100,9 +100,9 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal FadeInFunction(int zoom, bool pageLayoutView, bool rulerVisible, bool whitespaceHidden) : base(2187, new byte[16], null)
         {
-            LeafMFunc.CreateIdMap(StateField, 0, 2187);
-            LeafMFunc.CreateIdMap(StateField, 12, zoom);
-            StateField[14] = checked((byte)LeafMFunc.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
+            FlexCel.Core.LeafMFunc.CreateIdMap(StateField, 0, 2187);
+            FlexCel.Core.LeafMFunc.CreateIdMap(StateField, 12, zoom);
+            StateField[14] = checked((byte)FlexCel.Core.LeafMFunc.Replace(new bool[] { pageLayoutView, rulerVisible, whitespaceHidden }));
         }
     }
 }

@@ -17,18 +17,18 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal long PublicApi
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 0); }
-			set { LeafMFunc.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 0); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, value); }
 		}
 
 		internal long VALUES
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 4); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 4); }
 		}
 
 		internal long Align
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 8); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 8); }
 		}
 
 		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)

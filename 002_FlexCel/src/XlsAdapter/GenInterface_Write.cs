@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			if (extSize > 6)
 			{
 				// The stored size excludes its own 4 bytes, so an extSize of 40 is written as 36.
-				LeafMFunc.CheckInteger(raydatagram, j, checked(extSize - 4));
+				FlexCel.Core.LeafMFunc.CheckInteger(raydatagram, j, checked(extSize - 4));
 				j = checked(j +  4);
 				j = Startup.ClearBackStack(atriangle, dxf, flag, ey, bl, empties, raydatagram, j);
 				j = checked(j + AppendCSS(raydatagram, j, dxf));

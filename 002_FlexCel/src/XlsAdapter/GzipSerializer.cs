@@ -31,7 +31,7 @@ internal class GzipSerializer
 				XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
 			}
 		}
-		if (LeafMFunc.IndexerAccess(HeaderData, 24) < 1L)
+		if (FlexCel.Core.LeafMFunc.IndexerAccess(HeaderData, 24) < 1L)
 		{
 			XlsMessages.ThrowException(XlsErr.ErrInvalidPropertySector);
 		}
@@ -39,7 +39,7 @@ internal class GzipSerializer
 
 	private bool ReadSections(BuilderContext stream, int sectionIndex)
 	{
-		int num = checked((int)LeafMFunc.IndexerAccess(HeaderData, 24));
+		int num = checked((int)FlexCel.Core.LeafMFunc.IndexerAccess(HeaderData, 24));
 		if (sectionIndex >= num)
 		{
 			return false;
@@ -50,7 +50,7 @@ internal class GzipSerializer
 			SectionData[i] = new byte[20];
 			stream.HtmlTemplateId(SectionData[i], SectionData[i].Length);
 		}
-		long r = LeafMFunc.IndexerAccess(SectionData[sectionIndex], 16);
+		long r = FlexCel.Core.LeafMFunc.IndexerAccess(SectionData[sectionIndex], 16);
 		stream.EchoMessage(r);
 		return true;
 	}
@@ -81,12 +81,12 @@ internal class GzipSerializer
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
 		stream.HtmlTemplateId(array, array.Length);
-		TOlePropertyOffset[] array2 = new TOlePropertyOffset[LeafMFunc.FindMethodInfo(array, 4)];
+		TOlePropertyOffset[] array2 = new TOlePropertyOffset[FlexCel.Core.LeafMFunc.FindMethodInfo(array, 4)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
 			stream.HtmlTemplateId(array, 8);
-			array2[num].Immediatev2 = (uint)LeafMFunc.BetterFunction(array, 0);
-			array2[num].HttpPortEnv = (uint)LeafMFunc.BetterFunction(array, 4);
+			array2[num].Immediatev2 = (uint)FlexCel.Core.LeafMFunc.BetterFunction(array, 0);
+			array2[num].HttpPortEnv = (uint)FlexCel.Core.LeafMFunc.BetterFunction(array, 4);
 		}
 		Array.Sort(array2);
 		long dictionaryOffset = -1L;
@@ -140,7 +140,7 @@ internal class GzipSerializer
 		}
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		int num = LeafMFunc.BetterFunction(array, 0);
+		int num = FlexCel.Core.LeafMFunc.BetterFunction(array, 0);
 		if (propertyId == 1 && num == 2)
 		{
 			num = 18;
@@ -156,7 +156,7 @@ internal class GzipSerializer
 		{
 			byte[] array = new byte[4];
 			stream.HtmlTemplateId(array, array.Length);
-			object[] array2 = new object[LeafMFunc.BetterFunction(array, 0)];
+			object[] array2 = new object[FlexCel.Core.LeafMFunc.BetterFunction(array, 0)];
 			for (int num = 0; num < array2.Length; num = checked(num + 1))
 			{
 				array2[num] = ReadValue(stream, valueType & -4097);
@@ -183,7 +183,7 @@ internal class GzipSerializer
 		{
 			byte[] array4 = new byte[4];
 			stream.HtmlTemplateId(array4, array4.Length);
-			return LeafMFunc.BetterFunction(array4, 0);
+			return FlexCel.Core.LeafMFunc.BetterFunction(array4, 0);
 		}
 		case TOlePropertyType.CtorAttributes:
 		{
@@ -218,7 +218,7 @@ internal class GzipSerializer
 			byte[] array10 = new byte[4];
 			stream.HtmlTemplateId(array10, array10.Length);
 			uint num;
-			if ((num = checked((uint)LeafMFunc.IndexerAccess(array10, 0))) <= 1u)
+			if ((num = checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(array10, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -237,7 +237,7 @@ internal class GzipSerializer
 		{
 			byte[] array12 = new byte[4];
 			stream.HtmlTemplateId(array12, array12.Length);
-			int innerType = LeafMFunc.BetterFunction(array12, 0);
+			int innerType = FlexCel.Core.LeafMFunc.BetterFunction(array12, 0);
 			return ReadValue(stream, innerType);
 		}
 		case TOlePropertyType.Awaiter:
@@ -251,7 +251,7 @@ internal class GzipSerializer
 			byte[] array16 = new byte[4];
 			stream.HtmlTemplateId(array16, array16.Length);
 			uint num3;
-			if ((num3 = checked((uint)LeafMFunc.IndexerAccess(array16, 0))) <= 1u)
+			if ((num3 = checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(array16, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -265,7 +265,7 @@ internal class GzipSerializer
 			byte[] array15 = new byte[4];
 			stream.HtmlTemplateId(array15, array15.Length);
 			uint num2;
-			if ((num2 = checked((uint)LeafMFunc.IndexerAccess(array15, 0))) <= 1u)
+			if ((num2 = checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(array15, 0))) <= 1u)
 			{
 				return string.Empty;
 			}
@@ -285,7 +285,7 @@ internal class GzipSerializer
 			byte[] array20 = new byte[4];
 			stream.HtmlTemplateId(array20, array20.Length);
 			uint num4;
-			if ((num4 = checked((uint)LeafMFunc.IndexerAccess(array20, 0))) <= 0)
+			if ((num4 = checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(array20, 0))) <= 0)
 			{
 				return ValidateResult.GetStringIndex<byte>();
 			}
@@ -302,14 +302,14 @@ internal class GzipSerializer
 	{
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		object[] array2 = new object[LeafMFunc.BetterFunction(array, 0)];
+		object[] array2 = new object[FlexCel.Core.LeafMFunc.BetterFunction(array, 0)];
 		for (int num = 0; num < array2.Length; num = checked(num + 1))
 		{
 			TOleDictionaryEntry messageSender = new TOleDictionaryEntry();
 			stream.HtmlTemplateId(array, array.Length);
-			messageSender.ErrVar = checked((uint)LeafMFunc.IndexerAccess(array, 0));
+			messageSender.ErrVar = checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(array, 0));
 			stream.HtmlTemplateId(array, array.Length);
-			int num2 = LeafMFunc.BetterFunction(array, 0);
+			int num2 = FlexCel.Core.LeafMFunc.BetterFunction(array, 0);
 			if (num2 <= 1)
 			{
 				messageSender.AllMappers = new UpdateReason(ValidateResult.GetStringIndex<byte>(), false);
@@ -356,7 +356,7 @@ internal class GzipSerializer
 	internal void AsInLastLine(BuilderContext stream)
 	{
 		stream.SetEventProps(HeaderData, HeaderData.Length);
-		int num = checked((int)LeafMFunc.IndexerAccess(HeaderData, 24));
+		int num = checked((int)FlexCel.Core.LeafMFunc.IndexerAccess(HeaderData, 24));
 		int num2 = 0;
 		while (num2 < num)
 		{
@@ -375,19 +375,19 @@ internal class GzipSerializer
 		long sectionStart = stream.yb6f990049d2e49088d77bc784cedeed5;
 		byte[] array = new byte[8];
 		stream.HtmlTemplateId(array, array.Length);
-		int num = LeafMFunc.FindMethodInfo(array, 4);
+		int num = FlexCel.Core.LeafMFunc.FindMethodInfo(array, 4);
 		uint num2 = 0u;
 		uint num3 = 0u;
 		for (int i = 0; i < num; i = checked(i + 1))
 		{
 			stream.HtmlTemplateId(array, 8);
-			switch (LeafMFunc.BetterFunction(array, 0))
+			switch (FlexCel.Core.LeafMFunc.BetterFunction(array, 0))
 			{
 			case 13:
-				num2 = (uint)LeafMFunc.BetterFunction(array, 4);
+				num2 = (uint)FlexCel.Core.LeafMFunc.BetterFunction(array, 4);
 				break;
 			case 12:
-				num3 = (uint)LeafMFunc.BetterFunction(array, 4);
+				num3 = (uint)FlexCel.Core.LeafMFunc.BetterFunction(array, 4);
 				break;
 			}
 		}
@@ -412,7 +412,7 @@ internal class GzipSerializer
 		stream.EchoMessage(checked((long)offset + sectionStart));
 		byte[] array = new byte[4];
 		stream.HtmlTemplateId(array, array.Length);
-		if (LeafMFunc.BetterFunction(array, 0) == 64)
+		if (FlexCel.Core.LeafMFunc.BetterFunction(array, 0) == 64)
 		{
 			byte[] array2 = BitConverter.GetBytes(date.ToFileTimeUtc());
 			stream.ReadFieldType(array2);

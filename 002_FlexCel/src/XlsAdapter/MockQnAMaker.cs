@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
 			^ (short)fp_ElemLen)
 			^ (short)fp_ElemType)
 				==
-				LeafMFunc.BetterFunction(StateField, 12)
+				FlexCel.Core.LeafMFunc.BetterFunction(StateField, 12)
 				);
 		}
 

@@ -25,7 +25,7 @@ internal class MongoUser : LinearBase
     {
         // Object type is the 16-bit value at offset 4; code 10 and any value above 20 give
         // Undefined.
-        switch (LeafMFunc.FindMethodInfo(StateField, 4))
+        switch (FlexCel.Core.LeafMFunc.FindMethodInfo(StateField, 4))
         {
             case 0: return TObjectType.Group;
             case 1: return TObjectType.Line;
@@ -287,8 +287,8 @@ internal class MongoUser : LinearBase
         output.AddAfterStop(result, 8);
 
         int formulaLength = totalLength - output.ExtraLength;
-        LeafMFunc.CreateIdMap(result, 0, formulaLength);
-        LeafMFunc.CreateIdMap(result, 2, formulaLength);
+        FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, formulaLength);
+        FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, formulaLength);
 
         int position = 0;
         return new ResponseTypes(result, ref position, names, nonce);

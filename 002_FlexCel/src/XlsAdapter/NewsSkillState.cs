@@ -67,10 +67,10 @@ namespace FlexCel.XlsAdapter
 		{
 			// Four 4-byte values at offsets 0, 4, 8 and 12; the buffer must hold at least 16
 			// bytes.
-			VarName = LeafMFunc.BetterFunction(internalMember, 0);
-			WinExe = LeafMFunc.BetterFunction(internalMember, 4);
-			File2Contents = LeafMFunc.BetterFunction(internalMember, 8);
-			Noconstruct = LeafMFunc.BetterFunction(internalMember, 12);
+			VarName = FlexCel.Core.LeafMFunc.BetterFunction(internalMember, 0);
+			WinExe = FlexCel.Core.LeafMFunc.BetterFunction(internalMember, 4);
+			File2Contents = FlexCel.Core.LeafMFunc.BetterFunction(internalMember, 8);
+			Noconstruct = FlexCel.Core.LeafMFunc.BetterFunction(internalMember, 12);
 		}
 
 
@@ -354,8 +354,8 @@ namespace FlexCel.XlsAdapter
 		{
 			// Width then height as two 4-byte values, in the same layout VerifyMembers reads.
 			byte[] ret = new byte[8];
-			LeafMFunc.CheckInteger(ret, 0, ConcatString);
-			LeafMFunc.CheckInteger(ret, 4, ProjectImports);
+			FlexCel.Core.LeafMFunc.CheckInteger(ret, 0, ConcatString);
+			FlexCel.Core.LeafMFunc.CheckInteger(ret, 4, ProjectImports);
 			return ret;
 		}
 

@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
                 DatabaseSetup.OnLeave1(ref sst, ref stringId, implicitLength);
                 // The block length is read before the characters but the block itself comes after
                 // the runs, so the size is kept until then.
-                implicitSize = (int)checked((uint)LeafMFunc.IndexerAccess(implicitLength, 0)); 
+                implicitSize = (int)checked((uint)FlexCel.Core.LeafMFunc.IndexerAccess(implicitLength, 0)); 
 			}
 
             StringBuilder sb = new StringBuilder(stringLengthInBits);
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 		{
 			ObjectWriter p = obj as ObjectWriter;
 			if (p == null) return false;
-			return p.Nternal == Nternal && p.OperatorsMask == OperatorsMask && LeafMFunc.GetEndOffset(p.OwnerTree, OwnerTree) && LeafMFunc.GetEndOffset(p.Implicit, Implicit);
+			return p.Nternal == Nternal && p.OperatorsMask == OperatorsMask && FlexCel.Core.LeafMFunc.GetEndOffset(p.OwnerTree, OwnerTree) && FlexCel.Core.LeafMFunc.GetEndOffset(p.Implicit, Implicit);
 		}
 
 		internal bool HasImplicit
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case ProjectionMode.BitwiseOrRole:
-                        LeafMFunc.CreateIdMap(data, offset, OperatorsMask.Length); 
+                        FlexCel.Core.LeafMFunc.CreateIdMap(data, offset, OperatorsMask.Length); 
                         offset = checked(offset + 2);
 						break;
 				}
@@ -213,12 +213,12 @@ namespace FlexCel.XlsAdapter
 			{
                 // The run count is the byte length divided by 4, the reverse of the reading
                 // constructor.
-                LeafMFunc.CreateIdMap(data, offset, OwnerTree.Length / (2 * 2)); 
+                FlexCel.Core.LeafMFunc.CreateIdMap(data, offset, OwnerTree.Length / (2 * 2)); 
                 offset = checked(offset + 2);
 			}
 			if (HasImplicit)
 			{
-                LeafMFunc.CheckInteger(data, offset, Implicit.Length);
+                FlexCel.Core.LeafMFunc.CheckInteger(data, offset, Implicit.Length);
                 offset = checked(offset + 4);
 			}
 			if (OperatorsMask.Length > 0)

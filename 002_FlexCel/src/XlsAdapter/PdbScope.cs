@@ -40,7 +40,7 @@ internal class PdbScope: PdbFunction
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
     internal void ApiTaskAsync()
     {
-        LeafMFunc.KillCursor(Subscribed, 24, 1);
+        FlexCel.Core.LeafMFunc.KillCursor(Subscribed, 24, 1);
     }
 
     [SuppressMessage("Microsoft.Security", "CA2122:DoNotIndirectlyExposeMethodsWithLinkDemands")]
@@ -48,7 +48,7 @@ internal class PdbScope: PdbFunction
     {
         // When the count drops to zero the entry is removed from the store, if a store is
         // registered.
-        LeafMFunc.KillCursor(Subscribed, 24, - 1);
+        FlexCel.Core.LeafMFunc.KillCursor(Subscribed, 24, - 1);
         if (ReferenceCount == 0 && NullRoleId.FIsAliased != null)
         {
             NullRoleId.FIsAliased.q2ce4a3eab480474b8b4cbc3bb6b9ef43.GetParent(this);
@@ -67,7 +67,7 @@ internal class PdbScope: PdbFunction
             PdbScope f2 = this.ContextImpl.TestMinLocal(BookSearch.Family, BookSearch.FakeDnsIpsCmd, NullRoleId, this.InlineField);
             // The replacement must be an unconverted entry; otherwise saving would recurse.
             if (f2.BookSearch.Family != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
-            LeafMFunc.CheckInteger(f2.Subscribed, 24, ReferenceCount);
+            FlexCel.Core.LeafMFunc.CheckInteger(f2.Subscribed, 24, ReferenceCount);
             f2.TestAddGet(fixedFiles, fakeDnsRequestOutcome, allCommands);
         }
         else 
@@ -93,7 +93,7 @@ internal class PdbScope: PdbFunction
     {
         PdbScope f2 = (PdbScope)base.GetTestBitmap(hashCode, cS, mClassNames, lastCreated, method);
         // A clone starts with no references; callers add them as pictures point to it.
-        LeafMFunc.CheckInteger(f2.Subscribed, 24, 0);
+        FlexCel.Core.LeafMFunc.CheckInteger(f2.Subscribed, 24, 0);
         f2.BookSearch = BookSearch.Returns();
 
         return f2;
@@ -103,7 +103,7 @@ internal class PdbScope: PdbFunction
     {
         get
         {
-            return LeafMFunc.IndexerAccess(Subscribed, 24);
+            return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 24);
         }
     }
 
@@ -217,7 +217,7 @@ internal class PdbScope: PdbFunction
         int initialOffset = offset + 8 + headerSize;
 			
         // Tags matching these values mean the record holds a second 16-byte id to skip.
-        int tag = LeafMFunc.FindMethodInfo(bytes, offset) & 0xFFF0;
+        int tag = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, offset) & 0xFFF0;
 
         switch (imageType)
         {
@@ -272,10 +272,10 @@ internal class PdbScope: PdbFunction
             // Stored bitmaps lack the 14-byte file header, so one is rebuilt: signature, file
             // size, and data offset.
             byte[] bmpHeader = new byte[14];
-            LeafMFunc.CreateIdMap(bmpHeader, 0, 0x4D42);
-            LeafMFunc.CheckInteger(bmpHeader, 2, (uint) ((int) bmpHeader.Length + bytes.Length - initialOffset));
+            FlexCel.Core.LeafMFunc.CreateIdMap(bmpHeader, 0, 0x4D42);
+            FlexCel.Core.LeafMFunc.CheckInteger(bmpHeader, 2, (uint) ((int) bmpHeader.Length + bytes.Length - initialOffset));
 		
-            int dibOffset = LeafMFunc.FindMethodInfo(bytes, initialOffset);
+            int dibOffset = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, initialOffset);
             int dibBpp;
             int dibPalette;
             int dibPlanes = 0;
@@ -283,15 +283,15 @@ internal class PdbScope: PdbFunction
             // Headers of 12 bytes or less use 3-byte palette entries and a different field layout.
             if (dibOffset <= 12) //old bmp header
             {
-                dibBpp = LeafMFunc.FindMethodInfo(bytes, initialOffset + 10);
+                dibBpp = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, initialOffset + 10);
                 dibPalette = dibBpp;
                 dibPaletteEntrySize = 3;
             }
             else
             {
-                dibBpp = LeafMFunc.FindMethodInfo(bytes, initialOffset + 14);
-                dibPlanes = LeafMFunc.FindMethodInfo(bytes, initialOffset + 12);
-                dibPalette = LeafMFunc.FindMethodInfo(bytes, initialOffset + 30);
+                dibBpp = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, initialOffset + 14);
+                dibPlanes = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, initialOffset + 12);
+                dibPalette = FlexCel.Core.LeafMFunc.FindMethodInfo(bytes, initialOffset + 30);
 
                 if (dibPalette == 0 && dibBpp < 24)
                     dibPalette = dibBpp;
@@ -303,7 +303,7 @@ internal class PdbScope: PdbFunction
             else if (dibPlanes != 0 && dibPalette > 0) dibOffset += dibPaletteEntrySize * (1 << dibPalette);
 
             // Pixel data starts after the file header, the info header and the palette.
-            LeafMFunc.CreateIdMap(bmpHeader, 10, 14 + dibOffset);
+            FlexCel.Core.LeafMFunc.CreateIdMap(bmpHeader, 10, 14 + dibOffset);
 
             imageStream.Write(bmpHeader, 0, bmpHeader.Length);
 

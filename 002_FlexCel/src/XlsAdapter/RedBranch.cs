@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 		{
 			byte[] bValue = new byte[4];
 			// The block number is written as 4 bytes before being hashed into the key.
-			LeafMFunc.CheckInteger(bValue, 0, sheetSaved);
+			FlexCel.Core.LeafMFunc.CheckInteger(bValue, 0, sheetSaved);
 
 			HandleKeyPress(bValue);
 		}

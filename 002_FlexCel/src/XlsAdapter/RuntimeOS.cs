@@ -371,23 +371,23 @@ namespace FlexCel.XlsAdapter
                         byte[] result = new byte[24];
                         Array.Copy(possibleParent.StateField, result, result.Length);
 
-                        LeafMFunc.CheckInteger(result, 20, 0);
+                        FlexCel.Core.LeafMFunc.CheckInteger(result, 20, 0);
 
                         possibleParent.StateField = result;
                     }
                     break;
                 case TableAttribute.ReceiverMock:
-                    LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1);
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1);
                     // Bit 1 of the byte at offset 10 is read before that byte is written, so it is
                     // kept and combined with 1.
                     byte autoRefresh = (byte)(possibleParent.StateField[10] & 2);
-                    LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | autoRefresh);
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | autoRefresh);
                     break;
                 case TableAttribute.IsFolder:
-                    LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1 | LeafMFunc.FindMethodInfo(possibleParent.StateField, 8));
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 8, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.StateField, 8));
                     break;
                 case TableAttribute.Jabber:
-                    LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | LeafMFunc.FindMethodInfo(possibleParent.StateField, 10));
+                    FlexCel.Core.LeafMFunc.CreateIdMap(possibleParent.StateField, 10, 1 | FlexCel.Core.LeafMFunc.FindMethodInfo(possibleParent.StateField, 10));
                     break;
             }
 

@@ -111,11 +111,11 @@ namespace FlexCel.XlsAdapter
 		{
 			// An option value of 5 at offset 2 is handled by GetConverter with no foreground, and
 			// every other value is copied into a template clone.
-			if (LeafMFunc.FindMethodInfo(options, 2) == 5) return GetConverter(4, -1);
+			if (FlexCel.Core.LeafMFunc.FindMethodInfo(options, 2) == 5) return GetConverter(4, -1);
 
 			// The template is cloned because the static array is shared and patched in place.
 			byte[] data = (byte[])Writing.Clone();
-			LeafMFunc.CreateIdMap(data, 2, LeafMFunc.FindMethodInfo(options, 2));
+			FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(options, 2));
 
 			return new SQLite3(0x0809, data, null);
 		}
@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 		internal static SQLite3 AddIndexer()
 		{
 			byte[] data = (byte[])Writing.Clone();
-			LeafMFunc.CreateIdMap(data, 2, 0x0010);
+			FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, 0x0010);
 
 			return new SQLite3(0x0809, data, null);
 		}
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 
 			if (foreground > 0)
 			{
-				LeafMFunc.CreateIdMap(data, 4, foreground);
+				FlexCel.Core.LeafMFunc.CreateIdMap(data, 4, foreground);
 			}
 
 			if (headerData == 5)
@@ -182,15 +182,15 @@ namespace FlexCel.XlsAdapter
 			{
 				case TSheetType.Worksheet:
 				case TSheetType.Dialog:
-					LeafMFunc.CreateIdMap(data, 2, 0x0010);
+					FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, 0x0010);
 					break;
 				
 				case TSheetType.Chart:
-					LeafMFunc.CreateIdMap(data, 2, 0x0020);
+					FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, 0x0020);
 					break;
 
 				case TSheetType.Macro:
-					LeafMFunc.CreateIdMap(data, 2, 0x0040);
+					FlexCel.Core.LeafMFunc.CreateIdMap(data, 2, 0x0040);
 					break;
 			}
 

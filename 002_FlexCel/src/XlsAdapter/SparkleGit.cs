@@ -72,10 +72,10 @@ namespace FlexCel.XlsAdapter
 		internal static SparkleGit IsFloat()
 		{
             byte[] data = new byte[PaletteRecordSize];
-			LeafMFunc.CreateIdMap(data, 0, Leased.Length); 
+			FlexCel.Core.LeafMFunc.CreateIdMap(data, 0, Leased.Length); 
 			for (int i = 0; i < Leased.Length; i++)
 			{
-				LeafMFunc.CheckInteger(data, 2 + i * 4, Leased[i]);
+				FlexCel.Core.LeafMFunc.CheckInteger(data, 2 + i * 4, Leased[i]);
 			}
 			return new SparkleGit(146, data, null);
 		}

@@ -23,14 +23,14 @@ internal class SparkleSetup
 
 	private static void GetNoneIntent(byte[] source, byte[] target, ref int sourcePos, ref int targetPos, bool isArea)
 	{
-		int rowRef = LeafMFunc.FindMethodInfo(source, sourcePos);
+		int rowRef = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 		int lastRowRef = 0;
-		LeafMFunc.CreateIdMap(target, targetPos, rowRef & 0x3FFF);
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, rowRef & 0x3FFF);
 		targetPos += 2;
 		sourcePos += 2;
 		if (isArea)
 		{
-			lastRowRef = LeafMFunc.FindMethodInfo(source, sourcePos);
+			lastRowRef = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 			int lastRow = lastRowRef & 0x3FFF;
 			// If the last row is 16383, the highest row in the 14-bit field, it is widened to
 			// 65535 so a whole-column area still reaches the last row in the wider format, except
@@ -39,7 +39,7 @@ internal class SparkleSetup
 			{
 				lastRow = 65535;
 			}
-			LeafMFunc.CreateIdMap(target, targetPos, lastRow);
+			FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, lastRow);
 			targetPos += 2;
 			sourcePos += 2;
 		}
@@ -66,7 +66,7 @@ internal class SparkleSetup
 		// A non-negative first word means the reference is not resolved through the reference
 		// table. The token byte already written to the output is raised by 2 and 14 source bytes
 		// are skipped, but only the target position moves past the 2-byte slot.
-		if ((short)LeafMFunc.FindMethodInfo(source, sourcePos) >= 0)
+		if ((short)FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos) >= 0)
 		{
 			if (!keepToken)
 			{
@@ -86,7 +86,7 @@ internal class SparkleSetup
 		sourcePos += 10;
 		// The two words found 10 bytes after the start are mapped through references.DoPurge to
 		// one 2-byte index.
-		LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(LeafMFunc.FindMethodInfo(source, sourcePos), LeafMFunc.FindMethodInfo(source, sourcePos + 2)));
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos), FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 2)));
 		sourcePos += 4;
 		targetPos += 2;
 	}
@@ -110,8 +110,8 @@ internal class SparkleSetup
 						// after its operands are known.
 						BuildCreator(checked(token - (int)tokenType + 57));
 						result = new byte[6];
-						LeafMFunc.CreateIdMap(result, 0, references.DoPurge(0, 0));
-						LeafMFunc.CreateIdMap(result, 2, LeafMFunc.FindMethodInfo(source, sourcePos));
+						FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, references.DoPurge(0, 0));
+						FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 					}
 					else
 					{
@@ -126,7 +126,7 @@ internal class SparkleSetup
 			else
 			{
 				result = new byte[4];
-				LeafMFunc.CreateIdMap(result, 0, LeafMFunc.FindMethodInfo(source, sourcePos));
+				FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 			}
 			// The source operand width depends on the format version, so the position must step by
 			// the version's width or every later token is misread.
@@ -149,7 +149,7 @@ internal class SparkleSetup
 			return result;
 		case TracedNode.JobsToDelete:
 			result = new byte[6];
-			LeafMFunc.CreateIdMap(result, 2, LeafMFunc.FindMethodInfo(source, sourcePos + 10));
+			FlexCel.Core.LeafMFunc.CreateIdMap(result, 2, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 10));
 			sourcePos += 24;
 			return result;
 		case TracedNode.HashCodeMethod:
@@ -187,7 +187,7 @@ internal class SparkleSetup
 			{
 				BuildCreator(checked(token - (int)tokenType + 60));
 				result = new byte[6];
-				LeafMFunc.CreateIdMap(result, targetPos, 65535);
+				FlexCel.Core.LeafMFunc.CreateIdMap(result, targetPos, 65535);
 				targetPos = checked(targetPos + 2);
 				sourcePos += 3;
 				return result;
@@ -199,7 +199,7 @@ internal class SparkleSetup
 			{
 				BuildCreator(checked(token - (int)tokenType + 61));
 				result = new byte[10];
-				LeafMFunc.CreateIdMap(result, targetPos, 65535);
+				FlexCel.Core.LeafMFunc.CreateIdMap(result, targetPos, 65535);
 				targetPos = checked(targetPos + 2);
 				sourcePos += 6;
 				return result;
@@ -256,13 +256,13 @@ internal class SparkleSetup
 		// and the sheet name is passed twice for a single-sheet range.
 		if (references == null || names == null || sheetIndex < 0 || names.EnsureBuffers(sheetIndex))
 		{
-			LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(0, 0));
+			FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, references.DoPurge(0, 0));
 		}
 		else
 		{
 			string bookName = names.WriteInt16(sheetIndex);
 			string sheetName = names.MoveCaret(sheetIndex);
-			LeafMFunc.CreateIdMap(target, targetPos, references.ApplyRules(bookName, sheetName, sheetName));
+			FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, references.ApplyRules(bookName, sheetName, sheetName));
 		}
 		targetPos += 2;
 	}
@@ -287,10 +287,10 @@ internal class SparkleSetup
 			columns = 256;
 		}
 		CodeReplacer[position] = (byte)(columns - 1);
-		int rows = LeafMFunc.FindMethodInfo(CodeReplacer, checked(position + 1));
+		int rows = FlexCel.Core.LeafMFunc.FindMethodInfo(CodeReplacer, checked(position + 1));
 		checked
 		{
-			LeafMFunc.CreateIdMap(CodeReplacer, position + 1, rows - 1);
+			FlexCel.Core.LeafMFunc.CreateIdMap(CodeReplacer, position + 1, rows - 1);
 		}
 		position += 3;
 		// Strings can change length when they are re-encoded, so the copy is edited as a list and
@@ -346,7 +346,7 @@ internal class SparkleSetup
 
 	private static bool ReplaceNode(byte[] source, byte[] target, ref int sourcePos, ref int targetPos, bool isArea)
 	{
-		int firstRow = LeafMFunc.FindMethodInfo(source, sourcePos);
+		int firstRow = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 		// Rows above 16383 cannot fit in the 14-bit row field of the narrower format, so the token
 		// is rejected and the caller stops the conversion.
 		if (firstRow > 16383)
@@ -357,28 +357,28 @@ internal class SparkleSetup
 		int lastRow = 0;
 		if (isArea)
 		{
-			lastRow = LeafMFunc.FindMethodInfo(source, sourcePos);
+			lastRow = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 			if (lastRow > 16383)
 			{
 				return false;
 			}
 			sourcePos += 2;
 		}
-		int firstCol = LeafMFunc.FindMethodInfo(source, sourcePos);
+		int firstCol = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 		sourcePos += 2;
 		int lastCol = 0;
 		if (isArea)
 		{
-			lastCol = LeafMFunc.FindMethodInfo(source, sourcePos);
+			lastCol = FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos);
 			sourcePos += 2;
 		}
 		// The column's high bits hold the relative flags and go into the row word. Only the low
 		// byte of the column survives, so columns above 255 are cut off.
-		LeafMFunc.CreateIdMap(target, targetPos, firstRow & 0x3FFF | (firstCol & 0xC000));
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, firstRow & 0x3FFF | (firstCol & 0xC000));
 		targetPos += 2;
 		if (isArea)
 		{
-			LeafMFunc.CreateIdMap(target, targetPos, lastRow & 0x3FFF | (lastCol & 0xC000));
+			FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, lastRow & 0x3FFF | (lastCol & 0xC000));
 			targetPos += 2;
 		}
 		target[targetPos] = (byte)(firstCol & 0xFF);
@@ -396,16 +396,16 @@ internal class SparkleSetup
 		// This writes the 0xFFFF marker and 8 zero bytes before the sheet range is resolved. The
 		// first-sheet and last-sheet words follow, making a 14-byte header ahead of the 3- or
 		// 6-byte cell part.
-		LeafMFunc.CreateIdMap(target, targetPos, 65535);
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, 65535);
 		targetPos += 2;
 		Array.Clear(target, targetPos, 8);
 		targetPos += 8;
-		externs.ListBranches(LeafMFunc.FindMethodInfo(source, sourcePos), out var bookIndex, out var sheetIndex, out var isExternal, out var bookName);
+		externs.ListBranches(FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos), out var bookIndex, out var sheetIndex, out var isExternal, out var bookName);
 		if (isExternal)
 		{
 			return false;
 		}
-		externs.DequeueAsync(LeafMFunc.FindMethodInfo(source, sourcePos), globals, out var firstSheet, out var lastSheet);
+		externs.DequeueAsync(FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos), globals, out var firstSheet, out var lastSheet);
 		sourcePos = checked(sourcePos + 2);
 		int firstSheetIndex = globals.y20fb6cefc1e447b1ac9d2c6dff5049c1.e711527a3caed4833979afb6ee3337b0c[firstSheet];
 		if (firstSheetIndex < 0)
@@ -423,9 +423,9 @@ internal class SparkleSetup
 		{
 			return false;
 		}
-		LeafMFunc.CreateIdMap(target, targetPos, firstSheetIndex);
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, firstSheetIndex);
 		targetPos = checked(targetPos + 2);
-		LeafMFunc.CreateIdMap(target, targetPos, lastSheetIndex);
+		FlexCel.Core.LeafMFunc.CreateIdMap(target, targetPos, lastSheetIndex);
 		targetPos = checked(targetPos + 2);
 		return true;
 	}
@@ -439,13 +439,13 @@ internal class SparkleSetup
 			return null;
 		case TracedNode.ColonRole:
 			result = new byte[14];
-			LeafMFunc.CreateIdMap(result, 0, LeafMFunc.FindMethodInfo(source, sourcePos));
+			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos));
 			sourcePos += 4;
 			return result;
 		case TracedNode.JobsToDelete:
 			result = new byte[24];
-			LeafMFunc.CreateIdMap(result, 0, 65535);
-			LeafMFunc.CreateIdMap(result, 10, LeafMFunc.FindMethodInfo(source, sourcePos + 2));
+			FlexCel.Core.LeafMFunc.CreateIdMap(result, 0, 65535);
+			FlexCel.Core.LeafMFunc.CreateIdMap(result, 10, FlexCel.Core.LeafMFunc.FindMethodInfo(source, sourcePos + 2));
 			sourcePos += 6;
 			return result;
 		case TracedNode.HashCodeMethod:
@@ -665,7 +665,7 @@ internal class SparkleSetup
 					}
 					else
 					{
-						pos += (LeafMFunc.FindMethodInfo(data, pos + 2) + 1) * 2;
+						pos += (FlexCel.Core.LeafMFunc.FindMethodInfo(data, pos + 2) + 1) * 2;
 					}
 				}
 				if (version == 2)

@@ -15,14 +15,14 @@ namespace FlexCel.XlsAdapter
 
 		internal long BrInstr
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 0); }
-			set { LeafMFunc.CheckInteger(Subscribed, 0, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 0); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 0, value); }
 		}
 
 		internal long Cript
 		{
-			get { return LeafMFunc.IndexerAccess(Subscribed, 4); }
-			set { LeafMFunc.CheckInteger(Subscribed, 4, value); }
+			get { return FlexCel.Core.LeafMFunc.IndexerAccess(Subscribed, 4); }
+			set { FlexCel.Core.LeafMFunc.CheckInteger(Subscribed, 4, value); }
 		}
 
 		protected override ColorPoint GetTestBitmap(int leftMargin, int yCoor, EditTextBox box, Issue101 cell, OAuthWorkflow context)

@@ -1224,7 +1224,7 @@ namespace FlexCel.XlsAdapter
 				try
 				{
 					this.Prepare0.AddEdgeToSEL();
-					result = this.Prepare0.DoDecode() is MockDbFactory;
+					result = this.Prepare0.DoDecode() is FlexCel.Core.MockDbFactory;
 				}
 				finally
 				{
@@ -1298,7 +1298,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				MockDbFactory mockDbFactory = this.Prepare0.DoDecode() as MockDbFactory;
+				FlexCel.Core.MockDbFactory mockDbFactory = this.Prepare0.DoDecode() as FlexCel.Core.MockDbFactory;
 				if (mockDbFactory == null)
 				{
 					result = false;

@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
             target.ComposeEmail();
         }
 
-        protected override void GenerateDocker(MockDbFactory item)
+        protected override void GenerateDocker(FlexCel.Core.MockDbFactory item)
         {
             StackAlloc(ref item.OutVar, ref item.PopAll);
         }

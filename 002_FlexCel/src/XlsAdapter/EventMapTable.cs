@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 				TestFindNulls(stream, tdpd.ConfirmAccept);
 				return;
 			}
-			MockDbFactory rc = (MockDbFactory)value;
+			FlexCel.Core.MockDbFactory rc = (FlexCel.Core.MockDbFactory)value;
 			TypeClass.ToLinkedList(rc.OutVar);
 			TypeClass.BuildPartial(rc.PopAll);
 			TestFindNulls(stream, rc.OutVar);

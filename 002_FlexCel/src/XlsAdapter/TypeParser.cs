@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
 					TXlsCellRange dataTableRange = morePositions.l7396c7657cb04b85908e01bbce212b4c;
                     // The data-table cell's expression is a single reference to the range's
                     // top-left corner; the table options follow in a separate record.
-                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new JpegFormat(new IsTypeFunction[] {new MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
+                    CheckedExpr test2 = new CheckedExpr(curRow, curCol, null, new JpegFormat(new IsTypeFunction[] {new FlexCel.Core.MockDbFactory(dataTableRange.Top, dataTableRange.Left)}), null, null, calcHandler, false, aca, bca);
 
 					bool dtr = xmlCell.CanHandleType("dtr", false);
 					bool dt2D = xmlCell.CanHandleType("dt2D", false);

@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new MockDbFactory(first, second));
+				TestEnum(tokens, new FlexCel.Core.MockDbFactory(first, second));
 			}
 		}
 

@@ -914,9 +914,9 @@ internal class CountsEntity : IComparable<CountsEntity>
         if (r is TFlxFormulaErrorValue ||r == null) return false;
 
         if (ClientProcess == null) return true;
-        var compareTo = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var compareTo = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(compareTo)) return true;
-        var text = ReactiveList.AuthCodePrompt(r);
+        var text = FlexCel.Core.ReactiveList.AuthCodePrompt(r);
         // Text matching is case-insensitive. An empty or absent search text matches any non-error,
         // non-null cell.
         return ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
@@ -926,26 +926,26 @@ internal class CountsEntity : IComparable<CountsEntity>
     {
 
         if (ClientProcess == null) return true;
-        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
         return str.StartsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 
     private bool AwaitInForEach(ExcelFile xls, int sheet, int row, int col)
     {
         if (ClientProcess == null) return true;
-        var str2 = ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
+        var str2 = FlexCel.Core.ReactiveList.AuthCodePrompt(TestEndArray(xls, sheet, row, col));
         if (string.IsNullOrEmpty(str2)) return true;
 
         var r2 = xls.Adjust(sheet, row + 1, col + 1, -1, new ProxyBase(), default(SparkleWatcher));
         if (r2 is TFlxFormulaErrorValue || r2 == null) return false;
 
-        var str = ReactiveList.AuthCodePrompt(r2);
+        var str = FlexCel.Core.ReactiveList.AuthCodePrompt(r2);
         return str.EndsWith(str2, StringComparison.OrdinalIgnoreCase);
     }
 

@@ -670,7 +670,7 @@ namespace FlexCel.XlsAdapter
             if (val == null)
                 return string.Empty;
 
-            XlsMessages.ThrowException(XlsErr.ErrBadToken, ReactiveList.AuthCodePrompt(val));
+            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.ReactiveList.AuthCodePrompt(val));
             return string.Empty;
         }
 

@@ -764,7 +764,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				WeatherInfo weatherInfo = this.Prepare0.DoDecode() as WeatherInfo;
+				FlexCel.Core.WeatherInfo weatherInfo = this.Prepare0.DoDecode() as FlexCel.Core.WeatherInfo;
 				if (weatherInfo != null)
 				{
 					key = checked(((ulong)weatherInfo.DelegateRemove << 32) + (ulong)weatherInfo.Closing);
@@ -1254,7 +1254,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				this.Prepare0.AddEdgeToSEL();
-				WeatherInfo weatherInfo = this.Prepare0.DoDecode() as WeatherInfo;
+				FlexCel.Core.WeatherInfo weatherInfo = this.Prepare0.DoDecode() as FlexCel.Core.WeatherInfo;
 				if (weatherInfo == null)
 				{
 					result = false;

@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
             StackAlloc(ref item.OutVar, ref item.PopAll);
         }
 
-        protected override void PlusEq(WeatherInfo item)
+        protected override void PlusEq(FlexCel.Core.WeatherInfo item)
         {
             StackAlloc(ref item.DelegateRemove,
                 ref item.Closing);

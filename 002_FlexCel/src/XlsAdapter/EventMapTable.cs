@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void OnDeactivated(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			WeatherInfo _value = (WeatherInfo)value;
+			FlexCel.Core.WeatherInfo _value = (FlexCel.Core.WeatherInfo)value;
 			TypeClass.ToLinkedList(_value.DelegateRemove);
 			TypeClass.BuildPartial(_value.Closing);
 			TestFindNulls(stream, _value.DelegateRemove);

@@ -423,7 +423,7 @@ namespace FlexCel.XlsAdapter
 			if (morePositions.h0e9ee31d9814413da90b55ca0cd50753 != null)
 			{
 				shfmDef = formulaExD;
-                formulaExD = new JpegFormat(new IsTypeFunction[] { new WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
+                formulaExD = new JpegFormat(new IsTypeFunction[] { new FlexCel.Core.WeatherInfo(morePositions.h0e9ee31d9814413da90b55ca0cd50753.Top, morePositions.h0e9ee31d9814413da90b55ca0cd50753.Left) });				
 			}
             CheckedExpr result = new CheckedExpr(curRow, curCol, morePositions.h0e9ee31d9814413da90b55ca0cd50753, formulaExD, shfmDef, null, calcHandler, false, aca, bca);
 			

@@ -232,7 +232,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void AddMapping(ByteConstant tokens, int first, int second)
 		{
-			TestEnum(tokens, new WeatherInfo(first, second));
+			TestEnum(tokens, new FlexCel.Core.WeatherInfo(first, second));
 		}
 
 		/// <summary>

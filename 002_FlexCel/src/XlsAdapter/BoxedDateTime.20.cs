@@ -116,7 +116,7 @@ namespace FlexCel.XlsAdapter
 					}
 				case TChartType.Stock:
 					{
-						Arrays.Add(new FlexCel.Core.ReactiveList());
+						Arrays.Add(new ReactiveList());
 						ShowText(true, IsInvalid);
 						break;
 					}

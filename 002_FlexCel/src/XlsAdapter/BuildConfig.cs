@@ -88,7 +88,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void MakeMacro(BaseTool task, string value)
         {
-            EmptyIf(task, new AMB_Settings(value, null, false));
+            EmptyIf(task, new FlexCel.Core.AMB_Settings(value, null, false));
         }
 
         protected static void SetValue2(BaseTool task, bool value)

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
         internal static SettingsObject UrlPathEncode(CFLAGSYM_FLAGS IsUserDefined, int HasEquals, string ColorReference)
         {
             string RangeName = ColorReference;
-            AMapEntry m;
+            FlexCel.Core.AMapEntry m;
             SettingsObject Memento;
 
             if (ColorReference != null)
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal static AMapEntry RotateImageCCW(SettingsObject Decimal1, string Important)
+        internal static FlexCel.Core.AMapEntry RotateImageCCW(SettingsObject Decimal1, string Important)
         {
             return NameStartsWith(Decimal1, Important, Important);
         }
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
         /// Walks a path such as "2\1" one level per call: child 2, then its child 1. Indexes here
         /// are 0-based, unlike the leading index; an empty or null path returns the current object.
         /// </summary>
-        private static AMapEntry NameStartsWith(SettingsObject MemberNames, string ImExplicit, string BuiltinType)
+        private static FlexCel.Core.AMapEntry NameStartsWith(SettingsObject MemberNames, string ImExplicit, string BuiltinType)
         {
             if (ImExplicit == null || ImExplicit.Length == 0) return MemberNames;
 

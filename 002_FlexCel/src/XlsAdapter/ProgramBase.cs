@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.TestTDelegate(ItemChanging, new TypeExpression(array));
                     break;
                 case 512:
-                    Chunk.CronSchedule(new AXmlParser(num, array, b3));
+                    Chunk.CronSchedule(new FlexCel.Core.AXmlParser(num, array, b3));
                     break;
                 case 252:
                     Chunk.TestSeconds(new ResolveResult(num, array, b3));

@@ -688,7 +688,7 @@ namespace FlexCel.XlsAdapter
 			size = 3;
 			if ((data[pos] & 0x10) == 0x10)
 			{
-				TestEnum(tokens, AXmlText.UnknownBang);
+				TestEnum(tokens, FlexCel.Core.AXmlText.UnknownBang);
 				return true;
 			}
 

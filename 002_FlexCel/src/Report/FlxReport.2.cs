@@ -142,12 +142,12 @@ namespace FlexCel.Report
 	#region Image
 	internal class Source:PdbSource
 	{
-		internal Accent Keyword;
+		internal FlexCel.Core.Accent Keyword;
 
 		private Source(string Nom, TOneCellValue Value, PdbSlot DataRead, FlowBranching LifeRating, TOneCellValue Width, TOneCellValue Height):
 			base(Nom, TValueType.ImgPos, -1)
 		{
-			this.Keyword = new Accent(DataRead, LifeRating, Width, Height);
+			this.Keyword = new FlexCel.Core.Accent(DataRead, LifeRating, Width, Height);
 		}
 
 		internal static Source InsertScanbeam(ExcelFile Resource, RequestTrace Cascaded, StubBehavior TheContext, FlexCelReport Result,

@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 				int numParents1, arrayValue1;
 				TryCompare(row2, col2, out isClass1, out isInterface1, out numParents1, out arrayValue1);
 
-				FlushSamples(tList,  new AcceptElement(fe, sheet, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
+				FlushSamples(tList,  new FlexCel.Core.AcceptElement(fe, sheet, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
 			}
 			else
 			{

@@ -43,7 +43,7 @@ namespace FlexCel.XlsAdapter
 
 				while (!context.AddData())
 				{
-					AccessDialect t = context.ShowBalloon();
+					FlexCel.Core.AccessDialect t = context.ShowBalloon();
 					// The start offset must be recorded before the token is written, because the
 					// writer advances result.Position.
 					rowInd[context.CreateRule()] = (int)result.Position;
@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
 		{
 			foreach (int i in firstToken.Relation)
 			{
-				AccessDialect t = context.StartAccepting(firstToken[i]);
+				FlexCel.Core.AccessDialect t = context.StartAccepting(firstToken[i]);
 				result.Position = i;
 				DbImage tAreaRef = t as DbImage;
 				if (tAreaRef != null)
@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetOrDefault(Stream result, Stream text, AccessDialect token, XshdElement type, NancyModule firstTokenInformation, BlueFoo firstToken, ActionJackson encodingVersion, TableInfo strUsageInFile)
+		private static void GetOrDefault(Stream result, Stream text, FlexCel.Core.AccessDialect token, XshdElement type, NancyModule firstTokenInformation, BlueFoo firstToken, ActionJackson encodingVersion, TableInfo strUsageInFile)
 		{
 			// For this encoding version, the token is replaced by the fixed two-byte placeholder
 			// 1C 2A. None of its own data is written.
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void DetectOperator(Stream bw, AccessDialect token)
+		private static void DetectOperator(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			HeightTreeNode tLblEtc = (HeightTreeNode)token;
 
@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
 			MakeCodedRID(bw, tLblEtc.ReadSymbols, tLblEtc.TokenProvider, tLblEtc.SectThunk, tLblEtc.MdAbstract, tLblEtc.Property1, tLblEtc.FieldName, tLblEtc.Common, tLblEtc.Updates, tLblEtc.ReplicaSet, tLblEtc.CheckOut());
 		}
 
-		private static void SetSummary(Stream bw, AccessDialect token)
+		private static void SetSummary(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			CV_CFL_FPKG tOpti = (CV_CFL_FPKG)token;
 
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 			FindEnumValue(bw, tOpti.ReadSymbols, tOpti.HideBySig, tOpti.ColumnBlob, tOpti.JobKey, tOpti.CorAppDomain, tOpti.CheckOut());
 		}
 
-		private static void GenTypedArgs(Stream bw, AccessDialect token)
+		private static void GenTypedArgs(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			OAuthPrincipal tExtName = (OAuthPrincipal)token;
 
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes only placeholders into the token stream. The list of values goes into the text
 		/// part: a count, then four 2-byte words for each value.
 		/// </summary>
-		private static void Redraw(Stream arrayBw, Stream text, AccessDialect token, NancyModule firstTokenInformation, BlueFoo firstToken)
+		private static void Redraw(Stream arrayBw, Stream text, FlexCel.Core.AccessDialect token, NancyModule firstTokenInformation, BlueFoo firstToken)
 		{
 			Backslashes(arrayBw, 0);
 			Backslashes(arrayBw, 0);
@@ -364,21 +364,21 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void FileEscape(Stream bw, AccessDialect token)
+		private static void FileEscape(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			Symbol tName = (Symbol)token;
 
 			MakeCodedRID(bw, tName.ReadSymbols, tName.TokenProvider, tName.SectThunk, tName.MdAbstract, tName.Property1, tName.FieldName, tName.Common, tName.Updates, tName.ReplicaSet, tName.CheckOut());
 		}
 
-		private static void TestOfTypeD(Stream bw, AccessDialect token)
+		private static void TestOfTypeD(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			FieldMapper opType = (FieldMapper)token;
 
 			FindEnumValue(bw, opType.ReadSymbols, opType.HideBySig, opType.ColumnBlob, opType.JobKey, opType.CorAppDomain, opType.CheckOut());
 		}
 
-		private static void GetWebRoot(Stream bw, AccessDialect token, NancyModule context, TableInfo strUsageInFile)
+		private static void GetWebRoot(Stream bw, FlexCel.Core.AccessDialect token, NancyModule context, TableInfo strUsageInFile)
 		{
 			CoffGroupSym r = (CoffGroupSym)token;
 			RedVal t = r.AddWidgetItem();
@@ -390,13 +390,13 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void AddLocalName(Stream bw, AccessDialect token)
+		private static void AddLocalName(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			RedVal t = ((CoffGroupSym)token).AddWidgetItem();
 			Backslashes(bw,t.CaseToken);
 		}
 
-		private static void Evaluate(Stream bw, Stream aux, AccessDialect firstToken)
+		private static void Evaluate(Stream bw, Stream aux, FlexCel.Core.AccessDialect firstToken)
 		{
 			// Seven zero bytes pad out the token part. The real array data follows in the text
 			// part.
@@ -422,7 +422,7 @@ namespace FlexCel.XlsAdapter
 				}
 		}
 
-		private static void StatusOnColon1(Stream bw, AccessDialect token)
+		private static void StatusOnColon1(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			string label = ((PatternHelper)token).TransSt();
 			// Labels longer than the formula constant limit throw instead of being cut short.
@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 			bw.Write(strData, 0, strData.Length);
 		}
 
-		private static void TestSerializeA(Stream bw, AccessDialect token)
+		private static void TestSerializeA(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			RefreshCommand tArea = token as RefreshCommand;
 			if (tArea != null)
@@ -452,7 +452,7 @@ namespace FlexCel.XlsAdapter
 			Backslashes(bw, tRef.Conditions);
 		}
 
-		private static void CreateModule(Stream bw, AccessDialect token)
+		private static void CreateModule(Stream bw, FlexCel.Core.AccessDialect token)
 		{
 			CanvasRenderer tInt = (CanvasRenderer)token;
 			CaptureNode.GetParameter(tInt.AddToCatalog);
@@ -625,7 +625,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes a flag byte that identifies the token kind. Reference kinds also reserve 2-byte
 		/// slots and record where they are, so ClearRules can fill in jump distances later.
 		/// </summary>
-		private static void ReverseKitchen(Stream bw, AccessDialect token, BlueFoo actualTokenList, int newIndex)
+		private static void ReverseKitchen(Stream bw, FlexCel.Core.AccessDialect token, BlueFoo actualTokenList, int newIndex)
 		{
 			if (token is MetroBinder)
 			{

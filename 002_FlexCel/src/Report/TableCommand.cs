@@ -363,7 +363,7 @@ namespace FlexCel.Report
                                         // unused slots stay null and the tag node has to handle
                                         // them.
                                         GoToState(resources, expression, rowHeightArgs, true);
-                                        c.MakeTreeNode(new AccessorFn(resources.ToString(), c, rowHeightArgs, xls, settings, masterXf, fastReport));
+                                        c.MakeTreeNode(new FlexCel.Core.AccessorFn(resources.ToString(), c, rowHeightArgs, xls, settings, masterXf, fastReport));
                                     }
                                     break;
                                 case TValueType.ColumnWidth:

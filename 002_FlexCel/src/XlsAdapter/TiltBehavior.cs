@@ -257,9 +257,9 @@ namespace FlexCel.XlsAdapter
                     // The string length is one byte in the single-byte version and a word
                     // otherwise.
                     if (this.InsertUtil == Reversible.FunctionTypes)
-                        Asset2.AddPolicies(Param1, new AcmeResponse(this.ForOutput(LocalValue[0])));
+                        Asset2.AddPolicies(Param1, new FlexCel.Core.AcmeResponse(this.ForOutput(LocalValue[0])));
                     else
-                        Asset2.AddPolicies(Param1, new AcmeResponse(this.ForOutput(MergeResult.RunAndWait(LocalValue, 0))));
+                        Asset2.AddPolicies(Param1, new FlexCel.Core.AcmeResponse(this.ForOutput(MergeResult.RunAndWait(LocalValue, 0))));
                     break;
                 case 0x00E0:
                     Asset2.GetBaseMethod(new ProjectsSample(0x00E0, Disassemble(LocalValue), this.PathName, this.SegCod, (ActionToken)null));

@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 		{
 			HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
 			HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
-			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)CancelStrings.Always : (HistoryPad)ActionGroups.EmptyNode;
+			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)CancelStrings.Always : (HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
 			if (MapValue.SomeTextBox)
 			{
 				HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
@@ -593,9 +593,9 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.Last7Days:
 					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
-						auxCeiling, RouterNode.UserAgent, new LiteralExpr(6), ActionGroups.EmptyNode,
+						auxCeiling, RouterNode.UserAgent, new LiteralExpr(6), FlexCel.Core.ActionGroups.EmptyNode,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
-						auxCeiling, auxDate, ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodLast7Days
+						auxCeiling, auxDate, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodLast7Days
 
 				case TTimePeriod.ThisMonth:
 					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
@@ -625,9 +625,9 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.ThisWeek:
 					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, RouterNode.UserAgent, auxDate,
-						auxWeekday, new LiteralExpr(1), RouterNode.UserAgent, ActionGroups.EmptyNode, 
+						auxWeekday, new LiteralExpr(1), RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, 
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
-						auxWeekday, RouterNode.UserAgent, ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodThisWeek
+						auxWeekday, RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodThisWeek
 
 				case TTimePeriod.LastWeek:
 					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
 			HistoryPad aux3 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, SpaPackage3);
 
 			HistoryPad aux4 = null;
-			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = ActionGroups.EmptyNode;
+			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = FlexCel.Core.ActionGroups.EmptyNode;
 			else if (ModelResult.AccessTokens) aux4 = FieldBase.ListView;
 			else if (ModelResult.RetryCount) aux4 = CancelStrings.Always;
 			else aux4 = HeaderRequest.ResultEmitter;
@@ -703,7 +703,7 @@ namespace FlexCel.XlsAdapter
 			HistoryPad Pattern3 = null;
 			if (DoubleValue.AccessTokens)
 			{
-				NumberValue = ActionGroups.EmptyNode;
+				NumberValue = FlexCel.Core.ActionGroups.EmptyNode;
 				Pattern3 = new ClientBase(0 - DoubleValue.HTTOPLEFT);
 			}
 			else

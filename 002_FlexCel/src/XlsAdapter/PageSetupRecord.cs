@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// Page setup record; the word at offset 10 holds option bits: 2 portrait, 4 no printer data,
     /// 128 use page start.
     /// </summary>
-    internal class PageSetupRecord : ActionJackson
+    internal class PageSetupRecord : FlexCel.Core.ActionJackson
     {
         /// <summary>
         /// Default bytes: scale 255, header and footer margins both 0.5 (IEEE double at offsets 16

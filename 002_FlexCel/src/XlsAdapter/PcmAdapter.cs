@@ -5,7 +5,7 @@ using System.Text;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class RestFn : ActionJackson
+    internal class RestFn : FlexCel.Core.ActionJackson
     {
         internal CompatMixins NameElement;
 
@@ -582,28 +582,28 @@ namespace FlexCel.XlsAdapter
         #endregion //Redefinitions
     }
 
-    internal class UShortConstant : ActionJackson
+    internal class UShortConstant : FlexCel.Core.ActionJackson
     {
         internal UShortConstant(int Synthesized, byte[] MINUTE, ValueConverter OptionOne) : base(Synthesized, MINUTE, OptionOne) 
         {
         }
     }
 
-    internal class FakeRegistry : ActionJackson
+    internal class FakeRegistry : FlexCel.Core.ActionJackson
     {
         internal FakeRegistry(int RotateCCW, byte[] HasGetHashCode, ValueConverter RotateZoom) : base(RotateCCW, HasGetHashCode, RotateZoom) 
         {
         }
     }
 
-    internal class Section : ActionJackson
+    internal class Section : FlexCel.Core.ActionJackson
     {
         internal Section(int IsListening, byte[] DataType, ValueConverter IsCacheValid) : base(IsListening, DataType, IsCacheValid) 
         {
         }
     }
 
-    internal class ReactiveList : ActionJackson
+    internal class ReactiveList : FlexCel.Core.ActionJackson
     {
         public const int TestTimeZone = 8;
         internal ReactiveList(int IsCustom, byte[] Forename, ValueConverter Formats) : base(IsCustom, Forename, Formats) 
@@ -704,13 +704,13 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    class Language : ActionJackson
+    class Language : FlexCel.Core.ActionJackson
     {
         internal Language(int AllPlans, byte[] PROMPT, ValueConverter InternalTcpIp) : base(AllPlans, PROMPT, InternalTcpIp)
         {
         }
     }
-    internal class ParamTable : ActionJackson
+    internal class ParamTable : FlexCel.Core.ActionJackson
     {
         internal ParamTable(int DelayStatus, byte[] SessionMode, ValueConverter Predecessor) : base(DelayStatus, SessionMode, Predecessor) 
         {

@@ -543,7 +543,7 @@ namespace FlexCel.Report
                                     TRichString[] FinalExpressionsDR = new TRichString[2];
                                     OpenQueryScope(rr, Params, FinalExpressionsDR);
                                     sl.AddConsumer(new SeatUnassigned(rr.ToString(), sl,
-                                        new AddSeats(
+                                        new FlexCel.Core.AddSeats(
                                             FromInt64(FinalExpressionsDR[0].ToString(), xls, recCallers, -1, sref, CellInfo),
                                             AddHeaders(FinalExpressionsDR[1].ToString(), rr.ToString()), indexSentinel, startBlockIndex)));
                                     break;

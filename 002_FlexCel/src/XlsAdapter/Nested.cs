@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 			VaryByAdded items = new VaryByAdded();
 			if (byRows) FillRows(items, xls, range, keys, sortOrder, comparer);
 			else FillColumns(items, xls, range, keys, sortOrder, comparer);
-            InsideBehavior.GetCurrentDate<AddressOne>(items);
+            InsideBehavior.GetCurrentDate<FlexCel.Core.AddressOne>(items);
 			ApplyOrder(items, xls, range, byRows, moveFlag);
 		}
 
@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 					}
 				}
 
-				items.Add(new AddressOne(i, Row, sortOrder, comparer, xls.OptionsDates1904));
+				items.Add(new FlexCel.Core.AddressOne(i, Row, sortOrder, comparer, xls.OptionsDates1904));
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace FlexCel.XlsAdapter
 					}
 				}
 
-				items.Add(new AddressOne(i, Col, sortOrder, comparer, xls.OptionsDates1904));
+				items.Add(new FlexCel.Core.AddressOne(i, Col, sortOrder, comparer, xls.OptionsDates1904));
 			}
 		}
 

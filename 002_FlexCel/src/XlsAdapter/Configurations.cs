@@ -105,7 +105,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static ModuleWriter RequestGC(ExcelFile InfoLink, int ReplyEmails, string ShortValue)
 		{
-			AdoConstants ProcessType = new AdoConstants(InfoLink, ReplyEmails, true, ShortValue, true, false, true, InfoLink.GetSheetName(ReplyEmails), TFmReturnType.Ref, true);
+			FlexCel.Core.AdoConstants ProcessType = new FlexCel.Core.AdoConstants(InfoLink, ReplyEmails, true, ShortValue, true, false, true, InfoLink.GetSheetName(ReplyEmails), TFmReturnType.Ref, true);
 			ProcessType.OnInvertCase();
 			return new ModuleWriter(ProcessType.ParseBuffer());
 		}

@@ -587,7 +587,7 @@ namespace FlexCel.XlsAdapter
             bool CloseMask = !LazyTables.RecoveryMode && (LazyTables.ErrorActions & TExcelFileErrorActions.ErrorOnXlsxInvalidFormula) != 0;
             // The start-formula token is put in front, because the stored text has no leading
             // formula marker. For example, text "Sheet1!$A$1" is parsed with the token prefixed.
-            AdoConstants ShowAddDB = new AdoConstants(LazyTables, DirectoryRoot, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + SubchapterRow, CloseMask, false);
+            FlexCel.Core.AdoConstants ShowAddDB = new FlexCel.Core.AdoConstants(LazyTables, DirectoryRoot, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + SubchapterRow, CloseMask, false);
             ShowAddDB.ParseRuleSet(Ptrmode.GetCecilObject());
 
             try

@@ -1079,7 +1079,7 @@ namespace FlexCel.XlsAdapter
             switch (num)
             {
                 case 4147:
-                    result = new AdoConstants(num, array, MongoGridFS);
+                    result = new FlexCel.Core.AdoConstants(num, array, MongoGridFS);
                     break;
                 case 4148:
                     result = new Conical(num, array, MongoGridFS);

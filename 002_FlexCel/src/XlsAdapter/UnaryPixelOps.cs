@@ -459,7 +459,7 @@ namespace FlexCel.XlsAdapter
 			if (hack.StartsWith("=")) 
 				hack = hack.Remove(0,1); //There should not be a starting = for formulas in file format.
 			
-			AdoConstants st = new AdoConstants(xls, iwb, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + hack, true, keepIntersections);
+			FlexCel.Core.AdoConstants st = new FlexCel.Core.AdoConstants(xls, iwb, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + hack, true, keepIntersections);
 
 			st.ParseRuleSet(bd);
             if (xls.GetSheetType(iwb) == TSheetType.Macro) st.ReadEntryPoint();

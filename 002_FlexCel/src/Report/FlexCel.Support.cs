@@ -407,7 +407,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string name, TMasterDetailLink[] details, TSplitLink details2)
 		{
-			return new AfterMapAction(this, LockOnInsert);
+			return new FlexCel.Core.AfterMapAction(this, LockOnInsert);
 		}
 		#region Accessors
 		public override int ColumnCount { get { return 2; } }

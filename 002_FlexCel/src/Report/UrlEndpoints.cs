@@ -433,7 +433,7 @@ namespace FlexCel.Report
 										if (theReportScript == null) break;
 										int curlyBrackets1 = -1;
 										TOneCellValue aux1 = UrlEndpoints.TestEnUs(auxParams.ToString(), xls, names, curlyBrackets1, band, report);
-										oCell.GetAccessors(EventSourced.ShowErrorImage(formula.ToString(), oCell,  new AjaxExtensions(theReportScript, null, aux1)));
+										oCell.GetAccessors(EventSourced.ShowErrorImage(formula.ToString(), oCell,  new FlexCel.Core.AjaxExtensions(theReportScript, null, aux1)));
 										break;
 
 									case TValueType.Html:
@@ -461,7 +461,7 @@ namespace FlexCel.Report
 										int curlyBrackets2 = -1;
 										TOneCellValue auxF1 = UrlEndpoints.TestEnUs(auxF[0].ToString(), xls, names, curlyBrackets2, band, report);
 										TOneCellValue auxF2 = UrlEndpoints.TestEnUs(auxF[1].ToString(), xls, names, curlyBrackets2, band, report);
-										oCell.GetAccessors(new ButtonMixin(formula.ToString(), oCell,  new AjaxExtensions(theReportScript, auxF1, auxF2)));
+										oCell.GetAccessors(new ButtonMixin(formula.ToString(), oCell,  new FlexCel.Core.AjaxExtensions(theReportScript, auxF1, auxF2)));
 										break;
 
 									case TValueType.FormatRow:

@@ -210,7 +210,7 @@ internal class IdMap1
         private void DeSerialize(LogReader KeysInitialized, int Dir, int Target)
         {
             if (TotalRecived)
-                ParseOption(KeysInitialized, new AliasContext(Dir, Target));
+                ParseOption(KeysInitialized, new FlexCel.Core.AliasContext(Dir, Target));
             else
                 ParseOption(KeysInitialized, new Model11(Dir, Target));
         }

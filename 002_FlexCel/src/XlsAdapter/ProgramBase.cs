@@ -858,7 +858,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AppendArgument(new OutputVisitor(num, array, b3));
                     break;
                 case 2187:
-                    Chunk.GetForm(new AliasContext(num, array, b3));
+                    Chunk.GetForm(new FlexCel.Core.AliasContext(num, array, b3));
                     break;
                 case 233:
                     Chunk.RegisterMember(new MediumNode(num, array, b3));

@@ -1124,7 +1124,7 @@ namespace FlexCel.XlsAdapter
                     result = new NLogEvents(num, array, MongoGridFS);
                     break;
                 case 4194:
-                    result = new AllUsersReader(num, array, MongoGridFS);
+                    result = new FlexCel.Core.AllUsersReader(num, array, MongoGridFS);
                     break;
                 case 4127:
                     result = new ManualMapper(num, array, MongoGridFS);

@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.FileSharing:
-					Md5Mismatch.HasClaims(new AmbrosiaInput(BiffTag, UnaryPixelOp.WordBoundary4(false, Data, 4, Cnested), NextRecObj));
+					Md5Mismatch.HasClaims(new FlexCel.Core.AmbrosiaInput(BiffTag, UnaryPixelOp.WordBoundary4(false, Data, 4, Cnested), NextRecObj));
 					break;
 
 				case BiffRecord.Prot4Rev:

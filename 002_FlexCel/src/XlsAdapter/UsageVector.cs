@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 			switch (tokenId)
 			{
 				case TracedNode.ClipType:
-					TestEnum(tokens, AmbrosiaOutput.ILanguage);
+					TestEnum(tokens, FlexCel.Core.AmbrosiaOutput.ILanguage);
 					break;
 				case TracedNode.Horizontal:
 					TestEnum(tokens, PosterizeData.AppVirtualPath);

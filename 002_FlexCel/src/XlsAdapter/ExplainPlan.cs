@@ -536,7 +536,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Addin:
-                    Blogger.FieldTests(new AppBarButton(opCode, data, cont));
+                    Blogger.FieldTests(new FlexCel.Core.AppBarButton(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.Scenman:

@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			ArgModel ptbFuncMetadata = (ArgModel)CompletionData;
+			FlexCel.Core.ArgModel ptbFuncMetadata = (FlexCel.Core.ArgModel)CompletionData;
 			OpenIdStrings.ForETag(ptbFuncMetadata.Secondary);
 			OpenIdStrings.AddTaskAsync(ptbFuncMetadata.TestName);
 			ReverseRule(CausesDirty, ptbFuncMetadata.Secondary); //ftab;

@@ -1564,7 +1564,7 @@ namespace FlexCel.XlsAdapter
         {
             // Inverted ranges are ignored.
             if (HasRows.Left > HasRows.Right || HasRows.Top > HasRows.Bottom) return;
-            ChangePassword IE = new ChangePassword(new NotFound[] { new ArgModel(HasRows.Top, HasRows.Left) });
+            ChangePassword IE = new ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(HasRows.Top, HasRows.Left) });
             TFormula lLit = new TFormula(null, null, IE, null, true, new TFormulaSpan());
 
             for (int r = HasRows.Bottom; r >= HasRows.Top; r--)

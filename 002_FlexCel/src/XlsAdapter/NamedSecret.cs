@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
         protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
         protected abstract void ToInt16(ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
-        protected abstract void GetCaller(ArgModel AnyChar);
+        protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
         protected abstract void IsEmptyString(JsonLists FindNextText);
 
         internal void OpenProcess(IsNotPartial RawValues, ChangePassword SourceColumn, bool DummyDataTable)
@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
                         break;
                     case OAuthProvider.IgnoredObject:
                         {
-                            ArgModel param = ChannelExpectation as ArgModel;
+                            FlexCel.Core.ArgModel param = ChannelExpectation as FlexCel.Core.ArgModel;
                             // Tokens of this kind that are not ArgModel are skipped without error.
                             if (param != null) GetCaller(param);
                         }

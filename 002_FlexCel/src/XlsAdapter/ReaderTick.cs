@@ -212,7 +212,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            GetFilledData(TypeCharacter, new ArgModel(LocationsBag, ToPath));
+            GetFilledData(TypeCharacter, new FlexCel.Core.ArgModel(LocationsBag, ToPath));
         }
 
         private static void ByteAndUShort(Int16Enum TheBool1, int DaysExcluded, int IsSane)

@@ -508,7 +508,7 @@ namespace FlexCel.XlsAdapter
 
             FastModInsert.ParseQRegTest(TcpRemoteEndPoint(TFormulaToken.fmOpenArray) + TcpRemoteEndPoint(TFormulaToken.fmStartFormula) + TcpRemoteEndPoint(TFormulaToken.fmTableText) +
                 TcpRemoteEndPoint(TFormulaToken.fmOpenParen) +
-                BubbleClicked(Queues, InnerSelector.WriteBlock(((ArgModel)Exponent).Secondary, ((ArgModel)Exponent).TestName)) +
+                BubbleClicked(Queues, InnerSelector.WriteBlock(((FlexCel.Core.ArgModel)Exponent).Secondary, ((FlexCel.Core.ArgModel)Exponent).TestName)) +
                 TcpRemoteEndPoint(TFormulaToken.fmCloseParen) + TcpRemoteEndPoint(TFormulaToken.fmCloseArray));
         }
 

@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 					mergeRange.PrepareCount = CloseInternal(xls, aReader);
 					TXlsCellRange dtRange = mergeRange.PrepareCount;
 					TextEngine dtCell = new TextEngine(rowIdx, currentCol, null,
-						new ChangePassword(new NotFound[] { new ArgModel(dtRange.Top, dtRange.Left) }), null, null,
+						new ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(dtRange.Top, dtRange.Left) }), null, null,
 						xfCa, false, xfCaArr, showShared);
 
 					bool dtr = aReader.FromComponents("dtr");

@@ -1658,7 +1658,7 @@ namespace FlexCel.XlsAdapter
 				// sheet.
 				byte[] Data = new byte[value.GetData().Length];
 				value.GetData().CopyTo(Data, 0);
-				ColonRole.MultipleStatus = new ArgbFunction(77, Data, null);
+				ColonRole.MultipleStatus = new FlexCel.Core.ArgbFunction(77, Data, null);
 				// Clears bit 2 (value 4) of the print options whenever new driver settings are
 				// stored.
 				AllowEmpty = (byte)(AllowEmpty & ~4);

@@ -40,10 +40,10 @@ namespace FlexCel.XlsAdapter
 			// Child formulas are added in a fixed order: title (0), data (1), categories (2). The
 			// readers pick each one by that id rather than by its position.
 			result.NullString.AddToUri(new NodeReplaced(4147, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
-			result.NullString.AddToUri(ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
-			ArityException dataFormula = ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true);
+			result.NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
+			FlexCel.Core.ArityException dataFormula = FlexCel.Core.ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true);
 			result.NullString.AddToUri(dataFormula);
-			ArityException categoriesFormula = ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true);
+			FlexCel.Core.ArityException categoriesFormula = FlexCel.Core.ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true);
 			result.NullString.AddToUri(categoriesFormula);
 
 			// The first two bytes are 0xFFFF; on read, a format record whose InnerContent is -1 is
@@ -355,7 +355,7 @@ namespace FlexCel.XlsAdapter
 				UserInfo record = NullString[i] as UserInfo;
 				if (record == null || record.CorAppDomain != 4177) continue;
 
-				ArityException formula = record as ArityException;
+				FlexCel.Core.ArityException formula = record as FlexCel.Core.ArityException;
 				if (formula == null || formula.GetByOid != 3) continue;
 
 				if (getDefinitions)
@@ -391,7 +391,7 @@ namespace FlexCel.XlsAdapter
 				{
 					case 4177:
 						{
-							ArityException formula = record as ArityException;
+							FlexCel.Core.ArityException formula = record as FlexCel.Core.ArityException;
 							if (formula == null) continue;
 
 							switch (formula.GetByOid)
@@ -456,8 +456,8 @@ namespace FlexCel.XlsAdapter
 										// Categories are read a second time with the last flag set
 										// to get the per-row array form; the hidden result from
 										// this read replaces the first one.
-										result.CategoriesValuesArray = ArityException.TrickyCast5(valuesFlag, formula.ConvertToUInt(formula.IgnoreFinal, xls, sheetIndex, NullString, true, out categoryArrayFormats, true, ref valuesFlag, allowExternal, out categoriesHidden, true));
-										result.CategoriesFormatsArray = ArityException.CalcNewSizes(!valuesFlag, result.CategoriesValuesArray, categoryArrayFormats);
+										result.CategoriesValuesArray = FlexCel.Core.ArityException.TrickyCast5(valuesFlag, formula.ConvertToUInt(formula.IgnoreFinal, xls, sheetIndex, NullString, true, out categoryArrayFormats, true, ref valuesFlag, allowExternal, out categoriesHidden, true));
+										result.CategoriesFormatsArray = FlexCel.Core.ArityException.CalcNewSizes(!valuesFlag, result.CategoriesValuesArray, categoryArrayFormats);
 										continue;
 									}
 
@@ -534,7 +534,7 @@ namespace FlexCel.XlsAdapter
 					{
 						case 4177:
 							{
-								ArityException formula = (ArityException)record;
+								FlexCel.Core.ArityException formula = (FlexCel.Core.ArityException)record;
 								// Only the formula with IgnoreFinal 2 carries the custom error
 								// values; its values are evaluated against the parent's record
 								// list.
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4177:
 						{
-							ArityException formula = NullString[i] as ArityException;
+							FlexCel.Core.ArityException formula = NullString[i] as FlexCel.Core.ArityException;
 							if (formula == null) break;
 
 							switch (formula.GetByOid)
@@ -729,15 +729,15 @@ namespace FlexCel.XlsAdapter
 
 			if (!hasTitle)
 			{
-				NullString.AddToUri(ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
+				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 0, series.TitleDefinition, names, 0, true));
 			}
 			if (!hasData)
 			{
-				NullString.AddToUri(ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true));
+				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 1, series.DataDefinition, names, 0, true));
 			}
 			if (!hasCategories)
 			{
-				NullString.AddToUri(ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true));
+				NullString.AddToUri(FlexCel.Core.ArityException.DoAssert(xls, 2, series.CategoriesDefinition, names, 0, true));
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 			int rev = ReqParms ? 1 : 0;
 			int showv = ElementResult ? 1 : 0;
 
-			return ArrayMapper.ParseJoin(Pseudo.GetHashCode(), (int)AlphaLower, rev, showv);
+			return FlexCel.Core.ArrayMapper.ParseJoin(Pseudo.GetHashCode(), (int)AlphaLower, rev, showv);
 		}
 
 

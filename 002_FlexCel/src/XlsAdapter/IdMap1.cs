@@ -90,7 +90,7 @@ internal class IdMap1
 
         protected static void TestLengthNine(LogReader Parser, MouseLLHook Op, int BOIFLevel, int NoMsg)
         {
-            ParseOption(Parser, new ArrayRangeNode(Op, ObjChain3.CoreCharList1(BOIFLevel), ObjChain3.WithFallback(NoMsg & Locality), (NoMsg & 0x8000) == 0, (NoMsg & 0x4000) == 0));
+            ParseOption(Parser, new FlexCel.Core.ArrayRangeNode(Op, ObjChain3.CoreCharList1(BOIFLevel), ObjChain3.WithFallback(NoMsg & Locality), (NoMsg & 0x8000) == 0, (NoMsg & 0x4000) == 0));
         }
 
         /// <summary>

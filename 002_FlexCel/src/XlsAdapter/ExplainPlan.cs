@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.HeaderFooter:
-                    Blogger.HasErrors(new ArraySeq_float(opCode, data, cont));
+                    Blogger.HasErrors(new FlexCel.Core.ArraySeq_float(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.SoundRef:

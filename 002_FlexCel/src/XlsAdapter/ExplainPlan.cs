@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.PlvViewLoc:
-					Blogger.ReadTag(new ArraySeq_short(opCode, data, cont));
+					Blogger.ReadTag(new FlexCel.Core.ArraySeq_short(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.Frame:

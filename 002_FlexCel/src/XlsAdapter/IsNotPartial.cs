@@ -638,9 +638,9 @@ namespace FlexCel.XlsAdapter
             return (CopyAborted == null ? JobKey.Dockable : CopyAborted).OnUpdate(CharacterClass);
         }
 
-        internal ArraySeq_short CaptureCookies()
+        internal FlexCel.Core.ArraySeq_short CaptureCookies()
         {
-            return new ArraySeq_short(this);
+            return new FlexCel.Core.ArraySeq_short(this);
         }
 
         internal void SerializeEnum()

@@ -1293,7 +1293,7 @@ namespace FlexCel.XlsAdapter
         /// Children common to the simpler chart groups. Anything not matched falls through to
         /// CreateMenu, which handles labels and extensions.
         /// </summary>
-        private void CreateTag(ArraySeq_uint InfoMessages)
+        private void CreateTag(FlexCel.Core.ArraySeq_uint InfoMessages)
         {
             switch (OnProperty.WriteObjectId())
             {

@@ -1196,7 +1196,7 @@ namespace FlexCel.XlsAdapter
                     result = new LogReader(num, array, MongoGridFS);
                     break;
                 case 4119:
-                    result = new ArraySeq_uint(num, array, MongoGridFS);
+                    result = new FlexCel.Core.ArraySeq_uint(num, array, MongoGridFS);
                     break;
                 case 4120:
                     result = new ArrayIndexCast(num, array, MongoGridFS);

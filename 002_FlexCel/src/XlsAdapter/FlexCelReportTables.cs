@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
             if (IEval1 != null && ActiveSentence.LookupIndex > 0 && ActiveSentence.LookupIndex < IEval1.Length)
                 copyStyle = IEval1[ActiveSentence.LookupIndex];
 
-            ActiveSentence.InferredType2D(TargetAsValue, IndexFromZero, ReportProgress, new ArrayWrapper(HorizontalSplit, copyStyle, HasIEval));
+            ActiveSentence.InferredType2D(TargetAsValue, IndexFromZero, ReportProgress, new FlexCel.Core.ArrayWrapper(HorizontalSplit, copyStyle, HasIEval));
 
             TargetAsValue.Diagnostics();
         }

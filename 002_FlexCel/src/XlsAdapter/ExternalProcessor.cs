@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
                 case LoggerCacheKey.ContinuePrompt:
                     {
                         StringBuilder funcargs = new StringBuilder();
-                        Asserts fn = (Asserts)rf;
+                        FlexCel.Core.Asserts fn = (FlexCel.Core.Asserts)rf;
 
                         bool AnyNA = false;
 
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static bool HaveNA(Asserts fn, int i, string s)
+        private static bool HaveNA(FlexCel.Core.Asserts fn, int i, string s)
         {
             if (fn == null) return false;
             JobRunShell fp = fn.BuildDialog();

@@ -150,13 +150,13 @@ namespace FlexCel.Report
     /// </summary>
     internal class ViewProcessor: WeirdEndPoint
     {
-        internal AssignExpr EventTypeIndex;
+        internal FlexCel.Core.AssignExpr EventTypeIndex;
 
         private ViewProcessor(string Deletetrigger, TOneCellValue SomeMethod, PdbWriter UpdatedTime,
             AttrSlotSym NestedSource, TOneCellValue ImageId, TOneCellValue Geolocation)
             : base(Deletetrigger, TValueType.ImgPos, -1)
         {
-            EventTypeIndex = new AssignExpr(UpdatedTime,
+            EventTypeIndex = new FlexCel.Core.AssignExpr(UpdatedTime,
             NestedSource, ImageId, Geolocation);
         }
 

@@ -2332,7 +2332,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case RestResponse.AdalCachePaths:
-                    WriteSerAx((Associative)axis);
+                    WriteSerAx((FlexCel.Core.Associative)axis);
                     return;
 
                 default:
@@ -2519,14 +2519,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteSerAx(Associative axis)
+        private void WriteSerAx(FlexCel.Core.Associative axis)
         {
             DataStream.ValidateHex("serAx", false);
             if (axis != null) WriteSerAxContent(axis);
             DataStream.TypeForward2();
         }
 
-        private void WriteSerAxContent(Associative axis)
+        private void WriteSerAxContent(FlexCel.Core.Associative axis)
         {
             WriteAxisCommon(axis);
             WriteSkip("tickLblSkip", axis.VanityUriSsl);

@@ -1596,7 +1596,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the children shared by area-type groups. Anything not handled here goes on to
         /// GetLineNumber, which takes dLbls and extLst.
         /// </summary>
-        private void HasField(Associative areaChart)
+        private void HasField(FlexCel.Core.Associative areaChart)
         {
             switch (xlr.ReadObjectId())
             {

@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.IgnoreOutput(record, num);
 
-			AstBuilder cond = record as AstBuilder;
+			FlexCel.Core.AstBuilder cond = record as FlexCel.Core.AstBuilder;
 			if (cond != null)
 			{
 				infoCode.SchedInst.Loader(cond);
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.GetReturnType(record, absolute);
 
-            AstBuilder cond = record as AstBuilder;
+            FlexCel.Core.AstBuilder cond = record as FlexCel.Core.AstBuilder;
             if (cond != null)
             {
                 infoCode.SchedInst.TestPull(cond);

@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void StartNewNode(AsyncAction action)
+        protected override void StartNewNode(FlexCel.Core.AsyncAction action)
         {
             // When TypesGoHere is set or the dispatchers differ, the value is remapped and never
             // shifted by the insert offsets.

@@ -251,7 +251,7 @@ internal class DynamicUtils
 
         if (formula.r24389a9b78434514a040ac211c245d4b.MovedItems == 3 &&
             formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(2) is NamespaceInfo
-            && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
+            && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
             && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is SetContentType)
         {
             // The totals formula is recognised only when it has three tokens: a function-number
@@ -289,7 +289,7 @@ internal class DynamicUtils
         }
     }
 
-    private bool IsOwnColumnReference(PartialInvoker table, AsyncAction reference, string columnName)
+    private bool IsOwnColumnReference(PartialInvoker table, FlexCel.Core.AsyncAction reference, string columnName)
     {
         if (reference == null) return false;
 

@@ -8,7 +8,7 @@ internal abstract class EscalateDialog
 		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
 		protected abstract void GetRelease(NullableValues ptgParen);
 		protected abstract void Substitute6(Authorize ptgErr);
-		protected abstract void StartNewNode(AsyncAction ptg);
+		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(JsonSerializer ptgUnary, bool reverse);
 		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
@@ -58,7 +58,7 @@ internal abstract class EscalateDialog
 							if (tuple.Height) isBinOpFunction.NameTracker.EvaluateAsInt(tuple.IsEventBus, -1, true);
 						}
 						break;
-					case TracedNode.ProtocolOn: StartNewNode((AsyncAction)t1); break;
+					case TracedNode.ProtocolOn: StartNewNode((FlexCel.Core.AsyncAction)t1); break;
 				}
 			}
 		}

@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TracedNode.ProtocolOn:
-					((AsyncAction)value).Colours(firstStream);
+					((FlexCel.Core.AsyncAction)value).Colours(firstStream);
 					break;
 
 				// These kinds take a fixed extra byte 23 after the token byte.

@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.ProtocolOn:
-                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
+                    sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
                 case TracedNode.IsMap12Bytes:
@@ -844,7 +844,7 @@ namespace FlexCel.XlsAdapter
             return parsedExceptionData.Validators.AssertData(msoIndex, name, parsedExceptionData, suppressStrings && !suppressArrays) + HasClaims(token.Ldflda, index, parsedExceptionData, suppressStrings);
         }
 
-        static string RefreshPad(AsyncAction token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string RefreshPad(FlexCel.Core.AsyncAction token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             // Without parsed data, the literal text "Error" is returned.

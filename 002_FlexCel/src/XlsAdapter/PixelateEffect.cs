@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void AnchorPoint1(JpegFormat Debug, HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
-			AsyncAction query = op as AsyncAction;
+			FlexCel.Core.AsyncAction query = op as FlexCel.Core.AsyncAction;
 			if (query == null) return;
 			// A negative LineEnding skips the IsChangeIntent filter, so the token is always
 			// considered.
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			FillCollection(Debug, query, subExprServices);
 		}
 
-		private static void FillCollection(JpegFormat Debug, AsyncAction query, HistoryPad subExprServices)
+		private static void FillCollection(JpegFormat Debug, FlexCel.Core.AsyncAction query, HistoryPad subExprServices)
 		{
 			string d = query.ToolItem;
 			if (String.IsNullOrEmpty(d)) return;

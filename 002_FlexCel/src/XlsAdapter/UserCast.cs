@@ -202,7 +202,7 @@ namespace FlexCel.XlsAdapter
 			return -1;
 		}
 
-		internal AsyncHelpers AddCookie(int iSheet)
+		internal FlexCel.Core.AsyncHelpers AddCookie(int iSheet)
 		{
 			if (iSheet >= fSheetReferences.TextEditor)
 			{
@@ -210,9 +210,9 @@ namespace FlexCel.XlsAdapter
 			}
 			if (AsAttachment(fSheetReferences[iSheet].PreDecrement))
 			{
-				return new AsyncHelpers(fSheetReferences[iSheet].LastPoint, fSheetReferences[iSheet].Arrays);
+				return new FlexCel.Core.AsyncHelpers(fSheetReferences[iSheet].LastPoint, fSheetReferences[iSheet].Arrays);
 			}
-			return new AsyncHelpers(0, -1);
+			return new FlexCel.Core.AsyncHelpers(0, -1);
 		}
 
 		internal void MatchEvent(int extSheet)

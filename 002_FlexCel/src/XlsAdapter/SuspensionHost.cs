@@ -574,7 +574,7 @@ namespace FlexCel.XlsAdapter
                     PostRequest.ReadTypeInfo(new FlexCel.Core.TriggerWrapper(recordId, buff, nextRecord));
 					break;
                 case 0xA0:
-                    PostRequest.MDCTest(new AtomicLong(recordId, buff, nextRecord));
+                    PostRequest.MDCTest(new FlexCel.Core.AtomicLong(recordId, buff, nextRecord));
 					break;
                 case 0x80:
 					PostRequest.TestIsNumber(new MemberCore(recordId, buff, nextRecord));

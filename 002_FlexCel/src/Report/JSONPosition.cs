@@ -531,7 +531,7 @@ namespace FlexCel.Report
                                 case TValueType.AutofitSettings:
                                     TRichString[] FinalExpressionsA = new TRichString[5];
                                     SkipName(rr, Params, FinalExpressionsA, true);
-                                    sl.AddConsumer(new AttributesBag(rr.ToString(), sl,
+                                    sl.AddConsumer(new FlexCel.Core.AttributesBag(rr.ToString(), sl,
                                         FinalExpressionsA[0].ToString().Trim(),
                                         IntRect.RemoveAt(FinalExpressionsA[1]).Trim(),
                                         IntRect.RemoveAt(FinalExpressionsA[2]).Trim(),

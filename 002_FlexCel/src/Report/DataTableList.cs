@@ -77,7 +77,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return AudienceScope.NDCTest1(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) }); //Hashcode might be the same, but object.Equals will make sure the right keys are used.
+            return FlexCel.Core.AudienceScope.NDCTest1(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) }); //Hashcode might be the same, but object.Equals will make sure the right keys are used.
         }
     }
 }

@@ -428,7 +428,7 @@ namespace FlexCel.Report
 									CellPosition.TrimmedLength = true; //Can only appear as the first command.
 									break;
 								case TValueType.Defined:
-									CellPosition.OnEndRequest(new AudienceScope(CellPosition, AllParams, BlankContextMsg, Deployments, Iterations, UrlPrefix));
+									CellPosition.OnEndRequest(new FlexCel.Core.AudienceScope(CellPosition, AllParams, BlankContextMsg, Deployments, Iterations, UrlPrefix));
 									break;
 								case TValueType.DefinedFormat:
 								{

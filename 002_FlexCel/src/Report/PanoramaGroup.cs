@@ -487,7 +487,7 @@ namespace FlexCel.Report
 							case TValueType.ColumnWidth:
 								TRichString[] cWParamResult = new TRichString[5];
 								CancelAsync(tag, param, cWParamResult, true);
-								ret.Issue328(new AuthorityFake(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
+								ret.Issue328(new FlexCel.Core.AuthorityFake(tag.ToString(), ret, cWParamResult, xls, cells, PropName, report));
 								break;
 
 							case TValueType.AutofitSettings:

@@ -7,7 +7,7 @@ internal abstract class EscalateDialog
 	{
 		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
 		protected abstract void GetRelease(NullableValues ptgParen);
-		protected abstract void Substitute6(Authorize ptgErr);
+		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(JsonSerializer ptgUnary, bool reverse);
@@ -42,7 +42,7 @@ internal abstract class EscalateDialog
 					case TracedNode.ColorConverter:
 					case TracedNode.Language: AskListType((JsonSerializer)t1, reverse); break;
 					case TracedNode.Start: TestInstances(source, (SspiPackage)t1, reverse); break;
-					case TracedNode.JobsToDelete: Substitute6((Authorize)t1); break;
+					case TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
 					case TracedNode.SkillRouter:
 					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
 					case TracedNode.FailedAttempt:

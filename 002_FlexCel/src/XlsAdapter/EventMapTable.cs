@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void MakeFrozenPen(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			Authorize _value = (Authorize)value;
+			FlexCel.Core.Authorize _value = (FlexCel.Core.Authorize)value;
 			TestFindNulls(stream, _value.BarDocPosition);
 			TestFindNulls(stream, _value.Ldflda);
 			TestFindNulls(stream, 0);

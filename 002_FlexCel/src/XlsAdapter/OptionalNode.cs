@@ -365,7 +365,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.JobsToDelete:
-                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
+                    sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
                 case TracedNode.SkillRouter:
@@ -830,7 +830,7 @@ namespace FlexCel.XlsAdapter
             return name;
         }
 
-        static string GenerateTime(Authorize token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
+        static string GenerateTime(FlexCel.Core.Authorize token, IndexOrder parsedExceptionData, bool suppressStrings, bool suppressArrays)
         {
 
             if (parsedExceptionData == null)

@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 					pos += 4;
 					break;
 				case TracedNode.JobsToDelete:
-					TestEnum(tokens, new Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
+					TestEnum(tokens, new FlexCel.Core.Authorize(token, LeafMFunc.FindMethodInfo(data, pos + 1), LeafMFunc.FindMethodInfo(data, pos + 3)));
 					pos += 6;
 					break;
 				case TracedNode.HashCodeMethod:
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 
 			NullableValues v;
 			v = ifmla.ExecuteHandler() as NullableValues;
-			if (v is Authorize)
+			if (v is FlexCel.Core.Authorize)
 				return;
 
 			if (v == null)

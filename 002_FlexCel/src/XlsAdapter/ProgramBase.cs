@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
                 case 2150:
                     if (NotIgnored)
                     {
-                        Chunk.GetBindings(new AzureADClaims(num, array, b3));
+                        Chunk.GetBindings(new FlexCel.Core.AzureADClaims(num, array, b3));
                         break;
                     }
                     Chunk.ReadUTF8String(new TFChunkChaser(num, array, b3));

@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 				{
 					TestFindNulls(sbResult, posToOffset[t4.MessageBuffer] - (pos + 2) - 1);
 				}
-				else if (b is BSONTypes s) TestFindNulls(sbResult, posToOffset[s.CatchBlockRole] - (pos + 2));
+				else if (b is FlexCel.Core.BSONTypes s) TestFindNulls(sbResult, posToOffset[s.CatchBlockRole] - (pos + 2));
 			}
 
 		}

@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
 							node2.ComparisonMask[j] = positions[node2.ComparisonMask[j]];
 					else
 					{
-						BSONTypes t = tokens[i] as BSONTypes;
+						FlexCel.Core.BSONTypes t = tokens[i] as FlexCel.Core.BSONTypes;
 						if (t != null)
 						{
 							t.CatchBlockRole = positions[t.CatchBlockRole];

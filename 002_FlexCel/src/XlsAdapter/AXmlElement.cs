@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Represents a RouteCollection.
 	/// </summary>
-	internal class AXmlElement: BadJob2
+	internal class AXmlElement: FlexCel.Core.BadJob2
 	{
 		#region constructors
 		internal AXmlElement(int WasDisposed, byte[] IndexHint, SQLiteCommand OnMissing) : base(WasDisposed, IndexHint, OnMissing) {}

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class Forwarder: BadJob2
+	internal class Forwarder: FlexCel.Core.BadJob2
 	{
         #region constructors
 

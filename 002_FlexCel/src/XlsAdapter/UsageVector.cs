@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter
 					pos += 2;
 					break;
 				case TracedNode.Doctype:
-					TestEnum(tokens, new BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.BadJob2(token, pos + 1 + 2 + LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 2;
 					break;
 				case TracedNode.NoLocal:

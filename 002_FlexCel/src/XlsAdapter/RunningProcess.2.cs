@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				WithCookies(StickyVisible, new BarResolver(IsCollapsed, WriteCount,
+				WithCookies(StickyVisible, new FlexCel.Core.BarResolver(IsCollapsed, WriteCount,
 					FoeList.CreateElement(LongCaption),
 					FoeList.WithFlags(MetadataName & Emit2Data),
 					(MetadataName & 0x8000) == 0, (MetadataName & 0x4000) == 0,

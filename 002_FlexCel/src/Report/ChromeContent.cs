@@ -4,7 +4,7 @@ using FlexCel.Render;
 
 namespace FlexCel.Report
 {
-	internal abstract class ChromeContent: BaseEntity, IDisposable
+	internal abstract class ChromeContent: FlexCel.Core.BaseEntity, IDisposable
 	{
 		[Borrower]
 		protected TOneCellValue FnDo10;

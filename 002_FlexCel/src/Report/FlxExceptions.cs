@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
     #region NoOpJob
-    internal class NoOpJob : BaseEntity
+    internal class NoOpJob : FlexCel.Core.BaseEntity
 	{
 		[Borrower]
 		private readonly SkillEvent OldProxy;
@@ -154,7 +154,7 @@ namespace FlexCel.Report
 
 
 	#region ChildWindow
-	internal class ChildWindow : BaseEntity
+	internal class ChildWindow : FlexCel.Core.BaseEntity
 	{
 		internal ChildWindow(int Encodings, int DeviceId, int FieldDirection, int CustomProperty)
 			: base(ParserState.UuidStandard, Encodings ,DeviceId, Encodings, CustomProperty)
@@ -193,7 +193,7 @@ namespace FlexCel.Report
 
 
 	#region RedBranch
-	internal class RedBranch : BaseEntity
+	internal class RedBranch : FlexCel.Core.BaseEntity
 	{
 		internal RedBranch(int DefaultRadius2, int LoginCommand, int MD5Checksum, int TheCookie)
 			: base(ParserState.Oauth2ScopeBox, LoginCommand, DefaultRadius2, TheCookie, DefaultRadius2) 

@@ -135,7 +135,7 @@ namespace FlexCel.Report
 				}
 				//combine user variable with tagged name:
 			    var restFormula = JsonPosition.GetManagedCopy(xls, restText, ref position);
-			    return new BaseObject(fullTag, parentValue,
+			    return new FlexCel.Core.BaseObject(fullTag, parentValue,
 			        JsonPosition.FromInt64(restFormula, xls, globals, position, primary, report), level
 			        );
 			}

@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		{
 			OAuthToken t = new OAuthToken(InterfaceName, ReplayMessages, null);
 			int p = 6;
-			return new BatchSample(PdbScope.VboxInputSpin, ref t, ref p).FixedValue;
+			return new FlexCel.Core.BatchSample(PdbScope.VboxInputSpin, ref t, ref p).FixedValue;
 		}
 
         internal override double CheckExists(out TCellType ProxyUrl, out TFlxFormulaErrorValue RequestLimit)
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
 		{
             OAuthToken t = new OAuthToken(InterfaceName, ReplayMessages, null);
             int p = 6;
-            BatchSample s = new BatchSample(PdbScope.VboxInputSpin, ref t, ref p);
+            FlexCel.Core.BatchSample s = new FlexCel.Core.BatchSample(PdbScope.VboxInputSpin, ref t, ref p);
 
             // Saved as an inline string element, not as a reference into the shared table.
             ImagePathName.RewindStream("t", "inlineStr");

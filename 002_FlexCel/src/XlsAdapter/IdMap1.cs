@@ -469,7 +469,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.MatchLength:
-                    ParseOption(JArrayIsJObject, new BatchSample(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BatchSample(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 

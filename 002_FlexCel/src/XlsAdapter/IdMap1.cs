@@ -446,7 +446,7 @@ internal class IdMap1
                     // Like arrays, this token takes its entry list from the data after the token
                     // stream, so NotVisible moves by 2 + 8 bytes per entry. Its target offset is
                     // IdsTag + 7 plus the stored 16-bit length.
-                    ParseOption(JArrayIsJObject, new BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     NotVisible += lenRead;
                     IdsTag += (1 + 2 + 2 + 1);
                     break;

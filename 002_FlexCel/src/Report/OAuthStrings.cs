@@ -19,9 +19,9 @@ namespace FlexCel.Report
 			Keyvals = position;
 		}
 
-		private BehaviorSearch DualIdentifier(MvxStoreSetup setup)
+		private FlexCel.Core.BehaviorSearch DualIdentifier(MvxStoreSetup setup)
 		{
-			BehaviorSearch search = null;
+			FlexCel.Core.BehaviorSearch search = null;
 			// With no MD5Hash this returns null and callers skip the update.
 			if (setup.MD5Hash != null)
 			{
@@ -54,7 +54,7 @@ namespace FlexCel.Report
 		{
 			// The lookup runs before PercentEncode, so GetStringValue gets VarianceMask as it
 			// stood on entry, before the reset clears it.
-			BehaviorSearch search = DualIdentifier(setup);
+			FlexCel.Core.BehaviorSearch search = DualIdentifier(setup);
 			PercentEncode(row1, col1, row2, col2, setup);
 			if (search != null)
 			{
@@ -66,7 +66,7 @@ namespace FlexCel.Report
 
 		internal void ShouldEndWith(int row1, int col1, int row2, int col2, MvxStoreSetup setup)
 		{
-			BehaviorSearch search = DualIdentifier(setup);
+			FlexCel.Core.BehaviorSearch search = DualIdentifier(setup);
 			UnmapSimple(row1, col1, row2, col2, setup);
 			if (search != null)
 			{

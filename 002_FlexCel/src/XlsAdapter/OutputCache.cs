@@ -1937,7 +1937,7 @@ namespace FlexCel.XlsAdapter
             // A missing layout record is created with the given values rather than being changed
             // in place.
             if (GenderRow[DBUserName].SessionId == null)
-                GenderRow[DBUserName].SessionId = new BinarySubtype (IssueMarker.ZoomPageLayout, IssueMarker.ViewType == TSheetViewType.PageLayout, IssueMarker.ShowRulers, IssueMarker.ShowWhitespace);
+                GenderRow[DBUserName].SessionId = new FlexCel.Core.BinarySubtype (IssueMarker.ZoomPageLayout, IssueMarker.ViewType == TSheetViewType.PageLayout, IssueMarker.ShowRulers, IssueMarker.ShowWhitespace);
             else
             {
                 GenderRow[DBUserName].SessionId.LastMember = IssueMarker.ZoomPageLayout;

@@ -418,7 +418,7 @@ namespace FlexCel.Report
 								{
 									FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, ctlParamResult[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 								}
-								ret.Issue328(new BinderWrapper(tag.ToString(), ret, htmlMode));
+								ret.Issue328(new FlexCel.Core.BinderWrapper(tag.ToString(), ret, htmlMode));
 								break;
 
 							case TValueType.FormatRange:

@@ -109,7 +109,7 @@ namespace FlexCel.Report
         {
             base.DumpOptions(ExpiresColumn, IsExtracted, IsGeneral, ParentId, MetaReadRole);
             if (MetaReadRole.PositionInFile != null)
-                MetaReadRole.PositionInFile.MergeStatus(new BindingMixins(TabControl, ExpiresColumn + 1, IsExtracted + 1, Creators, OffColumnStart));
+                MetaReadRole.PositionInFile.MergeStatus(new FlexCel.Core.BindingMixins(TabControl, ExpiresColumn + 1, IsExtracted + 1, Creators, OffColumnStart));
         }
     }
 }

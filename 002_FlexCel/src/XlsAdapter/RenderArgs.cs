@@ -61,7 +61,7 @@ namespace FlexCel.XlsAdapter
 		}
     }
 
-    internal class ServiceHelper : BitAccess
+    internal class ServiceHelper : FlexCel.Core.BitAccess
     {
         /// <summary>
         /// PeekChar copies the base-class state into RS first, then the field declared here is

@@ -933,7 +933,7 @@ namespace FlexCel.XlsAdapter
                         Chunk.MarkLine(array, b3);
                         break;
                     }
-                    Chunk.BuildEvent(new BitVector16(num, array, b3));
+                    Chunk.BuildEvent(new FlexCel.Core.BitVector16(num, array, b3));
                     break;
                 case 2162:
                 case 2168:

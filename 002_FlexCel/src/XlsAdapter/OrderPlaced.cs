@@ -271,7 +271,7 @@ namespace FlexCel.XlsAdapter
 				case SortHelpers.Configs: UnscheduleJobs(SpecialFolders, AssertMessage); break;
 				case SortHelpers.CausedByTag: UnscheduleJobs(SpecialFolders,  AssertMessage); break;
 				case SortHelpers.SelfId: UnscheduleJobs(SpecialFolders, AssertMessage); break;
-				case SortHelpers.MaxIterCnt: Test1x0(SpecialFolders, BlobEntity.ConfirmNo); break;
+				case SortHelpers.MaxIterCnt: Test1x0(SpecialFolders, FlexCel.Core.BlobEntity.ConfirmNo); break;
 				case SortHelpers.Cnested : long TheLen; string Frmla; HomeModule.TestTake(false, TargetProperty, checked(QueryCompleted + 1), false, 0, out Frmla, out TheLen); AsNormal(SpecialFolders, Frmla); checked{QueryCompleted += (int)TheLen;} break;
 				case SortHelpers.ShowHelpEnv :
 					int len = 0; if (!TestMoveLeft(SpecialFolders, TargetProperty, checked(QueryCompleted+1), ref len)) return false; checked{QueryCompleted += len;}break;

@@ -318,7 +318,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x42:
-                    TargetResult.FindInContext(new BlockingQueue(Token, bytes, null));
+                    TargetResult.FindInContext(new FlexCel.Core.BlockingQueue(Token, bytes, null));
                     break;
 
                 case 0x8c:

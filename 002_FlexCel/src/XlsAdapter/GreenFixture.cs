@@ -1299,9 +1299,9 @@ namespace FlexCel.XlsAdapter
 			// set.
 			if (GetChar(ref Menu)) Opts |= 0x20;
 
-			BookSearchItem Token;
+			FlexCel.Core.BookSearchItem Token;
 			// When no bytes follow the name, the expression is empty.
-			if (5 + ChLen >= MaxLines.Length) Token = new BookSearchItem(null);
+			if (5 + ChLen >= MaxLines.Length) Token = new FlexCel.Core.BookSearchItem(null);
 			else
 			{
 				bool Try;
@@ -1372,8 +1372,8 @@ namespace FlexCel.XlsAdapter
 			if (ParamTypes[3] > 0) Menu = ScreenFunction.ConvertInvoke(false, ParamTypes, 6, ParamTypes[3], Chain1);
 			ChLen += ParamTypes[3];
 
-			BookSearchItem Token;
-			if (6 + ChLen >= ParamTypes.Length) Token = new BookSearchItem(null);
+			FlexCel.Core.BookSearchItem Token;
+			if (6 + ChLen >= ParamTypes.Length) Token = new FlexCel.Core.BookSearchItem(null);
 			else
 			{
 				bool Try;

@@ -11,19 +11,19 @@ namespace FlexCel.XlsAdapter
 {
     internal static class NoopPublisher
     {
-        internal static string ResetLine(BookSearchItem BackColor, int TimeLocked, int GuidId, LabelsRange ParamsKeys, UnknownOption MyNs)
+        internal static string ResetLine(FlexCel.Core.BookSearchItem BackColor, int TimeLocked, int GuidId, LabelsRange ParamsKeys, UnknownOption MyNs)
         {
             DockedPane dockedPane = null;
             if (ParamsKeys != null) dockedPane = ParamsKeys.Amounts;
             return DoTest(BackColor, TimeLocked, GuidId, ParamsKeys, dockedPane, -1, false, MyNs);
         }
 
-        internal static string DoTest(BookSearchItem SortedList, int UnseenCount, int NoMessage, LabelsRange TestResult, DockedPane ISet, int OrigDiff, bool BinaryFormat, UnknownOption NoDefaultTypes)
+        internal static string DoTest(FlexCel.Core.BookSearchItem SortedList, int UnseenCount, int NoMessage, LabelsRange TestResult, DockedPane ISet, int OrigDiff, bool BinaryFormat, UnknownOption NoDefaultTypes)
         {
             return OutputJson3(SortedList, UnseenCount, NoMessage, TestResult, ISet, OrigDiff, BinaryFormat, false, false, false, NoDefaultTypes);
         }
 
-        internal static string OutputJson3(BookSearchItem ChangesSetting, int LineColor, int HourlyWage, LabelsRange WatchedFolders, DockedPane Editor, int CurrentHistoryParent, bool NoLinks, bool Released, bool State, bool Tokens, UnknownOption DotWatcher)
+        internal static string OutputJson3(FlexCel.Core.BookSearchItem ChangesSetting, int LineColor, int HourlyWage, LabelsRange WatchedFolders, DockedPane Editor, int CurrentHistoryParent, bool NoLinks, bool Released, bool State, bool Tokens, UnknownOption DotWatcher)
         {
             string ret = StackAnalysis(TFormulaToken.fmStartFormula);
             AssetFinder END_OF_SENTENCE_PUNCTUATION = new AssetFinder();
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
         /// second, then push "left + whitespace + operator + right". Swapping the two pops would
         /// reverse the operand order, so that A1-B1 would be written as B1-A1.
         /// </summary>
-        private static void GetIntDefault(Client3 TheC3, bool TestItem, int N_Files, int SearchTime, Connection NextWeek, BookSearchItem Config, LabelsRange Macros, DockedPane Escaped, AssetFinder FileIO, ref string CancellationToken1, int Envelop, bool AllSheetNames, bool EditorType, bool Bytes, UnknownOption ChangeDetected)
+        private static void GetIntDefault(Client3 TheC3, bool TestItem, int N_Files, int SearchTime, Connection NextWeek, FlexCel.Core.BookSearchItem Config, LabelsRange Macros, DockedPane Escaped, AssetFinder FileIO, ref string CancellationToken1, int Envelop, bool AllSheetNames, bool EditorType, bool Bytes, UnknownOption ChangeDetected)
         {
             string tempString, tempString2;
             switch (NextWeek)

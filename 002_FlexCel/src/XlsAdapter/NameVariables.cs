@@ -647,7 +647,7 @@ namespace FlexCel.XlsAdapter
 				case BiffRecord.ColWidth:
                     byte[] ColData = GetMessage(Data);
                     TestMinBson(ref ColData);
-                    Md5Mismatch.IListClear(new BooksService((int)BiffRecord.ColInfo, ColData, Arity, NextRecObj));
+                    Md5Mismatch.IListClear(new FlexCel.Core.BooksService((int)BiffRecord.ColInfo, ColData, Arity, NextRecObj));
 					break;
 
 				case BiffRecord.ColumnDefault:
@@ -656,7 +656,7 @@ namespace FlexCel.XlsAdapter
 
 				case BiffRecord.ColInfo:
                     TestMinBson(ref Data);
-                    Md5Mismatch.IListClear(new BooksService(BiffTag, Data, Arity, NextRecObj));
+                    Md5Mismatch.IListClear(new FlexCel.Core.BooksService(BiffTag, Data, Arity, NextRecObj));
 					break;
 
 				case BiffRecord.DefColWidth:

@@ -425,7 +425,7 @@ namespace FlexCel.XlsAdapter
 			// Reviews is evaluated against the sheet's ClusterDnsEnv, and the result is passed to
 			// GetUsing through ScavengeChunks. BotServices.OverlayStatic is passed by ref, so the
 			// shared static can change during the call.
-			EndpointModel ret = EmptyView.UnaryPlus.GetUsing(Anchor.ScavengeChunks(Reviews.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref BotServices.OverlayStatic)), null);
+			EndpointModel ret = EmptyView.UnaryPlus.GetUsing(Anchor.ScavengeChunks(Reviews.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref FlexCel.Core.BotServices.OverlayStatic)), null);
 			Release.AssociateDH(
 				new LongPair(LParToken.ClusterDnsJson, LParToken.Undefined, ret),
 				LParToken.Prepare2,
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void MaybeBox(PUTAttribute CairoColor, UIntConstant TrackingNumber)
 		{
-			EndpointModel ret = EmptyView.UnaryPlus.GetNextNode((TRichString)TrackingNumber.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref BotServices.OverlayStatic), EmptyView.ManagedMask);
+			EndpointModel ret = EmptyView.UnaryPlus.GetNextNode((TRichString)TrackingNumber.VisitRuleSet(WriteRoles.ClusterDnsEnv, ref FlexCel.Core.BotServices.OverlayStatic), EmptyView.ManagedMask);
 			Release.AssociateDH(
 				new LongPair(CairoColor.ClusterDnsJson, CairoColor.Undefined, ret),
 				CairoColor.Prepare2,

@@ -232,13 +232,13 @@ namespace FlexCel.XlsAdapter
         {
             // Formulas longer than the limit for the 97-2003 format throw instead of being written
             // truncated.
-            if (InputProperty.Markers > FlxConsts.Max_FormulaLen97_2003) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, ProactiveState.CutRange(InputProperty, 0, 0, null, BotServices.OverlayStatic));
+            if (InputProperty.Markers > FlxConsts.Max_FormulaLen97_2003) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, ProactiveState.CutRange(InputProperty, 0, 0, null, FlexCel.Core.BotServices.OverlayStatic));
             return CharacterInput.MakeUrl(null, InputProperty, IsEmptyChanged, out _).Length;
         }
 
         internal static void Unload(IndexMap RankCode, MessageOpcode AppliesTo, SimpleJob1 BookName, BaseClass ValueDouble, bool AnyElement)
         {
-            if (ValueDouble.Markers > FlxConsts.Max_FormulaLen97_2003) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, ProactiveState.CutRange(ValueDouble, 0, 0, null, BotServices.OverlayStatic));
+            if (ValueDouble.Markers > FlxConsts.Max_FormulaLen97_2003) FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, ProactiveState.CutRange(ValueDouble, 0, 0, null, FlexCel.Core.BotServices.OverlayStatic));
             byte[] RulesToken = CharacterInput.MakeUrl(RankCode, ValueDouble, BookName, out int bytesUsed);
             // checked makes a byte count above 65535 throw rather than wrap into the 16-bit
             // length.

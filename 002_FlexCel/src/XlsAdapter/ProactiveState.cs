@@ -15,14 +15,14 @@ namespace FlexCel.XlsAdapter
 		/// present. Passing -1 as the string limit means MoveSelection never rejects a long string
 		/// constant, because it only checks when the limit is above zero.
 		/// </summary>
-		internal static string CutRange(BaseClass SpanElementDr, int analysis, int Recurse, ShellService spf, BotServices type)
+		internal static string CutRange(BaseClass SpanElementDr, int analysis, int Recurse, ShellService spf, FlexCel.Core.BotServices type)
 		{
 			Model4 ddms = null;
 			if (spf != null) ddms = spf.EncodeMessage;
             return TimeEncode(SpanElementDr, analysis, Recurse, spf, ddms, -1, false, type);
 		}
 
-        internal static string TimeEncode(BaseClass CultureName, int AdjustLocation, int Version2, ShellService dialect, Model4 pil, int strictParam, bool InferredNulls, BotServices recalcForFields)
+        internal static string TimeEncode(BaseClass CultureName, int AdjustLocation, int Version2, ShellService dialect, Model4 pil, int strictParam, bool InferredNulls, FlexCel.Core.BotServices recalcForFields)
 		{
 			return StaleQueries(CultureName, AdjustLocation, Version2, dialect, pil, strictParam, InferredNulls, false, false, false, recalcForFields);
 		}
@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 		/// token pushes text, and each operator pops its operands and pushes the combined text.
 		/// When the loop ends, the single remaining entry is the whole formula.
 		/// </summary>
-		internal static string StaleQueries(BaseClass RootCA, int rlevel, int QspnId, ShellService dialect, Model4 pil, int strictParam, bool InferredNulls, bool SkipAutomaticMembers, bool ValueOne, bool IsAtLineBegin, BotServices RecalcForFileds)
+		internal static string StaleQueries(BaseClass RootCA, int rlevel, int QspnId, ShellService dialect, Model4 pil, int strictParam, bool InferredNulls, bool SkipAutomaticMembers, bool ValueOne, bool IsAtLineBegin, FlexCel.Core.BotServices RecalcForFileds)
 		{
 			// The leading start-formula token is kept unless the first handled token is an array
 			// or table form, or the caller asks for no prefix at line 269.
@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
         /// With no dialect, a placeholder is emitted. Otherwise the referenced formula is rendered
         /// recursively. Array braces are added only when isCondition is false.
         /// </summary>
-        private static void GetRawValue(CheckIdWindow entries, int prevEntries, int strictMode, ShellService formulaDialect, Model4 orNullInt, AddressOne result, int rlevel, bool isCondition, BotServices recalcForFormulas)
+        private static void GetRawValue(CheckIdWindow entries, int prevEntries, int strictMode, ShellService formulaDialect, Model4 orNullInt, AddressOne result, int rlevel, bool isCondition, FlexCel.Core.BotServices recalcForFormulas)
 		{
 			if (formulaDialect == null)
 			{

@@ -628,7 +628,7 @@ internal class RestHelper: IComparable<RestHelper>
         private static string GetBit(BaseClass? ModFlags, ShellService PaddingRight, int KeyFile, int ShowSpinner, bool ReadOnlyProxy)
         {
             if (ModFlags == null) return "";
-            return ProactiveState.StaleQueries(ModFlags, KeyFile, ShowSpinner, PaddingRight, PaddingRight.EncodeMessage, FlxConsts.Max_FormulaStringConstant, ReadOnlyProxy, true, false, false, BotServices.OverlayStatic);
+            return ProactiveState.StaleQueries(ModFlags, KeyFile, ShowSpinner, PaddingRight, PaddingRight.EncodeMessage, FlxConsts.Max_FormulaStringConstant, ReadOnlyProxy, true, false, false, FlexCel.Core.BotServices.OverlayStatic);
         }
 
         /// <summary>

@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 			NewBsonString.AddRenderer("array", formula.SizeElement, false);
 
 			string data = ProactiveState.StaleQueries(formula.CodeWScope, 0, 0, context, FieldType,
-				FlxConsts.Max_FormulaStringConstant, true, false, false, true, BotServices.OverlayStatic);
+				FlxConsts.Max_FormulaStringConstant, true, false, false, true, FlexCel.Core.BotServices.OverlayStatic);
 
 			NewBsonString.FindFieldProps(data);
 			NewBsonString.ElemMatch();

@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			int IsAnsiClass, PrivateData;
 			ReplaceSelect(StartTags, NoEncryption, out NotNullTwo, out FormName, out IsAnsiClass, out PrivateData);
 
-			WithCookies(LabelText, new BreakOrigin(NoConflicts, IsAnsiClass, PrivateData,
+			WithCookies(LabelText, new FlexCel.Core.BreakOrigin(NoConflicts, IsAnsiClass, PrivateData,
 				NotNullTwo, FormName, Assign.TryBlockRole));
 		}
 		#endregion

@@ -592,7 +592,7 @@ namespace FlexCel.XlsAdapter
 			// A zero flag byte is decoded the same as the Mood flag.
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Mood) == (int)CharEnum.Mood || CurrentValue[ImportPaths] == 0)
 			{
-                Test1x0(ThreadPoolSize, new BsonBuffer(checked(1 + ImportPaths + CacheDecorator + FakeSkillLU.DestroyCore(CurrentValue, ImportPaths + 1))));
+                Test1x0(ThreadPoolSize, new FlexCel.Core.BsonBuffer(checked(1 + ImportPaths + CacheDecorator + FakeSkillLU.DestroyCore(CurrentValue, ImportPaths + 1))));
 				return true;
 			}
 
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
 		void FromCategory(ListAuto Insertions, TargetRuntime HasArglist)
 		{
 			for (int i = Insertions.CornerRadius - 1; i >= 0; i--)
-				if (Insertions[i] is BsonBuffer token) token.CheckBlue = HasArglist[token.CheckBlue];
+				if (Insertions[i] is FlexCel.Core.BsonBuffer token) token.CheckBlue = HasArglist[token.CheckBlue];
 				else if (Insertions[i] is TableItem exp) for (int j = 0; j < exp.ToolbarTop.Length; j++)
 					exp.ToolbarTop[j] = HasArglist[exp.ToolbarTop[j]];
 				else if (Insertions[i] is Artists ex) ex.MaxCopyTime = HasArglist[ex.MaxCopyTime];

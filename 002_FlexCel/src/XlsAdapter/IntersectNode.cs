@@ -20,10 +20,10 @@ namespace FlexCel.XlsAdapter
             IntersectNode recordRoleAssignments = new IntersectNode(0x1003, new byte[12], null);
             recordRoleAssignments.TryMoveTo(new BotController(MinimumLength));
             recordRoleAssignments.ThreadRand.DeleteEmail(new ShellExecutor(0x1033, ArraySeq.AddDeclarator<byte>(), null));
-            recordRoleAssignments.ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(CurrentContext, 0, ValueIndex.TitleDefinition, MinimumLength, 0, true));
-            BsonConstants dataRef = BsonConstants.Test1x1x2(CurrentContext, 1, ValueIndex.DataDefinition, MinimumLength, 0, true);
+            recordRoleAssignments.ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 0, ValueIndex.TitleDefinition, MinimumLength, 0, true));
+            FlexCel.Core.BsonConstants dataRef = FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 1, ValueIndex.DataDefinition, MinimumLength, 0, true);
             recordRoleAssignments.ThreadRand.DeleteEmail(dataRef);
-            BsonConstants categoriesRef = BsonConstants.Test1x1x2(CurrentContext, 2, ValueIndex.CategoriesDefinition, MinimumLength, 0, true);
+            FlexCel.Core.BsonConstants categoriesRef = FlexCel.Core.BsonConstants.Test1x1x2(CurrentContext, 2, ValueIndex.CategoriesDefinition, MinimumLength, 0, true);
             recordRoleAssignments.ThreadRand.DeleteEmail(categoriesRef);
 
             // The first two bytes stay 0xFFFF; when reading, a 0x1006 record whose first field is
@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
                 ReplyMessage record = ThreadRand[i] as ReplyMessage;
                 if (record == null) continue;
                 if (record.BeginNodeDict != 0x1051) continue;
-                BsonConstants fmlaRecord = record as BsonConstants;
+                FlexCel.Core.BsonConstants fmlaRecord = record as FlexCel.Core.BsonConstants;
                 if (fmlaRecord == null) continue;
                 if (fmlaRecord.NicknameRow != 3) continue;
 
@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
                 {
                     case 0x1051:
                         {
-                            BsonConstants thisRecordFmla = record as BsonConstants;
+                            FlexCel.Core.BsonConstants thisRecordFmla = record as FlexCel.Core.BsonConstants;
                             if (thisRecordFmla == null) continue;
                             switch (thisRecordFmla.NicknameRow)
                             {
@@ -397,8 +397,8 @@ namespace FlexCel.XlsAdapter
                                         // Categories are read a second time in array form; the
                                         // isDate result then decides how they and their formats
                                         // are converted.
-                                        series.CategoriesValuesArray = BsonConstants.ConstructedBy(isDate, thisRecordFmla.TestOneE(thisRecordFmla.RightParen, SomeBool, HasGetHashCode, ThreadRand, true, out valuesfms, true, ref isDate, AdjustContent, out dummyHidden, true));
-                                        series.CategoriesFormatsArray = BsonConstants.PushToken(!isDate, series.CategoriesValuesArray, valuesfms);
+                                        series.CategoriesValuesArray = FlexCel.Core.BsonConstants.ConstructedBy(isDate, thisRecordFmla.TestOneE(thisRecordFmla.RightParen, SomeBool, HasGetHashCode, ThreadRand, true, out valuesfms, true, ref isDate, AdjustContent, out dummyHidden, true));
+                                        series.CategoriesFormatsArray = FlexCel.Core.BsonConstants.PushToken(!isDate, series.CategoriesValuesArray, valuesfms);
                                     }
                                     break;
                                 // Unknown formula kinds skip the rest of this record without
@@ -462,7 +462,7 @@ namespace FlexCel.XlsAdapter
                     {
                         case 0x1051:
                             {
-                                BsonConstants fmlaRecord = record as BsonConstants;
+                                FlexCel.Core.BsonConstants fmlaRecord = record as FlexCel.Core.BsonConstants;
                                 // Only formulas of type 2 hold custom error values; other types
                                 // leave errorRef and errors null.
                                 if (fmlaRecord.RightParen == 2)
@@ -615,7 +615,7 @@ namespace FlexCel.XlsAdapter
                 switch (record.BeginNodeDict)
                 {
                     case 0x1051:
-                        BsonConstants fmlaRecord = ThreadRand[i] as BsonConstants;
+                        FlexCel.Core.BsonConstants fmlaRecord = ThreadRand[i] as FlexCel.Core.BsonConstants;
                         if (fmlaRecord == null) continue;
                         switch (fmlaRecord.NicknameRow)
                         {
@@ -643,9 +643,9 @@ namespace FlexCel.XlsAdapter
                 }
             }
 
-            if (!hasTitleRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 0, IsByReference.TitleDefinition, TextLength, 0, true));
-            if (!hasdataRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 1, IsByReference.DataDefinition, TextLength, 0, true));
-            if (!hasCategoriesRef) ThreadRand.DeleteEmail(BsonConstants.Test1x1x2(PurgingStorage, 2, IsByReference.CategoriesDefinition, TextLength, 0, true));
+            if (!hasTitleRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 0, IsByReference.TitleDefinition, TextLength, 0, true));
+            if (!hasdataRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 1, IsByReference.DataDefinition, TextLength, 0, true));
+            if (!hasCategoriesRef) ThreadRand.DeleteEmail(FlexCel.Core.BsonConstants.Test1x1x2(PurgingStorage, 2, IsByReference.CategoriesDefinition, TextLength, 0, true));
         }
 
         internal void TestGuidRefId(ExistsCommand ValueString, FubuRuntime Interceptor, int SelectedThread)

@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.SupBook:
-					HourOfDay0.SetKeyColumns(new BsonDouble(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.SetKeyColumns(new FlexCel.Core.BsonDouble(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.ExternSheet:

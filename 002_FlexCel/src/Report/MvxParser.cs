@@ -85,7 +85,7 @@ namespace FlexCel.Report
 			if (string.Equals(colName, ReportTag.StrFullDsCaptions, StringComparison.OrdinalIgnoreCase))
 			{
 				///FullDsCaptions
-				return new BsonMemberMap(tableCols, Footer, tableName, PathInfo, WaitQueueSize);
+				return new FlexCel.Core.BsonMemberMap(tableCols, Footer, tableName, PathInfo, WaitQueueSize);
 			}
 
 			SkipAttribute dr = SetTimeout(CursorPosition, tableName);

@@ -44,7 +44,7 @@ namespace FlexCel.Report
 				if (SwitchVal2Pos < lstr.Count - 1)
 				{
 					Cases[i].OptionPages = lstr[SwitchVal2Pos].ToString();
-					Cases[i].XmlnsProperty = new BsonTypeMapper(lstr[SwitchVal2Pos].ToString(), mLCID, ButtonsClick, EColCount, mStyleX);
+					Cases[i].XmlnsProperty = new FlexCel.Core.BsonTypeMapper(lstr[SwitchVal2Pos].ToString(), mLCID, ButtonsClick, EColCount, mStyleX);
 					SwitchVal2Pos++;
 				}
 				else

@@ -883,7 +883,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ReadTextFrom(new CachedMethods(num, array, b3));
                     break;
                 case 319:
-                    Chunk.AddValues(new BulkReadResult(num, array, b3));
+                    Chunk.AddValues(new FlexCel.Core.BulkReadResult(num, array, b3));
                     break;
                 case 351:
                     Chunk.ReadUInt32(new ModelValidator(num, array, b3));

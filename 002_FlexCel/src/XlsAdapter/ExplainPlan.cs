@@ -343,11 +343,11 @@ namespace FlexCel.XlsAdapter
                 case (int)PrimitiveType.MMS:
                     if (InsertionPoint == null)
                     {
-                        Blogger.GetInnermost(new BulkUpdater(opCode, data));
+                        Blogger.GetInnermost(new FlexCel.Core.BulkUpdater(opCode, data));
                     }
                     else
                     {
-                        Blogger.GetInnermost(new BulkUpdater(WaitAsync(false, data, 2, InsertionPoint), TraceLogWriter.OnPreRender(data, 0), SourceProperty.RecoveryMode, SourceProperty.ActiveFileName));
+                        Blogger.GetInnermost(new FlexCel.Core.BulkUpdater(WaitAsync(false, data, 2, InsertionPoint), TraceLogWriter.OnPreRender(data, 0), SourceProperty.RecoveryMode, SourceProperty.ActiveFileName));
                     }
                     break;
 

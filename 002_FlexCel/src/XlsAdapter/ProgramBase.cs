@@ -308,7 +308,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.HttpUrl4(ItemChanging, new CV_integral(array));
                     break;
                 case 190:
-                    Chunk.TypeDefField(ItemChanging, new BulkUpdater(num, array, ScriptHost, b3));
+                    Chunk.TypeDefField(ItemChanging, new FlexCel.Core.BulkUpdater(num, array, ScriptHost, b3));
                     break;
                 case 189:
                     Chunk.TypeDefField(ItemChanging, new EFCollections(num, array, ScriptHost, b3));

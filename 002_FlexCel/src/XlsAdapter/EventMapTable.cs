@@ -516,7 +516,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void AddAfter(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			BusyLock tdpd = value as BusyLock;
+			FlexCel.Core.BusyLock tdpd = value as FlexCel.Core.BusyLock;
 			if (tdpd != null)
 			{
 				TestFindNulls(stream, tdpd.DecoratedDao);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Four 16-bit values at offsets 0, 2, 4 and 6 of the record data.
 	/// </summary>
-	internal class ArglistAccess : ButtonMixin
+	internal class ArglistAccess : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal ArglistAccess(int IntendedFiles, byte[] DataTokens, DebuggerObject ShouldIgnore) : 

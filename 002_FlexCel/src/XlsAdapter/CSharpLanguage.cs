@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// This class has all the data that is stored inside an Object Link record.
     /// It links an axis, legend, data series, data group or text object to its associated record.
     /// </summary>
-    internal class CSharpLanguage : ButtonMixin
+    internal class CSharpLanguage : FlexCel.Core.ButtonMixin
     {
         internal CSharpLanguage(int field, byte[] extendedErrorSurrogate32, DebuggerObject byteInput)
             : base(field, extendedErrorSurrogate32, byteInput) 

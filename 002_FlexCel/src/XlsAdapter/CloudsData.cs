@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record with a single 16-bit value at offset 0.
 	/// </summary>
-	internal class CloudsData : ButtonMixin
+	internal class CloudsData : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal CloudsData(int IListProperty, byte[] PreviousNodes, DebuggerObject AllowDropOrder) : 

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/*
 	 * This is a simplfied internal representation of the Chart record.
 	 */
-	internal class ComparerFunc:ButtonMixin
+	internal class ComparerFunc:FlexCel.Core.ButtonMixin
 	{
 		internal ComparerFunc(int taskBest, byte[] inspectRemote, DebuggerObject internalProtocol):base(taskBest, inspectRemote, internalProtocol)
 		{

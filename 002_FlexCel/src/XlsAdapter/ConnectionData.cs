@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// This class has all the data that is stored inside a Begin. That includes things
 	/// like fill color and fill format, border format positions on a page, etc.
 	/// </summary>
-	internal class ConnectionData:ButtonMixin
+	internal class ConnectionData:FlexCel.Core.ButtonMixin
 	{
 		internal ConnectionData(int appender, byte[] conventionsInquiry, DebuggerObject SalesPeriod)
 			: base(appender, conventionsInquiry, SalesPeriod)

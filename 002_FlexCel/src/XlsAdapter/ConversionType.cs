@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record with a 16-bit value at offset 0 plus a frame options reader.
 	/// </summary>
-	internal class ConversionType : ButtonMixin
+	internal class ConversionType : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal ConversionType(int IsOnProvider, byte[] Chosen, DebuggerObject ConventionPack) : 

@@ -10,7 +10,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Error-bar record with lazy parsing of a line and fill stylesheet embedded after byte 24.
 	/// </summary>
-	internal class DtoSubObject : ButtonMixin
+	internal class DtoSubObject : FlexCel.Core.ButtonMixin
 	{
 		private bool RecoveryMode;
 

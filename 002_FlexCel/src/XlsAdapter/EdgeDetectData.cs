@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Two 24-bit values at offsets 0 and 4, followed by 16-bit values at offsets 8 through 16.
 	/// </summary>
-	internal class EdgeDetectData : ButtonMixin
+	internal class EdgeDetectData : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal EdgeDetectData(int PostField, byte[] PostProperty, DebuggerObject PreviewLink) : 

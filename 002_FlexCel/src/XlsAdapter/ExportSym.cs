@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class ExportSym:ButtonMixin
+	internal class ExportSym:FlexCel.Core.ButtonMixin
 	{
         internal ExportSym(int DllUri, byte[] NotLoggedIn , DebuggerObject NuGetPackage):base(DllUri, NotLoggedIn, NuGetPackage)
         {

@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Common base for the records below that expose writable fields.
 	/// </summary>
-	internal class FakeProcessor : ButtonMixin
+	internal class FakeProcessor : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal FakeProcessor(int TimeoutDefault, byte[] InvalidEmail, DebuggerObject SwitchSections) : 

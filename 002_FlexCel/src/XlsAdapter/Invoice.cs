@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Byte-order-independent kind flags; at most one is true, and none for values above 2.
 	/// </summary>
-	internal class Invoice : ButtonMixin
+	internal class Invoice : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal Invoice(int CanSplit, byte[] Humidity, DebuggerObject FolderSize) : 

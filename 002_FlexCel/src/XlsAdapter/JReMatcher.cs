@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
 	/*
 	 * This is a simplfied internal representation of chart strings.
 	 */
-	internal class JReMatcher:ButtonMixin
+	internal class JReMatcher:FlexCel.Core.ButtonMixin
 	{
         internal JReMatcher(int appearance, byte[] nonSecure, DebuggerObject initItem)
             : base(appearance, nonSecure, initItem)

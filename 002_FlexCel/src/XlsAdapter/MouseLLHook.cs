@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// A ctDataLabel record. It stores information on text labels shown next to a chart.
 	/// This record works in conjunction with a ctDataLabExt record.
 	/// </summary>
-	internal class MouseLLHook:ButtonMixin
+	internal class MouseLLHook:FlexCel.Core.ButtonMixin
 	{
         internal MouseLLHook(int parm, byte[] _defRse, DebuggerObject data)
             : base(parm, _defRse, data)

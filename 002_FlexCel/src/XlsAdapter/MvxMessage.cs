@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A ctLineProp, used to specify line properties (currently used for the drop lines only).
 	/// </summary>
-	internal class MvxMessage:ButtonMixin
+	internal class MvxMessage:FlexCel.Core.ButtonMixin
 	{
         internal MvxMessage(int WhitespaceText, byte[] FEBuildNumber, DebuggerObject debuggerObject)
             : base(WhitespaceText, FEBuildNumber, debuggerObject)

@@ -5,7 +5,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-	internal class PricedOrder : ButtonMixin
+	internal class PricedOrder : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal PricedOrder(int InfoMessages, byte[] NullTwo, DebuggerObject QueryResult) : 

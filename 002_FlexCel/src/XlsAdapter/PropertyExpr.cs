@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	 * This is the msAlternateContent record.
 	 * It will be always followed by a chMarkerFormat record.
 	 */
-	internal class PropertyExpr:ButtonMixin
+	internal class PropertyExpr:FlexCel.Core.ButtonMixin
 	{
         internal PropertyExpr(int CollectionId, byte[] propagated, DebuggerObject nativeName)
             : base(CollectionId, propagated, nativeName)

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record whose first eight bytes start a record that continues in later records.
 	/// </summary>
-	internal class ResolveResult : ButtonMixin
+	internal class ResolveResult : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal ResolveResult(int DefaultLabel, byte[] RatingSignals, DebuggerObject Secondaries) : 

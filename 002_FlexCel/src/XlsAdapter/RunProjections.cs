@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
 	/// need the right record to be written, so here we store the request that comes from
 	/// the xlsx.
 	/// </remarks>
-	internal class RunProjections:ButtonMixin
+	internal class RunProjections:FlexCel.Core.ButtonMixin
 	{
         internal RunProjections(int parserValue, byte[] boardedDate, DebuggerObject offsetMask)
             : base(parserValue, boardedDate, offsetMask)

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Flag record whose properties each test one bit of the 16-bit value at offset 0.
 	/// </summary>
-	internal class SystemMetadata : ButtonMixin
+	internal class SystemMetadata : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal SystemMetadata(int CopyMerged, byte[] DataType, DebuggerObject IsNonVariant) : 

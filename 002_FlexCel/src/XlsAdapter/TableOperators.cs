@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record with a single 16-bit value at offset 0.
 	/// </summary>
-	internal class TableOperators : ButtonMixin
+	internal class TableOperators : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal TableOperators(int IsReuseSlot, byte[] AcceptWildcard, DebuggerObject CanSeek) : 

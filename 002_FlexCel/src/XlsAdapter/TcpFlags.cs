@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Nine consecutive two-byte fields at offsets 0 to 16; each setter writes back into the record
 	/// bytes, so the offsets must stay in step with the record layout.
 	/// </summary>
-	internal class TcpFlags:ButtonMixin
+	internal class TcpFlags:FlexCel.Core.ButtonMixin
 	{
         internal TcpFlags(int UniqueId, byte[] StartEvent, DebuggerObject EntityType)
             : base(UniqueId, StartEvent, EntityType)
@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
     /// Five eight-byte doubles at offsets 0 to 32 followed by a two-byte field at offset 40, so the
     /// record needs at least 42 bytes.
     /// </summary>
-    internal class TypeOfMember : ButtonMixin
+    internal class TypeOfMember : FlexCel.Core.ButtonMixin
     {
         internal TypeOfMember(int byteLen, byte[] EVENT_NAME_GITHUB, DebuggerObject EntityType)
             : base(byteLen, EVENT_NAME_GITHUB, EntityType)
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
         }
     }
     
-    internal class SecondEnum : ButtonMixin
+    internal class SecondEnum : FlexCel.Core.ButtonMixin
     {
         internal SecondEnum(int scf, byte[] toStringTryCatch, DebuggerObject scriptText)
             : base(scf, toStringTryCatch, scriptText)

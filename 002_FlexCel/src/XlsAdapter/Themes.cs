@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 			SequenceID.OnValueChanged(checked((ushort)WindowSettings));
 		}
 	}
-	internal class _Default: ButtonMixin
+	internal class _Default: FlexCel.Core.ButtonMixin
 	{
 		internal _Default(int ResultPath, byte[] ReadLocalTime, DebuggerObject RogueProperty): base(ResultPath, ReadLocalTime, RogueProperty)
 		{
@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		}
 	}
 	internal class ActionEndpoint
-		: ButtonMixin
+		: FlexCel.Core.ButtonMixin
 	{
 		internal ActionEndpoint(int SmtpUserName, byte[] SendCallbacks, DebuggerObject IsExecuting): base(SmtpUserName, SendCallbacks, IsExecuting)
 		{

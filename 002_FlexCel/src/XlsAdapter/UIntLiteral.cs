@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// Record that adds no fields to the base.
 	/// </summary>
-	internal class UIntLiteral : ButtonMixin
+	internal class UIntLiteral : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal UIntLiteral(int IsCancelled, byte[] ColorReference, DebuggerObject ElseBlock) : 

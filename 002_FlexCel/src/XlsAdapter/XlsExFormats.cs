@@ -117,21 +117,21 @@ namespace FlexCel.XlsAdapter
 		}
 	}
     
-    internal class CompileSym: ButtonMixin
+    internal class CompileSym: FlexCel.Core.ButtonMixin
 	{
 		internal CompileSym(int PaddingLeft, byte[] CorProcess, DebuggerObject LookAhead) : base(PaddingLeft, CorProcess, LookAhead) {}
 	}
-	internal class GoToStatement: ButtonMixin
+	internal class GoToStatement: FlexCel.Core.ButtonMixin
 	{
 		internal GoToStatement(int IsMetaData, byte[] FirstSegment, DebuggerObject Backend) : base(IsMetaData, FirstSegment, Backend) {}
 	}
-	internal class SudoOption: ButtonMixin
+	internal class SudoOption: FlexCel.Core.ButtonMixin
 	{
 		internal SudoOption(int NameToken, byte[] KILOMETERS, DebuggerObject Devices): base(NameToken, KILOMETERS, Devices) {}
 
 		internal int HasWidget { get { return GetThisValue(4); } }
 	}
-	internal class ReplicaSetTag: ButtonMixin
+	internal class ReplicaSetTag: FlexCel.Core.ButtonMixin
 	{
 		internal ReplicaSetTag(int HighestSeqNo, byte[] TestContext, DebuggerObject YieldToken): base(HighestSeqNo, TestContext, YieldToken) {}
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	/// Reads fixed offsets of the record data: four single bytes at 0 to 3, an eight-byte value at
 	/// 4 and a 16-bit value at 28.
 	/// </summary>
-	internal class XrdsNode : ButtonMixin
+	internal class XrdsNode : FlexCel.Core.ButtonMixin
 	{
         #region Constructors
         internal XrdsNode(int AttributeCount, byte[] ExportedTypes, DebuggerObject IndentLengths): 

@@ -629,7 +629,7 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.Yesterday:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, today, new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager);
+						floor2, today, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.Last7Days:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, CInt32Id.NamedValue, new SetContentType(6), SimpleMessage.SetQuota, 
+						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1),	 
 						floor2, today, SimpleMessage.SetQuota,
 						and2);
@@ -650,10 +650,10 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.LastMonth:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
-						new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager, 
+						new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(12), DeletesEntity.PackManager, today, month, new SetContentType(1), DeletesEntity.PackManager, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
@@ -665,31 +665,31 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.ThisWeek:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown,
-						CInt32Id.NamedValue, today, weekDay, new SetContentType(1), CInt32Id.NamedValue, 
+						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
 						SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, 
-						today, CInt32Id.NamedValue, 
+						today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(7), 
-						today, weekDay, CInt32Id.NamedValue, SimpleMessage.SetQuota, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, SimpleMessage.SetQuota, 
 						and2);
 
 				case TTimePeriod.LastWeek:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
-						roundDown, CInt32Id.NamedValue, today, weekDay, 
+						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						Murmur3AUnsafe.MethodDefOrRef, LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
-						roundDown, CInt32Id.NamedValue, today, weekDay, 
+						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						new SetContentType(7), ReadOnlySet.INTERR, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
-						today, CInt32Id.NamedValue, new SetContentType(7), 
-						today, weekDay, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
-						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, CInt32Id.NamedValue, 
+						today, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(7), 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
+						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(15), 
-						today, weekDay, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 			}
 
@@ -761,7 +761,7 @@ namespace FlexCel.XlsAdapter
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				count3, CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef,
+				count3, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef,
 				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
 				printFileName2, sqlt, Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
 				);

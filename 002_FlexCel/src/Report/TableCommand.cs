@@ -317,7 +317,7 @@ namespace FlexCel.Report
                                         TOneCellValue[] rest = ReadEntity(xls, settings, masterXf, fastReport, columns, 2);
 
                                         MethodEntry me = new MethodEntry(fastReport.ResourceXslt, fastReport.RelatedFinder);
-                                        c.MakeTreeNode(new CSDemo(resources.ToString(), c, new LessServices(me, first, second, rest, cx1, cx2)));
+                                        c.MakeTreeNode(new FlexCel.Core.CSDemo(resources.ToString(), c, new LessServices(me, first, second, rest, cx1, cx2)));
                                     }
                                     break;
                                 case TValueType.FormatRow:

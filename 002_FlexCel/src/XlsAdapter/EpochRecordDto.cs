@@ -248,7 +248,7 @@ namespace FlexCel.XlsAdapter
 			// Only custom totals keep their formula data; built-in functions drop it.
 			if (EmptySubject.LockedValue == FoodTypeInfo.BufferPtr)
 			{
-				EmptySubject.OldTextLength = new CSharpUtil(TheBool2.EndTimeOfDay.ObjectParse(), TheBool2.EndTimeOfDay.GetAllServers());
+				EmptySubject.OldTextLength = new FlexCel.Core.CSharpUtil(TheBool2.EndTimeOfDay.ObjectParse(), TheBool2.EndTimeOfDay.GetAllServers());
 			}
 			else
 			{

@@ -401,7 +401,7 @@ namespace FlexCel.Report
                         }
                         else if (CaseList != null && CaseList.ContainsKey(sScopeName))
                         {
-                            NegativeNumber.DoTiming(new CStringId(rsPlain.ToString(), NegativeNumber, CaseList[sScopeName], NumParams));
+                            NegativeNumber.DoTiming(new FlexCel.Core.CStringId(rsPlain.ToString(), NegativeNumber, CaseList[sScopeName], NumParams));
                         }
                         else if (DollarProperty != null && DollarProperty.ContainsKey(sScopeName))
                         {

@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 			int numParents1, arrayValue1;
 			TryCompare(row2, col2, out isClass1, out isInterface1, out numParents1, out arrayValue1);
 
-			FlushSamples(tList,  new CV_VTS_desc(fieldName, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
+			FlushSamples(tList,  new FlexCel.Core.CV_VTS_desc(fieldName, numParents, arrayValue, isClass, isInterface, numParents1, arrayValue1, isClass1, isInterface1, PrimitiveType.AutoShowFrame));
 		}
 
 		

@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.LabelValue:
-					HourOfDay0.BuildMap(new CV_prmode(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.BuildMap(new FlexCel.Core.CV_prmode(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.BoolErr:

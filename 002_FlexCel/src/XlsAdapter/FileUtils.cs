@@ -269,7 +269,7 @@ namespace FlexCel.XlsAdapter
                     }
 
                 case 0x208:
-                    TargetResult.GetSecondaries(HasUsers, new CV_ptrmode(ChildRulesTest(bytes), (InsertedNode)null));
+                    TargetResult.GetSecondaries(HasUsers, new FlexCel.Core.CV_ptrmode(ChildRulesTest(bytes), (InsertedNode)null));
                     break;
 
                 case 0x18:

@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
             AllowMutiple.NewItems = true;
         }
 
-        internal void ReadFile(BlueFixture TypeToValidate, CV_special OnErrorHook)
+        internal void ReadFile(BlueFixture TypeToValidate, FlexCel.Core.CV_special OnErrorHook)
         {
             Triggers.ThrowFrozen(new DailyCalendar(TypeToValidate.NotResolved,
                 TypeToValidate.CursorIds,

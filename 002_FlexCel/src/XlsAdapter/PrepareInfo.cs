@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
 								break;
 						}
 				}
-				if (!string.IsNullOrEmpty(flags2) && CV_special.Center(flags2, '\\'))
+				if (!string.IsNullOrEmpty(flags2) && FlexCel.Core.CV_special.Center(flags2, '\\'))
 					flags2 = "file:///" + flags2;
 
 				return flags + "\u0003" + flags2;

@@ -828,7 +828,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.KeyDown(new FlexCel.Core.BlackBranchVal(num, array, b3));
                     break;
                 case 2203:
-                    Chunk.TestOneDouble(new CacheDecorator(num, array, b3));
+                    Chunk.TestOneDouble(new FlexCel.Core.CacheDecorator(num, array, b3));
                     break;
                 case 2188:
                     Chunk.GetKeyMapping1(new Constraint(num, array, b3));

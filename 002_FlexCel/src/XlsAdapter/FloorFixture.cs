@@ -2799,7 +2799,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared by pie, 3-D pie, doughnut and bar-of-pie groups.
         /// </summary>
-        private void PrepareCache(CachedMethods IsBoundary)
+        private void PrepareCache(FlexCel.Core.CachedMethods IsBoundary)
         {
             switch (OnProperty.WriteObjectId())
             {

@@ -880,7 +880,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.KeepCursor(new MvxCoordinates(num, array, b3));
                     break;
                 case 2164:
-                    Chunk.ReadTextFrom(new CachedMethods(num, array, b3));
+                    Chunk.ReadTextFrom(new FlexCel.Core.CachedMethods(num, array, b3));
                     break;
                 case 319:
                     Chunk.AddValues(new FlexCel.Core.BulkReadResult(num, array, b3));

@@ -447,7 +447,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;
                 case OAuthProvider.StringArray:
-                    GetFilledData(FieldHandle, checked(new CalendarEvent(PaddingFactor, (TFlxFormulaErrorValue)StringB[IncludeFiles + 1],
+                    GetFilledData(FieldHandle, checked(new FlexCel.Core.CalendarEvent(PaddingFactor, (TFlxFormulaErrorValue)StringB[IncludeFiles + 1],
                         IncludeFiles + 1 + 6 + FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
                     IncludeFiles = checked(IncludeFiles + 6);
                     break;

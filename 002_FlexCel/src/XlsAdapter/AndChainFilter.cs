@@ -405,7 +405,7 @@ namespace FlexCel.XlsAdapter
 		{
 			HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
 			HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
-			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)CancelStrings.Always : (HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
+			HistoryPad aux3 = MapValue.Remote ? (HistoryPad)FlexCel.Core.CancelStrings.Always : (HistoryPad)FlexCel.Core.ActionGroups.EmptyNode;
 			if (MapValue.SomeTextBox)
 			{
 				HistoryPad auxPercent = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("INT"), 1, HookFormSubmit);
@@ -632,7 +632,7 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.LastWeek:
 					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
-						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, CancelStrings.Always,
+						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, FlexCel.Core.CancelStrings.Always,
 						auxDate, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, new LiteralExpr(7), 
 						FixedField.GetPointer, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
@@ -666,7 +666,7 @@ namespace FlexCel.XlsAdapter
 			HistoryPad aux4 = null;
 			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = FlexCel.Core.ActionGroups.EmptyNode;
 			else if (ModelResult.AccessTokens) aux4 = FieldBase.ListView;
-			else if (ModelResult.RetryCount) aux4 = CancelStrings.Always;
+			else if (ModelResult.RetryCount) aux4 = FlexCel.Core.CancelStrings.Always;
 			else aux4 = HeaderRequest.ResultEmitter;
 
 			return new CodeMappings(
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				NumberValue = CancelStrings.Always;
+				NumberValue = FlexCel.Core.CancelStrings.Always;
 				Pattern3 = new LiteralExpr(DoubleValue.HTTOPLEFT);
 			}
 			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),

@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 				{
 					byte[] devMode = new byte[value.GetData().Length];
 					value.GetData().CopyTo(devMode, 0);
-					this.BlockComment.InitException = new CapturedKind(77, devMode, null);
+					this.BlockComment.InitException = new FlexCel.Core.CapturedKind(77, devMode, null);
 					// Clears bit 0x4 once driver settings are present.
 					this.DefaultPoint = (byte)(this.DefaultPoint & ~0x4);
 				}

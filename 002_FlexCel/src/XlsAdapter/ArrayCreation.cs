@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class ArrayCreation : MemberRefTable
     {
-      internal ArrayCreation(CaseInputModel Version1, AppBarButton OpenDocuments, LeafVFuncOff HadErrors, CharSerializer DelaySign)
+      internal ArrayCreation(FlexCel.Core.CaseInputModel Version1, AppBarButton OpenDocuments, LeafVFuncOff HadErrors, CharSerializer DelaySign)
         : base(Version1, OpenDocuments, HadErrors, DelaySign)    
       {    
 SimpleFieldGet();      }    
@@ -24,7 +24,7 @@ SimpleFieldGet();      }
     /// Builds a new container from scratch: the header gets the instance value OptionIndex shifted
     /// left by 4, and slot 4 stores EndRegex + 1.
     /// </summary>
-    internal ArrayCreation(long WrappedProxy, int OptionIndex, long EndRegex, AppBarButton AstNodes, LeafVFuncOff DateTime1, CharSerializer CurrentExtents) : base(new CaseInputModel(OptionIndex << 4, 61448, 8), AstNodes, DateTime1, CurrentExtents)    {
+    internal ArrayCreation(long WrappedProxy, int OptionIndex, long EndRegex, AppBarButton AstNodes, LeafVFuncOff DateTime1, CharSerializer CurrentExtents) : base(new FlexCel.Core.CaseInputModel(OptionIndex << 4, 61448, 8), AstNodes, DateTime1, CurrentExtents)    {
       SimpleFieldGet();            QueryBinder.TestAssignment(MethodTable, 0, WrappedProxy);            QueryBinder.TestAssignment(MethodTable, 4, EndRegex + 1);      Initializer = OneLineBlock;    }    internal override void GetClientRules()    {
       // The shared slot is cleared only after the base write, so a new container can register only
       // once this one is done.

@@ -3,7 +3,7 @@ using FlexCel.Report;
 
 namespace FlexCel.Report
 {
-	internal abstract class WhereQualifier : CastEnumerable, System.IDisposable
+	internal abstract class WhereQualifier : FlexCel.Core.CastEnumerable, System.IDisposable
 	{
 		protected TOneCellValue Decision = null;
 

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 		/// Tokens go to cellFs and inline array data to colorFs. The two are joined only at the
 		/// end, so jump offsets are computed over the token part alone.
 		/// </summary>
-		internal static byte[] IsSatisfiedBy(DateAuto IsCaptured, ChangePassword BirthMonth, TypeSpecTable IsBackground, out int FirstRecord)
+		internal static byte[] IsSatisfiedBy(DateAuto IsCaptured, FlexCel.Core.ChangePassword BirthMonth, TypeSpecTable IsBackground, out int FirstRecord)
 		{
 			using (System.IO.MemoryStream cellFs = new System.IO.MemoryStream())
 			using (System.IO.MemoryStream colorFs = new System.IO.MemoryStream())
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 		/// Inserts a 5-byte name token at the start of each call's argument run. It keeps anchor
 		/// positions and placeholder positions in step with every insertion.
 		/// </summary>
-		static void VisitUnary(DateAuto NewImageWidth, TcpSendService CuisinesGerman, ChangePassword PathExample, System.IO.MemoryStream MultipleEntry, int[] SourceVersion, ref ASomethingDoer ViewportWidth)
+		static void VisitUnary(DateAuto NewImageWidth, TcpSendService CuisinesGerman, FlexCel.Core.ChangePassword PathExample, System.IO.MemoryStream MultipleEntry, int[] SourceVersion, ref ASomethingDoer ViewportWidth)
 		{
 			if (CuisinesGerman.Count == 0) return;
 
@@ -152,7 +152,7 @@ namespace FlexCel.XlsAdapter
 		/// Fills each 16-bit placeholder with a relative offset. Each write advances the stream, so
 		/// the entries of a multi-target token land one after another.
 		/// </summary>
-		static void NextNewLine(ChangePassword WriteCallCount, System.IO.MemoryStream GroupHeight, int[] DefaultCreator, ASomethingDoer SelectionBrush)
+		static void NextNewLine(FlexCel.Core.ChangePassword WriteCallCount, System.IO.MemoryStream GroupHeight, int[] DefaultCreator, ASomethingDoer SelectionBrush)
 		{
 			foreach (int i in SelectionBrush.IsSharedKey)
 			{
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes one token. Token kinds the target format cannot hold are replaced by the 2-byte
 		/// error token 28, 42.
 		/// </summary>
-		static void PutContentType(System.IO.Stream ByKeyword, System.IO.Stream TopBlock, NotFound OverloadedData, OAuthProvider AInteger, ChangePassword CurLength, ASomethingDoer GameObject, TypeSpecTable APIToken, TcpSendService HasSymbols)
+		static void PutContentType(System.IO.Stream ByKeyword, System.IO.Stream TopBlock, NotFound OverloadedData, OAuthProvider AInteger, FlexCel.Core.ChangePassword CurLength, ASomethingDoer GameObject, TypeSpecTable APIToken, TcpSendService HasSymbols)
 		{
 			if (Freeze(AInteger, APIToken))
 			{
@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes placeholder words in the token and the per-entry word lists in the side stream.
 		/// The middle word is registered for a later fix-up.
 		/// </summary>
-		static void GetFunction(System.IO.Stream HttpPort, System.IO.Stream InputFile, NotFound LocalEndPoint, ChangePassword MapPath, ASomethingDoer CurrentResults)
+		static void GetFunction(System.IO.Stream HttpPort, System.IO.Stream InputFile, NotFound LocalEndPoint, FlexCel.Core.ChangePassword MapPath, ASomethingDoer CurrentResults)
 		{
 			ReverseRule(HttpPort, 0);//NrEls Will be filled later.
 			ReverseRule(HttpPort, 0);
@@ -435,7 +435,7 @@ namespace FlexCel.XlsAdapter
 		/// When IsReadOnly has already written a deferred name call, the regular argument count and
 		/// index are skipped.
 		/// </summary>
-		static void EmbedFonts(System.IO.Stream ImplicitAuth, NotFound Compiler, ChangePassword IsClass, TcpSendService CanPage)
+		static void EmbedFonts(System.IO.Stream ImplicitAuth, NotFound Compiler, FlexCel.Core.ChangePassword IsClass, TcpSendService CanPage)
 		{
 			CSDemo cd = (CSDemo)Compiler;
 			NulloBehavior svv = cd.BuildResultEx();
@@ -528,7 +528,7 @@ namespace FlexCel.XlsAdapter
 		/// For a call with a name (TotalLength set), writes the argument count plus one slot for
 		/// the name, then 255 as a placeholder index. The token index is queued for VisitUnary.
 		/// </summary>
-		static bool IsReadOnly(System.IO.Stream Following, ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, NulloBehavior Standalone)
+		static bool IsReadOnly(System.IO.Stream Following, FlexCel.Core.ChangePassword Symbols, TcpSendService AddMethod, CSDemo HasOverloads, NulloBehavior Standalone)
 		{
 			if (Standalone.TotalLength != null)
 			{

@@ -439,7 +439,7 @@ namespace FlexCel.XlsAdapter
             FlexCel.Core.NotFound FUNC_AND = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.DirtyFlagMap.InitMainMenu("AND"), 2, EventFilter);
 
             FlexCel.Core.NotFound Choose = AutoCrop? (FlexCel.Core.NotFound)FlexCel.Core.BasicTagger.Somethings :  (FlexCel.Core.NotFound)FlexCel.Core.ProgramBase.Nickname;
-            return new ChangePassword(new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, CreatingStream.SegmentMatch, CreatingStream.Locked, true, true, CreatingStream.Track, CreatingStream.LeasedValue, true, true),
+            return new FlexCel.Core.ChangePassword(new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, CreatingStream.SegmentMatch, CreatingStream.Locked, true, true, CreatingStream.Track, CreatingStream.LeasedValue, true, true),
                 EventFilter.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym), FUNC_COUNTIF,
                 new FlexCel.Core.MethodEntry(1), Choose, new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym), FUNC_ISBLANK, FUNC_NOT, FUNC_AND);
         }
@@ -520,7 +520,7 @@ namespace FlexCel.XlsAdapter
         /// Blank means the LEN of the TRIM of the cell compared with 0. Whitespace-only cells
         /// therefore count as blank.
         /// </summary>
-        private static ChangePassword TestAbs(IconBarManager HasBeenSet, FlexCel.Core.TextMap ButtonText, bool IsHideBySig)
+        private static FlexCel.Core.ChangePassword TestAbs(IconBarManager HasBeenSet, FlexCel.Core.TextMap ButtonText, bool IsHideBySig)
         {
             FlexCel.Core.NotFound FUNC_TRIM = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.DirtyFlagMap.InitMainMenu("TRIM"), 1, ButtonText);
             FlexCel.Core.NotFound FUNC_LEN = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.DirtyFlagMap.InitMainMenu("LEN"), 1, ButtonText);
@@ -533,7 +533,7 @@ namespace FlexCel.XlsAdapter
         /// The "errors" kind is just ISERROR of the cell. The "no errors" kind adds NOT, so it
         /// needs one more function token.
         /// </summary>
-        private static ChangePassword AddAADGroup(IconBarManager GetIsSpecified, FlexCel.Core.TextMap NewIntent, bool CartIdPrompt)
+        private static FlexCel.Core.ChangePassword AddAADGroup(IconBarManager GetIsSpecified, FlexCel.Core.TextMap NewIntent, bool CartIdPrompt)
         {
             FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.DirtyFlagMap.InitMainMenu("ISERROR"), 1, NewIntent);
             if (CartIdPrompt)
@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
         /// Each period compares the FLOOR of the cell against TODAY-based bounds. FUNC_ANDB3 is a
         /// second AND built with 3 arguments for the year-boundary branches. FUNC_AND takes 2.
         /// </summary>
-        private static ChangePassword LogMessage(FlexCel.Core.TTimePeriod TimeHours, FlexCel.Core.TextMap CreatedOn)
+        private static FlexCel.Core.ChangePassword LogMessage(FlexCel.Core.TTimePeriod TimeHours, FlexCel.Core.TextMap CreatedOn)
         {
             FlexCel.Core.NotFound FUNC_TODAY = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.DirtyFlagMap.InitMainMenu("TODAY"), 0, CreatedOn);
             FlexCel.Core.NotFound FUNC_FLOOR = FlexCel.Core.Int16Enum.GetMode(LastCleaning, FlexCel.Core.DirtyFlagMap.InitMainMenu("FLOOR"), 2, CreatedOn);
@@ -628,7 +628,7 @@ namespace FlexCel.XlsAdapter
         /// by the two nested IFs, so AVERAGE skips them. DeleteToDo and ShardRouter pick one of
         /// four comparison tokens.
         /// </summary>
-        private static ChangePassword CreateLayer(IconBarManager Sparkplugs, FlexCel.Core.TextMap DefaultClosed, ParentMenuAuto MobileUrl)
+        private static FlexCel.Core.ChangePassword CreateLayer(IconBarManager Sparkplugs, FlexCel.Core.TextMap DefaultClosed, ParentMenuAuto MobileUrl)
         {
             FlexCel.Core.NotFound FUNC_ISBLANK = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.DirtyFlagMap.InitMainMenu("ISBLANK"), 1, DefaultClosed);
             FlexCel.Core.NotFound FUNC_ISERROR = FlexCel.Core.Int16Enum.GetMode(MappingEngine, FlexCel.Core.DirtyFlagMap.InitMainMenu("ISERROR"), 1, DefaultClosed);
@@ -653,7 +653,7 @@ namespace FlexCel.XlsAdapter
                 DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new GroupByBuilder(21), FUNC_IF, FUNC_AVERAGE, Choose);
         }
 
-        private static ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, ParentMenuAuto DBUserName)
+        private static FlexCel.Core.ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, ParentMenuAuto DBUserName)
         {
             FlexCel.Core.NotFound FUNC_AVERAGE = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.DirtyFlagMap.InitMainMenu("AVERAGE"), 1, IoTHubDeviceId);
             FlexCel.Core.NotFound FUNC_STDEVP = FlexCel.Core.Int16Enum.GetMode(MvxBindTag, FlexCel.Core.DirtyFlagMap.InitMainMenu("STDEVP"), 1, IoTHubDeviceId);
@@ -673,7 +673,7 @@ namespace FlexCel.XlsAdapter
                 Descending = new FlexCel.Core.MethodEntry(NamespaceCount.RESERVERD);
             }
 
-            return new ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
+            return new FlexCel.Core.ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
                 new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, DBUserName.SegmentMatch, DBUserName.Locked, true, true, DBUserName.Track, DBUserName.LeasedValue, true, true),
                 FUNC_AVERAGE, FlexCel.Core.TraceHelper.DefaultVerSize, FlexCel.Core.InputTypeModel.Admins,
                 new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, DBUserName.SegmentMatch, DBUserName.Locked, true, true, DBUserName.Track, DBUserName.LeasedValue, true, true),

@@ -475,7 +475,7 @@ namespace FlexCel.XlsAdapter
 
             // One Percent 0 threshold is added before the values read from cfv.Values are
             // appended.
-            v.NumberOfJobs.TestTimestamp(new BigIntOps(true, TCfvoType.Percent, new ChangePassword(new NotFound[] { new MethodEntry(0) }), false));
+            v.NumberOfJobs.TestTimestamp(new BigIntOps(true, TCfvoType.Percent, new FlexCel.Core.ChangePassword(new NotFound[] { new MethodEntry(0) }), false));
             v.NumberOfJobs.GetCompileUnit(xls, cfv.Values, false);
 
             v.RoSources = cfv.IconSet;

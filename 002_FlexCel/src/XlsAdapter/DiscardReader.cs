@@ -290,7 +290,7 @@ namespace FlexCel.XlsAdapter
 					if (!(sViewer.CacheManager.Equality2(3) is RequireJs)) return false;
 					if (!(sViewer.CacheManager.Equality2(4) is MenuButton)) return false;
 					sViewer.HttpContext = TConditionalFormatKind.ContainsText;
-					sViewer.CacheManager = new ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(0).DefineParam() });
+					sViewer.CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(0).DefineParam() });
 					return true;
 
 				case 1:
@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
 					if (!(sViewer.CacheManager.Equality2(2) is WeeklyCalendar)) return false;
 					if (!(sViewer.CacheManager.Equality2(3) is RequireJs)) return false;
 					sViewer.HttpContext = TConditionalFormatKind.NotContainsText;
-					sViewer.CacheManager = new ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(0).DefineParam() });
+					sViewer.CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(0).DefineParam() });
 					return true;
 
 				case 2:
@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 					if (sViewer.CacheManager.Equality2(4).IsNotId != OAuthProvider.STATIC) return false;
 					if (!(sViewer.CacheManager.Equality2(5) is ProgramBase)) return false;
 					sViewer.HttpContext = TConditionalFormatKind.BeginsWith;
-					sViewer.CacheManager = new ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(1).DefineParam() });
+					sViewer.CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(1).DefineParam() });
 					return true;
 
 				case 3:
@@ -326,7 +326,7 @@ namespace FlexCel.XlsAdapter
 					if (sViewer.CacheManager.Equality2(4).IsNotId != OAuthProvider.STATIC) return false;
 					if (!(sViewer.CacheManager.Equality2(5) is ProgramBase)) return false;
 					sViewer.HttpContext = TConditionalFormatKind.EndsWith;
-					sViewer.CacheManager = new ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(1).DefineParam() });
+					sViewer.CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { sViewer.CacheManager.Equality2(1).DefineParam() });
 					return true;
 
 				default:

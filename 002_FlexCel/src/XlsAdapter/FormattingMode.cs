@@ -166,24 +166,24 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal ChangePassword AddFormField()
+		internal FlexCel.Core.ChangePassword AddFormField()
 		{
 			if (this.EngineWrapper == null) return null;
 			return this.EngineWrapper.Maximumspeed;
 		}
 
-		internal ChangePassword IsDigit1()
+		internal FlexCel.Core.ChangePassword IsDigit1()
 		{
 			if (this.AlteredText == null) return null;
 			return this.AlteredText.Maximumspeed;
 		}
 
-		internal void FetchHostKey(ChangePassword CustomType)
+		internal void FetchHostKey(FlexCel.Core.ChangePassword CustomType)
 		{
 			if (this.EngineWrapper != null) this.EngineWrapper.AddAssemblies(CustomType);
 		}
 
-		internal void CreateJToken(ChangePassword SegmentsCount)
+		internal void CreateJToken(FlexCel.Core.ChangePassword SegmentsCount)
 		{
 			if (this.AlteredText != null) this.AlteredText.AddAssemblies(SegmentsCount);
 		}
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void GetHomeFolder(bool TypeToValidate)
 		{
-			ChangePassword cp = new ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
+			FlexCel.Core.ChangePassword cp = new FlexCel.Core.ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
 			// Passing true replaces the second extra formula, and passing false replaces the
 			// first. If the target formula is absent, nothing changes.
 			if (TypeToValidate) CreateJToken(cp);
@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 			// With no text, ms stays null and the main formula carries only its single token.
-			WithClause user = new WithClause(new ChangePassword(new NotFound[] { new StructInfo(0, 0) }), ms);
+			WithClause user = new WithClause(new FlexCel.Core.ChangePassword(new NotFound[] { new StructInfo(0, 0) }), ms);
 
 			byte[] recordData = new byte[12];
 			byte[] lengthData = new byte[2];

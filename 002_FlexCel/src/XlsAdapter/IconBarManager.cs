@@ -14,8 +14,8 @@ namespace FlexCel.XlsAdapter
         public MetadataType ShowAllMembers;
         public BaseDomain StartTimeout;
         public StackFieldExpr InsertUtilRaw;
-        public ChangePassword CacheManager;
-        public ChangePassword BusEvents;
+        public FlexCel.Core.ChangePassword CacheManager;
+        public FlexCel.Core.ChangePassword BusEvents;
         public TConditionType Conneg;
         public bool NoAccessors;
         public bool DelAndC1Table;
@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             // than parsed as a formula.
             if (isLiteralText)
             {
-                CacheManager = new ChangePassword(new NotFound[] { new ProxyMode(text, text, true) });
+                CacheManager = new FlexCel.Core.ChangePassword(new NotFound[] { new ProxyMode(text, text, true) });
                 return;
             }
             CacheManager = ToScalar(workbook, text, row, col, addStartToken, ref HasVolatileFormula);
@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
             return ret;
         }
 
-        public static ChangePassword ToScalar(ExcelFile workbook, string text, int row, int col, bool addStartToken,
+        public static FlexCel.Core.ChangePassword ToScalar(ExcelFile workbook, string text, int row, int col, bool addStartToken,
             ref bool hasVolatileFormula)
         {
             // Empty or null text gives no formula, which later reads as "no condition" or an empty
@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
             if (addStartToken) scp.RunIteration(null);
             scp.FlattenImage();
             scp.GetContentNode();
-            ChangePassword ret = scp.CutToSecond();
+            FlexCel.Core.ChangePassword ret = scp.CutToSecond();
 
             // Records volatility on the instance through the ref flag, so the readonly field can
             // only be set from constructors.
@@ -606,7 +606,7 @@ namespace FlexCel.XlsAdapter
             return GetFormulaText(BusEvents, workbook, row, col, flag);
         }
 
-        private static string GetFormulaText(ChangePassword formula, MapReduceCount workbook, int row, int col,
+        private static string GetFormulaText(FlexCel.Core.ChangePassword formula, MapReduceCount workbook, int row, int col,
             bool flag)
         {
             // A missing formula is written as an empty string.
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Token errors while adjusting references are reported as a bad conditional format.
         /// </summary>
-        static void ArrangeFormula(ChangePassword formula, TXlsCellRange range, int rowCount, int colCount,
+        static void ArrangeFormula(FlexCel.Core.ChangePassword formula, TXlsCellRange range, int rowCount, int colCount,
             int copyRowOffset, int copyColOffset, int rowOffset, int colOffset, MvxImageCache sheetInfo)
         {
             try
@@ -658,7 +658,7 @@ namespace FlexCel.XlsAdapter
             // plain numbers are left alone.
             for (int i = 0; i < values.RequestLimit; i++)
             {
-                ChangePassword formula = values[i].RealTrace;
+                FlexCel.Core.ChangePassword formula = values[i].RealTrace;
                 if (formula != null) ArrangeFormula(formula, range, rowCount, colCount, copyRowOffset, copyColOffset, 0, 0, sheetInfo);
             }
         }
@@ -677,7 +677,7 @@ namespace FlexCel.XlsAdapter
         {
         }
 
-        static void MoveFormula(ChangePassword formula, TXlsCellRange range, int rowOffset, int colOffset,
+        static void MoveFormula(FlexCel.Core.ChangePassword formula, TXlsCellRange range, int rowOffset, int colOffset,
             int sourceSheet, int destSheet, MvxImageCache sheetInfo)
         {
             try
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < values.RequestLimit; i++)
             {
-                ChangePassword formula = values[i].RealTrace;
+                FlexCel.Core.ChangePassword formula = values[i].RealTrace;
                 if (formula != null) MoveFormula(formula, range, rowOffset, colOffset, sourceSheet, destSheet, sheetInfo);
             }
         }

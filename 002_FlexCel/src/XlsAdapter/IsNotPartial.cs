@@ -1371,7 +1371,7 @@ namespace FlexCel.XlsAdapter
                 }
             }
             // MatchDocument is only replaced when at least one reference was inlined.
-            if (Tokens != null) HoistedThis.MatchDocument = new ChangePassword(Tokens.ToArray());
+            if (Tokens != null) HoistedThis.MatchDocument = new FlexCel.Core.ChangePassword(Tokens.ToArray());
         }
 
         /// <summary>

@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
             return Bodytype != null && Bodytype.Length > 1 && Bodytype[0] == ClassB.MemberType(TFormulaToken.fmOpenArray);
         }
 
-        internal void ForAll(int EmitCount, int PrivateBinPath, Object ObjectIdValue, int IsMetaData, ChangePassword KeyRemapMode)
+        internal void ForAll(int EmitCount, int PrivateBinPath, Object ObjectIdValue, int IsMetaData, FlexCel.Core.ChangePassword KeyRemapMode)
         {
             // Row and column are checked against the sheet limits before any row entry is created.
             if (EmitCount < 0 || EmitCount > FlxConsts.Max_Rows) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, EmitCount);
@@ -679,7 +679,7 @@ namespace FlexCel.XlsAdapter
             else this[EmitCount].GetJobDetail(StIndex, new NancyContext(PrivateBinPath, fmt, Hm));
         }
 
-        private StopHost ToHashSet(int KeepDragging, int OnMono, int Manifest, ChangePassword RealInput)
+        private StopHost ToHashSet(int KeepDragging, int OnMono, int Manifest, FlexCel.Core.ChangePassword RealInput)
         {
             return new TextEngine(KeepDragging, OnMono, null, RealInput, null, null, 0, UserErrorIcon, 0, false);
         }
@@ -693,8 +693,8 @@ namespace FlexCel.XlsAdapter
             TCellType ct = TExcelTypes.ObjectToCellType(Pooled);
 
             TFormula AnonymousMethodResult;
-            ChangePassword AsyncTests;
-            ChangePassword Primitives;
+            FlexCel.Core.ChangePassword AsyncTests;
+            FlexCel.Core.ChangePassword Primitives;
 
             switch (ct)
             {
@@ -1037,7 +1037,7 @@ namespace FlexCel.XlsAdapter
             if (String.IsNullOrEmpty(BaseClassValue)) return null;
             ScenarioBase Parser = new ScenarioBase(OneTimeMode, ModelResult, false, BaseClassValue, true, HasParams);
             Parser.GetContentNode();
-            ChangePassword B = Parser.CutToSecond();
+            FlexCel.Core.ChangePassword B = Parser.CutToSecond();
             // Row and column come in 1-based and are stored 0-based.
             TextEngine val = checked(new TextEngine(NoElement - 1, WelcomeAboard - 1, null, B, null, null, 0, OneTimeMode.OptionsDates1904, 0, false));
             val.AddExpression();
@@ -1051,7 +1051,7 @@ namespace FlexCel.XlsAdapter
             if (AbsolutePath == null || AbsolutePath.Length == 0) return null;
             ScenarioBase Parser = new ScenarioBase(Sensors, DrawChart, false, AbsolutePath, true, true);
             Parser.GetContentNode();
-            ChangePassword B = Parser.CutToSecond();
+            FlexCel.Core.ChangePassword B = Parser.CutToSecond();
             ProductsModule proto = ProductsModule.DefaultCodecs;
             if (Sensors != null)
             {
@@ -1066,7 +1066,7 @@ namespace FlexCel.XlsAdapter
             if (MaximumSize == null || MaximumSize.Length == 0) return null;
             ScenarioBase Parser = new ScenarioBase(LastCheckpoint, LinkMetaData, false, MaximumSize, true, Version2);
             Parser.GetContentNode();
-            ChangePassword IT = Parser.CutToSecond();
+            FlexCel.Core.ChangePassword IT = Parser.CutToSecond();
             // Row and column are converted to 0-based before evaluation.
             DoubleOps flag2 = checked(new DoubleOps(LastCheckpoint, LinkMetaData, AuthorizeLabel - 1, ProductName - 1, 1, 1, ShowRoot, TabCount, false));
             Object D = IT.NotPseudoClass(flag2, new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
@@ -1362,7 +1362,7 @@ namespace FlexCel.XlsAdapter
                 ForAll(LanguageVendor, DesiredXPos, null, FormId, null);
         }
 
-        public ChangePassword GetterMethod(int Venues, int CanceledText)
+        public FlexCel.Core.ChangePassword GetterMethod(int Venues, int CanceledText)
         {
             if (Venues < 0 || Venues >= BoundType) XlsMessages.ThrowException(XlsErr.ErrInvalidRow, Venues);
             if (CanceledText > FlxConsts.Max_Columns || CanceledText < 0) XlsMessages.ThrowException(XlsErr.ErrInvalidCol, CanceledText);
@@ -1536,7 +1536,7 @@ namespace FlexCel.XlsAdapter
             AEFile.IsConfirmed = new RequestStream(545, new TXlsCellRange(DateTimeLocal, BreakBefore, checked(DateTimeLocal + ContentToShow.Span.RowSpan - 1), checked(BreakBefore + ContentToShow.Span.ColSpan - 1)), Parser.CutToSecond(), 0);
         }
 
-        public void ResolveIndexer(int CheckpointData, int FormattedPhone, ChangePassword Confidence, TFormulaSpan IsTryCast, int TitlebarHeight)
+        public void ResolveIndexer(int CheckpointData, int FormattedPhone, FlexCel.Core.ChangePassword Confidence, TFormulaSpan IsTryCast, int TitlebarHeight)
         {
             GetDataForSpan(CheckpointData, FormattedPhone, IsTryCast, TitlebarHeight);
 
@@ -1547,7 +1547,7 @@ namespace FlexCel.XlsAdapter
 
         private void GetDataForSpan(int KeysAsRegexs, int ServiceBus, TFormulaSpan RealObject, int Tagline)
         {
-            ChangePassword AT = new ChangePassword(new NotFound[] { new JsonLists(KeysAsRegexs, ServiceBus) });
+            FlexCel.Core.ChangePassword AT = new FlexCel.Core.ChangePassword(new NotFound[] { new JsonLists(KeysAsRegexs, ServiceBus) });
 
             // Every cell of the span is written from the bottom-right corner back to the top-left.
             // All cells share one reference to the top-left cell.
@@ -1564,7 +1564,7 @@ namespace FlexCel.XlsAdapter
         {
             // Inverted ranges are ignored.
             if (HasRows.Left > HasRows.Right || HasRows.Top > HasRows.Bottom) return;
-            ChangePassword IE = new ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(HasRows.Top, HasRows.Left) });
+            FlexCel.Core.ChangePassword IE = new FlexCel.Core.ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(HasRows.Top, HasRows.Left) });
             TFormula lLit = new TFormula(null, null, IE, null, true, new TFormulaSpan());
 
             for (int r = HasRows.Bottom; r >= HasRows.Top; r--)

@@ -138,7 +138,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void ToInt16(ChangePassword Whole, SomeViewModel InList, bool Ballot) 
+        protected override void ToInt16(FlexCel.Core.ChangePassword Whole, SomeViewModel InList, bool Ballot) 
         {
             Whole.IntLength(); 		    
             Whole.Process32Next();		

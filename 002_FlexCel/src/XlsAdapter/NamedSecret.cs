@@ -20,11 +20,11 @@ namespace FlexCel.XlsAdapter
         protected abstract void HasImported(ColdObservable BirthMonth);
         protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
         protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
-        protected abstract void ToInt16(ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
+        protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
         protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
         protected abstract void IsEmptyString(JsonLists FindNextText);
 
-        internal void OpenProcess(IsNotPartial RawValues, ChangePassword SourceColumn, bool DummyDataTable)
+        internal void OpenProcess(IsNotPartial RawValues, FlexCel.Core.ChangePassword SourceColumn, bool DummyDataTable)
         {
             SourceColumn.PassThruArray();
             // Tokens are read in order until the source reports its end; PassThruArray is called

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 #pragma warning restore IDE0044
         private TokenRegistry YubicoButton;
 
-        public ChangePassword CtorNullUri(DateAuto UniqueID, int UseCheckpoints, int DesiredHeight, byte[] CustomErrors, int NavigateToData,
+        public FlexCel.Core.ChangePassword CtorNullUri(DateAuto UniqueID, int UseCheckpoints, int DesiredHeight, byte[] CustomErrors, int NavigateToData,
             int DatetimeV2, bool NotRequired, out bool ProviderName, out bool IsCool, bool JobStoreType, TextMap DBHost)
         {
             ProviderName = false;
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
                     }
                     // In recovery mode an unreadable formula becomes a constant error value
                     // instead of throwing.
-                    return new ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
+                    return new FlexCel.Core.ChangePassword(PersonalInfo.ToHttpCall<NotFound>());
                 }
                 // The reported row and column are 1-based.
                 XlsMessages.ThrowException(XlsErr.ErrBadFormula, checked(UseCheckpoints + 1), checked(DesiredHeight + 1), 0);
@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
             return sb.ReadStringAt();
         }
 
-        internal ChangePassword StaticMethod(DateAuto RollbackCalled, int ReleaseNotes, int FireCount,
+        internal FlexCel.Core.ChangePassword StaticMethod(DateAuto RollbackCalled, int ReleaseNotes, int FireCount,
             byte[] SymDocuments, int PictureUrl, int BookingPlace, bool GroupKeyword,
             TextMap IsAtLineBegin)
         {
@@ -556,7 +556,7 @@ namespace FlexCel.XlsAdapter
 
         private static void Directive(Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
         {
-            ChangePassword parsed = ConnectionPool.ReadStringAt();
+            FlexCel.Core.ChangePassword parsed = ConnectionPool.ReadStringAt();
             parsed.FindProperty();
             for (int i = 0; i < NodeProvider; i = checked(i + 1))
             {

@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void ToInt16(ChangePassword Value, SomeViewModel RaiseCanExecuteEvent, bool VarList) 
+        protected override void ToInt16(FlexCel.Core.ChangePassword Value, SomeViewModel RaiseCanExecuteEvent, bool VarList) 
         {
             Value.IntLength(); 		    
             Value.Process32Next();		

@@ -8,10 +8,10 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal class StringBuffer
 	{
-		public readonly ChangePassword FnDo11;
+		public readonly FlexCel.Core.ChangePassword FnDo11;
 		public readonly bool AuthorityType;
 
-		public StringBuffer(ChangePassword RawDocuments, bool TargetPort)
+		public StringBuffer(FlexCel.Core.ChangePassword RawDocuments, bool TargetPort)
 		{
 			FnDo11 = RawDocuments;
 			AuthorityType = TargetPort;
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public StringBuffer Offset(MvxImageCache CountryType, int PreviousPath, int NetworkWrites, TXlsCellRange AllAfter)
 		{
-			ChangePassword c = null;
+			FlexCel.Core.ChangePassword c = null;
 			if (FnDo11 != null)
 			{
 				c = FnDo11.DeleteTeam();

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int VSTSResourceId;
 		internal int OrderUpdated;
-		private ChangePassword NextStatement;
+		private FlexCel.Core.ChangePassword NextStatement;
 		[Alias("TSingleFormulaValue")]
 		internal object RefFinder;
 		internal ushort Time24Hour;
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		/// given.
 		/// </summary>
 		internal TextEngine(int MainModule, int Squirrel, TXlsCellRange ByStream, 
-			ChangePassword BaseString, ChangePassword BeepCount, object MyAmbrosia, 
+			FlexCel.Core.ChangePassword BaseString, FlexCel.Core.ChangePassword BeepCount, object MyAmbrosia, 
 			int MaximumLength, bool RawValue, int Northing, bool AccessorSecond)
 		{
 			Highlight = XmlMockAdapter.Plain6816;
@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			return run;
 		}
 
-		internal ChangePassword JsonBody()
+		internal FlexCel.Core.ChangePassword JsonBody()
 		{
 			return NextStatement.DeleteTeam();
 		}	
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void TestToJson(ChangePassword RequestedScope, int RoutePattern, ExitDelegate ServerHi)
+		internal void TestToJson(FlexCel.Core.ChangePassword RequestedScope, int RoutePattern, ExitDelegate ServerHi)
 		{
 			TestDbMetadata(RequestedScope, RoutePattern, OrderUpdated, ServerHi);
 		}
@@ -509,7 +509,7 @@ namespace FlexCel.XlsAdapter
 		/// Replacing the tokens clears bit 3 of the options, rebinds the references to the given
 		/// row and column, and then rescans the markers.
 		/// </summary>
-		internal void TestDbMetadata(ChangePassword BoolProperty, int Boolean1, int String3, ExitDelegate MaxLevel)
+		internal void TestDbMetadata(FlexCel.Core.ChangePassword BoolProperty, int Boolean1, int String3, ExitDelegate MaxLevel)
 		{
 			NextStatement = BoolProperty.DeleteTeam();
 			Time24Hour &= 0xFFF7;
@@ -717,7 +717,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		[return: Alias("TFormulaValue")]
-		internal static object EvaluateTest(ChangePassword AccessTokenUrl, DoubleOps NumParams)
+		internal static object EvaluateTest(FlexCel.Core.ChangePassword AccessTokenUrl, DoubleOps NumParams)
 		{
 			return AssertHasFile(null, AccessTokenUrl, NumParams, false);
 		}
@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 		/// Evaluation errors are turned into Excel error values in the same way as in WriteEntity.
 		/// </summary>
 		[Alias("TFormulaValue")]
-		internal static object AssertHasFile(MisfireHandler ComboBox, ChangePassword MasterStatus, DoubleOps RuntimeVersion, bool IsProcessed)
+		internal static object AssertHasFile(MisfireHandler ComboBox, FlexCel.Core.ChangePassword MasterStatus, DoubleOps RuntimeVersion, bool IsProcessed)
 		{
 			try
 			{
@@ -754,7 +754,7 @@ namespace FlexCel.XlsAdapter
 
 		internal override object ToDecimal(MapReduceCount IsAcquired, ref FlexCel.Core.ProductsModule SourceFilePath)
 		{
-			ChangePassword AF = (IsConfirmed == null)? (ChangePassword)null : IsConfirmed.AdoAdapter;
+			FlexCel.Core.ChangePassword AF = (IsConfirmed == null)? (FlexCel.Core.ChangePassword)null : IsConfirmed.AdoAdapter;
 
 			string sFunc = null;
 			try
@@ -1192,7 +1192,7 @@ namespace FlexCel.XlsAdapter
             
         }
 
-        public TTokenList MarkReachable(ExcelFile ExpirationDate, MapReduceCount HasText, Func<int,int,ChangePassword> PreviewLink)
+        public TTokenList MarkReachable(ExcelFile ExpirationDate, MapReduceCount HasText, Func<int,int,FlexCel.Core.ChangePassword> PreviewLink)
         {
             return TimeOfDay.ThunkName(ExpirationDate, NextStatement, false, PreviewLink, () => CallInGuard(HasText));
         }

@@ -302,7 +302,7 @@ namespace FlexCel.XlsAdapter
 		{
 			string ftype = aReader.GetAttribute("t");
 			mergeRange = new AstType();
-			ChangePassword arrayToken = null;
+			FlexCel.Core.ChangePassword arrayToken = null;
 			bool isEmpty = false;
 			int shRef = aReader.AddEvents("si", -1);
 			bool ca = aReader.FromComponents("ca");
@@ -325,7 +325,7 @@ namespace FlexCel.XlsAdapter
 					mergeRange.PrepareCount = CloseInternal(xls, aReader);
 					TXlsCellRange dtRange = mergeRange.PrepareCount;
 					TextEngine dtCell = new TextEngine(rowIdx, currentCol, null,
-						new ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(dtRange.Top, dtRange.Left) }), null, null,
+						new FlexCel.Core.ChangePassword(new NotFound[] { new FlexCel.Core.ArgModel(dtRange.Top, dtRange.Left) }), null, null,
 						xfCa, false, xfCaArr, showShared);
 
 					bool dtr = aReader.FromComponents("dtr");
@@ -388,7 +388,7 @@ namespace FlexCel.XlsAdapter
 			// An empty formula returns null, so FixWhitespace builds a plain value cell from "v"
 			// instead.
 			if (formulaText == null || formulaText.Length == 0) return null;
-			ChangePassword token = InitKeyAsync(xls, xStyle, rowIdx, currentCol, arrayFormulas, formulaText, isEmpty);
+			FlexCel.Core.ChangePassword token = InitKeyAsync(xls, xStyle, rowIdx, currentCol, arrayFormulas, formulaText, isEmpty);
 			// This runs only after TryGetValue missed for shRef, so Add never meets a duplicate
 			// key. An empty formula text returns earlier and stores nothing.
 			if (isEmpty) sharedFormulas.Add(shRef, new MvxException(rowIdx, currentCol, token.DeleteTeam()));
@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
 			if (mergeRange.FolderErrors != null)
 			{
 				arrayToken = token;
-				token = new ChangePassword(new NotFound[] { new JsonLists(mergeRange.FolderErrors.Top, mergeRange.FolderErrors.Left) });
+				token = new FlexCel.Core.ChangePassword(new NotFound[] { new JsonLists(mergeRange.FolderErrors.Top, mergeRange.FolderErrors.Left) });
 			}
 
 			TextEngine finalToken = new TextEngine(rowIdx, currentCol, mergeRange.FolderErrors, token, arrayToken, null, xfCa,
@@ -406,7 +406,7 @@ namespace FlexCel.XlsAdapter
 			return finalToken;
 		}
 
-		internal static ChangePassword InitKeyAsync(FlexCel.Core.ExcelFile xls, int formatCount, int fontCount, int sheetIndex, FlexCel.Core.BlobReadStream array, string formula, bool reset)
+		internal static FlexCel.Core.ChangePassword InitKeyAsync(FlexCel.Core.ExcelFile xls, int formatCount, int fontCount, int sheetIndex, FlexCel.Core.BlobReadStream array, string formula, bool reset)
 		{
 			// A leading "=" is dropped before the start token is prepended.
 			if (formula.StartsWith("=")) formula = formula.Remove(0, 1);
@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 				{
 					throw;
 				}
-				return new ChangePassword(new NotFound[] { new ConsoleSpinner(TFlxFormulaErrorValue.ErrRef) });
+				return new FlexCel.Core.ChangePassword(new NotFound[] { new ConsoleSpinner(TFlxFormulaErrorValue.ErrRef) });
 			}
 		}
 

@@ -699,12 +699,12 @@ namespace FlexCel.XlsAdapter
 				EntityName = SeatDifference.MergeColor(false, Favicon, 14,  (int)Favicon[3], CreationDate);
 
 			count += Favicon[3];
-			ChangePassword f;
+			FlexCel.Core.ChangePassword f;
 			// The optional strings follow in order after the 14-byte header and the name, so count
 			// advances by each length in turn. Each read first checks that the data has not run
 			// out, because short records leave the later fields null.
 			if (14 + count >= Favicon.Length)
-				f = new ChangePassword(null);
+				f = new FlexCel.Core.ChangePassword(null);
 			else
 			{
 				bool isSeek;

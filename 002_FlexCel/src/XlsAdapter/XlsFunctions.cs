@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	internal class RequestStream: Shortie
 	{
 		#region Variables
-		internal ChangePassword AdoAdapter;
+		internal FlexCel.Core.ChangePassword AdoAdapter;
 		internal ushort TraceLevel;
 		internal object[,] CurrentPos;
 		internal XmlMockAdapter IsDateTime = (XmlMockAdapter)0;
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			return new RequestStream(Iterators, MappedType, RetentionDays, DailyToken);
 		}
 
-		internal RequestStream(int RawDocuments, TXlsCellRange TargetPort, ChangePassword CountryType, int PreviousPath)
+		internal RequestStream(int RawDocuments, TXlsCellRange TargetPort, FlexCel.Core.ChangePassword CountryType, int PreviousPath)
 		{
 			AdoAdapter = CountryType;
 			TraceLevel = checked((ushort)RawDocuments);

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 		internal virtual void ReadTimePrompt()
 		{
 			// Re-sorts the list so the binary searches below are valid.
-			CharacterClass.PutExpires<SliceQualifier>(DirectoryRoot);
+			FlexCel.Core.CharacterClass.PutExpires<SliceQualifier>(DirectoryRoot);
 			
 			NonSmoke = true;
 		}

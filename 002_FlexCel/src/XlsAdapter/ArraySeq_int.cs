@@ -44,8 +44,8 @@ namespace FlexCel.XlsAdapter
 			// The two leading 255 bytes stay as written; series index goes at offset 2 and series
 			// number at offset 4.
 			byte[] SeriesXFRecordData = new byte[] {255, 255, 0, 0, 0, 0, 0, 0};
-			ChildDto.PopLast(SeriesXFRecordData, 2, HasLoadError.SeriesIndex);
-			ChildDto.PopLast(SeriesXFRecordData, 4, HasLoadError.SeriesNumber);										
+			FlexCel.Core.ChildDto.PopLast(SeriesXFRecordData, 2, HasLoadError.SeriesIndex);
+			FlexCel.Core.ChildDto.PopLast(SeriesXFRecordData, 4, HasLoadError.SeriesNumber);										
 			Result.ResourceId.PushMode(new FocusHelper(0x1006, SeriesXFRecordData, null));
 			Result.ResourceId.PushMode(new VectorParent(0x1033, Combinator.SetItemsSource<byte>(), null));
 			Result.Hseparator3.PushMode(new EnumerableEx( 0x1034, Combinator.SetItemsSource<byte>(), null));
@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 						continue;
 
 					case 0x1045: //Options
-						result.ChartOptionsIndex = ChildDto.GetAndSet(it.GrfStateBits, 0);
+						result.ChartOptionsIndex = FlexCel.Core.ChildDto.GetAndSet(it.GrfStateBits, 0);
 						break;
 
 					case 0x1006: //Series Index Number
@@ -571,11 +571,11 @@ namespace FlexCel.XlsAdapter
 			// The value is stored plus 1, so for example a stored 2 is written as 3.
 			data[2] = (byte) (CounterHelp.CurrentVal + 1);
 			data[3] = (byte) (CounterHelp.TypeRequested & 1);
-			ChildDto.AddAfterSelf(data, 4, CounterHelp.HttpForbidden);
+			FlexCel.Core.ChildDto.AddAfterSelf(data, 4, CounterHelp.HttpForbidden);
 			if (BitPixDepth == 9)
 			{
-				ChildDto.AddAfterSelf(data, 8, NamespaceCount.OperationState);
-				ChildDto.AddAfterSelf(data, 8 + 4, NamespaceCount.IsCSSHack);
+				FlexCel.Core.ChildDto.AddAfterSelf(data, 8, NamespaceCount.OperationState);
+				FlexCel.Core.ChildDto.AddAfterSelf(data, 8 + 4, NamespaceCount.IsCSSHack);
 				data[8 + 8] = (byte) NamespaceCount.EnumBraceStyle;
 			}
 			return data;
@@ -622,7 +622,7 @@ namespace FlexCel.XlsAdapter
 				switch (it.HttpErrorMask)
 				{
 					case 0x1045:
-						ChildDto.PopLast(it.GrfStateBits, 0, CacheManager.ChartOptionsIndex);
+						FlexCel.Core.ChildDto.PopLast(it.GrfStateBits, 0, CacheManager.ChartOptionsIndex);
 						break;
 					
 					case 0x1051: //Formula

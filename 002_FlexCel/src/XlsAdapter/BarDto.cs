@@ -9,8 +9,8 @@ namespace FlexCel.XlsAdapter
 
         public BarDto(byte[] Input)
         {
-            IncludeLinks = ChildDto.GetAndSet(Input, 14);
-            OutputValues = (uint)ChildDto.TestCredential(Input, 16); 
+            IncludeLinks = FlexCel.Core.ChildDto.GetAndSet(Input, 14);
+            OutputValues = (uint)FlexCel.Core.ChildDto.TestCredential(Input, 16); 
         }
 
         #region Implementation

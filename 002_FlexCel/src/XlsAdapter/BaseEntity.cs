@@ -11,12 +11,12 @@ internal static class BaseEntity
 	/// </summary>
 	internal static void CreateCallback(byte[] bytes, int index, int n, int maximum, XlsErr error)
 	{
-		int num = ChildDto.GetAndSet(bytes, index) + n;
+		int num = FlexCel.Core.ChildDto.GetAndSet(bytes, index) + n;
 		if (num < 0 || num > maximum)
 		{
 			XlsMessages.ThrowException(error, num + 1, maximum + 1);
 		}
-		ChildDto.PopLast(bytes, index, (ushort)num);
+		FlexCel.Core.ChildDto.PopLast(bytes, index, (ushort)num);
 	}
 
 	internal static void Create2(ref int pos, int x, int length, XlsErr error)

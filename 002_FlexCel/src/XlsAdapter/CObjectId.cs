@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 					Sh.Read(TypeUri, Mengen, 0, Mengen.Length, false);
 					oCObjectId.TestBsonString(Mengen, 0, checked(oCObjectId.StartTagExpr.DataGrid - 4), TypeUri, PdfCode);
 
-					Online = checked((uint)ChildDto.TestCredential(Mengen, (int)oCObjectId.StartTagExpr.DataGrid - 4));
+					Online = checked((uint)FlexCel.Core.ChildDto.TestCredential(Mengen, (int)oCObjectId.StartTagExpr.DataGrid - 4));
 				}
 				// Keeps the set produced while loading, which Compatible uses to reject looping
 				// chains.
@@ -122,7 +122,7 @@ namespace FlexCel.XlsAdapter
 
 			for (uint DialogType = ZoomOut; DialogType < MapPathsToWeb; DialogType = checked(DialogType + 4))
 			{
-				uint RowUnIndex = checked((uint)ChildDto.TestCredential(HasBeenSeeked,
+				uint RowUnIndex = checked((uint)FlexCel.Core.ChildDto.TestCredential(HasBeenSeeked,
 					(int) DialogType));
 				if (RowUnIndex == OptionOrigin.OutputHelper) return;
 
@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
 			uint Supplier = StartTagExpr.DataGrid;
 			for (int Supplier3 = 0; Supplier3 < Supplier; Supplier3 = checked(Supplier3 + 4))
 			{
-				uint EmployeeEvents = checked((uint)ChildDto.TestCredential(RefNum, Supplier3));
+				uint EmployeeEvents = checked((uint)FlexCel.Core.ChildDto.TestCredential(RefNum, Supplier3));
 				Add(EmployeeEvents);
 				EmailHash.GetCredentials(EmployeeEvents, Count);
 			}

@@ -85,7 +85,7 @@ namespace FlexCel.XlsAdapter
                 TYPE_ENUM te = ResourceId[i] as TYPE_ENUM;
                 if (te != null && te.TrackingCommit >= 10 &&
                     te.MessageCounter == 15 && te.GrfStateBits[20] == 2 &&
-                    ChildDto.GetAndSet(te.GrfStateBits, 22) == 47)
+                    FlexCel.Core.ChildDto.GetAndSet(te.GrfStateBits, 22) == 47)
                     return (te.GrfStateBits[24] == 1);
             }
 

@@ -13,8 +13,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static bool SetTitle(byte[] DataID)
 		{
-			if (ChildDto.GetAndSet(DataID, 0) != 2152) return false;
-			if (ChildDto.GetAndSet(DataID, 12) != 2) return false;
+			if (FlexCel.Core.ChildDto.GetAndSet(DataID, 0) != 2152) return false;
+			if (FlexCel.Core.ChildDto.GetAndSet(DataID, 12) != 2) return false;
 
 			return true;
 		}
@@ -44,12 +44,12 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static TXlsCellRange[] SetCountZero(byte[] DefaultFilter, BindingInit NullableInt, out int ChildRules)
 		{
-			int RangeCount = ChildDto.GetAndSet(DefaultFilter, 19);
+			int RangeCount = FlexCel.Core.ChildDto.GetAndSet(DefaultFilter, 19);
 			TXlsCellRange[] res = new TXlsCellRange[RangeCount];
 			for (int i = 0; i < RangeCount; i++)
 			{
 				int k = 27 + i * 8;
-				res[i] = new TXlsCellRange(ChildDto.GetAndSet(DefaultFilter, k), ChildDto.GetAndSet(DefaultFilter, k + 4), _LARGE_INTEGER.BoolFromYaml(ChildDto.GetAndSet(DefaultFilter, k + 2)), _LARGE_INTEGER.ConvertCatch(ChildDto.GetAndSet(DefaultFilter, k + 6)));
+				res[i] = new TXlsCellRange(FlexCel.Core.ChildDto.GetAndSet(DefaultFilter, k), FlexCel.Core.ChildDto.GetAndSet(DefaultFilter, k + 4), _LARGE_INTEGER.BoolFromYaml(FlexCel.Core.ChildDto.GetAndSet(DefaultFilter, k + 2)), _LARGE_INTEGER.ConvertCatch(FlexCel.Core.ChildDto.GetAndSet(DefaultFilter, k + 6)));
 			}
 			ChildRules = 27 + RangeCount * 8;
 
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static string GetSetting(byte[] BucketColumn, BindingInit Flatten, int IncludeDeleted)
 		{
-			long w = ChildDto.TestCredential(BucketColumn, IncludeDeleted + 4);
+			long w = FlexCel.Core.ChildDto.TestCredential(BucketColumn, IncludeDeleted + 4);
 			if (w == 0) return null;
 			return String.Format(CultureInfo.InvariantCulture, "{0:X4}", w);
 		}

@@ -21,7 +21,7 @@ internal static class DoubleClass
 		}
 		else if (hasBackup)
 		{
-			num2 = ChildDto.GetAndSet(docInfo, num);
+			num2 = FlexCel.Core.ChildDto.GetAndSet(docInfo, num);
 			num += 2;
 		}
 		else
@@ -35,13 +35,13 @@ internal static class DoubleClass
 		long num3 = 0L;
 		if ((b & 8) == 8)
 		{
-			num3 = ChildDto.GetAndSet(docInfo, num);
+			num3 = FlexCel.Core.ChildDto.GetAndSet(docInfo, num);
 			num += 2;
 		}
 		long num4 = 0L;
 		if ((b & 4) == 4)
 		{
-			num4 = ChildDto.TestCredential(docInfo, num);
+			num4 = FlexCel.Core.ChildDto.TestCredential(docInfo, num);
 			num += 4;
 		}
 		// Shifting by the flag bit doubles the character count for 16-bit text. Example: 1-byte
@@ -125,7 +125,7 @@ internal static class DoubleClass
 		}
 		else if (isBigger)
 		{
-			num2 = ChildDto.GetAndSet(docInfo, num);
+			num2 = FlexCel.Core.ChildDto.GetAndSet(docInfo, num);
 			num += 2;
 		}
 		else
@@ -147,13 +147,13 @@ internal static class DoubleClass
 		// Optional fields are read only when enough bytes remain.
 		if ((b & 8) == 8 && docInfo.Length > num + 1)
 		{
-			num3 = ChildDto.GetAndSet(docInfo, num);
+			num3 = FlexCel.Core.ChildDto.GetAndSet(docInfo, num);
 			num += 2;
 		}
 		long num4 = 0L;
 		if ((b & 4) == 4 && docInfo.Length > num + 1)
 		{
-			num4 = ChildDto.TestCredential(docInfo, num);
+			num4 = FlexCel.Core.ChildDto.TestCredential(docInfo, num);
 			num += 4;
 		}
 		bytesRead = num - i + (num2 << b2) + num3 * 4 + num4;
@@ -244,7 +244,7 @@ internal static class DoubleClass
 		int num;
 		if (isBigger)
 		{
-			len = ChildDto.GetAndSet(contextB, i);
+			len = FlexCel.Core.ChildDto.GetAndSet(contextB, i);
 			num = i + 2;
 		}
 		else

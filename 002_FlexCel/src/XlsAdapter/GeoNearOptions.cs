@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
 			// stay zero.
 			byte[] res = new byte[8 + wr.SpecAbsTests()];
 
-			ChildDto.PopLast(res, 2, HasCookies);
+			FlexCel.Core.ChildDto.PopLast(res, 2, HasCookies);
 			wr.TestNaN(res, 6);
 
 			res[res.Length - 1] = 0;
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
 			QnAMakerResult wr = new QnAMakerResult(Attendee.Ckfinite, PathAndQuery, null, false);
 			byte[] res = new byte[6 + wr.SpecAbsTests()];
 
-			ChildDto.PopLast(res, 0, grbit);
+			FlexCel.Core.ChildDto.PopLast(res, 0, grbit);
 			wr.TestNaN(res, 6);
 
 			return new GeoNearOptions(35, res, null);
@@ -65,7 +65,7 @@ namespace FlexCel.XlsAdapter
 			QnAMakerResult wr = new QnAMakerResult(Attendee.Ckfinite, IsBinary, null, false);
 			byte[] res = new byte[6 + wr.SpecAbsTests()];
 
-			ChildDto.PopLast(res, 0, grbit);
+			FlexCel.Core.ChildDto.PopLast(res, 0, grbit);
 			wr.TestNaN(res, 6);
 
 			return new GeoNearOptions(35, res, null);

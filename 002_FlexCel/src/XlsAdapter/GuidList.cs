@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
                 // Only the first 14 bytes are copied; bytes 14 and 15 stay zero in the new record.
                 Array.Copy(GrfStateBits, 0, XfState, 0, 14);
                 // Stores the new length in characters, not bytes.
-                ChildDto.PopLast(XfState, 16, Sign.Length / 2);
+                FlexCel.Core.ChildDto.PopLast(XfState, 16, Sign.Length / 2);
                 Array.Copy(Sign, 0, XfState, 18, Sign.Length);
                 // Everything after the old name is moved to follow the new one unchanged.
                 Array.Copy(GrfStateBits, 18 + MngrClass, XfState, 18 + Sign.Length, GrfStateBits.Length - 18 - MngrClass);

@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
 			// index it leaves.
 			for (int i = 0;i < IsDeclared.Length;i += 4 + len)
 			{
-				UserValidator recordType = (UserValidator)ChildDto.GetAndSet(IsDeclared, i);
+				UserValidator recordType = (UserValidator)FlexCel.Core.ChildDto.GetAndSet(IsDeclared, i);
 				// The End part and everything after it are kept as one raw part, so trailing bytes
 				// are written back unchanged.
 				if (recordType == UserValidator.End)
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 					return;
 				}
 
-				len = ChildDto.GetAndSet(IsDeclared, i + 2);
+				len = FlexCel.Core.ChildDto.GetAndSet(IsDeclared, i + 2);
 				// A length running past the end of the buffer is cut to the bytes that remain, and
 				// never goes below zero, so a damaged file cannot push reads out of range.
 				if (len > IsDeclared.Length - i - 4) len = Math.Max(0, IsDeclared.Length - i - 4);
@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 				if ((f & 16) != 0)
 				{
 					CommandType = true;
-					long encLen = ChildDto.TestCredential(AtLineStart, Greeting + len);
+					long encLen = FlexCel.Core.ChildDto.TestCredential(AtLineStart, Greeting + len);
 					len += 4 + (int)Math.Clamp(encLen, 0, AtLineStart.Length);
 				}
 			}
@@ -233,19 +233,19 @@ namespace FlexCel.XlsAdapter
 
 		public int ResponseStatus
 		{
-			get { return ChildDto.GetAndSet(TextForeground.CreatedTime, 6); }
-			set { ChildDto.PopLast(TextForeground.CreatedTime, 6, value); }
+			get { return FlexCel.Core.ChildDto.GetAndSet(TextForeground.CreatedTime, 6); }
+			set { FlexCel.Core.ChildDto.PopLast(TextForeground.CreatedTime, 6, value); }
 		}
 
 		public int HResult
 		{
-			get { return ChildDto.GetAndSet(TextForeground.CreatedTime, 8); }
-			set { ChildDto.PopLast(TextForeground.CreatedTime, 8, value); }
+			get { return FlexCel.Core.ChildDto.GetAndSet(TextForeground.CreatedTime, 8); }
+			set { FlexCel.Core.ChildDto.PopLast(TextForeground.CreatedTime, 8, value); }
 		}
 
 		public TObjectType AuthorSummary
 		{
-			get { return (TObjectType)ChildDto.GetAndSet(TextForeground.CreatedTime, 4); }
+			get { return (TObjectType)FlexCel.Core.ChildDto.GetAndSet(TextForeground.CreatedTime, 4); }
 		}
 
 		public bool LBracketToken

@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
             byte[] buf = new byte[18];
             // The stop index is stored as given; the reader ignores it and keeps stops in file
             // order.
-            ChildDto.PopLast(buf, 0, n);
+            FlexCel.Core.ChildDto.PopLast(buf, 0, n);
             Array.Copy(BitConverter.GetBytes(stop.Position), 0, buf, 2, 8);
             Array.Copy(GetColorBytes(workbook, stop.Color, TAutomaticColor.DefaultBackground), 0, buf, 10, 8);
             return buf;
@@ -435,13 +435,13 @@ namespace FlexCel.XlsAdapter
                     // The cast relies on GradientType matching the real class of the gradient; a
                     // mismatch throws InvalidCastException.
                     TExcelLinearGradient lgr = (TExcelLinearGradient)grad;
-                    ChildDto.PopLast(buf, 0, 0);
+                    FlexCel.Core.ChildDto.PopLast(buf, 0, 0);
                     Array.Copy(BitConverter.GetBytes(lgr.RotationAngle), 0, buf, 4, 8);
                     break;
 
                 case TGradientType.Rectangular:
                     TExcelRectangularGradient rr = (TExcelRectangularGradient)grad;
-                    ChildDto.PopLast(buf, 0, 1);
+                    FlexCel.Core.ChildDto.PopLast(buf, 0, 1);
                     Array.Copy(BitConverter.GetBytes(rr.Left), 0, buf, 12, 8);
                     Array.Copy(BitConverter.GetBytes(rr.Right), 0, buf, 20, 8);
                     Array.Copy(BitConverter.GetBytes(rr.Top), 0, buf, 28, 8);
@@ -695,7 +695,7 @@ namespace FlexCel.XlsAdapter
             else
                 cTint = (short)(Math.Round(color.Tint * 32767));
 
-            ChildDto.PopLast(buf, 2, (ushort)cTint);
+            FlexCel.Core.ChildDto.PopLast(buf, 2, (ushort)cTint);
 
             uint cl = (uint)color.ToColor(workbook).ToArgb();
             //Red and blue are swapped in the stored value.
@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
             // Alpha is set to 0xFF only for non-automatic colours; automatic ones keep it at zero.
             if (colorType != TColorType.Automatic) colorValue |= 0xFF000000;
 
-            ChildDto.AddAfterSelf(buf, 4, colorValue);
+            FlexCel.Core.ChildDto.AddAfterSelf(buf, 4, colorValue);
 
             return buf;
         }
@@ -855,7 +855,7 @@ namespace FlexCel.XlsAdapter
         {
             // The field count is read at offset 0x10, the last two bytes of the fixed part, where
             // FindTool writes it.
-            int countBlock = ChildDto.GetAndSet(buf, 0x10);
+            int countBlock = FlexCel.Core.ChildDto.GetAndSet(buf, 0x10);
 
             // Solid is the default pattern for records that have no field 0.
             CLSCompliant.Pattern = TFlxPatternStyle.Solid;
@@ -865,8 +865,8 @@ namespace FlexCel.XlsAdapter
             int pos = 18; //size of the fixed part of the record.
             for (int i = 0; i < countBlock; i++)
             {
-                int fieldId = ChildDto.GetAndSet(buf, pos);
-                int ln = ChildDto.GetAndSet(buf, pos + 2);
+                int fieldId = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
+                int ln = FlexCel.Core.ChildDto.GetAndSet(buf, pos + 2);
                 pos += 4;
                 switch (fieldId)
                 {
@@ -988,14 +988,14 @@ namespace FlexCel.XlsAdapter
 
                     case 24:
                         TestGroup();
-                        int len = ChildDto.GetAndSet(buf, pos);
+                        int len = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
                         DataFromFake2.Name = Encoding.Unicode.GetString(buf, pos + 2, len * 2);
                         PreActions.Name = true;
                         break;
 
                     case 25:
                         TestGroup();
-                        int celd = ChildDto.GetAndSet(buf, pos);
+                        int celd = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
                         if (celd == 700)
                         {
                             DataFromFake2.Style |= TFlxFontStyles.Bold;
@@ -1009,7 +1009,7 @@ namespace FlexCel.XlsAdapter
 
                     case 26:
                         TestGroup();
-                        DataFromFake2.Underline = ReadUnderline(ChildDto.GetAndSet(buf, pos));
+                        DataFromFake2.Underline = ReadUnderline(FlexCel.Core.ChildDto.GetAndSet(buf, pos));
                         PreActions.Underline = true;
                         break;
 
@@ -1061,7 +1061,7 @@ namespace FlexCel.XlsAdapter
 
                     case 36:
                         TestGroup();
-                        DataFromFake2.Size20 = ChildDto.VisitRule(buf, pos);
+                        DataFromFake2.Size20 = FlexCel.Core.ChildDto.VisitRule(buf, pos);
                         PreActions.Size20 = true;
                         break;
 
@@ -1072,18 +1072,18 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     case 38:
-                        int l = ChildDto.GetAndSet(buf, pos);
+                        int l = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
                         tableName = Encoding.Unicode.GetString(buf, pos + 2, l * 2);
                         break;
 
                     // The name link is rebuilt only after the loop, because its text and number
                     // are separate fields.
                     case 41:
-                        ordinal = ChildDto.GetAndSet(buf, pos);
+                        ordinal = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
                         break;
 
                     case 42:
-                        Prepares2.MoveAllBack = ChildDto.GetAndSet(buf, pos);
+                        Prepares2.MoveAllBack = FlexCel.Core.ChildDto.GetAndSet(buf, pos);
                         RequiredIn20.Figure = true;
                         break;
 
@@ -1154,7 +1154,7 @@ namespace FlexCel.XlsAdapter
 
         private TFlxBorderStyle ReadBorderStyle(byte[] buf, int pos)
         {
-            return (TFlxBorderStyle)ChildDto.GetAndSet(buf, pos);
+            return (TFlxBorderStyle)FlexCel.Core.ChildDto.GetAndSet(buf, pos);
         }
 
         private TExcelColor ReadColor(byte[] buf, int pos)

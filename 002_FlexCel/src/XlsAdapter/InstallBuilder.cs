@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
             if (!FnDo9.RcMonitor.Close2(out ulong blockId)) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid); //Panic button.
 
             // Reads a value from offset 8 of the record. The expression bytes start at offset 10.
-            SubSubSubDest a = new SubSubSubDest(Trace.Emit3Data, blockId, Inches, 10, ChildDto.GetAndSet(Inches, 8), TheRequestData.Lookup95.Pack1);
+            SubSubSubDest a = new SubSubSubDest(Trace.Emit3Data, blockId, Inches, 10, FlexCel.Core.ChildDto.GetAndSet(Inches, 8), TheRequestData.Lookup95.Pack1);
             FnDo9.TheString2.AfterMap(a);
 
             FnDo9.RcMonitor.TryGetUser(a.EventId1, CursorPosition.OrderedKeys, Trace.Formats);

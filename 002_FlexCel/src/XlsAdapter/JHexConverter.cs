@@ -40,17 +40,17 @@ namespace FlexCel.XlsAdapter
 
 		protected void TestDistinctId(int ShortcutKey, int LoginValidator)
 		{
-			ChildDto.PopLast(GrfStateBits, ShortcutKey, LoginValidator);
+			FlexCel.Core.ChildDto.PopLast(GrfStateBits, ShortcutKey, LoginValidator);
 		}
 
 		protected long TestMapByte(int ServerVariable)
 		{
-			return ChildDto.TestCredential(GrfStateBits, ServerVariable);
+			return FlexCel.Core.ChildDto.TestCredential(GrfStateBits, ServerVariable);
 		}
 
 		protected void InsertAsRight(int UrlCategory, long LuisServiceIds)
 		{
-			ChildDto.AddAfterSelf(GrfStateBits, UrlCategory, LuisServiceIds);
+			FlexCel.Core.ChildDto.AddAfterSelf(GrfStateBits, UrlCategory, LuisServiceIds);
 		}
 
 		protected byte[] GetColumn(int AllowDropOrder, int IsAbsoluteUri)

@@ -35,12 +35,12 @@ namespace FlexCel.XlsAdapter
 			CbSyms = ObjectCount[1];
 
 			#region Extra Options
-			MathContextVar = ChildDto.GetAndSet(ObjectCount, 2);
-			PreviousPoint = ChildDto.GetAndSet(ObjectCount, 4);
+			MathContextVar = FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 2);
+			PreviousPoint = FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 4);
 			#endregion
 
 			bool bla1,bla2; //unused.
-			TableHeap = GoodDest.GetRoutes(Fulltrack, -1, -1, ObjectCount, 8, ChildDto.GetAndSet(ObjectCount, 6), false, ObjectsToParse, out bla1, out bla2);
+			TableHeap = GoodDest.GetRoutes(Fulltrack, -1, -1, ObjectCount, 8, FlexCel.Core.ChildDto.GetAndSet(ObjectCount, 6), false, ObjectsToParse, out bla1, out bla2);
 		}
 	
 		#region Public Static

@@ -1065,7 +1065,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < HeaderDifats; i++)
 			{
-				ChildDto.AddAfterSelf(fh, i << 2, NextWrite + i);
+				FlexCel.Core.ChildDto.AddAfterSelf(fh, i << 2, NextWrite + i);
 			}
 
 			for (int k = HeaderDifats << 2; k < fh.Length; k++)
@@ -1096,18 +1096,18 @@ namespace FlexCel.XlsAdapter
 
 				for (int j = 0; j < Correct; j+=4)
 				{
-					ChildDto.AddAfterSelf(SupportsBlocking, j, NextWrite + j / 4 + 109 + i * DifatsPerSector);
+					FlexCel.Core.ChildDto.AddAfterSelf(SupportsBlocking, j, NextWrite + j / 4 + 109 + i * DifatsPerSector);
 				}
 
 				for (int j = Correct; j < IsResuming.DataGrid - 4; j+=4)
 				{
-					ChildDto.AddAfterSelf(SupportsBlocking, j, UInt32.MaxValue);
+					FlexCel.Core.ChildDto.AddAfterSelf(SupportsBlocking, j, UInt32.MaxValue);
 				}
 
 				if (i == SpaRoom1 - 1)
-					ChildDto.AddAfterSelf(SupportsBlocking, (int)IsResuming.DataGrid - 4, UInt32.MaxValue);
+					FlexCel.Core.ChildDto.AddAfterSelf(SupportsBlocking, (int)IsResuming.DataGrid - 4, UInt32.MaxValue);
 				else
-					ChildDto.AddAfterSelf(SupportsBlocking, (int)IsResuming.DataGrid - 4, NextSec + 1 + i);
+					FlexCel.Core.ChildDto.AddAfterSelf(SupportsBlocking, (int)IsResuming.DataGrid - 4, NextSec + 1 + i);
 
 				Sh.Write(SpaFacial, SupportsBlocking, 0, SupportsBlocking.Length);
 			}

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 
 		private int Shopping
 		{
-			get{return ChildDto.GetAndSet(NoSpec, 30);}
+			get{return FlexCel.Core.ChildDto.GetAndSet(NoSpec, 30);}
 		}
 
 		private uint CurrentView
@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
 
 		internal int GitCommitId
 		{
-			get {return ChildDto.GetAndSet(NoSpec, 32);}
+			get {return FlexCel.Core.ChildDto.GetAndSet(NoSpec, 32);}
 		}
 
 		internal uint Information
@@ -111,49 +111,49 @@ namespace FlexCel.XlsAdapter
 
 		internal uint GroupByAlias
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 40));}
-			set {ChildDto.AddAfterSelf(NoSpec, 40, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 40));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 40, value);}
 		}
 
 		internal uint Sparkplugs
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 44));}
-			set {ChildDto.AddAfterSelf(NoSpec, 44, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 44));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 44, value);}
 		}
 
 		internal uint Member1
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 48));}
-			set {ChildDto.AddAfterSelf(NoSpec, 48, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 48));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 48, value);}
 		}
 
 		internal uint ActiveDocument
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 56));}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 56));}
 		}
 
 		internal uint MaximumSize
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 60));}
-			set {ChildDto.AddAfterSelf(NoSpec, 60, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 60));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 60, value);}
 		}
 
 		internal uint Probability
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 64));}
-			set {ChildDto.AddAfterSelf(NoSpec, 64, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 64));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 64, value);}
 		}
 
 		internal uint Confidence
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 68));}
-			set {ChildDto.AddAfterSelf(NoSpec, 68, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 68));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 68, value);}
 		}
 
 		internal uint SessionHandle
 		{
-			get {return checked((uint)ChildDto.TestCredential(NoSpec, 72));}
-			set {ChildDto.AddAfterSelf(NoSpec, 72, value);}
+			get {return checked((uint)FlexCel.Core.ChildDto.TestCredential(NoSpec, 72));}
+			set {FlexCel.Core.ChildDto.AddAfterSelf(NoSpec, 72, value);}
 		}
 
 		/// <summary>

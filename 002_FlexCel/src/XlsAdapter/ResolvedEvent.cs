@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
             checked
             {
                 Detailed = FormatVersion;
-                ExternalHttp = ChildDto.GetAndSet(InnerScheduler, 0);
+                ExternalHttp = FlexCel.Core.ChildDto.GetAndSet(InnerScheduler, 0);
                 if (InnerScheduler[2] != 0) 
                     ConsumerKey = Convert.ToString((char)InnerScheduler[2], System.Globalization.CultureInfo.InvariantCulture);
 
@@ -60,15 +60,15 @@ namespace FlexCel.XlsAdapter
                 else
                 {
                     bool Struct, HasErrorInfo;
-                    PlusAssign = GoodDest.GetRoutes(CanonicalUrl, -1, -1, InnerScheduler, 14 + bPos, ChildDto.GetAndSet(InnerScheduler, 4), true, OrderVersion, out Struct, out HasErrorInfo);
+                    PlusAssign = GoodDest.GetRoutes(CanonicalUrl, -1, -1, InnerScheduler, 14 + bPos, FlexCel.Core.ChildDto.GetAndSet(InnerScheduler, 4), true, OrderVersion, out Struct, out HasErrorInfo);
                 }
                 // The formula length from offset 4 is added even when no formula was read, so the
                 // optional texts keep the offsets they would have had otherwise.
-                bPos += ChildDto.GetAndSet(InnerScheduler, 4);
+                bPos += FlexCel.Core.ChildDto.GetAndSet(InnerScheduler, 4);
 
                 // The stored sheet index is 1-based with 0 meaning workbook scope. Subtracting one
                 // keeps -1 as "no sheet", matching the -1 passed by the factories below.
-                ConditionTrue = ChildDto.GetAndSet(InnerScheduler, 8) - 1;
+                ConditionTrue = FlexCel.Core.ChildDto.GetAndSet(InnerScheduler, 8) - 1;
 
                 // Each optional text (lengths at bytes 10 to 13) is read only if its length is
                 // non-zero and bytes remain. Truncated records therefore leave the later texts

@@ -37,16 +37,16 @@ namespace FlexCel.XlsAdapter
 				// lengths written next are final.
 				ma[0] = ((byte)TagReader.RemoveNonceRow(CharValue));
 				ma[1] = 4;
-				ChildDto.PopLast(ma, 18, 0xFF);
+				FlexCel.Core.ChildDto.PopLast(ma, 18, 0xFF);
 				// Length field counts the body plus 8 header bytes; a 100 byte body stores 108.
-				ChildDto.AddAfterSelf(ma, 20, InputIdtoGrpch.Length + 0x08);
-				ChildDto.AddAfterSelf(ma, 24, 0L);
-				ChildDto.AddAfterSelf(ma, 28, 0L);
+				FlexCel.Core.ChildDto.AddAfterSelf(ma, 20, InputIdtoGrpch.Length + 0x08);
+				FlexCel.Core.ChildDto.AddAfterSelf(ma, 24, 0L);
+				FlexCel.Core.ChildDto.AddAfterSelf(ma, 28, 0L);
 
 				// The record size is the length stored at offset 20 plus the header buffer length.
 				SaveCommand Ordinals = new SaveCommand(new UriElement(){AutoSort = 61447,
 					MemberNames = 2 + ((int)TagReader.RemoveNonceRow(CharValue) << 4),
-					DefaultPoint = ChildDto.TestCredential(ma, 20) + ma.Length}, SkipLockedRows, SelectionBrush, SkipLockedRows.Libexec);
+					DefaultPoint = FlexCel.Core.ChildDto.TestCredential(ma, 20) + ma.Length}, SkipLockedRows, SelectionBrush, SkipLockedRows.Libexec);
 				UriElement BlipHeader = new UriElement() { AutoSort = TagReader.AsGetAsync(CharValue), MemberNames = (int)TagReader.WhenAnyDynamic(CharValue) << 0x4,
                 DefaultPoint = InputIdtoGrpch.Length};
 				// Rewind so the body is read from its start.
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			int OurIndex = 0;
 			// 0x4d42 read at offset 0 marks a bitmap file header, which is 14 bytes and is
 			// dropped.
-			if (ChildDto.GetAndSet(IsDestructor, 0) == 0x4d42)
+			if (FlexCel.Core.ChildDto.GetAndSet(IsDestructor, 0) == 0x4d42)
 			{ //skip BFH
 				OurIndex = 14;
 			}

@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 				// Throws when the entry would run past Indigo instead of reading beyond the data.
 				if (checked(i + 6) > this.Indigo) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-				int x1 = ChildDto.GetAndSet(this.Linenum, i);
+				int x1 = FlexCel.Core.ChildDto.GetAndSet(this.Linenum, i);
 				// The low 14 bits are the option id; bit 0x8000 marks data after the table whose
 				// size is the entry value.
 				TShapeOption option = (TShapeOption)(x1 & 0x3FFF);
@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (checked(i + 6) > this.Indigo) XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 
-				int x1 = ChildDto.GetAndSet(this.Linenum, i);
+				int x1 = FlexCel.Core.ChildDto.GetAndSet(this.Linenum, i);
 				TShapeOption option = (TShapeOption)(x1 & 0x3FFF);
 
 				//Same option, just update.
@@ -481,7 +481,7 @@ namespace FlexCel.XlsAdapter
 
 			checked
 			{
-				ChildDto.AddAfterSelf(result, optionPos + 2, data.Length + extraSize);
+				FlexCel.Core.ChildDto.AddAfterSelf(result, optionPos + 2, data.Length + extraSize);
 			}
 
 			Array.Copy(data, 0, result, dataPos, data.Length);
@@ -511,10 +511,10 @@ namespace FlexCel.XlsAdapter
 			
 			Array.Copy(this.Linenum, result, optionPos); //first part of array, up to option.
 			// Inserted options are always flagged variable-length (0x8000) together with 0x4000.
-			ChildDto.PopLast(result, optionPos, (int)option | 0x8000 | 0x4000);
+			FlexCel.Core.ChildDto.PopLast(result, optionPos, (int)option | 0x8000 | 0x4000);
 			checked
 			{
-				ChildDto.AddAfterSelf(result, optionPos + 2, data.Length + extraSize);
+				FlexCel.Core.ChildDto.AddAfterSelf(result, optionPos + 2, data.Length + extraSize);
 			}
 
 			checked
@@ -554,8 +554,8 @@ namespace FlexCel.XlsAdapter
 			byte[] text = Encoding.Unicode.GetBytes(hyperlink);
 
 			TextCodec result = new TextCodec(new UriElement(19, 0xF122, checked(text.Length + 2 + 6)), boundedCache, hintAttribute, someRegistry);  //write a block header record
-			ChildDto.PopLast(result.Linenum, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
-			ChildDto.AddAfterSelf(result.Linenum, 2, checked(text.Length + 2));
+			FlexCel.Core.ChildDto.PopLast(result.Linenum, 0, (int)TShapeOption.hyperlinkHint | 0x8000 | 0x4000);
+			FlexCel.Core.ChildDto.AddAfterSelf(result.Linenum, 2, checked(text.Length + 2));
 			Array.Copy(text, 0, result.Linenum, 6, text.Length);
 			result.Narrowing = result.Indigo;
 
@@ -582,8 +582,8 @@ namespace FlexCel.XlsAdapter
 
 
 			TextCodec result = new TextCodec(new UriElement(19, 0xF122, checked(buf.Length + 6)), boundedCache, hintAttribute, someRegistry);  //write a block header record
-			ChildDto.PopLast(result.Linenum, 0, (int)TShapeOption.xlsxShapeDefinition | 0x8000 | 0x4000);
-			ChildDto.AddAfterSelf(result.Linenum, 2, buf.Length);
+			FlexCel.Core.ChildDto.PopLast(result.Linenum, 0, (int)TShapeOption.xlsxShapeDefinition | 0x8000 | 0x4000);
+			FlexCel.Core.ChildDto.AddAfterSelf(result.Linenum, 2, buf.Length);
 			Array.Copy(buf, 0, result.Linenum, 6, buf.Length);
 			result.Narrowing = result.Indigo;
 

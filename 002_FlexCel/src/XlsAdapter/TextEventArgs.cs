@@ -70,10 +70,10 @@ namespace FlexCel.XlsAdapter
         {
             byte[] c = new byte[2 + ImportAction * 4];
 
-            ChildDto.PopLast(c, 0, ImportAction);
+            FlexCel.Core.ChildDto.PopLast(c, 0, ImportAction);
             for (int i = 0; i < ImportAction; i++)
             {
-                ChildDto.AddAfterSelf(c, 2 + i * 4, SomeValue[i]);
+                FlexCel.Core.ChildDto.AddAfterSelf(c, 2 + i * 4, SomeValue[i]);
             }
 
             return new TextEventArgs(146, c, null);

@@ -5,7 +5,7 @@ using FlexCel.Core;
 using System.IO;
 namespace FlexCel.XlsAdapter
 {
-	internal class IntersectNode : ChildWindow
+	internal class IntersectNode : FlexCel.Core.ChildWindow
 	{
 		internal IntersectNode(int Variadic, byte[] SelectKeyword, ReaderChoice TimeExecution):base(Variadic, SelectKeyword, TimeExecution)
 		{
@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
             // Zero and 0xFFFF are never written as an options index, so a series without chart
             // options gets no 0x1045 record.
             if (ValueIndex.ChartOptionsIndex > 0 && ValueIndex.ChartOptionsIndex < 0xffff)
-                recordRoleAssignments.ThreadRand.DeleteEmail(new ChildWindow(0x1045, BitConverter.GetBytes((ushort)ValueIndex.ChartOptionsIndex), null));
+                recordRoleAssignments.ThreadRand.DeleteEmail(new FlexCel.Core.ChildWindow(0x1045, BitConverter.GetBytes((ushort)ValueIndex.ChartOptionsIndex), null));
             recordRoleAssignments.ThreadRand.DeleteEmail(new FormPrompt(0x1034, ArraySeq.AddDeclarator<byte>(), null));
 
             string[] categoriesFms;

@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.OleSize:
-					HourOfDay0.CommandMode1(new ChildWindow(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.CommandMode1(new FlexCel.Core.ChildWindow(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.WindowInfo:

@@ -489,7 +489,7 @@ namespace FlexCel.Report
                             TOneCellValue rowFormatter = SetupBase(tagParams.ToString(), workbook, context, rowFormat, band, report);
                             result.InputLength = rowFormatter;
                             result.GitPath = detailTable;
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
 
                         case TValueType.FormatCol:
@@ -498,7 +498,7 @@ namespace FlexCel.Report
                             TOneCellValue colFormatter = SetupBase(tagParams.ToString(), workbook, context, colFormat, band, report);
                             result.KeywordList = colFormatter;
                             result.CommandMargin = detailTable;
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
 
                         case TValueType.RowHeight:
@@ -586,7 +586,7 @@ namespace FlexCel.Report
                         case TValueType.Include:
                             // Without a report, the include tag is kept as a plain tag node
                             // instead of being run.
-                            if (report == null) result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            if (report == null) result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             else result.MakeParameters(Attendee.TestRgbPercent(workbook, context, band, report, result, tag, tagParams));
                             break;
 
@@ -619,7 +619,7 @@ namespace FlexCel.Report
                             break;
 
                         default:
-                            result.MakeParameters(new ChromeNode(tag.ToString(), TagType, -1));
+                            result.MakeParameters(new FlexCel.Core.ChromeNode(tag.ToString(), TagType, -1));
                             break;
                     }
 

@@ -614,7 +614,7 @@ namespace FlexCel.Report
                                         // Entries 1 to 4 go through FindVariable without a null
                                         // check, so their handling of missing arguments depends on
                                         // FindVariable.
-                                        SubnodeType.ResolveUsing(new CielFixture(GroupId.ToString(), SubnodeType, Info[0].ToString().Trim(), FileTable.FindVariable(Info[1]).Trim(), FileTable.FindVariable(Info[2]).Trim(), FileTable.FindVariable(Info[3]).Trim(), FileTable.FindVariable(Info[4]).Trim()));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.CielFixture(GroupId.ToString(), SubnodeType, Info[0].ToString().Trim(), FileTable.FindVariable(Info[1]).Trim(), FileTable.FindVariable(Info[2]).Trim(), FileTable.FindVariable(Info[3]).Trim(), FileTable.FindVariable(Info[4]).Trim()));
 
                                         break;
                                     }

@@ -46,7 +46,7 @@ namespace FlexCel.Report
                 value = new TRichString((string)value, richSource, startPos);
             }
 
-            result.MakeParameters(new CielFixture(result, value));
+            result.MakeParameters(new FlexCel.Core.CielFixture(result, value));
             startPos = endPos;
         }
 
@@ -329,7 +329,7 @@ namespace FlexCel.Report
             // Only string and rich-string values can hold tags.
             if (!(value is string) && !(value is TRichString))
             {
-                result.MakeParameters(new CielFixture(result, value));
+                result.MakeParameters(new FlexCel.Core.CielFixture(result, value));
                 return result;
             }
 

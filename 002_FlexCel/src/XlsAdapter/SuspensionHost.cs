@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 					PostRequest.SetAssigned(oldConsoleWindow);
                     break;
                 case 0x7F:
-					PostRequest.MinPowers(new ClaimsResponse(buff, ConsoleWindow, nextRecord));
+					PostRequest.MinPowers(new FlexCel.Core.ClaimsResponse(buff, ConsoleWindow, nextRecord));
 					// The object is used once and then dropped.
 					ConsoleWindow = null;
 					break;

@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
                             }
                         case 0x105B:
                             {
-                                ClassD errBarRecord = (ClassD)record;
+                                FlexCel.Core.ClassD errBarRecord = (FlexCel.Core.ClassD)record;
                                 TChartErrorBars other = errBarRecord.Uppercase == TChartErrorBarDirection.Horizontal ? FavoriteFlavor.HorizontalErrorBars : FavoriteFlavor.VerticalErrorBars;
 
                                 // Joins with a bar already set in the other direction, so a Plus
@@ -576,7 +576,7 @@ namespace FlexCel.XlsAdapter
         /// Adding a bar never removes one that is set: None becomes the new type, and the opposite
         /// side makes Both.
         /// </summary>
-        private static TChartErrorBarBarType IsReady(ClassD PipelineItems, TChartErrorBars LeafChildren)
+        private static TChartErrorBarBarType IsReady(FlexCel.Core.ClassD PipelineItems, TChartErrorBars LeafChildren)
 		{
             var barType = LeafChildren == null ? TChartErrorBarBarType.None : LeafChildren.BarType;
 

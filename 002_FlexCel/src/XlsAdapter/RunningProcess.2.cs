@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 							ContentVisible += 6;
 						}
 					break;
-				case LoggerCacheKey.AbandonMessage: WithCookies(AllAfter, checked(new Client2(Height, 
+				case LoggerCacheKey.AbandonMessage: WithCookies(AllAfter, checked(new FlexCel.Core.Client2(Height, 
 					(TFlxFormulaErrorValue)CurrentProcess[ContentVisible + 1], 
 					ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 

@@ -263,7 +263,7 @@ internal class CV_special
 
         // Only custom totals keep the formula text; built-in functions drop it.
         if (column.InvertedList == LiHSimulation.DwHighDateTime)
-            column.Counters = new ClientStrings(formula.ExceptionInfo.TestEditRed(), formula.ExceptionInfo.ReadAttribulte());
+            column.Counters = new FlexCel.Core.ClientStrings(formula.ExceptionInfo.TestEditRed(), formula.ExceptionInfo.ReadAttribulte());
         else column.Counters = null;
     }
 

@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			byte[] formatData = new byte[] { 255, 255, 0, 0, 0, 0, 0, 0 };
 			FlexCel.Core.Preferences.InsertAt(formatData, 2, series.SeriesIndex);
 			FlexCel.Core.Preferences.InsertAt(formatData, 4, series.SeriesNumber);
-			result.PreviousPage.AddToUri(new Clipper(4102, formatData, null));
+			result.PreviousPage.AddToUri(new FlexCel.Core.Clipper(4102, formatData, null));
 			result.PreviousPage.AddToUri(new NodeReplaced(4147, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 			result.NullString.AddToUri(new MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 
@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 		/// overwrite earlier ones, so the extended record (2212), read after the classic fill and
 		/// line records, wins.
 		/// </summary>
-		internal static ChartSeriesOptions IsNullableType(ExcelFile xls, Clipper dataFormat)
+		internal static ChartSeriesOptions IsNullableType(ExcelFile xls, FlexCel.Core.Clipper dataFormat)
 		{
 			if (dataFormat == null) return null;
 
@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4102:
 						{
-							Clipper dataFormat = record as Clipper;
+							FlexCel.Core.Clipper dataFormat = record as FlexCel.Core.Clipper;
 							// Only the series-wide format (InnerContent -1) sets the series index
 							// and number. Per-point formats are added to Options but do not change
 							// them.
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 								}
 								ElementAuto areaFormat = record.Redraw<ElementAuto>();
 								TableConstants shapeRecord = record.Redraw<TableConstants>();
-								foreach (CaseStatement extFormat in ((Clipper)record).PauseTrigger<CaseStatement>())
+								foreach (CaseStatement extFormat in ((FlexCel.Core.Clipper)record).PauseTrigger<CaseStatement>())
 								{
 									// The extended line style is applied only when its stored copy
 									// matches the classic line and area data. If it does not

@@ -227,7 +227,7 @@ namespace FlexCel.XlsAdapter
 
         private static void AddReader(BaseTool task, int row, int col)
         {
-            EmptyIf(task, new ClipperBase(row, col));
+            EmptyIf(task, new FlexCel.Core.ClipperBase(row, col));
         }
 
         /// <summary>

@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 			if (DataDirectory.CaseLabelRole != null) //dynamic array.
 			{
 				BaseEncoding = FinalValue;
-				FinalValue = new MemberBookmark(new ClipperBase(DataDirectory.CaseLabelRole.Top, DataDirectory.CaseLabelRole.Left));
+				FinalValue = new MemberBookmark(new FlexCel.Core.ClipperBase(DataDirectory.CaseLabelRole.Top, DataDirectory.CaseLabelRole.Left));
 			}
 
 			TcpFlags Result = new TcpFlags(TotalBytes, DataTokens, DataDirectory.CaseLabelRole, FinalValue, BaseEncoding, null, Options, false, AlwaysCalc, BX);

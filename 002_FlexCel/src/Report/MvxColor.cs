@@ -11,7 +11,7 @@ namespace FlexCel.Report
     /// Sum, average, min, max or count over a column of a data source, with optional filter and
     /// value expressions.
     /// </summary>
-    internal class MvxColor: CloudBlockBlob
+    internal class MvxColor: FlexCel.Core.CloudBlockBlob
     {
         private readonly TAggregateType FForwarder;
         private object OrdersRepo;

@@ -11,7 +11,7 @@ namespace FlexCel.Report
     /// <summary>
     /// Joins the non-empty values of a column, putting the separator between them.
     /// </summary>
-    internal class QiskitExecutor: CloudBlockBlob
+    internal class QiskitExecutor: FlexCel.Core.CloudBlockBlob
     {
         private readonly string LineItems;
 

@@ -1635,7 +1635,7 @@ namespace FlexCel.XlsAdapter
             _chartXmlWriter.JoinScopes();
         }
 
-        private void ListFromYaml(CloudTable gridFS)
+        private void ListFromYaml(FlexCel.Core.CloudTable gridFS)
         {
             FiltersTest(gridFS.Indexes);
             // The last argument is true for 3-D bars, so IsHostInList never picks "clustered" for

@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
 
 				// The same kind of offset, measured from the end of a 3-byte token.
 				case SortHelpers.LockObject: Test1x0(SpecialFolders, new JoinType(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
-				case SortHelpers.LastFlushSize: Test1x0(SpecialFolders, new CodeIssue(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
+				case SortHelpers.LastFlushSize: Test1x0(SpecialFolders, new FlexCel.Core.CodeIssue(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
 				case SortHelpers.ForwardTimeout: Test1x0(SpecialFolders, new ClassMapBase(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
 				case SortHelpers.Navigator: case SortHelpers.HeapList:
 					int fmla_len = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+4+1));

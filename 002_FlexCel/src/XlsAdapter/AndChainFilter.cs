@@ -266,7 +266,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				CodeMappings FmlaTree = MakeTreeNode(DesiredWidth, ShowEmailIndex, EndpointFilter[0]);
+				FlexCel.Core.CodeMappings FmlaTree = MakeTreeNode(DesiredWidth, ShowEmailIndex, EndpointFilter[0]);
 				if (FmlaTree != null)
 					MinBuilder = AttributesBag.TestBlue(BaseDirectory, FmlaTree, VenuesResponse.IpLeft, out MinRunLength);
 				MaxFormatter = 2; //Always Formula
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
 		/// Turns rule kinds other than cell-value into the single formula the file stores. It
 		/// returns null for unknown kinds, and then the rule is written with no formula.
 		/// </summary>
-		public static CodeMappings MakeTreeNode(EnumUtils CounterName, CircularList Answers, MathOperator ToolWindow)
+		public static FlexCel.Core.CodeMappings MakeTreeNode(EnumUtils CounterName, CircularList Answers, MathOperator ToolWindow)
 		{
 			switch (CounterName.EventId)
 			{
@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
 		/// through IF and MAX or MIN. The plain form compares the cell against SMALL or LARGE of
 		/// the range at position MIN or MAX(COUNT, N).
 		/// </summary>
-		private static CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
+		private static FlexCel.Core.CodeMappings ReplaceTrigger(EnumUtils MapValue, CircularList HookFormSubmit, MathOperator SecondaryColor)
 		{
 			HistoryPad AuxIsNumFmla = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("COUNT"), 1, HookFormSubmit);
 			HistoryPad cbeRank = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap(MapValue.Remote ? "SMALL" : "LARGE"), 2, HookFormSubmit);
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
 				HistoryPad auxIf = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("IF"), 3, HookFormSubmit);
 				HistoryPad auxPercent2 = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MIN" : "MAX"), 1, HookFormSubmit);
 
-				return new CodeMappings(
+				return new FlexCel.Core.CodeMappings(
 
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 
 			HistoryPad cbeOperator = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(MapValue.Remote ? "MAX" : "MIN"), 2, HookFormSubmit);
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 
 				new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
 		/// COUNTIF of the range against the cell, compared with 1 (= for unique, &gt; for
 		/// duplicate), and'ed with NOT(ISBLANK) so empty cells never match.
 		/// </summary>
-		private static CodeMappings AssertHelper(CircularList YadisLocation, MathOperator WriteCallCount, bool Lowercase)
+		private static FlexCel.Core.CodeMappings AssertHelper(CircularList YadisLocation, MathOperator WriteCallCount, bool Lowercase)
 		{
 			HistoryPad cbeCountIf = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("COUNTIF"), 2, YadisLocation);
 			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISBLANK"), 1, YadisLocation);
@@ -457,7 +457,7 @@ namespace FlexCel.XlsAdapter
 			HistoryPad cbeAnd = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AND"), 2, YadisLocation);
 			HistoryPad aux3 = Lowercase ? (HistoryPad)HeaderRequest.ResultEmitter : (HistoryPad)HoistedField.GroupPopup;
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 				new PipelineItem(ConditionType.BuildinEvents, WriteCallCount.CompanyName, WriteCallCount.InProgress, true, true, WriteCallCount.ValueBacking, WriteCallCount.ClearOne, true, true),
 				YadisLocation.DispatchAction(BufferPage.Prepared, 1, false), new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), cbeCountIf, new LiteralExpr(1), aux3,
 				new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux1, aux2, cbeAnd);
@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 		/// Copies the predicate tokens, then appends SEARCH of the cell and ISERROR. NOT is
 		/// appended only for "contains", so the array has 4 extra slots for it and 3 otherwise.
 		/// </summary>
-		private static CodeMappings SplitFullName(EnumUtils IsUnrealized, CircularList NextRowKey, bool IsDefaultValue)
+		private static FlexCel.Core.CodeMappings SplitFullName(EnumUtils IsUnrealized, CircularList NextRowKey, bool IsDefaultValue)
 		{
 			HistoryPad cbeSearch = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("SEARCH"), 2, NextRowKey);
 			HistoryPad aux1 = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, NextRowKey);
@@ -484,7 +484,7 @@ namespace FlexCel.XlsAdapter
 			arr[offset + predSize + 2] = aux1;
 			if (IsDefaultValue) arr[offset + predSize + 3] = aux2;
 
-			return new CodeMappings(arr);
+			return new FlexCel.Core.CodeMappings(arr);
 		}
 		#endregion
 
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
 		/// LEFT or RIGHT of the cell, taking LEN(text) characters, compared with the text. The
 		/// predicate tokens are copied twice, so the array holds 4 fixed slots plus two copies.
 		/// </summary>
-		private static CodeMappings GetURL(EnumUtils MyMessages, CircularList AllowNullItems, bool TokenGenerator)
+		private static FlexCel.Core.CodeMappings GetURL(EnumUtils MyMessages, CircularList AllowNullItems, bool TokenGenerator)
 		{
 			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, AllowNullItems);
 			HistoryPad cbeRight = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap(TokenGenerator ? "LEFT" : "RIGHT"), 2, AllowNullItems);
@@ -518,7 +518,7 @@ namespace FlexCel.XlsAdapter
 			EmptyToNull(MyMessages, bpredSize, arr, 3 + bpredSize);
 			arr[3 + 2 * bpredSize] = HoistedField.GroupPopup;
 
-			return new CodeMappings(arr);
+			return new FlexCel.Core.CodeMappings(arr);
 
 		}
 
@@ -537,22 +537,22 @@ namespace FlexCel.XlsAdapter
 		/// LEN(TRIM(cell)) compared with 0. Blank means equal, and cells holding only spaces count
 		/// as blank.
 		/// </summary>
-		private static CodeMappings RunAsPrompt(EnumUtils OnFound, CircularList RootVisual, bool IsValidCss)
+		private static FlexCel.Core.CodeMappings RunAsPrompt(EnumUtils OnFound, CircularList RootVisual, bool IsValidCss)
 		{
 			HistoryPad auxTrim = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TRIM"), 1, RootVisual);
 			HistoryPad auxLen = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("LEN"), 1, RootVisual);
 			HistoryPad aux1 = IsValidCss ? (HistoryPad)HoistedField.GroupPopup : (HistoryPad)HeaderRequest.ResultEmitter;
 
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxTrim, auxLen, new LiteralExpr(0), aux1);
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxTrim, auxLen, new LiteralExpr(0), aux1);
 		}
 
-		private static CodeMappings Reposition(EnumUtils IsGenericTask, CircularList Recover, bool IListProperty)
+		private static FlexCel.Core.CodeMappings Reposition(EnumUtils IsGenericTask, CircularList Recover, bool IListProperty)
 		{
 			HistoryPad auxIsError = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("ISERROR"), 1, Recover);
-			if (IListProperty) return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError);
+			if (IListProperty) return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError);
 
 			HistoryPad auxNot = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("NOT"), 1, Recover);
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError, auxNot);
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxIsError, auxNot);
 		}
 
 		/// <summary>
@@ -560,7 +560,7 @@ namespace FlexCel.XlsAdapter
 		/// Month periods also test the year so that January/December wraps across years. Week
 		/// periods use WEEKDAY and ROUNDDOWN.
 		/// </summary>
-		private static CodeMappings AdjustUrlPath(TTimePeriod SomeCoolValue, CircularList DelaySign)
+		private static FlexCel.Core.CodeMappings AdjustUrlPath(TTimePeriod SomeCoolValue, CircularList DelaySign)
 		{
 			HistoryPad auxDate = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("TODAY"), 0, DelaySign);
 			HistoryPad auxCeiling = ConstantTable.CanExecuteRedo(PInvokes, CommonUtils.SetPinvokeMap("FLOOR"), 2, DelaySign);
@@ -576,34 +576,34 @@ namespace FlexCel.XlsAdapter
 			switch (SomeCoolValue)
 			{
 				case TTimePeriod.Today:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, HoistedField.GroupPopup); //TFlxTimePeriodToday
 
 				case TTimePeriod.Yesterday:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, new LiteralExpr(1), RouterNode.UserAgent, HoistedField.GroupPopup);  //TFlxTimePeriodYesterday
 
 				case TTimePeriod.Tomorrow:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, new LiteralExpr(1), FixedField.GetPointer, HoistedField.GroupPopup);  //TFlxTimePeriodTomorrow
 
 				case TTimePeriod.Last7Days:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, RouterNode.UserAgent, new LiteralExpr(6), FlexCel.Core.ActionGroups.EmptyNode,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(1),
 						auxCeiling, auxDate, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodLast7Days
 
 				case TTimePeriod.ThisMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, HoistedField.GroupPopup,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, auxAnd1);  //TFlxTimePeriodThisMonth
 
 				case TTimePeriod.LastMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, new LiteralExpr(1), RouterNode.UserAgent, HoistedField.GroupPopup, //Mes
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, //Año
 						auxAnd1, //Cond fecha
@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 						auxOr); //TFlxTimePeriodLastMonth
 
 				case TTimePeriod.NextMonth:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxMonth, auxDate, auxMonth, new LiteralExpr(1), FixedField.GetPointer, HoistedField.GroupPopup, //Mes
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), auxYear, auxDate, auxYear, HoistedField.GroupPopup, //Año
 						auxAnd1, //Cond fecha
@@ -623,14 +623,14 @@ namespace FlexCel.XlsAdapter
 						auxOr); //TFlxTimePeriodNextMonth
 
 				case TTimePeriod.ThisWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, RouterNode.UserAgent, auxDate,
 						auxWeekday, new LiteralExpr(1), RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, 
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
 						auxWeekday, RouterNode.UserAgent, FlexCel.Core.ActionGroups.EmptyNode, auxAnd1);  //TFlxTimePeriodThisWeek
 
 				case TTimePeriod.LastWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, FlexCel.Core.CancelStrings.Always,
 						auxDate, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
@@ -638,7 +638,7 @@ namespace FlexCel.XlsAdapter
 						FixedField.GetPointer, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
 
 				case TTimePeriod.NextWeek:
-					return new CodeMappings(ClusterInfoDto.MaxBlockNumber,
+					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
 						auxWeekday, RouterNode.UserAgent, VimHost.Binders, HeaderRequest.ResultEmitter,
@@ -656,7 +656,7 @@ namespace FlexCel.XlsAdapter
 		/// guards replaces unusable cells before comparing with AVERAGE. The flags pick &gt;=,
 		/// &lt;=, &gt; or &lt;.
 		/// </summary>
-		private static CodeMappings DetermineTopc(EnumUtils ModelResult, CircularList SpaPackage3, MathOperator AsString)
+		private static FlexCel.Core.CodeMappings DetermineTopc(EnumUtils ModelResult, CircularList SpaPackage3, MathOperator AsString)
 		{
 			HistoryPad AuxIsBlank = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISBLANK"), 1, SpaPackage3);
 			HistoryPad AuxIsError = ConstantTable.CanExecuteRedo(TopLeftOffset, CommonUtils.SetPinvokeMap("ISERROR"), 1, SpaPackage3);
@@ -669,7 +669,7 @@ namespace FlexCel.XlsAdapter
 			else if (ModelResult.RetryCount) aux4 = FlexCel.Core.CancelStrings.Always;
 			else aux4 = HeaderRequest.ResultEmitter;
 
-			return new CodeMappings(
+			return new FlexCel.Core.CodeMappings(
 				new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				AuxIsError, new SparkleChange(7),
@@ -694,7 +694,7 @@ namespace FlexCel.XlsAdapter
 		/// Compares the cell minus AVERAGE with N times STDEVP. For one direction N is negated and
 		/// the comparison flips.
 		/// </summary>
-		private static CodeMappings AddQueryInput(EnumUtils DoubleValue, CircularList InMemorySize, MathOperator IsoDateUtc)
+		private static FlexCel.Core.CodeMappings AddQueryInput(EnumUtils DoubleValue, CircularList InMemorySize, MathOperator IsoDateUtc)
 		{
 			HistoryPad auxAv = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("AVERAGE"), 1, InMemorySize);
 			HistoryPad auxStdV = ConstantTable.CanExecuteRedo(GrowAsNeeded, CommonUtils.SetPinvokeMap("STDEVP"), 1, InMemorySize);
@@ -711,7 +711,7 @@ namespace FlexCel.XlsAdapter
 				NumberValue = FlexCel.Core.CancelStrings.Always;
 				Pattern3 = new LiteralExpr(DoubleValue.HTTOPLEFT);
 			}
-			return new CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
+			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true),
 				auxAv, RouterNode.UserAgent, VimHost.Binders, new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true), 
 				auxStdV, Pattern3, VimHost.Binders, ForwardedModel.ExternalTcp, NumberValue); //TFlxAboveAverage return value.
@@ -1048,7 +1048,7 @@ namespace FlexCel.XlsAdapter
 				ScrollBox ParserScope1 = new ScrollBox();
 				// A length of zero means no first formula, and the tree stays null instead of
 				// being parsed from an empty span.
-				Diagram.HasPredicate = CheckResult(Vbpoff) == 0 ? (CodeMappings)null : ParserScope1.TryGetResult(Invoked, -1, -1, Vbpoff, offsetPos, CheckResult(Vbpoff), true, Caching);
+				Diagram.HasPredicate = CheckResult(Vbpoff) == 0 ? (FlexCel.Core.CodeMappings)null : ParserScope1.TryGetResult(Invoked, -1, -1, Vbpoff, offsetPos, CheckResult(Vbpoff), true, Caching);
 				offsetPos += CheckResult(Vbpoff);
 			}
 
@@ -1062,7 +1062,7 @@ namespace FlexCel.XlsAdapter
 				case 1:
 					ScrollBox Unused1 = new ScrollBox();
 
-					Diagram.SearchRaw = GetDefinition(Vbpoff) == 0 ? (CodeMappings)null : Unused1.TryGetResult(Invoked, -1,
+					Diagram.SearchRaw = GetDefinition(Vbpoff) == 0 ? (FlexCel.Core.CodeMappings)null : Unused1.TryGetResult(Invoked, -1,
 						-1, Vbpoff, offsetPos, GetDefinition(Vbpoff), true, Caching);
 
 					offsetPos += GetDefinition(Vbpoff);

@@ -270,11 +270,11 @@ namespace FlexCel.XlsAdapter
                     break;
                 case 0x05:      //BOOLERR
                     SetCellXfBiff2(aMetadata,data);
-                    KeyFilter.XmlAndJson(aMetadata, new ColType(StripBiff2Attr(data)));
+                    KeyFilter.XmlAndJson(aMetadata, new FlexCel.Core.ColType(StripBiff2Attr(data)));
                     break;
                 case 0x205:     //BOOLERR v2
                     SetCellXfBiff3(aMetadata, data);
-                    KeyFilter.XmlAndJson(aMetadata, new ColType(data));
+                    KeyFilter.XmlAndJson(aMetadata, new FlexCel.Core.ColType(data));
                     break;
                 case 0x027E:     //RK v2 
                     SetCellXfBiff3(aMetadata, data);

@@ -314,7 +314,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case OAuthProvider.Fragments:
-					((ColdObservable)OverloadedData).FindOneAs(ByKeyword);
+					((FlexCel.Core.ColdObservable)OverloadedData).FindOneAs(ByKeyword);
 					break;
 
 				// These three kinds all become the single byte 23.

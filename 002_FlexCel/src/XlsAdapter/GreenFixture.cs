@@ -745,7 +745,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000086:
-					PageBlobSize.EndOfWord3(new ColdObservable(Id, UseRegexText, FAILED));
+					PageBlobSize.EndOfWord3(new FlexCel.Core.ColdObservable(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x0000008C:

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void TestAllCount(NotFound AString, out bool Encodings);
         protected abstract void SetCharBuffer(NLogger HoldItemPrompt);
         protected abstract void GetRoutes(CShellLink IsCaptured);
-        protected abstract void HasImported(ColdObservable BirthMonth);
+        protected abstract void HasImported(FlexCel.Core.ColdObservable BirthMonth);
         protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
         protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
         protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
                         }
                         break;
                     case OAuthProvider.Fragments:
-                        HasImported((ColdObservable)ChannelExpectation);
+                        HasImported((FlexCel.Core.ColdObservable)ChannelExpectation);
                         break;
                                         
                     // These kinds are left unchanged.

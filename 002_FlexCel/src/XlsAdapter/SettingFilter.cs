@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
                 else Compatible(Query);
         }
 
-        protected override void HasImported(ColdObservable Format)
+        protected override void HasImported(FlexCel.Core.ColdObservable Format)
         {
             // HasImported goes the AddHeaders way when TypeName is set or Padding differs from
             // DisposeBuffer. When neither holds and the sheet handles match, it offsets into the

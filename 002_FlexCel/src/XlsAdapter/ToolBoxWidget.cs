@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case OAuthProvider.Fragments:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + Compound((ColdObservable)HasSet, RequestUri, TileWidth, IsConstant));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + Compound((FlexCel.Core.ColdObservable)HasSet, RequestUri, TileWidth, IsConstant));
                     break;
                 case OAuthProvider.MultiThread:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + KeyDown5((OrderConfirmed)HasSet));
@@ -791,7 +791,7 @@ namespace FlexCel.XlsAdapter
 
 
 
-        private static string Compound(ColdObservable Counter4, IsNotPartial Reviews, bool ConversationId, bool Existing)
+        private static string Compound(FlexCel.Core.ColdObservable Counter4, IsNotPartial Reviews, bool ConversationId, bool Existing)
         {
             // Without a cell map this returns the fixed text "Error" and not a formula error
             // value.

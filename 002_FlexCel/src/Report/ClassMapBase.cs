@@ -407,7 +407,7 @@ namespace FlexCel.Report
 									TRichString[] deleteArgs = new TRichString[2];
 									GetFrom(tag, tagParams, deleteArgs);
 									result.RegisterAction(new GroupMatcher(tag.ToString(),
-										result, new CollectionInfo(SafelyDispose(deleteArgs[0].ToString(), workbook, data, deleteXf, band, report),
+										result, new FlexCel.Core.CollectionInfo(SafelyDispose(deleteArgs[0].ToString(), workbook, data, deleteXf, band, report),
 											SetRefValue(deleteArgs[1].ToString(), tag.ToString()),
 											offset1, offset2)));
 									break;

@@ -689,7 +689,7 @@ namespace FlexCel.Report
 							break;
 
 						case TValueType.HPageBreak: //Only for excel.
-							pe.GetProtocol(new ColorEnum(sbOut.ToString(), pe));
+							pe.GetProtocol(new FlexCel.Core.ColorEnum(sbOut.ToString(), pe));
 							break;
 						case TValueType.VPageBreak: //Only for excel.
 							pe.GetProtocol(new SassCompiler(sbOut.ToString(), pe));

@@ -258,7 +258,7 @@ namespace FlexCel.XlsAdapter
 			if (Clausula == null  || Clausula.ResultFoo == null ) return null;
 			if (Clausula.RequiresSSL != null && Clausula.RequiresSSL.Length > 1 && Clausula.RequiresSSL[0] == 1)
 				return new WValue(  Clausula.ResultFoo.ReadAssembly() );
-			return new WValue(new BaseClass(new CheckIdWindow[] { new ColorFunction(SortHelpers.GotoStatements, checked(Numero + 1)) }));
+			return new WValue(new BaseClass(new CheckIdWindow[] { new FlexCel.Core.ColorFunction(SortHelpers.GotoStatements, checked(Numero + 1)) }));
 		}
 
 

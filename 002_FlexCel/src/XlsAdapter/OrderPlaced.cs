@@ -322,7 +322,7 @@ namespace FlexCel.XlsAdapter
 
 					checked{QueryCompleted += 3;} break;
 
-                case SortHelpers.GotoStatements : Test1x0(SpecialFolders, new  ColorFunction(SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)))); checked{QueryCompleted += 4;} break;
+                case SortHelpers.GotoStatements : Test1x0(SpecialFolders, new  FlexCel.Core.ColorFunction(SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)))); checked{QueryCompleted += 4;} break;
 				case SortHelpers.TextWithId : Test1x0(SpecialFolders, new  FlexCel.Core.BuiltInTypes(SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+3)))); checked{QueryCompleted += 6;} break;
 				case SortHelpers.Indent : case SortHelpers.SetterCache: GetConstructor(SpecialFolders, SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1))); QueryCompleted += 4; break;
 				case SortHelpers.TimezoneEvent: checked{TestAsInt32(SpecialFolders, SerializedType, FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 2 + 1));}QueryCompleted += 4; break;
@@ -429,9 +429,9 @@ namespace FlexCel.XlsAdapter
 
 			stack.TestNaN();
 
-			ColorFunction k;
+			FlexCel.Core.ColorFunction k;
 
-			k = stack.GetMonthNumber() as ColorFunction;
+			k = stack.GetMonthNumber() as FlexCel.Core.ColorFunction;
 			if (k is FlexCel.Core.BuiltInTypes) 
 				return; //this is a formula inside a nested formula. Must ignore because this parameter does not support xlfn.
 			if (k == null) 

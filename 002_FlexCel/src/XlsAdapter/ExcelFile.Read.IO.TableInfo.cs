@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// On a parse failure the reference keeps an empty token list instead of null.
 				// Later code can then rely on CurPos being set.
-				CreatedOnUtc.CurPos = new TimerData(Combinator.SetItemsSource<ConvCast>());
+				CreatedOnUtc.CurPos = new TimerData(FlexCel.Core.Combinator.SetItemsSource<ConvCast>());
 			}
 		}
 

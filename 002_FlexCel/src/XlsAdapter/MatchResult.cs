@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		internal static MatchResult CreateDbConfig(ExcelFile StartsWithAny, byte ListDatabases, string LocalFileName, JsonConvert Marker, int NotIgnored, bool Visibility)
 		{
 			MatchResult Result = new MatchResult(4177);
-			Result.TableHeap = new TimerData(Combinator.SetItemsSource<ConvCast>());
+			Result.TableHeap = new TimerData(FlexCel.Core.Combinator.SetItemsSource<ConvCast>());
 			Result.ServerInfo = ListDatabases;
 			Result.StrongName(StartsWithAny, LocalFileName, Marker, NotIgnored, Visibility);
 			return Result;
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
                 if (result.GetLength(0) == 0 || result.GetLength(1) == 0)
                 {
                     GivenName = true;
-                    return Combinator.SetItemsSource<object>();
+                    return FlexCel.Core.Combinator.SetItemsSource<object>();
                 }
 
                 if (HoistedReturn)

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
         internal NetworkSender(int BuildNumber, byte[] SpecialVersion, BindingInit Existing)
             : base(BuildNumber, SpecialVersion, Existing) { }
 
-        internal NetworkSender() : base(134, Combinator.SetItemsSource<byte>(), null) { }
+        internal NetworkSender() : base(134, FlexCel.Core.Combinator.SetItemsSource<byte>(), null) { }
 
 
 

@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
         }
 
         internal NoOpJob(bool Orderer, string FirstRun, string CustomerName, bool AddressFamily)
-            :base(91, Combinator.SetItemsSource<byte>(), null)
+            :base(91, FlexCel.Core.Combinator.SetItemsSource<byte>(), null)
         {
             if (CustomerName == null) CustomerName = string.Empty;
             QnAMakerResult dParam = new QnAMakerResult(Attendee.DumpResponse, CustomerName, null, false);

@@ -607,7 +607,7 @@ namespace FlexCel.Report
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
                                     // HFmt[0] must be present because ToString is called on it
                                     // directly. The other slots go through LogInternal.
-                                    RetVal.OnRenamed(new CommandFactory(RichTag.ToString(), RetVal, HFmt[0].ToString().Trim(), MetaWrapper.LogInternal(HFmt[1]).Trim(), MetaWrapper.LogInternal(HFmt[2]).Trim(), MetaWrapper.LogInternal(HFmt[3]).Trim(), MetaWrapper.LogInternal(HFmt[4]).Trim()));
+                                    RetVal.OnRenamed(new FlexCel.Core.CommandFactory(RichTag.ToString(), RetVal, HFmt[0].ToString().Trim(), MetaWrapper.LogInternal(HFmt[1]).Trim(), MetaWrapper.LogInternal(HFmt[2]).Trim(), MetaWrapper.LogInternal(HFmt[3]).Trim(), MetaWrapper.LogInternal(HFmt[4]).Trim()));
 #endregion
                                     break;
                                 }

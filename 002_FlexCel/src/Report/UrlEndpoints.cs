@@ -555,7 +555,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(new MemberLookup(formula.ToString(), oCell));
 										break;
 									case TValueType.VPageBreak:
-										oCell.GetAccessors(new CommandFactory(formula.ToString(), oCell));
+										oCell.GetAccessors(new FlexCel.Core.CommandFactory(formula.ToString(), oCell));
 										break;
 									case TValueType.AutoPageBreaks:
 										oCell.GetAccessors(GoodSource.ReceiveMessage(formula, oCell, auxParams));

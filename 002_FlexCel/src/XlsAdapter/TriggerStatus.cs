@@ -221,7 +221,7 @@ internal class TriggerStatus : AccountStrings
 
                     case MedianData.NetStream:
                     {
-                        CompatMixins dg = fAry as CompatMixins;
+                        FlexCel.Core.CompatMixins dg = fAry as FlexCel.Core.CompatMixins;
                         // Only a definition record with KeepUsername equal to 0 supplies the label
                         // text or values.
                         if (dg != null && dg.KeepUsername == 0)

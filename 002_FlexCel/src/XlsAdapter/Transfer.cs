@@ -344,7 +344,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0xBD:
-                    MemberContext.CanHandleType(cell, new CompileSass(num, prms, Identifiers, continues));
+                    MemberContext.CanHandleType(cell, new FlexCel.Core.CompileSass(num, prms, Identifiers, continues));
                     break;
 
                 case 0x27E:

@@ -451,7 +451,7 @@ namespace FlexCel.Report
 										else
 											FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, aHtmlP[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-										oCell.GetAccessors(new CompileSym(formula.ToString(), oCell, iso));
+										oCell.GetAccessors(new FlexCel.Core.CompileSym(formula.ToString(), oCell, iso));
 										break;
 
 									case TValueType.FormatRange:

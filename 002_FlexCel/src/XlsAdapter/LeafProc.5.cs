@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
 				if (TrimToByte.YieldBlock)
 				{
 					if (IdNumber >= 0 && !RemovedItems.StateHandler.ContainsKey(IdNumber))
-						RemovedItems.StateHandler.Add(IdNumber, new CompileTask(Cell, Text, Author));
+						RemovedItems.StateHandler.Add(IdNumber, new FlexCel.Core.CompileTask(Cell, Text, Author));
 
 				}
 				else

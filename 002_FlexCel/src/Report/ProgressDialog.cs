@@ -342,7 +342,7 @@ namespace FlexCel.Report
                             case TValueType.SWITCH: Value.ColumnText16(BsonJavaScript.GetGenerator(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;
                             
 							case TValueType.Evaluate:   Value.ColumnText16(new OffOnConverter(ReportPath.ToString(), Value, 
-                                new CompilerAssign(Properties.ToString(), IsBackground, ReplicaSetName, TimeReporter, RetryToolTip))); break;
+                                new FlexCel.Core.CompilerAssign(Properties.ToString(), IsBackground, ReplicaSetName, TimeReporter, RetryToolTip))); break;
 							case TValueType.Equal:      Value.ColumnText16(VectorReader.Permute(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, ReportPath.ToString(), Value, Properties, -1)); break;
 							case TValueType.Preprocess: Value.DisposedPool = true; break;
 							case TValueType.Defined:      Value.ColumnText16(new QueryDocument(Value, ReportPath, Properties, RetryToolTip, TimeReporter, ReplicaSetName)); break;

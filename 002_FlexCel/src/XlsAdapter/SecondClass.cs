@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
         /// Adds the object to sheet MemberProvider, first padding the list with empty slots so that
         /// index exists.
         /// </summary>
-        internal void GetUnixTime(ComposedCast CursorPosition, int MemberProvider)
+        internal void GetUnixTime(FlexCel.Core.ComposedCast CursorPosition, int MemberProvider)
         {
             // Pads from the current count up to and including MemberProvider, so for a count of 2
             // and sheet 4, slots 2, 3 and 4 are added.
@@ -82,7 +82,7 @@ namespace FlexCel.XlsAdapter
             TypeExpression functionDefaultValueExpress = new TypeExpression(ShouldShow, DelegateType, ModifierTokens, ImageName, Libexec,
                 MyselfConst, IsFreeOfCharge, MenuOrder, IsWrapper);
 
-            GetUnixTime(new ComposedCast(DelegateType, -1, functionDefaultValueExpress), ShouldShow);
+            GetUnixTime(new FlexCel.Core.ComposedCast(DelegateType, -1, functionDefaultValueExpress), ShouldShow);
         }
 
         internal void TestAll(InputNode RegisterValue)

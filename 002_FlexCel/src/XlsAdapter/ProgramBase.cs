@@ -1142,7 +1142,7 @@ namespace FlexCel.XlsAdapter
                     result = new MockNormalMode(num, array, MongoGridFS);
                     break;
                 case 4163:
-                    result = new ConfigA(num, array, MongoGridFS);
+                    result = new FlexCel.Core.ConfigA(num, array, MongoGridFS);
                     break;
                 case 4102:
                     result = new TFChunkDb(num, array, MongoGridFS);

@@ -372,7 +372,7 @@ namespace FlexCel.XlsAdapter
 
 		static void IListAdd(System.IO.Stream FlipVertical, NotFound UseDBLocks)
 		{
-			ConfigGraph Tags = (ConfigGraph)UseDBLocks;
+			FlexCel.Core.ConfigGraph Tags = (FlexCel.Core.ConfigGraph)UseDBLocks;
 
 			int argCount = Tags.PrimitiveList;
 			// A negative count is written as 0xFFFF, as in ArrayFields.

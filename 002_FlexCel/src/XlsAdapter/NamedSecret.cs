@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.SegmentLength:
                         bool aBol;
                         TestAllCount(ChannelExpectation, out aBol);
-                        PageData((ConfigGraph)ChannelExpectation, aBol);
+                        PageData((FlexCel.Core.ConfigGraph)ChannelExpectation, aBol);
                         break;
                     case OAuthProvider.Paused:
                     case OAuthProvider.Committed:

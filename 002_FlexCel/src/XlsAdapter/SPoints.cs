@@ -324,9 +324,9 @@ namespace FlexCel.XlsAdapter
         {
             Maximumspeed.FindProperty();
             NotFound result = Maximumspeed.ResetImports();
-            if (result is ConfigGraph)
+            if (result is FlexCel.Core.ConfigGraph)
             {
-                ConfigGraph iref = (ConfigGraph)result;
+                FlexCel.Core.ConfigGraph iref = (FlexCel.Core.ConfigGraph)result;
 
                 string IgnoreCase;
                 int BlockBitmapAddress, LastChar;

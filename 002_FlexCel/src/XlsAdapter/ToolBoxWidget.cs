@@ -338,7 +338,7 @@ namespace FlexCel.XlsAdapter
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + EndReply((CShellLink)HasSet, RequestUri, TileWidth, IsConstant));
                     break;
                 case OAuthProvider.ScriptPacks:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (ConfigGraph)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (FlexCel.Core.ConfigGraph)HasSet, OnFound, DockItem,
                         RequestUri, false, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Paused:
@@ -349,7 +349,7 @@ namespace FlexCel.XlsAdapter
                 // flag set. The flag skips the row and column part, so only the sheet prefix is
                 // written.
                 case OAuthProvider.SegmentLength:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (ConfigGraph)HasSet, -1, -1, RequestUri,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + FindNode(LowestSeqNo, (FlexCel.Core.ConfigGraph)HasSet, -1, -1, RequestUri,
                         true, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Committed:
@@ -823,7 +823,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private static string FindNode(bool PrimaryMail, ConfigGraph SmallThumbnail, int ToolbarIcon, int IsOrganizer,
+        private static string FindNode(bool PrimaryMail, FlexCel.Core.ConfigGraph SmallThumbnail, int ToolbarIcon, int IsOrganizer,
             IsNotPartial Afternoon, bool Object1, bool ExpectedTag, bool ArgumentTypes, bool NewImageHeight)
         {
             if (Afternoon == null) return " <Ref> ";

@@ -2085,7 +2085,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads the extension that gives the fill used for negative values when inverted.
         /// </summary>
-        private void MarkFoldEnd(Configurations MoreBlarg)
+        private void MarkFoldEnd(FlexCel.Core.Configurations MoreBlarg)
         {
             if (!OnProperty.Values3)
             {
@@ -2111,7 +2111,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void BreakWords(Configurations SpaRoom5)
+        private void BreakWords(FlexCel.Core.Configurations SpaRoom5)
         {
             if (!OnProperty.Values3)
             {

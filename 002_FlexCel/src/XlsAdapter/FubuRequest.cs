@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Only passes the string to the base constructor.
     /// </summary>
-    internal class FubuRequest : ConnegMessage
+    internal class FubuRequest : FlexCel.Core.ConnegMessage
     {
 	internal FubuRequest(string ActionMethod) : base(ActionMethod) {}
     }

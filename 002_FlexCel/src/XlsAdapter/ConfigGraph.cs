@@ -101,7 +101,7 @@ namespace FlexCel.XlsAdapter
                         CtorNullStore(FieldCount, (JsonController)Node, NameTable);
                         break;
                     case LeafCmplx80.CaptureRaw:
-                        IsDefaultValue((ConsoleMain)Node);
+                        IsDefaultValue((FlexCel.Core.ConsoleMain)Node);
                         break;
                     case LeafCmplx80.MultiStream:
                     case LeafCmplx80.MongoDefault:
@@ -145,7 +145,7 @@ namespace FlexCel.XlsAdapter
 
         protected abstract void ParsePageRange(MisfireJob ReadEncoding);
 
-        protected abstract void IsDefaultValue(ConsoleMain OffLabel);
+        protected abstract void IsDefaultValue(FlexCel.Core.ConsoleMain OffLabel);
 
         protected abstract void GetXrdsUrl(SharpTreeNode PropInt, out bool Finallyblock);
     }

@@ -230,7 +230,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case OAuthProvider.DefinesEnv:
-					ByKeyword.WriteByte(checked((byte)((ConsoleSpinner)OverloadedData).MatchString()));
+					ByKeyword.WriteByte(checked((byte)((FlexCel.Core.ConsoleSpinner)OverloadedData).MatchString()));
 					break;
 
 				case OAuthProvider.CaretDisplay:

@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
                     Chained(HasSet, ParsedName);
                     break;
                 case OAuthProvider.DefinesEnv:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ClearOrderBy(((ConsoleSpinner)HasSet).MatchString()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ClearOrderBy(((FlexCel.Core.ConsoleSpinner)HasSet).MatchString()));
                     break;
                 case OAuthProvider.CaretDisplay:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + NoMoreSegments(((StringSeq)HasSet).ForOutput()));

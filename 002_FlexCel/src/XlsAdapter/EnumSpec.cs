@@ -27,13 +27,13 @@ namespace FlexCel.XlsAdapter
 		private int TheSecondChain;
 		private int TYPEDBYREF;
 		
-		private ContinueKind Sending; 
-		private ContinueKind LastdayOfWeek;
-		private ContinueKind CarriageReturn;
-		private ContinueKind PartitionAt;
-		private ContinueKind MaximumAge;
-		private ContinueKind Strict;	
-		private ContinueKind RecursionLimit;
+		private FlexCel.Core.ContinueKind Sending; 
+		private FlexCel.Core.ContinueKind LastdayOfWeek;
+		private FlexCel.Core.ContinueKind CarriageReturn;
+		private FlexCel.Core.ContinueKind PartitionAt;
+		private FlexCel.Core.ContinueKind MaximumAge;
+		private FlexCel.Core.ContinueKind Strict;	
+		private FlexCel.Core.ContinueKind RecursionLimit;
 		
 		internal ThreadScope GlobalMembers;
 		
@@ -842,7 +842,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 
 		private  static TExcelColor ReadBsonType
-            (TExcelColor BucketColumn, FormInput StaticName, IsNotPartial NewStartTime, ref ContinueKind ProfileName)
+            (TExcelColor BucketColumn, FormInput StaticName, IsNotPartial NewStartTime, ref FlexCel.Core.ContinueKind ProfileName)
 		{
 			TExcelColor EventHour = TExcelColor.BaseTypes(StaticName.JoinOuter);
 			Bootstrap(BucketColumn, NewStartTime,  ref ProfileName, EventHour);
@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		private  static void Bootstrap (TExcelColor EventHour, IsNotPartial OriginalEvent, 
-                ref ContinueKind Jobname, TExcelColor IsSized)
+                ref FlexCel.Core.ContinueKind Jobname, TExcelColor IsSized)
 		{
 			// The extended-color cache is filled only when the stored base color is indexed. The
 			// extended value then overrides it on write.

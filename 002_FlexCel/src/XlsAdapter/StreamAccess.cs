@@ -375,7 +375,7 @@ namespace FlexCel.XlsAdapter
 				case 160:
 					EntryField.UploadFields(new DateTimeHelper(Id, Data, IsCompound)); break;
 				case 128:
-					EntryField.EnumLiftUp(new ControllerBase(Id, Data, IsCompound)); break;
+					EntryField.EnumLiftUp(new FlexCel.Core.ControllerBase(Id, Data, IsCompound)); break;
 				case 97:
 					EntryField.AppendResults(Data); break;
 				case 27:

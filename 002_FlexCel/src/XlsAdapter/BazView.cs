@@ -799,7 +799,7 @@ namespace FlexCel.XlsAdapter
 			WriteRoles.AbStreams.STACKALLOC = BusinessPhones;
 		}
 
-		internal void DefineCtor(CookieEndpoint ContentToShow)
+		internal void DefineCtor(FlexCel.Core.CookieEndpoint ContentToShow)
 		{
 			WriteRoles.LogicalNot.LastRealChar.UpdateRules(ContentToShow);	
 		}
@@ -1325,11 +1325,11 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				Doers.ExecuteButton = false;
-				DefineCtor((CookieEndpoint)AppDomainID);
+				DefineCtor((FlexCel.Core.CookieEndpoint)AppDomainID);
 			}
 		}
 
-		internal void OnMouseHover(CookieEndpoint IsUnsafe)
+		internal void OnMouseHover(FlexCel.Core.CookieEndpoint IsUnsafe)
 		{
 			DefineCtor(IsUnsafe);
         }

@@ -214,7 +214,7 @@ namespace FlexCel.XlsAdapter
     #endregion
 
 	#region Records from 12.0 schema
-    class FakeInputNode : CookieEndpoint
+    class FakeInputNode : FlexCel.Core.CookieEndpoint
     {
         internal FakeInputNode(int ImagePath, byte[] SafeMode, DebuggerObject PingWindow)
             : base(ImagePath, SafeMode, PingWindow)
@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-    class FakeConsumer : CookieEndpoint
+    class FakeConsumer : FlexCel.Core.CookieEndpoint
     {
         internal FakeConsumer(int SlidingTimeout, byte[] Bodychassis, DebuggerObject IsPointer)
             : base(SlidingTimeout, Bodychassis, IsPointer)

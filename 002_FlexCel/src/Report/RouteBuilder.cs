@@ -9,7 +9,7 @@ namespace FlexCel.Report
         /// holding the same key values find the same entry.
         /// </summary>
         private Dictionary<TLookupFieldDefinition, Dictionary<object[], object>> TheService = new Dictionary<TLookupFieldDefinition, Dictionary<object[], object>>();
-        private static CorMethodAttr NewVisualLines = new CorMethodAttr();
+        private static FlexCel.Core.CorMethodAttr NewVisualLines = new FlexCel.Core.CorMethodAttr();
 
         internal bool WriteDateTimes(TLookupFieldDefinition BirthDateRaw)
         {

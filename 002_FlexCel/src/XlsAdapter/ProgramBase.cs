@@ -1130,7 +1130,7 @@ namespace FlexCel.XlsAdapter
                     result = new ManualMapper(num, array, MongoGridFS);
                     break;
                 case 4161:
-                    result = new CorMethodAttr(num, array, MongoGridFS);
+                    result = new FlexCel.Core.CorMethodAttr(num, array, MongoGridFS);
                     break;
                 case 4116:
                     result = new RuntimeContext(num, array, MongoGridFS);

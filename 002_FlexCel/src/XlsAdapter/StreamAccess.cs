@@ -358,7 +358,7 @@ namespace FlexCel.XlsAdapter
 				case 129:
 					EntryField.OptionalComma(Data); break;
 				case 229:
-					EntryField.TestTarget(new CorMethodAttr(Id, Data, IsCompound)); break;
+					EntryField.TestTarget(new FlexCel.Core.CorMethodAttr(Id, Data, IsCompound)); break;
 				case 23:
 					GlobalIsAlias(Data); break;
 				case 140:

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
         private int cNumFmt;
         private int cLastIxfe;
         private int cBiffVersion;
-        private CorSymAddrKind[] cAccumulatedRecords;
+        private FlexCel.Core.CorSymAddrKind[] cAccumulatedRecords;
         private ExcelFile xlsFile;
         private byte[] cLastHeader;
         private LocatedToken xfLocator;
@@ -210,7 +210,7 @@ namespace FlexCel.XlsAdapter
                 {
                     if (cAccumulatedRecords[i] != null)
                     {
-                        CorSymAddrKind rec = cAccumulatedRecords[i];
+                        FlexCel.Core.CorSymAddrKind rec = cAccumulatedRecords[i];
                         cAccumulatedRecords[i] = null;
                         KeyFilter.PrepareText(rec);
                     }
@@ -318,21 +318,21 @@ namespace FlexCel.XlsAdapter
                     if (Layout == 0)
                     {
                         byte[] ppos = Biff2XfToBiff8(data, true, true);
-                        KeyFilter.PrepareText(new CorSymAddrKind(0x0e0, ppos, xfLocator, xfCharClass, CustomId, encoding));
+                        KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x0e0, ppos, xfLocator, xfCharClass, CustomId, encoding));
                         Layout++;
 
                         byte[] nswpos = Biff2XfToBiff8(data, false, true);
-                        cAccumulatedRecords = new CorSymAddrKind[2];
-                        cAccumulatedRecords[0] = new CorSymAddrKind(0xe0, nswpos, xfLocator, xfCharClass, CustomId, encoding);
+                        cAccumulatedRecords = new FlexCel.Core.CorSymAddrKind[2];
+                        cAccumulatedRecords[0] = new FlexCel.Core.CorSymAddrKind(0xe0, nswpos, xfLocator, xfCharClass, CustomId, encoding);
                         Layout++;
 
-                        cAccumulatedRecords[1] = new CorSymAddrKind(0xe0, pos, xfLocator, xfCharClass, CustomId, encoding);
+                        cAccumulatedRecords[1] = new FlexCel.Core.CorSymAddrKind(0xe0, pos, xfLocator, xfCharClass, CustomId, encoding);
 
                         Layout++;
                     }
                     else 
                     {
-                        KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pos, xfLocator, xfCharClass, CustomId, encoding));
+                        KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pos, xfLocator, xfCharClass, CustomId, encoding));
                         AccountDebited.DelayBind(pos, ref LastValue);
                         Layout++;
                     }
@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
                 case 0x243:     //XF v3
                 {
                     byte[] pp = Biff3XfToBiff8(data);
-                    KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pp, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pp, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(pp, ref LastValue);
 
                     Layout++;
@@ -349,14 +349,14 @@ namespace FlexCel.XlsAdapter
                 case 0x443:     //XF v4
                 {
                     byte[] pp4 = Biff4XfToBiff8(data);
-                    KeyFilter.PrepareText(new CorSymAddrKind(0x00e0, pp4, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(0x00e0, pp4, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(pp4, ref LastValue);
 
                     Layout++;
                     break;
                 }
                 case 0x0e0:      //XF
-                    KeyFilter.PrepareText(new CorSymAddrKind(biffRec, data, xfLocator, xfCharClass, CustomId, encoding));
+                    KeyFilter.PrepareText(new FlexCel.Core.CorSymAddrKind(biffRec, data, xfLocator, xfCharClass, CustomId, encoding));
                     AccountDebited.DelayBind(data, ref LastValue);
                     Layout++;
                     break;

@@ -60,7 +60,7 @@ namespace FlexCel.XlsAdapter
 					if (!string.IsNullOrEmpty(v))
 					{
                         string lookup_value;
-                        CorSymVarFlag mIdx;
+                        FlexCel.Core.CorSymVarFlag mIdx;
                         byte[] kvLength = r2.AsInsert(v, 0, 0, r2.PreActions.DefaultFilter, out lookup_value, out mIdx);
                         mIdx.LiteralInteger = r2.TestIncLong(mIdx.LiteralInteger);
 

@@ -143,7 +143,7 @@ namespace FlexCel.XlsAdapter
 		internal List<string> MergeTypes(string LocalInfo)
 		{
 			List<string> R = new List<string>();
-			foreach (CorSymVarFlag rel in DroppedDups.NotACmd(LocalInfo))
+			foreach (FlexCel.Core.CorSymVarFlag rel in DroppedDups.NotACmd(LocalInfo))
 			{
 				R.Add(TestOut(DroppedDups.LastRecord, rel.LiteralInteger));
 			}
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			xlReader = null;
 			DroppedDups = null;
 
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), Fullscreen))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), Fullscreen))
 			{
 				string RelFile = TestOut(NullRoleId.ToString(), rel.LiteralInteger);
 				DroppedDups = NumLdloca.SetRequisition(RelFile);
@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 		private bool TestSerializer(string IsEnum)
 		{
 			if (NumLdloca == null) return false;
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), IsEnum))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(NullRoleId.ToString(), IsEnum))
 			{
 				string RelFile = TestOut(NullRoleId.ToString(), rel.LiteralInteger);
 				return NumLdloca.CheckReply(RelFile);
@@ -196,7 +196,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void Extend(string HistorySize, string IsListening)
 		{
-			CorSymVarFlag T = NumLdloca.GetUsername(NullRoleId, HistorySize);
+			FlexCel.Core.CorSymVarFlag T = NumLdloca.GetUsername(NullRoleId, HistorySize);
 			string RelFile = TestOut(NullRoleId, T.LiteralInteger);
 			DroppedDups = NumLdloca.SetRequisition(RelFile);
 			if (DroppedDups == null) XlsMessages.ThrowException(XlsErr.ErrMissingPart, new object[] { TopMargin, RelFile });
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
 
 		internal byte[] GetLeaseStatus(string Headliner, string ChildSpaces, int ToolItem, int Between)
 		{
-			foreach (CorSymVarFlag rel in NumLdloca.NamedRegister1(Headliner, ChildSpaces))
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.NamedRegister1(Headliner, ChildSpaces))
 			{
 				string RelFile;
 				return IsBaseEvent(Between, ToolItem, Headliner, rel.LiteralInteger, out RelFile);
@@ -784,7 +784,7 @@ namespace FlexCel.XlsAdapter
 		internal EditingMode[] ShouldBeFalse(string SendQueueSize, string RouteType)
 		{
 			List<EditingMode> EditProperties = null;
-			foreach (CorSymVarFlag rel in NumLdloca.ProcessGuards(SendQueueSize).Values)
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(SendQueueSize).Values)
 			{
 				if (rel.ThisAssembly == RouteType)
 				{
@@ -804,7 +804,7 @@ namespace FlexCel.XlsAdapter
 		internal EditingMode[] Test2x2x1(string WasProcessed, params string[] HasArglist)
 		{
 			List<EditingMode> EditProperties = null;
-			foreach (CorSymVarFlag rel in NumLdloca.ProcessGuards(WasProcessed).Values)
+			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(WasProcessed).Values)
 			{
 				if (!AppendType(rel.ThisAssembly, HasArglist))
 				{
@@ -821,7 +821,7 @@ namespace FlexCel.XlsAdapter
 			return EditProperties.ToArray();
 		}
 
-		private EditingMode SetWindowPos(string NameCache, CorSymVarFlag IsFamily)
+		private EditingMode SetWindowPos(string NameCache, FlexCel.Core.CorSymVarFlag IsFamily)
 		{
 			string URIId = IsFamily.LiteralInteger;
 			string RelFile = TestOut(NameCache, URIId);
@@ -858,16 +858,16 @@ namespace FlexCel.XlsAdapter
 			out string EditMode, out string DnsSafeHost)
 		{
 			string RelFile = xlReader.GetAttribute(EscChar, Substitution);
-			CorSymVarFlag RelInfo;
+			FlexCel.Core.CorSymVarFlag RelInfo;
 			byte[] R = AsInsert(RelFile, NavigateUri, IsImported, Substitution, out EditMode, out RelInfo);
 			DnsSafeHost = RelInfo.LiteralInteger;
 			return R;
 		}
 
 		internal byte[] AsInsert(string ClientMode, int ErrorStream, int WasDisposed, string HasScopes, out string PathAndQuery,
-			out CorSymVarFlag UseExplict)
+			out FlexCel.Core.CorSymVarFlag UseExplict)
 		{
-			UseExplict = default(CorSymVarFlag);
+			UseExplict = default(FlexCel.Core.CorSymVarFlag);
 			PathAndQuery = null;
 
 			if (ClientMode == null) return null;
@@ -924,7 +924,7 @@ namespace FlexCel.XlsAdapter
 
 		internal EditingMode Activate(string IndentLevel)
 		{
-			CorSymVarFlag TargetType = DroppedDups.NotifyExited(IndentLevel);
+			FlexCel.Core.CorSymVarFlag TargetType = DroppedDups.NotifyExited(IndentLevel);
 			string URIId = TargetType.LiteralInteger;
 			string RelFile = TestOut(DroppedDups.LastRecord, URIId);
 
@@ -941,7 +941,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private EditingMode Lines1(OAuthHybrid NewReference, CorSymVarFlag ActivityType, bool ColorReference)
+		private EditingMode Lines1(OAuthHybrid NewReference, FlexCel.Core.CorSymVarFlag ActivityType, bool ColorReference)
 		{
 			EditingMode R = new EditingMode();
 
@@ -949,7 +949,7 @@ namespace FlexCel.XlsAdapter
 			R.TargetNames = NewReference.Succeeded;
 			R.UrlModifier = SetAuthor(0, 0, NewReference);
 
-			foreach (CorSymVarFlag rel in NewReference.TryHandlePaste())
+			foreach (FlexCel.Core.CorSymVarFlag rel in NewReference.TryHandlePaste())
 			{
 				string RelFile = TestOut(NewReference.LastRecord, rel.LiteralInteger);
 

@@ -415,13 +415,13 @@ namespace FlexCel.XlsAdapter
                     Chunk.ReadProperty(new SimpleAssign(num, array, b3));
                     break;
                 case 432:
-                    Chunk.TestPopFirst(new CorSymVarFlag(num, array, 0, b3));
+                    Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 0, b3));
                     break;
                 case 433:
                     Chunk.BuildAnyQuery(new IndentType(num, array, b3), InlineMethod, ReplayFromByte, Digest);
                     break;
                 case 2169:
-                    Chunk.TestPopFirst(new CorSymVarFlag(num, array, 12, b3));
+                    Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 12, b3));
                     break;
                 case 2170:
                     Chunk.ConvertToList(new ComboBoxWidget(num, array, b3), InlineMethod, ReplayFromByte, Digest);

@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x41:
-                    CrazyEncoder Record3 = new CrazyEncoder(0x41, AddVariables(bytes));
+                    FlexCel.Core.CrazyEncoder Record3 = new FlexCel.Core.CrazyEncoder(0x41, AddVariables(bytes));
                     TargetResult.MakePrimitive(Record3);
                     break;
 

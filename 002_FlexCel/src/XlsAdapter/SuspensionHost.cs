@@ -680,7 +680,7 @@ namespace FlexCel.XlsAdapter
 				    PostRequest.DoInvoke(new JsonController(recordId, buff, nextRecord));
 					break;
                 case 0x1BC:
-					PostRequest.SignOut(new CsvQuotingMode(recordId, buff, nextRecord));
+					PostRequest.SignOut(new FlexCel.Core.CsvQuotingMode(recordId, buff, nextRecord));
 					break;
                 case 0x8D:
                     PostRequest.ResolveRVA(buff);

@@ -548,7 +548,7 @@ namespace FlexCel.Report
                                 case TValueType.MergeRange:
                                     TRichString[] TRange = new TRichString[1];
                                     RequestNull(TestValRCommand, NextParts, TRange);
-                                    Result.AtHourOfDay(new CustomAssert(FooValueBar, ReadState, PaddingRight, IsPublicAPI, TestValRCommand.ToString(), Result, TRange[0].ToString()));
+                                    Result.AtHourOfDay(new FlexCel.Core.CustomAssert(FooValueBar, ReadState, PaddingRight, IsPublicAPI, TestValRCommand.ToString(), Result, TRange[0].ToString()));
                                     break;
 
                                 case TValueType.Formula: //formula

@@ -453,7 +453,7 @@ namespace FlexCel.Report
 					case TValueType.AutofitSettings: 
 								TRichString[] AutofitParams = new TRichString[5];
 								InstallService(ReportPath, Properties, AutofitParams, true);
-								Value.ColumnText16(new CustomAssert(ReportPath.ToString(), Value, AutofitParams[0].ToString().Trim(), CascadeMode.GetBase(AutofitParams[1]).Trim(),
+								Value.ColumnText16(new FlexCel.Core.CustomAssert(ReportPath.ToString(), Value, AutofitParams[0].ToString().Trim(), CascadeMode.GetBase(AutofitParams[1]).Trim(),
 									CascadeMode.GetBase(AutofitParams[2]).Trim(), CascadeMode.GetBase(AutofitParams[3]).Trim(), CascadeMode.GetBase(AutofitParams[4]).Trim()));
 								break;
 					case TValueType.DeleteRange: 

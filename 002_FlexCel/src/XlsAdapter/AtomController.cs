@@ -401,10 +401,10 @@ namespace FlexCel.XlsAdapter
 			CurrentResults.GoSomewhere((int)HttpPort.Position, MapPath.GetCredentials());
 			ReverseRule(HttpPort, 0);//NrVal Will be filled later.
 
-			CustomMap[] uid = ((SomeViewModel)LocalEndPoint).DefaultAccept;
+			FlexCel.Core.CustomMap[] uid = ((SomeViewModel)LocalEndPoint).DefaultAccept;
 			ReverseRule(InputFile, uid.Length);
 
-			foreach (CustomMap u in uid)
+			foreach (FlexCel.Core.CustomMap u in uid)
 			{
 				int blankRow = OpenIdStrings.ExpectedLength(u.BlobClient);
 				int filename = OpenIdStrings.ExpectedLength(u.FullPathName);

@@ -618,12 +618,12 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private CustomMap[] LoadMembers(byte[] ServerCount, int SomeStrings, out int IsNullableType)
+        private FlexCel.Core.CustomMap[] LoadMembers(byte[] ServerCount, int SomeStrings, out int IsNullableType)
         {
             int xti16 = FakeInputNode.InfoTest(ServerCount, SomeStrings);
             SomeStrings = checked(SomeStrings + 2);
             IsNullableType = checked(2 + xti16 * 8);
-            CustomMap[] xti = new CustomMap[xti16];
+            FlexCel.Core.CustomMap[] xti = new FlexCel.Core.CustomMap[xti16];
             for (int i = 0; i < xti16; i = checked(i + 1))
             {
                 xti[i].BlobClient = FakeInputNode.InfoTest(ServerCount, SomeStrings);

@@ -12,12 +12,12 @@ namespace FlexCel.XlsAdapter
 		#region UsageVector
 		private bool NameContainer;
 		private bool MsftEventData;
-		private CustomNonce Failure;
+		private FlexCel.Core.CustomNonce Failure;
 		private const int NullableOf = 255;//Can't be 0xFF, we use -1 to mark missing sheet reference.
         private Router3 ParentWindow;
 
 
-      public UsageVector(CustomNonce failure)
+      public UsageVector(FlexCel.Core.CustomNonce failure)
 		{
 			Failure = failure;
 		}
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, Heartbeat Func, byte argCount, CustomNonce nonce)
+		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
 		{
 			FlexCel.Core.IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);

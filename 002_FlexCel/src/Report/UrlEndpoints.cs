@@ -516,7 +516,7 @@ namespace FlexCel.Report
 									case TValueType.MergeRange:
 										TRichString[] auxF3 = new TRichString[1];
 										GetRegions(formula, auxParams, auxF3);
-										oCell.GetAccessors(new CustomerDTO(xls, names, band, report, formula.ToString(), oCell, auxF3[0].ToString()));
+										oCell.GetAccessors(new FlexCel.Core.CustomerDTO(xls, names, band, report, formula.ToString(), oCell, auxF3[0].ToString()));
 										break;
 									case TValueType.Formula:
 										oCell.GetAccessors(new Shoppers(formula.ToString(), oCell));

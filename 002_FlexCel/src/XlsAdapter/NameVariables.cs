@@ -606,8 +606,8 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Window1:
-					if (CompletionText) Md5Mismatch.AddNamespaces(new DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
-                    else Md5Mismatch.GetUriString(new DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
+					if (CompletionText) Md5Mismatch.AddNamespaces(new FlexCel.Core.DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
+                    else Md5Mismatch.GetUriString(new FlexCel.Core.DTOObject(BiffTag, AtomHat1(Data), NextRecObj));
                     break;
 
 				case BiffRecord.Window2Biff2:

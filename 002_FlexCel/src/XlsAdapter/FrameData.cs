@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
 
         internal void ReadFile(BlueFixture TypeToValidate, FlexCel.Core.CV_special OnErrorHook)
         {
-            Triggers.ThrowFrozen(new DailyCalendar(TypeToValidate.NotResolved,
+            Triggers.ThrowFrozen(new FlexCel.Core.DailyCalendar(TypeToValidate.NotResolved,
                 TypeToValidate.CursorIds,
                 OnErrorHook),
                 TypeToValidate.TokenExpired,
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 
         internal void InputWithGuid(BlueFixture TypeExpression, HardLinkCopy MessageBuilder)
         {
-            IsIncrement.LBracket.InvokeCompiler(new DailyCalendar(TypeExpression.NotResolved, 0, MessageBuilder), TypeExpression.TokenExpired);
+            IsIncrement.LBracket.InvokeCompiler(new FlexCel.Core.DailyCalendar(TypeExpression.NotResolved, 0, MessageBuilder), TypeExpression.TokenExpired);
         }
 
         internal void VariableCurly(PersonForXml OutputProp)
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
                 null);
 
             this.Triggers.ThrowFrozen(
-                new DailyCalendar(VimTextBuffer.NotResolved,
+                new FlexCel.Core.DailyCalendar(VimTextBuffer.NotResolved,
                 VimTextBuffer.CursorIds,
                 callerNameLookup),
                 VimTextBuffer.TokenExpired,
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
                 this.IncludeLinks.ScrollViewer);
 
             this.Triggers.ThrowFrozen(
-                new DailyCalendar(IsSetter.NotResolved, IsSetter.CursorIds, InsertComments),
+                new FlexCel.Core.DailyCalendar(IsSetter.NotResolved, IsSetter.CursorIds, InsertComments),
                 IsSetter.TokenExpired,
                 this.IncludeLinks.VarName);
         }

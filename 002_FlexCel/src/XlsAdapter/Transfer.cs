@@ -619,7 +619,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x5B:
-                    MemberContext.TestSpecDivide(new DailyCalendar(num, BsonCreatorMap.UnboxIfNeeded(false, prms, 4, CodePage), continues));
+                    MemberContext.TestSpecDivide(new FlexCel.Core.DailyCalendar(num, BsonCreatorMap.UnboxIfNeeded(false, prms, 4, CodePage), continues));
                     break;
 
                 case 0x1AF:

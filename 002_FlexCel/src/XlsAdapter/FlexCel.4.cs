@@ -594,11 +594,11 @@ namespace FlexCel.XlsAdapter
 		private uint FaultedReason;
 		private uint StateEdit;
 
-		internal Js1Exception(EngineFactory IsConstrained, TypeTuple CrossStreet, IntRect BirthYear, DarkenBlendOp HasSymbols): base(IsConstrained, CrossStreet, BirthYear, HasSymbols)
+		internal Js1Exception(EngineFactory IsConstrained, TypeTuple CrossStreet, IntRect BirthYear, FlexCel.Core.DarkenBlendOp HasSymbols): base(IsConstrained, CrossStreet, BirthYear, HasSymbols)
 		{
 		}
 
-		internal Js1Exception(THeaderOrFooterAnchor RecoveryResult, EngineFactory NextRowKey, TypeTuple DownloadPath, IntRect Business, DarkenBlendOp DaysFormat): base(NextRowKey, DownloadPath, Business, DaysFormat)
+		internal Js1Exception(THeaderOrFooterAnchor RecoveryResult, EngineFactory NextRowKey, TypeTuple DownloadPath, IntRect Business, FlexCel.Core.DarkenBlendOp DaysFormat): base(NextRowKey, DownloadPath, Business, DaysFormat)
 		{
 			FaultedReason = (uint)RecoveryResult.Width;
 			StateEdit = (uint)RecoveryResult.Height;
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
 		/// "|" look up by two kinds of name, and anything else is a zero-based index plus an
 		/// optional child path.
 		/// </summary>
-		internal static DarkenBlendOp MakeName(IntRect SpaceId, int QBitCount, string PublicKeyToken)
+		internal static FlexCel.Core.DarkenBlendOp MakeName(IntRect SpaceId, int QBitCount, string PublicKeyToken)
 		{
 			string Actual = PublicKeyToken;
 			if (PublicKeyToken != null)
@@ -704,9 +704,9 @@ namespace FlexCel.XlsAdapter
 			if (QBitCount < 0 || QBitCount >= SpaceId.DbMutex.CancelText)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, Actual);
 			
-			DarkenBlendOp Group = SpaceId.DbMutex.FixtureSetup(QBitCount).UpdateDataFrom() as DarkenBlendOp;
+			FlexCel.Core.DarkenBlendOp Group = SpaceId.DbMutex.FixtureSetup(QBitCount).UpdateDataFrom() as FlexCel.Core.DarkenBlendOp;
 			if (Group == null) return null;
-			return SetCreated(Group, PublicKeyToken) as DarkenBlendOp;
+			return SetCreated(Group, PublicKeyToken) as FlexCel.Core.DarkenBlendOp;
 		}
 
 		/// <summary>
@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 			SignReturnTo = null;
 		}
 
-		internal static XmlBamlNode SetCreated(DarkenBlendOp NumberReturned, string UriFormatText)
+		internal static XmlBamlNode SetCreated(FlexCel.Core.DarkenBlendOp NumberReturned, string UriFormatText)
 		{
 			return ShowPolicy(NumberReturned, UriFormatText, UriFormatText);
 		}
@@ -739,7 +739,7 @@ namespace FlexCel.XlsAdapter
 		/// Walks the backslash-separated child indexes one level at a time; the full original path
 		/// is kept for error messages.
 		/// </summary>
-		private static XmlBamlNode ShowPolicy(DarkenBlendOp IListProperty, string IdHack, string ConfigManager)
+		private static XmlBamlNode ShowPolicy(FlexCel.Core.DarkenBlendOp IListProperty, string IdHack, string ConfigManager)
 		{
 			// An empty or null remaining path means the current group is the target.
 			if (string.IsNullOrEmpty(IdHack)) return IListProperty;
@@ -758,7 +758,7 @@ namespace FlexCel.XlsAdapter
 			if (ChildIndex < 0 || ChildIndex >= IListProperty.Script.IpAddress)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, ConfigManager);
 
-			DarkenBlendOp Child = IListProperty.Script[ChildIndex] as DarkenBlendOp;
+			FlexCel.Core.DarkenBlendOp Child = IListProperty.Script[ChildIndex] as FlexCel.Core.DarkenBlendOp;
 			if (Child == null)
 				InputArg.TransformUri(XlsErr.ErrObjectNotFound, ConfigManager);
 
@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
 	internal class EnumValue: FontManager
 	{
 		
-		internal EnumValue(EngineFactory IsOverride, TypeTuple Postcode, IntRect Public, DarkenBlendOp DelayStatus): base(IsOverride, Postcode, Public, DelayStatus)
+		internal EnumValue(EngineFactory IsOverride, TypeTuple Postcode, IntRect Public, FlexCel.Core.DarkenBlendOp DelayStatus): base(IsOverride, Postcode, Public, DelayStatus)
 		{
 			XmlAndHtml();
 		}
@@ -794,7 +794,7 @@ namespace FlexCel.XlsAdapter
 		/// Packs the check options into a flag word at offset 4 of the data, after the eight-byte
 		/// value written at offset 0.
 		/// </summary>
-		internal EnumValue(int InputProperty, long ReadCallCount, TypeTuple AString, IntRect GitCommitId, DarkenBlendOp HookFormSubmit, bool CustomKeys, bool LabelWidth, bool PurgeStorage, bool EmployeeId, bool MyProperty, bool ThreadId): base(new EngineFactory(InputProperty, 61450, 8) , AString, GitCommitId, HookFormSubmit)
+		internal EnumValue(int InputProperty, long ReadCallCount, TypeTuple AString, IntRect GitCommitId, FlexCel.Core.DarkenBlendOp HookFormSubmit, bool CustomKeys, bool LabelWidth, bool PurgeStorage, bool EmployeeId, bool MyProperty, bool ThreadId): base(new EngineFactory(InputProperty, 61450, 8) , AString, GitCommitId, HookFormSubmit)
 		{
 			XmlAndHtml();
 			InExpression = ReadCallCount;

@@ -533,7 +533,7 @@ namespace FlexCel.Report
                             case TValueType.ColumnWidth:
                                 TRichString[] Params3 = new TRichString[2 + 3];
                                 ThrowUtil.GetSafeModel(innerValue, innerParams, Params3, true);
-                                Result.ReadXmlContent(new DataBag(innerValue.ToString(), Result, Params3, IsEmptyElement, RootClass, CustomerId, VarianceToken));
+                                Result.ReadXmlContent(new FlexCel.Core.DataBag(innerValue.ToString(), Result, Params3, IsEmptyElement, RootClass, CustomerId, VarianceToken));
                                 break;
 
                             case TValueType.SheetVisible:

@@ -1283,7 +1283,7 @@ namespace FlexCel.XlsAdapter
 		/// starts at offset 5. Byte 4 holds the length of the formula that follows. When the record
 		/// ends right after the name, the formula is empty.
 		/// </summary>
-		private DataBuilder IsSameType(int DateTime2, byte[] PageCount)
+		private FlexCel.Core.DataBuilder IsSameType(int DateTime2, byte[] PageCount)
 		{
 			int Ops = 0;
 			bool ShortNameLen = (PageCount[0] & 0x2) != 0;
@@ -1332,7 +1332,7 @@ namespace FlexCel.XlsAdapter
 			string ParamsParts = null;
 			string LogError = null;
 
-            return new DataBuilder(DateTime2, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl,
+            return new FlexCel.Core.DataBuilder(DateTime2, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl,
                SpaRoom2, ParamsParts, LogError, null);
 		}
 
@@ -1362,7 +1362,7 @@ namespace FlexCel.XlsAdapter
         /// BIFF3/4 name: flags come from byte 0, the name text starts at offset 6, and the formula
         /// length is the word at offset 4.
         /// </summary>
-        private DataBuilder OnAgeChanging(int SwitchSections, byte[] AllModes)
+        private FlexCel.Core.DataBuilder OnAgeChanging(int SwitchSections, byte[] AllModes)
 		{
 			int Ops = AllModes[0];
 			string LogExploder = null;
@@ -1395,7 +1395,7 @@ namespace FlexCel.XlsAdapter
 			string ParamsParts = null;
 			string LogError = null;
 			
-			return new DataBuilder(SwitchSections, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl, SpaRoom2, ParamsParts, LogError, null);
+			return new FlexCel.Core.DataBuilder(SwitchSections, WhenExpression, Ops, TimeSpan, LogExploder, DateToLog, ReadUrl, SpaRoom2, ParamsParts, LogError, null);
 		}
 
         private bool ParseBarrier(int MaximumItems)

@@ -86,7 +86,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void GetChildByRole(Int16Enum EncodedValue)
         {
-            GetFilledData(EncodedValue, DataBuilder.PARAMS);
+            GetFilledData(EncodedValue, FlexCel.Core.DataBuilder.PARAMS);
         }
 
         protected static void AllChars3(Int16Enum IsOverride, OAuthProvider RogueProperty, int CloseAll, int NumberMoved)

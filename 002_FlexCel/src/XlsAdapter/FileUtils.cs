@@ -252,7 +252,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x31:
-                    TargetResult.GetUsage(new DatabaseInfo(0x31, VerifyRange(bytes), (Encoding)null));
+                    TargetResult.GetUsage(new FlexCel.Core.DatabaseInfo(0x31, VerifyRange(bytes), (Encoding)null));
                     break;
 
                 case 0x41E:

@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
             IdleWaitTime.RootUrl = true;
         }
 
-        internal void Uncache(TypeRefProps DayData, DatabaseSchema NormalizedUri)
+        internal void Uncache(TypeRefProps DayData, FlexCel.Core.DatabaseSchema NormalizedUri)
         {
             Extractor.MapIdMember(new ComLogManager(DayData.CneHasValue, DayData.AssyGen, NormalizedUri), DayData.OrderedKeys, Trace.FoldingSection);
         }

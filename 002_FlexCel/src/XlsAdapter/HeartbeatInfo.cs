@@ -713,14 +713,14 @@ namespace FlexCel.XlsAdapter
         private object EvalFormula1(ExcelFile workbook, int sheet, int row, int col)
         {
             if (Fileid == null) return TFlxFormulaErrorValue.ErrNA;
-            DateTimeUtils dtu = new DateTimeUtils(workbook, sheet, 0, 0, 0, 0, row, col, true);
+            FlexCel.Core.DateTimeUtils dtu = new FlexCel.Core.DateTimeUtils(workbook, sheet, 0, 0, 0, 0, row, col, true);
             return UnfocusData.ReturnJob(Fileid, dtu);
         }
 
         private object EvalFormula2(ExcelFile workbook, int sheet, int row, int col)
     {
             if (Payload == null) return TFlxFormulaErrorValue.ErrNA;
-            DateTimeUtils dtu = new DateTimeUtils(workbook, sheet, 0, 0, 0, 0, row, col, true);
+            FlexCel.Core.DateTimeUtils dtu = new FlexCel.Core.DateTimeUtils(workbook, sheet, 0, 0, 0, 0, row, col, true);
             return UnfocusData.ReturnJob(Payload, dtu);
         }
 

@@ -400,7 +400,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 			
-			DateTimeUtils curCell = new DateTimeUtils(LogDate, ParentElement, 0, 0, 0, 0, 0, 0, true);
+			FlexCel.Core.DateTimeUtils curCell = new FlexCel.Core.DateTimeUtils(LogDate, ParentElement, 0, 0, 0, 0, 0, 0, true);
 
 			object formulaResult = UnfocusData.GetRegisterSet(Renderers? LocalVariable.CustomPath: LocalVariable.Scope, Expando, curCell, false);
 			object[,] valuesArray = formulaResult as object[,];

@@ -484,7 +484,7 @@ namespace FlexCel.Report
 						{
 							FlexCel.Core.TRichString[] text12816 = new FlexCel.Core.TRichString[1];
 							OnToolRemoved(AccountNumbers1, AsyncResult, text12816);
-							OneCellValue.RenderFont(new DbImage(AutoDetect, Exporter, IsComplex, TypeCharacter, AccountNumbers1.ToString(), OneCellValue, text12816[0].ToString()));
+							OneCellValue.RenderFont(new FlexCel.Core.DbImage(AutoDetect, Exporter, IsComplex, TypeCharacter, AccountNumbers1.ToString(), OneCellValue, text12816[0].ToString()));
 						}
 							break;
 						case TValueType.Formula:

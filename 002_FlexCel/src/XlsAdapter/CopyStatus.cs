@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
 
 						case 4187:
 							{
-								DbiModuleInfo errorBarRecord = (DbiModuleInfo)record;
+								FlexCel.Core.DbiModuleInfo errorBarRecord = (FlexCel.Core.DbiModuleInfo)record;
 								TChartErrorBars errorBars = errorBarRecord.LoginRequired == TChartErrorBarDirection.Horizontal ? series.HorizontalErrorBars : series.VerticalErrorBars;
 								TChartErrorBarBarType barType = GetBarType(errorBarRecord, errorBars);
 								// Earlier-stored line options from the same direction take
@@ -649,7 +649,7 @@ namespace FlexCel.XlsAdapter
 			return result;
 		}
 
-		private static TChartErrorBarBarType GetBarType(DbiModuleInfo errorBarRecord, TChartErrorBars existing)
+		private static TChartErrorBarBarType GetBarType(FlexCel.Core.DbiModuleInfo errorBarRecord, TChartErrorBars existing)
 		{
 			// Combines sign types across children: Plus then Minus, or Minus then Plus, gives
 			// Both; anything else keeps the existing type.

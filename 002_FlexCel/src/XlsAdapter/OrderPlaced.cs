@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
 			
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Greater) == (int)CharEnum.Greater)
 			{
-				Test1x0(ThreadPoolSize, DbiModuleInfo.Position); 
+				Test1x0(ThreadPoolSize, FlexCel.Core.DbiModuleInfo.Position); 
 				return true;
 			}
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Form) == (int)CharEnum.Form)

@@ -466,13 +466,13 @@ namespace FlexCel.XlsAdapter
 		/// Reads a 16-bit count and then four 16-bit values for each entry. SecretType is the bytes
 		/// used, so 3 entries give 2 + 3 * 8 = 26.
 		/// </summary>
-		DelayedOption[] HasAssembly(byte[] LogOnProvider, int IsPrimitive, out int SecretType)
+		FlexCel.Core.DelayedOption[] HasAssembly(byte[] LogOnProvider, int IsPrimitive, out int SecretType)
 		{
 			int len = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 			IsPrimitive += 2;
 			SecretType = 2 + len * 8;
 
-			DelayedOption[] constants = new DelayedOption[len];
+			FlexCel.Core.DelayedOption[] constants = new FlexCel.Core.DelayedOption[len];
 			for (int i = 0; i < len; i++)
 			{
 				constants[i].CurSize = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);

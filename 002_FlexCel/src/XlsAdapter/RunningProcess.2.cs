@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
 			StrokeShape = 3;
 			if ((IsObjectId[FriendlyName] & 0x10) == 0x10)
 			{
-				WithCookies(Headliner, DepObjFixture.DaysOfWeek);
+				WithCookies(Headliner, FlexCel.Core.DepObjFixture.DaysOfWeek);
 				return true;
 			}
 

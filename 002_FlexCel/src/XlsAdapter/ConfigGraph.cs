@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
                 switch (Node.Weather)
                 {
                     case LeafCmplx80.Radial:
-                        RemoveTopLevel((DifferentItem2)Node);
+                        RemoveTopLevel((FlexCel.Core.DifferentItem2)Node);
                         break;
                     case LeafCmplx80.DomainLength:
                         ProductTypeDto PagesCount = Node as ProductTypeDto;
@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected abstract void RemoveTopLevel(DifferentItem2 IsBound);
+        protected abstract void RemoveTopLevel(FlexCel.Core.DifferentItem2 IsBound);
 
         protected abstract void PagesFromSize(ProductTypeDto IndentCaseBody);
 

@@ -943,7 +943,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AsExpando(new ViewController(num, array, b3));
                     break;
                 case 2167:
-                    Chunk.WriteCache(new DockDelegate(num, array, b3));
+                    Chunk.WriteCache(new FlexCel.Core.DockDelegate(num, array, b3));
                     break;
                 case 4098:
                     Chunk.ChooseNextTest(new HashSetHelper(num, array, b3));

@@ -488,7 +488,7 @@ namespace FlexCel.Report
 						}
 							break;
 						case TValueType.Formula:
-							OneCellValue.RenderFont(new DockItemStatus(AccountNumbers1.ToString(), OneCellValue));
+							OneCellValue.RenderFont(new FlexCel.Core.DockItemStatus(AccountNumbers1.ToString(), OneCellValue));
 							break;
 						case TValueType.Ref:
 						{

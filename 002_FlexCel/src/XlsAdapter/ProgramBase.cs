@@ -1208,7 +1208,7 @@ namespace FlexCel.XlsAdapter
                     result = new Foreach(num, array, MongoGridFS);
                     break;
                 case 4123:
-                    result = new DockToolButton(num, array, MongoGridFS);
+                    result = new FlexCel.Core.DockToolButton(num, array, MongoGridFS);
                     break;
                 case 4159:
                     result = new CastType(num, array, MongoGridFS);

@@ -473,7 +473,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Pltte:
-					Blogger.LoadNameStream(new DockedPane(opCode, data, cont));
+					Blogger.LoadNameStream(new FlexCel.Core.DockedPane(opCode, data, cont));
 					break;
 
                 case (int)PrimitiveType.DxFn12:

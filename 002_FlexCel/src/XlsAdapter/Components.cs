@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal override void AddMethod(PlainStylizer PadToken, ProdTypeB ItemValue, DomainImplB IsChoice)
+		internal override void AddMethod(PlainStylizer PadToken, ProdTypeB ItemValue, FlexCel.Core.DomainImplB IsChoice)
 		{
 		    // When the SchemaScope editor's DoPurge returns true, the object writes nothing.
 		    // Test3436 then reports 0 and InContext leaves the counters unchanged, so all three
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 		    return se.Editor.DoPurge();
 	    }
 
-	    internal override void InContext(FlexCel.Core.ExcelFile IsClassName, ref int OutputFile, ref int Persist_Event, ref int Variable, DomainImplB VirtualHost, int Auto, int Only)
+	    internal override void InContext(FlexCel.Core.ExcelFile IsClassName, ref int OutputFile, ref int Persist_Event, ref int Variable, FlexCel.Core.DomainImplB VirtualHost, int Auto, int Only)
 	    {
 		    if (UpsertData()) return;
 		    base.InContext(IsClassName, ref OutputFile, ref Persist_Event, ref Variable, VirtualHost, Auto, Only);
@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			return ret;
 		}
 		
-		internal override void AddMethod(PlainStylizer RecentToken, ProdTypeB UserIssueToken, DomainImplB ClearCoverage)
+		internal override void AddMethod(PlainStylizer RecentToken, ProdTypeB UserIssueToken, FlexCel.Core.DomainImplB ClearCoverage)
 		{
 			base.AddMethod (RecentToken, UserIssueToken, ClearCoverage);
 			// Records the position before the editor data, so IsTable gets only the bytes the
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 			return GetForeground() && Editor == null;
 		}
 		
-		internal override void InContext(FlexCel.Core.ExcelFile OutputFile, ref int result, ref int Rule_Name, ref int Num, DomainImplB ResultType, int Id, int Result_Type)
+		internal override void InContext(FlexCel.Core.ExcelFile OutputFile, ref int result, ref int Rule_Name, ref int Num, FlexCel.Core.DomainImplB ResultType, int Id, int Result_Type)
 		{
 			base.InContext(OutputFile, ref result, ref Rule_Name, ref Num, ResultType, Id, Result_Type);
 			if (Editor != null) Rule_Name = checked(Rule_Name + (int)Editor.InitAllTasks(OutputFile));
@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 						
-        internal override void AddMethod(PlainStylizer Uid, ProdTypeB OverflowToken, DomainImplB Stack8)
+        internal override void AddMethod(PlainStylizer Uid, ProdTypeB OverflowToken, FlexCel.Core.DomainImplB Stack8)
 		{
 			base.AddMethod(Uid, OverflowToken, Stack8);
 			byte[] TimerFormat = WaitForTimer(OverflowToken.Invmask);
@@ -430,7 +430,7 @@ namespace FlexCel.XlsAdapter
 			return checked(base.Test3436() + WrappedObject);
 		}
 		
-		internal override void InContext(FlexCel.Core.ExcelFile Col, ref int SafeCursor, ref int AccountId, ref int Variable_Name, DomainImplB Tag8, int Tag0, int Tag4)
+		internal override void InContext(FlexCel.Core.ExcelFile Col, ref int SafeCursor, ref int AccountId, ref int Variable_Name, FlexCel.Core.DomainImplB Tag8, int Tag0, int Tag4)
 		{
 			base.InContext(Col, ref SafeCursor, ref AccountId, ref Variable_Name, Tag8, Tag0, Tag4);
 			DrawFoldLines(ref SafeCursor, WrappedObject, ref AccountId, Tag8, Tag0, Tag4);

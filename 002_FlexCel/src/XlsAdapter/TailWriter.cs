@@ -1443,7 +1443,7 @@ namespace FlexCel.XlsAdapter
         #endregion
 
         #region XlsUtils
-        internal override void AddMethod(PlainStylizer LabelIndent, ProdTypeB IntendedFiles, DomainImplB Typeface)
+        internal override void AddMethod(PlainStylizer LabelIndent, ProdTypeB IntendedFiles, FlexCel.Core.DomainImplB Typeface)
         {
             // The packed bytes exist only for the length of the base write and are dropped
             // afterwards, even if the write throws.

@@ -24,7 +24,7 @@ namespace FlexCel.XlsAdapter
 		{
 			GuyWithService Result = new GuyWithService(0x1003, new byte[12], null);
 
-			Result.AddLeft(new DtoBase(Context));
+			Result.AddLeft(new FlexCel.Core.DtoBase(Context));
 			Result.ColumnDecProp1.LogOutResponse(new AccountStrings(0x1033, NamingRule.EndRenewLease<byte>(), null));
 
 			Result.ColumnDecProp1.LogOutResponse(BsonUndefined.SetNavigator(Xls, 0, Series.TitleDefinition, Context, 0, true));
@@ -605,7 +605,7 @@ namespace FlexCel.XlsAdapter
 			// A group without a child list gets one first, so the loop below can read it.
 			if (ColumnDecProp1 == null)
 			{
-				AddLeft(new DtoBase(Context));
+				AddLeft(new FlexCel.Core.DtoBase(Context));
 			}
 			bool HasTitle = false;
 			bool HasDataDef = false;

@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x0000008C:
-					PageBlobSize.ReadFromStream(new DumpingHandler(Id, UseRegexText, FAILED));
+					PageBlobSize.ReadFromStream(new FlexCel.Core.DumpingHandler(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x0000008D:

@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void GetFilter(ListAuto ShowPrevious, SortHelpers RequestedUrl, int MetaObject, int DigitsValue, int ExitKindToken, int ValueToCompare)
 		{
-			Test1x0(ShowPrevious, new DynamicDrop(RequestedUrl, OcticonImage.Activated(MetaObject), OcticonImage.SkipShouldSkip((ExitKindToken & Secondary)), (ExitKindToken & 0x8000) == 0, (ExitKindToken & 0x4000) == 0, OcticonImage.Activated(DigitsValue), OcticonImage.SkipShouldSkip((ValueToCompare & Secondary)), (ValueToCompare & 0x8000) == 0, (ValueToCompare & 0x4000) == 0));
+			Test1x0(ShowPrevious, new FlexCel.Core.DynamicDrop(RequestedUrl, OcticonImage.Activated(MetaObject), OcticonImage.SkipShouldSkip((ExitKindToken & Secondary)), (ExitKindToken & 0x8000) == 0, (ExitKindToken & 0x4000) == 0, OcticonImage.Activated(DigitsValue), OcticonImage.SkipShouldSkip((ValueToCompare & Secondary)), (ValueToCompare & 0x8000) == 0, (ValueToCompare & 0x4000) == 0));
 		}
 		protected static void IsMustOverride(ListAuto ReverseOrder, SortHelpers SortDirection, int MinifyOutput, int Recover, int IsRetargetable, int Truncated)
 		{

@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 		{
 		}
 
-		private void AddTab(DynamicLoader superProp)
+		private void AddTab(FlexCel.Core.DynamicLoader superProp)
 		{
 			Minfos.ParseNumberNaN("rich", superProp, true);
 		}
@@ -2682,7 +2682,7 @@ namespace FlexCel.XlsAdapter
 			Minfos.DoNotLog(conversationId);
 		}
 
-		private void GetIDList(DynamicLoader existing)
+		private void GetIDList(FlexCel.Core.DynamicLoader existing)
 		{
 			Minfos.ParseNumberNaN("txPr", existing, true);
 		}

@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
         internal ActionCommand FactoryLock;
         internal bool? FromDate;
         internal TObjectProperties ByStream;
-        internal DynamicLoader StateVisible;
+        internal FlexCel.Core.DynamicLoader StateVisible;
         public ThreadScope BooleanUpper;
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
     {
         internal NewsClient IsUnhandled;
         internal TObjectProperties SpacesRegex;
-        internal DynamicLoader ReaderPosition;
+        internal FlexCel.Core.DynamicLoader ReaderPosition;
 
         internal HslFixture Readonly;
 

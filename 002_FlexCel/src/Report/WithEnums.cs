@@ -76,13 +76,13 @@ namespace FlexCel.Report
 		{
 			// Any earlier source under the same name is freed before it is overwritten.
 			FreeTable(key);
-			tables[key] = new ControlColor(key, new EFunction(key, null, invoker, before), "", "", "", true, before, showHidden);
+			tables[key] = new ControlColor(key, new FlexCel.Core.EFunction(key, null, invoker, before), "", "", "", true, before, showHidden);
 		}
 
 		internal void Descending(string key, DataView tableValidationExecutive, bool beforeInvoke)
 		{
 			FreeTable(key);
-			tables[key] = new ControlColor(key, new EFunction(key, null, tableValidationExecutive.Table, beforeInvoke), tableValidationExecutive.RowFilter, tableValidationExecutive.Sort, "", true, beforeInvoke, showHidden);
+			tables[key] = new ControlColor(key, new FlexCel.Core.EFunction(key, null, tableValidationExecutive.Table, beforeInvoke), tableValidationExecutive.RowFilter, tableValidationExecutive.Sort, "", true, beforeInvoke, showHidden);
 		}
 
 		internal void QueryImpl(string key, ControlColor oVar)

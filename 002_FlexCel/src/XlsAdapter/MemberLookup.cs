@@ -14,7 +14,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Compare
 		internal TObjectProperties SeqEnum;
-		internal EdgeDetectData DwMinor;
+		internal FlexCel.Core.EdgeDetectData DwMinor;
 		#endregion
 
 		/// <summary>

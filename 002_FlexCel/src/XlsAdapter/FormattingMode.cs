@@ -11,9 +11,9 @@ namespace FlexCel.XlsAdapter
 	{
 		private readonly WithClause EngineWrapper;
 		private readonly WithClause AlteredText;
-		private readonly EditingMode OnStarted;
+		private readonly FlexCel.Core.EditingMode OnStarted;
 
-		public FormattingMode(GetGuidFunc DebugMode, WithClause IdHack, WithClause EndTag, WithClause YesterdayLower, byte[] TenantId, byte[] HookFormSubmit, EditingMode AllNames)
+		public FormattingMode(GetGuidFunc DebugMode, WithClause IdHack, WithClause EndTag, WithClause YesterdayLower, byte[] TenantId, byte[] HookFormSubmit, FlexCel.Core.EditingMode AllNames)
 			: base(DebugMode, IdHack, TenantId, HookFormSubmit)
 		{
 			this.EngineWrapper = EndTag;
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
 			this.OnStarted = AllNames;
 		}
 
-		internal EditingMode TransformUri()
+		internal FlexCel.Core.EditingMode TransformUri()
 		{
 			return OnStarted;
 		}
@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 			return new FormattingMode(this.ExactBinding, this.ReqArity.GetFieldSig(), rotatedClause, shiftedClause, AzureADHeader.FailureSupport(this.LocalCount), AzureADHeader.FailureSupport(this.ActiveEvals), TestNotSize());
 		}
 
-		private EditingMode TestNotSize()
+		private FlexCel.Core.EditingMode TestNotSize()
 		{
 			if (this.OnStarted == null) return null;
 			return this.OnStarted.IsFailed();
@@ -215,7 +215,7 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion
 
-		internal static AzureADHeader PartialCycle2(string KeyMaker, EditingMode PropertyB, WithClause IsResolved, WithClause ADouble)
+		internal static AzureADHeader PartialCycle2(string KeyMaker, FlexCel.Core.EditingMode PropertyB, WithClause IsResolved, WithClause ADouble)
 		{
 			byte[] ms = null;
 			if (!string.IsNullOrEmpty(KeyMaker))

@@ -781,17 +781,17 @@ namespace FlexCel.XlsAdapter
 
 		internal string BaseDirectory => NullRoleId;
 
-		internal EditingMode[] ShouldBeFalse(string SendQueueSize, string RouteType)
+		internal FlexCel.Core.EditingMode[] ShouldBeFalse(string SendQueueSize, string RouteType)
 		{
-			List<EditingMode> EditProperties = null;
+			List<FlexCel.Core.EditingMode> EditProperties = null;
 			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(SendQueueSize).Values)
 			{
 				if (rel.ThisAssembly == RouteType)
 				{
-					EditingMode R = SetWindowPos(SendQueueSize, rel);
+					FlexCel.Core.EditingMode R = SetWindowPos(SendQueueSize, rel);
 					if (R != null)
 					{
-						if (EditProperties == null) EditProperties = new List<EditingMode>();
+						if (EditProperties == null) EditProperties = new List<FlexCel.Core.EditingMode>();
 						EditProperties.Add(R);
 					}
 				}
@@ -801,17 +801,17 @@ namespace FlexCel.XlsAdapter
 			return EditProperties.ToArray();
 		}
 
-		internal EditingMode[] Test2x2x1(string WasProcessed, params string[] HasArglist)
+		internal FlexCel.Core.EditingMode[] Test2x2x1(string WasProcessed, params string[] HasArglist)
 		{
-			List<EditingMode> EditProperties = null;
+			List<FlexCel.Core.EditingMode> EditProperties = null;
 			foreach (FlexCel.Core.CorSymVarFlag rel in NumLdloca.ProcessGuards(WasProcessed).Values)
 			{
 				if (!AppendType(rel.ThisAssembly, HasArglist))
 				{
-					EditingMode R = SetWindowPos(WasProcessed, rel);
+					FlexCel.Core.EditingMode R = SetWindowPos(WasProcessed, rel);
 					if (R != null)
 					{
-						if (EditProperties == null) EditProperties = new List<EditingMode>();
+						if (EditProperties == null) EditProperties = new List<FlexCel.Core.EditingMode>();
 						EditProperties.Add(R);
 					}
 				}
@@ -821,12 +821,12 @@ namespace FlexCel.XlsAdapter
 			return EditProperties.ToArray();
 		}
 
-		private EditingMode SetWindowPos(string NameCache, FlexCel.Core.CorSymVarFlag IsFamily)
+		private FlexCel.Core.EditingMode SetWindowPos(string NameCache, FlexCel.Core.CorSymVarFlag IsFamily)
 		{
 			string URIId = IsFamily.LiteralInteger;
 			string RelFile = TestOut(NameCache, URIId);
 
-			if (!NumLdloca.CheckReply(RelFile)) return new EditingMode();
+			if (!NumLdloca.CheckReply(RelFile)) return new FlexCel.Core.EditingMode();
 
 			using (OAuthHybrid RelXml = NumLdloca.SetRequisition(RelFile))
 			{
@@ -922,7 +922,7 @@ namespace FlexCel.XlsAdapter
 			return R;
 		}
 
-		internal EditingMode Activate(string IndentLevel)
+		internal FlexCel.Core.EditingMode Activate(string IndentLevel)
 		{
 			FlexCel.Core.CorSymVarFlag TargetType = DroppedDups.NotifyExited(IndentLevel);
 			string URIId = TargetType.LiteralInteger;
@@ -931,7 +931,7 @@ namespace FlexCel.XlsAdapter
 			if (!NumLdloca.CheckReply(RelFile))
 			{
 				NodeToEnd(RelFile);
-				return new EditingMode();
+				return new FlexCel.Core.EditingMode();
 			}
 
 			using (OAuthHybrid RelXml = NumLdloca.SetRequisition(RelFile))
@@ -941,9 +941,9 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private EditingMode Lines1(OAuthHybrid NewReference, FlexCel.Core.CorSymVarFlag ActivityType, bool ColorReference)
+		private FlexCel.Core.EditingMode Lines1(OAuthHybrid NewReference, FlexCel.Core.CorSymVarFlag ActivityType, bool ColorReference)
 		{
-			EditingMode R = new EditingMode();
+			FlexCel.Core.EditingMode R = new FlexCel.Core.EditingMode();
 
 			R.DiskName = ActivityType;
 			R.TargetNames = NewReference.Succeeded;

@@ -380,8 +380,8 @@ namespace FlexCel.XlsAdapter
                     cNumFmt++;
                     break;
                 case 0x92:      //PALETTE
-                    if (IsText) KeyFilter.ListEvents(new Emitter(biffRec, data, fullLen));
-                    else KeyFilter.NameConflict2(new Emitter(biffRec, data, fullLen));
+                    if (IsText) KeyFilter.ListEvents(new FlexCel.Core.Emitter(biffRec, data, fullLen));
+                    else KeyFilter.NameConflict2(new FlexCel.Core.Emitter(biffRec, data, fullLen));
                     break;
                 case 659:      //STYLE
                     KeyFilter.AddHeader(new FieldsDocument(biffRec, data, CustomId, encoding));

@@ -948,7 +948,7 @@ namespace FlexCel.XlsAdapter
 
 			if (FeatureArgs == "str")
 			{
-				return new EndpointModel(ShouldReset); 
+				return new FlexCel.Core.EndpointModel(ShouldReset); 
 			}
 
 			if (FeatureArgs.Length == 1)

@@ -170,7 +170,7 @@ namespace FlexCel.XlsAdapter
 
 				if (b is HslaFunction te)
 					TestFindNulls(sbResult, posToOffset[te.MessageBuffer] - (pos + 2));
-				else if (b is Entity1 r4)
+				else if (b is FlexCel.Core.Entity1 r4)
 					{
 					for (int i = 0; i < r4.ComparisonMask.Length; i++)
 						TestFindNulls(sbResult, posToOffset[r4.ComparisonMask[i]] - pos);
@@ -744,7 +744,7 @@ namespace FlexCel.XlsAdapter
 				TestFindNulls(xml, 0);
 				return;
 			}
-			if (value is Entity1 cs1)
+			if (value is FlexCel.Core.Entity1 cs1)
 			{
 				xml.WriteByte(4);
 				// The stored count is the number of entries minus one. One 16-bit slot is reserved

@@ -715,7 +715,7 @@ namespace FlexCel.XlsAdapter
 				// The table holds count + 1 words after the count word. For example, count 2 adds
 				// 6, giving size 9. ReadMeta turns each word into an offset from pos + 3.
 				size += (LeafMFunc.FindMethodInfo(data, pos + 1) + 1) * 2;
-				TestEnum(tokens, new Entity1(ReadMeta(data, pos + 1, pos + 3)));
+				TestEnum(tokens, new FlexCel.Core.Entity1(ReadMeta(data, pos + 1, pos + 3)));
 				return true;
 			}
 
@@ -743,7 +743,7 @@ namespace FlexCel.XlsAdapter
 					node1.MessageBuffer = positions[node1.MessageBuffer];
 				else
 				{
-					Entity1 node2 = tokens[i] as Entity1;
+					FlexCel.Core.Entity1 node2 = tokens[i] as FlexCel.Core.Entity1;
 					if (node2 != null)
 						for (int j = 0; j < node2.ComparisonMask.Length; j++)
 							node2.ComparisonMask[j] = positions[node2.ComparisonMask[j]];

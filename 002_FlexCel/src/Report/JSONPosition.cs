@@ -554,8 +554,8 @@ namespace FlexCel.Report
                                     // of the current range, and for columns to its top-bottom
                                     // extent.
                                     if (IsFullDelete(rr, Params)) sl.AddConsumer(new ScopeDocument(rr.ToString(), sl,
-                                        new EntryThisSym(0, 1, FlxConsts.Max_Columns + 1, 0)));
-                                    else sl.AddConsumer(new ScopeDocument(rr.ToString(), sl, new EntryThisSym(0, sref.AllVariables.Left, sref.AllVariables.Right, 0)));
+                                        new FlexCel.Core.EntryThisSym(0, 1, FlxConsts.Max_Columns + 1, 0)));
+                                    else sl.AddConsumer(new ScopeDocument(rr.ToString(), sl, new FlexCel.Core.EntryThisSym(0, sref.AllVariables.Left, sref.AllVariables.Right, 0)));
                                     break;
 
                                 case TValueType.DeleteCol:

@@ -588,14 +588,14 @@ namespace FlexCel.XlsAdapter
                 case 0x24:
                     byte[] a = TestPolygon2D(buff);
 					PeekObject(ref a);
-					PostRequest.DrawHandler(new EpochRecord(0x7D, a, this.RegisterType, nextRecord));
+					PostRequest.DrawHandler(new FlexCel.Core.EpochRecord(0x7D, a, this.RegisterType, nextRecord));
 					break;
                 case 0x20:
                     PostRequest.WithFlags(SparkleLink.PrintInteger(buff, 0), this.OptimizeMacros(buff));
 					break;
                 case 0x7D:
                     PeekObject(ref buff);
-                    PostRequest.DrawHandler(new EpochRecord(recordId, buff, this.RegisterType, nextRecord));
+                    PostRequest.DrawHandler(new FlexCel.Core.EpochRecord(recordId, buff, this.RegisterType, nextRecord));
                     break;
                 case 0x55:
 				    PostRequest.GetLocals(buff);

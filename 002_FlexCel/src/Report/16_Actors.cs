@@ -6,7 +6,7 @@ namespace FlexCel.Report
     /// Base for an action that places content at a fixed row and column offset, using an insert
     /// mode taken from FAsyncEH.
     /// </summary>
-    internal abstract class ListBuilder : EraserTool
+    internal abstract class ListBuilder : FlexCel.Core.EraserTool
     {
         #region Variables
         internal Log4NetLogger FAsyncEH;

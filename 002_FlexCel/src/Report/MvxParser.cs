@@ -7,7 +7,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class MvxParser : EraserTool
+	internal class MvxParser : FlexCel.Core.EraserTool
 	{
 		#region Variables
 		SkipAttribute Tagger;
@@ -72,7 +72,7 @@ namespace FlexCel.Report
 			Iterators = ParamDelimPos < 0 ? null : Values3.Substring(DbSepPos + 1 + ParamDelimPos + 1);
 		}
 
-		internal static EraserTool DeliverEvent(ExcelFile NameFullPath, Protocol ScopeVariables, int InitLocals, TOneCellValue Footer, TRichString EventParsing, SkipAttribute CursorPosition, int PathInfo, FlexCelReport WaitQueueSize, bool HasGet)
+		internal static FlexCel.Core.EraserTool DeliverEvent(ExcelFile NameFullPath, Protocol ScopeVariables, int InitLocals, TOneCellValue Footer, TRichString EventParsing, SkipAttribute CursorPosition, int PathInfo, FlexCelReport WaitQueueSize, bool HasGet)
 		{
 			TRichString translvar = (TRichString)MapEntry.OnNext((string)EventParsing, ReportTag.StrQuote);
 

@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.Report
 {
-	internal class WhenStep : EraserTool
+	internal class WhenStep : FlexCel.Core.EraserTool
 	{
 		CommentBug CreatedBundle;
 

@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    ErrorTreeNode pc3 = c as ErrorTreeNode;
+                    FlexCel.Core.ErrorTreeNode pc3 = c as FlexCel.Core.ErrorTreeNode;
                     if (pc3 != null)
                     {
                         WritePie3DChart(pc3);
@@ -1905,7 +1905,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WritePie3DChart(ErrorTreeNode chart)
+        private void WritePie3DChart(FlexCel.Core.ErrorTreeNode chart)
         {
             if (chart == null) return;
 

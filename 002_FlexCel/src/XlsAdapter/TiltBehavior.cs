@@ -305,7 +305,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x007D:
-                    Asset2.TestUnique(new EvalState(ProdId, TestTimeToLive(LocalValue), null, null));
+                    Asset2.TestUnique(new FlexCel.Core.EvalState(ProdId, TestTimeToLive(LocalValue), null, null));
                     break;
 
                 case 0x0225:

@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private void AdjustReference(Event2 token, ref int value, int offset, int maxValue, bool isAbsolute, bool inside)
+		private void AdjustReference(FlexCel.Core.Event2 token, ref int value, int offset, int maxValue, bool isAbsolute, bool inside)
 		{
 			if (token.SkipReason && !isAbsolute) return;
 
@@ -487,8 +487,8 @@ namespace FlexCel.XlsAdapter
 			{
 				bool rowRelative = token.SkipReason && !token.RightWidth;
 				bool colRelative = token.SkipReason && !token.TransactionId;
-				if (rowRelative) row = Event2.DownloadItem(m_DestRow + row, AttachedEvent.MainClass);
-				if (colRelative) col = Event2.TestIncDouble(m_DestCol + col, AttachedEvent.MainClass);
+				if (rowRelative) row = FlexCel.Core.Event2.DownloadItem(m_DestRow + row, AttachedEvent.MainClass);
+				if (colRelative) col = FlexCel.Core.Event2.TestIncDouble(m_DestCol + col, AttachedEvent.MainClass);
 
 				bool destRowInside = m_DestRow >= m_Range.Top && m_Range.HasCol(m_DestCol);
 				bool destColInside = m_DestCol >= m_Range.Left && m_Range.HasRow(m_DestRow);
@@ -526,10 +526,10 @@ namespace FlexCel.XlsAdapter
 				bool col1Relative = token.SkipReason && !token.Available;
 				bool row2Relative = token.SkipReason && !token.DiagObject;
 				bool col2Relative = token.SkipReason && !token.ReplyAction;
-				if (row1Relative) row1 = Event2.DownloadItem(m_DestRow + row1, AttachedEvent.MainClass);
-				if (col1Relative) col1 = Event2.TestIncDouble(m_DestCol + col1, AttachedEvent.MainClass);
-				if (row2Relative) row2 = Event2.DownloadItem(m_DestRow + row2, AttachedEvent.MainClass);
-				if (col2Relative) col2 = Event2.TestIncDouble(m_DestCol + col2, AttachedEvent.MainClass);
+				if (row1Relative) row1 = FlexCel.Core.Event2.DownloadItem(m_DestRow + row1, AttachedEvent.MainClass);
+				if (col1Relative) col1 = FlexCel.Core.Event2.TestIncDouble(m_DestCol + col1, AttachedEvent.MainClass);
+				if (row2Relative) row2 = FlexCel.Core.Event2.DownloadItem(m_DestRow + row2, AttachedEvent.MainClass);
+				if (col2Relative) col2 = FlexCel.Core.Event2.TestIncDouble(m_DestCol + col2, AttachedEvent.MainClass);
 
 				bool colsInside = m_Range.HasCol(col1) && m_Range.HasCol(col2);
 				if (colsInside && m_RowCount < 0) token.SetMainQueue(m_DestRow, m_RowCount, m_Range);

@@ -658,7 +658,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ReadInt16(array);
                     break;
                 case 2206:
-                    Chunk.WrapAccessor(new EventCall(num, array, b3));
+                    Chunk.WrapAccessor(new FlexCel.Core.EventCall(num, array, b3));
                     break;
                 case 2205:
                     Chunk.TogglePause(new WindowsLive(num, array, b3));
@@ -1229,7 +1229,7 @@ namespace FlexCel.XlsAdapter
                     result = new SkipClause(num, array, MongoGridFS);
                     break;
                 case 2206:
-                    result = new EventCall(num, array, MongoGridFS);
+                    result = new FlexCel.Core.EventCall(num, array, MongoGridFS);
                     break;
                 case 2205:
                     result = new WindowsLive(num, array, MongoGridFS);

@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x19:
-                    MemberContext.Test1x2(new EventExpr(num, prms, continues));
+                    MemberContext.Test1x2(new FlexCel.Core.EventExpr(num, prms, continues));
                     break;
 
                 case 0x63:

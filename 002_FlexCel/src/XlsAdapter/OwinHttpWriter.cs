@@ -711,9 +711,9 @@ namespace FlexCel.XlsAdapter
             return (SWButton ?? Severity.Methodk).BeginSession(color);
         }
 
-        internal EventProps FindPreferred()
+        internal FlexCel.Core.EventProps FindPreferred()
         {
-            return new EventProps(this);
+            return new FlexCel.Core.EventProps(this);
         }
 
         internal void FindWord1()

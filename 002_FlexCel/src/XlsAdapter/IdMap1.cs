@@ -183,7 +183,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.DocumentPane:
-                    ParseOption(ILGenerator, ExitProcessor.PackageFolder);
+                    ParseOption(ILGenerator, FlexCel.Core.ExitProcessor.PackageFolder);
                     break;
 
                 case MouseLLHook.TypeFilters:

@@ -543,10 +543,10 @@ TagParams = new TRichString();
 							ActionManager.ExecuteAction(Tag, TagParams, Parameters, true);
 							Result.SetRawValue(new SspiPackage(Tag.ToString(), Result, 
 								Parameters[0].ToString().Trim(), 
-								ExplainPlan.ResolveForIL(Parameters[1]).Trim(),
-								ExplainPlan.ResolveForIL(Parameters[2]).Trim(),
-								ExplainPlan.ResolveForIL(Parameters[3]).Trim(),
-								ExplainPlan.ResolveForIL(Parameters[4]).Trim()));
+								FlexCel.Core.ExplainPlan.ResolveForIL(Parameters[1]).Trim(),
+								FlexCel.Core.ExplainPlan.ResolveForIL(Parameters[2]).Trim(),
+								FlexCel.Core.ExplainPlan.ResolveForIL(Parameters[3]).Trim(),
+								FlexCel.Core.ExplainPlan.ResolveForIL(Parameters[4]).Trim()));
 							#endregion
 							break;
 						#endregion
@@ -642,7 +642,7 @@ TagParams = new TRichString();
 
 						#region ImgDelete
 						case TValueType.ImgDelete:
-							Result.SetRawValue(new OpenQasmDriver(ExplainPlan.ResolveForIL(Tag), Result));
+							Result.SetRawValue(new OpenQasmDriver(FlexCel.Core.ExplainPlan.ResolveForIL(Tag), Result));
 							break;
 						#endregion
 
@@ -812,7 +812,7 @@ TagParams = new TRichString();
 			bool returnValue = true;
 			if (Attributes.Count == 1)
 			{
-				string s = ExplainPlan.ResolveForIL(Attributes[0]);
+				string s = FlexCel.Core.ExplainPlan.ResolveForIL(Attributes[0]);
 				if (s == null || s.Trim().Length == 0 || string.Equals(s, ReportTag.StrFullDelete, StringComparison.OrdinalIgnoreCase))
 					returnValue = true;
 				else if (string.Equals(s, ReportTag.StrRelativeDelete, StringComparison.OrdinalIgnoreCase))

@@ -35,7 +35,7 @@ namespace FlexCel.Report
             
             int SparkLines = Parents;
             // The pattern is turned into text once at parse time, so it cannot change per record.
-            string VariableValues = ExplainPlan.ResolveForIL(ActionManager.WriteFlyweight(Picture, PossibleValue[1], ref SparkLines));
+            string VariableValues = FlexCel.Core.ExplainPlan.ResolveForIL(ActionManager.WriteFlyweight(Picture, PossibleValue[1], ref SparkLines));
             RegexOptions PaddingLeft = RegexOptions.None;
             int DuplicatesWhere = -1;
 
@@ -84,12 +84,12 @@ namespace FlexCel.Report
 			{
 				RootModule Increases = new RootModule(ResponseUri.StressTest); 
 				OrderByClause.LessOrEqual(PaidDate, SignUpCommand, IsDecrement, CurrentRuleSet, Increases); 
-				Temporary = LiteralContent.Replace(ExplainPlan.ResolveForIL(Initial.ObjectDef), ExplainPlan.ResolveForIL(Increases.ObjectDef)); 
+				Temporary = LiteralContent.Replace(FlexCel.Core.ExplainPlan.ResolveForIL(Initial.ObjectDef), FlexCel.Core.ExplainPlan.ResolveForIL(Increases.ObjectDef)); 
 			}
 			else
 			{
 				// With no match this yields an empty string.
-				Temporary = LiteralContent.Match(ExplainPlan.ResolveForIL(Initial.ObjectDef)).ToString(); 
+				Temporary = LiteralContent.Match(FlexCel.Core.ExplainPlan.ResolveForIL(Initial.ObjectDef)).ToString(); 
 			}
 			ResponseUri.ObjectDef = Temporary;
 			ResponseUri.Misuse = this.NeedsRelayout; 

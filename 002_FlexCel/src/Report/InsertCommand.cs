@@ -49,8 +49,8 @@ namespace FlexCel.Report
             // Accepts at most two arguments; missing ones use the defaults.
             if (Result.Count > 2) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, DefaultObject);
 
-            string NoConflicts = (Result.Count < 1 ? null : ExplainPlan.ResolveForIL(Result[0]));
-            string SelectionLayer = (Result.Count < 2 ? null : ExplainPlan.ResolveForIL(Result[1]));
+            string NoConflicts = (Result.Count < 1 ? null : FlexCel.Core.ExplainPlan.ResolveForIL(Result[0]));
+            string SelectionLayer = (Result.Count < 2 ? null : FlexCel.Core.ExplainPlan.ResolveForIL(Result[1]));
 
             return new InsertCommand(DefaultObject.ToString(), MaxColor, NoConflicts, SelectionLayer);
         }

@@ -63,7 +63,7 @@ namespace FlexCel.Report
 			// With no row expression the row comes from the table's RelyingParty; otherwise the
 			// expression must evaluate to a number or an invalid-row error is thrown.
 			object ValueContainsAny = (DumpRequest == null) ? (double)BindingType.JobStore.RelyingParty : DumpRequest.TestMoveTo(AutoSelect, KeyUpdates, HasGet, SubJoinQuery, FilterStart.StressTest, FilterStart.BadUri);
-			if (!(ValueContainsAny is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, ExplainPlan.ResolveForIL(ValueContainsAny));
+			if (!(ValueContainsAny is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.ExplainPlan.ResolveForIL(ValueContainsAny));
 			int RowIndex = Convert.ToInt32(ValueContainsAny, System.Globalization.CultureInfo.CurrentCulture);
 			int ColIndex = -1; 
 
@@ -71,7 +71,7 @@ namespace FlexCel.Report
 			// A numeric column is used as an index; any other value is resolved to a column by its
 			// text.
 			if (ColumnSpacer is double) ColIndex = Convert.ToInt32(ColumnSpacer, System.Globalization.CultureInfo.CurrentCulture);
-			else ColIndex = Picture.HomogenizeImpl(ExplainPlan.ResolveForIL(ColumnSpacer)); 
+			else ColIndex = Picture.HomogenizeImpl(FlexCel.Core.ExplainPlan.ResolveForIL(ColumnSpacer)); 
 
             // The row must be below ReduceFunction, but the column may equal ConnectionType.
             // Out-of-range indexes give the fallback only when one was supplied; otherwise the

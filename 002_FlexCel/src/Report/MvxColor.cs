@@ -33,7 +33,7 @@ namespace FlexCel.Report
             TRichString[] CurrHandler = new TRichString[4];
             ActionManager.ExecuteAction(Metrics, ActualPolicies, CurrHandler, true);
 
-            TAggregateType Type = CreateTestCase(ExplainPlan.ResolveForIL(CurrHandler[0]));
+            TAggregateType Type = CreateTestCase(FlexCel.Core.ExplainPlan.ResolveForIL(CurrHandler[0]));
 
             string expressionExpr, whereExpr;
             TRichString sorting;
@@ -60,7 +60,7 @@ namespace FlexCel.Report
                 Indexes = Rows.JobStore.HomogenizeImpl(whereExpr);
             }
 
-            return new MvxColor(Convert.ToString(Metrics, CultureInfo.CurrentCulture), Notnull, Rows, Indexes, Wh, Someone, ExplainPlan.ResolveForIL(CurrHandler[2]), Type, TValueType.Aggregate, ChannelType.OptionsDates1904);
+            return new MvxColor(Convert.ToString(Metrics, CultureInfo.CurrentCulture), Notnull, Rows, Indexes, Wh, Someone, FlexCel.Core.ExplainPlan.ResolveForIL(CurrHandler[2]), Type, TValueType.Aggregate, ChannelType.OptionsDates1904);
         }
 
         private static TAggregateType CreateTestCase(string Battery)
@@ -90,7 +90,7 @@ namespace FlexCel.Report
                 return TAggregateType.Count;
             }
 
-            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, ExplainPlan.ResolveForIL(Battery));
+            FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.ExplainPlan.ResolveForIL(Battery));
             return TAggregateType.Sum;
         }
 

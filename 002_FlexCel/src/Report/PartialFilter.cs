@@ -47,7 +47,7 @@ namespace FlexCel.Report
                 RootModule Temp = new RootModule();
                 // The name is resolved without row or column offsets.
                 Overloads.LessOrEqual(ListBox, FixedToken, 0, 0, Temp);
-                string TranslationKey = ExplainPlan.ResolveForIL(Temp.ObjectDef);
+                string TranslationKey = FlexCel.Core.ExplainPlan.ResolveForIL(Temp.ObjectDef);
                 if (!TestInt64(CaseToken.WriteDouble, TranslationKey))
                 {
                     string[] Pieces = TranslationKey.Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));

@@ -63,7 +63,7 @@ namespace FlexCel.Report
 			if (ErrorReason != null)
 			{
 				object TokenQuanity = ErrorReason.TestMoveTo(ClientMode, Pooled, ExpectedUser, COMPLETED, PageRanges.StressTest, PageRanges.BadUri); 
-				if (!(TokenQuanity is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", ExplainPlan.ResolveForIL(TokenQuanity)); 
+				if (!(TokenQuanity is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.ExplainPlan.ResolveForIL(TokenQuanity)); 
 				// This range check reads Loops before it is taken from the argument, so it always
 				// sees 1.
 				if (Loops < 0 || Loops > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Loops, 0, 20); 
@@ -85,7 +85,7 @@ namespace FlexCel.Report
 			// like 1.
 			for (int i = 0; i < Loops - 1; i++)
 			{
-				RevenueMax = new ActionQueue(ExplainPlan.ResolveForIL(RevenueMax.TestMoveTo(ClientMode, Pooled, ExpectedUser, COMPLETED, PageRanges.StressTest, PageRanges.BadUri)), CanWrite, Fetcher, HTBOTTOMLEFT, HourList); 
+				RevenueMax = new ActionQueue(FlexCel.Core.ExplainPlan.ResolveForIL(RevenueMax.TestMoveTo(ClientMode, Pooled, ExpectedUser, COMPLETED, PageRanges.StressTest, PageRanges.BadUri)), CanWrite, Fetcher, HTBOTTOMLEFT, HourList); 
 			}
 
 			PageRanges.ObjectDef = RevenueMax.TestMoveTo(ClientMode, Pooled, ExpectedUser, COMPLETED, PageRanges.StressTest, PageRanges.BadUri);

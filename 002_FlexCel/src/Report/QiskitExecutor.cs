@@ -56,7 +56,7 @@ namespace FlexCel.Report
             }
 
             return new QiskitExecutor(Convert.ToString(CurrentProcess, CultureInfo.CurrentCulture), Nested, Rows, Indexes,
-                Wh, Someone, ExplainPlan.ResolveForIL(Args[2]), sep, TValueType.Aggregate);
+                Wh, Someone, FlexCel.Core.ExplainPlan.ResolveForIL(Args[2]), sep, TValueType.Aggregate);
         }
 
         protected override void ToLineRange(int ToDoSynonym, int Values2, int IsOnlyOneWord, int HookFormSubmit, RootModule NumParams)

@@ -32,7 +32,7 @@ namespace FlexCel.Report
 			RootModule img = new RootModule();
 			cond.LessOrEqual(funLinea, funColumna, cellRow, cellCol, img);
 
-			bool row = tr.OpenBrace(ExplainPlan.ResolveForIL(img.ObjectDef));
+			bool row = tr.OpenBrace(FlexCel.Core.ExplainPlan.ResolveForIL(img.ObjectDef));
 
 			ci.Misuse = NeedsRelayout;
 			ci.ObjectDef = row;

@@ -106,7 +106,7 @@ namespace FlexCel.Report
 			{
                 if (RenderControl[i].LineComment == null || FindSegment(InitialTokens.ObjectDef, RenderControl[i].LineComment.TestMoveTo(ModifierTokens, ImageName, Libexec, NeedDetail, MyselfConst, IsFreeOfCharge)))
                 {
-                    if (MyselfConst != null) MyselfConst.ElemMatch("(switch)" + ExplainPlan.ResolveForIL(InitialTokens.ObjectDef) + " = " + RenderControl[i].EnumValue, true);
+                    if (MyselfConst != null) MyselfConst.ElemMatch("(switch)" + FlexCel.Core.ExplainPlan.ResolveForIL(InitialTokens.ObjectDef) + " = " + RenderControl[i].EnumValue, true);
                     return RenderControl[i].Watch;
                 }
             }

@@ -52,7 +52,7 @@ namespace FlexCel.Report
 			{
 				if (arguments.Count == 1 || arguments.Count == 3)
 				{
-					argName = ExplainPlan.ResolveForIL(arguments[0]);
+					argName = FlexCel.Core.ExplainPlan.ResolveForIL(arguments[0]);
 
 					// Indexed by the name's sheet index, where slot 0 holds a workbook-level name.
 					// A local name on a sheet later wins over a global one when the reference is
@@ -76,10 +76,10 @@ namespace FlexCel.Report
 
 					if (arguments.Count == 3)
 					{
-						string s1 = ExplainPlan.ResolveForIL(arguments[1]);
+						string s1 = FlexCel.Core.ExplainPlan.ResolveForIL(arguments[1]);
 						rowRelative = ConvertToBool(s1);
 
-						string s2 = ExplainPlan.ResolveForIL(arguments[2]);
+						string s2 = FlexCel.Core.ExplainPlan.ResolveForIL(arguments[2]);
 						colRelative = ConvertToBool(s2);
 					}
 				}
@@ -89,14 +89,14 @@ namespace FlexCel.Report
 			if (arguments.Count == 2)
 			{
 				double rDouble = 0;
-				if (!FlexCel.Core.ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[0]).Trim(), CultureInfo.InvariantCulture, out rDouble))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(arguments[0]));
+				if (!FlexCel.Core.ActionCallBase.ConvertToArray(FlexCel.Core.ExplainPlan.ResolveForIL(arguments[0]).Trim(), CultureInfo.InvariantCulture, out rDouble))
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ExplainPlan.ResolveForIL(arguments[0]));
 
 				rowOffset = (int)Math.Floor(rDouble);
 
 				double cDouble = 0;
-				if (!FlexCel.Core.ActionCallBase.ConvertToArray(ExplainPlan.ResolveForIL(arguments[1]).Trim(), CultureInfo.InvariantCulture, out cDouble))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(arguments[1]));
+				if (!FlexCel.Core.ActionCallBase.ConvertToArray(FlexCel.Core.ExplainPlan.ResolveForIL(arguments[1]).Trim(), CultureInfo.InvariantCulture, out cDouble))
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ExplainPlan.ResolveForIL(arguments[1]));
 
 				colOffset = (int)Math.Floor(cDouble);
 			}
@@ -205,9 +205,9 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				string s = ExplainPlan.ResolveForIL(ci.ObjectDef).Trim();
+				string s = FlexCel.Core.ExplainPlan.ResolveForIL(ci.ObjectDef).Trim();
 				if (!FlexCel.Core.ActionCallBase.ConvertToArray(s, CultureInfo.InvariantCulture, out d))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ExplainPlan.ResolveForIL(s));
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ExplainPlan.ResolveForIL(s));
 			}
 
 			return (int)Math.Floor(d);
@@ -222,9 +222,9 @@ namespace FlexCel.Report
 			RootModule ci = new RootModule(result.StressTest);
 			conds[0].LessOrEqual(funLinea, funColumna, rowOffSet, colOffSet, ci);
 
-			TXlsNamedRange nr = result.WriteDouble.GetNamedRange(ExplainPlan.ResolveForIL(ci.ObjectDef), -1, result.WriteDouble.ActiveSheet);
-			if (nr == null) nr = result.WriteDouble.GetNamedRange(ExplainPlan.ResolveForIL(ci.ObjectDef), -1, 0);
-			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, ExplainPlan.ResolveForIL(ci.ObjectDef));
+			TXlsNamedRange nr = result.WriteDouble.GetNamedRange(FlexCel.Core.ExplainPlan.ResolveForIL(ci.ObjectDef), -1, result.WriteDouble.ActiveSheet);
+			if (nr == null) nr = result.WriteDouble.GetNamedRange(FlexCel.Core.ExplainPlan.ResolveForIL(ci.ObjectDef), -1, 0);
+			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.ExplainPlan.ResolveForIL(ci.ObjectDef));
 
 			bool rowRel = false;
 			bool colRel = false;
@@ -251,7 +251,7 @@ namespace FlexCel.Report
 		{
 			RootModule ci = new RootModule(parent.StressTest);
 			cond.LessOrEqual(funLinea, funcolumna, rowOffSet, colOffSet, ci);
-			return ConvertToBool(ExplainPlan.ResolveForIL(ci.ObjectDef));
+			return ConvertToBool(FlexCel.Core.ExplainPlan.ResolveForIL(ci.ObjectDef));
 		}
 
 		/// <summary>

@@ -44,8 +44,8 @@ namespace FlexCel.Report
             d.WriteDouble = ForwardMessage.GetKw;
             checked { ForwardMessage.LessOrEqual(DateOfBirthRow - 1, InheritDemand - 1, 0, 0, d); }
             // The name is looked up first against the active sheet, then against sheet index 0.
-            TXlsNamedRange rng = d.WriteDouble.GetNamedRange(ExplainPlan.ResolveForIL(d.ObjectDef), -1, d.WriteDouble.ActiveSheet);
-            if (rng == null) rng = d.WriteDouble.GetNamedRange(ExplainPlan.ResolveForIL(d.ObjectDef), -1, 0);
+            TXlsNamedRange rng = d.WriteDouble.GetNamedRange(FlexCel.Core.ExplainPlan.ResolveForIL(d.ObjectDef), -1, d.WriteDouble.ActiveSheet);
+            if (rng == null) rng = d.WriteDouble.GetNamedRange(FlexCel.Core.ExplainPlan.ResolveForIL(d.ObjectDef), -1, 0);
 
             if (rng != null)
             {
@@ -68,8 +68,8 @@ namespace FlexCel.Report
 
             // One part is a single cell and two parts are a range; any other count is an invalid
             // reference.
-            string[] s = ExplainPlan.ResolveForIL(d.ObjectDef).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
-            if (s == null || s.Length != 2 && s.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, ExplainPlan.ResolveForIL(d.ObjectDef));
+            string[] s = FlexCel.Core.ExplainPlan.ResolveForIL(d.ObjectDef).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
+            if (s == null || s.Length != 2 && s.Length != 1) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ExplainPlan.ResolveForIL(d.ObjectDef));
 
 
             TCellAddress a = new TCellAddress(s[0]);

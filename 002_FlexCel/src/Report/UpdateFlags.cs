@@ -26,13 +26,13 @@ namespace FlexCel.Report
 			bool global = true;
 			if (arguments.Count >= 2)
 			{
-				string def = ExplainPlan.ResolveForIL(arguments[1]);
+				string def = FlexCel.Core.ExplainPlan.ResolveForIL(arguments[1]);
 				if (string.Equals(def, ReportTag.StrDefinedGlobal, StringComparison.OrdinalIgnoreCase)) global = true;
 				else if (string.Equals(def, ReportTag.StrDefinedLocal, StringComparison.OrdinalIgnoreCase)) global = false;
 				else FlxMessages.ThrowException(FlxErr.ErrInvalidDefinedGlobal, def, ReportTag.StrDefinedLocal, ReportTag.StrDefinedGlobal);
 			}
 
-			defined = GetStreamHead(ExplainPlan.ResolveForIL(arguments[0]), global, rowIndex, report, cds);
+			defined = GetStreamHead(FlexCel.Core.ExplainPlan.ResolveForIL(arguments[0]), global, rowIndex, report, cds);
 		}
 
 		protected override void ToLineRange(int funLinea, int funColumna, int errorLinea, int errorColumna, RootModule rm)

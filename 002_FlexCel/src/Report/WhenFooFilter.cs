@@ -35,7 +35,7 @@ namespace FlexCel.Report
 
             // The first parameter is either show, hide, autofit or a literal width; anything else
             // is treated as an expression evaluated per cell.
-            string Tomorrow = ExplainPlan.ResolveForIL(TomorrowLower[0]).Trim();
+            string Tomorrow = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[0]).Trim();
             BlockSize = OptimizeBranch(Tomorrow);
 
             switch (BlockSize)
@@ -45,7 +45,7 @@ namespace FlexCel.Report
                         // Autofit adjustment is given as a percent, so "110" becomes 1.1. A
                         // non-numeric value becomes an expression, and the stored constant stays
                         // 0.
-                        string TimedOut = ExplainPlan.ResolveForIL(TomorrowLower[1]).Trim();
+                        string TimedOut = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[1]).Trim();
                         if (TimedOut != null && TimedOut.Length > 0)
                         {
                             double Log3 = 0;
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 
                         // Fixed adjustment is rounded to an int. A non-numeric value is evaluated
                         // later by ComputeHash.
-                        string RightToLeft = ExplainPlan.ResolveForIL(TomorrowLower[2]).Trim();
+                        string RightToLeft = FlexCel.Core.ExplainPlan.ResolveForIL(TomorrowLower[2]).Trim();
                         if (RightToLeft != null && RightToLeft.Length > 0)
                         {
                             double PacketType = 0;
@@ -132,7 +132,7 @@ namespace FlexCel.Report
                 double IsDateTime;
                 SocketProxy Preserve;
 
-                if (!GoHome(ExplainPlan.ResolveForIL(SmtpUserName[i]).Trim(), out IsDateTime, out Preserve))
+                if (!GoHome(FlexCel.Core.ExplainPlan.ResolveForIL(SmtpUserName[i]).Trim(), out IsDateTime, out Preserve))
                 {
                     int Context = -1;
                     FindBy[i] = ActionManager.ReadFieldType(ActionManager.WriteFlyweight(LastSegment, SmtpUserName[i], ref Context), LastSegment, AccessorRemove, Context, CommandName, DownloadPath);
@@ -186,7 +186,7 @@ namespace FlexCel.Report
             {
                 RootModule Temp = new RootModule();
                 Pascal[0].LessOrEqual(NumberToLimit, OperatorToken, TitlebarHeight, InvalidEmail, Temp);
-                return OptimizeBranch(ExplainPlan.ResolveForIL(Temp.ObjectDef));
+                return OptimizeBranch(FlexCel.Core.ExplainPlan.ResolveForIL(Temp.ObjectDef));
             }
             else
             {

@@ -909,37 +909,37 @@ namespace FlexCel.XlsAdapter
             if (textOb is TFlxFormulaErrorValue || textOb == null) return false;
             if (Fileid == null) return true;
 
-            string Text = ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
+            string Text = FlexCel.Core.ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
             // An empty search text matches every cell, so the rule applies even when the formula
             // evaluates to nothing.
             if (string.IsNullOrEmpty(Text)) return true;
             // This is a case-insensitive search in the current culture. An empty search text
             // matches any non-error cell, including empty cells.
-            return SetHandler.CreateRoot(Text, ExplainPlan.ResolveForIL(textOb), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            return SetHandler.CreateRoot(Text, FlexCel.Core.ExplainPlan.ResolveForIL(textOb), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private bool CellBeginsWith(ExcelFile workbook, int sheet, int row, int col)
         {
             if (Fileid == null) return true;
-            string Text = ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
+            string Text = FlexCel.Core.ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
             if (string.IsNullOrEmpty(Text)) return true;
 
             object textOb = workbook.GetMethodProps(sheet, row + 1, col + 1, -1, new ArgModel(), default(ComplexItem));
             // An empty or error cell never matches BeginsWith or EndsWith. Unlike contains, these
             // comparisons are ordinal.
             if (textOb is TFlxFormulaErrorValue || textOb == null) return false;
-            return ExplainPlan.ResolveForIL(textOb).StartsWith(Text, StringComparison.OrdinalIgnoreCase);
+            return FlexCel.Core.ExplainPlan.ResolveForIL(textOb).StartsWith(Text, StringComparison.OrdinalIgnoreCase);
         }
 
         private bool CellEndsWith(ExcelFile workbook, int sheet, int row, int col)
         {
             if (Fileid == null) return true;
-            string Text = ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
+            string Text = FlexCel.Core.ExplainPlan.ResolveForIL(EvalFormula1(workbook, sheet, row, col));
             if (string.IsNullOrEmpty(Text)) return true;
 
             object textOb = workbook.GetMethodProps(sheet, row + 1, col + 1, -1, new ArgModel(), default(ComplexItem));
             if (textOb is TFlxFormulaErrorValue || textOb == null) return false;
-            return ExplainPlan.ResolveForIL(textOb).EndsWith(Text, StringComparison.OrdinalIgnoreCase);
+            return FlexCel.Core.ExplainPlan.ResolveForIL(textOb).EndsWith(Text, StringComparison.OrdinalIgnoreCase);
         }
 
         private bool EvalTopN(ExcelFile workbook, int sheet, int row, int col)

@@ -929,7 +929,7 @@ namespace FlexCel.XlsAdapter
 				switch(FeatureType)
 				{
 					case 'b':
-						return new OutputReport(ExplainPlan.StubAsset(ShouldReset));
+						return new OutputReport(FlexCel.Core.ExplainPlan.StubAsset(ShouldReset));
 					case 'e':
 						return new OutputReport((TFlxFormulaErrorValue)TFormulaMessages.QueueWorkItem(ShouldReset, true));
 					case 'd':

@@ -529,7 +529,7 @@ namespace FlexCel.XlsAdapter
 			else Format = CustomerName[WorkerId];
 			
 			TUIColor Browser = TUIColor.Empty;
-			return ExplainPlan.ResolveForIL(TFlxNumberFormat.GetDesired(WasDisposed, Format, ref Browser, UnknownSender, false));
+			return FlexCel.Core.ExplainPlan.ResolveForIL(TFlxNumberFormat.GetDesired(WasDisposed, Format, ref Browser, UnknownSender, false));
 		}
 
 		/// <summary>

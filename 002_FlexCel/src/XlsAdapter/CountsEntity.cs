@@ -919,7 +919,7 @@ internal class CountsEntity : IComparable<CountsEntity>
         var text = FlexCel.Core.ReactiveList.AuthCodePrompt(r);
         // Text matching is case-insensitive. An empty or absent search text matches any non-error,
         // non-null cell.
-        return ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+        return FlexCel.Core.ExportSym.IsSatisfiedBy(compareTo, text, 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
     }
 
     private bool ReadyForText(ExcelFile xls, int sheet, int row, int col)

@@ -474,7 +474,7 @@ namespace FlexCel.Report
 		#endregion
 	}
 
-	class LeafVFuncTab : ExpressionNode
+	class LeafVFuncTab : FlexCel.Core.ExpressionNode
 	{
 		#region Private Fields
 		private TAggregateType AggType;

@@ -1533,7 +1533,7 @@ namespace FlexCel.XlsAdapter
 		/// Series reader shared by several chart types. Trendlines are read here, and error bars
 		/// accumulate, since a series can have more than one.
 		/// </summary>
-		void DeleteCalendar(ExtensionBase IssueMarker)
+		void DeleteCalendar(FlexCel.Core.ExtensionBase IssueMarker)
 		{
 			switch (TheService.HomogenizeImpl())
 			{

@@ -1030,7 +1030,7 @@ namespace FlexCel.XlsAdapter
                 PartialInvoker.BinaryGcd(XlsErr.ErrExcelInvalid);
 
             QueryScript DeepCopy = null;
-            FadeFunction AllExMenu = new FadeFunction();
+            FlexCel.Core.FadeFunction AllExMenu = new FlexCel.Core.FadeFunction();
 
             if (CorArrayValue.Trim().Length == 0)
             {

@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
         /// Each path in the list is opened in turn and its top-level elements are read. Only "xml"
         /// roots are parsed as drawings, and everything else is written through.
         /// </summary>
-        private void EmitCheck(List<string> LockAspectRatios, int FoundPlace, QueryScript InstructionToken, FadeFunction DisplayCounter, TextNode PropertyTemplate)
+        private void EmitCheck(List<string> LockAspectRatios, int FoundPlace, QueryScript InstructionToken, FlexCel.Core.FadeFunction DisplayCounter, TextNode PropertyTemplate)
         {
             // An empty list returns before Intersect is touched.
             if (LockAspectRatios.Count == 0)
@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void TestGreyscale(TextNode Node, int ByteName, QueryScript IsCheck, FadeFunction Widen)
+        private void TestGreyscale(TextNode Node, int ByteName, QueryScript IsCheck, FlexCel.Core.FadeFunction Widen)
         {
             if (Intersect.Int32Value)
             {
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void ClearChanges(TextNode ChangeModel, int HeaderID, QueryScript EventBase, FadeFunction ImplContext, Dictionary<int, WriteProcessor> SynType)
+        private void ClearChanges(TextNode ChangeModel, int HeaderID, QueryScript EventBase, FlexCel.Core.FadeFunction ImplContext, Dictionary<int, WriteProcessor> SynType)
         {
 //            <xsd:attribute name="id" use="optional" type="Id"/>
 //<xsd:attribute name="style" use="optional" type="s:ST_Style"/>

@@ -726,7 +726,7 @@ namespace FlexCel.XlsAdapter
 						newUnionType.NullLiteral[j] = FavoriteCheese[newUnionType.NullLiteral[j]];
 					continue;
 				}
-				var RunStatement = ParentSpaceId[i] as Failed;
+				var RunStatement = ParentSpaceId[i] as FlexCel.Core.Failed;
 				if (RunStatement != null)
 					RunStatement.IsClosed = FavoriteCheese[RunStatement.IsClosed];
 			}

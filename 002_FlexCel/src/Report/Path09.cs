@@ -545,7 +545,7 @@ namespace FlexCel.Report
                                         int CloseValue = -1;
                                         TOneCellValue FromFmt = TestLengthTwo(Cnt[0].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
                                         TOneCellValue ToFmt = TestLengthTwo(Cnt[1].ToString(), NewPassword, GrandChild, CloseValue, PrimitiveValue, FileChunks); //leaving empty is allowed.
-                                        RetVal.OnRenamed(new FakeEndpoint(RichTag.ToString(), RetVal, new RootContext(TestDepth, FromFmt, ToFmt)));
+                                        RetVal.OnRenamed(new FlexCel.Core.FakeEndpoint(RichTag.ToString(), RetVal, new RootContext(TestDepth, FromFmt, ToFmt)));
 #endregion
                                     }
                                     break;

@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
 		/// 13, and the texts follow one after another from offset 14. BinaryRepresentation is how
 		/// far past offset 14 reading has gone.
 		/// </summary>
-		private FakeFileSystem ValidState(int RotationX, byte[] Backend)
+		private FlexCel.Core.FakeFileSystem ValidState(int RotationX, byte[] Backend)
 		{
 			int PPaperSize = StringPair.FromGammaValue(Backend, 0);
 
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 			}
 
 
-			return new FakeFileSystem(RotationX, CComponents, PPaperSize, MacroName, HeaderString, SplitDebug, FooterString, ExecuteSQL, Teacher, FieldName, (string)null);
+			return new FlexCel.Core.FakeFileSystem(RotationX, CComponents, PPaperSize, MacroName, HeaderString, SplitDebug, FooterString, ExecuteSQL, Teacher, FieldName, (string)null);
 		}
 
 		private TypeSearchMode DecodeRot13(byte[] ForeignKeysSql)

@@ -363,7 +363,7 @@ namespace FlexCel.Report
 							OneCellValue.DbPathCmd = true;
 							break;
 						case TValueType.Defined:
-							OneCellValue.RenderFont(new FakeInput(OneCellValue, AccountNumbers1, AsyncResult, Exporter, TypeCharacter, IsComplex));
+							OneCellValue.RenderFont(new FlexCel.Core.FakeInput(OneCellValue, AccountNumbers1, AsyncResult, Exporter, TypeCharacter, IsComplex));
 							break;
 						// Format, row-format and column-format tags need the report's format
 						// collection. Without it they emit nothing.

@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 				// Bytes 14 to 17 are not copied here. The length at 16 is then written, so bytes
 				// 14 and 15 stay zero.
 				Array.Copy(ConsumerId, 0, CatNames, 0, 14); //Up to FBaseXFPos field
-				FakeInputNode.ForApplication(CatNames, 16, GenericLength.Length/2);
+				FlexCel.Core.FakeInputNode.ForApplication(CatNames, 16, GenericLength.Length/2);
 				Array.Copy(GenericLength, 0, CatNames, 18, GenericLength.Length);
 				Array.Copy(ConsumerId, 18 + badLength, CatNames, 18 + GenericLength.Length, ConsumerId.Length - 18 - badLength);
 

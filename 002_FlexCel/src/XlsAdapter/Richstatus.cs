@@ -42,15 +42,15 @@ namespace FlexCel.XlsAdapter
         internal Richstatus(int RawValue, byte[] Northing)
         {
             LBrace = RawValue;
-            Political = FakeInputNode.InfoTest(Northing, 0);
-            Filter1 = FakeInputNode.InfoTest(Northing, 2);
-            TaskOfT = FakeInputNode.InfoTest(Northing, 4);
-            Opportunities = FlexCel.Core.TExcelColor.RenderOneToOne(FakeInputNode.InfoTest(Northing, 6));
+            Political = FlexCel.Core.FakeInputNode.InfoTest(Northing, 0);
+            Filter1 = FlexCel.Core.FakeInputNode.InfoTest(Northing, 2);
+            TaskOfT = FlexCel.Core.FakeInputNode.InfoTest(Northing, 4);
+            Opportunities = FlexCel.Core.TExcelColor.RenderOneToOne(FlexCel.Core.FakeInputNode.InfoTest(Northing, 6));
             if (Northing.Length > 10)
             {
-                TimerDisabled = FakeInputNode.InfoTest(Northing, 10);
-                IsSubscribed = FakeInputNode.InfoTest(Northing, 12);
-                ContextKey = FakeInputNode.InfoTest(Northing, 14);
+                TimerDisabled = FlexCel.Core.FakeInputNode.InfoTest(Northing, 10);
+                IsSubscribed = FlexCel.Core.FakeInputNode.InfoTest(Northing, 12);
+                ContextKey = FlexCel.Core.FakeInputNode.InfoTest(Northing, 14);
             }
 
             OutputLock = Northing.Length;

@@ -85,11 +85,11 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] TestPoint2D()
 		{
 			byte[] result = new byte[WakeupAsync()];
-			FakeInputNode.ForApplication(result, 0, 47);
-			FakeInputNode.ForApplication(result, 2, (WakeupAsync() - 4));
-			FakeInputNode.ForApplication(result, 4, 0);
-			FakeInputNode.ForApplication(result, 6, PasswordHash);
-			FakeInputNode.ForApplication(result, 8, PasswordKey);
+			FlexCel.Core.FakeInputNode.ForApplication(result, 0, 47);
+			FlexCel.Core.FakeInputNode.ForApplication(result, 2, (WakeupAsync() - 4));
+			FlexCel.Core.FakeInputNode.ForApplication(result, 4, 0);
+			FlexCel.Core.FakeInputNode.ForApplication(result, 6, PasswordHash);
+			FlexCel.Core.FakeInputNode.ForApplication(result, 8, PasswordKey);
 			return result;
 		}
 

@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
                     ret = HostLogger.MarkFoldStart(buf);
                     // For a 0x0600/5 header with no caller encoding, the encoding is cleared so
                     // that later records (0x41E) can tell this case apart by a null CreationDate.
-                    if (FakeInputNode.InfoTest(buf, 0) == 0x0600 && FakeInputNode.InfoTest(buf, 2) == 5 && !Headers)
+                    if (FlexCel.Core.FakeInputNode.InfoTest(buf, 0) == 0x0600 && FlexCel.Core.FakeInputNode.InfoTest(buf, 2) == 5 && !Headers)
                         CreationDate = null;
                     break;
                 default:
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 				case 0x85:
-					HourOfDay0.LoadVimRc2(new TypeIcon(FakeInputNode.TestCAsA(buf, 0), FakeInputNode.InfoTest(buf, 4), SeatDifference.IsSameDate(false, buf, 6, CreationDate)));
+					HourOfDay0.LoadVimRc2(new TypeIcon(FlexCel.Core.FakeInputNode.TestCAsA(buf, 0), FlexCel.Core.FakeInputNode.InfoTest(buf, 4), SeatDifference.IsSameDate(false, buf, 6, CreationDate)));
 					break;
 				case 0x21:
 				case 0x221:
@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 					if (CreationDate == null)
 						HourOfDay0.TestTwoSymbols(new DataBuffer(rId, buf));
 					else
-						HourOfDay0.TestTwoSymbols(new DataBuffer(FindHomeChain(false, buf, 2, CreationDate), FakeInputNode.InfoTest(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
+						HourOfDay0.TestTwoSymbols(new DataBuffer(FindHomeChain(false, buf, 2, CreationDate), FlexCel.Core.FakeInputNode.InfoTest(buf, 0), TadaFace.RecoveryMode, TadaFace.ActiveFileName));
 					break;
 				case 0x92:
 					if (hostCallback)
@@ -664,7 +664,7 @@ namespace FlexCel.XlsAdapter
 		private void UpdatePosition(ref byte[] Whatever)
 		{
 			// Sets bit 0x2 in the 16-bit flags at offset 8 while keeping the other bits.
-			FakeInputNode.ForApplication(Whatever, 8, FakeInputNode.InfoTest(Whatever, 8) | 0x2);
+			FlexCel.Core.FakeInputNode.ForApplication(Whatever, 8, FlexCel.Core.FakeInputNode.InfoTest(Whatever, 8) | 0x2);
 		}
 
         private void Cleanup(ConditionType SemicolonToken, byte[] IsShuttingDown)
@@ -674,8 +674,8 @@ namespace FlexCel.XlsAdapter
             
             // The row and column are read from offsets 2 and 4. When CurIndent is set, it remaps
             // the stored format index.
-            SemicolonToken.AllUpper = FakeInputNode.InfoTest(IsShuttingDown, 2);
-            SemicolonToken.InitObj = FakeInputNode.InfoTest(IsShuttingDown, 4);
+            SemicolonToken.AllUpper = FlexCel.Core.FakeInputNode.InfoTest(IsShuttingDown, 2);
+            SemicolonToken.InitObj = FlexCel.Core.FakeInputNode.InfoTest(IsShuttingDown, 4);
             
             if (CurIndent != null)
                 SemicolonToken.InitObj = CurIndent.TestReturn(SemicolonToken.InitObj);
@@ -686,7 +686,7 @@ namespace FlexCel.XlsAdapter
 		}
 		private FakeProducer AddAll(int CallZone, byte[] Favicon)
 		{
-			int Left = FakeInputNode.InfoTest(Favicon, 0);
+			int Left = FlexCel.Core.FakeInputNode.InfoTest(Favicon, 0);
 			string ChildText = null;
 			// A zero byte at offset 2 means the record has no single-character key, so ChildText
 			// stays null.
@@ -711,12 +711,12 @@ namespace FlexCel.XlsAdapter
 				bool trunk;
 
 				int c;
-				byte[] ext = ScanChildren(Favicon, 14 + count, FakeInputNode.InfoTest(Favicon, 4), out c, CreationDate);
+				byte[] ext = ScanChildren(Favicon, 14 + count, FlexCel.Core.FakeInputNode.InfoTest(Favicon, 4), out c, CreationDate);
 
 				f = CompileSass.ReadInternal(NumWritesBits, -1, -1, ext, 14 + count, c, true, ReceivedTotal, out isSeek, out trunk);
 			}
 			// The stored value is 1-based, so one is taken away.
-			int Bottom = FakeInputNode.InfoTest(Favicon, 8) - 1;
+			int Bottom = FlexCel.Core.FakeInputNode.InfoTest(Favicon, 8) - 1;
             string sharp = null;
             if (14 + count < Favicon.Length && Favicon[10] > 0)
             {
@@ -750,7 +750,7 @@ namespace FlexCel.XlsAdapter
 
         private Richstatus GetLastEpochs(byte[] Bounds)
 		{
-			return new Richstatus(false) { Political = FakeInputNode.InfoTest(Bounds, 0), Filter1 = FakeInputNode.InfoTest(Bounds, 2), TaskOfT = FakeInputNode.InfoTest(Bounds, 4) };
+			return new Richstatus(false) { Political = FlexCel.Core.FakeInputNode.InfoTest(Bounds, 0), Filter1 = FlexCel.Core.FakeInputNode.InfoTest(Bounds, 2), TaskOfT = FlexCel.Core.FakeInputNode.InfoTest(Bounds, 4) };
 		}
 
 		private byte[] RegisterRef(byte[] TargetFolder, int KILOMETERS, System.Text.Encoding Forename)
@@ -760,8 +760,8 @@ namespace FlexCel.XlsAdapter
 			// The text that starts at offset+2 is re-encoded, and the 16-bit length at offset is
 			// rewritten with the new character count. Bytes before the offset are copied
 			// unchanged.
-			byte[] newStyle = ScanChildren(TargetFolder, KILOMETERS + 2, FakeInputNode.InfoTest(TargetFolder, KILOMETERS), out RequestJson, Forename);
-			FakeInputNode.ForApplication(newStyle, KILOMETERS, RequestJson);
+			byte[] newStyle = ScanChildren(TargetFolder, KILOMETERS + 2, FlexCel.Core.FakeInputNode.InfoTest(TargetFolder, KILOMETERS), out RequestJson, Forename);
+			FlexCel.Core.FakeInputNode.ForApplication(newStyle, KILOMETERS, RequestJson);
 			return newStyle;
 		}
 
@@ -788,7 +788,7 @@ namespace FlexCel.XlsAdapter
 			if (Stylesheet == null || Stylesheet.Length < RequiresSSL + 2)
 				return CreationDate;
 
-			byte charSet = NoRecurVar.RunQasm(TadaFace,FakeInputNode.InfoTest(Stylesheet, RequiresSSL));
+			byte charSet = NoRecurVar.RunQasm(TadaFace,FlexCel.Core.FakeInputNode.InfoTest(Stylesheet, RequiresSSL));
 
 			Encoding found;
 			// Cells in a row usually share one format, so the last charset and its encoding are
@@ -840,7 +840,7 @@ namespace FlexCel.XlsAdapter
 		{
 			string name = SeatDifference.IsSameDate(true, Permissions, 6, CreationImpl(Permissions, 4));
 			ESConsts oc = new ESConsts(EmailLU.TexCoords, name, (TRTFRun[])null, false);
-			int size = FakeInputNode.InfoTest(Permissions, 6);
+			int size = FlexCel.Core.FakeInputNode.InfoTest(Permissions, 6);
 			int count = Permissions[8 + size];
 			int strLen = oc.SpreadSregToAX();
 			// The layout is 6 header bytes, then the re-encoded name, then a 16-bit count, then 4
@@ -851,17 +851,17 @@ namespace FlexCel.XlsAdapter
 
 			Array.Copy(Permissions, 0, buf, 0, 6);
 			oc.EnqueueMessage(buf, 6);
-			FakeInputNode.ForApplication(buf, 6 + strLen, count);
+			FlexCel.Core.FakeInputNode.ForApplication(buf, 6 + strLen, count);
 			for (int i = 0; i < count; i++)
 			{
 				checked
 				{
-					FakeInputNode.ForApplication(buf, 6 + strLen + 2 + i * 4, Permissions[8 + size + 1 + i * 2]);
+					FlexCel.Core.FakeInputNode.ForApplication(buf, 6 + strLen + 2 + i * 4, Permissions[8 + size + 1 + i * 2]);
 				}
 
 				checked
 				{
-					FakeInputNode.ForApplication(buf, 6 + strLen + 2 + i * 4 + 2, Permissions[8 + size + 1 + i * 2 + 1]);
+					FlexCel.Core.FakeInputNode.ForApplication(buf, 6 + strLen + 2 + i * 4 + 2, Permissions[8 + size + 1 + i * 2 + 1]);
 				}
 			}
 			return buf;
@@ -872,13 +872,13 @@ namespace FlexCel.XlsAdapter
 			// its second half. For example, a 6-byte source gives 2 entries and a 14-byte buffer.
 			int count = (SourceIds.Length - 2) / 2;
 			byte[] buf = new byte[2 + 6 * count];
-			FakeInputNode.ForApplication(buf, 0, count);
+			FlexCel.Core.FakeInputNode.ForApplication(buf, 0, count);
 			for (int i = 0; i < count; i++)
 			{
-				FakeInputNode.ForApplication(buf, 2 + i * 6, FakeInputNode.InfoTest(SourceIds, 2 + i * 2));
+				FlexCel.Core.FakeInputNode.ForApplication(buf, 2 + i * 6, FlexCel.Core.FakeInputNode.InfoTest(SourceIds, 2 + i * 2));
                 checked
                 {
-                    FakeInputNode.ForApplication(buf, 6 + i * 6, 255);
+                    FlexCel.Core.FakeInputNode.ForApplication(buf, 6 + i * 6, 255);
                 }
 			}
 			return buf;
@@ -894,7 +894,7 @@ namespace FlexCel.XlsAdapter
 			// A caller-supplied encoding always wins over the file's code page record.
 			if (Headers) return;
 
-			int codePage = FakeInputNode.InfoTest(AdminDistrict2, 0);
+			int codePage = FlexCel.Core.FakeInputNode.InfoTest(AdminDistrict2, 0);
 
 			switch (codePage)
 			{

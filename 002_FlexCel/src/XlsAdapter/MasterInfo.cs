@@ -74,7 +74,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case AboutDialog.KeptRecords:
 					cf = new ChannelCurve(TConditionalFormatKind.DataBar, string.Empty, -1, 0, true);
-					cf.RandomGuid = new FakePolicy3();
+					cf.RandomGuid = new FlexCel.Core.FakePolicy3();
 					break;
 				case AboutDialog.Callbacks:
 					cf = new ChannelCurve(TConditionalFormatKind.IconSet, String.Empty, -1, 0, true);

@@ -1103,7 +1103,7 @@ namespace FlexCel.XlsAdapter
                     result = new ProcessRunner(num, array, MongoGridFS);
                     break;
                 case 4170:
-                    result = new FakePolicy4(num, array, MongoGridFS);
+                    result = new FlexCel.Core.FakePolicy4(num, array, MongoGridFS);
                     break;
                 case 4187:
                     result = new BecomeMaster(num, array, MongoGridFS);

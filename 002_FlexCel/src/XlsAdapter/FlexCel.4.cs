@@ -634,8 +634,8 @@ namespace FlexCel.XlsAdapter
 		internal override byte[] AddNamespaces(DeviceHelpers HandlerFactory)
 		{
 			byte[] Data = new byte[8];
-			FakeRegistry.Test3655Case4(Data, 0, FaultedReason);
-			FakeRegistry.Test3655Case4(Data, 4, StateEdit);
+			FlexCel.Core.FakeRegistry.Test3655Case4(Data, 0, FaultedReason);
+			FlexCel.Core.FakeRegistry.Test3655Case4(Data, 4, StateEdit);
 			return Data;
 		}
 
@@ -807,7 +807,7 @@ namespace FlexCel.XlsAdapter
 			if (MyProperty) Flag |= (int)TFlagsEnum.brushesAllocated;
 			if (EmployeeId) Flag |= (int)TFlagsEnum.inDispose;
 			
-			FakeRegistry.Test3655Case4(StateClient, 4, Flag);
+			FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 4, Flag);
 			Reader4 = 8;
 		}
 
@@ -839,11 +839,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FakeRegistry.StartAttaching(StateClient, 0);
+				return FlexCel.Core.FakeRegistry.StartAttaching(StateClient, 0);
 			}
 			set
 			{
-				FakeRegistry.Test3655Case4(StateClient, 0, value);	
+				FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 0, value);	
 			}
 		}
 
@@ -851,11 +851,11 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FakeRegistry.StartAttaching(StateClient, 4);
+				return FlexCel.Core.FakeRegistry.StartAttaching(StateClient, 4);
 			}
 			set
 			{
-				FakeRegistry.Test3655Case4(StateClient, 4, value);
+				FlexCel.Core.FakeRegistry.Test3655Case4(StateClient, 4, value);
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 
 			for (int i = 0; i < HasGet.Length;)
 			{
-				DefRangeSym2 RecordToken = (DefRangeSym2)FakeRegistry.TestMapUInt16(HasGet, i);
+				DefRangeSym2 RecordToken = (DefRangeSym2)FlexCel.Core.FakeRegistry.TestMapUInt16(HasGet, i);
 
 				if (RecordToken == DefRangeSym2.Undefined)
 				{
@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				}
 
-				int RecordSize = FakeRegistry.TestMapUInt16(HasGet, i + 2);
+				int RecordSize = FlexCel.Core.FakeRegistry.TestMapUInt16(HasGet, i + 2);
 
 				switch (RecordToken)
 				{
@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
                 if ((options & 16) != 0)
                 {
                     NavigatePage = true;
-                    long charts = FakeRegistry.StartAttaching(TabCount, Employer + checkExtra);
+                    long charts = FlexCel.Core.FakeRegistry.StartAttaching(TabCount, Employer + checkExtra);
                     checkExtra += 4 + (int)charts;
                 }
             }
@@ -197,22 +197,22 @@ namespace FlexCel.XlsAdapter
 		{
 			get
 			{
-				return FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 6);
+				return FlexCel.Core.FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 6);
 			}
 			set
 			{
-				FakeRegistry.TestArgb(Endpoints.NextInAEL, 6, value);
+				FlexCel.Core.FakeRegistry.TestArgb(Endpoints.NextInAEL, 6, value);
 			}
 		}
 		public int SubProp
 		{
 			get
 			{
-				return FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 8);
+				return FlexCel.Core.FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 8);
 			}
 			set
 			{
-				FakeRegistry.TestArgb(Endpoints.NextInAEL, 8, value);
+				FlexCel.Core.FakeRegistry.TestArgb(Endpoints.NextInAEL, 8, value);
 			}
 		}
 
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
         {
             get
             {
-                return (TObjectType)FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 4);
+                return (TObjectType)FlexCel.Core.FakeRegistry.TestMapUInt16(Endpoints.NextInAEL, 4);
             }
         }
 		

@@ -283,12 +283,12 @@ namespace FlexCel.XlsAdapter
                 // Rows from Top downward are shifted by IntegralSets * RowCount; a negative count
                 // deletes rows. The top edge is bounded by Top, while the bottom edge is bounded
                 // by the new top minus 1, so a deleted area comes out with bottom < top.
-                ReflectedType.SymrecStream = FakeRegistry.Reorder(ReflectedType.SymrecStream, IntegralSets * WriteCount3.RowCount, FlxConsts.Max_Rows, WriteCount3.Top);
+                ReflectedType.SymrecStream = FlexCel.Core.FakeRegistry.Reorder(ReflectedType.SymrecStream, IntegralSets * WriteCount3.RowCount, FlxConsts.Max_Rows, WriteCount3.Top);
             }
 
             if (ReflectedType.TypeReference >= WriteCount3.Top)
             {
-                ReflectedType.TypeReference = FakeRegistry.Reorder(ReflectedType.TypeReference, IntegralSets * WriteCount3.RowCount, FlxConsts.Max_Rows, ReflectedType.SymrecStream - 1);
+                ReflectedType.TypeReference = FlexCel.Core.FakeRegistry.Reorder(ReflectedType.TypeReference, IntegralSets * WriteCount3.RowCount, FlxConsts.Max_Rows, ReflectedType.SymrecStream - 1);
             }
             // A false result means the area fell entirely inside the deleted rows, and the caller
             // removes it.
@@ -322,12 +322,12 @@ namespace FlexCel.XlsAdapter
         {
             if (ConceptId.VERSION >= Representation.Left)
             {
-                ConceptId.VERSION = FakeRegistry.Reorder(ConceptId.VERSION, Employee * Representation.ColCount, FlxConsts.Max_Columns, Representation.Left);
+                ConceptId.VERSION = FlexCel.Core.FakeRegistry.Reorder(ConceptId.VERSION, Employee * Representation.ColCount, FlxConsts.Max_Columns, Representation.Left);
             }
 
             if (ConceptId.Snapshots >= Representation.Left)
             {
-                ConceptId.Snapshots = FakeRegistry.Reorder(ConceptId.Snapshots, Employee * Representation.ColCount, FlxConsts.Max_Columns, ConceptId.VERSION - 1);
+                ConceptId.Snapshots = FlexCel.Core.FakeRegistry.Reorder(ConceptId.Snapshots, Employee * Representation.ColCount, FlxConsts.Max_Columns, ConceptId.VERSION - 1);
             }
 
             return ConceptId.Snapshots >= ConceptId.VERSION;

@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
         internal override uint GetReader(uint OpenRecent, long NestedStruct, int OriginalPath)
         {
             byte[] b = BitConverter.GetBytes(OpenRecent);
-            return (uint)FakeRegistry.StartAttaching(UpdateUserName(b, NestedStruct, 0, b.Length, OriginalPath), 0);
+            return (uint)FlexCel.Core.FakeRegistry.StartAttaching(UpdateUserName(b, NestedStruct, 0, b.Length, OriginalPath), 0);
         }
 
         #endregion

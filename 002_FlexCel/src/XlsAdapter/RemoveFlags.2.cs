@@ -11,12 +11,12 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static void IncWord(byte[] data, int pos, int offset, int max, XlsErr errorWhenTooMany)
         {
-            int newValue = FakeRegistry.TestMapUInt16(data, pos) + offset;
+            int newValue = FlexCel.Core.FakeRegistry.TestMapUInt16(data, pos) + offset;
             if (newValue < 0 || newValue > max)
             {
                 InputArg.TransformUri(errorWhenTooMany, new object[] { newValue + 1, max + 1 });
             }
-            FakeRegistry.TestArgb(data, pos, (ushort)newValue);
+            FlexCel.Core.FakeRegistry.TestArgb(data, pos, (ushort)newValue);
         }
 
         internal static void IncInt(ref int value, int offset, int max, XlsErr errorWhenTooMany)

@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 			if (num == 0x809)
 			{
 				result = FormattingMode.TestMix(prms);
-				if (FakeRegistry.TestMapUInt16(prms, 0) == 0x600 && FakeRegistry.TestMapUInt16(prms, 2) == 0x5 &&
+				if (FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 0) == 0x600 && FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 2) == 0x5 &&
                    !CodePageWasChanged)
 				{
 					CodePage = null;
@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x85:
-                    MemberContext.ResolveUrl(new LessCompiler(FakeRegistry.StartAttaching(prms, 0), FakeRegistry.TestMapUInt16(prms, 4),
+                    MemberContext.ResolveUrl(new LessCompiler(FlexCel.Core.FakeRegistry.StartAttaching(prms, 0), FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 4),
                          BsonCreatorMap.TestOutInline(false, prms, 6, CodePage)));
                     break;
 
@@ -386,7 +386,7 @@ namespace FlexCel.XlsAdapter
                     }
                     else
                     {
-                        MemberContext.GitXdgConfig(new VdirInput(ReadString(false, prms, 2, CodePage), FakeRegistry.TestMapUInt16(prms, 0), this.finalStream.RecoveryMode, this.finalStream.ActiveFileName));
+                        MemberContext.GitXdgConfig(new VdirInput(ReadString(false, prms, 2, CodePage), FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 0), this.finalStream.RecoveryMode, this.finalStream.ActiveFileName));
                     }
                     break;
 
@@ -823,7 +823,7 @@ namespace FlexCel.XlsAdapter
 
 		private void SetOptionBit(ref byte[] data)
 		{
-			FakeRegistry.TestArgb(data, 8, FakeRegistry.TestMapUInt16(data, 8) | 0x02);
+			FlexCel.Core.FakeRegistry.TestArgb(data, 8, FlexCel.Core.FakeRegistry.TestMapUInt16(data, 8) | 0x02);
 		}
 
 
@@ -831,8 +831,8 @@ namespace FlexCel.XlsAdapter
 		{
 			if (cell == null) return;
 
-			cell.ImplicitRole = FakeRegistry.TestMapUInt16(data, 2);
-			cell.Nanosecond = FakeRegistry.TestMapUInt16(data, 4);
+			cell.ImplicitRole = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 2);
+			cell.Nanosecond = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 4);
 			if (Identifiers != null)
 			{
                 cell.Nanosecond = Identifiers.EnableReadAll(cell.Nanosecond);
@@ -857,7 +857,7 @@ namespace FlexCel.XlsAdapter
 				InputArg.TransformUri(XlsErr.ErrExcelInvalid);
 			}
 
-			int cur = FakeRegistry.TestMapUInt16(data, 0);
+			int cur = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 0);
 			string cluster = null;
 			if(data[2] != 0)
 			{
@@ -883,13 +883,13 @@ namespace FlexCel.XlsAdapter
 			{
 				bool compressed, unicode;
 				int len;
-				byte[] picKey = ConvertString(data, 14 + profileName, FakeRegistry.TestMapUInt16(data, 4), out len, CodePage);
+				byte[] picKey = ConvertString(data, 14 + profileName, FlexCel.Core.FakeRegistry.TestMapUInt16(data, 4), out len, CodePage);
 				blip = Source1.GetNewEnum(GoBack, -1, -1, picKey, 14 + profileName, len, true, TypeKW, out compressed, out unicode);
 			}
 			
 			// The stored sheet index counts from 1, with 0 meaning global; subtracting one gives
 			// -1 for a global name.
-			int tag = FakeRegistry.TestMapUInt16(data, 8) - 1;
+			int tag = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 8) - 1;
 
 			string fileString2 = null;
 			if (14 + profileName < data.Length && data[10] > 0)
@@ -923,9 +923,9 @@ namespace FlexCel.XlsAdapter
 		{
 			return new ExistingArrays(false)
 				{
-					Member3 = FakeRegistry.TestMapUInt16(data, 0), 
-					Negative = FakeRegistry.TestMapUInt16(data, 2), 
-					DateOfBirthRow = FakeRegistry.TestMapUInt16(data, 4)
+					Member3 = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 0), 
+					Negative = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 2), 
+					DateOfBirthRow = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 4)
 				};
 		}
 		
@@ -936,8 +936,8 @@ namespace FlexCel.XlsAdapter
 		private byte[] ConvertStringAt(byte[] data, int pos, Encoding encoding)
 		{
 			int newSize;
-			byte[] newPropArray = ConvertString(data, pos + 2, FakeRegistry.TestMapUInt16(data, pos), out newSize, encoding);
-			FakeRegistry.TestArgb(newPropArray, pos, newSize);
+			byte[] newPropArray = ConvertString(data, pos + 2, FlexCel.Core.FakeRegistry.TestMapUInt16(data, pos), out newSize, encoding);
+			FlexCel.Core.FakeRegistry.TestArgb(newPropArray, pos, newSize);
 			return newPropArray;
 		}
 
@@ -970,7 +970,7 @@ namespace FlexCel.XlsAdapter
 		{
 			if (data == null || data.Length < pos + 2)
 				return CodePage;
-			byte cp8 = encodingCache.FixAllTypes(finalStream, FakeRegistry.TestMapUInt16(data, pos));
+			byte cp8 = encodingCache.FixAllTypes(finalStream, FlexCel.Core.FakeRegistry.TestMapUInt16(data, pos));
 
 			Encoding codePageEncoding;
 			bool computed = encodingCache.UpdateIndices(cp8, out codePageEncoding);
@@ -1035,7 +1035,7 @@ namespace FlexCel.XlsAdapter
 			{
 				InputArg.TransformUri(XlsErr.ErrExcelInvalid);
 			}
-			int oldFmlaLength = FakeRegistry.TestMapUInt16(data, 6);
+			int oldFmlaLength = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 6);
 			if (data.Length < 8 + oldFmlaLength + 1)
 			{
 				InputArg.TransformUri(XlsErr.ErrExcelInvalid);
@@ -1052,11 +1052,11 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(data, 0, newPropArray, 0, 6);
 			errHandler.ProcessLine(newPropArray, 6);
 
-			FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength, tokens);
+			FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength, tokens);
 			for (int i = 0; i < tokens; i++)
 			{
-				FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength + 2 + i * 4, data[8 + oldFmlaLength + 1 + i * 2]);
-				FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength + 2 + i * 4 + 2, data[8 + oldFmlaLength + 1 + i * 2 + 1]);
+				FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength + 2 + i * 4, data[8 + oldFmlaLength + 1 + i * 2]);
+				FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 6 + newFmlaLength + 2 + i * 4 + 2, data[8 + oldFmlaLength + 1 + i * 2 + 1]);
 			}
 			return newPropArray;
 		}
@@ -1075,11 +1075,11 @@ namespace FlexCel.XlsAdapter
 			int tokens = (data.Length - 2)/2;
 			
 			byte[] newPropArray = new byte[2 + 6 * tokens];
-			FakeRegistry.TestArgb(newPropArray, 0, tokens);
+			FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 0, tokens);
 			for (int i = 0; i < tokens; i++)
 			{
-				FakeRegistry.TestArgb(newPropArray, 2 + i * 6, FakeRegistry.TestMapUInt16(data, 2 + i * 2));
-				FakeRegistry.TestArgb(newPropArray, 6 + i * 6, 255);
+				FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 2 + i * 6, FlexCel.Core.FakeRegistry.TestMapUInt16(data, 2 + i * 2));
+				FlexCel.Core.FakeRegistry.TestArgb(newPropArray, 6 + i * 6, 255);
 			}
 			return newPropArray;
 		}
@@ -1097,7 +1097,7 @@ namespace FlexCel.XlsAdapter
 		{			
 			if(CodePageWasChanged) return;
 
-			int cp32 = FakeRegistry.TestMapUInt16(data, 0);
+			int cp32 = FlexCel.Core.FakeRegistry.TestMapUInt16(data, 0);
 			switch (cp32)
 			{
 				case 367:

@@ -177,7 +177,7 @@ namespace FlexCel.XlsAdapter
 
 			// FakeSkillLU.DestroyCore reads from offset 8 of the record. The constant 10 is passed
 			// with the whole buffer.
-			PolicyRequest FinalEditor = new PolicyRequest(EmptyView.WindowsCE, portableThreadPool, Counter7, 10, FakeSkillLU.DestroyCore(Counter7, 8), WriteRoles.CurLineEnd.EnabledDefault);
+			PolicyRequest FinalEditor = new PolicyRequest(EmptyView.WindowsCE, portableThreadPool, Counter7, 10, FlexCel.Core.FakeSkillLU.DestroyCore(Counter7, 8), WriteRoles.CurLineEnd.EnabledDefault);
 			
 			// The PolicyRequest is registered in PersistNull so a later GetReplies with the same
 			// key can find it.

@@ -70,7 +70,7 @@ namespace FlexCel.XlsAdapter
                 // Bytes 14 and 15 are not copied here, so they are zero in the new buffer.
                 Array.Copy(DirtyBaseText, 0, New, 0, 14);
 
-                FakeSkillLU.SetMaxDistance(New, 16, NewBuf.Length / 2);
+                FlexCel.Core.FakeSkillLU.SetMaxDistance(New, 16, NewBuf.Length / 2);
                 Array.Copy(NewBuf, 0, New, 18, NewBuf.Length);
                 Array.Copy(DirtyBaseText, 18 + OldSize, New, 18 + NewBuf.Length, DirtyBaseText.Length - (18 + OldSize));
                 DirtyBaseText = New;

@@ -248,8 +248,8 @@ namespace FlexCel.XlsAdapter
 			switch (AssertMessage)
 			{
 				// checked makes oversized offsets throw instead of wrapping.
-				case SortHelpers.ValidTypes: Generate(SpecialFolders, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 3))); checked{QueryCompleted += 4;} break;
-				case SortHelpers.Calltype: InMonth(SpecialFolders, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 3))); checked{QueryCompleted += 4;} break;
+				case SortHelpers.ValidTypes: Generate(SpecialFolders, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)), checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 3))); checked{QueryCompleted += 4;} break;
+				case SortHelpers.Calltype: InMonth(SpecialFolders, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)), checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 3))); checked{QueryCompleted += 4;} break;
 
 				case SortHelpers.GoogleBase:
 				case SortHelpers.EventMessage:
@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
 				
 				case SortHelpers.HandlePadding : ParseTrue(SpecialFolders, (TFlxFormulaErrorValue)TargetProperty[checked(QueryCompleted+1)]); QueryCompleted++; break;
 				case SortHelpers.EofHandler : CreateTraceLog(SpecialFolders, TargetProperty[checked(QueryCompleted+1)] == 1); QueryCompleted++; break;
-				case SortHelpers.IsDropped: SumAggregate(SpecialFolders, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1))); checked{QueryCompleted += 2;} break;
+				case SortHelpers.IsDropped: SumAggregate(SpecialFolders, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1))); checked{QueryCompleted += 2;} break;
 				case SortHelpers.OriginalAssets : FindFile(SpecialFolders, BitConverter.ToDouble(TargetProperty, checked(QueryCompleted+1))); checked{QueryCompleted += 8;} break;
 				// Array values come from the trailing cursor, which Replace6 moves forward. The
 				// opcode plus 7 gives an 8-byte token.
@@ -289,13 +289,13 @@ namespace FlexCel.XlsAdapter
 				case SortHelpers.Func: 
 					bool found;
 					// An unknown function id makes the whole formula fail.
-					GetHandler f = NullPointer.AddAzureAd(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
+					GetHandler f = NullPointer.AddAzureAd(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
 					if (!found) return false;
 					GetSetting1(SpecialFolders, SerializedType, f, checked((byte)f.DequeueCount), Drvdcls); QueryCompleted += 2; 
 										break;
 				case SortHelpers.MasterColumn:
 					bool found1;
-					int id = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted + 2));
+					int id = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted + 2));
 					GetHandler f1 = NullPointer.AddAzureAd(id, out found1);
 					// Only the low 7 bits of this byte hold the argument count.
 					int ObjectId1 = (TargetProperty[checked(QueryCompleted+1)] & 0x7F);
@@ -322,31 +322,31 @@ namespace FlexCel.XlsAdapter
 
 					checked{QueryCompleted += 3;} break;
 
-                case SortHelpers.GotoStatements : Test1x0(SpecialFolders, new  FlexCel.Core.ColorFunction(SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)))); checked{QueryCompleted += 4;} break;
-				case SortHelpers.TextWithId : Test1x0(SpecialFolders, new  FlexCel.Core.BuiltInTypes(SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+3)))); checked{QueryCompleted += 6;} break;
-				case SortHelpers.Indent : case SortHelpers.SetterCache: GetConstructor(SpecialFolders, SerializedType, checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1))); QueryCompleted += 4; break;
-				case SortHelpers.TimezoneEvent: checked{TestAsInt32(SpecialFolders, SerializedType, FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 2 + 1));}QueryCompleted += 4; break;
-				case SortHelpers.InTransit: case SortHelpers.BufferIndex: checked{GetFilter(SpecialFolders, SerializedType, FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+4+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+6+1));}QueryCompleted += 8; break;
-				case SortHelpers.IsDBNullMethod: checked{IsMustOverride(SpecialFolders, SerializedType, FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+4+1), FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 6 + 1));}QueryCompleted += 8; break;
+                case SortHelpers.GotoStatements : Test1x0(SpecialFolders, new  FlexCel.Core.ColorFunction(SerializedType, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)))); checked{QueryCompleted += 4;} break;
+				case SortHelpers.TextWithId : Test1x0(SpecialFolders, new  FlexCel.Core.BuiltInTypes(SerializedType, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+3)))); checked{QueryCompleted += 6;} break;
+				case SortHelpers.Indent : case SortHelpers.SetterCache: GetConstructor(SpecialFolders, SerializedType, checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1)), checked(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1))); QueryCompleted += 4; break;
+				case SortHelpers.TimezoneEvent: checked{TestAsInt32(SpecialFolders, SerializedType, FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 2 + 1));}QueryCompleted += 4; break;
+				case SortHelpers.InTransit: case SortHelpers.BufferIndex: checked{GetFilter(SpecialFolders, SerializedType, FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+4+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+6+1));}QueryCompleted += 8; break;
+				case SortHelpers.IsDBNullMethod: checked{IsMustOverride(SpecialFolders, SerializedType, FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+2+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted+4+1), FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 6 + 1));}QueryCompleted += 8; break;
 				// The constant data is read from the trailing cursor IfMatchETag, which then moves
 				// past it. The token itself takes only 7 bytes.
-				case SortHelpers.WuQuantizer: int typeLen1; Test1x0(SpecialFolders, new Notification(SerializedType, HasAssembly(TargetProperty, IfMatchETag, out typeLen1), checked(QueryCompleted + 1 + 6 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4))));checked{IfMatchETag += typeLen1; QueryCompleted+=6;} break;
+				case SortHelpers.WuQuantizer: int typeLen1; Test1x0(SpecialFolders, new Notification(SerializedType, HasAssembly(TargetProperty, IfMatchETag, out typeLen1), checked(QueryCompleted + 1 + 6 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4))));checked{IfMatchETag += typeLen1; QueryCompleted+=6;} break;
 				// Target offset = the position after this 7-byte token plus the stored 16-bit
 				// distance.
-				case SortHelpers.FilterMethod: Test1x0(SpecialFolders, new MvxTraceLevel(SerializedType, (TFlxFormulaErrorValue)TargetProperty[checked(QueryCompleted+1)], checked(QueryCompleted + 1 + 6 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4)))); checked{QueryCompleted+=6;} break;
-				case SortHelpers.ReadKey: Test1x0(SpecialFolders, new BaseEntity(SerializedType, checked(QueryCompleted + 1 + 6 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4)))); checked{QueryCompleted+=6;} break;
+				case SortHelpers.FilterMethod: Test1x0(SpecialFolders, new MvxTraceLevel(SerializedType, (TFlxFormulaErrorValue)TargetProperty[checked(QueryCompleted+1)], checked(QueryCompleted + 1 + 6 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4)))); checked{QueryCompleted+=6;} break;
+				case SortHelpers.ReadKey: Test1x0(SpecialFolders, new BaseEntity(SerializedType, checked(QueryCompleted + 1 + 6 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1 + 4)))); checked{QueryCompleted+=6;} break;
 
 				// The same kind of offset, measured from the end of a 3-byte token.
-				case SortHelpers.LockObject: Test1x0(SpecialFolders, new JoinType(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
-				case SortHelpers.LastFlushSize: Test1x0(SpecialFolders, new FlexCel.Core.CodeIssue(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
-				case SortHelpers.ForwardTimeout: Test1x0(SpecialFolders, new ClassMapBase(SerializedType, checked(QueryCompleted + 1 + 2 + FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
+				case SortHelpers.LockObject: Test1x0(SpecialFolders, new JoinType(SerializedType, checked(QueryCompleted + 1 + 2 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
+				case SortHelpers.LastFlushSize: Test1x0(SpecialFolders, new FlexCel.Core.CodeIssue(SerializedType, checked(QueryCompleted + 1 + 2 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
+				case SortHelpers.ForwardTimeout: Test1x0(SpecialFolders, new ClassMapBase(SerializedType, checked(QueryCompleted + 1 + 2 + FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1)))); checked{QueryCompleted+=2;} break;
 				case SortHelpers.Navigator: case SortHelpers.HeapList:
-					int fmla_len = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+4+1));
-					int idExternalWorkbook = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+1));
+					int fmla_len = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+4+1));
+					int idExternalWorkbook = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+1));
 					// 0xFFFF is read as -1, so it is never passed on as a workbook index.
 					if (idExternalWorkbook == 0xFFFF) idExternalWorkbook = -1;
 
-					int stRef = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+2+1));
+					int stRef = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+2+1));
 
 					// With no resolver set, external references always take the CompileExpr or
 					// TryRaven path.
@@ -362,12 +362,12 @@ namespace FlexCel.XlsAdapter
 
 					checked{QueryCompleted+=6;} break;
 				case SortHelpers.NoEdit: case SortHelpers.DataSet:
-					int idExternalWorkbook4 = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+1));
+					int idExternalWorkbook4 = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+1));
 					if (idExternalWorkbook4 == 0xFFFF) idExternalWorkbook4 = -1;
-					int stRef4 = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+2+1));
-					int First6 = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+4+1));
-					int acRad5 = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+6+1));
-					int FIRST7 = FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+8+1));
+					int stRef4 = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+2+1));
+					int First6 = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+4+1));
+					int acRad5 = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+6+1));
+					int FIRST7 = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted+8+1));
 
 					if (BaseRuleSet!=null && BaseRuleSet.WithFallback(idExternalWorkbook4))
 					{
@@ -468,20 +468,20 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		FlexCel.Core.DelayedOption[] HasAssembly(byte[] LogOnProvider, int IsPrimitive, out int SecretType)
 		{
-			int len = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
+			int len = FlexCel.Core.FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 			IsPrimitive += 2;
 			SecretType = 2 + len * 8;
 
 			FlexCel.Core.DelayedOption[] constants = new FlexCel.Core.DelayedOption[len];
 			for (int i = 0; i < len; i++)
 			{
-				constants[i].CurSize = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
+				constants[i].CurSize = FlexCel.Core.FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 				IsPrimitive += 2;
-				constants[i].Started = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
+				constants[i].Started = FlexCel.Core.FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 				IsPrimitive += 2;
-				constants[i].ResponseCache = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
+				constants[i].ResponseCache = FlexCel.Core.FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 				IsPrimitive += 2;
-				constants[i].PauseAtStart = FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
+				constants[i].PauseAtStart = FlexCel.Core.FakeSkillLU.DestroyCore(LogOnProvider, IsPrimitive);
 				IsPrimitive += 2;
 			}
 			return constants;
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 		private static StatsContainer Replace6(SortHelpers ClientName, byte[] CallbackPath, ref int OrderVersion)
 		{
 			int widht = checked((int)(CallbackPath[OrderVersion]+1));
-			int height = checked((int)(FakeSkillLU.DestroyCore(CallbackPath, OrderVersion+1) + 1));
+			int height = checked((int)(FlexCel.Core.FakeSkillLU.DestroyCore(CallbackPath, OrderVersion+1) + 1));
 			OrderVersion += 3;
 
 			object[,] constants = new object[height, widht];
@@ -541,11 +541,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static int[] WriteAsset(byte[] SensorDataType, int IsSparse, int KnownKeys)
 		{
-			int count = checked(FakeSkillLU.DestroyCore(SensorDataType, IsSparse)+1);
+			int count = checked(FlexCel.Core.FakeSkillLU.DestroyCore(SensorDataType, IsSparse)+1);
 			int[] ret = new int[count];
 			
 			for (int i = 0; i < ret.Length; i++)
-				ret[i] = checked(KnownKeys + FakeSkillLU.DestroyCore(SensorDataType, IsSparse + 2*(i+1))); 
+				ret[i] = checked(KnownKeys + FlexCel.Core.FakeSkillLU.DestroyCore(SensorDataType, IsSparse + 2*(i+1))); 
 				
 			return ret;
 		}
@@ -579,20 +579,20 @@ namespace FlexCel.XlsAdapter
 			{
                 // The target is stored as an absolute byte offset and is turned into a token index
                 // later by FromCategory.
-                Test1x0(ThreadPoolSize, new Montgomery(checked((int)(ImportPaths+CacheDecorator + FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1)))));
+                Test1x0(ThreadPoolSize, new Montgomery(checked((int)(ImportPaths+CacheDecorator + FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1)))));
 				return true;
 			}
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Sep) == (int)CharEnum.Sep)
 			{
 				// A table of n + 1 16-bit entries follows, so n = 2 gives 3 + 6 = 9.
-				CacheDecorator += checked((FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1) +1)*2);
+				CacheDecorator += checked((FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1) +1)*2);
 				Test1x0(ThreadPoolSize, new TableItem(checked(WriteAsset(CurrentValue, ImportPaths+1, ImportPaths+3))));
 				return true;
 			}
 			// A zero flag byte is decoded the same as the Mood flag.
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Mood) == (int)CharEnum.Mood || CurrentValue[ImportPaths] == 0)
 			{
-                Test1x0(ThreadPoolSize, new FlexCel.Core.BsonBuffer(checked(1 + ImportPaths + CacheDecorator + FakeSkillLU.DestroyCore(CurrentValue, ImportPaths + 1))));
+                Test1x0(ThreadPoolSize, new FlexCel.Core.BsonBuffer(checked(1 + ImportPaths + CacheDecorator + FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths + 1))));
 				return true;
 			}
 

@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 				// Masking off the two flag bits drops the lowest two mantissa bits, so only
 				// doubles whose low 34 bits are zero can be stored this way without loss.
 				uint Exp = (uint) (XmlSerializer & 0xfffffffc);
-				FakeSkillLU.IdentityTest2(Bytes, 4, Exp);
+				FlexCel.Core.FakeSkillLU.IdentityTest2(Bytes, 4, Exp);
 				AllInfo = BitConverter.ToDouble(Bytes, 0);
 			}
 			// Bit 0 marks a value stored multiplied by 100, so it is divided back here; for

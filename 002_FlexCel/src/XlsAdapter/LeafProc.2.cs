@@ -128,14 +128,14 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private FakeViewEngine AddToList(string OperatorName)
+        private FlexCel.Core.FakeViewEngine AddToList(string OperatorName)
         {
             Intersect.AddImpl();
             Intersect.RenderChildren(OperatorName, TrimToByte.Scheduled);
 
             // The reader is moved onto the root element before its content is taken as one string.
             Intersect.UpdateNonce();
-            FakeViewEngine fieldArray = new FakeViewEngine(Intersect.WriteToTargets());
+            FlexCel.Core.FakeViewEngine fieldArray = new FlexCel.Core.FakeViewEngine(Intersect.WriteToTargets());
      
             Intersect.SetFontFamily(); 
             return fieldArray;

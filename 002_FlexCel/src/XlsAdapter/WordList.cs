@@ -383,7 +383,7 @@ internal class WordList : LogOnModel
   }
 
 
-    internal class CV_pmtype : FamilyDetails
+    internal class CV_pmtype : FlexCel.Core.FamilyDetails
   {
     internal CV_pmtype(int Id, byte[] Data, XmlMockAdapter Adapter, AuthModule Continue) : base(Id, Data, Adapter, Continue)
     { }

@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
         internal override void GetTaskWebLink(AnyEnumerable IsNotNull, int Branch)
         {
             base.GetTaskWebLink(IsNotNull, Branch);
-            FermionTerm cv = IsNotNull as FermionTerm;
+            FlexCel.Core.FermionTerm cv = IsNotNull as FlexCel.Core.FermionTerm;
             if (cv != null)
             {
                 this.SourceOptions.MainGrid.UrlFor(cv);
@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		{
 			base.IsWordBorder(CaretBlinkTime, GuidNull);
 
-            FermionTerm cv = CaretBlinkTime as FermionTerm;
+            FlexCel.Core.FermionTerm cv = CaretBlinkTime as FlexCel.Core.FermionTerm;
 			if (cv != null)
 			{
 				this.SourceOptions.MainGrid.UploadStreams(cv);

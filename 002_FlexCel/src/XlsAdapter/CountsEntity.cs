@@ -582,7 +582,7 @@ internal class CountsEntity : IComparable<CountsEntity>
     private static string VisitArrayType(JpegFormat formula, ExceptionData context, int row, int col, bool relative)
     {
         if (formula == null) return "";
-        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FermionTerm.EntryPoint);
+        return OptionalNode.DrawImageTop(formula, row, col, context, context.s82edcb2bb3fe4a6496ab85f4dbdf0877, true, relative, true, false, false, FlexCel.Core.FermionTerm.EntryPoint);
     }
 
     internal bool CompareAndSet()

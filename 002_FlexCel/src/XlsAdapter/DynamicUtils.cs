@@ -59,7 +59,7 @@ internal class DynamicUtils
             TeamsSample newField = null;
             if (table.u268e09711a4c4180901fcb47de8bf904 > 0)
             {
-                FermionTerm headerTerm = default(FermionTerm);
+                FlexCel.Core.FermionTerm headerTerm = default(FlexCel.Core.FermionTerm);
                 headerTerm.InvalidHandle = true;
                 cells.SpinCpu(table.XmlAttribute, c, -1, out object header, out int cf, ref headerTerm);
                 string h = null;
@@ -119,7 +119,7 @@ internal class DynamicUtils
             // non-formula value becomes the label, with no function.
             if (table.i87656e7f41ea45f697e73736add7313c > 0 && newField != null)
             {
-                FermionTerm totalsTerm = default(FermionTerm);
+                FlexCel.Core.FermionTerm totalsTerm = default(FlexCel.Core.FermionTerm);
                 totalsTerm.InvalidHandle = true;
                 cells.SpinCpu(table.ValidationUrl, c, -1, out object value, out int xf, ref totalsTerm);
                 if (value is not TFormula formula)

@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
 		private readonly OEM_ID sa6e1466dfe524a569ddcc74f109e88c4;
 		private readonly CV_LineSection f02f8128824b840bcbed54cffcd8a07cf;
 		private readonly bool u924b61bd6bb54a96b8f8781562b9c6c9;
-		private readonly FermionTerm tb64b23ec51a8422994cb36375752f4f6;
+		private readonly FlexCel.Core.FermionTerm tb64b23ec51a8422994cb36375752f4f6;
 
 		public readonly NullProcessor n3f809ea9702f4666aead4dae1af7a293;
 

@@ -12,7 +12,7 @@ namespace FlexCel.XlsAdapter
 {
     internal static class OptionalNode
     {
-        internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FermionTerm sourceNode)
+        internal static string CtorsCache(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, FlexCel.Core.FermionTerm sourceNode)
         {
             IndexOrder parsedExceptionData = null;
             if (exceptionData != null)
@@ -21,7 +21,7 @@ namespace FlexCel.XlsAdapter
             return SimplePInvoke(node, startIndex, maxLength, exceptionData, parsedExceptionData, false, false, sourceNode);
         }
 
-        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, FermionTerm sourceNode)
+        internal static string SimplePInvoke(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             return DrawImageTop(node, startIndex, maxLength, exceptionData, parsedExceptionData, trimStart, removeLineBreaks, false, false, false, sourceNode);
         }
@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
         #region DrawImageTop
 
 
-        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
+        internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
             MemberCore sn = new MemberCore();
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -593,7 +593,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.

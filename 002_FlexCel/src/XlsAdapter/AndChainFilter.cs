@@ -635,7 +635,7 @@ namespace FlexCel.XlsAdapter
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, FlexCel.Core.CancelStrings.Always,
 						auxDate, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, new LiteralExpr(7), 
-						FixedField.GetPointer, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
+						FixedField.GetPointer, VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
 
 				case TTimePeriod.NextWeek:
 					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
@@ -644,7 +644,7 @@ namespace FlexCel.XlsAdapter
 						auxWeekday, RouterNode.UserAgent, VimHost.Binders, HeaderRequest.ResultEmitter,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(15), auxDate, auxWeekday,
-						RouterNode.UserAgent, VimHost.Binders, FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
+						RouterNode.UserAgent, VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
 
 				default:
 					return null;
@@ -665,7 +665,7 @@ namespace FlexCel.XlsAdapter
 
 			HistoryPad aux4 = null;
 			if (ModelResult.AccessTokens && ModelResult.RetryCount) aux4 = FlexCel.Core.ActionGroups.EmptyNode;
-			else if (ModelResult.AccessTokens) aux4 = FieldBase.ListView;
+			else if (ModelResult.AccessTokens) aux4 = FlexCel.Core.FieldBase.ListView;
 			else if (ModelResult.RetryCount) aux4 = FlexCel.Core.CancelStrings.Always;
 			else aux4 = HeaderRequest.ResultEmitter;
 

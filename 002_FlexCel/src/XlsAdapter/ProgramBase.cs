@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.QuoteWraps2(new MainDialog(num, array));
                     break;
                 case 29:
-                    Chunk.GetStoryboard(new FieldMapper(num, array, b3));
+                    Chunk.GetStoryboard(new FlexCel.Core.FieldMapper(num, array, b3));
                     break;
                 case 160:
                     Chunk.ReadPointers(new ThunkSym32(num, array, b3));

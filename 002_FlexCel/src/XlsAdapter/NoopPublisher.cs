@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
         {
             if (fc == null) return false;
 
-            FieldProps tt = fc.RemoveHistory();
+            FlexCel.Core.FieldProps tt = fc.RemoveHistory();
             if (tt == null) return false;
 
             TFmReturnType rt = tt.BindThenBy(i);

@@ -302,7 +302,7 @@ namespace FlexCel.XlsAdapter
                     }
                 case (int)PrimitiveType.MulkDouble:
                     {
-                        FieldsWrapper d = new FieldsWrapper(data);
+                        FlexCel.Core.FieldsWrapper d = new FlexCel.Core.FieldsWrapper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, d);
                         break;

@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
         /// The string cache is built before strRef is opened, and it is built without keeping the
         /// path (false).
         /// </summary>
-        private void CustomEvent(FileActions value)
+        private void CustomEvent(FlexCel.Core.FileActions value)
         {
             if (value == null) return;
             // A null value writes nothing at all, so no empty strRef element is produced.
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
         /// Writes a strRef element: the formula first, then the cached strings, then any extra tag
         /// data.
         /// </summary>
-        private void GetEpoch(FileActions value, ScheduledTask cache)
+        private void GetEpoch(FlexCel.Core.FileActions value, ScheduledTask cache)
         {
             context.Test1747("strRef");
 
@@ -1391,7 +1391,7 @@ namespace FlexCel.XlsAdapter
         /// A range with more than one row and more than one column becomes multiLvlStrRef. A single
         /// row or a single column is written as a plain number or string reference.
         /// </summary>
-        private void ToObject(FileActions data)
+        private void ToObject(FlexCel.Core.FileActions data)
         {
             if (data == null) return;
             ScheduledTask cache = TestMapString(data.i4b374617dd714d5a92368b5fb777c1da, true);
@@ -1413,7 +1413,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void ReadInt32(FileActions data, ScheduledTask cache, object[,] md2)
+        private void ReadInt32(FlexCel.Core.FileActions data, ScheduledTask cache, object[,] md2)
         {
             // The numeric check runs on the cells as they were first read, before the
             // two-dimensional cache is rebuilt. A two-dimensional cache is then rebuilt through
@@ -1483,7 +1483,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void RequestAsync(FileActions data)
+        private void RequestAsync(FlexCel.Core.FileActions data)
         {
             if (data == null) return;
 
@@ -1491,7 +1491,7 @@ namespace FlexCel.XlsAdapter
             GetAccountById(data, cache);
         }
 
-        private void GetAccountById(FileActions data, ScheduledTask cache)
+        private void GetAccountById(FlexCel.Core.FileActions data, ScheduledTask cache)
         {
             context.Test1747("numRef");
 

@@ -187,7 +187,7 @@ namespace FlexCel.XlsAdapter
 					continue;
 				}
 
-				FileUtils ur = note as FileUtils;
+				FlexCel.Core.FileUtils ur = note as FlexCel.Core.FileUtils;
 				if (ur != null)
 				{
 					ReverseRule(GroupHeight, DefaultCreator[ur.Mappers] - (i + 2));

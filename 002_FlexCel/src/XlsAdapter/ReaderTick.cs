@@ -771,7 +771,7 @@ namespace FlexCel.XlsAdapter
                         icp.ToType[i] = Encodings[icp.ToType[i]];
                     }
                 }
-                else if (AString[h] is FileUtils cf)
+                else if (AString[h] is FlexCel.Core.FileUtils cf)
                 {
                     cf.Mappers = Encodings[cf.Mappers];
                 }

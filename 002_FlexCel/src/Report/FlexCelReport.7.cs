@@ -565,9 +565,9 @@ namespace FlexCel.Report
         /// Returns the format for a format name, or null if it doesn't exist.
         /// </summary>
         /// <returns>The format, or null if it doesn't exist.</returns>
-        internal FilterConfig PutDefault(string format, ExcelFile workbook, TXlsCellRange cell, object[] args)
+        internal FlexCel.Core.FilterConfig PutDefault(string format, ExcelFile workbook, TXlsCellRange cell, object[] args)
         {
-            FilterConfig rto;
+            FlexCel.Core.FilterConfig rto;
             // Entries in TextContent are checked first, so a name found there is returned without
             // evaluating a user format of the same name.
             if (TextContent != null && TextContent.TryGetValue(format, out rto)) return rto;
@@ -580,7 +580,7 @@ namespace FlexCel.Report
                 // undefined instead of causing a null dereference.
                 if (uf == null) FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFormat, format);
                 TFlxPartialFormat PartialF = uf.Evaluate(workbook, cell, args);
-                return new FilterConfig(PartialF.Format, PartialF.Apply, PartialF.ExternalBorders, false);
+                return new FlexCel.Core.FilterConfig(PartialF.Format, PartialF.Apply, PartialF.ExternalBorders, false);
             }
             else if (TextContent != null)
             {

@@ -324,7 +324,7 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrFileIsPasswordProtected);
 					break;
 				case 66:
-					Label6.TimerElapsed(new FindAllCommand(NewCount, LoadInte, null));
+					Label6.TimerElapsed(new FlexCel.Core.FindAllCommand(NewCount, LoadInte, null));
 					break;
 
 

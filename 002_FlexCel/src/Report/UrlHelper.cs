@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	{
 		private UrlHelper(string OuterTable, TOneCellValue SendWarnings, ReaderChoice colType, ReaderChoice Footers, TOneCellValue ImgWidth, TOneCellValue VerifyHttps): base(OuterTable, TValueType.ImgFit)
 		{
-			ColumnStrProp3 = new FixedField(colType, Footers, ImgWidth, VerifyHttps);
+			ColumnStrProp3 = new FlexCel.Core.FixedField(colType, Footers, ImgWidth, VerifyHttps);
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ namespace FlexCel.Report
 			base.OutputToJson(ScreenWidth, DateUTC, GoodConnection, StringType, IsOptional);
 		}
 		
-		internal FixedField ColumnStrProp3;
+		internal FlexCel.Core.FixedField ColumnStrProp3;
 
 	}
 }

@@ -44,14 +44,14 @@ namespace FlexCel.Report
 				{
 					// The check uses the original mode, so both row and range deletes pull later
 					// rows up by the deleted row count.
-					if (Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRangeDown || Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRowDown)
+					if (FlexCel.Core.Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRangeDown || FlexCel.Core.Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRowDown)
 					{
 						// With a 3-row range, the rows below it move by -3 across the columns it
 						// spanned.
 						ExcelDat.LoadInputFile(-range.RowCount, IsInt32 + ReuseRecordField.StreamVersion, IsInt32 + ReuseRecordField.StreamVersion + range.ColCount - 1, ReuseRecordField.StreamVersion);
 						ExcelDat.ServerProxy += -range.RowCount;
 					}
-					else if (Flags32 == FlexCel.Core.TFlxInsertMode.ShiftColRight || Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRangeRight)
+					else if (FlexCel.Core.Flags32 == FlexCel.Core.TFlxInsertMode.ShiftColRight || FlexCel.Core.Flags32 == FlexCel.Core.TFlxInsertMode.ShiftRangeRight)
 					{
 						ExcelDat.TestBadUpdate(-range.ColCount, Bootstrapper + ReuseRecordField.EmptyDefaults, Bootstrapper + ReuseRecordField.EmptyDefaults + range.RowCount - 1, ReuseRecordField.EmptyDefaults);
 						ExcelDat.HostBrowser += -range.ColCount;
@@ -66,9 +66,9 @@ namespace FlexCel.Report
 		/// </summary>
 		private void GetConversion(int row1, int col1, int row2, int col2, out FlexCel.Core.TFlxInsertMode insertMode, out FlexCel.Core.TXlsCellRange range)
 		{
-			insertMode = Flags32;
+			insertMode = FlexCel.Core.Flags32;
 			range = null;
-			switch (Flags32)
+			switch (FlexCel.Core.Flags32)
 			{
 				case FlexCel.Core.TFlxInsertMode.ShiftRowDown:
 					insertMode = FlexCel.Core.TFlxInsertMode.ShiftRangeDown;

@@ -501,7 +501,7 @@ namespace FlexCel.Report
 			private readonly string Separator;
 
 			#region Constructor
-			private AllQualifier(string Content, TOneCellValue FieldScopes, MasterWithList IntegerTablegroup, int ColIndex, FlowBranching ValueExpression, FlowBranching Filter, string ExpressionText, string Suffix, TValueType FOrdinal)
+			private AllQualifier(string Content, TOneCellValue FieldScopes, MasterWithList IntegerTablegroup, int ColIndex, FlexCel.Core.FlowBranching ValueExpression, FlexCel.Core.FlowBranching Filter, string ExpressionText, string Suffix, TValueType FOrdinal)
 				: base(Content, FieldScopes, IntegerTablegroup, ColIndex, ValueExpression, Filter, ExpressionText, FOrdinal)
 			{
 				Separator = Suffix;
@@ -523,13 +523,13 @@ namespace FlexCel.Report
 
 				MasterWithList IntegerTablegroup = LocalFlexCelReport.GetRank(PreviousGroup, TableName, Paras);
 
-			    FlowBranching ValueFb = null;
+			    FlexCel.Core.FlowBranching ValueFb = null;
 				if (Parameters[2] != null && Parameters[2].ToString().Trim().Length > 0)
-					ValueFb = new FlowBranching(Parameters[2].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
+					ValueFb = new FlexCel.Core.FlowBranching(Parameters[2].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
 
-				FlowBranching fb3 = null;
+				FlexCel.Core.FlowBranching fb3 = null;
 				if (Parameters[3] != null && Parameters[3].ToString().Trim().Length > 0)
-					fb3 = new FlowBranching(Parameters[3].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
+					fb3 = new FlexCel.Core.FlowBranching(Parameters[3].ToString(), Xls, IntegerTablegroup, LocalFlexCelReport, MainStrings);
 
 				int ColIndex = -1;
 				// A value expression replaces the column, so the column is resolved only when

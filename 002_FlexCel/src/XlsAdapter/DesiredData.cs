@@ -1506,7 +1506,7 @@ namespace FlexCel.XlsAdapter
             WriteNumData("numLit", numLit.ImageType);
         }
 
-        private void WriteSerHeader(FlushFn ser)
+        private void WriteSerHeader(FlexCel.Core.FlushFn ser)
         {
             // idx and order are always written, even at 0.
             VisitParameter("idx", ser.INDENT);

@@ -735,8 +735,8 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			FnMode tr;
-			if (FlxUtils.IsType<FnMode>(PreviousNodes, out tr))
+			FlexCel.Core.FnMode tr;
+			if (FlxUtils.IsType<FlexCel.Core.FnMode>(PreviousNodes, out tr))
 			{
 				// Flag 0x40 is always set, and 0x01 is added when EventTypes is true.
 				int fFlags = 0x40;

@@ -935,7 +935,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static void Chained(NotFound SourceProjects, MethodPattern RememberMeText)
         {
-            FnMode fnm = SourceProjects as FnMode;
+            FlexCel.Core.FnMode fnm = SourceProjects as FlexCel.Core.FnMode;
             if (fnm != null)
             {
                 switch (fnm.Authenticators)

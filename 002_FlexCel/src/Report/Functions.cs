@@ -584,7 +584,7 @@ namespace FlexCel.Report
 			base.CoreCharList1(row, col, rowOffset, colOffset, result);
 			
 			// Row and column are passed one-based.
-			if (result.GridFile != null) result.GridFile.TestUtf8(new FooDto(TimeHours, row + 1, col + 1, copyRows, copyCols));
+			if (result.GridFile != null) result.GridFile.TestUtf8(new FlexCel.Core.FooDto(TimeHours, row + 1, col + 1, copyRows, copyCols));
 		}
 	}
 	#endregion

@@ -741,7 +741,7 @@ internal class IdMap1
             // other bit set pushes nothing and still succeeds.
             if ((Returning[WhichOne] & 8) == 8 || Returning[WhichOne] == 0)
             {
-                ParseOption(myDateValue, new FuncLogManager(1 + WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
+                ParseOption(myDateValue, new FlexCel.Core.FuncLogManager(1 + WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
                 return true;
             }
 
@@ -757,7 +757,7 @@ internal class IdMap1
         {
             for (int i = RefersTo.RequiredArity - 1; i >= 0; i--)
             {
-                FuncLogManager fe = RefersTo[i] as FuncLogManager;
+                FlexCel.Core.FuncLogManager fe = RefersTo[i] as FlexCel.Core.FuncLogManager;
                 if (fe != null)
                     fe.SYSCOMMAND = WriteBOM[fe.SYSCOMMAND];
                 else

@@ -1534,7 +1534,7 @@ namespace FlexCel.XlsAdapter
 		/// Handles the series children common to several series kinds. Anything that is neither
 		/// trendline nor errBars goes on to TestInit and then PreProcess.
 		/// </summary>
-		private void IsInPartial(GacEntry ser)
+		private void IsInPartial(FlexCel.Core.GacEntry ser)
 		{
 			switch (EventReaderId.EnqueueEvents())
 			{

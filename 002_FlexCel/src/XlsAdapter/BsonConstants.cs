@@ -68,7 +68,7 @@ namespace FlexCel.XlsAdapter
 				RightParen = 0;
 			}
 			else
-			if (stringValue.StartsWith(GenderEncoder.AssertData(TFormulaToken.fmEQ), StringComparison.Ordinal))
+			if (stringValue.StartsWith(FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmEQ), StringComparison.Ordinal))
 			{
 				RightParen = 2;
 				LookAhead(xls, stringValue);

@@ -721,11 +721,11 @@ namespace FlexCel.XlsAdapter
             tCellAddress3 = null;
             if (formula == null) return false;
 
-            string data2Find = GenderEncoder.AssertData(TFormulaToken.fmOpenArray) + GenderEncoder.AssertData(TFormulaToken.fmStartFormula) +
-                                GenderEncoder.AssertData(TFormulaToken.fmTableText) + GenderEncoder.AssertData(TFormulaToken.fmOpenParen);
+            string data2Find = FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmOpenArray) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmStartFormula) +
+                                FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmTableText) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmOpenParen);
             if (formula.Length < data2Find.Length || !string.Equals(formula.Substring(0, data2Find.Length), data2Find, StringComparison.OrdinalIgnoreCase)) return false;
 
-            string data2Find2 = GenderEncoder.AssertData(TFormulaToken.fmCloseParen) + GenderEncoder.AssertData(TFormulaToken.fmCloseArray);
+            string data2Find2 = FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmCloseParen) + FlexCel.Core.GenderEncoder.AssertData(TFormulaToken.fmCloseArray);
             if (!formula.EndsWith(data2Find2, StringComparison.Ordinal)) return false;
 
             string[] arrayAddress = formula.Substring(data2Find.Length, formula.Length - data2Find.Length - data2Find2.Length).Split(TFormulaMessages.TokenChar(TFormulaToken.fmFunctionSep));
@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static bool EnumModuleRefs(string formula)
         {
-            return formula != null && formula.Length > 1 && formula[0] == GenderEncoder.AddMatcher(TFormulaToken.fmOpenArray);
+            return formula != null && formula.Length > 1 && formula[0] == FlexCel.Core.GenderEncoder.AddMatcher(TFormulaToken.fmOpenArray);
         }
 
 

@@ -401,7 +401,7 @@ namespace FlexCel.Report
 						TOneCellValue FormatBottom  = AssertPoint(Formats[1].ToString(), IsBackground, RetryToolTip, formatInsertions, ReplicaSetName, TimeReporter);
 						TOneCellValue[] Pointers = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 2);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
-						Value.ColumnText16(new GeneralAdorner(ReportPath.ToString(), Value, new RandomClass(RouteSet, FormatTop, FormatBottom, Pointers, SenderFactory, LanguageVendor)));
+						Value.ColumnText16(new FlexCel.Core.GeneralAdorner(ReportPath.ToString(), Value, new RandomClass(RouteSet, FormatTop, FormatBottom, Pointers, SenderFactory, LanguageVendor)));
 						break;
 					}
 					case TValueType.FormatRow:

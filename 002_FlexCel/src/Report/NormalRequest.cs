@@ -9,16 +9,16 @@ namespace FlexCel.Report
     /// </summary>
     internal class NormalRequest: VirtualDataTable
     {
-        internal GeoJsonPolygon[] VideoGreeting;
+        internal FlexCel.Core.GeoJsonPolygon[] VideoGreeting;
 
         public NormalRequest(string FailCounter, VirtualDataTable ShouldBeMapped, VirtualDataTable IsNestedFamily)
             :base(FailCounter, ShouldBeMapped)
         {
-            this.VideoGreeting = new GeoJsonPolygon[IsNestedFamily.ColumnCount];
-            for (int i = 0; i < VideoGreeting.Length; i++) VideoGreeting[i] = new GeoJsonPolygon(i, IsNestedFamily.GetColumnName(i));
+            this.VideoGreeting = new FlexCel.Core.GeoJsonPolygon[IsNestedFamily.ColumnCount];
+            for (int i = 0; i < VideoGreeting.Length; i++) VideoGreeting[i] = new FlexCel.Core.GeoJsonPolygon(i, IsNestedFamily.GetColumnName(i));
         }
 
-        public NormalRequest(string Ruleset, VirtualDataTable PendingInvite, GeoJsonPolygon[] Sub2ProperName)
+        public NormalRequest(string Ruleset, VirtualDataTable PendingInvite, FlexCel.Core.GeoJsonPolygon[] Sub2ProperName)
             : base(Ruleset, PendingInvite)
         {
             this.VideoGreeting = Sub2ProperName;
@@ -90,11 +90,11 @@ namespace FlexCel.Report
             // A null filter reuses the same array without copying it.
             if (ReturnToken == null) return new NormalRequest(Available, this, VideoGreeting);
 
-            TLinqFieldDefinitions<GeoJsonPolygon> FieldTypes = new TLinqFieldDefinitions<GeoJsonPolygon>();
+            TLinqFieldDefinitions<FlexCel.Core.GeoJsonPolygon> FieldTypes = new TLinqFieldDefinitions<FlexCel.Core.GeoJsonPolygon>();
 
             // The filter text is compiled into a LINQ predicate and applied to the rows as a
             // queryable; the result is materialized into a new array.
-            OpCodeNames<GeoJsonPolygon> FilterReader = new OpCodeNames<GeoJsonPolygon>(ReturnToken,FieldTypes, TableName);
+            OpCodeNames<FlexCel.Core.GeoJsonPolygon> FilterReader = new OpCodeNames<FlexCel.Core.GeoJsonPolygon>(ReturnToken,FieldTypes, TableName);
             var FilterCriteria = FilterReader.IsInMemory();
 
             return new NormalRequest(Available, this, FilterCriteria(VideoGreeting.AsQueryable()).ToArray());

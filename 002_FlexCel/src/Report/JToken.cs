@@ -554,7 +554,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref:
                                     List<TRichString> RefParams = new List<TRichString>();
                                     RandomShuffle(Substring, TagParams, RefParams);
-                                    Element.PerformCopy(new GeoNearHits(Workbook, Element, Substring.ToString(), RefParams));
+                                    Element.PerformCopy(new FlexCel.Core.GeoNearHits(Workbook, Element, Substring.ToString(), RefParams));
                                     break;
 
                                 case TValueType.ImgSize:

@@ -184,7 +184,7 @@ namespace FlexCel.XlsAdapter
 			Test1x0(PrivateSetter, ListAuto.AsRedirect(UrlData));
 		}
 
-		protected static void GetSetting1(ListAuto NewReference, SortHelpers InputProperty, GetHandler Func, byte IsEmptyChanged, EmailAdapter RankCode)
+		protected static void GetSetting1(ListAuto NewReference, SortHelpers InputProperty, FlexCel.Core.GetHandler Func, byte IsEmptyChanged, EmailAdapter RankCode)
 		{
 			CheckIdWindow q = ListAuto.OnGotFocus(InputProperty, Func, IsEmptyChanged, RankCode);
 			Test1x0(NewReference, q);
@@ -289,14 +289,14 @@ namespace FlexCel.XlsAdapter
 				case SortHelpers.Func: 
 					bool found;
 					// An unknown function id makes the whole formula fail.
-					GetHandler f = NullPointer.AddAzureAd(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
+					FlexCel.Core.GetHandler f = NullPointer.AddAzureAd(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
 					if (!found) return false;
 					GetSetting1(SpecialFolders, SerializedType, f, checked((byte)f.DequeueCount), Drvdcls); QueryCompleted += 2; 
 										break;
 				case SortHelpers.MasterColumn:
 					bool found1;
 					int id = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted + 2));
-					GetHandler f1 = NullPointer.AddAzureAd(id, out found1);
+					FlexCel.Core.GetHandler f1 = NullPointer.AddAzureAd(id, out found1);
 					// Only the low 7 bits of this byte hold the argument count.
 					int ObjectId1 = (TargetProperty[checked(QueryCompleted+1)] & 0x7F);
 					if (!found1)
@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
 		/// offset map and the count. It returns unchanged when the token is not a ColorFunction or
 		/// the name index is out of range.
 		/// </summary>
-		static void TestInsert(ListAuto VerifiedEmail, ref int RedoStack, IndexMap PropertyKeys, ref GetHandler SecondItem, TargetRuntime SubProp, ref bool TimeFormatDays)
+		static void TestInsert(ListAuto VerifiedEmail, ref int RedoStack, IndexMap PropertyKeys, ref FlexCel.Core.GetHandler SecondItem, TargetRuntime SubProp, ref bool TimeFormatDays)
 		{
 			BaseClass stack = VerifiedEmail.SafeToString(); 
 			stack.NextResult();
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string orgName = name.Substring("_xlfn.".Length);
 				if (orgName.StartsWith("_xlws.")) orgName = orgName.Substring("_xlws.".Length);
-				GetHandler replacement = NullPointer.DummyEvent(orgName);
+				FlexCel.Core.GetHandler replacement = NullPointer.DummyEvent(orgName);
 				if (replacement != null)
 				{
 					if (replacement.Counter6 == (int)CharEnum.Dot) TimeFormatDays = true;

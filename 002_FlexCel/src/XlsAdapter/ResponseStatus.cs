@@ -1266,7 +1266,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new InvalidFilter2(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.DCONREF:
-					Prg = new GraphVizEdge(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.GraphVizEdge(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.SerRowColSaved:
 					Prg = new PrepareResult(bt16Right, BT16Undef, Bt16);

@@ -179,7 +179,7 @@ namespace FlexCel.XlsAdapter
 					continue;
 				}
 
-				GroupByBuilder r = note as GroupByBuilder;
+				FlexCel.Core.GroupByBuilder r = note as FlexCel.Core.GroupByBuilder;
 				if (r != null)
 				{
 					// Same as the single-target case, less one more byte.
@@ -770,7 +770,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (PreviousNodes is GroupByBuilder)
+			if (PreviousNodes is FlexCel.Core.GroupByBuilder)
 			{
 				HasEndTag.WriteByte(0x08);
 				AskForDetail.GoSomewhere((int)HasEndTag.Position, Translator);

@@ -411,9 +411,9 @@ namespace FlexCel.XlsAdapter
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
                     FUNC_COUNT, new FlexCel.Core.MethodEntry(MojeIme.InsertUtil), FlexCel.Core.DumpingHandler.AllToDoItems, FlexCel.Core.LessCompiler.LessThan, FUNC_INT,
-                    Small, new GroupByBuilder(23), SourceFooValue.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
+                    Small, new FlexCel.Core.GroupByBuilder(23), SourceFooValue.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
                     new FlexCel.Core.NoopConsumer(FlexCel.Core.OAuthProvider.Target, FlowDirection.SegmentMatch, FlowDirection.Locked, true, true, FlowDirection.Track, FlowDirection.LeasedValue, true, true),
-                    FUNC_MAX, new GroupByBuilder(23), FUNC_IF, new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym), Ascending);
+                    FUNC_MAX, new FlexCel.Core.GroupByBuilder(23), FUNC_IF, new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym), Ascending);
             }
             else
             {
@@ -644,13 +644,13 @@ namespace FlexCel.XlsAdapter
             return new FlexCel.Core.ChangePassword(new FlexCel.Core.MongoMaxKey(SCHEME, 0, 0, false, false, FlexCel.Core.ExitDelegate.DeftypeSym),
                 new FlexCel.Core.NoopConsumer(AllVisualLines, MobileUrl.SegmentMatch, MobileUrl.Locked, true, true, MobileUrl.Track, MobileUrl.LeasedValue, true, true),
                 FUNC_ISERROR, new FlexCel.Core.NullableValues(7), DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
-                new FlexCel.Core.ProxyMode("", "", false), new GroupByBuilder(21),
+                new FlexCel.Core.ProxyMode("", "", false), new FlexCel.Core.GroupByBuilder(21),
                 new FlexCel.Core.NoopConsumer(AllVisualLines, MobileUrl.SegmentMatch, MobileUrl.Locked, true, true, MobileUrl.Track, MobileUrl.LeasedValue, true, true),
                 FUNC_ISBLANK, new FlexCel.Core.NullableValues(13), DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
-                new FlexCel.Core.ProxyMode("", "", false), new GroupByBuilder(18), DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
+                new FlexCel.Core.ProxyMode("", "", false), new FlexCel.Core.GroupByBuilder(18), DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false),
                 new FlexCel.Core.NoopConsumer(AllVisualLines, MobileUrl.SegmentMatch, MobileUrl.Locked, true, true, MobileUrl.Track, MobileUrl.LeasedValue, true, true),
-                DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new GroupByBuilder(18), FUNC_IF,
-                DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new GroupByBuilder(21), FUNC_IF, FUNC_AVERAGE, Choose);
+                DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.GroupByBuilder(18), FUNC_IF,
+                DefaultClosed.DeserializeUTC(FlexCel.Core.LeaseStatus.StringField3, 1, false), new FlexCel.Core.GroupByBuilder(21), FUNC_IF, FUNC_AVERAGE, Choose);
         }
 
         private static FlexCel.Core.ChangePassword ResolveUsing(IconBarManager NamespaceCount, FlexCel.Core.TextMap IoTHubDeviceId, ParentMenuAuto DBUserName)

@@ -747,7 +747,7 @@ namespace FlexCel.XlsAdapter
             {
                 // A bit-8 jump, or an all-zero flags byte, stores its target as the offset just
                 // past this token plus the 16-bit skip value plus one.
-                GetFilledData(IDontWork, new GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FlexCel.Core.FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
+                GetFilledData(IDontWork, new FlexCel.Core.GroupByBuilder(checked(1 + AttendeeCount + LengthLength + FlexCel.Core.FakeInputNode.InfoTest(ConstructorMap, AttendeeCount + 1))));
             }
 
             return true;
@@ -760,7 +760,7 @@ namespace FlexCel.XlsAdapter
             // once every token has been read, which is why it runs after the loop.
             for (int h = checked(AString.ResponseUri - 1); h >= 0; h = checked(h - 1))
             {
-                if (AString[h] is GroupByBuilder ze)
+                if (AString[h] is FlexCel.Core.GroupByBuilder ze)
                 {
                     ze.LoggerName = Encodings[ze.LoggerName];
                 }

@@ -108,7 +108,7 @@ namespace FlexCel.Report
 		}
 
 
-		internal override TOneCellValue OnClicked(int row, int col, int rowOffset, int colOffset, GuyWithService debug,
+		internal override TOneCellValue OnClicked(int row, int col, int rowOffset, int colOffset, FlexCel.Core.GuyWithService debug,
 			int value)
 		{
 			CaseStatement st = new CaseStatement(debug);

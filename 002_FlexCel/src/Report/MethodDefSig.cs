@@ -74,7 +74,7 @@ namespace FlexCel.Report
 
         }
 
-        internal override TOneCellValue OnClicked(int CurrentValue, int Postfixes, int HasUsers, int IndexValue, GuyWithService IsMasterResult, int DateTimeLocal)
+        internal override TOneCellValue OnClicked(int CurrentValue, int Postfixes, int HasUsers, int IndexValue, FlexCel.Core.GuyWithService IsMasterResult, int DateTimeLocal)
         {
             if (Padding.RunGateCount(CurrentValue, Postfixes, HasUsers, IndexValue, IsMasterResult, DateTimeLocal))
             {

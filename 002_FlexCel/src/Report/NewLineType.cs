@@ -81,7 +81,7 @@ namespace FlexCel.Report
             f.LoadModules(DailyToken, MojePrezime, ResponseType, FunctionToken, FlowDirection);
         }
 
-        internal override TOneCellValue OnClicked(int MetadataType, int SlidingTimeout, int Authors, int ItemLayouts, GuyWithService IsEndElement, int Calendarname)
+        internal override TOneCellValue OnClicked(int MetadataType, int SlidingTimeout, int Authors, int ItemLayouts, FlexCel.Core.GuyWithService IsEndElement, int Calendarname)
         {
             for (int i = 0; i < HandlePadding.Length; i++)
             {

@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.WriteCache(new FlexCel.Core.DockDelegate(num, array, b3));
                     break;
                 case 4098:
-                    Chunk.ChooseNextTest(new HashSetHelper(num, array, b3));
+                    Chunk.ChooseNextTest(new FlexCel.Core.HashSetHelper(num, array, b3));
                     break;
                 case 4197:
                     Chunk.GenerateCode(ItemChanging, new Balancing(num, array));

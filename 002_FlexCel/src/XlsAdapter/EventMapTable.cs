@@ -442,7 +442,7 @@ namespace FlexCel.XlsAdapter
 		private static void IsTableChain(Stream stream, FlexCel.Core.IsTypeFunction value, JpegFormat block, LogEventInfo stuff)
 		{
 			SpecialMessage _value = (SpecialMessage)value;
-			Heartbeat block_2 = _value.Substitute2();
+			FlexCel.Core.Heartbeat block_2 = _value.Substitute2();
 
 			// When the call refers to a named range, a different form is written and the name is
 			// inserted later.
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void OnStateChange(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			Heartbeat _value = ((SpecialMessage)value).Substitute2();
+			FlexCel.Core.Heartbeat _value = ((SpecialMessage)value).Substitute2();
 			TestFindNulls(stream, _value.LastTag);
 
 
@@ -543,7 +543,7 @@ namespace FlexCel.XlsAdapter
 		/// Writes the argument count plus one and the value 255 in place of the function id. The
 		/// token index is queued so a name token can be inserted for it later.
 		/// </summary>
-		private static bool TestServers(Stream stream, JpegFormat block, LogEventInfo stuff, SpecialMessage _value, Heartbeat _value_2)
+		private static bool TestServers(Stream stream, JpegFormat block, LogEventInfo stuff, SpecialMessage _value, FlexCel.Core.Heartbeat _value_2)
 		{
 			if (_value_2.IsEventBus != null)
 			{

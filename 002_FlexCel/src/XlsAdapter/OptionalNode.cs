@@ -449,7 +449,7 @@ namespace FlexCel.XlsAdapter
             if (pse == null)
                 return false;
 
-            Heartbeat info = pse.Substitute2();
+            FlexCel.Core.Heartbeat info = pse.Substitute2();
             if (info == null)
                 return false;
 

@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 			TestEnum(tokens, ByteConstant.TestMapUInt64(op));
 		}
 
-		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
+		protected static void FindRulesets(ByteConstant tokens, TracedNode tokenId, FlexCel.Core.Heartbeat Func, byte argCount, FlexCel.Core.CustomNonce nonce)
 		{
 			FlexCel.Core.IsTypeFunction token = ByteConstant.CredWrite(tokenId, Func, argCount, nonce);
 			TestEnum(tokens, token);
@@ -361,7 +361,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case TracedNode.Func:
 					bool isRecognized;
-                    Heartbeat function = PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
+                    FlexCel.Core.Heartbeat function = PhoneNumber.AddToBookmarks(LeafMFunc.FindMethodInfo(data, pos + 1), out isRecognized);
 					// An unknown fixed-argument function id rejects the whole formula.
 					if (!isRecognized)
 						return false;
@@ -371,7 +371,7 @@ namespace FlexCel.XlsAdapter
 				case TracedNode.ReadAsString:
 					bool shouldMute;
 					int typeId2 = LeafMFunc.FindMethodInfo(data, pos + 2);
-					Heartbeat readFunction = PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
+					FlexCel.Core.Heartbeat readFunction = PhoneNumber.AddToBookmarks(typeId2, out shouldMute);
 					// The argument count is the low 7 bits of the first byte, and the function id
 					// is the word after it.
 					int alw = data[pos + 1] & 0x7F;
@@ -531,7 +531,7 @@ namespace FlexCel.XlsAdapter
 
 
 		[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1502:AvoidExcessiveComplexity")]
-		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
+		private static void RunObservable(ByteConstant tokens, ref int argCount, PropertyCase globals, ref FlexCel.Core.Heartbeat function, AdoAdapter positions, ref bool hasAggregate)
 		{
 			JpegFormat ifmla = tokens.AcceptEvent();
 			ifmla.AddEdgeToSEL();
@@ -559,7 +559,7 @@ namespace FlexCel.XlsAdapter
 				if (funcName.StartsWith("_xlws."))
 					funcName = funcName.Substring("_xlws.".Length);
 
-				Heartbeat test = PhoneNumber.ReadResources(funcName);
+				FlexCel.Core.Heartbeat test = PhoneNumber.ReadResources(funcName);
 				if (test != null)
 				{
 					// Tag 515 raises hasAggregate for the caller.

@@ -452,7 +452,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.Property1:
-                    ParseOption(JArrayIsJObject, new HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     IdsTag += (1 + 1 + 2 + 2);
                     break;
 

@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 					
 				#region Prefixes
 				case ExitKind.TypeNamePrefix:
-					AddReader(task, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 3));
+					AddReader(task, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 3));
 
 					// Each case moves i past its payload only. The for loop adds the 1 for the
 					// token byte itself.
@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case ExitKind.GreenChannel:
-                    BindParameter(task, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 3));
+                    BindParameter(task, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 3));
 
 					i += 4;
 					break;
@@ -369,7 +369,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case ExitKind.LastModified:
-                    PushNS(task, HexFixture.ApplyWith(fmla, i + 1));
+                    PushNS(task, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1));
 					i += 2;
 					break;
 
@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
 
                 case ExitKind.Func:
                     bool cell;
-                    var ptg = AstBuilder.GetPrecedence(HexFixture.ApplyWith(fmla, i + 1), out cell);
+                    var ptg = AstBuilder.GetPrecedence(FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), out cell);
 
 				    // An unknown function id makes the formula unreadable.
 				    if (!cell) return false;
@@ -397,7 +397,7 @@ namespace FlexCel.XlsAdapter
 
                 case ExitKind.Culture:
                     bool tAttr;
-					int pos = HexFixture.ApplyWith(fmla, i + 2);
+					int pos = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2);
 
                     var ptgAttr = AstBuilder.GetPrecedence(pos, out tAttr);
 
@@ -430,32 +430,32 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case ExitKind.Log4netLogger:
-                    EmptyIf(task, new SentimentScore(grLocalTk, HexFixture.ApplyWith(fmla, i + 1)));
+                    EmptyIf(task, new SentimentScore(grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1)));
 					i += 4;
 					break;
 
                 case ExitKind.Counter:
-                    EmptyIf(task, new TextNode(grLocalTk, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 3)));
+                    EmptyIf(task, new TextNode(grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 3)));
 					i += 6;
 					break;
 
                 case ExitKind.Duration: case ExitKind.AccessPolicy:
-                    PrintText(task, grLocalTk, HexFixture.ApplyWith(fmla, i+1), HexFixture.ApplyWith(fmla, i+2+1));
+                    PrintText(task, grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i+1), FlexCel.Core.HexFixture.ApplyWith(fmla, i+2+1));
 					i += 4;
 					break;
 
                 case ExitKind.LocalPath:
-		            StoreDurably(task, grLocalTk, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 2 + 1));
+		            StoreDurably(task, grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2 + 1));
 					i += 4;
 					break;
 
                 case ExitKind.UniqueColumns: case ExitKind.Extensions:
-                    GetMyself(task, grLocalTk, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 2+1), HexFixture.ApplyWith(fmla, i + 4+1), HexFixture.ApplyWith(fmla, i + 6+1));
+                    GetMyself(task, grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2+1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 4+1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 6+1));
                     i += 8;
 					break;
 
                 case ExitKind.RealNameOffset:
-                    ProcessEntry(task, grLocalTk, HexFixture.ApplyWith(fmla, i + 1), HexFixture.ApplyWith(fmla, i + 2+1), HexFixture.ApplyWith(fmla, i + 4+1), HexFixture.ApplyWith(fmla, i + 6+1));
+                    ProcessEntry(task, grLocalTk, FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2+1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 4+1), FlexCel.Core.HexFixture.ApplyWith(fmla, i + 6+1));
                     i += 8;
 					break;
 
@@ -464,18 +464,18 @@ namespace FlexCel.XlsAdapter
                     // List data is read from the trailing stream at mPtr, which advances by
                     // consumed so that later tokens read after it. The last argument is a byte
                     // offset just past the 6-byte payload plus a stored length.
-                    EmptyIf(task, new FlexCel.Core.AttrSlotSym(grLocalTk, GetStoryboard(fmla, mPtr, out consumed), i + 1 + 6 + HexFixture.ApplyWith(fmla, i + 1 + 4)));
+                    EmptyIf(task, new FlexCel.Core.AttrSlotSym(grLocalTk, GetStoryboard(fmla, mPtr, out consumed), i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
 					mPtr += consumed;
 					i += 2 + 4;
 					break;
 
                 case ExitKind.ApiPath:
-                    EmptyIf(task, new HttpParameter(grLocalTk, (TFlxFormulaErrorValue)fmla[i + 1], i + 1 + 6 + HexFixture.ApplyWith(fmla, i + 1 + 4)));
+                    EmptyIf(task, new HttpParameter(grLocalTk, (TFlxFormulaErrorValue)fmla[i + 1], i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
 					i += 2 + 4;
 					break;
 
                 case ExitKind.CreateAlways:
-                    EmptyIf(task, new WhereClause(grLocalTk, i + 1 + 6 + HexFixture.ApplyWith(fmla, i + 1 + 4)));
+                    EmptyIf(task, new WhereClause(grLocalTk, i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
 					i += 2 + 4;
 					break;
 
@@ -483,24 +483,24 @@ namespace FlexCel.XlsAdapter
                     // Each of these three tokens stores a 2-byte length after the token. The
                     // recorded value is the offset just past that length plus the length, the end
                     // of the span it covers.
-                    EmptyIf(task, new PlacedSurface(grLocalTk, i + 1 + 2 + HexFixture.ApplyWith(fmla, i + 1)));
+                    EmptyIf(task, new PlacedSurface(grLocalTk, i + 1 + 2 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1)));
 					i += 2;
 					break;
 
                 case ExitKind.AskForDetail:
-                    EmptyIf(task, new SetHandler(grLocalTk, i + 1 + 2 + HexFixture.ApplyWith(fmla, i + 1)));
+                    EmptyIf(task, new SetHandler(grLocalTk, i + 1 + 2 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1)));
 					i += 2;
 					break;
 
                 case ExitKind.IntervalUnit:
-                    EmptyIf(task, new ViewRenderer(grLocalTk, i + 1 + 2 + HexFixture.ApplyWith(fmla, i + 1)));
+                    EmptyIf(task, new ViewRenderer(grLocalTk, i + 1 + 2 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1)));
 					i += 2;
 					break;
 
                 case ExitKind.MaxEvents: case ExitKind.OutputSave:
-                    int tokenId = HexFixture.ApplyWith(fmla, i + 2 * 2 + 1);
-                    int sheetIndex = HexFixture.ApplyWith(fmla, i + 1);
-                    int subId = HexFixture.ApplyWith(fmla, i + 1 * 2 + 1);
+                    int tokenId = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2 * 2 + 1);
+                    int sheetIndex = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1);
+                    int subId = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 * 2 + 1);
 
                     // When _removeRules accepts the sheet index, the reference is rewritten as a
                     // same-sheet reference with the token class remapped by Test2x0x0. The sheet
@@ -519,11 +519,11 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case ExitKind.DefaultVisible: case ExitKind.BaseValue:
-                    int id1 = HexFixture.ApplyWith(fmla, i + 1);
-                    int id2 = HexFixture.ApplyWith(fmla, i + 1*2 + 1);
-                    int id3 = HexFixture.ApplyWith(fmla, i + 2*2 + 1);
-                    int id4 = HexFixture.ApplyWith(fmla, i + 3*2 + 1);
-                    int id5 = HexFixture.ApplyWith(fmla, i + 4*2 + 1);
+                    int id1 = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1);
+                    int id2 = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1*2 + 1);
+                    int id3 = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 2*2 + 1);
+                    int id4 = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 3*2 + 1);
+                    int id5 = FlexCel.Core.HexFixture.ApplyWith(fmla, i + 4*2 + 1);
 
                     if (_removeRules != null && _removeRules.AnalyzeCtor(id1))
                     {
@@ -639,20 +639,20 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private Composer[] GetStoryboard(byte[] buf, int startPosition, out int consumed)
         {
-            int count = HexFixture.ApplyWith(buf, startPosition);
+            int count = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition);
             startPosition += 2;
             consumed = 2 + count * 8;
             var ret = new Composer[count];
 
             for (int i = 0; i < count; i++)
             {
-                ret[i].ParamForceKey = HexFixture.ApplyWith(buf, startPosition);
+                ret[i].ParamForceKey = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition);
                 startPosition += 2;
-                ret[i].AlreadExists = HexFixture.ApplyWith(buf, startPosition);
+                ret[i].AlreadExists = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition);
                 startPosition += 2;
-                ret[i].RetryCount = HexFixture.ApplyWith(buf, startPosition);
+                ret[i].RetryCount = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition);
                 startPosition += 2;
-                ret[i].KeywordsVar = HexFixture.ApplyWith(buf, startPosition);
+                ret[i].KeywordsVar = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition);
                 startPosition += 2;
             }
             return ret;
@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
         {
             // Both dimensions are stored minus one, so a stored 0 means one column or one row.
             int cols = buf[i] + 1;
-            int rows = HexFixture.ApplyWith(buf, i + 1) + 1;
+            int rows = FlexCel.Core.HexFixture.ApplyWith(buf, i + 1) + 1;
             i += 3;
             var ret = new object[rows, cols];
 
@@ -728,12 +728,12 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private static int[] TypedCreate(byte[] buf, int startPosition, int initValue)
         {
-            int cant = HexFixture.ApplyWith(buf, startPosition) + 1;
+            int cant = FlexCel.Core.HexFixture.ApplyWith(buf, startPosition) + 1;
 
             var ret = new int[cant];
             for (int i = 0; i < ret.Length; i++)
             {
-                ret[i] = initValue + HexFixture.ApplyWith(buf, startPosition + 2 * (i + 1));
+                ret[i] = initValue + FlexCel.Core.HexFixture.ApplyWith(buf, startPosition + 2 * (i + 1));
             }
             return ret;
         }
@@ -767,13 +767,13 @@ namespace FlexCel.XlsAdapter
 
             if ((grbit[startPosition] & 2) == 2)
             {
-                EmptyIf(task, new OrderUpdated(startPosition + consumed + HexFixture.ApplyWith(grbit, startPosition + 1)));
+                EmptyIf(task, new OrderUpdated(startPosition + consumed + FlexCel.Core.HexFixture.ApplyWith(grbit, startPosition + 1)));
                 return true;
             }
 
             if ((grbit[startPosition] & 4) == 4)
             {
-                consumed += (HexFixture.ApplyWith(grbit, startPosition + 1) + 1) * 2;
+                consumed += (FlexCel.Core.HexFixture.ApplyWith(grbit, startPosition + 1) + 1) * 2;
                 EmptyIf(task, new SizeQualifier(TypedCreate(grbit, startPosition + 1, startPosition + 3)));
                 return true;
             }
@@ -781,7 +781,7 @@ namespace FlexCel.XlsAdapter
             // A flags byte of 0 is handled the same as bit 8.
             if ((grbit[startPosition] & 8) == 8 || grbit[startPosition] == 0)
             {
-                EmptyIf(task, new SparkleUI(1+startPosition + consumed + HexFixture.ApplyWith(grbit, startPosition + 1)));
+                EmptyIf(task, new SparkleUI(1+startPosition + consumed + FlexCel.Core.HexFixture.ApplyWith(grbit, startPosition + 1)));
                 return true;
             }
 

@@ -41,14 +41,14 @@ namespace FlexCel.XlsAdapter
             {
 				if (AParams.DiffEvenPages)
                 {
-                    int i = HexFixture.ApplyWith(KeyStrokes, 30);
+                    int i = FlexCel.Core.HexFixture.ApplyWith(KeyStrokes, 30);
 					if (i > 0)
 					{
                         QueueStats.EmitEquality(true, KeyStrokes, 38, false, i, out AString, out EvenHeaderBytes);
 						AParams.EvenHeader = AString;
 					}
 
-                    i = HexFixture.ApplyWith(KeyStrokes, 32);
+                    i = FlexCel.Core.HexFixture.ApplyWith(KeyStrokes, 32);
 					if (i > 0)
 					{
                         QueueStats.EmitEquality(true, KeyStrokes, 38 + (int)EvenHeaderBytes, false, i, out AString, out EvenFooterBytes);
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 				if (AParams.DiffFirstPage)
                 {
 					long FirstHeaderPos = 0;
-                    int i = HexFixture.ApplyWith(KeyStrokes, 34);
+                    int i = FlexCel.Core.HexFixture.ApplyWith(KeyStrokes, 34);
 					if (i > 0)
 					{
                         QueueStats.EmitEquality(true, KeyStrokes, 38 + (int)(EvenHeaderBytes + EvenFooterBytes), false, i, out AString, out FirstHeaderPos);
@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 					}
 
 					long FirstFooterPos = 0;
-                    i = HexFixture.ApplyWith(KeyStrokes, 36);
+                    i = FlexCel.Core.HexFixture.ApplyWith(KeyStrokes, 36);
 					if (i > 0)
 					{
                         QueueStats.EmitEquality(true, KeyStrokes, 38 + (int)(EvenHeaderBytes + EvenFooterBytes + FirstHeaderPos), false, i, out AString, out FirstFooterPos);
@@ -140,7 +140,7 @@ namespace FlexCel.XlsAdapter
             AStream.TestSQLite10(new byte[10], 10);
             AStream.TestSQLite10(CurId.ToByteArray(), 0x10);
 
-            int t = HexFixture.MakeParameter(new bool[] { HeaderAndFooter.DiffEvenPages, HeaderAndFooter.DiffFirstPage,
+            int t = FlexCel.Core.HexFixture.MakeParameter(new bool[] { HeaderAndFooter.DiffEvenPages, HeaderAndFooter.DiffFirstPage,
 														 HeaderAndFooter.ScaleWithDoc, HeaderAndFooter.AlignMargins });
 
 			AStream.AddRight((ushort)t);

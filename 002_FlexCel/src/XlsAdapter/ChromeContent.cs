@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 		public override void FromNow(long WMajority)
 		{
 			byte[] X = new byte[4];
-			HexFixture.SetLifetime(X, 0, WMajority);
+			FlexCel.Core.HexFixture.SetLifetime(X, 0, WMajority);
 			GetNamedColor(X);
 		}
 

@@ -231,8 +231,8 @@ namespace FlexCel.XlsAdapter
          // The first word is the byte count of the parsed formula that follows, and the second
          // goes to fmlaLen. A count of 0 leaves the formula null and consumes only the 4 header
          // bytes.
-         int fmlaRecLen = HexFixture.ApplyWith(vi, er);
-         fmlaLen = HexFixture.ApplyWith(vi, er + 2);
+         int fmlaRecLen = FlexCel.Core.HexFixture.ApplyWith(vi, er);
+         fmlaLen = FlexCel.Core.HexFixture.ApplyWith(vi, er + 2);
          er += 4;
 
          if (fmlaRecLen > 0)
@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 
       internal void ToFullUrl(MvxTraceLevel SessionUserContext, byte[] vi, out int Length, TypeRankPair Context)
       {
-         int recAtts = HexFixture.ApplyWith(vi, 0);
+         int recAtts = FlexCel.Core.HexFixture.ApplyWith(vi, 0);
 
          fValidationType = (TDataValidationDataType)(recAtts & 15);
          fErrorIcon = (TDataValidationIcon)((recAtts & 112) >> 4);
@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
          fIgnoreEmptyCells = (recAtts & 256) != 0;
          fInCellDropDown = (recAtts & 512) == 0;
 
-         int strAtts = HexFixture.ApplyWith(vi, 2);
+         int strAtts = FlexCel.Core.HexFixture.ApplyWith(vi, 2);
          fShowInputBox = (strAtts & 4) != 0;
          fShowErrorBox = (strAtts & 8) != 0;
          fConditionType = (TDataValidationConditionType)((strAtts & 240) >> 4);

@@ -60,8 +60,8 @@ namespace FlexCel.XlsAdapter
 
 			byte[] Bodr = new byte[2 + Exc1.PutDefault() + Length2];
 
-			if (Empty) HexFixture.OnLeaveScript(Bodr, 0, 0);
-			else HexFixture.OnLeaveScript(Bodr, 0, 1);
+			if (Empty) FlexCel.Core.HexFixture.OnLeaveScript(Bodr, 0, 0);
+			else FlexCel.Core.HexFixture.OnLeaveScript(Bodr, 0, 1);
 
 			Exc1.GetImageUrl(Bodr, 2);
 

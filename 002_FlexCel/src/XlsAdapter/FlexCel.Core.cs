@@ -468,33 +468,33 @@ namespace FlexCel.XlsAdapter
         {
             byte[] r = new byte[FindSetting()];
 
-            HexFixture.OnLeaveScript(r, 0, 0x2F); //Header
+            FlexCel.Core.HexFixture.OnLeaveScript(r, 0, 0x2F); //Header
             // The stored size excludes the 4 bytes of record id and length, so 204 becomes 200.
-            HexFixture.OnLeaveScript(r, 2, FindSetting() - 4); //Record size, without header and recsize
+            FlexCel.Core.HexFixture.OnLeaveScript(r, 2, FindSetting() - 4); //Record size, without header and recsize
 
-            HexFixture.OnLeaveScript(r, 4, 0x1);
-            HexFixture.OnLeaveScript(r, 6, 0x4);
-            HexFixture.OnLeaveScript(r, 8, 0x2);
+            FlexCel.Core.HexFixture.OnLeaveScript(r, 4, 0x1);
+            FlexCel.Core.HexFixture.OnLeaveScript(r, 6, 0x4);
+            FlexCel.Core.HexFixture.OnLeaveScript(r, 8, 0x2);
 
             int flags = 4;
-            HexFixture.SetLifetime(r, 10, flags);
-            HexFixture.SetLifetime(r, 14, 126L); //Header size
+            FlexCel.Core.HexFixture.SetLifetime(r, 10, flags);
+            FlexCel.Core.HexFixture.SetLifetime(r, 14, 126L); //Header size
             int i = 18;
-            HexFixture.SetLifetime(r, i, flags);
+            FlexCel.Core.HexFixture.SetLifetime(r, i, flags);
             i += 4;
             i += 4; //Size extra, 0
 
             // This lands at offset 26, which is the payload offset 22 that InDevelopment checks.
-            HexFixture.SetLifetime(r, i, 0x6801L); //CALG_RC4
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 0x6801L); //CALG_RC4
             i += 4;
 
-            HexFixture.SetLifetime(r, i, 0x8004L); //CALG_SHA1
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 0x8004L); //CALG_SHA1
             i += 4;
 
-            HexFixture.SetLifetime(r, i, 128L); //Key size
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 128L); //Key size
             i += 4;
 
-            HexFixture.SetLifetime(r, i, 1L); //Provider type
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 1L); //Provider type
             i += 4;
 
             i += 8; // 0 + 0 padding
@@ -504,7 +504,7 @@ namespace FlexCel.XlsAdapter
             i += NotReallyAView.FindPrevious.Length;
 
             //Here is the _saltSize
-            HexFixture.SetLifetime(r, i, 16L);
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 16L);
             i += 4;
             //Here is the _randomSalt
             Array.Copy(SubKey.AttributeRole, 0, r, i, NotReallyAView.GripSize);
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
             i += SecureConfig.SnException.Length;
 
             //Here is the _encryptedVerifierHashSize
-            HexFixture.SetLifetime(r, i, 20L);
+            FlexCel.Core.HexFixture.SetLifetime(r, i, 20L);
             i += 4;
             Array.Copy(SecureConfig.FullProperty, 0, r, i, 20);
             i += 20;
@@ -539,7 +539,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override void IsDataReader(uint OptionName, byte[] IsOnce)
         {
-            HexFixture.SetLifetime(TempDir, 0, OptionName);
+            FlexCel.Core.HexFixture.SetLifetime(TempDir, 0, OptionName);
             SubKey.ShowMenu(TempDir, null);
             FieldMapped.AddWarningOnly(SubKey.UserInitiated, SubKey.Conflict);
         }
@@ -550,18 +550,18 @@ namespace FlexCel.XlsAdapter
             // Offsets here are relative to the record payload, so they sit 4 bytes before the
             // positions written in SendRaw; 0x6801 read at 22 was written at 26. Any value other
             // than 4 after masking with 0x34 is rejected.
-            if ((HexFixture.ApplyWith(OmitRootObject, 14) & 0x34) != 4)
+            if ((FlexCel.Core.HexFixture.ApplyWith(OmitRootObject, 14) & 0x34) != 4)
                 OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
 
             // Only RC4 with SHA1 hashing is accepted; any other algorithm stops the load with
             // ErrNotSupportedEncryption.
-            if (HexFixture.CloseInput(OmitRootObject, 22) != 0x6801) //CALG_RC4
+            if (FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 22) != 0x6801) //CALG_RC4
                 OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
 
-            if (HexFixture.CloseInput(OmitRootObject, 26) != 0x8004) //CALG_SHA1
+            if (FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 26) != 0x8004) //CALG_SHA1
                 OrderDetail.OnStop(XlsErr.ErrNotSupportedEncryption);
 
-            HexFixture.CloseInput(OmitRootObject, 34);
+            FlexCel.Core.HexFixture.CloseInput(OmitRootObject, 34);
         }
     }
 }

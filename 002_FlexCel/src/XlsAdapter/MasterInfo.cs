@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
 			byte[] ret = new byte[recordLen];
 			// The 4-byte header is followed by 8 more bytes, so the type is written at offset 12,
 			// matching the reader.
-			HexFixture.OnLeaveScript(ret, 0, 0x87A);				//Id
+			FlexCel.Core.HexFixture.OnLeaveScript(ret, 0, 0x87A);				//Id
 			
 			int pos = 8 + 4;
 
@@ -395,19 +395,19 @@ namespace FlexCel.XlsAdapter
 			// is written after the extra block instead, and the second formula is dropped.
 			bool requiresInvertedIf = cf.ForType();
 			if (cf1 != null && !requiresInvertedIf)
-				HexFixture.OnLeaveScript(ret, pos, cf1Len);
+				FlexCel.Core.HexFixture.OnLeaveScript(ret, pos, cf1Len);
 
 			pos += 2;
 
 			if (cf2 != null && !requiresInvertedIf)
-				HexFixture.OnLeaveScript(ret, pos, cf2Len);
+				FlexCel.Core.HexFixture.OnLeaveScript(ret, pos, cf2Len);
 			pos += 2;
 
 			pos = NanoContainer.GetContructor(palette16, firstCf, hasIterativeFunction, hasCachedFunction, hasInitFunction, hasPreFunction, extraLen, ret, pos);
 
 			if (requiresInvertedIf)
 			{
-				HexFixture.OnLeaveScript(ret, pos, cf1Len);
+				FlexCel.Core.HexFixture.OnLeaveScript(ret, pos, cf1Len);
 				pos += 2;
 			}
 
@@ -433,10 +433,10 @@ namespace FlexCel.XlsAdapter
 			ret[pos] = (byte)(1 | tailBits);
 			pos++;
 
-			HexFixture.OnLeaveScript(ret, pos, cf.FakeDnsCmd);
+			FlexCel.Core.HexFixture.OnLeaveScript(ret, pos, cf.FakeDnsCmd);
 			pos += 2;
 			DockBarItem priority = NanoContainer.VerifyName(cf);
-			HexFixture.OnLeaveScript(ret, pos, (int)priority);
+			FlexCel.Core.HexFixture.OnLeaveScript(ret, pos, (int)priority);
 			pos+= 2;
 
 			// A 16-byte block always follows, announced by its length byte. This is the case the
@@ -617,7 +617,7 @@ namespace FlexCel.XlsAdapter
 				byte isAbove = cf.Prepared? (byte)0: (byte)1;
 				byte equalAverage = cf.NoLock? (byte)2: (byte)0;
 				data[pos + 3] = (byte)(isAbove | equalAverage);
-				HexFixture.OnLeaveScript(data, pos + 4, cf.ThreadId);
+				FlexCel.Core.HexFixture.OnLeaveScript(data, pos + 4, cf.ThreadId);
 			}
 
 			pos = pos + 6;
@@ -638,13 +638,13 @@ namespace FlexCel.XlsAdapter
 				case TCfvoType.Min:
 				case TCfvoType.AutoMax:
 				case TCfvoType.Max:
-			        if (data != null) HexFixture.OnLeaveScript(data, pos, 0);
+			        if (data != null) FlexCel.Core.HexFixture.OnLeaveScript(data, pos, 0);
 					pos = pos + 2;
 					return;
 				default:
 					if (cfvo.CantClose == null)
 					{
-						if (data != null) HexFixture.OnLeaveScript(data, pos, 0);
+						if (data != null) FlexCel.Core.HexFixture.OnLeaveScript(data, pos, 0);
 						pos = pos + 2;
 						return;
 					}
@@ -659,7 +659,7 @@ namespace FlexCel.XlsAdapter
 						{
 							if (data != null) 
 							{
-								HexFixture.OnLeaveScript(data, pos, 0);
+								FlexCel.Core.HexFixture.OnLeaveScript(data, pos, 0);
 								pos = pos + 2;
 								Array.Copy(BitConverter.GetBytes(id.GetModeMessage()), 0, data, pos, 8);
 								pos = pos + 8;
@@ -674,7 +674,7 @@ namespace FlexCel.XlsAdapter
 						{
 							if (data != null) 
 							{
-								HexFixture.OnLeaveScript(data, pos, 0);
+								FlexCel.Core.HexFixture.OnLeaveScript(data, pos, 0);
 								pos = pos + 2;
 
 								Array.Copy(BitConverter.GetBytes(idF.OnViewDestroy()), 0, data, pos, 8);
@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 					byte[] val = MvxImageCache.MapAliases(sheet, cfvo.CantClose, HomeEndpoint.Tparams, out len);
 					if (data != null)
 					{
-						HexFixture.OnLeaveScript(data, pos, len);
+						FlexCel.Core.HexFixture.OnLeaveScript(data, pos, len);
 						pos = pos + 2;
 						Array.Copy(val, 0, data, pos, val.Length);
 					}
@@ -770,7 +770,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void WriteUInt(uint value, byte[] data, ref int pos)
 		{
-			HexFixture.SetLifetime(data, pos, value);
+			FlexCel.Core.HexFixture.SetLifetime(data, pos, value);
 			pos = pos + 4;
 		}
 

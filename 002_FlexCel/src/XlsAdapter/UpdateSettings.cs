@@ -25,8 +25,8 @@ namespace  FlexCel.XlsAdapter
 		/// </summary>
 		public UpdateSettings(byte[] data, Encoding compatEncoding)
 		{
-			JobBlockTime = 1 + HexFixture.ApplyWith(data, 0);
-			EsBoth = 1 + HexFixture.ApplyWith(data, 2);
+			JobBlockTime = 1 + FlexCel.Core.HexFixture.ApplyWith(data, 0);
+			EsBoth = 1 + FlexCel.Core.HexFixture.ApplyWith(data, 2);
 			TextBlock = QueueStats.AcceptVisitor(true, data, 6, data.Length - 6, compatEncoding);
 		
 		}

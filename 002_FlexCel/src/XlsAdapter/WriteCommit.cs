@@ -296,7 +296,7 @@ namespace FlexCel.XlsAdapter
             // and an 8-byte color at offset 10. The case 0x4 reader in DeleteBlobImpl uses the
             // same offsets.
             Byte[] data = new byte[18];
-            HexFixture.OnLeaveScript (data, 0, (UInt16) position);
+            FlexCel.Core.HexFixture.OnLeaveScript (data, 0, (UInt16) position);
             Array.Copy(BitConverter.GetBytes(TGradientStop.Position), 0, data, 2, 8);
             Array.Copy(CtorNullString(palette, TGradientStop.Color, TAutomaticColor.DefaultBackground), 0, data, 10, 8);
 
@@ -313,13 +313,13 @@ namespace FlexCel.XlsAdapter
             {
                 case TGradientType.Linear:
                     TExcelLinearGradient lg = (TExcelLinearGradient)gradient;
-                    HexFixture.OnLeaveScript(data, 0, (UInt16)0);
+                    FlexCel.Core.HexFixture.OnLeaveScript(data, 0, (UInt16)0);
                     Array.Copy(BitConverter.GetBytes(lg.RotationAngle), 0, data, 4, 8);
                     break;
 
                 case TGradientType.Rectangular:
                     TExcelRectangularGradient rg = (TExcelRectangularGradient)gradient;
-                    HexFixture.OnLeaveScript(data, 0, (UInt16)1);
+                    FlexCel.Core.HexFixture.OnLeaveScript(data, 0, (UInt16)1);
                     Array.Copy(BitConverter.GetBytes(rg.Left), 0, data, 12, 8);
                     Array.Copy(BitConverter.GetBytes(rg.Right), 0, data, 4 + 8 + 8, 8);
                     Array.Copy(BitConverter.GetBytes(rg.Top), 0, data, 4 + 16 + 8, 8);
@@ -556,14 +556,14 @@ namespace FlexCel.XlsAdapter
             if (testFlags.Tint > 1) tint = 32767;
             else if (testFlags.Tint < -1) tint = -32767;
             else tint = (short)Math.Round(testFlags.Tint * 32767.0);
-            HexFixture.OnLeaveScript(data, 2, (UInt16)tint);
+            FlexCel.Core.HexFixture.OnLeaveScript(data, 2, (UInt16)tint);
 
             UInt32 col = (UInt32)testFlags.ToColor(CanToggle).ToArgb();
             // Turns ARGB into byte order R, G, B and drops alpha. For example, 0xFF112233 becomes
             // 0x00332211, and then becomes 0xFF332211 when the kind is not RGB.
             UInt32 col2 = (col & 0xFF00) | ((col & 0xFF0000) >> 16) | ((col & 0xFF) << 16);
             if (type != TColorType.RGB) col2 |= 0xFF000000; //set non RGB flag when it is not used. PPT2007 + newer Excel will see this and read the first part of the array.
-            HexFixture.SetLifetime(data, 4, col2);
+            FlexCel.Core.HexFixture.SetLifetime(data, 4, col2);
 
 
             return data;
@@ -704,7 +704,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         private void DeleteBlobImpl(Byte [] data)
         {
-            int count = HexFixture.ApplyWith(data, 0x10);
+            int count = FlexCel.Core.HexFixture.ApplyWith(data, 0x10);
             // The pattern defaults to Solid before parsing, because a record may carry only a
             // background color and no pattern entry.
             SpacesPath.Pattern = TFlxPatternStyle.Solid; //Fonts may have only bgColor but no pattern set.
@@ -721,8 +721,8 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < count; i++)
             {
-                int fn = HexFixture.ApplyWith(data, pos);
-                int len = HexFixture.ApplyWith(data, pos + 2);
+                int fn = FlexCel.Core.HexFixture.ApplyWith(data, pos);
+                int len = FlexCel.Core.HexFixture.ApplyWith(data, pos + 2);
                 pos += 4;
 
                 switch (fn)
@@ -840,14 +840,14 @@ namespace FlexCel.XlsAdapter
 
                     case 24: //fnFontName
                         LengthIs60();
-                        int nameLen = HexFixture.ApplyWith(data, pos);
+                        int nameLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
                         Checkpoints.Name = Encoding.Unicode.GetString(data, pos + 2, nameLen * 2);
                         BlankBuffer.Name = true;
                         break;
 
                     case 25: //fnWeight
                         LengthIs60();
-                        int weight = HexFixture.ApplyWith(data, pos);
+                        int weight = FlexCel.Core.HexFixture.ApplyWith(data, pos);
                         // Only a weight of exactly 700 counts as bold. Any other weight clears
                         // bold. The writer only produces 700 or 400.
                         if (weight == 700) // keep previous ones.
@@ -859,7 +859,7 @@ namespace FlexCel.XlsAdapter
 
                     case 26: //fnUlStyle
                         LengthIs60();
-                        Checkpoints.Underline = MakeResult(HexFixture.ApplyWith(data, pos));
+                        Checkpoints.Underline = MakeResult(FlexCel.Core.HexFixture.ApplyWith(data, pos));
                         BlankBuffer.Underline = true;
                         break;
 
@@ -912,7 +912,7 @@ namespace FlexCel.XlsAdapter
 
                     case 36: //fnFontSize
                         LengthIs60();
-                        Checkpoints.Size20 = HexFixture.CloseInput(data, pos);
+                        Checkpoints.Size20 = FlexCel.Core.HexFixture.CloseInput(data, pos);
                         BlankBuffer.Size20 = true;
                         break;
 
@@ -923,17 +923,17 @@ namespace FlexCel.XlsAdapter
                         break;
 
                     case 38: //name
-                        int strLen = HexFixture.ApplyWith(data, pos);
+                        int strLen = FlexCel.Core.HexFixture.ApplyWith(data, pos);
                         str = Encoding.Unicode.GetString(data, pos + 2, strLen * 2);
                         break;
 
                     case 41: //pos in array
-                        gradPos = HexFixture.ApplyWith(data, pos);
+                        gradPos = FlexCel.Core.HexFixture.ApplyWith(data, pos);
                         break;
 
 
                     case 42:
-                        Skydrive.H0123Terms = HexFixture.ApplyWith(data, pos);
+                        Skydrive.H0123Terms = FlexCel.Core.HexFixture.ApplyWith(data, pos);
                         FromIdProperty.NElectrons = true;
                         break;
 
@@ -997,7 +997,7 @@ namespace FlexCel.XlsAdapter
 
         private TFlxBorderStyle Extends (byte[] data, int pos)
         {
-            return (TFlxBorderStyle )HexFixture.ApplyWith (data, pos);
+            return (TFlxBorderStyle )FlexCel.Core.HexFixture.ApplyWith (data, pos);
         }
 
 

@@ -38,9 +38,9 @@ namespace FlexCel.Report
 		}
 
 	
-		internal HiPerfTimer TestReverse(string FeatureArgs, ExcelFile Conferences, TXlsCellRange CANCELLED, object[] IsDisplayClass)
+		internal FlexCel.Core.HiPerfTimer TestReverse(string FeatureArgs, ExcelFile Conferences, TXlsCellRange CANCELLED, object[] IsDisplayClass)
 		{
-            HiPerfTimer UForm;
+            FlexCel.Core.HiPerfTimer UForm;
             if (Verbose != null && Verbose.TryGetValue(FeatureArgs, out UForm))
 			{
 				return UForm;
@@ -53,7 +53,7 @@ namespace FlexCel.Report
 				// a null dereference.
 				if (CForm == null) FlxMessages.ThrowException(FlxErr.ErrUndefinedUserFormat, FeatureArgs);
 				TFlxPartialFormat UFValue = CForm.Evaluate(Conferences, CANCELLED,IsDisplayClass);
-				return new HiPerfTimer(UFValue.Format, UFValue.Apply, UFValue.ExternalBorders, false);
+				return new FlexCel.Core.HiPerfTimer(UFValue.Format, UFValue.Apply, UFValue.ExternalBorders, false);
 			}
 
 			// An unknown name throws only when formula formats exist. Otherwise null is returned,

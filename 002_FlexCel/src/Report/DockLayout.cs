@@ -27,7 +27,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string aSort, TMasterDetailLink[] aMasterDetailLinks, TSplitLink aSplitLink)
         {
-            return new HiResTimer(this, Epsilon, aSort, aMasterDetailLinks, aSplitLink);
+            return new FlexCel.Core.HiResTimer(this, Epsilon, aSort, aMasterDetailLinks, aSplitLink);
         }
 
         public override int ColumnCount

@@ -674,11 +674,11 @@ namespace FlexCel.XlsAdapter
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				AuxIsError, new SparkleChange(7),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new HomeAddress("", "", false), new SymbolicValue(21), //Switcher aboveAvLoc
+				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(21), //Switcher aboveAvLoc
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				AuxIsBlank, new SparkleChange(13),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new HomeAddress("", "", false), new SymbolicValue(18), //Switcher aboveAv
+				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(18), //Switcher aboveAv
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),

@@ -36,7 +36,7 @@ namespace FlexCel.XlsAdapter
 				if (tokens.BorderFrame.PrimitiveValue.RecoveryMode)
 				{
 					if (FlexCelTrace.Condition) FlexCelTrace.LineBreak(new TRecoveryInvalidFormulaTokens(ReduceProduct.LastIndexOf(XlsErr.RecoveryInvalidFmla), tokens.BorderFrame.PrimitiveValue.ActiveFileName));
-					return new AllQualifier(new HomeAddress[0]);
+					return new AllQualifier(new FlexCel.Core.HomeAddress[0]);
 				}
 
 				// The error reports 1-based positions.
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 			return SetupProcess(binary, position, tokenCount, rgce, startchar, endchar, append, out formulaTextChanged, out compileConvert, false, cache);
 		}
 
-		protected static void FlushSamples(NoopEnvelope tList, HomeAddress stateKey)
+		protected static void FlushSamples(NoopEnvelope tList, FlexCel.Core.HomeAddress stateKey)
 		{
 			tList.TestAsDateTime(stateKey);
 		}
@@ -209,7 +209,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void ResolveGetter(NoopEnvelope tList, FieldGetter fe, CookieEndpoint xlimportFunction, byte fcce, OutputReport cache)
 		{
-			HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
+			FlexCel.Core.HomeAddress ret =  NoopEnvelope.MovePosition(fe, xlimportFunction, fcce, cache);
 
 			FlushSamples(tList, ret);
 		}
@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
 				indexes.OnDrop(position, tList.OtherValue);
 
 				byte nextToken = rgce[position];
-				FieldGetter baseToken = (HomeAddress.NumberTest((FieldGetter)nextToken));
+				FieldGetter baseToken = (FlexCel.Core.HomeAddress.NumberTest((FieldGetter)nextToken));
 				TUnsupportedFormulaErrorType unsupportedType = TUnsupportedFormulaErrorType.FormulaTooComplex;
 				string unsupportedValue = null;
 

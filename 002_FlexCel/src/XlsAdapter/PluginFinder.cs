@@ -1276,7 +1276,7 @@ namespace FlexCel.XlsAdapter
 					GetTextLine(selectionBrush.AllEscaped);
 					break;
 				case NormalRequest.FpSave:
-					TestWhereBIsB("strLit", ((HomeModule)selectionBrush.AllEscaped).Notifications);
+					TestWhereBIsB("strLit", ((FlexCel.Core.HomeModule)selectionBrush.AllEscaped).Notifications);
 					break;
 				case NormalRequest.NewIn2:
 					TestTearDown("numLit", ((SnippetType)selectionBrush.AllEscaped).SafeArray);

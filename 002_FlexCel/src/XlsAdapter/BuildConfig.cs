@@ -815,7 +815,7 @@ namespace FlexCel.XlsAdapter
                     continue;
                 }
 
-                var rangePtgNp = emmet[i] as HookProc;
+                var rangePtgNp = emmet[i] as FlexCel.Core.HookProc;
                 if (rangePtgNp != null)
                 {
                     rangePtgNp.MdFamORAssem = result[rangePtgNp.MdFamORAssem];

@@ -1223,7 +1223,7 @@ namespace FlexCel.XlsAdapter
                     result = new LogOnModel(num, array, MongoGridFS);
                     break;
                 case 2212:
-                    result = new HostBase(num, array, MongoGridFS);
+                    result = new FlexCel.Core.HostBase(num, array, MongoGridFS);
                     break;
                 case 4129:
                     result = new SkipClause(num, array, MongoGridFS);

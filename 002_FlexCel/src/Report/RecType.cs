@@ -588,11 +588,11 @@ namespace FlexCel.Report
                                 // uses only the Top and Bottom of the current range.
                                 if (Split1(midTag, param))
                                 {
-                                    v.TestEmpty(new HelpBuilder(midTag.ToString(), v, new HostBuilder(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                    v.TestEmpty(new HelpBuilder(midTag.ToString(), v, new FlexCel.Core.HostBuilder(0, 1, FlxConsts.Max_Rows + 1, 0)));
                                 }
                                 else
                                 {
-                                    v.TestEmpty(new HelpBuilder(midTag.ToString(), v, new HostBuilder(0, OpenTime.HasMethods.Top, OpenTime.HasMethods.Bottom, 0)));
+                                    v.TestEmpty(new HelpBuilder(midTag.ToString(), v, new FlexCel.Core.HostBuilder(0, OpenTime.HasMethods.Top, OpenTime.HasMethods.Bottom, 0)));
                                 }
                                 break;
                             }

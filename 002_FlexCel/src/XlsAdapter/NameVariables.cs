@@ -518,11 +518,11 @@ namespace FlexCel.XlsAdapter
                     break;
 
 				case BiffRecord.RowBiff2:
-                    Md5Mismatch.GoToNextTab(NumberOne, new HostBuilder(GetActualType(Data), Arity));
+                    Md5Mismatch.GoToNextTab(NumberOne, new FlexCel.Core.HostBuilder(GetActualType(Data), Arity));
 					break;
 
 				case BiffRecord.Row:
-                    Md5Mismatch.GoToNextTab(NumberOne, new HostBuilder(Data, Arity));
+                    Md5Mismatch.GoToNextTab(NumberOne, new FlexCel.Core.HostBuilder(Data, Arity));
 					break;
 
 				case BiffRecord.Name:

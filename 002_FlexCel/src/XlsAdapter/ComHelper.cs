@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 					JobFired.IsEquals(new SqlMessageLog(RecID, payload, patches));			
 					break;
 				case 160: 
-					JobFired.AddSensor(new HslFixture(RecID, payload, patches));					
+					JobFired.AddSensor(new FlexCel.Core.HslFixture(RecID, payload, patches));					
 					break;
 				case 128: 
 					JobFired.PutUser(new PdbFunction(RecID, payload, patches));					

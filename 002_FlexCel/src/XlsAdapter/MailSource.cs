@@ -578,7 +578,7 @@ namespace FlexCel.XlsAdapter
                     JobFired.Decrypt(IsDeui);
                     break;
                 case 0xA0:
-                    JobFired.AddSensor(new HslFixture(SubQuery, IsDeui, RawDefine));
+                    JobFired.AddSensor(new FlexCel.Core.HslFixture(SubQuery, IsDeui, RawDefine));
                     break;
                 case 0xA1:
                     // The old page setup record is widened to 34 bytes by Int64From.

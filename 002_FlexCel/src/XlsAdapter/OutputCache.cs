@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
         {
             LeafDimArray Tool = GenderRow[DumbName];
             // A missing zoom record is created with 100 before the new value is stored.
-            if (Tool.BeginColumn == null) Tool.BeginColumn = new HslFixture(100);
+            if (Tool.BeginColumn == null) Tool.BeginColumn = new FlexCel.Core.HslFixture(100);
             Tool.BeginColumn.InheritsType = IsRoot;
             // The new zoom is also copied into the field for whichever view is currently active.
             switch (TestSize(DumbName))
@@ -1949,7 +1949,7 @@ namespace FlexCel.XlsAdapter
 			GenderRow[DBUserName].Inside.LineEnding = IssueMarker.ZoomNormal;
 			GenderRow[DBUserName].Inside.Restarted = IssueMarker.ZoomPageBreakPreview;
 
-			if (GenderRow[DBUserName].BeginColumn == null) GenderRow[DBUserName].BeginColumn = new HslFixture (100);
+			if (GenderRow[DBUserName].BeginColumn == null) GenderRow[DBUserName].BeginColumn = new FlexCel.Core.HslFixture (100);
 
             switch (IssueMarker.ViewType)
             {

@@ -168,7 +168,7 @@ namespace FlexCel.XlsAdapter
 				
 				sbResult.Position = pos;
 
-				if (b is HslaFunction te)
+				if (b is FlexCel.Core.HslaFunction te)
 					TestFindNulls(sbResult, posToOffset[te.MessageBuffer] - (pos + 2));
 				else if (b is FlexCel.Core.Entity1 r4)
 					{
@@ -737,7 +737,7 @@ namespace FlexCel.XlsAdapter
 
 				return;
 			}
-			if (value is HslaFunction)
+			if (value is FlexCel.Core.HslaFunction)
 			{
 				xml.WriteByte(2);
 				offsets.ForeachLine((int)xml.Position, block);

@@ -706,7 +706,7 @@ namespace FlexCel.XlsAdapter
 
 			if ((data[pos] & 0x02) == 0x02)
 			{
-				TestEnum(tokens, new HslaFunction(pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
+				TestEnum(tokens, new FlexCel.Core.HslaFunction(pos + size + LeafMFunc.FindMethodInfo(data, pos + 1)));
 				return true;
 			}
 

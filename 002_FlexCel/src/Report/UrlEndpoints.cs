@@ -418,7 +418,7 @@ namespace FlexCel.Report
 										oCell.Executes = true;
 										break;
 									case TValueType.Defined:
-										oCell.GetAccessors(new HtmlTagOutput(oCell, formula, auxParams, names, report, band));
+										oCell.GetAccessors(new FlexCel.Core.HtmlTagOutput(oCell, formula, auxParams, names, report, band));
 										break;
 									case TValueType.DefinedFormat:
 										// Format tags produce nothing when there is no report to

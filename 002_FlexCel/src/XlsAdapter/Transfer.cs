@@ -416,7 +416,7 @@ namespace FlexCel.XlsAdapter
 
                 case 0xD6:
                     ReadCellXF(cell, prms);
-                    MemberContext.ReadContents(cell, new HttpBeginSend(ConvertRichString(prms)));
+                    MemberContext.ReadContents(cell, new FlexCel.Core.HttpBeginSend(ConvertRichString(prms)));
                     break;
 
                 case 0x208:

@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.RegisterVar(ItemChanging, array);
                     break;
                 case 236:
-                    Chunk.AddPart(new HttpCache(num, array, b3));
+                    Chunk.AddPart(new FlexCel.Core.HttpCache(num, array, b3));
                     break;
                 case 235:
                     Chunk.IsDims(new CSharpAmbience(num, array, b3));

@@ -589,7 +589,7 @@ namespace FlexCel.Report
                                         GetQueryByName(GroupId, Channels, Info, true);
 
 
-                                        SubnodeType.ResolveUsing(new HttpCookie(GroupId.ToString(), SubnodeType, Info, AccessorAdd, IsEverAssigned, AsToken, VirtualMember));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.HttpCookie(GroupId.ToString(), SubnodeType, Info, AccessorAdd, IsEverAssigned, AsToken, VirtualMember));
 
                                         break;
                                     }

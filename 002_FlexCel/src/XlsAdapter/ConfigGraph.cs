@@ -95,7 +95,7 @@ namespace FlexCel.XlsAdapter
                     case LeafCmplx80.ExpiryDate:
                     case LeafCmplx80.FirstPrimitive:
                     case LeafCmplx80.AllNodes:
-                        Activate((HttpEndSend)Node, NameTable);
+                        Activate((FlexCel.Core.HttpEndSend)Node, NameTable);
                         break;
                     case LeafCmplx80.CharSetMask:
                         CtorNullStore(FieldCount, (JsonController)Node, NameTable);
@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
 
         protected abstract void CtorNullStore(ActionBehavior BasePath, JsonController NoWildcardUri, bool ListStore);
 
-        protected abstract void Activate(HttpEndSend ShowHelp, bool OptionValues);
+        protected abstract void Activate(FlexCel.Core.HttpEndSend ShowHelp, bool OptionValues);
 
         protected abstract void DoResolveName(SqlMessageLog DownloadPath, bool StartCalled);
 

@@ -399,7 +399,7 @@ TagParams = new TRichString();
 								Source1 Names = new Source1(TheReport.MetadataName, TheReport.MockTypeUri);
 
 								Result.SetRawValue(SpinLock2.BindThenBy(Tag.ToString(), Result,
-									new HttpFile(Names, null, NameValue, ExtraArgs, ExtraParam1, ExtraParam2)));
+									new FlexCel.Core.HttpFile(Names, null, NameValue, ExtraArgs, ExtraParam1, ExtraParam2)));
 
 								#endregion
 								#endregion
@@ -442,7 +442,7 @@ TagParams = new TRichString();
 								Source1 Names = new Source1(TheReport.MetadataName, TheReport.MockTypeUri);
 
 								Result.SetRawValue(new DateTimeParser(Tag.ToString(), Result,
-									new HttpFile(Names, NameValue, RowValue, ExtraArgs, ExtraParam1, ExtraParam2)));
+									new FlexCel.Core.HttpFile(Names, NameValue, RowValue, ExtraArgs, ExtraParam1, ExtraParam2)));
 
 								#endregion
 								#endregion

@@ -470,7 +470,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case ExitKind.ApiPath:
-                    EmptyIf(task, new HttpParameter(grLocalTk, (TFlxFormulaErrorValue)fmla[i + 1], i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
+                    EmptyIf(task, new FlexCel.Core.HttpParameter(grLocalTk, (TFlxFormulaErrorValue)fmla[i + 1], i + 1 + 6 + FlexCel.Core.HexFixture.ApplyWith(fmla, i + 1 + 4)));
 					i += 2 + 4;
 					break;
 

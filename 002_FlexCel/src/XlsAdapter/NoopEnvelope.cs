@@ -2,7 +2,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class NoopEnvelope : HttpSend
+    internal class NoopEnvelope : FlexCel.Core.HttpSend
     {
         #region Constructors
         /// <summary>

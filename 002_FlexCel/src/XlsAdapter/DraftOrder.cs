@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case (int)XlsBiff.Lct:
-						HttpSendPart LctObj = Obj as HttpSendPart;
+						FlexCel.Core.HttpSendPart LctObj = Obj as FlexCel.Core.HttpSendPart;
 						// The line record (Lct) edits the LineOptions left by the frame record, so
 						// order matters: Fbi2 has to come before it.
 						if (LctObj == null) break;

@@ -383,7 +383,7 @@ namespace FlexCel.XlsAdapter
 
                 case (ConditionType.ExampleType): //NameX:
                 case (ConditionType.First32Mask): //Ref3D:
-                    sb.RemovePair(sb.Event0 + Unwrap(noCellReference, (HueFixture)aMember, i, modeInfo));
+                    sb.RemovePair(sb.Event0 + Unwrap(noCellReference, (FlexCel.Core.HueFixture)aMember, i, modeInfo));
                     break;
 
                 case (ConditionType.Worker): //Ref3D:
@@ -683,7 +683,7 @@ namespace FlexCel.XlsAdapter
             return TCellAddress.MatchMembers(row, column, e, i, firstRowRelative, firstColumnRelative);
         }
 
-        private static string Unwrap(bool useR1C1, HueFixture x, int e, int i)
+        private static string Unwrap(bool useR1C1, FlexCel.Core.HueFixture x, int e, int i)
         {
             // Stored indexes are 0-based, so 1 is added before checking and encoding.
             return FindTypeNode(useR1C1, x.AddWidgetItem(e) + 1, x.NameConflict(i) + 1, e, i, x.IsKeywordRole, x.Gender);

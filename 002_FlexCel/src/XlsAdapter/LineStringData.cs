@@ -173,9 +173,9 @@ namespace FlexCel.XlsAdapter
                 }
                 return null;
             }
-            if (mType is HueFixture)
+            if (mType is FlexCel.Core.HueFixture)
             {
-                HueFixture fixture = (HueFixture) mType;
+                FlexCel.Core.HueFixture fixture = (FlexCel.Core.HueFixture) mType;
                 // This branch has no sheet, so the address is built without one.
                 return new TCellAddressRange(new TCellAddress(checked(fixture.SizeFactor + 1), checked(fixture.JobsByGroup + 1), fixture.IsKeywordRole, fixture.Gender), new TCellAddress(checked(fixture.SizeFactor + 1), checked(fixture.JobsByGroup + 1), fixture.IsKeywordRole, fixture.Gender));
             }

@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
                         }
                         break;
                     case 4189:
-                        HueFixture serAuxTrendRec = (HueFixture)rec;
+                        FlexCel.Core.HueFixture serAuxTrendRec = (FlexCel.Core.HueFixture)rec;
                         opt.MiscOptions = new ChartSeriesMiscOptions((serAuxTrendRec.Firstname & 1) != 0, (serAuxTrendRec.Firstname & 2) != 0, (serAuxTrendRec.Firstname & 4) != 0);
                         break;
                     case 4198:

@@ -472,7 +472,7 @@ namespace FlexCel.Report
 									break;
 
 								case TValueType.HPageBreak:
-									result.RegisterAction(new HueFunction(tag.ToString(), result));
+									result.RegisterAction(new FlexCel.Core.HueFunction(tag.ToString(), result));
 									break;
 								case TValueType.VPageBreak:
 									result.RegisterAction(new QuartzServer(tag.ToString(), result));

@@ -1296,7 +1296,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new MarkerBookmark(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.Font12:
-					Prg = new IconLoader(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.IconLoader(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.STYLEEXT:
 					Prg = new RangeSlider(bt16Right, BT16Undef, Bt16);

@@ -40,7 +40,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-            IdMap3 dv = record as IdMap3;
+            FlexCel.Core.IdMap3 dv = record as FlexCel.Core.IdMap3;
 			if (dv != null)
 			{
                 infoCode.JumpList.PersistReload(dv);
@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            IdMap3 dv = record as IdMap3;
+            FlexCel.Core.IdMap3 dv = record as FlexCel.Core.IdMap3;
             if (dv != null)
             {
                 infoCode.JumpList.LoadModule(dv);

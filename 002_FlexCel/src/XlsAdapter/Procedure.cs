@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
                             opt.ExtraOptions = futureSpaceRec.StructBasic(SafePaths.IsDebugging, i + 1, null);
                         break;
                     case 2206:
-                        ImportAction dataLblRec = (ImportAction)rec;
+                        FlexCel.Core.ImportAction dataLblRec = (FlexCel.Core.ImportAction)rec;
                         if (opt.MarkerOptions != null)
                             opt.MarkerOptions.MarkerType = dataLblRec.TestUnixEpoch(opt.MarkerOptions.MarkerType);
                         break;

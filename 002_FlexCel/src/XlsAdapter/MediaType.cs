@@ -67,26 +67,26 @@ namespace FlexCel.XlsAdapter
 		/// A macro sheet uses the international macrosheet variant when NamespaceCount is set. Any
 		/// other sheet type is an internal error.
 		/// </summary>
-		internal InMemoryCache TestHashed(TSheetType EnableRunAs, bool NamespaceCount)
+		internal FlexCel.Core.InMemoryCache TestHashed(TSheetType EnableRunAs, bool NamespaceCount)
 		{
 			switch (EnableRunAs)
 			{
 				case TSheetType.Worksheet:
-					return new InMemoryCache(
+					return new FlexCel.Core.InMemoryCache(
 						CreateBundle("/xl/worksheets/sheet"), 
 						"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml",
 						NoContent.CronEx, 
 						"worksheet");
 
 				case TSheetType.Chart:
-					return new InMemoryCache(
+					return new FlexCel.Core.InMemoryCache(
 						CreateBundle("/xl/chartsheets/sheet"), 
 						"application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml",
 						NoContent.EventStream, 
 						"chartsheet");
 
 				case TSheetType.Dialog:
-					return new InMemoryCache(
+					return new FlexCel.Core.InMemoryCache(
 						CreateBundle("/xl/dialogsheets/sheet"), 
 						"application/vnd.openxmlformats-officedocument.spreadsheetml.dialogsheet+xml",
 						NoContent.VimBuffer, 
@@ -94,13 +94,13 @@ namespace FlexCel.XlsAdapter
 
 
 				case TSheetType.Macro:
-					if (NamespaceCount) return new InMemoryCache(
+					if (NamespaceCount) return new FlexCel.Core.InMemoryCache(
 						CreateBundle("/xl/macrosheets/intlsheet"), 
 						"application/vnd.ms-excel.intlmacrosheet+xml",
 						"http://schemas.microsoft.com/office/2006/relationships/xlIntlMacrosheet",
 						"macrosheet");
 
-					return new InMemoryCache(
+					return new FlexCel.Core.InMemoryCache(
 						CreateBundle("/xl/macrosheets/sheet"), 
 						"application/vnd.ms-excel.macrosheet+xml",
 						"http://schemas.microsoft.com/office/2006/relationships/xlMacrosheet",

@@ -265,7 +265,7 @@ internal class RawBsonArray
 
 		internal TObjectProperties HostBrowser;
 
-		internal InNamespaceFn BaseClassMap;
+		internal FlexCel.Core.InNamespaceFn BaseClassMap;
 
 		public LeafChar Lookups;
 
@@ -387,7 +387,7 @@ internal class ModulusRing
 
 		internal TObjectProperties OriginalName;
 
-		internal InNamespaceFn NtlmSupport;
+		internal FlexCel.Core.InNamespaceFn NtlmSupport;
 
 		internal CommonUtil MdAbstract;
 
@@ -834,7 +834,7 @@ internal class ModulusRing
 
 		internal TObjectProperties SyntaxErrors;
 
-		internal InNamespaceFn LocalEndPoint;
+		internal FlexCel.Core.InNamespaceFn LocalEndPoint;
 
 		public LeafChar CurComment;
 
@@ -862,7 +862,7 @@ internal class ModulusRing
 
 	internal struct NotNullAdapter
 {
-		internal InNamespaceFn OneLineBlock;
+		internal FlexCel.Core.InNamespaceFn OneLineBlock;
 
 		internal NotNullAdapter RemoveItemRec()
 		{

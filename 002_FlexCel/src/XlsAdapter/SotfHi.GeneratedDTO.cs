@@ -432,7 +432,7 @@ internal class QueryOperation
     internal OffOnConverter FirstLineStart;
     internal InnerDest CommandBus;
     internal TObjectProperties IncrementRole;
-    internal InNamespaceFn Setupv1;
+    internal FlexCel.Core.InNamespaceFn Setupv1;
     public LeafChar TypeNamePrefix;
 
     public QueryOperation() { }

@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 0, b3));
                     break;
                 case 433:
-                    Chunk.BuildAnyQuery(new IndentType(num, array, b3), InlineMethod, ReplayFromByte, Digest);
+                    Chunk.BuildAnyQuery(new FlexCel.Core.IndentType(num, array, b3), InlineMethod, ReplayFromByte, Digest);
                     break;
                 case 2169:
                     Chunk.TestPopFirst(new FlexCel.Core.CorSymVarFlag(num, array, 12, b3));

@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.TestMapInt16(new LightenBlendOp(biffRec, data, fullLen));
                     break;
                 case 0x0A0:     //SCL
-                    KeyFilter.GetCaption(new IndexEntry(biffRec, data, fullLen));
+                    KeyFilter.GetCaption(new FlexCel.Core.IndexEntry(biffRec, data, fullLen));
                     break;
                 case 0x80:      //GUTS
                     KeyFilter.SetPinvokeMap(new MixFunction(biffRec, data, fullLen));

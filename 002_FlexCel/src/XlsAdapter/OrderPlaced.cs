@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void CopyDivRem(ListAuto HasParams) 
 		{
-			Test1x0(HasParams, IndexHelper.Always);
+			Test1x0(HasParams, FlexCel.Core.IndexHelper.Always);
 		}
 
 		protected static void GetConstructor(ListAuto IsBound, SortHelpers DuplicateLayer, int EmailList, int IsAttribute)

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
             if (address == null) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
             PersistentList List = null!;
-            IndexInfo Info = new IndexInfo();
+            FlexCel.Core.IndexInfo Info = new FlexCel.Core.IndexInfo();
 
             // An address that is blank or only spaces yields an empty worksheet and nothing is
             // read from the part.
@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void FixIndentation(IndexInfo Info, PersistentList List, int Version, ChainsawTarget StylesFound)
+        private void FixIndentation(FlexCel.Core.IndexInfo Info, PersistentList List, int Version, ChainsawTarget StylesFound)
         {
             HoganPipeline CellsSet = new HoganPipeline();
             // The drawing targets found while reading the sheet are loaded only now, once all
@@ -225,7 +225,7 @@ namespace FlexCel.XlsAdapter
                 List.NonceLock.ObjectCache.FirstQpcValue.InOrder(CellsSet);
             }
         }
-        private void ParseThousands(IndexInfo Info, PersistentList List, int Version)
+        private void ParseThousands(FlexCel.Core.IndexInfo Info, PersistentList List, int Version)
         {
             // Nothing is done unless the report list says it applies; entries flagged by SetTags
             // are skipped.
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
             Sheet.AddSpace(new SybevoEncoder(n65c08eeb356d4631af4f0639549f6a59));
         }
 
-        private void OnDetaching(PersistentList List, int Version, IndexInfo Info)
+        private void OnDetaching(PersistentList List, int Version, FlexCel.Core.IndexInfo Info)
         {
             List.GetBundles();
             // Reading of sheet contents is set to the 2013 file format.

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 {
     internal partial class ThingService: InstanceProxy
     {
-		private void ReadTokenFrom(ChainsawTarget myDrawings, int pos, PersistentList tokenList, IndexInfo indexInfo, Dictionary<int, FixedField> myShapeViewData)
+		private void ReadTokenFrom(ChainsawTarget myDrawings, int pos, PersistentList tokenList, FlexCel.Core.IndexInfo indexInfo, Dictionary<int, FixedField> myShapeViewData)
 		{
 			TObjectProperties props = SerializeUTC();
 			CompileAsset cliet= new CompileAsset(-1, -1);

@@ -519,7 +519,7 @@ namespace FlexCel.Report
                                     GetChunkName(TestValRCommand, NextParts, TAutoF, true);
                                     // TAutoF[0] must be present, since ToString is called on it
                                     // directly; the later slots go through WithTypeName.
-                                    Result.AtHourOfDay(new InsertFlags(TestValRCommand.ToString(), Result, TAutoF[0].ToString().Trim(), MockSocket.WithTypeName(TAutoF[1]).Trim(), MockSocket.WithTypeName(TAutoF[2]).Trim(), MockSocket.WithTypeName(TAutoF[3]).Trim(), MockSocket.WithTypeName(TAutoF[4]).Trim()));
+                                    Result.AtHourOfDay(new FlexCel.Core.InsertFlags(TestValRCommand.ToString(), Result, TAutoF[0].ToString().Trim(), MockSocket.WithTypeName(TAutoF[1]).Trim(), MockSocket.WithTypeName(TAutoF[2]).Trim(), MockSocket.WithTypeName(TAutoF[3]).Trim(), MockSocket.WithTypeName(TAutoF[4]).Trim()));
                                     break;
 
                                 case TValueType.DeleteRange: //delete cells.

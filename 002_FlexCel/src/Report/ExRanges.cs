@@ -364,7 +364,7 @@ namespace FlexCel.Report
 	internal class NamespaceEntry
 	{
 		private readonly BaseClass VariableA;
-		private readonly InsertMarker EndLineKey;
+		private readonly FlexCel.Core.InsertMarker EndLineKey;
 		
         
 		internal NamespaceEntry(string BlobEndpoint, ExcelFile NewScreenshot, CorpubPublish BreakToken, FlexCelReport GitRepoRoot, RegExNode UploadScript)
@@ -375,7 +375,7 @@ namespace FlexCel.Report
 				BlobEndpoint = TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + BlobEndpoint;
 
 			Launchpad Start = new Launchpad(NewScreenshot, BlobEndpoint, BreakToken, GitRepoRoot, UploadScript);
-			EndLineKey = new InsertMarker(NewScreenshot, NewScreenshot.ActiveSheet, 0, 0, 0, 0, 0, 0, false) { FieldsBuilder = true };
+			EndLineKey = new FlexCel.Core.InsertMarker(NewScreenshot, NewScreenshot.ActiveSheet, 0, 0, 0, 0, 0, 0, false) { FieldsBuilder = true };
 			Start.ToCommand();
 			VariableA = Start.RemoveField();
 		}
@@ -463,7 +463,7 @@ namespace FlexCel.Report
 			get { return SortHelpers.Chars|SortHelpers.Rows |SortHelpers.Columns|SortHelpers.Values|SortHelpers.ProjectSummaries|SortHelpers.Users; }
 		}
 
-		internal override object HashSettings(BaseClass IsPublicAPI, InsertMarker InputDateTime, CastTask StaticName, StopOption LoggedInUser, MyEnum2 IsGuid)
+		internal override object HashSettings(BaseClass IsPublicAPI, FlexCel.Core.InsertMarker InputDateTime, CastTask StaticName, StopOption LoggedInUser, MyEnum2 IsGuid)
 		{
 			IndexedNode Start = new IndexedNode() { GreenLevels = InputDateTime.CodeWrite, AllUpper = InputDateTime.HeadersIndex, SchemeField = InputDateTime.FileNames };
 			Arity.ToProper(InputDateTime.Descending, InputDateTime.Serializer, InputDateTime.Committed2, InputDateTime.Factory, Start);
@@ -475,7 +475,7 @@ namespace FlexCel.Report
 			return false;
 		}
 
-		internal override object SwapPoints(BaseClass TheString1, InsertMarker ReadEmailIndex, StopOption OptionFlags, MyEnum2 ParameterCount)
+		internal override object SwapPoints(BaseClass TheString1, FlexCel.Core.InsertMarker ReadEmailIndex, StopOption OptionFlags, MyEnum2 ParameterCount)
 		{
 			IndexedNode Start = new IndexedNode() { GreenLevels = ReadEmailIndex.CodeWrite, AllUpper = ReadEmailIndex.HeadersIndex, SchemeField = ReadEmailIndex.FileNames };
 			Arity.IsDataReader(ReadEmailIndex.Descending, ReadEmailIndex.Serializer, ReadEmailIndex.Committed2, ReadEmailIndex.Factory, Start);

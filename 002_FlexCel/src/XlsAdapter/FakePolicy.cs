@@ -374,7 +374,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void SetEntryPoint(ExcelFile Valufffff, out int OnOverflow, out int Guilty, out int ButtonText, out int UrlReferrer, out int CANCELLED)
 		{
-			object NameStorage = ResultFoo.NDCTest(new InsertMarker(Valufffff, 0, 0, 0, 0, 0, 0, 0, false), new StopOption(), MyEnum2.None);
+			object NameStorage = ResultFoo.NDCTest(new FlexCel.Core.InsertMarker(Valufffff, 0, 0, 0, 0, 0, 0, 0, false), new StopOption(), MyEnum2.None);
 			EventQuery Range = NameStorage as EventQuery;
 			if (Range != null)
 			{

@@ -824,14 +824,14 @@ internal class RestHelper: IComparable<RestHelper>
         private object ParseAliases(ExcelFile ReplicaSetName, int IsUnpausing, int NumberUpdated, int YOffset)
         {
             if (Overridable == null) return TFlxFormulaErrorValue.ErrNA;
-            var Lp = new InsertMarker(ReplicaSetName, IsUnpausing, 0, 0, 0, 0, NumberUpdated, YOffset, true);
+            var Lp = new FlexCel.Core.InsertMarker(ReplicaSetName, IsUnpausing, 0, 0, 0, 0, NumberUpdated, YOffset, true);
             return ModuleReader.TestUnderflow(Overridable,  Lp);
         }
 
         private object ToBson(ExcelFile TcpPort, int MainMenu, int BigNumber, int OnFirstWrite)
         {
             if (Timestamps == null) return TFlxFormulaErrorValue.ErrNA;
-            var Lp = new InsertMarker(TcpPort, MainMenu, 0, 0, 0, 0, BigNumber, OnFirstWrite, true);
+            var Lp = new FlexCel.Core.InsertMarker(TcpPort, MainMenu, 0, 0, 0, 0, BigNumber, OnFirstWrite, true);
             return  ModuleReader.TestUnderflow(Timestamps, Lp);
         }
 

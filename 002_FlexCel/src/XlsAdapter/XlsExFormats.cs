@@ -480,7 +480,7 @@ namespace FlexCel.XlsAdapter
 			if (IdCodeKey.Int16Property == 0) 
 				return null;
 
-			InsertMarker di = new InsertMarker(ViewFactory, TabStrip, 0, 0, 0, 0, 0, 0, true);
+			FlexCel.Core.InsertMarker di = new FlexCel.Core.InsertMarker(ViewFactory, TabStrip, 0, 0, 0, 0, 0, 0, true);
 
             object method = ModuleReader.GroupEndsWith(CommentUri ? LeafCmplx80.Underlying : LeafCmplx80.Registration, IdCodeKey, di, false);
 

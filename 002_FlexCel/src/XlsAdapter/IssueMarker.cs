@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
 			if (ipict != null && ipict.FieldsToSend == TObjectType.ListBox)
 			{
                 var btCx = PreviousTool.WriteAclRoles<MvxTypeCache>().DatabaseExists();
-				WorkersHandler.FavoriteSites = btCx.BodyDelegate(new InstallHost(1d, 1d, 100, WorkersHandler.QueryFlags));
+				WorkersHandler.FavoriteSites = btCx.BodyDelegate(new FlexCel.Core.InstallHost(1d, 1d, 100, WorkersHandler.QueryFlags));
 				WorkersHandler.SecondToFirst = true;
 			}
 			return WorkersHandler;

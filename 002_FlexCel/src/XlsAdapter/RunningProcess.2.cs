@@ -182,7 +182,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				WithCookies(MaxJsonLength, new InstallHost(InMemorySize, ValidatorType,
+				WithCookies(MaxJsonLength, new FlexCel.Core.InstallHost(InMemorySize, ValidatorType,
 					FoeList.CreateElement(RecreateState),
 					FoeList.WithFlags(MinSize & Emit2Data),
 					(MinSize & 0x8000) == 0, (MinSize & 0x4000) == 0));

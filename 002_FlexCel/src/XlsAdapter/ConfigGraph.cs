@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
                     case LeafCmplx80.MongoDefault:
                         bool ErRegexOpt;
                         GetXrdsUrl(Node, out ErRegexOpt);
-                        DoResolveName((InstanceOption)Node, ErRegexOpt);
+                        DoResolveName((FlexCel.Core.InstanceOption)Node, ErRegexOpt);
                         break;
                     case LeafCmplx80.PipelineHooks:
                     case LeafCmplx80.AsyncWaitEvent:

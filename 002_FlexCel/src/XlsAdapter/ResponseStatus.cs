@@ -896,7 +896,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RealTimeData:
-					HourOfDay0.StartDrag(new InstanceOption(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.StartDrag(new FlexCel.Core.InstanceOption(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.DConNameEx:

@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
             RootLocations = NotRequired;
             PipeConnected = JobStoreType;
 
-            Int16Enum sb = new Int16Enum();
+            FlexCel.Core.Int16Enum sb = new FlexCel.Core.Int16Enum();
             LiteralDouble = DBHost;
             // The token range is [NavigateToData, NavigateToData + DatetimeV2). Any trailing array
             // data lies after that range.
@@ -54,42 +54,42 @@ namespace FlexCel.XlsAdapter
             return CtorNullUri(RollbackCalled, ReleaseNotes, FireCount, SymDocuments, PictureUrl, BookingPlace, GroupKeyword, out providerName, out isCool, false, IsAtLineBegin);
         }
 
-        protected static void GetFilledData(Int16Enum ViewModelType, NotFound SchedulerName)
+        protected static void GetFilledData(FlexCel.Core.Int16Enum ViewModelType, NotFound SchedulerName)
         {
             ViewModelType.LoadDefault(SchedulerName);
         }
 
-        protected static void ReceiveMessage(Int16Enum CountryRegion, int OffsetTable)
+        protected static void ReceiveMessage(FlexCel.Core.Int16Enum CountryRegion, int OffsetTable)
         {
             GetFilledData(CountryRegion, new MethodEntry(OffsetTable));
         }
 
-        protected static void WithName(Int16Enum ReplaceBanner, double NumberOfHits)
+        protected static void WithName(FlexCel.Core.Int16Enum ReplaceBanner, double NumberOfHits)
         {
             GetFilledData(ReplaceBanner, new GotoStatement(NumberOfHits));
         }
 
-        protected static void LogicalOr(Int16Enum MetaObject, string OpenImpl)
+        protected static void LogicalOr(FlexCel.Core.Int16Enum MetaObject, string OpenImpl)
         {
             GetFilledData(MetaObject, new ProxyMode(OpenImpl, "", false));
         }
 
-        protected static void SaveFile(Int16Enum ServerUrl, bool MaxMessageSize)
+        protected static void SaveFile(FlexCel.Core.Int16Enum ServerUrl, bool MaxMessageSize)
         {
             GetFilledData(ServerUrl, new StringSeq(MaxMessageSize));
         }
 
-        protected static void AssertMany(Int16Enum SomeBool, TFlxFormulaErrorValue CanThrow)
+        protected static void AssertMany(FlexCel.Core.Int16Enum SomeBool, TFlxFormulaErrorValue CanThrow)
         {
             GetFilledData(SomeBool, new ConsoleSpinner(CanThrow));
         }
 
-        protected static void GetChildByRole(Int16Enum EncodedValue)
+        protected static void GetChildByRole(FlexCel.Core.Int16Enum EncodedValue)
         {
             GetFilledData(EncodedValue, FlexCel.Core.DataBuilder.PARAMS);
         }
 
-        protected static void AllChars3(Int16Enum IsOverride, OAuthProvider RogueProperty, int CloseAll, int NumberMoved)
+        protected static void AllChars3(FlexCel.Core.Int16Enum IsOverride, OAuthProvider RogueProperty, int CloseAll, int NumberMoved)
         {
             GetFilledData(IsOverride, new RootAuto(RogueProperty, OpenIdStrings.GetHistory(CloseAll), OpenIdStrings.GetHexNumber(NumberMoved & 0xFF),
                 (NumberMoved & 0x8000) == 0, (NumberMoved & 0x4000) == 0));
@@ -108,7 +108,7 @@ namespace FlexCel.XlsAdapter
             HasLayout = SessionHandle ? OpenIdStrings.GetHexNumber(NewPassword & 0xFF) : unchecked((sbyte)(NewPassword & 0xFF));
         }
 
-        protected static void DropCollection(Int16Enum Siblings, OAuthProvider LogOutput, int SuperProp, int UpdateUrl)
+        protected static void DropCollection(FlexCel.Core.Int16Enum Siblings, OAuthProvider LogOutput, int SuperProp, int UpdateUrl)
         {
             bool rowAbs, colAbs;
             int row, col;
@@ -117,14 +117,14 @@ namespace FlexCel.XlsAdapter
             GetFilledData(Siblings, new MongoMaxKey(LogOutput, row, col, rowAbs, colAbs, ExitDelegate.DeftypeSym));
         }
 
-        protected static void GetClassID(Int16Enum DefaultVisible, OAuthProvider IsSealed, int Overview, int DataSize, int TileHeight, int RemoteTrim)
+        protected static void GetClassID(FlexCel.Core.Int16Enum DefaultVisible, OAuthProvider IsSealed, int Overview, int DataSize, int TileHeight, int RemoteTrim)
         {
             GetFilledData(DefaultVisible, new NoopConsumer(IsSealed, OpenIdStrings.GetHistory(Overview), OpenIdStrings.GetHexNumber(TileHeight & 0xFF),
                 (TileHeight & 0x8000) == 0, (TileHeight & 0x4000) == 0, OpenIdStrings.GetHistory(DataSize), OpenIdStrings.GetHexNumber(RemoteTrim & 0xFF),
                 (RemoteTrim & 0x8000) == 0, (RemoteTrim & 0x4000) == 0));
         }
 
-        protected static void AddFirst(Int16Enum LogOnMode, OAuthProvider ParentAssembly, int InvalidDSig, int DbProvider, int Telescope, int LockType)
+        protected static void AddFirst(FlexCel.Core.Int16Enum LogOnMode, OAuthProvider ParentAssembly, int InvalidDSig, int DbProvider, int Telescope, int LockType)
         {
             bool rowAbs1, colAbs1;
             int row1, col1;
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
             GetFilledData(LogOnMode, new MongoUser(ParentAssembly, row1, col1, rowAbs1, colAbs1, row2, col2, rowAbs2, colAbs2, ExitDelegate.DeftypeSym));
         }
 
-        private void IsByRefImpl(Int16Enum Converted, OAuthProvider LowerBound, int Information, int BindingMode, int AppContainer)
+        private void IsByRefImpl(FlexCel.Core.Int16Enum Converted, OAuthProvider LowerBound, int Information, int BindingMode, int AppContainer)
         {
             if (RootLocations)
             {
@@ -153,7 +153,7 @@ namespace FlexCel.XlsAdapter
                 (AppContainer & 0x8000) == 0, (AppContainer & 0x4000) == 0));
         }
 
-        private void Notify(Int16Enum DateTime3, OAuthProvider Unlucky, int InsertMode, int ReadTimeout, int Successor, int LastContact, int ExprClassName)
+        private void Notify(FlexCel.Core.Int16Enum DateTime3, OAuthProvider Unlucky, int InsertMode, int ReadTimeout, int Successor, int LastContact, int ExprClassName)
         {
             if (RootLocations)
             {
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
                 (ExprClassName & 0x8000) == 0, (ExprClassName & 0x4000) == 0));
         }
 
-        protected static void WithNode(Int16Enum OrderVersion, OAuthProvider CommandNames)
+        protected static void WithNode(FlexCel.Core.Int16Enum OrderVersion, OAuthProvider CommandNames)
         {
             switch (CommandNames)
             {
@@ -193,18 +193,18 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected static void VoidTest(Int16Enum InLock, TOperator IsDisabled)
+        protected static void VoidTest(FlexCel.Core.Int16Enum InLock, TOperator IsDisabled)
         {
-            GetFilledData(InLock, Int16Enum.GetLineNumber(IsDisabled));
+            GetFilledData(InLock, FlexCel.Core.Int16Enum.GetLineNumber(IsDisabled));
         }
 
-        protected static void GetMappers(Int16Enum GlobalSettings, OAuthProvider Numeric, NulloBehavior Func, byte Religion, TextMap IncludeGym)
+        protected static void GetMappers(FlexCel.Core.Int16Enum GlobalSettings, OAuthProvider Numeric, NulloBehavior Func, byte Religion, TextMap IncludeGym)
         {
-            NotFound sc = Int16Enum.GetMode(Numeric, Func, Religion, IncludeGym);
+            NotFound sc = FlexCel.Core.Int16Enum.GetMode(Numeric, Func, Religion, IncludeGym);
             GetFilledData(GlobalSettings, sc);
         }
 
-        private void ToObjectDef(Int16Enum TypeCharacter, int LocationsBag, int ToPath)
+        private void ToObjectDef(FlexCel.Core.Int16Enum TypeCharacter, int LocationsBag, int ToPath)
         {
             if (PipeConnected)
             {
@@ -215,12 +215,12 @@ namespace FlexCel.XlsAdapter
             GetFilledData(TypeCharacter, new FlexCel.Core.ArgModel(LocationsBag, ToPath));
         }
 
-        private static void ByteAndUShort(Int16Enum TheBool1, int DaysExcluded, int IsSane)
+        private static void ByteAndUShort(FlexCel.Core.Int16Enum TheBool1, int DaysExcluded, int IsSane)
         {
             GetFilledData(TheBool1, new JsonLists(DaysExcluded, IsSane));
         }
 
-        private bool InvertCase(Int16Enum DisposingField, DateAuto ArrowToken, byte[] ChildPopup, int ExcludedDates, int Downloadurl, ref bool EndpointFilter, ref bool NotAvailable)
+        private bool InvertCase(FlexCel.Core.Int16Enum DisposingField, DateAuto ArrowToken, byte[] ChildPopup, int ExcludedDates, int Downloadurl, ref bool EndpointFilter, ref bool NotAvailable)
         {
             int pos = ExcludedDates;
             int endPos = Downloadurl;
@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
             return true;
         }
 
-        private bool IsDbReference(Int16Enum FieldHandle, ASomethingDoer SeatInfo, DateAuto NumberOfErrors, OAuthProvider VisualColumn, OAuthProvider PaddingFactor, byte[] StringB, ref int IncludeFiles, ref int LineId,
+        private bool IsDbReference(FlexCel.Core.Int16Enum FieldHandle, ASomethingDoer SeatInfo, DateAuto NumberOfErrors, OAuthProvider VisualColumn, OAuthProvider PaddingFactor, byte[] StringB, ref int IncludeFiles, ref int LineId,
             ref TUnsupportedFormulaErrorType Negotiate, ref string MyProperty, ref bool QueryOperators, ref bool BookName)
         {
             switch (VisualColumn)
@@ -554,7 +554,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private static void Directive(Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
+        private static void Directive(FlexCel.Core.Int16Enum ConnectionPool, ref int NodeProvider, DateAuto Basename, ref NulloBehavior IsMethodOwned, ASomethingDoer PoolCount, ref bool IsEmail)
         {
             FlexCel.Core.ChangePassword parsed = ConnectionPool.ReadStringAt();
             parsed.FindProperty();
@@ -717,7 +717,7 @@ namespace FlexCel.XlsAdapter
             return xti;
         }
 
-        private bool SearchWraps(Int16Enum IDontWork, byte[] ConstructorMap, int AttendeeCount, ref int LengthLength)
+        private bool SearchWraps(FlexCel.Core.Int16Enum IDontWork, byte[] ConstructorMap, int AttendeeCount, ref int LengthLength)
         {
             LengthLength = 3;
             if ((ConstructorMap[AttendeeCount] & 0x10) == 0x10)
@@ -753,7 +753,7 @@ namespace FlexCel.XlsAdapter
             return true;
         }
 
-        private void ExcludeTypes(Int16Enum AString, ASomethingDoer Encodings)
+        private void ExcludeTypes(FlexCel.Core.Int16Enum AString, ASomethingDoer Encodings)
         {
             // Jump targets were stored as byte positions in the token stream. This pass maps them
             // to expression indices, using the position recorded before each token. It only works

@@ -580,7 +580,7 @@ namespace FlexCel.Report
 								case TValueType.MergeRange:
 									TRichString[] Dialog = new TRichString[1];
 									MergeInto(AllParams, BlankContextMsg, Dialog);
-									CellPosition.OnEndRequest(new Int32Enum(	FooValueBar, Deployments, 	UrlPrefix, Iterations, AllParams.ToString(), CellPosition, Dialog[0].ToString()));
+									CellPosition.OnEndRequest(new FlexCel.Core.Int32Enum(	FooValueBar, Deployments, 	UrlPrefix, Iterations, AllParams.ToString(), CellPosition, Dialog[0].ToString()));
 									break;
 								case TValueType.Formula:
 									CellPosition.OnEndRequest(new CV_LVARFLAGS(AllParams.ToString(), CellPosition));

@@ -347,7 +347,7 @@ namespace FlexCel.XlsAdapter
 				case 40: EntryField.CreateTextNode(Data); break;
 				case 41: EntryField.QueryStructure(Data); break;
 
-				case 161:EntryField.EmitInstance(new IntIComparer(Id, Data, IsCompound)); break;
+				case 161:EntryField.EmitInstance(new FlexCel.Core.IntIComparer(Id, Data, IsCompound)); break;
 				
 				case 42:EntryField.ReadAcl(Data); break;
 				

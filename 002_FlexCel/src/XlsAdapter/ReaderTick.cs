@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.Snapshot:
-                    GetFilledData(FieldHandle, new Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
+                    GetFilledData(FieldHandle, new FlexCel.Core.Intent(PaddingFactor, checked(IncludeFiles + 1 + 2 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1))));
                     IncludeFiles = checked(IncludeFiles + 2);
                     break;
                 case OAuthProvider.BuildinEvents:

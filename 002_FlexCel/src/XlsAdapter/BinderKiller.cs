@@ -20,9 +20,9 @@ namespace FlexCel.XlsAdapter
         /// Entry n starts at 2 + n * 6, so entry 2 starts at offset 14. The three words are read at
         /// offsets +0, +2 and +4.
         /// </summary>
-        internal IsPercentage Unpack(int calc_id)
+        internal FlexCel.Core.IsPercentage Unpack(int calc_id)
         {
-            return checked(new IsPercentage(ToEntry(2 + calc_id * IUnknownObjectSize), ToEntry(4 + calc_id * IUnknownObjectSize), ToEntry(6 + calc_id * IUnknownObjectSize), true, false));
+            return checked(new FlexCel.Core.IsPercentage(ToEntry(2 + calc_id * IUnknownObjectSize), ToEntry(4 + calc_id * IUnknownObjectSize), ToEntry(6 + calc_id * IUnknownObjectSize), true, false));
         }
 
         internal int ShowStores(int calc_id)

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 			// consumed.
 			if (size == 0)
 			{
-				FtIntl = new FlexCel.Core.JpegFormat(ValidateResult.GetStringIndex<IsTypeFunction>());
+				FtIntl = new FlexCel.Core.JpegFormat(ValidateResult.GetStringIndex<FlexCel.Core.IsTypeFunction>());
 				return;
 			}
 
@@ -200,7 +200,7 @@ namespace FlexCel.XlsAdapter
 		internal TCellAddressRange TestAddSet(ExcelFile workbook)
 		{
 			SweepContext.AddEdgeToSEL();
-			IsTypeFunction expr = SweepContext.DoDecode();
+			FlexCel.Core.IsTypeFunction expr = SweepContext.DoDecode();
 
 		  NoopPublisher describedImpl = expr as NoopPublisher;
 		  if (describedImpl != null)

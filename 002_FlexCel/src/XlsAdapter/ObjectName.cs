@@ -1823,7 +1823,7 @@ namespace FlexCel.XlsAdapter
 
         private void WithTypeName(int RowPos, int lastCOlumn, TFormulaSpan span, int caption)
         {
-            CodeMappings shr = new CodeMappings(new HistoryPad[] { new JArray(RowPos, lastCOlumn) });
+            CodeMappings shr = new CodeMappings(new HistoryPad[] { new FlexCel.Core.JArray(RowPos, lastCOlumn) });
 
             for (int i = RowPos + span.RowSpan - 1; i >= RowPos; i--)
             {

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
                         Activate((FlexCel.Core.HttpEndSend)Node, NameTable);
                         break;
                     case LeafCmplx80.CharSetMask:
-                        CtorNullStore(FieldCount, (JsonController)Node, NameTable);
+                        CtorNullStore(FieldCount, (FlexCel.Core.JsonController)Node, NameTable);
                         break;
                     case LeafCmplx80.CaptureRaw:
                         IsDefaultValue((FlexCel.Core.ConsoleMain)Node);
@@ -137,7 +137,7 @@ namespace FlexCel.XlsAdapter
 
         protected abstract void PagesFromSize(ProductTypeDto IndentCaseBody);
 
-        protected abstract void CtorNullStore(ActionBehavior BasePath, JsonController NoWildcardUri, bool ListStore);
+        protected abstract void CtorNullStore(ActionBehavior BasePath, FlexCel.Core.JsonController NoWildcardUri, bool ListStore);
 
         protected abstract void Activate(FlexCel.Core.HttpEndSend ShowHelp, bool OptionValues);
 

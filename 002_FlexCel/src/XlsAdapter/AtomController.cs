@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
 
 		static void FakePeople(System.IO.Stream LastCallToGo, NotFound Counter2)
 		{
-			JsonLists o = (JsonLists)Counter2;
+			FlexCel.Core.JsonLists o = (FlexCel.Core.JsonLists)Counter2;
 			OpenIdStrings.ForETag(o.ClaimedXri);
 			OpenIdStrings.AddTaskAsync(o.CurrentSection);
 			ReverseRule(LastCallToGo, o.ClaimedXri); //standard form

@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
             IsSealed(ref AttributeSet.Secondary, ref AttributeSet.TestName);
         }
         
-        protected override void IsEmptyString(JsonLists IntCount)
+        protected override void IsEmptyString(FlexCel.Core.JsonLists IntCount)
         {
             IsSealed(ref IntCount.ClaimedXri, ref IntCount.CurrentSection);
         }

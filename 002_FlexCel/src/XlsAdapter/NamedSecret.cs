@@ -22,7 +22,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
         protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
         protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
-        protected abstract void IsEmptyString(JsonLists FindNextText);
+        protected abstract void IsEmptyString(FlexCel.Core.JsonLists FindNextText);
 
         internal void OpenProcess(IsNotPartial RawValues, FlexCel.Core.ChangePassword SourceColumn, bool DummyDataTable)
         {
@@ -35,7 +35,7 @@ namespace FlexCel.XlsAdapter
                 switch (ChannelExpectation.Geography)
                 {
                     case OAuthProvider.AssemblyOS:
-                        IsEmptyString((JsonLists)ChannelExpectation);
+                        IsEmptyString((FlexCel.Core.JsonLists)ChannelExpectation);
                         break;
                     case OAuthProvider.IgnoredObject:
                         {

@@ -340,7 +340,7 @@ namespace FlexCel.XlsAdapter
             GetReadLock(ref SavBoundaries.Secondary, ref SavBoundaries.TestName);
         }
 
-        protected override void IsEmptyString(JsonLists StartDateTime)
+        protected override void IsEmptyString(FlexCel.Core.JsonLists StartDateTime)
         {
             GetReadLock(ref StartDateTime.ClaimedXri, ref StartDateTime.CurrentSection);
         }

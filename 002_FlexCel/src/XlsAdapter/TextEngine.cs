@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				JsonLists t = NextStatement.ResetImports () as JsonLists;
+				FlexCel.Core.JsonLists t = NextStatement.ResetImports () as FlexCel.Core.JsonLists;
 
 				if(t != null)
 					Value = ((ulong)t.ClaimedXri << 32) + ((uint)t.CurrentSection);
@@ -950,7 +950,7 @@ namespace FlexCel.XlsAdapter
 			try
 			{
 				NextStatement.FindProperty();
-				JsonLists t = NextStatement.ResetImports() as JsonLists;
+				FlexCel.Core.JsonLists t = NextStatement.ResetImports() as FlexCel.Core.JsonLists;
 				if (t == null) return false;
 				SpaRoom6 = t.ClaimedXri;
 				KbQuestion = t.CurrentSection;

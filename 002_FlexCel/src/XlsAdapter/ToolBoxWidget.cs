@@ -532,7 +532,7 @@ namespace FlexCel.XlsAdapter
             // built with its own formula-start prefix, because this call does not blank it out.
             if (!BindingContext) { s1 = TcpRemoteEndPoint(TFormulaToken.fmOpenArray); s2 = TcpRemoteEndPoint(TFormulaToken.fmCloseArray); }
 
-            DefaultStatus.ParseQRegTest(s1 + InsertComments(Disposition.GetterMethod(((JsonLists)Emptyweight).ClaimedXri, ((JsonLists)Emptyweight).CurrentSection), UserFlags, MatcherNames, Disposition, NegativeOne,
+            DefaultStatus.ParseQRegTest(s1 + InsertComments(Disposition.GetterMethod(((FlexCel.Core.JsonLists)Emptyweight).ClaimedXri, ((FlexCel.Core.JsonLists)Emptyweight).CurrentSection), UserFlags, MatcherNames, Disposition, NegativeOne,
                 ValidationData, BindingContext,
                 AnotherThing) + s2);
         }

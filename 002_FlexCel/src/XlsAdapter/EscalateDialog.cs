@@ -10,7 +10,7 @@ internal abstract class EscalateDialog
 		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
-		protected abstract void AskListType(JsonSerializer ptgUnary, bool reverse);
+		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
 		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
 		protected abstract void GenerateDocker(MockDbFactory ptgStr);
 		protected abstract void PlusEq(WeatherInfo ptgAttr);
@@ -40,7 +40,7 @@ internal abstract class EscalateDialog
 					case TracedNode.CharSetAuto: ToDictionary((PropertyGetter)t1, reverse); break;
 					case TracedNode.Newest:
 					case TracedNode.ColorConverter:
-					case TracedNode.Language: AskListType((JsonSerializer)t1, reverse); break;
+					case TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
 					case TracedNode.Start: TestInstances(source, (SspiPackage)t1, reverse); break;
 					case TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
 					case TracedNode.SkillRouter:

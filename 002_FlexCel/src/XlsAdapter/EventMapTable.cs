@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void IndexOfAny(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			JsonSerializer _value = (JsonSerializer)value;
+			FlexCel.Core.JsonSerializer _value = (FlexCel.Core.JsonSerializer)value;
 
 			GetILCode(stream, _value.LayoutProperty, _value.Escalate, _value.WriteLine, _value.MethodMapKey, _value.InsertModeImpl, _value.BottomFiller, _value.CbRange, _value.CONTINUE, _value.Pushr8, _value.GetRowType());
 

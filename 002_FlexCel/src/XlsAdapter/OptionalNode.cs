@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 
                 case TracedNode.Newest:
                 case TracedNode.Language:
-                    sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (JsonSerializer)token, startIndex, maxLength));
+                    sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (FlexCel.Core.JsonSerializer)token, startIndex, maxLength));
                     return;
 
                 case TracedNode.Epochs:
@@ -796,7 +796,7 @@ namespace FlexCel.XlsAdapter
 #endregion
 
 #region Reference
-        static string WriteMemory(bool r1c1, JsonSerializer toke, int startIndex, int maxLength)
+        static string WriteMemory(bool r1c1, FlexCel.Core.JsonSerializer toke, int startIndex, int maxLength)
         {
             // Positions are stored zero-based, while the A1 and R1C1 text and the whole-row and
             // whole-column checks below work one-based, so every read adds 1. Example: a stored

@@ -452,12 +452,12 @@ namespace FlexCel.XlsAdapter
 				var rank = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
-				return new JpegFormat(new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
@@ -466,9 +466,9 @@ namespace FlexCel.XlsAdapter
 				var comma1 = checkReplEval.ConfirmName ? "MAX" : "MIN";
 				var if3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
-				return new JpegFormat(new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
-					new JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
+					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
 			}
@@ -487,7 +487,7 @@ namespace FlexCel.XlsAdapter
 			var notFunc = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
 			var andFunc = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 2, addAddressMap);
 			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : DeletesEntity.PackManager;
-			return new JpegFormat(new JsonSerializer(TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
+			return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				countIf, 
 				new SetContentType(1), 
@@ -712,20 +712,20 @@ namespace FlexCel.XlsAdapter
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)LayerManager.ImContext : Generic.CSByte);
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				isError, 
 				new FlexCel.Core.HslaFunction(7), 
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new PropertyBase("", "", false), 
 				new SearchCommands(21),
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				isBlank, 
 				new FlexCel.Core.HslaFunction(13), 
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new PropertyBase("", "", false), 
 				new SearchCommands(18),
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
-				new JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
 				AVERAGE.PlusTest(ConferenceDao.SourceId, 1, false),
 				new SearchCommands(18), 
 				ifFunc,
@@ -760,9 +760,9 @@ namespace FlexCel.XlsAdapter
 			}
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
-				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
 				count3, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef,
-				new JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
+				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
 				printFileName2, sqlt, Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
 				);
 		}

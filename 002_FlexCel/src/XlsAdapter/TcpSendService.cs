@@ -244,7 +244,7 @@ namespace FlexCel.XlsAdapter
 				return new TCellAddressRange(new TCellAddress(plusMinus.Restart + 1, plusMinus.TextViewList + 1, plusMinus.CodeTypeMask, plusMinus.AllLower), new TCellAddress(plusMinus.Restart + 1, plusMinus.TextViewList + 1, plusMinus.CodeTypeMask, plusMinus.AllLower));
 			}
 
-            JsonSerializer insertsHelper = expr as JsonSerializer;
+            FlexCel.Core.JsonSerializer insertsHelper = expr as FlexCel.Core.JsonSerializer;
 			if (insertsHelper != null)
 			{
 				return new TCellAddressRange(new TCellAddress(insertsHelper.Escalate + 1, insertsHelper.MethodMapKey + 1, insertsHelper.WriteLine, insertsHelper.InsertModeImpl), new TCellAddress(insertsHelper.BottomFiller + 1, insertsHelper.CONTINUE + 1, insertsHelper.CbRange, insertsHelper.Pushr8));

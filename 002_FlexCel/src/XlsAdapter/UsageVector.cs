@@ -130,7 +130,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void NotNullSubtype(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)
 		{
-			TestEnum(tokens, new JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.JsonSerializer(tokenId, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 		}
 
 		protected static void CanTemplate(ByteConstant tokens, TracedNode tokenId, int row1, int row2, int col1, int col2)

@@ -23,10 +23,10 @@ namespace FlexCel.XlsAdapter
         /// Entry n begins at 2 + n*6. No bounds check is done here, so n must be less than
         /// ModulesFolder.
         /// </summary>
-        internal KeywordExpr GetValueAsLong(int FooBar)
+        internal FlexCel.Core.KeywordExpr GetValueAsLong(int FooBar)
         {
             int offset = FooBar * FooWaiter;
-            return new KeywordExpr(CreateMatch(2 + offset), CreateMatch(4 + offset), CreateMatch(6 + offset), true, false);
+            return new FlexCel.Core.KeywordExpr(CreateMatch(2 + offset), CreateMatch(4 + offset), CreateMatch(6 + offset), true, false);
         }
 
         internal int QueryInputFor(int SortDirection)

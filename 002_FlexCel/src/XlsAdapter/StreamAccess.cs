@@ -384,7 +384,7 @@ namespace FlexCel.XlsAdapter
 					EntryField.ListOfT(new Output(Id, TestPopFirst(Data), IsCompound)); break;
 				case 125:
 					FirstActions(ref Data);
-					EntryField.OnSelectAll(new LRUCache(Id, Data, HandlerBMock, IsCompound)); break;
+					EntryField.OnSelectAll(new FlexCel.Core.LRUCache(Id, Data, HandlerBMock, IsCompound)); break;
 				case 85:
 					EntryField.FindEventNode(Data); break;
 				case 153:

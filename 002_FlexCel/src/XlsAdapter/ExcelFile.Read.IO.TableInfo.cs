@@ -1797,7 +1797,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Reads the category/x and value/y data and the series labels. The rest goes to StubAsset.
 		/// </summary>
-		void TestHourShift(LabelSym32 IsPublic)
+		void TestHourShift(FlexCel.Core.LabelSym32 IsPublic)
 		{
 			switch (TheService.HomogenizeImpl())
 			{
@@ -2122,7 +2122,7 @@ namespace FlexCel.XlsAdapter
 		/// Reads series identity, name, shape properties and extensions. Everything else is
 		/// skipped.
 		/// </summary>
-		void StubAsset(LabelSym32 IsBsonDocument)
+		void StubAsset(FlexCel.Core.LabelSym32 IsBsonDocument)
 		{
 			switch (TheService.HomogenizeImpl())
 			{
@@ -2147,7 +2147,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void LeftJoin(LabelSym32 Frames)
+		void LeftJoin(FlexCel.Core.LabelSym32 Frames)
 		{
 			if (TheService.IsEmptyElement)
 			{
@@ -2174,7 +2174,7 @@ namespace FlexCel.XlsAdapter
 		/// Two known extension URIs are read here. Any other extension is stored raw through
 		/// GetValue1.
 		/// </summary>
-		void CanAdd(LabelSym32 CurrentEntries)
+		void CanAdd(FlexCel.Core.LabelSym32 CurrentEntries)
 		{
 			switch (TheService.GetAttribute("uri"))
 			{
@@ -2190,7 +2190,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void IsAsynchronous(LabelSym32 WrappedTarget)
+		void IsAsynchronous(FlexCel.Core.LabelSym32 WrappedTarget)
 		{
 			if (TheService.IsEmptyElement)
 			{
@@ -2207,7 +2207,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void MapIdField(LabelSym32 SegmentCount)
+		void MapIdField(FlexCel.Core.LabelSym32 SegmentCount)
 		{
 			if (TheService.IsEmptyElement)
 			{

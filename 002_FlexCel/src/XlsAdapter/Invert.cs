@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// <summary>
 	/// A set of properties for an object.
 	/// </summary>
-	internal class Invert : LayerManager
+	internal class Invert : FlexCel.Core.LayerManager
 	{
 		/// <summary>
 		/// Reads one object record; type, anchor, macro and picture fields are all decoded from
@@ -333,7 +333,7 @@ namespace FlexCel.XlsAdapter
         }
     }
 
-	internal class LogEntry : LayerManager
+	internal class LogEntry : FlexCel.Core.LayerManager
 	{
         internal LogEntry(int position, byte[] iData, PortsHelper hHelper)
             : base(position, iData, hHelper)

@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 			var countIf = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
 			var if2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
-			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? LayerManager.ImContext : SimpleMessage.SetQuota;
+			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : SimpleMessage.SetQuota;
 
 			if (checkReplEval.SavedHome)
 			{
@@ -677,7 +677,7 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.LastWeek:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
-						Murmur3AUnsafe.MethodDefOrRef, LayerManager.ImContext, today, 
+						Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						new SetContentType(7), ReadOnlySet.INTERR, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
@@ -709,7 +709,7 @@ namespace FlexCel.XlsAdapter
 			var average = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)LayerManager.ImContext : Generic.CSByte);
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				new FlexCel.Core.JsonSerializer(BlockComment, checkFunc.XmlAttribute, checkFunc.MinValue, true, true, checkFunc.ValidationUrl, checkFunc.PoolDisposed, true, true),
@@ -755,7 +755,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				comma2 = LayerManager.ImContext;
+				comma2 = FlexCel.Core.LayerManager.ImContext;
 				sqlt = new SetContentType(checkReplEval.LastCheckin);
 			}
 

@@ -572,7 +572,7 @@ namespace FlexCel.XlsAdapter
 
 			// If the name maps to an entry, its display name is used. Otherwise the name is
 			// returned unchanged.
-			LazySeq nameInfo = parsedExceptionData.Extensions.RemoveChild(name);
+			FlexCel.Core.LazySeq nameInfo = parsedExceptionData.Extensions.RemoveChild(name);
 			if (nameInfo != null)
 				return nameInfo.Enabled.Name;
 

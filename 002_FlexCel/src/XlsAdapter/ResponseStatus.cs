@@ -872,7 +872,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RangeProtect:
-					HourOfDay0.SkipWhitespace(new LeafDimArray(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.SkipWhitespace(new FlexCel.Core.LeafDimArray(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.DConName:

@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class MessageBus : LeafDimCon
+    internal class MessageBus : FlexCel.Core.LeafDimCon
     {
         protected MessageBus(int id, byte[] data) : base(id, data)
         {

@@ -418,7 +418,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref:
                                     List<TRichString> refArgs = new List<TRichString>();
                                     WrapException(resources, expression, refArgs);
-                                    c.MakeTreeNode(new LeafEndPreComp(xls, c, resources.ToString(), refArgs));
+                                    c.MakeTreeNode(new FlexCel.Core.LeafEndPreComp(xls, c, resources.ToString(), refArgs));
                                     break;
 
                                 case TValueType.ImgSize:

@@ -589,7 +589,7 @@ namespace FlexCel.Report
 							Res.GetHeaderSize(PersonForXml.TestNull(SignReturnTo, ClassName, PreviousChar, IsWrapper, Res, cellFormula, mVarValue));
 							break;
 						case TValueType.ImgDelete:
-							Res.GetHeaderSize(new LeafList(Native32.LastSearch2(cellFormula), Res));
+							Res.GetHeaderSize(new FlexCel.Core.LeafList(Native32.LastSearch2(cellFormula), Res));
 							break;
 						case TValueType.Lookup:
 							Res.GetHeaderSize(GeoJsonPolygon.GetDbProvider(SignReturnTo, ClassName, PreviousChar, IsWrapper, Res, cellFormula, mVarValue));

@@ -859,11 +859,11 @@ namespace FlexCel.XlsAdapter
 				case (int)TBiffRecord.WebPub:
 					if (AddressExample)
 					{
-						HourOfDay0.CheckAll(new LeafOneMethod(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.CheckAll(new FlexCel.Core.LeafOneMethod(bt16Right, BT16Undef, Bt16));
 					}
 					else
 					{
-						HourOfDay0.TestNameUnique(new LeafOneMethod(bt16Right, BT16Undef, Bt16));
+						HourOfDay0.TestNameUnique(new FlexCel.Core.LeafOneMethod(bt16Right, BT16Undef, Bt16));
 					}
 					break;
 

@@ -190,7 +190,7 @@ namespace FlexCel.XlsAdapter
 
 			// The ids are stored on the series that was just added, and only when it is a
 			// LeafReal128.
-			LeafReal128 Add = Arrays[Arrays.Count - 1] as LeafReal128;
+			FlexCel.Core.LeafReal128 Add = Arrays[Arrays.Count - 1] as FlexCel.Core.LeafReal128;
 			if (Add != null) Add.DotNet35List = new Int64[2] { UId, DId };
 		}
 
@@ -224,7 +224,7 @@ namespace FlexCel.XlsAdapter
 			HashSet<Int64> Result = new HashSet<Int64>();
 			for (int i = 0; i < Arrays.Count; i++)
 			{
-				LeafReal128 Image = Arrays[i] as LeafReal128;
+				FlexCel.Core.LeafReal128 Image = Arrays[i] as FlexCel.Core.LeafReal128;
 				if (Image != null && Image.DotNet35List != null && Image.DotNet35List.Length > 0)
 					Result.Add(Image.DotNet35List[0]);
 			}

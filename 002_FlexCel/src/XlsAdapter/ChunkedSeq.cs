@@ -38,7 +38,7 @@ namespace FlexCel.XlsAdapter
 					if (!string.IsNullOrEmpty(id))
 					{
 						string originalPath;
-						LeafReal80 Buffer;
+						FlexCel.Core.LeafReal80 Buffer;
 						byte[] CustomElements = HasStackTrace.DefineField(id, 0, 0, HasStackTrace.InField.ListLock, out originalPath, out Buffer);
 						Buffer.LogFilePath = HasStackTrace.LoadCardJson(Buffer.LogFilePath);
 						ByExpressions.Add(new CSharp779(CustomElements, originalPath, Buffer));

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
                     }
                     // An empty token list lets loading go on with a blank formula instead of
                     // stopping the whole file.
-                    return new MemberBookmark(new LeafUOct[0]);
+                    return new MemberBookmark(new FlexCel.Core.LeafUOct[0]);
                 }
                 // The third argument 0 goes into the error text beside the 1-based cell
                 // coordinates.
@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
             return RaiseTick(context, row, col, data, start, len, relative, out hasRelative, out hasMembers, false, funcTypes);
         }
 
-        protected static void EmptyIf(BaseTool task, LeafUOct token)
+        protected static void EmptyIf(BaseTool task, FlexCel.Core.LeafUOct token)
         {
             task.CreateTagSpan(token);
         }
@@ -207,7 +207,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void ValidIfTrue(BaseTool task, ExitKind token, NewExpr func, byte argCount, TypeRankPair funcTypes)
         {
-            LeafUOct ptg = BaseTool.GetTimeout(token, func, argCount, funcTypes);
+            FlexCel.Core.LeafUOct ptg = BaseTool.GetTimeout(token, func, argCount, funcTypes);
             EmptyIf(task, ptg);
         }
 
@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
 
 				// cc is the token with its class bits normalised and is used for the switch.
 				// realTk keeps the raw byte so the created token still carries its original class.
-				ExitKind cc = LeafUOct.IntRangeTest((ExitKind)tk);
+				ExitKind cc = FlexCel.Core.LeafUOct.IntRangeTest((ExitKind)tk);
 
                 ExitKind realTk = (ExitKind)fmla[i];
                 TUnsupportedFormulaErrorType lastError = TUnsupportedFormulaErrorType.FormulaTooComplex;

@@ -162,7 +162,7 @@ namespace FlexCel.XlsAdapter
         internal List<string> TestAddressOf(string partName)
         {
             List<string> ret = new List<string>();
-			foreach (LeafVFTPath info in fileReader.TestCount(partName))
+			foreach (FlexCel.Core.LeafVFTPath info in fileReader.TestCount(partName))
             {
                 ret.Add(BaseToken.OnBuildToolBar(fileReader.Statements, info.FnDo2));
             }
@@ -194,10 +194,10 @@ namespace FlexCel.XlsAdapter
 			xlReader = null;
 			fileReader = null;
 
-			LeafVFTPath[] rels = cfb.FilterMaxStack(mainPartPath, relsNs);
+			FlexCel.Core.LeafVFTPath[] rels = cfb.FilterMaxStack(mainPartPath, relsNs);
 			// Only the first relationship of the given type is opened. If its part is missing, the
 			// reader is left null and AtEnd reports true.
-			foreach(LeafVFTPath zis in rels)
+			foreach(FlexCel.Core.LeafVFTPath zis in rels)
 			{
 				string xmlPath = BaseToken.OnBuildToolBar(mainPartPath, zis.FnDo2);
 				fileReader = cfb.GetMeanColor(xmlPath);
@@ -221,8 +221,8 @@ namespace FlexCel.XlsAdapter
 		private bool FindPartNameOf(string nameSpace)
 		{
             if (cfb == null) return false;
-			LeafVFTPath[] rels = cfb.FilterMaxStack(mainPartPath, nameSpace);
-			foreach(LeafVFTPath info in rels)
+			FlexCel.Core.LeafVFTPath[] rels = cfb.FilterMaxStack(mainPartPath, nameSpace);
+			foreach(FlexCel.Core.LeafVFTPath info in rels)
 			{
                 string xmlPath = BaseToken.OnBuildToolBar(mainPartPath, info.FnDo2);
                 return cfb.ReadOid(xmlPath);
@@ -238,7 +238,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void InitPorts(string relationType, string objectType)
 		{
-			LeafVFTPath rel = cfb.SetBehaviors(mainPartPath, relationType);
+			FlexCel.Core.LeafVFTPath rel = cfb.SetBehaviors(mainPartPath, relationType);
 			string xmlPath = BaseToken.OnBuildToolBar(mainPartPath, rel.FnDo2);
 			fileReader = cfb.GetMeanColor(xmlPath);
 			if (fileReader == null) 
@@ -981,8 +981,8 @@ namespace FlexCel.XlsAdapter
 
 		internal byte[] OnSuspending(string nsPath, string prefix, int dataOffset, int extraBytes)
 		{
-			LeafVFTPath[] rels = cfb.FilterMaxStack(nsPath, prefix);
-			foreach(LeafVFTPath info in rels)
+			FlexCel.Core.LeafVFTPath[] rels = cfb.FilterMaxStack(nsPath, prefix);
+			foreach(FlexCel.Core.LeafVFTPath info in rels)
 			{
 			    string contentType;
                 return ReadPartBytes(extraBytes, dataOffset, nsPath, info.FnDo2, out contentType);
@@ -999,7 +999,7 @@ namespace FlexCel.XlsAdapter
 		internal HttpCompleted[] EndResize(string nsPath, string relationType)
 		{
 			List<HttpCompleted> ret = null;
-			foreach (LeafVFTPath info in cfb.FromHex(nsPath).Values)
+			foreach (FlexCel.Core.LeafVFTPath info in cfb.FromHex(nsPath).Values)
 			{			
 				if (info.CmapEntrySize != relationType) continue;
 
@@ -1019,7 +1019,7 @@ namespace FlexCel.XlsAdapter
         internal HttpCompleted[] WriteEndArray(string nsPath, params string[] nss)
 		{
 			List<HttpCompleted> ret = null;
-			foreach (LeafVFTPath info in cfb.FromHex(nsPath).Values)
+			foreach (FlexCel.Core.LeafVFTPath info in cfb.FromHex(nsPath).Values)
 			{			
 				// Relationships whose type is in nss are excluded here. EndResize does the
 				// opposite and keeps only one type.
@@ -1038,7 +1038,7 @@ namespace FlexCel.XlsAdapter
 			return ret.ToArray();
 		}
 
-		private HttpCompleted ReadPartData(string nsPath, LeafVFTPath rel)
+		private HttpCompleted ReadPartData(string nsPath, FlexCel.Core.LeafVFTPath rel)
 		{
 			string path = rel.FnDo2;
 			string xmlPath = BaseToken.OnBuildToolBar(nsPath, path);
@@ -1081,7 +1081,7 @@ namespace FlexCel.XlsAdapter
 		internal byte[] NewObject(string attr, int extraBytes, int dataOffset, string ns, out string fullXmlPath, out string target)
 		{
 			string relationId = xlReader.GetAttribute(attr, ns);
-			LeafVFTPath rel;
+			FlexCel.Core.LeafVFTPath rel;
 			byte[] data = TestSetByIndex(relationId, extraBytes, dataOffset, ns, out fullXmlPath, out rel);
 			target = rel.FnDo2;
 			return data;
@@ -1091,9 +1091,9 @@ namespace FlexCel.XlsAdapter
 		/// This returns null when there is no relationship id, no open part, an unknown id, an
 		/// empty target, or the literal target "NULL".
 		/// </summary>
-		internal byte[] TestSetByIndex(string relationId, int extraBytes, int dataOffset, string ns, out string fullXmlPath, out LeafVFTPath rel)
+		internal byte[] TestSetByIndex(string relationId, int extraBytes, int dataOffset, string ns, out string fullXmlPath, out FlexCel.Core.LeafVFTPath rel)
 		{
-			rel = default(LeafVFTPath);
+			rel = default(FlexCel.Core.LeafVFTPath);
 			fullXmlPath = null;
 	
 			if (relationId == null) return null;
@@ -1161,7 +1161,7 @@ namespace FlexCel.XlsAdapter
 
         internal HttpCompleted SetFieldRVA(string relationId)
         {
-            LeafVFTPath storagePath = fileReader.ElementMatch(relationId);
+            FlexCel.Core.LeafVFTPath storagePath = fileReader.ElementMatch(relationId);
             string xmlPath = BaseToken.OnBuildToolBar(fileReader.Statements, storagePath.FnDo2);
             if (!cfb.ReadOid(xmlPath))
             {
@@ -1183,7 +1183,7 @@ namespace FlexCel.XlsAdapter
 		/// This reads a part together with all of its related parts, recursively. A missing child
 		/// part is reported unless ignoreMissing is set.
 		/// </summary>
-		private HttpCompleted ReadPartTree(EndsWithSlash partReader, LeafVFTPath zis, bool ignoreMissing)
+		private HttpCompleted ReadPartTree(EndsWithSlash partReader, FlexCel.Core.LeafVFTPath zis, bool ignoreMissing)
 		{
 			HttpCompleted ret = new HttpCompleted
                                           {
@@ -1191,7 +1191,7 @@ namespace FlexCel.XlsAdapter
                                               NumExecutions = partReader.IsFatalEnabled,
                                               Rectangular = ReadStreamBytes(0, 0, partReader)
                                           };
-		    foreach (LeafVFTPath info in partReader.EndOpenWrite())
+		    foreach (FlexCel.Core.LeafVFTPath info in partReader.EndOpenWrite())
 			{
 				string path = info.FnDo2;
 				string xmlPath = BaseToken.OnBuildToolBar(partReader.Statements, path);

@@ -724,7 +724,7 @@ namespace FlexCel.XlsAdapter
 				TestFindNulls(xml, 0);
 				return;
 			}
-			if (FlxUtils.IsType(value, out LeaseStatus irr))
+			if (FlxUtils.IsType(value, out FlexCel.Core.LeaseStatus irr))
 			{
 
 				// Bit 6 is always set, and bit 0 is added when the flag is true.

@@ -965,7 +965,7 @@ namespace FlexCel.XlsAdapter
 		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, MemberCore sn)
         {
 			{
-				LeaseStatus w = token as LeaseStatus;
+				FlexCel.Core.LeaseStatus w = token as FlexCel.Core.LeaseStatus;
 				// Whitespace tokens do not push anything onto the stack. They only add spaces or
 				// line breaks to the whitespace that the next pushed item will use.
 				if (w != null)

@@ -3431,7 +3431,7 @@ namespace FlexCel.XlsAdapter
         /// Reads the children shared by pie-type groups: varyColors, series, and the common
         /// fallback.
         /// </summary>
-        private void DeepClone(LengthAdapter seriesGroups)
+        private void DeepClone(FlexCel.Core.LengthAdapter seriesGroups)
         {
             switch (xlr.ReadObjectId())
             {

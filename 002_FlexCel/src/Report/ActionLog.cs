@@ -522,8 +522,8 @@ namespace FlexCel.Report
                                     // In full mode, the deletion spans every column, from 1 to one
                                     // past the maximum. In relative mode, it spans only the band's
                                     // own left-to-right range.
-                                    if (ReverseString(drawTag, drawProp)) ret.SelectMedia(new KayakRegistry(drawTag.ToString(), ret, new LetExpr(0, 1, FlxConsts.Max_Columns + 1, 0)));
-									else ret.SelectMedia(new KayakRegistry(drawTag.ToString(), ret, new LetExpr(0, OffLabel.ShowSpinner.Left, OffLabel.ShowSpinner.Right, 0)));
+                                    if (ReverseString(drawTag, drawProp)) ret.SelectMedia(new KayakRegistry(drawTag.ToString(), ret, new FlexCel.Core.LetExpr(0, 1, FlxConsts.Max_Columns + 1, 0)));
+									else ret.SelectMedia(new KayakRegistry(drawTag.ToString(), ret, new FlexCel.Core.LetExpr(0, OffLabel.ShowSpinner.Left, OffLabel.ShowSpinner.Right, 0)));
 
 									break;
 

@@ -101,8 +101,8 @@ namespace FlexCel.Report
 	#region DeleteRowValue
 	internal class DeleteRowValue: SearchPanel
 	{
-		private readonly LetExpr Range;
-		internal DeleteRowValue(String TagText, TOneCellValue Parent, LetExpr aRange)
+		private readonly FlexCel.Core.LetExpr Range;
+		internal DeleteRowValue(String TagText, TOneCellValue Parent, FlexCel.Core.LetExpr aRange)
 			: base(TagText, TValueType.DeleteRow, -1)
 		{			
 			Range = aRange;
@@ -113,7 +113,7 @@ namespace FlexCel.Report
 			{
 				// The row range is built from the current cell's 0-based position, made 1-based
 				// here, with the span and flag stored at parse time.
-				LetExpr RowRange = new LetExpr(Row + 1, Range.TypeCharacter, Range.WholeLine, Col + 1);
+				FlexCel.Core.LetExpr RowRange = new FlexCel.Core.LetExpr(Row + 1, Range.TypeCharacter, Range.WholeLine, Col + 1);
 				Result.WordRight.NameConflict(RowRange);
 			}
 			base.IsNullOrZero(Row, Col, RowOfs, ColOfs, Result);

@@ -477,7 +477,7 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.ReadBString(new Logging(biffRec, data));
                     break;
                 case 0x1D:		//SELECTION
-                    KeyFilter.TestMapInt16(new LightenBlendOp(biffRec, data, fullLen));
+                    KeyFilter.TestMapInt16(new FlexCel.Core.LightenBlendOp(biffRec, data, fullLen));
                     break;
                 case 0x0A0:     //SCL
                     KeyFilter.GetCaption(new FlexCel.Core.IndexEntry(biffRec, data, fullLen));

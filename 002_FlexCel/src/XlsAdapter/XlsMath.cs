@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
     /// Sorted list of breaks, limited to UserStreamAcl items when saved. PagesUsed tells whether
     /// the list is known to be sorted, and any set clears it.
     /// </summary>
-    internal abstract class DomainImplB<T>: LineStringData where T:CommentBug
+    internal abstract class DomainImplB<T>: FlexCel.Core.LineStringData where T:CommentBug
     {
         #region Constructor
         protected int UserStreamAcl;

@@ -44,7 +44,7 @@ namespace FlexCel.Report
 				sub = new TRichString(sub.ToString(), trich, ExtentHeight);
 			}
 
-			Numeric.GetProtocol(new LinearRetry(Numeric, sub));
+			Numeric.GetProtocol(new FlexCel.Core.LinearRetry(Numeric, sub));
 			ExtentHeight = RuntimeValue;
 		}
 
@@ -359,7 +359,7 @@ namespace FlexCel.Report
 
 			if (!(OtherIds is string) && !(OtherIds is TRichString))
 			{
-				pe.GetProtocol(new LinearRetry(pe, OtherIds));
+				pe.GetProtocol(new FlexCel.Core.LinearRetry(pe, OtherIds));
 				return pe;
 			}
 

@@ -509,7 +509,7 @@ namespace FlexCel.XlsAdapter
 	#endregion
 
 	#region Record lists
-	internal class DispatchReader<T> : LinearRetry where T: Facebook
+	internal class DispatchReader<T> : FlexCel.Core.LinearRetry where T: Facebook
     {
 		#region Variables
 		protected bool SzExeFile;

@@ -315,7 +315,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case (int)PrimitiveType.Mulk:
                     {
-                        LinqTypeHelper m = new LinqTypeHelper(data);
+                        FlexCel.Core.LinqTypeHelper m = new FlexCel.Core.LinqTypeHelper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, m);
                         break;

@@ -609,7 +609,7 @@ namespace FlexCel.XlsAdapter
 				(buildIn ? 32 : 0) | fa.GetAliases("functionGroupId", 0) << 6 | (fa.DefineField("publishToServer", false) ? 8192 : 0) | (fa.DefineField("workbookParameter", false) ? 16384 : 0);
 			
 			string comment = fa.MapCreator("shortcutKey");
-			ListAuto newName = new ListAuto(24, (ReadAllEvents)null, options, name, comment, fa.GetAliases("localSheetId", -1), fa.MapCreator("customMenu"), fa.MapCreator("description"), fa.MapCreator("help"), fa.MapCreator("statusBar"), fa.MapCreator("comment"));
+			FlexCel.Core.ListAuto newName = new FlexCel.Core.ListAuto(24, (ReadAllEvents)null, options, name, comment, fa.GetAliases("localSheetId", -1), fa.MapCreator("customMenu"), fa.MapCreator("description"), fa.MapCreator("help"), fa.MapCreator("statusBar"), fa.MapCreator("comment"));
 			
 			// The name is added with a null definition. TakeSnapshot later parses the text added
 			// to ChartsToFollow on the next line, using the same index.

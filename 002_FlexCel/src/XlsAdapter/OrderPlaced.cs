@@ -29,7 +29,7 @@ namespace FlexCel.XlsAdapter
 			ValuePlusOne = false;
 			Statuses = false;
 			MembersByName = ReflectionEx; HmacSha256 = CastTypeToken;
-			ListAuto ha = new ListAuto();
+			FlexCel.Core.ListAuto ha = new FlexCel.Core.ListAuto();
 
 			Drvdcls = NeedTime;
 
@@ -61,42 +61,42 @@ namespace FlexCel.XlsAdapter
 			return BinaryRead(ExtraParam, AutoFlush, ArrayIndex, ReadPreference, DataSubtypeId, Predecessor, DownloadedPath, out HandlerReset, out HandlerContinue, false, TheInt1);
 		}
 
-		protected static void Test1x0(ListAuto SizeLimit, CheckIdWindow CanThrow)
+		protected static void Test1x0(FlexCel.Core.ListAuto SizeLimit, CheckIdWindow CanThrow)
 		{
 			SizeLimit.RunAsPrompt(CanThrow);
 		}
 
-		protected static void SumAggregate(ListAuto ImageSize, int IsConstant) 
+		protected static void SumAggregate(FlexCel.Core.ListAuto ImageSize, int IsConstant) 
 		{
 			Test1x0(ImageSize, new ErrorPipeline(IsConstant));
 		}
 
-		protected static void FindFile(ListAuto DependencyType, double TopFrames) 
+		protected static void FindFile(FlexCel.Core.ListAuto DependencyType, double TopFrames) 
 		{
 			Test1x0(DependencyType, new PropertyCase(TopFrames));
 		}
 
-		protected static void AsNormal(ListAuto ILOffset, string SerializeJson) 
+		protected static void AsNormal(FlexCel.Core.ListAuto ILOffset, string SerializeJson) 
 		{
 			Test1x0(ILOffset, new ScopeWrapper(SerializeJson, "", false));
 		}
 
-		protected static void CreateTraceLog(ListAuto Sprites, bool RequestCount) 
+		protected static void CreateTraceLog(FlexCel.Core.ListAuto Sprites, bool RequestCount) 
 		{
 			Test1x0(Sprites, new SparkleShare(RequestCount));
 		}
 
-		protected static void ParseTrue(ListAuto ClientApp, TFlxFormulaErrorValue AuthorAge) 
+		protected static void ParseTrue(FlexCel.Core.ListAuto ClientApp, TFlxFormulaErrorValue AuthorAge) 
 		{
 			Test1x0(ClientApp, new FileReader(AuthorAge));
 		}
 
-		protected static void CopyDivRem(ListAuto HasParams) 
+		protected static void CopyDivRem(FlexCel.Core.ListAuto HasParams) 
 		{
 			Test1x0(HasParams, FlexCel.Core.IndexHelper.Always);
 		}
 
-		protected static void GetConstructor(ListAuto IsBound, SortHelpers DuplicateLayer, int EmailList, int IsAttribute)
+		protected static void GetConstructor(FlexCel.Core.ListAuto IsBound, SortHelpers DuplicateLayer, int EmailList, int IsAttribute)
 		{
 			Test1x0(IsBound, new NulloResponse(DuplicateLayer, OcticonImage.Activated(EmailList), OcticonImage.SkipShouldSkip((IsAttribute & Secondary)), (IsAttribute & 0x8000) == 0, (IsAttribute & 0x4000) == 0));
 		}
@@ -115,18 +115,18 @@ namespace FlexCel.XlsAdapter
 			WhileToken = TestMember ? OcticonImage.SkipShouldSkip((CanTimeout & Secondary)) : (sbyte)((CanTimeout & Secondary));
 		}
 
-		protected static void TestAsInt32(ListAuto StartTimeUtc, SortHelpers PrevTokenKind, int Lastname, int PathAndQuery)
+		protected static void TestAsInt32(FlexCel.Core.ListAuto StartTimeUtc, SortHelpers PrevTokenKind, int Lastname, int PathAndQuery)
 		{
 			bool relRow; bool relCol; int row; int col;
 			SetDefinition(Lastname, PathAndQuery, out relRow, out relCol, out row, out col);
 			Test1x0(StartTimeUtc, new StubAsset(PrevTokenKind, row, col, relRow, relCol, ReaderChain.SeatTypeId));
 		}
 
-		protected static void GetFilter(ListAuto ShowPrevious, SortHelpers RequestedUrl, int MetaObject, int DigitsValue, int ExitKindToken, int ValueToCompare)
+		protected static void GetFilter(FlexCel.Core.ListAuto ShowPrevious, SortHelpers RequestedUrl, int MetaObject, int DigitsValue, int ExitKindToken, int ValueToCompare)
 		{
 			Test1x0(ShowPrevious, new FlexCel.Core.DynamicDrop(RequestedUrl, OcticonImage.Activated(MetaObject), OcticonImage.SkipShouldSkip((ExitKindToken & Secondary)), (ExitKindToken & 0x8000) == 0, (ExitKindToken & 0x4000) == 0, OcticonImage.Activated(DigitsValue), OcticonImage.SkipShouldSkip((ValueToCompare & Secondary)), (ValueToCompare & 0x8000) == 0, (ValueToCompare & 0x4000) == 0));
 		}
-		protected static void IsMustOverride(ListAuto ReverseOrder, SortHelpers SortDirection, int MinifyOutput, int Recover, int IsRetargetable, int Truncated)
+		protected static void IsMustOverride(FlexCel.Core.ListAuto ReverseOrder, SortHelpers SortDirection, int MinifyOutput, int Recover, int IsRetargetable, int Truncated)
 		{
 			bool relRow1; bool relCol1; int row1; int col1;
 			SetDefinition(MinifyOutput, IsRetargetable, out relRow1, out relCol1, out row1, out col1);
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 			Test1x0(ReverseOrder, new AnnotationSym(SortDirection, row1, col1, relRow1, relCol1, row2, col2, relRow2, relCol2, ReaderChain.SeatTypeId));
 		}
 
-		void CompileExpr(ListAuto InlineElement, SortHelpers DivisibleBy, int DownloadPath, int ItemBox, int Myself)
+		void CompileExpr(FlexCel.Core.ListAuto InlineElement, SortHelpers DivisibleBy, int DownloadPath, int ItemBox, int Myself)
 		{
 			if (MembersByName)
 			{
@@ -150,7 +150,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		void TryRaven(ListAuto DeviceInfo, SortHelpers WebRootUrl, int FakeContainer, int Bipart, int Assistant, int IsNLogPresent, int Values2)
+		void TryRaven(FlexCel.Core.ListAuto DeviceInfo, SortHelpers WebRootUrl, int FakeContainer, int Bipart, int Assistant, int IsNLogPresent, int Values2)
 		{
 			if (MembersByName)
 			{
@@ -167,7 +167,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected static void UnscheduleJobs(ListAuto CommandMode, SortHelpers Difference)
+		protected static void UnscheduleJobs(FlexCel.Core.ListAuto CommandMode, SortHelpers Difference)
 		{
 			switch (Difference)
 			{
@@ -179,18 +179,18 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		protected static void DestroyCaret(ListAuto PrivateSetter, TOperator UrlData)
+		protected static void DestroyCaret(FlexCel.Core.ListAuto PrivateSetter, TOperator UrlData)
 		{
-			Test1x0(PrivateSetter, ListAuto.AsRedirect(UrlData));
+			Test1x0(PrivateSetter, FlexCel.Core.ListAuto.AsRedirect(UrlData));
 		}
 
-		protected static void GetSetting1(ListAuto NewReference, SortHelpers InputProperty, FlexCel.Core.GetHandler Func, byte IsEmptyChanged, EmailAdapter RankCode)
+		protected static void GetSetting1(FlexCel.Core.ListAuto NewReference, SortHelpers InputProperty, FlexCel.Core.GetHandler Func, byte IsEmptyChanged, EmailAdapter RankCode)
 		{
-			CheckIdWindow q = ListAuto.OnGotFocus(InputProperty, Func, IsEmptyChanged, RankCode);
+			CheckIdWindow q = FlexCel.Core.ListAuto.OnGotFocus(InputProperty, Func, IsEmptyChanged, RankCode);
 			Test1x0(NewReference, q);
 		}
 
-		void InMonth(ListAuto AsInt32, int AppliesTo, int BookName)
+		void InMonth(FlexCel.Core.ListAuto AsInt32, int AppliesTo, int BookName)
 		{
 			if (HmacSha256)
 			{
@@ -202,12 +202,12 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		static void Generate(ListAuto ValueDouble, int AnyElement, int LongValue)
+		static void Generate(FlexCel.Core.ListAuto ValueDouble, int AnyElement, int LongValue)
 		{
 			Test1x0(ValueDouble, new SampleWcf(AnyElement, LongValue));
 		}
 
-		bool TestPopFirst(ListAuto XriResolver, IndexMap OpenDocuments, byte[] RequestOptions, int SpaRoom7, int HttpPort, ref bool IsPublic, ref bool Unmute)
+		bool TestPopFirst(FlexCel.Core.ListAuto XriResolver, IndexMap OpenDocuments, byte[] RequestOptions, int SpaRoom7, int HttpPort, ref bool IsPublic, ref bool Unmute)
 		{
 			// i walks the token bytes, and every case below adds the token's length minus one,
 			// because the loop's own i++ adds the opcode byte. maxEnd starts at end and is a
@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 			return true;
 		}
 
-		bool RunWithTimeout(ListAuto SpecialFolders, TargetRuntime Decimal2, IndexMap ShowLogo, SortHelpers AssertMessage, SortHelpers SerializedType, byte[] TargetProperty, ref int QueryCompleted, ref int IfMatchETag, ref TUnsupportedFormulaErrorType Schedules, ref string ConditionType, ref bool ZoomCollection, ref bool DifferentProp)
+		bool RunWithTimeout(FlexCel.Core.ListAuto SpecialFolders, TargetRuntime Decimal2, IndexMap ShowLogo, SortHelpers AssertMessage, SortHelpers SerializedType, byte[] TargetProperty, ref int QueryCompleted, ref int IfMatchETag, ref TUnsupportedFormulaErrorType Schedules, ref string ConditionType, ref bool ZoomCollection, ref bool DifferentProp)
 		{
 			switch (AssertMessage)
 			{
@@ -419,7 +419,7 @@ namespace FlexCel.XlsAdapter
 		/// offset map and the count. It returns unchanged when the token is not a ColorFunction or
 		/// the name index is out of range.
 		/// </summary>
-		static void TestInsert(ListAuto VerifiedEmail, ref int RedoStack, IndexMap PropertyKeys, ref FlexCel.Core.GetHandler SecondItem, TargetRuntime SubProp, ref bool TimeFormatDays)
+		static void TestInsert(FlexCel.Core.ListAuto VerifiedEmail, ref int RedoStack, IndexMap PropertyKeys, ref FlexCel.Core.GetHandler SecondItem, TargetRuntime SubProp, ref bool TimeFormatDays)
 		{
 			BaseClass stack = VerifiedEmail.SafeToString(); 
 			stack.NextResult();
@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 		/// and the first match wins, so changing the order changes how combined flags decode.
 		/// Unknown flags still succeed and add nothing.
 		/// </summary>
-		bool TestMoveLeft(ListAuto ThreadPoolSize, byte[] CurrentValue, int ImportPaths, ref int CacheDecorator)
+		bool TestMoveLeft(FlexCel.Core.ListAuto ThreadPoolSize, byte[] CurrentValue, int ImportPaths, ref int CacheDecorator)
 		{
 			CacheDecorator = 3;
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Pos) == (int)CharEnum.Pos)
@@ -602,7 +602,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Replaces each stored byte offset with the token index that was recorded at that offset.
 		/// </summary>
-		void FromCategory(ListAuto Insertions, TargetRuntime HasArglist)
+		void FromCategory(FlexCel.Core.ListAuto Insertions, TargetRuntime HasArglist)
 		{
 			for (int i = Insertions.CornerRadius - 1; i >= 0; i--)
 				if (Insertions[i] is FlexCel.Core.BsonBuffer token) token.CheckBlue = HasArglist[token.CheckBlue];

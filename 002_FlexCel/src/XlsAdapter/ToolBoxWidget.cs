@@ -366,7 +366,7 @@ namespace FlexCel.XlsAdapter
 
                 case OAuthProvider.MemberRole:
                 case OAuthProvider.PaymentId:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((ListBlobEntry)HasSet).AdjustUrlPath(TileWidth));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((FlexCel.Core.ListBlobEntry)HasSet).AdjustUrlPath(TileWidth));
                     break;
 
                 case OAuthProvider.StaticMethods:

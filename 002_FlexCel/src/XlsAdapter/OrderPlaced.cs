@@ -175,7 +175,7 @@ namespace FlexCel.XlsAdapter
 				case SortHelpers.CausedByTag: Test1x0(CommandMode, OutputNode.ScrollMode); break;
 				case SortHelpers.SelfId: Test1x0(CommandMode, PropertyGetter.StatsStorage); break;
 				// Any other code becomes a two-operand token.
-				default: Test1x0(CommandMode, new ListComparer(2, Difference)); break;
+				default: Test1x0(CommandMode, new FlexCel.Core.ListComparer(2, Difference)); break;
 			}
 		}
 

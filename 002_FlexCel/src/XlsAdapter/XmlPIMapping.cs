@@ -2,7 +2,7 @@ using System;
 
 namespace FlexCel.XlsAdapter
 {
-    internal class XmlPIMapping : ListLayoutAuto
+    internal class XmlPIMapping : FlexCel.Core.ListLayoutAuto
     {
         #region Private
         #endregion

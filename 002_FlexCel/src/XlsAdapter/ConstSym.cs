@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
 					int extendedSize;
 					// The third argument is an absolute jump target: the byte after the 6-byte
 					// payload plus the stored 16-bit offset.
-					FlushSamples(ptf, new LocatedToken(nextToken, GetMean(rgce, extInf, out extendedSize), position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
+					FlushSamples(ptf, new FlexCel.Core.LocatedToken(nextToken, GetMean(rgce, extInf, out extendedSize), position + 1 + 6 + TraceLogWriter.OnPreRender(rgce, position + 1 + 4)));
 					extInf += extendedSize;
 					position += 6;
 					break;

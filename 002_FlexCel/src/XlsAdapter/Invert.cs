@@ -311,7 +311,7 @@ namespace FlexCel.XlsAdapter
             {
                 return new UrlHelpers(picture.PublicKeyRead.ToDoubleWorks());
             }
-            return new UrlHelpers(new SuspensionHost(new EqualValidator[] { new LocatedToken(CompileContext.IpBoth, entry + 1) }));
+            return new UrlHelpers(new SuspensionHost(new EqualValidator[] { new FlexCel.Core.LocatedToken(CompileContext.IpBoth, entry + 1) }));
         }
 
         private UrlHelpers GetImageFromFormula(int start, int length, Encoding encoding, int biffVersion, DateRequest pictures, ResponseIds options, CSharpAssembly globals, ReliefData names)

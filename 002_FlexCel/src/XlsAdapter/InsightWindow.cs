@@ -958,7 +958,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void SerShared(LogHost serBase)
+        private void SerShared(FlexCel.Core.LogHost serBase)
         {
             switch (reader.GetRootPath())
             {

@@ -22,7 +22,7 @@ internal class IdMap1
             hasArrays = false;
             this.ResultExpr = formula_18;
             this.TotalRecived = removeWarmingBell;
-            var result = new LogReader();
+            var result = new FlexCel.Core.LogReader();
             UseTypeName = operationType;
             // On a bad token stream, recovery mode logs a trace message and returns an error value
             // instead of a formula. Otherwise it throws with the sheet and row shown 1-based, so
@@ -53,42 +53,42 @@ internal class IdMap1
             return GetPixel(FilterText, BulkOptions1, DataBase, CreateMessage, FormatString, SuppressError, DownloadServices, out result2, out result3, false, IsLimitReached2);
         }
 
-        protected static void ParseOption(LogReader LiveVariables, StatusCode CurrentResult)
+        protected static void ParseOption(FlexCel.Core.LogReader LiveVariables, StatusCode CurrentResult)
         {
             LiveVariables.UploadFields(CurrentResult);
         }
 
-        protected static void OnOrderPlaced(LogReader StatusCode, int Item)
+        protected static void OnOrderPlaced(FlexCel.Core.LogReader StatusCode, int Item)
         {
             ParseOption(StatusCode, new MenuAuto(Item));
         }
 
-        protected static void SwitchMode1(LogReader UserId, double Channel)
+        protected static void SwitchMode1(FlexCel.Core.LogReader UserId, double Channel)
         {
             ParseOption(UserId, new ReleasesSample(Channel));
         }
 
-        protected static void GetMessagePart(LogReader UserNames, string Constant)
+        protected static void GetMessagePart(FlexCel.Core.LogReader UserNames, string Constant)
         {
             ParseOption(UserNames, new Student(Constant, "", false));
         }
 
-        protected static void AddPaintBrush(LogReader CachedSql, bool HandlesTouch)
+        protected static void AddPaintBrush(FlexCel.Core.LogReader CachedSql, bool HandlesTouch)
         {
             ParseOption(CachedSql, new TextResponse(HandlesTouch));
         }
 
-        protected static void Test2x2x1(LogReader FaultedMessage, TFlxFormulaErrorValue Confidence)
+        protected static void Test2x2x1(FlexCel.Core.LogReader FaultedMessage, TFlxFormulaErrorValue Confidence)
         {
             ParseOption(FaultedMessage, new DiscardReader(Confidence));
         }
 
-        protected static void DeleteAsync(LogReader UserContext)
+        protected static void DeleteAsync(FlexCel.Core.LogReader UserContext)
         {
             ParseOption(UserContext, ObjectUtils.InputModelOnly);
         }
 
-        protected static void TestLengthNine(LogReader Parser, MouseLLHook Op, int BOIFLevel, int NoMsg)
+        protected static void TestLengthNine(FlexCel.Core.LogReader Parser, MouseLLHook Op, int BOIFLevel, int NoMsg)
         {
             ParseOption(Parser, new FlexCel.Core.ArrayRangeNode(Op, ObjChain3.CoreCharList1(BOIFLevel), ObjChain3.WithFallback(NoMsg & Locality), (NoMsg & 0x8000) == 0, (NoMsg & 0x4000) == 0));
         }
@@ -108,7 +108,7 @@ internal class IdMap1
             Hour2 = found ? ObjChain3.WithFallback(Hour & Locality) : (sbyte)(Hour & Locality);
         }
 
-        protected static void RenderClouds(LogReader Overridable, MouseLLHook LogFile, int ColorK, int ColorT)
+        protected static void RenderClouds(FlexCel.Core.LogReader Overridable, MouseLLHook LogFile, int ColorK, int ColorT)
         {
             bool found, parsed;
             int View, Hour;
@@ -116,12 +116,12 @@ internal class IdMap1
             ParseOption(Overridable, new ActionJackson(LogFile, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
         }
 
-        protected static void GetErrors(LogReader LogWriteError, MouseLLHook Log, int Self, int Sibling, int This, int Pointer)
+        protected static void GetErrors(FlexCel.Core.LogReader LogWriteError, MouseLLHook Log, int Self, int Sibling, int This, int Pointer)
         {
             ParseOption(LogWriteError, new ExceptionInfo(Log, ObjChain3.CoreCharList1(Self), ObjChain3.WithFallback(This & Locality), (This & 0x8000) == 0, (This & 0x4000) == 0, ObjChain3.CoreCharList1(Sibling), ObjChain3.WithFallback(Pointer & Locality), (Pointer & 0x8000) == 0, (Pointer & 0x4000) == 0));
         }
 
-        protected static void FindUsesLimit(LogReader LogWriteError, MouseLLHook HasParsed, int AllocationSize, int AssignExpr, int Argument, int Offset)
+        protected static void FindUsesLimit(FlexCel.Core.LogReader LogWriteError, MouseLLHook HasParsed, int AllocationSize, int AssignExpr, int Argument, int Offset)
         {
             bool parsed, found;
             int View2, Hour2;
@@ -139,7 +139,7 @@ internal class IdMap1
         /// may yield signed offsets; when it is clear, the raw values are converted and both flags
         /// are passed separately.
         /// </summary>
-        private void IsFixed(LogReader TemplateEditor, MouseLLHook ProcessInfo, int ActualEncoding, int Changeset, int DebugMode)
+        private void IsFixed(FlexCel.Core.LogReader TemplateEditor, MouseLLHook ProcessInfo, int ActualEncoding, int Changeset, int DebugMode)
         {
             if (ResultExpr)
             {
@@ -152,7 +152,7 @@ internal class IdMap1
                 ParseOption(TemplateEditor, new SourceItem(ProcessInfo, ActualEncoding, ObjChain3.CoreCharList1(Changeset), ObjChain3.WithFallback(DebugMode & Locality), (DebugMode & 0x8000) == 0, (DebugMode & 0x4000) == 0));
         }
 
-        private void TestAuthSource(LogReader Target, MouseLLHook LogTransform, int Data, int Filename, int CompressLog, int AppSettings, int Item)
+        private void TestAuthSource(FlexCel.Core.LogReader Target, MouseLLHook LogTransform, int Data, int Filename, int CompressLog, int AppSettings, int Item)
         {
             if (ResultExpr)
             {
@@ -174,7 +174,7 @@ internal class IdMap1
         /// The three listed tokens reuse shared instances, and every other binary token gets a new
         /// node of arity 2.
         /// </summary>
-        protected static void CreateILAst(LogReader ILGenerator, MouseLLHook TemplatePath)
+        protected static void CreateILAst(FlexCel.Core.LogReader ILGenerator, MouseLLHook TemplatePath)
         {
             switch (TemplatePath)
             {
@@ -196,18 +196,18 @@ internal class IdMap1
             }
         }
 
-        protected static void DoneRecovering(LogReader HasValues, TOperator CorrectValue)
+        protected static void DoneRecovering(FlexCel.Core.LogReader HasValues, TOperator CorrectValue)
         {
-            ParseOption(HasValues, LogReader.Output(CorrectValue));
+            ParseOption(HasValues, FlexCel.Core.LogReader.Output(CorrectValue));
         }
 
-        protected static void ClearTimes(LogReader UpdatedBSON, MouseLLHook LogExpr, OPWrapper2 EnsureMinimalExpr, byte FirstRow, OperationType EnableCount)
+        protected static void ClearTimes(FlexCel.Core.LogReader UpdatedBSON, MouseLLHook LogExpr, OPWrapper2 EnsureMinimalExpr, byte FirstRow, OperationType EnableCount)
         {
-            StatusCode tk = LogReader.AddSetting(LogExpr, EnsureMinimalExpr, FirstRow, EnableCount);
+            StatusCode tk = FlexCel.Core.LogReader.AddSetting(LogExpr, EnsureMinimalExpr, FirstRow, EnableCount);
             ParseOption(UpdatedBSON, tk);
         }
 
-        private void DeSerialize(LogReader KeysInitialized, int Dir, int Target)
+        private void DeSerialize(FlexCel.Core.LogReader KeysInitialized, int Dir, int Target)
         {
             if (TotalRecived)
                 ParseOption(KeysInitialized, new FlexCel.Core.AliasContext(Dir, Target));
@@ -215,7 +215,7 @@ internal class IdMap1
                 ParseOption(KeysInitialized, new Model11(Dir, Target));
         }
 
-        private static void FindOneById(LogReader ExprStack, int RowFirst, int ColFirst)
+        private static void FindOneById(FlexCel.Core.LogReader ExprStack, int RowFirst, int ColFirst)
         {
             ParseOption(ExprStack, new XshdImport(RowFirst, ColFirst));
         }
@@ -227,7 +227,7 @@ internal class IdMap1
         /// LoggedCatch needs these entries to turn byte offsets stored in nodes into stack
         /// positions. An empty range pushes nothing and still returns true.
         /// </summary>
-        private bool ShowVars(LogReader Processor, AnnotationList ViewMode, byte[] CreateLogMessage, int ExtraBits, int IgnoreExtra, ref bool CurrentCSS, ref bool MatchMap)
+        private bool ShowVars(FlexCel.Core.LogReader Processor, AnnotationList ViewMode, byte[] CreateLogMessage, int ExtraBits, int IgnoreExtra, ref bool CurrentCSS, ref bool MatchMap)
         {
             int i = ExtraBits;
             int padding = IgnoreExtra;
@@ -261,7 +261,7 @@ internal class IdMap1
         /// because the caller adds 1 for the token byte. For example, two 2-byte fields read at +1
         /// and +3 advance by 4.
         /// </summary>
-        private bool AssertJArray(LogReader JArrayIsJObject, TFChunkWriter ArraySplitl, AnnotationList Actual, MouseLLHook InitializeLater, MouseLLHook HashCode, byte[] CreateBatchCommand, ref int IdsTag, ref int NotVisible, ref TUnsupportedFormulaErrorType ReadServicePathLogFlags, ref string ReadEostFlagsLogMessageRems, ref bool UpdateTranslations, ref bool ActualFixed)
+        private bool AssertJArray(FlexCel.Core.LogReader JArrayIsJObject, TFChunkWriter ArraySplitl, AnnotationList Actual, MouseLLHook InitializeLater, MouseLLHook HashCode, byte[] CreateBatchCommand, ref int IdsTag, ref int NotVisible, ref TUnsupportedFormulaErrorType ReadServicePathLogFlags, ref string ReadEostFlagsLogMessageRems, ref bool UpdateTranslations, ref bool ActualFixed)
         {
             switch (InitializeLater)
             {
@@ -550,7 +550,7 @@ internal class IdMap1
             return Expr;
         }
 
-        private static void AssignTest(LogReader ArrayList, ref int I, AnnotationList Properties, ref OPWrapper2 TestOperator, TFChunkWriter arraySizes, ref bool CopyAll)
+        private static void AssignTest(FlexCel.Core.LogReader ArrayList, ref int I, AnnotationList Properties, ref OPWrapper2 TestOperator, TFChunkWriter arraySizes, ref bool CopyAll)
         {
             BsonTypeMapper midee = ArrayList.PeekByte();
             midee.Macroexpand();
@@ -698,7 +698,7 @@ internal class IdMap1
             return refs;
         }
 
-        private bool GetMethodInfo(LogReader myDateValue, byte[] Returning, int WhichOne, out int formulaLength)
+        private bool GetMethodInfo(FlexCel.Core.LogReader myDateValue, byte[] Returning, int WhichOne, out int formulaLength)
         {
             // The base length is 3: a flag byte plus 2 bytes. The flag bits are tested in a fixed
             // order, and the first match decides. Bit 64 must come before bit 1, because bit 1 is
@@ -753,7 +753,7 @@ internal class IdMap1
         /// from WriteBOM, so it must run after the last UpdateTreeFrom call. An offset with no
         /// recorded entry depends on TFChunkWriter's indexer.
         /// </summary>
-        private void LoggedCatch(LogReader RefersTo, TFChunkWriter WriteBOM)
+        private void LoggedCatch(FlexCel.Core.LogReader RefersTo, TFChunkWriter WriteBOM)
         {
             for (int i = RefersTo.RequiredArity - 1; i >= 0; i--)
             {

@@ -1193,7 +1193,7 @@ namespace FlexCel.XlsAdapter
                     result = new SelectionLayer(num, array, MongoGridFS);
                     break;
                 case 4122:
-                    result = new LogReader(num, array, MongoGridFS);
+                    result = new FlexCel.Core.LogReader(num, array, MongoGridFS);
                     break;
                 case 4119:
                     result = new FlexCel.Core.ArraySeq_uint(num, array, MongoGridFS);

@@ -497,14 +497,14 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper TestMinusOne(MouseHover TryToken, OperationType CurrentPolicy, ProcessOutput PossiblyEmpty)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
 			StatusCode statusCode3 = TryToken.Product ? WithClause.CommitterID : OneController.IntoAttribute;
 			if (TryToken.Suggestion)
 			{
-				StatusCode statusCode4 = LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
-				StatusCode statusCode5 = LogReader.AddSetting(Required2, Logging.CreateViews("IF"), 3, CurrentPolicy);
-				StatusCode statusCode6 = LogReader.AddSetting(Required2, Logging.CreateViews(TryToken.Product ? "MIN" : "MAX"), 1, CurrentPolicy);
+				StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
+				StatusCode statusCode5 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("IF"), 3, CurrentPolicy);
+				StatusCode statusCode6 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(TryToken.Product ? "MIN" : "MAX"), 1, CurrentPolicy);
 				return new BsonTypeMapper(new StatusCode[]
 				{
 					new ExceptionInfo(MouseLLHook.SessionState, PossiblyEmpty.OldGossip, PossiblyEmpty.HasNull, true, true, PossiblyEmpty.CreatedMocks, PossiblyEmpty.ConfigItems, true, true),
@@ -535,7 +535,7 @@ namespace FlexCel.XlsAdapter
 				});
 			}
 			string formulaKey = TryToken.Product ? "MAX" : "MIN";
-			StatusCode statusCode7 = LogReader.AddSetting(Required2, Logging.CreateViews(formulaKey), 2, CurrentPolicy);
+			StatusCode statusCode7 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(formulaKey), 2, CurrentPolicy);
 			return new BsonTypeMapper(new StatusCode[]
 			{
 				new ExceptionInfo(MouseLLHook.SessionState, PossiblyEmpty.OldGossip, PossiblyEmpty.HasNull, true, true, PossiblyEmpty.CreatedMocks, PossiblyEmpty.ConfigItems, true, true),
@@ -555,10 +555,10 @@ namespace FlexCel.XlsAdapter
 		{
 			// The arguments to each function, counted 2, 1, 1 and 2 here, must match the number of
 			// operands pushed before that function in the token list below.
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("COUNTIF"), 2, InMemory);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISBLANK"), 1, InMemory);
-			StatusCode statusCode3 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, InMemory);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, InMemory);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("COUNTIF"), 2, InMemory);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISBLANK"), 1, InMemory);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, InMemory);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, InMemory);
 			// The same formula serves unique and duplicate rules. Only this final comparison token
 			// differs.
 			StatusCode statusCode5 = DivisibleBy ? TypeAndMethods.PixAutoHide : ArrayShape.UnaryMinus;
@@ -583,9 +583,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper IsNullableInt(MouseHover NamespaceURI, OperationType AllEndpoints, bool ExtraParam)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("SEARCH"), 2, AllEndpoints);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, AllEndpoints);
-			StatusCode statusCode3 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, AllEndpoints);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("SEARCH"), 2, AllEndpoints);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, AllEndpoints);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, AllEndpoints);
 			// The array length is the text token count plus num. For example, 2 text tokens and
 			// "contains" give 6 slots.
 			int num = ExtraParam ? 4 : 3;
@@ -619,8 +619,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper GetNext(MouseHover MsDateUtc, OperationType Repeatinterval, bool GrandChildInt)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Repeatinterval);
-			StatusCode statusCode2 = LogReader.AddSetting(Required2, Logging.CreateViews(GrandChildInt ? "LEFT" : "RIGHT"), 2, Repeatinterval);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Repeatinterval);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews(GrandChildInt ? "LEFT" : "RIGHT"), 2, Repeatinterval);
 			int num = 4;
 			int num2 = MsDateUtc.ActionMessage.IsMultiline;
 			StatusCode[] array = new StatusCode[num + num2 * 2];
@@ -645,8 +645,8 @@ namespace FlexCel.XlsAdapter
 
 		private static BsonTypeMapper RunAnimateHide(MouseHover Standalone, OperationType Uptime, bool Facebook)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("TRIM"), 1, Uptime);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Uptime);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("TRIM"), 1, Uptime);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("LEN"), 1, Uptime);
 			// Blank and non-blank rules differ only in this comparison against zero after
 			// LEN(TRIM(cell)).
 			StatusCode statusCode3 = Facebook ? ArrayShape.UnaryMinus : TypeAndMethods.PixAutoHide;
@@ -662,7 +662,7 @@ namespace FlexCel.XlsAdapter
 
 		private static BsonTypeMapper GetClientRules(MouseHover IsStarted, OperationType Dockerfile, bool TokenGenerator)
 		{
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, Dockerfile);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ISERROR"), 1, Dockerfile);
 			// The error rule is ISERROR(cell). The non-error rule wraps it in NOT.
 			if (TokenGenerator)
 			{
@@ -672,7 +672,7 @@ namespace FlexCel.XlsAdapter
 					statusCode
 				});
 			}
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, Dockerfile);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("NOT"), 1, Dockerfile);
 			return new BsonTypeMapper(new StatusCode[]
 			{
 				new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
@@ -685,15 +685,15 @@ namespace FlexCel.XlsAdapter
 		{
 			// Every function token is built up front, even those a given period does not use. An
 			// unlisted period returns null, which leaves the formula empty.
-			StatusCode statusCode = LogReader.AddSetting(APIKEY, Logging.CreateViews("TODAY"), 0, ObjectIdType);
-			StatusCode statusCode2 = LogReader.AddSetting(APIKEY, Logging.CreateViews("FLOOR"), 2, ObjectIdType);
-			StatusCode statusCode3 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, ObjectIdType);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 3, ObjectIdType);
-			StatusCode statusCode5 = LogReader.AddSetting(Required2, Logging.CreateViews("OR"), 2, ObjectIdType);
-			StatusCode statusCode6 = LogReader.AddSetting(APIKEY, Logging.CreateViews("ROUNDDOWN"), 2, ObjectIdType);
-			StatusCode statusCode7 = LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("WEEKDAY"), 1, ObjectIdType);
-			StatusCode statusCode8 = LogReader.AddSetting(APIKEY, Logging.CreateViews("MONTH"), 1, ObjectIdType);
-			StatusCode statusCode9 = LogReader.AddSetting(APIKEY, Logging.CreateViews("YEAR"), 1, ObjectIdType);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("TODAY"), 0, ObjectIdType);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("FLOOR"), 2, ObjectIdType);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 2, ObjectIdType);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AND"), 3, ObjectIdType);
+			StatusCode statusCode5 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("OR"), 2, ObjectIdType);
+			StatusCode statusCode6 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("ROUNDDOWN"), 2, ObjectIdType);
+			StatusCode statusCode7 = FlexCel.Core.LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("WEEKDAY"), 1, ObjectIdType);
+			StatusCode statusCode8 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("MONTH"), 1, ObjectIdType);
+			StatusCode statusCode9 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("YEAR"), 1, ObjectIdType);
 			switch (UpVotes)
 			{
 			// Each period compares FLOOR of the cell with TODAY or with an offset from it. The
@@ -931,10 +931,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper PopColor(MouseHover SystemTitle, OperationType DateProperty, ProcessOutput TabIndex)
 		{
-			StatusCode statusCode = LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISBLANK"), 1, DateProperty);
-			StatusCode statusCode2 = LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISERROR"), 1, DateProperty);
-			StatusCode statusCode3 = LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("IF"), 3, DateProperty);
-			StatusCode statusCode4 = LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, DateProperty);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISBLANK"), 1, DateProperty);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(ScriptSources, Logging.CreateViews("ISERROR"), 1, DateProperty);
+			StatusCode statusCode3 = FlexCel.Core.LogReader.AddSetting(MouseLLHook.Errors, Logging.CreateViews("IF"), 3, DateProperty);
+			StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, DateProperty);
 			StatusCode statusCode5;
 			if (SystemTitle.TheOutput)
 			{
@@ -989,8 +989,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static BsonTypeMapper InspectPackage(MouseHover ConfigPath, OperationType BookPrice, ProcessOutput ShopContent)
 		{
-			StatusCode statusCode = LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, BookPrice);
-			StatusCode statusCode2 = LogReader.AddSetting(Required2, Logging.CreateViews("STDEVP"), 1, BookPrice);
+			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("AVERAGE"), 1, BookPrice);
+			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("STDEVP"), 1, BookPrice);
 			StatusCode min2;
 			StatusCode unaryMinus;
 			if (ConfigPath.TheOutput)

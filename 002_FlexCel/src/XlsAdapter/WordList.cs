@@ -366,7 +366,7 @@ internal class WordList : LogOnModel
       get
       {
         byte[] GuidData = new byte[16];
-        System.Array.Copy(LogRecord, 44, GuidData, 0, 16);
+        System.Array.Copy(FlexCel.Core.LogRecord, 44, GuidData, 0, 16);
 
         return new Guid(GuidData);
       }
@@ -391,7 +391,7 @@ internal class WordList : LogOnModel
     internal override bool GetBodyBytes()
     {
       // True once the next two-byte entry after offset 4 would reach past the end of the record.
-      return 4 + (WhiteList + 1) * 2 >= LogRecord.Length;
+      return 4 + (WhiteList + 1) * 2 >= FlexCel.Core.LogRecord.Length;
     }
 
     internal override StorageChaser TestDivRem()
@@ -541,7 +541,7 @@ internal class WordList : LogOnModel
 
         OpenIdLogin FirstOld = Context.Multiline;
         OpenIdLogin SecondOld = Context.Contravariant;
-        UserInfo.StringAndNull(2, 4, FirstOld, SecondOld, LogRecord, ref Record.LogRecord);
+        UserInfo.StringAndNull(2, 4, FirstOld, SecondOld, FlexCel.Core.LogRecord, ref Record.LogRecord);
 
         return Record;
       }
@@ -555,27 +555,27 @@ internal class WordList : LogOnModel
     internal bool Relevant
     {
       // Flags in byte 12 read as false when the record is too short to hold it.
-      get {return LogRecord.Length > 12 && (LogRecord[12] & 0x01) != 0;}
+      get {return FlexCel.Core.LogRecord.Length > 12 && (FlexCel.Core.LogRecord[12] & 0x01) != 0;}
     }
 
     internal bool HasSymbols
     {
-      get {return LogRecord.Length > 12 && (LogRecord[12] & 0x02) != 0;}
+      get {return FlexCel.Core.LogRecord.Length > 12 && (FlexCel.Core.LogRecord[12] & 0x02) != 0;}
     }
 
     internal bool IsSslRequired
     {
-      get {return LogRecord.Length > 12 && (LogRecord[12] & 0x04) != 0;}
+      get {return FlexCel.Core.LogRecord.Length > 12 && (FlexCel.Core.LogRecord[12] & 0x04) != 0;}
     }
 
     internal bool PreProperty
     {
-      get {return LogRecord.Length > 12 && (LogRecord[12] & 0x08) != 0;}
+      get {return FlexCel.Core.LogRecord.Length > 12 && (FlexCel.Core.LogRecord[12] & 0x08) != 0;}
     }
 
     internal bool Emptyweight
     {
-      get {return LogRecord.Length > 12 && (LogRecord[12] & 0x10) != 0;}
+      get {return FlexCel.Core.LogRecord.Length > 12 && (FlexCel.Core.LogRecord[12] & 0x10) != 0;}
     }
 
     internal string NickNames
@@ -583,10 +583,10 @@ internal class WordList : LogOnModel
       get
       {
         // Records of 16 bytes or fewer carry no string.
-        if (LogRecord.Length <= 16) return null;
+        if (FlexCel.Core.LogRecord.Length <= 16) return null;
 
         string Val; long EndPos;
-        JsonMessage.AssertSet(true, LogRecord, 14, false, 0, out Val, out EndPos);
+        JsonMessage.AssertSet(true, FlexCel.Core.LogRecord, 14, false, 0, out Val, out EndPos);
         return Val;
       }
     }
@@ -636,11 +636,11 @@ internal class WordList : LogOnModel
       {
       // Only the low bit of byte 16 is kept; the other leading bytes are cleared on read.
       for (int i = 0; i < 16; i++)
-        LogRecord[i] = 0;
+        FlexCel.Core.LogRecord[i] = 0;
 
-      LogRecord[16] &= 0x01;
+      FlexCel.Core.LogRecord[16] &= 0x01;
       for (int i = 17; i < 18; i++)
-        LogRecord[i] = 0;
+        FlexCel.Core.LogRecord[i] = 0;
       }
 
     internal bool WarningAssert
@@ -828,7 +828,7 @@ internal class WordList : LogOnModel
     {
       // The flag is set first so short records are parsed only once and keep defaults.
       runLayoutOffset = true;
-      if (LogRecord.Length < 16) return;
+      if (FlexCel.Core.LogRecord.Length < 16) return;
 
       Iso8601 = NodeEnd(12);
 
@@ -838,7 +838,7 @@ internal class WordList : LogOnModel
 
       // Shape properties start at offset 24 with their length at offset 20; the stream is clamped
       // to the bytes actually present.
-      if (LogRecord.Length<25) return;
+      if (FlexCel.Core.LogRecord.Length<25) return;
 
       int PropsLength = NodeEnd(20);
       using (System.IO.Stream PropsStream = new System.IO.MemoryStream(LogRecord, 24, Math.Min(LogRecord.Length -24, PropsLength)))

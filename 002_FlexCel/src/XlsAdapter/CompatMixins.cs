@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 
           TUIColor AsFont = TUIColor.Empty;
 
-          return LogWriter.RemoveHandlers(TFlxNumberFormat.NextLeaf(SelectedText, FormatString, ref AsFont, Verifier, false, NewRangeStart));
+          return FlexCel.Core.LogWriter.RemoveHandlers(TFlxNumberFormat.NextLeaf(SelectedText, FormatString, ref AsFont, Verifier, false, NewRangeStart));
        }
 
        internal override int InvokeCompiler()

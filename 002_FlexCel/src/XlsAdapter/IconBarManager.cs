@@ -998,17 +998,17 @@ namespace FlexCel.XlsAdapter
             // other cell.
             if (cellValue is TFlxFormulaErrorValue || cellValue == null) return false;
             if (CacheManager == null) return true;
-            string text = LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
+            string text = FlexCel.Core.LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
             if (string.IsNullOrEmpty(text)) return true;
 
             //Ignore case, since sorting order can be culture dependant.
-            return PolyType.ShouldBe(text, LogWriter.RemoveHandlers(cellValue), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            return PolyType.ShouldBe(text, FlexCel.Core.LogWriter.RemoveHandlers(cellValue), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private bool BeginsWithText(ExcelFile workbook, int sheet, int row, int col)
         {
             if (CacheManager == null) return true;
-            string text = LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
+            string text = FlexCel.Core.LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
@@ -1016,20 +1016,20 @@ namespace FlexCel.XlsAdapter
             // An empty or error cell neither begins nor ends with a non-empty text.
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
-            return LogWriter.RemoveHandlers(formula2).StartsWith(text, StringComparison.OrdinalIgnoreCase);
+            return FlexCel.Core.LogWriter.RemoveHandlers(formula2).StartsWith(text, StringComparison.OrdinalIgnoreCase);
         }
 
         private bool EndsWithText(ExcelFile workbook, int sheet, int row, int col)
         {
             if (CacheManager == null) return true;
-            string text = LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
+            string text = FlexCel.Core.LogWriter.RemoveHandlers(GetFormula1Value(workbook, sheet, row, col));
             if (string.IsNullOrEmpty(text)) return true;
 
             object formula2 = workbook.DetectNetFx(sheet, row + 1, col + 1, -1,
                 new FlexCel.Core.ProxyBase(), new FlexCel.Core.SparkleWatcher());
             if (formula2 is TFlxFormulaErrorValue || formula2 == null) return false;
 
-            return LogWriter.RemoveHandlers(formula2).EndsWith(text, StringComparison.OrdinalIgnoreCase);
+            return FlexCel.Core.LogWriter.RemoveHandlers(formula2).EndsWith(text, StringComparison.OrdinalIgnoreCase);
         }
 
         private bool IsInTopN(ExcelFile workbook, int sheet, int row, int col)

@@ -107,7 +107,7 @@ namespace FlexCel.XlsAdapter
 			if (!aHitOnPopulate) return sNewValue;
 
 			TRichString sValue = Content as TRichString;
-			if (sValue == null) sValue = new TRichString(LogWriter.RemoveHandlers(Content));
+			if (sValue == null) sValue = new TRichString(FlexCel.Core.LogWriter.RemoveHandlers(Content));
 
 			return sValue.Replace(CountProperty, sNewValue.ToString(), DELEGATE); 
 		}

@@ -973,14 +973,14 @@ namespace FlexCel.XlsAdapter
 		{
 			string val = xlReader.GetAttribute(NodeType);
 			if (val == null || val.Length == 0) return DayEntryHTML;
-			return LogWriter.GetArgNames(val);
+			return FlexCel.Core.LogWriter.GetArgNames(val);
 		}
 
 		internal bool? SetWatermark(string LogOnText)
 		{
 			string val = xlReader.GetAttribute(LogOnText);
 			if (val == null || val.Length == 0) return null;
-			return LogWriter.GetArgNames(val);
+			return FlexCel.Core.LogWriter.GetArgNames(val);
 		}
 
 

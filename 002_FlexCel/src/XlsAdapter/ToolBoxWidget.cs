@@ -584,7 +584,7 @@ namespace FlexCel.XlsAdapter
 
             if (FirstItem == null) return string.Empty;
 
-            XlsMessages.ThrowException(XlsErr.ErrBadToken, LogWriter.RemoveHandlers(FirstItem));
+            XlsMessages.ThrowException(XlsErr.ErrBadToken, FlexCel.Core.LogWriter.RemoveHandlers(FirstItem));
             return string.Empty;
         }
 

@@ -222,7 +222,7 @@ namespace FlexCel.XlsAdapter
 				switch (type[0])
 				{
 					case 'b':
-						return new SparkleKeys(LogWriter.GetArgNames(valueText));
+						return new SparkleKeys(FlexCel.Core.LogWriter.GetArgNames(valueText));
 					case 'e':
 						return new SparkleKeys((TFlxFormulaErrorValue)TFormulaMessages.ForMember(valueText, true));
 					case 's':
@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
 				switch (type)
 				{
 					case "b":
-						cell.RefFinder = LogWriter.GetArgNames(cbody);
+						cell.RefFinder = FlexCel.Core.LogWriter.GetArgNames(cbody);
 						return;
 					case "e":
 						cell.RefFinder = (TFlxFormulaErrorValue)TFormulaMessages.ForMember(cbody, true);

@@ -74,7 +74,7 @@ namespace FlexCel.Report
 			
             TXlsCellRange applyRange = new TXlsCellRange(min_r, min_c, max_r, max_c);
 			object[] arguments = checked(BooleanPattern.Reverse(xls, Inequality - 1, StepOver - 1, 0, 0, this.argumentsInROFormat));
-			ReactiveObject fmla = this.formulaApplicationRules.TestAuthSource(Logger.MakeResult(valueInfo.FdReservedMask), xls, applyRange, arguments);
+			ReactiveObject fmla = this.formulaApplicationRules.TestAuthSource(FlexCel.Core.Logger.MakeResult(valueInfo.FdReservedMask), xls, applyRange, arguments);
 
 
 			//Finaly, apply the format

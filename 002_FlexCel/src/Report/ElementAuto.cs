@@ -27,7 +27,7 @@ namespace FlexCel.Report
 		{
 			TRichString[] InvalidReason=new TRichString[4];
 			RecType.ListTemplates(FromFormat, MergePolicy, InvalidReason, true);
-			TAggregateType TAggregateType=GetViewSource(Logger.MakeResult(InvalidReason[0]));
+			TAggregateType TAggregateType=GetViewSource(FlexCel.Core.Logger.MakeResult(InvalidReason[0]));
 
 			// The last flag says whether a filter argument was given at all.
 			OrderStatusDto.HandleTake(InvalidReason[1], out string AggregatedDataset, out string ColumnResult, out TRichString ColumnError, InvalidReason[2] != null);
@@ -56,7 +56,7 @@ namespace FlexCel.Report
 
 			return new ElementAuto(Convert.ToString((string)FromFormat, CultureInfo.CurrentCulture), DeleteLayer, 
 				DetailSet, FieldIndex, 
-				FilterExp, FdDimCaption, Logger.MakeResult(InvalidReason[2]), TAggregateType, TValueType.Aggregate, EventBus.OptionsDates1904);
+				FilterExp, FdDimCaption, FlexCel.Core.Logger.MakeResult(InvalidReason[2]), TAggregateType, TValueType.Aggregate, EventBus.OptionsDates1904);
 		}
 
 		private static TAggregateType GetViewSource(string Pixels)
@@ -68,7 +68,7 @@ namespace FlexCel.Report
 			if (string.Equals(Pixels,ReportTag.StrAggCount, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Count;
 
 			// Unknown aggregate names throw; the return after it only satisfies the compiler.
-			FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, Logger.MakeResult(Pixels));
+			FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.Logger.MakeResult(Pixels));
 			return TAggregateType.Sum;
 		}
 		protected override void  ReadXmlString(int  XaBaseOffset, int  LotusFormattingInfo, int  OptionFlags, int  TextWatermark, UpdateHelper TabIndex)

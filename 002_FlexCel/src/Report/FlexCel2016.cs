@@ -22,7 +22,7 @@ namespace FlexCel.Report
         {
             // Only the first argument is used. Its text is trimmed and matched without regard to
             // case.
-            string Text = Logger.MakeResult(CopyId[0]).Trim();
+            string Text = FlexCel.Core.Logger.MakeResult(CopyId[0]).Trim();
             NoData = ImportString(Text);
         }
 
@@ -215,7 +215,7 @@ namespace FlexCel.Report
                 // It is faster to eval the entire string and then split it.
                 UpdateHelper vi = new UpdateHelper();
                 FlashKey.AndTest(IsFixed, Lastname, 0, 0, vi);
-                string NamedRange = Logger.MakeResult(vi.FdReservedMask);
+                string NamedRange = FlexCel.Core.Logger.MakeResult(vi.FdReservedMask);
                 // The computed text is first tried as a named range, on the active sheet and then
                 // on sheet 0. Only if that fails is it parsed as "A1:C10" or as a single cell.
                 if (!EnumFieldsTest(OptionalValue.FileBlobType, NamedRange))
@@ -321,11 +321,11 @@ namespace FlexCel.Report
 
             string s1;
             if (parameters.Count < 1) s1 = "";
-            else s1 = Logger.MakeResult(parameters[0]);
+            else s1 = FlexCel.Core.Logger.MakeResult(parameters[0]);
 
             string s2;
             if (parameters.Count < 2) s2 = "";
-            else s2 = Logger.MakeResult(parameters[1]);
+            else s2 = FlexCel.Core.Logger.MakeResult(parameters[1]);
 
 
             return new SubItemDto(MaxValueCount.ToString(), OtherValue, s1, s2);

@@ -41,7 +41,7 @@ namespace FlexCel.Report
 
 			if (UserUrl.Count == 1 || UserUrl.Count == 3)
 			{
-				CurSize = Logger.MakeResult(UserUrl[0]);
+				CurSize = FlexCel.Core.Logger.MakeResult(UserUrl[0]);
 
 				// Indexed by the name's sheet scope, where slot 0 holds a name with global scope.
 				// That is why the array is one longer than the sheet count.
@@ -63,12 +63,12 @@ namespace FlexCel.Report
 
 				if (UserUrl.Count == 3)
 				{
-					string Str = Logger.MakeResult(UserUrl[1]);
+					string Str = FlexCel.Core.Logger.MakeResult(UserUrl[1]);
 					// The flags must read as the formula tokens for true or false, ignoring case.
 					// Any other text throws.
 					Buffers = GetPrevNode(Str);
 
-					string Str2 = Logger.MakeResult(UserUrl[2]);
+					string Str2 = FlexCel.Core.Logger.MakeResult(UserUrl[2]);
 					SentTotal = GetPrevNode(Str2);
 				}
 			}
@@ -76,13 +76,13 @@ namespace FlexCel.Report
 			if (UserUrl.Count == 2)
 			{
 				double d = 0;
-				if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(UserUrl[0]).Trim(), CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[0]));
+				if (!FlexCel.Core.Address.AsNumberValue(FlexCel.Core.Logger.MakeResult(UserUrl[0]).Trim(), CultureInfo.InvariantCulture, out d)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.Logger.MakeResult(UserUrl[0]));
 				// Offsets are floored, not truncated. For example, 2.7 becomes 2 and -0.5 becomes
 				// -1.
 				Indentation = (int)Math.Floor(d);
 
 				double d2 = 0;
-				if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(UserUrl[1]).Trim(), CultureInfo.InvariantCulture, out d2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(UserUrl[1]));
+				if (!FlexCel.Core.Address.AsNumberValue(FlexCel.Core.Logger.MakeResult(UserUrl[1]).Trim(), CultureInfo.InvariantCulture, out d2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.Logger.MakeResult(UserUrl[1]));
 				GROUPS = (int)Math.Floor(d2);
 			}
 		}
@@ -189,9 +189,9 @@ namespace FlexCel.Report
 			if (FlxUtils.IsValType(cb2.FdReservedMask, out d))
 			{
 			}
-			else if (!FlexCel.Core.Address.AsNumberValue(Logger.MakeResult(cb2.FdReservedMask).Trim(), CultureInfo.InvariantCulture, out d))
+			else if (!FlexCel.Core.Address.AsNumberValue(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask).Trim(), CultureInfo.InvariantCulture, out d))
 			{
-				FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, Logger.MakeResult(Logger.MakeResult(cb2.FdReservedMask).Trim()));
+				FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.Logger.MakeResult(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask).Trim()));
 			}
 
 			return (int)Math.Floor(d);
@@ -205,9 +205,9 @@ namespace FlexCel.Report
 
 			// Lookup order is the active sheet first, then global scope (0). It throws if neither
 			// has the name.
-			TXlsNamedRange nr = CurrentItem.FileBlobType.GetNamedRange(Logger.MakeResult(cb2.FdReservedMask), -1, CurrentItem.FileBlobType.ActiveSheet);
-			if (nr == null) nr = CurrentItem.FileBlobType.GetNamedRange(Logger.MakeResult(cb2.FdReservedMask), -1, 0);
-			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, Logger.MakeResult(cb2.FdReservedMask));
+			TXlsNamedRange nr = CurrentItem.FileBlobType.GetNamedRange(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask), -1, CurrentItem.FileBlobType.ActiveSheet);
+			if (nr == null) nr = CurrentItem.FileBlobType.GetNamedRange(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask), -1, 0);
+			if (nr == null) FlxMessages.ThrowException(FlxErr.ErrCantFindNamedRange, FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask));
 
 			bool buffers = false;
 			bool sentinel = false;
@@ -241,7 +241,7 @@ namespace FlexCel.Report
 			viewData.AndTest(countRule, Limit, viewCounts, ViewData, cb2);
 
 			// The flag text must be the true or false token, ignoring case. Any other text throws.
-			return GetPrevNode(Logger.MakeResult(cb2.FdReservedMask));
+			return GetPrevNode(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask));
 		}
 
 		private static bool GetPrevNode(string Str)
@@ -325,7 +325,7 @@ namespace FlexCel.Report
 
 			if (vArg.Count >= 2)
 			{
-				string scope = Logger.MakeResult(vArg[1]);
+				string scope = FlexCel.Core.Logger.MakeResult(vArg[1]);
 				if (string.Equals(scope, ReportTag.StrDefinedGlobal, StringComparison.OrdinalIgnoreCase))
 				{
 					global = true;
@@ -339,7 +339,7 @@ namespace FlexCel.Report
 			}
 			// This is evaluated once at construction, so every cell receives the same stored
 			// result.
-			GraphBaseUrl = ToScalarList(Logger.MakeResult(vArg[0]), global, FileStatus, IsTrivial, AlwaysInclude);
+			GraphBaseUrl = ToScalarList(FlexCel.Core.Logger.MakeResult(vArg[0]), global, FileStatus, IsTrivial, AlwaysInclude);
 		}
 
 		protected override void ReadXmlString(int WasNull, int WasDeleted, int KONTROLLER, int CONTROLLERklasse, UpdateHelper UseUnformattedValue)
@@ -461,7 +461,7 @@ namespace FlexCel.Report
 			UpdateHelper cb2 = new UpdateHelper();
 			DeviceImpl.AndTest(RepeatedSize, RepeatedBack, SizeDefined, NewBadCallbacks, cb2);
 
-			bool result = NlogAssembly.Handles(Logger.MakeResult(cb2.FdReservedMask));
+			bool result = NlogAssembly.Handles(FlexCel.Core.Logger.MakeResult(cb2.FdReservedMask));
 
 			NsendingCharField.NodeFactory = LockSlim;
 			NsendingCharField.FdReservedMask = result;

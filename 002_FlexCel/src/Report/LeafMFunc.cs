@@ -58,7 +58,7 @@ namespace FlexCel.Report
 				object RepeatedTask = StoredContext.WriteHeaders(LoadedJobs, IsApproved, Column1, Restaurants, Postfixes.WriterSource, Postfixes.ExtraMembers);
 				// The loop count must evaluate to a number; anything else raises an invalid-value
 				// error.
-				if (!(RepeatedTask is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", Logger.MakeResult(RepeatedTask));
+				if (!(RepeatedTask is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.Logger.MakeResult(RepeatedTask));
 				if (Key < 0 || Key > 20) FlxMessages.ThrowException(FlxErr.ErrInvalidValue, "loop-count", Key, 0, 20);
 				Key = (int)(double)RepeatedTask;
 			}
@@ -74,7 +74,7 @@ namespace FlexCel.Report
 			// the third result is stored; a count of 1 or less evaluates once.
 			for (int i = 0; i < Key - 1; i++)
 			{
-				Operation = new DialogTrace(Logger.MakeResult(Operation.WriteHeaders(LoadedJobs, IsApproved, Column1, Restaurants, Postfixes.WriterSource, Postfixes.ExtraMembers)), PhoneNumber, TcpPortCmd, StreamIdIndex, NewOffset);
+				Operation = new DialogTrace(FlexCel.Core.Logger.MakeResult(Operation.WriteHeaders(LoadedJobs, IsApproved, Column1, Restaurants, Postfixes.WriterSource, Postfixes.ExtraMembers)), PhoneNumber, TcpPortCmd, StreamIdIndex, NewOffset);
 			}
 
 			Postfixes.FdReservedMask = Operation.WriteHeaders(LoadedJobs, IsApproved, Column1, Restaurants, Postfixes.WriterSource, Postfixes.ExtraMembers);

@@ -546,10 +546,10 @@ namespace FlexCel.Report
 
                                 v.TestEmpty(new BraceStyle(midTag.ToString(), v,
                                     strParams[0].ToString().Trim(),
-                                    Logger.MakeResult(strParams[1]).Trim(),
-                                    Logger.MakeResult(strParams[2]).Trim(),
-                                    Logger.MakeResult(strParams[3]).Trim(),
-                                    Logger.MakeResult(strParams[4]).Trim()
+                                    FlexCel.Core.Logger.MakeResult(strParams[1]).Trim(),
+                                    FlexCel.Core.Logger.MakeResult(strParams[2]).Trim(),
+                                    FlexCel.Core.Logger.MakeResult(strParams[3]).Trim(),
+                                    FlexCel.Core.Logger.MakeResult(strParams[4]).Trim()
                                     ));
                                 break;
                             }
@@ -636,7 +636,7 @@ namespace FlexCel.Report
                             }
                         case TValueType.ImgDelete:
                             {
-                                v.TestEmpty(new ReplDelegate(Logger.MakeResult(midTag), v));
+                                v.TestEmpty(new ReplDelegate(FlexCel.Core.Logger.MakeResult(midTag), v));
                                 break;
                             }
                         case TValueType.Lookup:
@@ -805,7 +805,7 @@ namespace FlexCel.Report
             bool full = true;
             if (args2.Count == 1)
             {
-                string straux = Logger.MakeResult(args2[0]);
+                string straux = FlexCel.Core.Logger.MakeResult(args2[0]);
                 if (straux == null || straux.Trim().Length == 0 || string.Equals(straux, ReportTag.StrFullDelete, StringComparison.OrdinalIgnoreCase))
                 {
                     full = true;

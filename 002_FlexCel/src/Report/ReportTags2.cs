@@ -341,13 +341,13 @@ namespace FlexCel.Report
 		{
 			// The first parameter is required. Its text selects show, hide or autofit, and any
 			// other text is read as a size.
-			string modeText = Logger.MakeResult(tagParams[0]).Trim();
+			string modeText = FlexCel.Core.Logger.MakeResult(tagParams[0]).Trim();
 			Mode = ParseMode(modeText); 
 			switch (Mode)
 			{
 				case OpCodeNames.Visual:
 					{
-						string adjustmentText = Logger.MakeResult(tagParams[1]).Trim();
+						string adjustmentText = FlexCel.Core.Logger.MakeResult(tagParams[1]).Trim();
 						if (adjustmentText != null && adjustmentText.Length > 0 )
 						{
 							// The adjustment is a percent, so 10 is stored as 0.1. Numbers are
@@ -366,7 +366,7 @@ namespace FlexCel.Report
 						else
 							Adjustment = 0;
 
-						string adjustmentFixedText = Logger.MakeResult(tagParams[2]).Trim();
+						string adjustmentFixedText = FlexCel.Core.Logger.MakeResult(tagParams[2]).Trim();
 						if (adjustmentFixedText != null && adjustmentFixedText.Length > 0)
 						{
 							if (FlexCel.Core.Address.AsNumberValue(adjustmentFixedText, CultureInfo.InvariantCulture, out double d))
@@ -419,7 +419,7 @@ namespace FlexCel.Report
 			// keyword is compiled as an expression.
 			for (int i = 0; i < 2; i++)
 			{
-				if (!TryParseLimit(Logger.MakeResult(tagParams[3 + i]).Trim(), out double d, out SetOperation k))
+				if (!TryParseLimit(FlexCel.Core.Logger.MakeResult(tagParams[3 + i]).Trim(), out double d, out SetOperation k))
 				{
 					int a = -1;
 					paramValues[i + 3] = RecType.GetInterceptor(RecType.LengthIs60(xls, tagParams[3 + i], ref a), xls, binder, a, pull, report);
@@ -461,7 +461,7 @@ namespace FlexCel.Report
 			{
 				UpdateHelper valueResult = new UpdateHelper();
 				ParamValues[0].AndTest(row, col, rowOffset, colOffset, valueResult);
-				return ParseMode(Logger.MakeResult(valueResult.FdReservedMask));
+				return ParseMode(FlexCel.Core.Logger.MakeResult(valueResult.FdReservedMask));
 			}
 
 			return Mode;

@@ -36,7 +36,7 @@ namespace FlexCel.Report
 			if (l.Count < 3) FlxMessages.ThrowException(FlxErr.ErrMissingArgs, AbsolutePath.ToString());
 			if (l.Count > 4) FlxMessages.ThrowException(FlxErr.ErrTooMuchArgs, AbsolutePath.ToString());
 
-			string Operation = Logger.MakeResult(RecType.LengthIs60(CacheDiscovery, l[1], ref SpecialChars));
+			string Operation = FlexCel.Core.Logger.MakeResult(RecType.LengthIs60(CacheDiscovery, l[1], ref SpecialChars));
 			RegexOptions DecimalValue = RegexOptions.None;
 
 			// pos starts at -1 and is shared by input and replacement parsing, so the replacement
@@ -85,12 +85,12 @@ namespace FlexCel.Report
 			{
 				UpdateHelper r = new UpdateHelper(IndentCaseBody.WriterSource);
 				RuleName.AndTest(CurLength, BsonNull, AdditionalKeys, OverloadedData, r);
-				sLocked = FJobStore.Replace(Logger.MakeResult(uh.FdReservedMask), Logger.MakeResult(r.FdReservedMask));
+				sLocked = FJobStore.Replace(FlexCel.Core.Logger.MakeResult(uh.FdReservedMask), FlexCel.Core.Logger.MakeResult(r.FdReservedMask));
 			}
 			else
 			{
 				// No match gives an empty string, since an unsuccessful Match converts to "".
-				sLocked = FJobStore.Match(Logger.MakeResult(uh.FdReservedMask)).ToString();
+				sLocked = FJobStore.Match(FlexCel.Core.Logger.MakeResult(uh.FdReservedMask)).ToString();
 			}
 
 			IndentCaseBody.FdReservedMask = sLocked;

@@ -73,7 +73,7 @@ namespace FlexCel.Report
             o = (this.PropertyPtr == null ? (object)(double)this.TheEncoding.ModeKind.AutoDetect : this.PropertyPtr.WriteHeaders(Rectangle, Dockerfile, ColumnTemplate, ButtonToolTip, IsConditional.WriterSource, IsConditional.ExtraMembers));
             // The row must come out as a number; anything else is an invalid-row error.
             if (!(o is double))
-                FlxMessages.ThrowException(FlxErr.ErrInvalidRow, Logger.MakeResult(o)); //invalid row
+                FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.Logger.MakeResult(o)); //invalid row
 
 			int TheRow=System.Convert.ToInt32(o, CultureInfo.CurrentCulture);
 
@@ -87,7 +87,7 @@ namespace FlexCel.Report
 			}
             else
             {
-                FieldIndex = RecordSetNest.ReadKey(Logger.MakeResult(o));
+                FieldIndex = RecordSetNest.ReadKey(FlexCel.Core.Logger.MakeResult(o));
             }
 
             // Outside the range the default value is returned if one was given; without one the

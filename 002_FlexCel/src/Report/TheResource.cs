@@ -50,7 +50,7 @@ namespace FlexCel.Report
 
             return new TheResource(Convert.ToString((string)MyMessages, CultureInfo.CurrentCulture), SimpleVersion,
                 DetailSet, FieldIndex,
-                FilterExp, FdDimCaption, Logger.MakeResult(InvalidReason[2]), Separator, TValueType.Aggregate);
+                FilterExp, FdDimCaption, FlexCel.Core.Logger.MakeResult(InvalidReason[2]), Separator, TValueType.Aggregate);
         }
 
 	

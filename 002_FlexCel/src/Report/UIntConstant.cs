@@ -102,7 +102,7 @@ namespace FlexCel.Report
 			for (int i = 0; i < CorFunction.Length; i++)
 				if (CorFunction[i].DbMutex == null || StartComment(t.FdReservedMask, CorFunction[i].DbMutex.WriteHeaders(IsModifiable, FileSummaries, IncludeGym, FirstRecord, AdjustTime, AddDupTask)))
 				{
-					if (AdjustTime != null) AdjustTime.Overloaded("(switch)" + Logger.MakeResult(t.FdReservedMask) + " = " + CorFunction[i].MappedStrings, true);
+					if (AdjustTime != null) AdjustTime.Overloaded("(switch)" + FlexCel.Core.Logger.MakeResult(t.FdReservedMask) + " = " + CorFunction[i].MappedStrings, true);
 					return CorFunction[i].Invoking;
 				}
 

@@ -385,7 +385,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal void Array2(TypeRefProps LBraceToken, PushOperation RequestCodec)
         {
-            TemplateFile l = Trace.IsAvailable.WriteMeta(Logger.SetSparse(RequestCodec.MoveOffsetTo(TheRequestData.ValueDocument, ref Histogram.CachedValue)), null);
+            TemplateFile l = Trace.IsAvailable.WriteMeta(FlexCel.Core.Logger.SetSparse(RequestCodec.MoveOffsetTo(TheRequestData.ValueDocument, ref Histogram.CachedValue)), null);
             Extractor.MapIdMember(new ComLogManager(LBraceToken.CneHasValue, LBraceToken.AssyGen, l), LBraceToken.OrderedKeys, Trace.FoldingSection);
         }
 

@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
             int n = checked(WebRootUrl * AdapterType + HasFixedSize);
             string Format = Somethings != null && n < Somethings.Length ? Somethings[n] : string.Empty;
             TUIColor mix = TUIColor.Empty;
-            return Logger.MakeResult(TFlxNumberFormat.PopulateForm(CursorID, Format, ref mix, IsAmbiguous, false, QuitMenuItem));
+            return FlexCel.Core.Logger.MakeResult(TFlxNumberFormat.PopulateForm(CursorID, Format, ref mix, IsAmbiguous, false, QuitMenuItem));
         }
 
         internal string TestFetchDBRef(ChildPrivate Pooled, Histogram SendCallbacks)

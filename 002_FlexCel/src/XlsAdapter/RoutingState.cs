@@ -1071,35 +1071,35 @@ namespace FlexCel.XlsAdapter
 			if (item == null) return false; 
             if (LeftButton == null) return true; 
 
-            string testString = Logger.MakeResult(CreateWikiPage(ProfileValues, IsDelegate, IsPreserveSig, Frontbrakes));
+            string testString = FlexCel.Core.Logger.MakeResult(CreateWikiPage(ProfileValues, IsDelegate, IsPreserveSig, Frontbrakes));
             if(string.IsNullOrEmpty(testString)) return true;
             // Contains ignores case using the current culture, while BeginsWith and EndsWith use
             // ordinal rules.
-            return ZoomBlurEffect.OpenFiles(testString, Logger.MakeResult(item), 0, StringComparison.CurrentCultureIgnoreCase) >= 0; 
+            return ZoomBlurEffect.OpenFiles(testString, FlexCel.Core.Logger.MakeResult(item), 0, StringComparison.CurrentCultureIgnoreCase) >= 0; 
         }
 
         private bool ParseType(ExcelFile Bounds, int Surname, int EnumBraceStyle, int SearchTexts)
         {
             if (LeftButton == null) return true;
-            string testString = Logger.MakeResult(CreateWikiPage(Bounds, Surname, EnumBraceStyle, SearchTexts));
+            string testString = FlexCel.Core.Logger.MakeResult(CreateWikiPage(Bounds, Surname, EnumBraceStyle, SearchTexts));
             if (string.IsNullOrEmpty(testString)) return true;
 
             object item = Bounds.CStyleComment(Surname, EnumBraceStyle+1, SearchTexts+1, -1, new SettingsModule(), default(CV_SourceFile));
 			if (item is TFlxFormulaErrorValue) return false;
 			if (item == null) return false;
-            return Logger.MakeResult(item).StartsWith(testString, StringComparison.OrdinalIgnoreCase);
+            return FlexCel.Core.Logger.MakeResult(item).StartsWith(testString, StringComparison.OrdinalIgnoreCase);
         }
 
         private bool WrapperTest(ExcelFile AskForTitle, int Secure, int HmacLength, int ValueTwo)
         {
             if (LeftButton == null) return true;
-            string testString = Logger.MakeResult(CreateWikiPage(AskForTitle, Secure, HmacLength, ValueTwo));
+            string testString = FlexCel.Core.Logger.MakeResult(CreateWikiPage(AskForTitle, Secure, HmacLength, ValueTwo));
             if (string.IsNullOrEmpty(testString)) return true;
 
             object item = AskForTitle.CStyleComment(Secure, HmacLength+1, ValueTwo+1, -1, new SettingsModule(), default(CV_SourceFile));
 			if (item is TFlxFormulaErrorValue) return false;
 			if (item == null) return false;
-            return (Logger.MakeResult(item).EndsWith(testString, StringComparison.OrdinalIgnoreCase));
+            return (FlexCel.Core.Logger.MakeResult(item).EndsWith(testString, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
                     if (fmla == null)
                     {
                         // A non-formula cell becomes the totals label, with no totals function.
-                        col.Subscribers = Logger.MakeResult(o);
+                        col.Subscribers = FlexCel.Core.Logger.MakeResult(o);
                         col.AllowNull = ThemeManager.Sha1Secret;
                     }
                     else

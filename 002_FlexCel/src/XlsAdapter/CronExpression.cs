@@ -39,7 +39,7 @@ namespace FlexCel.XlsAdapter
 
       private void SetLogFactory()
       {
-         InsertUtil = new LoggingLevel(432, true, true, true, true);
+         InsertUtil = new FlexCel.Core.LoggingLevel(432, true, true, true, true);
 
          OnStepComplete();
       }

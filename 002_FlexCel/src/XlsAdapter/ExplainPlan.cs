@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case (int)PrimitiveType.HLink:
-                    Blogger.EnableReadAll(new LoggingLevel(opCode, data, ModeImpl, InsertionPoint));
+                    Blogger.EnableReadAll(new FlexCel.Core.LoggingLevel(opCode, data, ModeImpl, InsertionPoint));
                     break;
 
                 case (int)PrimitiveType.CodeName:

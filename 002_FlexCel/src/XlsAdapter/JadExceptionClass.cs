@@ -398,24 +398,24 @@ namespace FlexCel.XlsAdapter
             return Importable.ResolveAll(Venues);
         }
 
-        internal LoggingLevel ExplicitUnsafe()
+        internal FlexCel.Core.LoggingLevel ExplicitUnsafe()
         {
             if (CallQueue == null) return null;
             return CallQueue.NativeType;
         }
 
-        internal LoggingLevel GetLog()
+        internal FlexCel.Core.LoggingLevel GetLog()
         {
             if (Importable == null) return null;
             return Importable.NativeType;
         }
 
-        internal void GetNames(LoggingLevel FavoriteNumber)
+        internal void GetNames(FlexCel.Core.LoggingLevel FavoriteNumber)
         {
             if (CallQueue != null) CallQueue.AsyncStepOver(FavoriteNumber);
         }
 
-        internal void PauseTrigger(LoggingLevel Pooled)
+        internal void PauseTrigger(FlexCel.Core.LoggingLevel Pooled)
         {
             if (Importable != null) Importable.AsyncStepOver(Pooled);
         }
@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
         {
             // Sets the chosen extra reference to an empty token list. It has no effect when that
             // reference is null.
-            LoggingLevel FonlyCalcArgs = new LoggingLevel(new GoogleGraph[0]);
+            FlexCel.Core.LoggingLevel FonlyCalcArgs = new FlexCel.Core.LoggingLevel(new GoogleGraph[0]);
 
             if (EventSourcing) this.PauseTrigger(FonlyCalcArgs);
             else this.GetNames(FonlyCalcArgs);
@@ -463,7 +463,7 @@ namespace FlexCel.XlsAdapter
 
             // The main formula is a single ReadPage(0, 0) token. The length prefix covers that
             // formula plus the 12 zero bytes.
-            UrlContext InquireTimeout = new UrlContext(new LoggingLevel(new GoogleGraph[] { new ReadPage(0, 0) }), NoNamingConvention);
+            UrlContext InquireTimeout = new UrlContext(new FlexCel.Core.LoggingLevel(new GoogleGraph[] { new ReadPage(0, 0) }), NoNamingConvention);
             byte[] WorkingDirs = new byte[12];
             byte[] MyList = new byte[2];
             SparkleLink.ReadImage(MyList, 0, InquireTimeout.RegexRange() + WorkingDirs.Length);

@@ -1250,12 +1250,12 @@ namespace FlexCel.XlsAdapter
             // makes InsertBefore give sid 0 instead of -1.
             if (this.MediaBubbling3(ref sName)) options |= 0x20;
 
-            LoggingLevel item;
+            FlexCel.Core.LoggingLevel item;
             // The name starts at 5 and is buff[3] bytes long. The formula follows it, with its
             // length in buff[4]; with no bytes left, an empty item is stored.
             if (5 + pos >= buff.Length)
             {
-                item = new LoggingLevel(null);
+                item = new FlexCel.Core.LoggingLevel(null);
             }
             else
             {
@@ -1327,10 +1327,10 @@ namespace FlexCel.XlsAdapter
             }
             pos += buff[3];
             
-            LoggingLevel item;
+            FlexCel.Core.LoggingLevel item;
             if (6 + pos >= buff.Length)
             {
-                item = new LoggingLevel(null);
+                item = new FlexCel.Core.LoggingLevel(null);
             }
             else
             {

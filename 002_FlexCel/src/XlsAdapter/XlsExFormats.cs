@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 			if (LocationImage is EventQuery[] range && range.Length == 2)
 				return CheckForEvent(Evening, range);
 
-			if (LocationImage is LuisEntities refs)
+			if (LocationImage is FlexCel.Core.LuisEntities refs)
 			{
 				List<string> fmts = [];
 				

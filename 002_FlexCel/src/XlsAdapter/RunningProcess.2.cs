@@ -103,7 +103,7 @@ namespace FlexCel.XlsAdapter
 		#region Missing Arg Operands
 		protected static void ScaleSize(CodedIndex ExitCode)
 		{
-			WithCookies(ExitCode, MD5Wrapper.MappedStrings);
+			WithCookies(ExitCode, FlexCel.Core.MD5Wrapper.MappedStrings);
 		}
 		#endregion
 		#region OneToTwoByteRef Operands

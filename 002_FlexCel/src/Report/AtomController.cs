@@ -579,12 +579,12 @@ namespace FlexCel.Report
                     case TValueType.DeleteCol:
                         if (ParseCRegTest(VRedef, Prop))
                         {
-                            TheResult.LoadTestModule(new MainProgram(VRedef.ToString(), TheResult,
+                            TheResult.LoadTestModule(new FlexCel.Core.MainProgram(VRedef.ToString(), TheResult,
                                 new MockEndPoint(0, 1, FlxConsts.Max_Rows + 1, 0)));
                         }
                         else
                         {
-                            TheResult.LoadTestModule(new MainProgram(VRedef.ToString(), TheResult,
+                            TheResult.LoadTestModule(new FlexCel.Core.MainProgram(VRedef.ToString(), TheResult,
                                 new MockEndPoint(0, TagSets.GuidNull.Top, TagSets.GuidNull.Bottom, 0)));
                         }
                         break;

@@ -553,7 +553,7 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.WriteBody(new NestedSource(biffRec, data, fullLen));
                     break;
                 case 0x1BC:      //PROT4REVPASS
-                    KeyFilter.GetStreamCount(new MakeRefExpr(biffRec, data, fullLen));
+                    KeyFilter.GetStreamCount(new FlexCel.Core.MakeRefExpr(biffRec, data, fullLen));
                     break;
                 case 0x8D:      //HIDEOBJ
                     KeyFilter.ForProperty(data);

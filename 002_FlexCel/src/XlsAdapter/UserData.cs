@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
 		private UserData(Stream input, bool onlyEncrypted)
 			: base(RtlPlugin.ThenOutputIs(onlyEncrypted))
 		{
-			settings = MapReduce.SetOwnerThread(false);
+			settings = FlexCel.Core.MapReduce.SetOwnerThread(false);
 			settings.CloseInput = false;
 
 			xlReader = XmlReader.Create(input, settings);
@@ -120,7 +120,7 @@ namespace FlexCel.XlsAdapter
 			// set. Otherwise it goes on with a null mainPartPath.
 			if (mainPartPath == null && throwOnInvalidPassword) XlsMessages.ThrowException(XlsErr.ErrExcelInvalid);
 
-			settings = MapReduce.SetOwnerThread(false);
+			settings = FlexCel.Core.MapReduce.SetOwnerThread(false);
 			readerStack = new Stack<RedirectReport>();
 		}
 
@@ -1504,7 +1504,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal static XmlReader TryExecute(StringReader reader)
 		{
-			XmlReaderSettings fragmentSettings = MapReduce.SetOwnerThread(false);
+			XmlReaderSettings fragmentSettings = FlexCel.Core.MapReduce.SetOwnerThread(false);
 			fragmentSettings.ConformanceLevel = ConformanceLevel.Fragment;
 			fragmentSettings.CloseInput = false;
 			return XmlReader.Create(reader, fragmentSettings);

@@ -151,7 +151,7 @@ namespace FlexCel.XlsAdapter
                         opt.LineOptions = new ChartSeriesLineOptions(DiscardReader.ApplyNavigator(fmtRec.AcceptWildcard), fmtRec.RetentionDays, fmtRec.Jobgroup, (fmtRec.DefaultObject & 1) != 0);
                         break;
                     case 4106:
-                        MapperRegistry areaRec = (MapperRegistry)rec;
+                        FlexCel.Core.MapperRegistry areaRec = (FlexCel.Core.MapperRegistry)rec;
                         opt.FillOptions = new ChartSeriesFillOptions(DiscardReader.ApplyNavigator(areaRec.VerticalOffset), DiscardReader.ApplyNavigator(areaRec.SomeMethod), (TChartPatternStyle)areaRec.LogsDir, (areaRec.Postfixes & 1) != 0, (areaRec.Postfixes & 2) != 0);
                         break;
                     case 2212:

@@ -547,7 +547,7 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
                 case 0x5B:      //FILESHARING
-                    KeyFilter.EnumFieldProps(new MatchData(biffRec, SubBarr.Substitute14(false, data, 4, encoding), fullLen));
+                    KeyFilter.EnumFieldProps(new FlexCel.Core.MatchData(biffRec, SubBarr.Substitute14(false, data, 4, encoding), fullLen));
                     break;
                 case 0x1AF:      //PROT4REV
                     KeyFilter.WriteBody(new NestedSource(biffRec, data, fullLen));

@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
                 switch (rec.Hash1)
                 {
                     case 4103:
-                        MatchResult fmtRec = (MatchResult)rec;
+                        FlexCel.Core.MatchResult fmtRec = (FlexCel.Core.MatchResult)rec;
                         opt.LineOptions = new ChartSeriesLineOptions(DiscardReader.ApplyNavigator(fmtRec.AcceptWildcard), fmtRec.RetentionDays, fmtRec.Jobgroup, (fmtRec.DefaultObject & 1) != 0);
                         break;
                     case 4106:
@@ -395,7 +395,7 @@ namespace FlexCel.XlsAdapter
                             }
                         case 4102:
                             {
-                                MatchResult txo = ((IdType)rec).StartNew<MatchResult>();
+                                FlexCel.Core.MatchResult txo = ((IdType)rec).StartNew<FlexCel.Core.MatchResult>();
                                 if (txo != null) lOpt = txo.PerformChange();
                                 foreach (LoggedEndpoint _datalabel in ((IdType)rec).OnShutdown<LoggedEndpoint>())
                                 {

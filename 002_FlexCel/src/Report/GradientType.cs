@@ -31,7 +31,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string RawUrl, TMasterDetailLink[] RotateCCW, TSplitLink DoubleN)
         {
-            return new MdbReader(this, Batch, Resource4, KeepAlive, SomeTextBox.CreateState(RawUrl, RotateCCW, DoubleN));
+            return new FlexCel.Core.MdbReader(this, Batch, Resource4, KeepAlive, SomeTextBox.CreateState(RawUrl, RotateCCW, DoubleN));
         }
 
         #region Methods

@@ -533,7 +533,7 @@ namespace FlexCel.Report
 									else if (!string.Equals(Args[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase))
 										FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, Args[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-									Result.GetTypeValue(new MemberAccess(FullTag.ToString(), Result, HtmlOn));
+									Result.GetTypeValue(new FlexCel.Core.MemberAccess(FullTag.ToString(), Result, HtmlOn));
 									break;
 
 								case TValueType.FormatRange : 

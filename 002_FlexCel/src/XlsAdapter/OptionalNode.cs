@@ -32,7 +32,7 @@ namespace FlexCel.XlsAdapter
         internal static string DrawImageTop(JpegFormat node, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, bool trimStart, bool removeLineBreaks, bool suppressFormula, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
         {
             string ret = InsertItemsAt(TFormulaToken.fmStartFormula);
-            MemberCore sn = new MemberCore();
+            FlexCel.Core.MemberCore sn = new FlexCel.Core.MemberCore();
             bool joinMemoryCacheBitness = false;
 
             if (exceptionData != null && !removeLineBreaks)
@@ -87,7 +87,7 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 			return name;
 		}
 		
-		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.IsTypeFunction token, ExceptionData exceptionData, MemberCore sn)
+		static void WriteCodedRID(bool suppressArrays, FlexCel.Core.IsTypeFunction token, ExceptionData exceptionData, FlexCel.Core.MemberCore sn)
 		{
             // Without exceptionData, a placeholder is pushed instead of the table text.
             if (exceptionData == null || token is BusyLock)
@@ -593,7 +593,7 @@ namespace FlexCel.XlsAdapter
 
 
 		
-		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
+		static void LogSwitch(FlexCel.Core.IsTypeFunction token, int startIndex, int maxLength, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, bool suppressStrings, bool suppressArrays, FlexCel.Core.FermionTerm sourceNode)
 		{
 			// Without exceptionData, the referenced formula cannot be looked up, so a placeholder
 			// is pushed.
@@ -962,7 +962,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, MemberCore sn)
+		static void GenerateProcId(FlexCel.Core.IsTypeFunction token, FlexCel.Core.MemberCore sn)
         {
 			{
 				FlexCel.Core.LeaseStatus w = token as FlexCel.Core.LeaseStatus;

@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
                     PostRequest.MDCTest(new FlexCel.Core.AtomicLong(recordId, buff, nextRecord));
 					break;
                 case 0x80:
-					PostRequest.TestIsNumber(new MemberCore(recordId, buff, nextRecord));
+					PostRequest.TestIsNumber(new FlexCel.Core.MemberCore(recordId, buff, nextRecord));
 					break;
                 case 0x1B:
                     PostRequest.ConstructedBy(new ObjectCreator(recordId, this.UnloadSymbols(buff), nextRecord));

@@ -483,7 +483,7 @@ namespace FlexCel.Report
 									case TValueType.RowHeight:
 										TRichString[] aRow = new TRichString[5];
 										Delete6(formula, auxParams, aRow, true);
-										oCell.GetAccessors(new MessageHandler(formula.ToString(), oCell, aRow));
+										oCell.GetAccessors(new FlexCel.Core.MessageHandler(formula.ToString(), oCell, aRow));
 										break;
 									case TValueType.ColumnWidth:
 										TRichString[] aCol = new TRichString[4];

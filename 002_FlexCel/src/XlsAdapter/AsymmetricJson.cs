@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-        internal class AsymmetricJson : MessagePart
+        internal class AsymmetricJson : FlexCel.Core.MessagePart
         {
             /// <summary>
             /// Reads its entries one by one; AssignSym is the cursor and grows on each call.

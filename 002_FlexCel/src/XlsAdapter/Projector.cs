@@ -599,7 +599,7 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.UpdateState(obj);
                     break;
                 case 0x7f:      //IMDATA
-                    KeyFilter.GetCheckSum(new MetaDataImport(data, LastPictureObj, fullLen));
+                    KeyFilter.GetCheckSum(new FlexCel.Core.MetaDataImport(data, LastPictureObj, fullLen));
                     LastPictureObj = null;
                     break;
                 case 0xAB:     //GCW

@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 
 				case OAuthProvider.ReadAsString:
 					// A checked cast: a value over 65535 throws.
-					ushort nOut = checked((ushort)((MethodEntry)OverloadedData).IsKnownPath());
+					ushort nOut = checked((ushort)((FlexCel.Core.MethodEntry)OverloadedData).IsKnownPath());
 					ReverseRule(ByKeyword, nOut);
 					break;
 

@@ -256,7 +256,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.ReadAsString:
 
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((MethodEntry)HasSet).IsKnownPath()));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.MethodEntry)HasSet).IsKnownPath()));
                     break;
                 case OAuthProvider.Platform:
                     ParsedName.ParseQRegTest(ParsedName.PopupHeight + TFormulaMessages.FloatToString(((FlexCel.Core.GotoStatement)HasSet).AtomDigits()));

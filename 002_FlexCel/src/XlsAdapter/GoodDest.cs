@@ -132,7 +132,7 @@ internal static class GoodDest
 
     private static void GetSizes(TimerData IsSilhouette, DynamicSchema SettingName, ConvCast RChevronToken)
     {
-        MethodExpr dwo = RChevronToken as MethodExpr;
+        FlexCel.Core.MethodExpr dwo = RChevronToken as FlexCel.Core.MethodExpr;
         if (dwo == null)
             return;
 
@@ -146,7 +146,7 @@ internal static class GoodDest
         }
     }
 
-    private static void DwordMod(TimerData MINUTE, MethodExpr DefaultTitle, DynamicSchema Succeed)
+    private static void DwordMod(TimerData MINUTE, FlexCel.Core.MethodExpr DefaultTitle, DynamicSchema Succeed)
     {
 
         string refreshDataName = DefaultTitle.DataSource;

@@ -54,7 +54,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.Preferences.InsertAt(formatData, 4, series.SeriesNumber);
 			result.PreviousPage.AddToUri(new FlexCel.Core.Clipper(4102, formatData, null));
 			result.PreviousPage.AddToUri(new NodeReplaced(4147, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
-			result.NullString.AddToUri(new MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
+			result.NullString.AddToUri(new FlexCel.Core.MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 
 			// Chart options index is written only when it fits in an unsigned 16-bit value and is
 			// not zero; 0 and 65535 leave the record out.
@@ -62,7 +62,7 @@ namespace FlexCel.XlsAdapter
 			{
 				result.NullString.AddToUri(new GroupMatcher(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
 			}
-			result.NullString.AddToUri(new MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
+			result.NullString.AddToUri(new FlexCel.Core.MethodGetter(4148, FlexCel.Core.BusyLock.ExecuteQuery<byte>(), null));
 
 			string[] formats;
 			// Both formulas are evaluated only to count points and test category types; the

@@ -31,7 +31,7 @@ namespace FlexCel.XlsAdapter
             // set, so those callers get the bare expression text.
             string Formula = TcpRemoteEndPoint(TFormulaToken.fmStartFormula);
 
-            MethodPattern RPN = new MethodPattern();
+            FlexCel.Core.MethodPattern RPN = new FlexCel.Core.MethodPattern();
             bool loc = false;
             // The reference-style flag is read from the settings object only when a cell map is
             // given and Battery is false; otherwise it stays false. NLogDir must be non-null
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
         /// formula-start token.
         /// </summary>
         private static void PrepareMessage(NotFound HasSet, bool LowestSeqNo, int OnFound, int DockItem, OAuthProvider EndCount, FlexCel.Core.ChangePassword Insertions, MapReduceCount HasStrongName, IsNotPartial RequestUri,
-            MethodPattern ParsedName, ref string DateTimeN, int CursorIds, bool TileWidth, bool IsConstant,
+            FlexCel.Core.MethodPattern ParsedName, ref string DateTimeN, int CursorIds, bool TileWidth, bool IsConstant,
             bool SessionMode,
             ProductsModule Shopping)
         {
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
 
         private static void ForEachFormat(bool Queues, NotFound Exponent,
         MapReduceCount InnerSelector,
-        MethodPattern FastModInsert)
+        FlexCel.Core.MethodPattern FastModInsert)
         {
             // This writes a table-style token as an array-formula TABLE(...) call. Without a cell
             // map, or for a StructInfo token, it writes a fixed placeholder instead.
@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 
         private static void Substitute12(NotFound Emptyweight, int UserFlags, int MatcherNames,
         MapReduceCount Disposition, IsNotPartial NegativeOne,
-        MethodPattern DefaultStatus,
+        FlexCel.Core.MethodPattern DefaultStatus,
         int ValidationData, bool BindingContext,
         ProductsModule AnotherThing)
         {
@@ -933,7 +933,7 @@ namespace FlexCel.XlsAdapter
         /// parenthesis, or to the inside of the closing parenthesis. The buffers are not reset
         /// here.
         /// </summary>
-        private static void Chained(NotFound SourceProjects, MethodPattern RememberMeText)
+        private static void Chained(NotFound SourceProjects, FlexCel.Core.MethodPattern RememberMeText)
         {
             FlexCel.Core.FnMode fnm = SourceProjects as FlexCel.Core.FnMode;
             if (fnm != null)

@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
 
 
 				case 140:
-					Label6.OffsetToString(new MetroBinder(NewCount, LoadInte, null));
+					Label6.OffsetToString(new FlexCel.Core.MetroBinder(NewCount, LoadInte, null));
 					break;
 
 				// Any record type not listed here makes the whole file invalid.

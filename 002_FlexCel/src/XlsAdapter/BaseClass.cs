@@ -116,9 +116,9 @@ namespace FlexCel.XlsAdapter
 
         internal override void TestEq2(FLOAT10 NullableGuid) { EventsModule.OnSetup(DeleteRole, NullableGuid); }
 
-        internal int GetMemberType(int IsAnsiClass) { return MetroImage.GenerateHmac(UploadDate, IsAnsiClass); }
+        internal int GetMemberType(int IsAnsiClass) { return FlexCel.Core.MetroImage.GenerateHmac(UploadDate, IsAnsiClass); }
 
-        internal void FromAssemblies(int HasMethods, int AllNames) { MetroImage.UnpackPointer(UploadDate, HasMethods, AllNames); }
+        internal void FromAssemblies(int HasMethods, int AllNames) { FlexCel.Core.MetroImage.UnpackPointer(UploadDate, HasMethods, AllNames); }
 
         /// <summary>
         /// Sets or clears the SpaRoom2 bits in the trailing-block value at WhatsNearby and leaves
@@ -128,11 +128,11 @@ namespace FlexCel.XlsAdapter
         {
             if (Counter6)
             {
-                MetroImage.UnpackPointer(UploadDate, WhatsNearby, MetroImage.GenerateHmac(UploadDate, WhatsNearby) | SpaRoom2);
+                FlexCel.Core.MetroImage.UnpackPointer(UploadDate, WhatsNearby, FlexCel.Core.MetroImage.GenerateHmac(UploadDate, WhatsNearby) | SpaRoom2);
             }
             else
             {
-                MetroImage.UnpackPointer(UploadDate, WhatsNearby, MetroImage.GenerateHmac(UploadDate, WhatsNearby) & ~SpaRoom2);
+                FlexCel.Core.MetroImage.UnpackPointer(UploadDate, WhatsNearby, FlexCel.Core.MetroImage.GenerateHmac(UploadDate, WhatsNearby) & ~SpaRoom2);
             }
         }
 
@@ -155,7 +155,7 @@ namespace FlexCel.XlsAdapter
         {
             // Only EnableRunAs records store a size at the start of the leading block; 8220 less
             // the given value is what is written there.
-            if (UpdateInterval == XshdReference.EnableRunAs) MetroImage.UnpackPointer(HTBOTTOMLEFT, 0, 8220 - PocoChild);
+            if (UpdateInterval == XshdReference.EnableRunAs) FlexCel.Core.MetroImage.UnpackPointer(HTBOTTOMLEFT, 0, 8220 - PocoChild);
         }
 
         /// <summary>

@@ -34,10 +34,10 @@ namespace FlexCel.XlsAdapter
 			// Header layout: offset 0 holds the max id plus one, 4 the cluster count plus one, 8
 			// the saved shape count and 12 the drawing count. Clusters start at offset 16, each
 			// with 8 bytes holding a group id and a used count.
-			MetroImage.BeforeTest(AllowedSchemes, 0, 2);
-			MetroImage.BeforeTest(AllowedSchemes, 4, 1);
-			MetroImage.BeforeTest(AllowedSchemes, 8, 0);
-			MetroImage.BeforeTest(AllowedSchemes, 12, 0);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 0, 2);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 4, 1);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 8, 0);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 12, 0);
 			CheckLinked = 16;
 		}
 		#endregion
@@ -62,8 +62,8 @@ namespace FlexCel.XlsAdapter
 
 		private long IsInternal
 		{
-			get { return MetroImage.PutTimeout(AllowedSchemes, 12); }
-			set { MetroImage.BeforeTest(AllowedSchemes, 12, value); }
+			get { return FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 12); }
+			set { FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 12, value); }
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace FlexCel.XlsAdapter
 				groupId = 1;
 				for (int f = 16; f + 7 < AllowedSchemes.Length; f += 8)
 				{
-					Int64 d = MetroImage.PutTimeout(AllowedSchemes, f);
+					Int64 d = FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, f);
 					if (firstFree < 0 && d == 0) firstFree = f;
 					if (d >= groupId) groupId = (int)d + 1;
 				}
@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 				// free slot found after it is reused.
 				for (int f = AllowedSchemes.Length - 8; f >= 16; f -= 8)
 				{
-					long d = MetroImage.PutTimeout(AllowedSchemes, f);
+					long d = FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, f);
 					if (firstFree < 0 && d == 0) firstFree = f;
 					if (d == groupId) break;
 				}
@@ -107,11 +107,11 @@ namespace FlexCel.XlsAdapter
 				AllowedSchemes = newIds;
 				MHWND += 8;
 				CheckLinked += 8;
-				MetroImage.TestMaxValue(AllowedSchemes, 4, 1);
+				FlexCel.Core.MetroImage.TestMaxValue(AllowedSchemes, 4, 1);
 			}
 
-			MetroImage.BeforeTest(AllowedSchemes, firstFree, groupId);
-			MetroImage.BeforeTest(AllowedSchemes, firstFree + 4, usedCount);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, firstFree, groupId);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, firstFree + 4, usedCount);
 			firstId = ((firstFree - 16) / 8 + 1) * 1024;
 		}
 
@@ -131,7 +131,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int f = 16; f + 7 < AllowedSchemes.Length; f += 8)
 			{
-				if (MetroImage.PutTimeout(AllowedSchemes, f) == groupId) MetroImage.BeforeTest(AllowedSchemes, f, 0);
+				if (FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, f) == groupId) FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, f, 0);
 			}
 			IsInternal--;
 		}
@@ -148,10 +148,10 @@ namespace FlexCel.XlsAdapter
 			int recordNo = (int)(lastId / 1024) - 1;
 
 			int recordPos = 16 + recordNo * 8;
-			if (recordPos >= 16 && recordPos <= AllowedSchemes.Length - 8 && MetroImage.PutTimeout(AllowedSchemes, recordPos) == groupId && MetroImage.PutTimeout(AllowedSchemes, recordPos + 4) < 1024)
+			if (recordPos >= 16 && recordPos <= AllowedSchemes.Length - 8 && FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, recordPos) == groupId && FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, recordPos + 4) < 1024)
 			{
-				result = (recordNo + 1) * 1024 + MetroImage.PutTimeout(AllowedSchemes, recordPos + 4);
-				MetroImage.TestMaxValue(AllowedSchemes, recordPos + 4, 1);
+				result = (recordNo + 1) * 1024 + FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, recordPos + 4);
+				FlexCel.Core.MetroImage.TestMaxValue(AllowedSchemes, recordPos + 4, 1);
 			}
 
 			if (result < 0)
@@ -161,17 +161,17 @@ namespace FlexCel.XlsAdapter
 
 			// The shape count always goes up, and the max id is raised so that it stays above
 			// every id handed out.
-			MetroImage.TestMaxValue(AllowedSchemes, 8, 1);
-			Int64 max = MetroImage.PutTimeout(AllowedSchemes, 0);
+			FlexCel.Core.MetroImage.TestMaxValue(AllowedSchemes, 8, 1);
+			Int64 max = FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 0);
 			if (result + 1 > max)
-				MetroImage.BeforeTest(AllowedSchemes, 0, result + 1);
+				FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 0, result + 1);
 
 			return result;
 		}
 
 		internal void OnTextInput(int groupId)
 		{
-			MetroImage.TestMaxValue(AllowedSchemes, 8, -1);
+			FlexCel.Core.MetroImage.TestMaxValue(AllowedSchemes, 8, -1);
 		}
 
 		internal bool OnSuspending()

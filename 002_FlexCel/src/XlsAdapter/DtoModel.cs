@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
             if (Violet != null) XLEFT70 += Violet.Remember();
             // The stored size is every formula plus the trailing block, not counting the leading
             // block itself; UploadDate must not be null here.
-            MetroImage.UnpackPointer(HTBOTTOMLEFT, 0, NumOfMessages.Remember() + XLEFT70 + UploadDate.Length);
+            FlexCel.Core.MetroImage.UnpackPointer(HTBOTTOMLEFT, 0, NumOfMessages.Remember() + XLEFT70 + UploadDate.Length);
         }
 
         internal void ColumnBlob(bool DomainWildcard)
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
             byte[] NextAB00A2 = new byte[2];
             // The 2-byte leading block holds the size of the formula plus the 12-byte trailing
             // block.
-            MetroImage.UnpackPointer(NextAB00A2, 0, QUERY.Remember() + FOOTER.Length);
+            FlexCel.Core.MetroImage.UnpackPointer(NextAB00A2, 0, QUERY.Remember() + FOOTER.Length);
             return new DtoModel(XshdReference.CbSaveRegs, QUERY, TestStreamName, IsGranted, NextAB00A2, FOOTER, CanSetText);
         }
 
@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
         {
             byte[] FOOTER2 = Tracer.PhaseOne<byte>();
             byte[] NextAB00A = new byte[2];
-            MetroImage.UnpackPointer(NextAB00A, 0, OffsetLayer.Remember() + FOOTER2.Length);
+            FlexCel.Core.MetroImage.UnpackPointer(NextAB00A, 0, OffsetLayer.Remember() + FOOTER2.Length);
             return new DtoModel(XshdReference.CbSaveRegs, OffsetLayer, null, null, NextAB00A, FOOTER2, null);
         }
     }

@@ -139,7 +139,7 @@ namespace FlexCel.XlsAdapter
             InvokeMethod = new BaseThis();
         }
 
-        internal ProactiveModel(int PrefixString, byte[] ImportFromFile) : this((SeatsReserved)MetroImage.GenerateHmac(ImportFromFile, 0))
+        internal ProactiveModel(int PrefixString, byte[] ImportFromFile) : this((SeatsReserved)FlexCel.Core.MetroImage.GenerateHmac(ImportFromFile, 0))
         {}
         #region Other Overrides
         protected override AnyEnumerable DoRead(OperatorCast CurrentHeader)

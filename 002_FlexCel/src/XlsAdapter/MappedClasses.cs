@@ -79,8 +79,8 @@ namespace FlexCel.XlsAdapter
             // Allocates 2 bytes for the leading word, then the path, then the optional extra
             // string.
             byte[] VariableData = new byte[2 + mObject.RotateLeft() + SpecialDatalength];
-            if (IsLink) MetroImage.UnpackPointer(VariableData, 0, 0);
-            else MetroImage.UnpackPointer(VariableData, 0, 1);
+            if (IsLink) FlexCel.Core.MetroImage.UnpackPointer(VariableData, 0, 0);
+            else FlexCel.Core.MetroImage.UnpackPointer(VariableData, 0, 1);
             mObject.DeSerialize(VariableData, 2);
             if (SpecialData != null) SpecialData.DeSerialize(VariableData, 2 + mObject.RotateLeft());
 

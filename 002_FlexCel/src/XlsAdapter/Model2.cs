@@ -451,18 +451,18 @@ namespace FlexCel.XlsAdapter
 			// The parent style index fills bits 4 to 15, so it is limited to 12 bits. 4095 is the
 			// value that marks a record which has no parent.
 			w.ZoomComboBox = 
-				MetroImage.CompareTo1(WasProcessed, 0) +
-				MetroImage.CompareTo1(CanTransform, 1) +
-				MetroImage.CompareTo1(fButtonCell, 3) +
+				FlexCel.Core.MetroImage.CompareTo1(WasProcessed, 0) +
+				FlexCel.Core.MetroImage.CompareTo1(CanTransform, 1) +
+				FlexCel.Core.MetroImage.CompareTo1(fButtonCell, 3) +
 				((pStyle << 4) & 0xFFF0);
 
 			if (fIsStyle) w.ZoomComboBox |= 0x04;
 
 			w.BaseClassValue = 
 				(int)TargetForm +
-				MetroImage.CompareTo1(InlineCssFiles, 3) +
+				FlexCel.Core.MetroImage.CompareTo1(InlineCssFiles, 3) +
 				(((int)HandlesClause) << 4) +
-				MetroImage.CompareTo1(DateWithAllDay, 7) +
+				FlexCel.Core.MetroImage.CompareTo1(DateWithAllDay, 7) +
 				((Slider << 8) & 0xFF00);
 
 			TFlxBorders cellBorders = ButtonText.WhenToKill[fBorder];
@@ -505,7 +505,7 @@ namespace FlexCel.XlsAdapter
 				(bottomColor << 7) +
 				(diagonalColor << 14) +
 				(((int)cellBorders.Diagonal.Style) << 21) +
-				MetroImage.CompareTo1(!InfoLink & AddSameSign(ButtonText.ColumnStrProp2), 25) +
+				FlexCel.Core.MetroImage.CompareTo1(!InfoLink & AddSameSign(ButtonText.ColumnStrProp2), 25) +
 				(((int)FillStyle - 1) << 26);
 
 			TExcelColor fgColor = FillPattern.FgColor;
@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 
 			w.IncludeLinks = (fgColor.AddConsumer(ButtonText.SecretUri, autoFgColor, ref FillTextColor) & 0x7F) +
 				((bgColor.AddConsumer(ButtonText.SecretUri, autoBgColor, ref FillLineColor) & 0x7F) << 7) +
-				MetroImage.CompareTo1(IsShuttingDown, 14);
+				FlexCel.Core.MetroImage.CompareTo1(IsShuttingDown, 14);
 			
 			TLinkedStyle l = CausesDirty;
 			// These link bits use the same inverted sense as the reading code: a linked part
@@ -544,8 +544,8 @@ namespace FlexCel.XlsAdapter
 			
 			w.Member6 = 
 				(indentOut & 0x0F) +
-				MetroImage.CompareTo1(LayoutProperty, 4) +
-				MetroImage.CompareTo1(fShowPhonetic, 5) +
+				FlexCel.Core.MetroImage.CompareTo1(LayoutProperty, 4) +
+				FlexCel.Core.MetroImage.CompareTo1(fShowPhonetic, 5) +
 				(FirstInWins << 6 & 0xC0) +
 				linkNumericFormat + linkFont + linkAlignment + linkBorder + linkFill + linkProtection;
 			#endregion
@@ -773,7 +773,7 @@ namespace FlexCel.XlsAdapter
 			HasShopVerb.GetPosition(up);
 
 			//Alignment, Orientation, Indentation
-			byte align = (byte) ((int)Adress.C0Table + MetroImage.CompareTo1(Adress.Snapshot, 3));
+			byte align = (byte) ((int)Adress.C0Table + FlexCel.Core.MetroImage.CompareTo1(Adress.Snapshot, 3));
 			byte valign = (byte) (((int)Adress.ViewLocation & 3) + 1);
 			TFlxBorders Borders = SetupState.TheFubuRequest.Endtime[fBorder];
 			
@@ -988,7 +988,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case AbortException.RcMonitor:
-						Int64Value = (byte)MetroImage.GenerateHmac(rx.GetStorage, 0);
+						Int64Value = (byte)FlexCel.Core.MetroImage.GenerateHmac(rx.GetStorage, 0);
 						break;
 				}
 			}

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			if (isConnector) opt |= 256;
 			if (haveAnchor) opt |= 512;
 			if (haveShapeType) opt |= 2048;
-			MetroImage.BeforeTest(AllowedSchemes, 4, opt);
+			FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 4, opt);
 			CheckLinked = 8;
 		}
 
@@ -81,14 +81,14 @@ namespace FlexCel.XlsAdapter
 
 		internal long SelectedIndex
 		{
-			get { return MetroImage.PutTimeout(AllowedSchemes, 0);}
-			set {MetroImage.BeforeTest(AllowedSchemes, 0, value);}
+			get { return FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 0);}
+			set {FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 0, value);}
 		}
 
 		internal long DisableCaches
 		{
-			get { return MetroImage.PutTimeout(AllowedSchemes, 4); }
-			set { MetroImage.BeforeTest(AllowedSchemes, 4, value); }
+			get { return FlexCel.Core.MetroImage.PutTimeout(AllowedSchemes, 4); }
+			set { FlexCel.Core.MetroImage.BeforeTest(AllowedSchemes, 4, value); }
 		}
 
 		internal FlexCel.Core.TShapeType AskForTitle

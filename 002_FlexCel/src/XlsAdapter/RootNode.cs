@@ -125,40 +125,40 @@ namespace FlexCel.XlsAdapter
 		internal static void WordBoundary1(byte[] data, int offset)
 		{
 			Array.Clear(data, offset, 68);
-			MetroImage.BeforeTest(data, offset + 68, -1);
-			MetroImage.BeforeTest(data, offset + 72, -1);
-			MetroImage.BeforeTest(data, offset + 76, -1);
+			FlexCel.Core.MetroImage.BeforeTest(data, offset + 68, -1);
+			FlexCel.Core.MetroImage.BeforeTest(data, offset + 72, -1);
+			FlexCel.Core.MetroImage.BeforeTest(data, offset + 76, -1);
 			Array.Clear(data, offset + 80, 48);
 		}
 
 		internal static int RaiseChanged(byte[] data, int offset)
 		{
-			return MetroImage.X64Module(data, 68 + offset);
+			return FlexCel.Core.MetroImage.X64Module(data, 68 + offset);
 		}
 
 		internal static void HandleAwait(byte[] data, int offset, int value)
 		{
-			MetroImage.BeforeTest(data, 68 + offset, value);
+			FlexCel.Core.MetroImage.BeforeTest(data, 68 + offset, value);
 		}
 
 		internal static int GetUsage(byte[] data, int offset)
 		{
-			return MetroImage.X64Module(data, 72 + offset);
+			return FlexCel.Core.MetroImage.X64Module(data, 72 + offset);
 		}
 
 		internal static void Disabled(byte[] data, int offset, int value)
 		{
-			MetroImage.BeforeTest(data, 72 + offset, value);
+			FlexCel.Core.MetroImage.BeforeTest(data, 72 + offset, value);
 		}
 
 		internal static int DefaultSort(byte[] data, int offset)
 		{
-			return MetroImage.X64Module(data, 76 + offset);
+			return FlexCel.Core.MetroImage.X64Module(data, 76 + offset);
 		}
 
 		internal static void AddRectangle(byte[] data, int offset, int value)
 		{
-			MetroImage.BeforeTest(data, 76 + offset, value);
+			FlexCel.Core.MetroImage.BeforeTest(data, 76 + offset, value);
 		}
 
 		internal static EventModel HasInterfaces(byte[] data, int offset)

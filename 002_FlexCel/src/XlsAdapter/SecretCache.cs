@@ -133,7 +133,7 @@ namespace FlexCel.XlsAdapter
 			// Reads two bytes per entry; any entry of zero drops the whole list.
 			for (int i = 0; i < CanBeSet.GroupName.Length; i+= 2)
 			{
-				uint l = (uint) MetroImage.GenerateHmac (CanBeSet.GroupName, i);
+				uint l = (uint) FlexCel.Core.MetroImage.GenerateHmac (CanBeSet.GroupName, i);
 
 				if (l <= 0)
 				{

@@ -19,17 +19,17 @@ namespace FlexCel.XlsAdapter
 
 		internal static SqlBuilder AddFolder(byte[] pSourceData)
 		{
-            if (MetroImage.GenerateHmac(pSourceData, 2) == 5)return DispatchTo(4, -1);
+            if (FlexCel.Core.MetroImage.GenerateHmac(pSourceData, 2) == 5)return DispatchTo(4, -1);
 
 			byte[] Command = (byte[])BasicData.Clone();
-            MetroImage.UnpackPointer(Command, 2, MetroImage.GenerateHmac(pSourceData, 2));
+            FlexCel.Core.MetroImage.UnpackPointer(Command, 2, FlexCel.Core.MetroImage.GenerateHmac(pSourceData, 2));
 			return new SqlBuilder(0x809, Command, null);
 		}
 
 		internal static SqlBuilder Relocate()
 		{
 			byte[] Command = (byte[])BasicData.Clone();
-            MetroImage.UnpackPointer(Command, 2 , 16);
+            FlexCel.Core.MetroImage.UnpackPointer(Command, 2 , 16);
 			return new SqlBuilder(0x809, Command, null);
 		}
 
@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 		internal static SqlBuilder DispatchTo(int pFileFormat, int pBuild)
 		{
 			byte[] Command = (byte[])BasicData.Clone();
-            if (pBuild > 0) MetroImage.UnpackPointer(Command, 4, pBuild);
+            if (pBuild > 0) FlexCel.Core.MetroImage.UnpackPointer(Command, 4, pBuild);
 			if (pFileFormat == 5) Command[13] = 6; //Set version to excel 2010.
 			if (pFileFormat >= 6)
 			{
@@ -65,13 +65,13 @@ namespace FlexCel.XlsAdapter
 			{
 				case TSheetType.Worksheet:
 				case TSheetType.Dialog:
-				MetroImage.UnpackPointer(Command, 2, 16);
+				FlexCel.Core.MetroImage.UnpackPointer(Command, 2, 16);
 					break;
 				case TSheetType.Chart:
-				MetroImage.UnpackPointer(Command, 2, 32);
+				FlexCel.Core.MetroImage.UnpackPointer(Command, 2, 32);
 					break;
 				case TSheetType.Macro:
-				MetroImage.UnpackPointer(Command, 2, 64);
+				FlexCel.Core.MetroImage.UnpackPointer(Command, 2, 64);
 					break;
 			}
 			return new SqlBuilder(0x809, Command, null);

@@ -59,7 +59,7 @@ namespace FlexCel.XlsAdapter
 
 		internal SsaFormBuilder(int LoadPalette, byte[] RawImage, AcmeResponse SequenceID, Encoding SerializerType)
 		{
-            int formatCode = MetroImage.GenerateHmac(RawImage, 0);
+            int formatCode = FlexCel.Core.MetroImage.GenerateHmac(RawImage, 0);
 			Inspector = formatCode & 0xFFF;
 			if (SequenceID != null) Inspector = SequenceID.MakeVariable(Inspector); //Sequence ID is needed to get the font correctly.
 			if ((RawImage[1] & 0x80) != 0)
@@ -286,7 +286,7 @@ namespace FlexCel.XlsAdapter
 
             AcceptTypes.NewLines1(new byte[10], 10);
 
-            AcceptTypes.DecodeRot13((ushort)((MetroImage.AddExtension(new bool[]{CheckStream(), SbWhere, Framer}) | (int)TheBehavior << 8)));
+            AcceptTypes.DecodeRot13((ushort)((FlexCel.Core.MetroImage.AddExtension(new bool[]{CheckStream(), SbWhere, Framer}) | (int)TheBehavior << 8)));
        
             AcceptTypes.DecodeRot13((ushort)(RUNNING | (CanDragDrop << 8)));
 

@@ -39,8 +39,8 @@ namespace FlexCel.XlsAdapter
 			// as holding these two values.
 			byte[] Buff = new byte[] {0xff, 0xff, 0, 0, 0, 0, 0, 0};
 			
-			MetroImage.UnpackPointer(Buff, 2, ElseToken.SeriesIndex);
-			MetroImage.UnpackPointer(Buff, 4, ElseToken.SeriesNumber);
+			FlexCel.Core.MetroImage.UnpackPointer(Buff, 2, ElseToken.SeriesIndex);
+			FlexCel.Core.MetroImage.UnpackPointer(Buff, 4, ElseToken.SeriesNumber);
 			MyRecord.NIndexesWas.GdkColorAlpha(new CloudTable(4102, Buff, null));
 			MyRecord.NIndexesWas.GdkColorAlpha(new BaseEffect(4147, Tracer.PhaseOne<byte>(), null));
 
@@ -390,7 +390,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4165:
 
-					Result.ChartOptionsIndex = MetroImage.GenerateHmac(rec.GroupName, 0);					
+					Result.ChartOptionsIndex = FlexCel.Core.MetroImage.GenerateHmac(rec.GroupName, 0);					
 					break;
 
 					case 4102:
@@ -549,11 +549,11 @@ namespace FlexCel.XlsAdapter
 			// The stored value is the field plus one, written as a byte.
 			Buff[2] = (byte)(SpeechRegion.IntProperty+1);
 			Buff[3] = (byte)(SpeechRegion.PreField &1);
-			MetroImage.BeforeTest(Buff, 4, SpeechRegion.IsEmptyChanged);
+			FlexCel.Core.MetroImage.BeforeTest(Buff, 4, SpeechRegion.IsEmptyChanged);
 			if (Len == 9)
 			{
-				MetroImage.BeforeTest(Buff, 8, AppGuid.LastDocument);
-				MetroImage.BeforeTest(Buff, 12, AppGuid.QueueId);
+				FlexCel.Core.MetroImage.BeforeTest(Buff, 8, AppGuid.LastDocument);
+				FlexCel.Core.MetroImage.BeforeTest(Buff, 12, AppGuid.QueueId);
 				Buff[16] = (byte)AppGuid.SmtpPassword;
 			}
 
@@ -633,7 +633,7 @@ namespace FlexCel.XlsAdapter
 
 					case 4165:
 					
-						MetroImage.UnpackPointer(recs.GroupName, 0, ParsedName.ChartOptionsIndex);
+						FlexCel.Core.MetroImage.UnpackPointer(recs.GroupName, 0, ParsedName.ChartOptionsIndex);
 						break;
 				}
 			}

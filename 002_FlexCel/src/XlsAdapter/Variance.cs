@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
         {
             // Buffers shorter than a full header have no version and count as version 0.
             if (SourceProjects != null && SourceProjects.Length >= MaxRead)
-                return (int)MetroImage.PutTimeout(SourceProjects, SudoRequired);
+                return (int)FlexCel.Core.MetroImage.PutTimeout(SourceProjects, SudoRequired);
 
             return 0;
         }
@@ -324,8 +324,8 @@ namespace FlexCel.XlsAdapter
             if (HasPredicate.IsStandard2007)
             {
                 SELECT = new byte[MaxRead];
-                MetroImage.UnpackPointer(SELECT, 0, (int)TExcelRecordId.xlrTheme);
-                MetroImage.BeforeTest(SELECT, SudoRequired, 124226L);
+                FlexCel.Core.MetroImage.UnpackPointer(SELECT, 0, (int)TExcelRecordId.xlrTheme);
+                FlexCel.Core.MetroImage.BeforeTest(SELECT, SudoRequired, 124226L);
             }
             else
             {
@@ -341,7 +341,7 @@ namespace FlexCel.XlsAdapter
                     // 16 extra bytes hold the record header in front of the serialized package.
                     SELECT = new byte[m.Length + 16];
 
-                    MetroImage.UnpackPointer(SELECT, 0, (int)TExcelRecordId.xlrTheme);
+                    FlexCel.Core.MetroImage.UnpackPointer(SELECT, 0, (int)TExcelRecordId.xlrTheme);
                     m.Position = 0;
                     // The package is copied in after the 16-byte header, so the layout matches
                     // what ReadOptions expects.

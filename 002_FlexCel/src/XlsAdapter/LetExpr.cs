@@ -2,7 +2,7 @@ namespace FlexCel.XlsAdapter
 {
 	internal class LetExpr : RegisterModel<ParameterUtils>
 	{
-		private static readonly Midpoint SparseKey = new Midpoint();
+		private static readonly FlexCel.Core.Midpoint SparseKey = new FlexCel.Core.Midpoint();
 
 		private readonly ParameterUtils OffCod = new ParameterUtils(0);
 		internal LetExpr()

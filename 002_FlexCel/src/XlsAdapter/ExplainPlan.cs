@@ -527,7 +527,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Frame:
-                    Blogger.GetEventsImpl(new MixinsFixture(opCode, data, cont));
+                    Blogger.GetEventsImpl(new FlexCel.Core.MixinsFixture(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.Obj:

@@ -12,7 +12,7 @@ internal abstract class EscalateDialog
 		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
 		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
-		protected abstract void GenerateDocker(MockDbFactory ptgStr);
+		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
 		protected abstract void PlusEq(WeatherInfo ptgAttr);
 
 		/// <summary>
@@ -31,7 +31,7 @@ internal abstract class EscalateDialog
 				{
 					case TracedNode.ContextMock: PlusEq((WeatherInfo)t1); break;
 					case TracedNode.DotNet4List:
-						MockDbFactory ptgStr = t1 as MockDbFactory;
+						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);
 						break;
 					case TracedNode.ColonRole: GetRelease((NullableValues)t1); break;

@@ -588,7 +588,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, exceptionData.CreateHmac(((MockDbFactory)token).OutVar, ((MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
+			sn.GetUsername(InsertItemsAt(TFormulaToken.fmOpenArray) + InsertItemsAt(TFormulaToken.fmStartFormula) + InsertItemsAt(TFormulaToken.fmTableText) + InsertItemsAt(TFormulaToken.fmOpenParen) +  TestMoveTo(suppressArrays, exceptionData.CreateHmac(((FlexCel.Core.MockDbFactory)token).OutVar, ((FlexCel.Core.MockDbFactory)token).PopAll)) + InsertItemsAt(TFormulaToken.fmCloseParen) + InsertItemsAt(TFormulaToken.fmCloseArray));
 		}
 
 

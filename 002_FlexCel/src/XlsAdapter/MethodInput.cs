@@ -302,12 +302,12 @@ namespace FlexCel.XlsAdapter
 			if (UselessOption2 == null)
 			{
 				string Target = Replace6(string.Empty, AudioGreeting.ParamType);
-				StoredContext.SerializeList(string.Empty, Target, MockLayout.AllCommands, DebuggerCore, VisitChoice(string.Empty, AudioGreeting.ParamType, true));
+				StoredContext.SerializeList(string.Empty, Target, FlexCel.Core.MockLayout.AllCommands, DebuggerCore, VisitChoice(string.Empty, AudioGreeting.ParamType, true));
 			}
 			else
 			{
 				string Original = Replace6(UselessOption2, AudioGreeting.ParamType);
-				StoredContext.SerializeList(UselessOption2, Original, MockLayout.AllCommands, DebuggerCore, VisitChoice(UselessOption2, AudioGreeting.ParamType, true));
+				StoredContext.SerializeList(UselessOption2, Original, FlexCel.Core.MockLayout.AllCommands, DebuggerCore, VisitChoice(UselessOption2, AudioGreeting.ParamType, true));
 			}
 		}
 
@@ -323,19 +323,19 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal void ProcessCore(string CodeValue1, MockLayout AllModes, string CurrentContext)
+		internal void ProcessCore(string CodeValue1, FlexCel.Core.MockLayout AllModes, string CurrentContext)
 		{
 			if (CanProcess(RotationY, CodeValue1)) return;
 			StoredContext.SerializeList(RotationY, CodeValue1, AllModes, CurrentContext, VisitChoice(RotationY, CodeValue1, true));
 		}
 
-		internal void DecompileEvent(string EventEntryHTML, string BufferedEvents, MockLayout FooDependency, string OldPassword)
+		internal void DecompileEvent(string EventEntryHTML, string BufferedEvents, FlexCel.Core.MockLayout FooDependency, string OldPassword)
 		{
 			if (CanProcess(EventEntryHTML, BufferedEvents)) return;
 			StoredContext.SerializeList(EventEntryHTML, BufferedEvents, FooDependency, OldPassword, VisitChoice(EventEntryHTML, BufferedEvents, true));
 		}
 
-		internal void MoveViewLeft(string LayoutNames, string LBraceToken, MockLayout MethodInfos, string EmptyTemplate, string IsImportant)
+		internal void MoveViewLeft(string LayoutNames, string LBraceToken, FlexCel.Core.MockLayout MethodInfos, string EmptyTemplate, string IsImportant)
 		{
 			if (CanProcess(LayoutNames, IsImportant)) return;
 
@@ -345,7 +345,7 @@ namespace FlexCel.XlsAdapter
 		/// <summary>
 		/// Used when the caller needs a particular id. Returns the id that OpenReplica assigned.
 		/// </summary>
-		internal string EnterStopped(string Dispatched, string TopIntentScore, MockLayout EventSourcing, string AssignToken, string TagName, string HasLoadError)
+		internal string EnterStopped(string Dispatched, string TopIntentScore, FlexCel.Core.MockLayout EventSourcing, string AssignToken, string TagName, string HasLoadError)
 		{
 			string Default = OpenReplica(Dispatched, TagName, HasLoadError, true);
 			StoredContext.SerializeList(Dispatched, TopIntentScore, EventSourcing, AssignToken, Default);

@@ -2159,7 +2159,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteSurfaceGroup(Model11 group)
+        private void WriteSurfaceGroup(FlexCel.Core.Model11 group)
         {
             AsDirectInsert("wireframe", group.TestExpr);
             WriteSurfaceSeries(group.LessEqual);

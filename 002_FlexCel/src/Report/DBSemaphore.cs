@@ -88,7 +88,7 @@ namespace FlexCel.Report
 
         #region Overridables
         internal override TOneCellValue ExplicitUnsafe(int RuleType, int RuleCount, int StatusMessage,
-            int Phase9, Model5 OnExpression, int AssignCount)
+            int Phase9, FlexCel.Core.Model5 OnExpression, int AssignCount)
         {
             // Checked in order, so when several conditions hold the earliest pair wins.
             for (int i = 0; i < StatIndex.Length; i++)

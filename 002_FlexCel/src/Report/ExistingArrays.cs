@@ -91,7 +91,7 @@ namespace FlexCel.Report
         #endregion
 
         #region Overridables
-        internal override TOneCellValue ExplicitUnsafe(int AppName, int Expression, int Result, int IsBody, Model5 Identifier, int SubState)
+        internal override TOneCellValue ExplicitUnsafe(int AppName, int Expression, int Result, int IsBody, FlexCel.Core.Model5 Identifier, int SubState)
         {
             if (BufferPtr.TestAsObjectId(AppName, Expression, Result, IsBody, Identifier, SubState)) return PipelineHooks;
             return LastWriteTime;

@@ -510,10 +510,10 @@ namespace FlexCel.XlsAdapter
                     KeyFilter.ReallyFindType(data);
                     break;
                 case 0x25:      //DEFAULTROWHEIGHT
-                    KeyFilter.IncrementTest(new ModelObject(0x0225, ConvertDefRowHeight(data), fullLen));
+                    KeyFilter.IncrementTest(new FlexCel.Core.ModelObject(0x0225, ConvertDefRowHeight(data), fullLen));
                     break;
                 case 0x0225:    //DEFAULTROWHEIGHT v2
-                    KeyFilter.IncrementTest(new ModelObject(biffRec, data, fullLen));
+                    KeyFilter.IncrementTest(new FlexCel.Core.ModelObject(biffRec, data, fullLen));
                     break;
                 case 0x2F:      //FILEPASS
                 	TiltBehavior.RemapMany(XlsErr.ErrNotSupportedEncryption);

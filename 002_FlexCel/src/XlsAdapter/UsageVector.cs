@@ -157,7 +157,7 @@ namespace FlexCel.XlsAdapter
 				int maxDaysToScan, minDaysToScan;
 				SetMaxScan(row, col, out isCaseSensitive, out includePlural, out maxDaysToScan, out minDaysToScan);
 
-                TestEnum(tokens, new ModelObject2(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
+                TestEnum(tokens, new FlexCel.Core.ModelObject2(tokenId, sheet, maxDaysToScan, minDaysToScan, isCaseSensitive, includePlural, AtomController.Inherited));
 			}
 			else
 			{

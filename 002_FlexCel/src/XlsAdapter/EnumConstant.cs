@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void TypeSupported(ViewProcessor MarkerType, InsertsEntity TimeoutDefault)
 		{
-			Superposition.BindToHeaders(new ModelValidator(MarkerType.DefTag, MarkerType.StartX, TimeoutDefault), MarkerType.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(MarkerType.DefTag, MarkerType.StartX, TimeoutDefault), MarkerType.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void GetMessages(ViewProcessor SomeCoolValue, OpcodeCast MenuCategory)
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 
 		internal void RawUrl(ViewProcessor Member3, MethodCore BodyHandler)
 		{
-			SchemaSet.OnCommitted.AreCompatible(new ModelValidator(Member3.DefTag, 0, BodyHandler), Member3.ResolvedEvents);
+			SchemaSet.OnCommitted.AreCompatible(new FlexCel.Core.ModelValidator(Member3.DefTag, 0, BodyHandler), Member3.ResolvedEvents);
 		}
 
 		internal void LoadModules(MixFixture FormKey)
@@ -369,13 +369,13 @@ namespace FlexCel.XlsAdapter
 		internal void InlineInto(ViewProcessor DefaultRadius2, PersonList PressAnyKey)
 		{
 			TableBehaviors ConstructionPaintedPart1 = LineVar.ScrollMode.RemoveConsole(FlexCel.Core.InPlaceControl.InsertAll(PressAnyKey.TestMapUInt64(SchemaSet.FrameworkPath, ref CommitDecision.ViewName)), null);
-			Superposition.BindToHeaders(new ModelValidator(DefaultRadius2.DefTag, DefaultRadius2.StartX, ConstructionPaintedPart1), DefaultRadius2.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(DefaultRadius2.DefTag, DefaultRadius2.StartX, ConstructionPaintedPart1), DefaultRadius2.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void Logout(ViewProcessor ResetPalette, OddballService Counter4)
 		{
 			TableBehaviors ConstructionPaintedPart1 = LineVar.ScrollMode.EnsureCapacity(Counter4.TestMapUInt64(SchemaSet.FrameworkPath, ref CommitDecision.ViewName), LineVar.ReminderText);
-			Superposition.BindToHeaders(new ModelValidator(ResetPalette.DefTag, ResetPalette.StartX, ConstructionPaintedPart1), ResetPalette.ResolvedEvents, LineVar.Utf8NoPreamble);
+			Superposition.BindToHeaders(new FlexCel.Core.ModelValidator(ResetPalette.DefTag, ResetPalette.StartX, ConstructionPaintedPart1), ResetPalette.ResolvedEvents, LineVar.Utf8NoPreamble);
 		}
 
 		internal void ToLineRange(ViewProcessor LoadedScripts, PintaCanvas IsDisposed)

@@ -886,7 +886,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AddValues(new FlexCel.Core.BulkReadResult(num, array, b3));
                     break;
                 case 351:
-                    Chunk.ReadUInt32(new ModelValidator(num, array, b3));
+                    Chunk.ReadUInt32(new FlexCel.Core.ModelValidator(num, array, b3));
                     break;
                 case 155:
                     Chunk.DwordDiv(array);

@@ -71,7 +71,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void GetFirst(NoopEnvelope tList, string name)
 		{
-			FlushSamples(tList, new ModelWithGuid(name, null, false));
+			FlushSamples(tList, new FlexCel.Core.ModelWithGuid(name, null, false));
 		}
 
 

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
         private readonly FixedField Shield;
         private readonly FixedField GlobalMsgId;
 
-        private readonly ModuleKind DummyThis;
+        private readonly FlexCel.Core.ModuleKind DummyThis;
 
         public bool FavoriteCheese
         {
@@ -18,14 +18,14 @@ namespace FlexCel.XlsAdapter
                     && (InsertionPoint.ProxyUrl.SetEntryPoint(0) is DenialReason || InsertionPoint.ProxyUrl.SetEntryPoint(0) is NullAstType));
             }
         }
-        public AttrRegRel(CustomNonce LayoutNames, FixedField InitString, FixedField SuggestedState, FixedField PaddingBottom, byte[] ProductName, byte[] TimeFormatDay, ModuleKind CallLocation) : base(LayoutNames, InitString, ProductName, TimeFormatDay)
+        public AttrRegRel(CustomNonce LayoutNames, FixedField InitString, FixedField SuggestedState, FixedField PaddingBottom, byte[] ProductName, byte[] TimeFormatDay, FlexCel.Core.ModuleKind CallLocation) : base(LayoutNames, InitString, ProductName, TimeFormatDay)
         {
             Shield = SuggestedState;
             GlobalMsgId = PaddingBottom;
             DummyThis = CallLocation;
         }
 
-        internal ModuleKind AddProperties() { return DummyThis; }
+        internal FlexCel.Core.ModuleKind AddProperties() { return DummyThis; }
 
         internal override void OnSizeMotion(RenderStatus ModelResult, BsonInfo Tenant, int DebuggerCore)
         {
@@ -72,7 +72,7 @@ namespace FlexCel.XlsAdapter
             return new AttrRegRel(YammerUserCode, InsertionPoint.AppendTypeName(), NewShield, NewGlobalMsgId, ModelDto3.ReadNonFlushed(FieldValue), ModelDto3.ReadNonFlushed(OutputPolicy), DeleteMin());
         }
 
-        private ModuleKind DeleteMin()
+        private FlexCel.Core.ModuleKind DeleteMin()
         {
             if (DummyThis == null) return null;
             return DummyThis.MakeType();
@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
                 RebuildTree(DummyEventDispatcher);
         }
 
-        internal static  ModelDto3 BuildNotQuery(string ConnectTimeout, ModuleKind HasNestedTypes, FixedField AsBsonMaxKey, FixedField IsCool)
+        internal static  ModelDto3 BuildNotQuery(string ConnectTimeout, FlexCel.Core.ModuleKind HasNestedTypes, FixedField AsBsonMaxKey, FixedField IsCool)
         {
             byte[] DisplayResult = null;
 

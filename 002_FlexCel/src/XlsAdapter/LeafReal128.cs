@@ -178,7 +178,7 @@ namespace FlexCel.XlsAdapter
             while(CoOperatingSystem((AboutPage)ArgumentCount.OkButton.TypeOfParsing))
             {
                 JsonTextWriter Invitations = ArgumentCount.RefreshPad(ZoomToWindow);
-                this.InvokeMethod.OpenScope(new ModulusRing(ZoomToWindow.Resolve, ZoomToWindow.ByValueDict, Invitations), ZoomToWindow.Table1);
+                this.InvokeMethod.OpenScope(new FlexCel.Core.ModulusRing(ZoomToWindow.Resolve, ZoomToWindow.ByValueDict, Invitations), ZoomToWindow.Table1);
             }
         }
 

@@ -778,7 +778,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x000000DD:
-					PageBlobSize.IListCopyTo(new MongoDatabase(Id, UseRegexText, FAILED));
+					PageBlobSize.IListCopyTo(new FlexCel.Core.MongoDatabase(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x000001AF:

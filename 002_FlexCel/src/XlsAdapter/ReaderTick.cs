@@ -114,7 +114,7 @@ namespace FlexCel.XlsAdapter
             int row, col;
             PerformQuery(SuperProp, UpdateUrl, out rowAbs, out colAbs, out row, out col);
 
-            GetFilledData(Siblings, new MongoMaxKey(LogOutput, row, col, rowAbs, colAbs, ExitDelegate.DeftypeSym));
+            GetFilledData(Siblings, new FlexCel.Core.MongoMaxKey(LogOutput, row, col, rowAbs, colAbs, ExitDelegate.DeftypeSym));
         }
 
         protected static void GetClassID(FlexCel.Core.Int16Enum DefaultVisible, OAuthProvider IsSealed, int Overview, int DataSize, int TileHeight, int RemoteTrim)

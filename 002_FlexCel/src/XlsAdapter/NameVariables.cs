@@ -631,7 +631,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Guts:
-                    Md5Mismatch.HasDefinedType(new MongoOp(BiffTag, Data, NextRecObj));
+                    Md5Mismatch.HasDefinedType(new FlexCel.Core.MongoOp(BiffTag, Data, NextRecObj));
 					break;
 
 				case BiffRecord.HorizontalPageBreaks:

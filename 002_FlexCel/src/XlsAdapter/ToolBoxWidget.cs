@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case OAuthProvider.StaticMethods:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((MongoQueryable)HasSet).EnumSamples(TileWidth, true));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + ((FlexCel.Core.MongoQueryable)HasSet).EnumSamples(TileWidth, true));
                     break;
 
                 // These tokens carry no text and leave the stack unchanged. Any token kind not

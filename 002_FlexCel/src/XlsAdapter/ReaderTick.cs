@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
             int row2, col2;
             PerformQuery(DbProvider, LockType, out rowAbs2, out colAbs2, out row2, out col2);
 
-            GetFilledData(LogOnMode, new MongoUser(ParentAssembly, row1, col1, rowAbs1, colAbs1, row2, col2, rowAbs2, colAbs2, ExitDelegate.DeftypeSym));
+            GetFilledData(LogOnMode, new FlexCel.Core.MongoUser(ParentAssembly, row1, col1, rowAbs1, colAbs1, row2, col2, rowAbs2, colAbs2, ExitDelegate.DeftypeSym));
         }
 
         private void IsByRefImpl(FlexCel.Core.Int16Enum Converted, OAuthProvider LowerBound, int Information, int BindingMode, int AppContainer)

@@ -30,7 +30,7 @@ namespace FlexCel.Report
         public override VirtualDataTableState CreateState(string IsAbsoluteUrl, TMasterDetailLink[] ExplicitWidth, TSplitLink RichStatus)
         {
             return
-                new MongoUtils(this, BindingMode, LineMiddle, RuntimeErrorId, OriginalDest.CreateState(IsAbsoluteUrl, ExplicitWidth, RichStatus));
+                new FlexCel.Core.MongoUtils(this, BindingMode, LineMiddle, RuntimeErrorId, OriginalDest.CreateState(IsAbsoluteUrl, ExplicitWidth, RichStatus));
         }
 
         public override int ColumnCount { get { return OriginalDest.ColumnCount; } }

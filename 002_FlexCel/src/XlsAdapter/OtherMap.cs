@@ -46,7 +46,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal override void GetUnixTime(MongoUtils feti, CV_PMFR32_NVMA rti, UpdateReason mso)
+		internal override void GetUnixTime(FlexCel.Core.MongoUtils feti, CV_PMFR32_NVMA rti, UpdateReason mso)
 		{
 			VerifyAssigned();
 			if (TimerService.JsonPath  != null)

@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 			set => Wrapper = ((int)value << 4) | (Wrapper & 0xF);
 		}
 
-		internal override void GetUnixTime(MongoUtils NonceContext, CV_PMFR32_NVMA DateOfBirth, UpdateReason TraceLog)
+		internal override void GetUnixTime(FlexCel.Core.MongoUtils NonceContext, CV_PMFR32_NVMA DateOfBirth, UpdateReason TraceLog)
 		{
 			int savedWrapper = Wrapper;
 			long savedKbQuestion = KbQuestion;

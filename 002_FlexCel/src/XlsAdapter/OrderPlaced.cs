@@ -579,7 +579,7 @@ namespace FlexCel.XlsAdapter
 			{
                 // The target is stored as an absolute byte offset and is turned into a token index
                 // later by FromCategory.
-                Test1x0(ThreadPoolSize, new Montgomery(checked((int)(ImportPaths+CacheDecorator + FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1)))));
+                Test1x0(ThreadPoolSize, new FlexCel.Core.Montgomery(checked((int)(ImportPaths+CacheDecorator + FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1)))));
 				return true;
 			}
 			if ((CurrentValue[ImportPaths] & (int)CharEnum.Sep) == (int)CharEnum.Sep)

@@ -827,7 +827,7 @@ namespace FlexCel.XlsAdapter
         private void RemoveBuffer1(byte[] data)
         {
             string name = ArraySeq_bool.ConvertToFloat(false, data, 0, Runat);
-            this.IgnoreLimitTest.Add(new Montgomery(name));
+            this.IgnoreLimitTest.Add(new FlexCel.Core.Montgomery(name));
         }
 
         private int[] OptimizeMacros(byte[] data)

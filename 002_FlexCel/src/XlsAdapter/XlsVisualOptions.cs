@@ -201,7 +201,7 @@ namespace FlexCel.XlsAdapter
 
         private static Stream SetInModule()
         {
-            System.Reflection.Assembly _insAssembly = MouseDevice.EvalException();
+            System.Reflection.Assembly _insAssembly = FlexCel.Core.MouseDevice.EvalException();
             return new System.IO.Compression.GZipStream(_insAssembly.GetManifestResourceStream("FlexCel.XlsAdapter.PresetShapes.xml.gz"), System.IO.Compression.CompressionMode.Decompress);
         }
         /// <summary>

@@ -2,7 +2,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 
 {
-    internal class Faulted: MsgMessage
+    internal class Faulted: FlexCel.Core.MsgMessage
 
 
     {

@@ -467,7 +467,7 @@ namespace FlexCel.XlsAdapter
 				var if3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
+					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
 					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, if3, if2, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -677,19 +677,19 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.LastWeek:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
-						Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
+						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
-						new SetContentType(7), ReadOnlySet.INTERR, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						new SetContentType(7), ReadOnlySet.INTERR, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 
 				case TTimePeriod.NextWeek:
 					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(7), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(15), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, CryptoKey.ConsumerKey, 
 						and2);
 			}
 
@@ -761,9 +761,9 @@ namespace FlexCel.XlsAdapter
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				count3, FlexCel.Core.CInt32Id.NamedValue, Murmur3AUnsafe.MethodDefOrRef,
+				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
 				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				printFileName2, sqlt, Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
+				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
 				);
 		}
 

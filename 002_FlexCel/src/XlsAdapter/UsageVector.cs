@@ -313,7 +313,7 @@ namespace FlexCel.XlsAdapter
 					IfHead(tokens, baseToken);
 					break;
 				case TracedNode.CharacterSet:
-					TestEnum(tokens, Murmur3AUnsafe.MethodDefOrRef);
+					TestEnum(tokens, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef);
 					break;
 				case TracedNode.Mapper:
                     long n;

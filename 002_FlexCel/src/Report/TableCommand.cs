@@ -400,9 +400,9 @@ namespace FlexCel.Report
                                     // Same rule as for rows, using all rows or the master range's
                                     // top and bottom.
                                     if (CheckFindArgs(resources, expression))
-                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new MvcApplication(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new FlexCel.Core.MvcApplication(0, 1, FlxConsts.Max_Rows + 1, 0)));
                                     else
-                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new MvcApplication(0, masterXf.OptionValues.Top, masterXf.OptionValues.Bottom, 0)));
+                                        c.MakeTreeNode(new TargetEndpoint(resources.ToString(), c, new FlexCel.Core.MvcApplication(0, masterXf.OptionValues.Top, masterXf.OptionValues.Bottom, 0)));
                                     break;
 
                                 case TValueType.MergeRange:

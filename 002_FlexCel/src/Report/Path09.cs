@@ -628,11 +628,11 @@ namespace FlexCel.Report
                                     bool CutOff = ShouldNotEqual(RichTag, Val);
                                     if (CutOff)
                                     {
-                                        RetVal.OnRenamed(new MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, 1, FlxConsts.Max_Columns + 1)));
+                                        RetVal.OnRenamed(new FlexCel.Core.MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, 1, FlxConsts.Max_Columns + 1)));
                                     }
                                     else
                                     {
-                                        RetVal.OnRenamed(new MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, PrimitiveValue.SortDirection.Left, PrimitiveValue.SortDirection.Right)));
+                                        RetVal.OnRenamed(new FlexCel.Core.MvxCommand(RichTag.ToString(), RetVal, new SampleSignaler(0, PrimitiveValue.SortDirection.Left, PrimitiveValue.SortDirection.Right)));
                                     }
                                     break;
                                 }

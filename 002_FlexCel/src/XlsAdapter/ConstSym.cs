@@ -424,7 +424,7 @@ namespace FlexCel.XlsAdapter
 					position += 4;
 					break;
 				case FieldGetter.SetupRequired:
-					FlushSamples(ptf, new MvxConsoleView(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3)));
+					FlushSamples(ptf, new FlexCel.Core.MvxConsoleView(nextToken, TraceLogWriter.OnPreRender(rgce, position + 1), TraceLogWriter.OnPreRender(rgce, position + 3)));
 					position += 6;
 					break;
 				case FieldGetter.EditOpts:
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
 			temp.KeyToKeyInput();
 			
 			SsaForm supTkn = (temp.TestJavaScript() as SsaForm);
-			if (supTkn is MvxConsoleView) return;
+			if (supTkn is FlexCel.Core.MvxConsoleView) return;
 
 			if (supTkn == null) return;
 			// Whitespace is used as a 1-based index into tokens, so only values 1 through

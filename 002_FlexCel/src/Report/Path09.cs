@@ -587,7 +587,7 @@ namespace FlexCel.Report
 #region AutofitOptions
                                     // Missing trailing options are allowed here and are left null.
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
-                                    RetVal.OnRenamed(new MvxContentType(RichTag.ToString(), RetVal, HFmt));
+                                    RetVal.OnRenamed(new FlexCel.Core.MvxContentType(RichTag.ToString(), RetVal, HFmt));
 #endregion
                                     break;
                                 }

@@ -649,11 +649,11 @@ namespace FlexCel.Report
                                     // the band's top and bottom.
                                     if (InvokeCallsNth(GroupId, Channels))
                                     {
-                                        SubnodeType.ResolveUsing(new MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, 1, FlxConsts.Max_Rows + 1, 0)));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, 1, FlxConsts.Max_Rows + 1, 0)));
                                     }
                                     else
                                     {
-                                        SubnodeType.ResolveUsing(new MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, AsToken.OnErrorHook.Top, AsToken.OnErrorHook.Bottom, 0)));
+                                        SubnodeType.ResolveUsing(new FlexCel.Core.MvxCoordinates(GroupId.ToString(), SubnodeType, new ExitCommand(0, AsToken.OnErrorHook.Top, AsToken.OnErrorHook.Bottom, 0)));
                                     }
                                     break;
 

@@ -877,7 +877,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.DefineMethods(new JConstructor(num, array, b3));
                     break;
                 case 2197:
-                    Chunk.KeepCursor(new MvxCoordinates(num, array, b3));
+                    Chunk.KeepCursor(new FlexCel.Core.MvxCoordinates(num, array, b3));
                     break;
                 case 2164:
                     Chunk.ReadTextFrom(new FlexCel.Core.CachedMethods(num, array, b3));

@@ -519,7 +519,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.DefaultRowHeight:
-					Blogger.IsKnownPath(new MvxImage(opCode, data, cont));
+					Blogger.IsKnownPath(new FlexCel.Core.MvxImage(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.PlvViewLoc:

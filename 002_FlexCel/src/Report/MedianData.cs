@@ -37,7 +37,7 @@ namespace FlexCel.Report
 		{
 			// The inner state comes from Slave, so data reads go to the table that is current at
 			// call time.
-			return new MvxTypeCache(this, DataFormat, StdOut, Slave.CreateState(NoelText, This, Relations));
+			return new FlexCel.Core.MvxTypeCache(this, DataFormat, StdOut, Slave.CreateState(NoelText, This, Relations));
 		}
 
 		public override int ColumnCount

@@ -494,7 +494,7 @@ namespace FlexCel.Report
                                 }
                             case TValueType.Defined:
                                 {
-                                    RetVal.OnRenamed(new MyCoolResolver(RetVal, RichTag, Val, GrandChild, FileChunks, PrimitiveValue));
+                                    RetVal.OnRenamed(new FlexCel.Core.MyCoolResolver(RetVal, RichTag, Val, GrandChild, FileChunks, PrimitiveValue));
                                     break;
                                 }
                             case TValueType.DefinedFormat:

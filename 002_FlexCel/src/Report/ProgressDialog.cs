@@ -443,7 +443,7 @@ namespace FlexCel.Report
 								// Passing true lets this tag accept fewer than five arguments. The
 								// unused slots stay null.
 								InstallService(ReportPath, Properties, HeightParams, true);
-			    Value.ColumnText16(new MySQLDelegate(ReportPath.ToString(), Value, HeightParams, IsBackground, RetryToolTip, ReplicaSetName, TimeReporter));
+			    Value.ColumnText16(new FlexCel.Core.MySQLDelegate(ReportPath.ToString(), Value, HeightParams, IsBackground, RetryToolTip, ReplicaSetName, TimeReporter));
 								break;
 					case TValueType.ColumnWidth: 
 								TRichString[] WidthParams = new TRichString[5];

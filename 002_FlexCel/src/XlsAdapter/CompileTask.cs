@@ -5,7 +5,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// Adds no state or behaviour of its own; everything comes from MyTable.
     /// </summary>
-    internal class CompileTask: MyTable
+    internal class CompileTask: FlexCel.Core.MyTable
     {
         internal CompileTask(MyFlagsEnum myNullableInt, UrlStatus myDotLocation, CFLAGSYM_FLAGS myHasVariables, SettingsObject mySettings)
             : base(myNullableInt, myDotLocation, myHasVariables, mySettings)

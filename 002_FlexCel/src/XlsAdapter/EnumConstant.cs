@@ -689,7 +689,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.HueDelta.IconRect = StringA;
 		}
 
-		internal void SetArguments(MyTable CurrentKey)
+		internal void SetArguments(FlexCel.Core.MyTable CurrentKey)
 		{
 			SchemaSet.PublicKey.ResolveResults.RunCommandRaw(CurrentKey);
 		}
@@ -1241,10 +1241,10 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 			CorrelationId.DataCapture = false;
-			SetArguments((MyTable)NodeView);
+			SetArguments((FlexCel.Core.MyTable)NodeView);
 		}
 
-		internal void SetTypeface(MyTable TestRegister)
+		internal void SetTypeface(FlexCel.Core.MyTable TestRegister)
 		{
 			SetArguments(TestRegister);
 		}

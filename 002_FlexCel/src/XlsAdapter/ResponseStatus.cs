@@ -853,7 +853,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.RecalcId:
-					HourOfDay0.GetIdGenerator(new NLogApiMerger(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.GetIdGenerator(new FlexCel.Core.NLogApiMerger(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.WebPub:

@@ -27,13 +27,13 @@ namespace FlexCel.XlsAdapter
 		private int SmartPolicy;
 		private int Revision;
 		private bool NotResolved;
-		private NamedModule LiveUntil;
-		private NamedModule Immediate;
-		private NamedModule PreviousPolicy;
-		private NamedModule BinaryData;
-		private NamedModule KeyServiceName;
-		private NamedModule Occurs;
-		private NamedModule LuisGeneral;
+		private FlexCel.Core.NamedModule LiveUntil;
+		private FlexCel.Core.NamedModule Immediate;
+		private FlexCel.Core.NamedModule PreviousPolicy;
+		private FlexCel.Core.NamedModule BinaryData;
+		private FlexCel.Core.NamedModule KeyServiceName;
+		private FlexCel.Core.NamedModule Occurs;
+		private FlexCel.Core.NamedModule LuisGeneral;
 
 		internal LeafChar MainGrid;
 
@@ -766,14 +766,14 @@ namespace FlexCel.XlsAdapter
 			return Revision;
 		}
 
-		private static TExcelColor DoneRecovering(TExcelColor IsEmptyElement, SpritedImage SourceVersion, Model4 NSDiag, ref NamedModule MsgTypeId)
+		private static TExcelColor DoneRecovering(TExcelColor IsEmptyElement, SpritedImage SourceVersion, Model4 NSDiag, ref FlexCel.Core.NamedModule MsgTypeId)
 		{
 			TExcelColor Result = TExcelColor.RestartProcess(SourceVersion.TcpClient);
 			GetByIndex(IsEmptyElement, NSDiag, ref MsgTypeId, Result);
 			return Result;
 		}
 
-		private static void GetByIndex(TExcelColor OffsetLayer, Model4 AttemptedValue, ref NamedModule NumberToLimit, TExcelColor FullNameCache)
+		private static void GetByIndex(TExcelColor OffsetLayer, Model4 AttemptedValue, ref FlexCel.Core.NamedModule NumberToLimit, TExcelColor FullNameCache)
 		{
 			// The indexed colour and its resolved form are recorded so a later write can reuse the
 			// extended colour while the palette is unchanged.

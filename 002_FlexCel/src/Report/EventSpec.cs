@@ -768,7 +768,7 @@ namespace FlexCel.Report
                         }
                         else if (eventNames != null && eventNames.ContainsKey(fn))
                         {
-                            pe.GetProtocol(new NancyOwinHost(sbOut.ToString(), pe, eventNames[fn], tokenFont));
+                            pe.GetProtocol(new FlexCel.Core.NancyOwinHost(sbOut.ToString(), pe, eventNames[fn], tokenFont));
                         }
                         else if (defs != null && defs.ContainsKey(fn))
                         {

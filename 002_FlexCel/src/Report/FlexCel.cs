@@ -294,7 +294,7 @@ namespace FlexCel.Report
         public override VirtualDataTableState CreateState(string MatchCase, TMasterDetailLink[] FillSelection, TSplitLink IsReuseSlot)
         {
             // Each scan gets a fresh state that receives Modulo.
-            return new NancyOwinHost(this, Modulo);
+            return new FlexCel.Core.NancyOwinHost(this, Modulo);
         }
 
         /// <summary>

@@ -592,7 +592,7 @@ namespace FlexCel.Report
 							param = new TRichString[5];
 							HasBounds(sbOut, tagParam, param, true);
 
-							pe.GetProtocol(new Negotiator(sbOut.ToString(), pe, param));
+							pe.GetProtocol(new FlexCel.Core.Negotiator(sbOut.ToString(), pe, param));
 
 							break;
 						case TValueType.AutofitSettings:

@@ -29,7 +29,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string StartKey, TMasterDetailLink[] Counter8, TSplitLink IsReusable)
         {
-            return new Negotiator(this, ReturnLabel, StartKey, Counter8, IsReusable);
+            return new FlexCel.Core.Negotiator(this, ReturnLabel, StartKey, Counter8, IsReusable);
         }
 
         public override int ColumnCount

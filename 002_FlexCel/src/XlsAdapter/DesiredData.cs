@@ -951,7 +951,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TChartType.Line:
-                    NetworkTarget lc = c as NetworkTarget;
+                    FlexCel.Core.NetworkTarget lc = c as FlexCel.Core.NetworkTarget;
                     if (lc != null)
                     {
                         WriteLineChart(lc);
@@ -1767,7 +1767,7 @@ namespace FlexCel.XlsAdapter
 
         #region Line charts
 
-        private void WriteLineChart(NetworkTarget chart)
+        private void WriteLineChart(FlexCel.Core.NetworkTarget chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("lineChart");

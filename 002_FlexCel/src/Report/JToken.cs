@@ -500,7 +500,7 @@ namespace FlexCel.Report
                                     // Trailing arguments may be left out here, so the slots after
                                     // the last one given are null.
                                     KeySet(Substring, TagParams, RowHeightParams, true);
-                                    Element.PerformCopy(new NodeHelper(Substring.ToString(), Element, RowHeightParams));
+                                    Element.PerformCopy(new FlexCel.Core.NodeHelper(Substring.ToString(), Element, RowHeightParams));
                                     break;
 
                                 case TValueType.ColumnWidth:

@@ -730,7 +730,7 @@ namespace FlexCel.XlsAdapter
 					statusCode2,
 					statusCode,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus
 				});
 			case TTimePeriod.Last7Days:
@@ -813,7 +813,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode8,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					statusCode9,
@@ -834,7 +834,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode9,
 					new MenuAuto(1),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					ArrayShape.UnaryMinus,
 					statusCode4,
 					statusCode5
@@ -886,7 +886,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					new MenuAuto(7),
-					NodeLocation.Right,
+					FlexCel.Core.NodeLocation.Right,
 					IndexOption.Initialized,
 					ChainsawTarget.LogPath,
 					statusCode3

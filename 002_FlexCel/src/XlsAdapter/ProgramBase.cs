@@ -622,7 +622,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.CacheIndex(array);
                     break;
                 case 27:
-                    Chunk.KeyDown1(new NodeSubsystems(num, array, b3));
+                    Chunk.KeyDown1(new FlexCel.Core.NodeSubsystems(num, array, b3));
                     break;
                 case 26:
                     Chunk.DoMiter(new BinderKiller(num, array, b3));

@@ -409,7 +409,7 @@ namespace FlexCel.XlsAdapter
                 return null;
             }
 
-            Nominator Gf = new Nominator(FileSuffix, DelaySign, 0, 0, 0, 0, 0, 0, true);
+            FlexCel.Core.Nominator Gf = new FlexCel.Core.Nominator(FileSuffix, DelaySign, 0, 0, 0, 0, 0, 0, true);
 
             InstallOption  coord = ExpiresIn ? InstallOption.MethodDecl : InstallOption.EndpointOrder;
 

@@ -420,7 +420,7 @@ namespace FlexCel.XlsAdapter
 
 		static void NtlmEmailTest(System.IO.Stream TryStart, NotFound Schedules)
 		{
-			NoopConsumer f = (NoopConsumer)Schedules;
+			FlexCel.Core.NoopConsumer f = (FlexCel.Core.NoopConsumer)Schedules;
 			CreateTables(TryStart, f.IsLocalHoliday, f.ColumnLockName, f.DisableCaches, f.EventUpdated, f.GreaterOrEqual, f.NotSerialized, f.Assemblies, f.FirstString, f.GoBack, f.GetPoints6());
 		}
 

@@ -89,7 +89,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        protected override void CreateComboBox(NoopConsumer OperationType, bool CookieName)
+        protected override void CreateComboBox(FlexCel.Core.NoopConsumer OperationType, bool CookieName)
         {
             int wr = OperationType.ColumnLockName;
             int er = OperationType.NotSerialized;

@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void GetRoutes(CShellLink IsCaptured);
         protected abstract void HasImported(FlexCel.Core.ColdObservable BirthMonth);
         protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
-        protected abstract void CreateComboBox(NoopConsumer NewImageWidth, bool CuisinesGerman);
+        protected abstract void CreateComboBox(FlexCel.Core.NoopConsumer NewImageWidth, bool CuisinesGerman);
         protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
         protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
         protected abstract void IsEmptyString(FlexCel.Core.JsonLists FindNextText);
@@ -55,7 +55,7 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.Target:
                     case OAuthProvider.DefaultSource:
                     case OAuthProvider.TcpEnvelope:
-                        CreateComboBox((NoopConsumer)ChannelExpectation, DummyDataTable);
+                        CreateComboBox((FlexCel.Core.NoopConsumer)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.MaxHistory:
                         ToInt16(SourceColumn, (SomeViewModel)ChannelExpectation, DummyDataTable);

@@ -362,9 +362,9 @@ namespace FlexCel.XlsAdapter
                     new TCellAddress(iref.QuickEdit + 1, iref.Continuation + 1, iref.Scientific, iref.CNOTCount));
             }
 
-            if (result is NoopConsumer)
+            if (result is FlexCel.Core.NoopConsumer)
             {
-                NoopConsumer iref = (NoopConsumer)result;
+                FlexCel.Core.NoopConsumer iref = (FlexCel.Core.NoopConsumer)result;
                 return new TCellAddressRange(new TCellAddress(iref.ColumnLockName + 1, iref.EventUpdated + 1, iref.DisableCaches, iref.GreaterOrEqual),
                     new TCellAddress(iref.NotSerialized + 1, iref.FirstString + 1, iref.Assemblies, iref.GoBack));
             }

@@ -240,7 +240,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        protected override void CreateComboBox(NoopConsumer LinkType, bool EnterClicked)
+        protected override void CreateComboBox(FlexCel.Core.NoopConsumer LinkType, bool EnterClicked)
         {
             // wr/er are the first and last rows and wc/ec the first and last columns of the area
             // reference. Each endpoint is adjusted on its own.

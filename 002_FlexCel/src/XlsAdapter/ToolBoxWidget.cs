@@ -323,7 +323,7 @@ namespace FlexCel.XlsAdapter
                     break;
                 case OAuthProvider.Target:
                 case OAuthProvider.TcpEnvelope:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFile(LowestSeqNo, (NoopConsumer)HasSet, OnFound, DockItem));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFile(LowestSeqNo, (FlexCel.Core.NoopConsumer)HasSet, OnFound, DockItem));
                     break;
 
                 // Both of these reference token kinds always show #REF!.
@@ -732,7 +732,7 @@ namespace FlexCel.XlsAdapter
             return temp + TCellAddress.EncodeColumn(OnceProp);
         }
 
-        private static string GetFile(bool DatabaseSchema, NoopConsumer PreRequest, int Int32Property, int SomeSource)
+        private static string GetFile(bool DatabaseSchema, FlexCel.Core.NoopConsumer PreRequest, int Int32Property, int SomeSource)
         {
             int Row1 = PreRequest.ExecuteRedo(Int32Property) + 1;
             int Row2 = PreRequest.DefineMethod(Int32Property) + 1;

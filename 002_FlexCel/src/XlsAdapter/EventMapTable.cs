@@ -243,7 +243,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TracedNode.MockClient:
-					firstStream.WriteByte((byte)((NoopEnvelope)value).TestConversion());
+					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
 					break;
 
 				case TracedNode.ColonRole:

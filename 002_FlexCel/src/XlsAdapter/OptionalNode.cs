@@ -249,7 +249,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.MockClient:
-                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((NoopEnvelope)token).TestConversion()));
+                    sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
                     return;
 
                 case TracedNode.LongPrimitive:

@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
 
                 case TracedNode.Cached:
                 case TracedNode.ResultEmitter:
-                    sn.GetUsername(sn.MaxBlockNumber + ((NormHiLoKey)token).AddWithAlias(suppressArrays));
+                    sn.GetUsername(sn.MaxBlockNumber + ((FlexCel.Core.NormHiLoKey)token).AddWithAlias(suppressArrays));
                     return;
 
                 case TracedNode.ViewEngine:

@@ -939,7 +939,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TChartType.Bar:
-                    NuGetPack bc = c as NuGetPack;
+                    FlexCel.Core.NuGetPack bc = c as FlexCel.Core.NuGetPack;
                     if (bc != null)
                     {
                         WriteBarChart(bc);
@@ -1639,7 +1639,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteBarChart(NuGetPack chart)
+        private void WriteBarChart(FlexCel.Core.NuGetPack chart)
         {
             if (chart == null) return;
 

@@ -389,7 +389,7 @@ namespace FlexCel.XlsAdapter
 					}
 					checked {ContentVisible += 3;} 
 					break;
-				case LoggerCacheKey.VersionKey: WithCookies(AllAfter, new NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
+				case LoggerCacheKey.VersionKey: WithCookies(AllAfter, new FlexCel.Core.NullAstType(Height, MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)))); checked {ContentVisible += 4;} break;
 				case LoggerCacheKey.AutoHideSize: WithCookies(AllAfter, new FullUrlModel(Height, 
 					MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 1)), MergeResult.RunAndWait(CurrentProcess, checked(ContentVisible + 3))));
 					checked {ContentVisible += 6;} break;
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
 			string prefixed;
 			for (int i = 0; i < ChildSpaces; i++) formulaToken.PeekMessage();
 			formulaToken.IsNotHidden();
-			var afNumber = formulaToken.CompleteDialog() as NullAstType;
+			var afNumber = formulaToken.CompleteDialog() as FlexCel.Core.NullAstType;
 			// A FullUrlModel is also a NullAstType, so this type check must stay ahead of the null
 			// check.
 			if (afNumber is FullUrlModel) return;

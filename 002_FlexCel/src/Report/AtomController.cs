@@ -546,7 +546,7 @@ namespace FlexCel.Report
                     case TValueType.AutofitSettings:
                         TRichString[] T1 = new TRichString[5];
                         GetComplete(VRedef, Prop, T1, true);
-                        TheResult.LoadTestModule(new NullCaseClause(VRedef.ToString(), TheResult,
+                        TheResult.LoadTestModule(new FlexCel.Core.NullCaseClause(VRedef.ToString(), TheResult,
                             T1[0].ToString().Trim(), FileInfoHelper.TestOneTwo(T1[1]).Trim(), FileInfoHelper.TestOneTwo(T1[2]).Trim(), FileInfoHelper.TestOneTwo(T1[3]).Trim(), FileInfoHelper.TestOneTwo(T1[4]).Trim()));
                         break;
 

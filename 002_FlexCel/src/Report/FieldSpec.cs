@@ -934,7 +934,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class TwilioCallList: NullDispatcher
+	internal class TwilioCallList: FlexCel.Core.NullDispatcher
 	{
 		private ArrayBuilder AllowDocking;
     	private bool NamespaceID;

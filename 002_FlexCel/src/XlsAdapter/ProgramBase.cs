@@ -472,7 +472,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.ApplyTo(new LoggerCacheKey(num, array, b3));
                     break;
                 case 77:
-                    Chunk.TypeMatches(new NullIdChecker(num, array, b3));
+                    Chunk.TypeMatches(new FlexCel.Core.NullIdChecker(num, array, b3));
                     break;
                 case 42:
                     Chunk.AssetRewrite(array);

@@ -596,7 +596,7 @@ namespace FlexCel.Report
                                     TRichString[] HFmt = new TRichString[4];
 #region AutofitOptions
                                     WhenCompleteDo(RichTag, Val, HFmt, true);
-                                    RetVal.OnRenamed(new NullPointer(RichTag.ToString(), RetVal, HFmt));
+                                    RetVal.OnRenamed(new FlexCel.Core.NullPointer(RichTag.ToString(), RetVal, HFmt));
 #endregion
                                     break;
                                 }

@@ -289,19 +289,19 @@ namespace FlexCel.XlsAdapter
 				case SortHelpers.Func: 
 					bool found;
 					// An unknown function id makes the whole formula fail.
-					FlexCel.Core.GetHandler f = NullPointer.AddAzureAd(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
+					FlexCel.Core.GetHandler f = FlexCel.Core.NullPointer.AddAzureAd(FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, QueryCompleted + 1), out found);
 					if (!found) return false;
 					GetSetting1(SpecialFolders, SerializedType, f, checked((byte)f.DequeueCount), Drvdcls); QueryCompleted += 2; 
 										break;
 				case SortHelpers.MasterColumn:
 					bool found1;
 					int id = FlexCel.Core.FakeSkillLU.DestroyCore(TargetProperty, checked(QueryCompleted + 2));
-					FlexCel.Core.GetHandler f1 = NullPointer.AddAzureAd(id, out found1);
+					FlexCel.Core.GetHandler f1 = FlexCel.Core.NullPointer.AddAzureAd(id, out found1);
 					// Only the low 7 bits of this byte hold the argument count.
 					int ObjectId1 = (TargetProperty[checked(QueryCompleted+1)] & 0x7F);
 					if (!found1)
 					{
-						GetSetting1(SpecialFolders, SerializedType, NullPointer.InitObj3(id), checked((byte)ObjectId1), Drvdcls);
+						GetSetting1(SpecialFolders, SerializedType, FlexCel.Core.NullPointer.InitObj3(id), checked((byte)ObjectId1), Drvdcls);
 					}
 					else
 					{
@@ -446,7 +446,7 @@ namespace FlexCel.XlsAdapter
 			{
 				string orgName = name.Substring("_xlfn.".Length);
 				if (orgName.StartsWith("_xlws.")) orgName = orgName.Substring("_xlws.".Length);
-				FlexCel.Core.GetHandler replacement = NullPointer.DummyEvent(orgName);
+				FlexCel.Core.GetHandler replacement = FlexCel.Core.NullPointer.DummyEvent(orgName);
 				if (replacement != null)
 				{
 					if (replacement.Counter6 == (int)CharEnum.Dot) TimeFormatDays = true;

@@ -523,7 +523,7 @@ namespace FlexCel.XlsAdapter
 					else KeyFilter.SetCapacity(new Provenance(biffRec, data, fullLen));
                     break;
                 case 0x19:      //WINDOWPROTECT
-                    KeyFilter.CheckChecksum(new NullableType(biffRec, data, fullLen));
+                    KeyFilter.CheckChecksum(new FlexCel.Core.NullableType(biffRec, data, fullLen));
                     break;
                 case 0x63:      //OBJECTPROTECT
                     KeyFilter.LoadModule(new ItemDto(biffRec, data, fullLen));

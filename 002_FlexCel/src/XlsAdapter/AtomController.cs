@@ -158,7 +158,7 @@ namespace FlexCel.XlsAdapter
 			{
 				NotFound note = WriteCallCount.Equality2(SelectionBrush[i]);
 				GroupHeight.Position = i; //Where to write
-				NullableValues nr = note as NullableValues;
+				FlexCel.Core.NullableValues nr = note as FlexCel.Core.NullableValues;
 				if (nr != null)
 				{
 					// The offset counts from just past the 2-byte field. A target at 20 with the
@@ -747,7 +747,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			if (PreviousNodes is NullableValues)
+			if (PreviousNodes is FlexCel.Core.NullableValues)
 			{
 				HasEndTag.WriteByte(0x02);
 				AskForDetail.GoSomewhere((int)HasEndTag.Position, Translator);

@@ -98,7 +98,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private bool ReadLines(int hash, NullableValues values,
+        private bool ReadLines(int hash, FlexCel.Core.NullableValues values,
             ProcessState state)
         {
             // The search runs from the last entry down, so when several entries share the hash and
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-        protected override void GetRelease(NullableValues values)
+        protected override void GetRelease(FlexCel.Core.NullableValues values)
         {
             if (BindingType.e02d9cff117d940958c4c046289b5015f != null &&
                 BindingType.xba0229abe7a247a3b9024dc983bfe8eb != null)

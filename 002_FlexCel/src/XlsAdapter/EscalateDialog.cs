@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 internal abstract class EscalateDialog
 	{
 		protected abstract void LocalListener(FlexCel.Core.IsTypeFunction t1, out bool minus);
-		protected abstract void GetRelease(NullableValues ptgParen);
+		protected abstract void GetRelease(FlexCel.Core.NullableValues ptgParen);
 		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
@@ -34,7 +34,7 @@ internal abstract class EscalateDialog
 						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);
 						break;
-					case TracedNode.ColonRole: GetRelease((NullableValues)t1); break;
+					case TracedNode.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
 					case TracedNode.HashCodeMethod:
 					case TracedNode.Epochs:
 					case TracedNode.CharSetAuto: ToDictionary((PropertyGetter)t1, reverse); break;

@@ -247,7 +247,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TracedNode.ColonRole:
-					TestFindNulls(firstStream, ((NullableValues)value).Ldflda);
+					TestFindNulls(firstStream, ((FlexCel.Core.NullableValues)value).Ldflda);
 					TestFindNulls(firstStream, 0);
 					break;
 

@@ -343,7 +343,7 @@ namespace FlexCel.XlsAdapter
                     }
 
                 case TracedNode.ColonRole:
-                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
+                    sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
                     return;
 
                 case TracedNode.HashCodeMethod:

@@ -161,7 +161,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void ListItems(HistoryPad subExprServices, FlexCel.Core.IsTypeFunction op)
 		{
-			NullableValues ptg = op as NullableValues;
+			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
 			if (ptg.CacheManager == TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
 			if (subExprServices.CommandGet)
@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void GetProcessName(NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetProcessName(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
 		{
 
 			// Ldflda is stored one-based; it is turned zero-based here and one-based again when
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 			ptgExternName.Ldflda = checked(bookIndex + 1);
 		}
 
-		private static void GetOrder(NullableValues ptgExternName, HistoryPad subExprServices)
+		private static void GetOrder(FlexCel.Core.NullableValues ptgExternName, HistoryPad subExprServices)
 		{
 			int bookIndex = checked(ptgExternName.Ldflda - 1);
 			// Indexes outside 0..BookCount-1 are ignored rather than treated as errors.

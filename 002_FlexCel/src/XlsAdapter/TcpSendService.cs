@@ -250,7 +250,7 @@ namespace FlexCel.XlsAdapter
 				return new TCellAddressRange(new TCellAddress(insertsHelper.Escalate + 1, insertsHelper.MethodMapKey + 1, insertsHelper.WriteLine, insertsHelper.InsertModeImpl), new TCellAddress(insertsHelper.BottomFiller + 1, insertsHelper.CONTINUE + 1, insertsHelper.CbRange, insertsHelper.Pushr8));
 			}
 
-            NullableValues describedType = expr as NullableValues;
+            FlexCel.Core.NullableValues describedType = expr as FlexCel.Core.NullableValues;
 			if (describedType != null)
 			{
 				TXlsNamedRange n = workbook.GetNamedRange(describedType.Ldflda);

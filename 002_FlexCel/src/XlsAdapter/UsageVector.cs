@@ -399,7 +399,7 @@ namespace FlexCel.XlsAdapter
 					pos += 3;
 					break;
 				case TracedNode.ColonRole:
-					TestEnum(tokens, new NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
+					TestEnum(tokens, new FlexCel.Core.NullableValues(token, LeafMFunc.FindMethodInfo(data, pos + 1)));
 					pos += 4;
 					break;
 				case TracedNode.JobsToDelete:
@@ -541,8 +541,8 @@ namespace FlexCel.XlsAdapter
 
 			ifmla.ComposeEmail();
 
-			NullableValues v;
-			v = ifmla.ExecuteHandler() as NullableValues;
+			FlexCel.Core.NullableValues v;
+			v = ifmla.ExecuteHandler() as FlexCel.Core.NullableValues;
 			if (v is FlexCel.Core.Authorize)
 				return;
 

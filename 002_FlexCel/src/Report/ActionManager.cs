@@ -509,7 +509,7 @@ TagParams = new TRichString();
 							Parameters = new TRichString[5];
 							ActionManager.ExecuteAction(Tag, TagParams, Parameters, true);
 
-							Result.SetRawValue(new NumberState(Tag.ToString(), Result,
+							Result.SetRawValue(new FlexCel.Core.NumberState(Tag.ToString(), Result,
 								Parameters, Xls, Context, Band, TheReport));
 				
 

@@ -42,7 +42,7 @@ namespace FlexCel.Report
 						if (column1 != null && column1.Length > 0)
 						{
 							double start;
-							if (OAuthStrings.Optionals(column1, CultureInfo.InvariantCulture, out start))
+							if (FlexCel.Core.OAuthStrings.Optionals(column1, CultureInfo.InvariantCulture, out start))
 							{
 								// The adjustment is given as a percent, so 110 gives 1.1.
 								autofitAdjustment = start/100.0;
@@ -66,7 +66,7 @@ namespace FlexCel.Report
 							if (colSpan != null && colSpan.Length > 0)
 							{
 								double start;
-								if (OAuthStrings.Optionals(colSpan, CultureInfo.InvariantCulture, out start))
+								if (FlexCel.Core.OAuthStrings.Optionals(colSpan, CultureInfo.InvariantCulture, out start))
 								{
 									// A fractional value is rounded by Convert.ToInt32, so 2.5
 									// gives 2 and 3.5 gives 4.
@@ -91,7 +91,7 @@ namespace FlexCel.Report
 					}
 				case StageEntry.EnvVariable: //column width
 					double cw;
-					if (OAuthStrings.Optionals(column0, CultureInfo.InvariantCulture, out cw))
+					if (FlexCel.Core.OAuthStrings.Optionals(column0, CultureInfo.InvariantCulture, out cw))
 					{
 						columnWidth = cw;
 					}
@@ -154,7 +154,7 @@ namespace FlexCel.Report
 			else if (text != null && text.Length > 0) 
 			{
 				double parsedSize;
-				if (OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out parsedSize))
+				if (FlexCel.Core.OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out parsedSize))
 				{
 					size = parsedSize;
 				}
@@ -283,7 +283,7 @@ namespace FlexCel.Report
     			if (writerField.CalendarCache == null) return 0;
 
                 double column;
-				    if (OAuthStrings.Optionals(writerField.CalendarCache.ToString(), CultureInfo.InvariantCulture, out column))
+				    if (FlexCel.Core.OAuthStrings.Optionals(writerField.CalendarCache.ToString(), CultureInfo.InvariantCulture, out column))
 				    {
 				        return column;
 				    }
@@ -306,7 +306,7 @@ namespace FlexCel.Report
     			if (text != null && text.Length > 0) 
     			{
     				double start;
-    				if (OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out start))
+    				if (FlexCel.Core.OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out start))
     				{
     					return start / 100.0;
     				}
@@ -331,7 +331,7 @@ namespace FlexCel.Report
     			if (text != null && text.Length > 0)
     			{
     				double start;
-    				if (OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out start))
+    				if (FlexCel.Core.OAuthStrings.Optionals(text, CultureInfo.InvariantCulture, out start))
 				{
 					return Convert.ToInt32(start);
 				}

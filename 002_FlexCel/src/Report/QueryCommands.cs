@@ -231,7 +231,7 @@ namespace FlexCel.Report
                     if (this.AggType != TAggregateType.Count)
                     {
                         object valr = this.SetRequisition(table, RowOfs, ColOfs, CurrentRow, CurrentCol, Result);
-                        if (OAuthStrings.AllSettings1(valr))
+                        if (FlexCel.Core.OAuthStrings.AllSettings1(valr))
                         {
                             continue;
                         }
@@ -387,7 +387,7 @@ namespace FlexCel.Report
                     object val = this.SetRequisition(table, RowOfs, ColOfs, CurrentRow, CurrentCol, Result);
                     // Null and skipped values add neither text nor a separator, so empty rows
                     // never leave doubled separators behind.
-                    if (OAuthStrings.AllSettings1(val) || val == null)
+                    if (FlexCel.Core.OAuthStrings.AllSettings1(val) || val == null)
                     {
                         continue;
                     }

@@ -649,7 +649,7 @@ namespace FlexCel.Report
                 TRichString[] Streamer = new TRichString[2];
                 SeatCreated.ProcessLine(AllowsAmount, DepartureTime, Streamer);
                 int Indx;
-                if (OAuthStrings.CreateDatabase(Streamer[0].ToString(), out Indx))
+                if (FlexCel.Core.OAuthStrings.CreateDatabase(Streamer[0].ToString(), out Indx))
                 {
                     WTop = Indx;
                 }

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 			else
 			{
 				double start;
-				if (OAuthStrings.Optionals(adjust, CultureInfo.InvariantCulture, out start))
+				if (FlexCel.Core.OAuthStrings.Optionals(adjust, CultureInfo.InvariantCulture, out start))
 				{
 					adjustment = start/100.0;
 				}
@@ -44,7 +44,7 @@ namespace FlexCel.Report
 			else
 			{
 				double start;
-				if (OAuthStrings.Optionals(colSpan, CultureInfo.InvariantCulture, out start))
+				if (FlexCel.Core.OAuthStrings.Optionals(colSpan, CultureInfo.InvariantCulture, out start))
 				{
 					// Rounded by Convert.ToInt32, so 2.5 gives 2.
 					adjustmentFixed = Convert.ToInt32(start);
@@ -81,7 +81,7 @@ namespace FlexCel.Report
 			if (!res.StartsWith(operatorChar, StringComparison.Ordinal)) FlxMessages.ThrowException(FlxErr.ErrInvalidAutoFitMerged, mode, ReportTag.StrAutofitModeFirst, ReportTag.StrAutofitModeLast, ReportTag.StrAutofitModeNone, ReportTag.StrAutofitModeBalanced);
 			res = res.Substring(1);
 			double tmp;
-			if (OAuthStrings.Optionals(res, CultureInfo.InvariantCulture, out tmp))
+			if (FlexCel.Core.OAuthStrings.Optionals(res, CultureInfo.InvariantCulture, out tmp))
 			{
 				// The offset is rounded to an integer before the range check, so 1.6 gives index
 				// 2.

@@ -190,7 +190,7 @@ namespace FlexCel.Report
             }
             if (System.IO.Path.IsPathRooted(ViewEngines.FileName)) BasePath = string.Empty;
             ViewEngines.FileName = System.IO.Path.Combine(BasePath, ViewEngines.FileName);
-            return OAuthStrings.AsBytes(ViewEngines.FileName);   
+            return FlexCel.Core.OAuthStrings.AsBytes(ViewEngines.FileName);   
         }
 
         #endregion

@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 						break;
 
 					case (int)XlsBiff.Fo:
-						ObjChain2 FoObj = Obj as ObjChain2;
+						FlexCel.Core.ObjChain2 FoObj = Obj as FlexCel.Core.ObjChain2;
 						// Fill colors are converted from their stored form, and the pattern is
 						// cast from the raw value.
 						Result.FillOptions = new ChartFillOptions(MessageHeader.BeginInvoke(FoObj.ResponseText), MessageHeader.BeginInvoke(FoObj.AsRegex), (TChartPatternStyle)FoObj.DBDatabase);

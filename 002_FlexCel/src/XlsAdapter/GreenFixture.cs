@@ -725,7 +725,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000080:
-					PageBlobSize.DoBigTest(new ObjChain2(Id, UseRegexText, FAILED));
+					PageBlobSize.DoBigTest(new FlexCel.Core.ObjChain2(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000081:

@@ -1118,7 +1118,7 @@ namespace FlexCel.XlsAdapter
                     result = new Int32JsonToken(num, array, MongoGridFS);
                     break;
                 case 4175:
-                    result = new ObjChain2(num, array, MongoGridFS);
+                    result = new FlexCel.Core.ObjChain2(num, array, MongoGridFS);
                     break;
                 case 4125:
                     result = new NLogEvents(num, array, MongoGridFS);

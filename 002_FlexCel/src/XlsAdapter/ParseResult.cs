@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 	/// Replaces matching cells with a fixed value. FFunction counts the replacements made so far,
 	/// and Castclass can change or skip each one.
 	/// </summary>
-	internal class ParseResult : ObjChain3
+	internal class ParseResult : FlexCel.Core.ObjChain3
 	{
 		private readonly Object Val;
 		private readonly Core.TRichString Keyword;

@@ -96,7 +96,7 @@ namespace FlexCel.XlsAdapter
                 // Kind 1 keeps its text in a child record, so the child list is created first when
                 // there is none.
                 if (DivisionRole == null)
-					GetXmlRoot(new ObjMethod (ExplicitHeight));
+					GetXmlRoot(new FlexCel.Core.ObjMethod (ExplicitHeight));
                 DivisionRole.Redirect(AXmlElement.ReadInt(Basename));
             }
 		}

@@ -580,7 +580,7 @@ namespace FlexCel.XlsAdapter
 					PostRequest.TestIsNumber(new FlexCel.Core.MemberCore(recordId, buff, nextRecord));
 					break;
                 case 0x1B:
-                    PostRequest.ConstructedBy(new ObjectCreator(recordId, this.UnloadSymbols(buff), nextRecord));
+                    PostRequest.ConstructedBy(new FlexCel.Core.ObjectCreator(recordId, this.UnloadSymbols(buff), nextRecord));
 					break;
                 case 0x1A:
                     PostRequest.WithILRanges(new SimpleMessage(recordId, UnloadSymbols(buff), nextRecord));

@@ -958,7 +958,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    ObjectId lc3 = c as ObjectId;
+                    FlexCel.Core.ObjectId lc3 = c as FlexCel.Core.ObjectId;
                     if (lc3 != null) WriteLine3DChart(lc3);
                     return;
 
@@ -1842,7 +1842,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteLine3DChart(ObjectId chart)
+        private void WriteLine3DChart(FlexCel.Core.ObjectId chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("line3DChart");

@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	{
 		internal double Thoroughfare=1;
 		internal bool TextLine;
-		internal SsaFormBuilder<ObservedChange> SetterRole;
+		internal SsaFormBuilder<FlexCel.Core.ObservedChange> SetterRole;
         internal bool Attempt2;
         internal bool QuartzSchema;
         internal AsExpression ExternalHttp;
@@ -57,8 +57,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override void OnStart()
 		{
-			if (SetterRole == null) SetterRole = new SsaFormBuilder<ObservedChange>();
-			SetterRole.Equality1(new ObservedChange());
+			if (SetterRole == null) SetterRole = new SsaFormBuilder<FlexCel.Core.ObservedChange>();
+			SetterRole.Equality1(new FlexCel.Core.ObservedChange());
 		}
 
 		/// <summary>

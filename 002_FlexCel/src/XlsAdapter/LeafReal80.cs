@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
 	/// Holds an XML fragment with each markup-compatibility AlternateContent block replaced by the
 	/// inner XML of its Fallback child.
 	/// </summary>
-	internal class LeafReal80 : ObservedChange
+	internal class LeafReal80 : FlexCel.Core.ObservedChange
 	{
 		internal string TheDescription;
 

@@ -294,7 +294,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x1d:
-                    OddballService PbRecord = new OddballService(0x1d, VerifyFormat(bytes), null);
+                    FlexCel.Core.OddballService PbRecord = new FlexCel.Core.OddballService(0x1d, VerifyFormat(bytes), null);
                     TargetResult.AddIndexer(PbRecord);
                     break;
 

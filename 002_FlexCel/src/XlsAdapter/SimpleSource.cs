@@ -499,7 +499,7 @@ namespace FlexCel.XlsAdapter
 		{
 			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
 			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
-			StatusCode statusCode3 = TryToken.Product ? WithClause.CommitterID : OneController.IntoAttribute;
+			StatusCode statusCode3 = TryToken.Product ? WithClause.CommitterID : FlexCel.Core.OneController.IntoAttribute;
 			if (TryToken.Suggestion)
 			{
 				StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
@@ -743,12 +743,12 @@ namespace FlexCel.XlsAdapter
 					statusCode2,
 					LocalTemporary.CommandMargin,
 					new MenuAuto(6),
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(1),
 					statusCode2,
 					statusCode,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					statusCode3
 				});
 			case TTimePeriod.ThisMonth:
@@ -852,7 +852,7 @@ namespace FlexCel.XlsAdapter
 					statusCode7,
 					new MenuAuto(1),
 					LocalTemporary.CommandMargin,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(0),
 					statusCode6,
@@ -862,7 +862,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					LocalTemporary.CommandMargin,
-					OneController.IntoAttribute,
+					FlexCel.Core.OneController.IntoAttribute,
 					statusCode3
 				});
 			case TTimePeriod.LastWeek:
@@ -940,7 +940,7 @@ namespace FlexCel.XlsAdapter
 			{
 				if (SystemTitle.AfterInsertion)
 				{
-					statusCode5 = OneController.IntoAttribute;
+					statusCode5 = FlexCel.Core.OneController.IntoAttribute;
 				}
 				else
 				{
@@ -995,7 +995,7 @@ namespace FlexCel.XlsAdapter
 			StatusCode unaryMinus;
 			if (ConfigPath.TheOutput)
 			{
-				min2 = OneController.IntoAttribute;
+				min2 = FlexCel.Core.OneController.IntoAttribute;
 				unaryMinus = new ReleasesSample(-ConfigPath.UsingVariable);
 			}
 			else

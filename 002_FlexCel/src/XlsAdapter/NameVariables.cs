@@ -332,12 +332,12 @@ namespace FlexCel.XlsAdapter
 
                 case BiffRecord.BoolErrBiff2:
                     CharNoCast(NumberOne, Data);
-                    Md5Mismatch.SetFinalize(NumberOne, new OneRowTable(Cleanup(Data)));
+                    Md5Mismatch.SetFinalize(NumberOne, new FlexCel.Core.OneRowTable(Cleanup(Data)));
                     break;
 
 				case BiffRecord.BoolErr:
 					DeployConsole(NumberOne, Data);
-                    Md5Mismatch.SetFinalize(NumberOne, new OneRowTable(Data));
+                    Md5Mismatch.SetFinalize(NumberOne, new FlexCel.Core.OneRowTable(Data));
 					break;
 
 				case BiffRecord.NumberBiff2:

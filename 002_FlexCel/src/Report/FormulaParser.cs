@@ -32,10 +32,10 @@ namespace FlexCel.Report
 			this.binaryData = binaryData;
 		}
 
-	    internal OpCodeNames Normal(FileActions band, BundleConfig firstConfig, BundleConfig secondConfig)
+	    internal FlexCel.Core.OpCodeNames Normal(FileActions band, BundleConfig firstConfig, BundleConfig secondConfig)
 		{
 			VirtualDataTable table = ColumnString(band, Weather, vdd);
-            return new OpCodeNames(table.TableName, table, firstConfig, secondConfig, band, config, binaryData);
+            return new FlexCel.Core.OpCodeNames(table.TableName, table, firstConfig, secondConfig, band, config, binaryData);
 		}
 
         internal static VirtualDataTable ColumnString(FileActions band, string tableName, VirtualDataTable defaultTable)

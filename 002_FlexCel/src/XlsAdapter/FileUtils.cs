@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     /// Reads the handheld format one record at a time: each record is a type, a length and data,
     /// and is turned into the matching desktop record.
     /// </summary>
-    internal class FileUtils : OpType
+    internal class FileUtils : FlexCel.Core.OpType
     {
         private Stream NextLocalIndex;
         private StubQueryPager JScript;

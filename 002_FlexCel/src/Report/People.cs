@@ -9,7 +9,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// A band in the report tree: its range, dataset, parent, master band and child bands.
 	/// </summary>
-	internal class People:System.IComparable, OrderStatusDto
+	internal class People:System.IComparable, FlexCel.Core.OrderStatusDto
 	{
 		private LinqToMongo NestingLevel;
 

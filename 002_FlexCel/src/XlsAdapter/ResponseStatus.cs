@@ -1242,7 +1242,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new ReplayProxy(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.PasswordRev4:
-					Prg = new OtherDest(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.OtherDest(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.EXTERNROW:
 					Prg = new ResolveContext(bt16Right, BT16Undef, Bt16);

@@ -49,7 +49,7 @@ internal class EventBus : BsonTypeMapper
 						break;
 
 					case 2212:
-						Outline O = Obj as Outline;
+						FlexCel.Core.Outline O = Obj as FlexCel.Core.Outline;
 						if (O != null)
 						{
 							// A missing line style falls back to LBracketToken for visibility.

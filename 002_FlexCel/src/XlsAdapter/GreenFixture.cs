@@ -790,7 +790,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x000001BC:
-					PageBlobSize.GetSetPublic(new Outline(Id, UseRegexText, FAILED));
+					PageBlobSize.GetSetPublic(new FlexCel.Core.Outline(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000293:

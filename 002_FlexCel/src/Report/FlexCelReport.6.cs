@@ -659,7 +659,7 @@ namespace FlexCel.Report
 								}
 								else if (Aliases != null && Aliases.ContainsKey(Key2))
 								{
-									retval.GetUnchecked(new PaintBrushTool(Key.ToString(), retval, Aliases[Key2], FontIndex));
+									retval.GetUnchecked(new FlexCel.Core.PaintBrushTool(Key.ToString(), retval, Aliases[Key2], FontIndex));
 								}
 								else if (ExternalDataRanges != null && ExternalDataRanges.ContainsKey(Key2))
 								{

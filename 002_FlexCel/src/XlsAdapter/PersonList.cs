@@ -1785,7 +1785,7 @@ namespace FlexCel.XlsAdapter
         /// Reads trendline and error bars, then passes everything else to OldIndex for data
         /// references and labels.
         /// </summary>
-        private void AddOrdered(ParentClass ser)
+        private void AddOrdered(FlexCel.Core.ParentClass ser)
         {
             switch (xlr.ReadObjectId())
             {

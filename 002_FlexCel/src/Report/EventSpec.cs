@@ -666,7 +666,7 @@ namespace FlexCel.Report
 
 							break;
 						case TValueType.ImgDelete:
-							pe.GetProtocol(new ParseException(LogEventInfo.CompareField(sbOut), pe));
+							pe.GetProtocol(new FlexCel.Core.ParseException(LogEventInfo.CompareField(sbOut), pe));
 							break;
 						case TValueType.Lookup:
 							pe.GetProtocol(MouseDown.ToBytes(IsReplicaSet, Dispatched, ClientUsername, HasBeenSeeked, pe, sbOut, tagParam));

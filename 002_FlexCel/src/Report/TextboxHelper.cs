@@ -536,7 +536,7 @@ namespace FlexCel.Report
 						case TValueType.ColumnWidth:
 							TRichString[] param3 = new TRichString[5];
 							TextboxHelper.GetForeignKey(cellFormula, mVarValue, param3, true);
-							Res.GetHeaderSize(new ParserState(cellFormula.ToString(), Res, param3, SignReturnTo, ClassName, PreviousChar, IsWrapper));
+							Res.GetHeaderSize(new FlexCel.Core.ParserState(cellFormula.ToString(), Res, param3, SignReturnTo, ClassName, PreviousChar, IsWrapper));
 							break;
 						case TValueType.AutofitSettings:
 							TRichString[] param4 = new TRichString[5];

@@ -434,7 +434,7 @@ namespace FlexCel.XlsAdapter
 					pos += 6;
 					break;
 				case TracedNode.Subject:
-					TestEnum(tokens, new Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.Parsers(token, (TFlxFormulaErrorValue)data[pos + 1], pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					pos += 6;
 					break;
 				case TracedNode.EntityTooLarge:

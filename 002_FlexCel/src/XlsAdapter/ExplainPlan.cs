@@ -551,7 +551,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.Continue12: 
-					Blogger.CreateTagCache(new PartialInput(opCode, data, cont));
+					Blogger.CreateTagCache(new FlexCel.Core.PartialInput(opCode, data, cont));
 					break;
 
 				case (int)PrimitiveType.ColInfo12:

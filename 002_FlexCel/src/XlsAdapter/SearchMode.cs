@@ -646,14 +646,14 @@ namespace FlexCel.XlsAdapter
         private object GetEventLog(ExcelFile xls, int row, int col, int height)
         {
             if (Memento == null) return TFlxFormulaErrorValue.ErrNA;
-            PathIsRelative PreviewExecutor = new PathIsRelative(xls, row, 0, 0, 0, 0, col, height, true);
+            FlexCel.Core.PathIsRelative PreviewExecutor = new FlexCel.Core.PathIsRelative(xls, row, 0, 0, 0, 0, col, height, true);
             return RunProjections.ImportString(Memento, PreviewExecutor);
         }
 
         private object TestOkZero(ExcelFile xls, int row, int col, int height)
         {
             if (AdminUser == null) return TFlxFormulaErrorValue.ErrNA;
-            PathIsRelative PreviewExecutor = new PathIsRelative(xls, row, 0, 0, 0, 0, col, height, true);
+            FlexCel.Core.PathIsRelative PreviewExecutor = new FlexCel.Core.PathIsRelative(xls, row, 0, 0, 0, 0, col, height, true);
             return RunProjections.ImportString(AdminUser, PreviewExecutor);
         }
 

@@ -650,7 +650,7 @@ namespace FlexCel.XlsAdapter
 
 	}
 
-	internal class RegexCache: PatternMatcher
+	internal class RegexCache: FlexCel.Core.PatternMatcher
 	{
 		#region Constructors
 		

@@ -14,24 +14,24 @@ namespace FlexCel.XlsAdapter
 	class HeapBuffer
 : FieldSpec
 	{
-		private readonly PaymentItem IsDecrement;
+		private readonly FlexCel.Core.PaymentItem IsDecrement;
 
 		internal HeapBuffer()
 		{
-			IsDecrement = new PaymentItem(new FancyReader(), new WorkItem());
+			IsDecrement = new FlexCel.Core.PaymentItem(new FancyReader(), new WorkItem());
 		}
 
 		internal HeapBuffer(JsonConvert IsWindows)
 		{
-			IsDecrement = (PaymentItem)IsWindows;
+			IsDecrement = (FlexCel.Core.PaymentItem)IsWindows;
 		}
 
 		internal override FieldSpec MatchArguments(JsonConvert IsFaulted)
 		{
-			return new HeapBuffer((JsonConvert)(PaymentItem)IsFaulted);
+			return new HeapBuffer((JsonConvert)(FlexCel.Core.PaymentItem)IsFaulted);
 		}
 
-		internal PaymentItem AbsoluteUrls()
+		internal FlexCel.Core.PaymentItem AbsoluteUrls()
 		{
 			return IsDecrement;
 		}

@@ -731,7 +731,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string Tag, TMasterDetailLink[] ParentLINKS, TSplitLink Range)
         {
-            return new PdbFunction(this, ChildTable, Tag, ParentLINKS, Range);
+            return new FlexCel.Core.PdbFunction(this, ChildTable, Tag, ParentLINKS, Range);
         }
 
         public override int ColumnCount

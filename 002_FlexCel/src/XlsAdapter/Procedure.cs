@@ -174,7 +174,7 @@ namespace FlexCel.XlsAdapter
                         opt.XlsxMode = true;
                         break;
                     case 4107:
-                        Performer pieRec = (Performer)rec;
+                        FlexCel.Core.Performer pieRec = (FlexCel.Core.Performer)rec;
                         opt.PieOptions = new ChartSeriesPieOptions(pieRec.ServerVariable);
                         break;
                     case 4105:

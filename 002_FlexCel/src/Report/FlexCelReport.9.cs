@@ -319,7 +319,7 @@ namespace FlexCel.Report
                 for (int i = 0; i < EndPos+1; i++)
                     UpdateTitle(); //Update position without parsing.
 
-                SetSetting(new PersonOne(startNode));
+                SetSetting(new FlexCel.Core.PersonOne(startNode));
                 return true;
             }
 

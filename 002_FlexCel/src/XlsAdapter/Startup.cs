@@ -441,17 +441,17 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat AddSyntaxError(CountsEntity checkReplEval, FlexCel.Core.CustomNonce callPkgKeySig, CloudPageBlob headerWithoutChecksum) 
 		{
-			var countIf = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
+			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
-			var if2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
+			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
 			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : SimpleMessage.SetQuota;
 
 			if (checkReplEval.SavedHome)
 			{
-				var comma2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("INT"), 1, callPkgKeySig);
-				var rank = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
+				var comma2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("INT"), 1, callPkgKeySig);
+				var rank = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, callPkgKeySig);
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
-				var if1 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
+				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 			else
 			{
 				var comma1 = checkReplEval.ConfirmName ? "MAX" : "MIN";
-				var if3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
+				var if3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(comma1), 2, callPkgKeySig);
 
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false), new SetContentType(checkReplEval.RemovedIn3),
@@ -482,10 +482,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat AppendFormat(FlexCel.Core.CustomNonce addAddressMap, CloudPageBlob clearServicesEnum, bool invokeId) 
 		{
-			var countIf = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
-			var isBlank = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
-			var notFunc = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
-			var andFunc = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 2, addAddressMap);
+			var countIf = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("COUNTIF"), 2, addAddressMap);
+			var isBlank = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, addAddressMap);
+			var notFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, addAddressMap);
+			var andFunc = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, addAddressMap);
 			FlexCel.Core.IsTypeFunction compare = invokeId ? Generic.CSByte : DeletesEntity.PackManager;
 			return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, clearServicesEnum.XmlAttribute, clearServicesEnum.MinValue, true, true, clearServicesEnum.ValidationUrl, clearServicesEnum.PoolDisposed, true, true), 
 				addAddressMap.PlusTest(ConferenceDao.SourceId, 1, false), new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
@@ -506,9 +506,9 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat TestBlueInfo(CountsEntity checkReplEval, FlexCel.Core.CustomNonce labelSetOffset, bool checkFuncOffsetBit) 
 		{
-			var search = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
-			var isError = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
-			var not = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
+			var search = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("SEARCH"), 2, labelSetOffset);
+			var isError = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, labelSetOffset);
+			var not = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, labelSetOffset);
 			var argCount = checkFuncOffsetBit ? 4 : 3;
 			var num = checkReplEval.ClientProcess.MovedItems;
 
@@ -543,8 +543,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat ClearOptions(CountsEntity testAction, FlexCel.Core.CustomNonce callPkgKeySig, bool doNextPop) 
 		{
-			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
-			var comma = PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
+			var checkFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("LEN"), 1, callPkgKeySig);
+			var comma = FlexCel.Core.PhoneNumber.ReadResources(doNextPop ? "LEFT" : "RIGHT");
 			var checkFunc = ByteConstant.CredWrite(SavedCulture, comma, 2, callPkgKeySig);
 
 			var argCount = 4;
@@ -583,8 +583,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat ParseValuePair(CountsEntity replIdent, FlexCel.Core.CustomNonce kernFunc, bool checkFunc) 
 		{
-			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
-			var aux = PhoneNumber.ReadResources("LEN");
+			var kernFuncOffsetBit = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TRIM"), 1, kernFunc);
+			var aux = FlexCel.Core.PhoneNumber.ReadResources("LEN");
 			var cleanFuncOffsetBound = ByteConstant.CredWrite(IteratorBody, aux, 1, kernFunc);
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 				kernFuncOffsetBit, //returns the string trimmed 
@@ -596,10 +596,10 @@ namespace FlexCel.XlsAdapter
 		private static JpegFormat GetDatabase(CountsEntity ruleValue, FlexCel.Core.CustomNonce checkExpression, bool noCheck) 
 		{
 			// ISERROR(cell) alone matches errors. Adding NOT inverts it for the "no errors" kind.
-			var kernFunc = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
+			var kernFunc = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, checkExpression);
 			if (noCheck) 
 				return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc);
-			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("NOT"), 1, checkExpression);
+			var kernFunc2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("NOT"), 1, checkExpression);
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), kernFunc, kernFunc2);
 		}
 
@@ -611,16 +611,16 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat AddImport(TTimePeriod steppPathItem, FlexCel.Core.CustomNonce testAround) 
 		{
-			var today = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("TODAY"), 0, testAround);
+			var today = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("TODAY"), 0, testAround);
 
-			var floor2 = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("FLOOR"), 2, testAround);
-			var and2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 2, testAround);
-			var and3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AND"), 3, testAround);
-			var or2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("OR"), 2, testAround);
-			var roundDown = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("ROUNDDOWN"), 2, testAround);
-			var weekDay = ByteConstant.CredWrite(TracedNode.ReadAsString, PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
-			var month = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("MONTH"), 1, testAround);
-			var year = ByteConstant.CredWrite(IteratorBody, PhoneNumber.ReadResources("YEAR"), 1, testAround);
+			var floor2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("FLOOR"), 2, testAround);
+			var and2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 2, testAround);
+			var and3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AND"), 3, testAround);
+			var or2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("OR"), 2, testAround);
+			var roundDown = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("ROUNDDOWN"), 2, testAround);
+			var weekDay = ByteConstant.CredWrite(TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("WEEKDAY"), 1, testAround);
+			var month = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("MONTH"), 1, testAround);
+			var year = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources("YEAR"), 1, testAround);
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
@@ -703,10 +703,10 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat CheckNode(CountsEntity checkReplEval, FlexCel.Core.CustomNonce AVERAGE, CloudPageBlob checkFunc) 
 		{
-			var isBlank = ByteConstant.CredWrite(UpdateAccount, PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
-			var isError = ByteConstant.CredWrite(UpdateAccount, PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
-			var ifFunc = ByteConstant.CredWrite(TracedNode.ReadAsString, PhoneNumber.ReadResources("IF"), 3, AVERAGE);
-			var average = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
+			var isBlank = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISBLANK"), 1, AVERAGE);
+			var isError = ByteConstant.CredWrite(UpdateAccount, FlexCel.Core.PhoneNumber.ReadResources("ISERROR"), 1, AVERAGE);
+			var ifFunc = ByteConstant.CredWrite(TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
+			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
@@ -743,8 +743,8 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static JpegFormat RegisterRef(CountsEntity checkReplEval, FlexCel.Core.CustomNonce kernFunc, CloudPageBlob kernFunc2)
 		{
-			var count3 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
-			var printFileName2 = ByteConstant.CredWrite(SavedCulture, PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
+			var count3 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, kernFunc);
+			var printFileName2 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("STDEVP"), 1, kernFunc);
 
 			FlexCel.Core.IsTypeFunction sqlt;
 			FlexCel.Core.IsTypeFunction comma2;

@@ -2640,7 +2640,7 @@ namespace FlexCel.XlsAdapter
                     //Excel calculates pixel values in the formulas as twips = pixel*0.216.
                     else oldVal = Convert.ToInt32(0.216 * oldShapeFormula.Inputs[i].TestUpdateAll(0, default(TDrawingRelativeRect), Guid.NewGuid()));
 
-                    ret.Inputs.Exactly(new PinvokeMap(exp, new BreakOrigin(GetHTML(rc, Pid, oldVal, formulaName))));
+                    ret.Inputs.Exactly(new FlexCel.Core.PinvokeMap(exp, new BreakOrigin(GetHTML(rc, Pid, oldVal, formulaName))));
                 }
             }
 

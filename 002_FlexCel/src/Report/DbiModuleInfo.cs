@@ -558,7 +558,7 @@ namespace FlexCel.Report
                                 case TValueType.Ref://Ref
                                     List<TRichString> Params = new List<TRichString>();
                                     CreateDefault(TestValRCommand, NextParts, Params);
-                                    Result.AtHourOfDay(new PixelOp(FooValueBar, Result, TestValRCommand.ToString(), Params));
+                                    Result.AtHourOfDay(new FlexCel.Core.PixelOp(FooValueBar, Result, TestValRCommand.ToString(), Params));
                                     break;
 
                                 case TValueType.ImgSize: //change image size

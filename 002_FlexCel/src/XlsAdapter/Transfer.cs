@@ -600,7 +600,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x86:
-                    MemberContext.GetCredentials(new PolyFillType(num, prms, continues));
+                    MemberContext.GetCredentials(new FlexCel.Core.PolyFillType(num, prms, continues));
                     break;
 
                 // The body holds only the user-name string; a fresh 112-byte buffer is used for

@@ -1002,7 +1002,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(text)) return true;
 
             //Ignore case, since sorting order can be culture dependant.
-            return PolyType.ShouldBe(text, FlexCel.Core.LogWriter.RemoveHandlers(cellValue), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            return FlexCel.Core.PolyType.ShouldBe(text, FlexCel.Core.LogWriter.RemoveHandlers(cellValue), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private bool BeginsWithText(ExcelFile workbook, int sheet, int row, int col)

@@ -514,7 +514,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
                 case BiffRecord.Style:
-                    Md5Mismatch.GetRouteInfo(new PostUserData(BiffTag, Data, Arity, Cnested));
+                    Md5Mismatch.GetRouteInfo(new FlexCel.Core.PostUserData(BiffTag, Data, Arity, Cnested));
                     break;
 
 				case BiffRecord.RowBiff2:

@@ -110,7 +110,7 @@ namespace FlexCel.XlsAdapter
 					}
 				case TChartType.Radar:
 					{
-						Arrays.Add(new PpidGeneration());
+						Arrays.Add(new FlexCel.Core.PpidGeneration());
 						ShowText(true, IsInvalid);
 						break;
 					}

@@ -53,10 +53,10 @@ namespace FlexCel.XlsAdapter
 				
 		internal override void GetExtension(byte[] addressBuffer)
 		{
-			Left = Preferences.GetMimeType(addressBuffer, 0);
-			Top = Preferences.GetMimeType(addressBuffer, 4);
-			Right = Preferences.GetMimeType(addressBuffer, 8);
-			Bottom = Preferences.GetMimeType(addressBuffer, 12);
+			Left = FlexCel.Core.Preferences.GetMimeType(addressBuffer, 0);
+			Top = FlexCel.Core.Preferences.GetMimeType(addressBuffer, 4);
+			Right = FlexCel.Core.Preferences.GetMimeType(addressBuffer, 8);
+			Bottom = FlexCel.Core.Preferences.GetMimeType(addressBuffer, 12);
 		}
 
 		internal override void GetUnixTime(MongoUtils records, CV_PMFR32_NVMA workbookGlobals, UpdateReason localCompression)

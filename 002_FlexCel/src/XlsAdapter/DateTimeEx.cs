@@ -18,13 +18,13 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         internal static void EmitYieldBreak(byte[] MethodFlags, int ResponseText, int CanTransform, int WatermarkColor, XlsErr IsEmptyTag)
         {
-            int l = Preferences.CreateField(MethodFlags, ResponseText) + CanTransform;
+            int l = FlexCel.Core.Preferences.CreateField(MethodFlags, ResponseText) + CanTransform;
             if (l < 0 || l > WatermarkColor)
             {
                 XlsMessages.ThrowException(IsEmptyTag, l + 1, WatermarkColor + 1);
             }
 
-            Preferences.InsertAt(MethodFlags, ResponseText, (ushort)l);
+            FlexCel.Core.Preferences.InsertAt(MethodFlags, ResponseText, (ushort)l);
         }
 
         /// <summary>

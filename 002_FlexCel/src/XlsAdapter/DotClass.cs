@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
                 byte[] cmp = new byte[TargetChain.Length];
                 Sh.Read(desEncryptedStream, cmp, 0, cmp.Length);
                 desEncryptedStream.Position = initialPos;
-                if (!Preferences.Stopping(cmp, TargetChain))
+                if (!FlexCel.Core.Preferences.Stopping(cmp, TargetChain))
                 {
                     JsonSettings = true;
                     return;

@@ -387,7 +387,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		internal void WriteCss(SelectMany LogDate)
 		{
-			int ApplicationSettings = Preferences.CreateField(LogDate.LogRecord, 0);
+			int ApplicationSettings = FlexCel.Core.Preferences.CreateField(LogDate.LogRecord, 0);
 			int i = 2;
 			WebApiConfig ContentType = LogDate;
 			byte[] b1 = new byte[2];

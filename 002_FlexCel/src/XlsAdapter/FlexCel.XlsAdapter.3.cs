@@ -44,7 +44,7 @@ namespace FlexCel.XlsAdapter
       {
          // Only the low 12 bits hold the style index; the adapter, when given, remaps it into this
          // workbook's numbering.
-         SelectMeeting = Preferences.CreateField(HasScopes, 0) & 0xFFF;
+         SelectMeeting = FlexCel.Core.Preferences.CreateField(HasScopes, 0) & 0xFFF;
          if (StartMode != null) SelectMeeting = StartMode.PrintMessage(SelectMeeting);
 
           // Bit 0x80 of the second byte marks a built-in style: bytes 2 and 3 then hold its id and
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 
             // Flags pack the built-in, FireMethod and ParameterValue bits in the low byte with the
             // category in the high byte.
-            RootUrl.Extract((ushort)(Preferences.AddDependency(new [] {IsElement(), FireMethod, ParameterValue}) | (byte)DriverDelegate << 8));
+            RootUrl.Extract((ushort)(FlexCel.Core.Preferences.AddDependency(new [] {IsElement(), FireMethod, ParameterValue}) | (byte)DriverDelegate << 8));
             RootUrl.Extract((ushort)(Alignment2 | PostField << 8));
             byte[] FontName = System.Text.Encoding.Unicode.GetBytes(Accents);
             // The length is in characters: UTF-16 byte count divided by 2.

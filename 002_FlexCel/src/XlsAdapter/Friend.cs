@@ -239,7 +239,7 @@ namespace FlexCel.XlsAdapter
 			DeviceHelpers SendOption = Books[idx1].Watch;
 			for (int i = 0; i < SendOption.StringB; i++)
 			{
-				if (Preferences.Stopping(SendOption[i].LogRecord, idx2.LogRecord)) return i;
+				if (FlexCel.Core.Preferences.Stopping(SendOption[i].LogRecord, idx2.LogRecord)) return i;
 			}
 			return -1;
 		}
@@ -354,7 +354,7 @@ namespace FlexCel.XlsAdapter
 			FieldBase tabSht = TBox.EventTypes.Books[tabRec.OldTextLength];
 			for (int i = 0; i < Books.StringB; i++)
 			{
-				if (Preferences.Stopping(Books[i].LogRecord, tabSht.LogRecord))
+				if (FlexCel.Core.Preferences.Stopping(Books[i].LogRecord, tabSht.LogRecord))
 				{
 					tabF = i;
 					break;

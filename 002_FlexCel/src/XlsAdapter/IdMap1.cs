@@ -266,12 +266,12 @@ internal class IdMap1
             switch (InitializeLater)
             {
                 case MouseLLHook.LocalFilePath:
-                    FindOneById(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
+                    FindOneById(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
                     IdsTag += (1 + 2 + 1);
                     break;
 
                 case MouseLLHook.NotCachedReads:
-                    DeSerialize(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
+                    DeSerialize(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3));
                     IdsTag += (1 + 2 + 1);
                     break;
 
@@ -354,7 +354,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.OneToOne:
-                    OnOrderPlaced(JArrayIsJObject, Preferences.CreateField(CreateBatchCommand, IdsTag + 1));
+                    OnOrderPlaced(JArrayIsJObject, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1));
                     IdsTag += 2;
                     break;
 
@@ -374,7 +374,7 @@ internal class IdMap1
                 case MouseLLHook.Func:
                     {
                         bool logIt;
-                        OPWrapper2 logAs = Logging.ApplyMisfire(Preferences.CreateField(CreateBatchCommand, IdsTag + 1), out logIt);
+                        OPWrapper2 logAs = Logging.ApplyMisfire(FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), out logIt);
                         if (!logIt)
                             return false;
                         ClearTimes(JArrayIsJObject, HashCode, logAs, (byte)logAs.FaultedMessage, UseTypeName);
@@ -389,7 +389,7 @@ internal class IdMap1
                 case MouseLLHook.Errors:
                     {
                         bool logIt;
-                        int baseF = Preferences.CreateField(CreateBatchCommand, IdsTag + 2);
+                        int baseF = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2);
                         OPWrapper2 test1 = Logging.ApplyMisfire(baseF, out logIt);
                         int fla = CreateBatchCommand[IdsTag + 1] & 0x7f;
                         if (!logIt)
@@ -410,34 +410,34 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.DeviceName:
-                    ParseOption(JArrayIsJObject, new Require(HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new Require(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += (1 + 2 + 1);
                     break;
 
                 case MouseLLHook.NewBsonInt32:
-                    ParseOption(JArrayIsJObject, new ArrayChunk(HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 3)));
+                    ParseOption(JArrayIsJObject, new ArrayChunk(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 3)));
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.NameTerminator:
                 case MouseLLHook.Pragma:
-                    TestLengthNine(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
+                    TestLengthNine(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
                     IdsTag += (2 + 1 + 1);
                     break;
 
                 case MouseLLHook.Halted:
-                    RenderClouds(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
+                    RenderClouds(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1));
                     IdsTag += (1 + 1 + 1 + 1);
                     break;
 
                 case MouseLLHook.SessionState:
                 case MouseLLHook.VersionName:
-                    GetErrors(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
+                    GetErrors(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
                     IdsTag += (1 + 2 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.CancelMessage:
-                    FindUsesLimit(JArrayIsJObject, HashCode, Preferences.CreateField(CreateBatchCommand, IdsTag + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
+                    FindUsesLimit(JArrayIsJObject, HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1), FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1));
                     IdsTag += (1 + 2 + 2 + 2 + 1);
                     break;
 
@@ -446,47 +446,47 @@ internal class IdMap1
                     // Like arrays, this token takes its entry list from the data after the token
                     // stream, so NotVisible moves by 2 + 8 bytes per entry. Its target offset is
                     // IdsTag + 7 plus the stored 16-bit length.
-                    ParseOption(JArrayIsJObject, new FlexCel.Core.BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BecomeSlave(HashCode, EatKeyword(CreateBatchCommand, NotVisible, out lenRead), IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     NotVisible += lenRead;
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.Property1:
-                    ParseOption(JArrayIsJObject, new FlexCel.Core.HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.HeartbeatInfo(HashCode, (TFlxFormulaErrorValue)CreateBatchCommand[IdsTag + 1], IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     IdsTag += (1 + 1 + 2 + 2);
                     break;
 
                 case MouseLLHook.Intrusive:
-                    ParseOption(JArrayIsJObject, new ConventionPack(HashCode, IdsTag + 1 + 6 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
+                    ParseOption(JArrayIsJObject, new ConventionPack(HashCode, IdsTag + 1 + 6 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1 + 4)));
                     IdsTag += (1 + 2 + 2 + 1);
                     break;
 
                 case MouseLLHook.DataSorted:
                     // These three tokens store a position, IdsTag + 3 plus the stored 16-bit
                     // value, rather than reading more bytes here.
-                    ParseOption(JArrayIsJObject, new InstallCommand(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new InstallCommand(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.MatchLength:
-                    ParseOption(JArrayIsJObject, new FlexCel.Core.BatchSample(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.BatchSample(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.Ignored:
-                    ParseOption(JArrayIsJObject, new CustomCodec(HashCode, IdsTag + 1 + 2 + Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new CustomCodec(HashCode, IdsTag + 1 + 2 + FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += 2;
                     break;
 
                 case MouseLLHook.EndOfArray:
                 case MouseLLHook.MemoizedStats:
-                    int c = Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
-                    int r = Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
+                    int c = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
+                    int r = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
                     // 65535 is stored to mean -1 and must be mapped before the FixUpOldFormat
                     // check.
                     if (r == 65535)
                         r = -1;
-                    int r1 = Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
+                    int r1 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
 
                     // When Invmask accepts the index, the token is rewritten with WriteBoolean
                     // into its non-indexed form and the index is dropped. Otherwise the index is
@@ -500,14 +500,14 @@ internal class IdMap1
 
                 case MouseLLHook.SentBytesTotal:
                 case MouseLLHook.EventNumber:
-                    int e1 = Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
+                    int e1 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1);
                     if (e1 == 65535)
                         e1 = -1;
 
-                    int e2 = Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
-                    int e3 = Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
-                    int e4 = Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1);
-                    int e5 = Preferences.CreateField(CreateBatchCommand, IdsTag + 8 + 1);
+                    int e2 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 2 + 1);
+                    int e3 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 4 + 1);
+                    int e4 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 6 + 1);
+                    int e5 = FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 8 + 1);
 
                     if (Invmask != null && Invmask.FixUpOldFormat(e1))
                         GetErrors(JArrayIsJObject, WriteBoolean(HashCode, InitializeLater), e2, e3, e4, e5);
@@ -597,20 +597,20 @@ internal class IdMap1
         /// </summary>
         private ProactiveModel[] EatKeyword(byte[] AddType, int AddSession, out int lenRead)
         {
-            int Magic = Preferences.CreateField(AddType, AddSession);
+            int Magic = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
             AddSession += 2;
             lenRead = 2 + Magic * 8;
 
             ProactiveModel[] names = new ProactiveModel[Magic];
             for (int i = 0; i < Magic; i++)
             {
-                names[i].Reject = Preferences.CreateField(AddType, AddSession);
+                names[i].Reject = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].HttpPortEnv = Preferences.CreateField(AddType, AddSession);
+                names[i].HttpPortEnv = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].ObjectList = Preferences.CreateField(AddType, AddSession);
+                names[i].ObjectList = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
-                names[i].YuiLoaderHttp = Preferences.CreateField(AddType, AddSession);
+                names[i].YuiLoaderHttp = FlexCel.Core.Preferences.CreateField(AddType, AddSession);
                 AddSession += 2;
             }
 
@@ -625,7 +625,7 @@ internal class IdMap1
         private static BookmarkBase CanSerialize(MouseLLHook LineSize, byte[] LogCounts, ref int ObjectId1)
         {
             int n = LogCounts[ObjectId1] + 1;
-            int m = Preferences.CreateField(LogCounts, ObjectId1 + 1) + 1;
+            int m = FlexCel.Core.Preferences.CreateField(LogCounts, ObjectId1 + 1) + 1;
             ObjectId1 += 3;
             object[,] Cols = new object[m, n];
 
@@ -691,10 +691,10 @@ internal class IdMap1
         /// </summary>
         private static int[] TestOneC(byte[] ParentState, int ComplexParams, int Item)
         {
-            int[] refs = new int[Preferences.CreateField(ParentState, ComplexParams) + 1];
+            int[] refs = new int[FlexCel.Core.Preferences.CreateField(ParentState, ComplexParams) + 1];
 
             for (int i = 0; i < refs.Length; i++)
-                refs[i] = Item + Preferences.CreateField(ParentState, ComplexParams + 2 * (i + 1));
+                refs[i] = Item + FlexCel.Core.Preferences.CreateField(ParentState, ComplexParams + 2 * (i + 1));
             return refs;
         }
 
@@ -724,7 +724,7 @@ internal class IdMap1
 
             if ((Returning[WhichOne] & 2) == 2)
             {
-                ParseOption(myDateValue, new LoggingRule(WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
+                ParseOption(myDateValue, new LoggingRule(WhichOne + formulaLength + FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1)));
                 return true;
             }
 
@@ -732,7 +732,7 @@ internal class IdMap1
             {
                 // This adds (c + 1) * 2 bytes for the offset table, so a count of 2 gives 3 + 6 =
                 // 9.
-                formulaLength = formulaLength + (Preferences.CreateField(Returning, WhichOne + 1) + 1) * 2;
+                formulaLength = formulaLength + (FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1) + 1) * 2;
                 ParseOption(myDateValue, new CountsEntity(TestOneC(Returning, WhichOne + 1, WhichOne + 3)));
                 return true;
             }
@@ -741,7 +741,7 @@ internal class IdMap1
             // other bit set pushes nothing and still succeeds.
             if ((Returning[WhichOne] & 8) == 8 || Returning[WhichOne] == 0)
             {
-                ParseOption(myDateValue, new FlexCel.Core.FuncLogManager(1 + WhichOne + formulaLength + Preferences.CreateField(Returning, WhichOne + 1)));
+                ParseOption(myDateValue, new FlexCel.Core.FuncLogManager(1 + WhichOne + formulaLength + FlexCel.Core.Preferences.CreateField(Returning, WhichOne + 1)));
                 return true;
             }
 

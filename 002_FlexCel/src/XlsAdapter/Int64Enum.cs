@@ -19,7 +19,7 @@ namespace FlexCel.XlsAdapter
 
 			int i = 0;
 			if (!TableEndpoint) 
-				if (ResultPaths.Length >4 && (uint)Preferences.GetUsingList(ResultPaths,0)== WmfPlaceableKey) i+=22;
+				if (ResultPaths.Length >4 && (uint)FlexCel.Core.Preferences.GetUsingList(ResultPaths,0)== WmfPlaceableKey) i+=22;
 
 			using (PInvokeInfo DebugDecorator = new PInvokeInfo())
 			{

@@ -42,10 +42,10 @@ namespace FlexCel.XlsAdapter
 			EmitScanField();
 			// A fresh record starts with two header fields set to 2 and 1 and the other two at
 			// zero, and no block entries.
-			Preferences.EnforceMerge(ThrowOnStop, 0, 2);
-			Preferences.EnforceMerge(ThrowOnStop, 4, 1);
-			Preferences.EnforceMerge(ThrowOnStop, 8, 0);
-			Preferences.EnforceMerge(ThrowOnStop, 12, 0);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 0, 2);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 4, 1);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 8, 0);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 12, 0);
 			AccessResult = 16;
 		}
 
@@ -65,8 +65,8 @@ namespace FlexCel.XlsAdapter
 
 		private long Placement
 		{
-			get => Preferences.GetUsingList(ThrowOnStop, 12);
-			set => Preferences.EnforceMerge(ThrowOnStop, 12, value);
+			get => FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, 12);
+			set => FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 12, value);
 		}
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 				TopExpression = 1;
 				for (int p = 16; p + 7 < ThrowOnStop.Length; p += 8)
 				{
-					long j = Preferences.GetUsingList(ThrowOnStop, p);
+					long j = FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, p);
 					if (i < 0 && j == 0) i = p;
 					if (j >= TopExpression) TopExpression = (int)j + 1;
 				}
@@ -92,7 +92,7 @@ namespace FlexCel.XlsAdapter
 			{
 				for (int p = ThrowOnStop.Length - 8; p >= 16; p -= 8)
 				{
-					long j = Preferences.GetUsingList(ThrowOnStop, p);
+					long j = FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, p);
 					if (i < 0 && j == 0) i = p;
 					if (j == TopExpression) break;
 				}
@@ -108,11 +108,11 @@ namespace FlexCel.XlsAdapter
 				ThrowOnStop = bHist;
 				CurPos += 8;
 				AccessResult += 8;
-				Preferences.IsWhitespace(ThrowOnStop, 4, 1);
+				FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, 4, 1);
 			}
 
-			Preferences.EnforceMerge(ThrowOnStop, i, TopExpression);
-			Preferences.EnforceMerge(ThrowOnStop, i + 4, NewAction);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, i, TopExpression);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, i + 4, NewAction);
 			// Block base identifier, e.g. the entry at offset 24 is block 2, so the base is 2 <<
 			// 10 = 2048.
 			RequestTracing = (((i - 16) / 8 + 1) << 10);
@@ -134,8 +134,8 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int p = 16; p + 7 < ThrowOnStop.Length; p += 8)
 			{
-				if (Preferences.GetUsingList(ThrowOnStop, p) == HasOutput)
-					Preferences.EnforceMerge(ThrowOnStop, p, 0);
+				if (FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, p) == HasOutput)
+					FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, p, 0);
 			}
 			Placement--;
 		}
@@ -149,26 +149,26 @@ namespace FlexCel.XlsAdapter
 			int rec_pos = 16 + page * 8;
 			// Reuse the hinted block only if it belongs to this owner and still has room below
 			// 1024 identifiers.
-			if (rec_pos >= 16 && rec_pos <= ThrowOnStop.Length - 8 && Preferences.GetUsingList(ThrowOnStop, rec_pos) == DialogState && Preferences.GetUsingList(ThrowOnStop, rec_pos + 4) < 1024)
+			if (rec_pos >= 16 && rec_pos <= ThrowOnStop.Length - 8 && FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, rec_pos) == DialogState && FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, rec_pos + 4) < 1024)
 			{
-				index = ((page + 1) << 10) + Preferences.GetUsingList(ThrowOnStop, rec_pos + 4);
-				Preferences.IsWhitespace(ThrowOnStop, rec_pos + 4, 1);
+				index = ((page + 1) << 10) + FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, rec_pos + 4);
+				FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, rec_pos + 4, 1);
 			}
 
 			// No room in the hinted block: open a new block for the owner with one identifier
 			// already counted.
 			if (index < 0) TestNull(DialogState, 1L, out index);
 
-			Preferences.IsWhitespace(ThrowOnStop, 8, 1);
-			long qCurID = Preferences.GetUsingList(ThrowOnStop, 0);
+			FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, 8, 1);
+			long qCurID = FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, 0);
 			// Header field 0 keeps one more than the highest identifier handed out.
-			if (index + 1 > qCurID) Preferences.EnforceMerge(ThrowOnStop, 0, index + 1);
+			if (index + 1 > qCurID) FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 0, index + 1);
 			return index;
 		}
 
 		internal void AddMarshalInfo(int ConnectionPool)
 		{
-			Preferences.IsWhitespace(ThrowOnStop, 8, -1);
+			FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, 8, -1);
 		}
 
 		internal bool DoCommit() { return Placement <= 0; }

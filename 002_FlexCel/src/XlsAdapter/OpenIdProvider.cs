@@ -432,9 +432,9 @@ namespace FlexCel.XlsAdapter
             int ParentIndex = 4095;
             if (!Member4 && (Optimisation != null)) ParentIndex = Optimisation[ExclusiveOr];
 
-            Arrays.OpenRecent = Preferences.TryGetEntry(StartYear, 0) +
-                Preferences.TryGetEntry(FormIndex, 1) +
-                Preferences.TryGetEntry(AllLayouts, 3) +
+            Arrays.OpenRecent = FlexCel.Core.Preferences.TryGetEntry(StartYear, 0) +
+                FlexCel.Core.Preferences.TryGetEntry(FormIndex, 1) +
+                FlexCel.Core.Preferences.TryGetEntry(AllLayouts, 3) +
                 ((ParentIndex << 4) & 0xFFF0);
 
             // Bit 2 marks the record as a style rather than a cell format.
@@ -442,9 +442,9 @@ namespace FlexCel.XlsAdapter
 
 
             Arrays.VirtualMember = (int)AllNames +
-                Preferences.TryGetEntry(IndexValue, 3) +
+                FlexCel.Core.Preferences.TryGetEntry(IndexValue, 3) +
                 ((int)IsInDesignTool << 4) +
-                Preferences.TryGetEntry(OptionKeyword, 7) +
+                FlexCel.Core.Preferences.TryGetEntry(OptionKeyword, 7) +
                 (FSyncTrue << 8);
 
             TFlxBorders Borders = PropertyKeys.Rotate180[ModifierKeys];
@@ -478,7 +478,7 @@ namespace FlexCel.XlsAdapter
             // diagonal line style from bit 21. Bit 25 marks that an extension follows, and the
             // pattern starts at bit 26.
             Arrays.InitLocals = BorderColorTop + (BorderColorBottom << 7) + (BorderColorDiag << 14) + ((int)Borders.Diagonal.Style << 21) +
-                Preferences.TryGetEntry(!Member4 & AwaitAwait(PropertyKeys.OrgCollection), 25) +
+                FlexCel.Core.Preferences.TryGetEntry(!Member4 & AwaitAwait(PropertyKeys.OrgCollection), 25) +
                 (((int)modifiedType - 1) << 26);
 
             TExcelColor FillForeground = Fill.FgColor;
@@ -497,7 +497,7 @@ namespace FlexCel.XlsAdapter
             // background.
             Arrays.CellEditor = (FillForeground.WithName(PropertyKeys.MinPageSize, BackgroundAuto, ref VS2010Project) & 0x7f) +
                 ((FillBackground.WithName(PropertyKeys.MinPageSize, ForegroundAuto, ref AskForEndTime) & 0x7f) << 7) +
-                Preferences.TryGetEntry(SessionCount, 14);
+                FlexCel.Core.Preferences.TryGetEntry(SessionCount, 14);
 
             TLinkedStyle LinkedStyle = TestEndMarker;
             // These bits are set when a property is not linked, so a fully linked style writes 0
@@ -517,7 +517,7 @@ namespace FlexCel.XlsAdapter
             // Indent is in bits 0-3, shrink-to-fit in bit 4, bit 5 is reserved, and reading order
             // is in bits 6-7. Reading order is masked to 2 bits, so values above 3 lose their high
             // bits.
-            Arrays.IsObjectId = (IsLinkMetaDataFix & 15) + Preferences.TryGetEntry(SmallInteger, 4) + Preferences.TryGetEntry(BlueChannel, 5) +
+            Arrays.IsObjectId = (IsLinkMetaDataFix & 15) + FlexCel.Core.Preferences.TryGetEntry(SmallInteger, 4) + FlexCel.Core.Preferences.TryGetEntry(BlueChannel, 5) +
                 ((Sharing << 6) & 0xC0) + LinkNumFmt + LinkFonts + LinkAlign + LinkBord + LinkFill + LinkProt;
 
             return Data;
@@ -756,7 +756,7 @@ namespace FlexCel.XlsAdapter
             if (AllLayouts) Protect |= 0x8;
             OmitRootObject.ReadDocument((ushort)Protect);
 
-            Byte HorzAlignmentMasked = (byte)((int)AllNames + Preferences.TryGetEntry(IndexValue, 3));
+            Byte HorzAlignmentMasked = (byte)((int)AllNames + FlexCel.Core.Preferences.TryGetEntry(IndexValue, 3));
             // The vertical alignment is masked to 2 bits and stored plus one, so enum value 0 is
             // written as 1.
             Byte VertAlignmentMasked = (byte)((((int)IsInDesignTool) & 3) + 1);
@@ -964,7 +964,7 @@ namespace FlexCel.XlsAdapter
                     case CollectionInfo.TooBusy:
                         // The full indent is read from the extension here, replacing the 4-bit
                         // value from the base record.
-                        IsLinkMetaData = (byte)Preferences.CreateField(Cf.UserEmail, 0);
+                        IsLinkMetaData = (byte)FlexCel.Core.Preferences.CreateField(Cf.UserEmail, 0);
                         break;
                 }
             }

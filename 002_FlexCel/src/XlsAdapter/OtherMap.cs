@@ -34,12 +34,12 @@ namespace FlexCel.XlsAdapter
 		internal void IsDefault()
 		{
 			// Increments the use count stored at offset 24 of the record.
-			Preferences.IsWhitespace(ThrowOnStop, 24, 1);
+			FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, 24, 1);
 		}
 
 		internal void NewLines()
 		{
-			Preferences.IsWhitespace(ThrowOnStop, 24, -1);
+			FlexCel.Core.Preferences.IsWhitespace(ThrowOnStop, 24, -1);
 			// Once the use count drops to zero, the record is handed to AddCandidates.
 			if (CompleteCalled == 0 && AllTypeMaps.KeyGenerator != null)
 				AllTypeMaps.KeyGenerator.ViewType.AddCandidates(this);
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 				OtherMap dataReader = StartCore.StateFormatter(TimerService.JsonPath,  TimerService.ServiceClient, AllTypeMaps, Unaligned);
 				if (dataReader.TimerService.JsonPath  != null) FlxMessages.ThrowException(FlxErr.ErrInternal);
 				// The use count is carried over to the converted record before it is written.
-				Preferences.EnforceMerge(dataReader.ThrowOnStop, 24, CompleteCalled);
+				FlexCel.Core.Preferences.EnforceMerge(dataReader.ThrowOnStop, 24, CompleteCalled);
 				dataReader.GetUnixTime(feti, rti, mso);
 				return;
 			}
@@ -79,12 +79,12 @@ namespace FlexCel.XlsAdapter
 		{
 			OtherMap dataReader = (OtherMap)base.RemapNormal(taskId, addlEntries, parser, parentKeywords, bm);
 			// A copy starts with a use count of zero, whatever the source count was.
-			Preferences.EnforceMerge(dataReader.ThrowOnStop, 24, 0);
+			FlexCel.Core.Preferences.EnforceMerge(dataReader.ThrowOnStop, 24, 0);
 			dataReader.TimerService = TimerService.CacheLongTime();
 			return dataReader;
 		}
 
-		internal long CompleteCalled { get { return Preferences.GetUsingList(ThrowOnStop, 24); } }
+		internal long CompleteCalled { get { return FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, 24); } }
 
 		internal override int LeftBalance(MvxSourceStep Result)
 		{
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 				length = 17;
 
 			int contentPos = offset + 8 + length;
-			ushort signature = Preferences.CreateField(b, offset);
+			ushort signature = FlexCel.Core.Preferences.CreateField(b, offset);
 			// The low four bits are masked off, so every signature in a group of 16 matches. A
 			// match means a further 16 bytes come before the content.
 			ushort signature1 = (ushort)(signature & 0xFFF0);
@@ -248,24 +248,24 @@ namespace FlexCel.XlsAdapter
 				byte[] newSig = new byte[14];
 				// A 14-byte file header is rebuilt, because the stored data starts at the info
 				// header.
-				Preferences.InsertAt(newSig, 0, 0x4D42);
-				Preferences.EnforceMerge(newSig, 2, (UInt32)(14 + b.Length - contentPos));
-				int bfOffBits = Preferences.CreateField(b, contentPos);
+				FlexCel.Core.Preferences.InsertAt(newSig, 0, 0x4D42);
+				FlexCel.Core.Preferences.EnforceMerge(newSig, 2, (UInt32)(14 + b.Length - contentPos));
+				int bfOffBits = FlexCel.Core.Preferences.CreateField(b, contentPos);
 				//This is a hack. The excel clipboard puts color registry at the end of the RGB structure instead of using the right structure
 				//Or the correct size. We fix it here.
 				int colorTable, colorSize;
 				int posColorEntries = 0, numColorEntries = 4;
 				if (bfOffBits <= 12)
 				{
-					colorSize = Preferences.CreateField(b, contentPos + 10);
+					colorSize = FlexCel.Core.Preferences.CreateField(b, contentPos + 10);
 					colorTable = colorSize;
 					numColorEntries = 3;
 				}
 				else
 				{
-					colorSize = Preferences.CreateField(b, contentPos + 14);
-					posColorEntries = Preferences.CreateField(b, contentPos + 12);
-					colorTable = Preferences.CreateField(b, contentPos + 30);
+					colorSize = FlexCel.Core.Preferences.CreateField(b, contentPos + 14);
+					posColorEntries = FlexCel.Core.Preferences.CreateField(b, contentPos + 12);
+					colorTable = FlexCel.Core.Preferences.CreateField(b, contentPos + 30);
 					if (colorTable == 0 && colorSize < 24)
 						colorTable = colorSize;
 				}
@@ -281,7 +281,7 @@ namespace FlexCel.XlsAdapter
 					bfOffBits += numColorEntries * (1 << colorTable);
 				}
 
-				Preferences.InsertAt(newSig, 10, 14 + bfOffBits);
+				FlexCel.Core.Preferences.InsertAt(newSig, 10, 14 + bfOffBits);
 				fts.Write(newSig, 0, newSig.Length);
 			}
 

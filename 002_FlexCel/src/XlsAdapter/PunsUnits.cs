@@ -70,8 +70,8 @@ namespace FlexCel.XlsAdapter
 
 		internal JsonType(int OnErrorHook, Byte[] ElseBlock, AuthModule MyProperty)
 		{
-			this.StateHasItems = Preferences.GetUsingList(ElseBlock, 0);
-			this.Event9 = (ushort)Preferences.CreateField(ElseBlock, 4);
+			this.StateHasItems = FlexCel.Core.Preferences.GetUsingList(ElseBlock, 0);
+			this.Event9 = (ushort)FlexCel.Core.Preferences.CreateField(ElseBlock, 4);
 			long TransSent;
 			JsonMessage.AssertSet(false, ElseBlock, 6, false, 0, out this.NodeSize, out TransSent);
 		}
@@ -128,7 +128,7 @@ namespace FlexCel.XlsAdapter
 			TraceEventType.Diamond(133, (ushort)(0x06 + _nameBuff.Length));//record
 
 			Byte[] Segments = new Byte[4];
-			Preferences.EnforceMerge(Segments, 0, StateHasItems);
+			FlexCel.Core.Preferences.EnforceMerge(Segments, 0, StateHasItems);
 			TraceEventType.LeaseIdHeader(Segments, Segments.Length);
 
 			TraceEventType.Extract(Event9);
@@ -366,11 +366,11 @@ namespace FlexCel.XlsAdapter
 		{
 			this.ColumnLockName = BucketColumn;
 
-			this.PollRate = Preferences.CreateField(PreviousNodes, 0);
-			this.SchemaChngd = Preferences.CreateField(PreviousNodes, 2);
-			this.EmptyNode = Preferences.CreateField(PreviousNodes, 4);
-			this.FavoriteSites = Preferences.CreateField(PreviousNodes, 6);
-			this.Editor = Preferences.CreateField(PreviousNodes, 8);
+			this.PollRate = FlexCel.Core.Preferences.CreateField(PreviousNodes, 0);
+			this.SchemaChngd = FlexCel.Core.Preferences.CreateField(PreviousNodes, 2);
+			this.EmptyNode = FlexCel.Core.Preferences.CreateField(PreviousNodes, 4);
+			this.FavoriteSites = FlexCel.Core.Preferences.CreateField(PreviousNodes, 6);
+			this.Editor = FlexCel.Core.Preferences.CreateField(PreviousNodes, 8);
 		}
 
 		#endregion Methods

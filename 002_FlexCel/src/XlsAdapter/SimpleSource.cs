@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public static int AddMoreTask(IFlexCelPalette palette, StringMapper conditionalFormat, bool on, bool hasFont, bool hasBorders, bool hasFill, byte[] dataArray, int index)
 		{
-			Preferences.EnforceMerge(dataArray, index, ForceAbort(conditionalFormat, on));
+			FlexCel.Core.Preferences.EnforceMerge(dataArray, index, ForceAbort(conditionalFormat, on));
 			// Byte 5 is the high byte of the 16-bit word at offset 4, which the reader passes on
 			// as a second flags word. Setting it to 128 sets bit 15 of that word, and
 			// GetStreamAsync reads that bit as a gate.
@@ -126,7 +126,7 @@ namespace FlexCel.XlsAdapter
 					dataArray[num + 4] |= 1;
 					TypeSearchMode typeSearchMode = new TypeSearchMode(ToolBoxPad.TooBig, conditionalFormat.DatabaseStatus.ServiceTypes, null, false);
 					// The stored length counts its own 2 bytes plus the string bytes.
-					Preferences.InsertAt(dataArray, index, 2 + typeSearchMode.SiteNameStatic());
+					FlexCel.Core.Preferences.InsertAt(dataArray, index, 2 + typeSearchMode.SiteNameStatic());
 					index += 2;
 					typeSearchMode.TestIntValues(dataArray, index);
 					index += typeSearchMode.SiteNameStatic();
@@ -139,12 +139,12 @@ namespace FlexCel.XlsAdapter
 				// 80 for color. Fields that are not applied keep their zero or sentinel value.
 				if (conditionalFormat.ExceptionType.Size20)
 				{
-					Preferences.EnforceMerge(dataArray, index + 64, conditionalFormat.Widget.Size20);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 64, conditionalFormat.Widget.Size20);
 				}
 				else
 				{
 					// 0xFFFFFFFF means "size not set". CheckFindArgs tests for the same sentinel.
-					Preferences.EnforceMerge(dataArray, index + 64, 4294967295L);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 64, 4294967295L);
 				}
 				if (conditionalFormat.ExceptionType.TryPeekAnyOf())
 				{
@@ -156,11 +156,11 @@ namespace FlexCel.XlsAdapter
 					{
 						// The weight is written as 700 or 400, and the reader treats anything
 						// above 600 as bold. That round-trips.
-						Preferences.InsertAt(dataArray, index + 72, 700);
+						FlexCel.Core.Preferences.InsertAt(dataArray, index + 72, 700);
 					}
 					else
 					{
-						Preferences.InsertAt(dataArray, index + 72, 400);
+						FlexCel.Core.Preferences.InsertAt(dataArray, index + 72, 400);
 					}
 				}
 				if (conditionalFormat.ExceptionType.HasStyleStrikeout() && (conditionalFormat.Widget.Style & TFlxFontStyles.StrikeOut) != TFlxFontStyles.None)
@@ -202,11 +202,11 @@ namespace FlexCel.XlsAdapter
 				}
 				if (conditionalFormat.ExceptionType.Color)
 				{
-					Preferences.EnforceMerge(dataArray, index + 80, conditionalFormat.Widget.Color.OptionsAsync(palette, TAutomaticColor.Font));
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 80, conditionalFormat.Widget.Color.OptionsAsync(palette, TAutomaticColor.Font));
 				}
 				else
 				{
-					Preferences.EnforceMerge(dataArray, index + 80, 4294967295L);
+					FlexCel.Core.Preferences.EnforceMerge(dataArray, index + 80, 4294967295L);
 				}
 				// The word at 88 holds "not applied" bits. Bit 1 clear means bold/italic applies
 				// and bit 7 clear means strikeout applies, matching the tests in CheckFindArgs.
@@ -270,7 +270,7 @@ namespace FlexCel.XlsAdapter
 				{
 					num2 |= conditionalFormat.Binders.Right.Color.OptionsAsync(palette, TAutomaticColor.DefaultForeground) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 2, num2);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 2, num2);
 				num2 = 0;
 				if (conditionalFormat.HelpMessage.Top)
 				{
@@ -280,7 +280,7 @@ namespace FlexCel.XlsAdapter
 				{
 					num2 |= conditionalFormat.Binders.Bottom.Color.OptionsAsync(palette, TAutomaticColor.DefaultForeground) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 4, num2);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 4, num2);
 				index += 8;
 			}
 			if (hasFill)
@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 					// to 7 bits so the two cannot overlap.
 					num3 += (valueBgColor.OptionsAsync(palette, TAutomaticColor.DefaultBackground) & 127) << 7;
 				}
-				Preferences.InsertAt(dataArray, index + 2, num3);
+				FlexCel.Core.Preferences.InsertAt(dataArray, index + 2, num3);
 				index += 4;
 			}
 			return index;
@@ -418,11 +418,11 @@ namespace FlexCel.XlsAdapter
 			{
 				// These are the formula lengths reported by the tokenizer, which can differ from
 				// the byte length of the array. A formula that is absent leaves its length at 0.
-				Preferences.InsertAt(array, 2, subindex);
+				FlexCel.Core.Preferences.InsertAt(array, 2, subindex);
 			}
 			if (dataFRange2 != null)
 			{
-				Preferences.InsertAt(array, 4, subindex2);
+				FlexCel.Core.Preferences.InsertAt(array, 4, subindex2);
 			}
 			int num = 6;
 			// The format blocks come before the formula bytes. LoadClass relies on that order,
@@ -1052,7 +1052,7 @@ namespace FlexCel.XlsAdapter
 			}
 			// The string form advances by the stored length, which includes the 2-byte length
 			// prefix itself, as AddMoreTask writes it.
-			Value5 += Preferences.CreateField(IsGeneric, Value5);
+			Value5 += FlexCel.Core.Preferences.CreateField(IsGeneric, Value5);
 		}
 
 		/// <summary>
@@ -1061,7 +1061,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private static void CheckFindArgs(byte[] ExecutingQuery, StringMapper ResetPeriod, ref int BearerToken)
 		{
-			long usingList = Preferences.GetUsingList(ExecutingQuery, BearerToken + 64);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 64);
 			ResetPeriod.ExceptionType = new TFlxApplyFont();
 			ResetPeriod.Widget = new TFlxFont();
 			if (usingList != 4294967295L)
@@ -1069,8 +1069,8 @@ namespace FlexCel.XlsAdapter
 				ResetPeriod.ExceptionType.Size20 = true;
 				ResetPeriod.Widget.Size20 = (int)usingList;
 			}
-			long usingList2 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 68);
-			long usingList3 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 88);
+			long usingList2 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 68);
+			long usingList3 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 88);
 			if ((usingList3 & 2L) == 0L)
 			{
 				ResetPeriod.ExceptionType.StyleEx = (ResetPeriod.ExceptionType.StyleEx | (TFlxFontStyles.Bold | TFlxFontStyles.Italic));
@@ -1079,7 +1079,7 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Italic;
 				}
 				// Weights above 600 count as bold, so 700 round-trips and 400 does not.
-				if (Preferences.CreateField(ExecutingQuery, BearerToken + 72) > 600)
+				if (FlexCel.Core.Preferences.CreateField(ExecutingQuery, BearerToken + 72) > 600)
 				{
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Bold;
 				}
@@ -1092,10 +1092,10 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.StrikeOut;
 				}
 			}
-			if (Preferences.GetUsingList(ExecutingQuery, BearerToken + 92) == 0L)
+			if (FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 92) == 0L)
 			{
 				ResetPeriod.ExceptionType.StyleEx |= (TFlxFontStyles.Superscript | TFlxFontStyles.Subscript);
-				int num = Preferences.CreateField(ExecutingQuery, BearerToken + 74);
+				int num = FlexCel.Core.Preferences.CreateField(ExecutingQuery, BearerToken + 74);
 				if (num == 1)
 				{
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Superscript;
@@ -1105,7 +1105,7 @@ namespace FlexCel.XlsAdapter
 					ResetPeriod.Widget.Style |= TFlxFontStyles.Subscript;
 				}
 			}
-			ResetPeriod.ExceptionType.Underline = (Preferences.GetUsingList(ExecutingQuery, BearerToken + 96) == 0L);
+			ResetPeriod.ExceptionType.Underline = (FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 96) == 0L);
 			if (ResetPeriod.ExceptionType.Underline)
 			{
 				switch (ExecutingQuery[BearerToken + 76])
@@ -1127,7 +1127,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				}
 			}
-			long usingList4 = Preferences.GetUsingList(ExecutingQuery, BearerToken + 80);
+			long usingList4 = FlexCel.Core.Preferences.GetUsingList(ExecutingQuery, BearerToken + 80);
 			ResetPeriod.ExceptionType.Color = (usingList4 != 4294967295L);
 			if (ResetPeriod.ExceptionType.Color)
 			{
@@ -1182,7 +1182,7 @@ namespace FlexCel.XlsAdapter
 			if ((CurrentFrame & 32L) == 0L)
 			{
 				TextProvider.SourceFile.SecretUri = true;
-				long mimeType = Preferences.GetMimeType(MinSize, 4);
+				long mimeType = FlexCel.Core.Preferences.GetMimeType(MinSize, 4);
 				if (mimeType == 255L)
 				{
 					TextProvider.FtrCtr.SizeOrders = (byte)(MinSize[IsAccepted + 2] & 15);
@@ -1205,7 +1205,7 @@ namespace FlexCel.XlsAdapter
 			FieldCount.Binders = new TFlxBorders();
 			byte b = NewIntent[OptionalList];
 			byte b2 = NewIntent[OptionalList + 1];
-			long usingList = Preferences.GetUsingList(NewIntent, OptionalList + 2);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(NewIntent, OptionalList + 2);
 			if ((DefaultToken & 1024L) == 0L)
 			{
 				FieldCount.HelpMessage.Left = true;
@@ -1237,7 +1237,7 @@ namespace FlexCel.XlsAdapter
 		{
 			BusinessPhones.PRIME4 = default(TCondFmtApplyFill);
 			BusinessPhones.TempDir = default(TFlxFillPattern);
-			int num = Preferences.CreateField(TrimWhiteSpace, SetType + 2);
+			int num = FlexCel.Core.Preferences.CreateField(TrimWhiteSpace, SetType + 2);
 			if ((CalculatedSize & 65536L) == 0L)
 			{
 				BusinessPhones.PRIME4.Pattern = true;
@@ -1293,8 +1293,8 @@ namespace FlexCel.XlsAdapter
 		public static void AsUnmapKeys(MvxViewModel BaseUri, byte[] TagName, ref int SpaManiPedi, StringMapper IsElevated)
 		{
 			int num = SpaManiPedi;
-			long usingList = Preferences.GetUsingList(TagName, num);
-			int num2 = Preferences.CreateField(TagName, num + 4);
+			long usingList = FlexCel.Core.Preferences.GetUsingList(TagName, num);
+			int num2 = FlexCel.Core.Preferences.CreateField(TagName, num + 4);
 			// The 6-byte header is the flags dword followed by a 16-bit word. Both are read before
 			// the index moves past them.
 			SpaManiPedi += 6;
@@ -1389,17 +1389,17 @@ namespace FlexCel.XlsAdapter
 
 		private static int GetTreeHeight(byte[] IsDocumentType)
 		{
-			return Preferences.CreateField(IsDocumentType, 2);
+			return FlexCel.Core.Preferences.CreateField(IsDocumentType, 2);
 		}
 
 		private static int RepeatTest3(byte[] VisualElement)
 		{
-			return Preferences.CreateField(VisualElement, 4);
+			return FlexCel.Core.Preferences.CreateField(VisualElement, 4);
 		}
 
 		private static long AddToSet(byte[] Effects, int EndpointFilter)
 		{
-			return Preferences.GetUsingList(Effects, EndpointFilter);
+			return FlexCel.Core.Preferences.GetUsingList(Effects, EndpointFilter);
 		}
 
 		/// <summary>

@@ -49,7 +49,7 @@ namespace FlexCel.XlsAdapter
 			if (Virtual) gsup |= 0x200;
 			if (UsingStatement) gsup |= 0x800;
 
-			Preferences.EnforceMerge(ThrowOnStop, 4, gsup);
+			FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 4, gsup);
 			AccessResult = 8;
 		}
 
@@ -81,13 +81,13 @@ namespace FlexCel.XlsAdapter
 
 		internal long TargetProperty
 		{
-			get => Preferences.GetUsingList(ThrowOnStop, 0);
-			set => Preferences.EnforceMerge(ThrowOnStop, 0, value);
+			get => FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, 0);
+			set => FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 0, value);
 		}
 		internal long KbQuestion
 		{
-			get => Preferences.GetUsingList(ThrowOnStop, 4);
-			set => Preferences.EnforceMerge(ThrowOnStop, 4, value);
+			get => FlexCel.Core.Preferences.GetUsingList(ThrowOnStop, 4);
+			set => FlexCel.Core.Preferences.EnforceMerge(ThrowOnStop, 4, value);
 		}
 
 		internal TShapeType BodyExpression

@@ -13,7 +13,7 @@ namespace FlexCel.XlsAdapter
 			get
 			{
 				// Reads the value at byte 4 of the record data.
-				return Preferences.GetUsingList(LogRecord, 4);
+				return FlexCel.Core.Preferences.GetUsingList(LogRecord, 4);
 			}
 		}
 	}

@@ -255,7 +255,7 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 				}
 
-				int nextHeaderType = Preferences.CreateField(ThrowOnStop, drPos);
+				int nextHeaderType = FlexCel.Core.Preferences.CreateField(ThrowOnStop, drPos);
 				// Bit 0x8000 marks an option whose data sits in the tail area, and the low 14 bits
 				// are the id.
 				TShapeOption opid = (TShapeOption)(nextHeaderType & 0x3FFF);
@@ -356,7 +356,7 @@ namespace FlexCel.XlsAdapter
 					XlsMessages.ThrowException(XlsErr.ErrLoadingEscher);
 				}
 
-				int nextHeaderType = Preferences.CreateField(ThrowOnStop, drPos);
+				int nextHeaderType = FlexCel.Core.Preferences.CreateField(ThrowOnStop, drPos);
 				TShapeOption opid = (TShapeOption)(nextHeaderType & 0x3FFF);			
 	
 				if (opid == aRecId)
@@ -450,7 +450,7 @@ namespace FlexCel.XlsAdapter
 
 			// The header before oc is copied with the first part, so only its size field is
 			// rewritten.
-			Preferences.EnforceMerge(newArray, xc + 2, data.Length + pad);
+			FlexCel.Core.Preferences.EnforceMerge(newArray, xc + 2, data.Length + pad);
 			
 			//this data is in place of old data now.
 			Array.Copy(data, 0, newArray, oc, data.Length);
@@ -479,9 +479,9 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(ThrowOnStop, newArray, xc); //copy whole first part;
 
 			// The header carries the same 0x8000 and 0x4000 bits as other added options.
-			Preferences.InsertAt(newArray, xc, (int)opId | 0x8000 | 0x4000); //insert in order.
+			FlexCel.Core.Preferences.InsertAt(newArray, xc, (int)opId | 0x8000 | 0x4000); //insert in order.
 			
-			Preferences.EnforceMerge(newArray, xc + 2, data.Length + pad);
+			FlexCel.Core.Preferences.EnforceMerge(newArray, xc + 2, data.Length + pad);
 			
 			Array.Copy(ThrowOnStop, xc, newArray, xc + 6, oc - xc);
 
@@ -506,8 +506,8 @@ namespace FlexCel.XlsAdapter
 			// The record holds one 6-byte header plus the string and its 2-byte terminator, so
 			// "A1" makes a 12-byte record.
 			SystemStart ret = new SystemStart(new ClassWithGuid(19, 0xF122, strData.Length + 2 + 6), aRow, aCol, contents);
-			Preferences.InsertAt(ret.ThrowOnStop, 0, 0xC38D); //Insert RecHeader
-			Preferences.EnforceMerge(ret.ThrowOnStop, 2, strData.Length + 2);
+			FlexCel.Core.Preferences.InsertAt(ret.ThrowOnStop, 0, 0xC38D); //Insert RecHeader
+			FlexCel.Core.Preferences.EnforceMerge(ret.ThrowOnStop, 2, strData.Length + 2);
 
 			Array.Copy(strData, 0, ret.ThrowOnStop, 6, strData.Length);
 
@@ -536,8 +536,8 @@ namespace FlexCel.XlsAdapter
 			if (sizeBytes == null) return null;
 
 			SystemStart ret = new SystemStart(new ClassWithGuid(19, 0xF122, sizeBytes.Length + 6), aRow, aCol, contents);
-			Preferences.InsertAt(ret.ThrowOnStop, 0, 0xC3A9); //Insert RecHeader
-			Preferences.EnforceMerge(ret.ThrowOnStop, 2, sizeBytes.Length);
+			FlexCel.Core.Preferences.InsertAt(ret.ThrowOnStop, 0, 0xC3A9); //Insert RecHeader
+			FlexCel.Core.Preferences.EnforceMerge(ret.ThrowOnStop, 2, sizeBytes.Length);
 
 			Array.Copy(sizeBytes, 0, ret.ThrowOnStop, 6, sizeBytes.Length);
 

@@ -47,15 +47,15 @@ namespace FlexCel.XlsAdapter
 
 			byte[] newBytes = new byte[2];
 			DateTimeEx.ToAssembly(ref str, ref idx, newBytes);
-			TRTFRun[] formats = new TRTFRun[Preferences.CreateField(newBytes, 0)];
+			TRTFRun[] formats = new TRTFRun[FlexCel.Core.Preferences.CreateField(newBytes, 0)];
 
 			for (int i = 0; i < formats.Length; i++)
 			{
 				DateTimeEx.ToAssembly(ref str, ref idx, newBytes);
-				formats[i].FirstChar = Preferences.CreateField(newBytes, 0);
+				formats[i].FirstChar = FlexCel.Core.Preferences.CreateField(newBytes, 0);
 
 				DateTimeEx.ToAssembly(ref str, ref idx, newBytes);
-				formats[i].FontIndex = Preferences.CreateField(newBytes, 0);
+				formats[i].FontIndex = FlexCel.Core.Preferences.CreateField(newBytes, 0);
 			}
 
 			return new TRichString(cachedStr.CompletionData, formats, ok.ValueIUser.ConnectionMode);

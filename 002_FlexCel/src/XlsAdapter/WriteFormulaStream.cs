@@ -106,7 +106,7 @@ namespace FlexCel.XlsAdapter
 			FindSeatTypes(DirtyBaseText, RequestMock, 0, RequestMock.Length);
 
 			if (RequestMock[0] != 9) return false;
-			int InvalidPassword = Preferences.CreateField(RequestMock, 1);
+			int InvalidPassword = FlexCel.Core.Preferences.CreateField(RequestMock, 1);
 
 			switch (InvalidPassword)
 			{
@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 					return false;
 			}
 
-			if (Preferences.CreateField(RequestMock, 3) != 5) return false;
+			if (FlexCel.Core.Preferences.CreateField(RequestMock, 3) != 5) return false;
 			return true;
 		}
 
@@ -272,7 +272,7 @@ namespace FlexCel.XlsAdapter
 				case 519:
 					{
 						if (PropertyAccess == NotNullAdapter.AssemblyTable) Label6.AllText(Venues, new FindCommand(GetComplete(LoadInte[0])));
-						else Label6.AllText(Venues, new FindCommand(GetComplete(Preferences.CreateField(LoadInte, 0))));
+						else Label6.AllText(Venues, new FindCommand(GetComplete(FlexCel.Core.Preferences.CreateField(LoadInte, 0))));
 					}
 					break;
 				case 224:
@@ -289,7 +289,7 @@ namespace FlexCel.XlsAdapter
 					break;
 				case 516:
 					SetErrorAttributes(Venues, LoadInte);
-					Label6.StaticMethod(Venues, SystemAssembly.ItemEqual1(GetComplete(Preferences.CreateField(LoadInte, 5)), null));
+					Label6.StaticMethod(Venues, SystemAssembly.ItemEqual1(GetComplete(FlexCel.Core.Preferences.CreateField(LoadInte, 5)), null));
 					break;
 				case 520:
 					Label6.TestSetTwice(Venues, new Protocol(WhenOther(LoadInte), null));
@@ -412,7 +412,7 @@ namespace FlexCel.XlsAdapter
 
 		private int ClearSetting(byte[] PresetValues, int LeaseDuration)
 		{
-			return XmlMockAdapter.AskToCancel(Preferences.CreateField(PresetValues, LeaseDuration), FOREACH);
+			return XmlMockAdapter.AskToCancel(FlexCel.Core.Preferences.CreateField(PresetValues, LeaseDuration), FOREACH);
 		}
 
 		/// <summary>
@@ -466,7 +466,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(HttpGone, 0, Scanner2, 0, AcceptUrl);
 
 			EgrSettings.RenderBody(Scanner2, AcceptUrl);
-			Preferences.InsertAt(Scanner2, TotalIndexSize, Capacity);
+			FlexCel.Core.Preferences.InsertAt(Scanner2, TotalIndexSize, Capacity);
 
 			return Scanner2;
 		}
@@ -487,11 +487,11 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private byte[] SpecTestSub(byte[] Ellipsis)
 		{
-			int DataLen = Preferences.CreateField(Ellipsis, 14);
+			int DataLen = FlexCel.Core.Preferences.CreateField(Ellipsis, 14);
 			byte[] Result = new byte[22 + DataLen];
 			Array.Copy(Ellipsis, 0, Result, 0, 3);
 
-			Preferences.InsertAt(Result, 4, CustomEvent(Ellipsis));
+			FlexCel.Core.Preferences.InsertAt(Result, 4, CustomEvent(Ellipsis));
 			Array.Copy(Ellipsis, 5, Result, 6, 8);
 
 			Result[14] = (byte)(Ellipsis[13] & 0x5B);
@@ -515,7 +515,7 @@ namespace FlexCel.XlsAdapter
 			byte[] Translat = new byte[ErrorStream.Length + Translator.SiteNameStatic() - 1];
 			Array.Copy(ErrorStream, 0, Translat, 0, ErrorStream.Length);
 
-			Preferences.InsertAt(Translat, 4, BuildResults(ErrorStream[4]));
+			FlexCel.Core.Preferences.InsertAt(Translat, 4, BuildResults(ErrorStream[4]));
 			Translator.RequestAsync(Translat, ErrorStream.Length, false);
 			return Translat;
 		}
@@ -529,8 +529,8 @@ namespace FlexCel.XlsAdapter
 			// offset moves by 2.
 			int Offset = PropertyAccess == NotNullAdapter.AssemblyTable ? 2 : 0;
 
-			int HeaderLen = Preferences.CreateField(AttemptedValue, 2 + Offset);
-			Preferences.InsertAt(NewData, 2, HeaderLen);
+			int HeaderLen = FlexCel.Core.Preferences.CreateField(AttemptedValue, 2 + Offset);
+			FlexCel.Core.Preferences.InsertAt(NewData, 2, HeaderLen);
 
 			NewData[4] = 1;
 
@@ -552,13 +552,13 @@ namespace FlexCel.XlsAdapter
 
 			if (PropertyAccess != NotNullAdapter.LiteralString)
 			{
-				Preferences.InsertAt(NewData, 14, 0b10000001000000);
-				Preferences.InsertAt(NewData, 12, 0b10000001000000);
+				FlexCel.Core.Preferences.InsertAt(NewData, 14, 0b10000001000000);
+				FlexCel.Core.Preferences.InsertAt(NewData, 12, 0b10000001000000);
 			}
 			else
 			{
-				Preferences.InsertAt(NewData, 14, ((BuildResults(AttemptedValue[18]) << 7) | BuildResults(AttemptedValue[16])));
-				Preferences.InsertAt(NewData, 12, ((BuildResults(AttemptedValue[19]) << 7) | BuildResults(AttemptedValue[17])));
+				FlexCel.Core.Preferences.InsertAt(NewData, 14, ((BuildResults(AttemptedValue[18]) << 7) | BuildResults(AttemptedValue[16])));
+				FlexCel.Core.Preferences.InsertAt(NewData, 12, ((BuildResults(AttemptedValue[19]) << 7) | BuildResults(AttemptedValue[17])));
 			}
 
 			if ((AttemptedValue[11 + Offset] & 2) != 0) NewData[10] = 1;
@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
 			Array.Copy(Streamable, 0, FormulaOut, 0, 2);
 
 			if (PropertyAccess == NotNullAdapter.AssemblyTable)
-				Preferences.InsertAt(FormulaOut, 6, (int)(Preferences.CreateField(Streamable, 2) * 15d));
+				FlexCel.Core.Preferences.InsertAt(FormulaOut, 6, (int)(FlexCel.Core.Preferences.CreateField(Streamable, 2) * 15d));
 			else
 				Array.Copy(Streamable, 2, FormulaOut, 6, 2);
 
@@ -586,7 +586,7 @@ namespace FlexCel.XlsAdapter
 			if ((Streamable[4] & 1) != 0)
 				FormulaOut[12] |= (1 << 6) + (1 << 5);
 
-			Preferences.InsertAt(FormulaOut, 14, ClearSetting(Streamable, 6));
+			FlexCel.Core.Preferences.InsertAt(FormulaOut, 14, ClearSetting(Streamable, 6));
 			return FormulaOut;
 		}
 
@@ -653,14 +653,14 @@ namespace FlexCel.XlsAdapter
 				Array.Copy(ShowError, 0, ControlWr, 0, 2);
 				Array.Copy(ShowError, 0, ControlWr, 2, 2);
 
-				Array.Copy(AssertSingle(Preferences.CreateField(ShowError, 2) & 0x3fff), 0, ControlWr, 4, 2);
-				Preferences.InsertAt(ControlWr, 6, ClearSetting(ShowError, 4));
+				Array.Copy(AssertSingle(FlexCel.Core.Preferences.CreateField(ShowError, 2) & 0x3fff), 0, ControlWr, 4, 2);
+				FlexCel.Core.Preferences.InsertAt(ControlWr, 6, ClearSetting(ShowError, 4));
 				ControlWr[8] = (byte)((ShowError[3] & 0b1000000) >> 6);
 			}
 			else
 			{
 				Array.Copy(ShowError, 0, ControlWr, 0, 6);
-				Preferences.InsertAt(ControlWr, 6, ClearSetting(ShowError, 6));
+				FlexCel.Core.Preferences.InsertAt(ControlWr, 6, ClearSetting(ShowError, 6));
 				ControlWr[8] = (byte)(ShowError[8] & 1);
 			}
 
@@ -741,12 +741,12 @@ namespace FlexCel.XlsAdapter
 			byte[] Input = IsCheckIntent(HasFile, PosA, out NewContent);
 			// 14 fixed bytes, the string, then room for the data whose size is stored after the
 			// string length.
-			byte[] Token = new byte[Desc + Input.Length + (Preferences.CreateField(HasFile, PosA + 1) + 1)];
+			byte[] Token = new byte[Desc + Input.Length + (FlexCel.Core.Preferences.CreateField(HasFile, PosA + 1) + 1)];
 			if (PropertyAccess != NotNullAdapter.AssemblyTable) Token[0] = (byte)(HasFile[0] & 0x01);
 			Array.Copy(HasFile, PosA, Token, 3, 5);
 			Array.Copy(HasFile, PosA + 3, Token, 8, 2);
 			// A value of 65535 there clears bytes 6 to 9 instead of keeping the copied value.
-			if (Preferences.CreateField(HasFile, PosA + 3) == ushort.MaxValue) Array.Clear(Token, 6, 4);
+			if (FlexCel.Core.Preferences.CreateField(HasFile, PosA + 3) == ushort.MaxValue) Array.Clear(Token, 6, 4);
 
 			if (NewContent) Token[14] = 1;
 

@@ -60,11 +60,11 @@ namespace FlexCel.XlsAdapter
 		{
 			if (writer != null)
 			{
-				Preferences.InsertAt(buffer, 2, pos - 4);
+				FlexCel.Core.Preferences.InsertAt(buffer, 2, pos - 4);
 				writer.Diamond((UInt16)(((Int32)buffer[0]) + (((Int32)buffer[1]) << 8)), (UInt16)(((Int32)buffer[2]) +  (((Int32)buffer[3]) << 8)));
 				writer.CalculateSize(buffer, 4, pos - 4);
 				streamPos = writer.MemberContext;
-				Preferences.InsertAt(buffer, 0, 0x3C);
+				FlexCel.Core.Preferences.InsertAt(buffer, 0, 0x3C);
 				buffer[4] = 0;
 				buffer[5] = 0;
 			}
@@ -117,7 +117,7 @@ namespace FlexCel.XlsAdapter
 			if (len < 0 || len > 32767)
 				XlsMessages.ThrowException(XlsErr.ErrStringTooLong, str.CompletionData, 32767);
 
-			if (writer != null) Preferences.InsertAt(buffer, pos, len);
+			if (writer != null) FlexCel.Core.Preferences.InsertAt(buffer, pos, len);
 			pos += 2;
 			// Remembers where the options byte sits, so bit 0 (wide flag) can be set later for
 			// each piece of the text.
@@ -128,13 +128,13 @@ namespace FlexCel.XlsAdapter
 			if (str.Int64N)
 			{
 				// Run count is the run data length divided by 4.
-				if (writer != null) Preferences.InsertAt(buffer, pos, str.Sessionless.Length >> 2);
+				if (writer != null) FlexCel.Core.Preferences.InsertAt(buffer, pos, str.Sessionless.Length >> 2);
 				pos += 2 ;
 			}
 
 			if (str.NewSaltLength)
 			{
-				if (writer != null) Preferences.EnforceMerge(buffer, pos, str.StubFullUrl.Length);
+				if (writer != null) FlexCel.Core.Preferences.EnforceMerge(buffer, pos, str.StubFullUrl.Length);
 				pos += 4;
 			}
 
@@ -192,7 +192,7 @@ namespace FlexCel.XlsAdapter
 					{
 						for (int idx = 0; idx < wideChars; idx++)
 						{
-							Preferences.InsertAt(buffer, pos, str.CompletionData[charPos + idx]);
+							FlexCel.Core.Preferences.InsertAt(buffer, pos, str.CompletionData[charPos + idx]);
 							pos += 2;
 						}
 					}
@@ -231,10 +231,10 @@ namespace FlexCel.XlsAdapter
 			r = String.Compare(str.CompletionData, a.str.CompletionData, StringComparison.Ordinal);
 			if (r != 0) return r;
 
-			r = Preferences.IsValidName(str.Sessionless, a.str.Sessionless);
+			r = FlexCel.Core.Preferences.IsValidName(str.Sessionless, a.str.Sessionless);
 			if (r != 0) return r;
 
-			r = Preferences.IsValidName(str.StubFullUrl, a.str.StubFullUrl);
+			r = FlexCel.Core.Preferences.IsValidName(str.StubFullUrl, a.str.StubFullUrl);
 			if (r != 0) return r;
 
 			return 0;

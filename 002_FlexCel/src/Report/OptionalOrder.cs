@@ -30,7 +30,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string sort, TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
 		{
-			return new PreludeScript(this, Health, sort, masterDetailLinks, splitLink);
+			return new FlexCel.Core.PreludeScript(this, Health, sort, masterDetailLinks, splitLink);
 		}
 
 		public override int ColumnCount

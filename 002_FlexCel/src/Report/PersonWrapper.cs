@@ -30,7 +30,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string MessageVersion, TMasterDetailLink[] StartTags, TSplitLink CacheHits)
         {
-            return new PrepareFlags(this, ServerInstance, MessageVersion, StartTags, CacheHits);
+            return new FlexCel.Core.PrepareFlags(this, ServerInstance, MessageVersion, StartTags, CacheHits);
         }
 
         #region Methods

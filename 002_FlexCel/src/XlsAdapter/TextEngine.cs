@@ -577,7 +577,7 @@ namespace FlexCel.XlsAdapter
 			if (format != null && format.Length > 0)
 			{
 				double d = Convert.ToDouble(ByStreams, CultureInfo.CurrentCulture);
-				PricingService fns = new PricingService (CultureInfo.InvariantCulture, format);
+				FlexCel.Core.PricingService fns = new FlexCel.Core.PricingService (CultureInfo.InvariantCulture, format);
 				bool isNumber; bool isDate; bool isError;
 				string s = fns.IfPost ((double)d, out isNumber, out isDate, out isError);
 				if (isError)

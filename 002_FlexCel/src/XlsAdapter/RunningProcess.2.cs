@@ -697,7 +697,7 @@ namespace FlexCel.XlsAdapter
 			if ((IsObjectId[FriendlyName] == 0) || (((IsObjectId[FriendlyName] & 0x08) == 0x08))) //default
 			{
 				// The extra 1 places this target one byte further on than the jump at 591.
-				WithCookies(Headliner, new PrintTime(
+				WithCookies(Headliner, new FlexCel.Core.PrintTime(
 					checked(1 + FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, FriendlyName + 1))));
 				return true;
 			}
@@ -713,7 +713,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = checked(ParentSpaceId.Member3 - 1); i >= 0; i--)
 			{
-				var number = ParentSpaceId[i] as PrintTime;
+				var number = ParentSpaceId[i] as FlexCel.Core.PrintTime;
 				if (number != null)
 				{
 					number.CompletedEvent = FavoriteCheese[number.CompletedEvent];

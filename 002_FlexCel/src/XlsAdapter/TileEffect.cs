@@ -300,7 +300,7 @@ namespace FlexCel.XlsAdapter
             // function never carries a stale formula.
             if (col.AllowNull == ThemeManager.Setters)
             {
-                col.MinCharacters = new ProactiveData(fmla.ReverseOrder.BehaviorToEnd(), fmla.ReverseOrder.MakePlural());
+                col.MinCharacters = new FlexCel.Core.ProactiveData(fmla.ReverseOrder.BehaviorToEnd(), fmla.ReverseOrder.MakePlural());
             }
             else
             {

@@ -981,7 +981,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.LinkFlags:
-					HourOfDay0.ReadTableHeap(new ProcessHelper(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.ReadTableHeap(new FlexCel.Core.ProcessHelper(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.LabelRanges:

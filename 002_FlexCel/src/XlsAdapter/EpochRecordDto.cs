@@ -208,7 +208,7 @@ namespace FlexCel.XlsAdapter
 			EmptySubject.LockedValue = FoodTypeInfo.BufferPtr;
 			if (TheBool2.EndTimeOfDay.TokenNotFound == 3 && TheBool2.EndTimeOfDay.LocateOrder(2) is Output1 
 			    && ComputeHash(InnerContent, TheBool2.EndTimeOfDay.LocateOrder(1) as NewEvent, EmptySubject.DomainToken) 
-			    && TheBool2.EndTimeOfDay.LocateOrder(0) is ProcessState t)
+			    && TheBool2.EndTimeOfDay.LocateOrder(0) is FlexCel.Core.ProcessState t)
 			{
 				double d = t.GetTagByName();
 				// Only codes 101 to 110 are recognised. Any other number, or code 106 or 108,

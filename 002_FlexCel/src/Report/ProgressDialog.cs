@@ -492,7 +492,7 @@ namespace FlexCel.Report
 					case TValueType.Ref:
 						var References = new List<TRichString>();
 						Combinator(ReportPath, Properties, References);
-						Value.ColumnText16(new ProcessorMatch(IsBackground, Value, ReportPath.ToString(), References));
+						Value.ColumnText16(new FlexCel.Core.ProcessorMatch(IsBackground, Value, ReportPath.ToString(), References));
 						break;
 
 					case TValueType.ImgSize: Value.ColumnText16(LeafFriendFcn.BackquotesWork(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;

@@ -467,9 +467,9 @@ namespace FlexCel.Report
 							// A full delete spans every column (or row) up to the sheet maximum
 							// plus one. A relative delete uses the current band's bounds.
 							if (BeginAsync(AccountNumbers1, AsyncResult))
-								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new ProdTypeB(0, 1, FlexCel.Core.FlxConsts.Max_Columns + 1)));
+								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new FlexCel.Core.ProdTypeB(0, 1, FlexCel.Core.FlxConsts.Max_Columns + 1)));
 							else
-								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new ProdTypeB(0, IsComplex.Member6.Left, IsComplex.Member6.Right)));
+								OneCellValue.RenderFont(new XmlContentType(AccountNumbers1.ToString(), OneCellValue, new FlexCel.Core.ProdTypeB(0, IsComplex.Member6.Left, IsComplex.Member6.Right)));
 						}
 							break;
 						case TValueType.DeleteCol:

@@ -48,7 +48,7 @@ namespace FlexCel.XlsAdapter
 
 
 			if (this.LogEnabled.CompiledRegex == null) 
-				this.LogEnabled.CompiledRegex = new ProgressRing(FilterChain.ZoomPageLayout, FilterChain.ViewType == TSheetViewType.PageLayout, FilterChain.ShowRulers, FilterChain.ShowWhitespace);
+				this.LogEnabled.CompiledRegex = new FlexCel.Core.ProgressRing(FilterChain.ZoomPageLayout, FilterChain.ViewType == TSheetViewType.PageLayout, FilterChain.ShowRulers, FilterChain.ShowWhitespace);
 			else
 			{
 				this.LogEnabled.CompiledRegex.RemoteTrim = FilterChain.ZoomPageLayout;

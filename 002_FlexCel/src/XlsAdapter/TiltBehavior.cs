@@ -262,7 +262,7 @@ namespace FlexCel.XlsAdapter
                         Asset2.AddPolicies(Param1, new FlexCel.Core.AcmeResponse(this.ForOutput(MergeResult.RunAndWait(LocalValue, 0))));
                     break;
                 case 0x00E0:
-                    Asset2.GetBaseMethod(new ProjectsSample(0x00E0, Disassemble(LocalValue), this.PathName, this.SegCod, (ActionToken)null));
+                    Asset2.GetBaseMethod(new FlexCel.Core.ProjectsSample(0x00E0, Disassemble(LocalValue), this.PathName, this.SegCod, (ActionToken)null));
                     // Counts the records of this kind passed on.
                     Invite++;
                     break;

@@ -1009,7 +1009,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TChartType.Stock:
-                    WriteStockChart((PropertyGetter)c);
+                    WriteStockChart((FlexCel.Core.PropertyGetter)c);
                     return;
 
                 case TChartType.Bubble:
@@ -2224,7 +2224,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteStockChart(PropertyGetter chart)
+        private void WriteStockChart(FlexCel.Core.PropertyGetter chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("stockChart");

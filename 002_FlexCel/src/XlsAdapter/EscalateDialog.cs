@@ -9,7 +9,7 @@ internal abstract class EscalateDialog
 		protected abstract void GetRelease(FlexCel.Core.NullableValues ptgParen);
 		protected abstract void Substitute6(FlexCel.Core.Authorize ptgErr);
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
-		protected abstract void ToDictionary(PropertyGetter t4, bool reverse);
+		protected abstract void ToDictionary(FlexCel.Core.PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
 		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
 		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
@@ -37,7 +37,7 @@ internal abstract class EscalateDialog
 					case TracedNode.ColonRole: GetRelease((FlexCel.Core.NullableValues)t1); break;
 					case TracedNode.HashCodeMethod:
 					case TracedNode.Epochs:
-					case TracedNode.CharSetAuto: ToDictionary((PropertyGetter)t1, reverse); break;
+					case TracedNode.CharSetAuto: ToDictionary((FlexCel.Core.PropertyGetter)t1, reverse); break;
 					case TracedNode.Newest:
 					case TracedNode.ColorConverter:
 					case TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;

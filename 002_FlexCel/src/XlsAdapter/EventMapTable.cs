@@ -433,7 +433,7 @@ namespace FlexCel.XlsAdapter
 
 		private static void TestTake(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
-			PropertyGetter _value = (PropertyGetter)value;
+			FlexCel.Core.PropertyGetter _value = (FlexCel.Core.PropertyGetter)value;
 
 			ExcludeTypes(stream, _value.LayoutProperty, _value.Restart, _value.CodeTypeMask, _value.TextViewList, _value.AllLower, _value.GetRowType());
 		}

@@ -348,7 +348,7 @@ namespace FlexCel.XlsAdapter
 
                 case TracedNode.HashCodeMethod:
                 case TracedNode.CharSetAuto:
-                    sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (PropertyGetter)token, startIndex, maxLength));
+                    sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (FlexCel.Core.PropertyGetter)token, startIndex, maxLength));
                     return;
 
                 case TracedNode.Newest:
@@ -729,7 +729,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        static string PerformChange(bool suppressArrays, PropertyGetter o, int startIndex, int maxLength)
+        static string PerformChange(bool suppressArrays, FlexCel.Core.PropertyGetter o, int startIndex, int maxLength)
         {
             return ChildSelector(suppressArrays, o.ImportMethod( startIndex) + 1, o.QuoteWraps(maxLength) + 1, startIndex, maxLength, o.CodeTypeMask, o.AllLower);
         }

@@ -236,7 +236,7 @@ namespace FlexCel.XlsAdapter
 				return null;
 			}
 
-            PropertyGetter plusMinus = expr as PropertyGetter;
+            FlexCel.Core.PropertyGetter plusMinus = expr as FlexCel.Core.PropertyGetter;
 			if (plusMinus != null)
 			{
 				// These reference forms carry no sheet, so the address is built without a sheet

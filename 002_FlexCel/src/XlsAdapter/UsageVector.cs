@@ -102,7 +102,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		protected static void AddPluralRule(ByteConstant tokens, TracedNode tokenId, int row, int col)
 		{
-			TestEnum(tokens, new PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
+			TestEnum(tokens, new FlexCel.Core.PropertyGetter(tokenId, TypeClass.Test3Keys(row), TypeClass.Repeat1(col & NullableOf), (col & 0x8000) == 0, (col & 0x4000) == 0));
 		}
 
 		/// <summary>

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.XlsAdapter
 
 {
-	internal class IgnoredRoute : PropertyNode
+	internal class IgnoredRoute : FlexCel.Core.PropertyNode
 	{
 		internal IgnoredRoute(int Preferred, byte[] AFloat): base(Preferred, AFloat)
 		{

@@ -62,8 +62,8 @@ namespace FlexCel.XlsAdapter
                 bool wc = Env.IsLocalHoliday && !Env.Scientific;
                 bool hc = Env.IsLocalHoliday && !Env.CNOTCount;
 
-                if (wc) NameExt = PropertyRule.DeleteFromAEL(MountNode + NameExt, ExitDelegate.RelationalMask);
-                if (hc) ClassName = PropertyRule.CreateMetaInfo(Executed + ClassName, ExitDelegate.RelationalMask);
+                if (wc) NameExt = FlexCel.Core.PropertyRule.DeleteFromAEL(MountNode + NameExt, ExitDelegate.RelationalMask);
+                if (hc) ClassName = FlexCel.Core.PropertyRule.CreateMetaInfo(Executed + ClassName, ExitDelegate.RelationalMask);
 
                 bool ModuleHint = NewContext.HasRow(NameExt) && NewContext.HasCol(ClassName);
                 bool ReasonHint = NewContext.HasRow(MountNode) && NewContext.HasCol(Executed);
@@ -104,10 +104,10 @@ namespace FlexCel.XlsAdapter
                 bool swr = OperationType.IsLocalHoliday && !OperationType.Assemblies;
                 bool seh = OperationType.IsLocalHoliday && !OperationType.GoBack;
 
-                if (swc) wr = PropertyRule.DeleteFromAEL(MountNode + wr, ExitDelegate.RelationalMask);
-                if (shc) wc = PropertyRule.CreateMetaInfo(Executed + wc, ExitDelegate.RelationalMask);
-                if (swr) er = PropertyRule.DeleteFromAEL(MountNode + er, ExitDelegate.RelationalMask);
-                if (seh) ec = PropertyRule.CreateMetaInfo(Executed + ec, ExitDelegate.RelationalMask);
+                if (swc) wr = FlexCel.Core.PropertyRule.DeleteFromAEL(MountNode + wr, ExitDelegate.RelationalMask);
+                if (shc) wc = FlexCel.Core.PropertyRule.CreateMetaInfo(Executed + wc, ExitDelegate.RelationalMask);
+                if (swr) er = FlexCel.Core.PropertyRule.DeleteFromAEL(MountNode + er, ExitDelegate.RelationalMask);
+                if (seh) ec = FlexCel.Core.PropertyRule.CreateMetaInfo(Executed + ec, ExitDelegate.RelationalMask);
 
                 bool ModuleHint = NewContext.HasRow(wr) && NewContext.HasCol(wc) && NewContext.HasRow(er) && NewContext.HasCol(ec);
                 bool ReasonHint = NewContext.HasRow(MountNode) && NewContext.HasCol(Executed);

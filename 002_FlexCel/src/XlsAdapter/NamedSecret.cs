@@ -144,7 +144,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns the new value for AInteger: unchanged unless the reference is affected, and then
 		/// moved with OverloadedData updated through ref.
 		/// </summary>
-		protected static int MakeShort(PropertyRule TopBlock, ref int OverloadedData, int AInteger, int CurLength, int GameObject, int APIToken, bool HasSymbols,bool WrappedTarget, bool LastTag, int FlipVertical, bool UseDBLocks)
+		protected static int MakeShort(FlexCel.Core.PropertyRule TopBlock, ref int OverloadedData, int AInteger, int CurLength, int GameObject, int APIToken, bool HasSymbols,bool WrappedTarget, bool LastTag, int FlipVertical, bool UseDBLocks)
 			{
 			if (HasSymbols)
 				{
@@ -161,9 +161,9 @@ namespace FlexCel.XlsAdapter
 
 					// LastTag reverses the shift, e.g. GameObject 3 becomes -3.
 					int sgn = LastTag ? -GameObject : GameObject;
-					int k = PropertyRule.PrintToken(OverloadedData + sgn, FlipVertical);
+					int k = FlexCel.Core.PropertyRule.PrintToken(OverloadedData + sgn, FlipVertical);
 					OverloadedData = k;
-					AInteger =  PropertyRule.PrintToken(APIToken + k, FlipVertical);
+					AInteger =  FlexCel.Core.PropertyRule.PrintToken(APIToken + k, FlipVertical);
 					}
 				}
 			else

@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        void GetBoundaries(PropertyRule SampleRule, ref int ProcedureName, int LogFile, int Portal, bool BaseName, bool SolParent)
+        void GetBoundaries(FlexCel.Core.PropertyRule SampleRule, ref int ProcedureName, int LogFile, int Portal, bool BaseName, bool SolParent)
         {
             // Absolute-style references (IsLocalHoliday) are left in place unless the coordinate
             // is relative (BaseName).
@@ -203,8 +203,8 @@ namespace FlexCel.XlsAdapter
                 bool wc = Env.IsLocalHoliday && !Env.Scientific;
                 bool hc = Env.IsLocalHoliday && !Env.CNOTCount;
 
-                if (wc) NameExt = PropertyRule.DeleteFromAEL(StatusLevel + NameExt, ExitDelegate.RelationalMask);
-                if (hc) ClassName = PropertyRule.CreateMetaInfo(EndSpan + ClassName, ExitDelegate.RelationalMask);
+                if (wc) NameExt = FlexCel.Core.PropertyRule.DeleteFromAEL(StatusLevel + NameExt, ExitDelegate.RelationalMask);
+                if (hc) ClassName = FlexCel.Core.PropertyRule.CreateMetaInfo(EndSpan + ClassName, ExitDelegate.RelationalMask);
 
                 // CompleteFlg tests whether the base cell itself sits in the shifted area.
                 bool CompleteFlg = StatusLevel >= ColorNum.Top && ColorNum.HasCol(EndSpan);
@@ -257,10 +257,10 @@ namespace FlexCel.XlsAdapter
                 bool swr = LinkType.IsLocalHoliday && !LinkType.Assemblies;
                 bool seh = LinkType.IsLocalHoliday && !LinkType.GoBack;
 
-                if (swc) wr = PropertyRule.DeleteFromAEL(StatusLevel + wr, ExitDelegate.RelationalMask);
-                if (shc) wc = PropertyRule.CreateMetaInfo(EndSpan + wc, ExitDelegate.RelationalMask);
-                if (swr) er = PropertyRule.DeleteFromAEL(StatusLevel + er, ExitDelegate.RelationalMask);
-                if (seh) ec = PropertyRule.CreateMetaInfo(EndSpan + ec, ExitDelegate.RelationalMask);
+                if (swc) wr = FlexCel.Core.PropertyRule.DeleteFromAEL(StatusLevel + wr, ExitDelegate.RelationalMask);
+                if (shc) wc = FlexCel.Core.PropertyRule.CreateMetaInfo(EndSpan + wc, ExitDelegate.RelationalMask);
+                if (swr) er = FlexCel.Core.PropertyRule.DeleteFromAEL(StatusLevel + er, ExitDelegate.RelationalMask);
+                if (seh) ec = FlexCel.Core.PropertyRule.CreateMetaInfo(EndSpan + ec, ExitDelegate.RelationalMask);
 
                 bool NotifyErrorCount = ColorNum.HasCol(wc) && ColorNum.HasCol(ec);
                 // On a row delete, the reference is trimmed as a whole, and only when both of its

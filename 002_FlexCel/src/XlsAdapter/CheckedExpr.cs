@@ -987,9 +987,9 @@ namespace FlexCel.XlsAdapter
 			{
 				if (direct)
 				{
-					return formula.DoNotLog(context, new ProxyBase(), default(SparkleWatcher));
+					return formula.DoNotLog(context, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 				}
-				return formula.ReplaceChar1(context, resultHint, new ProxyBase(), default(SparkleWatcher));
+				return formula.ReplaceChar1(context, resultHint, new FlexCel.Core.ProxyBase(), default(SparkleWatcher));
 			}
 			catch (FlexCelException)
 			{
@@ -1455,7 +1455,7 @@ namespace FlexCel.XlsAdapter
 		/// already calculated. A start stamp equal to it means evaluation re-entered this cell,
 		/// which is a circular reference.
 		/// </summary>
-		internal void IsSingular(DtoType sheetData, ExcelFile workbook, int sheet, ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
+		internal void IsSingular(DtoType sheetData, ExcelFile workbook, int sheet, FlexCel.Core.ProxyBase state, SparkleWatcher watcher, PartialInput stamp)
 		{
 			if (this.IsRelativeTime(stamp))
 			{

@@ -203,7 +203,7 @@ namespace FlexCel.XlsAdapter
 					}
 
 					CheckedExpr f = AdoQuery;
-					ProxyBase usedVariables = new ProxyBase();
+					FlexCel.Core.ProxyBase usedVariables = new FlexCel.Core.ProxyBase();
 					for (; f != null; f = f.PreviewPlace)
 					{
 						if (xls.GetOccurrences())

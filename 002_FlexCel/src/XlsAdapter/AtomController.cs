@@ -485,7 +485,7 @@ namespace FlexCel.XlsAdapter
 
 		static void UpdateTestPlan(System.IO.Stream SimpleValue, NotFound IsFull)
 		{
-			string s = (IsFull as ProxyMode).IsLabel();
+			string s = (IsFull as FlexCel.Core.ProxyMode).IsLabel();
 			// Strings longer than the format limit throw rather than being cut.
 			if (s.Length > FlxConsts.Max_FormulaStringConstant) FlxMessages.ThrowException(FlxErr.ErrStringConstantInFormulaTooLong, s, string.Empty);
 

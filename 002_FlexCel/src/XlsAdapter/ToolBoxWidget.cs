@@ -241,7 +241,7 @@ namespace FlexCel.XlsAdapter
                 // length limit passed on to IsPlural.
                 case OAuthProvider.STATIC:
 
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TcpRemoteEndPoint(TFormulaToken.fmStr) + IsPlural(((ProxyMode)HasSet).IsLabel(), CursorIds) + TcpRemoteEndPoint(TFormulaToken.fmStr));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TcpRemoteEndPoint(TFormulaToken.fmStr) + IsPlural(((FlexCel.Core.ProxyMode)HasSet).IsLabel(), CursorIds) + TcpRemoteEndPoint(TFormulaToken.fmStr));
                     break;
                 // Space tokens don't push text; they only add to the spacing buffers that the next
                 // operator or function uses.

@@ -525,7 +525,7 @@ namespace FlexCel.Report
 							OneCellValue.RenderFont(TableQuery.TestTwoInts(AutoDetect, Exporter, AllNames, IsComplex, TypeCharacter, OneCellValue, AccountNumbers1, AsyncResult));
 							break;
 						case TValueType.HPageBreak:
-							OneCellValue.RenderFont(new PullOperation(AccountNumbers1.ToString(), OneCellValue));
+							OneCellValue.RenderFont(new FlexCel.Core.PullOperation(AccountNumbers1.ToString(), OneCellValue));
 							break;
 						case TValueType.VPageBreak:
 							OneCellValue.RenderFont(new CryptoKey(AccountNumbers1.ToString(), OneCellValue));

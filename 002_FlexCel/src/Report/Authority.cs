@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	internal class Authority
 	{
 		private readonly CodeMappings LogsDescr;
-		private readonly Purchase NewState;
+		private readonly FlexCel.Core.Purchase NewState;
 
 		#region Constructor
 		/// <summary>
@@ -26,7 +26,7 @@ namespace FlexCel.Report
 			// One context object is reused for every evaluation, and each call overwrites its
 			// position fields. This means a single instance must not be evaluated from two places
 			// at once.
-			NewState = new Purchase(ResizeWithGrip, ResizeWithGrip.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+			NewState = new FlexCel.Core.Purchase(ResizeWithGrip, ResizeWithGrip.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
 			NewState.Thens = true;
 			p.SerializeUTC();
 			LogsDescr = p.HasReaders();
@@ -132,7 +132,7 @@ namespace FlexCel.Report
 		/// Evaluates the wrapped tag at the current cell and converts the result for the calling
 		/// formula.
 		/// </summary>
-		internal override object GetConsumerKey(CodeMappings DeleteAllTasks, Purchase FriendlyDate, InNamespaceFn IsBsonDateTime, CaseLabel NextInChain, TheConstructor CompletionText)
+		internal override object GetConsumerKey(CodeMappings DeleteAllTasks, FlexCel.Core.Purchase FriendlyDate, InNamespaceFn IsBsonDateTime, CaseLabel NextInChain, TheConstructor CompletionText)
 		{
 			MvxStoreSetup value = new MvxStoreSetup
 			{
@@ -154,7 +154,7 @@ namespace FlexCel.Report
 		/// Reference evaluation needs the tag to produce a cell address; any other result becomes
 		/// #N/A.
 		/// </summary>
-		internal override object GetEncodedPath(CodeMappings BasisSet, Purchase Param1, CaseLabel OptAttributes, TheConstructor OpenDocuments)
+		internal override object GetEncodedPath(CodeMappings BasisSet, FlexCel.Core.Purchase Param1, CaseLabel OptAttributes, TheConstructor OpenDocuments)
 		{
             MvxStoreSetup ca = new MvxStoreSetup
 			{

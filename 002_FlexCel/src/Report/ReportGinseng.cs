@@ -461,7 +461,7 @@ namespace FlexCel.Report
 
         public override VirtualDataTableState CreateState(string dataSetName, TMasterDetailLink[] visibleColumns, TSplitLink relation)
         {
-            return new Purchase(this);
+            return new FlexCel.Core.Purchase(this);
         }
 
         public override int ColumnCount

@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
 			wasVariant = false;
 			if (ptg.LastFinished == 0) return null;
 
-			var colRect = new Purchase(xls, row, 0, 0, 0, 0, 0, 0, true);
+			var colRect = new FlexCel.Core.Purchase(xls, row, 0, 0, 0, 0, 0, 0, true);
 
 			object res = MockData.DispatchWrite(array ? CallStackPanel.AssemblyLinked : CallStackPanel.SecurePrompt, ptg, colRect, false);
 			object[,] ress = res as object[,];

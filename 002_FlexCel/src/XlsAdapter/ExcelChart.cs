@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
             double FieldJavaName;
             // The formula is evaluated with the sheet index passed in, at row and column offsets
             // of 0.
-            Purchase ExecutionPath = new Purchase(StartCalled, IntoVariable, 0, 0, 0, 0, CustomType, FollowUpDays, true);
+            FlexCel.Core.Purchase ExecutionPath = new FlexCel.Core.Purchase(StartCalled, IntoVariable, 0, 0, 0, 0, CustomType, FollowUpDays, true);
             object SmtpPort = MockData.MixinImportant(TcpPortCmd, ExecutionPath);
             if (SmtpPort == null)
             {

@@ -1244,7 +1244,7 @@ namespace FlexCel.XlsAdapter
             ae.SerializeUTC();
             CodeMappings sh = ae.HasReaders();
 
-            Purchase br = new Purchase(LoadFileIO, DhcpLibrary, handlerCloseError - 1, HasGetSet - 1, 1, 1, ReflectedType, GoingOptions, false);
+            FlexCel.Core.Purchase br = new FlexCel.Core.Purchase(LoadFileIO, DhcpLibrary, handlerCloseError - 1, HasGetSet - 1, 1, 1, ReflectedType, GoingOptions, false);
             object val = sh.InsertAddEnd( br, new CaseLabel(), default(TheConstructor));
 
             TCellAddressRange rg1 = DropAllIndexes(LoadFileIO, val);

@@ -1156,7 +1156,7 @@ namespace FlexCel.XlsAdapter
                 int familyHash = applyFont.Family ? Checkpoints.Family.GetHashCode() : 101599;
                 int charSetHash = applyFont.CharSet ? Checkpoints.CharSet.GetHashCode() : 91381;
                 int schemeHash = applyFont.Scheme ? Checkpoints.Scheme.GetHashCode() : 16349;
-                return QSimCNOT.BitwiseOr(nameHash, sizeHash, colorHash, styleHash, underlineHash, familyHash, charSetHash, schemeHash);
+                return FlexCel.Core.QSimCNOT.BitwiseOr(nameHash, sizeHash, colorHash, styleHash, underlineHash, familyHash, charSetHash, schemeHash);
             }
         }
 
@@ -1204,7 +1204,7 @@ namespace FlexCel.XlsAdapter
             if (applyFill.FgColor) h3 = SpacesPath.FgColor.GetHashCode();
             if (applyFill.BgColor) h4 = SpacesPath.BgColor.GetHashCode();
 
-            return QSimCNOT.BitwiseOr(h1, h2, h3, h4);
+            return FlexCel.Core.QSimCNOT.BitwiseOr(h1, h2, h3, h4);
         }
 
 
@@ -1243,7 +1243,7 @@ namespace FlexCel.XlsAdapter
                 int dHash = applyBorder.Diagonal ? MeetingRoom.Diagonal.GetHashCode() : 49417;
                 int diagHash = applyBorder.DiagonalStyle ? MeetingRoom.DiagonalStyle.GetHashCode() : 81737;
 
-                return QSimCNOT.BitwiseOr(leftHash, topHash, rightHash, bottomHash, dHash, diagHash);
+                return FlexCel.Core.QSimCNOT.BitwiseOr(leftHash, topHash, rightHash, bottomHash, dHash, diagHash);
             }
         }
 
@@ -1262,7 +1262,7 @@ namespace FlexCel.XlsAdapter
             int h5 = Initial == null || Initial.IsEmpty ? 50123 : Initial.GetHashCode();
             int h6 = LazyCollection == null || LazyCollection.AndOperator() ? 15485863 : LazyCollection.GetHashCode();
 
-            return QSimCNOT.GetMappers(h2, h7, h3, ToEntry(Folder),  Folder.GetHashCode(), Skydrive, FromIdProperty, h4, h5, h6, NotCapable, Family, Pencil);
+            return FlexCel.Core.QSimCNOT.GetMappers(h2, h7, h3, ToEntry(Folder),  Folder.GetHashCode(), Skydrive, FromIdProperty, h4, h5, h6, NotCapable, Family, Pencil);
         }
   
         /// <summary>

@@ -42,7 +42,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return QSimCNOT.GetMappers(new object[]{Granted, GenericAll});
+			return FlexCel.Core.QSimCNOT.GetMappers(new object[]{Granted, GenericAll});
 		}
 		#endregion
 
@@ -97,7 +97,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return QSimCNOT.GetMappers(new object[] { Triggers, Invoking, CharsLine, LogFinal, CleanList, WordCollection, TokenParameter, Categories, NElectrons });
+            return FlexCel.Core.QSimCNOT.GetMappers(new object[] { Triggers, Invoking, CharsLine, LogFinal, CleanList, WordCollection, TokenParameter, Categories, NElectrons });
         }
         #endregion
 

@@ -45,7 +45,7 @@ namespace FlexCel.Report
 				// Consumes the tag's characters from the input so they are not read again after
 				// the value is emitted.
 				for (int i = 0; i < WhiteSpace + 1; i++) this.ChunkedSend();
-				JTokenReader(new QueryArguments(TheResults));
+				JTokenReader(new FlexCel.Core.QueryArguments(TheResults));
 				return true;
 			}
 			else MultipleTags(SavedState);

@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.OnDeleted(new ErrorCodeProc(num, array, b3));
                     break;
                 case 444:
-                    Chunk.WithinPolygon(new QueryConstants(num, array, b3));
+                    Chunk.WithinPolygon(new FlexCel.Core.QueryConstants(num, array, b3));
                     break;
                 case 141:
                     Chunk.BuildCommand(array);

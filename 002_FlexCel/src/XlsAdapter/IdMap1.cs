@@ -146,7 +146,7 @@ internal class IdMap1
                 bool found, parsed;
                 int View, Hour;
                 TryDestruct(Changeset, DebugMode, out found, out parsed, out View, out Hour);
-                ParseOption(TemplateEditor, new QueryFlags(ProcessInfo, ActualEncoding, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
+                ParseOption(TemplateEditor, new FlexCel.Core.QueryFlags(ProcessInfo, ActualEncoding, View, Hour, found, parsed, ListLayoutAuto.LogWriteError));
             }
             else
                 ParseOption(TemplateEditor, new SourceItem(ProcessInfo, ActualEncoding, ObjChain3.CoreCharList1(Changeset), ObjChain3.WithFallback(DebugMode & Locality), (DebugMode & 0x8000) == 0, (DebugMode & 0x4000) == 0));

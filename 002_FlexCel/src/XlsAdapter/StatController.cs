@@ -76,22 +76,22 @@ namespace FlexCel.XlsAdapter
 		}
 		#endregion //Constructors
 
-		internal QueryLetClause RequestStartup(TSheetType sheetType, bool isUnknownBang)
+		internal FlexCel.Core.QueryLetClause RequestStartup(TSheetType sheetType, bool isUnknownBang)
 		{
 			switch (sheetType)
 			{
 				case TSheetType.Worksheet:
-					return new QueryLetClause(StopReaders("/xl/worksheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", Asset2.HtmlFeedCodec, "worksheet");
+					return new FlexCel.Core.QueryLetClause(StopReaders("/xl/worksheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", Asset2.HtmlFeedCodec, "worksheet");
 
 				case TSheetType.Chart:
-					return new QueryLetClause(StopReaders("/xl/chartsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml", Asset2.PostIncrement, "chartsheet");
+					return new FlexCel.Core.QueryLetClause(StopReaders("/xl/chartsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml", Asset2.PostIncrement, "chartsheet");
 
 				case TSheetType.Dialog:
-					return new QueryLetClause(StopReaders("/xl/dialogsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.dialogsheet+xml", Asset2.NullObject, "dialogsheet");
+					return new FlexCel.Core.QueryLetClause(StopReaders("/xl/dialogsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.dialogsheet+xml", Asset2.NullObject, "dialogsheet");
 
 				case TSheetType.Macro:
-                    if (isUnknownBang) return new QueryLetClause(StopReaders("/xl/macrosheets/intlsheet"), "application/vnd.ms-excel.intlmacrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlIntlMacrosheet", "macrosheet");
-                    return new QueryLetClause(StopReaders("/xl/macrosheets/sheet"), "application/vnd.ms-excel.macrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlMacrosheet", "macrosheet");
+                    if (isUnknownBang) return new FlexCel.Core.QueryLetClause(StopReaders("/xl/macrosheets/intlsheet"), "application/vnd.ms-excel.intlmacrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlIntlMacrosheet", "macrosheet");
+                    return new FlexCel.Core.QueryLetClause(StopReaders("/xl/macrosheets/sheet"), "application/vnd.ms-excel.macrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlMacrosheet", "macrosheet");
 
 				default:
 					FlxMessages.ThrowException(FlxErr.ErrInternal);

@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
         /// lengths sit at bytes 10 to 13 follow in turn. Each string is read only while the offset
         /// is still inside the body.
         /// </summary>
-        private QueryLetClause CreateName(int recordId, byte[] data)
+        private FlexCel.Core.QueryLetClause CreateName(int recordId, byte[] data)
 		{
 			if (data.Length < 14)
 			{
@@ -916,7 +916,7 @@ namespace FlexCel.XlsAdapter
 				profileName += data[13];				
 			}
 
-			return new QueryLetClause(recordId, blip, cur, prof, cluster, tag, fileString2, fileString3, fileString4, fileString5, null);
+			return new FlexCel.Core.QueryLetClause(recordId, blip, cur, prof, cluster, tag, fileString2, fileString3, fileString4, fileString5, null);
 		}
 
 		private ExistingArrays CreateWindowOptions(byte[] data)

@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
             // so 128 gives 16 and 56 gives 7.
             if (TestStream < 40 || TestStream > 128) keyBits = 40;
             else keyBits = TestStream;
-            SubKey = new QueryViewModel(CreatedForm, keyBits / 8);
+            SubKey = new FlexCel.Core.QueryViewModel(CreatedForm, keyBits / 8);
             SecureConfig = new NilExpr(AlsoInPath, NamedProperty);
         }
 
@@ -454,7 +454,7 @@ namespace FlexCel.XlsAdapter
             : this()
         {
             // A new 16-byte random salt is created for each file that is written.
-            SubKey = new QueryViewModel(MemoryResponse.GetScanner(NotReallyAView.GripSize), NotReallyAView.GripSize);
+            SubKey = new FlexCel.Core.QueryViewModel(MemoryResponse.GetScanner(NotReallyAView.GripSize), NotReallyAView.GripSize);
             UIModes.SetData(WaitingForLock, SubKey);
             SecureConfig = new NilExpr(SubKey);
         }

@@ -433,7 +433,7 @@ namespace FlexCel.Report
                         break;
 
                     case TValueType.Defined:
-                        TheResult.LoadTestModule(new RatioOps(TheResult, VRedef, Prop, ExcludedDates, FilePattern, TagSets));
+                        TheResult.LoadTestModule(new FlexCel.Core.RatioOps(TheResult, VRedef, Prop, ExcludedDates, FilePattern, TagSets));
                         break;
 
                     case TValueType.DefinedFormat:

@@ -31,7 +31,7 @@ namespace FlexCel.Report
 
 			// The four parts are: aggregate name, data set column, optional row filter and
 			// optional second expression.
-			TAggregateType aggregate = WhatNext(RavenSnapshot.AssertHelper(Polygon[0]));
+			TAggregateType aggregate = WhatNext(FlexCel.Core.RavenSnapshot.AssertHelper(Polygon[0]));
 
 			string Column_dsName;
 			string Column_colName;
@@ -57,7 +57,7 @@ namespace FlexCel.Report
 			int id = -1;
 			// The column index is looked up only when no expression supplies the value.
 			if (t == null) id = rDataSet.ControlName.CheckAll(Column_colName);
-			return new ArgReader(Convert.ToString((string)PairwiseUnique, CultureInfo.CurrentCulture), ReportTitle, rDataSet, id, t, t2, RavenSnapshot.AssertHelper(Polygon[2]), aggregate, TValueType.Aggregate, xls.OptionsDates1904);
+			return new ArgReader(Convert.ToString((string)PairwiseUnique, CultureInfo.CurrentCulture), ReportTitle, rDataSet, id, t, t2, FlexCel.Core.RavenSnapshot.AssertHelper(Polygon[2]), aggregate, TValueType.Aggregate, xls.OptionsDates1904);
 		}
 
 		private static TAggregateType WhatNext(string s)
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 			if (string.Equals(s, ReportTag.StrAggMax, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Max;
 			if (string.Equals(s, ReportTag.StrAggMin, StringComparison.OrdinalIgnoreCase)) return TAggregateType.Min;
 
-			FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, RavenSnapshot.AssertHelper(s));
+			FlxMessages.ThrowException(FlxErr.ErrInvalidAggParameter, FlexCel.Core.RavenSnapshot.AssertHelper(s));
 			return TAggregateType.Sum;
 		}
 

@@ -56,13 +56,13 @@ namespace FlexCel.Report
 
 			string ml;
 			if (Polygon.Count >= 1)
-				ml = RavenSnapshot.AssertHelper(Polygon[0]);
+				ml = FlexCel.Core.RavenSnapshot.AssertHelper(Polygon[0]);
 			else
 				ml =null;
 
 			string mr;
 			if (Polygon.Count >= 2)
-				mr = RavenSnapshot.AssertHelper(Polygon[1]);
+				mr = FlexCel.Core.RavenSnapshot.AssertHelper(Polygon[1]);
 			else
 				mr = null;
 

@@ -71,7 +71,7 @@ namespace FlexCel.Report
 			// a number.
 			object orow = Credential == null ? (object)(double)ds.TraceLog : Credential.HasColumn(RowOffset, ColOffset, CountRow, CountCol, proc.ReadKey, proc.TimerHandle);
 			
-			if (!(orow is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, RavenSnapshot.AssertHelper(orow));
+			if (!(orow is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidRow, FlexCel.Core.RavenSnapshot.AssertHelper(orow));
 			int row = Convert.ToInt32(orow, CultureInfo.CurrentCulture);
 			
 			int col = -1;
@@ -80,7 +80,7 @@ namespace FlexCel.Report
 			if (sCol is double)
 				col = Convert.ToInt32(sCol, CultureInfo.CurrentCulture);
 			else
-				col = ds.CheckAll(RavenSnapshot.AssertHelper(sCol));
+				col = ds.CheckAll(FlexCel.Core.RavenSnapshot.AssertHelper(sCol));
 
 			// Out-of-range positions return the default when one was given; otherwise the lookup
 			// goes ahead as is.

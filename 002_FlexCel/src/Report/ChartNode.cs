@@ -296,13 +296,13 @@ namespace FlexCel.Report
         {
             // The first argument is either a mode word (show, hide or autofit) or a size; anything
             // else falls to the size branch.
-            string Limit = RavenSnapshot.AssertHelper(SubSub[0]).Trim();
+            string Limit = FlexCel.Core.RavenSnapshot.AssertHelper(SubSub[0]).Trim();
             Inner = FindEventNode(Limit);
 
             switch (Inner)
             {
                 case FloodTool.DumpRequest:
-                    string OverlapFixed = RavenSnapshot.AssertHelper(SubSub[1]).Trim();
+                    string OverlapFixed = FlexCel.Core.RavenSnapshot.AssertHelper(SubSub[1]).Trim();
                     if (OverlapFixed != null && OverlapFixed.Length > 0)
                     {
                         double DoubleVal = 0;
@@ -319,7 +319,7 @@ namespace FlexCel.Report
                     }
                     else IsFistNonWs = 0;
 
-                    string GapFixed = RavenSnapshot.AssertHelper(SubSub[2]).Trim();
+                    string GapFixed = FlexCel.Core.RavenSnapshot.AssertHelper(SubSub[2]).Trim();
                     if (GapFixed != null && GapFixed.Length > 0)
                     {
                         double DoubleVal = 0;
@@ -371,7 +371,7 @@ namespace FlexCel.Report
             ParentNode = 0;
             for (int i = 0; i < 2; i++)
             {
-                if (!AddOptions(RavenSnapshot.AssertHelper(IsNLogPresent[3 + i]).Trim(), out double Val, out PencilTool Option))
+                if (!AddOptions(FlexCel.Core.RavenSnapshot.AssertHelper(IsNLogPresent[3 + i]).Trim(), out double Val, out PencilTool Option))
                 {
                     int Last = -1;
                     DoToken[i + 3] =
@@ -413,7 +413,7 @@ namespace FlexCel.Report
             {
                 JsonScanner Val = new JsonScanner();
                 ActiveActive[0].FlushTest(Quoting, COMPLETED, Religion, SelectLambda, Val);
-                return FindEventNode(RavenSnapshot.AssertHelper(Val.TestLogger));
+                return FindEventNode(FlexCel.Core.RavenSnapshot.AssertHelper(Val.TestLogger));
             }
             return Inner;
         }

@@ -72,7 +72,7 @@ namespace FlexCel.Report
                 object res = Reduce.HasColumn(Decimal2, EqualsKeyword, InnerRoot, Coffeescript, OnFirstWrite.ReadKey, OnFirstWrite.TimerHandle);
                 // The count must evaluate to a number; it is truncated, so 2.9 gives 2. Zero or a
                 // negative count still gives one evaluation.
-                if (!(res is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", RavenSnapshot.AssertHelper(res));
+                if (!(res is double)) FlxMessages.ThrowException(FlxErr.ErrInvalidValue3, "loop-count", FlexCel.Core.RavenSnapshot.AssertHelper(res));
                 repeatCount = (int)(double)res;
             }
 
@@ -81,7 +81,7 @@ namespace FlexCel.Report
             // final time below, so three evaluations in all.
             for (int i = 0; i < repeatCount - 1; i++)
             {
-                ret = new AdhocOutliner(RavenSnapshot.AssertHelper(ret.HasColumn(Decimal2, EqualsKeyword, InnerRoot, Coffeescript, OnFirstWrite.ReadKey, OnFirstWrite.TimerHandle)),
+                ret = new AdhocOutliner(FlexCel.Core.RavenSnapshot.AssertHelper(ret.HasColumn(Decimal2, EqualsKeyword, InnerRoot, Coffeescript, OnFirstWrite.ReadKey, OnFirstWrite.TimerHandle)),
                     SecureToken, DaysOfWeek, Hashtag, ErrorShown);
                 
             }

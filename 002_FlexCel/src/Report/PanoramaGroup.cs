@@ -495,10 +495,10 @@ namespace FlexCel.Report
 								CancelAsync(tag, param, autofitParamResult, true);
 								ret.Issue328(new HttpParameter(tag.ToString(), ret,
 									autofitParamResult[0].ToString().Trim(),
-									RavenSnapshot.AssertHelper(autofitParamResult[1]).Trim(),
-									RavenSnapshot.AssertHelper(autofitParamResult[2]).Trim(),
-									RavenSnapshot.AssertHelper(autofitParamResult[3]).Trim(),
-									RavenSnapshot.AssertHelper(autofitParamResult[4]).Trim()));
+									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[1]).Trim(),
+									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[2]).Trim(),
+									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[3]).Trim(),
+									FlexCel.Core.RavenSnapshot.AssertHelper(autofitParamResult[4]).Trim()));
 								break;
 
 							case TValueType.DeleteRange:
@@ -555,7 +555,7 @@ namespace FlexCel.Report
 								break;
 
 							case TValueType.ImgDelete:
-								ret.Issue328(new InputKind(RavenSnapshot.AssertHelper(tag), ret));
+								ret.Issue328(new InputKind(FlexCel.Core.RavenSnapshot.AssertHelper(tag), ret));
 								break;
 
 							case TValueType.Lookup:
@@ -702,7 +702,7 @@ namespace FlexCel.Report
 			bool deleteMode = true;
 			if (Params.Count == 1)
 			{
-				string delType = RavenSnapshot.AssertHelper(Params[0]);
+				string delType = FlexCel.Core.RavenSnapshot.AssertHelper(Params[0]);
 				if (delType == null || delType.Trim().Length == 0 || string.Equals(delType, ReportTag.StrFullDelete, StringComparison.OrdinalIgnoreCase))
 					deleteMode = true;
 				else if (string.Equals(delType, ReportTag.StrRelativeDelete, StringComparison.OrdinalIgnoreCase))

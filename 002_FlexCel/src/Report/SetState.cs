@@ -44,7 +44,7 @@ namespace FlexCel.Report
 
             if (WordNavigator.Count == 1 || WordNavigator.Count == 3)
             {
-                PageLocation = RavenSnapshot.AssertHelper(WordNavigator[0]);
+                PageLocation = FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[0]);
                 // Indexed by sheet number; slot 0 keeps a workbook-level name, which is used when
                 // a sheet has no local name.
                 NewInfoCard = new TCellAddress[OutputCount.SheetCount + 1];
@@ -64,7 +64,7 @@ namespace FlexCel.Report
 
                 if (WordNavigator.Count == 3)
                 {
-                    string text3 = RavenSnapshot.AssertHelper(WordNavigator[1]).Trim();
+                    string text3 = FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[1]).Trim();
                     // Each flag must be the formula token for true or false; any other text is an
                     // error.
                     if (string.Equals(text3, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) 
@@ -72,7 +72,7 @@ namespace FlexCel.Report
                     else if (!string.Equals(text3, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
                         FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag3, text3, TFormulaMessages.TokenString(TFormulaToken.fmTrue), TFormulaMessages.TokenString(TFormulaToken.fmFalse));
 
-                    text3 = RavenSnapshot.AssertHelper(WordNavigator[2]).Trim();
+                    text3 = FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[2]).Trim();
                     if (string.Equals(text3, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase)) 
                         InRawPath = true; 
                     else if (!string.Equals(text3, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
@@ -84,12 +84,12 @@ namespace FlexCel.Report
             if (WordNavigator.Count == 2)
             {
                 double tmpValue = 0;
-                if (!QSimReset.PointToPalette(RavenSnapshot.AssertHelper(WordNavigator[0]).Trim(), CultureInfo.InvariantCulture, out tmpValue)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, RavenSnapshot.AssertHelper(WordNavigator[0]));
+                if (!QSimReset.PointToPalette(FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[0]).Trim(), CultureInfo.InvariantCulture, out tmpValue)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[0]));
                 // Offsets are floored, so 1.7 gives 1 and -0.5 gives -1.
                 Locations = (int)Math.Floor(tmpValue);
 
                 tmpValue = 0;
-                if (!QSimReset.PointToPalette(RavenSnapshot.AssertHelper(WordNavigator[1]).Trim(), CultureInfo.InvariantCulture, out tmpValue)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, RavenSnapshot.AssertHelper(WordNavigator[1]));
+                if (!QSimReset.PointToPalette(FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[1]).Trim(), CultureInfo.InvariantCulture, out tmpValue)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.RavenSnapshot.AssertHelper(WordNavigator[1]));
                 DefaultStatus = (int)Math.Floor(tmpValue);
             }
         }

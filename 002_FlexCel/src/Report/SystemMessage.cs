@@ -33,7 +33,7 @@ namespace FlexCel.Report
             // is global.
             if (testArgs.Count >= 2)
             {
-                string text2 = RavenSnapshot.AssertHelper(testArgs[1]);
+                string text2 = FlexCel.Core.RavenSnapshot.AssertHelper(testArgs[1]);
                 if (string.Equals(text2, ReportTag.StrDefinedGlobal, StringComparison.OrdinalIgnoreCase)) 
                     global = true;
                 else if (string.Equals(text2, ReportTag.StrDefinedLocal, StringComparison.OrdinalIgnoreCase)) 
@@ -42,7 +42,7 @@ namespace FlexCel.Report
                     FlxMessages.ThrowException(FlxErr.ErrInvalidDefinedGlobal, text2, ReportTag.StrDefinedLocal, ReportTag.StrDefinedGlobal);
             }
 
-            BaseDtos = StartSSH(RavenSnapshot.AssertHelper(testArgs[0]), global, BackingField, PadCharacter, BearerToken);
+            BaseDtos = StartSSH(FlexCel.Core.RavenSnapshot.AssertHelper(testArgs[0]), global, BackingField, PadCharacter, BearerToken);
         }
 
         protected override void AppendLabel(int Weather, int UseCheckpoints, int Lifetime, int AllEvents1, JsonScanner ParentControl)

@@ -46,8 +46,8 @@ namespace FlexCel.Report
 			JsonScanner Scanner = new JsonScanner();
 			Scanner.OutputModel = SomeValuefff.Telescope;
 			SomeValuefff.FlushTest(ScopeDocument - 1, Quality - 1, 0, 0, Scanner);
-			TXlsNamedRange NMR = Scanner.OutputModel.GetNamedRange(RavenSnapshot.AssertHelper(Scanner.TestLogger), -1, Scanner.OutputModel.ActiveSheet);
-			if (NMR == null) NMR = Scanner.OutputModel.GetNamedRange(RavenSnapshot.AssertHelper(Scanner.TestLogger), -1, 0);
+			TXlsNamedRange NMR = Scanner.OutputModel.GetNamedRange(FlexCel.Core.RavenSnapshot.AssertHelper(Scanner.TestLogger), -1, Scanner.OutputModel.ActiveSheet);
+			if (NMR == null) NMR = Scanner.OutputModel.GetNamedRange(FlexCel.Core.RavenSnapshot.AssertHelper(Scanner.TestLogger), -1, 0);
 
 			if (NMR != null)
 			{
@@ -68,10 +68,10 @@ namespace FlexCel.Report
 			}
 			else
 			{
-				string[] TP = RavenSnapshot.AssertHelper(Scanner.TestLogger).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
+				string[] TP = FlexCel.Core.RavenSnapshot.AssertHelper(Scanner.TestLogger).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
 				// Only "A1" or "A1:B2" forms are accepted. Anything with more separators throws an
 				// invalid-reference error.
-				if (TP == null || (TP.Length != 1 && TP.Length != 2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, RavenSnapshot.AssertHelper(Scanner.TestLogger));
+				if (TP == null || (TP.Length != 1 && TP.Length != 2)) FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.RavenSnapshot.AssertHelper(Scanner.TestLogger));
 
 				TCellAddress Addr = new TCellAddress(TP[0]);
 				if (Addr.Sheet == null || Addr.Sheet.Length == 0) InNsSymbol = -1;

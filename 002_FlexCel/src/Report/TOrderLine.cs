@@ -79,7 +79,7 @@ namespace FlexCel.Report
 
 			TXlsCellRange Range = new TXlsCellRange(Top, Left, Bottom, Right);
             object[] TResult = IsExpression.LogicalOrTest(OrderVersion, ScopeDocument - 1, Quality - 1, 0, 0, ReloadTimer);
-            HiPerfTimer Pv = TestModel.TestReverse(RavenSnapshot.AssertHelper(Scanner.TestLogger), OrderVersion, Range, TResult);
+            HiPerfTimer Pv = TestModel.TestReverse(FlexCel.Core.RavenSnapshot.AssertHelper(Scanner.TestLogger), OrderVersion, Range, TResult);
 		
 			// Without WordBuilder, the plain format overload is used. Either way, nothing is
 			// applied unless DeleteFold1 allows it.

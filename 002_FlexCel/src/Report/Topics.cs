@@ -59,7 +59,7 @@ namespace FlexCel.Report
 				// cell, not the shifted one.
 				AppVirtualPath.FlushTest(RowOffset, ColOffset, 0, 0, task);
 
-				string range = RavenSnapshot.AssertHelper(task.TestLogger);
+				string range = FlexCel.Core.RavenSnapshot.AssertHelper(task.TestLogger);
 
 				if (!ResolveAlias(proc.OutputModel, range)) //could be a named range that is evaluated in run time.
 				{

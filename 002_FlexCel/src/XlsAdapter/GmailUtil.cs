@@ -9,7 +9,7 @@ namespace FlexCel.XlsAdapter
     /// </summary>
     internal class GmailUtil
     {
-        private ReadAllEvents RecoveryTimeout;
+        private FlexCel.Core.ReadAllEvents RecoveryTimeout;
         private byte[] ClosedPath;
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace FlexCel.XlsAdapter
             // BusinessPhones is never null.
             if (RecordSize == 0)
             {
-                RecoveryTimeout = new ReadAllEvents(CustomLanguage.AppendLabel<FlexCel.Core.Matcher>());
+                RecoveryTimeout = new FlexCel.Core.ReadAllEvents(CustomLanguage.AppendLabel<FlexCel.Core.Matcher>());
                 return;
             }
             int FormulaLen = TableHeap.ResponseRead(MultiMedia, Mapped) & 0x7FFF;
@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
             ClosedPath = null;
         }
 
-        public GmailUtil(ReadAllEvents CanTransform, byte[] InnerScheduler)
+        public GmailUtil(FlexCel.Core.ReadAllEvents CanTransform, byte[] InnerScheduler)
         {
             RecoveryTimeout = CanTransform;
             ClosedPath = InnerScheduler;
@@ -129,7 +129,7 @@ namespace FlexCel.XlsAdapter
             {ClosedPath = PdbWriter.TestMethod1(ClosedPath) };
         }
 
-        internal void OrdinalTest(ReadAllEvents ShowBaseTypes)
+        internal void OrdinalTest(FlexCel.Core.ReadAllEvents ShowBaseTypes)
         {
             RecoveryTimeout = ShowBaseTypes;
         }

@@ -45,7 +45,7 @@ namespace FlexCel.XlsAdapter
 
 		public override int GetHashCode()
 		{
-			return ReadDirection.GetMaxOf(Unknown.GetHashCode());
+			return FlexCel.Core.ReadDirection.GetMaxOf(Unknown.GetHashCode());
 		}
 
 

@@ -885,7 +885,7 @@ namespace FlexCel.XlsAdapter
 			if (fHash != 0) return fHash;
 
 			fHash =
-				ReadDirection.GetMsgTypeId(fFont.GetHashCode(), fBorder.GetHashCode(), fNumFmt.GetHashCode(), Adress.C0Table.GetHashCode(), Adress.ViewLocation.GetHashCode(), Wrappers.NodeSize.GetHashCode(), Wrappers.MessageView.GetHashCode(),
+				FlexCel.Core.ReadDirection.GetMsgTypeId(fFont.GetHashCode(), fBorder.GetHashCode(), fNumFmt.GetHashCode(), Adress.C0Table.GetHashCode(), Adress.ViewLocation.GetHashCode(), Wrappers.NodeSize.GetHashCode(), Wrappers.MessageView.GetHashCode(),
 				Adress.Snapshot.GetHashCode(), Adress.PersonsName.GetHashCode(), fButtonCell.GetHashCode(), Adress.CNOTCount.GetHashCode(),
 				Adress.CSharpLegacy.GetHashCode(), Adress.GenericParam.GetHashCode(), fCellXF.GetHashCode(), Adress.EmptyRecords.GetHashCode(),
 				fFill.GetHashCode(), fLinkedStyle.GetHashCode(), fIsStyle.GetHashCode(), fParent.GetHashCode());

@@ -228,7 +228,7 @@ namespace FlexCel.XlsAdapter
 		#region Replacement Helpers
 		internal void TestAsString(bool TimeRangeType)
 		{
-			BaseClass i17 = new BaseClass(RealTimer.TestUpload<CheckIdWindow>());
+			BaseClass i17 = new BaseClass(FlexCel.Core.RealTimer.TestUpload<CheckIdWindow>());
 			if (TimeRangeType)
 			{
 				this.SafeCombine(i17);
@@ -267,7 +267,7 @@ namespace FlexCel.XlsAdapter
 
         internal static TraceLogWriter IsTypeNullable(WValue Postal)
 		{
-			byte[] i21 = RealTimer.TestUpload<byte>();
+			byte[] i21 = FlexCel.Core.RealTimer.TestUpload<byte>();
 
 			byte[] i22 = new byte[2];
 			FlexCel.Core.FakeSkillLU.SetMaxDistance(i22, 0, Postal.QueryFormatter() + i21.Length);

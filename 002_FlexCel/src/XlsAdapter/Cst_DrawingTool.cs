@@ -91,7 +91,7 @@ namespace FlexCel.XlsAdapter
 			TRichString str = ExplicitHeight as TRichString;
 			if (str != null && str.RTFRunCount > 0) return BackgroundFill.GetNextNode(str, SessionState);
 			string val = Anchor.ScavengeChunks(ExplicitHeight);
-			return BackgroundFill.GetUsing(val, RealTimer.TestUpload<TRTFRun>());
+			return BackgroundFill.GetUsing(val, FlexCel.Core.RealTimer.TestUpload<TRTFRun>());
 		}
 
 		internal void StartAt(MessageOpcode ExprClassName, AMapEntry IsAbsoluteUrl)
@@ -235,7 +235,7 @@ namespace FlexCel.XlsAdapter
 
 		internal static TRTFRun[] DoSquare(TRichString HasRows, IFlexCelFontList UseExplict)
 		{
-			if (HasRows == null || HasRows.RTFRunCount == 0) return RealTimer.TestUpload<TRTFRun>();
+			if (HasRows == null || HasRows.RTFRunCount == 0) return FlexCel.Core.RealTimer.TestUpload<TRTFRun>();
 			TRTFRun[] RTFRun = new TRTFRun[HasRows.RTFRunCount];
             for (int i = 0; i < HasRows.RTFRunCount; i++)
             {

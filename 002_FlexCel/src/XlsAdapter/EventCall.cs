@@ -26,7 +26,7 @@ namespace FlexCel.XlsAdapter
 		internal EventCall()
 		{
 			LeftMargins = new List<byte[]>();
-            ChildSections = RealTimer.TestUpload<byte>();
+            ChildSections = FlexCel.Core.RealTimer.TestUpload<byte>();
 		}
 		#endregion
 

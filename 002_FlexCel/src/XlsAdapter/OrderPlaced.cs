@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 					{
 						FlexCelTrace.Write(new TRecoveryInvalidFormulaTokens(XlsMessages.GetString(XlsErr.RecoveryInvalidFmla), InnerRoot.RootDirectory.CreatingStream.ActiveFileName));
 					}
-					return new BaseClass(RealTimer.TestUpload<CheckIdWindow>());
+					return new BaseClass(FlexCel.Core.RealTimer.TestUpload<CheckIdWindow>());
 				}
 
 				// The row and column are shown one-based, so a zero-based row 0 is reported as 1.

@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		{
 			V2Loader chart = new V2Loader(4099, new byte[12], null);
 			chart.Sanity1(new LeafULong(flags));
-			chart.WorkItems.UpdateRules(new CompileSym(4147, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new CompileSym(4147, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			chart.WorkItems.UpdateRules(PatternHelper.ProduceEvents(xls, 0, series.TitleDefinition, flags, 0, true));
 			PatternHelper vals = PatternHelper.ProduceEvents(xls, 1, series.DataDefinition, flags, 0, true);
@@ -46,18 +46,18 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.FakeSkillLU.SetMaxDistance(byteList, 2, series.SeriesIndex);
 			FlexCel.Core.FakeSkillLU.SetMaxDistance(byteList, 4, series.SeriesNumber);
 			chart.Shield.UpdateRules(new ExportSym(4102, byteList, null));
-			chart.Shield.UpdateRules(new CompileSym(4147, RealTimer.TestUpload<byte>(), null));
+			chart.Shield.UpdateRules(new CompileSym(4147, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			// The options record, when present, must sit between these two 4148 records. They are
 			// written even when it is absent.
-			chart.WorkItems.UpdateRules(new GoToStatement(4148, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new GoToStatement(4148, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 			// The options record is written only for indices 1 to 65534, because it stores the
 			// index as an unsigned 16-bit value. Zero and 65535 produce no record.
 			if (series.ChartOptionsIndex > 0 && series.ChartOptionsIndex < 65535)
 			{
 				chart.WorkItems.UpdateRules(new ButtonMixin(4165, BitConverter.GetBytes((ushort)series.ChartOptionsIndex), null));
 			}
-			chart.WorkItems.UpdateRules(new GoToStatement(4148, RealTimer.TestUpload<byte>(), null));
+			chart.WorkItems.UpdateRules(new GoToStatement(4148, FlexCel.Core.RealTimer.TestUpload<byte>(), null));
 
 			string[] cFormats;
 			object[] cValues = cats.Reorder(cats.KnownTypeTable, xls, row, chart.Shield, false, out cFormats, colorPerPoint);

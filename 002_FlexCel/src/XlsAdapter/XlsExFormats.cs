@@ -165,7 +165,7 @@ namespace FlexCel.XlsAdapter
 		internal static PatternHelper ProduceEvents(ExcelFile RealObject, byte MinLevel, string IsLeaf, OptionalOrder GivenName, int IsRuntime, bool Manufacture)
 		{
             // Starts with an empty formula; CompareLambda then sets the kind and its content.
-            PatternHelper createFormula = new PatternHelper(4177) { ExtendedData = new BaseClass(RealTimer.TestUpload<CheckIdWindow>()), TheTuple = MinLevel};
+            PatternHelper createFormula = new PatternHelper(4177) { ExtendedData = new BaseClass(FlexCel.Core.RealTimer.TestUpload<CheckIdWindow>()), TheTuple = MinLevel};
 			createFormula.CompareLambda(RealObject, IsLeaf, GivenName, IsRuntime, Manufacture);
 			return createFormula;
 		}
@@ -500,7 +500,7 @@ namespace FlexCel.XlsAdapter
 					// An empty array is reported through MonthlyToken and an empty value is
 					// returned.
 					MonthlyToken = true;
-					return RealTimer.TestUpload<object>();
+					return FlexCel.Core.RealTimer.TestUpload<object>();
 				}
 
 				if (MainModule)

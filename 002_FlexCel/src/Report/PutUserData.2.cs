@@ -525,7 +525,7 @@ namespace FlexCel.Report
                             int deleteFormat = -1;
                             TRichString[] paramList6 = new TRichString[2];
                             FromInt32(tag, tagParams, paramList6);
-                            result.MakeParameters(new RefSym(tag.ToString(), result, new JsonArray(SetupBase(paramList6[0].ToString(), workbook, context, deleteFormat, band, report), CompareUnary(paramList6[1].ToString(), tag.ToString()))));
+                            result.MakeParameters(new FlexCel.Core.RefSym(tag.ToString(), result, new JsonArray(SetupBase(paramList6[0].ToString(), workbook, context, deleteFormat, band, report), CompareUnary(paramList6[1].ToString(), tag.ToString()))));
                             break;
 
                         case TValueType.DeleteRow:

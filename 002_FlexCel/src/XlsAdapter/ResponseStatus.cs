@@ -1239,7 +1239,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new ConfigData(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.DVAL:
-					Prg = new ReplayProxy(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.ReplayProxy(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.PasswordRev4:
 					Prg = new FlexCel.Core.OtherDest(bt16Right, BT16Undef, Bt16);

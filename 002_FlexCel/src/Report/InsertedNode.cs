@@ -494,7 +494,7 @@ namespace FlexCel.Report
 						{
 							List<FlexCel.Core.TRichString> ScreenshotDescription = new List<FlexCel.Core.TRichString>();
 							Trivial(AccountNumbers1, AsyncResult, ScreenshotDescription);
-							OneCellValue.RenderFont(new Reporting(AutoDetect, OneCellValue, AccountNumbers1.ToString(), ScreenshotDescription));
+							OneCellValue.RenderFont(new FlexCel.Core.Reporting(AutoDetect, OneCellValue, AccountNumbers1.ToString(), ScreenshotDescription));
 						}
 							break;
 						case TValueType.ImgSize:

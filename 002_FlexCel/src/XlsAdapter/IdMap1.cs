@@ -410,7 +410,7 @@ internal class IdMap1
                     break;
 
                 case MouseLLHook.DeviceName:
-                    ParseOption(JArrayIsJObject, new Require(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
+                    ParseOption(JArrayIsJObject, new FlexCel.Core.Require(HashCode, FlexCel.Core.Preferences.CreateField(CreateBatchCommand, IdsTag + 1)));
                     IdsTag += (1 + 2 + 1);
                     break;
 
@@ -561,7 +561,7 @@ internal class IdMap1
 
             midee.AnalyzeCtor();
 
-            Require refiee = midee.AsDynamic() as Require;
+            FlexCel.Core.Require refiee = midee.AsDynamic() as FlexCel.Core.Require;
             // ArrayChunk derives from Require, so it must be excluded before the name lookup.
             if (refiee is ArrayChunk) return;
 

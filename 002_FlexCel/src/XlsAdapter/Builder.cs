@@ -351,7 +351,7 @@ namespace FlexCel.XlsAdapter
 		{
 			object ret = BtnDock.DetectAXFormat(new LeafMethodList(StaticName, 0, 0, 0, 0, 0, 0, 0, false), new PintaCore(), default(Manifest));
 
-			ResolveResult r = ret as ResolveResult;
+			FlexCel.Core.ResolveResult r = ret as FlexCel.Core.ResolveResult;
 			if (r != null)
 			{
 				// With one reference, both corners come from the same cell; values are made
@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 				return;
 			}
 
-			ResolveResult[] ra = ret as ResolveResult[];
+			FlexCel.Core.ResolveResult[] ra = ret as FlexCel.Core.ResolveResult[];
 			if (ra != null && ra.Length == 2)
 			{
 				// With two references on different sheets, the sheet is reported as -1.

@@ -84,7 +84,7 @@ namespace FlexCel.Report
             // The old entry under this name is released before being overwritten so its owned
             // table is not leaked.
             WithTypeName(IsApproved);
-            Filesystem[IsApproved] = new ReliefData(IsApproved, new ResourcePath(IsApproved, null, Typename, CaseToken), String.Empty, String.Empty,String.Empty, true, CaseToken, ArgNamesCache);
+            Filesystem[IsApproved] = new ReliefData(IsApproved, new FlexCel.Core.ResourcePath(IsApproved, null, Typename, CaseToken), String.Empty, String.Empty,String.Empty, true, CaseToken, ArgNamesCache);
         }
 
         internal void DefineDocument(string SomeOtherParam, DataView Bindings, bool FavoriteTeams)
@@ -92,7 +92,7 @@ namespace FlexCel.Report
             WithTypeName(SomeOtherParam);
             // The view's row filter and sort carry over; the wrapped table is always treated as
             // owned.
-            Filesystem[SomeOtherParam] = new ReliefData(SomeOtherParam, new ResourcePath(SomeOtherParam, null, Bindings.Table, FavoriteTeams), Bindings.RowFilter, Bindings.Sort, String.Empty, true, FavoriteTeams, ArgNamesCache);
+            Filesystem[SomeOtherParam] = new ReliefData(SomeOtherParam, new FlexCel.Core.ResourcePath(SomeOtherParam, null, Bindings.Table, FavoriteTeams), Bindings.RowFilter, Bindings.Sort, String.Empty, true, FavoriteTeams, ArgNamesCache);
         }
 
         internal void ReadRecordType(string Manifest, ReliefData ExcludedDates )

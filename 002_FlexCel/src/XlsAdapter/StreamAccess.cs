@@ -328,7 +328,7 @@ namespace FlexCel.XlsAdapter
 				case 516: MakeCaption(DisableCaches, Data); EntryField.GetSummary(DisableCaches, new SortBy(UshortParser.CreateObject(true, Data, 6, OptionalAmount(Data, 4)))); break;
 				case 214: MakeCaption(DisableCaches, Data); EntryField.IntValueBasic(DisableCaches, new PersonElement(FormatLong(Data))); break;
 
-				case 520: EntryField.IanaToWindows(DisableCaches, new RestFnImpl(Data, HandlerBMock)); break;
+				case 520: EntryField.IanaToWindows(DisableCaches, new FlexCel.Core.RestFnImpl(Data, HandlerBMock)); break;
 				case 24: EntryField.FillProperties(ValidState(Id, Data)); break;
 
 				case 566: EntryField.Important(MatcherHelpers.IsDeleteLeft(Id, Data)); break;

@@ -546,7 +546,7 @@ namespace FlexCel.Report
                         case TValueType.MergeRange:
                             TRichString[] paramList7 = new TRichString[1]; 
                             FromInt32(tag, tagParams, paramList7);
-                            result.MakeParameters(new RestRequest(workbook, context, band, report, tag.ToString(), result, paramList7[0].ToString()));
+                            result.MakeParameters(new FlexCel.Core.RestRequest(workbook, context, band, report, tag.ToString(), result, paramList7[0].ToString()));
                             break;
 
                         case TValueType.Formula:

@@ -50,9 +50,9 @@ namespace FlexCel.Report
 		/// <param name="xls">ExcelFile that contains the values to eval.</param>
 		/// <param name="r">Range of values to eval.</param>
 		/// <returns>An evaluated format.</returns>
-		internal Restrictions TestMoveTo(string FormatName, ExcelFile xls, TXlsCellRange r, object[] tagValues)
+		internal FlexCel.Core.Restrictions TestMoveTo(string FormatName, ExcelFile xls, TXlsCellRange r, object[] tagValues)
 		{
-		    Restrictions fmt;
+		    FlexCel.Core.Restrictions fmt;
 			// A named format is returned as stored, with no evaluation.
 			if (NamedFormats != null && NamedFormats.TryGetValue(FormatName, out fmt))
 				return fmt;
@@ -67,7 +67,7 @@ namespace FlexCel.Report
 				// User formats are evaluated against the given range and tag values on every call.
 				TFlxPartialFormat ResultFormat = userFormat.Evaluate(xls, r, tagValues);
 
-				return new Restrictions(ResultFormat.Format, ResultFormat.Apply, ResultFormat.ExternalBorders, false);
+				return new FlexCel.Core.Restrictions(ResultFormat.Format, ResultFormat.Apply, ResultFormat.ExternalBorders, false);
 			}
 
 			// With no named formats, an unknown name returns null instead of throwing.

@@ -623,7 +623,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case BiffRecord.Selection:
-                    Md5Mismatch.IsValidEmail(new ReturnStrings(BiffTag, Data, NextRecObj));
+                    Md5Mismatch.IsValidEmail(new FlexCel.Core.ReturnStrings(BiffTag, Data, NextRecObj));
 					break;
 
 				case BiffRecord.Scl:

@@ -585,7 +585,7 @@ namespace FlexCel.Report
                     case TValueType.AutofitSettings:
                         TRichString[] FitParams = new TRichString[5];
                         ReadObjectId(rsPlain, RsOriginalToken, FitParams, true);
-                        NegativeNumber.DoTiming(new SortedTable(rsPlain.ToString(), NegativeNumber, FitParams[0].ToString().Trim(), ReturnSym.SendPlotPoints(FitParams[1]).Trim(), ReturnSym.SendPlotPoints(FitParams[2]).Trim(), ReturnSym.SendPlotPoints(FitParams[3]).Trim(), ReturnSym.SendPlotPoints(FitParams[4]).Trim()));
+                        NegativeNumber.DoTiming(new SortedTable(rsPlain.ToString(), NegativeNumber, FitParams[0].ToString().Trim(), FlexCel.Core.ReturnSym.SendPlotPoints(FitParams[1]).Trim(), FlexCel.Core.ReturnSym.SendPlotPoints(FitParams[2]).Trim(), FlexCel.Core.ReturnSym.SendPlotPoints(FitParams[3]).Trim(), FlexCel.Core.ReturnSym.SendPlotPoints(FitParams[4]).Trim()));
                         break;
 
                     case TValueType.DeleteRange:
@@ -651,7 +651,7 @@ namespace FlexCel.Report
                         break;
 
                     case TValueType.ImgDelete:
-                        NegativeNumber.DoTiming(new MongoFixture(ReturnSym.SendPlotPoints(rsPlain), NegativeNumber));
+                        NegativeNumber.DoTiming(new MongoFixture(FlexCel.Core.ReturnSym.SendPlotPoints(rsPlain), NegativeNumber));
                         break;
 
                     case TValueType.Lookup:
@@ -739,7 +739,7 @@ namespace FlexCel.Report
             bool Update = true;
             if (lParams1.Count == 1)
             {
-                string szDeleteType = ReturnSym.SendPlotPoints(lParams1[0]);
+                string szDeleteType = FlexCel.Core.ReturnSym.SendPlotPoints(lParams1[0]);
                 if (szDeleteType == null || szDeleteType.Trim().Length == 0 || string.Equals(szDeleteType, ReportTag.StrFullDelete, StringComparison.OrdinalIgnoreCase))
                 {
                     Update = true;

@@ -28,7 +28,7 @@ namespace FlexCel.Report
             bool global = true;
             if (args.Count >= 2)
             {
-                string gs = ReturnSym.SendPlotPoints(args[1]);
+                string gs = FlexCel.Core.ReturnSym.SendPlotPoints(args[1]);
                 if (String.Equals(gs, ReportTag.StrDefinedGlobal, StringComparison.OrdinalIgnoreCase))
                 {
                     global = true;
@@ -40,7 +40,7 @@ namespace FlexCel.Report
                 else FlxMessages.ThrowException(FlxErr.ErrInvalidDefinedGlobal, gs, ReportTag.StrDefinedLocal, ReportTag.StrDefinedGlobal);
             }
 
-            IsDefined = TestOneC(ReturnSym.SendPlotPoints(args[0]), global, dataSetValues, report, resultDataset);
+            IsDefined = TestOneC(FlexCel.Core.ReturnSym.SendPlotPoints(args[0]), global, dataSetValues, report, resultDataset);
 
         }
 

@@ -34,7 +34,7 @@ namespace FlexCel.Report
 
 			if (args.Count == 1 || args.Count == 3)
 			{
-				RangeName = ReturnSym.SendPlotPoints(args[0]);
+				RangeName = FlexCel.Core.ReturnSym.SendPlotPoints(args[0]);
 				// Indexed by the name's sheet scope, so slot 0 holds a workbook-level name and
 				// slots 1..SheetCount hold sheet-local ones.
 				RangeRefs = new TCellAddress[xls.SheetCount + 1];
@@ -57,13 +57,13 @@ namespace FlexCel.Report
 				// copied.
 				if (args.Count == 3)
 				{
-					string v1 = ReturnSym.SendPlotPoints(args[1]).Trim();
+					string v1 = FlexCel.Core.ReturnSym.SendPlotPoints(args[1]).Trim();
 					if (String.Equals(v1, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase))
 					{
 						AbsRow = true;
 					}
 					else if (!String.Equals(v1, TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag3, v1, TFormulaMessages.TokenString(TFormulaToken.fmTrue), TFormulaMessages.TokenString(TFormulaToken.fmFalse));
-					v1 = ReturnSym.SendPlotPoints(args[2]).Trim();
+					v1 = FlexCel.Core.ReturnSym.SendPlotPoints(args[2]).Trim();
 					if (String.Equals(v1, TFormulaMessages.TokenString(TFormulaToken.fmTrue), StringComparison.OrdinalIgnoreCase))
 					{
 						AbsCol = true;
@@ -76,15 +76,15 @@ namespace FlexCel.Report
 			if (args.Count == 2)
 			{
 				double dRows;
-				if (!StatsStorage.AppendTo(ReturnSym.SendPlotPoints(args[0]).Trim(), System.Globalization.CultureInfo.InvariantCulture, out dRows))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ReturnSym.SendPlotPoints(args[0]));
+				if (!StatsStorage.AppendTo(FlexCel.Core.ReturnSym.SendPlotPoints(args[0]).Trim(), System.Globalization.CultureInfo.InvariantCulture, out dRows))
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReturnSym.SendPlotPoints(args[0]));
 				
 				// Offsets are floored, so 1.7 gives 1 and -0.5 gives -1.
 				RowDelta = (int)Math.Floor(dRows);
 
 				double dCols;
-				if (!StatsStorage.AppendTo(ReturnSym.SendPlotPoints(args[1]).Trim(), System.Globalization.CultureInfo.InvariantCulture, out dCols))
-					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, ReturnSym.SendPlotPoints(args[1]));
+				if (!StatsStorage.AppendTo(FlexCel.Core.ReturnSym.SendPlotPoints(args[1]).Trim(), System.Globalization.CultureInfo.InvariantCulture, out dCols))
+					FlxMessages.ThrowException(FlxErr.ErrInvalidRefTag2, FlexCel.Core.ReturnSym.SendPlotPoints(args[1]));
 
 
 				ColDelta = (int)Math.Floor(dCols);

@@ -43,9 +43,9 @@ namespace FlexCel.Report
             rfc.ModeImpl = appliesToContext.SourcePathVar;
             // Cell coordinates are 1-based, while the visitor takes 0-based offsets.
             appliesToContext.VisitNewLine(HttpForm - 1, CurrentEncoder - 1, 0, 0, rfc); // -1 to change to xls Rows/Cols
-            TXlsNamedRange nr = rfc.ModeImpl.GetNamedRange(ReturnSym.SendPlotPoints(rfc.SatFactor), -1, rfc.ModeImpl.ActiveSheet);
+            TXlsNamedRange nr = rfc.ModeImpl.GetNamedRange(FlexCel.Core.ReturnSym.SendPlotPoints(rfc.SatFactor), -1, rfc.ModeImpl.ActiveSheet);
             // Falls back to a workbook-level name when the name is not found on the active sheet.
-            if (nr == null) nr = rfc.ModeImpl.GetNamedRange(ReturnSym.SendPlotPoints(rfc.SatFactor), -1, 0);
+            if (nr == null) nr = rfc.ModeImpl.GetNamedRange(FlexCel.Core.ReturnSym.SendPlotPoints(rfc.SatFactor), -1, 0);
 
             if (nr != null)
             {
@@ -77,10 +77,10 @@ namespace FlexCel.Report
 
                 // Text that is not a name is split on the range separator into one or two cell
                 // addresses. A single address serves as both corners.
-                string[] s = ReturnSym.SendPlotPoints(rfc.SatFactor).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
+                string[] s = FlexCel.Core.ReturnSym.SendPlotPoints(rfc.SatFactor).Split(TFormulaMessages.TokenChar(TFormulaToken.fmRangeSep));
                 if (s == null || s.Length != 2 && s.Length != 1)
                 {
-                    FlxMessages.ThrowException(FlxErr.ErrInvalidRef, ReturnSym.SendPlotPoints(rfc.SatFactor));
+                    FlxMessages.ThrowException(FlxErr.ErrInvalidRef, FlexCel.Core.ReturnSym.SendPlotPoints(rfc.SatFactor));
                 }
                 TCellAddress ca = new TCellAddress(s[0]);
                 if (ca.Sheet == null || ca.Sheet.Length == 0)

@@ -32,7 +32,7 @@ namespace FlexCel.Report
             FieldGetter nd = new FieldGetter();
             formula.VisitNewLine(row, col, rowShift, colShift, nd);
 
-            bool condition = loadedEvaluator.ReadInternal(ReturnSym.SendPlotPoints(nd.SatFactor));
+            bool condition = loadedEvaluator.ReadInternal(FlexCel.Core.ReturnSym.SendPlotPoints(nd.SatFactor));
             fiCtx.Function = CurrentStatus;
             fiCtx.SatFactor = condition;
         }

@@ -610,7 +610,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.WriteSchema(new SimpleThunk(num, array, b3));
                     break;
                 case 2136:
-                    Chunk.EndPeekMessage(new RoleIds(num, array, b3));
+                    Chunk.EndPeekMessage(new FlexCel.Core.RoleIds(num, array, b3));
                     break;
                 case 2137:
                     Chunk.ContainsSingle(new TheBuildMethod(num, array, b3));

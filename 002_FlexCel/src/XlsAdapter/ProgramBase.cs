@@ -1154,7 +1154,7 @@ namespace FlexCel.XlsAdapter
                     result = new BindingContext(num, array, MongoGridFS);
                     break;
                 case 4176:
-                    result = new RoleTransfer(num, array, MongoGridFS);
+                    result = new FlexCel.Core.RoleTransfer(num, array, MongoGridFS);
                     break;
                 case 2155:
                     result = new FileSystemFile(num, array, MongoGridFS);

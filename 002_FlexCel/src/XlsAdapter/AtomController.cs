@@ -426,7 +426,7 @@ namespace FlexCel.XlsAdapter
 
 		static void GetOrder(System.IO.Stream SpaDuration, NotFound HeadRevision)
 		{
-			RootAuto fa = (RootAuto)HeadRevision;
+			FlexCel.Core.RootAuto fa = (FlexCel.Core.RootAuto)HeadRevision;
 			ValidateFloat(SpaDuration, fa.IsLocalHoliday, fa.QuickEdit, fa.Scientific, fa.Continuation, fa.CNOTCount, fa.GetPoints6());
 		}
 

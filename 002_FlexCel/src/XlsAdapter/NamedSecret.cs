@@ -18,7 +18,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void SetCharBuffer(NLogger HoldItemPrompt);
         protected abstract void GetRoutes(CShellLink IsCaptured);
         protected abstract void HasImported(FlexCel.Core.ColdObservable BirthMonth);
-        protected abstract void PageData(RootAuto IsBackground, bool FirstRecord);
+        protected abstract void PageData(FlexCel.Core.RootAuto IsBackground, bool FirstRecord);
         protected abstract void CreateComboBox(FlexCel.Core.NoopConsumer NewImageWidth, bool CuisinesGerman);
         protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
         protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.RootNode:
                     case OAuthProvider.JobtypeField:
                     case OAuthProvider.HandledEof:
-                        PageData((RootAuto)ChannelExpectation, DummyDataTable);
+                        PageData((FlexCel.Core.RootAuto)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.Target:
                     case OAuthProvider.DefaultSource:

@@ -355,9 +355,9 @@ namespace FlexCel.XlsAdapter
             }
 
             // These references carry no sheet, so the addresses are built without a sheet name.
-            if (result is RootAuto)
+            if (result is FlexCel.Core.RootAuto)
             {
-                RootAuto iref = (RootAuto)result;
+                FlexCel.Core.RootAuto iref = (FlexCel.Core.RootAuto)result;
                 return new TCellAddressRange(new TCellAddress(iref.QuickEdit + 1, iref.Continuation + 1, iref.Scientific, iref.CNOTCount),
                     new TCellAddress(iref.QuickEdit + 1, iref.Continuation + 1, iref.Scientific, iref.CNOTCount));
             }

@@ -319,7 +319,7 @@ namespace FlexCel.XlsAdapter
 
                 case OAuthProvider.RootNode:
                 case OAuthProvider.HandledEof:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TestCase(LowestSeqNo, (RootAuto)HasSet, OnFound, DockItem));
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + TestCase(LowestSeqNo, (FlexCel.Core.RootAuto)HasSet, OnFound, DockItem));
                     break;
                 case OAuthProvider.Target:
                 case OAuthProvider.TcpEnvelope:
@@ -650,7 +650,7 @@ namespace FlexCel.XlsAdapter
             return TCellAddress.ToDefinition(AddressLine1, JsonEncode, BundleInit, DumbName, QueryCompleted, MaxServerCount);
         }
 
-        private static string TestCase(bool DotLocation, RootAuto SpaPackage3, int PrivateSetter, int StreamRevision)
+        private static string TestCase(bool DotLocation, FlexCel.Core.RootAuto SpaPackage3, int PrivateSetter, int StreamRevision)
         {
             return DeleteEvent(
                 DotLocation,

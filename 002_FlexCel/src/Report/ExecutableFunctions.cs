@@ -496,7 +496,7 @@ namespace FlexCel.Report
 	/// Evaluator that joins one column's values from every row of a dataset into a single text,
 	/// placing Separator between the values.
 	/// </summary>
-	internal class AllQualifier: RopeCacheEntry
+	internal class AllQualifier: FlexCel.Core.RopeCacheEntry
 	{
 			private readonly string Separator;
 

@@ -1698,7 +1698,7 @@ namespace FlexCel.XlsAdapter
 			ConvertToType(sortDirection, friendId);
 		}
 
-		private void Triggered(RopeCacheEntry libraryVersion)
+		private void Triggered(FlexCel.Core.RopeCacheEntry libraryVersion)
 		{
 			FromNow(libraryVersion.BuildContent, false, false);
 			InsertRow("varyColors", libraryVersion.DesiredXPos);

@@ -148,7 +148,7 @@ namespace FlexCel.XlsAdapter
                     }
                 }
 
-                if (!string.IsNullOrEmpty(file) && Router3.TestSizeAndAll(file, '\\')) file = "file:///" + file;
+                if (!string.IsNullOrEmpty(file) && FlexCel.Core.Router3.TestSizeAndAll(file, '\\')) file = "file:///" + file;
 
                 return url + "\x03" + file;
             }

@@ -683,7 +683,7 @@ namespace FlexCel.XlsAdapter
 			if ((IsObjectId[FriendlyName] & 0x02) == 0x02) 
 			{
 				// The jump target is counted from past the 3 operand bytes.
-				WithCookies(Headliner, new RouterNode(checked(FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, checked(FriendlyName + 1)))));
+				WithCookies(Headliner, new FlexCel.Core.RouterNode(checked(FriendlyName + StrokeShape + MergeResult.RunAndWait(IsObjectId, checked(FriendlyName + 1)))));
 				return true;
 			}
 

@@ -578,12 +578,12 @@ namespace FlexCel.XlsAdapter
 		/// Reads a count word followed by four words per entry, so 3 entries take 2 + 3 * 8 = 26
 		/// bytes. The caller uses size to advance arrayPos.
 		/// </summary>
-		private RpcType[] ConvertLambda(byte[] data, int pos, out int size)
+		private FlexCel.Core.RpcType[] ConvertLambda(byte[] data, int pos, out int size)
 		{
 			int totalTypes = LeafMFunc.FindMethodInfo(data, pos);
 			pos += 2;
 			size = 2 + totalTypes * 8;
-			RpcType[] lostContext = new RpcType[totalTypes];
+			FlexCel.Core.RpcType[] lostContext = new FlexCel.Core.RpcType[totalTypes];
 
 			for (int i = 0; i < lostContext.Length; i++)
 			{

@@ -134,7 +134,7 @@ namespace FlexCel.XlsAdapter
 
         protected static void GetMyself(BaseTool task, ExitKind token, int row1, int row2, int col1, int col2)
         {
-            EmptyIf(task, new RuntimeOS(token, SpecialInput.TestMapByte(row1), SpecialInput.ExecuteReader(col1 & ColMask), (col1 & 32768) == 0, (col1 & 16384) == 0, SpecialInput.TestMapByte(row2), SpecialInput.ExecuteReader(col2 & ColMask), (col2 & 32768) == 0, (col2 & 16384) == 0));
+            EmptyIf(task, new FlexCel.Core.RuntimeOS(token, SpecialInput.TestMapByte(row1), SpecialInput.ExecuteReader(col1 & ColMask), (col1 & 32768) == 0, (col1 & 16384) == 0, SpecialInput.TestMapByte(row2), SpecialInput.ExecuteReader(col2 & ColMask), (col2 & 32768) == 0, (col2 & 16384) == 0));
         }
 
         protected static void ProcessEntry(BaseTool task, ExitKind token, int row1Value, int row2Value, int col1Flags, int col2Flags)

@@ -172,7 +172,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)TBiffRecord.MsoDrawingGroup:
-					HourOfDay0.RedrawAll(new SQLiteDelegate(bt16Right, BT16Undef, Bt16));
+					HourOfDay0.RedrawAll(new FlexCel.Core.SQLiteDelegate(bt16Right, BT16Undef, Bt16));
 					break;
 
 				case (int)TBiffRecord.BoundSheet8:

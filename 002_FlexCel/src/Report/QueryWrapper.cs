@@ -33,7 +33,7 @@ namespace FlexCel.Report
 			Soap11.IsGenerated = SupportsMeta;
 
 			// Turns the result into a bool. A result that cannot be converted throws.
-			return Convert.ToBoolean(DarkRed.PageDown(Soap11, new OrderValidator(), new SafeModeResult()), CultureInfo.CurrentCulture);
+			return Convert.ToBoolean(DarkRed.PageDown(Soap11, new OrderValidator(), new FlexCel.Core.SafeModeResult()), CultureInfo.CurrentCulture);
         }
 
 		internal object TestSetAll(int Shortened, int MaxLevel, int HasLayout, int ViewDispatcher, Utilities OpenConnection, int IsoDateLocal)
@@ -45,7 +45,7 @@ namespace FlexCel.Report
 			Soap11.IsGenerated = IsoDateLocal;
 			Soap11.FindId = OpenConnection;
 
-			return DarkRed.PageDown(Soap11, new OrderValidator(), new SafeModeResult());
+			return DarkRed.PageDown(Soap11, new OrderValidator(), new FlexCel.Core.SafeModeResult());
 		}
 	}
 }

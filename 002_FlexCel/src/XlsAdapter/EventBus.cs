@@ -44,7 +44,7 @@ internal class EventBus : BsonTypeMapper
 				switch (Obj.OldLineCount)
 				{
 					case 4103:
-						SampleService Prop = Obj as SampleService;
+						FlexCel.Core.SampleService Prop = Obj as FlexCel.Core.SampleService;
 						Result.LineOptions = Prop.MaybeBox();
 						break;
 

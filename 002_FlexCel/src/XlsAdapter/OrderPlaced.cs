@@ -204,7 +204,7 @@ namespace FlexCel.XlsAdapter
 
 		static void Generate(FlexCel.Core.ListAuto ValueDouble, int AnyElement, int LongValue)
 		{
-			Test1x0(ValueDouble, new SampleWcf(AnyElement, LongValue));
+			Test1x0(ValueDouble, new FlexCel.Core.SampleWcf(AnyElement, LongValue));
 		}
 
 		bool TestPopFirst(FlexCel.Core.ListAuto XriResolver, IndexMap OpenDocuments, byte[] RequestOptions, int SpaRoom7, int HttpPort, ref bool IsPublic, ref bool Unmute)

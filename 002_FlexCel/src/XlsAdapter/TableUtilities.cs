@@ -32,8 +32,8 @@ namespace FlexCel.XlsAdapter
 
         internal MathReference EnableAsync(string WebMethod)
         {
-            if (FromTime) return new SanityCheck(CreateMatch(0), CreateMatch(2), WebMethod);
-            if (FavoriteCheese == TEncryptionType.Xor) return new SanityCheck(CreateMatch(2), CreateMatch(4), WebMethod);
+            if (FromTime) return new FlexCel.Core.SanityCheck(CreateMatch(0), CreateMatch(2), WebMethod);
+            if (FavoriteCheese == TEncryptionType.Xor) return new FlexCel.Core.SanityCheck(CreateMatch(2), CreateMatch(4), WebMethod);
             if (FavoriteCheese == TEncryptionType.Standard) return new AnonymousType(GetColumn(6, 16), GetColumn(22, 16), GetColumn(38, 16));
             if (FavoriteCheese == TEncryptionType.Strong)
             {

@@ -95,13 +95,13 @@ namespace FlexCel.Report
 	        // The old entry under this name is released before the indexer assignment overwrites
 	        // it. Unlike Add, the assignment never throws on a duplicate key.
 	        OnPostScavenge(RankCode);
-			this.fSources[RankCode] = new AttrRegRel(RankCode, new SanityCheck2(RankCode, null, Employee, MyName), "", "", "", true, MyName, fWarnings);
+			this.fSources[RankCode] = new AttrRegRel(RankCode, new FlexCel.Core.SanityCheck2(RankCode, null, Employee, MyName), "", "", "", true, MyName, fWarnings);
         }
 
  		internal void GetConventions(string IsHoisted, DataView IsNoMangle, bool SegmentCount)
         {
             OnPostScavenge(IsHoisted);
-            this.fSources[IsHoisted] = new AttrRegRel(IsHoisted, new SanityCheck2(IsHoisted, null, IsNoMangle.Table, SegmentCount), 
+            this.fSources[IsHoisted] = new AttrRegRel(IsHoisted, new FlexCel.Core.SanityCheck2(IsHoisted, null, IsNoMangle.Table, SegmentCount), 
                 IsNoMangle.RowFilter, IsNoMangle.Sort, "", true, SegmentCount, fWarnings);
         }
 

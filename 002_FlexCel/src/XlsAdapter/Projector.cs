@@ -67,7 +67,7 @@ namespace FlexCel.XlsAdapter
 
             for (int i = 0; i < BIFF5Indexes.Count; i++) 
 			{
-                SaveCommand rec = BIFF5Indexes[i];
+                FlexCel.Core.SaveCommand rec = BIFF5Indexes[i];
                 rec.TestNor(aNameProps.ToolbarIcon, aNameProps.AsBsonNull);
 			}      
 		}

@@ -1020,7 +1020,7 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void SelectMany(Scanline iDontWork)
+		private void SelectMany(FlexCel.Core.Scanline iDontWork)
 		{
 			// The extLst element is written only when there is an inverted fill, a label range, or
 			// extension data. Each ext element carries its own uri and namespace declaration.

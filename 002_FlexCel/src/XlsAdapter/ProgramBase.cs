@@ -336,7 +336,7 @@ namespace FlexCel.XlsAdapter
                     BindingParser++;
                     break;
                 case 2173:
-                    Chunk.DeleteCalendar(new ScopeEncoder(array, b3));
+                    Chunk.DeleteCalendar(new FlexCel.Core.ScopeEncoder(array, b3));
                     break;
                 case 2172:
                     Chunk.ErrorMsg(new SnippetElement(array));

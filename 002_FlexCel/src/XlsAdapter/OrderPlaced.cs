@@ -78,7 +78,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void AsNormal(FlexCel.Core.ListAuto ILOffset, string SerializeJson) 
 		{
-			Test1x0(ILOffset, new ScopeWrapper(SerializeJson, "", false));
+			Test1x0(ILOffset, new FlexCel.Core.ScopeWrapper(SerializeJson, "", false));
 		}
 
 		protected static void CreateTraceLog(FlexCel.Core.ListAuto Sprites, bool RequestCount) 

@@ -89,7 +89,7 @@ internal class RestHelper: IComparable<RestHelper>
         {
             if(SymDocuments)
             {
-                Overridable = new BaseClass(new CheckIdWindow[] { new ScopeWrapper(SubSomething, SubSomething, true) });
+                Overridable = new BaseClass(new CheckIdWindow[] { new FlexCel.Core.ScopeWrapper(SubSomething, SubSomething, true) });
                 return;
             }
             Overridable = CtorNullStore(TextLines, SubSomething, Afternoon, ShouldShow, ExpectedUser, ref this.DataProperty);
@@ -510,7 +510,7 @@ internal class RestHelper: IComparable<RestHelper>
                   // A single literal string token is plain text unless that text itself starts
                   // with the formula marker.
                   if (Overridable.Int16Property == 1 && Overridable.LongStringTest(0).IncludeLinks == SortHelpers.Cnested
-                        && !IsCandidate(((ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob())) return false;
+                        && !IsCandidate(((FlexCel.Core.ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob())) return false;
                     return true;
                 default:
                     return false;
@@ -604,7 +604,7 @@ internal class RestHelper: IComparable<RestHelper>
         {
             if (Overridable != null && Overridable.Int16Property == 1 && Overridable.LongStringTest(0).IncludeLinks == SortHelpers.Cnested)
             {
-                string? TimeFormats = ((ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob();
+                string? TimeFormats = ((FlexCel.Core.ScopeWrapper)Overridable.LongStringTest(0)).DeleteJob();
                 if (TimeFormats != null && !TimeFormats.StartsWith(TFormulaMessages.TokenString(TFormulaToken.fmStartFormula))) return TimeFormats!;
             }
             return TryCreateJoin(OnSerialized, SecretKey, InpcProperty, BucketColumn);

@@ -481,7 +481,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case (int)PrimitiveType.ObjProtect:
-					Blogger.SearchMulti(new ScriptConsole(opCode, PushBack(data), cont));
+					Blogger.SearchMulti(new FlexCel.Core.ScriptConsole(opCode, PushBack(data), cont));
 					break;
 
                 case (int)PrimitiveType.FilterMode:

@@ -33,7 +33,7 @@ namespace FlexCel.Report
 		{
 			// Each state wraps a new state of the inner source, so selects and the split link
 			// reach it.
-			return new ScriptPack(this, TestLogger, AvailablePorts, Customization.CreateState(serializationName, selects, reports));
+			return new FlexCel.Core.ScriptPack(this, TestLogger, AvailablePorts, Customization.CreateState(serializationName, selects, reports));
 		}
 
 		public override VirtualDataTable FilterData(string filter, string description)

@@ -104,14 +104,14 @@ namespace FlexCel.Report
 			// Any earlier view under this name is closed and removed first if it qualifies;
 			// otherwise the assignment below replaces it without closing it.
 			MoveToBlob(TableName);
-			Addend[TableName] = new ViewModel2(TableName, new ScriptPack(TableName, null, DataTable, IsOpen), string.Empty, string.Empty, string.Empty, true, IsOpen, StateDisplay);
+			Addend[TableName] = new ViewModel2(TableName, new FlexCel.Core.ScriptPack(TableName, null, DataTable, IsOpen), string.Empty, string.Empty, string.Empty, true, IsOpen, StateDisplay);
 		}
 
 		internal void HandleChanged(string ViewName, DataView Data, bool IsClosed)
 		{
 			MoveToBlob(ViewName);
 			// The view keeps the DataView's RowFilter and Sort; Data must not be null.
-			Addend[ViewName] = new ViewModel2(ViewName, new ScriptPack(ViewName, null, Data.Table, IsClosed), Data.RowFilter, Data.Sort, string.Empty, true, IsClosed, StateDisplay);
+			Addend[ViewName] = new ViewModel2(ViewName, new FlexCel.Core.ScriptPack(ViewName, null, Data.Table, IsClosed), Data.RowFilter, Data.Sort, string.Empty, true, IsClosed, StateDisplay);
 		}
 
 		internal void DivisionByZero(string OriginalViewName, ViewModel2 View)

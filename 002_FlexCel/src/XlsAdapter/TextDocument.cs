@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 							LocationRegion txBorder = new LocationRegion(IsResolved, ref tblPos, SubProperty2, RequestGender);
                             bool IsEmbedded = ViewDispatcher == TObjectType.ComboBox;
                             byte[] TBorder = TestMapUInt16(IsResolved, ref tblPos, IsEmbedded);
-                            RestoreAsync(new Sdfsdf(txBorder, 
+                            RestoreAsync(new FlexCel.Core.Sdfsdf(txBorder, 
 								new byte[] { IsResolved[i + 2], IsResolved[i + 3] }, TBorder, null)); 
 							i = tblPos;
 							HttpWebRequest = -4;

@@ -74,25 +74,25 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Returns a full path for a sheet.
         /// </summary>
-        internal SearchSym OnStateChanged(TSheetType aSheetType, bool cs)
+        internal FlexCel.Core.SearchSym OnStateChanged(TSheetType aSheetType, bool cs)
         {
             switch (aSheetType)
             {
                 case TSheetType.Worksheet:
-                    return new SearchSym(SmartFormat("/xl/worksheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", RotationsCount.NetModule, "worksheet");
+                    return new FlexCel.Core.SearchSym(SmartFormat("/xl/worksheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml", RotationsCount.NetModule, "worksheet");
                     
                 case TSheetType.Chart:
-                    return new SearchSym(SmartFormat("/xl/chartsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml", RotationsCount.Variables, "chartsheet");
+                    return new FlexCel.Core.SearchSym(SmartFormat("/xl/chartsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.chartsheet+xml", RotationsCount.Variables, "chartsheet");
                     
                 case TSheetType.Dialog:
-                    return new SearchSym(SmartFormat("/xl/dialogsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.dialogsheet+xml", RotationsCount.AllBundles, "dialogsheet");
+                    return new FlexCel.Core.SearchSym(SmartFormat("/xl/dialogsheets/sheet"), "application/vnd.openxmlformats-officedocument.spreadsheetml.dialogsheet+xml", RotationsCount.AllBundles, "dialogsheet");
                     
                 case TSheetType.Macro:
                     if (cs)
                     {
-                        return new SearchSym(SmartFormat("/xl/macrosheets/intlsheet"), "application/vnd.ms-excel.intlmacrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlIntlMacrosheet", "macrosheet");
+                        return new FlexCel.Core.SearchSym(SmartFormat("/xl/macrosheets/intlsheet"), "application/vnd.ms-excel.intlmacrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlIntlMacrosheet", "macrosheet");
                     }
-                    return new SearchSym(SmartFormat("/xl/macrosheets/sheet"), "application/vnd.ms-excel.macrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlMacrosheet", "macrosheet");
+                    return new FlexCel.Core.SearchSym(SmartFormat("/xl/macrosheets/sheet"), "application/vnd.ms-excel.macrosheet+xml", "http://schemas.microsoft.com/office/2006/relationships/xlMacrosheet", "macrosheet");
                 
                 default: FlxMessages.ThrowException(FlxErr.ErrInternal); break;
             }

@@ -135,7 +135,7 @@ namespace FlexCel.XlsAdapter
             using (var XR = new BlobReadStream(NS))
             {
                 XR.DateOf(FileInBook);
-                NameContainer VF = new SearchSym(XR, SubString.TargetKeyword, SubString.UpVotes,
+                NameContainer VF = new FlexCel.Core.SearchSym(XR, SubString.TargetKeyword, SubString.UpVotes,
                     SubString.ArrowToken, SubString.CustomMapper, SubString.NonceStore, Rng,
                     Member6, SubString.MapValue, null, SubString.LocalVariables, SubString);
 

@@ -542,7 +542,7 @@ namespace FlexCel.Report
                                 case TValueType.DeleteRange:
                                     TRichString[] FinalExpressionsDR = new TRichString[2];
                                     OpenQueryScope(rr, Params, FinalExpressionsDR);
-                                    sl.AddConsumer(new SeatUnassigned(rr.ToString(), sl,
+                                    sl.AddConsumer(new FlexCel.Core.SeatUnassigned(rr.ToString(), sl,
                                         new FlexCel.Core.AddSeats(
                                             FromInt64(FinalExpressionsDR[0].ToString(), xls, recCallers, -1, sref, CellInfo),
                                             AddHeaders(FinalExpressionsDR[1].ToString(), rr.ToString()), indexSentinel, startBlockIndex)));

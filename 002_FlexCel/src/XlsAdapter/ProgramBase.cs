@@ -1178,7 +1178,7 @@ namespace FlexCel.XlsAdapter
                     result = new ColorJob(num, array, MongoGridFS);
                     break;
                 case 4198:
-                    result = new SeatsReserved(num, array, MongoGridFS);
+                    result = new FlexCel.Core.SeatsReserved(num, array, MongoGridFS);
                     break;
                 case 4134:
                     result = new ZeroIdChecker(num, array, MongoGridFS);

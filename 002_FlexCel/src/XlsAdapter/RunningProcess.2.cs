@@ -69,7 +69,7 @@ namespace FlexCel.XlsAdapter
 		#region Single Value Operands
 		protected static void TestInstance(CodedIndex Translation, int Scheduler)
 		{
-			WithCookies(Translation, new SecretStore(Scheduler));
+			WithCookies(Translation, new FlexCel.Core.SecretStore(Scheduler));
 		}
 		#endregion
 

@@ -11,7 +11,7 @@ namespace FlexCel.XlsAdapter
     {
         internal long Child1;
         internal TObjectProperties ViaWiFiNetwork;
-        internal SelectClause ThisBinding;
+        internal FlexCel.Core.SelectClause ThisBinding;
         internal EffectHelper ByStream;
         internal DropPlace ItemsControl;
 

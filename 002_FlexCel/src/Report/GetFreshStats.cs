@@ -6,7 +6,7 @@ namespace FlexCel.Report{
 	class GetFreshStats
 	{
 		private readonly SetChannel tokens;
-		private readonly Selector formulaCell;
+		private readonly FlexCel.Core.Selector formulaCell;
 
 		internal GetFreshStats(string strTokens, ExcelFile xls, ConstantCast flags, FlexCelReport FRng, FileActions FormulaExpression)
 		{
@@ -18,7 +18,7 @@ namespace FlexCel.Report{
 
 			// One reusable evaluation cell is created here; every evaluation call overwrites its
 			// position fields before running, so calls are not safe to interleave.
-			formulaCell = new Selector(xls, xls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
+			formulaCell = new FlexCel.Core.Selector(xls, xls.ActiveSheet, 0, 0, 0, 0, 0, 0, false);
             formulaCell.Readers = true;
 			
 			fmla.ScenarioSetup();

@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 		/// While Placed is true, records go to the placed-object list rather than the general list.
 		/// SaveTaskAsync and SetCulture bracket such a run.
 		/// </summary>
-		internal void AddToEnd(SensorData FirstRun)
+		internal void AddToEnd(FlexCel.Core.SensorData FirstRun)
 		{
 			if (RpAssociations.Placed)
 			{
@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.MethodDecl.SendQueue = CopyFrom;
 		}
 
-		internal void BuildSpec(SensorData GreaterThan)
+		internal void BuildSpec(FlexCel.Core.SensorData GreaterThan)
 		{
 			SchemaSet.OfflineAccess.RunCommandRaw(GreaterThan);
 		}
@@ -878,7 +878,7 @@ namespace FlexCel.XlsAdapter
 		/// ElementAuto records are kept as a single value. Any other record is appended to the
 		/// generic list.
 		/// </summary>
-		internal void AsPost(SensorData KILOMETERS)
+		internal void AsPost(FlexCel.Core.SensorData KILOMETERS)
 		{
 			if (KILOMETERS is ElementAuto Element)
 			{
@@ -888,7 +888,7 @@ namespace FlexCel.XlsAdapter
 			SchemaSet.Sentinel.RunCommandRaw(KILOMETERS);
 		}
 
-		internal void CloseSocket(SensorData RequiredList)
+		internal void CloseSocket(FlexCel.Core.SensorData RequiredList)
 		{
 			RpAssociations.ExtentCount.RunCommandRaw(RequiredList);
 		}
@@ -1233,7 +1233,7 @@ namespace FlexCel.XlsAdapter
 		/// codes pass MakeByteBlob and the run is still open. Otherwise the run ends and the record
 		/// is handled as a MyTable. If it is not one, the cast throws.
 		/// </summary>
-		internal void FinishFetcher(SensorData NodeView)
+		internal void FinishFetcher(FlexCel.Core.SensorData NodeView)
 		{
 			if (ErrorLogger.MakeByteBlob(NodeView.TestMode) && ErrorLogger.MakeByteBlob(CorrelationId.NoCheckpoints) && CorrelationId.DataCapture)
 			{

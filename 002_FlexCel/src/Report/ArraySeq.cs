@@ -521,7 +521,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
+            return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
     }
     #endregion

@@ -193,7 +193,7 @@ namespace FlexCel.Report
         /// <returns>A hash code for the current Object. </returns>
         public override int GetHashCode()
         {
-            return SepiaEffect.FromStream(FResultField, SepiaEffect.ProcessScript(FKeyFields));
+            return FlexCel.Core.SepiaEffect.FromStream(FResultField, FlexCel.Core.SepiaEffect.ProcessScript(FKeyFields));
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace FlexCel.Report
 
         public int GetHashCode(object[] obj)
         {
-            return SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
+            return FlexCel.Core.SepiaEffect.ValidateFloat(new object[] { TExcelTypes.ConvertToAllowedObject(obj, true) });
         }
 
         #endregion

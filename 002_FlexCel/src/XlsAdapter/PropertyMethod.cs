@@ -731,7 +731,7 @@ namespace FlexCel.XlsAdapter
                 case FakeBehavior.NullHandle:
                     return 0;
                 case FakeBehavior.ImageWidth:
-                    return SepiaEffect.SetProcedures(ArgType);
+                    return FlexCel.Core.SepiaEffect.SetProcedures(ArgType);
                 case FakeBehavior.Regions:
                     return Add.GetHashCode();
                 case FakeBehavior.Occurs:
@@ -739,7 +739,7 @@ namespace FlexCel.XlsAdapter
                 case FakeBehavior.FCVTCIL:
                     return 1;
                 default:
-                    return SepiaEffect.SetProcedures((int)CommandConfig);
+                    return FlexCel.Core.SepiaEffect.SetProcedures((int)CommandConfig);
 
             }
         }

@@ -41,7 +41,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(InternalSet, TagCache, Lambda, DbMutex, TheHash, Sizeof, Baseline, HaveEmail, Number);
+            return FlexCel.Core.SepiaEffect.ValidateFloat(InternalSet, TagCache, Lambda, DbMutex, TheHash, Sizeof, Baseline, HaveEmail, Number);
         }
     }
 
@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
 
         public override int GetHashCode()
         {
-            return SepiaEffect.ValidateFloat(ImplFlags, Volatiles, StateActive, ReadonlyField, ToTime, WholeLine, ErrorsField, XRepeat, LastFlag);
+            return FlexCel.Core.SepiaEffect.ValidateFloat(ImplFlags, Volatiles, StateActive, ReadonlyField, ToTime, WholeLine, ErrorsField, XRepeat, LastFlag);
         }
 
 	}

@@ -750,7 +750,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// A marker for inserting/deleting a range.
 	/// </summary>
-	internal class PropertyRule : ServiceBuilder
+	internal class PropertyRule : FlexCel.Core.ServiceBuilder
 	{
 		[Borrower]
 		private readonly NewsSkill Include;
@@ -871,7 +871,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class ObjectMaths: ServiceBuilder
+	internal class ObjectMaths: FlexCel.Core.ServiceBuilder
 	{
 		private readonly bool FullRow;
 

@@ -2602,7 +2602,7 @@ namespace FlexCel.XlsAdapter
 			RequiresHttps(out Mapped3);
 		}
 
-		void WriteUInt64(ServiceBuilder DataWorkQ)
+		void WriteUInt64(FlexCel.Core.ServiceBuilder DataWorkQ)
 		{
 			switch (TheService.HomogenizeImpl())
 			{

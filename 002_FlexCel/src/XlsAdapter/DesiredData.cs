@@ -934,7 +934,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    ServiceHelper ac3 = c as ServiceHelper;
+                    FlexCel.Core.ServiceHelper ac3 = c as FlexCel.Core.ServiceHelper;
                     if (ac3 != null) WriteArea3DChart(ac3);
                     return;
 
@@ -1625,7 +1625,7 @@ namespace FlexCel.XlsAdapter
 
         #region Area 3D and bar charts
 
-        private void WriteArea3DChart(ServiceHelper chart)
+        private void WriteArea3DChart(FlexCel.Core.ServiceHelper chart)
         {
             if (chart == null) return;
 

@@ -72,7 +72,7 @@ namespace FlexCel.Report
 			exp.SetProperties(PurgingStore, EndTimeOfDay, TestContext, StateReason, ItemType);
 		}
 
-		internal override TOneCellValue MakeDataJoin(int CacheHour, int CountMonths, int HttpError, int VerbName, ServiceImage State, int AuthBefore)
+		internal override TOneCellValue MakeDataJoin(int CacheHour, int CountMonths, int HttpError, int VerbName, FlexCel.Core.ServiceImage State, int AuthBefore)
 		{
 			if (Cond.GetCalendar(CacheHour, CountMonths, HttpError, VerbName, State, AuthBefore)) return True;
 

@@ -359,7 +359,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		static void ArrayFields(System.IO.Stream WrappedTarget, NotFound LastTag)
 		{
-			SessionState mt = (SessionState)LastTag;
+			FlexCel.Core.SessionState mt = (FlexCel.Core.SessionState)LastTag;
 
 			int valuesInArray = mt.SwitchPart;
 			// Without this, ReverseRule would write the low 16 bits of the negative value.

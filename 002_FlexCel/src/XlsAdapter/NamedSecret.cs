@@ -75,7 +75,7 @@ namespace FlexCel.XlsAdapter
                     case OAuthProvider.Committed:
                         bool cBol;
                         TestAllCount(ChannelExpectation, out cBol);
-                        CreateComboBox((SessionState)ChannelExpectation, cBol);
+                        CreateComboBox((FlexCel.Core.SessionState)ChannelExpectation, cBol);
                         break;
                     case OAuthProvider.Func:
                     case OAuthProvider.NotADateTime:

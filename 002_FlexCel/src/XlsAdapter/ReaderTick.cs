@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
                 return;
             }
 
-            GetFilledData(DateTime3, new SessionState(Unlucky, InsertMode, OpenIdStrings.GetHistory(ReadTimeout), OpenIdStrings.GetHexNumber(LastContact & 0xFF),
+            GetFilledData(DateTime3, new FlexCel.Core.SessionState(Unlucky, InsertMode, OpenIdStrings.GetHistory(ReadTimeout), OpenIdStrings.GetHexNumber(LastContact & 0xFF),
                 (LastContact & 0x8000) == 0, (LastContact & 0x4000) == 0, OpenIdStrings.GetHistory(Successor), OpenIdStrings.GetHexNumber(ExprClassName & 0xFF),
                 (ExprClassName & 0x8000) == 0, (ExprClassName & 0x4000) == 0));
         }

@@ -340,9 +340,9 @@ namespace FlexCel.XlsAdapter
                     new TCellAddress(ClosedBy, iref.QuickEdit + 1, iref.Continuation + 1, iref.Scientific, iref.CNOTCount));
             }
 
-            if (result is SessionState)
+            if (result is FlexCel.Core.SessionState)
             {
-                SessionState iref = (SessionState)result;
+                FlexCel.Core.SessionState iref = (FlexCel.Core.SessionState)result;
 
                 string CorsConfig;
                 int CorsAllowAll, ElIndex;

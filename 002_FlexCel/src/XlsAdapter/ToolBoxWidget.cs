@@ -342,7 +342,7 @@ namespace FlexCel.XlsAdapter
                         RequestUri, false, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Paused:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (SessionState)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (FlexCel.Core.SessionState)HasSet, OnFound, DockItem,
                         RequestUri, false, TileWidth, IsConstant, SessionMode));
                     break;
                 // The same sheet-reference writers are used as above, but with the whole-sheet
@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
                         true, TileWidth, IsConstant, SessionMode));
                     break;
                 case OAuthProvider.Committed:
-                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (SessionState)HasSet, OnFound, DockItem,
+                    ParsedName.ParseQRegTest(ParsedName.PopupHeight + GetFloatValue(LowestSeqNo, (FlexCel.Core.SessionState)HasSet, OnFound, DockItem,
                         RequestUri, true, TileWidth, IsConstant, SessionMode));
                     break;
 
@@ -850,7 +850,7 @@ namespace FlexCel.XlsAdapter
 
         }
 
-        private static string GetFloatValue(bool IfRange, SessionState ChildNode, int PageLocation, int ServerVariable, IsNotPartial Predecessor, bool ParentId, bool IterationCount, bool RouteLength, bool Studio)
+        private static string GetFloatValue(bool IfRange, FlexCel.Core.SessionState ChildNode, int PageLocation, int ServerVariable, IsNotPartial Predecessor, bool ParentId, bool IterationCount, bool RouteLength, bool Studio)
         {
             if (Predecessor == null) return " <Ref> ";
 

@@ -10,7 +10,7 @@ using FlexCel.XlsAdapter;
 
 namespace FlexCel.Report
 {
-	internal class FieldSpec:IComparable, SessionTypes, IDisposable
+	internal class FieldSpec:IComparable, FlexCel.Core.SessionTypes, IDisposable
 	{
 		#region Variables
 		private CultureInfoDTO DataState;

@@ -5,7 +5,7 @@ namespace FlexCel.Report{
 
 	class GetFreshStats
 	{
-		private readonly SetChannel tokens;
+		private readonly FlexCel.Core.SetChannel tokens;
 		private readonly FlexCel.Core.Selector formulaCell;
 
 		internal GetFreshStats(string strTokens, ExcelFile xls, ConstantCast flags, FlexCelReport FRng, FileActions FormulaExpression)

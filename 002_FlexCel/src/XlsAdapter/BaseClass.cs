@@ -23,7 +23,7 @@ namespace FlexCel.XlsAdapter
             NumOfMessages = FillShape;
         }
 
-        internal SetChannel DeleteRole
+        internal FlexCel.Core.SetChannel DeleteRole
         {
             get { return NumOfMessages.CreatedOn; }
         }
@@ -149,7 +149,7 @@ namespace FlexCel.XlsAdapter
             return NumOfMessages.AsGetAsync(FillColor);
         }
 
-        internal void OperatorNV(SetChannel FullLength) { NumOfMessages.EscapesSpaces(FullLength); }
+        internal void OperatorNV(FlexCel.Core.SetChannel FullLength) { NumOfMessages.EscapesSpaces(FullLength); }
 
         protected virtual void SetMode(int PocoChild)
         {
@@ -169,7 +169,7 @@ namespace FlexCel.XlsAdapter
         internal void GetFlags()
         {
             // Replaces the formula with an empty token list.
-            SetChannel NULL = new SetChannel(Tracer.PhaseOne<CountComparer>());
+            FlexCel.Core.SetChannel NULL = new FlexCel.Core.SetChannel(Tracer.PhaseOne<CountComparer>());
             OperatorNV(NULL);
         }
     }

@@ -8,13 +8,13 @@ namespace FlexCel.XlsAdapter
 	/// </summary>
 	internal static class EventsModule
 	{
-		public static SetChannel TestElements(SensorData AllowNullItems, int HourlyWage, int HasReturnLabel, byte[] ViewBag, int Yellow, int TargetForm, bool ContextColumn, TypePair CommandSuffix, out bool ListenPort, out bool CharValue)
+		public static FlexCel.Core.SetChannel TestElements(SensorData AllowNullItems, int HourlyWage, int HasReturnLabel, byte[] ViewBag, int Yellow, int TargetForm, bool ContextColumn, TypePair CommandSuffix, out bool ListenPort, out bool CharValue)
 		{
 			StandardDomain ContainerName = new StandardDomain();
 			return ContainerName.SerializeCore(AllowNullItems, HourlyWage, HasReturnLabel, ViewBag, Yellow, TargetForm, ContextColumn, out ListenPort, out CharValue, false, CommandSuffix);
 		}
 
-		internal static SetChannel NextToken(SensorData VolumeInfo, int IsUnix, int RefireCount, byte[] Contexts, int HttpPort, int InternalId, bool TopLeftPoint, TypePair UseV1MD5)
+		internal static FlexCel.Core.SetChannel NextToken(SensorData VolumeInfo, int IsUnix, int RefireCount, byte[] Contexts, int HttpPort, int InternalId, bool TopLeftPoint, TypePair UseV1MD5)
 		{
 			StandardDomain ContainerName = new StandardDomain();
 
@@ -27,7 +27,7 @@ namespace FlexCel.XlsAdapter
 		/// Reports whether the token stream holds any of the listed reference tokens; the stream
 		/// position is restored in the finally block even on early return.
 		/// </summary>
-		internal static bool UnscaleScalar(SetChannel WasDisposed, bool HandleSize)
+		internal static bool UnscaleScalar(FlexCel.Core.SetChannel WasDisposed, bool HandleSize)
 		{
 			int PositionV = WasDisposed.GetStreamHead();
 			try
@@ -52,7 +52,7 @@ namespace FlexCel.XlsAdapter
 		/// Returns true on the first listed reference whose index MaximumSize rejects; with a null
 		/// MaximumSize it always returns false.
 		/// </summary>
-		internal static bool AsTypes(SetChannel AllFolders, AuthorityFake MaximumSize)
+		internal static bool AsTypes(FlexCel.Core.SetChannel AllFolders, AuthorityFake MaximumSize)
 		{
 			int Prev = AllFolders.GetStreamHead();
 			try
@@ -80,19 +80,19 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		internal static void AssetRewrite(SetChannel ExpiresColumn, TXlsCellRange Dropped, int SmtpServer, int FoundRoutes, int OsVersion, int HasElements, int ShowTitleBar, int IntProperty, OperatorCast CompletionTime, bool Snapshot, TriggerState OptionName)
+		internal static void AssetRewrite(FlexCel.Core.SetChannel ExpiresColumn, TXlsCellRange Dropped, int SmtpServer, int FoundRoutes, int OsVersion, int HasElements, int ShowTitleBar, int IntProperty, OperatorCast CompletionTime, bool Snapshot, TriggerState OptionName)
 		{
 			ConnegEndpoint ConnegEndpoint = new ConnegEndpoint(Dropped, OsVersion, HasElements, ShowTitleBar, IntProperty, CompletionTime, false, Snapshot, SmtpServer, FoundRoutes, OptionName);
 			ConnegEndpoint.GetSpans8(CompletionTime.Person, ExpiresColumn, CompletionTime.Handler1Mock == CompletionTime.CommandKind);
 		}
 
-		internal static void UploadText(SetChannel DateTimeUtc, TXlsCellRange CanAccept, int SpaWaxing, int UndoPrimitives, int QuoteName, int FeatureArgs, OperatorCast CustomerName, TriggerState FollowUpDays)
+		internal static void UploadText(FlexCel.Core.SetChannel DateTimeUtc, TXlsCellRange CanAccept, int SpaWaxing, int UndoPrimitives, int QuoteName, int FeatureArgs, OperatorCast CustomerName, TriggerState FollowUpDays)
 		{
 			DynamicProxy TransformerFunction = new DynamicProxy(CanAccept, SpaWaxing, UndoPrimitives, QuoteName, FeatureArgs, CustomerName, FollowUpDays);
 			TransformerFunction.GetSpans8(CustomerName.Person, DateTimeUtc, CustomerName.Handler1Mock == CustomerName.CommandKind);
 		}
 
-		internal static void GetStartOffset(SetChannel StateValue, OperatorCast ImageLoader)
+		internal static void GetStartOffset(FlexCel.Core.SetChannel StateValue, OperatorCast ImageLoader)
 		{
 			// An empty range (0, 0, -1, -1) and zero offsets process the tokens without moving
 			// them.
@@ -100,7 +100,7 @@ namespace FlexCel.XlsAdapter
 			ConnegEndpoint.GetSpans8(ImageLoader.Person, StateValue, ImageLoader.Handler1Mock == ImageLoader.CommandKind);
 		}
 
-		internal static void OnSetup(SetChannel LinkMetaData, FLOAT10 WriteLineImpl)
+		internal static void OnSetup(FlexCel.Core.SetChannel LinkMetaData, FLOAT10 WriteLineImpl)
 		{
 			LinkMetaData.BlockCopyChars();
 			while(!LinkMetaData.TestOfTypeC())
@@ -124,7 +124,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		private static void RangePad(SetChannel QuoteChar, FLOAT10 IsDefinition, CountComparer Pencil)
+		private static void RangePad(FlexCel.Core.SetChannel QuoteChar, FLOAT10 IsDefinition, CountComparer Pencil)
 		{
 			var ReadyData = Pencil as NewEvent;
 			if (ReadyData == null) return;
@@ -136,7 +136,7 @@ namespace FlexCel.XlsAdapter
 				CsvHeaderTest(QuoteChar, ReadyData, IsDefinition);
 		}
 
-		private static void CsvHeaderTest(SetChannel JobStoreClass, NewEvent PassedModules, FLOAT10 IsDefType)
+		private static void CsvHeaderTest(FlexCel.Core.SetChannel JobStoreClass, NewEvent PassedModules, FLOAT10 IsDefType)
 		{
 			string s = PassedModules.WriterList;
 			if (string.IsNullOrEmpty(s)) return;
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 			EndCount.SharedPrefix[RusticManners].SerializeUTC(EndCount);
 		}
 
-		internal static void StartNow(SetChannel IsBsonSymbol, int IsSilhouette, int BackgroundFill, StackSlot Details)
+		internal static void StartNow(FlexCel.Core.SetChannel IsBsonSymbol, int IsSilhouette, int BackgroundFill, StackSlot Details)
 		{
 			IsBsonSymbol.BlockCopyChars();
 			while(!IsBsonSymbol.TestOfTypeC())
@@ -205,7 +205,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 
-		internal static void IgnoreResponse(SetChannel TimeRangeType, int FireTimestamp, int NotAString, StackSlot ElementNames)
+		internal static void IgnoreResponse(FlexCel.Core.SetChannel TimeRangeType, int FireTimestamp, int NotAString, StackSlot ElementNames)
 		{
 			TimeRangeType.BlockCopyChars();
 			while(!TimeRangeType.TestOfTypeC())
@@ -216,7 +216,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal static int ConvertEntity(SetChannel ClassMap, FnMethod HotelTypes)
+		internal static int ConvertEntity(FlexCel.Core.SetChannel ClassMap, FnMethod HotelTypes)
 		{
 			// Formulas longer than the Excel 97-2003 limit are rejected before encoding.
 			if (ClassMap.Opportunities > FlxConsts.Max_FormulaLen97_2003) 
@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 			return RecurExpr.ImportTypeBase(null, ClassMap, HotelTypes, out n).Length;
 		}
 
-		internal static void OpenCreate(SensorData ClassSize, PragmaCmd DepartureTime, FnMethod IntProperty3, SetChannel DbAccessor, bool StrokeColor)
+		internal static void OpenCreate(SensorData ClassSize, PragmaCmd DepartureTime, FnMethod IntProperty3, FlexCel.Core.SetChannel DbAccessor, bool StrokeColor)
 		{
 			if (DbAccessor.Opportunities > FlxConsts.Max_FormulaLen97_2003) 
 				FlxMessages.ThrowException(FlxErr.ErrFormulaTooLong, SpriteImages.GetValidator(DbAccessor, 0, 0, null, MyService.MoveChain));

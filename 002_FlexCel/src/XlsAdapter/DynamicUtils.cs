@@ -252,12 +252,12 @@ internal class DynamicUtils
         if (formula.r24389a9b78434514a040ac211c245d4b.MovedItems == 3 &&
             formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(2) is NamespaceInfo
             && IsOwnColumnReference(table, formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(1) as FlexCel.Core.AsyncAction, field.jfbb17450c0cf40ce900cd4dffae29f37)
-            && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is SetContentType)
+            && formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0) is FlexCel.Core.SetContentType)
         {
             // The totals formula is recognised only when it has three tokens: a function-number
             // constant, a reference to this field's own column and a function token. Anything else
             // stays Custom.
-            double move = ((SetContentType)formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0)).FindOnPath();
+            double move = ((FlexCel.Core.SetContentType)formula.r24389a9b78434514a040ac211c245d4b.FillFromStatic(0)).FindOnPath();
             // Only the 100-range function numbers are mapped here. Other values, and 106 and 108
             // inside the range, leave the function as Custom, so the formula text is kept below.
             if (move >= 100 && move < 200)

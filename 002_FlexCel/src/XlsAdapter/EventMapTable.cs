@@ -231,7 +231,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TracedNode.ParamId:
-					ushort fontid = (ushort)((SetContentType)value).FindOnPath();
+					ushort fontid = (ushort)((FlexCel.Core.SetContentType)value).FindOnPath();
 					TestFindNulls(firstStream, fontid);
 					break;
 

@@ -257,7 +257,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.ParamId:
-                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((SetContentType)token).FindOnPath()));
+                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.SetContentType)token).FindOnPath()));
                     return;
 
                 case TracedNode.AssetReference:

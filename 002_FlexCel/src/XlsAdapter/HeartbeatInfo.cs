@@ -915,7 +915,7 @@ namespace FlexCel.XlsAdapter
             if (string.IsNullOrEmpty(Text)) return true;
             // This is a case-insensitive search in the current culture. An empty search text
             // matches any non-error cell, including empty cells.
-            return SetHandler.CreateRoot(Text, FlexCel.Core.ExplainPlan.ResolveForIL(textOb), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
+            return FlexCel.Core.SetHandler.CreateRoot(Text, FlexCel.Core.ExplainPlan.ResolveForIL(textOb), 0, StringComparison.CurrentCultureIgnoreCase) >= 0;
         }
 
         private bool CellBeginsWith(ExcelFile workbook, int sheet, int row, int col)

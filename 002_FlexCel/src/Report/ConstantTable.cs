@@ -24,7 +24,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string Artist, TMasterDetailLink[] IsOther, TSplitLink IdentityInsert)
 		{
-			return new SettingsObject(this, LastPartition);
+			return new FlexCel.Core.SettingsObject(this, LastPartition);
 		}
 
 		#region Methods

@@ -321,7 +321,7 @@ namespace FlexCel.XlsAdapter
 					}
 					break;
 
-				case 146: if (NamespaceURI) EntryField.MaskGamma(new Severity(Id, Data, IsCompound)); else EntryField.CountSnapshot(new Severity(Id, Data, IsCompound)); break;
+				case 146: if (NamespaceURI) EntryField.MaskGamma(new FlexCel.Core.Severity(Id, Data, IsCompound)); else EntryField.CountSnapshot(new FlexCel.Core.Severity(Id, Data, IsCompound)); break;
 				case 659: EntryField.AsSingleLine(new QiskitDriver(Id, Data, HandlerBMock, DefaultEncoding)); break;
 
 				case 2194: EntryField.LogExpected(new SimpleMessage(Id, Data, IsCompound)); break;

@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
 #else
 	[Serializable]
 #endif
-	internal class AccessToken: Shortie
+	internal class AccessToken: FlexCel.Core.Shortie
 	{
 		internal AccessToken(int row, byte[] data, YieldStatement xf) : base(row, data, xf) { }
 

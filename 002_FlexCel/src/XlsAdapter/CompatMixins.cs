@@ -259,7 +259,7 @@ namespace FlexCel.XlsAdapter
                 if (DefaultX != null) DefaultX.GetBitmap(PluralName, ExtentCount, DuplicateLayer);
         }
 
-        internal override Shortie MouseUp(NLogHttpModule WrappedProxy, MvxImageCache CharacterClass)
+        internal override FlexCel.Core.Shortie MouseUp(NLogHttpModule WrappedProxy, MvxImageCache CharacterClass)
         {
             CompatMixins Result = (CompatMixins)base.MouseUp(WrappedProxy, CharacterClass);
 
@@ -749,7 +749,7 @@ namespace FlexCel.XlsAdapter
            return Closes;
         }
 
-        internal override void DeleteBranch(Shortie ToolToolBar, int AllRules)
+        internal override void DeleteBranch(FlexCel.Core.Shortie ToolToolBar, int AllRules)
         {
             base.DeleteBranch(ToolToolBar, AllRules);
             CompatMixins RadiusMax = ToolToolBar as CompatMixins;
@@ -764,7 +764,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        internal override void GetRedirect(Shortie Iterations, int VisualLineMode)
+        internal override void GetRedirect(FlexCel.Core.Shortie Iterations, int VisualLineMode)
         {
             base.GetRedirect(Iterations, VisualLineMode);
             CompatMixins RadiusMax = Iterations as CompatMixins;
@@ -828,13 +828,13 @@ namespace FlexCel.XlsAdapter
           Closes.Activated(DefaultLocator);
        }
 
-       protected override Shortie DoSecondPhase(Shortie MenuIcon, MvxImageCache ResizeWithGrip)
+       protected override FlexCel.Core.Shortie DoSecondPhase(FlexCel.Core.Shortie MenuIcon, MvxImageCache ResizeWithGrip)
        {
          CompileHogan Last = MenuIcon as CompileHogan;
          if (Last != null)
             return Last.MouseUp (Closes, ResizeWithGrip);
          else
-            return Shortie.GetOperator(MenuIcon, ResizeWithGrip);
+            return FlexCel.Core.Shortie.GetOperator(MenuIcon, ResizeWithGrip);
        }
     }
 
@@ -860,7 +860,7 @@ namespace FlexCel.XlsAdapter
             get { return RenderZoomIn(8); }
         }
 
-        internal override Shortie MouseUp(NLogHttpModule AsGuid, MvxImageCache ImExplicit)
+        internal override FlexCel.Core.Shortie MouseUp(NLogHttpModule AsGuid, MvxImageCache ImExplicit)
         {
             FormPrompt Test2x2 = (FormPrompt)base.MouseUp(AsGuid, ImExplicit);
 
@@ -882,7 +882,7 @@ namespace FlexCel.XlsAdapter
             if (Test2x2x2 > 4) Test2x2x2--;
             if (Test2x2x2 < 0 || Test2x2x2 >= RegistrantName.ExplicitThis.Changing) Test2x2x2 = 0;
 
-            CommandBuilder Alignment2 = (CommandBuilder)Shortie.GetOperator(RegistrantName.ExplicitThis[Test2x2x2], OutputCache);
+            CommandBuilder Alignment2 = (CommandBuilder)FlexCel.Core.Shortie.GetOperator(RegistrantName.ExplicitThis[Test2x2x2], OutputCache);
             Alignment2.Nodes = false;
 
             // The copied entry is added to the destination list and its new index is stored back
@@ -961,7 +961,7 @@ namespace FlexCel.XlsAdapter
          return Result;
       }
 
-      internal override Shortie MouseUp(NLogHttpModule OpenIdChannel, MvxImageCache Briefcase)
+      internal override FlexCel.Core.Shortie MouseUp(NLogHttpModule OpenIdChannel, MvxImageCache Briefcase)
       {
          FakeUser Result = (FakeUser)base.MouseUp (OpenIdChannel, Briefcase);
 

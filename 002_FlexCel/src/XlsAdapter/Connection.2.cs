@@ -3,7 +3,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter 
 {
-	internal class Connection: Shortie
+	internal class Connection: FlexCel.Core.Shortie
 	{
 		internal Connection(int virtualPaths, byte[] isStarted, YieldStatement corObjectValue):base(virtualPaths, isStarted, corObjectValue)
 		{		

@@ -811,12 +811,12 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null array counts 0, and null items inside it also count 0.
         /// </summary>
-        private int GuessType(Shortie[] ResponseType)
+        private int GuessType(FlexCel.Core.Shortie[] ResponseType)
         {
             if (ResponseType == null) return 0;
             int Result = 0;
 
-            foreach (Shortie Item in ResponseType)
+            foreach (FlexCel.Core.Shortie Item in ResponseType)
             {
                 Result += ParameterDesc(Item);
             }
@@ -829,7 +829,7 @@ namespace FlexCel.XlsAdapter
         /// Null counts 0, matching SetFloatMode, which is used for the same optional records in
         /// PostJson.
         /// </summary>
-        private int ParameterDesc(Shortie TrackingNumber)
+        private int ParameterDesc(FlexCel.Core.Shortie TrackingNumber)
         {
             if (TrackingNumber == null) return 0;
             return TrackingNumber.WhenLoop();
@@ -838,7 +838,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// A null value still counts 8, matching Passivate in PostJson.
         /// </summary>
-        private int CreateWithTag(Shortie FontHeight)
+        private int CreateWithTag(FlexCel.Core.Shortie FontHeight)
         {
             if (FontHeight == null) return 8;
             return FontHeight.WhenLoop();
@@ -1081,7 +1081,7 @@ namespace FlexCel.XlsAdapter
         /// While GeoSpatial is true on the owning file, the value is hidden, so both sizing and
         /// writing skip it.
         /// </summary>
-        private Shortie SetNavigator(Shortie CancelCommand)
+        private FlexCel.Core.Shortie SetNavigator(FlexCel.Core.Shortie CancelCommand)
         {
             if (Responses.GeoSpatial()) return null;
             return CancelCommand;

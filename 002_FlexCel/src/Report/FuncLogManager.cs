@@ -55,7 +55,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string sort, TMasterDetailLink[] masterDetailLinks, TSplitLink splitLink)
 		{
-			return new SimpleJob1(this, FColumns, WidthSpinner, sort, masterDetailLinks, splitLink);
+			return new FlexCel.Core.SimpleJob1(this, FColumns, WidthSpinner, sort, masterDetailLinks, splitLink);
 		}
 
 

@@ -234,7 +234,7 @@ namespace FlexCel.XlsAdapter
 					GetWebRoot(result, token, firstTokenInformation, strUsageInFile);
 					break;
 				case XshdElement.MessageView:
-					SimpleMessage nlr = (SimpleMessage)token;
+					FlexCel.Core.SimpleMessage nlr = (FlexCel.Core.SimpleMessage)token;
 					Backslashes(result, nlr.ClusterDns);
 					Backslashes(result, 0);
 					break;

@@ -444,7 +444,7 @@ namespace FlexCel.XlsAdapter
 			var countIf = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("COUNT"), 1, callPkgKeySig);
 			var aux = checkReplEval.ConfirmName ? "SMALL" : "LARGE";
 			var if2 = ByteConstant.CredWrite(IteratorBody, FlexCel.Core.PhoneNumber.ReadResources(aux), 2, callPkgKeySig);
-			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : SimpleMessage.SetQuota;
+			FlexCel.Core.IsTypeFunction comma3 = checkReplEval.ConfirmName ? FlexCel.Core.LayerManager.ImContext : FlexCel.Core.SimpleMessage.SetQuota;
 
 			if (checkReplEval.SavedHome)
 			{
@@ -638,9 +638,9 @@ namespace FlexCel.XlsAdapter
 
 				case TTimePeriod.Last7Days:
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
-						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), SimpleMessage.SetQuota, 
+						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1),	 
-						floor2, today, SimpleMessage.SetQuota,
+						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
 
 				case TTimePeriod.ThisMonth:
@@ -666,12 +666,12 @@ namespace FlexCel.XlsAdapter
 					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown,
 						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
-						SimpleMessage.SetQuota, 
+						FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, 
 						new SetContentType(7), 
-						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, SimpleMessage.SetQuota, 
+						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.SimpleMessage.SetQuota, 
 						and2);
 
 				case TTimePeriod.LastWeek:
@@ -708,7 +708,7 @@ namespace FlexCel.XlsAdapter
 			var ifFunc = ByteConstant.CredWrite(TracedNode.ReadAsString, FlexCel.Core.PhoneNumber.ReadResources("IF"), 3, AVERAGE);
 			var average = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources("AVERAGE"), 1, AVERAGE);
 			FlexCel.Core.IsTypeFunction compare = checkReplEval.PendingCalls ?
-				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
+				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.SimpleMessage.SetQuota : CryptoKey.ConsumerKey) :
 				(checkReplEval.BiPowersOfTen ? (FlexCel.Core.IsTypeFunction)FlexCel.Core.LayerManager.ImContext : Generic.CSByte);
 
 			return new JpegFormat(new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
@@ -750,7 +750,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.IsTypeFunction comma2;
 			if (checkReplEval.PendingCalls)
 			{
-				comma2 = SimpleMessage.SetQuota;
+				comma2 = FlexCel.Core.SimpleMessage.SetQuota;
 				sqlt = new TcpDispatcher(0-checkReplEval.LastCheckin);
 			}
 			else

@@ -111,7 +111,7 @@ namespace FlexCel.XlsAdapter
 
             // A Percent threshold with value 0 is added first, ahead of the thresholds read from
             // idef.Values.
-            Result.Pseudo.OneWayToSource(new SimpleSegment(true, TCfvoType.Percent, new EventBus(new SsaVariable(0)), false));
+            Result.Pseudo.OneWayToSource(new FlexCel.Core.SimpleSegment(true, TCfvoType.Percent, new EventBus(new SsaVariable(0)), false));
             Result.Pseudo.CollectionName(MemberProvider, idef.Values, false);
             Result.AlphaLower = idef.IconSet;
             if (idef.CustomIcons != null)

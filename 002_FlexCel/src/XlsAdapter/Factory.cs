@@ -6,7 +6,7 @@ namespace FlexCel.XlsAdapter
     /// <summary>
     /// When loaded, this record only registers itself in the loader's list.
     /// </summary>
-    internal class Factory : SimpleServer
+    internal class Factory : FlexCel.Core.SimpleServer
     {
         internal Factory(int id, byte[] data) : base(id, data)
         {

@@ -578,10 +578,10 @@ namespace FlexCel.XlsAdapter
                 case 2058:
                     if (NotIgnored)
                     {
-                        Chunk.ParseGetAcl(new SimpleThunk(num, array, b3));
+                        Chunk.ParseGetAcl(new FlexCel.Core.SimpleThunk(num, array, b3));
                         break;
                     }
-                    Chunk.BadCodec(new SimpleThunk(num, array, b3));
+                    Chunk.BadCodec(new FlexCel.Core.SimpleThunk(num, array, b3));
                     break;
                 case 177:
                 case 178:
@@ -604,10 +604,10 @@ namespace FlexCel.XlsAdapter
                 case 2064:
                     if (NotIgnored)
                     {
-                        Chunk.ParseGetAcl(new SimpleThunk(num, array, b3));
+                        Chunk.ParseGetAcl(new FlexCel.Core.SimpleThunk(num, array, b3));
                         break;
                     }
-                    Chunk.WriteSchema(new SimpleThunk(num, array, b3));
+                    Chunk.WriteSchema(new FlexCel.Core.SimpleThunk(num, array, b3));
                     break;
                 case 2136:
                     Chunk.EndPeekMessage(new FlexCel.Core.RoleIds(num, array, b3));

@@ -84,7 +84,7 @@ namespace FlexCel.XlsAdapter
                 this.SourceOptions.SizeOfRawData.PopulateList(cfv);
 			}
 
-            SimpleVaryBy Base = CaretBlinkTime as SimpleVaryBy;
+            FlexCel.Core.SimpleVaryBy Base = CaretBlinkTime as FlexCel.Core.SimpleVaryBy;
 			if (Base != null && Base.NIndexesWas != null)
 			{
                 for (int i = 0; i < Base.NIndexesWas.AbsolutePath; i++)
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
         /// </summary>
         protected override AnyEnumerable CaptureOfThis(AnyEnumerable TypeInstance, OperatorCast InQueryString)
         {
-            SimpleVaryBy Base = TypeInstance as SimpleVaryBy;
+            FlexCel.Core.SimpleVaryBy Base = TypeInstance as FlexCel.Core.SimpleVaryBy;
             return Base != null ? Base.GetUsingList(this.SourceOptions, InQueryString) : AnyEnumerable.PointIsVertex(TypeInstance, InQueryString);
         }
     }

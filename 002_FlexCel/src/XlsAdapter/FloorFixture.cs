@@ -3186,7 +3186,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Shared by 2-D and 3-D surface groups.
         /// </summary>
-        private void AddSensor(SkipAttribute AnimalProperty, List<ConsoleLogger> BaseText)
+        private void AddSensor(FlexCel.Core.SkipAttribute AnimalProperty, List<ConsoleLogger> BaseText)
         {
             switch (OnProperty.WriteObjectId())
             {

@@ -337,7 +337,7 @@ namespace FlexCel.XlsAdapter
 					else JobFired.GzipEchoValue(new ProcSymMips(RecID, payload, patches));
 					break;
 				case 659: 
-					JobFired.HasPrimDecls(new SliceQualifier(RecID, payload, SparseKey, PolyType));
+					JobFired.HasPrimDecls(new FlexCel.Core.SliceQualifier(RecID, payload, SparseKey, PolyType));
 					break;
 				case 2194:
 					JobFired.GetEnvVarName(new ManyRegSym2(RecID, payload, patches));

@@ -667,7 +667,7 @@ namespace FlexCel.XlsAdapter
                     JobFired.ReadImage(MsGraphToken, new InputKind(IsDeui));
                     break;
                 case 0x293:
-                    JobFired.HasPrimDecls(new SliceQualifier(SubQuery, IsDeui, SparseKey, XMsVersion));
+                    JobFired.HasPrimDecls(new FlexCel.Core.SliceQualifier(SubQuery, IsDeui, SparseKey, XMsVersion));
                     break;
                 case 0x406:
                     OnAdded(MsGraphToken, IsDeui);

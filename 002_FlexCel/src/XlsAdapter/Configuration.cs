@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 
 		internal StringUtils Popref;
             
-		internal void ResetDatabase(SomeSettings BR, bool isBigger, out int TT)
+		internal void ResetDatabase(FlexCel.Core.SomeSettings BR, bool isBigger, out int TT)
 		{
 			
 			if (BR != null)
@@ -123,7 +123,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-        void IntParse(SomeSettings BR, bool IsCacheValid)
+        void IntParse(FlexCel.Core.SomeSettings BR, bool IsCacheValid)
 		{
 			int TT;
 			ResetDatabase(BR, IsCacheValid, out TT);
@@ -166,12 +166,12 @@ namespace FlexCel.XlsAdapter
 			return Path.IsPathRooted(Hierarchical);
 		}
 
-        private void CreateOne(SomeSettings BR, string ParsedOperator, ref int TT)
+        private void CreateOne(FlexCel.Core.SomeSettings BR, string ParsedOperator, ref int TT)
 		{
 			GetXmlRoot(BR, ParsedOperator, ref TT, 2);
 		}
 
-        private void GetXmlRoot(SomeSettings BR, string AssemblyInfo, ref int TT, int TargetType)
+        private void GetXmlRoot(FlexCel.Core.SomeSettings BR, string AssemblyInfo, ref int TT, int TargetType)
 		{
 			if (AssemblyInfo == null || AssemblyInfo.Length == 0)
                 return;
@@ -193,7 +193,7 @@ namespace FlexCel.XlsAdapter
 			TT+= sizeof(Int16);
 		}
 
-		private void ShortenName(SomeSettings BR, string TypeToValidate, ref int TT)
+		private void ShortenName(FlexCel.Core.SomeSettings BR, string TypeToValidate, ref int TT)
 		{
 			int n = 0;
 			while (n + 3 <= TypeToValidate.Length && TypeToValidate.Substring(n,3) == "..\\") n+=3;
@@ -357,7 +357,7 @@ namespace FlexCel.XlsAdapter
 			return h;
 		}
 
-        internal override sealed void ModifyResponse(SomeSettings AutoScroll, ContinueType IsPaused, int AllowDropOrder)
+        internal override sealed void ModifyResponse(FlexCel.Core.SomeSettings AutoScroll, ContinueType IsPaused, int AllowDropOrder)
 		{
             AutoScroll.DeleteToken((ushort)serverCheck, (UInt16)(PushNS()));
 			IntParse(AutoScroll, true);
@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
 			}
 		}
 
-		internal void CollectNodes(SomeSettings CompileUnits, ContinueType FriendlyName, TXlsCellRange IsAddOn)
+		internal void CollectNodes(FlexCel.Core.SomeSettings CompileUnits, ContinueType FriendlyName, TXlsCellRange IsAddOn)
 		{
 			if (PopupHeight > IsAddOn.Bottom || NthdayOfWeek < IsAddOn.Top || ChainIndex > IsAddOn.Right || CreatedAt < IsAddOn.Left)
 				return;

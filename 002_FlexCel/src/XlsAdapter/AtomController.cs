@@ -401,7 +401,7 @@ namespace FlexCel.XlsAdapter
 			CurrentResults.GoSomewhere((int)HttpPort.Position, MapPath.GetCredentials());
 			ReverseRule(HttpPort, 0);//NrVal Will be filled later.
 
-			FlexCel.Core.CustomMap[] uid = ((SomeViewModel)LocalEndPoint).DefaultAccept;
+			FlexCel.Core.CustomMap[] uid = ((FlexCel.Core.SomeViewModel)LocalEndPoint).DefaultAccept;
 			ReverseRule(InputFile, uid.Length);
 
 			foreach (FlexCel.Core.CustomMap u in uid)

@@ -20,7 +20,7 @@ namespace FlexCel.XlsAdapter
         protected abstract void HasImported(FlexCel.Core.ColdObservable BirthMonth);
         protected abstract void PageData(FlexCel.Core.RootAuto IsBackground, bool FirstRecord);
         protected abstract void CreateComboBox(FlexCel.Core.NoopConsumer NewImageWidth, bool CuisinesGerman);
-        protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, SomeViewModel MultipleEntry, bool SourceVersion);
+        protected abstract void ToInt16(FlexCel.Core.ChangePassword PathExample, FlexCel.Core.SomeViewModel MultipleEntry, bool SourceVersion);
         protected abstract void GetCaller(FlexCel.Core.ArgModel AnyChar);
         protected abstract void IsEmptyString(FlexCel.Core.JsonLists FindNextText);
 
@@ -58,7 +58,7 @@ namespace FlexCel.XlsAdapter
                         CreateComboBox((FlexCel.Core.NoopConsumer)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.MaxHistory:
-                        ToInt16(SourceColumn, (SomeViewModel)ChannelExpectation, DummyDataTable);
+                        ToInt16(SourceColumn, (FlexCel.Core.SomeViewModel)ChannelExpectation, DummyDataTable);
                         break;
                     case OAuthProvider.LabelToCfNode:
                         GetRoutes((CShellLink)ChannelExpectation);

@@ -441,7 +441,7 @@ namespace FlexCel.XlsAdapter
                     // the token body. LineId then moves past 2 + 8 per entry. The token body
                     // itself is 6 bytes after the opcode, and the stored end is start + 1 + 6 +
                     // the 16-bit value read at offset 4.
-                    GetFilledData(FieldHandle, new SomeViewModel(PaddingFactor, LoadMembers(StringB, LineId, out int dima2),
+                    GetFilledData(FieldHandle, new FlexCel.Core.SomeViewModel(PaddingFactor, LoadMembers(StringB, LineId, out int dima2),
                         checked(IncludeFiles + 1 + 6 + FlexCel.Core.FakeInputNode.InfoTest(StringB, IncludeFiles + 1 + 4))));
                     LineId = checked(LineId + dima2);
                     IncludeFiles = checked(IncludeFiles + 6);

@@ -96,7 +96,7 @@ internal class Attendee: ChromeNode
 		if (DbTransaction.AdminUser != null)
 		{
 			// The include is queued one row and one column after the given coordinates.
-			DbTransaction.AdminUser.FindImpl(new SomethingB(SubStructInfo, CallbackUrl + 1, Greeting + 1, IndentSize, TypeDict));
+			DbTransaction.AdminUser.FindImpl(new FlexCel.Core.SomethingB(SubStructInfo, CallbackUrl + 1, Greeting + 1, IndentSize, TypeDict));
 		}
 	}
 }

@@ -1119,7 +1119,7 @@ namespace FlexCel.XlsAdapter
         /// extLst is written when there is an inverted fill, a trailing property set, or both. When
         /// both are missing, nothing is written.
         /// </summary>
-        private void TestPoint2D(SomethingC readOnlyProxy)
+        private void TestPoint2D(FlexCel.Core.SomethingC readOnlyProxy)
         {
             if (readOnlyProxy.SENTINEL == null || readOnlyProxy.SENTINEL.InvertedFill == null) 
                 if(readOnlyProxy.RuleBuilder == null)
@@ -1513,7 +1513,7 @@ namespace FlexCel.XlsAdapter
             ReturnBuffer("numLit", sourceTypes.Pluralizer);
         }
 
-        private void GetXmlContents(SomethingC isAnsiClass)
+        private void GetXmlContents(FlexCel.Core.SomethingC isAnsiClass)
         {
             RangeOfNumbers("idx", isAnsiClass.CorBreakpoints);
             RangeOfNumbers("order", isAnsiClass.RoundTrip);

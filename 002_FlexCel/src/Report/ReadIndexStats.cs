@@ -21,9 +21,9 @@ internal class ReadIndexStats : IDisposable
     /// <summary>
     /// Returns null when no WriterSource is attached, and callers then skip storing the result.
     /// </summary>
-    private SourceFile SetAliases(UpdateHelper TomorrowLower)
+    private FlexCel.Core.SourceFile SetAliases(UpdateHelper TomorrowLower)
     {
-        SourceFile src = null;
+        FlexCel.Core.SourceFile src = null;
 
         if (TomorrowLower.WriterSource != null)
         {
@@ -67,7 +67,7 @@ internal class ReadIndexStats : IDisposable
     internal void GetPathForNode(int TextAlignment, int IsStarted, int NumberReturned, int ReadAs, UpdateHelper CounterName)
     {
         // Must run before ReadXmlString, which sets FdReservedMask to null.
-        SourceFile src = SetAliases(CounterName);
+        FlexCel.Core.SourceFile src = SetAliases(CounterName);
         ReadXmlString(TextAlignment, IsStarted, NumberReturned, ReadAs, CounterName);
             
         if (src != null)
@@ -80,7 +80,7 @@ internal class ReadIndexStats : IDisposable
 
     internal void EndArray(int IntegralSets, int Reputation, int OrderType, int PrivateData, UpdateHelper LockToken)
     {
-        SourceFile src = SetAliases(LockToken);
+        FlexCel.Core.SourceFile src = SetAliases(LockToken);
         FormatSpeed(IntegralSets, Reputation, OrderType, PrivateData, LockToken);
         if (src != null)
         {

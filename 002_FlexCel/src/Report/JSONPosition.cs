@@ -559,9 +559,9 @@ namespace FlexCel.Report
                                     break;
 
                                 case TValueType.DeleteCol:
-                                    if (IsFullDelete(rr, Params)) sl.AddConsumer(new SourceFoo(rr.ToString(), sl,
+                                    if (IsFullDelete(rr, Params)) sl.AddConsumer(new FlexCel.Core.SourceFoo(rr.ToString(), sl,
                                         new MongoGridFS(0, 1, FlxConsts.Max_Rows + 1, 0)));
-                                    else sl.AddConsumer(new SourceFoo(rr.ToString(), sl, new MongoGridFS(0,
+                                    else sl.AddConsumer(new FlexCel.Core.SourceFoo(rr.ToString(), sl, new MongoGridFS(0,
                                         sref.AllVariables.Top, sref.AllVariables.Bottom, 0)));
                                     break;
 

@@ -1552,7 +1552,7 @@ namespace FlexCel.XlsAdapter
 			Output.Diagnostics();
 		}
 
-		private void ShowSteps(SourceItem formattingType)
+		private void ShowSteps(FlexCel.Core.SourceItem formattingType)
 		{
 			AddProperties(formattingType.AfterInsertion);
 			FromNow(formattingType.MyAmbrosia, true, formattingType is ComposedType);

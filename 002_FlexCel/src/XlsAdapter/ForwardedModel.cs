@@ -1674,7 +1674,7 @@ namespace FlexCel.XlsAdapter
             context.BothWays();
         }
 
-        private void PolySort(SourceObject data)
+        private void PolySort(FlexCel.Core.SourceObject data)
         {
             TestPolygon2D(data.qdf239dedb2b04dac81c1fa52e44babae);
             AsSource(data.v747bc96767524f4caf037d65c57fa3d4, true, data is ReaderContext);

@@ -1212,7 +1212,7 @@ namespace FlexCel.XlsAdapter
 					Prg = new ByteEnum(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.AUTOFILTERINFO:
-					Prg = new SparkleBubbles(bt16Right, BT16Undef, Bt16);
+					Prg = new FlexCel.Core.SparkleBubbles(bt16Right, BT16Undef, Bt16);
 					break;
 				case (int)TBiffRecord.SXSTRING:
 					Prg = new CompileContext(bt16Right, BT16Undef, Bt16);

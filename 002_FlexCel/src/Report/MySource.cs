@@ -16,7 +16,7 @@ namespace FlexCel.Report
 		private string FDataSep;
 		#endregion
 
-		private MySource(string Context, TOneCellValue ParentValue, FieldSpec Band, int ColNumber, SparkleChange ValueExpr, SparkleChange FilterExpr,
+		private MySource(string Context, TOneCellValue ParentValue, FieldSpec Band, int ColNumber, FlexCel.Core.SparkleChange ValueExpr, FlexCel.Core.SparkleChange FilterExpr,
 			string ValueText, string DataSep, TValueType SymbolType)
 			: base(Context, ParentValue, Band, ColNumber, ValueExpr, FilterExpr, ValueText, SymbolType)
 		{
@@ -57,16 +57,16 @@ namespace FlexCel.Report
 			// Unlike the aggregate, this one allows a null band.
 			if (Band != null) Band.Outputs.CollectStats(tc);
 
-			SparkleChange ConditionCompiled = null;
+			FlexCel.Core.SparkleChange ConditionCompiled = null;
 			if (Pars[2] != null && Pars[2].ToString().Trim().Length > 0)
 			{
-				ConditionCompiled = new SparkleChange(Pars[2].ToString(), Xls, tc, Report, Events);
+				ConditionCompiled = new FlexCel.Core.SparkleChange(Pars[2].ToString(), Xls, tc, Report, Events);
 			}
 
-			SparkleChange CondValues = null;
+			FlexCel.Core.SparkleChange CondValues = null;
 			if (Pars[3] != null && Pars[3].ToString().Trim().Length > 0)
 			{
-				CondValues = new SparkleChange(Pars[3].ToString(), Xls, tc, Report, Events);
+				CondValues = new FlexCel.Core.SparkleChange(Pars[3].ToString(), Xls, tc, Report, Events);
 			}
 
 			int colNumber = -1;

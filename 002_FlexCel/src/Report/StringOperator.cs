@@ -13,7 +13,7 @@ namespace FlexCel.Report
 		private TAggregateType FT;
 		#endregion
 
-		private StringOperator(string Context, TOneCellValue ParentValue, FieldSpec Band, int ColNumber, SparkleChange ValueExpr, SparkleChange FilterExpr, string ValueText,TAggregateType Type, TValueType SymbolType)
+		private StringOperator(string Context, TOneCellValue ParentValue, FieldSpec Band, int ColNumber, FlexCel.Core.SparkleChange ValueExpr, FlexCel.Core.SparkleChange FilterExpr, string ValueText,TAggregateType Type, TValueType SymbolType)
 			: base(Context, ParentValue, Band, ColNumber, ValueExpr, FilterExpr, ValueText, SymbolType)
 		{
 			FT = Type;
@@ -40,16 +40,16 @@ namespace FlexCel.Report
 			FieldSpec tc = new FieldSpec(Dataset.SimpleField(Band, Report.TreeNodes, Report.Level2), Band, new TXlsCellRange(1,1,1,1), Table, TimeAuto.ElementMap, false, Table, false);
 			Band.Outputs.CollectStats(tc);
 
-			SparkleChange ValueExpr = null;
+			FlexCel.Core.SparkleChange ValueExpr = null;
 			if (Pars[2] != null && Pars[2].ToString().Trim().Length > 0)
 			{
-				ValueExpr = new SparkleChange(Pars[2].ToString(), Xls, tc, Report, Events);
+				ValueExpr = new FlexCel.Core.SparkleChange(Pars[2].ToString(), Xls, tc, Report, Events);
 			}
 
-			SparkleChange FilterExpr = null;
+			FlexCel.Core.SparkleChange FilterExpr = null;
 			if (Pars[3] != null && Pars[3].ToString().Trim().Length > 0)
 			{
-				FilterExpr = new SparkleChange(Pars[3].ToString(), Xls, tc, Report, Events);
+				FilterExpr = new FlexCel.Core.SparkleChange(Pars[3].ToString(), Xls, tc, Report, Events);
 			}
 
 			int colNumber = -1;

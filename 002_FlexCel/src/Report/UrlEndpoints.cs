@@ -409,7 +409,7 @@ namespace FlexCel.Report
 										oCell.GetAccessors(BsonJavaScript.ToGdkPoint(xls, names, xf, band, report, oCell, formula, auxParams));
 										break;
 									case TValueType.Evaluate:
-										oCell.GetAccessors(new MapEquivalence(formula.ToString(), oCell, new SparkleChange(auxParams.ToString(), xls, band, report, names)));
+										oCell.GetAccessors(new MapEquivalence(formula.ToString(), oCell, new FlexCel.Core.SparkleChange(auxParams.ToString(), xls, band, report, names)));
 										break;
 									case TValueType.Equal:
 										oCell.GetAccessors(FakeConsumer.SaveContext(xls, names, xf, band, report, formula.ToString(), oCell, auxParams, -1));

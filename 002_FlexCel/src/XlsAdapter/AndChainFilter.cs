@@ -418,7 +418,7 @@ namespace FlexCel.XlsAdapter
 
 					AuxIsNumFmla, new LiteralExpr(MapValue.SearchPattern), RgbaFunction.Command,
 					ForwardedModel.ExternalTcp, auxPercent, new LiteralExpr(0), HeaderRequest.ResultEmitter,
-					new SparkleChange(18),
+					new FlexCel.Core.SparkleChange(18),
 
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
@@ -672,11 +672,11 @@ namespace FlexCel.XlsAdapter
 			return new FlexCel.Core.CodeMappings(
 				new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
-				AuxIsError, new SparkleChange(7),
+				AuxIsError, new FlexCel.Core.SparkleChange(7),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
 				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(21), //Switcher aboveAvLoc
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
-				AuxIsBlank, new SparkleChange(13),
+				AuxIsBlank, new FlexCel.Core.SparkleChange(13),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
 				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(18), //Switcher aboveAv
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),

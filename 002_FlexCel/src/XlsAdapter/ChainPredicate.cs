@@ -370,7 +370,7 @@ namespace FlexCel.XlsAdapter
 		{
 			// A leading "=" is removed so that the start token is not added twice.
 			if (DBPassword.StartsWith("=")) DBPassword = DBPassword.Remove(0, 1);
-			SparkleRepo Pr = new SparkleRepo(ValueProvider, TimeAcquiring, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + DBPassword, true, OutputProp);
+			FlexCel.Core.SparkleRepo Pr = new FlexCel.Core.SparkleRepo(ValueProvider, TimeAcquiring, true, TFormulaMessages.TokenString(TFormulaToken.fmStartFormula) + DBPassword, true, OutputProp);
 			Pr.ParseBytes(IsCSSHack);
 			// Only macro sheets get the extra GetPointer step before parsing.
 			if (ValueProvider.GetSheetType(TimeAcquiring) == TSheetType.Macro)

@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
             // Formulas longer than 255 characters raise an error before parsing.
             if (dv.FirstFormula.Length > 255) OrderDetail.OnStop(XlsErr.ErrDataValidationFmla1TooLong, dv.FirstFormula);
 
-            SparkleRepo fmla = new SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.FirstFormula, !(isBiff8 || absoluteR1C1), true, false, null, ElementSizeOf(dv.ValidationType), false);
+            FlexCel.Core.SparkleRepo fmla = new FlexCel.Core.SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.FirstFormula, !(isBiff8 || absoluteR1C1), true, false, null, ElementSizeOf(dv.ValidationType), false);
             if (isBiff8)
             {
                fmla.ParseBytes(null);
@@ -310,7 +310,7 @@ namespace FlexCel.XlsAdapter
          if (!string.IsNullOrEmpty(dv.SecondFormula))
          {
             if (dv.SecondFormula.Length > 255) OrderDetail.OnStop(XlsErr.ErrDataValidationFmla2TooLong, dv.SecondFormula);
-            SparkleRepo fmla = new SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.SecondFormula, !(isBiff8 || absoluteR1C1), true, false, null, TFmReturnType.Value, false);
+            FlexCel.Core.SparkleRepo fmla = new FlexCel.Core.SparkleRepo(xls.RParToken, xls.RParToken.ActiveSheet, true, dv.SecondFormula, !(isBiff8 || absoluteR1C1), true, false, null, TFmReturnType.Value, false);
             if (isBiff8)
             {
                fmla.ParseBytes(null);

@@ -83,7 +83,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void CreateTraceLog(FlexCel.Core.ListAuto Sprites, bool RequestCount) 
 		{
-			Test1x0(Sprites, new SparkleShare(RequestCount));
+			Test1x0(Sprites, new FlexCel.Core.SparkleShare(RequestCount));
 		}
 
 		protected static void ParseTrue(FlexCel.Core.ListAuto ClientApp, TFlxFormulaErrorValue AuthorAge) 

@@ -781,7 +781,7 @@ namespace FlexCel.XlsAdapter
             // A flags byte of 0 is handled the same as bit 8.
             if ((grbit[startPosition] & 8) == 8 || grbit[startPosition] == 0)
             {
-                EmptyIf(task, new SparkleUI(1+startPosition + consumed + FlexCel.Core.HexFixture.ApplyWith(grbit, startPosition + 1)));
+                EmptyIf(task, new FlexCel.Core.SparkleUI(1+startPosition + consumed + FlexCel.Core.HexFixture.ApplyWith(grbit, startPosition + 1)));
                 return true;
             }
 
@@ -798,7 +798,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = emmet.CurrentRuleSet - 1; i >= 0; i--)
             {
-                var np = emmet[i] as SparkleUI;
+                var np = emmet[i] as FlexCel.Core.SparkleUI;
                 if (np != null)
                 {
                     np.CallbackSwitch = result[np.CallbackSwitch];

@@ -790,10 +790,10 @@ namespace FlexCel.XlsAdapter
                 case 2049:
                     if (NotIgnored)
                     {
-                        Chunk.ToDecimal(new SparkleUI(num, array, b3));
+                        Chunk.ToDecimal(new FlexCel.Core.SparkleUI(num, array, b3));
                         break;
                     }
-                    Chunk.PopScanbeam(new SparkleUI(num, array, b3));
+                    Chunk.PopScanbeam(new FlexCel.Core.SparkleUI(num, array, b3));
                     break;
                 case 2059:
                     Chunk.TestSelectMany(new ChildSource(num, array, b3));

@@ -462,7 +462,7 @@ namespace FlexCel.Report
                                     // and the built object receives them as null.
                                     TRichString[] RowHeightArgs = new TRichString[5];
                                     BeginAsync(Key, Arguments, RowHeightArgs, true);
-                                    retval.GetUnchecked(new SpecBaseBase(Key.ToString(), retval, RowHeightArgs, xls, Visited, Objects, report));
+                                    retval.GetUnchecked(new FlexCel.Core.SpecBaseBase(Key.ToString(), retval, RowHeightArgs, xls, Visited, Objects, report));
                                     break;
 
                                 case TValueType.ColumnWidth:

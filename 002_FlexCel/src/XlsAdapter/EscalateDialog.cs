@@ -49,7 +49,7 @@ internal abstract class EscalateDialog
 					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((TheBuildMethod)t1, minus2); break;
 					case TracedNode.Func:
                     case TracedNode.ReadAsString:
-						SpecialMessage avt = t1 as SpecialMessage;
+						FlexCel.Core.SpecialMessage avt = t1 as FlexCel.Core.SpecialMessage;
 						if (avt != null)
 						{
 							FlexCel.Core.Heartbeat tuple = avt.Substitute2();

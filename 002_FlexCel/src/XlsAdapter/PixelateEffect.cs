@@ -118,7 +118,7 @@ namespace FlexCel.XlsAdapter
 			while (!AST.AddVariables())
 			{
 				FlexCel.Core.IsTypeFunction op = AST.DoDecode();
-				SpecialMessage n = op as SpecialMessage;
+				FlexCel.Core.SpecialMessage n = op as FlexCel.Core.SpecialMessage;
 				if (n != null)
 				{
 					if (n.Substitute2().Height)

@@ -5,7 +5,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process TEXT
 	/// </summary>
-	internal class AbsFixture: SpecialModel
+	internal class AbsFixture: FlexCel.Core.SpecialModel
 	{
 		/// <summary>
 		/// Holds the constant with carriage returns already turned into spaces; it is written

@@ -5,7 +5,7 @@ using FlexCel.Core;
 namespace FlexCel.Report
 {
     [Serializable]
-    internal abstract class GtkExtensions : SpecialModel
+    internal abstract class GtkExtensions : FlexCel.Core.SpecialModel
     {
         #region Sections Constructors
         /// <summary>

@@ -3,7 +3,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process EVALUATE(<expression>)
 	/// </summary>
-	internal class PartitionKind: SpecialModel
+	internal class PartitionKind: FlexCel.Core.SpecialModel
 	{
 		private CMODType BitwiseAnd;
 

@@ -555,7 +555,7 @@ namespace FlexCel.Report
 										var Value2 = Decompile(TagParams.ToString(), Xls, Context, DstRow, Band, Report);
 										Result.DrawingSurface = Value2;
 										Result.JsonSettings = Formats;
-										Result.GetTypeValue(new SpecialModel(FullTag.ToString(), TagType, -1));
+										Result.GetTypeValue(new FlexCel.Core.SpecialModel(FullTag.ToString(), TagType, -1));
 									}
 									break;
 
@@ -566,7 +566,7 @@ namespace FlexCel.Report
 										var Value2 = Decompile(TagParams.ToString(), Xls, Context, DstRow, Band, Report);
 										Result.ReqStream = Value2;
 										Result.LineTrackers = Formats;
-										Result.GetTypeValue(new SpecialModel(FullTag.ToString(), TagType, -1));
+										Result.GetTypeValue(new FlexCel.Core.SpecialModel(FullTag.ToString(), TagType, -1));
 									}
 									break;
 
@@ -666,7 +666,7 @@ namespace FlexCel.Report
 									if (Report != null)
 										Result.GetTypeValue(Slink32.GuidToString(Xls, Context, Band, Report, Result, FullTag, TagParams));
 									else
-										Result.GetTypeValue(new SpecialModel(FullTag.ToString(), TagType, -1));
+										Result.GetTypeValue(new FlexCel.Core.SpecialModel(FullTag.ToString(), TagType, -1));
 									break;
 
 								case TValueType.Regex :
@@ -698,7 +698,7 @@ namespace FlexCel.Report
 									break;
 							
 								default:
-									Result.GetTypeValue(new SpecialModel(FullTag.ToString(), TagType, -1));
+									Result.GetTypeValue(new FlexCel.Core.SpecialModel(FullTag.ToString(), TagType, -1));
 									break;
 							}
 						}

@@ -329,7 +329,7 @@ namespace FlexCel.XlsAdapter
                 case 224:
                     // Besides building the record, this case updates PrevLineStart from the data
                     // and adds one to BindingParser for each record of this id that is read.
-                    Chunk.AddFormField(new SpecialPath(num, array, Linked, HashCodeMethod, ScriptHost));
+                    Chunk.AddFormField(new FlexCel.Core.SpecialPath(num, array, Linked, HashCodeMethod, ScriptHost));
                     // Runs after AddFormField, so the handler sees PrevLineStart as it was before
                     // this record.
                     SnippetElement.GetMsgTypeId(array, ref PrevLineStart);

@@ -474,7 +474,7 @@ namespace FlexCel.Report
             FMeeting.Builders = gotTablesCount;
             FMeeting.MatcherCache = SimplelObjExp;
             FMeeting.RoundingMode = EncodingObjExpr;
-            return Convert.ToBoolean(FParserBase.AddUrlSegment(FMeeting, new SpecialsBag(), new GreenFoo()), CultureInfo.CurrentCulture);
+            return Convert.ToBoolean(FParserBase.AddUrlSegment(FMeeting, new FlexCel.Core.SpecialsBag(), new GreenFoo()), CultureInfo.CurrentCulture);
         }
 
         internal object PrepareJsonp(int SimpleramCachedType, int StartIndex,
@@ -486,7 +486,7 @@ namespace FlexCel.Report
             FMeeting.Builders = ObjExpr1;
             FMeeting.RoundingMode = SimpleramResultCachedType;
             FMeeting.MatcherCache = SimpleramResult;
-            return FParserBase.AddUrlSegment(FMeeting, new SpecialsBag(), new GreenFoo());
+            return FParserBase.AddUrlSegment(FMeeting, new FlexCel.Core.SpecialsBag(), new GreenFoo());
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace FlexCel.XlsAdapter
                     case LeafCmplx80.LogDelegate:
                     case LeafCmplx80.ShowHelpCmd:
                     case LeafCmplx80.AliasRole:
-                        DoResolveName((SqlMessageLog)Node, NameTable);
+                        DoResolveName((FlexCel.Core.SqlMessageLog)Node, NameTable);
                         break;
                     case LeafCmplx80.ExpiryDate:
                     case LeafCmplx80.FirstPrimitive:
@@ -141,7 +141,7 @@ namespace FlexCel.XlsAdapter
 
         protected abstract void Activate(FlexCel.Core.HttpEndSend ShowHelp, bool OptionValues);
 
-        protected abstract void DoResolveName(SqlMessageLog DownloadPath, bool StartCalled);
+        protected abstract void DoResolveName(FlexCel.Core.SqlMessageLog DownloadPath, bool StartCalled);
 
         protected abstract void ParsePageRange(MisfireJob ReadEncoding);
 

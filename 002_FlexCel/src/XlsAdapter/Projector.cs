@@ -461,7 +461,7 @@ namespace FlexCel.XlsAdapter
                     break;
 
                 case 0x8C:      //COUNTRY
-                    KeyFilter.AtomHat2(new SqlQueryPager(biffRec, data, fullLen));
+                    KeyFilter.AtomHat2(new FlexCel.Core.SqlQueryPager(biffRec, data, fullLen));
                     break;
                 case 0x3d:      //WINDOW1
                     if (IsText) KeyFilter.CoerceValue(new Document(biffRec, ConvertWindow1(data), fullLen));

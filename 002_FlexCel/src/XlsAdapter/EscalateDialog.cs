@@ -11,7 +11,7 @@ internal abstract class EscalateDialog
 		protected abstract void StartNewNode(FlexCel.Core.AsyncAction ptg);
 		protected abstract void ToDictionary(FlexCel.Core.PropertyGetter t4, bool reverse);
 		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
-		protected abstract void TestInstances(JpegFormat source, SspiPackage ptgBinOp, bool reverse);
+		protected abstract void TestInstances(JpegFormat source, FlexCel.Core.SspiPackage ptgBinOp, bool reverse);
 		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
 		protected abstract void PlusEq(WeatherInfo ptgAttr);
 
@@ -41,7 +41,7 @@ internal abstract class EscalateDialog
 					case TracedNode.Newest:
 					case TracedNode.ColorConverter:
 					case TracedNode.Language: AskListType((FlexCel.Core.JsonSerializer)t1, reverse); break;
-					case TracedNode.Start: TestInstances(source, (SspiPackage)t1, reverse); break;
+					case TracedNode.Start: TestInstances(source, (FlexCel.Core.SspiPackage)t1, reverse); break;
 					case TracedNode.JobsToDelete: Substitute6((FlexCel.Core.Authorize)t1); break;
 					case TracedNode.SkillRouter:
 					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;

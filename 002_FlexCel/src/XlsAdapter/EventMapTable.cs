@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
 			text.ForeachLine((int)before.Position, block2.AssignTest());
 			TestFindNulls(before, 0);
 
-			var tokens = ((SspiPackage)_value).IsFistNonWs;
+			var tokens = ((FlexCel.Core.SspiPackage)_value).IsFistNonWs;
 			TestFindNulls(xml, tokens.Length);
 			foreach (var dateRange in tokens)
 			{

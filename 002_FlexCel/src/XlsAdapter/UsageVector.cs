@@ -429,7 +429,7 @@ namespace FlexCel.XlsAdapter
 					// The stored target is an absolute offset: the byte after this 6-byte payload
 					// plus the length word at pos + 5. For example, pos 10 with length 4 gives 10
 					// + 1 + 6 + 4 = 21.
-					TestEnum(tokens, new SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
+					TestEnum(tokens, new FlexCel.Core.SspiPackage(token, ConvertLambda(data, arrayPos, out rpcSizeP), pos + 1 + 6 + LeafMFunc.FindMethodInfo(data, pos + 1 + 4)));
 					arrayPos += rpcSizeP;
 					pos += 6;
 					break;

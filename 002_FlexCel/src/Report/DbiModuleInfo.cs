@@ -468,7 +468,7 @@ namespace FlexCel.Report
                                     else if (!string.Equals(TRHtml[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), StringComparison.OrdinalIgnoreCase)) 
                                         FlxMessages.ThrowException(FlxErr.ErrInvalidHtmlParam, TRHtml[0].ToString(), TFormulaMessages.TokenString(TFormulaToken.fmFalse), TFormulaMessages.TokenString(TFormulaToken.fmTrue));
 
-                                    Result.AtHourOfDay(new StartBuilder(TestValRCommand.ToString(), Result, IsHtml));
+                                    Result.AtHourOfDay(new FlexCel.Core.StartBuilder(TestValRCommand.ToString(), Result, IsHtml));
                                     break;
 
                                 case TValueType.FormatRange: //Format cell to Named range.

@@ -492,7 +492,7 @@ namespace FlexCel.XlsAdapter
 		/// one. For example, a width byte of 2 and a height of 0 give 1 row by 3 columns, read row
 		/// by row.
 		/// </summary>
-		private static StatsContainer Replace6(SortHelpers ClientName, byte[] CallbackPath, ref int OrderVersion)
+		private static FlexCel.Core.StatsContainer Replace6(SortHelpers ClientName, byte[] CallbackPath, ref int OrderVersion)
 		{
 			int widht = checked((int)(CallbackPath[OrderVersion]+1));
 			int height = checked((int)(FlexCel.Core.FakeSkillLU.DestroyCore(CallbackPath, OrderVersion+1) + 1));
@@ -507,7 +507,7 @@ namespace FlexCel.XlsAdapter
 				}
 			}
 
-			return new StatsContainer(ClientName, constants);
+			return new FlexCel.Core.StatsContainer(ClientName, constants);
 		}
 
 		static TFlxFormulaErrorValue FindByCode(byte XrdsUrl){return (TFlxFormulaErrorValue)XrdsUrl;}

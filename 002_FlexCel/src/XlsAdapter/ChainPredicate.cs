@@ -317,7 +317,7 @@ namespace FlexCel.XlsAdapter
 					int col1 = r1.Col - 1;
 					int row2 = r2.Row - 1;
 					int col2 = r2.Col - 1;
-					TargetDir.WithHeader = new StoreResponse(566, ofp, ref1.Top, ref1.Left, ref1.Bottom, ref1.Right, row1, col1, row2, col2);
+					TargetDir.WithHeader = new FlexCel.Core.StoreResponse(566, ofp, ref1.Top, ref1.Left, ref1.Bottom, ref1.Right, row1, col1, row2, col2);
 					// A data table has no formula text of its own. The rest of the element is
 					// skipped and the result is returned right away.
 					CreatedDate.EmitPredefined();

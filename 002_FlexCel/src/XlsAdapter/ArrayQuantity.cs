@@ -8,7 +8,7 @@ namespace FlexCel.XlsAdapter
     /// Sorted list of records of type T with hooks that derived lists override to track each
     /// insertion and removal.
     /// </summary>
-    internal class ArrayQuantity<T> : StreamHelpers where T : MvxSetupState
+    internal class ArrayQuantity<T> : FlexCel.Core.StreamHelpers where T : MvxSetupState
     {
         /// <summary>
         /// True while the list is known to be sorted; any Add or SetObject clears it, so the next

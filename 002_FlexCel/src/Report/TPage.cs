@@ -128,7 +128,7 @@ namespace FlexCel.Report
             MaxYear.MdPrivate = WebsiteUrl;
             MaxYear.Transformer = OnLabel;
 
-            return Convert.ToBoolean(ComparisonMask.AsComplete(MaxYear, new StubBehavior(), new DisplayFlags()), System.Globalization.CultureInfo.CurrentCulture);
+            return Convert.ToBoolean(ComparisonMask.AsComplete(MaxYear, new FlexCel.Core.StubBehavior(), new DisplayFlags()), System.Globalization.CultureInfo.CurrentCulture);
         }
 
         internal object HasColumn(int FullNameCache, int NormalizedUri, int SchemaSet, int ImportFromFile, OAuthElement PreviousLine, int UserService)
@@ -140,7 +140,7 @@ namespace FlexCel.Report
             MaxYear.Transformer = UserService;
             MaxYear.MdPrivate = PreviousLine;
 
-            return ComparisonMask.AsComplete(MaxYear, new StubBehavior(), new DisplayFlags());
+            return ComparisonMask.AsComplete(MaxYear, new FlexCel.Core.StubBehavior(), new DisplayFlags());
         }
 
 

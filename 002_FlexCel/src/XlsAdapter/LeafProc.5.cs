@@ -312,7 +312,7 @@ namespace FlexCel.XlsAdapter
 
 						double Resolution = RotationY == TObjectType.Comment? 1.0: (double)ScreenDpi / 100.0; //comments do not seem to need scaling.
 
-						IRowColSize BogusRowColConnectionString = new StubConnection(DefaultExpr.HeightCorrection, DefaultExpr.WidthCorrection, ScreenDpi, Bodies);
+						IRowColSize BogusRowColConnectionString = new FlexCel.Core.StubConnection(DefaultExpr.HeightCorrection, DefaultExpr.WidthCorrection, ScreenDpi, Bodies);
 
 						BadExtension.Anchor = checked(new TClientAnchor(AttrIndex,
 							ValidateCookie(Parts, 2, Resolution) + 1, ValidateCookie(Parts, 3, Resolution),

@@ -364,7 +364,7 @@ namespace FlexCel.XlsAdapter
 				case 140:
 					EntryField.CreateTagSpans(new FirstChrome(Id, Data, IsCompound)); break;
 				case 61:
-					if (NamespaceURI) EntryField.ComputeCtor(new StubConnection(Id, Data, IsCompound)); else EntryField.PrependIndexed(new StubConnection(Id, Data, IsCompound));
+					if (NamespaceURI) EntryField.ComputeCtor(new FlexCel.Core.StubConnection(Id, Data, IsCompound)); else EntryField.PrependIndexed(new FlexCel.Core.StubConnection(Id, Data, IsCompound));
 					break;
 				case 574:
 					EntryField.BaseTestMethod(DecodeRot13(Data)); break;

@@ -728,7 +728,7 @@ namespace FlexCel.Report
                                     break;
 
                                 case TValueType.VPageBreak:
-                                    SubnodeType.ResolveUsing(new SuperKlass(GroupId.ToString(), SubnodeType));
+                                    SubnodeType.ResolveUsing(new FlexCel.Core.SuperKlass(GroupId.ToString(), SubnodeType));
                                     break;
 
                                 case TValueType.AutoPageBreaks:

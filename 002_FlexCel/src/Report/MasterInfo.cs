@@ -12,7 +12,7 @@ namespace FlexCel.Report
 {
     internal class MasterInfo : VirtualDataTable
 	{
-        internal SuperKlass[] Data;
+        internal FlexCel.Core.SuperKlass[] Data;
 
 		/// <summary>
 		/// Creates a new table that lists the columns of another table.
@@ -23,10 +23,10 @@ namespace FlexCel.Report
         public MasterInfo(string friendId, VirtualDataTable containedIn, VirtualDataTable data)
 			: base(friendId, containedIn)
 		{
-			Data = new SuperKlass[data.ColumnCount];
+			Data = new FlexCel.Core.SuperKlass[data.ColumnCount];
 			for (int i = 0; i < Data.Length; i++)
 			{
-				Data[i] = new SuperKlass(i, data.GetColumnName(i));
+				Data[i] = new FlexCel.Core.SuperKlass(i, data.GetColumnName(i));
 			}
 		}
 
@@ -36,7 +36,7 @@ namespace FlexCel.Report
 		/// <param name="containedIn">table containing this one</param>
 		/// <param name="table">columns to show.</param>
 		/// </summary>
-        public MasterInfo(string friendId, VirtualDataTable containedIn, SuperKlass[] table)
+        public MasterInfo(string friendId, VirtualDataTable containedIn, FlexCel.Core.SuperKlass[] table)
 			: base(friendId, containedIn)
 		{
             Data = table;
@@ -108,7 +108,7 @@ namespace FlexCel.Report
         {
             if (filter == null) return new MasterInfo(friendId, this, Data);
             
-            BinderKiller<SuperKlass> m = new BinderKiller<SuperKlass>(filter, new TLinqFieldDefinitions<SuperKlass>(), TableName);
+            BinderKiller<FlexCel.Core.SuperKlass> m = new BinderKiller<FlexCel.Core.SuperKlass>(filter, new TLinqFieldDefinitions<FlexCel.Core.SuperKlass>(), TableName);
             var f = m.BracesInQuotes();
             return new MasterInfo(friendId, this, f(Data.AsQueryable()).ToArray());
 

@@ -51,7 +51,7 @@ namespace FlexCel.XlsAdapter
 
 		internal virtual void ContainsNo()
 		{
-			Supplier.WithGeolocator<UsingNamespace>(MiniWeb);
+			FlexCel.Core.Supplier.WithGeolocator<UsingNamespace>(MiniWeb);
 
 			GotIndexes = true;
 		}

@@ -19,8 +19,8 @@ namespace FlexCel.XlsAdapter
         public ContentFolder Doers;
 
         public int Unhandled;
-        public SuspensionHost YuiLoaderHttp;
-        public SuspensionHost FHasLongJmp;
+        public FlexCel.Core.SuspensionHost YuiLoaderHttp;
+        public FlexCel.Core.SuspensionHost FHasLongJmp;
         public TConditionType Verify;
 
         public bool ScrollExtent;
@@ -113,7 +113,7 @@ namespace FlexCel.XlsAdapter
         {
             if (BearerToken)
             {
-                YuiLoaderHttp = new SuspensionHost(new EqualValidator[] { new Executor(HasNext, HasNext, true) });
+                YuiLoaderHttp = new FlexCel.Core.SuspensionHost(new EqualValidator[] { new Executor(HasNext, HasNext, true) });
             }
             else
             {
@@ -403,7 +403,7 @@ namespace FlexCel.XlsAdapter
         /// and sets InputBindings when the result holds relative references. OrderReference
         /// prefixes the formula start token so the text parses as a formula.
         /// </summary>
-        public static SuspensionHost GetPrefix(ExcelFile ADouble, string RawValues, int Decimal1, int DateProperty, bool OrderReference, ref bool InputBindings)
+        public static FlexCel.Core.SuspensionHost GetPrefix(ExcelFile ADouble, string RawValues, int Decimal1, int DateProperty, bool OrderReference, ref bool InputBindings)
         {
             if (string.IsNullOrEmpty(RawValues)) return null;
 
@@ -417,7 +417,7 @@ namespace FlexCel.XlsAdapter
             if (OrderReference) NameState.WithOptions(null);
             NameState.OnNavigatedTo();
             NameState.TryFindParent();
-            SuspensionHost Task = NameState.GetPageRanges();
+            FlexCel.Core.SuspensionHost Task = NameState.GetPageRanges();
             if (Foreach.GetBookmark(Task, false)) InputBindings = true;
             return Task;
         }
@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
             return ReadXmlIdent(FHasLongJmp, EndLine, CausesDirty, Studio, InMemory);
         }
 
-        private static string ReadXmlIdent(SuspensionHost TimesTriggered, SystemAccount ListBox, int MyName, int TextEditor, bool SecondaryMail)
+        private static string ReadXmlIdent(FlexCel.Core.SuspensionHost TimesTriggered, SystemAccount ListBox, int MyName, int TextEditor, bool SecondaryMail)
         {
             if (TimesTriggered == null) return "";
             return StringMapper.DeserializeXml(TimesTriggered, MyName, TextEditor, ListBox, ListBox.Negotiate, FlxConsts.Max_FormulaStringConstant, SecondaryMail, true, false, false, MvxSettings.TheGraph);
@@ -641,7 +641,7 @@ namespace FlexCel.XlsAdapter
         /// Formula kinds that cannot be moved are reported as bad conditional format errors instead
         /// of escaping as token exceptions.
         /// </summary>
-        private static void ParseColor(SuspensionHost TextWrapping, TXlsCellRange MinusOne, int AppliesTo, int ToolToolBar, int Pipeline, int TravelMode, int DrawChart, int ArrivalTime, MessageSender CanSetText)
+        private static void ParseColor(FlexCel.Core.SuspensionHost TextWrapping, TXlsCellRange MinusOne, int AppliesTo, int ToolToolBar, int Pipeline, int TravelMode, int DrawChart, int ArrivalTime, MessageSender CanSetText)
         {
             try
             {
@@ -658,7 +658,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < ProfileValues.CreatedOn; i++)
             {
-                SuspensionHost Task = ProfileValues[i].InitObject;
+                FlexCel.Core.SuspensionHost Task = ProfileValues[i].InitObject;
                 if (Task != null) ParseColor(Task, ModulesFolder, MsDateUtc, IsBase, Paintcan, SourceCount, 0, 0, FromFormat);
             }
         }
@@ -676,7 +676,7 @@ namespace FlexCel.XlsAdapter
         {
         }
         
-        private static void GetRoomType(SuspensionHost DurationType, TXlsCellRange AllowDropOrder, int ControllerName, int Remaining, int ProductName, int Finders, MessageSender IsAbsolute)
+        private static void GetRoomType(FlexCel.Core.SuspensionHost DurationType, TXlsCellRange AllowDropOrder, int ControllerName, int Remaining, int ProductName, int Finders, MessageSender IsAbsolute)
         {
             try
             {
@@ -693,7 +693,7 @@ namespace FlexCel.XlsAdapter
         {
             for (int i = 0; i < NewStartDate.CreatedOn; i++)
             {
-                SuspensionHost Task = NewStartDate[i].InitObject;
+                FlexCel.Core.SuspensionHost Task = NewStartDate[i].InitObject;
                 if (Task != null) GetRoomType(Task, RankCode, WrappedTarget, LuisResult, SmtpPort, ReturnLabel, RevertToSelf);
             }
         }

@@ -6,14 +6,14 @@ namespace FlexCel.XlsAdapter
 {
     internal class LeafDimCon
     {
-        public SuspensionHost VolatileInt;
+        public FlexCel.Core.SuspensionHost VolatileInt;
         private SkillDialog AuthPrompt;
 
         internal LeafDimCon()
         {
         }
         
-        internal LeafDimCon(SuspensionHost SpaPackage2)
+        internal LeafDimCon(FlexCel.Core.SuspensionHost SpaPackage2)
         {
             this.VolatileInt = SpaPackage2;
         }

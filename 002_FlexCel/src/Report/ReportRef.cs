@@ -222,7 +222,7 @@ namespace FlexCel.Report
 		}
 	}
 
-	internal class TableAttribute: SymWriter
+	internal class TableAttribute: FlexCel.Core.SymWriter
 	{
 		private NullExpression LayoutHeight;
 		private TOneCellValue AccountName;

@@ -425,9 +425,9 @@ namespace FlexCel.XlsAdapter
 					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
 					AuxIsNumFmla, new LiteralExpr(MapValue.SearchPattern), RgbaFunction.Command,
-					ForwardedModel.ExternalTcp, auxPercent, cbeRank, new SymbolicValue(23), HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false),
+					ForwardedModel.ExternalTcp, auxPercent, cbeRank, new FlexCel.Core.SymbolicValue(23), HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false),
 
-					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true), auxPercent2, new SymbolicValue(23),
+					new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true), auxPercent2, new FlexCel.Core.SymbolicValue(23),
 					auxIf, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), aux3); //TFlxTopNAbove
 			}
 
@@ -674,16 +674,16 @@ namespace FlexCel.XlsAdapter
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				AuxIsError, new FlexCel.Core.SparkleChange(7),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(21), //Switcher aboveAvLoc
+				new FlexCel.Core.HomeAddress("", "", false), new FlexCel.Core.SymbolicValue(21), //Switcher aboveAvLoc
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				AuxIsBlank, new FlexCel.Core.SparkleChange(13),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new FlexCel.Core.HomeAddress("", "", false), new SymbolicValue(18), //Switcher aboveAv
+				new FlexCel.Core.HomeAddress("", "", false), new FlexCel.Core.SymbolicValue(18), //Switcher aboveAv
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
 				new PipelineItem(DestroyEvent, AsString.CompanyName, AsString.InProgress, true, true, AsString.ValueBacking, AsString.ClearOne, true, true),
 				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false),
-				new SymbolicValue(18), AuxIf, //Switcher aboveAv
-				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false), new SymbolicValue(21), //Switcher aboveAvLoc
+				new FlexCel.Core.SymbolicValue(18), AuxIf, //Switcher aboveAv
+				SpaPackage3.DispatchAction(BufferPage.Prepared, 1, false), new FlexCel.Core.SymbolicValue(21), //Switcher aboveAvLoc
 				AuxIf, //Switcher aboveAvLoc
 				aux3, //TFlxAboveAverage return value.
 				aux4); //TFlxAboveAverageEqual + TFlxAboveAverageBelow value.

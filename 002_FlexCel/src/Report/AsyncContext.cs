@@ -63,7 +63,7 @@ namespace FlexCel.Report
 			if ((rf = valueInfo.FdReservedMask as TCellAddress) != null)
 			{
 				int sheet = string.IsNullOrEmpty(rf.Sheet) ? calcParams.Broken.ActiveSheet : calcParams.Broken.GetSheetIndex(rf.Sheet);
-				return new SystemHeaders(calcParams.Broken, sheet, rf.Row, rf.Col);
+				return new FlexCel.Core.SystemHeaders(calcParams.Broken, sheet, rf.Row, rf.Col);
 			}
 
 			return TFlxFormulaErrorValue.ErrNA;

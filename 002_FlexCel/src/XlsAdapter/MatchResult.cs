@@ -253,7 +253,7 @@ namespace FlexCel.XlsAdapter
 
 		}
 		#region Static
-        private static string[] Deactivate(ExcelFile Friends, SystemHeaders[] MeetingInfo)
+        private static string[] Deactivate(ExcelFile Friends, FlexCel.Core.SystemHeaders[] MeetingInfo)
 		{
 			
 			int r1 = Math.Min(MeetingInfo[0].SendAsync, MeetingInfo[1].SendAsync);
@@ -279,10 +279,10 @@ namespace FlexCel.XlsAdapter
 
         private static string[] ExitCallback (ExcelFile Orderings, object HasResources)
 		{
-			SystemHeaders dimensions = HasResources as SystemHeaders;
+			FlexCel.Core.SystemHeaders dimensions = HasResources as FlexCel.Core.SystemHeaders;
 			if (dimensions != null) return new string[]{Orderings.GetCellVisibleFormatDef(dimensions.Mapped2, dimensions.SendAsync, dimensions.SupportedFlags).Format};
 
-			SystemHeaders[] dims = HasResources as SystemHeaders[];
+			FlexCel.Core.SystemHeaders[] dims = HasResources as FlexCel.Core.SystemHeaders[];
 			if (dims != null && dims.Length == 2) 
 			{
 				return Deactivate(Orderings, dims);

@@ -394,7 +394,7 @@ namespace FlexCel.XlsAdapter
             {
                 object Res = PlusAssign.AttachTokens(new Product(BundleInit, 0, 0, 0, 0, 0, 0, 0, false), new SettingsModule(), default(CV_SourceFile));
 
-                SystemHeaders HttpErrorRaised = Res as SystemHeaders;
+                FlexCel.Core.SystemHeaders HttpErrorRaised = Res as FlexCel.Core.SystemHeaders;
                 if (HttpErrorRaised != null)
                 {
                     // A single reference gives one sheet, and its first and last cells are the
@@ -410,7 +410,7 @@ namespace FlexCel.XlsAdapter
                     return;
                 }
 
-                SystemHeaders[] refs = Res as SystemHeaders[];
+                FlexCel.Core.SystemHeaders[] refs = Res as FlexCel.Core.SystemHeaders[];
                 // A result that is neither one reference nor a pair of two gets -1 in every
                 // output.
                 if (refs == null || refs.Length != 2)

@@ -983,7 +983,7 @@ namespace FlexCel.XlsAdapter
         }
 
         
-        private SystemSettings ReadNameBiff2(int biffRec, byte[] Prec)
+        private FlexCel.Core.SystemSettings ReadNameBiff2(int biffRec, byte[] Prec)
         {
             int nType = 0;
 
@@ -1029,7 +1029,7 @@ namespace FlexCel.XlsAdapter
 
             string customMenu =null; string helpTopic = null; string statusBar = null; string comment = null;
 
-            return new SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);  
+            return new FlexCel.Core.SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);  
         }
 
         private bool ConvertBuiltInName(ref string aName)
@@ -1073,7 +1073,7 @@ namespace FlexCel.XlsAdapter
             return false;
         }
 
-		private SystemSettings ReadNameBiff3(int biffRec, byte[] Prec)
+		private FlexCel.Core.SystemSettings ReadNameBiff3(int biffRec, byte[] Prec)
 		{
             int nType = Prec[0];
 
@@ -1106,7 +1106,7 @@ namespace FlexCel.XlsAdapter
 
             string customMenu =null; string helpTopic =null; string statusBar = null; string comment = null;
 
-			return new SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);	
+			return new FlexCel.Core.SystemSettings(biffRec, Xti, nType, name, strBuiltin, sheetRef, customMenu, helpTopic, statusBar, comment, null);	
 		}
 
         private bool IsBuiltInName(int nameOptions)

@@ -42,13 +42,13 @@ namespace FlexCel.Report
         #region Public Methods
 
 
-        internal TFChunkManager SerializeUTC(TopicSettings Localities, CSharp718 DoubleNull, CSharp718 IdentifierType) 
+        internal FlexCel.Core.TFChunkManager SerializeUTC(TopicSettings Localities, CSharp718 DoubleNull, CSharp718 IdentifierType) 
         {
             // A range setting in the parent chain may substitute its own table for this name;
             // otherwise the stored one is used.
             VirtualDataTable source = GetMsgTypeId(Localities, ElementNames, dataTable);
 
-            return new TFChunkManager(source.TableName, source, DoubleNull, IdentifierType, Localities, UseProperties, cmdIx);
+            return new FlexCel.Core.TFChunkManager(source.TableName, source, DoubleNull, IdentifierType, Localities, UseProperties, cmdIx);
         }
 
         internal static VirtualDataTable GetMsgTypeId(TopicSettings WarningsCount, string OrderId, VirtualDataTable ResponseStatus)

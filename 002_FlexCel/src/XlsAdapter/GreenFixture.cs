@@ -524,7 +524,7 @@ namespace FlexCel.XlsAdapter
 					// The older layout is widened into the 0x7D layout and then handled like 0x7D.
 					byte[] CloneDna = DeleteNode(UseRegexText);
 					GetAllModules(ref CloneDna);
-					PageBlobSize.TestEqOperator(new TabGlyphRun(0x7D, CloneDna, DateTimeRange, FAILED));
+					PageBlobSize.TestEqOperator(new FlexCel.Core.TabGlyphRun(0x7D, CloneDna, DateTimeRange, FAILED));
 					break;
 
 				case 0x00000025:
@@ -716,7 +716,7 @@ namespace FlexCel.XlsAdapter
 				case 0x0000007D:
 					// Sets bit 0x02 of the 16-bit value at offset 8 before the record is stored.
 					GetAllModules(ref UseRegexText);
-					PageBlobSize.TestEqOperator(new TabGlyphRun(Id, UseRegexText, DateTimeRange, FAILED));
+					PageBlobSize.TestEqOperator(new FlexCel.Core.TabGlyphRun(Id, UseRegexText, DateTimeRange, FAILED));
 					break;
 
 				case 0x0000007F:

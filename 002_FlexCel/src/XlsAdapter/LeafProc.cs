@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 				{
 					TryExt_Workbook(wb);
 				}
-				else wb.CompilePrelude(new TableCommand(fa, null, null, null, null, null));
+				else wb.CompilePrelude(new FlexCel.Core.TableCommand(fa, null, null, null, null, null));
 			}
 		}
 
@@ -202,13 +202,13 @@ namespace FlexCel.XlsAdapter
 				// These two URIs differ in one character, and both are handled the same way.
 				case "{79F54976-1DA5-4618-B147-ACDE4B953A38}":
 				case "{79F54976-1DA5-4618-B147-4CDE4B953A38}":
-					wb.ShowUsage(new TableCommand(fa, null, null, null, null, ext));
+					wb.ShowUsage(new FlexCel.Core.TableCommand(fa, null, null, null, null, ext));
 					return;
 				case "{841E416B-1EF1-43b6-AB56-02D37102CBD5}":
 					AddOrOverwrite(ref wb.RoSources, false);
 					return;
 				case "{983426D0-5260-488c-9760-48F4B6AC55F4}":
-					wb.AddSnapshot(new TableCommand(fa, null, null, null, null, ext));
+					wb.AddSnapshot(new FlexCel.Core.TableCommand(fa, null, null, null, null, ext));
 					return;
 				case "{A2CB5862-8E78-49c6-8D9D-AF26E26ADB89}":
 					AnimateHide(wb);
@@ -220,7 +220,7 @@ namespace FlexCel.XlsAdapter
 					ModifyStack(wb);
 					return;
 				default:
-					wb.CompilePrelude(new TableCommand(fa, null, null, null, null, ext));
+					wb.CompilePrelude(new FlexCel.Core.TableCommand(fa, null, null, null, null, ext));
 					return;
 			}
 		}

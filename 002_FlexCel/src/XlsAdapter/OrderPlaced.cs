@@ -586,7 +586,7 @@ namespace FlexCel.XlsAdapter
 			{
 				// A table of n + 1 16-bit entries follows, so n = 2 gives 3 + 6 = 9.
 				CacheDecorator += checked((FlexCel.Core.FakeSkillLU.DestroyCore(CurrentValue, ImportPaths+1) +1)*2);
-				Test1x0(ThreadPoolSize, new TableItem(checked(WriteAsset(CurrentValue, ImportPaths+1, ImportPaths+3))));
+				Test1x0(ThreadPoolSize, new FlexCel.Core.TableItem(checked(WriteAsset(CurrentValue, ImportPaths+1, ImportPaths+3))));
 				return true;
 			}
 			// A zero flag byte is decoded the same as the Mood flag.
@@ -606,7 +606,7 @@ namespace FlexCel.XlsAdapter
 		{
 			for (int i = Insertions.CornerRadius - 1; i >= 0; i--)
 				if (Insertions[i] is FlexCel.Core.BsonBuffer token) token.CheckBlue = HasArglist[token.CheckBlue];
-				else if (Insertions[i] is TableItem exp) for (int j = 0; j < exp.ToolbarTop.Length; j++)
+				else if (Insertions[i] is FlexCel.Core.TableItem exp) for (int j = 0; j < exp.ToolbarTop.Length; j++)
 					exp.ToolbarTop[j] = HasArglist[exp.ToolbarTop[j]];
 				else if (Insertions[i] is Artists ex) ex.MaxCopyTime = HasArglist[ex.MaxCopyTime];
 		}

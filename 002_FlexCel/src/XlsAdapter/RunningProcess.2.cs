@@ -438,7 +438,7 @@ namespace FlexCel.XlsAdapter
 					ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
-				case LoggerCacheKey.Endfilter: WithCookies(AllAfter, new TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
+				case LoggerCacheKey.Endfilter: WithCookies(AllAfter, new FlexCel.Core.TaskItem(Height, checked(ContentVisible + 1 + 6 + MergeResult.RunAndWait(CurrentProcess, ContentVisible + 1 + 4)))); 
 					checked {ContentVisible += 6;} 
 					break;
 				// A jump target is the offset counted from just past its 2-byte operand. A token

@@ -1,6 +1,6 @@
 namespace FlexCel.XlsAdapter
 {
-	internal class IdMap2: TcpAuthRequest
+	internal class IdMap2: FlexCel.Core.TcpAuthRequest
 	{
 		internal IdMap2(int InitialCatalog, byte[] HasIntent, BindingInit SwitchSections)
          : base(InitialCatalog, HasIntent, SwitchSections)

@@ -226,7 +226,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case TracedNode.AssetReference: 
-					double dbl = ((TcpDispatcher)value).GetMaster();
+					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 

@@ -261,7 +261,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.AssetReference:
-                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((TcpDispatcher)token).GetMaster()));
+                    sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
                     return;
 
                 case TracedNode.FileFlags:

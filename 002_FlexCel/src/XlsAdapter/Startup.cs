@@ -751,7 +751,7 @@ namespace FlexCel.XlsAdapter
 			if (checkReplEval.PendingCalls)
 			{
 				comma2 = FlexCel.Core.SimpleMessage.SetQuota;
-				sqlt = new TcpDispatcher(0-checkReplEval.LastCheckin);
+				sqlt = new FlexCel.Core.TcpDispatcher(0-checkReplEval.LastCheckin);
 			}
 			else
 			{

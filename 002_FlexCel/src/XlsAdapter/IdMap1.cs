@@ -167,7 +167,7 @@ internal class IdMap1
                 ParseOption(Target, new BlobType(LogTransform, Data, View2, Hour2, found2, parsed2, View3, Hour3, found3, parsed3, ListLayoutAuto.LogWriteError));
             }
             else
-                ParseOption(Target, new TcpFlags(LogTransform, Data, ObjChain3.CoreCharList1(Filename), ObjChain3.WithFallback(AppSettings & Locality), (AppSettings & 0x8000) == 0, (AppSettings & 0x4000) == 0, ObjChain3.CoreCharList1(CompressLog), ObjChain3.WithFallback(Item & Locality), (Item & 0x8000) == 0, (Item & 0x4000) == 0));
+                ParseOption(Target, new FlexCel.Core.TcpFlags(LogTransform, Data, ObjChain3.CoreCharList1(Filename), ObjChain3.WithFallback(AppSettings & Locality), (AppSettings & 0x8000) == 0, (AppSettings & 0x4000) == 0, ObjChain3.CoreCharList1(CompressLog), ObjChain3.WithFallback(Item & Locality), (Item & 0x8000) == 0, (Item & 0x4000) == 0));
         }
 
         /// <summary>

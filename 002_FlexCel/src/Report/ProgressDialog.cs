@@ -419,7 +419,7 @@ namespace FlexCel.Report
 						Value.CurrentEncoder = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 1);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
 						Value.EntityNotFound = RouteSet;
-						Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1));
+						Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1));
 						break;
 					}
 					case TValueType.FormatCol:
@@ -435,7 +435,7 @@ namespace FlexCel.Report
 						Value.Items = ReadPointers(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Formats, 1);
 						SomeRegistry RouteSet = new SomeRegistry(TimeReporter.IntProperty1, TimeReporter.CountLocals);
 						Value.TotalMemory = RouteSet;
-						Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1));
+						Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1));
 						break;
 					}
 					case TValueType.RowHeight: 
@@ -507,7 +507,7 @@ namespace FlexCel.Report
 					// Without a report, the include is kept as a plain tag part and is not
 					// expanded.
 					case TValueType.Include: if (TimeReporter != null) Value.ColumnText16(FormInput.HandleResize(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); 
-						else Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1)); 
+						else Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1)); 
 						break;
 					case TValueType.Regex: Value.ColumnText16(InstallOption.GetFooterBytes(IsBackground, RetryToolTip, BasePath, ReplicaSetName, TimeReporter, Value, ReportPath, Properties)); break;
                     case TValueType.HPageBreak: Value.ColumnText16(new MemberList(ReportPath.ToString(), Value)); break;
@@ -520,7 +520,7 @@ namespace FlexCel.Report
 
 
 						case TValueType.DbValue: Value.ColumnText16(ImageWriter.PushComments(IsBackground, RetryToolTip, BasePath, Value, ReportPath, Properties, ReplicaSetName, TimeReporter)); break;
-							default: Value.ColumnText16(new TemplateFile(ReportPath.ToString(), itemType, -1)); break;
+							default: Value.ColumnText16(new FlexCel.Core.TemplateFile(ReportPath.ToString(), itemType, -1)); break;
                         }
                         else
                         {

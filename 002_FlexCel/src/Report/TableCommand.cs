@@ -408,7 +408,7 @@ namespace FlexCel.Report
                                 case TValueType.MergeRange:
                                     TRichString[] mergeRangeArgs = new TRichString[1];
                                     TestMoveRight(resources, expression, mergeRangeArgs);
-                                    c.MakeTreeNode(new TextAnchorNode(xls, settings, masterXf, fastReport, resources.ToString(), c, mergeRangeArgs[0].ToString()));
+                                    c.MakeTreeNode(new FlexCel.Core.TextAnchorNode(xls, settings, masterXf, fastReport, resources.ToString(), c, mergeRangeArgs[0].ToString()));
                                     break;
 
                                 case TValueType.Formula:

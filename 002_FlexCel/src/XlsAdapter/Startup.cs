@@ -624,46 +624,46 @@ namespace FlexCel.XlsAdapter
 			switch (steppPathItem)
 			{
 				case TTimePeriod.Today:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, today, DeletesEntity.PackManager);
 
 				case TTimePeriod.Yesterday:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, today, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager);
 
 				case TTimePeriod.Tomorrow:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, 
 						today, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager);
 
 				case TTimePeriod.Last7Days:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1), 
 						floor2, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(6), FlexCel.Core.SimpleMessage.SetQuota, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(1),	 
 						floor2, today, FlexCel.Core.SimpleMessage.SetQuota,
 						and2);
 
 				case TTimePeriod.ThisMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), 
 						month, today, month, DeletesEntity.PackManager, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, 
 						and2);
 
 				case TTimePeriod.LastMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
 						new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(12), DeletesEntity.PackManager, today, month, new SetContentType(1), DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.NextMonth:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, today, month, 
 						new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, DeletesEntity.PackManager, and2, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), month, new SetContentType(1), DeletesEntity.PackManager, today, month, new SetContentType(12), DeletesEntity.PackManager, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), year, today, year, new SetContentType(1), ReadOnlySet.INTERR, DeletesEntity.PackManager, and3, or2);
 
 				case TTimePeriod.ThisWeek:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown,
 						FlexCel.Core.CInt32Id.NamedValue, today, weekDay, new SetContentType(1), FlexCel.Core.CInt32Id.NamedValue, 
 						FlexCel.Core.SimpleMessage.SetQuota, 
@@ -675,7 +675,7 @@ namespace FlexCel.XlsAdapter
 						and2);
 
 				case TTimePeriod.LastWeek:
-					return new JpegFormat(TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, today, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
 						roundDown, FlexCel.Core.CInt32Id.NamedValue, today, weekDay, 
 						FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.LayerManager.ImContext, today, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), 
@@ -684,7 +684,7 @@ namespace FlexCel.XlsAdapter
 						and2);
 
 				case TTimePeriod.NextWeek:
-					return new JpegFormat(TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
+					return new JpegFormat(FlexCel.Core.TextTool.CachedInterest, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, 
 						today, FlexCel.Core.CInt32Id.NamedValue, new SetContentType(7), 
 						today, weekDay, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, Generic.CSByte, 
 						new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited), new SetContentType(0), roundDown, today, FlexCel.Core.CInt32Id.NamedValue, 

@@ -700,7 +700,7 @@ namespace FlexCel.XlsAdapter
 
 			if ((data[pos] & 0x01) == 0x01)
 			{
-				TestEnum(tokens, TextTool.CachedInterest);
+				TestEnum(tokens, FlexCel.Core.TextTool.CachedInterest);
 				return true;
 			}
 

@@ -471,7 +471,7 @@ namespace FlexCel.XlsAdapter
 			GetObjectType();
 
 			// Comment boxes are linked to drawings only after all records are loaded.
-			CchBuffer.AwaitResult(LoadFileSymbol, this, true, new TextType(0));
+			CchBuffer.AwaitResult(LoadFileSymbol, this, true, new FlexCel.Core.TextType(0));
 
 			LoadFileSymbol.InMonth(this);
 			RequestTimeout.UpdateCaret();

@@ -1045,7 +1045,7 @@ namespace FlexCel.XlsAdapter
                     switch (name)
                     {
                         case "chartsheet":
-                            DeepCopy = EqualsSign[EqualsSign.CanTemplate(new TgaHeader(ILOffset, false, false, false, Guid.NewGuid()))];
+                            DeepCopy = EqualsSign[EqualsSign.CanTemplate(new FlexCel.Core.TgaHeader(ILOffset, false, false, false, Guid.NewGuid()))];
                             DeepCopy.GetSessions();
                             IsIPv6Loopback(DeepCopy, EqualsSign.TokensList, AllExMenu);
                             break;

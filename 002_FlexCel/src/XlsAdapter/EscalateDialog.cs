@@ -46,7 +46,7 @@ internal abstract class EscalateDialog
 					case TracedNode.SkillRouter:
 					case TracedNode.VisualColumn: bool minus; LocalListener(t1, out minus); ToDictionary((NoopPublisher)t1, minus); break;
 					case TracedNode.FailedAttempt:
-					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((TheBuildMethod)t1, minus2); break;
+					case TracedNode.AzureDirectory: bool minus2; LocalListener(t1, out minus2); AskListType((FlexCel.Core.TheBuildMethod)t1, minus2); break;
 					case TracedNode.Func:
                     case TracedNode.ReadAsString:
 						FlexCel.Core.SpecialMessage avt = t1 as FlexCel.Core.SpecialMessage;

@@ -353,7 +353,7 @@ namespace FlexCel.XlsAdapter
 		private static void TestCopy(Stream stream, FlexCel.Core.IsTypeFunction value)
 		{
 
-			TheBuildMethod _value = (TheBuildMethod)value;
+			FlexCel.Core.TheBuildMethod _value = (FlexCel.Core.TheBuildMethod)value;
 			int mfsIcvHard = _value.CharRight;
 
 			// A negative value is written as 0xffff.

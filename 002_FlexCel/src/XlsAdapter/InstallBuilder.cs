@@ -245,7 +245,7 @@ namespace FlexCel.XlsAdapter
         /// While GoodXri is set, records go to the nested collection under HandlerStart instead of
         /// the main one.
         /// </summary>
-        internal void SetVisualLines(TheBuildMethod AppliesTo)
+        internal void SetVisualLines(FlexCel.Core.TheBuildMethod AppliesTo)
         {
             if (IdleWaitTime.GoodXri) IdleWaitTime.HandlerStart.NotFound.PushMode(AppliesTo);
             else IdleWaitTime.ModelValidator.PushMode(AppliesTo);
@@ -339,7 +339,7 @@ namespace FlexCel.XlsAdapter
             else TheRequestData.Lookup95.NormMultipler = RequiresAmount;
         }
 
-        internal void BuildModules(TheBuildMethod CountChanging)
+        internal void BuildModules(FlexCel.Core.TheBuildMethod CountChanging)
         {
             TheRequestData.JobTitle.PushMode(CountChanging);
         }
@@ -855,13 +855,13 @@ namespace FlexCel.XlsAdapter
         /// A record of type CurvesData replaces the single value. Any other record is added to the
         /// list.
         /// </summary>
-        internal void ShouldBeOfType(TheBuildMethod BreakToken)
+        internal void ShouldBeOfType(FlexCel.Core.TheBuildMethod BreakToken)
         {
             if (BreakToken is CurvesData p) TheRequestData.TypeLoaded.SnSectionHdr = p;
             else TheRequestData.DownFilename.PushMode(BreakToken);
         }
 
-        internal void DrawHandler(TheBuildMethod DownloadedPath)
+        internal void DrawHandler(FlexCel.Core.TheBuildMethod DownloadedPath)
         {
             IdleWaitTime.OsVersion.PushMode(DownloadedPath);
         }
@@ -1190,7 +1190,7 @@ namespace FlexCel.XlsAdapter
         /// the run is still open. Otherwise the run is closed and the record is treated as
         /// FakeEndpoint, so it must have that type or the cast fails.
         /// </summary>
-        internal void ArrangeCore(TheBuildMethod WeeklyToken)
+        internal void ArrangeCore(FlexCel.Core.TheBuildMethod WeeklyToken)
         {
             if (Interval.HexToBytes(WeeklyToken.RawValues)
                 && Interval.HexToBytes(FnDo9.HashCodeMethod)

@@ -373,7 +373,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.FailedAttempt:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case TracedNode.VisualColumn:
@@ -381,7 +381,7 @@ namespace FlexCel.XlsAdapter
                     return;
 
                 case TracedNode.AzureDirectory:
-                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
+                    sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
                 case TracedNode.ProtocolOn:
@@ -902,7 +902,7 @@ namespace FlexCel.XlsAdapter
             return DrawGradient(sheetIndex, parsedExceptionData, suppressStrings, suppressArrays, useFuncId) + ChildSelector(r1c1, row, col, startIndex, maxLength, token.CodeTypeMask, token.AllLower);
         }
 
-        static string SetBreakpoints(bool r1c1, TheBuildMethod token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
+        static string SetBreakpoints(bool r1c1, FlexCel.Core.TheBuildMethod token, int startIndex, int maxLength, IndexOrder parsedExceptionData, bool offset, bool suppressStrings, bool suppressArrays, bool useFuncId)
         {
             if (parsedExceptionData == null)
                 return " <Ref> ";

@@ -613,7 +613,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.EndPeekMessage(new FlexCel.Core.RoleIds(num, array, b3));
                     break;
                 case 2137:
-                    Chunk.ContainsSingle(new TheBuildMethod(num, array, b3));
+                    Chunk.ContainsSingle(new FlexCel.Core.TheBuildMethod(num, array, b3));
                     break;
                 case 4168:
                     Chunk.SetMember(new MvxMessage(num, array, b3));

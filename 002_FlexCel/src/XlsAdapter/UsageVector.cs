@@ -181,7 +181,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				TestEnum(tokens, new TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
+				TestEnum(tokens, new FlexCel.Core.TheBuildMethod(tokenId, sheet, TypeClass.Test3Keys(row1), TypeClass.Repeat1(col1 & NullableOf), (col1 & 0x8000) == 0, (col1 & 0x4000) == 0, TypeClass.Test3Keys(row2), TypeClass.Repeat1(col2 & NullableOf), (col2 & 0x8000) == 0, (col2 & 0x4000) == 0));
 			}
 		}
 

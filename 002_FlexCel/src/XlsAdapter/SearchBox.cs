@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class SearchBox: TheLoadMethod
+	internal abstract class SearchBox: FlexCel.Core.TheLoadMethod
 	{
 		#region Events
 		internal static int GivenAssetPath(byte[] Base64Encoder)

@@ -168,7 +168,7 @@ namespace FlexCel.Report
 			// An address with no sheet name refers to the active sheet.
 			int SheetIndex = string.IsNullOrEmpty(ct.Sheet) ? Param1.Thickness.ActiveSheet : Param1.Thickness.GetSheetIndex(ct.Sheet);
 
-			return new ThreadIDHelper(Param1.Thickness, SheetIndex, ct.Row, ct.Col);
+			return new FlexCel.Core.ThreadIDHelper(Param1.Thickness, SheetIndex, ct.Row, ct.Col);
 		}
 		internal TOneCellValue CreateEndNode()
 		{

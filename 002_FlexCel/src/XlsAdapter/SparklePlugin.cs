@@ -30,7 +30,7 @@ namespace FlexCel.XlsAdapter
 		{
 			UnaryPixelOp Xlsx2DefinedName = new UnaryPixelOp(FauxResultPath, Dissoc, null);
 			int n = 6;
-			return new ThreadSafeList(HolderClass.RolesAttribute, ref Xlsx2DefinedName, ref n).LastWritten;
+			return new FlexCel.Core.ThreadSafeList(HolderClass.RolesAttribute, ref Xlsx2DefinedName, ref n).LastWritten;
 		}
 
 		internal override double YieldChars(out TCellType ChildPopup, out TFlxFormulaErrorValue SymbolStream)
@@ -56,7 +56,7 @@ namespace FlexCel.XlsAdapter
 		{
 			UnaryPixelOp Xlsx2DefinedName = new UnaryPixelOp(FauxResultPath, Dissoc, null);
 			int n = 6;
-			ThreadSafeList TextSST = new ThreadSafeList(HolderClass.RolesAttribute, ref Xlsx2DefinedName, ref n);
+			FlexCel.Core.ThreadSafeList TextSST = new FlexCel.Core.ThreadSafeList(HolderClass.RolesAttribute, ref Xlsx2DefinedName, ref n);
 
 			ViewDispatcher.GetFieldType("t", "inlineStr");
 			ViewDispatcher.RoundTrip("is");

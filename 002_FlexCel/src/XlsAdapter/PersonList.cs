@@ -3581,7 +3581,7 @@ namespace FlexCel.XlsAdapter
         /// <summary>
         /// Reads the children shared by 2-D and 3-D bar groups.
         /// </summary>
-        private void TestFirst(TileData seriesGroups)
+        private void TestFirst(FlexCel.Core.TileData seriesGroups)
         {
             switch (xlr.ReadObjectId())
             {

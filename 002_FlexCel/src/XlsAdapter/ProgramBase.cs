@@ -705,7 +705,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.Process1(new StateFlags(num, array, b3));
                     break;
                 case 99:
-                    Chunk.TryGetMember(new TraceLog(num, array, b3));
+                    Chunk.TryGetMember(new FlexCel.Core.TraceLog(num, array, b3));
                     break;
                 case 221:
                     Chunk.DumpTree(new ByteConstant(num, array, b3));

@@ -199,7 +199,7 @@ namespace FlexCel.XlsAdapter
 					TestEnum(tokens, OuterGeneric.FunctionTypes);
 					break;
 				default:
-					TestEnum(tokens, new TraceLog(2, tokenId));
+					TestEnum(tokens, new FlexCel.Core.TraceLog(2, tokenId));
 					break;
 			}
 		}

@@ -421,7 +421,7 @@ namespace FlexCel.Report
                             break;
 
                         case TValueType.Evaluate:
-                            result.MakeParameters(new SqlBlobStorage(tag.ToString(), result, new Traced(tagParams.ToString(), workbook, band, report, context)));
+                            result.MakeParameters(new SqlBlobStorage(tag.ToString(), result, new FlexCel.Core.Traced(tagParams.ToString(), workbook, band, report, context)));
                             break;
 
                         case TValueType.Equal:

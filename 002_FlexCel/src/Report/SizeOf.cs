@@ -13,7 +13,7 @@ namespace FlexCel.Report
 	{
 		private string ReadAccess;
 
-		private SizeOf(string AllNames, TOneCellValue Member6, MiniObject NewLineChars, int TcpSecEndPoint, Traced InitialCatalog, Traced CounterHelp, string FooValueBar, string FileSearch, TValueType CopyId):
+		private SizeOf(string AllNames, TOneCellValue Member6, MiniObject NewLineChars, int TcpSecEndPoint, FlexCel.Core.Traced InitialCatalog, FlexCel.Core.Traced CounterHelp, string FooValueBar, string FileSearch, TValueType CopyId):
 		base(AllNames, Member6, NewLineChars, TcpSecEndPoint, InitialCatalog, CounterHelp, FooValueBar, CopyId)
 		{
 			ReadAccess = FileSearch;
@@ -36,13 +36,13 @@ namespace FlexCel.Report
 			MiniObject dss = new MiniObject(sds.DoInsert(ColumnType, ConcreteType.LastTop, ConcreteType.GradientInput), ColumnType, new TXlsCellRange(1,1,1,1), ds, TableBehaviors.Vertical, false, ds, false);
 			if (ColumnType != null) ColumnType.StoreColor.GetPeopleXDoc(dss);
 
-			Traced colPosStatement = null;
+			FlexCel.Core.Traced colPosStatement = null;
 			if (rss[2] != null && rss[2].ToString().Trim().Length > 0)
-				colPosStatement = new Traced(rss[2].ToString(), SomeCoolValue, dss, ConcreteType, CaretOffset);
+				colPosStatement = new FlexCel.Core.Traced(rss[2].ToString(), SomeCoolValue, dss, ConcreteType, CaretOffset);
 
-			Traced colMaxStatement = null;
+			FlexCel.Core.Traced colMaxStatement = null;
 			if (rss[3] != null && rss[3].ToString().Trim().Length > 0)
-				colMaxStatement = new Traced(rss[3].ToString(), SomeCoolValue, dss, ConcreteType, CaretOffset);
+				colMaxStatement = new FlexCel.Core.Traced(rss[3].ToString(), SomeCoolValue, dss, ConcreteType, CaretOffset);
 
 			int colIx = -1;
 			// A column index is looked up only when no position expression is given; otherwise the

@@ -37,7 +37,7 @@ namespace FlexCel.XlsAdapter
 						// The offset is recorded before the token is written, so it points at the
 						// token's first byte.
 						array[items.AssignTest()] = (int)items2.Position;
-						TracedNode key = definedName.CacheManager;
+						FlexCel.Core.TracedNode key = definedName.CacheManager;
 						ShiftOverwrite(items2, memoryStream, definedName, key, items, textTopSpacing, rightToLeft, names);
 					}
 					array[items.MovedItems] = (int)items2.Position;
@@ -189,7 +189,7 @@ namespace FlexCel.XlsAdapter
 		/// are written in place of the whole token. Otherwise the token byte comes first, then the
 		/// payload for its kind.
 		/// </summary>
-		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
+		private static void ShiftOverwrite(Stream firstStream, Stream secondStream, FlexCel.Core.IsTypeFunction value, FlexCel.Core.TracedNode key, JpegFormat block, AdoAdapter block2, StandardDomain brightness, LogEventInfo attributes)
 		{
 			if (UpdateTreeFrom(key, brightness))
 			{
@@ -202,144 +202,144 @@ namespace FlexCel.XlsAdapter
 
 			switch (key)
 			{
-				case TracedNode.ContextMock:
+				case FlexCel.Core.TracedNode.ContextMock:
 					OnDeactivated(firstStream, value);
 					break;
-				case TracedNode.DotNet4List:
+				case FlexCel.Core.TracedNode.DotNet4List:
 					AddAfter(firstStream, value);
 					break;
 
-				case TracedNode.Mapper:
+				case FlexCel.Core.TracedNode.Mapper:
 					RenderString(firstStream, value);
 					break;
 
-				case TracedNode.ReadAsString:
+				case FlexCel.Core.TracedNode.ReadAsString:
 					IsTableChain(firstStream, value, block, attributes);
 					break;
 
-				case TracedNode.Func:
+				case FlexCel.Core.TracedNode.Func:
 					OnStateChange(firstStream, value);
 					break;
 
-				case TracedNode.FileFlags: 
+				case FlexCel.Core.TracedNode.FileFlags: 
 					NormalizePath(firstStream, secondStream, value);
 					break;
 
-				case TracedNode.AssetReference: 
+				case FlexCel.Core.TracedNode.AssetReference: 
 					double dbl = ((FlexCel.Core.TcpDispatcher)value).GetMaster();
 					firstStream.Write(BitConverter.GetBytes(dbl), 0, 8);
 					break;
 
-				case TracedNode.ParamId:
+				case FlexCel.Core.TracedNode.ParamId:
 					ushort fontid = (ushort)((FlexCel.Core.SetContentType)value).FindOnPath();
 					TestFindNulls(firstStream, fontid);
 					break;
 
-				case TracedNode.LongPrimitive:
+				case FlexCel.Core.TracedNode.LongPrimitive:
 					if (((MvxBundle)value).TryStart())
 						firstStream.WriteByte((byte)1);
 					else
 						firstStream.WriteByte((byte)0);
 					break;
 
-				case TracedNode.MockClient:
+				case FlexCel.Core.TracedNode.MockClient:
 					firstStream.WriteByte((byte)((FlexCel.Core.NoopEnvelope)value).TestConversion());
 					break;
 
-				case TracedNode.ColonRole:
+				case FlexCel.Core.TracedNode.ColonRole:
 					TestFindNulls(firstStream, ((FlexCel.Core.NullableValues)value).Ldflda);
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.CModReqD:
+				case FlexCel.Core.TracedNode.CModReqD:
 					// Control tokens may leave jump fields to patch. Their positions are keyed to
 					// the current token index.
 					EnumTypeSpecs(firstStream, value, block2, block.AssignTest());
 					break;
 
-				case TracedNode.HashCodeMethod:
-				case TracedNode.Epochs:
-				case TracedNode.CharSetAuto:
+				case FlexCel.Core.TracedNode.HashCodeMethod:
+				case FlexCel.Core.TracedNode.Epochs:
+				case FlexCel.Core.TracedNode.CharSetAuto:
 					TestTake(firstStream, value);
 					break;
-				case TracedNode.Newest:
-				case TracedNode.ColorConverter:
-				case TracedNode.Language:
+				case FlexCel.Core.TracedNode.Newest:
+				case FlexCel.Core.TracedNode.ColorConverter:
+				case FlexCel.Core.TracedNode.Language:
 					IndexOfAny(firstStream, value);
 					break;
 
 
-				case TracedNode.Start:
+				case FlexCel.Core.TracedNode.Start:
 					PutDefault(firstStream, secondStream, value, block, block2);
 						break;
 					
 				// These tokens reserve three 16-bit fields. Only the third one is registered for
 				// patching, and the first two stay zero.
-				case TracedNode.Subject:
-				case TracedNode.EntityTooLarge:
+				case FlexCel.Core.TracedNode.Subject:
+				case FlexCel.Core.TracedNode.EntityTooLarge:
 					TestFindNulls(firstStream, 0);
 					TestFindNulls(firstStream, 0);
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.CurrentChunk:
-				case TracedNode.Doctype:
-				case TracedNode.NoLocal:
+				case FlexCel.Core.TracedNode.CurrentChunk:
+				case FlexCel.Core.TracedNode.Doctype:
+				case FlexCel.Core.TracedNode.NoLocal:
 					block2.ForeachLine((int)firstStream.Position, block.AssignTest());
 					TestFindNulls(firstStream, 0);
 					break;
 
-				case TracedNode.JobsToDelete:
+				case FlexCel.Core.TracedNode.JobsToDelete:
 					MakeFrozenPen(firstStream, value);
 					break;
 
-				case TracedNode.SkillRouter:
-				case TracedNode.VisualColumn:
+				case FlexCel.Core.TracedNode.SkillRouter:
+				case FlexCel.Core.TracedNode.VisualColumn:
 					DummySchema(firstStream, value);
 					break;
 
-				case TracedNode.FailedAttempt:
-				case TracedNode.AzureDirectory:
+				case FlexCel.Core.TracedNode.FailedAttempt:
+				case FlexCel.Core.TracedNode.AzureDirectory:
 					TestCopy(firstStream, value);
 					break;
 
-				case TracedNode.ProtocolOn:
+				case FlexCel.Core.TracedNode.ProtocolOn:
 					((FlexCel.Core.AsyncAction)value).Colours(firstStream);
 					break;
 
 				// These kinds take a fixed extra byte 23 after the token byte.
-				case TracedNode.Cached:
-				case TracedNode.ResultEmitter:
+				case FlexCel.Core.TracedNode.Cached:
+				case FlexCel.Core.TracedNode.ResultEmitter:
 					firstStream.WriteByte(23);
 					break;
 					
-				case TracedNode.ViewEngine:
+				case FlexCel.Core.TracedNode.ViewEngine:
 					firstStream.WriteByte(23);
 					break;
 
 
 				// These kinds have no payload beyond the token byte.
-				case TracedNode.NgProperty: 
-				case TracedNode.HighAscii: 
-				case TracedNode.Truncate: 
-				case TracedNode.EventReaderId: 
-				case TracedNode.CalendarCache: 
-				case TracedNode.CommandBus: 
-				case TracedNode.ThingDto: 
-				case TracedNode.DataWriter: 
-				case TracedNode.ClusterDns: 
-				case TracedNode.MapRaw:
-				case TracedNode.CharacterSet:
-				case TracedNode.OnRemove:
-				case TracedNode.XmlComment:
-				case TracedNode.CaretOpacity:
-				case TracedNode.SignedMessages: 
-				case TracedNode.IlKeywords: 
-				case TracedNode.ClipType: 
-				case TracedNode.Delete: 
-				case TracedNode.Horizontal: 
-				case TracedNode.HasMeta: 
+				case FlexCel.Core.TracedNode.NgProperty: 
+				case FlexCel.Core.TracedNode.HighAscii: 
+				case FlexCel.Core.TracedNode.Truncate: 
+				case FlexCel.Core.TracedNode.EventReaderId: 
+				case FlexCel.Core.TracedNode.CalendarCache: 
+				case FlexCel.Core.TracedNode.CommandBus: 
+				case FlexCel.Core.TracedNode.ThingDto: 
+				case FlexCel.Core.TracedNode.DataWriter: 
+				case FlexCel.Core.TracedNode.ClusterDns: 
+				case FlexCel.Core.TracedNode.MapRaw:
+				case FlexCel.Core.TracedNode.CharacterSet:
+				case FlexCel.Core.TracedNode.OnRemove:
+				case FlexCel.Core.TracedNode.XmlComment:
+				case FlexCel.Core.TracedNode.CaretOpacity:
+				case FlexCel.Core.TracedNode.SignedMessages: 
+				case FlexCel.Core.TracedNode.IlKeywords: 
+				case FlexCel.Core.TracedNode.ClipType: 
+				case FlexCel.Core.TracedNode.Delete: 
+				case FlexCel.Core.TracedNode.Horizontal: 
+				case FlexCel.Core.TracedNode.HasMeta: 
 					break;
 
 				// Any token kind not listed here is treated as an internal error instead of being
@@ -555,7 +555,7 @@ namespace FlexCel.XlsAdapter
 			return false;
 		}
 
-		private static bool UpdateTreeFrom(TracedNode key, StandardDomain brightness)
+		private static bool UpdateTreeFrom(FlexCel.Core.TracedNode key, StandardDomain brightness)
 		{
 
 			 switch (brightness)
@@ -563,13 +563,13 @@ namespace FlexCel.XlsAdapter
 			 	case StandardDomain.Receiver:
 			 		return false;
 			 	case StandardDomain.Watches:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.HashCodeMethod || key == TracedNode.CharSetAuto || key == TracedNode.Epochs || key == TracedNode.Newest || key == TracedNode.Language || key == TracedNode.ColorConverter;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.HashCodeMethod || key == FlexCel.Core.TracedNode.CharSetAuto || key == FlexCel.Core.TracedNode.Epochs || key == FlexCel.Core.TracedNode.Newest || key == FlexCel.Core.TracedNode.Language || key == FlexCel.Core.TracedNode.ColorConverter;
 			 	case StandardDomain.Thrown:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.ClipType || key == TracedNode.Horizontal || key == TracedNode.FileFlags || key == TracedNode.SkillRouter || key == TracedNode.FailedAttempt || key == TracedNode.VisualColumn || key == TracedNode.AzureDirectory || key == TracedNode.JobsToDelete || key == TracedNode.Start || key == TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.FailedAttempt || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.AzureDirectory || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
 			 	case StandardDomain.StateLoaded:
-					return key == TracedNode.DotNet4List || key == TracedNode.ContextMock || key == TracedNode.ClipType || key == TracedNode.Horizontal || key == TracedNode.FileFlags || key == TracedNode.SkillRouter || key == TracedNode.VisualColumn || key == TracedNode.JobsToDelete || key == TracedNode.Start || key == TracedNode.EntityTooLarge;
+					return key == FlexCel.Core.TracedNode.DotNet4List || key == FlexCel.Core.TracedNode.ContextMock || key == FlexCel.Core.TracedNode.ClipType || key == FlexCel.Core.TracedNode.Horizontal || key == FlexCel.Core.TracedNode.FileFlags || key == FlexCel.Core.TracedNode.SkillRouter || key == FlexCel.Core.TracedNode.VisualColumn || key == FlexCel.Core.TracedNode.JobsToDelete || key == FlexCel.Core.TracedNode.Start || key == FlexCel.Core.TracedNode.EntityTooLarge;
 			 	case StandardDomain.ArgList:
-					return key != TracedNode.CharacterSet && key != TracedNode.Horizontal && key != TracedNode.SkillRouter && key != TracedNode.VisualColumn && key != TracedNode.FailedAttempt && key != TracedNode.AzureDirectory && key != TracedNode.JobsToDelete && key != TracedNode.CurrentChunk;
+					return key != FlexCel.Core.TracedNode.CharacterSet && key != FlexCel.Core.TracedNode.Horizontal && key != FlexCel.Core.TracedNode.SkillRouter && key != FlexCel.Core.TracedNode.VisualColumn && key != FlexCel.Core.TracedNode.FailedAttempt && key != FlexCel.Core.TracedNode.AzureDirectory && key != FlexCel.Core.TracedNode.JobsToDelete && key != FlexCel.Core.TracedNode.CurrentChunk;
 			 	default:
 					return false;
 			 }

@@ -50,7 +50,7 @@ namespace FlexCel.XlsAdapter
                 {
                     FlexCel.Core.IsTypeFunction token = node.ExecuteHandler();
 
-                    TracedNode tk = token.CacheManager;
+                    FlexCel.Core.TracedNode tk = token.CacheManager;
                     VisitLambda(token, joinMemoryCacheBitness, startIndex, maxLength, tk, node, exceptionData, parsedExceptionData, sn, ref ret, trimStart, removeLineBreaks, suppressFormula, suppressStrings, sourceNode);
                 }
             }
@@ -87,109 +87,109 @@ namespace FlexCel.XlsAdapter
 
         #region 4 lines Cases
 
-        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
+        private static void VisitLambda(FlexCel.Core.IsTypeFunction token, bool joinMemoryCacheBitness, int startIndex, int maxLength, FlexCel.Core.TracedNode tk, JpegFormat node, ExceptionData exceptionData, IndexOrder parsedExceptionData, FlexCel.Core.MemberCore sn, ref string ret, bool suppressStrings, bool suppressArrays, bool useRFormula, bool removeLineBreaks, FlexCel.Core.FermionTerm sourceNode)
         {
             string s;
             string s2;
             switch (tk)
             {
-                case TracedNode.ContextMock:
+                case FlexCel.Core.TracedNode.ContextMock:
                     LogSwitch(token, startIndex, maxLength, exceptionData, parsedExceptionData, sn, suppressStrings, suppressArrays, sourceNode);
                     ret = string.Empty;
                     return;
 
-                case TracedNode.DotNet4List:
+                case FlexCel.Core.TracedNode.DotNet4List:
                     WriteCodedRID(joinMemoryCacheBitness, token, exceptionData, sn);
                     ret = string.Empty;
                     return;
 
                 // Binary operators pop the right operand first, then the left, and rebuild the
                 // text as left, leading whitespace, operator, right.
-                case TracedNode.Truncate:
+                case FlexCel.Core.TracedNode.Truncate:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s2);
                     return;
 
-                case TracedNode.HasMeta:
+                case FlexCel.Core.TracedNode.HasMeta:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s2);
                     return;
 
-                case TracedNode.SignedMessages:
+                case FlexCel.Core.TracedNode.SignedMessages:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMul) + s2);
                     return;
 
-                case TracedNode.NgProperty:
+                case FlexCel.Core.TracedNode.NgProperty:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmDiv) + s2);
                     return;
 
-                case TracedNode.CommandBus:
+                case FlexCel.Core.TracedNode.CommandBus:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPower) + s2);
                     return;
 
-                case TracedNode.ThingDto:
+                case FlexCel.Core.TracedNode.ThingDto:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmAnd) + s2);
                     return;
 
-                case TracedNode.DataWriter:
+                case FlexCel.Core.TracedNode.DataWriter:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLT) + s2);
                     return;
 
-                case TracedNode.Delete:
+                case FlexCel.Core.TracedNode.Delete:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmLE) + s2);
                     return;
 
-                case TracedNode.HighAscii:
+                case FlexCel.Core.TracedNode.HighAscii:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmEQ) + s2);
                     return;
 
-                case TracedNode.IlKeywords:
+                case FlexCel.Core.TracedNode.IlKeywords:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGE) + s2);
                     return;
 
-                case TracedNode.MapRaw:
+                case FlexCel.Core.TracedNode.MapRaw:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmGT) + s2);
                     return;
 
-                case TracedNode.ClusterDns:
+                case FlexCel.Core.TracedNode.ClusterDns:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmNE) + s2);
                     return;
 
-                case TracedNode.ClipType:
+                case FlexCel.Core.TracedNode.ClipType:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmIntersect) + s2);
                     return;
 
-                case TracedNode.Horizontal:
+                case FlexCel.Core.TracedNode.Horizontal:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmUnion) + s2);
                     return;
 
-                case TracedNode.CaretOpacity:
+                case FlexCel.Core.TracedNode.CaretOpacity:
                     s2 = sn.WordBoundary2();
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmRangeSep) + s2);
@@ -197,23 +197,23 @@ namespace FlexCel.XlsAdapter
 
                 // Unary prefix operators take one operand and write the whitespace and the sign in
                 // front of it.
-                case TracedNode.EventReaderId:
+                case FlexCel.Core.TracedNode.EventReaderId:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPlus) + s);
                     return;
 
-                case TracedNode.CalendarCache:
+                case FlexCel.Core.TracedNode.CalendarCache:
                     s = sn.WordBoundary2();
                     sn.GetUsername(sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmMinus) + s);
                     return;
 
                 // Percent is a postfix operator, so the sign goes after the operand.
-                case TracedNode.OnRemove:
+                case FlexCel.Core.TracedNode.OnRemove:
                     s = sn.WordBoundary2();
                     sn.GetUsername(s + sn.MaxBlockNumber + InsertItemsAt(TFormulaToken.fmPercent));
                     return;
 
-                case TracedNode.CharacterSet:
+                case FlexCel.Core.TracedNode.CharacterSet:
                     s = sn.WordBoundary2();
                     // Parentheses keep the whitespace held in TypeInference2 and AssemblyTitle,
                     // placing it inside the opening and closing parenthesis.
@@ -221,11 +221,11 @@ namespace FlexCel.XlsAdapter
 
                     return;
 
-                case TracedNode.XmlComment:
+                case FlexCel.Core.TracedNode.XmlComment:
                     sn.GetUsername(sn.MaxBlockNumber);
                     return;
 
-                case TracedNode.Mapper:
+                case FlexCel.Core.TracedNode.Mapper:
                     string u = ((PropertyBase)token).AnalyzeCtor();
                     // Only strings longer than 255 characters are split. Shorter ones, and every
                     // string when splitting is off, are written as a single quoted literal.
@@ -244,32 +244,32 @@ namespace FlexCel.XlsAdapter
                     }
                     return;
 
-                case TracedNode.CModReqD:
+                case FlexCel.Core.TracedNode.CModReqD:
                     GenerateProcId(token, sn);
                     return;
 
-                case TracedNode.MockClient:
+                case FlexCel.Core.TracedNode.MockClient:
                     sn.GetUsername(sn.MaxBlockNumber + OnNextFork(((FlexCel.Core.NoopEnvelope)token).TestConversion()));
                     return;
 
-                case TracedNode.LongPrimitive:
+                case FlexCel.Core.TracedNode.LongPrimitive:
                     sn.GetUsername(sn.MaxBlockNumber + MapReduceMax(((MvxBundle)token).TryStart()));
                     return;
 
-                case TracedNode.ParamId:
+                case FlexCel.Core.TracedNode.ParamId:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.SetContentType)token).FindOnPath()));
                     return;
 
-                case TracedNode.AssetReference:
+                case FlexCel.Core.TracedNode.AssetReference:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.FloatToString(((FlexCel.Core.TcpDispatcher)token).GetMaster()));
                     return;
 
-                case TracedNode.FileFlags:
+                case FlexCel.Core.TracedNode.FileFlags:
                     sn.GetUsername(sn.MaxBlockNumber + BeginDocument(((Native32)token).LoginRequired, suppressStrings));
                     return;
 
-                case TracedNode.Func:
-                case TracedNode.ReadAsString:
+                case FlexCel.Core.TracedNode.Func:
+                case FlexCel.Core.TracedNode.ReadAsString:
                     {
                         StringBuilder gargs;
                         int fd;
@@ -342,73 +342,73 @@ namespace FlexCel.XlsAdapter
                         break;
                     }
 
-                case TracedNode.ColonRole:
+                case FlexCel.Core.TracedNode.ColonRole:
                     sn.GetUsername(sn.MaxBlockNumber + HasClaims(((FlexCel.Core.NullableValues)token).Ldflda, -1, parsedExceptionData, suppressArrays));
                     return;
 
-                case TracedNode.HashCodeMethod:
-                case TracedNode.CharSetAuto:
+                case FlexCel.Core.TracedNode.HashCodeMethod:
+                case FlexCel.Core.TracedNode.CharSetAuto:
                     sn.GetUsername(sn.MaxBlockNumber + PerformChange(joinMemoryCacheBitness, (FlexCel.Core.PropertyGetter)token, startIndex, maxLength));
                     return;
 
-                case TracedNode.Newest:
-                case TracedNode.Language:
+                case FlexCel.Core.TracedNode.Newest:
+                case FlexCel.Core.TracedNode.Language:
                     sn.GetUsername(sn.MaxBlockNumber + WriteMemory(joinMemoryCacheBitness, (FlexCel.Core.JsonSerializer)token, startIndex, maxLength));
                     return;
 
-                case TracedNode.Epochs:
+                case FlexCel.Core.TracedNode.Epochs:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case TracedNode.ColorConverter:
+                case FlexCel.Core.TracedNode.ColorConverter:
                     sn.GetUsername(sn.MaxBlockNumber + TFormulaMessages.ErrString(TFlxFormulaErrorValue.ErrRef));
                     return;
 
-                case TracedNode.JobsToDelete:
+                case FlexCel.Core.TracedNode.JobsToDelete:
                     sn.GetUsername(sn.MaxBlockNumber + GenerateTime((FlexCel.Core.Authorize)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case TracedNode.SkillRouter:
+                case FlexCel.Core.TracedNode.SkillRouter:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.FailedAttempt:
+                case FlexCel.Core.TracedNode.FailedAttempt:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, false, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.VisualColumn:
+                case FlexCel.Core.TracedNode.VisualColumn:
                     sn.GetUsername(sn.MaxBlockNumber + Log4JXmlTest(joinMemoryCacheBitness, (NoopPublisher)token, -1, -1, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.AzureDirectory:
+                case FlexCel.Core.TracedNode.AzureDirectory:
                     sn.GetUsername(sn.MaxBlockNumber + SetBreakpoints(joinMemoryCacheBitness, (FlexCel.Core.TheBuildMethod)token, startIndex, maxLength, parsedExceptionData, true, suppressArrays, useRFormula, removeLineBreaks));
                     return;
 
-                case TracedNode.ProtocolOn:
+                case FlexCel.Core.TracedNode.ProtocolOn:
                     sn.GetUsername(sn.MaxBlockNumber + RefreshPad((FlexCel.Core.AsyncAction)token, parsedExceptionData, suppressArrays, useRFormula));
                     return;
 
-                case TracedNode.IsMap12Bytes:
+                case FlexCel.Core.TracedNode.IsMap12Bytes:
                     sn.GetUsername(sn.MaxBlockNumber + ArraySByte((ConferenceInfo)token));
                     return;
 
-                case TracedNode.Cached:
-                case TracedNode.ResultEmitter:
+                case FlexCel.Core.TracedNode.Cached:
+                case FlexCel.Core.TracedNode.ResultEmitter:
                     sn.GetUsername(sn.MaxBlockNumber + ((FlexCel.Core.NormHiLoKey)token).AddWithAlias(suppressArrays));
                     return;
 
-                case TracedNode.ViewEngine:
+                case FlexCel.Core.TracedNode.ViewEngine:
                     sn.GetUsername(sn.MaxBlockNumber + ((HealthDTO)token).SetHotkey(suppressArrays, true));
                     return;
 
-                case TracedNode.TimeRange:
-                case TracedNode.CommentsBox:
-                case TracedNode.Start:
-                case TracedNode.Subject:
-                case TracedNode.EntityTooLarge:
-                case TracedNode.CurrentChunk:
-                case TracedNode.Doctype:
-                case TracedNode.NoLocal:
+                case FlexCel.Core.TracedNode.TimeRange:
+                case FlexCel.Core.TracedNode.CommentsBox:
+                case FlexCel.Core.TracedNode.Start:
+                case FlexCel.Core.TracedNode.Subject:
+                case FlexCel.Core.TracedNode.EntityTooLarge:
+                case FlexCel.Core.TracedNode.CurrentChunk:
+                case FlexCel.Core.TracedNode.Doctype:
+                case FlexCel.Core.TracedNode.NoLocal:
                     break;
 
                 default:

@@ -41,12 +41,12 @@ namespace FlexCel.XlsAdapter
 				while (!pngSrc.AddVariables())
 				{
 					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
-					TracedNode t = op.CacheManager;
+					FlexCel.Core.TracedNode t = op.CacheManager;
 
-					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
 						return true;
 					}
-					if (stopAtComma && t == TracedNode.ColonRole)
+					if (stopAtComma && t == FlexCel.Core.TracedNode.ColonRole)
 					{
 						return true;
 					}
@@ -73,9 +73,9 @@ namespace FlexCel.XlsAdapter
 				while (!pngSrc.AddVariables())
 				{
 					FlexCel.Core.IsTypeFunction op = pngSrc.DoDecode();
-					TracedNode t = op.CacheManager;
+					FlexCel.Core.TracedNode t = op.CacheManager;
 
-					if (t == TracedNode.FailedAttempt || t == TracedNode.SkillRouter || t == TracedNode.JobsToDelete) {
+					if (t == FlexCel.Core.TracedNode.FailedAttempt || t == FlexCel.Core.TracedNode.SkillRouter || t == FlexCel.Core.TracedNode.JobsToDelete) {
 						if (readChange !=null && !readChange.IsChangeIntent(op.LineEnding)) return true;
 					}
 				}
@@ -163,7 +163,7 @@ namespace FlexCel.XlsAdapter
 		{
 			FlexCel.Core.NullableValues ptg = op as FlexCel.Core.NullableValues;
 			if (ptg == null) return;
-			if (ptg.CacheManager == TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
+			if (ptg.CacheManager == FlexCel.Core.TracedNode.JobsToDelete && !subExprServices.Ptrtype.IsChangeIntent(ptg.LineEnding)) return;
 			if (subExprServices.CommandGet)
 			{
 				GetProcessName(ptg, subExprServices);
@@ -212,11 +212,11 @@ namespace FlexCel.XlsAdapter
 			while (!python.AddVariables())
 			{
 				FlexCel.Core.IsTypeFunction op = python.DoDecode();
-				TracedNode n = op.CacheManager;
+				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{
-					case TracedNode.CellRef:
-					case TracedNode.Area:
+					case FlexCel.Core.TracedNode.CellRef:
+					case FlexCel.Core.TracedNode.Area:
 						python.GetTimeout(formulaRow, formulaCol, t);
 						break;
 				}
@@ -230,13 +230,13 @@ namespace FlexCel.XlsAdapter
 			while (!parser.AddVariables())
 			{
 				FlexCel.Core.IsTypeFunction op = parser.DoDecode();
-				TracedNode n = op.CacheManager;
+				FlexCel.Core.TracedNode n = op.CacheManager;
 				switch (n)
 				{
-					case TracedNode.CellRef:
-					case TracedNode.Area:
-					case TracedNode.CellRef3d:
-					case TracedNode.Area3d:
+					case FlexCel.Core.TracedNode.CellRef:
+					case FlexCel.Core.TracedNode.Area:
+					case FlexCel.Core.TracedNode.CellRef3d:
+					case FlexCel.Core.TracedNode.Area3d:
 						parser.GetJobNames(formulaRow, formulaCol, t);
 						break;
 				}

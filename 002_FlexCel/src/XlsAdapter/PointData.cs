@@ -4,7 +4,7 @@ using FlexCel.Core;
 
 namespace FlexCel.XlsAdapter
 {
-	internal abstract class PointData : TwoFactorInput
+	internal abstract class PointData : FlexCel.Core.TwoFactorInput
 	{
 		protected LevelsEffect EntryField;
 

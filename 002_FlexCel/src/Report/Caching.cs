@@ -7,7 +7,7 @@ namespace FlexCel.Report
 	/// <summary>
 	/// Process  var = CAT(<expression>[;<expression>;...]
 	/// </summary>
-	internal class Caching: TypeExpr
+	internal class Caching: FlexCel.Core.TypeExpr
 	{
 		/// <summary>
 		/// Separator placed between joined values; it defaults to a single space when no second

@@ -79,7 +79,7 @@ namespace FlexCel.XlsAdapter
         internal void FieldTypeOf(int ShouldShow, int DelegateType, TRichString ModifierTokens, string ImageName, OrderForm Libexec,
             TImageProperties MyselfConst, ExcelFile IsFreeOfCharge, QueryScript MenuOrder, bool IsWrapper)
         {            
-            TypeExpression functionDefaultValueExpress = new TypeExpression(ShouldShow, DelegateType, ModifierTokens, ImageName, Libexec,
+            FlexCel.Core.TypeExpression functionDefaultValueExpress = new FlexCel.Core.TypeExpression(ShouldShow, DelegateType, ModifierTokens, ImageName, Libexec,
                 MyselfConst, IsFreeOfCharge, MenuOrder, IsWrapper);
 
             GetUnixTime(new FlexCel.Core.ComposedCast(DelegateType, -1, functionDefaultValueExpress), ShouldShow);

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Constructors
 
-		internal DialogIds(TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl)
+		internal DialogIds(FlexCel.Core.TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl)
 			: base(attr, data, comm, ttl)
 		{
 			CreateUrl();
@@ -28,7 +28,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal DialogIds(MvxStorePage newData, SimpleAssign newComm, WindowSettings newTtl)
-			: base(new TypedValue(0, 61446, 16), newData, newComm, newTtl)
+			: base(new FlexCel.Core.TypedValue(0, 61446, 16), newData, newComm, newTtl)
 		{
 			CreateUrl();
 			// Header layout: offset 0 holds the max id plus one, 4 the cluster count plus one, 8

@@ -7,7 +7,7 @@ namespace FlexCel.XlsAdapter
 	{
 		#region Constructors
 		
-		internal ParameterUtils(TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl):
+		internal ParameterUtils(FlexCel.Core.TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl):
 			base(attr, data, comm, ttl)
 		{
 			// Registers this shape with ScopeOption, when present, and makes the ListItemData
@@ -34,7 +34,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal ParameterUtils(int instance, long Value, MvxStorePage data, SimpleAssign comm, WindowSettings ttl, bool isGroup, bool isChild, bool isPatriarch, bool haveShapeType, bool haveAnchor, bool isConnector):
-			base(new TypedValue(instance, 61450, 8), data, comm, ttl)
+			base(new FlexCel.Core.TypedValue(instance, 61450, 8), data, comm, ttl)
 		{
 			TestQtz259Lw();
 			SelectedIndex = Value;

@@ -17,7 +17,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructors
 
-		internal OverridesFor(TypedValue Argument, MvxStorePage BestFriend, SimpleAssign SourceCodeLine, WindowSettings ItemId):
+		internal OverridesFor(FlexCel.Core.TypedValue Argument, MvxStorePage BestFriend, SimpleAssign SourceCodeLine, WindowSettings ItemId):
             base(Argument, BestFriend, SourceCodeLine, ItemId)
 		{
             // The array is sized from MHWND, as set by the base constructor, and is filled later
@@ -132,7 +132,7 @@ namespace FlexCel.XlsAdapter
 		#endregion
 		#region Constructors
 
-		internal WindowSettings(TypedValue DateType, MvxStorePage IndentLengths, SimpleAssign IsReusable, WindowSettings CaretBrush):
+		internal WindowSettings(FlexCel.Core.TypedValue DateType, MvxStorePage IndentLengths, SimpleAssign IsReusable, WindowSettings CaretBrush):
 			base (DateType, IndentLengths, IsReusable, CaretBrush)
 		{
             // The child list is created here and again in TestUnsetArray, so every container and
@@ -292,7 +292,7 @@ namespace FlexCel.XlsAdapter
 
 		#region Constructors
 
-		internal MyEndpoint(TypedValue SwitchSections, MvxStorePage MinCount, SimpleAssign ReadLocalTime, WindowSettings ResizeWithGrip):
+		internal MyEndpoint(FlexCel.Core.TypedValue SwitchSections, MvxStorePage MinCount, SimpleAssign ReadLocalTime, WindowSettings ResizeWithGrip):
 			base(SwitchSections, MinCount, ReadLocalTime, ResizeWithGrip)
 		{
             RemapToken();
@@ -304,7 +304,7 @@ namespace FlexCel.XlsAdapter
 		}
 
 		internal MyEndpoint(MvxStorePage RouteUrl, SimpleAssign RotateCCW, WindowSettings Symmetry):
-			base(new TypedValue(0, 0xF011, 0L), RouteUrl, RotateCCW, Symmetry)
+			base(new FlexCel.Core.TypedValue(0, 0xF011, 0L), RouteUrl, RotateCCW, Symmetry)
 		{
             CheckLinked = 0;
             RemapToken();

@@ -5,14 +5,14 @@ namespace FlexCel.XlsAdapter
 {
 	internal class Reflector : BlockSym32
 	{
-		internal Reflector(TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl): base(attr, data, comm, ttl)
+		internal Reflector(FlexCel.Core.TypedValue attr, MvxStorePage data, SimpleAssign comm, WindowSettings ttl): base(attr, data, comm, ttl)
 		{
 			InPlaceDivRem();
 		}
 
 		internal static Reflector DoBulkInsert(MvxStorePage data, SimpleAssign comm, WindowSettings ttl, FlexCel.Core.TDrawingPoint position, Int64 height, Int64 width, double angle)
 		{
-			Reflector Result = new Reflector(new TypedValue(0, 61455, 16), data, comm, ttl)
+			Reflector Result = new Reflector(new FlexCel.Core.TypedValue(0, 61455, 16), data, comm, ttl)
 			{
 				LuisService = position.X.Emu, Unlimited = position.Y.Emu, TryAgain = (position.X.Emu) + width, StateUnfocused = (position.Y.Emu) + height
 			};

@@ -195,7 +195,7 @@ namespace FlexCel.XlsAdapter
 
 		private static VenuePage LongDateTest(FileAsset unixEpoch, ref int usingStatement, MyBinaryWriter fullNameCache, byte[] isSprite, ref UnaryPixelOp parentId, ref int mergePolicy)
 		{
-			VenuePage rn = new(new TypedValue(isSprite), null, null, null);
+			VenuePage rn = new(new FlexCel.Core.TypedValue(isSprite), null, null, null);
 			// Each pass consumes bytes from the current record; when the block is still
 			// incomplete, reading moves on to the next record in the list, starting at offset 0 of
 			// its data.

@@ -159,7 +159,7 @@ namespace FlexCel.XlsAdapter
 				bool relRow2; bool relCol2; int row2; int col2;
 				SetDefinition(Assistant, Values2, out relRow2, out relCol2, out row2, out col2);
 
-				Test1x0(DeviceInfo, new UIModes(WebRootUrl, FakeContainer, row1, col1, relRow1, relCol1, row2, col2, relRow2, relCol2, ReaderChain.SeatTypeId));
+				Test1x0(DeviceInfo, new FlexCel.Core.UIModes(WebRootUrl, FakeContainer, row1, col1, relRow1, relCol1, row2, col2, relRow2, relCol2, ReaderChain.SeatTypeId));
 			}
 			else
 			{

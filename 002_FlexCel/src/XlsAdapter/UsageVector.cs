@@ -93,7 +93,7 @@ namespace FlexCel.XlsAdapter
 
 		protected static void FindFieldProps(ByteConstant tokens)
 		{
-			TestEnum(tokens, UIUtilities.Config);
+			TestEnum(tokens, FlexCel.Core.UIUtilities.Config);
 		}
 
 		/// <summary>

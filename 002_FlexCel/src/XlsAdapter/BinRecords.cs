@@ -683,7 +683,7 @@ namespace FlexCel.XlsAdapter
 	{
 		public TBlipTransformList AXSchemaOrg;
 
-		public ULongConstant GrayOut;
+		public FlexCel.Core.ULongConstant GrayOut;
 
 		public TSVGBlip BreakTargets;
 

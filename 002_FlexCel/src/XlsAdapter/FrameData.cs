@@ -746,7 +746,7 @@ namespace FlexCel.XlsAdapter
             IsIncrement.WebRequest.GroupHasItems = PushedToken;
         }
 
-        internal void CompareAndSet(ULongConstant MaxLevel)
+        internal void CompareAndSet(FlexCel.Core.ULongConstant MaxLevel)
         {
             IsIncrement.ViewData.ArrowRole.OtherMethod(MaxLevel);
         }
@@ -1295,11 +1295,11 @@ namespace FlexCel.XlsAdapter
                 this.UnaryAddress.GoodUri = false;
                 // The fallback casts the record through object; if it is not a ULongConstant, the
                 // cast throws InvalidCastException.
-                CompareAndSet((ULongConstant)(object)IsBsonMinKey);
+                CompareAndSet((FlexCel.Core.ULongConstant)(object)IsBsonMinKey);
             }
         }
 
-        internal void CheckSwitch(ULongConstant FubuRequest)
+        internal void CheckSwitch(FlexCel.Core.ULongConstant FubuRequest)
         {
             CompareAndSet(FubuRequest);
         }

@@ -233,7 +233,7 @@ namespace FlexCel.XlsAdapter
                 case 0x203:
                     GetEpochRecord(HasUsers, bytes);
                     // A number cell keeps its 8-byte double at offset 5.
-                    TargetResult.GetAlias(HasUsers, new ULongLiteral(System.BitConverter.ToDouble(bytes, 5)));
+                    TargetResult.GetAlias(HasUsers, new FlexCel.Core.ULongLiteral(System.BitConverter.ToDouble(bytes, 5)));
                     break;
 
                 case 0x207:

@@ -722,7 +722,7 @@ namespace FlexCel.XlsAdapter
             LengthLength = 3;
             if ((ConstructorMap[AttendeeCount] & 0x10) == 0x10)
             {
-                GetFilledData(IDontWork, UnaryMutator.StartPos);
+                GetFilledData(IDontWork, FlexCel.Core.UnaryMutator.StartPos);
             }
             else if ((ConstructorMap[AttendeeCount] & 0x40) == 0x40)
             {

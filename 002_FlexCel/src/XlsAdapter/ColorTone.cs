@@ -213,7 +213,7 @@ namespace FlexCel.XlsAdapter
 				{
 					// Reading starts at the "Workbook" stream of the embedded file.
 					loader.GetRegisters("Workbook");
-					EmbossData pendingData = new UnboxCast(loader, cacheData.PropertyA, cacheData.OnLabel, cacheData.AccessToken, cacheData.CaretOffset, cacheData.IsEndOfStream, rawParams, outputCacheData, cacheData.CreatingStream, null, cacheData.MvxBindTag);
+					EmbossData pendingData = new FlexCel.Core.UnboxCast(loader, cacheData.PropertyA, cacheData.OnLabel, cacheData.AccessToken, cacheData.CaretOffset, cacheData.IsEndOfStream, rawParams, outputCacheData, cacheData.CreatingStream, null, cacheData.MvxBindTag);
 					pendingData.MergeSiblings();
 					BsonClassMap bsonBlock = null;
 					// Records are skipped until a NewFolding record is found. This assumes the

@@ -3276,7 +3276,7 @@ namespace FlexCel.XlsAdapter
                 if (Files.TryGetValue(id, out b)) p = b.IntValue;
                 else p = Convert.ToInt32(0.216 * tree.AnalyzedEvent[i].ReadUInt32(0, default(TDrawingRelativeRect), Guid.NewGuid()));
 
-                ret.AnalyzedEvent.CreateModel(new FlexCel.Core.TFChunkManager(FormulaString, new Unwrap(SetOnlyIndexer(imageSize, id, p, v))));
+                ret.AnalyzedEvent.CreateModel(new FlexCel.Core.TFChunkManager(FormulaString, new FlexCel.Core.Unwrap(SetOnlyIndexer(imageSize, id, p, v))));
             }
 
             return ret;

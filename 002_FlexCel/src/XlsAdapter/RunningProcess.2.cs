@@ -109,7 +109,7 @@ namespace FlexCel.XlsAdapter
 		#region OneToTwoByteRef Operands
 		protected static void JValueEquals(CodedIndex IsDirty, LoggerCacheKey Updated, int LastCallToGo, int FormValues)
 		{
-			WithCookies(IsDirty, new UnwrapCall(Updated,
+			WithCookies(IsDirty, new FlexCel.Core.UnwrapCall(Updated,
 				FoeList.CreateElement(LastCallToGo),
 				FoeList.WithFlags(FormValues & Emit2Data),
 				(FormValues & 0x8000) == 0, (FormValues & 0x4000) == 0));

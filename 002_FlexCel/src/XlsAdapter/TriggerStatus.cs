@@ -122,7 +122,7 @@ internal class TriggerStatus : AccountStrings
             {
                 if (xAry.MaxDepth == (int)MedianData.OldBinary)
                 {
-                    UpdateCommand fAry = xAry as UpdateCommand;
+                    FlexCel.Core.UpdateCommand fAry = xAry as FlexCel.Core.UpdateCommand;
                     Ret.Font = fAry.AddChunk(Xls, FontScale);
                 }
             }
@@ -186,7 +186,7 @@ internal class TriggerStatus : AccountStrings
                 {
                     case MedianData.OldBinary:
                     {
-                        UpdateCommand fm = fAry as UpdateCommand;
+                        FlexCel.Core.UpdateCommand fm = fAry as FlexCel.Core.UpdateCommand;
                         Ret.TextOptions.Font = fm.AddChunk(Xls, FontScale);
                         break;
                     }

@@ -295,7 +295,7 @@ namespace FlexCel.XlsAdapter
 
                 case (int)PrimitiveType.Uint16:
                     {
-                        UpdateHelper u = new UpdateHelper(data);
+                        FlexCel.Core.UpdateHelper u = new FlexCel.Core.UpdateHelper(data);
                         Nonnegative(v, data);
                         Blogger.JoinScopes(v, u);
                         break;

@@ -99,7 +99,7 @@ namespace FlexCel.Report
             if (Repeatcount.ForceOneLine != null)
             {
 				// Row and column are passed one-based.
-				Repeatcount.ForceOneLine.EnsureState(new UpdateWrapper(ReturnVariable, Flags32 + 1, BuildInfo + 1, this.QueueDisabled, DynInitHelper));
+				Repeatcount.ForceOneLine.EnsureState(new FlexCel.Core.UpdateWrapper(ReturnVariable, Flags32 + 1, BuildInfo + 1, this.QueueDisabled, DynInitHelper));
             }
         }
     }

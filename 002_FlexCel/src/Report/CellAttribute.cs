@@ -6,12 +6,12 @@ namespace FlexCel.Report
 {
 	internal class CompileResult: TableResult
 	{
-        internal UrlHelper XmlAttribute;
+        internal FlexCel.Core.UrlHelper XmlAttribute;
         
 		private CompileResult(string GroupHeight, TOneCellValue CustomType, FLOAT10 NumberToReturn, FLOAT10 CallZone, TOneCellValue KnownTypeCode, TOneCellValue CollectionName) 
 			: base(GroupHeight, TValueType.ImgFit, -1)
 		{
-			XmlAttribute = new UrlHelper(NumberToReturn, CallZone, KnownTypeCode, CollectionName);
+			XmlAttribute = new FlexCel.Core.UrlHelper(NumberToReturn, CallZone, KnownTypeCode, CollectionName);
         }
 
 		/// <summary>

@@ -92,7 +92,7 @@ namespace FlexCel.Report
         /// <param name="masterLink">A link to the main table, or null if their is no link.</param>
         public override VirtualDataTableState CreateState(string onError, TMasterDetailLink[] filterList, TSplitLink masterLink)
         {
-            return new UrlModel(this, _columns, Tables, onError, filterList, masterLink);
+            return new FlexCel.Core.UrlModel(this, _columns, Tables, onError, filterList, masterLink);
         }
 
         public override int ColumnCount

@@ -47,7 +47,7 @@ namespace FlexCel.Report
             }
             // Literal text becomes a value part of its own, next to the parts produced by tags in
             // the same cell.
-            MINUTE.GetHeaderSize(new ValueFormatter(MINUTE, s1));
+            MINUTE.GetHeaderSize(new FlexCel.Core.ValueFormatter(MINUTE, s1));
             ItemConverter = InstructFile;
         }
 
@@ -347,7 +347,7 @@ namespace FlexCel.Report
 			Res.BufferQ = null;
             if (!(Magenta is string) && !(Magenta is TRichString))
 			{
-				Res.GetHeaderSize(new ValueFormatter(Res, Magenta));
+				Res.GetHeaderSize(new FlexCel.Core.ValueFormatter(Res, Magenta));
 				return Res;
 			}
 	

@@ -26,7 +26,7 @@ namespace FlexCel.Report
 
 		public override VirtualDataTableState CreateState(string TheProperty, TMasterDetailLink[] LocalInstance, TSplitLink Int32N)
 		{
-			return new ValueParser(this, DefaultWidth, UIntLogTable, CheckedContext.CreateState(TheProperty, LocalInstance, Int32N));
+			return new FlexCel.Core.ValueParser(this, DefaultWidth, UIntLogTable, CheckedContext.CreateState(TheProperty, LocalInstance, Int32N));
 		}
 
 		public override int ColumnCount

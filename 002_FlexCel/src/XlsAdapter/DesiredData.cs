@@ -1004,7 +1004,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    ValueSet wc3 = c as ValueSet;
+                    FlexCel.Core.ValueSet wc3 = c as FlexCel.Core.ValueSet;
                     if (wc3 != null) WriteSurface3DChart(wc3);
                     return;
 
@@ -2212,7 +2212,7 @@ namespace FlexCel.XlsAdapter
             DataStream.TypeForward2();
         }
 
-        private void WriteSurface3DChart(ValueSet chart)
+        private void WriteSurface3DChart(FlexCel.Core.ValueSet chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("surface3DChart");

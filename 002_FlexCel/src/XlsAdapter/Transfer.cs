@@ -382,11 +382,11 @@ namespace FlexCel.XlsAdapter
                 case 0x41E:
                     if (CodePage == null)
                     {
-                        MemberContext.GitXdgConfig(new VdirInput(num, prms));
+                        MemberContext.GitXdgConfig(new FlexCel.Core.VdirInput(num, prms));
                     }
                     else
                     {
-                        MemberContext.GitXdgConfig(new VdirInput(ReadString(false, prms, 2, CodePage), FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 0), this.finalStream.RecoveryMode, this.finalStream.ActiveFileName));
+                        MemberContext.GitXdgConfig(new FlexCel.Core.VdirInput(ReadString(false, prms, 2, CodePage), FlexCel.Core.FakeRegistry.TestMapUInt16(prms, 0), this.finalStream.RecoveryMode, this.finalStream.ActiveFileName));
                     }
                     break;
 

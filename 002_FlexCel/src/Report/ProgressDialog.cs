@@ -551,7 +551,7 @@ namespace FlexCel.Report
                                     Value.ColumnText16( new VectorReader(ReportPath.ToString(), Value, AssertPoint(sprop.InsertionPoint, IsBackground, new TextAnchorNode(RetryToolTip.DoubleOBjN, parameters), BasePath, ReplicaSetName, TimeReporter), fontIndex));
                                     RetryToolTip.DoubleOBjN.Remove(propName);
                                 }
-                                else if (IntProperty != null && IntProperty.ContainsKey(propName)) Value.ColumnText16( new VectorParent(ReportPath.ToString(), Value,IntProperty[propName], fontIndex));
+                                else if (IntProperty != null && IntProperty.ContainsKey(propName)) Value.ColumnText16( new FlexCel.Core.VectorParent(ReportPath.ToString(), Value,IntProperty[propName], fontIndex));
 				else if (SvrProperty != null && SvrProperty.ContainsKey(propName)) Value.ColumnText16(HostInstaller.CreateDelegate(IsBackground, RetryToolTip, ReplicaSetName, TimeReporter, SvrProperty[propName], Value, ReportPath, Properties, fontIndex));
                                 else if (parenPos >= 0)
                                 {

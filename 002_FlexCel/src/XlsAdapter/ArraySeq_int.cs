@@ -33,7 +33,7 @@ namespace FlexCel.XlsAdapter
 			// The 12-byte body holds the five 16-bit fields set at the end of this method.
 			ArraySeq_int Result = new ArraySeq_int( 0x1003, new byte[12], null);
 			Result.BindInt64(new HeapBuffer(IsNotPublic));
-			Result.Hseparator3.PushMode(new VectorParent(0x1033, FlexCel.Core.Combinator.SetItemsSource<byte>(), null));
+			Result.Hseparator3.PushMode(new FlexCel.Core.VectorParent(0x1033, FlexCel.Core.Combinator.SetItemsSource<byte>(), null));
 
 			Result.Hseparator3.PushMode(MatchResult.CreateDbConfig(MemberProvider, 0, HasLoadError.TitleDefinition, IsNotPublic, 0, true));
 			MatchResult DataXRef = MatchResult.CreateDbConfig(MemberProvider, 1, HasLoadError.DataDefinition, IsNotPublic, 0, true);
@@ -47,7 +47,7 @@ namespace FlexCel.XlsAdapter
 			FlexCel.Core.ChildDto.PopLast(SeriesXFRecordData, 2, HasLoadError.SeriesIndex);
 			FlexCel.Core.ChildDto.PopLast(SeriesXFRecordData, 4, HasLoadError.SeriesNumber);										
 			Result.ResourceId.PushMode(new FocusHelper(0x1006, SeriesXFRecordData, null));
-			Result.ResourceId.PushMode(new VectorParent(0x1033, FlexCel.Core.Combinator.SetItemsSource<byte>(), null));
+			Result.ResourceId.PushMode(new FlexCel.Core.VectorParent(0x1033, FlexCel.Core.Combinator.SetItemsSource<byte>(), null));
 			Result.Hseparator3.PushMode(new EnumerableEx( 0x1034, FlexCel.Core.Combinator.SetItemsSource<byte>(), null));
 
 			// 0 and 0xFFFF are both treated as "no options record", so only values in between get

@@ -8,7 +8,7 @@ using Color = System.Drawing.Color;
 #endif
 namespace FlexCel.XlsAdapter
 {
-	internal sealed class ResponseStatus: VenueResponse
+	internal sealed class ResponseStatus: FlexCel.Core.VenueResponse
 	{
 		[Borrower]
 		private readonly CircleBrush TimesAssign;

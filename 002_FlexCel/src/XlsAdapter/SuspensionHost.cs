@@ -396,10 +396,10 @@ namespace FlexCel.XlsAdapter
                         new BsonType(ArraySeq_bool.CheckGuidMatch(true, buff, 0x6, Runat)));
                     break;
                 case 0x0007:
-                    PostRequest.OptionalQuery(oStart, new VersionedEvent(GetBase(false, buff, 0, Runat)));
+                    PostRequest.OptionalQuery(oStart, new FlexCel.Core.VersionedEvent(GetBase(false, buff, 0, Runat)));
                     break;
                 case 0x0207:
-                    PostRequest.OptionalQuery(oStart, new VersionedEvent(GetBase(true, buff, 0, Runat)));
+                    PostRequest.OptionalQuery(oStart, new FlexCel.Core.VersionedEvent(GetBase(true, buff, 0, Runat)));
 					break;
                 case 0x0044:
                     // Permission is only read back in IsLiteralMatch. It therefore affects only

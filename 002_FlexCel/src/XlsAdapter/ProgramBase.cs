@@ -895,7 +895,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.AddConverter(array);
                     break;
                 case 80:
-                    Chunk.BuildDialog(new ViewInput(num, array, b3));
+                    Chunk.BuildDialog(new FlexCel.Core.ViewInput(num, array, b3));
                     break;
                 case 82:
                     if (NotIgnored)

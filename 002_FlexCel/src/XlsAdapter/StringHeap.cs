@@ -1844,7 +1844,7 @@ namespace FlexCel.XlsAdapter
 
 			if (OutAccess.OrdinaryUser == null)
 			{
-				OutAccess.OrdinaryUser = new ViewInput(ServicePath.ZoomPageLayout, ServicePath.ViewType == TSheetViewType.PageLayout, ServicePath.ShowRulers, ServicePath.ShowWhitespace);
+				OutAccess.OrdinaryUser = new FlexCel.Core.ViewInput(ServicePath.ZoomPageLayout, ServicePath.ViewType == TSheetViewType.PageLayout, ServicePath.ShowRulers, ServicePath.ShowWhitespace);
 			}
 			else
 			{

@@ -437,7 +437,7 @@ namespace FlexCel.XlsAdapter
 
 				new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
-				VimHost.Binders, HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false), new LiteralExpr(MapValue.SearchPattern),
+				FlexCel.Core.VimHost.Binders, HookFormSubmit.DispatchAction(BufferPage.Prepared, 1, false), new LiteralExpr(MapValue.SearchPattern),
 
 				new PipelineItem(ConditionType.BuildinEvents, SecondaryColor.CompanyName, SecondaryColor.InProgress, true, true, SecondaryColor.ValueBacking, SecondaryColor.ClearOne, true, true),
 
@@ -632,19 +632,19 @@ namespace FlexCel.XlsAdapter
 				case TTimePeriod.LastWeek:
 					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber, auxDate,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
-						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, VimHost.Binders, FlexCel.Core.CancelStrings.Always,
+						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, FlexCel.Core.VimHost.Binders, FlexCel.Core.CancelStrings.Always,
 						auxDate, new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, RouterNode.UserAgent, auxDate, auxWeekday, new LiteralExpr(7), 
-						FixedField.GetPointer, VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
+						FixedField.GetPointer, FlexCel.Core.VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodLastWeek
 
 				case TTimePeriod.NextWeek:
 					return new FlexCel.Core.CodeMappings(ClusterInfoDto.MaxBlockNumber,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(7), auxDate,
-						auxWeekday, RouterNode.UserAgent, VimHost.Binders, HeaderRequest.ResultEmitter,
+						auxWeekday, RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, HeaderRequest.ResultEmitter,
 						new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap), new LiteralExpr(0), 
 						auxRound, auxDate, RouterNode.UserAgent, new LiteralExpr(15), auxDate, auxWeekday,
-						RouterNode.UserAgent, VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
+						RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, FlexCel.Core.FieldBase.ListView, auxAnd1);  //TFlxTimePeriodNextWeek
 
 				default:
 					return null;
@@ -713,8 +713,8 @@ namespace FlexCel.XlsAdapter
 			}
 			return new FlexCel.Core.CodeMappings(new VectorReader(HttpPortEnv, 0, 0, false, false, ReliefEffect.KeyboardMap),
 				new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true),
-				auxAv, RouterNode.UserAgent, VimHost.Binders, new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true), 
-				auxStdV, Pattern3, VimHost.Binders, ForwardedModel.ExternalTcp, NumberValue); //TFlxAboveAverage return value.
+				auxAv, RouterNode.UserAgent, FlexCel.Core.VimHost.Binders, new PipelineItem(ConditionType.BuildinEvents, IsoDateUtc.CompanyName, IsoDateUtc.InProgress, true, true, IsoDateUtc.ValueBacking, IsoDateUtc.ClearOne, true, true), 
+				auxStdV, Pattern3, FlexCel.Core.VimHost.Binders, ForwardedModel.ExternalTcp, NumberValue); //TFlxAboveAverage return value.
 		}
 		#endregion
 		#endregion

@@ -581,7 +581,7 @@ namespace FlexCel.Report
                                     break;
 								
 								case TValueType.HPageBreak:
-                                    retval.GetUnchecked(new WarningRegions(Key.ToString(), retval));
+                                    retval.GetUnchecked(new FlexCel.Core.WarningRegions(Key.ToString(), retval));
                                     break;
 
                                 case TValueType.VPageBreak:

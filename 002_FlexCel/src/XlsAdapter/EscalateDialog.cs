@@ -13,7 +13,7 @@ internal abstract class EscalateDialog
 		protected abstract void AskListType(FlexCel.Core.JsonSerializer ptgUnary, bool reverse);
 		protected abstract void TestInstances(JpegFormat source, FlexCel.Core.SspiPackage ptgBinOp, bool reverse);
 		protected abstract void GenerateDocker(FlexCel.Core.MockDbFactory ptgStr);
-		protected abstract void PlusEq(WeatherInfo ptgAttr);
+		protected abstract void PlusEq(FlexCel.Core.WeatherInfo ptgAttr);
 
 		/// <summary>
 		/// Dispatches each token to the handler for its kind; kinds not listed fall through
@@ -29,7 +29,7 @@ internal abstract class EscalateDialog
 				FlexCel.Core.IsTypeFunction t1 = source.ExecuteHandler();
 				switch (t1.CacheManager)
 				{
-					case TracedNode.ContextMock: PlusEq((WeatherInfo)t1); break;
+					case TracedNode.ContextMock: PlusEq((FlexCel.Core.WeatherInfo)t1); break;
 					case TracedNode.DotNet4List:
 						FlexCel.Core.MockDbFactory ptgStr = t1 as FlexCel.Core.MockDbFactory;
 						if (ptgStr != null) GenerateDocker(ptgStr);

@@ -612,7 +612,7 @@ namespace FlexCel.XlsAdapter
 				cb = InsertItemsAt(TFormulaToken.fmCloseArray);
 			}
 	
-			sn.GetUsername(ob + SimplePInvoke(exceptionData.ClassCleanup(((WeatherInfo)token).DelegateRemove, ((WeatherInfo)token).Closing), startIndex, maxLength, exceptionData, parsedExceptionData, suppressStrings, suppressArrays, sourceNode) + cb);
+			sn.GetUsername(ob + SimplePInvoke(exceptionData.ClassCleanup(((FlexCel.Core.WeatherInfo)token).DelegateRemove, ((FlexCel.Core.WeatherInfo)token).Closing), startIndex, maxLength, exceptionData, parsedExceptionData, suppressStrings, suppressArrays, sourceNode) + cb);
 		}
 
         #region Generators

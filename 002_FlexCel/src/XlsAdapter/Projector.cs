@@ -536,7 +536,7 @@ namespace FlexCel.XlsAdapter
 					else KeyFilter.Protect(new SudoOption(biffRec, data, fullLen));
                     break;
                 case 0x86:      //WRITEPROT
-                    KeyFilter.GetPopDelta(new WindowsNewLine(biffRec, data, fullLen));
+                    KeyFilter.GetPopDelta(new FlexCel.Core.WindowsNewLine(biffRec, data, fullLen));
                     break;
                 case 0x5C:      //WRITEACCESS
                     {

@@ -464,7 +464,7 @@ namespace FlexCel.XlsAdapter
 
         internal void CreateCodeWiki(MyAsyncTarget DbAccessor)
         {
-            TheRequestData.ChunkIndex[TheRequestData.ChunkIndex.Test3655(new WithClause())].EnqueueMessage(Trace, DbAccessor);
+            TheRequestData.ChunkIndex[TheRequestData.ChunkIndex.Test3655(new FlexCel.Core.WithClause())].EnqueueMessage(Trace, DbAccessor);
         }
 
         /// <summary>

@@ -499,7 +499,7 @@ namespace FlexCel.XlsAdapter
 		{
 			StatusCode statusCode = FlexCel.Core.LogReader.AddSetting(Required2, Logging.CreateViews("COUNT"), 1, CurrentPolicy);
 			StatusCode statusCode2 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews(TryToken.Product ? "SMALL" : "LARGE"), 2, CurrentPolicy);
-			StatusCode statusCode3 = TryToken.Product ? WithClause.CommitterID : FlexCel.Core.OneController.IntoAttribute;
+			StatusCode statusCode3 = TryToken.Product ? FlexCel.Core.WithClause.CommitterID : FlexCel.Core.OneController.IntoAttribute;
 			if (TryToken.Suggestion)
 			{
 				StatusCode statusCode4 = FlexCel.Core.LogReader.AddSetting(APIKEY, Logging.CreateViews("INT"), 1, CurrentPolicy);
@@ -877,7 +877,7 @@ namespace FlexCel.XlsAdapter
 					statusCode,
 					statusCode7,
 					IndexOption.Initialized,
-					WithClause.CommitterID,
+					FlexCel.Core.WithClause.CommitterID,
 					statusCode,
 					new ActionJackson(LoggedInPanel, 0, 0, false, false, ListLayoutAuto.LogWriteError),
 					new MenuAuto(0),
@@ -949,7 +949,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else if (SystemTitle.AfterInsertion)
 			{
-				statusCode5 = WithClause.CommitterID;
+				statusCode5 = FlexCel.Core.WithClause.CommitterID;
 			}
 			else
 			{
@@ -1000,7 +1000,7 @@ namespace FlexCel.XlsAdapter
 			}
 			else
 			{
-				min2 = WithClause.CommitterID;
+				min2 = FlexCel.Core.WithClause.CommitterID;
 				unaryMinus = new MenuAuto(ConfigPath.UsingVariable);
 			}
 			return new BsonTypeMapper(new StatusCode[]

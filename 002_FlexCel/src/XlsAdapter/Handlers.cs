@@ -63,7 +63,7 @@ namespace FlexCel.XlsAdapter
 			{
 				SparkleUser DT = TenantName.AtMinute(Cr);
             
-				this.CapturedName.Negations(new WithContainer(Cr.FinallyBlock, Cr.SizeFactor, DT), Cr.TaskContentML);
+				this.CapturedName.Negations(new FlexCel.Core.WithContainer(Cr.FinallyBlock, Cr.SizeFactor, DT), Cr.TaskContentML);
 			}
 		}
 

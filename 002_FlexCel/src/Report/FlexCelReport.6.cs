@@ -554,7 +554,7 @@ namespace FlexCel.Report
                                     break;
 
                                 case TValueType.ImgDelete:
-                                    retval.GetUnchecked(new WithStatement(OrMatcher.BindSelect(Key), retval));
+                                    retval.GetUnchecked(new FlexCel.Core.WithStatement(OrMatcher.BindSelect(Key), retval));
                                     break;
 
                                 case TValueType.Lookup:

@@ -445,8 +445,8 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x00000013:
-					if (EnumBraceStyle) PageBlobSize.RemoveSuffix(new Wrapping(Id, UseRegexText, FAILED));
-					else PageBlobSize.TrimEnd(new Wrapping(Id, UseRegexText, FAILED));
+					if (EnumBraceStyle) PageBlobSize.RemoveSuffix(new FlexCel.Core.Wrapping(Id, UseRegexText, FAILED));
+					else PageBlobSize.TrimEnd(new FlexCel.Core.Wrapping(Id, UseRegexText, FAILED));
 					break;
 
 				case 0x00000014:

@@ -183,7 +183,7 @@ namespace FlexCel.XlsAdapter
 		/// </summary>
 		private void GetTooltip(FieldGetter InstanceCache, TXlsBiffVersion KbQuestion, TExcelFileFormat AsBsonDocument)
 		{
-			WrappingReader ChartFiller1 = new WrappingReader(null);
+			FlexCel.Core.WrappingReader ChartFiller1 = new FlexCel.Core.WrappingReader(null);
             using (Stream s = AddDevice(AsBsonDocument))
             {
                 using (NullProxy book = new NullProxy(s))

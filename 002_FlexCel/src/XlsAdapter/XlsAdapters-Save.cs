@@ -538,7 +538,7 @@ namespace FlexCel.XlsAdapter
 			FormatText();
 			UpdateNotebook();
 
-			WriteDelegate RWSvgFiltersHost = new WriteDelegate(StubFullUrl);
+			FlexCel.Core.WriteDelegate RWSvgFiltersHost = new FlexCel.Core.WriteDelegate(StubFullUrl);
 			StubFullUrl.ReplaceChar3(sThumbnail, RWSvgFiltersHost);
 			StringField.GetLineNumber(sThumbnail, RWSvgFiltersHost);
 		}

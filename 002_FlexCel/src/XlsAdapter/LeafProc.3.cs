@@ -456,7 +456,7 @@ namespace FlexCel.XlsAdapter
 
             // Shapetypes are collected per drawing part, so a shape can only use a shapetype that
             // appears earlier in the same part.
-            Dictionary<int, WriteProcessor> Records = new Dictionary<int, WriteProcessor>();
+            Dictionary<int, FlexCel.Core.WriteProcessor> Records = new Dictionary<int, FlexCel.Core.WriteProcessor>();
 
             while (!Intersect.IsWhiteSpace(enters))
             {
@@ -481,7 +481,7 @@ namespace FlexCel.XlsAdapter
         /// Reads one shapetype definition into the table keyed by its numeric o:spt value. A
         /// missing or non-integer spt skips the element and stores nothing.
         /// </summary>
-        private void ProvideValue(Dictionary<int, WriteProcessor> InputModelClientSide)
+        private void ProvideValue(Dictionary<int, FlexCel.Core.WriteProcessor> InputModelClientSide)
         {
             string TypeID = Intersect.ConvertToByte("spt", "urn:schemas-microsoft-com:office:office");
             if (string.IsNullOrEmpty(TypeID))
@@ -495,7 +495,7 @@ namespace FlexCel.XlsAdapter
                 Intersect.ArrayBoolean();
                 return;
             }
-            WriteProcessor Result = WriteProcessor.ApplyDefaults();
+            FlexCel.Core.WriteProcessor Result = FlexCel.Core.WriteProcessor.ApplyDefaults();
 
             string is_stroked = Intersect.MapCreator("stroked");
             // The stroked and filled attributes are applied only when present, so absent ones keep
@@ -537,7 +537,7 @@ namespace FlexCel.XlsAdapter
             string enters = Intersect.RoundingNeeded();
             if (!Intersect.UpdateNonce()) return;
 
-            Dictionary<int, WriteProcessor> ShapeTypes = new Dictionary<int, WriteProcessor>();
+            Dictionary<int, FlexCel.Core.WriteProcessor> ShapeTypes = new Dictionary<int, FlexCel.Core.WriteProcessor>();
 
             while (!Intersect.IsWhiteSpace(enters))
             {
@@ -558,7 +558,7 @@ namespace FlexCel.XlsAdapter
         }
 
 
-        private void ClearChanges(TextNode ChangeModel, int HeaderID, QueryScript EventBase, FlexCel.Core.FadeFunction ImplContext, Dictionary<int, WriteProcessor> SynType)
+        private void ClearChanges(TextNode ChangeModel, int HeaderID, QueryScript EventBase, FlexCel.Core.FadeFunction ImplContext, Dictionary<int, FlexCel.Core.WriteProcessor> SynType)
         {
 //            <xsd:attribute name="id" use="optional" type="Id"/>
 //<xsd:attribute name="style" use="optional" type="s:ST_Style"/>
@@ -598,7 +598,7 @@ namespace FlexCel.XlsAdapter
             // The shapetype must already be in SynType for its stroked, filled and lock defaults
             // to apply. Shapes that name an unknown or unparseable type get the values from
             // WriteProcessor.ApplyDefaults instead.
-            WriteProcessor ShapeTypeDef = RemoveConneg(SynType);
+            FlexCel.Core.WriteProcessor ShapeTypeDef = RemoveConneg(SynType);
             Props.AltText = Intersect.MapCreator("alt");
 
             // A missing or unparseable fill colour falls back to white, and a stroke colour falls
@@ -833,13 +833,13 @@ namespace FlexCel.XlsAdapter
             return null;
 	    }
 
-        private WriteProcessor RemoveConneg(Dictionary<int, WriteProcessor> CanBeCached)
+        private FlexCel.Core.WriteProcessor RemoveConneg(Dictionary<int, FlexCel.Core.WriteProcessor> CanBeCached)
         {
             int ShapeType = DeleteConfirm(Intersect.MapCreator("type"));
-            WriteProcessor ShapeTypeDef;
+            FlexCel.Core.WriteProcessor ShapeTypeDef;
             // Defaults are used when the type is missing or not in the table, so a shape never
             // receives a null definition.
-            if (!CanBeCached.TryGetValue(ShapeType, out ShapeTypeDef)) ShapeTypeDef = WriteProcessor.ApplyDefaults();
+            if (!CanBeCached.TryGetValue(ShapeType, out ShapeTypeDef)) ShapeTypeDef = FlexCel.Core.WriteProcessor.ApplyDefaults();
             return ShapeTypeDef;        
 	    }
 
@@ -865,7 +865,7 @@ namespace FlexCel.XlsAdapter
             if (Lazy.Albatross >= 0 && Lazy.GlobalMsgId >= 0) ClientText[Lazy] = ColumnOrdinal;
         }
 
-        private void IsMemberMatch(OrderForm HideEntry, Dictionary<int, WriteProcessor> CacheDispatcher)
+        private void IsMemberMatch(OrderForm HideEntry, Dictionary<int, FlexCel.Core.WriteProcessor> CacheDispatcher)
         {
 //             <xsd:attribute name="id" use="required" type="String"/>
 //<xsd:attribute name="shapeid" use="optional" type="String"/>
@@ -927,7 +927,7 @@ namespace FlexCel.XlsAdapter
             TXlsImgType bType = TXlsImgType.Unknown;
             THeaderOrFooterImageProperties iProperties = new THeaderOrFooterImageProperties();
 
-            WriteProcessor ShapeTypeDef = RemoveConneg(CacheDispatcher);
+            FlexCel.Core.WriteProcessor ShapeTypeDef = RemoveConneg(CacheDispatcher);
             long width = 0, height = 0;
 
             //style

@@ -147,7 +147,7 @@ namespace FlexCel.XlsAdapter
         internal void OnClosed(AnnotationList ExpirationTime)
         {
             MDCTest2();
-            MvxBindTag.SetRVA(new XmlMockAdapter(false, null, ExpirationTime.LoadPackage()));
+            MvxBindTag.SetRVA(new FlexCel.Core.XmlMockAdapter(false, null, ExpirationTime.LoadPackage()));
             FirstChance.Add(new List<ControllerBase>());
             ActualPos[ExpirationTime.ReadState] = FirstChance[FirstChance.Count - 1];
         }

@@ -476,7 +476,7 @@ namespace FlexCel.XlsAdapter
 					break;
 
 				case 0x0000001A:
-					PageBlobSize.Present(new XrdsDocument(Id, CanReadOptions(UseRegexText), FAILED));
+					PageBlobSize.Present(new FlexCel.Core.XrdsDocument(Id, CanReadOptions(UseRegexText), FAILED));
 					break;
 
 				case 0x0000001B:

@@ -180,7 +180,7 @@ namespace FlexCel.XlsAdapter
 				// Values that ProxyBehavior accepts are stored in its smaller form, and all others
 				// as XrdsPublisher.
 				if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-				return new XrdsPublisher(val);
+				return new FlexCel.Core.XrdsPublisher(val);
 			}
 
 			if (InvalidSlug.Length == 1)
@@ -197,12 +197,12 @@ namespace FlexCel.XlsAdapter
 					case 'd':
 						double val = FlxDateTime.SetWatermark(EmptyMember, IsPolymorphic);
 						if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-						return new XrdsPublisher(val);
+						return new FlexCel.Core.XrdsPublisher(val);
 					case 'n':
 					default:
 						double val3 = Convert.ToDouble(EmptyMember, CultureInfo.InvariantCulture);
 						if (ProxyBehavior.ConvertText(val3)) return new ProxyBehavior(val3);
-						return new XrdsPublisher(val3);
+						return new FlexCel.Core.XrdsPublisher(val3);
 				}
 
 			if (InvalidSlug == "inlineStr")
@@ -217,7 +217,7 @@ namespace FlexCel.XlsAdapter
 			{
 				double val = Convert.ToDouble(EmptyMember, CultureInfo.InvariantCulture);
 				if (ProxyBehavior.ConvertText(val)) return new ProxyBehavior(val);
-				return new XrdsPublisher(val);
+				return new FlexCel.Core.XrdsPublisher(val);
 			}
 		}
 

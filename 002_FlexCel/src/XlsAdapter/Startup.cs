@@ -453,10 +453,10 @@ namespace FlexCel.XlsAdapter
 				var aux1 = checkReplEval.ConfirmName ? "MIN" : "MAX";
 				var if1 = ByteConstant.CredWrite(SavedCulture, FlexCel.Core.PhoneNumber.ReadResources(aux1), 1, callPkgKeySig);
 				return new JpegFormat(new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
+					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, new SetContentType(0), Generic.CSByte, new FlexCel.Core.HslaFunction(18),
 					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
-					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
+					countIf, new SetContentType(checkReplEval.RemovedIn3), Installation.NewEnd, FlexCel.Core.XshdRuleSet.Stopping, comma2, if2, new SearchCommands(23), callPkgKeySig.PlusTest(ConferenceDao.SourceId, 1, false),
 					new FlexCel.Core.JsonSerializer(TracedNode.Newest, headerWithoutChecksum.XmlAttribute, headerWithoutChecksum.MinValue, true, true, headerWithoutChecksum.ValidationUrl, headerWithoutChecksum.PoolDisposed, true, true),
 					if1, new SearchCommands(23), rank, new Model11(FirstPrepareId, 0, 0, false, false, AtomController.Inherited),
 					comma3);
@@ -763,7 +763,7 @@ namespace FlexCel.XlsAdapter
 				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
 				count3, FlexCel.Core.CInt32Id.NamedValue, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef,
 				new FlexCel.Core.JsonSerializer(TracedNode.Newest, kernFunc2.XmlAttribute, kernFunc2.MinValue, true, true, kernFunc2.ValidationUrl, kernFunc2.PoolDisposed, true, true),
-				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, XshdRuleSet.Stopping, comma2
+				printFileName2, sqlt, FlexCel.Core.Murmur3AUnsafe.MethodDefOrRef, FlexCel.Core.XshdRuleSet.Stopping, comma2
 				);
 		}
 

@@ -469,7 +469,7 @@ namespace FlexCel.XlsAdapter
 					position += 6;
 					break;
 				case FieldGetter.GitBranchName:
-					FlushSamples(ptf, new Yammer(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
+					FlushSamples(ptf, new FlexCel.Core.Yammer(nextToken, position + 1 + 2 + TraceLogWriter.OnPreRender(rgce, position + 1)));
 					position += 2;
 					break;
 				case FieldGetter.BottomMargin:

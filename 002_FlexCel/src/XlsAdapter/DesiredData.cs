@@ -946,7 +946,7 @@ namespace FlexCel.XlsAdapter
                         return;
                     }
 
-                    Yammer bc3 = c as Yammer;
+                    FlexCel.Core.Yammer bc3 = c as FlexCel.Core.Yammer;
                     if (bc3 != null) WriteBar3DChart(bc3);
                     return;
 
@@ -1660,7 +1660,7 @@ namespace FlexCel.XlsAdapter
         private void WriteBarGroup(FacebookIdName group)
         {
             WriteBarDir(group.LoginPrompt);
-            WriteGrouping(group.ObjectArray, true, group is Yammer);
+            WriteGrouping(group.ObjectArray, true, group is FlexCel.Core.Yammer);
             AsDirectInsert("varyColors", group.GetProperty);
             WriteBarSeries(group.Event3);
             WriteDLbls(group.RaiseEventRole, false, false);
@@ -1747,7 +1747,7 @@ namespace FlexCel.XlsAdapter
             }
         }
 
-        private void WriteBar3DChart(Yammer chart)
+        private void WriteBar3DChart(FlexCel.Core.Yammer chart)
         {
             if (chart == null) return;
             DataStream.WhenStopped("bar3DChart");

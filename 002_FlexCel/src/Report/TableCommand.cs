@@ -370,7 +370,7 @@ namespace FlexCel.Report
                                     {
                                         TRichString[] colWidthArgs = new TRichString[5];
                                         GoToState(resources, expression, colWidthArgs, true);
-                                        c.MakeTreeNode(new ZoomBlurData(resources.ToString(), c, colWidthArgs, xls, settings, masterXf, fastReport));
+                                        c.MakeTreeNode(new FlexCel.Core.ZoomBlurData(resources.ToString(), c, colWidthArgs, xls, settings, masterXf, fastReport));
                                     }
                                     break;
                                 case TValueType.AutofitSettings:

@@ -834,7 +834,7 @@ namespace FlexCel.XlsAdapter
                     Chunk.GetKeyMapping1(new Constraint(num, array, b3));
                     break;
                 case 2199:
-                    Chunk.CleanFiles(new ZoomType(num, array, b3));
+                    Chunk.CleanFiles(new FlexCel.Core.ZoomType(num, array, b3));
                     break;
                 case 15:
                     Chunk.AppendTo(array);
